@@ -1,0 +1,8 @@
+using System.Reflection;
+
+#region Общая информация о сборке
+[assembly: AssemblyTitle("Dalronia.Xml2PDF.Server")]
+#endregion
+#region Сведения о версии сборки
+[assembly: AssemblyVersion("1.2.34.0")]
+#endregion

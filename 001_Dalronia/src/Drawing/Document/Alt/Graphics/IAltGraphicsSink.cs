@@ -1,0 +1,15 @@
+using System;
+using System.Collections;
+using Dalronia.Drawing.Document.AltXml;
+
+namespace Dalronia.Drawing.Document.Alt.Graphics {
+
+    /// <summary>
+    /// Disposable sink for graphics output; dispose it after the last write so the output is
+    /// completed.
+    /// </summary>
+    internal interface IAltGraphicsSink : IDisposable {
+        void Process(ResourceVisitor visitor);
+        void WriteAll(ArrayList items);
+    }
+}

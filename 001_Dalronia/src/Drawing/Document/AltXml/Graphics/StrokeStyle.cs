@@ -1,0 +1,50 @@
+using System;
+using Dalronia.Drawing.Colors;
+using Dalronia.Drawing.Document.AltXml.Resources;
+using System.Drawing.Drawing2D;
+using Dalronia.Core;
+
+namespace Dalronia.Drawing.Document.AltXml.Graphics
+{
+	/// <summary>
+	/// Stroke settings, taken from the pen, plus a counted reference to the paint entry in the
+	/// cache.
+	/// </summary>
+	internal class StrokeStyle : System.IDisposable
+	{
+		public static StrokeStyle Create(PenStyle pen, ResourceCache cache, Rectangle2 bounds)
+		{
+			StrokeStyle @this = new StrokeStyle();
+			(@this.Paint = cache[pen.Fill]).AddRef();
+			// Gradient paints are replaced by a copy fitted to the given bounds. Text passes null
+			// bounds here.
+			if ((@this.Paint.Resource as IColor).ColorSpace.Name == "GradientCS")
+				@this.Paint.Resource = (@this.Paint.Resource as GradientFill).ClipTo(bounds,  GradientFill.Mapper);
+			@this.Width       = pen.Width;
+			@this.DashPattern = pen.DashArray;
+			@this.CapStyle    = pen.LineCap;
+			@this.JoinStyle   = pen.LineJoin;
+			@this.MiterLimit  = pen.MiterLimit;
+			return @this;
+		}
+
+		public void Dispose()
+		{
+			if (Paint != null)
+				Paint.Release();
+			Paint = null;
+		}
+
+		internal ColorSpaceEntry   Paint;
+
+		internal double                             Width;
+
+		internal double[]                           DashPattern;
+
+		internal System.Drawing.Drawing2D.LineCap   CapStyle;
+
+		internal System.Drawing.Drawing2D.LineJoin  JoinStyle;
+
+		internal double                             MiterLimit;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Dalronia.Drawing.Documents.PDF
+{
+    internal partial class FontTables
+    {
+        public FontTables()
+        {
+        }
+    }
+}

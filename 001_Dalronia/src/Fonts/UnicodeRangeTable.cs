@@ -1,0 +1,64 @@
+namespace Dalronia.Fonts
+{
+	/// <summary>
+	/// Collects which Unicode ranges the marked characters fall in, as four 32-bit sets of range
+	/// bits.
+	/// </summary>
+	internal class UnicodeRangeTable 
+	{
+		public uint Set1Bits;
+		public uint Set2Bits;
+		public uint Set3Bits;
+		public uint Set4Bits;
+
+		/// <summary>
+		/// Each mask pairs by index with the range at the same position in the matching ranges
+		/// table; the first set skips some bit values.
+		/// </summary>
+		private readonly uint [] set1Masks = new uint[] {0x00000001, 0x00000002, 0x00000004, 0x00000008, 0x00000010, 0x00000020, 0x00000040, 0x00000080, 0x00000200, 0x00000400, 0x00000800, 0x00002000, 0x00008000, 0x00010000, 0x00020000, 0x00040000, 0x00080000, 0x00100000, 0x00200000, 0x00400000, 0x00800000, 0x01000000, 0x02000000, 0x04000000, 0x10000000, 0x20000000, 0x40000000, 0x80000000};
+		private readonly uint [] set2Masks = new uint[] {0x00000001, 0x00000002, 0x00000004, 0x00000008, 0x00000010, 0x00000020, 0x00000040, 0x00000080, 0x00000100, 0x00000200, 0x00000400, 0x00000800, 0x00001000, 0x00002000, 0x00004000, 0x00008000, 0x00010000, 0x00020000, 0x00040000, 0x00080000, 0x00080000, 0x00100000, 0x00200000, 0x00400000, 0x00800000, 0x01000000, 0x02000000, 0x02000000, 0x08000000, 0x08000000, 0x08000000, 0x08000000, 0x08000000, 0x10000000, 0x20000000, 0x40000000, 0x80000000};
+
+		private readonly uint [,] set1Ranges = new uint[,] {{0x00000020, 0x0000007F}, {0x000000A0, 0x000000FF}, {0x00000100, 0x0000017F}, {0x00000180, 0x0000024F}, {0x00000250, 0x000002AF}, {0x000002B0, 0x000002FF}, {0x00000300, 0x0000036F}, {0x00000370, 0x000003FF}, {0x00000400, 0x000004FF}, {0x00000530, 0x0000058F}, {0x00000590, 0x000005FF}, {0x00000600, 0x000006FF}, {0x00000900, 0x0000097F}, {0x00000980, 0x000009FF}, {0x00000A00, 0x00000A7F}, {0x00000A80, 0x00000AFF}, {0x00000B00, 0x00000B7F}, {0x00000B80, 0x00000BFF}, {0x00000C00, 0x00000C7F}, {0x00000C80, 0x00000CFF}, {0x00000D00, 0x00000D7F}, {0x00000E00, 0x00000E7F}, {0x00000E80, 0x00000EFF}, {0x000010A0, 0x000010FF}, {0x00001100, 0x000011FF}, {0x00001E00, 0x00001EFF}, {0x00001F00, 0x00001FFF}, {0x00002000, 0x0000206F}};
+		private readonly uint [,] set2Ranges = new uint[,] {{0x00002070, 0x0000209F}, {0x000020A0, 0x000020CF}, {0x000020D0, 0x000020FF}, {0x00002100, 0x0000214F}, {0x00002150, 0x0000218F}, {0x00002190, 0x000021FF}, {0x00002200, 0x000022FF}, {0x00002300, 0x000023FF}, {0x00002400, 0x0000243F}, {0x00002440, 0x0000245F}, {0x00002460, 0x000024FF}, {0x00002500, 0x0000257F}, {0x00002580, 0x0000259F}, {0x000025A0, 0x000025FF}, {0x00002600, 0x000026FF}, {0x00002700, 0x000027BF}, {0x00003000, 0x0000303F}, {0x00003040, 0x0000309F}, {0x000030A0, 0x000030FF}, {0x00003100, 0x0000312F}, {0x000031A0, 0x000031BF}, {0x00003130, 0x0000318F}, {0x00003190, 0x0000319F}, {0x00003200, 0x000032FF}, {0x00003300, 0x000033FF}, {0x0000AC00, 0x0000D7AF}, {0x0000D800, 0x0000DBFF}, {0x0000DC00, 0x0000DFFF}, {0x00004E00, 0x00009FAF}, {0x00002E80, 0x00002EFF}, {0x00002F00, 0x00002FDF}, {0x00002FF0, 0x00002FFF}, {0x00003400, 0x00004DBF}, {0x0000E000, 0x0000F8FF}, {0x0000F900, 0x0000FAFF}, {0x0000FB00, 0x0000FB4F}, {0x0000FB50, 0x0000FDFF}};
+		private readonly uint [,] set3Ranges = new uint[,] {{0x0000FE20, 0x0000FE2F}, {0x0000FE30, 0x0000FE4F}, {0x0000FE50, 0x0000FE6F}, {0x0000FE70, 0x0000FEFF}, {0x0000FF00, 0x0000FFEF}, {0x0000FFF0, 0x0000FFFF}, {0x00000F00, 0x00000FFF}, {0x00000700, 0x0000074F}, {0x00000780, 0x000007BF}, {0x00000D80, 0x00000DFF}, {0x00001000, 0x0000109F}, {0x00001200, 0x0000137F}, {0x000013A0, 0x000013FF}, {0x00001400, 0x0000167F}, {0x00001680, 0x0000169F}, {0x000016A0, 0x000016FF}, {0x00001780, 0x000017FF}, {0x00001800, 0x000018AF}, {0x00002800, 0x000028FF}, {0x0000A000, 0x0000A4CF}};
+		
+		public UnicodeRangeTable(){}
+
+    	/// <summary>
+    	/// Only the first range containing code sets a bit; the search goes through the first,
+    	/// second, then third set and stops there. Example: 0x41 lies in 0x20..0x7F and sets bit
+    	/// 0x1 in Set1Bits. Codes in no listed range change nothing.
+    	/// </summary>
+    	public void MarkCharacter(int code)
+		{
+			for(int i = 0; i < 28; i++)
+			{
+				if(code >= set1Ranges[i, 0] && code <= set1Ranges[i, 1])
+				{
+					Set1Bits |= set1Masks[i];
+					return;
+				}
+			}
+
+			for(int i = 0; i < 37; i++)
+			{
+				if(code >= set2Ranges[i, 0] && code <= set2Ranges[i, 1])
+				{
+					Set2Bits |= set2Masks[i];
+					return;
+				}
+			}
+
+			// Third-set matches are written to Set3Bits with the masks at the same index in the
+			// second-set mask table.
+			for(int i = 0; i < 20; i++)
+			{
+				if(code >= set3Ranges[i, 0] && code <= set3Ranges[i, 1])
+				{
+					Set3Bits |= set2Masks[i];
+					return;
+				}
+			}
+		}
+	}
+}

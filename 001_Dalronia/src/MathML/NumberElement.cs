@@ -1,0 +1,38 @@
+namespace Dalronia.MathML {
+using System.Resources;
+using System.Windows.Forms;
+using System.Xml;
+using Dalronia;
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Text;
+using Dalronia.PDF;
+using Dalronia.PDF.Document;
+using Dalronia.PDF.Document.Barcode;
+using Dalronia.PDF.Document.Font;
+using Dalronia.PDF.Document.OpenType;
+using Dalronia.PDF.Measure;
+using Dalronia.PDF.Schema;
+using Dalronia.Syst;
+using Dalronia.Watermark;
+
+
+    internal class NumberElement : AttributeHelper {
+        // Constructor
+        public NumberElement (MathMlParser owner) : base (owner) {}
+        public NumberElement (MathMlParser owner, Dalronia.Xml.MathEntityReader source) : base (owner, source) {}
+
+
+        // Reading
+        protected override void ReadSuffix (Dalronia.Xml.MathEntityReader xmlReader) {
+            // Read like an identifier but without the single-character italic default, so the text
+            // keeps whatever font style the markup or context gives.
+            ReadSuffix (xmlReader, "mn");
+        }
+
+        protected override void BindFields () {
+            base.BindFields ();
+            this.tokenKind = 2;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Xml;
+using System.Xml.Serialization;
+using System.Collections;
+
+namespace Dalronia.MathML
+{
+	internal class ReferenceListAttribute : Dalronia.Xml.XmlAttribute
+	{
+		internal bool isInvalid = false;
+
+		internal ArrayList valueList = new ArrayList();
+
+		public ReferenceListAttribute(MathRoot context) : base(context)
+		{
+		}
+
+		public ReferenceListAttribute(MathRoot context, String w) : base(context, w)
+		{
+		}
+
+		public ReferenceListAttribute(MathRoot context, String w, String name) : base(context, w, name)
+		{
+		}
+
+		protected override void Parse(String text)
+		{
+			if (text == null || text.Length == 0)
+			{
+				n28BA();
+				return;
+			}
+
+			isInvalid = false;
+			text = text.Trim() + " ";
+
+			int pos;
+			while ((pos = text.IndexOf(' ')) != -1)
+			{
+				String item = text.Substring(0, pos);
+				text = text.Remove(0, pos + 1);
+				valueList.Add(new ReferenceValue(n274A as MathRoot, item));
+			}
+
+			if (valueList.Count > 1)
+			{
+				valueList.RemoveAt(0);
+			}
+		}
+
+		public ArrayList Values
+		{
+			get
+			{
+				return valueList;
+			}
+		}
+
+		public bool IsInvalid
+		{
+			get
+			{
+				return isInvalid;
+			}
+		}
+		protected override void n28BA()
+		{
+			isInvalid = true;
+			valueList.Add(new ReferenceValue(n274A as MathRoot));
+		}
+	}
+}

@@ -1,0 +1,92 @@
+namespace Dalronia.MathML
+{
+	using System;
+	using System.IO;
+
+	using Dalronia.Xml;
+	using Dalronia.Core;
+	using Dalronia.MathML;
+
+	/// <summary>
+	/// Summary description for MUNDEROVER.
+	/// </summary>
+	internal class UnderElement : UnderOverElement
+	{
+		public UnderElement(MathMlParser parser) : base(parser)
+		{
+		}
+
+		public UnderElement(MathMlParser parser, Dalronia.Xml.MathEntityReader reader) : base(parser, reader)
+		{
+		}
+
+		protected override void ReadPrefix(Dalronia.Xml.MathEntityReader reader)
+		{
+			base.ReadPrefix(reader);
+		}
+
+		protected override void ReadSuffix(Dalronia.Xml.MathEntityReader reader)
+		{
+			if (!reader.IsEmptyElement)
+			{
+				int i = 0;
+
+				while (reader.Read() && (reader.NodeType != System.Xml.XmlNodeType.EndElement || !reader.LocalName.Equals("munder")))
+				{
+					if (reader.NodeType != System.Xml.XmlNodeType.Whitespace)
+					{
+						if (i <= 1)
+						{
+							switch (i)
+							{
+								case 0:
+									BaseChild = MathElement.CreateElement(reader, context);
+									OperatorElement token0 = BaseChild as OperatorElement;
+									if (token0 != null && token0.IsResolved == false)
+									{
+										token0.Form = new FormAttribute(this.context, "prefix");
+										token0.ApplyDictionaryDefaults();
+									}
+									break;
+								default:
+									Dalronia.Xml.IntegerAttribute savedColor = Color;
+									Dalronia.Xml.BooleanAttribute savedBackground = Background;
+									this.context.Style.Background = new Dalronia.Xml.BooleanAttribute(this.context, "false");
+									if (this.accentUnder == null || this.accentUnder.Value == false)
+										this.context.Style.Color = new Dalronia.Xml.IntegerAttribute(this.context, (Color.Value+1).ToString());
+									underChild = MathElement.CreateElement(reader, context);
+									OperatorElement token1 = null;
+									if (accentUnder == null && (token1 = underChild as OperatorElement) != null)
+									{
+										accentUnder = token1.Accent;
+										if (accentUnder.Value == true)
+											token1.Color = new Dalronia.Xml.IntegerAttribute(this.context, (Color.Value+1).ToString());
+									}
+									this.context.Style.Background = savedBackground;
+									this.context.Style.Color = savedColor;
+									break;
+							}
+							i++;
+						}
+						else
+						{
+							Context.Log.Warnings.Add(new Dalronia.Core.Warning("Too many kids in munder: unnecessary ignored", "Dalronia.MathML", XmlErrorLocation.Create(Context)));
+							MathElement.CreateElement(reader, context);
+						}
+					}
+				}
+			}
+
+			if (BaseChild == null || underChild == null)
+			{
+				Context.Log.Warnings.Add(new Dalronia.Core.Warning("Not enough kids in munder", "Dalronia.MathML", MathElement.CreateSource(this)));
+			}
+		}
+
+		protected override void BindFields()
+		{
+			base.BindFields();
+			elementType = 15;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+namespace Dalronia.SVG
+{
+	/// <summary>
+	/// Wraps a single mask property. UseElement creates one empty instance and passes it to the
+	/// renderer.
+	/// </summary>
+	internal class ElementListHolder
+	{
+		internal MaskProperty items;
+		
+		public MaskProperty Items 
+		{
+			get{return this.items;}
+		}
+	}
+}

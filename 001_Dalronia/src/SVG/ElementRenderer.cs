@@ -1,0 +1,101 @@
+using System;
+
+namespace Dalronia.SVG
+{
+	internal class ElementRenderer
+	{
+		private Dalronia.Drawing.Document.Page2 image;
+		private Dalronia.Drawing.AffineMatrix matrix;
+		private SvgRenderer img;
+		private SvgElement parser;
+		private SvgElementBase node;
+		private Dalronia.Drawing.AffineMatrix pendingMatrix;
+
+		public ElementRenderer(SvgElement parser, SvgElementBase node, Dalronia.Drawing.Document.DocumentContext doc,
+			Dalronia.Core.Rectangle2 pos, Dalronia.Drawing.AffineMatrix matrix, Uri baseUri)
+		{
+			// The page is created before the try, so DocumentPage has a value even if painting
+			// fails.
+			image = doc.CreatePage(pos);
+			this.parser = parser;
+			this.node = node;
+			this.matrix = matrix;
+
+			try
+			{
+				img = new SvgRenderer(parser, doc.Loader, doc.Resources);
+				img.BaseURI = baseUri;
+
+				if(node is PatternElement)
+				{
+					// pendingMatrix is set only through PendingMatrix after construction, so here
+					// it is still null and no matrix is applied.
+					if(pendingMatrix != null)
+						image.transform.prepend(pendingMatrix);
+				}
+				else if(node is MarkerElement ||
+					node is MaskElement)
+				{
+					// Markers and masks take the caller's matrix ahead of the page transform.
+					image.transform.prepend(matrix);
+				}
+
+				img.Paint(new PositionTarget(image, pos), node, pos);
+			}
+			catch(Exception err)
+			{
+				// On failure parser is cleared and the exception does not propagate.
+				if(err != null)
+					this.parser = null;
+			}
+		}
+
+		public Dalronia.Drawing.AffineMatrix PendingMatrix
+		{
+			set
+			{
+				pendingMatrix = value;
+			}
+		}
+
+		public Dalronia.Drawing.Document.Page2 DocumentPage
+		{
+			get
+			{
+				return image;
+			}
+		}
+
+		/// <summary>
+		/// Output that sends every page request to one prepared page at a fixed position, ignoring
+		/// the requested bounds.
+		/// </summary>
+		internal class PositionTarget : Dalronia.Drawing.Document.Faces.PageOutput
+		{
+			private Dalronia.Core.Rectangle2 position;
+			private Dalronia.Drawing.Document.Page2 page;
+
+			public PositionTarget(Dalronia.Drawing.Document.Page2 page, Dalronia.Core.Rectangle2 position)
+			{
+				this.page = page;
+				this.position = position;
+			}
+
+			public override object BeginPage(Dalronia.Core.Rectangle2 bounds)
+			{
+				currentPage = page;
+				currentBounds = position;
+				layout = page.Layout;
+				return null;
+			}
+
+			public override void ResumePage(object state)
+			{
+			}
+
+			public override void EndPage(object state)
+			{
+			}
+		}
+	}
+}

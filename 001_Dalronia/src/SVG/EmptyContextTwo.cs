@@ -1,0 +1,16 @@
+namespace Dalronia.SVG
+{
+	using Dalronia.Xml;
+
+	/// <summary>
+	/// Has no members; only an instance of this type is needed.
+	/// </summary>
+	internal class EmptyContextTwo
+	{
+		#region member vars
+		#endregion
+		#region propertys
+		#endregion
+
+	}
+}

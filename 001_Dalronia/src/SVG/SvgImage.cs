@@ -1,0 +1,43 @@
+namespace Dalronia.SVG
+{
+	using Dalronia.Drawing;
+	using Dalronia.Drawing.Document;
+	using Dalronia.Drawing.Document.Content;
+	using Dalronia.Core;
+	using Dalronia.Xml;
+	/// <summary>
+	/// Wraps a vector drawing as a single-page document image.
+	/// </summary>
+	internal class SvgImage : Image
+	{
+		private SvgElement document;
+		private SvgRenderer renderer;
+		public SvgImage(DocumentContext context, Dalronia.Core.Source source): base(context, source)
+		{
+			document = new SvgElement(source.n093C(
+				new SvgXmlResolver(), new System.Security.Policy.Evidence(), context.n0067), 
+				context.n0007.GetChild("svg") as SvgOptions, 
+				context.n0067);
+			renderer = new SvgRenderer(document, context.n0067, context.Resources);
+			renderer.BaseURI = source.n0B32;
+			// There is always exactly one page, at index 0.
+			Page firstPage = new Page(this, 0);
+			n0108.Add(firstPage);
+		}
+		protected override void InitializePage(out Page2 destination, out Rectangle2 bounds, out AffineMatrix transform, out OutlineLevel level, out IVisibilityRule visibilityRule, Page page)
+		{
+			transform = new AffineMatrix(); level = new OutlineLevel();
+			visibilityRule = null;
+			double width;
+			double height;
+			renderer.MeasureContent(out width, out height);
+			// The page bounds come from the measured drawing size, with the origin at 0,0.
+			destination = Document.n00A2(bounds = new Rectangle2(0, 0, width, height));
+			// Painting is bracketed by n05BF and n05C1 on the same page, so the calls must stay
+			// paired and in this order.
+			destination.n05BF(page);
+			renderer.Paint(new ElementRenderer.PositionTarget(destination, bounds), bounds);
+			destination.n05C1(page);
+		}
+	}
+}

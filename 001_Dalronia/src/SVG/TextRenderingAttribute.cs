@@ -1,0 +1,87 @@
+using Dalronia.Xml;
+
+namespace Dalronia.SVG
+{
+	/// <summary>
+	/// Enumeration types *_RENDERING in SVG spec.
+	/// </summary>
+
+	internal class TextRenderingAttribute : XmlEnumAttribute
+	{
+		public const int Auto = 0;
+		public const int OptimizeSpeed = 1;
+		public const int OptimizeLegibility = 2;
+		public const int GeometricPrecision = 3;
+
+		public TextRenderingAttribute(ParseContext context): base(context)
+		{
+		}
+
+		public TextRenderingAttribute(ParseContext context, string value): base(context, value)
+		{
+		}
+
+		public TextRenderingAttribute(ParseContext context, string value, string name): 
+			base(context, value, name)
+		{
+		}
+
+		protected override	void Parse(string value)
+		{
+			if(value == null)
+			{
+				SetDefaults();
+				return;
+			}
+
+			switch(value)
+			{
+				case "auto":
+					NumericValue = 0;
+					return;
+				case "optimizeSpeed":
+					NumericValue = 1;
+					return;
+				case "optimizeLegibility":
+					NumericValue = 2;
+					return;
+				case "geometricPrecision":
+					NumericValue = 3;
+					return;
+			}
+
+			n274A.n1C1C("Unknown text-rendering value", value);
+
+		}//Parse
+
+		protected override	void SetDefaults()
+		{
+			NumericValue = Auto;
+		}//SetDefaults
+
+		public override string ToString()
+		{
+			string s = "";
+
+			s += "\n     text-rendering  : ";
+
+			switch((int)Value)
+			{
+				case 0:
+					s += "auto";
+					break;
+				case 1:
+					s += "optimizeSpeed";
+					break;
+				case 2:
+					s += "optimizeLegibility";
+					break;
+				case 3:
+					s += "geometricPrecision";
+					break;
+			}
+
+			return s;
+		}
+	} // TextRenderingAttribute
+}

@@ -1,0 +1,82 @@
+using System;
+using Dalronia.Xml;
+
+namespace Dalronia.SVG
+{
+	internal class ViewBoxAttribute : XmlAttribute
+	{
+		private	n0001.Bounds viewBox;
+
+		public ViewBoxAttribute(ParseContext context): base(context)
+		{
+		}
+
+		public ViewBoxAttribute(ParseContext context, string value): base(context, value)
+		{
+		}
+
+		public ViewBoxAttribute(ParseContext context, string value, string name): 
+			base(context, value, name)
+		{
+		}
+
+		/// <summary>
+		/// Expects exactly four numbers, x y width height, stored as corners. Example: "0 0 100 50"
+		/// gives a box from 0,0 to 100,50.
+		/// </summary>
+		protected override	void Parse(string value)
+		{
+			if(value == null || value.Length == 0)
+			{
+				return;
+			}
+
+			/* values can be divided by just a space or comma */
+			value = value.Replace(",", " ").Trim();
+			try
+			{
+
+				double[] vt = new double[4];
+				n2CCEAttribute a = null;
+				
+				for (int i = 0; i < 3; i++)
+				{
+					a = new n2CCEAttribute(n274A, 
+						value.Substring(0, value.IndexOf(' ')));
+					vt[i] = a.ToPoints();
+					//delete founded _double_ from string and do trim
+					value = value.Remove(0, value.IndexOf(' ') + 1).
+						TrimStart();
+				}
+
+				a = new n2CCEAttribute(n274A, value);
+				vt[3] = a.ToPoints();
+				
+				viewBox = new n0001.Bounds(
+					vt[0], vt[1], vt[0] + vt[2], vt[1] + vt[3]);
+				n2A65 = false;
+			}
+			catch(Exception)
+			{
+				n2A65 = true;
+			}
+			
+		}
+
+		public n0001.Bounds ViewBox
+		{
+			get{return viewBox;}
+		}
+
+		protected override	void SetDefaults()
+		{
+			viewBox = new n0001.Bounds();
+			n2A65 = true;
+		}
+
+		public override string ToString()
+		{
+			return "";
+		}
+	} // ViewBoxAttribute
+}

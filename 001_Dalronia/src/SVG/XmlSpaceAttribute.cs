@@ -1,0 +1,81 @@
+using Dalronia.Xml;
+
+namespace Dalronia.SVG
+{
+	internal class XmlSpaceAttribute : XmlEnumAttribute
+	{
+		public const int Default = 0;
+		public const int Preserve = 1;
+
+		public XmlSpaceAttribute(ParseContext context): base(context)
+		{
+		}
+
+		public XmlSpaceAttribute(ParseContext context, string value): base(context, value)
+		{
+		}
+
+		public XmlSpaceAttribute(ParseContext context, string value, string name): 
+			base(context, value, name)
+		{
+		}
+
+		/// <summary>
+		/// An empty value is looked up in the style under this attribute's name, then defaults to
+		/// default.
+		/// </summary>
+		protected override	void Parse(string value)
+		{
+			if(value == null || value.Length == 0)
+			{
+				if(n2A75 != null)
+				{
+					StyleDeclaration res = (n274A as SvgContext).n28F4();
+					value = res.Get(n2A75);
+				}
+			}
+
+			if(value == null || value.Length == 0)
+			{
+				SetDefaults();
+				return;
+			}
+
+			switch(value)
+			{
+				case "default":
+					NumericValue = 0;
+					return;
+
+				case "preserve":
+					NumericValue = 1;
+					return;
+			}
+			n274A.n1C1C("Unknown xml-space value", value);
+		}
+
+		protected override	void SetDefaults()
+		{
+			NumericValue = 0;
+		}
+
+		public override string ToString()
+		{
+			string s = "";
+
+			s += "\n     xmlSpace: ";
+
+			switch((int)Value)
+			{
+				case 0:
+					s += "default";
+					break;
+				case 1:
+					s += "preserve";
+					break;
+			}
+
+			return s;
+		}
+	} // XmlSpaceAttribute
+}

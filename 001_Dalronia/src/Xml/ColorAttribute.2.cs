@@ -1,0 +1,212 @@
+using System;
+using Dalronia.Drawing;
+using Dalronia.Drawing.Colors;
+
+namespace Dalronia.Xml {
+
+#region RGB
+
+	// An RGB color attribute with an alpha component
+	internal class ColorAttribute : n1B74Attribute {
+		protected double alpha, red, green, blue;
+
+		/// <summary>
+		/// Alpha comes first here, while RgbColor takes it last.
+		/// </summary>
+		public ColorAttribute(double a, double r, double g, double b) {
+			alpha = a; red = r; green = g; blue = b;
+		}
+		public ColorAttribute(double r, double g, double b) {
+			// Without an alpha the colour is fully opaque.
+			alpha = 1; red = r; green = g; blue = b;
+		}
+
+		/// <summary>
+		/// Creates an RGB color using the components and the opacity of this attribute
+		/// </summary>
+		public virtual IColor Create(FontProvider m) {
+			return new RgbColor(red, green, blue, alpha);
+		}
+		/// <summary>
+		/// Gets or sets the alpha component on the conceptual paint which is
+		/// composited with the subject backdrop during the source painting operator.
+		/// </summary>
+		public double A {
+			get { return alpha;}
+			set {alpha = value;}
+		}
+		/// <summary>
+		/// Gets or sets the red 0.0-1.0 component of this color.
+		/// </summary>
+		public double R {
+			get { return red;}
+			set {red = value;}
+		}
+		/// <summary>
+		/// Gets or sets the green 0.0-1.0 component of this color.
+		/// </summary>
+		public double G {
+			get { return green;}
+			set {green = value;}
+		}
+		/// <summary>
+		/// Gets or sets the blue 0.0-1.0 component of this color.
+		/// </summary>
+		public double B {
+			get { return blue;}
+			set {blue = value;}
+		}
+
+		/// <summary>
+		/// Gets a transparent color (R = 0, G = 0, B = 0, A = 0)
+		/// </summary>
+		public static readonly ColorAttribute Transparent = new ColorAttribute(0, 0, 0, 0);
+
+		int n1B74Attribute.Type {
+			get {return ObjectKind.Color;}
+		}
+		n1B74Attribute n1B74Attribute.n1CCA(IContext context) {
+			return this;
+		}
+		/// <summary>
+		/// A colour has no length, so every length query gives NaN with no unit.
+		/// </summary>
+		LengthValue n1B74Attribute.n1B9A(IContext context, double reference) {
+			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+		}
+		LengthValue n1B74Attribute.n1B9A(IContext context, PropertyName property) {
+			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+		}
+		LengthValue n1B74Attribute.n1B9A(IContext context, PropertyName property, PropertyName name) {
+			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+		}
+		double n1B74Attribute.n1B9B(IContext context, PropertyName property) {
+			return double.NaN;
+		}
+		/// <summary>
+		/// Always false, even when other is this same instance.
+		/// </summary>
+		bool n1B74Attribute.n2334(n1B74Attribute other) {
+			return false;
+		}
+		/// <summary>
+		/// Gets whether this color attribute is transparent
+		/// </summary>
+		public bool IsTransparent {
+			// Only an alpha of exactly 0 counts. Any positive alpha, however small, is not
+			// transparent.
+			get {return alpha == 0;}
+		}
+	}
+
+#endregion
+#region Enums
+
+	// Encapsulates a name with an identifier and an associated value
+	internal class PropertyName {
+		protected string name;
+		protected int id;
+		protected object data;
+		internal PropertyName(string name, int index, object data) {
+			this.name = name; id = index; this.data = data;
+		}
+		public string Name {
+			get {return name;}
+		}
+		public int Id {
+			get {return id;}
+		}
+		public object Value {
+			get {return data;}
+			set {data = value;}
+		}
+		/// <summary>
+		/// A plain name is its own left part and has no right part. FunctionSymbol supplies both.
+		/// </summary>
+		public virtual PropertyName Left {
+			get {return this;}
+		}
+		public virtual PropertyName Right {
+			get {return null;}
+		}
+		/// <summary>
+		/// Two names are equal by Id alone, whatever their text. A string matches by exact name,
+		/// but string.Equals with a PropertyName is false.
+		/// </summary>
+		public override bool Equals(object obj) {
+			PropertyName ln = obj as PropertyName;
+			if (ln != null) return id == ln.id;
+			string s = obj as string;
+			return s != null && s == name;
+		}
+		public override int GetHashCode() {
+			return id;
+		}
+		public override string ToString() {
+			return name;
+		}
+		/// <summary>
+		/// Compares Id only, matching Equals and GetHashCode. Two nulls are equal, and null never
+		/// equals a name.
+		/// </summary>
+		public static bool operator==(PropertyName a, PropertyName b) {
+			if ((object)a == null) return (object)b == null;
+			if ((object)b == null) return false;
+			return a.Id == b.Id;
+		}
+		public static bool operator!=(PropertyName a, PropertyName b) {
+			if ((object)a == null) return (object)b != null;
+			if ((object)b == null) return true;
+			return a.Id != b.Id;
+		}
+	}
+	internal class FunctionSymbol : PropertyName {
+		protected PropertyName left;
+		protected PropertyName right;
+		internal FunctionSymbol(string name, int index, PropertyName left, PropertyName right, object data) : base(name, index, data) {
+			this.left = left; this.right = right;
+		}
+		public override PropertyName Left {
+			get {return left;}
+		}
+		public override PropertyName Right {
+			get {return right;}
+		}
+	}
+
+	// An attribute that has a fixed set of possible values.
+	internal class XmlEnum : n1B74Attribute {
+		private byte kind;
+		public XmlEnum(byte value) { kind = value; }
+
+		/// <summary>
+		/// The stored byte is reported as the type, so it is always from 0 to 255.
+		/// </summary>
+		int n1B74Attribute.Type {
+			get {return kind;}
+		}
+		/// <summary>
+		/// Returns itself without using the context.
+		/// </summary>
+		n1B74Attribute n1B74Attribute.n1CCA(IContext context) {
+			return this;
+		}
+		LengthValue n1B74Attribute.n1B9A(IContext context, double reference) {
+			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+		}
+		LengthValue n1B74Attribute.n1B9A(IContext context, PropertyName property) {
+			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+		}
+		LengthValue n1B74Attribute.n1B9A(IContext context, PropertyName property, PropertyName name) {
+			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+		}
+		double n1B74Attribute.n1B9B(IContext context, PropertyName property) {
+			return double.NaN;
+		}
+		bool n1B74Attribute.n2334(n1B74Attribute other) {
+			return false;
+		}
+	}
+
+#endregion
+}

@@ -1,0 +1,153 @@
+namespace Dalronia.XML.Css
+{
+    using Dalronia.Core;
+    using System;
+    using System.Text;
+
+    /// <summary>
+    /// Holds the set of text-decoration lines as four flags; all false means "none".
+    /// </summary>
+    internal class TextDecoration : IXmlValue
+    {
+        public const int Inherit = 1;
+        public readonly bool Underline;
+        public readonly bool Overline;
+        public readonly bool LineThrough;
+        public readonly bool Blink;
+        public static readonly XmlTreeParser.AttributeParseHandler Parser = new XmlTreeParser.AttributeParseHandler(TextDecoration.Parse);
+
+        public TextDecoration(bool Underline, bool Overline, bool LineThrough, bool Blink)
+        {
+            this.Underline = Underline;
+            this.Overline = Overline;
+            this.LineThrough = LineThrough;
+            this.Blink = Blink;
+        }
+
+        /// <summary>
+        /// Accepts "inherit", "none", or a space-separated list of line keywords in any order; a
+        /// repeated keyword just sets its flag again.
+        /// </summary>
+        private static void Parse(XmlReaderBase source, ElementInfo context, IXmlNode node)
+        {
+            TextSlice str = source.AttributeValue.Trim();
+            string str2 = str.ToString();
+            if (str2 != null)
+            {
+                // Inherit and none are matched against the whole trimmed value, so they cannot be
+                // combined with other keywords.
+                if (!(str2 == "inherit"))
+                {
+                    if (str2 == "none")
+                    {
+                        node.Attributes.Add(source.CurrentAttributeTag, new TextDecoration(false, false, false, false));
+                        return;
+                    }
+                }
+                else
+                {
+                    node.Attributes.Add(source.CurrentAttributeTag, new Token(1, "inherit"));
+                    return;
+                }
+            }
+            // An empty value skips the loop and stores a decoration with all flags false, the same
+            // as "none".
+            int index = 0;
+            bool flag = false;
+            bool flag2 = false;
+            bool flag3 = false;
+            bool flag4 = false;
+            while (true)
+            {
+                if (index < str.Length)
+                {
+                    // Reads one identifier from index and advances it; null means no identifier
+                    // starts there.
+                    StringBuilder builder = CssValueParser.ReadIdentifier(str, ref index);
+                    if (builder != null)
+                    {
+                        string str3 = builder.ToString();
+                        if (str3 != null)
+                        {
+                            if (str3 == "underline")
+                            {
+                                flag = true;
+                                continue;
+                            }
+                            if (str3 == "overline")
+                            {
+                                flag2 = true;
+                                continue;
+                            }
+                            if (str3 == "line-through")
+                            {
+                                flag3 = true;
+                                continue;
+                            }
+                            if (str3 == "blink")
+                            {
+                                flag4 = true;
+                                continue;
+                            }
+                        }
+                        // Any unknown identifier rejects the whole value, so no partial decoration
+                        // is stored.
+                        ElementInfo.ValidateAttribute(source, context, node);
+                        return;
+                    }
+                }
+                // Leftover text that is not an identifier also rejects the value.
+                if (index >= str.Length)
+                {
+                    node.Attributes.Add(source.CurrentAttributeTag, new TextDecoration(flag, flag2, flag3, flag4));
+                }
+                else
+                {
+                    ElementInfo.ValidateAttribute(source, context, node);
+                }
+                return;
+            }
+        }
+
+        /// <summary>
+        /// Each set flag adds a leading space, so "underline blink" prints as " underline blink";
+        /// with none set the result is "none" without a space.
+        /// </summary>
+        public override string ToString()
+        {
+            StringBuilder builder = new StringBuilder();
+            if (this.Underline)
+            {
+                builder.Append(" underline");
+            }
+            if (this.Overline)
+            {
+                builder.Append(" overline");
+            }
+            if (this.LineThrough)
+            {
+                builder.Append(" line-through");
+            }
+            if (this.Blink)
+            {
+                builder.Append(" blink");
+            }
+            if (!((this.Underline || this.Overline) || this.LineThrough) && !this.Blink)
+            {
+                builder.Append("none");
+            }
+            return builder.ToString();
+        }
+
+        /// <summary>
+        /// Type code that identifies this value kind among stored attribute values.
+        /// </summary>
+        public int Type
+        {
+            get
+            {
+                return -7;
+            }
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using Dalronia.Xml.FO.Attributes;
+using Dalronia.Xml.n00D4;
+using Dalronia.Xml.n0B46;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	/// <summary>
+	/// Maps the whitespace keywords to enum values; "normal" and "non-blank" both give 2, so they
+	/// cannot be told apart after parsing.
+	/// </summary>
+	internal class WhitespaceParser
+	{
+		public const byte AllValue = 1;
+
+		public const byte NormalValue = 2;
+		
+		public const byte NonBlankValue = 3;
+		
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element,
+			Factory factory, AttributeStore attributes, string value)
+		{
+			switch (value)
+			{
+			case "inherit":
+				return Values.Inherit;
+			case "all":
+				return new XmlEnum(1);
+			case "normal":
+				return new XmlEnum(2);
+			case "non-blank":
+				return new XmlEnum(2);
+			default:
+				factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo),
+					"Unknown value : " + value);
+				return null;
+			}
+		}
+	}
+}

@@ -1,0 +1,262 @@
+using System;
+using Dalronia.Xml.xPath;
+using Dalronia.Xml.xPath.n0ECF;
+using Dalronia.Xml.n00D4;
+using Dalronia.Xml.FO.Attributes;
+using Dalronia.Xml.n0B46;
+
+
+namespace Dalronia.Xml.FO.Attributes
+{	
+	/// <summary>
+	/// Holds one length and its condition, filled in over several calls. The parse methods store
+	/// the shared instance in the store and return null, so the caller gets nothing back for these
+	/// values.
+	/// </summary>
+	internal class ConditionalLength : n1B74Attribute, AttributeStore
+	{
+		public ConditionalLength()
+		{
+		}
+		
+		public ConditionalLength(n1B74Attribute length, n1B74Attribute condition)
+		{
+			secondaryValue = condition;
+			primaryValue = length;
+		}
+
+		public n1B74Attribute Length
+		{
+			get { return primaryValue; }
+			set { primaryValue = value; }
+		}
+
+	    public n1B74Attribute Secondary
+		{
+			get { return secondaryValue; }
+			set { secondaryValue = value; }
+		}
+        
+        /// <summary>
+        /// Only the non-null parts of other overwrite this one, so a partial value never clears
+        /// what is already set.
+        /// </summary>
+        public void MergeFrom(ConditionalLength other)
+        {
+            if (other != null)
+            {
+                if (other.primaryValue != null)
+	                primaryValue = other.primaryValue;
+                if (other.secondaryValue != null)
+	                secondaryValue = other.secondaryValue;
+            }
+        }	    
+
+	    public static readonly AttributeName ConditionName = BorderAttribute.ConditionalityName;
+
+		protected n1B74Attribute secondaryValue;
+
+		public const byte LengthSlot = 1;
+
+	    protected n1B74Attribute primaryValue;
+
+		public const byte ConditionSlot = 2;
+
+		/// <summary>
+		/// Every part of one name shares the instance found under name.n22F9, and it is created on
+		/// the first part that is seen.
+		/// </summary>
+		private static ConditionalLength GetOrCreate(AttributeStore attributes, AttributeName name)
+		{
+			ConditionalLength conditional = attributes[name.n22F9] as ConditionalLength;
+			if (conditional == null)
+			{
+				conditional = new ConditionalLength(null, null);
+				attributes[name.n22F9] = conditional;
+			}
+			return conditional;
+		}
+        
+		public static n1B74Attribute ParseConditionalLength(AttributeName name, IXmlElement element, 
+			Factory factory, AttributeStore attributes, string value)
+		{
+            // Marks the store as having paddings whenever any part is parsed, even when the value
+            // is unknown.
+            attributes[PropertyIds.HasPaddingsAttribute] = Values.Inherit;
+
+			ConditionalLength conditional = ConditionalLength.GetOrCreate(attributes, name);
+
+			switch (value)
+			{
+			case "inherit":
+                // The first value wins: a later part never replaces a length that is already set.
+                if (conditional.primaryValue == null)
+                    conditional.primaryValue = Values.Inherit;
+                break;
+			default:
+                n1B74Attribute parsed = ValueResolver.ParseValue(factory, value);
+                if (parsed != null)
+                {
+                    if (conditional.primaryValue == null)
+                        conditional.primaryValue = parsed;
+                }
+                else
+                {
+                    factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo),
+                        "Unknown value : " + value);
+                }
+                break;
+			}
+
+			// The value lives in the shared instance, so null here means "stored", not failure.
+			return null;
+		}
+
+		public static n1B74Attribute ParseDiscardRetain(AttributeName name, IXmlElement element,
+			Factory factory, AttributeStore attributes, string value)
+		{
+            attributes[PropertyIds.HasPaddingsAttribute] = Values.Inherit;
+
+			ConditionalLength conditional = ConditionalLength.GetOrCreate(attributes, name);
+
+			switch(value)
+			{
+			case "inherit":
+                // The same first-wins rule applies to the condition; "discard" is 1 and "retain"
+                // is 2.
+                if (conditional.secondaryValue == null)
+                    conditional.secondaryValue = Values.Inherit;
+                break;
+			case "discard":
+                if (conditional.secondaryValue == null)
+                    conditional.secondaryValue = new XmlEnum(1);
+                break;
+			case "retain":
+                if (conditional.secondaryValue == null)
+                    conditional.secondaryValue = new XmlEnum(2);
+                break;
+			default:
+                factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), 
+					"Unknown value : " + value);
+                break;
+			}
+
+			return null;
+		}
+        public static n1B74Attribute ParseLengthList(AttributeName name, IXmlElement element,
+    Factory factory, AttributeStore attributes, string value)
+        {
+            attributes[PropertyIds.HasPaddingsAttribute] = Values.Inherit;
+
+            ConditionalLength conditional = ConditionalLength.GetOrCreate(attributes, name);
+
+            switch (value)
+            {
+                case "inherit":
+                    // Unlike the other parsers, this one always overwrites the length, so the last
+                    // list that is parsed wins.
+                    conditional.primaryValue = Values.Inherit;
+                    break;
+                default:
+                    // This branch sends no warning, so the result of ParseList goes into the
+                    // ValueList even when the text is unknown.
+                    conditional.primaryValue = new ValueList(ValueResolver.ParseList(factory, value));
+                    break;
+            }
+
+            return null;
+        }        
+
+		public AttributeStore Clone()
+		{
+			// A shallow copy: both parts are shared with the original.
+			return MemberwiseClone() as ConditionalLength;
+		}
+
+		int n1B74Attribute.Type
+		{
+			get { return -1; }
+		}
+
+		n1B74Attribute n1B74Attribute.n1CCA(IResolveContext context)
+		{
+			// Resolves the parts in place and returns null, so callers must keep this instance and
+			// not use the result.
+			if(primaryValue != null)
+			    primaryValue = primaryValue.n1CCA(context);
+			if(secondaryValue != null)
+			    secondaryValue = secondaryValue.n1CCA(context);
+			return null;
+		}
+
+		/// <summary>
+		/// These members give NaN with no unit because the object is not a single length.
+		/// </summary>
+		LengthValue n1B74Attribute.n1B9A(IResolveContext context, double reference)
+		{
+			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+		}
+
+		LengthValue n1B74Attribute.n1B9A(IResolveContext context, AttributeName reference)
+		{
+			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+		}
+
+		LengthValue n1B74Attribute.n1B9A(IResolveContext context, AttributeName reference, AttributeName name)
+		{
+			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+		}
+
+		double n1B74Attribute.n1B9B(IResolveContext context, AttributeName reference)
+		{
+			return double.NaN;
+		}
+
+		bool n1B74Attribute.n2334(n1B74Attribute other)
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// As a store, only ConditionName is kept, and it maps to the condition; any other name is
+		/// ignored.
+		/// </summary>
+		public void Add(AttributeName name, n1B74Attribute attribute)
+		{
+			if(name == ConditionName)
+				secondaryValue = attribute;
+		}
+
+		public int Count
+		{
+			// This is fixed at 1 whether or not the condition is set.
+			get { return 1; }
+		}
+
+		public void Remove(AttributeName name)
+		{
+			if(name == ConditionName)
+				secondaryValue = null;
+		}
+
+		public n1B74Attribute this[AttributeName name]
+		{
+			get 
+			{ 
+				if(name == ConditionName) 
+					return secondaryValue;
+				return null;
+			}
+		    set
+		    {
+		        if (name == ConditionName) 
+					secondaryValue = value;
+		    }
+		}
+
+		public AttributeNameTable DefaultScope
+		{
+			get { return BorderAttribute.Properties; }
+		}
+    }
+}

@@ -1,0 +1,29 @@
+using System.Xml.Schema;
+using Dalronia.Core;
+using Dalronia.Xml.n00D4;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	class FontMetricsParser
+	{
+		public const byte UseFontMetrics = 1;
+
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		{
+			n1B74Attribute x;
+			switch (value)
+			{
+				case "inherit":
+					return Values.Inherit;
+				case "use-font-metrics":
+					return new XmlEnum(1);
+			}
+			x = ValueResolver.ParseValue(factory, value);
+			if (x == null)
+			{
+				factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
+			}
+			return x;
+		}
+	}
+}

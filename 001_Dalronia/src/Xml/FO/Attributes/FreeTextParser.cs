@@ -1,0 +1,40 @@
+using System;
+using System.Xml.Schema;
+using Dalronia.Core;
+using Dalronia.Xml.n00D4;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	class FreeTextParser
+	{
+		public const byte Auto = 1;
+
+		/// <summary>
+		/// Every value except "inherit" is kept verbatim as a string. This parser never warns.
+		/// </summary>
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		{
+			switch (value)
+			{
+				case "inherit":
+					return Values.Inherit;
+			}
+			return new Dalronia.Xml.n00D4.String(value);
+		}
+
+		/// <summary>
+		/// Like Parse, but "auto" becomes code 1 and any other text is kept as a string.
+		/// </summary>
+		public static n1B74Attribute ParseAutoOrText(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		{
+			switch (value)
+			{
+				case "inherit":
+					return Values.Inherit;
+				case "auto":
+					return new XmlEnum(1);
+			}
+			return new Dalronia.Xml.n00D4.String(value);
+		}
+	}
+}

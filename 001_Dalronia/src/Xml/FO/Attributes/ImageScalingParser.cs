@@ -1,0 +1,34 @@
+using System.Xml.Schema;
+using Dalronia.Core;
+using Dalronia.Xml.n00D4;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	class ImageScalingParser
+	{
+		public const byte Auto = 1;
+		public const byte IntegerPixels = 2;
+		public const byte ResampleAnyMethod = 1;
+
+		/// <summary>
+		/// "auto" and "resample-any-method" both produce code 1, so a consumer cannot tell them
+		/// apart. "integer-pixels" produces 2.
+		/// </summary>
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		{
+			switch (value)
+			{
+				case "inherit":
+					return Values.Inherit;
+				case "auto":
+					return new XmlEnum(1);
+				case "integer-pixels":
+					return new XmlEnum(2);
+				case "resample-any-method":
+					return new XmlEnum(1);
+			}
+			factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
+			return null;
+		}
+	}
+}

@@ -1,0 +1,334 @@
+using System;
+using System.Xml.Schema;
+using Dalronia.Core;
+using Dalronia.Xml.n00D4;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	/// <summary>
+	/// Groups the components of a length range (minimum, optimum, maximum, precedence,
+	/// conditionality) in slots indexed by each component name's n0BA5.
+	/// </summary>
+	class LengthRangeAttribute2 : n1B74Attribute, IAttributeCollection
+	{
+		#region Static members
+		static AttributeNameTable nameTable = new AttributeNameTable();
+
+		public static readonly AttributeName MinimumName = nameTable["minimum"];
+		public static readonly AttributeName OptimumName = nameTable["optimum"];
+		public static readonly AttributeName MaximumName = nameTable["maximum"];
+		public static readonly AttributeName PrecedenceName = nameTable["precedence"];
+		public static readonly AttributeName ConditionalityName = nameTable["conditionality"];
+		public static readonly n1B74Attribute Inherit = Values.Inherit;
+		#endregion
+
+		/// <summary>
+		/// The array has five slots, one per component name in nameTable. An n0BA5 outside 0 to 4
+		/// would throw IndexOutOfRangeException.
+		/// </summary>
+		protected 
+			n1B74Attribute[] Slots = new n1B74Attribute[5];	// 5 - number of MinMaxOptimum attributes
+
+		public const byte MinimumIndex = 1;
+		public const byte OptimumIndex = 2;
+		public const byte MaximumIndex = 3;
+
+		#region Properties and interface members
+
+		public n1B74Attribute Minimum
+		{
+			get
+			{
+				return Slots[MinimumName.n0BA5];
+			}
+			set
+			{
+				Slots[MinimumName.n0BA5] = value;
+			}
+		}
+		public n1B74Attribute Optimum
+		{
+			get
+			{
+				return Slots[OptimumName.n0BA5];
+			}
+			set
+			{
+				Slots[OptimumName.n0BA5] = value;
+			}
+		}
+		public n1B74Attribute Maximum
+		{
+			get
+			{
+				return Slots[MaximumName.n0BA5];
+			}
+			set
+			{
+				Slots[MaximumName.n0BA5] = value;
+			}
+		}
+		public n1B74Attribute Precedence
+		{
+			get
+			{
+				return Slots[PrecedenceName.n0BA5];
+			}
+			set
+			{
+				Slots[PrecedenceName.n0BA5] = value;
+			}
+		}
+		public n1B74Attribute Conditionality
+		{
+			get
+			{
+				return Slots[ConditionalityName.n0BA5];
+			}
+			set
+			{
+				Slots[ConditionalityName.n0BA5] = value;
+			}
+		}
+		int n1B74Attribute.Type
+		{
+			get
+			{
+				return -10;
+			}
+		}
+
+		/// <summary>
+		/// Resolves every non-null component in place and returns this same object.
+		/// </summary>
+		n1B74Attribute n1B74Attribute.n1CCA(IResolveContext context)
+		{
+			for (int i = 0; i < Slots.Length; i++)
+			{
+				if (Slots[i] != null)
+				{
+					Slots[i] = Slots[i].n1CCA(context);
+				}
+			}
+			return this;
+		}
+
+		LengthValue n1B74Attribute.n1B9A(IResolveContext context, double reference)
+		{
+			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
+		}
+
+		LengthValue n1B74Attribute.n1B9A(IResolveContext context, AttributeName reference)
+		{
+			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
+		}
+
+		LengthValue n1B74Attribute.n1B9A(IResolveContext context, AttributeName reference, AttributeName name)
+		{
+			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
+		}
+
+		double n1B74Attribute.n1B9B(IResolveContext context, AttributeName reference)
+		{
+			return Double.NaN;
+		}
+
+		bool n1B74Attribute.n2334(n1B74Attribute other)
+		{
+			return false;
+		}
+
+		#endregion
+
+		#region IAttributeCollection Members
+
+		public void Add(AttributeName name, n1B74Attribute attribute)
+		{
+			Slots[name.n0BA5] = attribute;
+		}
+
+		/// <summary>
+		/// Count is always the slot capacity of 5, not the number of components that are set.
+		/// </summary>
+		public int Count
+		{
+			get
+			{
+				return 5;
+			}
+		}
+
+		public void Remove(AttributeName name)
+		{
+			Slots[name.n0BA5] = null;
+		}
+
+		public n1B74Attribute this[AttributeName name]
+		{
+			get
+			{
+				return Slots[name.n0BA5];
+			}
+			set
+			{
+				Slots[name.n0BA5] = value;
+			}
+		}
+
+		public AttributeNameTable AttributeNames
+		{
+			get
+			{
+				return nameTable;
+			}
+		}
+
+		#endregion
+
+		/// <summary>
+		/// Looks up the shared range object under name.n22F9 and creates and stores one on first
+		/// use. Later component attributes then fill the same instance.
+		/// </summary>
+		public static LengthRangeAttribute2 GetOrCreate(IAttributeCollection attributes, AttributeName name)
+		{
+			LengthRangeAttribute2 x = attributes[name.n22F9] as LengthRangeAttribute2;
+			if (x == null)
+			{
+				x = new LengthRangeAttribute2();
+				attributes[name.n22F9] = x;
+			}
+			return x;
+		}
+
+		/// <summary>
+		/// Stores a single component in the shared range object under name.n2329 and returns null,
+		/// because the value lives in the range object and not under this attribute name.
+		/// </summary>
+		public static n1B74Attribute ParseIntoSlot(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		{
+			if (value == "inherit")
+			{
+				GetOrCreate(attributes, name)[name.n2329] = Inherit;
+				return null;
+			}
+			n1B74Attribute x = ValueResolver.ParseValue(factory, value);
+			if (x != null)
+			{
+				GetOrCreate(attributes, name)[name.n2329] = x;
+				return null;
+			}
+			factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
+			return null;
+		}
+
+		/// <summary>
+		/// "force" is stored as XmlEnum(3). Any other non-inherit value must parse as a general
+		/// value or a warning is raised.
+		/// </summary>
+		public static n1B74Attribute ParsePrecedence(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		{
+			n1B74Attribute x;
+			switch (value)
+			{
+				case "inherit":
+					GetOrCreate(attributes, name).Precedence = Inherit;
+					return null;
+				case "force":
+					GetOrCreate(attributes, name).Precedence = new XmlEnum(3);
+					return null;
+			}
+			x = ValueResolver.ParseValue(factory, value);
+			if (x != null)
+			{
+				GetOrCreate(attributes, name).Precedence = x;
+				return null;
+			}
+			factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
+			return null;
+		}
+
+		/// <summary>
+		/// "discard" becomes 1 and "retain" becomes 2. Unknown values warn and leave the slot
+		/// unchanged.
+		/// </summary>
+		public static n1B74Attribute ParseConditionality(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		{
+			switch (value)
+			{
+				case "inherit":
+					GetOrCreate(attributes, name).Conditionality = Inherit; 
+					return null;
+				case "discard":
+					GetOrCreate(attributes, name).Conditionality = new XmlEnum(1);
+					break;
+				case "retain":
+					GetOrCreate(attributes, name).Conditionality = new XmlEnum(2);
+					break;
+				default:
+					factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
+					break;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The shorthand fills only the components that are still null. A component set explicitly
+		/// earlier keeps its value, so results depend on the order in which attributes are parsed.
+		/// </summary>
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		{
+			if (value == "inherit")
+			{
+				LengthRangeAttribute2 x = GetOrCreate(attributes, name);
+				if (x.Minimum == null)
+				{
+					x.Minimum = Inherit;
+				}
+				if (x.Optimum == null)
+				{
+					x.Optimum = Inherit;
+				}
+				if (x.Maximum == null)
+				{
+					x.Maximum = Inherit;
+				}
+				return null;
+			}
+			n1B74Attribute y = ValueResolver.ParseValue(factory, value);
+			if (y != null)
+			{
+				LengthRangeAttribute2 z = GetOrCreate(attributes, name);
+				if (z.Minimum == null)
+				{
+					z.Minimum = y;
+				}
+				if (z.Optimum == null)
+				{
+					z.Optimum = y;
+				}
+				if (z.Maximum == null)
+				{
+					z.Maximum = y;
+				}
+				return null;
+			}
+
+			factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
+			return null;
+		}
+
+		/// <summary>
+		/// The slot array is copied so clones can change slots independently. The attribute objects
+		/// inside the slots are still shared.
+		/// </summary>
+		public IAttributeCollection Clone()
+		{
+			LengthRangeAttribute2 x = MemberwiseClone() as LengthRangeAttribute2;
+			if (Slots != null)
+			{
+				x.Slots = Slots.Clone() as n1B74Attribute[];
+			}
+			return x;
+		}
+	}
+}

@@ -1,0 +1,34 @@
+using Dalronia.Xml.FO.Attributes;
+using Dalronia.Xml.n00D4;
+using Dalronia.Xml.n0B46;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	/// <summary>
+	/// Maps "link" to 1 and "no-link" to 2; every other word gets a warning and a null result.
+	/// </summary>
+	internal class LinkParser
+	{
+		public const byte LinkValue = 1;
+
+		public const byte NoLinkValue = 2;
+
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element,
+			Factory factory, AttributeStore attributes, string value)
+		{
+			switch (value)
+			{
+			case "inherit":
+				return Values.Inherit;
+			case "link":
+				return new XmlEnum(1);
+			case "no-link":
+				return new XmlEnum(2);
+			default:
+				factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo),
+					"Unknown value : " + value);
+				return null;
+			}
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using Dalronia.Xml.n00D4;
+using Dalronia.Xml.n0B46;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	/// <summary>
+	/// Any text except "inherit" is parsed as a general value, and a failed parse is reported.
+	/// </summary>
+	internal class LookupValueParser
+	{
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value)
+		{
+			switch (value)
+			{
+			case "inherit":
+				return Values.Inherit;
+			default:
+				n1B74Attribute result = ValueResolver.ParseValue(factory, value);
+				if (result == null)
+				{
+					factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), 
+						"Unknown value : " + value);
+				}
+				return result;
+			}
+		}
+	}
+}

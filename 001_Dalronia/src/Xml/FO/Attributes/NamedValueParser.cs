@@ -1,0 +1,23 @@
+using Dalronia.Xml.xPath.n22B2;
+using Dalronia.Xml.n0B46;
+using Dalronia.Xml.n00D4;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	/// <summary>
+	/// Reads the value as a name in the factory's name table and does not check it for keywords, so
+	/// "inherit" is read as a plain name.
+	/// </summary>
+	internal class NamedValueParser
+	{
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, 
+			Factory factory, AttributeStore attributes, string value)
+		{
+			n1B74Attribute result = ValueResolver.ParseName(value, null, factory.NameTable);
+			if (result == null)
+				factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), 
+					"Unknown value : " + value);
+			return result;
+		}
+	}
+}

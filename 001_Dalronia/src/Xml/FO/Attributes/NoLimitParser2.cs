@@ -1,0 +1,32 @@
+using Dalronia.Xml.n00D4;
+using Dalronia.Xml.n0B46;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	/// <summary>
+	/// Takes "no-limit" as enum value 1; any other text is parsed as a general value.
+	/// </summary>
+	internal class NoLimitParser2
+	{
+		public const byte NoLimitValue = 1;
+
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value)
+		{
+			switch (value)
+			{
+			case "inherit":
+				return Values.Inherit;
+			case "no-limit":
+				return new XmlEnum(1);
+			default:
+				n1B74Attribute result = ValueResolver.ParseValue(factory, value);
+				// A value that fails to parse is reported, and the null result still goes back to
+				// the caller.
+				if (result == null)
+					factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo),
+						"Unknown value : " + value);
+				return result;
+			}
+		}
+	}
+}

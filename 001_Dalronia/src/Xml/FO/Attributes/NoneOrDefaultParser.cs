@@ -1,0 +1,29 @@
+using Dalronia.Xml.FO.Attributes;
+using Dalronia.Xml.n00D4;
+using Dalronia.Xml.n0B46;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	/// <summary>
+	/// Any text other than the two keywords is parsed as a URL, and any warning for it comes from
+	/// that parser.
+	/// </summary>
+	internal class NoneOrDefaultParser
+	{
+		public static readonly n1B74Attribute InheritValue = Values.Inherit;
+
+		public const byte NoneValue = 1;
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, AttributeStore attributes, string value)
+		{
+			switch(value)
+			{
+			case "inherit":
+				return InheritValue;
+			case "none":
+				return new XmlEnum(1);
+			default:
+				return UrlSourceAttribute.ParseUrl(name, element, factory, attributes, value);
+			}
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using Dalronia.Xml.FO.Attributes;
+using Dalronia.Xml.n00D4;
+using Dalronia.Xml.n0B46;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	/// <summary>
+	/// There is no "inherit" case here, so "inherit" is reported as unknown.
+	/// </summary>
+	internal class PageReferenceParser
+	{
+		public const byte PageValue = 1;
+
+		public const byte ReferenceValue = 2;
+
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element,
+				Factory factory, AttributeStore attributes, string value)
+		{
+			switch(value)
+			{
+			case "page":
+				return new XmlEnum(1);
+			case "reference":
+				return new XmlEnum(2);
+			default:
+				factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
+				return null;
+			}
+		}
+	}
+}

@@ -1,0 +1,37 @@
+using Dalronia.Xml.n00D4;
+using Dalronia.Xml.n0B46;
+using Dalronia.Xml.FO.Attributes;
+
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	/// <summary>
+	/// Maps "odd", "even" and "any" to 1, 2 and 3, in the same order as the constants.
+	/// </summary>
+	internal class ParityParser
+	{
+		public const byte OddValue = 1;
+
+		public const byte EvenValue = 2;
+
+		public const byte AnyValue = 3;
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element,
+		    Factory factory, AttributeStore attributes, string value)
+		{
+			switch (value)
+			{
+			case "inherit":
+				return Values.Inherit;
+			case "odd":
+				return new XmlEnum(1);
+			case "even":
+				return new XmlEnum(2);
+			case "any":
+				return new XmlEnum(3);
+			default:
+				factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
+				return null;
+			}
+		}
+	}
+}

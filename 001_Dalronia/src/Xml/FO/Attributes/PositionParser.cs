@@ -1,0 +1,35 @@
+using Dalronia.Xml.FO.Attributes;
+using Dalronia.Xml.n00D4;
+using Dalronia.Xml.n0B46;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	/// <summary>
+	/// "inherit" gives the shared Values.Inherit instance, through InheritValue.
+	/// </summary>
+	internal class PositionParser
+	{
+		public static readonly n1B74Attribute InheritValue = Values.Inherit;
+
+		public const byte StaticValue = 1;
+
+		public const byte RelativeValue = 2;
+
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element,
+				Factory factory, AttributeStore attributes, string value)
+		{
+			switch(value)
+			{
+			case "inherit":
+				return InheritValue;
+			case "static":
+				return new XmlEnum(1);
+			case "relative":
+				return new XmlEnum(2);
+			default:
+				factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
+				return null;
+			}
+		}
+	}
+}

@@ -1,0 +1,49 @@
+using Dalronia.Xml.n00D4;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	/// <summary>
+	/// Describes a property by its definition, default value and whether it is inherited; all three
+	/// are fixed when it is built.
+	/// </summary>
+	internal class PropertyDescriptor2
+	{
+		public delegate n1B74Attribute AttributeFactory( IXmlElement element );
+
+		private Dalronia.Xml.n00D4.n243E name;
+		private object defaultValue;
+		private bool inherited;
+
+		public PropertyDescriptor2( Dalronia.Xml.n00D4.n243E name, object defaultValue, bool inherited )
+		{
+			this.name = name;
+			this.defaultValue = defaultValue;
+			this.inherited  = inherited;
+		}
+
+		public Dalronia.Xml.n00D4.n243E Definition
+		{
+			get
+			{
+				return this.name;
+			}
+		}
+		public object Default
+		{
+			get
+			{
+				return this.defaultValue;
+			}
+		}
+
+		public bool Inherited
+		{
+			get
+			{
+				return this.inherited ;
+			}
+		}
+	
+	}
+
+}

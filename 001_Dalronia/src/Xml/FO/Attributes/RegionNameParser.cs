@@ -1,0 +1,35 @@
+using Dalronia.Xml.n00D4;
+using Dalronia.Xml.xPath.n22B2;
+using Dalronia.Xml.xPath;
+using Dalronia.Xml.xPath.n0ECF;
+using Dalronia.Xml.n0B46;
+using Dalronia.Xml.FO.Attributes;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	/// <summary>
+	/// Maps each region element to its default region name in the document's name table; any other
+	/// element gives null.
+	/// </summary>
+	internal class RegionNameParser
+	{
+		public static n1B74Attribute GetRegionName(IXmlElement element)
+		{				
+			switch (element.Name.Name)
+			{
+			case "region-body":
+				return new Name("xsl-region-body", element.n21D7.Factory.NameTable);
+			case "region-before":
+				return new Name("xsl-region-before", element.n21D7.Factory.NameTable);
+			case "region-after":
+				return new Name("xsl-region-after", element.n21D7.Factory.NameTable);
+			case "region-start":
+				return new Name("xsl-region-start", element.n21D7.Factory.NameTable);
+			case "region-end":
+				return new Name("xsl-region-end", element.n21D7.Factory.NameTable);
+			default:
+				return null;
+			}
+		}
+	}
+}

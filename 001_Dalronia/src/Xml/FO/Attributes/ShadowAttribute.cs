@@ -1,0 +1,130 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Dalronia.Core;
+using System.Xml.Schema;
+using Dalronia.Xml.n00D4;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	class ShadowAttribute : n22E1Attribute
+	{
+		#region Static members
+		static AttributeNameTable nameTable = new AttributeNameTable();
+		public static readonly AttributeName XOffset = nameTable["x-offset"];
+		public static readonly AttributeName YOffset = nameTable["y-offset"];
+		public static readonly AttributeName Color = nameTable["color"];
+		public static readonly AttributeName Blur = nameTable["blur"];
+		#endregion
+
+		public const byte None = 1;
+
+		public ShadowAttribute()
+		{
+			items = new n1B74Attribute[4];
+		}
+
+		#region IAttributeCollection Members
+		public override AttributeNameTable PropertyNames
+		{
+			get
+			{
+				return nameTable;
+			}
+		}
+		#endregion
+
+		/// <summary>
+		/// Each shadow must be a colour followed by two length offsets and an optional blur length.
+		/// Shadows are separated by commas, and any failure rejects the whole value.
+		/// </summary>
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		{
+			int position = 0;
+			n1B74Attribute token = null;
+			bool failed = false;
+			ArrayList shadows = new ArrayList();
+			switch (value)
+			{
+				case "inherit":
+					return Values.Inherit;
+				case "none":
+					return new XmlEnum(1);
+			}
+			// A token read while probing for a blur that is not a length is carried into the next
+			// loop pass as that shadow's colour.
+			token = null;
+			while (position < value.Length)
+			{
+				if (token == null)
+				{
+					token = ValueResolver.n2382(ref value, ref position, factory.Resolver, factory.NameTable, false);
+				}
+				if (token == null)
+				{
+					failed = true;
+					break;
+				}
+				ShadowAttribute x = new ShadowAttribute();
+				switch (token.Type)
+				{
+					case -7:
+						x[Color] = token;
+						break;
+					case -5:
+						// Type -5 tokens are resolved as colour names. After this step only a type
+						// -7 result is accepted as a colour.
+						x[Color] = ValueResolver.ResolveColor(name, element, factory, attributes, token.ToString());
+						break;
+				}
+				if (x[Color] == null || x[Color].Type != -7)
+				{
+					failed = true;
+					break;
+				}
+				token = ValueResolver.n2382(ref value, ref position, factory.Resolver, factory.NameTable, false);
+				// Offsets must be type -1 tokens.
+				if (token == null || token.Type != -1)
+				{
+					failed = true;
+					break;
+				}
+				x[XOffset] = token;
+				token = ValueResolver.n2382(ref value, ref position, factory.Resolver, factory.NameTable, false);
+				if (token == null || token.Type != -1)
+				{
+					failed = true;
+					break;
+				}
+				x[YOffset] = token;
+				// This read uses the overload without the final false argument, unlike the reads
+				// above.
+				token = ValueResolver.n2382(ref value, ref position, factory.Resolver, factory.NameTable);
+				if (token != null)
+				{
+					if (token.Type == -1)
+					{
+						x[Blur] = token;
+						token = null;
+					}
+				}
+				// A comma is skipped only when no carried token is pending.
+				if (token == null && position < value.Length && value[position] == ',')
+				{
+					++position;
+				}
+				shadows.Add(x);
+			}
+			
+			if (failed) 
+			{
+				factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
+				return null;
+			}
+			
+			n1B74Attribute[] result = new n1B74Attribute[shadows.Count];
+			shadows.CopyTo(result);
+			return new ValueList(result);
+		}
+	}
+}

@@ -1,0 +1,33 @@
+using System.Xml.Schema;
+using Dalronia.Core;
+using Dalronia.Xml.n00D4;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	class SizeBasisParser
+	{
+		public const byte Height = 1;
+		public const byte Width = 2;
+
+		/// <summary>
+		/// Maps the keyword to an XmlEnum code. The codes are swapped against the constants above:
+		/// "height" yields 2 (Width) and "width" yields 1 (Height).
+		/// </summary>
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		{
+			switch (value)
+			{
+				case "inherit":
+					return Values.Inherit;
+				case "height":
+					return new XmlEnum(2);
+				case "width":
+					return new XmlEnum(1);
+			}
+			// Unknown keywords are reported as a warning, not an exception, and null is returned
+			// so the attribute is left unset.
+			factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
+			return null;
+		}
+	}
+}

@@ -1,0 +1,30 @@
+using System.Xml.Schema;
+using Dalronia.Core;
+using Dalronia.Xml.n00D4;
+
+namespace Dalronia.Xml.FO.Attributes
+{
+	class TableLayoutParser
+	{
+		public const byte Auto = 1;
+		public const byte Fixed = 2;
+
+		/// <summary>
+		/// Only "auto" (1) and "fixed" (2) are accepted. Anything else warns and returns null.
+		/// </summary>
+		public static n1B74Attribute Parse(AttributeName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value)
+		{
+			switch (value)
+			{
+				case "inherit":
+					return Values.Inherit;
+				case "auto":
+					return new XmlEnum(1);
+				case "fixed":
+					return new XmlEnum(2);
+			}
+			factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);
+			return null;
+		}
+	}
+}

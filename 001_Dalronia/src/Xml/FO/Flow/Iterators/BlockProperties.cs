@@ -1,0 +1,2346 @@
+namespace Dalronia.Xml.FO.Flow.Iterators
+{
+	using System;
+	using System.Collections;
+	using Dalronia.Xml.FO.Formatting;
+
+	/// <summary>
+	/// Resolves the formatting properties of one layout area, CurrentNode, and acts as the
+	/// expression context for evaluating its attributes. Most properties read the area's element
+	/// n1B55. When that element is null, they take the value from the parent's n1B70 or return a
+	/// fixed default, so the parent is assumed non-null in that case.
+	/// </summary>
+	internal class BlockProperties
+		: IContext
+	{
+		public delegate ExpressionFunction ResolverFactory(BlockProperties target);
+		public delegate double DimensionCalculator(IArea current, FoOptions config);
+		protected IArea CurrentNode;
+		private global::Dalronia.Xml.FO.Core.PageMasters.FoDocumentRenderer renderer;
+		/// <summary>
+		/// Default letter-spacing: zero with precedence Int32.MaxValue, which is also the value
+		/// used for "force" precedence below.
+		/// </summary>
+		private static readonly global::Dalronia.Core.FuzzyNumber DefaultLetterSpacing = global::Dalronia.Core.FuzzyNumber.Create(0, Int32.MaxValue, true);
+		private static readonly global::Dalronia.Xml.n00D4.LengthContext DefaultLengthContext = new global::Dalronia.Xml.n00D4.LengthContext();
+		private static readonly Hashtable FunctionFactories;
+		public static readonly PropertyName LabelEnd = BuiltinFunctions.FunctionNames.NameTable["label-end"];
+		public static readonly PropertyName BodyStart = BuiltinFunctions.FunctionNames.NameTable["body-start"];
+		public static readonly PropertyName FromParent = BuiltinFunctions.FunctionNames.NameTable["from-parent"];
+		public static readonly PropertyName FromPageMasterRegion = BuiltinFunctions.FunctionNames.NameTable["from-page-master-region"];
+		public static readonly PropertyName ProportionalColumnWidth = BuiltinFunctions.FunctionNames.NameTable["proportional-column-width"];
+		private static readonly Hashtable DimensionCalculators;
+		/// <summary>
+		/// Dimension names live in their own NameTable, separate from the function names above.
+		/// They are only looked up through DimensionCalculators in IContext.n1CD9.
+		/// </summary>
+		private static readonly NameTable DimensionNames = new NameTable();
+		public static readonly PropertyName WidthOfParentBlock = DimensionNames["width-of-parent-block"];
+		public static readonly PropertyName HeightOfParentBlock = DimensionNames["height-of-parent-block"];
+		public static readonly PropertyName InlineProgressionDimOfParentBlock = DimensionNames["ip-dim-of-parent-block"];
+		public static readonly PropertyName InlineProgressionDimOfParentArea = DimensionNames["ip-dim-of-parent-area"];
+		public static readonly PropertyName InlineProgressionDimOfRefArea = DimensionNames["ip-dim-of-ref-area"];
+		public static readonly PropertyName BlockProgressionDimOfParentBlock = DimensionNames["bp-dim-of-parent-block"];
+		/// <summary>
+		/// Two-pass column sizing. While the enclosing TableLayout's columnUnit is NaN, each call
+		/// adds its argument to columnWidths and yields 0pt. Once columnUnit is known, the result
+		/// is columnUnit times the argument, e.g. unit 20 with proportional-column-width(3) gives
+		/// 60pt.
+		/// </summary>
+		private n1B74Attribute ProportionalColumnWidthFunction(params n1B74Attribute[] args)
+		{
+			if(CurrentNode != null && args.Length > 0)
+			{
+				// The search starts at the parent, so an area that is itself a TableLayout does
+				// not count as its own table.
+				IArea current = CurrentNode.Parent;
+				while(current != null && (!(current is global::Dalronia.Xml.FO.IndexRanges.TableLayout)))
+					current = current.Parent;
+
+				if(current != null)
+				{
+					global::Dalronia.Xml.FO.IndexRanges.TableLayout blockArea = 
+						(global::Dalronia.Xml.FO.IndexRanges.TableLayout)current;
+					// A NaN columnUnit means the unit has not been computed yet, so this call only
+					// collects the proportion.
+					if(Double.IsNaN(blockArea.columnUnit))
+					{
+						if(blockArea.columnWidths != null)
+						{
+							blockArea.columnWidths =
+								new BinaryExpression(
+								blockArea.columnWidths,
+								args[0],
+								BinaryExpression.BinaryOperator.Add);
+							// Simplifies the accumulated sum right away, so the expression does
+							// not grow with every column.
+							blockArea.columnWidths =
+								blockArea.columnWidths.n1CCA(this);
+						}
+						else
+						{
+							blockArea.columnWidths = args[0];
+						}
+						return new LengthValue(0, LengthValue.LengthUnit.Point);
+					}
+
+					return new LengthValue(
+						(double)blockArea.columnUnit *
+						((LengthValue)args[0].n1B9A(
+						this,
+						BlockProgressionDimOfParentBlock)).Value,
+						LengthValue.LengthUnit.Point);
+				}
+			}
+			// NaN is returned when there is no area, no argument or no enclosing table. Callers
+			// treat NaN as "cannot resolve".
+			return new LengthValue(
+				Double.NaN,
+				LengthValue.LengthUnit.Point);
+		}
+		/// <summary>
+		/// body-start() yields the nearest enclosing List's EndOffset, and NaN when there is no
+		/// List ancestor.
+		/// </summary>
+		private n1B74Attribute BodyStartFunction(params n1B74Attribute[] args) {
+			if(CurrentNode != null) {
+				IArea current = CurrentNode.Parent;
+				while(current != null && (!(current is global::Dalronia.Xml.FO.IndexRanges.List))) {
+					current = current.Parent;
+				}
+				if(current != null) {
+					return new LengthValue(
+						((global::Dalronia.Xml.FO.IndexRanges.List)current).EndOffset,
+						LengthValue.LengthUnit.Point);
+				}
+			}
+			return new LengthValue(
+				Double.NaN,
+				LengthValue.LengthUnit.Point);
+		}
+		/// <summary>
+		/// label-end() yields the nearest enclosing List's StartOffset, and NaN when there is no
+		/// List ancestor.
+		/// </summary>
+		private n1B74Attribute LabelEndFunction(params n1B74Attribute[] args)
+		{
+			if(CurrentNode != null)
+			{
+				IArea current = CurrentNode.Parent;
+				while(current != null && (!(current is global::Dalronia.Xml.FO.IndexRanges.List)))
+					current = current.Parent;
+
+				if(current != null)
+				{
+					return new LengthValue(((global::Dalronia.Xml.FO.IndexRanges.List)current).StartOffset,
+						LengthValue.LengthUnit.Point);
+				}
+			}
+			return new LengthValue(
+				Double.NaN,
+				LengthValue.LengthUnit.Point);
+		}
+		/// <summary>
+		/// Unlike the other functions, this search includes CurrentNode itself. Only writing-mode
+		/// and reference-orientation are answered; any other name falls through to NaN with no
+		/// unit.
+		/// </summary>
+		private n1B74Attribute FromPageMasterRegionFunction(params n1B74Attribute[] args)
+		{
+			if(CurrentNode != null && args.Length > 0)
+			{
+				IArea current = CurrentNode;
+				while(current != null && (!(current is global::Dalronia.Xml.FO.Layout.Columns.Region)))
+					current = current.Parent;
+
+				if(current != null)
+				{
+					global::Dalronia.Xml.FO.Layout.Columns.Region region =
+						(global::Dalronia.Xml.FO.Layout.Columns.Region)current;
+
+					global::Dalronia.Xml.n00D4.Name name = args[0] as global::Dalronia.Xml.n00D4.Name;
+					if(name != null)
+					{
+						switch(name.ToString()) {
+							case "writing-mode":
+								return region.Element[XslFoSchema.WritingModeAttribute];
+							case "reference-orientation":
+								return region.Element[XslFoSchema.ReferenceOrientationAttribute];
+						}
+					}
+				}
+			}
+			return new LengthValue(
+				Double.NaN,
+				LengthValue.LengthUnit.None);
+		}
+		/// <summary>
+		/// from-parent() for the property names listed below. An unknown name, or an argument that
+		/// is not a Name, gives NaN with no unit.
+		/// </summary>
+		private n1B74Attribute FromParentFunction(params n1B74Attribute[] args)
+		{
+			if(CurrentNode != null && args.Length > 0)
+			{
+				global::Dalronia.Xml.n00D4.Name name = args[0] as global::Dalronia.Xml.n00D4.Name;
+				if(name != null)
+				{
+					switch(name.ToString())
+					{
+						case "font-size":
+							// This reads CurrentNode.Parent without a null check, unlike the
+							// "color" case below.
+							return new LengthValue(CurrentNode.Parent.n0D47,
+								LengthValue.LengthUnit.Point);
+						case "color":
+							if(CurrentNode.Parent != null)
+								return CurrentNode.Parent.n1B55[XslFoSchema.Color];
+							break;
+						case "start-indent":
+						{
+							IArea table = FindReferenceArea();
+							// The indent is measured from the nearest area with n1BE3 set, and is
+							// 0 when there is none. Note that CurrentNode.Parent.n1BE6 is
+							// dereferenced without a null check.
+							double indent =
+								(table != null && table.n1BE6 != null)
+									? (table.n1BE6.n1BBD.Start -
+										CurrentNode.Parent.n1BE6.n1BB4.Start)
+									: 0;
+							return new LengthValue(
+								indent,
+								LengthValue.LengthUnit.Point);
+						}
+						case "end-indent":
+						{
+							IArea table = FindReferenceArea();
+							double indent =
+								(table != null && table.n1BE6 != null)
+									? (table.n1BE6.n1BBD.End -
+										CurrentNode.Parent.n1BE6.n1BB4.End)
+									: 0;
+							return new LengthValue(
+								indent,
+								LengthValue.LengthUnit.Point);
+						}
+						case "margin-bottom":
+						{
+							IArea table = CurrentNode.Parent;
+							IArea grandParent = table != null ? table.Parent : null;
+							// The margin is the difference between the grandparent's n1BBD and the
+							// parent's n1B99 on the same side. It is 0 when there is no
+							// grandparent.
+							double margin =
+								((grandParent != null)
+									? (grandParent.n1BBD.Bottom -
+										table.n1B99.Bottom)
+									: 0);
+							return new LengthValue(
+								margin,
+								LengthValue.LengthUnit.Point);
+						}
+						case "margin-top":
+						{
+							IArea table = CurrentNode.Parent;
+							IArea grandParent = table != null ? table.Parent : null;
+							double margin =
+								((grandParent != null)
+									? (grandParent.n1BBD.Top -
+										table.n1B99.Top)
+									: 0);
+							return new LengthValue(
+								margin,
+								LengthValue.LengthUnit.Point);
+						}
+						case "margin-left":
+						{
+							IArea table = CurrentNode.Parent;
+							IArea grandParent = table != null ? table.Parent : null;
+							double margin =
+								((grandParent != null)
+									? (grandParent.n1BBD.Left -
+										table.n1B99.Left)
+									: 0);
+							return new LengthValue(
+								margin,
+								LengthValue.LengthUnit.Point);
+						}
+						case "margin-right":
+						{
+							IArea table = CurrentNode.Parent;
+							IArea grandParent = table != null ? table.Parent : null;
+							double margin =
+								((grandParent != null)
+									? (grandParent.n1BBD.Right -
+										table.n1B99.Right)
+									: 0);
+							return new LengthValue(
+								margin,
+								LengthValue.LengthUnit.Point);
+						}
+						case "inline-progression-dimension":
+						{
+							IArea table = CurrentNode.Parent;
+							// A percent second argument is used as a count of levels to climb, not
+							// as a percentage. For example, 2% climbs two ancestors above the
+							// parent before reading n1BBD.n1C35.
+							if(args.Length > 1 && args[1] is LengthValue)
+							{
+								LengthValue levels =
+									(LengthValue)args[1];
+								if(levels.Unit == LengthValue.LengthUnit.Percent)
+									for(int value = (int)levels.Value;
+										table != null && value > 0;
+										value--, table = table.Parent)
+									{}
+							}
+
+							// Running past the root while climbing gives NaN.
+							return new LengthValue(
+								(table != null)
+									? (table.n1BBD.n1C35)
+									: Double.NaN,
+								LengthValue.LengthUnit.Point);
+						}
+					}
+				}
+			}
+			return new LengthValue(
+				Double.NaN,
+				LengthValue.LengthUnit.None);
+		}
+		/// <summary>
+		/// Returns the nearest ancestor, not counting CurrentNode, whose n1BE3 is set, or null if
+		/// there is none.
+		/// </summary>
+		private IArea FindReferenceArea()
+		{
+			IArea current = CurrentNode.Parent;
+			while(current != null &&
+				(!current.n1BE3))
+				current = current.Parent;
+
+			return current;
+		}
+		public BlockProperties(IArea current,
+			global::Dalronia.Xml.FO.Core.PageMasters.FoDocumentRenderer process)
+		{
+			CurrentNode = current;
+			renderer = process;
+		}
+
+		public global::Dalronia.Xml.FO.Core.PageMasters.FoDocumentRenderer
+			Context
+		{
+			get
+			{
+				return renderer;
+			}
+		}
+
+		public FoOptions
+			Configuration
+		{
+			get
+			{
+				return renderer.n0007;
+			}
+		}
+
+		public void AddWarning(string message)
+		{
+			Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(message, "FO", 
+				ErrorLocation.Create(CurrentNode.n1B55)));
+		}
+
+		/// <summary>
+		/// Returns the baseline shift in points. Attribute type 1 means no shift. Types 2 and 3 use
+		/// font metrics, and fall back to -0.3 and +0.7 of the font size when there is no font; for
+		/// example, a 10pt font gives -3 and 7. Any other type is evaluated as a length relative to
+		/// the font size.
+		/// </summary>
+		public double GetBaselineShift(double fontsize, double dominantBaselineHeight)
+		{
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			if(element == null)
+				return 0;
+
+			n1B74Attribute shift = CurrentNode.n1B55[XslFoSchema.BaselineShiftAttribute];
+			switch(shift.Type)
+			{
+				default:
+				{
+					double value = ((LengthValue)shift.n1B9A(this, fontsize)).GetPoints();
+					if(!Double.IsNaN(value))
+						return value;
+					else
+					{
+						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+							"Invalid baseline-shift value.",
+							"FO",
+							ErrorLocation.Create(element)));
+						// An unresolvable length is reported and treated as no shift.
+						return 0;
+					}
+				}
+				case 1:
+					return 0;
+				case 2:
+				{
+					global::Dalronia.Drawing.Fonts.IFont font = element.Font2;
+					if(font != null)
+					{
+						if(CurrentNode.n1B6E.IsHorizontal)
+							return -dominantBaselineHeight *
+								font.Metrics.GetStemV();
+						else
+							return -dominantBaselineHeight *
+								font.Metrics.GetXHeight();
+					}
+					else
+						return -fontsize * 0.3;
+				}
+				case 3:
+				{
+					global::Dalronia.Drawing.Fonts.IFont font = element.Font2;
+					if(font != null)
+					{
+						if(CurrentNode.n1B6E.IsHorizontal)
+							return dominantBaselineHeight *
+								font.Metrics.GetItalicAngle();
+						else
+							return dominantBaselineHeight *
+								font.Metrics.GetStemH();
+					}
+					else
+						return fontsize * 0.7;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Builds the ScaledLength used for glyphs, adding the dominant-baseline distance to
+		/// addScale by reference. addScale is accumulated, not reset, so callers must initialise
+		/// it.
+		/// </summary>
+		public global::Dalronia.Xml.FO.Borders.ScaledLength
+			ApplyGlyphOrientation(global::Dalronia.Xml.FO.Borders.ScaledLength font, ref double addScale)
+		{
+			FormattingObject current = CurrentNode as FormattingObject;
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			if(element == null || current == null)
+				return font;
+
+			n1B74Attribute orientation = element[XslFoSchema.DominantBaselineAttribute];
+			global::Dalronia.Drawing.Fonts.MetricKey style =
+				global::Dalronia.Xml.FO.Attributes.AlignmentParser.ToVerticalAlignment(orientation);
+			if(style != global::Dalronia.Drawing.Fonts.MetricKey.Undefined)
+			{
+				global::Dalronia.Drawing.Fonts.IFont fret =
+					element.Font2;
+				if(fret != null)
+					addScale +=
+						fret.Metrics.GetDistance(style,
+							global::Dalronia.Core.BaselineMode.n0AAF,
+							this.CurrentNode.n1B6E.IsVertical);
+			}
+			switch(orientation.Type)
+			{
+				default:
+				{
+					global::Dalronia.Xml.FO.Borders.TextDirection direction =
+						default(global::Dalronia.Xml.FO.Borders.TextDirection);
+					bool onlyValidChar = false;
+					// The loop does not stop early, so the last index that has a glyph decides the
+					// rotation: BidiLevel times 90 degrees, e.g. level 1 gives 90.
+					if(element.EndIndex >= element.StartIndex)
+					{
+						for(int i = element.StartIndex; i <= element.EndIndex; i++)
+						{
+							global::Dalronia.Unicode.TextShaper.Glyph uniData = current.n1C26[i];
+							if(uniData.HasGlyph())
+							{
+								direction = new global::Dalronia.Xml.FO.Borders.TextDirection(
+									uniData.BidiLevel * 90,
+									current.n1B6E);
+								onlyValidChar = true;
+							}
+						}
+					}
+					// If no character in the range has a glyph, rotation 0 is used.
+					if(!onlyValidChar)
+					{
+						direction = new global::Dalronia.Xml.FO.Borders.TextDirection(
+							0, current.n1B6E);
+					}
+
+					global::Dalronia.Drawing.Fonts.IFontMetrics style2 = null;
+					// Prefers the metrics of current.n1B6F and falls back to the metrics carried
+					// by the incoming font.
+					if(current.n1B6F == null)
+					{
+						style2 = font.Source;
+					}
+					else
+					{
+						style2 = current.n1B6F.Metrics;
+					}
+
+					return new global::Dalronia.Xml.FO.Borders.ScaledLength(direction, style2, style, current.n0D47);
+				}
+				case 1:
+					// Type 1 rescales only when a baseline distance was actually added above.
+					if(addScale != 0)
+						return new global::Dalronia.Xml.FO.Borders.ScaledLength(font, current.n0D47);
+					return font;
+				case 18:
+					return font;
+				case 19:
+					return new global::Dalronia.Xml.FO.Borders.ScaledLength(font, current.n0D47);
+			}
+		}
+
+		/// <summary>
+		/// Several of the enum-like properties below read an attribute whose name differs from the
+		/// property name. The returned value is the attribute's Type code, taken from the parent
+		/// when there is no element.
+		/// </summary>
+		public int PositionType
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					CurrentNode.Parent.n1B70.PositionType :
+					CurrentNode.n1B55[XslFoSchema.DisplayAlignAttribute].Type;
+			}
+		}
+
+		public int DisplayAlign
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					CurrentNode.Parent.n1B70.DisplayAlign :
+					CurrentNode.n1B55[XslFoSchema.RelativeAlignAttribute].Type;
+			}
+		}
+
+		/// <summary>
+		/// Each of min, optimum and max falls back to the explicit height (width in vertical modes)
+		/// when its attribute is type 1 or does not resolve. An invalid value is also reported as a
+		/// warning.
+		/// </summary>
+		public global::Dalronia.Xml.FO.Borders.LengthSpec BlockProgressionDimension
+		{
+			get	
+			{
+				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+				// In a vertical writing mode the block-progression axis is the width.
+				double height = CurrentNode.n1B6E.IsHorizontal ? Height : Width;
+				if(element != null)
+				{
+					double min, opt, max;
+					n1B74Attribute attribute = element[XslFoSchema.n1C2E];
+					if(attribute.Type == 1)
+					{
+						min = height;
+					}
+					else
+					{
+						min = ((LengthValue)attribute.n1B9A(this,
+							BlockProgressionDimOfParentBlock)).GetPoints();
+						if(Double.IsNaN(min))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid block-progression-dimension.minimum value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							min = height;
+						}
+					}
+					attribute = element[XslFoSchema.n1C32];
+					if(attribute.Type == 1)
+					{
+						opt = height;
+					}
+					else
+					{
+						opt = ((LengthValue)attribute.n1B9A(this,
+							BlockProgressionDimOfParentBlock)).GetPoints();
+						if(Double.IsNaN(opt))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid block-progression-dimension.optimum value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							opt = height;
+						}
+					}
+					attribute = element[XslFoSchema.n1C34];
+					if(attribute.Type == 1)
+					{
+						max = height;
+					}
+					else
+					{
+						max = ((LengthValue)attribute.n1B9A(this,
+							BlockProgressionDimOfParentBlock)).GetPoints();
+						if(Double.IsNaN(max))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid block-progression-dimension.maximum value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							max = height;
+						}
+					}
+
+					// [optimum, min, max].
+					if(!Double.IsNaN(max))
+					{
+						if(Double.IsNaN(opt) || opt > max)
+							opt = max;
+					}
+
+					if(!Double.IsNaN(opt))
+					{
+						if(Double.IsNaN(min) || min > opt)
+							min = opt;
+					}
+
+					if(!Double.IsNaN(min))
+					{
+						if(Double.IsNaN(opt) || opt < min)
+							opt = min;
+					}
+
+					if(!Double.IsNaN(opt))
+					{
+						if(Double.IsNaN(max) || max < opt)
+							max = opt;
+					}
+
+					return new global::Dalronia.Xml.FO.Borders.LengthSpec(
+						min, opt, max);
+				}
+
+				// With no element, all three values are NaN.
+				return new global::Dalronia.Xml.FO.Borders.LengthSpec(
+					Double.NaN, Double.NaN, Double.NaN);
+			}
+		}
+
+		/// <summary>
+		/// The inline-progression counterpart of BlockProgressionDimension, with the same fallbacks
+		/// and the same clamping order. Here the width is used in horizontal modes.
+		/// </summary>
+		public global::Dalronia.Xml.FO.Borders.LengthSpec InlineProgressionDimension
+		{
+			get
+			{
+				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+				double width = CurrentNode.n1B6E.IsHorizontal ? Width : Height;
+				if(element != null)
+				{
+					double min, opt, max;
+					n1B74Attribute attribute = element[XslFoSchema.n1C36];
+
+					if(attribute.Type == 1)
+					{
+						min = width;
+					}
+					else
+					{
+						min = ((LengthValue)attribute.n1B9A(
+							this, InlineProgressionDimOfParentBlock)).GetPoints();
+						if(Double.IsNaN(min))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid inline-progression-dimension.minimum value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							min = width;
+						}
+					}
+					attribute = element[XslFoSchema.n1C38];
+					if(attribute.Type == 1)
+					{
+						opt = width;
+					}
+					else
+					{
+						opt = ((LengthValue)attribute.n1B9A(
+							this, InlineProgressionDimOfParentBlock)).GetPoints();
+						if(Double.IsNaN(opt))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid inline-progression-dimension.optimum value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							opt = width;
+						}
+					}
+					attribute = element[XslFoSchema.n1C39];
+					if(attribute.Type == 1)
+					{
+						max = width;
+					}
+					else
+					{
+						max = ((LengthValue)attribute.n1B9A(
+							this, InlineProgressionDimOfParentBlock)).GetPoints();
+						if(Double.IsNaN(max))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid inline-progression-dimension.maximum value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							max = width;
+						}
+					}
+
+					// [optimum, min, max].
+					if(!Double.IsNaN(max))
+					{
+						if(Double.IsNaN(opt) || opt > max)
+							opt = max;
+					}
+
+					if(!Double.IsNaN(opt))
+					{
+						if(Double.IsNaN(min) || min > opt)
+							min = opt;
+					}
+
+					if(!Double.IsNaN(min))
+					{
+						if(Double.IsNaN(opt) || opt < min)
+							opt = min;
+					}
+
+					if(!Double.IsNaN(opt))
+					{
+						if(Double.IsNaN(max) || max < opt)
+							max = opt;
+					}
+
+					return new global::Dalronia.Xml.FO.Borders.LengthSpec(
+						min, opt, max);
+				}
+
+				return new global::Dalronia.Xml.FO.Borders.LengthSpec(
+					Double.NaN, Double.NaN, Double.NaN);
+			}
+		}
+
+		/// <summary>
+		/// A percentage applies to the parent block width minus the grid's start and end lengths.
+		/// For example, 50% with width 400 and 10+10 gives 190. The percent path casts CurrentNode
+		/// to TableLayout, so it assumes a table area.
+		/// </summary>
+		public double InlineProgressionLength
+		{
+			get
+			{
+				bool isPercent = false;
+				double ip = ResolveInlineProgressionDimension(ref isPercent);
+				if(isPercent)
+				{
+					global::Dalronia.Xml.FO.IndexRanges.TableLayout blockArea =
+						CurrentNode as global::Dalronia.Xml.FO.IndexRanges.TableLayout;
+					double index = blockArea.Grid.n1C3F.Start.Length +
+						blockArea.Grid.n1C3F.End.Length;
+
+					return ip * (GetParentBlockWidth(CurrentNode, Configuration) - index);
+				}
+				else
+					return ip;
+			}
+		}
+
+		/// <summary>
+		/// Returns the inline-progression optimum, either in points or as a fraction when isPercent
+		/// is set (50% gives 0.5). The width or height attribute provides the fallback for each
+		/// component.
+		/// </summary>
+		public double ResolveInlineProgressionDimension(ref bool isPercent)
+		{
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			n1B74Attribute attr =
+				CurrentNode.n1B6E.IsHorizontal ? CurrentNode.n1B55[XslFoSchema.Width] : CurrentNode.n1B55[XslFoSchema.Height];
+			double optimum = Double.NaN;
+			bool isHeight = false;
+			if(attr.Type != 1 && attr is LengthValue)
+			{
+				LengthValue height = (LengthValue)attr;
+				isHeight = (height.Unit == LengthValue.LengthUnit.Percent);
+				// A percent width is kept as the raw number; otherwise the width is resolved to
+				// points through this.Width or this.Height.
+				if(isHeight)
+					optimum = height.Value;
+				else
+					optimum = CurrentNode.n1B6E.IsHorizontal ? this.Width : this.Height;
+			}
+			if(element != null)
+			{
+				double min, opt, max;
+				bool minIsPercent, optIsPercent, maxIsPercent;
+				n1B74Attribute attribute = element[XslFoSchema.n1C36];
+				// A component that is not a plain LengthValue, such as an expression, is replaced
+				// by the width/height fallback rather than being evaluated.
+				if(attribute.Type == 1 ||
+					!(attribute is LengthValue))
+				{
+					min = optimum;
+					minIsPercent = isHeight;
+				}
+				else
+				{
+					LengthValue minVal = ((LengthValue)attribute);
+					minIsPercent = (minVal.Unit == LengthValue.LengthUnit.Percent);
+					if(minIsPercent)
+						min = minVal.Value;
+					else
+					{
+						min = ((LengthValue)attribute.n1B9A(this,
+							InlineProgressionDimOfParentBlock)).GetPoints();
+						if(Double.IsNaN(min))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid inline-progression-dimension.minimum value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							min = optimum;
+							minIsPercent = isHeight;
+						}
+					}
+				}
+				attribute = element[XslFoSchema.n1C38];
+				if(attribute.Type == 1 ||
+					!(attribute is LengthValue))
+				{
+					opt = optimum;
+					optIsPercent = isHeight;
+				}
+				else
+				{
+					LengthValue optVal = ((LengthValue)attribute);
+					optIsPercent = (optVal.Unit == LengthValue.LengthUnit.Percent);
+					if(optIsPercent)
+						opt = optVal.Value;
+					else
+					{
+						opt = ((LengthValue)attribute.n1B9A(
+							this, InlineProgressionDimOfParentBlock)).GetPoints();
+						if(Double.IsNaN(opt))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid inline-progression-dimension.optimum value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							opt = optimum;
+							optIsPercent = isHeight;
+						}
+					}
+				}
+				attribute = element[XslFoSchema.n1C39];
+				if(attribute.Type == 1 ||
+					!(attribute is LengthValue))
+				{
+					max = optimum;
+					maxIsPercent = isHeight;
+				}
+				else
+				{
+					LengthValue maxVal = ((LengthValue)attribute);
+					maxIsPercent = (maxVal.Unit == LengthValue.LengthUnit.Percent);
+					if(maxIsPercent)
+						max = maxVal.Value;
+					else
+					{
+						max = ((LengthValue)attribute.n1B9A(
+							this, InlineProgressionDimOfParentBlock)).GetPoints();
+						if(Double.IsNaN(max))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid inline-progression-dimension.maximum value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							max = optimum;
+							maxIsPercent = isHeight;
+						}
+					}
+				}
+
+				// [optimum, min, max].
+				if(!Double.IsNaN(max))
+				{
+					if(Double.IsNaN(opt) || opt > max)
+					{
+						opt = max;
+						optIsPercent = maxIsPercent;
+					}
+				}
+
+				if(!Double.IsNaN(opt))
+				{
+					if(Double.IsNaN(min) || min > opt)
+					{
+						min = opt;
+						minIsPercent = optIsPercent;
+					}
+				}
+
+				if(!Double.IsNaN(min))
+				{
+					if(Double.IsNaN(opt) || opt < min)
+					{
+						opt = min;
+						optIsPercent = minIsPercent;
+					}
+				}
+
+				if(!Double.IsNaN(opt))
+				{
+					if(Double.IsNaN(max) || max < opt)
+					{
+						max = opt;
+						maxIsPercent = optIsPercent;
+					}
+				}
+
+				isPercent = optIsPercent;
+				// Percent values are converted to a fraction here, after clamping, so the
+				// comparisons above use the raw percentage numbers.
+				if(isPercent)
+					opt /= 100d;
+
+				return opt;
+			}
+			// With no element, only the width/height fallback is returned.
+			isPercent = isHeight;
+			if(isPercent)
+				optimum /= 100d;
+			return optimum;
+		}
+
+		/// <summary>
+		/// NaN means the height is auto or could not be resolved. Only an unresolvable value
+		/// produces a warning, and it is still returned as NaN.
+		/// </summary>
+		public double Height
+		{
+			get
+			{
+				if(CurrentNode.n1B55 != null)
+				{
+					n1B74Attribute attribute = CurrentNode.n1B55[
+						XslFoSchema.Height];
+					if(attribute.Type == 1)
+						return Double.NaN;
+
+					double value = ((LengthValue)attribute.n1B9A(this, HeightOfParentBlock)).GetPoints();
+					if(Double.IsNaN(value))
+					{
+						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+							"Invalid height value.",
+							"FO",
+							ErrorLocation.Create(CurrentNode.n1B55)));
+					}
+
+					return value;
+				}
+				else
+					return Double.NaN;
+			}
+		}
+
+		/// <summary>
+		/// NaN means the width is auto or could not be resolved. Only an unresolvable value
+		/// produces a warning.
+		/// </summary>
+		public double Width
+		{
+			get
+			{
+				if(CurrentNode.n1B55 != null)
+				{
+					n1B74Attribute attribute = CurrentNode.n1B55[
+						XslFoSchema.Width];
+					if(attribute.Type == 1)
+						return Double.NaN;
+
+					double value = ((LengthValue)attribute.n1B9A(this, WidthOfParentBlock)).GetPoints();
+					if(Double.IsNaN(value))
+					{
+						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+							"Invalid width value.",
+							"FO",
+							ErrorLocation.Create(CurrentNode.n1B55)));
+					}
+
+					return value;
+				}
+				else
+					return Double.NaN;
+			}
+		}
+
+		/// <summary>
+		/// An invalid value gives 0 after a warning. With no element, the value comes from the
+		/// parent.
+		/// </summary>
+		public double LastLineEndIndent
+		{
+			get
+			{
+				if(CurrentNode.n1B55 != null)
+				{
+					n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.LastLineEndIndentAttribute];
+					double value = ((LengthValue)attribute.n1B9A(this, InlineProgressionDimOfParentBlock)).GetPoints();
+					if(Double.IsNaN(value))
+					{
+						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+							"Invalid last-line-end-indent value.",
+							"FO",
+							ErrorLocation.Create(CurrentNode.n1B55)));
+						return 0d;
+					}
+
+					return value;
+				}
+				else
+					return CurrentNode.Parent.n1B70.LastLineEndIndent;
+			}
+		}
+
+		/// <summary>
+		/// Line height in points as a FuzzyNumber. The default for each component is
+		/// Configuration.n1C52 times the font size n0D47.
+		/// </summary>
+		public virtual global::Dalronia.Core.FuzzyNumber
+			LineHeight
+		{
+			get
+			{
+				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+				double sp = Configuration.n1C52 * CurrentNode.n0D47;
+				if(element != null)
+				{
+					n1B74Attribute attrObj = element[
+						XslFoSchema.n1C53];
+
+					double min;
+					{
+						if(attrObj.Type == 1)
+						{
+							min = sp;
+						}
+						else
+						{
+							LengthValue length = (LengthValue)attrObj.n1B9A(
+								this,
+								CurrentNode.n0D47);
+							// A unitless number is a font-size multiple, e.g. 1.2 at 10pt gives
+							// 12. Point values pass through. Any other unit counts as invalid and
+							// falls back to the default.
+							switch(length.Unit)
+							{
+								case LengthValue.LengthUnit.None:
+									min = length.Value * CurrentNode.n0D47;
+									break;
+								case LengthValue.LengthUnit.Point:
+									min = length.Value;
+									break;
+								default:
+									min = Double.NaN;
+									break;
+							}
+
+							if(Double.IsNaN(min))
+							{
+								Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+									"Invalid line-height.minimum value.",
+									"FO",
+									ErrorLocation.Create(element)));
+								min = sp;
+							}
+						}
+					}
+
+					attrObj = element[XslFoSchema.n1C57];
+					double opt;
+					{
+						if(attrObj.Type == 1)
+						{
+							opt = sp;
+						}
+						else
+						{
+							LengthValue length = (LengthValue)attrObj.n1B9A(
+								this,
+								CurrentNode.n0D47);
+							switch(length.Unit)
+							{
+								case LengthValue.LengthUnit.None:
+									opt = length.Value * CurrentNode.n0D47;
+									break;
+								case LengthValue.LengthUnit.Point:
+									opt = length.Value;
+									break;
+								default:
+									opt = Double.NaN;
+									break;
+							}
+
+							if(Double.IsNaN(opt))
+							{
+								Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+									"Invalid line-height.optimum value.",
+									"FO",
+									ErrorLocation.Create(element)));
+								opt = sp;
+							}
+						}
+					}
+
+					attrObj = element[XslFoSchema.n1C59];
+					double max;
+					{
+						if(attrObj.Type == 1)
+						{
+							max = sp;
+						}
+						else
+						{
+							LengthValue length = (LengthValue)attrObj.n1B9A(
+								this,
+								CurrentNode.n0D47);
+							switch(length.Unit)
+							{
+								case LengthValue.LengthUnit.None:
+									max = length.Value * CurrentNode.n0D47;
+									break;
+								case LengthValue.LengthUnit.Point:
+									max = length.Value;
+									break;
+								default:
+									max = Double.NaN;
+									break;
+							}
+
+							if(Double.IsNaN(max))
+							{
+								Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+									"Invalid line-height.maximum value.",
+									"FO",
+									ErrorLocation.Create(element)));
+								max = sp;
+							}
+						}
+					}
+
+					attrObj = element[XslFoSchema.n1C5B];
+					double precedence;
+					// Type 3 precedence becomes Int32.MaxValue. An invalid precedence is also
+					// treated as Int32.MaxValue, and other values are truncated to int.
+					if(attrObj.Type == 3)
+						precedence = Int32.MaxValue;
+					else
+					{
+						precedence = attrObj.n1B9A(this, Double.NaN).ToNumber(this);
+						if(Double.IsNaN(precedence))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid line-height.precedence value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							precedence = Int32.MaxValue;
+						}
+					}
+
+					// The value is conditional unless the conditionality attribute has type 2.
+					bool conditional = (element[XslFoSchema.n1C60].Type != 2);
+
+					return global::Dalronia.Core.FuzzyNumber.CreateFilled(
+						min, opt, max, (int)precedence, conditional);
+				}
+				else
+					return CurrentNode.Parent.n1B70.LineHeight;
+			}
+		}
+
+		public int Hyphenate
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					CurrentNode.Parent.n1B70.Hyphenate :
+					CurrentNode.n1B55[XslFoSchema.LineHeightShiftAdjustmentAttribute].Type;
+			}
+		}
+
+		public int WhiteSpaceCollapse
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					CurrentNode.Parent.n1B70.WhiteSpaceCollapse :
+					CurrentNode.n1B55[XslFoSchema.LineStackingStrategyAttribute].Type;
+			}
+		}
+
+		public int TextAlign
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					CurrentNode.Parent.n1B70.TextAlign :
+					CurrentNode.n1B55[XslFoSchema.TextAlign].Type;
+			}
+		}
+
+		public int WhiteSpaceTreatment
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					CurrentNode.Parent.n1B70.WhiteSpaceTreatment :
+					CurrentNode.n1B55[XslFoSchema.TextAlignLastAttribute].Type;
+			}
+		}
+
+		public double TextIndent
+		{
+			get
+			{
+				if(CurrentNode.n1B55 != null)
+				{
+					n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.TextIndentAttribute];
+					double indent =
+						((LengthValue)attribute.n1B9A(this, WidthOfParentBlock)).GetPoints();
+					if(Double.IsNaN(indent))
+					{
+						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+							"Invalid text-indent value.",
+							"FO",
+							ErrorLocation.Create(CurrentNode.n1B55)));
+						return 0d;
+					}
+					return indent;
+				}
+				return CurrentNode.Parent.n1B70.TextIndent;
+			}
+		}
+
+		public int BreakBefore
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					CurrentNode.Parent.n1B70.BreakBefore :
+					CurrentNode.n1B55[XslFoSchema.WrapOptionAttribute].Type;
+			}
+		}
+
+		/// <summary>
+		/// When letter-spacing is type 1, or missing, DefaultLetterSpacing is used. Otherwise each
+		/// component is halved, so 2pt gives 1pt; invalid components become 0.
+		/// </summary>
+		public global::Dalronia.Core.FuzzyNumber
+			LetterSpacing
+		{
+			get
+			{
+				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+				if(element != null)
+				{
+					n1B74Attribute attr = element[XslFoSchema.LetterSpacingAttribute];
+					if(attr != null && attr.Type != 1)
+					{
+						attr = element[XslFoSchema.n1C68];
+						double min;
+						if(attr.Type == 1)
+						{
+							min = 0;
+						}
+						else
+						{
+							min = ((LengthValue)attr.n1B9A(
+								this,
+								Double.NaN)).GetPoints() / 2d;
+							if(Double.IsNaN(min))
+							{
+								Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+									"Invalid letter-spacing.minimum value.",
+									"FO",
+									ErrorLocation.Create(element)));
+								min = 0;
+							}
+						}
+
+						attr = element[XslFoSchema.n1C69];
+						double opt;
+						if(attr.Type == 1)
+						{
+							opt = 0;
+						}
+						else
+						{
+							opt = ((LengthValue)attr.n1B9A(
+								this,
+								Double.NaN)).GetPoints() / 2d;
+							if(Double.IsNaN(opt))
+							{
+								Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+									"Invalid letter-spacing.optimum value.",
+									"FO",
+									ErrorLocation.Create(element)));
+								opt = 0;
+							}
+						}
+
+						attr = element[XslFoSchema.n1C6A];
+						double max;
+						if(attr.Type == 1)
+						{
+							max = 0;
+						}
+						else
+						{
+							max = ((LengthValue)attr.n1B9A(
+								this,
+								Double.NaN)).GetPoints() / 2d;
+							if(Double.IsNaN(max))
+							{
+								Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+									"Invalid letter-spacing.maximum value.",
+									"FO",
+									ErrorLocation.Create(element)));
+								max = 0;
+							}
+						}
+
+						attr = element[XslFoSchema.n1C6B];
+						double precedence;
+						if(attr.Type == 3)
+						{
+							precedence = Int32.MaxValue;
+						}
+						else
+						{
+							precedence = attr.n1B9A(
+								this,
+								Double.NaN).ToNumber(this);
+							if(Double.IsNaN(precedence))
+							{
+								Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+									"Invalid letter-spacing.precedence value.",
+									"FO",
+									ErrorLocation.Create(element)));
+								precedence = Int32.MaxValue;
+							}
+						}
+						bool conditional = (element[XslFoSchema.n1C6C].Type != 2);
+
+						return global::Dalronia.Core.FuzzyNumber.CreateFilled(
+							min, opt, max, (int)precedence, conditional);
+					}
+					else
+						return DefaultLetterSpacing;
+				}
+				else
+					return CurrentNode.Parent.n1B70.LetterSpacing;
+			}
+		}
+
+		/// <summary>
+		/// Word spacing defaults to normalSpacing for min and opt, while max defaults to the
+		/// inline-progression dimension of the parent block. Without an element, the parent's value
+		/// for the same normalSpacing is used.
+		/// </summary>
+		public global::Dalronia.Core.FuzzyNumber
+			GetWordSpacing(double normalSpacing)
+		{
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			if(element != null)
+			{
+				n1B74Attribute attr = element[XslFoSchema.WordSpacingAttribute];
+				if(attr != null && attr.Type != 1)
+				{
+					attr = element[XslFoSchema.n1C6F];
+					double min;
+					if(attr.Type == 1)
+					{
+						min = normalSpacing;
+					}
+					else
+					{
+						min = ((LengthValue)attr.n1B9A(
+							this,
+							Double.NaN)).GetPoints();
+						if(Double.IsNaN(min))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid word-spacing.minimum value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							min = normalSpacing;
+						}
+					}
+
+					attr = element[XslFoSchema.n1C70];
+					double opt;
+					if(attr.Type == 1)
+					{
+						opt = normalSpacing;
+					}
+					else
+					{
+						opt = ((LengthValue)attr.n1B9A(
+							this,
+							Double.NaN)).GetPoints();
+						if(Double.IsNaN(opt))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid word-spacing.optimum value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							opt = normalSpacing;
+						}
+					}
+
+					attr = element[XslFoSchema.n1C71];
+					double max;
+					if(attr.Type == 1)
+					{
+						max = GetReferenceDimension(CurrentNode, Configuration);
+					}
+					else
+					{
+						max = ((LengthValue)attr.n1B9A(
+							this,
+							Double.NaN)).GetPoints();
+						if(Double.IsNaN(max))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid word-spacing.maximum value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							max = GetReferenceDimension(CurrentNode, Configuration);
+						}
+					}
+
+					attr = element[XslFoSchema.n1C73];
+					double precedence;
+					if(attr.Type == 3)
+					{
+						precedence = Int32.MaxValue;
+					}
+					else
+					{
+						precedence = attr.n1B9A(
+							this,
+							Double.NaN).ToNumber(this);
+						if(Double.IsNaN(precedence))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								"Invalid word-spacing.precedence value.",
+								"FO",
+								ErrorLocation.Create(element)));
+							precedence = Int32.MaxValue;
+						}
+					}
+					bool conditional = (element[XslFoSchema.n1C74].Type != 2);
+
+					return global::Dalronia.Core.FuzzyNumber.CreateFilled(
+						min, opt, max, (int)precedence, conditional);
+				}
+				else
+					return global::Dalronia.Core.FuzzyNumber.CreateFilled(
+						normalSpacing, normalSpacing, GetReferenceDimension(CurrentNode, renderer.n0007),
+						Int32.MaxValue, true);
+			}
+			else
+				return CurrentNode.Parent.n1B70.GetWordSpacing(normalSpacing);
+		}
+
+		public ColorAttribute Color
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					CurrentNode.Parent.n1B70.Color :
+					CurrentNode.n1B55[XslFoSchema.Color] as ColorAttribute;
+			}
+		}
+
+		/// <summary>
+		/// Clear and Float default to code 8 when there is no element; they do not inherit from the
+		/// parent.
+		/// </summary>
+		public int Clear
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					8 :
+					global::Dalronia.Xml.FO.Attributes.ConditionalityParser.ResolveConditionalityCode(CurrentNode.n1B55[XslFoSchema.Clear],
+						CurrentNode.n1B6E,
+						renderer.n1C78);
+			}
+		}
+
+		public int Float
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					8 :
+					global::Dalronia.Xml.FO.Attributes.SideAttribute.ResolveKind(CurrentNode.n1B55[XslFoSchema.FloatAttribute],
+						CurrentNode.n1B6E,
+						renderer.n1C78);
+			}
+		}
+
+		public int Overflow
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					CurrentNode.Parent.n1B70.Overflow :
+					CurrentNode.n1B55[XslFoSchema.IntrusionDisplaceAttribute].Type;
+			}
+		}
+
+		public int Visibility
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					1 :
+					CurrentNode.n1B55[XslFoSchema.BreakAfterAttribute].Type;
+			}
+		}
+
+		public int Display
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					1 :
+					CurrentNode.n1B55[XslFoSchema.BreakBeforeAttribute].Type;
+			}
+		}
+
+		/// <summary>
+		/// Each keep strength only raises the existing constraint, because Math.Max is used, so the
+		/// strongest keep already collected wins.
+		/// </summary>
+		public void ApplyKeepTogether(ref
+			global::Dalronia.Core.FloatBounds constraints
+			)
+		{
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			if(element != null)
+			{
+				global::Dalronia.Xml.FO.Attributes.ConditionalSpacingSet keep =
+					element[XslFoSchema.KeepTogetherAttribute] as global::Dalronia.Xml.FO.Attributes.ConditionalSpacingSet;
+				if(keep != null)
+				{
+					constraints.n0A1A = Math.Max(constraints.n0A1A,
+						ResolveKeepStrength(keep.WithinLine,
+						"Invalid keep-together.within-line value."));
+					constraints.Column = Math.Max(constraints.Column,
+						ResolveKeepStrength(keep.WithinColumn,
+						"Invalid keep-together.within-column value."));
+					constraints.Page = Math.Max(constraints.Page,
+						ResolveKeepStrength(keep.WithinPage,
+						"Invalid keep-together.within-page value."));
+				}
+
+				// n0A0D is only touched on areas where n1BC9 is false. It is set exactly when the
+				// attribute's type is 11, and is otherwise cleared, not left as it was.
+				if(!CurrentNode.n1BC9)
+				{
+					n1B74Attribute breakPage = element[XslFoSchema.WrapOptionAttribute];
+
+					switch(breakPage.Type)
+					{
+						case 11:
+							constraints.n0A0D = true;
+							break;
+						default:
+							constraints.n0A0D = false;
+							break;
+					}
+				}
+			}
+		}
+
+		public void ApplyKeepWithNext(ref
+			global::Dalronia.Core.FloatBounds constraints
+			)
+		{
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			if(element != null)
+			{
+				global::Dalronia.Xml.FO.Attributes.ConditionalSpacingSet keep =
+					element[XslFoSchema.KeepWithNextAttribute] as global::Dalronia.Xml.FO.Attributes.ConditionalSpacingSet;
+				if(keep != null)
+				{
+					constraints.n0A1A = Math.Max(constraints.n0A1A,
+						ResolveKeepStrength(keep.WithinLine,
+						"Invalid keep-with-next.within-line value."));
+					constraints.Column = Math.Max(constraints.Column,
+						ResolveKeepStrength(keep.WithinColumn,
+						"Invalid keep-with-next.within-column value."));
+					constraints.Page = Math.Max(constraints.Page,
+						ResolveKeepStrength(keep.WithinPage,
+						"Invalid keep-with-next.within-page value."));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Maps a keep component to a strength. Type 2 gives +infinity, type 1 gives -infinity, and
+		/// numbers pass through. An invalid number produces a warning and then falls to -infinity
+		/// through the break.
+		/// </summary>
+		private float ResolveKeepStrength(n1B74Attribute attribute,
+			string message)
+		{
+			if(attribute != null)
+			{
+				switch(attribute.Type)
+				{
+					default:
+						// This is evaluated with a null context, so relative values cannot use
+						// this area.
+						double value = ((LengthValue)attribute.n1B9A(null, Double.NaN)).ToNumber(null);
+						if(Double.IsNaN(value))
+						{
+							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+								message,
+								"FO",
+								ErrorLocation.Create(CurrentNode.n1B55)));
+						}
+						else
+							return (float)value;
+						break;
+					case 2:
+						return Single.PositiveInfinity;
+					case 1:
+						return Single.NegativeInfinity;
+				}
+			}
+			return Single.NegativeInfinity;
+		}
+
+		public void ApplyKeepWithPrevious(ref
+			global::Dalronia.Core.FloatBounds constraints
+			)
+		{
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			if(element != null)
+			{
+				global::Dalronia.Xml.FO.Attributes.ConditionalSpacingSet keep =
+					element[XslFoSchema.KeepWithPreviousAttribute] as global::Dalronia.Xml.FO.Attributes.ConditionalSpacingSet;
+				if(keep != null)
+				{
+					constraints.n0A1A = Math.Max(constraints.n0A1A,
+						ResolveKeepStrength(keep.WithinLine,
+						"Invalid keep-with-previous.within-line value."));
+					constraints.Column = Math.Max(constraints.Column,
+						ResolveKeepStrength(keep.WithinColumn,
+						"Invalid keep-with-previous.within-column value."));
+					constraints.Page = Math.Max(constraints.Page,
+						ResolveKeepStrength(keep.WithinPage,
+						"Invalid keep-with-previous.within-page value."));
+				}
+			}
+		}
+
+		/// <summary>
+		/// An invalid orphans value gives 2 after a warning; fractions are truncated.
+		/// </summary>
+		public int Orphans
+		{
+			get
+			{
+				if(CurrentNode.n1B55 != null)
+				{
+					n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.OrphansAttribute];
+					double value = attribute.n1B9A(this, Double.NaN).ToNumber(this);
+					if(Double.IsNaN(value))
+					{
+						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+							"Invalid orphans value.",
+							"FO",
+							ErrorLocation.Create(CurrentNode.n1B55)));
+						return 2;
+					}
+					return (int)value;
+				}
+				else
+					return CurrentNode.Parent.n1B70.Orphans;
+			}
+		}
+
+		/// <summary>
+		/// An invalid widows value gives 2 after a warning; fractions are truncated.
+		/// </summary>
+		public int Widows
+		{
+			get
+			{
+				if(CurrentNode.n1B55 != null)
+				{
+					n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.WidowsAttribute];
+					double value = attribute.n1B9A(this, Double.NaN).ToNumber(this);
+					if(Double.IsNaN(value))
+					{
+						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+							"Invalid widows value.",
+							"FO",
+							ErrorLocation.Create(CurrentNode.n1B55)));
+						return 2;
+					}
+					return (int)value;
+				}
+				else
+					return CurrentNode.Parent.n1B70.Widows;
+			}
+		}
+
+		public int Overlap
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					6 :
+					CurrentNode.n1B55[XslFoSchema.OverflowAttribute].Type;
+			}
+		}
+
+		public int ReferenceOrientation
+		{
+			get
+			{
+				if(CurrentNode.n1B55 == null)
+					return 0;
+				// This assumes the attribute evaluates to a LengthValue.
+				double angle = ((LengthValue)CurrentNode.n1B55[XslFoSchema.ReferenceOrientationAttribute].n1B9A(
+					this,
+					0d)).Value;
+				// The cast to int happens before the modulo, which normalises to 0..359 for angles
+				// from -360 up. For example, -90 gives 270 and 450 gives 90, but -450 gives -90.
+				return (int)(angle + 360d) % 360;
+			}
+		}
+
+		public string Id
+		{
+			get
+			{
+				return ((CurrentNode.n1B55 != null) && (CurrentNode.n1B55[XslFoSchema.IndexClassAttribute] != null)) ?
+					CurrentNode.n1B55[XslFoSchema.IndexClassAttribute].ToString() :
+					"";
+			}
+		}
+
+		public string Source
+		{
+			get
+			{
+				return ((CurrentNode.n1B55 != null) && (CurrentNode.n1B55[XslFoSchema.IndexKeyAttribute] != null)) ?
+					CurrentNode.n1B55[XslFoSchema.IndexKeyAttribute].ToString() :
+					null;
+			}
+		}
+
+		public string Hint
+		{
+			get
+			{
+				return ((CurrentNode.n1B55 != null) && (CurrentNode.n1B55[XslFoSchema.RefIndexKeyAttribute] != null)) ?
+					CurrentNode.n1B55[XslFoSchema.RefIndexKeyAttribute].ToString() :
+					null;
+			}
+		}
+
+		public int BorderCollapse
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					1 :
+					CurrentNode.n1B55[XslFoSchema.BorderCollapseAttribute].Type;
+			}
+		}
+
+		public int TableLayout
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					CurrentNode.Parent.n1B70.TableLayout :
+					CurrentNode.n1B55[XslFoSchema.EmptyCellsAttribute].Type;
+			}
+		}
+
+		public int NumberRowsSpanned
+		{
+			get
+			{
+				if(CurrentNode.n1B55 != null)
+				{
+					double value = 
+						CurrentNode.n1B55[XslFoSchema.NumberRowsSpannedAttribute].n1B9A(this,
+							Double.NaN).ToNumber(this);
+					if(Double.IsNaN(value))
+					{
+						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+							"Invalid number-rows-spanned value.",
+							"FO",
+							ErrorLocation.Create(CurrentNode.n1B55)));
+						return 1;
+					}
+					else
+						return (int)value;
+				}
+				else
+					return 1;
+			}
+		}
+
+		/// <summary>
+		/// Separation is only read when BorderCollapse is code 3; otherwise, or when the value is
+		/// invalid, it is 0.
+		/// </summary>
+		public double BorderSeparationInline
+		{
+			get
+			{
+				if(CurrentNode.n1B55 != null && BorderCollapse == 3)
+				{
+					double value = CurrentNode.n1B55[XslFoSchema.n1C97].n1B9A(this,
+						Double.NaN).GetPoints();
+					if(Double.IsNaN(value))
+					{
+						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+							"Invalid border-separation value.",
+							"FO",
+							ErrorLocation.Create(CurrentNode.n1B55)));
+						return 0d;
+					}
+					else
+						return value;
+				}
+				else
+					return 0d;
+			}
+		}
+
+		/// <summary>
+		/// An infinite relative value is replaced by 0 before evaluation. n1B55 is read without a
+		/// null check.
+		/// </summary>
+		public double SpaceBefore(double relativeValue)
+		{
+			if(relativeValue == Double.PositiveInfinity)
+				relativeValue = 0;
+			double value = CurrentNode.n1B55[XslFoSchema.ColumnWidthAttribute].n1B9A(this,
+				relativeValue).GetPoints();
+			return value;
+		}
+
+		/// <summary>
+		/// Returns points, or a fraction when isPercent is set (25% gives 0.25). It returns NaN
+		/// when the attribute is not a LengthValue.
+		/// </summary>
+		public double ResolveSpaceBeforeLength(ref bool isPercent)
+		{
+			n1B74Attribute attr = CurrentNode.n1B55[XslFoSchema.ColumnWidthAttribute];
+			double val = Double.NaN;
+			isPercent = false;
+			if(attr is LengthValue)
+			{
+				LengthValue length = (LengthValue)attr;
+				isPercent = (length.Unit == LengthValue.LengthUnit.Percent);
+				if(isPercent)
+					val = length.Value;
+				else
+					val = SpaceBefore(0d);
+			}
+
+			if(isPercent)
+				val /= 100d;
+
+			return val;
+		}
+
+		public double BorderSeparationBlock
+		{
+			get
+			{
+				if(CurrentNode.n1B55 != null && BorderCollapse == 3)
+				{
+					double value = CurrentNode.n1B55[XslFoSchema.n1C9D].n1B9A(
+						this,
+						Double.NaN).GetPoints();
+					if(Double.IsNaN(value))
+					{
+						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+							"Invalid border-separation value.",
+							"FO",
+							ErrorLocation.Create(CurrentNode.n1B55)));
+						return 0d;
+					}
+					else
+						return value;
+				}
+				else
+					return 0d;
+			}
+		}
+
+		/// <summary>
+		/// An auto (type 1) or invalid value returns the caller's normal value. Relative lengths
+		/// use the font size n0D47.
+		/// </summary>
+		public double ResolveTextAltitude(double normalValue)
+		{
+			if(CurrentNode.n1B55 != null)
+			{
+				n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.TextAltitudeAttribute];
+
+				if(attribute.Type == 1)
+					return normalValue;
+
+				double value = attribute.n1B9A(this,
+					CurrentNode.n0D47).GetPoints();
+				if(Double.IsNaN(value))
+				{
+					Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+						"Invalid text-altitude value.",
+						"FO",
+						ErrorLocation.Create(CurrentNode.n1B55)));
+					return normalValue;
+				}
+				else
+					return value;
+			}
+			else
+				return normalValue;
+		}
+
+		public double ResolveTextDepth(double normalValue)
+		{
+			if(CurrentNode.n1B55 != null)
+			{
+				n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.TextDepthAttribute];
+
+				if(attribute.Type == 1)
+					return normalValue;
+
+				double value = attribute.n1B9A(this,
+					CurrentNode.n0D47).GetPoints();
+				if(Double.IsNaN(value))
+				{
+					Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+						"Invalid text-depth value.",
+						"FO",
+						ErrorLocation.Create(CurrentNode.n1B55)));
+					return normalValue;
+				}
+				else
+					return value;
+			}
+			else
+				return normalValue;
+		}
+
+		public int ContentDirection
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					CurrentNode.Parent.n1B70.ContentDirection :
+					CurrentNode.n1B55[XslFoSchema.WritingModeAttribute].Type;
+			}
+		}
+
+		public string ContentType
+		{
+			get
+			{
+				return ((CurrentNode.n1B55 != null) && (CurrentNode.n1B55[XslFoSchema.IdAttribute] != null)) ?
+					CurrentNode.n1B55[XslFoSchema.IdAttribute].ToString() :
+					null;
+			}
+		}
+
+		public string Lang
+		{
+			get
+			{
+				return ((CurrentNode.n1B55 != null) && (CurrentNode.n1B55[XslFoSchema.RefIdAttribute] != null)) ?
+					CurrentNode.n1B55[XslFoSchema.RefIdAttribute].ToString() :
+					null;
+			}
+		}
+
+		public bool IsFixed
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					CurrentNode.Parent.n1B70.IsFixed :
+					(CurrentNode.n1B55[XslFoSchema.ScoreSpacesAttribute].Type == 1);
+			}
+		}
+
+		public int Direction
+		{
+			get
+			{
+				return (CurrentNode.n1B55 == null) ?
+					CurrentNode.Parent.n1B70.Direction :
+					CurrentNode.n1B55[XslFoSchema.VisibilityAttribute].Type;
+			}
+		}
+
+		/// <summary>
+		/// NaN means auto. An invalid value is reported as a warning and is still returned as NaN,
+		/// not a default.
+		/// </summary>
+		public double ZIndex
+		{
+			get
+			{
+				if(CurrentNode.n1B55 != null)
+				{
+					n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.ZIndexAttribute];
+					if(attribute.Type == 1)
+						return Double.NaN;
+
+					double value = CurrentNode.n1B55[XslFoSchema.ZIndexAttribute].n1B9A(this,
+						Double.NaN).ToNumber(this);
+					if(Double.IsNaN(value))
+					{
+						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+							"Invalid z-index value.",
+							"FO",
+							ErrorLocation.Create(CurrentNode.n1B55)));
+					}
+					return value;
+				}
+				else
+					return Double.NaN;
+			}
+		}
+
+		/// <summary>
+		/// A missing attribute or an invalid number gives defaultValue. A warning is issued only
+		/// when warn is set, and fractions are truncated.
+		/// </summary>
+		public int ResolveIntegerProperty(PropertyName name,
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element, int defaultValue, bool warn)
+		{
+			n1B74Attribute attribute = element[name];
+			if(attribute == null)
+				return defaultValue;
+
+			double number = attribute.n1B9A(this, Double.NaN).ToNumber(this);
+			int result = defaultValue;
+			if(Double.IsNaN(number))
+			{
+				if(warn)
+				{
+					Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
+						"Invalid " + name.Name + " value.",
+						"FO",
+						ErrorLocation.Create(element)));
+				}
+			}
+			else
+				result = (int)number;
+
+			return result;
+		}
+
+		public global::Dalronia.Core.ProgressTracker
+			Diagnostics
+		{
+			get
+			{
+				return renderer.n0067;
+			}
+		}
+
+		/// <summary>
+		/// Both tables are keyed by PropertyName. Function factories bind the function to a
+		/// specific BlockProperties instance, and calculators are static and receive CurrentNode.
+		/// </summary>
+		static BlockProperties()
+		{
+			DimensionCalculators = new Hashtable();
+			FunctionFactories = new Hashtable();
+			FunctionFactories[FromParent] = new BlockProperties.ResolverFactory(CreateFromParent);
+			FunctionFactories[FromPageMasterRegion] = new BlockProperties.ResolverFactory(CreateFromPageMasterRegion);
+			FunctionFactories[LabelEnd] = new BlockProperties.ResolverFactory(CreateLabelEnd);
+			FunctionFactories[BodyStart] = new BlockProperties.ResolverFactory(CreateBodyStart);
+			FunctionFactories[ProportionalColumnWidth] = new BlockProperties.ResolverFactory(CreateProportionalColumnWidth);
+			DimensionCalculators[WidthOfParentBlock] = new BlockProperties.DimensionCalculator(GetParentBlockWidth);
+			DimensionCalculators[HeightOfParentBlock] = new BlockProperties.DimensionCalculator(GetParentBlockHeight);
+			DimensionCalculators[InlineProgressionDimOfParentBlock] = new BlockProperties.DimensionCalculator(GetReferenceDimension);
+			DimensionCalculators[BlockProgressionDimOfParentBlock] = new BlockProperties.DimensionCalculator(GetRegionCrossDimension);
+			DimensionCalculators[InlineProgressionDimOfRefArea] = new BlockProperties.DimensionCalculator(GetRefAreaDimension);
+			DimensionCalculators[InlineProgressionDimOfParentArea] = new BlockProperties.DimensionCalculator(GetParentAreaDimension);
+		}
+		private static ExpressionFunction CreateProportionalColumnWidth(BlockProperties target)
+		{ return new ExpressionFunction(target.ProportionalColumnWidthFunction); }
+		private static ExpressionFunction CreateFromParent(BlockProperties target)
+		{ return new ExpressionFunction(target.FromParentFunction); }
+		private static ExpressionFunction CreateFromPageMasterRegion(BlockProperties target)
+		{ return new ExpressionFunction(target.FromPageMasterRegionFunction); }
+		private static ExpressionFunction CreateLabelEnd(BlockProperties target)
+		{ return new ExpressionFunction(target.LabelEndFunction); }
+		private static ExpressionFunction CreateBodyStart(BlockProperties target)
+		{ return new ExpressionFunction(target.BodyStartFunction); }
+		/// <summary>
+		/// Used when an expression needs a named parent dimension. An unknown name gives NaN.
+		/// </summary>
+		double IContext.n1CD9(PropertyName name)
+		{
+			BlockProperties.DimensionCalculator calculator =
+				DimensionCalculators[name] as DimensionCalculator;
+
+			if(calculator != null)
+				return calculator(CurrentNode, renderer.n0007);
+
+			return Double.NaN;
+		}
+		/// <summary>
+		/// Walks up to the first area with n1BC9 set, summing the n1BB9 rotations of the areas it
+		/// passes. A total that is a multiple of 180 keeps the width; otherwise the axes swap, e.g.
+		/// 90 returns that area's n1BBD.Height.
+		/// </summary>
+		private static double GetParentBlockWidth(
+			IArea current,
+			FoOptions config)
+		{
+			if(current != null)
+			{
+				int value = 0;
+				current = current.Parent;
+				while(current != null && (!current.n1BC9))
+				{
+					value += current.n1BB9;
+					current = current.Parent;
+				}
+
+				if(current != null && current.n1BBD != null)
+				{
+					if(value % 180 == 0)
+						return current.n1BBD.Width;
+					else
+						return current.n1BBD.Height;
+				}
+			}
+			return Double.NaN;
+		}
+
+		private static double GetParentBlockHeight(
+			IArea current,
+			FoOptions config)
+		{
+			if(current != null)
+			{
+				int value = 0;
+				current = current.Parent;
+				while(current != null && (!current.n1BC9))
+				{
+					value += current.n1BB9;
+					current = current.Parent;
+				}
+
+				// This checks n1BE7 for null but then reads n1BBD.
+				if(current != null && current.n1BE7 != null)
+				{
+					if(value % 180 == 0)
+						return current.n1BBD.Height;
+					else
+						return current.n1BBD.Width;
+				}
+			}
+			return Double.NaN;
+		}
+
+		public static double GetReferenceDimension(
+			IArea current,
+			FoOptions config)
+		{
+			if(current != null)
+			{
+				global::Dalronia.Core.Orientation printDocument = current.n1B6E;
+				int value = 0;
+				current = current.Parent;
+				// Line areas are skipped even when n1BC9 is set, so the reference is never a
+				// LineArea.
+				while(current != null && ((!current.n1BC9) ||
+					(current is global::Dalronia.Xml.FO.IndexRanges.LineArea)))
+				{
+					value += current.n1BB9;
+					current = current.Parent;
+				}
+
+				if(current != null && (!(current is global::Dalronia.Xml.FO.IndexRanges.LineArea)) && current.n1BE7 != null)
+				{
+					// The axis is swapped once for a quarter-turn rotation and once more when this
+					// area's vertical flag differs from the target's. Two swaps cancel out.
+					if((value % 180 == 0) ^
+						(printDocument.IsVertical ^
+						current.n1B6E.IsVertical))
+						return current.n1BE7.n1C35;
+					else
+						return current.n1BE7.n1C2B;
+				}
+			}
+			return Double.NaN;
+		}
+
+		public static double GetParentAreaDimension(
+			IArea current,
+			FoOptions config)
+		{
+			if(current != null)
+			{
+				global::Dalronia.Core.Orientation printDocument = current.n1B6E;
+				int value = 0;
+				current = current.Parent;
+				// Climbs until it finds an area whose n1BE7.n1C35 is known, so areas that are
+				// still unsized are skipped.
+				while(current != null && ((current.n1BE7 == null) ||
+					Double.IsNaN(current.n1BE7.n1C35)))
+				{
+					value += current.n1BB9;
+					current = current.Parent;
+				}
+
+				if(current != null && current.n1BE7 != null &&
+					!Double.IsNaN(current.n1BE7.n1C35))
+				{
+					if((value % 180 == 0) ^
+						(printDocument.IsVertical ^
+						current.n1B6E.IsVertical))
+						return current.n1BE7.n1C35;
+					else
+						return current.n1BE7.n1C2B;
+				}
+			}
+			return Double.NaN;
+		}
+
+		private static double GetRefAreaDimension(
+			IArea current,
+			FoOptions config)
+		{
+			if(current != null)
+			{
+				global::Dalronia.Core.Orientation printDocument = current.n1B6E;
+				int value = 0;
+				current = current.Parent;
+				// The stop condition is n1BE3, the same test used by FindReferenceArea.
+				while(current != null && (!current.n1BE3))
+				{
+					value += current.n1BB9;
+					current = current.Parent;
+				}
+
+				if(current != null && current.n1BE7 != null)
+				{
+					if((value % 180 == 0) ^
+						(printDocument.IsVertical ^
+						current.n1B6E.IsVertical))
+						return current.n1BE7.n1C35;
+					else
+						return current.n1BE7.n1C2B;
+				}
+			}
+			return Double.NaN;
+		}
+
+		public static double GetRegionCrossDimension(
+			IArea current,
+			FoOptions config)
+		{
+			if(current != null)
+			{
+				global::Dalronia.Core.Orientation printDocument = current.n1B6E;
+				int value = 0;
+				current = current.Parent;
+				while(current != null && (!current.n1BC9))
+				{
+					value += current.n1BB9;
+					current = current.Parent;
+				}
+
+				if(current != null && current.n1BE7 != null)
+				{
+					// This picks the opposite members from GetReferenceDimension, giving the cross
+					// (block-progression) dimension.
+					if((value % 180 == 0) ^
+						(printDocument.IsVertical ^
+						current.n1B6E.IsVertical))
+						return current.n1BE7.n1C2B;
+					else
+						return current.n1BE7.n1C35;
+				}
+			}
+			return Double.NaN;
+		}
+		/// <summary>
+		/// Functions from DefaultLengthContext take priority, so a name it defines hides the
+		/// factory registered here. Factories create a fresh delegate bound to this instance.
+		/// </summary>
+		ExpressionFunction IContext.GetFunction(PropertyName name)
+		{
+			ExpressionFunction value =
+				DefaultLengthContext.GetFunction(name);
+			if(value != null)
+				return value;
+			else
+			{
+				BlockProperties.ResolverFactory factory =
+					FunctionFactories[name] as ResolverFactory;
+
+				if(factory != null)
+					return factory(this);
+				else
+					return null;
+			}
+		}
+		public virtual n1B74Attribute
+			FindAttribute(ImageMarker name)
+		{ return DefaultLengthContext.ResolveAttribute(name); }
+		LengthValue IContext.ToPoints(ref LengthValue value)
+		{
+			// Em is converted using this area's font size n0D47, e.g. 2em at 12pt gives 24pt. All
+			// other units go to the default context.
+			if(value.Unit == LengthValue.LengthUnit.Em)
+				return new LengthValue(value.Value * CurrentNode.n0D47,
+					LengthValue.LengthUnit.Point);
+
+			return DefaultLengthContext.ToPoints(ref value);
+		}
+		object IContext.GetSourceLocation()
+		{
+			if(CurrentNode != null && CurrentNode.n1B55 != null)
+				return ErrorLocation.Create(CurrentNode.n1B55);
+			else
+				return null;
+		}
+	}
+}

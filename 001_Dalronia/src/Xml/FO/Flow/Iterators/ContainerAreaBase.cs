@@ -1,0 +1,937 @@
+using System;
+using System.Collections;
+using Dalronia.Core;
+using Dalronia.Drawing.Fonts;
+using Dalronia.Xml.FO.Borders;
+using Dalronia.Xml.FO.Formatting.Elements;
+using Dalronia.Xml.FO.Core.Formatting.Backgrounds;
+using Dalronia.Xml.FO.Core.PageMasters;
+
+namespace Dalronia.Xml.FO.Flow.Iterators
+{
+	internal abstract class ContainerAreaBase : AreaBase, AlignmentContext
+	{
+		protected AlignmentContext parent;
+		protected Orientation writingMode;
+		protected BoxEdges borders;
+		protected BlockProperties tracker;
+		protected Placement offsets;
+		protected FoElement element;
+		protected FuzzyNumber startLength;
+		protected FuzzyNumber endLength;
+		protected SideKind startSide;
+		protected SideKind endSide;
+		protected double clearValue;
+
+		public abstract AreaKind Kind { get; }
+
+		protected ArrayList children = new ArrayList();
+
+		public ContainerAreaBase(AlignmentContext parentArea, FoElement foElement, FoDocumentRenderer documentRenderer)
+		{
+			parent = parentArea;
+			element = foElement;
+			tracker = new BlockProperties(this, documentRenderer);
+		}
+
+		public virtual double Clear
+		{
+			get
+			{
+				return clearValue;
+			}
+			set
+			{
+				clearValue = value;
+			}
+		}
+
+
+		public virtual void Resolve(SpaceSpecifier space, ref FloatBounds bounds, bool applyKeeps, ref double value, bool forward, LayoutState state)
+		{
+			// The caller's state is cloned and its Working specifier copied, so the adjustments
+			// below never leak back into the caller's LayoutState.
+			state = state.Clone();
+			state.Working = new SpaceSpecifier(state.Working);
+			state.Working.Add += Position2 -
+				offsets.ResolvedOuterArea[startSide] - state.Working.Combine(
+					offsets.ResolvedSpacing[startSide],
+					offsets.ResolvedLengths[startSide],
+					borders.Start.Space, !HasNoContent);
+
+			Orientation orientation = Orientation.Rotate(writingMode, ColumnIndex);
+			space = new SpaceSpecifier(space);
+
+			// When this area's rotated orientation matches the parent and the pass runs forward
+			// (or both differ), conditionality follows HasNoContent; otherwise it follows
+			// IsComplete.
+			bool conditional = (orientation == parent.WritingMode) ^ forward ? !IsComplete : !HasNoContent;
+
+			if (forward)
+			{
+				space.Add += Position2 -
+					offsets.ResolvedOuterArea[startSide] - space.Combine(
+						offsets.ResolvedSpacing[startSide],
+						offsets.ResolvedLengths[startSide],
+						startLength, conditional);
+
+				value = space.Add - space.Length.Minimum;
+
+				if (applyKeeps)
+				{
+					if (HasNoContent)
+					{
+						tracker.ApplyKeepWithPrevious(ref bounds);
+					}
+					else
+					{
+						tracker.ApplyKeepTogether(ref bounds);
+					}
+				}
+			}
+			else
+			{
+				space.Add += Position2 -
+					offsets.ResolvedOuterArea[startSide] + space.Combine(
+						offsets.ResolvedSpacing[endSide],
+						offsets.ResolvedLengths[endSide],
+						endLength, conditional);
+
+				value = space.Add + offsets.OuterArea.GetExtent(startSide) +
+					space.Length.Minimum;
+
+				if (applyKeeps)
+				{
+					if (IsComplete)
+					{
+						tracker.ApplyKeepWithNext(ref bounds);
+					}
+					else
+					{
+						tracker.ApplyKeepWithPrevious(ref bounds);
+					}
+				}
+			}
+
+			SpaceSpecifier childSpace = null;
+
+			double nextHeight = 0;
+
+			if (orientation == parent.WritingMode)
+			{
+				childSpace = space;
+			}
+			else
+			{
+				if (applyKeeps)
+				{
+					for (int i = forward ? 0 : children.Count - 1;
+						forward ? i < children.Count : i > -1;
+						i += forward ? 1 : -1)
+					{
+						AreaBase child = children[i] as AreaBase;
+						if (child != null && child.Behavior.IsInFlow)
+						{
+							child.Resolve(space, ref bounds, true,
+								ref nextHeight, forward, state);
+						}
+					}
+				}
+				// Across a writing-mode change, children start from zero accumulated advance but
+				// keep the pending conditional length, since their progression axis is not the
+				// parent's.
+				childSpace = new SpaceSpecifier(0, space.IsConditional, space.Length);
+			}
+
+			// A writing-mode change reverses the order in which children are visited relative to
+			// the requested direction.
+			bool ascending = forward ^ (orientation != parent.WritingMode);
+			bool fits = true;
+
+			for (int i = ascending ? 0 : children.Count - 1;
+				ascending ? i < children.Count : i > -1;
+				i += ascending ? 1 : -1)
+			{
+				AreaBase child = children[i] as AreaBase;
+
+				if (child != null && child.Behavior.IsInFlow)
+				{
+					child.Resolve(childSpace, ref bounds,
+						writingMode != parent.WritingMode ? false : applyKeeps,
+						ref nextHeight, ascending, state);
+					// Keeps are applied only to the first in-flow child visited; later children
+					// resolve without them.
+					applyKeeps = false;
+
+					// The first child that cannot be placed stops the walk; fits then stays false
+					// and the result falls back to nextHeight below.
+					if (child.TryFit(space.IsConditional, space.Length, ascending))
+					{
+						fits = true;
+						space.MergeLengths(new FuzzyNumber[] {
+							child.Borders[startSide].Space,
+							child.Borders[endSide].Space });
+					}
+					else
+					{
+						fits = false;
+						break;
+					}
+				}
+			}
+
+			if (fits)
+			{
+				if (forward)
+				{
+					value = space.Add - space.Length.Minimum +
+						offsets.OuterArea.GetExtent(startSide);
+				}
+				else
+				{
+					value = space.Add + space.Length.Minimum;
+				}
+			}
+			else
+			{
+				// On failure, a matching orientation reports the child's own height directly,
+				// while a crossed orientation measures it back from the far edge of this area.
+				if (orientation == parent.WritingMode)
+				{
+					value = nextHeight;
+				}
+				else
+				{
+					value = space.Add + offsets.OuterArea.GetExtent(startSide) - nextHeight;
+				}
+			}
+		}
+
+		/// <summary>
+		/// A break may absorb the adjoining space only when the near side has no border and
+		/// zero-width spacing; otherwise that space must be retained.
+		/// </summary>
+		protected virtual bool AcceptsBreak(BorderSpecification border, Spacing spacing)
+		{
+			return BorderSpecification.IsEmpty(border) && Spacing.IsZeroWidth(spacing);
+		}
+
+		public virtual void OnPaintPass(SpaceSpecifier space, bool forward)
+		{
+			OnPaintPass(space, forward, true);
+		}
+
+		public virtual void OnPaintPass(SpaceSpecifier space, bool forward, bool retry)
+		{
+			Orientation orientation = Orientation.Rotate(writingMode, ColumnIndex);
+
+			bool sameDirection = UsesHorizontal ? orientation.EndDirection == parent.WritingMode.EndDirection :
+				orientation.StartDirection == parent.WritingMode.StartDirection;
+
+			// Areas whose rotated orientation is perpendicular to the parent are not adjusted in
+			// this pass.
+			if (orientation.IsVertical ^ parent.WritingMode.IsVertical)
+			{
+				return;
+			}
+			else if (!sameDirection)
+			{
+				// An opposite progression direction is handled by one retry with the direction
+				// flipped and a fresh space; retry false prevents recursing again.
+				if (retry)
+				{
+					OnPaintPass(new SpaceSpecifier(), !forward, false);
+					return;
+				}
+			}
+
+			space = new SpaceSpecifier(space);
+
+			bool conditional = sameDirection ^ forward ? !IsComplete : !HasNoContent;
+			SideKind nearSide = forward ? startSide : endSide;
+			SideKind keepSide = nearSide;
+
+			if (!sameDirection)
+			{
+				// Flips the low bit of the side value to take the opposite side, so a reversed
+				// area keeps the child's space on the side facing away from the near side.
+				keepSide = (SideKind)((byte)(1 ^ (byte)nearSide));
+			}
+
+			BorderSpecification border = offsets.ResolvedLengths[nearSide];
+			Spacing spacing = offsets.ResolvedSpacing[nearSide];
+
+			// Combine takes spacing and border by reference and may rewrite them, so the results
+			// are stored back into offsets immediately after.
+			space.Add += space.Combine(ref spacing, ref border,
+				forward ? startLength : endLength, conditional);
+
+			offsets.ResolvedLengths[nearSide] = border;
+			offsets.ResolvedSpacing[nearSide] = spacing;
+
+			bool canBreak = AcceptsBreak(border, spacing);
+
+			bool ascending = forward ^ !sameDirection;
+
+			bool fitted = conditional;
+
+			for (int i = ascending ? 0 : children.Count - 1;
+				ascending ? i < children.Count : i > -1;
+				i += ascending ? 1 : -1)
+			{
+				AreaBase child = children[i] as AreaBase;
+				if (child != null && child.Behavior.IsInFlow)
+				{
+					child.OnPaintPass(space, ascending);
+
+					if (child.TryFit(space.IsConditional, space.Length, ascending))
+					{
+						space.MergeLengths(new FuzzyNumber[] {
+							child.Borders[startSide].Space,
+							child.Borders[endSide].Space });
+
+						child.IsResolved = true;
+						fitted = true;
+					}
+					else
+					{
+						// At a break point the child's space on the kept side is folded into this
+						// area's near-side border and cleared on the child, so it is counted once.
+						if (canBreak)
+						{
+							borders[nearSide] = Dimension.Create(FuzzyNumber.Combine(
+								child.Borders[keepSide].Space,
+								forward ? startLength : endLength,
+								space.IsConditional));
+							child.Borders[keepSide] = Dimension.None;
+						}
+						else
+						{
+							borders[nearSide] = Dimension.Create(
+								forward ? startLength : endLength);
+						}
+
+						// In ascending order everything before the failing child is dropped: its
+						// start offset becomes the shift subtracted from every in-flow child, the
+						// segment and the end offset.
+						if (ascending)
+						{
+							double shift = child.Position2 -
+								child.Margins[startSide] -
+								child.Borders[startSide].Space.Minimum;
+
+							offsets[endSide] -= shift;
+
+							if (sameDirection)
+							{
+								Position2 += shift;
+							}
+
+							foreach (AlignmentContext item in children)
+							{
+								child = item as AreaBase;
+								if (child != null && child.Behavior.IsInFlow)
+								{
+									child.Position2 -= shift;
+								}
+							}
+
+							if (Segment != null)
+							{
+								Segment.Y -= shift;
+							}
+						}
+						else
+						{
+							double end = child.Position2 +
+								child.Margins[endSide] +
+								child.Borders[endSide].Space.Minimum;
+
+							offsets[endSide] = end - offsets[startSide];
+						}
+
+						fitted = false;
+						break;
+					}
+				}
+			}
+
+			// When all children fit, the outer extent is removed from the leading edge (ascending)
+			// or trailing edge, keeping children in the same coordinate frame as the parent.
+			if (fitted)
+			{
+				double extent = offsets.OuterArea.GetExtent(startSide);
+
+				if (ascending)
+				{
+					foreach (AlignmentContext item in children)
+					{
+						AreaBase nextChild = item as AreaBase;
+						if (nextChild != null && nextChild.Behavior.IsInFlow)
+						{
+							nextChild.Position2 -= extent;
+						}
+					}
+
+					if (Segment != null)
+					{
+						Segment.Y -= extent;
+					}
+
+					offsets[startSide] -= extent;
+				}
+				else
+				{
+					offsets[endSide] -= extent;
+				}
+			}
+
+			if (element.IsBlockLevel)
+			{
+				offsets.Arrange(offsets.OuterArea, this);
+			}
+			else
+			{
+				offsets.ArrangeReversed(offsets.OuterArea, this);
+			}
+		}
+
+		protected virtual void LayoutChildren(AlignmentContext childArea, LayoutState state,
+			LayoutState childState, LayoutItem item, FloatBounds bounds)
+		{
+			LayoutHelper.PlaceSegment(this, childArea, state, item, bounds, children, startSide, endSide, false);
+		}
+
+		public virtual AreaBase Split(AlignmentContext first, AlignmentContext second, int index)
+		{
+			return null;
+		}
+
+		public virtual void Accumulate(LevelTable levels)
+		{
+			// Level 0 first receives the padding-plus-border thickness: padded extent minus outer
+			// extent.
+			levels[0] += new LengthSpec(offsets.PaddedArea.GetExtent(startSide) - offsets.OuterArea.GetExtent(startSide));
+
+			FuzzyNumber pending = FuzzyNumber.None;
+
+			foreach (AlignmentContext item in children)
+			{
+				if (item.Behavior.IsInFlow)
+				{
+					AreaBase child = item as AreaBase;
+
+					// Resolved children contribute no measured content; their start and end spaces
+					// only merge into the pending space carried to the next unresolved child or
+					// the end.
+					if (child.IsResolved)
+					{
+						pending = FuzzyNumber.Combine(false, new FuzzyNumber[] {
+							pending,
+							child.Borders[startSide].Space,
+							child.Borders[endSide].Space });
+					}
+					else
+					{
+						levels[0] += FuzzyNumber.Combine(pending,
+							child.Borders[startSide].Space, false);
+
+						child.Accumulate(levels);
+
+						pending = child.Borders[endSide].Space;
+					}
+				}
+			}
+
+			levels[0] += pending;
+		}
+
+		public virtual double Measure(double available, LevelTable levels, int level)
+		{
+			double position = 0;
+			FuzzyNumber pending = FuzzyNumber.None;
+			double stretch = 0;
+
+			for (int i = 0; i < children.Count; i++)
+			{
+				AreaBase child = children[i] as AreaBase;
+
+				if (child != null && child.Behavior.IsInFlow)
+				{
+					if (child.IsResolved)
+					{
+						pending = FuzzyNumber.Combine(false, new FuzzyNumber[] {
+							child.Borders[startSide].Space,
+							child.Borders[endSide].Space });
+					}
+					else
+					{
+						FuzzyNumber before = FuzzyNumber.Combine(pending,
+							child.Borders[startSide].Space, false);
+
+						// Only level 0 resolves flexible space against the available length; other
+						// levels pass -1, and the trailing space uses 0.
+						position += before.ToDouble(level == 0 ? available : -1);
+
+						if (level == 0)
+						{
+							// Stretch records how far each flexible space grew beyond its minimum
+							// at level 0, so the end or start offset can be widened by that
+							// amount.
+							stretch += before.DistanceFromMinimum(available);
+						}
+
+						child.Position2 = position + child.Margins[startSide] + child.Clear;
+						stretch += child.Measure(available, levels, level);
+						position += child.Margins.GetExtent(startSide);
+						pending = child.Borders[endSide].Space;
+					}
+				}
+			}
+
+			position += pending.ToDouble(level == 0 ? available : 0);
+
+			if (level == 0)
+			{
+				stretch += pending.DistanceFromMinimum(available);
+			}
+
+			// The stretch is added to the end side when writing modes match and to the start side
+			// otherwise, since the area grows toward its progression end.
+			if (writingMode == parent.WritingMode)
+			{
+				offsets[endSide] += stretch;
+			}
+			else
+			{
+				offsets[startSide] += stretch;
+			}
+
+			return stretch;
+		}
+
+		public virtual bool TryFit(bool conditional, FuzzyNumber length, bool forward)
+		{
+			return LayoutHelper.CanPlaceSegment(this, children, conditional, length, forward, startSide, endSide);
+		}
+
+		public virtual bool IsResolved { get { return false; } set { } }
+		public virtual double Position2 { get { return 0; } set { } }
+
+		public AlignmentContext Parent
+		{
+			get
+			{
+				return parent;
+			}
+			set
+			{
+				parent = value;
+			}
+		}
+
+		public virtual IAreaBehavior Behavior { get { return BreakKind.Normal; } }
+
+		public Orientation WritingMode { get { return writingMode; } }
+
+		public virtual bool IsRelative { get { return false; } }
+		public virtual bool IsFixed { get { return false; } }
+
+		public virtual bool UsesHorizontal { get { return true; } }
+
+		public virtual bool HasNoContent { get { return true; } set { } }
+		public virtual bool IsComplete { get { return true; } set { } }
+
+		public BoxEdges Borders { get { return borders; } }
+
+		FlowBox AlignmentContext.Margins { get { return offsets.FinalArea; } }
+		FlowBox AlignmentContext.Origins { get { return offsets.OuterArea; } }
+
+		public Placement Offsets { get { return offsets; } }
+
+		public FoElement Element { get { return element; } }
+
+		public virtual FlowBox Bounds { get { return null; } }
+		public virtual BlockProperties Tracker { get { return tracker; } }
+
+		public virtual ContentCursor Iterate(LayoutState state, ContentCursor cursor)
+		{
+			// Areas without content produce no cursor; callers receive null.
+			if (HasNoContent) return null;
+			ContentCursor position = element.CreateLayoutItem(state, cursor);
+			ContentCursor childPosition = null;
+			if (children.Count > 0)
+			{
+				// Only the first child is iterated; its cursor is attached to this area's cursor,
+				// which must be a ContentIterator or the call throws.
+				childPosition = (children[0] as AlignmentContext).Iterate(state, position);
+				if (position is ContentIterator)
+				{
+					((ContentIterator)position).SetChild(childPosition, (children[0] as AlignmentContext).Element);
+				}
+				else
+				{
+					throw new Exception("Invalid fo position");
+				}
+				return position;
+			}
+			// With no children the cursor is run to exhaustion so that all of its content counts
+			// as consumed.
+			while (position.HasMore())
+			{
+				position.Advance();
+			}
+			return position;
+		}
+
+		protected virtual BreakFlag Begin2(LayoutState state)
+		{
+			// Offsets are first arranged against an empty origin box so the resolved lengths and
+			// spacing used below are available before any position exists.
+			FlowBox origin = FlowBox.Create(writingMode, 0, 0, 0, 0);
+
+			offsets.Arrange(origin, this);
+
+			// The original edge spaces are saved because End and Accumulate later overwrite
+			// borders with collapsed values.
+			startLength = borders[startSide].Space;
+			endLength = borders[endSide].Space;
+
+			BoxSpacing lengths = offsets.ResolvedLengths;
+			SideSet spacings = offsets.ResolvedSpacing;
+
+			bool conditional = (writingMode == parent.WritingMode) ? !HasNoContent : !IsComplete;
+
+			FuzzyNumber startSpace = borders[startSide].Space;
+
+			SpaceSpecifier space = new SpaceSpecifier(state.Current);
+
+			BorderSpecification border = lengths[startSide];
+			Spacing spacing = spacings[startSide];
+
+			Position2 = state.Current.Add + space.Combine(
+				ref spacing, ref border, startSpace, conditional);
+
+			lengths[startSide] = border;
+			spacings[startSide] = spacing;
+
+			// Any non-empty border or spacing, or a writing-mode change, stops space from
+			// collapsing through this edge, so the pending length is consumed into Position2 and
+			// state stays pending.
+			if (!BorderSpecification.IsEmpty(border) || !Spacing.IsZeroWidth(spacing) ||
+				WritingMode != Parent.WritingMode)
+			{
+				state.IsPending = true;
+				Position2 += space.ConsumeLength(-1);
+			}
+			else
+			{
+				state.IsPending = false;
+			}
+
+			state.Leading[startSide] = 0;
+
+			// Children measure from this area's start, so the current advance resets to zero while
+			// the pending conditional length is kept.
+			space.Add = 0;
+			state.Current = space;
+
+			state.Initial = new SpaceSpecifier(state.Initial);
+			state.Initial.Add += Position2 - state.Initial.Combine(
+				spacings[startSide], lengths[startSide], startSpace, conditional);
+
+			state.Working = new SpaceSpecifier(state.Working);
+
+			state.Working.Add += Position2 - state.Working.Combine(spacings[startSide], lengths[startSide],
+				startSpace, true);
+
+			// Example: with Initial.Add 100 and a minimum pending length 12, floats may extend 88.
+			state.Floats.CurrentItem.MaximumLength = state.Initial.Add -
+				state.Initial.Length.Minimum;
+
+			if (state.Floats.CurrentItem.Destination == null)
+			{
+				state.Floats.CurrentItem.Destination = this;
+			}
+
+			state.Final = new SpaceSpecifier(state.Final);
+			state.Final.Add += Position2 + state.Final.Combine(spacings[endSide], lengths[endSide],
+				borders[endSide].Space, true);
+
+			FlowBox leading = state.Leading.Clone(writingMode, -ColumnIndex);
+
+			// For an area rotated against its parent, Initial and Working take the Final specifier
+			// and Final takes the old Working, since progression runs from the opposite edge.
+			if (Orientation.Rotate(writingMode, ColumnIndex) != parent.WritingMode)
+			{
+				leading = leading.Clone(writingMode, 0);
+
+				SpaceSpecifier working = state.Working;
+
+				state.Initial = state.Working = state.Final;
+				state.Final = working;
+
+				state.Current = new SpaceSpecifier(state.Final);
+				state.Current.Add = 0;
+			}
+
+			if (element.IsBlockLevel)
+			{
+				offsets.Arrange(leading, this);
+			}
+			else
+			{
+				offsets.ArrangeReversed(leading, this);
+			}
+
+			return null;
+		}
+
+		public virtual BreakFlag Format(LayoutState state, ContentCursor cursor)
+		{
+			// Content counts as present only once the cursor has advanced; Begin2 relies on this
+			// to choose conditionality.
+			HasNoContent = !cursor.HasAdvanced();
+			BreakFlag result;
+
+			if ((result = Begin2(state)) != null)
+			{
+				return result;
+			}
+
+			// Keep-together is applied before any child is formatted, so the whole run carries the
+			// constraint.
+			tracker.ApplyKeepTogether(ref state.Run);
+
+			bool placed = false;
+			LayoutItem item = null;
+
+			if (cursor.HasMore())
+			{
+				while (cursor.HasMore())
+				{
+					ContentCursor next = cursor.Next(state);
+					AlignmentContext childArea = next.ResolvePosition(this, state);
+
+					// Positions that resolve to no area are skipped, and the cursor still advances
+					// so the loop ends.
+					if (childArea == null)
+					{
+						cursor.Advance();
+						continue;
+					}
+
+					LayoutState childState = state.Clone();
+
+					item = state.Floats.CurrentItem;
+
+					FloatBounds bounds = state.Floats.CurrentItem.Constraint;
+
+					result = childArea.Format(childState, next);
+
+					if (result.Enabled)
+					{
+						LayoutChildren(childArea, state, childState, item, bounds);
+						placed = true;
+					}
+
+					// A clearing result stops formatting further children in this pass.
+					if (result.IsClearing == true)
+					{
+						break;
+					}
+				}
+			}
+			else
+			{
+				cursor.Advance();
+			}
+
+			End(state);
+
+			if (!cursor.HasMore())
+			{
+				IsComplete = true;
+			}
+
+			if (result == null)
+			{
+				result = BreakFlag.Create(true, FormatResultType.Complete);
+			}
+
+			result.Enabled = true;
+
+			// If no child was placed, the area itself is registered as a float entry for the
+			// current run.
+			if (!placed)
+			{
+				state.Floats.Add(state.Run, this, null);
+			}
+
+			LayoutHelper.AddEndChildren(state, this);
+
+			return result;
+		}
+
+
+		protected virtual void End(LayoutState state)
+		{
+			Orientation orientation = Orientation.Rotate(writingMode, ColumnIndex);
+
+			// With no end border or spacing (and not relatively positioned), trailing space
+			// collapses into this area's border and is removed from the last unresolved child so
+			// it is not counted twice.
+			if (BorderSpecification.IsEmpty(offsets.Lengths[endSide]) &&
+				Spacing.IsZeroWidth(offsets.Spacing[endSide]) &&
+				!IsRelative)
+			{
+				if (orientation == parent.WritingMode)
+				{
+					state.Current.Length = FuzzyNumber.Combine(state.Current.Length,
+							borders[endSide].Space, false);
+
+					borders[endSide] = Dimension.Create(state.Current.Length);
+				}
+				else
+				{
+					state.Current.Length = FuzzyNumber.Combine(state.Current.Length,
+						borders[startSide].Space, false);
+
+					borders[startSide] = Dimension.Create(state.Current.Length);
+				}
+
+				if (children != null)
+				{
+					for (int i = children.Count - 1; i > -1; i--)
+					{
+						AreaBase child = children[i] as AreaBase;
+						if (child != null && !child.IsResolved)
+						{
+							child.Borders[endSide] = Dimension.None;
+							break;
+						}
+					}
+				}
+
+				state.Current.Length = FuzzyNumber.None;
+			}
+			else
+			{
+				// Otherwise the pending length cannot pass the edge and its minimum is committed
+				// to the advance.
+				state.Current.Add += state.Current.Length.Minimum;
+			}
+
+			if (orientation == parent.WritingMode)
+			{
+				offsets[startSide] = 0;
+				offsets[endSide] = state.Current.Add;
+			}
+			else
+			{
+				offsets[endSide] = 0;
+				offsets[startSide] = state.Current.Add;
+			}
+
+			if (element.IsBlockLevel)
+			{
+				offsets.Arrange(offsets.OuterArea, this);
+			}
+			else
+			{
+				offsets.ArrangeReversed(offsets.OuterArea, this);
+			}
+		}
+
+		public virtual bool CanFit(LayoutState state, bool force)
+		{
+			return LayoutHelper.RegisterIndexEntries(this, state, force);
+		}
+
+
+		public virtual bool Width(LayoutState state, ContentCursor cursor, bool retry)
+		{
+			return false;
+		}
+
+
+		public virtual void Process(AreaRenderer renderer, Point2D origin)
+		{
+			LayoutHelper.ApplyPositionOffset(ref origin, element, this);
+			// Drawing position moves along the parent's end direction by this area's offset from
+			// the parent origin on the start side.
+			Point2D position = origin + (Position2 - parent.Origins[startSide]) * parent.WritingMode[endSide];
+			renderer.RenderArea(this, position);
+		}
+
+
+		public virtual void RenderText(BackgroundPainter painter, Point2D origin)
+		{
+			painter.PaintBackground(origin, offsets.BorderArea, element);
+		}
+
+
+		public virtual void RenderBlock(BorderRenderer renderer, Point2D origin)
+		{
+			renderer.DrawCellBorder(origin, offsets.BorderArea, offsets.PaddedArea, offsets.Lengths);
+		}
+
+		public virtual System.Collections.ICollection ChildItems
+		{
+			get
+			{
+				return children;
+			}
+		}
+
+		public virtual double FontSizeValue
+		{
+			get
+			{
+				return element.ComputeFontSize(tracker.Configuration.Font.FontSize);
+			}
+		}
+
+		public virtual IFont Extent
+		{
+			get
+			{
+				return element.Font2;
+			}
+		}
+
+		public virtual int ColumnIndex { get { return 0; } }
+		public virtual Offset Segment { get { return null; } }
+
+		FlowBox AlignmentContext.ToParentRect(FlowBox rect)
+		{
+			double shift = Position2 - parent.Origins[startSide];
+
+			rect = rect.Clone();
+			rect[startSide] += shift;
+			rect[endSide] -= shift;
+
+			if (IsRelative)
+			{
+				rect = rect.Clone(writingMode, -ColumnIndex);
+			}
+
+			return rect;
+		}
+
+		FlowBox AlignmentContext.ToLocalRect(FlowBox rect)
+		{
+			if (IsRelative)
+			{
+				rect = rect.Clone(parent.WritingMode, ColumnIndex);
+			}
+
+			// Parent origins may be null here, in which case the shift is measured from zero.
+			double shift = Position2 - (parent.Origins == null ? 0 : parent.Origins[startSide]);
+			rect[startSide] -= shift;
+			rect[endSide] += shift;
+
+			return rect;
+		}
+	}
+}

@@ -1,0 +1,79 @@
+using Dalronia.Xml.FO.Formatting.Elements;
+using Dalronia.Xml.FO.Core.PageMasters;
+using Dalronia.Xml.FO.Flow.Iterators;
+
+namespace Dalronia.Xml.FO.IndexRanges
+{
+	class PositionNodes :
+		FlowContainer
+	{
+		public PositionNodes(
+			Area parent,
+			Dalronia.Xml.FO.Formatting.Elements.FoElement element,
+			Dalronia.Xml.FO.Core.PageMasters.FoDocumentRenderer renderer) :
+			base(parent, element, renderer)
+		{
+		}
+
+		public override AreaKindType Kind { get { return AreaKind.PositionNodes; } }
+		public override IAreaBehavior Role { get { return BreakKind.Medium; } }
+
+		protected override FlowContainer Clone()
+		{
+			return new PositionNodes(ParentArea, SourceElement, Owner.DocumentRenderer);
+		}
+
+		#region Position
+		public override AreaIterator Layout(FormatState state, AreaIterator parent)
+		{
+			// An area without content yields no position, and callers get null.
+			if (HasNoContent)
+				return null;
+
+			AreaIterator position = new Position(SourceElement);
+			// Content without any children throws.
+			if (Children.Count > 0)
+			{
+				// Only the first child is laid out, with this position passed as its parent
+				// iterator.
+				AreaIterator child = (Children[0] as Area).Layout(state, position);
+				if (position is ContentIterator)
+					((ContentIterator)position).SetChild(child, (Children[0] as Area).Element);
+				else
+					throw new System.Exception("Invalid fo position");
+
+				return position;
+			}
+			else
+				throw new System.Exception("Not first area doesn't contains kids");
+		}
+
+		public class Position : ContentIterator
+		{
+			public Position(Dalronia.Xml.FO.Formatting.Elements.FoElement element) : base(element)
+			{
+			}
+
+			public override Area ResolvePosition(Area parent, FormatState state)
+			{
+				return new PositionNodes(
+					parent,
+					ContentElement,
+					state.DocumentRenderer);
+			}
+
+			public override AreaIterator Clone(AreaIterator parent)
+			{
+				PositionNodes.Position position = new Position(ContentElement);
+				position.Position3 = this.Position3;
+				// The child iterator is cloned with the copy as its parent, so the copied child
+				// chain hangs under the copy rather than the original.
+				if (this.ChildIterator != null)
+					position.ChildIterator = this.ChildIterator.Clone(position);
+
+				return position;
+			}
+		}
+		#endregion
+	}
+}

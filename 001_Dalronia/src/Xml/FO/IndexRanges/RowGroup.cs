@@ -1,0 +1,123 @@
+namespace Dalronia.Xml.FO.IndexRanges
+{
+    using Dalronia.Xml.FO.Borders;
+    using Dalronia.Xml.FO.Core.PageMasters;
+    using Dalronia.Xml.FO.Flow.Iterators;
+    using Dalronia.Xml.FO.Formatting;
+    using Dalronia.Xml.FO.Formatting.Elements;
+    using System;
+    using System.Collections;
+
+    internal class RowGroup : FlowContainer
+    {
+        protected RowGroup(FoElement element, FoDocumentRenderer renderer, Area parent) : base(element, renderer, parent)
+        {
+        }
+
+        public RowGroup(Area parent, FoElement element, FoDocumentRenderer renderer) : base(parent, element, renderer)
+        {
+        }
+
+        public void Add(Row row)
+        {
+            Items.Add(row);
+            // Each added row grows the group's after edge by the row's final cross extent, so the
+            // running height is the sum over rows. Init replaces the placement and discards this
+            // total, so call it before adding rows.
+            placement.AfterEdge += row.CurrentPlacement.FinalArea.CrossExtent;
+        }
+
+        public void Init(double start, double end)
+        {
+            FlowBox box = FlowBox.Create(WritingMode, 0.0, 0.0, start, end);
+            placement = Placement.CreateEmpty();
+            placement.Arrange(box, this);
+        }
+
+        public override ISplittable Split(Area first, Area second, int index)
+        {
+            return base.Split(first, second, index);
+        }
+
+        protected override void CreatePlacement()
+        {
+            BoxSpacing spacing = BoxSpacing.Create(this, this.Element, false);
+            this.placement = Placement.Create(this, this.Element, spacing, SideSet.None);
+        }
+
+        public void SizeToRowExtent()
+        {
+            double extent = 0.0;
+            // Items[0] requires at least one row; on an empty group ArrayList throws before any
+            // sizing happens. The inline start and end come from the first row's border area
+            // alone.
+            Row firstRow = this.Items[0] as Row;
+            foreach (Row row in this.Items)
+            {
+                extent += row.CurrentPlacement.OuterArea.CrossExtent;
+            }
+            FlowBox box = FlowBox.Create(this.WritingMode, 0.0, extent, firstRow.CurrentPlacement.BorderArea.Start, firstRow.CurrentPlacement.BorderArea.End);
+            this.placement = Placement.CreateEmpty();
+            this.placement.Arrange(box, this);
+        }
+
+        public ArrayList Rows
+        {
+            get
+            {
+                // This is the group's own list, not a copy, so changes through it affect the
+                // group.
+                return this.Items;
+            }
+        }
+
+        public void SizeToRowSpan(double width)
+        {
+            double extent = 0.0;
+            // Unlike SizeToRowExtent, this sums padded areas and spans 0 to width, so an empty
+            // group yields zero extent.
+            foreach (Row row in this.Items)
+            {
+                extent += row.CurrentPlacement.PaddedArea.CrossExtent;
+            }
+            FlowBox box = FlowBox.Create(this.WritingMode, 0.0, extent, 0.0, width);
+            this.placement = Placement.CreateEmpty();
+            this.placement.Arrange(box, this);
+        }
+
+        protected override FlowContainer Clone()
+        {
+            // Only ColumnSpan is copied; the copy starts with no rows.
+            RowGroup copy = new RowGroup(this.Element, this.Context.Renderer, this.Parent);
+            copy.ColumnSpan = this.ColumnSpan;
+            return copy;
+        }
+
+        public RowGroup CloneWithParent(Area parent)
+        {
+            RowGroup copy = new RowGroup(parent, this.Element, this.Context.Renderer);
+            copy.ColumnSpan = this.ColumnSpan;
+            return copy;
+        }
+
+        public override AreaKindType Kind
+        {
+            get
+            {
+                return AreaClasses.AnyArea;
+            }
+        }
+
+        public override BreakFlag Format(FormatState state, AreaIterator iterator)
+        {
+            return BreakFlag.Create(true, FormatResultType.Complete);
+        }
+
+        protected override BreakFlag Begin2(FormatState state)
+        {
+            return null;
+        }
+
+        public int ColumnSpan;
+    }
+}

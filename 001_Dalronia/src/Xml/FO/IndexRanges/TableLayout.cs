@@ -1,0 +1,4333 @@
+namespace Dalronia.Xml.FO.IndexRanges
+{
+
+using System;
+using System.Collections;
+using Dalronia.Core;
+using Dalronia.Drawing.Fonts;
+using Dalronia.Xml.FO.Attributes;
+using Dalronia.Xml.FO.Borders;
+using Dalronia.Xml.FO.Core.Formatting.Backgrounds;
+using Dalronia.Xml.FO.Core.PageMasters;
+using Dalronia.Xml.FO.Flow.Iterators;
+using Dalronia.Xml.FO.Formatting;
+using Dalronia.Xml.FO.Formatting.Elements;
+using Dalronia.Xml.FO.Layout.Markers;
+
+	//Table F/O area
+	internal class TableLayout : BlockBase, ISplittable, IArea
+	{
+		private IArea parent;
+		protected Orientation writingMode;
+		protected BoxEdges borderSpecs;
+		protected Placement areaLayout;
+		protected FlowBox outerSpan;
+		private FoElement element;
+		protected BlockProperties TableBox;
+		private RowCollection _rows;
+		private double blockOffset;
+		private bool isContinuation;
+		private bool isComplete;
+		private bool isResolved;
+		private FuzzyNumber beforeSpace;
+		private FuzzyNumber afterSpace;
+		private LengthAttribute columnWidthsValue;
+		protected TableGrid grid;
+		private FlowBox savedLeading;
+		public int currentColumn;
+		public int lastColumn;
+		public IArea lastRowGroup;
+		private double headerExtent;
+		private double footerExtent;
+		private bool omitHeaderAtBreak;
+		private bool omitFooterAtBreak;
+		private RowGroup headerGroup;
+		private RowGroup footerGroup;
+		private double contentStart;
+		private double contentWidth;
+		protected double halfSpacing;
+		protected double fullSpacing;
+		private ItemList tableMarkers;
+		private int markerStart;
+		public InlineArea lastCell;
+		private double contentExtent;
+		private double columnUnitValue = double.NaN;
+		private bool lastCanFit = true;
+
+		protected TableLayout(FoElement node, FoDocumentRenderer renderer,
+			IArea parent)
+		{
+			this.parent = parent;
+			element = node;
+			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.WritingMode);
+			TableBox = new BlockProperties(this, renderer);
+		}
+
+		//Constructor for the top level Area
+		public TableLayout(IArea parent, FoElement node, FoDocumentRenderer renderer)
+		{
+			this.parent = parent;
+			element = node;
+			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.WritingMode);
+			TableBox = new BlockProperties(this, renderer);
+			isComplete = false;
+
+			borderSpecs = new BoxEdges((IArea)this, node);
+
+			beforeSpace = borderSpecs.BeforeEdge.Space;
+			afterSpace = borderSpecs.AfterEdge.Space;
+
+			BoxSpacing borderPaddingRect = CreateOuterArea();
+			areaLayout = Placement.Create((IArea)this, node, borderPaddingRect, SideSet.None, true);
+
+			_rows = new RowCollection();
+
+			outerSpan = FlowBox.Create(writingMode, 0d, double.NaN, 0d, double.NaN);
+		}
+
+		protected virtual BoxSpacing CreateOuterArea()
+		{
+			return BoxSpacing.Create((IArea)this, true, (byte)TableBox.BorderCollapse);
+		}
+
+		protected virtual void ResetLayout()
+		{
+		}
+
+		public FoElement Element3
+		{
+			get
+			{
+				return element;
+			}
+		}
+
+		public BlockProperties CellStyle
+		{
+			get
+			{
+				return TableBox;
+			}
+		}
+
+		public virtual double Clear
+		{
+			get
+			{
+				return 0d;
+			}
+			set
+			{
+			}
+		}
+
+		public RowCollection Rows2
+		{
+			get
+			{
+				return _rows;
+			}
+		}
+
+		public LengthAttribute columnWidths
+		{
+			get
+			{
+				return columnWidthsValue;
+			}
+			set
+			{
+				columnWidthsValue = value;
+			}
+		}
+
+		public double columnUnit
+		{
+			get
+			{
+				return columnUnitValue;
+			}
+			set
+			{
+				columnUnitValue = value;
+			}
+		}
+
+		public TableGrid Grid
+		{
+			get
+			{
+				return grid;
+			}
+			set
+			{
+				grid = value;
+			}
+		}
+
+		/**
+		 * @return  <code>IDictionary</code> with table cells.
+		 */
+		protected IDictionary BuildSpanTable()
+		{
+			var hashtable = new Hashtable();
+			for (var spanCtr = 0; spanCtr < grid.ColumnCountValue; spanCtr++)
+			{
+				var hashtable2 = new Hashtable();
+				hashtable[spanCtr] = hashtable2;
+				for (var i = 0; i < grid.RowCount; i++)
+				{
+					TableGrid.GridCell eq = grid.Rows3[i][spanCtr];
+					if (eq != null && eq.IsFirstRow)
+					{
+						int colNumber =
+							spanCtr - eq.ColumnSpanValue + 1;
+						var arrayList = hashtable2[colNumber]
+							as ArrayList;
+						if (arrayList == null)
+						{
+							arrayList = new ArrayList();
+							hashtable2[colNumber] = arrayList;
+						}
+
+						arrayList.Add(eq);
+					}
+				}
+
+			}
+			return hashtable;
+		}
+
+		protected BreakFlag FormatBlock(LayoutState context)
+		{
+			FlowBox outer = FlowBox.Create(writingMode, 0d, 0d, 0d, 0d);
+			ResetLayout();
+			areaLayout.Arrange(outer, this);
+
+			BoxSpacing cn = areaLayout.ResolvedLengths;
+			SideSet br = areaLayout.ResolvedSpacing;
+			FlowBox eo = context.Leading.Clone();
+
+			FuzzyNumber bt;
+			SpaceSpecifier mi;
+			BorderSpecification np;
+			Spacing pm;
+			FlowBox unbounded;
+
+			var cond = borderSpecs.Start.Type;
+
+			if (cond == Dimension.DimensionType.Indent)
+			{
+				context.Leading.Start = context.Trailing.Start - borderSpecs.Start.Length;
+				eo.Start = context.Leading.Start + br.Start.Width +
+				cn.Start.Length;
+			}
+			else
+			{
+				bt = borderSpecs.Start.Space;
+				eo.Start -= bt.Minimum;
+				context.Leading.Start -= bt.Minimum + br.Start.Width + cn.Start.Length;
+			}
+			var cond1 = borderSpecs.End.Type;
+
+			if (cond1 == Dimension.DimensionType.Indent)
+			{
+				context.Leading.End = context.Trailing.End - borderSpecs.End.Length;
+				eo.End = context.Leading.End + br.End.Width +
+				cn.End.Length;
+			}
+			else
+			{
+				bt = borderSpecs.End.Space;
+				eo.End -= bt.Minimum;
+				context.Leading.End -= bt.Minimum + br.End.Width +
+				cn.End.Length;
+			}
+
+			bt = borderSpecs.BeforeEdge.Space;
+			mi = new SpaceSpecifier(context.Current);
+			np = cn.Before;
+			pm = br.BlockBefore;
+			blockOffset = context.Current.Add + mi.Combine(ref pm, ref np, bt, !isContinuation);
+			blockOffset += mi.ConsumeLength(-1d);
+			cn.Before = np;
+			br.BlockBefore = pm;
+			if (!BorderSpecification.IsEmpty(np) ||
+				!Spacing.IsZeroWidth(pm) || context.IsPending)
+			{
+				context.IsPending = true;
+				blockOffset += mi.ConsumeLength(-1d);
+			}
+			else
+			{
+				context.IsPending = false;
+			}
+
+			context.Leading.CrossStart -= blockOffset;
+			mi.Add = 0d;
+			context.Current = mi;
+			context.Initial = new SpaceSpecifier(context.Initial);
+			context.Initial.Add += blockOffset - context.Initial.Combine(br.BlockBefore,
+			cn.Before, bt, !isContinuation);
+
+			context.Working = new SpaceSpecifier(context.Working);
+			context.Working.Add += blockOffset - context.Working.Combine(br.BlockBefore,
+			cn.Before, bt, true);
+
+			context.Floats.Last.MaximumLength = context.Initial.Add - context.Initial.Range.Minimum;
+			if (context.Floats.Last.Destination == null)
+			{
+				context.Floats.Last.Destination = this;
+			}
+			LayoutHelper.AddStartChildren(context, this);
+
+			context.Final = new SpaceSpecifier(context.Final);
+			context.Final.Add += blockOffset + context.Final.Combine(br.BlockAfter,
+			cn.After, borderSpecs.AfterEdge.Space, true);
+
+			outerSpan = eo;
+			if ((object)writingMode != (object)parent.WritingMode)
+			{
+				savedLeading = context.Leading;
+				context.Leading = context.Leading.Clone(writingMode);
+			}
+			unbounded = context.Leading.Clone();
+			unbounded.CrossEnd = double.NaN;
+			areaLayout.Arrange(unbounded, this);
+			return null;
+		}
+
+		IArea IArea.Parent
+		{
+			get
+			{
+				return parent;
+			}
+			set
+			{
+				parent = value;
+			}
+		}
+
+		public virtual IAreaBehavior BreakBefore
+		{
+			get
+			{
+				return BreakKind.Normal;
+			}
+		}
+
+		public virtual AreaKind BreakAfter
+		{
+			get
+			{
+				return AreaClasses.Table;
+			}
+		}
+
+		/**
+		 * @return the directionality of this table.
+		 */
+		public Orientation ContainerBox
+		{
+			get
+			{
+				return writingMode;
+			}
+		}
+
+		bool IArea.IsRelative
+		{
+			get
+			{
+				return false;
+			}
+		}
+
+		bool IArea.IsFixed
+		{
+			get
+			{
+				return false;
+			}
+		}
+
+		bool IArea.UsesHorizontal
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		bool IArea.HasNoContent
+		{
+			get
+			{
+				return isContinuation;
+			}
+		}
+
+		bool IArea.IsComplete
+		{
+			get
+			{
+				return isComplete;
+			}
+		}
+
+		BoxEdges IArea.Borders
+		{
+			get
+			{
+				return borderSpecs;
+			}
+		}
+
+		FlowBox IArea.InnerArea
+		{
+			get
+			{
+				return areaLayout.FinalArea;
+			}
+		}
+
+		public FlowBox AreaSpan
+		{
+			get { return areaLayout.OuterArea; }
+			set
+			{
+				areaLayout.Arrange(value, this);
+			}
+		}
+
+		FlowBox IArea.Bounds
+		{
+			get
+			{
+				return outerSpan;
+			}
+		}
+
+		BlockProperties IArea.Tracker
+		{
+			get
+			{
+				return TableBox;
+			}
+		}
+
+		ContentCursor IArea.Iterate(LayoutState context, ContentCursor parentCursor)
+		{
+			if (isContinuation)
+				return null;
+
+			SequenceIterator iterator = new SequenceIterator(element);
+			iterator.Sequence = grid;
+			iterator.Slots = new ArrayList();
+			var group = _rows.Groups[0] as RowGroup;
+			iterator.Phase = group.GroupIndex;
+			var row = group.Rows[0] as Row;
+			iterator.SequenceStep = row.RowIndex;
+			(row.ChildItems as ArrayList).Sort(new CellOrderComparer());
+			var offset = 0;
+			for(int j = 0; j < grid.ColumnCountValue; j++)
+			{
+				if (grid.Rows3[row.RowIndex][j] == null)
+				{
+					iterator.Slots.Add(null);
+					offset++;
+				}
+				else if (j < row.ChildItems.Count + offset)
+				{
+					var cell = row.Cells[j - offset] as InlineArea;
+
+					if (cell != null)
+					{
+						var cursor = cell.Iterate(context, iterator);
+						iterator.Slots.Add(cursor);
+						for(int k = 1; k < cell.Owner.ColumnSpanValue; k++)
+						{
+							iterator.Slots.Add(null);
+						}
+					}
+					else
+					{
+						iterator.Slots.Add(null);
+					}
+				}
+			}
+			return iterator;
+		}
+
+		protected virtual double CellStartOffset(TableGrid.GridCell cell)
+		{
+			return halfSpacing;
+		}
+
+		protected virtual double CellEndOffset(TableGrid.GridCell cell)
+		{
+			return halfSpacing;
+		}
+
+		protected virtual double ColumnOffset(int row)
+		{
+			return fullSpacing;
+		}
+
+		protected virtual double ColumnExtent(int row)
+		{
+			return fullSpacing * 2d;
+		}
+
+		public double HalfSpacing
+		{
+			get
+			{
+				return fullSpacing;
+			}
+		}
+
+		public double FullSpacing
+		{
+			get
+			{
+				return halfSpacing;
+			}
+		}
+
+		private void FormatHeaderOrFooter(LayoutState context, SequenceIterator iterator, bool isHeader,
+			bool repeatMarkers, ItemList defaultMarkers, ItemList pageMarkers,
+			ItemList columnMarkers)
+		{
+			if ((isHeader && grid.HeaderRowIndex > -1) ||
+				(!isHeader && grid.FooterRowIndex > -1))
+			{
+				int i = isHeader ? 0 : grid.FooterRowIndex;
+				int j = isHeader ? 0 : grid.RowGroupList.Count - 1;
+
+				var trgrp = (grid.RowGroupList[j] as TableGrid.GridRowGroup).Owner.CloneWithParent(this);
+				trgrp.GroupIndex = j;
+				trgrp.Init(contentStart, contentWidth);
+				Row fx = grid.Rows3[i].Owner.CloneWithParent(trgrp);
+				fx.RowIndex = i;
+				double offset = 0d;
+				var oldSlotCursor = iterator.SlotCursor;
+				var oldSequenceStep = iterator.SequenceStep;
+				var oldPhase = iterator.Phase;
+				ArrayList al = iterator.ReplaceSlots(isHeader);
+
+				iterator.SequenceStep = i;
+				iterator.Phase = j;
+				iterator.SlotCursor = -1;
+				iterator.ClonesTemplates = repeatMarkers;
+				iterator.DefaultTableMarkers = defaultMarkers;
+				iterator.PageTableMarkers = pageMarkers;
+				iterator.ColumnTableMarkers = columnMarkers;
+
+				var front = false;
+				var lastRow = isHeader ? grid.HeaderRowIndex : (grid.RowCount - 1);
+
+				while (iterator.HasMoreContent(isHeader))
+				{
+					var gn = iterator.Next(context);
+					var cell = iterator.CurrentEntry;
+					i = iterator.SequenceStep;
+					if (cell != null)
+					{
+						if (!cell.IsOrigin)
+						{
+							//spancell or old cell
+							InlineArea tn = cell.parentCell;
+							if (cell.HasContentFlag)
+							{
+								fx.AddCell(tn, cell.IsTrailing);
+							}
+						}
+						else
+						{
+							InlineArea tn1 = cell.Owner.CloneWithParent(fx);
+							cell.ColumnIndex = iterator.SlotCursor - 1;
+							tn1.Owner = cell;
+							for (int k = 1; k < cell.RowSpanValue &&
+									(i + k) < grid.RowCount; k++)
+							{
+								grid.Rows3[i + k][iterator.SlotCursor - 1].parentCell = tn1;
+							}
+
+							double d5 = grid.columnPositions[iterator.SlotCursor - 1];
+							double d6 = grid.columnPositions[iterator.SlotCursor +
+							cell.ColumnSpanValue - 1];
+
+							LayoutState cellContext = context.Clone();
+							double startOffset = CellStartOffset(cell);
+							double offsets = startOffset + CellEndOffset(cell);
+							cellContext.Leading.Start -= d5 + startOffset;
+							cellContext.Leading.End = d6 - cellContext.Leading.Start - d5 - offsets;
+							cellContext.Leading.CrossStart -= offset;
+
+							cellContext.Initial = new SpaceSpecifier(context.Initial);
+							cellContext.Initial.Add -= cellContext.Initial.ConsumeLength(-1d) - offset;
+
+							cellContext.Working = new SpaceSpecifier(context.Working);
+							cellContext.Working.Add -= cellContext.Working.ConsumeLength(-1d) - offset;
+
+							cellContext.Final = new SpaceSpecifier(context.Final);
+							cellContext.Final.Add += cellContext.Final.ConsumeLength(-1d) + offset;
+
+							cellContext.Current = new SpaceSpecifier(ColumnOffset(currentColumn), !front ?
+							context.Current.IsConditional : false, FuzzyNumber.None);
+							cellContext.Floats = new BreakChain.ConstrainedChain(double.NaN, this);
+							cellContext.Floats.Add(context.Run, null, tn1);
+
+							tn1.CreateInnerArea(cell.BoxSpan.Clone());
+
+							BreakFlag rowBreak = tn1.Format(cellContext, gn);
+							if (rowBreak.Enabled)
+							{
+								fx.Add(tn1);
+							}
+						}
+						if (iterator.IsExhausted)
+						{
+							offset += fx.Complete(contentStart, contentWidth);
+							fx.Offsets.OuterArea.CrossEnd += ColumnExtent(currentColumn);
+							trgrp.Add(fx);
+							front = true;
+							offset += ColumnExtent(currentColumn);
+							if (iterator.SequenceStep + 1 <= lastRow)
+							{
+								fx = grid.Rows3[iterator.SequenceStep + 1].Owner.CloneWithParent(trgrp);
+								fx.RowIndex = iterator.SequenceStep + 1;
+								fx.Position2 = offset - trgrp.Position2;
+							}
+						}
+					}
+				}
+				trgrp.Complete();
+				if (isHeader)
+				{
+					headerGroup = trgrp;
+				}
+				else
+				{
+					footerGroup = trgrp;
+				}
+
+				iterator.SlotCursor = oldSlotCursor;
+				iterator.SequenceStep = oldSequenceStep;
+				iterator.Phase = oldPhase;
+				iterator.Slots = al;
+				iterator.ClonesTemplates = false;
+				iterator.DefaultTableMarkers = null;
+				iterator.PageTableMarkers = null;
+				iterator.ColumnTableMarkers = null;
+			}
+		}
+
+		public virtual BreakFlag Format(LayoutState context,
+			ContentCursor areaIterator)
+		{
+			var tf3 = areaIterator as SequenceIterator;
+			if (tf3 == null)
+			{
+				return null;
+			}
+
+			isContinuation = !tf3.HasPendingChildren();
+			if (!isContinuation)
+			{
+				grid.OnSplit(tf3.SequenceStep);
+			}
+
+			BreakFlag breaks;
+			if ((breaks = FormatBlock(context)) != null)
+			{
+				return breaks;
+			}
+
+			markerStart = context.Floats.Items.Count;
+			ComputeHalfSpacing();
+			grid.ComputeColumnWidths(context, LayoutPhase.Formatting);
+			if (!CellStyle.BlockProgressionDimension.IsUndefined)
+			{
+				context.Run.Column = 2f;
+			}
+			TableBox.ApplyKeepTogether(ref context.Run);
+
+			contentStart = areaLayout.BorderArea.Start;
+			contentWidth = grid.columnPositions[grid.ColumnCountValue] -
+			areaLayout.BorderArea.Start;
+
+			LayoutState context1 = context.Clone();
+			context1.Initial = context1.Working = context1.Final =
+			new SpaceSpecifier(0d, false, FuzzyNumber.None);
+			context1.Current = new SpaceSpecifier(0d, false, FuzzyNumber.None);
+			context1.Floats = new BreakChain.MultiWidthChain(double.NaN);
+
+			omitHeaderAtBreak = element[XslFoSchema.TableOmitHeaderAtBreakAttribute].Type == 1;
+			omitFooterAtBreak = element[XslFoSchema.TableOmitFooterAtBreakAttribute].Type == 1;
+			context1.Run.Column = 2f;
+			CellStyle.ApplyKeepTogether(ref context1.Run);
+
+			ItemList stackStart = null;
+			ItemList stackEnd = null;
+			ItemList stackBefore = null;
+
+			if (grid.HeaderRowIndex > -1)
+			{
+				if (isContinuation || !omitHeaderAtBreak)
+				{
+					FormatHeaderOrFooter(context1, tf3, true, false, stackStart,
+					stackEnd, stackBefore);
+				}
+			}
+
+			if (grid.FooterRowIndex < grid.RowCount)
+			{
+				var n = (grid.RowGroupList[grid.RowGroupList.Count - 1]
+					     as TableGrid.GridRowGroup).Element.Get(XslFoSchema.HasRetrieveTableMarkersAttribute);
+				var flag = n != null ? (bool)n : false;
+
+				if (flag && stackStart == null)
+				{
+					stackStart = new ItemList();
+					stackEnd = new ItemList();
+					stackEnd.AddRange(context1.State.SequenceMarkers, false);
+					stackEnd.AddRange(context1.State.ColumnTableMarkers, false);
+					stackBefore = new ItemList();
+					stackBefore.AddRange(context1.State.ColumnTableMarkers, false);
+				}
+				FormatHeaderOrFooter(context1, tf3, false, flag, stackStart, stackEnd,
+					stackBefore);
+			}
+			if (headerGroup != null) {
+				headerExtent = headerGroup.Offsets.FinalArea.CrossExtent;
+			}
+			if(footerGroup != null)
+			{
+				footerExtent = footerGroup.Offsets.FinalArea.CrossExtent;
+			}
+
+			if(isContinuation || !omitHeaderAtBreak)
+			{
+				context.Initial.Add -= headerExtent + context.Initial.ConsumeLength(-1d);
+				context.Current.Add += headerExtent + context.Current.ConsumeLength(-1d);
+			}
+
+			if(!omitHeaderAtBreak)
+			{
+				context.Working.Add -= headerExtent + context.Working.ConsumeLength(-1d);
+			}
+
+			if(!omitFooterAtBreak)
+			{
+				context.Final.Add += footerExtent + context.Final.ConsumeLength(-1d);
+			}
+
+			double offset = 0d;
+
+			if(isContinuation || !omitHeaderAtBreak)
+			{
+				offset += headerExtent;
+				contentExtent = headerExtent;
+			}
+
+			TableGrid.GridRowGroup gridGroup = null;
+			RowGroup trgrp = null;
+			Row trgrp1 = null;
+			var span = tf3.Phase;
+
+			if(span == -1)
+			{
+				span = grid.HeaderRowIndex > -1 ? 1 : 0;
+			}
+			currentColumn = tf3.SequenceStep;
+			if(tf3.SlotCursor == grid.ColumnCountValue)
+			{
+				currentColumn++;
+			}
+			if(currentColumn == -1)
+			{
+				currentColumn = grid.HeaderRowIndex + 1;
+			}
+			LayoutState temp_initialftd = null;
+			ISplittable n9 = null, n0660 = null;
+
+			LayoutHelper.ColumnBalancer.Column[] acolumnmanager = new LayoutHelper.ColumnBalancer.Column[grid.ColumnCountValue];
+			for(int i = 0; i < grid.ColumnCountValue; i++)
+			{
+				acolumnmanager[i] = new LayoutHelper.ColumnBalancer.Column();
+			}
+
+			bool flag6 = false;
+			lastColumn = currentColumn;
+			int rowInGroup = 0;
+
+			if(grid.RowGroupList.Count > 0)
+			{
+				gridGroup = grid.RowGroupList[span] as TableGrid.GridRowGroup;
+				rowInGroup = gridGroup.Rows.IndexOf(grid.Rows3[currentColumn]);
+
+				if(rowInGroup == -1)
+				{
+					span++;
+					gridGroup = grid.RowGroupList[span] as TableGrid.GridRowGroup;
+					rowInGroup = gridGroup.Rows.IndexOf(grid.Rows3[currentColumn]);
+				}
+				trgrp = gridGroup.Owner.CloneWithParent(this);
+				trgrp.GroupIndex = span;
+				trgrp.Init(contentStart, contentWidth);
+				if(rowInGroup == 0 && !tf3.HasChildEntries())
+				{
+					trgrp.HasNoContent = true;
+				}
+				LayoutHelper.AddStartChildrenOnly(context, trgrp);
+
+				trgrp.Position2 = offset;
+
+				if(grid.RowCount > currentColumn)
+				{
+					trgrp1 = grid.Rows3[currentColumn].Owner.CloneWithParent(trgrp);
+					trgrp1.RowIndex = currentColumn;
+					if(tf3.HasRemainingEntries)
+					{
+						trgrp1.HasNoContent = false;
+					}
+					temp_initialftd = context.Clone();
+					trgrp1.Tracker.ApplyKeepTogether(ref temp_initialftd.Run);
+					if(currentColumn == 0 || grid.Rows3[currentColumn - 1].IsRowEndMarked)
+					{
+						trgrp1.Tracker.ApplyKeepWithPrevious(ref temp_initialftd.Run);
+						LayoutHelper.AddStartChildren(temp_initialftd, trgrp1);
+					}
+				}
+			}
+
+			while(tf3.HasMoreContent())
+			{
+				var eo = tf3.Next(context);
+				currentColumn = tf3.SequenceStep;
+				lastRowGroup = trgrp1;
+				var cell = tf3.CurrentEntry;
+				if(cell != null)
+				{
+					if(!cell.IsOrigin)
+					{
+						var tn = cell.parentCell;
+						if(cell.HasContentFlag)
+						{
+							trgrp1.AddCell(tn, cell.IsTrailing);
+						}
+					}
+					else
+					{
+						//Spanning cell case
+						var tn = cell.Owner.CloneWithParent(trgrp1);
+						cell.ColumnIndex = tf3.SlotCursor - 1;
+						tn.Owner = cell;
+						for(int k = 1; k < cell.RowSpanValue &&
+									(currentColumn + k) < grid.RowCount; k++)
+						{
+							grid.Rows3[currentColumn + k][tf3.SlotCursor - 1].parentCell = tn;
+						}
+
+						double d5 = grid.columnPositions[tf3.SlotCursor - 1];
+						double d6 = grid.columnPositions[tf3.SlotCursor + cell.ColumnSpanValue - 1];
+						var cellContext = temp_initialftd.Clone();
+						cellContext.Leading = cellContext.Leading.Clone();
+						double clampOfStart = CellStartOffset(cell);
+						double clampOfEnd = clampOfStart + CellEndOffset(cell);
+						cellContext.Leading.Start -= d5 + clampOfStart;
+						cellContext.Leading.End = d6 - cellContext.Leading.Start - d5 - clampOfEnd;
+						cellContext.Leading.CrossStart -= offset;
+
+						cellContext.Initial = new SpaceSpecifier(context.Initial);
+						cellContext.Initial.Add -= cellContext.Initial.ConsumeLength(-1d) - offset;
+						cellContext.Working = new SpaceSpecifier(context.Working);
+						cellContext.Working.Add -= cellContext.Working.ConsumeLength(-1d) - offset;
+						cellContext.Final = new SpaceSpecifier(context.Final);
+						cellContext.Final.Add += cellContext.Final.ConsumeLength(-1d) + offset;
+						cellContext.Current = new SpaceSpecifier(ColumnOffset(currentColumn),
+							!flag6 ?
+							context.Current.IsConditional : false, FuzzyNumber.None);
+						cellContext.Floats = new BreakChain.ConstrainedChain(double.NaN, this);
+						cellContext.Floats.Add(context.Run, null, tn);
+
+						tn.CreateInnerArea(cell.BoxSpan.Clone());
+						lastCell = tn;
+						breaks = tn.Format(cellContext, eo);
+						if(breaks.Enabled)
+						{
+							trgrp1.Add(tn);
+
+							tn.LayoutContext = cellContext.Floats;
+							BreakChain.MultiWidthChain args1 = cellContext.Floats as BreakChain.MultiWidthChain;
+							LayoutItem[] acontext = new LayoutItem[args1.Count];
+							for(int j2 = 0; j2 < args1.Count; j2++)
+							{
+								acontext[j2] = args1[j2];
+							}
+
+							acolumnmanager[tf3.SlotCursor - 1].Add(0d, acontext);
+						}
+					}
+				}
+
+				bool flag = false;
+				bool pageFull = false;
+				if(tf3.IsExhausted)
+				{
+					offset += trgrp1.Complete(contentStart,
+					contentWidth);
+					trgrp1.Offsets.OuterArea.CrossEnd +=
+					ColumnExtent(currentColumn);
+					trgrp.Add(trgrp1);
+					flag6 = true;
+					offset += ColumnExtent(currentColumn);
+					rowInGroup++;
+					if(rowInGroup >= gridGroup.Rows.Count)
+					{
+						flag = true;
+						rowInGroup = 0;
+						trgrp.Complete();
+						AddRowGroup(trgrp);
+						span++;
+						if(span < grid.RowGroupList.Count)
+						{
+							n0660 = trgrp;
+							LayoutHelper.AddEndChildrenOnly(context, n0660);
+							gridGroup = grid.RowGroupList[span] as TableGrid.GridRowGroup;
+							trgrp = gridGroup.Owner.CloneWithParent(this);
+							trgrp.Init(contentStart, contentWidth);
+							trgrp.GroupIndex = span;
+							trgrp.Position2 = offset;
+							trgrp.HasNoContent = true;
+							LayoutHelper.AddStartChildrenOnly(context, trgrp);
+						}
+					}
+					if(tf3.SequenceStep + 1 < grid.RowCount)
+					{
+						n9 = trgrp1;
+						trgrp1 = grid.Rows3[tf3.SequenceStep + 1].Owner.CloneWithParent(trgrp);
+						trgrp1.RowIndex = tf3.SequenceStep + 1;
+						trgrp1.Position2 = offset - trgrp.Position2;
+						temp_initialftd = context.Clone();
+						trgrp1.Tracker.ApplyKeepTogether(ref temp_initialftd.Run);
+					}
+
+					if(tf3.IsSequenceComplete)
+					{
+						LayoutItem con2 = context.Floats.Last;
+						int columnIterator = context.Floats.Count;
+						int pos = 0;
+						for (int j = 0; j < grid.ColumnCountValue; j++)
+						{
+							if (grid[tf3.SequenceStep, j] != null &&
+									grid[tf3.SequenceStep, j].HasContentFlag)
+							{
+								pos++;
+							}
+						}
+
+						if (pos < grid.ColumnCountValue)
+						{
+							var hn6 = new LayoutHelper.ColumnBalancer.Column[pos];
+
+							for (int j = 0; j < pos; j++)
+							{
+								hn6[j] = acolumnmanager[j];
+							}
+
+							LayoutHelper.ColumnBalancer.BalanceColumns(hn6, context.Floats, false,
+							 this, true);
+						}
+						else
+						{
+							LayoutHelper.ColumnBalancer.BalanceColumns(acolumnmanager, context.Floats, false,
+							 this, true);
+						}
+
+						if (n9 == null || ((object)n9.Parent == (object)trgrp1.Parent && !flag))
+						{
+							if((object)context.Floats.Last == (object)con2)
+								context.Floats.Add(context.Run, n9, null);
+							else
+							{
+								context.Floats.Last.Source = n9;
+								context.Floats.Last.Constraint.Restore(
+								ref context.Run);
+							}
+							context.Floats.Last.ResolvedLength = context.Final.Add +
+							offset + context.Final.Range.Minimum;
+
+							context.Floats.Last.Destination = trgrp1;
+							context.Floats.Last.MaximumLength = context.Working.Add +
+							offset - context.Working.Range.Minimum;
+						}
+						else
+						{
+							if((object)context.Floats.Last == (object)con2)
+								context.Floats.Add(context.Run, n0660, null);
+							else
+							{
+								context.Floats.Last.Source = n0660;
+								context.Floats.Last.Constraint.Restore(
+								ref context.Run);
+
+							}
+							context.Floats.Last.ResolvedLength = context.Final.Add +
+							offset + context.Final.Range.Minimum;
+
+							context.Floats.Last.Destination = trgrp;
+							context.Floats.Last.MaximumLength = context.Working.Add +
+							offset - context.Working.Range.Minimum;
+						}
+
+						acolumnmanager = new LayoutHelper.ColumnBalancer.Column[grid.ColumnCountValue];
+
+						for (int j = 0; j < grid.ColumnCountValue; j++)
+						{
+							acolumnmanager[j] = new LayoutHelper.ColumnBalancer.Column();
+						}
+						if(n9 != null && currentColumn != grid.RowCount - 1)
+						{
+							n9.Tracker.ApplyKeepWithNext(ref temp_initialftd.Run);
+							n9.Tracker.ApplyKeepWithNext(ref context.Floats.Last.Constraint);
+							LayoutHelper.AddEndChildren(temp_initialftd, n9);
+						}
+						else
+						{
+							trgrp1.Tracker.ApplyKeepWithNext(ref temp_initialftd.Run);
+							LayoutHelper.AddEndChildren(temp_initialftd, trgrp1);
+						}
+						if(tf3.IsSequenceComplete)
+						{
+							trgrp1.Tracker.ApplyKeepWithPrevious(ref temp_initialftd.Run);
+							LayoutHelper.AddStartChildren(temp_initialftd, trgrp1);
+						}
+
+						if(columnIterator + 1 < context.Floats.Count)
+						{
+							var k3 = -1;
+
+							for(; columnIterator < context.Floats.Count - 1;
+							columnIterator++)
+							{
+								LayoutItem con4 = context.Floats[columnIterator];
+								var bol3 = false;
+
+								if(con4.Destination is IArea)
+								{
+									if(k3 != -1)
+									{
+										bol3 = true;
+									}
+									var tableRow = con4.Destination as Row;
+									if(tableRow == null)
+									{
+										var tableGroup = con4.Destination as RowGroup;
+										if(tableGroup != null && tableGroup.ChildItems.Count > 0)
+										{
+											tableRow = (tableGroup.ChildItems as IList)[0] as Row;
+										}
+									}
+
+									if(tableRow != null)
+									{
+										k3 = tableRow.RowIndex;
+									}
+								}
+								else
+								{
+									var collector = con4.Destination as LayoutHelper.ColumnBalancer.SplitCollector;
+									if(collector != null)
+									{
+										bol3 = k3 != -1 && collector.splitIndex != k3;
+										k3 = collector.splitIndex;
+									}
+									else
+									{
+										k3 = -1;
+									}
+								}
+
+								if(!bol3 && k3 != -1 && grid.Rows3[k3].HasDynamicContent)
+								{
+									con4.IsResolved = true;
+								}
+							}
+						}
+						if(context.Floats.Stop && !context.Floats.Last.Constraint.IsEmpty)
+						{
+							breaks.Type = FormatResultType.Overflow;
+							if(!flag)
+							{
+								AddRowGroup(trgrp);
+								trgrp.GroupIndex = span;
+							}
+							pageFull = true;
+						}
+					}
+				}
+				if(pageFull || (breaks != null && breaks.IsClearing))
+				{
+					break;
+				}
+			}
+
+			context.Floats.Last.Source = this;
+			context.Floats.Last.Destination = null;
+
+			if(n0660 != null)
+			{
+				LayoutHelper.AddEndChildrenOnly(context, n0660);
+			}
+
+			if(!omitFooterAtBreak || !areaIterator.HasMoreContent())
+			{
+				context.Current.Add += footerExtent + context.Current.ConsumeLength(-1d);
+			}
+
+			tableMarkers = new ItemList();
+			tableMarkers.AddRange(context.Floats.Items, markerStart,
+			context.Floats.Items.Count - markerStart, true);
+
+			FinishArea(context);
+
+			if(grid.SpanRowList != null)
+			{
+				for(int j = 0; j < grid.SpanRowList.Count; j++)
+				{
+					var column = grid.SpanRowList[j] as TableGrid.GridColumnSpec;
+					if(column != null && column.IsPrimary)
+					{
+						double offsetStart = grid.columnPositions[j] - areaLayout.BorderArea.Start;
+						int endColumn = column.SpanCount + j < grid.ColumnCountValue ?
+							column.SpanCount + j : grid.ColumnCountValue;
+						double offsetEnd = grid.columnPositions[endColumn] - areaLayout.BorderArea.Start;
+						FlowBox columnArea = FlowBox.Create(ContainerBox,
+							areaLayout.BorderArea.CrossStart,
+							areaLayout.BorderArea.CrossEnd,
+							-offsetStart, offsetEnd);
+						column.Owner.Offsets.Arrange(columnArea, column.Owner);
+					}
+				}
+			}
+
+			if(breaks == null)
+			{
+				breaks = BreakFlag.Create(true, FormatResultType.Complete);
+			}
+			breaks.Enabled = true;
+
+			if(!areaIterator.HasMoreContent())
+			{
+				isComplete = true;
+			}
+			LayoutHelper.AddEndChildren(context, this);
+			return breaks;
+		}
+
+
+		protected virtual void ComputeHalfSpacing()
+		{
+			halfSpacing = TableBox.BorderSeparationBlock / 2d;
+			fullSpacing = TableBox.BorderSeparationInline / 2d;
+		}
+
+		private void AddRowGroup(RowGroup trgrp)
+		{
+			_rows.Add(trgrp);
+			contentExtent += trgrp.Offsets.PaddedArea.CrossExtent;
+		}
+
+		protected void FinishArea(LayoutState context)
+		{
+			if (BorderSpecification.IsEmpty(areaLayout.Lengths.After) &&
+				Spacing.IsZeroWidth(areaLayout.Spacing.BlockAfter))
+			{
+				context.Current.Range = FuzzyNumber.Combine(context.Current.Range, borderSpecs.AfterEdge.Space, false);
+				borderSpecs.AfterEdge = Dimension.Create(context.Current.Range);
+				context.Current.Range = FuzzyNumber.None;
+			}
+			else
+			{
+				context.Current.Add += context.Current.Range.Minimum;
+			}
+
+			areaLayout.BeforeEdge = 0d;
+			if(footerGroup != null)
+			{
+				contentExtent += footerExtent;
+			}
+			var cn = TableBox.BlockProgressionDimension.Optimum;
+			if(!double.IsNaN(cn) && cn > contentExtent)
+			{
+				contentExtent = cn;
+			}
+			areaLayout.AfterEdge = contentExtent;
+
+			areaLayout.OuterArea.End = grid.columnPositions[grid.ColumnCountValue] - areaLayout.OuterArea.Start;
+
+			areaLayout.Arrange(areaLayout.OuterArea, this);
+
+			if((object)writingMode != (object)parent.WritingMode)
+			{
+				areaLayout.ResolvedOuterArea.CrossEnd += areaLayout.ResolvedOuterArea.CrossStart;
+				areaLayout.ResolvedOuterArea.CrossStart = 0d;
+				areaLayout.ResolvedOuterArea.End -= savedLeading.Start - areaLayout.ResolvedOuterArea.Start;
+				areaLayout.ResolvedOuterArea.Start = savedLeading.Start;
+				areaLayout.Arrange(areaLayout.OuterArea, this);
+			}
+		}
+
+		void ISplittable.Resolve(SpaceSpecifier space, ref FloatBounds bounds, bool flag, ref double value,
+		bool flag1, LayoutState context)
+		{
+			space = new SpaceSpecifier(space);
+			var flag2 = false;
+
+			if(flag1)
+			{
+				space.Add += BlockStart -
+				areaLayout.ResolvedOuterArea.CrossStart -
+				space.Combine(areaLayout.ResolvedSpacing.BlockBefore,
+				areaLayout.ResolvedLengths.Before, beforeSpace, flag2);
+				value = space.Add - space.Range.Minimum;
+				if(flag)
+				{
+					if(isContinuation)
+					{
+						TableBox.ApplyKeepWithPrevious(ref bounds);
+					}
+					else
+					{
+						TableBox.ApplyKeepTogether(ref bounds);
+					}
+				}
+			}
+			else
+			{
+				space.Add += BlockStart -
+				areaLayout.ResolvedOuterArea.CrossStart + space.Combine(areaLayout.ResolvedSpacing.BlockAfter,
+				areaLayout.ResolvedLengths.After, afterSpace,
+				flag2);
+				value = space.Add + areaLayout.OuterArea.CrossExtent + space.Range.Minimum;
+				if(flag)
+				{
+					if(isComplete)
+					{
+						TableBox.ApplyKeepWithNext(ref bounds);
+					}
+					else
+					{
+						TableBox.ApplyKeepWithPrevious(ref bounds);
+					}
+				}
+			}
+		}
+
+		bool IArea.CanFit(LayoutState context, bool final)
+		{
+			bool fits = LayoutHelper.RegisterIndexEntries(this, context, final);
+			if (fits && lastCanFit ^ final)
+			{
+				object n;
+				bool flag;
+				ItemList stackStart = null;
+				ItemList stackEnd = null;
+				ItemList stackBefore = null;
+				SequenceIterator iterator = null;
+				LayoutState markerContext = null;
+				if (headerGroup != null)
+				{
+					n = (grid.RowGroupList[0] as TableGrid.GridRowGroup).Element.Get(XslFoSchema.HasRetrieveTableMarkersAttribute);
+					flag = n != null ? (bool)n : false;
+					if (flag && tableMarkers.Count > 0)
+					{
+						markerContext = context.Clone();
+						markerContext.Leading = areaLayout.OuterArea.Clone();
+						markerContext.Initial = markerContext.Working = markerContext.Final =
+						new SpaceSpecifier(0d, false, FuzzyNumber.None);
+						markerContext.Current = new SpaceSpecifier(0d, false, FuzzyNumber.None);
+						markerContext.Floats = new BreakChain.MultiWidthChain(double.NaN);
+						stackStart = new ItemList();
+						stackStart.AddRange(tableMarkers, false);
+						stackEnd = new ItemList();
+						stackEnd.AddRange(markerContext.State.SequenceMarkers, false);
+						stackEnd.AddRange(markerContext.State.ColumnTableMarkers, false);
+						stackEnd.AddRange(tableMarkers, false);
+						stackBefore = new ItemList();
+						stackBefore.AddRange(markerContext.State.ColumnTableMarkers, false);
+						stackBefore.AddRange(tableMarkers, false);
+						iterator = new SequenceIterator(element);
+						iterator.Sequence = grid;
+						FormatHeaderOrFooter(markerContext, iterator, true, flag, stackStart, stackEnd, stackBefore);
+					}
+					foreach (Row row in headerGroup.Rows)
+					{
+						if (row != null)
+						{
+							foreach (InlineArea cell in row.Cells)
+							{
+								if (cell != null)
+								{
+									cell.CommitAndCheck(context, final, true);
+								}
+							}
+						}
+					}
+					_rows.Insert(0, headerGroup);
+				}
+				if (footerGroup != null)
+				{
+					if (isComplete || !omitFooterAtBreak)
+					{
+						n = (grid.RowGroupList[grid.RowGroupList.Count - 1] as TableGrid.GridRowGroup).Element.Get(XslFoSchema.HasRetrieveTableMarkersAttribute);
+						flag = n != null ? (bool)n : false;
+						if (flag && tableMarkers.Count > 0)
+						{
+							if (stackStart == null)
+							{
+								markerContext = context.Clone();
+								markerContext.Leading = areaLayout.OuterArea.Clone();
+								markerContext.Initial = markerContext.Working = markerContext.Final =
+								new SpaceSpecifier(0d, false, FuzzyNumber.None);
+								markerContext.Current = new SpaceSpecifier(0d, false, FuzzyNumber.None);
+								markerContext.Floats = new BreakChain.MultiWidthChain(double.NaN);
+								stackStart = new ItemList();
+								stackStart.AddRange(tableMarkers, false);
+								stackEnd = new ItemList();
+								stackEnd.AddRange(markerContext.State.SequenceMarkers, false);
+								stackEnd.AddRange(markerContext.State.ColumnTableMarkers, false);
+								stackEnd.AddRange(tableMarkers, false);
+								stackBefore = new ItemList();
+								stackBefore.AddRange(markerContext.State.ColumnTableMarkers, false);
+								stackBefore.AddRange(tableMarkers, false);
+								iterator = new SequenceIterator(element);
+								iterator.Sequence = grid;
+							}
+							FormatHeaderOrFooter(markerContext, iterator, false, flag, stackStart, stackEnd, stackBefore);
+						}
+						if (_rows.Groups.Count > 0)
+						{
+							var lastGroup = _rows.Groups[_rows.Groups.Count - 1] as RowGroup;
+							footerGroup.Position2 = lastGroup.Position2 + lastGroup.Offsets.FinalArea.CrossExtent;
+						}
+						else
+						{
+							footerGroup.Position2 = 0d;
+						}
+						foreach (Row row in footerGroup.Rows)
+						{
+							if (row != null)
+							{
+								foreach (InlineArea cell in row.Cells)
+								{
+									if (cell != null)
+									{
+										cell.CommitAndCheck(context, final, true);
+									}
+								}
+							}
+						}
+						_rows.Add(footerGroup);
+					}
+				}
+				foreach (RowGroup group in _rows.Groups)
+				{
+					foreach (Row row in group.Rows)
+					{
+						row.CanFit(context, final);
+					}
+				}
+			}
+			lastCanFit = fits;
+			return fits;
+		}
+
+		private static void MeasureMinimumCell(TableGrid.GridCell cell, TableLayout table, LayoutState context)
+		{
+			InlineArea columnbg = cell.Owner.CloneWithParent(table);
+			columnbg.CreateInnerArea(cell.BoxSpan);
+			columnbg.Width(context, cell.Element.CreateLayoutItem(context, null), true);
+		}
+
+		private static void MeasureMaximumCell(TableGrid.GridCell cell, TableLayout table, LayoutState context)
+		{
+			InlineArea columnbg = cell.Owner.CloneWithParent(table);
+			columnbg.CreateInnerArea(cell.BoxSpan);
+			columnbg.Width(context, cell.Element.CreateLayoutItem(context, null), false);
+		}
+
+		public bool Width(LayoutState context, ContentCursor cursor, bool minimum)
+		{
+			if ((object)writingMode == (object)parent.WritingMode)
+			{
+				ExpandableSpan span = context.Leading as ExpandableSpan;
+				grid.ComputeColumnWidths(context, minimum ? LayoutPhase.Minimum : LayoutPhase.Maximum);
+				double width = grid.columnPositions[grid.ColumnCountValue] +
+					grid.Padding.Start.Length + grid.Padding.End.Length;
+				if (span.MainExtent < width)
+				{
+					span.Expand(width - span.MainExtent);
+				}
+			}
+			do
+			{
+				cursor.Advance();
+			}
+			while (cursor.HasMoreContent());
+			return false;
+		}
+
+		protected void ResolveColumnWidths(LayoutState context, out double[] widths, IDictionary spanTable,
+			ArrayList initialWidths, CellHandler handler)
+		{
+			ExpandableSpan trailing = context.Trailing as ExpandableSpan;
+			ExpandableSpan leading = context.Leading as ExpandableSpan;
+			leading = new ExpandableSpan(leading, trailing, borderSpecs.Start, borderSpecs.End);
+			leading.Start -= areaLayout.Spacing.Start.Width + areaLayout.Lengths.Start.Length;
+			leading.End -= areaLayout.Spacing.End.Width + areaLayout.Lengths.End.Length;
+			if (leading.MainExtent < 0d)
+			{
+				leading.Expand(-leading.MainExtent);
+			}
+			LayoutState cellContext = context.Clone();
+			cellContext.Leading = leading;
+			cellContext.Trailing = trailing;
+			double total = 0d;
+			widths = new double[initialWidths.Count];
+			for (int i = 0; i < initialWidths.Count; i++)
+			{
+				double width = (double)initialWidths[i];
+				if (leading.MainExtent < total + width)
+				{
+					leading.Expand(total + width - leading.MainExtent);
+				}
+				IDictionary columnCells = spanTable[i] as IDictionary;
+				if (columnCells != null)
+				{
+					for (int j = 0; j <= i; j++)
+					{
+						ArrayList cells = columnCells[j] as ArrayList;
+						if (cells != null)
+						{
+							FlowBox end = leading.Clone();
+							for (int k = 0; k < j; k++)
+							{
+								end.Start -= widths[k];
+							}
+							end.End = total + width - leading.Start;
+							FlowBox start = leading.Clone();
+							start.Start = end.Start;
+							LayoutState spanContext = cellContext.Clone();
+							spanContext.Leading = new ExpandableSpan(start, end, leading);
+							spanContext.Trailing = cellContext.Trailing;
+							foreach (TableGrid.GridCell cell in cells)
+							{
+								handler(cell, this, spanContext);
+							}
+							width = spanContext.Leading.End - total + leading.Start;
+						}
+					}
+				}
+				widths[i] = width;
+				total += width;
+			}
+		}
+
+		void ISplittable.Accumulate(LevelTable levels)
+		{
+			levels[0] = levels[0] + new LengthSpec(areaLayout.FinalArea.CrossExtent);
+			if (_rows.Count == 1)
+			{
+				LengthSpec dimension = TableBox.BlockProgressionDimension;
+				if (dimension.IsUndefined)
+				{
+					InlineArea cell = null;
+					foreach (InlineArea item in _rows)
+					{
+						cell = item;
+						break;
+					}
+					if (cell != null && cell.Tracker.BlockProgressionDimension.IsUndefined)
+					{
+						LevelTable cellLevels = new LevelTable();
+						cell.Accumulate(cellLevels);
+						for (int i = cellLevels.Count - 1; i > -1; i--)
+						{
+							int level = (int)cellLevels.GetKeyList()[i];
+							if (level < 0)
+							{
+								levels[level] = levels[level] + (LengthSpec)cellLevels.GetValueList()[i];
+							}
+						}
+					}
+				}
+			}
+		}
+
+		BlockBase BlockBase.Split(ICollection splits, int rowIndex, IArea splitRow, bool afterRow, int markerIndex)
+		{
+			grid.OnSplitRows(rowIndex);
+			Row nextRow = null;
+			ArrayList oldCells = null;
+			if (afterRow)
+			{
+				ArrayList siblings = splitRow.Parent.ChildItems as ArrayList;
+				int index = siblings.IndexOf(splitRow);
+				nextRow = siblings[index + 1] as Row;
+			}
+			else
+			{
+				oldCells = new ArrayList();
+				foreach (InlineArea cell in splitRow.ChildItems)
+				{
+					oldCells.Add(cell);
+				}
+				nextRow = (splitRow as Row).Split(null, null, markerIndex) as Row;
+			}
+
+			ArrayList nextCells = nextRow.ChildItems as ArrayList;
+			Split split;
+			foreach (Split item in splits)
+			{
+				for (split = item; split != null; split = split.Next())
+				{
+					AreaSplit areaSplit = split as AreaSplit;
+					if (areaSplit != null && (object)areaSplit.FirstPart == (object)areaSplit.SecondPart &&
+						areaSplit.FirstPart is InlineArea)
+					{
+						areaSplit.Owner = areaSplit.SecondPart;
+					}
+					if (split.Owner is InlineArea && (object)split.Owner.Parent.Parent.Parent == (object)this)
+					{
+						break;
+					}
+				}
+				if (split != null)
+				{
+					split = split.Next();
+				}
+				AreaSplit cellSplit = split as AreaSplit;
+				if (cellSplit != null)
+				{
+					if (cellSplit.FirstPart != null)
+					{
+						InlineArea first = cellSplit.FirstPart as InlineArea;
+						if ((object)first.Parent != (object)splitRow)
+						{
+							(first.Parent.ChildItems as ArrayList).Remove(first);
+							first.Position2 -= (splitRow as ISplittable).Position2 - (first.Parent as ISplittable).Position2;
+							first.Parent = splitRow;
+							(splitRow.ChildItems as ArrayList).Add(first);
+						}
+					}
+					if (cellSplit.SecondPart != null)
+					{
+						InlineArea second = cellSplit.SecondPart as InlineArea;
+						second.Position2 -= nextRow.Position2 - (second.Parent as ISplittable).Position2;
+						second.Parent = nextRow;
+						nextCells.Add(second);
+						grid.Rows3[nextRow.RowIndex][second.Owner.ColumnIndex].IsOrigin = true;
+					}
+				}
+			}
+
+			if (oldCells != null && oldCells.Count > nextCells.Count)
+			{
+				int missing = oldCells.Count - nextCells.Count;
+				foreach (InlineArea cell in oldCells)
+				{
+					bool found = false;
+					foreach (InlineArea next in nextCells)
+					{
+						if (cell.Owner.ColumnIndex == next.Owner.ColumnIndex)
+						{
+							found = true;
+							break;
+						}
+					}
+					if (!found)
+					{
+						InlineArea empty = cell.CloneWithParent(nextRow);
+						empty.HasNoContent = false;
+						nextCells.Add(empty);
+						cell.IsComplete = false;
+						ContentCursor cursor = cell.Iterate(null, null);
+						if (cursor != null)
+						{
+							do
+							{
+								cursor.Advance();
+							}
+							while (cursor.HasMoreContent());
+						}
+						missing--;
+					}
+					if (missing == 0)
+					{
+						break;
+					}
+				}
+			}
+
+			TableLayout continuation = MemberwiseClone() as TableLayout;
+			continuation.outerSpan = outerSpan.Clone(writingMode);
+			continuation.isResolved = isResolved;
+			continuation.isContinuation = false;
+			continuation.isComplete = isComplete;
+			isComplete = false;
+			continuation.blockOffset = blockOffset;
+			continuation.areaLayout = areaLayout.Clone();
+			continuation.borderSpecs = borderSpecs.Clone();
+			continuation.beforeSpace = beforeSpace;
+			continuation.afterSpace = afterSpace;
+			continuation.tableMarkers = new ItemList();
+			continuation.markerStart = markerIndex;
+			continuation.tableMarkers.AddRange(tableMarkers, markerIndex - markerStart, tableMarkers.Count - markerIndex + markerStart, false);
+			tableMarkers.RemoveRange(markerIndex - markerStart, tableMarkers.Count - markerIndex + markerStart);
+			continuation._rows = _rows.Split(splitRow as ISplittable, nextRow, !afterRow, markerIndex);
+			if (continuation._rows.Groups.Count > 0)
+			{
+				RowGroup firstGroup = continuation._rows.Groups[0] as RowGroup;
+				if (firstGroup != null && firstGroup.Rows.Count > 0)
+				{
+					Row firstRow = firstGroup.Rows[0] as Row;
+					if (splitRow != null)
+					{
+						foreach (InlineArea cell in firstRow.Cells)
+						{
+							cell.Owner.StartAligned = true;
+						}
+					}
+				}
+			}
+			return continuation;
+		}
+
+		double ISplittable.Measure(double available, LevelTable levels, int level)
+		{
+			if(level < 0 && _rows.Count == 1)
+			{
+				LengthSpec dimension = TableBox.BlockProgressionDimension;
+				if (dimension.IsUndefined)
+				{
+					InlineArea cell = null;
+					foreach (InlineArea item in _rows)
+					{
+						cell = item;
+						break;
+					}
+
+					if (cell != null && cell.Tracker.BlockProgressionDimension.IsUndefined)
+					{
+						double extra = cell.Measure(available, levels, level);
+						areaLayout.AfterEdge += extra;
+						var group = _rows.Groups[0] as RowGroup;
+						group.Offsets.AfterEdge += extra;
+						(group.Rows[0] as Row).Offsets.AfterEdge += extra;
+					}
+				}
+			}
+			return 0d;
+		}
+
+		void IArea.Process(AreaRenderer renderer, Point2D position)
+		{
+			LayoutHelper.ApplyPositionOffset(ref position, element, this);
+			if(parent != null)
+			{
+				position += (blockOffset -
+				parent.AreaSpan.CrossStart) * parent.WritingMode.EndVector;
+			}
+			renderer.Render(this, position);
+		}
+
+		void IArea.RenderText(BackgroundPainter painter, Point2D position)
+		{
+			//Borders, backgrounds
+			painter.PaintBackground(position, areaLayout.BorderArea, element);
+
+			//Column backgrounds
+			if(grid.SpanRowList != null)
+			{
+				for(int i = 0; i < grid.SpanRowList.Count; i++)
+				{
+					var column = grid.SpanRowList[i] as TableGrid.GridColumnSpec;
+					if(column != null && column.IsPrimary)
+					{
+						painter.PaintBackground(position, column.Owner.Offsets.BorderArea, column.Element);
+					}
+				}
+			}
+			//Row backgrounds
+			AppendBackground(painter, position);
+		}
+
+		protected virtual void AppendBackground(BackgroundPainter painter, Point2D position)
+		{
+			Point2D vector = new Point2D(
+				position.X, position.Y);
+			foreach(RowGroup group in _rows.Groups)
+			{
+				Point2D vector1 = vector + writingMode.EndVector * (group.Position2 - areaLayout.BeforeEdge);
+				painter.PaintBackground(vector1, group.Offsets.BorderArea, group.Element);
+				foreach(Row row in group.Rows)
+				{
+					Point2D vector2 = vector1 + writingMode.EndVector * (row.Position2 - group.Offsets.BeforeEdge);
+					painter.PaintBackground(vector2, row.Offsets.BorderArea, row.Element);
+				}
+			}
+		}
+
+		public virtual void Paint(BorderRenderer renderer, Point2D position)
+		{
+			if((object)areaLayout.Lengths != (object)BoxSpacing.None)
+			{
+				renderer.DrawCellBorder(position, areaLayout.BorderArea, areaLayout.PaddedArea, areaLayout.Lengths);
+			}
+		}
+
+		bool ISplittable.TryFit(bool flag, FuzzyNumber space, bool flag1)
+		{
+			return false;
+		}
+
+		bool ISplittable.IsResolved
+		{
+			get
+			{
+				return isResolved;
+			}
+			set
+			{
+				isResolved = value;
+			}
+		}
+
+		public double BlockStart
+		{
+			get
+			{
+				return blockOffset;
+			}
+			set
+			{
+				blockOffset = value;
+			}
+		}
+
+		ICollection IArea.ChildItems
+		{
+			get
+			{
+				return _rows;
+			}
+		}
+
+		double IArea.FontSizeValue
+		{
+			get
+			{
+				return element.ComputeFontSize(TableBox.Configuration.TextSettings.FontSize);
+			}
+		}
+
+		IFont IArea.Extent
+		{
+			get
+			{
+				return element.Font2;
+			}
+		}
+
+		int IArea.ColumnIndex
+		{
+			get
+			{
+				return 0;
+			}
+		}
+
+		Dalronia.Core.Offset IArea.Segment
+		{
+			get
+			{
+				return null;
+			}
+		}
+
+		public Placement Area2
+		{
+			get
+			{
+				return areaLayout;
+			}
+		}
+
+		FlowBox IArea.ToLocal(FlowBox box)
+		{
+			var n00 = blockOffset - parent.AreaSpan.CrossStart;
+			box = box.Clone();
+			box.CrossStart += n00;
+			box.CrossEnd -= n00;
+			return box;
+		}
+
+		FlowBox IArea.ToGlobal(FlowBox box)
+		{
+			double n00 = blockOffset - parent.AreaSpan.CrossStart;
+			box = box.Clone();
+			box.CrossStart -= n00;
+			box.CrossEnd += n00;
+			return box;
+		}
+
+		ISplittable ISplittable.Split(IArea area, IArea nextArea, int markerIndex)
+		{
+			RowGroup group = area as RowGroup;
+			if(group != null && nextArea is RowGroup)
+			{
+				grid.OnSplitRows((group.Rows[group.Rows.Count - 1] as Row).RowIndex);
+				TableLayout continuation = MemberwiseClone() as TableLayout;
+				continuation.outerSpan = outerSpan.Clone(writingMode);
+				continuation.isResolved = isResolved;
+				continuation.isContinuation = false;
+				continuation.isComplete = isComplete;
+				isComplete = false;
+				continuation.blockOffset = blockOffset;
+				continuation.areaLayout = areaLayout.Clone();
+				continuation.borderSpecs = borderSpecs.Clone();
+				continuation.beforeSpace = beforeSpace;
+				continuation.afterSpace = afterSpace;
+				continuation._rows = new RowCollection();
+				continuation.tableMarkers = new ItemList();
+				continuation.markerStart = markerIndex;
+				continuation.tableMarkers.AddRange(tableMarkers, markerIndex - markerStart, tableMarkers.Count - markerIndex + markerStart, false);
+				tableMarkers.RemoveRange(markerIndex - markerStart, tableMarkers.Count - markerIndex + markerStart);
+				if(_rows.Groups.IndexOf(nextArea) == -1)
+				{
+					_rows.Groups.Insert(_rows.Groups.IndexOf(area) + 1, nextArea);
+				}
+				bool firstRow = true;
+				for(int i = _rows.Groups.IndexOf(nextArea); i < _rows.Groups.Count; i++)
+				{
+					IArea moved = _rows.Groups[i] as IArea;
+					moved.Parent = continuation;
+					continuation._rows.Groups.Add(moved);
+					RowGroup movedGroup = moved as RowGroup;
+					if(movedGroup != null)
+					{
+						foreach(Row row in movedGroup.Rows)
+						{
+							if(firstRow)
+							{
+								foreach(InlineArea cell in row.Cells)
+								{
+									cell.Owner.StartAligned = true;
+								}
+								firstRow = false;
+							}
+							if(row.RowIndex < continuation.Grid.RowCount)
+							{
+								TableGrid.GridRow gridRow = continuation.Grid.Rows3[row.RowIndex];
+								if(gridRow != null)
+								{
+									gridRow.isVisible = true;
+								}
+							}
+						}
+					}
+				}
+				continuation._rows.RecountCells();
+				_rows.Groups.RemoveRange(_rows.Groups.IndexOf(nextArea), _rows.Groups.Count - _rows.Groups.IndexOf(nextArea));
+				_rows.RecountCells();
+				return continuation;
+			}
+			return null;
+		}
+
+		void ISplittable.OnPaintPass(SpaceSpecifier space, bool before)
+		{
+			space = new SpaceSpecifier(space);
+			bool conditional = before ? !isContinuation : !isComplete;
+			SideKind side = before ? SideKind.Backward : SideKind.AfterEdge;
+			BorderSpecification border = areaLayout.ResolvedLengths[side];
+			Spacing padding = areaLayout.ResolvedSpacing[side];
+			space.Add -= space.Combine(ref padding, ref border, before ? beforeSpace : afterSpace, conditional);
+			areaLayout.ResolvedLengths[side] = border;
+			areaLayout.ResolvedSpacing[side] = padding;
+			if(before)
+			{
+				borderSpecs.BeforeEdge = Dimension.Create(beforeSpace);
+			}
+			else
+			{
+				borderSpecs.AfterEdge = Dimension.Create(afterSpace);
+			}
+			bool first = before;
+			double edge = before ? double.PositiveInfinity : 0d;
+			RowGroup group = _rows.Groups[first ? 0 : _rows.Groups.Count - 1] as RowGroup;
+			Row row = group.Rows[first ? 0 : group.Rows.Count - 1] as Row;
+			if(edge == 0d && row.IsVisible && !double.IsNaN(row.Tracker.BlockProgressionDimension.Optimum))
+			{
+				edge = row.Tracker.BlockProgressionDimension.Optimum;
+			}
+			double cellEdge;
+			foreach(InlineArea cell in row.Cells)
+			{
+				cell.OnPaintPass(space, first);
+				if(first)
+				{
+					cellEdge = cell.Position2 - cell.InnerArea.CrossStart - cell.Borders.BeforeEdge.Space.Minimum - fullSpacing;
+					edge = Math.Min(edge, cellEdge);
+				}
+				else
+				{
+					edge = Math.Max(edge, cell.Position2 + cell.InnerArea.CrossEnd + cell.Borders.AfterEdge.Space.Minimum + fullSpacing);
+				}
+			}
+			if(first)
+			{
+				row.Offsets.AfterEdge -= edge;
+				row.Offsets.Arrange(row.Offsets.OuterArea, row);
+				row.Position2 += edge;
+				foreach(InlineArea cell in row.ChildItems)
+				{
+					cell.Position2 -= edge;
+					cell.Offsets.BeforeEdge += cell.Position2 - cell.Offsets.FinalArea.CrossStart - fullSpacing;
+				}
+				edge = row.Position2 - row.Offsets.FinalArea.CrossStart;
+				group.Offsets.AfterEdge -= edge;
+				group.Offsets.Arrange(group.Offsets.OuterArea, group);
+				group.Position2 += edge;
+				foreach(Row groupRow in group.ChildItems)
+				{
+					groupRow.Position2 -= edge;
+				}
+				edge = group.Position2 - group.Offsets.FinalArea.CrossStart;
+				if(isContinuation || !omitHeaderAtBreak)
+				{
+					edge -= headerExtent;
+				}
+				areaLayout.AfterEdge -= edge;
+				blockOffset += edge;
+				foreach(RowGroup rowGroup in _rows.Groups)
+				{
+					rowGroup.Position2 -= edge;
+				}
+			}
+			else
+			{
+				row.Offsets.AfterEdge = edge - row.Offsets.BeforeEdge;
+				row.Offsets.Arrange(row.Offsets.OuterArea, row);
+				foreach(InlineArea cell in row.Cells)
+				{
+					cell.Offsets.AfterEdge += row.Offsets.OuterArea.CrossExtent - cell.Position2 - cell.Offsets.FinalArea.CrossEnd;
+				}
+				edge = row.Position2 + row.Offsets.FinalArea.CrossEnd;
+				group.Offsets.AfterEdge = edge - group.Offsets.BeforeEdge;
+				group.Offsets.Arrange(group.Offsets.OuterArea, group);
+				edge = group.Position2 + group.Offsets.FinalArea.CrossEnd;
+				if(isComplete || !omitFooterAtBreak)
+				{
+					edge += footerExtent;
+				}
+				areaLayout.AfterEdge = edge - areaLayout.BeforeEdge;
+			}
+			areaLayout.Arrange(areaLayout.OuterArea, this);
+		}
+
+		protected static CellHandler MinimumCellWidth = new CellHandler(MeasureMinimumCell);
+		protected static CellHandler MaximumCellWidth = new CellHandler(MeasureMaximumCell);
+
+		private class CellOrderComparer : IComparer
+		{
+			int IComparer.Compare(object x, object y)
+			{
+				InlineArea first = (InlineArea)x;
+				InlineArea second = (InlineArea)y;
+				return first.Owner.ColumnIndex - second.Owner.ColumnIndex;
+			}
+
+			public CellOrderComparer()
+			{
+			}
+		}
+
+		/**
+		 *  Inner class to hold the defined columns in a row or body.
+		 */
+		public class TableGrid
+		{
+			protected TableLayout table;
+			protected ArrayList spanRows;
+			protected int headerIndex;
+			protected int footerIndex;
+			protected int columnCount;
+			protected double[] columnOffsets;
+			protected byte writingMode;
+			protected FlowBox bounds;
+			protected bool widthsResolved;
+			protected double remainingWidth;
+			protected BoxSpacing gridBox;
+			protected GridRowList gridRows = new GridRowList();
+			protected ArrayList rowGroups = new ArrayList();
+			protected bool startsAtRowStart = true;
+			protected bool endsAtRowEnd = true;
+			protected bool startsAtCellStart = true;
+			protected bool endsAtCellEnd = true;
+
+			public TableGrid(TableLayout table)
+			{
+				this.table = table;
+				writingMode = (byte)this.table.CellStyle.BorderCollapse;
+				Build();
+				ApplyColumnVisibility();
+				Resolve();
+			}
+
+			/**
+			 * @param row the row from which the cell is wanted
+			 * @param column the column from which the cell is wanted
+			 * @return the cell placed on (row, column)
+			 */
+			public GridCell this[int row, int column]
+			{
+				get
+				{
+					if(row < 0 || column < 0 || row >= gridRows.Count)
+					{
+						return null;
+					}
+					GridRow gridRow = gridRows[row];
+					if(gridRow == null)
+					{
+						return null;
+					}
+					if(column >= gridRow.Count)
+					{
+						return null;
+					}
+					return gridRow[column];
+				}
+			}
+
+			public bool IsSpanning
+			{
+				get
+				{
+					return widthsResolved;
+				}
+				set
+				{
+					widthsResolved = value;
+				}
+			}
+
+			protected virtual GridCell CreateCell(FoElement node, IArea parent, byte borderModel)
+			{
+				return new GridCell(node, parent, borderModel);
+			}
+
+			private void Build()
+			{
+				headerIndex = -1;
+				footerIndex = -1;
+				gridRows = new GridRowList();
+
+				GridRowGroup group;
+				if(table.Element3.Count(XslFoSchema.TableHeaderElement) > 0)
+				{
+					AddBody(RowCount, table.Element3[0, XslFoSchema.TableHeaderElement]);
+					headerIndex = RowCount - 1;
+
+					if(rowGroups.Count > 0)
+					{
+						group = rowGroups[0] as GridRowGroup;
+						(group.Rows[group.Rows.Count - 1] as GridRow).IsRowEndMarked = true;
+					}
+				}
+
+				int i = rowGroups.Count;
+				//add all the fo: elements to the rows
+				for(int j = table.Element3.Count(XslFoSchema.TableBodyElement), k = 0; k < j; k++)
+				{
+					AddBody(RowCount, table.Element3[k, XslFoSchema.TableBodyElement]);
+				}
+
+				bool noBody = i == rowGroups.Count;
+				if(noBody)
+				{
+					string s2 = "There is no valid fo:table-body in fo:table.";
+					table.TableBox.Diagnostics.Warnings.Add(new
+					Warning(s2, "FO", ErrorLocation.Create(table.element)));
+					headerIndex = -1;
+				}
+
+				footerIndex = RowCount;
+
+				if(table.Element3.Count(XslFoSchema.TableFooterElement) > 0)
+				{
+					AddBody(RowCount, table.Element3[0, XslFoSchema.TableFooterElement]);
+					GridRowGroup row = rowGroups[rowGroups.Count - 1] as GridRowGroup;
+					(row.Rows[row.Rows.Count - 1] as GridRow).IsRowEndMarked = true;
+
+					if(noBody)
+					{
+						footerIndex = RowCount;
+					}
+				}
+				if(rowGroups.Count == 0)
+				{
+					string s3 = "There is no valid contents in fo:table.";
+					table.TableBox.Diagnostics.Warnings.Add(new
+					Warning(s3, "FO", ErrorLocation.Create(table.element)));
+					return;
+				}
+				columnCount = MaxCellCount();
+				RemoveEmptyRows();
+			}
+
+			protected void RemoveEmptyRows()
+			{
+				for(int r = Rows3.Count - 1; r >= 0; r--)
+				{
+					bool rowused = false;
+					GridRow row = gridRows[r];
+					for(int i = 0; i < row.Count && !rowused; i++)
+					{
+						if(row[i] != null && row[i].IsOrigin)
+						{
+							rowused = true;
+						}
+					}
+					if(!rowused)
+					{
+						if(r - 1 >= 0)
+						{
+							GridRow priorrow = gridRows[r - 1];
+							for(int i = 0; i < priorrow.Count; i++)
+							{
+								if(priorrow[i] != null)
+								{
+									GridCell cell = priorrow[i];
+									cell.IsTrailing = true;
+									if(cell.IsOrigin)
+									{
+										cell.RowSpanValue = 1;
+										cell.Owner.IsFixedWidth = false;
+									}
+								}
+							}
+							priorrow.IsRowEndMarked = true;
+						}
+						if(r <= headerIndex)
+						{
+							headerIndex--;
+						}
+						if(r < footerIndex)
+						{
+							footerIndex--;
+						}
+						gridRows.RemoveAt(r);
+						int index = row.Group.Rows.IndexOf(row);
+						if(index > -1)
+						{
+							row.Group.Rows.RemoveAt(index);
+						}
+					}
+				}
+			}
+
+			/**
+			 *  Gets rid of any empty columns.
+			 */
+			protected void TrimSpans()
+			{
+				int myCount = 0;
+				int n00 = Rows3.Count;
+				int[] tarray13 = new int[Rows3.Count];
+				for(int i = 0; i < n00 && myCount < columnCount - 1; i++)
+				{
+					GridRow row = gridRows[i];
+					int k = row.Cells.Count - 1;
+					while((row[k] == null || !row[k].IsOrigin) && k > myCount)
+					{
+						k--;
+					}
+					myCount = Math.Max(myCount, k);
+					tarray13[i] = k;
+				}
+				if(myCount < columnCount - 1)
+				{
+					for(int i = 0; i < n00 && myCount < columnCount - 1; i++)
+					{
+						GridRow row1 = gridRows[i];
+						int k1 = tarray13[i];
+						if(myCount < row1.Count)
+						{
+							row1.Cells.RemoveRange(myCount + 1, row1.Cells.Count -
+							myCount - 1);
+							if(row1[myCount] != null && row1[myCount].ColumnSpanValue > 1)
+							{
+								row1[myCount].IsFirstRow = true;
+
+								for(int n9 = myCount - k1 + 1, l = 0; l < n9; l++)
+								{
+									row1[k1 + l].ColumnSpanValue = n9;
+								}
+							}
+						}
+					}
+				}
+			}
+
+			private void AddBody(int n1F13, FoElement n1DF5)
+			{
+				GridRowGroup group = new GridRowGroup(n1DF5, table, writingMode);
+				IList arraylist = n1DF5.Contents;
+				int rowCount = n1DF5.Count(XslFoSchema.TableRowElement);
+				int cellCount = n1DF5.Count(XslFoSchema.TableCellElement);
+				if(rowCount == 0 && cellCount == 0)
+				{
+					string empty = "Empty " + n1DF5.Name.Name + ". Element skipped.";
+					table.TableBox.Diagnostics.Warnings.Add(new
+					Warning(empty, "FO", ErrorLocation.Create(n1DF5)));
+					return;
+				}
+				rowGroups.Add(group);
+				//Cell and Rows cannot be treated similtaneously
+				if(rowCount * cellCount != 0)
+				{
+					string s = "Fo:table-rows and fo:table-cells int the "+
+					n1DF5.Name.Name + " at the same time.";
+					table.CellStyle.Diagnostics.Warnings.Add(new
+					Warning(s, "FO", ErrorLocation.Create(n1DF5)));
+					arraylist = GroupCellsIntoRows(n1F13, n1DF5);
+				} else if(rowCount == 0)
+				{
+					arraylist = GroupCellsIntoRows(n1F13, n1DF5);
+				}
+				GridRow n6;
+				foreach(FoElement cellNode in arraylist)
+				{
+					if(cellNode.Name == XslFoSchema.TableRowElement &&
+					cellNode[XslFoSchema.VisibilityAttribute].Type != 3)
+					{
+						n6 = null;
+						if(n1F13 >= RowCount)
+						{
+							n6 = CreateRow(cellNode, group);
+							gridRows.Add(n6);
+						}
+						else
+						{
+							n6 = gridRows[n1F13];
+							if(n6.Element == null)
+							{
+								n6.SetElement(cellNode);
+							}
+						}
+						PlaceCells(n6, n1F13);
+						n1F13++;
+					}
+				}
+
+				//Check if any cell spans rows..
+				int spanEnd = -1;
+				for(int j = 0; j < group.Rows.Count; j++)
+				{
+					GridRow row = group.Rows[j] as GridRow;
+					for(int i = 0; i < row.Count; i++)
+					{
+						if(row[i] != null && row[i].IsOrigin)
+						{
+							spanEnd =
+							Math.Max(spanEnd, j + row[i].RowSpanValue - 1);
+						}
+					}
+					if(spanEnd == j)
+					{
+						row.IsRowEndMarked = true;
+						spanEnd = -1;
+					}
+				}
+			}
+
+			protected virtual GridRow CreateRow(FoElement n0645, GridRowGroup n1EEB) {
+				return new GridRow(n0645, n1EEB, writingMode, 1);
+			}
+
+			private IList GroupCellsIntoRows(int n1F13, FoElement n1DF5)
+			{
+				bool rowbreak = false;
+
+				FoElement rownode = new FoElement(XslFoSchema.TableRowElement, n1DF5,
+				null, null);
+				rownode.Contents = new ArrayList();
+
+				ArrayList rows = new ArrayList();
+
+				for(int size = n1DF5.Count(XslFoSchema.TableCellElement), i = 0; i < size; i++)
+				{
+					FoElement tbcnode = n1DF5[i, XslFoSchema.TableCellElement];
+					if(tbcnode[XslFoSchema.StartsRowAttribute].Type == 1)
+					{
+						rowbreak = true;
+					}
+					if(tbcnode[XslFoSchema.EndsRowAttribute].Type == 1)
+					{
+						rowbreak = true;
+						rownode.Contents.Add(tbcnode);
+					}
+
+					if(rowbreak)
+					{
+						if(rownode.Contents.Count > 0)
+						{
+							rows.Add(rownode);
+						}
+						rownode = new FoElement(XslFoSchema.TableRowElement, n1DF5,
+						null, null);
+						rownode.Contents = new ArrayList();
+						if(tbcnode[XslFoSchema.StartsRowAttribute].Type == 1)
+						{
+							rownode.Contents.Add(tbcnode);
+						}
+						rowbreak = false;
+					} else
+					{
+						rownode.Contents.Add(tbcnode);
+					}
+				}
+				if(rownode.Contents.Count > 0)
+				{
+					rows.Add(rownode);
+				}
+
+				return rows;
+			}
+
+			private void PlaceCells(GridRow n0645, int n1F13)
+			{
+				IList larraylist = n0645.Element.Contents;
+				if(larraylist != null)
+				{
+					int j;
+
+					foreach(FoElement tn in larraylist)
+					{
+						if(tn.Name ==
+						XslFoSchema.TableCellElement)
+						{
+							j = table.CellStyle.ResolveIntegerProperty(XslFoSchema.ColumnNumberAttribute, tn, -1,
+							true);
+							if(j != -1)
+							{
+								PlaceCell(n1F13, j - 1, CreateCell(tn,
+								n0645.Owner, writingMode), n0645.Element);
+							}
+						}
+					}
+
+					bool exitLoop;
+					int rowSpanCount;
+					int colIndex = 0;
+					foreach(FoElement tn in larraylist)
+					{
+						if(tn.Name == XslFoSchema.TableCellElement)
+						{
+							j = table.CellStyle.ResolveIntegerProperty(XslFoSchema.ColumnNumberAttribute, tn, -1,
+							false);
+							if(j == -1)
+							{
+								exitLoop = false;
+								while(!exitLoop)
+								{
+									rowSpanCount = gridRows[n1F13].Count;
+									if(colIndex >= rowSpanCount ||
+									gridRows[n1F13][colIndex] == null)
+									{
+										PlaceCell(n1F13, colIndex,
+										CreateCell(tn, n0645.Owner, writingMode),
+										n0645.Element);
+										exitLoop = true;
+									}
+									else
+									{
+										colIndex++;
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+
+			private void PlaceCell(int n1F28, int n1F29, GridCell n024C,
+				FoElement n0645)
+			{
+				int i = gridRows[n1F28].Count;
+				if(n1F29 < i)
+				{
+					gridRows[n1F28][n1F29] = n024C;
+				} else
+				{
+					//Add blanks for this row (to cover any missing cells)
+					for(int k = i; k < n1F29; k++)
+					{
+						gridRows[n1F28].Add(null);
+					}
+					gridRows[n1F28].Add(n024C);
+				}
+
+				//Repeat any overlapping grid columns and row
+				if(n024C.IsOrigin)
+				{
+					int j = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberRowsSpannedAttribute, n024C.Element, 1,
+					true);
+					if(j <= 0)
+					{
+						j = 1;
+					}
+					int l = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsSpannedAttribute, n024C.Element, 1,
+					true);
+					if(l <= 0)
+					{
+						l = 1;
+					}
+					n024C.RowSpanValue = j;
+					n024C.ColumnSpanValue = l;
+					n024C.Owner.IsFixedWidth = (j > 1);
+					n024C.HasContentFlag = true;
+					n024C.IsLeading = true;
+					n024C.RowIndex = n1F28;
+					if(j > 1)
+					{
+						n024C.Owner.IsFixedWidth = true;
+					} else
+					{
+						n024C.IsTrailing = true;
+					}
+					if(l > 1)
+					{
+						n024C.IsFirstRow = false;
+					}
+
+					for(int i2 = 1; i2 <= j; i2++)
+					{
+						FoElement rowNode = null;
+						GridRow section;
+						if(n1F28 + i2 - 1 >= RowCount)
+						{
+							if(i2 == 1)
+							{
+								rowNode = n0645;
+							}
+							gridRows.Add(CreateRow(rowNode, rowGroups[rowGroups.Count - 1] as GridRowGroup));
+						}
+						else if(i2 == 1)
+						{
+							section = gridRows[n1F28 + i2 - 1];
+							if(section.Element == null && n0645 != null)
+							{
+								section.SetElement(n0645);
+							}
+						}
+
+						GridCell copy = n024C.Clone();
+						if(i2 != 1)
+						{
+							copy.HasContentFlag = true;
+							copy.RowSpanValue -= i2 - 1;
+							copy.IsFirstRow = l == 1;
+							PlaceCell(n1F28 + i2 - 1, n1F29, copy, null);
+							if(i2 == j)
+							{
+								copy.IsTrailing = true;
+							}
+							copy = n024C.Clone();
+						}
+						for(int k = 2; k <= l; k++)
+						{
+							PlaceCell(n1F28 + i2 - 1, n1F29 + k - 1, copy, null);
+							if(k == l)
+							{
+								copy.IsFirstRow = true;
+							}
+							if(i2 == 1)
+							{
+								copy.IsLeading = true;
+							}
+							if(i2 == j)
+							{
+								copy.IsTrailing = true;
+							}
+							copy = n024C.Clone();
+						}
+					}
+				}
+			}
+
+			public virtual void OnSplitRows(int n1F30)
+			{
+			}
+
+			public virtual void OnSplit(int n1F30)
+			{
+			}
+
+			private void ApplyColumnVisibility()
+			{
+				int j = table.Element3.Count(XslFoSchema.TableColumnElement);
+				if(j > 0)
+				{
+					BuildColumnSpecs();
+				}
+
+				if(j > 0 && spanRows != null)
+				{
+					int k = 0;
+					while(k < spanRows.Count && k < columnCount)
+					{
+						if(spanRows[k] != null)
+						{
+							FoElement n0645 = (spanRows[k] as GridColumnSpec).Element;
+							int idx = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsSpannedAttribute, n0645, 1,
+							true);
+							if(n0645[XslFoSchema.VisibilityAttribute].Type != 1)
+							{
+								for(int i2 = 0; i2 < RowCount; i2++)
+								{
+									ArrayList alist = gridRows[i2].Cells;
+									if(alist != null && i2 < alist.Count)
+									{
+										for(int k1 = k; k1 < k + idx && k1 <
+										alist.Count; k1++)
+										{
+											FoElement n00 = alist[k1]
+												as FoElement;
+											if(n00 != null)
+											{
+												n00.Attributes[XslFoSchema.VisibilityAttribute] =
+												n0645[XslFoSchema.VisibilityAttribute];
+											}
+										}
+									}
+								}
+							}
+							k += idx;
+						}
+						else
+						{
+							k++;
+						}
+					}
+				}
+			}
+
+			private void BuildColumnSpecs()
+			{
+				spanRows = new ArrayList();
+				int j = table.Element3.Count(XslFoSchema.TableColumnElement);
+
+				for(int i = 0; i < columnCount; i++)
+				{
+					spanRows.Add(null);
+				}
+
+				for(int i = 0; i < j; i++)
+				{
+					FoElement n0645 = table.Element3[i, XslFoSchema.TableColumnElement];
+
+					//add the specifics provided in the column markers
+					int tempFirstcolumn = table.CellStyle.ResolveIntegerProperty(XslFoSchema.ColumnNumberAttribute,
+					n0645, -1, true);
+					if(tempFirstcolumn != -1 && tempFirstcolumn <= columnCount)
+					{
+						int repeated = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsRepeatedAttribute,
+						n0645, -1, true);
+						int spanned = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsSpannedAttribute,
+						n0645, -1, true);
+						int columnIndex = tempFirstcolumn - 1;
+						for(int l = 1; l <= repeated && columnIndex <
+						columnCount; l++)
+						{
+							GridColumnSpec luc =
+							new GridColumnSpec(n0645, table, spanned, writingMode);
+							spanRows[columnIndex] = luc;
+							columnIndex++;
+							for(int j1 = 2; j1 <= spanned; j1++)
+							{
+								if(columnIndex >= columnCount)
+								{
+									break;
+								}
+								spanRows[columnIndex] = luc.Clone();
+								columnIndex++;
+							}
+						}
+					}
+				}
+				int k = 0;
+				//add in the columns without an explicit column number
+				for(int i = 0; i < j; i++)
+				{
+					FoElement colNode = table.Element3[i, XslFoSchema.TableColumnElement];
+
+					if(table.CellStyle.ResolveIntegerProperty(XslFoSchema.ColumnNumberAttribute, colNode, -1,
+					false) == -1)
+					{
+						//find the next available index
+						bool flag = false;
+						while(k < columnCount && !flag)
+						{
+							if(spanRows[k] == null)
+							{
+								int l1 = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsRepeatedAttribute,
+								colNode, -1, true);
+								int l2 = table.CellStyle.ResolveIntegerProperty(XslFoSchema.NumberColumnsSpannedAttribute,
+								colNode, -1, true);
+								for(int k1 = k, j2 = 1; j2 <= l1 && k1 <
+								columnCount; j2++)
+								{
+									GridColumnSpec luc =
+									new GridColumnSpec(colNode, table, l2, writingMode);
+									spanRows[k1] = luc;
+									k1++;
+									for(int l3 = 2; l3 <= l2 && k1 < columnCount; k1++, l3++)
+									{
+										spanRows[k1] = luc.Clone();
+									}
+								}
+								flag = true;
+							} else
+							{
+								k++;
+							}
+						}
+					}
+				}
+				if(spanRows != null && spanRows.Count == 0)
+				{
+					spanRows = null;
+				}
+			}
+
+			private int MaxCellCount()
+			{
+				int retval = 0;
+				for(int i = 0;i<gridRows.Count; i++)
+					retval = Math.Max(gridRows[i].Count, retval);
+				return retval;
+			}
+
+			protected virtual double GetColumnWidth(LayoutState n23, LayoutPhase n0B92)
+			{
+				return table.CellStyle.InlineProgressionLength;
+			}
+
+			public void ComputeColumnWidths(LayoutState n23, LayoutPhase n0B92)
+			{
+				if(!widthsResolved)
+				{
+					columnOffsets = new double[columnCount + 1];
+					double d = GetColumnWidth(n23, n0B92);
+					bool flag2 = double.IsNaN(d) || d == 0d;
+					bool flag3 = flag2 ||
+					table.element[XslFoSchema.TableLayoutAttribute].Type == 1;
+					remainingWidth = d;
+
+					if(double.IsNaN(remainingWidth))
+					{
+						if(n0B92 == LayoutPhase.Maximum)
+						{
+							remainingWidth = double.PositiveInfinity;
+						}
+						else
+						{
+							remainingWidth = n23.Leading.MainExtent;
+						}
+					}
+
+					double[] rd_width = null;
+
+					FlowBox cliprect, cliprect1;
+					if(table.AreaSpan == null)
+					{
+						cliprect = FlowBox.Create(table.ContainerBox, 0d, 0d,
+						0d, remainingWidth);
+						table.Area2.Arrange(cliprect, table);
+					}
+					else if(remainingWidth < table.AreaSpan.MainExtent)
+					{
+						cliprect1 = FlowBox.Create(table.ContainerBox,
+						table.AreaSpan.CrossStart,
+						table.AreaSpan.CrossEnd,
+						table.AreaSpan.Start,
+						remainingWidth - table.AreaSpan.Start);
+						table.Area2.Arrange(cliprect1, table);
+					}
+					if(spanRows != null)
+					{
+						rd_width = new double[columnCount + 1];
+						for(int i = 0; i < columnCount; i++)
+						{
+							if(i < spanRows.Count)
+							{
+								GridColumnSpec luc = spanRows[i]
+									as GridColumnSpec;
+								if(luc != null)
+								{
+									double d1 = luc.Owner.Tracker
+										.SpaceBefore(remainingWidth);
+									if(double.IsNaN(d1) || luc.SpanCount > 1)
+									{
+										d1 = -1d;
+									}
+									rd_width[i] = d1;
+									for(int j = 1;
+									j < Math.Min(luc.SpanCount,
+									rd_width.Length - i - 1);
+									i++, j++)
+									{
+										rd_width[i + j] = d1;
+									}
+								}
+								else
+								{
+									rd_width[i] = -1d;
+								}
+							}
+						}
+					}
+					if(flag3)
+					{
+						//Distribute left over space for unspecified widths.
+						DistributeWidths(n23, rd_width, flag2, n0B92);
+					}
+					else
+					{
+						for(int i = 0; i < columnCount; i++)
+						{
+							columnOffsets[i] = -1d;
+						}
+						//If the columns specified a fixed width, use it
+						if(rd_width != null)
+						{
+							for(int i = 0; i < rd_width.Length; i++)
+							{
+								if(rd_width[i] > -1d)
+								{
+									columnOffsets[i] = rd_width[i];
+								}
+							}
+						}
+
+						int count = 0;
+						for(int i = 0; i < columnCount; i++)
+						{
+							if(columnOffsets[i] == -1d)
+							{
+								GridCell tn2 = gridRows[0][i];
+								if(tn2 != null)
+								{
+									double d2 = tn2.Owner.Tracker.InlineProgressionDimension.Optimum;
+									if(!double.IsNaN(d2))
+									{
+										for(int j = 1; j <= tn2.ColumnSpanValue; j++)
+										{
+											columnOffsets[i + j - 1] = d2 / tn2.ColumnSpanValue;
+										}
+										remainingWidth -= columnOffsets[i];
+										count++;
+									}
+								}
+							}
+							else
+							{
+								remainingWidth -= columnOffsets[i];
+								count++;
+							}
+						}
+
+						if(remainingWidth > 0d)
+						{
+							table.columnUnit = table.columnWidths != null ?
+								table.columnWidths.Evaluate((IPropertySource)table.CellStyle, BlockProperties.BlockProgressionDimOfParentBlock).Value : 0d;
+
+							if(table.columnUnit > 0d)
+							{
+								table.columnUnit =
+								remainingWidth / table.columnUnit;
+							} else
+							{
+								table.columnUnit = 0d;
+							}
+
+							if(table.columnUnit > 0d && spanRows != null)
+							{
+								for(int i = 0; i < columnCount; i++)
+								{
+									if(i < spanRows.Count)
+									{
+										GridColumnSpec tn8 =
+										spanRows[i] as GridColumnSpec;
+										if(columnOffsets[i] == 0d && tn8 !=
+										null && tn8.SpanCount == 1)
+										{
+											double d3 = tn8.Owner.Tracker
+											.SpaceBefore(0d);
+											if(double.IsNaN(d3))
+											{
+												d3 = 0d;
+											}
+											columnOffsets[i] = d3;
+											remainingWidth -= d3;
+										}
+									} else
+									{
+										rd_width[i] = 0d;
+									}
+								}
+							}
+
+							//Divide the remaining space among the columns
+							if(remainingWidth > 0d)
+							{
+								if(columnCount == count)
+								{
+									for(int i = 0; i < columnCount; i++)
+									{
+										columnOffsets[i] += remainingWidth / columnCount;
+									}
+									remainingWidth = 0d;
+								} else
+								{
+									for(int i = 0; i < columnCount; i++)
+									{
+										if(columnOffsets[i] == -1d)
+										{
+											columnOffsets[i] = remainingWidth / (columnCount - count);
+										}
+									}
+									remainingWidth = 0d;
+								}
+							}
+						}
+					}
+
+					double d4 = 0d;
+
+					/*
+					 * Replace each column width with the offset of the column
+					 * boundary from the beginning of the table; the last entry
+					 * holds the end of the table.
+					 */
+					for(int i = 0; i < columnCount; i++)
+					{
+						if(columnOffsets[i] == -1d)
+						{
+							columnOffsets[i] = 0d;
+						}
+						double d1 = d4;
+						d4 += columnOffsets[i];
+						columnOffsets[i] = d1;
+					}
+					columnOffsets[columnCount] = d4;
+					widthsResolved = true;
+				}
+			}
+
+			/**
+			 * Distributes the available width among the columns.
+			 */
+			protected virtual void DistributeWidths(LayoutState n1D30,
+				double[] tableDimensions, bool defaultdimensions, LayoutPhase n0B92)
+			{
+				IDictionary hashtable = table.BuildSpanTable();
+				double[] tarray7, tarray6;
+
+				LayoutState context = CreateWidthScope(n1D30);
+				ArrayList list = new ArrayList();
+				for(int i = 0; i < columnCount; i++)
+				{
+					list.Add(0d);
+				}
+				table.ResolveColumnWidths(context, out tarray7, hashtable,
+				list, TableLayout.MinimumCellWidth);
+				table.ResolveColumnWidths(context, out tarray6, hashtable,
+				list, TableLayout.MaximumCellWidth);
+
+				for(int i = 0; i < columnCount; i++)
+				{
+					if(double.IsPositiveInfinity(tarray6[i]))
+					{
+						tarray6[i] = remainingWidth;
+					}
+				}
+
+				//Adjust for explicit widths given.
+				if(tableDimensions != null)
+				{
+					for(int i = 0; i < columnCount; i++)
+					{
+						if(tableDimensions[i] > 0d && tableDimensions[i] >=
+						tarray7[i])
+						{
+							tarray7[i] = tableDimensions[i];
+							tarray6[i] = tableDimensions[i];
+						}
+					}
+				}
+
+				//Adjust the fixed if using separate borders
+				if(writingMode == 3)
+				{
+					for(int i = 0; i < tarray7.Length; i++)
+					{
+						tarray7[i] += table.FullSpacing * 2d;
+						tarray6[i] += table.FullSpacing * 2d;
+					}
+				}
+
+				//Subtract the minimum from the available width
+				double d7 = 0d;
+				for(int i = 0; i < columnCount; i++)
+				{
+					d7 += tarray7[i];
+				}
+				remainingWidth -= d7;
+				if(Math.Abs(remainingWidth) < 0.0001)
+				{
+					remainingWidth = 0d;
+				}
+
+				for(int k = 0; k < tarray7.Length; k++)
+				{
+					columnOffsets[k] = tarray7[k];
+				}
+
+				if(!defaultdimensions)
+				{
+					if(remainingWidth > 0d)
+					{
+						double d8 = 0d;
+						int putme = 0;
+						if(d7 == 0d)
+						{
+							for(int i = 0; i < columnCount; i++)
+							{
+								columnOffsets[i] = remainingWidth / columnCount;
+							}
+						}
+						else
+						{
+							for(int i = 0; i < columnCount; i++)
+							{
+								double tempIPD = columnOffsets[i] +
+								remainingWidth * (columnOffsets[i] / d7) - 0.001;
+								if(tempIPD > tarray6[i])
+								{
+									columnOffsets[i] = tarray6[i];
+									putme++;
+									d8 += tempIPD - tarray6[i];
+								}
+								else
+								{
+									columnOffsets[i] += remainingWidth * (columnOffsets[i] / d7) - 0.001;
+								}
+							}
+						}
+						if(d8 > 0d)
+						{
+							for(int i = 0; i < columnCount; i++)
+							{
+								if(tarray6[i] >
+								columnOffsets[i] || putme == columnCount)
+								{
+									columnOffsets[i] += d8 * (tarray7[i] / d7) - 0.001;
+								}
+							}
+						}
+						remainingWidth = 0d;
+					}
+				}
+				else if(remainingWidth > 0d)
+				{
+					//Fit to container- distribute excess (if any) up to the max.
+					double agg = 0d;
+					for(int i = 0; i < columnCount; i++)
+					{
+						agg += tarray6[i];
+					}
+					double flowWidth = 0d;
+
+					flowWidth = n1D30.Leading.MainExtent;
+					if(agg <= flowWidth)
+					{
+						for(int i = 0; i < columnCount; i++)
+						{
+							columnOffsets[i] = tarray6[i];
+						}
+						remainingWidth = n1D30.Leading.MainExtent - agg;
+						return;
+					}
+					double sum = remainingWidth / columnCount;
+					int count = 0;
+					for(int i = 0; i < columnCount; i++)
+					{
+						if(columnOffsets[i] + sum >= tarray6[i])
+						{
+							remainingWidth -= tarray6[i] - columnOffsets[i];
+							columnOffsets[i] = tarray6[i];
+							count++;
+						}
+					}
+					if(count == 0)
+					{
+						for(int i = 0; i < columnCount; i++)
+						{
+							sum = remainingWidth * (tarray6[i] / agg) - 0.001;
+							columnOffsets[i] += sum;
+						}
+						remainingWidth = 0d;
+						return;
+					}
+					if(columnCount != count)
+					{
+						sum =
+						remainingWidth / (columnCount - count);
+						for(int i = 0; i < columnCount; i++)
+						{
+							if(columnOffsets[i] != tarray6[i])
+							{
+								columnOffsets[i] += sum;
+							}
+						}
+						remainingWidth = 0d;
+					}
+				}
+			}
+
+			/**
+			 * Creates a layout state that measures cells against an
+			 * unbounded width.
+			 */
+			protected LayoutState CreateWidthScope(LayoutState n1D30)
+			{
+				FlowBox extra = n1D30.Leading.Clone(
+				table.ContainerBox);
+				FlowBox n1ct = n1D30.Trailing.Clone(
+				table.ContainerBox);
+				LayoutState bolc = new LayoutState(table.CellStyle.Context);
+				bolc.Initial = bolc.Working = bolc.Final =
+				new SpaceSpecifier();
+				bolc.Run = new FloatBounds(float.NegativeInfinity,
+				float.NegativeInfinity, float.NegativeInfinity);
+
+				FlowBox n1ct1 = n1ct.Clone();
+				FlowBox n1st2 = n1ct.Clone();
+				n1ct1.End = double.PositiveInfinity;
+				bolc.Trailing = new ExpandableSpan(n1ct1,
+				n1st2);
+
+				bolc.Leading = new ExpandableSpan.FixedSpan(
+				bolc.Trailing as ExpandableSpan,
+				bolc.Trailing as ExpandableSpan,
+				Dimension.None,
+				Dimension.None, extra.MainExtent);
+				return bolc;
+			}
+
+			public BoxSpacing Padding
+			{
+				get {
+					return gridBox;
+				}
+			}
+
+			/**
+			 *  Resolves the collapsed borders between the table, row groups,
+			 *  rows, cells and columns.
+			 */
+			protected virtual void Resolve()
+			{
+				gridBox = table.Area2.Lengths;
+				if(rowGroups.Count == 0)
+				{
+					return;
+				}
+				if(writingMode != 3)
+				{
+					if(spanRows != null)
+					{
+						for(int i = 0; i < spanRows.Count - 1; i++)
+						{
+							GridColumnSpec luc =
+							spanRows[i] as GridColumnSpec;
+							GridColumnSpec luc1 =
+							spanRows[i + 1] as GridColumnSpec;
+							if(luc != null && luc1 != null && luc1.IsPrimary)
+							{
+								if(luc.BoxSpan.End.
+								IsAtLeast(luc1.BoxSpan.Start))
+								{
+									luc1.BoxSpan.Start = luc.BoxSpan.End;
+									luc1.StartsHere = false;
+								}
+								else
+								{
+									luc.BoxSpan.End = luc1.BoxSpan.Start;
+									luc.EndsHere = false;
+								}
+							}
+						}
+					}
+					GridRowGroup section = rowGroups[0] as GridRowGroup;
+					if(startsAtCellStart = !section.BoxSpan.Before.IsAtLeast(gridBox.Before))
+					{
+						section.BoxSpan.Before =
+						gridBox.Before;
+					}
+
+					section = rowGroups[rowGroups.Count
+						- 1] as GridRowGroup;
+					if(endsAtCellEnd = !section.BoxSpan.After
+					.IsAtLeast(gridBox.After))
+					{
+						section.BoxSpan.After =
+						gridBox.After;
+					}
+
+					GridColumnSpec luc0 = spanRows != null ?
+					spanRows[0] as GridColumnSpec
+					: null;
+					GridColumnSpec lucLast = spanRows != null &&
+					columnCount <= spanRows.Count ?
+					spanRows[columnCount - 1] as
+					GridColumnSpec : null;
+					foreach(GridRowGroup tn10 in rowGroups)
+					{
+						if(startsAtRowStart = !tn10.BoxSpan.Start.
+						IsAtLeast(gridBox.Start))
+						{
+							tn10.BoxSpan.Start = gridBox.Start;
+						}
+						if(luc0 != null)
+						{
+							if(luc0.StartsHere = !tn10.BoxSpan.Start.
+							IsAtLeast(luc0.BoxSpan.Start))
+							{
+								tn10.BoxSpan.Start = luc0.BoxSpan.Start;
+							}
+						}
+						if(endsAtRowEnd = !tn10.BoxSpan.End
+						.IsAtLeast(gridBox.End))
+						{
+							tn10.BoxSpan.End = gridBox.End;
+						}
+						if(lucLast != null)
+						{
+							if(lucLast.EndsHere = !tn10.BoxSpan.End
+							.IsAtLeast(lucLast.BoxSpan.End))
+							{
+								tn10.BoxSpan.End = lucLast.BoxSpan.End;
+							}
+						}
+
+						GridRow edgeRow =
+							tn10.Rows.Count > 0 ?
+							tn10.Rows[0] as GridRow : null;
+						if(edgeRow != null)
+						{
+							if(tn10.StartAligned = !edgeRow.BoxSpan.Before
+							.IsAtLeast(tn10.BoxSpan.Before))
+							{
+								edgeRow.BoxSpan.Before =
+								tn10.BoxSpan.Before;
+							}
+						}
+						edgeRow = tn10.Rows.Count > 0 ?
+						tn10.Rows[tn10.Rows.Count -
+						1] as GridRow : null;
+						if(edgeRow != null)
+						{
+							if(tn10.EndAligned = !edgeRow.BoxSpan.After
+							.IsAtLeast(tn10.BoxSpan.After))
+							{
+								edgeRow.BoxSpan.After =
+								tn10.BoxSpan.After;
+							}
+						}
+						GridRow tn11 = null;
+						foreach(GridRow tn20 in tn10.Rows)
+						{
+							/* Starts. */
+							if(tn10.StartsHere = !tn20.BoxSpan.Start
+							.IsAtLeast(tn10.BoxSpan.Start))
+							{
+								tn20.BoxSpan.Start = tn10.BoxSpan.Start;
+							}
+							/* Ends. */
+							if(tn10.EndsHere = !tn20.BoxSpan.End
+							.IsAtLeast(tn10.BoxSpan.End))
+							{
+								tn20.BoxSpan.End = tn10.BoxSpan.End;
+							}
+
+							GridCell cell = tn20[0];
+							if(cell != null)
+							{
+								if(tn20.StartsHere = !cell.BoxSpan.Start.
+								IsAtLeast(tn20.BoxSpan.Start))
+								{
+									cell.BoxSpan.Start =
+									tn20.BoxSpan.Start.Clone();
+								}
+							}
+							cell = tn20.Count == columnCount ?
+							tn20[tn20.Count - 1] : null;
+							if(cell != null)
+							{
+								if(tn20.EndsHere = !cell.BoxSpan.End.
+								IsAtLeast(tn20.BoxSpan.End))
+								{
+									cell.BoxSpan.End = tn20.BoxSpan.End.Clone();
+								}
+							}
+							//Now with individual cells
+							for(int i = 0; i < tn20.Count; i++)
+							{
+								cell = tn20[i];
+								if(cell != null)
+								{
+									if(tn20.StartAligned =
+									!cell.BoxSpan.Before.IsAtLeast(tn20.BoxSpan.Before))
+									{
+										cell.BoxSpan.Before = tn20.BoxSpan.Before;
+									}
+									if(tn20.EndAligned =
+									!cell.BoxSpan.After.IsAtLeast(tn20.BoxSpan.After))
+									{
+										cell.BoxSpan.After = tn20.BoxSpan.After;
+									}
+
+									GridCell tn22 = i + 1 < tn20.Count ?
+									tn20[i + 1] : null;
+									if(cell != null && tn22 != null &&
+									tn22.IsOrigin)
+									{
+										if(cell.RowSpanValue == tn22.RowSpanValue)
+										{
+											if(cell.BoxSpan.End.IsAtLeast(tn22.BoxSpan.Start))
+											{
+												tn22.BoxSpan.Start = cell.BoxSpan.End;
+												tn22.StartsHere = false;
+											}
+											else
+											{
+												cell.BoxSpan.End = tn22.BoxSpan.Start;
+												cell.EndsHere = false;
+											}
+										}
+										if(spanRows != null)
+										{
+											GridColumnSpec luc2 =
+											spanRows[i + 1] as GridColumnSpec;
+											if(luc2 != null && luc2.IsPrimary &&
+											luc2.StartsHere)
+											{
+												if(cell.RowSpanValue == tn22.RowSpanValue)
+												{
+													if(!cell.BoxSpan.End.IsAtLeast(luc2.BoxSpan.Start))
+													{
+														cell.BoxSpan.End =
+														tn22.BoxSpan.Start =
+														luc2.BoxSpan.Start.Clone();
+													}
+													else
+													{
+														luc2.StartsHere = false;
+													}
+												}
+												else
+												{
+													if(!cell.BoxSpan.End.IsAtLeast(luc2.BoxSpan.Start))
+													{
+														cell.BoxSpan.End =
+														luc2.BoxSpan.Start.Clone();
+													}
+													else
+													{
+														luc2.StartsHere = false;
+													}
+													if(!tn22.BoxSpan.Start.IsAtLeast(luc2.BoxSpan.Start))
+													{
+														tn22.BoxSpan.Start =
+														luc2.BoxSpan.Start.Clone();
+													}
+													else
+													{
+														luc2.StartsHere = false;
+													}
+												}
+											}
+											else if(luc2 == null || !luc2.StartsHere)
+											{
+												luc2 = spanRows[i] as GridColumnSpec;
+												if(luc2 != null)
+												{
+													if(cell.RowSpanValue == tn22.RowSpanValue)
+													{
+														if(luc2.EndsHere = !cell.BoxSpan.End.IsAtLeast(luc2.BoxSpan.End))
+														{
+															cell.BoxSpan.End =
+															tn22.BoxSpan.Start =
+															luc2.BoxSpan.End.Clone();
+														}
+														else
+														{
+															luc2.EndsHere = false;
+														}
+													}
+													else
+													{
+														if(!cell.BoxSpan.End.IsAtLeast(luc2.BoxSpan.End))
+														{
+															cell.BoxSpan.End =
+															luc2.BoxSpan.End.Clone();
+														}
+														else
+														{
+															luc2.EndsHere = false;
+														}
+														if(!tn22.BoxSpan.Start.IsAtLeast(luc2.BoxSpan.End))
+														{
+															tn22.BoxSpan.Start =
+															luc2.BoxSpan.End.Clone();
+														}
+														else
+														{
+															luc2.EndsHere = false;
+														}
+													}
+												}
+											}
+										}
+									}
+								}
+							}
+							if(tn11 != null)
+							{
+								for(int j = 0; j < columnCount; j++)
+								{
+									if(j < tn11.Count && j < tn20.Count)
+									{
+										GridCell tn12 = tn11[j];
+										GridCell tn13 = tn20[j];
+										if(tn12 != null && tn13 != null &&
+											tn12.IsOrigin && tn13.IsOrigin && tn12.ColumnSpanValue == tn13.ColumnSpanValue)
+										{
+											if(tn12.BoxSpan.After.IsAtLeast(tn13.BoxSpan.Before))
+											{
+												tn13.BoxSpan.Before = tn12.BoxSpan.After;
+												tn13.StartAligned = false;
+											}
+											else
+											{
+												tn12.BoxSpan.After = tn13.BoxSpan.Before;
+												tn12.EndAligned = false;
+											}
+										}
+									}
+								}
+							}
+							tn11 = tn20;
+						}
+					}
+					if(startsAtRowStart && luc0 != null)
+					{
+						if(startsAtRowStart = !luc0.BoxSpan.Start.IsAtLeast(gridBox.Start))
+						{
+							luc0.StartsHere = false;
+						}
+					}
+					if(endsAtRowEnd && lucLast != null)
+					{
+						if(endsAtRowEnd = !lucLast.BoxSpan.End.IsAtLeast(gridBox.End))
+						{
+							lucLast.EndsHere = false;
+						}
+					}
+
+					//Check and expand starting and ending column borders
+					if(spanRows != null)
+					{
+						GridRow ftr = gridRows[0];
+						GridRow btr = gridRows[RowCount - 1];
+						for(int i = 0; i < spanRows.Count; i++)
+						{
+							GridColumnSpec luc = spanRows[i] as GridColumnSpec;
+
+							if(luc != null && luc.IsPrimary)
+							{
+								GridCell ctr = ftr[i];
+								GridCell ctr1 = btr[i];
+								if(ctr != null && ctr.IsOrigin && ctr.ColumnSpanValue <= luc.SpanCount)
+								{
+									if(luc.StartAligned = !ctr.BoxSpan.Before.IsAtLeast(luc.BoxSpan.Before))
+									{
+										ctr.BoxSpan.Before = luc.BoxSpan.Before.Clone();
+									}
+								}
+								if(ctr1 != null && ctr1.IsOrigin && ctr1.ColumnSpanValue <= luc.SpanCount)
+								{
+									if(luc.EndAligned = !ctr1.BoxSpan.After.IsAtLeast(luc.BoxSpan.After))
+									{
+										ctr1.BoxSpan.After = luc.BoxSpan.After.Clone();
+									}
+								}
+							}
+						}
+					}
+				}
+				OnResolved();
+			}
+
+			protected virtual void OnResolved()
+			{
+			}
+
+			public TableLayout Owner
+			{
+				get {
+					return table;
+				}
+			}
+
+			public GridRowList Rows3
+			{
+				get {
+					return gridRows;
+				}
+			}
+
+			public ArrayList SpanRowList
+			{
+				get {
+					return spanRows;
+				}
+			}
+
+			public ArrayList RowGroupList
+			{
+				get {
+					return rowGroups;
+				}
+			}
+
+			public int RowCount
+			{
+				get {
+					return gridRows.Count;
+				}
+			}
+
+			public int ColumnCountValue
+			{
+				get {
+					return columnCount;
+				}
+			}
+
+			public int HeaderRowIndex
+			{
+				get {
+					return headerIndex;
+				}
+			}
+
+			public int FooterRowIndex
+			{
+				get {
+					return footerIndex;
+				}
+			}
+
+			public double[] columnPositions
+			{
+				get {
+					return columnOffsets;
+				}
+			}
+
+			public double TotalWidth
+			{
+				get {
+					return remainingWidth;
+				}
+			}
+
+			public bool HasHeader
+			{
+				get {
+					return headerIndex > -1;
+				}
+			}
+
+			public class GridRowList : ArrayList
+			{
+				public GridRowList()
+				{
+				}
+
+				new public GridRow this[int n0365]
+				{
+					get {
+						return base[n0365] as GridRow;
+					}
+					set {
+						base[n0365] = value;
+					}
+				}
+
+				/**
+				 * @param row the row from which the cell is wanted
+				 * @param column the column from which the cell is wanted
+				 * @return the cell placed on (row, column)
+				 */
+				public GridCell this[int n01FE, int n0941]
+				{
+					get {
+						if(n01FE < 0 || n01FE >= Count)
+						{
+							return null;
+						}
+						GridRow tn6 = this[n01FE];
+						if(n0941 < 0 || n0941 >= tn6.Cells.Count)
+						{
+							return null;
+						}
+						return tn6.Cells[n0941] as GridCell;
+					}
+					set {
+						this[n01FE].Cells[n0941] = value;
+					}
+				}
+			}
+
+			public class GridBox
+			{
+				protected FoElement element;
+
+				protected BoxSpacing boxSpan;
+
+				protected Row cellRow;
+
+				public BoxFlags flags = new BoxFlags();
+
+				public GridBox(FoElement n0E4A,
+					IArea parent, byte n1F00)
+				{
+					element = n0E4A;
+					Init(parent, n1F00);
+				}
+
+				public GridBox(FoElement n0E4A,
+					IArea parent)
+				{
+					element = n0E4A;
+				}
+
+				public virtual void Init(IArea parent, byte n1F00)
+				{
+					cellRow = new Row(parent, element, parent.Tracker.Context);
+					boxSpan = BoxSpacing.Create((IArea)cellRow, true, n1F00);
+				}
+
+				public bool StartsHere
+				{
+					get {
+						return flags.Start;
+					}
+					set {
+						if(flags.Start)
+						{
+							flags.Start = value;
+						}
+					}
+				}
+
+				public bool EndsHere
+				{
+					get {
+						return flags.End;
+					}
+					set {
+						if(flags.End)
+						{
+							flags.End = value;
+						}
+					}
+				}
+
+				public bool StartAligned
+				{
+					get {
+						return flags.Leading;
+					}
+					set {
+						if(flags.Leading)
+						{
+							flags.Leading = value;
+						}
+					}
+				}
+
+				public bool EndAligned
+				{
+					get {
+						return flags.Trailing;
+					}
+					set {
+						if(flags.Trailing)
+						{
+							flags.Trailing = value;
+						}
+					}
+				}
+
+				public FoElement Element
+				{
+					get {
+						return element;
+					}
+					set {
+						value = element;
+					}
+				}
+
+				public Row Owner
+				{
+					get {
+						return cellRow;
+					}
+					set {
+						value = cellRow;
+					}
+				}
+
+				public BoxSpacing BoxSpan {
+					get {
+						return boxSpan;
+					}
+					set {
+						boxSpan = value;
+					}
+				}
+
+				public class BoxFlags
+				{
+					public bool Start = true;
+					public bool End = true;
+					public bool Leading = true;
+					public bool Trailing = true;
+
+					public BoxFlags()
+					{
+					}
+				}
+			}
+
+			/** Support class to store information during cell processing. */
+			public class GridCell : GridBox
+			{
+				/** Index of the first spanned column */
+				public int ColumnIndex;
+
+				protected InlineArea ownerCell;
+
+				/** The area this cell is spanned to. */
+				public InlineArea parentCell;
+
+				protected bool isCellStart;
+
+				protected int columnSpan;
+
+				protected int rowSpan;
+
+				protected bool hasContent;
+				protected bool isSpanEnd;
+				protected bool isBreakable;
+
+				protected BoxSpacing cellSpan;
+
+				public int RowIndex = -1;
+
+				protected bool isEditable = true;
+
+				public GridCell(FoElement n024C, IArea n015A,
+					byte n1F00) : base(n024C, n015A, n1F00)
+				{
+					isCellStart = true;
+				}
+
+				public override void Init(IArea parent,  byte n1F00)
+				{
+					ownerCell = new InlineArea(parent, element, parent.Tracker.Context);
+					boxSpan = BoxSpacing.Create((IArea)ownerCell, true, n1F00);
+				}
+
+				public virtual GridCell Clone()
+				{
+					GridCell tn = MemberwiseClone()
+						as GridCell;
+					tn.IsOrigin = false;
+					tn.hasContent = false;
+					tn.isBreakable = false;
+					tn.isEditable = false;
+					tn.isSpanEnd = false;
+					return tn;
+				}
+
+				new public InlineArea Owner
+				{
+					get {
+						return ownerCell;
+					}
+					set {
+						value = ownerCell;
+					}
+				}
+
+				public bool HasContentFlag
+				{
+					get {
+						return hasContent;
+					}
+					set {
+						hasContent = value;
+					}
+				}
+
+				public bool IsLeading
+				{
+					get {
+						return isSpanEnd;
+					}
+					set {
+						isSpanEnd = value;
+					}
+				}
+
+				public bool IsTrailing
+				{
+					get {
+						return isBreakable;
+					}
+					set {
+						isBreakable = value;
+					}
+				}
+
+				public bool IsFirstRow
+				{
+					get {
+						return isEditable;
+					}
+					set {
+						isEditable = value;
+					}
+				}
+
+				public bool IsOrigin
+				{
+					get {
+						return isCellStart;
+					}
+					set {
+						isCellStart = value;
+					}
+				}
+
+				public int ColumnSpanValue
+				{
+					get {
+						return columnSpan;
+					}
+					set {
+						columnSpan = value;
+					}
+				}
+
+				public int RowSpanValue
+				{
+					get {
+						return rowSpan;
+					}
+					set {
+						rowSpan = value;
+					}
+				}
+
+				public BoxSpacing CellSpan
+				{
+					get {
+						return cellSpan;
+					}
+					set {
+						cellSpan = value;
+					}
+				}
+			}
+
+			/**
+			 * Support class to store information during row processing.
+			 */
+			public class GridRow : GridBox
+			{
+				private GridRowGroup group;
+
+				private ArrayList cells;
+
+				private bool rowEndMarked;
+
+				private bool dynamicContent;
+
+				private byte borderModel;
+
+				private int rowKind = 1;
+
+				private bool visible = true;
+
+				public GridRow(FoElement n0645, GridRowGroup n1DF5,
+					byte n1F00, int n1F3E) : base(n0645, (IArea)n1DF5.Owner, n1F00)
+				{
+					if(n1F3E == 3 || n1F3E == 4)
+					{
+						cellRow = new Row
+							((IArea)n1DF5.Owner, element, n1DF5.Owner.Tracker.Context);
+						boxSpan = BoxSpacing.Create((IArea)cellRow, true, n1F00, n1F3E);
+					}
+					group = n1DF5;
+					group.Rows.Add(this);
+					cells = new ArrayList();
+					borderModel = n1F00;
+					rowKind = n1F3E;
+				}
+
+				public bool isVisible
+				{
+					get {
+						return visible;
+					}
+					set {
+						visible = value;
+					}
+				}
+
+				public bool HasDynamicContent
+				{
+					get {
+						return dynamicContent;
+					}
+					set {
+						dynamicContent = value;
+					}
+				}
+
+				public bool IsRowEndMarked
+				{
+					get {
+						return rowEndMarked;
+					}
+					set {
+						rowEndMarked = value;
+					}
+				}
+
+				public void SetElement(FoElement n0645)
+				{
+					element = n0645;
+					cellRow = new Row(cellRow.Parent, element,
+						cellRow.Parent.Tracker.Context);
+					boxSpan = BoxSpacing.Create((IArea)cellRow, true,
+						borderModel, rowKind);
+				}
+
+				public GridRowGroup Group
+				{
+					get {
+						return group;
+					}
+				}
+
+				public ArrayList Cells
+				{
+					get {
+						return cells;
+					}
+					set {
+						cells = value;
+					}
+				}
+
+				public int Count
+				{
+					get {
+						return cells.Count;
+					}
+				}
+
+				public GridCell this[int n01FE]
+				{
+					get {
+						if(n01FE >= cells.Count)
+						{
+							return null;
+						}
+						return cells[n01FE] as GridCell;
+					}
+					set {
+						cells[n01FE] = value;
+					}
+				}
+
+				public void Add(GridCell n024C)
+				{
+					cells.Add(n024C);
+				}
+			}
+
+			/** Support class to store information during table body processing. */
+			public class GridRowGroup : GridBox
+			{
+				private RowGroup owner;
+
+				private ArrayList rows = new ArrayList();
+
+				public GridRowGroup(FoElement n1DF5, IArea n015A,
+					byte n1F00) : base(n1DF5, n015A, n1F00)
+				{
+				}
+
+				public ArrayList Rows
+				{
+					get {
+						return rows;
+					}
+				}
+
+				new public RowGroup Owner
+				{
+					get {
+						return owner;
+					}
+					set {
+						value = owner;
+					}
+				}
+
+				public override void Init(IArea parent, byte n1F00)
+				{
+					owner = new RowGroup(parent, element, parent.Tracker.Context);
+					boxSpan = BoxSpacing.Create((IArea)owner, true, n1F00);
+				}
+			}
+
+			/** Support class to store information during column processing.*/
+			public class GridColumnSpec : GridBox
+			{
+				private int span;
+
+				private bool primary;
+
+				public GridColumnSpec(FoElement n09F7, IArea n015A, int n1F47,
+					byte n1F00) : base(n09F7, n015A, n1F00)
+				{
+					span = n1F47;
+					primary = true;
+				}
+
+				public GridColumnSpec Clone()
+				{
+					GridColumnSpec tn = MemberwiseClone() as GridColumnSpec;
+					tn.IsPrimary = false;
+					return tn;
+				}
+
+				/**
+				 * Get the number of columns spanned.
+				 * @return the number of columns spanned
+				 */
+				public int SpanCount
+				{
+					get {
+						return span;
+					}
+				}
+
+				new public Row Owner
+				{
+					get {
+						return cellRow;
+					}
+					set {
+						value = cellRow;
+					}
+				}
+
+				public bool IsPrimary
+				{
+					get {
+						return primary;
+					}
+					set {
+						primary = value;
+					}
+				}
+			}
+		}
+
+		public class RowCollection : ICollection, IEnumerable
+		{
+			private int cellCount;
+
+			private ArrayList groups = new ArrayList();
+
+			public RowCollection()
+			{
+			}
+
+			public void Add(RowGroup group)
+			{
+				if(group != null)
+				{
+					foreach(Row fx in group.Rows)
+					{
+						cellCount += fx.Cells.Count;
+					}
+				}
+				groups.Add(group);
+			}
+
+			public void Insert(int index, RowGroup group)
+			{
+				if(index < groups.Count)
+				{
+					if(group != null)
+					{
+						foreach(Row fx in group.Rows)
+						{
+							cellCount += fx.Cells.Count;
+						}
+					}
+					groups.Insert(index, group);
+				}
+			}
+
+			public void RecountCells()
+			{
+				cellCount = 0;
+				foreach(RowGroup group in Groups)
+				{
+					foreach(Row fx in group.Rows)
+					{
+						cellCount += fx.Cells.Count;
+					}
+				}
+			}
+
+			public int RowCount()
+			{
+				int result = 0;
+				foreach(RowGroup group in Groups)
+				{
+					result += group.Rows.Count;
+				}
+				return result;
+			}
+
+			public InlineArea FindCell(int rowIndex,
+				int columnIndex, bool matchEnd, ref bool spanned)
+			{
+				spanned = false;
+				if(rowIndex == -1 || columnIndex == -1)
+				{
+					return null;
+				}
+				int i = 0;
+				int temp = 0;
+				for(; i < Groups.Count; i++)
+				{
+					RowGroup group = Groups[i]
+						as RowGroup;
+					if(rowIndex < temp + group.Rows.Count)
+					{
+						Row row = group.Rows[rowIndex - temp] as Row;
+						if(columnIndex < row.Cells.Count &&
+								row.Cells[columnIndex] != null &&
+								(row.Cells[columnIndex] as
+								 InlineArea).Owner.ColumnIndex == columnIndex)
+						{
+							return row.Cells[columnIndex]
+								as InlineArea;
+						}
+						foreach(InlineArea tn0 in row.Cells)
+						{
+							if(tn0 != null && tn0.Owner.ColumnIndex == columnIndex)
+							{
+								return tn0;
+							}
+						}
+						if(matchEnd)
+						{
+							foreach(InlineArea tn0 in row.Cells)
+							{
+								if(tn0 != null &&
+								tn0.Owner.ColumnIndex + tn0.Owner.ColumnSpanValue - 1 == columnIndex)
+								{
+									spanned = true;
+									return tn0;
+								}
+							}
+						}
+						else if(row.SpannedCells != null)
+						{
+							foreach(InlineArea tn0 in row.SpannedCells)
+							{
+								if(tn0 != null &&
+								tn0.Owner.ColumnIndex == columnIndex)
+								{
+									spanned = true;
+									return tn0;
+								}
+							}
+						}
+						return null;
+					}
+					temp += group.Rows.Count;
+				}
+				return null;
+			}
+
+			public Row GetRow(int rowIndex)
+			{
+				if(rowIndex == -1)
+				{
+					return null;
+				}
+				int i = 0;
+				int temp = 0;
+				for(; i < Groups.Count; i++)
+				{
+					RowGroup s1 =
+					Groups[i] as RowGroup;
+					if(rowIndex < temp + s1.Rows.Count)
+					{
+						return s1.Rows[rowIndex - temp] as Row;
+					}
+					temp += s1.Rows.Count;
+				}
+				return null;
+			}
+
+			/**
+			 * Iterate through all cells
+			 */
+			public IEnumerator GetEnumerator()
+			{
+				return new RowCollectionEnumerator
+					(groups);
+			}
+
+			/**
+			 * @return the number of cells in the collection.
+			 */
+			public int Count {
+				get {
+					return cellCount;
+				}
+			}
+
+			/**
+			 * @return the list of row groups.
+			 */
+			public ArrayList Groups
+			{
+				get {
+					return groups;
+				}
+			}
+
+			bool ICollection.IsSynchronized {
+				get {
+					return true;
+				}
+			}
+
+			object ICollection.SyncRoot {
+				get {
+					return null;
+				}
+			}
+
+			void ICollection.CopyTo(Array array, int index)
+			{
+			}
+
+			public RowCollection Split(ISplittable splitRow, ISplittable nextRow,
+				bool splitGroup, int markerIndex)
+			{
+				RowCollection tgn = new RowCollection();
+
+				int i;
+				bool started = false;
+				ArrayList tfa0 = groups.Clone() as ArrayList;
+
+				foreach(RowGroup group in tfa0)
+				{
+					if((i = group.Rows.IndexOf(splitRow)) != -1)
+					{
+						started = true;
+						if(i < group.Rows.Count - 1 || splitGroup)
+						{
+							RowGroup tail =
+							group.Split(splitRow, nextRow, markerIndex) as RowGroup;
+							for(int j = i + 1; j < group.Rows.Count; j++)
+							{
+								Row row = group.Rows[j] as Row;
+								tail.Rows.Add(row);
+								cellCount -= row.Cells.Count;
+							}
+							tgn.Add(tail);
+							group.Rows.RemoveRange(i + 1, group.Rows.Count - i - 1);
+						}
+					}
+					else if(started)
+					{
+						tgn.Add(group);
+						groups.Remove(group);
+						foreach(Row row in group.Rows)
+						{
+							cellCount -= row.Cells.Count;
+						}
+					}
+				}
+				return tgn;
+			}
+
+			public class RowCollectionEnumerator : IEnumerator
+			{
+				private ArrayList list;
+				private int rowIndex;
+				private int cellIndex;
+
+				private RowGroup currentGroup;
+				private Row currentRow;
+				private object current;
+
+				//Starts at -1 because an extra cycle initializes the values
+				private int groupIndex = -1;
+
+				public RowCollectionEnumerator(ArrayList groups)
+				{
+					list = groups;
+				}
+
+				public object Current
+				{
+					get {
+						if(groupIndex == -1)
+						{
+							throw new InvalidOperationException();
+						}
+						return current;
+					}
+				}
+
+				public bool MoveNext()
+				{
+					if(groupIndex == -1)
+					{
+						if(list.Count == 0)
+						{
+							return false;
+						}
+						currentGroup =
+						list[0] as RowGroup;
+						if(currentGroup.Rows.Count == 0)
+						{
+							return false;
+						}
+						currentRow =
+						currentGroup.Rows[0] as Row;
+						if(currentRow.Cells.Count == 0)
+						{
+							return false;
+						}
+						current = currentRow.Cells[0];
+						groupIndex = 0;
+						return true;
+					}
+
+					cellIndex++;
+					if(cellIndex < currentRow.Cells.Count)
+					{
+						current = currentRow.Cells[cellIndex];
+						return true;
+					}
+
+					cellIndex = 0;
+					//move to next row
+					rowIndex++;
+					while(rowIndex < currentGroup.Rows.Count)
+					{
+						currentRow =
+						currentGroup.Rows[rowIndex] as Row;
+						if(currentRow.Cells.Count > 0)
+						{
+							current = currentRow.Cells[0];
+							return true;
+						}
+						rowIndex++;
+					}
+
+					//move to next row group
+					rowIndex = 0;
+					groupIndex++;
+					if(groupIndex < list.Count)
+					{
+
+						currentGroup = list[groupIndex]
+							as RowGroup;
+						currentRow =
+						currentGroup.Rows[0] as Row;
+						current = currentRow.Cells[0];
+						return true;
+					}
+					return false;
+				}
+
+				public void Reset()
+				{
+					groupIndex = -1;
+				}
+			}
+		}
+
+		public enum LayoutPhase : int
+		{
+			Formatting = 0,
+			Minimum = 1,
+			Maximum = 2,
+		}
+
+		protected delegate void CellHandler(TableGrid.GridCell cell, TableLayout table, LayoutState context);
+	}
+}

@@ -1,0 +1,1233 @@
+namespace Dalronia.Xml.FO.Layout.Columns
+{
+	using System;
+	using System.Collections;
+	using System.Collections.Generic;
+	using Dalronia.Core;
+	using Dalronia.Xml.FO.Borders;
+	using Dalronia.Xml.FO.Core.PageMasters;
+	using Dalronia.Xml.FO.Formatting;
+	using Dalronia.Xml.FO.Formatting.Elements;
+	using Dalronia.Xml.FO.Core.Formatting.Backgrounds;
+	using Dalronia.Xml.FO.Flow.Iterators;
+	using Dalronia.Drawing;
+	using Dalronia.Drawing.Document;
+	using Dalronia.Drawing.Document.Faces;
+	using Dalronia.Drawing.Fonts;
+	using Dalronia.Drawing.Document.Content;
+
+	internal class Page : AlignmentContext, IDocumentView
+	{
+		private PageLayout pageLayout;
+		private int index;
+		private FoElement element;
+		private FlowBox extent;
+		private bool keepTogether, keepWithNext;
+		private BlockProperties properties;
+		private ArrayList children;
+		private AlignmentContext regionSet;
+		private Hashtable nameCounts = new Hashtable();
+		private string name;
+		private object graphicsState;
+		private Offset origin;
+		private AffineMatrix layout;
+		private Page2 ownerPage;
+		private Rectangle2 pageBounds;
+		private IVisibilityRule visibility;
+		private OutlineLevel style;
+		private ArrayList elements = new ArrayList();
+		private ArrayList visits = new ArrayList();
+
+		public Page (FlowBox pageExtent, FlowBox regionExtent, FoElement pageElement, FoDocumentRenderer renderer, PageLayout layoutMaster)
+		{
+			element = pageElement;
+			extent = pageExtent;
+			properties = new BlockProperties (this, renderer);
+			regionSet = new NamedRegionSet (this, regionExtent, renderer);
+			children = new ArrayList ();
+			children.Add (regionSet);
+			index = renderer.n013A;
+			pageLayout = layoutMaster;
+			name = renderer.n222C;
+			graphicsState = renderer.n2107.n0F3A.n009B (pageExtent.GetBoundsAt (new Point2D (0, 0)));
+			pageBounds = renderer.n2107.n0F3A.n0078;
+			ownerPage = renderer.n2107.n0F3A.n05C0.Parent;
+			layout = renderer.n2107.n0F3A.n05A4;
+			// The page-to-output transform maps the page extent at the origin onto the target page
+			// bounds; it is multiplied into the matrix taken from the renderer.
+			layout.Multiply (AffineMatrix.FromRectangles (pageExtent.GetBoundsAt (new Point2D (0, 0)), pageBounds));
+			style = renderer.n2107.n0F3A.n05A5;
+			visibility = renderer.n2107.n0F3A.n05A6;
+			// The origin is the negated start and cross-start of the extent, so a page whose
+			// extent starts at (10, 20) has origin (-10, -20).
+			origin = new Offset (-extent.Start, -extent.CrossStart);
+		}
+
+		public string Name
+		{
+			get
+			{
+				return name;
+			}
+		}
+
+		public int Index
+		{
+			get
+			{
+				return index;
+			}
+		}
+
+		/// <summary>
+		/// A changed item drops its whole entry no matter how many times it was registered, because
+		/// the old key no longer matches the item's name.
+		/// </summary>
+		private void OnNameChanged (n0F67 item)
+		{
+			if (nameCounts.ContainsKey (item.Name))
+			{
+				nameCounts.Remove (item.Name);
+			}
+		}
+
+		public void RegisterName (n0F67 item)
+		{
+			if (!nameCounts.ContainsKey (item.Name))
+			{
+				nameCounts[item.Name] = 1;
+				item.Changed += OnNameChanged;
+			}
+			else
+			{
+				// The count goes up for each repeat registration of the same name, and the Changed
+				// handler is attached only once, on the first registration, so a name registered
+				// three times needs three UnregisterName calls to drop out.
+				nameCounts[item.Name] = (int) nameCounts[item.Name] + 1;
+			}
+		}
+
+		public void UnregisterName (n0F67 item)
+		{
+			// Unregistering a name that was never registered, or was already removed by
+			// OnNameChanged, does nothing.
+			if (nameCounts.ContainsKey (item.Name))
+			{
+				int count = (int) nameCounts[item.Name] - 1;
+				if (count > 0)
+				{
+					nameCounts[item.Name] = count;
+				}
+				else
+				{
+					// When the count reaches zero the key is removed rather than kept at zero,
+					// because TryLayout and ApplyChange test the number of keys, not their values.
+					nameCounts.Remove (item.Name);
+				}
+			}
+		}
+
+		public AlignmentContext RegionSet
+		{
+			get
+			{
+				return regionSet;
+			}
+		}
+
+		public FlowBox Extent
+		{
+			get
+			{
+				return extent;
+			}
+		}
+
+		#region AlignmentContext Members
+
+		AlignmentContext AlignmentContext.Parent
+		{
+			get
+			{
+				return null;
+			}
+			set
+			{}
+		}
+
+		IAreaBehavior AlignmentContext.Kind
+		{
+			get
+			{
+				return BreakKind.Absolute;
+			}
+		}
+
+		AreaKind AlignmentContext.Category2
+		{
+			get
+			{
+				return AreaClasses.PageViewport;
+			}
+		}
+
+		Orientation AlignmentContext.Bounds
+		{
+			get
+			{
+				return extent.WritingMode;
+			}
+		}
+
+		bool AlignmentContext.IsInline
+		{
+			get
+			{
+				return false;
+			}
+		}
+
+		bool AlignmentContext.IsBlock
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		bool AlignmentContext.IsContainer
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		public bool KeepTogetherFlag
+		{
+			get
+			{
+				return keepTogether;
+			}
+			set
+			{
+				keepTogether = value;
+			}
+		}
+
+
+		public bool KeepWithNextFlag
+		{
+			get
+			{
+				return keepWithNext;
+			}
+			set
+			{
+				keepWithNext = value;
+			}
+		}
+
+		BoxEdges AlignmentContext.Spacing
+		{
+			get
+			{
+				return null;
+			}
+		}
+
+		FlowBox AlignmentContext.Start2
+		{
+			get
+			{
+				return extent;
+			}
+		}
+
+		FlowBox AlignmentContext.Content2
+		{
+			get
+			{
+				return extent;
+			}
+		}
+
+		FoElement AlignmentContext.Element2
+		{
+			get
+			{
+				return element;
+			}
+		}
+
+		FlowBox AlignmentContext.Finish
+		{
+			get
+			{
+				return extent;
+			}
+		}
+
+		BlockProperties AlignmentContext.Context
+		{
+			get
+			{
+				return properties;
+			}
+		}
+
+		ContentCursor AlignmentContext.Measure (LayoutState state, ContentCursor cursor)
+		{
+			throw new Exception ("Invalid call");
+		}
+
+		BreakFlag AlignmentContext.Format (LayoutState state, ContentCursor cursor)
+		{
+			throw new Exception ("Invalid call");
+		}
+
+		public bool TryLayout (FoDocumentRenderer renderer, bool isFinal)
+		{
+			// Outstanding names block only the final pass; a non-final pass still lays out so a
+			// later pass can retry once the names resolve.
+			if (nameCounts.Count > 0)
+			{
+				if (isFinal)
+				{
+					return false;
+				}
+			}
+
+			// A new state is built for each call, with the leading and trailing boxes as clones of
+			// the page extent, so that layout cannot change the page's own extent.
+			LayoutState state = new LayoutState (renderer);
+
+			state.Leading = extent.Clone ();
+			state.Trailing = extent.Clone ();
+			// A run bounded by negative infinity on all three values starts with no measured run,
+			// so any real value replaces it.
+			state.Run = new FloatBounds (float.NegativeInfinity,
+				float.NegativeInfinity, float.NegativeInfinity);
+			return ((AlignmentContext) this).TryLayout (state, isFinal);
+		}
+
+		bool AlignmentContext.TryLayout (LayoutState state, bool isFinal)
+		{
+			// Missing regions are added only on non-final passes; the final pass lays out just the
+			// regions that already exist.
+			if ((!isFinal) && (pageLayout != null && regionSet != null))
+			{
+				ICollection regionNames = pageLayout.RegionNames;
+				IDictionary existing = new Hashtable ();
+
+				if (regionNames != null)
+				{
+					// The names already present are collected first so that regions from the page
+					// layout are not added twice, since AddRegion uses Hashtable.Add, which throws
+					// on a duplicate key.
+					foreach (Region region in regionSet.Children)
+					{
+						existing[region.Name] = true;
+					}
+
+					foreach (AreaKind regionName in regionNames)
+					{
+						if (!existing.Contains (regionName))
+						{
+							RegionPlacement placement = pageLayout.GetRegion (regionName);
+							(regionSet as NamedRegionSet).AddRegion (new Region (regionSet, placement.Area, placement.Source, properties.Context, placement.Name));
+						}
+					}
+				}
+			}
+
+			// The result is true only when every region lays out; one region failing makes the
+			// whole page report failure.
+			return regionSet.TryLayout (state, isFinal);
+		}
+
+		bool AlignmentContext.Width (LayoutState state, ContentCursor cursor, bool strict)
+		{
+			throw new Exception ("Invalid call");
+		}
+
+		Placement AlignmentContext.Builder
+		{
+			get
+			{
+				Placement result = Placement.CreateEmpty ();
+				result.Arrange (extent, this);
+				return result;
+			}
+		}
+
+		public void Process (AreaRenderer renderer, Point2D offset)
+		{
+			if (renderer.n0F3A.n05C0 != null)
+			{
+				renderer.n0F3A.n0EF0 = this;
+
+				renderer.n0F3A.n0099.n05BF (this);
+
+				PageVisit visit = new PageVisit (
+					renderer.n0F3A.n05C0.Parent,
+					renderer.n0F3A.n05C0.n014C.n0112,
+					renderer.n0F3A.n05C0.n00F3,
+					renderer.n0F3A.n0099.n0EAB);
+				// The visit is built before the page's content is drawn, so it captures the state
+				// as it was on entry to this page.
+				renderer.n1C0C (this, offset);
+
+				visits.Add (visit);
+				PageBase page = renderer.n0F3A.n05C0.Parent as PageBase;
+				if (page != null)
+				{
+					// Only the first page drawn onto a given target records its visit and name
+					// there; later pages on the same target add only to their own visit list.
+					if (page.n0661 == null)
+					{
+						page.n0EAC.Add (visit);
+						page.n0661 = name;
+					}
+				}
+
+				renderer.n0F3A.n0099.n05C1 (this);
+			}
+
+			// This restores the saved graphics state here but never saves one, so the caller must
+			// already have saved the state that graphicsState refers to.
+			renderer.n0F3A.n00A6 (graphicsState);
+		}
+
+		public void RenderPage (AreaRenderer renderer, Point2D offset)
+		{
+			// The saved graphics state is applied before any drawing and restored at the end, so
+			// this page's transform does not leak to the next page.
+			renderer.n0F3A.n00A4 (graphicsState);
+
+			if (renderer.n0F3A.n05C0 != null)
+			{
+				renderer.n0F3A.n0EF0 = this;
+
+				renderer.n0F3A.n0099.n05BF (this);
+
+				PageVisit visit = new PageVisit (
+					renderer.n0F3A.n05C0.Parent,
+					renderer.n0F3A.n05C0.n014C.n0112,
+					renderer.n0F3A.n05C0.n00F3,
+					renderer.n0F3A.n0099.n0EAB);
+				renderer.n1C0C (this, offset);
+
+				visits.Add (visit);
+				PageBase page = renderer.n0F3A.n05C0.Parent as PageBase;
+				if (page != null)
+				{
+					if (page.n0661 == null)
+					{
+						page.n0EAC.Add (visit);
+						page.n0661 = name;
+					}
+				}
+
+				renderer.n0F3A.n0099.n05C1 (this);
+			}
+
+			renderer.n0F3A.n00A6 (graphicsState);
+		}
+
+		void AlignmentContext.ApplyBlockVisit (BackgroundPainter painter, Point2D offset)
+		{}
+
+		void AlignmentContext.ApplyInlineVisit (BorderRenderer painter, Point2D offset)
+		{}
+
+		ICollection AlignmentContext.Children
+		{
+			get
+			{
+				return children;
+			}
+		}
+
+		double AlignmentContext.FontSize
+		{
+			get
+			{
+				return element.ComputeFontSize (properties.Configuration.n0002.FontSize);
+			}
+		}
+
+		IFont AlignmentContext.FontInfo
+		{
+			get
+			{
+				return element.Font2;
+			}
+		}
+
+		int AlignmentContext.Depth
+		{
+			get
+			{
+				return 0;
+			}
+		}
+
+		Offset AlignmentContext.Origin
+		{
+			get
+			{
+				return origin;
+			}
+		}
+
+		FlowBox AlignmentContext.AdjustStart (FlowBox box)
+		{
+			return box;
+		}
+
+		FlowBox AlignmentContext.AdjustEnd (FlowBox box)
+		{
+			return box;
+		}
+
+		#endregion
+
+		#region IDocumentView Members
+
+		public IDocumentNode Node
+		{
+			get
+			{
+				return properties.Context;
+			}
+		}
+
+		public Page2 Renderer
+		{
+			get
+			{
+				return ownerPage;
+			}
+		}
+
+		public Rectangle2 Bounds
+		{
+			get
+			{
+				return extent.GetBoundsAt (new Point2D (0, 0));
+			}
+		}
+
+		public IList Elements
+		{
+			get
+			{
+				return elements;
+			}
+		}
+
+		public AffineMatrix Layout
+		{
+			get
+			{
+				return layout;
+			}
+		}
+
+		public OutlineLevel Style
+		{
+			get
+			{
+				return style;
+			}
+		}
+
+		public IVisibilityRule Visibility
+		{
+			get
+			{
+				return visibility;
+			}
+		}
+
+		public int ZOrder
+		{
+			get
+			{
+				// The page index is shifted down by one, so page index 1 gets z-order 0.
+				return index - 1;
+			}
+		}
+
+		public bool ApplyChange (bool isFinal)
+		{
+			// The page is laid out and rendered once every name is resolved, or on the final pass
+			// regardless; otherwise it returns false and the caller must retry.
+			if (isFinal || (nameCounts.Count == 0))
+			{
+				LayoutState state = new LayoutState (properties.Context);
+
+				state.Leading = extent.Clone ();
+				state.Trailing = extent.Clone ();
+				state.Run = new FloatBounds (float.NegativeInfinity,
+					float.NegativeInfinity, float.NegativeInfinity);
+				((AlignmentContext) this).TryLayout (state, isFinal);
+
+				// This page is stored on the context before rendering, so the render step can
+				// reach the page being drawn.
+				properties.Context.n223F = this;
+
+				RenderPage (properties.Context.n2107, new Point2D (0, 0));
+
+				return true;
+			}
+
+			return false;
+		}
+
+		#endregion
+	}
+
+	internal class NamedRegionSet : AlignmentContext
+	{
+		private AlignmentContext parent;
+		private FlowBox extent;
+		private BlockProperties properties;
+		internal IDictionary regions;
+
+		public NamedRegionSet (
+			Page owner,
+			FlowBox regionExtent,
+			FoDocumentRenderer renderer)
+		{
+			parent = owner;
+			extent = regionExtent;
+			regions = new Hashtable ();
+			properties = new BlockProperties (this, renderer);
+		}
+
+		public IDictionary GetRegions ()
+		{
+			return regions;
+		}
+
+		public void AddRegion (Region region)
+		{
+			regions.Add (region.Name.Name, region);
+		}
+
+		#region AlignmentContext Members
+
+		AlignmentContext AlignmentContext.Parent
+		{
+			get
+			{
+				return parent;
+			}
+			set
+			{
+				parent = value;
+			}
+		}
+
+		IAreaBehavior AlignmentContext.Kind
+		{
+			get
+			{
+				return BreakKind.Absolute;
+			}
+		}
+
+		AreaKind AlignmentContext.Category2
+		{
+			get
+			{
+				return AreaClasses.PageReference;
+			}
+		}
+
+		Orientation AlignmentContext.Bounds
+		{
+			get
+			{
+				return extent.WritingMode;
+			}
+		}
+
+		bool AlignmentContext.IsInline
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		bool AlignmentContext.IsBlock
+		{
+			get
+			{
+				return false;
+			}
+		}
+
+		bool AlignmentContext.IsContainer
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		bool AlignmentContext.KeepTogetherFlag
+		{
+			get
+			{
+				return parent.KeepTogetherFlag;
+			}
+		}
+
+		bool AlignmentContext.KeepWithNextFlag
+		{
+			get
+			{
+				return parent.KeepWithNextFlag;
+			}
+		}
+
+		BoxEdges AlignmentContext.Spacing
+		{
+			get
+			{
+				return null;
+			}
+		}
+
+		FlowBox AlignmentContext.Start2
+		{
+			get
+			{
+				return extent;
+			}
+		}
+
+		FlowBox AlignmentContext.Content2
+		{
+			get
+			{
+				return extent;
+			}
+		}
+
+		FoElement AlignmentContext.Element2
+		{
+			get
+			{
+				return parent.Element2;
+			}
+		}
+
+		FlowBox AlignmentContext.Finish
+		{
+			get
+			{
+				return null;
+			}
+		}
+
+		BlockProperties AlignmentContext.Context
+		{
+			get
+			{
+				return properties;
+			}
+		}
+
+		ContentCursor AlignmentContext.Measure (LayoutState state, ContentCursor cursor)
+		{
+			throw new Exception ("Invalid call");
+		}
+
+		BreakFlag AlignmentContext.Format (LayoutState state, ContentCursor cursor)
+		{
+			throw new Exception ("Invalid call");
+		}
+
+		Placement AlignmentContext.Builder
+		{
+			get
+			{
+				Placement result = Placement.CreateEmpty ();
+				result.Arrange (extent, this);
+				return result;
+			}
+		}
+
+		bool AlignmentContext.TryLayout (LayoutState state, bool isFinal)
+		{
+			bool success = true;
+
+			// Every region is tried even after one fails, so all regions make progress in the same
+			// pass.
+			foreach (AlignmentContext region in regions.Values)
+			{
+				if (!region.TryLayout (state, isFinal))
+				{
+					success = false;
+				}
+			}
+
+			return success;
+		}
+
+		bool AlignmentContext.Width (LayoutState state, ContentCursor cursor, bool strict)
+		{
+			throw new Exception ("Invalid call");
+		}
+
+		void AlignmentContext.Process (AreaRenderer renderer, Point2D offset)
+		{
+			renderer.n1C0C (this, offset);
+		}
+
+		void AlignmentContext.ApplyBlockVisit (BackgroundPainter painter, Point2D offset)
+		{}
+
+		void AlignmentContext.ApplyInlineVisit (BorderRenderer painter, Point2D offset)
+		{}
+
+		ICollection AlignmentContext.Children
+		{
+			get
+			{
+				return regions.Values;
+			}
+		}
+
+		double AlignmentContext.FontSize
+		{
+			get
+			{
+				return parent.FontSize;
+			}
+		}
+
+		IFont AlignmentContext.FontInfo
+		{
+			get
+			{
+				return parent.FontInfo;
+			}
+		}
+
+		int AlignmentContext.Depth
+		{
+			get
+			{
+				return 0;
+			}
+		}
+
+		Offset AlignmentContext.Origin
+		{
+			get
+			{
+				return null;
+			}
+		}
+
+		FlowBox AlignmentContext.AdjustStart (FlowBox box)
+		{
+			return box;
+		}
+
+		FlowBox AlignmentContext.AdjustEnd (FlowBox box)
+		{
+			return box;
+		}
+
+		#endregion
+	}
+
+	internal class Region : AlignmentContext
+	{
+		private AreaKind name;
+		private AlignmentContext parent;
+		private FoElement element;
+		private FlowBox extent;
+		private Orientation writingMode;
+		private BoxEdges borders;
+		private Placement placement;
+		private BlockProperties properties;
+		private ArrayList children;
+		private bool isLaidOut;
+		private ColumnArea layout;
+
+		public Region (
+			AlignmentContext owner,
+			FlowBox regionExtent,
+			FoElement regionElement,
+			FoDocumentRenderer renderer,
+			AreaKind regionName)
+		{
+			parent = owner;
+			properties = new BlockProperties (this, renderer);
+			extent = regionExtent;
+			writingMode = parent.Bounds;
+			element = regionElement;
+			borders = new BoxEdges (writingMode, regionElement);
+			placement = Placement.Create (this, (FoElement) null);
+			children = new ArrayList ();
+			name = regionName;
+
+			// The region area starts as a copy of the extent and is shrunk inward on each side;
+			// the first Arrange only resolves the lengths and spacing that the shrinking needs.
+			FlowBox area = extent.Clone ();
+
+			placement.Arrange (area, this);
+			BoxSpacing lengths = placement.ResolvedLengths;
+			SideSet spacing = placement.ResolvedSpacing;
+			Dimension.DimensionType startType = borders.Start.Type;
+			// An indent border side subtracts only its own length; any other side subtracts its
+			// minimum space plus the resolved length plus the spacing width. With space 2, length
+			// 1 and width 3 the start moves in by 6.
+			if (startType == Dimension.DimensionType.Indent)
+			{
+				area.Start -= borders.Start.Length;
+			}
+			else
+			{
+				area.Start -= borders.Start.Space.Minimum +
+					lengths.Start.Length + spacing.Start.Width;
+			}
+			Dimension.DimensionType endType = borders.End.Type;
+			if (endType == Dimension.DimensionType.Indent)
+			{
+				area.End -= borders.End.Length;
+			}
+			else
+			{
+				area.End -= borders.End.Space.Minimum +
+					lengths.End.Length + spacing.End.Width;
+			}
+
+			// The before and after sides always use the space-plus-length-plus-width sum; the
+			// indent case is not checked for them.
+			area.CrossStart -= borders.BeforeEdge.Space.Minimum +
+				lengths.Before.Length + spacing.BlockBefore.Width;
+			area.CrossEnd -= borders.AfterEdge.Space.Minimum +
+				lengths.After.Length + spacing.BlockAfter.Width;
+
+			// A second Arrange with the reduced area fixes the final, padded and border areas that
+			// the Start2, Finish and painting members read.
+			placement.Arrange (area, this);
+		}
+
+		public FoElement Element
+		{
+			get
+			{
+				return element;
+			}
+		}
+
+		public bool IsLaidOut
+		{
+			get
+			{
+				return isLaidOut;
+			}
+			set
+			{
+				isLaidOut = value;
+			}
+		}
+
+		public ColumnArea Layout
+		{
+			get
+			{
+				return layout;
+			}
+		}
+
+		public FlowBox Extent
+		{
+			get
+			{
+				return extent;
+			}
+		}
+
+		public AreaKind Name
+		{
+			get
+			{
+				return name;
+			}
+		}
+
+		#region AlignmentContext Members
+
+		AlignmentContext AlignmentContext.Parent
+		{
+			get
+			{
+				return parent;
+			}
+			set
+			{
+				parent = value;
+			}
+		}
+
+		IAreaBehavior AlignmentContext.Kind
+		{
+			get
+			{
+				return BreakKind.Absolute;
+			}
+		}
+
+		AreaKind AlignmentContext.Category2
+		{
+			get
+			{
+				return AreaClasses.RegionViewport;
+			}
+		}
+
+		Orientation AlignmentContext.Bounds
+		{
+			get
+			{
+				return writingMode;
+			}
+		}
+
+		bool AlignmentContext.IsInline
+		{
+			get
+			{
+				return false;
+			}
+		}
+
+		bool AlignmentContext.IsBlock
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		bool AlignmentContext.IsContainer
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		bool AlignmentContext.KeepTogetherFlag
+		{
+			get
+			{
+				return parent.KeepTogetherFlag;
+			}
+		}
+
+		bool AlignmentContext.KeepWithNextFlag
+		{
+			get
+			{
+				return parent.KeepWithNextFlag;
+			}
+		}
+
+		BoxEdges AlignmentContext.Spacing
+		{
+			get
+			{
+				return borders;
+			}
+		}
+
+		FlowBox AlignmentContext.Start2
+		{
+			get
+			{
+				return placement.FinalArea;
+			}
+		}
+
+		FlowBox AlignmentContext.Content2
+		{
+			get
+			{
+				return placement.OuterArea;
+			}
+		}
+
+		FoElement AlignmentContext.Element2
+		{
+			get
+			{
+				return parent.Element2;
+			}
+		}
+
+		FlowBox AlignmentContext.Finish
+		{
+			get
+			{
+				return placement.PaddedArea;
+			}
+		}
+
+		BlockProperties AlignmentContext.Context
+		{
+			get
+			{
+				return properties;
+			}
+		}
+
+		ContentCursor AlignmentContext.Measure (LayoutState state, ContentCursor cursor)
+		{
+			throw new Exception ("Invalid call");
+		}
+
+		BreakFlag AlignmentContext.Format (LayoutState state, ContentCursor cursor)
+		{
+			return null;
+		}
+
+		Placement AlignmentContext.Builder
+		{
+			get
+			{
+				return placement;
+			}
+		}
+
+		public BreakFlag Format (LayoutState state, ref ContentCursor cursor)
+		{
+			// The column area is created once, on the first Format call, and reused afterwards;
+			// the state passed in is replaced only on that first call.
+			if (layout == null)
+			{
+				state = new LayoutState (properties.Context);
+				state.Trailing = placement.OuterArea.Clone ();
+				state.Leading = placement.OuterArea.Clone ();
+				state.Run = new FloatBounds (float.NegativeInfinity,
+					float.NegativeInfinity, float.NegativeInfinity);
+				state.IsPending = false;
+				state.Initial = state.Working = state.Final = new SpaceSpecifier ();
+				state.Current = new SpaceSpecifier ();
+
+				// Elements with this name get balanced columns; all others get plain columns.
+				if (element.Name == ElementNames.n2248)
+				{
+					layout = new BalancedColumnArea (this, properties.Context, element);
+				}
+				else
+				{
+					layout = new ColumnArea (this, properties.Context, element);
+				}
+				// The layout is added to the children so that TryLayout on the region also reaches
+				// it.
+				children.Add (layout);
+			}
+
+			return layout.Format (state, cursor);
+		}
+
+		bool AlignmentContext.TryLayout (LayoutState state, bool isFinal)
+		{
+			bool success = true;
+
+			foreach (AlignmentContext child in children)
+			{
+				if (!child.TryLayout (state, isFinal))
+				{
+					success = false;
+				}
+			}
+
+			return success;
+		}
+
+		bool AlignmentContext.Width (LayoutState state, ContentCursor cursor, bool strict)
+		{
+			throw new Exception ("Invalid call");
+		}
+
+		void AlignmentContext.Process (AreaRenderer renderer, Point2D offset)
+		{
+			renderer.n1C0C (this, offset);
+		}
+
+		void AlignmentContext.ApplyBlockVisit (BackgroundPainter painter, Point2D offset)
+		{
+			painter.PaintBackground (offset, placement.BorderArea, element);
+		}
+
+		void AlignmentContext.ApplyInlineVisit (BorderRenderer painter, Point2D offset)
+		{
+			painter.DrawCellBorder (offset, placement.BorderArea, placement.PaddedArea, placement.Lengths);
+		}
+
+		ICollection AlignmentContext.Children
+		{
+			get
+			{
+				return children;
+			}
+		}
+
+		double AlignmentContext.FontSize
+		{
+			get
+			{
+				return parent.FontSize;
+			}
+		}
+
+		IFont AlignmentContext.FontInfo
+		{
+			get
+			{
+				return parent.FontInfo;
+			}
+		}
+
+		public int Depth
+		{
+			get
+			{
+				return 0;
+			}
+		}
+
+		public Offset Origin
+		{
+			get
+			{
+				return null;
+			}
+		}
+
+		FlowBox AlignmentContext.AdjustStart (FlowBox box)
+		{
+			return box;
+		}
+
+		FlowBox AlignmentContext.AdjustEnd (FlowBox box)
+		{
+			return box;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,207 @@
+namespace Dalronia.Xml.n00D4 {
+  using System;
+  using Dalronia.Core;
+  using Dalronia.Xml.Factories;
+  using System.Xml;
+
+  /// <summary>
+  /// Named value that is looked up through the context. Type -5 marks it as a name.
+  /// </summary>
+  internal class Name : ImageMarker, IAttributeValue
+  {
+    protected readonly PropertyName name;
+
+    public Name(PropertyName name)
+    {
+      this.name = name;
+    }
+    
+    public Name(string name, NameTable names)
+    {
+      this.name = names[name];
+    }
+
+    public PropertyName Identifier
+    {
+      get
+      {
+        return name;
+      }
+    }
+
+    int IAttributeValue.Type
+    {
+      get
+      {
+        return -5;
+      }
+    }
+
+    IAttributeValue IAttributeValue.Resolve(IContext context)
+    {
+      // With no context the name stays unresolved.
+      return context == null ? this : context.Resolve(this);
+    }
+
+    LengthValue IAttributeValue.ResolveLength(IContext context, double reference)
+    {
+      if (context != null)
+      {
+        IAttributeValue resolved = context.Resolve(this);
+
+        // Only a resolved length (Type -1) is converted. Anything else, or a missing context,
+        // gives NaN with no unit.
+        if (resolved.Type == -1)
+          return resolved.ResolveLength(context, reference);
+      }
+
+      return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+    }
+
+    LengthValue IAttributeValue.ResolveLength(IContext context, PropertyName reference)
+    {
+      if (context != null)
+      {
+        IAttributeValue resolved = context.Resolve(this);
+
+        if (resolved.Type == -1)
+          return resolved.ResolveLength(context, reference);
+      }
+
+      return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+    }
+
+    LengthValue IAttributeValue.ResolveLength(IContext context, PropertyName reference, PropertyName name)
+    {
+      if (context != null)
+      {
+        IAttributeValue resolved = context.Resolve(this);
+
+        if (resolved.Type == -1)
+          return resolved.ResolveLength(context, reference, name);
+      }
+
+      return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+    }
+
+    double IAttributeValue.GetAbsolute(IContext context, PropertyName reference)
+    {
+      return double.NaN;
+    }
+    
+    bool IAttributeValue.HasSameUnit(IAttributeValue other)
+    {
+      // Two values match when the other one is an ImageMarker whose text equals this name.
+      return other is ImageMarker && other.ToString() == name.Name;
+    }
+
+    public override string ToString()
+    {
+      return name.Name;
+    }
+  }
+
+  /// <summary>
+  /// Literal text value with Type -6. It never resolves to a length, so every length query gives
+  /// NaN.
+  /// </summary>
+  internal class String : FoTextAttribute, IAttributeValue
+  {
+    protected string value;
+
+    public String(string value)
+    {
+      this.value = value;
+    }
+
+    public string Value
+    {
+      get
+      {
+        return value;
+      }
+    }
+    
+    int IAttributeValue.Type{
+      get 
+      {
+        return -6;
+      }
+    }
+
+    IAttributeValue IAttributeValue.Resolve(IContext context)
+    {
+      return this;
+    }
+    
+    LengthValue IAttributeValue.ResolveLength(IContext context, double reference)
+    {
+      return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+    }
+    
+    LengthValue IAttributeValue.ResolveLength(IContext context, PropertyName reference)
+    {
+      return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+    }
+    
+    LengthValue IAttributeValue.ResolveLength(IContext context, PropertyName reference, PropertyName name)
+    {
+      return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
+    }
+    
+    double IAttributeValue.GetAbsolute(IContext context, PropertyName reference)
+    {
+      return double.NaN;
+    }
+    
+    bool IAttributeValue.HasSameUnit(IAttributeValue other)
+    {
+      return false;
+    }
+
+    public override string ToString()
+    {
+      return value;
+    }
+  }
+
+  internal class TextElement : Element
+  {
+    protected string text;
+
+    public TextElement(PropertyName name, IXmlElement parent, ContentNode content, IXmlLineInfo lineInfo, string text): 
+      base(name, parent, content, lineInfo) 
+    {
+      this.text = text;
+    }
+
+    public string Text
+    {
+      get
+      {
+        return text;
+      }
+    }
+  }
+  
+  internal class FactoryElement : Element, ContentNode, IXmlElement
+  {
+    private readonly IFactoryElement factory;
+
+    public FactoryElement(PropertyName name, IXmlLineInfo lineInfo, IFactoryElement factory)
+      : base(name, null, null, lineInfo)
+    {
+      // The element acts as its own context, and it has no parent or content.
+      elementContext = this;
+      this.factory = factory;
+    }
+    
+    public IFactoryElement Factory
+    {
+      get
+      {
+        return factory;
+      }
+    }    
+  }
+}

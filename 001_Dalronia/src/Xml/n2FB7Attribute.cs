@@ -1,0 +1,318 @@
+using System;
+using System.Xml;
+using System.Runtime.Serialization.Formatters.Soap;
+using System.EnterpriseServices;
+using Dalronia.Xml;
+
+namespace Dalronia.Xml
+{
+	/// <summary>
+	/// XLink attributes of an element.
+	/// </summary>
+	class n2FB7Attribute : XmlAttribute
+	{
+		/// <summary>
+		/// Builds the holder with no value; ReadAttributes fills the attribute slots.
+		/// </summary>
+		public n2FB7Attribute( ParseContext context ) : base( context )
+		{
+		}
+
+		public n2FB7Attribute( ParseContext context, string value ) : base( context, value )
+		{
+		}
+
+		/// <summary>
+		/// Does nothing: the values come from ReadAttributes, which reads several attributes at
+		/// once rather than parsing one string.
+		/// </summary>
+		protected override void Parse( string value )
+		{
+		}
+		
+		/// <summary>
+		/// Reads the xlink attributes of the current element.
+		/// </summary>
+		/// <param name="reader"></param>		
+		public void ReadAttributes( XmlReader reader )
+		{
+			// Clears every slot first, so an attribute missing on this element never keeps a value
+			// left over from an earlier element. After this call no property returns null.
+			ResetAttributes();
+		  string value = "";
+		  // A missing attribute (null) and an empty one ("") are treated the same: the slot keeps
+		  // the empty holder made by ResetAttributes.
+		  value = reader.GetAttribute( "xlink:type" );
+		  
+		  if( value != null )
+		  {
+		  	if( value.Length != 0 )
+		  	{
+		  		TypeAttribute = new n1B7AAttribute( n274A, value );
+		  	}
+		  }
+		  
+		  value = reader.GetAttribute( "xlink:href" );
+		  
+		  if( value != null )
+		  {
+		  	if( value.Length != 0 )
+		  	{
+           		HrefAttribute = new n1B7AAttribute( n274A, value );
+		  	}
+		  }
+           
+		  value = reader.GetAttribute( "xlink:role" );
+		  
+		  if( value != null )
+		  {
+		  	if( value.Length != 0 )
+		  	{
+           		RoleAttribute = new n1B7AAttribute( n274A, value );
+		  	}
+		  }
+
+		  value = reader.GetAttribute( "xlink:arcrole" );
+		  
+		  if( value != null )
+		  {
+		  	if( value.Length != 0 )
+		  	{
+           		ArcroleAttribute = new n1B7AAttribute( n274A, value );
+		  	}
+		  }
+ 
+		  value = reader.GetAttribute( "xlink:title" );
+		  
+		  if( value != null )
+		  {
+		  	if( value.Length != 0 )
+		  	{
+           		TitleAttribute = new n1B7AAttribute( n274A, value );
+		  	}
+		  }
+
+		  value = reader.GetAttribute( "xlink:show" );
+		  
+		  if( value != null )
+		  {
+		  	if( value.Length != 0 )
+		  	{
+           		ShowAttribute = new n1B7AAttribute( n274A, value );
+		  	}
+		  }
+
+		  value = reader.GetAttribute( "xlink:actuate" );
+		  
+		  if( value != null )
+		  {
+		  	if( value.Length != 0 )
+		  	{
+           		ActuateAttribute = new n1B7AAttribute( n274A, value );
+		  	}
+		  }
+
+		  value = reader.GetAttribute( "xlink:label" );
+		  
+		  if( value != null )
+		  {
+		  	if( value.Length != 0 )
+		  	{
+           		LabelAttribute = new n1B7AAttribute( n274A, value );
+		  	}
+		  }
+
+		  value = reader.GetAttribute( "xlink:from" );
+		  
+		  if( value != null )
+		  {
+		  	if( value.Length != 0 )
+		  	{
+           		FromAttribute = new n1B7AAttribute( n274A, value );
+		  	}
+		  }
+
+		  value = reader.GetAttribute( "xlink:to" );
+		  
+		  if( value != null )
+		  {
+		  	if( value.Length != 0 )
+		  	{
+           		ToAttribute = new n1B7AAttribute( n274A, value );
+		  	}
+		  }
+		}
+		
+		/// <summary>
+		/// Every slot gets an empty holder, never null, so the property getters and ToString can
+		/// use Value without a null check.
+		/// </summary>
+		protected override void ResetAttributes( )
+		{
+			TypeAttribute = new n1B7AAttribute( n274A );
+			HrefAttribute = new n1B7AAttribute( n274A );
+			RoleAttribute = new n1B7AAttribute( n274A );
+			ArcroleAttribute = new n1B7AAttribute( n274A );
+			TitleAttribute = new n1B7AAttribute( n274A );
+			ShowAttribute = new n1B7AAttribute( n274A );
+			ActuateAttribute = new n1B7AAttribute( n274A );
+			LabelAttribute = new n1B7AAttribute( n274A );
+			FromAttribute = new n1B7AAttribute( n274A );
+			ToAttribute = new n1B7AAttribute( n274A );
+		}
+		
+		public n1B7AAttribute Type
+		{
+			get
+			{
+				return TypeAttribute;
+			}
+		}
+					
+		public n1B7AAttribute Href
+		{
+			get
+			{
+				return HrefAttribute;
+			}
+		}
+		
+		public n1B7AAttribute Role
+		{
+			get
+			{
+				return RoleAttribute;
+			}
+		}
+		
+		public n1B7AAttribute Arcrole
+		{
+			get
+			{
+				return ArcroleAttribute;
+			}
+		}
+		
+		public n1B7AAttribute Title
+		{
+			get
+			{
+				return TitleAttribute;
+			}
+		}
+		
+		public n1B7AAttribute Show
+		{
+			get
+			{
+				return ShowAttribute;
+			}
+		}
+		
+		public n1B7AAttribute Actuate
+		{
+			get
+			{
+				return ActuateAttribute;
+			}
+		}
+		
+		public n1B7AAttribute Label
+		{
+			get
+			{
+				return LabelAttribute;
+			}
+		}
+		
+		public n1B7AAttribute From
+		{
+			get
+			{
+				return FromAttribute;
+			}
+		}
+		
+		public n1B7AAttribute To
+		{
+			get
+			{
+				return ToAttribute;
+			}
+		}
+		
+		/// <summary>
+		/// Lists only the attributes with a non-empty value, each on its own line, for example "\n
+		/// xlink:href       a.xml". Returns "" when none is set.
+		/// </summary>
+		public override string ToString( )
+		{
+			string text = "";
+			
+			// Relies on ResetAttributes having run, so that each slot exists and Value is never
+			// null.
+			if( TypeAttribute.Value.Length != 0 )
+			{
+				text = text + "\n xlink:type       " + TypeAttribute.ToString();
+			}
+			if( HrefAttribute.Value.Length != 0 )
+			{
+				text = text + "\n xlink:href       " + HrefAttribute.ToString();
+			}
+			if( RoleAttribute.Value.Length != 0 )
+			{
+				text = text + "\n xlink:role       " + RoleAttribute.ToString();
+			}
+			if( ArcroleAttribute.Value.Length != 0 )
+			{
+				text = text + "\n xlink:arcrole      " + ArcroleAttribute.ToString();
+			}
+			if( TitleAttribute.Value.Length != 0 )
+			{
+				text = text + "\n xlink:title\t\t" + TitleAttribute.ToString();
+			}
+			if( ShowAttribute.Value.Length != 0 )
+			{
+				text = text + "\n xlink:show\t\t" + ShowAttribute.ToString();
+			}
+			if( ActuateAttribute.Value.Length != 0 )
+			{
+				text = text + "\n xlink:actuate\t\t" + ActuateAttribute.ToString();
+			}
+			if( LabelAttribute.Value.Length != 0 )
+			{
+				text = text + "\n xlink:label\t\t" + LabelAttribute.ToString();
+			}
+			if( FromAttribute.Value.Length != 0 )
+			{
+				text = text + "\n xlink:from\t\t" + FromAttribute.ToString();
+			}
+			if( ToAttribute.Value.Length != 0 )
+			{
+				text = text + "\n xlink:to\t\t" + ToAttribute.ToString();
+			}
+			
+			return text;
+		}
+
+		protected n1B7AAttribute TypeAttribute;
+
+		protected n1B7AAttribute HrefAttribute;
+
+		protected n1B7AAttribute RoleAttribute;
+
+		protected n1B7AAttribute ArcroleAttribute;
+
+		protected n1B7AAttribute TitleAttribute;
+
+		protected n1B7AAttribute ShowAttribute;
+
+		protected n1B7AAttribute ActuateAttribute;
+
+		protected n1B7AAttribute LabelAttribute;
+
+		protected n1B7AAttribute FromAttribute;
+
+		protected n1B7AAttribute ToAttribute;
+	}
+}

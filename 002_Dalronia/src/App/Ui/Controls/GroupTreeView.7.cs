@@ -1,0 +1,1296 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using App.Ui.Win32;
+using App.Ui.Styling;
+using App.Ui.Controls;
+namespace App.Ui.Controls
+{
+    partial class GroupTreeView : Control
+    {
+        /// <summary>
+        /// If the active node is below the first fully shown row, the move goes to that row;
+        /// otherwise it goes a page up. Control or single-select only moves the active node through
+        /// SetActiveNode. This always returns true.
+        /// </summary>
+        private bool ProcessPageUp(bool shift, bool control)
+        {
+            TreeViewNode target = null;
+            if (n12CA != null)
+            {
+                int index = GetFirstVisibleIndex(n12B6);
+                if (index >= 0)
+                {
+                    if (n118E.IndexOf(n12CA) > index)
+                    {
+                        target = (n118E[index] as TreeViewNode);
+                    }
+                    else
+                    {
+                        target = GetPageAboveNode(n12CA, n12B6);
+                    }
+                }
+            }
+            else
+            {
+                target = Nodes.GetLastNode();
+            }
+            if (target != null)
+            {
+                if (control || SelectionMode == ClickMode.Single)
+                {
+                    SetActiveNode(target);
+                }
+                else
+                {
+                    ApplyNodeAction(target, shift, control);
+                }
+            }
+            return true;
+        }
+        /// <summary>
+        /// This mirrors ProcessPageUp, using the last visible row and the page below.
+        /// </summary>
+        private bool ProcessPageDown(bool shift, bool control)
+        {
+            TreeViewNode target = null;
+            if (n12CA != null)
+            {
+                int index = GetLastVisibleIndex(n12B6);
+                if (index >= 0)
+                {
+                    if (n118E.IndexOf(n12CA) < index)
+                    {
+                        target = (n118E[index] as TreeViewNode);
+                    }
+                    else
+                    {
+                        target = GetPageBelowNode(n12CA, n12B6);
+                    }
+                }
+            }
+            else
+            {
+                target = Nodes.GetPreviousNode();
+            }
+            if (target != null)
+            {
+                if (control || SelectionMode == ClickMode.Single)
+                {
+                    SetActiveNode(target);
+                }
+                else
+                {
+                    ApplyNodeAction(target, shift, control);
+                }
+            }
+            return true;
+        }
+        /// <summary>
+        /// Expansion happens only when the node is collapsed and its observer allows it. The key is
+        /// reported as handled either way.
+        /// </summary>
+        private bool ProcessExpandKey()
+        {
+            if (n12CA != null && !n12CA.Expanded && n12CA.Observer.CanExpand(this, n12CA, true, false))
+            {
+                n12CA.Expand();
+            }
+            return true;
+        }
+        private bool ProcessCollapseKey()
+        {
+            if (n12CA != null && n12CA.Expanded && n12CA.Observer.CanCollapse(this, n12CA, true, false))
+            {
+                n12CA.Collapse();
+            }
+            return true;
+        }
+        /// <summary>
+        /// The anchor n13EF moves whenever CanSelect passes, even if OnNodeCollapsing refuses the
+        /// add. SetActiveNode runs in every case.
+        /// </summary>
+        private void ToggleNodeSelection(TreeViewNode node)
+        {
+            bool selected = false;
+            bool deselected = false;
+            if (node.Observer.CanSelect(this, node))
+            {
+                if (!n0E4A.ContainsKey(node))
+                {
+                    if (OnNodeCollapsing(node))
+                    {
+                        n0E4A.Add(node, node);
+                        selected = true;
+                    }
+                }
+                else
+                {
+                    n0E4A.Remove(node);
+                    deselected = true;
+                }
+                n13EF = node;
+                InvalidateNode(node);
+            }
+            SetActiveNode(node);
+            // Events fire after SetActiveNode so handlers see the final active node.
+            if (selected)
+            {
+                OnNodeCollapsed(node);
+            }
+            if (deselected)
+            {
+                OnNodeExpanded(node);
+            }
+            if (selected || deselected)
+            {
+                OnLayoutChanged();
+            }
+        }
+        /// <summary>
+        /// n13EF is the range anchor. A range is only built while the anchor is fully visible;
+        /// otherwise the anchor is dropped and the click falls back to a single toggle. The anchor
+        /// itself is left unchanged, so repeated shift-clicks all extend from the same node.
+        /// </summary>
+        private void SelectRange(TreeViewNode node)
+        {
+            if (n13EF != null)
+            {
+                if (IsNodeFullyVisible(n13EF))
+                {
+                    if (n13EF == node)
+                    {
+                        SelectSingleNode(node);
+                        SetActiveNode(node);
+                    }
+                    else
+                    {
+                        Hashtable previous = (Hashtable)n0E4A.Clone();
+                        ClearNodeStates();
+                        int[] anchorPath = GetNodePath(n13EF);
+                        int[] nodePath = GetNodePath(node);
+                        TreeViewNode current = node;
+                        TreeViewNode last = n13EF;
+                        // Order the two ends by tree position so the walk always runs forward
+                        // along NextVisibleNode.
+                        if (IsPathBefore(anchorPath, nodePath))
+                        {
+                            current = n13EF;
+                            last = node;
+                        }
+                        // reachedLast is set when the step lands on last, so last is still
+                        // processed in the next pass before the break. If last is never reached,
+                        // the walk ends at the final visible node.
+                        bool reachedLast = false;
+                        ArrayList added = new ArrayList();
+                        bool wasSelected;
+                        do
+                        {
+                            // This is checked against the snapshot. Nodes that were already
+                            // selected stay selected without asking OnNodeCollapsing again, and
+                            // only newly added nodes can be refused.
+                            wasSelected = previous.ContainsKey(current);
+                            if (current.Observer.CanSelect(this, current))
+                            {
+                                if (wasSelected || OnNodeCollapsing(current))
+                                {
+                                    // Hashtable.Add throws on a duplicate key, so each node may be
+                                    // added only once per rebuild.
+                                    n0E4A.Add(current, current);
+                                    InvalidateNode(current);
+                                    if (!wasSelected)
+                                    {
+                                        added.Add(current);
+                                    }
+                                }
+                            }
+                            if (reachedLast)
+                            {
+                                break;
+                            }
+                            current = current.NextVisibleNode;
+                            if (current == last)
+                            {
+                                reachedLast = true;
+                            }
+                        }
+                        while (current != null);
+                        // Notifications are raised only after the new set and the active node are
+                        // final. Dropped nodes and added nodes are reported separately, followed
+                        // by a single OnLayoutChanged.
+                        SetActiveNode(node);
+                        bool changed = false;
+                        foreach (TreeViewNode removedNode in previous.Keys)
+                        {
+                            if (!n0E4A.Contains(removedNode))
+                            {
+                                OnNodeExpanded(removedNode);
+                                changed = true;
+                            }
+                        }
+                        foreach (TreeViewNode addedNode in added)
+                        {
+                            OnNodeCollapsed(addedNode);
+                            changed = true;
+                        }
+                        if (changed)
+                        {
+                            OnLayoutChanged();
+                        }
+                    }
+                }
+                else
+                {
+                    n13EF = null;
+                }
+            }
+            if (n13EF == null)
+            {
+                ToggleNodeSelection(node);
+            }
+        }
+        /// <summary>
+        /// wasSelected and the snapshot are taken before ClearNodeStates, because afterwards they
+        /// could not be recovered.
+        /// </summary>
+        private void SelectSingleNode(TreeViewNode node)
+        {
+            bool selected = false;
+            bool deselected = false;
+            bool wasSelected = n0E4A.ContainsKey(node);
+            Hashtable previous = (Hashtable)n0E4A.Clone();
+            ClearNodeStates();
+            if (node.Observer.CanSelect(this, node))
+            {
+                // A node that was already selected skips the OnNodeCollapsing check and can always
+                // be kept.
+                if (wasSelected || OnNodeCollapsing(node))
+                {
+                    n0E4A.Add(node, node);
+                    n13EF = node;
+                    InvalidateNode(node);
+                    if (!wasSelected)
+                    {
+                        selected = true;
+                    }
+                    else if (n12CA != node)
+                    {
+                        selected = true;
+                    }
+                }
+            }
+            if (selected)
+            {
+                SetActiveNode(node);
+            }
+            // Removing every kept node from the snapshot leaves exactly the nodes that lost
+            // selection. If the node cannot be selected, all previous nodes are reported.
+            foreach (TreeViewNode keptNode in n0E4A.Keys)
+            {
+                previous.Remove(keptNode);
+            }
+            if (previous.Count > 0)
+            {
+                foreach (TreeViewNode removedNode in previous.Keys)
+                {
+                    OnNodeExpanded(removedNode);
+                }
+                deselected = true;
+            }
+            if (selected)
+            {
+                OnNodeCollapsed(node);
+            }
+            if (selected || deselected)
+            {
+                OnLayoutChanged();
+            }
+        }
+        /// <summary>
+        /// This builds a root-first list of Index values by climbing Parent, so a node at Index 1
+        /// under a root at Index 0 gives [0,1].
+        /// </summary>
+        private int[] GetNodePath(TreeViewNode node)
+        {
+            ArrayList indices = new ArrayList();
+            while (node != null)
+            {
+                indices.Insert(0, node.Index);
+                node = node.Parent;
+            }
+            int[] path = new int[indices.Count];
+            for (int i = 0; i < indices.Count; i++)
+            {
+                path[i] = (int)indices[i];
+            }
+            return path;
+        }
+        /// <summary>
+        /// This is a lexicographic comparison of root-first index paths. An ancestor sorts before
+        /// its descendants, and equal paths return false. For example, [0,2] before [0,2,1] is true
+        /// and [1] before [0,5] is false.
+        /// </summary>
+        private bool IsPathBefore(int[] first, int[] second)
+        {
+            int length = (first.Length < second.Length) ? first.Length : second.Length;
+            for (int i = 0; i < length; i++)
+            {
+                if (first[i] < second[i])
+                {
+                    return true;
+                }
+                if (first[i] > second[i])
+                {
+                    return false;
+                }
+            }
+            return first.Length < second.Length;
+        }
+        private void InvalidateActiveNode()
+        {
+            if (n12CA != null)
+            {
+                InvalidateNode(n12CA);
+            }
+        }
+        /// <summary>
+        /// Each field is nulled after Dispose, so calling this again does not dispose twice.
+        /// </summary>
+        private void DisposeFrameResources()
+        {
+            if (n13F8 != null)
+            {
+                n13F8.Dispose();
+                n13F8 = null;
+            }
+            if (n13F9 != null)
+            {
+                n13F9.Dispose();
+                n13F9 = null;
+            }
+            if (n13FA != null)
+            {
+                n13FA.Dispose();
+                n13FA = null;
+            }
+            if (n13FB != null)
+            {
+                n13FB.Dispose();
+                n13FB = null;
+            }
+        }
+        private void DisposeGroupResources()
+        {
+            if (n13FC != null)
+            {
+                n13FC.Dispose();
+                n13FC = null;
+            }
+            if (n13FD != null)
+            {
+                n13FD.Dispose();
+                n13FD = null;
+            }
+            if (n13FE != null)
+            {
+                n13FE.Dispose();
+                n13FE = null;
+            }
+            if (n13FF != null)
+            {
+                n13FF.Dispose();
+                n13FF = null;
+            }
+            if (n1400 != null)
+            {
+                n1400.Dispose();
+                n1400 = null;
+            }
+            if (n1403 != null)
+            {
+                n1403.Dispose();
+                n1403 = null;
+            }
+            if (n1404 != null)
+            {
+                n1404.Dispose();
+                n1404 = null;
+            }
+            if (n1401 != null)
+            {
+                n1401.Dispose();
+                n1401 = null;
+            }
+            if (n1402 != null)
+            {
+                n1402.Dispose();
+                n1402 = null;
+            }
+        }
+        private void DisposeHoverResources()
+        {
+            if (n1405 != null)
+            {
+                n1405.Dispose();
+                n1405 = null;
+            }
+            if (n1406 != null)
+            {
+                n1406.Dispose();
+                n1406 = null;
+            }
+            if (n1407 != null)
+            {
+                n1407.Dispose();
+                n1407 = null;
+            }
+        }
+        private void DisposeSelectionResources()
+        {
+            if (n1408 != null)
+            {
+                n1408.Dispose();
+                n1408 = null;
+            }
+            if (n1409 != null)
+            {
+                n1409.Dispose();
+                n1409 = null;
+            }
+            if (n140A != null)
+            {
+                n140A.Dispose();
+                n140A = null;
+            }
+        }
+        /// <summary>
+        /// The bars and the corner panel start hidden, and UpdateScrollBars decides their
+        /// visibility.
+        /// </summary>
+        private void CreateScrollBars()
+        {
+            n13B5 = new VScrollBar();
+            n13B7 = new HScrollBar();
+            n13B5.ValueChanged += new EventHandler(OnVerticalScrollChanged);
+            n13B7.ValueChanged += new EventHandler(OnHorizontalScrollChanged);
+            n12D4 = new Panel();
+            n12D4.BackColor = SystemColors.Control;
+            n13B5.Visible = false;
+            n13B7.Visible = false;
+            n12D4.Visible = false;
+            Controls.AddRange(new Control[]
+            {
+                n13B5,
+                n13B7,
+                n12D4
+            });
+        }
+        /// <summary>
+        /// This clears the cached client area, scroll bars and display area but not n12A6, so nodes
+        /// are not laid out again.
+        /// </summary>
+        private void ResetLayout()
+        {
+            n1429 = false;
+            n12A7 = false;
+            ResetDisplayArea();
+        }
+        private void ResetDisplayArea()
+        {
+            n142A = false;
+            RequestRepaint();
+        }
+        private void ResetNodeLayouts(NodeCollection collection)
+        {
+            foreach (TreeViewNode node in collection)
+            {
+                node.Layout.Reset();
+                ResetNodeLayouts(node.Nodes);
+            }
+        }
+        /// <summary>
+        /// The steps run in this order because each one reads the previous one's output: node
+        /// bounds, then n13E3, then bar visibility, then n12B6.
+        /// </summary>
+        private void PerformLayoutPass(Graphics graphics)
+        {
+            LayoutNodes(graphics);
+            CalculateClientArea();
+            UpdateScrollBars();
+            CalculateDisplayArea();
+            UpdateControllers();
+        }
+        /// <summary>
+        /// This is skipped while n12A6 is true. UpdateControllers sets that flag, so node layout
+        /// reruns only after n12A6 is cleared elsewhere. n141E causes a single recursive reset of
+        /// the cached node layouts.
+        /// </summary>
+        private void LayoutNodes(Graphics graphics)
+        {
+            if (!n12A6)
+            {
+                n118E.Clear();
+                if (n141E)
+                {
+                    ResetNodeLayouts(Nodes);
+                    n141E = false;
+                }
+                LayoutCollection(graphics, Nodes, Point.Empty);
+            }
+        }
+        /// <summary>
+        /// The NodeGap before the first child is added only when earlier nodes were already placed,
+        /// so the root starts flush while nested groups are spaced from their parent. Every visible
+        /// node is followed by a gap, which the height includes. For example, with padding 2 top
+        /// and 2 bottom and two rows of 18 px with a gap of 2, the height is 44.
+        /// </summary>
+        private Rectangle LayoutCollection(Graphics graphics, NodeCollection collection, Point origin)
+        {
+            IViewController controller = collection.Observer;
+            var padding = controller.GetPadding(this, collection, graphics);
+            Point location = new Point(origin.X, origin.Y);
+            location.X += padding.Left;
+            location.Y += padding.Top;
+            if (n118E.Count > 0 && collection.VisibleCount > 0)
+            {
+                location.Y += NodeGap;
+            }
+            int maxWidth = 0;
+            foreach (TreeViewNode node in collection)
+            {
+                if (node.Visible)
+                {
+                    // Nodes are added before their children are laid out, so n118E holds the
+                    // visible nodes in display order. Paging, page sizing and scroll values all
+                    // index into it.
+                    n118E.Add(node);
+                    Size size = LayoutNode(graphics, node, location);
+                    location.Y += size.Height;
+                    location.Y += NodeGap;
+                    if (size.Width > maxWidth)
+                    {
+                        maxWidth = size.Width;
+                    }
+                }
+                else
+                {
+                    // Hidden nodes still get a zero-size placement at the current position, so
+                    // their bounds stay consistent with their neighbours'.
+                    node.Layout.Size = Size.Empty;
+                    node.Observer.PlaceNode(this, node, location);
+                    node.Layout.ExtendedBounds = node.Layout.Bounds;
+                }
+            }
+            Rectangle bounds = new Rectangle(origin.X, origin.Y, maxWidth + padding.Left + padding.Right, location.Y - origin.Y + padding.Bottom);
+            collection.Observer.SetBounds(this, collection, bounds);
+            return bounds;
+        }
+        private Size LayoutNode(Graphics graphics, TreeViewNode node, Point location)
+        {
+            NodeObserver observer = node.Observer;
+            Size size = observer.MeasureNode(this, node, graphics);
+            node.Layout.Size = size;
+            Rectangle bounds = observer.PlaceNode(this, node, location);
+            // An expanded node's bounds grow to cover its child group in both height and width.
+            if (node.IsExpanded)
+            {
+                Rectangle childBounds = LayoutCollection(graphics, node.Nodes, new Point(bounds.Left, bounds.Bottom));
+                bounds.Height += childBounds.Height;
+                if (bounds.Width < childBounds.Width)
+                {
+                    bounds.Width = childBounds.Width;
+                }
+            }
+            observer.SetNodeBounds(this, node, bounds);
+            return bounds.Size;
+        }
+        /// <summary>
+        /// The border is removed from each side, then the n117D margins. For example, a 200x100
+        /// client with a 2x2 border and margins of 3 gives (5,5,190,90).
+        /// </summary>
+        private void CalculateClientArea()
+        {
+            if (!n1429)
+            {
+                n13E3 = ClientRectangle;
+                n13E3.Inflate(-n08AF.Width, -n08AF.Height);
+                n13E3.Y += n117D.Top;
+                n13E3.X += n117D.Left;
+                n13E3.Width -= n117D.Left + n117D.Right;
+                n13E3.Height -= n117D.Top + n117D.Bottom;
+                n1429 = true;
+            }
+        }
+        private void UpdateScrollBars()
+        {
+            if (!n12A7)
+            {
+                Size contentSize;
+                Size viewSize;
+                // In node mode the vertical axis counts rows, not pixels. The content is the
+                // number of visible nodes and the page is n1428 rows, so the scroll value is a row
+                // index into n118E.
+                if (ScrollGranularity == IndentMode.Node)
+                {
+                    CalculatePageSizes();
+                    Size size = Nodes.Layout.Bounds.Size;
+                    contentSize = new Size(size.Width, n118E.Count);
+                    viewSize = new Size(n13E3.Size.Width, n1428);
+                }
+                else
+                {
+                    contentSize = Nodes.Layout.Bounds.Size;
+                    viewSize = n13E3.Size;
+                }
+                bool showVertical = false;
+                bool showHorizontal = false;
+                bool enableVertical = false;
+                bool enableHorizontal = false;
+                bool verticalAlways = VerticalScrollBarMode == ConnectorKind.Always;
+                bool verticalNever = VerticalScrollBarMode == ConnectorKind.Never;
+                bool horizontalAlways = HorizontalScrollBarMode == ConnectorKind.Always;
+                bool horizontalNever = HorizontalScrollBarMode == ConnectorKind.Never;
+                if (verticalAlways)
+                {
+                    viewSize.Width -= SystemInformation.VerticalScrollBarWidth;
+                }
+                if (horizontalAlways)
+                {
+                    if (ScrollGranularity == IndentMode.Node)
+                    {
+                        viewSize.Height = n1427;
+                    }
+                    else
+                    {
+                        viewSize.Height -= SystemInformation.HorizontalScrollBarHeight;
+                    }
+                }
+                Point maxOffset = Point.Empty;
+                if (contentSize.Height > viewSize.Height)
+                {
+                    showVertical = true;
+                    enableVertical = true;
+                    if (!verticalAlways && !verticalNever)
+                    {
+                        viewSize.Width -= SystemInformation.VerticalScrollBarWidth;
+                    }
+                }
+                // The order matters here. A vertical bar narrows the view, which can make a
+                // horizontal bar necessary. A horizontal bar shortens the view, which can in turn
+                // make the vertical bar necessary, so that is checked again below.
+                if (contentSize.Width > viewSize.Width)
+                {
+                    showHorizontal = true;
+                    enableHorizontal = true;
+                    if (!horizontalAlways && !horizontalNever)
+                    {
+                        if (ScrollGranularity == IndentMode.Node)
+                        {
+                            // In node mode a horizontal bar shrinks the page to n1427, the rows
+                            // that fit above the bar, instead of subtracting pixels.
+                            viewSize.Height = n1427;
+                        }
+                        else
+                        {
+                            viewSize.Height -= SystemInformation.HorizontalScrollBarHeight;
+                        }
+                    }
+                    if (!showVertical && contentSize.Height > viewSize.Height)
+                    {
+                        showVertical = true;
+                        enableVertical = true;
+                        if (!verticalAlways && !verticalNever)
+                        {
+                            viewSize.Width -= SystemInformation.VerticalScrollBarWidth;
+                        }
+                    }
+                }
+                if (showVertical)
+                {
+                    // Clamp the stored offset when content shrinks, so the view never scrolls past
+                    // the end and shows empty space below the last row.
+                    maxOffset.Y = contentSize.Height - viewSize.Height;
+                    if (n118D.Y > maxOffset.Y)
+                    {
+                        n118D.Y = maxOffset.Y;
+                    }
+                }
+                else
+                {
+                    n118D.Y = 0;
+                    maxOffset.Y = 0;
+                }
+                if (showHorizontal)
+                {
+                    maxOffset.X = contentSize.Width - viewSize.Width;
+                    if (n118D.X > maxOffset.X)
+                    {
+                        n118D.X = maxOffset.X;
+                    }
+                }
+                else
+                {
+                    n118D.X = 0;
+                    maxOffset.X = 0;
+                }
+                Size verticalSize = Size.Empty;
+                Size horizontalSize = Size.Empty;
+                if (showVertical)
+                {
+                    // With a size of 1 or less there is no usable range, so the bar is zeroed and
+                    // hidden. The Always mode below can still show it.
+                    if (contentSize.Height > 1 && viewSize.Height > 1)
+                    {
+                        int smallChange = 1;
+                        if (ScrollGranularity == IndentMode.Node)
+                        {
+                            smallChange = ButtonScrollAmount;
+                        }
+                        smallChange = Math.Min(smallChange, viewSize.Height);
+                        n13B5.Minimum = 0;
+                        // WinForms scroll bars can only reach Maximum - LargeChange + 1. With
+                        // Maximum = content - 1 and LargeChange = view, the top value is exactly
+                        // maxOffset. For example, 40 rows with 12 per page gives Maximum 39,
+                        // LargeChange 12 and a top value of 28.
+                        n13B5.Maximum = contentSize.Height - 1;
+                        n13B5.SmallChange = smallChange;
+                        n13B5.LargeChange = viewSize.Height;
+                        n13B5.Value = n118D.Y;
+                    }
+                    else
+                    {
+                        n13B5.Minimum = 0;
+                        n13B5.Maximum = 0;
+                        n13B5.Value = 0;
+                        showVertical = false;
+                    }
+                }
+                if (showHorizontal)
+                {
+                    if (contentSize.Width > 1 && viewSize.Width > 1)
+                    {
+                        int smallChange = 1;
+                        if (ScrollGranularity == IndentMode.Node)
+                        {
+                            smallChange = ButtonScrollAmount;
+                        }
+                        smallChange = Math.Min(smallChange, viewSize.Width);
+                        n13B7.Minimum = 0;
+                        n13B7.Maximum = contentSize.Width - 1;
+                        n13B7.SmallChange = smallChange;
+                        n13B7.LargeChange = viewSize.Width;
+                        n13B7.Value = n118D.X;
+                    }
+                    else
+                    {
+                        n13B7.Minimum = 0;
+                        n13B7.Maximum = 0;
+                        n13B7.Value = 0;
+                        showHorizontal = false;
+                    }
+                }
+                // The modes are applied only after the ranges are set, so Never hides an
+                // overflowing bar and Always shows a bar even without overflow. Enabled still
+                // reflects real overflow, so an Always bar with nothing to scroll is shown
+                // disabled.
+                switch (VerticalScrollBarMode)
+                {
+                case ConnectorKind.Never:
+                    showVertical = false;
+                    break;
+                case ConnectorKind.Always:
+                    showVertical = true;
+                    break;
+                }
+                switch (HorizontalScrollBarMode)
+                {
+                case ConnectorKind.Never:
+                    showHorizontal = false;
+                    break;
+                case ConnectorKind.Always:
+                    showHorizontal = true;
+                    break;
+                }
+                if (showVertical)
+                {
+                    n13B5.Location = new Point(Width - n13B5.Width - n08AF.Width, n08AF.Height);
+                    verticalSize = new Size(n13B5.Width, Height - n08AF.Height * 2);
+                }
+                if (showHorizontal)
+                {
+                    n13B7.Location = new Point(n08AF.Width, Height - n13B7.Height - n08AF.Height);
+                    horizontalSize = new Size(Width - n08AF.Width * 2, n13B7.Height);
+                    if (showVertical)
+                    {
+                        verticalSize.Height -= n13B7.Height;
+                        horizontalSize.Width -= n13B5.Width;
+                    }
+                }
+                if (verticalSize != Size.Empty)
+                {
+                    n13B5.Size = verticalSize;
+                }
+                if (horizontalSize != Size.Empty)
+                {
+                    n13B7.Size = horizontalSize;
+                }
+                if (n13B5.Enabled != enableVertical)
+                {
+                    n13B5.Enabled = enableVertical;
+                }
+                if (n13B7.Enabled != enableHorizontal)
+                {
+                    n13B7.Enabled = enableHorizontal;
+                }
+                if (showVertical)
+                {
+                    if (showHorizontal)
+                    {
+                        // n12D4 fills the square corner where the two bars meet.
+                        n12D4.Size = new Size(n13B5.Width, n13B7.Height);
+                        n12D4.Location = new Point(n13B5.Left, n13B7.Top);
+                    }
+                }
+                n12D4.Visible = (showVertical && showHorizontal);
+                // A change in bar visibility alters the usable area, so the display area must be
+                // recomputed. CalculateDisplayArea runs after this in PerformLayoutPass and reads
+                // these Visible flags.
+                if (n13B5.Visible != showVertical)
+                {
+                    n13B5.Visible = showVertical;
+                    ResetDisplayArea();
+                }
+                if (n13B7.Visible != showHorizontal)
+                {
+                    n13B7.Visible = showHorizontal;
+                    ResetDisplayArea();
+                }
+                n12A7 = true;
+            }
+        }
+        private void CalculateDisplayArea()
+        {
+            if (!n142A)
+            {
+                n12B6 = n13E3;
+                if (n13B5.Visible)
+                {
+                    n12B6.Width -= n13B5.Width;
+                }
+                if (n13B7.Visible)
+                {
+                    n12B6.Height -= n13B7.Height;
+                }
+                n142A = true;
+            }
+        }
+        private void UpdateControllers()
+        {
+            if (!n12A6)
+            {
+                NodeController.Arrange(this, n118E);
+                GroupController.Arrange(this, n118E);
+                n12A6 = true;
+            }
+        }
+        private void DrawBorder(PaintEventArgs e)
+        {
+            if (BorderStyle != FrameStyle.None)
+            {
+                // The themed path does not read n1424, which CalculateBorderSize leaves untouched
+                // for this style.
+                if (BorderStyle == FrameStyle.Themed && VisualStylesEnabled)
+                {
+                    ThemeState state;
+                    if (Enabled)
+                    {
+                        state = ThemeState.Normal;
+                    }
+                    else
+                    {
+                        state = ThemeState.Disabled;
+                    }
+                    n117A.DrawThemeBackground(e.Graphics, ClientRectangle, n12B6, 1, (int)state);
+                    return;
+                }
+                if (n1424)
+                {
+                    ControlPaint.DrawBorder3D(e.Graphics, ClientRectangle, n1425);
+                    return;
+                }
+                ControlPaint.DrawBorder(e.Graphics, ClientRectangle, BorderColor, n1426);
+            }
+        }
+        private void DrawNodes(PaintEventArgs e)
+        {
+            DrawCollection(e.Graphics, Nodes);
+        }
+        /// <summary>
+        /// The loop starts at the first row touching n13DC.Top and stops at the first row whose top
+        /// is below n13DC.Bottom. This relies on layout giving tops that never decrease. The
+        /// controller draws once before the nodes (true) and once after them (false).
+        /// </summary>
+        private void DrawCollection(Graphics graphics, NodeCollection collection)
+        {
+            IViewController controller = collection.Observer;
+            if (controller.IntersectsWith(this, collection, n13DC))
+            {
+                controller.Draw(this, collection, graphics, n13DC, true);
+                for (int i = collection.IndexFromY(n13DC.Top); i < collection.Count; i++)
+                {
+                    if (collection[i].Layout.ExtendedBounds.Top > n13DC.Bottom)
+                    {
+                        break;
+                    }
+                    if (collection[i].Visible)
+                    {
+                        DrawNode(graphics, collection[i]);
+                    }
+                }
+                controller.Draw(this, collection, graphics, n13DC, false);
+            }
+        }
+        private void DrawNode(Graphics graphics, TreeViewNode node)
+        {
+            if (node.Visible)
+            {
+                NodeObserver observer = node.Observer;
+                if (observer.IntersectsWith(this, node, n13DC, false))
+                {
+                    observer.Draw(this, node, graphics, n13DC, 0, 0);
+                }
+                // Children are drawn only for expanded nodes that pass the second IntersectsWith
+                // check, which is separate from the one used for the node itself.
+                if (observer.IntersectsWith(this, node, n13DC, true) && node.IsExpanded)
+                {
+                    DrawCollection(graphics, node.Nodes);
+                }
+            }
+        }
+        /// <summary>
+        /// The old tooltip is hidden before the hover node changes. A node whose observer refuses a
+        /// tooltip is treated as no node.
+        /// </summary>
+        private void SetHoverNode(TreeViewNode node)
+        {
+            if (node != n1421)
+            {
+                if (n1421 != null)
+                {
+                    HideTooltip();
+                }
+                if (node != null && node.Observer != null && !node.Observer.CanShowTooltip(this, node))
+                {
+                    node = null;
+                }
+                n1421 = node;
+                if (n1421 != null)
+                {
+                    ShowTooltip();
+                    return;
+                }
+            }
+        }
+        /// <summary>
+        /// When the hot node changes, both the old and new rows are repainted and the event is
+        /// raised. The same node only repaints its bounds.
+        /// </summary>
+        private void SetHotNode(TreeViewNode node)
+        {
+            if (node != n141F)
+            {
+                if (n141F != null)
+                {
+                    InvalidateFullRow(n141F, false);
+                }
+                n141F = node;
+                if (n141F != null)
+                {
+                    InvalidateFullRow(n141F, false);
+                }
+                RaiseNodeEvent095();
+                return;
+            }
+            if (n141F != null)
+            {
+                InvalidateNodeBounds(n141F, false);
+            }
+        }
+        /// <summary>
+        /// n1421 is cleared only when a popup existed. The timer is stopped in either case.
+        /// </summary>
+        private void HideTooltip()
+        {
+            if (n118A.Enabled)
+            {
+                n118A.Stop();
+            }
+            if (n0E41 != null)
+            {
+                n0E41.Hide();
+                n0E41.Dispose();
+                n0E41 = null;
+                n1421 = null;
+            }
+        }
+        /// <summary>
+        /// Tooltips show only while the owning form has focus, or when there is no form.
+        /// </summary>
+        private void ShowTooltip()
+        {
+            if (ShowNodeTooltips || UseNodeTooltips)
+            {
+                Form form = FindForm();
+                if (form == null || (form != null && form.ContainsFocus))
+                {
+                    TreeViewNode node = ContextNode;
+                    if (node != null)
+                    {
+                        // A node's own ToolTipText takes precedence and is shown through the n118A
+                        // timer.
+                        if (UseNodeTooltips && node.ToolTipText != null && node.ToolTipText.Length > 0)
+                        {
+                            n118A.Start();
+                            return;
+                        }
+                        if (ShowNodeTooltips && node.Layout != null && node.Observer != null)
+                        {
+                            Rectangle bounds = OffsetToClient(node.Layout.Bounds);
+                            // The inline popup appears only when the node's bounds extend past
+                            // n12B6 horizontally.
+                            if (bounds.Left < n12B6.Left || bounds.Right > n12B6.Right)
+                            {
+                                VisualStyle style;
+                                // Each GroupColoring pair maps to one popup style, and anything
+                                // else uses Office2003.
+                                switch (GroupColoring)
+                                {
+                                case IconAlignment.Office2007:
+                                case IconAlignment.Office2007Alternate:
+                                    style = VisualStyle.Office2007;
+                                    break;
+                                case IconAlignment.Office2007Blue:
+                                case IconAlignment.Office2007BlueAlternate:
+                                    style = VisualStyle.Office2007Blue;
+                                    break;
+                                case IconAlignment.Office2007Black:
+                                case IconAlignment.Office2007BlackAlternate:
+                                    style = VisualStyle.Office2007Black;
+                                    break;
+                                case IconAlignment.Office2007Black2:
+                                case IconAlignment.Office2007Black2Alternate:
+                                    style = VisualStyle.Office2007Black2;
+                                    break;
+                                default:
+                                    style = VisualStyle.Office2003;
+                                    break;
+                                }
+                                n0E41 = new PopupMenu(style, node.GetOwnFont());
+                                Rectangle textBounds = node.Observer.GetTextBounds(this, node);
+                                textBounds = OffsetToClient(textBounds);
+                                // The text bounds are converted to content, then client, then
+                                // screen coordinates. The popup is shifted 3 px left.
+                                textBounds = RectangleToScreen(textBounds);
+                                n0E41.TextHeight = textBounds.Height;
+                                n0E41.Caption = node.Text;
+                                n0E41.ShowAt(new Point(textBounds.X - 3, textBounds.Y));
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// This walks the visible nodes from the last one upward and measures from the content
+        /// bottom to each node's top. Because layout places nodes top-down, these distances only
+        /// grow. n1427 counts the nodes that fit above a horizontal bar and n1428 the nodes that
+        /// fit in the full height. For example, with a height of 100, a bar of 17 and rows every 20
+        /// px, the distances 20 to 80 fit in 83 (n1427 = 4), 100 fits only the full height (n1428 =
+        /// 5), and 120 stops the walk.
+        /// </summary>
+        private void CalculatePageSizes()
+        {
+            if (ScrollGranularity == IndentMode.Node)
+            {
+                int fullHeight = n13E3.Size.Height;
+                int reducedHeight = fullHeight - SystemInformation.HorizontalScrollBarHeight;
+                n1428 = 0;
+                n1427 = 0;
+                if (n118E.Count > 0)
+                {
+                    Rectangle bounds = Nodes.Layout.Bounds;
+                    int bottom = bounds.Bottom;
+                    for (int i = n118E.Count - 1; i >= 0; i--)
+                    {
+                        int distance = bottom - (n118E[i] as TreeViewNode).Layout.Bounds.Top;
+                        if (reducedHeight >= distance)
+                        {
+                            n1427++;
+                            n1428++;
+                        }
+                        else
+                        {
+                            if (fullHeight < distance)
+                            {
+                                break;
+                            }
+                            n1428++;
+                        }
+                    }
+                }
+                // Both counts are kept at least 1 so that LargeChange and the page are never 0,
+                // even when one row is taller than the view.
+                if (n1428 == 0)
+                {
+                    n1428 = 1;
+                }
+                if (n1427 == 0)
+                {
+                    n1427 = 1;
+                }
+            }
+        }
+        /// <summary>
+        /// This must run before DrawBorder, which reads the n1424, n1425 and n1426 values set here.
+        /// </summary>
+        private void CalculateBorderSize(Graphics graphics)
+        {
+            if (BorderStyle == FrameStyle.None)
+            {
+                n08AF = Size.Empty;
+                return;
+            }
+            bool useSystemSize = true;
+            switch (BorderStyle)
+            {
+            case FrameStyle.Adjust2:
+                n1424 = true;
+                n1425 = Border3DStyle.Adjust;
+                break;
+            case FrameStyle.Bump2:
+                n1424 = true;
+                n1425 = Border3DStyle.Bump;
+                break;
+            case FrameStyle.Etched2:
+                n1424 = true;
+                n1425 = Border3DStyle.Etched;
+                break;
+            case FrameStyle.Flat2:
+                n1424 = true;
+                n1425 = Border3DStyle.Flat;
+                break;
+            case FrameStyle.Raised2:
+                n1424 = true;
+                n1425 = Border3DStyle.Raised;
+                break;
+            case FrameStyle.RaisedInner2:
+                n1424 = true;
+                n1425 = Border3DStyle.RaisedInner;
+                break;
+            case FrameStyle.RaisedOuter2:
+                n1424 = true;
+                n1425 = Border3DStyle.RaisedOuter;
+                break;
+            case FrameStyle.Sunken2:
+                n1424 = true;
+                n1425 = Border3DStyle.Sunken;
+                break;
+            case FrameStyle.SunkenInner2:
+                n1424 = true;
+                n1425 = Border3DStyle.SunkenInner;
+                break;
+            case FrameStyle.SunkenOuter2:
+                n1424 = true;
+                n1425 = Border3DStyle.SunkenOuter;
+                break;
+            case FrameStyle.Dashed:
+                n1424 = false;
+                n1426 = ButtonBorderStyle.Dashed;
+                break;
+            case FrameStyle.Dotted:
+                n1424 = false;
+                n1426 = ButtonBorderStyle.Dotted;
+                break;
+            case FrameStyle.Solid:
+                n1424 = false;
+                n1426 = ButtonBorderStyle.Solid;
+                break;
+            case FrameStyle.Themed:
+                if (VisualStylesEnabled)
+                {
+                    Size size = n117A.GetThemePartSize(graphics, 1, 1, ThemeClass.TrueSize);
+                    // A themed border uses half the part size plus 1 per side, so a 4x4 part gives
+                    // 3x3.
+                    n08AF = new Size(size.Width / 2 + 1, size.Height / 2 + 1);
+                    useSystemSize = false;
+                    return;
+                }
+                // When visual styles are off, Themed falls back to a sunken 3D border.
+                n1424 = true;
+                n1425 = Border3DStyle.Sunken;
+                break;
+            }
+            if (useSystemSize)
+            {
+                if (n1424)
+                {
+                    n08AF = SystemInformation.Border3DSize;
+                    return;
+                }
+                n08AF = SystemInformation.BorderSize;
+            }
+        }
+        /// <summary>
+        /// n13DE coalesces repaint requests. Only the first call invalidates, until that flag is
+        /// cleared.
+        /// </summary>
+        private void RequestRepaint()
+        {
+            if (!n13DE)
+            {
+                n13DE = true;
+                Invalidate();
+            }
+        }
+        /// <summary>
+        /// Each pair of kinds maps to one style, and all other kinds use Office2003.
+        /// </summary>
+        private VisualStyle GetStyleForKind(NodeKind kind)
+        {
+            NodeKind nodeKind = kind;
+            switch (nodeKind)
+            {
+            case NodeKind.Warning:
+            case NodeKind.Caution:
+                return VisualStyle.Office2007Blue;
+            case NodeKind.Information:
+            case NodeKind.Notice:
+                return VisualStyle.Office2007Black;
+            case NodeKind.Question:
+            case NodeKind.Query:
+                return VisualStyle.Office2007Black2;
+            case NodeKind.Failure:
+            case NodeKind.Alarm:
+                return VisualStyle.Office2007;
+            }
+            return VisualStyle.Office2003;
+        }
+        /// <summary>
+        /// This follows the WinForms ShouldSerialize pattern, so the value is stored only when it
+        /// differs from Font.Height.
+        /// </summary>
+        private bool ShouldSerializeMinNodeHeight()
+        {
+            return MinNodeHeight != Font.Height;
+        }
+        /// <summary>
+        /// GroupFont is stored only when it differs from the regular menu font.
+        /// </summary>
+        private bool ShouldSerializeGroupFont()
+        {
+            return !GroupFont.Equals(new Font(SystemInformation.MenuFont, FontStyle.Regular));
+        }
+    }
+}

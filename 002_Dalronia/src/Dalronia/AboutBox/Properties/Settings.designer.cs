@@ -1,0 +1,16 @@
+namespace Dalronia.AboutBox.Properties
+{
+	[System.CodeDom.Compiler.GeneratedCode( "Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "9.0.0.0" )]
+	internal sealed class Settings : System.Configuration.ApplicationSettingsBase
+	{
+		private static Settings defaultInstance = (Settings) System.Configuration.SettingsBase.Synchronized( new Settings() );
+
+		public static Settings Default
+		{
+			get
+			{
+				return defaultInstance;
+			}
+		}
+	}
+}

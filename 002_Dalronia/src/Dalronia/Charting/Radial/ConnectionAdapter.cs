@@ -1,0 +1,15 @@
+namespace Dalronia.Charting.Radial
+{
+	/// <summary>
+	/// Adds nothing to ChartPart, so only its type distinguishes it from ConnectionWrapper.
+	/// </summary>
+	internal class ConnectionAdapter : ChartPart
+	{
+		#region constructor
+		public ConnectionAdapter(ConfigNode node, ChartArea area):base(node, area)
+		{
+		}
+		#endregion
+
+	}
+}

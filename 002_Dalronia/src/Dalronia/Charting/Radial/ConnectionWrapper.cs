@@ -1,0 +1,17 @@
+namespace Dalronia.Charting.Radial
+{
+	/// <summary>
+	/// Adds no members, so only its type sets it apart from ConnectionAdapter.
+	/// </summary>
+	internal class ConnectionWrapper : ChartPart
+	{
+
+		#region constructor
+		public ConnectionWrapper(ConfigNode node, ChartArea area):base(node, area)
+		{
+		}
+		#endregion
+
+	}
+
+}

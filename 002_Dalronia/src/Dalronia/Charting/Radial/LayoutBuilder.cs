@@ -1,0 +1,183 @@
+using Dalronia.Diagrams.Shapes;
+using Dalronia.Drawing.Colors;
+using Dalronia.Numbering;
+using Dalronia.Publisher.Rendering;
+using Dalronia.Text;
+using Dalronia.Xml;
+using System;
+using System.Collections.Generic;
+
+namespace Dalronia.Charting.Radial
+{
+    /// <summary>
+    /// Provides methods to process chart metamarks from the 'setting' XML.
+    /// </summary>
+    internal static class LayoutBuilder
+    {
+        /// <summary>
+        /// Processes the setting XML of a chart
+        /// </summary>
+        /// <param name="settings">Setting XML of the chart.</param>
+        /// <param name="theme">A <see cref="ThemeColors"/> instance associated with <paramref name="target"/>.</param>
+        /// <param name="colors">The collection of colors to use</param>
+        /// <param name="target">Contains the form context to process the form.</param>
+        public static void Process( ConfigNode settings, ThemeColors theme, Dictionary<string, Dalronia.Drawing.Colors.ColorValue> colors, StateTrackingCanvas target )
+        {
+            int decimals = 2; // total number of decimal numbers to render with
+
+            // at first we set any number of decimal numbers to render
+            ConfigNode r = settings.SelectSingleNode( new int[] { 838860945, 838862769, 318772307 } );
+            if ( r != null && r.Attributes.Get( 5856 ) != null &&
+                 !Int32.TryParse( r.Attributes.Get( 5856 ).ToString(), out decimals ) )
+                decimals = 2;
+
+            // if chart defines if to use any number of decimal numbers to render with
+            // overrite the prior one
+            r = settings.FindChild( 318772307 );
+            if ( r != null && r.Attributes.Get( 5856 ) != null &&
+                 !Int32.TryParse( r.Attributes.Get( 5856 ).ToString(), out decimals ) )
+                decimals = 2;
+
+            ChartHost host = new ChartHost( decimals, theme, colors );
+
+            // create chart background
+            PresentationHelpers.DrawFillAndStroke( target, target.BBox, settings, host, new Dalronia.Drawing.Colors.ColorValue( Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 1.0, 1.0, 1.0 } ),
+                         new Dalronia.Drawing.Colors.ColorValue( Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 0.5, 0.5, 0.5 } ) );
+
+            // get metamark for the values
+            ConfigNode plotArea = settings.FindChild( 318767927 );
+
+            // trying to access the series groups
+            ConfigNode groups = ( plotArea != null ) ? plotArea.FindChild( 318771175 ) : null;
+
+            if ( groups != null )
+            {
+                List<Series> series = new List<Series>();
+
+                // add the series of each group that holds series
+                foreach ( IXmlNode item in groups.Children )
+                    foreach ( IXmlNode child in item.Children )
+                        if ( child.Name.LocalName.Code == 4702 )
+                        {
+                            series.AddRange( ReadSeries( item, host ) );
+                            break;
+                        }
+
+                // holds the legend data
+                ConfigNode legendNode = plotArea.FindChild( 318770104 );
+
+                // create the legend and the chart area
+                LegendPainter legend = new LegendPainter( legendNode, target, series );
+
+                // The area is built from every series, including groups with no renderer, so its
+                // layout covers the whole data set.
+                ChartArea area = new ChartArea( groups, target, series, legend, host );
+
+                List<ElementRenderer> renderers = new List<ElementRenderer>();
+
+                foreach ( IXmlNode item in groups.Children )
+                {
+                    ElementStyle style = new ElementStyle( item as ConfigNode, host );
+
+                    if ( style.Kind != AxisKind.None2 )
+                    {
+                        var rows = ReadSeries( item as ConfigNode, host );
+                        var bounds = new BoundingBox( 0, 0, area.Width, area.Height );
+
+                        // Each renderer gets its own canvas over the plot area and a clone of the
+                        // target state, so settings do not leak between chart groups.
+                        var canvas = new StateTrackingCanvas( target.Context, bounds, target.State.Clone() );
+
+                        // if the chart is rotated, rotate it's content prior to output
+                        if ( style.Flow == AxisOrientation.Rotated )
+                        {
+                            // rotate by 90 degrees
+                            canvas.ConcatTransform( Dalronia.Drawing.AffineMatrix.Rotation( Math.PI / 2, 0, 0 ) );
+
+                            // center chart content
+                            canvas.ConcatTransform( Dalronia.Drawing.AffineMatrix.Fit( new BoundingBox( 0, 0, area.Width, area.Height ),
+                                                                               new BoundingBox( 0, 0, area.Height, area.Width ) ) );
+
+                            // flip chart content horizontally
+                            canvas.ConcatTransform(
+                                new Dalronia.Drawing.AffineMatrix( -1, 0, 0, 1, canvas.BBox.Left + canvas.BBox.Right, 0 ) );
+
+                            // move chart content by the chart width
+                            canvas.ConcatTransform( Dalronia.Drawing.AffineMatrix.Translation( canvas.BBox.Width, 0 ) );
+                        }
+
+                        ElementRenderer renderer = ElementRenderer.Create( style, rows, area, canvas, item as ConfigNode );
+
+                        renderers.Add( renderer );
+                    }
+                }
+
+                // Renderers must be attached before DrawContent so the area can lay out axes from
+                // them.
+                area.Renderers = renderers;
+
+                // calculate it
+                area.DrawContent();
+
+                foreach ( ElementRenderer renderer in renderers )
+                {
+                    renderer.Render();
+
+                    // draw the decorations of each series
+                    foreach ( Series item in renderer.Data )
+                        if ( item.Decorator != null )
+                            item.Decorator.Render( renderer, renderer.Form );
+
+                    // Stretches each layer's box to the whole target, offset by the area origin,
+                    // before it is drawn into the target.
+                    renderer.Form.BBox.Include( new Vector( -area.Bounds.Left, -area.Bounds.Bottom ) );
+                    renderer.Form.BBox.Include( new Vector( target.BBox.Width - area.Bounds.Left, target.BBox.Height - area.Bounds.Bottom ) );
+                    target.DrawCanvasLayers( renderer.Form, target.BBox );
+                }
+
+                // The overlay and legend are drawn last, on top of every series layer.
+                area.DrawOverlay();
+
+                // draw the legend
+                legend.Draw();
+            }
+        }
+
+        /// <summary>
+        /// Process the setting XML of a data-bind chart.
+        /// </summary>
+        /// <param name="settings">Setting XML of the chart.</param>
+        /// <param name="formatter">A formatter whose template is associated with <paramref name="canvas"/>.</param>
+        /// <param name="canvas">Contains the form context to process the form.</param>
+        public static void Process( ConfigNode settings, Dalronia.Layout.Formatting.ContentFormatter formatter, StateTrackingCanvas canvas )
+        {
+            Process( settings, formatter.Template, formatter.Template.colors, canvas );
+        }
+
+        /// <summary>
+        /// Gets all data items (as some nodes may be skipped for wrong series)
+        /// </summary>
+        /// <param name="node">Data holder</param>
+        /// <param name="host">Style sheet</param>
+        /// <returns>Returns all data items that are not null</returns>
+        private static List<Series> ReadSeries( IXmlNode node, ChartHost host )
+        {
+            List<Series> items =
+            new List<Series>();
+
+            if ( node == null )
+                return items;
+
+            // at first build the style, so we can create an event handler
+            // for each data item before the item collection has been built
+            ElementStyle style = new ElementStyle( node as ConfigNode, host );
+
+            // Only series child nodes are read; every series in a group shares one style object.
+            foreach ( IXmlNode item in node.Children )
+                if ( item.Name.LocalName.Code == 4702 )
+                    items.Add( new Series( item as ConfigNode, host, style ) );
+
+            return items;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Xml;
+
+using Dalronia.Xml;
+
+namespace Dalronia.Components
+{
+    internal class FallbackAttributeParser : AttributeNode
+    {
+        internal FallbackAttributeParser(Tag primaryTag, Tag secondaryTag)
+            : base(primaryTag, secondaryTag) { }
+
+        public override void Parse(FormatTemplate text, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // Used when the value is not a single number.
+            if (!TryReadSingleNumber(text, node))
+                n2F0C(text, node, lineInfo, tree);
+        }
+    }
+}

@@ -1,0 +1,24 @@
+namespace Dalronia.Configuration
+{
+	internal enum PageSetting
+	{
+		PageSettings,
+		Margins,
+		Orientation,
+		Paper,
+		Header,
+		Footer,
+		Columns,
+		Font,
+		Spacing,
+		Padding,
+		Border,
+		Background,
+		Watermark,
+		Scale,
+		Zoom,
+		Quality,
+		Resolution,
+		Duplex
+	}
+}

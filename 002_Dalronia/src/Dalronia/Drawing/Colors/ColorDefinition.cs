@@ -1,0 +1,68 @@
+using System;
+using Dalronia.Drawing.n1DBA.n1DBC;
+
+namespace Dalronia.Drawing.Colors
+{
+    /// <summary>
+    /// Spot colour record: a name, its colour components and an alias string, reported as the
+    /// Bitmap type.
+    /// </summary>
+    internal class ColorDefinition : ColorSpace2
+    {
+        #region constructors
+        public ColorDefinition()
+            : base(new double[0])
+        {}
+        #endregion
+
+        #region properties
+        public override ColorSpace3 Type
+        {
+            get
+            {
+                return ColorSpace3.Bitmap;
+            }
+        }
+
+        private string m_name;
+        public string Name
+        {
+            get { return m_name; }
+            set { m_name = value; }
+        }
+
+        private double[] m_color;
+        public double[] Components
+        {
+            get { return m_color; }
+            set { m_color = value; }
+        }
+
+        private string m_func;
+        public string Alias
+        {
+            get { return m_func; }
+            set { m_func = value; }
+        }
+        #endregion
+
+        #region Equals&GetHashCode
+        public override bool Equals(ColorSpace2 obj)
+        {
+            ColorDefinition other = obj as ColorDefinition;
+            // Name, Components and Alias must all be set, or Equals throws on the first null. The
+            // arrays are compared by reference, not by content.
+            return other != null &&
+                m_name.Equals(other.m_name) &&
+                m_color.Equals(other.m_color) &&
+                m_func.Equals(other.m_func);
+        }
+        public override int GetHashCode()
+        {
+            // Built from the same three fields as Equals, so equal objects give equal hashes; any
+            // null field throws here.
+            return m_name.GetHashCode() + m_color.GetHashCode() + m_func.GetHashCode();
+        }
+        #endregion
+    }
+}

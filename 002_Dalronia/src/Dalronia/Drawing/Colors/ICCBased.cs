@@ -1,0 +1,58 @@
+using System;
+
+namespace Dalronia.Drawing.Colors
+{
+    /// <summary>
+    /// Color space described by an embedded ICC profile; the component count is supplied by the
+    /// caller rather than read from the profile.
+    /// </summary>
+    internal class ICCBased : RangeColorSpace
+    {
+        private readonly IO.Resource profile;
+        private readonly int componentCount;
+
+        public ICCBased(IO.Resource profile, int componentCount)
+            : base(new double[0])
+        {
+            this.profile = profile;
+            this.componentCount = componentCount;
+        }
+
+        public override ColorSpace3 Type
+        {
+            get { return ColorSpace3.ICCBased; }
+        }
+
+        public override int ComponentCount
+        {
+            get { return componentCount; }
+        }
+
+        public IO.Resource Profile
+        {
+            get { return profile; }
+        }
+
+        public override bool IsAdditive
+        {
+            get { throw new NotImplementedException(); }
+        }
+
+        public override bool Equals(ColorSpace2 other)
+        {
+            var space = other as ICCBased;
+            if (ReferenceEquals(space, null))
+                return false;
+            if (ReferenceEquals(space, this))
+                return true;
+            // Two profile spaces are equal when their profile resources are equal; the component
+            // count takes no part in this.
+            return profile.Equals(space.profile);
+        }
+
+        public override int GetHashCode()
+        {
+            return profile.GetHashCode();
+        }
+    }
+}

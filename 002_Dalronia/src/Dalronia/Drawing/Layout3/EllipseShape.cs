@@ -1,0 +1,66 @@
+using Dalronia.Xml;
+using Dalronia.Serialization.Xml;
+using Dalronia.Layout.Attributes;
+using Dalronia.Drawing;
+using Dalronia.Xml.Attributes;
+using Dalronia.Drawing.Graphics;
+using Dalronia.Components;
+using Dalronia.Layout;
+
+namespace Dalronia.Drawing.Layout3
+{
+	internal class EllipseShape : ShapeBase
+	{
+		LengthPair position;
+		LengthPair size;
+
+		public EllipseShape(Dalronia.Xml.QualifiedName qualifiedName, Dalronia.Xml.IXmlNode parentNode, Dalronia.Xml.XmlTree lineInfo) : base(qualifiedName, parentNode, lineInfo)
+		{
+			;
+		}
+
+		public static ElementNode Create(Dalronia.Xml.QualifiedName qualifiedName, Dalronia.Xml.IXmlNode parentNode, Dalronia.Xml.XmlTree lineInfo)
+		{
+			return new EllipseShape(qualifiedName, parentNode, lineInfo);
+		}
+
+		protected override void Measure(SvgRenderer renderer)
+		{
+			ClipPath<n2EEEAttribute> r_dgp = new ClipPath<n2EEEAttribute>();
+			
+
+			double r_d_l = renderer.GetLength(renderer.ViewBox.n05CB, 0.0d) + renderer.GetLength(renderer.ViewBox.n3EEA, 0.0d);
+			double r_d_m = renderer.GetLength(renderer.ViewBox.n05CC, 0.0d) + renderer.GetLength(renderer.ViewBox.n3F4F, 0.0d);
+			double u_d_l = renderer.GetLength(renderer.ViewBox.n0556, 55.0d);
+			double u_d_m = renderer.GetLength(renderer.ViewBox.n055A, 55.0d);
+
+			// Kept as absolute lengths so DefineGeometry can resolve them through the renderer
+			// later.
+			position = new LengthPair(new LengthValue(r_d_l, AttributeKind.Absolute2), new LengthValue(r_d_m, AttributeKind.Absolute2));
+			size = new LengthPair(new LengthValue(u_d_l, AttributeKind.Absolute2), new LengthValue(u_d_m, AttributeKind.Absolute2));
+
+			// The centre is the position plus half the size, and the radii are half the size. At
+			// the origin with defaults, the centre is (27.5, 27.5) and both radii are 27.5. When
+			// the attribute is absent the angles fall back to 0 and 90 degrees.
+			r_dgp.n22F1(position.X + 0.5d * size.X, position.Y + 0.5d * size.Y, 0.5d * size.X, 0.5d * size.Y, Attributes.Get(renderer.AttributeNames.n7964) as n2EEEAttribute ?? new LengthValue(0.0d, AttributeKind.Degree), Attributes.Get(renderer.AttributeNames.n7964) as n2EEEAttribute ?? new LengthValue(90.0d, AttributeKind.Degree), true);
+
+			
+
+
+			n01FD = new n2EEFAttribute(new PathDataAttribute(r_dgp, PenStyle.Default2));
+		}
+
+		protected override void DefineGeometry(SvgRenderer renderer)
+		{
+			double x = position.X.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius);
+			double r_d_l = x;
+			double y = position.Y.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius);
+			double r_d_m = y;
+			// The right and bottom edges are the resolved position plus the resolved size, so the
+			// viewport covers the full ellipse box whatever the arc's angles.
+			LayoutRect r_bds = new LayoutRect(x, y, r_d_l + size.X.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius), r_d_m + size.Y.GetLength(AttributeKind.Absolute2, renderer, UnitResolverBase.LengthProperty.Radius));
+			renderer.SetViewport(r_bds.Left, r_bds.Bottom, r_bds.Width, r_bds.Height);
+		}
+
+	}
+}

@@ -1,0 +1,97 @@
+using Dalronia.Xml;
+using Dalronia.Xml.Attributes;
+using Dalronia.Layout.Attributes;
+using Dalronia.Drawing;
+using Dalronia.Drawing.Graphics;
+
+namespace Dalronia.Drawing.Layout3
+{
+	/// <summary>
+	/// Clip shape given by two corner points, StartPoint and EndPoint. Measure stores the corner
+	/// and size in fields that Arrange reads later, so Measure must run first.
+	/// </summary>
+	internal class RectangleLayout : LayoutBase
+	{
+		#region variables
+		private double x1 = 0;
+		private double y1 = 0;
+		private double w = 0;
+		private double h = 0;
+		#endregion
+
+		#region constructor
+		/// <summary>
+		/// Constructor from qualified name, parent node and line info.
+		/// </summary>
+		/// <param name="qualifiedName">Qualified name.</param>
+		/// <param name="parentNode">Parent node.</param>
+		/// <param name="lineInfo">Line info.</param>
+		public RectangleLayout(QualifiedName qualifiedName, IXmlNode parentNode, XmlTree lineInfo) : base(qualifiedName, parentNode, lineInfo)
+		{
+		}
+		#endregion
+
+		#region static methods
+		/// <summary>
+		/// Create new object Element.
+		/// </summary>
+		/// <param name="qualifiedName">Qualified name.</param>
+		/// <param name="parentNode">Parent node.</param>
+		/// <param name="lineInfo">Line info.</param>
+		/// <returns>New object Element.</returns>
+		public static LayoutResult Create(QualifiedName qualifiedName, IXmlNode parentNode, XmlTree lineInfo)
+		{
+			return new RectangleLayout(qualifiedName, parentNode, lineInfo);
+		}
+		#endregion
+
+		#region methods
+		/// <summary>
+		/// Calculate points position.
+		/// </summary>
+		protected override void Measure(LayoutContext context)
+		{
+			ClipPath<CoordinateAttribute> path = new ClipPath<CoordinateAttribute>();
+
+			LengthPair locationAttribute = this.Attributes.Get(context.AttributeNames.StartPoint) as LengthPair;
+			LengthPair sizeAttribute = this.Attributes.Get(context.AttributeNames.EndPoint) as LengthPair;
+
+			// If either corner is missing, the view box supplies the position and size. A corner
+			// that is present is passed to GetLength alongside the view box value, and the view
+			// box offset is added to the position.
+			if (locationAttribute == null || sizeAttribute == null)
+			{
+				x1 = context.GetLength(context.ViewBox.X, locationAttribute != null ? locationAttribute.GetXLength(context) : 0d) + context.GetLength(context.ViewBox.OffsetX, 0d);
+				y1 = context.GetLength(context.ViewBox.Y, locationAttribute != null ? locationAttribute.GetYLength(context) : 0d) + context.GetLength(context.ViewBox.OffsetY, 0d);
+				w = context.GetLength(context.ViewBox.Width, sizeAttribute != null ? sizeAttribute.GetWidth(context) - x1 : 0d);
+				h = context.GetLength(context.ViewBox.Height, sizeAttribute != null ? sizeAttribute.GetHeight(context) - y1 : 0d);
+			}
+			else
+			{
+				// Width and height are the end corner minus the start corner. For example, start
+				// (10,20) and end (110,70) give w = 100 and h = 50. An end corner left of or above
+				// the start gives negative values.
+				x1 = locationAttribute.GetXLength(context);
+				y1 = locationAttribute.GetYLength(context);
+				w = sizeAttribute.GetXLength(context) - x1;
+				h = sizeAttribute.GetYLength(context) - y1;
+			}
+
+			path.MoveTo(new LengthValue(x1, AttributeKind.Absolute2), new LengthValue(y1, AttributeKind.Absolute2));
+			path.LineTo(new LengthValue(x1 + w, AttributeKind.Absolute2), new LengthValue(y1 + h, AttributeKind.Absolute2));
+
+			this.AttributeHeader = new GeometryListAttribute(new GeometryAttribute[] { new PathDataAttribute(path, PenStyle.Default2) });
+		}
+
+		/// <summary>
+		/// Calculate rectangle of this element.
+		/// </summary>
+		protected override void Arrange(LayoutContext context)
+		{
+			// These fields are only valid after Measure has run for this element.
+			Rectangle2 path = new Rectangle2(x1, y1, x1+w, y1+h);
+			context.SetViewport(path.Left, path.Bottom, path.Width, path.Height);
+		}
+		#endregion
+	}
+}

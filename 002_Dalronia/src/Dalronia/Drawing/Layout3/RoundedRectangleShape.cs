@@ -1,0 +1,71 @@
+using Dalronia.Xml;
+using Dalronia.Serialization.Xml;
+using Dalronia.Layout.Attributes;
+using Dalronia.Drawing;
+using Dalronia.Xml.Attributes;
+using Dalronia.Drawing.Graphics;
+using Dalronia.Components;
+using Dalronia.Layout;
+
+
+namespace Dalronia.Drawing.Layout3
+{
+	internal class RoundedRectangleShape : ShapeBase
+	{
+		double x;
+		double y;
+		double width;
+		double height;
+
+		public RoundedRectangleShape(Dalronia.Xml.QualifiedName qualifiedName, Dalronia.Xml.IXmlNode parentNode, Dalronia.Xml.XmlTree lineInfo) : base(qualifiedName, parentNode, lineInfo)
+		{
+			;
+		}
+
+		public static ElementNode Create(Dalronia.Xml.QualifiedName qualifiedName, Dalronia.Xml.IXmlNode parentNode, Dalronia.Xml.XmlTree lineInfo)
+		{
+			return new RoundedRectangleShape(qualifiedName, parentNode, lineInfo);
+		}
+
+		protected override void Measure(SvgRenderer renderer)
+		{
+			ClipPath<n2EEEAttribute> r_dgp = new ClipPath<n2EEEAttribute>();
+			
+
+			// Each coordinate is the sum of two lengths, each 0 when absent; width and height
+			// default to 55.
+			x = renderer.GetLength(renderer.ViewBox.n05CB, 0.0d) + renderer.GetLength(renderer.ViewBox.n3EEA, 0.0d);
+			y = renderer.GetLength(renderer.ViewBox.n05CC, 0.0d) + renderer.GetLength(renderer.ViewBox.n3F4F, 0.0d);
+			width	= renderer.GetLength(renderer.ViewBox.n0556, 55.0d);
+			height = renderer.GetLength(renderer.ViewBox.n055A, 55.0d);
+
+
+
+
+
+			LengthPair r_d_l = new LengthPair(new LengthValue(x, AttributeKind.Absolute2), new LengthValue(y, AttributeKind.Absolute2));
+			LengthPair u_d_l = new LengthPair(new LengthValue(width, AttributeKind.Absolute2), new LengthValue(height, AttributeKind.Absolute2));
+			n2EEEAttribute u_da = Attributes.Get(renderer.AttributeNames.n7436) as n2EEEAttribute;
+			// The corner fraction defaults to 0.2 when the attribute is missing.
+			double r_g_8 = (u_da == null ? 0.2d : u_da.GetLength(AttributeKind.None, null, 1));
+
+			// The corner radius is half the fraction times the smaller side, used for both radii.
+			// With the 55 by 55 defaults: 0.5 * 0.2 * 55 = 5.5.
+			u_da = 0.5d * r_g_8 * (n2EEEAttribute)new Dalronia.Xml.Attributes.ColumnWidth.Min(u_d_l.X, u_d_l.Y);
+
+			r_dgp.n3259(r_d_l.X, r_d_l.Y, u_d_l.X + r_d_l.X, u_d_l.Y + r_d_l.Y, u_da, u_da);
+			
+
+
+			n01FD = new n2EEFAttribute(new PathDataAttribute(r_dgp,  PenStyle.Default2));
+		}
+
+		protected override void DefineGeometry(SvgRenderer renderer)
+		{
+			// Built from the fields Measure caches; until Measure runs they are all 0.
+			LayoutRect r_bds = new LayoutRect(x, y, x + width, y + height);
+			renderer.SetViewport(r_bds.Left, r_bds.Bottom, r_bds.Width, r_bds.Height);
+		}
+
+	}
+}

@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+
+namespace Dalronia.Fonts
+{
+	/// <summary>
+	/// Placeholder for a mixed table: only code 0 maps to glyph 0, and writing is not supported.
+	/// </summary>
+	internal class EmptyCmapSubtableB: CmapSubtable
+	{
+		public EmptyCmapSubtableB( Stream stream, int platformId, int encodingId, int Offset ) : base(stream, platformId, encodingId, Offset) {}
+
+		public override void Load()
+		{
+			if (isLoaded)
+				return;
+			Add(0, 0);
+			isLoaded = true;
+		}
+
+		public override CmapFormat Format
+		{
+			get { return CmapFormat.Mixed; }
+		}
+
+		public override void Save(Stream output)
+		{
+			Load();		
+			throw new NotSupportedException();
+		}
+
+		public override bool SupportsCodeLookup
+		{
+			get { return false; }
+		}
+	}
+}

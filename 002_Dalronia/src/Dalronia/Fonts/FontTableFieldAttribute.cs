@@ -1,0 +1,32 @@
+using System;
+
+namespace Dalronia.Fonts
+{
+   [AttributeUsage(AttributeTargets.Property, Inherited = true, AllowMultiple = true)]
+    sealed class FontTableFieldAttribute : Attribute
+    {
+        
+       public FontTableFieldAttribute(FontEncodingKind tab)
+        {
+            this.tab = tab;
+        }
+
+       public FontTableFieldAttribute(FontEncodingKind tab, int index)
+            : this(tab)
+        {
+            this.index = index;
+        }
+        FontEncodingKind tab;
+        int index;
+
+        public FontEncodingKind Tab
+        {
+            get { return tab; }
+        }
+
+        public int Index
+        {
+            get { return index; }
+        }
+    }
+}

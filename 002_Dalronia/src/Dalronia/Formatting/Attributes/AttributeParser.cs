@@ -1,0 +1,30 @@
+using System.Xml;
+using Dalronia.Xml;
+
+namespace Dalronia.Formatting.Attributes
+{
+    public class AttributeParser : EnumAttributeBase
+    {
+        #region ctor
+
+        internal AttributeParser(Tag valueType, Tag refType)
+            : base(valueType, refType)
+        { }
+
+        #endregion // ctor
+
+        #region Methods
+
+        public override void Parse(ParseContext context, IXmlNode source, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // The hex form is tried first, and general parsing runs only when ParseHex returns
+            // false.
+            if (!ParseHex(context, source))
+            {
+                ParseCore(context, source, lineInfo, tree);
+            }
+        }
+
+        #endregion // Methods
+    }
+}

@@ -1,0 +1,29 @@
+using Dalronia.Collections;
+using Dalronia.Xml;
+
+#pragma warning disable 1591
+
+namespace Dalronia.Formatting.Attributes
+{
+	/// <summary>
+	/// Accepts the keyword auto, or a colour name from the CSS colour table.
+	/// </summary>
+	public class AutoModeAttribute : EnumAttributeBase
+	{
+		public const int Auto = 1;
+
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.n1CE3Attribute> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+			1, "auto");
+
+		internal AutoModeAttribute(Tag elementTag, Tag attributeTag) : base(elementTag, attributeTag)
+		{
+		}
+
+		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
+		{
+			// The auto keyword is tried before colour names; only when both lookups fail does the
+			// shared fallback run.
+			if (!n2F3A(context, node, values) && !n3DEF(context, node, Dalronia.Xml.Styles.CssColorTable.Colors)) n2F0C(context, node, lineInfo, tree);
+		}
+	}
+}

@@ -1,0 +1,28 @@
+namespace Dalronia.Formatting.Attributes{
+using Dalronia;
+using Dalronia.Collections;
+using Dalronia.Common;
+using Dalronia.Core;
+using Dalronia.Xml;
+using Dalronia.Xml.Tags;
+using System.Xml;
+
+	public class AxisPositionAttribute: EnumAttributeBase{
+		public const int Between = 0;
+		public const int MidCat = 1;
+
+		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
+			0, "between", 
+			1, "midCat"
+		);
+
+		internal AxisPositionAttribute(Tag tag, Tag ownerTag): base(tag, ownerTag){
+		}
+
+		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree errorHandler){
+			if(!TryReadNamedValue(context, node, keywords)){
+				ReportInvalidValue(context, node, lineInfo, errorHandler);
+			}
+		}
+	}
+}

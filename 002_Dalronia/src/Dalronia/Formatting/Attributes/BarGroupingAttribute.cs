@@ -1,0 +1,30 @@
+namespace Dalronia.Formatting.Attributes{
+using Dalronia;
+using Dalronia.Collections;
+using Dalronia.Common;
+using Dalronia.Core;
+using Dalronia.Xml;
+using Dalronia.Xml.Tags;
+using System.Xml;
+
+	public class BarGroupingAttribute: EnumAttributeBase{
+		public const int PercentStacked = 0;
+		public const int Stacked = 1;
+		public const int Standard = 2;
+
+		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
+			0, "percentStacked",
+			1, "stacked", 
+			2, "standard"
+		);
+
+		internal BarGroupingAttribute(Tag tag, Tag ownerTag): base(tag, ownerTag){
+		}
+
+		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree errorHandler){
+			if(!TryReadNamedValue(context, node, keywords)){
+				ReportInvalidValue(context, node, lineInfo, errorHandler);
+			}
+		}
+	}
+}

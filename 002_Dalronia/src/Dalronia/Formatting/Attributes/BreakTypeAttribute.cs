@@ -1,0 +1,44 @@
+using Dalronia.Collections;
+using Dalronia.Xml;
+
+namespace Dalronia.Formatting.Attributes
+{
+    /// <summary>
+    /// The codes do not start at zero: page is 1, textWrapping is 2 and column is 3, so no keyword
+    /// maps to 0.
+    /// </summary>
+    public class BreakTypeAttribute : EnumAttributeBase
+    {
+        public const int Column = 3;
+
+        public const int Page = 1;
+
+        public const int TextWrapping = 2;
+
+        /// <summary>
+        /// Column is listed first with code 3; each entry must still equal its constant.
+        /// </summary>
+        private readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(new object[]
+        {
+            3,
+            "column",
+            1,
+            "page",
+            2,
+            "textWrapping"
+        });
+
+        internal BreakTypeAttribute(Tag namespaceTag, Tag localName)
+            : base(namespaceTag, localName)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            if (!TryReadNamedValue(context, node, values))
+            {
+                HandleUnknownValue(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

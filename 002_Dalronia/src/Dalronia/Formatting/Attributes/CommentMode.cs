@@ -1,0 +1,34 @@
+using System;
+using Dalronia.Xml;
+using System.Xml;
+
+using Dalronia.Publisher;
+
+namespace Dalronia.Formatting.Attributes
+{
+	public class CommentMode : EnumAttributeBase
+	{
+		public const Int32 CommIndAndComment = 0;
+		public const Int32 CommIndicator     = 1;
+		public const Int32 CommNone          = 2;
+        
+        private readonly Dalronia.Collections.StringKeyDictionary<MappedAttribute> valueMap = AttributeFactory.CreateAttributeMap
+		(
+		    CommIndAndComment , "commIndAndComment"   ,
+		    CommIndicator     , "commIndicator"      ,
+		    CommNone          , "commNone"      
+		);
+
+
+		internal CommentMode(Tag sTag, Tag pTag) : base(sTag, pTag) { }
+
+
+		public override void Parse(ParseContext pc, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		{
+			if (!Parse(pc, attr, valueMap))
+			{
+			    ParseDefault(pc, attr, li, xp);
+			}
+		}
+	}
+}

@@ -1,0 +1,44 @@
+using System;
+using Dalronia.Xml;
+using System.Xml;
+
+using Dalronia.Publisher;
+
+namespace Dalronia.Formatting.Attributes
+{
+	public class ComparisonOperator : EnumAttributeBase
+	{
+		public const Int32 Between            = 0;
+		public const Int32 Equal              = 1;
+		public const Int32 GreaterThan        = 2;
+		public const Int32 GreaterThanOrEqual = 3;
+		public const Int32 LessThan           = 4;
+		public const Int32 LessThanOrEqual    = 5;
+		public const Int32 NotBetween         = 6;
+		public const Int32 NotEqual           = 7;
+        
+        private readonly Dalronia.Collections.StringKeyDictionary<MappedAttribute> valueMap = AttributeFactory.CreateAttributeMap
+		(
+		    Between            , "between"   ,
+		    Equal              , "equal"      ,
+		    GreaterThan        , "greaterThan"   ,
+		    GreaterThanOrEqual , "greaterThanOrEqual"    ,
+		    LessThan           , "lessThan"   ,
+		    LessThanOrEqual    , "lessThanOrEqual"      ,
+		    NotBetween         , "notBetween"    ,
+		    NotEqual           , "notEqual"      
+		);
+
+
+		internal ComparisonOperator(Tag sTag, Tag pTag) : base(sTag, pTag) { }
+
+
+		public override void Parse(ParseContext pc, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		{
+			if (!Parse(pc, attr, valueMap))
+			{
+			    ParseDefault(pc, attr, li, xp);
+			}
+		}
+	}
+}

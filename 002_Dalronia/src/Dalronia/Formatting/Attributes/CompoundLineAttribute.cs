@@ -1,0 +1,40 @@
+using System.Xml;
+
+using Dalronia.Collections;
+using Dalronia.Xml;
+
+namespace Dalronia.Formatting.Attributes
+{
+	public class CompoundLineAttribute: EnumAttributeBase
+	{
+		public const int
+			Dbl = 0,
+			Sng = 1,
+			ThickThin = 2,
+			ThinThick = 3,
+			Tri = 4
+			;
+
+		/// <summary>
+		/// The pairs must stay equal to Dbl, Sng, ThickThin, ThinThick and Tri; the keywords are
+		/// the short forms "dbl", "sng" and "tri".
+		/// </summary>
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(new object[] {(object)0, "dbl", (object)1, "sng", (object)2, "thickThin", (object)3, "thinThick", (object)4, "tri"});
+
+		internal CompoundLineAttribute(Tag ownerTag, Tag attributeTag): base(ownerTag, attributeTag)
+		{}
+
+		#region Override IAttribute
+
+		/// <summary>
+		/// A value outside the five keywords is reported as invalid.
+		/// </summary>
+		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			if(!TryReadNamedValue(context, node, keywords))
+				ReportInvalidValue(context, node, lineInfo, tree);
+		}
+
+		#endregion
+	}
+}

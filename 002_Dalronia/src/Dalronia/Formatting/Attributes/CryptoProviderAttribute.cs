@@ -1,0 +1,36 @@
+namespace Dalronia.Formatting.Attributes
+{
+    using Dalronia.Collections;
+    using Dalronia.Xml;
+    using System.Xml;
+
+	public class CryptoProviderAttribute : EnumAttributeBase
+	{
+		/// <summary>
+		/// Pairs are value then name. RsaAes and RsaFull must keep these numbers.
+		/// </summary>
+		private readonly StringKeyDictionary<NamedValueAttribute> values = AttributeFactory.CreateAttributesUnordered(new object[] {
+			0,
+			"rsaAES",
+			1,
+			"rsaFull"
+		});
+		public const int RsaAes = 0;
+		public const int RsaFull = 1;
+
+		internal CryptoProviderAttribute(Tag elementTag, Tag attributeTag) :
+			base(elementTag, attributeTag)
+		{
+		}
+		/// <summary>
+		/// Only "rsaAES" and "rsaFull" are matched. Any other value is reported against the node.
+		/// </summary>
+		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			if (!TryReadNamedValue(context, node, values))
+			{
+				ReportUnknownValue(context, node, lineInfo, tree);
+			}
+		}
+	}
+}

@@ -1,0 +1,34 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml;
+namespace Dalronia.Formatting.Attributes
+{
+	/// <summary>
+	/// Facing side keyword parser. Back is 0 and Front is 1, following alphabetical order.
+	/// </summary>
+	public class FacingSide : EnumAttributeBase
+	{
+		public const int Back = 0;
+		public const int Front = 1;
+		private readonly StringKeyDictionary<EnumValueAttribute> valueMap = AttributeFactory.CreateAttributeMap(new object[]
+		{
+			0,
+			"back",
+			1,
+			"front"
+		});
+		internal FacingSide(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+		{
+		}
+		/// <summary>
+		/// Any other keyword is reported as invalid.
+		/// </summary>
+		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			if (!TryParseValue(context, node, this.valueMap))
+			{
+				ReportInvalidValue(context, node, lineInfo, tree);
+			}
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace Dalronia.Formatting.Attributes {
+	public class FallbackAttribute : EnumAttributeBase {
+		internal FallbackAttribute(Tag parent, Tag tag) : base(parent,tag) {
+
+		}
+
+		public override void Parse(ParseContext scope, Dalronia.Xml.IXmlNode reader, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree content) {
+			// Short-circuit order: number first, then text, general parsing only if both fail.
+			if (!TryReadUnitlessNumber(scope,reader) && !TryReadAnyText(scope,reader))
+				parseAttribute(scope,reader,lineInfo,content);
+		}
+	}
+
+}

@@ -1,0 +1,20 @@
+using System.Xml;
+
+namespace Dalronia.Formatting.Attributes
+{
+	public class FallbackTagParser : EnumAttributeBase
+	{
+		internal FallbackTagParser( Tag tag, Tag ownerTag )
+			: base( tag, ownerTag )
+		{}
+
+		public override void Parse( ParseContext context, Dalronia.Xml.IXmlNode node, IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree )
+		{
+			// The default parse runs only when no chained parser accepts the node.
+			if ( !TryParseChain( context, node ) )
+			{
+				ParseFallback(  context,  node,  lineInfo,  tree  );
+			}
+		}
+	}
+}

@@ -1,0 +1,32 @@
+namespace Dalronia.Formatting.Attributes{
+using Dalronia;
+using Dalronia.Collections;
+using Dalronia.Common;
+using Dalronia.Core;
+using Dalronia.Xml;
+using Dalronia.Xml.Tags;
+using System.Xml;
+
+	public class FootnotePositionAttribute: EnumAttributeBase{
+		public const int BeneathText = 0;
+		public const int DocEnd = 1;
+		public const int PageBottom = 2;
+		public const int SectEnd = 3;
+
+		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
+			0, "beneathText", 
+			1, "docEnd", 
+			2, "pageBottom", 
+			3, "sectEnd"
+		);
+
+		internal FootnotePositionAttribute(Tag tag, Tag ownerTag): base(tag, ownerTag){
+		}
+
+		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree errorHandler){
+			if(!TryReadNamedValue(context, node, keywords)){
+				ReportInvalidValue(context, node, lineInfo, errorHandler);
+			}
+		}
+	}
+}

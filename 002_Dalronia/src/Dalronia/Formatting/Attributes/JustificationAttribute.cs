@@ -1,0 +1,55 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+
+namespace Dalronia.Formatting.Attributes
+{
+    /// <summary>
+    /// Justification keywords map to codes 1 to 10. "both" takes 10 instead of 0, so no keyword
+    /// produces 0.
+    /// </summary>
+    public class JustificationAttribute : EnumAttributeBase
+    {
+        public const int Both = 10;
+        public const int Center = 1;
+        public const int Distribute = 2;
+        public const int HighKashida = 3;
+        public const int Left = 4;
+        public const int LowKashida = 5;
+        public const int MediumKashida = 6;
+        public const int NumTab = 7;
+        public const int Right = 8;
+        public const int ThaiDistribute = 9;
+
+        /// <summary>
+        /// The three kashida keys and "thaiDistribute" are separate keywords, each with its own
+        /// code. Spelling and case must match exactly.
+        /// </summary>
+        private readonly StringKeyDictionary<n1CE3Attribute> values =
+            AttributeFactory.CreateAttributeMap(
+                Both, "both",
+                Center, "center",
+                Distribute, "distribute",
+                HighKashida, "highKashida",
+                Left, "left",
+                LowKashida, "lowKashida",
+                MediumKashida, "mediumKashida",
+                NumTab, "numTab",
+                Right, "right",
+                ThaiDistribute, "thaiDistribute");
+
+        internal JustificationAttribute(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // A keyword that does not match is handed to n2F0C.
+            if (!n2F3A(context, node, values))
+            {
+                n2F0C(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

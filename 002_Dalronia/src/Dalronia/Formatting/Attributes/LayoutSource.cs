@@ -1,0 +1,32 @@
+using Dalronia.Collections;
+using Dalronia.Xml;
+
+namespace Dalronia.Formatting.Attributes
+{
+    public class LayoutSource : EnumAttributeBase
+    {
+        public const int Layout = 0; // "layout" 
+        public const int Parent = 1; // "parent" 
+
+        /// <summary>
+        /// Keep these numbers equal to the constants. Any string other than "layout" or "parent" is
+        /// passed to ReportInvalidValue.
+        /// </summary>
+        private readonly StringKeyDictionary<EnumValueAttribute> values
+            = AttributeFactory.CreateAttributeMap(
+                0, "layout",
+                1, "parent");
+
+        internal LayoutSource(Tag name, Tag ns) : base(name, ns)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node,
+            System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            if (!this.TryParseValue(context, node, values))
+                this.ReportInvalidValue(context, node, lineInfo, tree);
+        }
+    }
+
+}

@@ -1,0 +1,44 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+
+namespace Dalronia.Formatting.Attributes
+{
+    /// <summary>
+    /// Legend entry keywords map to codes 0 to 4 in alphabetical order of keyword.
+    /// </summary>
+    public class LegendEntryAttribute : EnumAttributeBase
+    {
+        public const int Category = 0;
+        public const int GridLegend = 1;
+        public const int PtInCategory = 2;
+        public const int PtInSeries = 3;
+        public const int Series = 4;
+
+        /// <summary>
+        /// Keys use the abbreviated camel case forms shown, such as "ptInSeries". Other spellings
+        /// fall through to n2F0C.
+        /// </summary>
+        private readonly StringKeyDictionary<n1CE3Attribute> values =
+            AttributeFactory.CreateAttributeMap(
+                Category, "category",
+                GridLegend, "gridLegend",
+                PtInCategory, "ptInCategory",
+                PtInSeries, "ptInSeries",
+                Series, "series");
+
+        internal LegendEntryAttribute(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // A value that does not match goes to n2F0C.
+            if (!n2F3A(context, node, values))
+            {
+                n2F0C(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

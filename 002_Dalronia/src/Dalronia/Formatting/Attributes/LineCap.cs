@@ -1,0 +1,34 @@
+using System.Xml;
+using Dalronia.Xml;
+
+namespace Dalronia.Formatting.Attributes
+{
+	/// <summary>
+	/// Line cap codes. The map uses the short keywords "rnd" and "sq" for Round and Square.
+	/// </summary>
+	public class LineCap : EnumAttributeBase
+	{
+		public const int Flat = 0;
+		public const int Round = 1;
+		public const int Square = 2;
+
+		private readonly Collections.StringKeyDictionary<EnumValueAttribute> values = AttributeFactory.CreateAttributeMap(
+			0, "flat",
+			1, "rnd",
+			2, "sq"
+			);
+
+		internal LineCap(Dalronia.Xml.Tag defaultTag, Dalronia.Xml.Tag alternateTag) : base(defaultTag, alternateTag)
+		{
+		}
+
+		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
+		{
+			// An unrecognised cap keyword falls back to the default.
+			if (!TrySetValue(context, node, values))
+			{
+				SetToDefault(context, node, lineInfo, tree);
+			}
+		}
+	}
+}

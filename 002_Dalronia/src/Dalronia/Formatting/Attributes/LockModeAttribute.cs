@@ -1,0 +1,37 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+
+namespace Dalronia.Formatting.Attributes
+{
+    /// <summary>
+    /// Lock mode has exactly two codes: 0 for "canSlip" and 1 for "locked".
+    /// </summary>
+    public class LockModeAttribute : EnumAttributeBase
+    {
+        public const int CanSlip = 0;
+        public const int Locked = 1;
+
+        /// <summary>
+        /// Spelling and case must match. Any other value is treated as unrecognised.
+        /// </summary>
+        private readonly StringKeyDictionary<n1CE3Attribute> values =
+            AttributeFactory.CreateAttributeMap(
+                CanSlip, "canSlip",
+                Locked, "locked");
+
+        internal LockModeAttribute(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // If lookup fails, the value is handed to n2F0C.
+            if (!n2F3A(context, node, values))
+            {
+                n2F0C(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using Dalronia.Xml;
+using System.Xml;
+
+using Dalronia.Publisher;
+
+namespace Dalronia.Formatting.Attributes
+{
+	public class MathVariant : EnumAttributeBase
+	{
+		public const Int32 DoubleStruck     = 0;
+		public const Int32 Fraktur          = 1;
+		public const Int32 Monospace        = 2;
+		public const Int32 Roman            = 3;
+		public const Int32 SansSerif        = 4;
+		public const Int32 Script           = 5;
+        
+        private readonly Dalronia.Collections.StringKeyDictionary<MappedAttribute> valueMap = AttributeFactory.CreateAttributeMap
+		(
+		    DoubleStruck     , "double-struck"   ,
+		    Fraktur          , "fraktur"      ,
+		    Monospace        , "monospace"   ,
+		    Roman            , "roman"    ,
+		    SansSerif        , "sans-serif"     ,
+		    Script           , "script"      
+		);
+
+
+		internal MathVariant(Tag sTag, Tag pTag) : base(sTag, pTag) { }
+
+
+		public override void Parse(ParseContext pc, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		{
+			if (!Parse(pc, attr, valueMap))
+			{
+			    ParseDefault(pc, attr, li, xp);
+			}
+		}
+	}
+}

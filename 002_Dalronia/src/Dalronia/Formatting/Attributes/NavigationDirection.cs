@@ -1,0 +1,35 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml;
+namespace Dalronia.Formatting.Attributes
+{
+	/// <summary>
+	/// Navigation direction parser. Only "next" and "prev" are accepted, and the spelled out
+	/// "previous" is rejected.
+	/// </summary>
+	public class NavigationDirection : EnumAttributeBase
+	{
+		public const int Next = 0;
+		public const int Prev = 1;
+		private readonly StringKeyDictionary<EnumValueAttribute> valueMap = AttributeFactory.CreateAttributeMap(new object[]
+		{
+			0,
+			"next",
+			1,
+			"prev"
+		});
+		internal NavigationDirection(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+		{
+		}
+		/// <summary>
+		/// Any other value is reported as invalid.
+		/// </summary>
+		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			if (!TryParseValue(context, node, this.valueMap))
+			{
+				ReportInvalidValue(context, node, lineInfo, tree);
+			}
+		}
+	}
+}

@@ -1,0 +1,16 @@
+namespace Dalronia.Formatting.Attributes {
+    using System.Xml;
+
+    public class NotReservedAttributeParser : EnumAttributeBase {
+        internal NotReservedAttributeParser(Tag tag, Tag ownerTag) : base(tag, ownerTag) {}
+
+        public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node,
+                IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree) {
+            // Boolean literals are tried first, and ParseDefault runs only when TryReadTableList
+            // against BooleanAttribute2.BooleanLiterals returns false.
+            if(!TryReadTableList(context, node, BooleanAttribute2.BooleanLiterals)) {
+                ParseDefault(context, node, lineInfo, tree);
+            } //if
+        } //Parse
+    } //Attribute
+} //namespace

@@ -1,0 +1,16 @@
+namespace Dalronia.Formatting.Attributes {
+    using System.Xml;
+
+    public class NotSpecialAttributeParser : EnumAttributeBase {
+        internal NotSpecialAttributeParser(Tag tag, Tag ownerTag) : base(tag, ownerTag) {}
+
+        public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node,
+                IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree) {
+            // Scope names are tried first, and ParseDefault runs only when TryReadTableList
+            // against ScopeAttribute2.ScopeNames returns false.
+            if(!TryReadTableList(context, node, ScopeAttribute2.ScopeNames)) {
+                ParseDefault(context, node, lineInfo, tree);
+            } //if
+        } //Parse
+    } //Attribute
+} //namespace

@@ -1,0 +1,42 @@
+using Dalronia.Collections;
+using Dalronia.Xml;
+
+namespace Dalronia.Formatting.Attributes
+{
+	/// <summary>
+	/// Maps asDisplayed, atEnd and none to the codes 0, 1 and 2.
+	/// </summary>
+	public class NoteDisplayAttribute : EnumAttributeBase
+	{
+		public const int AsDisplayed = 0;
+
+		public const int AtEnd = 1;
+
+		public const int None = 2;
+
+		/// <summary>
+		/// The entry order is code followed by keyword; swapping the two would break the map.
+		/// </summary>
+		private readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(new object[]
+		{
+			0,
+			"asDisplayed",
+			1,
+			"atEnd",
+			2,
+			"none"
+		});
+
+		internal NoteDisplayAttribute(Tag namespaceTag, Tag localName) : base(namespaceTag, localName)
+		{
+		}
+
+		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			if (!TryReadNamedValue(context, node, values))
+			{
+				HandleUnknownValue(context, node, lineInfo, tree);
+			}
+		}
+	}
+}

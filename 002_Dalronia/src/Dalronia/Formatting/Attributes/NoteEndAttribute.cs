@@ -1,0 +1,37 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+
+namespace Dalronia.Formatting.Attributes
+{
+    /// <summary>
+    /// Note end has two codes: 0 for "docEnd" and 1 for "sectEnd".
+    /// </summary>
+    public class NoteEndAttribute : EnumAttributeBase
+    {
+        public const int DocEnd = 0;
+        public const int SectEnd = 1;
+
+        /// <summary>
+        /// Any other value is treated as unrecognised.
+        /// </summary>
+        private readonly StringKeyDictionary<n1CE3Attribute> values =
+            AttributeFactory.CreateAttributeMap(
+                DocEnd, "docEnd",
+                SectEnd, "sectEnd");
+
+        internal NoteEndAttribute(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // A value that does not match goes to n2F0C.
+            if (!n2F3A(context, node, values))
+            {
+                n2F0C(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

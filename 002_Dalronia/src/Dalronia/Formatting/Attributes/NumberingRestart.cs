@@ -1,0 +1,32 @@
+using System.Xml;
+using Dalronia.Xml;
+
+namespace Dalronia.Formatting.Attributes
+{
+	/// <summary>
+	/// Numbering restart codes. Continue is 0 and Restart is 1.
+	/// </summary>
+	public class NumberingRestart : EnumAttributeBase
+	{
+		public const int Continue = 0;
+		public const int Restart = 1;
+
+		private readonly Collections.StringKeyDictionary<EnumValueAttribute> values = AttributeFactory.CreateAttributeMap(
+			0, "continue",
+			1, "restart"
+			);
+
+		internal NumberingRestart(Dalronia.Xml.Tag defaultTag, Dalronia.Xml.Tag alternateTag) : base(defaultTag, alternateTag)
+		{
+		}
+
+		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
+		{
+			// Any other keyword keeps the default.
+			if (!TrySetValue(context, node, values))
+			{
+				SetToDefault(context, node, lineInfo, tree);
+			}
+		}
+	}
+}

@@ -1,0 +1,41 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Collections;
+
+namespace Dalronia.Formatting.Attributes
+{
+using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.EnumValueAttribute>;
+
+    /// <summary>
+    /// Codes follow alphabetical order of the names, so Hidden is 0 and Visible is 2.
+    /// </summary>
+    public class ObjectVisibility: EnumAttributeBase
+    {
+        public const int Hidden = 0;
+        public const int VeryHidden = 1;
+        public const int Visible = 2;
+        /// <summary>
+        /// This table matches SheetVisibility but is declared separately; changing one does not
+        /// change the other.
+        /// </summary>
+        private readonly AttributeMap attributeList = AttributeFactory.CreateAttributeMap(new object[]
+        {
+            Hidden,"hidden",
+            VeryHidden,"veryHidden",
+            Visible,"visible"
+        });
+
+        internal ObjectVisibility(Tag startTag, Tag endTag)
+            : base(startTag,endTag)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            if(!CompileAttributes(context, node, attributeList))
+            {
+                this.CompileAttribute(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

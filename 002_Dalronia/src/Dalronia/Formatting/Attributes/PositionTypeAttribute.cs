@@ -1,0 +1,35 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+using Dalronia.Xml;
+
+
+namespace Dalronia.Formatting.Attributes
+{
+  public class PositionTypeAttribute : EnumAttributeBase
+  {
+    /// <summary>
+    /// Each spelling pairs with the constant listed before it, so "fixed" is 0 and "relative" is 1.
+    /// </summary>
+    private readonly StringKeyDictionary<n1CE3Attribute> values =
+      AttributeFactory.CreateAttributeMap(new object[] {
+        Fixed, "fixed",
+        Relative, "relative" });
+
+    public const int Fixed = 0;
+    public const int Relative = 1;
+
+    internal PositionTypeAttribute(Tag tag, Tag tag2)
+        : base(tag, tag2)
+    {
+    }
+
+    public override void Parse(ParseContext reader, IXmlNode node, IXmlLineInfo xmlInfo, XmlTree tree)
+    {
+      if (this.n2F3A(reader, node, values) == false)
+      {
+        this.n2F0C(reader, node, xmlInfo, tree);
+      }
+    }
+  }
+}

@@ -1,0 +1,28 @@
+namespace Dalronia.Formatting.Attributes{
+using Dalronia;
+using Dalronia.Collections;
+using Dalronia.Common;
+using Dalronia.Core;
+using Dalronia.Xml;
+using Dalronia.Xml.Tags;
+using System.Xml;
+
+	public class RotationDirectionAttribute: EnumAttributeBase{
+		public const int Ccw = 0;
+		public const int Cw = 1;
+		
+		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
+			0, "ccw", 
+			1, "cw"
+		);
+
+		internal RotationDirectionAttribute(Tag tag, Tag ownerTag): base(tag, ownerTag){
+		}
+
+		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree errorHandler){
+			if(!TryReadNamedValue(context, node, keywords)){
+				ReportInvalidValue(context, node, lineInfo, errorHandler);
+			}
+		}
+	}
+}

@@ -1,0 +1,27 @@
+namespace Dalronia.Formatting.Attributes
+{
+	public class SchemaAttributeParser : EnumAttributeBase
+	{
+		#region Constructors
+
+		internal SchemaAttributeParser(Tag firstTag, Tag secondTag) :
+			base(firstTag, secondTag)
+		{
+		}
+
+		#endregion
+
+		#region Methods
+
+		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
+		{
+			// ParseValue runs only when ParseList returns false, so a list reading always wins.
+			if (!ParseList(context, node))
+			{
+				ParseValue(context, node, lineInfo, tree);
+			}
+		}
+
+		#endregion
+	}
+}

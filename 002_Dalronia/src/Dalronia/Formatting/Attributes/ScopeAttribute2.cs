@@ -1,0 +1,60 @@
+using System.Xml;
+using System.ComponentModel.Design;
+using System.Drawing.Design;
+
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+using System.Windows.Forms.Design;
+
+
+namespace Dalronia.Formatting.Attributes
+{
+    public class ScopeAttribute2 : EnumAttributeBase
+    {
+        /// <summary>
+        /// These values must equal the numbers paired with keywords in ScopeNames. For example,
+        /// "asst" maps to 1, which is Assert.
+        /// </summary>
+        public const int All = 0;
+        public const int Assert = 1;
+        public const int Document = 2;
+        public const int Node = 3;
+        public const int NonAssert = 4;
+        public const int NonNormal = 5;
+        public const int Normal = 6;
+        public const int ParentTransparent = 7;
+        public const int Presentation = 8;
+        public const int SiblingTransparent = 9;
+
+        internal ScopeAttribute2(Tag n2353, Tag n2354)
+            : base(n2353, n2354)
+        {
+
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // Only keywords listed in ScopeNames are accepted. Any other value is reported as
+            // unknown.
+            if (!TryReadNamedValue(context, node, ScopeNames))
+                ReportUnknownValue(context, node, lineInfo, tree);
+        }
+
+        /// <summary>
+        /// Entries alternate number, then keyword. Keep each number equal to its constant above.
+        /// </summary>
+        public static readonly StringKeyDictionary<n1CE3Attribute> ScopeNames = AttributeFactory.CreateAttributesUnordered(new object[] {
+            0, "all",
+            1, "asst",
+            2, "doc",
+            3, "node",
+            4, "nonAsst",
+            5, "nonNorm",
+            6, "norm",
+            7, "parTrans",
+            8, "pres",
+            9, "sibTrans"
+        });
+    }
+}

@@ -1,0 +1,41 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml;
+namespace Dalronia.Formatting.Attributes
+{
+	/// <summary>
+	/// Series shape parser. The keywords are abbreviated ("lin", "skw"), while the constant names
+	/// are spelled out. Only the abbreviations are accepted.
+	/// </summary>
+	public class SeriesShapeType : EnumAttributeBase
+	{
+		public const int Bar = 0;
+		public const int Line = 1;
+		public const int NoBar = 2;
+		public const int Skew = 3;
+		private readonly StringKeyDictionary<EnumValueAttribute> valueMap = AttributeFactory.CreateAttributeMap(new object[]
+		{
+			0,
+			"bar",
+			1,
+			"lin",
+			2,
+			"noBar",
+			3,
+			"skw"
+		});
+		internal SeriesShapeType(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+		{
+		}
+		/// <summary>
+		/// An unmatched value is reported as invalid.
+		/// </summary>
+		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			if (!TryParseValue(context, node, this.valueMap))
+			{
+				ReportInvalidValue(context, node, lineInfo, tree);
+			}
+		}
+	}
+}

@@ -1,0 +1,41 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+
+namespace Dalronia.Formatting.Attributes
+{
+    /// <summary>
+    /// Side keywords map to codes 0 to 3 in alphabetical order.
+    /// </summary>
+    public class SideAttribute3 : EnumAttributeBase
+    {
+        public const int Both = 0;
+        public const int Largest = 1;
+        public const int Left = 2;
+        public const int Right = 3;
+
+        /// <summary>
+        /// Each code is paired with its exact keyword. Values outside these four go to n2F0C.
+        /// </summary>
+        private readonly StringKeyDictionary<n1CE3Attribute> values =
+            AttributeFactory.CreateAttributeMap(
+                Both, "both",
+                Largest, "largest",
+                Left, "left",
+                Right, "right");
+
+        internal SideAttribute3(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // A keyword that does not match is passed on to n2F0C and not ignored.
+            if (!n2F3A(context, node, values))
+            {
+                n2F0C(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

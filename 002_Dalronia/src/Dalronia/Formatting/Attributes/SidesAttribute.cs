@@ -1,0 +1,43 @@
+namespace Dalronia.Formatting.Attributes
+{
+    using Dalronia.Collections;
+    using Dalronia.Xml;
+    using System.Xml;
+
+	public class SidesAttribute : EnumAttributeBase
+	{
+		/// <summary>
+		/// Pairs are value then name. The constants All, Left, None and Right must keep these
+		/// numbers.
+		/// </summary>
+		private readonly StringKeyDictionary<NamedValueAttribute> values = AttributeFactory.CreateAttributesUnordered(new object[] {
+			0,
+			"all",
+			1,
+			"left",
+			2,
+			"none",
+			3,
+			"right"
+		});
+		public const int All = 0;
+		public const int Left = 1;
+		public const int None = 2;
+		public const int Right = 3;
+
+		internal SidesAttribute(Tag elementTag, Tag attributeTag) :
+			base(elementTag, attributeTag)
+		{
+		}
+		/// <summary>
+		/// A side name that is not in the table is reported with the node's line information.
+		/// </summary>
+		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			if (!TryReadNamedValue(context, node, values))
+			{
+				ReportUnknownValue(context, node, lineInfo, tree);
+			}
+		}
+	}
+}

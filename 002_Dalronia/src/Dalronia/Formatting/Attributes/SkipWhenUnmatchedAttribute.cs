@@ -1,0 +1,26 @@
+using System.Drawing.Drawing2D;
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Xml.Attributes;
+namespace Dalronia.Formatting.Attributes
+{
+	public class SkipWhenUnmatchedAttribute : EnumAttributeBase
+	{
+		internal SkipWhenUnmatchedAttribute(Tag tag, Tag parentTag)
+			: base(tag, parentTag)
+		{
+		}
+
+		#region Overridden methods
+
+		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
+		{
+			// The quick binary parse runs first; the general parser runs only when it fails, so
+			// accepted values skip the fallback.
+			if (!ParseBinary(context, node))
+				ParseFallback(context, node, lineInfo, tree);
+		}
+
+		#endregion
+	}
+}

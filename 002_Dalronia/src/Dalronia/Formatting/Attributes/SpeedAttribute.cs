@@ -1,0 +1,39 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+
+namespace Dalronia.Formatting.Attributes
+{
+    /// <summary>
+    /// Speed keywords map to codes 0 to 2: fast, med and slow.
+    /// </summary>
+    public class SpeedAttribute : EnumAttributeBase
+    {
+        public const int Fast = 0;
+        public const int Med = 1;
+        public const int Slow = 2;
+
+        /// <summary>
+        /// Only the short form "med" is recognised here.
+        /// </summary>
+        private readonly StringKeyDictionary<n1CE3Attribute> values =
+            AttributeFactory.CreateAttributeMap(
+                Fast, "fast",
+                Med, "med",
+                Slow, "slow");
+
+        internal SpeedAttribute(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // Any other value is sent to n2F0C.
+            if (!n2F3A(context, node, values))
+            {
+                n2F0C(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using Dalronia.Xml;
+using System.Xml;
+
+using Dalronia.Publisher;
+
+namespace Dalronia.Formatting.Attributes
+{
+	public class StorageMode : EnumAttributeBase
+	{
+		public const Int32 Integrated     = 0;
+		public const Int32 None           = 1;
+		public const Int32 Prompt         = 2;
+		public const Int32 Stored         = 3;
+        
+        private readonly Dalronia.Collections.StringKeyDictionary<MappedAttribute> valueMap = AttributeFactory.CreateAttributeMap
+		(
+		    Integrated     , "integrated"   ,
+		    None           , "none"      ,
+		    Prompt         , "prompt"   ,
+		    Stored         , "stored"      
+		);
+
+
+		internal StorageMode(Tag sTag, Tag pTag) : base(sTag, pTag) { }
+
+
+		public override void Parse(ParseContext pc, IXmlNode attr, IXmlLineInfo li, XmlTree xp)
+		{
+			if (!Parse(pc, attr, valueMap))
+			{
+			    ParseDefault(pc, attr, li, xp);
+			}
+		}
+	}
+}

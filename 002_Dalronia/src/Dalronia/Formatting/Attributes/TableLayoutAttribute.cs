@@ -1,0 +1,37 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+
+namespace Dalronia.Formatting.Attributes
+{
+    /// <summary>
+    /// Table layout has two codes: 0 for "autofit" and 1 for "fixed".
+    /// </summary>
+    public class TableLayoutAttribute : EnumAttributeBase
+    {
+        public const int Autofit = 0;
+        public const int Fixed = 1;
+
+        /// <summary>
+        /// The key "autofit" is all lower case, so a different spelling is treated as unrecognised.
+        /// </summary>
+        private readonly StringKeyDictionary<n1CE3Attribute> values =
+            AttributeFactory.CreateAttributeMap(
+                Autofit, "autofit",
+                Fixed, "fixed");
+
+        internal TableLayoutAttribute(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // A value that does not match is passed on to n2F0C.
+            if (!n2F3A(context, node, values))
+            {
+                n2F0C(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

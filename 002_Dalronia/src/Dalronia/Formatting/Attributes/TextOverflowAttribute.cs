@@ -1,0 +1,39 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+
+namespace Dalronia.Formatting.Attributes
+{
+    /// <summary>
+    /// Text overflow keywords map to codes 0 to 2: clip, ellipsis and overflow.
+    /// </summary>
+    public class TextOverflowAttribute : EnumAttributeBase
+    {
+        public const int Clip = 0;
+        public const int Ellipsis = 1;
+        public const int Overflow = 2;
+
+        /// <summary>
+        /// Only these three keywords are recognised. Anything else is sent to n2F0C.
+        /// </summary>
+        private readonly StringKeyDictionary<n1CE3Attribute> values =
+            AttributeFactory.CreateAttributeMap(
+                Clip, "clip",
+                Ellipsis, "ellipsis",
+                Overflow, "overflow");
+
+        internal TextOverflowAttribute(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // If lookup fails, n2F0C handles the value.
+            if (!n2F3A(context, node, values))
+            {
+                n2F0C(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

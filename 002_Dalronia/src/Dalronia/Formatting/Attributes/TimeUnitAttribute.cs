@@ -1,0 +1,40 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+
+namespace Dalronia.Formatting.Attributes
+{
+    /// <summary>
+    /// Three short keywords, "el", "lt" and "wd", map to codes 0, 1 and 2. The C# names are longer
+    /// than the keywords they match.
+    /// </summary>
+    public class TimeUnitAttribute : EnumAttributeBase
+    {
+        public const int Element = 0;
+        public const int Lines = 1;
+        public const int Width = 2;
+
+        /// <summary>
+        /// Only the two-letter keys are recognised, so a value such as "element" does not match.
+        /// </summary>
+        private readonly StringKeyDictionary<n1CE3Attribute> values =
+            AttributeFactory.CreateAttributeMap(
+                Element, "el",
+                Lines, "lt",
+                Width, "wd");
+
+        internal TimeUnitAttribute(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // If lookup fails, the value is handed to n2F0C.
+            if (!n2F3A(context, node, values))
+            {
+                n2F0C(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+
+namespace Dalronia.Formatting.Attributes
+{
+    /// <summary>
+    /// Underline keywords map to codes 0 to 4 in alphabetical order of keyword. For example, "none"
+    /// is 2.
+    /// </summary>
+    public class UnderlineAttribute : EnumAttributeBase
+    {
+        public const int Double = 0;
+        public const int DoubleAccounting = 1;
+        public const int None = 2;
+        public const int Single = 3;
+        public const int SingleAccounting = 4;
+
+        /// <summary>
+        /// Keys are camel case, such as "doubleAccounting", and only these five strings are
+        /// recognised.
+        /// </summary>
+        private readonly StringKeyDictionary<n1CE3Attribute> values =
+            AttributeFactory.CreateAttributeMap(
+                Double, "double",
+                DoubleAccounting, "doubleAccounting",
+                None, "none",
+                Single, "single",
+                SingleAccounting, "singleAccounting");
+
+        internal UnderlineAttribute(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // If lookup fails, the value is handed to n2F0C.
+            if (!n2F3A(context, node, values))
+            {
+                n2F0C(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

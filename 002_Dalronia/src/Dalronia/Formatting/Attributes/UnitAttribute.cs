@@ -1,0 +1,33 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+using Dalronia.Xml;
+
+
+namespace Dalronia.Formatting.Attributes
+{
+  public class UnitAttribute : EnumAttributeBase
+  {
+    /// <summary>
+    /// Only "img" and "pt" are in the map, and the map is built anew for every instance.
+    /// </summary>
+    private readonly StringKeyDictionary<n1CE3Attribute> values =
+      AttributeFactory.CreateAttributeMap(new object[] {
+        Image, "img",
+        Point, "pt" });
+
+    public const int Image = 0;
+    public const int Point = 1;
+
+    internal UnitAttribute(Tag tag, Tag tag2) : base(tag, tag2)
+    {  }
+
+    public override void Parse(ParseContext reader, IXmlNode node, IXmlLineInfo xmlInfo, XmlTree tree)
+    {
+      if (this.n2F3A(reader, node, values) == false)
+      {
+        this.n2F0C(reader, node, xmlInfo, tree);
+      }
+    }
+  }
+}

@@ -1,0 +1,26 @@
+using System.Xml;
+
+using Dalronia.Xml;
+using Dalronia.Collections;
+using System.Drawing.Design;
+using System.ComponentModel.Design;
+
+namespace Dalronia.Formatting.Attributes
+{
+    public class UnlessAttribute : EnumAttributeBase
+    {
+        internal UnlessAttribute(Tag n2353, Tag n2354)
+            : base(n2353, n2354)
+        {
+
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {         
+            // Only a unitless number is accepted. Any other value, including plain text, is
+            // reported as unknown.
+            if (!TryReadUnitlessNumber(context, node))           
+                ReportUnknownValue(context, node, lineInfo, tree);            
+        }
+    }
+}

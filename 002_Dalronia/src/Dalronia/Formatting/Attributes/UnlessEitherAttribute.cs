@@ -1,0 +1,26 @@
+using System.Xml;
+
+using Dalronia.Xml;
+using Dalronia.Collections;
+using System.Drawing.Design;
+using System.ComponentModel.Design;
+
+namespace Dalronia.Formatting.Attributes
+{
+    public class UnlessEitherAttribute : EnumAttributeBase
+    {
+        internal UnlessEitherAttribute(Tag n2353, Tag n2354)
+            : base(n2353, n2354)
+        {
+
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // The number is tried first, so a numeric value is read as a number. Text is tried
+            // only when that fails.
+            if (!TryReadUnitlessNumber(context, node) && !TryReadAnyText(context, node))
+                ReportUnknownValue(context, node, lineInfo, tree);
+        }
+    }
+}

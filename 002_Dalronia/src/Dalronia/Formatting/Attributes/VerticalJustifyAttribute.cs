@@ -1,0 +1,44 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+
+namespace Dalronia.Formatting.Attributes
+{
+    /// <summary>
+    /// Vertical justify keywords map to codes 1 to 5. "bottom" takes 5 instead of 0, so no keyword
+    /// produces code 0.
+    /// </summary>
+    public class VerticalJustifyAttribute : EnumAttributeBase
+    {
+        public const int Bottom = 5;
+        public const int Center = 1;
+        public const int Distributed = 2;
+        public const int Justify = 3;
+        public const int Top = 4;
+
+        /// <summary>
+        /// Keywords must match these strings exactly. Anything else reaches n2F0C.
+        /// </summary>
+        private readonly StringKeyDictionary<n1CE3Attribute> values =
+            AttributeFactory.CreateAttributeMap(
+                Bottom, "bottom",
+                Center, "center",
+                Distributed, "distributed",
+                Justify, "justify",
+                Top, "top");
+
+        internal VerticalJustifyAttribute(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // A value that does not match falls through to n2F0C.
+            if (!n2F3A(context, node, values))
+            {
+                n2F0C(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

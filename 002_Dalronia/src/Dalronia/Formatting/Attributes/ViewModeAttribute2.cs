@@ -1,0 +1,39 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+
+namespace Dalronia.Formatting.Attributes
+{
+    /// <summary>
+    /// View mode keywords map to codes 0 to 2: normal, pageBreakPreview and pageLayout.
+    /// </summary>
+    public class ViewModeAttribute2 : EnumAttributeBase
+    {
+        public const int Normal = 0;
+        public const int PageBreakPreview = 1;
+        public const int PageLayout = 2;
+
+        /// <summary>
+        /// Keys must match exactly in camel case. Any other value goes to n2F0C.
+        /// </summary>
+        private readonly StringKeyDictionary<n1CE3Attribute> values =
+            AttributeFactory.CreateAttributeMap(
+                Normal, "normal",
+                PageBreakPreview, "pageBreakPreview",
+                PageLayout, "pageLayout");
+
+        internal ViewModeAttribute2(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+        {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // If lookup fails, the value is handed to n2F0C.
+            if (!n2F3A(context, node, values))
+            {
+                n2F0C(context, node, lineInfo, tree);
+            }
+        }
+    }
+}

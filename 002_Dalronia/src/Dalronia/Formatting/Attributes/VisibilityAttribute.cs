@@ -1,0 +1,38 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Components;
+using Dalronia.Xml;
+
+
+namespace Dalronia.Formatting.Attributes
+{
+  public class VisibilityAttribute : EnumAttributeBase
+  {
+    /// <summary>
+    /// Each string is the accepted spelling and the constant before it is the value stored, so a
+    /// new value needs both an entry and a constant.
+    /// </summary>
+    private readonly StringKeyDictionary<n1CE3Attribute> values = 
+      AttributeFactory.CreateAttributeMap(new object[] {
+        Always, "always",
+        Never, "never",
+        WhenNotActive, "whenNotActive" });
+
+    public const int Always = 0;
+    public const int Never = 1;
+    public const int WhenNotActive = 2;
+
+    internal VisibilityAttribute(Tag tag, Tag tag2)
+        : base(tag, tag2)
+    {
+    }
+
+    public override void Parse(ParseContext reader, IXmlNode node, IXmlLineInfo xmlInfo, XmlTree tree)
+    {
+      if (n2F3A(reader, node, values) == false)
+      {
+        n2F0C(reader, node, xmlInfo, tree);
+      }
+    }
+  }
+}

@@ -1,0 +1,214 @@
+using System;
+using System.Collections;
+
+using Dalronia.Collections;
+using Dalronia.Publisher;
+
+namespace Dalronia.Formatting
+{
+	/// <summary>
+	/// Base edge values of a cell together with the per-side margins used to compute margin-area
+	/// coordinates.
+	/// </summary>
+	public class ContentMargins : IIndexedCloneable<double>, IIndexedReadOnly<double>
+	{
+		internal readonly Vector baseValues;
+		internal readonly Layout.CellLayout owner;
+
+		internal IIndexedCloneable<Margin> marginValues;
+
+		public ContentMargins(Layout.CellLayout owner, Vector baseValues, IIndexedCloneable<Margin> marginValues)
+		{
+			this.owner = owner;
+			this.baseValues = baseValues;
+			this.marginValues = marginValues;
+		}
+
+		public Vector ContentValues
+		{
+			get
+			{
+				return baseValues;
+			}
+			set
+			{
+				// Writes into the existing vector instead of replacing it, so any holder of
+				// baseValues sees the change.
+				baseValues.SetSides(Side.Left, value[Side.Left], value[Side.Right]);
+				baseValues.SetSides(Side.Bottom, 
+					value[Side.Bottom], value[Side.Top]);
+			}
+		}
+
+		public Vector ComputedMargins
+		{
+			get
+			{
+				Vector result = new Vector();
+				foreach (Side side in SideHelper.All)
+				{
+					Margin margin = MarginItems[side];
+					// Star-sized length margins add nothing here; stacked margins add the stack's
+					// computed length.
+					if (margin is LengthMargin && !((LengthMargin)margin).IsStar)
+						result[side] = BaseValues[side] + ((LengthMargin)margin).Length;
+					else if (margin is StackedMargin)
+						result[side] = BaseValues[side] + 
+							margin.Stack.GetLength(false, false, -1);
+					else
+						result[side] = BaseValues[side];
+				}
+				return result;
+			}
+		}
+
+		public virtual IColorSource EmptyValues
+		{
+			get
+			{
+				return baseValues;
+			}
+		}
+
+		public virtual void Prepare(SideMap<bool> dirty)
+		{ }
+
+		public virtual bool IsFixed
+		{
+			get 
+			{
+				return true;
+			}
+		}
+
+		public virtual IColorSource BaseValues
+		{
+			get
+			{
+				return baseValues;
+			}
+		}
+
+		/// <summary>
+		/// Border gives the base values, Content the same vector, Margin the base plus margins; any
+		/// other area falls back to EmptyValues.
+		/// </summary>
+		public IColorSource GetValues(Xml.Styles.BoxArea area)
+		{
+			switch (area)
+			{
+				case Xml.Styles.BoxArea.Border:
+					return BaseValues;
+				case Xml.Styles.BoxArea.Content:
+					return ContentValues;
+				case Xml.Styles.BoxArea.Margin:
+					return ComputedMargins;
+				default: 
+					return EmptyValues;
+			}
+		}
+
+		public virtual Padding GetPadding(Side side)
+		{
+			return Padding.Empty;
+		}
+
+		public virtual Border GetInsets(Side side)
+		{
+			return Border.Empty;
+		}
+
+		public IIndexedCloneable<Margin> MarginItems
+		{
+			get
+			{
+				return marginValues;
+			}
+		}
+
+		public static readonly IIndexedCloneable<Padding> EmptyPaddings = 
+			new SingleValue<Padding>(Padding.Empty);
+
+		public static readonly IIndexedCloneable<Border> EmptyInsets = 
+			new SingleValue<Border>(Border.Empty);
+
+		public virtual ContentMargins Clone(Layout.CellLayout newOwner)
+		{
+			// Deep copy, so the clone's margin edits never reach this instance.
+			return new ContentMargins(newOwner, baseValues.Clone(), marginValues.Clone(true));
+		}
+
+		public virtual void ShiftMargin(LayoutState state, Side side)
+		{
+			// Casts without checking; any margin that is not a LengthMargin throws
+			// InvalidCastException.
+			LengthMargin margin = (LengthMargin) marginValues[side];
+			// Star margins shift against the right run, and all others against the left run.
+			if (margin.IsStar)
+				state.currentRun.ShiftValue(state.rightRun, -margin.Length, side);
+			else
+				state.currentRun.ShiftValue(state.leftRun, -margin.Length, side);
+		}
+
+		public virtual Extent BuildRunInfo(Side side, bool isStart, bool isFinal)
+		{
+			StackedMargin stacked = marginValues[side] as StackedMargin;
+			Extent extent = new Extent();
+			// The extent stays empty unless the side holds a non-empty stacked margin.
+			if (stacked != null && ! stacked.Stack.IsEmpty)
+				extent.Append(stacked.Stack, false);
+			return extent;
+		}
+
+		#region IIndexedCloneable Members
+		IIndexedCloneable<double> IIndexedCloneable<double>.Clone(bool deep)
+		{
+			// Cloning through this interface always throws; callers use Clone(newOwner).
+			throw new InvalidOperationException();
+		}
+		#endregion
+
+		public virtual double this[Side side]
+		{
+			get
+			{
+				return baseValues[side];
+			}
+			set
+			{
+				baseValues[side] = value;
+			}
+		}
+
+		public virtual void ShiftValue(Vector reference, double amount, Side side)
+		{
+			baseValues.ShiftValue(reference, amount, side);
+		}
+
+		public virtual void Trim(Vector baseRun, Vector starRun, SideNames sides, bool keepBlock, bool keepInline)
+		{
+			if (!keepInline)
+			{
+				// Inline trim shifts the start and end sides, using the star run for star margins.
+				LengthMargin margin = (LengthMargin) marginValues[sides.Start];
+				if (margin.IsStar)
+					baseValues.ShiftValue(starRun, -margin.Length, sides.Start);
+				else
+					baseValues.ShiftValue(baseRun, -margin.Length, sides.Start);
+
+				margin = (LengthMargin) marginValues[sides.End];
+				if (margin.IsStar)
+					baseValues.ShiftValue(starRun, -margin.Length, sides.End);
+				else
+					baseValues.ShiftValue(baseRun, -margin.Length, sides.End);
+			}
+			if (!keepBlock)
+			{
+				// Block trim always uses the base run and ignores IsStar for the before and after
+				// sides.
+				baseValues.ShiftValue(baseRun, -((LengthMargin) marginValues[sides.Before]).Length, sides.Before);
+				baseValues.ShiftValue(baseRun, -((LengthMargin) marginValues[sides.After]).Length, sides.After);
+			}
+		}
+	}
+}

@@ -1,0 +1,72 @@
+namespace Dalronia.Formatting.Contents
+{
+    using Dalronia.Formatting.Layout;
+    using Dalronia.Publisher.Layout;
+    public class ContentItem : PropertyBinding
+    {
+        private Dalronia.Publisher.PageNumber source;
+        internal ContentFit options;
+                
+        internal bool isValid;
+        internal object tag;
+        private ContentRegions layout;
+        internal CellLayout styleSheet;
+        /// <summary>
+        /// The owner is cast to PageBuilder, so a formatter that is not one throws here. Only this
+        /// constructor sets the page-number source and regions; the public one leaves both null.
+        /// </summary>
+        internal ContentItem([Dalronia.Core.Codes.FieldMarker] ContentFormatter owner, [Dalronia.Core.Codes.FieldMarker] PageBounds bounds, [Dalronia.Core.Codes.FieldMarker] Dalronia.Publisher.PageNumber source, ContentRegions layout)
+            : base((PageBuilder)owner, bounds)
+        {
+            this.source = source;
+            this.layout = layout;
+        }
+
+        public ContentItem(PageBuilder owner, PageBounds defaultValue)
+            : base(owner, defaultValue)
+        {
+
+        }
+
+        public Dalronia.Publisher.PageNumber Source3
+        {
+            get
+            { return source; }
+            set { source = value; }
+        }
+        public ContentRegions Layout
+        {
+            get
+            {
+                return layout;
+            }
+            set
+            {
+                layout = value;
+            }
+        }
+
+        /// <summary>
+        /// Drops only the cached cell layout; regions, source and fit options stay set.
+        /// </summary>
+        public void ClearStyleSheet()
+        {
+            styleSheet = null;
+        }
+        /// <summary>
+        /// Drops only the regions; the cell layout and page-number source are kept.
+        /// </summary>
+        public void ClearLayout()
+        {
+            layout = null;
+        }
+        public bool Validate(bool render)
+        {
+            return true;
+        }
+
+        public void Reset()
+        {
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using Dalronia.Xml;
+
+namespace Dalronia.Formatting.Contents
+{
+    /// <summary>
+    /// Role flags for a content node: root, leaf or placeholder. IsResolved and Node can change
+    /// after creation.
+    /// </summary>
+    public sealed class ContentKind
+    {
+        internal readonly bool IsLeaf, IsRoot, IsPlaceholder;
+
+        internal bool IsResolved;
+        internal IXmlNode Node;
+
+        public ContentKind( IXmlNode node, bool isRoot, bool isLeaf, bool isPlaceholder )
+        {
+            this.Node = node;
+            this.IsRoot = isRoot;
+            this.IsLeaf = isLeaf;
+            this.IsPlaceholder = isPlaceholder;
+        }
+
+        public static ContentKind Create( bool isRoot, IXmlNode node )
+        {
+            // With no node, the shared Root or Leaf instance is returned. Changes to IsResolved or
+            // Node on it are seen by every caller.
+            if( node == null )
+                return isRoot ? Root : Leaf;
+
+            // With a node, the kind is exactly one of root or leaf, never a placeholder.
+            return new ContentKind( node, isRoot, !isRoot, false );
+        }
+
+        public static readonly ContentKind Leaf = new ContentKind( null, false, true, false );
+        public static readonly ContentKind Root = new ContentKind( null, true, false, false );
+
+        /// <summary>
+        /// Neither root nor leaf. Create never returns it.
+        /// </summary>
+        public static readonly ContentKind Placeholder = new ContentKind( null, false, false, true );
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+
+using Dalronia.Formatting.Layout;
+using Dalronia.Publisher;
+using Dalronia.Publisher.Paging;
+
+namespace Dalronia.Formatting.Contents
+{
+    internal class FlowDirection2 : PageContext
+    {
+        private Number number;
+        internal PageState state;
+        internal bool flag;
+        internal Object tag;
+        private ContentPage page;
+        private int index;
+        internal Dalronia.Formatting.Layout.LayoutBox layoutBox;
+
+        /// <summary>
+        /// The owner is cast to PageSet before the base call, so an owner that is not a PageSet
+        /// throws InvalidCastException before any field is set.
+        /// </summary>
+        internal FlowDirection2([Dalronia.n35D0.BufferAttribute] ContentLayoutBase owner,
+                       [Dalronia.n35D0.BufferAttribute] BoundingBox bounds,
+                       [Dalronia.n35D0.BufferAttribute] Number number,
+                       ContentPage page,
+                       int index) : base((PageSet)owner, bounds)
+        {
+            this.number = number;
+            this.page = page;
+            this.index = index;
+        }
+
+        /// <summary>
+        /// This overload leaves the page number and page null and the index zero until they are
+        /// assigned.
+        /// </summary>
+        public FlowDirection2(PageSet owner, BoundingBox bounds)
+            : base(owner, bounds)
+        {
+        }
+
+        public Number PageNumber
+        {
+            get { return number; }
+            set { number = value; }
+        }
+
+        /// <summary>
+        /// There is no setter, so the index is fixed once constructed.
+        /// </summary>
+        public int Index
+        {
+            get { return (index); }
+        }
+
+        public ContentPage Page
+        {
+            get { return (page); }
+            set { page = value; }
+        }
+
+        public void ClearLayoutBox()
+        {
+            layoutBox = null;
+        }
+
+        public void ClearPage()
+        {
+            page = null;
+        }
+
+        public bool IsReady(bool force)
+        {
+            return true;
+        }
+
+        public void Reset()
+        {
+        }
+
+    }
+}

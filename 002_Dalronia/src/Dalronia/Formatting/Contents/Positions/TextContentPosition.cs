@@ -1,0 +1,81 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using Dalronia.n35D0;
+using Dalronia.Text;
+
+namespace Dalronia.Formatting.Contents.Positions
+{
+    [SuppressMessage("ReSharper", "MemberCanBePrivate.Global")]
+    internal class TextContentPosition: ContentPosition
+    {
+        [BufferAttribute]
+        internal readonly TextCursor start;
+        [BufferAttribute]
+        internal readonly TextCursor end;
+        [BufferAttribute]
+        internal readonly TextEnumerator cursor;
+
+        public TextContentPosition([BufferAttribute] ContentElement element, [BufferAttribute] TextCursor start, [BufferAttribute] TextCursor end, [IncludeAttribute] TextCursor current = null)
+            : base(element)
+        {
+            this.start = start;
+            this.end = end;
+            // With no current cursor given, reading begins at start. The enumerator is built from
+            // the cursor, so clones move on their own.
+            cursor = new TextEnumerator(current ?? start);
+        }
+
+        public override bool IsAtStart
+        {
+            get
+            {
+                return start.Index != cursor.Index;
+            }
+        }
+
+        public override bool IsAtEnd
+        {
+            get
+            {
+                // The end is reached when the cursor index equals the end cursor's index.
+                return end.Index == cursor.Index;
+            }
+        }
+
+        public override void InsertBefore(ContentPosition other)
+        {
+            throw new InvalidOperationException();
+        }
+
+        public override void MoveTo(ContentPosition target = null)
+        {
+            // A target must be another text position. Its cursor is copied, not shared.
+            if (target != null)
+                cursor.MoveTo(((TextContentPosition)target).cursor);
+            else
+                cursor.MoveTo(end);
+        }
+
+        public override ContentPosition Clone()
+        {
+            // Passing the live cursor as current gives the clone the same progress.
+            return new TextContentPosition(Element, start, end, cursor);
+        }
+
+        public override bool HasContentAhead(ContentPosition other)
+        {
+            // Ignores other: any text left before the end counts as content ahead.
+            return !IsAtEnd;
+        }
+
+        public override ContentPosition Next(ContentPosition other, out ContentPosition next, LayoutState context)
+        {
+            throw new InvalidOperationException();
+        }
+
+        public override string ToString()
+        {
+            return string.Format("TextCP: '{0}' : '{1}'", Element, cursor.Current);
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+
+using Dalronia.Core.Codes;
+
+namespace Dalronia.Formatting.Layout
+{
+    public class BaseMarginFormatter
+    {
+        protected internal bool AllowsText;
+        protected internal bool AllowsChildren;
+        protected internal bool Repeatable;
+        protected internal bool Optional;
+
+        protected internal ElementKind Kind;
+
+        protected internal BaseMarginFormatter(bool allowsText, bool allowsChildren, ElementKind kind) 
+        {
+            this.AllowsText = allowsText;
+            this.AllowsChildren = allowsChildren;
+            this.Kind = kind;
+        }
+
+        [FieldMarker]
+        protected internal virtual EmptyEnumerable ResolveElement([FieldMarker]CellLayout element)
+        {
+            switch (Kind)
+            {
+                case ElementKind.Text:
+                case ElementKind.Image:
+                    return EmptyEnumerable.Empty;
+
+                case ElementKind.Page:
+                case ElementKind.Field:
+                case ElementKind.Container:
+                case ElementKind.Row:
+                case ElementKind.Wrapper:
+                case ElementKind.Block:
+                case ElementKind.Root:
+                case ElementKind.Tab:
+                    return new ElementCollection();
+
+                case ElementKind.PageGroup:
+                    return new PageElement();
+
+                case ElementKind.Fixed:
+                    return null;
+
+                default:
+                    throw new InvalidOperationException("Invalid type.");
+            }
+        }
+
+        public bool HasTextContent
+        {
+            get { return AllowsText; }
+        }
+
+        public bool HasChildContent
+        {
+            get { return AllowsChildren; }
+        }
+
+        public ElementKind Type
+        {
+            get { return Kind; }
+        }
+
+    }
+}

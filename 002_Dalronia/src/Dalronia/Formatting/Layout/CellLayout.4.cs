@@ -1,0 +1,426 @@
+using System;
+using Dalronia.Formatting.Contents;
+
+namespace Dalronia.Formatting.Layout {
+	public partial class CellLayout: Track.ITrackOwner {
+		/// <summary>
+		/// Remplissage un bordure sans fond d'une cellule partiellement sautée.
+		/// </summary>
+		/// <param name="Elem">Cellule partiellement sautée.</param>
+		/// <param name="k">Indice de position de la cellule de remplissage relativement à la cellule sautée.</param>
+		/// <param name="yf">Calculateur de position pour les lignes.</param>
+		/// <param name="p">Abscisse et ordonnée calculée de la position d'origine du tableau.</param>
+		private void PaintSpanBorders(TableContent.Cell Elem, int k, CellGrid yf, Position p) {
+			// Every access below reads row Elem.Top + k, so Elem.Top + k must lie inside RowDefs,
+			// Cells and Metrics.Stops, and Elem.Column + Elem.Width must lie inside
+			// Metrics.Samples.
+			TableContent grid = (TableContent)Content2.Children2;
+			if (Elem.Height == 1) {
+				// A row whose Stamp flag is false gets no border lines at all; the method returns
+				// before allocating anything.
+				if (!grid.RowDefs[Elem.Top + k].Stamp) return; // Ligne sans estampille
+				// Une seule ligne dans la hauteur
+				BorderCell[,] cells = new BorderCell[2, 2]; // Cellules de stockage
+				double h;	// Ordonnées des lignes
+				Border b0;
+				BorderDrawing.BorderEdge pr = null;
+				// The top ordinate starts at p.Y and is moved inward by half the stamp border
+				// width and the row's first stop, then back by half the border's own length, so a
+				// 2-wide border sits centred on its edge.
+				h = p.Y;
+				Border b = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Top];
+				if (!object.ReferenceEquals(b, Border.Empty)) {
+					h -= grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
+					h -= grid.Metrics.Stops[Elem.Top + k].First;
+					h += b.Length / 2;
+					pr = new BorderDrawing.BorderEdge(b, 0, Edge.Top, Span, Edge.Top);
+				} else if (Elem.Top + k == 0) {
+					h += grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
+					if (grid.FrameBorders[Edge.Top] != null)
+						h += grid.FrameBorders[Edge.Top].Length / 2;
+				}
+				// Only the height of Elem.Top is subtracted here, which suffices because this
+				// branch is reached only when Elem.Height is 1.
+				double pos2 = p.Y - yf.GetHeight(Elem.Top); // Ordonnée suivante
+				b0 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Bottom];
+				BorderDrawing.BorderEdge pr2 = null;
+				if (!object.ReferenceEquals(b0, Border.Empty)) {
+					// The row just before SelectedIndex adds the full stamp border width instead
+					// of half, since no neighbour row shares that border.
+					if (Elem.Top + k == grid.Metrics.SelectedIndex - 1) {
+						pos2 += grid.RowDefs[Elem.Top + k].StampBorderWidth;
+					} else {
+						pos2 += grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
+					}
+					pos2 += grid.Metrics.Stops[Elem.Top + k].Second;
+					pos2 -= b0.Length / 2;
+					pr2 = new BorderDrawing.BorderEdge(b0, 0, Edge.Bottom, Span, Edge.Bottom);
+				} else if (Elem.Top + k + Elem.Height == grid.Metrics.SelectedIndex) {
+					pos2 -= grid.RowDefs[Elem.Top + k + Elem.Height - 1].StampBorderWidth / 2;
+					if (grid.FrameBorders[Edge.Bottom] != null)
+						pos2 -= grid.FrameBorders[Edge.Bottom].Length / 2;
+				}
+				double w = p.X;			// Abscisses des colonnes
+				// The first column takes the full stamp column width and inner columns take half,
+				// because an inner column shares its separating width with its neighbour.
+				if (Elem.Column == 0) {
+					w += grid.RowDefs[Elem.Top + k].StampColumnWidth;
+				} else {
+					w += grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+				}
+				BorderDrawing.BorderEdge pl = null;
+				Border b1 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Left];
+				if (!object.ReferenceEquals(b1, Border.Empty)) {
+					w += b1.Length / 2;
+					pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
+				}
+				// Samples holds cumulative column abscissas, so Samples[Column + Width] is the
+				// right edge of the span; for Column 1 and Width 2 it reads Samples[3].
+				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.Width]; // 2e abscisse
+				// This test looks at the span's last column, while the matching tests in the
+				// multi-row branches look only at Elem.Column == grid.Columns - 1.
+				if (Elem.Column + Elem.Width == grid.Columns) {
+					wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth;
+				} else {
+					wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+				}
+				Border b2 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Right];
+				BorderDrawing.BorderEdge pr3 = null;
+				if (!object.ReferenceEquals(b2, Border.Empty)) {
+					wf -= b2.Length / 2;
+					pr3 = new BorderDrawing.BorderEdge (b2, 0, Edge.Right, Span, Edge.Right);
+				}
+				// The four crossings form a 2×2 grid: row 0 is the top line and row 1 the bottom,
+				// column 0 the left and column 1 the right. A null slot in a BorderLayout means no
+				// line leaves the crossing that way.
+				cells[0, 0] = new BorderCell(new Position(w, h), new BorderLayout<BorderDrawing.BorderEdge>(null, pl, pr, null));
+				cells[0, 1] = new BorderCell (new Position(wf, h), new BorderLayout<BorderDrawing.BorderEdge>(pr, pr3, null, null));
+				cells[1, 0] = new BorderCell (new Position(w, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, pr2, pl));
+				cells[1, 1] = new BorderCell (new Position(wf, pos2), new BorderLayout<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
+				// Estampille
+				BorderCell.Paint(cells, Span, Canvas.EmptyDrawingStyle);
+				// The return keeps the single-row case from also running the multi-row code below.
+				return;
+			}
+			// Autres Cas
+			BorderCell[,] rectsFirst = new BorderCell[2, 2];
+			BorderCell[,] rectsLast = new BorderCell[2, 2];
+			BorderCell[,] rectsMiddle = new BorderCell[2, 1];
+			// Remplissage première ligne
+			if (grid.RowDefs[Elem.Top + k].Stamp) {
+				// Ligne avec estampille
+				double h;	// Ordonnée des lignes
+				h = p.Y;
+				Border b = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Top];
+				BorderDrawing.BorderEdge pr = null;
+				if (!object.ReferenceEquals(b, Border.Empty)) {
+					h -= grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
+					h -= grid.Metrics.Stops[Elem.Top + k].First;
+					h += b.Length / 2;
+					pr = new BorderDrawing.BorderEdge (b, 0, Edge.Top, Span, Edge.Top);
+				} else if (Elem.Top + k == 0) {
+					h += grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
+					if (grid.FrameBorders[Edge.Top] != null)
+						h += grid.FrameBorders[Edge.Top].Length / 2;
+				}
+				double pos2 = p.Y;
+				// This adds the row height where the single-row branch subtracts it, so the first
+				// row's lower ordinate moves the opposite way.
+				pos2 += yf.GetHeight(Elem.Top);
+				double w = p.X;			// Abscisses des colonnes
+				if (Elem.Column == 0) {
+					w += grid.RowDefs[Elem.Top + k].StampColumnWidth;
+				} else {
+					w += grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+				}
+				BorderDrawing.BorderEdge pl = null;
+				Border b1 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Left];
+				if (!object.ReferenceEquals(b1, Border.Empty)) {
+					w += b1.Length / 2;
+					pl = new BorderDrawing.BorderEdge (b1, 0, Edge.Left, Span, Edge.Left);
+				}
+				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.Width]; // 2e abscisse
+				if (Elem.Column == grid.Columns - 1) {
+					wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth;
+				} else {
+					wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+				}
+				Border b2 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Right];
+				BorderDrawing.BorderEdge pr3 = null;
+				if (!object.ReferenceEquals(b2, Border.Empty)) {
+					wf -= b2.Length / 2;
+					pr3 = new BorderDrawing.BorderEdge (b2, 0, Edge.Right, Span, Edge.Right);
+				}
+				rectsFirst[0, 0] = new BorderCell(new Position(w, h), new BorderLayout<BorderDrawing.BorderEdge>(null, pl, pr, null));
+				rectsFirst[0, 1] = new BorderCell (new Position(wf, h), new BorderLayout<BorderDrawing.BorderEdge>(pr, pr3, null, null));
+				// The lower corners carry only the vertical lines, leaving the first row open at
+				// the bottom so the line runs on into the next row.
+				rectsFirst[1, 0] = new BorderCell (new Position(w, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, null, pl));
+				rectsFirst[1, 1] = new BorderCell (new Position(wf, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, null, pr3));
+				BorderCell.Paint(rectsFirst, Span, Canvas.EmptyDrawingStyle);
+			}
+			// The last row's flag is read at Elem.Top + k + Elem.Height - 1, but the borders below
+			// are still read from row Elem.Top + k.
+			if (grid.RowDefs[Elem.Top + k + Elem.Height - 1].Stamp) {
+				// Remplissage dernière ligne
+				double pos2 = p.Y;				// Ordonnée de la position de fin
+				// Heights are summed from Elem.Top up to the row before the last; for Height 3
+				// that takes rows Top and Top + 1.
+				for (int i = Elem.Top; i < Elem.Top + Elem.Height - 1; i++) {
+					pos2 -= yf.GetHeight(i);
+				}
+				double h = p.Y - yf.GetHeight(Elem.Top); // Ordonnée des lignes
+				Border b0 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Bottom];
+				BorderDrawing.BorderEdge pr2 = null;
+				if (!object.ReferenceEquals(b0, Border.Empty)) {
+					if (Elem.Top + k == grid.Metrics.SelectedIndex - 1) {
+						h += grid.RowDefs[Elem.Top + k].StampBorderWidth;
+					} else {
+						h += grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
+					}
+					h += grid.Metrics.Stops[Elem.Top + k].Second;
+					h -= b0.Length / 2;
+					pr2 = new BorderDrawing.BorderEdge (b0, 0, Edge.Bottom, Span, Edge.Bottom);
+				} else if (Elem.Top + k + Elem.Height == grid.Metrics.SelectedIndex) {
+					h -= grid.RowDefs[Elem.Top + k + Elem.Height - 1].StampBorderWidth / 2;
+					if (grid.FrameBorders[Edge.Bottom] != null)
+						h -= grid.FrameBorders[Edge.Bottom].Length / 2;
+				}
+				double w = p.X;			// Abscisses des colonnes
+				if (Elem.Column == 0) {
+					w += grid.RowDefs[Elem.Top + k].StampColumnWidth;
+				} else {
+					w += grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+				}
+				Border b1 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Left];
+				BorderDrawing.BorderEdge pl = null;
+				if (!object.ReferenceEquals(b1, Border.Empty)) {
+					w += b1.Length / 2;
+					pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
+				}
+				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.Width]; // 2e abscisse
+				if (Elem.Column == grid.Columns - 1) {
+					wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth;
+				} else {
+					wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+				}
+				Border b2 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Right];
+				BorderDrawing.BorderEdge pr3 = null;
+				if (!object.ReferenceEquals(b2, Border.Empty)) {
+					wf -= b2.Length / 2;
+					pr3 = new BorderDrawing.BorderEdge(b2, 0, Edge.Right, Span, Edge.Right);
+				}
+				// The upper corners carry only the verticals, so the last row joins the piece
+				// above and closes only at its bottom.
+				rectsLast[0, 0] = new BorderCell(new Position(w, h), new BorderLayout<BorderDrawing.BorderEdge>(null, pl, null, null));
+				rectsLast[0, 1] = new BorderCell(new Position(wf, h), new BorderLayout<BorderDrawing.BorderEdge>(null, pr3, null, null));
+				rectsLast[1, 0] = new BorderCell(new Position(w, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, pr2, pl));
+				rectsLast[1, 1] = new BorderCell(new Position(wf, pos2), new BorderLayout<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
+				BorderCell.Paint(rectsLast, Span, Canvas.EmptyDrawingStyle);
+			}
+			// Remplissage lignes intermédiaires
+			double hf = p.Y;	// Ordonnée des lignes
+			hf += yf.GetHeight(Elem.Top);
+			// The loop skips both end rows, so it does nothing when Elem.Height is 2; hf gathers
+			// heights row by row, ending one row's range where the next begins.
+			for (int i = Elem.Top + 1; i < Elem.Top + Elem.Height - 1; i++) {
+				double posh = hf;	// Valeur haute de la hauteur traitée
+				double pos2 = hf + yf.GetHeight(i);  // Valeur basse de la hauteur traitée
+				// Each middle row is tested for its own Stamp flag, so a run of rows can show gaps
+				// in its vertical lines.
+				if (grid.RowDefs[i + k].Stamp) {
+					double w = p.X;			// Abscisses des colonnes
+					if (Elem.Column == 0) {
+						w += grid.RowDefs[i + k].StampColumnWidth;
+					} else {
+						w += grid.RowDefs[i + k].StampColumnWidth / 2;
+					}
+					Border b1 = grid.Cells[i + k, Elem.Column].Borders[Edge.Left];
+					BorderDrawing.BorderEdge pl = null;
+					if (!object.ReferenceEquals(b1, Border.Empty)) {
+						w += b1.Length / 2;
+						pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
+					}
+					double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.Width]; // 2e abscisse
+					if (Elem.Column == grid.Columns - 1) {
+						wf -= grid.RowDefs[i + k].StampColumnWidth;
+					} else {
+						wf -= grid.RowDefs[i + k].StampColumnWidth / 2;
+					}
+					Border b2 = grid.Cells[i + k, Elem.Column].Borders[Edge.Right];
+					BorderDrawing.BorderEdge pr3 = null;
+					if (!object.ReferenceEquals(b2, Border.Empty)) {
+						wf -= b2.Length / 2;
+						pr3 = new BorderDrawing.BorderEdge(b2, 0, Edge.Right, Span, Edge.Right);
+					}
+					rectsMiddle[0, 0] = new BorderCell(new Position(w, posh), new BorderLayout<BorderDrawing.BorderEdge>(null, pl, null, null));
+					rectsMiddle[1, 0] = new BorderCell(new Position(w, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, null, pl));
+					// rectsMiddle is a 2×1 grid that is filled and painted once for the left line
+					// and then overwritten for the right line, so each Paint call must come before
+					// the array is refilled.
+					BorderCell.Paint(rectsMiddle, Span, Canvas.EmptyDrawingStyle);
+					rectsMiddle[0, 0] = new BorderCell(new Position(wf, posh), new BorderLayout<BorderDrawing.BorderEdge>(null, pr3, null, null));
+					rectsMiddle[1, 0] = new BorderCell(new Position(wf, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, null, pr3));
+					BorderCell.Paint(rectsMiddle, Span, Canvas.EmptyDrawingStyle);
+				}
+				hf = pos2;
+			}
+		}
+
+		/// <summary>
+		/// Remplissage un bordure sans fond d'une cellule non sautée.
+		/// </summary>
+		/// <param name="Elem">Cellule non sautée.</param>
+		/// <param name="k">Indice de position de la cellule de remplissage relativement à la cellule sautée.</param>
+		/// <param name="yf">Calculateur de position pour les lignes.</param>
+		/// <param name="p">Abscisse et ordonnée calculée de la position d'origine du tableau.</param>
+		private void PaintMergedCellBorders(TableContent.Cell Elem, int k, CellGrid yf, Position p) {
+			TableContent grid = (TableContent)Content2.Children2;
+			// A null cell at that position is skipped as well, because every later line reads its
+			// Borders.
+			if (!grid.RowDefs[Elem.Top + k].Stamp
+			 || grid.Cells[Elem.Top + k, Elem.Column] == null) {
+				return;	// Ligne sans estampille
+			}
+			// Remplissage cellule
+			BorderCell[,] cells = new BorderCell[2, 2]; // Cellules de stockage
+			double h;	// Ordonnées des lignes
+			h = p.Y;
+			// Unlike the spanned case, the half stamp width is always taken off here, whether or
+			// not a top border is present.
+			h -= grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
+			Border b = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Top];
+			BorderDrawing.BorderEdge pr = null;
+			if (!object.ReferenceEquals(b, Border.Empty)) {
+				h -= b.Length / 2;
+				pr = new BorderDrawing.BorderEdge(b, 0, Edge.Top, Span, Edge.Top);
+			}
+			double pos2 = p.Y;	// Ordonnée suivante
+			// Summing all Elem.Height rows gives the cell's full vertical extent; for row heights
+			// 10 and 12 pos2 is p.Y - 22.
+			for (int i = Elem.Top; i < Elem.Top + Elem.Height; i++) {
+				pos2 -= yf.GetHeight(i);
+			}
+			pos2 += grid.RowDefs[Elem.Top + k + Elem.Height - 1].StampBorderWidth / 2;
+			b = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Bottom];
+			BorderDrawing.BorderEdge pr2 = null;
+			if (!object.ReferenceEquals(b, Border.Empty)) {
+				pos2 += b.Length / 2;
+				pr2 = new BorderDrawing.BorderEdge(b, 0, Edge.Bottom, Span, Edge.Bottom);
+			}
+			// The left abscissa starts from the span's own column sample, not from p.X alone as in
+			// the spanned case.
+			double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
+			if (Elem.Column == 0) {
+				w += grid.RowDefs[Elem.Top + k].StampColumnWidth;
+				// The first column also clears the whole width of the frame's left border, not
+				// just half of it.
+				if (grid.FrameBorders[Edge.Left] != null)
+					w += grid.FrameBorders[Edge.Left].Length;
+			} else {
+				w += grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+			}
+			BorderDrawing.BorderEdge pl = null;
+			Border b1 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Left];
+			if (!object.ReferenceEquals(b1, Border.Empty)) {
+				w += b1.Length / 2;
+				pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
+			}
+			double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.Width]; // 2e abscisse
+			wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+			Border b2 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Right];
+			BorderDrawing.BorderEdge pr3 = null;
+			if (!object.ReferenceEquals(b2, Border.Empty)) {
+				wf -= b2.Length / 2;
+				pr3 = new BorderDrawing.BorderEdge(b2, 0, Edge.Right, Span, Edge.Right);
+			}
+			cells[0, 0] = new BorderCell(new Position(w, h), new BorderLayout<BorderDrawing.BorderEdge>(null, pl, pr, null));
+			cells[0, 1] = new BorderCell(new Position(wf, h), new BorderLayout<BorderDrawing.BorderEdge>(pr, pr3, null, null));
+			cells[1, 0] = new BorderCell(new Position(w, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, pr2, pl));
+			cells[1, 1] = new BorderCell(new Position(wf, pos2), new BorderLayout<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
+			// Estampille
+			BorderCell.Paint(cells, Span, Canvas.EmptyDrawingStyle);
+		}
+
+		/// <summary>
+		/// The row crossing is taken from spec: 0 reads First, 1 Second, -1 Third; any other value
+		/// leaves it null. It is shifted by half its length, negatively when its Index is Edge.Top.
+		/// </summary>
+		private BorderLayout<BorderDrawing.BorderEdge> BuildOffsetBorderLines(BorderDrawing.BorderEdge P1, BorderDrawing.BorderEdge P2, CellBorder SuperiorBorderColumn, CellBorder SuperiorBorderRow, int spec) {
+			// Sélection bords de ligne supérieure
+			BorderDrawing.BorderEdge CrossUp = null;
+			if (SuperiorBorderRow != null) {
+				int i = ((SuperiorBorderRow.Index == Edge.Top)?-1:1);
+				switch(spec) {
+					case 0 :
+						if (SuperiorBorderRow.First != null)
+							CrossUp = new BorderDrawing.BorderEdge(SuperiorBorderRow.First, i * SuperiorBorderRow.First.Length / 2,
+												SuperiorBorderRow.Index, this.Span, SuperiorBorderRow.Index);
+						break;
+					case 1 :
+						if (SuperiorBorderRow.Second != null)
+							CrossUp = new BorderDrawing.BorderEdge(SuperiorBorderRow.Second, i * SuperiorBorderRow.Second.Length / 2,
+												SuperiorBorderRow.Index, this.Span, SuperiorBorderRow.Index);
+						break;
+					case -1 :
+						if (SuperiorBorderRow.Third != null)
+							CrossUp = new BorderDrawing.BorderEdge(SuperiorBorderRow.Third, i * SuperiorBorderRow.Third.Length / 2,
+												SuperiorBorderRow.Index, this.Span, SuperiorBorderRow.Index);
+						break;
+				}
+			}
+			// Sélection bords de ligne inférieure
+			BorderDrawing.BorderEdge CrossDown = null;
+			if (SuperiorBorderColumn != null) {
+				if (SuperiorBorderColumn.First != null) {
+					CrossDown = new BorderDrawing.BorderEdge(SuperiorBorderColumn.First, 0,
+											SuperiorBorderColumn.Index, this.Span, SuperiorBorderColumn.Index);
+				}
+			}
+			// When no line at all is present the shared emptyLines instance is returned instead of
+			// allocating a new layout.
+			if (P1 == null && CrossDown == null && CrossUp == null && P2 == null)
+				return emptyLines;
+			else
+				return new BorderLayout<BorderDrawing.BorderEdge>(P1, CrossDown, CrossUp, P2);
+		}
+		/// <summary>
+		/// This matches BuildOffsetBorderLines except that the row crossing always uses offset 0.
+		/// </summary>
+		private BorderLayout<BorderDrawing.BorderEdge> BuildBorderLines(BorderDrawing.BorderEdge P1, BorderDrawing.BorderEdge P2, CellBorder SuperiorBorderColumn, CellBorder SuperiorBorderRow, int spec) {
+			// Sélection bords de ligne supérieure
+			BorderDrawing.BorderEdge CrossUp = null;
+			if (SuperiorBorderRow != null) {
+				switch(spec) {
+					case 0 :
+						if (SuperiorBorderRow.First != null)
+							CrossUp = new BorderDrawing.BorderEdge(SuperiorBorderRow.First, 0,
+												SuperiorBorderRow.Index, this.Span, SuperiorBorderRow.Index);
+						break;
+					case 1 :
+						if (SuperiorBorderRow.Second != null)
+							CrossUp = new BorderDrawing.BorderEdge(SuperiorBorderRow.Second, 0,
+												SuperiorBorderRow.Index, this.Span, SuperiorBorderRow.Index);
+						break;
+					case -1 :
+						if (SuperiorBorderRow.Third != null)
+							CrossUp = new BorderDrawing.BorderEdge(SuperiorBorderRow.Third, 0,
+												SuperiorBorderRow.Index, this.Span, SuperiorBorderRow.Index);
+						break;
+				}
+			}
+			// Sélection bords de ligne inférieure
+			BorderDrawing.BorderEdge CrossDown = null;
+			if (SuperiorBorderColumn != null) {
+				if (SuperiorBorderColumn.First != null) {
+					CrossDown = new BorderDrawing.BorderEdge(SuperiorBorderColumn.First, 0,
+											SuperiorBorderColumn.Index, this.Span, SuperiorBorderColumn.Index);
+				}
+			}
+			if (P1 == null && CrossDown == null && CrossUp == null && P2 == null)
+				return emptyLines;
+			else
+				return new BorderLayout<BorderDrawing.BorderEdge>(P1, CrossDown, CrossUp, P2);
+		}
+	}
+}

@@ -1,0 +1,836 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Dalronia.Collections;
+using Dalronia.Core.Codes;
+using Dalronia.Formatting.Contents;
+using Dalronia.Formatting.Contents.Positions;
+using Dalronia.Drawing.Rendering;
+using Dalronia.Text;
+using Dalronia.Publisher.Rendering;
+
+namespace Dalronia.Formatting.Layout
+{
+    public partial class CellLayout : Track.ITrackOwner
+    {
+        [FieldMarker]
+        protected ElementCollection ChildSegments { get { return (ElementCollection)childGrid; } }
+
+        /// <summary>
+        /// Walks the pending entries from last to first. The span offset for the last entry uses
+        /// the second argument true; after the first pass it is recomputed with false, so only the
+        /// final entry gets that treatment. Once an entry with a Layout is reached, the earlier
+        /// entries are trimmed to zero and the method returns.
+        /// </summary>
+        protected internal virtual void ArrangeSegments(List<PendingEntry> steps, bool restart, bool needToBeFilled)
+        {
+            int stepType = GetSpanOffset(restart, true, needToBeFilled);
+            for (int i = steps.Count - 1; i >= 0; i--)
+            {
+                PendingEntry step = steps[i];
+                // A Fill-aligned anchor shifts its tabs by the gap between the entry's end offset
+                // and the root stage extent. That gap is first clamped to the tab range after the
+                // range has been rebased so its lower bound is zero.
+                if (step.Layout != null && step.Layout.Behavior.Alignment == Alignment2.Fill)
+                {
+                    double offset = step.Offsets.n2466(Span.End);
+                    Interval range = new Interval(0);
+                    AccumulateTabOffset(step.Measure.RootStage, range);
+                    // These three lines rebase the range so n1804 becomes zero. Each other bound
+                    // is reduced by the old n1804 first, because n1804 has to be read before it is
+                    // overwritten. For example, bounds 2, 5 and 9 become 0, 3 and 7.
+                    range.n09DA -= range.n1804;
+                    range.n1D19 -= range.n1804;
+                    range.n1804 = 0;
+                    double desiredLength = offset - step.Measure.RootStage.Extent[true, true].n1D19;
+                    double actualLength = Interval.n1D1A(desiredLength, 0, range.n1D19 - range.n1804, range.n09DA - range.n1804);
+                    ShiftTabs(step.Measure.RootStage, actualLength);
+                }
+
+                // Entries without a Layout, and entries whose step type is not 3, are placed by
+                // trimming. An entry with a Layout under step type 3 instead spreads the leftover
+                // length over its sibling tracks, in the else branch.
+                if (step.Layout == null || stepType != 3)
+                {
+                    double offset = step.Offsets.n2466(Span.End);
+                    double len = offset - step.Measure.MeasureSpan(0);
+                    // A negative leftover means the content is longer than its slot. When the
+                    // style is dirty, the trim length comes from the end offset clamped into the
+                    // root stage's extent lengths, and no alignment shift is applied.
+                    if (len < 0 && style.IsLayoutDirty)
+                    {
+                        Range.Data ranges = step.Measure.RootStage.Extent[true, true];
+                        step.Measure.Trim(Interval.n1D1A(step.Offsets.n2466(Span.End), ranges.GetLength(-1), ranges.GetLength(0), ranges.GetLength(1)));
+                    }
+                    else
+                        switch (stepType)
+                        {
+                            case 0:
+                                step.Measure.Trim(0);
+                                break;
+                            case 1:
+                                step.Measure.Trim(0);
+                                // Step type 1 shifts the child cells by half the leftover length.
+                                // For example, 10 units to spare moves each child cell 5 units.
+                                len /= 2;
+                                step.Measure.Trim(0);
+                                if (step.Measure.RootStage.Children != null)
+                                {
+                                    foreach (Track component in step.Measure.RootStage.Children)
+                                        if (component.Owner != null && (component.Owner is CellLayout))
+                                            ((CellLayout)component.Owner).Offset += len;
+                                }
+                                break;
+                            // Step type 2 shifts the child cells by the whole leftover length.
+                            case 2:
+                                step.Measure.Trim(0);
+                                step.Measure.Trim(0);
+                                if (step.Measure.RootStage.Children != null)
+                                {
+                                    foreach (Track component in step.Measure.RootStage.Children)
+                                        if (component.Owner != null && (component.Owner is CellLayout))
+                                            ((CellLayout)component.Owner).Offset += len;
+                                }                                
+                                break;
+                            case 3:
+                                Range.Data rons = step.Measure.RootStage.Extent[true, true];
+                                step.Measure.Trim(Interval.n1D1A(step.Offsets.n2466(Span.End), rons.GetLength(-1), rons.GetLength(0), rons.GetLength(1)));
+                                break;
+                        }
+
+
+                    // Child cells flagged n6122 are moved by the gap between this cell's start and
+                    // the entry's start. This runs whichever branch of the switch was taken.
+                    double convert = Extents[Span.Start] - step.Offsets[Span.Start];
+                    if (step.Measure.RootStage.Children != null)
+                        foreach (Track component in step.Measure.RootStage.Children)
+                        {
+                            CellLayout hang = component.Owner as CellLayout;
+                            if (hang != null && hang.Definition.n6122)
+                                hang.Offset += convert;
+                        }
+                }
+                else
+                {
+                    // Walks up from the anchor's owner to the root. It collects the extents beyond
+                    // the anchor on each level into one range, and uses that range to clamp the
+                    // leftover length.
+                    double len = step.Offsets.n2466(Span.End) - step.Measure.MeasureSpan(-1);
+                    Track ginger = step.Layout.Behavior.Owner;
+                    Track first = ginger;
+                    Range row = new Range();
+                    while (ginger.Parent != null)
+                    {
+                        // On an End-owned parent, only the siblings after the current track
+                        // contribute. Otherwise the track's own offset is used.
+                        if (ginger.Parent.OwnSide == Span.End)
+                        {
+                            for (int k = ginger.Parent.Children.IndexOf(ginger) + 1; k < ginger.Parent.Children.Count; k++)
+                            {
+                                row.n2487(ginger.Parent.Children[k].Extent, false);
+                            }
+                        }
+                        else
+                        {
+                            row.n2487(ginger.Offset, true);
+                        }
+                        row.n2487(ginger.Parent.Get(Span.End, false), false);
+                        ginger = ginger.Parent;
+                    }
+                    Range.Data rrr = row[true, true];
+                    double desiredLength = len;
+                    double actualLength = Interval.n1D1A(desiredLength, 0, rrr.n1D19 - rrr.n1804, rrr.n09DA - rrr.n1804);
+                    // The second walk retraces the same path as the first. It scales the same
+                    // sibling sets by the clamped length, then recalculates each parent so the
+                    // content size stays in step with the scaling.
+                    ginger = first;
+                    while (ginger.Parent != null)
+                    {
+                        if (ginger.Parent.OwnSide == Span.End)
+                        {
+                            for (int k = ginger.Parent.Children.IndexOf(ginger) + 1; k < ginger.Parent.Children.Count; k++)
+                            {
+                                ginger.Parent.Children[k].Scale(actualLength);
+                            }
+                        }
+                        else
+                        {
+                            for (int k = 0; k < ginger.Parent.Children.IndexOf(ginger); k++)
+                            {
+                                ginger.Parent.Children[k].Scale(actualLength);
+                            }
+                        }
+                        ginger.Parent.RecalculateContent();
+                        ginger = ginger.Parent;
+                    }
+                    step.Measure.Trim(-1);
+                }
+
+                if (i == steps.Count - 1)
+                    stepType = GetSpanOffset(restart, false, needToBeFilled);
+
+                if (step.Layout != null)
+                {
+                    for (int j = i - 1; j >= 0; j--)
+                    {
+                        steps[j].Measure.Trim(0);
+                    }
+                    return;
+                }
+            }
+
+        }
+
+        /// <summary>
+        /// Splits the leftover of each border bound, after subtracting width, evenly between both
+        /// sides. For example, Min 20 and width 8 gives 6. The n2B1D and n2495 values are carried
+        /// over unchanged.
+        /// </summary>
+        protected virtual RangeUtil.ScaleState ScaleCentered(RangeUtil.ScaleState border, double width)
+        {
+            RangeUtil.ScaleState.ScaleStateBuilder result = style.Options;
+            result.Data.n2B21((border.Data.Min - width) / 2, 1);
+            result.Data.n2B22((border.Data.n1D1E - width) / 2, 1);
+            result.Data.n2B23((border.Data.Max - width) / 2, 1);
+            result.Data.n2B24(border.Data.n2B1D, 1);
+            result.n2B27(border.n2495, 1);
+            return result.Create();
+        }
+
+        /// <summary>
+        /// Same as ScaleCentered, but the whole leftover goes to one side. For example, Min 20 and
+        /// width 8 gives 12.
+        /// </summary>
+        protected virtual RangeUtil.ScaleState ScaleFull(RangeUtil.ScaleState border, double width)
+        {
+            RangeUtil.ScaleState.ScaleStateBuilder result = style.Options;
+            result.Data.n2B21((border.Data.Min - width), 1);
+            result.Data.n2B22((border.Data.n1D1E - width), 1);
+            result.Data.n2B23((border.Data.Max - width), 1);
+            result.Data.n2B24(border.Data.n2B1D, 1);
+            result.n2B27(border.n2495, 1);
+            return result.Create();
+        }
+
+        protected virtual void OnAlignmentChanged(Alignment alignment)
+        {
+
+        }
+
+        public Highlight2 Highlight
+        {
+            get
+            {
+                return GetData<Highlight2>(DataKey.n9051, null);
+            }
+        }
+
+        protected virtual double GetLeadingSpace()
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// The order matters here. Children see the alignment before n6003 runs and again after it,
+        /// and only then does this cell's OnAlignmentChanged hook run.
+        /// </summary>
+        protected internal void FinalizeLayout(TextBuffer textStyle, List<LayoutContent> flows)
+        {
+            Alignment result = CreateAlignment(textStyle);
+
+            foreach (CellLayout component in ChildGrid)
+                component.OnAlignmentApplied(result, textStyle);
+            result.n6003();
+
+            foreach (CellLayout component in ChildGrid)
+                component.OnAlignmentSet(result, textStyle);
+            OnAlignmentChanged(result);
+
+            double pos = 0;
+
+            // Sets both margin extents according to the placement mode. pos accumulates their sum,
+            // and that sum is used below to size the label scale.
+            switch (result.n5FDD)
+            {
+                case PlacementMode.Before:
+                    pos += Extents[Span.n2476] = result.n5FD5;
+                    pos += Extents[Span.n249C] = result.n5FD4;
+                    break;
+                case PlacementMode.After:
+                    // With After placement, the middle value of the centered scale is added to
+                    // each margin. Both margins therefore grow by the same amount.
+                    RangeUtil.ScaleState pre = ScaleCentered(result.n3C8D, result.n5FF9 + result.n5FFA);
+                    pos += Extents[Span.n2476] = result.n5FF9 + pre.Data.n1D1E;
+                    pos += Extents[Span.n249C] = result.n5FFA + pre.Data.n1D1E;
+                    break;
+                default:
+                    // When both margins are negative infinity, they are unset. They are taken from
+                    // n5FD5 and n5FD4 only when there are no flows; otherwise they become zero.
+                    if (Double.IsNegativeInfinity(result.n5FF9) && Double.IsNegativeInfinity(result.n5FFA))
+                    {
+                        if (flows.Count == 0)
+                        {
+                            pos += Extents[Span.n2476] = result.n5FF9 = result.n6001 = result.n5FD5;
+                            pos += Extents[Span.n249C] = result.n5FFA = result.n6002 = result.n5FD4;
+                        }
+                        else
+                        {
+                            pos += Extents[Span.n2476] = 0;
+                            pos += Extents[Span.n249C] = 0;
+                        }
+                    }
+                    else
+                    {
+                        pos += Extents[Span.n2476] = result.n5FF9;
+                        pos += Extents[Span.n249C] = result.n5FFA;
+                    }
+                    break;
+            }
+
+            switch (result.n5FD6)
+            {
+                case ScaleMode.NoLabels:
+                    Extents.marginValues[Span.n2476].n0B59 = RangeUtil.Empty;
+                    Extents.marginValues[Span.n249C].n0B59 = RangeUtil.Empty;
+                    break;
+                case ScaleMode.CenteredLabels:
+                    RangeUtil.ScaleState result0 = ScaleCentered(result.n3C8D, pos);
+                    Extents.marginValues[Span.n2476].n0B59 = result0;
+                    Extents.marginValues[Span.n249C].n0B59 = result0;
+                    break;
+                case ScaleMode.StartLabels:
+                    RangeUtil.ScaleState result1 = ScaleFull(result.n3C8D, pos);
+                    Extents.marginValues[Span.n2476].n0B59 = result1;
+                    Extents.marginValues[Span.n249C].n0B59 = RangeUtil.Empty;
+                    break;
+                case ScaleMode.EndLabels:
+                    RangeUtil.ScaleState result2 = ScaleFull(result.n3C8D, pos);
+                    Extents.marginValues[Span.n2476].n0B59 = RangeUtil.Empty;
+                    Extents.marginValues[Span.n249C].n0B59 = result2;
+                    break;
+                case ScaleMode.ClipLabels:
+                    RangeUtil.ScaleState.ScaleStateBuilder borderResult = style.Options;
+                    // If the border middle value is larger than the total margin, the whole scale
+                    // shifts to the n249C side. Otherwise each side gets a share of the scale in
+                    // proportion to its margin. For example, margins of 3 and 1 give factors 0.75
+                    // and 0.25. The check on pos greater than zero avoids dividing by zero; with
+                    // zero total margin, no scale is assigned.
+                    if (result.n3C8D.Data.n1D1E > pos)
+                    {
+                        borderResult.n2B28(result.n3C8D, 1, -pos, 1);
+                        Extents.marginValues[Span.n2476].n0B59 = RangeUtil.Empty;
+                        Extents.marginValues[Span.n249C].n0B59 = borderResult.Create();
+                    }
+                    else if (pos > 0)
+                    {
+                        double px = Extents[Span.n2476] / pos;
+                        borderResult.n2B28(result.n3C8D, 1, -pos * px, px);
+                        Extents.marginValues[Span.n2476].n0B59 = borderResult.Create();
+
+                        double p = Extents[Span.n249C] / pos;
+                        borderResult.n2B28(result.n3C8D, 1, -pos * p, p);
+                        Extents.marginValues[Span.n249C].n0B59 = borderResult.Create();
+                    }
+                    break;
+                case ScaleMode.ClampLabels:
+                    RangeUtil.ScaleState.ScaleStateBuilder resultEmpty = style.Options;
+                    // The bounds are floored at zero, so a margin larger than the border never
+                    // produces a negative scale value.
+                    resultEmpty.Data.n2B21(Math.Max(0, result.n3C8D.Data.Min - pos), 1);
+                    resultEmpty.Data.n2B22(Math.Max(0, result.n3C8D.Data.n1D1E - pos), 1);
+                    resultEmpty.Data.n2B23(Math.Max(0, result.n3C8D.Data.Max - pos), 1);
+                    resultEmpty.Data.n2B24(result.n3C8D.Data.n2B1D, 1);
+                    resultEmpty.n2B27(result.n3C8D.n2495, 1);
+                    Extents.marginValues[Span.n2476].n0B59 = RangeUtil.Empty;
+                    Extents.marginValues[Span.n249C].n0B59 = resultEmpty.Create();
+                    break;
+            }
+            Align = result;
+        }
+
+        public CellLayout Anchor
+        {
+            get { return GetData<CellLayout>(DataKey.n9056, null); }
+            set { n5FA6(DataKey.n9056, value); }
+        }
+
+        /// <summary>
+        /// Measure and Arrange pass: lays out all segments with unbounded width. The widest run
+        /// between break points becomes the width, and the leading space counts only for the first
+        /// run. The current run is only ever expanded, never shrunk.
+        /// </summary>
+        public LayoutResult MeasureBlock([FieldMarker] LayoutState state, [FieldMarker] IndexedContentPosition position, [Children] IndexedContentPosition limit)
+        {
+            LayoutState inner = new LayoutState();
+            inner.mode = state.mode;
+            inner.rightRun = inner.leftRun = inner.currentRun = new LayoutContent(Double.NaN, Double.NaN);
+            inner.Kind = StageStack.Create(Double.PositiveInfinity);
+            inner.textStyle = state.textStyle;
+            inner.Kind.Begin(this, Span.End);
+            while (position.Overlaps(limit))
+            {
+                ProcessSegments(inner, position, limit, true);
+            }
+            inner.Kind.End(this);
+            double bufferWidth = 0;
+            int pointer = 0;
+            for (int i = 1; i < inner.Kind.Points.Count; i++)
+            {
+                // A break point closes a run in three cases: at the last point, in Measure mode
+                // when the primary value is finite, or in Arrange mode when the point says it
+                // applies.
+                if (i == inner.Kind.Points.Count - 1 ||
+                    inner.mode == LayoutAction.Measure && inner.Kind.Points[i].n601A.Primary < Single.MaxValue ||
+                    inner.mode == LayoutAction.Arrange && inner.Kind.Points[i].n601A.ShouldApply(true, inner.Kind, i == 0))
+                {
+                    bufferWidth = Math.Max(bufferWidth, inner.Kind.MeasureBetween(pointer, i) + (pointer == 0 ? GetLeadingSpace() : 0));
+                    pointer = i;
+                }
+            }
+
+            if (state.currentRun.n2466(Span.End) < bufferWidth)
+            {
+                ((ExpandableRange)state.currentRun).Expand(bufferWidth - state.currentRun.n2466(Span.End), Span.End);
+            }
+            return LayoutResult.Done;
+        }
+
+        /// <summary>
+        /// Two null lists count as equal. A null list and a non-null list do not.
+        /// </summary>
+        private static bool SameSegments(List<LayoutContent> first, List<LayoutContent> second)
+        {
+            if (first == null || second == null)
+                return first == null && second == null;
+            if (first.Count != second.Count)
+                return false;
+            for (int i = 0; i < first.Count; i++)
+            {
+                if (!first[i].Equals(second[i]))
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Formatting repeats until the border segments that are resolved come out the same on two
+        /// passes in a row. Each repeat rewinds the position and discards the steps and child
+        /// segments from the previous pass, because the flows may have changed once the margins
+        /// were recomputed.
+        /// </summary>
+        public LayoutResult FormatBlock([FieldMarker] LayoutState state, [FieldMarker] IndexedContentPosition position, [Children] IndexedContentPosition limit)
+        {
+            IndexedContentPosition start = (IndexedContentPosition)position.Clone();
+            Extents[Span.Start] = state.currentRun[Span.Start];
+            Extents[Span.End] = state.currentRun[Span.End];
+            double flowLength = 0;
+            LengthConstraint? bufferUntil = null, bufferFrom = null;
+            bool bufferHole;
+            List<LayoutContent> lastFlows = null;
+            bool first = true;
+            List<PendingEntry> steps = new List<PendingEntry>();
+            bool needToBeFilled = false;
+
+            if (!position.HasContent)
+            {
+                Extents[Span.Start] -= GetLeadingSpace();
+            }
+
+            // ResolveBorderSegments is evaluated after the current lastFlows has been read, so the
+            // old list is compared with the new one before the assignment takes effect.
+            while (!SameSegments(lastFlows, lastFlows = ResolveBorderSegments(state, flowLength, out bufferHole, Extents.baseValues)))
+            {
+                needToBeFilled = false;
+                bool breakable = true;
+                if (first)
+                {
+                    first = false;
+                }
+                else
+                {
+                    bufferFrom = bufferUntil = null;
+
+                    position.Apply(start);
+                    steps.Clear();
+                    ChildSegments.items.Clear();
+                }
+
+                for (int i = 0; i < lastFlows.Count; i++)
+                {
+                    LayoutContent flow = lastFlows[i];
+                    PendingEntry step = new PendingEntry();
+
+                    step.Offsets = flow.Clone();
+
+                    LayoutState inner = new LayoutState();
+                    inner.mode = state.mode;
+                    inner.currentRun = flow;
+                    inner.leftRun = flow;
+                    inner.Kind = step.Measure = StageStack.Create(flow.n2466(Span.End));
+                    // When the style is dirty and a flow is more than twice the parent width, the
+                    // flow is widened by the smaller of the parent width and 5%. For example,
+                    // width 1000 with parent 300 grows by 50.
+                    if (style.IsLayoutDirty && step.Measure.Width > 2 * Parent.Content2.Width)
+                    {
+                        step.Measure.Width += Math.Min(Parent.Content2.Width, 0.05 * step.Measure.Width);
+                    }
+                    inner.Clear = Extents[Span.Start] - flow[Span.Start];
+                    inner.fillRun = flow;
+                    inner.textStyle = state.textStyle;
+                    inner.Kind.Begin(this, Span.End);
+                    LayoutResult r2 = ProcessSegments(inner, position, limit, true);
+                    inner.Kind.End(this);
+
+                    if ((r2 & LayoutResult.Stopped) != 0)
+                    {
+                        CellLayout r1 = inner.Kind.SelectSegment();
+                        if (r1 != null)
+                            position.Apply(r1.n8FE6(state));
+                    }
+
+
+                    // The start sizing is recorded only from the first flow that has any children.
+                    // The end sizing is always taken from the most recent flow.
+                    if (breakable && inner.Kind.RootStage.Children != null && inner.Kind.RootStage.Children.Count > 0)
+                    {
+                        bufferFrom = inner.Kind.SizingFor(Span.Start);
+                        breakable = false;
+                    }
+                    bufferUntil = inner.Kind.SizingFor(Span.End);
+                    step.Layout = Anchor;
+                    steps.Add(step);
+                    Anchor?.AlignTabs(inner);
+
+                    // A BreakLoop result stops filling further flows and marks the entries so they
+                    // are arranged as needing to be filled.
+                    if ((r2 & LayoutResult.BreakLoop) != 0)
+                    {
+                        needToBeFilled = true;
+                        break;
+                    }
+                }
+
+                FinalizeLayout(state.textStyle, lastFlows);
+                // flowLength never decreases between passes. This keeps the border resolution
+                // monotonic, which is what allows the loop to settle.
+                flowLength = Math.Max(flowLength, Extents.ComputedMargins.n2466(Span.n249C));
+            }
+
+            if (bufferUntil.HasValue)
+                MeasuredSize = bufferUntil;
+
+            ArrangeSegments(steps, position.IsComplete , needToBeFilled);
+
+            if (bufferFrom.HasValue)
+                state.Kind.Points[state.Kind.Points.Count - 1].n601A.Merge(bufferFrom.Value);
+            state.Kind.TopStage.OppositeInner = state.Kind.TopStage.OppositeOuter = new Range();
+            state.Kind.TopStage.OppositeInner.n2487(Extents.marginValues[Span.n2476].n0B59, true);
+            state.Kind.TopStage.Extent = new Range(state.Kind.TopStage.OppositeInner, false);
+            state.Kind.TopStage.Content.n2487(Extents.baseValues.n2466(Span.n249C), false);
+            // When no position items are left, the position jumps to the limit so that callers see
+            // it as complete.
+            if (position.items.Count == 0)
+            {
+                position.Apply(limit);
+            }
+
+            // The Stopped result is returned only when the stack is stopped and either the parent
+            // reports overflow or the content is complete.
+            if (Parent.MarkOverflow(state.Kind.TopStage.Parent, state) || position.IsComplete)
+            {
+                if (state.Kind.Stop)
+                {
+                    return LayoutResult.Stopped | LayoutResult.Handled;
+                }
+            }
+            if (position.IsComplete)
+            {
+                return LayoutResult.Done | LayoutResult.Handled;
+            }
+            return LayoutResult.Continue | LayoutResult.Handled;
+        }
+
+        public virtual LayoutResult Dispatch([FieldMarker] LayoutState state, [FieldMarker] IndexedContentPosition position, [Children] IndexedContentPosition limit)
+        {
+            switch (state.mode)
+            {
+                case LayoutAction.Format:
+                    return FormatBlock(state, position, limit);
+                case LayoutAction.Measure:
+                case LayoutAction.Arrange:
+                    return MeasureBlock(state, position, limit);
+                default:
+                    throw new ArgumentException("Unknown FormatAction");
+            }
+        }
+
+        protected virtual Boolean IsOverlayVisible()
+        {
+            return false;
+        }
+
+        void PaintSegments()
+        {
+            Highlight2 bufferProcess = null;
+            if (!style.IsFirstPass)
+            {
+                bufferProcess = new Highlight2(IsOverlayVisible());
+                n5FA6(DataKey.n9051, bufferProcess);
+
+                style.Host.n22B5.n3BAD = false;
+            }
+            foreach (CellLayout component in childGrid)
+                component.Process(Origin, Span.Create(0, Span.n23D4));
+            if (!style.IsFirstPass)
+            {
+                bufferProcess.Paint(Canvas.n22B5, Origin + Axes.n2B11(Span.Start, Extents[Span.Start]), Span);
+            }
+        }
+
+        private IVisibilityRule CreateFont(string name)
+        {
+            TextBuilder builder = new TextBuilder();
+            builder.Append(name);
+            TreeSource source = Canvas.n22B5.n1F73.n2D93.Add(name, (object)name);
+            Canvas.n22B5.n1F73.n2D93.Default.n161F.Add(source);
+            return source;
+        }
+
+        protected virtual Boolean IsInvertedAxis()
+        {
+            return false;
+        }
+
+        public LayoutResult ResolveRange([FieldMarker] LayoutState state, [FieldMarker] ContentPosition position, [Children] ContentPosition limit)
+        {
+            // In Format mode, a Fixed parent's end axis value is pinned to the current run end.
+            if (state.mode == LayoutAction.Format && Parent.Definition.n015D == ElementKind.Fixed)
+            {
+                AxisValues[Parent.Span.End].n1D19 = state.currentRun.n2466(Parent.Span.End);
+            }
+
+            if (state.mode != LayoutAction.Format)
+            {
+                if (Definition.n6122)
+                {
+                    // Outside Format, an n6122 cell directly under a Page root only contributes
+                    // its set axis length, then reports done without laying out its content.
+                    if (state.Kind.RootStage != null && ((CellLayout)state.Kind.RootStage.Owner).Definition.n015D == ElementKind.Page)
+                    {
+                        if (!Double.IsNaN(AxisValues[state.Kind.RootStage.OwnSide].n1D19))
+                        {
+                            state.Kind.TopStage.Content.n2487(AxisValues[state.Kind.RootStage.OwnSide].n1D19, false);
+                        }
+                        position.Apply(limit);
+                        return LayoutResult.Done | LayoutResult.Handled;
+                    }
+                }
+                else
+                {
+                    if (Definition.n6124 && state.Kind.RootStage != null)
+                    {
+                        position.Apply(limit);
+                        return LayoutResult.Done | LayoutResult.Handled;
+                    }
+
+                    ValueMap<Interval> extents = AxisValues;
+                    if (!Double.IsNaN(extents[Parent.Span.End].n1D19))
+                    {
+                        if (((ExpandableRange)state.currentRun).n0A46[Span.End] != null)
+                        {
+                            if (extents[Span.End].n1D19 > state.currentRun.n2466(Span.End))
+                            {
+                                ((ExpandableRange)state.currentRun).Expand(extents[Span.End].n1D19 - state.currentRun.n2466(Span.End), Span.End);
+                            }
+                        }
+                        else
+                        {
+                            if (extents[Span.n2476].n1D19 > state.currentRun.n2466(Span.n2476))
+                            {
+                                ((ExpandableRange)state.currentRun).Expand(extents[Span.n2476].n1D19 - state.currentRun.n2466(Span.n2476), Span.n2476);
+                            }
+                        }
+                    }
+                    // Segments are processed here only when the run has a start expansion entry.
+                    // Otherwise the content is skipped and the position moves to the limit.
+                    if (((ExpandableRange)state.currentRun).n0A46[Span.Start] != null)
+                    {
+                        return ProcessSegments(state, position, limit, false);
+                    }
+
+                    position.Apply(limit);
+                    return LayoutResult.Done | LayoutResult.Handled;
+                }
+            }
+
+            if (Definition.n6122 || Span.n249C != Parent.Span.n249C || Definition.n6124)
+            {
+                ValueMap<Interval> extents = AxisValues;
+                foreach (Edge side in Axes.n2B09)
+                {
+                    Extents[side] = state.currentRun[side];
+                }
+                Edge end = Span.End;
+                if (!Double.IsNaN(extents[end].n1D19))
+                {
+                    if (state.mode != LayoutAction.Format)
+                    {
+                        ((ExpandableRange)state.currentRun).Expand(extents[end].n1D19 - Extents[Axes.n2684(end)], Span.End);
+                    }
+                    // A set end value wins over the natural size, and otherwise the maximum caps
+                    // it. Either way, the far edge is subtracted so that Extents hold lengths
+                    // relative to that edge.
+                    Extents[end] = extents[end].n1D19 - Extents[Axes.n2684(end)];
+                }
+                else if (extents[end].n09DA < Extents.baseValues.n2466(end))
+                {
+                    if (state.mode != LayoutAction.Format)
+                    {
+                        ((ExpandableRange)state.currentRun).Expand(extents[end].n09DA - Extents[Axes.n2684(end)], Span.End);
+                    }
+                    Extents[end] = extents[end].n09DA - Extents[Axes.n2684(end)];
+                }
+
+                LayoutState inner = new LayoutState();
+                inner.leftRun = inner.rightRun = inner.currentRun = (state.mode == LayoutAction.Format ? Extents.baseValues.Clone() : state.currentRun.Clone());
+                inner.mode = state.mode;
+                inner.Kind = new StageStack(Double.PositiveInfinity, false);
+
+                inner.Kind.Begin(this, Span.n249C);
+                while (position.Overlaps(limit))
+                {
+                    ProcessSegments(inner, position, limit, false);
+                }
+                inner.Kind.End(this);
+                // The inner layout uses its own unbounded stack. Its measured span is then clamped
+                // into the n1804..n09DA range, with a set n1D19 taking priority.
+                inner.Kind.Trim(0);
+
+                double bufferLength = inner.Kind.MeasureSpan(0);
+                double desiredLength = bufferLength;
+                double length = desiredLength;
+                if (!Double.IsNaN(extents[Span.n249C].n1D19))
+                    length = extents[Span.n249C].n1D19;
+                if (length < extents[Span.n249C].n1804)
+                    length = extents[Span.n249C].n1804;
+                if (length > extents[Span.n249C].n09DA)
+                    length = extents[Span.n249C].n09DA;
+                Span arangment = Parent.Span;
+                // Which margin receives the remaining length depends on whether this cell's axis
+                // runs the same way as the parent's, or is inverted.
+                if (Span.n249C == arangment.n249C || Span.n249C == arangment.End || IsInvertedAxis())
+                {
+                    Extents[Span.n249C] = length - Extents[Span.n2476];
+                }
+                else
+                {
+                    Extents[Span.n2476] = length - Extents[Span.n249C];
+                }
+
+                double exparnd = 0;
+                // Alignment kind 1 centres flow children by half the slack, and kind 2 pushes them
+                // by all of it. For example, length 100 and content 60 give 20 and 40.
+                switch (GetAlignKind())
+                {
+                    case 1:
+                        exparnd = (length - desiredLength) / 2;
+                        break;
+                    case 2:
+                        exparnd = length - desiredLength;
+                        break;
+                }
+                if (exparnd != 0)
+                {
+                    foreach (CellLayout child in childGrid)
+                    {
+                        if (child.Definition.n609D)
+                            child.Offset += exparnd;
+                    }
+                }
+
+                if (state.mode == LayoutAction.Format)
+                {
+                    state.Kind.TopStage.Content.n2487(Extents.baseValues.n2466(state.Kind.RootStage.OwnSide), false);
+                    if (state.Kind.Stop)
+                    {
+                        return LayoutResult.Stopped | LayoutResult.Handled;
+                    }
+                }
+                return LayoutResult.Done | LayoutResult.Handled;
+            }
+            return ProcessSegments(state, position, limit, false);
+        }
+
+        /// <summary>
+        /// Narrows the end interval to the measured minimum and the arranged maximum. A NaN bound
+        /// is replaced outright. The maximum is never set below an existing minimum.
+        /// </summary>
+        private void ClampExtent(ValueMap<Interval> extents)
+        {
+            if (Definition.n6122 || Span.n249C != Parent.Span.n249C || Definition.n6124)
+            {
+                double minus = n8FAC(LayoutAction.Measure, true, Double.PositiveInfinity);
+                double plus = n8FAC(LayoutAction.Arrange, true, Double.PositiveInfinity);
+                if (!Double.IsNaN(extents[Span.End].n1804))
+                    plus = Math.Max(extents[Span.End].n1804, plus);
+                if (Double.IsNaN(extents[Span.End].n1804) || extents[Span.End].n1804 < minus)
+                    extents[Span.End].n1804 = minus;
+                if (Double.IsNaN(extents[Span.End].n09DA) || extents[Span.End].n09DA > plus)
+                    extents[Span.End].n09DA = plus;
+            }
+        }
+
+        public virtual LayoutResult ProcessSegments([FieldMarker] LayoutState state, [FieldMarker] ContentPosition position, [Children] ContentPosition limit, Boolean isFlow)
+        {
+            while (position.Overlaps(limit))
+            {
+                Dalronia.Formatting.Contents.Positions.Position to, from = position.Next(limit, out to, state);
+                if (from == null) break;
+
+                CellLayout child = from.Resolve(this, state);
+
+                // Flow layout rejects n609D children and block layout rejects n6122 children,
+                // because each kind belongs to the other pass.
+                if (isFlow && child.Definition.n609D || !isFlow && child.Definition.n6122)
+                    throw new InvalidOperationException();
+
+                // Container and Wrapper cells give their children a full clone of the state. Other
+                // cells pass a shallow clone.
+                bool cloneFull = false;
+                ElementKind kind = Definition.n015D;
+                if (kind == ElementKind.Container || kind == ElementKind.Wrapper)
+                    cloneFull = true;
+
+
+                LayoutState childState = state.Clone(cloneFull);
+
+                LayoutResult result = !isFlow && child.Definition.n608C ? child.ArrangeInline(childState, from, to) : child.Definition.n6124 ? child.n8FB2(childState, from, to) : isFlow ? child.Arrange(childState, from, to) : child.ArrangeBlock(childState, from, to);
+
+                // Only handled children are recorded in ChildSegments, and only during Format, so
+                // Measure passes leave the segment list untouched.
+                if ((result & LayoutResult.Handled) != 0 && state.mode == LayoutAction.Format)
+                    ChildSegments.Add(child);
+
+                // A Propagate result stops the loop and is passed up, with Handled set, before the
+                // position can be advanced further.
+                if ((result & LayoutResult.Propagate) != 0)
+                    return result | LayoutResult.Handled;
+            }
+            if (position.items.Count == 0)
+            {
+                position.Apply(limit);
+            }
+            return LayoutResult.Done | LayoutResult.Handled;
+        }
+
+        /// <summary>
+        /// Registers this cell in the parent's segments before setting Parent, so the parent
+        /// already lists the child by the time the link is set.
+        /// </summary>
+        void AttachTo(CellLayout parent)
+        {
+            parent.ChildSegments.Add(this);
+            Parent = parent;
+        }
+    }
+}

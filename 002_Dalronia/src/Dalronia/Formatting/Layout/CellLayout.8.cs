@@ -1,0 +1,974 @@
+using System;
+using System.Collections.Generic;
+using Dalronia.Core.Codes;
+using Dalronia.Drawing;
+using Dalronia.Formatting.Contents.Positions;
+using Dalronia.Publisher.Formatting;
+using Dalronia.Text;
+
+namespace Dalronia.Formatting.Layout
+{
+    public partial class CellLayout : Track.ITrackOwner
+    {
+        #region Properties and methods
+
+        /// <summary>
+        /// Places this cell inline inside the containing cell's placement. A nonzero mode only
+        /// applies the range and ends.
+        /// </summary>
+        public LayoutResult ArrangeInline(LayoutState state, Contents.Positions.Position start, Contents.Positions.Position end)
+        {
+            if ((state.mode) != 0)
+            {
+                start.Apply(end);
+                return LayoutResult.Done;
+            }
+            var stack = state.Kind;
+            CellPlacement placement = CreateOptions(state);
+            CellSpec = placement;
+            state.textStyle = null;
+
+            placement.Placement = state;
+            LayoutResult result;
+            // In this branch the offsets measured on each pass are kept per element id, so that a
+            // later pass can tell whether placement moved.
+            if (Definition.n6124)
+            {
+                n8FB6(state);
+                ResetPassState(placement);
+
+                Dictionary<int, LayoutContent> offsets;
+                if ((offsets = placement.Cell.GetData<Dictionary<int, LayoutContent>>(CellProperty.LineOffsets, null)) == null)
+                {
+                    placement.Cell.n5FA6(CellProperty.LineOffsets, offsets = new Dictionary<int, LayoutContent>());
+                }
+
+                LayoutContent limits = placement.Offset;
+                // Any edge not set in placement.Lines is given positive infinity, so that edge
+                // places no bound.
+                foreach (Edge edge in new[] { placement.Cell.Span.n2476, placement.Cell.Span.Start, placement.Cell.Span.End })
+                {
+                    if (((int)placement.Lines & (int)edge) == 0)
+                    {
+                        limits[edge] = double.PositiveInfinity;
+                    }
+                }
+
+                LayoutContent previous;
+                offsets.TryGetValue(Content2.ElementId, out previous);
+
+                bool overflow = false;
+                // On the first pass an overflow is assumed for a block when the root has more than
+                // one segment, or when the measured length goes past the start offset.
+                if (previous == null)
+                {
+                    if (placement.Cell.Definition.n015D == ElementKind.Block && GetParent(ElementKind.Root).ChildSegments.Count > 1)
+                    {
+                        overflow = true;
+                    }
+                    if (state.Kind.MeasureLength(-1) > -placement.Offset[placement.Cell.Span.n2476])
+                    {
+                        overflow = true;
+                    }
+                }
+                else if (!AreEqual(placement.Offset[placement.Cell.Span.Start], previous[placement.Cell.Span.Start]) || !AreEqual(placement.Offset[placement.Cell.Span.End], previous[placement.Cell.Span.End]) || placement.Offset[placement.Cell.Span.n2476] > previous[placement.Cell.Span.n2476])
+                {
+                    overflow = true;
+                }
+
+                if (overflow)
+                {
+                    placement.Cell.n5FA6(CellProperty.OverflowFlag, true);
+                }
+
+                // Stored after the comparison so the next pass compares against this pass's
+                // offsets.
+                offsets[Content2.ElementId] = placement.Offset;
+
+                result = LayoutResult.Done | LayoutResult.Handled;
+            }
+            else
+            {
+                LayoutContent margins = Parent.Definition.n609D ? Parent.Extents.baseValues.Clone() : placement.Cell.Extents.baseValues.Clone();
+                placement.Weight = GetIndent(state);
+
+                // A NaN end value is filled once from the arranged width plus base extent minus
+                // computed margin. A value that is already set is left alone.
+                if (double.IsNaN(AxisValues[Span.End].n1D19))
+                {
+                    AxisValues[Span.End].n1D19 = n8FAC(LayoutAction.Arrange, false, state.leftRun.n2466(Span.End)) + Extents.baseValues.n2466(Span.End) - Extents.ComputedMargins.n2466(Span.End);
+                }
+
+                // Works on a cloned state with a stack of unlimited length, so measuring this
+                // block does not change the caller's runs.
+                state = state.Clone(false);
+                state.leftRun = state.rightRun = margins.Clone();
+                state.currentRun = state.leftRun.Clone();
+
+                placement.Measure = state.Kind = new StageStack(double.PositiveInfinity, false);
+                result = ArrangeBlock(state, start, end);
+                state.Kind.Trim(0);
+
+                // A height left at NaN is taken from the measured root length less the leading
+                // extent.
+                if (double.IsNaN(Extents[Span.n249C]))
+                {
+                    Extents[Span.n249C] = state.Kind.RootStage.Content[false, false].GetLength(-1) - Extents[Span.n2476];
+                }
+
+                n8FBB(Offset, Extents[Span.n2476], Extents[Span.n249C], Span.n249C, -1);
+                if (!isDirty)
+                {
+                    Dirty[Span.n2476] = true;
+                    n8FCA();
+                }
+
+                double leading;
+                if (Span.n249C == placement.Cell.Span.n249C)
+                {
+                    leading = state.Kind.RootStage.Get(Span.n2476, false).GetLength();
+                }
+                else
+                {
+                    leading = +-Extents[placement.Cell.Span.n2476] + Extents.ComputedMargins[placement.Cell.Span.n2476];
+                }
+
+                // Weight accumulates the indent, the caller's measured length and the leading
+                // space. The placement offset and the extent are derived from it.
+                placement.Weight += stack.MeasureLength(0d) + leading;
+
+                double extent = placement.Weight + Extents.ContentValues[placement.Cell.Span.n2476] + Extents.ComputedMargins[placement.Cell.Span.n249C];
+                placement.Offset = LayoutContent.FromStartEnd(placement.Cell.Span, -placement.Weight + leading, extent, Extents.ComputedMargins[placement.Cell.Span.Start], Extents.ComputedMargins[placement.Cell.Span.End]);
+
+                // Climbs past ancestors with the n6122 flag or the n8FCE option, so MaxExtent is
+                // recorded on the first ancestor that has neither.
+                var ancestor = Parent.Parent;
+                while (ancestor.Definition.n6122 || (ancestor.Content2 != null && ancestor.Content2.Options.n8FCE))
+                    ancestor = ancestor.Parent;
+                ancestor.MaxExtent = Math.Max(ancestor.MaxExtent, extent);
+            }
+
+            if (placement.Cell.Children == null)
+            {
+                placement.Cell.Children = new List<CellLayout>();
+            }
+            // Appended on each call that reaches this point, including both branches.
+            placement.Cell.Children.Add(this);
+
+            return result;
+        }
+
+        protected virtual void ResetPassState(CellPlacement placement)
+        {
+            CellLayout cell = placement.Cell;
+            // Resets the placement offset from this cell's margins and the owning cell's leading
+            // extent before a pass compares offsets.
+            placement.Offset = LayoutContent.FromStartEnd(cell.Span, Extents.ComputedMargins[cell.Span.n2476] - cell.Extents[cell.Span.n2476], Extents.ComputedMargins[cell.Span.n249C] + cell.Extents[cell.Span.n2476], Extents.ComputedMargins[cell.Span.Start], Extents.ComputedMargins[cell.Span.End]);
+        }
+
+        /// <summary>
+        /// Converts the allowed interval on each axis into a scale factor by dividing by the axis
+        /// minimum. For example, an interval of 50..200 with a minimum of 100 gives limits 0.5..2.
+        /// </summary>
+        protected virtual void ResolveAxes(AxisLayout layout, ValueMap<Interval> values)
+        {
+            layout.Extents[Span.Left].Limits.Combine(values[Span.Left].n1804 / layout.Extents[Span.Left].Minimum, values[Span.Left].n09DA / layout.Extents[Span.Left].Minimum);
+            layout.Extents[Span.Top].Limits.Combine(values[Span.Top].n1804 / layout.Extents[Span.Top].Minimum, values[Span.Top].n09DA / layout.Extents[Span.Top].Minimum);
+            // A stretched layout shares one limit set across both axes and then uses the smaller
+            // scale for both, so width and height scale together.
+            if (layout.IsStretched)
+            {
+                layout.Extents[Span.Left].Limits.Combine(layout.Extents[Span.Top].Limits);
+            }
+
+            double width = layout.Extents[Span.Left].ResolveLimit();
+            double height = layout.Extents[Span.Top].ResolveLimit();
+
+            if (layout.IsStretched)
+            {
+                height = width = Math.Min(height, width);
+            }
+            layout.Offsets = LayoutContent.FromLeftTop(Span, 0d, 0d, width * layout.Extents[Span.Left].Minimum, height * layout.Extents[Span.Top].Minimum);
+        }
+
+        public virtual LayoutResult ArrangeImage([FieldMarker] LayoutState state, [FieldMarker] LeafPosition start, [Children] LeafPosition end)
+        {
+            // Only a non-empty range is arranged. Otherwise the result is Done with no Handled
+            // flag.
+            if (start.Overlaps(end))
+            {
+                ValueMap<Interval> values = AxisValues;
+                AxisLayout layout = CreateAxisLayout(values);
+                ResolveAxes(layout, values);
+
+                // With the n6122 flag the image size is taken directly. Otherwise the leading
+                // extent is zero and the span is applied through ApplyExtent.
+                if (Definition.n6122)
+                {
+                    Extents[Span.n2476] = layout.Offsets[Span.n2476];
+                    Extents[Span.n249C] = layout.Offsets[Span.n249C];
+                }
+                else
+                {
+                    Extents[Span.n2476] = 0;
+                    Extents[Span.n249C] = layout.Offsets.n2466(Span.n249C);
+                    ApplyExtent(state, layout.Offsets.n2466(Span.Start));
+                }
+
+                if ((state.mode) == 0 || Definition.n6122)
+                {
+                    state.Kind.Current.n2487(layout.Offsets.n2466(state.Kind.TopStage.OwnSide));
+                }
+                
+                start.Apply(end);
+
+                if (state.mode == 0 && state.Kind.Stop)
+                {
+                    return LayoutResult.Stopped | LayoutResult.Handled;
+                }
+                return LayoutResult.Handled | LayoutResult.Done;
+            }
+            return LayoutResult.Done;
+        }
+
+        /// <summary>
+        /// Returns the origin for the next line: the end of the closest earlier sibling with the
+        /// n6122 flag, or else the start of the page ancestor. In both cases the page's leading
+        /// extent is added.
+        /// </summary>
+        protected Position GetLineOrigin()
+        {
+            // Only valid when the parent has the n6122 flag or is a page.
+            if (!Parent.Definition.n6122 && Parent.Definition.n015D != ElementKind.Page)
+            {
+                throw new InvalidOperationException();
+            }
+
+            CellLayout current = this;
+            CellLayout page = GetPage();
+            // Walks up parent by parent. At each level the earlier siblings are searched from
+            // nearest to farthest.
+            while (current.Definition.n015D != ElementKind.Page)
+            {
+                int index = current.Parent.ChildSegments.items.IndexOf(current) - 1;
+                while (index >= 0)
+                {
+                    if (current.Parent.ChildSegments.items[index].Definition.n6122)
+                    {
+                        break;
+                    }
+                    index--;
+                }
+                if (index >= 0)
+                {
+                    current = current.Parent.ChildSegments.items[index];
+                    return current.Origin + Axes.n2B11(current.Span.End, current.Extents[current.Span.End]) + Axes.n2B11(page.Span.n2476, page.Extents[page.Span.n2476]);
+                }
+                current = current.Parent;
+            }
+            return current.Origin + Axes.n2B11(current.Span.Start, current.Extents[current.Span.Start]) + Axes.n2B11(page.Span.n2476, page.Extents[page.Span.n2476]);
+        }
+
+        /// <summary>
+        /// Fills only the axis values that are still NaN, using an image size resolved from
+        /// unbounded intervals. Values that are already set win.
+        /// </summary>
+        private void ResolveImageAxes(ValueMap<Interval> values, LayoutState state)
+        {
+            if (Definition.n6124)
+            {
+                ValueMap<Interval> bounds = new BorderLayout<Interval>(new Interval(double.NaN), new Interval(double.NaN));
+                AxisLayout layout = CreateAxisLayout(bounds);
+                ResolveAxes(layout, bounds);
+                if (double.IsNaN(values[Span.Left].n1D19))
+                {
+                    values[Span.Left].n1D19 = layout.Offsets.n2466(Span.Left);
+                }
+                if (double.IsNaN(values[Span.Top].n1D19))
+                {
+                    values[Span.Top].n1D19 = layout.Offsets.n2466(Span.Top);
+                }
+            }
+        }
+
+        protected virtual void DrawImage()
+        {
+            // Nothing is drawn on the first pass, which is for measuring only.
+            if (style.IsFirstPass)
+            {
+                return;
+            }
+            AxisLayout layout = GetData<AxisLayout>(CellProperty.AxisLayoutKey, null);
+            LayoutContent offsets = layout.Offsets;
+            Position origin = Origin;
+            origin.X += layout.Extents[Span.Left].ComputeExtent(offsets, Extents.baseValues, Span.Left);
+            origin.Y -= layout.Extents[Span.Top].ComputeExtent(offsets, Extents.baseValues, Span.Top);
+            Matrix2 transform = Matrix2.n2DB1(layout.Font.n311D, offsets.n2468(origin, Span));
+            // A zero width or height gives a NaN transform. The image is skipped with a warning
+            // rather than drawn.
+            if (Matrix2.IsNaN(transform))
+            {
+                Canvas.Log.Warning(ElementEventKind.n2678, "Image has zero width or height and will be ignored.", Content2);
+                return;
+            }
+            PageBounds bounds = transform.Transform((IRectangleGeometry)layout.Font.n1EDD).n1EDD;
+            Canvas.n22B5.n3115(layout.Font.n22B5, bounds);
+        }
+
+        [Children]
+        protected virtual Alignment Align {
+            get
+            {
+                return GetData<Alignment>(CellProperty.AlignmentKey, null);
+            }
+            set
+            {
+                n5FA6<Alignment>(CellProperty.AlignmentKey, value);
+            }
+        }
+
+        public virtual BorderOptions GetBorder()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// A Container has its axis extent clamped before it is arranged. Other kinds pass
+        /// unchanged.
+        /// </summary>
+        protected virtual void PrepareContainer([FieldMarker] LayoutState state)
+        {
+            if (!Definition.n6122)
+            {
+                throw new InvalidOperationException();
+            }
+
+            if (Definition.n015D == ElementKind.Container)
+            {
+                ClampExtent(AxisValues);
+            }
+        }
+
+        protected virtual int GetDisplayAlign() {
+            return -1;
+        }
+
+        /// <summary>
+        /// Runs the vertical display alignment around ArrangeByKind. The free space between the
+        /// measured content length and the target length goes into spacer tracks before and/or
+        /// after the content.
+        /// </summary>
+        public LayoutResult Arrange([FieldMarker] LayoutState state, [FieldMarker] Contents.Positions.Position start, [Children] Contents.Positions.Position end)
+        {
+            if (!Definition.n6122)
+            {
+                throw new InvalidOperationException();
+            }
+
+            Offset2 = start.Length;
+            isDirty = !start.HasContent;
+            int pointCount = state.Kind.Points.Count;
+            Edge side = state.Kind.RootStage.OwnSide;
+            // The track is opened on Span.End only when that edge matches the root stage side or
+            // the n1CD9 test passes. Otherwise it falls back to the root stage side.
+            Track track = state.Kind.Begin(this, Span.End != side && !Axes.n1CD9(Span.End, side) ? side : Span.End);
+            PrepareContainer(state);
+            bool locked = state.Kind.Locked;
+            ValueMap<Interval> values = AxisValues;
+            int displayAlign = GetDisplayAlign();
+
+            // Alignment applies only when the interval on this side is not NaN, the axes agree and
+            // GetDisplayAlign returns something other than -1. With values null, every alignment
+            // step below is skipped.
+            if (values[side].IsNaN || (Span.End != side && !Axes.n1CD9(Span.End, side)) || displayAlign == -1)
+            {
+                values = null;
+            }
+
+            if (values != null)
+            {
+                // The stack stays locked while the content is arranged so the spacer tracks can be
+                // inserted afterwards. The earlier lock state is put back once padding is done.
+                state.Kind.Locked = true;
+                track.n8F91(side, true).n2483(0);
+                track.n8F91(side, false).n2483(0);
+                track.n8F91(Axes.n2684(side), true).n2483(0);
+                track.n8F91(Axes.n2684(side), false).n2483(0);
+            }
+
+            LayoutResult result = ArrangeByKind(state, start, end);
+            hasTrailingSpace = start.IsComplete;
+
+            if (values != null)
+            {
+                // Clamping order: raise to the minimum, lower to the maximum, then a set value
+                // overrides both. All three are taken relative to Offset2. For example, with
+                // length 70, minimum 100 and maximum 80, the target ends at 80.
+                double length = state.Kind.TopStage.Content[false, false].GetLength();
+                double target = length;
+                if (target < values[side].n1804 - Offset2)
+                {
+                    target = values[side].n1804 - Offset2;
+                }
+                if (target > values[side].n09DA - Offset2)
+                {
+                    target = values[side].n09DA - Offset2;
+                }
+                if (!double.IsNaN(values[side].n1D19 - Offset2))
+                {
+                    target = values[side].n1D19 - Offset2;
+                }
+
+                // Content longer than the target leaves free space negative. Every point added
+                // during this arrange is flagged in its sizing.
+                if (length > target)
+                {
+                    for (int i = pointCount; i < state.Kind.Points.Count; i++)
+                    {
+                        state.Kind.Points[i].sizing.n8B13 = true;
+                    }
+                }
+
+                double free = target - length;
+                double before = double.NaN;
+                double after = double.NaN;
+                // 0 puts all free space after the content, 1 splits it evenly and 2 puts it all
+                // before. For example, a target of 100 with length 70 under mode 1 gives 15 before
+                // and 15 after.
+                switch (displayAlign)
+                {
+                case 0:
+                    after = free;
+                    break;
+                case 1:
+                    before = after = (free) / 2;
+                    break;
+                case 2:
+                    before = free;
+                    break;
+                // Any other value is rejected here, because -1 was already filtered out above.
+                default:
+                    throw new InvalidOperationException("Invalid display align");
+                }
+
+                if (!double.IsNaN(before))
+                {
+                    // The leading spacer goes first, and every later child is shifted by the same
+                    // amount so that relative positions are kept.
+                    var leading = new Track(null, track, Span.End);
+                    leading.Content.n2487(before);
+                    leading.Extent.n2487(before);
+                    track.Children.Insert(0, leading);
+                    track.Content.n2483(before);
+                    for (int j = 1; j < track.Children.Count; j++)
+                    {
+                        track.Children[j].Offset.n2483(before);
+                    }
+                }
+
+                if (!double.IsNaN(after))
+                {
+                    var trailing = new Track(null, track, Span.End);
+                    trailing.Content.n2487(after);
+                    trailing.Extent.n2487(after);
+                    track.Add(trailing);
+                    track.Content.n2487(after);
+                }
+
+                state.Kind.Locked = locked;
+                // On Stop this returns before state.Kind.End(this) is called.
+                if (state.Kind.Stop)
+                {
+                    return LayoutResult.Stopped | LayoutResult.Handled;
+                }
+            }
+            state.Kind.End(this);
+            return result;
+        }
+
+        protected virtual LayoutResult ArrangeByKind([FieldMarker] LayoutState state, [FieldMarker] Contents.Positions.Position start, [Children] Contents.Positions.Position end){
+            if (!Definition.n6122)
+            {
+                throw new InvalidOperationException();
+            }
+
+            switch (Definition.n015D)
+            {
+            case ElementKind.Container:
+                return ResolveRange(state, (ContentPosition) start, (ContentPosition) end);
+            case ElementKind.Image:
+                return ArrangeImage(state, (LeafPosition) start, (LeafPosition) end);
+            case ElementKind.Text:
+                return Format(state, (BoundedPosition) start, (BoundedPosition) end);
+            case ElementKind.Tab:
+                return LayoutTab(state, (LeafPosition) start, (LeafPosition) end);
+            case ElementKind.Row:
+                return ProcessSegments(state, (ContentPosition) start, (ContentPosition) end, true);
+            default:
+                throw new InvalidOperationException();
+            }
+        }
+
+        /// <summary>
+        /// Page and Row kinds split the tail, and Text merges segments. The new child's Offset2
+        /// adds this cell's base extent at the parent's end edge to its own.
+        /// </summary>
+        [FieldMarker]
+        protected internal virtual CellLayout CreateChild([FieldMarker] StageRecord record)
+        {
+            if (Definition.n015D == ElementKind.Page)
+            {
+                return SplitTail(record);
+            }
+            if (!Definition.n6122)
+            {
+                throw new InvalidOperationException();
+            }
+            CellLayout child;
+            switch (Definition.n015D)
+            {
+            case ElementKind.Text:
+                child = MergeSegments(record);
+                break;
+            case ElementKind.Row:
+                child = SplitTail(record);
+                break;
+            default:
+                throw new InvalidOperationException();
+            }
+
+            child.Offset2 = Offset2 + Extents.baseValues.n2466(Parent.Span.End);
+            return child;
+        }
+
+        public virtual void OnAlignmentSet(Alignment alignment, TextBuffer text)
+        {
+        }
+
+        public virtual void OnAlignmentApplied(Alignment alignment, TextBuffer text)
+        {
+        }
+
+        /// <summary>
+        /// Collects depth first, children before their parent, for Page and Row kinds. Only cells
+        /// with the n60D1 option set are added.
+        /// </summary>
+        protected void CollectRenderable(List<CellLayout> result)
+        {
+            ElementKind kind = Definition.n015D;
+            if (kind == ElementKind.Page || kind == ElementKind.Row)
+            {
+                foreach (CellLayout child in childGrid)
+                {
+                    child.CollectRenderable(result);
+                }
+            }
+            if (Content2 != null && Content2.Options.n60D1 != null)
+            {
+                result.Add(this);
+            }
+        }
+
+        /// <summary>
+        /// Sets this cell's extents from the current run and the axis intervals before it is
+        /// arranged.
+        /// </summary>
+        protected virtual void RefreshLayout([FieldMarker] LayoutState state)
+        {
+            if (!Definition.n609D)
+            {
+                throw new InvalidOperationException();
+            }
+
+            Span span = Parent.Span;
+            ValueMap<Interval> values = AxisValues;
+            Extents.ShiftMargin(state, span.Start);
+            Extents.ShiftMargin(state, span.End);
+
+            if (Definition.n015D == ElementKind.Container)
+            {
+                ClampExtent(values);
+            }
+            else
+            {
+                if (Definition.n015D == ElementKind.Fixed)
+                {
+                    ResolveEndPosition(values, state);
+                }
+                else
+                {
+                    if (Definition.n015D == ElementKind.Image)
+                    {
+                        ResolveImageAxes(values, state);
+                    }
+                }
+            }
+
+            if ((state.mode) == 0)
+            {
+                ApplyLeadingSpace(state, values);
+            }
+
+            // Clamping order here differs from Arrange: a set value first, then the minimum, then
+            // the maximum. The maximum wins last.
+            Extents[span.Start] = state.currentRun[span.Start];
+            Extents[span.End] = state.currentRun[span.End];
+            double extent = Extents.baseValues.n2466(span.Start);
+            if (!double.IsNaN(values[span.End].n1D19))
+            {
+                extent = values[span.End].n1D19;
+            }
+            if (extent < values[span.End].n1804)
+            {
+                extent = values[span.End].n1804;
+            }
+            if (extent > values[span.End].n09DA)
+            {
+                extent = values[span.End].n09DA;
+            }
+            // A NaN height is kept as NaN so it can be measured later in ArrangeInline.
+            if (double.IsNaN(values[span.n249C].n1D19))
+            {
+                Extents[span.n249C] = double.NaN;
+            }
+            else
+            {
+                Extents[span.n249C] = values[span.n249C].n1D19;
+            }
+
+            ApplyExtent(state, extent);
+        }
+
+        /// <summary>
+        /// Moves a single edge by the difference from the current start extent. Nothing changes
+        /// when the two are equal.
+        /// </summary>
+        protected virtual void ApplyExtent(LayoutState state, double extent)
+        {
+            Span span = Parent.Span;
+            if (extent != Extents.baseValues.n2466(span.Start))
+            {
+                var side = span.End;
+                // The edge falls back to the start when the n608C flag is set and the end edge is
+                // not among CellSpec.Lines, or when the axes run inverted.
+                if (Definition.n608C && ((int)CellSpec.Lines & (int)side) == 0)
+                {
+                    side = span.Start;
+                }
+                if (Span.n249C == span.n2476 && IsInvertedAxis())
+                {
+                    side = span.Start;
+                }
+                Extents[side] += extent - Extents.baseValues.n2466(side);
+                // In mode 0 the run edge is set exactly. In other modes it goes through Expand.
+                if ((state.mode) == 0)
+                {
+                    state.currentRun[side] += extent - state.currentRun.n2466(side);
+                }
+                else
+                {
+                    state.currentRun.Expand(extent - state.currentRun.n2466(side), side);
+                }
+            }
+        }
+
+        protected virtual LayoutResult ArrangeDispatch([FieldMarker] LayoutState state, [FieldMarker] Contents.Positions.Position start, [Children] Contents.Positions.Position end)
+        {
+            switch (Definition.n015D)
+            {
+            case ElementKind.Row:
+                return ProcessSegments(state, (ContentPosition)start, (ContentPosition)end, false);
+            case ElementKind.Container:
+                return ResolveRange(state, (ContentPosition)start, (ContentPosition)end);
+            case ElementKind.Image:
+                return ArrangeImage(state, (LeafPosition)start, (LeafPosition)end);
+            case ElementKind.Page:
+                return Dispatch(state, (IndexedContentPosition)start, (IndexedContentPosition)end);
+            case ElementKind.Field:
+                return LayoutChildren(state, (IndexedContentPosition)start, (IndexedContentPosition)end);
+            case ElementKind.Fixed:
+                return Arrange(state, (TableContentPosition)start, (TableContentPosition)end);
+            default:
+                throw new InvalidOperationException();
+            }
+        }
+
+        protected virtual int GetAlignKind()
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// Keeps the requested edge when it matches the root stage side. Otherwise it uses the top
+        /// stage side.
+        /// </summary>
+        private Edge PickEdge(StageStack stack, bool primary)
+        {
+            var side = primary ? Span.n249C : Span.End;
+            if (stack.RootStage == null || side == stack.RootStage.OwnSide || Axes.n1CD9(side, stack.RootStage.OwnSide))
+            {
+                return side;
+            }
+            return stack.TopStage.OwnSide;
+        }
+
+        protected virtual double GetIndent(LayoutState state)
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// Without a root stage only cells with the n608C flag continue, using the placement's
+        /// saved state. Only Image, Container and Fixed kinds, or cells with the n608C flag, apply
+        /// the leading space.
+        /// </summary>
+        protected virtual void ApplyLeadingSpace(LayoutState state, ValueMap<Interval> values)
+        {
+            LayoutState source = state;
+            if (state.Kind.RootStage == null)
+            {
+                if (Definition.n608C)
+                {
+                    source = CellSpec.Placement;
+                }
+                else
+                {
+                    return;
+                }
+            }
+
+            switch (Definition.n015D)
+            {
+            case ElementKind.Image:
+            case ElementKind.Container:
+            case ElementKind.Fixed:
+                break;
+            default:
+                if (!Definition.n608C)
+                {
+                    return;
+                }
+                break;
+            }
+
+            double width = Content2.Width;
+
+            if (!double.IsNaN(values[source.Kind.RootStage.OwnSide].n1D19)) {
+                width = values[source.Kind.RootStage.OwnSide].n1D19;
+            }
+            bool resolved;
+            List<LayoutContent> segments = ResolveBorderSegments(source, width, out resolved, state.leftRun);
+
+            if (segments.Count > 0) {
+                // The current run is shifted by the same delta as the left run, so its position
+                // relative to the run is kept. For example, a left start of 10 moved to 25 also
+                // raises the current start by 15.
+                state.currentRun[Parent.Span.Start] -= state.leftRun[Parent.Span.Start] - segments[0][Parent.Span.Start];
+                state.leftRun[Parent.Span.Start] = segments[0][Parent.Span.Start];
+
+                state.currentRun[Parent.Span.End] -= state.leftRun[Parent.Span.End] - segments[0][Parent.Span.End];
+                state.leftRun[Parent.Span.End] = segments[0][Parent.Span.End];
+            }
+        }
+
+        /// <summary>
+        /// Arranges a block. The indent is measured before RefreshLayout because that call rewrites
+        /// the runs.
+        /// </summary>
+        public virtual LayoutResult ArrangeBlock([FieldMarker] LayoutState state, [FieldMarker] Contents.Positions.Position start, [Children] Contents.Positions.Position end)
+        {
+            if (!Definition.n609D)
+            {
+                throw new InvalidOperationException();
+            }
+
+            Offset2 = start.Length;
+            isDirty = !start.HasContent;
+            ValueMap<Interval> values = null;
+            int pointCount = -1;
+            bool locked = state.Kind.Locked;
+            Edge side = default(Edge);
+            int displayAlign = -1;
+            Track track = null;
+            double indent = 0;
+
+            if ((state.mode) == 0)
+            {
+                indent = GetIndent(state);
+            }
+
+            RefreshLayout(state);
+
+            if ((state.mode) == 0)
+            {
+                if (indent > 0d)
+                {
+                    // When this cell owns the root stage the indent becomes its own offset.
+                    // Otherwise an empty measurer stage carries the indent.
+                    if (ReferenceEquals(state.Kind.RootStage.Owner, this))
+                    {
+                        Offset = indent;
+                    }
+                    else
+                    {
+                        var spacer = new EmptyMeasurer();
+                        state.Kind.Begin(spacer, Parent.Span.n249C);
+                        state.Kind.TopStage.Content.n2487(indent);
+                        state.Kind.End(spacer);
+                    }
+                }
+
+                pointCount = state.Kind.Points.Count;
+                track = state.Kind.Begin(this, PickEdge(state.Kind, true));
+                side = state.Kind.RootStage.OwnSide;
+                values = AxisValues;
+                displayAlign = GetAlignKind();
+
+                if (values[side].IsNaN || (Span.n249C != side && !Axes.n1CD9(Span.n249C, side)) || displayAlign == -1)
+                {
+                    values = null;
+                }
+
+                if (values != null)
+                {
+                    state.Kind.Locked = true;
+                    track.n8F91(side, true).n2483(0);
+                    track.n8F91(side, false).n2483(0);
+                    track.n8F91(Axes.n2684(side), true).n2483(0);
+                    track.n8F91(Axes.n2684(side), false).n2483(0);
+                }
+            }
+            else
+            {
+                // Outside mode 0 a negative end run is expanded back to zero.
+                if (state.currentRun.n2466(Span.End) < 0)
+                {
+                    state.currentRun.Expand(-state.currentRun.n2466(Span.End), Span.End);
+                }
+            }
+
+            n8F92(state);
+            LayoutResult result = ArrangeDispatch(state, start, end);
+            hasTrailingSpace = start.IsComplete;
+
+            if ((state.mode) == 0)
+            {
+                double gap = 0;
+                // The block is padded with an empty filler up to the MaxExtent that inline
+                // children recorded, but only along the root stage side.
+                if (Span.n249C == state.Kind.RootStage.OwnSide && cellMap.ContainsKey(CellProperty.MaxExtentKey))
+                {
+                    gap = MaxExtent - state.Kind.MeasureLength(-1);
+                }
+                if (gap > 0)
+                {
+                    var filler = new EmptyMeasurer() {IsEmpty = true};
+                    state.Kind.Begin(filler, Parent.Span.n249C);
+                    state.Kind.TopStage.Content.n2487(gap);
+                    state.Kind.End(filler);
+                }
+
+                if (values != null)
+                {
+                    double length = state.Kind.TopStage.Content[false, false].GetLength();
+                    double target = length;
+                    if (target < values[side].n1804 - Offset2)
+                    {
+                        target = values[side].n1804 - Offset2;
+                    }
+                    if (target > values[side].n09DA - Offset2)
+                    {
+                        target = values[side].n09DA - Offset2;
+                    }
+                    if (!double.IsNaN(values[side].n1D19 - Offset2))
+                    {
+                        target = values[side].n1D19 - Offset2;
+                    }
+
+                    if (length > target)
+                    {
+                        for (int i = pointCount; i < state.Kind.Points.Count; i++)
+                        {
+                            state.Kind.Points[i].sizing.n8B13 = true;
+                        }
+                    }
+
+                    double free = target - length;
+                    double before = double.NaN;
+                    double after = double.NaN;
+                    switch (displayAlign)
+                    {
+                    case 0:
+                        after = free;
+                        break;
+                    case 1:
+                        before = after = (free)/2;
+                        break;
+                    case 2:
+                        before = free;
+                        break;
+                    default:
+                        throw new InvalidOperationException("Invalid display align");
+                    }
+
+                    if (!double.IsNaN(before))
+                    {
+                        var leading = new Track(null, track, Span.n249C);
+                        leading.Content.n2487(before);
+                        leading.Extent.n2487(before);
+                        if (track.Children == null)
+                        {
+                            track.Children = new List<Track>();
+                        }
+                        track.Children.Insert(0, leading);
+                        track.Content.n2483(before);
+                        for (int j = 1; j < track.Children.Count; j++)
+                        {
+                            track.Children[j].Offset.n2483(before);
+                        }
+                    }
+                    if (!double.IsNaN(after))
+                    {
+                        var trailing = new Track(null, track, Span.n249C);
+                        trailing.Content.n2487(after);
+                        trailing.Extent.n2487(after);
+                        track.Add(trailing);
+                        track.Content.n2487(after);
+                    }
+                    state.Kind.Locked = locked;
+                    if (state.Kind.Stop)
+                    {
+                        state.Kind.End(this);
+                        return LayoutResult.Stopped | LayoutResult.Handled;
+                    }
+                }
+
+                // Renderable cells are handed off only after the stage ends, so that their
+                // geometry is final.
+                state.Kind.End(this);
+
+                if (Definition.n015D == ElementKind.Page)
+                {
+                    var renderables = new List<CellLayout>();
+                    foreach (CellLayout child in ChildGrid)
+                    {
+                        child.CollectRenderable(renderables);
+                    }
+                    foreach (CellLayout item in renderables)
+                    {
+                        item.n8F9D(state);
+                    }
+                }
+
+                if (Content2 != null && Content2.Options.n60D1 != null)
+                {
+                    n8F9D(state);
+                }
+            }
+
+            return result;
+        }
+
+        #endregion
+    }
+}

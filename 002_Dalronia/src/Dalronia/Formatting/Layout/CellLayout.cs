@@ -1,0 +1,636 @@
+using System;
+using Dalronia.Collections;
+using System.Diagnostics.CodeAnalysis;
+using Dalronia.Formatting;
+using Dalronia.Formatting.Contents;
+using Dalronia.Formatting.Contents.Positions;
+using Dalronia.Xml;
+
+namespace Dalronia.Formatting.Layout
+{
+    public partial class CellLayout : Track.ITrackOwner
+    {
+        public const Edge Unset = (Edge)(-1);
+
+        private double lastWidth;
+        protected internal double Offset2;
+        protected internal readonly IXmlNode xmlSource;
+        [Dalronia.Core.Codes.Children]
+        protected internal CellLayout Parent;
+        protected internal readonly ContentElement Content2;
+        [Dalronia.Core.Codes.FieldMarker]
+        protected internal readonly ContentFormatter style;
+        [Dalronia.Core.Codes.FieldMarker]
+        protected internal readonly ContentMargins Extents;
+        private bool isDirty;
+        private bool hasTrailingSpace;
+        [Dalronia.Core.Codes.FieldMarker]
+        protected internal readonly Span Span;
+        [Dalronia.Core.Codes.FieldMarker]
+        protected internal readonly BaseMarginFormatter Definition;
+        public double Offset;
+        private double minimumHeight;
+        [Dalronia.Core.Codes.FieldMarker]
+        private EmptyEnumerable childGrid;
+        [Dalronia.Core.Codes.FieldMarker]
+        private readonly ChainedDictionary<CellProperty, object> cellMap;
+        protected object PassState;
+
+        #region Properties
+
+        [Dalronia.Core.Codes.FieldMarker]
+        protected CellGrid FormatState
+        {
+            get { return (CellGrid) childGrid; }
+        }
+
+        #endregion
+
+        #region Methods
+
+        public LayoutResult Arrange(
+            [Dalronia.Core.Codes.FieldMarker] LayoutState processContext,
+            [Dalronia.Core.Codes.FieldMarker] TableContentPosition context,
+            [Dalronia.Core.Codes.Children] TableContentPosition originalContext)
+        {
+            if (processContext.mode != 0)
+            {
+                if (Axes.n2B0E(Span.n249C, Parent.Span.n249C))
+                {
+                    double[] headWidths = new double[context.Table.Columns];
+                    for (int column = 0; column < headWidths.Length; column++)
+                    {
+                        headWidths[column] = 0;
+                    }
+
+                    // The two branches are the same except for the width they read per cell: n8B33
+                    // in measure mode, n8B32 otherwise.
+                    if (processContext.mode == LayoutAction.Measure)
+                    {
+                        for (int col = 0; col < context.Table.Columns; col++)
+                        {
+                            // Walks every row of all three parts in one grid, so head and foot
+                            // cells size the shared columns too.
+                            for (int row = 0; row < context.Table.n8B2D + context.Table.n8B2E + context.Table.n8B2F; row++)
+                            {
+                                int dy;
+                                TableContent.Cell tableElement = context.Table.n8B31(row, col, out dy);
+                                // A cell covering several grid slots is counted once, at its own
+                                // top-left slot. Without this check a spanned cell would add its
+                                // width once per covered slot.
+                                if (tableElement != null && tableElement.n4C81 + dy == row && tableElement.Column == col)
+                                {
+                                    // Cells spanning several columns are skipped here because one
+                                    // column cannot be sized from them alone.
+                                    if (tableElement.n6110 > 1)
+                                        continue;
+                                    if (tableElement.n8B33 <= headWidths[col])
+                                        continue;
+
+                                    headWidths[col] = tableElement.n8B33;
+                                }
+                            }
+                        }
+
+                        for (int col = 0; col < context.Table.Columns; col++)
+                        {
+                            for (int row = 0; row < context.Table.n8B2D + context.Table.n8B2E + context.Table.n8B2F; row++)
+                            {
+                                int dy;
+                                TableContent.Cell tableElement = context.Table.n8B31(row, col, out dy);
+                                if (tableElement != null && tableElement.n4C81 + dy == row && tableElement.Column == col)
+                                {
+                                    // Spanned cells are handled in this second pass, after every
+                                    // single-column width is known. Otherwise their excess would
+                                    // be spread over columns that a later single cell might widen
+                                    // anyway.
+                                    if (tableElement.n6110 == 1)
+                                        continue;
+
+                                    double spanWidth = 0;
+                                    for (int i = 0; i < tableElement.n6110; i++)
+                                    {
+                                        spanWidth += headWidths[col + i];
+                                    }
+
+                                    if (tableElement.n8B33 <= spanWidth)
+                                        continue;
+
+                                    for (int i = 0; i < tableElement.n6110; i++)
+                                    {
+                                        // Only the shortfall is spread, in equal shares, so
+                                        // columns already wide enough for single-column cells keep
+                                        // their width. Example: a cell spanning 2 columns of 30
+                                        // and 50 that needs 100 adds 10 to each, giving 40 and 60.
+                                        headWidths[col + i] += (tableElement.n8B33 - spanWidth) / tableElement.n6110;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        for (int col = 0; col < context.Table.Columns; col++)
+                        {
+                            for (int row = 0; row < context.Table.n8B2D + context.Table.n8B2E + context.Table.n8B2F; row++)
+                            {
+                                int dy;
+                                TableContent.Cell tableElement = context.Table.n8B31(row, col, out dy);
+                                if (tableElement != null && tableElement.n4C81 + dy == row && tableElement.Column == col)
+                                {
+                                    if (tableElement.n6110 > 1)
+                                        continue;
+                                    if (tableElement.n8B32 <= headWidths[col])
+                                        continue;
+
+                                    headWidths[col] = tableElement.n8B32;
+                                }
+                            }
+                        }
+
+                        for (int col = 0; col < context.Table.Columns; col++)
+                        {
+                            for (int row = 0; row < context.Table.n8B2D + context.Table.n8B2E + context.Table.n8B2F; row++)
+                            {
+                                int dy;
+                                TableContent.Cell tableElement = context.Table.n8B31(row, col, out dy);
+                                if (tableElement != null && tableElement.n4C81 + dy == row && tableElement.Column == col)
+                                {
+                                    if (tableElement.n6110 == 1)
+                                        continue;
+
+                                    double spanWidth = 0;
+                                    for (int i = 0; i < tableElement.n6110; i++)
+                                    {
+                                        spanWidth += headWidths[col + i];
+                                    }
+
+                                    if (tableElement.n8B32 <= spanWidth)
+                                        continue;
+
+                                    for (int i = 0; i < tableElement.n6110; i++)
+                                    {
+                                        headWidths[col + i] += (tableElement.n8B32 - spanWidth) / tableElement.n6110;
+                                    }
+                                }
+                            }
+                        }
+                    }
+
+                    double tableWidth = 0;
+                    for (int i = 0; i < headWidths.Length; i++)
+                    {
+                        tableWidth += headWidths[i];
+                    }
+
+                    // Widens the current run only when the columns need more room than it offers.
+                    // A run that is already wider is never narrowed.
+                    if (processContext.currentRun.n2466(Span.End) < tableWidth)
+                    {
+                        ((ExpandableRange) processContext.currentRun).Expand(tableWidth - processContext.currentRun.n2466(Span.End), Span.End);
+                    }
+
+                }
+                else
+                {
+                    ValueMap<Interval> originalProcessContents = AxisValues;
+                    // A NaN stored extent means nothing was recorded, so the run is left
+                    // unchanged.
+                    if (!Double.IsNaN(originalProcessContents[Parent.Span.End].n1D19) && originalProcessContents[Parent.Span.End].n1D19 > processContext.currentRun.n2466(Parent.Span.End))
+                    {
+                        ((ExpandableRange) processContext.currentRun).Expand(originalProcessContents[Parent.Span.End].n1D19 - processContext.currentRun.n2466(Parent.Span.End),
+                            Parent.Span.End);
+                    }
+                }
+
+                // Restores the caller's position and drops the per-pass samples and axis values.
+                // The next pass then starts from a clean state and does not reuse stale widths.
+                context.Apply(originalContext);
+                context.Table.n9009.Samples = null;
+                AxisValues = null;
+
+                return LayoutResult.Done;
+            }
+
+            // Head rows are formatted once per table. A later call reuses the stored extent,
+            // because FormatPart throws if StartAnchor is already set.
+            if (context.Table.n8B2D > 0 && context.Table.n9009.StartAnchor == null)
+                context.Table.n9009.Extent = FormatPart(ContentLayout.n8BB3, context, processContext);
+
+            if (context.Table.n8B2D > 0)
+            {
+                // Reserves the head's height at the start edge of the stage and of both its
+                // start-side slots, so body rows are placed below it on each page.
+                processContext.Kind.TopStage.n2494.n2487(context.Table.n9009.Extent, false);
+                processContext.Kind.TopStage.Get(Span.n2476, true).n2483(context.Table.n9009.Extent, false);
+                processContext.Kind.TopStage.Get(Span.n2476, false).n2483(context.Table.n9009.Extent, false);
+            }
+
+            // Foot rows are formatted once, like the head, and their height is then reserved at
+            // the end edge.
+            if (context.Table.n8B2F > 0 && context.Table.n9009.EndAnchor == null)
+                context.Table.n9009.Pivot = FormatPart(ContentLayout.n8BB5, context, processContext);
+
+            if (context.Table.n8B2F > 0)
+            {
+                processContext.Kind.TopStage.Get(Span.n249C, true).n2487(context.Table.n9009.Pivot, false);
+                processContext.Kind.TopStage.Get(Span.n249C, false).n2487(context.Table.n9009.Pivot, false);
+            }
+
+            double tableBegin = 0d, tableEnd = 0d;
+
+            if (context.Table.n60DE == 0)
+            {
+                if (context.Table.n60E0[0].n90BD)
+                {
+                    // Half of the outer border lies inside the table bounds, so that half is added
+                    // on both sides.
+                    double borderHalf = context.Table.n60E0[0].n90BF / 2d;
+                    tableBegin = context.Table.n9009.Stops[0].First + borderHalf;
+                    tableEnd = context.Table.n9009.Stops[context.Table.n9009.SelectedIndex - 1].Second + borderHalf;
+                }
+                else
+                {
+                    tableBegin = context.Table.n9009.Stops[0].First / 2d;
+                    tableEnd = context.Table.n9009.Stops[context.Table.n9009.SelectedIndex - 1].Second / 2d;
+                }
+            }
+            else
+            {
+                // Only the end edge is computed in this mode, so tableBegin stays 0.
+                tableEnd = context.Table.n9009.Stops[context.Table.n9009.SelectedIndex - 1].Second;
+                if (context.Table.n60E0[context.Table.n60E0.Length - 1].n90BD)
+                {
+                    tableEnd += context.Table.n60E0[0].n90BF / 2d;
+                }
+            }
+
+            processContext.Kind.TopStage.Get(Span.n2476, true).n2483(tableBegin, false);
+            processContext.Kind.TopStage.Get(Span.n2476, false).n2483(tableBegin, false);
+            processContext.Kind.TopStage.n2494.n2487(tableBegin, false);
+
+            processContext.Kind.TopStage.Get(Span.n249C, true).n2487(tableEnd, false);
+            processContext.Kind.TopStage.Get(Span.n249C, false).n2487(tableEnd, false);
+
+            childGrid = new CellGrid(context);
+            // With no body rows, only the head and foot reservations above remain, and arranging
+            // stops here.
+            if (context.Table.n8B2E == 0)
+                return LayoutResult.Stopped | LayoutResult.Handled;
+
+            // If the body cannot start at the given position, the caller's position is restored
+            // before stopping, so a retry starts where it was.
+            if (!context.CanStartAt(originalContext))
+            {
+                context.Apply(originalContext);
+                return LayoutResult.Stopped | LayoutResult.Handled;
+            }
+
+            do
+            {
+                // An unbounded or unset end of the left run is replaced before arranging, so row
+                // groups are never laid out against an infinite size. An infinite stage width
+                // falls back to 1000000.
+                if (Double.IsNaN(processContext.leftRun[Span.n249C]) || Double.IsInfinity(processContext.leftRun[Span.n249C]))
+                {
+                    if (Double.IsInfinity(processContext.Kind.Width))
+                        processContext.currentRun[Span.n249C] = processContext.leftRun[Span.n249C] = 1000000;
+                    else
+                        processContext.currentRun[Span.n249C] = processContext.leftRun[Span.n249C] = processContext.Kind.Width;
+                }
+
+                LayoutResult r = ArrangeSpannedCells(processContext, context, originalContext);
+                // A propagated result stops the whole table at once, leaving the remaining row
+                // groups for a later call.
+                if ((r & LayoutResult.Propagate) != 0)
+                {
+                    return LayoutResult.Stopped | LayoutResult.Handled;
+                }
+            } while (context.NextRowGroup2(originalContext));
+
+            return LayoutResult.Done | LayoutResult.Handled;
+        }
+
+        /// <summary>
+        /// Formats the head or the foot rows. Each cell is laid out in its own cloned state, its
+        /// row heights are stored in a new CellGrid, and the total part height is returned,
+        /// including half the outer border. Each part may be formatted only once per table.
+        /// </summary>
+        private double FormatPart(ContentLayout partType, TableContentPosition context, LayoutState processContext)
+        {
+            Dalronia.Collections.DynamicArray2D<GridCell<CellPlacement2>> partialElements;
+
+            int partStart;
+            CellGrid partSizes;
+            switch (partType)
+            {
+                case ContentLayout.n8BB3:
+                    if (context.Table.n9009.StartAnchor != null)
+                        throw new InvalidOperationException("Head have already formatted.");
+                    partStart = 0;
+                    context.Table.n9009.StartSegments = new Dalronia.Collections.DynamicArray2D<GridCell<CellPlacement2>>(context.Table.n8B2D, context.Table.Columns, false);
+                    partialElements = context.Table.n9009.StartSegments;
+                    context.Table.n9009.StartAnchor = new CellGrid(context.Table.n8B2D, context.Table.Columns);
+                    partSizes = context.Table.n9009.StartAnchor;
+                    break;
+                case ContentLayout.n8BB5:
+                        if (context.Table.n9009.EndAnchor != null)
+                            throw new InvalidOperationException("Foot have already formatted.");
+                        // Foot rows follow the head and body rows, so partStart offsets the
+                        // part-relative row into the table-wide border and stop arrays.
+                        partStart = context.Table.n8B2D + context.Table.n8B2E;
+                        context.Table.n9009.EndSegments = new Dalronia.Collections.DynamicArray2D<GridCell<CellPlacement2>>(context.Table.n8B2F, context.Table.Columns, false);
+                        partialElements = context.Table.n9009.EndSegments;
+                        context.Table.n9009.EndAnchor = new CellGrid(context.Table.n8B2F, context.Table.Columns);
+                        partSizes = context.Table.n9009.EndAnchor;
+                    break;
+                default:
+                    throw new ArgumentException("partType");
+            }
+
+            foreach (TableContentPosition.CellPlacement element in context.BuildPartPlacements(partType))
+            {
+                LayoutState processContext2 = processContext.Clone(false);
+
+                // Samples holds column edge positions. The cell's width is the sample after its
+                // last spanned column minus the sample at its first column. Example: samples 0,
+                // 40, 100 give 100 for a cell spanning both columns.
+                double tableXStart = context.Table.n9009.Samples[element.Cell.Column];
+                double tableXEnd = context.Table.n9009.Samples[element.Cell.Column + element.Cell.n6110] - tableXStart;
+
+                if (context.Table.n60E0[element.Cell.n4C81 + partStart].n90BD)
+                {
+                    double borderWidth = context.Table.n60E0[(element.Cell.n4C81 + partStart)].n90C9;
+                    // With separate borders, the gap is split: half goes before the cell. The
+                    // width loses a whole gap because half is taken on each side.
+                    tableXStart += borderWidth/2;
+                    tableXEnd -= borderWidth;
+
+                    // The first column also carries the outer half-gap and the table's left
+                    // border, so it shrinks by these on the left.
+                    if (element.Cell.Column == 0)
+                    {
+                        tableXStart += borderWidth/2;
+                        tableXEnd -= borderWidth/2;
+
+                        Border lBorders = context.Table.n6111[Edge.Left];
+                        if (lBorders != null)
+                        {
+                            tableXStart += lBorders.Length;
+                            tableXEnd -= lBorders.Length;
+                        }
+                    }
+
+                    if (context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column] != null)
+                    {
+                        Border lBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column].n2FEC[Edge.Left];
+                        tableXStart += lBorders.Length;
+                        tableXEnd -= lBorders.Length;
+                    }
+
+                    if (context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.n6110 - 1] != null)
+                    {
+                        Border lBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.n6110 - 1].n2FEC[Edge.Right];
+                        tableXEnd -= lBorders.Length;
+                    }
+                }
+                else
+                {
+                    // With shared borders, inner borders are halved between neighbours, and only
+                    // the first column takes its left border in full.
+                    Border leftBorders = context.Table.n9009.Forward[element.Cell.n4C81 + partStart, element.Cell.Column].First;
+                    if (leftBorders != null)
+                    {
+                        tableXStart += (element.Cell.Column == 0 ? leftBorders.Length : leftBorders.Length/2);
+                        tableXEnd -= (element.Cell.Column == 0 ? leftBorders.Length : leftBorders.Length/2);
+                    }
+
+                    Border rightBorders = context.Table.n9009.Forward[element.Cell.n4C81 + partStart, element.Cell.Column + element.Cell.n6110].First;
+                    if (rightBorders != null)
+                    {
+                        tableXEnd -= rightBorders.Length/2;
+                    }
+                }
+
+                processContext2.leftRun = processContext2.leftRun.Clone();
+                // The cell's run is moved to the cell start, and its length becomes the cell's
+                // inner width.
+                processContext2.leftRun[Span.Start] -= tableXStart;
+                processContext2.leftRun[Span.End] = tableXEnd - processContext2.leftRun[Span.Start];
+                processContext2.rightRun = processContext2.leftRun.Clone();
+                processContext2.currentRun = processContext2.leftRun.Clone();
+                // Cells are laid out on an unbounded stage, so their content height is measured
+                // freely and is not split across pages.
+                processContext2.Kind = new StageStack(Double.PositiveInfinity, false);
+
+                Position beginElementDecor = element.Position2;
+                Position endElementDecor = element.OverlapPosition;
+
+                double verticalBordersLeftLength;
+                double verticalBordersRightLength;
+                if (context.Table.n60DE == TableContent.LayoutMode.Fixed)
+                {
+                    double tableYStart = context.Table.n9009.Stops[element.Cell.n4C81 + partStart].First;
+                    if (context.Table.n60E0[element.Cell.n4C81 + partStart].n90BD)
+                        tableYStart += context.Table.n60E0[element.Cell.n4C81 + partStart].n90BF/2;
+
+                    double tableYEnd;
+                    if (context.Table.n60E0[element.Cell.n4C81 + element.Cell.n610F - 1 + partStart].n90BD)
+                        tableYEnd = context.Table.n60E0[element.Cell.n4C81 + partStart + element.Cell.n610F - 1].n90BF/2 +
+                                    context.Table.n9009.Stops[element.Cell.n4C81 + partStart].Second;
+                    else
+                        tableYEnd = 0;
+
+                    verticalBordersLeftLength = tableYStart;
+                    verticalBordersRightLength = tableYEnd;
+                }
+                else
+                {
+                    if (context.Table.n60E0[element.Cell.n4C81 + partStart].n90BD)
+                    {
+                        double borderElementWidth = context.Table.n60E0[(element.Cell.n4C81 + partStart)].n90BF;
+                        verticalBordersLeftLength = borderElementWidth/2;
+
+                        TableContent.CellBorder topBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column];
+                        if (topBorders != null)
+                        {
+                            verticalBordersLeftLength += topBorders.n2FEC[Edge.Top].Length;
+                        }
+
+                        verticalBordersRightLength = borderElementWidth/2;
+
+                        TableContent.CellBorder bottomBorders = context.Table.n60E5[element.Cell.n4C81 + partStart, element.Cell.Column];
+                        if (bottomBorders != null)
+                        {
+                            verticalBordersRightLength += bottomBorders.n2FEC[Edge.Bottom].Length;
+                        }
+                    }
+                    else
+                    {
+                        if (context.Table.n9009.Backward[element.Cell.n4C81 + partStart, element.Cell.Column] != null)
+                        {
+                            Border topBorders = context.Table.n9009.Backward[element.Cell.n4C81 + partStart, element.Cell.Column].First;
+                            verticalBordersLeftLength = topBorders.Length/2;
+                        }
+                        else
+                        {
+                            verticalBordersLeftLength = 0;
+                        }
+
+                        if (context.Table.n9009.Backward[element.Cell.n4C81 + partStart + 1, element.Cell.Column] != null)
+                        {
+                            Border bottomBorders = context.Table.n9009.Backward[element.Cell.n4C81 + partStart + 1, element.Cell.Column].First;
+                            verticalBordersRightLength = bottomBorders.Length/2;
+                        }
+                        else
+                        {
+                            verticalBordersRightLength = 0;
+                        }
+                    }
+                }
+                
+                // The vertical border allowance is removed only while the cell is resolved and put
+                // back right after, so arranging sees the full run again.
+                processContext2.currentRun[Span.n249C] -= verticalBordersRightLength;
+                processContext2.currentRun[Span.n2476] -= verticalBordersLeftLength;
+
+                CellLayout element2 = beginElementDecor.Resolve(this, processContext2);
+                element2.n5FA6<StageStack>(CellProperty.Constraint, processContext2.Kind);
+                
+                processContext2.currentRun[Span.n249C] += verticalBordersRightLength;
+                processContext2.currentRun[Span.n2476] += verticalBordersLeftLength;
+
+                element2.ArrangeBlock(processContext2, beginElementDecor, endElementDecor);
+                // Trim(0) closes the unbounded stage so its length can be read below as the
+                // content height.
+                processContext2.Kind.Trim(0);
+
+                // A cell in the same direction as its parent with no set end extent takes the
+                // measured stage length, minus its start extent.
+                if (ReferenceEquals(element2.Span, element2.Parent.Span) &&
+                    Double.IsNaN(element2.Extents[element2.Span.n249C]))
+                {
+                    element2.Extents[element2.Span.n249C] = processContext2.Kind.RootStage.n03C4[false, false].GetLength() -
+                                                            element2.Extents[element2.Span.n2476];
+                }
+
+                double partHeight;
+                // partHeight is -1 when no child edge is available or the cell's n610B is not 0.
+                if (element.Cell.n610B == 0)
+                {
+                    partHeight = element2.GetChildEdge(Span.n2476);
+                    if (Double.IsNaN(partHeight))
+                        partHeight = -1;
+                }
+                else
+                {
+                    partHeight = -1;
+                }
+
+                partialElements[element.Cell.n4C81, element.Cell.Column] = new GridCell<CellPlacement2>(
+                    element.Cell.n4C81, element.Cell.Column, element.Cell.n610F, element.Cell.n6110, new CellPlacement2(processContext2, element2));
+                // A cell spanning several rows is stored again at its last row, because heights
+                // are settled on the row where the span ends.
+                if (element.Cell.n610F > 1)
+                {
+                    partialElements[(element.Cell.n4C81 + element.Cell.n610F - 1), element.Cell.Column] =
+                        partialElements[element.Cell.n4C81, element.Cell.Column];
+                }
+
+                partSizes[element.Cell.n4C81, element.Cell.Column] = new GridCell<CellLayout>(
+                    element.Cell.n4C81, element.Cell.Column, element.Cell.n610F, element.Cell.n6110, element2, partHeight);
+            }
+
+            // The start value is half the separating border at the part's outer row, plus half the
+            // table's top border when one is set.
+            double tableHeight = 0;
+            switch (partType)
+            {
+            case ContentLayout.n8BB3:
+                if (context.Table.n60E0[0].n90BD)
+                {                    
+                    tableHeight += context.Table.n60E0[0].n90BF/2;
+                    if (context.Table.n6111[Edge.Top] != null)
+                    {
+                        tableHeight += (context.Table.n6111[Edge.Top].Length/2);
+                    }
+                }
+                break;
+            case ContentLayout.n8BB5:
+                if (context.Table.n60E0[context.Table.n9009.SelectedIndex - 1].n90BD)
+                {
+                    tableHeight += context.Table.n60E0[context.Table.n9009.SelectedIndex - 1].n90BF/2;
+                    if (context.Table.n6111[Edge.Top] != null)
+                    {
+                        tableHeight += context.Table.n6111[Edge.Top].Length/2;
+                    }
+                }
+                break;
+            }
+
+            for (int row = 0; row < partialElements.RowCount; row++)
+            {
+                double partRowHeight = 0;
+                for (int col = 0; col < partialElements.Columns; col++)
+                {
+                    GridCell<CellPlacement2> current = partialElements[row, col];
+                    // Each cell is measured only on its last spanned row. By then the heights of
+                    // the rows above it are already stored.
+                    if (current == null || current.Row + current.RowSpan - 1 != row)
+                        continue;
+
+                    // The Weight of the size entry is added to the content height as the cell's
+                    // border height.
+                    double borderHeight = partSizes[current.Row, current.Column].Weight;
+
+                    double currentHeight;
+
+                    if (current.RowSpan == 1)
+                    {
+                        // The content height is corrected by the difference between the base and
+                        // empty start extents of the cell layout.
+                        currentHeight = current.Item.Height +
+                            borderHeight +
+                            partSizes[current.Row, col].Item.Extents.BaseValues.n2466(Span.n2476) -
+                            partSizes[current.Row, col].Item.Extents.EmptyValues.n2466(Span.n2476);
+                    }
+                    else
+                    {
+                        currentHeight = current.Item.Height +
+                            borderHeight +
+                            partSizes[current.Row, col].Item.Extents.BaseValues.n2466(Span.n2476) -
+                            partSizes[current.Row, col].Item.Extents.EmptyValues.n2466(Span.n2476);
+                        // A spanned cell needs only what the rows above it did not already give.
+                        // Example: a 3-row cell 90 high over rows of 20 and 30 leaves 40 for its
+                        // last row.
+                        for (int i = 0; i < (current.RowSpan - 1); i++)
+                        {
+                            currentHeight -= partSizes.GetHeight(current.Row + i);
+                        }
+                        partRowHeight = Math.Max(partRowHeight, currentHeight);
+                    }
+
+                    partRowHeight = Math.Max(currentHeight, partRowHeight);
+                }
+
+                // Heights are appended in row order, so GetHeight(row) above is valid only for
+                // rows already finished.
+                partSizes.AddHeight(partRowHeight);
+            }
+
+            // The part height is the start value plus every stored row height.
+            for (int row = 0; row < partSizes.HeightCount; row++)
+            {
+                tableHeight += partSizes.GetHeight(row);
+            }
+
+            return tableHeight;
+        }
+
+        #endregion
+
+        protected virtual void SetBounds(double bLeft, double rRight, double tTop, double bBottom)
+        {
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using Dalronia.n35D0;
+
+
+namespace Dalronia.Formatting.Layout
+{
+	/// <summary>
+	/// Describes how one kind of element is laid out: whether it takes children, whether it is
+	/// positioned, and its content kind.
+	/// </summary>
+	internal class ElementDescriptor
+	{
+		protected internal ElementDescriptor(bool getPossiblySplitted, bool composeContainers, ContentKind type)
+		{
+			AcceptsChildren = getPossiblySplitted;
+			Positioned = composeContainers;
+			Kind = type;
+		}
+
+		[Buffer]
+		protected internal virtual BoxModel BuildFormatting([Buffer] LayoutBox box, [Buffer] ContextState context)
+		{
+			// The base type cannot build formatting; each subtype must override this.
+			throw new InvalidOperationException();
+		}
+
+		[Buffer]
+		protected internal virtual ChildCollection2 CreateContentHandler([Buffer] LayoutBox box)
+		{
+			switch (Kind)
+			{
+				case ContentKind.Text:
+				case ContentKind.Image:
+					return ChildCollection2.Empty;
+
+				case ContentKind.Inline:
+				case ContentKind.Block2:
+				case ContentKind.Container:
+				case ContentKind.Group:
+				case ContentKind.Frame:
+				case ContentKind.Ancestor:
+				case ContentKind.Cell:
+				case ContentKind.Tab:
+				case ContentKind.Section:
+					return new ChildCollection();
+
+				case ContentKind.Page:
+					return new PageLayout2();
+
+				// Placeholders get no child collection at all, which is different from the shared
+				// Empty one.
+				case ContentKind.Placeholder:
+					return null;
+
+				default:
+					throw new InvalidOperationException("Invalid type.");
+			}
+		}
+
+		public bool IsContainer
+		{
+			get
+			{
+				return AcceptsChildren;
+			}
+		}
+
+		public bool IsPositioned
+		{
+			get
+			{
+				return Positioned;
+			}
+		}
+
+		public ContentKind Type
+		{
+			get
+			{
+				return Kind;
+			}
+		}
+
+		protected internal bool AcceptsChildren;
+		protected internal bool Positioned;
+		protected internal bool IsDeferred;
+		protected internal bool IsTerminal;
+		protected internal ContentKind Kind;
+	}
+}

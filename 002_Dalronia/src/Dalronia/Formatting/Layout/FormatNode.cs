@@ -1,0 +1,416 @@
+namespace Dalronia.Formatting.Layout
+{
+    using Dalronia.Arabic;
+    using Dalronia.n35D0;
+    using System;
+    using System.Collections.Generic;
+    /// <summary>
+    /// One node of the layout tree that collects spacing metrics for an area along its flow side
+    /// and the cross side.
+    /// </summary>
+    internal class FormatNode
+    {
+        internal AreaBase Area;
+        internal FormatNode Parent;
+        [Include]
+        internal List<FormatNode> Children;
+        internal LengthSpec? spec;
+        internal readonly int Depth;
+        internal readonly Side FlowSide;
+        internal bool Closed;
+        internal MetricNode Content;
+        internal MetricNode Total;
+        internal MetricNode crossOuter;
+        internal MetricNode crossInner;
+        internal MetricNode flowOuter;
+        internal MetricNode flowInner;
+        internal MetricNode Preceding;
+
+        public FormatNode(AreaBase area, FormatNode parent, Side flowSide)
+        {
+            this.Area = area;
+            this.Parent = parent;
+            this.FlowSide = flowSide;
+            // The root has depth 0 and each child is one deeper.
+            this.Depth = (parent == null) ? 0 : (parent.Depth + 1);
+            this.Content = new MetricNode();
+            this.Total = new MetricNode();
+            this.Total.n35F2(this.Get(Measure.n37AB(flowSide), false), true);
+            if (parent == null)
+            {
+                this.Preceding = new MetricNode();
+            }
+            else
+            {
+                // A child's preceding metrics start from the parent's total plus the content
+                // placed so far, so they must be set up before the parent adds more content.
+                this.Preceding = new MetricNode(parent.Total, false);
+                this.Preceding.n35F2(parent.Content, false);
+            }
+        }
+
+        /// <summary>
+        /// Scales each node's metrics. atStart/atEnd tell whether the node touches the start or end
+        /// edge; the incoming values are kept for this node's own metrics.
+        /// </summary>
+        public void SetScale(double scale, bool atStart, bool atEnd)
+        {
+            bool flag = atStart;
+            bool flag2 = atEnd;
+            if (this.Children != null)
+            {
+                for (int i = 0; i < this.Children.Count; i++)
+                {
+                    // Every child except the last is told it does not end at the edge.
+                    if ((i != (this.Children.Count - 1)) && !atEnd)
+                    {
+                        atEnd = true;
+                    }
+                    this.Children[i].SetScale(scale, atStart, atEnd);
+                    if (i == 1)
+                    {
+                        atStart = flag;
+                    }
+                    this.Children[i].Preceding.n35F7(scale, atStart, atEnd);
+                    // After the first child, following children are not at the start.
+                    atStart = true;
+                }
+            }
+            this.Total.n35F7(scale, flag, flag2);
+            this.Content.n35F7(scale, flag, flag2);
+            this.Get(this.FlowSide, true).n35F7(scale, flag, flag2);
+            this.Get(this.FlowSide, false).n35F7(scale, flag, flag2);
+            this.Get(Measure.n37AB(this.FlowSide), true).n35F7(scale, flag, flag2);
+            this.Get(Measure.n37AB(this.FlowSide), false).n35F7(scale, flag, flag2);
+            this.Area.SetScaleHint(scale);
+        }
+
+        internal void Add(FormatNode child)
+        {
+            if (this.Children == null)
+            {
+                this.Children = new List<FormatNode>();
+            }
+            this.Children.Add(child);
+        }
+
+        internal MetricNode GetWritable(Side side, bool inner)
+        {
+            if (side == this.FlowSide)
+            {
+                if (inner)
+                {
+                    return this.GetWritable(side, inner, ref this.flowInner);
+                }
+                return this.GetWritable(side, inner, ref this.flowOuter);
+            }
+            if (!Measure.n1CBD(side, this.FlowSide))
+            {
+                throw new ArgumentException("Invalid side", "side");
+            }
+            if (inner)
+            {
+                return this.GetWritable(side, inner, ref this.crossInner);
+            }
+            return this.GetWritable(side, inner, ref this.crossOuter);
+        }
+
+        /// <summary>
+        /// Creates the metric on first use and replaces the shared Empty instance with a private
+        /// copy, so writes never change the shared one.
+        /// </summary>
+        internal MetricNode GetWritable(Side side, bool inner, ref MetricNode value)
+        {
+            if (value == null)
+            {
+                value = (this.Area == null) ? new MetricNode() : this.Area.GetExtent(side, inner);
+            }
+            if (object.ReferenceEquals(value, MetricNode.Empty))
+            {
+                value = new MetricNode();
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// Closes the node and folds its total into the parent's content, with cross-flow children
+        /// added across rather than along.
+        /// </summary>
+        internal void Complete()
+        {
+            this.Closed = true;
+            this.Total.n35F2(this.Content, false);
+            this.Total.n35F2(this.Get(this.FlowSide, false), false);
+            if (this.Parent != null)
+            {
+                this.Parent.Content.n35F2(this.Total, this.FlowSide != this.Parent.FlowSide);
+            }
+        }
+
+        /// <summary>
+        /// Resolves collapsing spacing between this node, the content before it and its own edges,
+        /// then places the box and recurses into the children.
+        /// </summary>
+        public void Place(Side rootSide, ValueSidePair<bool> edges, MetricNode before, double scale)
+        {
+            if (this.Parent != null)
+            {
+                MetricNode n = this.Get(Measure.n37AB(this.Parent.FlowSide), false);
+                MetricNode n2 = this.Get(this.Parent.FlowSide, false);
+                MetricNode.Data data = before[edges[Measure.n37AB(this.Parent.FlowSide)], ((edges[this.Parent.FlowSide] && n.n35FF) && this.Content.n35FF) && n2.n35FF];
+                MetricNode.Data data2 = this.Get(Measure.n37AB(this.Parent.FlowSide), false)[edges[this.Parent.FlowSide] && (this.Content.n35FF && n2.n35FF), edges[Measure.n37AB(this.Parent.FlowSide)] && before.n35FF];
+                MetricNode.Data data3 = this.Content[edges[Measure.n37AB(this.Parent.FlowSide)] && (before.n35FF && n.n35FF), edges[this.Parent.FlowSide] && n2.n35FF];
+                MetricNode.Data data4 = this.Get(this.Parent.FlowSide, false)[(edges[Measure.n37AB(this.Parent.FlowSide)] && before.n35FF) && (n.n35FF && this.Content.n35FF), edges[this.Parent.FlowSide]];
+                // Recorded before the merges below, so an edge that only becomes fixed during them
+                // can be detected.
+                bool flag = ((this.FlowSide == this.Parent.FlowSide) ? data3.n13CC : data3.n116E) != Sentinels.n1D06;
+                if (data.n35F1 != null)
+                {
+                    data.n116E = data.n35F1;
+                    data.n13CC = null;
+                }
+                if (data2.n35F1 != null)
+                {
+                    data2.n13CC = data2.n35F1;
+                    data2.n116E = null;
+                    Sentinels.Data.n3C32(ref data.n116E, ref data2.n13CC);
+                }
+                if (data4.n35F1 != null)
+                {
+                    data4.n13CC = data4.n35F1;
+                    data4.n116E = null;
+                }
+                if (this.FlowSide == this.Parent.FlowSide)
+                {
+                    if ((data2.n13CC == Sentinels.n1D06) && (data2.n116E == null))
+                    {
+                        Sentinels.Data.n3C32(ref data3.n13CC, ref data.n116E);
+                    }
+                    else
+                    {
+                        Sentinels.Data.n3C32(ref data3.n13CC, ref data2.n13CC);
+                    }
+                    Sentinels.Data.n3C32(ref data3.n116E, ref data4.n13CC);
+                }
+                else
+                {
+                    if ((data2.n13CC == Sentinels.n1D06) && (data2.n116E == null))
+                    {
+                        Sentinels.Data.n3C32(ref data3.n116E, ref data.n116E);
+                    }
+                    else
+                    {
+                        Sentinels.Data.n3C32(ref data3.n116E, ref data2.n13CC);
+                    }
+                    Sentinels.Data.n3C32(ref data3.n13CC, ref data4.n13CC);
+                }
+                LayoutBox box = this.Area as LayoutBox;
+                data.n35F2(data2, true);
+                if (box != null)
+                {
+                    if (box.Style.n011B == LayoutBox.n011B.Single)
+                    {
+                        data.n35F2(data3.n13CC);
+                        data3.n13CC = Sentinels.n1D06;
+                        data3.n116E = Sentinels.n1D06;
+                    }
+                    box.Place(data.GetLength(scale), 0.0, data3.GetLength(scale), this.Parent.FlowSide, scale);
+                }
+                edges[Measure.n37AB(this.Parent.FlowSide)] &= before.n35FF;
+                if ((this.Parent != null) && (box != null))
+                {
+                    box.Flags[this.FlowSide] = edges[this.FlowSide] & box.Offsets.n77E3[this.FlowSide].n0B46.n3604;
+                    box.Flags[Measure.n37AB(this.FlowSide)] = edges[Measure.n37AB(this.FlowSide)] & box.Offsets.n77E3[Measure.n37AB(this.FlowSide)].n0B46.n3604;
+                    box.ResolveSpans();
+                }
+                edges[Measure.n37AB(this.Parent.FlowSide)] &= n.n35FF;
+                edges[this.Parent.FlowSide] &= n2.n35FF;
+                // Children start with fresh preceding metrics; if this node's edge was closed by
+                // the merges, a large fixed value is added to block further collapsing.
+                before = new MetricNode();
+                if (flag && (((this.FlowSide == this.Parent.FlowSide) ? data3.n13CC : data3.n116E) == Sentinels.n1D06))
+                {
+                    before.n35F2(Sentinels.Create(0.0, 0x7fffffff, false), false);
+                }
+            }
+            else
+            {
+                before = new MetricNode();
+            }
+            if (((this.Children != null) && (this.Children.Count > 0)) && (this.Area is LayoutBox))
+            {
+                int index = -1;
+                // The last child with a non-collapsible total, or else the last child, is marked
+                // as touching the end edge.
+                if (edges[this.FlowSide] && this.Get(this.FlowSide, false).n35FF)
+                {
+                    index = this.Children.Count - 1;
+                    for (int i = this.Children.Count - 1; i >= 0; i--)
+                    {
+                        if (!this.Children[i].Total.n35FF)
+                        {
+                            index = i;
+                            break;
+                        }
+                    }
+                }
+                ValueSidePair<bool> childEdges = new ValueSidePair<bool>(false, edges[Measure.n37AB(this.FlowSide)], this.FlowSide);
+                for (int j = 0; j < this.Children.Count; j++)
+                {
+                    if (j == index)
+                    {
+                        childEdges[this.FlowSide] = true;
+                    }
+                    FormatNode child = this.Children[j];
+                    child.Place(rootSide, childEdges, before, scale);
+                    // Each child's total is added to the running preceding metrics before the next
+                    // sibling is placed.
+                    before.n35F2(child.Total, child.FlowSide != this.FlowSide);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds content, totals and each child's preceding metrics from the current children,
+        /// in order.
+        /// </summary>
+        public void Recalculate()
+        {
+            if (this.Children != null)
+            {
+                this.Content = new MetricNode();
+                for (int i = 0; i < this.Children.Count; i++)
+                {
+                    this.Children[i].Preceding = new MetricNode(this.Content, false);
+                    this.Content.n35F2(this.Children[i].Total, false);
+                }
+                this.Total = new MetricNode();
+                // The root uses its own flow side because it has no parent.
+                Side n = (this.Parent ?? this).FlowSide;
+                this.Total.n35F2(this.Get(Measure.n37AB(n), false), true);
+                this.Total.n35F2(this.Content, this.FlowSide != n);
+                this.Total.n35F2(this.Get(n, false), false);
+            }
+        }
+
+        internal MetricNode Get(Side side, bool inner)
+        {
+            if (side == this.FlowSide)
+            {
+                if (inner)
+                {
+                    return this.Get(side, inner, ref this.flowInner);
+                }
+                return this.Get(side, inner, ref this.flowOuter);
+            }
+            if (!Measure.n1CBD(side, this.FlowSide))
+            {
+                throw new ArgumentException("Invalid side", "side");
+            }
+            if (inner)
+            {
+                return this.Get(side, inner, ref this.crossInner);
+            }
+            return this.Get(side, inner, ref this.crossOuter);
+        }
+
+        /// <summary>
+        /// Unlike GetWritable, this can return the shared Empty instance, so the result must not be
+        /// modified.
+        /// </summary>
+        internal MetricNode Get(Side side, bool inner, ref MetricNode value)
+        {
+            if (value == null)
+            {
+                value = (this.Area == null) ? new MetricNode() : this.Area.GetExtent(side, inner);
+            }
+            return value;
+        }
+
+        internal FormatNode LastChild
+        {
+            get
+            {
+                if ((this.Children == null) || (this.Children.Count == 0))
+                {
+                    return null;
+                }
+                return this.Children[this.Children.Count - 1];
+            }
+        }
+
+        /// <summary>
+        /// Prefers the last child that has an area; if none has one, returns the last child.
+        /// </summary>
+        internal FormatNode LastAreaChild
+        {
+            get
+            {
+                if ((this.Children != null) && (this.Children.Count != 0))
+                {
+                    for (int i = this.Children.Count - 1; i >= 0; i--)
+                    {
+                        if (this.Children[i].Area != null)
+                        {
+                            return this.Children[i];
+                        }
+                    }
+                    return this.Children[this.Children.Count - 1];
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Worked out lazily from the parent's spec, or Auto at the root, then cached; this assumes
+        /// Area is not null.
+        /// </summary>
+        public LengthSpec Spec
+        {
+            get
+            {
+                if (!this.spec.HasValue)
+                {
+                    LengthSpec value = (this.Parent == null) ? LengthSpec.Auto : this.Parent.Spec;
+                    this.Area.Prepare(ref value);
+                    this.spec = new LengthSpec?(value);
+                }
+                return this.spec.Value;
+            }
+        }
+
+        internal FormatNode Find(AreaBase area)
+        {
+            if (this.Area == area)
+            {
+                return this;
+            }
+            if (this.Children != null)
+            {
+                foreach (FormatNode n in this.Children)
+                {
+                    FormatNode n2 = n.Find(area);
+                    if (n2 != null)
+                    {
+                        return n2;
+                    }
+                }
+            }
+            return null;
+        }
+
+        public override string ToString()
+        {
+            return string.Format("SplitStage: '{0}'; depth: {1}", this.Area, this.Depth);
+        }
+
+        public interface AreaBase
+        {
+            void SetScaleHint(double scale);
+            void ApplyFixedSize(ref LengthSpec spec);
+            void Finish(ref LengthSpec spec);
+            void Prepare(ref LengthSpec spec);
+            MetricNode GetExtent(Side side, bool inner);
+        }
+    }
+}

@@ -1,0 +1,337 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Dalronia.Drawing.Colors;
+using Dalronia.Formatting;
+using Dalronia.Formatting.Contents;
+using Dalronia.Formatting.Contents.Positions;
+using Dalronia.Text;
+using Dalronia.n35D0;
+
+namespace Dalronia.Formatting.Layout
+{
+	internal partial class LayoutBox: FormatNode.AreaBase
+	{
+		public enum Alignment2: int 
+		{
+			Start,
+			Center,
+			End,
+			Fill,
+		}
+
+		public enum ContentKind: int
+		{
+			None=0,
+			Content=1,
+			Nested=2,
+		}
+		
+		protected internal class BorderContext
+		{
+			public BorderContext([Buffer] LayoutBox box, [Buffer] ArrangeContext context, [Buffer] TextContentPosition anchor, [Include] TextContentPosition limit) {
+				this.Style = context;
+				this.Anchor = anchor.cursor;
+				// With no limit, the range ends at the anchor's own end.
+				this.Limit = limit == null ? anchor.end : limit.cursor;
+				this.Origin = anchor.cursor.Clone();
+				var cn = box.TrailingBorder;
+				// The trailing spacing node is created lazily and shared through the box, so later
+				// contexts reuse it.
+				if (cn == null) box.TrailingBorder = cn = box.CreateSpacing();
+				Parent = cn;
+                Marker = Layout.Direction.Create(0, box.Edges.n3544);
+				Scale = box.GetData<double>(DataKeys.n9CBE, 1);
+			}
+
+			[Buffer]
+			public Sentinels Parent;
+
+			public Sentinels Target;
+			[Include]
+			public Sentinels Source;
+			public TextLine.TextRun Direction;
+			[Buffer]
+			public TextEnumerator Anchor;
+		
+			[Buffer]
+			public TextCursor Origin;
+			[Buffer]
+			public TextCursor Limit;
+			[Include]
+			public MetricNode Offset;
+			[Include]
+			public MetricNode Extent;
+			[Include]
+			public MetricNode Padding;
+			public bool HasTop;
+			public bool HasRight;
+			public bool HasBottom;
+			public bool HasLeft;
+			[Buffer]
+			public ArrangeContext Style;
+			public TextCursor Label;
+			public bool IsVisible2;
+			public Layout.Direction Marker;
+			public bool Enabled = true;
+			[Include]
+			public TextCursor Caption;
+			[Include]
+			public MetricNode Span;
+			[Buffer]
+			public FormatNode Container;
+			public double Scale = 1;
+		}
+		
+		public delegate CellOffset BlockBuilder(LayoutBox box, CellOffset position, Direction offset);
+		
+		protected internal class CellStyle: FormatNode.AreaBase,ICloneable
+		{
+			[Buffer]
+			public TextCursor Start3;
+			[Buffer]
+			public TextCursor End2;
+
+	
+			public MetricNode Extent;
+			
+			public object Clone() {
+				return new LayoutBox.CellStyle(Start3.Clone(),End2.Clone());
+			}
+
+			public CellStyle([Buffer] TextCursor start,[Buffer] TextCursor end) 
+			{
+				this.Start3 = start;
+				this.End2 = end;
+			}
+			
+			public override string ToString()
+			{
+				StringBuilder builder=new StringBuilder();
+				int pos=Start3.n3DD8;
+				// Walks from Start3 to End2 through n35A4. If End2 is not reachable from Start3,
+				// this loop never ends.
+				while(pos!=End2.n3DD8)
+				{
+					pos=Start3.n354D.n34A3.n35A4(pos);
+					builder.Append((char)Start3.n354D.n34A3[pos].n2108);
+				}
+				// Text longer than 20 characters is shortened to its first 8 and last 8 characters
+				// around "...".
+				if(builder.Length>20)
+					return string.Format("{0}...{1}",builder.ToString(0,8),builder.ToString(builder.Length-8,8));
+				else
+					return builder.ToString();
+			}
+			
+			public MetricNode Measure(Side side, bool isStart)
+			{
+				return MetricNode.Empty;
+            }
+
+			public void ResolveLeft(ref LengthSpec lengthSpec)
+			{
+				
+			}
+			public void ApplyLeftFlags(ref LengthSpec lengthSpec)
+			{
+				if(Start3.n3DD8!=End2.n3DD8)
+				{
+					switch(End2.n34A2.n0AD5&TextOptions.n4E52)
+					{
+						case TextOptions.n4E4F:
+							lengthSpec.Flags=3;
+							break;
+						case TextOptions.n4E51:
+							// float.MaxValue lets the length take any available space.
+							lengthSpec.ComputedLength=float.MaxValue;
+							break;
+						default:
+							break;
+					}
+				}
+			}
+			public void ApplyRightFlags(ref LengthSpec lengthSpec)
+			{
+				// A position of -2 is never used to index the character list.
+				if(Start3.n3DD8!=End2.n3DD8 && Start3.n3DD8!=-2)
+				{
+					switch(Start3.n354D.n34A3[Start3.n3DD8].n0AD5&TextOptions.n4E52)
+					{
+						case TextOptions.n4E4F:
+							lengthSpec.Flags=3;
+							break;
+						case TextOptions.n4E51:
+							lengthSpec.ComputedLength=float.MaxValue;
+							break;
+						default:
+							break;
+					}
+				}
+			}
+
+			public void SetWidth(double scale) {}
+		}
+
+		/// <summary>
+		/// Orders cells so that cells whose n778E is 1 come first (when n778E values are
+		/// non-negative), then by n61E8, then by Column+n778E. Example: x.n778E=1 and y.n778E=3
+		/// returns -2, so x sorts first.
+		/// </summary>
+		private class SpanOrderComparer: IComparer<TableContent.TableCell>
+		{
+			public int Compare(TableContent.TableCell x, TableContent.TableCell y)
+			{
+				// The XOR is true only when exactly one of the two has n778E equal to 1; in that
+				// case the plain difference decides the order.
+				if((x.n778E==1)^(y.n778E==1))
+					return x.n778E-y.n778E;
+				if(x.n61E8==y.n61E8)
+					return x.Column+x.n778E-y.Column-y.n778E;
+				else
+					return x.n61E8-y.n61E8;
+			}
+		}
+
+		/// <summary>
+		/// Orders cells by Column+n778E, the column just past the cell when n778E is its span, and
+		/// breaks ties by n61E8. Example: Column 2 with n778E 3 sorts at key 5.
+		/// </summary>
+		private class EndPositionComparer: IComparer<TableContent.TableCell>
+		{
+			public int Compare(TableContent.TableCell x, TableContent.TableCell y)
+			{
+				if(x.Column+x.n778E==y.Column+y.n778E)
+					return x.n61E8-y.n61E8;
+				else
+					return x.Column+x.n778E-y.Column-y.n778E;
+			}
+		}
+
+		private delegate BorderFactory<BorderLines.BorderSegment> CellBorderResolver(BorderLines.BorderSegment first,BorderLines.BorderSegment second,BorderCell firstCell,BorderCell secondCell,int index);
+		private delegate void CellRenderer(TableContent.TableCell cell,int column,TableLayoutState state,CellOffset offset);
+
+		private class BorderPainter
+		{
+			public BorderPainter(LayoutBox layout,BorderSettings style)
+			{
+				this.layout=layout;
+				this.style=style;
+			}
+			public void Paint(TextLine line)
+			{
+				baseline=layout.Parent.Align.n7F99;
+				Dalronia.Fonts.Font font=layout.Content2.n7F75(line);
+				double fontSize=layout.Content2.n40F5;
+				var block=layout.FindBlockParent();
+				target=block.GetData<BorderLines2>(DataKeys.n9B61,null);
+				// left is the distance along the start edge from this box to its block parent, so
+				// the x values passed to target are relative to the block.
+				left=block.Offsets[block.Edges.Start]+block.Origin[block.Edges.Start]-layout.Offsets.n8029[block.Edges.Start]-layout.Origin[block.Edges.Start];
+				// Each side's style, width, offset and colour are kept in fields because
+				// PaintSegment reads them later in the DistributeSpace callbacks. Paint must
+				// therefore set them before it calls DistributeSpace.
+				if(style.HasTop)
+				{
+					topStyle=style.TopStyle??BorderStyle.Solid;
+					topWidth=style.TopWidth;
+					if(!(topWidth>0))
+					{
+						// A width of zero, negative or NaN falls back to a width derived from the
+						// font size scaled by the ratio n20C0/n20C7. The same rule applies to the
+						// right and bottom rules.
+						topWidth=topStyle.InflateWidth(fontSize*font.n20C0/font.n20C7);
+					}
+					// Weight 700 is bold in the usual font-weight scale. Here the top rule is made
+					// thinner: a width of 3.5 becomes 2.
+					if(font.n20D0==700)
+					{
+						topWidth=topWidth/1.75;
+					}
+					topOffset=(fontSize*font.n20BF/font.n20C7);
+					topColor=style.TopColor??layout.Publisher.Dest.n4D69.n47BA;
+					if(style.TopFlexible)
+					{
+						// For a flexible top rule, one line spans the whole run here, and
+						// PaintSegment skips the top side.
+						target.AddLine(left,left+(layout.Offsets.n8029.n35D3(layout.Edges.Start)),baseline+topOffset,topStyle,topWidth,topColor,true,baseline);
+					}
+				}
+				if(style.HasRight)
+				{
+					rightStyle=style.RightStyle??BorderStyle.Solid;
+					rightWidth=style.RightWidth;
+					if(!(rightWidth>0))
+					{
+						rightWidth=rightStyle.InflateWidth(fontSize*font.n20C0/font.n20C7);
+					}
+					rightOffset=(fontSize*(font.XHeight)/(2.0*font.n20C7));
+					rightColor=style.RightColor??layout.Publisher.Dest.n4D69.n47BA;
+					if(style.RightFlexible)
+					{
+						target.AddEndLine(left,left+(layout.Offsets.n8029.n35D3(layout.Edges.End)),baseline+rightOffset,rightStyle,rightWidth,rightColor,true);
+					}
+				}
+				if(style.HasBottom)
+				{
+					bottomStyle=style.BottomStyle??BorderStyle.Solid;
+					bottomWidth=style.BottomWidth;
+					if(!(bottomWidth>0))
+					{
+						bottomWidth=bottomStyle.InflateWidth(fontSize*font.n20C0/font.n20C7);
+					}
+					bottomOffset=(fontSize*(font.CapHeight)/(font.n20C7));
+					bottomColor=style.BottomColor??layout.Publisher.Dest.n4D69.n47BA;
+					// When BottomHidden is true, the whole bottom line is drawn here; otherwise
+					// PaintSegment draws it in pieces.
+					if(style.BottomHidden)
+					{
+						target.AddStartLine(left,left+(layout.Offsets.n8029.n35D3(layout.Edges.End)),baseline+bottomOffset,bottomStyle,bottomWidth,bottomColor,true);
+					}
+				}
+				if(style.HasSharedEdge())
+				{
+					layout.DistributeSpace(new BorderSegmentCallback(PaintSegment));
+				}
+			}
+			/// <summary>
+			/// Called by DistributeSpace for each piece of the run. start and end are relative to
+			/// left, so they are added to it here. Sides drawn whole in Paint are skipped so they
+			/// are never drawn twice.
+			/// </summary>
+			private void PaintSegment(double start,double end,bool skip)
+			{
+				if(style.HasTop&&!style.TopFlexible&&!skip)
+				{
+					target.AddLine(left+start,left+end,baseline+topOffset,topStyle,topWidth,topColor,true,baseline);
+				}
+				if(style.HasRight&&!style.RightFlexible&&!skip)
+					target.AddEndLine(left+start,left+end,baseline+rightOffset,rightStyle,rightWidth,rightColor,true);
+				if(style.HasBottom&&!style.BottomHidden&&!skip)
+					target.AddStartLine(left+start,left+end,baseline+bottomOffset,bottomStyle,bottomWidth,bottomColor,true);
+			}
+			private LayoutBox layout;
+			private BorderSettings style;
+			private double left;
+			private BorderLines2 target;
+			private double baseline;
+			
+			private ColorValue topColor;
+			private double topWidth;
+			private double topOffset;
+			private BorderStyle topStyle;
+			
+			private ColorValue rightColor;
+			private double rightWidth;
+			private double rightOffset;
+			private BorderStyle rightStyle;
+			
+			private ColorValue bottomColor;
+			private double bottomWidth;
+			private double bottomOffset;
+			private BorderStyle bottomStyle;
+		}
+		private delegate void BorderSegmentCallback(double start,double end,bool skip);
+		
+	}
+}

@@ -1,0 +1,82 @@
+using Dalronia.Text;
+using Dalronia.Formatting.Contents;
+using Dalronia.Formatting.Contents.Positions;
+using Dalronia.Xml;
+
+namespace Dalronia.Formatting
+{
+	/// <summary>
+	/// Read-only view that adds per-side offsets to base coordinates without copying them.
+	/// </summary>
+	public class OffsetCoordinates : IColorSource, IIndexedReadOnly<double>
+	{
+		internal IColorSource	baseCoordinates;
+		internal Vector	offsets;
+
+		public OffsetCoordinates(IColorSource baseCoordinates, Vector offsets)
+		{
+			this.baseCoordinates = baseCoordinates;
+			this.offsets = offsets;
+		}
+
+		#region IIndexedReadOnly Members
+		public PointD this[Side side, double startFactor, double endFactor]
+		{
+			get
+			{
+				Side opposite = SideHelper.Opposite(side);
+
+				// The factors scale the offsets separately: 0 takes the bare base coordinate, 1
+				// the full offset. With base 10, offset 4 and factor 0.5 the side is at 12.
+				return SideHelper.ToPoint(side, baseCoordinates[side] + startFactor * offsets[side]) +
+					SideHelper.ToPoint(opposite, baseCoordinates[opposite] + endFactor * offsets[opposite]);
+			}
+		}
+
+		public IColorSource Base
+		{
+			get { return baseCoordinates; }
+		}
+
+		public Vector Offset
+		{
+			get { return offsets; }
+		}
+
+		#endregion
+		#region IColorSource Members
+
+		public double this[Side side]
+		{
+			get { return baseCoordinates[side] + offsets[side]; }
+		}
+
+		public double GetValue(Side side)
+		{
+			return baseCoordinates.GetValue(side) + offsets.GetValue(side);
+		}
+
+		public PageBounds GetBoundingBox(PointD origin, SideNames direction)
+		{
+			// Left and bottom are subtracted from the origin and right and top added, so the box
+			// grows outward on every side.
+			return new PageBounds(
+				origin.X - baseCoordinates[direction.Left] - offsets[direction.Left],
+				origin.Y - baseCoordinates[direction.Bottom] - offsets[direction.Bottom],
+				origin.X + baseCoordinates[direction.Right] + offsets[direction.Right],
+				origin.Y + baseCoordinates[direction.Top] + offsets[direction.Top]);
+		}
+		#endregion
+		/// <summary>
+		/// Snapshot of base plus offset per side; later changes to either source are not reflected.
+		/// </summary>
+		public Vector ToValues()
+		{
+			Vector rv = new Vector();
+			foreach (Side side in SideHelper.All)
+				rv[side] = this[side];
+
+			return rv;
+		}
+	}
+}

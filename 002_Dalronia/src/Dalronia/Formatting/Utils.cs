@@ -1,0 +1,941 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using Dalronia.Drawing;
+using Dalronia.Xml.Attributes;
+namespace Dalronia.Formatting
+{
+    internal struct LengthSpec
+    {
+        public const byte Fixed = 0x00;
+        public const byte AtLeast = 0x01;
+        public const byte AtMost = 0x02;
+        public const byte Unbounded = 0x03;
+        public const float MinusOne = -1;
+        public const float MaxValue = float.MaxValue;
+
+        public const byte Default = 0x00;
+        public const byte Proportional = 0x04;
+        public const byte Ratio = 0x05;
+        public const byte Relative = 0x06;
+        public const byte Inner = 0x07;
+        public const byte Outer = 0x08;
+
+        public const float NegInfinity = float.NegativeInfinity;
+        public const float PosInfinity = float.PositiveInfinity;
+        public const float One = 1;
+
+        private bool continuous;
+        private byte flags;
+        private float length;
+        private float column;
+        private float page;
+
+        public LengthSpec(float length, float column, float page)
+        {
+            this.length = length;
+            this.column = column;
+            this.page = page;
+            this.flags = 0;
+            this.continuous = false;
+        }
+        public LengthSpec(float length, float column, float page, bool continuous, byte flags)
+        {
+            this.length = length;
+            this.column = column;
+            this.page = page;
+            this.continuous = continuous;
+            this.flags = flags;
+        }
+        public static LengthSpec Auto
+        {
+            get
+            {
+                // Negative infinity in all three values marks an unset spec.
+                return new LengthSpec(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity);
+            }
+        }
+        public bool Disabled
+        {
+            get
+            {
+                return this.continuous;
+            }
+            set
+            {
+                this.continuous = value;
+            }
+        }
+        public bool IsProportional
+        {
+            get
+            {
+                return this.flags == 4;
+            }
+            set
+            {
+                if (value)
+                {
+                    // Flags only rise through these setters: setting true never lowers a higher
+                    // mode, and clearing resets only from exactly 4.
+                    if (4 > this.flags)
+                        this.flags = 4;
+                }
+                else if (4 == this.flags)
+                    this.flags = 0;
+            }
+        }
+        public float ComputedLength
+        {
+            get
+            {
+                switch (flags)
+                {
+                    case LengthSpec.Fixed:
+                        // A disabled spec always reports positive infinity, whatever its mode,
+                        // except the Unbounded mode, which always reports negative infinity.
+                        return continuous ? float.PositiveInfinity : length;
+                    case LengthSpec.AtLeast:
+                        // Clamped from below at -1; for example a length of -5 reads as -1.
+                        return continuous ? float.PositiveInfinity : length > MinusOne ? length : MinusOne;
+                    case LengthSpec.AtMost:
+                        // Always yields float.MaxValue unless the length is already above it, such
+                        // as positive infinity.
+                        return continuous ? float.PositiveInfinity : length > MaxValue ? length : MaxValue;
+                    case LengthSpec.Unbounded:
+                        return float.NegativeInfinity;
+                    default:
+                        return length;
+                }
+            }
+            set
+            {
+                this.length = value;
+            }
+        }
+        public float ComputedColumn
+        {
+            get
+            {
+                switch (flags)
+                {
+                    case 0:
+                        return continuous ? float.PositiveInfinity : column;
+                    case 4:
+                        return continuous ? float.PositiveInfinity : column > 1 ? column : 1;
+                    default:
+                        return float.NegativeInfinity;
+                }
+            }
+            set
+            {
+                this.column = value;
+            }
+        }
+        public float ComputedPage
+        {
+            get
+            {
+                switch (flags)
+                {
+                    case 0:
+                        return continuous ? float.PositiveInfinity : page;
+                    case 4:
+                        return continuous ? float.PositiveInfinity : page > 1 ? page : 1;
+                    default:
+                        return page;
+                }
+            }
+            set
+            {
+                this.page = value;
+            }
+        }
+        /// <summary>
+        /// Combines two specs by taking the larger of each value and the higher mode; disabled in
+        /// either one wins.
+        /// </summary>
+        public void Merge(LengthSpec other)
+        {
+            this.length = Math.Max(this.length, other.length);
+            this.column = Math.Max(this.column, other.column);
+            this.page = Math.Max(this.page, other.page);
+            this.continuous |= other.continuous;
+            if (flags < other.flags)
+                flags = other.flags;
+        }
+        /// <summary>
+        /// Copies only the three values; the mode and disabled state stay as they were.
+        /// </summary>
+        public void CopyFrom(ref LengthSpec value)
+        {
+            this.length = value.length;
+            this.column = value.column;
+            this.page = value.page;
+        }
+        public bool IsRatio
+        {
+            get
+            {
+                return flags == LengthSpec.Ratio;
+            }
+            set
+            {
+                if (value && flags < LengthSpec.Ratio)
+                    flags = LengthSpec.Ratio;
+            }
+        }
+        public bool IsRelative
+        {
+            get
+            {
+                return flags == LengthSpec.Relative;
+            }
+            set
+            {
+                if (value && flags < LengthSpec.Relative)
+                    flags = LengthSpec.Relative;
+            }
+        }
+        public bool IsInner
+        {
+            get
+            {
+                return flags == LengthSpec.Inner;
+            }
+            set
+            {
+                if (value && flags < LengthSpec.Inner)
+                    flags = LengthSpec.Inner;
+            }
+        }
+        public bool IsOuter
+        {
+            get
+            {
+                return flags == LengthSpec.Outer;
+            }
+            set
+            {
+                if (value && flags < LengthSpec.Outer)
+                    flags = LengthSpec.Outer;
+            }
+        }
+        public bool NeedsLayout(bool proportional, Dalronia.Formatting.Layout.Solver u, bool ignoreToplevelAdd)
+        {
+            // A disabled spec, or a solver that has changed, never needs layout.
+            if (continuous || u.Changed)
+                return false;
+            return proportional
+                     ? !ignoreToplevelAdd && flags == LengthSpec.Unbounded
+                     : ((flags == LengthSpec.Relative || flags == LengthSpec.Ratio) && !ignoreToplevelAdd)
+                       || (flags == LengthSpec.Inner && !(ignoreToplevelAdd && u.Locked))
+                       || (flags == LengthSpec.Outer && !(ignoreToplevelAdd && !u.Locked));
+        }
+        public byte Flags
+        {
+            get
+            {
+                return flags;
+            }
+            set
+            {
+                flags = value;
+            }
+        }
+        public float Length
+        {
+            get
+            {
+                return length;
+            }
+            set
+            {
+                length = value;
+            }
+        }
+        public float Column
+        {
+            get
+            {
+                return column;
+            }
+            set
+            {
+                column = value;
+            }
+        }
+        public float Page
+        {
+            get
+            {
+                return page;
+            }
+            set
+            {
+                page = value;
+            }
+        }
+    }
+    /// <summary>
+    /// Shared superclass for margin and padding.
+    /// </summary>
+    internal abstract class Margin : ICloneable<Margin>, System.ICloneable
+    {
+        public abstract Margin Clone();
+        public abstract Geometry Content
+        {
+            get;
+            set;
+        }
+        object System.ICloneable.Clone()
+        {
+            return Clone();
+        }
+        /// <summary>
+        /// Implement property setters and result functions for type Margin.
+        /// </summary>
+        public class MarginAccumulator
+        {
+            private readonly Geometry.BoxFrame.BoxFrameBuilder builder;
+            private double explicitValue;
+            private int explicitPriority;
+            private int maxPriority;
+
+            public bool IsExplicit;
+            /// <summary>
+            /// Constructor.
+            /// </summary>
+            public MarginAccumulator(Geometry.BoxFrame.BoxFrameBuilder builder)
+            {
+                this.builder = builder;
+            }
+            public void SetIfPriority(double value, int scList)
+            {
+                // Equal priority replaces the earlier value, so among equal-priority settings the
+                // last one read wins.
+                if (scList >= explicitPriority)
+                {
+                    explicitPriority = scList;
+                    explicitValue = value;
+                }
+            }
+            public void AddValue(double value, int scList)
+            {
+                maxPriority = Math.Max(maxPriority, scList);
+                // An explicit value clears the auto flag at this priority unless IsExplicit is
+                // set.
+                if (!IsExplicit)
+                    builder.SetFlag(false, scList);
+                builder.Data.Set(value, true, true, true, scList);
+                builder.Data.AbsoluteSizeMode(1, scList);
+            }
+            public void AddAuto(int scList)
+            {
+                // Every Add method raises maxPriority, which Create weighs against the fixed-value
+                // priority.
+                maxPriority = Math.Max(maxPriority, scList);
+                builder.SetFlag(true, scList);
+                builder.Data.Set(0d, true, true, true, scList);
+                builder.Data.AbsoluteSizeMode(Sentinels.Modes.Auto, scList);
+            }
+            public void AddLength(double value, int scList)
+            {
+                maxPriority = Math.Max(maxPriority, scList);
+                builder.Data.Set(value, true, true, true, scList);
+                builder.Data.AbsoluteSizeMode(0, scList);
+            }
+            public void AddMinimum(double value, int scList)
+            {
+                maxPriority = Math.Max(maxPriority, scList);
+                builder.Data.PropertyLength(value, scList);
+                builder.Data.AbsoluteSizeMode(0, scList);
+            }
+            public void AddMaximum(double value, int scList)
+            {
+                maxPriority = Math.Max(maxPriority, scList);
+                builder.Data.Column(value, scList);
+                builder.Data.AbsoluteSizeMode(0, scList);
+            }
+            public void AddStretch(double value, int scList)
+            {
+                maxPriority = Math.Max(maxPriority, scList);
+                builder.Data.Page(value, scList);
+                builder.Data.AbsoluteSizeMode(0, scList);
+            }
+            public void AddCount(int value, int scList)
+            {
+                maxPriority = Math.Max(maxPriority, scList);
+                builder.Data.AbsoluteSizeMode(value, scList);
+            }
+            public void AddFlag(bool value, int scList)
+            {
+                maxPriority = Math.Max(maxPriority, scList);
+                builder.SetFlag(value, scList);
+            }
+            public Margin Create(bool stackable)
+            {
+                Margin ret;
+                if (stackable)
+                    ret = new StackedMargin(builder.Create());
+                else
+                {
+                    // A fixed value is used only when its priority beats every accumulated one,
+                    // and either the priority exceeds 1 or the value is non-zero; a zero set at
+                    // priority 1 or lower falls back to the builder. Example: SetIfPriority(12, 5)
+                    // then AddValue(3, 4) gives a fixed 12; SetIfPriority(0, 1) with no other
+                    // calls gives the builder result.
+                    if (!(explicitPriority > maxPriority && (explicitPriority > 1 || explicitValue != 0)))
+                    {
+                        var x = builder.Create();
+                        ret = new LengthMargin(x.Data.GetLength(0), false, x.IsEmpty);
+                    }
+                    else
+                        ret = new LengthMargin(explicitValue, true, false);
+                }
+                // Reset.
+                explicitValue = 0;
+                explicitPriority = 0;
+                maxPriority = 0;
+                builder.Reset();
+                return ret;
+            }
+        }
+        public class MarginParser
+        {
+            private readonly SideTable<MarginAccumulator> sides;
+            private Dalronia.Formatting.Layout.Nodes.AttributeNode m_evaluator;
+            private Dalronia.Xml.IXmlNode m_o;
+            /// <summary>
+            /// Constructor.
+            /// </summary>
+            /// <param name="sides">Margin values for each side. These store values being collected, so shouldn't be shared.</param>
+            public MarginParser(SideTable<MarginAccumulator> sides)
+            {
+                this.sides = sides;
+            }
+            /// <summary>
+            /// All margins being collected.
+            /// </summary>
+            public SideTable<MarginAccumulator> Accumulators
+            {
+                get
+                {
+                    return sides;
+                }
+            }
+            /// <summary>
+            /// Create a set of margins (stackable or not).
+            /// </summary>
+            public SideTable<Margin> Parse(Dalronia.Xml.IXmlNode o, Dalronia.Formatting.Layout.Nodes.AttributeNode node, CellRange which, bool stackable, bool vertical, bool primary)
+            {
+                // Elements without attributes, or whose Depth lacks bit 8, take no attribute pass;
+                // a primary parse still builds from what the accumulators already hold, any other
+                // parse gets the zero defaults.
+                if (o == null || o.Attributes == null || (o.Depth & 8) == 0)
+                    return primary
+                        ? SideTable<Margin>.Create(which, sides[which.Before].Create(stackable), sides[which.After].Create(stackable), sides[which.Start].Create(vertical), sides[which.End].Create(vertical))
+                        : CreateDefault(stackable, which, vertical);
+                m_o = o;
+                m_evaluator = node;
+                // Each attribute routes by its number to one side and one priority; the last
+                // argument is the priority passed to the accumulator, so a shorthand (2) loses to
+                // a single edge (6) and fixed lengths (3) lose to spacing parts (4).
+                foreach (KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> kv in o.Attributes)
+                {
+                    switch (kv.Key.Number)
+                    {
+                        case 1425:
+                            ApplyEdge(kv, which.Bottom, which, 0);
+                            break;
+                        case 1426:
+                            ApplyEdge(kv, which.Top, which, 0);
+                            break;
+                        case 1822:
+                            ApplyIndent(kv, node.Edges.End, vertical, 5);
+                            break;
+                        case 4997:
+                            ApplyLength(kv, which.Before, vertical, 3);
+                            break;
+                        case 5000:
+                            ApplyMinimum(kv, which.Before, vertical, 4);
+                            break;
+                        case 5001:
+                            ApplyMaximum(kv, which.Before, vertical, 4);
+                            break;
+                        case 4999:
+                            ApplyStretch(kv, which.Before, vertical, 4);
+                            break;
+                        case 5002:
+                            ApplyCount(kv, which.Before, vertical, 4);
+                            break;
+                        case 4998:
+                            ApplyFlag(kv, which.Before, vertical, 4);
+                            break;
+                        case 4991:
+                            ApplyLength(kv, which.After, vertical, 3);
+                            break;
+                        case 4994:
+                            ApplyMinimum(kv, which.After, vertical, 4);
+                            break;
+                        case 4995:
+                            ApplyMaximum(kv, which.After, vertical, 4);
+                            break;
+                        case 4993:
+                            ApplyStretch(kv, which.After, vertical, 4);
+                            break;
+                        case 4996:
+                            ApplyCount(kv, which.After, vertical, 4);
+                            break;
+                        case 4992:
+                            ApplyFlag(kv, which.After, vertical, 4);
+                            break;
+                        case 5010:
+                            ApplyLength(kv, which.Start, stackable, 3);
+                            break;
+                        case 5013:
+                            ApplyMinimum(kv, which.Start, stackable, 4);
+                            break;
+                        case 5014:
+                            ApplyMaximum(kv, which.Start, stackable, 4);
+                            break;
+                        case 5012:
+                            ApplyStretch(kv, which.Start, stackable, 4);
+                            break;
+                        case 5015:
+                            ApplyCount(kv, which.Start, stackable, 4);
+                            break;
+                        case 5011:
+                            ApplyFlag(kv, which.Start, stackable, 4);
+                            break;
+                        case 5003:
+                            ApplyLength(kv, which.End, stackable, 3);
+                            break;
+                        case 5006:
+                            ApplyMinimum(kv, which.End, stackable, 4);
+                            break;
+                        case 5007:
+                            ApplyMaximum(kv, which.End, stackable, 4);
+                            break;
+                        case 5005:
+                            ApplyStretch(kv, which.End, stackable, 4);
+                            break;
+                        case 5008:
+                            ApplyCount(kv, which.End, stackable, 4);
+                            break;
+                        case 5004:
+                            ApplyFlag(kv, which.End, stackable, 4);
+                            break;
+                        case 3248:
+                            ApplyEdge(kv, which.Top, which, 6);
+                            break;
+                        case 3247:
+                            ApplyEdge(kv, which.Right, which, 6);
+                            break;
+                        case 3244:
+                            ApplyEdge(kv, which.Bottom, which, 6);
+                            break;
+                        case 3246:
+                            ApplyEdge(kv, which.Left, which, 6);
+                            break;
+                        case 3243:
+                            ApplyShorthand(kv, which, 2);
+                            break;
+                        case 5101:
+                            ApplyIndent(kv, node.Edges.Start, vertical, 5);
+                            break;
+                    }
+                }
+                m_o = null;
+                m_evaluator = null;
+                // Start and End are created with the vertical flag as their stackable argument,
+                // while Before and After use stackable, so the two axes can differ in kind.
+                return SideTable<Margin>.Create(which, sides[which.Before].Create(stackable), sides[which.After].Create(stackable), sides[which.Start].Create(vertical), sides[which.End].Create(vertical));
+            }
+            private void ApplyIndent(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool vertical, int scLi)
+            {
+                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                if (v != null)
+                {
+                    // In vertical mode the indent is not accumulated here; it is handed on to the
+                    // evaluator instead.
+                    if (vertical)
+                    {
+                        m_evaluator.HandleAttributeEnd(v, attr.Key, m_o);
+                        return;
+                    }
+                    double t;
+                    switch (v.Type)
+                    {
+                        case -1:
+                            t = ((Dalronia.Xml.Attributes.LengthAttribute)v).GetLength(Dalronia.Xml.Attributes.AttributeKind.Scale, m_evaluator, 1024 | (int)side);
+                            // NaN means the length could not be resolved to points; a plain number
+                            // 0 is still accepted as zero, and any other unresolved value goes to
+                            // the evaluator.
+                            if (!double.IsNaN(t))
+                            {
+                                sides[side].SetIfPriority(t, scLi);
+                                return;
+                            }
+                            else
+                                if (v is Dalronia.Xml.Attributes.NumberAttribute && ((Dalronia.Xml.Attributes.NumberAttribute)v).Number == 0)
+                                {
+                                    sides[side].SetIfPriority(0d, scLi);
+                                    return;
+                                }
+                            break;
+                    }
+                    m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
+                }
+            }
+            private void ApplyShorthand(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, CellRange which, int scLi)
+            {
+                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                if (v != null)
+                {
+                    if (v.Type == -6)
+                    {
+                        Dalronia.Xml.Attributes.ArrayAttribute list = (Dalronia.Xml.Attributes.ArrayAttribute)v;
+                        int count = 0;
+                        // Counts the leading non-null items, up to four, to expand the shorthand:
+                        // one value goes to every side, two give top/bottom and right/left, three
+                        // give top, right/left and bottom, four give each side in turn.
+                        while (count < 4 && list.Items[count] != null)
+                            count++;
+                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue>(attr.Key, list.Items[0]), which.Top, which, scLi);
+                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue>(attr.Key, list.Items[count > 1 ? 1 : 0]), which.Right, which, scLi);
+                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue>(attr.Key, list.Items[count > 2 ? 2 : 0]), which.Bottom, which, scLi);
+                        // Left reuses the right value unless a fourth item is given; with a single
+                        // item it falls back to the first.
+                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue>(attr.Key, list.Items[count > 3 ? 3 : count > 1 ? 1 : 0]), which.Left, which, scLi);
+                        return;
+                    }
+                    m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
+                }
+            }
+            public void ApplyEdge(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, CellRange which, int scLi)
+            {
+                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                if (v != null)
+                {
+                    switch (v.Type)
+                    {
+                        case 1:
+                            sides[side].AddAuto(scLi);
+                            return;
+                        case -1:
+                            double t = ((Dalronia.Xml.Attributes.LengthAttribute)v).GetLength(Dalronia.Xml.Attributes.AttributeKind.Scale, m_evaluator, 256 | (int)side);
+                            if (!double.IsNaN(t))
+                            {
+                                sides[side].AddValue(t, scLi);
+                                return;
+                            }
+                            else
+                                if (v is Dalronia.Xml.Attributes.NumberAttribute && ((Dalronia.Xml.Attributes.NumberAttribute)v).Number == 0)
+                                {
+                                    sides[side].AddValue(0d, scLi);
+                                    return;
+                                }
+                            break;
+                    }
+                    m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
+                }
+            }
+            private void ApplyLength(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool passThrough, int scLi)
+            {
+                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                if (v != null)
+                {
+                    // When passThrough is set, the value is handed to the evaluator rather than
+                    // stored on this side.
+                    if (passThrough)
+                    {
+                        m_evaluator.HandleAttributeEnd(v, attr.Key, m_o);
+                        return;
+                    }
+                    double t;
+                    switch (v.Type)
+                    {
+                        case -1:
+                            t = ((Dalronia.Xml.Attributes.LengthAttribute)v).GetLength(Dalronia.Xml.Attributes.AttributeKind.Scale, m_evaluator, 1280 | (int)side);
+                            if (!double.IsNaN(t))
+                            {
+                                sides[side].AddLength(t, scLi);
+                                return;
+                            }
+                            break;
+                    }
+                    m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
+                }
+            }
+            private void ApplyMinimum(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool passThrough, int scLi)
+            {
+                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                if (v != null)
+                {
+                    if (passThrough)
+                    {
+                        m_evaluator.HandleAttributeEnd(v, attr.Key, m_o);
+                        return;
+                    }
+                    double t;
+                    switch (v.Type)
+                    {
+                        case -1:
+                            t = ((Dalronia.Xml.Attributes.LengthAttribute)v).GetLength(Dalronia.Xml.Attributes.AttributeKind.Scale, m_evaluator, 1280 | (int)side);
+                            if (!double.IsNaN(t))
+                            {
+                                sides[side].AddMinimum(t, scLi);
+                                return;
+                            }
+                            break;
+                    }
+                    m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
+                }
+            }
+            private void ApplyMaximum(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool passThrough, int scLi)
+            {
+                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                if (v != null)
+                {
+                    if (passThrough)
+                    {
+                        m_evaluator.HandleAttributeEnd(v, attr.Key, m_o);
+                        return;
+                    }
+                    double t;
+                    switch (v.Type)
+                    {
+                        case -1:
+                            t = ((Dalronia.Xml.Attributes.LengthAttribute)v).GetLength(Dalronia.Xml.Attributes.AttributeKind.Scale, m_evaluator, 1280 | (int)side);
+                            if (!double.IsNaN(t))
+                            {
+                                sides[side].AddMaximum(t, scLi);
+                                return;
+                            }
+                            break;
+                    }
+                    m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
+                }
+            }
+            private void ApplyStretch(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool passThrough, int scLi)
+            {
+                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                if (v != null)
+                {
+                    if (passThrough)
+                    {
+                        m_evaluator.HandleAttributeEnd(v, attr.Key, m_o);
+                        return;
+                    }
+                    double t;
+                    switch (v.Type)
+                    {
+                        case -1:
+                            t = ((Dalronia.Xml.Attributes.LengthAttribute)v).GetLength(Dalronia.Xml.Attributes.AttributeKind.Scale, m_evaluator, 1280 | (int)side);
+                            if (!double.IsNaN(t))
+                            {
+                                sides[side].AddStretch(t, scLi);
+                                return;
+                            }
+                            break;
+                    }
+                    m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
+                }
+            }
+            private void ApplyCount(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool passThrough, int scLi)
+            {
+                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                if (v != null)
+                {
+                    if (passThrough)
+                    {
+                        m_evaluator.HandleAttributeEnd(v, attr.Key, m_o);
+                        return;
+                    }
+                    switch (v.Type)
+                    {
+                        case -3:
+                            sides[side].AddCount(((Dalronia.Xml.Attributes.IntegerAttribute)v).Value, scLi);
+                            return;
+                        case 1:
+                            // The auto keyword (type 1) counts as an unlimited count,
+                            // int.MaxValue.
+                            sides[side].AddCount(int.MaxValue, scLi);
+                            return;
+                    }
+                    m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
+                }
+            }
+            private void ApplyFlag(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool passThrough, int scLi)
+            {
+                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                if (v != null)
+                {
+                    if (passThrough)
+                    {
+                        m_evaluator.HandleAttributeEnd(v, attr.Key, m_o);
+                        return;
+                    }
+                    switch (v.Type)
+                    {
+                        case 1:
+                            sides[side].AddFlag(true, scLi);
+                            return;
+                        case 2:
+                            sides[side].AddFlag(false, scLi);
+                            return;
+                    }
+                    m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
+                }
+            }
+            public SideTable<Margin> CreateDefault(bool stackable, CellRange which, bool vertical)
+            {
+                CellRange w = which;
+                // Before/After defaults follow stackable and Start/End defaults follow vertical,
+                // matching how Parse creates each side.
+                Margin start = stackable ? ((Margin)new StackedMargin(Sentinels.Empty)) : (Margin)new LengthMargin(0, false, true);
+                Margin start2 = stackable ? ((Margin)new StackedMargin(Sentinels.Empty)) : (Margin)new LengthMargin(0, false, true);
+                Margin end = !vertical ? ((Margin)new LengthMargin(0, false, true)) : (Margin)new StackedMargin(Sentinels.Empty);
+                Margin end2 = !vertical ? ((Margin)new LengthMargin(0, false, true)) : (Margin)new StackedMargin(Sentinels.Empty);
+                return SideTable<Margin>.Create(w, start, start2, end, end2);
+            }
+        }
+    }
+    /// <summary>
+    /// A margin implemented as a stackable length.
+    /// </summary>
+    internal sealed class StackedMargin : Margin
+    {
+        private Geometry lengthValue;
+        public StackedMargin(Geometry lengthValue)
+        {
+            this.lengthValue = lengthValue;
+        }
+        public override Geometry Content
+        {
+            get
+            {
+                return lengthValue;
+            }
+            set
+            {
+                lengthValue = value;
+            }
+        }
+        public override Margin Clone()
+        {
+            // Clones the geometry so copies can be changed independently.
+            return new StackedMargin(lengthValue.Clone());
+        }
+    }
+    /// <summary>
+    /// A margin implemented as an absolute number of points.
+    /// </summary>
+    internal sealed class LengthMargin : Margin
+    {
+        private double length;
+
+        private readonly bool proportional;
+        private bool defaulted;
+        private bool usable = true;
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        /// <param name="length">Horizontal or vertical size in points.</param>
+        public LengthMargin(double length, bool proportional, bool defaulted)
+        {
+            this.proportional = proportional;
+            this.defaulted = defaulted;
+            this.length = length;
+        }
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public LengthMargin(double length, bool proportional, bool defaulted, bool usable)
+        {
+            this.proportional = proportional;
+            this.defaulted = defaulted;
+            this.length = length;
+            this.usable = usable;
+        }
+        /// <summary>
+        /// Property margin length in points
+        /// </summary>
+        public double Length
+        {
+            get
+            {
+                return length;
+            }
+            set
+            {
+                length = value;
+            }
+        }
+        /// <summary>
+        /// Gets a value indicating whether the width is unspecified.
+        /// </summary>
+        /// <value>
+        /// 	<c>true</c> if unspecified; otherwise, <c>false</c>.
+        /// </value>
+        public bool IsAuto
+        {
+            get
+            {
+                return defaulted;
+            }
+        }
+
+        public bool IsMeasured
+        {
+            get
+            {
+                return usable;
+            }
+        }
+        /// <summary>
+        /// Gets a value indicating whether [is proportional].
+        /// </summary>
+        /// <value>
+        /// 	<c>true</c> if [is proportional]; otherwise, <c>false</c>.
+        /// </value>
+        public bool IsStar
+        {
+            get
+            {
+                return proportional;
+            }
+        }
+        public override string ToString()
+        {
+            if (IsAuto)
+                return "auto";
+            else
+                if (proportional)
+                    return Utils.FormatNumber(length, 2) + "pt*";
+                else
+                    return Utils.FormatNumber(length, 2) + "pt";
+        }
+        public override Margin Clone()
+        {
+            // Returns the same instance, so a change to Length through a clone also changes the
+            // original.
+            return this;
+        }
+        /// <summary>
+        /// Only stackable margins carry geometry; a fixed margin always throws here.
+        /// </summary>
+        public override Geometry Content
+        {
+            get
+            {
+                throw new InvalidOperationException("This is valid only for stackable margins.");
+            }
+            set
+            {
+                throw new InvalidOperationException("This is valid only for stackable margins.");
+            }
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using Dalronia.Xml;
+using Dalronia.Xml.Attributes;
+using System.Xml;
+
+namespace Dalronia.Layout.Attributes
+{
+    class NumberListAttributeParser : NamedAttributeParser
+    {
+        internal NumberListAttributeParser(Tag tag, Tag parentTag)
+            : base(tag, parentTag)
+        {
+        }
+
+        public override void Parse(FormatTemplate value, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            int pos = 0;
+            n2EEFAttribute numbers = new n2EEFAttribute();
+            while (value.n22CB(ref pos))
+            {
+                LengthValue _val;
+                if ((_val = n3E28(value, ref pos)) == null)
+                {
+                    if (!value.n22D6(',', ref pos))
+                    {
+                        break;
+                    }
+                    else
+                    {
+                        // An empty entry before a comma counts as zero, so "1,,3" gives 1, 0, 3.
+                        _val = new LengthValue(0d);
+                    }
+                }
+                else
+                {
+                    value.n2B4E(',', ref pos);
+                }
+
+                numbers.Items.Add(_val);
+            }
+
+            // The list is kept only when the whole value was consumed and gave at least one entry.
+            // An empty value goes to the base handling.
+            if (pos == value.Length && numbers.Items.Count > 0)
+            {
+                node.Attributes[this] = numbers;
+            }
+            else
+            {
+                base.n2F0C(value, node, lineInfo, tree);
+            }
+        }
+    }
+}

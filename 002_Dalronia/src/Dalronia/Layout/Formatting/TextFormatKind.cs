@@ -1,0 +1,23 @@
+namespace Dalronia.Layout.Formatting
+{
+	/// <summary>
+	/// Format of the text content.
+	/// </summary>
+	internal enum TextFormatKind
+	{
+		Plain = 0,
+		Formatted = 1,
+		Html = 2,
+		Xml = 3
+	}
+
+	/// <summary>
+	/// Layout mode; Static is 3, after Inline and Block.
+	/// </summary>
+	internal enum ModeKind
+	{
+		Static = 3,
+		Inline = 1,
+		Block = 2
+	}
+}

@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+
+using Dalronia.Drawing;
+using Dalronia.Xml;
+
+namespace Dalronia.Layout {
+	/// <summary>
+	/// Lays text along a vector path, scaling it to the path's length or to the gap between two
+	/// paths.
+	/// </summary>
+	internal class TextPathElement : LayoutElement {
+		private System.Nullable<bool> parentEnabled;
+		private System.Nullable<bool> enabled;
+		private System.Nullable<bool> fitToPath;
+		private System.Nullable<bool> fitBetweenPaths;
+		private string text;
+
+		internal TextPathElement( Dalronia.Xml.QualifiedName qualifiedName, Dalronia.Xml.IXmlNode parentNode, Dalronia.Xml.XmlTree tree)
+		: base( qualifiedName, parentNode, tree )
+		{
+		}
+
+		public static LayoutElement Create(Dalronia.Xml.QualifiedName qualifiedName, Dalronia.Xml.IXmlNode parentNode, Dalronia.Xml.XmlTree tree)
+		{
+			return new TextPathElement(qualifiedName, parentNode, tree);
+		}
+		
+
+		/// <summary>
+		/// Unset flags count as true, so text is disabled only when this element or its parent sets
+		/// its flag to false.
+		/// </summary>
+		public bool IsEnabled {
+			get {
+				return enabled.GetValueOrDefault(true) && parentEnabled.GetValueOrDefault(true);
+			}
+		}
+
+		public void Load(SvgRenderer renderer) {
+			enabled= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n77BD);
+			// This flag is read from the parent element, not from this one.
+			parentEnabled= ShapeStyle.ReadBoolAttribute(Parent as LayoutElement, renderer.AttributeNames.n79B6);
+			fitToPath= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n7600);
+			fitBetweenPaths= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n7601);
+			Dalronia.Xml.Attributes.StringAttribute stringAttribute = Attributes.Get(renderer.AttributeNames.n7977) as Dalronia.Xml.Attributes.StringAttribute;
+			// Text stays null when the attribute is absent or is not a string attribute.
+			text= stringAttribute == null ? null : stringAttribute.ToString();
+		}
+
+		/// <summary>
+		/// Fills only the values still unset here from source, so values this element already has
+		/// take priority.
+		/// </summary>
+		public void CopyFrom(SvgRenderer renderer, TextPathElement source) {
+			parentEnabled = (parentEnabled != null ? new bool?(parentEnabled.Value) : source.parentEnabled);
+			enabled = (enabled != null ? new bool?(enabled.Value) : source.enabled);
+			fitToPath = (fitToPath != null ? new bool?(fitToPath.Value) : source.fitToPath);
+			fitBetweenPaths = (fitBetweenPaths != null ? new bool?(fitBetweenPaths.Value) : source.fitBetweenPaths);
+			text = text ?? source.text;
+		}
+
+		public void RenderOnPath(SvgRenderer renderer, LayoutBox box, SideNames direction) {
+			renderer.TextBuilder.n3CA2(this);
+			renderer.TextBuilder.n3CA5(box);
+			renderer.TextBuilder.n3CA5(this);
+			Dalronia.Text.TextFormat format = renderer.TextBuilder.Create();
+			Dalronia.Text.TextLayout layout = new Dalronia.Text.TextLayout();
+			Dalronia.Text.TextCursor start = layout.Cursor;
+			layout.AppendText(text, format);
+			Dalronia.Text.TextCursor end = layout.Cursor;
+			layout.Layout(0, false, renderer.Canvas.n1F73.Resources.n1F74);
+			PathCommandKind kind = PathCommandKind.n22F9;
+			Dalronia.Drawing.PenStyle paintFlags = renderer.PaintFlags;
+			Dalronia.Text.FilteredCursor cursor = new Dalronia.Text.FilteredCursor(start);
+			Dalronia.Text.FilteredCursor runStart = new Dalronia.Text.FilteredCursor(start);
+			System.Collections.Generic.List<SegmentPath> paths = renderer.CollectPaths();
+			// Expects at least one collected path, because indexing an empty list throws.
+			SegmentPath path = paths[0];
+			double offset = 0.0;
+			double textWidth, angle;
+			Matrix2 transform = Matrix2.n2C2C;
+			PointD firstStart, firstEnd, secondStart;
+			double scaleX, scaleY, scale;
+			PointD point;
+			double tangent, advance, x, y;
+			// Fitting between paths needs two paths and is ignored with fewer.
+			if(fitBetweenPaths.GetValueOrDefault() && fitBetweenPaths!=null && paths.Count >=2) {
+				textWidth = MeasureText(cursor, direction);
+				firstStart= path.PointAt(0, out angle);
+				firstEnd = path.PointAt(path.Length, out angle);
+				secondStart= paths[1].PointAt(0, out angle);
+				paths[1].PointAt(paths[1].Length, out angle);
+				angle= -Utils.GetAngle(firstEnd.X - firstStart.X, firstEnd.Y - firstStart.Y, secondStart.X - firstStart.X, secondStart.Y - firstStart.Y);
+				runStart.SetTo(cursor);
+				runStart.MoveNext(end, 65535);
+				// Horizontal stretch makes the measured width fill the first path, so width 100 on
+				// a 200-long path gives 2.
+				scaleX = path.Length / textWidth;
+				// Distance between the two path starts times the sine of the angle gives the gap
+				// across the first path, which sets the vertical stretch.
+				scaleY = (secondStart - firstStart).n268C() * System.Math.Sin(angle) / runStart.n1F76;
+				transform = new Matrix2(scaleX, 0, 0, scaleY, 0, 0);
+				// Text is then drawn along the second path.
+				path= paths[1];
+			}
+			// Runs after the between-paths block, so when both flags are set this uniform scale
+			// replaces that one and is measured against the second path.
+			if(fitToPath.GetValueOrDefault() && fitToPath!=null) {
+				textWidth= MeasureText(cursor, direction);
+				scale= path.Length / textWidth;
+				transform = new Matrix2(scale, 0, 0, scale, 0, 0);
+			}
+			while(cursor.MoveNext(end, 65535)) {
+				if(cursor.n2328.Style != null && !cursor.n2328.IsHidden) {
+					if(cursor.n2328.Character == 32) {
+						// This advance formula must match MeasureText, or the fitted scale won't
+						// match the space the glyphs use.
+						advance = (cursor.n2328.Style.Width(direction) * cursor.n1F76 + cursor.n2269 + cursor.n226C) * cursor.n2272;
+					} else {
+						advance = ((cursor.n2328.Style.Width(direction) + cursor.n2153) * cursor.n1F76 + cursor.n226C) * cursor.n2272;
+					}
+					// Stops at the first glyph whose centre would fall past the path's end and
+					// drops the rest.
+					if(offset + transform.n23B5 * advance / 2 > path.Length) {
+						return;
+					}
+					if(offset <0) {
+						offset += transform.n23B5 * advance;
+					} else {
+						if(offset == 0.0) {
+							offset += 0.05;
+						}
+						// The glyph is centred on the path at half its scaled advance past the
+						// current offset.
+						point= path.PointAt(offset + transform.n23B5 * advance / 2, out tangent);
+						// Steps back half an advance along the tangent to the glyph's start; the
+						// tangent is negated after this.
+						x = point.X - (System.Math.Cos(tangent) * transform.n23B5 * advance / 2);
+						y = point.Y + (System.Math.Sin(tangent) * transform.n23B8 * advance / 2);
+						tangent = -tangent;
+						if(fitBetweenPaths.GetValueOrDefault() && fitBetweenPaths!=null) {
+							x += System.Math.Sin(tangent) * transform.n23B5 * (-cursor.n2328.Style.Font.n2060 / 2 + System.Math.Abs(cursor.n2328.Style.Font.n206E.Top)) * cursor.n1F76 / cursor.n2328.Style.Font.n2069;
+							y += System.Math.Cos(tangent) * transform.n23B8 * (-cursor.n2328.Style.Font.n2060 / 2 + System.Math.Abs(cursor.n2328.Style.Font.n206E.Top)) * cursor.n1F76 / cursor.n2328.Style.Font.n2069;
+						} else {
+							x += System.Math.Sin(tangent) * transform.n23B5 * cursor.n2328.Style.Font.n20BC * cursor.n1F76 / cursor.n2328.Style.Font.n2069 / 2;
+							y += -System.Math.Cos(tangent) * transform.n23B8 * cursor.n2328.Style.Font.n20BC * cursor.n1F76 / cursor.n2328.Style.Font.n2069 / 2;
+						}
+						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Sin(tangent) * cursor.n1F76 * cursor.n2328.Style.n3781(direction), -System.Math.Cos(tangent) * cursor.n1F76 * cursor.n2328.Style.n3781(direction)) + new PointD(x, y));
+						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Cos(tangent) * advance - cursor.n1F76 * System.Math.Sin(tangent) * cursor.n2328.Style.n3782(direction), System.Math.Sin(tangent) * advance + cursor.n1F76 * System.Math.Cos(tangent) * cursor.n2328.Style.n3782(direction)) + new PointD(x, y));
+						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Sin(-tangent) * cursor.n1F76 * cursor.n2328.Style.n3782(direction), System.Math.Cos(tangent) * cursor.n1F76 * cursor.n2328.Style.n3782(direction)) + new PointD(x, y));
+						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Cos(tangent) * advance + cursor.n1F76 * System.Math.Sin(tangent) * cursor.n2328.Style.n3781(direction), System.Math.Sin(tangent) * advance - cursor.n1F76 * System.Math.Cos(tangent) * cursor.n2328.Style.n3781(direction)) + new PointD(x, y));
+						runStart.SetTo(cursor);
+						// Moves back one element so the drawn range covers only the current glyph.
+						runStart.MovePrevious(start, 65535);
+						renderer.Canvas.DrawText(new Dalronia.Text.TextRange(runStart.Clone(), cursor.Clone()), new Matrix2(System.Math.Cos(tangent), System.Math.Sin(tangent), -System.Math.Sin(tangent), System.Math.Cos(tangent), x, y).Multiply(transform), kind, paintFlags);
+						// Consumes the scaled advance so that spacing along the path follows the
+						// fitted scale.
+						offset += transform.n23B5 * advance;
+					}
+				}
+			}
+		}
+		
+		/// <summary>
+		/// Works on a clone, so the caller's cursor doesn't move. Hidden and skipped elements add
+		/// nothing. If the width is zero, the callers' division gives infinity or NaN instead of
+		/// throwing.
+		/// </summary>
+		public static double MeasureText(Dalronia.Text.FilteredCursor cursor, SideNames direction) {
+			double width = 0;
+			Dalronia.Text.FilteredCursor measureCursor = new Dalronia.Text.FilteredCursor(cursor.Clone());
+			while(measureCursor.MoveNext(null, 65535)) {
+				Dalronia.Text.TextBuffer.TextElement element = measureCursor.n2328;
+				if(!element.IsHidden && !element.IsSkipped) {
+					if(element.Character == 32) {
+						width += (element.Style.Width(direction) * measureCursor.n1F76 + measureCursor.n2269 + measureCursor.n226C) * measureCursor.n2272;
+					} else {
+						width += ((element.Style.Width(direction) + measureCursor.n2153) * measureCursor.n1F76 + measureCursor.n226C) * measureCursor.n2272;
+					}
+				}
+			}
+			return width;
+		}
+
+	}
+}

@@ -1,0 +1,10 @@
+namespace Dalronia.PDF.n3390.CosLevel
+{
+	/// <summary>
+	/// The document's trailer dictionary; it adds nothing to PDFDict except binding to a document.
+	/// </summary>
+	class Trailer : PDFDict
+	{
+		public Trailer(PDFDocument document) : base(document) { }
+	}
+}

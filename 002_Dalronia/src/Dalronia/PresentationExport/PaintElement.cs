@@ -1,0 +1,63 @@
+using Dalronia.Charting;
+using Dalronia.Collections;
+using Dalronia.Drawing;
+using Dalronia.Drawing.Colors;
+using Dalronia.Drawing.OptionalContent;
+using Dalronia.Diagrams.Shapes;
+using Dalronia.Diagrams.Shapes.Attributes;
+using Dalronia.Layout.Formatting;
+using Dalronia.Numbering;
+using Dalronia.Packaging;
+using Dalronia.Publisher.Rendering;
+using Dalronia.Xml;
+using Dalronia.Xml.Attributes;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+
+namespace Dalronia.PresentationExport
+{
+    internal class PaintElement : ShapeElement
+    {
+        public PaintElement(Dalronia.Xml.IXmlNode node, Dalronia.PresentationExport.ElementProcessor processor, Stack<GraphicsState> states, Dalronia.Collections.TagMap<ShapeKey, Dalronia.PresentationExport.ShapeElement> shapes, Dalronia.Collections.TagMap<ShapeKey, Dalronia.PresentationExport.ShapeElement> linkedShapes)
+            : base(node, processor, states, shapes, linkedShapes)
+        {
+        }
+
+        public override void Process(Dalronia.Publisher.Rendering.IRenderContext context, int pageIndex)
+        {
+            if (lineNode != null)
+            {
+                // The diagram is laid out in a box from the origin to the shape size, moved to the
+                // shape's lower-left corner; the previous box is put back afterwards.
+                int saved = context.Dest.Save();
+                BoundingBox previousBox = new BoundingBox(context.Dest.BBox.Left, context.Dest.BBox.Bottom, context.Dest.BBox.Right, context.Dest.BBox.Top);
+                context.Dest.BBox = new BoundingBox(0, 0, Bounds.Width, Bounds.Height);
+                context.Dest.ConcatTransform(Dalronia.Drawing.AffineMatrix.Translation(Bounds.Left, Bounds.Bottom));
+                XmlTree tree = lineNode.Tree;
+                string relationId = lineNode.Attributes.Get(285215287).ToString();
+                if (relationId != null)
+                {
+                    // The relationship id names the diagram part related to the package part
+                    // holding this shape's XML.
+                    XmlElement content = (XmlElement)((PackagePart)tree.UserState).Relationships[relationId].GetTargetPart().XmlContent;
+                    System.Collections.Generic.Dictionary<string, Dalronia.Drawing.Colors.ColorValue> colors = document.RenderContext.RootSlide.ColorMap;
+                    Dalronia.Layout.Formatting.ContentFormatter formatter = document.RenderContext.Formatter;
+                    if (content != null && formatter != null)
+                    {
+                        Dalronia.Charting.Radial.LayoutBuilder.Process(content, formatter.Template, colors, context.Dest);
+                    }
+                }
+                context.Dest.BBox = previousBox;
+                context.Dest.RestoreTo(saved);
+            }
+            // The label is emitted even when the shape has no diagram to draw.
+            document.RenderContext.EmitLabel(bounds, pageIndex, Id);
+        }
+
+        public XmlElement Source
+        {
+            get { return fillNode; }
+        }
+    }
+}

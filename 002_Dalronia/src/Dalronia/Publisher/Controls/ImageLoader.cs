@@ -1,0 +1,24 @@
+using System.IO;
+using System.Reflection;
+using System.Drawing;
+
+namespace Dalronia.Publisher.Controls
+{
+    internal class ImageLoader
+    { 
+        #region static methods, constructors
+        /// <summary>
+        /// The name must be the full manifest resource name in this assembly; the stream is handed
+        /// straight to the Bitmap.
+        /// </summary>
+        public static Bitmap LoadBitmap(string name)
+        {
+            System.IO.Stream m_imgStream =
+                System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
+
+            Bitmap bmp = new Bitmap(m_imgStream);
+            return bmp;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dalronia.Publisher.Layout
+{
+	/// <summary>
+	/// Empty class with no members, so instances carry no state.
+	/// </summary>
+	public class NullNode
+	{
+	}
+}

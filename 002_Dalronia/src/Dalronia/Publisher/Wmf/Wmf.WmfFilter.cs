@@ -1,0 +1,48 @@
+using Dalronia.Publisher.Layout;
+using Dalronia.Publisher.Rendering;
+
+namespace Dalronia.Publisher.Wmf {
+    /// <summary>
+    /// Image step for WMF sources. It either hands the source to the wrapped GDI filter or replays
+    /// the metafile records straight onto the canvas.
+    /// </summary>
+    public class WmfFilter : IDataStep, INamed {
+        private GdiImageFilter base_DocumentNodeType;
+
+        public WmfFilter(GdiImageFilter base_DocumentNodeType) {
+            this.base_DocumentNodeType = base_DocumentNodeType;
+        }
+
+        public string[] Extensions { get { return extensions; } }
+
+        protected string[] extensions = new [] { ".wmf" };
+        protected string[] mimeTypes = new string[] { "image/wmf", "image/x-wmf" };
+
+        public string[] MimeTypes { get { return mimeTypes; } }
+
+        public PageBuilder Process(Dalronia.IO.DataSource source, IProcessingContext context, Log log, Box bounds) {
+            // When the document configuration asks for vector conversion, the wrapped GDI filter
+            // does all the work. None of the code below runs.
+            if (((Dalronia.Publisher.Configuration.DocumentConfiguration)context.Factory.Settings[Dalronia.Configuration.PageSetting.Document]).ConvertVector != false) {
+                return base_DocumentNodeType.Process(source, context, log, bounds);
+            }
+
+            PageBuilder result = new PageBuilder(source);
+            PropertyBinding binding = new PropertyBinding(result, new Box(0, 0, 0, 0));
+
+            // The depth returned here must go back to EndBox so the box nesting stays balanced.
+            int depth = context.BeginBox(bounds, binding);
+            // With no canvas, nothing is parsed or drawn, but the box is still opened and closed.
+            if (context.Canvas != null) {
+                Dalronia.Drawing.Commands.WmfParser parser = new Dalronia.Drawing.Commands.WmfParser();
+                parser.Parse(source.OpenRead(), context.Canvas);
+            }
+            context.EndBox(depth);
+
+            return result;
+        }
+
+        public string Name { get { return "WMF"; } }
+        public bool CanExport { get { return true; } }
+    }
+}

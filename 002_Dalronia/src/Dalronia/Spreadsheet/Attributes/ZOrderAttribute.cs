@@ -1,0 +1,32 @@
+using Dalronia.Xml;
+using Dalronia.Collections;
+using System.Xml;
+using Dalronia.Xml.DocumentObjectModel;
+using XmlNode = Dalronia.Xml.XmlNode;
+
+namespace Dalronia.Spreadsheet.Attributes {
+
+    /// <summary>
+    /// Stacking order, back or front.
+    /// </summary>
+    class ZOrderAttribute : EnumAttributeBase {
+        public const int Back = 0;
+        public const int Front = 1;
+        readonly ChoiceCollection<n1CBEAttribute> choices = AttributeName.n2FE6(new object[] { 0, "back", 1, "front" });
+        public ZOrderAttribute() {
+
+        }
+
+        internal ZOrderAttribute(Tag tag, Tag parentTag)
+            : base(tag, parentTag) {
+
+        }
+
+        public override void Parse(CharCursor cursor, XmlNode node, IXmlLineInfo lineInfo, ParseContext context) {
+            // Unmatched text goes to the fallback parse.
+            if (!n23AA(cursor, node, choices)) {
+                n23AB(cursor, node, lineInfo, context);
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dalronia.Spreadsheet.Layout.Formatting {
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class StyleDefaults {
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dalronia.Styling
+{
+    /// <summary>
+    /// Carries no state; only the type itself is used.
+    /// </summary>
+    class Placeholder
+    {
+    }
+}

@@ -1,0 +1,25 @@
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Styling2
+{
+    /// <summary>
+    /// Mutable value type, so copies taken from a style do not change the stored one.
+    /// </summary>
+    internal struct LineFormat
+    {
+        private int _width;
+        private BorderStyleAttribute _type;
+
+        public int Width
+        {
+            get { return _width; }
+            set { _width = value; }
+        }
+
+        public BorderStyleAttribute Type
+        {
+            get { return _type; }
+            set { _type = value; }
+        }
+    }
+}

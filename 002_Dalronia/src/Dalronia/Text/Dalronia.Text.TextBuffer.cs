@@ -1,0 +1,500 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Dalronia.Collections;
+using Dalronia.Fonts;
+
+namespace Dalronia.Text
+{
+    public partial class TextBuffer : IResettable, IDisposable
+    {
+        /// <summary>
+        /// Each Grow constant is a single bit, 1 &lt;&lt; n, where n is the matching Ordinal
+        /// constant just below; for example GrowBaseline 8 is 1 &lt;&lt; 3 and BaselineOrdinal is
+        /// 3.
+        /// </summary>
+        public const int GrowBidi = 1;
+        public const int BidiOrdinal = 0;
+        public const int GrowEmphasis = 2;
+        public const int EmphasisOrdinal = 1;
+        public const int GrowKerning = 4;
+        public const int KerningOrdinal = 2;
+        public const int GrowBaseline = 8;
+        public const int BaselineOrdinal = 3;
+        public const int GrowWordSpacing = 16;
+        public const int WordSpacingOrdinal = 4;
+        public const int GrowCharSpacing = 32;
+        public const int CharSpacingOrdinal = 5;
+        public const int GrowGlyphMargin = 64;
+        public const int GlyphMarginOrdinal = 6;
+        public const int GrowHorizontalScale = 128;
+        public const int HorizontalScaleOrdinal = 7;
+
+        /// <summary>
+        /// Extras and UserData are never read in this class; they hold whatever callers attach to
+        /// the buffer.
+        /// </summary>
+        public List<object> Extras;
+        public object UserData;
+
+        internal TextCursor Cursor;
+        internal LayoutResult layoutCache;
+
+        /// <summary>
+        /// Elements is the only list every constructor sets; the layout lists below stay null until
+        /// supplied, and cursor code checks each one for null.
+        /// </summary>
+        public Dalronia.Collections.GrowableList<TextElement> Elements;
+        public Dalronia.Collections.GrowableList<int> Markers;
+        internal Dalronia.Collections.GrowableList<double> Advances;
+        internal Dalronia.Collections.GrowableList<double> Heights;
+        internal Dalronia.Collections.GrowableList<double> Baselines;
+        internal Dalronia.Collections.GrowableList<double> Descents;
+        internal Dalronia.Collections.GrowableList<double> Leadings;
+        internal Dalronia.Collections.GrowableList<Extent2> Styles;
+        internal Dalronia.Collections.GrowableList<double> Spacings;
+
+        public void MarkHidden(int index)
+        {
+            // The element is taken by ref so the flag change is written into the list's slot
+            // itself rather than into a copy of the struct.
+            ref TextElement element = ref Elements.n0230[index];
+            element.Flags = element.Flags | TextFlags.n2CB7;
+        }
+
+        /// <summary>
+        /// Zero means no holders, and -1 means the buffer has been disposed; AddReference and
+        /// Release both check for -1.
+        /// </summary>
+        private int referenceCount;
+
+        public Cache<TextCursor> PendingCursors = new Cache<TextCursor>();
+
+        public Cache<TextCursor> ResolvedCursors = new Cache<TextCursor>();
+
+        public TextBuffer()
+        {
+            this.Elements = new Dalronia.Collections.GrowableList<TextElement>();
+        }
+
+        /// <summary>
+        /// The list passed in is kept as given, so the buffer and the caller share it.
+        /// </summary>
+        internal TextBuffer(Dalronia.Collections.GrowableList<TextElement> elements)
+        {
+            this.Elements = elements;
+        }
+
+        public TextBuffer(Dalronia.Collections.GrowableList<TextElement> elements, Dalronia.Collections.GrowableList<double> advances, Dalronia.Collections.GrowableList<double> baselines, Dalronia.Collections.GrowableList<double> heights, Dalronia.Collections.GrowableList<double> descents, Dalronia.Collections.GrowableList<double> leadings, Dalronia.Collections.GrowableList<int> markers, Dalronia.Collections.GrowableList<Extent2> styles, Dalronia.Collections.GrowableList<double> spacings)
+        {
+            this.Elements = elements;
+            Advances = advances;
+            Baselines = baselines;
+            Heights = heights;
+            Descents = descents;
+            Leadings = leadings;
+            Markers = markers;
+            Styles = styles;
+            Spacings = spacings;
+            // A value of 255 sets all eight Grow bits at once, so the element at index n2437
+            // reports ":grow ALL;" in TextElement.ToString.
+            this.Elements.n0230[this.Elements.n2437()].GrowFlags = 255;
+        }
+
+        /// <summary>
+        /// The layout is built on first read and then cached in layoutCache. Later edits to
+        /// Elements or the layout lists do not rebuild it.
+        /// </summary>
+        internal LayoutResult Layout
+        {
+            get
+            {
+                if (layoutCache == null)
+                {
+                    layoutCache = new LayoutResult(new TextRange(CreateStartCursor(), CreateEndCursor()), new FilteredCursor(CreateStartCursor()));
+                }
+                return layoutCache;
+            }
+        }
+
+        public void AddElement(int character, GlyphLayout style, TextFlags flags)
+        {
+            Elements.Add(new TextElement(character, style, flags));
+        }
+
+        /// <summary>
+        /// Only the first call succeeds; a second call throws because Advances is no longer null.
+        /// Each call starts a new list holding a single advance.
+        /// </summary>
+        public void AddAdvance(double advance)
+        {
+            if (Advances != null)
+            {
+                throw new System.InvalidOperationException();
+            }
+            Advances = new Dalronia.Collections.GrowableList<double>();
+            Advances.Add(advance);
+            ref TextElement element = ref this.Elements.n0230[this.Elements.n2437()];
+            // Bit 2 is GrowEmphasis by the constants above, even though the method adds an
+            // advance.
+            element.GrowFlags = element.GrowFlags | 2;
+        }
+
+        /// <summary>
+        /// Characters outside the Basic Multilingual Plane are read as one code point per element
+        /// by Utils.ReadCodePoint, which moves position forward by one or two chars.
+        /// </summary>
+        public void AddText(string text)
+        {
+            int position = 0;
+            while (position < text.Length)
+            {
+                AddElement(Utils.ReadCodePoint(text, ref position), null, TextFlags.None);
+            }
+        }
+
+        /// <summary>
+        /// Every index starts at -2, the position before the first element; the walking code in
+        /// ToString and ToMarkup also starts from -2.
+        /// </summary>
+        public TextCursor CreateStartCursor()
+        {
+            return new TextCursor(-2, this)
+            {
+                n3CF7 = -2,
+                n3CF4 = -2,
+                n3CF6 = -2,
+                n3CF3 = -2,
+                n3CF8 = -2,
+                n3CF9 = -2,
+                n2CC7 = -2,
+                n3CF5 = -2
+            };
+        }
+
+        /// <summary>
+        /// An end cursor only gets an index for a layout list that exists; the index of any null
+        /// list keeps the constructor's value.
+        /// </summary>
+        public TextCursor CreateEndCursor()
+        {
+            TextCursor cursor = new TextCursor(Elements.n2438(), this);
+            if (Markers != null)
+            {
+                cursor.n3CF7 = Markers.n2438();
+            }
+            if (Baselines != null)
+            {
+                cursor.n3CF4 = Baselines.n2438();
+            }
+            if (Leadings != null)
+            {
+                cursor.n3CF6 = Leadings.n2438();
+            }
+            if (Advances != null)
+            {
+                cursor.n3CF3 = Advances.n2438();
+            }
+            if (Styles != null)
+            {
+                cursor.n3CF8 = Styles.n2438();
+            }
+            if (Spacings != null)
+            {
+                cursor.n3CF9 = Spacings.n2438();
+            }
+            if (Heights != null)
+            {
+                cursor.n2CC7 = Heights.n2438();
+            }
+            if (Descents != null)
+            {
+                cursor.n3CF5 = Descents.n2438();
+            }
+            return cursor;
+        }
+
+        /// <summary>
+        /// This walks from start through end, with the start element itself excluded and the end
+        /// element included. If end is never reached, the loop does not stop by itself. An empty
+        /// range should be passed as the same position twice only if n243A can return to it.
+        /// </summary>
+        public string ToString(int start, int end)
+        {
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
+            int position = start;
+            do
+            {
+                position = Elements.n243A(position);
+                // Elements flagged hidden (n2CB7) add nothing to the string, but the walk still
+                // moves past them.
+                if (!Elements.n0230[position].IsHidden)
+                {
+                    Utils.AppendCodePoint(builder, Elements[position].Character);
+                }
+            } while (position != end);
+            return builder.ToString();
+        }
+
+        public override string ToString()
+        {
+            return ToString(-2, Elements.n2438());
+        }
+
+        /// <summary>
+        /// Each break flag closes the bold run, writes a superscript marker and reopens bold, so
+        /// the markers stay outside the bold text.
+        /// </summary>
+        public string ToMarkup()
+        {
+            FormatBuilder builder = new FormatBuilder();
+            builder.Append("<b>");
+            int position = -2;
+            while (true)
+            {
+                position = Elements.n243A(position);
+                // A value of -1 from n243A ends the walk here, after the closing tag is written.
+                if (position == -1)
+                {
+                    builder.Append("</b>");
+                    return builder.ToString();
+                }
+                if ((Elements[position].Flags & (TextFlags.n3C7E | TextFlags.n2CB7)) == 0)
+                {
+                    // Casting to char keeps only the low 16 bits, so a code point above U+FFFF
+                    // comes out as a different character. ToString uses AppendCodePoint instead.
+                    builder.Append((char)Elements[position].Character);
+                }
+                if ((Elements[position].Flags & TextFlags.n3C80) != 0)
+                {
+                    builder.Append("</b><sup>÷</sup><b>");
+                }
+                if ((Elements[position].Flags & TextFlags.n3C84) != 0)
+                {
+                    builder.Append("</b><sup>-</sup><b>");
+                }
+                if ((Elements[position].Flags & TextFlags.n3C7F) != 0)
+                {
+                    builder.Append("</b><sup>!</sup><b>");
+                }
+            }
+        }
+
+        public void AddReference()
+        {
+            // Adding a reference to a disposed buffer throws, and the buffer is not revived.
+            if (referenceCount == -1)
+            {
+                throw new ObjectDisposedException("TextData");
+            }
+            referenceCount++;
+        }
+
+        public void Release()
+        {
+            // Release on a disposed buffer does nothing, so extra releases after disposal are
+            // ignored.
+            if (referenceCount == -1)
+            {
+                return;
+            }
+            if (referenceCount == 0)
+            {
+                throw new System.InvalidOperationException();
+            }
+            referenceCount--;
+            // The count reaching zero disposes the buffer. An object that was never given a
+            // reference throws if Release is called on it.
+            if (referenceCount == 0)
+            {
+                Dispose();
+            }
+        }
+
+        public int ReferenceCount
+        {
+            get
+            {
+                return referenceCount;
+            }
+        }
+
+        public struct TextElement
+        {
+            /// <summary>
+            /// The mask is 0xF8000000, the top five bits of Flags, so Level ranges from 0 to 31.
+            /// </summary>
+            private const uint LevelMask = 4160749568u;
+
+            public int Character;
+
+            public GlyphLayout Style;
+
+            public int GrowFlags;
+
+            public TextFlags Flags;
+
+            public TextElement(int character) : this(character, null, TextFlags.None, 0)
+            {
+            }
+
+            public TextElement(int character, GlyphLayout style, TextFlags flags) : this(character, style, flags, 0)
+            {
+            }
+
+            public TextElement(int character, GlyphLayout style, TextFlags flags, int growFlags)
+            {
+                this.Character = character;
+                this.Style = style;
+                this.Flags = flags;
+                this.GrowFlags = growFlags;
+            }
+
+            public int Level
+            {
+                get
+                {
+                    // Casting to uint before the shift keeps bit 31 from sign-extending. For
+                    // example, Flags 0x18000000 gives Level 3.
+                    return (int)(((uint)Flags & LevelMask) >> 27);
+                }
+                set
+                {
+                    // The value 134217727 is 0x07FFFFFF, which clears the old level while keeping
+                    // the low 27 flag bits. A value above 31 overflows into the cast and is lost
+                    // or wrapped.
+                    Flags &= (TextFlags)134217727;
+                    Flags = (TextFlags)((int)Flags | (value << 27));
+                }
+            }
+
+            public bool IsSkipped
+            {
+                get
+                {
+                    return (Flags & TextFlags.n3C7E) != TextFlags.None;
+                }
+                set
+                {
+                    if (value)
+                    {
+                        Flags |= TextFlags.n3C7E;
+                        return;
+                    }
+                    if (IsSkipped)
+                    {
+                        // Subtracting 4 clears the bit only because IsSkipped was just checked to
+                        // be set; this assumes n3C7E has the value 4.
+                        Flags = (Flags - 4);
+                    }
+                }
+            }
+
+            public bool IsVisible
+            {
+                get
+                {
+                    // Character is compared with GrowCharSpacing (32), which is also the space
+                    // code point, so spaces count as not visible here.
+                    return (Flags & (TextFlags.n3C7E | TextFlags.n2CB7)) == TextFlags.None && !(Character == GrowCharSpacing);
+                }
+            }
+
+            public bool IsRenderable
+            {
+                get
+                {
+                    return (Flags & (TextFlags.n3C7E | TextFlags.n2CB7)) == TextFlags.None;
+                }
+            }
+
+            public bool IsHidden
+            {
+                get
+                {
+                    return (Flags & TextFlags.n2CB7) != TextFlags.None;
+                }
+                set
+                {
+                    if (value)
+                    {
+                        Flags |= TextFlags.n2CB7;
+                        return;
+                    }
+                    if (IsHidden)
+                    {
+                        // Subtracting 1024 relies on n2CB7 being bit 1024 and on the check above
+                        // that it is set; otherwise it would borrow from the other bits.
+                        Flags = (TextFlags)((int)Flags - 1024);
+                    }
+                }
+            }
+
+            public CharacterData Category
+            {
+                get
+                {
+                    // Table is indexed by the code point, so Character must lie inside the table's
+                    // bounds.
+                    return CharacterData.Table[Character];
+                }
+            }
+
+            public override string ToString()
+            {
+                if (Character == 0)
+                {
+                    return "#EMPTY";
+                }
+                FormatBuilder builder = new FormatBuilder();
+                builder.Append((char)Character);
+                // 255 means all eight bits and is printed as ALL rather than listed one by one.
+                if (GrowFlags == 255)
+                {
+                    builder.Append(":grow ALL;");
+                }
+                else if (GrowFlags != 0)
+                {
+                    builder.Append(":grow ");
+                    if ((GrowFlags & 2) != 0)
+                    {
+                        builder.Append("EM,");
+                    }
+                    if ((GrowFlags & 32) != 0)
+                    {
+                        builder.Append("CS,");
+                    }
+                    if ((GrowFlags & 16) != 0)
+                    {
+                        builder.Append("WS,");
+                    }
+                    if ((GrowFlags & 1) != 0)
+                    {
+                        builder.Append("BIDI,");
+                    }
+                    if ((GrowFlags & 8) != 0)
+                    {
+                        builder.Append("BSLN,");
+                    }
+                    if ((GrowFlags & 4) != 0)
+                    {
+                        builder.Append("KRN,");
+                    }
+                    if ((GrowFlags & 128) != 0)
+                    {
+                        builder.Append("HS,");
+                    }
+                    if ((GrowFlags & 64) != 0)
+                    {
+                        builder.Append("GM,");
+                    }
+                    // Dropping the last character removes the trailing comma left by the last
+                    // listed flag before the semicolon is added.
+                    builder.Length -= 1;
+                    builder.Append(";");
+                }
+                return builder.ToString();
+            }
+        }
+    }
+}

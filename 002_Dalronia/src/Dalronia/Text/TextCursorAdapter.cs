@@ -1,0 +1,106 @@
+namespace Dalronia.Text {
+    using Dalronia.Fonts;
+    using System;
+
+    /// <summary>
+    /// Exposes a TextEnumerator bounded by source, so callers can step through it and read layout
+    /// values without reaching the enumerator directly.
+    /// </summary>
+    internal class TextCursorAdapter {
+
+        internal readonly TextRange source;
+        private readonly TextEnumerator enumerator;
+
+
+        internal TextCursorAdapter(TextRange source, TextEnumerator enumerator) {
+            this.source = source;
+            this.enumerator = enumerator;
+        }
+
+        public bool MoveNext() {
+            // Advances at most to source.endCursor. 0x0FFFFFFF is passed as the second argument to
+            // the enumerator's step.
+            return this.enumerator.MoveNext(this.source.endCursor, 0x0FFFFFFF);
+        }
+
+        public bool MoveNextLine() {
+            // Unlike MoveNext, this passes startCursor as the bound.
+            return this.enumerator.MoveNextLine(this.source.startCursor, 0x0FFFFFFF);
+        }
+
+        /// <summary>
+        /// Returns a cursor that can be passed back to SetCursor to return to this position.
+        /// </summary>
+        public TextCursor CloneCursor() {
+            return this.enumerator.Clone();
+        }
+
+        public void SetCursor(TextCursor textCursor) {
+            // A null cursor is rejected before it reaches the enumerator.
+            if(object.ReferenceEquals((object)textCursor, (object)null)) {
+                throw new ArgumentNullException("textCursor");
+            } 
+            this.enumerator.SetCursor(textCursor);
+        }
+
+        public GlyphMetrics Style { 
+            get {
+                return enumerator.Style;
+            }
+        }
+
+        public TextOptions Flags { 
+            get {
+                return enumerator.Flags;
+            }
+        }
+
+        public double Width { 
+            get {
+                return enumerator.Width;
+            }
+        }
+
+        public double Height { 
+            get {
+                return enumerator.Height;
+            }
+        }
+
+        public double X { 
+            get {
+                return enumerator.X;
+            }
+        }
+
+        public double Y { 
+            get {
+                return enumerator.Y;
+            }
+        }
+
+        public double Baseline { 
+            get {
+                return enumerator.Baseline;
+            }
+        }
+
+        public JustifyMode Bounds { 
+            get {
+                return enumerator.Bounds;
+            }
+        }
+
+        public double Scale {
+            get { 
+                return enumerator.Scale;
+            }
+        }
+
+        public int Index { 
+            get {
+                return enumerator.Index;
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using Dalronia.Collections;
+using Dalronia.Xml.Css;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Css.Attributes;
+
+namespace Dalronia.Xml.Alignment.Attributes
+{
+	/// <summary>
+	/// Accepts only left, right, top and bottom, mapped to 1 through 4.
+	/// </summary>
+	internal class EdgeAttribute : CssAttributeParser
+	{
+		public const System.Int32 Left = 1;
+		public const System.Int32 Right = 2;
+		public const System.Int32 Top = 3;
+		public const System.Int32 Bottom = 4;
+
+		private readonly KeywordMap<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Left, "left", Right, "right", Top, "top", Bottom, "bottom");
+
+		public EdgeAttribute(Tag name, Tag alternateName)
+			: base(name, alternateName)
+		{
+
+		}
+
+		public override void Parse(ParseInput input, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree document)
+		{
+			if (!TryReadKeyword(input, node, keywords) && !TryReadKeyword(ParseInput.Create(input.Normalize()), node, keywords))
+            {
+                ReportError(input, node, lineInfo, document);
+            }
+		}
+	}
+}

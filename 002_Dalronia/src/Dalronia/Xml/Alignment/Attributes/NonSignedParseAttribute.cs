@@ -1,0 +1,21 @@
+using System;
+using Dalronia.Xml.Html;
+
+namespace Dalronia.Xml.Alignment.Attributes
+{
+    internal class NonSignedParseAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
+    {
+        internal NonSignedParseAttribute(Tag tag, Tag alternateTag) : base(tag, alternateTag) { }
+
+        public override void Parse(ParseBuffer input, HtmlNode node, System.Xml.IXmlLineInfo lineInfo, HtmlDocument document)
+        {
+            // The raw text is tried first; the normalized copy is parsed only if that fails, and
+            // an error is reported only when both fail.
+            if (!TryReadColorComplete(input, node, Dalronia.Xml.Css.ColorNames.Standard)
+                && !TryReadColorComplete(ParseBuffer.Create(input.Normalize()), node, Dalronia.Xml.Css.ColorNames.Standard))
+            {
+                base.ReportInvalidValue(input, node, lineInfo, document);
+            }
+        }
+    }
+}

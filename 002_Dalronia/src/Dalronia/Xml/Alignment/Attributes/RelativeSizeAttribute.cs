@@ -1,0 +1,52 @@
+using System.Xml;
+using Dalronia.Xml.Styles;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Alignment.Attributes {
+	/// <summary>
+	/// Length that also sets a style flag on the element whenever a value is stored.
+	/// </summary>
+	public class RelativeSizeAttribute : ValueAttributeBase {
+		protected readonly StyleFlags sizeFlag;
+
+		internal RelativeSizeAttribute(Tag localName, Tag namespaceName, StyleFlags sizeFlag)
+			: base(localName, namespaceName) {
+			this.sizeFlag = sizeFlag;
+		}
+
+		public override void Parse(ParseContext value, TreeNode2 element, IXmlLineInfo lineInfo, LineInfo state) {
+			int position = 0;
+			LengthValue length = n3E28(value, ref position);
+			if (length != null) {
+				element.Attributes[this] = length;
+				ApplySizeFlag(element);
+				return;
+			}
+
+			n2F0C(value, element, lineInfo, state);
+		}
+
+		/// <summary>
+		/// Percent and star both give a relative length; any other unit text is taken as absolute.
+		/// The index always moves to the end, so text after the number is consumed.
+		/// </summary>
+		protected override AttributeKind ParseUnit(ParseContext text, ref int index) {
+			if (text[index] == '%') {
+				index = text.Length;
+				return AttributeKind.Relative2;
+			}
+
+			if (text[index] == '*') {
+				index = text.Length;
+				return AttributeKind.Relative2;
+			}
+
+			index = text.Length;
+			return AttributeKind.Absolute3;
+		}
+
+		public override void ApplySizeFlag(TreeNode2 element) {
+			element.Depth |= (int)sizeFlag;
+		}
+	}
+}

@@ -1,0 +1,51 @@
+using Dalronia.Xml;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Css.Attributes;
+using Dalronia.Xml.Dom;
+using System.Xml;
+
+namespace Dalronia.Xml.Alignment.Attributes
+{
+	public class SizeAttribute : CssValueParser
+	{
+		internal SizeAttribute(Tag tag, Tag ownerTag)
+			: base(tag, ownerTag)
+		{
+		}
+
+		public override void Parse(ParseContext value, TreeNode2 node, IXmlLineInfo lineInfo, LineInfo location)
+		{
+			n2EEFAttribute list = new n2EEFAttribute();
+
+			int position = 0;
+			if (value.n22CB(ref position))
+			{
+				// Marker 1 means an explicit sign, 0 means none.
+				if (value[position] == '+' || value[position] == '-')
+				{
+					list.Items.Add(new AttributeValue(1, null));
+				}
+				else
+				{
+					list.Items.Add(new AttributeValue(0, null));
+				}
+			}
+
+			n1CE3Attribute item;
+			if ((item = ReadInteger(value, ref position, node)) != null)
+			{
+				list.Items.Add(item);
+			}
+
+			// Stored only when the whole value was consumed and both the sign marker and the
+			// number were read; anything else goes to the fallback.
+			if (position == value.Length && list.Items.Count == 2)
+			{
+				node.Attributes[this] = list;
+				return;
+			}
+
+			n2F0C(value, node, lineInfo, location);
+		}
+	}
+}

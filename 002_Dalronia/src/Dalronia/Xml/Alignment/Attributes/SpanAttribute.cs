@@ -1,0 +1,38 @@
+using Dalronia.Xml;
+using Tag = Dalronia.Xml.Tag;
+using Dalronia.Xml.Attributes;
+using Dalronia.Collections;
+
+namespace Dalronia.Xml.Alignment.Attributes
+{
+	/// <summary>
+	/// Accepts only an integer value. The value used when the attribute is absent comes from
+	/// whoever creates the instance.
+	/// </summary>
+	public class SpanAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+	{
+		private readonly Dalronia.Xml.Attributes.IntegerValue defaultValue;
+		
+		internal SpanAttribute(Tag attributeTag, Tag elementTag, Dalronia.Xml.Attributes.IntegerValue defaultValue)
+			: base(attributeTag, elementTag)
+		{
+			this.defaultValue = defaultValue;
+		}
+
+		/// <summary>
+		/// Any value that does not read as an integer is reported; nothing is stored for it.
+		/// </summary>
+		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			if (!TryReadInteger(context, node))
+			{
+				ReportError(context, node, lineInfo, tree);
+			}
+		}
+		
+		protected override PropertyValue DefaultValue
+		{
+			get { return defaultValue; }
+		}
+	}
+}

@@ -1,0 +1,88 @@
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Css.Attributes;
+using Dalronia.Xml;
+using Dalronia.Collections;
+namespace Dalronia.Xml.Alignment.Attributes2
+{
+	class AlignAttribute : CssAttributeParser
+	{
+
+		public const int Top = 1;
+		public const int Bottom = 2;
+		public const int Center = 3;
+		public const int Baseline = 4;
+		public const int Axis = 5;
+		
+		Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = AttributeName.n34D4(
+				Top, "top"
+				, Bottom, "bottom"
+				, Center, "center"
+				, Baseline, "baseline"
+				, Axis, "axis");
+		
+		public AlignAttribute()
+		{
+		}
+		
+		public AlignAttribute(Tag tag1, Tag tag2)
+			: base(tag1, tag2)
+		{
+		}
+		
+		protected override n1CC6Attribute DefaultValue
+		{
+			get
+			{
+				// When no valid keyword is given the alignment falls back to axis.
+				return keywords["axis"];
+			}
+		}
+		
+		/// <summary>
+		/// Accepts a keyword alone or a keyword followed by one integer; anything else, including
+		/// trailing input, is passed to n34D6.
+		/// </summary>
+		public override void Parse(ParseInput input, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			int position = 0;
+			
+			n1CC6Attribute v1 = ReadKeyedValue(input, ref position, node, keywords);
+			
+			if(v1 == null)
+			{
+				n34D6(input, node, lineInfo, tree);
+				return;
+			}
+			
+			if(!input.n3448(ref position))
+			{
+				node.Attributes[this] = v1;
+				return;
+			}
+			
+			// A keyword with an integer is stored as a two-item sequence rather than the keyword
+			// alone.
+			var seq = new Dalronia.Xml.Attributes.n4088Attribute(2);
+			seq.Items.Add(v1);
+			
+			n1CC6Attribute v2 = ReadInteger(input, ref position, node);
+			
+			if(v2 == null)
+			{
+				n34D6(input, node, lineInfo, tree);
+				return;
+			}
+			
+			
+			seq.Items.Add(v2);
+			
+			if(!input.n3448(ref position))
+			{
+				node.Attributes[this] = seq;
+				return;
+			}
+			
+			n34D6(input, node, lineInfo, tree);
+		}
+	}
+}

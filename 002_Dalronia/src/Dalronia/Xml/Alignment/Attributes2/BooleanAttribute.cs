@@ -1,0 +1,44 @@
+using Dalronia.Collections;
+using Dalronia.Xml.Css.Attributes;
+
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml;
+namespace Dalronia.Xml.Alignment.Attributes2
+{
+	class BooleanAttribute : CssAttributeParser
+	{
+		
+		
+		public const int False = 1;
+		public const int True = 2;
+
+		Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = AttributeName.n34D4(False, "false", True, "true");
+		
+		public BooleanAttribute()
+		{
+		}
+		
+		public BooleanAttribute(Tag tag1, Tag tag2)
+			: base(tag1, tag2)
+		{
+		}
+		
+		
+		public override void Parse(ParseInput input, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			int position = 0;
+			
+			n4088Attribute v1 = ReadKeyedList(input, ref position, node, keywords);
+			
+			// The value is stored only when the whole input is a list of true or false keywords
+			// with nothing left over.
+			if(v1 != null && !input.n3448(ref position))
+			{
+				node.Attributes[this] = v1;
+				return;
+			}
+			
+			n34D6(input, node, lineInfo, tree);
+		}
+	}
+}

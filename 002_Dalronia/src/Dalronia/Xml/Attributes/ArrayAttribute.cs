@@ -1,0 +1,137 @@
+using System.Collections.Generic;
+
+namespace Dalronia.Xml.Attributes {
+	
+	
+	
+	/// <summary>
+	/// A space-separated sequence of attributes, optionally carrying the source text it was parsed
+	/// from.
+	/// </summary>
+	internal class ArrayAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute> {
+		
+		private readonly List<n1CC6Attribute> items;
+		
+		private string value;
+		
+		public ArrayAttribute(int capacity) {
+			items = new List<n1CC6Attribute>(capacity);
+		}
+		
+		public ArrayAttribute(int capacity, ParseInput value) {
+			items = new List<n1CC6Attribute>(capacity);
+			this.value = value.ToString();
+		}
+		
+		/// <summary>
+		/// The given list is stored as is, not copied, so later changes by the caller show through
+		/// Items.
+		/// </summary>
+		public ArrayAttribute(List<n1CC6Attribute> items, ParseInput value) {
+			this.items = items;
+			this.value = value.ToString();
+		}
+		
+		public ArrayAttribute()
+			: this(8) {
+		}
+		
+		/// <summary>
+		/// The params array is copied into a new list.
+		/// </summary>
+		public ArrayAttribute(params n1CC6Attribute[] items) {
+			this.items = new List<n1CC6Attribute>(items);
+		}
+
+		#region Public Properties
+		
+		public List<n1CC6Attribute> Items {
+			get {
+				return items;
+			}
+		}
+		
+		public string Text {
+			get {
+				return this.value;
+			}
+			set {
+				this.value = value;
+			}
+		}
+		
+		public int Type {
+			get {
+				return -6;
+			}
+		}
+
+		#endregion Public Properties
+
+		#region Public Methods and Operators
+		
+		public void ToString(TextBuilder builder) {
+			// When source text is present it is written verbatim and the items are not rendered.
+			if (value != null)
+			{
+				builder.Append(value);
+				return;
+			}
+			
+			bool isBegin = false;
+			// Null items are skipped, and a single space goes between each pair of written items.
+			for (int i = 0; i < items.Count; ++i)
+				if (!ReferenceEquals(items[i], null))
+				{
+					if (isBegin) builder.Append(' ');
+					else isBegin = true;
+					
+					items[i].ToString(builder);
+				}
+		}
+		
+		public bool Equals(ArrayAttribute other) {
+			if (ReferenceEquals(other, null)) {
+				return false;
+			}
+			if (ReferenceEquals(other, this)) {
+				return true;
+			}
+			
+			// Equality compares the items in order. The Text value is ignored, and lists of
+			// different lengths are unequal.
+			if (other.items.Count != items.Count)
+				return false;
+			for (int i = 0; i < items.Count; ++i)
+				if (!Utils.Equals(items[i], other.items[i]))
+					return false;
+			return true;
+		}
+		
+		public override bool Equals(object obj) {
+			return this.Equals(obj as ArrayAttribute);
+		}
+		
+		public override int GetHashCode() {
+			int hash = 0;
+			foreach(n1CC6Attribute attr in items)
+				hash ^= attr.GetHashCode();
+			return hash;
+		}
+
+		#endregion
+
+		#region Public Methods and Operators
+		
+		public override string ToString() {
+			TextBuilder sb = new TextBuilder();
+			ToString(sb);
+			return sb.ToString();
+		}
+		
+		public bool Equals(n1CC6Attribute other) {
+			return this.Equals(other as ArrayAttribute);
+		}
+		#endregion
+	}
+}

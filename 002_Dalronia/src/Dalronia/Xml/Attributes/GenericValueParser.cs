@@ -1,0 +1,25 @@
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Collections;
+
+namespace Dalronia.Xml.Attributes
+{
+	namespace Values
+	{
+		/// <summary>
+		/// Accepts any single token, quoted string or url() as the value, with no flags and not
+		/// required.
+		/// </summary>
+		internal class GenericValueParser : Dalronia.Xml.Css.Attributes.AttributeValueParser
+		{
+			public GenericValueParser(Tag tag, Tag ownerTag)
+				: base(tag, ownerTag, false, default(Dalronia.Xml.Css.AttributeFlags))
+			{
+			}
+			protected internal override bool Read(ParseInput input, ref int position, ref int length, bool embedded, IXmlNode node, out PropertyValue value)
+			{
+				return ReadToken(input, ref position, ref length, embedded, out value, node);
+			}
+		}
+	}
+}

@@ -1,0 +1,40 @@
+using System.Xml;
+using Dalronia.Xml.Attributes2;
+using Dalronia.Xml.Formatting;
+
+namespace Dalronia.Xml.Attributes
+{
+    internal class StrokeDashoffsetProperty : AttributeDefinition
+    {
+        public StrokeDashoffsetProperty(Tag tag, Tag inheritedTag)
+            : base(tag, inheritedTag)
+        {
+        }
+
+        /// <summary>
+        /// Each read builds a new zero, so callers never share one default instance.
+        /// </summary>
+        protected override n1CBEAttribute DefaultValue
+        {
+            get
+            {
+                return new NumberAttribute(0d);
+            }
+        }
+
+        public override bool Inherited
+        {
+            get { return true; }
+        }
+
+        public override void Parse(Dalronia.Xml.Formatting.ParseContext context, ReadSettings settings, IXmlLineInfo lineInfo, Dalronia.Xml.ParseContext errors)
+        {
+            // If either check returns true, parsing stops here; n23AB runs only when both return
+            // false.
+            if ((n2FBB(context, settings)) || (n3EE1(context, settings)))
+                return;
+
+            n23AB(context, settings, lineInfo, errors);
+        }
+    }
+}

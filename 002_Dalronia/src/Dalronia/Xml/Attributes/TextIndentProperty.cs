@@ -1,0 +1,17 @@
+using System.Xml;
+
+namespace Dalronia.Xml.Attributes {
+    class TextIndentProperty : AttributeDefinition {
+
+        public TextIndentProperty(Tag attr, Tag tag) : base(attr, tag) {
+        }
+
+        public override void Parse(CharCursor cursor, ElementContext element, IXmlLineInfo lineInfo, ErrorSink errors) {
+            // Common value is tried first; length parsing runs only when that fails.
+            if (TryParseCommonValue(cursor, element) || TryParseLengthValue(cursor, element))
+                return;
+            // Reached only when neither form matched.
+            ReportInvalidValue(cursor, element, lineInfo, errors);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Xml;
+using Dalronia.Xml.Formatting;
+using Dalronia.Xml.Tags;
+
+namespace Dalronia.Xml.Attributes
+{
+	internal class WidowsProperty : AttributeDefinition
+	{
+		/// <summary>
+		///	Конструктор.
+		/// </summary>
+		/// <param name="hostTag">
+		///	Тэг, которому принадлежит атрибут.
+		/// </param>
+		/// <param name="parentTag">
+		///	Родительский тэг обрабатываемого тэга.
+		/// </param>
+		internal WidowsProperty(Tag hostTag, Tag parentTag) : base(hostTag, parentTag)
+		{
+		}
+
+		public override void Parse(Dalronia.Xml.Formatting.ParseContext convertParams, ReadSettings attribute, System.Xml.IXmlLineInfo info, ParseContext attributes)
+		{
+			// Inherit is tried before keyword, and each later step runs only when the earlier ones
+			// return false, so standard parsing sees only leftover values.
+			if (TryParseInherit(convertParams, attribute) == false && TryParseKeyword(convertParams, attribute) == false)
+				ParseValue(convertParams, attribute, info, attributes);
+		}
+	}
+}

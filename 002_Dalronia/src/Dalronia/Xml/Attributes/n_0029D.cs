@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+
+namespace Dalronia.Xml.Attributes
+{
+	/// <summary>
+	/// Units and reference bases that a length attribute may be expressed in.
+	/// </summary>
+	internal enum AttributeKind
+	{
+		/// <summary>
+		/// No unit given.
+		/// </summary>
+		None,
+		// Absolute
+		Absolute,
+		// Relative to Parent
+		RelativeToParent,
+		Scale,
+		Factor,
+		// Relative to X-Height
+		XHeight,
+		// Milimeters
+		Millimeters,
+		// Inches
+		Inches,
+		// Points
+		Points,
+		// Picas
+		Picas,
+		// Twips
+		Twips,
+		// Hundreeds of inch
+		HundredthsOfInch,
+		// Hundrees of mm
+		HundredthsOfMillimeter,
+		Original,
+		// Ems 50% of line height character
+		Ems,
+		F,
+		Percent,
+		// Pixel
+		Pixels
+	}
+
+	internal interface IAttributeEvaluator
+	{
+		/// <summary>
+		/// Returns the factor that converts a value from one kind to another.
+		/// </summary>
+		double GetScaledValue(AttributeKind from, AttributeKind to, object context);
+
+		/// <summary>
+		/// Converts an operand and reports through the out parameter the kind the result is
+		/// expressed in.
+		/// </summary>
+		double GetOperandValue(AttributeKind source, AttributeKind target, ConversionMode mode, out AttributeKind to, object context);
+
+		/// <summary>
+		/// Picks the one attribute value out of the candidates that applies to the tag.
+		/// </summary>
+		AttributeValue SelectAttribute(AttributeValue[] candidates, Tag tag, object context);
+	}
+
+	/// <summary>
+	/// Negative codes for attribute value types.
+	/// </summary>
+	internal static class ValueTypeCodes
+	{
+		/// <summary>
+		/// Enumeration and Keyword share the value -6, so a switch on these constants cannot list
+		/// both.
+		/// </summary>
+		public const int Enumeration = -6;
+		public const int Length = -1;
+		public const int String = -2;
+		public const int Number = -3;
+		public const int Color = -4;
+		public const int List = -5;
+		public const int Keyword = -6;
+		public const int Uri = -7;
+	}
+}

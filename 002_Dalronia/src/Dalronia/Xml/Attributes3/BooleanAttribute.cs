@@ -1,0 +1,50 @@
+namespace Dalronia.Xml.Attributes3
+{
+    using Dalronia.Charting;
+    using Dalronia.Collections;
+    using Dalronia.Xml;
+    using System.Xml;
+
+    internal class BooleanAttribute : XmlAttributeNode
+    {
+        public const int False = 2;
+        public BooleanAttribute()
+        {
+        }
+
+        internal BooleanAttribute(Tag tag, Tag parentTag) : base(tag, parentTag)
+        {
+        }
+
+        internal BooleanAttribute(Tag tag, Tag parentTag, Dalronia.Xml.n1CC6Attribute defaultValue) : base(tag, parentTag)
+        {
+            this.defaultValue = defaultValue;
+        }
+
+        protected override Dalronia.Xml.n1CC6Attribute DefaultValue
+        {
+            get
+            {
+                return this.defaultValue;
+            }
+        }
+
+        public override void Parse(CompositeFormat context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
+        {
+            // When n34D5 returns false for BooleanLiterals, n34D6 takes the node instead.
+            if (!this.n34D5(context, node, BooleanLiterals))
+            {
+                this.n34D6(context, node, lineInfo, tree);
+            }
+        }
+
+        /// <summary>
+        /// Each code comes before its word. The code 2 goes with the false spellings and 1 with the
+        /// true ones, matching False and TrueValue, so keep these numbers in step with those
+        /// constants.
+        /// </summary>
+        public static readonly Dalronia.Collections.KeywordMap<Dalronia.Xml.n1CC6Attribute> BooleanLiterals = Dalronia.Xml.AttributeName.n40CE(new object[] { 2, "false", 2, "off", 2, "f", 2, "0", 2, "no", 1, "true", 1, "t", 1, "on", 1, "1", 1, "yes" });
+        public const int TrueValue = 1;
+        private readonly Dalronia.Xml.n1CC6Attribute defaultValue;
+    }
+}

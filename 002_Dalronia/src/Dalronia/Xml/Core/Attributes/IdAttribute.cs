@@ -1,0 +1,41 @@
+using System.Xml;
+
+using System.ComponentModel.Design;
+using System.Drawing.Design;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+
+using Dalronia.Xml;
+using Dalronia.Xml.Attributes2;
+using Dalronia.Xml.Elements;
+using Dalronia.Xml.n2EEB;
+
+namespace Dalronia.Xml.Core.Attributes
+{
+	/// <summary>
+	/// IdAttribute
+	/// </summary>
+	internal class IdAttribute : StyleAttributeBase
+	{
+		//--------------------
+		internal IdAttribute( Tag tag , Tag tag_1 ):base(tag,tag_1)
+		{ }
+		//--------------------
+		public override void Parse( ParseContext sb , ElementScope e , IXmlLineInfo info , ErrorSink errors )
+		{
+			Dalronia.Xml.Attributes2.StringAttribute attribute = new Dalronia.Xml.Attributes2.StringAttribute( sb.ToString() );
+			e.Attributes[ this ] = attribute;
+
+			// A repeated id overwrites the earlier entry under "#" plus the value, so the last
+			// element parsed wins.
+			ElementScope element = e;
+			// The walk starts at e itself, so an element keeping its own id table records itself
+			// there.
+			while( !(element is Dalronia.Xml.Elements.IdElement) )
+				element = element.Parent;
+			( element as Dalronia.Xml.Elements.IdElement ).IdMap[ "#" + attribute.Value ] = (IElement)e;
+		}
+		//--------------------
+	}
+}

@@ -1,0 +1,305 @@
+using System;
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Styles;
+using Dalronia.Collections;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+	/// <summary>
+	/// For each keyword class here, a value is either one of the listed keywords or it is reported
+	/// through n34C3.
+	/// </summary>
+	internal class LinkStateAttribute : CssAttribute
+	{
+		public const int Inherit = 0, Link = 1, Visited = 2, Active = 3, Hover = 4, Focus = 5;
+
+		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+			Inherit, "inherit", Link, "link", Visited, "visited", Active, "active", Hover, "hover", Focus, "focus");
+
+		internal LinkStateAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{ }
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			if (!n34C2(value, node, values))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+
+	internal class BreakBeforeAttribute : CssAttribute
+	{
+		public const Int32 Inherit = 0, Auto = 1, Column = 2, Page = 3, EvenPage = 4, OddPage = 5;
+
+		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+			Inherit, "inherit", Auto, "auto", Column, "column", Page, "page", EvenPage, "even-page", OddPage, "odd-page");
+
+		internal BreakBeforeAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{
+			// Unlike the position attributes below, this one does not inherit, so an unset node
+			// falls back to "auto".
+			this.DefaultValue = values["auto"];
+		}
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			if (!n34C2(value, node, values))
+			{
+				n34C3(value, node, lineInfo, context);
+				return;
+			}
+
+			// The layout flag is set only after a keyword parses; invalid values leave node.n40C3
+			// unchanged.
+			SetLayoutFlag(node);
+		}
+
+		public override void SetLayoutFlag(XmlNode node)
+		{
+			// Bit 32 marks the node for break handling. It is ORed, so other flags stay set.
+			node.n40C3 |= 32;
+		}
+	}
+
+	internal class BreakPositionAttribute : CssAttribute
+	{
+		public const Int32 Inherit = 0, Before = 1, After = 2, Start = 3, End = 4, Top = 5, Bottom = 6, Left = 7, Right = 8;
+
+		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+			Inherit, "inherit", Before, "before", After, "after", Start, "start", End, "end", Top, "top",
+			Bottom, "bottom", Left, "left", Right, "right");
+
+		internal BreakPositionAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{
+			this.DefaultValue = values["before"];
+			// Inherits, so an unset value comes from the nearest ancestor before the "before"
+			// default applies.
+			inheritsFromParent = true;
+		}
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			if (!n34C2(value, node, values))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+	
+	internal class PlacementAttribute : CssAttribute
+	{
+		/// <summary>
+		/// There is no "inherit" entry and no 0 code; the codes start at 1.
+		/// </summary>
+		public const Int32 Start = 1, End = 2, Left = 3, Right = 4, Inside = 5, Outside = 6, Alternate = 7;
+
+		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+			Start, "start", End, "end", Left, "left", Right, "right", Inside, "inside", Outside, "outside",
+			Alternate, "alternate");
+
+		internal PlacementAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{
+			this.DefaultValue = values["start"];
+			inheritsFromParent = true;
+		}
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			if (!n34C2(value, node, values))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+
+	internal class BorderStyleAttribute : CssAttribute
+	{
+		/// <summary>
+		/// There is no "inherit" keyword; inheritance is handled by inheritsFromParent instead.
+		/// </summary>
+		public const Int32 None = 1, Hidden = 2, Dotted = 3, Dashed = 4, Solid = 5, Double = 6, Groove = 7, Ridge = 8, Inset = 9, Outset = 10;
+
+		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+			None, "none", Hidden, "hidden", Dotted, "dotted", Dashed, "dashed", Solid, "solid", Double, "double",
+			Groove, "groove", Ridge, "ridge", Inset, "inset", Outset, "outset");
+
+		internal BorderStyleAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{
+			this.DefaultValue = values["none"];
+			inheritsFromParent = true;
+		}
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			if (!n34C2(value, node, values))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+
+	internal class BorderWidthAttribute : CssAttribute
+	{
+		public const Int32 Thin = 1, Medium = 2, Thick = 3;
+
+		private readonly AttributeLookup<n1CC6Attribute> values =
+			AttributeKey.n34C1(Thin, "thin", Medium, "medium", Thick, "thick");
+
+		internal BorderWidthAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{
+			this.DefaultValue = values["medium"];
+			inheritsFromParent = true;
+		}
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			// Tries a length first, then a keyword, so "medium" and "2pt" are both accepted.
+			if (!n4FB8(value, node) && !n34C2(value, node, values))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+
+	#region Common Attributes
+
+	internal class FlagAttribute : CssAttribute
+	{
+		public FlagAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{
+			inheritsFromParent = true;
+		}
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			// Accepts a value of the PropertyGroup.n40D2 kind; anything else is reported.
+			if (!n4FAA(value, node, PropertyGroup.n40D2))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+
+	internal class DefaultWidthAttribute : CssAttribute
+	{
+		public DefaultWidthAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{
+			// Defaults to 6 in unit n3CAB and is inherited when unset.
+			DefaultValue = new LengthValue(6d, LengthUnit.n3CAB);
+			inheritsFromParent = true;
+		}
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			if (!n4FB8(value, node))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+
+	internal class NumericAttribute : CssAttribute
+	{
+		public NumericAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{ }
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			if (!n506A(value, node))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+
+	internal class ClearAttribute : CssAttribute
+	{
+		public const Int32 Inherit = 0, Start = 1, End = 2, Left = 3, Right = 4, Inside = 5, Outside = 6, Both = 7, None = 8;
+
+		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+			Inherit, "inherit", Start, "start", End, "end", Left, "left", Right, "right", Inside, "inside",
+			Outside, "outside", Both, "both", None, "none");
+
+		internal ClearAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{
+			DefaultValue = values["none"];
+		}
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			if (!n34C2(value, node, values))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+
+	internal class StringOrNumberAttribute : CssAttribute
+	{
+		public StringOrNumberAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{ }
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			// Tries a string first, then a number.
+			if (!n4094(value, node) && !n506A(value, node))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+
+	internal class LineWidthAttribute : CssAttribute
+	{
+		public LineWidthAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{
+			// A LengthValue with no explicit unit.
+			DefaultValue = new LengthValue(1d);
+		}
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			if (!n3448(value, node) && !n4094(value, node))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+
+	internal class FontSizeAttribute : CssAttribute
+	{
+		public FontSizeAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{
+			DefaultValue = new LengthValue(12d, LengthUnit.n3CAB);
+		}
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			// Tries n4093 first, then the string parser n4094, in that order.
+			if (!n4093(value, node) && !n4094(value, node))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+
+	internal class LengthOrNoneAttribute : CssAttribute
+	{
+		public LengthOrNoneAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{ }
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			if (!n5058(value, node))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+
+	internal class IntegerAttribute : CssAttribute
+	{
+		public IntegerAttribute(Tag tag, Tag aliasTag)
+			: base(tag, aliasTag)
+		{ }
+
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		{
+			if (!n4093(value, node))
+				n34C3(value, node, lineInfo, context);
+		}
+	}
+
+	#endregion
+}

@@ -1,0 +1,33 @@
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+	public class AutoNeverAttribute : CssValueParser
+	{
+		public const int Inherit = 0;
+		public const int Auto = 1;
+		public const int Never = 2;
+		public const int Always = 3;
+
+		private readonly StringKeyDictionary<IAttribute> values =
+			AttributeName.CreateAttributeMapFromPairs( Inherit, "inherit",
+				Auto, "auto",
+				Never, "never",
+				Always, "always" );
+
+		internal AutoNeverAttribute( Tag owner, Tag tag )
+			: base( owner, tag )
+		{ }
+
+		/// <summary>
+		/// Same order as the auto/inherit parser: number first, then keyword, then fallback.
+		/// </summary>
+		public override void Parse( ParseContext node, ElementNode element, System.Xml.IXmlLineInfo li, ErrorHandler errors )
+		{
+			if ( TryReadNumber( node, element ) ) return;
+			if ( TryReadNamedValue( node, element, values ) ) return;
+			ParseFallback( node, element, li, errors );
+		}
+	}
+}

@@ -1,0 +1,39 @@
+using System.Xml;
+
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+    public class AutoOnlyProperty : CssValueParser
+    {
+        /// <summary>
+        /// There is no "inherit" entry here; any other word is taken as a plain identifier.
+        /// </summary>
+        public const int Auto = 1;
+
+        private readonly StringKeyDictionary<IAttribute> autoAttributes = AttributeName.CreateAttributeMapFromPairs(
+            Auto, "auto"
+        );
+
+        internal AutoOnlyProperty(Tag setTag, Tag unsetTag) : base(setTag, unsetTag) { }
+
+        protected override IAttribute DefaultValue
+        {
+            get { return autoAttributes["auto"]; }
+        }
+        public override bool Inherited
+        {
+            get
+            {
+                return true;
+            }
+        }
+        public override void Parse(ParseContext l, ElementNode theState, IXmlLineInfo lineInfo, ErrorHandler tagLocker)
+        {
+            // "auto" is matched first, and any other identifier is accepted as is.
+            if (!TryReadNamedValue(l, theState, autoAttributes) && !TryReadIdentifier(l, theState))
+                    ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+        }
+    }
+}

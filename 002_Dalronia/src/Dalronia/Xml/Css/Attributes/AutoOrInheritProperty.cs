@@ -1,0 +1,34 @@
+using System.Xml;
+
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+    public class AutoOrInheritProperty : CssValueParser
+    {
+        public const int Inherit = 0;
+        public const int Auto = 1;
+
+        private readonly IAttribute defaultValue;
+        private readonly StringKeyDictionary<IAttribute> autoAttributes = AttributeName.CreateAttributeMapFromPairs(
+            Inherit, "inherit",
+            Auto, "auto"
+        );
+
+        public AutoOrInheritProperty(Tag setTag, Tag unsetTag) : base(setTag, unsetTag)
+        {
+            defaultValue = autoAttributes["auto"];
+        }
+
+        protected override IAttribute DefaultValue
+        {
+            get { return defaultValue; }
+        }
+        public override void Parse(ParseContext l, ElementNode theState, IXmlLineInfo lineInfo, ErrorHandler tagLocker)
+        {
+            if (!TryReadSingleNumber(l, theState) && !TryReadNamedValue(l, theState, autoAttributes))
+                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System.Xml;
+
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+    public class AutoReadableProperty : CssValueParser, IStyleInheritance
+    {
+        public const int Inherit = 0;
+        public const int Auto = 1;
+        private readonly StringKeyDictionary<IAttribute> autoAttributes =
+            AttributeName.CreateAttributeMapFromPairs(Inherit, "inherit", Auto, "auto");
+
+        internal AutoReadableProperty(Tag setTag, Tag unsetTag)
+            : base(setTag, unsetTag)
+        { }
+
+        public override void Parse(ParseContext l, ElementNode theState, IXmlLineInfo lineInfo, ErrorHandler tagLocker)
+        {
+            if (!TryReadNamedValue(l, theState, autoAttributes) && !TryReadNumber(l, theState))
+                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+        }
+
+        public IAttribute Read(ParseContext l, ref int startIndex, ref int length, ElementNode theState)
+        {
+            IAttribute keyword = ReadTableValue(l, ref startIndex, ref length, theState, autoAttributes);
+            if (keyword != null)
+                return keyword;
+            return ReadNumber(l, ref startIndex, theState);
+        }
+    }
+}

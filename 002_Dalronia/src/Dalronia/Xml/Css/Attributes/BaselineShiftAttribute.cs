@@ -1,0 +1,18 @@
+using Dalronia.Xml.Styles;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+	public class BaselineShiftAttribute : ValueListProperty
+	{
+		public BaselineShiftAttribute(Tag tag, Tag relatedTag)
+			: base(tag, relatedTag, false, KeywordMode.BaselineShift)
+		{
+		}
+
+		protected internal override bool Read(ParseContext source, ref int position, ref int end, bool important, ElementNode element, out n1CE3Attribute value)
+		{
+			// Only lengths are accepted here; keywords are not tried.
+			return ReadLengthValue(source, ref position, ref end, important, out value);
+		}
+	}
+}

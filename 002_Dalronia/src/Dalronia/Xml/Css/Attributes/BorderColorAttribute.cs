@@ -1,0 +1,50 @@
+using System.Xml;
+
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+	public class BorderColorAttribute: CssValueParser
+	{
+		public const int Inherit = 0,
+						 None = 1
+			;
+
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateAttributeMapFromPairs(0, "inherit", 1, "none");
+
+		internal BorderColorAttribute(Tag ownerTag, Tag attributeTag): base(ownerTag, attributeTag)
+		{}
+
+		#region Override IAttribute
+
+		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
+		{
+			// A keyword such as "inherit" or "none" is accepted alone, before any colour parsing
+			// is tried.
+			if (TryReadNamedValue(context, node, keywords)) return;
+			
+			int position = 0;
+			
+			// The colour may come before or after the comma list; if it is not found before the
+			// list, a second try is made after it.
+			ValueAttribute color = ReadColor(context, ref position, node, null);
+			ValueListAttribute value = ReadCommaList(context, ref position, node);
+			if (color == null) color = ReadColor(context, ref position, node, null);
+
+			// The value is rejected when no colour is found or when text remains after the parse.
+			if (color == null || context.HasMoreContent(ref position))
+				ReportInvalidValue(context, node, lineInfo, errorHandler);
+			else
+			{
+				// The colour is added after the list items, so it is always the last item,
+				// wherever it appeared in the source.
+				value.Items.Add(color);
+				value.SourceText = context.ToString();
+				node.Attributes[this] = value;
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,30 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Styles;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+    /// <summary>
+    /// Accepts inherit, content-box or border-box; any other value is reported.
+    /// </summary>
+    public class BoxSizingAttribute : CssValueParser
+    {
+        public const int Inherit = 0;
+        public const int ContentBox = 1;
+        public const int BorderBox = 2;
+
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateMap(0, "inherit", 1, "content-box", 2, "border-box");
+
+        internal BoxSizingAttribute(Tag name, Tag parentName) : base(name, parentName)
+        {
+        }
+
+        public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler errors)
+        {
+            if (!TryReadNamedValue(context, element, keywords))
+            {
+                ReportInvalidValue(context, element, lineInfo, errors);
+            }
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Styles;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+    /// <summary>
+    /// Accepts inherit, auto or avoid; any other value is reported as invalid.
+    /// </summary>
+    public class BreakInsideAttribute : CssValueParser
+    {
+        public const int Inherit = 0;
+        public const int Auto = 1;
+        public const int Avoid = 2;
+
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateMap(0, "inherit", 1, "auto", 2, "avoid");
+
+        internal BreakInsideAttribute(Tag name, Tag parentName) : base(name, parentName)
+        {
+        }
+
+        public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler errors)
+        {
+            if (!TryReadNamedValue(context, element, keywords))
+            {
+                ReportInvalidValue(context, element, lineInfo, errors);
+            }
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+	public class BreakPositionAttribute : CssValueParser, IStyleInheritance
+	{
+		public const int Inherit = 0;
+
+		public const int Before = 1;
+
+		public const int After = 2;
+
+		/// <summary>
+		/// The codes are inherit 0, before 1 and after 2, shared by Parse and Read.
+		/// </summary>
+		private readonly StringKeyDictionary<AttributeValue> values = AttributeName.CreateAttributeMapFromPairs(0, "inherit", 1, "before", 2, "after");
+
+		internal BreakPositionAttribute(Tag namespaceTag, Tag localName) : base(namespaceTag, localName)
+		{
+		}
+
+		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler tree)
+		{
+			if (!TryReadNamedValue(context, node, values))
+			{
+				HandleUnknownValue(context, node, lineInfo, tree);
+			}
+		}
+
+		/// <summary>
+		/// Reads a keyword from the value between position and end using the same table as Parse.
+		/// </summary>
+		public AttributeValue Read(ParseContext context, ref int position, ref int end, ElementNode node)
+		{
+			return ReadTableValue(context, ref position, ref end, node, values);
+		}
+	}
+}

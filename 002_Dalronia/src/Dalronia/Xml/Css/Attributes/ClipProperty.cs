@@ -1,0 +1,62 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Styles;
+
+namespace Dalronia.Xml.Css.Attributes {
+	/// <summary>
+	/// Parses the CSS "clip" property: "inherit", "auto" (the default), or "rect(a, b, c, d)".
+	/// </summary>
+	public class ClipProperty : CssValueParser {
+		public const int
+			Inherit = 0,
+			Auto = 1;
+
+		readonly StringKeyDictionary<ValueAttribute> mappings = AttributeFactory.CreateAttributeMapFromPairs(
+			0, "inherit",
+			1, "auto"
+		);
+
+		ValueAttribute DefaultV;
+		
+		public ClipProperty(Tag attachTo, Tag inherit) : base(attachTo, inherit) {
+			DefaultV = mappings["auto"];
+		}
+
+		protected override ValueAttribute DefaultValue {
+			get { return DefaultV; }
+		}
+
+		public override void Parse(ParseContext source, IXmlNode treeNode, IXmlLineInfo lineInfo, ErrorHandler attrErrors) {
+			if (!TryReadNamedValue(source, treeNode, mappings)) {
+				int n = 0;
+				if (!source.TrimStart(ref n) || !source.StartsWith("rect(", n)) {
+					ReportInvalid(source, treeNode, lineInfo, attrErrors);
+					return;
+				}
+				n += 5;
+				CompositeAttribute attr = new CompositeAttribute(4, source);
+				// Each of the four rect members is a number or the "auto" keyword; the first item
+				// needs no leading comma, later ones require one.
+				while (n < source.Length) {
+					if (attr.Items.Count > 0 && !source.TrimStart(',', ref n)) break;
+					ValueAttribute item = ReadNumber(source, ref n, treeNode);
+					if (item == null)
+						item = CssValueParser.ReadTableValue(source, ref n, treeNode, mappings);
+					if (item == null) break;
+					attr.Items.Add(item);
+				}
+				// Exactly four members and a closing parenthesis with nothing after it are
+				// required; any other shape falls through to the error report.
+				if (attr.Items.Count == 4 && source[n] == ')') {
+					n++;
+					if (!source.TrimStart(ref n)) {
+						treeNode.Attributes[this] = attr;
+						return;
+					}
+				}
+				ReportInvalid(source, treeNode, lineInfo, attrErrors);
+			}
+		}
+	}
+}

@@ -1,0 +1,31 @@
+namespace Dalronia.Xml.Css.Attributes
+{
+   /// <summary>
+   /// Parses the direction keyword; the constants match the codes in the keyword map. No default
+   /// value or node flag is set here.
+   /// </summary>
+   public class DirectionAttribute : CssValueParser
+   {
+      public const int Inherit = 0;
+      public const int Ltr = 1;
+      public const int Rtl = 2;
+      private readonly Dalronia.Collections.StringKeyDictionary<CssValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+         0, "inherit",
+         1, "ltr",
+         2, "rtl");
+
+      public DirectionAttribute(Tag elementTag, Tag attributeTag) : base(elementTag, attributeTag)
+      {
+      }
+
+      public override void Parse(ParseContext context,
+         IXmlNode node, global::System.Xml.IXmlLineInfo lineInfo,
+         XmlTree aparms)
+      {
+         if (!TryReadNamedValue(context, node, keywords))
+         {
+            ReportInvalid(context, node, lineInfo, aparms);
+         }
+      }
+   }
+}

@@ -1,0 +1,43 @@
+using System;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+    internal partial class FunctionAttribute : IAttributeValue, IEquatable<IAttributeValue>
+    {
+        #region Variables
+
+        /// <summary>
+        /// Holds a function name and its numeric arguments. The list reference is stored as passed
+        /// in, so later changes to it show here.
+        /// </summary>
+        private Dalronia.Xml.Attributes.StringAttribute name;
+
+        private System.Collections.Generic.List<double> arguments;
+
+        internal FunctionAttribute(Dalronia.Xml.Attributes.StringAttribute name, System.Collections.Generic.List<double> arguments)
+        {
+            this.name = name;
+            this.arguments = arguments;
+        }
+
+        #endregion
+
+        public Dalronia.Xml.Attributes.StringAttribute Name
+        {
+            get { return name; }
+        }
+
+        public System.Collections.Generic.List<double> Arguments
+        {
+            get { return arguments; }
+        }
+
+        /// <summary>
+        /// Every function value reports the same fixed type code, -5.
+        /// </summary>
+        public int Type
+        {
+            get { return -5; }
+        }
+    }
+}

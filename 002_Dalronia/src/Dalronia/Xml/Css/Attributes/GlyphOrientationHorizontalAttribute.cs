@@ -1,0 +1,15 @@
+namespace Dalronia.Xml.Css.Attributes
+{
+    public class GlyphOrientationHorizontalAttribute : CssValueParser
+    {
+        public GlyphOrientationHorizontalAttribute(Tag tag, Tag alternateTag) : base(tag, alternateTag) { }
+
+        public override void Parse(ParseContext context, ElementNode element, System.Xml.IXmlLineInfo lineInfo, ErrorHandler errorHandler)
+        {
+            // A number is tried first, then "inherit"; an error is reported only when neither
+            // reads.
+            if (!TryReadNumber(context, element) && !TryReadInherit(context, element))
+                ReportInvalidValue(context, element, lineInfo, errorHandler);
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System.Xml;
+
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Collections;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+	/// <summary>
+	/// Horizontal alignment given as a keyword or a function value. Its default is the number 0.
+	/// </summary>
+	internal class HorizontalAlignmentProperty : AttributeValueParser
+	{
+		public const int Left = 1;
+		public const int Center = 2;
+		public const int Right = 3;
+
+		private readonly NamedAttributeTable keywords = new NamedAttributeTable();
+
+		public HorizontalAlignmentProperty(Tag ownerTag, Tag valueTag)
+				: base(ownerTag, valueTag, false, AttributeFlags.Alignment)
+		{
+			keywords.Add("left", Left);
+			keywords.Add("center", Center);
+			keywords.Add("right", Right);
+
+			DefaultValue2 = new NumberAttribute(0.0d, AttributeKind.Number);
+		}
+
+		/// <summary>
+		/// The function form is tried before the keyword table, so a function result wins even when
+		/// a keyword could match.
+		/// </summary>
+		protected internal override bool Read(ParseInput input, ref int position, ref int tokenStart, bool strict, IXmlNode node, out ValueAttribute value)
+		{
+			return ReadFunction(input, ref position, ref tokenStart, strict, out value)
+					|| ReadFromTable(input, ref position, ref tokenStart, strict, out value, keywords);
+		}
+	}
+}

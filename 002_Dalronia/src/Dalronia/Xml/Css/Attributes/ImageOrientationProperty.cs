@@ -1,0 +1,29 @@
+namespace Dalronia.Xml.Css.Attributes
+{
+    using Dalronia.Xml.Styles;
+    using System.Xml;
+
+    /// <summary>
+    /// Accepts "inherit", "auto" or a number.
+    /// </summary>
+    public class ImageOrientationProperty : CssValueParser
+    {
+        public const int Inherit = 0;
+        public const int Auto = 1;
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(0, "inherit", 1, "auto");
+
+        internal ImageOrientationProperty(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag)
+        {
+        }
+
+        public override void Parse(ParseContext text, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
+        {
+            // Keywords are tried first and a number second. An error is reported only when both
+            // fail.
+            if (!this.TryReadNamedValue(text, node, this.keywords) && !this.TryReadNumber(text, node))
+            {
+                this.ReportInvalidValue(text, node, lineInfo, errorHandler);
+            }
+        }
+    }
+}

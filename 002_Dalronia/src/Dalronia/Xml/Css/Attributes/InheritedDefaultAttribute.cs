@@ -1,0 +1,40 @@
+using Dalronia.Xml.Attributes;
+ using Dalronia.Xml.Styles.Collections;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+    public class InheritedDefaultAttribute : CssValueParser
+    {
+        // Default value.
+        private readonly Dalronia.Xml.Attributes.IntegerValue defaultValue = new Dalronia.Xml.Attributes.IntegerValue(2);
+
+        public InheritedDefaultAttribute(Tag primaryTag, Tag secondaryTag)
+            : base(primaryTag, secondaryTag)
+        { }
+
+        // Get the Inherited boolean.
+        public override bool Inherited
+        {
+            // Always true, so an unset value is taken from the parent element rather than the
+            // default.
+            get { return true; }
+        }
+
+        // Get the default attribute value.
+        protected override AttributeValue DefaultValue
+        {
+            get { return defaultValue; }
+        }
+
+        // Read the attribute.
+        public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ErrorHandler errorHandler)
+        {
+            // Try to read as an integer or as inherit first.
+            if (!TryReadInteger(context, node) && !TryReadInherit(context, node))
+            {
+                ReportInvalidValue(context, node, lineInfo, errorHandler);
+                return;
+            }
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System.Xml;
+
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+    public class IntegerAutoProperty : CssValueParser, IStyleInheritance
+    {
+        public const int Inherit = 0;
+        public const int Auto = 1;
+        private readonly StringKeyDictionary<IAttribute> autoAttributes =
+            AttributeName.CreateAttributeMapFromPairs(Inherit, "inherit", Auto, "auto");
+
+        internal IntegerAutoProperty(Tag setTag, Tag unsetTag)
+            : base(setTag, unsetTag)
+        { }
+
+        public override void Parse(ParseContext l, ElementNode theState, IXmlLineInfo lineInfo, ErrorHandler tagLocker)
+        {
+            // Keywords are tried before integers, so "auto" and "inherit" never reach the integer
+            // reader.
+            if (!TryReadNamedValue(l, theState, autoAttributes) && !TryReadInteger(l, theState))
+                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+        }
+
+        /// <summary>
+        /// Reads a keyword or an integer at startIndex, advancing it; returns null when neither
+        /// matches.
+        /// </summary>
+        public IAttribute Read(ParseContext l, ref int startIndex, ref int length, ElementNode theState)
+        {
+            IAttribute keyword = ReadTableValue(l, ref startIndex, ref length, theState, autoAttributes);
+            if (keyword != null)
+                return keyword;
+
+            int number;
+            if (l.ReadInteger(ref startIndex, out number))
+                return new IntegerValue(number);
+            return null;
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+	public class LineJoinAttribute : CssValueParser
+	{
+		public const int Inherit = 0;
+
+		public const int Miter = 1;
+
+		public const int Round = 2;
+
+		public const int Bevel = 3;
+
+		/// <summary>
+		/// The default is miter, which is 1, and the property is inherited.
+		/// </summary>
+		private readonly StringKeyDictionary<AttributeValue> values = AttributeName.CreateAttributeMapFromPairs(0, "inherit", 1, "miter", 2, "round", 3, "bevel");
+
+		protected override AttributeValue DefaultValue
+		{
+			get
+			{
+				return values["miter"];
+			}
+		}
+
+		public override bool Inherited
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		public LineJoinAttribute(Tag namespaceTag, Tag localName) : base(namespaceTag, localName)
+		{
+		}
+
+		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler tree)
+		{
+			if (!TryReadNamedValue(context, node, values))
+			{
+				HandleUnknownValue(context, node, lineInfo, tree);
+			}
+		}
+	}
+}

@@ -1,0 +1,54 @@
+using Dalronia;
+using Dalronia.Xml.Attributes;
+using System.Xml;
+using Dalronia.Xml.Collections;
+
+namespace Dalronia.Xml.Css.Attributes {
+	/// <summary>
+	/// Parses a marker keyword optionally followed by a position keyword, or inherit or none.
+	/// </summary>
+	public class ListMarkerAttribute : CssValueParser {
+
+		public const int Inherit = 0;
+		public const int None = 1;
+		public const int Accent = 2;
+		public const int Dot = 3;
+		public const int Circle = 4;
+		public const int Disc = 5;
+		public const int Before = 6;
+		public const int After = 7;
+
+		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> keywords = AttributeName.CreateMap(Inherit, "inherit", None, "none");
+		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> markers = AttributeName.CreateMap(Accent, "accent", Dot, "dot",
+			Circle, "circle", Disc, "disc");
+		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> positions = AttributeName.CreateMap(Before, "before", After, "after");
+
+		internal ListMarkerAttribute(Tag tag, Tag groupTag)
+			: base(tag, groupTag) {
+		}
+
+		public override void Parse(ParseContext value, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler) {
+			if (TryReadNamedValue(value, node, keywords))
+				return;
+
+			// Accent is the list's default marker kind.
+			ListAttribute items = new ListAttribute(Accent, value);
+			int end = 0;
+
+			// The marker must come first; if it cannot be read, nothing else is tried and an error
+			// is reported.
+			items.Items.Add(ReadTableValue(value, ref end, node, markers));
+			if (items.Items[0] != null) {
+				items.Items.Add(ReadTableValue(value, ref end, node, positions));
+				// The value is stored only when IsAtEnd returns false after the position read;
+				// every other outcome reports an error.
+				if (!value.IsAtEnd(ref end)) {
+					node.Attributes[this] = items;
+					return;
+				}
+			}
+
+			ReportError(value, node, lineInfo, errorHandler);
+		}
+	}
+}

@@ -1,0 +1,74 @@
+namespace Dalronia.Xml.Css.Attributes
+{
+    using Dalronia.Xml.Attributes;
+
+    /// <summary>
+    /// Reads marker: either inherit or none alone, or a marker keyword followed by a second keyword
+    /// item.
+    /// </summary>
+    internal class MarkerProperty : CssAttributeParser
+    {
+        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
+            keywords = PropertyName.n34D4(
+            0, "inherit",
+            1, "none" 
+            );
+
+        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
+            markerKeywords = PropertyName.n34D4(
+            2, "accent",
+            3, "dot",
+            4, "circle",
+            5, "disc" 
+            );
+
+        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
+            positionKeywords = PropertyName.n34D4(
+            6, "before",
+            7, "after"
+           );
+
+        public const int Inherit = 0;
+        public const int None = 1;
+        public const int Accent = 2;
+        public const int Dot = 3;
+        public const int Circle = 4;
+        public const int Disc = 5;
+        public const int Before = 6;
+        public const int After = 7;
+
+        internal MarkerProperty(Tag tag, Tag alternateTag)
+            : base(tag, alternateTag) { }
+
+        public override void Parse(ParseInput text, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            if (TryReadKeyword(text, node, keywords))
+                return;
+
+            // The list is created with the code of Accent and the whole text.
+            n4088Attribute list = new n4088Attribute(Accent, text);
+
+            int i = 0;
+
+            // The first item must come from markerKeywords; a null first item sends the value to
+            // n34D6.
+            list.Items.Add(CssAttributeParser.ReadKeyedValue(text, ref i, node, markerKeywords));
+
+            if (list.Items[0] != null)
+            {
+                // The second item is looked up in keywords (inherit, none), not in
+                // positionKeywords, so before and after are not read by this call.
+                list.Items.Add(CssAttributeParser.ReadKeyedValue(text, ref i, node, keywords));
+
+                // The value is stored only when nothing is left after the items; trailing text
+                // sends it to n34D6.
+                if (!text.n3448(ref i))
+                {
+                    node.Attributes[(PropertyName)this] = list;
+                    return;
+                }
+            }
+            n34D6(text, node, lineInfo, tree);
+        }
+    }
+}

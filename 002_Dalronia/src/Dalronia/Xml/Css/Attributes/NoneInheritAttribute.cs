@@ -1,0 +1,35 @@
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Styles;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+	public class NoneInheritAttribute : CssValueParser
+	{
+		public const int Inherit = 0;
+		public const int None = 1;
+
+		private readonly StringKeyDictionary<IAttribute> values =
+			AttributeName.CreateAttributeMapFromPairs( Inherit, "inherit",
+				None, "none" );
+
+		public NoneInheritAttribute( Tag owner, Tag tag )
+			: base( owner, tag )
+		{ }
+
+		public override bool Inherited
+		{
+			get { return true; }
+		}
+
+		/// <summary>
+		/// A colour name is accepted alongside none and inherit; the fallback runs only when
+		/// neither matches.
+		/// </summary>
+		public override void Parse( ParseContext node, ElementNode element, System.Xml.IXmlLineInfo li, ErrorHandler errors )
+		{
+			if ( !TryReadNamedValue( node, element, values ) && !TryReadColor( node, element, CssColorTable.Colors ) )
+				ParseFallback( node, element, li, errors );
+		}
+	}
+}

@@ -1,0 +1,50 @@
+using System.Xml;
+
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+    public class NormalOrInheritProperty : CssValueParser
+    {
+        public const int Inherit = 0;
+        public const int Normal = 1;
+
+        private readonly StringKeyDictionary<IAttribute> normalAttributes = AttributeName.CreateAttributeMapFromPairs(
+            Inherit, "inherit",
+            Normal, "normal"
+        );
+
+        public NormalOrInheritProperty(Tag setTag, Tag unsetTag) : base(setTag, unsetTag) { }
+
+        protected override IAttribute DefaultValue
+        {
+            // When no value is given, the default is the "normal" entry, looked up from the same
+            // table the parser uses.
+            get { return normalAttributes["normal"]; }
+        }
+        public override bool Inherited
+        {
+            get
+            {
+                return true;
+            }
+        }
+        public override void Parse(ParseContext l, ElementNode theState, IXmlLineInfo lineInfo, ErrorHandler tagLocker)
+        {
+            // A number is tried first, then the keywords; the flag is only set once one of them is
+            // accepted.
+            if (!TryReadNumber(l, theState) && !TryReadNamedValue(l, theState, normalAttributes))
+            {
+                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+                return;
+            }
+            ApplyFlags(theState);
+        }
+        public override void ApplyFlags(ElementNode theState)
+        {
+            // Sets bit 256 in Depth and leaves every other bit unchanged.
+            theState.Depth |= 256;
+        }
+    }
+}

@@ -1,0 +1,48 @@
+namespace Dalronia.Xml.Css.Attributes
+{
+    // per CSS2.1
+    // static | relative | absolute | fixed | inherit
+    internal class PositionProperty : CssAttributeParser
+    {
+        public const int Inherit = 0;
+        public const int Static = 1;
+        public const int Relative = 2;
+        public const int Absolute = 3;
+        public const int Fixed = 4;
+
+        private readonly n1CC6Attribute defaultValue;
+
+        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
+            keywords = PropertyName.n34D4(
+            Inherit, "inherit",
+            Static, "static",
+            Relative, "relative",
+            Absolute, "absolute",
+            Fixed, "fixed"
+            );
+
+        public PositionProperty(Tag tag, Tag alternateTag)
+            : base(tag, alternateTag) { defaultValue = keywords["static"]; }
+
+        public override void Parse(ParseInput text, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // Bit 64 is set only after a keyword is read.
+            if (!TryReadKeyword(text, node, keywords))
+            {
+                n34D6(text, node, lineInfo, tree);
+                return;
+            }
+            ApplyFlags(node);
+        }
+
+        public override void ApplyFlags(IXmlNode node)
+        {
+            node.Depth |= 64;
+        }
+
+        protected override n1CC6Attribute DefaultValue
+        {
+            get { return defaultValue; }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Css.Attributes {
+    /// <summary>
+    /// Accepts only the keywords listed. Anything else is logged.
+    /// </summary>
+    internal class PreserveAspectRatioAttribute : CssAttributeParser {
+        public const int Inherit = 0;
+        public const int Fill = 1;
+        public const int None = 2;
+        public const int Meet = 3;
+        public const int Slice = 4;
+
+        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+            0, "inherit",
+            1, "fill",
+            2, "none",
+            3, "meet",
+            4, "slice"
+        );
+
+        internal PreserveAspectRatioAttribute(Tag tag, Tag parentTag)
+            : base(tag, parentTag) {
+        }
+
+        public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree log) {
+            if (!TryReadKeyword(input, node, keywords)) {
+                ReportError(input, node, lineInfo, log);
+            }
+        }
+    }
+}

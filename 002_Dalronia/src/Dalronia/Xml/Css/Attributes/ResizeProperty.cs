@@ -1,0 +1,37 @@
+namespace Dalronia.Xml.Css.Attributes
+{
+    /// <summary>
+    /// Reads resize as a length or as auto or none; bit 4096 is set in node.Depth.
+    /// </summary>
+    internal class ResizeProperty : CssAttributeParser
+    {
+        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = PropertyName.n34D4(
+            Inherit, "inherit",
+            Auto, "auto",
+            None, "none");
+
+        public const int Inherit = 0;
+        public const int Auto = 1;
+        public const int None = 2;
+
+        public ResizeProperty(Tag tag, Tag alternateTag)
+            : base(tag, alternateTag) { }
+
+        public override void Parse(ParseInput text, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // A length is tried before the keywords.
+            if (!TryReadLength(text, node) && !TryReadKeyword(text, node, keywords))
+            {
+                n34D6(text, node, lineInfo, tree);
+                return;
+            }
+
+            ApplyFlags(node);
+        }
+
+        public override void ApplyFlags(IXmlNode node)
+        {
+            node.Depth |= 4096;
+        }
+    }
+}

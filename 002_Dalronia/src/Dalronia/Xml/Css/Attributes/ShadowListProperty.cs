@@ -1,0 +1,88 @@
+namespace Dalronia.Xml.Css.Attributes
+{
+    using Dalronia.Xml.Attributes;
+
+    /// <summary>
+    /// Reads a comma-separated list of shadows; each entry is a colour alone, or two or three
+    /// numbers.
+    /// </summary>
+    internal class ShadowListProperty : CssAttributeParser
+    {
+        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
+            keywords = PropertyName.n34D4(
+            Inherit, "inherit",
+            None, "none");
+
+        public const int Inherit = 0;
+        public const int None = 1;
+
+        public ShadowListProperty(Tag tag, Tag alternateTag)
+            : base(tag, alternateTag) { }
+
+        public override void Parse(ParseInput text, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            if (!TryReadKeyword(text, node, keywords))
+            {
+                int i = 0;
+                n4088Attribute shadow = new n4088Attribute();
+
+                while (!text.n3448(ref i))
+                {
+                    n4087Attribute length;
+                    n1CC6Attribute color;
+
+                    // An entry that does not start with a number must be a colour followed by a
+                    // comma or by the end of the text.
+                    if ((length = ReadNumberValue(text, ref i, node)) == null)
+                    {
+                        if ((color = ReadColorValue(text, ref i, node, null)) != null
+                            && (text.n3451(',', ref i) || !text.n3448(ref i)))
+                        {
+                            shadow.Items.Add(color);
+                            continue;
+                        }
+                        else
+                        {
+                            n34D6(text, node, lineInfo, tree);
+                            return;
+                        }
+                    }
+                    shadow.Items.Add(length);
+
+                    // A second number is required; one number alone sends the whole value to
+                    // n34D6.
+                    if ((length = ReadNumberValue(text, ref i, node)) == null)
+                    {
+                        n34D6(text, node, lineInfo, tree);
+                        return;
+                    }
+                    shadow.Items.Add(length);
+
+                    // The 'blur radius' is an optional argument.
+                    if ((length = ReadNumberValue(text, ref i, node)) != null)
+                        shadow.Items.Add(length);
+
+                    // After the numbers there must be a comma or the end of the text; anything
+                    // else goes to n34D6.
+                    if (!text.n3451(',', ref i) && text.n3448(ref i))
+                    {
+                        n34D6(text, node, lineInfo, tree);
+                        return;
+                    }
+                }
+
+                // An empty or blank value gives no items and is sent to n34D6 instead of storing
+                // an empty list.
+                if (shadow.Items.Count == 0)
+                {
+                    n34D6(text, node, lineInfo, tree);
+                    return;
+                }
+
+                // All shadows go into one flat list, so an entry's length is known only from its
+                // own items (one colour, or two or three numbers).
+                node.Attributes[(PropertyName)this] = shadow;
+            }
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Xml;
+
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+    public class SrgbProperty : CssValueParser
+    {
+        public const int Inherit = 0;
+        public const int Auto = 1;
+        public const int SRgb = 2;
+
+        private readonly StringKeyDictionary<IAttribute> colorAdjustAttributes = AttributeName.CreateAttributeMapFromPairs(
+        Inherit, "inherit",
+        Auto, "auto",
+        SRgb, "sRGB");
+
+        internal SrgbProperty(Tag setTag, Tag unsetTag) : base(setTag, unsetTag) { }
+
+        public override void Parse(ParseContext l, ElementNode theState, IXmlLineInfo lineInfo, ErrorHandler tagLocker)
+        {
+            // The order is keywords, then url(...), then any identifier. "sRGB" is matched through
+            // the table, so an identifier with the same spelling never reaches the identifier
+            // branch.
+            if (!TryReadNamedValue(l, theState, colorAdjustAttributes) && !TryReadUrl(l, theState) && !TryReadIdentifier(l, theState))
+                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+    public class StrokeWidthAttribute : CssValueParser
+    {
+        public StrokeWidthAttribute(Tag sourceTag, Tag targetTag) : base(sourceTag, targetTag) { }
+
+        protected override Dalronia.Xml.Attributes.AttributeBase DefaultValue
+        {
+            get { return new LengthValue(1d); }
+        }
+
+        public override bool Inherited
+        {
+            get { return true; }
+        }
+
+        public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ErrorHandler errorHandler)
+        {
+            if (!TryReadNumber(context, node) && !TryReadInherit(context, node))
+                ProcessValue(context, node, lineInfo, errorHandler);
+        }
+    }
+}

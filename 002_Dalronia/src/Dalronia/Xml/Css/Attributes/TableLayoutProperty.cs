@@ -1,0 +1,35 @@
+namespace Dalronia.Xml.Css.Attributes
+{
+    // per CSS2.1
+    // <table-layout> = auto | fixed | inherit 
+
+    internal class TableLayoutProperty : CssAttributeParser
+    {
+        public const int Inherit = 0;
+        public const int Auto = 1;
+        public const int Fixed = 2;
+
+        private readonly n1CC6Attribute defaultValue;
+
+        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = PropertyName.n34D4(
+            Inherit, "inherit",
+            Auto, "auto",
+            Fixed, "fixed"
+            );
+
+        public TableLayoutProperty(Tag tag, Tag alternateTag)
+            : base(tag, alternateTag) { defaultValue = keywords["auto"]; }
+
+        public override void Parse(ParseInput text, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // Text not in the table goes to n34D6.
+            if (!TryReadKeyword(text, node, keywords))
+                n34D6(text, node, lineInfo, tree);
+        }
+
+        protected override n1CC6Attribute DefaultValue
+        {
+            get { return defaultValue; }
+        }
+    }
+}

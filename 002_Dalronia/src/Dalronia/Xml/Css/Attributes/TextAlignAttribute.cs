@@ -1,0 +1,39 @@
+namespace Dalronia.Xml.Css.Attributes{
+using Dalronia;
+using Dalronia.Collections;
+using Dalronia.Common;
+using System.Xml;
+using System.Xml.Serialization;
+using Xml;
+using Dalronia.Core;
+using Dalronia.Xml.Tags;
+
+	public class TextAlignAttribute: CssValueParser{
+		public const int Inherit = 0;
+		public const int Relative = 1;
+		public const int Start = 2;
+		public const int End = 3;
+		public const int Center = 4;
+		public const int Justify = 5;
+		public const int Size = 6;
+
+		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(
+			0, "inherit", 
+			1, "relative", 
+			2, "start", 
+			3, "end", 
+			4, "center", 
+			5, "justify", 
+			6, "size"
+		);
+
+		internal TextAlignAttribute(Tag tag, Tag ownerTag): base(tag, ownerTag){
+		}
+
+		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler){
+			if(!TryReadNamedValue(context, node, keywords)){
+				ReportInvalidValue(context, node, lineInfo, errorHandler);
+			}
+		}
+	}
+}

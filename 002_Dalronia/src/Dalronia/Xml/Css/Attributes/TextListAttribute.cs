@@ -1,0 +1,75 @@
+namespace Dalronia.Xml.Css.Attributes{
+using Dalronia;
+using Dalronia.Collections;
+using Dalronia.Common;
+using System.Xml;
+using System.Xml.Serialization;
+using Xml;
+using Dalronia.Core;
+using Dalronia.Xml.Parsing;
+using Dalronia.Xml.Values;
+using Dalronia.Xml.Collections;
+using Dalronia.Drawing.Colors;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Tags;
+
+	public class TextListAttribute: CssValueParser{
+		public const int Inherit = 0;
+		public const int None = 1;
+		
+		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(
+			0, "inherit",
+			1, "none"
+		);
+		
+		public TextListAttribute(Tag tag, Tag ownerTag): base(tag, ownerTag){
+		}
+		
+		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler){
+			if(!TryReadNamedValue(context, node, keywords)){
+				int position = 0;
+				Dalronia.Xml.Attributes.ListValueAttribute list = new ListValueAttribute();
+				while(!context.AtEnd(ref position)){
+					Dalronia.Xml.Attributes.NumberValueAttribute first = ReadNumber(context, ref position, node);
+					AttributeValue item = first;
+					if(first == null){
+						Dalronia.Xml.Attributes.ColorValueAttribute color = ReadColor(context, ref position, 
+							node, null);
+						item = color;
+						if(color != null){
+							if(context.SkipChar(',', ref position) || !context.AtEnd(ref position)){
+								list.Items.Add(item);
+								continue;
+							}
+						}
+						ReportInvalidValue(context, node, lineInfo, errorHandler);
+						return;
+					}else{
+						list.Items.Add(item);
+						Dalronia.Xml.Attributes.NumberValueAttribute second = ReadNumber(context, ref position, node);
+						item = second;
+						if(second == null){
+							ReportInvalidValue(context, node, lineInfo, errorHandler);
+							return;
+						}
+						list.Items.Add(item);
+						Dalronia.Xml.Attributes.NumberValueAttribute third = ReadNumber(context, ref position, node);
+						item = third;
+						if(third != null){
+							list.Items.Add(item);
+						}
+						if(!context.SkipChar(',', ref position) && context.AtEnd(ref position)){
+							ReportInvalidValue(context, node, lineInfo, errorHandler);
+							return;
+						}
+					}
+				}
+				if(list.Items.Count == 0){
+					ReportInvalidValue(context, node, lineInfo, errorHandler);
+				}else{
+					node.Attributes[this] = list;
+				}
+			}
+		}
+	}
+}

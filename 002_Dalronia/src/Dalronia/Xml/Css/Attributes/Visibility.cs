@@ -1,0 +1,48 @@
+using System.Xml;
+using Dalronia.Collections;
+
+namespace Dalronia.Xml.Css.Attributes
+{
+    /// <summary>
+    /// Visibility keyword property: inherit, show or hide.
+    /// </summary>
+    public class Visibility : CssValueParser
+    {
+        #region Constants
+
+        public const int  Inherit = 0;
+        public const int  Show = 1;
+        public const int  Hide = 2;
+
+        #endregion
+
+        #region Fields
+
+        private readonly StringKeyDictionary<AttributeValue>  values = AttributeFactory.CreateAttributeMapFromPairs (
+            Inherit, "inherit",
+            Show, "show",
+            Hide, "hide");
+
+        #endregion
+
+        #region Constructors
+
+        public Visibility (Tag ownerTag, Tag attributeTag) : base (ownerTag, attributeTag)
+        {
+        }
+
+        #endregion
+
+        #region Parsing
+
+        public override void Parse (ParseContext context, ElementNode node,
+            IXmlLineInfo lineInfo, ErrorHandler errors)
+        {
+            // A known keyword wins; other text goes to the general parser with error reporting.
+            if (!TryReadNamedValue (context, node, values))
+                ParseValue (context, node, lineInfo, errors);
+        }
+
+        #endregion
+    }
+}

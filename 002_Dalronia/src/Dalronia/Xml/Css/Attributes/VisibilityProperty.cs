@@ -1,0 +1,33 @@
+namespace Dalronia.Xml.Css.Attributes
+{
+    /// <summary>
+    /// Reads visibility as show or hide, or inherit.
+    /// </summary>
+    internal class VisibilityProperty : CssAttributeParser
+    {
+        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
+            keywords = PropertyName.n34D4(
+            Inherit, "inherit",
+            Show, "show",
+            Hide, "hide"
+            );
+
+        public const int Inherit = 0;
+        public const int Show = 1;
+        public const int Hide = 2;
+
+        public VisibilityProperty(Tag tag, Tag alternateTag)
+            : base(tag, alternateTag)
+        { }
+
+        public override void Parse(ParseInput text, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // Text not in the table goes to n34D6.
+            if (!TryReadKeyword(text, node, keywords))
+            {
+                n34D6(text, node, lineInfo, tree);
+                return;
+            }
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System.Xml;
+
+using Dalronia.Collections;
+using Dalronia.Xml.Styles;
+
+namespace Dalronia.Xml.Css.Attributes {
+	/// <summary>
+	/// Represents the white-space property.
+	/// </summary>
+	public class WhiteSpaceAttribute : CssValueParser {
+		/// <summary>
+		/// Preserve characters.
+		/// </summary>
+		public const int Preserve = 0;
+
+		/// <summary>
+		/// Combine spaces and linefeeds.
+		/// </summary>
+		public const int Collapse = 1;
+
+		/// <summary>
+		/// Preserve linefeeds.
+		/// </summary>
+		public const int PreserveBreaks = 2;
+
+		/// <summary>
+		/// Discard spaces and linefeeds.
+		/// </summary>
+		public const int Discard = 3;
+
+		private readonly n1CE3Attribute defaultValue;
+		/// <summary>
+		/// Keyword values 0 to 3 match the Preserve, Collapse, PreserveBreaks and Discard
+		/// constants.
+		/// </summary>
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+			0, "preserve",
+			1, "collapse",
+			2, "preserve-breaks",
+			3, "discard");
+
+		public WhiteSpaceAttribute(Tag name, Tag alias)
+			: base(name, alias) {
+			// Collapse is the value used when the property is unset.
+			defaultValue = keywords["collapse"];
+		}
+
+		public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler handler) {
+			// A recognised keyword sets the preserve flag; any other text goes to the general
+			// value parser and leaves the flag untouched.
+			if (!TryReadNamedValue(context, element, keywords)) {
+				ParseValue(context, element, lineInfo, handler);
+			}
+			else {
+				SetPreserveFlag(element);
+			}
+		}
+
+		public override void SetPreserveFlag(ElementNode element) {
+			// Bit 4 of Depth marks the element as having white-space handling set; other bits are
+			// kept.
+			element.Depth |= 4;
+		}
+
+		protected override n1CE3Attribute DefaultValue {
+			get { return defaultValue; }
+		}
+	}
+}

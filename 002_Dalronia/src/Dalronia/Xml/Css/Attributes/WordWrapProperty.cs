@@ -1,0 +1,30 @@
+namespace Dalronia.Xml.Css.Attributes
+{
+    /// <summary>
+    /// Reads word-wrap: normal or break-word, or inherit.
+    /// </summary>
+    internal class WordWrapProperty : CssAttributeParser
+    {
+        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = PropertyName.n34D4(
+            Inherit, "inherit",
+            Normal, "normal",
+            BreakWord, "break-word");
+
+        public const int Inherit = 0;
+        public const int Normal = 1;
+        public const int BreakWord = 2;
+
+        internal WordWrapProperty(Tag tag, Tag alternateTag)
+            : base(tag, alternateTag) { }
+
+        public override void Parse(ParseInput text, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // Only keywords are accepted; anything else goes to n34D6.
+            if (!TryReadKeyword(text, node, keywords))
+            {
+                n34D6(text, node, lineInfo, tree);
+                return;
+            }
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using Dalronia.Xml.Attributes;
+using Dalronia.Collections;
+using System.Xml;
+using System.IO;
+namespace Dalronia.Xml.Fo.Attributes
+{
+	/// <summary>
+	/// Property with the keywords merge and leave-separate; it is inherited and starts as merge.
+	/// </summary>
+	class BorderCollapseAttribute : PropertyAttributeBase
+	{
+		public const int Merge = 1;
+		public const int LeaveSeparate = 2;
+
+		private readonly ChoiceCollection<ValueAttribute> choices = AttributeName.Create(
+			Merge, "merge",
+			LeaveSeparate, "leave-separate");
+
+		internal BorderCollapseAttribute(Tag attributeTag, Tag elementTag) : base(attributeTag, elementTag)
+		{
+			InitialValue = choices["merge"];
+			IsInherited = true;
+		}
+
+		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, ParseContext errors)
+		{
+			if (!TryParseChoice(input, element, choices))
+			{
+				ReportInvalidValue(input, element, lineInfo, errors);
+			}
+		}
+	}
+}

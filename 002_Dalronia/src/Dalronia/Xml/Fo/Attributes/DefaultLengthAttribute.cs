@@ -1,0 +1,26 @@
+using Dalronia.Xml.Attributes;
+using System.Xml;
+namespace Dalronia.Xml.Fo.Attributes
+{
+	/// <summary>
+	/// A length or percentage property whose initial value is 12 points.
+	/// </summary>
+	class DefaultLengthAttribute : PropertyAttributeBase
+	{
+		public DefaultLengthAttribute(Tag attributeTag, Tag elementTag)
+			: base(attributeTag, elementTag)
+		{
+			InitialValue = new NumberAttribute(12d, LengthUnit.Point);
+		}
+
+		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, ParseContext errors)
+		{
+			// A length is tried first, then a percentage; anything else is reported as invalid.
+			if (!TryParseLength(input, element)
+				&& !TryParsePercentage(input, element))
+			{
+				ReportInvalidValue(input, element, lineInfo, errors);
+			}
+		}
+	}
+}

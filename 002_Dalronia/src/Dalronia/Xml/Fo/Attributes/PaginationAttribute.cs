@@ -1,0 +1,36 @@
+using Dalronia.Xml.Attributes;
+using Dalronia.Collections;
+using System.Xml;
+using System.IO;
+namespace Dalronia.Xml.Fo.Attributes
+{
+	/// <summary>
+	/// Not inherited; starts as auto when not given.
+	/// </summary>
+	class PaginationAttribute : PropertyAttributeBase
+	{
+		public const int Auto = 1;
+		public const int Paginate = 2;
+		public const int BoundedInOneDimension = 3;
+		public const int Unbounded = 4;
+
+		private readonly ChoiceCollection<ValueAttribute> choices = AttributeName.Create(
+			Auto, "auto",
+			Paginate, "paginate",
+			BoundedInOneDimension, "bounded-in-one-dimension",
+			Unbounded, "unbounded");
+
+		internal PaginationAttribute(Tag attributeTag, Tag elementTag) : base(attributeTag, elementTag)
+		{
+			InitialValue = choices["auto"];
+		}
+
+		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, ParseContext errors)
+		{
+			if (!TryParseChoice(input, element, choices))
+			{
+				ReportInvalidValue(input, element, lineInfo, errors);
+			}
+		}
+	}
+}

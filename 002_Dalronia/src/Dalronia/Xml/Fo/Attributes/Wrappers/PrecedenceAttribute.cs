@@ -1,0 +1,44 @@
+using Dalronia.Collections;
+using Dalronia.Xml;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Css.Attributes;
+using Dalronia.Xml.Layout.Attributes;
+
+namespace Dalronia.Xml.Fo.Attributes.Wrappers
+{
+	/// <summary>
+	/// Accepts an integer or the keyword force. On success it applies the wrapped source parser to
+	/// the node rather than anything of its own.
+	/// </summary>
+	public class PrecedenceAttribute : AttributeBase
+	{
+		public const int Force = 1;
+		
+		private readonly CssValueParser source;		
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(Force, "force");
+		
+		internal PrecedenceAttribute(Tag ownerTag, Tag tag, CssValueParser source) : base(ownerTag, tag)
+		{
+			this.source = source;
+		}
+
+		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
+		{
+			if (!TryReadInteger(data, context) && !TryReadNamedValue(data, context, keywords))
+			{
+				n2F0C(data, context, line, tree);
+				return;
+			}
+			ApplyTo(context);
+		}
+
+		/// <summary>
+		/// This delegates entirely to source, so whatever source.ApplyTo changes on the node also
+		/// happens when this attribute applies.
+		/// </summary>
+		public override void ApplyTo(IXmlNode context)
+		{
+			source.ApplyTo(context);
+		}
+	}
+}

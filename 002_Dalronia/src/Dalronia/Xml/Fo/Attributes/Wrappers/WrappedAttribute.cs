@@ -1,0 +1,51 @@
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Css.Attributes;
+using Dalronia.Xml.Document.Elements;
+using Dalronia.Xml.Layout.Attributes;
+
+namespace Dalronia.Xml.Fo.Attributes.Wrappers
+{
+    public class WrappedAttribute : AttributeBase
+    {
+        private readonly CssValueParser inner;
+
+        internal WrappedAttribute(Tag localName, Tag namespaceName, CssValueParser inner) : base(localName, namespaceName)
+        {
+            this.inner = inner;
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // Only a single number is accepted. On success the wrapped parser's ApplyTo runs, not
+            // this attribute's own.
+            if (!this.TryReadSingleNumber(context, node)) this.ReportError(context, node, lineInfo, tree);
+            else this.ApplyTo(node);
+        }
+
+        public override void ApplyTo(IXmlNode node)
+        {
+            this.inner.ApplyTo(node);
+        }
+    }
+}
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+    public class ForceAttribute : AttributeBase
+    {
+        public const int Inherit = 0;
+        public const int Force = 1;
+
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(Inherit, "inherit", Force, "force");
+
+        internal ForceAttribute(Tag localName, Tag namespaceName) : base(localName, namespaceName) { }
+
+        public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // An integer is tried before the "inherit" and "force" keywords.
+            if (!this.TryReadInteger(context, node) && !this.TryReadNamedValue(context, node, this.keywords))
+                this.ReportError(context, node, lineInfo, tree);
+        }
+    }
+}

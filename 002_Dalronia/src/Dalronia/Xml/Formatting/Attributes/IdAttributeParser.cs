@@ -1,0 +1,32 @@
+using System;
+using System.Xml;
+
+namespace Dalronia.Xml.Formatting.Attributes
+{
+    class IdAttributeParser : AttributeBase 
+    {
+        internal IdAttributeParser(Tag tag, Tag alternateTag) : base(tag, alternateTag) { }
+        public override void Parse(ParseContext value, FormatState state, IXmlLineInfo lineInfo, ParseCallback callback)
+        {
+
+            // An empty or whitespace-only id is dropped silently. Nothing is stored, registered or
+            // logged.
+            value = value.Trim();
+            if (value.Length > 0)
+            {
+                string text = value.ToString();
+
+                // On a duplicate, the first element keeps the id. This node gets no id attribute
+                // and is not registered.
+                if (callback.NodesById.ContainsKey(text))
+                {
+                    callback.Log.Warning(state.CurrentAttribute, "Element with given id already exists.", state, lineInfo, value, this);
+                    return;
+                }
+
+                state.Attributes[this] = new Dalronia.Xml.Attributes.StringAttribute(text);
+                callback.NodesById.Add(text, state);                
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using Dalronia.Xml.Attributes;
+using System.Xml;
+
+namespace Dalronia.Xml.Formatting.Attributes
+{
+	/// <summary>
+	/// Inherited length with a default of 24 scale units; "inherit" is checked after the length.
+	/// </summary>
+	internal class IndentAttribute : AttributeBase
+	{
+		public IndentAttribute(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+		{
+			DefaultValue = new NumberAttribute(24.0, AttributeKind.Scale);
+			IsInherited = true;
+		}
+
+		public override void Parse(ParseContext context, FormatState state, IXmlLineInfo lineInfo, ParseCallback callback)
+		{
+			if(!TryReadLength(context, state) && !TryReadInherit(context, state))
+			{
+				ReportInvalidValue(context, state, lineInfo, callback);
+				return;
+			}
+		}
+	}
+}

@@ -1,0 +1,43 @@
+using System.Xml;
+using System.Xml.Serialization;
+
+using Dalronia.Xml.Attributes;
+using Dalronia.Collections;
+
+
+namespace Dalronia.Xml.Formatting.Attributes
+{
+    /// <summary>
+    /// Like BooleanAttribute, but it also accepts "inherit", which maps to 0.
+    /// </summary>
+    internal class InheritableBooleanAttribute : AttributeBase
+    {
+        public const int Inherit = 0;
+        public const int False = 1;
+        public const int True = 2;
+
+        private readonly Collections.KeywordMap<ValueAttribute> Keywords =
+            PropertyDefinition.CreateKeywords(
+                0, "inherit", 
+                1, "false", 
+                2, "true"
+                );
+
+        /// <summary>
+        /// The default can only be "true" or "false", never "inherit".
+        /// </summary>
+        internal InheritableBooleanAttribute(Tag tag, Tag ownerTag, bool defaultValue, bool inherited) : base( tag, ownerTag ) 
+		{
+            this.IsInherited = inherited;
+            this.DefaultValue = Keywords[defaultValue ? "true" : "false"];
+        }
+
+        public override void Parse(ParseContext value, FormatState state, System.Xml.IXmlLineInfo lineInfo, ParseCallback callback)
+        {
+            if (!TryReadKeyword(value, state, Keywords))
+            {
+                ReportInvalidValue(value, state, lineInfo, callback);
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using Dalronia.Xml.Attributes;
+using System.Xml;
+
+namespace Dalronia.Xml.Formatting.Attributes
+{
+	/// <summary>
+	/// Inherited length with a default of 6 scale units; accepts a length or "inherit".
+	/// </summary>
+	internal class MaxWidthAttribute : AttributeBase
+	{
+		public MaxWidthAttribute(Tag tag, Tag ownerTag) : base(tag, ownerTag)
+		{
+			DefaultValue = new NumberAttribute(6.0, AttributeKind.Scale);
+			IsInherited = true;
+		}
+
+		public override void Parse(ParseContext context, FormatState state, IXmlLineInfo lineInfo, ParseCallback callback)
+		{
+			if (!TryReadLength(context, state) && !TryReadInherit(context, state))
+			{
+				ReportInvalidValue(context, state, lineInfo, callback);
+				return;
+			}
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Attributes2;
+
+namespace Dalronia.Xml.Formatting
+{
+	internal class StyleAttribute : AttributeDefinition
+	{
+        public StyleAttribute()
+        {
+        }
+
+        public StyleAttribute( Tag primaryTag, Tag secondaryTag ) : base( primaryTag, secondaryTag )
+        {
+        }
+
+        /// <summary>
+        /// Ham phan tich tung thuoc tinh xml
+        /// </summary>
+        public override void Parse( ParseContext value, ReadSettings settings, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.ParseContext context )
+        {
+            // Keeps the raw text with the line and column from context, so later stages can report
+            // where it appeared.
+            settings.Attributes[ this ] = new PositionedAttribute( value.ToString(), context.LineNumber, context.LinePosition );
+        }
+
+        public override void ApplyFlags( ReadSettings settings )
+        {
+            // OR keeps flags already set and adds the bit for special formatting.
+            settings.Flags |= 512;
+        }
+	}
+}

@@ -1,0 +1,15 @@
+using Dalronia.Xml.MathML;
+
+namespace Dalronia.Xml.Formula.Layout
+{
+    /// <summary>
+    /// Adds no overrides of its own, so LayoutNode handles all sizing and painting.
+    /// </summary>
+    class PlainNode : LayoutNode
+    {
+        public PlainNode(MathElement owner, LayoutNode parent, RowBox format)
+            : base(owner, parent, format)
+        {
+        }
+    }
+}

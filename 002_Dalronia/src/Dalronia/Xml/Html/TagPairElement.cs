@@ -1,0 +1,8 @@
+namespace Dalronia.Xml.Html {
+    /// <summary>
+    /// Base for attribute definitions built from a start and end tag.
+    /// </summary>
+    internal class TagPairElement : Dalronia.Xml.Attributes.AttributeDefinition {
+        protected TagPairElement(Tag startTag, Tag endTag) : base(startTag, endTag) { }
+    }
+}

@@ -1,0 +1,59 @@
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+	/// <summary>
+	/// The default is the integer 2, and n2F66 is set. inherit is checked before an integer, and
+	/// n2F0C is reached only when both fail.
+	/// </summary>
+	public class HyphenationCharacterCountAttribute : AttributeBase
+	{
+		public HyphenationCharacterCountAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
+		{
+			n1DAC = new IntegerValue(2);
+			n2F66 = true;
+		}
+
+		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
+		{
+			if (!TryReadInherit(data, context))
+			{
+				if (TryReadInteger(data, context))
+				{
+					return;
+				}
+				n2F0C(data, context, line, tree);
+			}
+		}
+	}
+
+	/// <summary>
+	/// True/false keyword attribute. Each instance chooses its own default keyword and its n2F66
+	/// setting through the constructor.
+	/// </summary>
+	public class FlagAttribute : AttributeBase
+	{
+		public const int False = 1;
+		public const int True = 2;
+		
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(False, "false", True, "true");
+		
+		internal FlagAttribute(Tag ownerTag, Tag tag, bool useValue, bool exchangeWithParent) : base(ownerTag, tag)
+		{
+			n2F66 = exchangeWithParent;
+			// useValue picks the default keyword, either true or false.
+			n1DAC = keywords[useValue ? "true" : "false"];
+		}
+
+		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
+		{
+			if (!TryReadNamedValue(data, context, keywords))
+			{
+				n2F0C(data, context, line, tree);
+			}
+		}
+	}
+	
+}

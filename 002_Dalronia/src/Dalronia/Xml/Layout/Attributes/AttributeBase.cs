@@ -1,0 +1,202 @@
+using System;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Css.Attributes;
+using AttributeValue = Dalronia.Xml.Attributes.n1CE3Attribute;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+    public class AttributeBase : Dalronia.Xml.Css.Attributes.CssValueParser
+    {
+        public AttributeValue InitialValue;
+        /// <summary>
+        /// When a node has no value, decides whether the search moves on to the parent or stops at
+        /// the default.
+        /// </summary>
+        protected bool InheritByDefault;
+
+        protected AttributeBase(Tag primaryTag, Tag secondaryTag)
+            : base(primaryTag, secondaryTag)
+        {
+        }
+
+        /// <summary>
+        /// Returns false and leaves the node untouched when ParseValue rejects the text; any other
+        /// text is stored whole as one string attribute.
+        /// </summary>
+        protected bool TryParseAttribute(XmlContext text, XmlNode2 node)
+        {
+            int position = 0;
+            AttributeValue attribute;
+            if (text.StartsWith("url(", position) || text[position] == '\'' || text[position] == '"')
+            {
+                attribute = AttributeBase.ParseValue(text, ref position, node);
+            }
+            else
+            {
+                attribute = new Dalronia.Xml.Attributes.StringAttribute(text.ToString());
+            }
+            if (attribute == null)
+            {
+                return false;
+            }
+            node.Attributes[this] = attribute;
+            return true;
+        }
+
+        protected static AttributeValue ParseValue(XmlContext text, ref int position, XmlNode2 node)
+        {
+            text.n22CB(ref position);
+            int start = position;
+            // Quoted and url(...) results keep their quotes and the url( and ) wrapping, so the
+            // stored string is the raw source slice.
+            switch (text[position])
+            {
+                case '\'':
+                    do
+                    {
+                        position++;
+                    }
+                    while (position < text.Length && text[position] != '\'');
+                    // Steps past the closing quote. If the quote is never closed, position ends at
+                    // Length + 1, and the check below rejects it: for 'abc (length 4) the scan
+                    // stops at 4, moves to 5, and the method returns null.
+                    position++;
+                    break;
+                case '\"':
+                    do
+                    {
+                        position++;
+                    }
+                    while (position < text.Length && text[position] != '"');
+                    position++;
+                    break;
+                case 'u':
+                    {
+                        if (!text.StartsWith("url(", position))
+                        {
+                            // A 'u' that does not begin url( leaves position at start, so the
+                            // final check returns null.
+                            break;
+                        }
+                        position += 4;
+                        text.n22CB(ref position);
+                        if (text[position] == '"')
+                        {
+                            do
+                            {
+                                position++;
+                            }
+                            while (position < text.Length && text[position] != '"');
+                            position++;
+                            text.n22CB(ref position);
+                        }
+                        else if (text[position] == '\'')
+                        {
+                            do
+                            {
+                                position++;
+                            }
+                            while (position < text.Length && text[position] != '\'');
+                            position++;
+                            text.n22CB(ref position);
+                        }
+                        else
+                        {
+                            while (position < text.Length && text[position] != ')')
+                            {
+                                position++;
+                            }
+                        }
+                        if (text[position] == ')')
+                        {
+                            position++;
+                            text.n22CB(ref position);
+                            // The slice also covers anything n22CB skipped after the closing
+                            // parenthesis.
+                            return new Dalronia.Xml.Attributes.StringAttribute(text.ToString(start, position - start));
+                        }
+                        // On failure, position goes back to where the value began so the caller
+                        // can try another reading.
+                        position = start;
+                        return null;
+                    }
+                default:
+                    while (position < text.Length && !char.IsWhiteSpace(text[position]))
+                    {
+                        position++;
+                    }
+                    break;
+            }
+            if (position > start && position <= text.Length)
+            {
+                return new Dalronia.Xml.Attributes.StringAttribute(text.ToString(start, position - start));
+            }
+            position = start;
+            return null;
+        }
+
+        public override AttributeValue GetComputedValue(XmlNode2 node)
+        {
+            while (true)
+            {
+                if (node.Attributes != null)
+                {
+                    AttributeValue attribute = node.Attributes.Get(this);
+                    if (attribute != null)
+                    {
+                        if (attribute.Type != AttributeValueType.Inherit)
+                            return attribute;
+                    }
+                    else if (!this.InheritByDefault)
+                        break;
+                }
+                else if (!this.InheritByDefault)
+                    break;
+
+                XmlNode2 parent = node.Parent;
+                node = parent;
+                // Reaching past the root passes a null node to GetDefaultAttribute, so overrides
+                // must accept null.
+                if (parent == null)
+                    break;
+            }
+            return this.GetDefaultAttribute(node);
+        }
+
+        public override AttributeValue GetComputedValue(XmlNode2 node, AttributeValue attribute)
+        {
+            while (true)
+            {
+                // The supplied attribute stands in for the first node's own value only; higher
+                // nodes are read from their attributes.
+                if (attribute == null)
+                {
+                    attribute = node.Attributes.Get(this);
+                }
+                if (attribute != null)
+                {
+                    if (attribute.Type != AttributeValueType.Inherit)
+                    {
+                        return attribute;
+                    }
+                }
+                else if (!this.InheritByDefault)
+                {
+                    break;
+                }
+                node = node.Parent;
+                if (node == null)
+                {
+                    break;
+                }
+                attribute = null;
+            }
+            return this.GetDefaultAttribute(node);
+        }
+
+        protected virtual AttributeValue GetDefaultAttribute(XmlNode2 node)
+        {
+            return this.InitialValue;
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System.Xml;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+    /*************************************************************/
+    public class ZeroLength : AttributeBase
+    {
+        public ZeroLength(Tag parent, Tag element)
+            : base(parent, element)
+        {
+            // Initial value is zero in absolute units.
+            n1DAC = new Dalronia.Xml.Attributes.LengthValue(0, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
+            n2F66 = true;
+        }
+
+        public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
+        {
+            // Accepts either the inherit keyword or one plain number; inherit is tried first.
+            if (!TryReadInherit(baseUri, owner) && !TryReadSingleNumber(baseUri, owner))
+            {
+                n2F0C(baseUri, owner, info, parser);
+                return;
+            }
+
+            ApplyFlags(owner);
+        }
+
+        public override void ApplyFlags(IXmlNode owner)
+        {
+            // ORs in bit 8 of Depth, leaving other bits as they were.
+            owner.Depth |= 8;
+        }
+
+        public override n1CE3Attribute NormalizeValue(IXmlNode owner, n1CE3Attribute baseAttribute)
+        {
+            // A value of type 0 normalises to null; every other value is returned unchanged.
+            if (baseAttribute.Type == 0)
+                return null;
+
+            return baseAttribute;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Xml;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+	public class AutoProperty :AttributeBase 
+	{
+		public const int Auto=1;
+
+		private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords=
+			AttributeFactory.CreateAttributeMapFromPairs(1,"auto");
+		
+		internal AutoProperty(Tag namespaceTag,Tag nameTag):
+			base(namespaceTag,nameTag)
+		{
+			this.DefaultValue=keywords["auto"];
+		}
+		
+		public override void Parse(ParseContext attribute,
+			IXmlNode node,
+			IXmlLineInfo lineInfo,
+			XmlTree tree)
+		{
+			// A keyword is tried first, then a plain value. An error is reported only if both
+			// attempts fail.
+			if (!TryParseKeyword(attribute,node,keywords) && 
+				!TryParseValue(attribute,node))
+				ReportInvalidValue(attribute,node,lineInfo,tree);
+		}
+	}
+}

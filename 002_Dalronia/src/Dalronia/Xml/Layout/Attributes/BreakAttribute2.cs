@@ -1,0 +1,44 @@
+using Dalronia.Xml;
+using Tag = Dalronia.Xml.Tag;
+using Dalronia.Collections;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+	public class BreakAttribute2 : AttributeBase
+	{
+		public const int Inherit = 0;
+		public const int Auto = 1;
+		public const int Column = 2;
+		public const int Page = 3;
+		public const int EvenPage = 4;
+		public const int OddPage = 5;
+		
+		/// <summary>
+		/// The numbers must stay in step with the constants above. "auto" is the fallback.
+		/// </summary>
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> values = AttributeFactory.CreateAttributeMapFromPairs(0, "inherit", 1, "auto", 2, "column", 3, "page", 4, "even-page", 5, "odd-page");
+
+		internal BreakAttribute2(Tag attributeTag, Tag elementTag)
+			: base(attributeTag, elementTag)
+		{
+			defaultValue = values["auto"];
+		}
+
+		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			if (!TryReadNamedValue(context, node, values))
+			{
+				ReportError(context, node, lineInfo, tree);
+				return;
+			}
+			// As with white-space collapsing, the flag is set only after a valid keyword is read.
+			ApplyFlag(node);
+		}
+
+		public override void ApplyFlag(IXmlNode node)
+		{
+			// ORs in the bit valued 32, leaving any other bits already set on Depth untouched.
+			node.Depth |= 32;
+		}
+	}
+}

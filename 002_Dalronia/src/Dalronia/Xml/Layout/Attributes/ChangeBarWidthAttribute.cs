@@ -1,0 +1,38 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Fo;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+	/// <summary>
+	/// Unlike the other keyword maps, this one has no "inherit" entry, and its numbering starts at
+	/// 1.
+	/// </summary>
+	public class ChangeBarWidthAttribute : AttributeBase
+	{
+		public const int Thin = 1;
+		public const int Medium = 2;
+		public const int Thick = 3;
+
+		private readonly StringKeyDictionary<ConstantAttribute> _attrConstants = XmlAttributeFactory.CreateAttributeMapFromPairs(
+			Thin, "thin",
+			Medium, "medium",
+		    Thick, "thick");
+
+		internal ChangeBarWidthAttribute(Tag tag, Tag baseTag) : base(tag, baseTag)
+		{
+			DefaultConstantAttribute = _attrConstants["medium"];
+			IsOptional = true;
+		}
+
+		public override void Parse(XmlContext value, XmlNode2 xsltContext, IXmlLineInfo lineInfo, XmlParseInfo results)
+		{
+			// The length check runs first. The keyword map is consulted only when the value is not
+			// a length.
+			if (!IsLengthAttribute(value, xsltContext) && !IsConstantAttribute(value, xsltContext, _attrConstants))
+            {
+                Error(value, xsltContext, lineInfo, results);
+            }
+		}
+	}
+}

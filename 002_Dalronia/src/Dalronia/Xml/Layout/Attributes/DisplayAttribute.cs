@@ -1,0 +1,29 @@
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+    internal class DisplayAttribute : AttributeDefinition
+    {
+        private readonly AttributeValue defaultValue
+            = new DefaultValue2(1);
+
+        internal DisplayAttribute(Tag elementTag, Tag attributeTag)
+            : base(elementTag, attributeTag)
+        {
+        }
+
+        public override void Parse(CharCursor text,
+            XmlNode element, System.Xml.IXmlLineInfo lineInfo,
+            ParseContext errors)
+        {
+            // Only a keyword is accepted; when absent, DefaultValue gives a fixed default.
+            if (!TryParseKeyword(text, element))
+                ReportInvalidValue(text, element, lineInfo, errors);
+        }
+
+        protected override AttributeValue DefaultValue
+        {
+            get { return defaultValue; }
+        }
+    }
+}

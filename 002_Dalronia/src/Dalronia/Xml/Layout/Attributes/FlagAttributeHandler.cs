@@ -1,0 +1,32 @@
+using Dalronia.Xml.n1704;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+    /// <summary>
+    /// Flag attribute handler: accepts an inherit keyword or a number and marks the node when
+    /// either is read.
+    /// </summary>
+    public class FlagAttributeHandler :
+      AttributeBase
+    {
+      public FlagAttributeHandler(Tag primaryTag, Tag secondaryTag)
+        : base(primaryTag, secondaryTag)
+      {
+      }
+      public override void Parse(XmlContext value, XmlNode2 node, System.Xml.IXmlLineInfo lineInfo, XmlParseInfo tree)
+      {
+        // Flags are set only after a successful read; anything else is reported and leaves the
+        // node unchanged.
+        if (!this.TryReadInherit(value, node) && !this.TryReadNumber(value, node))
+          this.ReportUnknownValue(value, node, lineInfo, tree);
+        else
+          this.SetFlags(node);
+      }
+
+      public override void SetFlags(XmlNode2 node)
+      {
+        // The OR keeps every other bit of Depth.
+        node.Depth |= 8;
+      }
+    }
+}

@@ -1,0 +1,65 @@
+namespace Dalronia.Xml.Layout.Attributes
+{
+
+    public class OddOrEvenAttribute : AttributeBase
+    {
+        public const int Inherit = 0;
+        public const int Odd = 1;
+        public const int Even = 2;
+        public const int Any = 3;
+
+        /// <summary>
+        /// Each number here must match the constant of the same keyword above. A value that is not
+        /// one of these keywords goes to ParseOther instead.
+        /// </summary>
+        private readonly Dalronia.Collections.StringKeyDictionary<KeywordValue> valueMap = XmlAttributeFactory.CreateAttributeMapFromPairs(
+            0, "inherit",
+            1, "odd",
+            2, "even",
+            3, "any"
+        );
+
+        internal OddOrEvenAttribute(Dalronia.Xml.Tag tag, Dalronia.Xml.Tag parentTag)
+            : base(tag, parentTag)
+        {
+            // When the attribute is not given, it defaults to the "any" entry (3), not "inherit".
+            DefaultValue = valueMap["any"];
+        }
+
+        public override void Parse(XmlContext context, XmlNode2 node, System.Xml.IXmlLineInfo lineInfo, XmlParseInfo parseInfo)
+        {
+            if (TryParseKeyword(context, node, valueMap)) return;
+            ParseOther(context, node, lineInfo, parseInfo);
+        }
+    }
+
+    public class LetterValueAttribute : AttributeBase
+
+    {
+        /// <summary>
+        /// This attribute has no inherit entry, so its keyword values start at 1.
+        /// </summary>
+        public const int Auto = 1;
+        public const int Alphabetic = 2;
+        public const int Traditional = 3;
+
+        private readonly Dalronia.Collections.StringKeyDictionary<KeywordValue> valueMap = XmlAttributeFactory.CreateAttributeMapFromPairs(
+            1, "auto",
+            2, "alphabetic",
+            3, "traditional"
+        );
+
+        internal LetterValueAttribute(Dalronia.Xml.Tag tag, Dalronia.Xml.Tag parentTag)
+            : base(tag, parentTag)
+        {
+            // Defaults to the "auto" entry (1).
+            DefaultValue = valueMap["auto"];
+        }
+
+        public override void Parse(XmlContext context, XmlNode2 node, System.Xml.IXmlLineInfo lineInfo, XmlParseInfo parseInfo)
+        {
+            if (TryParseKeyword(context, node, valueMap)) return;
+            ParseOther(context, node, lineInfo, parseInfo);
+        }
+    }
+}

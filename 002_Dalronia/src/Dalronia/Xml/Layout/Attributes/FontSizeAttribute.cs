@@ -1,0 +1,28 @@
+namespace Dalronia.Xml.Layout.Attributes
+{
+  using System.Xml;
+  using Attributes;
+  using Dalronia.Xml.Attributes;
+
+  public class FontSizeAttribute : AttributeBase
+  {
+    public FontSizeAttribute(Tag tag, Tag ownerTag)
+      : base(tag, ownerTag)
+    {
+      // Unset font size resolves to a length of 12.
+      DefaultValue = new LengthValue(12.0, AttributeKind.Absolute2);
+    }
+
+    public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+    {
+      // A number is tried before the inherit keyword; either one succeeding ends parsing without a
+      // report.
+      if (TryReadSingleNumber(context, node) || TryReadInherit(context, node))
+      {
+        return;
+      }
+
+      ReportInvalidValue(context, node, lineInfo, tree);
+    }
+  }
+}

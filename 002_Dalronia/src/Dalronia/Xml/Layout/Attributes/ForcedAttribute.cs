@@ -1,0 +1,18 @@
+using Dalronia.Xml;
+using System.Xml;
+
+namespace Dalronia.Xml.Layout.Attributes {
+  /// <summary>
+  /// Marked Forced in the constructor, and its value is parsed as a CSS color name or value.
+  /// </summary>
+  public class ForcedAttribute : AttributeBase {
+    public ForcedAttribute(Tag namespaceName, Tag localName) : base(namespaceName, localName) {
+      Forced = true;
+    }
+
+    public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree) {
+      if (!TryReadColor(context, node, Styles.CssColorTable.Colors))
+        ReportInvalidValue(context, node, lineInfo, tree);
+    }
+  }
+}

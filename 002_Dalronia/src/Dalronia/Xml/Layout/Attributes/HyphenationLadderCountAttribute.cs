@@ -1,0 +1,36 @@
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+	public class HyphenationLadderCountAttribute : AttributeBase
+	{
+		public const int Inherit = 0;
+		public const int NoLimit = 1;
+		
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(Inherit, "inherit", NoLimit, "no-limit");
+
+		internal HyphenationLadderCountAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
+		{
+			n1DAC = keywords["no-limit"];
+			n2F66 = true;
+		}
+		
+		/// <summary>
+		/// Keywords are checked before a unitless number, so inherit and no-limit never reach the
+		/// number reader. Without a value the default is no-limit.
+		/// </summary>
+		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
+		{
+			if (!TryReadNamedValue(data, context, keywords))
+			{
+                if (TryReadUnitlessNumber(data, context))
+                {
+                    return;
+                }
+				n2F0C(data, context, line, tree);
+			}
+		}
+	}
+}

@@ -1,0 +1,38 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Fo;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+	public class InitialPageNumberAttribute : AttributeBase
+	{
+		public const int Inherit = 0;
+		public const int Auto = 1;
+		public const int AutoOdd = 2;
+		public const int AutoEven = 3;
+
+		private readonly StringKeyDictionary<ConstantAttribute> _attrConstants = XmlAttributeFactory.CreateAttributeMapFromPairs(
+			Inherit, "inherit",
+			Auto, "auto",
+			AutoOdd, "auto-odd",
+		    AutoEven, "auto-even");
+
+		internal InitialPageNumberAttribute(Tag tag, Tag baseTag) : base(tag, baseTag)
+		{
+			// "auto" must stay a key of the map, or this lookup fails.
+			DefaultConstantAttribute = _attrConstants["auto"];
+		}
+
+		/// <summary>
+		/// A value passes if it is a keyword or if IsProportionalColDimension accepts it. It is
+		/// reported only when both checks fail.
+		/// </summary>
+		public override void Parse(XmlContext value, XmlNode2 xsltContext, IXmlLineInfo lineInfo, XmlParseInfo results)
+		{
+			if (!IsConstantAttribute(value, xsltContext, _attrConstants) && !IsProportionalColDimension(value, xsltContext))
+            {
+                Error(value, xsltContext, lineInfo, results);
+            }
+		}
+	}
+}

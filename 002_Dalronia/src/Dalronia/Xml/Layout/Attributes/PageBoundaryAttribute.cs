@@ -1,0 +1,49 @@
+using Dalronia.Xml.Attributes;
+using System.IO;
+using Dalronia.Collections;
+using System.Xml;
+namespace Dalronia.Xml.Layout.Attributes
+{
+	/// <summary>
+	/// Page boundary keyword; the hyphenated forms are separate choices from open and closed.
+	/// </summary>
+	class PageBoundaryAttribute : AttributeDefinition
+	{
+		public const int Open = 1;
+		public const int Closed = 2;
+		public const int OpenClosed = 3;
+		public const int ClosedOpen = 4;
+
+		private readonly ChoiceCollection<ValueAttribute> choices = AttributeName.Create(
+			Open, "open",
+			Closed, "closed",
+			OpenClosed, "open-closed",
+			ClosedOpen, "closed-open");
+
+		public PageBoundaryAttribute()
+		{
+		}
+
+		internal PageBoundaryAttribute(Tag attributeTag, Tag elementTag) : 
+			base(attributeTag ,elementTag)
+		{
+		}
+
+		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, ParseContext errors)
+		{
+			if (!TryParseChoice(input, element, choices))
+			{
+				ReportInvalidValue(input, element, lineInfo, errors);
+			}
+		}
+
+		protected override ValueAttribute DefaultValue
+		{
+			get
+			{
+				// A missing attribute is treated as closed.
+				return choices["closed"];
+			}
+		}
+	}
+}

@@ -1,0 +1,49 @@
+using Dalronia.Xml.Attributes;
+using System.IO;
+using Dalronia.Collections;
+using System.Xml;
+namespace Dalronia.Xml.Layout.Attributes
+{
+	/// <summary>
+	/// Page side keyword; the values start at 1 and there is no inherit choice.
+	/// </summary>
+	class PageSideAttribute : AttributeDefinition
+	{
+		public const int Left = 1;
+		public const int Right = 2;
+		public const int LeftOverlap = 3;
+		public const int RightOverlap = 4;
+
+		private readonly ChoiceCollection<ValueAttribute> choices = AttributeName.Create(
+			Left, "left",
+			Right, "right",
+			LeftOverlap, "leftoverlap",
+			RightOverlap, "rightoverlap");
+
+		public PageSideAttribute()
+		{
+		}
+
+		internal PageSideAttribute(Tag attributeTag, Tag elementTag) :
+			base(attributeTag, elementTag)
+		{
+		}
+
+		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, ParseContext errors)
+		{
+			if (!TryParseChoice(input, element, choices))
+			{
+				ReportInvalidValue(input, element, lineInfo, errors);
+			}
+		}
+
+		protected override ValueAttribute DefaultValue
+		{
+			get
+			{
+				// A missing attribute is treated as left.
+				return choices["left"];
+			}
+		}
+	}
+}

@@ -1,0 +1,45 @@
+namespace Dalronia.Xml.Layout.Attributes
+{
+  using Dalronia.Collections;
+  using Attributes;
+  using Dalronia.Collections;
+  using System.Xml;
+
+  public class PositionAttribute : AttributeBase
+  {
+    public const int Inherit = 0;
+    public const int Auto = 1;
+    public const int Absolute = 2;
+    public const int Fixed = 3;
+
+    readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+      0, "inherit",
+      1, "auto",
+      2, "absolute",
+      3, "fixed");
+
+    internal PositionAttribute(Tag tag, Tag ownerTag)
+      : base(tag, ownerTag)
+    {
+      DefaultValue = keywords["auto"];
+    }
+
+    public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+    {
+      if (!TryReadNamedValue(context, node, keywords))
+      {
+        ReportInvalidValue(context, node, lineInfo, tree);
+        return;
+      }
+      // Flags are applied only after a keyword was read; an invalid value leaves the node's flags
+      // untouched.
+      ApplyNodeFlags(node);
+    }
+
+    public override void ApplyNodeFlags(IXmlNode node)
+    {
+      // Bit 0x40 is ORed in, so repeated parsing never clears or duplicates other bits of Depth.
+      node.Depth |= 0x40;
+    }
+  }
+}

@@ -1,0 +1,31 @@
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+    public class ProvisionalDistanceAttribute : AttributeBase
+    {
+		/// <summary>
+		/// Defaults to 24 in Absolute2 units and is inherited.
+		/// </summary>
+		public ProvisionalDistanceAttribute(Tag tag, Tag parentTag)
+			: base(tag, parentTag)
+		{
+			this.value = new LengthValue(24d, AttributeKind.Absolute2);
+			this.isInherited = true;
+		}
+
+		#region Parsing
+
+		public override void Parse(XmlContext reader, XmlNode2 param, System.Xml.IXmlLineInfo info, XmlParseInfo source)
+		{
+			// A length is tried before a percentage, so input either parser accepts is taken as a
+			// length.
+			if (!ParseLength(reader, param) && !ParsePercentage(reader, param))
+			{
+				ParseWarning(reader, param, info, source);
+			}
+		}
+
+		#endregion
+    }
+}

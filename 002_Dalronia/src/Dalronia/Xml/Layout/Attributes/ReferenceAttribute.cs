@@ -1,0 +1,24 @@
+namespace Dalronia.Xml.Layout.Attributes {
+	using Dalronia.Xml.Svg.Elements;
+	using System.Xml;
+
+	using Tag = Dalronia.Xml.AttributeFactory;
+
+	public class ReferenceAttribute : AttributeBase {
+
+		public ReferenceAttribute(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag) { }
+
+		/// <summary>
+		/// Any text is accepted, so the report is reached only when no text can be read.
+		/// </summary>
+		public override void Parse(XmlContext context, 
+									XmlNode2 node,
+									IXmlLineInfo lineInfo,
+									XmlParseInfo settings) {
+			if (TryReadAnyText(context, node)) {
+                return;
+            }
+			ReportUnknownValue(context, node, lineInfo, settings);
+		}
+	}
+}

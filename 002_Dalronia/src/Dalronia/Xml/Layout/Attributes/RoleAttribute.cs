@@ -1,0 +1,46 @@
+using System.Xml;
+
+using Dalronia.Collections;
+using Dalronia.Drawing;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+    /// <summary>
+    /// Role attribute. A keyword value is tried first, then a generic value, then an expression;
+    /// input matching none of these raises a parse warning.
+    /// </summary>
+    public class RoleAttribute : AttributeBase
+    {
+	    public const int Inherit = 0;
+		public const int None = 1;
+
+		private readonly StringKeyDictionary<AttributeValue> attributes =
+			XmlAttributeFactory.CreateAttributeMapFromPairs(
+				Inherit, "inherit",
+				None, "none"
+			);
+
+		/// <summary>
+		/// Defaults to "none". This constructor does not set isInherited.
+		/// </summary>
+		internal RoleAttribute(Tag tag, Tag parentTag)
+			: base(tag, parentTag)
+		{
+			this.value = attributes["none"];
+		}
+
+		#region Parsing
+
+		public override void Parse(XmlContext reader, XmlNode2 param, System.Xml.IXmlLineInfo info, XmlParseInfo source)
+		{
+			if (!ParseKeyValues(reader, param, attributes) &&
+				!ParseGeneric(reader, param) && !ParseExp(reader, param))
+			{
+				ParseWarning(reader, param, info,  source);
+			}
+		}
+
+		#endregion
+    }
+}

@@ -1,0 +1,121 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Css.Attributes;
+
+namespace Dalronia.Xml.Layout.Attributes {
+	/// <summary>
+	/// Either one of the fixed keywords, or a list of identifiers that must cover the whole text;
+	/// defaults to any.
+	/// </summary>
+	public class SiblingAxisAttribute : AttributeBase {
+		public const int Preceding = 1;
+		public const int Following = 2;
+		public const int Any = 3;
+
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs
+			(1, "xsl-preceding",
+			 2, "xsl-following",
+			 3, "xsl-any");
+
+		internal SiblingAxisAttribute(Tag localName, Tag namespaceName)
+			: base(localName, namespaceName) {
+			n1DAC = keywords["xsl-any"];
+		}
+
+		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
+			if (TryReadNamedValue(value, element, keywords))
+				return;
+
+			n2EEFAttribute list = new n2EEFAttribute();
+
+			int index = 0;
+			while (index < value.Length) {
+				StringAttribute identifier = CssValueParser.ReadIdentifier(value, ref index, element);
+				if (identifier == null)
+					break;
+				list.Items.Add(identifier);
+			}
+
+			// An empty list or leftover text that is not an identifier rejects the value.
+			if (list.Items.Count > 0 && index == value.Length) {
+				element.Attributes[this] = list;
+				return;
+			}
+
+			n2F0C(value, element, lineInfo, state);
+		}
+	}
+
+	/// <summary>
+	/// Keyword only; defaults to max-height.
+	/// </summary>
+	public class LineHeightAttribute : AttributeBase {
+		public const int Inherit = 0;
+        public const int LineHeight = 1;
+        public const int FontHeight = 2;
+        public const int MaxHeight = 3;
+
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs
+			(0, "inherit",
+			 1, "line-height",
+			 2, "font-height",
+			 3, "max-height");
+
+		internal LineHeightAttribute(Tag localName, Tag namespaceName)
+			: base(localName, namespaceName) {
+			n1DAC = keywords["max-height"];
+			n2F66 = true;
+		}
+
+		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
+			if (!TryReadNamedValue(value, element, keywords))
+				n2F0C(value, element, lineInfo, state);
+		}
+	}
+
+	/// <summary>
+	/// Only these exact strings are accepted, so other angles such as "45" or "360" go to the
+	/// fallback handler.
+	/// </summary>
+	public class RotationAttribute : AttributeBase {
+		public const int Inherit = 0;
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+			 0, "inherit",
+			new IntegerValue(0), "0",
+			 new IntegerValue(90), "90",
+			 new IntegerValue(180), "180",
+			 new IntegerValue(270), "270",
+			 new IntegerValue(-90), "-90",
+			 new IntegerValue(-180), "-180",
+			 new IntegerValue(-270), "-270");
+
+		public RotationAttribute(Tag localName, Tag namespaceName)
+			: base(localName, namespaceName) {
+			n1DAC = keywords["0"];
+		}
+
+		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
+			if (!TryReadNamedValue(value, element, keywords))
+				n2F0C(value, element, lineInfo, state);
+		}
+	}
+
+	/// <summary>
+	/// Percentage or inherit; defaults to 100 percent.
+	/// </summary>
+	public class FullPercentAttribute : AttributeBase {
+		public FullPercentAttribute(Tag localName, Tag namespaceName)
+			: base(localName, namespaceName) {
+			n1DAC = new LengthValue(100.0d, AttributeKind.Relative2);
+			n2F66 = true;
+		}
+
+		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
+			if (TryReadPercentage(value, element) || TryReadInherit(value, element))
+				return;
+
+			n2F0C(value, element, lineInfo, state);
+		}
+	}
+}

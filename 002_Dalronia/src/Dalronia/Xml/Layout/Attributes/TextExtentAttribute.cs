@@ -1,0 +1,34 @@
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+	public class TextExtentAttribute : AttributeBase
+	{
+		public const int Inherit = 0;
+		public const int UseFontMetrics = 1;
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(Inherit, "inherit", UseFontMetrics, "use-font-metrics");
+
+		internal TextExtentAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
+		{
+			n1DAC = keywords["use-font-metrics"];
+		}
+
+		/// <summary>
+		/// A number is tried first, then inherit or use-font-metrics. Only when both fail is n2F0C
+		/// called. The default is use-font-metrics.
+		/// </summary>
+		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
+		{
+			if (!TryReadSingleNumber(data, context))
+			{
+				if (TryReadNamedValue(data, context, keywords))
+				{
+					return;
+				}
+				n2F0C(data, context, line, tree);
+			}
+		}
+	}
+}

@@ -1,0 +1,39 @@
+using Dalronia.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+namespace Dalronia.Xml.Layout.Attributes
+{
+	public class WrapOptionAttribute : AttributeBase
+	{
+		public const int Inherit = 0;
+		public const int NoWrap = 1;
+		public const int Wrap = 2;
+		
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(Inherit, "inherit", NoWrap, "no-wrap", Wrap, "wrap");
+		
+		internal WrapOptionAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
+		{
+			// The default is wrap, and n2F66 is set for this attribute.
+			n1DAC = keywords["wrap"];
+			n2F66 = true;
+		}
+		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
+		{
+			if (!TryReadNamedValue(data, context, keywords))
+			{
+				n2F0C(data, context, line, tree);
+				return;
+			}
+			// Bit 0x4 of Depth is set only after a keyword is recognised. Rejected input returns
+			// first and leaves Depth unchanged.
+			ApplyTo(context);
+		}
+		
+		public override void ApplyTo(IXmlNode context)
+		{
+			// The OR keeps the other Depth bits, so applying this more than once changes nothing
+			// further.
+			context.Depth |= 0x4;
+		}
+	}
+}

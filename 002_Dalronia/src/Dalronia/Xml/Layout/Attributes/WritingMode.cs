@@ -1,0 +1,75 @@
+using System;
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Schema;
+using Dalronia.Xml.Attributes;
+using Dalronia.Formatting.Layout;
+
+namespace Dalronia.Xml.Layout.Attributes
+{
+	public class NormalStylesheetAttribute : AttributeBase
+	{
+		public const int UseNormalStylesheet = 1;
+
+		/// <summary>
+		/// There is a single keyword. It is also the default set in the constructor.
+		/// </summary>
+		readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMapFromPairs(1, "use-normal-stylesheet");
+
+		internal NormalStylesheetAttribute(Tag tag, Tag owner) : base(tag, owner)
+		{
+			n1DAC = values["use-normal-stylesheet"];
+		}
+
+		public override void Parse(ParseContext text, IXmlNode context, IXmlLineInfo info, XmlTree source)
+		{
+			if (TryReadNamedValue(text, context, values))
+				return;
+
+			// After the keyword fails, n8A10 is tried before reporting an error.
+			if (n8A10(text, context))
+				return;
+
+			n2F0C(text, context, info, source);
+		}
+	}
+
+	public class ItemListAttribute : AttributeBase
+	{
+		public const int Inherit = 0;
+		public const int None = 1;
+
+		/// <summary>
+		/// The default is "none" (code 1), not "inherit".
+		/// </summary>
+		readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMapFromPairs(0, "inherit", 1, "none");
+
+		internal ItemListAttribute(Tag tag, Tag owner) : base(tag, owner)
+		{
+			n1DAC = values["none"];
+		}
+
+		public override void Parse(ParseContext text, IXmlNode context, IXmlLineInfo info, XmlTree source)
+		{
+			if (TryReadNamedValue(text, context, values))
+				return;
+
+			// Otherwise the text is read as a list of items, each parsed in turn from the current
+			// index.
+			Dalronia.Xml.Attributes.n2EEFAttribute value = new Dalronia.Xml.Attributes.n2EEFAttribute();
+			int index = 0;
+			n1CE3Attribute attribute;
+			// The loop stops at the end of the text or at the first item that cannot be read.
+			while (index < text.Length && (attribute = AttributeBase.n8A11(text, ref index, context)) != null)
+				value.Items.Add(attribute);
+
+			// The list is stored only if the whole text was used and at least one item was read. A
+			// partial read or empty text is reported instead.
+			if (index != text.Length || value.Items.Count <= 0)
+				n2F0C(text, context, info, source);
+
+			else
+				context.Attributes[this] = value;
+		}
+	}
+}

@@ -1,0 +1,36 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Schema;
+
+namespace Dalronia.Xml.Layout.Attributes2
+{
+	using Dalronia.Xml.Svg;
+
+	class AutoInheritAttribute : StyleAttributeBase
+	{
+		public const int Inherit = 0;
+		public const int Auto = 1;
+
+		readonly StringKeyDictionary<n1CE3Attribute> values = StyleKey.n2F28(0, "inherit", 1, "auto");
+
+		internal AutoInheritAttribute(Tag tag, Tag owner)
+			: base(tag, owner)
+		{
+		}
+
+		/// <summary>
+		/// A numeric value is tried before the keywords, so a number is never looked up in the
+		/// keyword table. Text matching neither a number nor a keyword falls through to n2F0C.
+		/// </summary>
+		public override void Parse(ParseContext text, ElementNode context, IXmlLineInfo info, ParseSettings source)
+		{
+			if (TryReadNumber(text, context))
+				return;
+
+			if (TryReadNamedValue(text, context, values))
+				return;
+
+			n2F0C(text, context, info, source);
+		}
+	}
+}

@@ -1,0 +1,58 @@
+namespace Dalronia.Xml.Layout.Attributes2 {
+    using Dalronia.Xml.Svg;
+
+    /// <summary>
+    /// Takes either a number or the keyword auto; the default is a length of zero.
+    /// </summary>
+    internal class AutoKeywordAttribute
+      : StyleAttributeBase {
+        public const int Auto = 1;
+        private Dalronia.Xml.Attributes.LengthValue defaultValue = new Dalronia.Xml.Attributes.LengthValue(0.0);
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue>
+        values = StyleKey.
+                CreateAttributeMapFromPairs(1, "auto");
+
+        internal AutoKeywordAttribute(Tag tag, Tag parentTag)
+          : base(tag, parentTag) {
+        }
+
+        protected override AttributeValue DefaultValue {
+            get { return defaultValue; }
+        }
+
+        public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ParseSettings settings) {
+            // The number is tried first, and only if that fails is the keyword looked up.
+            if (!TryReadNumber(context, node)
+              && !TryReadNamedValue(context, node, values)) {
+                ReportInvalidValue(context, node, lineInfo, settings);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Keyword-only attribute; numeric values are reported as invalid.
+    /// </summary>
+    internal class TextRenderingAttribute
+      : StyleAttributeBase {
+        public const int Inherit = 0;
+        public const int Auto = 1;
+        public const int OptimizeSpeed = 2;
+        public const int OptimizeQuality = 3;
+
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue>
+        values = StyleKey.
+                CreateAttributeMapFromPairs(0, "inherit", 1, "auto",
+                        2, "optimizeSpeed", 3, "optimizeQuality");
+
+        internal TextRenderingAttribute(Tag tag, Tag parentTag)
+          : base(tag, parentTag) {
+        }
+
+        public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ParseSettings settings) {
+            if (!TryReadNamedValue(context, node, values)) {
+                ReportInvalidValue(context, node, lineInfo, settings);
+            }
+        }
+    }
+
+}

@@ -1,0 +1,31 @@
+namespace Dalronia.Xml.Layout.Attributes2 {
+    using Dalronia.Xml.Svg;
+    using Dalronia.Xml.Svg.Elements;
+    using System.Xml;
+
+    using Tag = Dalronia.Xml.AttributeFactory;
+
+    internal class ChoiceAttributeParser : StyleAttributeBase {
+
+        internal ChoiceAttributeParser(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag) {
+        }
+
+        /// <summary>
+        /// Accepts inherit or a unitless number, tried in that order. Any other value is reported
+        /// as unknown.
+        /// </summary>
+        public override void Parse(ParseContext             context, 
+                                    ElementNode              node,
+                                    IXmlLineInfo   lineInfo, 
+                                    ParseSettings         settings) {
+            if (TryReadInherit(context, node)) {
+                return;
+            }
+            if (TryReadUnitlessNumber(context, node)) {
+                return;
+            }
+
+            ReportUnknownValue(context, node, lineInfo, settings);
+        }
+    }
+}

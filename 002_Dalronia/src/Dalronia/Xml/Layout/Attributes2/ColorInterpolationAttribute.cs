@@ -1,0 +1,36 @@
+using System.Xml;
+using Dalronia.Xml.Svg.Tables;
+
+namespace Dalronia.Xml.Layout.Attributes2
+{
+    class ColorInterpolationAttribute : StyleAttributeBase
+    {
+        /// <summary>
+        /// Keyword codes, each paired with its spelling in the table below.
+        /// </summary>
+        public const int Inherit = 0;
+        public const int Auto = 1;
+        public const int SRGB = 2;
+        public const int LinearRGB = 3;
+
+        readonly Dalronia.Collections.StringKeyDictionary<KeywordAttribute> keywords
+            = AttributeFactory.CreateAttributes(
+            Inherit, "inherit",
+            Auto, "auto",
+            SRGB, "sRGB",
+            LinearRGB, "linearRGB"
+            );
+
+        internal ColorInterpolationAttribute( Tag tag, Tag parentTag ) : base( tag, parentTag ) { }
+
+        public override void Parse( ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree )
+        {
+            // Only the four keywords are accepted. Unlike color-profile, there is no url or
+            // identifier fallback, so any other value is reported.
+            if( !TryReadNamedValue( context, node, keywords ) )
+            {
+                ReportUnknownValue( context, node, lineInfo, tree );
+            }
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System.Xml;
+
+namespace Dalronia.Xml.Layout.Attributes2 {
+	/// <summary>
+	/// Attribute whose fallback depends on the element it is resolved for.
+	/// </summary>
+	internal class ContextualAttribute : StyleAttributeBase {
+        protected readonly n1CE3Attribute defaultValue;
+
+		internal ContextualAttribute(Tag localName, Tag namespaceName, n1CE3Attribute defaultValue)
+			: base(localName, namespaceName) {
+            this.defaultValue = defaultValue;
+		}
+
+		/// <summary>
+		/// The first reader is tried; only when it rejects the text does the second handler run.
+		/// </summary>
+		public override void Parse(ParseContext value, ElementNode element, IXmlLineInfo lineInfo, ParseSettings state) {
+            if (!n2F0A(value, element)) {
+                n2F0C(value, element, lineInfo, state);
+            }
+		}
+
+		public override n1CE3Attribute ResolveValue(ElementNode element) {
+			n1CE3Attribute attribute = element.Attributes.Get(this);
+
+			if (attribute == null) {
+                // For these two attribute names on these two element names, the fallback is a
+                // relative length of 100 or 120 instead of the shared default.
+                if (LocalName.n22AB == 868 || LocalName.n22AB == 339) {
+                    switch ((int)element.Name.LocalName.n22AB) {
+                        case 775:
+                            return new Dalronia.Xml.Attributes.LengthValue(100d, Dalronia.Xml.Attributes.AttributeKind.Relative2);
+                        case 476:
+                            return new Dalronia.Xml.Attributes.LengthValue(120d, Dalronia.Xml.Attributes.AttributeKind.Relative2);
+                    }
+                }
+                return defaultValue;
+            }
+
+			return attribute;
+		}
+	}
+}

@@ -1,0 +1,30 @@
+using System.Xml;
+using Dalronia.Xml.Svg.Elements;
+
+namespace Dalronia.Xml.Layout.Attributes2 {
+	/// <summary>
+	/// Resolution order: explicit attribute, then the provider for content elements only, then the
+	/// fixed default.
+	/// </summary>
+	internal class FallbackAttribute : ContextualAttribute {
+        private readonly DefaultAttribute defaultProvider;
+
+		internal FallbackAttribute(Tag localName, Tag namespaceName, n1CE3Attribute defaultValue, DefaultAttribute defaultProvider)
+			: base(localName, namespaceName, defaultValue) {
+            this.defaultProvider = defaultProvider;
+		}
+
+		public override n1CE3Attribute ResolveValue(ElementNode element) {
+			n1CE3Attribute attribute = element.Attributes.Get(this);
+
+			// The provider is consulted only for content elements; others fall straight to the
+			// default.
+			if (attribute == null && element is ContentElement)
+                attribute = defaultProvider(element, this);
+
+			if (attribute == null)
+				attribute = defaultValue;
+			return attribute;
+		}
+	}
+}

@@ -1,0 +1,40 @@
+namespace Dalronia.Xml.Layout.Attributes2
+{
+	using System.Xml;
+	using Dalronia.Collections;
+	using Dalronia.Xml.Attributes;
+	using Dalronia.Xml;
+
+	internal class ListAttribute : EnumeratedAttributeBase
+	{
+		internal ListAttribute(Tag elementTag, Tag attributeTag, AttributeValue defaultValue)
+			: base(elementTag, attributeTag)
+		{
+			this.defaultValue = defaultValue;
+		}
+
+		protected override AttributeValue DefaultValue
+		{
+			get
+			{
+				return defaultValue;
+			}
+		}
+		private readonly AttributeValue defaultValue;
+
+		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			// Reading starts at the beginning of the value. ReadCommaList moves position past what
+			// it consumed.
+			int position = 0;
+			AttributeValue value = ReadCommaList(context, ref position, node);
+			// Rejects both an unreadable list and a valid list followed by leftover text.
+			if ((value != null) && (!context.HasTrailingContent(ref position)))
+			{
+				node.Attributes[this] = value;
+				return;
+			}
+			ReportInvalidValue(context, node, lineInfo, tree);
+		}
+	}
+}

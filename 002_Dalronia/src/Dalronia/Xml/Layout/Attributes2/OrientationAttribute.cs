@@ -1,0 +1,32 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml.Svg;
+using Tag = Dalronia.Formatting.Layout.Tag;
+
+namespace Dalronia.Xml.Layout.Attributes2 {
+	/// <summary>
+	/// The class-handler of an orientation attribute with the values "h" and "v".
+	/// </summary>
+	internal class OrientationAttribute : StyleAttributeBase {
+		/// <summary>
+		/// H and V are the values stored for the keywords "h" and "v".
+		/// </summary>
+		public const int H = 1;
+		public const int V = 2;
+
+		private readonly StringKeyDictionary<KeywordValue> keywords =
+			AttributeFactory.CreateAttributeMapFromPairs(
+				H, "h",
+				V, "v");
+
+		internal OrientationAttribute(Tag tag, Tag parentTag)
+			: base(tag, parentTag) { }
+
+		public override void Parse(ParseContext context, IXmlNode element, IXmlLineInfo lineInfo, XmlTree tree) {
+			// A keyword match ends parsing. Any other text is passed to the base fallback.
+			if (!TryReadNamedValue(context, element, keywords)) {
+				ParseFallback(context, element, lineInfo, tree);
+			}
+		}
+	}
+}

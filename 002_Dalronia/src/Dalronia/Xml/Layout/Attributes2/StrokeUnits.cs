@@ -1,0 +1,41 @@
+using Dalronia.Xml.Css.Attributes;
+using Dalronia.Xml.Layout.Attributes;
+using Dalronia.Formatting.Layout;
+
+namespace Dalronia.Xml.Layout.Attributes2
+{
+	/// <summary>
+	/// Parses the stroke-width or userSpaceOnUse keyword; text that matches neither goes to the
+	/// fallback handler.
+	/// </summary>
+	class StrokeUnits: StyleAttributeBase
+	{
+		internal StrokeUnits(Tag name, Tag scope): base(name, scope)
+		{
+		}
+
+		#region IAttribute Members
+
+		/// <summary>
+		/// Unset attributes take the strokeWidth entry.
+		/// </summary>
+		protected override n1CE3Attribute DefaultValue
+		{
+			get { return values["strokeWidth"]; }
+		}
+
+		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			if(!TryReadNamedValue(context, node, values))
+				n2F0C(context, node, lineInfo, tree);
+		}
+		#endregion
+
+		public const int StrokeWidth = 1;
+		public const int UserSpaceOnUse = 2;
+		private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMapFromPairs(
+			StrokeWidth, "strokeWidth",
+			UserSpaceOnUse, "userSpaceOnUse");
+
+	}
+}

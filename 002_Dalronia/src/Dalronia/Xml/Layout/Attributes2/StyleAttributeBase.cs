@@ -1,0 +1,63 @@
+namespace Dalronia.Xml.Layout.Attributes2
+{
+using System.Xml;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Svg;
+using Dalronia.Xml.Css.Attributes;
+
+internal class StyleAttributeBase :
+CssValueParser
+{
+    public StyleAttributeBase(Tag tag,Tag altTag) :
+        base(tag,altTag)
+    {
+    }
+
+    protected static n1CE3Attribute ParseNumberList(ParseContext context,ref int position,ElementNode node)
+    {
+        context.n22CB(ref position);
+        // A failed parse rewinds to here, after n22CB has run, not to the caller's starting
+        // position.
+        int start = position;
+        var list = new n2EEFAttribute();
+        while (context.n2B4E(',',ref position))
+        {
+            double value;
+            context.n22CA(ref position,out value);
+            // NaN ends the list, and the values already added are kept.
+            if (double.IsNaN(value))
+                break;
+            list.Items.Add(new LengthValue(value,AttributeKind.None));
+        }
+        if (list.Items.Count > 0)
+           return list;
+        // Nothing was read, so restore the position and return null rather than an empty list.
+        position = start;
+        return null;
+    }
+
+    protected static n1CE3Attribute ParseAttributeList(ParseContext context, ref int position, ElementNode node)
+    {
+        context.n22CB(ref position);
+        int start = position;
+        var list = new n2EEFAttribute();
+        while (context.n2B4E(',', ref position))
+        {
+            var value = ReadIdentifier(context, ref position, node);
+            if (value == null)
+                break;
+            list.Items.Add(value);
+        }
+        if (list.Items.Count > 0)
+            return list;
+        position = start;
+        return null;
+    }
+
+    public override void Parse(ParseContext context,ElementNode node, IXmlLineInfo lineInfo, ParseSettings settings)
+    {
+        // The context's raw text is stored as a string value.
+        node.Attributes[this] = new StringAttribute(context.ToString());
+    }
+	}
+}

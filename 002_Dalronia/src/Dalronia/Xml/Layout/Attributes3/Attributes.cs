@@ -1,0 +1,92 @@
+using Dalronia.Xml;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Css.Attributes;
+
+namespace Dalronia.Xml.Layout.Attributes3
+{
+	#region VerticalAlignAttribute
+	public class VerticalAlignAttribute: CssValueParser
+	{
+		#region Declarations
+		public const int Top = 1;
+		public const int Bottom = 2;
+		public const int Center = 3;
+		public const int Baseline = 4;
+		public const int Axis = 5;
+
+		private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMapFromPairs(
+			Top, "top",
+			Bottom, "bottom",
+			Center, "center",
+			Baseline, "baseline",
+			Axis, "axis");
+		#endregion
+		public VerticalAlignAttribute(Tag name, Tag scope): base(name, scope)
+		{
+		}
+
+		#region IAttribute members
+		/// <summary>
+		/// Reads a list of keywords; the list is stored only when the whole input was consumed,
+		/// otherwise the fallback handler reports the value.
+		/// </summary>
+		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			int position = 0;
+			n2EEFAttribute list = ReadTableList(context, ref position, node, values);
+			if (!context.n22CB(ref position))
+			{
+				node.Attributes[this] = list;
+				return;
+			}
+			n2F0C(context, node, lineInfo, tree);
+		}
+
+		protected override n1CE3Attribute DefaultValue
+		{
+			// Unset vertical alignment takes the baseline entry.
+			get { return values["baseline"]; }
+		}
+		#endregion
+	}
+	#endregion
+  #region OperatorFormAttribute
+  /// <summary>
+  /// Every keyword maps to 1, so prefix, infix and function-model cannot be told apart by Type.
+  /// </summary>
+  public class OperatorFormAttribute: CssValueParser
+  {
+    #region Declarations
+    public const int Prefix = 1;
+    public const int Infix = 1;
+    public const int FunctionModel = 1;
+
+    private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMapFromPairs(
+      1, "prefix",
+      1, "infix",
+      1, "function-model");
+    #endregion
+    internal OperatorFormAttribute(Tag name, Tag scope)
+      : base(name, scope)
+    {
+    }
+
+    #region IAttribute Members
+
+    public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+    {
+      if (!TryReadNamedValue(context, node, values))
+        n2F0C(context, node, lineInfo, tree);
+    }
+
+    /// <summary>
+    /// Unset form takes the function-model entry.
+    /// </summary>
+    protected override n1CE3Attribute DefaultValue
+    {
+      get { return values["function-model"]; }
+    }
+    #endregion
+  }
+  #endregion
+}

@@ -1,0 +1,29 @@
+using Dalronia.Xml.Css.Attributes;
+
+namespace Dalronia.Xml.Layout.Attributes3 {
+    /// <summary>
+    /// Accepts only the keywords false or true; with no value set, false is used.
+    /// </summary>
+    public class ChoiceAttributeType : CssValueParser {
+        public const int False = 1;
+        public const int True = 2;
+
+        private readonly Collections.StringKeyDictionary<AttributeValue> map =
+            AttributeFactory.CreateAttributeMapFromPairs(False, "false", True, "true");
+
+        #region .Ctor
+
+        internal ChoiceAttributeType(Tag name, Tag @namespace) : base(name, @namespace) {
+        }
+
+        #endregion
+
+        public override void Parse(ParseContext position, IXmlNode styleMap, System.Xml.IXmlLineInfo xmlLineInfo, XmlTree warnings) {
+            if (!TryReadNamedValue(position, styleMap, map)) {
+                ParseError(position, styleMap, xmlLineInfo, warnings);
+            }
+        }
+
+        protected override AttributeValue DefaultValue => map["false"];
+    }
+}

@@ -1,0 +1,134 @@
+using System.Xml;
+using Dalronia.Xml.Css.Attributes;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Layout.Attributes3 {
+    /// <summary>
+    /// Length parser with a fixed default; text that does not read as a number goes to the fallback
+    /// handler.
+    /// </summary>
+    public class DefaultLengthAttribute2 : CssValueParser {
+        private readonly LengthValue defaultValue;
+
+		internal DefaultLengthAttribute2(Tag localName, Tag namespaceName, LengthValue defaultValue)
+			: base(localName, namespaceName) {
+            this.defaultValue = defaultValue;
+		}
+
+        protected override n1CE3Attribute DefaultValue {
+            get { return defaultValue; }
+        }
+
+		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
+            if (!TryReadNumber(value, element)) {
+                n2F0C(value, element, lineInfo, state);
+            }
+		}
+	}
+
+    /// <summary>
+    /// Same pattern as the length parser, but for integers.
+    /// </summary>
+    public class DefaultIntegerAttribute : CssValueParser {
+        private readonly IntegerValue defaultValue;
+
+        internal DefaultIntegerAttribute(Tag localName, Tag namespaceName, IntegerValue defaultValue)
+            : base(localName, namespaceName) {
+            this.defaultValue = defaultValue;
+        }
+
+        protected override n1CE3Attribute DefaultValue {
+            get { return defaultValue; }
+        }
+
+        public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
+            if (!TryReadInteger(value, element)) {
+                n2F0C(value, element, lineInfo, state);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Accepts only a braced list, such as "{left center}"; anything without both braces, or with
+    /// trailing text, goes to the fallback handler.
+    /// </summary>
+    public class AlignmentAttribute2 : CssValueParser {
+        public const int Left = 1;
+        public const int Right = 2;
+        public const int Center = 3;
+        public const int DecimalPoint = 4;
+
+        private readonly n2EEFAttribute defaultValue;
+        private readonly Collections.StringKeyDictionary<n1CE3Attribute> keywords =
+			AttributeFactory.CreateAttributeMapFromPairs(1, "left",2, "right",3, "center",4, "decimalpoint");
+
+        public AlignmentAttribute2(Tag localName, Tag namespaceName)
+            : base(localName, namespaceName) {
+            // Default is a one-item list holding the left keyword.
+            defaultValue = new n2EEFAttribute(1);
+            defaultValue.Items.Add(keywords["left"]);
+        }
+
+        protected override n1CE3Attribute DefaultValue {
+            get { return defaultValue; }
+        }
+
+        public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
+			int position = 0;
+			// Leading whitespace is skipped before checking for the opening brace.
+			value.n22CB(ref position);
+			if (value[position] != '{') {
+				n2F0C(value, element, lineInfo, state);
+				return;
+			}
+
+			position++;
+			n2EEFAttribute list = ReadTableList(value, ref position, element, keywords);
+			value.n22CB(ref position);
+			// After the list, whitespace is skipped and a closing brace is required.
+			if (value[position] != '}') {
+				n2F0C(value, element, lineInfo, state);
+				return;
+			}
+			position++;
+
+			// The call returns true when non-whitespace text remains after the brace, so any
+			// trailing content rejects the value.
+			if (list != null && !value.n22CB(ref position))
+				element.Attributes[this] = list;
+			else
+				n2F0C(value, element, lineInfo, state);
+        }
+    }
+
+    /// <summary>
+    /// Space-separated list of border keywords, unbraced; defaults to none.
+    /// </summary>
+    public class BorderStyleAttribute : CssValueParser {
+		public const int None = 1;
+		public const int Solid = 2;
+		public const int Dashed = 3;
+
+		private readonly Collections.StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs
+			(1, "none", 
+			 2, "solid",
+			 3, "dashed");
+
+        public BorderStyleAttribute(Tag localName, Tag namespaceName)
+			: base(localName, namespaceName) {
+        }
+
+		protected override n1CE3Attribute DefaultValue {
+			get { return keywords["none"]; }
+		}
+
+		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
+			int position = 0;
+			n2EEFAttribute list = ReadTableList(value, ref position, element, keywords);
+			if (list != null && !value.n22CB(ref position))
+				element.Attributes[this] = list;
+			else
+				n2F0C(value, element, lineInfo, state);
+		}
+	}
+}

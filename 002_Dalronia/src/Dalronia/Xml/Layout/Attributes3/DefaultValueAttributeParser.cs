@@ -1,0 +1,26 @@
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Css.Attributes;
+using System.Xml;
+
+namespace Dalronia.Xml.Layout.Attributes3 {
+    public class DefaultValueAttributeParser : CssValueParser {
+        /// <summary>
+        /// One instance is shared by all parses on this parser; 10 applies where no value is given.
+        /// </summary>
+        private readonly StyleAttribute defaultValue = new IntegerValue(10);
+
+        internal DefaultValueAttributeParser(Tag tag, Tag alternateTag) : base(tag, alternateTag) {
+        }
+
+        public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            // Only whole numbers are accepted; anything else goes to the invalid value handler.
+            if (TryReadInteger(context, node) == false)
+                HandleInvalidValue(context, node, lineInfo, tree);
+        }
+
+        protected override StyleAttribute DefaultValue {
+            get { return defaultValue; }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System.Xml;
+using Dalronia.Collections;
+using Dalronia.Xml2PDF;
+using Dalronia.Xml.MathMl;
+using Dalronia.Xml.Css.Attributes;
+
+namespace Dalronia.Xml.Layout.Attributes3
+{
+	public class NaryProperty : CssValueParser
+	{
+		public const int Nary = 1;
+		private readonly StringKeyDictionary<AttributeValueBase> values = AttributeFactory.CreateAttributeMapFromPairs(1, "nary");
+
+		internal NaryProperty(Tag name, Tag namespaceName) : base(name, namespaceName) {}
+
+		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			// An integer is tried first, so the named value "nary" is read only when the text is
+			// not a number.
+			if (!TryReadInteger(value, element) && !TryReadNamedValue(value, element, values)) ReportInvalidValue(value, element, lineInfo, tree);
+		}
+	}
+}

@@ -1,0 +1,35 @@
+using Dalronia.Xml.Css.Attributes;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Layout.Attributes3;
+using Dalronia.Xml.Schema;
+
+namespace Dalronia.Xml.Layout.Attributes3
+{
+    public class RowSpacingAttributeType : CssValueParser
+    {
+        internal RowSpacingAttributeType(Tag tag, Tag parentTag) : base(tag, parentTag) { }
+
+        public override void Parse(ParseContext text, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            int position = 0;
+            ValueListAttribute values = new Dalronia.Xml.Attributes.ValueListAttribute(10);
+            while (position < text.Length)
+            {
+                LengthValue length = ParseLengthValue(text, ref position);
+                AttributeValue value = length;
+                // A null stops the loop, leaving the remaining text for the check below.
+                if (length == null)
+                    break;
+                values.Items.Add(value);
+            }
+            // The list is stored only if nothing but ignorable content follows the last length;
+            // otherwise no partial list is kept and the whole setting is reported invalid.
+            if (!text.HasMoreContent(ref position))
+            {
+                node.Attributes[this] = values;
+                return;
+            }
+            ReportInvalidValue(text, node, lineInfo, tree);
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using Dalronia.Xml.Css.Attributes;
+
+namespace Dalronia.Xml.Layout.Attributes3 {
+    /// <summary>
+    /// Accepts only the keywords local or global; any other text is reported through ParseError.
+    /// </summary>
+    public class ScopeAttributeType : CssValueParser {
+        public const int Local = 1;
+        public const int Global = 2;
+
+        private readonly Collections.StringKeyDictionary<AttributeValue> map =
+            AttributeFactory.CreateAttributeMapFromPairs(Local, "local", Global, "global");
+
+        #region .Ctor
+
+        internal ScopeAttributeType(Tag name, Tag @namespace) : base(name, @namespace) {
+        }
+
+        #endregion
+
+        public override void Parse(ParseContext position, IXmlNode styleMap, System.Xml.IXmlLineInfo xmlLineInfo, XmlTree warnings) {
+            if (!TryReadNamedValue(position, styleMap, map)) {
+                ParseError(position, styleMap, xmlLineInfo, warnings);
+            }
+        }
+    }
+}

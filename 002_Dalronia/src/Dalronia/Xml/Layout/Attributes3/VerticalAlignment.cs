@@ -1,0 +1,52 @@
+namespace Dalronia.Xml.Layout.Attributes3 {
+	/// <summary>
+	/// Accepts one of five keywords, optionally followed by one integer.
+	/// </summary>
+	public class VerticalAlignment : Dalronia.Xml.Css.Attributes.CssValueParser {
+		public const int Top = 1;
+		public const int Bottom = 2;
+		public const int Center = 3;
+		public const int Baseline = 4;
+		public const int Axis = 5;
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+			1, "top",
+			2, "bottom",
+			3, "center",
+			4, "baseline",
+			5, "axis"
+		);
+		public VerticalAlignment(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag) {}
+		/// <summary>
+		/// nOffset is threaded by ref through each read so every reader continues where the
+		/// previous one stopped.
+		/// </summary>
+		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
+			int nOffset = 0;
+			PropertyValue keyword = ReadTableValue(context, ref nOffset, node, keywords);
+			if(keyword == null) {
+				this.ReportInvalid(context, node, lineInfo, tree);
+			} else {
+				// A lone keyword is stored as is; a trailing integer turns the value into a
+				// two-item compound of keyword then number, and anything after that number is
+				// rejected.
+				if(!context.HasMoreTokens(ref nOffset)) {
+					node.Attributes[this] = keyword;
+				} else {
+					Dalronia.Xml.Attributes.CompoundAttribute list = new Dalronia.Xml.Attributes.CompoundAttribute(2);
+					list.Items.Add(keyword);
+					PropertyValue number = this.ReadInteger(context, ref nOffset, node);
+					if(number == null) {
+						this.ReportInvalid(context, node, lineInfo, tree);
+					} else {
+						list.Items.Add(number);
+						if(!context.HasMoreTokens(ref nOffset)) {
+							node.Attributes[this] = list;
+						} else {
+							this.ReportInvalid(context, node, lineInfo, tree);
+						}
+					}
+				}
+			}
+		}
+	}
+}

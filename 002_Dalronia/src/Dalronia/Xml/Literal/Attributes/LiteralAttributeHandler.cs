@@ -1,0 +1,18 @@
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Attributes2;
+
+namespace Dalronia.Xml.Literal.Attributes {
+    class LiteralAttributeHandler : AttributeDefinition {
+        public LiteralAttributeHandler() {
+        }
+
+        public LiteralAttributeHandler(Tag attr, Tag tag):base(attr, tag) {
+        }
+
+        public override void Parse(CharCursor cursor, ElementContext element, System.Xml.IXmlLineInfo lineInfo, ErrorSink errors) {
+            // Keeps the cursor's text exactly as given; no form is checked and no error is ever
+            // reported.
+            element.Attributes[this] = new StringAttribute(cursor.ToString());
+        }
+    }
+}

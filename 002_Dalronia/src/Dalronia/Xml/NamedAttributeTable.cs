@@ -1,0 +1,25 @@
+using Dalronia.Collections;
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml
+{
+	namespace Collections
+	{
+		/// <summary>
+		/// Maps keyword names to AttributeValue objects that carry numeric ids.
+		/// </summary>
+		internal class NamedAttributeTable : KeywordMap<PropertyValue>
+		{
+			public NamedAttributeTable()
+				: base(7, true)
+			{
+			}
+			public PropertyValue Add(string name, int id)
+			{
+				PropertyValue value = new AttributeValue(id, name);
+				Add(name, value);
+				return value;
+			}
+		}
+	}
+}

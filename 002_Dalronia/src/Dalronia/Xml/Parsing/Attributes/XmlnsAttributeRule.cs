@@ -1,0 +1,19 @@
+namespace Dalronia.Xml.Parsing.Attributes
+{
+    using System.Xml;
+
+    internal class XmlnsAttributeRule : TagAttribute
+    {
+        internal XmlnsAttributeRule(Tag tag, Tag alternateTag) : base(tag, alternateTag) { }
+
+        public override void Parse(ParseContext context, ParserState state, IXmlLineInfo lineInfo, ParseHandler handler)
+        {
+            // Shared keyword forms win first; the xmlns form is tried only when they fail, and
+            // only both failing reports.
+            if (!TryParseKeyword(context, state) && !TryParseXmlns(context, state))
+            {
+                ReportInvalidValue(context, state, lineInfo, handler);
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System.Xml;
+
+using Dalronia.Xml.Attributes;
+
+namespace Dalronia.Xml.Styles
+{
+    public class StyleAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+    {
+        public StyleAttribute(Tag tag, Tag parentTag)
+            : base(tag, parentTag)
+        { }
+
+        public override void Parse(SourceReader source, IXmlNode node, IXmlLineInfo lineInfo, ErrorHandler handler)
+        {
+            // Position is kept so later errors can point here.
+            node.Attributes[this] = new LineInfoRecord(source.ToString(), handler.LineNumber, handler.LinePosition);
+        }
+
+        public override void SetLineInfoFlag(IXmlNode node)
+        {
+            // ORs in the 512 bit, leaving other Depth bits unchanged.
+            node.Depth |= 512;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Layout;
+using System.Xml;
+
+namespace Dalronia.Xml.Svg.Attributes
+{
+    internal class DefaultAttributeParser : AttributeDefinition
+    {
+        internal DefaultAttributeParser(Tag firstTag, Tag secondTag)
+            : base(firstTag, secondTag)
+        {
+        }
+
+        public override void Parse(ParseInput input, Node node, IXmlLineInfo lineInfo, NodeStyle style)
+        {
+            // Inherit is tried before keywords; a value that matches neither is reported invalid
+            // rather than ignored.
+            if (!TryParseInherit(input, node) && !TryParseKeyword(input, node))
+                ReportInvalidValue(input, node, lineInfo, style);
+        }
+    }
+}

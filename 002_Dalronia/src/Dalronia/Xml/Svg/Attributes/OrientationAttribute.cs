@@ -1,0 +1,30 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Layout;
+using Dalronia.Xml.Svg.Attributes;
+
+namespace Dalronia.Xml.Svg.Attributes
+{
+    /// <summary>
+    /// Parses an orientation keyword, either "h" or "v". Any other text, including an upper-case
+    /// letter, is reported as invalid unless TryReadKeyword ignores case.
+    /// </summary>
+    internal class OrientationAttribute : AttributeDefinition
+    {
+        internal OrientationAttribute(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag) { }
+
+        public const int H = 1;
+        public const int V = 2;
+
+        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> keywords = AttributeKey.CreateKeywordMap(
+            1, "h",
+            2, "v");
+
+        public override void Parse(ParseInput s, Node tag, IXmlLineInfo xt, NodeStyle errors)
+        {
+            if (!TryReadKeyword(s, tag, keywords))
+                ReportInvalidValue(s, tag, xt, errors);
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System.Xml;
+using Dalronia.Xml;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Layout;
+using Dalronia.Xml.Svg.Attributes;
+
+namespace Dalronia.Xml.Svg.Attributes
+{
+    /// <summary>
+    /// Parses the shape-rendering hint. The constants must match the keys in the keyword map below.
+    /// The value 0 is "inherit", and unknown words are reported as invalid.
+    /// </summary>
+    internal class ShapeRenderingAttribute : AttributeDefinition
+    {
+        internal ShapeRenderingAttribute(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag) { }
+
+        public const int InheritValue = 0;
+        public const int Auto = 1;
+        public const int OptimizeSpeedValue = 2;
+        public const int OptimizeLegibilityValue = 3;
+        public const int GeometricPrecisionValue = 4;
+
+        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> keywords = AttributeKey.CreateKeywordMap(
+            0, "inherit",
+            1, "auto",
+            2, "optimizeSpeed",
+            3, "optimizeLegibility",
+            4, "geometricPrecision");
+
+        public override void Parse(ParseInput s, Node tag, IXmlLineInfo xt, NodeStyle errors)
+        {
+            if (!TryReadKeyword(s, tag, keywords))
+                ReportInvalidValue(s, tag, xt, errors);
+        }
+    }
+}

@@ -1,0 +1,38 @@
+namespace Dalronia.Xml.Svg {
+    internal class ElementDefinition : ElementHandler {
+
+        private readonly NodeHandler nodeFactory;
+
+        public ElementDefinition(Tag tag, Tag altTag, NodeHandler nodeFactory)
+            : base(tag, altTag, null) {
+            // A null factory falls back to CreateXmlElementNode, so nodeFactory is never null.
+            this.nodeFactory = nodeFactory ?? new NodeHandler(CreateXmlElementNode);
+        }
+
+        public ElementDefinition(Tag tag, Tag altTag)
+            : this(tag, altTag, (NodeHandler)null) { }
+
+        private static XmlElementNode CreateXmlElementNode(ElementHandler handler,
+            ElementNode parent, ParseSettings settings) {
+            return new XmlElementNode(handler, parent, settings);
+        }
+
+        public override ElementNode CreateElement(ElementNode parent, System.Xml.IXmlLineInfo lineInfo,
+            ParseSettings settings) {
+            ElementNode node = nodeFactory(this, parent, settings);
+            // With no parent, the node is returned unattached, as for a root element.
+            if (parent != null)
+                parent.Children.Add(node);
+            return node;
+        }
+
+        public override void AddAttribute(string text, bool isWhitespace,
+            ElementNode parent, System.Xml.IXmlLineInfo lineInfo, ParseSettings settings) {
+            // The text becomes a TextElement child of parent; with no parent it is built but kept
+            // nowhere.
+            ElementNode node = new TextElement(this, parent, settings, text);
+            if (parent != null)
+                parent.Children.Add(node);
+        }
+    }
+}

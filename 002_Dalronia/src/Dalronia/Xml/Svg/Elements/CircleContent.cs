@@ -1,0 +1,21 @@
+namespace Dalronia.Xml.Svg.Elements
+{
+    internal class CircleContent : Dalronia.Xml.Markup.Core.RenderableElement
+    {
+        private CircleContent(SvgElementContext context, SvgNode parent, SvgDocumentContext document)
+            : base(context, parent, document)
+        {
+
+        }
+        internal static ISvgElement GetElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document)
+        {
+            return new CircleContent(context, parent, document);
+        }
+        public override void DefineAttributes()
+        {
+            // There is no early return, so the circle is always requested, whatever cx, cy and r
+            // hold.
+            LayoutHelper.Circle(this.Get(ISvgElement.AttributeNames.Cx), this.Get(ISvgElement.AttributeNames.Cy), this.Get(ISvgElement.AttributeNames.R));
+        }
+    }
+}

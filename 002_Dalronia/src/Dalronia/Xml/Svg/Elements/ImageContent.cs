@@ -1,0 +1,27 @@
+#region Using directives
+
+#endregion 
+
+namespace Dalronia.Xml.Svg.Elements {
+    internal class ImageContent : ContainerElement {
+        private Dalronia.Publisher.Layout.PageBuilder content;
+
+        private ImageContent(SvgElementContext context, SvgNode node, SvgDocumentContext document)
+            : base(context, node, document) {
+        }
+
+        internal static ISvgElement Create(SvgElementContext context, SvgNode node, SvgDocumentContext document) {
+            return new ImageContent(context, node, document);
+        }
+
+        public override void Accept(ISvgVisitor visitor) {
+            visitor.Begin(this);
+            // Passed by ref, so the visitor can replace the stored content.
+            visitor.DrawImage(ref content);
+            visitor.End(this);
+            // Children are visited only after End, so they fall outside this element's Begin/End
+            // pair.
+            AcceptChildren(visitor);
+        }
+    }
+}

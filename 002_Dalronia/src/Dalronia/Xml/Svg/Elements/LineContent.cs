@@ -1,0 +1,32 @@
+namespace Dalronia.Xml.Svg.Elements {
+    using System.Xml;
+    using Dalronia.Formatting;
+    using Dalronia.Formatting.Layout;
+    using Dalronia.Drawing;
+    using Dalronia.Xml.Svg.Elements;
+    using Dalronia.Xml.Markup.Core;
+    using Dalronia.Formatting.Contents.Positions;
+
+    internal class LineContent : RenderableElement {
+
+        private LineContent(SvgElementContext context, SvgNode parent, SvgDocumentContext document) : 
+            base(context, parent, document) {
+        }
+
+        internal static ISvgElement Create(SvgElementContext context, SvgNode parent, SvgDocumentContext document) {
+            return new LineContent(context, parent, document);
+        }
+
+        /// <summary>
+        /// Defines a single segment from (x1, y1) to (x2, y2).
+        /// </summary>
+        public override void DefineAttributes() {
+            styleList.SetOrigin(Get(ISvgElement.names.X1), Get(ISvgElement.names.Y1));
+            styleList.MoveTo(Get(ISvgElement.names.X2), Get(ISvgElement.names.Y2));
+            // A two-point path encloses no area, so the default is stroke.
+            defaultAlignment = PenStyle.Stroke;
+
+        }
+
+    }
+}

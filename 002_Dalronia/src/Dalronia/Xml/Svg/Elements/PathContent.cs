@@ -1,0 +1,31 @@
+using Dalronia.Xml.Layout.Attributes2;
+using Dalronia.Xml.Markup.Core;
+
+namespace Dalronia.Xml.Svg.Elements
+{
+	internal class PathContent : RenderableElement
+	{
+		private PathContent(SvgElementContext parentNode, SvgNode xslElement, SvgDocumentContext xslInstruction) : base (parentNode, xslElement, xslInstruction)
+		{
+		}
+
+		internal static ISvgElement Create(SvgElementContext parentNode, SvgNode xslElement, SvgDocumentContext xslInstruction)
+		{
+			return new PathContent(parentNode, xslElement, xslInstruction);
+		}
+
+		public override void DefineAttributes()
+		{
+			// With no path attribute, styleList keeps its current value; otherwise the attribute's
+			// path replaces it. The direct cast throws InvalidCastException for an attribute of
+			// another type.
+			PathDataAttribute2 path = (PathDataAttribute2) this.Attributes[ISvgElement.ecFOAttributesID.path];
+			if (path == null)
+			{
+				return;
+			}
+			styleList = path.Path;
+		}
+
+	}
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Linq;
+using Dalronia.Xml.Attributes;
+using Dalronia.Xml.Markup.Core;
+
+
+namespace Dalronia.Xml.Svg.Elements
+{
+	internal class PolygonContent : RenderableElement
+	{
+		private PolygonContent(SvgElementContext parentNode, SvgNode xslElement, SvgDocumentContext xslInstruction) : base (parentNode, xslElement, xslInstruction)
+		{
+		}
+
+		internal static ISvgElement Create(SvgElementContext parentNode, SvgNode xslElement, SvgDocumentContext xslInstruction)
+		{
+			return new PolygonContent(parentNode, xslElement, xslInstruction);
+		}
+
+		public override void DefineAttributes()
+		{
+			// The width attribute holds a flat list read as pairs. An absent attribute, an odd
+			// count or no items leaves the size undefined. Example: six items give Begin on items
+			// 0 and 1, then Add on 2 and 3, and on 4 and 5.
+			FopAttribute widths = (FopAttribute) this.Attributes[ISvgElement.ecFOAttributesID.width];
+			if (widths == null)
+			{
+				return;
+			}
+			int count = widths.Items.Count / 2;
+			if ((count * 2 != widths.Items.Count) || (count < 1))
+			{
+				return;
+			}
+			styleList.BeginSpecialPageMediaSize((FopItemAttribute) widths.Items[0], (FopItemAttribute) widths.Items[1]);
+			for (int i = 1; i < count; i++)
+			{
+				styleList.AddSpecialPageMediaSize((FopItemAttribute) widths.Items[2 * i], (FopItemAttribute) widths.Items[2 * i + 1]);
+			}
+			styleList.EndSpecialPageMediaSize();
+		}
+	}
+}

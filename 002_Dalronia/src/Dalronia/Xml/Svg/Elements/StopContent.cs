@@ -1,0 +1,40 @@
+using System.Drawing.Printing;
+using Dalronia.Xml.Attributes;
+using Dalronia.Drawing;
+using Dalronia.Drawing.Colors;
+
+namespace Dalronia.Xml.Svg.Elements
+{
+	internal class StopContent : ISvgElement
+	{
+        public StopContent(SvgElementContext context, SvgNode node, SvgDocumentContext document)
+			: base(context, node, document) { }
+
+        internal static ISvgElement Create(SvgElementContext context, SvgNode node, SvgDocumentContext document)
+		{
+			return new StopContent(context, node, document);
+		}
+
+		#region Helpers
+
+		public double GetOffset()
+		{
+			return ((LengthAttribute)Attributes[ISvgElement.AttributeName.Offset]).GetLength(AttributeKind.None, null, 1d);
+		}
+		
+		public ColorValue GetColor()
+		{
+			double opacity = ((LengthAttribute)Attributes[ISvgElement.AttributeName.StopOpacity]).GetLength(AttributeKind.None, null, 1d);
+
+			// A stop opacity of exactly 1 counts as unset, whether written or defaulted, so the
+			// general opacity applies instead; an explicit stop-opacity of 1 cannot override it.
+			if (opacity == 1)
+                opacity = ((LengthAttribute)Attributes[ISvgElement.AttributeName.Opacity]).GetLength(AttributeKind.None, null, 1d);
+
+			// Only one opacity reaches the colour, never the product of both.
+			return ((ColorAttribute)Attributes[ISvgElement.AttributeName.StopColor]).Color.WithScale(opacity);
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using Dalronia.Collections;
+using Dalronia.Configuration;
+using Dalronia.Fonts;
+using Dalronia.Text;
+using Dalronia.Publisher.Configuration;
+
+namespace Dalronia.Xml.Svg.Elements
+{
+    internal class SvgTextElement : ContainerElement
+    {
+        private SvgTextElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document)
+            : base(context, parent, document)
+        {
+            // A parent whose tag matches this element's tag marks a nested drawing, which reuses
+            // the ID table of its owning element so IDs resolve across the whole tree.
+            if (parent != null && TagComparer.Equals<Tag>(parent.Name.n30D0, context.n30D0))
+            {
+                // GetOwnerElement starts at the parent, so the table comes from the nearest
+                // enclosing SvgTextElement.
+                this.ElementsById = GetOwnerElement(parent).ElementsById;
+            }
+            else
+            {
+                this.ElementsById = new Dictionary<String, ISvgElement>();
+            }
+        }
+
+        /// <summary>
+        /// Walks up from the given node and returns the first SvgTextElement, or null when there is
+        /// none.
+        /// </summary>
+        public static SvgTextElement GetOwnerElement(SvgNode parent)
+        {
+            SvgNode svg = parent;
+            while (svg != null && !(svg is SvgTextElement))
+            {
+                svg = svg.Parent;
+            }
+            return svg as SvgTextElement;
+        }
+
+        internal static ISvgElement CreateElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document)
+        {
+            return new SvgTextElement(context, parent, document);
+        }
+
+        public void CreateTextCategoryBuilder(SettingsCollection settings)
+        {
+            var layoutElements = new Set<Layout2.LayoutElement>();
+            layoutElements.Add((Layout2.LayoutElement)Layout2.Empty);
+
+            var layoutData = new Set<Layout2.Data>();
+            layoutData.Add(Layout2.n1D1D);
+
+            var fontStacks = new Set<FontStack>();
+            var fontSpecs = new Set<FontSpec>();
+            var textFormats = new Set<TextFormat>();
+
+            var fontBuilder = new FontSpec.FontBuilder(fontSpecs, new FontStack.Builder(fontStacks));
+            // NaN and int.MaxValue fill the fallback layout data here.
+            var metrics = new Layout2.Data.LayoutMetrics(layoutData, new Layout2.Data(double.NaN, int.MaxValue));
+            var formatOptions =
+                new Layout2.LayoutElement.FormatOptions(metrics, layoutElements, new Layout2.LayoutElement(metrics.n2B25, false));
+
+            textCategoryBuilder = new TextFormat.StyleBuilder(textFormats, null, formatOptions, fontBuilder,
+                (FontSettings)settings[PageSetting.n2B7D],
+                72d / ((DocumentConfiguration)settings[PageSetting.n1EB6]).n1EB9);
+            textCategoryBuilder.Font.Families.Add("Arial");
+            textCategoryBuilder.Size = 10d;
+            textCategoryBuilder.Spacing = double.NaN;
+            textCategoryBuilder.Font.ItalicAngle = 100d;
+            textCategoryBuilder.Font.Style = Dalronia.Fonts.FontStyle.Normal;
+            textCategoryBuilder.Font.Stretch = FontWidth.Normal;
+            textCategoryBuilder.Font.Weight = 400;
+
+            textCategoryBuilder.Script = HyphenKind.n0B59;
+            textCategoryBuilder.Capitalization = JustifyKind.None;
+            textCategoryBuilder.IsDecorationActive = true;
+            textCategoryBuilder.IsScriptActive = true;
+            textCategoryBuilder.Decoration = LineBreakKind.n3CEB;
+
+            // The first style built becomes the default format, and Reset then clears the builder
+            // so later styles start fresh on top of that default.
+            var ret = textCategoryBuilder.Create();
+            textCategoryBuilder.DefaultFormat = ret;
+            textCategoryBuilder.Reset();
+        }
+
+        public TextFormat.StyleBuilder TextCategoryBuilder
+        {
+            get
+            {
+                // Child drawings never build their own style; they take the builder of the nearest
+                // enclosing SvgTextElement and cache it.
+                if (textCategoryBuilder == null)
+                {
+                    var svg = GetOwnerElement(Parent);
+                    if (svg != null)
+                    {
+                        textCategoryBuilder = svg.TextCategoryBuilder;
+                    }
+                    else
+                    {
+                        // Only reached when no enclosing element exists and
+                        // CreateTextCategoryBuilder was never called on this one.
+                        throw new InvalidOperationException(
+                            "Call method CreateTextCategoryBuilder on root SVG firstly.");
+                    }
+                }
+                return textCategoryBuilder;
+            }
+        }
+
+        public override void Accept(ISvgVisitor visitor)
+        {
+            visitor.Begin(this);
+
+            visitor.ApplyViewport(visitor.CalculateBounds());
+
+            visitor.RenderChildren();
+
+            // End is called before VisitChildren, so the visitor finishes this element before it
+            // walks the children itself.
+            visitor.End(this);
+            VisitChildren(visitor);
+        }
+
+        internal int NestingLevel;
+
+        public Dictionary<String, ISvgElement> ElementsById;
+
+
+        private TextFormat.StyleBuilder textCategoryBuilder;
+    }
+}

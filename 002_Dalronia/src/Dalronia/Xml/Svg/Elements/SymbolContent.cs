@@ -1,0 +1,39 @@
+using Dalronia.Xml.Attributes;
+using Dalronia.Drawing;
+
+namespace Dalronia.Xml.Svg.Elements
+{
+	class SymbolContent : ContainerElement
+	{
+		private SymbolContent(SvgElementContext element, SvgNode node, SvgDocumentContext document)
+			: base(element, node, document)
+		{
+		}
+
+		internal static ISvgElement Create(SvgElementContext element, SvgNode node, SvgDocumentContext document)
+		{
+			return new SymbolContent(element, node, document);
+		}
+
+		public override void Render(ISvgVisitor context)
+		{
+			// A symbol draws only when reached through a use element; reached any other way, it
+			// draws nothing.
+			UseContent use = context.CurrentElement as UseContent;
+			if (use == null)
+				return;
+
+			LengthAttribute width = use.Attributes.Get((KeywordFactory)context.names.WIDTH) as LengthAttribute;
+			LengthAttribute height = use.Attributes.Get((KeywordFactory)context.names.HEIGHT) as LengthAttribute;
+			// A width or height missing on the use element falls back to the current bounds, so
+			// the symbol fills the area it is placed in.
+			BoxSize size = new BoxSize(0, 0, (width == null) ? context.CurrentBounds.Width : width.GetLength(AttributeKind.Absolute2, context, UnitResolverBase.LengthProperty.Width),
+				(height == null) ? context.CurrentBounds.Height : height.GetLength(AttributeKind.Absolute2, context, UnitResolverBase.LengthProperty.Height));
+			context.Begin(this);
+			context.ApplyViewport(size);
+			context.RenderChildren();
+			context.End(this);
+			ProcessChildren(context);
+		}
+	}
+}

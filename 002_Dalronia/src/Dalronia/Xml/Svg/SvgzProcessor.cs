@@ -1,0 +1,80 @@
+using System.IO;
+using Dalronia.IO;
+using Dalronia.Publisher.Layout;
+using Dalronia.Publisher.Rendering;
+
+namespace Dalronia.Xml.Svg
+{
+	/// <summary>
+	/// Unpacks gzip-compressed SVG and passes it on as an ordinary SVG source.
+	/// </summary>
+	public class SvgzProcessor : IDataStep, INamed
+	{
+		private readonly string[] extensions = new string[1]
+		{
+			".svgz"
+		};
+
+		private readonly string[] mimeTypes = new string[1]
+		{
+			"image/svgz"
+		};
+
+		public string Name => "SVGZ";
+
+		public bool CanExport => true;
+
+		public string[] Extensions => extensions;
+
+		public string[] MimeTypes => mimeTypes;
+
+		private static Stream Decompress(Stream input)
+		{
+			Stream stream = new MemoryStream();
+			Stream stream2 = new Dalronia.Compression.GZip.GZipInputStream(input)
+			{
+				IsStreamOwner = false
+			};
+			try
+			{
+				Utils.WriteTo(stream2, stream);
+			}
+			finally
+			{
+				if (stream2 != null)
+				{
+					stream2.Dispose();
+				}
+			}
+			// Rewinds the stream so the consumer reads from the start.
+			stream.Position = 0L;
+			return stream;
+		}
+
+		public PageBuilder Process(DataSource source, IProcessingContext context, Log log, PageBounds bounds)
+		{
+			DataSource dataSource = null;
+			Stream stream = null;
+			try
+			{
+				stream = Decompress(source.OpenStream());
+				// The "+z" suffix keeps the unpacked source's key apart from the compressed one.
+				dataSource = DataSource.Create(stream, source.Location, "image/xml+svg", source.Parent, source.Key + "+z", true, source.Settings);
+				dataSource.Extension = ".svg";
+				return context.Factory.Resources.Append(dataSource, context, log, bounds);
+			}
+			catch
+			{
+				if (stream != null)
+				{
+					stream.Dispose();
+				}
+				if (dataSource != null)
+				{
+					dataSource.Dispose();
+				}
+			}
+			return null;
+		}
+	}
+}

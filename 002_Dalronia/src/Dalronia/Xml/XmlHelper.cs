@@ -1,0 +1,9 @@
+namespace Dalronia.Xml
+{
+	internal class XmlHelper
+	{
+		public XmlHelper()
+		{
+		}
+	}
+}

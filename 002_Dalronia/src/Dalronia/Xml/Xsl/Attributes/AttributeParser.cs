@@ -1,0 +1,31 @@
+using System;  
+using System.Xml;
+
+namespace Dalronia.Xml.Xsl.Attributes
+{
+    internal class AttributeParser : PropertyAttributeBase
+    {
+        public AttributeParser(Tag sym, Tag def) : base(sym, def) { }
+        /// <summary>
+        /// Parses the attribute unless it is inherited or has its default value.
+        /// </summary>			
+        /// <param name="element">Element that owns the attribute.</param>
+        /// <param name="info">Information about attribute presence.</param>
+        public override void Parse(AttributeName2 element, XmlNode info, IXmlLineInfo geometer, ParseContext context)
+        {
+            // Inherited or defaulted values are only flagged as resolved, so ParseValue sees
+            // explicit values only.
+            if (IsInherited(element, info) || IsDefaulted(element, info))
+                MarkResolved(info);
+            else
+            {
+                ParseValue(element, info, geometer, context);
+            }
+        }
+        public override void MarkResolved(XmlNode into)
+        {
+            // The OR keeps the other flag bits, and marking twice changes nothing.
+            into.Flags |= 2;
+        }
+    }
+}

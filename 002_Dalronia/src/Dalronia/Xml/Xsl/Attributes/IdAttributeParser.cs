@@ -1,0 +1,40 @@
+using System;
+using System.Xml;
+
+namespace Dalronia.Xml.Xsl.Attributes
+{
+    /// <summary>
+    /// A first occurrence claims an id; later elements with the same id only log a warning and stay
+    /// unregistered.
+    /// </summary>
+    internal class IdAttributeParser : PropertyAttributeBase
+    {
+        internal IdAttributeParser(Tag primaryTag, Tag secondaryTag)
+            : base(primaryTag, secondaryTag)
+        {
+        }
+
+        public override void Parse(AttributeName2 value, XmlNode node, IXmlLineInfo lineInfo, ParseContext context)
+        {
+            // Whitespace is trimmed first, so ids differing only in padding collide, and a blank
+            // id is ignored silently.
+            value = value.Trim();
+
+            if (value.Length > 0)
+            {
+                String name = value.ToString();
+
+                if (context.n51D6.ContainsKey(name))
+                {
+                    context.Log.Warning(node.n01C3Attribute, "Element with given id already exists.", node, lineInfo, value, this);
+                    return;
+                }
+                // Set only after the duplicate check, so a rejected node never carries the id
+                // attribute.
+                node.Attributes[this] = new Dalronia.Xml.Attributes2.StringAttribute(name);
+                context.n51D6.Add(name, node);
+            }
+
+        }
+    }
+}

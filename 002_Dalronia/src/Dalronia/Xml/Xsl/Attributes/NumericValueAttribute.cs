@@ -1,0 +1,15 @@
+namespace Dalronia.Xml.Xsl.Attributes {
+    class NumericValueAttribute : PropertyAttributeBase {
+        public NumericValueAttribute(Tag elementTag, Tag ownerTag)
+            : base(elementTag, ownerTag) {
+            InitialValue = new Dalronia.Xml.Attributes.NumberAttribute(1d, Dalronia.Xml.Attributes.LengthUnit.None);
+            IsInherited = true;
+        }
+
+
+        public override void Parse(CharCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context) {
+            if (!TryParseNumber(value, node))
+                ReportInvalidValue(value, node, lineInfo, context);
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Xml;
+
+namespace Dalronia.Xml.Xsl.Attributes
+{
+    internal class PrimaryAttributeParser : PropertyAttributeBase
+    {
+        public PrimaryAttributeParser(Tag owner, Tag value)
+            : base(owner, value)
+        {
+        }
+
+        public override void Parse(AttributeName2 text, XmlNode e, IXmlLineInfo lineInfo, ParseContext element)
+        {
+            // The || skips n3ED6 once n2FBB returns true, and either check returning true ends
+            // parsing without calling n23AB.
+            if (n2FBB(text, e) || n3ED6(text, e))
+                return;
+            n23AB(text, e, lineInfo, element);
+        }
+    }
+
+    internal class SecondaryAttributeParser : PropertyAttributeBase
+    {
+        public SecondaryAttributeParser(Tag owner, Tag value)
+            : base(owner, value)
+        {
+        }
+
+        public override void Parse(AttributeName2 text, XmlNode e, IXmlLineInfo lineInfo, ParseContext element)
+        {
+            // Same sequence as the primary parser, with n3FC2 as the second check.
+            if (n2FBB(text, e) || n3FC2(text, e))
+                return;
+            n23AB(text, e, lineInfo, element);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using Dalronia.Xml.Attributes;
+namespace Dalronia.Xml.Xsl.Attributes {
+    class RotationAttribute : PropertyAttributeBase {
+        public const int Inherit = 0;
+        private readonly Dalronia.Collections.ChoiceCollection<AttributeValue> choices = AttributeName.CreateChoices(
+                0, @"inherit", new DefaultValue2(0), @"0",
+                new DefaultValue2(90), @"90", new DefaultValue2(180), @"180",
+                new DefaultValue2(270), @"270", new DefaultValue2(-90), @"-90",
+                new DefaultValue2(-180), @"-180", new DefaultValue2(-270), @"-270");
+
+        public RotationAttribute(Tag elementTag, Tag ownerTag)
+            : base(elementTag, ownerTag) {
+            InitialValue = choices[@"0"];
+        }
+
+
+        public override void Parse(CharCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context) {
+            if (!TryParseChoice(value, node, choices))
+                ReportInvalidValue(value, node, lineInfo, context);
+        }
+    }
+}
