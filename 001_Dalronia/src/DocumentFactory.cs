@@ -2,6 +2,7 @@ using Dalronia.Drawing.Document;
 using Dalronia.Drawing.Document.PDF;
 using Dalronia.Drawing.Document.XPS;
 using Dalronia.Core;
+using DocumentMerger = Dalronia.Drawing.Document.DocumentMerger;
 
 namespace Dalronia {
     /// <summary>Provides construction of renderers for specified languages.</summary>

@@ -108,13 +108,13 @@ namespace Dalronia.Cli.Convert
 			int i = 0;
 
 			// Source
-			APSourceFormat source_format = APSourceFormat.Auto;
+			APSourceFormat source_format = APSourceFormat.Unknown;
 			// At most one source-format flag is accepted, and only as the first argument. Without
-			// one, the format stays Auto.
+			// one, the format stays Unknown.
 			if(parseParameter("-fo", false, ref value, args, ref i)) source_format = APSourceFormat.FO;
 			else if(parseParameter("-svg", false, ref value, args, ref i)) source_format = APSourceFormat.SVG;
-			else if(parseParameter("-docx", false, ref value, args, ref i)) source_format = APSourceFormat.DOCX;
-			else if(parseParameter("-wordml", false, ref value, args, ref i)) source_format = APSourceFormat.WORDML;
+			else if(parseParameter("-docx", false, ref value, args, ref i)) source_format = APSourceFormat.Word2007DocX;
+			else if(parseParameter("-wordml", false, ref value, args, ref i)) source_format = APSourceFormat.Word2003Xml;
 			else if(parseParameter("-xhtml", false, ref value, args, ref i)) source_format = APSourceFormat.XHTML;
 
 			string source = null;

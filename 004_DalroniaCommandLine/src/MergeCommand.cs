@@ -107,7 +107,7 @@ namespace Dalronia.CommandLine
 			ArrayList source = new ArrayList();
 			ArrayList sourceFormats = new ArrayList();
 			ArrayList xsl = new ArrayList();
-			APSourceFormat sourceFormat = APSourceFormat.Xml;
+			APSourceFormat sourceFormat = APSourceFormat.Unknown;
 			// Each pass reads an optional format flag, one source path and an optional "-xsl"; the
 			// format flag sticks, so later sources inherit the last one given until another flag
 			// appears.
@@ -120,19 +120,19 @@ namespace Dalronia.CommandLine
 				}
 				else if (ParseCommandLineValue("-svg", false, ref value, args, ref stack))
 				{
-					sourceFormat = APSourceFormat.Svg;
+					sourceFormat = APSourceFormat.SVG;
 				}
 				else if (ParseCommandLineValue("-docx", false, ref value, args, ref stack))
 				{
-					sourceFormat = APSourceFormat.OpenXml;
+					sourceFormat = APSourceFormat.Word2007DocX;
 				}
 				else if (ParseCommandLineValue("-wordml", false, ref value, args, ref stack))
 				{
-					sourceFormat = APSourceFormat.WordML;
+					sourceFormat = APSourceFormat.Word2003Xml;
 				}
 				else if (ParseCommandLineValue("-xhtml", false, ref value, args, ref stack))
 				{
-					sourceFormat = APSourceFormat.XHtml;
+					sourceFormat = APSourceFormat.XHTML;
 				}
 				// search for single source
 				string xhtmlStr = null;
@@ -177,17 +177,17 @@ namespace Dalronia.CommandLine
 			switch (v)
 			{
 				case "xps":
-					outputFormat = APDestinationFormat.Xps;
+					outputFormat = APDestinationFormat.XPS;
 					break;
 				case "tiff":
 				case "tif":
-					outputFormat = APDestinationFormat.Tiff;
+					outputFormat = APDestinationFormat.TIFF;
 					break;
 				case "pdf":
-					outputFormat = APDestinationFormat.Pdf;
+					outputFormat = APDestinationFormat.PDF;
 					break;
 				case "ps":
-					outputFormat = APDestinationFormat.Ps;
+					outputFormat = APDestinationFormat.PS;
 					break;
 				default:
 					return "Unsupported output format";

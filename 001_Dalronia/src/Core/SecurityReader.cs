@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Collections;
+using AccessPermissions = Dalronia.Xml2PDF.AccessPermissions;
 
 namespace Dalronia.Core
 {

@@ -26,7 +26,11 @@ namespace Dalronia.Publisher
         /// <summary>
         /// PDF format based on GDI+ drawning.
         /// </summary>
-        GDIPlus
+        GDIPlus,
+        /// <summary>
+        /// Alt XML output of the laid-out pages.
+        /// </summary>
+        ALT
     }
 
     /// <summary>

@@ -12,6 +12,7 @@ using Dalronia.Drawing.Document.XPS;
 using Dalronia.Drawing.Document.PostScript;
 using Dalronia.Drawing.Document.Rendering;
 using Dalronia.Core;
+using DocumentMerger = Dalronia.Drawing.Document.DocumentMerger;
 
 namespace Dalronia.Publisher {
 	/// <summary>
