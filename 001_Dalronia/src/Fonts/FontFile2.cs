@@ -6,6 +6,7 @@ using Dalronia.Core;
 
 namespace Dalronia.Fonts
 {   
+	using Rectangle2 = Dalronia.Core.Rectangle2;
 	internal class FontFile2 : Dalronia.Drawing.Fonts.IFontMetrics
     {
         public string FormatName;

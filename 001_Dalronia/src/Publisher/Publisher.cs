@@ -15,6 +15,7 @@ using Dalronia.Core;
 using DocumentMerger = Dalronia.Drawing.Document.DocumentMerger;
 
 namespace Dalronia.Publisher {
+	using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <summary>
 	/// This class is exposed to COM with a dual interface. Every property reads or writes the
 	/// wrapped Xml2PdfOptions directly, so changes affect every destination that shares this

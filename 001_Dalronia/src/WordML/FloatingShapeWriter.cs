@@ -8,6 +8,7 @@ using System.Text;
 
 namespace Dalronia.WordML
 {
+	using Rectangle2 = Dalronia.Core.Rectangle2;
     internal class FloatingShapeWriter
     {
         public FloatingShapeWriter()

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using System.IO;
-using Dalronia.Xml2PDF.Server;
 
 namespace Dalronia.WordML
 {

@@ -6,7 +6,7 @@ using System.IO;
 using System.Xml.XPath;
 using System.Collections;
 using system = System;
-using Dalronia.Core.Source;
+using static Dalronia.Core.Source;
 using Dalronia.Core;
 using Dalronia.BinaryData;
 using Dalronia.Drawing.Document.PDF;
