@@ -2,7 +2,7 @@ using System;
 
 namespace Dalronia
 {
-	internal sealed class Tag
+	public sealed class Tag
 	{
 		internal Tag(int numericId, string name)
 		{

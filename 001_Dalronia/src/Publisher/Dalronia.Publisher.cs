@@ -15,7 +15,7 @@ namespace Dalronia.Publisher
 	/// </summary>
 	[Guid("58ACECDB-D155-495f-94B3-A1B6A4B51BA3")]
 	[ClassInterface(ClassInterfaceType.AutoDual)]
-	public sealed class APEngine
+	public sealed partial class APEngine
 	{
 		private APEngine() { }
 

@@ -3,37 +3,37 @@ using System;
 namespace Dalronia.Xml
 {
 	/// <summary>
-	/// <B>UseStyleAttribute</B> is attribute that indicate
+	/// <B>BooleanAttribute</B> is attribute that indicate
 	/// true/false in description and need for style merge
 	/// </summary>
-	internal class UseStyleAttribute : XmlAttribute
+	internal class BooleanAttribute : XmlAttribute
 	{
 		protected bool booleanValue;
 
 		/// <summary>
-		/// <B>UseStyleAttribute</B> constructor's with 1 parameter
+		/// <B>BooleanAttribute</B> constructor's with 1 parameter
 		/// </summary>
 		/// <param name="context">Loading context</param>
-		public UseStyleAttribute(XmlLoader context)
+		public BooleanAttribute(XmlLoader context)
 			: base(context)
 		{}
 
 		/// <summary>
-		/// <B>UseStyleAttribute</B> constructor's with 2 parameters
+		/// <B>BooleanAttribute</B> constructor's with 2 parameters
 		/// </summary>
 		/// <param name="context">Loading context</param>
 		/// <param name="name">Name of attribute</param>
-		public UseStyleAttribute(XmlLoader context, string name)
+		public BooleanAttribute(XmlLoader context, string name)
 			: base(context, name)
 		{}
 
 		/// <summary>
-		/// <B>UseStyleAttribute</B> constructor's with 3 parameters
+		/// <B>BooleanAttribute</B> constructor's with 3 parameters
 		/// </summary>
 		/// <param name="context">Loading context</param>
 		/// <param name="name">Name of attribute</param>
 		/// <param name="req">required flag</param>
-		public UseStyleAttribute(XmlLoader context, string name, bool req)
+		public BooleanAttribute(XmlLoader context, string name, bool req)
 			: base(context, name, req)
 		{}
 

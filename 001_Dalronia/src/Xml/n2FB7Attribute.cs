@@ -9,16 +9,16 @@ namespace Dalronia.Xml
 	/// <summary>
 	/// XLink attributes of an element.
 	/// </summary>
-	class n2FB7Attribute : XmlAttribute
+	class XlinkAttribute : XmlAttribute
 	{
 		/// <summary>
 		/// Builds the holder with no value; ReadAttributes fills the attribute slots.
 		/// </summary>
-		public n2FB7Attribute( ParseContext context ) : base( context )
+		public XlinkAttribute( ParseContext context ) : base( context )
 		{
 		}
 
-		public n2FB7Attribute( ParseContext context, string value ) : base( context, value )
+		public XlinkAttribute( ParseContext context, string value ) : base( context, value )
 		{
 		}
 

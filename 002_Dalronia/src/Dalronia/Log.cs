@@ -17,7 +17,7 @@ namespace Dalronia
     /// Collects messages, warnings and exceptions into a tree of timed stages, and reports stage
     /// and progress changes through events.
     /// </summary>
-    internal class Log
+    public class Log
     {
         #region Constants
 

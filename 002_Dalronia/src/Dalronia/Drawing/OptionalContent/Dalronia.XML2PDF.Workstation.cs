@@ -920,7 +920,7 @@ namespace Dalronia.Publisher.Controls.Attachments
 }
 namespace Dalronia.Publisher.Events
 {
-	internal enum LogLevel
+	public enum LogLevel
 	{
 		Element2,
 
@@ -1585,7 +1585,7 @@ namespace Dalronia.Text
 }
 namespace Dalronia.Xml
 {
-	internal interface IAttributeValue : System.IEquatable<IAttributeValue>
+	public interface IAttributeValue : System.IEquatable<IAttributeValue>
 	{
 		int Type
 		{
