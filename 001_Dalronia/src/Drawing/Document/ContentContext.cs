@@ -1,9 +1,10 @@
 using System;
+using ContentContext = Dalronia.Drawing.Document.ContentWriter;
 using System.Collections;
 
 namespace Dalronia.Drawing.Document
 {
-    internal class ContentContext : IDisposable
+    internal class ContentWriter : IDisposable
     {
         protected OutlineLevel ContentLevel;
         protected Page2 ParentElement;
@@ -19,11 +20,11 @@ namespace Dalronia.Drawing.Document
         protected Stack OperationSnapshots = new Stack();
 
         /// <summary>
-        /// States saved by SaveGraphicsState, most recent on top.
+        /// States saved by SaveState, most recent on top.
         /// </summary>
         protected Stack StateStack = new Stack();
 
-        public ContentContext(Page2 parent, OutlineLevel level)
+        public ContentWriter(Page2 parent, OutlineLevel level)
         {
             ParentElement = parent;
             ContentLevel = level;
@@ -33,9 +34,9 @@ namespace Dalronia.Drawing.Document
 
         /// <summary>
         /// Leaves parent, level and state null. Setters, Begin and an unmatched
-        /// RestoreGraphicsState need them set first.
+        /// RestoreState need them set first.
         /// </summary>
-        public ContentContext()
+        public ContentWriter()
         {
         }
 
@@ -47,10 +48,10 @@ namespace Dalronia.Drawing.Document
             }
         }
 
-        public virtual ContentContext SaveGraphicsState()
+        public virtual ContentContext SaveState()
         {
             // The clone becomes the working state and the original goes on the stack. Later
-            // setters therefore never touch what RestoreGraphicsState brings back. Each save is
+            // setters therefore never touch what RestoreState brings back. Each save is
             // undone by one restore.
             PenStyle copy = CurrentState.Clone();
 
@@ -59,7 +60,7 @@ namespace Dalronia.Drawing.Document
             return this;
         }
 
-        public virtual ContentContext RestoreGraphicsState()
+        public virtual ContentContext RestoreState()
         {
             // An unmatched restore keeps the current state and only records a warning on the
             // document report.
@@ -112,21 +113,21 @@ namespace Dalronia.Drawing.Document
             return this;
         }
 
-        public virtual ContentContext SetFillPaint(Colors.IColor color)
+        public virtual ContentContext SetFillColor(Colors.IColor color)
         {
             CurrentState.Fill = color;
             return this;
         }
 
-        public virtual ContentContext SetFillPaint(Colors.RgbColor color)
+        public virtual ContentContext SetFillColor(Colors.RgbColor color)
         {
             // The cast selects the IColor overload; without it this call would resolve to itself
             // and recurse. Overriding the IColor overload covers both.
-            return SetFillPaint((Colors.IColor)color);
+            return SetFillColor((Colors.IColor)color);
         }
 
 
-        public virtual ContentContext SetStrokePaint(Colors.IColor color)
+        public virtual ContentContext SetStrokeColor(Colors.IColor color)
         {
             CurrentState.Stroke = color;
             return this;
@@ -136,14 +137,14 @@ namespace Dalronia.Drawing.Document
         /// Set stroke color.
         /// </summary>
         /// <param name="color">Color.</param>
-        public ContentContext SetStrokePaint(Colors.RgbColor color)
+        public ContentContext SetStrokeColor(Colors.RgbColor color)
         {
             // The cast picks the IColor overload. This overload is not virtual, so overriding the
             // IColor one covers both.
-            return SetStrokePaint((Colors.IColor)color);
+            return SetStrokeColor((Colors.IColor)color);
         }
 
-        public virtual ContentContext ConcatenateMatrix(AffineMatrix matrix)
+        public virtual ContentContext ConcatMatrix(AffineMatrix matrix)
         {
             // Each call multiplies onto the existing transform instead of replacing it, so
             // repeated calls accumulate.
@@ -151,7 +152,7 @@ namespace Dalronia.Drawing.Document
             return this;
         }
 
-        public virtual ContentContext SetFillImage(Images.ImagePlacement image)
+        public virtual ContentContext SetImage(Images.ImagePlacement image)
         {
             CurrentState.Image = image;
             return this;
@@ -634,7 +635,7 @@ namespace Dalronia.Drawing.Document
             return this;
         }
 
-        public virtual ContentContext SetBrush(PageFlags brush)
+        public virtual ContentContext PaintPath(PageFlags brush)
         {
             return this;
         }
@@ -652,24 +653,24 @@ namespace Dalronia.Drawing.Document
             return this;
         }
 
-        public virtual ContentContext MoveText(double x, double y)
+        public virtual ContentContext MoveTextPosition(double x, double y)
         {
             // Translates by the difference from the current offset, treating (x, y) as a target
-            // position rather than a step. Offset (100, 700) with MoveText(100, 686) gives a
+            // position rather than a step. Offset (100, 700) with MoveTextPosition(100, 686) gives a
             // translation of (0, -14).
             CurrentState.Text.Matrix.Multiply(new AffineMatrix(1, 0, 0, 1, x - CurrentState.Text.Matrix.OffsetX, y - CurrentState.Text.Matrix.OffsetY));
             return this;
         }
 
-        public virtual ContentContext SetTextBrush(PageFlags brush)
+        public virtual ContentContext SetTextRenderMode(PageFlags brush)
         {
-            CurrentState.Text.Brush = brush;
+            CurrentState.Text.RenderMode = brush;
             return this;
         }
 
         public virtual ContentContext SetCharacterSpacing(double spacing)
         {
-            CurrentState.Text.CharacterSpacing = spacing;
+            CurrentState.Text.CharSpacing = spacing;
             return this;
         }
 
@@ -679,9 +680,9 @@ namespace Dalronia.Drawing.Document
             return this;
         }
 
-        public virtual ContentContext SetLeading(double leading)
+        public virtual ContentContext SetTextRise(double leading)
         {
-            CurrentState.Text.Leading = leading;
+            CurrentState.Text.Rise = leading;
             return this;
         }
 
@@ -691,12 +692,12 @@ namespace Dalronia.Drawing.Document
             return this;
         }
 
-        public virtual ContentContext DrawText(string text)
+        public virtual ContentContext ShowText(string text)
         {
             return this;
         }
 
-        public virtual ContentContext DrawText(ArrayList texts, ArrayList offsets)
+        public virtual ContentContext ShowText(ArrayList texts, ArrayList offsets)
         {
             return this;
         }
@@ -739,7 +740,7 @@ namespace Dalronia.Drawing.Document
                 {
                     if (!known.ContainsKey(parentRule))
                     {
-                        AddOperation(parentRule);
+                        BeginOptionalContent(parentRule);
                     }
                 }
             }
@@ -754,19 +755,19 @@ namespace Dalronia.Drawing.Document
             Stack snapshot = OperationSnapshots.Pop() as Stack;
             while (snapshot.Count < PendingOperations.Count)
             {
-                RemoveOperation(PendingOperations.Pop() as Content.IVisibilityRule);
+                EndOptionalContent(PendingOperations.Pop() as Content.IVisibilityRule);
             }
             // The previous level becomes current only after this level's rules are trimmed.
             ParentElement.SetCurrentLevel(ParentContexts.Pop() as ContentContext);
         }
 
-        public virtual ContentContext AddOperation(Content.IVisibilityRule rule)
+        public virtual ContentContext BeginOptionalContent(Content.IVisibilityRule rule)
         {
             PendingOperations.Push(rule);
             return this;
         }
 
-        public virtual ContentContext RemoveOperation(Content.IVisibilityRule rule)
+        public virtual ContentContext EndOptionalContent(Content.IVisibilityRule rule)
         {
             // Removes the rule only when that same reference is on top; otherwise nothing changes.
             // Peek throws InvalidOperationException on an empty stack.
@@ -789,7 +790,7 @@ namespace Dalronia.Drawing.Document
         {
             get
             {
-                // Returns the live stack; pushing on it directly bypasses AddOperation and any
+                // Returns the live stack; pushing on it directly bypasses BeginOptionalContent and any
                 // override of it.
                 return PendingOperations;
             }

@@ -1,3 +1,4 @@
+using DocumentResources = Dalronia.Drawing.FontProvider;
 namespace Dalronia.Drawing.Document
 {
     using Dalronia;
@@ -226,7 +227,7 @@ namespace Dalronia.Drawing.Document
             }
         }
 
-        public LayerOrder ColorContext
+        public LayerOrder Layers
         {
             get
             {

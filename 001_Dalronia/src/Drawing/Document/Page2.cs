@@ -154,7 +154,7 @@ namespace Dalronia.Drawing.Document
                 // The mapping is concatenated onto the current writer, so it stays in that
                 // writer's state after return. currentLevel must have been set through
                 // SetCurrentLevel.
-                this.currentLevel.ConcatenateMatrix(AffineMatrix.FromRectangles(page.Bounds, position));
+                this.currentLevel.ConcatMatrix(AffineMatrix.FromRectangles(page.Bounds, position));
                 AffineMatrix matrix = this.currentLevel.State.Transform;
                 PageVisit item = new PageVisit(this, matrix, this.currentLevel.Level, this.stateStack.Clone() as Stack);
                 // The same visit goes into the placed page's Positions and this page's entries.

@@ -58,7 +58,7 @@ namespace Dalronia.Drawing.Document {
         internal class DocumentPage: Dalronia.Drawing.Document.IDocumentView {
             private readonly Dalronia.Drawing.Document.IDocumentNode node;
             private readonly Dalronia.Drawing.Document.Page2 destination;
-            private readonly Dalronia.Drawing.Document.AffineMatrix layout;
+            private readonly Dalronia.Drawing.AffineMatrix layout;
             private readonly System.Collections.ArrayList elements = new System.Collections.ArrayList();
             private readonly OutlineLevel level = new OutlineLevel();
 
@@ -69,7 +69,7 @@ namespace Dalronia.Drawing.Document {
             public DocumentPage(Dalronia.Drawing.Document.Page2 page) {
                 this.destination = page;
                 this.node = page.Document.n0DC7;
-                this.layout = new Dalronia.Drawing.Document.AffineMatrix();
+                this.layout = new Dalronia.Drawing.AffineMatrix();
             }
 
             public Dalronia.Drawing.Document.IDocumentNode Node {get{
@@ -84,7 +84,7 @@ namespace Dalronia.Drawing.Document {
                     return this.destination.n0078;
                 }
             }
-            public Dalronia.Drawing.Document.AffineMatrix Layout {get{
+            public Dalronia.Drawing.AffineMatrix Layout {get{
                     return this.layout;
                 }
             }
@@ -801,9 +801,9 @@ namespace Dalronia.Drawing.Document {
         private Dalronia.Drawing.Document.Page2 page;
         private Dalronia.Drawing.Document.OutlineLevel level;
         private System.Collections.Stack ancestors;
-        private Dalronia.Drawing.Document.AffineMatrix transform;
+        private Dalronia.Drawing.AffineMatrix transform;
         
-        public PageVisit(Dalronia.Drawing.Document.Page2 dest, Dalronia.Drawing.Document.AffineMatrix transform, Dalronia.Drawing.Document.OutlineLevel level) {
+        public PageVisit(Dalronia.Drawing.Document.Page2 dest, Dalronia.Drawing.AffineMatrix transform, Dalronia.Drawing.Document.OutlineLevel level) {
             this.page = dest;
             this.transform = transform;
             this.level = level;
@@ -818,12 +818,12 @@ namespace Dalronia.Drawing.Document {
         /// </summary>
         internal PageVisit(Dalronia.Drawing.Document.Page2 dest) {
             page = dest;
-            transform = new Dalronia.Drawing.Document.AffineMatrix();
+            transform = new Dalronia.Drawing.AffineMatrix();
             level = new Dalronia.Drawing.Document.OutlineLevel();
             ancestors = new System.Collections.Stack();
             ancestors.Push(dest.n0DC7);
         }
-        public PageVisit(Dalronia.Drawing.Document.Page2 dest, Dalronia.Drawing.Document.AffineMatrix transform, Dalronia.Drawing.Document.OutlineLevel level, System.Collections.Stack ancestors) {
+        public PageVisit(Dalronia.Drawing.Document.Page2 dest, Dalronia.Drawing.AffineMatrix transform, Dalronia.Drawing.Document.OutlineLevel level, System.Collections.Stack ancestors) {
             this.page = dest;
             this.transform = transform;
             this.level = level;
@@ -841,7 +841,7 @@ namespace Dalronia.Drawing.Document {
                 return this.ancestors;
             }
         }
-        public Dalronia.Drawing.Document.AffineMatrix Transform {get{
+        public Dalronia.Drawing.AffineMatrix Transform {get{
                 return this.transform;
             }
         }
@@ -914,7 +914,7 @@ namespace Dalronia.Drawing.Document {
         public struct VisitState {
             public Dalronia.Drawing.Document.Page2 Current;
             public System.Collections.Stack Items;
-            public Dalronia.Drawing.Document.AffineMatrix Transform;
+            public Dalronia.Drawing.AffineMatrix Transform;
             public Dalronia.Drawing.Document.PageVisit Visit;
             public Dalronia.Drawing.Document.Page2 Page;
         }
@@ -939,7 +939,7 @@ namespace Dalronia.Drawing.Document {
         protected bool hasFill = false;
         protected double rise = 0;
         protected bool hasRise = false;
-        protected Dalronia.Drawing.Document.AffineMatrix matrix = null;
+        protected Dalronia.Drawing.AffineMatrix matrix = null;
 
         public TextState() {
         }
@@ -959,15 +959,15 @@ namespace Dalronia.Drawing.Document {
             this.hasFont = source.hasFont;
             this.FontSize = source.FontSize;
             this.hasFontSize = source.hasFontSize;
-            this.Scale = source.Scale;
+            this.WordSpacing = source.WordSpacing;
             this.hasScale = source.hasScale;
-            this.Spacing = source.Spacing;
+            this.CharSpacing = source.CharSpacing;
             this.hasSpacing = source.hasSpacing;
-            this.Fill = source.Fill;
+            this.RenderMode = source.RenderMode;
             this.hasFill = source.hasFill;
             this.Rise = source.Rise;
             this.hasRise = source.hasRise;
-            this.Offset = source.Offset;
+            this.HorizontalScale = source.HorizontalScale;
             this.hasOffset = source.hasOffset;
             // The matrix is cloned so that the two states can be transformed independently. The
             // source must have a non-null matrix.
@@ -979,13 +979,13 @@ namespace Dalronia.Drawing.Document {
         public void Reset() {
             this.matrix.Reset();
         }
-        public Dalronia.Drawing.Document.AffineMatrix Matrix {get{
+        public Dalronia.Drawing.AffineMatrix Matrix {get{
                 return this.matrix;
             }set{
                 this.matrix = value;
             }
         }
-        public double Spacing {get{
+        public double CharSpacing {get{
                 return this.spacing;
             }set{
                 this.spacing = value;
@@ -996,20 +996,20 @@ namespace Dalronia.Drawing.Document {
         /// Setting a Has flag directly lets a value be marked unset without changing the stored
         /// value.
         /// </summary>
-        public virtual bool HasSpacing {get{
+        public virtual bool CharSpacingSet {get{
                 return this.hasSpacing;
             }set{
                 this.hasSpacing = value;
             }
         }
-        public double Scale {get{
+        public double WordSpacing {get{
                 return this.scale;
             }set{
                 this.scale = value;
                 this.hasScale = true;
             }
         }
-        public virtual bool HasScale {get{
+        public virtual bool WordSpacingSet {get{
                 return this.hasScale;
             }set{
                 this.hasScale = value;
@@ -1022,7 +1022,7 @@ namespace Dalronia.Drawing.Document {
                 this.hasFont = true;
             }
         }
-        public virtual bool HasFont {get{
+        public virtual bool FontSet {get{
                 return this.hasFont;
             }set{
                 this.hasFont = value;
@@ -1035,33 +1035,33 @@ namespace Dalronia.Drawing.Document {
                 this.hasFontSize = true;
             }
         }
-        public virtual bool HasFontSize {get{
+        public virtual bool SizeSet {get{
                 return this.hasFontSize;
             }set{
                 this.hasFontSize = value;
             }
         }
-        public double Offset {get{
+        public double HorizontalScale {get{
                 return this.offset;
             }set{
                 this.offset = value;
                 this.hasOffset = true;
             }
         }
-        public virtual bool HasOffset {get{
+        public virtual bool HorizontalScaleSet {get{
                 return this.hasOffset;
             }set{
                 this.hasOffset = value;
             }
         }
-        public Dalronia.Drawing.Document.PageFlags Fill {get{
+        public Dalronia.Drawing.Document.PageFlags RenderMode {get{
                 return this.fill;
             }set{
                 this.fill = value;
                 this.hasFill = true;
             }
         }
-        public virtual bool HasFill {get{
+        public virtual bool RenderModeSet {get{
                 return this.hasFill;
             }set{
                 this.hasFill = value;
@@ -1074,7 +1074,7 @@ namespace Dalronia.Drawing.Document {
                 this.hasRise = true;
             }
         }
-        public virtual bool HasRise {get{
+        public virtual bool RiseSet {get{
                 return this.hasRise;
             }set{
                 this.hasRise = value;
@@ -1084,7 +1084,7 @@ namespace Dalronia.Drawing.Document {
         /// Prepends the font scaling to the text matrix. For example, factor 2, fontSize 10 and
         /// offset 1.5 give [30, 0, 0, 20, 0, rise] before multiplying by Matrix.
         /// </summary>
-        public Dalronia.Drawing.Document.AffineMatrix GetScaledMatrix(double factor) {
+        public Dalronia.Drawing.AffineMatrix GetScaledMatrix(double factor) {
             double[] elements = new double[] {
                     (factor*fontSize*offset),
                     0,
@@ -1092,13 +1092,13 @@ namespace Dalronia.Drawing.Document {
                     (factor*fontSize),
                     0,
                     rise};
-            return new Dalronia.Drawing.Document.AffineMatrix(Dalronia.Drawing.Document.AffineMatrix.Multiply(elements, matrix.Elements));
+            return new Dalronia.Drawing.AffineMatrix(Dalronia.Drawing.AffineMatrix.Multiply(elements, matrix.Elements));
         }
         /// <summary>
         /// With fontSize 10 and offset 1.5 this is [10, 0, 0, 15, 0, rise], multiplied by Matrix.
         /// Here offset scales the fourth element, while in GetScaledMatrix it scales the first.
         /// </summary>
-        public Dalronia.Drawing.Document.AffineMatrix FontMatrix {get{
+        public Dalronia.Drawing.AffineMatrix FontMatrix {get{
                 double[] elements = new double[] {
                                 fontSize,
                                 0,
@@ -1106,7 +1106,7 @@ namespace Dalronia.Drawing.Document {
                                 (fontSize*offset),
                                 0,
                                 rise};
-                return new Dalronia.Drawing.Document.AffineMatrix(Dalronia.Drawing.Document.AffineMatrix.Multiply(elements, matrix.Elements));
+                return new Dalronia.Drawing.AffineMatrix(Dalronia.Drawing.AffineMatrix.Multiply(elements, matrix.Elements));
             }
         }
     }

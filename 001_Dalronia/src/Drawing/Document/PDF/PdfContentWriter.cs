@@ -257,14 +257,14 @@ namespace Dalronia.Drawing.Document.PDF
 			return base.RestoreState();
 		}
 
-		public override ContentWriter ApplyGraphicsState(PenStyle graphicsState)
+		public override ContentWriter ApplyState(PenStyle graphicsState)
 		{
 			if (hidden) return this;
 			// Each setter below writes only the values that differ from the current state, so this
 			// call emits just the changes. The transform is applied last as the inverse of the
 			// current transform times the target, which lands exactly on the target matrix.
 			SetFont(graphicsState.Text.Font, graphicsState.Text.FontSize);
-			SetCharSpacing(graphicsState.Text.CharSpacing); SetWordSpacing(graphicsState.Text.WordSpacing);
+			SetCharacterSpacing(graphicsState.Text.CharSpacing); SetWordSpacing(graphicsState.Text.WordSpacing);
 			SetTextRenderMode(graphicsState.Text.RenderMode); SetTextRise(graphicsState.Text.Rise); SetHorizontalScale(graphicsState.Text.HorizontalScale);
 			// Fill and Stroke are crossed over here and in the setters: SetFillColor keeps its
 			// value in State.Stroke and SetStrokeColor keeps its value in State.Fill. The same
@@ -273,7 +273,7 @@ namespace Dalronia.Drawing.Document.PDF
 			SetFillColor(graphicsState.Stroke); SetStrokeColor(graphicsState.Fill);
 			SetLineWidth(graphicsState.Width); SetDashPattern(graphicsState.DashArray);
 			SetLineJoin(graphicsState.LineJoin); SetLineCap(graphicsState.LineCap); SetMiterLimit(graphicsState.MiterLimit);
-			SetSoftMask(graphicsState.Image);
+			SetImage(graphicsState.Image);
 			ConcatMatrix(State.Transform.Invert().Multiply(graphicsState.Transform));
 			return this;
 		}
@@ -488,7 +488,7 @@ namespace Dalronia.Drawing.Document.PDF
 			if (!matrix.IsIdentity)
 			{
 				// The matrix is composed into the tracked transform before "cm" is written, so
-				// that ApplyGraphicsState can compute its relative matrix from it. An identity
+				// that ApplyState can compute its relative matrix from it. An identity
 				// matrix writes nothing.
 				State.Transform.Multiply(matrix);
 				Context.ProcSets.PDF = true;
@@ -497,7 +497,7 @@ namespace Dalronia.Drawing.Document.PDF
 			return this;
 		}
 
-		public override ContentWriter SetSoftMask(ImagePlacement mask)
+		public override ContentWriter SetImage(ImagePlacement mask)
 		{
 			if (hidden) return this;
 			if (!Conformance.AllowsAnnotations)
@@ -537,7 +537,7 @@ namespace Dalronia.Drawing.Document.PDF
 			return this;
 		}
 
-		public override ContentWriter AppendRectangle(double x, double y, double width, double height)
+		public override ContentWriter AddRectangle(double x, double y, double width, double height)
 		{
 			if (hidden) return this;
 			EndText();
@@ -546,7 +546,7 @@ namespace Dalronia.Drawing.Document.PDF
 			return this;
 		}
 
-		public override ContentWriter AppendCurve(double x1, double y1, double x2,
+		public override ContentWriter CurveTo(double x1, double y1, double x2,
 			double y2, double x3, double y3)
 		{
 			if (hidden) return this;
@@ -684,7 +684,7 @@ namespace Dalronia.Drawing.Document.PDF
 			return this;
 		}
 
-		public override ContentWriter SetCharSpacing(double spacing)
+		public override ContentWriter SetCharacterSpacing(double spacing)
 		{
 			if (hidden || State.Text.CharSpacing == spacing && (State.Text.CharSpacingSet || this.Page is PageBase)) return this;
 			State.Text.CharSpacing = spacing;

@@ -64,7 +64,7 @@ namespace Dalronia.Drawing.Document.PostScript
                     // Undoes the matrix concatenated for text: multiplying the inverse of the
                     // current transform by savedMatrix gives the single cm that gets back to the
                     // state saved before the text block.
-                    ApplyMatrix(State.Transform.Invert().Multiply(savedMatrix));
+                    ConcatMatrix(State.Transform.Invert().Multiply(savedMatrix));
                     textMatrixChanged = false;
                 }
             }
@@ -426,7 +426,7 @@ namespace Dalronia.Drawing.Document.PostScript
             Write("Q\n");
             return base.RestoreState();
         }
-        public override ContentWriter ApplyTextState(PenStyle style)
+        public override ContentWriter ApplyState(PenStyle style)
         {
             this.SetFont(style.Text.Font, style.Text.FontSize);
             this.SetCharacterSpacing(style.Text.CharSpacing);
@@ -443,13 +443,13 @@ namespace Dalronia.Drawing.Document.PostScript
             this.SetLineJoin(style.LineJoin);
             this.SetLineCap(style.LineCap);
             this.SetMiterLimit(style.MiterLimit);
-            this.SetRenderingIntent(style.Image);
+            this.SetImage(style.Image);
 
             // The delta from the current transform to the style transform is stored so
             // EndTextBlock can later reapply it after text-local matrices have changed the
             // transform.
             savedMatrix = State.Transform.Invert().Multiply(style.Transform);
-            ApplyMatrix(savedMatrix);
+            ConcatMatrix(savedMatrix);
             textMatrixChanged = false;
             return this;
         }
@@ -559,7 +559,7 @@ namespace Dalronia.Drawing.Document.PostScript
         public override ContentWriter SetStrokeColor(Dalronia.Drawing.Colors.IColor color)
         {
             // State.Fill holds the stroke colour and State.Stroke holds the fill colour; the
-            // setters, PaintPath and ApplyTextState all use this crossed naming consistently, so
+            // setters, PaintPath and ApplyState all use this crossed naming consistently, so
             // changing one side alone swaps stroke and fill.
             State.Fill = color;
             return this;
@@ -663,7 +663,7 @@ namespace Dalronia.Drawing.Document.PostScript
             State.Stroke = color;
             return this;
         }
-        public override ContentWriter ApplyMatrix(AffineMatrix matrix)
+        public override ContentWriter ConcatMatrix(AffineMatrix matrix)
         {
             if (!matrix.IsIdentity)
             {
@@ -674,7 +674,7 @@ namespace Dalronia.Drawing.Document.PostScript
             }
             return this;
         }
-        public override ContentWriter SetRenderingIntent(ImagePlacement placement)
+        public override ContentWriter SetImage(ImagePlacement placement)
         {
             if (State.Image != placement)
             {
@@ -791,7 +791,7 @@ namespace Dalronia.Drawing.Document.PostScript
             }
             return this;
         }
-        public override ContentWriter ConcatenateMatrix(AffineMatrix matrix)
+        public override ContentWriter SetTextMatrix(AffineMatrix matrix)
         {
             BeginTextBlock();
             textMatrixChanged = true;
@@ -893,9 +893,9 @@ namespace Dalronia.Drawing.Document.PostScript
                 else
                     glyphs.Add(0);
             }
-            return this.ShowGlyphs(glyphs, charCodes);
+            return this.ShowText(glyphs, charCodes);
         }
-        public override ContentWriter ShowGlyphs(System.Collections.ArrayList glyphs, System.Collections.ArrayList charCodes)
+        public override ContentWriter ShowText(System.Collections.ArrayList glyphs, System.Collections.ArrayList charCodes)
         {
             if (State.Text.Font != null)
             {
@@ -945,7 +945,7 @@ namespace Dalronia.Drawing.Document.PostScript
             }
             return this;
         }
-        public override ContentWriter DrawArc(double x, double y, double radius)
+        public override ContentWriter AddCircle(double x, double y, double radius)
         {
             EndTextBlock();
             Write(x, y, radius, " 0 370 a\n");
@@ -964,7 +964,7 @@ namespace Dalronia.Drawing.Document.PostScript
                 if (!matrix.IsIdentity)
                 {
                     SaveState();
-                    ApplyMatrix(matrix);
+                    ConcatMatrix(matrix);
                 }
                 Write("/DeviceRGB setcolorspace\n");
                 Write("<<\n");

@@ -51,7 +51,7 @@ namespace Dalronia.Drawing.Document.PostScript
             // The scaling matrix and logo colours must not leak into content drawn later on this
             // level, so they are bracketed by SaveState and RestoreState.
             printableLevel.SaveState();
-            printableLevel.ApplyMatrix(new AffineMatrix(kx, 0, 0, ky, offsetX, offsetY));
+            printableLevel.ConcatMatrix(new AffineMatrix(kx, 0, 0, ky, offsetX, offsetY));
             printableLevel.SetFillColor(new RgbColor(0.39999, 0, 0));
             printableLevel.SetStrokeColor(new RgbColor(0.39999, 0, 0));
             printableLevel.MoveTo(268.91992, 417.52783);

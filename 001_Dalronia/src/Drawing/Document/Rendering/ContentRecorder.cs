@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using Core=Dalronia.Core;
+using TransformMatrix = Dalronia.Drawing.AffineMatrix;
+using ShapeOptions = Dalronia.Drawing.Document.PageFlags;
 
 namespace Dalronia.Drawing.Document.Rendering {
 	//--------------------------------------------------------------------------
@@ -198,12 +200,12 @@ namespace Dalronia.Drawing.Document.Rendering {
 			return this;
 		}
 		//--------------------------------------------------------------------------
-		public override ContentWriter LineSegment(double x1, double y1, double x2, double y2) {
+		public override ContentWriter DrawLine(double x1, double y1, double x2, double y2) {
 			State.Path.AddLine((float)x1, (float)(PageHeight-y1), State.X = (float)x2, State.Y = (float)(PageHeight-y2));
 			return this;
 		}
 		//--------------------------------------------------------------------------
-		public override ContentWriter LineToMany(params double[] coordinates) {
+		public override ContentWriter PolyLine(params double[] coordinates) {
 			// An odd trailing coordinate is ignored by the integer division. The current point
 			// ends at the last pair.
 			System.Drawing.PointF[] points = new System.Drawing.PointF[coordinates.Length/2];
@@ -248,11 +250,11 @@ namespace Dalronia.Drawing.Document.Rendering {
 			// Close is applied to the path here and then cleared from the flags, so the
 			// PathElement receives only the paint modes. Because XOR is used, passing no Close
 			// flag would set it instead.
-			if ((options & ShapeOptions.Close) != 0) {
+			if ((options & ShapeOptions.Hidden) != 0) {
 				State.Path.CloseFigure();
 			}
 
-			Commands.Add(new PathElement(State, options ^ ShapeOptions.Close));			
+			Commands.Add(new PathElement(State, options ^ ShapeOptions.Hidden));			
 			return this;
 		}
 		//--------------------------------------------------------------------------
@@ -265,8 +267,8 @@ namespace Dalronia.Drawing.Document.Rendering {
 			return this;
 		}
 		//--------------------------------------------------------------------------
-		public override ContentWriter MoveTextTo(double x, double y) {
-			return base.MoveTextTo(x, PageHeight-y);
+		public override ContentWriter MoveTextPosition(double x, double y) {
+			return base.MoveTextPosition(x, PageHeight-y);
 		}
 		//--------------------------------------------------------------------------
 		public override ContentWriter ShowText(string text) {			
@@ -302,26 +304,26 @@ namespace Dalronia.Drawing.Document.Rendering {
 			return this;
 		}
 		//--------------------------------------------------------------------------
-		public override ContentWriter PushClip(Content.IVisibilityRule rule) {
+		public override ContentWriter BeginOptionalContent(Content.IVisibilityRule rule) {
 			// Nested clips build up as an AND group of the previous owner and the new rule.
 			if (State.Owner == null) {
 				State.Owner = rule;
 			} else {
-				State.Owner = new Content.ClipGroup(Content.ClipGroup.ClipGroupKind.and, new Content.IVisibilityRule[] {State.Owner, rule});
+				State.Owner = new Content.ClipGroup(Content.ClipGroup.ClipGroupKind.And, new Content.IVisibilityRule[] {State.Owner, rule});
 			}
-			return base.PushClip(rule);
+			return base.BeginOptionalContent(rule);
 		}
 		//--------------------------------------------------------------------------
-		public override ContentWriter PopClip(Content.IVisibilityRule rule) {
+		public override ContentWriter EndOptionalContent(Content.IVisibilityRule rule) {
 			if (State.Owner != null && State.Owner is Content.ClipGroup) {
 				Content.ClipGroup group = (Content.ClipGroup)State.Owner;
 				// Only the latest two-item AND group whose second item equals the rule is unwound.
 				// Any other shape leaves the owner unchanged.
-				if (group.Kind == Content.ClipGroup.ClipGroupKind.and && group.Items.Length == 2 && group.Items[1].Equals(rule)) {
+				if (group.Kind == Content.ClipGroup.ClipGroupKind.And && group.Items.Length == 2 && group.Items[1].Equals(rule)) {
 					State.Owner = group.Items[0];
 				}
 			}
-			return base.PopClip(rule);
+			return base.EndOptionalContent(rule);
 		}
 		#endregion
 		//--------------------------------------------------------------------------

@@ -89,17 +89,17 @@ namespace Dalronia.Drawing.Document.XPS
 		/// Closes every canvas this writer opened for the current graphics state before the base
 		/// class pops that state, keeping the XML nesting in step with the state stack.
 		/// </summary>
-		public override ContentWriter CloseCanvases()
+		public override ContentWriter RestoreState()
 		{
-			while (((XpsPenStyle)GraphicsState).StyleIndex > 0)
+			while (((XpsPenStyle)State).StyleIndex > 0)
 			{
-				((XpsPenStyle)GraphicsState).StyleIndex--;
+				((XpsPenStyle)State).StyleIndex--;
 				Xml.WriteEndElement();
 			}
-			return base.CloseCanvases();
+			return base.RestoreState();
 		}
 		
-		public override ContentWriter BeginTransform(AffineMatrix matrix)
+		public override ContentWriter ConcatMatrix(AffineMatrix matrix)
 		{
 			// Converts a page-space matrix to XPS space as view * matrix * inverse(view), so the
 			// canvas transform works in the same y-down space as the path data.
@@ -110,9 +110,9 @@ namespace Dalronia.Drawing.Document.XPS
 			{
 				Xml.WriteStartElement("Canvas");
 				Xml.WriteAttributeString("RenderTransform", NumberWriter.ToString(transform.Elements, Renderer.Document.NumberFormat, ","));
-				((XpsPenStyle)GraphicsState).StyleIndex++;
+				((XpsPenStyle)State).StyleIndex++;
 			}
-			return base.BeginTransform(matrix);
+			return base.ConcatMatrix(matrix);
 		}
 		
 		public override ContentWriter SetImage(Dalronia.Drawing.Images.ImagePlacement placement)
@@ -147,7 +147,7 @@ namespace Dalronia.Drawing.Document.XPS
 			return this;
 		}
 		
-		public override ContentWriter AddBezier(double x1, double y1, double x2, double y2, double x3, double y3)
+		public override ContentWriter CurveTo(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
 			viewTransform.Transform(ref x1, ref y1);
 			viewTransform.Transform(ref x2, ref y2);
@@ -200,16 +200,16 @@ namespace Dalronia.Drawing.Document.XPS
 		{
 			while (StateStack.Count > 0)
 			{
-				CloseCanvases();
+				RestoreState();
 			}
-			while (((XpsPenStyle)GraphicsState).StyleIndex > 0)
+			while (((XpsPenStyle)State).StyleIndex > 0)
 			{
-				((XpsPenStyle)GraphicsState).StyleIndex--;
+				((XpsPenStyle)State).StyleIndex--;
 				Xml.WriteEndElement();
 			}
 		}
 		
-		public override ContentWriter Paint(PageFlags flags)
+		public override ContentWriter PaintPath(PageFlags flags)
 		{
 			if (pathData.Length > 0)
 			{
@@ -323,7 +323,7 @@ namespace Dalronia.Drawing.Document.XPS
 				// closed.
 				if ((flags & PageFlags.Framed) != 0)
 				{
-					((XpsPenStyle)GraphicsState).StyleIndex++;
+					((XpsPenStyle)State).StyleIndex++;
 					Xml.WriteStartElement("Canvas");
 					Xml.WriteStartAttribute("Clip", null);
 					if ((flags & PageFlags.Bordered) != 0)
@@ -338,7 +338,7 @@ namespace Dalronia.Drawing.Document.XPS
 			return this;
 		}
 		
-		public override ContentWriter DrawText(string text)
+		public override ContentWriter ShowText(string text)
 		{
 			System.Collections.ArrayList glyphs = new System.Collections.ArrayList();
 			System.Collections.ArrayList codes = new System.Collections.ArrayList();
@@ -366,7 +366,7 @@ namespace Dalronia.Drawing.Document.XPS
 			return DrawText(glyphs, codes);
 		}
 		
-		public override ContentWriter DrawText(System.Collections.ArrayList glyphs, System.Collections.ArrayList codes)
+		public override ContentWriter ShowText(System.Collections.ArrayList glyphs, System.Collections.ArrayList codes)
 		{
 			if (GraphicsState.Text.Font != null && (GraphicsState.Text.RenderMode & PageFlags.Horizontal) != 0)
 			{
@@ -611,9 +611,9 @@ namespace Dalronia.Drawing.Document.XPS
 			{
 				saved = true;
 
-				while (((XpsPenStyle)GraphicsState).StyleIndex > 0)
+				while (((XpsPenStyle)State).StyleIndex > 0)
 				{
-					((XpsPenStyle)GraphicsState).StyleIndex--;
+					((XpsPenStyle)State).StyleIndex--;
 					Xml.WriteEndElement();
 				}
 				Xml.WriteEndElement();
