@@ -8,12 +8,12 @@ internal class AttributeTypeAttribute: XmlEnumAttribute {
 		public const int Xml = 1;
 		public const int Auto = 2;
 
-			public AttributeTypeAttribute(ParseContext context)
+			public AttributeTypeAttribute(XmlLoader context)
 				: base(context) {
 					;
 			}
 
-			public AttributeTypeAttribute(ParseContext context, string value)
+			public AttributeTypeAttribute(XmlLoader context, string value)
 				: base(context, value) {
 					;
 			}
@@ -21,23 +21,23 @@ internal class AttributeTypeAttribute: XmlEnumAttribute {
         protected override void Parse (string value) {
 				switch (value) {
 				case "CSS":
-					n28BF = 0;
+					enumValue = 0;
 					return;
 
 				case "XML":
-					n28BF = 1;
+					enumValue = 1;
 					return;
 
 				case "auto":
-					n28BF = 2;
+					enumValue = 2;
 					return;
 				}
 
-				n274A.n1C1C ("Unknown attributeType value", value);
+				context.AddWarning ("Unknown attributeType value", value);
 			}
 
-        protected override void SetDefault() {
-				n28BF = 2;
+        protected override void InitDefaults() {
+				enumValue = 2;
 			}
 
 		public override string ToString () {

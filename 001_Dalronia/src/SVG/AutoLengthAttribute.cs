@@ -17,7 +17,7 @@ namespace Dalronia.SVG
 		/// Initializes with default values.
 		/// </summary>
 		/// <param name="document">Document</param>
-		public AutoLengthAttribute( ParseContext document ) : base (document)
+		public AutoLengthAttribute( XmlLoader document ) : base (document)
 		{
 		}
 
@@ -26,7 +26,7 @@ namespace Dalronia.SVG
 		/// </summary>
 		/// <param name="document">Document</param>
 		/// <param name="value">Value to parce</param>
-		public AutoLengthAttribute( ParseContext document, string value ): base ( document, value )
+		public AutoLengthAttribute( XmlLoader document, string value ): base ( document, value )
 		{
 		}
 
@@ -52,7 +52,7 @@ namespace Dalronia.SVG
 		/// <summary>
 		/// sets default values
 		/// </summary>
-		protected override void SetDefaults()
+		protected override void InitDefaults()
 		{
 			// The base fields are not reset here, so an invalid value is treated as auto and keeps
 			// whatever state the base parse left behind.

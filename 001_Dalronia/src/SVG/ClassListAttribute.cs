@@ -48,11 +48,11 @@ namespace Dalronia.SVG
 					position = value.IndexOf(" ");
 					if (position == - 1)
 					{
-						items.Add(new Dalronia.Xml.n1B7AAttribute(context, value));
+						items.Add(new Dalronia.Xml.StringAttribute(context, value));
 					}
 					else
 					{
-						items.Add(new Dalronia.Xml.n1B7AAttribute(context, value.Substring(0, (position) - (0))));
+						items.Add(new Dalronia.Xml.StringAttribute(context, value.Substring(0, (position) - (0))));
 						value = value.Remove(0, (position + 1) - (0));
 					}
 				}
@@ -85,9 +85,9 @@ namespace Dalronia.SVG
 			return items.Count;
 		}
 		
-		public n1B7AAttribute ItemAt(int position)
+		public StringAttribute ItemAt(int position)
 		{
-			return (n1B7AAttribute) (items[position]);
+			return (StringAttribute) (items[position]);
 		}
 		
 		public override System.String ToString()

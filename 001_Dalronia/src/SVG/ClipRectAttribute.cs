@@ -9,10 +9,10 @@ namespace Dalronia.SVG
 	/// </summary>
 	internal class ClipRectAttribute:XmlAttribute
 	{
-		private n28B4 top;
-		private n28B4 right;
-		private n28B4 bottom;
-		private n28B4 left;
+		private AutoLengthAttribute top;
+		private AutoLengthAttribute right;
+		private AutoLengthAttribute bottom;
+		private AutoLengthAttribute left;
 
 		public ClipRectAttribute(XmlLoader context):base(context)
 		{
@@ -45,49 +45,49 @@ namespace Dalronia.SVG
 				value = value.Remove(0, 5);
 				
 				int position = value.IndexOf(",");
-				this.top = new n28B4(context, value.Substring(0, (position++) - (0)));
+				this.top = new AutoLengthAttribute(context, value.Substring(0, (position++) - (0)));
 				value = value.Remove(0, position - 0);
 				
 				position = value.IndexOf(",");
-				this.right = new n28B4(context, value.Substring(0, (position++) - (0)));
+				this.right = new AutoLengthAttribute(context, value.Substring(0, (position++) - (0)));
 				value = value.Remove(0, position - 0);
 				
 				position = value.IndexOf(",");
-				this.bottom = new n28B4(context, value.Substring(0, (position++) - (0)));
+				this.bottom = new AutoLengthAttribute(context, value.Substring(0, (position++) - (0)));
 				value = value.Remove(0, position - 0);
 				
 				position = value.IndexOf(",");
 				// A length of position - 1 also drops the ")" before the appended comma. For
 				// example, "4)," yields "4".
-				this.left = new n28B4(context, value.Substring(0, (position - 1) - (0)));
+				this.left = new AutoLengthAttribute(context, value.Substring(0, (position - 1) - (0)));
 			}
 		}
 		
 		
 		protected override void  InitDefaults()
 		{
-			this.top = new n28B4(context);
-			this.right = new n28B4(context);
-			this.bottom = new n28B4(context);
-			this.left = new n28B4(context);
+			this.top = new AutoLengthAttribute(context);
+			this.right = new AutoLengthAttribute(context);
+			this.bottom = new AutoLengthAttribute(context);
+			this.left = new AutoLengthAttribute(context);
 		}
 		
-		public n28B4 Top()
+		public AutoLengthAttribute Top()
 		{
 			return top;
 		}
 		
-		public n28B4 Right()
+		public AutoLengthAttribute Right()
 		{
 			return right;
 		}
 		
-		public n28B4 Bottom()
+		public AutoLengthAttribute Bottom()
 		{
 			return bottom;
 		}
 
-		public n28B4 Left()
+		public AutoLengthAttribute Left()
 		{
 			return left;
 		}

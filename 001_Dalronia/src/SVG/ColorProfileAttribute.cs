@@ -7,7 +7,7 @@ namespace Dalronia.SVG
 	/// A color-profile value is either the keyword auto or sRGB. Anything else is treated as a name
 	/// or url(...) and handed to the base parser.
 	/// </summary>
-	internal class ColorProfileAttribute:n1B7AAttribute
+	internal class ColorProfileAttribute:StringAttribute
 	{
 		private bool isAuto;
 		private bool isSrgb;

@@ -29,11 +29,11 @@ namespace Dalronia.SVG
 		
 		#region constructors
         
-		public CommaGroupListAttribute(ParseContext context) : base(context)
+		public CommaGroupListAttribute(XmlLoader context) : base(context)
         {
 		}
         
-		public CommaGroupListAttribute(ParseContext context, string text) : base(context, text)
+		public CommaGroupListAttribute(XmlLoader context, string text) : base(context, text)
         {
 		}
 
@@ -47,7 +47,7 @@ namespace Dalronia.SVG
 		/// </summary>
 		protected override void Parse(string text)
         {
-			SetDefaults();//init fields
+			InitDefaults();//init fields
             
 			int index = text.IndexOf(",");
 			// At least one comma is required, so a single group is rejected.
@@ -94,9 +94,9 @@ namespace Dalronia.SVG
 				// Empty tokens, such as those produced by ", " after a comma, are skipped.
 				if (xmlAttributeString.Length != 0)
 					if(!isAPointF)
-						leftItems.Add(new WhitespaceAttribute(n274A, xmlAttributeString));
+						leftItems.Add(new WhitespaceAttribute(context, xmlAttributeString));
 					else 
-						rightItems.Add(new WhitespaceAttribute(n274A, xmlAttributeString));
+						rightItems.Add(new WhitespaceAttribute(context, xmlAttributeString));
                 
 				// The switch comes after the add, so the token just before the comma still goes to
 				// the left list.
@@ -108,7 +108,7 @@ namespace Dalronia.SVG
 		/// <summary>
 		/// Method initializes inner variables of class
 		/// </summary>
-		protected override void SetDefaults()
+		protected override void InitDefaults()
         {
 			leftItems = new ArrayList();
 			rightItems = new ArrayList();

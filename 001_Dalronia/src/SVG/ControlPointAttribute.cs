@@ -9,10 +9,10 @@ namespace Dalronia.SVG
 	/// </summary>
 	internal class ControlPointAttribute:XmlAttribute
 	{
-		protected Dalronia.Xml.n2D00Attribute X1;
-		protected Dalronia.Xml.n2D00Attribute Y1;
-		protected Dalronia.Xml.n2D00Attribute X2;
-		protected Dalronia.Xml.n2D00Attribute Y2;
+		protected Dalronia.Xml.NumberAttribute X1;
+		protected Dalronia.Xml.NumberAttribute Y1;
+		protected Dalronia.Xml.NumberAttribute X2;
+		protected Dalronia.Xml.NumberAttribute Y2;
 		
 		public ControlPointAttribute(XmlLoader context):base(context)
 		{
@@ -65,10 +65,10 @@ namespace Dalronia.SVG
 					throw new XmlNodeException("Bad string for parsing");
 				}
 				
-				X1 = new Dalronia.Xml.n2D00Attribute(context, param[0]);
-				Y1 = new Dalronia.Xml.n2D00Attribute(context, param[1]);
-				X2 = new Dalronia.Xml.n2D00Attribute(context, param[2]);
-				Y2 = new Dalronia.Xml.n2D00Attribute(context, param[3]);
+				X1 = new Dalronia.Xml.NumberAttribute(context, param[0]);
+				Y1 = new Dalronia.Xml.NumberAttribute(context, param[1]);
+				X2 = new Dalronia.Xml.NumberAttribute(context, param[2]);
+				Y2 = new Dalronia.Xml.NumberAttribute(context, param[3]);
 				// The fields already hold the parsed values when this range check throws. The
 				// bounds are inclusive, so 0 and 1 are accepted.
 				if (X1.Value < 0d || X1.Value > 1d || X2.Value < 0d || X2.Value > 1d || Y1.Value < 0d || Y1.Value > 1d || Y2.Value < 0d || Y2.Value > 1d)
@@ -85,17 +85,17 @@ namespace Dalronia.SVG
 		
 		protected override void  InitDefaults()
 		{
-			X1 = new Dalronia.Xml.n2D00Attribute(context);
-			Y1 = new Dalronia.Xml.n2D00Attribute(context);
-			X2 = new Dalronia.Xml.n2D00Attribute(context);
-			Y2 = new Dalronia.Xml.n2D00Attribute(context);
+			X1 = new Dalronia.Xml.NumberAttribute(context);
+			Y1 = new Dalronia.Xml.NumberAttribute(context);
+			X2 = new Dalronia.Xml.NumberAttribute(context);
+			Y2 = new Dalronia.Xml.NumberAttribute(context);
 		}
 		
 		/// <value>  gets value for <code>x1</code>
 		/// </value>
 		/// <return>    The value of x1 property.
 		/// </return>
-		public Dalronia.Xml.n2D00Attribute X12()
+		public Dalronia.Xml.NumberAttribute X12()
 		{
 			return X1;
 		}
@@ -104,7 +104,7 @@ namespace Dalronia.SVG
 		/// </value>
 		/// <return>    The value of y1 property.
 		/// </return>
-		public Dalronia.Xml.n2D00Attribute Y12()
+		public Dalronia.Xml.NumberAttribute Y12()
 		{
 			return Y1;
 		}
@@ -113,7 +113,7 @@ namespace Dalronia.SVG
 		/// </value>
 		/// <return>    The value of x2 property.
 		/// </return>
-		public Dalronia.Xml.n2D00Attribute X22()
+		public Dalronia.Xml.NumberAttribute X22()
 		{
 			return X2;
 		}
@@ -122,7 +122,7 @@ namespace Dalronia.SVG
 		/// </value>
 		/// <return>    The value of y2 property.
 		/// </return>
-		public Dalronia.Xml.n2D00Attribute Y22()
+		public Dalronia.Xml.NumberAttribute Y22()
 		{
 			return Y2;
 		}

@@ -48,11 +48,11 @@ namespace Dalronia.SVG
 
 		#region constructors
         
-		public CoordinateListAttribute(ParseContext context) : base(context)
+		public CoordinateListAttribute(XmlLoader context) : base(context)
         {
 		}
         
-		public CoordinateListAttribute(ParseContext context, string text) : base(context, text)
+		public CoordinateListAttribute(XmlLoader context, string text) : base(context, text)
         {
 		}
 
@@ -76,7 +76,7 @@ namespace Dalronia.SVG
 			if (firstSpaceIndex > firstHashIndex && firstHashIndex != -1)
 				firstSpaceIndex = firstHashIndex;
 
-			firstValue = new n2CFEAttribute(n274A, text.Substring(0, firstSpaceIndex).Trim());
+			firstValue = new n2CFEAttribute(context, text.Substring(0, firstSpaceIndex).Trim());
 			// This saves where the pairs start, which is the first separator itself.
 			int thirdHashIndex = firstSpaceIndex;
 
@@ -91,18 +91,18 @@ namespace Dalronia.SVG
 			}
 
 			// For example, "1,a b#c 5" gives first "1", pairs ",a b#c" and last "5".
-			pairs = new CommaGroupListAttribute(n274A, text.Substring(thirdHashIndex, firstSpaceIndex - thirdHashIndex + 1).Trim());
-			lastValue = new n2CFEAttribute(n274A, text.Remove(0, firstSpaceIndex + 1).Trim());
+			pairs = new CommaGroupListAttribute(context, text.Substring(thirdHashIndex, firstSpaceIndex - thirdHashIndex + 1).Trim());
+			lastValue = new n2CFEAttribute(context, text.Remove(0, firstSpaceIndex + 1).Trim());
 		}
 
 		/// <summary>
 		/// Method initializes inner variables of class
 		/// </summary>
-		protected override void SetDefaults()
+		protected override void InitDefaults()
         {
-			firstValue = new n2CFEAttribute(n274A);
-			lastValue = new n2CFEAttribute(n274A);
-			pairs = new CommaGroupListAttribute(n274A);
+			firstValue = new n2CFEAttribute(context);
+			lastValue = new n2CFEAttribute(context);
+			pairs = new CommaGroupListAttribute(context);
 			leftItems = new ArrayList();
 			rightItems = new ArrayList();
 			children = new ArrayList();

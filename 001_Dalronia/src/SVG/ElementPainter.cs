@@ -12,7 +12,7 @@ namespace Dalronia.SVG
 		private AffineMatrix gradientTransform;
 		private SvgRenderer renderer;
 
-		private	SvgContext context;
+		private	SvgElement context;
 		private SvgElementBase element;
 		private AffineMatrix clipTransform;
 
@@ -20,7 +20,7 @@ namespace Dalronia.SVG
 		/// The painted result is kept in a new document area covering bounds, read back through
 		/// ResultDocument.
 		/// </summary>
-		public ElementPainter(SvgContext context, SvgElementBase element, n0070 owner, Bounds bounds,
+		public ElementPainter(SvgElement context, SvgElementBase element, n0070 owner, Bounds bounds,
 			AffineMatrix transform, Uri baseUri)
 		{
 			document = owner.n00A2(bounds);
@@ -31,7 +31,7 @@ namespace Dalronia.SVG
 
 			try
 			{
-				renderer = new SvgRenderer(context, owner.n0067, owner.Resources);
+				renderer = new SvgRenderer(context, owner.Log, owner.Resources);
 
 				renderer.BaseURI = baseUri;
 

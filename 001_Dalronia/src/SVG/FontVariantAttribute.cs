@@ -3,20 +3,20 @@ using Dalronia.Xml;
 
 namespace Dalronia.SVG
 {
-	internal class FontVariantAttribute : n2CCEAttribute
+	internal class FontVariantAttribute : LengthAttribute
 	{
 		private bool isNormal = false;
 
-		public FontVariantAttribute(SvgContext context): base((ParseContext)context)
+		public FontVariantAttribute(SvgElement context): base((XmlLoader)context)
 		{
 		}
 
-		public FontVariantAttribute(SvgContext context, string value): base((ParseContext)context, value)
+		public FontVariantAttribute(SvgElement context, string value): base((XmlLoader)context, value)
 		{
 		}
 
-		public FontVariantAttribute(SvgContext context, string value, string name): 
-			base((ParseContext)context, value, name)
+		public FontVariantAttribute(SvgElement context, string value, string name): 
+			base((XmlLoader)context, value, name)
 		{
 		}
 
@@ -28,11 +28,11 @@ namespace Dalronia.SVG
 		{
 			if(value == null || value.Length == 0)
 			{
-				if(n2A75 != null)
+				if(attributeName != null)
 				{
 					StyleDeclaration res = 
-						((ParseContext)n274A as SvgContext).n28F4();
-					value = res.Get(n2A75);
+						((XmlLoader)context as SvgElement).GetResult();
+					value = res.Get(attributeName);
 				}
 			}
 
@@ -57,7 +57,7 @@ namespace Dalronia.SVG
 			get {return isNormal;}
 		}
 
-		protected override	void SetDefaults()
+		protected override	void InitDefaults()
 		{
 			isNormal = true;
 			return;

@@ -348,9 +348,9 @@ namespace Dalronia.SVG
 					// width of 50 and Left of 10 map x=0.5 to 35.
 					matrix.Multiply(new AffineMatrix(area.Width, 0, 0, area.Height, area.Left, area.Bottom));
 				}
-				if (transform != null && transform.n0169 != null)
+				if (transform != null && transform.combined != null)
 				{
-					matrix.Multiply(transform.n0169);
+					matrix.Multiply(transform.combined);
 				}
 				geometry.Transform = matrix;
 				paint = new GradientFill(geometry, 1);
@@ -715,9 +715,9 @@ namespace Dalronia.SVG
 										{
 											matrix.Multiply(new AffineMatrix(area.Width, 0, 0, area.Height, area.Left, area.Bottom));
 										}
-										if (transform != null && transform.n0169 != null)
+										if (transform != null && transform.combined != null)
 										{
-											matrix.Multiply(transform.n0169);
+											matrix.Multiply(transform.combined);
 										}
 										geometry.Transform = matrix;
 										{

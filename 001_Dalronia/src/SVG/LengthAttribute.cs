@@ -102,27 +102,27 @@ namespace Dalronia.SVG
 		/// Ctor for calculated lengths
 		/// </summary>
 		/// <param name="document">document</param>
-		public LengthAttribute(Dalronia.Xml.ParseContext document):base(document)	{}	
+		public LengthAttribute(Dalronia.Xml.XmlLoader document):base(document)	{}	
 		/// <summary>
 		/// Ctor for calculated lengths
 		/// </summary>
 		/// <param name="document">document</param>
 		/// <param name="value">value</param>
-		public LengthAttribute(Dalronia.Xml.ParseContext document,string value):base(document,value)	{}	
+		public LengthAttribute(Dalronia.Xml.XmlLoader document,string value):base(document,value)	{}	
 		/// <summary>
 		/// Ctor for calculated lengths
 		/// </summary>
 		/// <param name="document">document</param>
 		/// <param name="value">value</param>
 		/// <param name="name">name</param>
-		public LengthAttribute(Dalronia.Xml.ParseContext document,string value,string name):base(document,value,name)	{}	
+		public LengthAttribute(Dalronia.Xml.XmlLoader document,string value,string name):base(document,value,name)	{}	
 		/// <summary>
 		/// Ctor for lengths that requre to be calculated when presentation
 		/// </summary>
 		/// <param name="document">document</param>
 		/// <param name="value">value</param>
 		/// <param name="deferred">indicates that XmlLength is requre to be calculated when presentation</param>
-		public LengthAttribute(Dalronia.Xml.ParseContext document,string value,bool deferred):base(document,value,deferred)	{}	
+		public LengthAttribute(Dalronia.Xml.XmlLoader document,string value,bool deferred):base(document,value,deferred)	{}	
 		/// <summary>
 		/// converts non-standard value []mod[] to another that is compatable with XmlLength
 		/// </summary>
@@ -164,8 +164,8 @@ namespace Dalronia.SVG
 					int l1=val.IndexOf("mod");
 					// Each operand is parsed as a separate length, so "7mmmod2mm" gives 7 and 2
 					// here, and the result keeps the left operand's unit.
-					LengthAttribute n=new LengthAttribute(n274A,val.Substring(0,l1));
-					LengthAttribute n1=new LengthAttribute(n274A,val.Substring(l1+3,val.Length-l1-3));
+					LengthAttribute n=new LengthAttribute(context,val.Substring(0,l1));
+					LengthAttribute n1=new LengthAttribute(context,val.Substring(l1+3,val.Length-l1-3));
 					double d=n.Value;
 					double k=n1.Value;
 					//get the int presentation of "mod" operation
@@ -654,7 +654,7 @@ namespace Dalronia.SVG
 		{
 			// Each function result keeps the argument's absolute unit, e.g. floor(2.7mm) gives
 			// "2mm". Relative and percent units come back as a bare number.
-			LengthAttribute length= new LengthAttribute(n274A,value);
+			LengthAttribute length= new LengthAttribute(context,value);
 			string j=System.Math.Floor(length.NumericValue).ToString();
 			switch (length.Unit)
 			{
@@ -693,7 +693,7 @@ namespace Dalronia.SVG
 		/// <returns>calculated value</returns>
 		private string Ceiling(string value)
 		{
-			LengthAttribute length= new LengthAttribute(n274A,value);
+			LengthAttribute length= new LengthAttribute(context,value);
 			string j=System.Math.Ceiling(length.NumericValue).ToString();
 			switch (length.Unit)
 			{
@@ -732,7 +732,7 @@ namespace Dalronia.SVG
 		/// <returns>calculated value</returns>
 		private string Round(string value)
 		{
-			LengthAttribute length= new LengthAttribute(n274A,value);
+			LengthAttribute length= new LengthAttribute(context,value);
 			string j=System.Math.Round(length.NumericValue).ToString();
 			switch (length.Unit)
 			{
@@ -772,8 +772,8 @@ namespace Dalronia.SVG
 		/// <returns>maximal value</returns>
 		private string Max(string first,string second)
 		{
-			LengthAttribute length= new LengthAttribute(n274A,first);
-			LengthAttribute other= new LengthAttribute(n274A,second);
+			LengthAttribute length= new LengthAttribute(context,first);
+			LengthAttribute other= new LengthAttribute(context,second);
 			// When the two values are equal, Max keeps the first and Min keeps the second. Values
 			// with em, ex or % parse as deferred and count as 0 points here.
 			if (length.ToPoints()>= other.ToPoints())
@@ -793,8 +793,8 @@ namespace Dalronia.SVG
 		/// <returns>minimum value</returns>
 		private string Min(string first,string second)
 		{
-			LengthAttribute length= new LengthAttribute(n274A,first);
-			LengthAttribute other= new LengthAttribute(n274A,second);
+			LengthAttribute length= new LengthAttribute(context,first);
+			LengthAttribute other= new LengthAttribute(context,second);
 			if (length.ToPoints()>= other.ToPoints())
 			{
 				return second;
@@ -811,7 +811,7 @@ namespace Dalronia.SVG
 		/// <returns>absolute value</returns>
 		private string Abs(string value)
 		{
-			LengthAttribute length= new LengthAttribute(n274A,value);
+			LengthAttribute length= new LengthAttribute(context,value);
 			string result=System.Math.Abs(length.NumericValue).ToString();
 			switch (length.Unit)
 			{
@@ -897,13 +897,13 @@ namespace Dalronia.SVG
 			// A null, empty or whitespace-only value falls back to SetDefaults, giving 0pt.
 			if (value==null)
 			{
-				this.SetDefaults();
+				this.InitDefaults();
 				return;
 			}
 			value=value.Trim();
 			if (value.Length==0)
 			{
-				this.SetDefaults();
+				this.InitDefaults();
 				return;
 			}
 			try
@@ -917,8 +917,8 @@ namespace Dalronia.SVG
 			}
 			catch(System.Exception)
 			{
-				n274A.n0067.Warnings.Add(new Dalronia.n0001.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.ErrorLocation.Create(n274A,value)));
-				SetDefaults();
+				context.Log.Warnings.Add(new Dalronia.Core.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.XmlErrorLocation.Create(context,value)));
+				InitDefaults();
 				return;
 			}
 			// A bare "0" is allowed with no unit and skips all later checks.
@@ -938,8 +938,8 @@ namespace Dalronia.SVG
 			}
 			catch(System.Exception)
 			{
-				n274A.n0067.Warnings.Add(new Dalronia.n0001.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.ErrorLocation.Create(n274A,value)));
-				SetDefaults();
+				context.Log.Warnings.Add(new Dalronia.Core.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.XmlErrorLocation.Create(context,value)));
+				InitDefaults();
 				return;
 			}
 			// "div" is a synonym for "/" and has to be replaced before the operator scan below.
@@ -988,8 +988,8 @@ namespace Dalronia.SVG
 					value = ExpandUnits(value);									//standartised sizes in presentation
 					try{value = EvaluateParentheses(value);}catch(System.Exception)		//convert the non-simple value
 					{
-						n274A.n0067.Warnings.Add(new Dalronia.n0001.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.ErrorLocation.Create(n274A,value)));
-						SetDefaults();
+						context.Log.Warnings.Add(new Dalronia.Core.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.XmlErrorLocation.Create(context,value)));
+						InitDefaults();
 						value="0";
 					}
 					// ExpandUnits has set Unit, either to the single unit used or to mm when units
@@ -1028,8 +1028,8 @@ namespace Dalronia.SVG
 			// Mixed units are read as millimetres.
 			if (value.Length==0)
 			{
-				n274A.n0067.Warnings.Add(new Dalronia.n0001.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.ErrorLocation.Create(n274A,value)));
-				SetDefaults();
+				context.Log.Warnings.Add(new Dalronia.Core.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.XmlErrorLocation.Create(context,value)));
+				InitDefaults();
 				return;
 			}
 			// A value ending in a digit has no unit and is parsed as a plain number with UnitNone.
@@ -1041,8 +1041,8 @@ namespace Dalronia.SVG
 				}
 				catch(System.Exception)
 				{
-					n274A.n0067.Warnings.Add(new Dalronia.n0001.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.ErrorLocation.Create(n274A,value)));
-					SetDefaults();
+					context.Log.Warnings.Add(new Dalronia.Core.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.XmlErrorLocation.Create(context,value)));
+					InitDefaults();
 					return;
 				}
 				Unit=LengthAttribute.UnitNone;
@@ -1063,8 +1063,8 @@ namespace Dalronia.SVG
 				}
 				catch(System.Exception)
 				{
-					n274A.n0067.Warnings.Add(new Dalronia.n0001.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.ErrorLocation.Create(n274A,value)));
-					SetDefaults();
+					context.Log.Warnings.Add(new Dalronia.Core.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.XmlErrorLocation.Create(context,value)));
+					InitDefaults();
 				}
 				return;
 			}
@@ -1072,8 +1072,8 @@ namespace Dalronia.SVG
 			// more characters long.
 			if(3>value.Length)
 			{
-				n274A.n0067.Warnings.Add(new Dalronia.n0001.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.ErrorLocation.Create(n274A,value)));
-				SetDefaults();
+				context.Log.Warnings.Add(new Dalronia.Core.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.XmlErrorLocation.Create(context,value)));
+				InitDefaults();
 				return;
 			}
 			string length=value.Substring(0,value.Length-2);
@@ -1084,8 +1084,8 @@ namespace Dalronia.SVG
 			}
 			catch(System.Exception)
 			{
-				n274A.n0067.Warnings.Add(new Dalronia.n0001.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.ErrorLocation.Create(n274A,value)));
-				SetDefaults();
+				context.Log.Warnings.Add(new Dalronia.Core.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.XmlErrorLocation.Create(context,value)));
+				InitDefaults();
 				return;
 			}
 			switch(units) 
@@ -1132,8 +1132,8 @@ namespace Dalronia.SVG
 				}
 				default :
 				{
-					n274A.n0067.Warnings.Add(new Dalronia.n0001.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.ErrorLocation.Create(n274A,value)));
-					SetDefaults();
+					context.Log.Warnings.Add(new Dalronia.Core.Warning("Invalid length attribute value","Dalronia.Xml", Dalronia.Xml.XmlErrorLocation.Create(context,value)));
+					InitDefaults();
 					break;
 				}
 			}
@@ -1148,7 +1148,7 @@ namespace Dalronia.SVG
 			// Needs Refine() to have run first; otherwise only a diagnostic is raised and zeros
 			// are returned. The result is linear in percents, e.g. a BaseOffset of 10 and a
 			// PercentSpan of 0.5 at 40% give 30.
-			if (!Refined) n274A.n2FA4("Using XmlLength.ToDouble( percents ) in not-refined tree");
+			if (!Refined) context.n2FA4("Using XmlLength.ToDouble( percents ) in not-refined tree");
 			return BaseOffset+percents*PercentSpan;
 		}
 		/// <summary>
@@ -1165,7 +1165,7 @@ namespace Dalronia.SVG
 			// of the given sizes, and % of percents, all in points.
 			if ((NeedsContext))
 			{
-				length=new LengthAttribute(n274A,ExpandUnits(DeferredText,emSize,exSize,percents));
+				length=new LengthAttribute(context,ExpandUnits(DeferredText,emSize,exSize,percents));
 				return length.ToPoints();
 			}
 			switch (Unit)
@@ -1194,7 +1194,7 @@ namespace Dalronia.SVG
 		/// <summary>
 		/// sets default values
 		/// </summary>
-		protected override void SetDefaults()
+		protected override void InitDefaults()
 		{
 			NumericValue = 0.0;
 			Unit = LengthAttribute.UnitPt;
@@ -1487,7 +1487,7 @@ namespace Dalronia.SVG
 		/// <param name="bounds">rectangle</param>
 		/// <param name="axis">X,Y,Widtrh or height</param>
 		/// <returns>double</returns>
-		public double ToDouble(double emSize,double exSize,Dalronia.n0001.Bounds bounds,LengthAttribute.Axis axis)
+		public double ToDouble(double emSize,double exSize,Dalronia.Core.Rectangle2 bounds,LengthAttribute.Axis axis)
 		{
 			// Percent lengths are taken relative to the box on the chosen axis. X and Y are offset
 			// from Left and Bottom, while Width and Height are pure extents.
@@ -1499,7 +1499,7 @@ namespace Dalronia.SVG
 				// An expression that mixes units with % is evaluated with each "%" as "pt/100", so
 				// 50% gives a factor of 0.5. This needs the deferred text, which only expressions
 				// with an operator store.
-				length=new LengthAttribute(n274A, DeferredText.Replace ("%" , "pt/100"));
+				length=new LengthAttribute(context, DeferredText.Replace ("%" , "pt/100"));
 				factor=length.Value;
 			} 
 			else

@@ -11,14 +11,14 @@ namespace Dalronia.SVG
    /// </summary>
    internal class LinearGradientElement : GradientElement
    {
-      private n2CD0Attribute startX = null;
+      private CoordinateAttribute startX = null;
       private bool startXIsDefault = false;
       private bool endXIsDefault = false;
       private bool startYIsDefault = false;
       private bool endYIsDefault = false;
-      private n2CD0Attribute startY = null;
-      private n2CD0Attribute endX = null;
-      private n2CD0Attribute endY = null;
+      private CoordinateAttribute startY = null;
+      private CoordinateAttribute endX = null;
+      private CoordinateAttribute endY = null;
       public LinearGradientElement(SvgElement document)
          : base(document)
       {
@@ -48,19 +48,19 @@ namespace Dalronia.SVG
                      case "x1":
                         // Each explicit x1, y1, x2 or y2 replaces the default object and clears
                         // its flag, so a caller can tell a written value from a defaulted one.
-                        startX = new n2CD0Attribute(Document, lValue);
+                        startX = new CoordinateAttribute(Document, lValue);
                         startXIsDefault = false;
                         continue;
                      case "y1":
-                        startY = new n2CD0Attribute(Document, lValue);
+                        startY = new CoordinateAttribute(Document, lValue);
                         startYIsDefault = false;
                         continue;
                      case "x2":
-                        endX = new n2CD0Attribute(Document, lValue);
+                        endX = new CoordinateAttribute(Document, lValue);
                         endXIsDefault = false;
                         continue;
                      case "y2":
-                        endY = new n2CD0Attribute(Document, lValue);
+                        endY = new CoordinateAttribute(Document, lValue);
                         endYIsDefault = false;
                         continue;
                   }
@@ -72,7 +72,7 @@ namespace Dalronia.SVG
          }
          base.ReadAttributes(reader);
       }
-      public n2CD0Attribute StartX
+      public CoordinateAttribute StartX
       {
          get
          {
@@ -107,21 +107,21 @@ namespace Dalronia.SVG
             return endYIsDefault;
          }
       }
-      public n2CD0Attribute StartY
+      public CoordinateAttribute StartY
       {
          get
          {
             return startY;
          }
       }
-      public n2CD0Attribute EndX
+      public CoordinateAttribute EndX
       {
          get
          {
             return endX;
          }
       }
-      public n2CD0Attribute EndY
+      public CoordinateAttribute EndY
       {
          get
          {
@@ -136,10 +136,10 @@ namespace Dalronia.SVG
       protected override void Initialize()
       {
          ElementTypeCode = 17;
-         startX = new n2CD0Attribute(Document);
-         startY = new n2CD0Attribute(Document);
-         endX = new n2CD0Attribute(Document, "1");
-         endY = new n2CD0Attribute(Document);
+         startX = new CoordinateAttribute(Document);
+         startY = new CoordinateAttribute(Document);
+         endX = new CoordinateAttribute(Document, "1");
+         endY = new CoordinateAttribute(Document);
          startXIsDefault = true;
          startYIsDefault = true;
          endXIsDefault = true;

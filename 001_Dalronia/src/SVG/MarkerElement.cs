@@ -13,10 +13,10 @@ namespace Dalronia.SVG
    internal class MarkerElement : ContainerElement
    {
       private ElementListHolder styling = null;
-      private n2CD0Attribute refX = null;
-      private n2CD0Attribute refY = null;
-      private n2CD0Attribute markerHeight = null;
-      private n2CD0Attribute markerWidth = null;
+      private CoordinateAttribute refX = null;
+      private CoordinateAttribute refY = null;
+      private CoordinateAttribute markerHeight = null;
+      private CoordinateAttribute markerWidth = null;
       private MarkerUnitsAttribute markerUnits = null;
       private OrientAttribute orient = null;
       private ViewBoxAttribute viewBox = null;
@@ -48,10 +48,10 @@ namespace Dalronia.SVG
                switch (reader.Name)
                {
                   // Each attribute present replaces the default that Initialize built.
-                  case "refX": refX = new n2CD0Attribute(Document, reader.Value); break;
-                  case "refY": refY = new n2CD0Attribute(Document, reader.Value); break;
-                  case "markerWidth": markerWidth = new n2CD0Attribute(Document, reader.Value); break;
-                  case "markerHeight": markerHeight = new n2CD0Attribute(Document, reader.Value); break;
+                  case "refX": refX = new CoordinateAttribute(Document, reader.Value); break;
+                  case "refY": refY = new CoordinateAttribute(Document, reader.Value); break;
+                  case "markerWidth": markerWidth = new CoordinateAttribute(Document, reader.Value); break;
+                  case "markerHeight": markerHeight = new CoordinateAttribute(Document, reader.Value); break;
                   case "markerUnits": markerUnits = new MarkerUnitsAttribute(Document, reader.Value); break;
                   case "orient": orient = new OrientAttribute(Document, reader.Value); break;
                   case "viewBox": viewBox = new ViewBoxAttribute(Document, reader.Value); break;
@@ -111,10 +111,10 @@ namespace Dalronia.SVG
          // Defaults are overflow "hidden" and a width and height of "3". The other attributes use
          // their own defaults.
          overflow = new OverflowAttribute(Document, "hidden");
-         refX = new n2CD0Attribute(Document);
-         refY = new n2CD0Attribute(Document);
-         markerWidth = new n2CD0Attribute(Document, "3");
-         markerHeight = new n2CD0Attribute(Document, "3");
+         refX = new CoordinateAttribute(Document);
+         refY = new CoordinateAttribute(Document);
+         markerWidth = new CoordinateAttribute(Document, "3");
+         markerHeight = new CoordinateAttribute(Document, "3");
          markerUnits = new MarkerUnitsAttribute(Document);
          orient = new OrientAttribute(Document);
          viewBox = new ViewBoxAttribute(Document);
@@ -129,19 +129,19 @@ namespace Dalronia.SVG
          get { return styling; }
       }
 
-      public n2CD0Attribute RefX
+      public CoordinateAttribute RefX
       {
          get { return refX; }
       }
-      public n2CD0Attribute RefY
+      public CoordinateAttribute RefY
       {
          get { return refY; }
       }
-      public n2CD0Attribute MarkerHeight
+      public CoordinateAttribute MarkerHeight
       {
          get { return markerHeight; }
       }
-      public n2CD0Attribute MarkerWidth
+      public CoordinateAttribute MarkerWidth
       {
          get { return markerWidth; }
       }

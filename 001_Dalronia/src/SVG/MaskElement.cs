@@ -16,8 +16,8 @@ namespace Dalronia.SVG
       private CoreAttributes core = null;
       private StyleContainer style = null; // style attribute group
       private ConditionalAttributes conditional = null; // Conditional processing attribute group
-      private n2CD0Attribute x = null; // Position is the minimum x coordinate.
-      private n2CD0Attribute y = null; // Position is the minimum y coordinate.
+      private CoordinateAttribute x = null; // Position is the minimum x coordinate.
+      private CoordinateAttribute y = null; // Position is the minimum y coordinate.
       private SizeAttribute width = null; // Length of the rectangular area.
       private SizeAttribute height = null; // Length of the rectangular area.
       private UnitsAttribute maskUnits = null;
@@ -47,12 +47,12 @@ namespace Dalronia.SVG
             string lCompWork = reader.GetAttribute("x");
             if ((lCompWork != null) && (lCompWork.Length > 0))
             {
-               x = new n2CD0Attribute(Document, lCompWork);
+               x = new CoordinateAttribute(Document, lCompWork);
             }
             lCompWork = reader.GetAttribute("y");
             if ((lCompWork != null) && (lCompWork.Length > 0))
             {
-               y = new n2CD0Attribute(Document, lCompWork);
+               y = new CoordinateAttribute(Document, lCompWork);
             }
             lCompWork = reader.GetAttribute("height");
             if ((lCompWork != null) && (lCompWork.Length > 0))
@@ -133,8 +133,8 @@ namespace Dalronia.SVG
          // The default region is x and y of "-10%" and width and height of "120%", in
          // objectBoundingBox units. On a 100-unit box this spans -10 to 110. Content defaults to
          // userSpaceOnUse.
-         x = new n2CD0Attribute(Document, "-10%");
-         y = new n2CD0Attribute(Document, "-10%");
+         x = new CoordinateAttribute(Document, "-10%");
+         y = new CoordinateAttribute(Document, "-10%");
          width = new SizeAttribute(Document, "120%");
          height = new SizeAttribute(Document, "120%");
          maskUnits = new UnitsAttribute(Document, "objectBoundingBox");
@@ -157,11 +157,11 @@ namespace Dalronia.SVG
       {
          get { return conditional; }
       }
-      public n2CD0Attribute X
+      public CoordinateAttribute X
       {
          get { return x; }
       }
-      public n2CD0Attribute Y
+      public CoordinateAttribute Y
       {
          get { return y; }
       }

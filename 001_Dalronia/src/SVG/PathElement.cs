@@ -12,7 +12,7 @@ namespace Dalronia.SVG
    internal class PathElement : SvgGraphicsElement
    {
       private TripleHolder data = null;
-      private n1B7AAttribute dAttribute = null;
+      private StringAttribute dAttribute = null;
       private SizeAttribute pathLength = null;
       public PathElement(SvgElement document)
          : base(document)
@@ -39,7 +39,7 @@ namespace Dalronia.SVG
                {
                   switch (lKey)
                   {
-                     case "d": dAttribute = new n1B7AAttribute(Document, lValue); continue;
+                     case "d": dAttribute = new StringAttribute(Document, lValue); continue;
                      case "pathLength": pathLength = new SizeAttribute(Document, lValue); continue;
                   }
                }
@@ -61,7 +61,7 @@ namespace Dalronia.SVG
       {
          get { return data; }
       }
-      public n1B7AAttribute GetDAttribute()
+      public StringAttribute GetDAttribute()
       {
          return dAttribute;
       }
@@ -74,7 +74,7 @@ namespace Dalronia.SVG
          // The fields are created before base.Initialize runs.
          CurrentDepth = 7;
          data = new TripleHolder();
-         dAttribute = new n1B7AAttribute(Document);
+         dAttribute = new StringAttribute(Document);
          pathLength = new SizeAttribute(Document);
          base.Initialize();
       }

@@ -12,8 +12,8 @@ namespace Dalronia.SVG
 		private System.Collections.ArrayList secondary;
 		private System.Collections.ArrayList nested;
 
-		protected Dalronia.Xml.n2D00Attribute Start;
-		protected Dalronia.Xml.n2D00Attribute End;
+		protected Dalronia.Xml.NumberAttribute Start;
+		protected Dalronia.Xml.NumberAttribute End;
 		protected GroupedListAttribute Middle;
 		
 		public PathSegmentAttribute(XmlLoader context):base(context)
@@ -45,7 +45,7 @@ namespace Dalronia.SVG
 				position = position2;
 			}
 			
-			Start = new Dalronia.Xml.n2D00Attribute(context, value.Substring(0, (position) - (0)).Trim());
+			Start = new Dalronia.Xml.NumberAttribute(context, value.Substring(0, (position) - (0)).Trim());
 			int middleStart = position;
 			
 			// When a later '#' exists, the middle runs to the first space after the last '#'. That
@@ -63,14 +63,14 @@ namespace Dalronia.SVG
 			// gives Start "1", Middle "# 2,3 #" and End "4".
 			Middle = new GroupedListAttribute(context, value.Substring(middleStart, position - middleStart + 1).Trim());
 			
-			End = new Dalronia.Xml.n2D00Attribute(context, value.Remove(0, position + 1).Trim());
+			End = new Dalronia.Xml.NumberAttribute(context, value.Remove(0, position + 1).Trim());
 		}
 		
 		
 		protected override void  InitDefaults()
 		{
-			Start = new Dalronia.Xml.n2D00Attribute(context);
-			End = new Dalronia.Xml.n2D00Attribute(context);
+			Start = new Dalronia.Xml.NumberAttribute(context);
+			End = new Dalronia.Xml.NumberAttribute(context);
 			Middle = new GroupedListAttribute(context);
 			primary = new System.Collections.ArrayList();
 			secondary = new System.Collections.ArrayList();
@@ -137,7 +137,7 @@ namespace Dalronia.SVG
 			return (Dalronia.SVG.PathSegmentAttribute) (nested[position]);
 		}
 		
-		public Dalronia.Xml.n2D00Attribute Start2
+		public Dalronia.Xml.NumberAttribute Start2
 		{
             get
             {
@@ -146,7 +146,7 @@ namespace Dalronia.SVG
 			
 		}
 		
-		public Dalronia.Xml.n2D00Attribute End2
+		public Dalronia.Xml.NumberAttribute End2
 		{
             get
             {

@@ -173,7 +173,7 @@ namespace Dalronia.SVG
 			}
 
 
-            n2CD0Attribute am2=new n2CD0Attribute((Dalronia.Xml.XmlLoader)null, am);
+            CoordinateAttribute am2=new CoordinateAttribute((Dalronia.Xml.XmlLoader)null, am);
             double result=am2.n291D();
 
 			

@@ -8,11 +8,11 @@ namespace Dalronia.SVG
 		public const int Reflect = 1;
 		public const int Repeat = 2;
 
-		public SpreadMethodAttribute(ParseContext context): base(context)
+		public SpreadMethodAttribute(XmlLoader context): base(context)
 		{
 		}
 
-		public SpreadMethodAttribute(ParseContext context, string value): base(context, value)
+		public SpreadMethodAttribute(XmlLoader context, string value): base(context, value)
 		{
 		}
 
@@ -23,7 +23,7 @@ namespace Dalronia.SVG
 		{
 			if(value == null)
 			{
-				SetDefaults();
+				InitDefaults();
 				return;
 			}
 
@@ -39,10 +39,10 @@ namespace Dalronia.SVG
 					NumericValue = 2;
 					return;
 			}
-			n274A.n1C1C("Unknown spreadMethod value", value);
+			context.AddWarning("Unknown spreadMethod value", value);
 		}//Parse	
 
-		protected override	void SetDefaults()
+		protected override	void InitDefaults()
 		{
 			NumericValue = 0;
 		}//SetDefaults

@@ -13,15 +13,15 @@ namespace Dalronia.SVG
 		private ArrayList dashes;
 		private bool isNone;
 
-		public StrokeDashArrayAttribute(ParseContext context): base(context)
+		public StrokeDashArrayAttribute(XmlLoader context): base(context)
 		{
 		}
 
-		public StrokeDashArrayAttribute(ParseContext context, string value): base(context, value)
+		public StrokeDashArrayAttribute(XmlLoader context, string value): base(context, value)
 		{
 		}
 
-		public StrokeDashArrayAttribute(ParseContext context, string value, string name): 
+		public StrokeDashArrayAttribute(XmlLoader context, string value, string name): 
 			base(context, value, name)
 		{
 		}
@@ -34,10 +34,10 @@ namespace Dalronia.SVG
 		{
 			if(value == null || value.Length == 0)
 			{
-				if(n2A75 != null)
+				if(attributeName != null)
 				{
-					StyleDeclaration res = (n274A as SvgContext).n28F4();
-					value = res.Get(n2A75);
+					StyleDeclaration res = (context as SvgElement).GetResult();
+					value = res.Get(attributeName);
 				}
 			}
 
@@ -69,13 +69,13 @@ namespace Dalronia.SVG
 
 				if(pos == -1)
 				{
-					dashes.Add(new n2CCEAttribute(n274A, value));
+					dashes.Add(new LengthAttribute(context, value));
 				}
 				else
 				{
 					if(pos != 0)
 					{
-						dashes.Add(new n2CCEAttribute(n274A, 
+						dashes.Add(new LengthAttribute(context, 
 							value.Substring(0, pos)));
 						value = value.Remove(0, pos + 1);
 					}
@@ -104,7 +104,7 @@ namespace Dalronia.SVG
 			// pattern is reset to none.
 			for(pos = 1; pos < dashes.Count; pos+=2)
 			{
-				if(0.0 != (dashes[pos] as n2CCEAttribute).ToPoints())
+				if(0.0 != (dashes[pos] as LengthAttribute).ToPoints())
 				{
 					flag = false;
 					break;
@@ -114,12 +114,12 @@ namespace Dalronia.SVG
 
 			if(flag)
 			{
-				SetDefaults();
+				InitDefaults();
 				return;
 			}
 		}
 
-		protected override	void SetDefaults()
+		protected override	void InitDefaults()
 		{
 			isNone = true;
 			dashes = null;
@@ -142,9 +142,9 @@ namespace Dalronia.SVG
 			return dashes.Count;
 		}
 
-		public n2CCEAttribute GetDash(int position)
+		public LengthAttribute GetDash(int position)
 		{
-			return (n2CCEAttribute)dashes[position];
+			return (LengthAttribute)dashes[position];
 		}
 
 		public bool IsNone

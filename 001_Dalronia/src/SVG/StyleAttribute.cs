@@ -8,15 +8,15 @@ namespace Dalronia.SVG
 	{
 		private	ArrayList items;
 
-		public StyleAttribute(ParseContext context): base(context)
+		public StyleAttribute(XmlLoader context): base(context)
 		{
 		}
 
-		public StyleAttribute(ParseContext context, string value): base(context, value)
+		public StyleAttribute(XmlLoader context, string value): base(context, value)
 		{
 		}
 
-		public StyleAttribute(ParseContext context, string value, string name): 
+		public StyleAttribute(XmlLoader context, string value, string name): 
 			base(context, value, name)
 		{
 		}
@@ -31,7 +31,7 @@ namespace Dalronia.SVG
 			{
 				return;
 			}
-			SetDefaults();
+			InitDefaults();
 
 			int pos = 0;
 
@@ -45,20 +45,20 @@ namespace Dalronia.SVG
 				{
 					if(value.Length != 0)
 					{
-						items.Add(new n1B7AAttribute(n274A, value));
+						items.Add(new StringAttribute(context, value));
 					}
 				}
 				else
 				{
 					items.Add(
-						new n1B7AAttribute(n274A, value.Substring(0, pos)));
+						new StringAttribute(context, value.Substring(0, pos)));
 					value = value.Remove(0, pos + 1);
 				}
 			}
 				
 		}
 
-		protected override	void SetDefaults()
+		protected override	void InitDefaults()
 		{
 			items = new ArrayList();
 		}
@@ -81,9 +81,9 @@ namespace Dalronia.SVG
 			return items.Count;
 		}
 
-		public	n1B7AAttribute GetItem(int position)
+		public	StringAttribute GetItem(int position)
 		{
-			return (n1B7AAttribute)items[position];
+			return (StringAttribute)items[position];
 		}
 
 		public override string ToString()

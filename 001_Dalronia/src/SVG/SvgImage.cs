@@ -15,10 +15,10 @@ namespace Dalronia.SVG
 		public SvgImage(DocumentContext context, Dalronia.Core.Source source): base(context, source)
 		{
 			document = new SvgElement(source.n093C(
-				new SvgXmlResolver(), new System.Security.Policy.Evidence(), context.n0067), 
+				new SvgXmlResolver(), new System.Security.Policy.Evidence(), context.Log), 
 				context.n0007.GetChild("svg") as SvgOptions, 
-				context.n0067);
-			renderer = new SvgRenderer(document, context.n0067, context.Resources);
+				context.Log);
+			renderer = new SvgRenderer(document, context.Log, context.Resources);
 			renderer.BaseURI = source.n0B32;
 			// There is always exactly one page, at index 0.
 			Page firstPage = new Page(this, 0);

@@ -13,15 +13,15 @@ namespace Dalronia.SVG
 		public const int OptimizeLegibility = 2;
 		public const int GeometricPrecision = 3;
 
-		public TextRenderingAttribute(ParseContext context): base(context)
+		public TextRenderingAttribute(XmlLoader context): base(context)
 		{
 		}
 
-		public TextRenderingAttribute(ParseContext context, string value): base(context, value)
+		public TextRenderingAttribute(XmlLoader context, string value): base(context, value)
 		{
 		}
 
-		public TextRenderingAttribute(ParseContext context, string value, string name): 
+		public TextRenderingAttribute(XmlLoader context, string value, string name): 
 			base(context, value, name)
 		{
 		}
@@ -30,7 +30,7 @@ namespace Dalronia.SVG
 		{
 			if(value == null)
 			{
-				SetDefaults();
+				InitDefaults();
 				return;
 			}
 
@@ -50,11 +50,11 @@ namespace Dalronia.SVG
 					return;
 			}
 
-			n274A.n1C1C("Unknown text-rendering value", value);
+			context.AddWarning("Unknown text-rendering value", value);
 
 		}//Parse
 
-		protected override	void SetDefaults()
+		protected override	void InitDefaults()
 		{
 			NumericValue = Auto;
 		}//SetDefaults

@@ -23,15 +23,15 @@ namespace Dalronia.SVG
 
 		#region constructors
         
-		public TokenListAttribute(ParseContext context) : base(context)
+		public TokenListAttribute(XmlLoader context) : base(context)
         {
 		}
         
-		public TokenListAttribute(ParseContext context, string text) : base(context, text)
+		public TokenListAttribute(XmlLoader context, string text) : base(context, text)
         {
 		}
         
-		public TokenListAttribute(ParseContext context, string text, string name) : base(context, text, name)
+		public TokenListAttribute(XmlLoader context, string text, string name) : base(context, text, name)
         {
 		}
         
@@ -52,7 +52,7 @@ namespace Dalronia.SVG
             {
             	return;
             };
-            SetDefaults();
+            InitDefaults();
 			
 			// Empty text is rejected after SetDefaults, so the list is already empty when the
 			// exception leaves.
@@ -66,11 +66,11 @@ namespace Dalronia.SVG
 				index = text.IndexOf(" ");
 				if (index == -1)
 				{
-					items.Add(new n1B7AAttribute(n274A, text));
+					items.Add(new StringAttribute(context, text));
 				}
 				else
 				{
-					items.Add(new n1B7AAttribute(n274A, text.Substring(0, index)));
+					items.Add(new StringAttribute(context, text.Substring(0, index)));
 					// A trailing space leaves empty text, which ends the loop without adding an
 					// empty item.
 					text = text.Remove(0, index + 1);
@@ -81,7 +81,7 @@ namespace Dalronia.SVG
 		/// <summary>
 		/// Method initializes inner variables of class
 		/// </summary>
-		protected override void SetDefaults()
+		protected override void InitDefaults()
         {
 			items = new ArrayList();
 		}
@@ -102,9 +102,9 @@ namespace Dalronia.SVG
 			return items.Count;
 		}
 		
-		public n1B7AAttribute GetItem(int position)
+		public StringAttribute GetItem(int position)
 		{
-			return (n1B7AAttribute)items[position];
+			return (StringAttribute)items[position];
 		}
 
 		#endregion

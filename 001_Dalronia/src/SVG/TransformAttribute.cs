@@ -8,15 +8,15 @@ namespace Dalronia.SVG
 	{
 		private AffineMatrix transform;
 
-		public TransformAttribute(ParseContext context): base(context)
+		public TransformAttribute(XmlLoader context): base(context)
 		{
 		}
 
-		public TransformAttribute(ParseContext context, string value): base(context, value)
+		public TransformAttribute(XmlLoader context, string value): base(context, value)
 		{
 		}
 
-		public TransformAttribute(ParseContext context, string value, string name): 
+		public TransformAttribute(XmlLoader context, string value, string name): 
 			base(context, value, name)
 		{
 		}
@@ -32,7 +32,7 @@ namespace Dalronia.SVG
 			}
 		
 			Transform t = new Transform(value);
-			transform = t.n0169;
+			transform = t.combined;
 		}
 
 		public AffineMatrix TransformValue
@@ -40,7 +40,7 @@ namespace Dalronia.SVG
 			get{return transform;}
 		}
 
-		protected override	void SetDefaults()
+		protected override	void InitDefaults()
 		{
 			transform = new AffineMatrix();
 		}

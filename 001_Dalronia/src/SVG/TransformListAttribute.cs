@@ -8,11 +8,11 @@ namespace Dalronia.SVG
 	{
 		private ArrayList transformTypes;
 		
-		public TransformListAttribute(ParseContext context): base(context)
+		public TransformListAttribute(XmlLoader context): base(context)
 		{
 		}
 
-		public TransformListAttribute(ParseContext context, string value): base(context, value)
+		public TransformListAttribute(XmlLoader context, string value): base(context, value)
 		{
 		}
 
@@ -24,7 +24,7 @@ namespace Dalronia.SVG
 		{
 			if(value == null)
 			{
-				SetDefaults();
+				InitDefaults();
 				return;
 			}
 			transformTypes = new ArrayList();
@@ -46,7 +46,7 @@ namespace Dalronia.SVG
 					value = value.Remove(0, n);
 				}
 
-				transformTypes.Add(new TransformType(n274A, nn));
+				transformTypes.Add(new TransformType(context, nn));
 			}
 			// A value made only of spaces yields no items and throws.
 			if(!HasTransformTypes())
@@ -78,7 +78,7 @@ namespace Dalronia.SVG
 			return (TransformType)transformTypes[position];
 		}
 
-		protected override	void SetDefaults()
+		protected override	void InitDefaults()
 		{
 			transformTypes = null;
 		}

@@ -8,11 +8,11 @@ namespace Dalronia.SVG
 	{
 		private ArrayList values;
 
-		public ValueListAttribute2(ParseContext context): base(context)
+		public ValueListAttribute2(XmlLoader context): base(context)
 		{
 		}
 
-		public ValueListAttribute2(ParseContext context, string value): base(context, value)
+		public ValueListAttribute2(XmlLoader context, string value): base(context, value)
 		{
 		}
 
@@ -21,7 +21,7 @@ namespace Dalronia.SVG
 		/// </summary>
 		protected override	void Parse(string value)
 		{
-			SetDefaults();
+			InitDefaults();
 			if(value == null || value.Length == 0)
 			{
 				return;
@@ -36,18 +36,18 @@ namespace Dalronia.SVG
 				pos = value.IndexOf(";");
 				if(pos == -1)
 				{
-					values.Add(new n1B7AAttribute(n274A, value));
+					values.Add(new StringAttribute(context, value));
 				}
 				else
 				{
 					values.Add(
-						new n1B7AAttribute(n274A, value.Substring(0, pos)));
+						new StringAttribute(context, value.Substring(0, pos)));
 					value = value.Remove(0, pos + 1);
 				}
 			}
 		}// Parse
 
-		protected override	void SetDefaults()
+		protected override	void InitDefaults()
 		{
 			values = new ArrayList();
 		}
@@ -67,9 +67,9 @@ namespace Dalronia.SVG
 			return values.Count;
 		}
 
-		public	n1B7AAttribute GetValue(int position)
+		public	StringAttribute GetValue(int position)
 		{
-			return (n1B7AAttribute)values[position];
+			return (StringAttribute)values[position];
 		}
 
 		public override string ToString()

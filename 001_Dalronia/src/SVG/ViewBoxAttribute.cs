@@ -7,15 +7,15 @@ namespace Dalronia.SVG
 	{
 		private	n0001.Bounds viewBox;
 
-		public ViewBoxAttribute(ParseContext context): base(context)
+		public ViewBoxAttribute(XmlLoader context): base(context)
 		{
 		}
 
-		public ViewBoxAttribute(ParseContext context, string value): base(context, value)
+		public ViewBoxAttribute(XmlLoader context, string value): base(context, value)
 		{
 		}
 
-		public ViewBoxAttribute(ParseContext context, string value, string name): 
+		public ViewBoxAttribute(XmlLoader context, string value, string name): 
 			base(context, value, name)
 		{
 		}
@@ -37,11 +37,11 @@ namespace Dalronia.SVG
 			{
 
 				double[] vt = new double[4];
-				n2CCEAttribute a = null;
+				LengthAttribute a = null;
 				
 				for (int i = 0; i < 3; i++)
 				{
-					a = new n2CCEAttribute(n274A, 
+					a = new LengthAttribute(context, 
 						value.Substring(0, value.IndexOf(' ')));
 					vt[i] = a.ToPoints();
 					//delete founded _double_ from string and do trim
@@ -49,7 +49,7 @@ namespace Dalronia.SVG
 						TrimStart();
 				}
 
-				a = new n2CCEAttribute(n274A, value);
+				a = new LengthAttribute(context, value);
 				vt[3] = a.ToPoints();
 				
 				viewBox = new n0001.Bounds(
@@ -68,7 +68,7 @@ namespace Dalronia.SVG
 			get{return viewBox;}
 		}
 
-		protected override	void SetDefaults()
+		protected override	void InitDefaults()
 		{
 			viewBox = new n0001.Bounds();
 			n2A65 = true;

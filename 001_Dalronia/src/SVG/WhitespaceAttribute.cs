@@ -2,13 +2,13 @@ using Dalronia.Xml;
 
 namespace Dalronia.SVG
 {
-	internal class WhitespaceAttribute : n2CCEAttribute
+	internal class WhitespaceAttribute : LengthAttribute
 	{
-		public WhitespaceAttribute(ParseContext context): base(context)
+		public WhitespaceAttribute(XmlLoader context): base(context)
 		{
 		}
 
-		public WhitespaceAttribute(ParseContext context, string value): base(context, value)
+		public WhitespaceAttribute(XmlLoader context, string value): base(context, value)
 		{
 		}
 
@@ -32,7 +32,7 @@ namespace Dalronia.SVG
 					NumericValue = 0x0A;
 					return;
 			}
-			n274A.n1C1C("Unknown  wsp  type", value);
+			context.AddWarning("Unknown  wsp  type", value);
 		}
 	} //WhitespaceAttribute
 }

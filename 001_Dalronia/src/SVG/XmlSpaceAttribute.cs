@@ -7,15 +7,15 @@ namespace Dalronia.SVG
 		public const int Default = 0;
 		public const int Preserve = 1;
 
-		public XmlSpaceAttribute(ParseContext context): base(context)
+		public XmlSpaceAttribute(XmlLoader context): base(context)
 		{
 		}
 
-		public XmlSpaceAttribute(ParseContext context, string value): base(context, value)
+		public XmlSpaceAttribute(XmlLoader context, string value): base(context, value)
 		{
 		}
 
-		public XmlSpaceAttribute(ParseContext context, string value, string name): 
+		public XmlSpaceAttribute(XmlLoader context, string value, string name): 
 			base(context, value, name)
 		{
 		}
@@ -28,16 +28,16 @@ namespace Dalronia.SVG
 		{
 			if(value == null || value.Length == 0)
 			{
-				if(n2A75 != null)
+				if(attributeName != null)
 				{
-					StyleDeclaration res = (n274A as SvgContext).n28F4();
-					value = res.Get(n2A75);
+					StyleDeclaration res = (context as SvgElement).GetResult();
+					value = res.Get(attributeName);
 				}
 			}
 
 			if(value == null || value.Length == 0)
 			{
-				SetDefaults();
+				InitDefaults();
 				return;
 			}
 
@@ -51,10 +51,10 @@ namespace Dalronia.SVG
 					NumericValue = 1;
 					return;
 			}
-			n274A.n1C1C("Unknown xml-space value", value);
+			context.AddWarning("Unknown xml-space value", value);
 		}
 
-		protected override	void SetDefaults()
+		protected override	void InitDefaults()
 		{
 			NumericValue = 0;
 		}
