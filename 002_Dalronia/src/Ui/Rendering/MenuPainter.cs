@@ -394,7 +394,7 @@ namespace Ui.Rendering
 							// when the scheme is off; in every other case the caller's textColor
 							// is used.
 							if ((state == ButtonState.Normal) && !schemeEnabled)
-								fontColor = StyleColors.GetColor(style, ColorScheme.Light);
+								fontColor = StyleColors.GetColor(style, StyleColor.Light);
 							else
 								fontColor = textColor;
 							break;
