@@ -5,6 +5,8 @@ using System.Xml;
 
 namespace Dalronia.Xml
 {
+	using AttributeBase = Dalronia.Xml.IAttributeValue;
+	using ExpressionAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	/// <summary>
 	/// Two factories are equal when both the local name and the namespace match. The hash combines
 	/// both, so equal factories hash alike.
@@ -71,7 +73,7 @@ namespace Dalronia.Xml
 		{
 			return node.Attributes.Get(this.localName, this.namespaceTag);
 		}
-		protected void ReportUnknownValue(ParseContext text, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+		protected void ReportInvalidValue(ParseContext text, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			tree.Log.Warning(node.SourceAttribute, "Unknown attribute value", node, lineInfo, text, this);
 		}
@@ -155,7 +157,7 @@ namespace Dalronia.Xml
 			case '8':
 			case '9':
 				{
-					LengthValue number = this.ParseNumber(text, ref current);
+					Dalronia.Xml.Attributes.NumberAttribute number = this.ParseNumber(text, ref current);
 					result = number;
 					if (number == null)
 					{
@@ -262,7 +264,7 @@ namespace Dalronia.Xml
 				if (text.SkipWhitespace(ref position) && text[position] == ')')
 				{
 					position++;
-					return new Dalronia.Xml.Attributes.ColumnWidth.ColumnWidthAttribute(arguments, Dalronia.Xml.Attributes.ColumnWidth.ColumnWidthAttribute.FunctionName.FromName(text.ToString(start, nameLength)));
+					return new Dalronia.Xml.Attributes.ColumnWidth.ColumnWidthAttribute(arguments, Dalronia.Xml.Attributes.ColumnWidth.ColumnWidthAttribute.ProportionalWidthTable.Intern(text.ToString(start, nameLength)));
 				}
 			}
 			position = start;
@@ -331,12 +333,12 @@ namespace Dalronia.Xml
 		{
 			return Dalronia.Xml.Attributes.AttributeKind.None;
 		}
-		protected LengthValue ParseNumber(ParseContext text, ref int position)
+		protected Dalronia.Xml.Attributes.NumberAttribute ParseNumber(ParseContext text, ref int position)
 		{
 			double value;
 			if (text.TryParseDouble(ref position, out value))
 			{
-				return new LengthValue(value, this.ParseUnitSuffix(text, ref position));
+				return new Dalronia.Xml.Attributes.NumberAttribute(value, this.ParseUnitSuffix(text, ref position));
 			}
 			return null;
 		}

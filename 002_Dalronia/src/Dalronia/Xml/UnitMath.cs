@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes.Functions;
 
 namespace Dalronia.Xml
 {
+    using ConversionMode = Dalronia.Xml.Attributes.FillRule;
     static class UnitMath
     {
         private static readonly double[][] factors;

@@ -3,10 +3,12 @@ using System.Collections.Generic;
 
 namespace Dalronia.Xml
 {
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// Defines the interface of an XML tree node.
 	/// </summary>
-	internal interface IXmlNode
+	public interface IXmlNode
 	{
 		/// <summary>
 		/// Gets the name of the node.
@@ -21,7 +23,7 @@ namespace Dalronia.Xml
 		/// <summary>
 		/// Gets the attributes of the node.
 		/// </summary>
-		Dalronia.Xml.Collections.AttributeCollection Attributes { get; }
+		Dalronia.Xml.Collections.AttributeCollection2 Attributes { get; }
 		
 		/// <summary>
 		/// Gets the child nodes of the tag.

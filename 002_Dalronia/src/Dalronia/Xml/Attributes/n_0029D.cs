@@ -4,10 +4,11 @@ using System.Xml;
 
 namespace Dalronia.Xml.Attributes
 {
+	using ConversionMode = Dalronia.Xml.Attributes.FillRule;
 	/// <summary>
 	/// Units and reference bases that a length attribute may be expressed in.
 	/// </summary>
-	internal enum AttributeKind
+	public enum AttributeKind
 	{
 		/// <summary>
 		/// No unit given.

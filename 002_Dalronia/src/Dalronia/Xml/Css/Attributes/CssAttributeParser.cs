@@ -1,5 +1,10 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeBase = Dalronia.Xml.IAttributeValue;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
     using Dalronia.Collections;
     using Dalronia.Drawing.Colors;
     using Dalronia.Xml;
@@ -36,13 +41,13 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="node">Node of the attribute</param>
         /// <param name="map">Keywords and their values</param>
         /// <returns></returns>
-        protected static AttributeBase ReadKeyedValue(ParseInput text, ref int index, IXmlNode node, KeywordMap<AttributeBase> map)
+        protected static AttributeBase ReadKeyedValue(ParseInput text, ref int index, IXmlNode node, StringKeyDictionary<AttributeBase> map)
         {
             int length = -1;
             return ReadKeyedValue(text, ref index, ref length, node, map);
         }
 
-        protected static AttributeBase ReadKeyedValue(ParseInput text, ref int index, ref int length, IXmlNode node, KeywordMap<AttributeBase> map)
+        protected static AttributeBase ReadKeyedValue(ParseInput text, ref int index, ref int length, IXmlNode node, StringKeyDictionary<AttributeBase> map)
         {
             if (!text.SkipWhitespace(ref index))
             {
@@ -69,7 +74,7 @@ namespace Dalronia.Xml.Css.Attributes
             return null;
         }
 
-        private static ColorAttribute ReadNamedColor(ParseInput text, ref int index, ref int length, KeywordMap<Dalronia.Drawing.Colors.ColorValue> map)
+        private static ColorAttribute ReadNamedColor(ParseInput text, ref int index, ref int length, StringKeyDictionary<Dalronia.Drawing.Colors.ColorValue> map)
         {
             // A null map means no color keywords are accepted at all.
             if (map == null)
@@ -218,7 +223,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="node">Node of the attribute</param>
         /// <param name="map">Keywords and their values</param>
         /// <returns></returns>
-        protected Dalronia.Xml.Attributes.ListAttribute ReadKeyedList(ParseInput text, ref int index, IXmlNode node, KeywordMap<AttributeBase> map)
+        protected Dalronia.Xml.Attributes.ListAttribute ReadKeyedList(ParseInput text, ref int index, IXmlNode node, StringKeyDictionary<AttributeBase> map)
         {
             text.SkipWhitespace(ref index);
             int start = index;
@@ -247,7 +252,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="text">Text with the list of values</param>
         /// <param name="node">Node of the attribute</param>
         /// <param name="map">Keywords and their values</param>
-        protected bool TryReadKeyedList(ParseInput text, IXmlNode node, KeywordMap<AttributeBase> map)
+        protected bool TryReadKeyedList(ParseInput text, IXmlNode node, StringKeyDictionary<AttributeBase> map)
         {
             int startIndex = 0;
             AttributeBase attribute = this.ReadKeyedList(text, ref startIndex, node, map);
@@ -286,7 +291,7 @@ namespace Dalronia.Xml.Css.Attributes
             return this.ReadLength(text, ref index, 0, true, false, false);
         }
 
-        protected AttributeBase ReadColorValue(ParseInput txt, ref int startIndex, IXmlNode element, KeywordMap<Dalronia.Drawing.Colors.ColorValue> colorStorage)
+        protected AttributeBase ReadColorValue(ParseInput txt, ref int startIndex, IXmlNode element, StringKeyDictionary<Dalronia.Drawing.Colors.ColorValue> colorStorage)
         {
             int length = -1;
             return this.ReadColorValue(txt, ref startIndex, ref length, element, colorStorage);
@@ -459,12 +464,12 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="text">Text with the attribute value</param>
         /// <param name="index">Index where the color starts</param>
         /// <returns>New attribute with the color</returns>
-        protected virtual AttributeBase ReadColorValue(ParseInput text, ref int index, ref int length, IXmlNode node, KeywordMap<Dalronia.Drawing.Colors.ColorValue> map)
+        protected virtual AttributeBase ReadColorValue(ParseInput text, ref int index, ref int length, IXmlNode node, StringKeyDictionary<Dalronia.Drawing.Colors.ColorValue> map)
         {
             return this.ReadColorCore(text, ref index, ref length, node, map);
         }
 
-        protected AttributeBase ReadColorCore(ParseInput text, ref int index, ref int length, IXmlNode node, KeywordMap<Dalronia.Drawing.Colors.ColorValue> map)
+        protected AttributeBase ReadColorCore(ParseInput text, ref int index, ref int length, IXmlNode node, StringKeyDictionary<Dalronia.Drawing.Colors.ColorValue> map)
         {
             int digit1;
             int digit2;
@@ -789,7 +794,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="node">Node of the attribute</param>
         /// <param name="map">Keywords and their values</param>
         /// <returns></returns>
-        protected bool TryReadKeyword(ParseInput text, IXmlNode node, KeywordMap<AttributeBase> map)
+        protected bool TryReadKeyword(ParseInput text, IXmlNode node, StringKeyDictionary<AttributeBase> map)
         {
             // The whole trimmed text must equal one keyword; partial matches are not accepted.
             text = text.Trim();
@@ -828,7 +833,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="text">Text with the unit</param>
         /// <param name="index">Index where the unit starts</param>
         /// <returns>Kind of the unit</returns>
-        protected override Dalronia.Xml.Attributes.AttributeKind ReadUnit(ParseInput text, ref int index)
+        protected override Dalronia.Xml.Attributes.AttributeKind ParseUnitSuffix(ParseInput text, ref int index)
         {
             // Units are matched by hand and are case sensitive. The result is Scale for "pt" and
             // Factor for "px" as defined by AttributeKind. An unknown unit leaves index unchanged
@@ -956,7 +961,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="node">Node that gets the attribute</param>
         /// <param name="map">Color keywords and their values</param>
         /// <returns>True - if the value was read and stored on the node</returns>
-        protected bool TryReadColorComplete(ParseInput text, IXmlNode node, KeywordMap<Dalronia.Drawing.Colors.ColorValue> map)
+        protected bool TryReadColorComplete(ParseInput text, IXmlNode node, StringKeyDictionary<Dalronia.Drawing.Colors.ColorValue> map)
         {
             int index = 0;
             AttributeBase attribute = this.ReadColorValue(text, ref index, node, map);
@@ -1154,7 +1159,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         /// <param name="node">Node for which the attribute value is returned.</param>
         /// <returns>Attribute value for the node.</returns>
-        public override AttributeBase GetEffectiveValue(IXmlNode node)
+        public override AttributeBase GetAttribute(IXmlNode node)
         {
             // Walks up through node.Document while the value is missing and the attribute is
             // inherited, or while it is explicitly inherit; the default is used when the walk
@@ -1210,7 +1215,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="node">Node for which the value is returned.</param>
         /// <param name="value">Value already known for the node, or null.</param>
         /// <returns>Returns the value found or the default value.</returns>
-        public override AttributeBase GetEffectiveValue(IXmlNode node, AttributeBase value)
+        public override AttributeBase GetAttribute(IXmlNode node, AttributeBase value)
         {
             // A value given by the caller is checked first; after that each step reads the
             // attribute from the parent. An explicit inherit always moves to the parent, even when
