@@ -1220,4 +1220,70 @@ namespace Dalronia.Collections
 			#endregion
 		}
 	}
+
+	/// <summary>
+	/// A set that counts how often each item was added; Entries[i].value holds the count.
+	/// </summary>
+	public class Set<T> : ChainedDictionary<T, int>
+	{
+		public Set()
+		{
+		}
+
+		/// <summary>
+		/// Adds the item with a count of 1, or raises the count of an item already held.
+		/// </summary>
+		public void Add(T item)
+		{
+			int hash = GetHashCode(item);
+			int index = FindEntry(item, hash);
+			if (index != -1)
+			{
+				++Entries[index].value;
+			}
+			else
+			{
+				AddEntry(hash, item, 1);
+			}
+		}
+	}
+
+	/// <summary>
+	/// A string key and its value, for filling a StringKeyDictionary in one call.
+	/// </summary>
+	public struct CacheSegment<T>
+	{
+		public string Key;
+		public T value;
+
+		public CacheSegment(string key, T value)
+		{
+			this.Key = key;
+			this.value = value;
+		}
+	}
+
+	/// <summary>
+	/// What the debugger shows for a ChainedDictionary: its pairs.
+	/// </summary>
+	internal sealed class ChainedDictionaryDebugView<TKey, TValue>
+	{
+		private readonly ChainedDictionary<TKey, TValue> dictionary;
+
+		public ChainedDictionaryDebugView(ChainedDictionary<TKey, TValue> dictionary)
+		{
+			this.dictionary = dictionary;
+		}
+
+		[DebuggerBrowsable(DebuggerBrowsableState.RootHidden)]
+		public KeyValuePair<TKey, TValue>[] Items
+		{
+			get
+			{
+				KeyValuePair<TKey, TValue>[] items = new KeyValuePair<TKey, TValue>[dictionary.Count];
+				((ICollection<KeyValuePair<TKey, TValue>>)dictionary).CopyTo(items, 0);
+				return items;
+			}
+		}
+	}
 }

@@ -1,3 +1,5 @@
+using ElementSlot = Dalronia.Xml.QualifiedName;
+
 namespace Dalronia.Components2 {
   public partial class ComponentSet {
     /// <summary>

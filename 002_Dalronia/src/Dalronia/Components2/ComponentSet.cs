@@ -1,3 +1,5 @@
+using ElementSlot = Dalronia.Xml.QualifiedName;
+
 using System.Windows.Forms;
 
 namespace Dalronia.Components2 {

@@ -4,6 +4,23 @@ namespace Dalronia.Components2 {
   using System.Xml;
   using System.Xml.Schema;
   using Dalronia.Xml;
+  using Dalronia.Xml.Css.Attributes;
+  //==============================================================================
+  /// <summary>
+  /// An attribute parser that rewrites a value and hands it on to an inner parser.
+  /// </summary>
+  public abstract class Element2 : CssValueParser {
+    private readonly AttributeFactory innerParser;
+    protected Element2(Tag tag, Tag ownerTag, AttributeFactory innerParser) : base(tag, ownerTag) {
+      this.innerParser = innerParser;
+    }
+    //----------------------------------------------------------------------------
+    public AttributeFactory InnerParser {
+      get {
+        return this.innerParser;
+      }
+    }
+  }
   //==============================================================================
   public class ElementGroup : Element2 {
     public ElementGroup(Tag tagBefore, Tag tagAfter, AttributeFactory syntaxParser) : base(tagBefore, tagAfter, syntaxParser) {

@@ -1,3 +1,4 @@
+using CffOperandReader = Dalronia.Fonts.CharStringDecoder;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,3 +1,5 @@
+using FontWeightKind = Dalronia.Fonts.CharStringType;
+using IFontInfo = Dalronia.Fonts.IFontStamp;
 namespace Dalronia.Fonts {
     using System;
     using System.Collections.Generic;

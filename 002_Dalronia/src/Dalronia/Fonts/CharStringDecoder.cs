@@ -1,3 +1,4 @@
+using FontWeightKind = Dalronia.Fonts.CharStringType;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -1,3 +1,4 @@
+using CffOperandReader = Dalronia.Fonts.CharStringDecoder;
 namespace Dalronia.Fonts
 {
     using Dalronia.Drawing;
@@ -6,7 +7,7 @@ namespace Dalronia.Fonts
     using System.Drawing;
     using System.Windows.Forms;
 
-    internal class PathBuilder
+    internal class GlyphData
     {
         private CffOperandReader reader;
         private int width;
@@ -21,7 +22,7 @@ namespace Dalronia.Fonts
         private Point currentPoint = Point.Empty;
         internal List<PointShape> Segments = new List<PointShape>();
 
-        public PathBuilder(CffOperandReader reader)
+        public GlyphData(CffOperandReader reader)
         {
             this.reader = reader;
         }
@@ -29,7 +30,7 @@ namespace Dalronia.Fonts
         /// <summary>
         /// An empty rectangle leaves the bounds to be computed from the drawn points.
         /// </summary>
-        public PathBuilder(Rectangle bounds)
+        public GlyphData(Rectangle bounds)
         {
             if (!bounds.IsEmpty)
             {

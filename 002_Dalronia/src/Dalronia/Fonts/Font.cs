@@ -1,3 +1,4 @@
+using IFontInfo = Dalronia.Fonts.IFontStamp;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -587,7 +588,7 @@ namespace Dalronia.Fonts {
 		/// <returns>Font prefix</returns>
 		internal static string CreateSubsetPrefix(IFontInfo info) {
 			if (info != null) {
-				string name = info.GetName();
+				string name = info.GetLabel();
 				if (!String.IsNullOrEmpty(name)) {
 					return name;
 				}

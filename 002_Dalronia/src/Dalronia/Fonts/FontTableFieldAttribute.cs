@@ -3,15 +3,15 @@ using System;
 namespace Dalronia.Fonts
 {
    [AttributeUsage(AttributeTargets.Property, Inherited = true, AllowMultiple = true)]
-    sealed class FontTableFieldAttribute : Attribute
+    sealed class FontMetadataAttribute : Attribute
     {
         
-       public FontTableFieldAttribute(FontEncodingKind tab)
+       public FontMetadataAttribute(FontEncodingKind tab)
         {
             this.tab = tab;
         }
 
-       public FontTableFieldAttribute(FontEncodingKind tab, int index)
+       public FontMetadataAttribute(FontEncodingKind tab, int index)
             : this(tab)
         {
             this.index = index;

@@ -1,3 +1,4 @@
+using CffOperandReader = Dalronia.Fonts.CharStringDecoder;
 using System;
 
 namespace Dalronia.Fonts
@@ -216,7 +217,9 @@ namespace Dalronia.Fonts
 	internal enum CharStringType
 	{
 		Type1 = 1,
-		Type2 = 2
+		Type2 = 2,
+		Integer = Type1,
+		Fixed = Type2
 	}
 
 	/// <summary>
@@ -406,18 +409,55 @@ namespace Dalronia.Fonts
 	internal enum CffMemberKind
 	{
 		Header = 0,
-		FontNames = 1,
-		TopDicts = 2,
-		StringTable = 3,
+		Names = 1,
+		TopDict = 2,
+		Strings = 3,
 		GlobalSubrs = 4,
 		Encoding = 5,
 		Charset = 6,
 		CharStrings = 7,
 		PrivateDict = 8,
 		LocalSubrs = 9,
-		FdDicts = 10,
+		FdArray = 10,
 		FdSelect = 11,
 		None = 12
+	}
+
+	/// <summary>
+	/// Marks a member of a font table: the table version the member first stands in (1.0 when no
+	/// version is given), or the CFF part it is read from.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	internal sealed class CffMemberAttribute : Attribute
+	{
+		private readonly double version;
+		private readonly CffMemberKind kind = CffMemberKind.None;
+
+		public CffMemberAttribute()
+			: this(1.0)
+		{
+		}
+
+		public CffMemberAttribute(double version)
+		{
+			this.version = version;
+		}
+
+		public CffMemberAttribute(CffMemberKind kind)
+			: this(1.0)
+		{
+			this.kind = kind;
+		}
+
+		public double Version
+		{
+			get { return version; }
+		}
+
+		public CffMemberKind Kind
+		{
+			get { return kind; }
+		}
 	}
 
 	/// <summary>

@@ -1,3 +1,4 @@
+using IFontInfo = Dalronia.Fonts.IFontStamp;
 using System;
 
 namespace Dalronia.Fonts

@@ -1,3 +1,4 @@
+using IFontInfo = Dalronia.Fonts.IFontStamp;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,3 +1,4 @@
+using IFontInfo = Dalronia.Fonts.IFontStamp;
 namespace Dalronia.Geometry
 {
     /// <summary>

@@ -1,3 +1,4 @@
+using IFontInfo = Dalronia.Fonts.IFontStamp;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -2100,7 +2101,7 @@ namespace Dalronia.Pdf
         }
 
         #region Properties
-        string IFontInfo.GetName()
+        string IFontInfo.GetLabel()
         {
             var seed = creationDate.Ticks;
             if (currentFont != null)

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using BaseApplicationException = System.ApplicationException;
 #region Using section
 using System;
 using System.Runtime.Serialization.Formatters;

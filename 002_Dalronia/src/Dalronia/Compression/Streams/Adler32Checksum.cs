@@ -1,5 +1,7 @@
 using System;
 
+using Dalronia.Zip.Checksums;
+
 namespace Dalronia.Compression.Streams {
     /// <summary>
     /// Adler-32: a low sum of bytes and a high sum of low sums, both modulo 65521, packed as high
