@@ -47,6 +47,12 @@ namespace Dalronia
 		public int NumericId
 		{ get { return (int)this; } }
 
+		public int Id
+		{ get { return numericId; } }
+
+		public int HashValue
+		{ get { return GetHashCode(); } }
+
 		internal string name;
 		internal int numericId;
 	}

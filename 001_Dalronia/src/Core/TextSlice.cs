@@ -4,6 +4,7 @@ namespace Dalronia.Core {
 	using System.Text;
 	using System.Globalization;
 	using Dalronia.Collections;
+	using NameTable = Dalronia.Collections.NameTable;
 
 	/// <summary>
 	/// Read-only view over a string, range or StringBuilder. Indices are relative to the view and

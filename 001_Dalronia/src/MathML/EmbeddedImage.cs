@@ -5,6 +5,7 @@ using Dalronia.Core;
 
 namespace Dalronia.MathML
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Lays out a MathML formula once at construction and exposes it as a single-page image whose
     /// metrics let it sit on the line of the surrounding text.

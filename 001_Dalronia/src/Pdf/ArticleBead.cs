@@ -1,4 +1,5 @@
 namespace Dalronia.Pdf {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System;
 
 	using Dalronia.Core;

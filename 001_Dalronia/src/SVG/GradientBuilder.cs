@@ -1,5 +1,6 @@
 namespace Dalronia.SVG
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System; 
 	using System.Collections; 
 	using Dalronia.Drawing;

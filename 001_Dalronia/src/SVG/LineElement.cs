@@ -4,6 +4,7 @@ using Dalronia.Core;
 
 namespace Dalronia.SVG
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Parses an svg:line element. Each of the four end coordinates keeps its default from
     /// Initialize unless the matching attribute is present.

@@ -1,4 +1,5 @@
 namespace Dalronia.SVG {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     using Dalronia.Xml;
     using Dalronia.Core;
     /// <summary>

@@ -1,5 +1,6 @@
 namespace Dalronia.SVG
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using Dalronia.Drawing;
 	using Dalronia.Drawing.Document;
 	using Dalronia.Drawing.Document.Content;

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.IO;
 using System.Xml;
 using Dalronia.Collections;
+using NameTable = Dalronia.Collections.NameTable;
 
 namespace Dalronia.Text
 {

@@ -4,6 +4,7 @@ using System.Drawing.Drawing2D;
 using Dalronia.Core;
 
 namespace Dalronia.Drawing.Colors {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     internal class GradientFill : IColor {
         public enum GradientKind {
             Reflect = 2,

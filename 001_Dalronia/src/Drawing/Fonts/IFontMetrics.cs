@@ -1,5 +1,6 @@
 using Dalronia.Core;
 namespace Dalronia.Drawing.Fonts {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Font metrics; the vertical argument selects the values used for vertical writing.
     /// </summary>

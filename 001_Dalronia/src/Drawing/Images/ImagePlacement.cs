@@ -4,6 +4,7 @@ using Dalronia.Core;
 
 namespace Dalronia.Drawing.Images
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Records the page an image was placed on and the rectangle it covers there.
     /// </summary>

@@ -8,6 +8,7 @@ using Point = Dalronia.Core.Point;
 
 namespace Dalronia.XML.Shapes
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <summary>
 	/// ArrowShape is used to draw line and arrow shapes.
 	/// </summary>

@@ -9,6 +9,7 @@ using System.IO;
 
 namespace Dalronia.XML.Shapes
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	internal class PolylineShape : GeometryShape
 	{
         internal override void Init()

@@ -9,6 +9,7 @@ using Dalronia.Unicode;
 
 namespace Dalronia.XML.Shapes
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Draws a text box's content stream inside the shape's padded bounds, optionally turned a
     /// quarter turn for vertical layout flow.

@@ -8,6 +8,7 @@ using Dalronia.XML.Vml.Drawing;
 
 namespace Dalronia.XML.Shapes
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Draws a single or double drop shadow by drawing the shape's path again, offset and
     /// recoloured.

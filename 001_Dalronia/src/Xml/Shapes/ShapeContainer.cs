@@ -8,6 +8,7 @@ using Dalronia.XML.Vml.Drawing;
 namespace Dalronia.XML.Shapes
 
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <summary>
 	/// Group of drawing shapes with its own coordinate space (Offset, Extent) mapped onto its
 	/// Bounds, plus a table of shape templates that children look up by id.

@@ -9,6 +9,7 @@ using Dalronia.Core;
 
 namespace Dalronia.XML.Shapes
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Lays out a single text string with one font at a fixed size and maps it onto the shape's
     /// bounds or along its path.

@@ -12,6 +12,7 @@ using System.Drawing.Imaging;
 
 namespace Dalronia.Drawing.Document.AltXml
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Creates ALT XML version
     /// </summary>

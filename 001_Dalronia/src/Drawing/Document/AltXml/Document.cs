@@ -1,5 +1,6 @@
 namespace Dalronia.Drawing.Document.AltXml
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	#region Using directives
 
 	using System;

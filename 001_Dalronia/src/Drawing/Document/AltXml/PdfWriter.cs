@@ -16,6 +16,7 @@ using Dalronia.Drawing.Output.Alt;
 
 namespace Dalronia.Drawing.Document.AltXml
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <summary>
 	/// Serialises a laid-out document as PDF 1.3. Every object gets its number on first request, so
 	/// a reference can be written before its target. Each object's byte offset is recorded when it

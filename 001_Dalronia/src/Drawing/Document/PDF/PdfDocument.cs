@@ -11,6 +11,7 @@ using Dalronia.Drawing.Document.Content;
 
 namespace Dalronia.Drawing.Document.PDF
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     internal class		PdfDocument	:	IDocumentNode
     {
         private Dalronia.Pdf.Document	pdfDocument				= null;

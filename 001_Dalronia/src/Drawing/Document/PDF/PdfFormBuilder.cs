@@ -6,6 +6,7 @@ using Dalronia.Core;
 
 namespace Dalronia.Drawing.Document.PDF
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     internal class PdfFormBuilder : RenderContext
     {
         protected SortedList sortedResources = null;

@@ -1,5 +1,6 @@
 namespace Dalronia.Drawing.Document.PostScript
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System.IO;
 	using System.Collections;
 	using System.Windows.Forms;

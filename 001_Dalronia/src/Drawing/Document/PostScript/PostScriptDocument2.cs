@@ -9,6 +9,7 @@ using Dalronia.Core;
 
 namespace Dalronia.Drawing.Document.PostScript
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <summary>
 	/// One page of a PostScript document, holding one content writer per page level and writing
 	/// them out between a page setup block and a page trailer.

@@ -18,6 +18,7 @@ using Dalronia.Drawing.Document.Content;
 
 namespace Dalronia.Drawing.Document.Rendering
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <summary>
 	/// Document context that renders each laid-out page to a GDI+ bitmap and writes it as an image;
 	/// formatName picks the output format and must match one of the case labels in Save exactly.

@@ -11,6 +11,7 @@ using Color = System.Drawing.Color;
 
 namespace Dalronia.Drawing.Document.XPS
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <exclude/>
 	/// <remarks>
 	/// http://msdn2.microsoft.com/en-us/library/ms742542.aspx

@@ -7,6 +7,7 @@ using Dalronia.Core;
 
 namespace Dalronia.Drawing.Document.XPS
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	internal class NumberWriter
 	{
 		/// <summary>

@@ -13,6 +13,7 @@ using Dalronia.Drawing.Fonts2;
 
 namespace Dalronia.Drawing.Document.XPS
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	//#########################################################################
 	class XpsDocumentWriter : DocumentWriterBase
 	{

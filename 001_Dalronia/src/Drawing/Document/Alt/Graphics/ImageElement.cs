@@ -1,5 +1,6 @@
 namespace Dalronia.Drawing.Document.Alt.Graphics
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System;
 	using System.Collections;
 	using System.Drawing;

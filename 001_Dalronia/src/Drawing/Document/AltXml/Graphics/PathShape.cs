@@ -6,6 +6,7 @@ using Dalronia.Core;
 
 namespace Dalronia.Drawing.Document.AltXml.Graphics
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <summary>
 	/// Records one vector path with optional fill and stroke. Disposing it releases whichever of
 	/// the two was created.

@@ -6,6 +6,7 @@ using Dalronia.Core;
 
 namespace Dalronia.Drawing.Document.AltXml.Graphics
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <summary>
 	/// Stroke settings, taken from the pen, plus a counted reference to the paint entry in the
 	/// cache.

@@ -3,6 +3,7 @@ using Dalronia.Core;
 
 namespace Dalronia.Drawing.Document.Rendering.Images
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
         /// <summary>
         /// Placeholder drawn when a picture cannot be shown: a black frame with a thick cross
         /// inside it, always as one page.

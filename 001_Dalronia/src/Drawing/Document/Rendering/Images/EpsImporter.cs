@@ -6,6 +6,7 @@ using Dalronia.Drawing.Document.Faces;
 
 namespace Dalronia.Drawing.Document.Rendering.Images
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     internal class EpsImporter : IDocumentFormat
     {
         #region Extension info

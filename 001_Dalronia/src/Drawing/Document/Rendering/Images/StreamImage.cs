@@ -9,6 +9,7 @@ using System.Drawing;
 
 namespace Dalronia.Drawing.Document.Rendering.Images
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
         /// <summary>
         /// Single-page document built from a bitmap that GDI+ can decode from the source stream.
         /// </summary>

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.FO.Layout.Columns
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;

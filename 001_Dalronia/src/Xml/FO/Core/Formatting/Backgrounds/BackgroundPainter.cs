@@ -12,6 +12,7 @@ using Dalronia.Xml.FO.Core.PageMasters;
 
 namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <summary>
 	/// Paints an element's background color, then its image, clipped to the element's box.
 	/// </summary>

@@ -9,6 +9,7 @@ using Dalronia.Xml.FO.IndexRanges;
 
 namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	internal class BorderRenderer
 	{
 		/// <summary>
