@@ -2,7 +2,7 @@ using System;
 
 namespace Dalronia
 {
-	internal sealed class Tag
+	public sealed class Tag
 	{
 		internal Tag(int numericId, string name)
 		{
@@ -46,6 +46,12 @@ namespace Dalronia
 
 		public int NumericId
 		{ get { return (int)this; } }
+
+		public int Id
+		{ get { return numericId; } }
+
+		public int HashValue
+		{ get { return GetHashCode(); } }
 
 		internal string name;
 		internal int numericId;

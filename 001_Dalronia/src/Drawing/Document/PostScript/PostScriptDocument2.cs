@@ -9,6 +9,7 @@ using Dalronia.Core;
 
 namespace Dalronia.Drawing.Document.PostScript
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <summary>
 	/// One page of a PostScript document, holding one content writer per page level and writing
 	/// them out between a page setup block and a page trailer.
@@ -51,7 +52,7 @@ namespace Dalronia.Drawing.Document.PostScript
             // The scaling matrix and logo colours must not leak into content drawn later on this
             // level, so they are bracketed by SaveState and RestoreState.
             printableLevel.SaveState();
-            printableLevel.ApplyMatrix(new AffineMatrix(kx, 0, 0, ky, offsetX, offsetY));
+            printableLevel.ConcatMatrix(new AffineMatrix(kx, 0, 0, ky, offsetX, offsetY));
             printableLevel.SetFillColor(new RgbColor(0.39999, 0, 0));
             printableLevel.SetStrokeColor(new RgbColor(0.39999, 0, 0));
             printableLevel.MoveTo(268.91992, 417.52783);
