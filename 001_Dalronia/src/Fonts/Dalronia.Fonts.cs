@@ -5,6 +5,7 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using FontErrorHandler = Dalronia.Fonts.ErrorFilter;
 namespace Dalronia.Fonts {
 	/// <remarks>
 	/// Constructor used when font is read from PDF document.

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using GlyphReference = Dalronia.Fonts.CffGlyphRef;
 
 namespace Dalronia.Fonts {
 	/// <summary>

@@ -1,5 +1,4 @@
 using System; using System.Reflection;
-[assembly: AssemblyVersion("1.2.34.0")]
 namespace Dalronia.Fonts
 {
     /// <summary>

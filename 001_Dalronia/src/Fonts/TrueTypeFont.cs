@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Text;
 
 using Dalronia.Core;
+using GlyphReference = Dalronia.Fonts.CffGlyphRef;
 namespace Dalronia.Fonts
 {
     /// <summary>

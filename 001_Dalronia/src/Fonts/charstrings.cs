@@ -4,6 +4,8 @@ namespace Dalronia.Fonts
 	using System.Collections;
 	using System.IO;
     using Dalronia.Core;
+    using PsObject = Dalronia.Fonts.CffValue;
+    using PsObjectType = Dalronia.Fonts.CffValueType;
 
 	#region CharString writer class
 
@@ -751,6 +753,11 @@ namespace Dalronia.Fonts
 			return new Type1CharString(data, true);
 		}
 
+		public bool IsTrue
+		{
+			get { throw new FontErrorException("CharString has no boolean value!"); }
+		}
+
 		public Type1CharString(Stream stream) : base(stream)
 		{
 			return;
@@ -999,6 +1006,11 @@ namespace Dalronia.Fonts
 		public PsObject Clone()
 		{
 			return new Type2CharString(data, true);
+		}
+
+		public bool IsTrue
+		{
+			get { throw new FontErrorException("CharString has no boolean value!"); }
 		}
 
 		public Type2CharString(Stream stream) : base(stream)
