@@ -90,9 +90,9 @@ namespace Dalronia.WordML
                 contentType = _Xml;
 		
 		
-            n34E0.n34E1.n00F9.ZipEntry entry = part.Package.n34F7.n34F8(target);
+            Zip.Archive.ZipEntry entry = part.Package.Archive.n4D2B(target);
 			
-			Stream entryStream = part.Package.n34F7.n34F9(entry);
+			Stream entryStream = part.Package.Archive.n4D2C(entry);
 			MemoryStream buffer = new MemoryStream();
 			CopyStream(entryStream,buffer);
 			// Rewound so callers read from the start of the copied data.

@@ -31,7 +31,7 @@ namespace Dalronia.WordML
 		/// <summary>
 		/// Each entry point opens the package and runs the whole conversion inside the constructor.
 		/// The string and stream overloads differ only in how the package is opened: Create here,
-		/// Load in the alternate pair.
+		/// Open in the alternate pair.
 		/// </summary>
 		public static void Convert( string source, ref Stream output )
 		{
@@ -47,13 +47,13 @@ namespace Dalronia.WordML
 
 		public static void ConvertAlternate( string source, ref Stream output )
 		{
-			Package doc = Package.Load( source );
+			Package doc = Package.Open( source );
 			new WordMlConverter2( doc, ref output );
 		}
 		
 		public static void ConvertAlternate( Stream source, ref Stream output )
 		{
-			Package doc = Package.Load( source );
+			Package doc = Package.Open( source );
 			new WordMlConverter2( doc, ref output );
 		}
 
