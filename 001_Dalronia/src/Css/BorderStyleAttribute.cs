@@ -1,6 +1,7 @@
 namespace Dalronia.Css {
 	using System;
 	using Dalronia.Xml;
+	using ParseContext = Dalronia.Xml.XmlLoader;
 
 	/// <summary>
 	/// Value codes for styles are not in declaration order; the Effect constants reuse codes 0 to 4
@@ -49,49 +50,49 @@ namespace Dalronia.Css {
 		protected override void Parse(string value) {
 			// Null or empty resets to none, width 0 and IsDefault true.
 			if ((value == null) || (value.Length == 0)) {
-				n28BA();
+				InitDefaults();
 				return;
 			}
 			switch (value) {
 				case "none":
-					n28BF = None;
+					enumValue = None;
 					break;
 				case "hidden":
-					n28BF = Hidden;
+					enumValue = Hidden;
 					break;
 				case "dotted":
-					n28BF = Dotted;
+					enumValue = Dotted;
 					break;
 				case "dashed":
-					n28BF = Dashed;
+					enumValue = Dashed;
 					break;
 				case "solid":
-					n28BF = Solid;
+					enumValue = Solid;
 					break;
 				case "double":
-					n28BF = Double;
+					enumValue = Double;
 					break;
 				case "groove":
-					n28BF = Groove;
+					enumValue = Groove;
 					break;
 				case "ridge":
-					n28BF = Ridge;
+					enumValue = Ridge;
 					break;
 				case "inset":
-					n28BF = Inset;
+					enumValue = Inset;
 					break;
 				case "outset":
-					n28BF = Outset;
+					enumValue = Outset;
 					break;
 				// An unknown keyword is reported and the previous value stays unchanged.
 				default:
-					n274A.n1C1C("Unknown border-style value.", value);
+					context.AddWarning("Unknown border-style value.", value);
 					break;
 			}
 		}
 
-		protected override void n28BA() {
-			n28BF = None;
+		protected override void InitDefaults() {
+			enumValue = None;
 			width = 0;
 			isDefault = true;
 			isFlagged = false;

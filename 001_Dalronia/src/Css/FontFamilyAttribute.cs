@@ -3,12 +3,13 @@ namespace Dalronia.Css {
 	using System.Collections;
 	using System.Drawing.Text;
 	using Dalronia.Xml;
+	using ParseContext = Dalronia.Xml.XmlLoader;
 	using FontFamily = Dalronia.Drawing.FontDefaults.FontFamily;
 
 	/// <summary>
 	/// Holds the ordered family list parsed from a comma-separated font-family value.
 	/// </summary>
-	internal class FontFamilyAttribute : n1B7AAttribute {
+	internal class FontFamilyAttribute : StringAttribute {
 		private ArrayList families;
 		public bool isDefault;
 
@@ -26,11 +27,11 @@ namespace Dalronia.Css {
 
 		protected override void Parse(string value) {
 			if ((value == null) || (value.Length == 0)) {
-				n28BA();
+				InitDefaults();
 				return;
 			}
 			// Reset first so families is a fresh list before adding.
-			n28BA();
+			InitDefaults();
 			InstalledFontCollection ifc = new InstalledFontCollection();
 			ArrayList arList = new ArrayList();
 			foreach (System.Drawing.FontFamily ff in ifc.Families) {
@@ -128,7 +129,7 @@ namespace Dalronia.Css {
 			return (FontFamily)families[position];
 		}
 
-		protected override void n28BA() {
+		protected override void InitDefaults() {
 			isDefault = true;
 			families = new ArrayList();
 		}

@@ -1,5 +1,7 @@
 namespace Dalronia.Css {
 	using Dalronia.Xml;
+	using ParseContext = Dalronia.Xml.XmlLoader;
+	using ResourceMap = Dalronia.Xml.ScopedAttributeStack;
 
 	/// <summary>
 	/// Stretch codes run 1 (ultra-condensed) to 9 (ultra-expanded) with 5 as normal.
@@ -25,43 +27,43 @@ namespace Dalronia.Css {
 
 		protected override void Parse(string value) {
 			if ((value == null) || (value.Length == 0)) {
-				n28BA();
+				InitDefaults();
 				return;
 			}
 			switch (value) {
 				case "wider":
 					// Relative values step one code from the font-stretch in the style map
-					// returned by n28F4, clamped to 1..9; e.g. condensed 3 with "wider" gives 4.
-					ResourceMap styles = n274A.n28F4();
+					// returned by GetResult, clamped to 1..9; e.g. condensed 3 with "wider" gives 4.
+					ResourceMap styles = context.GetResult();
 					string stretch = styles.Get("font-stretch");
 					if (stretch != null) {
 						int current = ParseStretch(stretch);
 						if (current >= UltraExpanded) {
-							n28BF = current;
+							enumValue = current;
 						} else {
-							n28BF = current + 1;
+							enumValue = current + 1;
 						}
 						break;
 					}
 					// With no font-stretch in that map, a relative value falls back to normal.
-					n28BF = NormalStretch;
+					enumValue = NormalStretch;
 					break;
 				case "narrower":
-					ResourceMap parentStyles = n274A.n28F4();
+					ResourceMap parentStyles = context.GetResult();
 					string parentStretch = parentStyles.Get("font-stretch");
 					if (parentStretch != null) {
 						int parentValue = ParseStretch(parentStretch);
 						if (parentValue <= UltraCondensed) {
-							n28BF = parentValue;
+							enumValue = parentValue;
 						} else {
-							n28BF = parentValue - 1;
+							enumValue = parentValue - 1;
 						}
 						break;
 					}
-					n28BF = NormalStretch;
+					enumValue = NormalStretch;
 					break;
 				default:
-					n28BF = ParseStretch(value);
+					enumValue = ParseStretch(value);
 					break;
 			}
 			// Set even after an unknown keyword, which parses as normal.
@@ -74,9 +76,9 @@ namespace Dalronia.Css {
 			}
 		}
 
-		protected override void n28BA() {
+		protected override void InitDefaults() {
 			isDefault = true;
-			n28BF = NormalStretch;
+			enumValue = NormalStretch;
 		}
 		
 		protected int ParseStretch(string value) {
@@ -100,7 +102,7 @@ namespace Dalronia.Css {
 				case "ultra-expanded":
 					return 9;
 				default:
-					n274A.n1C1C("Unknown font-stretch value.", value);
+					context.AddWarning("Unknown font-stretch value.", value);
 					return NormalStretch;
 			}
 		}

@@ -1,6 +1,7 @@
 namespace Dalronia.Css {
 	using System;
 	using Dalronia.Xml;
+	using ParseContext = Dalronia.Xml.XmlLoader;
 	using FontStyle = Dalronia.Drawing.FontDefaults.FontStyle;
 
 	internal class FontStyleAttribute : XmlEnumAttribute {
@@ -28,29 +29,29 @@ namespace Dalronia.Css {
 		/// </summary>
 		protected override void Parse(string value) {
 			if ((value == null) || (value.Length == 0)) {
-				n28BA();
+				InitDefaults();
 				return;
 			}
 			switch (value) {
 				case "normal":
-					n28BF = (int)FontStyle.Normal;
+					enumValue = (int)FontStyle.Normal;
 					isDefault = false;
 					break;
 				case "italic":
-					n28BF = (int)FontStyle.Italic;
+					enumValue = (int)FontStyle.Italic;
 					isDefault = false;
 					break;
 				case "oblique":
-					n28BF = (int)FontStyle.Oblique;
+					enumValue = (int)FontStyle.Oblique;
 					isDefault = false;
 					break;
 				case "backslant":
-					n28BF = (int)FontStyle.Backslant;
+					enumValue = (int)FontStyle.Backslant;
 					isDefault = false;
 					break;
 				default:
-					n28BF = (int)FontStyle.Normal;
-					n274A.n1C1C("Unknown font style value", value);
+					enumValue = (int)FontStyle.Normal;
+					context.AddWarning("Unknown font style value", value);
 					break;
 			}
 		}
@@ -61,8 +62,8 @@ namespace Dalronia.Css {
 			}
 		}
 
-		protected override void n28BA() {
-			n28BF = (int)FontStyle.Normal;
+		protected override void InitDefaults() {
+			enumValue = (int)FontStyle.Normal;
 			isDefault = true;
 		}
 
@@ -71,7 +72,7 @@ namespace Dalronia.Css {
 		/// </summary>
 		public override string ToString() {
 			string str = "\n    fontStyle : ";
-			return str + ((FontStyle)n28BF).ToString().ToLower();
+			return str + ((FontStyle)enumValue).ToString().ToLower();
 		}
 	}
 }

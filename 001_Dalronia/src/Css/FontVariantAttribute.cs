@@ -1,4 +1,5 @@
 using Dalronia.Xml;
+using ParseContext = Dalronia.Xml.XmlLoader;
 
 namespace Dalronia.Css {
 	internal class FontVariantAttribute : XmlEnumAttribute {
@@ -23,22 +24,22 @@ namespace Dalronia.Css {
 		/// </summary>
 		protected override void Parse( string value ) {
 			if ((value == null) || (value.Length == 0)) {
-				n28BA();
+				InitDefaults();
 				return;
 			}
 			switch (value) {
 				case "normal":
 					isDefault = false;
-					n28BF = Normal;
+					enumValue = Normal;
 					break;
 				case "small-caps":
 					isDefault = false;
-					n28BF = SmallCaps;
+					enumValue = SmallCaps;
 					break;
 				default:
 					//take normal, we don't support other values yet.
-					n28BF = Normal;
-					n274A.n1C1C("Unknown font-variant value", value);
+					enumValue = Normal;
+					context.AddWarning("Unknown font-variant value", value);
 					break;
 			}
 		}
@@ -49,9 +50,9 @@ namespace Dalronia.Css {
 			}
 		}
 
-		protected override void n28BA() {
+		protected override void InitDefaults() {
 			isDefault = true;
-			n28BF = Normal;
+			enumValue = Normal;
 		}
 
 		/// <summary>

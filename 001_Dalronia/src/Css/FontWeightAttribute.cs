@@ -1,7 +1,8 @@
 using Dalronia.Xml;
+using ParseContext = Dalronia.Xml.XmlLoader;
 
 namespace Dalronia.Css {
-	internal class FontWeightAttribute : n2A8AAttribute {
+	internal class FontWeightAttribute : IntegerAttribute {
 		internal bool isDefault;
 
 		public FontWeightAttribute(ParseContext context)
@@ -26,66 +27,66 @@ namespace Dalronia.Css {
 		/// </summary>
 		protected override void Parse(string value) {
 			if ((value == null) || (value.Length == 0)) {
-				ResetToDefault();
+				InitDefaults();
 				return;
 			}
 			switch (value) {
 				case "normal":
 					isDefault = false;
-					intValue = 400;
+					IntValue = 400;
 					break;
 				case "bold":
 					isDefault = false;
-					intValue = 700;
+					IntValue = 700;
 					break;
 				case "bolder":
 					isDefault = false;
-					intValue = 900;
+					IntValue = 900;
 					break;
 				case "lighter":
 					isDefault = false;
-					intValue = 100;
+					IntValue = 100;
 					break;
 				case "100":
 					isDefault = false;
-					intValue = 100;
+					IntValue = 100;
 					break;
 				case "200":
 					isDefault = false;
-					intValue = 200;
+					IntValue = 200;
 					break;
 				case "300":
 					isDefault = false;
-					intValue = 300;
+					IntValue = 300;
 					break;
 				case "400":
 					isDefault = false;
-					intValue = 400;
+					IntValue = 400;
 					break;
 				case "500":
 					isDefault = false;
-					intValue = 500;
+					IntValue = 500;
 					break;
 				case "600":
 					isDefault = false;
-					intValue = 600;
+					IntValue = 600;
 					break;
 				case "700":
 					isDefault = false;
-					intValue = 700;
+					IntValue = 700;
 					break;
 				case "800":
 					isDefault = false;
-					intValue = 800;
+					IntValue = 800;
 					break;
 				case "900":
 					isDefault = false;
-					intValue = 900;
+					IntValue = 900;
 					break;
 				// An unknown value is reported, becomes 400, and leaves IsDefault as it was.
 				default:
-					intValue = 400;
-					n274A.n1C1C("Unknown font-weight value", value);
+					IntValue = 400;
+					context.AddWarning("Unknown font-weight value", value);
 					break;
 			}
 		}
@@ -96,9 +97,9 @@ namespace Dalronia.Css {
 			}
 		}
 
-		protected override void ResetToDefault() {
+		protected override void InitDefaults() {
 			isDefault = true;
-			intValue = 400;
+			IntValue = 400;
 		}
 
 		/// <summary>

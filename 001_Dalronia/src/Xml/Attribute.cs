@@ -195,7 +195,7 @@ namespace Dalronia.Xml {
       return (IAttributeValue)(context != null ? context.Resolve(ref this) : this);
     }
 
-    public LengthValue ResolveLength(IContext context, double reference)
+    public LengthValue ToLength(IContext context, double reference)
     {
       // Points and percentages are resolved here. Other units go to the context, and with no
       // context they return unconverted, so the result may not be in points.
@@ -211,7 +211,7 @@ namespace Dalronia.Xml {
       return context != null ? context.Resolve(ref this) : this;
     }
 
-    public LengthValue ResolveLength(IContext context, PropertyName reference)
+    public LengthValue ToLength(IContext context, PropertyName reference)
     {
       switch (Unit)
       {
@@ -228,7 +228,7 @@ namespace Dalronia.Xml {
       return context != null ? context.Resolve(ref this) : this;
     }
 
-    LengthValue IAttributeValue.ResolveLength(IContext context, PropertyName reference, PropertyName name)
+    LengthValue IAttributeValue.ToLength(IContext context, PropertyName reference, PropertyName name)
     {
       switch (Unit)
       {

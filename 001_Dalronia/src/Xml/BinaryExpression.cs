@@ -327,13 +327,13 @@ namespace Dalronia.Xml
 			return this;
 		}
 
-		LengthValue IAttributeValue.Evaluate(IContext context, Double parentValue)
+		LengthValue IAttributeValue.ToLength(IContext context, Double parentValue)
 		{
 			LengthValue left = null;
 			
 			if (this.left != null)
 			{
-				left = this.left.Evaluate(context, parentValue);
+				left = this.left.ToLength(context, parentValue);
 			}
 			else
 			{
@@ -350,7 +350,7 @@ namespace Dalronia.Xml
 				return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 			}
 			
-			LengthValue right = this.right.Evaluate(context, parentValue);
+			LengthValue right = this.right.ToLength(context, parentValue);
 
 			// This reads as (left present and NaN) or (right present and NaN), because && binds
 			// tighter than ||.
@@ -448,12 +448,12 @@ namespace Dalronia.Xml
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 		
-		LengthValue IAttributeValue.Evaluate(IContext context, PropertyName baseName)
+		LengthValue IAttributeValue.ToLength(IContext context, PropertyName baseName)
 		{
 			// Unlike the parentValue overload, this one calls both operands directly, so it needs
 			// both left and right to be non-null.
-			LengthValue left = this.left.Evaluate(context, baseName);
-			LengthValue right = this.right.Evaluate(context, baseName);
+			LengthValue left = this.left.ToLength(context, baseName);
+			LengthValue right = this.right.ToLength(context, baseName);
 
 			if (this.left != null && Double.IsNaN(left.Value) || 
 				this.right != null && Double.IsNaN(right.Value))
@@ -544,15 +544,15 @@ namespace Dalronia.Xml
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue IAttributeValue.Evaluate(
+		LengthValue IAttributeValue.ToLength(
 			IContext context, 
 			PropertyName baseName, 
 			PropertyName name)
 		{
 			// Same rules as the two-argument overload, with the property name passed down to each
 			// operand.
-			LengthValue left = this.left.Evaluate(context, baseName, name);
-			LengthValue right = this.right.Evaluate(context, baseName, name);
+			LengthValue left = this.left.ToLength(context, baseName, name);
+			LengthValue right = this.right.ToLength(context, baseName, name);
 
 			if (this.left != null && Double.IsNaN(left.Value) || 
 				this.right != null && Double.IsNaN(right.Value))
@@ -648,7 +648,7 @@ namespace Dalronia.Xml
 		{
 			// The result is an absolute number only when the expression evaluates to points; any
 			// other unit, or no unit, gives NaN.
-			LengthValue left = ((IAttributeValue)this).Evaluate(context, baseName);
+			LengthValue left = ((IAttributeValue)this).ToLength(context, baseName);
 				
 			if (left.Unit == LengthValue.LengthUnit.Point)
 			{

@@ -7,7 +7,7 @@ namespace Dalronia.Xml {
 #region RGB
 
 	// An RGB color attribute with an alpha component
-	internal class ColorAttribute : n1B74Attribute {
+	internal class ColorAttribute : IAttributeValue {
 		protected double alpha, red, green, blue;
 
 		/// <summary>
@@ -62,31 +62,31 @@ namespace Dalronia.Xml {
 		/// </summary>
 		public static readonly ColorAttribute Transparent = new ColorAttribute(0, 0, 0, 0);
 
-		int n1B74Attribute.Type {
+		int IAttributeValue.Type {
 			get {return ObjectKind.Color;}
 		}
-		n1B74Attribute n1B74Attribute.n1CCA(IContext context) {
+		IAttributeValue IAttributeValue.Resolve(IContext context) {
 			return this;
 		}
 		/// <summary>
 		/// A colour has no length, so every length query gives NaN with no unit.
 		/// </summary>
-		LengthValue n1B74Attribute.n1B9A(IContext context, double reference) {
+		LengthValue IAttributeValue.ToLength(IContext context, double reference) {
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
-		LengthValue n1B74Attribute.n1B9A(IContext context, PropertyName property) {
+		LengthValue IAttributeValue.ToLength(IContext context, PropertyName property) {
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
-		LengthValue n1B74Attribute.n1B9A(IContext context, PropertyName property, PropertyName name) {
+		LengthValue IAttributeValue.ToLength(IContext context, PropertyName property, PropertyName name) {
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
-		double n1B74Attribute.n1B9B(IContext context, PropertyName property) {
+		double IAttributeValue.GetAbsolute(IContext context, PropertyName property) {
 			return double.NaN;
 		}
 		/// <summary>
 		/// Always false, even when other is this same instance.
 		/// </summary>
-		bool n1B74Attribute.n2334(n1B74Attribute other) {
+		bool IAttributeValue.HasSameUnit(IAttributeValue other) {
 			return false;
 		}
 		/// <summary>
@@ -175,35 +175,35 @@ namespace Dalronia.Xml {
 	}
 
 	// An attribute that has a fixed set of possible values.
-	internal class XmlEnum : n1B74Attribute {
+	internal class XmlEnum : IAttributeValue {
 		private byte kind;
 		public XmlEnum(byte value) { kind = value; }
 
 		/// <summary>
 		/// The stored byte is reported as the type, so it is always from 0 to 255.
 		/// </summary>
-		int n1B74Attribute.Type {
+		int IAttributeValue.Type {
 			get {return kind;}
 		}
 		/// <summary>
 		/// Returns itself without using the context.
 		/// </summary>
-		n1B74Attribute n1B74Attribute.n1CCA(IContext context) {
+		IAttributeValue IAttributeValue.Resolve(IContext context) {
 			return this;
 		}
-		LengthValue n1B74Attribute.n1B9A(IContext context, double reference) {
+		LengthValue IAttributeValue.ToLength(IContext context, double reference) {
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
-		LengthValue n1B74Attribute.n1B9A(IContext context, PropertyName property) {
+		LengthValue IAttributeValue.ToLength(IContext context, PropertyName property) {
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
-		LengthValue n1B74Attribute.n1B9A(IContext context, PropertyName property, PropertyName name) {
+		LengthValue IAttributeValue.ToLength(IContext context, PropertyName property, PropertyName name) {
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
-		double n1B74Attribute.n1B9B(IContext context, PropertyName property) {
+		double IAttributeValue.GetAbsolute(IContext context, PropertyName property) {
 			return double.NaN;
 		}
-		bool n1B74Attribute.n2334(n1B74Attribute other) {
+		bool IAttributeValue.HasSameUnit(IAttributeValue other) {
 			return false;
 		}
 	}

@@ -9,7 +9,7 @@ using SystemColors = System.Drawing.SystemColors;
 namespace Dalronia.Xml
 {
 	/// <exclude/>
-	internal class ColorAttribute : XmlAttribute
+	internal class XmlColorAttribute : XmlAttribute
 	{
 		#region Public Fields
 
@@ -46,22 +46,22 @@ namespace Dalronia.Xml
 
 		#region Constructors
 
-		public ColorAttribute(XmlLoader context)
+		public XmlColorAttribute(XmlLoader context)
 			: base(context)
 		{
 		}
 
-		public ColorAttribute(XmlLoader context, string value)
+		public XmlColorAttribute(XmlLoader context, string value)
 			: base(context, value)
 		{
 		}
 
-		public ColorAttribute(XmlLoader context, string value, string name)
+		public XmlColorAttribute(XmlLoader context, string value, string name)
 			: base(context, value, name)
 		{
 		}
 
-		public ColorAttribute(XmlLoader context, string value, bool flag)
+		public XmlColorAttribute(XmlLoader context, string value, bool flag)
 			: base(context, value, flag)
 		{
 		}
@@ -71,7 +71,7 @@ namespace Dalronia.Xml
 		/// Alpha itself is not kept: only exactly 0 marks the colour transparent, so 0.5 yields an
 		/// opaque colour.
 		/// </summary>
-		public ColorAttribute(double red, double green, double blue, double alpha)
+		public XmlColorAttribute(double red, double green, double blue, double alpha)
 			: base((XmlLoader)null)
 		{
 			RedValue = red;

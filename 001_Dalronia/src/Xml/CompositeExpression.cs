@@ -24,19 +24,19 @@ namespace Dalronia.Xml {
     /// Groups several attribute values into one; resolving it resolves each part in place and
     /// yields the same instance.
     /// </summary>
-    internal class CompositeExpression : n1B74Attribute
+    internal class CompositeExpression : IAttributeValue
     {
         
-        public n1B74Attribute[] Items;
+        public IAttributeValue[] Items;
 
         
-        public CompositeExpression (n1B74Attribute[] items)
+        public CompositeExpression (IAttributeValue[] items)
         {
             this.Items = items;
         }
 
         
-        int n1B74Attribute.Type
+        int IAttributeValue.Type
         {
         
         	// Fixed type code -9 marks a compound value.
@@ -49,7 +49,7 @@ namespace Dalronia.Xml {
         /// result, so the array is changed in place and a second call resolves the already resolved
         /// parts.
         /// </summary>
-        n1B74Attribute n1B74Attribute.n1CCA (IContext context)
+        IAttributeValue IAttributeValue.Resolve (IContext context)
         {
             if (Items != null)
             {
@@ -57,37 +57,37 @@ namespace Dalronia.Xml {
                 {
                     if (Items[index] != null)
                     {
-                        Items[index] = Items[index].n1CCA(context);
+                        Items[index] = Items[index].Resolve(context);
                     }
                 }
             }
             return this;
         }
         
-        LengthValue n1B74Attribute.n1B9A (IContext context, double basis)
+        LengthValue IAttributeValue.ToLength (IContext context, double basis)
         {
             // A compound value has no single length, so every length request yields NaN with no
             // unit.
             return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
         }
 
-        LengthValue n1B74Attribute.n1B9A (IContext context, PropertyName property)
+        LengthValue IAttributeValue.ToLength (IContext context, PropertyName property)
         {
             return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
         }
 
-        LengthValue n1B74Attribute.n1B9A (IContext context, PropertyName property, PropertyName name)
+        LengthValue IAttributeValue.ToLength (IContext context, PropertyName property, PropertyName name)
         {
             return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
         }
         
-        double n1B74Attribute.n1B9B (IContext context, PropertyName property)
+        double IAttributeValue.GetAbsolute (IContext context, PropertyName property)
         {
             // NaN for the same reason: no single number stands for the whole group.
             return double.NaN;
         }
 
-        bool n1B74Attribute.n2334 (n1B74Attribute other)
+        bool IAttributeValue.HasSameUnit (IAttributeValue other)
         {
             // Never equal to anything, not even itself.
             return false;

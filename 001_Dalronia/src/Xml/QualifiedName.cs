@@ -36,6 +36,18 @@ namespace Dalronia.XML {
             }
         }
 
+        /// <summary>
+        /// The local name id plus the namespace id, the key the tree parsers register handlers under.
+        /// </summary>
+        public int Id {
+            get {
+                if (!Object.ReferenceEquals(m_Namespace, null)) {
+                    return m_Name.Id + m_Namespace.Id;
+                }
+                return m_Name.Id;
+            }
+        }
+
         public Tag NamespaceURI {
             get {
                 return m_Namespace;

@@ -6,6 +6,7 @@ namespace Dalronia.XML
   using System.Xml;
   using System.Xml.Xsl;
   using Dalronia.Collections;
+  using NameTable = Dalronia.Collections.NameTable;
   using Dalronia.XML;
   using Dalronia.XML.Css;
 

@@ -4,6 +4,7 @@ namespace Dalronia.Xml
 
 	using System;
 	using System.Text;
+	using ExpressionFunction = Dalronia.Xml.AttributeFunction;
 
 	#endregion
 	
@@ -125,7 +126,7 @@ namespace Dalronia.Xml
 			return this;
 		}
 
-		LengthValue IAttributeValue.Evaluate(
+		LengthValue IAttributeValue.ToLength(
 			IContext context, 
 			double parentValue)
 		{
@@ -173,7 +174,7 @@ namespace Dalronia.Xml
 				LengthValue.LengthUnit.None);
 		}
 
-		LengthValue IAttributeValue.Evaluate(
+		LengthValue IAttributeValue.ToLength(
 			IContext context, 
 			PropertyName baseName)
 		{
@@ -213,7 +214,7 @@ namespace Dalronia.Xml
 				LengthValue.LengthUnit.None);
 		}
 
-		LengthValue IAttributeValue.Evaluate(
+		LengthValue IAttributeValue.ToLength(
 			IContext context, 
 			PropertyName baseName,
 			PropertyName name)
@@ -271,7 +272,7 @@ namespace Dalronia.Xml
 			PropertyName baseName)
 		{
 			LengthValue result = 
-				((IAttributeValue)this).Evaluate(context, baseName);
+				((IAttributeValue)this).ToLength(context, baseName);
 			
 			if (result.Unit == LengthValue.LengthUnit.Point)
 			{

@@ -4,9 +4,9 @@ using Dalronia.SVG;
 namespace Dalronia.Xml
 {
 	/// <summary>
-	/// Summary description for n2A4CAttribute.
+	/// Summary description for UrlAttribute.
 	/// </summary>
-	internal class n2A4CAttribute : XmlAttribute
+	internal class UrlAttribute : XmlAttribute
 	{
 		/// <summary>
 		/// Holds the value.
@@ -39,19 +39,19 @@ namespace Dalronia.Xml
 		/// <summary>
 		/// Constructs the object.
 		/// </summary>
-		public n2A4CAttribute(XmlLoader context) : base(context){}
+		public UrlAttribute(XmlLoader context) : base(context){}
 		/// <summary>
 		/// Constructs the object.
 		/// </summary>
 		/// <param name="value">The name of the attribute to be created.</param>
-		public n2A4CAttribute(XmlLoader context, string value) : base(context, value){}
+		public UrlAttribute(XmlLoader context, string value) : base(context, value){}
         
 		/// <summary>
 		/// Constructs the object.
 		/// </summary>
 		/// <param name="value">The value of the attribute.</param>
 		/// <param name="uri">URI where the attribute is defined.</param>
-		public n2A4CAttribute(XmlLoader context, string value, System.Uri uri) : base(context)
+		public UrlAttribute(XmlLoader context, string value, System.Uri uri) : base(context)
 		{
 			this.hrefUri = uri;
 			Parse(value);
@@ -61,7 +61,7 @@ namespace Dalronia.Xml
 		/// </summary>
 		/// <param name="value">The value of the attribute.</param>
 		/// <param name="name">The name of the attribute.</param>
-		public n2A4CAttribute(XmlLoader context, string value, string name) : base(context, value, name){}
+		public UrlAttribute(XmlLoader context, string value, string name) : base(context, value, name){}
 
 		/// <summary>
 		/// Parses the href value, turns it to a relative path, and extracts the external part of it, if there is one.

@@ -563,6 +563,8 @@ namespace Dalronia.Xml.FO.Debug.Painting
 }
 namespace Dalronia.Xml.FO.Core.PageMasters
 {
+    using LayoutConfig = Dalronia.Xml.FO.Formatting.FoOptions;
+
     internal interface IStepSource
     {
     IPageMasterCursor CreateCursor();

@@ -167,33 +167,33 @@ namespace Dalronia.XML.Shapes
         {
             // This table maps the property names that a guide value may use. Both "hasstroke" and
             // "linedrawn" map to the same kind.
-            hash = new NameTable(Center, NameTable.n090A);
-            hash.n0915("width", Width);
-            hash.n0915("height", Height);
-            hash.n0915("xcenter", 14);
-            hash.n0915("ycenter", 0x10);
-            hash.n0915("xlimo", 15);
-            hash.n0915("ylimo", 0x11);
-            hash.n0915("hasstroke", 8);
-            hash.n0915("linedrawn", 8);
-            hash.n0915("hasfill", 7);
-            hash.n0915("pixellinewidth", 11);
-            hash.n0915("pixelwidth", 12);
-            hash.n0915("pixelheight", 10);
-            hash.n0915("emuwidth", 4);
-            hash.n0915("emuheight", 2);
-            hash.n0915("emuwidth2", 5);
-            hash.n0915("emuheight2", 3);
+            hash = new NameTable(Center, NameTable.IgnoreCaseComparer);
+            hash.Add("width", Width);
+            hash.Add("height", Height);
+            hash.Add("xcenter", 14);
+            hash.Add("ycenter", 0x10);
+            hash.Add("xlimo", 15);
+            hash.Add("ylimo", 0x11);
+            hash.Add("hasstroke", 8);
+            hash.Add("linedrawn", 8);
+            hash.Add("hasfill", 7);
+            hash.Add("pixellinewidth", 11);
+            hash.Add("pixelwidth", 12);
+            hash.Add("pixelheight", 10);
+            hash.Add("emuwidth", 4);
+            hash.Add("emuheight", 2);
+            hash.Add("emuwidth2", 5);
+            hash.Add("emuheight2", 3);
             // The tables are frozen after filling, so later lookups cannot add names.
-            hash.n0914 = false;
+            hash.AddOnLookup = false;
 
             // This table maps the point names that a coordinate component may use. Point kinds
             // need the index to choose x or y.
-            hash1 = new NameTable(3, NameTable.n090A);
-            hash1.n0915("topleft", TopCenter);
-            hash1.n0915("center", Center);
-            hash1.n0915("bottomright", BottomRight);
-            hash1.n0914 = false;
+            hash1 = new NameTable(3, NameTable.IgnoreCaseComparer);
+            hash1.Add("topleft", TopCenter);
+            hash1.Add("center", Center);
+            hash1.Add("bottomright", BottomRight);
+            hash1.AddOnLookup = false;
         }
 
         private GuideReference(int kind, int index)
@@ -389,10 +389,10 @@ namespace Dalronia.XML.Shapes
             System.Text.StringBuilder identifier = CssValueParser.ReadIdentifier(text, ref position);
             if (identifier != null)
             {
-                Tag tag = names.n0902(identifier, 0, identifier.Length);
-                if (tag != null && tag.n0BA4)
+                Tag tag = names.GetName(identifier, 0, identifier.Length);
+                if (tag != null && tag.HasNumericId)
                 {
-                    return new GuideReference(tag.n0BA5, index);
+                    return new GuideReference(tag.NumericId, index);
                 }
             }
             return null;

@@ -43,7 +43,7 @@ namespace Dalronia.Xml.n00D4 {
       return context == null ? this : context.Resolve(this);
     }
 
-    LengthValue IAttributeValue.ResolveLength(IContext context, double reference)
+    LengthValue IAttributeValue.ToLength(IContext context, double reference)
     {
       if (context != null)
       {
@@ -52,33 +52,33 @@ namespace Dalronia.Xml.n00D4 {
         // Only a resolved length (Type -1) is converted. Anything else, or a missing context,
         // gives NaN with no unit.
         if (resolved.Type == -1)
-          return resolved.ResolveLength(context, reference);
+          return resolved.ToLength(context, reference);
       }
 
       return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }
 
-    LengthValue IAttributeValue.ResolveLength(IContext context, PropertyName reference)
+    LengthValue IAttributeValue.ToLength(IContext context, PropertyName reference)
     {
       if (context != null)
       {
         IAttributeValue resolved = context.Resolve(this);
 
         if (resolved.Type == -1)
-          return resolved.ResolveLength(context, reference);
+          return resolved.ToLength(context, reference);
       }
 
       return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }
 
-    LengthValue IAttributeValue.ResolveLength(IContext context, PropertyName reference, PropertyName name)
+    LengthValue IAttributeValue.ToLength(IContext context, PropertyName reference, PropertyName name)
     {
       if (context != null)
       {
         IAttributeValue resolved = context.Resolve(this);
 
         if (resolved.Type == -1)
-          return resolved.ResolveLength(context, reference, name);
+          return resolved.ToLength(context, reference, name);
       }
 
       return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
@@ -134,17 +134,17 @@ namespace Dalronia.Xml.n00D4 {
       return this;
     }
     
-    LengthValue IAttributeValue.ResolveLength(IContext context, double reference)
+    LengthValue IAttributeValue.ToLength(IContext context, double reference)
     {
       return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }
     
-    LengthValue IAttributeValue.ResolveLength(IContext context, PropertyName reference)
+    LengthValue IAttributeValue.ToLength(IContext context, PropertyName reference)
     {
       return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }
     
-    LengthValue IAttributeValue.ResolveLength(IContext context, PropertyName reference, PropertyName name)
+    LengthValue IAttributeValue.ToLength(IContext context, PropertyName reference, PropertyName name)
     {
       return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }
