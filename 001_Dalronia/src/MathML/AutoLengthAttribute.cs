@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.Xml.Serialization;
 using Dalronia.Xml;
-using Dalronia.n0001;
 
 namespace Dalronia.MathML
 {

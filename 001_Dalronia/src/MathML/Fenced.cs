@@ -109,7 +109,7 @@ namespace Dalronia.MathML
                             op.Text = Separators.Value[Separators.Value.Length - 1].ToString();
                             op.ApplyDictionaryDefaults();
                         }
-                        op.Separator = new n2BF2Attribute(context, "true");
+                        op.Separator = new Dalronia.Xml.BooleanAttribute(context, "true");
                         // Only a separator the dictionary leaves unresolved gets a form from its
                         // position. The first separator is prefix, the last is postfix and any
                         // between are infix. With exactly two children, the single separator is
@@ -137,7 +137,7 @@ namespace Dalronia.MathML
                 // the indices the separator loop depends on.
                 op = new OperatorElement(context);
                 op.Text = Open.Value;
-                op.Fence = new n2BF2Attribute(context, "true");
+                op.Fence = new Dalronia.Xml.BooleanAttribute(context, "true");
                 // The dictionary is tried first with the fence flag set. A form is forced only if
                 // the operator is still unresolved, and the defaults are then applied again for
                 // that form.
@@ -150,7 +150,7 @@ namespace Dalronia.MathML
                 children.Insert(0, op);
                 op = new OperatorElement(context);
                 op.Text = Close.Value;
-                op.Fence = new n2BF2Attribute(context, "true");
+                op.Fence = new Dalronia.Xml.BooleanAttribute(context, "true");
                 op.ApplyDictionaryDefaults();
                 if (!op.IsResolved)
                 {

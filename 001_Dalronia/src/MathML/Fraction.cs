@@ -22,7 +22,7 @@ namespace Dalronia.MathML
         protected LineThicknessValue lineThickness;              // linethickness
         protected AlignmentValue numAlign;                   // numalign
         protected AlignmentValue denomAlign;                 // denomalign
-        protected n2BF2Attribute bevelled;                   // bevelled
+        protected Dalronia.Xml.BooleanAttribute bevelled;                   // bevelled
         protected MathElement numerator;                            // numerator
         protected MathElement denominator;                          // denominator
 
@@ -65,7 +65,7 @@ namespace Dalronia.MathML
                         denomAlign = new AlignmentValue(context,reader.Value);
                         break;
                     case "bevelled":
-                        bevelled = new n2BF2Attribute(context,reader.Value);
+                        bevelled = new Dalronia.Xml.BooleanAttribute(context,reader.Value);
                         break;
                 }
             }
@@ -82,12 +82,12 @@ namespace Dalronia.MathML
             // elements after the fraction see the original values. Both are saved here, before
             // either change.
             n2A8CAttribute savedColor = Color;
-            n2BF2Attribute savedBackground = Background;
+            Dalronia.Xml.BooleanAttribute savedBackground = Background;
             // With a background set, children are read with background off. Otherwise their color
             // value is one higher than this element's: a value of 2 gives 3 inside the fraction.
             if (Background.Value)
             {
-                context.Style.Background = new n2BF2Attribute(context, "false");
+                context.Style.Background = new Dalronia.Xml.BooleanAttribute(context, "false");
             }
             else
             {
@@ -202,7 +202,7 @@ namespace Dalronia.MathML
             }
         }  //denomalign
 
-        public n2BF2Attribute Bevelled
+        public Dalronia.Xml.BooleanAttribute Bevelled
         {
             get
             {
@@ -212,7 +212,7 @@ namespace Dalronia.MathML
                 }
                 if (bevelled == null)
                 {
-                    bevelled = new n2BF2Attribute(context,"false");
+                    bevelled = new Dalronia.Xml.BooleanAttribute(context,"false");
                 }
                 return bevelled;
             }

@@ -4,7 +4,6 @@ namespace Dalronia.MathML
 	using System.Xml;
 	using Dalronia;
 	using Dalronia.Xml;
-	using Dalronia.n0001;
 
 	/// <summary>
 	/// A fraction with exactly one numerator and one denominator. Surplus children produce a

@@ -48,7 +48,7 @@ namespace Dalronia.MathML
 
 		protected MathColorAttribute scriptSizeCache;
 
-		protected Xml.n2BF2Attribute backgroundCache;
+		protected Xml.Dalronia.Xml.BooleanAttribute backgroundCache;
 
 		protected Xml.n2A8CAttribute colorCache;
 
@@ -291,7 +291,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public Xml.n2BF2Attribute Background
+		public Xml.Dalronia.Xml.BooleanAttribute Background
 		{
 			get
 			{

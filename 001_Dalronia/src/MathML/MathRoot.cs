@@ -6,7 +6,6 @@ namespace Dalronia.MathML
 	using System.Collections;
 	using Dalronia;
 	using Dalronia.Xml;
-	using Dalronia.n0001;
 
 	/// <summary>
 	/// Root of one parsed formula: holds the top-level contents, the display attribute, the

@@ -5,7 +5,6 @@ namespace Dalronia.MathML
 	using System.Collections;
 	using Dalronia;
 	using Dalronia.Xml;
-	using Dalronia.n0001;
 
 	/// <summary>
 	/// Builds an enclosure element; its children always end up inside a single row.

@@ -5,7 +5,6 @@ namespace Dalronia.MathML
 	using System.Collections;
 	using Dalronia;
 	using Dalronia.Xml;
-	using Dalronia.n0001;
 
 	/// <summary>
 	/// Multiscripts: the first element is the base. Scripts before the prescripts marker go into

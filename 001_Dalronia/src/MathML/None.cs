@@ -8,14 +8,6 @@ using Dalronia.Xml;
 using Dalronia.Collections;
 using Dalronia.Text;
 using Dalronia.PDF;
-using Dalronia.PDF.Document;
-using Dalronia.PDF.Document.Barcode;
-using Dalronia.PDF.Document.Font;
-using Dalronia.PDF.Document.OpenType;
-using Dalronia.PDF.Measure;
-using Dalronia.PDF.Schema;
-using Dalronia.Syst;
-using Dalronia.Watermark;
 
 
     /// <summary>

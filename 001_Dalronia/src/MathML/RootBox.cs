@@ -2,7 +2,6 @@ using System;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Document;
-using Dalronia.Drawing.Document.Output;
 
 namespace Dalronia.MathML
 {

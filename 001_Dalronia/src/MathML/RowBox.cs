@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Dalronia.Drawing;
-using Dalronia.Drawing.Document.Output;
 
 namespace Dalronia.MathML
 {

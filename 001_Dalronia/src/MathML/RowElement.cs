@@ -5,7 +5,6 @@ namespace Dalronia.MathML
 	using System.Collections;
 	using Dalronia;
 	using Dalronia.Xml;
-	using Dalronia.n0001;
 
 	/// <summary>
 	/// A horizontal row of elements. Operator forms are settled once all its children have been

@@ -1,4 +1,3 @@
-using Dalronia.n0001;
 using Dalronia.Xml;
 
 namespace Dalronia.MathML

@@ -5,7 +5,6 @@ namespace Dalronia.MathML
 	using System.Collections;
 	using Dalronia;
 	using Dalronia.Xml;
-	using Dalronia.n0001;
 
 	/// <summary>
 	/// A table: each child that is not already type 22 is wrapped in a MathTableCell, so every

@@ -6,7 +6,6 @@ namespace Dalronia.MathML
 	using System.Collections;
 	using Dalronia;
 	using Dalronia.Xml;
-	using Dalronia.n0001;
 
 	/// <summary>
 	/// Base of leaf elements that hold text. It reads the style attributes, normalises whitespace

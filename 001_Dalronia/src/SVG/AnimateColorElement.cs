@@ -40,7 +40,7 @@ namespace Dalronia.SVG {
 		protected DescElement descElement = null;
 		protected MetadataElement metadataElement = null;
 
-        private Dalronia.Xml.ExternalResourcesAttribute externalResources;
+        private Dalronia.Xml.BooleanAttribute externalResources;
 		private Dalronia.Xml.XlinkAttribute xlink;
 
 		private Dalronia.Xml.StringAttribute attributeName;
@@ -105,7 +105,7 @@ namespace Dalronia.SVG {
 					// would not match these cases.
 					switch (localName) {
 					case "externalResourcesRequired":
-						externalResources = new Dalronia.Xml.ExternalResourcesAttribute(Document, qName);
+						externalResources = new Dalronia.Xml.BooleanAttribute(Document, qName);
 						break;
 					case "additive":
 						additive = new AdditiveAttribute(Document, qName);
@@ -123,7 +123,7 @@ namespace Dalronia.SVG {
 				}
                 // The xlink attributes are read after the loop, while the reader still sits on an
                 // attribute node.
-                xlink.Read(reader);
+                xlink.ReadAttributes(reader);
 
 				// attributeName is required. Initialize gives it an empty default, so Length is
 				// zero unless the attribute was present and non-empty.
@@ -211,7 +211,7 @@ namespace Dalronia.SVG {
 		/**
 		 * Attribute : externalResourcesRequired
 		 */
-		public Dalronia.Xml.ExternalResourcesAttribute GetExternalResourcesRequiredAttribute() {
+		public Dalronia.Xml.BooleanAttribute GetExternalResourcesRequiredAttribute() {
 			return externalResources;
 		}
 
@@ -261,7 +261,7 @@ namespace Dalronia.SVG {
 			descElement = null;
 			metadataElement = null;
 
-			externalResources = new Dalronia.Xml.ExternalResourcesAttribute(Document);
+			externalResources = new Dalronia.Xml.BooleanAttribute(Document);
 			xlink = new Dalronia.Xml.XlinkAttribute(Document);
 
 			attributeName = new Dalronia.Xml.StringAttribute(Document);

@@ -44,7 +44,7 @@ namespace Dalronia.SVG {
 
 		protected MotionPathElement mpathElement = null;
 
-		private Dalronia.Xml.ExternalResourcesAttribute externalResources;
+		private Dalronia.Xml.BooleanAttribute externalResources;
 		private Dalronia.Xml.XlinkAttribute xlink;
 
 		private AdditiveAttribute additive;
@@ -108,7 +108,7 @@ namespace Dalronia.SVG {
 
 					switch (localName) {
 					case "externalResourcesRequired":
-                        externalResources = new Dalronia.Xml.ExternalResourcesAttribute(Document, qName);
+                        externalResources = new Dalronia.Xml.BooleanAttribute(Document, qName);
 						break;
 					case "additive":
                         additive = new AdditiveAttribute(Document, qName);
@@ -131,7 +131,7 @@ namespace Dalronia.SVG {
 					}
 				}
 				// The xlink attributes are read once the attribute loop has finished.
-				xlink.Read(reader);
+				xlink.ReadAttributes(reader);
 				
 				// origin defaults to "default" in Initialize, so this throws only when an explicit
 				// origin has some other value.
@@ -256,7 +256,7 @@ namespace Dalronia.SVG {
 		/**
 		 * Attribute : externalResourcesRequired
 		 */
-		public Dalronia.Xml.ExternalResourcesAttribute GetExternalResourcesRequiredAttribute() {
+		public Dalronia.Xml.BooleanAttribute GetExternalResourcesRequiredAttribute() {
 			return externalResources;
 		}
 
@@ -327,7 +327,7 @@ namespace Dalronia.SVG {
 			metadatas = new ArrayList();
 			mpathElement = null;
 
-			externalResources = new Dalronia.Xml.ExternalResourcesAttribute(Document);
+			externalResources = new Dalronia.Xml.BooleanAttribute(Document);
 			xlink = new Dalronia.Xml.XlinkAttribute(Document);
 
 			additive = new AdditiveAttribute(Document);

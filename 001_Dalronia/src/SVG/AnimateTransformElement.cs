@@ -43,7 +43,7 @@ namespace Dalronia.SVG {
 		protected DescElement descElement = null;
 		protected MetadataElement metadataElement = null;
 
-		private Dalronia.Xml.ExternalResourcesAttribute externalResources;
+		private Dalronia.Xml.BooleanAttribute externalResources;
 		private Dalronia.Xml.XlinkAttribute xlink;
 
 		private Dalronia.Xml.StringAttribute attributeName;
@@ -106,7 +106,7 @@ namespace Dalronia.SVG {
 
 					switch (localName) {
 					case "externalResourcesRequired":
-						externalResources = new Dalronia.Xml.ExternalResourcesAttribute(Document, qName);
+						externalResources = new Dalronia.Xml.BooleanAttribute(Document, qName);
 						break;
 					case "additive":
 						additive = new AdditiveAttribute(Document, qName);
@@ -120,7 +120,7 @@ namespace Dalronia.SVG {
 					}
 				}
                 // The xlink attributes are read after the attribute loop.
-                xlink.Read(reader);
+                xlink.ReadAttributes(reader);
 
 				// Puts the reader back on the element node before the IsEmptyElement check.
 				reader.MoveToElement();
@@ -202,7 +202,7 @@ namespace Dalronia.SVG {
 		/**
 		 * Attribute : externalResourcesRequired
 		 */
-		public Dalronia.Xml.ExternalResourcesAttribute GetExternalResourcesRequiredAttribute() {
+		public Dalronia.Xml.BooleanAttribute GetExternalResourcesRequiredAttribute() {
 			return externalResources;
 		}
 
@@ -258,7 +258,7 @@ namespace Dalronia.SVG {
 			descElement = null;
 			metadataElement = null;
 
-			externalResources = new Dalronia.Xml.ExternalResourcesAttribute(Document);
+			externalResources = new Dalronia.Xml.BooleanAttribute(Document);
 			xlink = new Dalronia.Xml.XlinkAttribute(Document);
 
 			attributeName = new Dalronia.Xml.StringAttribute(Document);

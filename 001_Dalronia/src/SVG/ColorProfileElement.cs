@@ -24,7 +24,7 @@ namespace Dalronia.SVG
 		/// <summary>
 		/// XLink attributes of the element.
 		/// </summary>
-		private XLinkAttribute xlink;
+		private XlinkAttribute xlink;
 		#endregion
 
 		#region - Attribs -
@@ -100,7 +100,7 @@ namespace Dalronia.SVG
 				}
 				// XLink attributes are read after the loop, so the reader is positioned on the
 				// last attribute, not on the element.
-				xlink.Read(reader);
+				xlink.ReadAttributes(reader);
 
 					// 'name' is created in Initialize, so a missing attribute reaches this check
 					// instead of failing earlier. A profile without a non-empty name throws.
@@ -207,10 +207,10 @@ namespace Dalronia.SVG
 
 		#region - Methods for attributes acces -
 		/// <summary>
-		/// Returns <see cref="XLinkAttribute"/> object.
+		/// Returns <see cref="XlinkAttribute"/> object.
 		/// </summary>
-		/// <seealso cref="XLinkAttribute"/>
-		public XLinkAttribute GetXLinkAttribute() { return xlink; }
+		/// <seealso cref="XlinkAttribute"/>
+		public XlinkAttribute GetXLinkAttribute() { return xlink; }
 		/// <summary>
 		/// Returns <see cref="StringAttribute"/> object.
 		/// </summary>
@@ -239,7 +239,7 @@ namespace Dalronia.SVG
 			coreAttributes = new CoreAttributes();
 
 			#region - XLink attribs -
-			xlink = new XLinkAttribute(Document);
+			xlink = new XlinkAttribute(Document);
 			#endregion
 
 			#region - Attribs -

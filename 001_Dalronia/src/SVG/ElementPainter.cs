@@ -2,7 +2,6 @@ using System;
 using Dalronia.Drawing.Document.n0062;
 using Dalronia.Drawing.Document;
 using Dalronia.Drawing;
-using Dalronia.n0001;
 
 namespace Dalronia.SVG
 {

@@ -191,19 +191,19 @@ namespace Dalronia.SVG
 			}
 			// The percent check reads the flags of this gradient, not of the gradient a value was
 			// inherited from. For example, 50 becomes 0.5.
-			if (gradient.StartX.n1FF9 == true)
+			if (gradient.StartX.HasPercent == true)
 			{
 				x1 /= 100;
 			}
-			if (gradient.StartY.n1FF9 == true)
+			if (gradient.StartY.HasPercent == true)
 			{
 				y1 /= 100;
 			}
-			if (gradient.EndX.n1FF9 == true)
+			if (gradient.EndX.HasPercent == true)
 			{
 				x2 /= 100;
 			}
-			if (gradient.EndY.n1FF9 == true)
+			if (gradient.EndY.HasPercent == true)
 			{
 				y2 /= 100;
 			}
@@ -211,19 +211,19 @@ namespace Dalronia.SVG
 			// unlike the radial path. For example, 0.5 with a width of 200 gives 100.
 			if (boundingBoxUnits == false)
 			{
-				if (gradient.StartX.n1FF9 == true)
+				if (gradient.StartX.HasPercent == true)
 				{
 					x1 = viewport.Width * x1;
 				}
-				if (gradient.StartY.n1FF9 == true)
+				if (gradient.StartY.HasPercent == true)
 				{
 					y1 = viewport.Height * y1;
 				}
-				if (gradient.EndX.n1FF9 == true)
+				if (gradient.EndX.HasPercent == true)
 				{
 					x2 = viewport.Width * x2;
 				}
-				if (gradient.EndY.n1FF9 == true)
+				if (gradient.EndY.HasPercent == true)
 				{
 					y2 = viewport.Height * y2;
 				}
@@ -484,61 +484,61 @@ namespace Dalronia.SVG
 							RadialGradientElement radial = referenced as RadialGradientElement;
 							if (!radial.RIsDefault && !specified.Contains("r"))
 							{
-								if (radial.R.n1FF9)
+								if (radial.R.HasPercent)
 								{
 									r = radial.R.Value;
 								}
 								else
 								{
-									r = radial.R.n291D();
+									r = radial.R.ToPoints();
 								}
 								specified.Add("r");
 							}
 							if (!radial.CxIsDefault && !specified.Contains("cx"))
 							{
-								if (radial.CxAttribute.n1FF9)
+								if (radial.CxAttribute.HasPercent)
 								{
 									cx = radial.CxAttribute.Value;
 								}
 								else
 								{
-									cx = radial.CxAttribute.n291D();
+									cx = radial.CxAttribute.ToPoints();
 								}
 								specified.Add("cx");
 							}
 							if (!radial.CyIsDefault && !specified.Contains("cy"))
 							{
-								if (radial.CyAttribute.n1FF9)
+								if (radial.CyAttribute.HasPercent)
 								{
 									cy = radial.CyAttribute.Value;
 								}
 								else
 								{
-									cy = radial.CyAttribute.n291D();
+									cy = radial.CyAttribute.ToPoints();
 								}
 								specified.Add("cy");
 							}
 							if (!radial.FxIsDefault && !specified.Contains("fx"))
 							{
-								if (radial.FxAttribute.n1FF9)
+								if (radial.FxAttribute.HasPercent)
 								{
 									fx = radial.FxAttribute.Value;
 								}
 								else
 								{
-									fx = radial.FxAttribute.n291D();
+									fx = radial.FxAttribute.ToPoints();
 								}
 								specified.Add("fx");
 							}
 							if (!radial.FyIsDefault && !specified.Contains("fy"))
 							{
-								if (radial.FyAttribute.n1FF9)
+								if (radial.FyAttribute.HasPercent)
 								{
 									fy = radial.FyAttribute.Value;
 								}
 								else
 								{
-									fy = radial.FyAttribute.n291D();
+									fy = radial.FyAttribute.ToPoints();
 								}
 								specified.Add("fy");
 							}
@@ -555,7 +555,7 @@ namespace Dalronia.SVG
 			}
 			// When the attribute is not a percentage, the element's own n291D value replaces any
 			// value inherited through the chain.
-			if (gradient.CxAttribute.n1FF9)
+			if (gradient.CxAttribute.HasPercent)
 			{
 				cx /= 100;
 				if (!boundingBoxUnits)
@@ -567,9 +567,9 @@ namespace Dalronia.SVG
 			}
 			else
 			{
-				cx = gradient.CxAttribute.n291D();
+				cx = gradient.CxAttribute.ToPoints();
 			}
-			if (gradient.CyAttribute.n1FF9)
+			if (gradient.CyAttribute.HasPercent)
 			{
 				cy /= 100;
 				if (!boundingBoxUnits)
@@ -579,9 +579,9 @@ namespace Dalronia.SVG
 			}
 			else
 			{
-				cy = gradient.CyAttribute.n291D();
+				cy = gradient.CyAttribute.ToPoints();
 			}
-			if (gradient.FxAttribute.n1FF9)
+			if (gradient.FxAttribute.HasPercent)
 			{
 				fx /= 100;
 				if (!boundingBoxUnits)
@@ -591,9 +591,9 @@ namespace Dalronia.SVG
 			}
 			else
 			{
-				fx = gradient.FxAttribute.n291D();
+				fx = gradient.FxAttribute.ToPoints();
 			}
-			if (gradient.FyAttribute.n1FF9)
+			if (gradient.FyAttribute.HasPercent)
 			{
 				fy /= 100;
 				if (!boundingBoxUnits)
@@ -603,9 +603,9 @@ namespace Dalronia.SVG
 			}
 			else
 			{
-				fy = gradient.FyAttribute.n291D();
+				fy = gradient.FyAttribute.ToPoints();
 			}
-			if (gradient.R.n1FF9)
+			if (gradient.R.HasPercent)
 			{
 				r /= 100;
 				if (!boundingBoxUnits)
@@ -617,7 +617,7 @@ namespace Dalronia.SVG
 			}
 			else
 			{
-				r = gradient.R.n291D();
+				r = gradient.R.ToPoints();
 			}
 			{
 				bool noStops = false;

@@ -72,11 +72,11 @@ namespace Dalronia.SVG
 		/// <summary>
 		/// XLink attributes of the element.
 		/// </summary>
-		private XLinkAttribute xlink;
+		private XlinkAttribute xlink;
 		/// <summary>
 		/// Gets value of SVG 'externalResourcesRequired' attribute.
 		/// </summary>
-		private ExternalResourcesAttribute externalResources;
+		private Dalronia.Xml.BooleanAttribute externalResources;
 		#endregion
 
 		#region - SVG animation properties -
@@ -122,7 +122,7 @@ namespace Dalronia.SVG
 					switch (name)
 					{
 						case "externalResourcesRequired":
-							externalResources = new ExternalResourcesAttribute(Document, value);
+							externalResources = new Dalronia.Xml.BooleanAttribute(Document, value);
 							break;
 						case "gradientUnits":
 							units = new UnitsAttribute(Document, value);
@@ -142,7 +142,7 @@ namespace Dalronia.SVG
 					}
 				} // while
 				// Read after the loop, while the reader is still on the attributes.
-				xlink.Read(reader);
+				xlink.ReadAttributes(reader);
 				// The referenced gradient is looked up at parse time. Only elements registered
 				// before this point can be found, and the result is added as a child.
 				if(xlink.Href.Value != null && xlink.Href.Value.Length != 0)
@@ -364,15 +364,15 @@ namespace Dalronia.SVG
 
 		#region - Methods for attributes acces -
 		/// <summary>
-		/// Returns <see cref="XLinkAttribute"/> object.
+		/// Returns <see cref="XlinkAttribute"/> object.
 		/// </summary>
-		/// <seealso cref="XLinkAttribute"/>
-		public XLinkAttribute XLink { get { return xlink; } }
+		/// <seealso cref="XlinkAttribute"/>
+		public XlinkAttribute XLink { get { return xlink; } }
 		/// <summary>
-		/// Returns <see cref="ExternalResourcesAttribute"/> object.
+		/// Returns <see cref="Dalronia.Xml.BooleanAttribute"/> object.
 		/// </summary>
-		/// <seealso cref="ExternalResourcesAttribute"/>
-		public ExternalResourcesAttribute GetExternalResourcesAttribute() { return externalResources; }
+		/// <seealso cref="Dalronia.Xml.BooleanAttribute"/>
+		public Dalronia.Xml.BooleanAttribute GetExternalResourcesAttribute() { return externalResources; }
 		/// <summary>
 		/// Returns <see cref="UnitsAttribute"/> object.
 		/// </summary>
@@ -416,11 +416,11 @@ namespace Dalronia.SVG
 			#endregion
 
 			#region - XLink attribs -
-			xlink = new XLinkAttribute(Document);
+			xlink = new XlinkAttribute(Document);
 			#endregion
 
 			#region - XLink attribs -
-			externalResources = new ExternalResourcesAttribute(Document);
+			externalResources = new Dalronia.Xml.BooleanAttribute(Document);
 
 			// These flags stay true until ReadAttributes finds the matching attribute.
 			spreadMethodDefaulted = true;

@@ -35,7 +35,7 @@ namespace Dalronia.SVG
         private ElementListHolder elementList;
         private FilterAttribute filter;
         private PreserveAspectRatioAttribute preserveAspectRatio;
-        private ExternalResourcesRequiredAttribute externalResourcesRequired;
+        private Dalronia.Xml.BooleanAttribute externalResourcesRequired;
         private CoordinateAttribute x;
         private CoordinateAttribute y;
         private SizeAttribute width;
@@ -130,7 +130,7 @@ namespace Dalronia.SVG
 							xLinkEmbed = new XLinkEmbedAttribute(Document, value);
 							break;
 						case "externalResourcesRequired":
-							externalResourcesRequired = new ExternalResourcesRequiredAttribute(Document, value);
+							externalResourcesRequired = new Dalronia.Xml.BooleanAttribute(Document, value);
 							break;
 						case "x":
 							x = new CoordinateAttribute(Document, value);
@@ -230,7 +230,7 @@ namespace Dalronia.SVG
 			filter = new FilterAttribute( this.Document );
             cursor = new CursorAttribute( this.Document );
 			xLinkEmbed = new XLinkEmbedAttribute( this.Document );
-			externalResourcesRequired = new ExternalResourcesRequiredAttribute( this.Document );
+			externalResourcesRequired = new Dalronia.Xml.BooleanAttribute( this.Document );
 			x = new CoordinateAttribute( this.Document );
 			y = new CoordinateAttribute( this.Document );
 			width = new SizeAttribute( this.Document );
@@ -409,7 +409,7 @@ namespace Dalronia.SVG
 		{
 			return xLinkEmbed;
 		}
-		public ExternalResourcesRequiredAttribute GetExternalResourcesAttribute()
+		public Dalronia.Xml.BooleanAttribute GetExternalResourcesAttribute()
 		{
 			return externalResourcesRequired;
 		}

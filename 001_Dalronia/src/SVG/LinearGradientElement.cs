@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using Dalronia.Xml;
-using Dalronia.Media;
 namespace Dalronia.SVG
 {
    #region LinearGradientElement

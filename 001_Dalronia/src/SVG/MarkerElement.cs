@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Xml;
 using Dalronia.Xml;
-using Dalronia.Media;
 namespace Dalronia.SVG
 {
    #region MarkerElement

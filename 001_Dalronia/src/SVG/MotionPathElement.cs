@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using Dalronia.Xml;
-using Dalronia.Media;
 namespace Dalronia.SVG
 {
    #region MotionPathElement
@@ -17,7 +16,7 @@ namespace Dalronia.SVG
       protected MetadataElement metadata = null;
       private n2FB9Attribute xLinkRequired = null;
 
-      private n2BF2Attribute externalResourcesRequired = null;
+      private Dalronia.Xml.BooleanAttribute externalResourcesRequired = null;
       public MotionPathElement(SvgElement document) : base(document)
       {}
       public MotionPathElement(SvgElement document, XmlReader reader) : base(document, reader)
@@ -43,7 +42,7 @@ namespace Dalronia.SVG
                   switch(lKey)
                   {
                      case "xLinkRequired": xLinkRequired = new n2FB9Attribute(Document, lValue);continue;
-                     case "externalResourcesRequired": externalResourcesRequired = new n2BF2Attribute(Document, lValue);continue;
+                     case "externalResourcesRequired": externalResourcesRequired = new Dalronia.Xml.BooleanAttribute(Document, lValue);continue;
                   }
                }
             }
@@ -116,7 +115,7 @@ namespace Dalronia.SVG
          return xLinkRequired;
       }
 
-      public n2BF2Attribute GetExternalResourcesRequired()
+      public Dalronia.Xml.BooleanAttribute GetExternalResourcesRequired()
       {
          return externalResourcesRequired;
       }
@@ -132,7 +131,7 @@ namespace Dalronia.SVG
          description = null;
          metadata = null;
          xLinkRequired = new n2FB9Attribute(Document);
-         externalResourcesRequired = new n2BF2Attribute(Document);
+         externalResourcesRequired = new Dalronia.Xml.BooleanAttribute(Document);
       }
       /// <summary>
       /// A debug dump that adds title, desc and metadata only when they are present.

@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.IO;
 using Dalronia.Xml;
-using Dalronia.Media;
 namespace Dalronia.SVG
 {
    #region PathElement

@@ -24,7 +24,7 @@ namespace Dalronia.SVG {
         private bool patternTransformIsDefault;
         private GradientTransform patternTransform;
         private Dalronia.Core.Rectangle2 viewBox;
-        private Dalronia.Xml.XLinkAttribute xlink;
+        private Dalronia.Xml.XlinkAttribute xlink;
         private bool childrenIsDefault;
         private ElementListHolder containerAttributes;
         public PatternElement(SvgElement document) : 
@@ -109,7 +109,7 @@ namespace Dalronia.SVG {
                     }
                 }
                 // The xlink attributes are read after the main loop, from the same reader.
-                xlink.Read(reader);
+                xlink.ReadAttributes(reader);
                 // A non-empty href adds the referenced element, looked up by id, as a child. Only
                 // elements registered before this point can be found.
                 if (xlink.Href.Value != null && xlink.Href.Value.Length != 0) {
@@ -287,7 +287,7 @@ namespace Dalronia.SVG {
                 return viewBox;
             }
         }
-        public Dalronia.Xml.XLinkAttribute XLinkAttributes {
+        public Dalronia.Xml.XlinkAttribute XLinkAttributes {
             get {
                 return xlink;
             }
@@ -317,7 +317,7 @@ namespace Dalronia.SVG {
             coreAttributes = new CoreAttributes();
             style = new StyleContainer();
             conditional = new ConditionalAttributes();
-            xlink = new Dalronia.Xml.XLinkAttribute(Document);
+            xlink = new Dalronia.Xml.XlinkAttribute(Document);
             containerAttributes = new ElementListHolder();
             x = new CoordinateAttribute(Document,"0");
             y = new CoordinateAttribute(Document,"0");

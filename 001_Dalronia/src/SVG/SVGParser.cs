@@ -174,7 +174,7 @@ namespace Dalronia.SVG
 
 
             CoordinateAttribute am2=new CoordinateAttribute((Dalronia.Xml.XmlLoader)null, am);
-            double result=am2.n291D();
+            double result=am2.ToPoints();
 
 			
 			// The consumed characters are removed only after a successful parse. If parsing

@@ -111,7 +111,7 @@ namespace Dalronia.SVG {
                 }//end attributes reading
 
                 //processing of attributes of the element from the animation.xlink property
-                xlink.Read(reader);
+                xlink.ReadAttributes(reader);
 
                 //return reading of attributes to the initial position
                 reader.MoveToElement();

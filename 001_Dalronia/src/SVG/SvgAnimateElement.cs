@@ -3,10 +3,6 @@ using System.Drawing.Drawing2D;
 
 using Dalronia.Drawing;
 using Dalronia.Drawing.Document;
-using Dalronia.Drawing.Document.Vector;
-using Dalronia.Drawing.Document.Styles;
-using Dalronia.Drawing.Document.Styles.Vector;
-using Dalronia.Drawing.Document.Paths;
 
 namespace Dalronia.SVG
 {
@@ -66,7 +62,7 @@ namespace Dalronia.SVG
 		/// <summary>
 		/// externalResourceRequired
 		/// </summary>
-		private Dalronia.Xml.ExternalResourcesRequiredAttribute externalResourcesRequired;
+		private Dalronia.Xml.BooleanAttribute externalResourcesRequired;
 		#endregion //External
 		
 		#region Animation
@@ -152,7 +148,7 @@ namespace Dalronia.SVG
 					switch (attrName)
 					{
 						case "externalResourcesRequired": externalResourcesRequired   = 
-									 new Dalronia.Xml.ExternalResourcesRequiredAttribute(Document, value);
+									 new Dalronia.Xml.BooleanAttribute(Document, value);
 							break;
 							
 						case "additive": additive = 
@@ -175,7 +171,7 @@ namespace Dalronia.SVG
 				
 				// xlink is read only after the loop, which leaves the reader on the last
 				// attribute. This relies on xlink.Read reading from that position.
-				xlink.Read(reader);
+				xlink.ReadAttributes(reader);
 				
 				// Moves back to the element node so that IsEmptyElement and the child loop below
 				// see the element, not an attribute.
@@ -278,7 +274,7 @@ namespace Dalronia.SVG
 		/// Get "externalRequiredResources" Attribute
 		/// @return externalRequiredResources attribute
 		/// </summary>
-		public Dalronia.Xml.ExternalResourcesRequiredAttribute GetExternalResourcesRequired()
+		public Dalronia.Xml.BooleanAttribute GetExternalResourcesRequired()
 		{
 			return externalResourcesRequired;
 		}
@@ -355,7 +351,7 @@ namespace Dalronia.SVG
 			
 			// Each attribute gets a default object, so the getters and ToString never return or
 			// touch null when the attribute is absent.
-			externalResourcesRequired = new Dalronia.Xml.ExternalResourcesRequiredAttribute(Document);
+			externalResourcesRequired = new Dalronia.Xml.BooleanAttribute(Document);
 			
 			xlink = new Dalronia.Xml.XlinkAttribute(Document);
 			

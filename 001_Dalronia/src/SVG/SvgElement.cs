@@ -390,14 +390,14 @@ namespace Dalronia.SVG {
 			attributeValue = reader.GetAttribute("width");
 			if(attributeValue != null && attributeValue.Length != 0) {
 				width = new SizeAttribute(this, attributeValue);
-				if(!width.IsPercent) {
+				if(!width.HasPercent) {
 					hasExplicitWidth = true;
 				}
 			}
 			attributeValue = reader.GetAttribute("height");
 			if(attributeValue != null && attributeValue.Length != 0) {
 				height = new SizeAttribute(this, attributeValue);
-				if(!height.IsPercent) {
+				if(!height.HasPercent) {
 					hasExplicitHeight = true;
 				}
 			}

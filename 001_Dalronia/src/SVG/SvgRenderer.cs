@@ -69,7 +69,7 @@ namespace Dalronia.SVG {
                 while (values.MoveNext()) {
                     dashArray[num++] = (values.Current as LengthAttribute).ToDouble(FontSize, xHeight, diagonal);
                 }
-                dashArray[num] = style.StrokeDashOffset.Resolve();
+                dashArray[num] = style.StrokeDashOffset.ToPoints();
                 output.CurrentDocument.SetDashPattern(dashArray);
             }
             IColor paint = CreatePaint(style.Stroke, bounds, CurrentStrokeOpacity());
@@ -167,19 +167,19 @@ namespace Dalronia.SVG {
             Width = width.Value;
             Height = height.Value;
             if (patternUnits.Value == 1) {
-                if (x.IsPercent) X = X / 100;
+                if (x.HasPercent) X = X / 100;
                 X = X * bounds.Width + bounds.Left;
-                if (y.IsPercent) Y = Y / 100;
+                if (y.HasPercent) Y = Y / 100;
                 Y = Y * bounds.Height + bounds.Bottom;
-                if (width.IsPercent) Width = Width / 100;
+                if (width.HasPercent) Width = Width / 100;
                 Width = Width * bounds.Width + bounds.Left;
-                if (height.IsPercent) Height = Height / 100;
+                if (height.HasPercent) Height = Height / 100;
                 Height = Height * bounds.Height + bounds.Bottom;
             } else {
-                if (x.IsPercent) X = X / 100 * viewport.Width;
-                if (y.IsPercent) Y = Y / 100 * viewport.Height;
-                if (width.IsPercent) Width = Width / 100 * viewport.Width;
-                if (height.IsPercent) Height = Height / 100 * viewport.Height;
+                if (x.HasPercent) X = X / 100 * viewport.Width;
+                if (y.HasPercent) Y = Y / 100 * viewport.Height;
+                if (width.HasPercent) Width = Width / 100 * viewport.Width;
+                if (height.HasPercent) Height = Height / 100 * viewport.Height;
             }
             Dalronia.Drawing.AffineMatrix matrix = new Dalronia.Drawing.AffineMatrix();
             Dalronia.Drawing.AffineMatrix transform = new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, 0, 0);
@@ -213,10 +213,10 @@ namespace Dalronia.SVG {
             double Width = mask.Width.ToDouble(FontSize, xHeight, bounds, LengthAttribute.Axis.Width);
             double Height = mask.Height.ToDouble(FontSize, xHeight, bounds, LengthAttribute.Axis.Height);
             if (mask.MaskUnits.Value == 1) {
-                if (!mask.X.IsPercent) X = X * bounds.Width + bounds.Left;
-                if (!mask.Y.IsPercent) Y = Y * bounds.Height + bounds.Bottom;
-                if (!mask.Width.IsPercent) Width = Width * bounds.Width + bounds.Left;
-                if (!mask.Height.IsPercent) Height = Height * bounds.Height + bounds.Bottom;
+                if (!mask.X.HasPercent) X = X * bounds.Width + bounds.Left;
+                if (!mask.Y.HasPercent) Y = Y * bounds.Height + bounds.Bottom;
+                if (!mask.Width.HasPercent) Width = Width * bounds.Width + bounds.Left;
+                if (!mask.Height.HasPercent) Height = Height * bounds.Height + bounds.Bottom;
             }
             Dalronia.Drawing.AffineMatrix transform = new Dalronia.Drawing.AffineMatrix();
             if (mask.MaskContentUnits.Value != 0) {
@@ -417,10 +417,10 @@ namespace Dalronia.SVG {
             opacityStack.RemoveAt(opacityStack.Count - 1);
         }
         private double CurrentStrokeOpacity() {
-            return (opacityStack[opacityStack.Count - 1] as LengthTriple).Middle.Resolve();
+            return (opacityStack[opacityStack.Count - 1] as LengthTriple).Middle.ToPoints();
         }
         private double CurrentFillOpacity() {
-            return (opacityStack[opacityStack.Count - 1] as LengthTriple).End.Resolve();
+            return (opacityStack[opacityStack.Count - 1] as LengthTriple).End.ToPoints();
         }
         
 
@@ -510,18 +510,18 @@ namespace Dalronia.SVG {
         private void DrawRoundedRect(RectElement rect) {
             double rx;
             double ry;
-            if (rect.GetRxAttribute().Resolve() != 0) {
-                rx = ry = rect.GetRxAttribute().Resolve();
+            if (rect.GetRxAttribute().ToPoints() != 0) {
+                rx = ry = rect.GetRxAttribute().ToPoints();
             } else {
-                rx = ry = rect.GetRyAttribute().Resolve();
+                rx = ry = rect.GetRyAttribute().ToPoints();
             }
-            if (rect.GetRyAttribute().Resolve() != 0) {
-                ry = rect.GetRyAttribute().Resolve();
+            if (rect.GetRyAttribute().ToPoints() != 0) {
+                ry = rect.GetRyAttribute().ToPoints();
             }
-            double x = rect.GetXAttribute().Resolve();
-            double y = rect.GetYAttribute().Resolve();
-            double width = rect.GetWidthAttribute().Resolve();
-            double height = rect.GetHeight().Resolve();
+            double x = rect.GetXAttribute().ToPoints();
+            double y = rect.GetYAttribute().ToPoints();
+            double width = rect.GetWidthAttribute().ToPoints();
+            double height = rect.GetHeight().ToPoints();
             if (rx * 2 > width) {
                 rx = width / 2;
             }
@@ -598,12 +598,12 @@ namespace Dalronia.SVG {
             double X2 = line.GetX2Attribute().ToDouble(FontSize, xHeight, viewport.Width);
             double Y2 = line.GetY2Attribute().ToDouble(FontSize, xHeight, viewport.Height);
             if (!measureOnly) {
-                output.CurrentDocument.MoveTo(X1, Y1).LineTo(X2, Y2).SetLineWidth(line.Color.StrokeOpacity.Resolve());
+                output.CurrentDocument.MoveTo(X1, Y1).LineTo(X2, Y2).SetLineWidth(line.Color.StrokeOpacity.ToPoints());
                 this.PaintPath(shape.Color);
                 if (!line.Shape.MarkerStart.IsNone)
-                    DrawMarker(line.Shape.MarkerStart.Value, new Dalronia.Core.Point(X1, Y1), new Dalronia.Core.Point(X2, Y2), null, 0, line.Color.StrokeOpacity.Resolve());
+                    DrawMarker(line.Shape.MarkerStart.Value, new Dalronia.Core.Point(X1, Y1), new Dalronia.Core.Point(X2, Y2), null, 0, line.Color.StrokeOpacity.ToPoints());
                 if (!line.Shape.MarkerEnd.IsNone)
-                    DrawMarker(line.Shape.MarkerEnd.Value, null, new Dalronia.Core.Point(X1, Y1), new Dalronia.Core.Point(X2, Y2), 2, line.Color.StrokeOpacity.Resolve());
+                    DrawMarker(line.Shape.MarkerEnd.Value, null, new Dalronia.Core.Point(X1, Y1), new Dalronia.Core.Point(X2, Y2), 2, line.Color.StrokeOpacity.ToPoints());
             }
             return line.GetBounds(FontSize, xHeight, viewport);
         }
@@ -695,16 +695,16 @@ namespace Dalronia.SVG {
             if (this.measureOnly || pathParser.Points.Count == 0)
                 return pathParser.Bounds;
             if (!path.Data.MarkerStart.IsNone)
-                DrawMarker(path.Data.MarkerStart.Value, pathParser.Points[0] as Dalronia.Core.Point, pathParser.Points[0] as Dalronia.Core.Point, null, 0, path.Color.StrokeOpacity.Resolve());
+                DrawMarker(path.Data.MarkerStart.Value, pathParser.Points[0] as Dalronia.Core.Point, pathParser.Points[0] as Dalronia.Core.Point, null, 0, path.Color.StrokeOpacity.ToPoints());
             if (!path.Data.MarkerEnd.IsNone)
-                DrawMarker(path.Data.MarkerEnd.Value, null, pathParser.Points[pathParser.Points.Count - 2] as Dalronia.Core.Point, pathParser.Points[pathParser.Points.Count - 1] as Dalronia.Core.Point, 2, path.Color.StrokeOpacity.Resolve());
+                DrawMarker(path.Data.MarkerEnd.Value, null, pathParser.Points[pathParser.Points.Count - 2] as Dalronia.Core.Point, pathParser.Points[pathParser.Points.Count - 1] as Dalronia.Core.Point, 2, path.Color.StrokeOpacity.ToPoints());
             if (!path.Data.MarkerMid.IsNone && pathParser.Points.Count > 2) {
                 Dalronia.Core.Point firstPt = (pathParser.Points[0] as Dalronia.Core.Point);
                 Dalronia.Core.Point secondPt = pathParser.Points[1] as Dalronia.Core.Point;
                 pathParser.Points.RemoveAt(0);
                 pathParser.Points.RemoveAt(0);
                 foreach (Dalronia.Core.Point p in pathParser.Points) {
-                    this.DrawMarker(path.Data.MarkerMid.Value, firstPt, secondPt, p, 1, path.Color.StrokeOpacity.Resolve());
+                    this.DrawMarker(path.Data.MarkerMid.Value, firstPt, secondPt, p, 1, path.Color.StrokeOpacity.ToPoints());
                     firstPt = secondPt;
                     secondPt = p;
                 }
@@ -781,8 +781,8 @@ namespace Dalronia.SVG {
 
             textX = 0;
             textY = 0;
-            if (textPath.StartOffset.Resolve() != 0 || textPath.StartOffset.IsPercent) {
-                if (textPath.StartOffset.IsPercent) {
+            if (textPath.StartOffset.ToPoints() != 0 || textPath.StartOffset.HasPercent) {
+                if (textPath.StartOffset.HasPercent) {
                     double length = 0;
                     foreach (LineSegment l in points) {
                         length += l.Length;
@@ -790,7 +790,7 @@ namespace Dalronia.SVG {
                     textX = length * textPath.StartOffset.Value / 100;
                 }
                 else {
-                    textX = textPath.StartOffset.Resolve();
+                    textX = textPath.StartOffset.ToPoints();
                 }
             }
             if (textPath.DirectionState.TextAnchor.Value != 0) {
@@ -988,18 +988,18 @@ namespace Dalronia.SVG {
         private double GetBaselineShift(SvgTextBase text, Dalronia.Drawing.Fonts.IFontMetrics metrics) {
             BaselineShiftValue shift = text.DirectionState.BaselineShift;
             if (shift.IsSub) {
-                return ((-metrics.GetAscent() / 2.0) * text.Font.Size.Resolve());
+                return ((-metrics.GetAscent() / 2.0) * text.Font.Size.ToPoints());
             }
             if (shift.IsSuper) {
-                return ((metrics.GetAscent() * text.Font.Size.Resolve()));
+                return ((metrics.GetAscent() * text.Font.Size.ToPoints()));
             }
-            if (shift.IsPercent) {
+            if (shift.HasPercent) {
                 if (text.DirectionState.BaselineShift.HasPercentText) {
                     string s = shift.Text;
-                    double num = Convert.ToDouble(s.Substring(0, s.Length - 1), CultureInfo.InvariantCulture) * text.Font.Size.Resolve();
+                    double num = Convert.ToDouble(s.Substring(0, s.Length - 1), CultureInfo.InvariantCulture) * text.Font.Size.ToPoints();
                     return ((metrics.Bounds.Height * num) / 100.0);
                 }
-                return ((((metrics.Bounds.Height * text.Font.Size.Resolve()) * text.DirectionState.BaselineShift.Value) / 100.0));
+                return ((((metrics.Bounds.Height * text.Font.Size.ToPoints()) * text.DirectionState.BaselineShift.Value) / 100.0));
             }
             return shift.Value;
         }
@@ -1126,7 +1126,7 @@ namespace Dalronia.SVG {
             } else {
                 return;
             }
-            if (marker.MarkerWidth.Resolve() == 0 || marker.MarkerHeight.Resolve() == 0) return;
+            if (marker.MarkerWidth.ToPoints() == 0 || marker.MarkerHeight.ToPoints() == 0) return;
             double angle = marker.Orient.Angle.Value;
             bool autoOrient = marker.Orient.IsAuto;
             double X, Y;
@@ -1192,12 +1192,12 @@ namespace Dalronia.SVG {
                 output.CurrentDocument.ConcatMatrix(new Dalronia.Drawing.AffineMatrix(System.Math.Cos(angle), System.Math.Sin(angle), -System.Math.Sin(angle), System.Math.Cos(angle), 0, 0));
             }
             if (marker.ViewBox.Rect.Width != 0 && marker.ViewBox.Rect.Height != 0)
-                output.CurrentDocument.ConcatMatrix(new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, -marker.MarkerWidth.Resolve() / marker.ViewBox.Rect.Width * marker.RefX.Resolve(), -marker.MarkerHeight.Resolve() / marker.ViewBox.Rect.Height * marker.RefY.Resolve()));
+                output.CurrentDocument.ConcatMatrix(new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, -marker.MarkerWidth.ToPoints() / marker.ViewBox.Rect.Width * marker.RefX.ToPoints(), -marker.MarkerHeight.ToPoints() / marker.ViewBox.Rect.Height * marker.RefY.ToPoints()));
             else
-                output.CurrentDocument.ConcatMatrix(new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, -marker.RefX.Resolve(), -marker.RefY.Resolve()));
+                output.CurrentDocument.ConcatMatrix(new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, -marker.RefX.ToPoints(), -marker.RefY.ToPoints()));
             if (marker.MarkerUnits.Value == 0) {
                 if (marker.Overflow.Value == 1) {
-                    output.CurrentDocument.ConcatMatrix(new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, (-strokeWidth + 1) * marker.MarkerWidth.Resolve() / 2, (-strokeWidth + 1) * marker.MarkerHeight.Resolve() / 2));
+                    output.CurrentDocument.ConcatMatrix(new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, (-strokeWidth + 1) * marker.MarkerWidth.ToPoints() / 2, (-strokeWidth + 1) * marker.MarkerHeight.ToPoints() / 2));
                 }
                 output.CurrentDocument.ConcatMatrix(new Dalronia.Drawing.AffineMatrix(strokeWidth, 0, 0, strokeWidth, 0, 0));
             }
@@ -1213,11 +1213,11 @@ namespace Dalronia.SVG {
             }
             Dalronia.Drawing.AffineMatrix transform = new Dalronia.Drawing.AffineMatrix();
             if (marker.ViewBox.Rect.Width != 0 && marker.ViewBox.Rect.Height != 0)
-                transform = new Dalronia.Drawing.AffineMatrix(marker.MarkerWidth.Resolve() / marker.ViewBox.Rect.Width, 0, 0, marker.MarkerHeight.Resolve() / marker.ViewBox.Rect.Height, 0, 0);
+                transform = new Dalronia.Drawing.AffineMatrix(marker.MarkerWidth.ToPoints() / marker.ViewBox.Rect.Width, 0, 0, marker.MarkerHeight.ToPoints() / marker.ViewBox.Rect.Height, 0, 0);
             
             Dalronia.Core.Rectangle2 bounds;
             if (marker.Overflow.Value == 1) {
-                bounds = new Dalronia.Core.Rectangle2(0, 0, marker.MarkerWidth.Resolve(), marker.MarkerHeight.Resolve());
+                bounds = new Dalronia.Core.Rectangle2(0, 0, marker.MarkerWidth.ToPoints(), marker.MarkerHeight.ToPoints());
             }   else {
                 bounds = MeasureElements(marker.Contents);
             }
@@ -1265,9 +1265,9 @@ namespace Dalronia.SVG {
         private Dalronia.Core.Rectangle2 RenderImage(ImageElement image) {
             if (image.Transform != null)
                 PushTransform(image.Transform.combined);
-            double left = image.GetXAttribute().Resolve();
-            double top = image.GetYAttribute().Resolve();
-            Dalronia.Core.Rectangle2 bounds = new Dalronia.Core.Rectangle2(left, top, left + image.GetWidthAttribute().Resolve(), top + image.GetHeight().Resolve());
+            double left = image.GetXAttribute().ToPoints();
+            double top = image.GetYAttribute().ToPoints();
+            Dalronia.Core.Rectangle2 bounds = new Dalronia.Core.Rectangle2(left, top, left + image.GetWidthAttribute().ToPoints(), top + image.GetHeight().ToPoints());
 
             if (measureOnly) {
                 if (!nested) bounds = this.TransformBounds(bounds);
@@ -1410,8 +1410,8 @@ namespace Dalronia.SVG {
                 double num = 0.0;
                 double num2 = 0.0;
                 if (!((use.X == null) || (use.Y == null))) {
-                    num += use.X.Resolve();
-                    num2 += use.Y.Resolve();
+                    num += use.X.ToPoints();
+                    num2 += use.Y.ToPoints();
                 }
                 if (flag) {
                     num -= bounds.Left;
@@ -1420,9 +1420,9 @@ namespace Dalronia.SVG {
                 double num3 = 1.0;
                 double num4 = 1.0;
                 if (!((use.Width == null) || (use.Height == null))) {
-                    if (((flag && (use.Width.Resolve() > 0.0)) && (use.Height.Resolve() > 0.0)) && ((null != bounds) && ((0.0 != bounds.Width) && (0.0 != bounds.Height)))) {
-                        num3 = use.Width.Resolve() / bounds.Width;
-                        num4 = use.Height.Resolve() / bounds.Height;
+                    if (((flag && (use.Width.ToPoints() > 0.0)) && (use.Height.ToPoints() > 0.0)) && ((null != bounds) && ((0.0 != bounds.Width) && (0.0 != bounds.Height)))) {
+                        num3 = use.Width.ToPoints() / bounds.Width;
+                        num4 = use.Height.ToPoints() / bounds.Height;
                     }
                 }
                 output.CurrentDocument.ConcatMatrix(new Dalronia.Drawing.AffineMatrix(num3, 0.0, 0.0, num4, num, num2));
@@ -1445,7 +1445,7 @@ namespace Dalronia.SVG {
             if (container is GroupElement) {
                 group = container as GroupElement;
                 if (group.ExternalAttributes.Display.Value != 0 || group.ExternalAttributes.Visibility.Value == 16) return new ArrayList();
-                FontSize = group.Font.Size.Resolve();
+                FontSize = group.Font.Size.ToPoints();
                 xHeight = FontSize / 2;
             }
             if (!measureOnly) output.CurrentDocument.SaveState();
@@ -1557,25 +1557,25 @@ namespace Dalronia.SVG {
             double top = 0;
             double width = 0;
             double height = 0;
-            if (this.element.GetX().IsPercent) {
+            if (this.element.GetX().HasPercent) {
                 left = savedViewport.Left + savedViewport.Width * this.element.GetX().Value / 100;
             } else {
-                left = this.element.GetX().Resolve();
+                left = this.element.GetX().ToPoints();
             }
-            if (this.element.GetY().IsPercent) {
+            if (this.element.GetY().HasPercent) {
                 top = savedViewport.Bottom + savedViewport.Height * this.element.GetY().Value / 100;
             } else {
-                top = this.element.GetY().Resolve();
+                top = this.element.GetY().ToPoints();
             }
-            if (this.element.GetWidth().IsPercent) {
+            if (this.element.GetWidth().HasPercent) {
                 width = savedViewport.Width * this.element.GetWidth().Value / 100;
             } else {
-                width = this.element.GetWidth().Resolve();
+                width = this.element.GetWidth().ToPoints();
             }
-            if (this.element.GetHeight().IsPercent) {
+            if (this.element.GetHeight().HasPercent) {
                 height = savedViewport.Height * this.element.GetHeight().Value / 100;
             } else {
-                height = this.element.GetHeight().Resolve();
+                height = this.element.GetHeight().ToPoints();
             }
             this.viewport = new Dalronia.Core.Rectangle2(left, top, left + width, top + height);
             output.CurrentDocument.Rectangle(this.viewport).PaintPath(Dalronia.Drawing.Document.PageFlags.Shaded).ConcatMatrix(new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, viewport.Left, viewport.Bottom));
@@ -1632,15 +1632,15 @@ namespace Dalronia.SVG {
             output.CurrentDocument.SaveState().Rectangle(viewport).PaintPath(Dalronia.Drawing.Document.PageFlags.Shaded);
             options = this.element.Host;
             Dalronia.Core.Rectangle2 contentBounds;
-            if (element.GetWidth().IsPercent && element.GetHeight().IsPercent && !element.HasExplicitWidth && !element.HasExplicitHeight) {
+            if (element.GetWidth().HasPercent && element.GetHeight().HasPercent && !element.HasExplicitWidth && !element.HasExplicitHeight) {
                 if (element.ViewBox != null)
                     contentBounds = element.ViewBox.Rect;
                 else
                     contentBounds = MeasureElements(element.GetChildren());
             } else {
-                double left = element.GetX().Resolve();
-                double bottom = element.GetY().Resolve();
-                contentBounds = new Dalronia.Core.Rectangle2(left, bottom, left + element.GetWidth().Resolve(), bottom + element.GetHeight().Resolve());
+                double left = element.GetX().ToPoints();
+                double bottom = element.GetY().ToPoints();
+                contentBounds = new Dalronia.Core.Rectangle2(left, bottom, left + element.GetWidth().ToPoints(), bottom + element.GetHeight().ToPoints());
             }
             if (this.Compare(viewport.Height, contentBounds.Height) != 0 || this.Compare(viewport.Width, contentBounds.Width) != 0) {
                 if (contentBounds.Width != 0 && contentBounds.Height != 0) {
@@ -1673,12 +1673,12 @@ namespace Dalronia.SVG {
             height = 0;
             if (element != null) {
                 if (element.HasExplicitWidth && element.HasExplicitHeight) {
-                    if (!element.GetWidth().IsPercent && !element.GetHeight().IsPercent) {
-                        width = element.GetWidth().Resolve();
-                        height = element.GetHeight().Resolve();
+                    if (!element.GetWidth().HasPercent && !element.GetHeight().HasPercent) {
+                        width = element.GetWidth().ToPoints();
+                        height = element.GetHeight().ToPoints();
                     } else if (!element.ViewBox.IsEmpty) {
-                        width = (element.GetWidth().Resolve() / 100) * element.ViewBoxWidth;
-                        height = (element.GetHeight().Resolve() / 100) * element.ViewBoxHeight;
+                        width = (element.GetWidth().ToPoints() / 100) * element.ViewBoxWidth;
+                        height = (element.GetHeight().ToPoints() / 100) * element.ViewBoxHeight;
                     } else {
                         options = this.element.Host;
                         viewport = new Dalronia.Core.Rectangle2();

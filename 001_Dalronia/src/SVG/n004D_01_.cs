@@ -6,10 +6,6 @@ using Dalronia.Core;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Document;
 using Dalronia.Drawing.Document.Faces;
-using Dalronia.Drawing.Document.Vector;
-using Dalronia.Drawing.Document.Styles;
-using Dalronia.Drawing.Document.Styles.Vector;
-using Dalronia.Drawing.Document.Paths;
 
 namespace Dalronia.SVG
 {
@@ -365,7 +361,7 @@ namespace Dalronia.SVG
 				/// <summary>
 				/// externalResourcesRequired attribute
 				/// </summary>
-				private Dalronia.Xml.ExternalResourcesRequiredAttribute externalResourcesRequired;
+				private Dalronia.Xml.BooleanAttribute externalResourcesRequired;
 
 		#endregion //ATTRIBUTES FIELDS
 
@@ -491,7 +487,7 @@ namespace Dalronia.SVG
 				/// <summary>
 				/// externalResourcesRequired attribute
 				/// </summary>
-				public Dalronia.Xml.ExternalResourcesRequiredAttribute ExternalResourcesRequired
+				public Dalronia.Xml.BooleanAttribute ExternalResourcesRequired
 				{
 					get{return externalResourcesRequired;}
 				}
