@@ -61,13 +61,13 @@ namespace Dalronia.SVG
             {
                 // Hands each attribute group to the renderer before the context opens and the
                 // attributes are read. The order of these calls is kept as it stands.
-                Document.renderer.n2F93(style);
-                Document.renderer.n2F9B(styling);
-                Document.renderer.n2F9A(clip);
-                Document.renderer.n2F94(core);
-                Document.renderer.n2F95(conditional);
-                Document.renderer.n2F9D(presentation);
-                Document.renderer.n2F98(external);
+                Document.renderer.LoadStyleOverrides(style);
+                Document.renderer.ReadMaskAttribute(styling);
+                Document.renderer.ReadClipAttributes(clip);
+                Document.renderer.ReadCoreAttributes(core);
+                Document.renderer.ReadConditionalAttributes(conditional);
+                Document.renderer.ReadFocusEvents(presentation);
+                Document.renderer.ReadOpacityAttributes(external);
                 // Opens a context that must be closed by the EndContext below, after the children
                 // are read, so children parse inside it.
                 Document.BeginContext(reader);

@@ -89,10 +89,10 @@ namespace Dalronia.SVG {
 			if (reader.HasAttributes) {
 				// The shared attribute groups are read by the renderer before the attribute loop
 				// moves the reader off the element.
-				this.Document.renderer.ReadCore(core);
-                this.Document.renderer.ReadConditional(conditional);
-                this.Document.renderer.ReadPaint(paintAttributes);
-				this.Document.renderer.ReadRectangle(rectangleAttributes);
+				this.Document.renderer.ReadCoreAttributes(core);
+                this.Document.renderer.ReadConditionalAttributes(conditional);
+                this.Document.renderer.ReadAnimationValues(paintAttributes);
+				this.Document.renderer.ReadAnimationEvents(rectangleAttributes);
  
 				// The local attribute loop handles only the five names below; any other attribute
 				// is skipped here.

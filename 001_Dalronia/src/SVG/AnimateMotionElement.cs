@@ -95,10 +95,10 @@ namespace Dalronia.SVG {
 			}
 
 			if (reader.HasAttributes) {
-				this.Document.renderer.ReadCore(core);
-                this.Document.renderer.ReadConditional(conditional);
-				this.Document.renderer.ReadRectangle(rectangleAttributes);
-				this.Document.renderer.ReadPaint(paintAttributes);
+				this.Document.renderer.ReadCoreAttributes(core);
+                this.Document.renderer.ReadConditionalAttributes(conditional);
+				this.Document.renderer.ReadAnimationEvents(rectangleAttributes);
+				this.Document.renderer.ReadAnimationValues(paintAttributes);
 
 				string qName = "";
 				// Only the listed names are handled; any other attribute is ignored.

@@ -91,10 +91,10 @@ namespace Dalronia.SVG {
 			}
 
 			if (reader.HasAttributes) {
-				this.Document.renderer.ReadCore(core);
-                this.Document.renderer.ReadConditional(conditional);
-				this.Document.renderer.ReadPaint(paintAttributes);
-				this.Document.renderer.ReadRectangle(rectangleAttributes);
+				this.Document.renderer.ReadCoreAttributes(core);
+                this.Document.renderer.ReadConditionalAttributes(conditional);
+				this.Document.renderer.ReadAnimationValues(paintAttributes);
+				this.Document.renderer.ReadAnimationEvents(rectangleAttributes);
  
 				string qName = "";
 				// Only externalResourcesRequired, additive, accumulate and type are handled here.

@@ -63,11 +63,11 @@ namespace Dalronia.SVG {
 			if(reader.HasAttributes) {
 				// The renderer reads the attribute groups before the reader leaves the element
 				// node.
-				Document.renderer.ReadStyle(style);
-				Document.renderer.ReadCore(core);
-				Document.renderer.ReadConditional(conditional);
-				Document.renderer.ReadClip(clip);
-				Document.renderer.ReadElementList(elementList);
+				Document.renderer.LoadStyleOverrides(style);
+				Document.renderer.ReadCoreAttributes(core);
+				Document.renderer.ReadConditionalAttributes(conditional);
+				Document.renderer.ReadClipAttributes(clip);
+				Document.renderer.ReadMaskAttribute(elementList);
 
 				// transform stays null when the attribute is absent, so callers of Transform must
 				// check for null.

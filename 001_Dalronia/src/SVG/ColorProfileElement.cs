@@ -76,7 +76,7 @@ namespace Dalronia.SVG
 			{
 				// The core attributes are registered only when the element has attributes. An
 				// attribute-less profile never reaches the renderer.
-				Document.renderer.RegisterCore(coreAttributes);
+				Document.renderer.ReadCoreAttributes(coreAttributes);
 				
 				string value = "";
 				// Unknown attributes are ignored. A repeated attribute replaces the earlier

@@ -32,8 +32,8 @@ namespace Dalronia.SVG
 				Document.AddError("svg:g is called incorrectly");
 
 			// Registration happens even when the element has no attributes.
-			Document.renderer.RegisterTiming(resources);
-			Document.renderer.RegisterList(extras);
+			Document.renderer.ReadOpacityAttributes(resources);
+			Document.renderer.ReadMaskAttribute(extras);
 
 			if (reader.HasAttributes)
 			{

@@ -42,8 +42,8 @@ namespace Dalronia.SVG
 			// Style and core are registered only when attributes exist.
 			if (reader.HasAttributes)
 			{
-				Document.renderer.RegisterStyle(style);
-				Document.renderer.RegisterCore(coreAttributes);
+				Document.renderer.LoadStyleOverrides(style);
+				Document.renderer.ReadCoreAttributes(coreAttributes);
 				reader.MoveToElement();
 			}
 

@@ -109,10 +109,10 @@ namespace Dalronia.SVG
 			// attributes.
 			if (reader.HasAttributes)
 			{
-				Document.renderer.RegisterStyle(style);
-				Document.renderer.RegisterCore(identity);
-				Document.renderer.RegisterValuePair(values);
-				Document.renderer.RegisterPaint(color);
+				Document.renderer.LoadStyleOverrides(style);
+				Document.renderer.ReadCoreAttributes(identity);
+				Document.renderer.ReadStopAttributes(values);
+				Document.renderer.ReadPaintAttributes(color);
 
 				string value = "";
 				while(reader.MoveToNextAttribute())

@@ -47,14 +47,14 @@ namespace Dalronia.SVG
             // The holders are pushed before any attribute or child is read, so the renderer fills
             // these same objects while the element is parsed. Order of the pushes follows the
             // renderer's expectations and should be kept as is.
-            Document.renderer.PushStyle(style);
-            Document.renderer.PushRendering(rendering);
-            Document.renderer.PushElementList(elementList);
-            Document.renderer.PushCore(coreAttributes);
-            Document.renderer.PushFont(font);
-            Document.renderer.PushClip(clip);
-            Document.renderer.PushLengths(lengths);
-            Document.renderer.PushConditional(conditional);
+            Document.renderer.LoadStyleOverrides(style);
+            Document.renderer.ReadRenderingAttributes(rendering);
+            Document.renderer.ReadMaskAttribute(elementList);
+            Document.renderer.ReadCoreAttributes(coreAttributes);
+            Document.renderer.ReadFontAttributes(font);
+            Document.renderer.ReadClipAttributes(clip);
+            Document.renderer.ReadOpacityAttributes(lengths);
+            Document.renderer.ReadConditionalAttributes(conditional);
             // Only transform is read here; every other attribute on the group is left to the
             // pushed holders.
             if(reader.HasAttributes)

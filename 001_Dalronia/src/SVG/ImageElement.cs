@@ -82,14 +82,14 @@ namespace Dalronia.SVG
             // pushes.
             if(reader.HasAttributes)
             {
-				Document.renderer.PushStyle(style);
-				Document.renderer.PushLengths(lengths);
-				Document.renderer.PushCore(coreAttributes);
-                Document.renderer.PushPresentation(presentation);
-				Document.renderer.PushRendering(rendering);
-				Document.renderer.PushClip(clip);
-                Document.renderer.PushElementList(elementList);
-				Document.renderer.PushColor(ColorValue);
+				Document.renderer.LoadStyleOverrides(style);
+				Document.renderer.ReadOpacityAttributes(lengths);
+				Document.renderer.ReadCoreAttributes(coreAttributes);
+                Document.renderer.ReadFocusEvents(presentation);
+				Document.renderer.ReadRenderingAttributes(rendering);
+				Document.renderer.ReadClipAttributes(clip);
+                Document.renderer.ReadMaskAttribute(elementList);
+				Document.renderer.ReadPaintAttributes(ColorValue);
 				string value = "";
 				bool hasWidth; bool hasHeight; bool aspectRatioSupported;
 				// aspectRatioSupported is never set to false in the loop, because the

@@ -69,7 +69,7 @@ namespace Dalronia.SVG
                     }
                 }
                 base.ReadAttributes(reader);
-                Document.renderer.PushShape(shape);
+                Document.renderer.ReadMarkerAttributes(shape);
                 SkipUntilEnd(reader, "line");
             }
             // The id comes from the Fill holder kept by the base class, not from a separate core

@@ -39,8 +39,8 @@ namespace Dalronia.SVG
          {
             // The core group goes to the renderer before the attributes are read. RegisterId at
             // the end depends on that group's Id.
-            Document.renderer.n2F94(core);
-            Document.renderer.n2F9B(styling);
+            Document.renderer.ReadCoreAttributes(core);
+            Document.renderer.ReadMaskAttribute(styling);
 
             while (reader.MoveToNextAttribute())
             {

@@ -34,10 +34,10 @@ namespace Dalronia.SVG
       /// </summary>
       protected override void ReadAttributes(XmlReader reader)
       {
-         Document.renderer.n2F93(style);
-         Document.renderer.n2F95(conditional);
-         Document.renderer.n2F94(core);
-         Document.renderer.n2F9B(styling);
+         Document.renderer.LoadStyleOverrides(style);
+         Document.renderer.ReadConditionalAttributes(conditional);
+         Document.renderer.ReadCoreAttributes(core);
+         Document.renderer.ReadMaskAttribute(styling);
          bool hasAttributes = reader.HasAttributes;
          if (hasAttributes)
          {

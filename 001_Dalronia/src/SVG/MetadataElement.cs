@@ -27,7 +27,7 @@ namespace Dalronia.SVG
 
          if (reader.HasAttributes)
          {
-            Document.renderer.n2F94(core);
+            Document.renderer.ReadCoreAttributes(core);
             reader.MoveToElement();
          }
          if (false == reader.IsEmptyElement)

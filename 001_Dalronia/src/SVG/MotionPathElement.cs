@@ -32,7 +32,7 @@ namespace Dalronia.SVG
 
          if (reader.HasAttributes)
          {
-            Document.renderer.n2F94(core);
+            Document.renderer.ReadCoreAttributes(core);
             string lValue = "";
             while (reader.MoveToNextAttribute())
             {

@@ -27,7 +27,7 @@ namespace Dalronia.SVG
             Document.AddError("svg:path is called incorrectly");
 
          // The renderer gets data before any attribute is read, even when there are none.
-         Document.renderer.n306F(data);
+         Document.renderer.ReadMarkerAttributes(data);
          if (reader.HasAttributes)
          {
             string lValue = "";

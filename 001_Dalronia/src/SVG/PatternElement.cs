@@ -42,10 +42,10 @@ namespace Dalronia.SVG {
             if (reader.HasAttributes) {
                 // The holders are registered with the renderer before attribute parsing, and only
                 // when the element has attributes at all.
-                Document.renderer.RegisterStyle(style);
-                Document.renderer.RegisterCore(coreAttributes);
-                Document.renderer.RegisterConditional(conditional);
-                Document.renderer.RegisterElementList(containerAttributes);
+                Document.renderer.LoadStyleOverrides(style);
+                Document.renderer.ReadCoreAttributes(coreAttributes);
+                Document.renderer.ReadConditionalAttributes(conditional);
+                Document.renderer.ReadMaskAttribute(containerAttributes);
                 string value = "";
                 while (reader.MoveToNextAttribute()) {
                     string name = reader.Name;

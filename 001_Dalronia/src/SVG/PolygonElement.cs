@@ -20,7 +20,7 @@ namespace Dalronia.SVG {
             if (!reader.LocalName.Equals("polygon")) {
                 Document.AddError("svg:polygon is called incorrectly");
             }
-            Document.renderer.RegisterTriple(pointList);
+            Document.renderer.ReadMarkerAttributes(pointList);
             if (reader.HasAttributes) {
                 string value = "";
                 bool pointsFound = false;

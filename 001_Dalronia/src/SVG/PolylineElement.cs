@@ -21,7 +21,7 @@ namespace Dalronia.SVG {
             if (!reader.LocalName.Equals("polyline")) {
                 Document.AddError("svg:polyline is called incorrectly");
             }
-            Document.renderer.RegisterTriple(pointList);
+            Document.renderer.ReadMarkerAttributes(pointList);
             if (reader.HasAttributes) {
                 string value = "";
                 bool pointsFound = false;

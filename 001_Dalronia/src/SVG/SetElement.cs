@@ -78,12 +78,12 @@ namespace Dalronia.SVG {
 
             if (reader.HasAttributes) {
                 //appropriate initialization of the object - properties
-                Document.renderer.ApplyCoreAttributes(coreAttributes);
+                Document.renderer.ReadCoreAttributes(coreAttributes);
                 // The renderer fills the shared attribute holders before the loop, so the holders
                 // get their values even for attributes the switch below does not handle.
-                Document.renderer.ApplyConditionalAttributes(conditional);
-                Document.renderer.ApplyAnimationAttributes(animationCore);
-                Document.renderer.ApplyAnimationValue(animationValue);
+                Document.renderer.ReadConditionalAttributes(conditional);
+                Document.renderer.ReadAnimationEvents(animationCore);
+                Document.renderer.ReadAnimationTarget(animationValue);
 
                 // Only externalResourcesRequired and "to" are kept here; any other attribute is
                 // skipped without an error.

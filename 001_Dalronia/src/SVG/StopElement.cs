@@ -59,12 +59,12 @@ namespace Dalronia.SVG {
             // the reading of attributes and their decoding are fulfilled
             if (reader.HasAttributes) {
                 //appropriate initialisation of the object - characteristics (properties)
-                Document.renderer.ApplyStyle(style);
+                Document.renderer.LoadStyleOverrides(style);
                 // The renderer fills the style, core, stop-colour and fill/stroke holders before
                 // the attributes are scanned.
-                Document.renderer.ApplyCoreAttributes(coreAttributes);
-                Document.renderer.ApplyStyleProperty(styleProperty);
-                Document.renderer.ApplyFillAndStroke(presentation);
+                Document.renderer.ReadCoreAttributes(coreAttributes);
+                Document.renderer.ReadStopAttributes(styleProperty);
+                Document.renderer.ReadPaintAttributes(presentation);
                 value = "";
 
                 while (reader.MoveToNextAttribute()) {

@@ -50,7 +50,7 @@ namespace Dalronia.SVG {
             // the reading of attributes and their decoding are fulfilled
             if (reader.HasAttributes) {
                 //appropriate initialisation of the core attributes
-                Document.renderer.ApplyCoreAttributes(coreAttributes);
+                Document.renderer.ReadCoreAttributes(coreAttributes);
 
                 while (reader.MoveToNextAttribute()) {
                     attribute = reader.Name;

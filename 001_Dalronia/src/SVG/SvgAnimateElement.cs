@@ -128,13 +128,13 @@ namespace Dalronia.SVG
 
 				// The holders must already exist, as Initialize creates them; these calls do not
 				// create them.
-				Document.renderer.ReadCore(core);  //read attributes
+				Document.renderer.ReadCoreAttributes(core);  //read attributes
 				
-				Document.renderer.ReadConditional(conditional);  //read attributes
+				Document.renderer.ReadConditionalAttributes(conditional);  //read attributes
 				
 				Document.renderer.ReadAnimationEvents(animationEvents);  //read attributes
 
-				Document.renderer.ReadAnimationTiming(animationTiming);   //read attributes
+				Document.renderer.ReadAnimationEvents(animationTiming);   //read attributes
 				
 				string value ="";
 				// Attribute names are compared in full as written, including any prefix. Names

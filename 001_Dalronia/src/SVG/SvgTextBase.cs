@@ -47,19 +47,19 @@ namespace Dalronia.SVG
     /// </summary>
     protected override void ReadAttributes(XmlReader reader)
     {
-      Document.renderer.ReadStyle(style);
-      Document.renderer.ReadFill(fill);
-      Document.renderer.ReadColor(color);
+      Document.renderer.LoadStyleOverrides(style);
+      Document.renderer.ReadRenderingAttributes(fill);
+      Document.renderer.ReadPaintAttributes(color);
       Document.renderer.ReadCoreAttributes(xmlSpaceState);
-      Document.renderer.ReadConditional(conditional);
-      Document.renderer.ReadClip(clip);
-      Document.renderer.ReadMask(mask);
-      Document.renderer.ReadFilter(filter);
-      Document.renderer.ReadOverflow(overflow);
-      Document.renderer.ReadCursor(cursor);
-      Document.renderer.ReadFont(font);
-      Document.renderer.ReadOpacity(opacity);
-      Document.renderer.ReadLayout(directionState);
+      Document.renderer.ReadConditionalAttributes(conditional);
+      Document.renderer.ReadClipAttributes(clip);
+      Document.renderer.ReadMaskAttribute(mask);
+      Document.renderer.ReadUnusedAttributes(filter);
+      Document.renderer.ReadFocusEvents(overflow);
+      Document.renderer.ReadNoOpAttributes(cursor);
+      Document.renderer.ReadFontAttributes(font);
+      Document.renderer.ReadOpacityAttributes(opacity);
+      Document.renderer.ReadTextAttributes(directionState);
       // The transform is always built, even when the attribute is absent, because null is passed
       // straight to the constructor.
       transform = new GradientTransform(Document, reader.GetAttribute("transform"));

@@ -94,12 +94,12 @@ namespace Dalronia.SVG {
             }
 
             //appropriate initialisation of the object - atributues
-            Document.renderer.ApplyCoreAttributes(coreAttributes);
+            Document.renderer.ReadCoreAttributes(coreAttributes);
             // The holders are filled even when the element has no attributes, which differs from
             // the other elements in these files.
-            Document.renderer.ApplyConditionalAttributes(conditional);
-            Document.renderer.ApplyStyle(style);
-            Document.renderer.ApplyElementList(presentationAttributes);
+            Document.renderer.ReadConditionalAttributes(conditional);
+            Document.renderer.LoadStyleOverrides(style);
+            Document.renderer.ReadMaskAttribute(presentationAttributes);
             string attribute;
             string value;
             ArrayList conditions;

@@ -39,11 +39,11 @@ namespace Dalronia.SVG {
         /// </summary>
         protected override void ReadAttributes(System.Xml.XmlReader reader) {
             //appropriate initialisation of the object - atributues
-            Document.renderer.ApplyStyle(style);
+            Document.renderer.LoadStyleOverrides(style);
             // The holders are filled before the attributes are scanned, so the id used at the end
             // comes from the core attributes.
-            Document.renderer.ApplyCoreAttributes(coreAttributes);
-            Document.renderer.ApplyElementList(presentationAttributes);
+            Document.renderer.ReadCoreAttributes(coreAttributes);
+            Document.renderer.ReadMaskAttribute(presentationAttributes);
 
             Hashtable ids;
 

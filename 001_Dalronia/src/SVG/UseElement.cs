@@ -91,11 +91,11 @@ namespace Dalronia.SVG
 
 			// The attribute holders are created in Initialize, so they exist here and are handed
 			// to the renderer before any attribute is read.
-			Document.renderer.SetStyle(attributesStyleElement);
-			Document.renderer.SetCore(conditionalElement);
-			Document.renderer.SetConditional(attributesConditionalAttributesElement);
-			Document.renderer.SetElementList(testsExternalResourcesRequiredTestsElement);
-			Document.renderer.SetRenderingSet(testsSystemLanguageTestsElement);
+			Document.renderer.LoadStyleOverrides(attributesStyleElement);
+			Document.renderer.ReadCoreAttributes(conditionalElement);
+			Document.renderer.ReadConditionalAttributes(attributesConditionalAttributesElement);
+			Document.renderer.ReadMaskAttribute(testsExternalResourcesRequiredTestsElement);
+			Document.renderer.ReadRenderingAttributes(testsSystemLanguageTestsElement);
 
 			string temp = "";
 

@@ -558,18 +558,18 @@ namespace Dalronia.SVG
 			// null.
 			if(reader.HasAttributes)
 			{
-				Document.renderer.ReadStyle(style);
-				Document.renderer.ReadCore(core);
-				Document.renderer.ReadConditional(conditional);
-				Document.renderer.ReadPaint(paint);
-				Document.renderer.ReadColor(color);
-				Document.renderer.ReadGraphics(graphics);
-				Document.renderer.ReadOpacity(opacity);
-				Document.renderer.ReadClipPath(clipPath);
-				Document.renderer.ReadMask(mask);
-				Document.renderer.ReadFilter(filter);
-				Document.renderer.ReadScriptType(scriptType);
-				Document.renderer.ReadStyleType(styleType);
+				Document.renderer.LoadStyleOverrides(style);
+				Document.renderer.ReadCoreAttributes(core);
+				Document.renderer.ReadConditionalAttributes(conditional);
+				Document.renderer.ReadVoidAttributes(paint);
+				Document.renderer.ReadPaintAttributes(color);
+				Document.renderer.ReadOpacityAttributes(graphics);
+				Document.renderer.ReadRenderingAttributes(opacity);
+				Document.renderer.ReadClipAttributes(clipPath);
+				Document.renderer.ReadMaskAttribute(mask);
+				Document.renderer.ReadUnusedAttributes(filter);
+				Document.renderer.ReadFocusEvents(scriptType);
+				Document.renderer.ReadNoOpAttributes(styleType);
 				// GetAttribute returns null when there is no "transform" attribute, so
 				// GradientTransform is also given null in that case.
 				transform = new GradientTransform(Document, reader.GetAttribute("transform"));
