@@ -28,7 +28,7 @@ namespace Dalronia.MathML
         {
             // Only an alpha of exactly 0 counts as transparent. An attribute that is not a colour
             // gives R, G and B of 0.
-            Dalronia.Xml.ColorAttribute color = attribute as Dalronia.Xml.ColorAttribute;
+            Dalronia.Xml.XmlColorAttribute color = attribute as Dalronia.Xml.XmlColorAttribute;
             if (color != null)
             {
                 R = color.R;

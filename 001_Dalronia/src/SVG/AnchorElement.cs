@@ -17,7 +17,7 @@ namespace Dalronia.SVG
         private PairedAttributeHolder clip = null;  // clip attribute group
         private PresentationAttributes presentation = null;
         private LengthTriple external = null;
-        private n2A4CAttribute href = null;
+        private UrlAttribute href = null;
         private GradientTransform transform = null;
 
         private ElementListHolder styling = null;
@@ -39,7 +39,7 @@ namespace Dalronia.SVG
         {
             get { return external; }
         }
-        public n2A4CAttribute Href
+        public UrlAttribute Href
         {
             get { return href; }
         }
@@ -80,7 +80,7 @@ namespace Dalronia.SVG
                     {
                         switch (lKey)
                         {
-                            case "xlink:href": href = new n2A4CAttribute(Document, lValue); continue;
+                            case "xlink:href": href = new UrlAttribute(Document, lValue); continue;
                             case "transform": transform = new GradientTransform(Document, lValue); continue;
                             // Attributes other than href and transform are skipped here.
                             default: continue;
@@ -128,7 +128,7 @@ namespace Dalronia.SVG
             presentation = new PresentationAttributes();
             external = new LengthTriple();
 
-            href = new n2A4CAttribute(Document);
+            href = new UrlAttribute(Document);
             styling = new ElementListHolder();
         }
     }

@@ -52,7 +52,7 @@ namespace Dalronia.SVG {
 		private AdditiveAttribute additive;
 		private AccumulateAttribute accumulate;
 
-		private TypeAttribute type;
+		private TransformTypeAttribute type;
 
 		/**
 		 * Constructor
@@ -115,7 +115,7 @@ namespace Dalronia.SVG {
 						accumulate = new AccumulateAttribute(Document, qName);
 						break;
 					case "type":
-						type = new TypeAttribute(Document, qName);
+						type = new TransformTypeAttribute(Document, qName);
 						break;
 					}
 				}
@@ -238,7 +238,7 @@ namespace Dalronia.SVG {
 		/**
 		 * Attribute : type
 		 */
-		public TypeAttribute GetTypeAttribute() {
+		public TransformTypeAttribute GetTypeAttribute() {
 			return type;
 		}
 
@@ -267,7 +267,7 @@ namespace Dalronia.SVG {
 			additive = new AdditiveAttribute(Document);
 			accumulate = new AccumulateAttribute(Document);
 
-			type = new TypeAttribute(Document);
+			type = new TransformTypeAttribute(Document);
 		}
 
 		/// <summary>

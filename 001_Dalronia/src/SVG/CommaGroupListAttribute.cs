@@ -51,7 +51,7 @@ namespace Dalronia.SVG
             
 			int index = text.IndexOf(",");
 			// At least one comma is required, so a single group is rejected.
-			if (index == -1) throw new AttributeParseException("Bad string for parsing");
+			if (index == -1) throw new XmlNodeException("Bad string for parsing");
             
 			// Spaces directly before the first comma are removed so that the last left token ends
 			// at the comma. For example, "1 2 , 3" becomes "1 2, 3".
@@ -63,7 +63,7 @@ namespace Dalronia.SVG
             
 			bool isAPointF = false;
             
-			if(text == null || text.Length == 0) throw new AttributeParseException("Bad string for parsing");
+			if(text == null || text.Length == 0) throw new XmlNodeException("Bad string for parsing");
             
 			while (text.Length > 0 && index != -1)
 			{

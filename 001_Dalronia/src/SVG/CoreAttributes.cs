@@ -10,7 +10,7 @@ namespace Dalronia.SVG
 	{
 		#region member vars
 		internal Dalronia.Xml.StringAttribute		id;
-		internal Dalronia.Xml.LanguageAttribute		language;
+		internal Dalronia.Xml.UrlAttribute		language;
 		internal Dalronia.Xml.StringAttribute			className;
 		internal XmlSpaceAttribute		xmlSpace;
 		#endregion
@@ -20,7 +20,7 @@ namespace Dalronia.SVG
 		{
 			get{return this.id;}
 		}
-		public Dalronia.Xml.LanguageAttribute Language
+		public Dalronia.Xml.UrlAttribute Language
 		{
 			get{return this.language;}
 		}

@@ -157,7 +157,7 @@ namespace Dalronia.SVG
 					System.String url = (value.Substring(0, (position++) - (0)));
 					value = value.Remove(0, (position) - (0));
 					
-					urls.Add(new Dalronia.Xml.n2A4CAttribute(context, url));
+					urls.Add(new Dalronia.Xml.UrlAttribute(context, url));
 				}
 				
 				return ;
@@ -181,9 +181,9 @@ namespace Dalronia.SVG
 			return urls.Count;
 		}
 
-		public Dalronia.Xml.n2A4CAttribute UrlAt(int position)
+		public Dalronia.Xml.UrlAttribute UrlAt(int position)
 		{
-			return (Dalronia.Xml.n2A4CAttribute) (urls[position]);
+			return (Dalronia.Xml.UrlAttribute) (urls[position]);
 		}
 		
 		protected override void  InitDefaults()

@@ -92,7 +92,7 @@ namespace Dalronia.SVG
 			// none, so "4 0" means a solid stroke.
 			for (index = 1; index < this.dashes.Count; index += 2)
 			{
-				if (0 != (this.dashes[index] as LengthAttribute).ComputeValue())
+				if (0 != (this.dashes[index] as LengthAttribute).ToPoints())
 				{
 					OnlyZero = false;
 					break;

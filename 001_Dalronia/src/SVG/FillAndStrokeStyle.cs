@@ -1,5 +1,6 @@
 namespace Dalronia.SVG
 {
+using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 	using System.Drawing;
 	using Dalronia.Xml;
 
@@ -23,7 +24,7 @@ namespace Dalronia.SVG
 		internal OpacityAttribute opacity;
 		#endregion		
 		#region propertys
-		public Dalronia.Xml.ColorAttribute Color 
+		public Dalronia.Xml.XmlColorAttribute Color 
 		{
 			get{return this.color;}
 		}

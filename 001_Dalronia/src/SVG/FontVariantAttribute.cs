@@ -30,7 +30,7 @@ namespace Dalronia.SVG
 			{
 				if(attributeName != null)
 				{
-					StyleDeclaration res = 
+					PresentationAttributeParser res = 
 						((XmlLoader)context as SvgElement).GetResult();
 					value = res.Get(attributeName);
 				}

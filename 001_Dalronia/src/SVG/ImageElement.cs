@@ -4,6 +4,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.SVG
 {
+using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
     /// <summary>
     /// Parses an svg:image element: records its source position, reads viewport, link and geometry
     /// attributes, and collects title, desc, metadata and animation children. The IXmlElement

@@ -1148,7 +1148,7 @@ namespace Dalronia.SVG
 			// Needs Refine() to have run first; otherwise only a diagnostic is raised and zeros
 			// are returned. The result is linear in percents, e.g. a BaseOffset of 10 and a
 			// PercentSpan of 0.5 at 40% give 30.
-			if (!Refined) context.n2FA4("Using XmlLength.ToDouble( percents ) in not-refined tree");
+			if (!Refined) context.AddError("Using XmlLength.ToDouble( percents ) in not-refined tree");
 			return BaseOffset+percents*PercentSpan;
 		}
 		/// <summary>

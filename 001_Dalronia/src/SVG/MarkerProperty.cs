@@ -6,7 +6,7 @@ namespace Dalronia.SVG
 	/// <summary>
 	/// Summary description for MarkerProperty.
 	/// </summary>
-	internal class MarkerProperty : n2D4C
+	internal class MarkerProperty : UrlOrNoneAttribute
 	{
 		// Singleton instance.
 		private static MarkerProperty instance = null; 

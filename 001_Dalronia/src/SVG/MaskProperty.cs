@@ -6,7 +6,7 @@ namespace Dalronia.SVG
 	/// <summary>
 	/// Summary description for MaskProperty.
 	/// </summary>
-	internal class MaskProperty : n2D4C
+	internal class MaskProperty : UrlOrNoneAttribute
 	{
 
 		/// <summary>

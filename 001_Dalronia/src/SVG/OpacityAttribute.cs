@@ -88,7 +88,7 @@ namespace Dalronia.SVG
 		{
 			base.InitDefaults ();
 			this.NumericValue = 1;
-			this.UnitKind = 7;
+			this.Unit = 7;
 		}
 
 		public bool IsSpecified

@@ -1,5 +1,6 @@
 namespace Dalronia.SVG
 {
+using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 	using System;
 	using Dalronia.Xml;
 
@@ -13,7 +14,7 @@ namespace Dalronia.SVG
 		private bool	isDefaulted;
 		private bool	isCurrentColor;
 		private bool	isUrl;
-		private UriAttribute		uri;
+		private UrlAttribute		uri;
 		private bool	isColor;
 		private ColorAttribute		color;
 
@@ -75,11 +76,11 @@ namespace Dalronia.SVG
 
 			value.Trim();
 			// Text beginning with "url(" and longer than four characters is handed whole to
-			// UriAttribute.
+			// UrlAttribute.
 			if (value.Length > 4 && value.Substring(0,4).Equals("url("))
 			{
 				this.isUrl = true;
-				uri = new UriAttribute(this.context,value);
+				uri = new UrlAttribute(this.context,value);
 				return;
 			}
 
@@ -93,7 +94,7 @@ namespace Dalronia.SVG
 		public bool IsDefaulted {get{return isDefaulted;}}
 		public bool IsCurrentColor {get{return isCurrentColor;}}
 		public bool IsUrl {get{return isUrl;}}
-		public UriAttribute GetUrl()
+		public UrlAttribute GetUrl()
 		{
 			return uri;
 		}

@@ -95,11 +95,11 @@ namespace Dalronia.SVG {
                             // there is none.
                             for (int index = 0; index < 3; index++) {
                                 number = new CoordinateAttribute(Document, text.Substring(0, text.IndexOf(' ')));
-                                values[index] = number.ToDouble();
+                                values[index] = number.ToPoints();
                                 text = text.Remove(0, text.IndexOf(' ')+1);
                             }
                             number = new CoordinateAttribute(Document, text);
-                            values[3] = number.ToDouble();
+                            values[3] = number.ToPoints();
                             // The viewBox is stored as corners, not as origin plus size. For
                             // example, "10 20 100 50" gives (10,20)-(110,70).
                             viewBox = new Dalronia.Core.Rectangle2(values[0],values[1], values[0]+values[2], values[1]+values[3]);

@@ -155,11 +155,11 @@ namespace Dalronia.SVG
                             for (int k = 0; k < 3; k++)
                             {
                                 coordinate = new CoordinateAttribute(this.document, text.Substring(0, text.IndexOf(' ')));
-                                values[k] = coordinate.GetValue();
+                                values[k] = coordinate.Value;
                                 text = text.Remove(0, text.IndexOf(' ') + 1).TrimStart(' ');
                             }
                             coordinate = new CoordinateAttribute(this.document, text);
-                            values[3] = coordinate.GetValue();
+                            values[3] = coordinate.Value;
                             attributes.Add("viewBoxHeight", (values[3] - values[1]).ToString());
                             attributes.Add("viewBoxWidth", (values[2] - values[0]).ToString());
                             attributes.Add("viewBoxX", values[0].ToString());
@@ -176,7 +176,7 @@ namespace Dalronia.SVG
 
                 // Values already taken from explicit attributes take precedence; entries from the
                 // style parse fill only names not seen yet.
-                CssStyle style = this.document.BaseUri.ParseStyle(reader);
+                CssStyle style = this.document.BaseUri.ComputeStyle(reader);
                 if (style != null)
                 {
                     foreach (string key in style.Keys)

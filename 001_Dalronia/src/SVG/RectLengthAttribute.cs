@@ -31,7 +31,7 @@ namespace Dalronia.SVG
 
 			// A computed value above half of parentSize is replaced by parentSize itself. For
 			// example, 60 against 100 becomes 100.
-			if (this.ComputeValue() > parentSize/2)
+			if (this.ToPoints() > parentSize/2)
 				this.NumericValue = parentSize;
 		}
 	}

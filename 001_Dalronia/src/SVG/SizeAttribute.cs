@@ -5,7 +5,7 @@ namespace Dalronia.SVG
 	/// <summary>
 	/// A length that must not be negative.
 	/// </summary>
-	internal class SizeAttribute : LengthAttribute
+	internal class SizeAttribute : CoordinateAttribute
 	{
 		public SizeAttribute(XmlLoader context) : base(context)
 		{

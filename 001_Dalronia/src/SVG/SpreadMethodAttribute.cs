@@ -30,13 +30,13 @@ namespace Dalronia.SVG
 			switch(value)
 			{
 				case "pad":
-					NumericValue = 0;
+					enumValue = 0;
 					return;
 				case "reflect":
-					NumericValue = 1;
+					enumValue = 1;
 					return;
 				case "repeat":
-					NumericValue = 2;
+					enumValue = 2;
 					return;
 			}
 			context.AddWarning("Unknown spreadMethod value", value);
@@ -44,7 +44,7 @@ namespace Dalronia.SVG
 
 		protected override	void InitDefaults()
 		{
-			NumericValue = 0;
+			enumValue = 0;
 		}//SetDefaults
 
 		public override string ToString()

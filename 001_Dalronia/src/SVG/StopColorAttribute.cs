@@ -1,5 +1,6 @@
 namespace Dalronia.SVG
 {
+using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 	using System;
 	using Dalronia.Xml;
 

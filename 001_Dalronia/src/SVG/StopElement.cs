@@ -227,7 +227,7 @@ namespace Dalronia.SVG {
         /// <summary>
         /// exemplar of Attribute stop color
         /// </summary> 
-        public Dalronia.Xml.ColorAttribute GetStopColor() {
+        public Dalronia.Xml.XmlColorAttribute GetStopColor() {
             // The stop colour is taken from the first value of the style-property pair the
             // renderer filled.
             return styleProperty.First;

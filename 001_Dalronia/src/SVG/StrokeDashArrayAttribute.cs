@@ -36,7 +36,7 @@ namespace Dalronia.SVG
 			{
 				if(attributeName != null)
 				{
-					StyleDeclaration res = (context as SvgElement).GetResult();
+					PresentationAttributeParser res = (context as SvgElement).GetResult();
 					value = res.Get(attributeName);
 				}
 			}

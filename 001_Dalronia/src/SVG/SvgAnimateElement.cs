@@ -132,7 +132,7 @@ namespace Dalronia.SVG
 				
 				Document.renderer.ReadConditionalAttributes(conditional);  //read attributes
 				
-				Document.renderer.ReadAnimationEvents(animationEvents);  //read attributes
+				Document.renderer.ReadAnimationValues(animationEvents);  //read attributes
 
 				Document.renderer.ReadAnimationEvents(animationTiming);   //read attributes
 				

@@ -210,7 +210,7 @@ namespace Dalronia.SVG
 			attributeValue = xmlReader.GetAttribute("id");
 			core.id = new Dalronia.Xml.StringAttribute(xmlPDFBuilder,attributeValue,"id");
 			attributeValue = xmlReader.GetAttribute("xml:base");
-			core.language = new Dalronia.Xml.UriAttribute(xmlPDFBuilder,attributeValue,"xml:base");
+			core.language = new Dalronia.Xml.UrlAttribute(xmlPDFBuilder,attributeValue,"xml:base");
 			attributeValue = xmlReader.GetAttribute("xml:lang");
 			core.className = new Dalronia.Xml.StringAttribute(xmlPDFBuilder,attributeValue,"xml:lang");
 			attributeValue = xmlReader.GetAttribute("xml:space");
@@ -227,7 +227,7 @@ namespace Dalronia.SVG
 		{
             if (this.xmlPDFBuilder.BaseUri != null)
             {
-				styleOverrides = xmlPDFBuilder.BaseUri.GetStyle(xmlReader);
+				styleOverrides = xmlPDFBuilder.BaseUri.ComputeStyle(xmlReader);
 			}
 			else
 			{
@@ -246,7 +246,7 @@ namespace Dalronia.SVG
 				colorAttribute = styleOverrides["color"];
 			else
 				colorAttribute = xmlReader.GetAttribute("color");
-			style.color = new Dalronia.Xml.ColorAttribute(xmlPDFBuilder, colorAttribute, "color");
+			style.color = new Dalronia.Xml.XmlColorAttribute(xmlPDFBuilder, colorAttribute, "color");
 			if(styleOverrides != null && styleOverrides.ContainsKey("fill"))
 				attributeValue = styleOverrides["fill"];
 			else

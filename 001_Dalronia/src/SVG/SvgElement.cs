@@ -402,13 +402,13 @@ namespace Dalronia.SVG {
 				}
 			}
 			if(viewBoxHeight == 0.0) {
-				viewBoxHeight = height.GetValue();
+				viewBoxHeight = height.Value;
 			}
 			if(viewBoxHeight == 0.0) {
 				viewBoxHeight = 100.0;
 			}
 			if(viewBoxWidth == 0.0) {
-				viewBoxWidth = width.GetValue();
+				viewBoxWidth = width.Value;
 			}
 			if(viewBoxWidth == 0.0) {
 				viewBoxWidth = 100.0;

@@ -67,7 +67,7 @@ namespace Dalronia.SVG
 		protected SvgElementBase(SvgElement document, XmlReader reader)
 		{
 			Document = document;
-			Document.BaseUri.n2A20(reader);
+			Document.BaseUri.Extend(reader);
 			Initialize();
 			ReadAttributes(reader);
 		}

@@ -37,16 +37,16 @@ namespace Dalronia.SVG
 			switch(value)
 			{
 				case "auto":
-					NumericValue = 0;
+					enumValue = 0;
 					return;
 				case "optimizeSpeed":
-					NumericValue = 1;
+					enumValue = 1;
 					return;
 				case "optimizeLegibility":
-					NumericValue = 2;
+					enumValue = 2;
 					return;
 				case "geometricPrecision":
-					NumericValue = 3;
+					enumValue = 3;
 					return;
 			}
 
@@ -56,7 +56,7 @@ namespace Dalronia.SVG
 
 		protected override	void InitDefaults()
 		{
-			NumericValue = Auto;
+			enumValue = Auto;
 		}//SetDefaults
 
 		public override string ToString()

@@ -56,7 +56,7 @@ namespace Dalronia.SVG
 			
 			// Empty text is rejected after SetDefaults, so the list is already empty when the
 			// exception leaves.
-			if(text == null || text.Length == 0) throw new AttributeParseException("Bad string for parsing");
+			if(text == null || text.Length == 0) throw new XmlNodeException("Bad string for parsing");
 
 			int index = 0;
 			while (text.Length > 0 && index != -1)

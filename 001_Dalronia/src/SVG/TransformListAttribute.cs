@@ -46,12 +46,12 @@ namespace Dalronia.SVG
 					value = value.Remove(0, n);
 				}
 
-				transformTypes.Add(new TransformType(context, nn));
+				transformTypes.Add(new TransformTypeAttribute(context, nn));
 			}
 			// A value made only of spaces yields no items and throws.
 			if(!HasTransformTypes())
 			{
-				throw new AttributeParseException("There are no any transformType in tramsform");
+				throw new XmlNodeException("There are no any transformType in tramsform");
 			}
 		}
 
@@ -73,9 +73,9 @@ namespace Dalronia.SVG
 			return transformTypes.Count;
 		}
 
-		public	TransformType GetTransformType(int position)
+		public	TransformTypeAttribute GetTransformType(int position)
 		{
-			return (TransformType)transformTypes[position];
+			return (TransformTypeAttribute)transformTypes[position];
 		}
 
 		protected override	void InitDefaults()

@@ -30,7 +30,7 @@ namespace Dalronia.SVG
 			{
 				if(attributeName != null)
 				{
-					StyleDeclaration res = (context as SvgElement).GetResult();
+					PresentationAttributeParser res = (context as SvgElement).GetResult();
 					value = res.Get(attributeName);
 				}
 			}
@@ -44,11 +44,11 @@ namespace Dalronia.SVG
 			switch(value)
 			{
 				case "default":
-					NumericValue = 0;
+					enumValue = 0;
 					return;
 
 				case "preserve":
-					NumericValue = 1;
+					enumValue = 1;
 					return;
 			}
 			context.AddWarning("Unknown xml-space value", value);
@@ -56,7 +56,7 @@ namespace Dalronia.SVG
 
 		protected override	void InitDefaults()
 		{
-			NumericValue = 0;
+			enumValue = 0;
 		}
 
 		public override string ToString()
