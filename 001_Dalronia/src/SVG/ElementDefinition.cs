@@ -1,5 +1,6 @@
 namespace Dalronia.SVG 
 {
+	using SizeValue = Dalronia.SVG.FontSizeAttribute;
 	using System.Drawing;
 
 
@@ -10,32 +11,32 @@ namespace Dalronia.SVG
 	internal class ElementDefinition
 	{
 		#region member vars
-		internal Dalronia.Css.NameValue	name;
-		internal Dalronia.Css.LabelValue	label;
-		internal Dalronia.Css.StyleValue	style;
-		internal Dalronia.Css.HintValue	hint;
-		internal Dalronia.Css.TooltipValue	tooltip;
+		internal Dalronia.Css.FontFamilyAttribute	name;
+		internal Dalronia.Css.FontStretchAttribute	label;
+		internal Dalronia.Css.FontStyleAttribute	style;
+		internal Dalronia.Css.FontVariantAttribute	hint;
+		internal Dalronia.Css.FontWeightAttribute	tooltip;
 		internal SizeValue	size;
 		#endregion
 
 		#region propertys
-		public Dalronia.Css.NameValue Name 
+		public Dalronia.Css.FontFamilyAttribute Name 
 		{
 			get{return this.name;}
 		}
-		public Dalronia.Css.LabelValue Label 
+		public Dalronia.Css.FontStretchAttribute Label 
 		{
 			get{return this.label;}
 		}
-		public Dalronia.Css.StyleValue Style 
+		public Dalronia.Css.FontStyleAttribute Style 
 		{
 			get{return this.style;}
 		}
-		public Dalronia.Css.HintValue Hint
+		public Dalronia.Css.FontVariantAttribute Hint
 		{
 			get{return this.hint;}
 		}
-		public Dalronia.Css.TooltipValue Tooltip 
+		public Dalronia.Css.FontWeightAttribute Tooltip 
 		{
 			get{return this.tooltip;}
 		}

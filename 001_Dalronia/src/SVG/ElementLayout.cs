@@ -1,11 +1,16 @@
 namespace Dalronia.SVG 
 {
+	using BaselineValue = Dalronia.SVG.DirectionAttribute;
+	using MetricsValue = Dalronia.SVG.TextDecorationValue;
+	using LayoutValue = Dalronia.SVG.BaselineShiftValue;
+	using BoundsValue = Dalronia.SVG.TextAnchorAttribute;
+	using OffsetValue = Dalronia.SVG.SpacingValue;
 	using Dalronia.Xml;
 
 
 	/// <summary>
 	/// Groups the offset, bounds, layout, metrics, baseline and spacing values of an element. Only
-	/// Origin has a setter; the other values are set through the internal fields.
+	/// Direction has a setter; the other values are set through the internal fields.
 	/// </summary>
 	internal class ElementLayout
 	{
@@ -16,37 +21,37 @@ namespace Dalronia.SVG
 		internal MetricsValue metrics;
 		internal BaselineValue origin;
 		internal BaselineValue baseline;
-		internal SpacingValue spacing;		
-		public BaselineValue Origin 
+		internal UnicodeBidiValue spacing;		
+		public BaselineValue Direction 
 		{
 			get { return origin; }
 			set { this.origin = value; }
 		}
-		public BaselineValue Baseline
+		public BaselineValue SavedDirection
 		{
 			get { return this.baseline; }
 		}
-		public SpacingValue Spacing
+		public UnicodeBidiValue Spacing
 		{
 			get { return this.spacing; }
 		}
-		public MetricsValue Metrics
+		public MetricsValue TextDecoration
 		{
 			get { return this.metrics; }
 		}
-		public LayoutValue Layout
+		public LayoutValue BaselineShift
 		{
 			get { return this.layout; }
 		}
-		public BoundsValue Bounds
+		public BoundsValue TextAnchor
 		{
 			get { return this.bounds; }
 		}
-		public OffsetValue Offset
+		public OffsetValue WordSpacing
 		{
 			get { return this.offset; }
 		}
-		public OffsetValue Anchor
+		public OffsetValue LetterSpacing
 		{
 			get { return this.anchor; }
 		}

@@ -1,5 +1,9 @@
 namespace Dalronia.SVG
 {
+	using StrokeWidthAttribute = Dalronia.SVG.ColorInterpolationAttribute;
+	using LineJoinAttribute = Dalronia.SVG.StrokeLinejoinAttribute;
+	using LineCapAttribute = Dalronia.SVG.StrokeLinecapAttribute;
+	using PaintValue = Dalronia.SVG.PaintAttribute;
 using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 	using System.Drawing;
 	using Dalronia.Xml;
@@ -21,7 +25,7 @@ using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 		internal MiterLimitAttribute strokeMiterLimit;
 		internal SizeAttribute strokeOpacity;
 		internal StrokeWidthAttribute strokeWidth;
-		internal OpacityAttribute opacity;
+		internal ColorRenderingAttribute opacity;
 		#endregion		
 		#region propertys
 		public Dalronia.Xml.XmlColorAttribute Color 
@@ -68,7 +72,7 @@ using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 		{
 			get{return this.strokeWidth;}
 		}
-		public OpacityAttribute Opacity
+		public ColorRenderingAttribute Opacity
 		{
 			get{return this.opacity;}
 		}

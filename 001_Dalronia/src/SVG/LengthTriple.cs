@@ -2,6 +2,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.SVG
 {
+	using LengthSetting = Dalronia.SVG.OpacityAttribute;
 	/// <summary>
 	/// Three length settings for start, middle and end; each is null until assigned.
 	/// </summary>

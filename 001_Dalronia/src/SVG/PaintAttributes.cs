@@ -1,5 +1,9 @@
 namespace Dalronia.SVG
 {
+	using PatternSetting = Dalronia.SVG.KeySplinesAttribute;
+	using GradientSetting = Dalronia.SVG.KeyTimesAttribute;
+	using ValueList = Dalronia.SVG.ValueListAttribute;
+	using PaintSetting = Dalronia.SVG.CalcModeAttribute;
 	using Dalronia.Xml;
 
 	/// <summary>

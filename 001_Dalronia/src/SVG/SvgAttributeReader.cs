@@ -7,6 +7,35 @@ using Dalronia.Css;
 
 namespace Dalronia.SVG
 {
+	using ColorValue = Dalronia.SVG.StopColorAttribute;
+	using OpacityValue = Dalronia.SVG.OpacityAttribute;
+	using CalcModeValue = Dalronia.SVG.CalcModeAttribute;
+	using ValuesList = Dalronia.SVG.ValueListAttribute;
+	using KeyTimesValue = Dalronia.SVG.KeyTimesAttribute;
+	using KeySplinesValue = Dalronia.SVG.KeySplinesAttribute;
+	using ScalarAttribute = Dalronia.SVG.CoordinateAttribute;
+	using XmlSpaceValue = Dalronia.SVG.XmlSpaceAttribute;
+	using PaintValue = Dalronia.SVG.PaintAttribute;
+	using FillRuleValue = Dalronia.SVG.FillRuleAttribute;
+	using DashArrayValue = Dalronia.SVG.DashArrayAttribute;
+	using MiterLimitValue = Dalronia.SVG.MiterLimitAttribute;
+	using LineCapValue = Dalronia.SVG.StrokeLinecapAttribute;
+	using LineJoinValue = Dalronia.SVG.StrokeLinejoinAttribute;
+	using ColorInterpolationValue = Dalronia.SVG.ColorInterpolationAttribute;
+	using ColorRenderingValue = Dalronia.SVG.ColorRenderingAttribute;
+	using DisplayValue = Dalronia.SVG.DisplayAttribute;
+	using ImageRenderingValue = Dalronia.SVG.ImageRenderingAttribute;
+	using PointerEventsValue = Dalronia.SVG.PointerEventsAttribute;
+	using ShapeRenderingValue = Dalronia.SVG.ShapeRenderingAttribute;
+	using TextRenderingValue = Dalronia.SVG.TextRenderingAttribute;
+	using FontFamilyValue = Dalronia.Css.FontFamilyAttribute;
+	using FontStretchValue = Dalronia.Css.FontStretchAttribute;
+	using FontStyleValue = Dalronia.Css.FontStyleAttribute;
+	using FontVariantValue = Dalronia.Css.FontVariantAttribute;
+	using FontWeightValue = Dalronia.Css.FontWeightAttribute;
+	using FontSizeValue = Dalronia.SVG.FontSizeAttribute;
+	using TextAnchorValue = Dalronia.SVG.TextAnchorAttribute;
+	using DirectionValue = Dalronia.SVG.DirectionAttribute;
 	internal class SvgAttributeReader
 	{
 		private SvgElement xmlPDFBuilder;

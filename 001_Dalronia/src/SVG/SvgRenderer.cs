@@ -1,4 +1,5 @@
 namespace Dalronia.SVG {
+	using PaintValue = Dalronia.SVG.PaintAttribute;
     using System;
     using System.Collections;
     using System.Globalization;

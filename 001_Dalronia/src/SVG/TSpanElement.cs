@@ -167,10 +167,10 @@ namespace Dalronia.SVG {
 			}
 			set {
 				if(value == BidiClass.RightToLeft) {
-					this.DirectionState.DirectionSetting = new DirectionAttribute(this.Document, "rtl");
+					this.DirectionState.Direction = new DirectionAttribute(this.Document, "rtl");
 					return;
 				}
-				this.DirectionState.DirectionSetting = new DirectionAttribute(this.Document, "ltr");
+				this.DirectionState.Direction = new DirectionAttribute(this.Document, "ltr");
 			}
 		}
 

@@ -167,10 +167,10 @@ namespace Dalronia.SVG {
             // Any value other than RightToLeft is stored as an "ltr" override on the owner.
             set {
                 if (value == BidiClass.RightToLeft) {
-                    owner.DirectionState.OverrideDirection = new DirectionAttribute(document,"rtl");
+                    owner.DirectionState.Direction = new DirectionAttribute(document,"rtl");
                     return;
                 }
-                owner.DirectionState.OverrideDirection = new DirectionAttribute(document,"ltr");
+                owner.DirectionState.Direction = new DirectionAttribute(document,"ltr");
             }
         }
         /// <summary>

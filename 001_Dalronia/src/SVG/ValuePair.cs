@@ -1,5 +1,7 @@
 namespace Dalronia.SVG
 {
+	using LengthSetting = Dalronia.SVG.OpacityAttribute;
+	using PrimaryValue = Dalronia.SVG.StopColorAttribute;
 	/// <summary>
 	/// Pairs a primary value with a length setting; both start as null.
 	/// </summary>
