@@ -138,7 +138,7 @@ namespace Dalronia.SVG {
 				if(origin != null && origin.Value != null)
 				{
 					if(!origin.Value.Equals("default"))
-						throw new Dalronia.Xml.SvgFormatException("origin does not equal 'default' in the svg:animateMotion element");
+						throw new Dalronia.Xml.SvgException("origin does not equal 'default' in the svg:animateMotion element");
 				}
 
 				// Puts the reader back on the element so the IsEmptyElement check below refers to

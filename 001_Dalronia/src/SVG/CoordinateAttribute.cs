@@ -14,5 +14,9 @@ namespace Dalronia.SVG
 		public CoordinateAttribute(XmlLoader context, string value) : base(context, value)
 		{
 		}
+
+		public CoordinateAttribute(XmlLoader context, string value, string name) : base(context, value, name)
+		{
+		}
 	}
 }

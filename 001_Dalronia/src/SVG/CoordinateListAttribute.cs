@@ -20,11 +20,11 @@ namespace Dalronia.SVG
 		/// <summary>
 		/// The value before the first comma or '#'
 		/// </summary>
-		protected n2CFEAttribute firstValue;
+		protected NumberAttribute firstValue;
 		/// <summary>
 		/// The value after the list of values
 		/// </summary>
-		protected n2CFEAttribute lastValue;
+		protected NumberAttribute lastValue;
 		/// <summary>
 		/// The list of values between the first and the last value
 		/// </summary>
@@ -76,7 +76,7 @@ namespace Dalronia.SVG
 			if (firstSpaceIndex > firstHashIndex && firstHashIndex != -1)
 				firstSpaceIndex = firstHashIndex;
 
-			firstValue = new n2CFEAttribute(context, text.Substring(0, firstSpaceIndex).Trim());
+			firstValue = new NumberAttribute(context, text.Substring(0, firstSpaceIndex).Trim());
 			// This saves where the pairs start, which is the first separator itself.
 			int thirdHashIndex = firstSpaceIndex;
 
@@ -92,7 +92,7 @@ namespace Dalronia.SVG
 
 			// For example, "1,a b#c 5" gives first "1", pairs ",a b#c" and last "5".
 			pairs = new CommaGroupListAttribute(context, text.Substring(thirdHashIndex, firstSpaceIndex - thirdHashIndex + 1).Trim());
-			lastValue = new n2CFEAttribute(context, text.Remove(0, firstSpaceIndex + 1).Trim());
+			lastValue = new NumberAttribute(context, text.Remove(0, firstSpaceIndex + 1).Trim());
 		}
 
 		/// <summary>
@@ -100,8 +100,8 @@ namespace Dalronia.SVG
 		/// </summary>
 		protected override void InitDefaults()
         {
-			firstValue = new n2CFEAttribute(context);
-			lastValue = new n2CFEAttribute(context);
+			firstValue = new NumberAttribute(context);
+			lastValue = new NumberAttribute(context);
 			pairs = new CommaGroupListAttribute(context);
 			leftItems = new ArrayList();
 			rightItems = new ArrayList();
@@ -217,7 +217,7 @@ namespace Dalronia.SVG
 		/// <summary>
 		/// Returns the first value
 		/// </summary>
-		public n2CFEAttribute FirstValue
+		public NumberAttribute FirstValue
 		{
 			get
 			{
@@ -228,7 +228,7 @@ namespace Dalronia.SVG
 		/// <summary>
 		/// Returns the last value
 		/// </summary>
-		public n2CFEAttribute LastValue
+		public NumberAttribute LastValue
 		{
 			get
 			{

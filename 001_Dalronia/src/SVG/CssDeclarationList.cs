@@ -1,5 +1,6 @@
 namespace Dalronia.SVG
 {
+	using StyleDeclarationAttribute = Dalronia.Xml.StringAttribute;
 	using System;
 	using System.Collections;
 

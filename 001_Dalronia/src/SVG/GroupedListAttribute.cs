@@ -84,9 +84,9 @@ namespace Dalronia.SVG
 						// been stored. So "1 2, 3 4" gives primary 1, 2 and secondary 3, 4. Any
 						// later comma keeps adding to secondary, so "1,2,3" gives secondary 2, 3.
 						if (found)
-							secondary.Add(new Dalronia.SVG.n2CF5(context, s));
+							secondary.Add(new Dalronia.SVG.WhitespaceAttribute(context, s));
 						else
-							primary.Add(new Dalronia.SVG.n2CF5(context, s));
+							primary.Add(new Dalronia.SVG.WhitespaceAttribute(context, s));
 					};
 
 					if (reverse && !found)
@@ -122,9 +122,9 @@ namespace Dalronia.SVG
 			return primary.Count;
 		}
 		
-		public n2CF5 PrimaryAt(int position)
+		public WhitespaceAttribute PrimaryAt(int position)
 		{
-			return (n2CF5) (primary[position]);
+			return (WhitespaceAttribute) (primary[position]);
 		}
 		
 		public bool HasSecondary()
@@ -142,9 +142,9 @@ namespace Dalronia.SVG
 			return secondary.Count;
 		}
 
-		public n2CF5 SecondaryAt(int position)
+		public WhitespaceAttribute SecondaryAt(int position)
 		{
-			return (n2CF5) (secondary[position]);
+			return (WhitespaceAttribute) (secondary[position]);
 		}
 		
 		public override System.String ToString()

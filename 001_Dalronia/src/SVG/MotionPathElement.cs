@@ -14,7 +14,7 @@ namespace Dalronia.SVG
       protected SvgTitle title = null;
       protected DescElement description = null;
       protected MetadataElement metadata = null;
-      private n2FB9Attribute xLinkRequired = null;
+      private Dalronia.Xml.BooleanAttribute xLinkRequired = null;
 
       private Dalronia.Xml.BooleanAttribute externalResourcesRequired = null;
       public MotionPathElement(SvgElement document) : base(document)
@@ -41,7 +41,7 @@ namespace Dalronia.SVG
                {
                   switch(lKey)
                   {
-                     case "xLinkRequired": xLinkRequired = new n2FB9Attribute(Document, lValue);continue;
+                     case "xLinkRequired": xLinkRequired = new Dalronia.Xml.BooleanAttribute(Document, lValue);continue;
                      case "externalResourcesRequired": externalResourcesRequired = new Dalronia.Xml.BooleanAttribute(Document, lValue);continue;
                   }
                }
@@ -110,7 +110,7 @@ namespace Dalronia.SVG
       {
          return metadata;
       }
-      public n2FB9Attribute GetXLinkRequired()
+      public Dalronia.Xml.BooleanAttribute GetXLinkRequired()
       {
          return xLinkRequired;
       }
@@ -130,7 +130,7 @@ namespace Dalronia.SVG
          title = null;
          description = null;
          metadata = null;
-         xLinkRequired = new n2FB9Attribute(Document);
+         xLinkRequired = new Dalronia.Xml.BooleanAttribute(Document);
          externalResourcesRequired = new Dalronia.Xml.BooleanAttribute(Document);
       }
       /// <summary>

@@ -92,9 +92,9 @@ namespace Dalronia.SVG
 			return primary.Count;
 		}
 		
-		public n2CF5 PrimaryAt(int position)
+		public WhitespaceAttribute PrimaryAt(int position)
 		{
-			return (n2CF5) (primary[position]);
+			return (WhitespaceAttribute) (primary[position]);
 		}
 		
 		public bool HasSecondary()
@@ -112,9 +112,9 @@ namespace Dalronia.SVG
 			return secondary.Count;
 		}
 		
-		public n2CF5 SecondaryAt(int position)
+		public WhitespaceAttribute SecondaryAt(int position)
 		{
-			return (n2CF5) (secondary[position]);
+			return (WhitespaceAttribute) (secondary[position]);
 		}
 		
 		public bool HasNested()

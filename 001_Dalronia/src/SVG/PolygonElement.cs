@@ -5,7 +5,7 @@ namespace Dalronia.SVG {
     /// </summary>
     internal class PolygonElement : SvgGraphicsElement {
         private TripleHolder pointList;
-        private PointsAttribute points;
+        private PointListAttribute points;
         public PolygonElement(SvgElement document) : 
                 base(document) {
         }
@@ -28,7 +28,7 @@ namespace Dalronia.SVG {
                     string name = reader.Name;
                     value = reader.Value;
                     if (name == "points") {
-                        points = new PointsAttribute(Document,value);
+                        points = new PointListAttribute(Document,value);
                         pointsFound = true;
                     }
                 }
@@ -52,13 +52,13 @@ namespace Dalronia.SVG {
                 return pointList;
             }
         }
-        public PointsAttribute GetPoints() {
+        public PointListAttribute GetPoints() {
             return points;
         }
         protected override void Initialize() {
             CurrentDepth = 5;
             pointList = new TripleHolder();
-            points = new PointsAttribute(Document);
+            points = new PointListAttribute(Document);
             base.Initialize();
         }
         public override string ToString() {

@@ -6,7 +6,7 @@ namespace Dalronia.SVG {
     /// </summary>
     internal class PolylineElement : SvgGraphicsElement {
         private TripleHolder pointList;
-        private PointsAttribute points;
+        private PointListAttribute points;
         public PolylineElement(SvgElement document) : 
                 base(document) {
         }
@@ -29,7 +29,7 @@ namespace Dalronia.SVG {
                     string name = reader.Name;
                     value = reader.Value;
                     if (name == "points") {
-                        points = new PointsAttribute(Document,value);
+                        points = new PointListAttribute(Document,value);
                         pointsFound = true;
                     }
                 }
@@ -51,13 +51,13 @@ namespace Dalronia.SVG {
                 return pointList;
             }
         }
-        public PointsAttribute GetPoints() {
+        public PointListAttribute GetPoints() {
             return points;
         }
         protected override void Initialize() {
             CurrentDepth = 4;
             pointList = new TripleHolder();
-            points = new PointsAttribute(Document);
+            points = new PointListAttribute(Document);
             base.Initialize();
         }
         public override string ToString() {

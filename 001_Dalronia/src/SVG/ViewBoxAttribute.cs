@@ -5,7 +5,8 @@ namespace Dalronia.SVG
 {
 	internal class ViewBoxAttribute : XmlAttribute
 	{
-		private	n0001.Bounds viewBox;
+		private	Dalronia.Core.Rectangle2 viewBox;
+		private bool isEmpty;
 
 		public ViewBoxAttribute(XmlLoader context): base(context)
 		{
@@ -52,26 +53,34 @@ namespace Dalronia.SVG
 				a = new LengthAttribute(context, value);
 				vt[3] = a.ToPoints();
 				
-				viewBox = new n0001.Bounds(
+				viewBox = new Dalronia.Core.Rectangle2(
 					vt[0], vt[1], vt[0] + vt[2], vt[1] + vt[3]);
-				n2A65 = false;
+				isEmpty = false;
 			}
 			catch(Exception)
 			{
-				n2A65 = true;
+				isEmpty = true;
 			}
 			
 		}
 
-		public n0001.Bounds ViewBox
+		public Dalronia.Core.Rectangle2 Rect
 		{
 			get{return viewBox;}
 		}
 
+		/// <summary>
+		/// True when no box was given or the value could not be read.
+		/// </summary>
+		public bool IsEmpty
+		{
+			get{return isEmpty;}
+		}
+
 		protected override	void InitDefaults()
 		{
-			viewBox = new n0001.Bounds();
-			n2A65 = true;
+			viewBox = new Dalronia.Core.Rectangle2();
+			isEmpty = true;
 		}
 
 		public override string ToString()

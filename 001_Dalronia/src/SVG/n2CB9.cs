@@ -153,7 +153,7 @@ namespace Dalronia.SVG{
 	}
 
 	/// <summary>
-	/// Splits a ';'-separated list into n1C75Attribute items in input order.
+	/// Splits a ';'-separated list into Dalronia.Xml.XmlColorAttribute items in input order.
 	/// </summary>
 	internal class ValueListAttribute : XmlAttribute{
 		public ValueListAttribute( XmlLoader context) : base(context) {}
@@ -178,9 +178,9 @@ namespace Dalronia.SVG{
 				position = value.IndexOf(";");
 
 				if (position == -1){
-					items.Add(new n1C75Attribute(context, value));
+					items.Add(new Dalronia.Xml.XmlColorAttribute(context, value));
 				} else {
-					items.Add(new n1C75Attribute(context, value.Substring(0, position)));
+					items.Add(new Dalronia.Xml.XmlColorAttribute(context, value.Substring(0, position)));
 
 					value = value.Remove(0, position+1);
 				}
@@ -203,8 +203,8 @@ namespace Dalronia.SVG{
 			return items.Count;
 		}
 
-		public n1C75Attribute GetItem(int position) {
-			return (n1C75Attribute) items[position];
+		public Dalronia.Xml.XmlColorAttribute GetItem(int position) {
+			return (Dalronia.Xml.XmlColorAttribute) items[position];
 		}
 
 		public override string ToString()
