@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Xml;
 using Dalronia.Xml;
-using Dalronia.Media;
 namespace Dalronia.SVG
 {
     #region AnchorElement
@@ -18,7 +17,7 @@ namespace Dalronia.SVG
         private PairedAttributeHolder clip = null;  // clip attribute group
         private PresentationAttributes presentation = null;
         private LengthTriple external = null;
-        private n2A4CAttribute href = null;
+        private UrlAttribute href = null;
         private GradientTransform transform = null;
 
         private ElementListHolder styling = null;
@@ -40,7 +39,7 @@ namespace Dalronia.SVG
         {
             get { return external; }
         }
-        public n2A4CAttribute Href
+        public UrlAttribute Href
         {
             get { return href; }
         }
@@ -62,13 +61,13 @@ namespace Dalronia.SVG
             {
                 // Hands each attribute group to the renderer before the context opens and the
                 // attributes are read. The order of these calls is kept as it stands.
-                Document.renderer.n2F93(style);
-                Document.renderer.n2F9B(styling);
-                Document.renderer.n2F9A(clip);
-                Document.renderer.n2F94(core);
-                Document.renderer.n2F95(conditional);
-                Document.renderer.n2F9D(presentation);
-                Document.renderer.n2F98(external);
+                Document.renderer.LoadStyleOverrides(style);
+                Document.renderer.ReadMaskAttribute(styling);
+                Document.renderer.ReadClipAttributes(clip);
+                Document.renderer.ReadCoreAttributes(core);
+                Document.renderer.ReadConditionalAttributes(conditional);
+                Document.renderer.ReadFocusEvents(presentation);
+                Document.renderer.ReadOpacityAttributes(external);
                 // Opens a context that must be closed by the EndContext below, after the children
                 // are read, so children parse inside it.
                 Document.BeginContext(reader);
@@ -81,7 +80,7 @@ namespace Dalronia.SVG
                     {
                         switch (lKey)
                         {
-                            case "xlink:href": href = new n2A4CAttribute(Document, lValue); continue;
+                            case "xlink:href": href = new UrlAttribute(Document, lValue); continue;
                             case "transform": transform = new GradientTransform(Document, lValue); continue;
                             // Attributes other than href and transform are skipped here.
                             default: continue;
@@ -129,7 +128,7 @@ namespace Dalronia.SVG
             presentation = new PresentationAttributes();
             external = new LengthTriple();
 
-            href = new n2A4CAttribute(Document);
+            href = new UrlAttribute(Document);
             styling = new ElementListHolder();
         }
     }

@@ -390,25 +390,25 @@ namespace Dalronia.SVG {
 			attributeValue = reader.GetAttribute("width");
 			if(attributeValue != null && attributeValue.Length != 0) {
 				width = new SizeAttribute(this, attributeValue);
-				if(!width.IsPercent) {
+				if(!width.HasPercent) {
 					hasExplicitWidth = true;
 				}
 			}
 			attributeValue = reader.GetAttribute("height");
 			if(attributeValue != null && attributeValue.Length != 0) {
 				height = new SizeAttribute(this, attributeValue);
-				if(!height.IsPercent) {
+				if(!height.HasPercent) {
 					hasExplicitHeight = true;
 				}
 			}
 			if(viewBoxHeight == 0.0) {
-				viewBoxHeight = height.GetValue();
+				viewBoxHeight = height.Value;
 			}
 			if(viewBoxHeight == 0.0) {
 				viewBoxHeight = 100.0;
 			}
 			if(viewBoxWidth == 0.0) {
-				viewBoxWidth = width.GetValue();
+				viewBoxWidth = width.Value;
 			}
 			if(viewBoxWidth == 0.0) {
 				viewBoxWidth = 100.0;
