@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.IO;
 using Dalronia.Publisher;
 using Dalronia.Config.Formatting;
+using OverwriteMode = Dalronia.Xml2PDF.Workstation.Utils.ConfigManagement.OverwriteMode;
 
 namespace Dalronia.Dialogs {
     /// <summary>

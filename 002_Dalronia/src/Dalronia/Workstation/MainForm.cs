@@ -643,7 +643,7 @@ namespace Dalronia.Workstation
 
 			// In PDF mode the save dialog offers only PDF and the output format is forced to PDF.
 			// Otherwise the format chosen in the dialog is used.
-			DialogHelper.SaveDialogResult saveResult = DialogHelper.ShowSaveDialog(Resources2.PDFMode ? DialogHelper.SaveFileKind.Pdf : DialogHelper.SaveFileKind.Document, Path.GetFileNameWithoutExtension(DocumentState.Document), ((FormatOptions)this.configurationControl.GetSettings(ExportKind.Preferences)).SaveFormat);
+			DialogHelper.SaveDialogResult saveResult = DialogHelper.ShowSaveDialog(Resources2.PDFMode ? DialogHelper.SaveFileKind.Pdf : DialogHelper.SaveFileKind.Document, Path.GetFileNameWithoutExtension(DocumentState.Document), ((FormatOptions)this.configurationControl.GetSettings(ExportKind.Preferences)).SaveOptions);
 			if (saveResult.DialogResult != DialogResult.OK)
 				return;
 
@@ -710,7 +710,7 @@ namespace Dalronia.Workstation
 				return;
 
 			string name = Path.GetFileNameWithoutExtension(sourceResult.FileName);
-			DialogHelper.SaveDialogResult outputResult = DialogHelper.ShowSaveDialog(DialogHelper.SaveFileKind.Transform, name, ((FormatOptions)this.configurationControl.GetSettings(ExportKind.Preferences)).SaveFormat);
+			DialogHelper.SaveDialogResult outputResult = DialogHelper.ShowSaveDialog(DialogHelper.SaveFileKind.Transform, name, ((FormatOptions)this.configurationControl.GetSettings(ExportKind.Preferences)).SaveOptions);
 			if (outputResult.DialogResult != DialogResult.OK)
 				return;
 

@@ -20,7 +20,7 @@ namespace Dalronia.Xml2PDF.Workstation.Utils.ConfigManagement
 	/// <summary>
 	/// What happens when the output file already exists.
 	/// </summary>
-	internal enum OverwriteMode
+	public enum OverwriteMode
 	{
 		/// <summary>
 		/// The Description text is what the user sees.
