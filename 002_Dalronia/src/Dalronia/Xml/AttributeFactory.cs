@@ -238,7 +238,7 @@ namespace Dalronia.Xml
 			}
 			if (nameLength < 0)
 			{
-				nameLength = text.GetNameLength(position);
+				nameLength = text.GetIdentifierLength(position);
 			}
 			int start = position;
 			position += nameLength;
@@ -256,7 +256,7 @@ namespace Dalronia.Xml
 						break;
 					}
 					arguments.Items.Add(argument);
-					if (!text.SkipChar(',', ref position))
+					if (!text.SkipSeparator(',', ref position))
 					{
 						break;
 					}
@@ -336,7 +336,7 @@ namespace Dalronia.Xml
 		protected Dalronia.Xml.Attributes.NumberAttribute ParseNumber(ParseContext text, ref int position)
 		{
 			double value;
-			if (text.TryParseDouble(ref position, out value))
+			if (text.TryReadDouble(ref position, out value))
 			{
 				return new Dalronia.Xml.Attributes.NumberAttribute(value, this.ParseUnitSuffix(text, ref position));
 			}
@@ -352,14 +352,14 @@ namespace Dalronia.Xml
 		public virtual void Reset(IXmlNode node)
 		{
 		}
-		public static StringKeyDictionary<AttributeBase> CreateAttributes(int id1, string name1)
+		public static StringKeyDictionary<AttributeBase> CreateAttributeMap(int id1, string name1)
 		{
 			return new StringKeyDictionary<AttributeBase>(true, new CacheSegment<AttributeBase>[]
 			{
 				new CacheSegment<AttributeBase>(name1, new Dalronia.Xml.Attributes.AttributeValue(id1, name1))
 			});
 		}
-		public static StringKeyDictionary<AttributeBase> CreateAttributes(int id1, string name1, int id2, string name2)
+		public static StringKeyDictionary<AttributeBase> CreateAttributeMap(int id1, string name1, int id2, string name2)
 		{
 			return new StringKeyDictionary<AttributeBase>(true, new CacheSegment<AttributeBase>[]
 			{
@@ -367,7 +367,7 @@ namespace Dalronia.Xml
 				new CacheSegment<AttributeBase>(name2, new Dalronia.Xml.Attributes.AttributeValue(id2, name2))
 			});
 		}
-		public static StringKeyDictionary<AttributeBase> CreateAttributes(int id1, string name1, int id2, string name2, int id3, string name3)
+		public static StringKeyDictionary<AttributeBase> CreateAttributeMap(int id1, string name1, int id2, string name2, int id3, string name3)
 		{
 			return new StringKeyDictionary<AttributeBase>(true, new CacheSegment<AttributeBase>[]
 			{
@@ -376,7 +376,7 @@ namespace Dalronia.Xml
 				new CacheSegment<AttributeBase>(name3, new Dalronia.Xml.Attributes.AttributeValue(id3, name3))
 			});
 		}
-		public static StringKeyDictionary<AttributeBase> CreateAttributes(int id1, string name1, int id2, string name2, int id3, string name3, int id4, string name4)
+		public static StringKeyDictionary<AttributeBase> CreateAttributeMap(int id1, string name1, int id2, string name2, int id3, string name3, int id4, string name4)
 		{
 			return new StringKeyDictionary<AttributeBase>(true, new CacheSegment<AttributeBase>[]
 			{
@@ -391,7 +391,7 @@ namespace Dalronia.Xml
 		/// that id. Anything else must already be an AttributeBase. An odd count throws when the
 		/// last name is read.
 		/// </summary>
-		public static StringKeyDictionary<AttributeBase> CreateAttributes(params object[] pairs)
+		public static StringKeyDictionary<AttributeBase> CreateAttributeMap(params object[] pairs)
 		{
 			StringKeyDictionary<AttributeBase> map = new StringKeyDictionary<AttributeBase>(pairs.Length / 2, true);
 			for (int index = 0; index < pairs.Length; index += 2)
@@ -408,7 +408,7 @@ namespace Dalronia.Xml
 			return map;
 		}
 		/// <summary>
-		/// This matches CreateAttributes except that false is passed to the dictionary.
+		/// This matches CreateAttributeMap except that false is passed to the dictionary.
 		/// </summary>
 		public static StringKeyDictionary<AttributeBase> CreateAttributesUnordered(params object[] pairs)
 		{

@@ -155,7 +155,7 @@ namespace Dalronia.Xml
 					}
 					if (length < 0)
 					{
-						length = input.GetNameLength(position);
+						length = input.GetIdentifierLength(position);
 					}
 					if (length > 0)
 					{

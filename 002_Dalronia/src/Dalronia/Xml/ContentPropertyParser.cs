@@ -228,7 +228,7 @@ namespace Dalronia.Xml
 					{
 						return null;
 					}
-					int length = input.GetNameLength(position);
+					int length = input.GetIdentifierLength(position);
 					if (length < 1)
 					{
 						return null;
@@ -258,7 +258,7 @@ namespace Dalronia.Xml
 					{
 						return null;
 					}
-					int length = input.GetNameLength(position);
+					int length = input.GetIdentifierLength(position);
 					string counterName;
 					if (length > 0)
 					{
@@ -322,7 +322,7 @@ namespace Dalronia.Xml
 						return null;
 					}
 					CounterStyle style;
-					int styleLength = input.GetNameLength(position);
+					int styleLength = input.GetIdentifierLength(position);
 					if (styleLength < 1)
 					{
 						return null;
@@ -362,7 +362,7 @@ namespace Dalronia.Xml
 					{
 						return null;
 					}
-					int length = input.GetNameLength(position);
+					int length = input.GetIdentifierLength(position);
 					string counterName;
 					if (length > 0)
 					{
@@ -394,7 +394,7 @@ namespace Dalronia.Xml
 					CounterStyle style;
 
 
-					int styleLength = input.GetNameLength(position);
+					int styleLength = input.GetIdentifierLength(position);
 					if (styleLength < 1)
 					{
 						return null;

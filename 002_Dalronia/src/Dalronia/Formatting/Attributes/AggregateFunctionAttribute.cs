@@ -1,4 +1,9 @@
 namespace Dalronia.Formatting.Attributes {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeValue = Dalronia.Xml.IAttributeValue;
 	using System.Xml;
 	using Dalronia.Collections;
 	using Dalronia.Xml;
@@ -40,8 +45,8 @@ namespace Dalronia.Formatting.Attributes {
 			: base(namespaceTag, nameTag) { }
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree) {
-			if (!TryParseKeyword(context, node, keywords))
-				ParseOther(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, keywords))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 }

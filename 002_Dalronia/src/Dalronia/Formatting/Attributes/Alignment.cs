@@ -2,6 +2,10 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Alignment codes. Each constant must equal the number its keyword maps to in the map.
 	/// </summary>
@@ -27,16 +31,16 @@ namespace Dalronia.Formatting.Attributes
 			5, "top"
 			);
 
-		internal Alignment(Dalronia.Xml.Tag defaultTag, Dalronia.Xml.Tag alternateTag) : base(defaultTag, alternateTag)
+		internal Alignment(Tag defaultTag, Tag alternateTag) : base(defaultTag, alternateTag)
 		{
 		}
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
 			// An unknown alignment falls back to the default.
-			if (!TrySetValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				SetToDefault(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

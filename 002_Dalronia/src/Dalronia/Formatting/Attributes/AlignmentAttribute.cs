@@ -3,6 +3,11 @@ using Dalronia.Collections;
 using System.Xml;
 using Dalronia.Xml;
 namespace Dalronia.Formatting.Attributes {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using XmlValueAttribute = Dalronia.Xml.IAttributeValue;
 /// <summary>
 /// The XML uses the short names "ctr", "l" and "r", not the constant names. The constants are
 /// listed in the same order as these codes.
@@ -25,7 +30,7 @@ public class AlignmentAttribute : EnumAttributeBase {
   /// </summary>
   public override void Parse(ParseContext note, IXmlNode element, IXmlLineInfo line, XmlTree home) {
     if (ReadValues(note, element, values)) return;
-    ParseUnmatched(note, element, line, home);
+    ReportInvalidValue(note, element, line, home);
   }
 }
 }

@@ -6,6 +6,11 @@ using System.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Each class below maps the keyword values of one attribute to integer codes. Its Parse
     /// reports the value as invalid when no keyword matches.
@@ -41,7 +46,7 @@ namespace Dalronia.Formatting.Attributes
         {
             // A keyword that does not match is reported through ReportInvalidValue instead of
             // throwing, so parsing goes on to the next attribute.
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -62,7 +67,7 @@ namespace Dalronia.Formatting.Attributes
         {
             // The keyword is tried before the number; an invalid value is reported only after both
             // attempts fail.
-            if (!TryParseKeyword(context, node, values) && !TryParseNumber(context, node)) ReportInvalidValue(context, node, lineInfo, tree);
+            if (!TryReadKeyword(context, node, values) && !TryParseNumber(context, node)) ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
 
@@ -79,7 +84,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -99,7 +104,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -119,7 +124,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -148,7 +153,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -244,7 +249,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -280,7 +285,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -300,7 +305,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -322,7 +327,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -342,7 +347,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -360,7 +365,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -394,7 +399,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -414,7 +419,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -440,7 +445,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -458,7 +463,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -487,7 +492,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -522,7 +527,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -542,7 +547,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -572,7 +577,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword( context, node, values))
+            if (!TryReadKeyword( context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -595,7 +600,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -659,7 +664,7 @@ namespace Dalronia.Formatting.Attributes
         {
             // The inherit check runs first, so an inherit value never reaches the keyword lookup.
             // A value is reported as invalid only when both checks fail.
-            if (!TryParseInherit(context, node) && !TryParseKeyword(context, node, values))
+            if (!TryParseInherit(context, node) && !TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -679,7 +684,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -697,7 +702,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
@@ -738,7 +743,7 @@ namespace Dalronia.Formatting.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryParseKeyword(context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }

@@ -5,6 +5,8 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// Accepts the keyword auto, or a colour name from the CSS colour table.
 	/// </summary>
@@ -12,7 +14,7 @@ namespace Dalronia.Formatting.Attributes
 	{
 		public const int Auto = 1;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.n1CE3Attribute> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
 			1, "auto");
 
 		internal AutoModeAttribute(Tag elementTag, Tag attributeTag) : base(elementTag, attributeTag)

@@ -4,6 +4,11 @@ using Dalronia.Collections;
 using Dalronia.Xml;
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using XmlAttributeValue3 = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Boolean tag attribute
     /// </summary>
@@ -50,9 +55,9 @@ namespace Dalronia.Formatting.Attributes
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// Any spelling not in BooleanLiterals is reported.
-			if (!TryReadNamedValue(context, node, BooleanLiterals))
+			if (!TryReadKeyword(context, node, BooleanLiterals))
 			{
-				ReportUnknownValue(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 

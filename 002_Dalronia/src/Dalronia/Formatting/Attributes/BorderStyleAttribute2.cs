@@ -4,6 +4,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeValue = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Maps the border style keywords to codes; dash is 27 rather than 0, so no keyword yields 0.
 	/// </summary>
@@ -135,9 +140,9 @@ namespace Dalronia.Formatting.Attributes
 		{
 			// A keyword outside this table, including a different letter case of a listed one,
 			// goes to HandleUnknownValue.
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				HandleUnknownValue(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

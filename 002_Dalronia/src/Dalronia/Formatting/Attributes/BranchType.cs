@@ -3,6 +3,10 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Branch type codes. None is 1, so code 0 means "branch", not "absent".
 	/// </summary>
@@ -18,16 +22,16 @@ namespace Dalronia.Formatting.Attributes
 			2, "one"
 			);
 
-		internal BranchType(Dalronia.Xml.Tag defaultTag, Dalronia.Xml.Tag alternateTag) : base(defaultTag, alternateTag)
+		internal BranchType(Tag defaultTag, Tag alternateTag) : base(defaultTag, alternateTag)
 		{
 		}
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
 			// Any other keyword takes the default.
-			if (!TrySetValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				SetToDefault(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

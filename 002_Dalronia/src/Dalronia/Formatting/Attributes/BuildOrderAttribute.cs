@@ -1,10 +1,13 @@
 namespace Dalronia.Formatting.Attributes{
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeValue = Dalronia.Xml.IAttributeValue;
 using Dalronia;
 using Dalronia.Collections;
-using Dalronia.Common;
 using Dalronia.Core;
 using Dalronia.Xml;
-using Dalronia.Xml.Tags;
 using System.Xml;
 
 	public class BuildOrderAttribute: EnumAttributeBase{
@@ -22,7 +25,7 @@ using System.Xml;
 		}
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree errorHandler){
-			if(!TryReadNamedValue(context, node, keywords)){
+			if(!TryReadKeyword(context, node, keywords)){
 				ReportInvalidValue(context, node, lineInfo, errorHandler);
 			}
 		}

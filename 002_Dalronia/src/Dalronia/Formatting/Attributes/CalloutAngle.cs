@@ -3,6 +3,10 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Callout angle codes. The numeric keywords are matched as text, so "30" gives code 0, not the
 	/// number 30. For example, "90" parses to 3.
@@ -29,16 +33,16 @@ namespace Dalronia.Formatting.Attributes
 			5, "auto"
 			);
 
-		internal CalloutAngle(Dalronia.Xml.Tag defaultTag, Dalronia.Xml.Tag alternateTag) : base(defaultTag, alternateTag)
+		internal CalloutAngle(Tag defaultTag, Tag alternateTag) : base(defaultTag, alternateTag)
 		{
 		}
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
 			// An unrecognised angle, including an unlisted number, takes the default.
-			if (!TrySetValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				SetToDefault(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

@@ -3,6 +3,11 @@ using Dalronia.Collections;
 using Dalronia.Xml;
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Cell alignment keyword parser. Its codes differ from HorizontalAlignment even for shared
 	/// names, such as Left, which is 2 here and 1 there, so the two sets of constants cannot be
@@ -33,7 +38,7 @@ namespace Dalronia.Formatting.Attributes
 		/// </summary>
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryParseValue(context, node, this.valueMap))
+			if (!TryReadKeyword(context, node, this.valueMap))
 			{
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}

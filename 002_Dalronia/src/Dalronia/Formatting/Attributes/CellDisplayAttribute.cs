@@ -5,6 +5,8 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// The constants must keep the same numbers as the keyword map below, from blank as 0 up to
 	/// formula as 3.
@@ -16,7 +18,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int Formatting = 2;
 		public const int Formula = 3;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.n1CE3Attribute> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
 			0, "blank",
 			1, "drill",
 			2, "formatting",

@@ -5,6 +5,11 @@ using Dalronia.Drawing.Colors;
 using System.Xml;
 using Dalronia.Xml;
 namespace Dalronia.Formatting.Attributes {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using XmlValueAttribute = Dalronia.Xml.IAttributeValue;
 /// <summary>
 /// Maps the named colour values a layout attribute may take to integer codes. Each constant must
 /// equal the code paired with the same name in the values map, since parsing yields the code and
@@ -320,7 +325,7 @@ public class ColorAttribute : EnumAttributeBase {
   /// </summary>
   public override void Parse(ParseContext note, IXmlNode element, IXmlLineInfo line, XmlTree home) {
     if (ReadValues(note, element, values)) return;
-    ParseUnmatched(note, element, line, home);
+    ReportInvalidValue(note, element, line, home);
   }
 
   /// <summary>

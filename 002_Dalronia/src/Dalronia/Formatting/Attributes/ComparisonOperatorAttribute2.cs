@@ -5,6 +5,8 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// Comparison operators for filters, with codes 0 to 5 in the order of the constants.
 	/// </summary>
@@ -21,7 +23,7 @@ namespace Dalronia.Formatting.Attributes
 		/// Keys keep their camel case, for example greaterThanOrEqual maps to 2; a keyword spelt
 		/// with other casing reaches the fallback.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.n1CE3Attribute> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
 			0, "equal",
 			1, "greaterThan",
 			2, "greaterThanOrEqual",

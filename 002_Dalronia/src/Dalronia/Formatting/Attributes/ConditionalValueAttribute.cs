@@ -3,6 +3,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeValue = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Maps the six conditional value type keywords to the codes 0 to 5.
 	/// </summary>
@@ -46,9 +51,9 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				HandleUnknownValue(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

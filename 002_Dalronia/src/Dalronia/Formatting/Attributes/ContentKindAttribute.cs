@@ -5,6 +5,8 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// Maps the keywords char, margin, page and text to the codes 0 to 3 declared below.
 	/// </summary>
@@ -19,7 +21,7 @@ namespace Dalronia.Formatting.Attributes
 		/// Each code here must match the constant of the same name, or parsed values and the
 		/// constants disagree.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.n1CE3Attribute> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
 			0, "char",
 			1, "margin",
 			2, "page",

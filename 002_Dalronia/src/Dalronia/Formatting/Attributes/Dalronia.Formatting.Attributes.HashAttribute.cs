@@ -4,6 +4,8 @@ using System.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// Provides parsing and validation for the hash enumeration attribute.
 	/// </summary>
@@ -15,7 +17,7 @@ namespace Dalronia.Formatting.Attributes
 		/// The integer keys must match the public constants above, so adding a value means adding
 		/// both.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.AttributeValue> attributeMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> attributeMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap
 		(
 			0, "hash"
 		);

@@ -4,6 +4,8 @@ using System.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// Provides parsing and validation for the view mode enumeration attribute.
 	/// </summary>
@@ -17,7 +19,7 @@ namespace Dalronia.Formatting.Attributes
 		/// Each integer key equals the matching constant above; the strings are matched as written
 		/// in the source XML.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.AttributeValue> attributeMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> attributeMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap
 		(
 			0, "backwardCompatible",
 			1, "edit",

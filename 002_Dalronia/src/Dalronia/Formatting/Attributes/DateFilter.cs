@@ -4,7 +4,11 @@ using Dalronia.Collections;
 
 namespace Dalronia.Formatting.Attributes
 {
-using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.EnumValueAttribute>;
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue>;
 
     /// <summary>
     /// Relative date filters, coded 0 to 9 in alphabetical order of their names rather than

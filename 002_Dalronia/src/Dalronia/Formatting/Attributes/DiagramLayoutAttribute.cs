@@ -1,8 +1,12 @@
 using Dalronia.Collections;
 using Dalronia.Xml;
-using i548BLY998s33l994l;
 
 namespace Dalronia.Formatting.Attributes {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeValue = Dalronia.Xml.IAttributeValue;
   /// <summary>
   /// Maps the XML attribute keywords to integer codes. The constants below must keep the same
   /// numbers as the map entries, because a parsed value carries the number and not the keyword.
@@ -42,7 +46,7 @@ namespace Dalronia.Formatting.Attributes {
     public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
       // Only keywords in the map are accepted. Anything else is reported instead of falling back
       // to a default.
-      if (!TryReadNamedValue(context, node, values)) {
+      if (!TryReadKeyword(context, node, values)) {
         ReportInvalidValue(context, node, lineInfo, tree);
       }
     }

@@ -1,5 +1,10 @@
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using NamedValueAttribute = Dalronia.Xml.IAttributeValue;
     using Dalronia.Collections;
     using Dalronia.Xml;
     using System.Xml;
@@ -44,9 +49,9 @@ namespace Dalronia.Formatting.Attributes
 		{
 			// If the value is not a named direction, it is tried as hexadecimal. It is reported
 			// only when both readings fail.
-			if (!TryReadNamedValue(context, node, values) && !ParseHex(context, node))
+			if (!TryReadKeyword(context, node, values) && !ParseHex(context, node))
 			{
-				ReportUnknownValue(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

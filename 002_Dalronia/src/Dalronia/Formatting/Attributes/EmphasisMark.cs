@@ -3,6 +3,10 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Emphasis mark codes start at 1, not 0. Adding a keyword must not reuse 1 to 6 and must keep
 	/// each constant equal to its map entry.
@@ -25,7 +29,7 @@ namespace Dalronia.Formatting.Attributes
 			6, "underscore"
 			);
 
-		internal EmphasisMark(Dalronia.Xml.Tag defaultTag, Dalronia.Xml.Tag alternateTag) : base(defaultTag, alternateTag)
+		internal EmphasisMark(Tag defaultTag, Tag alternateTag) : base(defaultTag, alternateTag)
 		{
 		}
 
@@ -33,9 +37,9 @@ namespace Dalronia.Formatting.Attributes
 		{
 			// Any keyword not in the map, including an empty one, takes the default instead of
 			// raising an error.
-			if (!TrySetValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				SetToDefault(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

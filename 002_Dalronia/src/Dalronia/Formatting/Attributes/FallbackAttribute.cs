@@ -1,4 +1,6 @@
 namespace Dalronia.Formatting.Attributes {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	public class FallbackAttribute : EnumAttributeBase {
 		internal FallbackAttribute(Tag parent, Tag tag) : base(parent,tag) {
 

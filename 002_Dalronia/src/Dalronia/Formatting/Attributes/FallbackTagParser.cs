@@ -2,6 +2,8 @@ using System.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	public class FallbackTagParser : EnumAttributeBase
 	{
 		internal FallbackTagParser( Tag tag, Tag ownerTag )
@@ -13,7 +15,7 @@ namespace Dalronia.Formatting.Attributes
 			// The default parse runs only when no chained parser accepts the node.
 			if ( !TryParseChain( context, node ) )
 			{
-				ParseFallback(  context,  node,  lineInfo,  tree  );
+				ReportInvalidValue(  context,  node,  lineInfo,  tree  );
 			}
 		}
 	}

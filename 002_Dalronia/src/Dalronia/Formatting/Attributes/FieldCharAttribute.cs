@@ -5,6 +5,8 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// Field character markers; codes start at 1, so 0 belongs to no keyword in this map.
 	/// </summary>
@@ -18,7 +20,7 @@ namespace Dalronia.Formatting.Attributes
 		/// Keys are matched as written, so the lowercase keywords here must stay as the markup
 		/// spells them.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.n1CE3Attribute> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
 			1, "begin",
 			2, "end",
 			3, "separate");

@@ -1,8 +1,12 @@
 using Dalronia.Collections;
 using Dalronia.Xml;
-using i548BLY998s33l994l;
 
 namespace Dalronia.Formatting.Attributes {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeValue = Dalronia.Xml.IAttributeValue;
   /// <summary>
   /// Parses the geometry type keyword. Each constant equals the number paired with its keyword in
   /// the map below.
@@ -28,7 +32,7 @@ namespace Dalronia.Formatting.Attributes {
 
     public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
 			// An unlisted keyword is reported, not ignored.
-			if(!TryReadNamedValue(context, node, values)) {
+			if(!TryReadKeyword(context, node, values)) {
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}
     }

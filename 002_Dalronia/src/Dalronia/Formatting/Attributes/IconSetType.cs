@@ -3,6 +3,11 @@ using Dalronia.Collections;
 using Dalronia.Xml;
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Icon set parser. The constants spell out the leading digit because C# names cannot begin
 	/// with one, while the keywords keep it, as in "3Arrows".
@@ -75,7 +80,7 @@ namespace Dalronia.Formatting.Attributes
 		/// </summary>
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryParseValue(context, node, this.valueMap))
+			if (!TryReadKeyword(context, node, this.valueMap))
 			{
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}

@@ -3,6 +3,11 @@ using Dalronia.Collections;
 using System.Xml;
 using Dalronia.Xml;
 namespace Dalronia.Formatting.Attributes {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using XmlValueAttribute = Dalronia.Xml.IAttributeValue;
 /// <summary>
 /// Maps time interval units to codes 0 to 7. Codes follow alphabetical order, so Range (5) sits
 /// between Quarters and Seconds, not in order of duration. Do not compare codes as sizes.
@@ -38,7 +43,7 @@ public class IntervalUnitAttribute : EnumAttributeBase {
   /// </summary>
   public override void Parse(ParseContext note, IXmlNode element, IXmlLineInfo line, XmlTree home) {
     if (ReadValues(note, element, values)) return;
-    ParseUnmatched(note, element, line, home);
+    ReportInvalidValue(note, element, line, home);
   }
 }
 }

@@ -3,6 +3,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeValue = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Maps the three justification compression keywords to the codes 0 to 2.
     /// </summary>
@@ -37,9 +42,9 @@ namespace Dalronia.Formatting.Attributes
         {
             // A keyword that is not in the table falls through to HandleUnknownValue and is not
             // stored.
-            if (!TryReadNamedValue(context, node, values))
+            if (!TryReadKeyword(context, node, values))
             {
-                HandleUnknownValue(context, node, lineInfo, tree);
+                ReportInvalidValue(context, node, lineInfo, tree);
             }
         }
     }

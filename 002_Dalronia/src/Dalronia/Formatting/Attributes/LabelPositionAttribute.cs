@@ -3,6 +3,11 @@ using Dalronia.Collections;
 using System.Xml;
 using Dalronia.Xml;
 namespace Dalronia.Formatting.Attributes {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using XmlValueAttribute = Dalronia.Xml.IAttributeValue;
 /// <summary>
 /// Maps label positions to codes 0 to 3. Left and Right here are 2 and 3, unlike AlignmentAttribute
 /// where they are 1 and 2, so codes must not be shared between the two types.
@@ -27,7 +32,7 @@ public class LabelPositionAttribute : EnumAttributeBase {
   /// </summary>
   public override void Parse(ParseContext note, IXmlNode element, IXmlLineInfo line, XmlTree home) {
     if (ReadValues(note, element, values)) return;
-    ParseUnmatched(note, element, line, home);
+    ReportInvalidValue(note, element, line, home);
   }
 }
 }

@@ -3,6 +3,10 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Line cap codes. The map uses the short keywords "rnd" and "sq" for Round and Square.
 	/// </summary>
@@ -18,16 +22,16 @@ namespace Dalronia.Formatting.Attributes
 			2, "sq"
 			);
 
-		internal LineCap(Dalronia.Xml.Tag defaultTag, Dalronia.Xml.Tag alternateTag) : base(defaultTag, alternateTag)
+		internal LineCap(Tag defaultTag, Tag alternateTag) : base(defaultTag, alternateTag)
 		{
 		}
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
 			// An unrecognised cap keyword falls back to the default.
-			if (!TrySetValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				SetToDefault(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

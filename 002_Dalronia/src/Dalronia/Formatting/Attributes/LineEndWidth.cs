@@ -3,6 +3,10 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Line end width codes. Each constant must match the number paired with its keyword in the
 	/// map.
@@ -19,16 +23,16 @@ namespace Dalronia.Formatting.Attributes
 			2, "wide"
 			);
 
-		internal LineEndWidth(Dalronia.Xml.Tag defaultTag, Dalronia.Xml.Tag alternateTag) : base(defaultTag, alternateTag)
+		internal LineEndWidth(Tag defaultTag, Tag alternateTag) : base(defaultTag, alternateTag)
 		{
 		}
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
 			// An unrecognised width keeps the default rather than failing the parse.
-			if (!TrySetValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				SetToDefault(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

@@ -3,6 +3,11 @@ using Dalronia.Collections;
 using Dalronia.Xml;
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Mail merge document type parser, with codes in alphabetical keyword order from catalog (0)
 	/// to mailingLabels (5).
@@ -41,7 +46,7 @@ namespace Dalronia.Formatting.Attributes
 		/// </summary>
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryParseValue(context, node, this.valueMap))
+			if (!TryReadKeyword(context, node, this.valueMap))
 			{
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}

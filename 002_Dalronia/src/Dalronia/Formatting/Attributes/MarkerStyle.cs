@@ -3,6 +3,11 @@ using Dalronia.Collections;
 using Dalronia.Xml;
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Marker style keyword parser. None is a real keyword with code 4, so an absent marker and
 	/// "none" are handled differently.
@@ -56,7 +61,7 @@ namespace Dalronia.Formatting.Attributes
 		/// </summary>
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryParseValue(context, node, this.valueMap))
+			if (!TryReadKeyword(context, node, this.valueMap))
 			{
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}

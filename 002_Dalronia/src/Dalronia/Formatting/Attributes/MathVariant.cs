@@ -6,6 +6,11 @@ using Dalronia.Publisher;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using MappedAttribute = Dalronia.Xml.IAttributeValue;
 	public class MathVariant : EnumAttributeBase
 	{
 		public const Int32 DoubleStruck     = 0;
@@ -33,7 +38,7 @@ namespace Dalronia.Formatting.Attributes
 		{
 			if (!Parse(pc, attr, valueMap))
 			{
-			    ParseDefault(pc, attr, li, xp);
+			    ReportInvalidValue(pc, attr, li, xp);
 			}
 		}
 	}

@@ -3,6 +3,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Keyword for the kind of a model point. The constants use expanded names for asst, parTrans,
 	/// pres and sibTrans.
@@ -33,7 +38,7 @@ namespace Dalronia.Formatting.Attributes
 															 System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// An unrecognised point type is reported as invalid.
-			if (!TryParseKeyword(context, node, keywords))
+			if (!TryReadKeyword(context, node, keywords))
 				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}

@@ -1,4 +1,6 @@
 namespace Dalronia.Formatting.Attributes {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     using System.Xml;
 
     public class NotReservedAttributeParser : EnumAttributeBase {
@@ -9,7 +11,7 @@ namespace Dalronia.Formatting.Attributes {
             // Boolean literals are tried first, and ParseDefault runs only when TryReadTableList
             // against BooleanAttribute2.BooleanLiterals returns false.
             if(!TryReadTableList(context, node, BooleanAttribute2.BooleanLiterals)) {
-                ParseDefault(context, node, lineInfo, tree);
+                ReportInvalidValue(context, node, lineInfo, tree);
             } //if
         } //Parse
     } //Attribute

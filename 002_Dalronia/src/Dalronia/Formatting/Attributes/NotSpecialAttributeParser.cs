@@ -1,4 +1,6 @@
 namespace Dalronia.Formatting.Attributes {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     using System.Xml;
 
     public class NotSpecialAttributeParser : EnumAttributeBase {
@@ -9,7 +11,7 @@ namespace Dalronia.Formatting.Attributes {
             // Scope names are tried first, and ParseDefault runs only when TryReadTableList
             // against ScopeAttribute2.ScopeNames returns false.
             if(!TryReadTableList(context, node, ScopeAttribute2.ScopeNames)) {
-                ParseDefault(context, node, lineInfo, tree);
+                ReportInvalidValue(context, node, lineInfo, tree);
             } //if
         } //Parse
     } //Attribute

@@ -4,6 +4,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// olapFunctions = "0 olapFunctions"
     /// realTimeData = "1 realTimeData"
@@ -48,7 +53,7 @@ namespace Dalronia.Formatting.Attributes
         {
             // When TryParseEnum fails, the value is reported as invalid and no default is chosen
             // here.
-            if (!TryParseEnum(reader, schema,valueMap))
+            if (!TryReadKeyword(reader, schema,valueMap))
             {
                 ReportInvalidValue(reader, schema, xmlInfo, position);
             }

@@ -5,6 +5,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	public class OleAspectAttribute: EnumAttributeBase
 	{
 		public const int DvaspectContent = 0,
@@ -26,7 +31,7 @@ namespace Dalronia.Formatting.Attributes
 		/// </summary>
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if(!TryReadNamedValue(context, node, keywords))
+			if(!TryReadKeyword(context, node, keywords))
 				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 

@@ -3,6 +3,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Keyword attribute with two values: always and none.
 	/// </summary>
@@ -24,7 +29,7 @@ namespace Dalronia.Formatting.Attributes
 										 System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// Unknown keywords are reported as invalid values and are not defaulted.
-			if (!TryParseKeyword(context, node, keywords))
+			if (!TryReadKeyword(context, node, keywords))
 				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}

@@ -3,6 +3,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Photo album layout keyword. Keywords begin with digits, so the constants spell the counts
 	/// out as words.
@@ -39,7 +44,7 @@ namespace Dalronia.Formatting.Attributes
 															 System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// Unknown layouts are reported as invalid.
-			if (!TryParseKeyword(context, node, keywords))
+			if (!TryReadKeyword(context, node, keywords))
 				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}

@@ -4,6 +4,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using MappedAttribute = Dalronia.Xml.IAttributeValue;
 	public class LabelPosition : EnumAttributeBase
 	{
 		public const Int32 Bottom       = 0;
@@ -37,7 +42,7 @@ namespace Dalronia.Formatting.Attributes
 		{
 			if (!Parse(pc, attr, valueMap))
 			{
-			    ParseDefault(pc, attr, li, xp);
+			    ReportInvalidValue(pc, attr, li, xp);
 			}
 		}
 	}
@@ -70,7 +75,7 @@ namespace Dalronia.Formatting.Attributes
 		{
 			if (!Parse(pc, attr, valueMap))
 			{
-			    ParseDefault(pc, attr, li, xp);
+			    ReportInvalidValue(pc, attr, li, xp);
 			}
 		}
 	}
@@ -95,7 +100,7 @@ namespace Dalronia.Formatting.Attributes
 		{
 			if (!Parse(pc, attr, valueMap))
 			{
-			    ParseDefault(pc, attr, li, xp);
+			    ReportInvalidValue(pc, attr, li, xp);
 			}
 		}
 	}
@@ -148,7 +153,7 @@ namespace Dalronia.Formatting.Attributes
 		{
 			if (!Parse(pc, attr, valueMap))
 			{
-			    ParseDefault(pc, attr, li, xp);
+			    ReportInvalidValue(pc, attr, li, xp);
 			}
 		}
 	}
@@ -171,7 +176,7 @@ namespace Dalronia.Formatting.Attributes
 		{
 			if (!Parse(pc, attr, valueMap))
 			{
-			    ParseDefault(pc, attr, li, xp);
+			    ReportInvalidValue(pc, attr, li, xp);
 			}
 		}
 	}
@@ -198,7 +203,7 @@ namespace Dalronia.Formatting.Attributes
 		{
 			if (!Parse(pc, attr, valueMap))
 			{
-			    ParseDefault(pc, attr, li, xp);
+			    ReportInvalidValue(pc, attr, li, xp);
 			}
 		}
 	}
@@ -345,7 +350,7 @@ namespace Dalronia.Formatting.Attributes
 		{
 			if (!Parse(pc, attr, valueMap))
 			{
-			    ParseDefault(pc, attr, li, xp);
+			    ReportInvalidValue(pc, attr, li, xp);
 			}
 		}
 	}

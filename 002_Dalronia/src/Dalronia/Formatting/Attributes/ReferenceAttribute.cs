@@ -11,7 +11,7 @@ namespace Dalronia.Formatting.Attributes
 			Dalronia.Xml.Attributes.StringAttribute identifier = Dalronia.Xml.Css.Attributes.CssValueParser.ReadIdentifier(context, ref position, node);
 			// Only a value that is exactly one identifier is recorded; anything else is dropped
 			// without any report.
-			if (identifier != null && !context.HasMoreTokens(ref position))
+			if (identifier != null && !context.SkipWhitespace(ref position))
 			{
 				node.Attributes[this] = identifier;
 				tree.Attributes[identifier.Value] = node;

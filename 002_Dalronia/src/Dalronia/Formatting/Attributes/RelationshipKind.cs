@@ -3,6 +3,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Relationship kind keyword. unknownRelationship is an ordinary accepted keyword with value 3.
 	/// </summary>
@@ -28,7 +33,7 @@ namespace Dalronia.Formatting.Attributes
 															 System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// Keywords outside the four listed are reported as invalid.
-			if (!TryParseKeyword(context, node, keywords))
+			if (!TryReadKeyword(context, node, keywords))
 				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}

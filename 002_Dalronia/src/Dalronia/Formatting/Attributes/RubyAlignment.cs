@@ -3,6 +3,10 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Maps the ruby alignment keywords to fixed codes. Each constant below must equal the code
 	/// paired with its keyword in the map, because callers compare parsed values against these
@@ -32,7 +36,7 @@ namespace Dalronia.Formatting.Attributes
 			6, "thaiDist"
 			);
 
-		internal RubyAlignment(Dalronia.Xml.Tag defaultTag, Dalronia.Xml.Tag alternateTag) : base(defaultTag, alternateTag)
+		internal RubyAlignment(Tag defaultTag, Tag alternateTag) : base(defaultTag, alternateTag)
 		{
 		}
 
@@ -40,9 +44,9 @@ namespace Dalronia.Formatting.Attributes
 		{
 			// A recognised keyword sets the value. A missing or unknown keyword falls through to
 			// the default.
-			if (!TrySetValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				SetToDefault(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

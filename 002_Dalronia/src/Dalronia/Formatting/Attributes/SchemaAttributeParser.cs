@@ -1,5 +1,7 @@
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	public class SchemaAttributeParser : EnumAttributeBase
 	{
 		#region Constructors

@@ -4,6 +4,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeValue = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Keyword attribute with three scope values. The integer constants are the stored values and
     /// must stay in step with the keyword map below.
@@ -45,7 +50,7 @@ namespace Dalronia.Formatting.Attributes
         {
             // A known keyword is taken from the map; any other text goes to the general value
             // parser.
-            if (!TryReadNamedValue (context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ParseValue (context, node, lineInfo, tree);
         }
 

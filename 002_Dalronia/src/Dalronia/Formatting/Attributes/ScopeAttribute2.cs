@@ -10,6 +10,11 @@ using System.Windows.Forms.Design;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
     public class ScopeAttribute2 : EnumAttributeBase
     {
         /// <summary>
@@ -37,8 +42,8 @@ namespace Dalronia.Formatting.Attributes
         {
             // Only keywords listed in ScopeNames are accepted. Any other value is reported as
             // unknown.
-            if (!TryReadNamedValue(context, node, ScopeNames))
-                ReportUnknownValue(context, node, lineInfo, tree);
+            if (!TryReadKeyword(context, node, ScopeNames))
+                ReportInvalidValue(context, node, lineInfo, tree);
         }
 
         /// <summary>

@@ -3,6 +3,11 @@ using Dalronia.Collections;
 using System.Xml;
 using Dalronia.Xml;
 namespace Dalronia.Formatting.Attributes {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using XmlValueAttribute = Dalronia.Xml.IAttributeValue;
 /// <summary>
 /// Maps the section break kinds to codes 0 to 2. Each constant must equal the code paired with its
 /// name in the values map.
@@ -25,7 +30,7 @@ public class SectionBreakAttribute : EnumAttributeBase {
   /// </summary>
   public override void Parse(ParseContext note, IXmlNode element, IXmlLineInfo line, XmlTree home) {
     if (ReadValues(note, element, values)) return;
-    ParseUnmatched(note, element, line, home);
+    ReportInvalidValue(note, element, line, home);
   }
 }
 }

@@ -3,6 +3,11 @@ using Dalronia.Collections;
 using Dalronia.Xml;
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Maps a shape geometry keyword to its code. Codes 0 to 186 follow alphabetical keyword order,
 	/// and None (187) and Conn (188) are appended after that run.
@@ -606,7 +611,7 @@ namespace Dalronia.Formatting.Attributes
 		/// </summary>
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!this.TryParseKeyword(context, node) && !this.TryParsePreset(context, node))
+			if (!this.TryReadKeyword(context, node) && !this.TryParsePreset(context, node))
 			{
 				this.ReportInvalidValue(context, node, lineInfo, tree);
 			}

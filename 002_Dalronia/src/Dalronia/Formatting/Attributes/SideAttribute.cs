@@ -1,5 +1,7 @@
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Represents the side attribute specification.
     /// </summary>
@@ -26,7 +28,7 @@ namespace Dalronia.Formatting.Attributes
         /// Each code sits just before its keyword, and the code matches the Bottom, Left, Right and
         /// Top constants, so the constants and this table have to change together.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.AttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
             new object[] {
 				0, "b",
 				1, "l",
@@ -40,8 +42,8 @@ namespace Dalronia.Formatting.Attributes
         {
             // A value that is not one of the listed keywords is passed on to the default parsing
             // instead of being rejected here.
-            if (!TryReadNamedValue(context, node, values))
-                ParseDefault(context, node, lineInfo, tree);
+            if (!TryReadKeyword(context, node, values))
+                ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
 }

@@ -4,6 +4,8 @@ using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	public class SkipWhenMatchedAttribute : EnumAttributeBase
 	{
 		internal SkipWhenMatchedAttribute(Tag tag, Tag parentTag)
@@ -18,7 +20,7 @@ namespace Dalronia.Formatting.Attributes
 			// The quick chain parse runs first; the general parser runs only when it fails, so
 			// accepted values skip the fallback.
 			if (!TryParseChain(context, node))
-				ParseFallback(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 
 		#endregion

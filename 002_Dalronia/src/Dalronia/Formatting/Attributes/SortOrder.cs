@@ -3,6 +3,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
     public class SortOrder : EnumAttributeBase
     {
         public const int Ascending = 0; // "ascending" 
@@ -35,7 +40,7 @@ namespace Dalronia.Formatting.Attributes
         public override void Parse(ParseContext context, IXmlNode node,
             System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!this.TryParseValue(context, node, values))
+            if (!this.TryReadKeyword(context, node, values))
                 this.ReportInvalidValue(context, node, lineInfo, tree);
         }
     }

@@ -4,7 +4,11 @@ using Dalronia.Collections;
 
 namespace Dalronia.Formatting.Attributes
 {
-using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.EnumValueAttribute>;
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue>;
 
     /// <summary>
     /// Style kinds with codes starting at 1, so no name maps to 0. Numbering is 3 even though it is

@@ -3,6 +3,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Subtotal function keyword with 15 values. The constants match the alphabetical map order and
 	/// not any function numbering.
@@ -55,7 +60,7 @@ namespace Dalronia.Formatting.Attributes
 															 System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// Unknown function keywords are reported as invalid.
-			if (!TryParseKeyword(context, node, keywords))
+			if (!TryReadKeyword(context, node, keywords))
 				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}

@@ -3,6 +3,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Underline style keyword. The keyword strings are short forms; dbl maps to DoubleLine and sng
 	/// to Single.
@@ -61,7 +66,7 @@ namespace Dalronia.Formatting.Attributes
 																 System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// Unknown underline keywords are reported and not parsed.
-			if (!TryParseKeyword(context, node, keywords))
+			if (!TryReadKeyword(context, node, keywords))
 				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}

@@ -7,6 +7,10 @@ using System.ComponentModel.Design;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     public class UnlessAttribute : EnumAttributeBase
     {
         internal UnlessAttribute(Tag n2353, Tag n2354)
@@ -20,7 +24,7 @@ namespace Dalronia.Formatting.Attributes
             // Only a unitless number is accepted. Any other value, including plain text, is
             // reported as unknown.
             if (!TryReadUnitlessNumber(context, node))           
-                ReportUnknownValue(context, node, lineInfo, tree);            
+                ReportInvalidValue(context, node, lineInfo, tree);            
         }
     }
 }

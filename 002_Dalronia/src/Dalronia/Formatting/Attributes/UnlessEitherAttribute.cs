@@ -7,6 +7,10 @@ using System.ComponentModel.Design;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     public class UnlessEitherAttribute : EnumAttributeBase
     {
         internal UnlessEitherAttribute(Tag n2353, Tag n2354)
@@ -20,7 +24,7 @@ namespace Dalronia.Formatting.Attributes
             // The number is tried first, so a numeric value is read as a number. Text is tried
             // only when that fails.
             if (!TryReadUnitlessNumber(context, node) && !TryReadAnyText(context, node))
-                ReportUnknownValue(context, node, lineInfo, tree);
+                ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
 }

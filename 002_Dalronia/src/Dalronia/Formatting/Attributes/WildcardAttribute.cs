@@ -1,4 +1,6 @@
 namespace Dalronia.Formatting.Attributes {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	public class WildcardAttribute : EnumAttributeBase {
 		internal WildcardAttribute(Tag tag, Tag alternateTag) :base(tag, alternateTag) {
 		}

@@ -5,7 +5,11 @@ using Dalronia.Collections;
 
 namespace Dalronia.Formatting.Attributes
 {
-using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.EnumValueAttribute>;
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue>;
 
     /// <summary>
     /// Maps XML Schema built-in type names to codes 0 to 44, numbered in list order. For example,

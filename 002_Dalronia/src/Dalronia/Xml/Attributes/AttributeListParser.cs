@@ -50,7 +50,7 @@ namespace Dalronia.Xml.Attributes
             // The list is stored only when nothing but tokens remains after position. Leftover
             // text, including text where ReadToken returned null, is reported as an invalid value
             // and the list is not stored.
-            if (!context.HasTrailingContent(ref position))
+            if (!context.SkipWhitespace(ref position))
             {
                 node.Attributes[(AttributeKey)this] = list;
                 return;

@@ -493,7 +493,7 @@ namespace Dalronia.Xml.Svg.Attributes {
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
             int position = 0;
             AttributeValue value = ParseValue(input, ref position, node);
-            if (value != null && !input.HasMore(ref position)) {
+            if (value != null && !input.SkipWhitespace(ref position)) {
                 node.Attributes[this] = value;
             }
             else {

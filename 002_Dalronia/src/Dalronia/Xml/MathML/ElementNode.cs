@@ -198,7 +198,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 
             // The list is stored only if nothing is left after the last item read. Empty input
             // stores an empty list.
-            if (!context.HasTrailingContent(ref position))
+            if (!context.SkipWhitespace(ref position))
             {
                 node.Attributes[this] = items;
             }

@@ -514,7 +514,7 @@ namespace Dalronia.Xml.Styles
 			{
 				// IsTextAvailable moves position past whitespace and reports whether any input is
 				// left.
-				if (!styleInput.IsTextAvailable(ref position))
+				if (!styleInput.SkipWhitespace(ref position))
 				{
 					parserState = ParseState.None;
 					return false;
@@ -538,7 +538,7 @@ namespace Dalronia.Xml.Styles
 					}
 					else if (name == "import")
 					{
-						if (!styleInput.IsTextAvailable(ref position))
+						if (!styleInput.SkipWhitespace(ref position))
 							continue;
 
 						bool urlRead = false;
@@ -575,7 +575,7 @@ namespace Dalronia.Xml.Styles
 
 											len = index - start;
 											position = index + 1;
-											if (styleInput.IsTextAvailable(ref position))
+											if (styleInput.SkipWhitespace(ref position))
 											{
 												if (styleInput[position] != ')')
 												{
@@ -645,7 +645,7 @@ namespace Dalronia.Xml.Styles
 					{
 						// The return value is ignored; the call only skips whitespace before the
 						// media list.
-						styleInput.IsTextAvailable(ref position);
+						styleInput.SkipWhitespace(ref position);
 						int length = styleInput.FindFirstIndex('{', position) - position;
 						if (!ReadMedia(styleInput.Substring(position, length)))
 						{
@@ -746,7 +746,7 @@ namespace Dalronia.Xml.Styles
 		/// </summary>
 		private bool MoveToNextAttribute()
 		{
-			if (!styleInput.IsTextAvailable(ref position))
+			if (!styleInput.SkipWhitespace(ref position))
 				return false;
 
 			while (position < styleInput.Length - 1 && styleInput[position] != '}')
@@ -780,7 +780,7 @@ namespace Dalronia.Xml.Styles
 				position += currentLength;
 
 				//read whitespace chars
-				if (!styleInput.IsTextAvailable(ref position))
+				if (!styleInput.SkipWhitespace(ref position))
 					return false;
 
 				// A name without ':' drops only that declaration if a ';' comes before '}';
@@ -803,7 +803,7 @@ namespace Dalronia.Xml.Styles
 				position++;
 
 				//read whitespace chars
-				if (!styleInput.IsTextAvailable(ref position))
+				if (!styleInput.SkipWhitespace(ref position))
 					return false;
 
 				// An empty value reads as false and the loop moves on to the next declaration.
@@ -870,7 +870,7 @@ namespace Dalronia.Xml.Styles
 								else
 								{
 									this.important = true;
-									styleInput.IsTextAvailable(ref index);
+									styleInput.SkipWhitespace(ref index);
 									if (styleInput[position] == '}')
 									{
 										index--;
@@ -1035,7 +1035,7 @@ namespace Dalronia.Xml.Styles
 			}
 
 			//test if we fall at the end of line
-			if (styleInput[index] == '\n' && styleInput.IsTextAvailable(ref index) && styleInput[index] == ';')
+			if (styleInput[index] == '\n' && styleInput.SkipWhitespace(ref index) && styleInput[index] == ';')
 				index++;
 
 			if (result != null)
@@ -1057,7 +1057,7 @@ namespace Dalronia.Xml.Styles
 
 		private void ReadPage(StyleSheet cssData)
 		{
-			if (!styleInput.IsTextAvailable(ref position))
+			if (!styleInput.SkipWhitespace(ref position))
 				return;
 
 			bool defined = false;
@@ -1102,7 +1102,7 @@ namespace Dalronia.Xml.Styles
 				}
 
 				//skip blancs after the selection
-				if (!styleInput.IsTextAvailable(ref position))
+				if (!styleInput.SkipWhitespace(ref position))
 					return;
 			}
 
@@ -1118,7 +1118,7 @@ namespace Dalronia.Xml.Styles
 
 			StyleTable rule = new StyleTable(marginType, selecteadMargin);
 
-			if (!styleInput.IsTextAvailable(ref position))
+			if (!styleInput.SkipWhitespace(ref position))
 				return;
 
 			// A body entry that starts with neither '@' nor a letter or '_' rejects the rule.
@@ -1158,7 +1158,7 @@ namespace Dalronia.Xml.Styles
 					rule.AddAll(this.attributeStorage.Attributes);
 				}
 
-				if (!styleInput.IsTextAvailable(ref position))
+				if (!styleInput.SkipWhitespace(ref position))
 					break;
 			}
 
@@ -1199,7 +1199,7 @@ namespace Dalronia.Xml.Styles
 			marginKind = (NodeKind)margin;
 			position += length;
 
-			if (!styleInput.IsTextAvailable(ref position))
+			if (!styleInput.SkipWhitespace(ref position))
 			{
 				ReadToEndOfBlock(ref position);
 				return false;
@@ -1322,7 +1322,7 @@ namespace Dalronia.Xml.Styles
 				index += 2;
 
 				//Skip whitespaces
-				styleInput.IsTextAvailable(ref index);
+				styleInput.SkipWhitespace(ref index);
 
 				return true;
 			}
@@ -1334,7 +1334,7 @@ namespace Dalronia.Xml.Styles
 					index += 1;
 
 				//Skip whitespaces
-				styleInput.IsTextAvailable(ref index);
+				styleInput.SkipWhitespace(ref index);
 
 				return true;
 			}
@@ -1366,7 +1366,7 @@ namespace Dalronia.Xml.Styles
 		{
 			int index = 0;
 
-			if (!node.IsTextAvailable(ref index))
+			if (!node.SkipWhitespace(ref index))
 				return PrintFlags.All;
 
 			PrintFlags result = 0;
@@ -1430,12 +1430,12 @@ namespace Dalronia.Xml.Styles
 						break;
 				}
 				index += length;
-				node.IsTextAvailable(ref index);
+				node.SkipWhitespace(ref index);
 
 				if (node[index] == ',')
 				{
 					index++;
-					if (!node.IsTextAvailable(ref index))
+					if (!node.SkipWhitespace(ref index))
 						result = 0;
 					continue;
 				}
@@ -1462,7 +1462,7 @@ namespace Dalronia.Xml.Styles
 		{
 			int index = 0;
 
-			if (!node.IsTextAvailable(ref index))
+			if (!node.SkipWhitespace(ref index))
 			{
 				this.selectorType = PrintFlags.All;
 				return true;
@@ -1528,13 +1528,13 @@ namespace Dalronia.Xml.Styles
 				}
 				index += length;
 
-				node.IsTextAvailable(ref index);
+				node.SkipWhitespace(ref index);
 
 				//more media types defined?
 				if (node[index] == ',')
 				{
 					index++;
-					if (!node.IsTextAvailable(ref index))
+					if (!node.SkipWhitespace(ref index))
 						return false;
 					continue;
 				}
@@ -1555,7 +1555,7 @@ namespace Dalronia.Xml.Styles
 
 		private bool ReadNamespace(ParseContext input, ref int index)
 		{
-			if (!input.IsTextAvailable(ref index))
+			if (!input.SkipWhitespace(ref index))
 				return false;
 
 			// A namespace with no prefix is stored under this key; ReadTagSelector uses it to find
@@ -1566,7 +1566,7 @@ namespace Dalronia.Xml.Styles
 			{
 				prefix = ReadIdentifier(ref index);
 
-				if (!input.IsTextAvailable(ref index))
+				if (!input.SkipWhitespace(ref index))
 					return false;
 			}
 
@@ -1635,7 +1635,7 @@ namespace Dalronia.Xml.Styles
 
 			while ((index < styleInput.Length) && (skipSpaces != false))
 			{
-				if (!styleInput.IsTextAvailable(ref index))
+				if (!styleInput.SkipWhitespace(ref index))
 					return false;
 
 				IStyleFilter current = ReadSingleSelector(ref index);
@@ -1674,14 +1674,14 @@ namespace Dalronia.Xml.Styles
 				// The whitespace check happens before skipping, so "a .b" becomes a descendant
 				// match while "a.b" is a compound selector.
 				bool space = char.IsWhiteSpace(styleInput[index]);
-				styleInput.IsTextAvailable(ref index);
+				styleInput.SkipWhitespace(ref index);
 
 				switch (styleInput[index])
 				{
 					case '+':
 						{
 							index = index + 1;
-							if (!styleInput.IsTextAvailable(ref index))
+							if (!styleInput.SkipWhitespace(ref index))
 							{
 								return false;
 							}
@@ -1704,7 +1704,7 @@ namespace Dalronia.Xml.Styles
 					case '~':
 						{
 							index = index + 1;
-							if (!styleInput.IsTextAvailable(ref index))
+							if (!styleInput.SkipWhitespace(ref index))
 							{
 								return false;
 							}
@@ -1718,7 +1718,7 @@ namespace Dalronia.Xml.Styles
 					case '>':
 						{
 							index = index + 1;
-							if (!styleInput.IsTextAvailable(ref index))
+							if (!styleInput.SkipWhitespace(ref index))
 							{
 								return false;
 							}
@@ -1822,7 +1822,7 @@ namespace Dalronia.Xml.Styles
 				index++;
 
 				//incomplete selector
-				if (!this.styleInput.IsTextAvailable(ref index))
+				if (!this.styleInput.SkipWhitespace(ref index))
 				{
 					return new NamespaceSelector(null, null, SelectorKind.Any, null);
 				}
@@ -1894,7 +1894,7 @@ namespace Dalronia.Xml.Styles
 			{
 				string firstName = ReadIdentifier(ref index);
 				// A name followed by end of input gives null.
-				if (string.IsNullOrEmpty(firstName) || !styleInput.IsTextAvailable(ref index))
+				if (string.IsNullOrEmpty(firstName) || !styleInput.SkipWhitespace(ref index))
 				{
 					return null;
 				}
@@ -1905,7 +1905,7 @@ namespace Dalronia.Xml.Styles
 
 					index++;
 
-					if (!styleInput.IsTextAvailable(ref index))
+					if (!styleInput.SkipWhitespace(ref index))
 						return null;
 
 					if (styleInput[index] == '*')
@@ -2019,7 +2019,7 @@ namespace Dalronia.Xml.Styles
 			index += 1;
 
 			//skip whitespaces
-			if (!styleInput.IsTextAvailable(ref index))
+			if (!styleInput.SkipWhitespace(ref index))
 				return null;
 
 			SelectorOperator type;
@@ -2310,7 +2310,7 @@ namespace Dalronia.Xml.Styles
 						index++;
 
 						string name = ReadName(ref index);
-						if (!this.styleInput.IsTextAvailable(ref index))
+						if (!this.styleInput.SkipWhitespace(ref index))
 							return null;
 
 						if (styleInput[index] != ')')
@@ -2352,7 +2352,7 @@ namespace Dalronia.Xml.Styles
 							return null;
 
 						index++;
-						if (!this.styleInput.IsTextAvailable(ref index))
+						if (!this.styleInput.SkipWhitespace(ref index))
 							return null;
 
 						IStyleFilter selector;
@@ -2379,7 +2379,7 @@ namespace Dalronia.Xml.Styles
 								break;
 						}
 
-						if (!styleInput.IsTextAvailable(ref index))
+						if (!styleInput.SkipWhitespace(ref index))
 							return null;
 
 						if (styleInput[index] != ')')
@@ -2526,7 +2526,7 @@ namespace Dalronia.Xml.Styles
 			}
 
 			//skip whitespaces
-			if (!this.styleInput.IsTextAvailable(ref index))
+			if (!this.styleInput.SkipWhitespace(ref index))
 				return false;
 
 			//read "n" element
@@ -2538,7 +2538,7 @@ namespace Dalronia.Xml.Styles
 			}
 
 			//skip whitespace
-			if (!this.styleInput.IsTextAvailable(ref index))
+			if (!this.styleInput.SkipWhitespace(ref index))
 				return false;
 
 			//drop "+" symbol if exists
@@ -2564,7 +2564,7 @@ namespace Dalronia.Xml.Styles
 			if (position != 0)
 				return;
 
-			styleInput.IsTextAvailable(ref position);
+			styleInput.SkipWhitespace(ref position);
 
 			if ((this.styleInput.Length - position) < 5)
 				return;

@@ -84,8 +84,8 @@ namespace Dalronia.Xml.Svg {
             if (text.StartsWith("rgb(", pos)) {
                 pos += 4;
                 int red, green, blue;
-                if (text.TryReadInteger(ref pos, out red) && text.TrySkip(',', ref pos) &&
-                    text.TryReadInteger(ref pos, out green) && text.TrySkip(',', ref pos) &&
+                if (text.TryReadInteger(ref pos, out red) && text.SkipSeparator(',', ref pos) &&
+                    text.TryReadInteger(ref pos, out green) && text.SkipSeparator(',', ref pos) &&
                     text.TryReadInteger(ref pos, out blue) && text[pos] == ')') {
                     return new ColorValue(SRgbColorSpace.Instance, new double[] { red / 255.0, green / 255.0, blue / 255.0 });
                 }

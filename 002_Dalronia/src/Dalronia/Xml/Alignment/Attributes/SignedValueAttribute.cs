@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Alignment.Attributes
             Dalronia.Xml.Attributes.CompositeAttributeValue composite = new Dalronia.Xml.Attributes.CompositeAttributeValue();
             int result = 0;
 
-            if (input.TrySkipWhitespace(ref result))
+            if (input.SkipWhitespace(ref result))
             {
                 // A leading '+' or '-' makes the value relative, otherwise absolute; the sign is
                 // only peeked at, and result does not advance.

@@ -30,7 +30,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
             }
             // Only a value made entirely of numbers is stored as a list; anything left after the
             // last number sends the value to general handling.
-            if (!tokens.HasMoreTokens(ref index))
+            if (!tokens.SkipWhitespace(ref index))
             {
                 impliedTextAttributes.Attributes[this] = listAttribute;
                 return;

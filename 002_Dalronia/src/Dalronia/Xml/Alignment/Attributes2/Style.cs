@@ -32,7 +32,7 @@ namespace Dalronia.Xml.Alignment.Attributes2 {
       var attr = ReadKeyedList(input, ref pos, node, keywords);
       // A value is stored only when nothing follows the keyword; trailing text reports the whole
       // value as invalid and nothing is stored.
-      if (!input.HasMore(ref pos))
+      if (!input.SkipWhitespace(ref pos))
         node.Attributes[this] = (KeywordAttribute)attr;
       else
         ReportInvalidValue(input, node, lineInfo, tree);

@@ -21,7 +21,7 @@ namespace Dalronia.Xml.Combining.Attributes
                 return null;
             }
             // The comma between key and value is optional, and its absence is not an error.
-            src.TryConsume(',', ref start);
+            src.SkipSeparator(',', ref start);
             Dalronia.Xml.Attributes.AttributeToken value = ReadToken(src, ref start);
             if (value == null)
             {
@@ -62,7 +62,7 @@ namespace Dalronia.Xml.Combining.Attributes
                 start = pos;
                 return null;
             }
-            src.TryConsume(',', ref start);
+            src.SkipSeparator(',', ref start);
             Dalronia.Xml.Attributes.AttributeToken value = ReadToken(src, ref start);
             if (value == null)
             {
@@ -80,7 +80,7 @@ namespace Dalronia.Xml.Combining.Attributes
             Dalronia.Xml.Attributes.PairListAttribute pairs = new Dalronia.Xml.Attributes.PairListAttribute();
             // Each pair is read only after a comma is consumed, and the loop ends at the first
             // position without one.
-            while (src.TryConsume(',', ref start))
+            while (src.SkipSeparator(',', ref start))
             {
                 // A pair that cannot be read ends the list, and the pairs already collected are
                 // kept.

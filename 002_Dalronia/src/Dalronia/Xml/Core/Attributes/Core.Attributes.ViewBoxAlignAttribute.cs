@@ -69,7 +69,7 @@ namespace Dalronia.Xml.Core.Attributes
             for (Int32 i = 0; i < value.Items.Capacity; i++)
                 value.Items.Add(null);
 
-            if (text.SkipSpaces(ref position) &&
+            if (text.SkipWhitespace(ref position) &&
                 text.StartsWith("defer ", position))
             {
                 value.Items[0] = new BorderStyleAttribute(
@@ -99,7 +99,7 @@ namespace Dalronia.Xml.Core.Attributes
 
                 // Stores the value only when nothing but spaces follows; trailing text or a
                 // missing alignment falls through to the error report.
-                if (!text.SkipSpaces(ref position))
+                if (!text.SkipWhitespace(ref position))
                 {
                     element.Attributes[this] = value;
                     return;

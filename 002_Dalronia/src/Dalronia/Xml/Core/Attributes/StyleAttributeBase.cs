@@ -7,14 +7,14 @@ public StyleAttributeBase(Tag tag, Tag ownerTag) : base(tag,ownerTag) {}
 /// Parsing numbers
 /// </summary>
 protected static ValueAttribute ParseNumberList(ParseContext context, ref int pos, ElementScope scope) {
-	context.SkipSpaces(ref pos);
+	context.SkipWhitespace(ref pos);
 	int start=pos;
 	ListAttribute list=new ListAttribute();
 	// iterate x-es
 	while(context.SkipSeparator(',', ref pos)) {
 // x
 		Double x;
-		context.ReadNumber(ref pos, out x);
+		context.TryReadDouble(ref pos, out x);
 		// A NaN result means no number was read, so the list ends there and keeps the items
 		// already added.
 		if(Double.IsNaN(x)) {
@@ -35,7 +35,7 @@ protected static ValueAttribute ParseNumberList(ParseContext context, ref int po
 /// Parsing expressions
 /// </summary>
 protected static ValueAttribute ParseAttributeList(ParseContext context, ref int pos, ElementScope scope) {
-	context.SkipSpaces(ref pos);
+	context.SkipWhitespace(ref pos);
 	int start=pos;
 	ListAttribute list=new ListAttribute();
 // iterate x-es

@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Css.Attributes
 			ListAttribute array = new ListAttribute(4);
 			while(n < value.Length)
 			{
-				if (!value.SkipSpaces(ref n) || (value[n] != '\'' && value[n] != '"'))
+				if (!value.SkipWhitespace(ref n) || (value[n] != '\'' && value[n] != '"'))
 				{
 					break;
 				}

@@ -46,7 +46,7 @@ namespace Dalronia.Xml.Css.Attributes {
                     Read(input, ref i, ref o, node);
 
                 // The value is rejected when anything remains after the position.
-                if (ari != null && !input.SkipWhiteSpace(ref i)) {
+                if (ari != null && !input.SkipWhitespace(ref i)) {
                     node.Attributes[this] = ari;
                     return;
                 }
@@ -60,7 +60,7 @@ namespace Dalronia.Xml.Css.Attributes {
                 new List<AttributeValue>(2);
 #pragma warning restore IDE0028 // Упрощение инициализации коллекции
             int t1 = 0;
-            input.SkipWhiteSpace(ref position);
+            input.SkipWhitespace(ref position);
             int stpos = position;
             // Each token adds 3 bits to t1 holding its type plus 2, oldest token highest. For
             // example, two tokens of types 1 and 3 give (3<<3)|5 = 29.

@@ -33,7 +33,7 @@ namespace Dalronia.Xml.Css.Attributes
 			if (color == null) color = ReadColor(context, ref position, node, null);
 
 			// The value is rejected when no colour is found or when text remains after the parse.
-			if (color == null || context.HasMoreContent(ref position))
+			if (color == null || context.SkipWhitespace(ref position))
 				ReportInvalidValue(context, node, lineInfo, errorHandler);
 			else
 			{

@@ -65,7 +65,7 @@ namespace Dalronia.Xml.Css.Attributes
 			if (TryReadKeyword(input, node, keywords)) return;
 			int position = 0; ValueAttribute value = ReadColorWithIcc(input, ref position, node);
 
-			if (value == null || input.HasMore(ref position))
+			if (value == null || input.SkipWhitespace(ref position))
 				ReportInvalid(input, node, lineInfo, tree);
 			else
 				node.Attributes[this] = value;

@@ -64,7 +64,7 @@ namespace Dalronia.Xml.Css.Attributes
                 AttributeValue color = ReadIccColor(context, ref position, node);
                 // An ICC color followed by further content is rejected here and left to
                 // ParseValue.
-                if (color != null && !context.HasMoreContent(ref position))
+                if (color != null && !context.SkipWhitespace(ref position))
                 {
                     node.Attributes[this] = color;
                     return;

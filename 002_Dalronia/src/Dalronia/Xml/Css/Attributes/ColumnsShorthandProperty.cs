@@ -57,7 +57,7 @@ namespace Dalronia.Xml.Css.Attributes
          }
          // The value is stored only if no tokens remain; trailing input makes the whole
          // declaration invalid.
-         if (!context.HasMore(ref index))
+         if (!context.SkipWhitespace(ref index))
          {
             node.Attributes[this] = values;
          }

@@ -23,7 +23,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// <para>A new attribute overrides Parse, where it defines which values are accepted, and GetEffectiveValue, where it 
     /// defines default values and how a value is inherited.</para>
     /// </summary>
-    internal class CssAttributeParser : PropertyName
+    public class CssAttributeParser : PropertyName
     {
         public CssAttributeParser()
         {
@@ -147,7 +147,7 @@ namespace Dalronia.Xml.Css.Attributes
                     // not a number, and at least one number is needed before ')'.
                     while (txt.SkipSeparator(',', ref startIndex))
                     {
-                        txt.ReadNumber(ref startIndex, out value);
+                        txt.TryReadDouble(ref startIndex, out value);
                         if (double.IsNaN(value))
                         {
                             break;
@@ -170,7 +170,7 @@ namespace Dalronia.Xml.Css.Attributes
         protected AttributeBase ReadInteger(ParseInput text, ref int index, IXmlNode node)
         {
             int value;
-            if (text.ReadInteger(ref index, out value))
+            if (text.TryReadInteger(ref index, out value))
             {
                 return new Dalronia.Xml.Attributes.IntegerAttribute(value);
             }
@@ -277,7 +277,7 @@ namespace Dalronia.Xml.Css.Attributes
             double value;
             int start = index;
             // A number directly followed by '%' with no space; anything else restores index.
-            if (text.ReadNumber(ref index, out value) && (text[index] == '%'))
+            if (text.TryReadDouble(ref index, out value) && (text[index] == '%'))
             {
                 index++;
                 return new Dalronia.Xml.Attributes.NumberAttribute(value, Dalronia.Xml.Attributes.AttributeKind.Percent);
@@ -572,7 +572,7 @@ namespace Dalronia.Xml.Css.Attributes
                                 if (text.SkipOptionalSeparator(',', ref index) && ((name = this.ReadString(text, ref index)) != null))
                                 {
                                     text.SkipOptionalSeparator(',', ref index);
-                                    if (!text.ReadNumber(ref index, out tint))
+                                    if (!text.TryReadDouble(ref index, out tint))
                                     {
                                         tint = 1.0;
                                     }
@@ -602,7 +602,7 @@ namespace Dalronia.Xml.Css.Attributes
                                 length = -1;
                                 components = new List<double>();
                                 double maximum = 0.0;
-                                while (text.SkipOptionalSeparator(',', ref index) && text.ReadNumber(ref index, out component))
+                                while (text.SkipOptionalSeparator(',', ref index) && text.TryReadDouble(ref index, out component))
                                 {
                                     bool isPercent = false;
                                     if (text[index] == '%')
@@ -819,7 +819,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             int position = 0;
             int value;
-            if (text.ReadInteger(ref position, out value) && !text.SkipWhitespace(ref position))
+            if (text.TryReadInteger(ref position, out value) && !text.SkipWhitespace(ref position))
             {
                 node.Attributes[this] = new Dalronia.Xml.Attributes.IntegerAttribute(value);
                 return true;
@@ -946,7 +946,7 @@ namespace Dalronia.Xml.Css.Attributes
             int index = 0;
             // index is advanced past the character after the number even when it is not '%', but
             // index is local so nothing is lost.
-            if (text.ReadNumber(ref index, out value) && ((text[index++] == '%') && !text.SkipWhitespace(ref index)))
+            if (text.TryReadDouble(ref index, out value) && ((text[index++] == '%') && !text.SkipWhitespace(ref index)))
             {
                 node.Attributes[this] = new Dalronia.Xml.Attributes.NumberAttribute(value, Dalronia.Xml.Attributes.AttributeKind.Percent);
                 return true;
@@ -1016,7 +1016,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             double value;
             int index = 0;
-            if (text.ReadNumber(ref index, out value) && !text.SkipWhitespace(ref index))
+            if (text.TryReadDouble(ref index, out value) && !text.SkipWhitespace(ref index))
             {
                 node.Attributes[this] = new Dalronia.Xml.Attributes.NumberAttribute(value, Dalronia.Xml.Attributes.AttributeKind.None);
                 return true;
@@ -1032,7 +1032,7 @@ namespace Dalronia.Xml.Css.Attributes
             while (text.SkipOptionalSeparator(',', ref index))
             {
                 double value;
-                if (!text.ReadNumber(ref index, out value))
+                if (!text.TryReadDouble(ref index, out value))
                 {
                     break;
                 }

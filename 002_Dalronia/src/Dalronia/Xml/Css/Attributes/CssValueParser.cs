@@ -26,13 +26,13 @@ namespace Dalronia.Xml.Css.Attributes
 
 		protected static CssAttribute ReadTableValue(ParseContext data, ref int position, ref int length, ElementNode element, StringKeyDictionary<CssAttribute> db)
 		{
-			if (!data.SkipWhiteSpace(ref position))
+			if (!data.SkipWhitespace(ref position))
 				return null;
 
 			// A non-negative length was measured by an earlier reader on the same token; reusing
 			// it avoids measuring twice.
 			if (length < 0)
-				length = data.GetTokenLength(position);
+				length = data.GetIdentifierLength(position);
 
 			int start = position;
 			position += length;
@@ -55,11 +55,11 @@ namespace Dalronia.Xml.Css.Attributes
 			if (db == null)
 				return null;
 
-			if (!data.SkipWhiteSpace(ref position))
+			if (!data.SkipWhitespace(ref position))
 				return null;
 
 			if (length < 0)
-				length = data.GetTokenLength(position);
+				length = data.GetIdentifierLength(position);
 
 			int start = position;
 			position += length;
@@ -82,7 +82,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 			// The icc-color(...) suffix is optional. Without it the plain colour is returned and
 			// only its text is consumed.
-			if (!data.SkipWhiteSpace(ref position) || !data.StartsWith("icc-color(", position))
+			if (!data.SkipWhitespace(ref position) || !data.StartsWith("icc-color(", position))
 				return color;
 
 			int oldPosition = position;
@@ -94,7 +94,7 @@ namespace Dalronia.Xml.Css.Attributes
 				return color;
 			}
 
-			if (data.SkipWhiteSpace(ref position))
+			if (data.SkipWhitespace(ref position))
 			{
 				// The result pairs the fallback colour with a function holding the profile name
 				// and, if present, its numeric components.
@@ -103,7 +103,7 @@ namespace Dalronia.Xml.Css.Attributes
 				if (data[position] == ')')
 				{
 					position++;
-					data.SkipWhiteSpace(ref position);
+					data.SkipWhitespace(ref position);
 					attr.Items.Add(new ShapeFunction(profile, null));
 					return attr;
 				}
@@ -113,9 +113,9 @@ namespace Dalronia.Xml.Css.Attributes
 				// Components are read while each is preceded by a comma. A NaN result stops the
 				// list early, and an unclosed list restores the position to the start of
 				// "icc-color(".
-				while (data.SkipChar(',', ref position))
+				while (data.SkipSeparator(',', ref position))
 				{
-					data.ReadDouble(ref position, out x);
+					data.TryReadDouble(ref position, out x);
 					if (double.IsNaN(x))
 						break;
 					arg.Add(x);
@@ -123,7 +123,7 @@ namespace Dalronia.Xml.Css.Attributes
 				if (arg.Count > 0 && data[position] == ')')
 				{
 					position++;
-					data.SkipWhiteSpace(ref position);
+					data.SkipWhitespace(ref position);
 					attr.Items.Add(new ShapeFunction(profile, arg));
 					return attr;
 				}
@@ -137,7 +137,7 @@ namespace Dalronia.Xml.Css.Attributes
 		protected CssAttribute ReadInteger(ParseContext data, ref int position, ElementNode element)
 		{
 			int s;
-			if (data.ReadInteger(ref position, out s))
+			if (data.TryReadInteger(ref position, out s))
 				return new IntegerValue(s);
 			return null;
 		}
@@ -149,7 +149,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		protected ListAttribute ReadCommaList(ParseContext data, ref int position, ElementNode element)
 		{
-			data.SkipWhiteSpace(ref position);
+			data.SkipWhitespace(ref position);
 
 			int oldPosition = position;
 			var coords = new ListAttribute();
@@ -168,7 +168,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		protected ListAttribute ReadTableList(ParseContext data, ref int position, ElementNode element, StringKeyDictionary<CssAttribute> db)
 		{
-			data.SkipWhiteSpace(ref position);
+			data.SkipWhitespace(ref position);
 
 			int start = position;
 			var coords = new ListAttribute();
@@ -190,7 +190,7 @@ namespace Dalronia.Xml.Css.Attributes
 			CssAttribute attr = ReadTableList(data, ref position, element, db);
 			// The value only counts if nothing but whitespace follows the list. A false result
 			// from SkipWhiteSpace means the end of the text was reached.
-			if (attr != null && !data.SkipWhiteSpace(ref position))
+			if (attr != null && !data.SkipWhitespace(ref position))
 			{
 				element.Attributes[this] = attr;
 				return true;
@@ -204,7 +204,7 @@ namespace Dalronia.Xml.Css.Attributes
 			int start = position;
 			// A number is only a percentage when '%' follows it directly. Otherwise the position
 			// is restored so another reader can try the number.
-			if (data.ReadDouble(ref position, out double value) && data[position] == '%')
+			if (data.TryReadDouble(ref position, out double value) && data[position] == '%')
 			{
 				position++;
 				return new LengthValue(value, AttributeKind.Relative2);
@@ -234,7 +234,7 @@ namespace Dalronia.Xml.Css.Attributes
 			// about this value.
 			string srcLocation = $"#{element.LineInfo.LineNumber}#{element.LineInfo.LinePosition}";
 
-			data.SkipWhiteSpace(ref position);
+			data.SkipWhitespace(ref position);
 			int valueStart = position;
 
 			switch (data[position])
@@ -259,7 +259,7 @@ namespace Dalronia.Xml.Css.Attributes
 					if (data.StartsWith("url(", position))
 					{
 						position += 4;
-						data.SkipWhiteSpace(ref position);
+						data.SkipWhitespace(ref position);
 						int valueOffset = position;
 
 						int valueEnd;
@@ -275,7 +275,7 @@ namespace Dalronia.Xml.Css.Attributes
 								// For a quoted url the stored value excludes both quotes, so it
 								// starts after the opening one and ends before the closing one.
 								valueOffset++;
-								data.SkipWhiteSpace(ref position);
+								data.SkipWhitespace(ref position);
 								break;
 							case '\'':
 								do
@@ -285,7 +285,7 @@ namespace Dalronia.Xml.Css.Attributes
 								valueEnd = position;
 								position++;
 								valueOffset++;
-								data.SkipWhiteSpace(ref position);
+								data.SkipWhitespace(ref position);
 								break;
 							default:
 								while (position < data.Length && data[position] != ')')
@@ -297,7 +297,7 @@ namespace Dalronia.Xml.Css.Attributes
 						if (data[position] == ')')
 						{
 							position++;
-							data.SkipWhiteSpace(ref position);
+							data.SkipWhitespace(ref position);
 							return new CssUrlAttribute(data.ToString(valueOffset, valueEnd - valueOffset), element.LineInfo.Document.BaseURI, srcLocation);
 						}
 
@@ -331,14 +331,14 @@ namespace Dalronia.Xml.Css.Attributes
 
 		protected CssAttribute ReadUrl(ParseContext data, ref int position, string baseUri, string srcLocation)
 		{
-			data.SkipWhiteSpace(ref position);
+			data.SkipWhitespace(ref position);
 			int start = position;
 
 			if (data.StartsWith("url(", position))
 			{
 				position += 4;
 				int valueOffset = position;
-				data.SkipWhiteSpace(ref position);
+				data.SkipWhitespace(ref position);
 
 				switch (data[position])
 				{
@@ -348,7 +348,7 @@ namespace Dalronia.Xml.Css.Attributes
 							position++;
 						} while (position < data.Length && data[position] != '"');
 						position++;
-						data.SkipWhiteSpace(ref position);
+						data.SkipWhitespace(ref position);
 						break;
 					case '\'':
 						do
@@ -356,7 +356,7 @@ namespace Dalronia.Xml.Css.Attributes
 							position++;
 						} while (position < data.Length && data[position] != '\'');
 						position++;
-						data.SkipWhiteSpace(ref position);
+						data.SkipWhitespace(ref position);
 						break;
 					default:
 						while (position < data.Length && data[position] != ')')
@@ -367,7 +367,7 @@ namespace Dalronia.Xml.Css.Attributes
 				if (data[position] == ')')
 				{
 					position++;
-					data.SkipWhiteSpace(ref position);
+					data.SkipWhitespace(ref position);
 					// The stored text runs from just after "url(" up to the character before ')'.
 					return new CssUrlAttribute(data.ToString(valueOffset, position - valueOffset - 1), baseUri, srcLocation);
 				}
@@ -390,7 +390,7 @@ namespace Dalronia.Xml.Css.Attributes
 			int start = position;
 
 			// Skip all white-spaces.
-			if (!data.SkipWhiteSpace(ref position))
+			if (!data.SkipWhitespace(ref position))
 				return null;
 
 			int r, g, b;
@@ -471,16 +471,16 @@ namespace Dalronia.Xml.Css.Attributes
 		protected static StringAttribute ReadIdentifier(ParseContext data, ref int position, ElementNode element)
 		{
 			// Skip all white-space characters
-			data.SkipWhiteSpace(ref position);
+			data.SkipWhitespace(ref position);
 
-			int valueLength = data.GetTokenLength(position);
+			int valueLength = data.GetIdentifierLength(position);
 
 			int start = position;
 			position += valueLength;
 
 			// If we were able to read some characters, we have to skip 
 			// all white spaces after them and return this value.
-			if (valueLength > 0 && !data.SkipWhiteSpace(ref position))
+			if (valueLength > 0 && !data.SkipWhitespace(ref position))
 				return new StringAttribute(data.ToString(start, valueLength));
 
 			// In other cases, return null
@@ -563,7 +563,7 @@ namespace Dalronia.Xml.Css.Attributes
 				// value. An option is filled at most once, so the order of tokens in the text does
 				// not matter. A token no option accepts fails the whole declaration, which is then
 				// ignored.
-				while (data.SkipWhiteSpace(ref position))
+				while (data.SkipWhitespace(ref position))
 				{
 					for (i = 0; i < options.Length; i++)
 					{
@@ -615,7 +615,7 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			int position = 0;
 			int value;
-			if (data.ReadInteger(ref position, out value) && !data.SkipWhiteSpace(ref position))
+			if (data.TryReadInteger(ref position, out value) && !data.SkipWhitespace(ref position))
 			{
 				element.Attributes[this] = new IntegerValue(value);
 				return true;
@@ -694,11 +694,11 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			int position = 0;
 			double value;
-			if (data.ReadDouble(ref position, out value))
+			if (data.TryReadDouble(ref position, out value))
 			{
 				// The position moves past the character even when it is not '%', but then the
 				// method fails, so nothing depends on it.
-				if (data[position++] == '%' && !data.SkipWhiteSpace(ref position))
+				if (data[position++] == '%' && !data.SkipWhitespace(ref position))
 				{
 					element.Attributes[this] = new LengthValue(value, AttributeKind.Relative2);
 					return true;
@@ -725,11 +725,11 @@ namespace Dalronia.Xml.Css.Attributes
 		protected bool TryReadNumber(ParseContext data, ElementNode element)
 		{
 			int pos = 0;
-			if (data.SkipWhiteSpace(ref pos))
+			if (data.SkipWhitespace(ref pos))
 			{
 				var range = ParseChannel(data, ref pos, 0, true, false, false);
 				CssAttribute value = range;
-				if (range != null && !data.SkipWhiteSpace(ref pos))
+				if (range != null && !data.SkipWhitespace(ref pos))
 				{
 					element.Attributes[this] = value;
 					return true;
@@ -741,11 +741,11 @@ namespace Dalronia.Xml.Css.Attributes
 		protected bool TryReadSingleNumber(ParseContext data, ElementNode element)
 		{
 			int pos = 0;
-			if (data.SkipWhiteSpace(ref pos))
+			if (data.SkipWhitespace(ref pos))
 			{
 				var range = ParseChannel(data, ref pos, 0, true, false, false);
 				CssAttribute value = range;
-				if (range != null && !data.SkipWhiteSpace(ref pos))
+				if (range != null && !data.SkipWhitespace(ref pos))
 				{
 					element.Attributes[this] = value;
 					return true;
@@ -758,7 +758,7 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			double value;
 			int pos = 0;
-			if (data.ReadDouble(ref pos, out value) && !data.SkipWhiteSpace(ref pos))
+			if (data.TryReadDouble(ref pos, out value) && !data.SkipWhitespace(ref pos))
 			{
 				element.Attributes[this] = new LengthValue(value, AttributeKind.None);
 				return true;
@@ -787,14 +787,14 @@ namespace Dalronia.Xml.Css.Attributes
 		protected bool TryReadIdentifier(ParseContext data, ElementNode element)
 		{
 			int pos = 0;
-			data.SkipWhiteSpace(ref pos);
+			data.SkipWhitespace(ref pos);
 
-			int valueLength = data.GetTokenLength(pos);
+			int valueLength = data.GetIdentifierLength(pos);
 
 			int startPos = pos;
 			pos += valueLength;
 
-			if (valueLength > 0 && !data.SkipWhiteSpace(ref pos))
+			if (valueLength > 0 && !data.SkipWhitespace(ref pos))
 			{
 				element.Attributes[this] = new StringAttribute(data.ToString(startPos, valueLength));
 				return true;
@@ -817,7 +817,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 			{
 				CssAttribute attribute;
-				if ((attribute = ReadRawValue(data, ref position, null, element)) != null && !data.SkipWhiteSpace(ref position))
+				if ((attribute = ReadRawValue(data, ref position, null, element)) != null && !data.SkipWhitespace(ref position))
 				{
 					element.Attributes[this] = attribute;
 					return true;
@@ -830,13 +830,13 @@ namespace Dalronia.Xml.Css.Attributes
 		protected bool TryReadInherit(ParseContext data, ElementNode element)
 		{
 			int position = 0;
-			if (data.SkipWhiteSpace(ref position) && data.StartsWith("inherit", position))
+			if (data.SkipWhitespace(ref position) && data.StartsWith("inherit", position))
 			{
 				position += 7;
 
 				// "inherit" must stand alone. Any other text after it, such as "inherited",
 				// rejects the match.
-				if (!data.SkipWhiteSpace(ref position))
+				if (!data.SkipWhitespace(ref position))
 				{
 					element.Attributes[this] = _inherit;
 					return true;
@@ -943,7 +943,7 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			int position = 0;
 			CssAttribute attribute;
-			if ((attribute = ReadList(data, ref position)) != null && !data.SkipWhiteSpace(ref position))
+			if ((attribute = ReadList(data, ref position)) != null && !data.SkipWhitespace(ref position))
 			{
 				element.Attributes[this] = attribute;
 				return true;
@@ -986,7 +986,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		protected virtual bool ReadListSeparator(ParseContext data, ref int position)
 		{
-			return data.SkipChar(',', ref position);
+			return data.SkipSeparator(',', ref position);
 		}
 	}
 }

@@ -156,7 +156,7 @@ namespace Dalronia.Xml.Css.Attributes
 			if (iccColor != null)
 			{
 				// An ICC color is accepted only when nothing follows it.
-				if (!context.HasMore(ref position))
+				if (!context.SkipWhitespace(ref position))
 				{
 					element.Attributes[this] = iccColor;
 					return;
@@ -167,7 +167,7 @@ namespace Dalronia.Xml.Css.Attributes
 			StyleAttribute rawValue = ReadRawValue(context, ref position, null, element);
 			if (rawValue != null)
 			{
-				if (!context.HasMore(ref position))
+				if (!context.SkipWhitespace(ref position))
 				{
 					element.Attributes[this] = rawValue;
 					return;
@@ -178,14 +178,14 @@ namespace Dalronia.Xml.Css.Attributes
 				list.Items.Add(rawValue);
 				list.Items.Add(null);
 				if ((list.Items[1] = ReadTableValue(context, ref position, element, keywords)) != null &&
-					!context.HasMore(ref position))
+					!context.SkipWhitespace(ref position))
 				{
 					element.Attributes[this] = list;
 					return;
 				}
 				if ((list.Items[1] = ReadIccColor(context, ref position, element)) != null)
 				{
-					if (!context.HasMore(ref position))
+					if (!context.SkipWhitespace(ref position))
 					{
 						element.Attributes[this] = rawValue;
 						return;
@@ -290,7 +290,7 @@ namespace Dalronia.Xml.Css.Attributes
 			list.Items.Add(second);
 			// Trailing input after both parts makes the whole value invalid, and nothing is
 			// stored.
-			if (!context.HasMore(ref position))
+			if (!context.SkipWhitespace(ref position))
 			{
 				element.Attributes[this] = list;
 				return;

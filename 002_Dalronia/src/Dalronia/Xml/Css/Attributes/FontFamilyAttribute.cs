@@ -82,7 +82,7 @@ namespace Dalronia.Xml.Css.Attributes {
 
                 r.Items.Add(ari);
 
-                _ = input.SkipChar(',', ref position);
+                _ = input.SkipSeparator(',', ref position);
             }
             return r.Items.Count == 0 ? null : (AttributeValue)r;
         }
@@ -93,7 +93,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// <param name="input">Ридер.</param>
         /// <param name="position">Позиция в единице.</param>
         private AttributeValue ReadFamilyName(ParseInput input, ref int position) {
-            if (!input.SkipWhiteSpace(ref position)) {
+            if (!input.SkipWhitespace(ref position)) {
                 return null;
             }
 
@@ -117,7 +117,7 @@ namespace Dalronia.Xml.Css.Attributes {
                 }
 
                 position++;
-                if (!input.SkipWhiteSpace(ref position) || input[position] == ',') {
+                if (!input.SkipWhitespace(ref position) || input[position] == ',') {
                     return new StringAttribute(stb.ToString());
                 }
                 position = stpos;

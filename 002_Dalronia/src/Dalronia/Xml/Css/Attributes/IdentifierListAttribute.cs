@@ -39,7 +39,7 @@ namespace Dalronia.Xml.Css.Attributes {
             ListAttribute ff = new ListAttribute();
             // Pairs of name and optional number build up a flat list, for example "a 2 b" becomes
             // [a, 2, b].
-            while (input.SkipWhiteSpace(ref i)) {
+            while (input.SkipWhitespace(ref i)) {
                 StringAttribute item = ReadIdentifier(input, ref i);
                 AttributeValue ari = item;
                 if (item == null) {
@@ -56,7 +56,7 @@ namespace Dalronia.Xml.Css.Attributes {
 
             // The value is stored only if at least one identifier was read and nothing follows it.
             // Trailing text, or a token that is not an identifier, is reported as an error.
-            if (ff.Items.Count > 0 && !input.SkipWhiteSpace(ref i)) {
+            if (ff.Items.Count > 0 && !input.SkipWhitespace(ref i)) {
                 node.Attributes[this] = ff;
                 node.Depth |= AttributeFlags.HasValueList;
             }
@@ -70,9 +70,9 @@ namespace Dalronia.Xml.Css.Attributes {
         /// space is skipped either way.
         /// </summary>
         static StringAttribute ReadIdentifier(ParseInput input, ref int position) {
-            input.SkipWhiteSpace(ref position);
+            input.SkipWhitespace(ref position);
 
-            int l = input.IdentifierLength(position);
+            int l = input.GetIdentifierLength(position);
             int start = position;
 
             position += l;

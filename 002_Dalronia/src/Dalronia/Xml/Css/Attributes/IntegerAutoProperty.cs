@@ -35,7 +35,7 @@ namespace Dalronia.Xml.Css.Attributes
                 return keyword;
 
             int number;
-            if (l.ReadInteger(ref startIndex, out number))
+            if (l.TryReadInteger(ref startIndex, out number))
                 return new IntegerValue(number);
             return null;
         }

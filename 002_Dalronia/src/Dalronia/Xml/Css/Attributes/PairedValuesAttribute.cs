@@ -38,7 +38,7 @@ namespace Dalronia.Xml.Css.Attributes {
             r.Items.Add(a);
 
             // Trailing text after the two parts is logged as an error.
-            if (!input.SkipWhiteSpace(ref i)) {
+            if (!input.SkipWhitespace(ref i)) {
                 node.Attributes[this] = r;
                 return;
             }

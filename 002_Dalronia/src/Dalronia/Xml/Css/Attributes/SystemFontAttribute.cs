@@ -68,7 +68,7 @@ namespace Dalronia.Xml.Css.Attributes {
                 int j = 0;
                 int l = -1;
 
-                while (input.SkipWhiteSpace(ref j)) {
+                while (input.SkipWhitespace(ref j)) {
                     // Until slot 3 is set, each token is offered to the optional readers 0, 1 and
                     // 2, and each of those fills its slot only once. A token they all reject must
                     // then be read by reader 3, or the whole value fails.
@@ -101,7 +101,7 @@ namespace Dalronia.Xml.Css.Attributes {
                         }
 
                         // A '/' directly after the slot 3 part starts the value stored in slot 4.
-                        if (input.SkipWhiteSpace(ref j) && input[j] == '/') {
+                        if (input.SkipWhitespace(ref j) && input[j] == '/') {
                             j++;
                             r.Items[4] = ReadLineHeight(input, ref j);
                         }
@@ -119,7 +119,7 @@ namespace Dalronia.Xml.Css.Attributes {
 
                 // The value is stored only when slots 3 and 5 are set and no input remains.
                 // Otherwise nothing is stored and nothing is logged.
-                if (!input.SkipWhiteSpace(ref j) && r.Items[3] != null && r.Items[5] != null) {
+                if (!input.SkipWhitespace(ref j) && r.Items[3] != null && r.Items[5] != null) {
                     node.Attributes[this] = r;
                 }
             }

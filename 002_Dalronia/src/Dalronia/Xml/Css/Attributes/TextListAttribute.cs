@@ -37,7 +37,7 @@ using Dalronia.Xml.Tags;
 							node, null);
 						item = color;
 						if(color != null){
-							if(context.SkipChar(',', ref position) || !context.AtEnd(ref position)){
+							if(context.SkipSeparator(',', ref position) || !context.AtEnd(ref position)){
 								list.Items.Add(item);
 								continue;
 							}
@@ -58,7 +58,7 @@ using Dalronia.Xml.Tags;
 						if(third != null){
 							list.Items.Add(item);
 						}
-						if(!context.SkipChar(',', ref position) && context.AtEnd(ref position)){
+						if(!context.SkipSeparator(',', ref position) && context.AtEnd(ref position)){
 							ReportInvalidValue(context, node, lineInfo, errorHandler);
 							return;
 						}

@@ -61,7 +61,7 @@ namespace Dalronia.Xml.Css.Attributes
         protected bool SkipSeparator(ParseContext l, ref int startIndex, char separator)
         {
             if (separator == 0)
-                return l.SkipDelimitersAndWhiteSpace(ref startIndex);
+                return l.SkipOptionalSeparator(',', ref startIndex);
             return l.SkipDelimitersOrWhiteSpace(separator, ref startIndex);
         }
 
@@ -69,7 +69,7 @@ namespace Dalronia.Xml.Css.Attributes
         protected bool ReadList(ParseContext l, ref int startIndex, ref int length, bool isTopLevelRead, ElementNode theState, out IAttribute value, char separator)
         {
             value = null;
-            if (!l.SkipDelimitersAndWhiteSpace(ref startIndex))
+            if (!l.SkipOptionalSeparator(',', ref startIndex))
                 return false;
 
             // current and onlyStartLength remember the end of the last item that was accepted, so
@@ -98,7 +98,7 @@ namespace Dalronia.Xml.Css.Attributes
                         startIndex++;
                         if (ReadItem(l, ref startIndex, ref length, isTopLevelRead, theState, out item))
                         {
-                            if (l.SkipDelimitersAndWhiteSpace(ref startIndex))
+                            if (l.SkipOptionalSeparator(',', ref startIndex))
                             {
                                 if (l[startIndex++] == ')')
                                 {
@@ -130,7 +130,7 @@ namespace Dalronia.Xml.Css.Attributes
             {
                 startIndex++;
                 if (ReadList(l, ref startIndex, ref length, isTopLevelRead, theState, out value, separator))
-                    if (l.SkipDelimitersAndWhiteSpace(ref startIndex))
+                    if (l.SkipOptionalSeparator(',', ref startIndex))
                         if (l[startIndex++] == ')')
                             return true;
             }
@@ -151,7 +151,7 @@ namespace Dalronia.Xml.Css.Attributes
         protected bool ReadKeyword(ParseContext l, ref int startIndex, ref int length, bool isTopLevelRead, out IAttribute value, KeywordValueCollection keywords)
         {
             value = null;
-            if (!l.SkipDelimitersAndWhiteSpace(ref startIndex))
+            if (!l.SkipOptionalSeparator(',', ref startIndex))
                 return false;
 
             // A negative length means the word has not been measured yet; it is measured here from
@@ -213,7 +213,7 @@ namespace Dalronia.Xml.Css.Attributes
             // A "#line#position" tag taken from the element's source position. It is passed to
             // CssUrlAttribute together with the base URI.
             string fileName = string.Format("#{0}#{1}", theState.Content.LineNumber, theState.Content.LinePosition);
-            l.SkipDelimitersAndWhiteSpace(ref startIndex);
+            l.SkipOptionalSeparator(',', ref startIndex);
             int initialStartIndex = startIndex;
             switch (l[startIndex])
             {
@@ -234,7 +234,7 @@ namespace Dalronia.Xml.Css.Attributes
                     if (l.StartsWith("url(", startIndex))
                     {
                         startIndex += 4;
-                        l.SkipDelimitersAndWhiteSpace(ref startIndex);
+                        l.SkipOptionalSeparator(',', ref startIndex);
                         int startRange = startIndex;
                         int endRange;
                         switch (l[startIndex])
@@ -246,14 +246,14 @@ namespace Dalronia.Xml.Css.Attributes
                                 // startRange skips the opening quote and endRange points at the
                                 // closing quote, so the URL is stored without quotes.
                                 startIndex++; startRange++;
-                                l.SkipDelimitersAndWhiteSpace(ref startIndex);
+                                l.SkipOptionalSeparator(',', ref startIndex);
                                 break;
                             case '\'':
                                 do { startIndex++; }
                                 while (startIndex < l.Length && l[startIndex] != '\'');
                                 endRange = startIndex;
                                 startIndex++; startRange++;
-                                l.SkipDelimitersAndWhiteSpace(ref startIndex);
+                                l.SkipOptionalSeparator(',', ref startIndex);
                                 break;
                             default:
                                 while (startIndex < l.Length && l[startIndex] != ')')
@@ -266,7 +266,7 @@ namespace Dalronia.Xml.Css.Attributes
                         if (l[startIndex] == ')')
                         {
                             startIndex++;
-                            l.SkipDelimitersAndWhiteSpace(ref startIndex);
+                            l.SkipOptionalSeparator(',', ref startIndex);
                             value = new CssUrlAttribute(l.ToString(startRange, endRange - startRange), theState.Content.Source.BaseUri, fileName);
 					        length = -1;
                             return true;
@@ -347,7 +347,7 @@ namespace Dalronia.Xml.Css.Attributes
                                 startIndex++;
                                 if (ReadMultiItem(l, ref startIndex, ref length, true, theState, out value, i))
                                 {
-                                    if (l.SkipDelimitersAndWhiteSpace(ref startIndex))
+                                    if (l.SkipOptionalSeparator(',', ref startIndex))
                                     {
                                         if (l[startIndex++] == ')')
                                         {

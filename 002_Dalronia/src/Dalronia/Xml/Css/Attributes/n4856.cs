@@ -739,7 +739,7 @@ namespace Dalronia.Xml.Css.Attributes
 
             // Stops at the first comma that is not followed by a readable item. Any text left over
             // then fails the whitespace check below.
-            while (source.SkipChar(',', ref index))
+            while (source.SkipSeparator(',', ref index))
             {
                 item = ReadNumberOrLength(source, ref index);
                 if (item == null)

@@ -46,7 +46,7 @@ namespace Dalronia.Xml.Layout.Attributes
          }
          // A lone keyword is stored as the plain value, not wrapped, so readers must check which
          // form they got.
-         if (cursor.NextIsNotEnded(ref i) == false)
+         if (cursor.SkipWhitespace(ref i) == false)
          {
             element.Attributes[this] = attrtype;
             return;
@@ -62,7 +62,7 @@ namespace Dalronia.Xml.Layout.Attributes
             return;
          }
          attrwr.Items.Add(inttype);
-         if (cursor.NextIsNotEnded(ref i) == false)
+         if (cursor.SkipWhitespace(ref i) == false)
          {
             element.Attributes[this] = attrwr;
             return;
@@ -91,7 +91,7 @@ namespace Dalronia.Xml.Layout.Attributes
          int i = 0;
          // A value counts only if the lookup matched and the cursor then reached the end.
          AttributeWrapper attrtype = ParseCount(cursor, ref i, element, _values);
-         if (attrtype != null && cursor.NextIsNotEnded(ref i) == false)
+         if (attrtype != null && cursor.SkipWhitespace(ref i) == false)
          {
             element.Attributes[this] = attrtype;
             return;

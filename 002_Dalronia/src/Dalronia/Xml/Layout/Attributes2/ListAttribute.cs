@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 			int position = 0;
 			AttributeValue value = ReadCommaList(context, ref position, node);
 			// Rejects both an unreadable list and a valid list followed by leftover text.
-			if ((value != null) && (!context.HasTrailingContent(ref position)))
+			if ((value != null) && (!context.SkipWhitespace(ref position)))
 			{
 				node.Attributes[this] = value;
 				return;

@@ -194,10 +194,10 @@ namespace Dalronia.Xml.Layout.Attributes2
 			int start = position;
 			// Each pass reads one "name(args)" step. The loop stops at the first step that fails
 			// and keeps the steps already read.
-			while (value.SkipSpaces(ref position))
+			while (value.SkipWhitespace(ref position))
 			{
 				IAttributeValue transform = CssValueParser.ReadTableValue(value, ref position, node, TransformNames);
-				if (transform == null || !value.TryConsume('(', ref position))
+				if (transform == null || !value.SkipSeparator('(', ref position))
 					break;
 				AttributeValueList arguments;
 				if ((arguments = ReadCommaList(value, ref position, node)) == null || value[position] != ')')

@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 
             // Stores the list only when it has exactly four values and nothing follows them; a
             // missing list, any other count or trailing content is reported as invalid.
-            if (attr != null && attr.Items.Count == 4  && !context.HasMoreContent(ref index))
+            if (attr != null && attr.Items.Count == 4  && !context.SkipWhitespace(ref index))
             {
                 node.Attributes[this] = attr;
             }

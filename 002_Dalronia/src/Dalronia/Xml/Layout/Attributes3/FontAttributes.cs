@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 			// still run. A length that reads as neither is reported invalid even though it was
 			// stored.
 			LengthValue length = ReadLength(value, ref pos);
-			if ((length != null) && !value.HasMore(ref pos)) {
+			if ((length != null) && !value.SkipWhitespace(ref pos)) {
 				result = length;
 				node.Attributes[this] = result;
 			}

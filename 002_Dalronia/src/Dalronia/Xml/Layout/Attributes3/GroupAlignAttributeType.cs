@@ -70,7 +70,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 			int position = 0;
 			ListValue value = ReadTableList(context, ref position, node, values);
 			// Any content after the list makes the whole value invalid.
-			if ((value != null) && (!context.HasTrailingContent(ref position)))
+			if ((value != null) && (!context.SkipWhitespace(ref position)))
 			{
 				node.Attributes[this] = value;
 				return;

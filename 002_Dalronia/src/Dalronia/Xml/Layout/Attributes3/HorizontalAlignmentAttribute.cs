@@ -33,7 +33,7 @@ namespace Dalronia.Xml.Layout.Attributes3
             int pos = 0;
             ParsedValueAttribute value = ReadTableList(parseContext, ref pos, context, values);
 
-            if (value != null && !parseContext.HasMoreTokens(ref pos))
+            if (value != null && !parseContext.SkipWhitespace(ref pos))
             {
                 context.Attributes[this] = value;
             }

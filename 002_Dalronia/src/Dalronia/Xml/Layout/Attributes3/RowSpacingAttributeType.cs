@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Layout.Attributes3
             }
             // The list is stored only if nothing but ignorable content follows the last length;
             // otherwise no partial list is kept and the whole setting is reported invalid.
-            if (!text.HasMoreContent(ref position))
+            if (!text.SkipWhitespace(ref position))
             {
                 node.Attributes[this] = values;
                 return;

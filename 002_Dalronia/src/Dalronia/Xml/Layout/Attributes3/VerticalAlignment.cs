@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 				// A lone keyword is stored as is; a trailing integer turns the value into a
 				// two-item compound of keyword then number, and anything after that number is
 				// rejected.
-				if(!context.HasMoreTokens(ref nOffset)) {
+				if(!context.SkipWhitespace(ref nOffset)) {
 					node.Attributes[this] = keyword;
 				} else {
 					Dalronia.Xml.Attributes.CompoundAttribute list = new Dalronia.Xml.Attributes.CompoundAttribute(2);
@@ -39,7 +39,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 						this.ReportInvalid(context, node, lineInfo, tree);
 					} else {
 						list.Items.Add(number);
-						if(!context.HasMoreTokens(ref nOffset)) {
+						if(!context.SkipWhitespace(ref nOffset)) {
 							node.Attributes[this] = list;
 						} else {
 							this.ReportInvalid(context, node, lineInfo, tree);
