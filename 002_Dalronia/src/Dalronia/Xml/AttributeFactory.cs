@@ -349,7 +349,7 @@ namespace Dalronia.Xml
 		{
 			node.Attributes[this] = new Dalronia.Xml.Attributes.StringAttribute(text.ToString());
 		}
-		public virtual void Reset(IXmlNode node)
+		public virtual void ApplyFlags(IXmlNode node)
 		{
 		}
 		public static StringKeyDictionary<AttributeBase> CreateAttributeMap(int id1, string name1)

@@ -7,6 +7,8 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
 	namespace Css
 	{
 		namespace Attributes

@@ -8,6 +8,8 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
 	namespace Css
 	{
 		namespace Attributes
@@ -32,13 +34,13 @@ namespace Dalronia.Xml
 				public const int Counters = 8;
 				public const int String = 9;
 				public const int Attr = 10;
-				private readonly KeywordMap<CounterStyle> counterStyles;
-				private readonly KeywordMap<PropertyValue> keywords = PropertyName.CreateTable(new object[] { 2, "normal", 1, "none", 3, "open-quote", 4, "close-quote", 5, "no-open-quote", 6, "no-close-quote" });
+				private readonly StringKeyDictionary<CounterStyle> counterStyles;
+				private readonly StringKeyDictionary<PropertyValue> keywords = Dalronia.Xml.AttributeFactory.CreateTable(new object[] { 2, "normal", 1, "none", 3, "open-quote", 4, "close-quote", 5, "no-open-quote", 6, "no-close-quote" });
 				private readonly StringBuilder buffer = new StringBuilder();
 				public ContentPropertyParser(Tag tag, Tag ownerTag)
 					: base(tag, ownerTag)
 				{
-					counterStyles = new KeywordMap<CounterStyle>(15, true)
+					counterStyles = new StringKeyDictionary<CounterStyle>(15, true)
 					{
 						{
 							"none",

@@ -3,6 +3,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
 	namespace Css
 	{
 		internal class LineInfoAttributeHandler: Dalronia.Xml.Css.Attributes.CssAttributeParser
@@ -17,7 +18,7 @@ namespace Dalronia.Xml
 			{
 				// Line and column come from tree, not from lineInfo, and are stored alongside the
 				// text.
-				node.Attributes[(PropertyName) this] = new PositionedValueAttribute(input.ToString(), tree.LineNumber, tree.LinePosition);
+				node.Attributes[(Dalronia.Xml.AttributeFactory) this] = new PositionedValueAttribute(input.ToString(), tree.LineNumber, tree.LinePosition);
 			}
 			public override void SetFlags(IXmlNode node)
 			{

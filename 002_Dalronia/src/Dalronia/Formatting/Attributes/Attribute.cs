@@ -664,7 +664,7 @@ namespace Dalronia.Formatting.Attributes
         {
             // The inherit check runs first, so an inherit value never reaches the keyword lookup.
             // A value is reported as invalid only when both checks fail.
-            if (!TryParseInherit(context, node) && !TryReadKeyword(context, node, values))
+            if (!TryReadInherit(context, node) && !TryReadKeyword(context, node, values))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }

@@ -8,8 +8,8 @@ namespace Dalronia.Formatting.Attributes {
 
 		public override void Parse(ParseContext scope, Dalronia.Xml.IXmlNode reader, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree content) {
 			// Short-circuit order: number first, then text, general parsing only if both fail.
-			if (!TryReadUnitlessNumber(scope,reader) && !TryReadAnyText(scope,reader))
-				parseAttribute(scope,reader,lineInfo,content);
+			if (!TryReadNumberOnly(scope,reader) && !TryReadRawText(scope,reader))
+				ReportInvalidValue(scope,reader,lineInfo,content);
 		}
 	}
 

@@ -5,6 +5,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using IAttribute = Dalronia.Xml.IAttributeValue;
 	using ParseContext = Dalronia.Xml.ParseContext;
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;

@@ -1,8 +1,8 @@
 namespace Dalronia.Formatting.Attributes
 {
+	using AttributeParserBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     using System.Xml;
     using Dalronia.Xml;
-    using Dalronia.n2738;
 
     public class LaxAttributeParser : AttributeParserBase
     {
@@ -15,9 +15,9 @@ namespace Dalronia.Formatting.Attributes
         {
             // No number read is tried here; anything not accepted as text goes to the fallback,
             // with the node's line info.
-            if (this.TryReadAnyText(_reportContext, node) != true)
+            if (this.TryReadRawText(_reportContext, node) != true)
             {
-                this.ParseFallback(_reportContext, node, info, _expressionProcessor);
+                this.ReportInvalidValue(_reportContext, node, info, _expressionProcessor);
             }
         }
     }

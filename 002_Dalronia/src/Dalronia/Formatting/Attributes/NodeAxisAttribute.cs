@@ -45,7 +45,7 @@ using System.Xml;
 		}
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree errorHandler){
-			if(!TryReadTableList(context, node, keywords)){
+			if(!TryReadKeyedList(context, node, keywords)){
 				ReportInvalidValue(context, node, lineInfo, errorHandler);
 			}
 		}

@@ -10,7 +10,7 @@ namespace Dalronia.Formatting.Attributes {
                 IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree) {
             // Boolean literals are tried first, and ParseDefault runs only when TryReadTableList
             // against BooleanAttribute2.BooleanLiterals returns false.
-            if(!TryReadTableList(context, node, BooleanAttribute2.BooleanLiterals)) {
+            if(!TryReadKeyedList(context, node, BooleanAttribute2.BooleanLiterals)) {
                 ReportInvalidValue(context, node, lineInfo, tree);
             } //if
         } //Parse

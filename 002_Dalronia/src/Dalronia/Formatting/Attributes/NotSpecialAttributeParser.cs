@@ -10,7 +10,7 @@ namespace Dalronia.Formatting.Attributes {
                 IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree) {
             // Scope names are tried first, and ParseDefault runs only when TryReadTableList
             // against ScopeAttribute2.ScopeNames returns false.
-            if(!TryReadTableList(context, node, ScopeAttribute2.ScopeNames)) {
+            if(!TryReadKeyedList(context, node, ScopeAttribute2.ScopeNames)) {
                 ReportInvalidValue(context, node, lineInfo, tree);
             } //if
         } //Parse

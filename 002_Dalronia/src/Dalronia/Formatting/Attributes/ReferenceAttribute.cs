@@ -1,11 +1,12 @@
 namespace Dalronia.Formatting.Attributes
 {
+	using AttributeParserBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	public class ReferenceAttribute : AttributeParserBase
 	{
 		internal ReferenceAttribute(Tag tag, Tag baseTag):base(tag, baseTag)
 		{
 		}
-		public override void Parse(Dalronia.Components.ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
+		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
 			int position = 0;
 			Dalronia.Xml.Attributes.StringAttribute identifier = Dalronia.Xml.Css.Attributes.CssValueParser.ReadIdentifier(context, ref position, node);

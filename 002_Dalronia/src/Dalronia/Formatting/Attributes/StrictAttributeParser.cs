@@ -1,7 +1,7 @@
 namespace Dalronia.Formatting.Attributes {
+	using AttributeParserBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     using System.Xml;
     using Dalronia.Xml;
-    using Dalronia.n2738;
     
     public class StrictAttributeParser : AttributeParserBase {
         
@@ -12,9 +12,9 @@ namespace Dalronia.Formatting.Attributes {
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree) {
             // Number is tried first so numeric values stay numeric; text is read only if that
             // fails, and the fallback runs only if both fail.
-            if (((this.TryReadUnitlessNumber(context, node) != true) 
-                        && (this.TryReadAnyText(context, node) != true))) {
-                this.ParseFallback(context, node, lineInfo, tree);
+            if (((this.TryReadNumberOnly(context, node) != true) 
+                        && (this.TryReadRawText(context, node) != true))) {
+                this.ReportInvalidValue(context, node, lineInfo, tree);
             }
         }
     }

@@ -23,7 +23,7 @@ namespace Dalronia.Formatting.Attributes
         {         
             // Only a unitless number is accepted. Any other value, including plain text, is
             // reported as unknown.
-            if (!TryReadUnitlessNumber(context, node))           
+            if (!TryReadNumberOnly(context, node))           
                 ReportInvalidValue(context, node, lineInfo, tree);            
         }
     }

@@ -23,7 +23,7 @@ namespace Dalronia.Formatting.Attributes
         {
             // The number is tried first, so a numeric value is read as a number. Text is tried
             // only when that fails.
-            if (!TryReadUnitlessNumber(context, node) && !TryReadAnyText(context, node))
+            if (!TryReadNumberOnly(context, node) && !TryReadRawText(context, node))
                 ReportInvalidValue(context, node, lineInfo, tree);
         }
     }

@@ -7,7 +7,7 @@ namespace Dalronia.Formatting.Attributes {
 		
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree) {
 			// Hex is tried before free text; the invalid-value report runs only when both fail.
-			if(!ParseHex(context, node) && !TryReadAnyText(context, node))
+			if(!ParseHex(context, node) && !TryReadRawText(context, node))
 				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}

@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Attributes
 {
+	using ParseSink = Dalronia.Xml.XmlTree;
+	using ParseState = Dalronia.Xml.IXmlNode;
     /// <summary>
     /// Alignment takes one of four fixed words, mapped to codes 1 to 4.
     /// </summary>
@@ -32,7 +34,7 @@ namespace Dalronia.Xml.Attributes
         public override void Parse(ParseContext declaration, ParseState parser, System.Xml.IXmlLineInfo lineInfo, ParseSink loader)
         {
             if(!this.ParseEnum(declaration, parser, enumList))
-                this.ParseOther(declaration, parser, lineInfo, loader);
+                this.ReportInvalidValue(declaration, parser, lineInfo, loader);
         }
 
         /// <summary>

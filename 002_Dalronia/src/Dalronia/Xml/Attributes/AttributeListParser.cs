@@ -5,6 +5,9 @@ using Dalronia.Xml.Parsing.Attributes;
 
 namespace Dalronia.Xml.Attributes
 {
+	using ParseErrorSink = Dalronia.Xml.XmlTree;
+	using AttributeNode = Dalronia.Xml.IXmlNode;
+	using TagAttribute = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	// *********************************************************************
     /// <summary>
     /// Parses an attribute value into a list of tokens.

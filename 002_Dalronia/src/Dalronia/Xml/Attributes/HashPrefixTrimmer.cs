@@ -1,5 +1,9 @@
 namespace Dalronia.Xml.Attributes
 {
+	using ParseOptions = Dalronia.Xml.XmlTree;
+	using ParseState = Dalronia.Xml.IXmlNode;
+	using TextSegment = Dalronia.Xml.ParseContext;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     internal class HashPrefixTrimmer : AttributeBase
     {
         public HashPrefixTrimmer()

@@ -2,6 +2,8 @@ using System.Xml;
 
 namespace Dalronia.Xml.Attributes
 {
+	using ReadSettings = Dalronia.Xml.IXmlNode;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	internal class NumericDefaultAttribute: AttributeDefinition
 	{
 		#region Constructors
@@ -37,9 +39,9 @@ namespace Dalronia.Xml.Attributes
 		/// <summary>
 		/// Parses an attribute.
 		/// </summary>
-		public override void Parse(Formatting.ParseContext cursor, Formatting.ReadSettings settings, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.ParseContext errors)
+		public override void Parse(ParseContext cursor, Formatting.ReadSettings settings, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.ParseContext errors)
 		{
-			if(!TryParseInherit(cursor, settings) && !TryParseKeyword(cursor, settings))
+			if(!TryReadInherit(cursor, settings) && !TryReadKeyword(cursor, settings))
 				ParseNumericValue(cursor, settings, lineInfo, errors);
 		}
 

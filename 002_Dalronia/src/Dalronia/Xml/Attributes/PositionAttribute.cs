@@ -4,6 +4,8 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Attributes
 {
+	using CharCursor = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	class PositionAttribute : AttributeDefinition
 	{
 		public const int Start = 1;

@@ -1,13 +1,14 @@
 using Dalronia.Xml;
-using Dalronia.Xml.Tags;
 using Dalronia.Xml.Attributes2;
 using Dalronia.Xml.Formatting;
 namespace Dalronia.Xml.Attributes
 {
+	using ReadSettings = Dalronia.Xml.IXmlNode;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
   internal class QuotesProperty : AttributeDefinition
   {
     public QuotesProperty(Tag tag, Tag alternateTag) : base(tag, alternateTag) {}
-    public override void Parse(Dalronia.Xml.Formatting.ParseContext cursor, ReadSettings settings, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+    public override void Parse(ParseContext cursor, ReadSettings settings, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
     {
       int index = 0;
       Dalronia.Xml.Attributes2.ListAttribute quotes = new Dalronia.Xml.Attributes2.ListAttribute(4);

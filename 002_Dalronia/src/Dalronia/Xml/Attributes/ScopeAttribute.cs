@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Attributes
 {
+	using ParseSink = Dalronia.Xml.XmlTree;
+	using ParseState = Dalronia.Xml.IXmlNode;
     /// <summary>
     /// Scope is one of two fixed words; the numeric codes 1 and 2 are what the word list maps each
     /// word to.
@@ -28,7 +30,7 @@ namespace Dalronia.Xml.Attributes
         public override void Parse(ParseContext declaration, ParseState parser, System.Xml.IXmlLineInfo lineInfo, ParseSink loader)
         {
             if (!this.ParseEnum(declaration, parser, enumList))
-                this.ParseOther(declaration, parser, lineInfo, loader);
+                this.ReportInvalidValue(declaration, parser, lineInfo, loader);
         }
     }
 }

@@ -4,6 +4,8 @@ using Dalronia.Xml.Formatting;
 
 namespace Dalronia.Xml.Attributes
 {
+	using ReadSettings = Dalronia.Xml.IXmlNode;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class StrokeDashoffsetProperty : AttributeDefinition
     {
         public StrokeDashoffsetProperty(Tag tag, Tag inheritedTag)
@@ -27,7 +29,7 @@ namespace Dalronia.Xml.Attributes
             get { return true; }
         }
 
-        public override void Parse(Dalronia.Xml.Formatting.ParseContext context, ReadSettings settings, IXmlLineInfo lineInfo, Dalronia.Xml.ParseContext errors)
+        public override void Parse(ParseContext context, ReadSettings settings, IXmlLineInfo lineInfo, Dalronia.Xml.ParseContext errors)
         {
             // If either check returns true, parsing stops here; n23AB runs only when both return
             // false.

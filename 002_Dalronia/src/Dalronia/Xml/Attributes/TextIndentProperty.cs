@@ -1,6 +1,10 @@
 using System.Xml;
 
 namespace Dalronia.Xml.Attributes {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementContext = Dalronia.Xml.IXmlNode;
+	using CharCursor = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     class TextIndentProperty : AttributeDefinition {
 
         public TextIndentProperty(Tag attr, Tag tag) : base(attr, tag) {

@@ -1,9 +1,10 @@
 using System.Xml;
 using Dalronia.Xml.Formatting;
-using Dalronia.Xml.Tags;
 
 namespace Dalronia.Xml.Attributes
 {
+	using ReadSettings = Dalronia.Xml.IXmlNode;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	internal class WidowsProperty : AttributeDefinition
 	{
 		/// <summary>
@@ -19,11 +20,11 @@ namespace Dalronia.Xml.Attributes
 		{
 		}
 
-		public override void Parse(Dalronia.Xml.Formatting.ParseContext convertParams, ReadSettings attribute, System.Xml.IXmlLineInfo info, ParseContext attributes)
+		public override void Parse(ParseContext convertParams, ReadSettings attribute, System.Xml.IXmlLineInfo info, ParseContext attributes)
 		{
 			// Inherit is tried before keyword, and each later step runs only when the earlier ones
 			// return false, so standard parsing sees only leftover values.
-			if (TryParseInherit(convertParams, attribute) == false && TryParseKeyword(convertParams, attribute) == false)
+			if (TryReadInherit(convertParams, attribute) == false && TryReadKeyword(convertParams, attribute) == false)
 				ParseValue(convertParams, attribute, info, attributes);
 		}
 	}

@@ -4,6 +4,9 @@ using Dalronia.IO;
 
 namespace Dalronia.Xml.Attributes2
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeParserBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	internal class LinkTypeParser : AttributeParserBase
 	{
 		public const int Simple = 1;
@@ -24,7 +27,7 @@ namespace Dalronia.Xml.Attributes2
 		/// Keyword values equal the public constants above, so a parsed value can be compared
 		/// against Simple through None.
 		/// </summary>
-		private readonly KeywordMap<AttributeValue> keywords = AttributeName.CreateKeywordMap(1, "simple", 2, "extended", 3, "locator", 4, "arc", 5, "resource", 6, "title", 7, "none");
+		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateKeywordMap(1, "simple", 2, "extended", 3, "locator", 4, "arc", 5, "resource", 6, "title", 7, "none");
 
 		public LinkTypeParser()
 		{
@@ -38,7 +41,7 @@ namespace Dalronia.Xml.Attributes2
 		public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// A value that is not one of the keywords falls through to the base parser.
-			if (!TryParseKeyword(input, node, keywords))
+			if (!TryReadKeyword(input, node, keywords))
 			{
 				ParseValue(input, node, lineInfo, tree);
 			}

@@ -2,6 +2,8 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Attributes2
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	internal class StringAttributeHandler: Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public StringAttributeHandler()

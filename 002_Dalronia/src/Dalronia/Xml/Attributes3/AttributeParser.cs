@@ -6,6 +6,7 @@ using Dalronia.n7058;
 
 namespace Dalronia.Xml.Attributes3
 {
+	using CompositeFormat = Dalronia.Xml.ParseContext;
 	class AttributeParser : XmlAttributeNode
 	{
         public AttributeParser()

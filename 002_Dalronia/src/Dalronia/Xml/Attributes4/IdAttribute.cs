@@ -3,6 +3,9 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Attributes4
 {
+	using CompositeFormat = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
     internal class IdAttribute : ValueAttribute
     {
         public IdAttribute()

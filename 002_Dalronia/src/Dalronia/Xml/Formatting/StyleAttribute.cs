@@ -3,6 +3,8 @@ using Dalronia.Xml.Attributes2;
 
 namespace Dalronia.Xml.Formatting
 {
+	using ReadSettings = Dalronia.Xml.IXmlNode;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	internal class StyleAttribute : AttributeDefinition
 	{
         public StyleAttribute()

@@ -1,4 +1,9 @@
 namespace Dalronia.Xml.MathML {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     internal class MathElement : IXmlNode {
         public static int InstanceCount;
         public static MathMLTags Tags;
@@ -429,7 +434,7 @@ namespace Dalronia.Xml.Svg.Attributes {
         }
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
             if (!TryParseNumber(input, node)) {
-                ReportInvalid(input, node, lineInfo, style);
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
         /// <summary>
@@ -437,7 +442,7 @@ namespace Dalronia.Xml.Svg.Attributes {
         /// 120% for another. Every other case falls back to the fixed default. A value set
         /// explicitly on the node always wins.
         /// </summary>
-        public override AttributeValue ResolveValue(Node node) {
+        public override AttributeValue GetAttribute(Node node) {
             AttributeValue value = node.Attributes.Get(this);
             if (value == null) {
                 if (LocalName.Id == 5996 || LocalName.Id == 2486) {
@@ -465,7 +470,7 @@ namespace Dalronia.Xml.Svg.Attributes {
         /// value is present. If the callback also returns null, the static default is used, so the
         /// result is null only when that default is null.
         /// </summary>
-        public override AttributeValue ResolveValue(Node node) {
+        public override AttributeValue GetAttribute(Node node) {
             AttributeValue value = node.Attributes.Get(this);
             if (value == null && node is Dalronia.Xml.Svg.Elements.StyledElement) {
                 value = computeDefault(node, this);
@@ -497,7 +502,7 @@ namespace Dalronia.Xml.Svg.Attributes {
                 node.Attributes[this] = value;
             }
             else {
-                ReportInvalid(input, node, lineInfo, style);
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }
@@ -509,19 +514,19 @@ namespace Dalronia.Xml.Svg.Attributes {
         /// <summary>
         /// The keyword codes match the public constants above; keep the two in sync.
         /// </summary>
-        private readonly Dalronia.Collections.KeywordMap<AttributeValue> keywords = AttributeKey.CreateKeywords(1, "initial", 2, "medial", 3, "terminal", 4, "isolated");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(1, "initial", 2, "medial", 3, "terminal", 4, "isolated");
         internal ArabicFormAttribute(Tag name, Tag ns) : base(name, ns) {
         }
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
-            if (!TryParseKeyword(input, node, keywords)) {
-                ReportInvalid(input, node, lineInfo, style);
+            if (!TryReadKeyword(input, node, keywords)) {
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }
     internal class OptionalNoneAttribute : AttributeDefinition {
         public const int Inherit = 0;
         public const int None = 1;
-        private readonly Dalronia.Collections.KeywordMap<AttributeValue> keywords = AttributeKey.CreateKeywords(0, "inherit", 1, "none");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "none");
         internal OptionalNoneAttribute(Tag name, Tag ns) : base(name, ns) {
         }
         protected override AttributeValue DefaultValue {
@@ -532,8 +537,8 @@ namespace Dalronia.Xml.Svg.Attributes {
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
             // A reference is tried before the keywords, so input that parses as a reference never
             // reaches the inherit/none check.
-            if (!TryParseReference(input, node) && !TryParseKeyword(input, node, keywords)) {
-                ReportInvalid(input, node, lineInfo, style);
+            if (!TryParseReference(input, node) && !TryReadKeyword(input, node, keywords)) {
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }
@@ -541,7 +546,7 @@ namespace Dalronia.Xml.Svg.Attributes {
         public const int Inherit = 0;
         public const int NonZero = 1;
         public const int EvenOdd = 2;
-        private readonly Dalronia.Collections.KeywordMap<AttributeValue> keywords = AttributeKey.CreateKeywords(0, "inherit", 1, "nonzero", 2, "evenodd");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "nonzero", 2, "evenodd");
         internal FillRuleAttribute(Tag name, Tag ns) : base(name, ns) {
         }
         protected override AttributeValue DefaultValue {
@@ -555,8 +560,8 @@ namespace Dalronia.Xml.Svg.Attributes {
             }
         }
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
-            if (!TryParseKeyword(input, node, keywords)) {
-                ReportInvalid(input, node, lineInfo, style);
+            if (!TryReadKeyword(input, node, keywords)) {
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }
@@ -565,12 +570,12 @@ namespace Dalronia.Xml.Svg.Attributes {
         public const int Auto = 1;
         public const int SRgb = 2;
         public const int LinearRgb = 3;
-        private readonly Dalronia.Collections.KeywordMap<AttributeValue> keywords = AttributeKey.CreateKeywords(0, "inherit", 1, "auto", 2, "sRGB", 3, "linearRGB");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto", 2, "sRGB", 3, "linearRGB");
         internal ColorInterpolationAttribute(Tag name, Tag ns) : base(name, ns) {
         }
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
-            if (!TryParseKeyword(input, node, keywords)) {
-                ReportInvalid(input, node, lineInfo, style);
+            if (!TryReadKeyword(input, node, keywords)) {
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }
@@ -579,12 +584,12 @@ namespace Dalronia.Xml.Svg.Attributes {
         public const int Auto = 1;
         public const int SRgb = 2;
         public const int LinearRgb = 3;
-        private readonly Dalronia.Collections.KeywordMap<AttributeValue> keywords = AttributeKey.CreateKeywords(0, "inherit", 1, "auto", 2, "sRGB", 3, "linearRGB");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto", 2, "sRGB", 3, "linearRGB");
         internal ColorInterpolationFiltersAttribute(Tag name, Tag ns) : base(name, ns) {
         }
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
-            if (!TryParseKeyword(input, node, keywords)) {
-                ReportInvalid(input, node, lineInfo, style);
+            if (!TryReadKeyword(input, node, keywords)) {
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }
@@ -592,14 +597,14 @@ namespace Dalronia.Xml.Svg.Attributes {
         public const int Inherit = 0;
         public const int Auto = 1;
         public const int SRgb = 2;
-        private readonly Dalronia.Collections.KeywordMap<AttributeValue> keywords = AttributeKey.CreateKeywords(0, "inherit", 1, "auto", 2, "sRGB");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto", 2, "sRGB");
         internal ColorRenderingAttribute(Tag name, Tag ns) : base(name, ns) {
         }
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
             // Keywords are tried first, then a reference, then any identifier. As a result,
             // unknown names are accepted as identifiers rather than reported as invalid.
-            if (!TryParseKeyword(input, node, keywords) && !TryParseReference(input, node) && !TryParseIdentifier(input, node)) {
-                ReportInvalid(input, node, lineInfo, style);
+            if (!TryReadKeyword(input, node, keywords) && !TryParseReference(input, node) && !TryParseIdentifier(input, node)) {
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }
@@ -608,12 +613,12 @@ namespace Dalronia.Xml.Svg.Attributes {
         public const int Auto = 1;
         public const int OptimizeSpeed = 2;
         public const int OptimizeQuality = 3;
-        private readonly Dalronia.Collections.KeywordMap<AttributeValue> keywords = AttributeKey.CreateKeywords(0, "inherit", 1, "auto", 2, "optimizeSpeed", 3, "optimizeQuality");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto", 2, "optimizeSpeed", 3, "optimizeQuality");
         internal TextRenderingAttribute(Tag name, Tag ns) : base(name, ns) {
         }
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
-            if (!TryParseKeyword(input, node, keywords)) {
-                ReportInvalid(input, node, lineInfo, style);
+            if (!TryReadKeyword(input, node, keywords)) {
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }
@@ -621,7 +626,7 @@ namespace Dalronia.Xml.Svg.Attributes {
         public const int UserSpaceOnUse = 1;
         public const int ObjectBoundingBox = 2;
         private readonly AttributeValue defaultValue;
-        private readonly Dalronia.Collections.KeywordMap<AttributeValue> keywords = AttributeKey.CreateKeywords(1, "userSpaceOnUse", 2, "objectBoundingBox");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(1, "userSpaceOnUse", 2, "objectBoundingBox");
         internal GradientUnitsAttribute(Tag name, Tag ns, AttributeValue defaultValue) : base(name, ns) {
             // A null default falls back to objectBoundingBox.
             this.defaultValue = defaultValue ?? keywords["objectBoundingBox"];
@@ -632,8 +637,8 @@ namespace Dalronia.Xml.Svg.Attributes {
             }
         }
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
-            if (!TryParseKeyword(input, node, keywords)) {
-                ReportInvalid(input, node, lineInfo, style);
+            if (!TryReadKeyword(input, node, keywords)) {
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }
@@ -641,33 +646,33 @@ namespace Dalronia.Xml.Svg.Attributes {
         public const int Auto = 1;
         public const int OptimizeQuality = 2;
         public const int OptimizeSpeed = 3;
-        private readonly Dalronia.Collections.KeywordMap<AttributeValue> keywords = AttributeKey.CreateKeywords(1, "auto", 2, "optimizeQuality", 3, "optimizeSpeed");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(1, "auto", 2, "optimizeQuality", 3, "optimizeSpeed");
         internal ImageRenderingAttribute(Tag name, Tag ns) : base(name, ns) {
         }
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
-            if (!TryParseKeyword(input, node, keywords)) {
-                ReportInvalid(input, node, lineInfo, style);
+            if (!TryReadKeyword(input, node, keywords)) {
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }
     internal class DisplayModeAttribute : AttributeDefinition {
         public const int Inherit = 0;
         public const int Auto = 1;
-        private readonly Dalronia.Collections.KeywordMap<AttributeValue> keywords = AttributeKey.CreateKeywords(0, "inherit", 1, "auto");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto");
         internal DisplayModeAttribute(Tag name, Tag ns) : base(name, ns) {
         }
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
             // A value list is tried before the keywords, so the keyword path only handles input
             // that does not parse as a list.
-            if (!TryParseValueList(input, node) && !TryParseKeyword(input, node, keywords)) {
-                ReportInvalid(input, node, lineInfo, style);
+            if (!TryParseValueList(input, node) && !TryReadKeyword(input, node, keywords)) {
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }
     internal class TextSpacingAttribute : AttributeDefinition {
         public const int Spacing = 1;
         public const int SpacingAndGlyphs = 2;
-        private readonly Dalronia.Collections.KeywordMap<AttributeValue> keywords = AttributeKey.CreateKeywords(1, "spacing", 2, "spacingAndGlyphs");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(1, "spacing", 2, "spacingAndGlyphs");
         internal TextSpacingAttribute(Tag name, Tag ns) : base(name, ns) {
         }
         protected override AttributeValue DefaultValue {
@@ -676,15 +681,15 @@ namespace Dalronia.Xml.Svg.Attributes {
             }
         }
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
-            if (!TryParseKeyword(input, node, keywords)) {
-                ReportInvalid(input, node, lineInfo, style);
+            if (!TryReadKeyword(input, node, keywords)) {
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }
     internal class InheritedNoneAttribute : AttributeDefinition {
         public const int Inherit = 0;
         public const int None = 1;
-        private readonly Dalronia.Collections.KeywordMap<AttributeValue> keywords = AttributeKey.CreateKeywords(0, "inherit", 1, "none");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "none");
         internal InheritedNoneAttribute(Tag name, Tag ns) : base(name, ns) {
         }
         protected override AttributeValue DefaultValue {
@@ -698,15 +703,15 @@ namespace Dalronia.Xml.Svg.Attributes {
             }
         }
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
-            if (!TryParseReference(input, node) && !TryParseKeyword(input, node, keywords)) {
-                ReportInvalid(input, node, lineInfo, style);
+            if (!TryParseReference(input, node) && !TryReadKeyword(input, node, keywords)) {
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }
     internal class StrokeUnitsAttribute : AttributeDefinition {
         public const int StrokeWidth = 1;
         public const int UserSpaceOnUse = 2;
-        private readonly Dalronia.Collections.KeywordMap<AttributeValue> keywords = AttributeKey.CreateKeywords(1, "strokeWidth", 2, "userSpaceOnUse");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(1, "strokeWidth", 2, "userSpaceOnUse");
         internal StrokeUnitsAttribute(Tag name, Tag ns) : base(name, ns) {
         }
         protected override AttributeValue DefaultValue {
@@ -715,8 +720,8 @@ namespace Dalronia.Xml.Svg.Attributes {
             }
         }
         public override void Parse(ParseInput input, Node node, System.Xml.IXmlLineInfo lineInfo, NodeStyle style) {
-            if (!TryParseKeyword(input, node, keywords)) {
-                ReportInvalid(input, node, lineInfo, style);
+            if (!TryReadKeyword(input, node, keywords)) {
+                ReportInvalidValue(input, node, lineInfo, style);
             }
         }
     }

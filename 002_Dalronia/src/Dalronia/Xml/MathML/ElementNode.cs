@@ -11,6 +11,7 @@ using Dalronia.Publisher.Formatting;
 
 namespace Dalronia.Xml.MathMl
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// MathML element node that keeps its attributes and children and writes itself back out as XML
     /// through WriteTo.
@@ -129,13 +130,13 @@ namespace Dalronia.Xml.Layout.Attributes3
         /// The keywords map to the Prefix, Infix and Postfix constants (1 to 3). Any other text is
         /// reported as an error.
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(Prefix, "prefix", Infix, "infix", Postfix, "postfix");
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(Prefix, "prefix", Infix, "infix", Postfix, "postfix");
 
         internal AffixAttribute(Tag localName, Tag namespaceName): base(localName, namespaceName) { }
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!this.TryReadNamedValue(context, node, this.keywords)) this.ReportError(context, node, lineInfo, tree);
+            if (!this.TryReadKeyword(context, node, this.keywords)) this.ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
 
@@ -153,7 +154,7 @@ namespace Dalronia.Xml.Layout.Attributes3
         {
             // Only a number with no unit is accepted. When the attribute is absent, the length
             // given to the constructor is used instead.
-            if (!this.TryReadUnitlessNumber(context, node)) this.ReportError(context, node, lineInfo, tree);
+            if (!this.TryReadNumberOnly(context, node)) this.ReportInvalidValue(context, node, lineInfo, tree);
         }
 
         protected override AttributeValue DefaultValue
@@ -165,7 +166,7 @@ namespace Dalronia.Xml.Layout.Attributes3
     public class NamedSpaceAttribute: CssValueParser
     {
         public const int NamedSpace = 1;
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(NamedSpace, "namedspace");
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(NamedSpace, "namedspace");
         /// <summary>
         /// When the attribute is absent, the default is 0.8em.
         /// </summary>
@@ -203,7 +204,7 @@ namespace Dalronia.Xml.Layout.Attributes3
                 node.Attributes[this] = items;
             }
             else
-                this.ReportError(context, node, lineInfo, tree);
+                this.ReportInvalidValue(context, node, lineInfo, tree);
         }
 
         protected override AttributeValue DefaultValue

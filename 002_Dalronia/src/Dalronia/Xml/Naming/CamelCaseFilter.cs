@@ -3,6 +3,9 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Naming
 {
+	using ParseOptions = Dalronia.Xml.XmlTree;
+	using ParseState = Dalronia.Xml.IXmlNode;
+	using TextSegment = Dalronia.Xml.ParseContext;
 	internal class CamelCaseFilter : TagHandlerBase
 	{
 		public CamelCaseFilter()

@@ -5,6 +5,8 @@ using Dalronia.Xml.Naming;
 
 namespace Dalronia.Xml.Naming
 {
+	using CompositeFormat = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     internal class CamelCaseParser : TransformParser
     {
         public CamelCaseParser()

@@ -6,6 +6,9 @@ using System.Xml;
 
 namespace Dalronia.Xml.Parsing
 {
+	using ParseHandler = Dalronia.Xml.XmlTree;
+	using ParserState = Dalronia.Xml.IXmlNode;
+	using TagAttribute = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	class FlagAttribute : TagAttribute
 	{
 		public FlagAttribute()

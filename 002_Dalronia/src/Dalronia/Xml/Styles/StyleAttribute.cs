@@ -4,6 +4,8 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Styles
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using SourceReader = Dalronia.Xml.ParseContext;
     public class StyleAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
     {
         public StyleAttribute(Tag tag, Tag parentTag)

@@ -4,6 +4,8 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Accepts exactly one of the five keywords below, and any other input is passed to n2F0C.
 	/// </summary>
@@ -19,14 +21,14 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const int Top = 4;
 		public const int Middle = 5;
 		
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(Left, "left", Right, "right", Bottom, "bottom", Top, "top", Middle, "middle");
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(Left, "left", Right, "right", Bottom, "bottom", Top, "top", Middle, "middle");
 		
 
 		public BlockAlignAttribute(Tag ownerTag, Tag tag):base(ownerTag, tag) { }
 
 		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
 		{
-			if (!TryReadNamedValue(data, context, keywords))
+			if (!TryReadKeyword(data, context, keywords))
 			{
 				n2F0C(data, context, line, tree);
 			}

@@ -5,6 +5,8 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// The constant values are not consecutive, and Char is 15.
 	/// </summary>
@@ -16,7 +18,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const System.Int32 Right = 6;
 		public const System.Int32 Char = 15;
 
-		private readonly KeywordMap<IAttributeValue> keywords = AttributeName.CreateKeywordMap(new System.Object[] { Center, "center", Char, "char", Justify, "justify", Left, "left", Right, "right" });
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(new System.Object[] { Center, "center", Char, "char", Justify, "justify", Left, "left", Right, "right" });
 
 		internal CellAlignAttribute(Tag name, Tag alternateName)
 			: base(name, alternateName)
@@ -28,7 +30,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		{
 			if (!TryReadKeyword(input, node, keywords) && !TryReadKeyword(ParseInput.Create(input.Normalize()), node, keywords))
 			{
-                ReportError(input, node, lineInfo, document);
+                ReportInvalidValue(input, node, lineInfo, document);
 			}
 		}
 	}

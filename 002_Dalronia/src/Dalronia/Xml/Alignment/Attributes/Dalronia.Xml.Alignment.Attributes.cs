@@ -6,6 +6,10 @@ using Dalronia.Xml.Html;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using HtmlDocument = Dalronia.Xml.XmlTree;
+	using HtmlNode = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Represents the 'align' attribute in the HTML.
 	/// </summary>
@@ -19,7 +23,7 @@ namespace Dalronia.Xml.Alignment.Attributes
         /// <summary>
         /// Legal values for align attributes.
         /// </summary>
-        private readonly KeywordMap<KeywordAttribute> legalValues = AttributeDefinition.CreateKeywords(
+        private readonly StringKeyDictionary<KeywordAttribute> legalValues = AttributeFactory.CreateAttributeMap(
                 Center, "center",
                 Justify, "justify",
                 Left, "left",
@@ -64,7 +68,7 @@ namespace Dalronia.Xml.Alignment.Attributes
         /// <summary>
         /// Legal values for valign attributes.
         /// </summary>
-        private readonly KeywordMap<KeywordAttribute> legalValues = AttributeDefinition.CreateKeywords(
+        private readonly StringKeyDictionary<KeywordAttribute> legalValues = AttributeFactory.CreateAttributeMap(
                 Baseline, "baseline",
                 Middle, "middle",
                 Top, "top",

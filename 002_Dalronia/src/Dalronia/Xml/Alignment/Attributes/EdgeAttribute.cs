@@ -5,6 +5,8 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// Accepts only left, right, top and bottom, mapped to 1 through 4.
 	/// </summary>
@@ -15,7 +17,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const System.Int32 Top = 3;
 		public const System.Int32 Bottom = 4;
 
-		private readonly KeywordMap<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Left, "left", Right, "right", Top, "top", Bottom, "bottom");
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Left, "left", Right, "right", Top, "top", Bottom, "bottom");
 
 		public EdgeAttribute(Tag name, Tag alternateName)
 			: base(name, alternateName)
@@ -27,7 +29,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		{
 			if (!TryReadKeyword(input, node, keywords) && !TryReadKeyword(ParseInput.Create(input.Normalize()), node, keywords))
             {
-                ReportError(input, node, lineInfo, document);
+                ReportInvalidValue(input, node, lineInfo, document);
             }
 		}
 	}

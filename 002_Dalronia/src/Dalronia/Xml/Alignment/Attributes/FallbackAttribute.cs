@@ -4,6 +4,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
 	/// <summary>
 	/// Accepts only integers and falls back to the supplied default when the attribute is unset.
 	/// </summary>
@@ -20,7 +21,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		{
 			if (!TryReadInteger(input, node))
 			{
-                ReportError(input, node, lineInfo, document);
+                ReportInvalidValue(input, node, lineInfo, document);
 			}
 		}
 

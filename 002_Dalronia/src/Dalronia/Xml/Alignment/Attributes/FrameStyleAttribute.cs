@@ -1,10 +1,11 @@
 using System;
 using Dalronia.Xml;
-using Tag = Dalronia.Xml.Tag;
+using Tag = Tag;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Each constant matches the number paired with its keyword in the map below, so the two must
 	/// change together.
@@ -21,7 +22,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const int Box = 8;
 		public const int Border = 9;		
 		
-		private readonly StringKeyDictionary<PropertyValue> values = AttributeFactory.CreateAttributeMapFromPairs(1, "void", 2, "above", 3, "below", 4, "hsides", 5, "vsides", 6, "lhs", 7, "rhs", 8, "box", 9, "border");
+		private readonly StringKeyDictionary<PropertyValue> values = AttributeFactory.CreateAttributeMap(1, "void", 2, "above", 3, "below", 4, "hsides", 5, "vsides", 6, "lhs", 7, "rhs", 8, "box", 9, "border");
 
 		public FrameStyleAttribute(Tag attributeTag, Tag elementTag)
 			: base(attributeTag, elementTag)
@@ -30,9 +31,9 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// Only the nine listed keywords are accepted; anything else is reported as an error.
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				ReportError(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

@@ -5,6 +5,8 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Each keyword parser first tries the raw input and then the normalized form before reporting
     /// an error; no value is stored when both fail.
@@ -15,7 +17,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const System.Int32 Right = 2;
 		public const System.Int32 Center = 3;
 
-		private readonly KeywordMap<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Left, "left", Center, "center", Right, "right");
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Left, "left", Center, "center", Right, "right");
 
 		public HorizontalAlignAttribute2(Tag name, Tag alternateName)
 			: base(name, alternateName)
@@ -26,7 +28,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		{
 			if (!TryReadKeyword(input, node, keywords) && !TryReadKeyword(ParseInput.Create(input.Normalize()), node, keywords))
             {
-                ReportError(input, node, lineInfo, document);
+                ReportInvalidValue(input, node, lineInfo, document);
             }
 		}
 	}

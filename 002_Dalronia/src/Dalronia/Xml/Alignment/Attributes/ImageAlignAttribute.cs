@@ -5,6 +5,8 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	internal class ImageAlignAttribute : CssAttributeParser
 	{
 		public const System.Int32 Left = 1;
@@ -17,7 +19,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		/// Maps image alignment keywords; note that Bottom is 3 and Top is 4 here, the reverse of
 		/// EdgeAttribute.
 		/// </summary>
-		private readonly KeywordMap<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Left, "left", Right, "right", Bottom, "bottom", Top, "top", Middle, "middle");
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Left, "left", Right, "right", Bottom, "bottom", Top, "top", Middle, "middle");
 
 		public ImageAlignAttribute(Tag name, Tag alternateName)
 			: base(name, alternateName)
@@ -29,7 +31,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		{
 			if (!TryReadKeyword(input, node, keywords) && !TryReadKeyword(ParseInput.Create(input.Normalize()), node, keywords))
 			{
-                ReportError(input, node, lineInfo, document);
+                ReportInvalidValue(input, node, lineInfo, document);
 			}
 		}
 	}

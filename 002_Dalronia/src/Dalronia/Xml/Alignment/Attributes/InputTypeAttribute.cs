@@ -5,6 +5,8 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// Accepts the ten listed input types as 1 through 10; any other text is reported as an error.
 	/// </summary>
@@ -21,7 +23,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const System.Int32 Submit = 9;
 		public const System.Int32 Text = 10;
 
-		private readonly KeywordMap<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Button, "button", Checkbox, "checkbox", File, "file", Hidden, "hidden", Image, "image", Password, "password", Radio, "radio", Reset, "reset", Submit, "submit", Text, "text");
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Button, "button", Checkbox, "checkbox", File, "file", Hidden, "hidden", Image, "image", Password, "password", Radio, "radio", Reset, "reset", Submit, "submit", Text, "text");
 
 		public InputTypeAttribute(Tag name, Tag alternateName)
 			: base(name, alternateName)
@@ -33,7 +35,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		{
 			if (!TryReadKeyword(input, node, keywords) && !TryReadKeyword(ParseInput.Create(input.Normalize()), node, keywords))
             {
-                ReportError(input, node, lineInfo, document);
+                ReportInvalidValue(input, node, lineInfo, document);
             }
 		}
 	}

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using ValueAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using System;
 	using System.Xml;
 	using Dalronia.Collections;
@@ -84,7 +85,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}
@@ -119,7 +120,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}

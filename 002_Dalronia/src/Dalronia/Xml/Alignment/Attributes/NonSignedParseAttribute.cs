@@ -3,6 +3,9 @@ using Dalronia.Xml.Html;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using HtmlDocument = Dalronia.Xml.XmlTree;
+	using HtmlNode = Dalronia.Xml.IXmlNode;
+	using ParseBuffer = Dalronia.Xml.ParseContext;
     internal class NonSignedParseAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         internal NonSignedParseAttribute(Tag tag, Tag alternateTag) : base(tag, alternateTag) { }

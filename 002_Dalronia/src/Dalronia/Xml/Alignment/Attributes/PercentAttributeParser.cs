@@ -4,6 +4,9 @@ using Dalronia.Xml.Html;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using HtmlDocument = Dalronia.Xml.XmlTree;
+	using HtmlNode = Dalronia.Xml.IXmlNode;
+	using ParseBuffer = Dalronia.Xml.ParseContext;
 	internal class PercentAttributeParser : CssAttributeParser {
 		internal PercentAttributeParser(Tag primaryTag, Tag secondaryTag)
 			: base(primaryTag, secondaryTag) {
@@ -18,10 +21,10 @@ namespace Dalronia.Xml.Alignment.Attributes
 				node.Attributes[this] = parsedValue;
 				return;
 			}
-			base.ParseDefault(value, node, lineInfo, document);
+			base.ReportInvalidValue(value, node, lineInfo, document);
 		}
 
-		protected override AttributeKind ReadUnit(ParseBuffer input, ref int position) {
+		protected override AttributeKind ParseUnitSuffix(ParseBuffer input, ref int position) {
 			// Without a '%', nothing is consumed and the number counts as a factor.
 			if (input[position] == '%') {
 				position++;

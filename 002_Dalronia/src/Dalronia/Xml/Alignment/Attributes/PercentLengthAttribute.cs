@@ -6,6 +6,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
 	internal class PercentLengthAttribute : LengthAttributeBase
 	{
 		protected readonly AttributeFlags flags;
@@ -26,7 +27,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 			}
 			else
             {
-                ReportError(input, node, lineInfo, document);
+                ReportInvalidValue(input, node, lineInfo, document);
             }
 		}
 

@@ -5,6 +5,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
 	/// <summary>
 	/// Percent and star suffixes both give Percent, and any other suffix becomes a Factor. The rest
 	/// of the input is skipped, so "3*" and "3%" are read the same way.
@@ -29,7 +30,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 			}
 			else
             {
-                ReportError(input, node, lineInfo, document);
+                ReportInvalidValue(input, node, lineInfo, document);
             }
 		}
 		/// <summary>

@@ -3,6 +3,9 @@ using Dalronia.Xml.Styles;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes {
+	using LineInfo = Dalronia.Xml.XmlTree;
+	using TreeNode2 = Dalronia.Xml.IXmlNode;
+	using ValueAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// Length that also sets a style flag on the element whenever a value is stored.
 	/// </summary>
@@ -19,7 +22,7 @@ namespace Dalronia.Xml.Alignment.Attributes {
 			LengthValue length = n3E28(value, ref position);
 			if (length != null) {
 				element.Attributes[this] = length;
-				ApplySizeFlag(element);
+				ApplyFlags(element);
 				return;
 			}
 
@@ -45,7 +48,7 @@ namespace Dalronia.Xml.Alignment.Attributes {
 			return AttributeKind.Absolute3;
 		}
 
-		public override void ApplySizeFlag(TreeNode2 element) {
+		public override void ApplyFlags(TreeNode2 element) {
 			element.Depth |= (int)sizeFlag;
 		}
 	}

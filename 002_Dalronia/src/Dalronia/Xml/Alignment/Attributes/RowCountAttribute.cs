@@ -2,6 +2,9 @@ using Dalronia.Xml.Dom;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using LineInfo = Dalronia.Xml.XmlTree;
+	using TreeNode2 = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
   /// <summary>
   /// Row count value made of a list of numbers, each possibly followed by '%'.
   /// </summary>
@@ -14,7 +17,7 @@ namespace Dalronia.Xml.Alignment.Attributes
     public override void Parse(ParseContext stack, TreeNode2 attributes, System.Xml.IXmlLineInfo lineInfo, LineInfo asm)
     {
       int num = 0;
-      ValueAttribute attribute = ReadList(stack, ref num);
+      ValueAttribute attribute = ReadAttributeList(stack, ref num);
       // Stored only when the list read used the whole text and gave a value; trailing characters
       // or a failed read are reported instead.
       if (num == stack.Length && attribute != null)
@@ -22,10 +25,10 @@ namespace Dalronia.Xml.Alignment.Attributes
         attributes.Attributes[this] = attribute;
         return;
       }
-      ReportUnknownValue(stack, attributes, lineInfo, asm);
+      ReportInvalidValue(stack, attributes, lineInfo, asm);
     }
 
-    protected override Dalronia.Xml.Attributes.AttributeKind ReadUnit(ParseContext text, ref int index)
+    protected override Dalronia.Xml.Attributes.AttributeKind ParseUnitSuffix(ParseContext text, ref int index)
     {
       if (text[index] == '%')
       {

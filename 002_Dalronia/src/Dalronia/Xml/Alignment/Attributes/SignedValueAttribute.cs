@@ -5,6 +5,9 @@ using Dalronia.Xml.Html;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using HtmlDocument = Dalronia.Xml.XmlTree;
+	using HtmlNode = Dalronia.Xml.IXmlNode;
+	using ParseBuffer = Dalronia.Xml.ParseContext;
     internal class SignedValueAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         internal SignedValueAttribute(Tag tag, Tag alternateTag) : base(tag, alternateTag) { }

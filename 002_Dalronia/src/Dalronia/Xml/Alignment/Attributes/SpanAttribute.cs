@@ -1,10 +1,11 @@
 using Dalronia.Xml;
-using Tag = Dalronia.Xml.Tag;
+using Tag = Tag;
 using Dalronia.Xml.Attributes;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Accepts only an integer value. The value used when the attribute is absent comes from
 	/// whoever creates the instance.
@@ -26,7 +27,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		{
 			if (!TryReadInteger(context, node))
 			{
-				ReportError(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 		

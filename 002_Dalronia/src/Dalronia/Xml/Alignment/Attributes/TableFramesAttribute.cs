@@ -6,6 +6,8 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// Frame keywords use their short HTML forms, for example "hsides" maps to 4 and "lhs" maps to
 	/// 6.
@@ -22,7 +24,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const System.Int32 Box = 8;
 		public const System.Int32 Border = 9;
 
-		private readonly KeywordMap<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Void, "void", Above, "above", Below, "below", HorizontalSides, "hsides", VerticalSides, "vsides", LeftHandSide, "lhs", RightHandSide, "rhs", Box, "box", Border, "border");
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Void, "void", Above, "above", Below, "below", HorizontalSides, "hsides", VerticalSides, "vsides", LeftHandSide, "lhs", RightHandSide, "rhs", Box, "box", Border, "border");
 
 		public TableFramesAttribute(Tag name, Tag alternateName)
 			: base(name, alternateName)
@@ -34,7 +36,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		{
 			if (!TryReadKeyword(input, node, keywords) && !TryReadKeyword(ParseInput.Create(input.Normalize()), node, keywords))
             {
-                ReportError(input, node, lineInfo, document);
+                ReportInvalidValue(input, node, lineInfo, document);
             }
 		}
 	}

@@ -6,6 +6,8 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	internal class TableRulesAttribute : CssAttributeParser
 	{
 		public const System.Int32 None = 1;
@@ -17,7 +19,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		/// <summary>
 		/// Columns are written as "cols" in input.
 		/// </summary>
-		private readonly KeywordMap<IAttributeValue> keywords = AttributeName.CreateKeywordMap(None, "none", Groups, "groups", Rows, "rows", Columns, "cols", All, "all");
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(None, "none", Groups, "groups", Rows, "rows", Columns, "cols", All, "all");
 
 		public TableRulesAttribute(Tag name, Tag alternateName)
 			: base(name, alternateName)
@@ -29,7 +31,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		{
 			if (!TryReadKeyword(input, node, keywords) && !TryReadKeyword(ParseInput.Create(input.Normalize()), node, keywords))
             {
-                ReportError(input, node, lineInfo, document);
+                ReportInvalidValue(input, node, lineInfo, document);
             }
 		}
 	}

@@ -5,6 +5,9 @@ using Dalronia.Configuration.Resources;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Maps CSS text-align keywords; the numbers follow ParagraphAlignAttribute for center and
 	/// justify but not for left and right.
@@ -17,7 +20,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const int Left = 5;
 		public const int Right = 6;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
 			Center, "center",
 			Justify, "justify",
 			Left, "left",
@@ -31,7 +34,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 				n2F0C(context, node, lineInfo, tree);
 		}
 		#endregion

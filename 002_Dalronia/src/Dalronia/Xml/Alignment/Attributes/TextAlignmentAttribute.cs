@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Alignment.Attributes
         {
             // Anything that is not one of the three mapped keywords is reported as invalid, with
             // no fallback value.
-            if (!TryReadNamedValue(context, node, values))
+            if (!TryReadKeyword(context, node, values))
             {
                 ReportInvalidValue(context, node, lineInfo, tree);
             }

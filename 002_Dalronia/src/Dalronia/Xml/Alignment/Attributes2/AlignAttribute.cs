@@ -4,6 +4,9 @@ using Dalronia.Xml;
 using Dalronia.Collections;
 namespace Dalronia.Xml.Alignment.Attributes2
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
 	class AlignAttribute : CssAttributeParser
 	{
 
@@ -13,7 +16,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Baseline = 4;
 		public const int Axis = 5;
 		
-		Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = AttributeName.n34D4(
+		Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeName.n34D4(
 				Top, "top"
 				, Bottom, "bottom"
 				, Center, "center"

@@ -3,6 +3,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes2
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
     internal class AttributeListParser : CssAttributeParser
     {
 
@@ -38,7 +39,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 
             // The partly built list is discarded, and the whole token input goes to the default
             // parser.
-            ParseDefault(tokens, impliedTextAttributes, lineInfo, textBlock);
+            ReportInvalidValue(tokens, impliedTextAttributes, lineInfo, textBlock);
         }
     }
 }

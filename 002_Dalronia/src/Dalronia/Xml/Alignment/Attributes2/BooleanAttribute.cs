@@ -5,6 +5,9 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml;
 namespace Dalronia.Xml.Alignment.Attributes2
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
 	class BooleanAttribute : CssAttributeParser
 	{
 		
@@ -12,7 +15,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int False = 1;
 		public const int True = 2;
 
-		Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = AttributeName.n34D4(False, "false", True, "true");
+		Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeName.n34D4(False, "false", True, "true");
 		
 		public BooleanAttribute()
 		{

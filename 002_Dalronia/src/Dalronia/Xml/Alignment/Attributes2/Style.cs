@@ -3,6 +3,9 @@ using Dalronia.Collections;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes2 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
   /// <summary>
   /// Вертикальное выравнивание ячейки исходя из выравнивания в строке.
   /// </summary>
@@ -17,7 +20,7 @@ namespace Dalronia.Xml.Alignment.Attributes2 {
     public const int Baseline = 4;
     public const int Axis = 5;
 
-    private readonly KeywordMap<KeywordAttribute> keywords = AttributeName.CreateKeywords(
+    private readonly StringKeyDictionary<KeywordAttribute> keywords = AttributeName.CreateKeywords(
       Top, "top", Bottom, "bottom", Center, "center", Baseline, "baseline", Axis, "axis"
     );
 
@@ -51,7 +54,7 @@ namespace Dalronia.Xml.Alignment.Attributes2 {
     public const int Local = 1;
     public const int Global = 2;
 
-    private readonly KeywordMap<KeywordAttribute> keywords = AttributeName.CreateKeywords(
+    private readonly StringKeyDictionary<KeywordAttribute> keywords = AttributeName.CreateKeywords(
       Local, "local", Global, "global"
     );
 
@@ -76,7 +79,7 @@ namespace Dalronia.Xml.Alignment.Attributes2 {
     public const int LeftOverlap = 3;
     public const int RightOverlap = 4;
 
-    private readonly KeywordMap<KeywordAttribute> keywords = AttributeName.CreateKeywords(
+    private readonly StringKeyDictionary<KeywordAttribute> keywords = AttributeName.CreateKeywords(
       Left, "left", Right, "right", LeftOverlap, "leftoverlap", RightOverlap, "rightoverlap"
     );
 

@@ -2,6 +2,9 @@ using System;
 
 namespace Dalronia.Xml.Combining.Attributes
 {
+	using ParseErrorSink = Dalronia.Xml.XmlTree;
+	using AttributeNode = Dalronia.Xml.IXmlNode;
+	using AttributeParserBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class PairAttributeParser : AttributeParserBase
     {
         public PairAttributeParser()

@@ -4,6 +4,9 @@ using System.IO;
 using Dalronia.Collections;
 namespace Dalronia.Xml.Core.Attributes
 {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementScope = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Parses the colour-interpolation keyword. The keyword text is matched as written, with sRGB
 	/// and linearRGB in mixed case.
@@ -27,7 +30,7 @@ namespace Dalronia.Xml.Core.Attributes
 
 		public override void Parse(ParseContext input, ElementScope element, IXmlLineInfo lineInfo, ErrorSink errors)
 		{
-			if (!TryParseChoice(input, element, choices))
+			if (!TryReadKeyword(input, element, choices))
 			{
 				ReportInvalidValue(input, element, lineInfo, errors);
 			}

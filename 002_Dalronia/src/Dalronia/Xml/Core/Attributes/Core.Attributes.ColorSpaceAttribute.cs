@@ -7,6 +7,8 @@ using IXmlLineInfo = System.Xml.IXmlLineInfo;
 
 namespace Dalronia.Xml.Core.Attributes
 {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementScope = Dalronia.Xml.IXmlNode;
     internal class ColorSpaceAttribute : StyleAttributeBase
     {
         public const Int32 Inherit = 0x0;
@@ -31,7 +33,7 @@ namespace Dalronia.Xml.Core.Attributes
         {
             // Tried in order: a keyword, then a name, then a URI; only if all fail is the value
             // reported as invalid.
-            if (!TryParseChoice(text, element, choices) &&
+            if (!TryReadKeyword(text, element, choices) &&
                 !TryParseName(text, element) &&
                 !TryParseUri(text, element))
                 ReportInvalidValue(text, element, lineInfo, errors);

@@ -7,6 +7,9 @@ using IXmlLineInfo = System.Xml.IXmlLineInfo;
 
 namespace Dalronia.Xml.Core.Attributes
 {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementScope = Dalronia.Xml.IXmlNode;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class ViewBoxAlignAttribute : StyleAttributeBase
     {
         public const Int32 None = 1;

@@ -6,6 +6,8 @@ using IXmlLineInfo = System.Xml.IXmlLineInfo;
 
 namespace Dalronia.Xml.Core.Attributes
 {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementScope = Dalronia.Xml.IXmlNode;
     internal class WritingModeAttribute : StyleAttributeBase
     {
         public const Int32 LrTb = 1;
@@ -40,7 +42,7 @@ namespace Dalronia.Xml.Core.Attributes
             ErrorSink errors)
         {
             // Only a single keyword is accepted.
-            if (!TryParseChoice(text, element,
+            if (!TryReadKeyword(text, element,
                 choices))
                 ReportInvalidValue(text, element,
                     lineInfo, errors);

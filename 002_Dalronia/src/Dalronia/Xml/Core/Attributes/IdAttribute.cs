@@ -13,6 +13,8 @@ using Dalronia.Xml.n2EEB;
 
 namespace Dalronia.Xml.Core.Attributes
 {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementScope = Dalronia.Xml.IXmlNode;
 	/// <summary>
 	/// IdAttribute
 	/// </summary>

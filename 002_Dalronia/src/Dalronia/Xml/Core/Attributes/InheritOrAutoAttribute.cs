@@ -4,6 +4,9 @@ using System.IO;
 using Dalronia.Collections;
 namespace Dalronia.Xml.Core.Attributes
 {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementScope = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Accepts either a number or the keywords inherit and auto.
 	/// </summary>
@@ -23,7 +26,7 @@ namespace Dalronia.Xml.Core.Attributes
 		public override void Parse(ParseContext input, ElementScope element, IXmlLineInfo lineInfo, ErrorSink errors)
 		{
 			// A number is tried before the keywords; only when both fail is an error reported.
-			if (!TryParseNumber(input, element) && !TryParseChoice(input, element, choices))
+			if (!TryParseNumber(input, element) && !TryReadKeyword(input, element, choices))
 			{
 				ReportInvalidValue(input, element, lineInfo, errors);
 			}

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Core.Attributes
 {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementContext = Dalronia.Xml.IXmlNode;
+	using CharCursor = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Provides interpretation of attributes taking <c>inherit</c> or <c>none</c>.
     /// </summary>

@@ -1,6 +1,8 @@
 using System.Xml;
 using Dalronia.Xml.Attributes2;
 namespace Dalronia.Xml.Core.Attributes {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementScope = Dalronia.Xml.IXmlNode;
     internal class NumberListParser : StyleAttributeBase {
         internal NumberListParser(Tag tag, Tag alternateTag) : base(tag, alternateTag) {
 

@@ -4,6 +4,9 @@ using System.Xml;
 using Dalronia.Collections;
 namespace Dalronia.Xml.Core.Attributes
 {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementScope = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	class StrokeWidthAttribute : StyleAttributeBase
 	{
 		/// <summary>
@@ -33,7 +36,7 @@ namespace Dalronia.Xml.Core.Attributes
 
 		public override void Parse(ParseContext input, ElementScope element, IXmlLineInfo lineInfo, ErrorSink errors)
 		{
-			if (!TryParseChoice(input, element, choices))
+			if (!TryReadKeyword(input, element, choices))
 			{
 				ReportInvalidValue(input, element, lineInfo, errors);
 			}

@@ -1,6 +1,9 @@
 using System;
 using Dalronia.Xml.Attributes2;
 namespace Dalronia.Xml.Core.Attributes {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementScope = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 internal class StyleAttributeBase : Dalronia.Xml.Attributes.AttributeDefinition {
 public StyleAttributeBase(Tag tag, Tag ownerTag) : base(tag,ownerTag) {}
 /// <summary>

@@ -4,6 +4,9 @@ using Dalronia.Collections;
 using System.Xml;
 namespace Dalronia.Xml.Core.Attributes
 {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementScope = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Parses the text-rendering style keyword; only the five listed keywords are accepted.
 	/// </summary>
@@ -29,7 +32,7 @@ namespace Dalronia.Xml.Core.Attributes
 
 		public override void Parse(ParseContext input, ElementScope element, IXmlLineInfo lineInfo, ErrorSink errors)
 		{
-			if (!TryParseChoice(input, element, choices))
+			if (!TryReadKeyword(input, element, choices))
 			{
 				ReportInvalidValue(input, element, lineInfo, errors);
 			}

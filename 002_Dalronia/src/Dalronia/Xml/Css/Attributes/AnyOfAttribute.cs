@@ -1,11 +1,10 @@
-using i548BLY998s33l994l;
 
 namespace Dalronia.Xml.Css.Attributes {
 	/// <summary>
 	/// Tries each reader in the order given and accepts the first one that succeeds. The value is
 	/// reported as invalid only if none of them match.
 	/// </summary>
-	public class AnyOfAttribute : CssValueParser
+	public class AnyOfAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		private readonly IAttributeReader[] readers;
 
@@ -15,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes {
 		}
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
-			if(!TryReadAlternatives(context, readers, node)) {
+			if(!TryReadCompoundList(context, readers, node)) {
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}

@@ -7,6 +7,10 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using TextCursor = Dalronia.Xml.ParseContext;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// For each keyword class here, a value is either one of the listed keywords or it is reported
 	/// through n34C3.
@@ -54,10 +58,10 @@ namespace Dalronia.Xml.Css.Attributes
 
 			// The layout flag is set only after a keyword parses; invalid values leave node.n40C3
 			// unchanged.
-			SetLayoutFlag(node);
+			ApplyFlags(node);
 		}
 
-		public override void SetLayoutFlag(XmlNode node)
+		public override void ApplyFlags(XmlNode node)
 		{
 			// Bit 32 marks the node for break handling. It is ORed, so other flags stay set.
 			node.n40C3 |= 32;

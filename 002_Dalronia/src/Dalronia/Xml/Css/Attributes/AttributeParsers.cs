@@ -7,6 +7,10 @@ using IXmlLineInfo = System.Xml.IXmlLineInfo;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorCallback = Dalronia.Xml.XmlTree;
+	using StyleNode = Dalronia.Xml.IXmlNode;
+	using ValueReader = Dalronia.Xml.ParseContext;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	internal class QuotedStringsAttribute : CssAttributeParser
 	{
 		public QuotedStringsAttribute(Tag tag, Tag parent) : base(tag, parent)
@@ -49,7 +53,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// The numeric codes match the constants above.
 		/// </summary>
-		private static readonly KeywordMap<ValueAttribute> Keywords = PropertyKey.CreateMap(
+		private static readonly StringKeyDictionary<ValueAttribute> Keywords = PropertyKey.CreateMap(
 			1, "matrix",
 			2, "translate",
 			3, "scale",

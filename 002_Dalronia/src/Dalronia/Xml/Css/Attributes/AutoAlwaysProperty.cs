@@ -4,12 +4,15 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// 	<code>
 	///		<para>Свойство, принимающее значения auto и always</para>
 	/// 	</code>
 	/// </summary>
-    public class AutoAlwaysProperty : CssValueParser
+    public class AutoAlwaysProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         /// <summary>
         /// 	Значение атрибута наследуется
@@ -28,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Keys 0, 1 and 2 must stay equal to Inherit, Auto and Always; anything outside these
         /// three words is reported as invalid.
         /// </summary>
-        private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			0, "inherit",
 			1, "auto",
 			2, "always"
@@ -36,7 +39,7 @@ namespace Dalronia.Xml.Css.Attributes
         internal AutoAlwaysProperty(Tag tag, Tag parentTag) : base(tag, parentTag) { }
         public override void Parse(ParseContext source, ElementNode av, IXmlLineInfo li, ErrorHandler errorHandler)
         {
-			if (TryReadNamedValue(source, av, keywords)) return;
+			if (TryReadKeyword(source, av, keywords)) return;
 			ReportInvalidValue(source, av, li, errorHandler);
         }
 	}

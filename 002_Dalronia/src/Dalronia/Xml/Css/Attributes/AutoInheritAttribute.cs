@@ -3,7 +3,11 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class AutoInheritAttribute : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+	public class AutoInheritAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 		public const int Auto = 1;
@@ -25,10 +29,10 @@ namespace Dalronia.Xml.Css.Attributes
 			if ( TryReadNumber( node, element ) )
 				return;
 
-			if ( TryReadNamedValue( node, element, values ) )
+			if ( TryReadKeyword( node, element, values ) )
 				return;
 
-			ParseFallback( node, element, li, errors );
+			ReportInvalidValue( node, element, li, errors );
 		}
 	}
 }

@@ -2,6 +2,9 @@ using System;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorCallback = Dalronia.Xml.XmlTree;
+	using StyleNode = Dalronia.Xml.IXmlNode;
+	using ValueReader = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Reads inherit, auto or a number.
     /// </summary>
@@ -24,11 +27,11 @@ namespace Dalronia.Xml.Css.Attributes
             // Keywords are tried before a number. If both fail, an error is reported and nothing
             // is stored.
             if (!TryReadKeyword(source, owner, AttributeValues) && !TryReadNumber(source, owner))
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
         }
 
         /// <summary>Value types list supposed.</summary>
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues = PropertyKey.CreateKeywords
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues = PropertyKey.CreateKeywords
             (0, "inherit", 1, "auto");
     }
 }

@@ -3,7 +3,11 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class AutoNeverAttribute : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+	public class AutoNeverAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 		public const int Auto = 1;
@@ -26,8 +30,8 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse( ParseContext node, ElementNode element, System.Xml.IXmlLineInfo li, ErrorHandler errors )
 		{
 			if ( TryReadNumber( node, element ) ) return;
-			if ( TryReadNamedValue( node, element, values ) ) return;
-			ParseFallback( node, element, li, errors );
+			if ( TryReadKeyword( node, element, values ) ) return;
+			ReportInvalidValue( node, element, li, errors );
 		}
 	}
 }

@@ -5,7 +5,11 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class AutoOnlyProperty : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+    public class AutoOnlyProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         /// <summary>
         /// There is no "inherit" entry here; any other word is taken as a plain identifier.
@@ -32,8 +36,8 @@ namespace Dalronia.Xml.Css.Attributes
         public override void Parse(ParseContext l, ElementNode theState, IXmlLineInfo lineInfo, ErrorHandler tagLocker)
         {
             // "auto" is matched first, and any other identifier is accepted as is.
-            if (!TryReadNamedValue(l, theState, autoAttributes) && !TryReadIdentifier(l, theState))
-                    ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+            if (!TryReadKeyword(l, theState, autoAttributes) && !TryReadIdentifier(l, theState))
+                    ReportInvalidValue(l, theState, lineInfo, tagLocker);
         }
     }
 }

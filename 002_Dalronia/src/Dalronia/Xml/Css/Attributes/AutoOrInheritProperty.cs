@@ -5,7 +5,11 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class AutoOrInheritProperty : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+    public class AutoOrInheritProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Auto = 1;
@@ -27,8 +31,8 @@ namespace Dalronia.Xml.Css.Attributes
         }
         public override void Parse(ParseContext l, ElementNode theState, IXmlLineInfo lineInfo, ErrorHandler tagLocker)
         {
-            if (!TryReadSingleNumber(l, theState) && !TryReadNamedValue(l, theState, autoAttributes))
-                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+            if (!TryReadLength(l, theState) && !TryReadKeyword(l, theState, autoAttributes))
+                ReportInvalidValue(l, theState, lineInfo, tagLocker);
         }
     }
 }

@@ -5,7 +5,11 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class AutoReadableProperty : CssValueParser, IStyleInheritance
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+    public class AutoReadableProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
     {
         public const int Inherit = 0;
         public const int Auto = 1;
@@ -18,13 +22,13 @@ namespace Dalronia.Xml.Css.Attributes
 
         public override void Parse(ParseContext l, ElementNode theState, IXmlLineInfo lineInfo, ErrorHandler tagLocker)
         {
-            if (!TryReadNamedValue(l, theState, autoAttributes) && !TryReadNumber(l, theState))
-                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+            if (!TryReadKeyword(l, theState, autoAttributes) && !TryReadNumber(l, theState))
+                ReportInvalidValue(l, theState, lineInfo, tagLocker);
         }
 
         public IAttribute Read(ParseContext l, ref int startIndex, ref int length, ElementNode theState)
         {
-            IAttribute keyword = ReadTableValue(l, ref startIndex, ref length, theState, autoAttributes);
+            IAttribute keyword = ReadKeyedValue(l, ref startIndex, ref length, theState, autoAttributes);
             if (keyword != null)
                 return keyword;
             return ReadNumber(l, ref startIndex, theState);

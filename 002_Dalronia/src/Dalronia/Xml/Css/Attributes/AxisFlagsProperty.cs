@@ -4,6 +4,9 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Reads one of the keywords none, x, xy or y. Flag keywords are built with CreateFlagKeywords
 	/// rather than CreateKeywords.
@@ -15,7 +18,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int Xy = 2;
 		public const int Y = 3;
 
-		private readonly KeywordMap<ValueAttribute> keywords =
+		private readonly StringKeyDictionary<ValueAttribute> keywords =
 			PropertyName.CreateFlagKeywords(
 			None, "none",
 			X, "x",
@@ -35,7 +38,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			if (!TryReadKeyword(input, node, keywords))
-				ReportInvalid(input, node, lineInfo, tree);
+				ReportInvalidValue(input, node, lineInfo, tree);
 		}
 	}
 }

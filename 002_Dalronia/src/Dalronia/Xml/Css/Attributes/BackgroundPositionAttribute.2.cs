@@ -5,7 +5,11 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class BackgroundPositionAttribute : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+	public class BackgroundPositionAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 		public const int Top = 1;
@@ -44,7 +48,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public override void Parse( ParseContext node, ElementNode element, System.Xml.IXmlLineInfo li, ErrorHandler errors )
 		{
-			if ( !TryReadNamedValue( node, element, values ) )
+			if ( !TryReadKeyword( node, element, values ) )
 			{
 				int p = 0, size = -1;
 				var v = Read( node, ref p, ref size, element );
@@ -57,7 +61,7 @@ namespace Dalronia.Xml.Css.Attributes
 					return; 
 				}
 
-				ParseFallback( node, element, li, errors );
+				ReportInvalidValue( node, element, li, errors );
 			}
 		}
 
@@ -80,7 +84,7 @@ namespace Dalronia.Xml.Css.Attributes
 				IAttribute value = ReadPercentage( node, ref p, element );
 
 				if ( value == null )
-					value = ReadTableValue( node, ref p, ref e, element, valuesN );
+					value = ReadKeyedValue( node, ref p, ref e, element, valuesN );
 
 				if ( value == null )
 					break;

@@ -4,6 +4,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Parses one or two position tokens, each a percentage or a side keyword. The result is always
     /// a two-item list in horizontal, vertical order.
@@ -21,7 +23,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// The side keywords are kept apart from the whole-value keywords, so that Read accepts
         /// them as list items but never accepts "inherit" or "auto".
         /// </summary>
-        private readonly KeywordMap<AttributeValue> positionKeywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> positionKeywords = PropertyName.CreateKeywords(
             1, "top",
             2, "center",
             3, "bottom",
@@ -29,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes {
             5, "right"
         );
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             6, "auto"
         );
@@ -50,7 +52,7 @@ namespace Dalronia.Xml.Css.Attributes {
                     node.Attributes[this] = ari;
                     return;
                 }
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
 

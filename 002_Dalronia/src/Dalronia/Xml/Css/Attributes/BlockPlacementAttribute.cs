@@ -3,10 +3,12 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>
     /// Represents the block placement attribute specification.
     /// </summary>
-    public class BlockPlacementAttribute : CssValueParser
+    public class BlockPlacementAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         /// <summary>
         /// Inherit.
@@ -32,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// The codes must stay in step with the constants above; "inherit" maps to Unspecified.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.AttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMapFromPairs(
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
             new object[] {
 				0, "inherit",
 				1, "line",
@@ -45,8 +47,8 @@ namespace Dalronia.Xml.Css.Attributes
 
         public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler) {
             // Text that is not a listed keyword is passed on to the default parsing.
-            if (!TryReadNamedValue(context, node, values))
-                ParseDefault(context, node, lineInfo, errorHandler);
+            if (!TryReadKeyword(context, node, values))
+                ReportInvalidValue(context, node, lineInfo, errorHandler);
         }
     }
 }

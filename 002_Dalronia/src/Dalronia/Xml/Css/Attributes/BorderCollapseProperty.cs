@@ -3,13 +3,13 @@ namespace Dalronia.Xml.Css.Attributes
    /// <summary>
    /// Parses the border-collapse keyword; the constants match the codes in the keyword map.
    /// </summary>
-   public class BorderCollapseProperty : CssValueParser
+   public class BorderCollapseProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
    {
       public const int Inherit = 0;
       public const int Collapse = 1;
       public const int Separate = 2;
       private readonly CssValue defaultValue;
-      private readonly Dalronia.Collections.StringKeyDictionary<CssValue>  keywords = AttributeFactory.CreateAttributeMapFromPairs(
+      private readonly Dalronia.Collections.StringKeyDictionary<CssValue>  keywords = AttributeFactory.CreateAttributeMap(
          0, "inherit",
          1, "collapse",
          2, "separate");
@@ -24,9 +24,9 @@ namespace Dalronia.Xml.Css.Attributes
          IXmlNode node, global::System.Xml.IXmlLineInfo lineInfo,
          XmlTree aparms)
       {
-         if (!TryReadNamedValue(context, node, keywords))
+         if (!TryReadKeyword(context, node, keywords))
          {
-            ReportInvalid(context, node, lineInfo, aparms);
+            ReportInvalidValue(context, node, lineInfo, aparms);
          }
       }
 

@@ -5,7 +5,12 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class BorderColorAttribute: CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+	public class BorderColorAttribute: Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0,
 						 None = 1
@@ -22,14 +27,14 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			// A keyword such as "inherit" or "none" is accepted alone, before any colour parsing
 			// is tried.
-			if (TryReadNamedValue(context, node, keywords)) return;
+			if (TryReadKeyword(context, node, keywords)) return;
 			
 			int position = 0;
 			
 			// The colour may come before or after the comma list; if it is not found before the
 			// list, a second try is made after it.
 			ValueAttribute color = ReadColor(context, ref position, node, null);
-			ValueListAttribute value = ReadCommaList(context, ref position, node);
+			ValueListAttribute value = ReadNumericList(context, ref position, node);
 			if (color == null) color = ReadColor(context, ref position, node, null);
 
 			// The value is rejected when no colour is found or when text remains after the parse.

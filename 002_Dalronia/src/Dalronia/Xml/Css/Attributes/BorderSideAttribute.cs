@@ -4,7 +4,12 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class BorderSideAttribute: CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+	public class BorderSideAttribute: Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0,
 						 Left = 1,
@@ -30,7 +35,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
 		{
 			// Only the ten listed side keywords parse; any other value is reported as invalid.
-			if(!TryReadNamedValue(context, node, keywords))
+			if(!TryReadKeyword(context, node, keywords))
 				ReportInvalidValue(context, node, lineInfo, errorHandler);
 		}
 

@@ -5,7 +5,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public BorderSpacingProperty(Tag tag, Tag baseTag):base(tag, baseTag)
 		{
 		}
-		public override void Parse(Dalronia.Components.ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
+		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
 			if (!this.TryReadInherit(context, node))
 			{

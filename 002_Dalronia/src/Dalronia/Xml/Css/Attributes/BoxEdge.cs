@@ -3,8 +3,11 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     // Defines which edge of the box is used.
-    public class BoxEdge : CssValueParser
+    public class BoxEdge : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         /// <summary>
         /// These codes must match the numbers paired with each keyword in the values map below.
@@ -33,7 +36,7 @@ namespace Dalronia.Xml.Css.Attributes
         public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
             // Try to read as a value.
-            if (!TryReadNamedValue(context, node, values))
+            if (!TryReadKeyword(context, node, values))
             {
                 // Only the listed edge keywords are accepted; other input is reported and the node
                 // is left unchanged.

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorCallback = Dalronia.Xml.XmlTree;
+	using StyleNode = Dalronia.Xml.IXmlNode;
+	using ValueReader = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Accepts a single box-edge keyword, inherit or none. The constants must match the ids paired
     /// with the keywords in AttributeValues.
@@ -25,7 +28,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int ContentEdge = 5;
 
         /// <summary>Value types list supposed.</summary>
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(0, "inherit", 1, "none", 2, "margin-edge", 3, "border-edge", 4, "padding-edge",
             5, "content-edge");
 
@@ -48,7 +51,7 @@ namespace Dalronia.Xml.Css.Attributes
             // Any text that is not one of these keywords is reported. No partial value is kept.
             if (TryReadKeyword(source, owner, AttributeValues) == false)
             {
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
             }
         }
 

@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Accepts only the snapping keywords shown. Other input is logged.
     /// </summary>
@@ -13,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Block = 3;
         public const int BlockWithinPage = 4;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "line",
             2, "indent",
@@ -27,7 +29,7 @@ namespace Dalronia.Xml.Css.Attributes {
 
         public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree log) {
             if (!TryReadKeyword(input, node, keywords)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
     }

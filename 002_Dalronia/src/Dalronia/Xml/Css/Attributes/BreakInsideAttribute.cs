@@ -4,10 +4,13 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Accepts inherit, auto or avoid; any other value is reported as invalid.
     /// </summary>
-    public class BreakInsideAttribute : CssValueParser
+    public class BreakInsideAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Auto = 1;
@@ -21,7 +24,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler errors)
         {
-            if (!TryReadNamedValue(context, element, keywords))
+            if (!TryReadKeyword(context, element, keywords))
             {
                 ReportInvalidValue(context, element, lineInfo, errors);
             }

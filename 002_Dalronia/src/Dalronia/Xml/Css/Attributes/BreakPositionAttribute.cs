@@ -4,7 +4,10 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class BreakPositionAttribute : CssValueParser, IStyleInheritance
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	public class BreakPositionAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
 	{
 		public const int Inherit = 0;
 
@@ -23,9 +26,9 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				HandleUnknownValue(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 
@@ -34,7 +37,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public AttributeValue Read(ParseContext context, ref int position, ref int end, ElementNode node)
 		{
-			return ReadTableValue(context, ref position, ref end, node, values);
+			return ReadKeyedValue(context, ref position, ref end, node, values);
 		}
 	}
 }

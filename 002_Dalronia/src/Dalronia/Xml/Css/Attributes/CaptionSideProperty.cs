@@ -4,14 +4,14 @@ namespace Dalronia.Xml.Css.Attributes
    /// Parses the caption-side keyword; the constants match the codes in the keyword map. No default
    /// value is set here.
    /// </summary>
-   public class CaptionSideProperty : CssValueParser
+   public class CaptionSideProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
    {
       public const int Inherit = 0;
       public const int Top = 1;
       public const int Bottom = 2;
       public const int Left = 3;
       public const int Right = 4;
-      private readonly Dalronia.Collections.StringKeyDictionary<CssValue>  keywords = AttributeFactory.CreateAttributeMapFromPairs(
+      private readonly Dalronia.Collections.StringKeyDictionary<CssValue>  keywords = AttributeFactory.CreateAttributeMap(
          0, "inherit",
          1, "top",
          2, "bottom",
@@ -26,9 +26,9 @@ namespace Dalronia.Xml.Css.Attributes
          IXmlNode node, global::System.Xml.IXmlLineInfo lineInfo,
          XmlTree aparms)
       {
-         if (!TryReadNamedValue(context, node, keywords))
+         if (!TryReadKeyword(context, node, keywords))
          {
-            ReportInvalid(context, node, lineInfo, aparms);
+            ReportInvalidValue(context, node, lineInfo, aparms);
          }
       }
    }

@@ -3,7 +3,7 @@ namespace Dalronia.Xml.Css.Attributes
    /// <summary>
    /// Parses the clear keyword; the constants match the codes in the keyword map.
    /// </summary>
-   public class ClearProperty : CssValueParser
+   public class ClearProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
    {
       public const int Inherit = 0;
       public const int Left = 1;
@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes
       public const int Both = 3;
       public const int None = 4;
       private readonly CssValue defaultValue;
-      private readonly Dalronia.Collections.StringKeyDictionary<CssValue>  keywords = AttributeFactory.CreateAttributeMapFromPairs(
+      private readonly Dalronia.Collections.StringKeyDictionary<CssValue>  keywords = AttributeFactory.CreateAttributeMap(
          0, "inherit",
          1, "left",
          2, "right",
@@ -28,9 +28,9 @@ namespace Dalronia.Xml.Css.Attributes
          IXmlNode node, global::System.Xml.IXmlLineInfo lineInfo,
          XmlTree aparms)
       {
-         if (!TryReadNamedValue(context, node, keywords))
+         if (!TryReadKeyword(context, node, keywords))
          {
-            ReportInvalid(context, node, lineInfo, aparms);
+            ReportInvalidValue(context, node, lineInfo, aparms);
          }
       }
 

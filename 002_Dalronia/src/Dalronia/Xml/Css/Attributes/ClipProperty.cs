@@ -4,15 +4,17 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Parses the CSS "clip" property: "inherit", "auto" (the default), or "rect(a, b, c, d)".
 	/// </summary>
-	public class ClipProperty : CssValueParser {
+	public class ClipProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser {
 		public const int
 			Inherit = 0,
 			Auto = 1;
 
-		readonly StringKeyDictionary<ValueAttribute> mappings = AttributeFactory.CreateAttributeMapFromPairs(
+		readonly StringKeyDictionary<ValueAttribute> mappings = AttributeFactory.CreateAttributeMap(
 			0, "inherit",
 			1, "auto"
 		);
@@ -28,10 +30,10 @@ namespace Dalronia.Xml.Css.Attributes {
 		}
 
 		public override void Parse(ParseContext source, IXmlNode treeNode, IXmlLineInfo lineInfo, ErrorHandler attrErrors) {
-			if (!TryReadNamedValue(source, treeNode, mappings)) {
+			if (!TryReadKeyword(source, treeNode, mappings)) {
 				int n = 0;
 				if (!source.TrimStart(ref n) || !source.StartsWith("rect(", n)) {
-					ReportInvalid(source, treeNode, lineInfo, attrErrors);
+					ReportInvalidValue(source, treeNode, lineInfo, attrErrors);
 					return;
 				}
 				n += 5;
@@ -42,7 +44,7 @@ namespace Dalronia.Xml.Css.Attributes {
 					if (attr.Items.Count > 0 && !source.TrimStart(',', ref n)) break;
 					ValueAttribute item = ReadNumber(source, ref n, treeNode);
 					if (item == null)
-						item = CssValueParser.ReadTableValue(source, ref n, treeNode, mappings);
+						item = Dalronia.Xml.Css.Attributes.CssAttributeParser.ReadTableValue(source, ref n, treeNode, mappings);
 					if (item == null) break;
 					attr.Items.Add(item);
 				}
@@ -55,7 +57,7 @@ namespace Dalronia.Xml.Css.Attributes {
 						return;
 					}
 				}
-				ReportInvalid(source, treeNode, lineInfo, attrErrors);
+				ReportInvalidValue(source, treeNode, lineInfo, attrErrors);
 			}
 		}
 	}

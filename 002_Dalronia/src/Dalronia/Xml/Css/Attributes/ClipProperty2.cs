@@ -7,10 +7,13 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// <code>Свойство clip: задаёт прямоугольную область отсечения</code>
 	/// </summary>
-    public class ClipProperty2 : CssValueParser
+    public class ClipProperty2 : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
 		/// <summary>
 		///	значение наследуется
@@ -24,7 +27,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// The numeric keys double as the Inherit and Auto constants above, so the two lists must
         /// change together.
         /// </summary>
-        private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			0, "inherit",
 			1, "auto"
 		);
@@ -34,7 +37,7 @@ namespace Dalronia.Xml.Css.Attributes
         }
         public override void Parse(ParseContext source, ElementNode av, IXmlLineInfo li, ErrorHandler errorHandler)
         {
-            if (!TryReadNamedValue(source, av, keywords))
+            if (!TryReadKeyword(source, av, keywords))
             {
                 int m_Index = 0;
                 if (source.SkipWhitespace(ref m_Index))
@@ -69,7 +72,7 @@ namespace Dalronia.Xml.Css.Attributes
                     {
                         ValueAttribute item = ReadNumber(source, ref m_Index, av);
                         if (item == null)
-                            item = ReadTableValue(source, ref m_Index, av, keywords);
+                            item = ReadKeyedValue(source, ref m_Index, av, keywords);
 
                         if (item != null)
                         {

@@ -6,6 +6,9 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Colour value that may be inherited or refer to another colour property through currentColor.
 	/// </summary>
@@ -16,7 +19,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		private readonly PropertyName colorName;
 
-		private readonly KeywordMap<ValueAttribute> keywords =
+		private readonly StringKeyDictionary<ValueAttribute> keywords =
 			PropertyName.CreateKeywords(Inherit, "inherit", CurrentColor, "currentColor");
 
 		public ColorProperty(Tag ownerTag, Tag valueTag, PropertyName colorName)
@@ -35,7 +38,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// tighter than ||, it climbs when the value is "inherit", or when no value is set and the
 		/// property is inherited. If the chain ends, it falls back to black.
 		/// </summary>
-		public override ValueAttribute GetEffectiveValue(IXmlNode node)
+		public override ValueAttribute GetAttribute(IXmlNode node)
 		{
 			while (node != null)
 			{
@@ -66,7 +69,7 @@ namespace Dalronia.Xml.Css.Attributes
 			int position = 0; ValueAttribute value = ReadColorWithIcc(input, ref position, node);
 
 			if (value == null || input.SkipWhitespace(ref position))
-				ReportInvalid(input, node, lineInfo, tree);
+				ReportInvalidValue(input, node, lineInfo, tree);
 			else
 				node.Attributes[this] = value;
 		}

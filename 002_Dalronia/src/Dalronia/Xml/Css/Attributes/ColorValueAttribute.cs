@@ -6,7 +6,8 @@ using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class ColorValueAttribute : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+    public class ColorValueAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int InheritType = 0;
         public const int CurrentColorType = 1;
@@ -15,7 +16,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// The Type of each entry is what GetComputedValue checks to pick between inheriting and
         /// following the color attribute.
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(InheritType, "inherit", CurrentColorType, "currentColor");
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(InheritType, "inherit", CurrentColorType, "currentColor");
         public ColorValueAttribute(Tag tag, Tag ownerTag, AttributeFactory colorAttribute)
             : base(tag, ownerTag)
         {
@@ -29,7 +30,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Walks forward through NextSibling while the value is "inherit", or is absent and the
         /// property is Inherited. Black is used if the walk ends without a concrete value.
         /// </summary>
-        public override AttributeValue GetComputedValue(IXmlNode node)
+        public override AttributeValue GetAttribute(IXmlNode node)
         {
             do
             {
@@ -58,10 +59,10 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, ErrorHandler errors)
         {
-            if (!TryReadNamedValue(context, node, keywords))
+            if (!TryReadKeyword(context, node, keywords))
             {
                 int position = 0;
-                AttributeValue color = ReadIccColor(context, ref position, node);
+                AttributeValue color = ReadColorWithIcc(context, ref position, node);
                 // An ICC color followed by further content is rejected here and left to
                 // ParseValue.
                 if (color != null && !context.SkipWhitespace(ref position))

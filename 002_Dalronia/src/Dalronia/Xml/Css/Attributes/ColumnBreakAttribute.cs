@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Column break value, either a number or a keyword.
     /// </summary>
@@ -12,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Never = 2; 
         public const int Always = 3; 
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "auto",
             2, "never",
@@ -34,7 +36,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree log) {
             // The number is tried before the keywords, unlike most of the other parsers.
             if (!TryReadNumber(input, node) && !TryReadKeyword(input, node, keywords)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
     }

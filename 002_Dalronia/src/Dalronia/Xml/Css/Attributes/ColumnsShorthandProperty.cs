@@ -4,7 +4,7 @@ namespace Dalronia.Xml.Css.Attributes
    /// Parses a two-part shorthand; readers[0] and readers[1] read the parts, so at least two
    /// readers must be passed.
    /// </summary>
-   public class ColumnsShorthandProperty : CssValueParser
+   public class ColumnsShorthandProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
    {
       private readonly IAttributeReader[] readers;
 
@@ -40,7 +40,7 @@ namespace Dalronia.Xml.Css.Attributes
          }
          if (first == null || second == null)
          {
-            ReportInvalid(context, node, lineInfo, aparms);
+            ReportInvalidValue(context, node, lineInfo, aparms);
             return;
          }
          // A second value of type -3 is stored in the first slot, so the stored order does not
@@ -63,7 +63,7 @@ namespace Dalronia.Xml.Css.Attributes
          }
          else
          {
-            ReportInvalid(context, node, lineInfo, aparms);
+            ReportInvalidValue(context, node, lineInfo, aparms);
          }
       }
    }

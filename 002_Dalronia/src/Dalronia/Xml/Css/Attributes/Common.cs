@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorCallback = Dalronia.Xml.XmlTree;
+	using StyleNode = Dalronia.Xml.IXmlNode;
+	using ValueReader = Dalronia.Xml.ParseContext;
     #region text-edge
 
     /// <summary>
@@ -20,10 +23,10 @@ namespace Dalronia.Xml.Css.Attributes
         /// These two keywords are tried only as the whole value. The edge keywords are in a
         /// separate map so that several can follow one another in a list.
         /// </summary>
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(Inherit, "inherit", None, "none");
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> EdgeKeywords =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> EdgeKeywords =
             PropertyKey.CreateKeywords(Start, "start", End, "end", EndEdge, "end-edge");
 
         #endregion
@@ -60,7 +63,7 @@ namespace Dalronia.Xml.Css.Attributes
                 // value it had.
                 if (target.Items.Count == 0)
                 {
-                    ReportError(source, owner, lineInfo, context);
+                    ReportInvalidValue(source, owner, lineInfo, context);
                     return;
                 }
 
@@ -86,7 +89,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int Auto = 1;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(Inherit, "inherit", Auto, "auto");
 
         #endregion
@@ -112,7 +115,7 @@ namespace Dalronia.Xml.Css.Attributes
                 // checked.
                 if (!source.SkipWhitespace(ref index))
                 {
-                    ReportError(source, owner, lineInfo, context);
+                    ReportInvalidValue(source, owner, lineInfo, context);
                     return;
                 }
 
@@ -134,7 +137,7 @@ namespace Dalronia.Xml.Css.Attributes
                 }
                 else
                 {
-                    ReportError(source, owner, lineInfo, context);
+                    ReportInvalidValue(source, owner, lineInfo, context);
                     return;
                 }
 
@@ -165,7 +168,7 @@ namespace Dalronia.Xml.Css.Attributes
                     }
                 }
 
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
             }
         }
 
@@ -195,7 +198,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         private readonly IAttributeValue defaultValue;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(Inherit, "inherit", None, "none", CurrentColor, "currentColor");
 
         #endregion
@@ -240,7 +243,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// node where it was found. Any other value is returned as is. DefaultValue is used once
         /// the chain runs out.
         /// </summary>
-        public override IAttributeValue GetEffectiveValue(StyleNode node)
+        public override IAttributeValue GetAttribute(StyleNode node)
         {
             do
             {
@@ -284,7 +287,7 @@ namespace Dalronia.Xml.Css.Attributes
                         return;
                     }
 
-                    ReportError(source, owner, lineInfo, context);
+                    ReportInvalidValue(source, owner, lineInfo, context);
                     return;
                 }
 
@@ -317,12 +320,12 @@ namespace Dalronia.Xml.Css.Attributes
                             owner.Attributes[this] = attribute;
                             return;
                         }
-                        ReportError(source, owner, lineInfo, context);
+                        ReportInvalidValue(source, owner, lineInfo, context);
                         return;
                     }
                 }
                 else
-                    ReportError(source, owner, lineInfo, context);
+                    ReportInvalidValue(source, owner, lineInfo, context);
             }
         }
 
@@ -344,7 +347,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int None = 1;
         public const int Start = 2;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(Inherit, "inherit", None, "none", Start, "start");
 
         #endregion
@@ -364,7 +367,7 @@ namespace Dalronia.Xml.Css.Attributes
             System.Xml.IXmlLineInfo lineInfo, ErrorCallback context)
         {
             if (!TryReadKeyword(source, owner, AttributeValues))
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
         }
 
         #endregion

@@ -7,6 +7,11 @@ using Dalronia.Xml.Styles.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using TextCursor = Dalronia.Xml.ParseContext;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Base for style attributes: holds the default value and whether lookup may climb to parent
 	/// nodes.
@@ -111,7 +116,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// Walks up the parents while a value is missing or has Type 0 (treated as inherit). If
 		/// inheritance is off, an absent value stops the walk at once.
 		/// </summary>
-		public override n1CC6Attribute ResolveValue(XmlNode node)
+		public override n1CC6Attribute GetAttribute(XmlNode node)
 		{
 			do
 			{
@@ -141,7 +146,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Same as above, but starts from a value the caller already has for this node.
 		/// </summary>
-		public override n1CC6Attribute ResolveValue(XmlNode node, n1CC6Attribute value)
+		public override n1CC6Attribute GetAttribute(XmlNode node, n1CC6Attribute value)
 		{
 			while (true)
 			{
@@ -338,12 +343,12 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
 			if (n4FB8(value, node) || n4094(value, node))
-				SetLayoutFlag(node);
+				ApplyFlags(node);
 			else
 				n34C3(value, node, lineInfo, context);
 		}
 
-		public override void SetLayoutFlag(XmlNode node)
+		public override void ApplyFlags(XmlNode node)
 		{
 			// Bit 2 of node.n40C3 is set for any value that parses, length or string.
 			node.n40C3 |= 2;

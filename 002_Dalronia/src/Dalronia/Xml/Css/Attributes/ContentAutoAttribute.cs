@@ -4,10 +4,13 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Accepts inherit, auto or an integer; defaults to auto.
     /// </summary>
-    public class ContentAutoAttribute : CssValueParser
+    public class ContentAutoAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Auto = 1;
@@ -28,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes
         public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler errors)
         {
             // Keywords are tried first, so "auto" is never read as a number.
-            if (!TryReadNamedValue(context, element, keywords) && !TryReadInteger(context, element))
+            if (!TryReadKeyword(context, element, keywords) && !TryReadInteger(context, element))
             {
                 ReportInvalidValue(context, element, lineInfo, errors);
             }

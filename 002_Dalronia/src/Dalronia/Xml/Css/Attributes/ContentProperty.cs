@@ -8,8 +8,10 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
 
-    public class ContentProperty : CssValueParser {
+    public class ContentProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser {
 
         public const int None = 1;
         public const int Normal = 2;
@@ -77,7 +79,7 @@ namespace Dalronia.Xml.Css.Attributes {
                 else if (current == 'u' && value.StartsWith("url(", position))
                     attr = this.ReadUrl(value, ref position, document.Source.BaseUrl, location);
                 else
-                    attr = CssValueParser.ReadTableValue(value, ref position, element, this.contentKeywords);
+                    attr = Dalronia.Xml.Css.Attributes.CssAttributeParser.ReadTableValue(value, ref position, element, this.contentKeywords);
 
                 if (attr != null) {
                     if (attr.Type == None || attr.Type == Normal) {
@@ -280,7 +282,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// Keyword values match the type constants above: normal is 2, none is 1, and open-quote
         /// through no-close-quote are 3 to 6.
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> contentKeywords = AttributeFactory.CreateAttributeMapFromPairs(2, "normal", 1, "none", 3, "open-quote", 4, "close-quote", 5, "no-open-quote", 6, "no-close-quote");
+        private readonly StringKeyDictionary<AttributeValue> contentKeywords = AttributeFactory.CreateAttributeMap(2, "normal", 1, "none", 3, "open-quote", 4, "close-quote", 5, "no-open-quote", 6, "no-close-quote");
         private readonly StringBuilder buffer = new StringBuilder();
     }
 }

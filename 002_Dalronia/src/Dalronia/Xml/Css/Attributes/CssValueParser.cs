@@ -9,6 +9,9 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// Invalid declaration results in ignoring it.
 	/// </summary>
@@ -624,7 +627,7 @@ namespace Dalronia.Xml.Css.Attributes
 			return false;
 		}
 
-		protected override AttributeKind ReadUnit(ParseContext data, ref int position)
+		protected override AttributeKind ParseUnitSuffix(ParseContext data, ref int position)
 		{
 			// Unit suffixes are matched by their first two characters only, so "mm" also matches
 			// the start of longer words. Text that is not a unit returns None without moving the
@@ -868,7 +871,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Fetches value of the attribute by walking through the element tree.
 		/// </summary>
-		public override CssAttribute GetComputedValue(ElementNode element)
+		public override CssAttribute GetAttribute(ElementNode element)
 		{
 			bool inherited = Inherited;
 			CssAttribute defaultAttribute;
@@ -910,7 +913,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Fetches value of the attribute by walking through the element tree.
 		/// </summary>
-		public override CssAttribute GetComputedValue(ElementNode element, CssAttribute value)
+		public override CssAttribute GetAttribute(ElementNode element, CssAttribute value)
 		{
 			// Same walk as the overload above, but it starts from a value the caller supplies and
 			// climbs through Parent, not InheritanceParent.

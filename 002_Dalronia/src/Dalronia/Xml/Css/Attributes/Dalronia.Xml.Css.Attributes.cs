@@ -3,6 +3,9 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorCallback = Dalronia.Xml.XmlTree;
+	using StyleNode = Dalronia.Xml.IXmlNode;
+	using ValueReader = Dalronia.Xml.ParseContext;
 	internal class InheritableDefaultAttribute : CssAttributeParser
 	{
 		public InheritableDefaultAttribute(Tag propertyTag, Tag shorthandTag) : base(propertyTag, shorthandTag)

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorCallback = Dalronia.Xml.XmlTree;
+	using StyleNode = Dalronia.Xml.IXmlNode;
+	using ValueReader = Dalronia.Xml.ParseContext;
 	class DefaultAttributeParser : CssAttributeParser
 	{
 		public DefaultAttributeParser(Tag tag, Tag alternateTag) : base(tag, alternateTag)

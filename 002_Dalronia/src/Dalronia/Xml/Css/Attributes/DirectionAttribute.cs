@@ -4,12 +4,12 @@ namespace Dalronia.Xml.Css.Attributes
    /// Parses the direction keyword; the constants match the codes in the keyword map. No default
    /// value or node flag is set here.
    /// </summary>
-   public class DirectionAttribute : CssValueParser
+   public class DirectionAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
    {
       public const int Inherit = 0;
       public const int Ltr = 1;
       public const int Rtl = 2;
-      private readonly Dalronia.Collections.StringKeyDictionary<CssValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+      private readonly Dalronia.Collections.StringKeyDictionary<CssValue> keywords = AttributeFactory.CreateAttributeMap(
          0, "inherit",
          1, "ltr",
          2, "rtl");
@@ -22,9 +22,9 @@ namespace Dalronia.Xml.Css.Attributes
          IXmlNode node, global::System.Xml.IXmlLineInfo lineInfo,
          XmlTree aparms)
       {
-         if (!TryReadNamedValue(context, node, keywords))
+         if (!TryReadKeyword(context, node, keywords))
          {
-            ReportInvalid(context, node, lineInfo, aparms);
+            ReportInvalidValue(context, node, lineInfo, aparms);
          }
       }
    }

@@ -4,7 +4,12 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class DisplayAttribute: CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+	public class DisplayAttribute: Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0,
 						 Inline = 1,
@@ -45,7 +50,7 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			// Setting flag 0x10000 on the node happens only after a successful parse; an invalid
 			// value leaves the node's flags as they were.
-			if(TryReadNamedValue(context, node, keywords))
+			if(TryReadKeyword(context, node, keywords))
 				node.Flags |= 0x10000;
 			else
 				ReportInvalidValue(context, node, lineInfo, errorHandler);

@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// The display keyword set. Its numeric constants must stay equal to the numbers passed to
     /// CreateKeywords.
@@ -27,7 +29,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int TableCaption = 16;
         public const int None = 17;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "inline",
             2, "block",
@@ -70,7 +72,7 @@ namespace Dalronia.Xml.Css.Attributes {
                 return;
             }
 
-            ReportError(input, node, lineInfo, log);
+            ReportInvalidValue(input, node, lineInfo, log);
         }
     }
 }

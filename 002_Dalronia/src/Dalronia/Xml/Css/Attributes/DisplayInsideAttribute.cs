@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Accepts only its keywords. Constants and map numbers must stay in step.
     /// </summary>
@@ -13,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Table = 3;
         public const int Ruby = 4;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "inline-inside",
             2, "block-inside",
@@ -28,7 +30,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public override void Parse(
             ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree log) {
             if (!TryReadKeyword(input, node, keywords)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
     }

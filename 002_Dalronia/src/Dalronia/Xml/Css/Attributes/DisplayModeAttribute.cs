@@ -1,5 +1,4 @@
 using Dalronia.Collections;
-using i548BLY998s33l994l;
 
 namespace Dalronia.Xml.Css.Attributes
 {
@@ -7,12 +6,12 @@ namespace Dalronia.Xml.Css.Attributes
   /// Accepts a single number or the keyword inherit or normal. Any accepted value then sets flag
   /// bit 4 on the node.
   /// </summary>
-  public class DisplayModeAttribute : CssValueParser
+  public class DisplayModeAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
     public const int Inherit = 0;
     public const int Normal = 1;
 
-    private readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMapFromPairs(
+    private readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(
       0, "inherit",
       1, "normal");
 
@@ -22,16 +21,16 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
       // The number is tried first, so the keywords are read only when it fails.
-      if (!TryReadSingleNumber(context, node) && !TryReadNamedValue(context, node, values)) {
+      if (!TryReadLength(context, node) && !TryReadKeyword(context, node, values)) {
 				ReportInvalidValue(context, node, lineInfo, tree);
         // An invalid value returns before the flag is set.
         return;
       }
 
-      ApplyFlag(node);
+      ApplyFlags(node);
 		}
 
-    public override void ApplyFlag(IXmlNode node) {
+    public override void ApplyFlags(IXmlNode node) {
       // OR keeps any flags already set on Depth.
       node.Depth |= 4;
 		}

@@ -5,10 +5,13 @@ using System.Xml;
 
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// Parses one or more start, end or end-edge keywords, or inherit or none on their own.
 	/// </summary>
-	public class EdgeAttribute : CssValueParser {
+	public class EdgeAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser {
 
 		public const int Inherit = 0;
 		public const int None = 1;
@@ -25,7 +28,7 @@ namespace Dalronia.Xml.Css.Attributes {
 		}
 
 		public override void Parse(ParseContext value, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler) {
-			if (TryReadNamedValue(value, node, keywords))
+			if (TryReadKeyword(value, node, keywords))
 				return;
 
 			ListAttribute attr = new ListAttribute();
@@ -34,7 +37,7 @@ namespace Dalronia.Xml.Css.Attributes {
 
 			// Stops at the first word that is not an edge keyword; later words are not checked.
 			while (!value.IsAtEnd(ref end)) {
-                if ((tmp = ReadTableValue(value, ref end, node, edges)) == null)
+                if ((tmp = ReadKeyedValue(value, ref end, node, edges)) == null)
 					break;
 				attr.Items.Add(tmp);
 			}
@@ -42,7 +45,7 @@ namespace Dalronia.Xml.Css.Attributes {
 			// Only an empty list is an error, so trailing unknown text after a valid keyword is
 			// still accepted.
 			if (attr.Items.Count == 0) {
-				ReportError(value, node, lineInfo, errorHandler);
+				ReportInvalidValue(value, node, lineInfo, errorHandler);
 				return;
 			}
 

@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Display keywords that include ruby types. The numbering differs from DisplayAttribute, for
     /// example "none" is 1 here but 17 there, so the constants of the two classes must not be
@@ -29,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int RubyBaseGroup = 17;
         public const int RubyTextGroup = 18;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "none",
             2, "block",
@@ -58,7 +60,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public override void Parse(
             ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree log) {
             if (!TryReadKeyword(input, node, keywords)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
     }

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     using Dalronia.Collections;
     using Dalronia.Xml.Styles;
     using System;
@@ -9,7 +12,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// Extended list marker styles. Every constant equals the number paired with its keyword in the
     /// map below, and the values run without gaps from 0 to 0x67 (103).
     /// </summary>
-    public class ExtendedListStyleTypeAttribute : CssValueParser, IStyleInheritance
+    public class ExtendedListStyleTypeAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
     {
         /// <summary>
         /// The constants mix decimal and hex literals. Only the values matter, and they must stay
@@ -148,7 +151,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         public AttributeValue Read(ParseContext text, ref int position, ref int itemIndex, ElementNode node)
         {
-            return CssValueParser.ReadTableValue(text, ref position, ref itemIndex, node, this.keywords);
+            return Dalronia.Xml.Css.Attributes.CssAttributeParser.ReadTableValue(text, ref position, ref itemIndex, node, this.keywords);
         }
 
         /// <summary>
@@ -157,7 +160,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         public override void Parse(ParseContext text, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
-            if (!this.TryReadNamedValue(text, node, this.keywords))
+            if (!this.TryReadKeyword(text, node, this.keywords))
             {
                 this.ReportInvalidValue(text, node, lineInfo, errorHandler);
             }

@@ -7,10 +7,13 @@ using IXmlLineInfo = System.Xml.IXmlLineInfo;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// Summary description for VisibilityProperty.
 	/// </summary>
-	public class VisibilityProperty : CssValueParser
+	public class VisibilityProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 		public const int Visible = 1;
@@ -54,7 +57,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
 		{
-			if (TryReadNamedValue(context, element, keywords))
+			if (TryReadKeyword(context, element, keywords))
 			{
 				return;
 			}
@@ -65,7 +68,7 @@ namespace Dalronia.Xml.Css.Attributes
 	/// <summary>
 	/// Summary description for ColorProperty.
 	/// </summary>
-	public class ColorProperty : CssValueParser
+	public class ColorProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0; // inherit
 		public const int None = 1;
@@ -106,7 +109,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// Resolves inherit and currentColor. A missing value or inherit moves on to
 		/// element.NextSibling, and the default is returned when the chain ends.
 		/// </summary>
-		public override StyleAttribute GetComputedValue(ElementNode element)
+		public override StyleAttribute GetAttribute(ElementNode element)
 		{
 			do
 			{
@@ -145,14 +148,14 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
 		{
-			if (TryReadNamedValue(context, element, keywords))
+			if (TryReadKeyword(context, element, keywords))
 			{
 				return;
 			}
 			// position is shared by all reads below, so each read starts where the previous one
 			// stopped.
 			Int32 position = 0;
-			StyleAttribute iccColor = ReadIccColor(context, ref position, element);
+			StyleAttribute iccColor = ReadColorWithIcc(context, ref position, element);
 			if (iccColor != null)
 			{
 				// An ICC color is accepted only when nothing follows it.
@@ -164,7 +167,7 @@ namespace Dalronia.Xml.Css.Attributes
 				ReportInvalidValue(context, element, lineInfo, errorHandler);
 				return;
 			}
-			StyleAttribute rawValue = ReadRawValue(context, ref position, null, element);
+			StyleAttribute rawValue = ReadUrlOrString(context, ref position, null, element);
 			if (rawValue != null)
 			{
 				if (!context.SkipWhitespace(ref position))
@@ -177,13 +180,13 @@ namespace Dalronia.Xml.Css.Attributes
 				ListAttribute list = new ListAttribute(2, context);
 				list.Items.Add(rawValue);
 				list.Items.Add(null);
-				if ((list.Items[1] = ReadTableValue(context, ref position, element, keywords)) != null &&
+				if ((list.Items[1] = ReadKeyedValue(context, ref position, element, keywords)) != null &&
 					!context.SkipWhitespace(ref position))
 				{
 					element.Attributes[this] = list;
 					return;
 				}
-				if ((list.Items[1] = ReadIccColor(context, ref position, element)) != null)
+				if ((list.Items[1] = ReadColorWithIcc(context, ref position, element)) != null)
 				{
 					if (!context.SkipWhitespace(ref position))
 					{
@@ -204,7 +207,7 @@ namespace Dalronia.Xml.Css.Attributes
 	/// <summary>
 	/// Summary description for NoneKeywordProperty.
 	/// </summary>
-	public class NoneKeywordProperty : CssValueParser, IStyleInheritance
+	public class NoneKeywordProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
 	{
 		public const int Inherit = 0;
 		public const int None = 1;
@@ -221,11 +224,11 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
 		{
-			if (TryReadNamedValue(context, element, keywords))
+			if (TryReadKeyword(context, element, keywords))
 			{
 				return;
 			}
-			if (!TryReadUrl(context, element))
+			if (!TryReadUriOrData(context, element))
 			{
 				ReportInvalidValue(context, element, lineInfo, errorHandler);
 			}
@@ -233,11 +236,11 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public StyleAttribute Read(ParseContext context, ref Int32 position, ref Int32 mark, ElementNode element)
 		{
-			StyleAttribute value = ReadTableValue(context, ref position, ref mark, element, keywords);
+			StyleAttribute value = ReadKeyedValue(context, ref position, ref mark, element, keywords);
 
 			if (value == null)
 			{
-				value = ReadRawValue(context, ref position, null, element);
+				value = ReadUrlOrString(context, ref position, null, element);
 			}
 
 			return (value);
@@ -247,7 +250,7 @@ namespace Dalronia.Xml.Css.Attributes
 	/// <summary>
 	/// Summary description for TwoPartProperty.
 	/// </summary>
-	public class TwoPartProperty : CssValueParser
+	public class TwoPartProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		private readonly IStyleInheritance[] readers;
 
@@ -302,7 +305,7 @@ namespace Dalronia.Xml.Css.Attributes
 	/// <summary>
 	/// Summary description for DisplayProperty.
 	/// </summary>
-	public class DisplayProperty : CssValueParser
+	public class DisplayProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0; // inherit
 		public const int None = 1;
@@ -353,7 +356,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
 		{
-			if (TryReadNamedValue(context, element, keywords))
+			if (TryReadKeyword(context, element, keywords))
 			{
 				return;
 			}
@@ -364,7 +367,7 @@ namespace Dalronia.Xml.Css.Attributes
 	/// <summary>
 	/// Summary description for DisplayInsideProperty.
 	/// </summary>
-	public class DisplayInsideProperty : CssValueParser
+	public class DisplayInsideProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0; // inherit
 		public const int InlineInside = 1;
@@ -387,7 +390,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
 		{
-			if (TryReadNamedValue(context, element, keywords))
+			if (TryReadKeyword(context, element, keywords))
 			{
 				return;
 			}
@@ -468,7 +471,7 @@ namespace Dalronia.Xml.Css.Attributes
 			{
 				return ReadItem(context, ref position, ref mark, isItem, element, out value);
 			}
-			return ReadList(context, ref position, ref mark, isItem, element, out value, ',');
+			return ReadAttributeList(context, ref position, ref mark, isItem, element, out value, ',');
 		}
 
 		/// <summary>
@@ -520,15 +523,15 @@ namespace Dalronia.Xml.Css.Attributes
 			if (isItem)
 			{
 				return ReadKeyword(context, ref position, ref mark, isItem, out value, keywords) ||
-					ReadRawValue(context, ref position, ref mark, true, out value, element);
+					ReadUrlOrString(context, ref position, ref mark, true, out value, element);
 			}
 			return ReadKeyword(context, ref position, ref mark, isItem, out value, keywords) ||
-				ReadList(context, ref position, ref mark, isItem, element, out value, ',');
+				ReadAttributeList(context, ref position, ref mark, isItem, element, out value, ',');
 		}
 
 		protected override Boolean ReadItem(ParseContext context, ref Int32 position, ref Int32 mark, Boolean isItem, ElementNode element, out StyleAttribute value)
 		{
-			return ReadRawValue(context, ref position, ref mark, true, out value, element);
+			return ReadUrlOrString(context, ref position, ref mark, true, out value, element);
 		}
 	}
 

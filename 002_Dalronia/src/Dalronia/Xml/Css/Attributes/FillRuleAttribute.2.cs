@@ -4,10 +4,13 @@ using System.Xml;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// Fill rule keyword; inherited and defaulting to nonzero when not given.
 	/// </summary>
-	public class FillRuleAttribute : CssValueParser {
+	public class FillRuleAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser {
 
 		public const int Inherit = 0;
 		public const int NonZero = 1;
@@ -27,10 +30,10 @@ namespace Dalronia.Xml.Css.Attributes {
 
         public override void Parse(ParseContext value, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler) {
 			// Only the three keywords are valid; anything else is reported.
-			if (TryReadNamedValue(value, node, keywords))
+			if (TryReadKeyword(value, node, keywords))
 				return;
 
-			ReportError(value, node, lineInfo, errorHandler);
+			ReportInvalidValue(value, node, lineInfo, errorHandler);
 		} 
 	}
 }

@@ -3,6 +3,8 @@ using Dalronia.Xml.Attributes;
 using System.Xml;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Fill rule keywords. The value is inherited and defaults to "nonzero".
     /// </summary>
@@ -11,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int NonZero = 1; 
         public const int EvenOdd = 2; 
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "nonzero",
             2, "evenodd"
@@ -31,7 +33,7 @@ namespace Dalronia.Xml.Css.Attributes {
 
         public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree log) {
             if (!TryReadKeyword(input, node, keywords)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
     }

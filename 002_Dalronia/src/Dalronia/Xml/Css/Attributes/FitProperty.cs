@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     using Dalronia.Collections;
     using Dalronia.Xml.Styles;
     using System.Xml;
@@ -8,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// Keyword-only fit values. Each constant equals the number paired with its keyword in the map
     /// below.
     /// </summary>
-    public class FitProperty : CssValueParser
+    public class FitProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Fill = 1;
@@ -23,7 +26,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         public override void Parse(ParseContext text, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
-            if (!this.TryReadNamedValue(text, node, this.keywords))
+            if (!this.TryReadKeyword(text, node, this.keywords))
             {
                 this.ReportInvalidValue(text, node, lineInfo, errorHandler);
             }

@@ -1,9 +1,11 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Keywords none, x, xy and y map to codes 0 to 3, matching the constants.
     /// </summary>
-    internal class FlipProperty : CssValueParser
+    internal class FlipProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int None = 0;
         public const int X = 1;
@@ -27,12 +29,12 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // Input that is not one of those names goes to the default parser together with the
             // error handler.
-            if (!TryReadNamedValue(
+            if (!TryReadKeyword(
                 context,
                 node,
                 values))
             {
-                ParseDefault(
+                ReportInvalidValue(
                     context,
                     node,
                     lineInfo,

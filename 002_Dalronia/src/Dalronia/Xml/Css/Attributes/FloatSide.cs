@@ -3,7 +3,10 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class FloatSide : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+    public class FloatSide : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         /// <summary>
         /// These codes must match the numbers paired with each keyword in the values map below.
@@ -26,7 +29,7 @@ namespace Dalronia.Xml.Css.Attributes
         public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
             // Try to read as a value.
-            if (!TryReadNamedValue(context, node, values))
+            if (!TryReadKeyword(context, node, values))
             {
                 // Only the listed keywords are accepted; anything else, including an empty value,
                 // goes to the error handler.

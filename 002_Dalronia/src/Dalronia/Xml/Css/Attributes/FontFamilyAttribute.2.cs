@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     using Dalronia.Collections;
     using Dalronia.Xml;
     using Dalronia.Xml.Attributes;
@@ -13,7 +16,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// Parses a comma-separated list of font families into a ValueGroup. The generic family
     /// keywords become constants, and every other name is kept as a string.
     /// </summary>
-    public class FontFamilyAttribute : CssValueParser, IStyleInheritance
+    public class FontFamilyAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
     {
         public const int Inherit = 0;
         public const int Serif = 1;

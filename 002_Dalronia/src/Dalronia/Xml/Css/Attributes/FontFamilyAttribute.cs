@@ -4,6 +4,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Reads a comma-separated list of font families. The generic names map to keyword values and
     /// the other names become strings.
@@ -19,7 +21,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// <summary>
         /// "inherit" is left out of this map because Parse handles it with TryReadInherit.
         /// </summary>
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             1, "serif",
             2, "sans-serif",
             3, "cursive",
@@ -55,12 +57,12 @@ namespace Dalronia.Xml.Css.Attributes {
                 AttributeValue r = Read(
                     input, ref i, ref j, node);
                 if (r == null) {
-                    ReportError(input, node, lineInfo, log);
+                    ReportInvalidValue(input, node, lineInfo, log);
                     return;
                 }
 
                 node.Attributes[this] = r;
-                MarkFlagsChanged(node);
+                ApplyFlags(node);
             }
         }
 
@@ -169,7 +171,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// </summary>
         /// <param name="node">Свойства атрибутов, к которым относится
         ///текущий тэг.</param>
-        public override void MarkFlagsChanged(IXmlNode node) {
+        public override void ApplyFlags(IXmlNode node) {
             node.Depth |= AttributeFlags.DefinesValue;
         }
     }

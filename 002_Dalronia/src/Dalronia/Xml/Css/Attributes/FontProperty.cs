@@ -4,11 +4,13 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Parses the CSS "font" shorthand, either one of the named keywords below or a list of up to
 	/// three leading parts, a size, an optional "/line-height" and a trailing family.
 	/// </summary>
-	public class FontProperty : CssValueParser {
+	public class FontProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser {
 		public const int
 			Inherit = 0,
 			Caption = 1,
@@ -18,7 +20,7 @@ namespace Dalronia.Xml.Css.Attributes {
 			SmallCaption = 5,
 			StatusBar = 6;
 
-		readonly StringKeyDictionary<ValueAttribute> mappings = AttributeFactory.CreateAttributeMapFromPairs(
+		readonly StringKeyDictionary<ValueAttribute> mappings = AttributeFactory.CreateAttributeMap(
 			0, "inherit",
 			1, "caption",
 			2, "icon",
@@ -35,7 +37,7 @@ namespace Dalronia.Xml.Css.Attributes {
 		}
 
 		public override void Parse(ParseContext source, IXmlNode treeNode, IXmlLineInfo lineInfo, ErrorHandler attrErrors) {
-			if (!TryReadNamedValue(source, treeNode, mappings)) {
+			if (!TryReadKeyword(source, treeNode, mappings)) {
 				CompositeAttribute attr = new CompositeAttribute(6, source);
 				// Six fixed slots so each part keeps its position: 0-2 leading parts, 3 size, 4
 				// line height, 5 family.
@@ -53,7 +55,7 @@ namespace Dalronia.Xml.Css.Attributes {
 						// A token that fits no leading part must be the size; if it is not, the
 						// whole value is rejected.
 						if ((attr.Items[3] = attributeParsers[3].Read(source, ref n, ref n1, treeNode)) == null) {
-							ReportInvalid(source, treeNode, lineInfo, attrErrors);
+							ReportInvalidValue(source, treeNode, lineInfo, attrErrors);
 							return;
 						}
 						if (source.TrimStart(ref n) && source[n] == '/') {
@@ -64,7 +66,7 @@ namespace Dalronia.Xml.Css.Attributes {
 						// Once a size is set, every further token is read as the family; a
 						// repeated family token overwrites slot 5.
 						if ((attr.Items[5] = attributeParsers[4].Read(source, ref n, ref n1, treeNode)) == null) {
-							ReportInvalid(source, treeNode, lineInfo, attrErrors);
+							ReportInvalidValue(source, treeNode, lineInfo, attrErrors);
 							return;
 						}
 					}

@@ -1,12 +1,15 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Reads font-size as a length or a size keyword; also used as one part of a compound value
     /// through Read.
     /// </summary>
     internal class FontSizeProperty : CssAttributeParser, CompoundReader
     {
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
             keywords = PropertyName.n34D4(
             Inherit, "inherit",
             XxSmall, "xx-small",

@@ -3,8 +3,11 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     // Defines how wide or narrow the glyphs of a font are.
-    public class FontStretch : CssValueParser
+    public class FontStretch : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         /// <summary>
         /// These codes must match the numbers paired with each keyword in the values map below,
@@ -46,7 +49,7 @@ namespace Dalronia.Xml.Css.Attributes
         public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
             // Try to read as a value.
-            if (!TryReadNamedValue(context, node, values))
+            if (!TryReadKeyword(context, node, values))
             {
                 // An unmatched keyword is reported and the node is left without the flag set
                 // below.

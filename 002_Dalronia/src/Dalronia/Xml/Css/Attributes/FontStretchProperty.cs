@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Reads font-stretch from its keyword list; bit 4 is set only after a value is read.
     /// </summary>
@@ -26,7 +29,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int ExtraExpanded = 10;
         public const int UltraExpanded = 11;
 
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
             Inherit, "inherit",
             Normal, "normal",
             Wider, "wider",

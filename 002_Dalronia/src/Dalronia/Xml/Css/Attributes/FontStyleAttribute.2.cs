@@ -4,7 +4,11 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class FontStyleAttribute : CssValueParser, IStyleInheritance
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+	public class FontStyleAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
 	{
 		public const int Inherit = 0;
 		public const int Normal = 1;
@@ -39,9 +43,9 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			// Only a recognised keyword sets the element flags; values taken by the fallback leave
 			// them untouched.
-			if ( !TryReadNamedValue( node, element, values ) )
+			if ( !TryReadKeyword( node, element, values ) )
 			{
-				ParseFallback( node, element, li, errors );
+				ReportInvalidValue( node, element, li, errors );
 				return;
 			}
 
@@ -54,7 +58,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public IAttribute Read( ParseContext node, ref int p, ref int e, ElementNode element )
 		{
-			return ReadTableValue( node, ref p, ref e, element, values );
+			return ReadKeyedValue( node, ref p, ref e, element, values );
 		}
 
 		/// <summary>

@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Font style keywords. The value is inherited and defaults to "normal".
     /// </summary>
@@ -13,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Italic = 3;
         public const int Backslant = 4;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "normal",
             2, "oblique",
@@ -49,11 +51,11 @@ namespace Dalronia.Xml.Css.Attributes {
             // DefinesValue is set only after a successful parse. A value that is logged leaves the
             // flag clear.
             if (!TryReadKeyword(input, node, keywords)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
                 return;
             }
 
-            MarkFlagsChanged(node);
+            ApplyFlags(node);
         }
 
         /// <summary>
@@ -72,7 +74,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// </summary>
         /// <param name="node">Свойства атрибутов, к которым относится
         ///текущий тэг.</param>
-        public override void MarkFlagsChanged(IXmlNode node) {
+        public override void ApplyFlags(IXmlNode node) {
             node.Depth |= AttributeFlags.DefinesValue;
         }
     }

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     // per CSS2.1
     // normal | small-caps | inherit
     internal class FontVariantProperty : CssAttributeParser, CompoundReader
@@ -8,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Normal = 1;
         public const int SmallCaps = 2;
 
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
 									Inherit, "inherit",
 									Normal, "normal",
 									SmallCaps, "small-caps"

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     using Dalronia.Collections;
     using Dalronia.Xml.Attributes;
     using Dalronia.Xml.Styles;
@@ -9,7 +12,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// Weight keywords map to small constants. The numeric weights map to IntegerValue objects, so
     /// "400" stays a number and does not become Normal.
     /// </summary>
-    public class FontWeightAttribute : CssValueParser, IStyleInheritance
+    public class FontWeightAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
     {
         public const int Inherit = 0;
         public const int Normal = 1;
@@ -27,12 +30,12 @@ namespace Dalronia.Xml.Css.Attributes
 
         public AttributeValue Read(ParseContext text, ref int position, ref int itemIndex, ElementNode node)
         {
-            return CssValueParser.ReadTableValue(text, ref position, ref itemIndex, node, this.keywords);
+            return Dalronia.Xml.Css.Attributes.CssAttributeParser.ReadTableValue(text, ref position, ref itemIndex, node, this.keywords);
         }
 
         public override void Parse(ParseContext text, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
-            if (this.TryReadNamedValue(text, node, this.keywords))
+            if (this.TryReadKeyword(text, node, this.keywords))
             {
                 // The flag is set only after a successful parse.
                 this.ApplyFlags(node);

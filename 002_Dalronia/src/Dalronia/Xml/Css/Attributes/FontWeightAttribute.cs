@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Font weight keywords. The nine weights from 100 to 900 are also keyword entries that carry
     /// integer values.
@@ -18,7 +20,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// Numbers are matched as text, so only those nine exact spellings are accepted. "450" and
         /// "0700" fail.
         /// </summary>
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "normal",
             2, "bold",
@@ -58,11 +60,11 @@ namespace Dalronia.Xml.Css.Attributes {
             // DefinesValue is set only after a keyword is accepted, and a rejected value is
             // logged.
             if (!TryReadKeyword(input, node, keywords)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
                 return;
             }
 
-            MarkFlagsChanged(node);
+            ApplyFlags(node);
         }
 
         /// <summary>
@@ -81,7 +83,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// </summary>
         /// <param name="node">Свойства атрибутов, к которым относится
         ///текущий тэг.</param>
-        public override void MarkFlagsChanged(IXmlNode node) {
+        public override void ApplyFlags(IXmlNode node) {
             node.Depth |= AttributeFlags.DefinesValue;
         }
     }

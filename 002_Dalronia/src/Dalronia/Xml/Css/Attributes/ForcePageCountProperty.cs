@@ -4,6 +4,9 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Page-count forcing keywords. Extra7 and Extra17 are declared but have no keyword in the map.
 	/// </summary>
@@ -23,7 +26,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// The Inherit constant 0 is mapped to the "inherit" keyword, so an inherit value can be
 		/// told apart by its type.
 		/// </summary>
-		private readonly KeywordMap<ValueAttribute> keywords =
+		private readonly StringKeyDictionary<ValueAttribute> keywords =
 			PropertyName.CreateKeywords(
 			Inherit, "inherit",
 			Auto, "auto",
@@ -44,7 +47,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadKeyword(input, node, keywords)) ReportInvalid(input, node, lineInfo, tree);
+			if (!TryReadKeyword(input, node, keywords)) ReportInvalidValue(input, node, lineInfo, tree);
 		}
 	}
 }

@@ -1,6 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class GlyphOrientationHorizontalAttribute : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+    public class GlyphOrientationHorizontalAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public GlyphOrientationHorizontalAttribute(Tag tag, Tag alternateTag) : base(tag, alternateTag) { }
 

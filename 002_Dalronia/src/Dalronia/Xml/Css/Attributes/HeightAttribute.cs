@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Height is a number, "auto" or "inherit". It is inherited and defaults to "auto".
     /// </summary>
@@ -10,7 +12,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Inherit = 0;
         public const int Auto = 1;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "auto"
         );
@@ -47,7 +49,7 @@ namespace Dalronia.Xml.Css.Attributes {
             // The number is tried before the keywords, and a value that matches neither is logged.
             if (!TryReadNumber(input, node) && !TryReadKeyword(input, node, keywords))
             {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
     }

@@ -1,12 +1,15 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     using Dalronia.Xml.Styles;
     using System.Xml;
 
     /// <summary>
     /// Accepts "inherit", "auto" or a number.
     /// </summary>
-    public class ImageOrientationProperty : CssValueParser
+    public class ImageOrientationProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Auto = 1;
@@ -20,7 +23,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // Keywords are tried first and a number second. An error is reported only when both
             // fail.
-            if (!this.TryReadNamedValue(text, node, this.keywords) && !this.TryReadNumber(text, node))
+            if (!this.TryReadKeyword(text, node, this.keywords) && !this.TryReadNumber(text, node))
             {
                 this.ReportInvalidValue(text, node, lineInfo, errorHandler);
             }

@@ -3,7 +3,9 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class InheritedDefaultAttribute : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+    public class InheritedDefaultAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         // Default value.
         private readonly Dalronia.Xml.Attributes.IntegerValue defaultValue = new Dalronia.Xml.Attributes.IntegerValue(2);

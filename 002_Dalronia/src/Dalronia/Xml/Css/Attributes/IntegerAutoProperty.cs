@@ -5,7 +5,11 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class IntegerAutoProperty : CssValueParser, IStyleInheritance
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+    public class IntegerAutoProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
     {
         public const int Inherit = 0;
         public const int Auto = 1;
@@ -20,8 +24,8 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // Keywords are tried before integers, so "auto" and "inherit" never reach the integer
             // reader.
-            if (!TryReadNamedValue(l, theState, autoAttributes) && !TryReadInteger(l, theState))
-                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+            if (!TryReadKeyword(l, theState, autoAttributes) && !TryReadInteger(l, theState))
+                ReportInvalidValue(l, theState, lineInfo, tagLocker);
         }
 
         /// <summary>
@@ -30,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         public IAttribute Read(ParseContext l, ref int startIndex, ref int length, ElementNode theState)
         {
-            IAttribute keyword = ReadTableValue(l, ref startIndex, ref length, theState, autoAttributes);
+            IAttribute keyword = ReadKeyedValue(l, ref startIndex, ref length, theState, autoAttributes);
             if (keyword != null)
                 return keyword;
 

@@ -3,6 +3,8 @@ using Dalronia.Xml.Attributes;
 using System.Xml;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Letter spacing takes "inherit", "normal" or a number, and cannot be read as part of a
     /// compound value.
@@ -11,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Inherit = 0;
         public const int Normal = 1;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "normal"
         );
@@ -32,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes {
             // A number is tried only after the keyword lookup fails. Any other input is logged and
             // leaves the node unchanged.
             if (!TryReadKeyword(input, node, keywords) && !TryReadNumber(input, node)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
     }

@@ -3,10 +3,12 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>
     /// Line cap property with the keywords inherit, butt, round and square.
     /// </summary>
-    public class LineCap2 : CssValueParser
+    public class LineCap2 : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         #region Constants
 
@@ -62,7 +64,7 @@ namespace Dalronia.Xml.Css.Attributes
         public override void Parse (ParseContext context, ElementNode node,
             IXmlLineInfo lineInfo, ErrorHandler errors)
         {
-            if (!TryReadNamedValue (context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ParseValue (context, node, lineInfo, errors);
         }
 

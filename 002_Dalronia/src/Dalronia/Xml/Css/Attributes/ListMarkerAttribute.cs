@@ -4,10 +4,13 @@ using System.Xml;
 using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// Parses a marker keyword optionally followed by a position keyword, or inherit or none.
 	/// </summary>
-	public class ListMarkerAttribute : CssValueParser {
+	public class ListMarkerAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser {
 
 		public const int Inherit = 0;
 		public const int None = 1;
@@ -28,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes {
 		}
 
 		public override void Parse(ParseContext value, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler) {
-			if (TryReadNamedValue(value, node, keywords))
+			if (TryReadKeyword(value, node, keywords))
 				return;
 
 			// Accent is the list's default marker kind.
@@ -37,9 +40,9 @@ namespace Dalronia.Xml.Css.Attributes {
 
 			// The marker must come first; if it cannot be read, nothing else is tried and an error
 			// is reported.
-			items.Items.Add(ReadTableValue(value, ref end, node, markers));
+			items.Items.Add(ReadKeyedValue(value, ref end, node, markers));
 			if (items.Items[0] != null) {
-				items.Items.Add(ReadTableValue(value, ref end, node, positions));
+				items.Items.Add(ReadKeyedValue(value, ref end, node, positions));
 				// The value is stored only when IsAtEnd returns false after the position read;
 				// every other outcome reports an error.
 				if (!value.IsAtEnd(ref end)) {
@@ -48,7 +51,7 @@ namespace Dalronia.Xml.Css.Attributes {
 				}
 			}
 
-			ReportError(value, node, lineInfo, errorHandler);
+			ReportInvalidValue(value, node, lineInfo, errorHandler);
 		}
 	}
 }

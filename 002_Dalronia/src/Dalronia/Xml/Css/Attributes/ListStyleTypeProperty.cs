@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     using Dalronia.Collections;
     using Dalronia.Xml.Styles;
     using System;
@@ -10,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// The narrower list-style-type set. Its numbers differ from ExtendedListStyleTypeAttribute
     /// (disc is 3 here and 7 there), so values from the two classes must not be mixed.
     /// </summary>
-    public class ListStyleTypeProperty : CssValueParser, IStyleInheritance
+    public class ListStyleTypeProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
     {
         /// <summary>
         /// No constant uses 1. The numbers go straight from Inherit (0) to None (2).
@@ -48,12 +51,12 @@ namespace Dalronia.Xml.Css.Attributes
 
         public AttributeValue Read(ParseContext text, ref int position, ref int itemIndex, ElementNode node)
         {
-            return CssValueParser.ReadTableValue(text, ref position, ref itemIndex, node, this.keywords);
+            return Dalronia.Xml.Css.Attributes.CssAttributeParser.ReadTableValue(text, ref position, ref itemIndex, node, this.keywords);
         }
 
         public override void Parse(ParseContext text, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
-            if (!this.TryReadNamedValue(text, node, this.keywords))
+            if (!this.TryReadKeyword(text, node, this.keywords))
             {
                 this.ReportInvalidValue(text, node, lineInfo, errorHandler);
             }

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     using Dalronia.Xml.Attributes;
 
     /// <summary>
@@ -8,13 +11,13 @@ namespace Dalronia.Xml.Css.Attributes
     /// </summary>
     internal class MarkerProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
             keywords = PropertyName.n34D4(
             0, "inherit",
             1, "none" 
             );
 
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
             markerKeywords = PropertyName.n34D4(
             2, "accent",
             3, "dot",
@@ -22,7 +25,7 @@ namespace Dalronia.Xml.Css.Attributes
             5, "disc" 
             );
 
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
             positionKeywords = PropertyName.n34D4(
             6, "before",
             7, "after"

@@ -3,6 +3,8 @@ using Dalronia.Xml.Attributes;
 using System.Xml;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Marker style keywords, usable on their own or as a part of a compound value.
     /// </summary>
@@ -14,7 +16,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Circle = 4; 
         public const int Disc = 5; 
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "none",
             2, "accent",
@@ -37,7 +39,7 @@ namespace Dalronia.Xml.Css.Attributes {
         ///необходимо выводить сообщения об ошибках.</param>
         public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree log) {
             if (!TryReadKeyword(input, node, keywords)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
 

@@ -4,7 +4,11 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class NoneInheritAttribute : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+	public class NoneInheritAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 		public const int None = 1;
@@ -28,8 +32,8 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public override void Parse( ParseContext node, ElementNode element, System.Xml.IXmlLineInfo li, ErrorHandler errors )
 		{
-			if ( !TryReadNamedValue( node, element, values ) && !TryReadColor( node, element, CssColorTable.Colors ) )
-				ParseFallback( node, element, li, errors );
+			if ( !TryReadKeyword( node, element, values ) && !TryReadColorComplete( node, element, CssColorTable.Colors ) )
+				ReportInvalidValue( node, element, li, errors );
 		}
 	}
 }

@@ -5,7 +5,11 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class NoneOrAutoProperty : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+    public class NoneOrAutoProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Auto = 1;
@@ -24,11 +28,11 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // A number is tried before the keywords, so numeric text never reaches the keyword
             // table.
-            if (!TryReadSingleNumber(l, theState) && !TryReadNamedValue(l, theState, noneOrAutoAttributes))
+            if (!TryReadLength(l, theState) && !TryReadKeyword(l, theState, noneOrAutoAttributes))
             {
                 // Invalid input returns before ApplyFlags, so the flag is only set for an accepted
                 // value.
-                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+                ReportInvalidValue(l, theState, lineInfo, tagLocker);
                 return;
             }
 

@@ -2,6 +2,9 @@ using System;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorCallback = Dalronia.Xml.XmlTree;
+	using StyleNode = Dalronia.Xml.IXmlNode;
+	using ValueReader = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Reads none, inherit, or a url or data value. It also acts as a reader for one part of a
     /// composite value.
@@ -15,7 +18,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int None = 1;
 
         /// <summary>Value types list supposed.</summary>
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(0, "inherit", 1, "none");
 
         #endregion //Types and constants
@@ -35,7 +38,7 @@ namespace Dalronia.Xml.Css.Attributes
             // Keywords are tried before a url or data value.
             if (TryReadKeyword(source, owner, AttributeValues) == false && TryReadUriOrData(source, owner) == false)
             {
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
             }
         }
 

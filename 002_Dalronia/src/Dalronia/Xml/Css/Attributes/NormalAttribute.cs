@@ -2,6 +2,9 @@ using System;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorCallback = Dalronia.Xml.XmlTree;
+	using StyleNode = Dalronia.Xml.IXmlNode;
+	using ValueReader = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Reads inherit, normal or a number. The property is inherited, and its default is normal.
     /// </summary>
@@ -29,7 +32,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
 
         /// <summary>Value types list supposed.</summary>
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(0, "inherit", 1, "normal");
 
         #endregion
@@ -57,7 +60,7 @@ namespace Dalronia.Xml.Css.Attributes
             // is set only when a value was read, and a rejected value leaves Depth unchanged.
             if (!TryReadNumber(source, owner) && !TryReadKeyword(source, owner, AttributeValues))
             {
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
             }
             else
             {

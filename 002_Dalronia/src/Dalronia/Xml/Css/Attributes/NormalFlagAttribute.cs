@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorCallback = Dalronia.Xml.XmlTree;
+	using StyleNode = Dalronia.Xml.IXmlNode;
+	using ValueReader = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Reads inherit, normal or a length. On success it sets bit 4 of the owner's Depth.
     /// </summary>
@@ -12,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Normal = 1;
 
         /// <summary>Value types list supposed.</summary>
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(0, "inherit", 1,"normal");
 
         #endregion //Types and constants
@@ -41,7 +44,7 @@ namespace Dalronia.Xml.Css.Attributes
             }
             else
             {
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
             }
         }
 

@@ -4,12 +4,15 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// 	<code>
 	///		<para>Свойство, принимающее значение normal или число</para>
 	/// 	</code>
 	/// </summary>
-    public class NormalKeywordProperty : CssValueParser
+    public class NormalKeywordProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
 		/// <summary>
 		///	Значение атрибута наследуется.
@@ -23,7 +26,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// Keys 0 and 1 must stay equal to the Inherit and Normal constants.
         /// </summary>
-        private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			0, "inherit",
 			1, "normal"
 		);
@@ -32,7 +35,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
 			// Keywords are tried before numbers, so a value is stored as a number only when it is
 			// not a keyword.
-			if (TryReadNamedValue(source, av, keywords) || TryReadNumber(source, av)) return;
+			if (TryReadKeyword(source, av, keywords) || TryReadNumber(source, av)) return;
 			ReportInvalidValue(source, av, li, errorHandler);
         }
     }

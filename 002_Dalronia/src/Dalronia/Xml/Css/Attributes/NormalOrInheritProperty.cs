@@ -5,7 +5,11 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class NormalOrInheritProperty : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+    public class NormalOrInheritProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Normal = 1;
@@ -34,9 +38,9 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // A number is tried first, then the keywords; the flag is only set once one of them is
             // accepted.
-            if (!TryReadNumber(l, theState) && !TryReadNamedValue(l, theState, normalAttributes))
+            if (!TryReadNumber(l, theState) && !TryReadKeyword(l, theState, normalAttributes))
             {
-                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+                ReportInvalidValue(l, theState, lineInfo, tagLocker);
                 return;
             }
             ApplyFlags(theState);

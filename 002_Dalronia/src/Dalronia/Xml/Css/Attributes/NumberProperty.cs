@@ -2,10 +2,12 @@ using System.Xml;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>
     /// Represents a style property that takes a plain number value.
     /// </summary>
-    public class NumberProperty : CssValueParser
+    public class NumberProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
 
 
@@ -31,9 +33,9 @@ namespace Dalronia.Xml.Css.Attributes
             // Order matters: "inherit" is tried first, a plain number only if that fails, and the
             // general parser runs only when both readers decline, so it never sees a value one of
             // them accepted.
-            if (!TryReadInherit(context, node) && !TryReadUnitlessNumber(context, node))
+            if (!TryReadInherit(context, node) && !TryReadNumberOnly(context, node))
             {
-                ParseDefault(context, node, lineInfo, errorHandler);
+                ReportInvalidValue(context, node, lineInfo, errorHandler);
             }
 
         }

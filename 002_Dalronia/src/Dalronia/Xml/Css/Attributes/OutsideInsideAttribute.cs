@@ -2,6 +2,9 @@ using System;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorCallback = Dalronia.Xml.XmlTree;
+	using StyleNode = Dalronia.Xml.IXmlNode;
+	using ValueReader = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Reads the marker position, outside or inside. Inside, declared below the map, must keep id
     /// 2.
@@ -15,7 +18,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Outside = 1;
 
         /// <summary>Value types list supposed.</summary>
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(0, "inherit", 1, "outside", 2, "inside");
 
         public const int Inside = 2;
@@ -57,7 +60,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // Only inherit, outside or inside is accepted. Any other text is reported.
             if (!TryReadKeyword(source, owner, AttributeValues))
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
         }
 
         #endregion

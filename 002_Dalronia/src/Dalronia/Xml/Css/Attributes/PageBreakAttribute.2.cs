@@ -4,11 +4,14 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Page-break keywords. A valid value also sets flag 32 on the element; the constants match the
     /// map codes.
     /// </summary>
-    public class PageBreakAttribute : CssValueParser
+    public class PageBreakAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Auto = 1;
@@ -27,7 +30,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // An invalid value returns before ApplyFlags, so the flag is set only for an accepted
             // keyword.
-            if (!TryReadNamedValue(context, element, keywords))
+            if (!TryReadKeyword(context, element, keywords))
             {
                 ReportInvalidValue(context, element, lineInfo, errors);
                 return;

@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Break keywords. As a compound reader it also accepts them inside a longer value.
     /// </summary>
@@ -11,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Before = 1;
         public const int After = 2;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "before",
             2, "after"
@@ -31,7 +33,7 @@ namespace Dalronia.Xml.Css.Attributes {
         ///необходимо выводить сообщения об ошибках.</param>
         public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree log) {
             if (!TryReadKeyword(input, node, keywords)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
 

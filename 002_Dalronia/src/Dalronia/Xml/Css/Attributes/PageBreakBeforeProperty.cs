@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Reads page-break-before; the default is auto and bit 32 is set in node.Depth.
     /// </summary>
@@ -12,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Left = 4;
         public const int Right = 5;
 
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
             Inherit, "inherit",
             Auto, "auto",
             Always, "always",

@@ -3,12 +3,12 @@ namespace Dalronia.Xml.Css.Attributes
    /// <summary>
    /// Parses the page-break-inside keyword; the constants match the codes in the keyword map.
    /// </summary>
-   public class PageBreakInsideAttribute : CssValueParser
+   public class PageBreakInsideAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
    {
       public const int Inherit = 0;
       public const int Auto = 1;
       public const int Avoid = 2;
-      private readonly Dalronia.Collections.StringKeyDictionary<CssValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+      private readonly Dalronia.Collections.StringKeyDictionary<CssValue> keywords = AttributeFactory.CreateAttributeMap(
          0, "inherit",
          1, "auto",
          2, "avoid");
@@ -21,9 +21,9 @@ namespace Dalronia.Xml.Css.Attributes
          IXmlNode node, global::System.Xml.IXmlLineInfo lineInfo,
          XmlTree aparms)
       {
-         if (!TryReadNamedValue(context, node, keywords))
+         if (!TryReadKeyword(context, node, keywords))
          {
-            ReportInvalid(context, node, lineInfo, aparms);
+            ReportInvalidValue(context, node, lineInfo, aparms);
             return;
          }
          // Marks the node with bit 0x20 only after a valid value has been read.

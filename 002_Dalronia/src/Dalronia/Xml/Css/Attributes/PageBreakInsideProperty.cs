@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Reads page-break-inside as auto or avoid, or inherit; bit 32 is set once a keyword is read.
     /// </summary>
@@ -8,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int Auto = 1;
         public const int Avoid = 2;
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
             Inherit, "inherit",
             Auto, "auto",
             Avoid, "avoid"

@@ -5,10 +5,13 @@ using Dalronia.Xml.Attributes;
 using System.Xml;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// Parses a page size given either as one of the keywords or as a list of numbers.
 	/// </summary>
-	public class PageSizeAttribute : CssValueParser {
+	public class PageSizeAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser {
 
 		public const int Inherit = 0;
 		public const int Auto = 1;
@@ -37,7 +40,7 @@ namespace Dalronia.Xml.Css.Attributes {
 
 		public override void Parse(ParseContext value, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler) {
 			// A keyword such as landscape or A4 takes precedence over numeric parsing.
-			if (TryReadNamedValue(value, node, keywords))
+			if (TryReadKeyword(value, node, keywords))
 				return;
 
 			ListAttribute attr = new ListAttribute();
@@ -59,7 +62,7 @@ namespace Dalronia.Xml.Css.Attributes {
 				return;
 			}
 
-			ReportError(value, node, lineInfo, errorHandler);
+			ReportInvalidValue(value, node, lineInfo, errorHandler);
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System.Xml;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Reads two parts with two readers, in either order, and stores them as [readers[0] part,
     /// readers[1] part].
@@ -30,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes {
             AttributeValue a = readers[1].Read(input, ref i, ref j, node);
             o ??= readers[0].Read(input, ref i, ref j, node);
             if (o == null || a == null) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
                 return;
             }
 
@@ -42,7 +43,7 @@ namespace Dalronia.Xml.Css.Attributes {
                 node.Attributes[this] = r;
                 return;
             }
-            ReportError(input, node, lineInfo, log);
+            ReportInvalidValue(input, node, lineInfo, log);
         }
     }
 }

@@ -3,11 +3,13 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>
     /// CSS keyword property with eleven placement values; Inherit is 0 and the rest follow in
     /// declaration order.
     /// </summary>
-    public class PlacementAttribute : CssValueParser
+    public class PlacementAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         #region Constants
 
@@ -61,7 +63,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // Named keywords are tried first, so unlisted text falls back to ParseValue, which
             // reports through the error handler.
-            if (!TryReadNamedValue (context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ParseValue (context, node, lineInfo, errors);
         }
 

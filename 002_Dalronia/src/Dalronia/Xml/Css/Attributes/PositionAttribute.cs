@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     using Dalronia.Collections;
     using Dalronia.Xml.Styles;
 
@@ -7,7 +10,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// Parses the position keywords. Each constant must equal the number paired with its keyword in
     /// the map below.
     /// </summary>
-    public class PositionAttribute : CssValueParser
+    public class PositionAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Static = 1;
@@ -26,7 +29,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         public override void Parse(ParseContext text, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
-            if (this.TryReadNamedValue(text, node, this.keywords))
+            if (this.TryReadKeyword(text, node, this.keywords))
             {
                 // The flag is set only after a successful parse. A rejected value reports an error
                 // and leaves node.Depth unchanged.

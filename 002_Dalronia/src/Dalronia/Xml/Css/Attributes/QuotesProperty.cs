@@ -1,9 +1,11 @@
 namespace Dalronia.Xml.Css.Attributes {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     using System.Xml;
 
     using Dalronia.Xml.Attributes;
 
-    public class QuotesProperty : CssValueParser
+    public class QuotesProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public QuotesProperty(Tag tag, Tag baseTag) : base(tag, baseTag)
         {
@@ -30,7 +32,7 @@ namespace Dalronia.Xml.Css.Attributes {
                 node.Attributes[this] = quotes;
                 node.Flags |= 0x4000;
             }
-            else ParseDefault(value, node, lineInfo, errorHandler);
+            else ReportInvalidValue(value, node, lineInfo, errorHandler);
         }
     }
 }

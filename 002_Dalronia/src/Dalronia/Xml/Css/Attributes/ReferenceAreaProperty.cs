@@ -5,6 +5,9 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Keyword map for reference areas. Several keywords share one constant.
 	/// </summary>
@@ -28,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// "left" and "left-margin-area" both map to Left, and right, top and bottom each have a
 		/// matching pair too. Each keyword in a pair yields the same constant.
 		/// </summary>
-		private readonly KeywordMap<ValueAttribute> keywords =
+		private readonly StringKeyDictionary<ValueAttribute> keywords =
 			PropertyName.CreateKeywords(
 			Absolete, "absolete",
 			Left, "left-margin-area",
@@ -58,7 +61,7 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			// The 0x40 Depth bit is set only when a keyword was read.
 			if (TryReadKeyword(input, node, keywords)) ApplyLayoutFlags(node);
-			else ReportInvalid(input, node, lineInfo, tree);
+			else ReportInvalidValue(input, node, lineInfo, tree);
 		}
 
 		public override void ApplyLayoutFlags(IXmlNode node)

@@ -1,5 +1,9 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
+	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
     using Dalronia.Xml.Attributes;
 
     /// <summary>
@@ -8,7 +12,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// </summary>
     internal class ShadowListProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
             keywords = PropertyName.n34D4(
             Inherit, "inherit",
             None, "none");

@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// The map lists "top" before "right", but the numbers still match the constants, Right = 2 and
     /// Top = 3.
@@ -19,7 +21,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int End = 8;
         public const int None = 9;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "left",
             3, "top",
@@ -38,7 +40,7 @@ namespace Dalronia.Xml.Css.Attributes {
 
         public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree log) {
             if (!TryReadKeyword(input, node, keywords)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
     }

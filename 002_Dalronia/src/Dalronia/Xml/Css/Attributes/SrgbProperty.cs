@@ -5,7 +5,11 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class SrgbProperty : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
+    public class SrgbProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Auto = 1;
@@ -23,8 +27,8 @@ namespace Dalronia.Xml.Css.Attributes
             // The order is keywords, then url(...), then any identifier. "sRGB" is matched through
             // the table, so an identifier with the same spelling never reaches the identifier
             // branch.
-            if (!TryReadNamedValue(l, theState, colorAdjustAttributes) && !TryReadUrl(l, theState) && !TryReadIdentifier(l, theState))
-                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+            if (!TryReadKeyword(l, theState, colorAdjustAttributes) && !TryReadUriOrData(l, theState) && !TryReadIdentifier(l, theState))
+                ReportInvalidValue(l, theState, lineInfo, tagLocker);
         }
     }
 }

@@ -1,9 +1,11 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>
     /// Represents the stroke-dashoffset attribute
     /// </summary>
-    public class StrokeDashoffsetAttribute : CssValueParser
+    public class StrokeDashoffsetAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         /// <summary>
         /// Initializes a new instance of the stroke-dashoffset class

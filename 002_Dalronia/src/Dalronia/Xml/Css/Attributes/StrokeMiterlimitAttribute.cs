@@ -1,6 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
-public class StrokeMiterlimitAttribute : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+public class StrokeMiterlimitAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 {
 	public StrokeMiterlimitAttribute(Tag tag, Tag ownerTag) : base(tag, ownerTag)
 	{
@@ -27,7 +29,7 @@ public class StrokeMiterlimitAttribute : CssValueParser
 	/// </summary>
 	public override void Parse(ParseContext context, ElementNode element, System.Xml.IXmlLineInfo lineInfo, ErrorHandler errorHandler)
 	{
-		if (!TryReadInherit(context, element) && !TryReadUnitlessNumber(context, element))
+		if (!TryReadInherit(context, element) && !TryReadNumberOnly(context, element))
 		{
 			ReportInvalidValue(context, element, lineInfo, errorHandler);
 		}

@@ -2,7 +2,9 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class StrokeWidthAttribute : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+    public class StrokeWidthAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public StrokeWidthAttribute(Tag sourceTag, Tag targetTag) : base(sourceTag, targetTag) { }
 

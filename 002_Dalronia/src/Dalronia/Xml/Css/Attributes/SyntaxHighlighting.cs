@@ -3,6 +3,9 @@ using Tag = Dalronia.Xml.Element.Tag;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorCallback = Dalronia.Xml.XmlTree;
+	using StyleNode = Dalronia.Xml.IXmlNode;
+	using ValueReader = Dalronia.Xml.ParseContext;
 	/// <summary>
 	/// Unlike the other two, this one overrides neither Inherited nor DefaultValue.
 	/// </summary>

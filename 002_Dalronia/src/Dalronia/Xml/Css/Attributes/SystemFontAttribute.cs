@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// The font shorthand, which is either a system font keyword or a sequence of parts read by the
     /// given readers. Slots 0 to 2 hold the first three readers' results, 3 holds the fourth, 4
@@ -17,7 +19,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int SmallCaption = 5;
         public const int StatusBar = 6;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "caption",
             2, "icon",
@@ -96,7 +98,7 @@ namespace Dalronia.Xml.Css.Attributes {
 
                         r.Items[3] = readers[3].Read(input, ref j, ref l, node);
                         if (r.Items[3] == null) {
-                            ReportError(input, node, lineInfo, log);
+                            ReportInvalidValue(input, node, lineInfo, log);
                             return;
                         }
 
@@ -111,7 +113,7 @@ namespace Dalronia.Xml.Css.Attributes {
                         // read overwrites slot 5.
                         r.Items[5] = readers[4].Read(input, ref j, ref l, node);
                         if (r.Items[5] == null) {
-                            ReportError(input, node, lineInfo, log);
+                            ReportInvalidValue(input, node, lineInfo, log);
                             return;
                         }
                     }
@@ -126,7 +128,7 @@ namespace Dalronia.Xml.Css.Attributes {
 
             // DefinesValue is set on every path that reaches here, including a keyword and a
             // shorthand that was dropped without being stored.
-            MarkFlagsChanged(node);
+            ApplyFlags(node);
         }
 
         /// <summary>
@@ -134,7 +136,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// </summary>
         /// <param name="node">Свойства атрибутов, к которым относится
         ///    текущий тэг.</param>
-        public override void MarkFlagsChanged(IXmlNode node) {
+        public override void ApplyFlags(IXmlNode node) {
             node.Depth |= AttributeFlags.DefinesValue; ;
         }
     }

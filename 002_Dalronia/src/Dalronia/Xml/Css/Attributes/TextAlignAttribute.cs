@@ -1,14 +1,15 @@
 namespace Dalronia.Xml.Css.Attributes{
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 using Dalronia;
 using Dalronia.Collections;
-using Dalronia.Common;
 using System.Xml;
 using System.Xml.Serialization;
 using Xml;
 using Dalronia.Core;
-using Dalronia.Xml.Tags;
 
-	public class TextAlignAttribute: CssValueParser{
+	public class TextAlignAttribute: Dalronia.Xml.Css.Attributes.CssAttributeParser{
 		public const int Inherit = 0;
 		public const int Relative = 1;
 		public const int Start = 2;
@@ -31,7 +32,7 @@ using Dalronia.Xml.Tags;
 		}
 
 		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler){
-			if(!TryReadNamedValue(context, node, keywords)){
+			if(!TryReadKeyword(context, node, keywords)){
 				ReportInvalidValue(context, node, lineInfo, errorHandler);
 			}
 		}

@@ -5,10 +5,13 @@ using Dalronia.Xml.Attributes;
 
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// Text anchor keyword; inherited and defaulting to start. It has no inherit keyword.
 	/// </summary>
-	public class TextAnchorAttribute : CssValueParser {
+	public class TextAnchorAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser {
 
 		public const int Start = 1;
 		public const int Middle = 2;
@@ -28,10 +31,10 @@ namespace Dalronia.Xml.Css.Attributes {
 		public override bool Inherited { get { return true; } }
 
 		public override void Parse(ParseContext value, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler) {
-			if (TryReadNamedValue(value, node, keywords))
+			if (TryReadKeyword(value, node, keywords))
 				return;
 
-			ReportError(value, node, lineInfo, errorHandler);
+			ReportInvalidValue(value, node, lineInfo, errorHandler);
 		}
 	}
 }

@@ -4,6 +4,9 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Text anchor keywords. The property is inherited and defaults to the start keyword.
 	/// </summary>
@@ -13,7 +16,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int Middle = 2;
 		public const int End = 3;
 
-		private readonly KeywordMap<ValueAttribute> keywords =
+		private readonly StringKeyDictionary<ValueAttribute> keywords =
 			PropertyName.CreateKeywords(Start, "start", Middle, "middle", End, "end");
 
 		public TextAnchorProperty(Tag ownerTag, Tag valueTag)
@@ -37,7 +40,7 @@ namespace Dalronia.Xml.Css.Attributes
 	
 		public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadKeyword(input, node, keywords)) ReportInvalid(input, node, lineInfo, tree);
+			if (!TryReadKeyword(input, node, keywords)) ReportInvalidValue(input, node, lineInfo, tree);
 		}
 	}
 }

@@ -4,10 +4,11 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
 	///<summary>
 	/// Represents a keyword attribute for text effects.
 	///</summary>
-	public class TextEffectAttribute : CssValueParser
+	public class TextEffectAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		/// <summary>
 		/// These numeric codes are the stored attribute values mapped from the keywords below; keep
@@ -22,7 +23,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Creates association between text values and numeric values.
 		/// </summary>
-		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
 			(Int32)Inherit, "inherit",
 			(Int32)None, "none",
 			(Int32)Engrave, "engrave",
@@ -44,8 +45,8 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(ParseContext text, IXmlNode element, System.Xml.IXmlLineInfo lineInfo, ErrorHandler errorHandler)
 		{
 			// Falls back to the default parsing when the text is not one of the keywords.
-			if (!this.TryReadNamedValue(text, element, this.keywords))
-				this.ParseDefault(text, element, lineInfo, errorHandler);
+			if (!this.TryReadKeyword(text, element, this.keywords))
+				this.ReportInvalidValue(text, element, lineInfo, errorHandler);
 		}
 	}
 }

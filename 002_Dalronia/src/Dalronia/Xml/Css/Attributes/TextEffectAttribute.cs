@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Text effect keywords. Any value outside the list is logged.
     /// </summary>
@@ -13,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Emboss = 3;
         public const int Outline = 4;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "none",
             2, "engrave",
@@ -35,7 +37,7 @@ namespace Dalronia.Xml.Css.Attributes {
         ///необходимо выводить сообщения об ошибках.</param>
         public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree log) {
             if (!TryReadKeyword(input, node, keywords)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
     }

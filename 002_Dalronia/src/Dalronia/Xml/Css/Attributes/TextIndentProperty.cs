@@ -1,11 +1,14 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Reads text-indent from a fixed keyword list only; numbers and lengths are not accepted here.
     /// </summary>
     internal class TextIndentProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
             Inherit, "inherit",
             Relative, "relative",
             Start, "start",

@@ -4,10 +4,13 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Text justification keywords; the constants match the codes passed to CreateMap.
     /// </summary>
-    public class TextJustifyAttribute : CssValueParser
+    public class TextJustifyAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Auto = 1;
@@ -27,7 +30,7 @@ namespace Dalronia.Xml.Css.Attributes
         public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler errors)
         {
             // Only keywords are valid; anything else is reported and no value is stored.
-            if (!TryReadNamedValue(context, element, keywords))
+            if (!TryReadKeyword(context, element, keywords))
             {
                 ReportInvalidValue(context, element, lineInfo, errors);
             }

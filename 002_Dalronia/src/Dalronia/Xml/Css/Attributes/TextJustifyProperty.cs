@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     // auto
     //| inter - word
     //| newspaper
@@ -9,7 +12,7 @@ namespace Dalronia.Xml.Css.Attributes
     //| kashida
     internal class TextJustifyProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
             Inherit, "inherit",
             Auto, "auto",
             InterWord, "inter-word",

@@ -1,7 +1,9 @@
 namespace Dalronia.Xml.Css.Attributes{
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 using Dalronia;
 using Dalronia.Collections;
-using Dalronia.Common;
 using System.Xml;
 using System.Xml.Serialization;
 using Xml;
@@ -11,9 +13,8 @@ using Dalronia.Xml.Values;
 using Dalronia.Xml.Collections;
 using Dalronia.Drawing.Colors;
 using Dalronia.Xml.Attributes;
-using Dalronia.Xml.Tags;
 
-	public class TextListAttribute: CssValueParser{
+	public class TextListAttribute: Dalronia.Xml.Css.Attributes.CssAttributeParser{
 		public const int Inherit = 0;
 		public const int None = 1;
 		
@@ -26,7 +27,7 @@ using Dalronia.Xml.Tags;
 		}
 		
 		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler){
-			if(!TryReadNamedValue(context, node, keywords)){
+			if(!TryReadKeyword(context, node, keywords)){
 				int position = 0;
 				Dalronia.Xml.Attributes.ListValueAttribute list = new ListValueAttribute();
 				while(!context.AtEnd(ref position)){

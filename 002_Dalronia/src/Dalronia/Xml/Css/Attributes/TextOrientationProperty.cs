@@ -4,6 +4,9 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Orientation keywords. A parsed value also sets a layout bit on the node.
 	/// </summary>
@@ -12,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int Vertical = 1;
 		public const int BottomToTop = 2;
 
-		private readonly KeywordMap<ValueAttribute> keywords =
+		private readonly StringKeyDictionary<ValueAttribute> keywords =
 			PropertyName.CreateKeywords(Vertical, "vertical", BottomToTop, "bottom-to-top");
 
 		public TextOrientationProperty(Tag ownerTag, Tag valueTag)
@@ -27,7 +30,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			if (TryReadKeyword(input, node, keywords)) ApplyLayoutFlags(node);
-			else ReportInvalid(input, node, lineInfo, tree);
+			else ReportInvalidValue(input, node, lineInfo, tree);
 		}
 		
 		public override void ApplyLayoutFlags(IXmlNode node)

@@ -3,7 +3,7 @@ namespace Dalronia.Xml.Css.Attributes
    /// <summary>
    /// Parses the text-transform keyword; the constants match the codes in the keyword map.
    /// </summary>
-   public class TextTransformAttribute : CssValueParser
+   public class TextTransformAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
    {
       public const int Inherit = 0;
       public const int Capitalize = 1;
@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes
       public const int Lowercase = 3;
       public const int None = 4;
       private CssValue defaultValue;
-      private readonly Dalronia.Collections.StringKeyDictionary<CssValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+      private readonly Dalronia.Collections.StringKeyDictionary<CssValue> keywords = AttributeFactory.CreateAttributeMap(
          0, "inherit",
          1, "capitalize",
          2, "uppercase",
@@ -44,9 +44,9 @@ namespace Dalronia.Xml.Css.Attributes
          IXmlNode node, global::System.Xml.IXmlLineInfo lineInfo,
          XmlTree aparms)
       {
-         if (!TryReadNamedValue(context, node, keywords))
+         if (!TryReadKeyword(context, node, keywords))
          {
-            ReportInvalid(context, node, lineInfo, aparms);
+            ReportInvalidValue(context, node, lineInfo, aparms);
             return;
          }
          // Marks the node with bit 0x4 only after a valid value has been read; an invalid value

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     // per CSS1:
     // [ capitalize | uppercase | lowercase | none ]
     internal class TextTransformProperty : CssAttributeParser
@@ -12,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         private readonly n1CC6Attribute defaultValue;
 
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
             Inherit, "inherit",
             Capitalize, "capitalize",
             Uppercase, "uppercase",

@@ -9,11 +9,14 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Base class for properties whose values are lists or combinations of items. Subclasses supply
     /// Read and override ReadItem or ReadMultiItem.
     /// </summary>
-    public abstract class ValueListProperty : CssValueParser
+    public abstract class ValueListProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         internal KeywordMode flagGroup;
         internal bool allowEmpty;
@@ -46,7 +49,7 @@ namespace Dalronia.Xml.Css.Attributes
                     theState.Depth |= (int)flagGroup;
                     return;
                 }
-                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+                ReportInvalidValue(l, theState, lineInfo, tagLocker);
                 return;
             }
 

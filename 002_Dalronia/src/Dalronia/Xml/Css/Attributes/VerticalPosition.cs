@@ -4,8 +4,11 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	// Класс вертикальной привязки content в cell
-	public class VerticalPosition : CssValueParser
+	public class VerticalPosition : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		// константы возможных значений атрибутов
 		public const int Top = 1;
@@ -30,7 +33,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse( ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errors )
 		{
-			if ( !this.TryReadNamedValue( context, node, values ) )
+			if ( !this.TryReadKeyword( context, node, values ) )
 			{
 				// An unrecognised keyword is reported to errors rather than thrown.
 				this.ReportInvalidValue( context, node, lineInfo, errors );

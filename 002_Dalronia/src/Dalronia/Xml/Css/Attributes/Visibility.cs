@@ -3,10 +3,12 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>
     /// Visibility keyword property: inherit, show or hide.
     /// </summary>
-    public class Visibility : CssValueParser
+    public class Visibility : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         #region Constants
 
@@ -39,7 +41,7 @@ namespace Dalronia.Xml.Css.Attributes
             IXmlLineInfo lineInfo, ErrorHandler errors)
         {
             // A known keyword wins; other text goes to the general parser with error reporting.
-            if (!TryReadNamedValue (context, node, values))
+            if (!TryReadKeyword(context, node, values))
                 ParseValue (context, node, lineInfo, errors);
         }
 

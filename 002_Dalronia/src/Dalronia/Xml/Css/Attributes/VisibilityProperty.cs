@@ -1,11 +1,14 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Reads visibility as show or hide, or inherit.
     /// </summary>
     internal class VisibilityProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
             keywords = PropertyName.n34D4(
             Inherit, "inherit",
             Show, "show",

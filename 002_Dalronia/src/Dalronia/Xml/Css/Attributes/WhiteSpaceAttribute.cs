@@ -4,10 +4,13 @@ using Dalronia.Collections;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Represents the white-space property.
 	/// </summary>
-	public class WhiteSpaceAttribute : CssValueParser {
+	public class WhiteSpaceAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser {
 		/// <summary>
 		/// Preserve characters.
 		/// </summary>
@@ -33,7 +36,7 @@ namespace Dalronia.Xml.Css.Attributes {
 		/// Keyword values 0 to 3 match the Preserve, Collapse, PreserveBreaks and Discard
 		/// constants.
 		/// </summary>
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(
 			0, "preserve",
 			1, "collapse",
 			2, "preserve-breaks",
@@ -48,7 +51,7 @@ namespace Dalronia.Xml.Css.Attributes {
 		public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler handler) {
 			// A recognised keyword sets the preserve flag; any other text goes to the general
 			// value parser and leaves the flag untouched.
-			if (!TryReadNamedValue(context, element, keywords)) {
+			if (!TryReadKeyword(context, element, keywords)) {
 				ParseValue(context, element, lineInfo, handler);
 			}
 			else {

@@ -5,10 +5,13 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// The CSS white-space keywords map to codes 0 to 5; the default is normal, which is 1.
 	/// </summary>
-	public class WhiteSpaceAttribute2 : CssValueParser
+	public class WhiteSpaceAttribute2 : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 		public const int Normal = 1;
@@ -52,9 +55,9 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				HandleUnknownValue(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 			else
 			{

@@ -4,6 +4,9 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// White-space handling keywords. The default is the collapse entry, taken from the map once in
 	/// the constructor.
@@ -15,7 +18,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int PreserveBreaks = 2;
 		public const int Discard = 3;
 
-		private readonly KeywordMap<ValueAttribute> keywords =
+		private readonly StringKeyDictionary<ValueAttribute> keywords =
 			PropertyName.CreateKeywords(Preserve, "preserve", Collapse, "collapse", PreserveBreaks, "preserve-breaks", Discard, "discard");
 
 		private readonly ValueAttribute defaultValue;
@@ -32,7 +35,7 @@ namespace Dalronia.Xml.Css.Attributes
 			// A valid keyword also sets the 0x04 Depth bit. Invalid input is reported and leaves
 			// Depth unchanged.
 			if (TryReadKeyword(input, node, keywords)) ApplyLayoutFlags(node);
-			else ReportInvalid(input, node, lineInfo, tree);
+			else ReportInvalidValue(input, node, lineInfo, tree);
 		}
 		
 		public override void ApplyLayoutFlags(IXmlNode node)

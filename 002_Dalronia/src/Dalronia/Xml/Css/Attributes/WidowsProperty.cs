@@ -1,6 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
-public class WidowsProperty : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+public class WidowsProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
 {
 	internal WidowsProperty(Tag tag, Tag ownerTag) : base(tag, ownerTag)
 	{

@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Width takes "inherit", "auto" or a number. As a compound reader it can also be read as part
     /// of a longer value.
@@ -11,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Inherit = 0;
         public const int Auto = 1;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "auto"
         );
@@ -32,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes {
             // Keywords are tried before numbers, so "auto" is stored as a keyword and not as a
             // failed number.
             if (!TryReadKeyword(input, node, keywords) && !TryReadNumber(input, node)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
 

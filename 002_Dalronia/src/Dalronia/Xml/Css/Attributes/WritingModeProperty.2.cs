@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     using Dalronia.Collections;
     using Dalronia.Xml.Attributes;
     using Dalronia.Xml.Styles;
@@ -10,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// Parses writing-mode keywords only. There is no default override and no flag, so a rejected
     /// value only reports an error.
     /// </summary>
-    public class WritingModeProperty : CssValueParser
+    public class WritingModeProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int LrTb = 1;
@@ -34,7 +37,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         public override void Parse(ParseContext text, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
-            if (!this.TryReadNamedValue(text, node, this.keywords))
+            if (!this.TryReadKeyword(text, node, this.keywords))
             {
                 this.ReportInvalidValue(text, node, lineInfo, errorHandler);
             }

@@ -3,6 +3,8 @@ using Dalronia.Xml.Attributes;
 using System.Xml;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Parses a stacking order value, either a keyword or a whole number. It also serves as one
     /// part of a compound value.
@@ -11,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Inherit = 0;
         public const int Auto = 1;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "auto"
         );
@@ -32,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes {
             // A keyword is tried first, so "auto" and "inherit" are never read as numbers.
             // Anything else must be a whole number.
             if (!TryReadKeyword(input, node, keywords) && !TryReadInteger(input, node)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
 

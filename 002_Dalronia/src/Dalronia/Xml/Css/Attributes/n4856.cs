@@ -2,6 +2,9 @@ using System;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ErrorCallback = Dalronia.Xml.XmlTree;
+	using StyleNode = Dalronia.Xml.IXmlNode;
+	using ValueReader = Dalronia.Xml.ParseContext;
     #region composite
 
     /// <summary>
@@ -26,7 +29,7 @@ namespace Dalronia.Xml.Css.Attributes
             // An error is reported when the parts cannot be read as a list. Nothing is stored in
             // that case.
             if (!TryReadCompoundList(source, readers, owner))
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
         }
 
         #endregion //Methods
@@ -255,7 +258,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         /// <summary>Value types list supposed.</summary>
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(0, "inherit", 1, "normal", 2, "none", 3, "box",
             4, "check", 5, "circle", 6, "diamond", 7, "disc", 8, "hyphen",
             9, "square", 10, "armenian", 11, "cjk-ideographic", 12, "ethiopic-numeric", 13, "georgian", 14, "hebrew",
@@ -310,7 +313,7 @@ namespace Dalronia.Xml.Css.Attributes
             // Only a single keyword from the table is accepted.
             if (TryReadKeyword(source, owner, AttributeValues) == false)
             {
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
             }
         }
 
@@ -395,7 +398,7 @@ namespace Dalronia.Xml.Css.Attributes
         private readonly IAttributeValue defaultValue;
 
         /// <summary>Value types list supposed.</summary>
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(0, "inherit", 2, "none", 4, "circle", 3, "disc", 5, "square", 11, "armenian",
             10, "georgian", 8, "lower-roman", 9, "upper-roman", 6, "decimal", 7, "decimal-leading-zero",
             13, "lower-alpha", 16, "lower-greek", 12, "lower-latin", 15, "upper-alpha", 14, "upper-latin"
@@ -411,7 +414,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             if (TryReadKeyword(source, owner, AttributeValues) == false)
             {
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
             }
         }
 
@@ -483,7 +486,7 @@ namespace Dalronia.Xml.Css.Attributes
             // An integer is tried before inherit. If both fail, an error is reported.
             if (!TryReadInteger(source, owner) && !TryReadInherit(source, owner))
             {
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
             }
         }
 
@@ -514,7 +517,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Scroll = 3;
         public const int Auto = 4;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords
             (Inherit, "inherit", Visible, "visible", Hidden, "hidden", Scroll, "scroll", Auto, "auto");
 
@@ -535,7 +538,7 @@ namespace Dalronia.Xml.Css.Attributes
             System.Xml.IXmlLineInfo lineInfo, ErrorCallback context)
         {
             if (!TryReadKeyword(source, owner, AttributeValues))
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
         }
 
         #endregion
@@ -555,7 +558,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         public const int Auto = 1;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(1, "auto");
 
         #endregion
@@ -593,7 +596,7 @@ namespace Dalronia.Xml.Css.Attributes
             // auto is tried before identifier text, so "auto" is stored as the keyword value. Any
             // other identifier is kept as text.
             if (!TryReadKeyword(source, owner, AttributeValues) && !TryReadIdentifierText(source, owner))
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
         }
 
         #endregion
@@ -617,7 +620,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Auto = 1;
 
         /// <summary>Value types list supposed.</summary>
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(0, "inherit", 1, "auto", 2, "perceptual", 3, "relative-colorimetric", 4, "saturation",
             5, "absolute-colorimetric");
 
@@ -656,7 +659,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             if (TryReadKeyword(source, owner, AttributeValues) == false)
             {
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
             }
         }
 
@@ -680,7 +683,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int None = 1;
 
         /// <summary>Value types list supposed.</summary>
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(0, "inherit", 1, "none");
 
         #endregion //Types and constants
@@ -767,7 +770,7 @@ namespace Dalronia.Xml.Css.Attributes
                 owner.Attributes[this] = attributeSet;
             }
             else
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
         }
 
         #endregion
@@ -792,7 +795,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         public const int Square = 3;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(Inherit, "inherit", Butt, "butt", Round, "round", Square, "square");
 
         #endregion
@@ -826,7 +829,7 @@ namespace Dalronia.Xml.Css.Attributes
             ErrorCallback context)
         {
             if (!TryReadKeyword(source, owner, AttributeValues))
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
         }
 
         #endregion
@@ -846,7 +849,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Miter = 1;
 
         /// <summary>Value types list supposed.</summary>
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> AttributeValues =
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> AttributeValues =
             PropertyKey.CreateKeywords(0, "inherit", 1, "miter", 2, "round",
             3, "bevel");
 
@@ -897,7 +900,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             if (TryReadKeyword(source, owner, AttributeValues) == false)
             {
-                ReportError(source, owner, lineInfo, context);
+                ReportInvalidValue(source, owner, lineInfo, context);
             }
         }
 

@@ -4,6 +4,12 @@ using System.Xml;
 using System.IO;
 namespace Dalronia.Xml.Fo.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using CharCursor = Dalronia.Xml.ParseContext;
+	using PropertyAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Property with the keywords merge and leave-separate; it is inherited and starts as merge.
 	/// </summary>
@@ -24,7 +30,7 @@ namespace Dalronia.Xml.Fo.Attributes
 
 		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, ParseContext errors)
 		{
-			if (!TryParseChoice(input, element, choices))
+			if (!TryReadKeyword(input, element, choices))
 			{
 				ReportInvalidValue(input, element, lineInfo, errors);
 			}

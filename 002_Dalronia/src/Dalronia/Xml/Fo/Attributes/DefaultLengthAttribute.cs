@@ -2,6 +2,10 @@ using Dalronia.Xml.Attributes;
 using System.Xml;
 namespace Dalronia.Xml.Fo.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using CharCursor = Dalronia.Xml.ParseContext;
+	using PropertyAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// A length or percentage property whose initial value is 12 points.
 	/// </summary>

@@ -5,6 +5,12 @@ using System.Xml;
 using Dalronia.Collections;
 namespace Dalronia.Xml.Fo.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using CharCursor = Dalronia.Xml.ParseContext;
+	using PropertyAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// A true/false property that also accepts inherit; it is inherited and starts as true.
 	/// </summary>
@@ -27,7 +33,7 @@ namespace Dalronia.Xml.Fo.Attributes
 
 		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, ParseContext errors)
 		{
-			if (!TryParseChoice(input, element, choices))
+			if (!TryReadKeyword(input, element, choices))
 			{
 				ReportInvalidValue(input, element, lineInfo, errors);
 			}
@@ -35,11 +41,11 @@ namespace Dalronia.Xml.Fo.Attributes
 			{
 				// The flag is set only after a value parses, so an invalid value leaves the
 				// element's flags unchanged.
-				ApplyFlag(element);
+				ApplyFlags(element);
 			}
 		}
 
-		public override void ApplyFlag(XmlNode element)
+		public override void ApplyFlags(XmlNode element)
 		{
 			// Sets bit 4 with OR so other flags already on the element stay intact.
 			element.Flags |= 4;

@@ -6,6 +6,10 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Reads one of six state keywords. It sets no default and leaves IsInherited unchanged.
 	/// </summary>
@@ -22,7 +26,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 		/// The integer paired with each keyword matches the public constant of the same name, so
 		/// these must be kept in step.
 		/// </summary>
-		private readonly Collections.KeywordMap<ValueAttribute> Keywords =
+		private readonly Collections.StringKeyDictionary<ValueAttribute> Keywords =
             PropertyDefinition.CreateKeywords(
 				0, "inherit", 
 				1, "link",

@@ -3,6 +3,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Inherited property; the default "auto" applies only where no ancestor sets a value.
 	/// </summary>
@@ -14,7 +18,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 		public const int Center = 3;
 		public const int After = 4;
 
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords
 			= PropertyDefinition.CreateKeywords
 			(
 				Inherit, "inherit",

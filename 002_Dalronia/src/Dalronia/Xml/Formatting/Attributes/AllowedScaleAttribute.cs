@@ -6,6 +6,10 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     internal class AllowedScaleAttribute : AttributeBase
     {
         public const int Inherit = 0;
@@ -15,7 +19,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         /// "inherit" is left out of this map because TryReadInherit handles it. This leaves the
         /// constant Inherit with no keyword behind it.
         /// </summary>
-        private readonly Collections.KeywordMap<ValueAttribute> Keywords =
+        private readonly Collections.StringKeyDictionary<ValueAttribute> Keywords =
             PropertyDefinition.CreateKeywords(
                 1, "any"
                 );

@@ -2,13 +2,17 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Keyword "auto" or any raw text is accepted; only a value that is neither gets reported as
 	/// invalid.
 	/// </summary>
 	internal class AutoLengthAttribute : AttributeBase
 	{
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords = PropertyDefinition.CreateKeywords
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = PropertyDefinition.CreateKeywords
 		(
 			Auto, "auto"
 		)

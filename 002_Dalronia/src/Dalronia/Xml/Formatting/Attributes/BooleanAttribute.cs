@@ -7,6 +7,10 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// A two-keyword property with no "inherit" keyword. The constants start at 1, not 0.
     /// </summary>
@@ -15,7 +19,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         public const int False = 1;
         public const int True = 2;
 
-        private readonly Collections.KeywordMap<ValueAttribute> Keywords =
+        private readonly Collections.StringKeyDictionary<ValueAttribute> Keywords =
             PropertyDefinition.CreateKeywords(
                 1, "false", 
                 2, "true"

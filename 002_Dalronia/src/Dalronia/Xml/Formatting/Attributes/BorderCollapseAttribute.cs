@@ -6,6 +6,10 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// The keyword map mirrors the constants 0 to 3, and "collapse-with-precedence" must stay
     /// spelled exactly as written here.
@@ -17,7 +21,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         public const int CollapseWithPrecedence = 2;
         public const int Separate = 3;
 
-        private readonly Collections.KeywordMap<ValueAttribute> Keywords =
+        private readonly Collections.StringKeyDictionary<ValueAttribute> Keywords =
             PropertyDefinition.CreateKeywords(
                 0, "inherit", 
                 1, "collapse",

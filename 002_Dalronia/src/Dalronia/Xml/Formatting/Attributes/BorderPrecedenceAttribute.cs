@@ -6,12 +6,16 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     internal class BorderPrecedenceAttribute : AttributeBase
     {
         public const int Inherit = 0;
         public const int Force = 1;
 
-        private readonly Collections.KeywordMap<ValueAttribute> Keywords =
+        private readonly Collections.StringKeyDictionary<ValueAttribute> Keywords =
             PropertyDefinition.CreateKeywords(
                 0, "inherit", 
                 1, "force"

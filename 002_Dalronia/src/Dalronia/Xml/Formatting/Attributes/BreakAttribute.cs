@@ -6,6 +6,10 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     internal class BreakAttribute : AttributeBase
     {
         public const int Inherit = 0;
@@ -15,7 +19,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         public const int EvenPage = 4;
         public const int OddPage = 5;
 
-        private readonly Collections.KeywordMap<ValueAttribute> Keywords =
+        private readonly Collections.StringKeyDictionary<ValueAttribute> Keywords =
             PropertyDefinition.CreateKeywords(
 				0, "inherit", 
 				1, "auto",

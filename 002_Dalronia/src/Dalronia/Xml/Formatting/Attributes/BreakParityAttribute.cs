@@ -2,6 +2,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Not inherited; default "auto". Accepts the keywords or an integer.
 	/// </summary>
@@ -12,7 +16,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 		public const int AutoOdd = 2;
 		public const int AutoEven = 3;
 
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords
 			= PropertyDefinition.CreateKeywords
 			(
 				0, "inherit",

@@ -7,6 +7,10 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// The keywords cover both the relative sides (before, after, start, end) and the absolute
     /// sides (top, bottom, left, right). The integers 0 to 8 match the constants.
@@ -23,7 +27,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         public const int Left = 7;
         public const int Right = 8;
 
-        private readonly Collections.KeywordMap<ValueAttribute> Keywords =
+        private readonly Collections.StringKeyDictionary<ValueAttribute> Keywords =
             PropertyDefinition.CreateKeywords(
                 0, "inherit", 
                 1, "before", 

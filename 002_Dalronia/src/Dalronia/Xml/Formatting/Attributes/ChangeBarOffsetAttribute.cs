@@ -7,6 +7,9 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     internal class ChangeBarOffsetAttribute : AttributeBase
     {
         public ChangeBarOffsetAttribute( Tag tag, Tag ownerTag ) : base( tag, ownerTag ) 

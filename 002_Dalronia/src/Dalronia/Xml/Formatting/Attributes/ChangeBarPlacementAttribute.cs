@@ -7,6 +7,10 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// Seven placement keywords starting at 1, with no "inherit" keyword. The constants must match
     /// the integers in the map.
@@ -21,7 +25,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         public const int Outside = 6;
         public const int Alternate = 7;
 
-        private readonly Collections.KeywordMap<ValueAttribute> Keywords =
+        private readonly Collections.StringKeyDictionary<ValueAttribute> Keywords =
             PropertyDefinition.CreateKeywords(
                 1, "start", 
                 2, "end", 

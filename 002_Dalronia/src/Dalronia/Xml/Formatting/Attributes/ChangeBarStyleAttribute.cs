@@ -8,6 +8,10 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// Ten border-style keywords starting at 1 for "none". There is no "inherit" keyword, and the
     /// constants must stay aligned with the map.
@@ -25,7 +29,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         public const int Inset = 9;
         public const int Outset = 10;
 
-        private readonly Collections.KeywordMap<ValueAttribute> Keywords =
+        private readonly Collections.StringKeyDictionary<ValueAttribute> Keywords =
             PropertyDefinition.CreateKeywords(
                 1, "none", 
                 2, "hidden", 

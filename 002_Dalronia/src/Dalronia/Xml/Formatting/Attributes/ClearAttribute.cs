@@ -6,6 +6,10 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// Nine keywords from "inherit" (0) to "none" (8). The constants mirror the map.
     /// </summary>
@@ -21,7 +25,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         public const int Both = 7;
         public const int None = 8;
 
-        private readonly Collections.KeywordMap<ValueAttribute> Keywords =
+        private readonly Collections.StringKeyDictionary<ValueAttribute> Keywords =
             PropertyDefinition.CreateKeywords(
                 0, "inherit", 
                 1, "start", 

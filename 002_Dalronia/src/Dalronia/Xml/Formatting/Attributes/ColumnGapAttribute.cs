@@ -6,6 +6,9 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// Takes a length or "inherit". The default 12.0 is marked Scale.
     /// </summary>

@@ -6,6 +6,10 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// Takes a length or one of five sizing keywords. The constants match the keyword integers.
     /// </summary>
@@ -17,7 +21,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         public const int ScaleDownToFit = 3;
         public const int ScaleUpToFit = 4;
 
-		private readonly Collections.KeywordMap<ValueAttribute> Keywords =
+		private readonly Collections.StringKeyDictionary<ValueAttribute> Keywords =
             PropertyDefinition.CreateKeywords(
 				0, "inherit", 
 				1, "auto",

@@ -9,6 +9,10 @@ using Dalronia.Xml.Formatting;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Inherited length with default zero. A value with type 0 resolves to null, and a successful
 	/// parse sets flag bit 8.

@@ -2,6 +2,9 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     class DefaultAttributeParser : AttributeBase
     {
         public DefaultAttributeParser(Tag tag, Tag alternateTag) : base(tag, alternateTag) { }
@@ -9,7 +12,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         {
             // Only TryParseValue decides validity. Unlike most sibling parsers, there is no
             // separate inherit check first.
-            if (!TryParseValue(value, state))
+            if (!TryReadKeyword(value, state))
             {
                 ReportInvalidValue(value, state, lineInfo, callback);
             }

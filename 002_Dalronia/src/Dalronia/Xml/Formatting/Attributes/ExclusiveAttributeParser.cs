@@ -2,6 +2,9 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     class ExclusiveAttributeParser : AttributeBase
     {
         public ExclusiveAttributeParser(Tag tag, Tag alternateTag) : base(tag, alternateTag) { }
@@ -9,7 +12,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         {
             // Inherit is checked before the exclusive keywords. Only a value matching neither is
             // reported as invalid.
-            if (!TryParseInherit(value, state) && 
+            if (!TryReadInherit(value, state) && 
                 !TryParseExclusive(value, state))
             {
                 ReportInvalidValue(value, state, lineInfo, callback);

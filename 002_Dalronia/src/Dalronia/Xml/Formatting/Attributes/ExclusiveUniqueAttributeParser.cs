@@ -2,6 +2,9 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     class ExclusiveUniqueAttributeParser : AttributeBase
     {
         public ExclusiveUniqueAttributeParser(Tag tag, Tag alternateTag) : base(tag, alternateTag) { }
@@ -9,7 +12,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         {
             // Inherit is tried before TryParseExclusiveUnique. A value matching neither is only
             // reported, and no node flag is set.
-            if (!TryParseInherit(value, state) &&
+            if (!TryReadInherit(value, state) &&
                 !TryParseExclusiveUnique(value, state))
             {
                 ReportInvalidValue(value, state, lineInfo, callback);

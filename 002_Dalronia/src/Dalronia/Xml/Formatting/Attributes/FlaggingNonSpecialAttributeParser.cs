@@ -3,12 +3,15 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     class FlaggingNonSpecialAttributeParser : AttributeBase
     {
         public FlaggingNonSpecialAttributeParser(Tag tag, Tag alternateTag) : base(tag, alternateTag) { }
         public override void Parse(ParseContext value, FormatState state, IXmlLineInfo lineInfo, ParseCallback callback)
         {
-            if (!TryParseInherit(value, state) && 
+            if (!TryReadInherit(value, state) && 
                 !TryParseNonSpecial(value, state))
             {
                 ReportInvalidValue(value, state, lineInfo, callback);

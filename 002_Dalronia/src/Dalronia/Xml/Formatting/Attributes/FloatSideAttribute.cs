@@ -2,6 +2,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Not inherited; defaults to "none". Values 0 to 8 are the keyword codes that callers compare
 	/// against.
@@ -18,7 +22,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 		public const int Outside = 7;
 		public const int None = 8;
 
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords
 			= PropertyDefinition.CreateKeywords
 			(
 				Inherit, "inherit",

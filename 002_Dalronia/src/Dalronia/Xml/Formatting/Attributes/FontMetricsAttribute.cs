@@ -3,6 +3,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Inherited; default "use-font-metrics". A length is also accepted.
 	/// </summary>
@@ -11,7 +15,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 		public const int Inherit = 0;
 		public const int UseFontMetrics = 1;
 
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords
 			= PropertyDefinition.CreateKeywords
 			(
 				Inherit, "inherit",

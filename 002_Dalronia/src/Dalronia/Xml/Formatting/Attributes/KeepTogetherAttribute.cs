@@ -6,6 +6,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// No default is set, so the base class default applies. Accepts a number or keyword and sets
 	/// flag bit 32.
@@ -16,7 +20,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 		public const int Auto = 1;
 		public const int Always = 2;
 
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords
 			= PropertyDefinition.CreateKeywords
 			(
 				0, "inherit",

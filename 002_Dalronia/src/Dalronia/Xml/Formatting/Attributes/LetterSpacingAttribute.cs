@@ -4,6 +4,10 @@ using System.Xml.Schema;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Inherited; any accepted keyword also sets bit 4 in the state flags.
 	/// </summary>
@@ -13,7 +17,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 		public const int Auto = 1;
 		public const int CharacterByCharacter = 2;
 
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords =
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords =
 			PropertyDefinition.CreateKeywords
 			(
 				0, "inherit",

@@ -3,6 +3,9 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// Default is the number 1; only a bare number is accepted, with no keyword or unit.
     /// </summary>

@@ -4,6 +4,9 @@ using Dalronia.Xml.Formatting;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Inherited; default is 100 percent. Accepts a percentage or "inherit", nothing else.
 	/// </summary>

@@ -2,6 +2,9 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     class NonSpecialAttributeParser : AttributeBase
     {
         public NonSpecialAttributeParser(Tag tag, Tag alternateTag) : base(tag, alternateTag) { }
@@ -9,7 +12,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         {
             // Inherit is checked first. A value rejected by both checks is only reported and sets
             // no flag.
-            if (!TryParseInherit(value, state) &&
+            if (!TryReadInherit(value, state) &&
                 !TryParseNonSpecial(value, state))
             {
                 ReportInvalidValue(value, state, lineInfo, callback);

@@ -2,6 +2,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// Not inherited; default "auto". Codes 7 to 15 stand for multiple-of(1) to (9) and 17 to 25
     /// for end-on-multiple-of(1) to (9). Code 16 is unused, so the end-on code equals the
@@ -20,7 +24,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 
         public const int EndOnMultipleOfOne = 17;
         
-        private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords
+        private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords
 			= PropertyDefinition.CreateKeywords
 			(
 				Inherit, "inherit",

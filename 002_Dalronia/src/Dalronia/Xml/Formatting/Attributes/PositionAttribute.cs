@@ -4,6 +4,10 @@ using System.Xml.Schema;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Not inherited; defaults to "auto". A successful parse sets bit 64 in the state flags.
 	/// </summary>
@@ -14,7 +18,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 		public const int Absolute = 2;
 		public const int Fixed = 3;
 
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords
 			= PropertyDefinition.CreateKeywords
 			(
 				0, "inherit",

@@ -3,6 +3,10 @@ using System.Xml.Schema;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Inherited; default "none". Only the listed keywords are valid.
 	/// </summary>
@@ -13,7 +17,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 		public const int ReferenceArea = 2;
 		public const int Page = 3;
 
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords
 			= PropertyDefinition.CreateKeywords
 			(
 				0, "inherit",

@@ -4,6 +4,10 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Inherited; default "consider-shifts". Only the three keywords are valid, and no flags are
 	/// set.
@@ -14,7 +18,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 		public const int ConsiderShifts = 1;
 		public const int DisregardShifts = 2;
 
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords
 			= PropertyDefinition.CreateKeywords
 			(
 				Inherit, "inherit",

@@ -3,6 +3,10 @@ using Dalronia.Xml.Formatting;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Inherited; default "auto". Only the six listed keywords are accepted, with codes 0 to 5.
 	/// </summary>
@@ -15,7 +19,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 		public const int Indent = 4;
 		public const int Block = 5;
 
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords
 			= PropertyDefinition.CreateKeywords
 			(
 				0, "inherit",

@@ -3,6 +3,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Inherited; default "treat-as-space". Any accepted keyword sets flag bit 4.
 	/// </summary>
@@ -14,7 +18,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 		public const int TreatAsSpace = 3;
 		public const int TreatAsZeroWidthSpace = 4;
 
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords
 			= PropertyDefinition.CreateKeywords
 			(
 				Inherit, "inherit",

@@ -4,6 +4,9 @@ using Dalronia.Xml.Formatting;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Inherited integer with default 2. "inherit" is checked before the integer read.
 	/// </summary>

@@ -3,6 +3,9 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Accepts a plain number only; with no attribute given the default is a zero scale value.
 	/// </summary>

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
   public class LeaderLengthAttribute : AttributeBase
   {
     public LeaderLengthAttribute(Tag name, Tag name2) : base(name, name2)
@@ -11,10 +14,10 @@ namespace Dalronia.Xml.Layout.Attributes
       // Inheritance is tried before a number; only when both fail is the value reported.
       if (TryReadInherit(value, node) == true)
         return;
-      if (TryReadSingleNumber(value, node) == true)
+      if (TryReadLength(value, node) == true)
         return;
 
-      ReportUnknownValue(value, node, lineInfo, asm);
+      ReportInvalidValue(value, node, lineInfo, asm);
     }
   }
 
@@ -27,10 +30,10 @@ namespace Dalronia.Xml.Layout.Attributes
     public override void Parse(XmlContext value, XmlNode2 node, System.Xml.IXmlLineInfo lineInfo, XmlParseInfo asm)
     {
       // Unlike leader length, no inherited value is accepted; only a single number passes.
-      if (TryReadSingleNumber(value, node) == true)
+      if (TryReadLength(value, node) == true)
         return;
 
-      ReportUnknownValue(value, node, lineInfo, asm);
+      ReportInvalidValue(value, node, lineInfo, asm);
     }
   }
 

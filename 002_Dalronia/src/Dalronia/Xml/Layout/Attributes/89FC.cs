@@ -4,6 +4,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// The default is the integer 2, and n2F66 is set. inherit is checked before an integer, and
 	/// n2F0C is reached only when both fail.
@@ -38,7 +39,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public const int False = 1;
 		public const int True = 2;
 		
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(False, "false", True, "true");
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(False, "false", True, "true");
 		
 		internal FlagAttribute(Tag ownerTag, Tag tag, bool useValue, bool exchangeWithParent) : base(ownerTag, tag)
 		{
@@ -49,7 +50,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
 		{
-			if (!TryReadNamedValue(data, context, keywords))
+			if (!TryReadKeyword(data, context, keywords))
 			{
 				n2F0C(data, context, line, tree);
 			}

@@ -5,6 +5,10 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementContext = Dalronia.Xml.IXmlNode;
+	using CharCursor = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
   /// <summary>
   /// Reads an alignment written as "{left}", "{right}", "{center}" or "{decimalpoint}"; any other
   /// form goes to n23AB.

@@ -2,6 +2,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
     /*************************************************************/
     /* Values: */
     /*	 none | hidden | dotted | dashed | solid | double | groove | */
@@ -25,7 +26,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// constants.
         /// </summary>
         private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
-            AttributeFactory.CreateAttributeMapFromPairs(
+            AttributeFactory.CreateAttributeMap(
             None, "none",
             Hidden, "hidden",
             Dotted, "dotted",
@@ -48,7 +49,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
-            if (!TryReadNamedValue(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, n2F27))
                 n2F0C(baseUri, owner, info, parser);
         }
     }

@@ -2,6 +2,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
     /*************************************************************/
     public class ZeroLength : AttributeBase
     {
@@ -16,7 +17,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
             // Accepts either the inherit keyword or one plain number; inherit is tried first.
-            if (!TryReadInherit(baseUri, owner) && !TryReadSingleNumber(baseUri, owner))
+            if (!TryReadInherit(baseUri, owner) && !TryReadLength(baseUri, owner))
             {
                 n2F0C(baseUri, owner, info, parser);
                 return;

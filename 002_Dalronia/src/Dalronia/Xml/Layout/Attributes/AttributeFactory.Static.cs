@@ -2,6 +2,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
     /*************************************************************/
     /* Values: inherit | uniform | non-uniform */
     /* Initial: uniform */
@@ -20,7 +21,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// text, so a spelling not listed here is not matched as a keyword.
         /// </summary>
         private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
-            AttributeFactory.CreateAttributeMapFromPairs(
+            AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Uniform, "uniform",
             NonUniform, "non-uniform");
@@ -37,7 +38,7 @@ namespace Dalronia.Xml.Layout.Attributes
         {
             // A keyword found in the map is taken as it stands; anything else goes to n2F0C with
             // the line info for handling there.
-            if (!TryReadNamedValue(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, n2F27))
                 n2F0C(baseUri, owner, info, parser);
         }
     }
@@ -57,7 +58,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int LastEnding = 4;
 
         private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
-            AttributeFactory.CreateAttributeMapFromPairs(
+            AttributeFactory.CreateAttributeMap(
             FirstStarting, "first-starting",
             FirstIncludingCarryover, "first-including-carryover",
             LastStarting, "last-starting",
@@ -72,7 +73,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
-            if (!TryReadNamedValue(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, n2F27))
                 n2F0C(baseUri, owner, info, parser);
         }
     }
@@ -90,7 +91,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int Document = 3;
 
         private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
-            AttributeFactory.CreateAttributeMapFromPairs(
+            AttributeFactory.CreateAttributeMap(
             Page, "page",
             PageSequence, "page-sequence",
             Document, "document");
@@ -104,7 +105,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
-            if (!TryReadNamedValue(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, n2F27))
                 n2F0C(baseUri, owner, info, parser);
         }
     }
@@ -119,7 +120,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int Relative = 2;
 
         private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
-            AttributeFactory.CreateAttributeMapFromPairs(
+            AttributeFactory.CreateAttributeMap(
             Inherit, "inherit", 
             Static, "static",
             Relative, "relative");
@@ -134,7 +135,7 @@ namespace Dalronia.Xml.Layout.Attributes
         {
             // Only a recognised keyword reaches ApplyFlags; a value sent to n2F0C leaves the
             // owner's Depth bits untouched.
-            if (!TryReadNamedValue(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, n2F27))
             {
                 n2F0C(baseUri, owner, info, parser);
                 return;
@@ -162,7 +163,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int NonBlank = 3;
 
         private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
-            AttributeFactory.CreateAttributeMapFromPairs(
+            AttributeFactory.CreateAttributeMap(
             Inherit, "inherit", 
             All, "all", 
             Normal, "normal", 
@@ -177,7 +178,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
-            if (!TryReadNamedValue(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, n2F27))
                 n2F0C(baseUri, owner, info, parser);
         }
     }

@@ -7,7 +7,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public const int Auto=1;
 
 		private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords=
-			AttributeFactory.CreateAttributeMapFromPairs(1,"auto");
+			AttributeFactory.CreateAttributeMap(1,"auto");
 		
 		internal AutoProperty(Tag namespaceTag,Tag nameTag):
 			base(namespaceTag,nameTag)
@@ -22,8 +22,8 @@ namespace Dalronia.Xml.Layout.Attributes
 		{
 			// A keyword is tried first, then a plain value. An error is reported only if both
 			// attempts fail.
-			if (!TryParseKeyword(attribute,node,keywords) && 
-				!TryParseValue(attribute,node))
+			if (!TryReadKeyword(attribute,node,keywords) && 
+				!TryReadKeyword(attribute,node))
 				ReportInvalidValue(attribute,node,lineInfo,tree);
 		}
 	}

@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Layout.Attributes
     public const int False = 1;
     public const int True = 2;
 
-    readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+    readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
       0, "inherit",
       1, "false",
       2, "true");
@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
     public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
     {
-      if (!TryReadNamedValue(context, node, keywords))
+      if (!TryReadKeyword(context, node, keywords))
       {
         ReportInvalidValue(context, node, lineInfo, tree);
       }

@@ -4,6 +4,9 @@ using Dalronia.Xml.Fo;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
 	/// <summary>
 	/// Accepts only the four keywords below. Any other value is reported through Error.
 	/// </summary>

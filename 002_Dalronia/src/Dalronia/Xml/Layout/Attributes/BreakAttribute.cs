@@ -18,14 +18,14 @@ namespace Dalronia.Xml.Layout.Attributes {
     public const int None = 8;
 
     readonly StringKeyDictionary<AttributeValue> values
-      = AttributeFactory.CreateAttributeMapFromPairs(Inherit, "inherit", Before, "before", Start, "start", End, "end", Left, "left", Right, "right", Inside, "inside", Outside, "outside", None, "none");
+      = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Before, "before", Start, "start", End, "end", Left, "left", Right, "right", Inside, "inside", Outside, "outside", None, "none");
 
     internal BreakAttribute(Tag namespaceName, Tag localName) : base(namespaceName, localName) {
       InitialValue = values["none"];
     }
 
     public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree) {
-      if (!TryReadNamedValue(context, node, values))
+      if (!TryReadKeyword(context, node, values))
         ReportInvalidValue(context, node, lineInfo, tree);
     }
   }

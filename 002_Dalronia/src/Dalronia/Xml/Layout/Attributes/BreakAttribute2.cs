@@ -1,9 +1,10 @@
 using Dalronia.Xml;
-using Tag = Dalronia.Xml.Tag;
+using Tag = Tag;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
 	public class BreakAttribute2 : AttributeBase
 	{
 		public const int Inherit = 0;
@@ -16,7 +17,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		/// <summary>
 		/// The numbers must stay in step with the constants above. "auto" is the fallback.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> values = AttributeFactory.CreateAttributeMapFromPairs(0, "inherit", 1, "auto", 2, "column", 3, "page", 4, "even-page", 5, "odd-page");
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> values = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto", 2, "column", 3, "page", 4, "even-page", 5, "odd-page");
 
 		internal BreakAttribute2(Tag attributeTag, Tag elementTag)
 			: base(attributeTag, elementTag)
@@ -26,16 +27,16 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				ReportError(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 				return;
 			}
 			// As with white-space collapsing, the flag is set only after a valid keyword is read.
-			ApplyFlag(node);
+			ApplyFlags(node);
 		}
 
-		public override void ApplyFlag(IXmlNode node)
+		public override void ApplyFlags(IXmlNode node)
 		{
 			// ORs in the bit valued 32, leaving any other bits already set on Depth untouched.
 			node.Depth |= 32;

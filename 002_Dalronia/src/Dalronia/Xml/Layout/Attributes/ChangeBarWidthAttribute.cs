@@ -4,6 +4,9 @@ using Dalronia.Xml.Fo;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
 	/// <summary>
 	/// Unlike the other keyword maps, this one has no "inherit" entry, and its numbering starts at
 	/// 1.

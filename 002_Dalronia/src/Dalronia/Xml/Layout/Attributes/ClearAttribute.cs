@@ -3,6 +3,9 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Clear attribute. Accepts only the nine keywords below and has no generic or expression form.
     /// </summary>

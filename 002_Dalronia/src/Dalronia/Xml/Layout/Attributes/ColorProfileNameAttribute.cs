@@ -1,4 +1,7 @@
 namespace Dalronia.Xml.Layout.Attributes {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
 	using System.Xml;
 	using Dalronia.Xml.Svg.Elements;
 
@@ -22,7 +25,7 @@ namespace Dalronia.Xml.Layout.Attributes {
                 return;
             }
 
-			ReportUnknownValue(context, node, lineInfo, settings);
+			ReportInvalidValue(context, node, lineInfo, settings);
 		}
 	}
 }

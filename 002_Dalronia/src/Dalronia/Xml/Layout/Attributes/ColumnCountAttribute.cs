@@ -1,5 +1,5 @@
 using Dalronia.Xml;
-using Tag = Dalronia.Xml.Tag;
+using Tag = Tag;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Layout.Attributes
 			// Takes an integer or the "inherit" keyword, tried in that order.
 			if (!TryReadInteger(context, node) && !TryReadInherit(context, node))
 			{
-				ReportError(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

@@ -4,6 +4,9 @@ using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
 	/// <summary>
 	/// Column number attribute.
 	/// </summary>
@@ -29,8 +32,8 @@ namespace Dalronia.Xml.Layout.Attributes
 		{
 			// Only a plain number with no unit is accepted. Any other value goes to
 			// ReportUnknownValue and is not stored.
-			if (!this.TryReadUnitlessNumber(context, node))
-				ReportUnknownValue(context, node, lineInfo, parseInfo);
+			if (!this.TryReadNumberOnly(context, node))
+				ReportInvalidValue(context, node, lineInfo, parseInfo);
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public override void Parse(ParseContext text, IXmlNode context, IXmlLineInfo info, XmlTree source)
 		{
 			// A single number is tried before the "inherit" keyword. Other text goes to n2F0C.
-			if (TryReadSingleNumber(text, context))
+			if (TryReadLength(text, context))
 				return;
 
 			if (TryReadInherit(text, context))

@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Layout.Attributes {
     }
 
     public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
-      if (!TryReadUnitlessNumber(context, node))
+      if (!TryReadNumberOnly(context, node))
         ReportInvalidValue(context, node, lineInfo, tree);
     }
   }

@@ -2,6 +2,10 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using CharCursor = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class DisplayAttribute : AttributeDefinition
     {
         private readonly AttributeValue defaultValue
@@ -17,7 +21,7 @@ namespace Dalronia.Xml.Layout.Attributes
             ParseContext errors)
         {
             // Only a keyword is accepted; when absent, DefaultValue gives a fixed default.
-            if (!TryParseKeyword(text, element))
+            if (!TryReadKeyword(text, element))
                 ReportInvalidValue(text, element, lineInfo, errors);
         }
 

@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Layout.Attributes {
   public class DocumentRootAttribute : AttributeBase {
     public const int DocumentRoot = 1;
 
-    readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMapFromPairs(1, "document-root");
+    readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(1, "document-root");
 
     internal DocumentRootAttribute(Tag namespaceName, Tag localName) : base(namespaceName, localName) {
       InitialValue = values["document-root"];
@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Layout.Attributes {
     public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree) {
       // The named value is tried first, so the keyword wins over an expression that reads the same
       // text.
-      if (!TryReadNamedValue(context, node, values) && !TryReadExpression(context, node))
+      if (!TryReadKeyword(context, node, values) && !TryReadExpression(context, node))
         ReportInvalidValue(context, node, lineInfo, tree);
     }
   }

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Layout.Attributes 
 {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementContext = Dalronia.Xml.IXmlNode;
+	using CharCursor = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Attribute whose default value is a given number attribute.
     /// </summary>

@@ -1,4 +1,7 @@
 namespace Dalronia.Xml.Layout.Attributes {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
   //==============================================================================
   using System.Xml;
   using System.Xml.Schema;
@@ -11,16 +14,16 @@ namespace Dalronia.Xml.Layout.Attributes {
     /// returns before the flag is set.
     /// </summary>
     public override void Parse(XmlContext valueText, XmlNode2 element, IXmlLineInfo lineReader, XmlParseInfo termChars) {
-      if (!TryReadInherit(valueText, element) && !TryReadSingleNumber(valueText, element)) {
-        ReportUnknownValue(valueText, element, lineReader, termChars);
+      if (!TryReadInherit(valueText, element) && !TryReadLength(valueText, element)) {
+        ReportInvalidValue(valueText, element, lineReader, termChars);
         return;
       }
-      ApplyFlag(element);
+      ApplyFlags(element);
     }
     /// <summary>
     /// ORs in 8, so other bits of Depth keep their values.
     /// </summary>
-    public override void ApplyFlag(XmlNode2 element) {
+    public override void ApplyFlags(XmlNode2 element) {
       element.Depth |= 8;
     }
   }

@@ -2,6 +2,9 @@ using Dalronia.Xml.n1704;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Flag attribute handler: accepts an inherit keyword or a number and marks the node when
     /// either is read.
@@ -18,7 +21,7 @@ namespace Dalronia.Xml.Layout.Attributes
         // Flags are set only after a successful read; anything else is reported and leaves the
         // node unchanged.
         if (!this.TryReadInherit(value, node) && !this.TryReadNumber(value, node))
-          this.ReportUnknownValue(value, node, lineInfo, tree);
+          this.ReportInvalidValue(value, node, lineInfo, tree);
         else
           this.SetFlags(node);
       }

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
 
     public class OddOrEvenAttribute : AttributeBase
     {
@@ -19,7 +22,7 @@ namespace Dalronia.Xml.Layout.Attributes
             3, "any"
         );
 
-        internal OddOrEvenAttribute(Dalronia.Xml.Tag tag, Dalronia.Xml.Tag parentTag)
+        internal OddOrEvenAttribute(Tag tag, Tag parentTag)
             : base(tag, parentTag)
         {
             // When the attribute is not given, it defaults to the "any" entry (3), not "inherit".
@@ -28,8 +31,8 @@ namespace Dalronia.Xml.Layout.Attributes
 
         public override void Parse(XmlContext context, XmlNode2 node, System.Xml.IXmlLineInfo lineInfo, XmlParseInfo parseInfo)
         {
-            if (TryParseKeyword(context, node, valueMap)) return;
-            ParseOther(context, node, lineInfo, parseInfo);
+            if (TryReadKeyword(context, node, valueMap)) return;
+            ReportInvalidValue(context, node, lineInfo, parseInfo);
         }
     }
 
@@ -49,7 +52,7 @@ namespace Dalronia.Xml.Layout.Attributes
             3, "traditional"
         );
 
-        internal LetterValueAttribute(Dalronia.Xml.Tag tag, Dalronia.Xml.Tag parentTag)
+        internal LetterValueAttribute(Tag tag, Tag parentTag)
             : base(tag, parentTag)
         {
             // Defaults to the "auto" entry (1).
@@ -58,8 +61,8 @@ namespace Dalronia.Xml.Layout.Attributes
 
         public override void Parse(XmlContext context, XmlNode2 node, System.Xml.IXmlLineInfo lineInfo, XmlParseInfo parseInfo)
         {
-            if (TryParseKeyword(context, node, valueMap)) return;
-            ParseOther(context, node, lineInfo, parseInfo);
+            if (TryReadKeyword(context, node, valueMap)) return;
+            ReportInvalidValue(context, node, lineInfo, parseInfo);
         }
     }
 }

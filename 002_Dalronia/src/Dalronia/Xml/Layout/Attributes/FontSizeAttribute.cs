@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Layout.Attributes
     {
       // A number is tried before the inherit keyword; either one succeeding ends parsing without a
       // report.
-      if (TryReadSingleNumber(context, node) || TryReadInherit(context, node))
+      if (TryReadLength(context, node) || TryReadInherit(context, node))
       {
         return;
       }

@@ -1,9 +1,10 @@
 using Dalronia.Xml;
-using Tag = Dalronia.Xml.Tag;
+using Tag = Tag;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
 	public class ForcePageCountAttribute : AttributeBase
 	{
 		public const int Inherit = 0;
@@ -18,7 +19,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		/// The numbers must stay in step with the constants above. "auto" is also the fallback when
 		/// the attribute is missing.
 		/// </summary>
-		private readonly StringKeyDictionary<PropertyValue> values = AttributeFactory.CreateAttributeMapFromPairs(0, "inherit", 1, "auto", 2, "even", 3, "odd", 4, "end-on-even", 5, "end-on-odd", 6, "no-force");
+		private readonly StringKeyDictionary<PropertyValue> values = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto", 2, "even", 3, "odd", 4, "end-on-even", 5, "end-on-odd", 6, "no-force");
 
 		internal ForcePageCountAttribute(Tag attributeTag, Tag elementTag)
 			: base(attributeTag, elementTag)
@@ -29,9 +30,9 @@ namespace Dalronia.Xml.Layout.Attributes
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// Only the seven listed keywords are accepted here; any other text is reported.
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				ReportError(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Layout.Attributes {
     }
 
     public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree) {
-      if (!TryReadColor(context, node, Styles.CssColorTable.Colors))
+      if (!TryReadColorComplete(context, node, Styles.CssColorTable.Colors))
         ReportInvalidValue(context, node, lineInfo, tree);
     }
   }

@@ -4,12 +4,13 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
 	public class HyphenationLadderCountAttribute : AttributeBase
 	{
 		public const int Inherit = 0;
 		public const int NoLimit = 1;
 		
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(Inherit, "inherit", NoLimit, "no-limit");
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", NoLimit, "no-limit");
 
 		internal HyphenationLadderCountAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
 		{
@@ -23,9 +24,9 @@ namespace Dalronia.Xml.Layout.Attributes
 		/// </summary>
 		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
 		{
-			if (!TryReadNamedValue(data, context, keywords))
+			if (!TryReadKeyword(data, context, keywords))
 			{
-                if (TryReadUnitlessNumber(data, context))
+                if (TryReadNumberOnly(data, context))
                 {
                     return;
                 }

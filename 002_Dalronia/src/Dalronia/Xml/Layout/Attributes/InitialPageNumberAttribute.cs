@@ -4,6 +4,9 @@ using Dalronia.Xml.Fo;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
 	public class InitialPageNumberAttribute : AttributeBase
 	{
 		public const int Inherit = 0;

@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Layout.Attributes {
         private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue>
         values =
                 AttributeFactory.
-                CreateAttributeMapFromPairs(0,
+                CreateAttributeMap(0,
                         "inherit",
                         1,
                         "before", 2,
@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Layout.Attributes {
         }
 
         public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree settings) {
-            if (!TryReadNamedValue(context, node, values)) {
+            if (!TryReadKeyword(context, node, values)) {
                 ReportInvalidValue(context, node, lineInfo, settings);
             }
         }
@@ -43,7 +43,7 @@ namespace Dalronia.Xml.Layout.Attributes {
         private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue>
         values =
                 AttributeFactory.
-                CreateAttributeMapFromPairs(0, "inherit", 1, "space",
+                CreateAttributeMap(0, "inherit", 1, "space",
                         2, "rule", 3, "dots",
                         4, "use-content");
 
@@ -54,7 +54,7 @@ namespace Dalronia.Xml.Layout.Attributes {
         }
 
         public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree settings) {
-            if (!TryReadNamedValue(context, node, values)) {
+            if (!TryReadKeyword(context, node, values)) {
                 ReportInvalidValue(context, node, lineInfo, settings);
             }
         }
@@ -68,7 +68,7 @@ namespace Dalronia.Xml.Layout.Attributes {
         private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue>
         values =
                 AttributeFactory.
-                CreateAttributeMapFromPairs(0, "inherit", 1,
+                CreateAttributeMap(0, "inherit", 1,
                         "auto", 2,
                         "character-by-character");
 
@@ -84,7 +84,7 @@ namespace Dalronia.Xml.Layout.Attributes {
         public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree settings) {
             // On an invalid value the method returns early, so the node flag is set only after a
             // successful parse.
-            if (!TryReadNamedValue(context, node, values)) {
+            if (!TryReadKeyword(context, node, values)) {
                 ReportInvalidValue(context, node, lineInfo, settings);
                 return;
             }
@@ -114,7 +114,7 @@ namespace Dalronia.Xml.Layout.Attributes {
         private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue>
         values =
                 AttributeFactory.
-                CreateAttributeMapFromPairs(0, "inherit", 1,
+                CreateAttributeMap(0, "inherit", 1,
                         "auto", 2,
                         "scale-to-fit", 3,
                         "scale-down-to-fit",
@@ -129,8 +129,8 @@ namespace Dalronia.Xml.Layout.Attributes {
         public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree settings) {
             // A number is read first, so only text that is not a number falls through to keyword
             // lookup.
-            if (!TryReadSingleNumber(context, node)
-              && !TryReadNamedValue(context, node, values)) {
+            if (!TryReadLength(context, node)
+              && !TryReadKeyword(context, node, values)) {
                 ReportInvalidValue(context, node, lineInfo, settings);
             }
         }

@@ -6,6 +6,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
     public class LinkModeAttribute : AttributeBase
     {
         public const int Link = 1;
@@ -13,7 +14,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// <summary>
         /// Keyword codes must stay equal to the Link and NoLink constants above.
         /// </summary>
-        private readonly StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
             1, "link",
             2, "no-link");
 
@@ -29,7 +30,7 @@ namespace Dalronia.Xml.Layout.Attributes
             IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
             // An unmatched keyword falls through to expression parsing.
-            if (!TryParseKeyword(context, node, keywords))
+            if (!TryReadKeyword(context, node, keywords))
             {
                 ParseExpression(context, node, lineInfo, tree);
             }

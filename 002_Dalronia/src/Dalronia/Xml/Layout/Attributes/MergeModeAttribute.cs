@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int Merge = 1;
         public const int LeaveSeparate = 2;
 
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(Merge, "merge", LeaveSeparate, "leave-separate");
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(Merge, "merge", LeaveSeparate, "leave-separate");
 
         internal MergeModeAttribute(Tag localName, Tag namespaceName): base(localName, namespaceName)
         {
@@ -21,8 +21,8 @@ namespace Dalronia.Xml.Layout.Attributes
 
         public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!this.TryReadNamedValue(context, node, this.keywords))
-                this.ReportError(context, node, lineInfo, tree);
+            if (!this.TryReadKeyword(context, node, this.keywords))
+                this.ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
 
@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int Inherit = 0;
         public const int UseFontMetrics = 1;
 
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(Inherit, "inherit", UseFontMetrics, "use-font-metrics");
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", UseFontMetrics, "use-font-metrics");
 
         internal FontMetricsAttribute(Tag localName, Tag namespaceName): base(localName, namespaceName)
         {
@@ -44,8 +44,8 @@ namespace Dalronia.Xml.Layout.Attributes
         {
             // A plain number is tried first. Only when that fails is the text matched against
             // "inherit" and "use-font-metrics".
-            if (!this.TryReadSingleNumber(context, node) && !this.TryReadNamedValue(context, node, this.keywords))
-                this.ReportError(context, node, lineInfo, tree);
+            if (!this.TryReadLength(context, node) && !this.TryReadKeyword(context, node, this.keywords))
+                this.ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
 }

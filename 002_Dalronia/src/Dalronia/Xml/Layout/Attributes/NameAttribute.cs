@@ -1,4 +1,7 @@
 namespace Dalronia.Xml.Layout.Attributes {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
   //==============================================================================
   using System.Xml;
   using System.Xml.Schema;
@@ -11,7 +14,7 @@ namespace Dalronia.Xml.Layout.Attributes {
     /// </summary>
     public override void Parse(XmlContext valueText, XmlNode2 element, IXmlLineInfo lineReader, XmlParseInfo termChars) {
         if(!TryReadIdentifier(valueText, element)) {
-          ReportUnknownValue(valueText, element, lineReader, termChars);
+          ReportInvalidValue(valueText, element, lineReader, termChars);
         }
     }
   }

@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public const int Auto=6;
 		
 		private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords=
-			AttributeFactory.CreateAttributeMapFromPairs(0,"inherit",1,"visible",2,"hidden",3,"scroll",
+			AttributeFactory.CreateAttributeMap(0,"inherit",1,"visible",2,"hidden",3,"scroll",
 				4,"error-if-overflow",5,"repeat",6,"auto");
 		
 		internal OverflowProperty(Tag namespaceTag,Tag nameTag):
@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Layout.Attributes
 			XmlTree tree)
 		{
 			// Only the listed keywords are accepted. Any other text is reported as invalid.
-			if (!TryParseKeyword(attribute,node,keywords))
+			if (!TryReadKeyword(attribute,node,keywords))
 				ReportInvalidValue(attribute,node,lineInfo,tree);
 		}
 	}

@@ -4,6 +4,12 @@ using Dalronia.Collections;
 using System.Xml;
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using CharCursor = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Page side keyword; the values start at 1 and there is no inherit choice.
 	/// </summary>
@@ -31,7 +37,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, ParseContext errors)
 		{
-			if (!TryParseChoice(input, element, choices))
+			if (!TryReadKeyword(input, element, choices))
 			{
 				ReportInvalidValue(input, element, lineInfo, errors);
 			}

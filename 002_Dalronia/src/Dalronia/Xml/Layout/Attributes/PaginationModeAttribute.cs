@@ -6,6 +6,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
     public class PaginationModeAttribute : AttributeBase
     {
         public const int Auto = 1;
@@ -16,7 +17,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// Codes 1 to 4 mirror the constants above; lookups by keyword text must use these exact
         /// spellings.
         /// </summary>
-        private readonly StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
             1, "auto",
             2, "paginate",
             3, "bounded-in-one-dimension",
@@ -32,7 +33,7 @@ namespace Dalronia.Xml.Layout.Attributes
             IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
             // Keyword match wins; anything else is evaluated as an expression.
-            if (!TryParseKeyword(context, node, keywords))
+            if (!TryReadKeyword(context, node, keywords))
             {
                 ParseExpression(context, node, lineInfo, tree);
             }

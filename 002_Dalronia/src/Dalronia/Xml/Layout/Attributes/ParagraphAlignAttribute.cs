@@ -6,6 +6,8 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
   /// <summary>
   /// Defaults to start; Parse accepts a keyword or any text before falling back to the error
   /// handler.
@@ -23,7 +25,7 @@ namespace Dalronia.Xml.Layout.Attributes
     public const int Left = 7;
     public const int Right = 8;
 
-    private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMapFromPairs(
+    private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
       Inherit, "inherit",
       Start, "start",
       Center, "center",
@@ -44,8 +46,8 @@ namespace Dalronia.Xml.Layout.Attributes
 
     public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
     {
-      if (!TryReadNamedValue(context, node, values))
-        if (!TryReadAnyText(context, node))
+      if (!TryReadKeyword(context, node, values))
+        if (!TryReadRawText(context, node))
           n2F0C(context, node, lineInfo, tree);
     }
     #endregion

@@ -6,6 +6,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
     public class ReferenceAreaModeAttribute : AttributeBase
     {
         public const int Inherit = 0;
@@ -15,7 +16,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// <summary>
         /// Codes 0 to 3 must match Inherit, None, ReferenceArea and Page.
         /// </summary>
-        private readonly StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "none",
             2, "reference-area",
@@ -32,7 +33,7 @@ namespace Dalronia.Xml.Layout.Attributes
             IXmlLineInfo lineInfo, XmlTree tree)
         {
             // Falls back to an expression when no keyword matches.
-            if (!TryParseKeyword(context, node, keywords))
+            if (!TryReadKeyword(context, node, keywords))
             {
                 ParseExpression(context, node, lineInfo, tree);
             }

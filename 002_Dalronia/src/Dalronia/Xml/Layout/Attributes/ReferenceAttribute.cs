@@ -1,4 +1,7 @@
 namespace Dalronia.Xml.Layout.Attributes {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
 	using Dalronia.Xml.Svg.Elements;
 	using System.Xml;
 
@@ -15,10 +18,10 @@ namespace Dalronia.Xml.Layout.Attributes {
 									XmlNode2 node,
 									IXmlLineInfo lineInfo,
 									XmlParseInfo settings) {
-			if (TryReadAnyText(context, node)) {
+			if (TryReadRawText(context, node)) {
                 return;
             }
-			ReportUnknownValue(context, node, lineInfo, settings);
+			ReportInvalidValue(context, node, lineInfo, settings);
 		}
 	}
 }

@@ -1,9 +1,10 @@
 using Dalronia.Xml;
-using Tag = Dalronia.Xml.Tag;
+using Tag = Tag;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
 	public class RegionNameAttribute : AttributeBase
 	{
 		public const int Inherit = 0;
@@ -16,7 +17,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		/// <summary>
 		/// Keys are the full region names as they appear in the document, not short forms.
 		/// </summary>
-		private readonly StringKeyDictionary<PropertyValue> values = AttributeFactory.CreateAttributeMapFromPairs(0, "inherit", 1, "xsl-region-body", 2, "xsl-region-start", 3, "xsl-region-end", 4, "xsl-region-before", 5, "xsl-region-after");
+		private readonly StringKeyDictionary<PropertyValue> values = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "xsl-region-body", 2, "xsl-region-start", 3, "xsl-region-end", 4, "xsl-region-before", 5, "xsl-region-after");
 
 		internal RegionNameAttribute(Tag attributeTag, Tag elementTag)
 			: base(attributeTag, elementTag)
@@ -27,13 +28,13 @@ namespace Dalronia.Xml.Layout.Attributes
 			// A known region name is tried first; failing that, any identifier is accepted. This
 			// allows references to other named regions, and only input that is neither gets
 			// reported.
-			if (!TryReadNamedValue(context, node, values) && !TryReadIdentifier(context, node))
+			if (!TryReadKeyword(context, node, values) && !TryReadIdentifier(context, node))
 			{
-				ReportError(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 		
-		protected override PropertyValue ResolveValue(IXmlNode node)
+		protected override PropertyValue GetAttribute(IXmlNode node)
 		{
 			// Derives the value from the element's local-name id rather than from any attribute
 			// text. Ids not listed give null.

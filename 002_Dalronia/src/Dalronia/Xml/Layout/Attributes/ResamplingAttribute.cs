@@ -12,7 +12,7 @@ namespace Dalronia.Xml.Layout.Attributes
     public const int IntegerPixels = 2;
     public const int ResampleAnyMethod = 3;
 
-    readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+    readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
       0, "inherit",
       1, "auto",
       2, "integer-pixels",
@@ -27,7 +27,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
     public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
     {
-      if (!TryReadNamedValue(context, node, keywords))
+      if (!TryReadKeyword(context, node, keywords))
       {
         ReportInvalidValue(context, node, lineInfo, tree);
       }

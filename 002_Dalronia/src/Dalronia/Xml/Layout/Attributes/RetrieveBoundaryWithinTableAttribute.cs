@@ -6,6 +6,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Attribute whose value is one of four boundary keywords or, failing that, an expression.
     /// </summary>
@@ -19,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// Each keyword maps to the integer of the matching public constant, so the two lists must
         /// change together.
         /// </summary>
-        private readonly StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
             1, "first-starting-within-page",
             2, "first-including-carryover",
             3, "last-starting-within-page",
@@ -35,7 +36,7 @@ namespace Dalronia.Xml.Layout.Attributes
         {
             // Keywords are tried first; only text that matches none of them is parsed as an
             // expression.
-            if (!TryParseKeyword(context, node, keywords))
+            if (!TryReadKeyword(context, node, keywords))
             {
                 ParseExpression(context, node, lineInfo, tree);
             }

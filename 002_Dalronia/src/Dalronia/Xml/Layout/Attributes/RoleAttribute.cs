@@ -6,6 +6,9 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Role attribute. A keyword value is tried first, then a generic value, then an expression;
     /// input matching none of these raises a parse warning.

@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Layout.Attributes {
     public const int Any = 5;
 
     readonly StringKeyDictionary<AttributeValue> values
-      = AttributeFactory.CreateAttributeMapFromPairs(Inherit, "inherit", Only, "only", First, "first", Last, "last", Rest, "rest", Any, "any");
+      = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Only, "only", First, "first", Last, "last", Rest, "rest", Any, "any");
 
     internal ScopeAttribute(Tag namespaceName, Tag localName) : base(namespaceName, localName) {
       // "any" is the default, so an absent attribute applies to every scope.
@@ -23,7 +23,7 @@ namespace Dalronia.Xml.Layout.Attributes {
     }
 
     public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree) {
-      if (!TryReadNamedValue(context, node, values))
+      if (!TryReadKeyword(context, node, values))
         ReportInvalidValue(context, node, lineInfo, tree);
     }
   }

@@ -5,6 +5,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
     public class ShiftModeAttribute : AttributeBase
     {
         public const int Inherit = 0;
@@ -13,7 +14,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// <summary>
         /// Code 0 is the explicit "inherit" keyword, separate from the IsInherited flag set below.
         /// </summary>
-        private readonly StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "consider-shifts",
             2, "disregard-shifts");
@@ -29,7 +30,7 @@ namespace Dalronia.Xml.Layout.Attributes
             IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
             // Keyword text is matched before falling back to an expression.
-            if (!TryParseKeyword(context, node, keywords))
+            if (!TryReadKeyword(context, node, keywords))
             {
                 ParseExpression(context, node, lineInfo, tree);
             }

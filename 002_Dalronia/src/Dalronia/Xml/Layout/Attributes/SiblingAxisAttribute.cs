@@ -4,6 +4,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Either one of the fixed keywords, or a list of identifiers that must cover the whole text;
 	/// defaults to any.
@@ -24,7 +25,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 		}
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
-			if (TryReadNamedValue(value, element, keywords))
+			if (TryReadKeyword(value, element, keywords))
 				return;
 
 			n2EEFAttribute list = new n2EEFAttribute();
@@ -69,7 +70,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 		}
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
-			if (!TryReadNamedValue(value, element, keywords))
+			if (!TryReadKeyword(value, element, keywords))
 				n2F0C(value, element, lineInfo, state);
 		}
 	}
@@ -80,7 +81,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 	/// </summary>
 	public class RotationAttribute : AttributeBase {
 		public const int Inherit = 0;
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(
 			 0, "inherit",
 			new IntegerValue(0), "0",
 			 new IntegerValue(90), "90",
@@ -96,7 +97,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 		}
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
-			if (!TryReadNamedValue(value, element, keywords))
+			if (!TryReadKeyword(value, element, keywords))
 				n2F0C(value, element, lineInfo, state);
 		}
 	}

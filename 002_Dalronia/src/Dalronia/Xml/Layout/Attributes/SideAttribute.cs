@@ -6,6 +6,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Side keyword covering relative sides (before, after, start, end) and absolute ones (top,
     /// bottom, left, right).
@@ -25,7 +26,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// Codes 0 to 8 must stay aligned with the constants above, including 0 for the inherit
         /// keyword.
         /// </summary>
-        private readonly StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit", 1, "before", 2, "after", 3, "start",
             4, "end", 5, "top", 6, "bottom", 7, "left", 8, "right");
 
@@ -41,7 +42,7 @@ namespace Dalronia.Xml.Layout.Attributes
             IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
             // Unmatched text is treated as an expression.
-            if (!TryParseKeyword(context, node, keywords))
+            if (!TryReadKeyword(context, node, keywords))
             {
                 ParseExpression(context, node, lineInfo, tree);
             }

@@ -3,12 +3,13 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Layout.Attributes;
 namespace Dalronia.Xml.Layout.Attributes {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
 	public class OverflowHandling : AttributeBase {
 		public const int Inherit = 0;
 		public const int Auto = 1;
 		public const int Suppress = 2;
 		public const int Retain = 3;
-		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
 			0, "inherit",
 			1, "auto",
 			2, "suppress",
@@ -19,8 +20,8 @@ namespace Dalronia.Xml.Layout.Attributes {
 		/// </summary>
 		internal OverflowHandling(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag) { defaultValue = keywords["auto"]; }
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
-			if(!TryReadNamedValue(context, node, keywords)) {
-				ReportInvalid(context, node, lineInfo, tree);
+			if(!TryReadKeyword(context, node, keywords)) {
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}
@@ -28,15 +29,15 @@ namespace Dalronia.Xml.Layout.Attributes {
 		public const int Inherit = 0;
 		public const int Width = 1;
 		public const int Height = 2;
-		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
 			0, "inherit",
 			1, "width",
 			2, "height"
 		);
 		internal ExtentBasis(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag) { defaultValue = keywords["width"]; }
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
-			if(!TryReadNamedValue(context, node, keywords)) {
-				ReportInvalid(context, node, lineInfo, tree);
+			if(!TryReadKeyword(context, node, keywords)) {
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}
@@ -49,7 +50,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 		public const int Double = 5;
 		public const int Groove = 6;
 		public const int Ridge = 7;
-		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
 			0, "inherit",
 			1, "none",
 			2, "dotted",
@@ -67,8 +68,8 @@ namespace Dalronia.Xml.Layout.Attributes {
 			inheritable = true;
 		}
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
-			if(!TryReadNamedValue(context, node, keywords)) {
-				ReportInvalid(context, node, lineInfo, tree);
+			if(!TryReadKeyword(context, node, keywords)) {
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}
@@ -76,7 +77,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 		public const int Inherit = 0;
 		public const int Auto = 1;
 		public const int Indefinite = 2;
-		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
 			0, "inherit",
 			1, "auto",
 			2, "indefinite"
@@ -85,15 +86,15 @@ namespace Dalronia.Xml.Layout.Attributes {
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
 			// A number is tried before the keywords, so numeric input never reaches the keyword
 			// table.
-			if(!TryReadNumber(context, node) && !TryReadNamedValue(context, node, keywords)) {
-				ReportInvalid(context, node, lineInfo, tree);
+			if(!TryReadNumber(context, node) && !TryReadKeyword(context, node, keywords)) {
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}
 	public class CountLimit : AttributeBase {
 		public const int Inherit = 0;
 		public const int NoLimit = 1;
-		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
 			0, "inherit",
 			1, "no-limit"
 		);
@@ -101,8 +102,8 @@ namespace Dalronia.Xml.Layout.Attributes {
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
 			// Keywords are tried first here, then a unitless number, the reverse of the order used
 			// for lengths.
-			if(!TryReadNamedValue(context, node, keywords) && !TryReadUnitlessNumber(context, node)) {
-				ReportInvalid(context, node, lineInfo, tree);
+			if(!TryReadKeyword(context, node, keywords) && !TryReadNumberOnly(context, node)) {
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}
@@ -110,15 +111,15 @@ namespace Dalronia.Xml.Layout.Attributes {
 		public const int Inherit = 0;
 		public const int Auto = 1;
 		public const int Always = 2;
-		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
 			0, "inherit",
 			1, "auto",
 			2, "always"
 		);
 		public ColumnWidths(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag) {}
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
-			if(!TryReadNumber(context, node) && !TryReadNamedValue(context, node, keywords)) {
-				ReportInvalid(context, node, lineInfo, tree);
+			if(!TryReadNumber(context, node) && !TryReadKeyword(context, node, keywords)) {
+				ReportInvalidValue(context, node, lineInfo, tree);
 			} else {
 				// Only a successful parse flags the node, so UpdateColumnMetrics ignores nodes
 				// whose value was invalid.
@@ -180,7 +181,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 		public const int Before = 2;
 		public const int Center = 3;
 		public const int After = 4;
-		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
 			0, "inherit",
 			1, "auto",
 			2, "before",
@@ -192,8 +193,8 @@ namespace Dalronia.Xml.Layout.Attributes {
 			inheritable = true;
 		}
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
-			if(!TryReadNamedValue(context, node, keywords)) {
-				ReportInvalid(context, node, lineInfo, tree);
+			if(!TryReadKeyword(context, node, keywords)) {
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}
@@ -209,7 +210,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 		public const int Inside = 5;
 		public const int Outside = 6;
 		public const int Alternate = 7;
-		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
 			1, "start",
 			2, "end",
 			3, "left",
@@ -223,8 +224,8 @@ namespace Dalronia.Xml.Layout.Attributes {
 			inheritable = true;
 		}
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
-			if(!TryReadNamedValue(context, node, keywords)) {
-				ReportInvalid(context, node, lineInfo, tree);
+			if(!TryReadKeyword(context, node, keywords)) {
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Layout.Attributes {
     public const int TableFragment = 2;
     public const int Page = 3;
 
-    readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMapFromPairs(1, "table", 2, "table-fragment", 3, "page");
+    readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(1, "table", 2, "table-fragment", 3, "page");
 
     internal TableAttribute(Tag namespaceName, Tag localName) : base(namespaceName, localName) {
       InitialValue = values["table"];
@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 
     public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree) {
       // Only the three keywords are accepted; anything else is reported as invalid.
-      if (!TryReadNamedValue(context, node, values))
+      if (!TryReadKeyword(context, node, values))
         ReportInvalidValue(context, node, lineInfo, tree);
     }
   }

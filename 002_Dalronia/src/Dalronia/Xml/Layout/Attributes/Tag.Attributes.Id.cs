@@ -5,6 +5,9 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
 	public class IdAttribute : AttributeBase
 	{
 		internal IdAttribute(Tag tag, Tag parent) : base(tag, parent)
@@ -46,9 +49,9 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		public override void Parse(XmlContext value, XmlNode2 element, IXmlLineInfo lineInfo, XmlParseInfo parser)
 		{
-			if (!TryReadAnyText(value, element))
+			if (!TryReadRawText(value, element))
 			{
-				ReportUnknownValue(value, element, lineInfo, parser);
+				ReportInvalidValue(value, element, lineInfo, parser);
 			}
 		}
 	}

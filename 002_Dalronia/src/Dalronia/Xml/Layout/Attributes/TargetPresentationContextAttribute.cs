@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using KeywordProperty = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using System.Xml;
 	using Dalronia.Collections;
 	using Dalronia.Xml.Attributes;
@@ -31,7 +32,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// The keyword is tried first, so the exact keyword never reaches the custom path.
-			if (TryReadNamedValue(context, node, values) || TryReadCustomValue(context, node))
+			if (TryReadKeyword(context, node, values) || TryReadCustomValue(context, node))
 			{
 				return;
 			}
@@ -62,7 +63,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (TryReadNamedValue(context, node, values))
+			if (TryReadKeyword(context, node, values))
 			{
 				return;
 			}
@@ -121,7 +122,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}

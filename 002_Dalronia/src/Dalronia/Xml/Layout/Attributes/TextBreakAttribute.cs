@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Layout.Attributes
     public const int Line = 3;
     public const int Indent = 4;
     public const int Block = 5;
-    readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+    readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
       0, "inherit", 
       1, "auto",
       2, "none",
@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
     public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
     {
-      if (!TryReadNamedValue(context, node, keywords))
+      if (!TryReadKeyword(context, node, keywords))
       {
         ReportInvalidValue(context, node, lineInfo, tree);
       }

@@ -6,6 +6,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// The keyword codes 0 to 16 match the constants above one to one. Changing either side means
 	/// changing both.
@@ -31,7 +32,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public const int Tb = 16;
 
 		readonly StringKeyDictionary<n1CE3Attribute> values = 
-			AttributeFactory.CreateAttributeMapFromPairs(
+			AttributeFactory.CreateAttributeMap(
 				0, "inherit",
 				1, "lr-tb",
 				2, "rl-tb",
@@ -61,7 +62,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		public override void Parse(ParseContext text, IXmlNode context, IXmlLineInfo info, XmlTree source)
 		{
-			if (TryReadNamedValue(text, context, values))
+			if (TryReadKeyword(text, context, values))
 				return;
 
 			n2F0C(text, context, info, source);

@@ -4,11 +4,12 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
 	public class TextExtentAttribute : AttributeBase
 	{
 		public const int Inherit = 0;
 		public const int UseFontMetrics = 1;
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(Inherit, "inherit", UseFontMetrics, "use-font-metrics");
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", UseFontMetrics, "use-font-metrics");
 
 		internal TextExtentAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
 		{
@@ -21,9 +22,9 @@ namespace Dalronia.Xml.Layout.Attributes
 		/// </summary>
 		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
 		{
-			if (!TryReadSingleNumber(data, context))
+			if (!TryReadLength(data, context))
 			{
-				if (TryReadNamedValue(data, context, keywords))
+				if (TryReadKeyword(data, context, keywords))
 				{
 					return;
 				}

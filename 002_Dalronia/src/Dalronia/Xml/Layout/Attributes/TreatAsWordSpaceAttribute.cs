@@ -1,9 +1,10 @@
 using Dalronia.Xml;
-using Tag = Dalronia.Xml.Tag;
+using Tag = Tag;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
 	public class TreatAsWordSpaceAttribute : AttributeBase
 	{
 		public const int Inherit = 0;
@@ -14,7 +15,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		/// <summary>
 		/// The numbers must stay in step with the constants above; "auto" is the fallback.
 		/// </summary>
-		private readonly StringKeyDictionary<PropertyValue> values = AttributeFactory.CreateAttributeMapFromPairs(0, "inherit", 1, "auto", 2, "true", 3, "false");
+		private readonly StringKeyDictionary<PropertyValue> values = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto", 2, "true", 3, "false");
 		
 		internal TreatAsWordSpaceAttribute(Tag attributeTag, Tag elementTag)
 			: base(attributeTag, elementTag)
@@ -25,9 +26,9 @@ namespace Dalronia.Xml.Layout.Attributes
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// Unlike the white-space attribute, a valid value here sets no flag on the node.
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				ReportError(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

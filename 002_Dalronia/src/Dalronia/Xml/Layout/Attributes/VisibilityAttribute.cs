@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Layout.Attributes
     /// The numbers paired with keywords here match the Show and Hide constants; keep both in step
     /// when adding a keyword.
     /// </summary>
-    readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+    readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
       1, "show",
       2, "hide");
 
@@ -27,7 +27,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
     public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
     {
-      if (!TryReadNamedValue(context, node, keywords))
+      if (!TryReadKeyword(context, node, keywords))
       {
         ReportInvalidValue(context, node, lineInfo, tree);
       }

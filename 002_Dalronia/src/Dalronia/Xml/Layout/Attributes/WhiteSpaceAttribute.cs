@@ -44,7 +44,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// </summary>
         public override void Parse(ParseContext parseContext, IXmlNode context, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryReadNamedValue(parseContext, context, values))
+            if (!TryReadKeyword(parseContext, context, values))
             {
                 ReportInvalidValue(parseContext, context, lineInfo, tree);
                 return;
@@ -102,7 +102,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
         public override void Parse(ParseContext parseContext, IXmlNode context, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryReadNamedValue(parseContext, context, values))
+            if (!TryReadKeyword(parseContext, context, values))
             {
                 ReportInvalidValue(parseContext, context, lineInfo, tree);
                 return;
@@ -131,7 +131,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
         public override void Parse(ParseContext parseContext, IXmlNode context, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryReadNamedValue(parseContext, context, values))
+            if (!TryReadKeyword(parseContext, context, values))
             {
                 ReportInvalidValue(parseContext, context, lineInfo, tree);
                 return;
@@ -171,7 +171,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
         public override void Parse(ParseContext parseContext, IXmlNode context, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            if (!TryReadNamedValue(parseContext, context, values))
+            if (!TryReadKeyword(parseContext, context, values))
             {
                 ReportInvalidValue(parseContext, context, lineInfo, tree);
                 return;

@@ -1,9 +1,10 @@
 using Dalronia.Xml;
-using Tag = Dalronia.Xml.Tag;
+using Tag = Tag;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
 	public class WhiteSpaceCollapseAttribute : AttributeBase
 	{
 		public const int Inherit = 0;
@@ -13,7 +14,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		/// <summary>
 		/// The numbers must stay in step with the constants above.
 		/// </summary>
-		private readonly StringKeyDictionary<PropertyValue> values = AttributeFactory.CreateAttributeMapFromPairs(0, "inherit", 1, "false", 2, "true");
+		private readonly StringKeyDictionary<PropertyValue> values = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "false", 2, "true");
 		
 		internal WhiteSpaceCollapseAttribute(Tag attributeTag, Tag elementTag)
 			: base(attributeTag, elementTag)
@@ -25,17 +26,17 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				ReportError(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 				return;
 			}
 			// The flag bit is set only after a successful parse. Invalid input is reported and
 			// leaves Depth unchanged.
-			ApplyFlag(node);
+			ApplyFlags(node);
 		}
 		
-		public override void ApplyFlag(IXmlNode node)
+		public override void ApplyFlags(IXmlNode node)
 		{
 			// ORs in the bit valued 4, leaving any other bits already set on Depth untouched.
 			node.Depth |= 4;

@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public const int TreatAsZeroWidthSpace=4;
 
 		private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords=
-			AttributeFactory.CreateAttributeMapFromPairs(0,"inherit",1,"ignore",
+			AttributeFactory.CreateAttributeMap(0,"inherit",1,"ignore",
 				2,"preserve",
 				3,"treat-as-space",
 				4,"treat-as-zero-width-space");
@@ -30,7 +30,7 @@ namespace Dalronia.Xml.Layout.Attributes
 			IXmlLineInfo lineInfo,
 			XmlTree tree)
 		{
-			if (!TryParseKeyword(attribute,node,keywords))
+			if (!TryReadKeyword(attribute,node,keywords))
 			{				
 				ReportInvalidValue(attribute,node,lineInfo,tree);
 				// An invalid value returns early, so ApplyTo is never run and the node's Depth

@@ -23,7 +23,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		/// <summary>
 		/// Keywords of the attribute.
 		/// </summary>
-		private readonly StringKeyDictionary<AttributeItem> keywords = AttributeFactory.CreateAttributeMapFromPairs(1,"any");
+		private readonly StringKeyDictionary<AttributeItem> keywords = AttributeFactory.CreateAttributeMap(1,"any");
 
 		/// <summary>
 		/// Create instance.
@@ -74,7 +74,7 @@ namespace Dalronia.Xml.Layout.Attributes
 					owner.Attributes[this] = list;
 					return;
 				}
-				ReportInvalid(source, owner, lineInfo, tree);
+				ReportInvalidValue(source, owner, lineInfo, tree);
 			}
 		}
 	}

@@ -3,13 +3,14 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
 	public class WrapOptionAttribute : AttributeBase
 	{
 		public const int Inherit = 0;
 		public const int NoWrap = 1;
 		public const int Wrap = 2;
 		
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(Inherit, "inherit", NoWrap, "no-wrap", Wrap, "wrap");
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", NoWrap, "no-wrap", Wrap, "wrap");
 		
 		internal WrapOptionAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
 		{
@@ -19,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		}
 		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
 		{
-			if (!TryReadNamedValue(data, context, keywords))
+			if (!TryReadKeyword(data, context, keywords))
 			{
 				n2F0C(data, context, line, tree);
 				return;

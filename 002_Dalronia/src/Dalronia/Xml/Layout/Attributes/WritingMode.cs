@@ -7,6 +7,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
 	public class NormalStylesheetAttribute : AttributeBase
 	{
 		public const int UseNormalStylesheet = 1;
@@ -14,7 +15,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		/// <summary>
 		/// There is a single keyword. It is also the default set in the constructor.
 		/// </summary>
-		readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMapFromPairs(1, "use-normal-stylesheet");
+		readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(1, "use-normal-stylesheet");
 
 		internal NormalStylesheetAttribute(Tag tag, Tag owner) : base(tag, owner)
 		{
@@ -23,7 +24,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		public override void Parse(ParseContext text, IXmlNode context, IXmlLineInfo info, XmlTree source)
 		{
-			if (TryReadNamedValue(text, context, values))
+			if (TryReadKeyword(text, context, values))
 				return;
 
 			// After the keyword fails, n8A10 is tried before reporting an error.
@@ -42,7 +43,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		/// <summary>
 		/// The default is "none" (code 1), not "inherit".
 		/// </summary>
-		readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMapFromPairs(0, "inherit", 1, "none");
+		readonly StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "none");
 
 		internal ItemListAttribute(Tag tag, Tag owner) : base(tag, owner)
 		{
@@ -51,7 +52,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		public override void Parse(ParseContext text, IXmlNode context, IXmlLineInfo info, XmlTree source)
 		{
-			if (TryReadNamedValue(text, context, values))
+			if (TryReadKeyword(text, context, values))
 				return;
 
 			// Otherwise the text is read as a list of items, each parsed in turn from the current

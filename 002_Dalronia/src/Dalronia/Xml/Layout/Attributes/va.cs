@@ -4,6 +4,9 @@ using Dalronia.Xml.Styles.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using TextCursor = Dalronia.Xml.ParseContext;
    #region Attribute values
    /// <summary>
    /// Reads an alignment keyword, optionally followed by one unit value; the pair is stored in a

@@ -4,6 +4,9 @@ using Dalronia.Xml.Schema;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
 	using Dalronia.Xml.Svg;
 
 	class AutoInheritAttribute : StyleAttributeBase
@@ -27,7 +30,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 			if (TryReadNumber(text, context))
 				return;
 
-			if (TryReadNamedValue(text, context, values))
+			if (TryReadKeyword(text, context, values))
 				return;
 
 			n2F0C(text, context, info, source);

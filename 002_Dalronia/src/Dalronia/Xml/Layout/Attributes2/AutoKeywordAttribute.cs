@@ -1,4 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes2 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     using Dalronia.Xml.Svg;
 
     /// <summary>
@@ -10,7 +12,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
         private Dalronia.Xml.Attributes.LengthValue defaultValue = new Dalronia.Xml.Attributes.LengthValue(0.0);
         private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue>
         values = StyleKey.
-                CreateAttributeMapFromPairs(1, "auto");
+                CreateAttributeMap(1, "auto");
 
         internal AutoKeywordAttribute(Tag tag, Tag parentTag)
           : base(tag, parentTag) {
@@ -23,7 +25,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
         public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ParseSettings settings) {
             // The number is tried first, and only if that fails is the keyword looked up.
             if (!TryReadNumber(context, node)
-              && !TryReadNamedValue(context, node, values)) {
+              && !TryReadKeyword(context, node, values)) {
                 ReportInvalidValue(context, node, lineInfo, settings);
             }
         }
@@ -41,7 +43,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
 
         private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue>
         values = StyleKey.
-                CreateAttributeMapFromPairs(0, "inherit", 1, "auto",
+                CreateAttributeMap(0, "inherit", 1, "auto",
                         2, "optimizeSpeed", 3, "optimizeQuality");
 
         internal TextRenderingAttribute(Tag tag, Tag parentTag)
@@ -49,7 +51,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
         }
 
         public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ParseSettings settings) {
-            if (!TryReadNamedValue(context, node, values)) {
+            if (!TryReadKeyword(context, node, values)) {
                 ReportInvalidValue(context, node, lineInfo, settings);
             }
         }

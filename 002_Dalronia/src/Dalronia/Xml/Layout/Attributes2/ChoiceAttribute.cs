@@ -3,6 +3,8 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using Dalronia.Xml.Svg;
 
 	internal class ChoiceAttribute : StyleAttributeBase
@@ -18,10 +20,10 @@ namespace Dalronia.Xml.Layout.Attributes2
 		{
 			// A unitless number is tried before a percentage; the first reader that succeeds ends
 			// parsing.
-			if (TryReadUnitlessNumber(value, node)
+			if (TryReadNumberOnly(value, node)
 				|| TryReadPercentage(value, node))
 				return;
-			ReportUnknownValue(value, node, lineInfo, settings);
+			ReportInvalidValue(value, node, lineInfo, settings);
 		}
 		#endregion
 	}

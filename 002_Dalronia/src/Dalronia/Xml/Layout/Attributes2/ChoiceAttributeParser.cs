@@ -1,4 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes2 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     using Dalronia.Xml.Svg;
     using Dalronia.Xml.Svg.Elements;
     using System.Xml;
@@ -21,11 +23,11 @@ namespace Dalronia.Xml.Layout.Attributes2 {
             if (TryReadInherit(context, node)) {
                 return;
             }
-            if (TryReadUnitlessNumber(context, node)) {
+            if (TryReadNumberOnly(context, node)) {
                 return;
             }
 
-            ReportUnknownValue(context, node, lineInfo, settings);
+            ReportInvalidValue(context, node, lineInfo, settings);
         }
     }
 }

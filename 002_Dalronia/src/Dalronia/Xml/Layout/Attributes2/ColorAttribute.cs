@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     using System.Xml;
     using Dalronia.Xml.Svg;
 
@@ -26,7 +28,7 @@ namespace Dalronia.Xml.Layout.Attributes2
         {
             // "inherit" is tried only when no color reads; the value is reported only if both
             // reads fail.
-            if (!TryReadColor(context, node, NamedColors.Colors) && !TryReadInherit(context, node))
+            if (!TryReadColorComplete(context, node, NamedColors.Colors) && !TryReadInherit(context, node))
             {
                 ReportInvalidValue(context,node,lineInfo,settings);
             }

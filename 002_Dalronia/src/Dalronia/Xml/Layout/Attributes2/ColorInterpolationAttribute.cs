@@ -3,6 +3,7 @@ using Dalronia.Xml.Svg.Tables;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
     class ColorInterpolationAttribute : StyleAttributeBase
     {
         /// <summary>
@@ -14,7 +15,7 @@ namespace Dalronia.Xml.Layout.Attributes2
         public const int LinearRGB = 3;
 
         readonly Dalronia.Collections.StringKeyDictionary<KeywordAttribute> keywords
-            = AttributeFactory.CreateAttributes(
+            = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
             SRGB, "sRGB",
@@ -27,9 +28,9 @@ namespace Dalronia.Xml.Layout.Attributes2
         {
             // Only the four keywords are accepted. Unlike color-profile, there is no url or
             // identifier fallback, so any other value is reported.
-            if( !TryReadNamedValue( context, node, keywords ) )
+            if( !TryReadKeyword( context, node, keywords ) )
             {
-                ReportUnknownValue( context, node, lineInfo, tree );
+                ReportInvalidValue( context, node, lineInfo, tree );
             }
         }
     }

@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
 		public const int SRgb = 2;
 		public const int LinearRgb = 3;
 
-		readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMapFromPairs(0, "inherit",
+		readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(0, "inherit",
 															1, "auto",
 															2, "sRGB",
 															3, "linearRGB");
@@ -26,7 +26,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
 		/// Only the four keywords are accepted; anything else is reported as invalid.
 		/// </summary>
 		public override void Parse(ParseContext value, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
-			if (!TryReadNamedValue(value, node, values))
+			if (!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, tree);
 		}
 	}

@@ -3,6 +3,7 @@ using Dalronia.Xml.Svg.Tables;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
     class ColorProfileAttribute : StyleAttributeBase
     {
         /// <summary>
@@ -13,7 +14,7 @@ namespace Dalronia.Xml.Layout.Attributes2
         public const int SRGB = 2;
 
         readonly Dalronia.Collections.StringKeyDictionary<KeywordAttribute> keywords
-            = AttributeFactory.CreateAttributes(
+            = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
             SRGB, "sRGB"
@@ -26,11 +27,11 @@ namespace Dalronia.Xml.Layout.Attributes2
             // Tried in order: keyword, then url, then identifier. The first match wins, so a value
             // spelled like a keyword is never read as an identifier. The value is reported only
             // when all three fail.
-            if( !TryReadNamedValue( context, node, keywords ) &&
-                !TryReadUrl( context, node ) &&
+            if( !TryReadKeyword( context, node, keywords ) &&
+                !TryReadUriOrData( context, node ) &&
                 !TryReadIdentifier( context, node ) )
             {
-                ReportUnknownValue( context, node, lineInfo, tree );
+                ReportInvalidValue( context, node, lineInfo, tree );
             }
         }
     }

@@ -1,6 +1,9 @@
 using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes2 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Attribute whose fallback depends on the element it is resolved for.
 	/// </summary>
@@ -21,7 +24,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
             }
 		}
 
-		public override n1CE3Attribute ResolveValue(ElementNode element) {
+		public override n1CE3Attribute GetAttribute(ElementNode element) {
 			n1CE3Attribute attribute = element.Attributes.Get(this);
 
 			if (attribute == null) {

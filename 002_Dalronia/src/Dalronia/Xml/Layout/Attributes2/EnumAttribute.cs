@@ -39,7 +39,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 		/// </summary>
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}

@@ -1,4 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes2 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using Dalronia.Xml.Svg;
 	using Dalronia.Xml.Svg.Elements;
 
@@ -22,7 +24,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
                 return;
             }
 
-			ReportUnknownValue(context, node, lineInfo, settings);
+			ReportInvalidValue(context, node, lineInfo, settings);
 		}
 	}
 }

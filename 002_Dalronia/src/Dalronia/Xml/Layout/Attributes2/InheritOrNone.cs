@@ -1,6 +1,8 @@
 using Dalronia.Xml.Svg;
 
 namespace Dalronia.Xml.Layout.Attributes2 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>
     /// Accepts a URL reference or the keyword inherit or none; an absent value defaults to none.
     /// </summary>
@@ -20,9 +22,9 @@ namespace Dalronia.Xml.Layout.Attributes2 {
 
         protected override AttributeValue DefaultValue => map["none"];
 
-        public override void Parse(Svg.ParseContext position, ElementNode styleMap, System.Xml.IXmlLineInfo xmlLineInfo, ParseSettings warnings) {
+        public override void Parse(ParseContext position, ElementNode styleMap, System.Xml.IXmlLineInfo xmlLineInfo, ParseSettings warnings) {
             // A URL is tried first, so the keywords are checked only when no URL is read.
-            if (!TryReadUrl(position, styleMap) && !TryReadNamedValue(position, styleMap, map)) {
+            if (!TryReadUriOrData(position, styleMap) && !TryReadKeyword(position, styleMap, map)) {
                 ParseError(position, styleMap, xmlLineInfo, warnings);
             }
         }

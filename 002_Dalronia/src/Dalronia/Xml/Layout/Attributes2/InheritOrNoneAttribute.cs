@@ -3,6 +3,8 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using Dalronia.Xml.Svg;
 
 	/// <summary>
@@ -25,7 +27,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 
 		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ParseSettings settings)
 		{
-			if (!TryParseInherit(context, node) && !TryParseKeyword(context, node, keywords))
+			if (!TryReadInherit(context, node) && !TryReadKeyword(context, node, keywords))
 			{
 				ReportInvalidValue(context, node, lineInfo, settings);
 			}

@@ -27,7 +27,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 			// Reading starts at the beginning of the value. ReadCommaList moves position past what
 			// it consumed.
 			int position = 0;
-			AttributeValue value = ReadCommaList(context, ref position, node);
+			AttributeValue value = ReadNumericList(context, ref position, node);
 			// Rejects both an unreadable list and a valid list followed by leftover text.
 			if ((value != null) && (!context.SkipWhitespace(ref position)))
 			{

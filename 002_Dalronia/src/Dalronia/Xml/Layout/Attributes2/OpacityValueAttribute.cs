@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
 			} else {
 				if ( TryReadNumber( context, node ) ) {
 				} else {
-					ReportUnknownValue( context, node, lineInfo, tree );
+					ReportInvalidValue( context, node, lineInfo, tree );
 				}
 			}
 		}

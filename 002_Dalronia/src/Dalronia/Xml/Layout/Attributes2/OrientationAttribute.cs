@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
 		public const int V = 2;
 
 		private readonly StringKeyDictionary<KeywordValue> keywords =
-			AttributeFactory.CreateAttributeMapFromPairs(
+			AttributeFactory.CreateAttributeMap(
 				H, "h",
 				V, "v");
 
@@ -24,8 +24,8 @@ namespace Dalronia.Xml.Layout.Attributes2 {
 
 		public override void Parse(ParseContext context, IXmlNode element, IXmlLineInfo lineInfo, XmlTree tree) {
 			// A keyword match ends parsing. Any other text is passed to the base fallback.
-			if (!TryReadNamedValue(context, element, keywords)) {
-				ParseFallback(context, element, lineInfo, tree);
+			if (!TryReadKeyword(context, element, keywords)) {
+				ReportInvalidValue(context, element, lineInfo, tree);
 			}
 		}
 	}

@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using Dalronia.Xml.Svg;
 
 	internal class PathDataAttribute : StyleAttributeBase

@@ -1,6 +1,8 @@
 using Dalronia.Xml.Svg;
 
 namespace Dalronia.Xml.Layout.Attributes2 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>
     /// Parses one of three keywords into the matching constant; anything else is reported through
     /// ParseError.
@@ -23,8 +25,8 @@ namespace Dalronia.Xml.Layout.Attributes2 {
 
         #endregion
 
-        public override void Parse(Svg.ParseContext position, ElementNode styleMap, System.Xml.IXmlLineInfo xmlLineInfo, ParseSettings warnings) {
-            if (!TryReadNamedValue(position, styleMap, map)) {
+        public override void Parse(ParseContext position, ElementNode styleMap, System.Xml.IXmlLineInfo xmlLineInfo, ParseSettings warnings) {
+            if (!TryReadKeyword(position, styleMap, map)) {
                 ParseError(position, styleMap, xmlLineInfo, warnings);
             }
         }

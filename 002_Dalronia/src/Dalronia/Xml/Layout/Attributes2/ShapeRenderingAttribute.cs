@@ -3,6 +3,7 @@ using Dalronia.Xml.Svg.Tables;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
     class ShapeRenderingAttribute : StyleAttributeBase
     {
         /// <summary>
@@ -19,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes2
         /// passed as an explicit object array.
         /// </summary>
         readonly Dalronia.Collections.StringKeyDictionary<KeywordAttribute> keywords
-            = AttributeFactory.CreateAttributes( new object[] {
+            = AttributeFactory.CreateAttributeMap( new object[] {
             Inherit, "inherit",
             Auto, "auto",
             OptimizeSpeed, "optimizeSpeed",
@@ -33,9 +34,9 @@ namespace Dalronia.Xml.Layout.Attributes2
         {
             // Only the five keywords are accepted, with no url or identifier fallback. Any other
             // value is reported.
-            if( !TryReadNamedValue( context, node, keywords ) )
+            if( !TryReadKeyword( context, node, keywords ) )
             {
-                ReportUnknownValue( context, node, lineInfo, tree );
+                ReportInvalidValue( context, node, lineInfo, tree );
             }
         }
     }

@@ -4,6 +4,8 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Parses the stroke-width or userSpaceOnUse keyword; text that matches neither goes to the
 	/// fallback handler.
@@ -26,14 +28,14 @@ namespace Dalronia.Xml.Layout.Attributes2
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if(!TryReadNamedValue(context, node, values))
+			if(!TryReadKeyword(context, node, values))
 				n2F0C(context, node, lineInfo, tree);
 		}
 		#endregion
 
 		public const int StrokeWidth = 1;
 		public const int UserSpaceOnUse = 2;
-		private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
 			StrokeWidth, "strokeWidth",
 			UserSpaceOnUse, "userSpaceOnUse");
 

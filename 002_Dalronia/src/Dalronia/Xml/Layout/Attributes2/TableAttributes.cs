@@ -2,6 +2,8 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     using Dalronia.Xml.Svg;
 
     internal class WritingModeAttribute : StyleAttributeBase
@@ -17,7 +19,7 @@ namespace Dalronia.Xml.Layout.Attributes2
         /// Keyword to value map. The numbers match the constants above, so the two must be edited
         /// together.
         /// </summary>
-        private readonly StringKeyDictionary<ReportAttribute> _IntegerTokens = AttributeFactory.CreateAttributeMapFromPairs(1, "lr-tb", 2, "rl-tb", 3, "tb-rl", 4, "lr", 5, "rl", 6, "tb");
+        private readonly StringKeyDictionary<ReportAttribute> _IntegerTokens = AttributeFactory.CreateAttributeMap(1, "lr-tb", 2, "rl-tb", 3, "tb-rl", 4, "lr", 5, "rl", 6, "tb");
 
         internal WritingModeAttribute(Tag name, Tag rename) : base(name, rename)
         {
@@ -26,7 +28,7 @@ namespace Dalronia.Xml.Layout.Attributes2
         public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo info, ParseSettings settings)
         {
             // A keyword is tried first. Any other value falls through to reference parsing.
-            if (!TryReadNamedValue(context, node, _IntegerTokens))
+            if (!TryReadKeyword(context, node, _IntegerTokens))
                 ParseReference(context, node, info, settings);
         }
     }
@@ -39,7 +41,7 @@ namespace Dalronia.Xml.Layout.Attributes2
         /// <summary>
         /// Keyword numbers match Auto and Exact above.
         /// </summary>
-        private readonly StringKeyDictionary<ReportAttribute> _IntegerTokens = AttributeFactory.CreateAttributeMapFromPairs(1, "auto", 2, "exact");
+        private readonly StringKeyDictionary<ReportAttribute> _IntegerTokens = AttributeFactory.CreateAttributeMap(1, "auto", 2, "exact");
 
         internal AutoExactAttribute(Tag name, Tag rename) : base(name, rename)
         {
@@ -47,7 +49,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 
         public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo info, ParseSettings settings)
         {
-            if (!TryReadNamedValue(context, node, _IntegerTokens))
+            if (!TryReadKeyword(context, node, _IntegerTokens))
                 ParseReference(context, node, info, settings);
         }
     }
@@ -59,7 +61,7 @@ namespace Dalronia.Xml.Layout.Attributes3
     {
         public const int NamedSpace = 1;
 
-        private readonly StringKeyDictionary<ReportAttribute> _IntegerTokens = AttributeFactory.CreateAttributeMapFromPairs(1, "namedspace");
+        private readonly StringKeyDictionary<ReportAttribute> _IntegerTokens = AttributeFactory.CreateAttributeMap(1, "namedspace");
 
         internal NamedSpaceAttribute2(Tag name, Tag rename) : base(name, rename)
         {
@@ -69,7 +71,7 @@ namespace Dalronia.Xml.Layout.Attributes3
         {
             // A number takes precedence over the keyword. Only when neither matches is the value
             // parsed as a reference.
-            if (!TryReadNumber(context, node) && !TryReadNamedValue(context, node, _IntegerTokens))
+            if (!TryReadNumber(context, node) && !TryReadKeyword(context, node, _IntegerTokens))
                 ParseReference(context, node, info, tree);
         }
     }

@@ -4,6 +4,8 @@ using Dalronia.Xml.Svg;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>
     /// Reads the text-rendering keyword; the constants match the codes in the map below.
     /// </summary>
@@ -38,9 +40,9 @@ namespace Dalronia.Xml.Layout.Attributes2
         /// <summary>
         /// A keyword not in the map is reported as invalid and nothing is stored.
         /// </summary>
-        public override void Parse(Svg.ParseContext parseContext, ElementNode context, IXmlLineInfo lineInfo, ParseSettings settings)
+        public override void Parse(ParseContext parseContext, ElementNode context, IXmlLineInfo lineInfo, ParseSettings settings)
         {
-            if (!TryReadNamedValue(parseContext, context, values))
+            if (!TryReadKeyword(parseContext, context, values))
             {
                 ReportInvalidValue(parseContext, context, lineInfo, settings);
                 return;

@@ -5,6 +5,8 @@ using Dalronia.Xml.Svg;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>
     /// Reads the spacing keyword; only "spacing" and "spacingAndGlyphs" are accepted.
     /// </summary>
@@ -32,9 +34,9 @@ namespace Dalronia.Xml.Layout.Attributes2
             }
         }
 
-        public override void Parse(Svg.ParseContext parseContext, ElementNode context, IXmlLineInfo lineInfo, ParseSettings settings)
+        public override void Parse(ParseContext parseContext, ElementNode context, IXmlLineInfo lineInfo, ParseSettings settings)
         {
-            if (!TryReadNamedValue(parseContext, context, values))
+            if (!TryReadKeyword(parseContext, context, values))
             {
                 ReportInvalidValue(parseContext, context, lineInfo, settings);
                 return;

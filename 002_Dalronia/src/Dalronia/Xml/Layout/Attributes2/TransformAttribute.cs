@@ -5,6 +5,8 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using Dalronia.Xml.Css.Attributes;
 	using Dalronia.Xml.Svg;
 
@@ -24,7 +26,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 			// short of Length, so the value is reported instead of stored.
 			if (list == null || position < value.Length)
 			{
-				ReportUnknownValue(value, node, lineInfo, settings);
+				ReportInvalidValue(value, node, lineInfo, settings);
 				return;
 			}
 			node.Attributes[this] = list;
@@ -34,7 +36,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 		/// Advances past a known unit suffix; with none it returns None and leaves position
 		/// unchanged. For example, "12deg" with position at the 'd' advances by 3.
 		/// </summary>
-		protected override AttributeKind ReadUnit(ParseContext value, ref int position)
+		protected override AttributeKind ParseUnitSuffix(ParseContext value, ref int position)
 		{
 			switch (value[position])
 			{
@@ -118,7 +120,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 		/// These numbers must equal the constants below, since InnerType returns them.
 		/// </summary>
 		private static readonly StringKeyDictionary<IAttributeValue> TransformNames =
-			AttributeFactory.CreateAttributes(new object[] {
+			AttributeFactory.CreateAttributeMap(new object[] {
 				1, "matrix", 
 				2, "translate", 
 				3, "scale", 
@@ -200,7 +202,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 				if (transform == null || !value.SkipSeparator('(', ref position))
 					break;
 				AttributeValueList arguments;
-				if ((arguments = ReadCommaList(value, ref position, node)) == null || value[position] != ')')
+				if ((arguments = ReadNumericList(value, ref position, node)) == null || value[position] != ')')
 					break;
 				position++;
 				result.Items.Add(new TransformStep(transform, arguments));

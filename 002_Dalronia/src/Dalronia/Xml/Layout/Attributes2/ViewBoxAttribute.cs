@@ -3,6 +3,8 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using Dalronia.Xml.Svg;
 
 	internal class ViewBoxAttribute : StyleAttributeBase
@@ -14,7 +16,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 		public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ParseSettings settings)
 		{
             int index = 0;
-            Dalronia.Xml.Attributes.ValueListAttribute attr = ReadCommaList(context, ref index, node);
+            Dalronia.Xml.Attributes.ValueListAttribute attr = ReadNumericList(context, ref index, node);
 
             // Stores the list only when it has exactly four values and nothing follows them; a
             // missing list, any other count or trailing content is reported as invalid.

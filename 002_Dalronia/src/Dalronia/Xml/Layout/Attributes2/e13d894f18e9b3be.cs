@@ -8,6 +8,8 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	internal class AspectRatioProperty : StyleAttributeBase
 	{
 		public const int None = 1,
@@ -73,7 +75,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 			ReportInvalidValue(value, element, lineInfo, settings);
 		}
 
-		public override AttributeValueBase ResolveValue(ElementNode element)
+		public override AttributeValueBase GetAttribute(ElementNode element)
 		{
 			AttributeValueBase result = element.Attributes.Get(this);
 			// Without an explicit value the shared fallback list is returned, not a copy.
@@ -93,7 +95,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 
 		public override void Parse(ParseContext value, ElementNode element, IXmlLineInfo lineInfo, ParseSettings settings)
 		{
-			if (!TryReadNamedValue(value, element, values)) ReportInvalidValue(value, element, lineInfo, settings);
+			if (!TryReadKeyword(value, element, values)) ReportInvalidValue(value, element, lineInfo, settings);
 		}
 	}
 
@@ -117,7 +119,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 
 		public override void Parse(ParseContext value, ElementNode element, IXmlLineInfo lineInfo, ParseSettings settings)
 		{
-			if (!TryReadNamedValue(value, element, values)) ReportInvalidValue(value, element, lineInfo, settings);
+			if (!TryReadKeyword(value, element, values)) ReportInvalidValue(value, element, lineInfo, settings);
 		}
 	}
 }

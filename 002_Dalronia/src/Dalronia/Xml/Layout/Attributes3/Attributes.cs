@@ -4,6 +4,9 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using IAttribute = Dalronia.Xml.IAttributeValue;
 	#region VerticalAlignAttribute
 	public class VerticalAlignAttribute: CssValueParser
 	{
@@ -14,7 +17,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public const int Baseline = 4;
 		public const int Axis = 5;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
 			Top, "top",
 			Bottom, "bottom",
 			Center, "center",
@@ -33,7 +36,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			int position = 0;
-			n2EEFAttribute list = ReadTableList(context, ref position, node, values);
+			n2EEFAttribute list = ReadKeyedList(context, ref position, node, values);
 			if (!context.n22CB(ref position))
 			{
 				node.Attributes[this] = list;
@@ -61,7 +64,7 @@ namespace Dalronia.Xml.Layout.Attributes3
     public const int Infix = 1;
     public const int FunctionModel = 1;
 
-    private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMapFromPairs(
+    private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> values = AttributeFactory.CreateAttributeMap(
       1, "prefix",
       1, "infix",
       1, "function-model");
@@ -75,7 +78,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 
     public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
     {
-      if (!TryReadNamedValue(context, node, values))
+      if (!TryReadKeyword(context, node, values))
         n2F0C(context, node, lineInfo, tree);
     }
 

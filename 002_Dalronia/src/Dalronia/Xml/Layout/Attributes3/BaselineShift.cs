@@ -7,6 +7,8 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// This accepts only the four keywords. Anything else goes to n2F0C.
     /// </summary>
@@ -18,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public const int RightOverlap = 4;
 
 		readonly StringKeyDictionary<n1CE3Attribute> values =
-			AttributeFactory.CreateAttributeMapFromPairs(
+			AttributeFactory.CreateAttributeMap(
 				1, "left",
 				2, "right",
 				3, "leftoverlap",
@@ -32,7 +34,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public override void Parse(ParseContext text, IXmlNode context, IXmlLineInfo info, XmlTree source)
 		{
 			// There is no numeric form here, so a number is treated like any unknown keyword.
-			if (TryReadNamedValue(text, context, values))
+			if (TryReadKeyword(text, context, values))
 				return;
 
 			n2F0C(text, context, info, source);
@@ -58,7 +60,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public const int Axis = 5;
 
 		readonly StringKeyDictionary<n1CE3Attribute> values =
-			AttributeFactory.CreateAttributeMapFromPairs(
+			AttributeFactory.CreateAttributeMap(
 				1, "top",
 				2, "bottom",
 				3, "center",
@@ -72,7 +74,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 
 		public override void Parse(ParseContext text, IXmlNode context, IXmlLineInfo info, XmlTree source)
 		{
-			if (TryReadNamedValue(text, context, values))
+			if (TryReadKeyword(text, context, values))
 				return;
 
 			n2F0C(text, context, info, source);

@@ -7,6 +7,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	public class BorderStyleProperty : CssValueParser
 	{
 		public const int 
@@ -15,14 +16,14 @@ namespace Dalronia.Xml.Layout.Attributes3
 			Dashed = 3;
 
 		private readonly StringKeyDictionary<AttributeValueBase> values =
-			AttributeFactory.CreateAttributeMapFromPairs(1, "none", 2, "solid", 3, "dashed");
+			AttributeFactory.CreateAttributeMap(1, "none", 2, "solid", 3, "dashed");
 
 		public BorderStyleProperty(Tag name, Tag namespaceName) : base(name, namespaceName) {}
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// Only the three listed names are accepted; anything else is reported as invalid.
-			if (!TryReadNamedValue(value, element, values)) ReportInvalidValue(value, element, lineInfo, tree);
+			if (!TryReadKeyword(value, element, values)) ReportInvalidValue(value, element, lineInfo, tree);
 		}
 
 		/// <summary>

@@ -1,6 +1,7 @@
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Accepts only the keywords false or true; with no value set, false is used.
     /// </summary>
@@ -9,7 +10,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         public const int True = 2;
 
         private readonly Collections.StringKeyDictionary<AttributeValue> map =
-            AttributeFactory.CreateAttributeMapFromPairs(False, "false", True, "true");
+            AttributeFactory.CreateAttributeMap(False, "false", True, "true");
 
         #region .Ctor
 
@@ -19,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         #endregion
 
         public override void Parse(ParseContext position, IXmlNode styleMap, System.Xml.IXmlLineInfo xmlLineInfo, XmlTree warnings) {
-            if (!TryReadNamedValue(position, styleMap, map)) {
+            if (!TryReadKeyword(position, styleMap, map)) {
                 ParseError(position, styleMap, xmlLineInfo, warnings);
             }
         }

@@ -5,6 +5,8 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Reads a list of lengths and the keywords namedspace, auto and fit into one list value. With
 	/// no value the default is auto.
@@ -15,7 +17,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public const int Auto = 2;
 		public const int Fit = 3;
 
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(Namedspace, "namedspace", Auto, "auto", Fit, "fit");
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(Namedspace, "namedspace", Auto, "auto", Fit, "fit");
 
 		internal ColumnWidthAttributeType(Tag ownerTag, Tag tag)
 			: base(ownerTag, tag)

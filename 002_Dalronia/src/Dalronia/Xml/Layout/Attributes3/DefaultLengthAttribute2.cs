@@ -3,6 +3,8 @@ using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Length parser with a fixed default; text that does not read as a number goes to the fallback
     /// handler.
@@ -60,7 +62,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 
         private readonly n2EEFAttribute defaultValue;
         private readonly Collections.StringKeyDictionary<n1CE3Attribute> keywords =
-			AttributeFactory.CreateAttributeMapFromPairs(1, "left",2, "right",3, "center",4, "decimalpoint");
+			AttributeFactory.CreateAttributeMap(1, "left",2, "right",3, "center",4, "decimalpoint");
 
         public AlignmentAttribute2(Tag localName, Tag namespaceName)
             : base(localName, namespaceName) {
@@ -83,7 +85,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 			}
 
 			position++;
-			n2EEFAttribute list = ReadTableList(value, ref position, element, keywords);
+			n2EEFAttribute list = ReadKeyedList(value, ref position, element, keywords);
 			value.n22CB(ref position);
 			// After the list, whitespace is skipped and a closing brace is required.
 			if (value[position] != '}') {
@@ -124,7 +126,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
 			int position = 0;
-			n2EEFAttribute list = ReadTableList(value, ref position, element, keywords);
+			n2EEFAttribute list = ReadKeyedList(value, ref position, element, keywords);
 			if (list != null && !value.n22CB(ref position))
 				element.Attributes[this] = list;
 			else

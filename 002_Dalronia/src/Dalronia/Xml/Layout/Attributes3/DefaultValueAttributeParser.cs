@@ -3,6 +3,7 @@ using Dalronia.Xml.Css.Attributes;
 using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     public class DefaultValueAttributeParser : CssValueParser {
         /// <summary>
         /// One instance is shared by all parses on this parser; 10 applies where no value is given.

@@ -6,6 +6,7 @@ using System.Xml;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// Accepts a length, a unitless number, or thin, medium or thick.
 	/// </summary>
@@ -18,7 +19,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 		public const int Medium = 2;
 		public const int Thick = 3;
 
-		readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMapFromPairs(1, "thin",
+		readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(1, "thin",
 															2, "medium",
 															3, "thick");
 
@@ -33,8 +34,8 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 				result = length;
 				node.Attributes[this] = result;
 			}
-			if (!TryReadUnitlessNumber(value, node) &&
-				!TryReadNamedValue(value, node, values))
+			if (!TryReadNumberOnly(value, node) &&
+				!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, tree);
 		}
 	}
@@ -54,7 +55,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 		public const int GoodBreak = 5;
 		public const int BadBreak = 6;
 
-		readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMapFromPairs(1, "auto",
+		readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(1, "auto",
 															2, "newline",
 															3, "indentingnewline",
 															4, "nobreak",
@@ -68,7 +69,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 		}
 
 		public override void Parse(ParseContext value, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
-			if (!TryReadNamedValue(value, node, values))
+			if (!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, tree);
 		}
 	}
@@ -88,11 +89,11 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 		public const int False = 1;
 		public const int True = 2;
 
-		readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMapFromPairs(1, "false",
+		readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(1, "false",
 															2, "true");
 
 		public override void Parse(ParseContext value, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
-			if (!TryReadNamedValue(value, node, values))
+			if (!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, tree);
 		}
 	}
@@ -108,7 +109,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 		public const int Block = 1;
 		public const int Inline = 2;
 
-		readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMapFromPairs(1, "block",
+		readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(1, "block",
 															2, "inline");
 
 		protected override AttributeValue DefaultValue {
@@ -118,7 +119,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 		}
 
 		public override void Parse(ParseContext value, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
-			if (!TryReadNamedValue(value, node, values))
+			if (!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, tree);
 		}
 	}

@@ -28,7 +28,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         private readonly StringKeyDictionary<AttributeValue>
         values =
                 AttributeFactory.
-                CreateAttributeMapFromPairs(1,
+                CreateAttributeMap(1,
                         "normal", 2,
                         "bold", 3,
                         "italic", 4,
@@ -49,7 +49,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         }
 
         public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree settings) {
-            if (!TryReadNamedValue(context, node, values)) {
+            if (!TryReadKeyword(context, node, values)) {
                 ReportInvalidValue(context, node, lineInfo, settings);
             }
         }
@@ -74,7 +74,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         private readonly StringKeyDictionary<AttributeValue>
         values =
                 AttributeFactory.
-                CreateAttributeMapFromPairs(1,
+                CreateAttributeMap(1,
                         "center", 2,
                         "left", 3,
                         "right");
@@ -84,7 +84,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         }
 
         public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree settings) {
-            if (!TryReadNamedValue(context, node, values)) {
+            if (!TryReadKeyword(context, node, values)) {
                 ReportInvalidValue(context, node, lineInfo, settings);
             }
         }

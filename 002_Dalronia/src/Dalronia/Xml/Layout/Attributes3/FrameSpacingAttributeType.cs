@@ -2,6 +2,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Reads exactly two spacing values, each a length or the keyword namedspace; with no value
     /// set, 0.4em and 0.5em are used.
@@ -12,7 +13,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         private readonly ListAttribute defaultValue;
 
         private readonly Collections.StringKeyDictionary<AttributeValue> map =
-            AttributeFactory.CreateAttributeMapFromPairs(NamedSpace, "namedspace");
+            AttributeFactory.CreateAttributeMap(NamedSpace, "namedspace");
 
         #region .Ctor
 
@@ -36,7 +37,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
                 AttributeValue each = measure;
 
                 if (measure == null) {
-                    each = ReadTableValue(position, ref index, styleMap, map);
+                    each = ReadKeyedValue(position, ref index, styleMap, map);
                     if (each == null) {
                         ParseError(position, styleMap, xmlLineInfo, warnings);
                         // Returns at once so a half-filled list is never stored.

@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}
@@ -68,7 +68,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			int position = 0;
-			ListValue value = ReadTableList(context, ref position, node, values);
+			ListValue value = ReadKeyedList(context, ref position, node, values);
 			// Any content after the list makes the whole value invalid.
 			if ((value != null) && (!context.SkipWhitespace(ref position)))
 			{
@@ -98,7 +98,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		{
 			// A number is tried before the keyword. Only "auto" is a keyword, and it is also the
 			// default.
-			if (TryReadNumber(context, node) || TryReadNamedValue(context, node, values))
+			if (TryReadNumber(context, node) || TryReadKeyword(context, node, values))
 			{
 				return;
 			}

@@ -7,6 +7,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Parses a horizontal alignment of center, left or right, defaulting to center.
     /// </summary>
@@ -31,7 +32,7 @@ namespace Dalronia.Xml.Layout.Attributes3
         public override void Parse(ParseContext parseContext, IXmlNode context, IXmlLineInfo lineInfo, XmlTree tree)
         {
             int pos = 0;
-            ParsedValueAttribute value = ReadTableList(parseContext, ref pos, context, values);
+            ParsedValueAttribute value = ReadKeyedList(parseContext, ref pos, context, values);
 
             if (value != null && !parseContext.SkipWhitespace(ref pos))
             {

@@ -1,6 +1,7 @@
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// A number is tried before the keywords small, normal and big, so numeric text never reaches
     /// the keyword map.
@@ -11,7 +12,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         public const int Big = 3;
 
         private readonly Collections.StringKeyDictionary<AttributeValue> map =
-            AttributeFactory.CreateAttributeMapFromPairs(Small, "small", Normal, "normal", Big, "big");
+            AttributeFactory.CreateAttributeMap(Small, "small", Normal, "normal", Big, "big");
 
         #region .Ctor
 
@@ -21,7 +22,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         #endregion
 
         public override void Parse(ParseContext position, IXmlNode styleMap, System.Xml.IXmlLineInfo xmlLineInfo, XmlTree warnings) {
-            if (!TryReadNumber(position, styleMap) && !TryReadNamedValue(position, styleMap, map)) {
+            if (!TryReadNumber(position, styleMap) && !TryReadKeyword(position, styleMap, map)) {
                 ParseError(position, styleMap, xmlLineInfo, warnings);
             }
         }

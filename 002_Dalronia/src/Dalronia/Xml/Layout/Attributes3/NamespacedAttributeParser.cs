@@ -3,12 +3,13 @@ using Dalronia.Xml.Css.Attributes;
 using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     public class NamespacedAttributeParser : CssValueParser {
         public const int ArgumentCount = 1;
         /// <summary>
         /// Accepts the single named value "namedspace" besides plain numbers.
         /// </summary>
-        private readonly StringKeyDictionary<StyleAttribute> namedValues = AttributeFactory.CreateAttributeMapFromPairs(1, "namedspace");
+        private readonly StringKeyDictionary<StyleAttribute> namedValues = AttributeFactory.CreateAttributeMap(1, "namedspace");
 
         internal NamespacedAttributeParser(Tag tag, Tag alternateTag): base(tag, alternateTag) {
         }
@@ -16,7 +17,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
             // A number is tried first; the named value is tried only if that fails.
-            if (TryReadNumber(context, node) == false && TryReadNamedValue(context, node, namedValues) == false)
+            if (TryReadNumber(context, node) == false && TryReadKeyword(context, node, namedValues) == false)
                 HandleInvalidValue(context, node, lineInfo, tree);
         }
     }

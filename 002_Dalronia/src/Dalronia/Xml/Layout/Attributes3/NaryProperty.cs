@@ -6,10 +6,11 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	public class NaryProperty : CssValueParser
 	{
 		public const int Nary = 1;
-		private readonly StringKeyDictionary<AttributeValueBase> values = AttributeFactory.CreateAttributeMapFromPairs(1, "nary");
+		private readonly StringKeyDictionary<AttributeValueBase> values = AttributeFactory.CreateAttributeMap(1, "nary");
 
 		internal NaryProperty(Tag name, Tag namespaceName) : base(name, namespaceName) {}
 
@@ -17,7 +18,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		{
 			// An integer is tried first, so the named value "nary" is read only when the text is
 			// not a number.
-			if (!TryReadInteger(value, element) && !TryReadNamedValue(value, element, values)) ReportInvalidValue(value, element, lineInfo, tree);
+			if (!TryReadInteger(value, element) && !TryReadKeyword(value, element, values)) ReportInvalidValue(value, element, lineInfo, tree);
 		}
 	}
 }

@@ -6,6 +6,7 @@ using Dalronia.Xml.Svg;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// The value-handler of an ordering attribute.
 	/// </summary>
@@ -24,7 +25,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 		/// fallback.
 		/// </summary>
 		private readonly StringKeyDictionary<KeywordValue> keywords =
-			AttributeFactory.CreateAttributeMapFromPairs(
+			AttributeFactory.CreateAttributeMap(
 				Lexicographic,	"lexicographic",
 				Numeric,	"numeric");
 
@@ -32,8 +33,8 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 			: base(tag, parentTag) { }
 
 		public override void Parse(ParseContext context, IXmlNode element, IXmlLineInfo lineInfo, XmlTree tree) {
-			if (!TryReadNamedValue(context, element, keywords)) {
-				ParseFallback(context, element, lineInfo, tree);
+			if (!TryReadKeyword(context, element, keywords)) {
+				ReportInvalidValue(context, element, lineInfo, tree);
 			}
 		}
 

@@ -5,6 +5,7 @@ using Dalronia.Xml.Schema;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     public class RowSpacingAttributeType : CssValueParser
     {
         internal RowSpacingAttributeType(Tag tag, Tag parentTag) : base(tag, parentTag) { }

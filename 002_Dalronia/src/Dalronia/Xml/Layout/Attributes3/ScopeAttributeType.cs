@@ -1,6 +1,7 @@
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Accepts only the keywords local or global; any other text is reported through ParseError.
     /// </summary>
@@ -9,7 +10,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         public const int Global = 2;
 
         private readonly Collections.StringKeyDictionary<AttributeValue> map =
-            AttributeFactory.CreateAttributeMapFromPairs(Local, "local", Global, "global");
+            AttributeFactory.CreateAttributeMap(Local, "local", Global, "global");
 
         #region .Ctor
 
@@ -19,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         #endregion
 
         public override void Parse(ParseContext position, IXmlNode styleMap, System.Xml.IXmlLineInfo xmlLineInfo, XmlTree warnings) {
-            if (!TryReadNamedValue(position, styleMap, map)) {
+            if (!TryReadKeyword(position, styleMap, map)) {
                 ParseError(position, styleMap, xmlLineInfo, warnings);
             }
         }

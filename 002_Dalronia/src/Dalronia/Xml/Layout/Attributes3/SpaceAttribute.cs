@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	  /// <summary>
 	  /// Accepts a number or one of two keywords; both keywords map to 1, matching the two
 	  /// constants.
@@ -19,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 		public const int NamedSpace = 1;
 		public const int Infinity = 1;
 
-		readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMapFromPairs(1, "namedspace",
+		readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(1, "namedspace",
 															1, "infinity");
 
 		protected override AttributeValue DefaultValue {
@@ -32,7 +33,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 		public override void Parse(ParseContext value, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
 			// The numeric form is tried before the keywords.
 			if (!TryReadNumber(value, node) &&
-				!TryReadNamedValue(value, node, values))
+				!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, tree);
 		}
 	}

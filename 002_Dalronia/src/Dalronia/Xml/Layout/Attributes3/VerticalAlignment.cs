@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Accepts one of five keywords, optionally followed by one integer.
 	/// </summary>
@@ -8,7 +9,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 		public const int Center = 3;
 		public const int Baseline = 4;
 		public const int Axis = 5;
-		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords = AttributeFactory.CreateAttributeMap(
 			1, "top",
 			2, "bottom",
 			3, "center",
@@ -22,9 +23,9 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 		/// </summary>
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
 			int nOffset = 0;
-			PropertyValue keyword = ReadTableValue(context, ref nOffset, node, keywords);
+			PropertyValue keyword = ReadKeyedValue(context, ref nOffset, node, keywords);
 			if(keyword == null) {
-				this.ReportInvalid(context, node, lineInfo, tree);
+				this.ReportInvalidValue(context, node, lineInfo, tree);
 			} else {
 				// A lone keyword is stored as is; a trailing integer turns the value into a
 				// two-item compound of keyword then number, and anything after that number is
@@ -36,13 +37,13 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 					list.Items.Add(keyword);
 					PropertyValue number = this.ReadInteger(context, ref nOffset, node);
 					if(number == null) {
-						this.ReportInvalid(context, node, lineInfo, tree);
+						this.ReportInvalidValue(context, node, lineInfo, tree);
 					} else {
 						list.Items.Add(number);
 						if(!context.SkipWhitespace(ref nOffset)) {
 							node.Attributes[this] = list;
 						} else {
-							this.ReportInvalid(context, node, lineInfo, tree);
+							this.ReportInvalidValue(context, node, lineInfo, tree);
 						}
 					}
 				}

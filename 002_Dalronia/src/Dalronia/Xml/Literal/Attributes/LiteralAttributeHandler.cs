@@ -2,6 +2,10 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Attributes2;
 
 namespace Dalronia.Xml.Literal.Attributes {
+	using ErrorSink = Dalronia.Xml.XmlTree;
+	using ElementContext = Dalronia.Xml.IXmlNode;
+	using CharCursor = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     class LiteralAttributeHandler : AttributeDefinition {
         public LiteralAttributeHandler() {
         }

@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Markup.Attributes
 		/// <summary>
 		/// Codes start at 1, so no keyword here maps to 0.
 		/// </summary>
-		private readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMapFromPairs(1, "new", 2, "replace", 3, "embed", 4, "other", 5, "none");
+		private readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(1, "new", 2, "replace", 3, "embed", 4, "other", 5, "none");
 
 		internal RelationModeAttribute(Tag namespaceTag, Tag localName) : base(namespaceTag, localName)
 		{
@@ -27,9 +27,9 @@ namespace Dalronia.Xml.Markup.Attributes
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				HandleUnknownValue(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

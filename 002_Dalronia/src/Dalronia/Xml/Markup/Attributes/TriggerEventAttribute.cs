@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Markup.Attributes {
 		/// Pairs are built with CreateAttributeMapFromPairs; each constant maps to one keyword.
 		/// </summary>
 		private readonly StringKeyDictionary<AttributeValue> keywords =
-			AttributeFactory.CreateAttributeMapFromPairs(
+			AttributeFactory.CreateAttributeMap(
 				OnLoad, "onLoad", OnRequest, "onRequest",
 				Other, "other", None, "none");
 
@@ -23,8 +23,8 @@ namespace Dalronia.Xml.Markup.Attributes {
 			: base(namespaceTag, nameTag) { }
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree) {
-			if (!TryParseKeyword(context, node, keywords))
-				ParseOther(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, keywords))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 }

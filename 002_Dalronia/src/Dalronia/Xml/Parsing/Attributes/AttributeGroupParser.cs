@@ -4,6 +4,9 @@ using Dalronia.Xml.Parsing;
 using Al=Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Parsing.Attributes
 {
+	using ParseHandler = Dalronia.Xml.XmlTree;
+	using ParserState = Dalronia.Xml.IXmlNode;
+	using TagAttribute = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class AttributeGroupParser:TagAttribute
     {
         public AttributeGroupParser(Tag tag,Tag parentTag):base(tag,parentTag){}

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Parsing.Attributes
 {
+	using ParseOptions = Dalronia.Xml.XmlTree;
+	using ParseState = Dalronia.Xml.IXmlNode;
+	using StringSegment = Dalronia.Xml.ParseContext;
 	using Dalronia.Xml.Attributes;
 	using Dalronia.Xml.n337C.Attributes;
 

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Parsing.Attributes
 {
+	using ParseHandler = Dalronia.Xml.XmlTree;
+	using ParserState = Dalronia.Xml.IXmlNode;
+	using TagAttribute = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     using System.Xml;
 
     internal class XmlAttributeRule : TagAttribute
@@ -10,7 +13,7 @@ namespace Dalronia.Xml.Parsing.Attributes
         {
             // Keywords are checked before the xml form, so a value matching both is always taken
             // as a keyword.
-            if (!TryParseKeyword(context, state) && !TryParseXml(context, state))
+            if (!TryReadKeyword(context, state) && !TryParseXml(context, state))
             {
                 ReportInvalidValue(context, state, lineInfo, handler);
             }

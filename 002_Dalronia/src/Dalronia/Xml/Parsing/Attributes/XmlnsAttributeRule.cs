@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Parsing.Attributes
 {
+	using ParseHandler = Dalronia.Xml.XmlTree;
+	using ParserState = Dalronia.Xml.IXmlNode;
+	using TagAttribute = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     using System.Xml;
 
     internal class XmlnsAttributeRule : TagAttribute
@@ -10,7 +13,7 @@ namespace Dalronia.Xml.Parsing.Attributes
         {
             // Shared keyword forms win first; the xmlns form is tried only when they fail, and
             // only both failing reports.
-            if (!TryParseKeyword(context, state) && !TryParseXmlns(context, state))
+            if (!TryReadKeyword(context, state) && !TryParseXmlns(context, state))
             {
                 ReportInvalidValue(context, state, lineInfo, handler);
             }

@@ -5,6 +5,9 @@ using System.Xml;
 
 namespace Dalronia.Xml.Schema.Attributes
 {
+	using ParseHandler = Dalronia.Xml.XmlTree;
+	using ParserState = Dalronia.Xml.IXmlNode;
+	using TagAttribute = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	class TextAttribute : TagAttribute
 	{
 		public TextAttribute()

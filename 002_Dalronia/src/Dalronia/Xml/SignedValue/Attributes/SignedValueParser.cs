@@ -3,6 +3,10 @@ using Dalronia.Xml.Attributes2;
 
 namespace Dalronia.Xml.SignedValue.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using AttributeName2 = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	internal class SignedValueParser : AttributeDefinition
 	{
 		internal SignedValueParser(Tag tag, Tag ownerTag)

@@ -6,6 +6,10 @@ using Dalronia.Xml.Svg.Attributes;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Parses a length that is either a plain number or the keyword "auto". An absent attribute
     /// falls back to the number 0.
@@ -18,7 +22,7 @@ namespace Dalronia.Xml.Svg.Attributes
 
         public const int Auto = 1;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> keywords = AttributeKey.CreateKeywordMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             1, "auto");
 
         protected override IAttributeValue DefaultValue { get { return defaultLength; } }

@@ -4,6 +4,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class DefaultAttributeParser : AttributeDefinition
     {
         internal DefaultAttributeParser(Tag firstTag, Tag secondTag)
@@ -15,7 +19,7 @@ namespace Dalronia.Xml.Svg.Attributes
         {
             // Inherit is tried before keywords; a value that matches neither is reported invalid
             // rather than ignored.
-            if (!TryParseInherit(input, node) && !TryParseKeyword(input, node))
+            if (!TryReadInherit(input, node) && !TryReadKeyword(input, node))
                 ReportInvalidValue(input, node, lineInfo, style);
         }
     }

@@ -5,6 +5,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class InheritedAttributeParser : AttributeDefinition
     {
         internal InheritedAttributeParser(Tag firstTag, Tag secondTag)
@@ -62,7 +66,7 @@ namespace Dalronia.Xml.Svg.Attributes
         public override void Parse(ParseInput input, Node node, IXmlLineInfo lineInfo, NodeStyle style)
         {
             // Numbers are tried before inherit.
-            if (!TryParseNumber(input, node) && !TryParseInherit(input, node))
+            if (!TryParseNumber(input, node) && !TryReadInherit(input, node))
                 ReportInvalidValue(input, node, lineInfo, style);
         }
     }

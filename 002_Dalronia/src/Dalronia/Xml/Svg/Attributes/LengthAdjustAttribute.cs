@@ -7,6 +7,10 @@ using Dalronia.Xml.Svg.Attributes;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Parses a length-adjust keyword, "auto" or "exact". There is no default override, so any
     /// other text is reported as invalid.
@@ -18,7 +22,7 @@ namespace Dalronia.Xml.Svg.Attributes
         public const int Auto = 1;
         public const int ExactValue = 2;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> keywords = AttributeKey.CreateKeywordMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             1, "auto",
             2, "exact");
 

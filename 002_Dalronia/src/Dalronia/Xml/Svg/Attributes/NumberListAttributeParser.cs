@@ -5,6 +5,10 @@ using Dalronia.Xml.Layout;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class NumberListAttributeParser : AttributeDefinition
     {
         internal NumberListAttributeParser(Tag firstTag, Tag secondTag)

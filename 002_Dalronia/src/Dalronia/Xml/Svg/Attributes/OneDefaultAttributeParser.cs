@@ -5,6 +5,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class OneDefaultAttributeParser : AttributeDefinition
     {
         internal OneDefaultAttributeParser(Tag firstTag, Tag secondTag)

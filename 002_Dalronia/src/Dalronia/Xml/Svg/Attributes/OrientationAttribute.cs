@@ -6,6 +6,10 @@ using Dalronia.Xml.Svg.Attributes;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Parses an orientation keyword, either "h" or "v". Any other text, including an upper-case
     /// letter, is reported as invalid unless TryReadKeyword ignores case.
@@ -17,7 +21,7 @@ namespace Dalronia.Xml.Svg.Attributes
         public const int H = 1;
         public const int V = 2;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> keywords = AttributeKey.CreateKeywordMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             1, "h",
             2, "v");
 

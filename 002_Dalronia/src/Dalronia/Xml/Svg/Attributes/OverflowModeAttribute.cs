@@ -6,6 +6,10 @@ using Dalronia.Xml.Svg.Attributes;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Parses the overflow attribute: a URI or data reference is tried first, then the keywords
     /// "inherit" and "none". Anything else is reported as an invalid value.
@@ -17,7 +21,7 @@ namespace Dalronia.Xml.Svg.Attributes
         public const int InheritValue = 0;
         public const int None = 1;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> keywords = AttributeKey.CreateKeywordMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "none");
 

@@ -7,6 +7,10 @@ using Dalronia.Xml.Svg.Attributes;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Parses preserveAspectRatio as a list of three items: an optional "defer", an alignment
     /// keyword and meet or slice. If the value is absent, the result is [null, xMidYMid, meet].
@@ -39,7 +43,7 @@ namespace Dalronia.Xml.Svg.Attributes
         public const int SliceValue = 12;
         public const int DeferValue = 13;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> alignValues = AttributeKey.CreateKeywordMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> alignValues = AttributeFactory.CreateAttributeMap(
             1, "none",
             2, "xMinYMin",
             3, "xMidYMin",
@@ -51,7 +55,7 @@ namespace Dalronia.Xml.Svg.Attributes
             9, "xMidYMax",
             10, "xMaxYMax");
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> meetOrSliceValues = AttributeKey.CreateKeywordMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> meetOrSliceValues = AttributeFactory.CreateAttributeMap(
             11, "meet",
             12, "slice");
 
@@ -94,7 +98,7 @@ namespace Dalronia.Xml.Svg.Attributes
         /// <summary>
         /// An attribute that is not set yields the shared default list, not null.
         /// </summary>
-        public override IAttributeValue GetEffectiveValue(Node node)
+        public override IAttributeValue GetAttribute(Node node)
         {
             IAttributeValue value = node.Attributes.Get(this);
             if (value == null) value = defaultAspect;

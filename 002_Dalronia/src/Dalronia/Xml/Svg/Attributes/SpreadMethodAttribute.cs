@@ -6,6 +6,10 @@ using Dalronia.Xml.Svg.Attributes;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Parses a gradient spread method: "pad", "reflect" or "repeat". An absent value means "pad",
     /// and unknown words are reported as invalid.
@@ -18,7 +22,7 @@ namespace Dalronia.Xml.Svg.Attributes
         public const int ReflectValue = 2;
         public const int RepeatValue = 3;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> keywords = AttributeKey.CreateKeywordMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             1, "pad",
             2, "reflect",
             3, "repeat");

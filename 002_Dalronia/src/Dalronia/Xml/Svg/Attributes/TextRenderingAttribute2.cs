@@ -6,6 +6,10 @@ using Dalronia.Xml.Svg.Attributes;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Parses the text-rendering hint. The constants must match the keys in the keyword map below.
     /// There is no default override, so unknown words are reported as invalid.
@@ -23,7 +27,7 @@ namespace Dalronia.Xml.Svg.Attributes
         public const int CrispEdgesValue = 3;
         public const int GeometricPrecisionValue = 4;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> keywords = AttributeKey.CreateKeywordMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "auto",
             2, "optimizeSpeed",

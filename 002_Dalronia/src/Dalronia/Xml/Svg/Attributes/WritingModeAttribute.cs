@@ -6,6 +6,10 @@ using Dalronia.Xml.Svg.Attributes;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Parses a writing direction: the paired forms "lr-tb", "rl-tb" and "tb-rl", or the short
     /// forms "lr", "rl" and "tb". Each form keeps its own constant.
@@ -25,7 +29,7 @@ namespace Dalronia.Xml.Svg.Attributes
         /// The short and paired forms are separate keys, so "lr" and "lr-tb" parse to different
         /// values.
         /// </summary>
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> keywords = AttributeKey.CreateKeywordMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             1, "lr-tb",
             2, "rl-tb",
             3, "tb-rl",

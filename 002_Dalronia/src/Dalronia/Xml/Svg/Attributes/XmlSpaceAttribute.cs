@@ -7,6 +7,10 @@ using Dalronia.Xml.Svg.Attributes;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Parses xml:space as "default" or "preserve". The value is inherited, and an absent value
     /// means "default" unless an ancestor sets "preserve".
@@ -18,7 +22,7 @@ namespace Dalronia.Xml.Svg.Attributes
         public const int Default = 1;
         public const int PreserveValue = 2;
 
-        private readonly Dalronia.Collections.KeywordMap<IAttributeValue> keywords = AttributeKey.CreateKeywordMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             1, "default",
             2, "preserve");
 

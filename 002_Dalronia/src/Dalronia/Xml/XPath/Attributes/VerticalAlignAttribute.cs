@@ -1,5 +1,9 @@
 namespace Dalronia.Xml.XPath.Attributes
 {
+	using n34BA = Dalronia.Xml.XmlTree;
+	using n340C = Dalronia.Xml.IXmlNode;
+	using n1CC5 = Dalronia.Xml.ParseContext;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
 	using System;
 	using System.Xml;
     using Dalronia.Xml.n337C.Attributes;

@@ -3,6 +3,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Xsl.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using AttributeName2 = Dalronia.Xml.ParseContext;
+	using PropertyAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class AttributeParser : PropertyAttributeBase
     {
         public AttributeParser(Tag sym, Tag def) : base(sym, def) { }
@@ -16,13 +20,13 @@ namespace Dalronia.Xml.Xsl.Attributes
             // Inherited or defaulted values are only flagged as resolved, so ParseValue sees
             // explicit values only.
             if (IsInherited(element, info) || IsDefaulted(element, info))
-                MarkResolved(info);
+                ApplyFlags(info);
             else
             {
                 ParseValue(element, info, geometer, context);
             }
         }
-        public override void MarkResolved(XmlNode into)
+        public override void ApplyFlags(XmlNode into)
         {
             // The OR keeps the other flag bits, and marking twice changes nothing.
             into.Flags |= 2;

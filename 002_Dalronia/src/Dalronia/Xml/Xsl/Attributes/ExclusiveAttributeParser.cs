@@ -3,6 +3,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Xsl.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using AttributeName2 = Dalronia.Xml.ParseContext;
+	using PropertyAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class ExclusiveAttributeParser : PropertyAttributeBase
     {
         public ExclusiveAttributeParser(Tag primaryTag, Tag secondaryTag)

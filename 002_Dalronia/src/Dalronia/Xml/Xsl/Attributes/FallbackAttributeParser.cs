@@ -1,5 +1,9 @@
 namespace Dalronia.Xml.Xsl.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using AttributeName2 = Dalronia.Xml.ParseContext;
+	using PropertyAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class FallbackAttributeParser : PropertyAttributeBase
     {
         #region Constructor ------------------------------
@@ -19,7 +23,7 @@ namespace Dalronia.Xml.Xsl.Attributes
         {
             // Only a value that TryParseKeyword rejects reaches the invalid-value handling, which
             // also receives the source line information.
-            if (!TryParseKeyword(cursor, node))
+            if (!TryReadKeyword(cursor, node))
             {
                 ParseInvalidValue(cursor, node, lineInfo, context);
             }

@@ -3,6 +3,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Xsl.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using AttributeName2 = Dalronia.Xml.ParseContext;
+	using PropertyAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// A first occurrence claims an id; later elements with the same id only log a warning and stay
     /// unregistered.

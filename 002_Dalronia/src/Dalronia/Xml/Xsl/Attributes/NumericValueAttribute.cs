@@ -1,4 +1,8 @@
 namespace Dalronia.Xml.Xsl.Attributes {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using CharCursor = Dalronia.Xml.ParseContext;
+	using PropertyAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     class NumericValueAttribute : PropertyAttributeBase {
         public NumericValueAttribute(Tag elementTag, Tag ownerTag)
             : base(elementTag, ownerTag) {

@@ -1,5 +1,10 @@
 using Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Xsl.Attributes {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using CharCursor = Dalronia.Xml.ParseContext;
+	using PropertyAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     class RotationAttribute : PropertyAttributeBase {
         public const int Inherit = 0;
         private readonly Dalronia.Collections.ChoiceCollection<AttributeValue> choices = AttributeName.CreateChoices(
@@ -15,7 +20,7 @@ namespace Dalronia.Xml.Xsl.Attributes {
 
 
         public override void Parse(CharCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context) {
-            if (!TryParseChoice(value, node, choices))
+            if (!TryReadKeyword(value, node, choices))
                 ReportInvalidValue(value, node, lineInfo, context);
         }
     }

@@ -3,6 +3,8 @@ using Dalronia.Xml.Layout.Attributes;
 
 namespace Dalronia.Xml.Fo.Attributes.Wrappers
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// Same keyword parsing as the other attributes, but flag setting is passed on to the wrapped
     /// CSS parser.
@@ -15,7 +17,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
         private readonly Dalronia.Xml.Css.Attributes.CssValueParser inner;
 
         private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
-            AttributeFactory.CreateAttributeMapFromPairs(
+            AttributeFactory.CreateAttributeMap(
             Discard, "discard",
             Retain, "retain");
 
@@ -30,7 +32,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
-            if (!TryReadNamedValue(baseUri, owner, n2F27))
+            if (!TryReadKeyword(baseUri, owner, n2F27))
             {
                 n2F0C(baseUri, owner, info, parser);
                 return;

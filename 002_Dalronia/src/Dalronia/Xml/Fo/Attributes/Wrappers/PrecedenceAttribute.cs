@@ -6,6 +6,8 @@ using Dalronia.Xml.Layout.Attributes;
 
 namespace Dalronia.Xml.Fo.Attributes.Wrappers
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Accepts an integer or the keyword force. On success it applies the wrapped source parser to
 	/// the node rather than anything of its own.
@@ -15,7 +17,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 		public const int Force = 1;
 		
 		private readonly CssValueParser source;		
-		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMapFromPairs(Force, "force");
+		private readonly StringKeyDictionary<n1CE3Attribute> keywords = AttributeFactory.CreateAttributeMap(Force, "force");
 		
 		internal PrecedenceAttribute(Tag ownerTag, Tag tag, CssValueParser source) : base(ownerTag, tag)
 		{
@@ -24,7 +26,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 
 		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
 		{
-			if (!TryReadInteger(data, context) && !TryReadNamedValue(data, context, keywords))
+			if (!TryReadInteger(data, context) && !TryReadKeyword(data, context, keywords))
 			{
 				n2F0C(data, context, line, tree);
 				return;

@@ -6,6 +6,7 @@ using Dalronia.Xml.Layout.Attributes;
 
 namespace Dalronia.Xml.Fo.Attributes.Wrappers
 {
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     public class WrappedAttribute : AttributeBase
     {
         private readonly CssValueParser inner;
@@ -19,7 +20,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
         {
             // Only a single number is accepted. On success the wrapped parser's ApplyTo runs, not
             // this attribute's own.
-            if (!this.TryReadSingleNumber(context, node)) this.ReportError(context, node, lineInfo, tree);
+            if (!this.TryReadLength(context, node)) this.ReportInvalidValue(context, node, lineInfo, tree);
             else this.ApplyTo(node);
         }
 
@@ -37,15 +38,15 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int Inherit = 0;
         public const int Force = 1;
 
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMapFromPairs(Inherit, "inherit", Force, "force");
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Force, "force");
 
         internal ForceAttribute(Tag localName, Tag namespaceName) : base(localName, namespaceName) { }
 
         public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
         {
             // An integer is tried before the "inherit" and "force" keywords.
-            if (!this.TryReadInteger(context, node) && !this.TryReadNamedValue(context, node, this.keywords))
-                this.ReportError(context, node, lineInfo, tree);
+            if (!this.TryReadInteger(context, node) && !this.TryReadKeyword(context, node, this.keywords))
+                this.ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
 }

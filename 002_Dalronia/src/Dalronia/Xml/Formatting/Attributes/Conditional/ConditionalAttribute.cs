@@ -2,6 +2,9 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes.Conditional
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// Accepts a length only; flag handling is delegated to the CSS parser passed in.
     /// </summary>

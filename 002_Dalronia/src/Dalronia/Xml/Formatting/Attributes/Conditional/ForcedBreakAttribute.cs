@@ -4,6 +4,10 @@ using Dalronia.Xml.Formatting;
 
 namespace Dalronia.Xml.Formatting.Attributes.Conditional
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Accepts an integer or "force"; flags come from the CSS parser.
 	/// </summary>
@@ -13,7 +17,7 @@ namespace Dalronia.Xml.Formatting.Attributes.Conditional
 
 		private readonly Dalronia.Xml.Css.Attributes.CssAttributeParser parser;
 
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords
 			= PropertyDefinition.CreateKeywords(Force, "force")
 		;
 

@@ -3,6 +3,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes.Conditional
 {
+	using ParseCallback = Dalronia.Xml.XmlTree;
+	using FormatState = Dalronia.Xml.IXmlNode;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Accepts "discard" or "retain" only. No default is set, and flags are delegated to the CSS
 	/// parser given at construction.
@@ -14,7 +18,7 @@ namespace Dalronia.Xml.Formatting.Attributes.Conditional
 
 		private readonly Dalronia.Xml.Css.Attributes.CssAttributeParser parser;
 
-		private readonly Dalronia.Collections.KeywordMap<PropertyValue> keywords
+		private readonly Dalronia.Collections.StringKeyDictionary<PropertyValue> keywords
 			= PropertyDefinition.CreateKeywords
 			(
 				Discard, "discard",
