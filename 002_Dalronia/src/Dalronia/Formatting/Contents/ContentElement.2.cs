@@ -24,17 +24,17 @@ namespace Dalronia.Formatting.Contents
         public readonly int ElementId;
 
         /// <summary>Parsed xml element which is the source for element creation.</summary>
-        [Dalronia.Core.Codes.Children]
+        [Dalronia.n35D0.Untracked]
         public Dalronia.Xml.IXmlNode SourceNode;
 
         /// <summary>Resources which is used to interpret the content markup.</summary>
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         public readonly ContentFormatter Tree;
 
         #region Basic properties
 
         /// <summary>Parent element.</summary>
-        [Dalronia.Core.Codes.Children]
+        [Dalronia.n35D0.Untracked]
         public ContentElement ParentElement;
 
         /// <summary>Scopes child elements of this element.</summary>
@@ -77,7 +77,7 @@ namespace Dalronia.Formatting.Contents
         /// <param name="parentElement">Parent element in content tree.</param>
         /// <param name="children">Children in content tree.</param>
         /// <param name="kind">The type of a new content element.</param>
-        public ContentElement(Dalronia.Xml.IXmlNode sourceNode, [Dalronia.Core.Codes.FieldMarker] ContentFormatter tree, ContentElement parentElement, ICollection<ContentElement> children, Dalronia.Formatting.Layout.ElementKind kind, NodeFlags options)
+        public ContentElement(Dalronia.Xml.IXmlNode sourceNode, [Dalronia.n35D0.Tracked] ContentFormatter tree, ContentElement parentElement, ICollection<ContentElement> children, Dalronia.Formatting.Layout.ElementKind kind, NodeFlags options)
         {
             this.SourceNode = sourceNode;
             this.Tree = tree;
@@ -92,7 +92,7 @@ namespace Dalronia.Formatting.Contents
         }
 
         /// <summary>Positions content element.</summary>
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         public Dalronia.Formatting.Contents.Positions.Position CreatePosition(Dalronia.Formatting.Contents.Positions.Position parent, LayoutState state)
         {
             switch (Kind)
@@ -330,7 +330,7 @@ namespace Dalronia.Formatting.Contents
 
         #region Internal members
 
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public Dalronia.Text.TextFormat Run
         {
@@ -430,9 +430,9 @@ namespace Dalronia.Formatting.Contents
         /// exactly.
         /// </summary>
         private void ApplyLevel(
-            [Dalronia.Core.Codes.FieldMarker]
+            [Dalronia.n35D0.Tracked]
             Dalronia.Text.TextCursor first,
-            [Dalronia.Core.Codes.FieldMarker]
+            [Dalronia.n35D0.Tracked]
             Dalronia.Text.TextCursor last,
             int bidiLevel, TextBuffer buffer)
         {
@@ -529,9 +529,9 @@ namespace Dalronia.Formatting.Contents
 
         /// <summary>Splits (clones) this element into two.</summary>
         /// <remarks>New (clone) element contains everything after cursor, and this element after truncation contains everything before cursor.</remarks>
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         private ContentElement Split(
-            [Dalronia.Core.Codes.FieldMarker]
+            [Dalronia.n35D0.Tracked]
             Dalronia.Text.TextCursor cursor)
         {
             // The copy gets a new ElementId. For text, Ranges holds the slice of the source text
@@ -576,9 +576,9 @@ namespace Dalronia.Formatting.Contents
         /// collections must be Lists.
         /// </summary>
         private void MoveChildrenAfter(
-            [Dalronia.Core.Codes.FieldMarker]
+            [Dalronia.n35D0.Tracked]
             Dalronia.Text.TextCursor cursor,
-            [Dalronia.Core.Codes.FieldMarker]
+            [Dalronia.n35D0.Tracked]
             ContentElement destination)
         {
             if (Children2 is List<ContentElement> sourceList && destination.Children2 is List<ContentElement> targetList)

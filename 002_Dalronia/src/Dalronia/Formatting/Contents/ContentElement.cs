@@ -11,6 +11,8 @@ using System.Collections.Generic;
 using System.Xml;
 namespace Dalronia.Formatting.Contents
 {
+	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Include = Dalronia.n35D0.UntrackedAttribute;
     /// <summary>
     /// A node of the content tree that wraps a source XML node and exposes it as an IXmlNode. Every
     /// node takes a fresh Id from Context.pendingCount, and per-node data lives in Context maps

@@ -15,7 +15,7 @@ namespace Dalronia.Formatting.Contents {
 		internal int columnIndex;
 		internal int pageNumber;
 		/// <exclude/>
-		[Dalronia.Core.Codes.FieldMarker]
+		[Dalronia.n35D0.Tracked]
 		protected internal readonly Dalronia.Publisher.Rendering.IProcessingContext Host;
 		/// <exclude/>
 		protected PageBounds Context;
@@ -28,7 +28,7 @@ namespace Dalronia.Formatting.Contents {
 		private bool isDeferring;
 		/// <exclude/>
 		protected LayoutPage currentPage;
-		[Dalronia.Core.Codes.Children]
+		[Dalronia.n35D0.Untracked]
 		private Positions.CompositePosition deferredPosition;
 		/// <exclude/>
 		public readonly Dalronia.Publisher.DocumentPublisher Document3;
@@ -48,7 +48,7 @@ namespace Dalronia.Formatting.Contents {
 		/// <exclude/>
 		protected internal abstract void EnsureLayout();
 		/// <exclude/>
-		[Dalronia.Core.Codes.FieldMarker]
+		[Dalronia.n35D0.Tracked]
 		public abstract Dalronia.Formatting.Layout.CellLayout BuildLayout(ContentElement element, Dalronia.Formatting.Layout.CellLayout parent, LayoutContext context, Positions.Position position, Dalronia.Formatting.Layout.ElementKind kind);
 
 		internal Dalronia.Collections.Cache<object> Objects = new Dalronia.Collections.Cache<object>();
@@ -60,7 +60,7 @@ namespace Dalronia.Formatting.Contents {
 		internal Dalronia.Collections.ChainedDictionary<string, LayoutPage> PagesByName = new Dalronia.Collections.ChainedDictionary<string, LayoutPage>();
 		internal Dalronia.Collections.ChainedDictionary<string, LayoutPage> StylesByName = new Dalronia.Collections.ChainedDictionary<string, LayoutPage>();
 		/// <exclude/>
-		[Dalronia.Core.Codes.FieldMarker]
+		[Dalronia.n35D0.Tracked]
 		protected List<ContentBuilder> sectionList = new List<ContentBuilder>();
 		private readonly List<LayoutPage> pendingPages = new List<LayoutPage>();
 		internal Dalronia.Text.Unicode.UnicodeCharacterDatabase Normalizer = new Dalronia.Text.Unicode.UnicodeCharacterDatabase();
@@ -83,7 +83,7 @@ namespace Dalronia.Formatting.Contents {
 			return new ContentElement((Dalronia.Xml.IXmlNode)null, this, parent, new List<ContentElement>(), Dalronia.Formatting.Layout.ElementKind.Row, ContentKind.Default);
 		}
 		/// <exclude/>
-		[Dalronia.Core.Codes.FieldMarker]
+		[Dalronia.n35D0.Tracked]
 		protected internal virtual ContentElement CopyNode(ContentElement source) {
 			return new ContentElement(source);
 		}
@@ -506,7 +506,7 @@ namespace Dalronia.Formatting.Contents {
 			}
 		}
 		/// <exclude/>
-		public void LayoutSection([Dalronia.Core.Codes.FieldMarker] ContentBuilder builder) {
+		public void LayoutSection([Dalronia.n35D0.Tracked] ContentBuilder builder) {
 			Positions.CompositePosition position = builder.CreatePositions();
 			int pageCount = 0;
 			// Keeps taking pages while content remains, and also runs once when no page exists
@@ -602,7 +602,7 @@ namespace Dalronia.Formatting.Contents {
 			return null;
 		}
 		/// <exclude/>
-		public void ApplyRegions([Dalronia.Core.Codes.FieldMarker] Positions.CompositePosition position, [Dalronia.Core.Codes.Children] Positions.CompositePosition previous, [Dalronia.Core.Codes.FieldMarker] LayoutPage page) {
+		public void ApplyRegions([Dalronia.n35D0.Tracked] Positions.CompositePosition position, [Dalronia.n35D0.Untracked] Positions.CompositePosition previous, [Dalronia.n35D0.Tracked] LayoutPage page) {
 			CurrentPage = page;
 			page.Regions.Normalize();
 			Positions.PositionInfo info, previousInfo;
@@ -637,8 +637,8 @@ namespace Dalronia.Formatting.Contents {
 			}
 		}
 		/// <exclude/>
-		[Dalronia.Core.Codes.FieldMarker]
-		protected LayoutPage NextPage([Dalronia.Core.Codes.FieldMarker] Positions.CompositePosition position, int index) {
+		[Dalronia.n35D0.Tracked]
+		protected LayoutPage NextPage([Dalronia.n35D0.Tracked] Positions.CompositePosition position, int index) {
 			LayoutPage page;
 			// A dirty builder or no open page closes the current one, then reuses the next page
 			// from Blocks if the first pass collected one, or builds a new one.
@@ -668,7 +668,7 @@ namespace Dalronia.Formatting.Contents {
 			// segments.
 			return builder.contentSegments[index, true][index, number, isLast, isLocked];
 		}
-		private void ApplyRegion([Dalronia.Core.Codes.FieldMarker] FormatContent region, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Layout.CellLayout root, ContentBuilder builder, [Dalronia.Core.Codes.FieldMarker] Positions.PositionInfo info, [Dalronia.Core.Codes.Children] Positions.PositionInfo previous, LayoutPage page) {
+		private void ApplyRegion([Dalronia.n35D0.Tracked] FormatContent region, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.CellLayout root, ContentBuilder builder, [Dalronia.n35D0.Tracked] Positions.PositionInfo info, [Dalronia.n35D0.Untracked] Positions.PositionInfo previous, LayoutPage page) {
 			// The first visit to a region creates its box, sized from the transformed region
 			// bounds less margin, border and padding on every side; later visits skip boxes that
 			// are complete or suspended.

@@ -13,6 +13,8 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Formatting.Contents
 {
+	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Include = Dalronia.n35D0.UntrackedAttribute;
 	/// <summary>
 	/// The source of areas for formatting contents.
 	/// </summary>
@@ -128,7 +130,7 @@ namespace Dalronia.Formatting.Contents
 
 #region .Collections and Constructor.......................................................................................
 
-		[Dalronia.n35D0.BufferAttribute]
+		[Dalronia.n35D0.Tracked]
 		protected System.Collections.Generic.List<ContentGroups> sections = new System.Collections.Generic.List<ContentGroups>();
 
 		protected readonly System.Collections.Generic.List<FlowDirection2> deferredPages = new System.Collections.Generic.List<FlowDirection2>();

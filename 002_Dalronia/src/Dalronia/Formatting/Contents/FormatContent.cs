@@ -2,6 +2,8 @@ using Dalronia.Collections;
 using Dalronia.Core.Codes;
 
 namespace Dalronia.Formatting.Contents {
+	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
+	using Children = Dalronia.n35D0.UntrackedAttribute;
     /// <summary>
     /// Holds a content's margins and fill flags and derives the space left inside a parent area.
     /// </summary>

@@ -4,6 +4,7 @@ using Dalronia.Core.Codes;
 
 namespace Dalronia.Formatting.Layout
 {
+	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
     public class BaseMarginFormatter
     {
         protected internal bool AllowsText;

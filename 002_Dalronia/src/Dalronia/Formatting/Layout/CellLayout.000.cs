@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Formatting.Layout {
     public partial class CellLayout : Track.ITrackOwner {
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         internal BorderLayout<bool> Dirty = new BorderLayout<bool>();
 
         protected internal Position Origin = Position.NaN;
@@ -15,7 +15,7 @@ namespace Dalronia.Formatting.Layout {
 
         protected double offset = -1;
 
-        protected internal CellLayout([Dalronia.Core.Codes.FieldMarker] CellLayout source) {
+        protected internal CellLayout([Dalronia.n35D0.Tracked] CellLayout source) {
             Definition = source.Definition;
             style = source.style;
             Parent = source.Parent;
@@ -73,13 +73,13 @@ namespace Dalronia.Formatting.Layout {
         }
 
         protected internal CellLayout(
-            [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Contents.ContentFormatter style,
-            [Dalronia.Core.Codes.FieldMarker] BaseMarginFormatter definition,
-            [Dalronia.Core.Codes.Children] CellLayout parent,
-            [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Contents.ContentElement content,
-            [Dalronia.Core.Codes.FieldMarker] Dalronia.Xml.IXmlNode xmlSource,
-            [Dalronia.Core.Codes.FieldMarker] Span span,
-            [Dalronia.Core.Codes.FieldMarker] LayoutState state) {
+            [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.ContentFormatter style,
+            [Dalronia.n35D0.Tracked] BaseMarginFormatter definition,
+            [Dalronia.n35D0.Untracked] CellLayout parent,
+            [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.ContentElement content,
+            [Dalronia.n35D0.Tracked] Dalronia.Xml.IXmlNode xmlSource,
+            [Dalronia.n35D0.Tracked] Span span,
+            [Dalronia.n35D0.Tracked] LayoutState state) {
             this.style = style;
             this.Definition = definition;
             this.Parent = parent;
@@ -128,12 +128,12 @@ namespace Dalronia.Formatting.Layout {
             return false;
         }
 
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         public EmptyEnumerable ChildAreas {
             get { return childGrid; }
         }
 
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         public CellLayout Owner {
             get { return GetParent(ElementKind.Region); }
         }
@@ -191,7 +191,7 @@ namespace Dalronia.Formatting.Layout {
             return container;
         }
 
-        protected void ClearData([Dalronia.Core.Codes.FieldMarker] DataKey key) {
+        protected void ClearData([Dalronia.n35D0.Tracked] DataKey key) {
             int hash = cellMap.GetHashCode(key);
             int index = cellMap.FindEntry(key, hash);
             if (index != -1) {
@@ -201,8 +201,8 @@ namespace Dalronia.Formatting.Layout {
             }
         }
 
-        [Dalronia.Core.Codes.Children]
-        protected T GetData<T>([Dalronia.Core.Codes.FieldMarker] DataKey.Key<T> key, [Dalronia.Core.Codes.Children] T defaultValue) {
+        [Dalronia.n35D0.Untracked]
+        protected T GetData<T>([Dalronia.n35D0.Tracked] DataKey.Key<T> key, [Dalronia.n35D0.Untracked] T defaultValue) {
             int hash = cellMap.GetHashCode(key);
             int index = cellMap.FindEntry(key, hash);
             if (index == -1) {
@@ -213,8 +213,8 @@ namespace Dalronia.Formatting.Layout {
             return (T)(cellMap.Entries[index].value ?? (object)defaultValue);
         }
 
-        [Dalronia.Core.Codes.Children]
-        protected T? GetNullableData<T>([Dalronia.Core.Codes.FieldMarker] DataKey.Key<T> key) where T : struct {
+        [Dalronia.n35D0.Untracked]
+        protected T? GetNullableData<T>([Dalronia.n35D0.Tracked] DataKey.Key<T> key) where T : struct {
             int hash = cellMap.GetHashCode(key);
             int index = cellMap.FindEntry(key, hash);
             if (index == -1) {
@@ -225,7 +225,7 @@ namespace Dalronia.Formatting.Layout {
             return (T)cellMap.Entries[index].value;
         }
 
-        public void SetData<T>([Dalronia.Core.Codes.FieldMarker] DataKey.Key<T> key, [Dalronia.Core.Codes.Children] T value) {
+        public void SetData<T>([Dalronia.n35D0.Tracked] DataKey.Key<T> key, [Dalronia.n35D0.Untracked] T value) {
             int hash = cellMap.GetHashCode(key);
             int index = cellMap.FindEntry(key, hash);
             if (index == -1) {
@@ -237,7 +237,7 @@ namespace Dalronia.Formatting.Layout {
             cellMap.Entries[index].value = value;
         }
 
-        protected void SetNullableData<T>([Dalronia.Core.Codes.FieldMarker] DataKey.Key<T> key, [Dalronia.Core.Codes.Children] T? value) where T : struct {
+        protected void SetNullableData<T>([Dalronia.n35D0.Tracked] DataKey.Key<T> key, [Dalronia.n35D0.Untracked] T? value) where T : struct {
             int hash = cellMap.GetHashCode(key);
             int index = cellMap.FindEntry(key, hash);
             if (index == -1) {
@@ -290,8 +290,8 @@ namespace Dalronia.Formatting.Layout {
             }
         }
 
-        [Dalronia.Core.Codes.FieldMarker]
-        protected internal virtual CellLayout CreateContinuation([Dalronia.Core.Codes.FieldMarker] StageRecord record) {
+        [Dalronia.n35D0.Tracked]
+        protected internal virtual CellLayout CreateContinuation([Dalronia.n35D0.Tracked] StageRecord record) {
             CellLayout area;
             switch (Definition.Kind) {
                 case ElementKind.Field:
@@ -349,7 +349,7 @@ namespace Dalronia.Formatting.Layout {
             set { this.SetData<double>(DataKey.MaxExtentKey, value); }
         }
 
-        protected internal virtual void ArrangePositions([Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Contents.FormatContent content, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Contents.Positions.PositionInfo start, [Dalronia.Core.Codes.Children] Dalronia.Formatting.Contents.Positions.PositionInfo end) {
+        protected internal virtual void ArrangePositions([Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.FormatContent content, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.Positions.PositionInfo start, [Dalronia.n35D0.Untracked] Dalronia.Formatting.Contents.Positions.PositionInfo end) {
             TableContext context = RenderState;
             if (context == null) {
                 PassState = context = new TableContext();
@@ -629,7 +629,7 @@ namespace Dalronia.Formatting.Layout {
             return new CellLayout(this);
         }
 
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         public virtual ValueMap<Interval> AxisValues {
             get {
                 ValueMap<Interval> values = this.GetData<ValueMap<Interval>>(DataKey.AxisValues, null);

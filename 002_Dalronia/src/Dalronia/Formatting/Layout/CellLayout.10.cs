@@ -8,7 +8,7 @@ using Dalronia.Drawing.Graphics;
 using Dalronia.Publisher;
 using Dalronia.Text;
 using Dalronia.Fonts;
-using ChildrenOption = Dalronia.Core.Codes.ChildrenAttribute;
+using ChildrenOption = Dalronia.n35D0.Untracked;
 namespace Dalronia.Formatting.Layout
 {
 	public partial class CellLayout : Track.ITrackOwner
@@ -18,7 +18,7 @@ namespace Dalronia.Formatting.Layout
 		/// section per slot, and repeats the whole pass while any section reports an overflow.
 		/// Throws for any definition that is not a root, and also when the style yields no slots.
 		/// </summary>
-		protected virtual LayoutResult ArrangeCells([Dalronia.Core.Codes.FieldMarker] PositionInfo position, [Dalronia.Core.Codes.Children] PositionInfo limit)
+		protected virtual LayoutResult ArrangeCells([Dalronia.n35D0.Tracked] PositionInfo position, [Dalronia.n35D0.Untracked] PositionInfo limit)
 		{
 		    if (Definition.Kind != ElementKind.Root)
 		    {
@@ -653,17 +653,17 @@ public class PendingEntry
 
         protected internal class TextSpan : Track.ITrackOwner, ICloneable
         {
-            [Dalronia.Core.Codes.FieldMarker]
+            [Dalronia.n35D0.Tracked]
             public TextCursor Start4;
-            [Dalronia.Core.Codes.FieldMarker]
+            [Dalronia.n35D0.Tracked]
             public TextCursor End3;
 
 
             public Range Extent;
 
             public TextSpan(
-                [Dalronia.Core.Codes.FieldMarker] TextCursor start,
-                [Dalronia.Core.Codes.FieldMarker] TextCursor end)
+                [Dalronia.n35D0.Tracked] TextCursor start,
+                [Dalronia.n35D0.Tracked] TextCursor end)
             {
                 this.Start4 = start;
                 this.End3 = end;
@@ -768,20 +768,20 @@ public class PendingEntry
 		/// </summary>
 		protected internal class CellRenderContext
 		{
-			[Dalronia.Core.Codes.FieldMarker]
+			[Dalronia.n35D0.Tracked]
 			public RangeUtil Fill2;
 			public RangeUtil Outline;
-			[Dalronia.Core.Codes.Children]
+			[Dalronia.n35D0.Untracked]
 			public RangeUtil Anchor;
 
 			public TextBuffer.TextElement Style;
 
-			[Dalronia.Core.Codes.FieldMarker]
+			[Dalronia.n35D0.Tracked]
 			public FilteredCursor Position;
 
-			[Dalronia.Core.Codes.FieldMarker]
+			[Dalronia.n35D0.Tracked]
 			public TextCursor Origin;
-			[Dalronia.Core.Codes.FieldMarker]
+			[Dalronia.n35D0.Tracked]
 			public TextCursor Limit;
 
 			[ChildrenOption()]
@@ -798,7 +798,7 @@ public class PendingEntry
 			public bool ShowTop;
 			public bool ShowBottom;
 
-			[Dalronia.Core.Codes.FieldMarker]
+			[Dalronia.n35D0.Tracked]
 			public LayoutState Placement;
 			public TextCursor Text;
 			public bool IsPlaced = false;
@@ -814,10 +814,10 @@ public class PendingEntry
 			public bool Enabled = true;
 			public double Zoom = 1;
 
-			[Dalronia.Core.Codes.FieldMarker]
+			[Dalronia.n35D0.Tracked]
 			public Track Owner;
 
-			public CellRenderContext([Dalronia.Core.Codes.FieldMarker] CellLayout layout, [Dalronia.Core.Codes.FieldMarker] LayoutState placement, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Contents.Positions.BoundedPosition position, [ChildrenOption] Dalronia.Formatting.Contents.Positions.BoundedPosition limit)
+			public CellRenderContext([Dalronia.n35D0.Tracked] CellLayout layout, [Dalronia.n35D0.Tracked] LayoutState placement, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.Positions.BoundedPosition position, [ChildrenOption] Dalronia.Formatting.Contents.Positions.BoundedPosition limit)
 			{
 				this.Placement = placement;
 				this.Position = position.currentRange;

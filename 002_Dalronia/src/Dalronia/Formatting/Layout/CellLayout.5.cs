@@ -16,6 +16,8 @@ using Math = System.Math;
 
 namespace Dalronia.Formatting.Layout
 {
+	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
+	using Children = Dalronia.n35D0.UntrackedAttribute;
     public partial class CellLayout : Track.ITrackOwner
     {
         /// <summary>

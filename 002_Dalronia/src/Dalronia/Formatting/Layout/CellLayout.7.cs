@@ -33,7 +33,7 @@ namespace Dalronia.Formatting.Layout
 			return tail;
 		}
 
-		[Dalronia.Core.Codes.FieldMarker]
+		[Dalronia.n35D0.Tracked]
 		public PageElement PageElement
 		{
 			get
@@ -67,7 +67,7 @@ namespace Dalronia.Formatting.Layout
 		/// </summary>
 		public bool IsAdjustable => this.Position.Value.Value % 2 == 1;
 
-		[Dalronia.Core.Codes.Children]
+		[Dalronia.n35D0.Untracked]
 		protected internal virtual CellLayout.TextSpan CurrentLine
 		{
 			get
@@ -80,7 +80,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		[Dalronia.Core.Codes.Children]
+		[Dalronia.n35D0.Untracked]
 		protected internal virtual RangeUtil SpaceSpacing
 		{
 			get
@@ -93,7 +93,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		[Dalronia.Core.Codes.Children]
+		[Dalronia.n35D0.Untracked]
 		protected internal virtual RangeUtil HyphenSpacing
 		{
 			get
@@ -106,7 +106,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		[Dalronia.Core.Codes.Children]
+		[Dalronia.n35D0.Untracked]
 		protected internal virtual Dalronia.Text.TextSpan HyphenCache
 		{
 			get
@@ -119,7 +119,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		[Dalronia.Core.Codes.FieldMarker]
+		[Dalronia.n35D0.Tracked]
 		protected internal virtual RangeUtil GetEmptySpacing()
 		{
 			return RangeUtil.Empty;
@@ -132,7 +132,7 @@ namespace Dalronia.Formatting.Layout
 			return new RangeUtil.Data(size, size, this.Owner.Extents.baseValues.GetSize(this.Span.End), int.MaxValue);
 		}
 
-		[Dalronia.Core.Codes.FieldMarker]
+		[Dalronia.n35D0.Tracked]
 		protected internal virtual RangeUtil CreateSpacing(double size)
 		{
 			// Left and Start breaks allow stretch only on the low side and Right breaks only on
@@ -156,7 +156,7 @@ namespace Dalronia.Formatting.Layout
 			return RangeUtil.Create(this.CreateSpacingData(size), highDepth, lowDepth);
 		}
 
-		[Dalronia.Core.Codes.FieldMarker]
+		[Dalronia.n35D0.Tracked]
 		protected internal virtual Dalronia.Text.TextSpan GetHyphenator()
 		{
 			// The hyphenator is built once per layout from the run's character group and cached in
@@ -175,7 +175,7 @@ namespace Dalronia.Formatting.Layout
 			this.Canvas.Graphics.SetColor(Dalronia.Drawing.Colors.Colors.Black);
 		}
 
-		protected internal void ProcessChar([Dalronia.Core.Codes.FieldMarker] CellRenderContext context)
+		protected internal void ProcessChar([Dalronia.n35D0.Tracked] CellRenderContext context)
 		{
 			// Characters without a glyph style add no width, but they can still trigger the
 			// soft-hyphen handling below.
@@ -242,7 +242,7 @@ namespace Dalronia.Formatting.Layout
 		/// it rebuilds the owner's content from Top then Left, and tries a flush, then an advance,
 		/// and finally marks the context placed and stops the loop.
 		/// </summary>
-		protected internal bool TryHandleBreak([Dalronia.Core.Codes.FieldMarker] CellRenderContext context)
+		protected internal bool TryHandleBreak([Dalronia.n35D0.Tracked] CellRenderContext context)
 		{
 			if (context.Owner.EffectiveMode.IsLocked) return false;
 			// The owner's content is replaced before the CanBreak check, so Top and Left are
@@ -258,7 +258,7 @@ namespace Dalronia.Formatting.Layout
 			return true;
 		}
 
-		protected internal bool TryFlushSegment([Dalronia.Core.Codes.FieldMarker] CellRenderContext context)
+		protected internal bool TryFlushSegment([Dalronia.n35D0.Tracked] CellRenderContext context)
 		{
 			// Runs only once per context: a successful flush sets ShowBottom, and that makes every
 			// later call return false.
@@ -274,7 +274,7 @@ namespace Dalronia.Formatting.Layout
 			return true;
 		}
 
-		protected internal bool TryAdvanceSegment([Dalronia.Core.Codes.FieldMarker] CellRenderContext context)
+		protected internal bool TryAdvanceSegment([Dalronia.n35D0.Tracked] CellRenderContext context)
 		{
 			// Advances only when exactly one of Top and Left is pending. Returns false when both
 			// are set or both are empty, or when ShowTop or ShowRight is already set.
@@ -317,7 +317,7 @@ namespace Dalronia.Formatting.Layout
 		/// before the append is kept in Bottom and Label so that TryAdvanceSegment can roll back
 		/// one word.
 		/// </summary>
-		protected internal void CloseSegment([Dalronia.Core.Codes.FieldMarker] CellRenderContext context)
+		protected internal void CloseSegment([Dalronia.n35D0.Tracked] CellRenderContext context)
 		{
 			if (context.Left != null)
 			{
@@ -337,7 +337,7 @@ namespace Dalronia.Formatting.Layout
 			context.Left = null;
 		}
 
-		protected internal LayoutResult FinishSegment([Dalronia.Core.Codes.FieldMarker] CellRenderContext context)
+		protected internal LayoutResult FinishSegment([Dalronia.n35D0.Tracked] CellRenderContext context)
 		{
 			context.Placement.Kind.ActiveTrack.Content = new Range();
 			if (context.Top != null)
@@ -375,12 +375,12 @@ namespace Dalronia.Formatting.Layout
 			return LayoutResult.Stopped | LayoutResult.Handled;
 		}
 
-		protected internal bool IsSegmentDone([Dalronia.Core.Codes.FieldMarker] CellRenderContext context)
+		protected internal bool IsSegmentDone([Dalronia.n35D0.Tracked] CellRenderContext context)
 		{
 			return context.ShowBottom;
 		}
 
-		protected internal virtual void EndSegment([Dalronia.Core.Codes.FieldMarker] CellRenderContext context)
+		protected internal virtual void EndSegment([Dalronia.n35D0.Tracked] CellRenderContext context)
 		{
 			if (context.Left != null)
 			{
@@ -402,8 +402,8 @@ namespace Dalronia.Formatting.Layout
 		/// its range marked NoBreak and Replaced. The node text is then inserted at the end
 		/// position as NoBreak elements, which is why WalkSegments skips Replaced characters.
 		/// </summary>
-		protected internal virtual LayoutResult FormatLine([Dalronia.Core.Codes.FieldMarker] LayoutState placement,
-			[Dalronia.Core.Codes.FieldMarker] BoundedPosition position, [Dalronia.Core.Codes.Children] BoundedPosition limit)
+		protected internal virtual LayoutResult FormatLine([Dalronia.n35D0.Tracked] LayoutState placement,
+			[Dalronia.n35D0.Tracked] BoundedPosition position, [Dalronia.n35D0.Untracked] BoundedPosition limit)
 		{
 			bool collapse;
 			if (position.startPosition.Buffer.Extras != null && !object.ReferenceEquals(this.style.CurrentPage, position.startPosition.Buffer.UserData) && this.style.IsCollapsible(this.Content2, out collapse))
@@ -469,8 +469,8 @@ namespace Dalronia.Formatting.Layout
 			return this.FinishSegment(context);
 		}
 
-		protected internal virtual LayoutResult FormatBlock([Dalronia.Core.Codes.FieldMarker] LayoutState placement,
-			[Dalronia.Core.Codes.FieldMarker] BoundedPosition position, [Dalronia.Core.Codes.Children] BoundedPosition limit)
+		protected internal virtual LayoutResult FormatBlock([Dalronia.n35D0.Tracked] LayoutState placement,
+			[Dalronia.n35D0.Tracked] BoundedPosition position, [Dalronia.n35D0.Untracked] BoundedPosition limit)
 		{
 			CellRenderContext context = new CellRenderContext(this, placement, position, limit);
 			context.ShowBottom = true;
@@ -508,8 +508,8 @@ namespace Dalronia.Formatting.Layout
 			return LayoutResult.Done;
 		}
 
-		protected internal virtual LayoutResult FormatSkip([Dalronia.Core.Codes.FieldMarker] LayoutState placement,
-			[Dalronia.Core.Codes.FieldMarker] BoundedPosition position, [Dalronia.Core.Codes.Children] BoundedPosition limit)
+		protected internal virtual LayoutResult FormatSkip([Dalronia.n35D0.Tracked] LayoutState placement,
+			[Dalronia.n35D0.Tracked] BoundedPosition position, [Dalronia.n35D0.Untracked] BoundedPosition limit)
 		{
 			CellRenderContext context = new CellRenderContext(this, placement, position, limit);
 
@@ -536,8 +536,8 @@ namespace Dalronia.Formatting.Layout
 			return LayoutResult.Done;
 		}
 
-		public virtual LayoutResult Format([Dalronia.Core.Codes.FieldMarker] LayoutState placement, [Dalronia.Core.Codes.FieldMarker] BoundedPosition position,
-		[Dalronia.Core.Codes.Children] BoundedPosition limit)
+		public virtual LayoutResult Format([Dalronia.n35D0.Tracked] LayoutState placement, [Dalronia.n35D0.Tracked] BoundedPosition position,
+		[Dalronia.n35D0.Untracked] BoundedPosition limit)
 		{
 			switch (placement.mode)
 			{

@@ -8,6 +8,8 @@ using Dalronia.Text;
 
 namespace Dalronia.Formatting.Layout
 {
+	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
+	using Children = Dalronia.n35D0.UntrackedAttribute;
     public partial class CellLayout : Track.ITrackOwner
     {
         #region Properties and methods

@@ -12,6 +12,8 @@ using Dalronia.Text;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Styles;
 namespace Dalronia.Formatting.Layout {
+	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
+	using Children = Dalronia.n35D0.UntrackedAttribute;
   /// <summary>
   /// Represents an universal printing stage.
   /// </summary>

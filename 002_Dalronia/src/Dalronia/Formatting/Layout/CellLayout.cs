@@ -15,30 +15,30 @@ namespace Dalronia.Formatting.Layout
         private double lastWidth;
         protected internal double Offset2;
         protected internal readonly IXmlNode xmlSource;
-        [Dalronia.Core.Codes.Children]
+        [Dalronia.n35D0.Untracked]
         protected internal CellLayout Parent;
         protected internal readonly ContentElement Content2;
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         protected internal readonly ContentFormatter style;
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         protected internal readonly ContentMargins Extents;
         private bool isDirty;
         private bool hasTrailingSpace;
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         protected internal readonly Span Span;
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         protected internal readonly BaseMarginFormatter Definition;
         public double Offset;
         private double minimumHeight;
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         private EmptyEnumerable childGrid;
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         private readonly ChainedDictionary<CellProperty, object> cellMap;
         protected object PassState;
 
         #region Properties
 
-        [Dalronia.Core.Codes.FieldMarker]
+        [Dalronia.n35D0.Tracked]
         protected CellGrid FormatState
         {
             get { return (CellGrid) childGrid; }
@@ -49,9 +49,9 @@ namespace Dalronia.Formatting.Layout
         #region Methods
 
         public LayoutResult Arrange(
-            [Dalronia.Core.Codes.FieldMarker] LayoutState processContext,
-            [Dalronia.Core.Codes.FieldMarker] TableContentPosition context,
-            [Dalronia.Core.Codes.Children] TableContentPosition originalContext)
+            [Dalronia.n35D0.Tracked] LayoutState processContext,
+            [Dalronia.n35D0.Tracked] TableContentPosition context,
+            [Dalronia.n35D0.Untracked] TableContentPosition originalContext)
         {
             if (processContext.mode != 0)
             {

@@ -4,6 +4,7 @@ using Dalronia.n35D0;
 
 namespace Dalronia.Formatting.Layout
 {
+	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	/// <summary>
 	/// Describes how one kind of element is laid out: whether it takes children, whether it is
 	/// positioned, and its content kind.

@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting.Layout
 {
+	using Include = Dalronia.n35D0.UntrackedAttribute;
     using Dalronia.Arabic;
     using Dalronia.n35D0;
     using System;

@@ -166,7 +166,7 @@ namespace Dalronia.Formatting.Layout
 			return a;
 		}
 
-		[Dalronia.n35D0.Include]
+		[Dalronia.n35D0.Untracked]
 		protected virtual Alignment Align {
 			get {
 				return GetData<Alignment>(DataKeys.n9ABD, null);
@@ -176,7 +176,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		protected virtual void PrepareEdges([Dalronia.n35D0.Buffer] ContextState context) {
+		protected virtual void PrepareEdges([Dalronia.n35D0.Tracked] ContextState context) {
 			if(Style.Positioned==false) {
 				throw new InvalidOperationException();
 			}
@@ -191,7 +191,7 @@ namespace Dalronia.Formatting.Layout
 		protected virtual int GetDisplayAlign2() { return -1; }
 
 
-		public ArrangeResult LayoutAligned([Dalronia.n35D0.Buffer] ContextState context, [Dalronia.n35D0.Buffer] ContentPosition start, [Dalronia.n35D0.Include] ContentPosition end) {
+		public ArrangeResult LayoutAligned([Dalronia.n35D0.Tracked] ContextState context, [Dalronia.n35D0.Tracked] ContentPosition start, [Dalronia.n35D0.Untracked] ContentPosition end) {
 			if(Style.Positioned==false) {
 				throw new InvalidOperationException();
 			}
@@ -284,7 +284,7 @@ namespace Dalronia.Formatting.Layout
 			return result;
 		}
 
-		protected virtual ArrangeResult DispatchLayout2([Dalronia.n35D0.Buffer] ContextState context, [Dalronia.n35D0.Buffer] ContentPosition start, [Dalronia.n35D0.Include] ContentPosition end) {
+		protected virtual ArrangeResult DispatchLayout2([Dalronia.n35D0.Tracked] ContextState context, [Dalronia.n35D0.Tracked] ContentPosition start, [Dalronia.n35D0.Untracked] ContentPosition end) {
 			if(Style.Positioned==false) {
 				throw new InvalidOperationException();
 			}
@@ -305,8 +305,8 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		[Dalronia.n35D0.Buffer]
-		protected internal virtual LayoutBox CreateSegmentFor([Dalronia.n35D0.Buffer] SplitRequest request) {
+		[Dalronia.n35D0.Tracked]
+		protected internal virtual LayoutBox CreateSegmentFor([Dalronia.n35D0.Tracked] SplitRequest request) {
 			if(Style.Kind==Layout.ContentKind.Inline) return SplitAt(request);
 			if(Style.Positioned==false) {
 				throw new InvalidOperationException();
@@ -384,11 +384,11 @@ namespace Dalronia.Formatting.Layout
 
 		public ColumnData ExtraColumnData { get { return (ColumnData)CachedData; } }
 
-		protected virtual ArrangeResult CreateLayoutInfo([Dalronia.n35D0.Buffer] PositionInfo start, [Dalronia.n35D0.Include] PositionInfo end) 
+		protected virtual ArrangeResult CreateLayoutInfo([Dalronia.n35D0.Tracked] PositionInfo start, [Dalronia.n35D0.Untracked] PositionInfo end) 
 		{ 
 			return CreateLayoutInfo(start, end, null); 
 		}
-		protected virtual ArrangeResult CreateLayoutInfo([Dalronia.n35D0.Buffer] PositionInfo start, [Dalronia.n35D0.Include] PositionInfo end, Solver solver) {
+		protected virtual ArrangeResult CreateLayoutInfo([Dalronia.n35D0.Tracked] PositionInfo start, [Dalronia.n35D0.Untracked] PositionInfo end, Solver solver) {
 			if(Style.Kind!=Layout.ContentKind.Cell) {
 				throw new InvalidOperationException();
 			}

@@ -14,6 +14,8 @@ using Dalronia.Formatting.Contents.Positions;
 
 namespace Dalronia.Formatting.Layout
 {
+	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Include = Dalronia.n35D0.UntrackedAttribute;
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{
 		[Buffer]

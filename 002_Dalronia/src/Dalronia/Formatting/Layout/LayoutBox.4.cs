@@ -4,7 +4,7 @@ namespace Dalronia.Formatting.Layout {
     internal partial class LayoutBox : FormatNode.AreaBase {
 
         #region Tree 
-        [Dalronia.n35D0.Buffer]
+        [Dalronia.n35D0.Tracked]
         internal ChildCollection Children {
             get { return (ChildCollection)children; }
         }
@@ -645,8 +645,8 @@ namespace Dalronia.Formatting.Layout {
         }
 
         public virtual ArrangeResult LayoutChildren(
-            [Dalronia.n35D0.Buffer] ArrangeContext context, [Dalronia.n35D0.Buffer] Dalronia.Formatting.Contents.Positions.ContainerPosition position,
-            [Dalronia.n35D0.Include] Dalronia.Formatting.Contents.Positions.ContainerPosition limit, bool aligned) {
+            [Dalronia.n35D0.Tracked] ArrangeContext context, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.Positions.ContainerPosition position,
+            [Dalronia.n35D0.Untracked] Dalronia.Formatting.Contents.Positions.ContainerPosition limit, bool aligned) {
             // Each step creates one child box and arranges it with the method that fits its style.
             // The largest offset reached is copied back into the parent context. Children are kept
             // only in a Normal-mode pass. An Interrupt result stops the loop right away and marks
@@ -776,9 +776,9 @@ namespace Dalronia.Formatting.Layout {
         /// <param name="limit">BreakPosition.</param>
         /// <returns>Результат размещения.</returns>
         public virtual ArrangeResult LayoutBlock(
-            [Dalronia.n35D0.Buffer] ArrangeContext context,
-            [Dalronia.n35D0.Buffer] Dalronia.Formatting.Contents.Positions.LeafContentPosition position,
-            [Dalronia.n35D0.Include] Dalronia.Formatting.Contents.Positions.LeafContentPosition limit) {
+            [Dalronia.n35D0.Tracked] ArrangeContext context,
+            [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.Positions.LeafContentPosition position,
+            [Dalronia.n35D0.Untracked] Dalronia.Formatting.Contents.Positions.LeafContentPosition limit) {
             if (position.IsBefore(limit)) {
                 var constraints = Constraints;
                 

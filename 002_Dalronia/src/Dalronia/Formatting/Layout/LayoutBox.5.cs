@@ -9,6 +9,8 @@ using Dalronia.Text;
 
 namespace Dalronia.Formatting.Layout
 {
+	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Include = Dalronia.n35D0.UntrackedAttribute;
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{
 		protected virtual void ArrangeImage()

@@ -57,7 +57,7 @@ namespace Dalronia.Formatting.Layout
             }
         }
 
-        [Dalronia.n35D0.Buffer]
+        [Dalronia.n35D0.Tracked]
         protected TableLayoutState Cells
         {
             get
@@ -69,7 +69,7 @@ namespace Dalronia.Formatting.Layout
         #endregion Properties
         #region Layout
 
-        protected internal virtual void Layout([Dalronia.n35D0.Buffer] ContentSource source, [Dalronia.n35D0.Buffer] PositionInfo start, [Dalronia.n35D0.Include] PositionInfo end)
+        protected internal virtual void Layout([Dalronia.n35D0.Tracked] ContentSource source, [Dalronia.n35D0.Tracked] PositionInfo start, [Dalronia.n35D0.Untracked] PositionInfo end)
         {
             ParagraphState state = (ParagraphState)this.CachedData;
             if (state == null)
@@ -231,7 +231,7 @@ namespace Dalronia.Formatting.Layout
             return new KeepOptions();
         }
 
-        public virtual ArrangeResult SplitContent([Dalronia.n35D0.Buffer] ArrangeContext context, [Dalronia.n35D0.Buffer] LineContentPosition start, [Dalronia.n35D0.Include] LineContentPosition end)
+        public virtual ArrangeResult SplitContent([Dalronia.n35D0.Tracked] ArrangeContext context, [Dalronia.n35D0.Tracked] LineContentPosition start, [Dalronia.n35D0.Untracked] LineContentPosition end)
         {
             KeepOptions keep = this.Wrap;
             // The anchor is the index of the last point before this paragraph's rows.
@@ -287,7 +287,7 @@ namespace Dalronia.Formatting.Layout
             }
         }
 
-        protected bool MarkOverflowPoints([Dalronia.n35D0.Buffer] FormatNode paragraphStage, [Dalronia.n35D0.Buffer] ArrangeContext context)
+        protected bool MarkOverflowPoints([Dalronia.n35D0.Tracked] FormatNode paragraphStage, [Dalronia.n35D0.Tracked] ArrangeContext context)
         {
             if (Style.Kind != NodeKind.Block2)
             {
@@ -341,7 +341,7 @@ namespace Dalronia.Formatting.Layout
             throw new InvalidOperationException();
         }
 
-        [Dalronia.n35D0.Buffer]
+        [Dalronia.n35D0.Tracked]
         public LayoutBox GetParent(NodeKind kind)
         {
             // This starts from the parent, so the box itself is never returned even when it has
@@ -354,7 +354,7 @@ namespace Dalronia.Formatting.Layout
             return resultStage;
         }
 
-        [Dalronia.n35D0.Buffer]
+        [Dalronia.n35D0.Tracked]
         protected LayoutBox FindBlockParent()
         {
             return GetParent(NodeKind.Inline);

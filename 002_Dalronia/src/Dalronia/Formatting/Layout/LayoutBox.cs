@@ -9,6 +9,8 @@ using Dalronia.n35D0;
 
 namespace Dalronia.Formatting.Layout
 {
+	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Include = Dalronia.n35D0.UntrackedAttribute;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         public const Side NoPosition = (Side)(-1);

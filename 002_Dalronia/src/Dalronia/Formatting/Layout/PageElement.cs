@@ -14,7 +14,7 @@ namespace Dalronia.Formatting.Layout
 		/// <summary>
 		/// Maps each Tag to its CellLayout.
 		/// </summary>
-		[Dalronia.Core.Codes.FieldMarker]
+		[Dalronia.n35D0.Tracked]
 		private Dalronia.Collections.ChainedDictionary<Tag, CellLayout> items;
 		#endregion
 		#region Создание объекта.
@@ -31,7 +31,7 @@ namespace Dalronia.Formatting.Layout
 		/// Возвращает итератор для перебора элементов коллекции.
 		/// </summary>
 		/// <returns>Итератор.</returns>
-		[Dalronia.Core.Codes.FieldMarker]
+		[Dalronia.n35D0.Tracked]
 		public override IEnumerator<CellLayout> GetEnumerator()
 		{
 			// Enumeration yields only the layouts, not their tags.

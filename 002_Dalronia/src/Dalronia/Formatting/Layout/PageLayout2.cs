@@ -3,6 +3,7 @@ using Dalronia.Annotations;
 using Dalronia.Collections;
 namespace Dalronia.Formatting.Layout
 {
+	using Buffer = Dalronia.n35D0.TrackedAttribute;
     /// <summary>
     /// Layout boxes for a page, looked up by tag; enumeration yields the stored boxes.
     /// </summary>

@@ -4,16 +4,16 @@ namespace Dalronia.Formatting.Presets
 {
     public class ContentBlock : Dalronia.Formatting.Layout.CellLayout
     {
-        protected internal ContentBlock([Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Layout.CellLayout source) : base(source)
+        protected internal ContentBlock([Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.CellLayout source) : base(source)
         {
         }
 
-        protected internal ContentBlock([Dalronia.Core.Codes.FieldMarker] ReportFormatter formatter, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Layout.BaseMarginFormatter definition, [Dalronia.Core.Codes.Children] Dalronia.Formatting.Layout.CellLayout parent, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Contents.ContentElement content, [Dalronia.Core.Codes.FieldMarker] SideNames span, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.LayoutState state)
+        protected internal ContentBlock([Dalronia.n35D0.Tracked] ReportFormatter formatter, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.BaseMarginFormatter definition, [Dalronia.n35D0.Untracked] Dalronia.Formatting.Layout.CellLayout parent, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.ContentElement content, [Dalronia.n35D0.Tracked] SideNames span, [Dalronia.n35D0.Tracked] Dalronia.Formatting.LayoutState state)
             : base((Dalronia.Formatting.Contents.ContentFormatter)formatter, definition, parent, content, (Dalronia.Xml.IXmlNode)content, span, state)
         {
         }
 
-        protected internal ContentBlock([Dalronia.Core.Codes.FieldMarker] ReportFormatter formatter, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Layout.BaseMarginFormatter definition, [Dalronia.Core.Codes.Children] Dalronia.Formatting.Layout.CellLayout parent, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Contents.ContentElement content, Dalronia.Xml.IXmlNode source, [Dalronia.Core.Codes.FieldMarker] SideNames span, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.LayoutState state)
+        protected internal ContentBlock([Dalronia.n35D0.Tracked] ReportFormatter formatter, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.BaseMarginFormatter definition, [Dalronia.n35D0.Untracked] Dalronia.Formatting.Layout.CellLayout parent, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.ContentElement content, Dalronia.Xml.IXmlNode source, [Dalronia.n35D0.Tracked] SideNames span, [Dalronia.n35D0.Tracked] Dalronia.Formatting.LayoutState state)
             : base((Dalronia.Formatting.Contents.ContentFormatter)formatter, definition, parent, content, source, span, state)
         {
         }

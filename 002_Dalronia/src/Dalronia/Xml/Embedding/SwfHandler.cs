@@ -8,6 +8,7 @@ using Dalronia.n35D0;
 
 namespace Dalronia.Xml.Embedding
 {
+	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	/// <summary>
 	/// Handles SWF files by placing the stream contents on a single page.
 	/// </summary>

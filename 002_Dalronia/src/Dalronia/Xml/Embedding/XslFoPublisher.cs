@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Embedding
 	{
 		#region Constructors
 
-		public XslFoPublisher([Dalronia.n35D0.Buffer] PublisherContext context)
+		public XslFoPublisher([Dalronia.n35D0.Tracked] PublisherContext context)
 		{
             TagTable tags = context.Tags;
             options = new AltOptions(context);

@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Formatting
 {
+	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Include = Dalronia.n35D0.UntrackedAttribute;
     using System;
     using System.Collections.Generic;
     using Dalronia.Drawing.Colors;

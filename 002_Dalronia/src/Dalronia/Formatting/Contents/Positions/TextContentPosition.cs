@@ -5,6 +5,8 @@ using Dalronia.Text;
 
 namespace Dalronia.Formatting.Contents.Positions
 {
+	using BufferAttribute = Dalronia.n35D0.TrackedAttribute;
+	using IncludeAttribute = Dalronia.n35D0.UntrackedAttribute;
     [SuppressMessage("ReSharper", "MemberCanBePrivate.Global")]
     internal class TextContentPosition: ContentPosition
     {
