@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Fo
 {
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using System;
 	using Dalronia.Collections;
 	using Dalronia.Publisher;

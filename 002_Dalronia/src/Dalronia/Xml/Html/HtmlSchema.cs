@@ -9,6 +9,8 @@ using Dalronia.Xml.MathML;
 
 namespace Dalronia.Xml.Html
 {
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// This class builds the HTML element and attribute vocabulary in one constructor pass. It
     /// creates every element definition first and then every attribute definition. It registers the

@@ -1,4 +1,6 @@
 namespace Dalronia.Xml.MathML {
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
   using Dalronia.Collections;
   using Dalronia.Xml;
   using Dalronia.Xml.Attributes;
