@@ -25,7 +25,7 @@ namespace Dalronia.Formatting.Attributes
 		{
 			// The auto keyword is tried before colour names; only when both lookups fail does the
 			// shared fallback run.
-			if (!n2F3A(context, node, values) && !n3DEF(context, node, Dalronia.Xml.Styles.CssColorTable.Colors)) n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, values) && !n3DEF(context, node, Dalronia.Xml.Styles.CssColorTable.Colors)) ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 }

@@ -40,9 +40,9 @@ namespace Dalronia.Formatting.Attributes
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
             // A value that does not match is passed to n2F0C.
-            if (!n2F3A(context, node, values))
+            if (!TryReadKeyword(context, node, values))
             {
-                n2F0C(context, node, lineInfo, tree);
+                ReportInvalidValue(context, node, lineInfo, tree);
             }
         }
     }

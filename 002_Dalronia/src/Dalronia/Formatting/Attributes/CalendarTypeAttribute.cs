@@ -58,9 +58,9 @@ namespace Dalronia.Formatting.Attributes
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
             // A keyword that does not match is handed to n2F0C.
-            if (!n2F3A(context, node, values))
+            if (!TryReadKeyword(context, node, values))
             {
-                n2F0C(context, node, lineInfo, tree);
+                ReportInvalidValue(context, node, lineInfo, tree);
             }
         }
     }

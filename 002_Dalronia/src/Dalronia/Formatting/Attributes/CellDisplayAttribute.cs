@@ -30,7 +30,7 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, values)) n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, values)) ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 }

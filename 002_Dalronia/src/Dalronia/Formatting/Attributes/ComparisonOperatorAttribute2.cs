@@ -38,7 +38,7 @@ namespace Dalronia.Formatting.Attributes
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
 			// Any keyword outside the six operators goes to the shared fallback handling.
-			if (!n2F3A(context, node, values)) n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, values)) ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 }

@@ -264,8 +264,8 @@ namespace Dalronia.Formatting.Attributes
 		{
 			// Matching goes through the map's string keys, so the spelling must equal the keys
 			// exactly, for example "rect" gives Rect (142).
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 
@@ -300,8 +300,8 @@ namespace Dalronia.Formatting.Attributes
 		/// </summary>
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 
@@ -329,8 +329,8 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 
@@ -356,8 +356,8 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 
@@ -383,8 +383,8 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 
@@ -413,8 +413,8 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 
@@ -441,8 +441,8 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 
@@ -466,8 +466,8 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 
@@ -495,8 +495,8 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 
@@ -523,8 +523,8 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 
@@ -549,8 +549,8 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 
@@ -590,8 +590,8 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 
@@ -626,8 +626,8 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 
@@ -656,8 +656,8 @@ namespace Dalronia.Formatting.Attributes
 
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
-			if (!n2F3A(context, node, valueMap))
-				n2F0C(context, node, lineInfo, tree);
+			if (!TryReadKeyword(context, node, valueMap))
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
 }

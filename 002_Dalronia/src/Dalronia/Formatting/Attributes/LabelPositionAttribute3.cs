@@ -44,9 +44,9 @@ namespace Dalronia.Formatting.Attributes
         {
             // If the value does not match a known keyword, it is handed to n2F0C instead of being
             // dropped.
-            if (!n2F3A(context, node, values))
+            if (!TryReadKeyword(context, node, values))
             {
-                n2F0C(context, node, lineInfo, tree);
+                ReportInvalidValue(context, node, lineInfo, tree);
             }
         }
     }

@@ -36,8 +36,8 @@ namespace Dalronia.Formatting.Attributes
 
     public override void Parse(ParseContext reader, IXmlNode node, IXmlLineInfo xmlInfo, XmlTree tree)
     {
-      if (n2F3A(reader, node, values) == false)
-        n2F0C(reader, node, xmlInfo, tree);
+      if (TryReadKeyword(reader, node, values) == false)
+        ReportInvalidValue(reader, node, xmlInfo, tree);
     }
   }
 }

@@ -43,9 +43,9 @@ namespace Dalronia.Formatting.Attributes
 
     public override void Parse(ParseContext reader, IXmlNode node, IXmlLineInfo xmlInfo, XmlTree tree)
     {
-      if (n2F3A(reader, node, values) == false)
+      if (TryReadKeyword(reader, node, values) == false)
       {
-        n2F0C(reader, node, xmlInfo, tree);
+        ReportInvalidValue(reader, node, xmlInfo, tree);
       }
     }
   }

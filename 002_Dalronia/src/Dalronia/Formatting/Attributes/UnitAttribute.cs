@@ -29,9 +29,9 @@ namespace Dalronia.Formatting.Attributes
 
     public override void Parse(ParseContext reader, IXmlNode node, IXmlLineInfo xmlInfo, XmlTree tree)
     {
-      if (this.n2F3A(reader, node, values) == false)
+      if (this.TryReadKeyword(reader, node, values) == false)
       {
-        this.n2F0C(reader, node, xmlInfo, tree);
+        this.ReportInvalidValue(reader, node, xmlInfo, tree);
       }
     }
   }

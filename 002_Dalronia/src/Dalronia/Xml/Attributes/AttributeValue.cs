@@ -7,7 +7,7 @@ namespace Dalronia.Xml.Attributes {
 	/// <summary>
 	/// Holds a text value tagged with a caller-supplied type code.
 	/// </summary>
-	internal class AttributeValue : n1CC6Attribute, System.IEquatable<n1CC6Attribute>, System.IEquatable<AttributeValue> {
+	public class AttributeValue : n1CC6Attribute, System.IEquatable<n1CC6Attribute>, System.IEquatable<AttributeValue> {
 		
 		private readonly int type;
 		

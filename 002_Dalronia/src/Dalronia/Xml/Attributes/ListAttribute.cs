@@ -8,7 +8,7 @@ namespace Dalronia.Xml.Attributes {
 	/// A space-separated sequence of attributes, optionally carrying the source text it was parsed
 	/// from.
 	/// </summary>
-	internal class ListAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute> {
+	public class ListAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute> {
 		
 		private readonly List<n1CC6Attribute> items;
 		

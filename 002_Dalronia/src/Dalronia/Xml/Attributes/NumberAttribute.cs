@@ -7,7 +7,7 @@ namespace Dalronia.Xml.Attributes {
 	/// <summary>
 	/// A number with a unit. Conversion to other units happens only when a length is requested.
 	/// </summary>
-	internal class NumberAttribute : n4087Attribute, System.IEquatable<NumberAttribute> {
+	public class NumberAttribute : n4087Attribute, System.IEquatable<NumberAttribute> {
 		
 		private readonly double number;
 		

@@ -4,7 +4,7 @@ namespace Dalronia.Xml.Attributes {
 	
 	
 	
-	internal class StringAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute>, System.IEquatable<StringAttribute> {
+	public class StringAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute>, System.IEquatable<StringAttribute> {
 		
 		private readonly string value;
 		

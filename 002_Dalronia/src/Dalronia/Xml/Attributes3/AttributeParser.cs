@@ -35,7 +35,7 @@ namespace Dalronia.Xml.Attributes3
             {
             }
             else
-                n34D6(context, node, lineInfo, tree);
+                ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
 }

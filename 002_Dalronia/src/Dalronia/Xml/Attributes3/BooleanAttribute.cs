@@ -35,7 +35,7 @@ namespace Dalronia.Xml.Attributes3
             // When n34D5 returns false for BooleanLiterals, n34D6 takes the node instead.
             if (!this.n34D5(context, node, BooleanLiterals))
             {
-                this.n34D6(context, node, lineInfo, tree);
+                this.ReportInvalidValue(context, node, lineInfo, tree);
             }
         }
 

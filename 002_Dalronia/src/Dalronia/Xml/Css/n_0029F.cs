@@ -392,7 +392,7 @@ namespace Dalronia.Xml.Css
 	/// <summary>
 	/// Reads a compound attribute value from the input, advancing the position and end indexes.
 	/// </summary>
-	internal interface CompoundReader
+	public interface CompoundReader
     {
         /// <summary>
         /// position and end are passed by reference so the caller continues after the consumed

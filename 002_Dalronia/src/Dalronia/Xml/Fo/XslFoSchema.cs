@@ -10,6 +10,8 @@ using Dalronia.Xml.Fo.Attributes.Wrappers;
 using Dalronia.Xml.Document.Elements;
 namespace Dalronia.Xml.Fo
 {
+	using AttributeKey = Dalronia.Xml.AttributeFactory;
+	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
 	/// <summary>
 	/// The XSL-FO vocabulary: every property handler, every element builder, and which elements may
 	/// contain which.

@@ -3,6 +3,8 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Styles
 {
+	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
+	using Collections = Dalronia.Collections;
     /// <summary>
     /// This class represent global list of attribute definition.
     /// </summary>

@@ -6,6 +6,7 @@ using Dalronia.Xml.Styles;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Svg {
+	using ElementHandler = Dalronia.Xml.QualifiedName;
     internal class SvgSchema {
         private readonly Tag _svgPrefix;
         internal readonly CssValueParser AccentHeight;

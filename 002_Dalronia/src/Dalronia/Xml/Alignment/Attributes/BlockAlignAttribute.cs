@@ -30,7 +30,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		{
 			if (!TryReadKeyword(data, context, keywords))
 			{
-				n2F0C(data, context, line, tree);
+				ReportInvalidValue(data, context, line, tree);
 			}
 		}
 	}

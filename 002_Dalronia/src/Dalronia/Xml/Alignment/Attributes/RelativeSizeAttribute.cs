@@ -26,7 +26,7 @@ namespace Dalronia.Xml.Alignment.Attributes {
 				return;
 			}
 
-			n2F0C(value, element, lineInfo, state);
+			ReportInvalidValue(value, element, lineInfo, state);
 		}
 
 		/// <summary>

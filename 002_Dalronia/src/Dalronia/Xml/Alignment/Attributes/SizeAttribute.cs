@@ -49,7 +49,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 				return;
 			}
 
-			n2F0C(value, node, lineInfo, location);
+			ReportInvalidValue(value, node, lineInfo, location);
 		}
 	}
 }

@@ -35,7 +35,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			if (!TryReadKeyword(context, node, values))
-				n2F0C(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 		#endregion
 	}

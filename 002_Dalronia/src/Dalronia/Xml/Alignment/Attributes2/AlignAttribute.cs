@@ -16,7 +16,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Baseline = 4;
 		public const int Axis = 5;
 		
-		Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeName.n34D4(
+		Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
 				Top, "top"
 				, Bottom, "bottom"
 				, Center, "center"
@@ -53,7 +53,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 			
 			if(v1 == null)
 			{
-				n34D6(input, node, lineInfo, tree);
+				ReportInvalidValue(input, node, lineInfo, tree);
 				return;
 			}
 			
@@ -72,7 +72,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 			
 			if(v2 == null)
 			{
-				n34D6(input, node, lineInfo, tree);
+				ReportInvalidValue(input, node, lineInfo, tree);
 				return;
 			}
 			
@@ -85,7 +85,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 				return;
 			}
 			
-			n34D6(input, node, lineInfo, tree);
+			ReportInvalidValue(input, node, lineInfo, tree);
 		}
 	}
 }

@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int False = 1;
 		public const int True = 2;
 
-		Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeName.n34D4(False, "false", True, "true");
+		Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(False, "false", True, "true");
 		
 		public BooleanAttribute()
 		{
@@ -41,7 +41,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 				return;
 			}
 			
-			n34D6(input, node, lineInfo, tree);
+			ReportInvalidValue(input, node, lineInfo, tree);
 		}
 	}
 }

@@ -166,7 +166,7 @@ namespace Dalronia.Xml.Css.Attributes
 	/// Baseline shift: a keyword or a function value. An inherit value is resolved by walking up
 	/// the ancestors.
 	/// </summary>
-	internal class BaselineShiftProperty : AttributeValueParser
+	public class BaselineShiftProperty : AttributeValueParser
 	{
 		public const int Inherit = 0;
 		public const int Baseline = 1;

@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const int Inherit = 0, Link = 1, Visited = 2, Active = 3, Hover = 4, Focus = 5;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit", Link, "link", Visited, "visited", Active, "active", Hover, "hover", Focus, "focus");
 
 		internal LinkStateAttribute(Tag tag, Tag aliasTag)
@@ -28,8 +28,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -37,7 +37,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Auto = 1, Column = 2, Page = 3, EvenPage = 4, OddPage = 5;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit", Auto, "auto", Column, "column", Page, "page", EvenPage, "even-page", OddPage, "odd-page");
 
 		internal BreakBeforeAttribute(Tag tag, Tag aliasTag)
@@ -50,9 +50,9 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
+			if (!TryReadKeyword(value, node, values))
 			{
-				n34C3(value, node, lineInfo, context);
+				ReportInvalidValue(value, node, lineInfo, context);
 				return;
 			}
 
@@ -72,7 +72,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Before = 1, After = 2, Start = 3, End = 4, Top = 5, Bottom = 6, Left = 7, Right = 8;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit", Before, "before", After, "after", Start, "start", End, "end", Top, "top",
 			Bottom, "bottom", Left, "left", Right, "right");
 
@@ -87,8 +87,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 	
@@ -99,7 +99,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public const Int32 Start = 1, End = 2, Left = 3, Right = 4, Inside = 5, Outside = 6, Alternate = 7;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
 			Start, "start", End, "end", Left, "left", Right, "right", Inside, "inside", Outside, "outside",
 			Alternate, "alternate");
 
@@ -112,8 +112,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -124,7 +124,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public const Int32 None = 1, Hidden = 2, Dotted = 3, Dashed = 4, Solid = 5, Double = 6, Groove = 7, Ridge = 8, Inset = 9, Outset = 10;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
 			None, "none", Hidden, "hidden", Dotted, "dotted", Dashed, "dashed", Solid, "solid", Double, "double",
 			Groove, "groove", Ridge, "ridge", Inset, "inset", Outset, "outset");
 
@@ -137,8 +137,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -146,8 +146,8 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Thin = 1, Medium = 2, Thick = 3;
 
-		private readonly AttributeLookup<n1CC6Attribute> values =
-			AttributeKey.n34C1(Thin, "thin", Medium, "medium", Thick, "thick");
+		private readonly StringKeyDictionary<n1CC6Attribute> values =
+			AttributeFactory.CreateAttributeMap(Thin, "thin", Medium, "medium", Thick, "thick");
 
 		internal BorderWidthAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -159,8 +159,8 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
 			// Tries a length first, then a keyword, so "medium" and "2pt" are both accepted.
-			if (!n4FB8(value, node) && !n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!n4FB8(value, node) && !TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -178,7 +178,7 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			// Accepts a value of the PropertyGroup.n40D2 kind; anything else is reported.
 			if (!n4FAA(value, node, PropertyGroup.n40D2))
-				n34C3(value, node, lineInfo, context);
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -195,7 +195,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
 			if (!n4FB8(value, node))
-				n34C3(value, node, lineInfo, context);
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -208,7 +208,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
 			if (!n506A(value, node))
-				n34C3(value, node, lineInfo, context);
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -216,7 +216,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Start = 1, End = 2, Left = 3, Right = 4, Inside = 5, Outside = 6, Both = 7, None = 8;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit", Start, "start", End, "end", Left, "left", Right, "right", Inside, "inside",
 			Outside, "outside", Both, "both", None, "none");
 
@@ -228,8 +228,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -243,7 +243,7 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			// Tries a string first, then a number.
 			if (!n4094(value, node) && !n506A(value, node))
-				n34C3(value, node, lineInfo, context);
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -259,11 +259,11 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
 			if (!n3448(value, node) && !n4094(value, node))
-				n34C3(value, node, lineInfo, context);
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
-	internal class FontSizeAttribute : CssAttribute
+	public class FontSizeAttribute : CssAttribute
 	{
 		public FontSizeAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -275,7 +275,7 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			// Tries n4093 first, then the string parser n4094, in that order.
 			if (!n4093(value, node) && !n4094(value, node))
-				n34C3(value, node, lineInfo, context);
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -288,7 +288,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
 			if (!n5058(value, node))
-				n34C3(value, node, lineInfo, context);
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -301,7 +301,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
 			if (!n4093(value, node))
-				n34C3(value, node, lineInfo, context);
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 

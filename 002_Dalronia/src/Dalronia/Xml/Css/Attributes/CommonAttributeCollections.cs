@@ -185,7 +185,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Only "any" is a keyword here; the Inherit code is declared but not in the table.
 		/// </summary>
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(Any, "any");
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Any, "any");
 
 		internal ValueListAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -218,7 +218,7 @@ namespace Dalronia.Xml.Css.Attributes
 			if (index == value.Length && attr.Items.Count > 0)
 				node.Attributes[this] = attr;
 			else
-				n34C3(value, node, lineInfo, context);
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -226,7 +226,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Blank = 1, NotBlank = 2, Any = 3;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(Inherit, "inherit", Blank, "blank", NotBlank, "not-blank", Any, "any");
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Blank, "blank", NotBlank, "not-blank", Any, "any");
 
 		internal BlankStateAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -236,8 +236,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -249,7 +249,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 False = 1, True = 2;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(False, "false", True, "true");
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(False, "false", True, "true");
 
 		/// <summary>
 		/// The caller decides both the default and whether the value is inherited.
@@ -263,8 +263,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -276,7 +276,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public const Int32 Inherit = 0, False = 1, True = 2;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(Inherit, "inherit", False, "false", True, "true");
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", False, "false", True, "true");
 
 		internal TriStateBooleanAttribute(Tag tag, Tag aliasTag, Boolean defaultValue, Boolean inherits)
 			: base(tag, aliasTag)
@@ -287,8 +287,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -300,7 +300,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Collapse = 1, CollapseWithPrecedence = 2, Separate = 3;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(Inherit, "inherit", Collapse, "collapse", CollapseWithPrecedence, "collapse-with-precedence", Separate, "separate");
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Collapse, "collapse", CollapseWithPrecedence, "collapse-with-precedence", Separate, "separate");
 
 		internal BorderCollapseAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -311,8 +311,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -320,7 +320,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Force = 1;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(Inherit, "inherit", Force, "force");
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Force, "force");
 
 		internal KeepTogetherAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -329,8 +329,8 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
 			// Tries n3448 first, then a keyword.
-			if (!n3448(value, node) && !n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!n3448(value, node) && !TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -345,7 +345,7 @@ namespace Dalronia.Xml.Css.Attributes
 			if (n4FB8(value, node) || n4094(value, node))
 				ApplyFlags(node);
 			else
-				n34C3(value, node, lineInfo, context);
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 
 		public override void ApplyFlags(XmlNode node)
@@ -359,7 +359,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Auto = 1, ScaleToFit = 2, ScaleDownToFit = 3, ScaleUpToFit = 4;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit", Auto, "auto", ScaleToFit, "scale-to-fit", ScaleDownToFit, "scale-down-to-fit", ScaleUpToFit, "scale-up-to-fit");
 
 		internal ImageScalingAttribute(Tag tag, Tag aliasTag)
@@ -371,8 +371,8 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
 			// Tries n4093 first, then a keyword.
-			if (!n4093(value, node) && !n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!n4093(value, node) && !TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 

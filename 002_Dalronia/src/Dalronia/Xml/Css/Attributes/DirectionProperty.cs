@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Css.Attributes
     internal class DirectionProperty : CssAttributeParser
     {
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Ltr, "ltr",
             Rtl, "rtl");
@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes
 
             // Any other text goes to n34D6.
             if (!TryReadKeyword(text, node, keywords))
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
         }
     }
 }

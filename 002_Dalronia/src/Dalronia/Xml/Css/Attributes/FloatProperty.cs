@@ -12,7 +12,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int None = 1;
 
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             None, "none"
             );
@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Css.Attributes
             // Keywords are tried before a plain number.
             if (!TryReadKeyword(text, node, keywords) && !TryReadNumberOnly(text, node))
             {
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
 

@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Css.Attributes
     internal class FontSizeProperty : CssAttributeParser, CompoundReader
     {
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             XxSmall, "xx-small",
             XSmall, "x-small",
@@ -55,7 +55,7 @@ namespace Dalronia.Xml.Css.Attributes
             // has been read.
             if ( !TryReadLength(text, node) && !TryReadKeyword(text, node, keywords))
             {
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
 

@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int ExtraExpanded = 10;
         public const int UltraExpanded = 11;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Normal, "normal",
             Wider, "wider",
@@ -53,7 +53,7 @@ namespace Dalronia.Xml.Css.Attributes
             // A failed value goes to n34D6 and the node's flags are left as they were.
             if (!TryReadKeyword(text, node, keywords))
             {
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
 

@@ -5,13 +5,13 @@ namespace Dalronia.Xml.Css.Attributes
 	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     // per CSS2.1
     // normal | small-caps | inherit
-    internal class FontVariantProperty : CssAttributeParser, CompoundReader
+    public class FontVariantProperty : CssAttributeParser, CompoundReader
     {
         public const int Inherit = 0;
         public const int Normal = 1;
         public const int SmallCaps = 2;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
 									Inherit, "inherit",
 									Normal, "normal",
 									SmallCaps, "small-caps"
@@ -33,7 +33,7 @@ namespace Dalronia.Xml.Css.Attributes
             // On failure n34D6 is called and bit 4 is not set.
             if (!TryReadKeyword(text, node, keywords))
             {
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
             ApplyFlags(node);

@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Css.Attributes
     internal class HyphenationProperty : CssAttributeParser
     {
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Normal, "normal",
             None, "none",
@@ -35,7 +35,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // Text not in the table goes to n34D6 and stores nothing.
             if (!TryReadKeyword(text, node, keywords))
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
         }
 
         protected override n1CC6Attribute DefaultValue

@@ -12,13 +12,13 @@ namespace Dalronia.Xml.Css.Attributes
     internal class MarkerProperty : CssAttributeParser
     {
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+            keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "none" 
             );
 
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
-            markerKeywords = PropertyName.n34D4(
+            markerKeywords = AttributeFactory.CreateAttributeMap(
             2, "accent",
             3, "dot",
             4, "circle",
@@ -26,7 +26,7 @@ namespace Dalronia.Xml.Css.Attributes
             );
 
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
-            positionKeywords = PropertyName.n34D4(
+            positionKeywords = AttributeFactory.CreateAttributeMap(
             6, "before",
             7, "after"
            );
@@ -71,7 +71,7 @@ namespace Dalronia.Xml.Css.Attributes
                     return;
                 }
             }
-            n34D6(text, node, lineInfo, tree);
+            ReportInvalidValue(text, node, lineInfo, tree);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Left = 4;
         public const int Right = 5;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
             Always, "always",
@@ -43,7 +43,7 @@ namespace Dalronia.Xml.Css.Attributes
             // Failed text goes to n34D6 without setting bit 32.
             if (!TryReadKeyword(text, node, keywords))
             {
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
 

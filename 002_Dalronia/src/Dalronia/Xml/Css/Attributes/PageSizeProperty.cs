@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// The paper names are matched in upper case as written here, such as "A4".
         /// </summary>
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
             Landscape, "landscape",
@@ -65,7 +65,7 @@ namespace Dalronia.Xml.Css.Attributes
                 if (i == text.Length && list.Items.Count > 0 && list.Items.Count < 3)
                     node.Attributes[(PropertyName)this] = list;
                 else
-                    n34D6(text, node, lineInfo, tree);
+                    ReportInvalidValue(text, node, lineInfo, tree);
             }
         }
     }

@@ -16,7 +16,7 @@ namespace Dalronia.Xml.Css.Attributes
         private readonly n1CC6Attribute defaultValue;
 
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Static, "static",
             Relative, "relative",
@@ -32,7 +32,7 @@ namespace Dalronia.Xml.Css.Attributes
             // Bit 64 is set only after a keyword is read.
             if (!TryReadKeyword(text, node, keywords))
             {
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
             ApplyFlags(node);

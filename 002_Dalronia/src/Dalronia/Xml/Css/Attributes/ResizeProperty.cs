@@ -8,7 +8,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// </summary>
     internal class ResizeProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
             None, "none");
@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Css.Attributes
             // A length is tried before the keywords.
             if (!TryReadLength(text, node) && !TryReadKeyword(text, node, keywords))
             {
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
 

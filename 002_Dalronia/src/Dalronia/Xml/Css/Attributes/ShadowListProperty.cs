@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes
     internal class ShadowListProperty : CssAttributeParser
     {
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             None, "none");
 
@@ -47,7 +47,7 @@ namespace Dalronia.Xml.Css.Attributes
                         }
                         else
                         {
-                            n34D6(text, node, lineInfo, tree);
+                            ReportInvalidValue(text, node, lineInfo, tree);
                             return;
                         }
                     }
@@ -57,7 +57,7 @@ namespace Dalronia.Xml.Css.Attributes
                     // n34D6.
                     if ((length = ReadNumberValue(text, ref i, node)) == null)
                     {
-                        n34D6(text, node, lineInfo, tree);
+                        ReportInvalidValue(text, node, lineInfo, tree);
                         return;
                     }
                     shadow.Items.Add(length);
@@ -70,7 +70,7 @@ namespace Dalronia.Xml.Css.Attributes
                     // else goes to n34D6.
                     if (!text.n3451(',', ref i) && text.n3448(ref i))
                     {
-                        n34D6(text, node, lineInfo, tree);
+                        ReportInvalidValue(text, node, lineInfo, tree);
                         return;
                     }
                 }
@@ -79,7 +79,7 @@ namespace Dalronia.Xml.Css.Attributes
                 // an empty list.
                 if (shadow.Items.Count == 0)
                 {
-                    n34D6(text, node, lineInfo, tree);
+                    ReportInvalidValue(text, node, lineInfo, tree);
                     return;
                 }
 

@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes
     internal class ShadowProperty : CssAttributeParser
     {
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             None, "none"
             );
@@ -46,7 +46,7 @@ namespace Dalronia.Xml.Css.Attributes
                 node.Attributes[(PropertyName)this] = list;
             }
             else
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
         }
     }
 }

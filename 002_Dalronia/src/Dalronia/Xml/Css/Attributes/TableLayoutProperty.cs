@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         private readonly n1CC6Attribute defaultValue;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
             Fixed, "fixed"
@@ -27,7 +27,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // Text not in the table goes to n34D6.
             if (!TryReadKeyword(text, node, keywords))
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
         }
 
         protected override n1CC6Attribute DefaultValue

@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// </summary>
     internal class TextAlignProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Start, "start",
             Center, "center",
@@ -36,7 +36,7 @@ namespace Dalronia.Xml.Css.Attributes
             // listed keyword is always stored as its code, never as plain text.
             if (!TryReadKeyword(text, node, keywords))
                 if (!TryReadRawText(text, node))
-                    n34D6(text, node, lineInfo, tree);
+                    ReportInvalidValue(text, node, lineInfo, tree);
         }
 
         /// <summary>

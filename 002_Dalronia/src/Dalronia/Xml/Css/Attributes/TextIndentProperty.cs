@@ -8,7 +8,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// </summary>
     internal class TextIndentProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Relative, "relative",
             Start, "start",
@@ -37,7 +37,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // Any text not in the table, including an empty value, goes to n34D6.
             if (!TryReadKeyword(text, node, keywords))
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
         }
     }
 

@@ -12,7 +12,7 @@ namespace Dalronia.Xml.Css.Attributes
     //| kashida
     internal class TextJustifyProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
             InterWord, "inter-word",
@@ -42,7 +42,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // Any value outside the list goes to n34D6.
             if (!TryReadKeyword(text, node, keywords))
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         private readonly n1CC6Attribute defaultValue;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Capitalize, "capitalize",
             Uppercase, "uppercase",
@@ -44,7 +44,7 @@ namespace Dalronia.Xml.Css.Attributes
             // Bit 4 is set only after a keyword has been read.
             if (!TryReadKeyword(text, node, keywords))
             {
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
             ApplyFlags(node);

@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Css.Attributes
     internal class VisibilityProperty : CssAttributeParser
     {
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Show, "show",
             Hide, "hide"
@@ -28,7 +28,7 @@ namespace Dalronia.Xml.Css.Attributes
             // Text not in the table goes to n34D6.
             if (!TryReadKeyword(text, node, keywords))
             {
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
         }

@@ -8,7 +8,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// </summary>
     internal class WordWrapProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Normal, "normal",
             BreakWord, "break-word");
@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Css.Attributes
             // Only keywords are accepted; anything else goes to n34D6.
             if (!TryReadKeyword(text, node, keywords))
             {
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
         }

@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes
     internal class WritingModeProperty : CssAttributeParser
     {
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             LrTb, "lr-tb",
             RlTb, "rl-tb",
@@ -44,7 +44,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // Text outside the ten keywords goes to n34D6.
             if (!TryReadKeyword(text, node, keywords))
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
         }
     }
 }

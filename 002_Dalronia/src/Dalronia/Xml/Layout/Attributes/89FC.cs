@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Layout.Attributes
 				{
 					return;
 				}
-				n2F0C(data, context, line, tree);
+				ReportInvalidValue(data, context, line, tree);
 			}
 		}
 	}
@@ -52,7 +52,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		{
 			if (!TryReadKeyword(data, context, keywords))
 			{
-				n2F0C(data, context, line, tree);
+				ReportInvalidValue(data, context, line, tree);
 			}
 		}
 	}

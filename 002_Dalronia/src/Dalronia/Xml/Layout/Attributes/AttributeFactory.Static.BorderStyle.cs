@@ -50,7 +50,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
             if (!TryReadKeyword(baseUri, owner, n2F27))
-                n2F0C(baseUri, owner, info, parser);
+                ReportInvalidValue(baseUri, owner, info, parser);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Layout.Attributes
             // Accepts either the inherit keyword or one plain number; inherit is tried first.
             if (!TryReadInherit(baseUri, owner) && !TryReadLength(baseUri, owner))
             {
-                n2F0C(baseUri, owner, info, parser);
+                ReportInvalidValue(baseUri, owner, info, parser);
                 return;
             }
 

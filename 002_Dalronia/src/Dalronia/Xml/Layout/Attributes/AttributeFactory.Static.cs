@@ -39,7 +39,7 @@ namespace Dalronia.Xml.Layout.Attributes
             // A keyword found in the map is taken as it stands; anything else goes to n2F0C with
             // the line info for handling there.
             if (!TryReadKeyword(baseUri, owner, n2F27))
-                n2F0C(baseUri, owner, info, parser);
+                ReportInvalidValue(baseUri, owner, info, parser);
         }
     }
 
@@ -74,7 +74,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
             if (!TryReadKeyword(baseUri, owner, n2F27))
-                n2F0C(baseUri, owner, info, parser);
+                ReportInvalidValue(baseUri, owner, info, parser);
         }
     }
 
@@ -106,7 +106,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
             if (!TryReadKeyword(baseUri, owner, n2F27))
-                n2F0C(baseUri, owner, info, parser);
+                ReportInvalidValue(baseUri, owner, info, parser);
         }
     }
 
@@ -137,7 +137,7 @@ namespace Dalronia.Xml.Layout.Attributes
             // owner's Depth bits untouched.
             if (!TryReadKeyword(baseUri, owner, n2F27))
             {
-                n2F0C(baseUri, owner, info, parser);
+                ReportInvalidValue(baseUri, owner, info, parser);
                 return;
             }
 
@@ -179,7 +179,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
         {
             if (!TryReadKeyword(baseUri, owner, n2F27))
-                n2F0C(baseUri, owner, info, parser);
+                ReportInvalidValue(baseUri, owner, info, parser);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Layout.Attributes
 			if (TryReadInherit(text, context))
 				return;
 
-			n2F0C(text, context, info, source);
+			ReportInvalidValue(text, context, info, source);
 		}
 	}
 }

@@ -48,7 +48,7 @@ namespace Dalronia.Xml.Layout.Attributes
     {
       if (!TryReadKeyword(context, node, values))
         if (!TryReadRawText(context, node))
-          n2F0C(context, node, lineInfo, tree);
+          ReportInvalidValue(context, node, lineInfo, tree);
     }
     #endregion
     /// <summary>

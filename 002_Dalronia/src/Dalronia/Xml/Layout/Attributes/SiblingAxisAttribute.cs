@@ -44,7 +44,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 				return;
 			}
 
-			n2F0C(value, element, lineInfo, state);
+			ReportInvalidValue(value, element, lineInfo, state);
 		}
 	}
 
@@ -71,7 +71,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
 			if (!TryReadKeyword(value, element, keywords))
-				n2F0C(value, element, lineInfo, state);
+				ReportInvalidValue(value, element, lineInfo, state);
 		}
 	}
 
@@ -98,7 +98,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
 			if (!TryReadKeyword(value, element, keywords))
-				n2F0C(value, element, lineInfo, state);
+				ReportInvalidValue(value, element, lineInfo, state);
 		}
 	}
 
@@ -116,7 +116,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 			if (TryReadPercentage(value, element) || TryReadInherit(value, element))
 				return;
 
-			n2F0C(value, element, lineInfo, state);
+			ReportInvalidValue(value, element, lineInfo, state);
 		}
 	}
 }

@@ -65,7 +65,7 @@ namespace Dalronia.Xml.Layout.Attributes
 			if (TryReadKeyword(text, context, values))
 				return;
 
-			n2F0C(text, context, info, source);
+			ReportInvalidValue(text, context, info, source);
 		}
 	}
 }

@@ -28,7 +28,7 @@ namespace Dalronia.Xml.Layout.Attributes
 				{
 					return;
 				}
-				n2F0C(data, context, line, tree);
+				ReportInvalidValue(data, context, line, tree);
 			}
 		}
 	}

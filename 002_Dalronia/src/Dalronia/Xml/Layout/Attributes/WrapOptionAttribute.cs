@@ -22,7 +22,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		{
 			if (!TryReadKeyword(data, context, keywords))
 			{
-				n2F0C(data, context, line, tree);
+				ReportInvalidValue(data, context, line, tree);
 				return;
 			}
 			// Bit 0x4 of Depth is set only after a keyword is recognised. Rejected input returns

@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Layout.Attributes
 			if (n8A10(text, context))
 				return;
 
-			n2F0C(text, context, info, source);
+			ReportInvalidValue(text, context, info, source);
 		}
 	}
 
@@ -67,7 +67,7 @@ namespace Dalronia.Xml.Layout.Attributes
 			// The list is stored only if the whole text was used and at least one item was read. A
 			// partial read or empty text is reported instead.
 			if (index != text.Length || value.Items.Count <= 0)
-				n2F0C(text, context, info, source);
+				ReportInvalidValue(text, context, info, source);
 
 			else
 				context.Attributes[this] = value;

@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes
       public const int Baseline = 4;
       public const int Axis = 5;
 
-      private readonly AttributeLookup<AttributeValue> _values = AttributeKey.CreateLookup(new object[]
+      private readonly StringKeyDictionary<AttributeValue> _values = AttributeKey.CreateLookup(new object[]
        {
           1, "top",
           2, "bottom",
@@ -84,7 +84,7 @@ namespace Dalronia.Xml.Layout.Attributes
       public const int False = 1;
       public const int True = 2;
 
-      private readonly AttributeLookup<AttributeValue> _values = AttributeKey.CreateLookup(1, "false", 2, "true");
+      private readonly StringKeyDictionary<AttributeValue> _values = AttributeKey.CreateLookup(1, "false", 2, "true");
 
       public BooleanAttribute() : base() { }
       public BooleanAttribute(Tag name, Tag defaultValue) : base(name, defaultValue) { }

@@ -33,7 +33,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 			if (TryReadKeyword(text, context, values))
 				return;
 
-			n2F0C(text, context, info, source);
+			ReportInvalidValue(text, context, info, source);
 		}
 	}
 }

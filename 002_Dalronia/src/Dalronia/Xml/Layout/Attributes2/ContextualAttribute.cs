@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
 		/// </summary>
 		public override void Parse(ParseContext value, ElementNode element, IXmlLineInfo lineInfo, ParseSettings state) {
             if (!n2F0A(value, element)) {
-                n2F0C(value, element, lineInfo, state);
+                ReportInvalidValue(value, element, lineInfo, state);
             }
 		}
 

@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			if(!TryReadKeyword(context, node, values))
-				n2F0C(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 		}
 		#endregion
 

@@ -42,7 +42,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 				node.Attributes[this] = list;
 				return;
 			}
-			n2F0C(context, node, lineInfo, tree);
+			ReportInvalidValue(context, node, lineInfo, tree);
 		}
 
 		protected override n1CE3Attribute DefaultValue
@@ -79,7 +79,7 @@ namespace Dalronia.Xml.Layout.Attributes3
     public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
     {
       if (!TryReadKeyword(context, node, values))
-        n2F0C(context, node, lineInfo, tree);
+        ReportInvalidValue(context, node, lineInfo, tree);
     }
 
     /// <summary>

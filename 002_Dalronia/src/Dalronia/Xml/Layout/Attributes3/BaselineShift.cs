@@ -37,7 +37,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 			if (TryReadKeyword(text, context, values))
 				return;
 
-			n2F0C(text, context, info, source);
+			ReportInvalidValue(text, context, info, source);
 		}
 
 		protected override n1CE3Attribute DefaultValue
@@ -77,7 +77,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 			if (TryReadKeyword(text, context, values))
 				return;
 
-			n2F0C(text, context, info, source);
+			ReportInvalidValue(text, context, info, source);
 		}
 
 		protected override n1CE3Attribute DefaultValue

@@ -54,7 +54,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 				context.Attributes[this] = value;
 				return;
 			}
-			n2F0C(data, context, line, tree);
+			ReportInvalidValue(data, context, line, tree);
 		}
 
 		protected override n1CE3Attribute DefaultValue

@@ -23,7 +23,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
             if (!TryReadNumber(value, element)) {
-                n2F0C(value, element, lineInfo, state);
+                ReportInvalidValue(value, element, lineInfo, state);
             }
 		}
 	}
@@ -45,7 +45,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 
         public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
             if (!TryReadInteger(value, element)) {
-                n2F0C(value, element, lineInfo, state);
+                ReportInvalidValue(value, element, lineInfo, state);
             }
         }
     }
@@ -80,7 +80,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 			// Leading whitespace is skipped before checking for the opening brace.
 			value.n22CB(ref position);
 			if (value[position] != '{') {
-				n2F0C(value, element, lineInfo, state);
+				ReportInvalidValue(value, element, lineInfo, state);
 				return;
 			}
 
@@ -89,7 +89,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 			value.n22CB(ref position);
 			// After the list, whitespace is skipped and a closing brace is required.
 			if (value[position] != '}') {
-				n2F0C(value, element, lineInfo, state);
+				ReportInvalidValue(value, element, lineInfo, state);
 				return;
 			}
 			position++;
@@ -99,7 +99,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 			if (list != null && !value.n22CB(ref position))
 				element.Attributes[this] = list;
 			else
-				n2F0C(value, element, lineInfo, state);
+				ReportInvalidValue(value, element, lineInfo, state);
         }
     }
 
@@ -130,7 +130,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 			if (list != null && !value.n22CB(ref position))
 				element.Attributes[this] = list;
 			else
-				n2F0C(value, element, lineInfo, state);
+				ReportInvalidValue(value, element, lineInfo, state);
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		{
 			if (!TryReadInteger(data, context))
 			{
-				n2F0C(data, context, line, tree);
+				ReportInvalidValue(data, context, line, tree);
 			}
 		}
 

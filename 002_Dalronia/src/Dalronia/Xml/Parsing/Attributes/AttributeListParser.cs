@@ -36,7 +36,7 @@ namespace Dalronia.Xml.Parsing.Attributes
 				state.Attributes[this as ParserContext] = result;
 				return;
 			}
-			n34C3(text, state, lineInfo, options);
+			ReportInvalidValue(text, state, lineInfo, options);
 		}
 	}
 }

@@ -41,7 +41,7 @@ namespace Dalronia.Xml.XPath.Attributes
         /// Pairs each alignment constant with its keyword; Parse and DefaultValue both look values
         /// up through this map, so a keyword added or renamed here changes what input is accepted.
         /// </summary>
-        private readonly n34BF<n1CC6Attribute> valueMap = n3351.n34C1(
+        private readonly StringKeyDictionary<n1CC6Attribute> valueMap = AttributeFactory.CreateAttributeMap(
             Top, "top",
             Bottom, "bottom",
             Center, "center",
@@ -89,7 +89,7 @@ namespace Dalronia.Xml.XPath.Attributes
                 target.Attributes[this] = (n1CC6Attribute)result;
 				return;
 			}
-			n34C3(source, target, lineInfo, context);
+			ReportInvalidValue(source, target, lineInfo, context);
 		}
 
         /// <summary>

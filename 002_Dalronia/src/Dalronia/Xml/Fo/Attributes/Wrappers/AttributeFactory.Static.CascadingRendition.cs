@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
         {
             if (!TryReadKeyword(baseUri, owner, n2F27))
             {
-                n2F0C(baseUri, owner, info, parser);
+                ReportInvalidValue(baseUri, owner, info, parser);
                 return;
             }
 

@@ -28,7 +28,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 		{
 			if (!TryReadInteger(data, context) && !TryReadKeyword(data, context, keywords))
 			{
-				n2F0C(data, context, line, tree);
+				ReportInvalidValue(data, context, line, tree);
 				return;
 			}
 			ApplyTo(context);
