@@ -5,6 +5,11 @@ using Dalronia.Components;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Unlike BooleanAttribute, each spelling gets its own code here. "f" is 0 and "false" is 1, so
     /// they do not collapse into one value.
@@ -33,9 +38,9 @@ namespace Dalronia.Formatting.Attributes
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
             // A value that does not match, such as "1", is passed to n2F0C.
-            if (!n2F3A(context, node, values))
+            if (!TryReadKeyword(context, node, values))
             {
-                n2F0C(context, node, lineInfo, tree);
+                ReportInvalidValue(context, node, lineInfo, tree);
             }
         }
     }

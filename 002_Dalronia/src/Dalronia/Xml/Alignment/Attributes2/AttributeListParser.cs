@@ -3,6 +3,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes2
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
     internal class AttributeListParser : CssAttributeParser
     {
 
@@ -30,7 +31,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
             }
             // Only a value made entirely of numbers is stored as a list; anything left after the
             // last number sends the value to general handling.
-            if (!tokens.HasMoreTokens(ref index))
+            if (!tokens.SkipWhitespace(ref index))
             {
                 impliedTextAttributes.Attributes[this] = listAttribute;
                 return;
@@ -38,7 +39,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 
             // The partly built list is discarded, and the whole token input goes to the default
             // parser.
-            ParseDefault(tokens, impliedTextAttributes, lineInfo, textBlock);
+            ReportInvalidValue(tokens, impliedTextAttributes, lineInfo, textBlock);
         }
     }
 }

@@ -4,6 +4,9 @@ using Dalronia.Xml.Styles.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using TextCursor = Dalronia.Xml.ParseContext;
    #region Attribute values
    /// <summary>
    /// Reads an alignment keyword, optionally followed by one unit value; the pair is stored in a
@@ -17,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes
       public const int Baseline = 4;
       public const int Axis = 5;
 
-      private readonly AttributeLookup<AttributeValue> _values = AttributeKey.CreateLookup(new object[]
+      private readonly StringKeyDictionary<AttributeValue> _values = AttributeKey.CreateLookup(new object[]
        {
           1, "top",
           2, "bottom",
@@ -46,7 +49,7 @@ namespace Dalronia.Xml.Layout.Attributes
          }
          // A lone keyword is stored as the plain value, not wrapped, so readers must check which
          // form they got.
-         if (cursor.NextIsNotEnded(ref i) == false)
+         if (cursor.SkipWhitespace(ref i) == false)
          {
             element.Attributes[this] = attrtype;
             return;
@@ -62,7 +65,7 @@ namespace Dalronia.Xml.Layout.Attributes
             return;
          }
          attrwr.Items.Add(inttype);
-         if (cursor.NextIsNotEnded(ref i) == false)
+         if (cursor.SkipWhitespace(ref i) == false)
          {
             element.Attributes[this] = attrwr;
             return;
@@ -81,7 +84,7 @@ namespace Dalronia.Xml.Layout.Attributes
       public const int False = 1;
       public const int True = 2;
 
-      private readonly AttributeLookup<AttributeValue> _values = AttributeKey.CreateLookup(1, "false", 2, "true");
+      private readonly StringKeyDictionary<AttributeValue> _values = AttributeKey.CreateLookup(1, "false", 2, "true");
 
       public BooleanAttribute() : base() { }
       public BooleanAttribute(Tag name, Tag defaultValue) : base(name, defaultValue) { }
@@ -91,7 +94,7 @@ namespace Dalronia.Xml.Layout.Attributes
          int i = 0;
          // A value counts only if the lookup matched and the cursor then reached the end.
          AttributeWrapper attrtype = ParseCount(cursor, ref i, element, _values);
-         if (attrtype != null && cursor.NextIsNotEnded(ref i) == false)
+         if (attrtype != null && cursor.SkipWhitespace(ref i) == false)
          {
             element.Attributes[this] = attrtype;
             return;
