@@ -1286,4 +1286,43 @@ namespace Dalronia.Collections
 			}
 		}
 	}
+
+	/// <summary>
+	/// ChainedDictionary under the names its callers give it: a map keyed by tags or other values.
+	/// </summary>
+	public class TagMap<TKey, TValue> : ChainedDictionary<TKey, TValue>
+	{
+		public TagMap()
+		{
+		}
+
+		public TagMap(int initialCapacity)
+			: base(initialCapacity)
+		{
+		}
+	}
+
+	public class KeyValueMap<TKey, TValue> : ChainedDictionary<TKey, TValue>
+	{
+		public KeyValueMap()
+		{
+		}
+
+		public KeyValueMap(int initialCapacity)
+			: base(initialCapacity)
+		{
+		}
+	}
+
+	public class OrderedMap<TKey, TValue> : ChainedDictionary<TKey, TValue>
+	{
+		public OrderedMap()
+		{
+		}
+
+		public OrderedMap(int initialCapacity)
+			: base(initialCapacity)
+		{
+		}
+	}
 }

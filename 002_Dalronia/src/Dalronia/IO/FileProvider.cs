@@ -1,3 +1,4 @@
+using FileItem = Dalronia.ContentFile;
 using System;
 using System.IO;
 
