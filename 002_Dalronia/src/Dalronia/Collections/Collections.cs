@@ -1325,4 +1325,56 @@ namespace Dalronia.Collections
 		{
 		}
 	}
+
+	/// <summary>
+	/// ChainedDictionary keyed by int, as its callers name it.
+	/// </summary>
+	public class BoundsMap<TValue> : ChainedDictionary<int, TValue>
+	{
+		public BoundsMap()
+		{
+		}
+
+		public BoundsMap(int initialCapacity)
+			: base(initialCapacity)
+		{
+		}
+	}
+
+	/// <summary>
+	/// StringKeyDictionary under the names its callers give it: keyword tables of attribute values.
+	/// </summary>
+	public class KeywordMap<T> : StringKeyDictionary<T>
+	{
+		public KeywordMap()
+		{
+		}
+
+		public KeywordMap(int initialCapacity, bool caseSensitive)
+			: base(initialCapacity, caseSensitive)
+		{
+		}
+
+		public KeywordMap(bool caseSensitive, params CacheSegment<T>[] items)
+			: base(caseSensitive, items)
+		{
+		}
+	}
+
+	public class ChoiceCollection<T> : StringKeyDictionary<T>
+	{
+		public ChoiceCollection()
+		{
+		}
+
+		public ChoiceCollection(int initialCapacity, bool caseSensitive)
+			: base(initialCapacity, caseSensitive)
+		{
+		}
+
+		public ChoiceCollection(bool caseSensitive, params CacheSegment<T>[] items)
+			: base(caseSensitive, items)
+		{
+		}
+	}
 }
