@@ -1,5 +1,6 @@
 namespace Dalronia.SVG 
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System;
 	using System.Collections;
 	using System.Xml;
@@ -173,7 +174,7 @@ namespace Dalronia.SVG
 			}
 
 
-            n2CD0Attribute am2=new n2CD0Attribute((Dalronia.Xml.XmlLoader)null, am);
+            CoordinateAttribute am2=new CoordinateAttribute((Dalronia.Xml.XmlLoader)null, am);
             double result=am2.n291D();
 
 			

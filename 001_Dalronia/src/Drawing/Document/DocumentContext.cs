@@ -1,5 +1,7 @@
+using DocumentResources = Dalronia.Drawing.FontProvider;
 namespace Dalronia.Drawing.Document
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     using Dalronia;
     using Dalronia.Core;
     using Dalronia.Drawing;
@@ -226,7 +228,7 @@ namespace Dalronia.Drawing.Document
             }
         }
 
-        public LayerOrder ColorContext
+        public LayerOrder Layers
         {
             get
             {
