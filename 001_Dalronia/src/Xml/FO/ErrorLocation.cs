@@ -1,3 +1,4 @@
+using AttributeInfo = Dalronia.Xml.PropertyName;
 using System.Xml;
 namespace Dalronia.Xml.FO
 {

@@ -1,3 +1,7 @@
+using AttributeNameTable = Dalronia.Xml.NameTable;
+using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
+using AttributeStore = Dalronia.Xml.IAttributeCollection;
+using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Xml;
 
@@ -39,33 +43,33 @@ namespace Dalronia.Xml.FO.Attributes
 		{
 			get
 			{
-				return items[ MinimumKey.Index ];	
+				return items[ MinimumKey.Id ];	
 			}
 			set
 			{
-				items[ MinimumKey.Index ] = value;	
+				items[ MinimumKey.Id ] = value;	
 			}
 		}
 		public FoAttribute Optimum
 		{
 			get
 			{
-				return items[ OptimumKey.Index ];	
+				return items[ OptimumKey.Id ];	
 			}
 			set
 			{
-				items[ OptimumKey.Index ] = value;	
+				items[ OptimumKey.Id ] = value;	
 			}
 		}
 		public FoAttribute Maximum
 		{
 			get
 			{
-				return items[ MaximumKey.Index ];	
+				return items[ MaximumKey.Id ];	
 			}
 			set
 			{
-				items[ MaximumKey.Index ] = value;	
+				items[ MaximumKey.Id ] = value;	
 			}
 		}
 		
@@ -90,11 +94,11 @@ namespace Dalronia.Xml.FO.Attributes
 		/// </summary>
 		static private LengthRangeAttribute GetAttributeGroup( AttributeStore hash, AttributeName tagName )
 		{
-			LengthRangeAttribute attributes = hash[ tagName.GroupKey ] as LengthRangeAttribute;
+			LengthRangeAttribute attributes = hash[ tagName.Left ] as LengthRangeAttribute;
 			if ( attributes == null )
 			{
 				attributes = new LengthRangeAttribute();
-				hash[ tagName.GroupKey ] = attributes;
+				hash[ tagName.Left ] = attributes;
 			}
 			return attributes;
 		}
@@ -107,13 +111,13 @@ namespace Dalronia.Xml.FO.Attributes
 		{
 			if ( name == "inherit" )
 			{
-				GetAttributeGroup(contextVariables, fOName)[ fOName.ComponentKey ] = Values.Inherit;
+				GetAttributeGroup(contextVariables, fOName)[ fOName.Right ] = Values.Inherit;
 				return null;
 			}
 			else
 				if ( name == "auto" )
 				{
-					GetAttributeGroup(contextVariables, fOName)[ fOName.ComponentKey ] = new XmlEnum(Auto);
+					GetAttributeGroup(contextVariables, fOName)[ fOName.Right ] = new XmlEnum(Auto);
 					return null;
 				}	
 			
@@ -125,7 +129,7 @@ namespace Dalronia.Xml.FO.Attributes
 				factory.OnWarning( ErrorFactory.Create( element, fOName, factory.LineInfo), "Unknown value : "+ name );
 			}
 			else
-				GetAttributeGroup(contextVariables,fOName)[ fOName.ComponentKey ] = valueLength;
+				GetAttributeGroup(contextVariables,fOName)[ fOName.Right ] = valueLength;
 			return null;
 		}
 		

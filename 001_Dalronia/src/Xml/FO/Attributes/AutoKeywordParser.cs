@@ -1,3 +1,7 @@
+using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
+using AttributeStore = Dalronia.Xml.IAttributeCollection;
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using AttributeName = Dalronia.Xml.PropertyName;
 using System.Collections;
 using Dalronia.Xml.xPath.n22B2;
 using Dalronia.Xml.xPath;
@@ -37,7 +41,7 @@ namespace Dalronia.Xml.FO.Attributes
 			// A parsed value is resolved against the keyword context, so "auto" becomes the enum
 			// value 1 here.
 			if (result != null)
-				result = result.n1CCA(keywordContext);
+				result = result.Resolve(keywordContext);
 			if (result != null)
 				return result;
 			// Warns and returns null when the text does not parse, or when the resolve step gives

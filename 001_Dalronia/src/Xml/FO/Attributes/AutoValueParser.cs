@@ -1,3 +1,6 @@
+using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using AttributeName = Dalronia.Xml.PropertyName;
 using System.Xml.Schema;
 using Dalronia.Core;
 using Dalronia.Xml.n00D4;

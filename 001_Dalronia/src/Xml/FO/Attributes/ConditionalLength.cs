@@ -1,3 +1,9 @@
+using AttributeNameTable = Dalronia.Xml.NameTable;
+using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
+using IResolveContext = Dalronia.Xml.IContext;
+using AttributeStore = Dalronia.Xml.IAttributeCollection;
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using Dalronia.Xml.xPath;
 using Dalronia.Xml.xPath.n0ECF;
@@ -68,11 +74,11 @@ namespace Dalronia.Xml.FO.Attributes
 		/// </summary>
 		private static ConditionalLength GetOrCreate(AttributeStore attributes, AttributeName name)
 		{
-			ConditionalLength conditional = attributes[name.n22F9] as ConditionalLength;
+			ConditionalLength conditional = attributes[name.Left] as ConditionalLength;
 			if (conditional == null)
 			{
 				conditional = new ConditionalLength(null, null);
-				attributes[name.n22F9] = conditional;
+				attributes[name.Left] = conditional;
 			}
 			return conditional;
 		}
@@ -178,41 +184,41 @@ namespace Dalronia.Xml.FO.Attributes
 			get { return -1; }
 		}
 
-		n1B74Attribute n1B74Attribute.n1CCA(IResolveContext context)
+		n1B74Attribute n1B74Attribute.Resolve(IResolveContext context)
 		{
 			// Resolves the parts in place and returns null, so callers must keep this instance and
 			// not use the result.
 			if(primaryValue != null)
-			    primaryValue = primaryValue.n1CCA(context);
+			    primaryValue = primaryValue.Resolve(context);
 			if(secondaryValue != null)
-			    secondaryValue = secondaryValue.n1CCA(context);
+			    secondaryValue = secondaryValue.Resolve(context);
 			return null;
 		}
 
 		/// <summary>
 		/// These members give NaN with no unit because the object is not a single length.
 		/// </summary>
-		LengthValue n1B74Attribute.n1B9A(IResolveContext context, double reference)
+		LengthValue n1B74Attribute.ToLength(IResolveContext context, double reference)
 		{
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.n1B9A(IResolveContext context, AttributeName reference)
+		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference)
 		{
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.n1B9A(IResolveContext context, AttributeName reference, AttributeName name)
+		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference, AttributeName name)
 		{
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		double n1B74Attribute.n1B9B(IResolveContext context, AttributeName reference)
+		double n1B74Attribute.GetAbsolute(IResolveContext context, AttributeName reference)
 		{
 			return double.NaN;
 		}
 
-		bool n1B74Attribute.n2334(n1B74Attribute other)
+		bool n1B74Attribute.HasSameUnit(n1B74Attribute other)
 		{
 			return false;
 		}

@@ -1,3 +1,7 @@
+using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
+using IResolveContext = Dalronia.Xml.IContext;
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Xml.Schema;
 using Dalronia.Xml.n00D4;
@@ -118,22 +122,22 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// This is not a length or number, so the resolvers return NaN. The reported type is -10.
 		/// </summary>
-		LengthValue n1B74Attribute.n1B9A(IResolveContext context, double reference)
+		LengthValue n1B74Attribute.ToLength(IResolveContext context, double reference)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.n1B9A(IResolveContext context, AttributeName reference)
+		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.n1B9A(IResolveContext context, AttributeName reference, AttributeName name)
+		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference, AttributeName name)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		double n1B74Attribute.n1B9B(IResolveContext context, AttributeName reference)
+		double n1B74Attribute.GetAbsolute(IResolveContext context, AttributeName reference)
 		{
 			return Double.NaN;
 		}
@@ -146,12 +150,12 @@ namespace Dalronia.Xml.FO.Attributes
 			}
 		}
 
-		n1B74Attribute n1B74Attribute.n1CCA(IResolveContext context)
+		n1B74Attribute n1B74Attribute.Resolve(IResolveContext context)
 		{
 			return this;
 		}
 
-		bool n1B74Attribute.n2334(n1B74Attribute other)
+		bool n1B74Attribute.HasSameUnit(n1B74Attribute other)
 		{
 			return false;
 		}

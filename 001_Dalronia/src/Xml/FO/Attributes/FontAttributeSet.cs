@@ -1,3 +1,8 @@
+using AttributeNameTable = Dalronia.Xml.NameTable;
+using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
+using IResolveContext = Dalronia.Xml.IContext;
+using AttributeStore = Dalronia.Xml.IAttributeCollection;
+using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Xml;
 using System.Collections;
@@ -74,49 +79,49 @@ namespace Dalronia.Xml.FO.Attributes
 
         public IAttributeValue Family
         {
-            get { return slots[ FamilyName.Index];}
-            set { slots[ FamilyName.Index] = value;}
+            get { return slots[ FamilyName.Id];}
+            set { slots[ FamilyName.Id] = value;}
         }
         public IAttributeValue SelectionStrategy
         {
-            get { return slots[ SelectionStrategyName.Index];}
-            set { slots[ SelectionStrategyName.Index] = value;}
+            get { return slots[ SelectionStrategyName.Id];}
+            set { slots[ SelectionStrategyName.Id] = value;}
         }
         public IAttributeValue Size
         {
-            get { return slots[ SizeName.Index];}
-            set { slots[ SizeName.Index] = value;}
+            get { return slots[ SizeName.Id];}
+            set { slots[ SizeName.Id] = value;}
         }
         /// <summary>
         /// Backed by the stretch slot, not by size.
         /// </summary>
         public IAttributeValue Size2
         {
-            get { return slots[ StretchName.Index];}
-            set { slots[ StretchName.Index] = value;}
+            get { return slots[ StretchName.Id];}
+            set { slots[ StretchName.Id] = value;}
         }
         public IAttributeValue SizeAdjust
         {
-            get { return slots[ SizeAdjustName.Index];}
-            set { slots[ SizeAdjustName.Index] = value;}
+            get { return slots[ SizeAdjustName.Id];}
+            set { slots[ SizeAdjustName.Id] = value;}
         }
         public IAttributeValue Style
         {
-            get { return slots[ StyleName.Index];}
-            set { slots[ StyleName.Index] = value;}
+            get { return slots[ StyleName.Id];}
+            set { slots[ StyleName.Id] = value;}
         }
         public IAttributeValue Variant
         {
-            get { return slots[ VariantName.Index];}
-            set { slots[ VariantName.Index] = value;}
+            get { return slots[ VariantName.Id];}
+            set { slots[ VariantName.Id] = value;}
         }
         /// <summary>
         /// Backed by the weight slot; ParseWeight stores numeric weights and weight keywords here.
         /// </summary>
         public IAttributeValue UnitsPerEm
         {
-            get { return slots[ WeightName.Index];}
-            set { slots[ WeightName.Index] = value;}
+            get { return slots[ WeightName.Id];}
+            set { slots[ WeightName.Id] = value;}
         }
         int IAttributeValue.Type { get { return -10;}}
 
@@ -136,22 +141,22 @@ namespace Dalronia.Xml.FO.Attributes
                     value.slots[ k] = slots[ k].Resolve( context);
             return value;
         }
-        LengthValue IAttributeValue.ComputeLength( IResolveContext context, double percentBase) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None);}
-        LengthValue IAttributeValue.ComputeLength( IResolveContext context, AttributeName property) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None);}
-        LengthValue IAttributeValue.ComputeLength( IResolveContext context, AttributeName property, AttributeName name) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None);}
-        double IAttributeValue.ComputeNumber( IResolveContext context, AttributeName property) {  return double.NaN;}
+        LengthValue IAttributeValue.ToLength( IResolveContext context, double percentBase) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None);}
+        LengthValue IAttributeValue.ToLength( IResolveContext context, AttributeName property) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None);}
+        LengthValue IAttributeValue.ToLength( IResolveContext context, AttributeName property, AttributeName name) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None);}
+        double IAttributeValue.GetAbsolute( IResolveContext context, AttributeName property) {  return double.NaN;}
         /// <summary>
         /// Always false, so two font sets never compare as equal.
         /// </summary>
-        bool IAttributeValue.IsSameAs( IAttributeValue other){ return false;}
+        bool IAttributeValue.HasSameUnit( IAttributeValue other){ return false;}
 
-        public void Add( AttributeName name, IAttributeValue value) { slots[ name.Index] = value;}
+        public void Add( AttributeName name, IAttributeValue value) { slots[ name.Id] = value;}
         /// <summary>
         /// Fixed at 9, whatever the number of filled slots.
         /// </summary>
         public int Count { get { return 9;}}
-        public void Remove( AttributeName name) { slots[ name.Index] = null;}
-        public IAttributeValue this[ AttributeName name] { get { return slots[ name.Index]; } set { slots[ name.Index] = value;}}
+        public void Remove( AttributeName name) { slots[ name.Id] = null;}
+        public IAttributeValue this[ AttributeName name] { get { return slots[ name.Id]; } set { slots[ name.Id] = value;}}
         public AttributeNameTable Names { get { return nameTable;}}
 
         /// <summary>
@@ -160,11 +165,11 @@ namespace Dalronia.Xml.FO.Attributes
         /// </summary>
         private static FontAttributeSet GetOrCreate( AttributeStore store, AttributeName name, Dalronia.Xml.n00D4.Factory factory)
         {
-            FontAttributeSet result = (object)store[ name.Shorthand] as FontAttributeSet;
+            FontAttributeSet result = (object)store[ name.Left] as FontAttributeSet;
             if( result == null)
             {
                 result = new FontAttributeSet( (object)factory as FoFactory);
-                store[ name.Shorthand] = result;
+                store[ name.Left] = result;
             }
             return result;
         }
@@ -714,7 +719,7 @@ namespace Dalronia.Xml.FO.Attributes
                         case 0x12:
                             return -2;
                         default:
-                            return (float)(100.0f * Size2.ComputeLength( factory.Resolver, 1.0f).ToNumber( null));
+                            return (float)(100.0f * Size2.ToLength( factory.Resolver, 1.0f).ToNumber( null));
                     }
                 }
                 return 100;
@@ -761,7 +766,7 @@ namespace Dalronia.Xml.FO.Attributes
                 return result;
             }
         }
-        bool Dalronia.Drawing.Fonts.IFontQuery.HasBitmaps{ get{ return Size2==null;}}
+        bool Dalronia.Drawing.Fonts.IFontQuery.IsEmbeddable{ get{ return Size2==null;}}
         /// <summary>
         /// Reads the weight slot: lighter 100, bolder 900, normal 400, bold 700; numbers from 100
         /// to 900 pass through, any other value gives 400.
@@ -784,7 +789,7 @@ namespace Dalronia.Xml.FO.Attributes
                         case 0x1f:
                             return 700;
                         default:
-                            double number = weight.ComputeLength( null, double.NaN).ToNumber( null);
+                            double number = weight.ToLength( null, double.NaN).ToNumber( null);
                             if( 100 <= number && 900 >= number)
                                 return (ushort)number;
                             return 400;
@@ -793,12 +798,12 @@ namespace Dalronia.Xml.FO.Attributes
                 return 400;
             }
         }
-        bool Dalronia.Drawing.Fonts.IFontQuery.HasKerning{ get { return Variant == null;}}
-        bool Dalronia.Drawing.Fonts.IFontQuery.IsSymbolic{ get { return Style == null;}}
+        bool Dalronia.Drawing.Fonts.IFontQuery.IsSymbolic{ get { return Variant == null;}}
+        bool Dalronia.Drawing.Fonts.IFontQuery.HasKerning{ get { return Style == null;}}
         /// <summary>
         /// True only for small-caps; normal and unset give false.
         /// </summary>
-        bool Dalronia.Drawing.Fonts.IFontQuery.IsEmbeddable
+        bool Dalronia.Drawing.Fonts.IFontQuery.HasOutlines
         {
             get
             {
@@ -839,7 +844,7 @@ namespace Dalronia.Xml.FO.Attributes
                 return Dalronia.Drawing.Fonts.FontStyle.Normal;
             }
         }
-        bool Dalronia.Drawing.Fonts.IFontQuery.HasOutlines{ get { return UnitsPerEm == null;}}
+        bool Dalronia.Drawing.Fonts.IFontQuery.HasBitmaps{ get { return UnitsPerEm == null;}}
         #endregion
 
         /// <summary>

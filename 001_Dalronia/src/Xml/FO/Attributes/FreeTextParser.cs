@@ -1,3 +1,5 @@
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Xml.Schema;
 using Dalronia.Core;

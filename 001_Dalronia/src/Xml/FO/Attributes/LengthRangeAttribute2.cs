@@ -1,3 +1,8 @@
+using AttributeNameTable = Dalronia.Xml.NameTable;
+using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
+using IResolveContext = Dalronia.Xml.IContext;
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Xml.Schema;
 using Dalronia.Core;
@@ -39,55 +44,55 @@ namespace Dalronia.Xml.FO.Attributes
 		{
 			get
 			{
-				return Slots[MinimumName.n0BA5];
+				return Slots[MinimumName.Id];
 			}
 			set
 			{
-				Slots[MinimumName.n0BA5] = value;
+				Slots[MinimumName.Id] = value;
 			}
 		}
 		public n1B74Attribute Optimum
 		{
 			get
 			{
-				return Slots[OptimumName.n0BA5];
+				return Slots[OptimumName.Id];
 			}
 			set
 			{
-				Slots[OptimumName.n0BA5] = value;
+				Slots[OptimumName.Id] = value;
 			}
 		}
 		public n1B74Attribute Maximum
 		{
 			get
 			{
-				return Slots[MaximumName.n0BA5];
+				return Slots[MaximumName.Id];
 			}
 			set
 			{
-				Slots[MaximumName.n0BA5] = value;
+				Slots[MaximumName.Id] = value;
 			}
 		}
 		public n1B74Attribute Precedence
 		{
 			get
 			{
-				return Slots[PrecedenceName.n0BA5];
+				return Slots[PrecedenceName.Id];
 			}
 			set
 			{
-				Slots[PrecedenceName.n0BA5] = value;
+				Slots[PrecedenceName.Id] = value;
 			}
 		}
 		public n1B74Attribute Conditionality
 		{
 			get
 			{
-				return Slots[ConditionalityName.n0BA5];
+				return Slots[ConditionalityName.Id];
 			}
 			set
 			{
-				Slots[ConditionalityName.n0BA5] = value;
+				Slots[ConditionalityName.Id] = value;
 			}
 		}
 		int n1B74Attribute.Type
@@ -101,39 +106,39 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// Resolves every non-null component in place and returns this same object.
 		/// </summary>
-		n1B74Attribute n1B74Attribute.n1CCA(IResolveContext context)
+		n1B74Attribute n1B74Attribute.Resolve(IResolveContext context)
 		{
 			for (int i = 0; i < Slots.Length; i++)
 			{
 				if (Slots[i] != null)
 				{
-					Slots[i] = Slots[i].n1CCA(context);
+					Slots[i] = Slots[i].Resolve(context);
 				}
 			}
 			return this;
 		}
 
-		LengthValue n1B74Attribute.n1B9A(IResolveContext context, double reference)
+		LengthValue n1B74Attribute.ToLength(IResolveContext context, double reference)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.n1B9A(IResolveContext context, AttributeName reference)
+		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue n1B74Attribute.n1B9A(IResolveContext context, AttributeName reference, AttributeName name)
+		LengthValue n1B74Attribute.ToLength(IResolveContext context, AttributeName reference, AttributeName name)
 		{
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		double n1B74Attribute.n1B9B(IResolveContext context, AttributeName reference)
+		double n1B74Attribute.GetAbsolute(IResolveContext context, AttributeName reference)
 		{
 			return Double.NaN;
 		}
 
-		bool n1B74Attribute.n2334(n1B74Attribute other)
+		bool n1B74Attribute.HasSameUnit(n1B74Attribute other)
 		{
 			return false;
 		}
@@ -144,7 +149,7 @@ namespace Dalronia.Xml.FO.Attributes
 
 		public void Add(AttributeName name, n1B74Attribute attribute)
 		{
-			Slots[name.n0BA5] = attribute;
+			Slots[name.Id] = attribute;
 		}
 
 		/// <summary>
@@ -160,18 +165,18 @@ namespace Dalronia.Xml.FO.Attributes
 
 		public void Remove(AttributeName name)
 		{
-			Slots[name.n0BA5] = null;
+			Slots[name.Id] = null;
 		}
 
 		public n1B74Attribute this[AttributeName name]
 		{
 			get
 			{
-				return Slots[name.n0BA5];
+				return Slots[name.Id];
 			}
 			set
 			{
-				Slots[name.n0BA5] = value;
+				Slots[name.Id] = value;
 			}
 		}
 
@@ -191,11 +196,11 @@ namespace Dalronia.Xml.FO.Attributes
 		/// </summary>
 		public static LengthRangeAttribute2 GetOrCreate(IAttributeCollection attributes, AttributeName name)
 		{
-			LengthRangeAttribute2 x = attributes[name.n22F9] as LengthRangeAttribute2;
+			LengthRangeAttribute2 x = attributes[name.Left] as LengthRangeAttribute2;
 			if (x == null)
 			{
 				x = new LengthRangeAttribute2();
-				attributes[name.n22F9] = x;
+				attributes[name.Left] = x;
 			}
 			return x;
 		}
@@ -208,13 +213,13 @@ namespace Dalronia.Xml.FO.Attributes
 		{
 			if (value == "inherit")
 			{
-				GetOrCreate(attributes, name)[name.n2329] = Inherit;
+				GetOrCreate(attributes, name)[name.Right] = Inherit;
 				return null;
 			}
 			n1B74Attribute x = ValueResolver.ParseValue(factory, value);
 			if (x != null)
 			{
-				GetOrCreate(attributes, name)[name.n2329] = x;
+				GetOrCreate(attributes, name)[name.Right] = x;
 				return null;
 			}
 			factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo), "Unknown value : " + value);

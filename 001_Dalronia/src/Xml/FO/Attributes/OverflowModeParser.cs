@@ -1,3 +1,7 @@
+using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
+using AttributeStore = Dalronia.Xml.IAttributeCollection;
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.n00D4;
 using Dalronia.Xml.n0B46;
 

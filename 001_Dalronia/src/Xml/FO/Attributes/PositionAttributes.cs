@@ -1,3 +1,6 @@
+using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
+using AttributeStore = Dalronia.Xml.IAttributeCollection;
+using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.n00D4;
 using Dalronia.Xml.FO.Formatting;
 

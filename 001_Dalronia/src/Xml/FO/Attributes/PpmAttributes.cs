@@ -1,3 +1,8 @@
+using AttributeNameTable = Dalronia.Xml.NameTable;
+using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
+using IResolveContext = Dalronia.Xml.IContext;
+using AttributeStore = Dalronia.Xml.IAttributeCollection;
+using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using Dalronia.Xml.FO.Attributes;
 using Dalronia.Xml.FO.Formatting;
@@ -266,13 +271,13 @@ namespace Dalronia.Xml.FO.Attributes
 	internal class ConditionalSpacingSet : IAttributeValue, AttributeStore
 	{
 		public IAttributeValue WithinLine
-		{ get { return slots[WithinLineName.Index]; } set { slots[WithinLineName.Index] = value; } }
+		{ get { return slots[WithinLineName.Id]; } set { slots[WithinLineName.Id] = value; } }
 
 		public IAttributeValue WithinColumn
-		{ get { return slots[WithinColumnName.Index]; } set { slots[WithinColumnName.Index] = value; } }
+		{ get { return slots[WithinColumnName.Id]; } set { slots[WithinColumnName.Id] = value; } }
 
 		public IAttributeValue WithinPage
-		{ get { return slots[WithinPageName.Index]; } set { slots[WithinPageName.Index] = value; } }
+		{ get { return slots[WithinPageName.Id]; } set { slots[WithinPageName.Id] = value; } }
 
 		/// <summary>
 		/// A Type of -10 is one of the two types that InheritOrTypedParser accepts.
@@ -285,33 +290,33 @@ namespace Dalronia.Xml.FO.Attributes
 		/// This is a grouped value and not a length, so every length query returns NaN with no
 		/// unit, and HasSameUnit is always false.
 		/// </summary>
-		LengthValue IAttributeValue.GetLength( IResolveContext context, double name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
-		LengthValue IAttributeValue.GetLength( IResolveContext context, AttributeName name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
-		LengthValue IAttributeValue.GetLength( IResolveContext context, AttributeName baseName, AttributeName name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
+		LengthValue IAttributeValue.ToLength( IResolveContext context, double name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
+		LengthValue IAttributeValue.ToLength( IResolveContext context, AttributeName name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
+		LengthValue IAttributeValue.ToLength( IResolveContext context, AttributeName baseName, AttributeName name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
 		double IAttributeValue.GetAbsolute( IResolveContext context, AttributeName name ) { return double.NaN; }
 		bool IAttributeValue.HasSameUnit( IAttributeValue other ) { return false; }
 
 
 		private IAttributeValue[] slots = new IAttributeValue[3];
 
-		public void Add( AttributeName name, IAttributeValue value ){ slots[name.Index] = value; }
+		public void Add( AttributeName name, IAttributeValue value ){ slots[name.Id] = value; }
 
 		public int Count { get { return 3; } }
 
-		public void Remove( AttributeName name ){ slots[name.Index] = null; }
+		public void Remove( AttributeName name ){ slots[name.Id] = null; }
 
 		public IAttributeValue this[AttributeName name]
-		{ get { return slots[name.Index]; } set { slots[name.Index] = value; } }
+		{ get { return slots[name.Id]; } set { slots[name.Id] = value; } }
 
 		public AttributeNameTable NameTable { get { return names; } }
 
 		private static ConditionalSpacingSet GetOrCreate( AttributeStore attributes, AttributeName name )
 		{
-			ConditionalSpacingSet set = attributes[name.BaseName] as ConditionalSpacingSet;
+			ConditionalSpacingSet set = attributes[name.Left] as ConditionalSpacingSet;
 			if( set == null )
 			{
 				set = new ConditionalSpacingSet();
-				attributes[name.BaseName] = set;
+				attributes[name.Left] = set;
 			}
 			return set;
 		}
@@ -327,13 +332,13 @@ namespace Dalronia.Xml.FO.Attributes
 			switch( value )
 			{
 				case "inherit":
-					GetOrCreate( attributes, name )[name.ComponentName] = Values.Inherit;
+					GetOrCreate( attributes, name )[name.Right] = Values.Inherit;
 					return null;
 				case "auto":
-					GetOrCreate( attributes, name )[name.ComponentName] = new XmlEnum( AutoKeyword );
+					GetOrCreate( attributes, name )[name.Right] = new XmlEnum( AutoKeyword );
 					return null;
 				case "always":
-					GetOrCreate( attributes, name )[name.ComponentName] = new XmlEnum( AlwaysKeyword );
+					GetOrCreate( attributes, name )[name.Right] = new XmlEnum( AlwaysKeyword );
 					return null;
 			}
 
@@ -341,7 +346,7 @@ namespace Dalronia.Xml.FO.Attributes
 			if( parsed == null )
 				factory.OnWarning( ErrorFactory.Create( element, name, factory.LineInfo ), "Unknown value : " + value );
 			else
-				GetOrCreate( attributes, name )[name.ComponentName] = parsed;
+				GetOrCreate( attributes, name )[name.Right] = parsed;
 			return null;
 		}
 
@@ -448,13 +453,13 @@ namespace Dalronia.Xml.FO.Attributes
 	internal class LengthRangeSet : IAttributeValue, AttributeStore
 	{
 		public IAttributeValue Minimum
-		{ get { return slots[MinimumName.Index]; } set { slots[MinimumName.Index] = value; } }
+		{ get { return slots[MinimumName.Id]; } set { slots[MinimumName.Id] = value; } }
 
 		public IAttributeValue Optimum
-		{ get { return slots[OptimumName.Index]; } set { slots[OptimumName.Index] = value; } }
+		{ get { return slots[OptimumName.Id]; } set { slots[OptimumName.Id] = value; } }
 
 		public IAttributeValue Maximum
-		{ get { return slots[MaximumName.Index]; } set { slots[MaximumName.Index] = value; } }
+		{ get { return slots[MaximumName.Id]; } set { slots[MaximumName.Id] = value; } }
 
 		int IAttributeValue.Type { get { return -2; } }
 		/// <summary>
@@ -470,33 +475,33 @@ namespace Dalronia.Xml.FO.Attributes
 			return copy;
 		}
 
-		LengthValue IAttributeValue.GetLength( IResolveContext context, double name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
-		LengthValue IAttributeValue.GetLength( IResolveContext context, AttributeName name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
-		LengthValue IAttributeValue.GetLength( IResolveContext context, AttributeName baseName, AttributeName name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
+		LengthValue IAttributeValue.ToLength( IResolveContext context, double name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
+		LengthValue IAttributeValue.ToLength( IResolveContext context, AttributeName name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
+		LengthValue IAttributeValue.ToLength( IResolveContext context, AttributeName baseName, AttributeName name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
 		double IAttributeValue.GetAbsolute( IResolveContext context, AttributeName name ) { return double.NaN; }
 		bool IAttributeValue.HasSameUnit( IAttributeValue other ) { return false; }
 
 
 		private IAttributeValue[] slots = new IAttributeValue[3];
 
-		public void Add( AttributeName name, IAttributeValue value ){ slots[name.Index] = value; }
+		public void Add( AttributeName name, IAttributeValue value ){ slots[name.Id] = value; }
 
 		public int Count { get { return 3; } }
 
-		public void Remove( AttributeName name ){ slots[name.Index] = null; }
+		public void Remove( AttributeName name ){ slots[name.Id] = null; }
 
 		public IAttributeValue this[AttributeName name]
-		{ get { return slots[name.Index]; } set { slots[name.Index] = value; } }
+		{ get { return slots[name.Id]; } set { slots[name.Id] = value; } }
 
 		public AttributeNameTable NameTable { get { return names; } }
 
 		private static LengthRangeSet GetOrCreate( AttributeStore attributes, AttributeName name )
 		{
-			LengthRangeSet set = attributes[name.BaseName] as LengthRangeSet;
+			LengthRangeSet set = attributes[name.Left] as LengthRangeSet;
 			if( set == null )
 			{
 				set = new LengthRangeSet();
-				attributes[name.BaseName] = set;
+				attributes[name.Left] = set;
 			}
 			return set;
 		}
@@ -509,13 +514,13 @@ namespace Dalronia.Xml.FO.Attributes
 		{
 			if( value == "inherit" )
 			{
-				GetOrCreate( attributes, name )[name.ComponentName] = Values.Inherit;
+				GetOrCreate( attributes, name )[name.Right] = Values.Inherit;
 				return null;
 			}
 
 			IAttributeValue parsed = ValueResolver.ParseValue( factory, value );
 			if( parsed != null )
-				GetOrCreate( attributes, name )[name.ComponentName] = parsed;
+				GetOrCreate( attributes, name )[name.Right] = parsed;
 			else
 				factory.OnWarning( ErrorFactory.Create( element, name, factory.LineInfo ), "Unknown value : " + value );
 
@@ -869,48 +874,48 @@ namespace Dalronia.Xml.FO.Attributes
 		public const byte ValueKeyword = 0x01;
 
 		public IAttributeValue Country
-		{ get { return slots[CountryName.Index]; } set { slots[CountryName.Index] = value; } }
+		{ get { return slots[CountryName.Id]; } set { slots[CountryName.Id] = value; } }
 
 		public IAttributeValue Language
-		{ get { return slots[LanguageName.Index]; } set { slots[LanguageName.Index] = value; } }
+		{ get { return slots[LanguageName.Id]; } set { slots[LanguageName.Id] = value; } }
 
 		public IAttributeValue Script
-		{ get { return slots[ScriptName.Index]; } set { slots[ScriptName.Index] = value; } }
+		{ get { return slots[ScriptName.Id]; } set { slots[ScriptName.Id] = value; } }
 
 		public IAttributeValue XmlLang
-		{ get { return slots[XmlLangName.Index]; } set { slots[XmlLangName.Index] = value; } }
+		{ get { return slots[XmlLangName.Id]; } set { slots[XmlLangName.Id] = value; } }
 
 		int IAttributeValue.Type { get { return -10; } }
 		IAttributeValue IAttributeValue.Resolve( IResolveContext context )
 		{ return this; }
 
-		LengthValue IAttributeValue.GetLength( IResolveContext context, double name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
-		LengthValue IAttributeValue.GetLength( IResolveContext context, AttributeName name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
-		LengthValue IAttributeValue.GetLength( IResolveContext context, AttributeName baseName, AttributeName name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
+		LengthValue IAttributeValue.ToLength( IResolveContext context, double name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
+		LengthValue IAttributeValue.ToLength( IResolveContext context, AttributeName name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
+		LengthValue IAttributeValue.ToLength( IResolveContext context, AttributeName baseName, AttributeName name ) { return new LengthValue( double.NaN, LengthValue.LengthUnit.None ); }
 		double IAttributeValue.GetAbsolute( IResolveContext context, AttributeName name ) { return double.NaN; }
 		bool IAttributeValue.HasSameUnit( IAttributeValue other ) { return false; }
 
 
 		private IAttributeValue[] slots = new IAttributeValue[4];
 
-		public void Add( AttributeName name, IAttributeValue value ){ slots[name.Index] = value; }
+		public void Add( AttributeName name, IAttributeValue value ){ slots[name.Id] = value; }
 
 		public int Count { get { return 4; } }
 
-		public void Remove( AttributeName name ){ slots[name.Index] = null; }
+		public void Remove( AttributeName name ){ slots[name.Id] = null; }
 
 		public IAttributeValue this[AttributeName name]
-		{ get { return slots[name.Index]; } set { slots[name.Index] = value; } }
+		{ get { return slots[name.Id]; } set { slots[name.Id] = value; } }
 
 		public AttributeNameTable NameTable { get { return names; } }
 
 		private static LanguageSet GetOrCreate( AttributeStore attributes, AttributeName name )
 		{
-			LanguageSet set = attributes[name.BaseName] as LanguageSet;
+			LanguageSet set = attributes[name.Left] as LanguageSet;
 			if( set == null )
 			{
 				set = new LanguageSet();
-				attributes[name.BaseName] = set;
+				attributes[name.Left] = set;
 			}
 			return set;
 		}
@@ -925,12 +930,12 @@ namespace Dalronia.Xml.FO.Attributes
 			switch( value )
 			{
 				case "inherit":
-					GetOrCreate( attributes, name )[name.ComponentName] = Values.Inherit;
+					GetOrCreate( attributes, name )[name.Right] = Values.Inherit;
 					break;
 				default:
 					// ToLower() uses the current culture, so the stored text can depend on the
 					// machine's locale.
-					GetOrCreate( attributes, name )[name.ComponentName] = new Dalronia.Xml.n00D4.String( value.ToLower() );
+					GetOrCreate( attributes, name )[name.Right] = new Dalronia.Xml.n00D4.String( value.ToLower() );
 					break;
 			}
 

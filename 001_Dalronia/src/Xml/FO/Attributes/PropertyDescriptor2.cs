@@ -1,3 +1,4 @@
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using Dalronia.Xml.n00D4;
 
 namespace Dalronia.Xml.FO.Attributes

@@ -1,3 +1,4 @@
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using Dalronia.Xml.n00D4;
 using Dalronia.Xml.xPath.n22B2;
 using Dalronia.Xml.xPath;

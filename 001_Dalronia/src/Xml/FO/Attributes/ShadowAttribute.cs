@@ -1,3 +1,7 @@
+using AttributeNameTable = Dalronia.Xml.NameTable;
+using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Collections;
 using System.Collections.Generic;

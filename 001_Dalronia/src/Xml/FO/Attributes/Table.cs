@@ -1,3 +1,9 @@
+using AttributeNameTable = Dalronia.Xml.NameTable;
+using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
+using IResolveContext = Dalronia.Xml.IContext;
+using AttributeStore = Dalronia.Xml.IAttributeCollection;
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.IO;
 
@@ -114,26 +120,26 @@ namespace Dalronia.Xml.FO.Attributes
 		
 		public n1B74Attribute LinefeedTreatmentValue
 		{
-			get { return values[ LinefeedTreatment.n0BA5 ]; }
-			set { values[ LinefeedTreatment.n0BA5 ] = value; }
+			get { return values[ LinefeedTreatment.Id ]; }
+			set { values[ LinefeedTreatment.Id ] = value; }
 		}
 
 		public n1B74Attribute WhiteSpaceTreatmentValue
 		{
-			get { return values[ WhiteSpaceTreatment.n0BA5 ]; }
-			set { values[ WhiteSpaceTreatment.n0BA5 ] = value; }
+			get { return values[ WhiteSpaceTreatment.Id ]; }
+			set { values[ WhiteSpaceTreatment.Id ] = value; }
 		}
 
 		public n1B74Attribute WhiteSpaceCollapseValue
 		{
-			get { return values[ WhiteSpaceCollapse.n0BA5 ]; }
-			set { values[ WhiteSpaceCollapse.n0BA5 ] = value; }
+			get { return values[ WhiteSpaceCollapse.Id ]; }
+			set { values[ WhiteSpaceCollapse.Id ] = value; }
 		}
 
 		public n1B74Attribute WrapOptionValue
 		{
-			get { return values[ WrapOption.n0BA5 ]; }
-			set { values[ WrapOption.n0BA5 ] = value; }
+			get { return values[ WrapOption.Id ]; }
+			set { values[ WrapOption.Id ] = value; }
 		}
 
 		int n1B74Attribute.Type
@@ -162,12 +168,12 @@ namespace Dalronia.Xml.FO.Attributes
 			return new LengthValue( double.NaN, LengthValue.LengthUnit.None );
 		}
 
-		double n1B74Attribute.ToNumber( IResolveContext context, AttributeName key )
+		double n1B74Attribute.GetAbsolute( IResolveContext context, AttributeName key )
 		{
 			return double.NaN;
 		} 
 
-		bool n1B74Attribute.IsEquivalentTo( n1B74Attribute other )
+		bool n1B74Attribute.HasSameUnit( n1B74Attribute other )
 		{
 			return false;
 		}
@@ -175,7 +181,7 @@ namespace Dalronia.Xml.FO.Attributes
 
 		public void Add( AttributeName name, n1B74Attribute value )
 		{
-			values[ name.n0BA5 ] = value;
+			values[ name.Id ] = value;
 		}
 			
 		public int Count
@@ -185,18 +191,18 @@ namespace Dalronia.Xml.FO.Attributes
 			
 		public void Remove( AttributeName name )
 		{
-     		values[ name.n0BA5 ] = null;
+     		values[ name.Id ] = null;
 		}
 			
 		public n1B74Attribute this[ AttributeName name ]
 		{
 			get 
 			{
-				return values [ name.n0BA5 ];
+				return values [ name.Id ];
 			}
 			set 
 			{
-				values [ name.n0BA5 ] = value;
+				values [ name.Id ] = value;
 			}
 		}
 
@@ -228,11 +234,11 @@ namespace Dalronia.Xml.FO.Attributes
 		/// </summary>
 		private static WhiteSpaceProperties GetOrCreate( AttributeStore table, AttributeName name )
 		{
-			WhiteSpaceProperties result = table[ name.n22F9 ] as WhiteSpaceProperties;
+			WhiteSpaceProperties result = table[ name.Left ] as WhiteSpaceProperties;
 			if ( result == null )
 			{
 				result = new WhiteSpaceProperties();
-				table[ name.n22F9 ] = result;				
+				table[ name.Left ] = result;				
 			}
 			return result;
 		}

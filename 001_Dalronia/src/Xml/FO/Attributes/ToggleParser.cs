@@ -1,3 +1,8 @@
+using AttributeNameTable = Dalronia.Xml.NameTable;
+using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
+using IResolveContext = Dalronia.Xml.IContext;
+using AttributeStore = Dalronia.Xml.IAttributeCollection;
+using AttributeName = Dalronia.Xml.PropertyName;
 namespace Dalronia.Xml.FO.Attributes {
 using System;
 using System.Xml;
@@ -138,26 +143,26 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
    
     public IAttributeValue Color
     {      
-        get{return items[ColorName.Index];}
-        set{items[ColorName.Index] = value;}
+        get{return items[ColorName.Id];}
+        set{items[ColorName.Id] = value;}
     }
  
     public IAttributeValue Style
     {     
-        get{return items[StyleName.Index];}
-        set{items[StyleName.Index] = value;}
+        get{return items[StyleName.Id];}
+        set{items[StyleName.Id] = value;}
     }
 
     public IAttributeValue Width
     {      
-        get{return items[WidthName.Index];}
-        set{items[WidthName.Index] = value;}
+        get{return items[WidthName.Id];}
+        set{items[WidthName.Id] = value;}
     }
 
     public IAttributeValue Conditionality
     {      
-        get{return items[ConditionalityName.Index];}
-        set{items[ConditionalityName.Index] = value;}
+        get{return items[ConditionalityName.Id];}
+        set{items[ConditionalityName.Id] = value;}
     }
 
     /// <summary>
@@ -192,12 +197,12 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
     private static  BorderAttribute GetOrCreate(AttributeStore store
                                      , AttributeName name)
     {
-        BorderAttribute result = store[name.ShorthandName] as BorderAttribute;
+        BorderAttribute result = store[name.Left] as BorderAttribute;
         
         if (result == null) 
         {
             result = new BorderAttribute();
-            store[name.ShorthandName] = result;
+            store[name.Left] = result;
         }
         return result;
     }
@@ -771,25 +776,25 @@ internal class DirectionAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
 
     public IAttributeValue BlockProgressionDirection 
     {      
-        get{return items[BlockProgressionName.Index];}
-        set{items[BlockProgressionName.Index] = value;}
+        get{return items[BlockProgressionName.Id];}
+        set{items[BlockProgressionName.Id] = value;}
     }
         
     public IAttributeValue InlineProgressionDirection 
     {      
-        get{return items[InlineProgressionName.Index];}
-        set{items[InlineProgressionName.Index] = value;}
+        get{return items[InlineProgressionName.Id];}
+        set{items[InlineProgressionName.Id] = value;}
     }
 
     private static  DirectionAttribute GetOrCreate(AttributeStore store
                                      , AttributeName name)
     {
-        DirectionAttribute result = store[name.ShorthandName] as DirectionAttribute;
+        DirectionAttribute result = store[name.Left] as DirectionAttribute;
         
         if (result == null) 
         {
             result = new DirectionAttribute();
-            store[name.ShorthandName] = result;
+            store[name.Left] = result;
         }
         return result;
     }
@@ -849,7 +854,7 @@ internal class DirectionAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
         switch (value)
         {
             case "inherit":
-                GetOrCreate(store, name)[name.ComponentName] = Values.Inherit;                
+                GetOrCreate(store, name)[name.Right] = Values.Inherit;                
                 return null;
         }
        
@@ -860,7 +865,7 @@ internal class DirectionAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
             factory.OnWarning(ErrorFactory.Create(element, name, factory.LineInfo),
                   "Unknown value : " + value);
         } else {
-            GetOrCreate(store, name)[name.ComponentName] = a;
+            GetOrCreate(store, name)[name.Right] = a;
         }
         return null;
     }
@@ -1260,17 +1265,17 @@ internal class ClipRectAttribute : IAttributeValue {
     /// <summary>
     /// A rectangle has no single length, so every length and absolute query gives NaN.
     /// </summary>
-    LengthValue IAttributeValue.GetLength(IResolveContext context, double reference)
+    LengthValue IAttributeValue.ToLength(IResolveContext context, double reference)
     {
         return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }
     
-    LengthValue IAttributeValue.GetLength(IResolveContext context, AttributeName reference)
+    LengthValue IAttributeValue.ToLength(IResolveContext context, AttributeName reference)
     {
         return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }
 
-    LengthValue IAttributeValue.GetLength(IResolveContext context, AttributeName reference, AttributeName name)
+    LengthValue IAttributeValue.ToLength(IResolveContext context, AttributeName reference, AttributeName name)
     {
         return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }

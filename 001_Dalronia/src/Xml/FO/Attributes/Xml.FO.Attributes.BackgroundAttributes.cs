@@ -1,3 +1,4 @@
+using IPropertyValue = Dalronia.Xml.IAttributeValue;
 namespace Dalronia.Xml.FO.Attributes
 {
 	using System.Collections;
@@ -31,11 +32,11 @@ namespace Dalronia.Xml.FO.Attributes
 		{
 			get
 			{
-				return items[AttachmentName.Index];
+				return items[AttachmentName.Id];
 			}
 			set
 			{
-				items[AttachmentName.Index] = value;
+				items[AttachmentName.Id] = value;
 			}
 		}
 		#endregion
@@ -44,11 +45,11 @@ namespace Dalronia.Xml.FO.Attributes
 		{
 			get
 			{
-				return items[ColorName.Index];
+				return items[ColorName.Id];
 			}
 			set
 			{
-				items[ColorName.Index] = value;
+				items[ColorName.Id] = value;
 			}
 		}
 		#endregion
@@ -57,11 +58,11 @@ namespace Dalronia.Xml.FO.Attributes
 		{
 			get
 			{
-				return items[ImageName.Index];
+				return items[ImageName.Id];
 			}
 			set
 			{
-				items[ImageName.Index] = value;
+				items[ImageName.Id] = value;
 			}
 		}
 		#endregion
@@ -70,11 +71,11 @@ namespace Dalronia.Xml.FO.Attributes
 		{
 			get
 			{
-				return items[RepeatName.Index];
+				return items[RepeatName.Id];
 			}
 			set
 			{
-				items[RepeatName.Index] = value;
+				items[RepeatName.Id] = value;
 			}
 		}
 		#endregion
@@ -83,11 +84,11 @@ namespace Dalronia.Xml.FO.Attributes
 		{
 			get
 			{
-				return items[PositionHorizontalName.Index];
+				return items[PositionHorizontalName.Id];
 			}
 			set
 			{
-				items[PositionHorizontalName.Index] = value;
+				items[PositionHorizontalName.Id] = value;
 			}
 		}
 		#endregion
@@ -96,11 +97,11 @@ namespace Dalronia.Xml.FO.Attributes
 		{
 			get
 			{
-				return items[PositionVerticalName.Index];
+				return items[PositionVerticalName.Id];
 			}
 			set
 			{
-				items[PositionVerticalName.Index] = value;
+				items[PositionVerticalName.Id] = value;
 			}
 		}
 		#endregion
@@ -147,11 +148,11 @@ namespace Dalronia.Xml.FO.Attributes
 		/// </summary>
 		private static BackgroundAttributes GetOrCreate(IAttributeCollection attributes, PropertyName name)
 		{
-			BackgroundAttributes background = attributes[name.ShorthandName] as BackgroundAttributes;
+			BackgroundAttributes background = attributes[name.Left] as BackgroundAttributes;
 			if (background == null)
 			{
 				background = new BackgroundAttributes();
-				attributes[name.ShorthandName] = background;
+				attributes[name.Left] = background;
 			}
 			return background;
 		}

@@ -1,3 +1,4 @@
+using IPropertyValue = Dalronia.Xml.IAttributeValue;
 namespace Dalronia.Xml.FO.Attributes
 {
 	using Dalronia.Xml;

@@ -1,3 +1,5 @@
+using ResolveContext = Dalronia.Xml.IContext;
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using System;
 using Dalronia.Util;
 using Dalronia.Xml.XPath;

@@ -1,3 +1,4 @@
+using ResolveContext = Dalronia.Xml.IContext;
 namespace Dalronia.Xml.FO.Borders
 {
     #region Using Directives

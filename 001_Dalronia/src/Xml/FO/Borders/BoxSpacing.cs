@@ -1,3 +1,4 @@
+using ResolveContext = Dalronia.Xml.IContext;
 using System;
 
 using Dalronia.Core;

@@ -1,3 +1,5 @@
+using ResolveContext = Dalronia.Xml.IContext;
+using Area = Dalronia.Xml.PropertyName;
 namespace Dalronia.Xml.FO.Borders {
 	using System;
 	using Dalronia.Core;

@@ -1,3 +1,4 @@
+using ResolveContext = Dalronia.Xml.IContext;
 using Dalronia.Core;
 using Dalronia.Xml.FO.Attributes;
 using Dalronia.Xml.FO.Formatting.Elements;

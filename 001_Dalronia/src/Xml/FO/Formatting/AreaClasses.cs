@@ -1,3 +1,4 @@
+using Area = Dalronia.Xml.PropertyName;
 using System;
 
 namespace Dalronia.Xml.FO.Formatting {

@@ -1,3 +1,5 @@
+using ElementName = Dalronia.Xml.PropertyName;
+using Area = Dalronia.Xml.PropertyName;
 using System.Xml;
 
 using Dalronia.Unicode;

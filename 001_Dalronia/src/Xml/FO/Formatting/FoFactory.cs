@@ -1,3 +1,6 @@
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using ElementName = Dalronia.Xml.PropertyName;
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;
 using System.Collections;
 using System.Xml;

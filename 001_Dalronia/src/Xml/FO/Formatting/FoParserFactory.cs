@@ -1,3 +1,5 @@
+using ElementName = Dalronia.Xml.PropertyName;
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System.Xml;
 using Dalronia.Core;
 using Dalronia.Unicode;
@@ -36,7 +38,7 @@ namespace Dalronia.Xml.FO.Formatting
                 return factory.CreateElement(name, parent, null) as Elements.FoElement;
             }
 
-            AlignmentContext IElementFactory.n1BFF(Elements.FoElement element, AlignmentContext parentContext, LayoutState state)
+            AlignmentContext IElementFactory.CreateBox(Elements.FoElement element, AlignmentContext parentContext, LayoutState state)
             {
                 // Only kind 8, resolved against the current writing mode, produces a flow
                 // container. Every other float kind is laid out through an anchor.
@@ -50,12 +52,12 @@ namespace Dalronia.Xml.FO.Formatting
                 }
             }
 
-            ContentCursor IElementFactory.n2549(Elements.FoElement element, ContentCursor cursor, LayoutState state)
+            ContentCursor IElementFactory.CreateCursor(Elements.FoElement element, ContentCursor cursor, LayoutState state)
             {
                 return ContentIterator.Create(element, cursor, state);
             }
 
-            UnitKind IElementFactory.n254B(Elements.FoElement element)
+            UnitKind IElementFactory.GetUnitKind(Elements.FoElement element)
             {
                 return UnitKind.None;
             }

@@ -1,5 +1,7 @@
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
     using Dalronia.Core;
     using Dalronia.Xml.FO.Formatting.Elements;
     using Dalronia.Xml.FO.Core.Formatting.Backgrounds;

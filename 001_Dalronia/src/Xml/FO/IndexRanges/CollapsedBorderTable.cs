@@ -1,3 +1,5 @@
+using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 
@@ -10,6 +12,7 @@ using Dalronia.Xml.FO.Core.PageMasters;
 using InsetBorder = Dalronia.Xml.FO.Borders.BorderSegment.InsetBorder;
 
 namespace Dalronia.Xml.FO.IndexRanges {
+    using AreaKind = Dalronia.Xml.PropertyName;
 
     /// <summary>
     /// Table area with collapsed borders: each shared edge carries a single winning border,

@@ -1,3 +1,5 @@
+using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -14,6 +16,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
 using Dalronia.Xml.FO.Layout.Columns;
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
     /// <summary>
     /// Viewport for a block container that is laid out apart from the normal flow. Its single child
     /// is a RotatedArea, and every override here assumes children[0] is that area.

@@ -1,3 +1,4 @@
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -9,6 +10,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
 
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 
   /// <summary>
   /// Table area for the collapsed border model. Border-collapse type 3 keeps the plain path; every

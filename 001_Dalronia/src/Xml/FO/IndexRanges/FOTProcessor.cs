@@ -1,3 +1,7 @@
+using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
+using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
+using ISplittable = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -8,6 +12,7 @@ using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Formatting;
 
 namespace Dalronia.Xml.FO.IndexRanges {
+    using AreaKind = Dalronia.Xml.PropertyName;
 
 /// <summary>
 /// Lays out a table together with its optional caption as one box. The caption-side code picks the
@@ -197,7 +202,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    BoxEdges Area.Spacing {
+    BoxEdges Area.Edges {
 
         get {
             return borders;
@@ -241,7 +246,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    BlockProperties Area.Context {
+    BlockProperties Area.Properties {
 
         get {
 
@@ -251,7 +256,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    AreaIterator Area.Resolve(FormatState state, AreaIterator iterator) {
+    AreaIterator Area.CreateCursor(FormatState state, AreaIterator iterator) {
 
         return null;
     }
@@ -454,7 +459,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    void ISplittable.ApplyAlignment(
+    void ISplittable.Layout(
         SpaceState space, 
         ref FloatBounds run, 
         bool isFirst,
@@ -465,7 +470,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    bool Area.TryLayout(FormatState state, bool force) {
+    bool Area.Complete(FormatState state, bool force) {
 
         return LayoutHelper.RegisterIndexEntries( this, state, force);
     }
@@ -524,7 +529,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    void ISplittable.Arrange(LevelTable levels) {
+    void ISplittable.FillLevels(LevelTable levels) {
 
         FuzzyNumber clear;
 
@@ -569,7 +574,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    double ISplittable.MeasureExtent( double scale, LevelTable levels, int level) {
+    double ISplittable.GetLevelHeight( double scale, LevelTable levels, int level) {
 
         // Only level 0 contributes. Every other level measures as zero.
         if( level == 0) {
@@ -665,14 +670,14 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    void Area.Draw( BackgroundPainter painter, Point2D origin) {
+    void Area.PaintBackground( BackgroundPainter painter, Point2D origin) {
 
         painter.PaintBackground( origin, areaLayout.BorderArea, element);
     }
 
     //------------------------------------------------------------
 
-    void Area.DrawBorder( BorderRenderer painter, Point2D origin) {
+    void Area.DrawCellBorder( BorderRenderer painter, Point2D origin) {
 
         // Borders are drawn only when border lengths exist.
         if( areaLayout.Lengths != BoxSpacing.None) {
@@ -683,14 +688,14 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    bool ISplittable.ShouldBreak( bool isFirst, FuzzyNumber amount, bool isFinal) {
+    bool ISplittable.Adjust( bool isFirst, FuzzyNumber amount, bool isFinal) {
 
         return false;
     }
 
     //------------------------------------------------------------
 
-    bool ISplittable.IsSplit {
+    bool ISplittable.IsDirty {
 
         get {
             return isSplit;
@@ -702,7 +707,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    double ISplittable.Position2 {
+    double ISplittable.Offset {
 
         get {
             return blockOffset;
@@ -723,7 +728,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    double Area.ResolvedFontSize {
+    double Area.FontSize {
 
         get { 
 
@@ -733,7 +738,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    Dalronia.Drawing.Fonts.IFont Area.Background {
+    Dalronia.Drawing.Fonts.IFont Area.Font {
 
         get {
             return element.Font2;
@@ -742,7 +747,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    int Area.Level {
+    int Area.ChildCount {
 
         get {
 
@@ -752,7 +757,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    Offset Area.Label {
+    Offset Area.RelativeOffset {
 
         get {
             return null;
@@ -807,7 +812,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    void ISplittable.Reset2(SpaceState space, bool isFinal) {
+    void ISplittable.ApplySpace(SpaceState space, bool isFinal) {
     }
 }
 

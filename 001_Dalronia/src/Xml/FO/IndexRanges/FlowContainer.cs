@@ -1,3 +1,5 @@
+using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 
@@ -11,6 +13,7 @@ using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Core.PageMasters;
 
 namespace Dalronia.Xml.FO.IndexRanges {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	
 	/// <summary>
 	/// Lays out a block area: resolves its before-space, borders, padding and indents, clears

@@ -1,3 +1,4 @@
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Xml;
 
@@ -17,6 +18,7 @@ using Info = Dalronia.Xml.FO.Flow.Iterators.Info;
 
 namespace Dalronia.Xml.FO.IndexRanges
 {	
+    using AreaKind = Dalronia.Xml.PropertyName;
 	/// <summary>
 	/// Represents the area of an index range marker.
 	/// </summary>
@@ -56,42 +58,42 @@ namespace Dalronia.Xml.FO.IndexRanges
 			get { return parent;  }
 		}
 		
-		IAreaBehavior AlignmentContext.Anchor2
+		IAreaBehavior AlignmentContext.Behavior
 		{
 			get { return BreakKind.Anchor; }
 		}
 
-        AreaKind AlignmentContext.Area
+        AreaKind AlignmentContext.Display
 		{
 			get { return AreaClasses.AnyArea; }
 		}
 
-		Orientation AlignmentContext.Context 
+		Orientation AlignmentContext.BlockProgression 
 		{
 			get { return parent.Context; }
 		}	
 
-		bool AlignmentContext.KeepsWithPrevious
+		bool AlignmentContext.IsFloating
 		{
 			get { return false; }
 		}	
 
-		bool AlignmentContext.KeepsWithNext
+		bool AlignmentContext.IsRelative
 		{
 			get { return false; }
 		}
 		
-		bool AlignmentContext.IsSpaceBefore 
+		bool AlignmentContext.IsPositioned 
 		{
 			get { return true; }
 		}
 		
-		bool AlignmentContext.IsSpaceAfter
+		bool AlignmentContext.CanBreak
 		{
 			get { return true; }
 		}
 
-        BoxEdges AlignmentContext.KeyFactory 
+        BoxEdges AlignmentContext.Edges 
 		{
 			get { return edges; }
 		}
@@ -100,37 +102,37 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// Start and end both resolve to the placement computed in Format, so they stay empty until
         /// Format has run.
         /// </summary>
-        FlowBox AlignmentContext.StartLocation
+        FlowBox AlignmentContext.ContentArea
 		{
 			get { return placement.FinalArea; }
 		}
 
-        FlowBox AlignmentContext.EndLocation
+        FlowBox AlignmentContext.FlowRange
 		{
 			get { return placement.OuterArea; }
 		}
 
-        Placement AlignmentContext.Ranges 
+        Placement AlignmentContext.Placement 
 		{
 			get { return placement; }
 		}
 		
-		FoElement AlignmentContext.Source2 
+		FoElement AlignmentContext.Element 
 		{
 			get { return element; }
 		}
 
-        FlowBox AlignmentContext.Location
+        FlowBox AlignmentContext.ClipRange
 		{
 			get { return placement.OuterArea; }
 		}
 
-        BlockProperties AlignmentContext.Borders2 
+        BlockProperties AlignmentContext.Properties 
 		{
 			get { return properties; }
 		}		
 		
-		ContentCursor AlignmentContext.Resolve(LayoutState context, ContentCursor data)
+		ContentCursor AlignmentContext.CreateCursor(LayoutState context, ContentCursor data)
 		{
             return element.CreateLayoutItem(context, data);
 		}
@@ -155,7 +157,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			return BreakFlag.Create(true, FormatResultType.Complete);
 		}
 
-        bool AlignmentContext.CheckIndexRange(LayoutState context, bool execute)
+        bool AlignmentContext.Complete(LayoutState context, bool execute)
 		{
             // Validation and registration run only on the pass where execute is false; both passes
             // still reach RegisterIndexEntries below.
@@ -243,11 +245,11 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 		}
 
-        void AlignmentContext.Render(BackgroundPainter canvas, Point2D origin)
+        void AlignmentContext.PaintBackground(BackgroundPainter canvas, Point2D origin)
 		{
 		}
 		
-		void AlignmentContext.RenderBorder(BorderRenderer canvas, Point2D origin)
+		void AlignmentContext.DrawCellBorder(BorderRenderer canvas, Point2D origin)
 		{
 		}
 
@@ -257,47 +259,47 @@ namespace Dalronia.Xml.FO.IndexRanges
 			get { return null; }
 		}
 		
-		double AlignmentContext.FontHeight
+		double AlignmentContext.FontSize
 		{
 			get { return element.ComputeFontSize(properties.Configuration.Font.FontSize); }
 		}
 
-        IFont AlignmentContext.Bounds
+        IFont AlignmentContext.Font
         {
             get { return element.Font2; }
         }
 
-        int AlignmentContext.ColumnIndex
+        int AlignmentContext.ChildCount
         {
             get { return 0; }
         }
 
-        Offset AlignmentContext.Spacing
+        Offset AlignmentContext.RelativeOffset
         {
             get { return null; }
         }
 
-        FlowBox AlignmentContext.ApplyStart(FlowBox box)
+        FlowBox AlignmentContext.ToOuter(FlowBox box)
         {
             return box;
         }
 
-        FlowBox AlignmentContext.ApplyEnd(FlowBox box)
+        FlowBox AlignmentContext.ToInner(FlowBox box)
         {
             return box;
         }
 
-        bool AlignmentContext.IsFloat
+        bool AlignmentContext.CanStretch
         {
             get { return false; }
         }
 
-        TextShaper FormattingObject.Bidi
+        TextShaper FormattingObject.Shaper
         {
             get { return this.unicode; }
         }
 
-        void FormattingObject.SetOffset(ScaledLength anchor, double x, double y)
+        void FormattingObject.SetIndents(ScaledLength anchor, double x, double y)
         {            
         }
 
@@ -306,11 +308,11 @@ namespace Dalronia.Xml.FO.IndexRanges
         {            
         }
 
-        void FormattingObject.Distribute(ScaledLength anchor, ref double x, ref double y, int ePosition, int eLevel, double cHeight)
+        void FormattingObject.Justify(ScaledLength anchor, ref double x, ref double y, int ePosition, int eLevel, double cHeight)
         {            
         }
 
-        void FormattingObject.AddChild(BreakChain canvas)
+        void FormattingObject.AddBreaks(BreakChain canvas)
         {
         }
 
@@ -319,7 +321,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             return null;
         }
 
-        void FormattingObject.Extend(DecorationBuilder annot, double x, double y, double depth)
+        void FormattingObject.ApplyDecorations(DecorationBuilder annot, double x, double y, double depth)
         {
         }        
 
@@ -329,11 +331,11 @@ namespace Dalronia.Xml.FO.IndexRanges
 			set {}
 		}
 
-        void AreaBase.Measure(SpaceSpecifier element, ref FloatBounds rect, bool pass, ref double eLimit, bool aLayout, LayoutState radio)
+        void AreaBase.Layout(SpaceSpecifier element, ref FloatBounds rect, bool pass, ref double eLimit, bool aLayout, LayoutState radio)
         {
         }
         
-        void AreaBase.Arrange(SpaceSpecifier element, bool aLayout)
+        void AreaBase.ApplySpace(SpaceSpecifier element, bool aLayout)
         {
         }
         
@@ -343,29 +345,29 @@ namespace Dalronia.Xml.FO.IndexRanges
             return null;
         }
 		
-        void AreaBase.SetLevel(LevelTable move)
+        void AreaBase.FillLevels(LevelTable move)
         {
         }
 
-        double AreaBase.ComputeHeight(double containerBase, LevelTable move, int level)
+        double AreaBase.GetLevelHeight(double containerBase, LevelTable move, int level)
         {
             // Contributes no height to the line.
             return 0;
         }
         
-        bool AreaBase.Fits(bool b, FuzzyNumber proposed, bool pass)
+        bool AreaBase.Adjust(bool b, FuzzyNumber proposed, bool pass)
         {
             // Always fits, since the marker takes no space.
             return true;
         }
 
-        bool AreaBase.IsFinished
+        bool AreaBase.IsDirty
 		{
 			get { return true; }
 			set {}
 		}
 		
-		double AreaBase.Extent
+		double AreaBase.Offset
 		{
 			get { return this.xBase; }
 			set { this.xBase = value; }

@@ -1,5 +1,7 @@
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	using System;
 
 	using Dalronia.Core;

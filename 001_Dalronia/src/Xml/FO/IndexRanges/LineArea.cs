@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.FO.IndexRanges {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	using System;
 	using System.Collections;
 	using Dalronia.Xml.FO.Formatting;

@@ -1,3 +1,4 @@
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Formatting;

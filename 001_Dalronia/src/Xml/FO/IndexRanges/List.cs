@@ -1,9 +1,12 @@
+using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using Dalronia.Xml.FO.Borders;
 using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Formatting;
 
 namespace Dalronia.Xml.FO.IndexRanges {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	
 	/// <summary>
 	/// List block area; tracks the label end offset and body start offset for its items.

@@ -1,8 +1,14 @@
+using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
+using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
+using BlockBase = Dalronia.Xml.FO.Flow.Iterators.IColumnArea;
+using ISplittable = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
     using Dalronia.Core;
     using Dalronia.Drawing.Fonts;
     using Dalronia.Xml.FO.Borders;
@@ -74,7 +80,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// before edge, otherwise at the after edge. The caller's state is copied, so it is left
         /// unchanged.
         /// </summary>
-        void ISplittable.Resolve(SpaceState position, ref FloatBounds bounds, bool isStart, ref double value, bool isIPP, FormatState state)
+        void ISplittable.Layout(SpaceState position, ref FloatBounds bounds, bool isStart, ref double value, bool isIPP, FormatState state)
         {
             position = new SpaceState(position);
             if (isIPP)
@@ -98,7 +104,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// otherwise from last to first. The walk stops at the first in-flow child that does not
         /// fit. If every child fits, the whole item collapses to zero extent on that side.
         /// </summary>
-        void ISplittable.Optimize(SpaceState position, bool isIPP)
+        void ISplittable.ApplySpace(SpaceState position, bool isIPP)
         {
             position = new SpaceState(position);
             bool isStart = isIPP ? !_afterFormatted : !_beforeFormatted;
@@ -354,14 +360,14 @@ namespace Dalronia.Xml.FO.IndexRanges
             }
         }
 
-        void ISplittable.Accumulate(LevelTable table)
+        void ISplittable.FillLevels(LevelTable table)
         {
             // Only level 0 grows, by the final extent of the whole item. The item is measured as
             // one unit.
             table[0] = table[0] + new LengthSpec(_layout.FinalArea.CrossExtent);
         }
 
-        double ISplittable.Measure(double length, LevelTable table, int level)
+        double ISplittable.GetLevelHeight(double length, LevelTable table, int level)
         {
             return 0;
         }
@@ -370,18 +376,18 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// Always false, so a parent never treats the item as an empty conditional piece it can
         /// drop.
         /// </summary>
-        bool ISplittable.TryFit(bool isConditional, FuzzyNumber length, bool isIPP)
+        bool ISplittable.Adjust(bool isConditional, FuzzyNumber length, bool isIPP)
         {
             return false;
         }
 
-        bool ISplittable.IsResolved
+        bool ISplittable.IsDirty
         {
             get { return false; }
             set { }
         }
 
-        double ISplittable.Position2
+        double ISplittable.Offset
         {
             get { return _allocationOrSize; }
             set { _allocationOrSize = value; }
@@ -398,14 +404,19 @@ namespace Dalronia.Xml.FO.IndexRanges
             get { return BreakKind.Normal; }
         }
 
-        AreaKind Area.Kind
+        AreaKind Area.Display
         {
             get { return AreaClasses.ListItem; }
         }
 
-        Orientation Area.WritingMode
+        Orientation Area.BlockProgression
         {
             get { return _writingMode; }
+        }
+
+        bool Area.IsFloating
+        {
+            get { return false; }
         }
 
         bool Area.IsRelative
@@ -413,12 +424,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             get { return false; }
         }
 
-        bool Area.IsFixed
-        {
-            get { return false; }
-        }
-
-        bool Area.UsesHorizontal
+        bool Area.IsPositioned
         {
             get { return true; }
         }
@@ -427,32 +433,32 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// Both flags are reported straight from the format state. No content is tracked
         /// separately.
         /// </summary>
-        bool Area.HasNoContent
+        bool Area.CanBreak
         {
             get { return _afterFormatted; }
         }
 
-        bool Area.IsComplete
+        bool Area.CanStretch
         {
             get { return _beforeFormatted; }
         }
 
-        BoxEdges Area.Borders
+        BoxEdges Area.Edges
         {
             get { return _borders; }
         }
 
-        FlowBox Area.FinalArea
+        FlowBox Area.ContentArea
         {
             get { return _layout.FinalArea; }
         }
 
-        FlowBox Area.OuterArea
+        FlowBox Area.FlowRange
         {
             get { return _layout.OuterArea; }
         }
 
-        AreaLayout Area.Offsets
+        AreaLayout Area.Placement
         {
             get { return _layout; }
         }
@@ -462,12 +468,12 @@ namespace Dalronia.Xml.FO.IndexRanges
             get { return _element; }
         }
 
-        FlowBox Area.Bounds
+        FlowBox Area.ClipRange
         {
             get { return _bounds; }
         }
 
-        BlockProperties Area.Tracker
+        BlockProperties Area.Properties
         {
             get { return _properties; }
         }
@@ -476,7 +482,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// Builds a fresh iterator for the remaining content. It returns null once formatting found
         /// nothing left.
         /// </summary>
-        AreaIterator Area.Iterate(FormatState state, AreaIterator parentIterator)
+        AreaIterator Area.CreateCursor(FormatState state, AreaIterator parentIterator)
         {
             if (_afterFormatted)
             {
@@ -741,7 +747,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// is shifted. The shift is the gap between the offsets. For example, offsets of 3 and 8
         /// give a shift of 5. Either offset being NaN leaves both columns untouched.
         /// </summary>
-        bool Area.CanFit(FormatState state, bool final)
+        bool Area.Complete(FormatState state, bool final)
         {
             bool fits = LayoutHelper.RegisterIndexEntries(this, state, final);
             if (fits && _lastFit ^ final && _elements.Label != null && _elements.Label.Count > 0 && _elements.Body != null && _elements.Body.Count > 0)
@@ -868,37 +874,37 @@ namespace Dalronia.Xml.FO.IndexRanges
             renderer.RenderArea(this, point + (_allocationOrSize - _parent.OuterArea.CrossStart) * _parent.WritingMode.EndVector);
         }
 
-        void Area.RenderText(BackgroundPainter painter, Point2D point)
+        void Area.PaintBackground(BackgroundPainter painter, Point2D point)
         {
             painter.PaintBackground(point, _layout.BorderArea, _element);
         }
 
-        void Area.RenderBlock(BorderRenderer painter, Point2D point)
+        void Area.DrawCellBorder(BorderRenderer painter, Point2D point)
         {
             painter.DrawCellBorder(point, _layout.BorderArea, _layout.PaddedArea, _layout.Lengths);
         }
 
-        ICollection Area.ChildItems
+        ICollection Area.Children
         {
             get { return _elements; }
         }
 
-        double Area.FontSizeValue
+        double Area.FontSize
         {
             get { return _element.ComputeFontSize(_properties.Configuration.Font.FontSize); }
         }
 
-        IFont Area.Extent
+        IFont Area.Font
         {
             get { return _element.Font2; }
         }
 
-        int Area.ColumnIndex
+        int Area.ChildCount
         {
             get { return 0; }
         }
 
-        Offset Area.Segment
+        Offset Area.RelativeOffset
         {
             get { return null; }
         }
@@ -907,7 +913,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// Converts from the parent's coordinates into the item's coordinates. OffsetFromChild
         /// applies the exact inverse, so a round trip gives back the same box.
         /// </summary>
-        FlowBox Area.OffsetToChild(FlowBox box)
+        FlowBox Area.ToOuter(FlowBox box)
         {
             double shift = _allocationOrSize - _parent.OuterArea.CrossStart;
             box.CrossStart += shift;
@@ -915,7 +921,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             return box;
         }
 
-        FlowBox Area.OffsetFromChild(FlowBox box)
+        FlowBox Area.ToInner(FlowBox box)
         {
             double shift = _allocationOrSize - _parent.OuterArea.CrossStart;
             box.CrossStart -= shift;
@@ -972,7 +978,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 return new ListBlock.Position(element);
             }
 
-            bool AreaIterator.IsContainer
+            bool AreaIterator.IsPositioned
             {
                 get { return true; }
             }
@@ -980,7 +986,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             /// <summary>
             /// Looks only at slots not yet handed out by Next.
             /// </summary>
-            bool AreaIterator.HasMore()
+            bool AreaIterator.IsFinished()
             {
                 for (int k = _index; k < slots.Count; k++)
                 {
@@ -1006,7 +1012,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 return null;
             }
 
-            Area AreaIterator.ResolvePosition(Area parent, FormatState state)
+            Area AreaIterator.CreateBox(Area parent, FormatState state)
             {
                 return _element.CreateBox(parent, state);
             }
@@ -1027,7 +1033,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             /// <summary>
             /// True once any slot has advanced, or once both slots have been handed out.
             /// </summary>
-            bool AreaIterator.HasAdvanced()
+            bool AreaIterator.HasNext()
             {
                 foreach (AreaIterator item in slots)
                 {
@@ -1039,7 +1045,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 return _index >= slots.Count;
             }
 
-            void AreaIterator.Advance()
+            void AreaIterator.Skip()
             {
                 _index++;
             }

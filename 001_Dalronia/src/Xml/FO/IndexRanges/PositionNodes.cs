@@ -1,9 +1,13 @@
+using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
+using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using Dalronia.Xml.FO.Formatting.Elements;
 using Dalronia.Xml.FO.Core.PageMasters;
 using Dalronia.Xml.FO.Flow.Iterators;
 
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	class PositionNodes :
 		FlowContainer
 	{

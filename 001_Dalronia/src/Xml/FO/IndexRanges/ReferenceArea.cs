@@ -1,9 +1,12 @@
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using Dalronia.Xml.FO.Core.PageMasters;
 using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Formatting;
 using Dalronia.Xml.FO.Formatting.Elements;
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
     /// <summary>
     /// Area for the body of a footnote. It declares a weak break behaviour.
     /// </summary>

@@ -1,4 +1,7 @@
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	using Dalronia.Xml.FO.Formatting;
 	using Dalronia.Xml.FO.Flow.Iterators;
 

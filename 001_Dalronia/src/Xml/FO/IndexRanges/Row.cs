@@ -1,3 +1,7 @@
+using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
+using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
+using ISplittable = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;

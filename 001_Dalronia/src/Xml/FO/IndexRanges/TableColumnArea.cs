@@ -1,3 +1,5 @@
+using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Xml.FO.Formatting;
@@ -8,6 +10,7 @@ using Dalronia.Xml.FO.Borders;
 using Dalronia.Core;
 
 namespace Dalronia.Xml.FO.IndexRanges {
+    using AreaKind = Dalronia.Xml.PropertyName;
     internal class TableColumnArea : TableLayout {
         #region -- Constructors --
 

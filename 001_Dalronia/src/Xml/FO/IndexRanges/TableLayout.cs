@@ -1,5 +1,10 @@
+using BlockBase = Dalronia.Xml.FO.Flow.Iterators.IColumnArea;
+using ISplittable = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 
 using System;
 using System.Collections;
@@ -376,7 +381,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		BoxEdges IArea.Borders
+		BoxEdges IArea.Edges
 		{
 			get
 			{
@@ -409,7 +414,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		BlockProperties IArea.Tracker
+		BlockProperties IArea.Properties
 		{
 			get
 			{
@@ -417,7 +422,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		ContentCursor IArea.Iterate(LayoutState context, ContentCursor parentCursor)
+		ContentCursor IArea.CreateCursor(LayoutState context, ContentCursor parentCursor)
 		{
 			if (isContinuation)
 				return null;
@@ -1182,7 +1187,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		void ISplittable.Resolve(SpaceSpecifier space, ref FloatBounds bounds, bool flag, ref double value,
+		void ISplittable.Layout(SpaceSpecifier space, ref FloatBounds bounds, bool flag, ref double value,
 		bool flag1, LayoutState context)
 		{
 			space = new SpaceSpecifier(space);
@@ -1228,7 +1233,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		bool IArea.CanFit(LayoutState context, bool final)
+		bool IArea.Complete(LayoutState context, bool final)
 		{
 			bool fits = LayoutHelper.RegisterIndexEntries(this, context, final);
 			if (fits && lastCanFit ^ final)
@@ -1438,7 +1443,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		void ISplittable.Accumulate(LevelTable levels)
+		void ISplittable.FillLevels(LevelTable levels)
 		{
 			levels[0] = levels[0] + new LengthSpec(areaLayout.FinalArea.CrossExtent);
 			if (_rows.Count == 1)
@@ -1608,7 +1613,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			return continuation;
 		}
 
-		double ISplittable.Measure(double available, LevelTable levels, int level)
+		double ISplittable.GetLevelHeight(double available, LevelTable levels, int level)
 		{
 			if(level < 0 && _rows.Count == 1)
 			{
@@ -1646,7 +1651,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			renderer.Render(this, position);
 		}
 
-		void IArea.RenderText(BackgroundPainter painter, Point2D position)
+		void IArea.PaintBackground(BackgroundPainter painter, Point2D position)
 		{
 			//Borders, backgrounds
 			painter.PaintBackground(position, areaLayout.BorderArea, element);
@@ -1691,12 +1696,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		bool ISplittable.TryFit(bool flag, FuzzyNumber space, bool flag1)
+		bool ISplittable.Adjust(bool flag, FuzzyNumber space, bool flag1)
 		{
 			return false;
 		}
 
-		bool ISplittable.IsResolved
+		bool ISplittable.IsDirty
 		{
 			get
 			{
@@ -1720,7 +1725,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		ICollection IArea.ChildItems
+		ICollection IArea.Children
 		{
 			get
 			{
@@ -1728,7 +1733,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		double IArea.FontSizeValue
+		double IArea.FontSize
 		{
 			get
 			{
@@ -1736,7 +1741,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		IFont IArea.Extent
+		IFont IArea.Font
 		{
 			get
 			{
@@ -1744,7 +1749,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		int IArea.ColumnIndex
+		int IArea.ChildCount
 		{
 			get
 			{
@@ -1752,7 +1757,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		Dalronia.Core.Offset IArea.Segment
+		Dalronia.Core.Offset IArea.RelativeOffset
 		{
 			get
 			{
@@ -1850,7 +1855,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			return null;
 		}
 
-		void ISplittable.OnPaintPass(SpaceSpecifier space, bool before)
+		void ISplittable.ApplySpace(SpaceSpecifier space, bool before)
 		{
 			space = new SpaceSpecifier(space);
 			bool conditional = before ? !isContinuation : !isComplete;

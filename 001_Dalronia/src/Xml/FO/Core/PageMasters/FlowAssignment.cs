@@ -1,3 +1,5 @@
+using ElementName = Dalronia.Xml.PropertyName;
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System.Collections;
 using System.Xml;
 using Dalronia.Core;
@@ -157,7 +159,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 				return false;
 			}
 
-			ElementName IElementFactory.Name
+			ElementName IElementFactory.ElementName
 			{
 				get
 				{

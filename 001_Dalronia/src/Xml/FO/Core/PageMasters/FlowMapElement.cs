@@ -1,3 +1,5 @@
+using ElementName = Dalronia.Xml.PropertyName;
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System.Collections;
 using Dalronia.Xml.FO.Formatting;
 using Dalronia.Xml.FO.Formatting.Elements;
@@ -131,7 +133,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 				return factory.ParseElementContent(new FlowMapElement(name, parent, context, lineInfo), parent, null) as FoElement; 
 			}
 
-			AlignmentContext IElementFactory.n1BFF(FoElement element, AlignmentContext parentContext, LayoutState state)
+			AlignmentContext IElementFactory.CreateBox(FoElement element, AlignmentContext parentContext, LayoutState state)
 			{
 				// A flow map takes no part in layout: it creates no area context and no content
 				// cursor.
@@ -139,22 +141,22 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 					null;
 			}
 
-			ContentCursor IElementFactory.n2549(FoElement element, ContentCursor cursor, LayoutState state)
+			ContentCursor IElementFactory.CreateCursor(FoElement element, ContentCursor cursor, LayoutState state)
 			{
 				return null;
 			}
 
-			Dalronia.Unicode.UnitKind IElementFactory.n254B(FoElement element)
+			Dalronia.Unicode.UnitKind IElementFactory.GetUnitKind(FoElement element)
 			{
 				return Dalronia.Unicode.UnitKind.None;
 			}
 
-            bool IElementFactory.n1BD1(FoElement element)
+            bool IElementFactory.IsBlockLevel(FoElement element)
 			{
 				return false;
 			}
 
-            bool IElementFactory.IsInlineContainer(FoElement element)
+            bool IElementFactory.IsInlineLevel(FoElement element)
 			{
 				return false;
 			}

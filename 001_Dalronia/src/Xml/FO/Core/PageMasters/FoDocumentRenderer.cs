@@ -1,3 +1,5 @@
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   using System;
   using System.Collections;
   using Dalronia.Core;

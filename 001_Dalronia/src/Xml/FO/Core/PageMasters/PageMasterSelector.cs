@@ -1,3 +1,4 @@
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using Dalronia.Xml.FO.Formatting;
 using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Borders;
@@ -136,7 +137,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			{
 				return null;
 			}
-			ContentCursor IElementFactory.CreateContentCursor( FoElement element, ContentCursor cursor, LayoutState state )
+			ContentCursor IElementFactory.CreateCursor( FoElement element, ContentCursor cursor, LayoutState state )
 			{
 				return null;
 			}
@@ -152,7 +153,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			{
 				return false;
 			}
-			PropertyName IElementFactory.TagName
+			PropertyName IElementFactory.ElementName
 			{
 				get { return XslFoSchema.PageSequenceMasterElement; }
 			}

@@ -1,3 +1,4 @@
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;
 using System.Collections;
 using Dalronia.Xml.n00D4;
@@ -155,7 +156,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			{
 				return null;
 			}
-			ContentCursor IElementFactory.CreateContentCursor( FoElement element, ContentCursor cursor, LayoutState state )
+			ContentCursor IElementFactory.CreateCursor( FoElement element, ContentCursor cursor, LayoutState state )
 			{
 				return null;
 			}
@@ -171,7 +172,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			{
 				return false;
 			}
-			PropertyName IElementFactory.TagName
+			PropertyName IElementFactory.ElementName
 			{
 				get { return XslFoSchema.LayoutMasterSetElement; }
 			}
@@ -242,7 +243,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			{
 				return null;
 			}
-			ContentCursor IElementFactory.CreateContentCursor( FoElement element, ContentCursor cursor, LayoutState state )
+			ContentCursor IElementFactory.CreateCursor( FoElement element, ContentCursor cursor, LayoutState state )
 			{
 				return null;
 			}
@@ -258,7 +259,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			{
 				return false;
 			}
-			PropertyName IElementFactory.TagName
+			PropertyName IElementFactory.ElementName
 			{
 				get { return XslFoSchema.SimplePageMasterElement; }
 			}

@@ -1,3 +1,4 @@
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using Dalronia.Xml.n00D4;
 using Dalronia.Xml.FO.Borders;
 using Dalronia.Xml.FO.Formatting.Elements;

@@ -1,3 +1,4 @@
+using Area = Dalronia.Xml.PropertyName;
 using System;
 using System.Xml;
 using System.Collections;

@@ -1,3 +1,4 @@
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Debug.Painting {
 	using System;
 	using System.Collections;
@@ -306,7 +307,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					case "generated-by-line-position":
 						return area.Element.LinePosition;
 					case "area-name":
-						Dalronia.Xml.FO.Formatting.Area aan = area.Category;
+						Dalronia.Xml.PropertyName aan = area.Category;
 						// Walks up to the nearest category that has an owner. The result may be
 						// null.
 						while (aan != null && aan.Owner == null) {
@@ -383,9 +384,9 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				if (area != null) {
 					FlowBox c = area.ContentBox;
 					// An unknown or missing box value keeps the content box. "padding" and
@@ -496,9 +497,9 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				System.Collections.ArrayList lst = null;
 				if (area != null) {
 					DebugEntry ln0;
@@ -582,7 +583,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				reader.Read();
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				foreach (IDebugElement p in this.children) {
 					p.Prepare(area, v, paintBox, envir);
 				}
@@ -591,7 +592,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 			}
 		} // Pre-Process
 
@@ -770,9 +771,9 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				LayerOrder.DocumentModel t = envir.Context;
 				LayerOrder.DocumentModel t2 = null;
 				if (this.isRoot) {
@@ -828,9 +829,9 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				reader.Read();
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 			}
 		} // No-Op
 
@@ -859,12 +860,12 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
 			/// <summary>
 			/// Glyph boxes are drawn only for text areas. All other areas are ignored.
 			/// </summary>
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				if (area != null && area is Dalronia.Xml.FO.Flow.Rules.Text) {
 					(area as Dalronia.Xml.FO.Flow.Rules.Text).DrawText(v, paintBox, this.expanded);
 				}
@@ -1004,13 +1005,13 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
 			/// <summary>
 			/// Draws only when at least one colour is set and box names a known box. Any other box
 			/// value returns before the path is painted.
 			/// </summary>
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				if (area != null) {
 					if (this.StrokeColor != null || this.FillColor != null) {
 						if (!double.IsNaN(this.LineWidth)) {
@@ -1072,9 +1073,9 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				if (area != null) {
 					switch (this.box) {
 						case "content":
@@ -1137,7 +1138,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
 			private double GetValue(Dimension c) {
 				FuzzyNumber r = c.Space;
@@ -1165,7 +1166,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				AreaBase spc = area as AreaBase;
 				if (spc != null) {
 					FlowBox b = spc.AllocationBox.Clone();
@@ -1196,7 +1197,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 		private class EndPathElement : PaintElementBase, IDebugElement { // End-Path
 			private string pathType;
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
 			public EndPathElement(System.Xml.XmlReader reader) : base(reader) {
 				if (!reader.IsEmptyElement) {
@@ -1218,7 +1219,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				if (this.StrokeColor != null) {
 					paintBox.CurrentDocument.SetStrokeColor(this.StrokeColor);
 				}

@@ -1,3 +1,5 @@
+using ElementName = Dalronia.Xml.PropertyName;
+using ElementType = Dalronia.Xml.PropertyName;
 namespace Dalronia.Xml.FO.Elements.Tabs
 {
     using System;

@@ -1,3 +1,6 @@
+using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
+using ElementName = Dalronia.Xml.PropertyName;
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 namespace Dalronia.Xml.FO.Elements.Tabs
 {
     using System;
@@ -83,7 +86,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                 return true;
             }
 
-            ElementName IElementFactory.TargetElement => TabsAttribute.TabElementName;
+            ElementName IElementFactory.ElementName => TabsAttribute.TabElementName;
         }
     }
 }

@@ -1,3 +1,7 @@
+using ResolveContext = Dalronia.Xml.IContext;
+using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
+using ElementName = Dalronia.Xml.PropertyName;
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 namespace Dalronia.Xml.FO.Elements.Tabs
 {
     using System.Collections;
@@ -52,32 +56,32 @@ namespace Dalronia.Xml.FO.Elements.Tabs
         /// </summary>
         int IAttributeValue.Type => -10;
 
-        IAttributeValue IAttributeValue.ResolveContext(IContext context)
+        IAttributeValue IAttributeValue.Resolve(IContext context)
         {
             return this;
         }
 
-        LengthValue IAttributeValue.GetValue2(IContext context, double reference)
+        LengthValue IAttributeValue.ToLength(IContext context, double reference)
         {
             return new LengthValue(double.NaN, LengthValue.LengthUnit.Point);
         }
 
-        LengthValue IAttributeValue.GetValue2(IContext context, ElementName property)
+        LengthValue IAttributeValue.ToLength(IContext context, ElementName property)
         {
             return new LengthValue(double.NaN, LengthValue.LengthUnit.Point);
         }
 
-        LengthValue IAttributeValue.GetValue2(IContext context, ElementName property, ElementName name)
+        LengthValue IAttributeValue.ToLength(IContext context, ElementName property, ElementName name)
         {
             return new LengthValue(double.NaN, LengthValue.LengthUnit.Point);
         }
 
-        double IAttributeValue.GetNumber(IContext context, ElementName property)
+        double IAttributeValue.GetAbsolute(IContext context, ElementName property)
         {
             return double.NaN;
         }
 
-        bool IAttributeValue.IsSameAs(IAttributeValue other)
+        bool IAttributeValue.HasSameUnit(IAttributeValue other)
         {
             return false;
         }

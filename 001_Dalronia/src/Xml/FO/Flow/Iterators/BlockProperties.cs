@@ -1,3 +1,5 @@
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Flow.Iterators
 {
 	using System;
@@ -2112,7 +2114,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// <summary>
 		/// Used when an expression needs a named parent dimension. An unknown name gives NaN.
 		/// </summary>
-		double IContext.n1CD9(PropertyName name)
+		double IContext.GetNumber(PropertyName name)
 		{
 			BlockProperties.DimensionCalculator calculator =
 				DimensionCalculators[name] as DimensionCalculator;
@@ -2325,7 +2327,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		public virtual n1B74Attribute
 			FindAttribute(ImageMarker name)
 		{ return DefaultLengthContext.ResolveAttribute(name); }
-		LengthValue IContext.ToPoints(ref LengthValue value)
+		LengthValue IContext.Resolve(ref LengthValue value)
 		{
 			// Em is converted using this area's font size n0D47, e.g. 2em at 12pt gives 24pt. All
 			// other units go to the default context.
@@ -2335,7 +2337,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			return DefaultLengthContext.ToPoints(ref value);
 		}
-		object IContext.GetSourceLocation()
+		object IContext.GetValue()
 		{
 			if(CurrentNode != null && CurrentNode.n1B55 != null)
 				return ErrorLocation.Create(CurrentNode.n1B55);

@@ -9,6 +9,7 @@ using Dalronia.Xml.FO.Core.PageMasters;
 
 namespace Dalronia.Xml.FO.Flow.Iterators
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	internal abstract class ContainerAreaBase : AreaBase, AlignmentContext
 	{
 		protected AlignmentContext parent;

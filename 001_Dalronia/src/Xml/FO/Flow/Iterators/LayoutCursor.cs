@@ -25,7 +25,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 		}
 
-		void ContentCursor.MarkConsumed()
+		void ContentCursor.Skip()
 		{
 			consumed = true;
 		}

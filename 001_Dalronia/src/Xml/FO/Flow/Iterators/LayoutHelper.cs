@@ -1,3 +1,4 @@
+using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
 using System;
 using System.Collections;
 

@@ -1,3 +1,5 @@
+using ElementName = Dalronia.Xml.PropertyName;
+using ElementType = Dalronia.Xml.PropertyName;
 using System;
 using System.Collections.Generic;
 using Dalronia.Xml.FO.Layout.Markers;
@@ -13,6 +15,7 @@ using LinkPosition = Dalronia.Xml.FO.Flow.Rules.LinkInline.Position;
 using NodePosition = Dalronia.Xml.FO.IndexRanges.PositionNodes.Position;
 
 namespace Dalronia.Xml.FO.Flow.Iterators {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	internal class BlockIterator : ContentIterator {
 		public int EndIndex;
 		private bool hasInitialPropertySet;

@@ -139,7 +139,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			return new SubtreeIterator(element);
 		}
 
-      bool ContentCursor.IsRepeatable
+      bool ContentCursor.IsPositioned
       {
         get { return true; }
       }
@@ -501,7 +501,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				return element;
 			}
 
-			void ContentCursor.Attach(Dalronia.Xml.FO.Formatting.Elements.FoElement element)
+			void ContentCursor.SetElement(Dalronia.Xml.FO.Formatting.Elements.FoElement element)
 			{
 			}
 
@@ -694,12 +694,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				this.kind = value;
 			}
 
-			bool IAreaBehavior.IsAnchor
+			bool IAreaBehavior.IsContainer
 			{
 				get { return kind == AnchorValue; }
 			}
 
-			bool IAreaBehavior.IsSoft {
+			bool IAreaBehavior.IsBlock {
 				get {
 					switch (kind)
 					{
@@ -713,7 +713,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 				}
 			}
-			bool IAreaBehavior.IsMedium
+			bool IAreaBehavior.IsInline
 			{
 				get
 				{
@@ -730,7 +730,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				}
 			}
 
-			bool IAreaBehavior.IsHard
+			bool IAreaBehavior.IsTable
 			{
 				get
 				{
@@ -746,7 +746,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				}
 			}
 
-			bool IAreaBehavior.IsConditional
+			bool IAreaBehavior.IsList
 			{
 				get
 				{

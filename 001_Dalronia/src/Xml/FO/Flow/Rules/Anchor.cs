@@ -1,4 +1,7 @@
+using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Flow.Rules {
+    using AreaKind = Dalronia.Xml.PropertyName;
     using Dalronia.Xml.FO.Formatting;
 
     using System;
@@ -71,7 +74,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
         /// Anchors break as anchors unless Format marked them as floats, in which case they take
         /// part in normal breaking.
         /// </summary>
-        IAreaBehavior IArea.Positioning {
+        IAreaBehavior IArea.Behavior {
             get {
                 if (!isFloat) {
                     return BreakKind.Anchor;
@@ -80,7 +83,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             }
         }
 
-        AreaKind IArea.Kind {
+        AreaKind IArea.Display {
             get {
                 string name;
                 switch (name = element.Name.Name) {
@@ -91,85 +94,85 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             }
         }
 
-        Orientation IArea.Matrix2 {
+        Orientation IArea.BlockProgression {
             get {
                 return writingMode;
             }
         }
 
-        bool IArea.IsContainer {
+        bool IArea.IsFloating {
             get {
                 return false;
             }
         }
 
-        bool IArea.IsSplitBlocked {
+        bool IArea.IsRelative {
             get {
                 return false;
             }
         }
 
-        bool IArea.IsVertical {
+        bool IArea.IsPositioned {
             get {
                 return false;
             }
         }
 
-        bool IArea.CanBreakBefore {
+        bool IArea.CanBreak {
             get {
                 return true;
             }
         }
 
-        bool IArea.CanBreakAfter {
+        bool IArea.CanStretch {
             get {
                 return true;
             }
         }
 
-        BoxEdges IArea.Spans {
+        BoxEdges IArea.Edges {
             get {
                 return borders;
             }
         }
 
-        FlowBox IArea.InlineExtent {
+        FlowBox IArea.ContentArea {
             get {
                 return this.placement.FinalArea;
             }
         }
 
-        FlowBox IArea.BlockExtent {
+        FlowBox IArea.FlowRange {
             get {
                 return this.placement.OuterArea;
             }
         }
 
-        Placement IArea.Bounds {
+        Placement IArea.Placement {
             get {
                 return placement;
             }
         }
 
-        FoElement IArea.Element2 {
+        FoElement IArea.Element {
             get {
                 return element;
             }
         }
 
-        FlowBox IArea.PendingPlacement {
+        FlowBox IArea.ClipRange {
             get {
                 return null;
             }
         }
 
-        BlockProperties IArea.LayoutState {
+        BlockProperties IArea.Properties {
             get {
                 return properties;
             }
         }
 
-        ContentCursor IArea.Prepare(LayoutState state, ContentCursor cursor) {
+        ContentCursor IArea.CreateCursor(LayoutState state, ContentCursor cursor) {
             return null;
         }
 
@@ -213,7 +216,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             return FormatResult.Create(true, FormatResultType.Complete);
         }
 
-        bool IArea.TryFit(LayoutState state, bool last) {
+        bool IArea.Complete(LayoutState state, bool last) {
             return LayoutHelper.RegisterIndexEntries(this, state, last);
         }
 
@@ -235,66 +238,66 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             renderer.Draw(this, origin + this.offset * (this.parent.IsVertical ? this.parent.Matrix2.EndVector : this.parent.Matrix2.StartVector));
         }
 
-        void IArea.RenderBackground(BackgroundPainter painter, Point2D position) {
+        void IArea.PaintBackground(BackgroundPainter painter, Point2D position) {
         }
 
-        void IArea.RenderOverlay(BorderRenderer painter, Point2D position) {
+        void IArea.DrawCellBorder(BorderRenderer painter, Point2D position) {
         }
 
-        ICollection IArea.PlacedAreas {
+        ICollection IArea.Children {
             get {
                 return children;
             }
         }
 
-        double IArea.ResolvedFontSize {
+        double IArea.FontSize {
             get {
                 return this.element.ComputeFontSize(properties.Configuration.Defaults.FontSize);
             }
         }
 
-        IFont IArea.Background {
+        IFont IArea.Font {
             get {
                 return this.element.Font2;
             }
         }
 
-        int IArea.Order {
+        int IArea.ChildCount {
             get {
                 return 0;
             }
         }
 
-        Offset IArea.Translation {
+        Offset IArea.RelativeOffset {
             get {
                 return null;
             }
         }
 
-        FlowBox IArea.ResolveStart(FlowBox box) {
+        FlowBox IArea.ToOuter(FlowBox box) {
             return box;
         }
 
-        FlowBox IArea.ResolveEnd(FlowBox box) {
+        FlowBox IArea.ToInner(FlowBox box) {
             return box;
         }
 
-        TextShaper FormattingObject.Script {
+        TextShaper FormattingObject.Shaper {
             get {
                 return this.script;
             }
         }
 
-        void FormattingObject.ApplyAlignment(ScaledLength length, double start, double end) {
+        void FormattingObject.SetIndents(ScaledLength length, double start, double end) {
         }
 
-        void FormattingObject.ApplyStretch(Alignment alignment, ref double start, ref double end, ref double spacing, ref double leading, ref double trailing, double available, double lineHeight, int count) {
+        void FormattingObject.Align(Alignment alignment, ref double start, ref double end, ref double spacing, ref double leading, ref double trailing, double available, double lineHeight, int count) {
         }
 
-        void FormattingObject.ApplyDistribution(ScaledLength length, ref double start, ref double end, int first, int last, double lineHeight) {
+        void FormattingObject.Justify(ScaledLength length, ref double start, ref double end, int first, int last, double lineHeight) {
         }
 
-        void FormattingObject.CollectOutOfFlow(BreakChain chain) {
+        void FormattingObject.AddBreaks(BreakChain chain) {
             CollectOutOfFlow(null, chain);
         }
 
@@ -388,11 +391,11 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             }
         }
 
-        ArrayList FormattingObject.GetPlacedAreas(bool all) {
+        ArrayList FormattingObject.GetLines(bool all) {
             return null;
         }
 
-        void FormattingObject.ApplyPlacement(DecorationBuilder builder, double start, double end, double thickness) {
+        void FormattingObject.ApplyDecorations(DecorationBuilder builder, double start, double end, double thickness) {
         }
 
         public virtual double Clear {
@@ -403,28 +406,28 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             }
         }
 
-        void ISplittableArea.Distribute(SpaceSpecifier space, ref FloatBounds bounds, bool first, ref double extent, bool last, LayoutState state) {
+        void ISplittableArea.Layout(SpaceSpecifier space, ref FloatBounds bounds, bool first, ref double extent, bool last, LayoutState state) {
         }
 
-        void ISplittableArea.MarkBreak(SpaceSpecifier space, bool forced) {
+        void ISplittableArea.ApplySpace(SpaceSpecifier space, bool forced) {
         }
 
         ISplittableArea ISplittableArea.Split(IArea first, IArea second, int index) {
             return null;
         }
 
-        void ISplittableArea.ApplySplitOptions(LevelTable table) {
+        void ISplittableArea.FillLevels(LevelTable table) {
         }
 
-        double ISplittableArea.MeasureRemaining(double available, LevelTable table, int level) {
+        double ISplittableArea.GetLevelHeight(double available, LevelTable table, int level) {
             return 0;
         }
 
-        bool ISplittableArea.TryExtend(bool flag, FuzzyNumber extent, bool last) {
+        bool ISplittableArea.Adjust(bool flag, FuzzyNumber extent, bool last) {
             return true;
         }
 
-        bool ISplittableArea.IsPendingFlow {
+        bool ISplittableArea.IsDirty {
             get {
                 return true;
             }
@@ -432,7 +435,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             }
         }
 
-        double ISplittableArea.CarryOverExtent {
+        double ISplittableArea.Offset {
             get {
                 return Double.NaN;
             }

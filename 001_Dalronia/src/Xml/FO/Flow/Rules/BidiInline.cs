@@ -1,3 +1,4 @@
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -15,6 +16,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
 
 namespace Dalronia.Xml.FO.Flow.Rules
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	#region + BidiInline
 	internal class BidiInline : ContainerAreaBase, FormattingObject, AreaBase, AlignmentContext
 	{
@@ -47,7 +49,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
             return new BidiInline(parent, element, layout.State);
         }
 
-        TextShaper FormattingObject.Font2
+        TextShaper FormattingObject.Shaper
         {
             get
             {
@@ -55,12 +57,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
             }
         }
 
-        void FormattingObject.AlignArea(ScaledLength baseline, double before, double after)
+        void FormattingObject.SetIndents(ScaledLength baseline, double before, double after)
         {
             _positionSpaces.AdjustShift(before, after);
         }
 
-        void FormattingObject.ArrangeInline(Alignment parentAlignment, ref double before, ref double after, ref double topBefore, ref double bottomAfter, ref double extra, double fontSize, double shift, int mode)
+        void FormattingObject.Align(Alignment parentAlignment, ref double before, ref double after, ref double topBefore, ref double bottomAfter, ref double extra, double fontSize, double shift, int mode)
 		{
 			if (children != null && children.Count > 0)
 			{
@@ -101,12 +103,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
             }
         }
 
-        void FormattingObject.LayoutChildren(ScaledLength baseline, ref double before, ref double after, int first, int last, double shift)
+        void FormattingObject.Justify(ScaledLength baseline, ref double before, ref double after, int first, int last, double shift)
 		{
 			LayoutHelper.UpdateVerticalExtents(this, shift, _positionSpaces, first, last, ref before, ref after);
 		}
 
-        void FormattingObject.OnFloatsChanged(BreakChain chain)
+        void FormattingObject.AddBreaks(BreakChain chain)
         {}
 
 		public override double Measure(double available, LevelTable table, Int32 level)
@@ -114,7 +116,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return 0;
 		}
 		
-		ArrayList FormattingObject.GetDebugInfo(bool detailed)
+		ArrayList FormattingObject.GetLines(bool detailed)
 		{
 			var list = new ArrayList();
 			var box = default(DebugBox);
@@ -125,7 +127,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return list;
 		}
 
-		void FormattingObject.RenderBorder(DecorationBuilder builder, double baseline, double direction, double extra)
+		void FormattingObject.ApplyDecorations(DecorationBuilder builder, double baseline, double direction, double extra)
 		{
 			if (!builder.IsIdle)
 			{

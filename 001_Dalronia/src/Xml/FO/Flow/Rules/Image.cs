@@ -1,3 +1,6 @@
+using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
+using Area = Dalronia.Xml.PropertyName;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -747,18 +750,18 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			set => ParentNode = value;
 		}
 		IAreaBehavior IArea.Behavior => BreakKind.Normal;
-		Area IArea.Kind => AreaClasses.Image;
-		Orientation IArea.WritingMode => BlockProgressionMode;
-		bool IArea.IsContainer => false;
-		bool IArea.IsAtomic => true;
-		bool IArea.IsPositional => false;
-		bool IArea.IsInline => true;
-		bool IArea.IsLeaf => true;
+		Area IArea.Display => AreaClasses.Image;
+		Orientation IArea.BlockProgression => BlockProgressionMode;
+		bool IArea.IsFloating => false;
+		bool IArea.IsRelative => true;
+		bool IArea.IsPositioned => false;
+		bool IArea.CanBreak => true;
+		bool IArea.CanStretch => true;
 		BoxEdges IArea.Edges => ImageContext;
-		FlowBox IArea.FinalArea => ImageAreaHolder.FinalArea;
-		FlowBox IArea.OuterArea => ImageAreaHolder.OuterArea;
+		FlowBox IArea.ContentArea => ImageAreaHolder.FinalArea;
+		FlowBox IArea.FlowRange => ImageAreaHolder.OuterArea;
 		FoElement IArea.Element => ImageElement;
-		FlowBox IArea.ContentBox => ImageContentArea;
+		FlowBox IArea.ClipRange => ImageContentArea;
 		BlockProperties IArea.Properties => ImageLayoutState;
 
 		ContentCursor IArea.CreateCursor(LayoutState state, ContentCursor parent)
@@ -818,7 +821,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return BreakFlag.Create(true, FormatResultType.Completed);
 		}
 
-		bool IArea.RegisterIndexEntries(LayoutState context, bool repeated)
+		bool IArea.Complete(LayoutState context, bool repeated)
 		{
 			ImageMarker anchor = ImageElement[XslFoSchema.IdAttribute] as ImageMarker;
 			if (anchor != null && !repeated)
@@ -836,12 +839,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return ((IArea)this).Format(context, whereFrom).Enabled;
 		}
 
-		void ISplittableArea.AddLevels(LevelTable levels)
+		void ISplittableArea.FillLevels(LevelTable levels)
 		{
 			levels[0] = levels[0] + new LengthSpec(ImageAreaHolder.FinalArea.MainExtent);
 		}
 
-		void ISplittableArea.ComputeEnd(SpaceSpecifier space, ref FloatBounds bounds, bool keepWithNext, ref double position, bool skip, LayoutState context)
+		void ISplittableArea.Layout(SpaceSpecifier space, ref FloatBounds bounds, bool keepWithNext, ref double position, bool skip, LayoutState context)
 		{
 			if (skip)
 			{
@@ -856,7 +859,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			position = space.Add + space.Space.Minimum;
 		}
 
-		double ISplittableArea.GetPenalty(double position, LevelTable levels, int level)
+		double ISplittableArea.GetLevelHeight(double position, LevelTable levels, int level)
 		{
 			return 0;
 		}
@@ -896,17 +899,17 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 
-		void IArea.PaintBorder(BorderRenderer renderer, Point2D origin)
+		void IArea.DrawCellBorder(BorderRenderer renderer, Point2D origin)
 		{
 			renderer.DrawCellBorder(origin, ImageAreaHolder.BorderArea, ImageAreaHolder.PaddedArea, ImageAreaHolder.Lengths);
 		}
 
-		bool ISplittableArea.CanSplit(bool first, FuzzyNumber available, bool skip)
+		bool ISplittableArea.Adjust(bool first, FuzzyNumber available, bool skip)
 		{
 			return false;
 		}
 
-		bool ISplittableArea.IsConditional
+		bool ISplittableArea.IsDirty
 		{
 			get => false;
 			set
@@ -914,19 +917,19 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 
-		double ISplittableArea.StartOffset
+		double ISplittableArea.Offset
 		{
 			get => ImageOffset;
 			set => ImageOffset = value;
 		}
 
-		ICollection IArea.Markers => null;
+		ICollection IArea.Children => null;
 		double IArea.FontSize => ImageElement.ComputeFontSize(ImageLayoutState.Configuration.Defaults.FontSize);
 		IFont IArea.Font => ImageElement.Font2;
-		int IArea.ReferenceOrientation => 0;
-		Offset IArea.PositionOffset => null;
+		int IArea.ChildCount => 0;
+		Offset IArea.RelativeOffset => null;
 
-		FlowBox IArea.ToInnerBox(FlowBox box)
+		FlowBox IArea.ToOuter(FlowBox box)
 		{
 			// Inner and outer boxes differ by the image's offset from the parent start; ToOuterBox
 			// undoes ToInnerBox.
@@ -937,7 +940,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return box;
 		}
 
-		FlowBox IArea.ToOuterBox(FlowBox box)
+		FlowBox IArea.ToInner(FlowBox box)
 		{
 			double shift = ImageOffset - ParentNode.OuterArea.Start;
 			box = box.Clone();
@@ -946,21 +949,21 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return box;
 		}
 
-		void FormattingObject.AdjustShift(ScaledLength length, double before, double after)
+		void FormattingObject.SetIndents(ScaledLength length, double before, double after)
 		{
 			currentAlignment.AdjustShift(before, after);
 		}
 
-		void FormattingObject.ApplyBreaks(BreakChain chain)
+		void FormattingObject.AddBreaks(BreakChain chain)
 		{
 		}
 
-		void FormattingObject.UpdateVerticalExtents(ScaledLength length, ref double before, ref double after, int first, int last, double shift)
+		void FormattingObject.Justify(ScaledLength length, ref double before, ref double after, int first, int last, double shift)
 		{
 			LayoutHelper.UpdateVerticalExtents(this, shift, currentAlignment, first, last, ref before, ref after);
 		}
 
-		void FormattingObject.ResolveAlignment(Alignment parentAlignment, ref double before, ref double after, ref double lineBefore, ref double lineAfter, ref double reserved, double fontSize, double shift, int mode)
+		void FormattingObject.Align(Alignment parentAlignment, ref double before, ref double after, ref double lineBefore, ref double lineAfter, ref double reserved, double fontSize, double shift, int mode)
 		{
 			double ascent = double.NaN;
 			// Only sources that expose font metrics supply an ascent; otherwise NaN is passed to
@@ -996,7 +999,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 		TextShaper FormattingObject.Shaper => textShaper;
 
-		ArrayList FormattingObject.GetDebugItems(bool detailed)
+		ArrayList FormattingObject.GetLines(bool detailed)
 		{
 			ArrayList arrayList = new ArrayList();
 			DebugArea item;
@@ -1008,7 +1011,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return arrayList;
 		}
 
-		void FormattingObject.BuildDecorations(DecorationBuilder builder, double position, double direction, double width)
+		void FormattingObject.ApplyDecorations(DecorationBuilder builder, double position, double direction, double width)
 		{
 			if (!builder.IsIdle)
 			{

@@ -1,3 +1,4 @@
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using Dalronia.Xml.FO.Flow.Iterators;
 using AreaClasses = Dalronia.Xml.FO.Formatting.AreaClasses;
@@ -5,6 +6,7 @@ using XslFoSchema = Dalronia.Xml.FO.Formatting.XslFoSchema;
 
 namespace Dalronia.Xml.FO.Flow.Rules
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 internal class InlineArea : ContainerAreaBase, FormattingObject, AreaBase, AlignmentContext
 {
 private double offset;

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.FO.Flow.Rules
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	using System;
 	using System.Collections;
 	using Dalronia.Core;
@@ -1462,12 +1463,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				set {}
 			}
 
-			void AreaBase.UpdateOffset(SpaceSpecifier space, ref FloatBounds absPos, bool include, ref double value, bool atStart, LayoutState context)
+			void AreaBase.Layout(SpaceSpecifier space, ref FloatBounds absPos, bool include, ref double value, bool atStart, LayoutState context)
 			{
 				throw new NotSupportedException();
 			}
 
-			void AreaBase.UpdateBoundary(SpaceSpecifier space, bool atStart)
+			void AreaBase.ApplySpace(SpaceSpecifier space, bool atStart)
 			{
 				throw new NotSupportedException();
 			}
@@ -1477,22 +1478,22 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				throw new NotSupportedException();
 			}
 
-			void AreaBase.ExtendLength(LevelTable param)
+			void AreaBase.FillLevels(LevelTable param)
 			{
 				throw new NotSupportedException();
 			}
 
-			double AreaBase.AdjustLength(double value, LevelTable param, int level)
+			double AreaBase.GetLevelHeight(double value, LevelTable param, int level)
 			{
 				throw new NotSupportedException();
 			}
 
-			bool AreaBase.IsWhitespaceOnly(bool def, FuzzyNumber spacing, bool atStart)
+			bool AreaBase.Adjust(bool def, FuzzyNumber spacing, bool atStart)
 			{
 				throw new NotSupportedException();
 			}
 
-			bool AreaBase.Collapsed
+			bool AreaBase.IsDirty
 			{
 				get
 				{
@@ -1503,7 +1504,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				}
 			}
 
-			double AreaBase.OffsetValue
+			double AreaBase.Offset
 			{
 				get
 				{
@@ -1563,7 +1564,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				get { return false; }
 			}
 
-			BoxEdges AlignmentContext.LineBoundary
+			BoxEdges AlignmentContext.Edges
 			{
 				get { throw new NotSupportedException(); }
 			}
@@ -1578,7 +1579,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				get { throw new NotSupportedException(); }
 			}
 
-			Placement AlignmentContext.Boxes
+			Placement AlignmentContext.Placement
 			{
 				get { throw new NotSupportedException(); }
 			}
@@ -1608,7 +1609,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				throw new NotSupportedException();
 			}
 
-			bool AlignmentContext.CanFit(LayoutState context0, bool override0)
+			bool AlignmentContext.Complete(LayoutState context0, bool override0)
 			{
 				throw new NotSupportedException();
 			}
@@ -1623,12 +1624,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				throw new NotSupportedException();
 			}
 
-			void AlignmentContext.DrawBorders(BackgroundPainter print, Point2D absolute)
+			void AlignmentContext.PaintBackground(BackgroundPainter print, Point2D absolute)
 			{
 				throw new NotSupportedException();
 			}
 
-			void AlignmentContext.ApplyStyles(BorderRenderer print, Point2D absolute)
+			void AlignmentContext.DrawCellBorder(BorderRenderer print, Point2D absolute)
 			{
 				throw new NotSupportedException();
 			}
@@ -1643,7 +1644,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				get { return parent.FontSize; }
 			}
 
-			IFont AlignmentContext.FontRef
+			IFont AlignmentContext.Font
 			{
 				get { return parent.FontRef; }
 			}

@@ -1,3 +1,6 @@
+using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
+using ElementName = Dalronia.Xml.PropertyName;
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;
 using Dalronia.Xml.FO.Attributes;
 using Dalronia.Xml.n00D4;
@@ -29,11 +32,11 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             {
                 return new FlowContainer(context, element, state.State);
             }
-            ContentCursor IElementFactory.CreateLayoutItem(FoElement element, ContentCursor cursor, LayoutState state)
+            ContentCursor IElementFactory.CreateCursor(FoElement element, ContentCursor cursor, LayoutState state)
             {
                 return new ContentIterator(element);
             }
-            UnitKind IElementFactory.GetNodeKind(FoElement element)
+            UnitKind IElementFactory.GetUnitKind(FoElement element)
             {
                 return UnitKind.None;
             }

@@ -1,3 +1,5 @@
+using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
+using ElementType = Dalronia.Xml.PropertyName;
 #pragma warning disable
 using System.Xml;
 using Dalronia.Xml.n00D4;

@@ -1,3 +1,4 @@
+using ElementName = Dalronia.Xml.PropertyName;
 using System;
 using System.Collections;
 using System.Reflection;

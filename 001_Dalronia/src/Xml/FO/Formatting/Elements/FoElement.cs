@@ -1,3 +1,6 @@
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using ElementName = Dalronia.Xml.PropertyName;
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;
 using System.Collections;
 using System.Xml;
@@ -599,12 +602,12 @@ namespace Dalronia.Xml.FO.Formatting.Elements
         {
             public object Object;
             n1B74Attribute n1B74Attribute.Resolve(IContext context){ return this; }
-            LengthValue n1B74Attribute.Evaluate(IContext context, double baseValue){ return new LengthValue(double.NaN, LengthValue.LengthUnit.None); }
-            LengthValue n1B74Attribute.Evaluate(IContext context, ElementName baseName, ElementName name){ return new LengthValue(double.NaN, LengthValue.LengthUnit.None); }
+            LengthValue n1B74Attribute.ToLength(IContext context, double baseValue){ return new LengthValue(double.NaN, LengthValue.LengthUnit.None); }
+            LengthValue n1B74Attribute.ToLength(IContext context, ElementName baseName, ElementName name){ return new LengthValue(double.NaN, LengthValue.LengthUnit.None); }
             int n1B74Attribute.Type{ get{ return -10; } }
-            LengthValue n1B74Attribute.Evaluate(IContext context, ElementName baseName){ return new LengthValue(double.NaN, LengthValue.LengthUnit.None); }
-            double n1B74Attribute.EvaluateNumber(IContext context, ElementName baseName){ return double.NaN; }
-            bool n1B74Attribute.IsEquivalentTo(n1B74Attribute other){ return false; }
+            LengthValue n1B74Attribute.ToLength(IContext context, ElementName baseName){ return new LengthValue(double.NaN, LengthValue.LengthUnit.None); }
+            double n1B74Attribute.GetAbsolute(IContext context, ElementName baseName){ return double.NaN; }
+            bool n1B74Attribute.HasSameUnit(n1B74Attribute other){ return false; }
         }
         
 		/// <summary>

@@ -1,3 +1,7 @@
+using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
+using ElementName = Dalronia.Xml.PropertyName;
+using ElementType = Dalronia.Xml.PropertyName;
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 #pragma warning disable
 using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.Parsing;

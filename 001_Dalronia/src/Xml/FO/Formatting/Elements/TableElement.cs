@@ -1,3 +1,4 @@
+using ElementType = Dalronia.Xml.PropertyName;
 #pragma warning disable
 using System.Collections;
 using Dalronia.Core;

@@ -1,3 +1,6 @@
+using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
+using ElementType = Dalronia.Xml.PropertyName;
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;
 using System.Xml;
 
@@ -27,7 +30,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements {
 			Flow.Iterators.AlignmentContext IElementFactory.CreateBox(FoElement element, Flow.Iterators.AlignmentContext parent, Flow.Iterators.LayoutState state) {
 				return null;
 			}
-			Flow.Iterators.ContentCursor IElementFactory.CreateIterator(FoElement element, Flow.Iterators.ContentCursor cursor, Flow.Iterators.LayoutState state) {
+			Flow.Iterators.ContentCursor IElementFactory.CreateCursor(FoElement element, Flow.Iterators.ContentCursor cursor, Flow.Iterators.LayoutState state) {
 				if (cursor.IsContainer) {
 					return new Flow.Iterators.BlockIterator(cursor.Element, cursor as Flow.Iterators.ContentIterator, state);
 				}
@@ -42,7 +45,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements {
 			bool IElementFactory.IsInlineLevel(FoElement element) {
 				return true;
 			}
-			ElementType IElementFactory.Name {
+			ElementType IElementFactory.ElementName {
 				get {
 					return XslFoSchema.TextElement;
 				}

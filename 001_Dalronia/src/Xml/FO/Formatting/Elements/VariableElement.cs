@@ -1,3 +1,4 @@
+using ElementType = Dalronia.Xml.PropertyName;
 using System.Xml;
 using System.Collections;
 

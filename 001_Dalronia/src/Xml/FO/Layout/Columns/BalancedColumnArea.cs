@@ -1,3 +1,4 @@
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -10,6 +11,7 @@ using AreaClasses = Dalronia.Xml.FO.Formatting.AreaClasses;
 
 namespace Dalronia.Xml.FO.Layout.Columns
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 
 	/// <summary>
 	/// Область, создаваемая для многоколоночных блоков

@@ -1,3 +1,4 @@
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -13,6 +14,7 @@ using AreaClasses = Dalronia.Xml.FO.Formatting.AreaClasses;
 
 namespace Dalronia.Xml.FO.Layout.Columns
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 
 	/// <summary>
 	///  Area

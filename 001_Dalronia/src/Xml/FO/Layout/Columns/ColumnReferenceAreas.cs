@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.FO.Layout.Columns
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	using Dalronia.Core;
 	using Dalronia.Drawing.Fonts;
 	using Dalronia.Xml.FO.Borders;
@@ -171,7 +172,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		AreaKind AlignmentContext.Kind
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -179,7 +180,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Orientation AlignmentContext.WritingMode
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -187,7 +188,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsRelative
+		bool AlignmentContext.IsFloating
 		{
 			get
 			{
@@ -195,7 +196,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsFixed
+		bool AlignmentContext.IsRelative
 		{
 			get
 			{
@@ -203,7 +204,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.UsesHorizontal
+		bool AlignmentContext.IsPositioned
 		{
 			get
 			{
@@ -211,7 +212,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.HasNoContent
+		bool AlignmentContext.CanBreak
 		{
 			get
 			{
@@ -219,7 +220,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsComplete
+		bool AlignmentContext.CanStretch
 		{
 			get
 			{
@@ -227,7 +228,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BoxEdges AlignmentContext.Borders
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -235,7 +236,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.StartEdge
+		FlowBox AlignmentContext.ContentArea
 		{
 			get
 			{
@@ -243,7 +244,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.EndEdge
+		FlowBox AlignmentContext.FlowRange
 		{
 			get
 			{
@@ -251,7 +252,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Placement AlignmentContext.Extent
+		Placement AlignmentContext.Placement
 		{
 			get
 			{
@@ -267,7 +268,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Bounds
+		FlowBox AlignmentContext.ClipRange
 		{
 			get
 			{
@@ -275,7 +276,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BlockProperties AlignmentContext.Tracker
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -283,7 +284,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		ContentCursor AlignmentContext.Iterate(LayoutState  state,ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor(LayoutState  state,ContentCursor cursor)
 		{
 			throw new System.Exception("Invalid call");
 		}
@@ -298,7 +299,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		/// content adds no separator. The result is true only when every remaining child fits, and
 		/// an empty region always fits.
 		/// </summary>
-		bool AlignmentContext.CanFit(LayoutState state,bool force)
+		bool AlignmentContext.Complete(LayoutState state,bool force)
 		{
 			bool onlySeparators = true;
 			foreach(AlignmentContext node in children)
@@ -333,11 +334,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.RenderArea(this, origin);
 		}
 
-		void AlignmentContext.RenderText(BackgroundPainter painter, Point2D origin)
+		void AlignmentContext.PaintBackground(BackgroundPainter painter, Point2D origin)
 		{
 		}
 
-		void AlignmentContext.RenderBlock(BorderRenderer painter, Point2D origin)
+		void AlignmentContext.DrawCellBorder(BorderRenderer painter, Point2D origin)
 		{
 		}
 
@@ -349,7 +350,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		double AlignmentContext.FontSizeValue
+		double AlignmentContext.FontSize
 		{
 			get
 			{
@@ -357,7 +358,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IFont AlignmentContext.Font2
+		IFont AlignmentContext.Font
 		{
 			get
 			{
@@ -365,7 +366,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		int AlignmentContext.ColumnIndex
+		int AlignmentContext.ChildCount
 		{
 			get
 			{
@@ -373,7 +374,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Offset AlignmentContext.Segment
+		Offset AlignmentContext.RelativeOffset
 		{
 			get
 			{
@@ -381,12 +382,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.ShiftStart(FlowBox box)
+		FlowBox AlignmentContext.ToOuter(FlowBox box)
 		{
 			return box;
 		}
 
-		FlowBox AlignmentContext.ShiftEnd(FlowBox box)
+		FlowBox AlignmentContext.ToInner(FlowBox box)
 		{
 			return box;
 		}
@@ -419,11 +420,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		#endregion // Clear
 		#region AreaBase
 		
-		void AreaBase.Resolve(SpaceSpecifier space, ref FloatBounds bounds, bool isBefore, ref double value, bool isFirst, LayoutState state)
+		void AreaBase.Layout(SpaceSpecifier space, ref FloatBounds bounds, bool isBefore, ref double value, bool isFirst, LayoutState state)
 		{
 		}
 
-		void AreaBase.OnPaintPass(SpaceSpecifier space, bool flag)
+		void AreaBase.ApplySpace(SpaceSpecifier space, bool flag)
 		{
 		}
 
@@ -455,21 +456,21 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			return null;
 		}
 
-		void AreaBase.Accumulate(LevelTable table)
+		void AreaBase.FillLevels(LevelTable table)
 		{
 		}
 
-		double AreaBase.Measure(double length, LevelTable table, int level)
+		double AreaBase.GetLevelHeight(double length, LevelTable table, int level)
 		{
 			return 0;
 		}
 
-		bool AreaBase.TryFit(bool conditional, FuzzyNumber length, bool isFirst)
+		bool AreaBase.Adjust(bool conditional, FuzzyNumber length, bool isFirst)
 		{
 			return false;
 		}
 
-		bool AreaBase.IsResolved
+		bool AreaBase.IsDirty
 		{
 			get
 			{ 
@@ -480,7 +481,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		double AreaBase.Position2
+		double AreaBase.Offset
 		{
 			get
 			{
@@ -649,7 +650,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		AreaKind AlignmentContext.Kind
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -657,7 +658,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Orientation AlignmentContext.WritingMode
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -665,7 +666,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsRelative
+		bool AlignmentContext.IsFloating
 		{
 			get
 			{
@@ -673,7 +674,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsFixed
+		bool AlignmentContext.IsRelative
 		{
 			get
 			{
@@ -681,7 +682,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.UsesHorizontal
+		bool AlignmentContext.IsPositioned
 		{
 			get
 			{
@@ -689,7 +690,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.HasNoContent
+		bool AlignmentContext.CanBreak
 		{
 			get
 			{
@@ -697,7 +698,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsComplete
+		bool AlignmentContext.CanStretch
 		{
 			get
 			{
@@ -705,7 +706,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BoxEdges AlignmentContext.Borders
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -713,7 +714,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.StartEdge
+		FlowBox AlignmentContext.ContentArea
 		{
 			get
 			{
@@ -721,7 +722,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.EndEdge
+		FlowBox AlignmentContext.FlowRange
 		{
 			get
 			{
@@ -729,7 +730,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Placement AlignmentContext.Extent
+		Placement AlignmentContext.Placement
 		{
 			get
 			{
@@ -745,7 +746,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Bounds
+		FlowBox AlignmentContext.ClipRange
 		{
 			get
 			{
@@ -753,7 +754,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BlockProperties AlignmentContext.Tracker
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -761,7 +762,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		ContentCursor AlignmentContext.Iterate(LayoutState  state,ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor(LayoutState  state,ContentCursor cursor)
 		{
 			throw new System.Exception("Invalid call");
 		}
@@ -774,7 +775,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		/// <summary>
 		/// Children are checked with the area's own layout state, not the layoutState passed in.
 		/// </summary>
-		bool AlignmentContext.CanFit(LayoutState layoutState,bool force)
+		bool AlignmentContext.Complete(LayoutState layoutState,bool force)
 		{
 			bool onlySeparators = true;
 			foreach(AlignmentContext node in children)
@@ -809,11 +810,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.RenderArea(this, origin);
 		}
 
-		void AlignmentContext.RenderText(BackgroundPainter painter, Point2D origin)
+		void AlignmentContext.PaintBackground(BackgroundPainter painter, Point2D origin)
 		{
 		}
 
-		void AlignmentContext.RenderBlock(BorderRenderer painter, Point2D origin)
+		void AlignmentContext.DrawCellBorder(BorderRenderer painter, Point2D origin)
 		{
 		}
 
@@ -825,7 +826,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		double AlignmentContext.FontSizeValue
+		double AlignmentContext.FontSize
 		{
 			get
 			{
@@ -833,7 +834,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IFont AlignmentContext.Font2
+		IFont AlignmentContext.Font
 		{
 			get
 			{
@@ -841,7 +842,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		int AlignmentContext.ColumnIndex
+		int AlignmentContext.ChildCount
 		{
 			get
 			{
@@ -849,7 +850,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Offset AlignmentContext.Segment
+		Offset AlignmentContext.RelativeOffset
 		{
 			get
 			{
@@ -857,12 +858,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.ShiftStart(FlowBox box)
+		FlowBox AlignmentContext.ToOuter(FlowBox box)
 		{
 			return box;
 		}
 
-		FlowBox AlignmentContext.ShiftEnd(FlowBox box)
+		FlowBox AlignmentContext.ToInner(FlowBox box)
 		{
 			return box;
 		}
@@ -897,11 +898,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		#endregion // Clear
 		#region AreaBase
 		
-		void AreaBase.Resolve(SpaceSpecifier space, ref FloatBounds bounds, bool isBefore, ref double value, bool isFirst, LayoutState state)
+		void AreaBase.Layout(SpaceSpecifier space, ref FloatBounds bounds, bool isBefore, ref double value, bool isFirst, LayoutState state)
 		{
 		}
 
-		void AreaBase.OnPaintPass(SpaceSpecifier space, bool flag)
+		void AreaBase.ApplySpace(SpaceSpecifier space, bool flag)
 		{
 		}
 
@@ -932,21 +933,21 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			return null;
 		}
 
-		void AreaBase.Accumulate(LevelTable table)
+		void AreaBase.FillLevels(LevelTable table)
 		{
 		}
 
-		double AreaBase.Measure(double length, LevelTable table, int level)
+		double AreaBase.GetLevelHeight(double length, LevelTable table, int level)
 		{
 			return 0;
 		}
 
-		bool AreaBase.TryFit(bool conditional, FuzzyNumber length, bool isFirst)
+		bool AreaBase.Adjust(bool conditional, FuzzyNumber length, bool isFirst)
 		{
 			return false;
 		}
 
-		bool AreaBase.IsResolved
+		bool AreaBase.IsDirty
 		{
 			get
 			{ 
@@ -957,7 +958,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		double AreaBase.Position2
+		double AreaBase.Offset
 		{
 			get
 			{
@@ -1025,7 +1026,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Orientation AlignmentContext.WritingMode
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -1073,7 +1074,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BoxEdges AlignmentContext.Borders
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -1121,7 +1122,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BlockProperties AlignmentContext.Tracker
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -1129,7 +1130,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		ContentCursor AlignmentContext.Iterate(LayoutState  state,ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor(LayoutState  state,ContentCursor cursor)
 		{
 			throw new System.Exception("Invalid call");
 		}
@@ -1174,7 +1175,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			return BreakFlag.Create(true,FormatResultType.Complete);
 		}
 
-		bool AlignmentContext.CanFit(LayoutState state,bool force)
+		bool AlignmentContext.Complete(LayoutState state,bool force)
 		{
 			bool result = true;
 			foreach(AlignmentContext node in children)
@@ -1207,11 +1208,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.RenderArea(this, origin);
 		}
 
-		void AlignmentContext.RenderText(BackgroundPainter painter, Point2D origin)
+		void AlignmentContext.PaintBackground(BackgroundPainter painter, Point2D origin)
 		{
 		}
 
-		void AlignmentContext.RenderBlock(BorderRenderer painter, Point2D origin)
+		void AlignmentContext.DrawCellBorder(BorderRenderer painter, Point2D origin)
 		{
 		}
 
@@ -1223,7 +1224,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		double AlignmentContext.FontSizeValue
+		double AlignmentContext.FontSize
 		{
 			get
 			{
@@ -1231,7 +1232,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IFont AlignmentContext.Font2
+		IFont AlignmentContext.Font
 		{
 			get
 			{
@@ -1239,7 +1240,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		int AlignmentContext.ColumnIndex
+		int AlignmentContext.ChildCount
 		{
 			get
 			{
@@ -1247,7 +1248,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Offset AlignmentContext.Segment
+		Offset AlignmentContext.RelativeOffset
 		{
 			get
 			{

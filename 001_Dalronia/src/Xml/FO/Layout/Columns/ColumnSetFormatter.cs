@@ -1,3 +1,4 @@
+using ElementType = Dalronia.Xml.PropertyName;
 using System;
 using System.Collections;
 
@@ -13,6 +14,7 @@ using Dalronia.Xml.FO.IndexRanges;
 
 namespace Dalronia.Xml.FO.Layout.Columns
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	internal class ColumnSetFormatter : AlignmentContext
 	{
 		#region Position
@@ -44,9 +46,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			#region ContentCursor Members
 
-			bool ContentCursor.IsContainer { get {return true;} }
+			bool ContentCursor.IsPositioned { get {return true;} }
 
-			bool ContentCursor.HasMore()
+			bool ContentCursor.IsFinished()
 			{
 				ContentCursor copy = iterator.Clone( null );
 				if( copy.HasMore() )
@@ -74,7 +76,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				return iterator.Next( state );
 			}
 
-			AlignmentContext ContentCursor.ResolvePosition( AlignmentContext parent, LayoutState state )
+			AlignmentContext ContentCursor.CreateBox( AlignmentContext parent, LayoutState state )
 			{
 				return new ColumnSetFormatter( parent, state.State );
 			}
@@ -84,12 +86,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				return MemberwiseClone() as ContentCursor;
 			}
 
-			bool ContentCursor.HasAdvanced()
+			bool ContentCursor.HasNext()
 			{
 				throw new Exception( "Invalid call" );
 			}
 
-			void ContentCursor.Advance()
+			void ContentCursor.Skip()
 			{
 				iterator.Advance();
 			}

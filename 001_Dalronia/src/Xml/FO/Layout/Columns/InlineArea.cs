@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.FO.Layout.Columns
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
     using Dalronia.Xml.FO.Flow.Iterators;
 
     internal class InlineArea : AreaBase, AlignmentContext

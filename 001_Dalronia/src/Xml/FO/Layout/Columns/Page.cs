@@ -1,5 +1,7 @@
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Layout.Columns
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
@@ -155,7 +157,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			{}
 		}
 
-		IAreaBehavior AlignmentContext.Kind
+		IAreaBehavior AlignmentContext.Behavior
 		{
 			get
 			{
@@ -171,7 +173,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Orientation AlignmentContext.Bounds
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -228,7 +230,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BoxEdges AlignmentContext.Spacing
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -252,7 +254,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FoElement AlignmentContext.Element2
+		FoElement AlignmentContext.Element
 		{
 			get
 			{
@@ -268,7 +270,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BlockProperties AlignmentContext.Context
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -276,7 +278,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		ContentCursor AlignmentContext.Measure (LayoutState state, ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor (LayoutState state, ContentCursor cursor)
 		{
 			throw new Exception ("Invalid call");
 		}
@@ -311,7 +313,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			return ((AlignmentContext) this).TryLayout (state, isFinal);
 		}
 
-		bool AlignmentContext.TryLayout (LayoutState state, bool isFinal)
+		bool AlignmentContext.Complete (LayoutState state, bool isFinal)
 		{
 			// Missing regions are added only on non-final passes; the final pass lays out just the
 			// regions that already exist.
@@ -351,7 +353,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			throw new Exception ("Invalid call");
 		}
 
-		Placement AlignmentContext.Builder
+		Placement AlignmentContext.Placement
 		{
 			get
 			{
@@ -435,10 +437,10 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.n0F3A.n00A6 (graphicsState);
 		}
 
-		void AlignmentContext.ApplyBlockVisit (BackgroundPainter painter, Point2D offset)
+		void AlignmentContext.PaintBackground (BackgroundPainter painter, Point2D offset)
 		{}
 
-		void AlignmentContext.ApplyInlineVisit (BorderRenderer painter, Point2D offset)
+		void AlignmentContext.DrawCellBorder (BorderRenderer painter, Point2D offset)
 		{}
 
 		ICollection AlignmentContext.Children
@@ -457,7 +459,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IFont AlignmentContext.FontInfo
+		IFont AlignmentContext.Font
 		{
 			get
 			{
@@ -465,7 +467,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		int AlignmentContext.Depth
+		int AlignmentContext.ChildCount
 		{
 			get
 			{
@@ -473,7 +475,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Offset AlignmentContext.Origin
+		Offset AlignmentContext.RelativeOffset
 		{
 			get
 			{
@@ -631,7 +633,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IAreaBehavior AlignmentContext.Kind
+		IAreaBehavior AlignmentContext.Behavior
 		{
 			get
 			{
@@ -639,7 +641,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		AreaKind AlignmentContext.Category2
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -647,7 +649,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Orientation AlignmentContext.Bounds
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -655,7 +657,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsInline
+		bool AlignmentContext.IsFloating
 		{
 			get
 			{
@@ -663,7 +665,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsBlock
+		bool AlignmentContext.IsRelative
 		{
 			get
 			{
@@ -671,7 +673,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsContainer
+		bool AlignmentContext.IsPositioned
 		{
 			get
 			{
@@ -679,7 +681,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.KeepTogetherFlag
+		bool AlignmentContext.CanBreak
 		{
 			get
 			{
@@ -687,7 +689,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.KeepWithNextFlag
+		bool AlignmentContext.CanStretch
 		{
 			get
 			{
@@ -695,7 +697,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BoxEdges AlignmentContext.Spacing
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -703,7 +705,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Start2
+		FlowBox AlignmentContext.ContentArea
 		{
 			get
 			{
@@ -711,7 +713,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Content2
+		FlowBox AlignmentContext.FlowRange
 		{
 			get
 			{
@@ -719,7 +721,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FoElement AlignmentContext.Element2
+		FoElement AlignmentContext.Element
 		{
 			get
 			{
@@ -727,7 +729,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Finish
+		FlowBox AlignmentContext.ClipRange
 		{
 			get
 			{
@@ -735,7 +737,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BlockProperties AlignmentContext.Context
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -743,7 +745,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		ContentCursor AlignmentContext.Measure (LayoutState state, ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor (LayoutState state, ContentCursor cursor)
 		{
 			throw new Exception ("Invalid call");
 		}
@@ -753,7 +755,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			throw new Exception ("Invalid call");
 		}
 
-		Placement AlignmentContext.Builder
+		Placement AlignmentContext.Placement
 		{
 			get
 			{
@@ -763,7 +765,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.TryLayout (LayoutState state, bool isFinal)
+		bool AlignmentContext.Complete (LayoutState state, bool isFinal)
 		{
 			bool success = true;
 
@@ -790,10 +792,10 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.n1C0C (this, offset);
 		}
 
-		void AlignmentContext.ApplyBlockVisit (BackgroundPainter painter, Point2D offset)
+		void AlignmentContext.PaintBackground (BackgroundPainter painter, Point2D offset)
 		{}
 
-		void AlignmentContext.ApplyInlineVisit (BorderRenderer painter, Point2D offset)
+		void AlignmentContext.DrawCellBorder (BorderRenderer painter, Point2D offset)
 		{}
 
 		ICollection AlignmentContext.Children
@@ -812,7 +814,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IFont AlignmentContext.FontInfo
+		IFont AlignmentContext.Font
 		{
 			get
 			{
@@ -820,7 +822,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		int AlignmentContext.Depth
+		int AlignmentContext.ChildCount
 		{
 			get
 			{
@@ -828,7 +830,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Offset AlignmentContext.Origin
+		Offset AlignmentContext.RelativeOffset
 		{
 			get
 			{
@@ -836,12 +838,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.AdjustStart (FlowBox box)
+		FlowBox AlignmentContext.ToOuter (FlowBox box)
 		{
 			return box;
 		}
 
-		FlowBox AlignmentContext.AdjustEnd (FlowBox box)
+		FlowBox AlignmentContext.ToInner (FlowBox box)
 		{
 			return box;
 		}
@@ -981,7 +983,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IAreaBehavior AlignmentContext.Kind
+		IAreaBehavior AlignmentContext.Behavior
 		{
 			get
 			{
@@ -997,7 +999,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Orientation AlignmentContext.Bounds
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -1045,7 +1047,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BoxEdges AlignmentContext.Spacing
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -1085,7 +1087,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BlockProperties AlignmentContext.Context
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -1093,7 +1095,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		ContentCursor AlignmentContext.Measure (LayoutState state, ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor (LayoutState state, ContentCursor cursor)
 		{
 			throw new Exception ("Invalid call");
 		}
@@ -1103,7 +1105,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			return null;
 		}
 
-		Placement AlignmentContext.Builder
+		Placement AlignmentContext.Placement
 		{
 			get
 			{
@@ -1143,7 +1145,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			return layout.Format (state, cursor);
 		}
 
-		bool AlignmentContext.TryLayout (LayoutState state, bool isFinal)
+		bool AlignmentContext.Complete (LayoutState state, bool isFinal)
 		{
 			bool success = true;
 
@@ -1168,12 +1170,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.n1C0C (this, offset);
 		}
 
-		void AlignmentContext.ApplyBlockVisit (BackgroundPainter painter, Point2D offset)
+		void AlignmentContext.PaintBackground (BackgroundPainter painter, Point2D offset)
 		{
 			painter.PaintBackground (offset, placement.BorderArea, element);
 		}
 
-		void AlignmentContext.ApplyInlineVisit (BorderRenderer painter, Point2D offset)
+		void AlignmentContext.DrawCellBorder (BorderRenderer painter, Point2D offset)
 		{
 			painter.DrawCellBorder (offset, placement.BorderArea, placement.PaddedArea, placement.Lengths);
 		}
@@ -1194,7 +1196,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IFont AlignmentContext.FontInfo
+		IFont AlignmentContext.Font
 		{
 			get
 			{

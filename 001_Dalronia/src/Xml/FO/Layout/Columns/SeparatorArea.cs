@@ -5,6 +5,7 @@ using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Formatting;
 namespace Dalronia.Xml.FO.Layout.Columns
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	internal class SeparatorArea : ColumnArea
 	{
 		public SeparatorArea (AlignmentContext alignmentContext, FoDocumentRenderer documentRenderer) : base (alignmentContext, documentRenderer, null)
