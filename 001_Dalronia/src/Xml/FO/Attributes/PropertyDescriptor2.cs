@@ -11,18 +11,18 @@ namespace Dalronia.Xml.FO.Attributes
 	{
 		public delegate n1B74Attribute AttributeFactory( IXmlElement element );
 
-		private Dalronia.Xml.n00D4.n243E name;
+		private Dalronia.Xml.n00D4.AttributeFactory name;
 		private object defaultValue;
 		private bool inherited;
 
-		public PropertyDescriptor2( Dalronia.Xml.n00D4.n243E name, object defaultValue, bool inherited )
+		public PropertyDescriptor2( Dalronia.Xml.n00D4.AttributeFactory name, object defaultValue, bool inherited )
 		{
 			this.name = name;
 			this.defaultValue = defaultValue;
 			this.inherited  = inherited;
 		}
 
-		public Dalronia.Xml.n00D4.n243E Definition
+		public Dalronia.Xml.n00D4.AttributeFactory Definition
 		{
 			get
 			{

@@ -203,7 +203,7 @@ namespace Dalronia.Xml.FO.Borders
 						break;
 				}
 
-				LengthValue = StyleAttribute.n1B9A(context, 0).Value;
+				LengthValue = StyleAttribute.ToLength(context, 0).Value;
 			}
 			else
 			{

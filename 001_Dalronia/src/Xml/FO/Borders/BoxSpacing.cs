@@ -156,7 +156,7 @@ namespace Dalronia.Xml.FO.Borders {
     public static BoxSpacing Create(AlignmentContext context, FoElement element, bool alwaysCreate) {
       if (alwaysCreate) {
         if (element == null || element.Attributes == null || element.Attributes[XslFoSchema.HasBordersAttribute] == null) {
-          BoxSpacing result = Create(context.WritingMode);
+          BoxSpacing result = Create(context.BlockProgression);
           result.Left = BorderSpecification.Create(new Attributes.BorderAttribute(), element, context.Properties.Context.Resources);
           result.Right = BorderSpecification.Create(new Attributes.BorderAttribute(), element, context.Properties.Context.Resources);
           result.Top = BorderSpecification.Create(new Attributes.BorderAttribute(), element, context.Properties.Context.Resources);
@@ -311,7 +311,7 @@ namespace Dalronia.Xml.FO.Borders {
         // The BoxArea maps the logical sides onto these four physical attribute objects for the
         // current writing mode. Merging the before, after, start and end attributes into it
         // therefore changes left, right, top and bottom in place.
-        BoxArea area = new BoxArea(left, right, bottom, top, context.WritingMode);
+        BoxArea area = new BoxArea(left, right, bottom, top, context.BlockProgression);
 
         attribute = element.Attributes[XslFoSchema.BorderBeforeAttribute] as Attributes.BorderAttribute;
         if (attribute != null) {
@@ -357,7 +357,7 @@ namespace Dalronia.Xml.FO.Borders {
         
         // The result is built for the context's writing mode. Its physical setters place each
         // border in the matching logical slot.
-        BoxSpacing result = Create(context.WritingMode);
+        BoxSpacing result = Create(context.BlockProgression);
         result.Left = BorderSpecification.Create(
           left,
           element, 
@@ -405,7 +405,7 @@ namespace Dalronia.Xml.FO.Borders {
       
       if (alwaysCreate) {
         if (element == null || element.Attributes == null || element.Attributes[XslFoSchema.HasBordersAttribute] == null) {
-          BoxSpacing result = Create(context.WritingMode, boxKind);
+          BoxSpacing result = Create(context.BlockProgression, boxKind);
           result.Left = BorderSegment.Create(new Attributes.BorderAttribute(), context, boxKind, borderModel, -1);
           result.Right = BorderSegment.Create(new Attributes.BorderAttribute(), context, boxKind, borderModel, -1);
           result.Top = BorderSegment.Create(new Attributes.BorderAttribute(), context, boxKind, borderModel, -1);
@@ -554,7 +554,7 @@ namespace Dalronia.Xml.FO.Borders {
           }
         }
 
-        BoxArea area = new BoxArea(left, right, bottom, top, context.WritingMode);
+        BoxArea area = new BoxArea(left, right, bottom, top, context.BlockProgression);
 
         attribute = element.Attributes[XslFoSchema.BorderBeforeAttribute] as Attributes.BorderAttribute;
         if (attribute != null) {
@@ -614,7 +614,7 @@ namespace Dalronia.Xml.FO.Borders {
         }
 
 
-        BoxSpacing result = Create(context.WritingMode, boxKind); 
+        BoxSpacing result = Create(context.BlockProgression, boxKind); 
 
         // Precedences start at int.MinValue. They are read from attributes only for border model
         // 2, so other models pass the minimum for every side.
@@ -638,7 +638,7 @@ namespace Dalronia.Xml.FO.Borders {
         // Maps the logical precedences to physical sides for the writing mode, so each physical
         // segment gets the precedence of its logical side.
         BoxArea precedence = new BoxArea(
-          context.WritingMode,
+          context.BlockProgression,
             beforePrecedence,
             afterPrecedence,
             startPrecedence,

@@ -179,10 +179,10 @@ namespace Dalronia.Xml.FO.Borders {
 					// In this overload a missing min, opt or max becomes NaN, whereas the Area
 					// overload uses 0.0; callers may depend on the difference.
 					space=FuzzyNumber.CreateFilled(
-						attribute.Minimum!=null?attribute.Minimum.Evaluate(context, parentSize).Value:double.NaN,
-						attribute.Optimum!=null?attribute.Optimum.Evaluate(context, parentSize).Value:double.NaN,
-						attribute.Maximum!=null?attribute.Maximum.Evaluate(context, parentSize).Value:double.NaN,
-						(attribute.Precedence!=null&&attribute.Precedence.Type==3)?int.MaxValue:attribute.Precedence!=null?(int)attribute.Precedence.Evaluate(context, 0).Value:0,
+						attribute.Minimum!=null?attribute.Minimum.ToLength(context, parentSize).Value:double.NaN,
+						attribute.Optimum!=null?attribute.Optimum.ToLength(context, parentSize).Value:double.NaN,
+						attribute.Maximum!=null?attribute.Maximum.ToLength(context, parentSize).Value:double.NaN,
+						(attribute.Precedence!=null&&attribute.Precedence.Type==3)?int.MaxValue:attribute.Precedence!=null?(int)attribute.Precedence.ToLength(context, 0).Value:0,
 						attribute.Conditionality==null||attribute.Conditionality.Type==1
 						);
 				}
@@ -198,10 +198,10 @@ namespace Dalronia.Xml.FO.Borders {
 			public override void Init(ResolveContext context, Area parent, Area name, double conditionalLength, ProgressTracker progress) {
 				if(attribute!=null) {
 					space=FuzzyNumber.CreateFilled(
-						attribute.Minimum!=null?attribute.Minimum.Evaluate(context, parent, name).Value:0.0,
-						attribute.Optimum!=null?attribute.Optimum.Evaluate(context, parent, name).Value:0.0,
-						attribute.Maximum!=null?attribute.Maximum.Evaluate(context, parent, name).Value:0.0,
-						(attribute.Precedence!=null&&attribute.Precedence.Type==3)?int.MaxValue:attribute.Precedence!=null?(int)attribute.Precedence.Evaluate(context, 0).Value:0,
+						attribute.Minimum!=null?attribute.Minimum.ToLength(context, parent, name).Value:0.0,
+						attribute.Optimum!=null?attribute.Optimum.ToLength(context, parent, name).Value:0.0,
+						attribute.Maximum!=null?attribute.Maximum.ToLength(context, parent, name).Value:0.0,
+						(attribute.Precedence!=null&&attribute.Precedence.Type==3)?int.MaxValue:attribute.Precedence!=null?(int)attribute.Precedence.ToLength(context, 0).Value:0,
 						attribute.Conditionality==null||attribute.Conditionality.Type==1
 						);
 				}

@@ -47,7 +47,7 @@ namespace Dalronia.Xml.FO.Borders {
 			Format=((FoTextAttribute)element[XslFoSchema.Format]).Value;
 			SplitFormat();
 			groupingSeparator=((FoTextAttribute)element[XslFoSchema.GroupingSeparatorAttribute]).Value;
-			groupingSize=(int)element[XslFoSchema.GroupingSizeAttribute].Evaluate(null,0.0).Value;
+			groupingSize=(int)element[XslFoSchema.GroupingSizeAttribute].ToLength(null,0.0).Value;
 			country=((FoTextAttribute)element[XslFoSchema.CountryAttribute]).Value;
 			Language=((FoTextAttribute)element[XslFoSchema.LanguageAttribute]).Value;
 			alphabet="";

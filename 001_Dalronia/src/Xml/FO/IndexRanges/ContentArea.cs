@@ -111,7 +111,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             // is already empty.
             do {
                 cursor.Skip();
-            } while (cursor.HasMore());
+            } while (cursor.IsFinished());
             return false;
         }
         public override FormatResult Format(LayoutState state, ContentCursor cursor)
@@ -189,7 +189,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 this.offsets.Indents.CrossStart = 0;
                 this.offsets.Update(this.offsets.ContentBox, this);
                 // Retained only when the cursor is empty, meaning all content fit.
-                this.isRetained = !cursor.HasMore();
+                this.isRetained = !cursor.IsFinished();
                 return FormatResult.Create(true, FormatResultType.Completed);
             }
             if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
@@ -206,7 +206,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 this.offsets.ContentBox.End = this.rotatedArea.MainSize.Peak - this.offsets.ContentBox.Start;
             }
-            this.isRetained = !cursor.HasMore();
+            this.isRetained = !cursor.IsFinished();
             // Even when interrupted, this path still reports that content was placed (true).
             if (state.Floats.Stop)
             {
@@ -359,9 +359,9 @@ namespace Dalronia.Xml.FO.IndexRanges
                 // Normal flow places nothing. The item counts as complete and empty, and all of
                 // its content is consumed here, because layout happens in CanFit.
                 this.HasNoContent = (this.IsComplete = true);
-                if (cursor.HasMore())
+                if (cursor.IsFinished())
                 {
-                    while (cursor.HasMore())
+                    while (cursor.IsFinished())
                     {
                         cursor.Skip();
                     }
@@ -376,7 +376,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 do {
                     cursor.Skip();
-                } while (cursor.HasMore());
+                } while (cursor.IsFinished());
                 return false;
             }
             virtual protected FlowBox GetAnchorArea()
@@ -399,7 +399,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // left/right are evaluated against the anchor width and top/bottom against its
                 // height. An unset side stays NaN and is treated as auto below.
-                this.position = FlowBox.Create(this.element[XslFoSchema.Left].Evaluate(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Right].Evaluate(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Bottom].Evaluate(this.tracker, this.anchorBox.Height).ToNumber(), this.element[XslFoSchema.Top].Evaluate(this.tracker, this.anchorBox.Height).ToNumber(), this.writingMode);
+                this.position = FlowBox.Create(this.element[XslFoSchema.Left].ToLength(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Right].ToLength(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Bottom].ToLength(this.tracker, this.anchorBox.Height).ToNumber(), this.element[XslFoSchema.Top].ToLength(this.tracker, this.anchorBox.Height).ToNumber(), this.writingMode);
                 switch (this.borders.Start.Type)
                 {
                     // An indent supplies the offset only when the property is auto. Any other

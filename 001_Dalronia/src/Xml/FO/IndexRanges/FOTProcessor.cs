@@ -265,7 +265,7 @@ internal class TableBox : ISplittable, Area {
 
     BreakFlag Area.Format(FormatState state, AreaIterator iterator) {
 
-        hasNoContent = !iterator.HasAdvanced();
+        hasNoContent = !iterator.HasNext();
 
         LayoutHelper.LayoutInline(state, this, out bounds, true);
 
@@ -345,7 +345,7 @@ internal class TableBox : ISplittable, Area {
                     // only stepped over, so it is not laid out a second time.
                     case "table-caption": {
 
-                        iterator.Advance();
+                        iterator.Skip();
 
                         break;
                     }
@@ -353,7 +353,7 @@ internal class TableBox : ISplittable, Area {
 
                         FormatState tableState = state.Clone();
 
-                        table = item.ResolvePosition(this, tableState) as TableLayout;
+                        table = item.CreateBox(this, tableState) as TableLayout;
                         
                         tableState.Initial  = new SpaceState();
                         tableState.Working  = new SpaceState();
@@ -441,7 +441,7 @@ internal class TableBox : ISplittable, Area {
         }
 
 
-        isComplete = !iterator.HasMore();
+        isComplete = !iterator.IsFinished();
 
         areaLayout.OuterArea.CrossStart = 0;
         areaLayout.OuterArea.CrossEnd  = width;
@@ -506,12 +506,12 @@ internal class TableBox : ISplittable, Area {
         childState.Trailing = size;
 
         // When no items remain, the iterator is still advanced so the caller sees progress.
-        if( iterator.HasMore()) {
+        if( iterator.IsFinished()) {
 
-            while( iterator.HasMore()) {
+            while( iterator.IsFinished()) {
 
                 AreaIterator next = iterator.Next(state);
-                Area area = next.ResolvePosition(this, state);
+                Area area = next.CreateBox(this, state);
 
                 if( area != null) {
 
@@ -521,7 +521,7 @@ internal class TableBox : ISplittable, Area {
         }
         else {
 
-            iterator.Advance();
+            iterator.Skip();
         }
 
         return false;
@@ -550,7 +550,7 @@ internal class TableBox : ISplittable, Area {
 
                 area = box as ISplittable;
 
-                if( !area.IsSplit) {
+                if( !area.IsDirty) {
 
                     LevelTable sum_cs = levels; 
 
@@ -591,7 +591,7 @@ internal class TableBox : ISplittable, Area {
 
                     ISplittable area = box as ISplittable;
 
-                    if( !area.IsSplit) {
+                    if( !area.IsDirty) {
 
                         currentClear = FuzzyNumber.Combine( 
                             currentClear, 
@@ -605,9 +605,9 @@ internal class TableBox : ISplittable, Area {
                         // position used to place each child.
                         total += currentClear.DistanceFromMinimum(scale);
 
-                        area.Position2 = sumClear + box.ContentRange.Start + area.Clear;
+                        area.Offset = sumClear + box.ContentRange.Start + area.Clear;
 
-                        total += area.MeasureExtent( scale, levels, level);
+                        total += area.GetLevelHeight( scale, levels, level);
 
                         sumClear += box.ContentRange.MainExtent;
 

@@ -39,7 +39,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			
 			// A container with no parent starts in RightUp; otherwise it inherits the parent's
 			// writing mode.
-			writingMode = (parent == null ? Dalronia.Core.Orientation.RightUp : parent.WritingMode);
+			writingMode = (parent == null ? Dalronia.Core.Orientation.RightUp : parent.BlockProgression);
 		}
 
         public
@@ -49,7 +49,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			startSide = Dalronia.Core.SideKind.Backward;
 			endSide = Dalronia.Core.SideKind.AfterEdge;
 			
-			writingMode = (parent == null ? Dalronia.Core.Orientation.RightUp : parent.WritingMode);
+			writingMode = (parent == null ? Dalronia.Core.Orientation.RightUp : parent.BlockProgression);
 
             isRetained = false;
 
@@ -104,7 +104,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
         /// </summary>
         public override void Accumulate(LevelTable table) {
             if (element != null && element.Name == XslFoSchema.BlockElement
-            	&& parent.IsRelative == true && parent.ChildItems.Count == 1
+            	&& parent.IsRelative == true && parent.Children.Count == 1
             	&& (children == null || children.Count == 0)) {
                 table[-1] += new Dalronia.Xml.FO.Borders.LengthSpec(0, 1000, 1000);
             } else {
@@ -118,7 +118,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
         /// </summary>
         public override double Measure(double available, LevelTable table, int level) {
             if (level == -1 && element != null && element.Name == XslFoSchema.BlockElement
-            	&& parent.IsRelative == true && parent.ChildItems.Count == 1) {
+            	&& parent.IsRelative == true && parent.Children.Count == 1) {
 				if (children == null || children.Count == 0) {
 				
 					double extra = new Dalronia.Xml.FO.Borders.LengthSpec(0, 1000, 1000).ToDouble(available);

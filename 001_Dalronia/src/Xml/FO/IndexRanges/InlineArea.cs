@@ -32,14 +32,14 @@ namespace Dalronia.Xml.FO.IndexRanges
 			             FoDocumentRenderer ev, 
 			             IArea parent) : base(el, ev, parent)
 		{
-			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.WritingMode);
+			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.BlockProgression);
 			borders = new BoxEdges(writingMode);
 		}
 
 		public InlineArea(IArea parent, FoElement new_el, FoDocumentRenderer new_ev) : base(parent, 
 			                        new_el, new_ev)
 		{
-			writingMode = (this.parent == null) ? Orientation.RightUp : this.parent.WritingMode;
+			writingMode = (this.parent == null) ? Orientation.RightUp : this.parent.BlockProgression;
 			borders = new BoxEdges(writingMode);
 		}
 
@@ -215,11 +215,11 @@ namespace Dalronia.Xml.FO.IndexRanges
 			// before edges of the parent, grandparent and great-grandparent. This casts the parent
 			// and grandparent to AreaBase and the parent to Row, so the nesting must always match
 			// that shape.
-			double br = blockOffset + ((AreaBase)parent).Position2 + parent.Offsets.BeforeEdge
-			                  + ((AreaBase)parent.Parent).Position2 - parent.Parent.Offsets.BeforeEdge
-			                  - parent.Parent.Parent.Offsets.BeforeEdge
+			double br = blockOffset + ((AreaBase)parent).Offset + parent.Placement.BeforeEdge
+			                  + ((AreaBase)parent.Parent).Offset - parent.Parent.Placement.BeforeEdge
+			                  - parent.Parent.Parent.Placement.BeforeEdge
 			                 ;
-			center = state + parent.WritingMode.EndVector * br;
+			center = state + parent.BlockProgression.EndVector * br;
 			if (segment != null)
 				segment.Position = center + segment * writingMode;
 
@@ -354,7 +354,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 				// Grows the after edge so the cell's cross extent plus twice the table's half
 				// spacing matches the parent's outer cross extent. For example, an outer extent of
 				// 50, a final area of 40 and a half spacing of 2 add 6.
-				offsets.AfterEdge += Parent.Offsets.OuterArea.CrossExtent - offsets.FinalArea.CrossExtent - 2d * currArea.HalfSpacing;
+				offsets.AfterEdge += Parent.Placement.OuterArea.CrossExtent - offsets.FinalArea.CrossExtent - 2d * currArea.HalfSpacing;
 			}
 			
 			bool isOk = base.CanFit (area, is_first);
@@ -384,7 +384,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 					Position2 = offsets.FinalArea.CrossStart + currArea.HalfSpacing;
 				}
 				
-				offsets.AfterEdge += Parent.Offsets.OuterArea.CrossExtent - offsets.FinalArea.CrossExtent - 2d * currArea.HalfSpacing;
+				offsets.AfterEdge += Parent.Placement.OuterArea.CrossExtent - offsets.FinalArea.CrossExtent - 2d * currArea.HalfSpacing;
 			}
 			
 			// It deliberately calls the base CanFit rather than this class's override, so the

@@ -466,7 +466,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// </summary>
 		private void PlaceArea(SegmentList.Segment segment, AlignmentContext area, LayoutState state, LayoutItem item, FloatBounds bounds) {
 			if(area != null) {
-				if(area.Positioning.InFlow) {
+				if(area.Behavior.InFlow) {
 					FormattingObject child = area as FormattingObject;
 
 					item.Constraint.Restore(ref bounds);
@@ -509,8 +509,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// Finished with no area.
 		/// </summary>
 		public BreakFlag Format(LayoutState state, ContentCursor cursor) {
-			if(!cursor.HasMore()) {
-				cursor.Advance();
+			if(!cursor.IsFinished()) {
+				cursor.Skip();
 				return BreakFlag.Create(false, FormatResultType.Finished);
 			}
 
@@ -528,7 +528,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			// Text indent applies only when the cursor has not yet advanced, that is, on the first
 			// line of the block. This also sets isContinued.
-			double startIndent = (isContinued = !cursor.HasAdvanced()) ? lineProperties.TextIndent : 0D;
+			double startIndent = (isContinued = !cursor.HasNext()) ? lineProperties.TextIndent : 0D;
 			double endIndent = double.NaN;
 
 			boxLayout.Arrange(state.Leading.Clone(), this);
@@ -594,7 +594,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 						UpdatePageNumbers(child.Element, lineState, lineState.Breaker);
 
-						FormattingObject area = child.ResolvePosition(this, lineState) as FormattingObject;
+						FormattingObject area = child.CreateBox(this, lineState) as FormattingObject;
 						if(area != null) {
 							item = lineState.Floats.Last;
 							bounds = lineState.Floats.Last.Constraint;
@@ -625,7 +625,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 									// If IndexOf returns -1, index becomes 0, and every in-flow
 									// child is removed from the segment.
 									int index = segment.Children.IndexOf(areaSplit.LastChild) + 1;
-									while(index < segment.Children.Count && !(segment.Children[index] as AlignmentContext).Positioning.InFlow) {
+									while(index < segment.Children.Count && !(segment.Children[index] as AlignmentContext).Behavior.InFlow) {
 										index++;
 									}
 									segment.Children.RemoveRange(index, segment.Children.Count - index);
@@ -917,7 +917,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			double maxAfter = double.NegativeInfinity;
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Positioning.InFlow) {
+				if(child.Behavior.InFlow) {
 					child.MeasureExtents(alignment, ref before, ref after, ref maxBefore, ref maxAfter, ref score, lineHeight.Minimum, 0, adjustment);
 				}
 			}
@@ -933,7 +933,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Positioning.InFlow) {
+				if(child.Behavior.InFlow) {
 					child.AlignBaseline(alignment.Baseline, before, after);
 				}
 			}
@@ -946,7 +946,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			after = depth;
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Positioning.InFlow) {
+				if(child.Behavior.InFlow) {
 					child.UpdateExtents(alignment.Baseline, ref before, ref after, strategy, adjustment, 0);
 				}
 			}
@@ -1090,7 +1090,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			while(iterator.HasMore()) {
 				ContentCursor child = iterator.Next(lineState);
-				AlignmentContext area = child.ResolvePosition(this, lineState);
+				AlignmentContext area = child.CreateBox(this, lineState);
 
 				if(area != null) {
 					LayoutState childState = lineState.Clone();
@@ -1159,7 +1159,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			if(span.MainExtent < maxGap) {
 				span.Expand(maxGap - span.MainExtent);
 			}
-			cursor.Advance();
+			cursor.Skip();
 			return false;
 		}
 
@@ -1201,7 +1201,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 						);
 
 					foreach(FormattingObject child in LayoutHelper.FilterNodes(segment.Children)) {
-						if(child != null && child.Positioning.InFlow) {
+						if(child != null && child.Behavior.InFlow) {
 							child.CollectDecorations(decorations, 0, 1, baselineOffset);
 						}
 					}

@@ -32,9 +32,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			// parent font size is in use.
 			if ( name != null && name.ToString() == "line" ) {
 				if ( !usesParentFontSize ) {
-					return new LengthValue( CurrentNode.FontSizeValue, LengthValue.LengthUnit.Point );
+					return new LengthValue( CurrentNode.FontSize, LengthValue.LengthUnit.Point );
 				}
-				return new LengthValue( CurrentNode.Offsets.Content.CrossExtent, LengthValue.LengthUnit.Point );
+				return new LengthValue( CurrentNode.Placement.Content.CrossExtent, LengthValue.LengthUnit.Point );
 			}
 			return base.FindAttribute(name);
 		}
@@ -42,17 +42,17 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		public override FuzzyNumber LineHeight {
 			get {
 				// Fallback for any component that is normal or invalid.
-				Double normal = Configuration.NormalLineHeightFactor*CurrentNode.FontSizeValue;
+				Double normal = Configuration.NormalLineHeightFactor*CurrentNode.FontSize;
 				if ( element != null ) {
 					AttributeValue attribute = element[XslFoSchema.LineHeightMinimumAttribute];
 					Double minimum;
 					if ( attribute.Type == AttributeValueType.Normal ) {
 						minimum = normal;
 					} else {
-						LengthValue minLength = attribute.Evaluate( this, CurrentNode.FontSizeValue );
+						LengthValue minLength = attribute.Evaluate( this, CurrentNode.FontSize );
 						// A unitless value is a factor of the font size: 1.2 at 10pt gives 12pt.
 						if ( minLength.Unit == LengthValue.LengthUnit.None ) {
-							minimum = minLength.Value*CurrentNode.FontSizeValue;
+							minimum = minLength.Value*CurrentNode.FontSize;
 						} else if ( minLength.Unit == LengthValue.LengthUnit.Point ) {
 							minimum = minLength.Value;
 						} else {
@@ -70,9 +70,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					if ( attribute.Type == AttributeValueType.Normal ) {
 						optimum = normal;
 					} else {
-						LengthValue optLength = attribute.Evaluate( this, CurrentNode.FontSizeValue );
+						LengthValue optLength = attribute.Evaluate( this, CurrentNode.FontSize );
 						if ( optLength.Unit == LengthValue.LengthUnit.None ) {
-							optimum = optLength.Value*CurrentNode.FontSizeValue;
+							optimum = optLength.Value*CurrentNode.FontSize;
 						} else if ( optLength.Unit == LengthValue.LengthUnit.Point ) {
 							optimum = optLength.Value;
 						} else {
@@ -88,9 +88,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					if ( attribute.Type == AttributeValueType.Normal ) {
 						maximum = normal;
 					} else {
-						LengthValue maxLength = attribute.Evaluate( this, CurrentNode.FontSizeValue );
+						LengthValue maxLength = attribute.Evaluate( this, CurrentNode.FontSize );
 						if ( maxLength.Unit == LengthValue.LengthUnit.None ) {
-							maximum = maxLength.Value*CurrentNode.FontSizeValue;
+							maximum = maxLength.Value*CurrentNode.FontSize;
 						} else if ( maxLength.Unit == LengthValue.LengthUnit.Point ) {
 							maximum = maxLength.Value;
 						} else {
@@ -120,7 +120,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					return FuzzyNumber.CreateFilled( minimum, optimum, maximum, (Int32) precedence, discard );
 				}
 				// Without an element the line height is inherited from the parent's tracker.
-				return CurrentNode.Parent.Tracker.LineHeight;
+				return CurrentNode.Parent.Properties.LineHeight;
 			}
 		}
 

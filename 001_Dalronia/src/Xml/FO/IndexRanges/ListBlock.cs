@@ -57,7 +57,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             _parent = parent;
             _element = element;
             _properties = new BlockProperties(this, renderer);
-            _writingMode = parent.WritingMode;
+            _writingMode = parent.BlockProgression;
             _layout = AreaLayout.Create((Area)this, _element);
             _borders = new BoxEdges((Area)this, _element);
             _beforeSpace = _borders.BeforeEdge.Space;
@@ -130,11 +130,11 @@ namespace Dalronia.Xml.FO.IndexRanges
                 ISplittable item = _elements.Label[index] as ISplittable;
                 if (item != null && item.Behavior.InFlow)
                 {
-                    item.Optimize(position, before);
+                    item.ApplySpace(position, before);
                     if (item.TryFit(position.IsConditional, position.AreaLength, before))
                     {
-                        position.MergeLengths(new FuzzyNumber[2] { item.Borders.BeforeEdge.Space, item.Borders.AfterEdge.Space });
-                        item.IsResolved = true;
+                        position.MergeLengths(new FuzzyNumber[2] { item.Edges.BeforeEdge.Space, item.Edges.AfterEdge.Space });
+                        item.IsDirty = true;
                         stop = true;
                     }
                     else
@@ -144,13 +144,13 @@ namespace Dalronia.Xml.FO.IndexRanges
                             // Distance from this child's before space to the current item origin.
                             // Every in-flow label child is pulled back by it, so the first child
                             // that does not fit starts at zero.
-                            double value = item.Position2 - item.FinalArea.CrossStart - item.Borders.BeforeEdge.Space.Minimum;
+                            double value = item.Offset - item.ContentArea.CrossStart - item.Edges.BeforeEdge.Space.Minimum;
                             foreach (Area item2 in _elements.Label)
                             {
                                 ISplittable tmp = item2 as ISplittable;
                                 if (tmp != null && tmp.Behavior.InFlow)
                                 {
-                                    tmp.Position2 -= value;
+                                    tmp.Offset -= value;
                                 }
                             }
                             left = Math.Min(left, value);
@@ -159,7 +159,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         {
                             // From the back, this keeps the furthest after edge of a child that
                             // does not fit, space included.
-                            left = Math.Max(left, item.Position2 + item.FinalArea.CrossEnd + item.Borders.AfterEdge.Space.Minimum);
+                            left = Math.Max(left, item.Offset + item.ContentArea.CrossEnd + item.Edges.AfterEdge.Space.Minimum);
                         }
                         stop = false;
                         break;
@@ -179,31 +179,31 @@ namespace Dalronia.Xml.FO.IndexRanges
                             ISplittable item = _elements.Body[index1] as ISplittable;
                             if (item != null && item.Behavior.InFlow)
                             {
-                                item.Optimize(position, before);
+                                item.ApplySpace(position, before);
                                 if (item.TryFit(position.IsConditional, position.AreaLength, before))
                                 {
-                                    position.MergeLengths(new FuzzyNumber[2] { item.Borders.BeforeEdge.Space, item.Borders.AfterEdge.Space });
-                                    item.IsResolved = true;
+                                    position.MergeLengths(new FuzzyNumber[2] { item.Edges.BeforeEdge.Space, item.Edges.AfterEdge.Space });
+                                    item.IsDirty = true;
                                     stop = true;
                                 }
                                 else
                                 {
                                     if (before)
                                     {
-                                        double value = item.Position2 - item.FinalArea.CrossStart - item.Borders.BeforeEdge.Space.Minimum;
+                                        double value = item.Offset - item.ContentArea.CrossStart - item.Edges.BeforeEdge.Space.Minimum;
                                         foreach (Area item2 in _elements.Body)
                                         {
                                             ISplittable tmp = item2 as ISplittable;
                                             if (tmp != null && tmp.Behavior.InFlow)
                                             {
-                                                tmp.Position2 -= value;
+                                                tmp.Offset -= value;
                                             }
                                         }
                                         left = Math.Min(left, value);
                                     }
                                     else
                                     {
-                                        left = Math.Max(left, item.Position2 + item.FinalArea.CrossEnd + item.Borders.AfterEdge.Space.Minimum);
+                                        left = Math.Max(left, item.Offset + item.ContentArea.CrossEnd + item.Edges.AfterEdge.Space.Minimum);
                                     }
                                     stop = false;
                                     break;
@@ -240,7 +240,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                                     ISplittable tmp = item as ISplittable;
                                     if (tmp != null && tmp.Behavior.InFlow)
                                     {
-                                        tmp.Position2 -= left;
+                                        tmp.Offset -= left;
                                     }
                                 }
 
@@ -501,7 +501,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         Area first = _elements.Label[0] as Area;
                         // Resumes the label from its first remaining child, which is the head of a
                         // split tail.
-                        label.SetChild(first.Iterate(state, label), first.Element);
+                        label.SetChild(first.CreateCursor(state, label), first.Element);
                     }
                     else
                     {
@@ -509,7 +509,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         // reports nothing more to lay out.
                         while (label.HasMore())
                         {
-                            ((AreaIterator)label).Advance();
+                            ((AreaIterator)label).Skip();
                         }
                     }
                 }
@@ -520,13 +520,13 @@ namespace Dalronia.Xml.FO.IndexRanges
                     if (_elements.Body.Count > 0)
                     {
                         Area first = _elements.Body[0] as Area;
-                        body.SetChild(first.Iterate(state, body), first.Element);
+                        body.SetChild(first.CreateCursor(state, body), first.Element);
                     }
                     else
                     {
                         while (body.HasMore())
                         {
-                            ((AreaIterator)body).Advance();
+                            ((AreaIterator)body).Skip();
                         }
                     }
                 }
@@ -541,7 +541,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// </summary>
         BreakFlag Area.Format(FormatState state, AreaIterator iterator)
         {
-            _afterFormatted = !iterator.HasAdvanced();
+            _afterFormatted = !iterator.HasNext();
             LayoutHelper.LayoutInline(state, this, out _bounds, true);
             LayoutHelper.AddStartChildren(state, this);
             List list = _parent as List;
@@ -549,9 +549,9 @@ namespace Dalronia.Xml.FO.IndexRanges
             BreakChain.MultiWidthChain labelChain = null;
             BreakChain.MultiWidthChain bodyChain = null;
 
-            if (iterator.HasMore())
+            if (iterator.IsFinished())
             {
-                while (iterator.HasMore())
+                while (iterator.IsFinished())
                 {
                     AreaIterator child = iterator.Next(state);
                     if (child != null && child.Element != null)
@@ -582,10 +582,10 @@ namespace Dalronia.Xml.FO.IndexRanges
             else
             {
                 // An empty item still advances, so the caller's loop makes progress.
-                iterator.Advance();
+                iterator.Skip();
             }
 
-            _beforeFormatted = !iterator.HasMore();
+            _beforeFormatted = !iterator.IsFinished();
             _layout.OuterArea.CrossStart = 0;
             _layout.OuterArea.CrossEnd = extent;
             _layout.Arrange(_layout.OuterArea, this);
@@ -665,7 +665,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// </summary>
         private double FormatColumn(FormatState state, FormatState columnState, AreaIterator iterator, ArrayList items, ref BreakChain.MultiWidthChain chain)
         {
-            if (!iterator.HasMore())
+            if (!iterator.IsFinished())
             {
                 return 0;
             }
@@ -685,11 +685,11 @@ namespace Dalronia.Xml.FO.IndexRanges
             // and Format skips it when copying.
             columnState.Floats.Add(columnState.Run, null, this);
 
-            while (iterator.HasMore())
+            while (iterator.IsFinished())
             {
                 AreaIterator child = iterator.Next(columnState);
                 FormatState childState = columnState.Clone();
-                Area area = child.ResolvePosition(this, columnState);
+                Area area = child.CreateBox(this, columnState);
                 if (area != null)
                 {
                     LayoutItem item = columnState.Floats.Last;
@@ -716,15 +716,15 @@ namespace Dalronia.Xml.FO.IndexRanges
                             splittable.Resolve(columnState.Final, ref columnState.Floats.Last.Constraint, true, ref columnState.Floats.Last.ResolvedLength, false, state);
                             if (splittable.TryFit(columnState.Current.IsConditional, columnState.Current.AreaLength, true))
                             {
-                                splittable.IsResolved = true;
-                                columnState.Current.MergeLengths(new FuzzyNumber[2] { splittable.Borders.BeforeEdge.Space, splittable.Borders.AfterEdge.Space });
+                                splittable.IsDirty = true;
+                                columnState.Current.MergeLengths(new FuzzyNumber[2] { splittable.Edges.BeforeEdge.Space, splittable.Edges.AfterEdge.Space });
                             }
                             else
                             {
                                 columnState.Current.IsConditional = false;
                                 columnState.IsPending = true;
-                                columnState.Current.Add = splittable.Position2 + area.FinalArea.CrossEnd;
-                                columnState.Current.AreaLength = area.Borders.AfterEdge.Space;
+                                columnState.Current.Add = splittable.Offset + area.ContentArea.CrossEnd;
+                                columnState.Current.AreaLength = area.Edges.AfterEdge.Space;
                                 columnState.Initial = columnState.Working;
                             }
                         }
@@ -733,7 +733,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 }
                 else
                 {
-                    iterator.Advance();
+                    iterator.Skip();
                 }
             }
             // For example, a current position of 40 plus a minimum pending space of 6 gives a
@@ -766,7 +766,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                             {
                                 if (item.Behavior.InFlow)
                                 {
-                                    (item as ISplittable).Position2 += shift;
+                                    (item as ISplittable).Offset += shift;
                                 }
                             }
                         }
@@ -781,7 +781,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                             {
                                 if (item.Behavior.InFlow)
                                 {
-                                    (item as ISplittable).Position2 += shift;
+                                    (item as ISplittable).Offset += shift;
                                 }
                             }
                         }
@@ -806,9 +806,9 @@ namespace Dalronia.Xml.FO.IndexRanges
             span.Start -= _layout.Spacing.Start.Width + _layout.Lengths.Start.Length;
             span.End -= _layout.Spacing.End.Width + _layout.Lengths.End.Length;
 
-            if (iterator.HasMore())
+            if (iterator.IsFinished())
             {
-                while (iterator.HasMore())
+                while (iterator.IsFinished())
                 {
                     AreaIterator child = iterator.Next(state);
                     if (child != null)
@@ -824,7 +824,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         }
                         else
                         {
-                            child.Advance();
+                            child.Skip();
                             continue;
                         }
                         // A span narrowed below zero is widened back to zero.
@@ -836,32 +836,32 @@ namespace Dalronia.Xml.FO.IndexRanges
                         FormatState childState = state.Clone();
                         childState.Leading = childSpan;
                         childState.Trailing = trailing;
-                        if (child.HasMore())
+                        if (child.IsFinished())
                         {
-                            while (child.HasMore())
+                            while (child.IsFinished())
                             {
                                 AreaIterator grandChild = child.Next(state);
-                                Area area = grandChild.ResolvePosition(this, childState);
+                                Area area = grandChild.CreateBox(this, childState);
                                 if (area != null)
                                 {
                                     area.Width(childState, grandChild, measure);
                                 }
                                 else
                                 {
-                                    iterator.Advance();
+                                    iterator.Skip();
                                 }
                             }
                         }
                         else
                         {
-                            child.Advance();
+                            child.Skip();
                         }
                     }
                 }
             }
             else
             {
-                iterator.Advance();
+                iterator.Skip();
             }
             return false;
         }
@@ -871,7 +871,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             LayoutHelper.ApplyPositionOffset(ref point, _element, this);
             // The item is drawn at its offset from the parent's outer start, along the parent's
             // end vector.
-            renderer.RenderArea(this, point + (_allocationOrSize - _parent.OuterArea.CrossStart) * _parent.WritingMode.EndVector);
+            renderer.RenderArea(this, point + (_allocationOrSize - _parent.FlowRange.CrossStart) * _parent.BlockProgression.EndVector);
         }
 
         void Area.PaintBackground(BackgroundPainter painter, Point2D point)
@@ -915,7 +915,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// </summary>
         FlowBox Area.ToOuter(FlowBox box)
         {
-            double shift = _allocationOrSize - _parent.OuterArea.CrossStart;
+            double shift = _allocationOrSize - _parent.FlowRange.CrossStart;
             box.CrossStart += shift;
             box.CrossEnd -= shift;
             return box;
@@ -923,7 +923,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         FlowBox Area.ToInner(FlowBox box)
         {
-            double shift = _allocationOrSize - _parent.OuterArea.CrossStart;
+            double shift = _allocationOrSize - _parent.FlowRange.CrossStart;
             box.CrossStart -= shift;
             box.CrossEnd += shift;
             return box;
@@ -990,7 +990,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 for (int k = _index; k < slots.Count; k++)
                 {
-                    if (slots[k] != null && (slots[k] as AreaIterator).HasMore())
+                    if (slots[k] != null && (slots[k] as AreaIterator).IsFinished())
                     {
                         return true;
                     }
@@ -1037,7 +1037,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 foreach (AreaIterator item in slots)
                 {
-                    if (item != null && item.HasAdvanced())
+                    if (item != null && item.HasNext())
                     {
                         return true;
                     }

@@ -29,7 +29,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// Create <see cref="RelativePosition"/>
 		/// </summary>
 		public RelativePosition(IArea parentArea, IArea anchorArea, Dalronia.Xml.FO.Formatting.Elements.FoElement foElement, Dalronia.Xml.FO.Core.PageMasters.FoDocumentRenderer documentRenderer) : base(parentArea, foElement, documentRenderer) {
-			side = Dalronia.Xml.FO.Attributes.ConditionalityParser.ResolveConditionalityCode(foElement[XslFoSchema.FloatAttribute], parentArea.WritingMode, documentRenderer.IsStrict);
+			side = Dalronia.Xml.FO.Attributes.ConditionalityParser.ResolveConditionalityCode(foElement[XslFoSchema.FloatAttribute], parentArea.BlockProgression, documentRenderer.IsStrict);
 			anchor = anchorArea;
 			borders = new Dalronia.Xml.FO.Borders.BoxEdges(writingMode);
 			startLength = endLength = Dalronia.Core.FuzzyNumber.None;
@@ -56,12 +56,12 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				// result stays centred on the same point while covering the anchor-relative
 				// displacement.
 				Dalronia.Xml.FO.Borders.FlowBox box = offsets.FinalArea.Clone();
-				box.Start -= floatOffset.X + anchor.Segment.X;
-				box.End += floatOffset.X + anchor.Segment.X;
+				box.Start -= floatOffset.X + anchor.RelativeOffset.X;
+				box.End += floatOffset.X + anchor.RelativeOffset.X;
 				// blockDisplacement is applied only across the flow, since the offset loop in
 				// Format moves the float along the block direction only.
-				box.CrossStart -= floatOffset.Y + anchor.Segment.Y + blockDisplacement;
-				box.CrossEnd += floatOffset.Y + anchor.Segment.Y + blockDisplacement;
+				box.CrossStart -= floatOffset.Y + anchor.RelativeOffset.Y + blockDisplacement;
+				box.CrossEnd += floatOffset.Y + anchor.RelativeOffset.Y + blockDisplacement;
 				return box;
 			}
 		}
@@ -113,7 +113,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			// Stops at the nearest line area; a horizontal container ends the search with null, so
 			// the float is then treated as not being inside a line.
 			while (container != null && !(container is LineArea)) {
-				if (container.UsesHorizontal) {
+				if (container.IsPositioned) {
 					container = null;
 				} else {
 					container = container.Parent;
@@ -121,7 +121,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}			
 			Dalronia.Xml.FO.Borders.FlowBox bounds = Dalronia.Xml.FO.Borders.FlowBox.Create(writingMode);
 			if (container != null) {
-				double d = element[XslFoSchema.MarginTopAttribute].Evaluate((IPropertySource)tracker, double.NaN).GetPoints();
+				double d = element[XslFoSchema.MarginTopAttribute].ToLength((IPropertySource)tracker, double.NaN).GetPoints();
 				if (!double.IsNaN(d)) {
 					// Both cross edges are set from a single sum, so the box is symmetric about
 					// zero before the outset loop grows it toward the anchor.
@@ -137,7 +137,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				}
 				// Negated because floatOffset measures from the anchor segment to the float's
 				// start corner, not the reverse.
-				floatOffset = new Dalronia.Core.Offset(-anchor.Segment.X - bounds.Start, -anchor.Segment.Y - bounds.CrossStart);
+				floatOffset = new Dalronia.Core.Offset(-anchor.RelativeOffset.X - bounds.Start, -anchor.RelativeOffset.Y - bounds.CrossStart);
 			}
 			// The shift is stored only when the reporting area is this float's own anchor; updates
 			// from other areas are ignored.
@@ -152,8 +152,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			if (area == anchor && element[XslFoSchema.Before].Type == AutoKeyword && element[XslFoSchema.Top].Type == AutoKeyword) {
 				// Math.Max means the anchor's span only ever grows to cover the float and never
 				// shrinks below what other content already asked for.
-				before = System.Math.Max(before, offsets.BeforeEdge - anchorShift - blockDisplacement - anchor.Segment.Y - floatOffset.Y);
-				after = System.Math.Max(after, offsets.AfterEdge + anchorShift + blockDisplacement + anchor.Segment.Y + floatOffset.Y);
+				before = System.Math.Max(before, offsets.BeforeEdge - anchorShift - blockDisplacement - anchor.RelativeOffset.Y - floatOffset.Y);
+				after = System.Math.Max(after, offsets.AfterEdge + anchorShift + blockDisplacement + anchor.RelativeOffset.Y + floatOffset.Y);
 			}
 		}
 		#endregion
@@ -200,7 +200,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		public override void Process(Dalronia.Xml.FO.Core.Formatting.Backgrounds.AreaRenderer renderer, Dalronia.Core.Point2D origin) {								
 			// The float is placed from the anchor segment plus its offset, then moved along the
 			// block direction by the displacement and the anchor shift.
-			Dalronia.Core.Point2D position = anchor.Segment.Position + floatOffset * anchor.WritingMode + (blockDisplacement + anchorShift) * anchor.WritingMode.EndVector;
+			Dalronia.Core.Point2D position = anchor.RelativeOffset.Position + floatOffset * anchor.BlockProgression + (blockDisplacement + anchorShift) * anchor.BlockProgression.EndVector;
 			LayoutHelper.ApplyPositionOffset(ref position, element, this);
 			renderer.Render(this, position);
 		}
@@ -209,24 +209,24 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// Get rectangle created from the offset properties of the float.
 		/// </summary>
 		private Dalronia.Xml.FO.Borders.FlowBox ResolveInsets() {
-			Dalronia.Xml.FO.Borders.FlowBox insets = Dalronia.Xml.FO.Borders.FlowBox.Create(anchor.WritingMode);
-			insets.Left = element[XslFoSchema.Left].Evaluate((IPropertySource)tracker, anchor.Margin.Width).GetPoints();
-			insets.Right = element[XslFoSchema.Right].Evaluate((IPropertySource)tracker, anchor.Margin.Width).GetPoints();
-			insets.Top = element[XslFoSchema.Top].Evaluate((IPropertySource)tracker, anchor.Margin.Height).GetPoints();
-			insets.Bottom = element[XslFoSchema.Bottom].Evaluate((IPropertySource)tracker, anchor.Margin.Height).GetPoints();
+			Dalronia.Xml.FO.Borders.FlowBox insets = Dalronia.Xml.FO.Borders.FlowBox.Create(anchor.BlockProgression);
+			insets.Left = element[XslFoSchema.Left].ToLength((IPropertySource)tracker, anchor.Margin.Width).GetPoints();
+			insets.Right = element[XslFoSchema.Right].ToLength((IPropertySource)tracker, anchor.Margin.Width).GetPoints();
+			insets.Top = element[XslFoSchema.Top].ToLength((IPropertySource)tracker, anchor.Margin.Height).GetPoints();
+			insets.Bottom = element[XslFoSchema.Bottom].ToLength((IPropertySource)tracker, anchor.Margin.Height).GetPoints();
 			// Physical left, right, top and bottom are read first; logical start, end, before and
 			// after fill only the sides those left as NaN.
 			if (double.IsNaN(insets.Start)) {
-				insets.Start = element[XslFoSchema.Start].Evaluate((IPropertySource)tracker, anchor.Margin.MainExtent).GetPoints();
+				insets.Start = element[XslFoSchema.Start].ToLength((IPropertySource)tracker, anchor.Margin.MainExtent).GetPoints();
 			}
 			if (double.IsNaN(insets.End)) {
-				insets.End = element[XslFoSchema.End].Evaluate((IPropertySource)tracker, anchor.Margin.MainExtent).GetPoints();
+				insets.End = element[XslFoSchema.End].ToLength((IPropertySource)tracker, anchor.Margin.MainExtent).GetPoints();
 			}
 			if (double.IsNaN(insets.CrossStart)) {
-				insets.CrossStart = element[XslFoSchema.Before].Evaluate((IPropertySource)tracker, anchor.Margin.CrossExtent).GetPoints();
+				insets.CrossStart = element[XslFoSchema.Before].ToLength((IPropertySource)tracker, anchor.Margin.CrossExtent).GetPoints();
 			}
 			if (double.IsNaN(insets.CrossEnd)) {
-				insets.CrossEnd = element[XslFoSchema.After].Evaluate((IPropertySource)tracker, anchor.Margin.CrossExtent).GetPoints();
+				insets.CrossEnd = element[XslFoSchema.After].ToLength((IPropertySource)tracker, anchor.Margin.CrossExtent).GetPoints();
 			}
 			return insets;
 		}
@@ -243,7 +243,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			//			
 			IArea container = parent;
 			while (container != null && !(container is LineArea)) {
-				if (container.UsesHorizontal) {
+				if (container.IsPositioned) {
 					container = null;
 				} else {
 					container = container.Parent;
@@ -251,7 +251,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 			Dalronia.Xml.FO.Borders.FlowBox bounds = Dalronia.Xml.FO.Borders.FlowBox.Create(writingMode);
 			if (container != null) {				
-				double d = element[XslFoSchema.MarginTopAttribute].Evaluate((IPropertySource)tracker, double.NaN).GetPoints();
+				double d = element[XslFoSchema.MarginTopAttribute].ToLength((IPropertySource)tracker, double.NaN).GetPoints();
 				if (!double.IsNaN(d)) {
 					bounds.CrossStart = - (bounds.CrossEnd = container.Padding.CrossEnd + d);
 				} else {
@@ -270,7 +270,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				} else {
 					reference = parent.Parent;
 				}	
-				double d = element[XslFoSchema.MarginTopAttribute].Evaluate((IPropertySource)tracker, double.NaN).GetPoints();
+				double d = element[XslFoSchema.MarginTopAttribute].ToLength((IPropertySource)tracker, double.NaN).GetPoints();
 				if (!double.IsNaN(d)) {
 					// The pending space already consumed in the current state is subtracted so the
 					// float starts below that space, not at the container's raw edge.
@@ -283,7 +283,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					bounds = reference.OutsetBounds(bounds);
 				}					
 			}
-			floatOffset = new Dalronia.Core.Offset(-anchor.Segment.X - bounds.Start, -anchor.Segment.Y - bounds.CrossStart);
+			floatOffset = new Dalronia.Core.Offset(-anchor.RelativeOffset.X - bounds.Start, -anchor.RelativeOffset.Y - bounds.CrossStart);
 
 			//			
 			//Area reserved for floater
@@ -344,13 +344,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				// positioned and the clearance shift is replaced by the inset.
 				if (!double.IsNaN(reserved.CrossStart)) {					
 					positioned = false;
-					double margin = element[XslFoSchema.MarginTopAttribute].Evaluate((IPropertySource)tracker, double.NaN).GetPoints();
+					double margin = element[XslFoSchema.MarginTopAttribute].ToLength((IPropertySource)tracker, double.NaN).GetPoints();
 					if (!double.IsNaN(margin)) {
 						box.CrossStart = anchor.Margin.CrossStart - reserved.CrossStart - margin;
 					} else {
 						box.CrossStart = anchor.Margin.CrossStart - reserved.CrossStart;
 					}					
-					floatOffset.Y = -anchor.Segment.Y - box.CrossStart;
+					floatOffset.Y = -anchor.RelativeOffset.Y - box.CrossStart;
 				}
 				state.Leading = box.Clone();
 				state.Trailing = box.Clone();
@@ -410,10 +410,10 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			Dalronia.Core.Orientation orientation = Dalronia.Core.Orientation.Rotate(writingMode, ColumnIndex);
 			// Spacing is resolved only when the float and its parent run along the same axis;
 			// across axes there is nothing to merge.
-			if (orientation.IsVertical ^ parent.WritingMode.IsVertical) {//if not same writing mode direction return.                
+			if (orientation.IsVertical ^ parent.BlockProgression.IsVertical) {//if not same writing mode direction return.                
 				return;
 			}
-			if (orientation != parent.WritingMode) {
+			if (orientation != parent.BlockProgression) {
 				if (propagate) {
 					// When the direction is reversed, the opposite edge is resolved first, once,
 					// with propagation turned off to stop recursion.
@@ -422,11 +422,11 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 			space = new SpaceSpecifier(space);
 
-			bool keep = orientation == parent.WritingMode ^ before ? !IsComplete : !HasNoContent;
+			bool keep = orientation == parent.BlockProgression ^ before ? !IsComplete : !HasNoContent;
 
 			Dalronia.Core.SideKind edge = before ? startSide : endSide;
 			Dalronia.Core.SideKind oppositeEdge = edge;
-			if (parent.WritingMode != orientation) {
+			if (parent.BlockProgression != orientation) {
 				// Flipping the low bit swaps an edge for its opposite, which is how a reversed
 				// orientation is handled.
 				oppositeEdge = (Dalronia.Core.SideKind)((byte)1 ^ (byte)edge);
@@ -441,7 +441,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			bool breaks = AcceptsBreak(border, spacing);
 
-			bool forward = before ^ !(orientation == parent.WritingMode);
+			bool forward = before ^ !(orientation == parent.BlockProgression);
 			bool expand = keep;
 
 			int i = forward ? 0 : (children.Count - 1);
@@ -451,36 +451,36 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			while (forward ? i < children.Count : i > -1) {
 				AreaBase child = children[i] as AreaBase;
 				if (child != null && child.Behavior.IsInFlow) {
-					child.OnPaintPass(space, forward);
+					child.ApplySpace(space, forward);
 
 					if (child.TryFit(space.IsConditional, space.Length, forward)) {
-						space.MergeLengths(new Dalronia.Core.FuzzyNumber[] { child.Borders[startSide].Space, child.Borders[endSide].Space });
-						child.IsResolved = true;
+						space.MergeLengths(new Dalronia.Core.FuzzyNumber[] { child.Edges[startSide].Space, child.Edges[endSide].Space });
+						child.IsDirty = true;
 
 						expand = true;
 					} else {
 						if (breaks) {
-							borders[edge] = Dalronia.Xml.FO.Borders.Dimension.Create(Dalronia.Core.FuzzyNumber.Combine(child.Borders[oppositeEdge].Space, before ? startLength : endLength, space.IsConditional));
-							child.Borders[oppositeEdge] = Dalronia.Xml.FO.Borders.Dimension.None;
+							borders[edge] = Dalronia.Xml.FO.Borders.Dimension.Create(Dalronia.Core.FuzzyNumber.Combine(child.Edges[oppositeEdge].Space, before ? startLength : endLength, space.IsConditional));
+							child.Edges[oppositeEdge] = Dalronia.Xml.FO.Borders.Dimension.None;
 						}
 
 						// Content is pulled back by the child's leading gap, and the float offset
 						// moves by the same length so the rendered position stays put.
 						if (forward) {
-							double len = child.Position2 - child.Padding[startSide] - child.Borders[startSide].Space.Minimum;
+							double len = child.Offset - child.Padding[startSide] - child.Edges[startSide].Space.Minimum;
 							this.floatOffset.Y += len;
 							offsets[endSide] -= len;
-							if (parent.WritingMode == orientation) {
+							if (parent.BlockProgression == orientation) {
 								Position2 += len;
 							}
 							foreach (IArea area in children) {
 								child = area as AreaBase;
 								if (child != null && child.Behavior.IsInFlow) {
-									child.Position2 -= len;
+									child.Offset -= len;
 								}
 							}
 						} else {
-							double len = child.Position2 + child.Padding[endSide] + child.Borders[endSide].Space.Minimum;
+							double len = child.Offset + child.Padding[endSide] + child.Edges[endSide].Space.Minimum;
 							offsets[endSide] = len - offsets[startSide];
 						}
 						expand = false;
@@ -498,7 +498,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					foreach (IArea area in children) {
 						AreaBase child = area as AreaBase;
 						if (child != null && child.Behavior.IsInFlow) {
-							child.Position2 -= len;
+							child.Offset -= len;
 						}
 					}
 					offsets[startSide] -= len;
@@ -552,7 +552,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				}
 				// The container is dereferenced without a null check, so the walk must reach a
 				// relative ancestor or a page; a container with no segment yields no float.
-				if (container.Segment != null) {
+				if (container.RelativeOffset != null) {
 					return new RelativePosition(area, container, ContentElement, state.State);					
 				}
 				return null;

@@ -258,7 +258,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                                         {
                                             if (child.BreakBefore.IsSet)
                                             {
-                                                ((ISplittable) child).Position2 += delta;												
+                                                ((ISplittable) child).Offset += delta;												
                                             }
                                         }
                                     }

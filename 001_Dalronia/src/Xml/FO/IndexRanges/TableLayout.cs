@@ -64,7 +64,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 		{
 			this.parent = parent;
 			element = node;
-			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.WritingMode);
+			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.BlockProgression);
 			TableBox = new BlockProperties(this, renderer);
 		}
 
@@ -73,7 +73,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 		{
 			this.parent = parent;
 			element = node;
-			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.WritingMode);
+			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.BlockProgression);
 			TableBox = new BlockProperties(this, renderer);
 			isComplete = false;
 
@@ -291,7 +291,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			cn.After, borderSpecs.AfterEdge.Space, true);
 
 			outerSpan = eo;
-			if ((object)writingMode != (object)parent.WritingMode)
+			if ((object)writingMode != (object)parent.BlockProgression)
 			{
 				savedLeading = context.Leading;
 				context.Leading = context.Leading.Clone(writingMode);
@@ -997,8 +997,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						if(n9 != null && currentColumn != grid.RowCount - 1)
 						{
-							n9.Tracker.ApplyKeepWithNext(ref temp_initialftd.Run);
-							n9.Tracker.ApplyKeepWithNext(ref context.Floats.Last.Constraint);
+							n9.Properties.ApplyKeepWithNext(ref temp_initialftd.Run);
+							n9.Properties.ApplyKeepWithNext(ref context.Floats.Last.Constraint);
 							LayoutHelper.AddEndChildren(temp_initialftd, n9);
 						}
 						else
@@ -1177,7 +1177,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 			areaLayout.Arrange(areaLayout.OuterArea, this);
 
-			if((object)writingMode != (object)parent.WritingMode)
+			if((object)writingMode != (object)parent.BlockProgression)
 			{
 				areaLayout.ResolvedOuterArea.CrossEnd += areaLayout.ResolvedOuterArea.CrossStart;
 				areaLayout.ResolvedOuterArea.CrossStart = 0d;
@@ -1368,7 +1368,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 		public bool Width(LayoutState context, ContentCursor cursor, bool minimum)
 		{
-			if ((object)writingMode == (object)parent.WritingMode)
+			if ((object)writingMode == (object)parent.BlockProgression)
 			{
 				ExpandableSpan span = context.Leading as ExpandableSpan;
 				grid.ComputeColumnWidths(context, minimum ? LayoutPhase.Minimum : LayoutPhase.Maximum);
@@ -1381,7 +1381,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 			do
 			{
-				cursor.Advance();
+				cursor.Skip();
 			}
 			while (cursor.HasMoreContent());
 			return false;
@@ -1481,14 +1481,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 			ArrayList oldCells = null;
 			if (afterRow)
 			{
-				ArrayList siblings = splitRow.Parent.ChildItems as ArrayList;
+				ArrayList siblings = splitRow.Parent.Children as ArrayList;
 				int index = siblings.IndexOf(splitRow);
 				nextRow = siblings[index + 1] as Row;
 			}
 			else
 			{
 				oldCells = new ArrayList();
-				foreach (InlineArea cell in splitRow.ChildItems)
+				foreach (InlineArea cell in splitRow.Children)
 				{
 					oldCells.Add(cell);
 				}
@@ -1524,16 +1524,16 @@ using Dalronia.Xml.FO.Layout.Markers;
 						InlineArea first = cellSplit.FirstPart as InlineArea;
 						if ((object)first.Parent != (object)splitRow)
 						{
-							(first.Parent.ChildItems as ArrayList).Remove(first);
-							first.Position2 -= (splitRow as ISplittable).Position2 - (first.Parent as ISplittable).Position2;
+							(first.Parent.Children as ArrayList).Remove(first);
+							first.Position2 -= (splitRow as ISplittable).Offset - (first.Parent as ISplittable).Offset;
 							first.Parent = splitRow;
-							(splitRow.ChildItems as ArrayList).Add(first);
+							(splitRow.Children as ArrayList).Add(first);
 						}
 					}
 					if (cellSplit.SecondPart != null)
 					{
 						InlineArea second = cellSplit.SecondPart as InlineArea;
-						second.Position2 -= nextRow.Position2 - (second.Parent as ISplittable).Position2;
+						second.Position2 -= nextRow.Position2 - (second.Parent as ISplittable).Offset;
 						second.Parent = nextRow;
 						nextCells.Add(second);
 						grid.Rows3[nextRow.RowIndex][second.Owner.ColumnIndex].IsOrigin = true;
@@ -1566,7 +1566,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							do
 							{
-								cursor.Advance();
+								cursor.Skip();
 							}
 							while (cursor.HasMoreContent());
 						}
@@ -1646,7 +1646,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			if(parent != null)
 			{
 				position += (blockOffset -
-				parent.AreaSpan.CrossStart) * parent.WritingMode.EndVector;
+				parent.AreaSpan.CrossStart) * parent.BlockProgression.EndVector;
 			}
 			renderer.Render(this, position);
 		}
@@ -3551,7 +3551,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				public virtual void Init(IArea parent, byte n1F00)
 				{
-					cellRow = new Row(parent, element, parent.Tracker.Context);
+					cellRow = new Row(parent, element, parent.Properties.Context);
 					boxSpan = BoxSpacing.Create((IArea)cellRow, true, n1F00);
 				}
 
@@ -3684,7 +3684,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				public override void Init(IArea parent,  byte n1F00)
 				{
-					ownerCell = new InlineArea(parent, element, parent.Tracker.Context);
+					ownerCell = new InlineArea(parent, element, parent.Properties.Context);
 					boxSpan = BoxSpacing.Create((IArea)ownerCell, true, n1F00);
 				}
 
@@ -3860,7 +3860,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					element = n0645;
 					cellRow = new Row(cellRow.Parent, element,
-						cellRow.Parent.Tracker.Context);
+						cellRow.Parent.Properties.Context);
 					boxSpan = BoxSpacing.Create((IArea)cellRow, true,
 						borderModel, rowKind);
 				}
@@ -3940,7 +3940,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				public override void Init(IArea parent, byte n1F00)
 				{
-					owner = new RowGroup(parent, element, parent.Tracker.Context);
+					owner = new RowGroup(parent, element, parent.Properties.Context);
 					boxSpan = BoxSpacing.Create((IArea)owner, true, n1F00);
 				}
 			}

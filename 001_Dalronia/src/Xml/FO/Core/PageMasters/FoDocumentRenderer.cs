@@ -356,7 +356,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
                 // The layer table is keyed by the evaluated z-index as a double, so GetLayer must
                 // be called with the same numeric value. A duplicate level replaces the earlier
                 // element.
-                pageW = pagew.Evaluate((ValueContext)null, 0d).Value;
+                pageW = pagew.ToLength((ValueContext)null, 0d).Value;
                 if (zIndexLayers == null)
                 {
                   zIndexLayers = new Hashtable();
@@ -487,7 +487,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
               // The stored number is one below the start because NewPage increments before use.
               // For example, initial 5 gives nr 4, so the first page is 5. Values below 1 are
               // clamped, giving a first page of 1.
-              nr = Math.Max((int)pngNr.Evaluate((ValueContext)null, 0d).Value, 1) - 1;
+              nr = Math.Max((int)pngNr.ToLength((ValueContext)null, 0d).Value, 1) - 1;
   
               // A blank page is forced only when the parity of the new start differs from the
               // current page number.
@@ -508,7 +508,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
             foreach (Region twin in currentPage.RegionSet.Regions)
             {
               // Markers on a finished page are passed on so the next sequence can retrieve them.
-              pendingItems.AddRange(twin.Layout.Markers, true);
+              pendingItems.AddRange(twin.Layout.Children, true);
             }
   
             pages.Add(currentPage);
@@ -560,7 +560,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
           {
             foreach (Region twin in currentPage.RegionSet.Regions)
             {
-              pendingItems.AddRange(twin.Layout.Markers, true);
+              pendingItems.AddRange(twin.Layout.Children, true);
             }
   
             pages.Add(currentPage);
@@ -594,7 +594,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
         {
           foreach (Region twin in currentPage.RegionSet.Regions)
           {
-            pendingItems.AddRange(twin.Layout.Markers, true);
+            pendingItems.AddRange(twin.Layout.Children, true);
           }
   
           pages.Add(currentPage);

@@ -388,34 +388,34 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 
 			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				if (area != null) {
-					FlowBox c = area.ContentBox;
+					FlowBox c = area.ClipRange;
 					// An unknown or missing box value keeps the content box. "padding" and
 					// "border" also fall back to the content box when the area has no Boxes.
 					switch (this.box) {
 						case "content":
-							c = area.ContentBox;
+							c = area.ClipRange;
 							break;
 						case "allocation":
-							c = area.AllocationBox.Clone(area.Parent.WritingMode, area.Depth);
+							c = area.AllocationBox.Clone(area.Parent.BlockProgression, area.ChildCount);
 							break;
 						case "padding":
-							if (area.Boxes != null) {
-								c = area.Boxes.PaddingBox;
+							if (area.Placement != null) {
+								c = area.Placement.PaddingBox;
 							}
 							break;
 						case "border":
-							if (area.Boxes != null) {
-								c = area.Boxes.BorderBox;
+							if (area.Placement != null) {
+								c = area.Placement.BorderBox;
 							}
 							break;
 					}
 					// p1 is the start/before corner of the box, measured from the area origin v.
-					Point2D p1 = v - area.WritingMode.BlockDirection * c.CrossStart - area.WritingMode.InlineDirection * c.Start;
+					Point2D p1 = v - area.BlockProgression.BlockDirection * c.CrossStart - area.BlockProgression.InlineDirection * c.Start;
 					Point2D p2;
 					if (this.direction != null && this.direction == "block") {
-						p2 = v + area.WritingMode.BlockDirection * c.CrossEnd - area.WritingMode.InlineDirection * c.Start;
+						p2 = v + area.BlockProgression.BlockDirection * c.CrossEnd - area.BlockProgression.InlineDirection * c.Start;
 					} else {
-						p2 = v - area.WritingMode.BlockDirection * c.CrossStart + area.WritingMode.InlineDirection * c.End;
+						p2 = v - area.BlockProgression.BlockDirection * c.CrossStart + area.BlockProgression.InlineDirection * c.End;
 					}
 					// Start shifts move p1 forward along the arrow and end shifts pull p2 back. Bp
 					// shifts resolve percentages against the cross extent and ip shifts against
@@ -423,25 +423,25 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					if (this.startBpShift != null) {
 						double d = this.startBpShift.Resolve(FilterParser.Factory.LengthProperty, c.CrossExtent).Value;
 						if (!double.IsNaN(d)) {
-							p1 += area.WritingMode.BlockDirection * d;
+							p1 += area.BlockProgression.BlockDirection * d;
 						}
 					}
 					if (this.startIpShift != null) {
 						double d = this.startIpShift.Resolve(FilterParser.Factory.LengthProperty, c.MainExtent).Value;
 						if (!double.IsNaN(d)) {
-							p1 += area.WritingMode.InlineDirection * d;
+							p1 += area.BlockProgression.InlineDirection * d;
 						}
 					}
 					if (this.endBpShift != null) {
 						double d = this.endBpShift.Resolve(FilterParser.Factory.LengthProperty, c.CrossExtent).Value;
 						if (!double.IsNaN(d)) {
-							p2 -= area.WritingMode.BlockDirection * d;
+							p2 -= area.BlockProgression.BlockDirection * d;
 						}
 					}
 					if (this.endIpShift != null) {
 						double d = this.endIpShift.Resolve(FilterParser.Factory.LengthProperty, c.MainExtent).Value;
 						if (!double.IsNaN(d)) {
-							p2 -= area.WritingMode.InlineDirection * d;
+							p2 -= area.BlockProgression.InlineDirection * d;
 						}
 					}
 					paintBox.CurrentDocument.MoveTo(p1);
@@ -509,9 +509,9 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					} else if (area is LineArea) {
 						lst = new System.Collections.ArrayList();
 						ln0 = new DebugEntry();
-						ln0.Box = area.ContentBox;
+						ln0.Box = area.ClipRange;
 						ln0.Offset = 0;
-						ln0.Baselines = new ScaledLength(new TextDirection(0, area.WritingMode), area.Font.Face, area.Font.Face.GetBaselines(BaselineMode.Alphabetic, area.WritingMode.Orientation), area.FontSize);
+						ln0.Baselines = new ScaledLength(new TextDirection(0, area.BlockProgression), area.Font.Face, area.Font.Face.GetBaselines(BaselineMode.Alphabetic, area.BlockProgression.Orientation), area.FontSize);
 						lst.Add(ln0);
 					}
 				}
@@ -1019,20 +1019,20 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 						}
 						switch (this.box) {
 							case "content":
-								paintBox.CurrentDocument.AddRectangle(area.ContentBox.GetBoundsAt(v));
+								paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 								break;
 							case "padding":
-								if (area.Boxes != null) {
-									paintBox.CurrentDocument.AddRectangle(area.Boxes.PaddingBox.GetBoundsAt(v));
+								if (area.Placement != null) {
+									paintBox.CurrentDocument.AddRectangle(area.Placement.PaddingBox.GetBoundsAt(v));
 								} else {
-									paintBox.CurrentDocument.AddRectangle(area.ContentBox.GetBoundsAt(v));
+									paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 								}
 								break;
 							case "border":
-								if (area.Boxes != null) {
-									paintBox.CurrentDocument.AddRectangle(area.Boxes.BorderBox.GetBoundsAt(v));
+								if (area.Placement != null) {
+									paintBox.CurrentDocument.AddRectangle(area.Placement.BorderBox.GetBoundsAt(v));
 								} else {
-									paintBox.CurrentDocument.AddRectangle(area.ContentBox.GetBoundsAt(v));
+									paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 								}
 								break;
 							case "allocation":
@@ -1079,20 +1079,20 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				if (area != null) {
 					switch (this.box) {
 						case "content":
-							paintBox.CurrentDocument.AddRectangle(area.ContentBox.GetBoundsAt(v));
+							paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 							break;
 						case "padding":
-							if (area.Boxes != null) {
-								paintBox.CurrentDocument.AddRectangle(area.Boxes.PaddingBox.GetBoundsAt(v));
+							if (area.Placement != null) {
+								paintBox.CurrentDocument.AddRectangle(area.Placement.PaddingBox.GetBoundsAt(v));
 							} else {
-								paintBox.CurrentDocument.AddRectangle(area.ContentBox.GetBoundsAt(v));
+								paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 							}
 							break;
 						case "border":
-							if (area.Boxes != null) {
-								paintBox.CurrentDocument.AddRectangle(area.Boxes.BorderBox.GetBoundsAt(v));
+							if (area.Placement != null) {
+								paintBox.CurrentDocument.AddRectangle(area.Placement.BorderBox.GetBoundsAt(v));
 							} else {
-								paintBox.CurrentDocument.AddRectangle(area.ContentBox.GetBoundsAt(v));
+								paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 							}
 							break;
 						case "allocation":
@@ -1184,7 +1184,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					}
 					// The grown box is converted back to page coordinates with the area's writing
 					// mode and negated depth before its bounds are taken.
-					paintBox.CurrentDocument.AddRectangle(b.Clone(spc.WritingMode, -spc.Depth).GetBoundsAt(v));
+					paintBox.CurrentDocument.AddRectangle(b.Clone(spc.BlockProgression, -spc.ChildCount).GetBoundsAt(v));
 				}
 			}
 		} // Spaces

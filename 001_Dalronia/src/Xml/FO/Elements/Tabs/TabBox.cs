@@ -302,7 +302,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                     // the block's start edge.
                     if (this.line.IsContinued)
                     {
-                        double indent = this.line.Parent.Tracker.TextIndent;
+                        double indent = this.line.Parent.Properties.TextIndent;
                         if (!Double.IsNaN(indent))
                         {
                             box.Start -= indent;
@@ -372,8 +372,8 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             // Consumes the rest of the tab's content; the tab holds no text of its own to lay out.
             do
             {
-                cursor.Advance();
-            } while (cursor.HasMore());
+                cursor.Skip();
+            } while (cursor.IsFinished());
             state.Floats.Add(state.Run, this, null);
             state.Floats.Last.BaseWeight = this.blockOffset + this.Margin.End + state.Final.Add + state.Final.Range.Minimum;
             return BreakFlag.Create(true, FormatResultType.Complete);
@@ -388,8 +388,8 @@ namespace Dalronia.Xml.FO.Elements.Tabs
         {
             do
             {
-                cursor.Advance();
-            } while (cursor.HasMore());
+                cursor.Skip();
+            } while (cursor.IsFinished());
             this.typeface = state.Breaker;
             return false;
         }

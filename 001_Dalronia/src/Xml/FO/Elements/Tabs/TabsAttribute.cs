@@ -132,7 +132,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                             offset = child[TabOffsetName];
                             if (offset != null)
                             {
-                                LengthValue length = offset.GetValue2(null, double.NaN);
+                                LengthValue length = offset.ToLength(null, double.NaN);
                                 tab.Offset = length.GetPoints();
                             }
                             if (!double.IsNaN(tab.Offset))
@@ -153,14 +153,14 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                     double end;
                     double position;
                     TabAlignment defaultAlignment;
-                    LengthValue startValue = element[DefaultTabStartName].GetValue2(factory.Resolver, double.NaN);
+                    LengthValue startValue = element[DefaultTabStartName].ToLength(factory.Resolver, double.NaN);
                     position = startValue.GetPoints();
                     {
-                        LengthValue endValue = element[DefaultTabEndName].GetValue2(factory.Resolver, double.NaN);
+                        LengthValue endValue = element[DefaultTabEndName].ToLength(factory.Resolver, double.NaN);
                         end = endValue.GetPoints();
                         // The step length resolves against the start-to-end span, so a percentage
                         // step is a share of that span.
-                        double step = element[DefaultTabStepName].GetValue2(factory.Resolver, end - position).GetPoints();
+                        double step = element[DefaultTabStepName].ToLength(factory.Resolver, end - position).GetPoints();
                         defaultAlignment = TabAlignment.Left;
                         String defaultSide = element[DefaultTabSideName] as String;
                         if (defaultSide != null)

@@ -134,20 +134,20 @@ namespace Dalronia.Xml.FO.Flow.Iterators
             Alignment result = new Alignment();
             try
             {
-                result.baseline = new ScaledLength(new TextDirection(0, context.WritingMode), context.Font2.Metrics, context.Font2.Metrics.GetBaseline(BaselineMode.Latin, context.WritingMode.IsFlipped), context.FontSizeValue);
+                result.baseline = new ScaledLength(new TextDirection(0, context.BlockProgression), context.Font.Metrics, context.Font.Metrics.GetBaseline(BaselineMode.Latin, context.BlockProgression.IsFlipped), context.FontSize);
                 result.fontSize = 0;
                 result.shift = 0;
             }
             catch
             {
-                context.Tracker.Session.Warnings.Add(new Error("No fonts available.", "FO"));
+                context.Properties.Session.Warnings.Add(new Error("No fonts available.", "FO"));
             }
             return result;
         }
         public static Alignment ResolveAlignment(AlignmentContext area, double relativeSize, Alignment parent, BaselineMode script)
         {
             Alignment result = new Alignment();
-            result.fontSize = area.Tracker.ResolveFontSize(relativeSize, area.FontSizeValue);
+            result.fontSize = area.Properties.ResolveFontSize(relativeSize, area.FontSize);
             FoAttribute dominantAttribute = area.Element[XslFoSchema.DominantBaselineAttribute];
             MetricKey dominant = parent.baseline.Direction;
             bool byKey = false;
@@ -156,9 +156,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                 case 1:
                     if (result.fontSize != 0)
                     {
-                        if (area.FontSizeValue != parent.baseline.Factor)
+                        if (area.FontSize != parent.baseline.Factor)
                         {
-                            result.baseline = new ScaledLength(parent.baseline, area.FontSizeValue);
+                            result.baseline = new ScaledLength(parent.baseline, area.FontSize);
                         }
                         else
                         {
@@ -172,24 +172,24 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     break;
                 case 17:
                     KeywordAttribute scriptAttribute = area.Element[XslFoSchema.ScriptAttribute] as KeywordAttribute;
-                    if (area.Font2 != null)
+                    if (area.Font != null)
                     {
                         if (scriptAttribute != null && scriptAttribute.Value != "none")
                         {
                             BaselineMode parsedScript = ScriptTags.ParseScript(scriptAttribute.Value);
                             if (parsedScript != BaselineMode.Unknown)
                             {
-                                dominant = area.Font2.Metrics.GetBaseline(parsedScript, area.WritingMode.IsFlipped);
+                                dominant = area.Font.Metrics.GetBaseline(parsedScript, area.BlockProgression.IsFlipped);
                             }
                         }
                     }
                     if (dominant == parent.baseline.Direction)
                     {
-                        if (area.Font2 == null || (object)area.Font2 == (object)parent.baseline.Source)
+                        if (area.Font == null || (object)area.Font == (object)parent.baseline.Source)
                         {
-                            if (area.FontSizeValue == parent.baseline.Factor)
+                            if (area.FontSize == parent.baseline.Factor)
                             {
-                                if (area.WritingMode.IsFlipped == parent.baseline.Context.IsFlipped)
+                                if (area.BlockProgression.IsFlipped == parent.baseline.Context.IsFlipped)
                                 {
                                     result.baseline = parent.baseline;
                                     break;
@@ -197,16 +197,16 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                             }
                         }
                     }
-                    result.baseline = new ScaledLength(new TextDirection(0, area.WritingMode), ((area.Font2 == null) ? parent.baseline.Source : area.Font2.Metrics), dominant, area.FontSizeValue);
+                    result.baseline = new ScaledLength(new TextDirection(0, area.BlockProgression), ((area.Font == null) ? parent.baseline.Source : area.Font.Metrics), dominant, area.FontSize);
                     break;
                 case 18:
                     result.baseline = parent.baseline;
-                    result.fontSize = area.Tracker.ResolveFontSize(relativeSize, parent.baseline.Factor);
+                    result.fontSize = area.Properties.ResolveFontSize(relativeSize, parent.baseline.Factor);
                     break;
                 case 19:
-                    if (area.FontSizeValue != parent.baseline.Factor)
+                    if (area.FontSize != parent.baseline.Factor)
                     {
-                        result.baseline = new ScaledLength(parent.baseline, area.FontSizeValue);
+                        result.baseline = new ScaledLength(parent.baseline, area.FontSize);
                     }
                     else
                     {
@@ -249,31 +249,31 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     byKey = true;
                     break;
                 default:
-                    area.Tracker.Session.Warnings.Add(new Warning("Invalid dominant-baseline value.", "FO", ErrorLocation.Create(area)));
+                    area.Properties.Session.Warnings.Add(new Warning("Invalid dominant-baseline value.", "FO", ErrorLocation.Create(area)));
                     result.baseline = parent.baseline;
                     break;
             }
             if (byKey)
             {
                 if (dominant == parent.baseline.Direction
-                    && (area.Font2 == null || (object)area.Font2 == (object)parent.baseline.Source)
-                    && area.FontSizeValue == parent.baseline.Factor
-                    && area.WritingMode.IsFlipped == parent.baseline.Context.IsFlipped)
+                    && (area.Font == null || (object)area.Font == (object)parent.baseline.Source)
+                    && area.FontSize == parent.baseline.Factor
+                    && area.BlockProgression.IsFlipped == parent.baseline.Context.IsFlipped)
                 {
                     result.baseline = parent.baseline;
                 }
                 else
                 {
-                    result.baseline = new ScaledLength(new TextDirection(0, area.WritingMode), ((area.Font2 == null) ? parent.baseline.Source : area.Font2.Metrics), dominant, area.FontSizeValue);
+                    result.baseline = new ScaledLength(new TextDirection(0, area.BlockProgression), ((area.Font == null) ? parent.baseline.Source : area.Font.Metrics), dominant, area.FontSize);
                 }
             }
             FoAttribute alignmentAttribute = area.Element[XslFoSchema.AlignmentBaselineAttribute];
             switch (alignmentAttribute.Type)
             {
                 case 1:
-                    if (script != BaselineMode.Unknown && area.Font2 != null)
+                    if (script != BaselineMode.Unknown && area.Font != null)
                     {
-                        result.dominantBaseline = area.Font2.Metrics.GetBaseline(script, area.WritingMode.IsFlipped);
+                        result.dominantBaseline = area.Font.Metrics.GetBaseline(script, area.BlockProgression.IsFlipped);
                         result.shift = parent.baseline[result.dominantBaseline];
                     }
                     else
@@ -323,7 +323,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     result.shift = parent.baseline[MetricKey.LineGap];
                     break;
                 case 13:
-                    SideKind side = area.WritingMode.Side;
+                    SideKind side = area.BlockProgression.Side;
                     switch (side)
                     {
                         case SideKind.Backward:
@@ -338,7 +338,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 case 14:
-                    SideKind reverseSide = area.WritingMode.Side;
+                    SideKind reverseSide = area.BlockProgression.Side;
                     switch (reverseSide)
                     {
                         case SideKind.Backward:
@@ -353,7 +353,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 case 15:
-                    SideKind centerSide = area.WritingMode.Side;
+                    SideKind centerSide = area.BlockProgression.Side;
                     switch (centerSide)
                     {
                         case SideKind.Backward:
@@ -370,7 +370,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 case 16:
-                    switch (area.WritingMode.Side)
+                    switch (area.BlockProgression.Side)
                     {
                         case SideKind.Backward:
                             result.dominantBaseline = MetricKey.StemH;
@@ -386,7 +386,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 default:
-                    area.Tracker.Session.Warnings.Add(new Warning("Invalid dominant-baseline value.", "FO", ErrorLocation.Create(area)));
+                    area.Properties.Session.Warnings.Add(new Warning("Invalid dominant-baseline value.", "FO", ErrorLocation.Create(area)));
                     result.dominantBaseline = parent.baseline.Direction;
                     break;
             }
@@ -467,7 +467,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     alignment.shift -= alignment.baseline[MetricKey.LineGap];
                     break;
                 case 13:
-                    SideKind side = area.WritingMode.Side;
+                    SideKind side = area.BlockProgression.Side;
                     switch (side)
                     {
                         case SideKind.Backward:
@@ -481,7 +481,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 case 14:
-                    SideKind reverseSide = area.WritingMode.Side;
+                    SideKind reverseSide = area.BlockProgression.Side;
                     switch (reverseSide)
                     {
                         case SideKind.Backward:
@@ -495,7 +495,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 case 15:
-                    SideKind centerSide = area.WritingMode.Side;
+                    SideKind centerSide = area.BlockProgression.Side;
                     switch (centerSide)
                     {
                         case SideKind.Backward:
@@ -509,7 +509,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 case 16:
-                    switch (area.WritingMode.Side)
+                    switch (area.BlockProgression.Side)
                     {
                         case SideKind.Backward:
                             alignment.shift -= alignment.baseline[MetricKey.StemH];
@@ -522,10 +522,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 default:
-                    adjust = adjustAttribute.Evaluate((IPropertySource)area.Tracker, referenceLength).ToDouble();
+                    adjust = adjustAttribute.Evaluate((IPropertySource)area.Properties, referenceLength).ToDouble();
                     if (double.IsNaN(adjust))
                     {
-                        area.Tracker.Session.Warnings.Add(new Warning("Invalid alignment-adjust value", "FO", ErrorLocation.Create(area)));
+                        area.Properties.Session.Warnings.Add(new Warning("Invalid alignment-adjust value", "FO", ErrorLocation.Create(area)));
                     }
                     else
                     {

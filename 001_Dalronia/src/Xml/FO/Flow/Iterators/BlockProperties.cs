@@ -88,7 +88,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 					return new LengthValue(
 						(double)blockArea.columnUnit *
-						((LengthValue)args[0].n1B9A(
+						((LengthValue)args[0].ToLength(
 						this,
 						BlockProgressionDimOfParentBlock)).Value,
 						LengthValue.LengthUnit.Point);
@@ -192,11 +192,11 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						case "font-size":
 							// This reads CurrentNode.Parent without a null check, unlike the
 							// "color" case below.
-							return new LengthValue(CurrentNode.Parent.n0D47,
+							return new LengthValue(CurrentNode.Parent.FontSize,
 								LengthValue.LengthUnit.Point);
 						case "color":
 							if(CurrentNode.Parent != null)
-								return CurrentNode.Parent.n1B55[XslFoSchema.Color];
+								return CurrentNode.Parent.Element[XslFoSchema.Color];
 							break;
 						case "start-indent":
 						{
@@ -352,7 +352,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		public void AddWarning(string message)
 		{
 			Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(message, "FO", 
-				ErrorLocation.Create(CurrentNode.n1B55)));
+				ErrorLocation.Create(CurrentNode.Element)));
 		}
 
 		/// <summary>
@@ -363,16 +363,16 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// </summary>
 		public double GetBaselineShift(double fontsize, double dominantBaselineHeight)
 		{
-			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
 			if(element == null)
 				return 0;
 
-			n1B74Attribute shift = CurrentNode.n1B55[XslFoSchema.BaselineShiftAttribute];
+			n1B74Attribute shift = CurrentNode.Element[XslFoSchema.BaselineShiftAttribute];
 			switch(shift.Type)
 			{
 				default:
 				{
-					double value = ((LengthValue)shift.n1B9A(this, fontsize)).GetPoints();
+					double value = ((LengthValue)shift.ToLength(this, fontsize)).GetPoints();
 					if(!Double.IsNaN(value))
 						return value;
 					else
@@ -392,7 +392,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					global::Dalronia.Drawing.Fonts.IFont font = element.Font2;
 					if(font != null)
 					{
-						if(CurrentNode.n1B6E.IsHorizontal)
+						if(CurrentNode.BlockProgression.IsHorizontal)
 							return -dominantBaselineHeight *
 								font.Metrics.GetStemV();
 						else
@@ -407,7 +407,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					global::Dalronia.Drawing.Fonts.IFont font = element.Font2;
 					if(font != null)
 					{
-						if(CurrentNode.n1B6E.IsHorizontal)
+						if(CurrentNode.BlockProgression.IsHorizontal)
 							return dominantBaselineHeight *
 								font.Metrics.GetItalicAngle();
 						else
@@ -429,7 +429,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			ApplyGlyphOrientation(global::Dalronia.Xml.FO.Borders.ScaledLength font, ref double addScale)
 		{
 			FormattingObject current = CurrentNode as FormattingObject;
-			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
 			if(element == null || current == null)
 				return font;
 
@@ -444,7 +444,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					addScale +=
 						fret.Metrics.GetDistance(style,
 							global::Dalronia.Core.BaselineMode.n0AAF,
-							this.CurrentNode.n1B6E.IsVertical);
+							this.CurrentNode.BlockProgression.IsVertical);
 			}
 			switch(orientation.Type)
 			{
@@ -511,9 +511,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
-					CurrentNode.Parent.n1B70.PositionType :
-					CurrentNode.n1B55[XslFoSchema.DisplayAlignAttribute].Type;
+				return (CurrentNode.Element == null) ?
+					CurrentNode.Parent.Properties.PositionType :
+					CurrentNode.Element[XslFoSchema.DisplayAlignAttribute].Type;
 			}
 		}
 
@@ -521,9 +521,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
-					CurrentNode.Parent.n1B70.DisplayAlign :
-					CurrentNode.n1B55[XslFoSchema.RelativeAlignAttribute].Type;
+				return (CurrentNode.Element == null) ?
+					CurrentNode.Parent.Properties.DisplayAlign :
+					CurrentNode.Element[XslFoSchema.RelativeAlignAttribute].Type;
 			}
 		}
 
@@ -536,9 +536,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get	
 			{
-				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
 				// In a vertical writing mode the block-progression axis is the width.
-				double height = CurrentNode.n1B6E.IsHorizontal ? Height : Width;
+				double height = CurrentNode.BlockProgression.IsHorizontal ? Height : Width;
 				if(element != null)
 				{
 					double min, opt, max;
@@ -549,7 +549,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 					else
 					{
-						min = ((LengthValue)attribute.n1B9A(this,
+						min = ((LengthValue)attribute.ToLength(this,
 							BlockProgressionDimOfParentBlock)).GetPoints();
 						if(Double.IsNaN(min))
 						{
@@ -567,7 +567,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 					else
 					{
-						opt = ((LengthValue)attribute.n1B9A(this,
+						opt = ((LengthValue)attribute.ToLength(this,
 							BlockProgressionDimOfParentBlock)).GetPoints();
 						if(Double.IsNaN(opt))
 						{
@@ -585,7 +585,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 					else
 					{
-						max = ((LengthValue)attribute.n1B9A(this,
+						max = ((LengthValue)attribute.ToLength(this,
 							BlockProgressionDimOfParentBlock)).GetPoints();
 						if(Double.IsNaN(max))
 						{
@@ -640,8 +640,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
-				double width = CurrentNode.n1B6E.IsHorizontal ? Width : Height;
+				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
+				double width = CurrentNode.BlockProgression.IsHorizontal ? Width : Height;
 				if(element != null)
 				{
 					double min, opt, max;
@@ -653,7 +653,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 					else
 					{
-						min = ((LengthValue)attribute.n1B9A(
+						min = ((LengthValue)attribute.ToLength(
 							this, InlineProgressionDimOfParentBlock)).GetPoints();
 						if(Double.IsNaN(min))
 						{
@@ -671,7 +671,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 					else
 					{
-						opt = ((LengthValue)attribute.n1B9A(
+						opt = ((LengthValue)attribute.ToLength(
 							this, InlineProgressionDimOfParentBlock)).GetPoints();
 						if(Double.IsNaN(opt))
 						{
@@ -689,7 +689,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 					else
 					{
-						max = ((LengthValue)attribute.n1B9A(
+						max = ((LengthValue)attribute.ToLength(
 							this, InlineProgressionDimOfParentBlock)).GetPoints();
 						if(Double.IsNaN(max))
 						{
@@ -767,9 +767,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// </summary>
 		public double ResolveInlineProgressionDimension(ref bool isPercent)
 		{
-			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
 			n1B74Attribute attr =
-				CurrentNode.n1B6E.IsHorizontal ? CurrentNode.n1B55[XslFoSchema.Width] : CurrentNode.n1B55[XslFoSchema.Height];
+				CurrentNode.BlockProgression.IsHorizontal ? CurrentNode.Element[XslFoSchema.Width] : CurrentNode.Element[XslFoSchema.Height];
 			double optimum = Double.NaN;
 			bool isHeight = false;
 			if(attr.Type != 1 && attr is LengthValue)
@@ -781,7 +781,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				if(isHeight)
 					optimum = height.Value;
 				else
-					optimum = CurrentNode.n1B6E.IsHorizontal ? this.Width : this.Height;
+					optimum = CurrentNode.BlockProgression.IsHorizontal ? this.Width : this.Height;
 			}
 			if(element != null)
 			{
@@ -804,7 +804,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						min = minVal.Value;
 					else
 					{
-						min = ((LengthValue)attribute.n1B9A(this,
+						min = ((LengthValue)attribute.ToLength(this,
 							InlineProgressionDimOfParentBlock)).GetPoints();
 						if(Double.IsNaN(min))
 						{
@@ -832,7 +832,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						opt = optVal.Value;
 					else
 					{
-						opt = ((LengthValue)attribute.n1B9A(
+						opt = ((LengthValue)attribute.ToLength(
 							this, InlineProgressionDimOfParentBlock)).GetPoints();
 						if(Double.IsNaN(opt))
 						{
@@ -860,7 +860,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						max = maxVal.Value;
 					else
 					{
-						max = ((LengthValue)attribute.n1B9A(
+						max = ((LengthValue)attribute.ToLength(
 							this, InlineProgressionDimOfParentBlock)).GetPoints();
 						if(Double.IsNaN(max))
 						{
@@ -934,20 +934,20 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				if(CurrentNode.n1B55 != null)
+				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.n1B55[
+					n1B74Attribute attribute = CurrentNode.Element[
 						XslFoSchema.Height];
 					if(attribute.Type == 1)
 						return Double.NaN;
 
-					double value = ((LengthValue)attribute.n1B9A(this, HeightOfParentBlock)).GetPoints();
+					double value = ((LengthValue)attribute.ToLength(this, HeightOfParentBlock)).GetPoints();
 					if(Double.IsNaN(value))
 					{
 						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
 							"Invalid height value.",
 							"FO",
-							ErrorLocation.Create(CurrentNode.n1B55)));
+							ErrorLocation.Create(CurrentNode.Element)));
 					}
 
 					return value;
@@ -965,20 +965,20 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				if(CurrentNode.n1B55 != null)
+				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.n1B55[
+					n1B74Attribute attribute = CurrentNode.Element[
 						XslFoSchema.Width];
 					if(attribute.Type == 1)
 						return Double.NaN;
 
-					double value = ((LengthValue)attribute.n1B9A(this, WidthOfParentBlock)).GetPoints();
+					double value = ((LengthValue)attribute.ToLength(this, WidthOfParentBlock)).GetPoints();
 					if(Double.IsNaN(value))
 					{
 						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
 							"Invalid width value.",
 							"FO",
-							ErrorLocation.Create(CurrentNode.n1B55)));
+							ErrorLocation.Create(CurrentNode.Element)));
 					}
 
 					return value;
@@ -996,23 +996,23 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				if(CurrentNode.n1B55 != null)
+				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.LastLineEndIndentAttribute];
-					double value = ((LengthValue)attribute.n1B9A(this, InlineProgressionDimOfParentBlock)).GetPoints();
+					n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.LastLineEndIndentAttribute];
+					double value = ((LengthValue)attribute.ToLength(this, InlineProgressionDimOfParentBlock)).GetPoints();
 					if(Double.IsNaN(value))
 					{
 						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
 							"Invalid last-line-end-indent value.",
 							"FO",
-							ErrorLocation.Create(CurrentNode.n1B55)));
+							ErrorLocation.Create(CurrentNode.Element)));
 						return 0d;
 					}
 
 					return value;
 				}
 				else
-					return CurrentNode.Parent.n1B70.LastLineEndIndent;
+					return CurrentNode.Parent.Properties.LastLineEndIndent;
 			}
 		}
 
@@ -1025,8 +1025,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
-				double sp = Configuration.n1C52 * CurrentNode.n0D47;
+				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
+				double sp = Configuration.n1C52 * CurrentNode.FontSize;
 				if(element != null)
 				{
 					n1B74Attribute attrObj = element[
@@ -1040,16 +1040,16 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 						else
 						{
-							LengthValue length = (LengthValue)attrObj.n1B9A(
+							LengthValue length = (LengthValue)attrObj.ToLength(
 								this,
-								CurrentNode.n0D47);
+								CurrentNode.FontSize);
 							// A unitless number is a font-size multiple, e.g. 1.2 at 10pt gives
 							// 12. Point values pass through. Any other unit counts as invalid and
 							// falls back to the default.
 							switch(length.Unit)
 							{
 								case LengthValue.LengthUnit.None:
-									min = length.Value * CurrentNode.n0D47;
+									min = length.Value * CurrentNode.FontSize;
 									break;
 								case LengthValue.LengthUnit.Point:
 									min = length.Value;
@@ -1079,13 +1079,13 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 						else
 						{
-							LengthValue length = (LengthValue)attrObj.n1B9A(
+							LengthValue length = (LengthValue)attrObj.ToLength(
 								this,
-								CurrentNode.n0D47);
+								CurrentNode.FontSize);
 							switch(length.Unit)
 							{
 								case LengthValue.LengthUnit.None:
-									opt = length.Value * CurrentNode.n0D47;
+									opt = length.Value * CurrentNode.FontSize;
 									break;
 								case LengthValue.LengthUnit.Point:
 									opt = length.Value;
@@ -1115,13 +1115,13 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 						else
 						{
-							LengthValue length = (LengthValue)attrObj.n1B9A(
+							LengthValue length = (LengthValue)attrObj.ToLength(
 								this,
-								CurrentNode.n0D47);
+								CurrentNode.FontSize);
 							switch(length.Unit)
 							{
 								case LengthValue.LengthUnit.None:
-									max = length.Value * CurrentNode.n0D47;
+									max = length.Value * CurrentNode.FontSize;
 									break;
 								case LengthValue.LengthUnit.Point:
 									max = length.Value;
@@ -1150,7 +1150,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						precedence = Int32.MaxValue;
 					else
 					{
-						precedence = attrObj.n1B9A(this, Double.NaN).ToNumber(this);
+						precedence = attrObj.ToLength(this, Double.NaN).ToNumber(this);
 						if(Double.IsNaN(precedence))
 						{
 							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
@@ -1168,7 +1168,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						min, opt, max, (int)precedence, conditional);
 				}
 				else
-					return CurrentNode.Parent.n1B70.LineHeight;
+					return CurrentNode.Parent.Properties.LineHeight;
 			}
 		}
 
@@ -1176,9 +1176,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
-					CurrentNode.Parent.n1B70.Hyphenate :
-					CurrentNode.n1B55[XslFoSchema.LineHeightShiftAdjustmentAttribute].Type;
+				return (CurrentNode.Element == null) ?
+					CurrentNode.Parent.Properties.Hyphenate :
+					CurrentNode.Element[XslFoSchema.LineHeightShiftAdjustmentAttribute].Type;
 			}
 		}
 
@@ -1186,9 +1186,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
-					CurrentNode.Parent.n1B70.WhiteSpaceCollapse :
-					CurrentNode.n1B55[XslFoSchema.LineStackingStrategyAttribute].Type;
+				return (CurrentNode.Element == null) ?
+					CurrentNode.Parent.Properties.WhiteSpaceCollapse :
+					CurrentNode.Element[XslFoSchema.LineStackingStrategyAttribute].Type;
 			}
 		}
 
@@ -1196,9 +1196,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
-					CurrentNode.Parent.n1B70.TextAlign :
-					CurrentNode.n1B55[XslFoSchema.TextAlign].Type;
+				return (CurrentNode.Element == null) ?
+					CurrentNode.Parent.Properties.TextAlign :
+					CurrentNode.Element[XslFoSchema.TextAlign].Type;
 			}
 		}
 
@@ -1206,9 +1206,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
-					CurrentNode.Parent.n1B70.WhiteSpaceTreatment :
-					CurrentNode.n1B55[XslFoSchema.TextAlignLastAttribute].Type;
+				return (CurrentNode.Element == null) ?
+					CurrentNode.Parent.Properties.WhiteSpaceTreatment :
+					CurrentNode.Element[XslFoSchema.TextAlignLastAttribute].Type;
 			}
 		}
 
@@ -1216,22 +1216,22 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				if(CurrentNode.n1B55 != null)
+				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.TextIndentAttribute];
+					n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.TextIndentAttribute];
 					double indent =
-						((LengthValue)attribute.n1B9A(this, WidthOfParentBlock)).GetPoints();
+						((LengthValue)attribute.ToLength(this, WidthOfParentBlock)).GetPoints();
 					if(Double.IsNaN(indent))
 					{
 						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
 							"Invalid text-indent value.",
 							"FO",
-							ErrorLocation.Create(CurrentNode.n1B55)));
+							ErrorLocation.Create(CurrentNode.Element)));
 						return 0d;
 					}
 					return indent;
 				}
-				return CurrentNode.Parent.n1B70.TextIndent;
+				return CurrentNode.Parent.Properties.TextIndent;
 			}
 		}
 
@@ -1239,9 +1239,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
-					CurrentNode.Parent.n1B70.BreakBefore :
-					CurrentNode.n1B55[XslFoSchema.WrapOptionAttribute].Type;
+				return (CurrentNode.Element == null) ?
+					CurrentNode.Parent.Properties.BreakBefore :
+					CurrentNode.Element[XslFoSchema.WrapOptionAttribute].Type;
 			}
 		}
 
@@ -1254,7 +1254,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
 				if(element != null)
 				{
 					n1B74Attribute attr = element[XslFoSchema.LetterSpacingAttribute];
@@ -1268,7 +1268,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 						else
 						{
-							min = ((LengthValue)attr.n1B9A(
+							min = ((LengthValue)attr.ToLength(
 								this,
 								Double.NaN)).GetPoints() / 2d;
 							if(Double.IsNaN(min))
@@ -1289,7 +1289,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 						else
 						{
-							opt = ((LengthValue)attr.n1B9A(
+							opt = ((LengthValue)attr.ToLength(
 								this,
 								Double.NaN)).GetPoints() / 2d;
 							if(Double.IsNaN(opt))
@@ -1310,7 +1310,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 						else
 						{
-							max = ((LengthValue)attr.n1B9A(
+							max = ((LengthValue)attr.ToLength(
 								this,
 								Double.NaN)).GetPoints() / 2d;
 							if(Double.IsNaN(max))
@@ -1331,7 +1331,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 						else
 						{
-							precedence = attr.n1B9A(
+							precedence = attr.ToLength(
 								this,
 								Double.NaN).ToNumber(this);
 							if(Double.IsNaN(precedence))
@@ -1352,7 +1352,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						return DefaultLetterSpacing;
 				}
 				else
-					return CurrentNode.Parent.n1B70.LetterSpacing;
+					return CurrentNode.Parent.Properties.LetterSpacing;
 			}
 		}
 
@@ -1364,7 +1364,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		public global::Dalronia.Core.FuzzyNumber
 			GetWordSpacing(double normalSpacing)
 		{
-			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
 			if(element != null)
 			{
 				n1B74Attribute attr = element[XslFoSchema.WordSpacingAttribute];
@@ -1378,7 +1378,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 					else
 					{
-						min = ((LengthValue)attr.n1B9A(
+						min = ((LengthValue)attr.ToLength(
 							this,
 							Double.NaN)).GetPoints();
 						if(Double.IsNaN(min))
@@ -1399,7 +1399,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 					else
 					{
-						opt = ((LengthValue)attr.n1B9A(
+						opt = ((LengthValue)attr.ToLength(
 							this,
 							Double.NaN)).GetPoints();
 						if(Double.IsNaN(opt))
@@ -1420,7 +1420,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 					else
 					{
-						max = ((LengthValue)attr.n1B9A(
+						max = ((LengthValue)attr.ToLength(
 							this,
 							Double.NaN)).GetPoints();
 						if(Double.IsNaN(max))
@@ -1441,7 +1441,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 					else
 					{
-						precedence = attr.n1B9A(
+						precedence = attr.ToLength(
 							this,
 							Double.NaN).ToNumber(this);
 						if(Double.IsNaN(precedence))
@@ -1464,16 +1464,16 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						Int32.MaxValue, true);
 			}
 			else
-				return CurrentNode.Parent.n1B70.GetWordSpacing(normalSpacing);
+				return CurrentNode.Parent.Properties.GetWordSpacing(normalSpacing);
 		}
 
 		public ColorAttribute Color
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
-					CurrentNode.Parent.n1B70.Color :
-					CurrentNode.n1B55[XslFoSchema.Color] as ColorAttribute;
+				return (CurrentNode.Element == null) ?
+					CurrentNode.Parent.Properties.Color :
+					CurrentNode.Element[XslFoSchema.Color] as ColorAttribute;
 			}
 		}
 
@@ -1485,10 +1485,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
+				return (CurrentNode.Element == null) ?
 					8 :
-					global::Dalronia.Xml.FO.Attributes.ConditionalityParser.ResolveConditionalityCode(CurrentNode.n1B55[XslFoSchema.Clear],
-						CurrentNode.n1B6E,
+					global::Dalronia.Xml.FO.Attributes.ConditionalityParser.ResolveConditionalityCode(CurrentNode.Element[XslFoSchema.Clear],
+						CurrentNode.BlockProgression,
 						renderer.n1C78);
 			}
 		}
@@ -1497,10 +1497,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
+				return (CurrentNode.Element == null) ?
 					8 :
-					global::Dalronia.Xml.FO.Attributes.SideAttribute.ResolveKind(CurrentNode.n1B55[XslFoSchema.FloatAttribute],
-						CurrentNode.n1B6E,
+					global::Dalronia.Xml.FO.Attributes.SideAttribute.ResolveKind(CurrentNode.Element[XslFoSchema.FloatAttribute],
+						CurrentNode.BlockProgression,
 						renderer.n1C78);
 			}
 		}
@@ -1509,9 +1509,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
-					CurrentNode.Parent.n1B70.Overflow :
-					CurrentNode.n1B55[XslFoSchema.IntrusionDisplaceAttribute].Type;
+				return (CurrentNode.Element == null) ?
+					CurrentNode.Parent.Properties.Overflow :
+					CurrentNode.Element[XslFoSchema.IntrusionDisplaceAttribute].Type;
 			}
 		}
 
@@ -1519,9 +1519,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
+				return (CurrentNode.Element == null) ?
 					1 :
-					CurrentNode.n1B55[XslFoSchema.BreakAfterAttribute].Type;
+					CurrentNode.Element[XslFoSchema.BreakAfterAttribute].Type;
 			}
 		}
 
@@ -1529,9 +1529,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
+				return (CurrentNode.Element == null) ?
 					1 :
-					CurrentNode.n1B55[XslFoSchema.BreakBeforeAttribute].Type;
+					CurrentNode.Element[XslFoSchema.BreakBeforeAttribute].Type;
 			}
 		}
 
@@ -1543,7 +1543,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			global::Dalronia.Core.FloatBounds constraints
 			)
 		{
-			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
 			if(element != null)
 			{
 				global::Dalronia.Xml.FO.Attributes.ConditionalSpacingSet keep =
@@ -1584,7 +1584,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			global::Dalronia.Core.FloatBounds constraints
 			)
 		{
-			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
 			if(element != null)
 			{
 				global::Dalronia.Xml.FO.Attributes.ConditionalSpacingSet keep =
@@ -1619,13 +1619,13 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					default:
 						// This is evaluated with a null context, so relative values cannot use
 						// this area.
-						double value = ((LengthValue)attribute.n1B9A(null, Double.NaN)).ToNumber(null);
+						double value = ((LengthValue)attribute.ToLength(null, Double.NaN)).ToNumber(null);
 						if(Double.IsNaN(value))
 						{
 							Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
 								message,
 								"FO",
-								ErrorLocation.Create(CurrentNode.n1B55)));
+								ErrorLocation.Create(CurrentNode.Element)));
 						}
 						else
 							return (float)value;
@@ -1643,7 +1643,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			global::Dalronia.Core.FloatBounds constraints
 			)
 		{
-			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.n1B55;
+			global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
 			if(element != null)
 			{
 				global::Dalronia.Xml.FO.Attributes.ConditionalSpacingSet keep =
@@ -1670,22 +1670,22 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				if(CurrentNode.n1B55 != null)
+				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.OrphansAttribute];
-					double value = attribute.n1B9A(this, Double.NaN).ToNumber(this);
+					n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.OrphansAttribute];
+					double value = attribute.ToLength(this, Double.NaN).ToNumber(this);
 					if(Double.IsNaN(value))
 					{
 						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
 							"Invalid orphans value.",
 							"FO",
-							ErrorLocation.Create(CurrentNode.n1B55)));
+							ErrorLocation.Create(CurrentNode.Element)));
 						return 2;
 					}
 					return (int)value;
 				}
 				else
-					return CurrentNode.Parent.n1B70.Orphans;
+					return CurrentNode.Parent.Properties.Orphans;
 			}
 		}
 
@@ -1696,22 +1696,22 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				if(CurrentNode.n1B55 != null)
+				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.WidowsAttribute];
-					double value = attribute.n1B9A(this, Double.NaN).ToNumber(this);
+					n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.WidowsAttribute];
+					double value = attribute.ToLength(this, Double.NaN).ToNumber(this);
 					if(Double.IsNaN(value))
 					{
 						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
 							"Invalid widows value.",
 							"FO",
-							ErrorLocation.Create(CurrentNode.n1B55)));
+							ErrorLocation.Create(CurrentNode.Element)));
 						return 2;
 					}
 					return (int)value;
 				}
 				else
-					return CurrentNode.Parent.n1B70.Widows;
+					return CurrentNode.Parent.Properties.Widows;
 			}
 		}
 
@@ -1719,9 +1719,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
+				return (CurrentNode.Element == null) ?
 					6 :
-					CurrentNode.n1B55[XslFoSchema.OverflowAttribute].Type;
+					CurrentNode.Element[XslFoSchema.OverflowAttribute].Type;
 			}
 		}
 
@@ -1729,10 +1729,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				if(CurrentNode.n1B55 == null)
+				if(CurrentNode.Element == null)
 					return 0;
 				// This assumes the attribute evaluates to a LengthValue.
-				double angle = ((LengthValue)CurrentNode.n1B55[XslFoSchema.ReferenceOrientationAttribute].n1B9A(
+				double angle = ((LengthValue)CurrentNode.Element[XslFoSchema.ReferenceOrientationAttribute].ToLength(
 					this,
 					0d)).Value;
 				// The cast to int happens before the modulo, which normalises to 0..359 for angles
@@ -1745,8 +1745,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return ((CurrentNode.n1B55 != null) && (CurrentNode.n1B55[XslFoSchema.IndexClassAttribute] != null)) ?
-					CurrentNode.n1B55[XslFoSchema.IndexClassAttribute].ToString() :
+				return ((CurrentNode.Element != null) && (CurrentNode.Element[XslFoSchema.IndexClassAttribute] != null)) ?
+					CurrentNode.Element[XslFoSchema.IndexClassAttribute].ToString() :
 					"";
 			}
 		}
@@ -1755,8 +1755,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return ((CurrentNode.n1B55 != null) && (CurrentNode.n1B55[XslFoSchema.IndexKeyAttribute] != null)) ?
-					CurrentNode.n1B55[XslFoSchema.IndexKeyAttribute].ToString() :
+				return ((CurrentNode.Element != null) && (CurrentNode.Element[XslFoSchema.IndexKeyAttribute] != null)) ?
+					CurrentNode.Element[XslFoSchema.IndexKeyAttribute].ToString() :
 					null;
 			}
 		}
@@ -1765,8 +1765,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return ((CurrentNode.n1B55 != null) && (CurrentNode.n1B55[XslFoSchema.RefIndexKeyAttribute] != null)) ?
-					CurrentNode.n1B55[XslFoSchema.RefIndexKeyAttribute].ToString() :
+				return ((CurrentNode.Element != null) && (CurrentNode.Element[XslFoSchema.RefIndexKeyAttribute] != null)) ?
+					CurrentNode.Element[XslFoSchema.RefIndexKeyAttribute].ToString() :
 					null;
 			}
 		}
@@ -1775,9 +1775,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
+				return (CurrentNode.Element == null) ?
 					1 :
-					CurrentNode.n1B55[XslFoSchema.BorderCollapseAttribute].Type;
+					CurrentNode.Element[XslFoSchema.BorderCollapseAttribute].Type;
 			}
 		}
 
@@ -1785,9 +1785,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
-					CurrentNode.Parent.n1B70.TableLayout :
-					CurrentNode.n1B55[XslFoSchema.EmptyCellsAttribute].Type;
+				return (CurrentNode.Element == null) ?
+					CurrentNode.Parent.Properties.TableLayout :
+					CurrentNode.Element[XslFoSchema.EmptyCellsAttribute].Type;
 			}
 		}
 
@@ -1795,17 +1795,17 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				if(CurrentNode.n1B55 != null)
+				if(CurrentNode.Element != null)
 				{
 					double value = 
-						CurrentNode.n1B55[XslFoSchema.NumberRowsSpannedAttribute].n1B9A(this,
+						CurrentNode.Element[XslFoSchema.NumberRowsSpannedAttribute].ToLength(this,
 							Double.NaN).ToNumber(this);
 					if(Double.IsNaN(value))
 					{
 						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
 							"Invalid number-rows-spanned value.",
 							"FO",
-							ErrorLocation.Create(CurrentNode.n1B55)));
+							ErrorLocation.Create(CurrentNode.Element)));
 						return 1;
 					}
 					else
@@ -1824,16 +1824,16 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				if(CurrentNode.n1B55 != null && BorderCollapse == 3)
+				if(CurrentNode.Element != null && BorderCollapse == 3)
 				{
-					double value = CurrentNode.n1B55[XslFoSchema.n1C97].n1B9A(this,
+					double value = CurrentNode.Element[XslFoSchema.n1C97].n1B9A(this,
 						Double.NaN).GetPoints();
 					if(Double.IsNaN(value))
 					{
 						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
 							"Invalid border-separation value.",
 							"FO",
-							ErrorLocation.Create(CurrentNode.n1B55)));
+							ErrorLocation.Create(CurrentNode.Element)));
 						return 0d;
 					}
 					else
@@ -1852,7 +1852,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			if(relativeValue == Double.PositiveInfinity)
 				relativeValue = 0;
-			double value = CurrentNode.n1B55[XslFoSchema.ColumnWidthAttribute].n1B9A(this,
+			double value = CurrentNode.Element[XslFoSchema.ColumnWidthAttribute].ToLength(this,
 				relativeValue).GetPoints();
 			return value;
 		}
@@ -1863,7 +1863,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// </summary>
 		public double ResolveSpaceBeforeLength(ref bool isPercent)
 		{
-			n1B74Attribute attr = CurrentNode.n1B55[XslFoSchema.ColumnWidthAttribute];
+			n1B74Attribute attr = CurrentNode.Element[XslFoSchema.ColumnWidthAttribute];
 			double val = Double.NaN;
 			isPercent = false;
 			if(attr is LengthValue)
@@ -1886,9 +1886,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				if(CurrentNode.n1B55 != null && BorderCollapse == 3)
+				if(CurrentNode.Element != null && BorderCollapse == 3)
 				{
-					double value = CurrentNode.n1B55[XslFoSchema.n1C9D].n1B9A(
+					double value = CurrentNode.Element[XslFoSchema.n1C9D].n1B9A(
 						this,
 						Double.NaN).GetPoints();
 					if(Double.IsNaN(value))
@@ -1896,7 +1896,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
 							"Invalid border-separation value.",
 							"FO",
-							ErrorLocation.Create(CurrentNode.n1B55)));
+							ErrorLocation.Create(CurrentNode.Element)));
 						return 0d;
 					}
 					else
@@ -1913,21 +1913,21 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// </summary>
 		public double ResolveTextAltitude(double normalValue)
 		{
-			if(CurrentNode.n1B55 != null)
+			if(CurrentNode.Element != null)
 			{
-				n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.TextAltitudeAttribute];
+				n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.TextAltitudeAttribute];
 
 				if(attribute.Type == 1)
 					return normalValue;
 
-				double value = attribute.n1B9A(this,
-					CurrentNode.n0D47).GetPoints();
+				double value = attribute.ToLength(this,
+					CurrentNode.FontSize).GetPoints();
 				if(Double.IsNaN(value))
 				{
 					Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
 						"Invalid text-altitude value.",
 						"FO",
-						ErrorLocation.Create(CurrentNode.n1B55)));
+						ErrorLocation.Create(CurrentNode.Element)));
 					return normalValue;
 				}
 				else
@@ -1939,21 +1939,21 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 		public double ResolveTextDepth(double normalValue)
 		{
-			if(CurrentNode.n1B55 != null)
+			if(CurrentNode.Element != null)
 			{
-				n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.TextDepthAttribute];
+				n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.TextDepthAttribute];
 
 				if(attribute.Type == 1)
 					return normalValue;
 
-				double value = attribute.n1B9A(this,
-					CurrentNode.n0D47).GetPoints();
+				double value = attribute.ToLength(this,
+					CurrentNode.FontSize).GetPoints();
 				if(Double.IsNaN(value))
 				{
 					Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
 						"Invalid text-depth value.",
 						"FO",
-						ErrorLocation.Create(CurrentNode.n1B55)));
+						ErrorLocation.Create(CurrentNode.Element)));
 					return normalValue;
 				}
 				else
@@ -1967,9 +1967,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
-					CurrentNode.Parent.n1B70.ContentDirection :
-					CurrentNode.n1B55[XslFoSchema.WritingModeAttribute].Type;
+				return (CurrentNode.Element == null) ?
+					CurrentNode.Parent.Properties.ContentDirection :
+					CurrentNode.Element[XslFoSchema.WritingModeAttribute].Type;
 			}
 		}
 
@@ -1977,8 +1977,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return ((CurrentNode.n1B55 != null) && (CurrentNode.n1B55[XslFoSchema.IdAttribute] != null)) ?
-					CurrentNode.n1B55[XslFoSchema.IdAttribute].ToString() :
+				return ((CurrentNode.Element != null) && (CurrentNode.Element[XslFoSchema.IdAttribute] != null)) ?
+					CurrentNode.Element[XslFoSchema.IdAttribute].ToString() :
 					null;
 			}
 		}
@@ -1987,8 +1987,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return ((CurrentNode.n1B55 != null) && (CurrentNode.n1B55[XslFoSchema.RefIdAttribute] != null)) ?
-					CurrentNode.n1B55[XslFoSchema.RefIdAttribute].ToString() :
+				return ((CurrentNode.Element != null) && (CurrentNode.Element[XslFoSchema.RefIdAttribute] != null)) ?
+					CurrentNode.Element[XslFoSchema.RefIdAttribute].ToString() :
 					null;
 			}
 		}
@@ -1997,9 +1997,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
-					CurrentNode.Parent.n1B70.IsFixed :
-					(CurrentNode.n1B55[XslFoSchema.ScoreSpacesAttribute].Type == 1);
+				return (CurrentNode.Element == null) ?
+					CurrentNode.Parent.Properties.IsFixed :
+					(CurrentNode.Element[XslFoSchema.ScoreSpacesAttribute].Type == 1);
 			}
 		}
 
@@ -2007,9 +2007,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return (CurrentNode.n1B55 == null) ?
-					CurrentNode.Parent.n1B70.Direction :
-					CurrentNode.n1B55[XslFoSchema.VisibilityAttribute].Type;
+				return (CurrentNode.Element == null) ?
+					CurrentNode.Parent.Properties.Direction :
+					CurrentNode.Element[XslFoSchema.VisibilityAttribute].Type;
 			}
 		}
 
@@ -2021,20 +2021,20 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				if(CurrentNode.n1B55 != null)
+				if(CurrentNode.Element != null)
 				{
-					n1B74Attribute attribute = CurrentNode.n1B55[XslFoSchema.ZIndexAttribute];
+					n1B74Attribute attribute = CurrentNode.Element[XslFoSchema.ZIndexAttribute];
 					if(attribute.Type == 1)
 						return Double.NaN;
 
-					double value = CurrentNode.n1B55[XslFoSchema.ZIndexAttribute].n1B9A(this,
+					double value = CurrentNode.Element[XslFoSchema.ZIndexAttribute].ToLength(this,
 						Double.NaN).ToNumber(this);
 					if(Double.IsNaN(value))
 					{
 						Diagnostics.Warnings.Add(new global::Dalronia.Core.Warning(
 							"Invalid z-index value.",
 							"FO",
-							ErrorLocation.Create(CurrentNode.n1B55)));
+							ErrorLocation.Create(CurrentNode.Element)));
 					}
 					return value;
 				}
@@ -2054,7 +2054,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			if(attribute == null)
 				return defaultValue;
 
-			double number = attribute.n1B9A(this, Double.NaN).ToNumber(this);
+			double number = attribute.ToLength(this, Double.NaN).ToNumber(this);
 			int result = defaultValue;
 			if(Double.IsNaN(number))
 			{
@@ -2186,7 +2186,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			if(current != null)
 			{
-				global::Dalronia.Core.Orientation printDocument = current.n1B6E;
+				global::Dalronia.Core.Orientation printDocument = current.BlockProgression;
 				int value = 0;
 				current = current.Parent;
 				// Line areas are skipped even when n1BC9 is set, so the reference is never a
@@ -2204,7 +2204,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					// area's vertical flag differs from the target's. Two swaps cancel out.
 					if((value % 180 == 0) ^
 						(printDocument.IsVertical ^
-						current.n1B6E.IsVertical))
+						current.BlockProgression.IsVertical))
 						return current.n1BE7.n1C35;
 					else
 						return current.n1BE7.n1C2B;
@@ -2219,7 +2219,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			if(current != null)
 			{
-				global::Dalronia.Core.Orientation printDocument = current.n1B6E;
+				global::Dalronia.Core.Orientation printDocument = current.BlockProgression;
 				int value = 0;
 				current = current.Parent;
 				// Climbs until it finds an area whose n1BE7.n1C35 is known, so areas that are
@@ -2236,7 +2236,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				{
 					if((value % 180 == 0) ^
 						(printDocument.IsVertical ^
-						current.n1B6E.IsVertical))
+						current.BlockProgression.IsVertical))
 						return current.n1BE7.n1C35;
 					else
 						return current.n1BE7.n1C2B;
@@ -2251,7 +2251,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			if(current != null)
 			{
-				global::Dalronia.Core.Orientation printDocument = current.n1B6E;
+				global::Dalronia.Core.Orientation printDocument = current.BlockProgression;
 				int value = 0;
 				current = current.Parent;
 				// The stop condition is n1BE3, the same test used by FindReferenceArea.
@@ -2265,7 +2265,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				{
 					if((value % 180 == 0) ^
 						(printDocument.IsVertical ^
-						current.n1B6E.IsVertical))
+						current.BlockProgression.IsVertical))
 						return current.n1BE7.n1C35;
 					else
 						return current.n1BE7.n1C2B;
@@ -2280,7 +2280,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			if(current != null)
 			{
-				global::Dalronia.Core.Orientation printDocument = current.n1B6E;
+				global::Dalronia.Core.Orientation printDocument = current.BlockProgression;
 				int value = 0;
 				current = current.Parent;
 				while(current != null && (!current.n1BC9))
@@ -2295,7 +2295,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					// (block-progression) dimension.
 					if((value % 180 == 0) ^
 						(printDocument.IsVertical ^
-						current.n1B6E.IsVertical))
+						current.BlockProgression.IsVertical))
 						return current.n1BE7.n1C2B;
 					else
 						return current.n1BE7.n1C35;
@@ -2332,15 +2332,15 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			// Em is converted using this area's font size n0D47, e.g. 2em at 12pt gives 24pt. All
 			// other units go to the default context.
 			if(value.Unit == LengthValue.LengthUnit.Em)
-				return new LengthValue(value.Value * CurrentNode.n0D47,
+				return new LengthValue(value.Value * CurrentNode.FontSize,
 					LengthValue.LengthUnit.Point);
 
 			return DefaultLengthContext.ToPoints(ref value);
 		}
 		object IContext.GetValue()
 		{
-			if(CurrentNode != null && CurrentNode.n1B55 != null)
-				return ErrorLocation.Create(CurrentNode.n1B55);
+			if(CurrentNode != null && CurrentNode.Element != null)
+				return ErrorLocation.Create(CurrentNode.Element);
 			else
 				return null;
 		}

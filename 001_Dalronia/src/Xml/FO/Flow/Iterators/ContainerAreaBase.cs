@@ -66,7 +66,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			// When this area's rotated orientation matches the parent and the pass runs forward
 			// (or both differ), conditionality follows HasNoContent; otherwise it follows
 			// IsComplete.
-			bool conditional = (orientation == parent.WritingMode) ^ forward ? !IsComplete : !HasNoContent;
+			bool conditional = (orientation == parent.BlockProgression) ^ forward ? !IsComplete : !HasNoContent;
 
 			if (forward)
 			{
@@ -118,7 +118,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			double nextHeight = 0;
 
-			if (orientation == parent.WritingMode)
+			if (orientation == parent.BlockProgression)
 			{
 				childSpace = space;
 			}
@@ -146,7 +146,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			// A writing-mode change reverses the order in which children are visited relative to
 			// the requested direction.
-			bool ascending = forward ^ (orientation != parent.WritingMode);
+			bool ascending = forward ^ (orientation != parent.BlockProgression);
 			bool fits = true;
 
 			for (int i = ascending ? 0 : children.Count - 1;
@@ -158,7 +158,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				if (child != null && child.Behavior.IsInFlow)
 				{
 					child.Resolve(childSpace, ref bounds,
-						writingMode != parent.WritingMode ? false : applyKeeps,
+						writingMode != parent.BlockProgression ? false : applyKeeps,
 						ref nextHeight, ascending, state);
 					// Keeps are applied only to the first in-flow child visited; later children
 					// resolve without them.
@@ -170,8 +170,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					{
 						fits = true;
 						space.MergeLengths(new FuzzyNumber[] {
-							child.Borders[startSide].Space,
-							child.Borders[endSide].Space });
+							child.Edges[startSide].Space,
+							child.Edges[endSide].Space });
 					}
 					else
 					{
@@ -197,7 +197,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				// On failure, a matching orientation reports the child's own height directly,
 				// while a crossed orientation measures it back from the far edge of this area.
-				if (orientation == parent.WritingMode)
+				if (orientation == parent.BlockProgression)
 				{
 					value = nextHeight;
 				}
@@ -226,12 +226,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			Orientation orientation = Orientation.Rotate(writingMode, ColumnIndex);
 
-			bool sameDirection = UsesHorizontal ? orientation.EndDirection == parent.WritingMode.EndDirection :
-				orientation.StartDirection == parent.WritingMode.StartDirection;
+			bool sameDirection = UsesHorizontal ? orientation.EndDirection == parent.BlockProgression.EndDirection :
+				orientation.StartDirection == parent.BlockProgression.StartDirection;
 
 			// Areas whose rotated orientation is perpendicular to the parent are not adjusted in
 			// this pass.
-			if (orientation.IsVertical ^ parent.WritingMode.IsVertical)
+			if (orientation.IsVertical ^ parent.BlockProgression.IsVertical)
 			{
 				return;
 			}
@@ -283,15 +283,15 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				AreaBase child = children[i] as AreaBase;
 				if (child != null && child.Behavior.IsInFlow)
 				{
-					child.OnPaintPass(space, ascending);
+					child.ApplySpace(space, ascending);
 
 					if (child.TryFit(space.IsConditional, space.Length, ascending))
 					{
 						space.MergeLengths(new FuzzyNumber[] {
-							child.Borders[startSide].Space,
-							child.Borders[endSide].Space });
+							child.Edges[startSide].Space,
+							child.Edges[endSide].Space });
 
-						child.IsResolved = true;
+						child.IsDirty = true;
 						fitted = true;
 					}
 					else
@@ -301,10 +301,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						if (canBreak)
 						{
 							borders[nearSide] = Dimension.Create(FuzzyNumber.Combine(
-								child.Borders[keepSide].Space,
+								child.Edges[keepSide].Space,
 								forward ? startLength : endLength,
 								space.IsConditional));
-							child.Borders[keepSide] = Dimension.None;
+							child.Edges[keepSide] = Dimension.None;
 						}
 						else
 						{
@@ -317,9 +317,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						// segment and the end offset.
 						if (ascending)
 						{
-							double shift = child.Position2 -
+							double shift = child.Offset -
 								child.Margins[startSide] -
-								child.Borders[startSide].Space.Minimum;
+								child.Edges[startSide].Space.Minimum;
 
 							offsets[endSide] -= shift;
 
@@ -333,7 +333,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 								child = item as AreaBase;
 								if (child != null && child.Behavior.IsInFlow)
 								{
-									child.Position2 -= shift;
+									child.Offset -= shift;
 								}
 							}
 
@@ -344,9 +344,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 						else
 						{
-							double end = child.Position2 +
+							double end = child.Offset +
 								child.Margins[endSide] +
-								child.Borders[endSide].Space.Minimum;
+								child.Edges[endSide].Space.Minimum;
 
 							offsets[endSide] = end - offsets[startSide];
 						}
@@ -370,7 +370,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						AreaBase nextChild = item as AreaBase;
 						if (nextChild != null && nextChild.Behavior.IsInFlow)
 						{
-							nextChild.Position2 -= extent;
+							nextChild.Offset -= extent;
 						}
 					}
 
@@ -425,21 +425,21 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					// Resolved children contribute no measured content; their start and end spaces
 					// only merge into the pending space carried to the next unresolved child or
 					// the end.
-					if (child.IsResolved)
+					if (child.IsDirty)
 					{
 						pending = FuzzyNumber.Combine(false, new FuzzyNumber[] {
 							pending,
-							child.Borders[startSide].Space,
-							child.Borders[endSide].Space });
+							child.Edges[startSide].Space,
+							child.Edges[endSide].Space });
 					}
 					else
 					{
 						levels[0] += FuzzyNumber.Combine(pending,
-							child.Borders[startSide].Space, false);
+							child.Edges[startSide].Space, false);
 
-						child.Accumulate(levels);
+						child.FillLevels(levels);
 
-						pending = child.Borders[endSide].Space;
+						pending = child.Edges[endSide].Space;
 					}
 				}
 			}
@@ -459,16 +459,16 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 				if (child != null && child.Behavior.IsInFlow)
 				{
-					if (child.IsResolved)
+					if (child.IsDirty)
 					{
 						pending = FuzzyNumber.Combine(false, new FuzzyNumber[] {
-							child.Borders[startSide].Space,
-							child.Borders[endSide].Space });
+							child.Edges[startSide].Space,
+							child.Edges[endSide].Space });
 					}
 					else
 					{
 						FuzzyNumber before = FuzzyNumber.Combine(pending,
-							child.Borders[startSide].Space, false);
+							child.Edges[startSide].Space, false);
 
 						// Only level 0 resolves flexible space against the available length; other
 						// levels pass -1, and the trailing space uses 0.
@@ -482,10 +482,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							stretch += before.DistanceFromMinimum(available);
 						}
 
-						child.Position2 = position + child.Margins[startSide] + child.Clear;
+						child.Offset = position + child.Margins[startSide] + child.Clear;
 						stretch += child.Measure(available, levels, level);
 						position += child.Margins.GetExtent(startSide);
-						pending = child.Borders[endSide].Space;
+						pending = child.Edges[endSide].Space;
 					}
 				}
 			}
@@ -499,7 +499,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			// The stretch is added to the end side when writing modes match and to the start side
 			// otherwise, since the area grows toward its progression end.
-			if (writingMode == parent.WritingMode)
+			if (writingMode == parent.BlockProgression)
 			{
 				offsets[endSide] += stretch;
 			}
@@ -565,7 +565,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				// Only the first child is iterated; its cursor is attached to this area's cursor,
 				// which must be a ContentIterator or the call throws.
-				childPosition = (children[0] as AlignmentContext).Iterate(state, position);
+				childPosition = (children[0] as AlignmentContext).CreateCursor(state, position);
 				if (position is ContentIterator)
 				{
 					((ContentIterator)position).SetChild(childPosition, (children[0] as AlignmentContext).Element);
@@ -578,9 +578,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 			// With no children the cursor is run to exhaustion so that all of its content counts
 			// as consumed.
-			while (position.HasMore())
+			while (position.IsFinished())
 			{
-				position.Advance();
+				position.Skip();
 			}
 			return position;
 		}
@@ -601,7 +601,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			BoxSpacing lengths = offsets.ResolvedLengths;
 			SideSet spacings = offsets.ResolvedSpacing;
 
-			bool conditional = (writingMode == parent.WritingMode) ? !HasNoContent : !IsComplete;
+			bool conditional = (writingMode == parent.BlockProgression) ? !HasNoContent : !IsComplete;
 
 			FuzzyNumber startSpace = borders[startSide].Space;
 
@@ -620,7 +620,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			// collapsing through this edge, so the pending length is consumed into Position2 and
 			// state stays pending.
 			if (!BorderSpecification.IsEmpty(border) || !Spacing.IsZeroWidth(spacing) ||
-				WritingMode != Parent.WritingMode)
+				WritingMode != Parent.BlockProgression)
 			{
 				state.IsPending = true;
 				Position2 += space.ConsumeLength(-1);
@@ -663,7 +663,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			// For an area rotated against its parent, Initial and Working take the Final specifier
 			// and Final takes the old Working, since progression runs from the opposite edge.
-			if (Orientation.Rotate(writingMode, ColumnIndex) != parent.WritingMode)
+			if (Orientation.Rotate(writingMode, ColumnIndex) != parent.BlockProgression)
 			{
 				leading = leading.Clone(writingMode, 0);
 
@@ -692,7 +692,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			// Content counts as present only once the cursor has advanced; Begin2 relies on this
 			// to choose conditionality.
-			HasNoContent = !cursor.HasAdvanced();
+			HasNoContent = !cursor.HasNext();
 			BreakFlag result;
 
 			if ((result = Begin2(state)) != null)
@@ -707,18 +707,18 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			bool placed = false;
 			LayoutItem item = null;
 
-			if (cursor.HasMore())
+			if (cursor.IsFinished())
 			{
-				while (cursor.HasMore())
+				while (cursor.IsFinished())
 				{
 					ContentCursor next = cursor.Next(state);
-					AlignmentContext childArea = next.ResolvePosition(this, state);
+					AlignmentContext childArea = next.CreateBox(this, state);
 
 					// Positions that resolve to no area are skipped, and the cursor still advances
 					// so the loop ends.
 					if (childArea == null)
 					{
-						cursor.Advance();
+						cursor.Skip();
 						continue;
 					}
 
@@ -745,12 +745,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 			else
 			{
-				cursor.Advance();
+				cursor.Skip();
 			}
 
 			End(state);
 
-			if (!cursor.HasMore())
+			if (!cursor.IsFinished())
 			{
 				IsComplete = true;
 			}
@@ -786,7 +786,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				Spacing.IsZeroWidth(offsets.Spacing[endSide]) &&
 				!IsRelative)
 			{
-				if (orientation == parent.WritingMode)
+				if (orientation == parent.BlockProgression)
 				{
 					state.Current.Length = FuzzyNumber.Combine(state.Current.Length,
 							borders[endSide].Space, false);
@@ -806,9 +806,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					for (int i = children.Count - 1; i > -1; i--)
 					{
 						AreaBase child = children[i] as AreaBase;
-						if (child != null && !child.IsResolved)
+						if (child != null && !child.IsDirty)
 						{
-							child.Borders[endSide] = Dimension.None;
+							child.Edges[endSide] = Dimension.None;
 							break;
 						}
 					}
@@ -823,7 +823,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				state.Current.Add += state.Current.Length.Minimum;
 			}
 
-			if (orientation == parent.WritingMode)
+			if (orientation == parent.BlockProgression)
 			{
 				offsets[startSide] = 0;
 				offsets[endSide] = state.Current.Add;
@@ -861,7 +861,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			LayoutHelper.ApplyPositionOffset(ref origin, element, this);
 			// Drawing position moves along the parent's end direction by this area's offset from
 			// the parent origin on the start side.
-			Point2D position = origin + (Position2 - parent.Origins[startSide]) * parent.WritingMode[endSide];
+			Point2D position = origin + (Position2 - parent.Origins[startSide]) * parent.BlockProgression[endSide];
 			renderer.RenderArea(this, position);
 		}
 
@@ -924,7 +924,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			if (IsRelative)
 			{
-				rect = rect.Clone(parent.WritingMode, ColumnIndex);
+				rect = rect.Clone(parent.BlockProgression, ColumnIndex);
 			}
 
 			// Parent origins may be null here, in which case the shift is measured from zero.

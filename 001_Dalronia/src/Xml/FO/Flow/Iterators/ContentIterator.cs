@@ -12,7 +12,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
     }
 
     public static ContentCursor CreateAfter(FoElement element, ContentCursor previous, LayoutState state) {
-      if ((previous != null) && (previous.IsContainer)) {
+      if ((previous != null) && (previous.IsPositioned)) {
         // Following a container, layout resumes inside the previous element rather than starting
         // the new one.
         return new BlockIterator(previous.Element, previous as ContentIterator, state);
@@ -83,7 +83,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
       }
 
       if (ChildIterator != null) {
-        if (ChildIterator.HasMore()) {
+        if (ChildIterator.IsFinished()) {
           return true;
         }
         // While a child is active, Position3 still points at that child, so only later siblings
@@ -105,7 +105,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 
       // A child that is exhausted but never advanced is kept, so an empty child is handed back
       // once instead of being skipped before layout sees it.
-      if (ChildIterator != null && ! ChildIterator.HasMore() && ChildIterator.HasAdvanced()) {
+      if (ChildIterator != null && ! ChildIterator.IsFinished() && ChildIterator.HasNext()) {
         ChildIterator = null;
         Position3++;
       }
@@ -150,7 +150,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 
     public virtual bool HasAdvanced() {
       // Position 0 counts as advanced only once the first child itself has advanced.
-      return ((Position3 > 0) || (Position3 == 0 && ChildIterator != null &&ChildIterator.HasAdvanced()));
+      return ((Position3 > 0) || (Position3 == 0 && ChildIterator != null &&ChildIterator.HasNext()));
     }
 
     public void Advance() {
@@ -167,7 +167,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
     public class BufferedContentIterator : ContentIterator {
 
       public static ContentCursor Factory(FoElement element, ContentCursor previous, LayoutState state) {
-        if ((previous != null) && (previous.IsContainer)) {
+        if ((previous != null) && (previous.IsPositioned)) {
           return new BlockIterator(previous.Element, previous as ContentIterator, state);
         } else {
           return new BufferedContentIterator(element);

@@ -26,43 +26,43 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				FlowBox shifts;
 
-				LengthValue left = element[XslFoSchema.Left].Resolve(area.Tracker, area.Offsets.Size.Width);
+				LengthValue left = element[XslFoSchema.Left].Resolve(area.Properties, area.Placement.Size.Width);
 				shifts = FlowBox.Create(left.GetPoints(),
-					element[XslFoSchema.Right].Resolve(area.Tracker, area.Offsets.Size.Width).GetPoints(),
-					element[XslFoSchema.Bottom].Resolve(area.Tracker, area.Offsets.Size.Height).GetPoints(),
-					element[XslFoSchema.Top].Resolve(area.Tracker, area.Offsets.Size.Height).GetPoints(),
-					area.Parent.WritingMode);
+					element[XslFoSchema.Right].Resolve(area.Properties, area.Placement.Size.Width).GetPoints(),
+					element[XslFoSchema.Bottom].Resolve(area.Properties, area.Placement.Size.Height).GetPoints(),
+					element[XslFoSchema.Top].Resolve(area.Properties, area.Placement.Size.Height).GetPoints(),
+					area.Parent.BlockProgression);
 
 				// Start offsets take priority over end offsets on each axis. An end offset moves
 				// the other way, so for example right 5 shifts by -5 along the start vector.
 				if (!Double.IsNaN(shifts.CrossStart))
 				{
-					offset = offset + area.Parent.WritingMode.EndVector*shifts.CrossStart;
+					offset = offset + area.Parent.BlockProgression.EndVector*shifts.CrossStart;
 				}
 				else if (!Double.IsNaN(shifts.CrossEnd))
 				{
-					offset = offset - area.Parent.WritingMode.EndVector*shifts.CrossEnd;
+					offset = offset - area.Parent.BlockProgression.EndVector*shifts.CrossEnd;
 				}
 
 				if (!Double.IsNaN(shifts.Start))
 				{
-					offset = offset + area.Parent.WritingMode.StartVector*shifts.Start;
+					offset = offset + area.Parent.BlockProgression.StartVector*shifts.Start;
 				}
 				else if (!Double.IsNaN(shifts.End))
 				{
-					offset = offset - area.Parent.WritingMode.StartVector*shifts.End;
+					offset = offset - area.Parent.BlockProgression.StartVector*shifts.End;
 				}
 			}
 		}
 
 		public static void AddStartChildren(LayoutState context,AlignmentContext area)
 		{
-			if (area.HasNoContent)
+			if (area.CanBreak)
 			{
 				// Break codes are only applied to an area's first segment, and break-after codes
 				// only to its last. Codes 2 to 5 set the column, page, even page and odd page
 				// flags on the last float entry.
-				switch (area.Tracker.BreakBefore)
+				switch (area.Properties.BreakBefore)
 				{
 				case 2:
 					context.Floats.Last.Constraint.ColumnBreak = true;
@@ -83,13 +83,13 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItem(new MarkerItem(e, (area.HasNoContent ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Continued)));
 		}
 		public static void AddEndChildren(LayoutState context,AlignmentContext area)
 		{
-			if (area.IsComplete)
+			if (area.CanStretch)
 			{
-				switch (area.Tracker.BreakAfter)
+				switch (area.Properties.BreakAfter)
 				{
 				case 2:
 					context.Floats.Last.Constraint.ColumnBreak = true;
@@ -110,7 +110,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.IsComplete ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Continued)));
 		}
 
 
@@ -119,14 +119,14 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItem(new MarkerItem(e, (area.HasNoContent ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Continued)));
 		}
 		public static void AddEndChildrenOnly(LayoutState context,AlignmentContext area)
 		{
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.IsComplete ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Continued)));
 		}
 
 		public static Boolean CanPlaceSegment(AlignmentContext area, IList children, Boolean runToEnd, FuzzyNumber space, Boolean forward, SideKind before, SideKind after)
@@ -136,9 +136,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				return false;
 
 			if (forward)
-				space = FuzzyNumber.Combine(space, area.Borders[before].Space, runToEnd);
+				space = FuzzyNumber.Combine(space, area.Edges[before].Space, runToEnd);
 			else
-				space = FuzzyNumber.Combine(space, area.Borders[after].Space, runToEnd);
+				space = FuzzyNumber.Combine(space, area.Edges[after].Space, runToEnd);
 
 			SideKind swap;
 
@@ -146,12 +146,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				// A block whose orientation axis differs from its parent's cannot run to the end
 				// of the parent.
-				if (area.WritingMode.IsVertical ^ area.Parent.WritingMode.IsVertical)
+				if (area.BlockProgression.IsVertical ^ area.Parent.BlockProgression.IsVertical)
 					return false;
 
 				// Same axis but a different writing mode object means a reversed direction. The
 				// search direction and the before and after sides are flipped to match.
-				if (!Object.ReferenceEquals(area.WritingMode, area.Parent.WritingMode))
+				if (!Object.ReferenceEquals(area.BlockProgression, area.Parent.BlockProgression))
 				{
 					forward = !forward;
 					swap = before;
@@ -161,16 +161,16 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 
 			// When page ends, and this element has support for "run to end of page", it get condition.
-			Boolean conditional = forward ? !area.HasNoContent : !area.IsComplete;
+			Boolean conditional = forward ? !area.CanBreak : !area.CanStretch;
 
 			//! if this or parent element has margin border or padding if it doesn't need stop
 			if (
-				(!area.Offsets.BorderSides[before].ShouldKeep(!runToEnd|| !space.IsNormal ? false : conditional)) ||
-				(!area.Offsets.PaddingSides[before].AllowsCollapse(!runToEnd || !space.IsNormal ? false : conditional)))
+				(!area.Placement.BorderSides[before].ShouldKeep(!runToEnd|| !space.IsNormal ? false : conditional)) ||
+				(!area.Placement.PaddingSides[before].AllowsCollapse(!runToEnd || !space.IsNormal ? false : conditional)))
 				return false;
 
-			if (!area.Offsets.BorderSides[after].ShouldKeep(false) ||
-				(!area.Offsets.PaddingSides[after].AllowsCollapse(false)))
+			if (!area.Placement.BorderSides[after].ShouldKeep(false) ||
+				(!area.Placement.PaddingSides[after].AllowsCollapse(false)))
 				return false;
 
 			if (area.IsRelative)
@@ -196,7 +196,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			if (child != null)
 			{
 				//! if this has pp-child element then prev child need move to next area if that is need to move
-				Orientation rotated = Orientation.Rotate(area.WritingMode, area.ColumnIndex);
+				Orientation rotated = Orientation.Rotate(area.BlockProgression, area.ChildCount);
 				ISplittableArea box = child as ISplittableArea;
 				if (box != null && child.Behavior.IsBlock)
 				{
@@ -218,10 +218,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					if (box.TryFit(context.Current.IsConditional,context.Current.Value,true))
 					{
 						// end this area
-						box.IsResolved = true;
-						context.Current.MergeLengths(child.Borders[before].Space, child.Borders[after].Space);
-						box.Borders[before] = Dimension.None;
-						box.Borders[after] = Dimension.None;
+						box.IsDirty = true;
+						context.Current.MergeLengths(child.Edges[before].Space, child.Edges[after].Space);
+						box.Edges[before] = Dimension.None;
+						box.Edges[after] = Dimension.None;
 					}
 					else
 					{
@@ -232,50 +232,50 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						if (!context.IsPending && !keepSpace)
 						{
 							// remove space of this element
-							FuzzyNumber space = child.Borders[before].Space;
-							child.Borders[before] = Dimension.None;
+							FuzzyNumber space = child.Edges[before].Space;
+							child.Edges[before] = Dimension.None;
 							// remove space of previous (this is not really only previous but now there is only this)
 							foreach (AlignmentContext previous in placed)
 							{
 								if (previous.Behavior.IsBlock)
 								{
-									space = FuzzyNumber.Combine(context.Current.IsConditional,space, previous.Borders[before].Space, previous.Borders[after].Space);
-									previous.Borders[before] = previous.Borders[after] = Dimension.None;
+									space = FuzzyNumber.Combine(context.Current.IsConditional,space, previous.Edges[before].Space, previous.Edges[after].Space);
+									previous.Edges[before] = previous.Edges[after] = Dimension.None;
 								}
 							}
 
 							Double shift;
-							if (area.Parent == null || Object.ReferenceEquals(rotated, area.Parent.WritingMode))
+							if (area.Parent == null || Object.ReferenceEquals(rotated, area.Parent.BlockProgression))
 							{
-								shift = box.Position2 - box.Size[before];
-								area.Borders[before] = Dimension.Create(
-									FuzzyNumber.Combine(space, area.Borders[before].Space,context.Current.IsConditional));
+								shift = box.Offset - box.Size[before];
+								area.Edges[before] = Dimension.Create(
+									FuzzyNumber.Combine(space, area.Edges[before].Space,context.Current.IsConditional));
 							}
 							else
 							{
-								shift = area.Borders[after].Space.Minimum;
-								area.Borders[after] = Dimension.Create(
-									FuzzyNumber.Combine(space, area.Borders[after].Space,context.Current.IsConditional));
+								shift = area.Edges[after].Space.Minimum;
+								area.Edges[after] = Dimension.Create(
+									FuzzyNumber.Combine(space, area.Edges[after].Space,context.Current.IsConditional));
 							}
 
-							box.Position2 -= shift;
+							box.Offset -= shift;
 							context.Working.Add += shift;
 							context.Final.Add += shift;
 
 							FlowBox leading = context.Leading;
 							leading[before] -= shift;
 							if (area is ISplittableArea && area.Behavior.IsBlock)
-								((ISplittableArea)area).Position2 += shift;
+								((ISplittableArea)area).Offset += shift;
 						}
 
 						// From here on the space after the child starts a new non-conditional
 						// space run for the next element.
 						context.IsPending = true;
-						context.Current.Add = box.Position2 + child.Size[after];
+						context.Current.Add = box.Offset + child.Size[after];
 
 						// start next element
 						context.Current.IsConditional = false;
-						context.Current.Value = child.Borders[after].Space;
+						context.Current.Value = child.Edges[after].Space;
 						context.Initial = context.Working;
 					}
 				}
@@ -290,7 +290,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		//! this need to call only for one result tree element so it find if any child change id reference
 		public static Boolean RegisterIndexEntries(AlignmentContext area, LayoutState context, Boolean skip)
 		{
-			if (area.HasNoContent && !skip)
+			if (area.CanBreak && !skip)
 			{
 				FoElement element = area.Element;
 				// The id is registered only for the first area of an element, and only the first
@@ -324,9 +324,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					if (key != null && !element.Name.Name.Equals("index-range-begin") && !element.Name.Name.Equals("index-range-end"))
 					{
 						Info.IndexGroup group = context.State.Index[key.Value];
-						if (area.HasNoContent && !group.byElement.Contains(element))
+						if (area.CanBreak && !group.byElement.Contains(element))
 							group.byElement.Add(element, new Info.Index(context, element));
-						if (area.IsComplete && group.byElement.Contains(element))
+						if (area.CanStretch && group.byElement.Contains(element))
 							//! when this is really ending
 							group.Add(((Info.Index)group.byElement[element]), new Info.Index(context, element), element);
 					}
@@ -336,11 +336,11 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 
 			Boolean finished = true;
-			if (area.ChildItems != null)
+			if (area.Children != null)
 			{
-				foreach (AlignmentContext childArea in area.ChildItems)
+				foreach (AlignmentContext childArea in area.Children)
 				{
-					if (!childArea.CanFit(context, skip)) //! if this element start still at after page ends it don't have to go to after page check
+					if (!childArea.Complete(context, skip)) //! if this element start still at after page ends it don't have to go to after page check
 						finished = false; //! if not all child element is over, element return not end.
 				}
 			}
@@ -350,42 +350,42 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 		public static void LayoutInline(LayoutState context,AlignmentContext area, out FlowBox bounds,Boolean forcePending)
 		{
-			FlowBox offsets = FlowBox.Create(area.WritingMode, 0,0,0,0);
-			area.Offsets.Apply(offsets, area);
+			FlowBox offsets = FlowBox.Create(area.BlockProgression, 0,0,0,0);
+			area.Placement.Apply(offsets, area);
 
-			BoxSpacing borders = area.Offsets.Border;
-			SideSet padding = area.Offsets.Padding;
+			BoxSpacing borders = area.Placement.Border;
+			SideSet padding = area.Placement.Padding;
 
 			bounds = context.Leading.Clone();
 
 			// An indent-type start border places the leading edge relative to the trailing edge.
 			// Otherwise the start margin minimum is removed, with padding and border also removed
 			// from the leading edge.
-			if (area.Borders.Start.Type == Dimension.DimensionType.Indent)
+			if (area.Edges.Start.Type == Dimension.DimensionType.Indent)
 			{
-				context.Leading.Start = context.Trailing.Start - area.Borders.Start.Length;
+				context.Leading.Start = context.Trailing.Start - area.Edges.Start.Length;
 				bounds.Start = context.Leading.Start + padding.Start.Width + borders.Start.Length;
 			}
 			else
 			{
-				FuzzyNumber margin = area.Borders.Start.Space;
+				FuzzyNumber margin = area.Edges.Start.Space;
 				bounds.Start -= margin.Minimum;
 				context.Leading.Start -= margin.Minimum + padding.Start.Width + borders.Start.Length;
 			}
 
-			if (area.Borders.End.Type == Dimension.DimensionType.Indent)
+			if (area.Edges.End.Type == Dimension.DimensionType.Indent)
 			{
-				context.Leading.End = context.Trailing.End - area.Borders.End.Length;
+				context.Leading.End = context.Trailing.End - area.Edges.End.Length;
 				bounds.End = context.Leading.End + padding.End.Width + borders.End.Length;
 			}
 			else
 			{
-				FuzzyNumber margin = area.Borders.End.Space;
+				FuzzyNumber margin = area.Edges.End.Space;
 				bounds.End -= margin.Minimum;
 				context.Leading.End -= margin.Minimum + padding.End.Width + borders.End.Length;
 			}
 
-			FuzzyNumber spaceBefore = area.Borders.Before.Space;
+			FuzzyNumber spaceBefore = area.Edges.Before.Space;
 
 			// allocate padding.
 			SpaceSpecifier current = new SpaceSpecifier(context.Current);
@@ -395,7 +395,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			// The before space, padding and border are combined into the pending space specifier.
 			// A non-empty border or padding, or forcePending, consumes the space now and marks the
 			// state pending. Otherwise the space stays open to collapse with what follows.
-			Double offset = context.Current.Add + current.Combine(ref pad, ref border, spaceBefore, !area.HasNoContent);
+			Double offset = context.Current.Add + current.Combine(ref pad, ref border, spaceBefore, !area.CanBreak);
 			borders.Before = border;
 			padding.BlockBefore = pad;
 
@@ -416,7 +416,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			context.Initial = new SpaceSpecifier(context.Initial);
 			// Each specifier keeps the same absolute offset, minus the part its own combine
 			// already accounts for. This prevents the before space from being counted twice.
-			context.Initial.Add += offset - context.Initial.Combine(padding.BlockBefore, borders.Before, spaceBefore,!area.HasNoContent);
+			context.Initial.Add += offset - context.Initial.Combine(padding.BlockBefore, borders.Before, spaceBefore,!area.CanBreak);
 
 			context.Working = new SpaceSpecifier(context.Working);
 			context.Working.Add += offset - context.Working.Combine(padding.BlockBefore, borders.Before, spaceBefore, true);
@@ -428,21 +428,21 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				context.Floats.Last.Destination = area;
 
 			context.Final = new SpaceSpecifier(context.Final);
-			context.Final.Add += offset + context.Final.Combine(padding.BlockAfter, borders.After, area.Borders.After.Space, true);
+			context.Final.Add += offset + context.Final.Combine(padding.BlockAfter, borders.After, area.Edges.After.Space, true);
 
 			// Set lineheight space before element
 			if (area.Behavior.IsBlock)
-				((ISplittableArea)area).Position2 = offset;
+				((ISplittableArea)area).Offset = offset;
 
 			if (area.IsRelative)
 			{
-				context.Leading = context.Leading.Clone(area.WritingMode, area.ColumnIndex);
+				context.Leading = context.Leading.Clone(area.BlockProgression, area.ChildCount);
 				context.Trailing = context.Leading.Clone();
 			}
 
 			FlowBox content = context.Leading.Clone();
 			content.CrossEnd = Double.NaN;
-			area.Offsets.Apply(content, area);
+			area.Placement.Apply(content, area);
 		}
 
 		public static void UpdateVerticalExtents(AlignmentContext area,Double shift,Alignment alignment,Int32 mode,Int32 baseline,ref Double ascent,ref Double descent)
@@ -458,21 +458,21 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				if (baseline == 2)
 					shift = 0;
 
-				ascent = Math.Max(ascent,area.Offsets.ContentBox.CrossStart + shift);
-				descent = Math.Max(descent,area.Offsets.ContentBox.CrossEnd - shift);
+				ascent = Math.Max(ascent,area.Placement.ContentBox.CrossStart + shift);
+				descent = Math.Max(descent,area.Placement.ContentBox.CrossEnd - shift);
 				break;
 			case 3:
 				//! case margin top auto and margin bottom auto it middle align it factor become 
 				//! space before and after to be one space that is half of line height
-				Double half = (area.Tracker.LineHeight.ToDouble(-1) - area.Size.CrossExtent) / 2;
+				Double half = (area.Properties.LineHeight.ToDouble(-1) - area.Size.CrossExtent) / 2;
 				if (half < 0)
 					half = 0;
 
 				if (baseline == 2)
 					shift = 0;
 
-				ascent = Math.Max(ascent, area.Offsets.ContentBox.CrossStart + shift + half);
-				descent = Math.Max(descent, area.Offsets.ContentBox.CrossEnd - shift + half);
+				ascent = Math.Max(ascent, area.Placement.ContentBox.CrossStart + shift + half);
+				descent = Math.Max(descent, area.Placement.ContentBox.CrossEnd - shift + half);
 				break;
 			// Mode 2 leaves ascent and descent unchanged.
 			case 2:
@@ -489,28 +489,28 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				LevelTable table = new LevelTable();
 				// Level 0 starts with the content extent minus the margin extent. It then gathers
 				// collapsed spaces between unresolved block children.
-				table[0] += new LengthSpec(area.Offsets.ContentBox.CrossExtent - area.Offsets.Margin.CrossExtent);
+				table[0] += new LengthSpec(area.Placement.ContentBox.CrossExtent - area.Placement.Margin.CrossExtent);
 
 				FuzzyNumber trailing = FuzzyNumber.None;
-				foreach (AlignmentContext child in area.ChildItems)
+				foreach (AlignmentContext child in area.Children)
 				{
 					if (child.Behavior.IsBlock)
 					{
 						ISplittableArea box = child as ISplittableArea;
-						if (!box.IsResolved)
+						if (!box.IsDirty)
 						{
-							table[0] += FuzzyNumber.Combine(trailing, box.Borders.Before.Space,false);
-							box.Accumulate(table);
-							trailing = box.Borders.After.Space;
+							table[0] += FuzzyNumber.Combine(trailing, box.Edges.Before.Space,false);
+							box.FillLevels(table);
+							trailing = box.Edges.After.Space;
 						}
 						else
-							trailing = FuzzyNumber.Combine(false, trailing, box.Borders.Before.Space, box.Borders.After.Space);
+							trailing = FuzzyNumber.Combine(false, trailing, box.Edges.Before.Space, box.Edges.After.Space);
 					}
 				}
 
 				table[0] += trailing;
 
-				Double available = area.Offsets.ContentBox.CrossExtent;
+				Double available = area.Placement.ContentBox.CrossExtent;
 				Double used = 0;
 				foreach (LengthSpec spec in table.Values)
 					used += spec.Minimum;
@@ -551,12 +551,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					break;
 				}
 
-				foreach (AlignmentContext child in area.ChildItems)
+				foreach (AlignmentContext child in area.Children)
 				{
 					if (child.Behavior.IsBlock)
 					{
 						// Shift down the area by the space
-						((ISplittableArea)child).Position2 += shift + before - area.Margin.CrossStart;
+						((ISplittableArea)child).Offset += shift + before - area.Margin.CrossStart;
 					}
 				}
 
@@ -619,7 +619,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// </summary>
 		public static Double FindLeadingOffset(AlignmentContext area)
 		{
-			ICollection children = area.ChildItems;
+			ICollection children = area.Children;
 
 			Double offset = 0;
 			// The walk descends through first block children only while each level keeps the same
@@ -635,13 +635,13 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					// Each level adds the distance between its parent's margin start and its own
 					// Position2. For example, a margin of 10 with a position of 4 adds 6, before
 					// the line's baseline offset is added at the end.
-					offset += first.Parent.Margin.CrossStart - first.Position2;
-					if (Object.ReferenceEquals(Orientation.Rotate(first.WritingMode, first.ColumnIndex), area.WritingMode))
+					offset += first.Parent.Margin.CrossStart - first.Offset;
+					if (Object.ReferenceEquals(Orientation.Rotate(first.BlockProgression, first.ChildCount), area.BlockProgression))
 					{
 						if (first is LineArea)
 							return offset + ((LineArea)first).BaselineOffset;
 						else
-							children = first.ChildItems;
+							children = first.Children;
 					}
 					else
 						return Double.NaN;

@@ -124,11 +124,11 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 		/// SpacedPlacement is needed to keep separate boxes.
 		/// </summary>
 		public static Placement Create(IArea area, FoElement element) {
-			SideSet spacing = SideSet.Create(area.WritingMode, area.Tracker, element, false);
+			SideSet spacing = SideSet.Create(area.BlockProgression, area.Properties, element, false);
 			BoxSpacing lengths = BoxSpacing.Create(area, element, false);
 			// A root area (Parent null) always gets a SpacedPlacement, even with no spacing or
 			// lengths.
-			if (spacing == SideSet.None && lengths == BoxSpacing.None && !area.IsRelative && area.Parent != null && area.WritingMode == area.Parent.WritingMode) {
+			if (spacing == SideSet.None && lengths == BoxSpacing.None && !area.IsRelative && area.Parent != null && area.BlockProgression == area.Parent.BlockProgression) {
 				return new Placement.SimplePlacement();
 			} else {
 				return new Placement.SpacedPlacement(spacing, lengths);
@@ -136,8 +136,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 		}
 
         public static Placement Create(IArea area, FoElement element, BoxSpacing lengths) {
-			SideSet spacing = SideSet.Create(area.WritingMode, area.Tracker, element, false);
-			if (spacing == SideSet.None && lengths == BoxSpacing.None && !area.IsRelative && area.Parent != null && area.WritingMode == area.Parent.WritingMode) {
+			SideSet spacing = SideSet.Create(area.BlockProgression, area.Properties, element, false);
+			if (spacing == SideSet.None && lengths == BoxSpacing.None && !area.IsRelative && area.Parent != null && area.BlockProgression == area.Parent.BlockProgression) {
 				return new Placement.SimplePlacement();
 			} else {
 				return new Placement.SpacedPlacement(spacing, lengths);
@@ -153,7 +153,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
         /// even when nothing is spaced.
         /// </summary>
         public static Placement Create(IArea area, FoElement element, BoxSpacing lengths, SideSet spacing, bool forceSpaced) {
-			if (forceSpaced == false && spacing == SideSet.None && lengths == BoxSpacing.None && !area.IsRelative && area.Parent != null && area.WritingMode == area.Parent.WritingMode) {
+			if (forceSpaced == false && spacing == SideSet.None && lengths == BoxSpacing.None && !area.IsRelative && area.Parent != null && area.BlockProgression == area.Parent.BlockProgression) {
 				return new Placement.SimplePlacement();
         	} else {
 				return new Placement.SpacedPlacement(spacing, lengths);
@@ -338,16 +338,16 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			/// </summary>
 			public override void Arrange(FlowBox box, IArea area) {
 				if (outerTracker == null) {
-					outerTracker = new FlowBox.AreaTracker((area.Parent == null ? area.WritingMode : area.Parent.WritingMode), area.ColumnIndex, box);
+					outerTracker = new FlowBox.AreaTracker((area.Parent == null ? area.BlockProgression : area.Parent.BlockProgression), area.ChildCount, box);
                 } else {
         		    outerTracker.Update(box);
                 }
 
 				if (resolvedLengths == null) {
-					resolvedLengths = lengths.Clone((area.Parent == null ? area.WritingMode : area.Parent.WritingMode), area.ColumnIndex);
+					resolvedLengths = lengths.Clone((area.Parent == null ? area.BlockProgression : area.Parent.BlockProgression), area.ChildCount);
         		}
         		if (resolvedSpacing == null) {
-        			resolvedSpacing = spacing.Clone((area.Parent == null ? area.WritingMode : area.Parent.WritingMode), area.ColumnIndex);
+        			resolvedSpacing = spacing.Clone((area.Parent == null ? area.BlockProgression : area.Parent.BlockProgression), area.ChildCount);
 	            }
                 
                 outerArea = box;
@@ -355,7 +355,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
                 // Border box = outer box plus spacing widths on each side; e.g. CrossStart 10 with
                 // a before width of 2 gives 12.
                 if (spacing != SideSet.None) {
-	                spacing.Resolve(area.Tracker);
+	                spacing.Resolve(area.Properties);
                     borderArea = FlowBox.Create(box.WritingMode,
                     	(outerArea.CrossStart + spacing.BlockBefore.Width),
                         (outerArea.CrossEnd + spacing.BlockAfter.Width),
@@ -367,7 +367,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
                 // Padded box = border box plus the padding lengths, measured from the border box,
                 // not the outer box.
                 if (lengths != BoxSpacing.None) {
-	                lengths.Initialize(area.Tracker.Culture, area.Tracker);
+	                lengths.Initialize(area.Properties.Culture, area.Properties);
 	                paddedArea = FlowBox.Create(box.WritingMode,
 	                    (borderArea.CrossStart + lengths.Before.Length),
 	                    (borderArea.CrossEnd + lengths.After.Length),
@@ -379,15 +379,15 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 				// Relative areas, or areas whose writing mode differs from the parent's, get a
 				// final box converted into the parent's writing mode; this dereferences
 				// area.Parent, so a relative area is assumed to have a parent.
-				if (area.IsRelative || (area.Parent != null && area.WritingMode != area.Parent.WritingMode)) {
-					finalArea = paddedArea.Clone((area.Parent.WritingMode), area.ColumnIndex);
+				if (area.IsRelative || (area.Parent != null && area.BlockProgression != area.Parent.BlockProgression)) {
+					finalArea = paddedArea.Clone((area.Parent.BlockProgression), area.ChildCount);
 				} else {
 					finalArea = paddedArea;
 				}
 
                 if (finalTracker == null) {
 					// The final tracker is made with the negated column index.
-					finalTracker = new FlowBox.AreaTracker(area.WritingMode, -area.ColumnIndex, FinalArea);
+					finalTracker = new FlowBox.AreaTracker(area.BlockProgression, -area.ChildCount, FinalArea);
                 } else {
 		            finalTracker.Update(FinalArea);
                 }
@@ -399,22 +399,22 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			public override void ArrangeReversed(FlowBox box, IArea area) {
 
 				if (outerTracker == null) {
-					outerTracker = new FlowBox.AreaTracker(area.Parent.WritingMode, -area.ColumnIndex, box);
+					outerTracker = new FlowBox.AreaTracker(area.Parent.BlockProgression, -area.ChildCount, box);
                 } else {
         		    outerTracker.Update(box);
                 }
 
 				if (resolvedLengths == null) {
-					resolvedLengths = lengths.Clone(area.Parent.WritingMode, area.ColumnIndex);
+					resolvedLengths = lengths.Clone(area.Parent.BlockProgression, area.ChildCount);
         		}
         		if (resolvedSpacing == null) {
-        			resolvedSpacing = spacing.Clone(area.Parent.WritingMode, area.ColumnIndex);
+        			resolvedSpacing = spacing.Clone(area.Parent.BlockProgression, area.ChildCount);
 	            }
                 
                 outerArea = box;
                 
                 if (spacing != SideSet.None) {
-	                spacing.Resolve(area.Tracker);
+	                spacing.Resolve(area.Properties);
                     borderArea = FlowBox.Create(box.WritingMode,
                     	(outerArea.CrossStart + spacing.BlockBefore.Width),
                         (outerArea.CrossEnd + spacing.BlockAfter.Width),
@@ -424,7 +424,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
                 }
 
                 if (lengths != BoxSpacing.None) {
-	                lengths.Initialize(area.Tracker.Culture, area.Tracker);
+	                lengths.Initialize(area.Properties.Culture, area.Properties);
 	                paddedArea = FlowBox.Create(box.WritingMode,
 	                    (borderArea.CrossStart + lengths.Before.Length),
 	                    (borderArea.CrossEnd + lengths.After.Length),
@@ -441,12 +441,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 					finalArea = outerArea;
 				}
 
-				if (area.WritingMode != area.Parent.WritingMode) {
-					finalArea = finalArea.Clone(area.Parent.WritingMode, area.ColumnIndex);
+				if (area.BlockProgression != area.Parent.BlockProgression) {
+					finalArea = finalArea.Clone(area.Parent.BlockProgression, area.ChildCount);
                 }
                 
                 if (finalTracker == null) {
-					finalTracker = new FlowBox.AreaTracker(area.WritingMode, -area.ColumnIndex, FinalArea);
+					finalTracker = new FlowBox.AreaTracker(area.BlockProgression, -area.ChildCount, FinalArea);
                 } else {
 		            finalTracker.Update(FinalArea);
                 }

@@ -34,7 +34,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			// merged until the last kept box sets the measured width.
 			for(int i = area.Segments.Count - 1; i > -1; --i) {
 				AreaBase box = segments[i] as AreaBase;
-				if(box != null && box.Positioning.ON_COLUMN) {
+				if(box != null && box.Behavior.ON_COLUMN) {
 					box.ApplySpacing(space,false);
 					if (box.CanDiscard(space.IsConditional,space.Amount,false)) {
 						space.MergeLengths(new FuzzyNumber[] { box.Spacing.Start2.Length, box.Spacing.End2.Length });

@@ -43,7 +43,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 		}
 
 		public BlockIterator(FoElement element, ContentIterator parent, LayoutState state) : base(element) {
-			LengthValue widowsValue = parent.Element[XslFoSchema.WidowsAttribute].GetLength(null, Double.NaN);
+			LengthValue widowsValue = parent.Element[XslFoSchema.WidowsAttribute].ToLength(null, Double.NaN);
 
 			double value = widowsValue.Value;
 			if (Double.IsNaN(value))
@@ -51,7 +51,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			else
 				widows = (int) value;
 
-			value = parent.Element[XslFoSchema.OrphansAttribute].GetLength(null, Double.NaN).Value;
+			value = parent.Element[XslFoSchema.OrphansAttribute].ToLength(null, Double.NaN).Value;
 			if (Double.IsNaN(value))
 				orphans = 2;
 			else
@@ -322,7 +322,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			if (Position3 < 0)
 				return true;
 			if (ChildIterator != null) {
-				if (ChildIterator.HasMore())
+				if (ChildIterator.IsFinished())
 					return true;
 				// The current element is finished, so more remains only if a later element exists.
 				return Position3 < Breaker.Elements.Count - 1;
@@ -352,7 +352,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 		public override ContentCursor Next(LayoutState state) {
 			// Moves to the next shaped element once the current child cursor is used up; past the
 			// last element this returns null.
-			if (ChildIterator != null && !ChildIterator.HasMore()) {
+			if (ChildIterator != null && !ChildIterator.IsFinished()) {
 				ChildIterator = null;
 				Position3++;
 			}

@@ -51,7 +51,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             this.parent = parentArea;
             this.properties = new BlockProperties(this, renderer);
             this.element = areaElement;
-            this.writingMode = this.parent.Matrix2;
+            this.writingMode = this.parent.BlockProgression;
             this.borders = new BoxEdges(this.writingMode);
 
             this.placement = Placement.CreateEmpty();
@@ -184,8 +184,8 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             this.script = state.Breaker;
             this.offset = state.Current.Add + state.Current.Space.Minimum;
             this.placement.Arrange(FlowBox.Create(writingMode, 0d, 0d, 0d, 0d), this);
-            while (cursor.HasMore()) {
-                cursor.Advance();
+            while (cursor.IsFinished()) {
+                cursor.Skip();
             }
             // Only when no line breaker is active and the float attribute resolves to type 9 does
             // this become a float. It then closes the previous float run at this offset and opens
@@ -198,19 +198,19 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                 state.Floats.Last.EndOffset = this.offset + state.Initial.Add;
                 // Inside a line, the body is collected later through the BreakChain overload. Only
                 // a vertical non-line parent collects here.
-                if (!(this.parent is LineArea) && this.parent.IsVertical) {
+                if (!(this.parent is LineArea) && this.parent.IsPositioned) {
                     CollectOutOfFlow(state, null);
                 }
                 state.Floats.Add(state.Run, this, null);
                 state.Floats.Last.StartOffset = this.offset + state.Final.Add;
-            } else if (!(this.parent is LineArea) && this.parent.IsVertical) {
+            } else if (!(this.parent is LineArea) && this.parent.IsPositioned) {
                 CollectOutOfFlow(state, null);
             }
             // The cursor must be seen to advance even when it had no content, or the caller could
             // loop on the same position.
             if (cursor != null) {
-                if (!cursor.HasAdvanced()) {
-                    cursor.Advance();
+                if (!cursor.HasNext()) {
+                    cursor.Skip();
                 }
             }
             return FormatResult.Create(true, FormatResultType.Complete);
@@ -226,8 +226,8 @@ namespace Dalronia.Xml.FO.Flow.Rules {
         /// </summary>
         bool IArea.Width(LayoutState state, ContentCursor cursor, bool measureOnly) {
             do {
-                cursor.Advance();
-            } while (cursor.HasMore());
+                cursor.Skip();
+            } while (cursor.IsFinished());
             return false;
         }
 
@@ -235,7 +235,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             LayoutHelper.ApplyPositionOffset(ref origin, element, this);
             // Shifts the drawing origin by the recorded offset along the parent's end vector when
             // the parent is vertical, and along its start vector otherwise.
-            renderer.Draw(this, origin + this.offset * (this.parent.IsVertical ? this.parent.Matrix2.EndVector : this.parent.Matrix2.StartVector));
+            renderer.Draw(this, origin + this.offset * (this.parent.IsPositioned ? this.parent.BlockProgression.EndVector : this.parent.BlockProgression.StartVector));
         }
 
         void IArea.PaintBackground(BackgroundPainter painter, Point2D position) {
@@ -368,7 +368,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                                         // target is dereferenced without a null check, so a
                                         // container or page ancestor must exist. Only targets with
                                         // a translation receive a positioned box.
-                                        if (target.Translation != null) {
+                                        if (target.RelativeOffset != null) {
                                             RelativePosition position = new RelativePosition(this, target, this.element, this.properties.Context);
                                             position.Format(state, new RelativePosition.Position(element), chain == null ? null : chain.Items);
                                             this.children.Add(position);

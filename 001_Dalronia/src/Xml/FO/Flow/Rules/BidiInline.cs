@@ -31,7 +31,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
         {
             startSide = SideKind.Start;
             endSide = SideKind.End;
-			writingMode = this.parent.WritingMode;
+			writingMode = this.parent.BlockProgression;
             if ((byte)element.Direction < 5)
             {
                 FlowDirection direction = (FlowDirection)element.Direction;
@@ -216,7 +216,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 // start along the parent's start vector, then moved back along this area's own end
                 // vector by shift plus font size, so the baseline lands where ArrangeInline placed
                 // it.
-                renderer.DrawChildren(this, origin + (position - parent.OuterArea.Start) * parent.WritingMode.StartVector - (_positionSpaces.Shift + _positionSpaces.FontSize) * writingMode.EndVector);
+                renderer.DrawChildren(this, origin + (position - parent.FlowRange.Start) * parent.BlockProgression.StartVector - (_positionSpaces.Shift + _positionSpaces.FontSize) * writingMode.EndVector);
                 if (group != null)
                     renderer.Target.Page.EndGroup(group);
                 // This End closes the Begin on the derived level. It must run after EndGroup so
@@ -226,7 +226,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
             }
             else
             {
-                renderer.DrawChildren(this, origin + (position - parent.OuterArea.Start) * parent.WritingMode.StartVector - (_positionSpaces.Shift + _positionSpaces.FontSize) * writingMode.EndVector);
+                renderer.DrawChildren(this, origin + (position - parent.FlowRange.Start) * parent.BlockProgression.StartVector - (_positionSpaces.Shift + _positionSpaces.FontSize) * writingMode.EndVector);
             }
         }
 
@@ -256,7 +256,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			SideSet spacings = offsets.ResolvedSpacing;
 			// Conditionality comes from content emptiness when this area keeps the parent's
 			// writing mode, and from completeness when it does not.
-			var conditional = (this.writingMode == this.parent.WritingMode ? !HasNoContent : !IsComplete);
+			var conditional = (this.writingMode == this.parent.BlockProgression ? !HasNoContent : !IsComplete);
 			var startWidth = this.borders[startSide].Width;
 
 			SpaceSpecifier current = new SpaceSpecifier(layout.Current);
@@ -303,7 +303,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			// When the rotated orientation differs from the parent's, the Initial, Working and
 			// Final specifiers are rotated: Final becomes the old Working, and Current restarts
 			// from it with zero added.
-			if (Orientation.Rotate(writingMode, ColumnIndex) != parent.WritingMode)
+			if (Orientation.Rotate(writingMode, ColumnIndex) != parent.BlockProgression)
 			{
 				leading = leading.Clone(this.writingMode, 0);
 
@@ -357,7 +357,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
             if (!Double.IsNaN(this.blockLength.Optimum))
                 box = FlowBox.Create(this.writingMode, this.blockLength.Optimum, 0, 0, this.inlineLength.Optimum);
             else
-                box = FlowBox.Create(this.writingMode, ((AlignmentContext)this.innerArea).FinalArea.CrossExtent + ((AlignmentContext)this.innerArea).Borders.BeforeEdge.Width.Minimum, 0, 0, this.inlineLength.Optimum);
+                box = FlowBox.Create(this.writingMode, ((AlignmentContext)this.innerArea).ContentArea.CrossExtent + ((AlignmentContext)this.innerArea).Edges.BeforeEdge.Width.Minimum, 0, 0, this.inlineLength.Optimum);
 
 			offsets.Arrange(box, this);
 			return BreakFlag.Create(true, FormatResultType.Complete);
@@ -469,30 +469,30 @@ namespace Dalronia.Xml.FO.Flow.Rules
                     switch (k)
                     {
                         case MetricKey.ItalicAngle:
-                            return this.layout.FinalArea.CrossStart;
+                            return this.layout.ContentArea.CrossStart;
                         case MetricKey.StemV:
-                            return this.layout.Offsets.ResolvedOuterArea.CrossStart;
+                            return this.layout.Placement.ResolvedOuterArea.CrossStart;
                         case MetricKey.XHeight:
                             // Several keys map to a fixed blend of the final area's cross start
                             // and negated cross end. For example, with start 10 and end 4, XHeight
                             // gives 0.5·10 − 0.5·4 = 3 and Descender gives 0.8·10 − 0.2·4 = 7.2.
-                            return 0.5 * this.layout.FinalArea.CrossStart - 0.5 * this.layout.FinalArea.CrossEnd;
+                            return 0.5 * this.layout.ContentArea.CrossStart - 0.5 * this.layout.ContentArea.CrossEnd;
                         case MetricKey.Underline:
-                            return -this.layout.FinalArea.CrossEnd;
+                            return -this.layout.ContentArea.CrossEnd;
                         case MetricKey.StemH:
-                            return -this.layout.Offsets.ResolvedOuterArea.CrossEnd;
+                            return -this.layout.Placement.ResolvedOuterArea.CrossEnd;
                         case MetricKey.Ascender:
-                            return 0.3 * this.layout.FinalArea.CrossStart - 0.7 * this.layout.FinalArea.CrossEnd;
+                            return 0.3 * this.layout.ContentArea.CrossStart - 0.7 * this.layout.ContentArea.CrossEnd;
                         case MetricKey.None:
-                            return 0.4 * this.layout.FinalArea.CrossStart - 0.6 * this.layout.FinalArea.CrossEnd;
+                            return 0.4 * this.layout.ContentArea.CrossStart - 0.6 * this.layout.ContentArea.CrossEnd;
                         case MetricKey.Descender:
-                            return 0.8 * this.layout.FinalArea.CrossStart - 0.2 * this.layout.FinalArea.CrossEnd;
+                            return 0.8 * this.layout.ContentArea.CrossStart - 0.2 * this.layout.ContentArea.CrossEnd;
                         case MetricKey.LineGap:
-                            return 0.5 * this.layout.FinalArea.CrossStart - 0.5 * this.layout.FinalArea.CrossEnd;
+                            return 0.5 * this.layout.ContentArea.CrossStart - 0.5 * this.layout.ContentArea.CrossEnd;
                         default:
                             // Unlisted keys fall back to the negated cross end, the same value as
                             // Underline.
-                            return -this.layout.FinalArea.CrossEnd;
+                            return -this.layout.ContentArea.CrossEnd;
                     }
                 }
             }

@@ -82,7 +82,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			ImageElement = element;
 			ImageLayoutState = new BlockProperties(this, renderer);
 			ImageSource = image;
-			BlockProgressionMode = ParentNode.WritingMode;
+			BlockProgressionMode = ParentNode.BlockProgression;
 			Init();
 		}
 
@@ -131,7 +131,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				// With no source a cross mark is drawn in place of the picture.
 				ImageSource = new CrossMarkImage(ImageLayoutState.Context.Document, null);
 			}
-			BlockProgressionMode = ParentNode.WritingMode;
+			BlockProgressionMode = ParentNode.BlockProgression;
 			Init();
 		}
 
@@ -879,7 +879,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			LayoutHelper.ApplyPositionOffset(ref origin, ImageElement, this);
 			// The render origin is moved to this image's start offset in the parent and back by
 			// the baseline shift so the picture sits on the line.
-			renderer.Render(this, origin + (ImageOffset - ParentNode.OuterArea.Start) * ParentNode.WritingMode.StartVector - (currentAlignment.Shift + currentAlignment.FontSize) * BlockProgressionMode.EndVector);
+			renderer.Render(this, origin + (ImageOffset - ParentNode.FlowRange.Start) * ParentNode.BlockProgression.StartVector - (currentAlignment.Shift + currentAlignment.FontSize) * BlockProgressionMode.EndVector);
 		}
 
 		void IArea.PaintBackground(BackgroundPainter painter, Point2D origin)
@@ -933,7 +933,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		{
 			// Inner and outer boxes differ by the image's offset from the parent start; ToOuterBox
 			// undoes ToInnerBox.
-			double shift = ImageOffset - ParentNode.OuterArea.Start;
+			double shift = ImageOffset - ParentNode.FlowRange.Start;
 			box = box.Clone();
 			box.Start += shift;
 			box.End -= shift;
@@ -942,7 +942,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 		FlowBox IArea.ToInner(FlowBox box)
 		{
-			double shift = ImageOffset - ParentNode.OuterArea.Start;
+			double shift = ImageOffset - ParentNode.FlowRange.Start;
 			box = box.Clone();
 			box.Start -= shift;
 			box.End += shift;

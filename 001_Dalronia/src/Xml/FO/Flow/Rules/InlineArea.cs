@@ -20,7 +20,7 @@ protected InlineArea(Dalronia.Xml.FO.Formatting.Elements.FoElement source, Align
 {
 startSide = Dalronia.Core.SideKind.Start;
 endSide = Dalronia.Core.SideKind.End;
-writingMode = parent.WritingMode;
+writingMode = parent.BlockProgression;
 // Only direction values below 0x05 are treated as explicit directions that may override the
 // inherited orientation. FromDirections returns null for a combination it cannot build, and in
 // that case a warning is recorded.
@@ -46,7 +46,7 @@ public InlineArea(AlignmentContext parentArea, Dalronia.Xml.FO.Core.PageMasters.
 {
 startSide = Dalronia.Core.SideKind.Start;
 endSide = Dalronia.Core.SideKind.End;
-writingMode = parent.WritingMode;
+writingMode = parent.BlockProgression;
 if ((byte)element.Direction < 0x05)
 {
 Dalronia.Core.FlowDirection direction = (Dalronia.Core.FlowDirection)element.Direction;
@@ -201,7 +201,7 @@ raise, false, writingMode.IsVertical);
 // Reference comparison is intended, because the constructor keeps the parent's orientation object
 // unless the direction differs. When it was replaced, children are laid out from the opposite
 // edge, so the position is moved past the start offset and the step direction is flipped.
-if ((object)writingMode == (object)parent.WritingMode)
+if ((object)writingMode == (object)parent.BlockProgression)
 position += step * (offset - offsets.Start);
 else
 {
@@ -213,7 +213,7 @@ for (int i = 0; i < children.Count; i++)
 {
 FormattingObject child = children[i] as FormattingObject;
 if (child != null && child.Behavior.IsActive)
-child.Render(decorations, position, step, raise);
+child.PaintBackground(decorations, position, step, raise);
 }
 decorations.EndElement(element);
 }
@@ -294,7 +294,7 @@ set { complete = value; }
 public override void Process(Dalronia.Xml.FO.Core.Formatting.Backgrounds.AreaRenderer renderer, Dalronia.Core.Point2D origin)
 {
 LayoutHelper.ApplyPositionOffset(ref origin, element, this);
-renderer.DrawInline(this, origin + (offset - parent.ContentBox.Start) * parent.WritingMode.StartVector - (alignment.Shift + alignment.FontSize) * writingMode.EndVector);
+renderer.DrawInline(this, origin + (offset - parent.ClipRange.Start) * parent.BlockProgression.StartVector - (alignment.Shift + alignment.FontSize) * writingMode.EndVector);
 }
 
 public override BreakFlag Format(LayoutState state, ContentCursor cursor)
@@ -312,12 +312,12 @@ tracker.ApplyKeepTogether(ref state.Run);
 LayoutItem last = null;
 Dalronia.Core.FloatBounds constraint;
 bool placed = false;
-if (cursor.HasMore())
+if (cursor.IsFinished())
 {
-while (cursor.HasMore())
+while (cursor.IsFinished())
 {
 ContentCursor next = cursor.Next(state);
-AlignmentContext child = next.ResolvePosition(this, state);
+AlignmentContext child = next.CreateBox(this, state);
 if (child != null)
 {
 LayoutState childState = state.Clone();
@@ -330,11 +330,11 @@ placed = true;
 }
 }
 else
-cursor.Advance();
+cursor.Skip();
 }
 }
 else
-cursor.Advance();
+cursor.Skip();
 End(state);
 // An inline with no placed children still counts as content when it has a start or end border,
 // padding or spacing. Otherwise an empty bordered inline would vanish.
@@ -534,7 +534,7 @@ textState.Current = new SpaceSpecifier(0, false, Dalronia.Core.FuzzyNumber.None)
 
 
 ContentCursor textCursor = text.CreateLayoutItem(textState, null);
-characterText = (textCursor.ResolvePosition(this, textState) as Text);
+characterText = (textCursor.CreateBox(this, textState) as Text);
 // A character that cannot be resolved to text, or that formats without being enabled, falls back
 // to the ordinary inline content.
 if (characterText == null ||
@@ -624,7 +624,7 @@ public static ContentCursor Factory(Dalronia.Xml.FO.Formatting.Elements.FoElemen
 {
 // A container cursor continues as a block iterator over the previous element instead of starting a
 // new anchor position.
-if (previous != null && previous.IsContainer)
+if (previous != null && previous.IsPositioned)
 return new BlockIterator(previous.Element, previous as ContentIterator, state);
 return new Position(source);
 }

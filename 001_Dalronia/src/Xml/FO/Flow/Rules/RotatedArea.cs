@@ -34,8 +34,8 @@ namespace Dalronia.Xml.FO.Flow.Rules {
         public RotatedArea(IArea parentArea, FoElement areaElement, FoDocumentRenderer renderer) : base(parentArea, areaElement, renderer) {
             // Normalises the orientation into 0..359. For example, -90 gives (-90+360)%360 = 270.
             // Values below -360 would stay negative.
-            this.rotation = ((int)this.element[XslFoSchema.ReferenceOrientationAttribute].Evaluate(this.tracker, double.NaN).ToNumber(this.tracker) + 360) % 360;
-            this.writingMode = WritingModeParser.Parse(this.element[XslFoSchema.WritingModeAttribute], this.parent.Matrix2);
+            this.rotation = ((int)this.element[XslFoSchema.ReferenceOrientationAttribute].ToLength(this.tracker, double.NaN).ToNumber(this.tracker) + 360) % 360;
+            this.writingMode = WritingModeParser.Parse(this.element[XslFoSchema.WritingModeAttribute], this.parent.BlockProgression);
             this.borders = new BoxEdges(this.writingMode);
             this.startLength = this.borders.BeforeEdge.Thickness;
             this.endLength = this.borders.AfterEdge.Thickness;
@@ -66,7 +66,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             blockDimension = this.tracker.BlockProgressionDimension;
 
             // Parent extent expressed in this container's frame by rotating back by -rotation.
-            FlowBox outer = parent.BlockExtent.Clone(writingMode, -this.rotation);
+            FlowBox outer = parent.FlowRange.Clone(writingMode, -this.rotation);
             LayoutState state = new LayoutState(tracker.Context);
             state.Initial = state.Working = state.Final = new SpaceSpecifier();
             state.Run = new FloatBounds(Single.NegativeInfinity, Single.NegativeInfinity, Single.NegativeInfinity);
@@ -120,7 +120,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             }
             // Block extent needs a trial layout only when the rotated inline axis lies across the
             // parent's axis. In that case the content height depends on the width chosen above.
-            if (Orientation.Rotate(this.writingMode, this.rotation).IsHorizontal ^ parent.Matrix2.IsHorizontal && !skipMeasure) {
+            if (Orientation.Rotate(this.writingMode, this.rotation).IsHorizontal ^ parent.BlockProgression.IsHorizontal && !skipMeasure) {
                 if (Double.IsNaN(this.blockDimension.Minimum)) {
                     // The chain is created twice. The second chain, built after the box is rotated
                     // into the parent frame, is the one Format uses.
@@ -130,7 +130,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                     // Minimum block size is laid out at maximum inline width, and maximum block
                     // size at minimum inline width.
                     state.Leading.End = this.inlineDimension.Maximum - state.Leading.Start;
-                    state.Leading = state.Trailing = state.Leading.Clone(parent.Matrix2, this.rotation);
+                    state.Leading = state.Trailing = state.Leading.Clone(parent.BlockProgression, this.rotation);
                     state.Floats = new BreakChain.MultiWidthChain(Double.NaN);
                     state.Floats.Add(state.Run, null, this);
                     state.Current = new SpaceSpecifier();
@@ -143,7 +143,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                     state.Floats.Add(state.Run, null, this);
                     state.Leading = state.Trailing = outer.Clone();
                     state.Leading.End = this.inlineDimension.Minimum - state.Leading.Start;
-                    state.Leading = state.Trailing = state.Leading.Clone(parent.Matrix2, this.rotation);
+                    state.Leading = state.Trailing = state.Leading.Clone(parent.BlockProgression, this.rotation);
                     state.Floats = new BreakChain.MultiWidthChain(Double.NaN);
                     state.Floats.Add(state.Run, null, this);
                     state.Current = new SpaceSpecifier();
@@ -157,7 +157,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             }
             // Builds the box in this frame, rotates it into the parent's frame, and reads back the
             // swapped axes.
-            BoxArea area = new BoxArea(writingMode, blockDimension, blockDimension, inlineDimension, inlineDimension).Clone(parent.Matrix2).Rotate(rotation);
+            BoxArea area = new BoxArea(writingMode, blockDimension, blockDimension, inlineDimension, inlineDimension).Clone(parent.BlockProgression).Rotate(rotation);
             inlineDimension = (LengthSpec)area.Start;
             blockDimension = (LengthSpec)area.Width;
         }
@@ -208,8 +208,8 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             // Position relative to the parent's content box, moved past the before border along
             // the rotated end vector.
             Point2D position = origin
-                + (offsets.FinalArea.Start - this.parent.BlockExtent.Start) * this.parent.Matrix2.StartVector
-                + (offsets.FinalArea.CrossStart - this.parent.BlockExtent.CrossStart) * this.parent.Matrix2.EndVector
+                + (offsets.FinalArea.Start - this.parent.FlowRange.Start) * this.parent.BlockProgression.StartVector
+                + (offsets.FinalArea.CrossStart - this.parent.FlowRange.CrossStart) * this.parent.BlockProgression.EndVector
                 + (borders.BeforeEdge.Thickness.Minimum) * Orientation.Rotate(writingMode, this.rotation).EndVector;
             translation.Position = position + translation * this.writingMode;
             renderer.Draw(this, position);
@@ -243,14 +243,14 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                 }
             }
             foreach (IArea child in children) {
-                if (child.Positioning.IsOutOfFlow) {
-                    (child as ISplittableArea).CarryOverExtent += before;
+                if (child.Behavior.IsOutOfFlow) {
+                    (child as ISplittableArea).Offset += before;
                 }
             }
             Orientation rotated = Orientation.Rotate(writingMode, ColumnIndex);
             // When the rotated direction matches the parent's, the extent goes on the end side and
             // the start offset moves into the translation. Otherwise it goes on the start side.
-            if (this.parent.IsVertical ? rotated.EndDirection == this.parent.Matrix2.EndDirection : rotated.StartDirection == this.parent.Matrix2.StartDirection) {
+            if (this.parent.IsPositioned ? rotated.EndDirection == this.parent.BlockProgression.EndDirection : rotated.StartDirection == this.parent.BlockProgression.StartDirection) {
                 this.translation.Y -= this.offsets[startSide];
                 this.offsets[startSide] = 0;
                 this.offsets[endSide] = before + after;
@@ -264,7 +264,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
 
         public override bool UsesHorizontal {
             get {
-                return parent.IsVertical;
+                return parent.IsPositioned;
             }
         }
     }

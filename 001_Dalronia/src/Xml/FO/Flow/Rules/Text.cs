@@ -31,7 +31,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		{
 			public static ContentCursor Factory(FoElement element, ContentCursor position, LayoutState context)
 			{
-				if(position != null && position.IsContainer == true)
+				if(position != null && position.IsPositioned == true)
 				{
 					return new BlockIterator(position.Element, position as ContentIterator, context);
 				}
@@ -161,7 +161,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			this.characters = new CharacterRange(chars, 0, -1);
 			properties = new BlockProperties(this, context);
 
-			this.direction = this.parent.BidiDirection;
+			this.direction = this.parent.BlockProgression;
 
 			this.letterSpacing = properties.LetterSpacing;
 			
@@ -180,7 +180,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				}
 			}
 
-			if(this.direction == this.parent.BidiDirection)
+			if(this.direction == this.parent.BlockProgression)
 			{
 				paddings = Placement.CreateEmpty();
 			}
@@ -189,7 +189,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				paddings = Placement.Create(this, null);
 			}
 			
-			boundingRectangle = new BoxEdges(this.parent.BidiDirection);
+			boundingRectangle = new BoxEdges(this.parent.BlockProgression);
 		}
 
 		#endregion
@@ -219,7 +219,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				paddingItem.MaximumLength = (length = context.Current.GetLength(-1d)) + context.Initial.Add - (context.Initial.IsConditional && context.Initial.Value.IsNormal ? 0d : context.Initial.Value.Minimum);
 				paddingItem.Constraint = context.Breaker[i].Metrics;
 
-				bool right = direction != this.parent.BidiDirection;
+				bool right = direction != this.parent.BlockProgression;
 
 				SpaceSpecifier currentContext = new SpaceSpecifier(right ? context.Current : context.Final);
 				SpaceSpecifier rightContext = new SpaceSpecifier(right ? context.Final : context.Current);
@@ -646,7 +646,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 							
 			// For a run in the opposite direction, the pen starts at the run's far end and the
 			// painting direction flips.
-			if(this.direction == this.parent.BidiDirection)
+			if(this.direction == this.parent.BlockProgression)
 			{
 				absPos += sign * (length - paddings.Start);
 			}
@@ -839,7 +839,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 				#region Reconstruction of PaddingRectangle and Boundaries
 
-				if(direction != this.parent.BidiDirection)
+				if(direction != this.parent.BlockProgression)
 				{
 					paddings.ArrangeReversed(FlowBox.Create(direction, 0d, 0d, 0d, pos.lineBuilder.MeasureFrom(pos.current, -1d)), this);
 					boundingRectangle.Start = Dimension.Create(lwordMax = pos.lineBuilder.EndExtent);
@@ -877,7 +877,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				LengthSpec width = GetLength();
 				double delta = width.ToDouble(value) - width.ToDouble(pos);
 				
-				if (direction == this.parent.BidiDirection)
+				if (direction == this.parent.BlockProgression)
 				{
 					paddings.End += delta;
 				}
@@ -1142,7 +1142,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				// Text that has no content.
 				do
 				{
-					position.Advance();
+					position.Skip();
 				}
 				while(position.IsValid());
 
@@ -1194,7 +1194,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 					if (index == ((Cursor) local.Source).index)
 					{
-						local.MaximumLength = this.length + this.paddings.OuterArea.MainExtent - bounds.MeasureFrom(lword, pos) - FuzzyNumber.Combine(this.direction == this.parent.BidiDirection ? bounds.EndExtent : bounds.StartExtent, context.Working.Value, context.Working.IsConditional).Minimum + context.Working.Add;
+						local.MaximumLength = this.length + this.paddings.OuterArea.MainExtent - bounds.MeasureFrom(lword, pos) - FuzzyNumber.Combine(this.direction == this.parent.BlockProgression ? bounds.EndExtent : bounds.StartExtent, context.Working.Value, context.Working.IsConditional).Minimum + context.Working.Add;
 
 						i--;
 						local = null;
@@ -1210,7 +1210,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 			do
 			{
-				position.Advance();
+				position.Skip();
 			}
 			while(position.IsValid());
 
@@ -1219,7 +1219,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 		public void Process(AreaRenderer depth, Point2D absolute)
 		{
-			absolute += (length - this.parent.ContentBox.Start) * this.parent.BidiDirection.StartVector;
+			absolute += (length - this.parent.ClipRange.Start) * this.parent.BlockProgression.StartVector;
 
 			depth.Render(this, absolute);
 		}
@@ -1400,12 +1400,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 			// Shifts by the run's offset within the parent content box, with Start and End moving
 			// in opposite directions. A reversed run is then re-oriented to its own direction.
-			double flag = length - parent.ContentBox.Start;
+			double flag = length - parent.ClipRange.Start;
 
 			box.Start	+= flag;
 			box.End	-= flag;
 
-			if(direction == parent.BidiDirection)
+			if(direction == parent.BlockProgression)
 			{
 				return box;
 			}
@@ -1417,12 +1417,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		{
 			inter = inter.Clone();
 
-			if(direction != parent.BidiDirection)
+			if(direction != parent.BlockProgression)
 			{
-				inter = inter.Clone(parent.BidiDirection);
+				inter = inter.Clone(parent.BlockProgression);
 			}
 
-			double value = length - parent.ContentBox.Start;
+			double value = length - parent.ClipRange.Start;
 
 			inter.Start -= value;
 			inter.End	+= value;
@@ -1536,7 +1536,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 			public Orientation BidiDirection
 			{
-				get { return this.parent.BidiDirection; }
+				get { return this.parent.BlockProgression; }
 			}
 
 			public bool IsFixed
@@ -1586,7 +1586,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 			public FoElement Element2
 			{
-				get { return this.parent.Element2; }
+				get { return this.parent.Element; }
 			}
 		
 			FlowBox AlignmentContext.ContentArea
@@ -1646,7 +1646,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 			IFont AlignmentContext.Font
 			{
-				get { return parent.FontRef; }
+				get { return parent.Font; }
 			}
 
 			public int ChildCount

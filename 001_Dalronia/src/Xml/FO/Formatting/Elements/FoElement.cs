@@ -79,7 +79,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 		
 		public virtual ContentCursor CreateLayoutItem(LayoutState state, ContentCursor cursor)
 		{
-			return elementFactory != null ? elementFactory.CreateLayoutItem(this, cursor, state) : new ContentIterator(this);
+			return elementFactory != null ? elementFactory.CreateCursor(this, cursor, state) : new ContentIterator(this);
 		}
 
 		/// <summary>
@@ -250,11 +250,11 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 							LengthContext np = new LengthContext();
 							
                             np.FontSize = (parent != null) ? ((FoElement)parent).ComputeFontSize(baseSize) : baseSize;
-                            fs = fs.Evaluate(np, np.FontSize);
+                            fs = fs.ToLength(np, np.FontSize);
 							r = ((LengthValue)fs).Value;
 						}
 						else
-	                        r = fs.Evaluate(null, (parent != null) ? ((FoElement)parent).ComputeFontSize(baseSize) : baseSize).Value;
+	                        r = fs.ToLength(null, (parent != null) ? ((FoElement)parent).ComputeFontSize(baseSize) : baseSize).Value;
 	                    // An unevaluable size falls back to baseSize, not to the parent's size.
 	                    if(double.IsNaN(r))
 	                        r = baseSize;
@@ -454,7 +454,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             r.n2566 = (byte)this[XslFoSchema.TextTransformAttribute].Type;
             r.n0E32 = Font;
             r.FontSize = ComputeFontSize(baseSize);
-            r.n2567 = this[XslFoSchema.FontSizeAdjustAttribute].Evaluate(null, double.NaN).ToNumber(null);
+            r.n2567 = this[XslFoSchema.FontSizeAdjustAttribute].ToLength(null, double.NaN).ToNumber(null);
 
             r.n2425 = (byte)this[XslFoSchema.LinefeedTreatmentAttribute].Type;
             r.n1B6F = Font2;
@@ -478,7 +478,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             }
             // Maps an angle to quarter turns in the range 0 to 3. For example, -90 gives (270 %
             // 360) / 90 = 3. An angle with no value gives 0.
-            LengthValue angle = this[XslFoSchema.GlyphOrientationHorizontalAttribute].Evaluate(null, double.NaN);
+            LengthValue angle = this[XslFoSchema.GlyphOrientationHorizontalAttribute].ToLength(null, double.NaN);
             double av = angle.Value;
             if (double.IsNaN(av))
                 r.n256D = 0;
@@ -492,7 +492,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
                 r.n256F = 4;
             else
             {
-                LengthValue angle2n = angle2.Evaluate(null, double.NaN);
+                LengthValue angle2n = angle2.ToLength(null, double.NaN);
                 double av2 = angle2n.Value;
                 if (double.IsNaN(av2))
                     r.n256F = 4;
@@ -501,7 +501,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             }
             n1B74Attribute min = this[XslFoSchema.UseKerningAttribute];
             if (min != null)
-                r.n2571 = min.Evaluate(null, double.NaN).GetPoints() <= r.FontSize;
+                r.n2571 = min.ToLength(null, double.NaN).GetPoints() <= r.FontSize;
 
             return r;
         }
@@ -524,13 +524,13 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 		public virtual int Height
 		{
 			get{
-				return (int)this[XslFoSchema.HyphenationRemainCharacterCountAttribute].Evaluate(null, 0.0).Value;
+				return (int)this[XslFoSchema.HyphenationRemainCharacterCountAttribute].ToLength(null, 0.0).Value;
 			}
 		}
 		public virtual int Baseline
 		{
 			get{
-				return (int)this[XslFoSchema.HyphenationPushCharacterCountAttribute].Evaluate(null, 0.0).Value;
+				return (int)this[XslFoSchema.HyphenationPushCharacterCountAttribute].ToLength(null, 0.0).Value;
 			}
 		}
 		public virtual bool IsEmpty

@@ -100,7 +100,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             {
                 // Inside a container cursor, iteration continues over the container's block.
                 // Otherwise the image is a single layout unit.
-                if (cursor.IsContainer)
+                if (cursor.IsPositioned)
                 {
                     return new Dalronia.Xml.FO.Flow.Iterators.BlockIterator(cursor.Element, cursor as Dalronia.Xml.FO.Flow.Iterators.ContentIterator, layout);
                 }

@@ -31,7 +31,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements {
 				return null;
 			}
 			Flow.Iterators.ContentCursor IElementFactory.CreateCursor(FoElement element, Flow.Iterators.ContentCursor cursor, Flow.Iterators.LayoutState state) {
-				if (cursor.IsContainer) {
+				if (cursor.IsPositioned) {
 					return new Flow.Iterators.BlockIterator(cursor.Element, cursor as Flow.Iterators.ContentIterator, state);
 				}
 				return new Flow.Rules.Text.Position(element);

@@ -121,7 +121,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					AreaBase area = child as AreaBase;
 					if ( area != null && area.Behavior.IsFlowing )
 					{
-						area.Position2 += ( ( ( AlignmentContext ) beforeFloatArea ).FinalArea.CrossExtent );
+						area.Offset += ( ( ( AlignmentContext ) beforeFloatArea ).ContentArea.CrossExtent );
 					}
 				}
 			}
@@ -218,10 +218,10 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 				{
 					// The column count is at least 1, which prevents division by zero below.
-					int columnCount = System.Math.Max( 1, (int)element[ XslFoSchema.ColumnCountAttribute ].Evaluate( tracker, Double.NaN ).ToNumber( tracker ) );
+					int columnCount = System.Math.Max( 1, (int)element[ XslFoSchema.ColumnCountAttribute ].ToLength( tracker, Double.NaN ).ToNumber( tracker ) );
 					
 					//Column gap
-					double columnGap=element[ XslFoSchema.ColumnGapAttribute ].Evaluate( tracker, innerState.Leading.MainExtent ).ToLength();
+					double columnGap=element[ XslFoSchema.ColumnGapAttribute ].ToLength( tracker, innerState.Leading.MainExtent ).ToLength();
 					if(Double.IsNaN(columnGap))
 					{
 						tracker.Settings.Warnings.Add(new Warning("Invalid attribute value.","FO",ErrorLocation.Create(element,XslFoSchema.ColumnGapAttribute,element)));
@@ -276,7 +276,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				// last kept area are removed and the chain is cut and terminated there.
 				AlignmentContext lastArea =
 					Footnote.Floats[ PendingSplit.ColumnStart - 1 ].Area as AlignmentContext;
-					ArrayList footnoteChildren = ( ( AlignmentContext ) footnoteArea ).ChildItems as ArrayList;
+					ArrayList footnoteChildren = ( ( AlignmentContext ) footnoteArea ).Children as ArrayList;
 
 				if ( lastArea != null )
 				{
@@ -295,7 +295,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				double beforeFloatExtent = 0;
 
 				lastArea = BeforeFloat.Floats[ PendingSplit.ColumnEnd - 1 ].Area as AlignmentContext;
-				ArrayList beforeFloatChildren = ( ( AlignmentContext ) beforeFloatArea ).ChildItems as ArrayList;
+				ArrayList beforeFloatChildren = ( ( AlignmentContext ) beforeFloatArea ).Children as ArrayList;
 
 				if ( lastArea != null )
 				{
@@ -333,7 +333,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					}
 					if ( HasFootnote )
 					{
-						footnoteArea.AdjustForSplit( footnoteArea.Floats.SplitAt( offsets.OuterArea.CrossExtent - ( HasBeforeFloat ? ( ( AlignmentContext ) beforeFloatArea ).FinalArea.CrossExtent : 0 ) - used, TargetWidth ) );
+						footnoteArea.AdjustForSplit( footnoteArea.Floats.SplitAt( offsets.OuterArea.CrossExtent - ( HasBeforeFloat ? ( ( AlignmentContext ) beforeFloatArea ).ContentArea.CrossExtent : 0 ) - used, TargetWidth ) );
 					}
 				}
 			}

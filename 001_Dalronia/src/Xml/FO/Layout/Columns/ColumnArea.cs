@@ -45,14 +45,14 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				writingMode = WritingModeParser.Parse( element[ XslFoSchema.WritingModeAttribute ] );
 				// Any whole-degree value is mapped into 0..359 by adding 360 before the modulo, so
 				// -90 becomes 270; values below -360 stay negative.
-				referenceOrientation = ( ( int ) element[ XslFoSchema.ReferenceOrientationAttribute ].Evaluate( this.tracker, Double.NaN ).ToNumber( null ) + 360 ) % 360;
+				referenceOrientation = ( ( int ) element[ XslFoSchema.ReferenceOrientationAttribute ].ToLength( this.tracker, Double.NaN ).ToNumber( null ) + 360 ) % 360;
 				offsets = Placement.Create( this, foElement );
 			}
 			else
 			{
 				// Without an element the area inherits the parent's writing mode and keeps an
 				// unrotated orientation of 0.
-				writingMode = parent.WritingMode;
+				writingMode = parent.BlockProgression;
 				referenceOrientation = 0;
 				offsets = Placement.Create( this, ( FoElement ) null );
 			}
@@ -119,7 +119,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			{
 				// Emptiness and completion come from the parent; the setters discard assigned
 				// values so this area never holds its own flag.
-				return parent.HasNoContent;
+				return parent.CanBreak;
 			}
 			set
 			{
@@ -131,7 +131,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.IsComplete;
+				return parent.CanStretch;
 			}
 			set
 			{
@@ -290,7 +290,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					AreaSplit areaSplit = splits[ 0 ] as AreaSplit;
 					if ( areaSplit !=null && areaSplit.SecondArea != null )
 					{
-					( cursor as ContentIterator ).SetChild( ( ( areaSplit.SecondArea.ChildItems as IList )[ 0 ] as AlignmentContext ).Iterate( innerState, cursor ), ( ( areaSplit.SecondArea.ChildItems as IList )[ 0 ] as AlignmentContext ).Element );
+					( cursor as ContentIterator ).SetChild( ( ( areaSplit.SecondArea.Children as IList )[ 0 ] as AlignmentContext ).CreateCursor( innerState, cursor ), ( ( areaSplit.SecondArea.Children as IList )[ 0 ] as AlignmentContext ).Element );
 					}
 				
 				}

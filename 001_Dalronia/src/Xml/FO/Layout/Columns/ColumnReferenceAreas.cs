@@ -28,14 +28,14 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			parent = parentArea;
 			element = parentArea.Element;
 
-			writingMode = parentArea.WritingMode;
+			writingMode = parentArea.BlockProgression;
 			properties = new BlockProperties(this, documentRenderer);
 
 			placement = Placement.CreateEmpty();
 			borders = new BoxEdges(writingMode);
 
 			children = new System.Collections.ArrayList();
-			FlowBox box = parent.EndEdge.Clone();
+			FlowBox box = parent.FlowRange.Clone();
 			placement.Arrange(box, this);
 
 			state = new LayoutState(documentRenderer);
@@ -76,7 +76,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					return;
 				}
 				children.Add(separator);
-				separatorHeight = separator.StartEdge.CrossExtent;
+				separatorHeight = separator.ContentArea.CrossExtent;
 			}
 		}
 
@@ -105,7 +105,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			if(cursor == null)
 				return;
-			AlignmentContext  area = cursor.ResolvePosition(this,state);
+			AlignmentContext  area = cursor.CreateBox(this,state);
 			if(area == null)
 				return;
 			// The last chain item and its constraint are captured before Format, since the
@@ -138,15 +138,15 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			// space starts from its after space.
 			if(areaBase.TryFit(state.Current.IsConditional,state.Current.Length,true))
 			{
-				areaBase.IsResolved = true;
-				state.Current.MergeLength(area.Borders.AfterEdge.Space);
+				areaBase.IsDirty = true;
+				state.Current.MergeLength(area.Edges.AfterEdge.Space);
 			}
 			else
 			{
 				state.IsPending = true;
-				state.Current.Add = areaBase.Position2 + area.StartEdge.CrossEnd;
+				state.Current.Add = areaBase.Offset + area.ContentArea.CrossEnd;
 				state.Current.IsConditional = false;
-				state.Current.Length = area.Borders.AfterEdge.Space;				
+				state.Current.Length = area.Edges.AfterEdge.Space;				
 				state.Initial = state.Working;
 			}
 			children.Add(area);
@@ -216,7 +216,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.HasNoContent;
+				return parent.CanBreak;
 			}
 		}
 
@@ -224,7 +224,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.IsComplete;
+				return parent.CanStretch;
 			}
 		}
 
@@ -316,7 +316,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			bool result = true;
 			foreach(AlignmentContext node in children)
 			{
-				if(!node.CanFit(state,force))
+				if(!node.Complete(state,force))
 				{
 					result = false;
 				}
@@ -403,7 +403,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			{
 				if(node.Behavior.IsPositioned && node is AreaBase)
 				{
-					(node as AreaBase).Position2 -= Floats.BaseWeight;
+					(node as AreaBase).Offset -= Floats.BaseWeight;
 				}
 			}
 			placement.AfterEdge = Split.MeasureWidth((AlignmentContext)this, ref split) + separatorHeight - placement.BeforeEdge;
@@ -447,7 +447,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					{
 						markers.trailingContent.Add((children[i] as AlignmentContext).Element);
 					}
-					markers.trailingMarker = nextArea.Iterate(state,null);
+					markers.trailingMarker = nextArea.CreateCursor(state,null);
 				}
 				children.RemoveRange(start,children.Count-start);
 			}
@@ -519,14 +519,14 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			parent = parentArea;
 			element = parentArea.Element;
 
-			writingMode = parentArea.WritingMode;
+			writingMode = parentArea.BlockProgression;
 			properties = new BlockProperties(this, documentRenderer);
 
 			placement = Placement.CreateEmpty();
 			borders = new BoxEdges(writingMode);
 
 			children = new System.Collections.ArrayList();
-			FlowBox box = parent.EndEdge.Clone();
+			FlowBox box = parent.FlowRange.Clone();
 			placement.Arrange(box, this);
 
 			state = new LayoutState(documentRenderer);
@@ -564,7 +564,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				}
 				// The separator's extent is added to the running position, so the first footnote
 				// starts below the separator.
-				separatorHeight = separator.StartEdge.CrossExtent;
+				separatorHeight = separator.ContentArea.CrossExtent;
 				state.Current.Add += separatorHeight;
 				children.Add(separator);
 			}
@@ -590,7 +590,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			if(cursor == null)
 				return;
-			AlignmentContext  area = cursor.ResolvePosition(this,state);
+			AlignmentContext  area = cursor.CreateBox(this,state);
 			if(area == null)
 				return;
 			LayoutState  trial = state.Clone();
@@ -616,15 +616,15 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			if(areaBase.TryFit(state.Current.IsConditional,state.Current.Length,true))
 			{
-				areaBase.IsResolved = true;
-				state.Current.MergeLength(area.Borders.AfterEdge.Space);
+				areaBase.IsDirty = true;
+				state.Current.MergeLength(area.Edges.AfterEdge.Space);
 			}
 			else
 			{
 				state.IsPending = true;
-				state.Current.Add = areaBase.Position2 + area.StartEdge.CrossEnd;
+				state.Current.Add = areaBase.Offset + area.ContentArea.CrossEnd;
 				state.Current.IsConditional = false;
-				state.Current.Length = area.Borders.AfterEdge.Space;				
+				state.Current.Length = area.Edges.AfterEdge.Space;				
 				state.Initial = state.Working;
 			}
 			children.Add(area);			
@@ -694,7 +694,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.HasNoContent;
+				return parent.CanBreak;
 			}
 		}
 
@@ -702,7 +702,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.IsComplete;
+				return parent.CanStretch;
 			}
 		}
 
@@ -792,7 +792,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			bool result = true;
 			foreach(AlignmentContext node in children)
 			{
-				if(!node.CanFit(state,force))
+				if(!node.Complete(state,force))
 				{
 					result = false;
 				}
@@ -881,7 +881,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			{
 				if(node.Behavior.IsPositioned && node is AreaBase)
 				{
-					(node as AreaBase).Position2 -= Floats.BaseWeight - separatorHeight;
+					(node as AreaBase).Offset -= Floats.BaseWeight - separatorHeight;
 				}
 			}
 			placement.BeforeEdge = Split.MeasureWidth((AlignmentContext)this, ref split) - placement.AfterEdge;
@@ -924,7 +924,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					{
 						markers.leadingContent.Add((children[i] as AlignmentContext).Element);
 					}
-					markers.leadingMarker = nextArea.Iterate(state,null);
+					markers.leadingMarker = nextArea.CreateCursor(state,null);
 				}
 				children.RemoveRange(start,children.Count-start);
 			}
@@ -989,7 +989,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			parent = parentArea;
 			element = parentArea.Element;
 			mainFlow = flow;
-			writingMode = parentArea.WritingMode;
+			writingMode = parentArea.BlockProgression;
 			properties = new BlockProperties(this,documentRenderer);
 
 			placement = Placement.CreateEmpty();
@@ -1018,7 +1018,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		AreaKind AlignmentContext.Kind
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -1062,7 +1062,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.HasNoContent;
+				return parent.CanBreak;
 			}
 		}
 
@@ -1070,7 +1070,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.IsComplete;
+				return parent.CanStretch;
 			}
 		}
 
@@ -1143,12 +1143,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		/// </summary>
 		public BreakFlag Format(LayoutState state, ContentCursor cursor)
 		{
-			if(cursor.HasMore())
+			if(cursor.IsFinished())
 			{
-				while(cursor.HasMore())
+				while(cursor.IsFinished())
 				{
 					ContentCursor position = new ColumnSetFormatter.Position(cursor as ContentIterator.BufferedContentIterator, state);
-					ColumnSetFormatter columnSet = position.ResolvePosition(this, state) as ColumnSetFormatter;
+					ColumnSetFormatter columnSet = position.CreateBox(this, state) as ColumnSetFormatter;
 					// Placement is set up only once, from the leading box at the time of the first
 					// set.
 					if(placement.OuterArea == null)
@@ -1159,7 +1159,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					if(result.Enabled)
 					{
 						children.Add(columnSet);
-						state.Current.Add += (columnSet as AlignmentContext).StartEdge.CrossExtent;
+						state.Current.Add += (columnSet as AlignmentContext).ContentArea.CrossExtent;
 					}
 					placement.AfterEdge = state.Current.Add - placement.BeforeEdge;
 					if(result.IsClearing)
@@ -1170,7 +1170,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 			else
 			{
-				cursor.Advance();
+				cursor.Skip();
 			}
 			return BreakFlag.Create(true,FormatResultType.Complete);
 		}
@@ -1180,7 +1180,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			bool result = true;
 			foreach(AlignmentContext node in children)
 			{
-				if(!node.CanFit(state,force))
+				if(!node.Complete(state,force))
 				{
 					result = false;
 				}

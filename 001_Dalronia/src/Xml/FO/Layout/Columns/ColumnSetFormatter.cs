@@ -51,7 +51,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			bool ContentCursor.IsFinished()
 			{
 				ContentCursor copy = iterator.Clone( null );
-				if( copy.HasMore() )
+				if( copy.IsFinished() )
 				{
 					ContentCursor next = copy.Next( layoutState );
 
@@ -359,12 +359,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					// spaces are merged in. The first child that does not fit fixes the shift.
 					if( child.TryFit( space.IsConditional, space.Value, true ) )
 					{
-						space.MergeLengths( new FuzzyNumber[] { child.Borders.BeforeEdge.Space, child.Borders.AfterEdge.Space } );
-						child.IsResolved = true;
+						space.MergeLengths( new FuzzyNumber[] { child.Edges.BeforeEdge.Space, child.Edges.AfterEdge.Space } );
+						child.IsDirty = true;
 					}
 					else
 					{
-						shift = child.BlockPosition - child.Bounds.CrossStart - FuzzyNumber.Combine( child.Borders.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
+						shift = child.BlockPosition - child.Bounds.CrossStart - FuzzyNumber.Combine( child.Edges.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
 						break;
 					}
 				}
@@ -434,7 +434,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			float breakPosition = (parent.Parent as BalancedColumnArea).BreakPosition;
 			// The trailing flag is true when more content exists but belongs to a section with a
 			// different span.
-			Split[] splits = state.Floats.FindSplits( out breakPosition, position.Sequence.HasMore() && !((ContentCursor)position).HasMore(), flow );
+			Split[] splits = state.Floats.FindSplits( out breakPosition, position.Sequence.HasMore() && !((ContentCursor)position).IsFinished(), flow );
 			bool handled = false;
 			bool forced = false;
 			if( splits != null )
@@ -511,14 +511,14 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			double height = 0;
 			foreach( AlignmentContext child in children )
-				height = Math.Max( height, child.StartEdge.CrossExtent );
+				height = Math.Max( height, child.ContentArea.CrossExtent );
 
 			// The section is as tall as its tallest column, less the leading cross start, which is
 			// stored as the before edge.
 			placement.AfterEdge = height - state.Leading.CrossStart;
 			placement.BeforeEdge = state.Leading.CrossStart;
 
-			if( !forced && cursor.HasMore() )
+			if( !forced && cursor.IsFinished() )
 				result.Type = FormatResultType.Last;
 
 			BreakChain.ColumnChain.WrappedSplit lastSplit = (parent.Parent as BalancedColumnArea).LastSplit;
@@ -543,7 +543,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		public void Process( AreaRenderer renderer, Point2D origin )
 		{
-			renderer.Render( this, origin + (blockOffset - parent.EndEdge.CrossStart)*writingMode.EndVector );
+			renderer.Render( this, origin + (blockOffset - parent.FlowRange.CrossStart)*writingMode.EndVector );
 		}
 
 		public void OnStart( BackgroundPainter painter, Point2D origin )
@@ -566,7 +566,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			// The offset is the block position captured in Format relative to the parent's end
 			// edge. ShiftEnd applies the same offset in the opposite direction.
-			double offset = (blockOffset - parent.EndEdge.CrossStart);
+			double offset = (blockOffset - parent.FlowRange.CrossStart);
 			box = box.Clone();
 			box.CrossStart += offset;
 			box.CrossEnd -= offset;
@@ -576,7 +576,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		public FlowBox ShiftEnd( FlowBox box )
 		{
-			double offset = (blockOffset - parent.EndEdge.CrossStart);
+			double offset = (blockOffset - parent.FlowRange.CrossStart);
 			box = box.Clone();
 			box.CrossStart -= offset;
 			box.CrossEnd += offset;

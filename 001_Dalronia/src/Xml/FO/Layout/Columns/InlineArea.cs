@@ -631,14 +631,14 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
 
             // add positions
-            if (cursor.HasMore())
+            if (cursor.IsFinished())
             {
-                while (cursor.HasMore())
+                while (cursor.IsFinished())
                 {
                     ContentCursor item = cursor.Next(context);
                     if (item != null)
                     {
-                        AlignmentContext child = item.ResolvePosition(this, context);
+                        AlignmentContext child = item.CreateBox(this, context);
                         LayoutState childContext = context.Clone();
                         LayoutItem lastItem = context.Floats.Last;
                         // The run constraint is saved before the child is formatted, so that it
@@ -696,7 +696,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                                 break;
                         }
                         else
-                            cursor.Advance();
+                            cursor.Skip();
                     }
 
                     // The result is reset after each item, so a finished loop ends with null and
@@ -705,7 +705,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                 }
             }
             else
-                cursor.Advance();
+                cursor.Skip();
 
             // A normal length is replaced with none before the block size is taken, so it adds
             // nothing to CrossEnd.

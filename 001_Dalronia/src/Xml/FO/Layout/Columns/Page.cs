@@ -165,7 +165,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		AreaKind AlignmentContext.Category2
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -310,7 +310,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			// so any real value replaces it.
 			state.Run = new FloatBounds (float.NegativeInfinity,
 				float.NegativeInfinity, float.NegativeInfinity);
-			return ((AlignmentContext) this).TryLayout (state, isFinal);
+			return ((AlignmentContext) this).Complete (state, isFinal);
 		}
 
 		bool AlignmentContext.Complete (LayoutState state, bool isFinal)
@@ -345,7 +345,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			// The result is true only when every region lays out; one region failing makes the
 			// whole page report failure.
-			return regionSet.TryLayout (state, isFinal);
+			return regionSet.Complete (state, isFinal);
 		}
 
 		bool AlignmentContext.Width (LayoutState state, ContentCursor cursor, bool strict)
@@ -574,7 +574,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				state.Trailing = extent.Clone ();
 				state.Run = new FloatBounds (float.NegativeInfinity,
 					float.NegativeInfinity, float.NegativeInfinity);
-				((AlignmentContext) this).TryLayout (state, isFinal);
+				((AlignmentContext) this).Complete (state, isFinal);
 
 				// This page is stored on the context before rendering, so the render step can
 				// reach the page being drawn.
@@ -685,7 +685,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.KeepTogetherFlag;
+				return parent.CanBreak;
 			}
 		}
 
@@ -693,7 +693,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.KeepWithNextFlag;
+				return parent.CanStretch;
 			}
 		}
 
@@ -725,7 +725,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.Element2;
+				return parent.Element;
 			}
 		}
 
@@ -773,7 +773,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			// pass.
 			foreach (AlignmentContext region in regions.Values)
 			{
-				if (!region.TryLayout (state, isFinal))
+				if (!region.Complete (state, isFinal))
 				{
 					success = false;
 				}
@@ -818,7 +818,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.FontInfo;
+				return parent.Font;
 			}
 		}
 
@@ -991,7 +991,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		AreaKind AlignmentContext.Category2
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -1035,7 +1035,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.KeepTogetherFlag;
+				return parent.CanBreak;
 			}
 		}
 
@@ -1043,7 +1043,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.KeepWithNextFlag;
+				return parent.CanStretch;
 			}
 		}
 
@@ -1075,7 +1075,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.Element2;
+				return parent.Element;
 			}
 		}
 
@@ -1151,7 +1151,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			foreach (AlignmentContext child in children)
 			{
-				if (!child.TryLayout (state, isFinal))
+				if (!child.Complete (state, isFinal))
 				{
 					success = false;
 				}
@@ -1200,7 +1200,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.FontInfo;
+				return parent.Font;
 			}
 		}
 

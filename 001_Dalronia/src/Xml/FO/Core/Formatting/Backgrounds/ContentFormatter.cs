@@ -54,13 +54,13 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 		protected virtual void CollectLinkTargets( AlignmentContext box, Point2D parent_state )
 		{
-			if( box != null && box.ContentElement != null )
+			if( box != null && box.Element != null )
 			{
 				//register index and id targets of all parents up to the parent box's element
-				FoElement cur = box.ContentElement;
+				FoElement cur = box.Element;
 				// The walk stops at the parent box's element, so ancestors shared with the parent
 				// box are registered by that box and not again here.
-				FoElement stop = (box.Parent == null) ? null : box.Parent.ContentElement;
+				FoElement stop = (box.Parent == null) ? null : box.Parent.Element;
 				while( cur != stop && cur != null )
 				{
 					FoTextAttribute id = cur[XslFoSchema.IndexKeyAttribute] as FoTextAttribute;
@@ -84,18 +84,18 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			}
 
 			FoElement link = null;
-			if( box.ContentElement != null )
+			if( box.Element != null )
 			{
 				// The enclosing basic link is tested before the element itself.
-				if( box.ContentElement.Parent != null && box.ContentElement.Parent.Name == XslFoSchema.BasicLinkElement )
-					link = box.ContentElement.Parent as FoElement;
-				else if( box.ContentElement.Name == XslFoSchema.BasicLinkElement )
-					link = box.ContentElement;
+				if( box.Element.Parent != null && box.Element.Parent.Name == XslFoSchema.BasicLinkElement )
+					link = box.Element.Parent as FoElement;
+				else if( box.Element.Name == XslFoSchema.BasicLinkElement )
+					link = box.Element;
 			}
 
-			if( box.ContentElement != null && box.ContentElement.Name == XslFoSchema.IndexEntryElement )
+			if( box.Element != null && box.Element.Name == XslFoSchema.IndexEntryElement )
 			{
-				PageReference page_ref = box.ContentElement as PageReference;
+				PageReference page_ref = box.Element as PageReference;
 				string name = page_ref.ReferenceText;
 
 				output.Layout.Links.Add(
@@ -128,8 +128,8 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 		public override void Dispatch( AlignmentContext box, Point2D parent_state )
 		{
 			//      skip content that is not visible
-			if( box.ContentElement != null && 
-				(int)box.ContentElement[XslFoSchema.VisibilityAttribute].Type != 1 )
+			if( box.Element != null && 
+				(int)box.Element[XslFoSchema.VisibilityAttribute].Type != 1 )
 			{
 
 				return;
@@ -176,7 +176,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			// The same overflow test as the opening keeps BeginGroup and EndGroup paired.
 			if ((int)box.Traits.Overflow == 2)
 				this.output.CurrentDocument.EndGroup();
-			box.DrawBorders( this.m_sourceHelper, parent_state );
+			box.PaintBackground( this.m_sourceHelper, parent_state );
 
 			if( this.debugTracer != null )
 				this.debugTracer.Apply( box, parent_state, this.output );
