@@ -1,3 +1,4 @@
+using FoAttribute = Dalronia.Xml.IAttributeValue;
 using AttributeNameTable = Dalronia.Xml.NameTable;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;

@@ -1,3 +1,4 @@
+using PropertyIds = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
 using n1B74Attribute = Dalronia.Xml.IAttributeValue;

@@ -1,3 +1,4 @@
+using ImageMarker = Dalronia.Xml.INamedAttribute;
 using AttributeNameTable = Dalronia.Xml.NameTable;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using IResolveContext = Dalronia.Xml.IContext;

@@ -1,3 +1,5 @@
+using ImageMarker = Dalronia.Xml.INamedAttribute;
+using ExpressionFunction = Dalronia.Xml.AttributeFunction;
 using AttributeNameTable = Dalronia.Xml.NameTable;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using IResolveContext = Dalronia.Xml.IContext;

@@ -1,3 +1,4 @@
+using ImageMarker = Dalronia.Xml.INamedAttribute;
 using IPropertyValue = Dalronia.Xml.IAttributeValue;
 namespace Dalronia.Xml.FO.Attributes
 {

@@ -1,3 +1,4 @@
+using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using IPropertyValue = Dalronia.Xml.IAttributeValue;
 namespace Dalronia.Xml.FO.Attributes
 {

@@ -1,3 +1,4 @@
+using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 namespace Dalronia.Xml.FO.Borders {
 	using System;
 	using System.Collections;

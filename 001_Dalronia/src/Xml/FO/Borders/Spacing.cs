@@ -1,3 +1,4 @@
+using FoAttribute = Dalronia.Xml.IAttributeValue;
 using ResolveContext = Dalronia.Xml.IContext;
 namespace Dalronia.Xml.FO.Borders
 {

@@ -1,3 +1,5 @@
+using SpaceState = Dalronia.Xml.FO.Flow.Iterators.SpaceSpecifier;
+using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
 using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
 using ISplittable = Dalronia.Xml.FO.Flow.Iterators.AreaBase;

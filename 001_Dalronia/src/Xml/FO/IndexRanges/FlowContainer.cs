@@ -1,3 +1,4 @@
+using FormatResult = Dalronia.Xml.FO.Flow.Iterators.BreakFlag;
 using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;

@@ -1,3 +1,5 @@
+using KeywordAttribute = Dalronia.Xml.IStringAttribute;
+using ImageMarker = Dalronia.Xml.INamedAttribute;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Xml;

@@ -1,3 +1,4 @@
+using ImageMarker = Dalronia.Xml.INamedAttribute;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using Dalronia.Xml.FO.Flow.Iterators;

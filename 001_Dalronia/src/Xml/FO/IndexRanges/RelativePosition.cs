@@ -1,3 +1,5 @@
+using FoAttribute = Dalronia.Xml.IAttributeValue;
+using IPropertySource = Dalronia.Xml.IContext;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges {

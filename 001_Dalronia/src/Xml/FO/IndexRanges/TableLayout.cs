@@ -1,3 +1,4 @@
+using IPropertySource = Dalronia.Xml.IContext;
 using BlockBase = Dalronia.Xml.FO.Flow.Iterators.IColumnArea;
 using ISplittable = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;

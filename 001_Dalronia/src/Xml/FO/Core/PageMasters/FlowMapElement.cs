@@ -1,3 +1,4 @@
+using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ElementName = Dalronia.Xml.PropertyName;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System.Collections;

@@ -1,3 +1,5 @@
+using FoTextAttribute = Dalronia.Xml.IStringAttribute;
+using SourceInfo = Dalronia.Xml.FO.ErrorLocation;
 using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   using System;

@@ -1,3 +1,4 @@
+using ImageMarker = Dalronia.Xml.INamedAttribute;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;
 using System.Collections;

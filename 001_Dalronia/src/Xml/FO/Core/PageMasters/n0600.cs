@@ -1,3 +1,5 @@
+using FoAttribute = Dalronia.Xml.IAttributeValue;
+using SourceInfo = Dalronia.Xml.FO.ErrorLocation;
 namespace Dalronia.Xml.FO.Core.PageMasters {
 using System;
 using System.Collections;
@@ -34,7 +36,7 @@ internal class ConditionalPageMasterSet
 				if(max.Type==1)
 					count = -1;
 				else
-					count = (int)max.GetLength(null,0).Value;
+					count = (int)max.ToLength(null,0).Value;
 				}
 			ArrayList alternavives = new ArrayList();
 			if(element.Contents != null)
@@ -244,7 +246,7 @@ internal class RepeatablePageMaster
 				if(max.Type==1)
 					count = -1;
 				else
-					count = (int)max.GetLength(null,0).Value;
+					count = (int)max.ToLength(null,0).Value;
 				}
 			// The repeat count is worked out before the master lookup but is only used when the
 			// master exists.

@@ -1,3 +1,4 @@
+using ParseHandler = Dalronia.Xml.n00D4.AttributeFactory;
 using ResolveContext = Dalronia.Xml.IContext;
 using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
 using ElementName = Dalronia.Xml.PropertyName;

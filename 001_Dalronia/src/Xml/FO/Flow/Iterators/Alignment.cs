@@ -1,3 +1,6 @@
+using FoAttribute = Dalronia.Xml.IAttributeValue;
+using KeywordAttribute = Dalronia.Xml.IStringAttribute;
+using IPropertySource = Dalronia.Xml.IContext;
 using System;
 namespace Dalronia.Xml.FO.Flow.Iterators
 {
@@ -522,7 +525,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 default:
-                    adjust = adjustAttribute.Evaluate((IPropertySource)area.Properties, referenceLength).ToDouble();
+                    adjust = adjustAttribute.ToLength((IPropertySource)area.Properties, referenceLength).ToDouble();
                     if (double.IsNaN(adjust))
                     {
                         area.Properties.Session.Warnings.Add(new Warning("Invalid alignment-adjust value", "FO", ErrorLocation.Create(area)));

@@ -1,3 +1,4 @@
+using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using System;
 using System.Collections;
 

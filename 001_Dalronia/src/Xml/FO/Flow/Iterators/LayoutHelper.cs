@@ -1,3 +1,5 @@
+using KeywordAttribute = Dalronia.Xml.IStringAttribute;
+using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
 using System;
 using System.Collections;

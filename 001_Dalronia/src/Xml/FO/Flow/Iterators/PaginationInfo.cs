@@ -1,3 +1,4 @@
+using KeywordAttribute = Dalronia.Xml.IStringAttribute;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;

@@ -1,3 +1,4 @@
+using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ElementName = Dalronia.Xml.PropertyName;
 using ElementType = Dalronia.Xml.PropertyName;
 using System;

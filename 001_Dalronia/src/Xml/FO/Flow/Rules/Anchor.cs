@@ -1,3 +1,5 @@
+using FoAttribute = Dalronia.Xml.IAttributeValue;
+using FormatResult = Dalronia.Xml.FO.Flow.Iterators.BreakFlag;
 using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Flow.Rules {

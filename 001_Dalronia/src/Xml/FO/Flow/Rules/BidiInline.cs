@@ -1,3 +1,5 @@
+using KeywordAttribute = Dalronia.Xml.IStringAttribute;
+using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;

@@ -1,3 +1,4 @@
+using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using Area = Dalronia.Xml.PropertyName;
@@ -256,7 +257,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				{
 					if (contentWidth.Minimum != null)
 					{
-						LengthValue lengthRange = contentWidth.Minimum.Evaluate(ImageLayoutState, position);
+						LengthValue lengthRange = contentWidth.Minimum.ToLength(ImageLayoutState, position);
 						if (!double.IsNaN(value = lengthRange.GetPoints()))
 						{
 							m_i.Minimum = value;
@@ -264,7 +265,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 					}
 					if (contentWidth.Optimum != null)
 					{
-						LengthValue lengthRange = contentWidth.Optimum.Evaluate(ImageLayoutState, position);
+						LengthValue lengthRange = contentWidth.Optimum.ToLength(ImageLayoutState, position);
 						if (!double.IsNaN(value = lengthRange.GetPoints()))
 						{
 							m_i.Optimum = value;
@@ -272,7 +273,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 					}
 					if (contentWidth.Maximum != null)
 					{
-						LengthValue lengthRange = contentWidth.Maximum.Evaluate(ImageLayoutState, position);
+						LengthValue lengthRange = contentWidth.Maximum.ToLength(ImageLayoutState, position);
 						if (!double.IsNaN(value = lengthRange.GetPoints()))
 						{
 							m_i.Maximum = value;
@@ -285,7 +286,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				{
 					if (contentHeight.Minimum != null)
 					{
-						LengthValue lengthRange = contentHeight.Minimum.Evaluate(ImageLayoutState, blockPosition);
+						LengthValue lengthRange = contentHeight.Minimum.ToLength(ImageLayoutState, blockPosition);
 						if (!double.IsNaN(value = lengthRange.GetPoints()))
 						{
 							m_b.Minimum = value;
@@ -293,7 +294,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 					}
 					if (contentHeight.Optimum != null)
 					{
-						LengthValue lengthRange = contentHeight.Optimum.Evaluate(ImageLayoutState, blockPosition);
+						LengthValue lengthRange = contentHeight.Optimum.ToLength(ImageLayoutState, blockPosition);
 						if (!double.IsNaN(value = lengthRange.GetPoints()))
 						{
 							m_b.Optimum = value;
@@ -301,7 +302,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 					}
 					if (contentHeight.Maximum != null)
 					{
-						LengthValue lengthRange = contentHeight.Maximum.Evaluate(ImageLayoutState, blockPosition);
+						LengthValue lengthRange = contentHeight.Maximum.ToLength(ImageLayoutState, blockPosition);
 						if (!double.IsNaN(value = lengthRange.GetPoints()))
 						{
 							m_b.Maximum = value;

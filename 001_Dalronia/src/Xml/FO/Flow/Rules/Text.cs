@@ -1,3 +1,4 @@
+using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 namespace Dalronia.Xml.FO.Flow.Rules
 {
     using AreaKind = Dalronia.Xml.PropertyName;
@@ -1248,7 +1249,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				}
 			}
 			
-			DrawTextRun(print.Output, absolute, element[ElementNames.Color].Evaluate(properties) as ColorAttribute);
+			DrawTextRun(print.Output, absolute, element[ElementNames.Color].ToLength(properties) as ColorAttribute);
 		}
 
 		private void DrawTextRun(PageOutput output, Point2D absolute, ColorAttribute color)

@@ -1,3 +1,4 @@
+using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using ElementName = Dalronia.Xml.PropertyName;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;

@@ -1,3 +1,4 @@
+using ParseHandler = Dalronia.Xml.n00D4.AttributeFactory;
 using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
 using ElementType = Dalronia.Xml.PropertyName;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;

@@ -1,3 +1,4 @@
+using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
 using ElementType = Dalronia.Xml.PropertyName;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;

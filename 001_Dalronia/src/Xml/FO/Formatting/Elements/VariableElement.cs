@@ -1,3 +1,4 @@
+using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using ElementType = Dalronia.Xml.PropertyName;
 using System.Xml;
 using System.Collections;

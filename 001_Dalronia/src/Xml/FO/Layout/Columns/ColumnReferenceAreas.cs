@@ -1,3 +1,5 @@
+using ImageMarker = Dalronia.Xml.INamedAttribute;
+using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 namespace Dalronia.Xml.FO.Layout.Columns
 {
     using AreaKind = Dalronia.Xml.PropertyName;

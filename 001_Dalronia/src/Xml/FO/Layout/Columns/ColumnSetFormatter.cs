@@ -1,3 +1,4 @@
+using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using ElementType = Dalronia.Xml.PropertyName;
 using System;
 using System.Collections;
@@ -293,9 +294,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					FoElement spanElement = position.Sequence.Clone( null ).Next(null).Element;
 					// The column count is clamped to at least 1, so the division below never runs
 					// with zero or a negative count.
-					int count = Math.Max( 1, (int)spanElement[ElementNames.ColumnCountAttribute].Evaluate( properties, double.NaN ).GetNumber( properties ) );
+					int count = Math.Max( 1, (int)spanElement[ElementNames.ColumnCountAttribute].ToLength( properties, double.NaN ).GetNumber( properties ) );
 
-					double gap = spanElement[ElementNames.ColumnGapAttribute].Evaluate( properties, state.Leading.MainExtent ).GetValue();
+					double gap = spanElement[ElementNames.ColumnGapAttribute].ToLength( properties, state.Leading.MainExtent ).GetValue();
 					if( double.IsNaN(gap) )
 					{
 						properties.Diagnostics.Warnings.Add( new Warning(

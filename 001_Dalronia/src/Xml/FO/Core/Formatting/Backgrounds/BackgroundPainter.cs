@@ -1,3 +1,5 @@
+using FoAttribute = Dalronia.Xml.IAttributeValue;
+using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using System;
 
 using Dalronia.Core;
@@ -107,7 +109,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 				// Percentages are resolved against the free space. For a 200-wide box and an
 				// 80-wide image, 50% gives 60.
-				LengthValue offset = horizontal.GetLength(null,box.Width - image.Bounds.Width);
+				LengthValue offset = horizontal.ToLength(null,box.Width - image.Bounds.Width);
 				x = offset.Value;
 				if(double.IsNaN(x))
 					{
@@ -117,7 +119,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 					x = .5d * (box.Width - image.Bounds.Width);
 					}
 
-				y = vertical.GetLength(null, box.Height - image.Bounds.Height).Value;
+				y = vertical.ToLength(null, box.Height - image.Bounds.Height).Value;
 				if(double.IsNaN(y))
 					{
 					output.CurrentDocument.Parent.Document.Report.Warnings.Add(new Warning("Invalid background-position-vertical value", "FO", ErrorLocation.Create(element)));

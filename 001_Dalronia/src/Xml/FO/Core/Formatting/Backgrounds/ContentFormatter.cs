@@ -1,3 +1,5 @@
+using FoTextAttribute = Dalronia.Xml.IStringAttribute;
+using ImageMarker = Dalronia.Xml.INamedAttribute;
 using System;
 using System.IO;
 using Dalronia.Core;
