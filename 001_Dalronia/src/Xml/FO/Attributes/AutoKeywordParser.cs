@@ -1,13 +1,11 @@
+using ValueResolver = Dalronia.Xml.AttributeParser;
 using PropertyIds = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
 using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System.Collections;
-using Dalronia.Xml.xPath.n22B2;
-using Dalronia.Xml.xPath;
 using Dalronia.Xml.n00D4;
-using Dalronia.Xml.n0B46;
 
 namespace Dalronia.Xml.FO.Attributes
 {

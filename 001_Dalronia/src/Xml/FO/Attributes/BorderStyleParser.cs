@@ -3,9 +3,7 @@ using AttributeStore = Dalronia.Xml.IAttributeCollection;
 using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.n00D4;
-using Dalronia.Xml.n0B46;
 using Dalronia.Xml.FO.Attributes;
-using Dalronia.Xml.xPath.n22B2;
 
 namespace Dalronia.Xml.FO.Attributes
 {

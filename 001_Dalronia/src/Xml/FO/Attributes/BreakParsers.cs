@@ -3,8 +3,6 @@ using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
 using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
-using Dalronia.Xml.xPath.n22B2;
-using Dalronia.Xml.n0B46;
 using Dalronia.Xml.n00D4;
 
 namespace Dalronia.Xml.FO.Attributes

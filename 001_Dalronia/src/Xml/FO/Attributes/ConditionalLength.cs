@@ -1,3 +1,4 @@
+using ValueResolver = Dalronia.Xml.AttributeParser;
 using PropertyIds = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using AttributeNameTable = Dalronia.Xml.NameTable;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
@@ -6,11 +7,8 @@ using AttributeStore = Dalronia.Xml.IAttributeCollection;
 using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System;
-using Dalronia.Xml.xPath;
-using Dalronia.Xml.xPath.n0ECF;
 using Dalronia.Xml.n00D4;
 using Dalronia.Xml.FO.Attributes;
-using Dalronia.Xml.n0B46;
 
 
 namespace Dalronia.Xml.FO.Attributes

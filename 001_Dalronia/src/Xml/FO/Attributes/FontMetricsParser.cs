@@ -1,3 +1,4 @@
+using ValueResolver = Dalronia.Xml.AttributeParser;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;

@@ -1,3 +1,4 @@
+using ValueResolver = Dalronia.Xml.AttributeParser;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
 using AttributeName = Dalronia.Xml.PropertyName;

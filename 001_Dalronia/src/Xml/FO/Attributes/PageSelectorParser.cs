@@ -4,7 +4,6 @@ using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.FO.Attributes;
 using Dalronia.Xml.n00D4;
-using Dalronia.Xml.n0B46;
 
 namespace Dalronia.Xml.FO.Attributes
 {

@@ -1,9 +1,5 @@
 using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using Dalronia.Xml.n00D4;
-using Dalronia.Xml.xPath.n22B2;
-using Dalronia.Xml.xPath;
-using Dalronia.Xml.xPath.n0ECF;
-using Dalronia.Xml.n0B46;
 using Dalronia.Xml.FO.Attributes;
 
 namespace Dalronia.Xml.FO.Attributes

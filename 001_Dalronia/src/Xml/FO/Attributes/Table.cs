@@ -1,3 +1,4 @@
+using ValueResolver = Dalronia.Xml.AttributeParser;
 using PropertyIds = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using AttributeNameTable = Dalronia.Xml.NameTable;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
@@ -14,8 +15,6 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Xml.FO.Borders;
 using Dalronia.Xml.FO.Formatting.Datatypes;
 using Dalronia.Xml.FO.Formatting.Cache;
-using Dalronia.Xml.n001E;
-using Dalronia.Xml.n00AB;
 
 namespace Dalronia.Xml.FO.Attributes
 {

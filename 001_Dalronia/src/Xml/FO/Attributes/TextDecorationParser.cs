@@ -1,3 +1,4 @@
+using ValueResolver = Dalronia.Xml.AttributeParser;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using n1B74Attribute = Dalronia.Xml.IAttributeValue;

@@ -1,9 +1,9 @@
+using ValueResolver = Dalronia.Xml.AttributeParser;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
 using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.n00D4;
-using Dalronia.Xml.n0B46;
 using Dalronia.Xml.FO.Attributes;
 
 namespace Dalronia.Xml.FO.Attributes

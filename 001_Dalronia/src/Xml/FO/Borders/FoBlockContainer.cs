@@ -1,8 +1,6 @@
 using ResolveContext = Dalronia.Xml.IContext;
 using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using System;
-using Dalronia.Xml.n00AB;
-using Dalronia.Xml.n001E;
 using Dalronia.Xml.FO.Formatting;
 using Dalronia.Xml.n00D4;
 using Dalronia.Xml.n019A;

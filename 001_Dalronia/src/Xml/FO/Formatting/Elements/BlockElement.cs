@@ -5,7 +5,6 @@ using System;
 using Dalronia.Xml.FO.Attributes;
 using Dalronia.Xml.n00D4;
 using Dalronia.Xml.FO.Flow.Iterators;
-using Dalronia.Xml.FO.Attributes.Conversions;
 using Dalronia.Xml.FO.IndexRanges;
 using Dalronia.Unicode;
 using System.Xml;

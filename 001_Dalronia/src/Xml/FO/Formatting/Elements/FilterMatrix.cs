@@ -6,7 +6,6 @@ using System.IO;
 using Dalronia.Xml.FO.Attributes;
 using Dalronia.Xml.n00D4;
 using Dalronia.Xml.FO.Flow.Iterators;
-using Dalronia.Xml.FO.Attributes.Conversions;
 using System.Xml;
 using Dalronia.Unicode;
 

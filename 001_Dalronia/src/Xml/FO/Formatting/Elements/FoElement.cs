@@ -7,7 +7,6 @@ using System.Collections;
 using System.Xml;
 using Dalronia.Xml.n00D4;
 using Dalronia.Xml.FO.Attributes;
-using Dalronia.Xml.FO.Attributes.Conversions;
 using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml;
 using Dalronia.Unicode;
