@@ -15,15 +15,15 @@ namespace Dalronia.Xml.FO.Attributes
 			switch (element.Name.Name)
 			{
 			case "region-body":
-				return new Name("xsl-region-body", element.n21D7.Factory.NameTable);
+				return new Name("xsl-region-body", element.Owner.Factory.NameTable);
 			case "region-before":
-				return new Name("xsl-region-before", element.n21D7.Factory.NameTable);
+				return new Name("xsl-region-before", element.Owner.Factory.NameTable);
 			case "region-after":
-				return new Name("xsl-region-after", element.n21D7.Factory.NameTable);
+				return new Name("xsl-region-after", element.Owner.Factory.NameTable);
 			case "region-start":
-				return new Name("xsl-region-start", element.n21D7.Factory.NameTable);
+				return new Name("xsl-region-start", element.Owner.Factory.NameTable);
 			case "region-end":
-				return new Name("xsl-region-end", element.n21D7.Factory.NameTable);
+				return new Name("xsl-region-end", element.Owner.Factory.NameTable);
 			default:
 				return null;
 			}

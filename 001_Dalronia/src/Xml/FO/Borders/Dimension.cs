@@ -100,7 +100,7 @@ namespace Dalronia.Xml.FO.Borders {
 				if(double.IsNaN(length)) {
 					// Warnings are recorded only when a tracker is passed; a null tracker silently
 					// yields 0.
-					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid margin width.", "FO", context.GetLocation()));
+					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid margin width.", "FO", context.GetValue()));
 					length=0;
 				}
 			}
@@ -119,7 +119,7 @@ namespace Dalronia.Xml.FO.Borders {
 					length=attribute.Evaluate(context, parent, name).Value;
 				}
 				if(double.IsNaN(length)) {
-					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid margin width.", "FO", context.GetLocation()));
+					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid margin width.", "FO", context.GetValue()));
 					length=0;
 				}
 			}
@@ -352,7 +352,7 @@ namespace Dalronia.Xml.FO.Borders {
 				// Indents have no conditional form, so conditionalLength is ignored here.
 				length=attribute.Evaluate(context, parentSize).Value;
 				if(double.IsNaN(length)) {
-					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid indent width.", "FO", context.GetLocation()));
+					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid indent width.", "FO", context.GetValue()));
 					length=0;
 				}
 			}
@@ -367,7 +367,7 @@ namespace Dalronia.Xml.FO.Borders {
 			public override void Init(ResolveContext context, Area parent, Area name, double conditionalLength, ProgressTracker progress) {
 				length=attribute.Evaluate(context, parent, name).Value;
 				if(double.IsNaN(length)) {
-					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid indent value.", "FO", context.GetLocation()));
+					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid indent value.", "FO", context.GetValue()));
 					length=0;
 				}
 			}

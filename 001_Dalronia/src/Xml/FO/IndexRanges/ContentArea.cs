@@ -133,7 +133,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 state.Floats.Add(state.Run, this, null);
                 // The weight is the final space plus the minimum of that space combined with the
                 // cross-end border space.
-                state.Floats.Last.BaseWeight = state.Final.Add + FuzzyNumber.Combine(state.Final.Range, this.borders.CrossEnd.Space, state.Final.IsConditional).Minimum;
+                state.Floats.Last.BaseWeight = state.Final.Add + FuzzyNumber.Combine(state.Final.Value, this.borders.CrossEnd.Space, state.Final.IsConditional).Minimum;
                 if (state.Floats.Stop)
                 {
                     // Returns before any inner layout runs when the float chain asks to stop.
@@ -201,7 +201,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             // Inline path: the current space advances past the child's position plus its cross
             // extent, and its range is cleared.
             state.Current.Add = this.rotatedArea.Position2 + ((IArea) this.rotatedArea).Bounds.CrossExtent;
-            state.Current.Range = FuzzyNumber.None;
+            state.Current.Value = FuzzyNumber.None;
             this.End(state);
             if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
             {
@@ -231,7 +231,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 // At the start, space before and after on the start side is combined and
                 // subtracted. At the end, the end side is combined and added.
                 space.Add += this.Position2 - this.offsets.Indents[this.startSide] - space.Combine(this.offsets.SpacesBefore[this.startSide], this.offsets.SpacesAfter[this.startSide], this.startLength, createdByChild);
-                value = space.Add - space.Range.Minimum;
+                value = space.Add - space.Value.Minimum;
                 if (applyKeeps)
                 {
                     // An area with no content releases its keep, because keep-together would hold
@@ -249,7 +249,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             else
             {
                 space.Add += this.Position2 - this.offsets.Indents[this.startSide] + space.Combine(this.offsets.SpacesBefore[this.endSide], this.offsets.SpacesAfter[this.endSide], this.endLength, createdByChild);
-                value = space.Add + this.offsets.ContentBox.GetExtent(this.startSide) + space.Range.Minimum;
+                value = space.Add + this.offsets.ContentBox.GetExtent(this.startSide) + space.Value.Minimum;
                 if (applyKeeps)
                 {
                     // Keep-with-next applies only after the area is complete. A split part
@@ -282,7 +282,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             if (isStart)
             {
                 // A conditional normal space at a break drops the cross border on that side.
-                if (this.startLength.IsNormal && space.Range.IsNormal && space.IsConditional)
+                if (this.startLength.IsNormal && space.Value.IsNormal && space.IsConditional)
                 {
                     this.borders.CrossStart = Dimension.None;
                     return ;
@@ -292,7 +292,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             }
             else
             {
-                if (this.endLength.IsNormal && space.Range.IsNormal && space.IsConditional)
+                if (this.endLength.IsNormal && space.Value.IsNormal && space.IsConditional)
                 {
                     this.borders.CrossEnd = Dimension.None;
                     return ;

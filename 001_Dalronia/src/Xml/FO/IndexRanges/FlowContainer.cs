@@ -244,14 +244,14 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					clearance += tracker.LineHeight.Minimum;
 					blockOffset = startOffset + clearance;
 
-					segments = LayoutHelper.ResolveBreakPosition(this, state, blockOffset + specifier.Space.Minimum, state.Leading, clear);
+					segments = LayoutHelper.ResolveBreakPosition(this, state, blockOffset + specifier.Value.Minimum, state.Leading, clear);
 				}
 				clearValue += clearance;
 				blockOffset = startOffset + clearValue;
 				
 				// The leading span is narrowed to the first and last free segments.
-				state.Leading.Start = Math.Min(state.Leading.Start, segments[0].Box.Start);
-				state.Leading.End = Math.Min(state.Leading.End, segments[segments.Items.Count - 1].Box.End);
+				state.Leading.Start = Math.Min(state.Leading.Start, segments[0].Extent.Start);
+				state.Leading.End = Math.Min(state.Leading.End, segments[segments.Items.Count - 1].Extent.End);
 			}
 			
 			state.Leading.CrossStart = 0d;
@@ -265,7 +265,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					state.Working = new SpaceSpecifier(state.Working);
 					state.Working.Add += blockOffset - state.Working.Combine(spacing.BlockBefore, lengths.Before, space, true);
 			
-			state.Floats.CurrentLine.Offset = state.Initial.Add - state.Initial.Space.Minimum;
+			state.Floats.CurrentLine.Offset = state.Initial.Add - state.Initial.Value.Minimum;
 			
 			if (state.Floats.CurrentLine.FirstBlock == null) {
 				state.Floats.CurrentLine.FirstBlock = this;

@@ -45,7 +45,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
             this.properties = new BlockProperties(this, reader);
 
-			edges = new BoxEdges(parent.Context);
+			edges = new BoxEdges(parent.BlockProgression);
             this.placement = Placement.CreateEmpty();
 		}
 
@@ -72,7 +72,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
 		Orientation AlignmentContext.BlockProgression 
 		{
-			get { return parent.Context; }
+			get { return parent.BlockProgression; }
 		}	
 
 		bool AlignmentContext.IsFloating
@@ -153,7 +153,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
             // The end offset of the current position is kept as Extent so the marker reports a
             // position despite having no size.
-            this.xBase = context.Current.Add + context.Current.Size.Minimum;
+            this.xBase = context.Current.Add + context.Current.Value.Minimum;
 
 			// The marker always fits whole and is never split.
 			return BreakFlag.Create(true, FormatResultType.Complete);
@@ -221,7 +221,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                                     // The stored begin is paired with a new entry for this end,
                                     // and the pair is filed under the ref-id's property name.
                                     info.Add((Info.Index)info.byName[collection.ToString()],
-                                        new Info.Index(context, element), collection.PropertyName.Name);
+                                        new Info.Index(context, element), collection.Name.Name);
                                 }
                                 else context.State.Diagnostics.Warnings.Add(new Warning(
                                     "Corresponding fo:index-range-begin not found.", "FO", ErrorLocation.Create(element)));

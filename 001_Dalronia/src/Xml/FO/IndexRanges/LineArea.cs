@@ -222,7 +222,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 		public LineArea(AlignmentContext parent, FoDocumentRenderer renderer, RetrieveMarker marker) {
 			parentArea = parent;
-			context = parent.Context;
+			context = parent.BlockProgression;
 			ownerElement = marker;
 
 			lineProperties = new LineHeightLength(this, renderer, marker);
@@ -895,7 +895,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				parentArea.Element.Font2 = font;
 			}
 
-			int adjustment = parentArea.LineProperties.Hyphenate;
+			int adjustment = parentArea.Properties.Hyphenate;
 
 			Alignment alignment = Alignment.CreateFromContext(this);
 
@@ -907,8 +907,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			double score = 0;
 
-			double depth = -parentArea.LineProperties.ResolveTextDepth(font.Metrics.Descender() * parentArea.Scale) + baselineOffset;
-			double altitude = parentArea.LineProperties.ResolveTextAltitude(font.Metrics.Ascender() * parentArea.Scale) - baselineOffset;
+			double depth = -parentArea.Properties.ResolveTextDepth(font.Metrics.Descender() * parentArea.Scale) + baselineOffset;
+			double altitude = parentArea.Properties.ResolveTextAltitude(font.Metrics.Ascender() * parentArea.Scale) - baselineOffset;
 
 			double before = altitude;
 			double after = depth;
@@ -918,7 +918,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
 				if(child.Behavior.InFlow) {
-					child.MeasureExtents(alignment, ref before, ref after, ref maxBefore, ref maxAfter, ref score, lineHeight.Minimum, 0, adjustment);
+					child.Align(alignment, ref before, ref after, ref maxBefore, ref maxAfter, ref score, lineHeight.Minimum, 0, adjustment);
 				}
 			}
 
@@ -938,7 +938,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				}
 			}
 
-			int strategy = parentArea.LineProperties.WhiteSpaceCollapse;
+			int strategy = parentArea.Properties.WhiteSpaceCollapse;
 
 			// Resets to the font extents before the second pass, so the extents measured before
 			// alignment are not counted twice.
@@ -1202,7 +1202,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 					foreach(FormattingObject child in LayoutHelper.FilterNodes(segment.Children)) {
 						if(child != null && child.Behavior.InFlow) {
-							child.CollectDecorations(decorations, 0, 1, baselineOffset);
+							child.ApplyDecorations(decorations, 0, 1, baselineOffset);
 						}
 					}
 

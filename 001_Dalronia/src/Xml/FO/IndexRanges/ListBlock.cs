@@ -89,14 +89,14 @@ namespace Dalronia.Xml.FO.IndexRanges
                 // At the before edge the resolved before spacing is subtracted. The result is the
                 // start minus the minimum pending area length.
                 position.Add += _allocationOrSize - _layout.OuterArea.CrossStart - position.Combine(_layout.Spacing.BeforeEdge, _layout.Lengths.BeforeEdge, _beforeSpace, false);
-                value = position.Add - position.AreaLength.Minimum;
+                value = position.Add - position.Value.Minimum;
             }
             else
             {
                 // The after spacing is treated as conditional unless the item is complete. An item
                 // that continues elsewhere therefore keeps its after space open.
                 position.Add += _allocationOrSize - _layout.OuterArea.CrossStart + position.Combine(_layout.Spacing.AfterEdge, _layout.Lengths.AfterEdge, _afterSpace, !_beforeFormatted);
-                value = position.Add + _layout.OuterArea.CrossExtent + position.AreaLength.Minimum;
+                value = position.Add + _layout.OuterArea.CrossExtent + position.Value.Minimum;
             }
         }
 
@@ -132,7 +132,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 if (item != null && item.Behavior.InFlow)
                 {
                     item.ApplySpace(position, before);
-                    if (item.TryFit(position.IsConditional, position.AreaLength, before))
+                    if (item.TryFit(position.IsConditional, position.Value, before))
                     {
                         position.MergeLengths(new FuzzyNumber[2] { item.Edges.BeforeEdge.Space, item.Edges.AfterEdge.Space });
                         item.IsDirty = true;
@@ -181,7 +181,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                             if (item != null && item.Behavior.InFlow)
                             {
                                 item.ApplySpace(position, before);
-                                if (item.TryFit(position.IsConditional, position.AreaLength, before))
+                                if (item.TryFit(position.IsConditional, position.Value, before))
                                 {
                                     position.MergeLengths(new FuzzyNumber[2] { item.Edges.BeforeEdge.Space, item.Edges.AfterEdge.Space });
                                     item.IsDirty = true;
@@ -704,7 +704,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                             // The constraint is put back to its state from before the child was
                             // formatted, and then resolved for the child.
                             item.Constraint.Restore(ref bounds);
-                            splittable.Resolve(columnState.Initial, ref item.Constraint, true, ref item.MaximumLength, true, state);
+                            splittable.Layout(columnState.Initial, ref item.Constraint, true, ref item.MaximumLength, true, state);
                             if ((object)columnState.Floats.Last == (object)item)
                             {
                                 columnState.Floats.Add(columnState.Run, area, null);
@@ -714,8 +714,8 @@ namespace Dalronia.Xml.FO.IndexRanges
                                 columnState.Floats.Last.Source = splittable;
                             }
                             columnState.Floats.Last.Constraint.Restore(ref columnState.Run);
-                            splittable.Resolve(columnState.Final, ref columnState.Floats.Last.Constraint, true, ref columnState.Floats.Last.ResolvedLength, false, state);
-                            if (splittable.TryFit(columnState.Current.IsConditional, columnState.Current.AreaLength, true))
+                            splittable.Layout(columnState.Final, ref columnState.Floats.Last.Constraint, true, ref columnState.Floats.Last.ResolvedLength, false, state);
+                            if (splittable.TryFit(columnState.Current.IsConditional, columnState.Current.Value, true))
                             {
                                 splittable.IsDirty = true;
                                 columnState.Current.MergeLengths(new FuzzyNumber[2] { splittable.Edges.BeforeEdge.Space, splittable.Edges.AfterEdge.Space });
@@ -725,7 +725,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                                 columnState.Current.IsConditional = false;
                                 columnState.IsPending = true;
                                 columnState.Current.Add = splittable.Offset + area.ContentArea.CrossEnd;
-                                columnState.Current.AreaLength = area.Edges.AfterEdge.Space;
+                                columnState.Current.Value = area.Edges.AfterEdge.Space;
                                 columnState.Initial = columnState.Working;
                             }
                         }
@@ -739,7 +739,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             }
             // For example, a current position of 40 plus a minimum pending space of 6 gives a
             // height of 46.
-            return columnState.Current.Add + columnState.Current.AreaLength.Minimum;
+            return columnState.Current.Add + columnState.Current.Value.Minimum;
         }
 
         /// <summary>

@@ -276,9 +276,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				if (!double.IsNaN(d)) {
 					// The pending space already consumed in the current state is subtracted so the
 					// float starts below that space, not at the container's raw edge.
-					bounds.CrossEnd = - (bounds.CrossStart = reference.Margin.CrossStart - state.Current.Add - state.Current.Length.Minimum - d);
+					bounds.CrossEnd = - (bounds.CrossStart = reference.Margin.CrossStart - state.Current.Add - state.Current.Value.Minimum - d);
 				} else {
-					bounds.CrossEnd = - (bounds.CrossStart = reference.Margin.CrossStart - state.Current.Add - state.Current.Length.Minimum);
+					bounds.CrossEnd = - (bounds.CrossStart = reference.Margin.CrossStart - state.Current.Add - state.Current.Value.Minimum);
 				}
 				bounds.Start = - (bounds.End = 0.0);
 				for (; reference != anchor; reference = reference.Parent) {
@@ -323,8 +323,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				blockOffset = previousOffset + clearValue;
 				// Narrows the box to the free segments found, taking the start of the first and
 				// the end of the last.
-				box.Start = System.Math.Min(box.Start, segments[0].Range.Start);
-				box.End = System.Math.Min(box.End, segments[segments.Items.Count - 1].Range.End);
+				box.Start = System.Math.Min(box.Start, segments[0].Extent.Start);
+				box.End = System.Math.Min(box.End, segments[segments.Items.Count - 1].Extent.End);
 			}
 
 			previousOffset = blockOffset;
@@ -455,7 +455,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				if (child != null && child.Behavior.IsInFlow) {
 					child.ApplySpace(space, forward);
 
-					if (child.TryFit(space.IsConditional, space.Length, forward)) {
+					if (child.TryFit(space.IsConditional, space.Value, forward)) {
 						space.MergeLengths(new Dalronia.Core.FuzzyNumber[] { child.Edges[startSide].Space, child.Edges[endSide].Space });
 						child.IsDirty = true;
 

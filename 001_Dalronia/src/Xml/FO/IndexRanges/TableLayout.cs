@@ -280,7 +280,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			context.Working.Add += blockOffset - context.Working.Combine(br.BlockBefore,
 			cn.Before, bt, true);
 
-			context.Floats.Last.MaximumLength = context.Initial.Add - context.Initial.Range.Minimum;
+			context.Floats.Last.MaximumLength = context.Initial.Add - context.Initial.Value.Minimum;
 			if (context.Floats.Last.Destination == null)
 			{
 				context.Floats.Last.Destination = this;
@@ -515,7 +515,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				var trgrp = (grid.RowGroupList[j] as TableGrid.GridRowGroup).Owner.CloneWithParent(this);
 				trgrp.GroupIndex = j;
 				trgrp.Init(contentStart, contentWidth);
-				Row fx = grid.Rows3[i].Owner.CloneWithParent(trgrp);
+				Row fx = grid.Rows3[i].Owner.CreateForParent(trgrp);
 				fx.RowIndex = i;
 				double offset = 0d;
 				var oldSlotCursor = iterator.SlotCursor;
@@ -603,7 +603,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							offset += ColumnExtent(currentColumn);
 							if (iterator.SequenceStep + 1 <= lastRow)
 							{
-								fx = grid.Rows3[iterator.SequenceStep + 1].Owner.CloneWithParent(trgrp);
+								fx = grid.Rows3[iterator.SequenceStep + 1].Owner.CreateForParent(trgrp);
 								fx.RowIndex = iterator.SequenceStep + 1;
 								fx.Position2 = offset - trgrp.Position2;
 							}
@@ -794,7 +794,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				if(grid.RowCount > currentColumn)
 				{
-					trgrp1 = grid.Rows3[currentColumn].Owner.CloneWithParent(trgrp);
+					trgrp1 = grid.Rows3[currentColumn].Owner.CreateForParent(trgrp);
 					trgrp1.RowIndex = currentColumn;
 					if(tf3.HasRemainingEntries)
 					{
@@ -915,7 +915,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					if(tf3.SequenceStep + 1 < grid.RowCount)
 					{
 						n9 = trgrp1;
-						trgrp1 = grid.Rows3[tf3.SequenceStep + 1].Owner.CloneWithParent(trgrp);
+						trgrp1 = grid.Rows3[tf3.SequenceStep + 1].Owner.CreateForParent(trgrp);
 						trgrp1.RowIndex = tf3.SequenceStep + 1;
 						trgrp1.Position2 = offset - trgrp.Position2;
 						temp_initialftd = context.Clone();
@@ -965,11 +965,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 								ref context.Run);
 							}
 							context.Floats.Last.ResolvedLength = context.Final.Add +
-							offset + context.Final.Range.Minimum;
+							offset + context.Final.Value.Minimum;
 
 							context.Floats.Last.Destination = trgrp1;
 							context.Floats.Last.MaximumLength = context.Working.Add +
-							offset - context.Working.Range.Minimum;
+							offset - context.Working.Value.Minimum;
 						}
 						else
 						{
@@ -983,11 +983,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 							}
 							context.Floats.Last.ResolvedLength = context.Final.Add +
-							offset + context.Final.Range.Minimum;
+							offset + context.Final.Value.Minimum;
 
 							context.Floats.Last.Destination = trgrp;
 							context.Floats.Last.MaximumLength = context.Working.Add +
-							offset - context.Working.Range.Minimum;
+							offset - context.Working.Value.Minimum;
 						}
 
 						acolumnmanager = new LayoutHelper.ColumnBalancer.Column[grid.ColumnCountValue];
@@ -1153,13 +1153,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 			if (BorderSpecification.IsEmpty(areaLayout.Lengths.After) &&
 				Spacing.IsZeroWidth(areaLayout.Spacing.BlockAfter))
 			{
-				context.Current.Range = FuzzyNumber.Combine(context.Current.Range, borderSpecs.AfterEdge.Space, false);
-				borderSpecs.AfterEdge = Dimension.Create(context.Current.Range);
-				context.Current.Range = FuzzyNumber.None;
+				context.Current.Value = FuzzyNumber.Combine(context.Current.Value, borderSpecs.AfterEdge.Space, false);
+				borderSpecs.AfterEdge = Dimension.Create(context.Current.Value);
+				context.Current.Value = FuzzyNumber.None;
 			}
 			else
 			{
-				context.Current.Add += context.Current.Range.Minimum;
+				context.Current.Add += context.Current.Value.Minimum;
 			}
 
 			areaLayout.BeforeEdge = 0d;
@@ -1200,7 +1200,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				areaLayout.ResolvedOuterArea.CrossStart -
 				space.Combine(areaLayout.ResolvedSpacing.BlockBefore,
 				areaLayout.ResolvedLengths.Before, beforeSpace, flag2);
-				value = space.Add - space.Range.Minimum;
+				value = space.Add - space.Value.Minimum;
 				if(flag)
 				{
 					if(isContinuation)
@@ -1219,7 +1219,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				areaLayout.ResolvedOuterArea.CrossStart + space.Combine(areaLayout.ResolvedSpacing.BlockAfter,
 				areaLayout.ResolvedLengths.After, afterSpace,
 				flag2);
-				value = space.Add + areaLayout.OuterArea.CrossExtent + space.Range.Minimum;
+				value = space.Add + areaLayout.OuterArea.CrossExtent + space.Value.Minimum;
 				if(flag)
 				{
 					if(isComplete)

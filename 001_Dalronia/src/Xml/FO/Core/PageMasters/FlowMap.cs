@@ -41,7 +41,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 				{
 					ImageMarker flowNameAttr = flowElement[XslFoSchema.FlowNameAttribute] as ImageMarker;
 					// A flow without a flow-name is registered under the shared default name key.
-					ElementName flowName = flowNameAttr == null ? pageSequence.Context.Factory.NameTable[""] : flowNameAttr.n1B52;
+					ElementName flowName = flowNameAttr == null ? pageSequence.Context.Factory.NameTable[""] : flowNameAttr.Name;
 
 					// For duplicate flow names, the first flow is kept and later ones are only
 					// reported.

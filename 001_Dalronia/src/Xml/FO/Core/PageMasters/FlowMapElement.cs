@@ -40,7 +40,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 						if (flowElement.Name==XslFoSchema.FlowElement) 
 						{
 							ImageMarker flowNameAttr = flowElement[XslFoSchema.FlowNameAttribute] as ImageMarker;
-							ElementName flowName = flowNameAttr == null ? pageSequence.Context.Factory.NameTable[""] : flowNameAttr.n1B52;
+							ElementName flowName = flowNameAttr == null ? pageSequence.Context.Factory.NameTable[""] : flowNameAttr.Name;
 							l.Add(new FlowAssignment(new ElementName[]{flowName}, new ElementName[]{flowName}));
 						}
 					}
@@ -50,7 +50,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 						if (flowElement.Name==XslFoSchema.StaticContentElement) 
 						{
 							ImageMarker flowNameAttr = flowElement[XslFoSchema.FlowNameAttribute] as ImageMarker;
-							ElementName flowName = flowNameAttr == null ? pageSequence.Context.Factory.NameTable[""] : flowNameAttr.n1B52;
+							ElementName flowName = flowNameAttr == null ? pageSequence.Context.Factory.NameTable[""] : flowNameAttr.Name;
 							l.Add(new FlowAssignment(new ElementName[]{flowName}, new ElementName[]{flowName}));
 						}
 					}
@@ -99,7 +99,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			ImageMarker flowNameAttr = this[XslFoSchema.FlowMapNameAttribute] as ImageMarker;
 			if (flowNameAttr != null) 
 			{
-				targetFlowName = flowNameAttr.n1B52;
+				targetFlowName = flowNameAttr.Name;
 			
 			}	
 			else 

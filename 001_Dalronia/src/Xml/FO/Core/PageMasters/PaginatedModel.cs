@@ -86,7 +86,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 						// with the same name replaces the earlier one.
 						ImageMarker at = ns[XslFoSchema.MasterNameAttribute] as ImageMarker;
 						if( at != null )
-							masters[at.Identifier] = ns;
+							masters[at.Name] = ns;
 					}
 			return this;
 		}
@@ -134,7 +134,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 				// Only the master name is set, so page size and margins come from the defaults in
 				// ComputedPageLayout.
 				attributeSet = new AttributeCollection2( XslFoSchema.AttributeTable );
-				attributeSet[XslFoSchema.MasterNameAttribute] = new Name( "#default", parent.Context.Factory.NameTable );
+				attributeSet[XslFoSchema.MasterNameAttribute] = new Name( "#default", parent.Owner.Factory.NameTable );
 			}
 
 			public override PageLayout CreateLayout( int pageNumber, FlowBox pageArea, FoOptions config, FoElement element )
@@ -465,7 +465,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 					foreach( FoElement region in master.Contents )
 					{
 						// Throws if a child has no region-name attribute of type ImageMarker.
-						PropertyName name = ( region[XslFoSchema.RegionNameAttribute] as ImageMarker ).Identifier;
+						PropertyName name = ( region[XslFoSchema.RegionNameAttribute] as ImageMarker ).Name;
 						FlowBox oNewExtent = contentArea.Clone();
 
 						// Length warnings then point at the region being measured.
@@ -576,7 +576,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 					// depend on before and after and vice versa.
 					foreach( FoElement region in master.Contents )
 					{
-						PropertyName name = ( region[XslFoSchema.RegionNameAttribute] as ImageMarker ).Identifier;
+						PropertyName name = ( region[XslFoSchema.RegionNameAttribute] as ImageMarker ).Name;
 						FlowBox value = ohElements[name] as FlowBox;
 
 						switch( region.Name.Name )

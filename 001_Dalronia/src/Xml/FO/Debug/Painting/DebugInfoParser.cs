@@ -366,7 +366,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 
 			public bool Matches2(AlignmentContext context) {
 				if(areaClass != null && context != null) {
-					Area areaName = context.AreaClass;
+					Area areaName = context.Display;
 					bool contains = false;
 					// Matches the named kind or any kind below it: a filter on block-area also
 					// matches block, line and table.

@@ -307,7 +307,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					case "generated-by-line-position":
 						return area.Element.LinePosition;
 					case "area-name":
-						Dalronia.Xml.PropertyName aan = area.Category;
+						Dalronia.Xml.PropertyName aan = area.Display;
 						// Walks up to the nearest category that has an owner. The result may be
 						// null.
 						while (aan != null && aan.Owner == null) {
@@ -319,7 +319,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					case "area-id":
 						// Joined from position, category and hash code so that separate areas from
 						// the same source element get different strings.
-						return area.Category + " " + area.Element.LineNumber + " " + area.Element.LinePosition + " " + area.GetHashCode();
+						return area.Display + " " + area.Element.LineNumber + " " + area.Element.LinePosition + " " + area.GetHashCode();
 					case "parent.":
 						if (area.Parent != null) {
 							return this.inner.Evaluate(area.Parent, v, paintBox, envir);
@@ -505,7 +505,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					DebugEntry ln0;
 					FormattingObject ln = area as FormattingObject;
 					if (ln != null) {
-						lst = ln.GetGlyphInfos("nominal" == this.table);
+						lst = ln.GetLines("nominal" == this.table);
 					} else if (area is LineArea) {
 						lst = new System.Collections.ArrayList();
 						ln0 = new DebugEntry();

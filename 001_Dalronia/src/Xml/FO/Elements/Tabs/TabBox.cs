@@ -48,7 +48,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             this.element = element;
             this.parent = parent;
             this.properties = new BlockProperties(this, renderer);
-            this.writingMode = this.parent.TransformOptions;
+            this.writingMode = this.parent.BlockProgression;
             this.borders = new BoxEdges(this, this.element);
             this.placement = Placement.Create(this, this.element);
         }
@@ -93,11 +93,11 @@ namespace Dalronia.Xml.FO.Elements.Tabs
         {
             Orientation rotated = Orientation.Rotate(this.writingMode, Index);
             space = new SpaceSpecifier(space);
-            bool discard = ((rotated == this.parent.TransformOptions) ^ before) ? !IsTrailing : !IsLeading;
+            bool discard = ((rotated == this.parent.BlockProgression) ^ before) ? !IsTrailing : !IsLeading;
             if (before)
             {
                 space.Add += ContentStart - placement.ResolvedOuterArea.Start - space.Combine(placement.ResolvedSpacing.Start, placement.ResolvedLengths.Start, FuzzyNumber.None, discard);
-                value = space.Add - space.Range.Minimum;
+                value = space.Add - space.Value.Minimum;
                 if (applyKeeps)
                 {
                     properties.ApplyKeepWithPrevious(ref bounds);
@@ -106,7 +106,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             else
             {
                 space.Add += ContentStart - placement.ResolvedOuterArea.Start + space.Combine(placement.ResolvedSpacing.Start, placement.ResolvedLengths.Start, FuzzyNumber.None, discard);
-                value = space.Add + placement.OuterArea.MainExtent + space.Range.Minimum;
+                value = space.Add + placement.OuterArea.MainExtent + space.Value.Minimum;
                 if (applyKeeps)
                 {
                     properties.ApplyKeepWithNext(ref bounds);
@@ -279,7 +279,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             // natural width.
             this.tab.Offset = double.NaN;
             this.typeface = state.Breaker;
-            this.blockOffset = state.Current.Add + state.Current.Combine(this.placement.Spacing.Start, this.placement.Lengths.Start, this.borders.Start.Space, false) + state.Current.Range.ToDouble(-1);
+            this.blockOffset = state.Current.Add + state.Current.Combine(this.placement.Spacing.Start, this.placement.Lengths.Start, this.borders.Start.Space, false) + state.Current.Value.ToDouble(-1);
             if (state.Floats.Last != null)
             {
                 state.Floats.Last.EndArea = this;
@@ -288,7 +288,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             {
                 state.Floats.Add(state.Run, null, this);
             }
-            FlowBox box = FlowBox.Create(this.parent.TransformOptions);
+            FlowBox box = FlowBox.Create(this.parent.BlockProgression);
             // Begins in the parent's coordinates; Accumulate in the loop converts it upward, one
             // container at a time.
             box.Start = 0 - (box.End = 0 - (this.parent.Extent.Start - this.blockOffset));
@@ -375,7 +375,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                 cursor.Skip();
             } while (cursor.IsFinished());
             state.Floats.Add(state.Run, this, null);
-            state.Floats.Last.BaseWeight = this.blockOffset + this.Margin.End + state.Final.Add + state.Final.Range.Minimum;
+            state.Floats.Last.BaseWeight = this.blockOffset + this.Margin.End + state.Final.Add + state.Final.Value.Minimum;
             return BreakFlag.Create(true, FormatResultType.Complete);
         }
 
@@ -396,7 +396,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
 
         public void Process(AreaRenderer renderer, Point2D origin)
         {
-            Point2D position = origin + (this.blockOffset - this.parent.Extent.Start) * this.parent.TransformOptions.StartVector;
+            Point2D position = origin + (this.blockOffset - this.parent.Extent.Start) * this.parent.BlockProgression.StartVector;
             renderer.DrawArea(this, position);
         }
 

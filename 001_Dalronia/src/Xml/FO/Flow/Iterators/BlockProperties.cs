@@ -481,13 +481,13 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					global::Dalronia.Drawing.Fonts.IFontMetrics style2 = null;
 					// Prefers the metrics of current.n1B6F and falls back to the metrics carried
 					// by the incoming font.
-					if(current.n1B6F == null)
+					if(current.Font == null)
 					{
 						style2 = font.Source;
 					}
 					else
 					{
-						style2 = current.n1B6F.Metrics;
+						style2 = current.Font.Metrics;
 					}
 
 					return new global::Dalronia.Xml.FO.Borders.ScaledLength(direction, style2, style, current.n0D47);

@@ -76,7 +76,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						offsets.ResolvedLengths[startSide],
 						startLength, conditional);
 
-				value = space.Add - space.Length.Minimum;
+				value = space.Add - space.Value.Minimum;
 
 				if (applyKeeps)
 				{
@@ -99,7 +99,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						endLength, conditional);
 
 				value = space.Add + offsets.OuterArea.GetExtent(startSide) +
-					space.Length.Minimum;
+					space.Value.Minimum;
 
 				if (applyKeeps)
 				{
@@ -133,7 +133,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						AreaBase child = children[i] as AreaBase;
 						if (child != null && child.Behavior.IsInFlow)
 						{
-							child.Resolve(space, ref bounds, true,
+							child.Layout(space, ref bounds, true,
 								ref nextHeight, forward, state);
 						}
 					}
@@ -141,7 +141,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				// Across a writing-mode change, children start from zero accumulated advance but
 				// keep the pending conditional length, since their progression axis is not the
 				// parent's.
-				childSpace = new SpaceSpecifier(0, space.IsConditional, space.Length);
+				childSpace = new SpaceSpecifier(0, space.IsConditional, space.Value);
 			}
 
 			// A writing-mode change reverses the order in which children are visited relative to
@@ -157,7 +157,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 				if (child != null && child.Behavior.IsInFlow)
 				{
-					child.Resolve(childSpace, ref bounds,
+					child.Layout(childSpace, ref bounds,
 						writingMode != parent.BlockProgression ? false : applyKeeps,
 						ref nextHeight, ascending, state);
 					// Keeps are applied only to the first in-flow child visited; later children
@@ -166,7 +166,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 					// The first child that cannot be placed stops the walk; fits then stays false
 					// and the result falls back to nextHeight below.
-					if (child.TryFit(space.IsConditional, space.Length, ascending))
+					if (child.TryFit(space.IsConditional, space.Value, ascending))
 					{
 						fits = true;
 						space.MergeLengths(new FuzzyNumber[] {
@@ -185,12 +185,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				if (forward)
 				{
-					value = space.Add - space.Length.Minimum +
+					value = space.Add - space.Value.Minimum +
 						offsets.OuterArea.GetExtent(startSide);
 				}
 				else
 				{
-					value = space.Add + space.Length.Minimum;
+					value = space.Add + space.Value.Minimum;
 				}
 			}
 			else
@@ -285,7 +285,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				{
 					child.ApplySpace(space, ascending);
 
-					if (child.TryFit(space.IsConditional, space.Length, ascending))
+					if (child.TryFit(space.IsConditional, space.Value, ascending))
 					{
 						space.MergeLengths(new FuzzyNumber[] {
 							child.Edges[startSide].Space,
@@ -648,7 +648,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			// Example: with Initial.Add 100 and a minimum pending length 12, floats may extend 88.
 			state.Floats.CurrentItem.MaximumLength = state.Initial.Add -
-				state.Initial.Length.Minimum;
+				state.Initial.Value.Minimum;
 
 			if (state.Floats.CurrentItem.Destination == null)
 			{
@@ -788,17 +788,17 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				if (orientation == parent.BlockProgression)
 				{
-					state.Current.Length = FuzzyNumber.Combine(state.Current.Length,
+					state.Current.Value = FuzzyNumber.Combine(state.Current.Value,
 							borders[endSide].Space, false);
 
-					borders[endSide] = Dimension.Create(state.Current.Length);
+					borders[endSide] = Dimension.Create(state.Current.Value);
 				}
 				else
 				{
-					state.Current.Length = FuzzyNumber.Combine(state.Current.Length,
+					state.Current.Value = FuzzyNumber.Combine(state.Current.Value,
 						borders[startSide].Space, false);
 
-					borders[startSide] = Dimension.Create(state.Current.Length);
+					borders[startSide] = Dimension.Create(state.Current.Value);
 				}
 
 				if (children != null)
@@ -814,13 +814,13 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 				}
 
-				state.Current.Length = FuzzyNumber.None;
+				state.Current.Value = FuzzyNumber.None;
 			}
 			else
 			{
 				// Otherwise the pending length cannot pass the edge and its minimum is committed
 				// to the advance.
-				state.Current.Add += state.Current.Length.Minimum;
+				state.Current.Add += state.Current.Value.Minimum;
 			}
 
 			if (orientation == parent.BlockProgression)

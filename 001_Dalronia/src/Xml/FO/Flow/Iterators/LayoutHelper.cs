@@ -206,7 +206,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					// state, because Resolve may alter the bounds.
 					item.Constraint.Restore(ref bounds);	// restore page position
 
-					box.Resolve(context.Initial, ref item.Constraint, true, ref item.MaximumLength, true, context);
+					box.Layout(context.Initial, ref item.Constraint, true, ref item.MaximumLength, true, context);
 
 					// A new float entry is added only if resolving did not already append one
 					// after the item.
@@ -216,7 +216,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						context.Floats.Last.Source = box;
 
 					context.Floats.Last.Constraint.Restore(ref context.Run);
-					box.Resolve(context.Final, ref context.Floats.Last.Constraint, true, ref context.Floats.Last.ResolvedLength, false, context);
+					box.Layout(context.Final, ref context.Floats.Last.Constraint, true, ref context.Floats.Last.ResolvedLength, false, context);
 					if (box.TryFit(context.Current.IsConditional,context.Current.Value,true))
 					{
 						// end this area
@@ -566,7 +566,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				{
 					foreach (Dalronia.Xml.FO.Layout.Markers.LayoutItem marker in markers)
 					{
-						marker.Arrange(area, shift + before - area.Margin.CrossStart);
+						marker.Apply(area, shift + before - area.Margin.CrossStart);
 					}
 				}
 			}

@@ -184,7 +184,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
         /// </summary>
         FormatResult IArea.Format(LayoutState state, ContentCursor cursor) {
             this.script = state.Breaker;
-            this.offset = state.Current.Add + state.Current.Space.Minimum;
+            this.offset = state.Current.Add + state.Current.Value.Minimum;
             this.placement.Arrange(FlowBox.Create(writingMode, 0d, 0d, 0d, 0d), this);
             while (cursor.IsFinished()) {
                 cursor.Skip();

@@ -138,10 +138,10 @@ namespace Dalronia.Xml.FO.Flow.Rules
 					// The direction sign picks which side's border width goes with which track
 					// edge. For a negative direction, start and end are swapped around the
 					// baseline.
-					builder.SplitTracks(element, baseline + position - offsets.FinalArea.Start, borders.Start.Width, baseline + position + offsets.FinalArea.End, borders.End.Width);
+					builder.SplitTracks(element, baseline + position - offsets.FinalArea.Start, borders.Start.Space, baseline + position + offsets.FinalArea.End, borders.End.Space);
 				}
 				else {
-					builder.SplitTracks(element, baseline - position - offsets.FinalArea.End, borders.End.Width, baseline - position + offsets.FinalArea.Start, borders.Start.Width);
+					builder.SplitTracks(element, baseline - position - offsets.FinalArea.End, borders.End.Space, baseline - position + offsets.FinalArea.Start, borders.Start.Space);
 				}
 				builder.EndElement(element);
 			}
@@ -251,15 +251,15 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			var empty = FlowBox.Create(writingMode, 0, 0, 0, 0);
 			offsets.Arrange(empty, this);
 
-			startLength = this.borders[startSide].Width;
-			endLength = this.borders[endSide].Width;
+			startLength = this.borders[startSide].Space;
+			endLength = this.borders[endSide].Space;
 
 			BoxSpacing lengths = offsets.ResolvedLengths;
 			SideSet spacings = offsets.ResolvedSpacing;
 			// Conditionality comes from content emptiness when this area keeps the parent's
 			// writing mode, and from completeness when it does not.
 			var conditional = (this.writingMode == this.parent.BlockProgression ? !HasNoContent : !IsComplete);
-			var startWidth = this.borders[startSide].Width;
+			var startWidth = this.borders[startSide].Space;
 
 			SpaceSpecifier current = new SpaceSpecifier(layout.Current);
 			var border = lengths[startSide];
@@ -291,12 +291,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			layout.Initial.Add += Position2 - layout.Initial.Combine(spacings[startSide], lengths[startSide], startWidth, conditional);
 			layout.Working = new SpaceSpecifier(layout.Working);
 			layout.Working.Add += Position2 - layout.Working.Combine(spacings[startSide], lengths[startSide], startWidth, true);
-			layout.Floats.Last.EndOffset = layout.Initial.Add - layout.Initial.Range.Minimum;
+			layout.Floats.Last.EndOffset = layout.Initial.Add - layout.Initial.Value.Minimum;
 			if (layout.Floats.Last.Area == null)
 				layout.Floats.Last.Area = this;
 
 			layout.Final = new SpaceSpecifier(layout.Final);
-            var endSpace = layout.Final.Combine(spacings[endSide], lengths[endSide], this.borders[endSide].Width, false);
+            var endSpace = layout.Final.Combine(spacings[endSide], lengths[endSide], this.borders[endSide].Space, false);
 			layout.Final.Add += Position2 + endSpace;
 
 			#region Clone border padding resolved
@@ -330,7 +330,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			this.shaper = layout.Breaker;
 			this.CreateInnerArea(layout, cursor);
             layout.Floats.Add(layout.Run, this, null);
-            layout.Floats.Last.StartOffset = inlineLength.Minimum + layout.Final.Add + layout.Final.Range.Minimum;
+            layout.Floats.Last.StartOffset = inlineLength.Minimum + layout.Final.Add + layout.Final.Value.Minimum;
             // With float stopping on and more than two chain entries, the container is deferred
             // before the cursor is consumed, so the same cursor can be retried.
             if (layout.Floats.Stop && layout.Floats.Count > 2)
@@ -359,7 +359,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
             if (!Double.IsNaN(this.blockLength.Optimum))
                 box = FlowBox.Create(this.writingMode, this.blockLength.Optimum, 0, 0, this.inlineLength.Optimum);
             else
-                box = FlowBox.Create(this.writingMode, ((AlignmentContext)this.innerArea).ContentArea.CrossExtent + ((AlignmentContext)this.innerArea).Edges.BeforeEdge.Width.Minimum, 0, 0, this.inlineLength.Optimum);
+                box = FlowBox.Create(this.writingMode, ((AlignmentContext)this.innerArea).ContentArea.CrossExtent + ((AlignmentContext)this.innerArea).Edges.BeforeEdge.Space.Minimum, 0, 0, this.inlineLength.Optimum);
 
 			offsets.Arrange(box, this);
 			return BreakFlag.Create(true, FormatResultType.Complete);
@@ -394,7 +394,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 // For the start edge, the result is the position less the resolved outer start and
                 // the combined start spacing, measured from the range minimum.
                 tmpContext.Add += Position2 - offsets.ResolvedOuterArea[startSide] - tmpContext.Combine(offsets.ResolvedSpacing[startSide], offsets.ResolvedLengths[startSide], startLength, conditional);
-                result = tmpContext.Add - tmpContext.Range.Minimum;
+                result = tmpContext.Add - tmpContext.Value.Minimum;
                 if (isH)
                 {
                     if (HasNoContent)
@@ -407,7 +407,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
             {
                 // The end edge adds the end spacing and this area's extent on the start side.
                 tmpContext.Add += Position2 - offsets.ResolvedOuterArea[startSide] + tmpContext.Combine(offsets.ResolvedSpacing[endSide], offsets.ResolvedLengths[endSide], endLength, conditional);
-                result = tmpContext.Add + offsets.OuterArea.GetExtent(startSide) + tmpContext.Range.Minimum;
+                result = tmpContext.Add + offsets.OuterArea.GetExtent(startSide) + tmpContext.Value.Minimum;
                 if (isH)
                 {
                     if (IsComplete)

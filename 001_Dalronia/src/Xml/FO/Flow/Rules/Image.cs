@@ -156,7 +156,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		{
 			ImageAreaHolder = Placement.Create(this, ImageElement);
 			ImageContext = new BoxEdges(this, ImageElement);
-			endBorderWidth = ImageContext.End.Thickness;
+			endBorderWidth = ImageContext.End.Space;
 			// The content area starts with NaN extents; sizes are only known after Format runs
 			// GetDefaultSize.
 			ImageContentArea = FlowBox.Create(BlockProgressionMode, 0, double.NaN, 0, double.NaN);
@@ -783,10 +783,10 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			SpaceSpecifier InlineProperty = new SpaceSpecifier(context.Current);
 			// The start offset combines the start space, start length and start border into the
 			// running space so adjacent spaces merge rather than add.
-			InlineProperty.Add += InlineProperty.Combine(ImageAreaHolder.Spacing.Start, ImageAreaHolder.Lengths.Start, ImageContext.Start.Thickness, false);
-			ImageOffset = InlineProperty.Add + InlineProperty.Space.Minimum;
+			InlineProperty.Add += InlineProperty.Combine(ImageAreaHolder.Spacing.Start, ImageAreaHolder.Lengths.Start, ImageContext.Start.Space, false);
+			ImageOffset = InlineProperty.Add + InlineProperty.Value.Minimum;
 			context.Initial = new SpaceSpecifier(context.Initial);
-			context.Initial.Add += ImageOffset - context.Initial.Combine(ImageAreaHolder.Spacing.Start, ImageAreaHolder.Lengths.Start, ImageContext.Start.Thickness, false);
+			context.Initial.Add += ImageOffset - context.Initial.Combine(ImageAreaHolder.Spacing.Start, ImageAreaHolder.Lengths.Start, ImageContext.Start.Space, false);
 			// Opens a new float run with this image as anchor when none exists, or fills in a
 			// missing anchor on the last one.
 			if (context.Floats.Last == null)
@@ -798,14 +798,14 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			{
 				context.Floats.Last.Anchor = this;
 			}
-			context.Floats.Last.StartPosition = context.Initial.Add - context.Initial.Space.Minimum;
+			context.Floats.Last.StartPosition = context.Initial.Add - context.Initial.Value.Minimum;
 			FlowBox box = FlowBox.Create(BlockProgressionMode, ConstraintsMinimum.Optimum, 0, 0, ConstraintsMaximum.Optimum);
 			ImageAreaHolder.Arrange(box, this);
 
 			SpaceSpecifier EndP = new SpaceSpecifier(context.Final);
 			EndP.Add += ImageOffset + ImageAreaHolder.OuterArea.End + EndP.Combine(ImageAreaHolder.Spacing.End, ImageAreaHolder.Lengths.End, endBorderWidth, false);
 			context.Floats.Add(context.Run, this, null);
-			context.Floats.Last.EndPosition = EndP.Add + EndP.Space.Minimum;
+			context.Floats.Last.EndPosition = EndP.Add + EndP.Value.Minimum;
 
 			// With more than two entries in a stopped float list the image does not fit and
 			// reports overflow.
@@ -857,7 +857,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			{
 				ImageLayoutState.ApplyKeepWithNext(ref bounds);
 			}
-			position = space.Add + space.Space.Minimum;
+			position = space.Add + space.Value.Minimum;
 		}
 
 		double ISplittableArea.GetLevelHeight(double position, LevelTable levels, int level)
@@ -1020,11 +1020,11 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				// positive direction, end then start otherwise.
 				if (direction > 0)
 				{
-					builder.SplitTracks(ImageElement, position + ImageOffset - ImageAreaHolder.FinalArea.Start, ImageContext.Start.Thickness, position + ImageOffset + ImageAreaHolder.FinalArea.End, ImageContext.End.Thickness);
+					builder.SplitTracks(ImageElement, position + ImageOffset - ImageAreaHolder.FinalArea.Start, ImageContext.Start.Space, position + ImageOffset + ImageAreaHolder.FinalArea.End, ImageContext.End.Space);
 				}
 				else
 				{
-					builder.SplitTracks(ImageElement, position - ImageOffset - ImageAreaHolder.FinalArea.End, ImageContext.End.Thickness, position - ImageOffset + ImageAreaHolder.FinalArea.Start, ImageContext.Start.Thickness);
+					builder.SplitTracks(ImageElement, position - ImageOffset - ImageAreaHolder.FinalArea.End, ImageContext.End.Space, position - ImageOffset + ImageAreaHolder.FinalArea.Start, ImageContext.Start.Space);
 				}
 				builder.EndElement(ImageElement);
 			}

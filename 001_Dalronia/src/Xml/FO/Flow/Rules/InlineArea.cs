@@ -114,7 +114,7 @@ double lineBelow = -depth;
 double lineAltAbove = Double.NegativeInfinity, lineAltBelow = Double.NegativeInfinity;
 foreach (FormattingObject child in children)
 if (child.Behavior.IsActive)
-child.ComputeLayout(alignment, ref lineAbove, ref lineBelow, ref lineAltAbove, ref lineAltBelow,
+child.Align(alignment, ref lineAbove, ref lineBelow, ref lineAltAbove, ref lineAltBelow,
 ref extra, minLineHeight, 0.0, mode);
 // Children that sit on an alternate dominant baseline report into lineAltAbove/lineAltBelow rather
 // than lineAbove/lineBelow. NegativeInfinity marks that no such child was seen, so the extents are
@@ -192,13 +192,13 @@ raise += alignment.Shift + alignment.FontSize;
 // follow the same swap.
 if (step > 0)
 decorations.BeginElement(element, position + offset -
-offsets.FinalArea.Start, borders.Start.Width,
-position + offset + offsets.FinalArea.End, borders.End.Width,
+offsets.FinalArea.Start, borders.Start.Space,
+position + offset + offsets.FinalArea.End, borders.End.Space,
 raise, false, writingMode.IsVertical);
 else
 decorations.BeginElement(element, position - offset - offsets.FinalArea.End,
-borders.End.Width,
-position - offset + offsets.FinalArea.Start, borders.Start.Width,
+borders.End.Space,
+position - offset + offsets.FinalArea.Start, borders.Start.Space,
 raise, false, writingMode.IsVertical);
 // Reference comparison is intended, because the constructor keeps the parent's orientation object
 // unless the direction differs. When it was replaced, children are laid out from the opposite
@@ -341,8 +341,8 @@ End(state);
 // An inline with no placed children still counts as content when it has a start or end border,
 // padding or spacing. Otherwise an empty bordered inline would vanish.
 if (!placed)
-placed = !Dalronia.Core.FuzzyNumber.IsNone(borders.Start.Width) ||
-!Dalronia.Core.FuzzyNumber.IsNone(borders.End.Width) ||
+placed = !Dalronia.Core.FuzzyNumber.IsNone(borders.Start.Space) ||
+!Dalronia.Core.FuzzyNumber.IsNone(borders.End.Space) ||
 !Dalronia.Xml.FO.Borders.BorderSpecification.IsEmpty(offsets.Lengths.Start) ||
 !Dalronia.Xml.FO.Borders.BorderSpecification.IsEmpty(offsets.Lengths.End) ||
 !Dalronia.Xml.FO.Borders.Spacing.IsZeroWidth(offsets.Spacing.Start) ||

@@ -38,8 +38,8 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             this.rotation = ((int)this.element[XslFoSchema.ReferenceOrientationAttribute].ToLength(this.tracker, double.NaN).ToNumber(this.tracker) + 360) % 360;
             this.writingMode = WritingModeParser.Parse(this.element[XslFoSchema.WritingModeAttribute], this.parent.BlockProgression);
             this.borders = new BoxEdges(this.writingMode);
-            this.startLength = this.borders.BeforeEdge.Thickness;
-            this.endLength = this.borders.AfterEdge.Thickness;
+            this.startLength = this.borders.BeforeEdge.Space;
+            this.endLength = this.borders.AfterEdge.Space;
 
             this.offsets = Placement.Create(this, null);
         }
@@ -136,7 +136,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                     state.Floats.Add(state.Run, null, this);
                     state.Current = new SpaceSpecifier();
                     this.Format(state, new ContentIterator(element));
-                    this.blockDimension.Minimum = this.offsets.OuterArea.CrossExtent + borders.BeforeEdge.Thickness.Minimum;
+                    this.blockDimension.Minimum = this.offsets.OuterArea.CrossExtent + borders.BeforeEdge.Space.Minimum;
                     this.children.Clear();
                 }
                 if (Double.IsNaN(this.blockDimension.Maximum)) {
@@ -149,7 +149,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                     state.Floats.Add(state.Run, null, this);
                     state.Current = new SpaceSpecifier();
                     this.Format(state, new ContentIterator(element));
-                    this.blockDimension.Maximum = this.offsets.OuterArea.CrossExtent + borders.BeforeEdge.Thickness.Minimum;
+                    this.blockDimension.Maximum = this.offsets.OuterArea.CrossExtent + borders.BeforeEdge.Space.Minimum;
                     this.children.Clear();
                 }
                 if (Double.IsNaN(this.blockDimension.Optimum)) {
@@ -211,7 +211,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             Point2D position = origin
                 + (offsets.FinalArea.Start - this.parent.FlowRange.Start) * this.parent.BlockProgression.StartVector
                 + (offsets.FinalArea.CrossStart - this.parent.FlowRange.CrossStart) * this.parent.BlockProgression.EndVector
-                + (borders.BeforeEdge.Thickness.Minimum) * Orientation.Rotate(writingMode, this.rotation).EndVector;
+                + (borders.BeforeEdge.Space.Minimum) * Orientation.Rotate(writingMode, this.rotation).EndVector;
             translation.Position = position + translation * this.writingMode;
             renderer.Draw(this, position);
         }

@@ -1597,7 +1597,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 			public BlockProperties LayoutContextProperty
 			{
-				get { return this.parent.LayoutContextProperty; }
+				get { return this.parent.Properties; }
 			}
 			
 			public ContentCursor GetPosition(LayoutState context0, ContentCursor position)

@@ -121,7 +121,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			AreaBase  areaBase = area as AreaBase;
 			lastItem.Constraint.Restore(ref savedRun);
-			areaBase.Resolve(state.Initial,ref lastItem.Constraint,true,ref lastItem.MaximumLength,true,state);
+			areaBase.Layout(state.Initial,ref lastItem.Constraint,true,ref lastItem.MaximumLength,true,state);
 			// When Resolve added no new chain item, one is appended for this area; otherwise the
 			// item it created takes this area as its source.
 			if(state.Floats.Last == lastItem)
@@ -133,12 +133,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				state.Floats.Last.Source = areaBase;
 			}
 			state.Floats.Last.Constraint.Restore(ref state.Run);
-			areaBase.Resolve(state.Final,ref state.Floats.Last.Constraint,true,ref state.Floats.Last.ResolvedLength,false,state);
+			areaBase.Layout(state.Final,ref state.Floats.Last.Constraint,true,ref state.Floats.Last.ResolvedLength,false,state);
 
 			// If the area fits after the pending space, that space merges with the area's after
 			// space. Otherwise the running position moves past the area and a new, unconditional
 			// space starts from its after space.
-			if(areaBase.TryFit(state.Current.IsConditional,state.Current.Length,true))
+			if(areaBase.TryFit(state.Current.IsConditional,state.Current.Value,true))
 			{
 				areaBase.IsDirty = true;
 				state.Current.MergeLength(area.Edges.AfterEdge.Space);
@@ -148,7 +148,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				state.IsPending = true;
 				state.Current.Add = areaBase.Offset + area.ContentArea.CrossEnd;
 				state.Current.IsConditional = false;
-				state.Current.Length = area.Edges.AfterEdge.Space;				
+				state.Current.Value = area.Edges.AfterEdge.Space;				
 				state.Initial = state.Working;
 			}
 			children.Add(area);
@@ -604,7 +604,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			AreaBase  areaBase = area as AreaBase;
 			lastItem.Constraint.Restore(ref savedRun);
-			areaBase.Resolve(state.Initial,ref lastItem.Constraint,true,ref lastItem.MaximumLength,true,state);
+			areaBase.Layout(state.Initial,ref lastItem.Constraint,true,ref lastItem.MaximumLength,true,state);
 			if(state.Floats.Last == lastItem)
 			{
 				state.Floats.Add(state.Run,area,null);
@@ -614,9 +614,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				state.Floats.Last.Source = areaBase;
 			}
 			state.Floats.Last.Constraint.Restore(ref state.Run);
-			areaBase.Resolve(state.Final,ref state.Floats.Last.Constraint,true,ref state.Floats.Last.ResolvedLength,false,state);
+			areaBase.Layout(state.Final,ref state.Floats.Last.Constraint,true,ref state.Floats.Last.ResolvedLength,false,state);
 
-			if(areaBase.TryFit(state.Current.IsConditional,state.Current.Length,true))
+			if(areaBase.TryFit(state.Current.IsConditional,state.Current.Value,true))
 			{
 				areaBase.IsDirty = true;
 				state.Current.MergeLength(area.Edges.AfterEdge.Space);
@@ -626,7 +626,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				state.IsPending = true;
 				state.Current.Add = areaBase.Offset + area.ContentArea.CrossEnd;
 				state.Current.IsConditional = false;
-				state.Current.Length = area.Edges.AfterEdge.Space;				
+				state.Current.Value = area.Edges.AfterEdge.Space;				
 				state.Initial = state.Working;
 			}
 			children.Add(area);			

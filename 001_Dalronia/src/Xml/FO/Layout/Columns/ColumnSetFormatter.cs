@@ -116,7 +116,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			this.parent = parent;
 			properties = new BlockProperties( this, renderer );
-			element = this.parent.Source;
+			element = this.parent.Element;
 			writingMode = this.parent.Extent;
 			children = new System.Collections.ArrayList();
 			borders = new BoxEdges( writingMode );
@@ -450,7 +450,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 						if( splits[i] != null )
 						{
 							if( handled == false )
-								(parent.Parent as BalancedColumnArea).LastSplit = splits[i] as BreakChain.ColumnChain.WrappedSplit;
+								(parent.Parent as BalancedColumnArea).PendingSplit = splits[i] as BreakChain.ColumnChain.WrappedSplit;
 
 							BreakChain.ColumnChain.WrappedSplit wrapped = splits[i] as BreakChain.ColumnChain.WrappedSplit;
 							if( wrapped.inner.Owner == null )
@@ -479,7 +479,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 								position.Sequence.IsFinished = rest.IsFinished;
 								
 								if( properties.Context.Markers is ContentMarkerState )
-									(properties.Context.Markers as ContentMarkerState).state = (parent.Parent as BalancedColumnArea).LastSplit.SplitKind;
+									(properties.Context.Markers as ContentMarkerState).state = (parent.Parent as BalancedColumnArea).PendingSplit.SplitKind;
 							}
 
 							areaSplit.Container.ColumnSet.AfterEdge = width - areaSplit.Container.ColumnSet.BeforeEdge;
@@ -522,7 +522,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			if( !forced && cursor.IsFinished() )
 				result.Type = FormatResultType.Last;
 
-			BreakChain.ColumnChain.WrappedSplit lastSplit = (parent.Parent as BalancedColumnArea).LastSplit;
+			BreakChain.ColumnChain.WrappedSplit lastSplit = (parent.Parent as BalancedColumnArea).PendingSplit;
 			(parent.Parent as ColumnArea).Items.AddRange( state.Floats.Items, 0, lastSplit == null ? state.Floats.Items.Count : lastSplit.SplitOrder, false );
 
 			return result;

@@ -29,7 +29,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             element = foElement;
 
             writingMode
-                = parent.WritingDirection;
+                = parent.BlockProgression;
         }
 
         public InlineArea(AlignmentContext parentArea
@@ -39,7 +39,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             parent = parentArea;
 
             writingMode
-                = parent.WritingDirection;
+                = parent.BlockProgression;
 
             element = foElement;
             properties = new BlockProperties(this, renderer);
@@ -74,14 +74,14 @@ namespace Dalronia.Xml.FO.Layout.Columns
                 // before
                 space.Add += -area.CrossStart - space.Combine(Dalronia.Xml.FO.Borders.Spacing.None, Dalronia.Xml.FO.Borders.BorderSpecification.None, Dalronia.Core.FuzzyNumber.None, true);
 
-                value = space.Add - space.Length.Minimum;
+                value = space.Add - space.Value.Minimum;
             }
             else
             {	
                 // after
                 space.Add += -area.CrossStart + space.Combine(Dalronia.Xml.FO.Borders.Spacing.None, Dalronia.Xml.FO.Borders.BorderSpecification.None, Dalronia.Core.FuzzyNumber.None, true);
 
-                value = space.Add + area.CrossExtent + space.Length.Minimum;
+                value = space.Add + area.CrossExtent + space.Value.Minimum;
             }
 
             bool fits = false;
@@ -92,15 +92,15 @@ namespace Dalronia.Xml.FO.Layout.Columns
             for (int i = before ? 0 : children.Count - 1; (before ? i < children.Count : i > -1); i += before ? 1 : -1)
             {
                 AreaBase child = children[i] as AreaBase;
-                if (child != null && child.Flags.IsBlock)
+                if (child != null && child.Behavior.IsBlock)
                 {
-                    child.Justify(space, ref bounds, first, ref value, before, context);
+                    child.Layout(space, ref bounds, first, ref value, before, context);
                     first = false;
 
                     // Each child that absorbs the space merges its edge spaces into the running
                     // specifier. The first child that cannot absorb it stops the walk and leaves
                     // value as it was set above.
-                    if (child.TryFit(space.IsConditional, space.Length, before))
+                    if (child.TryFit(space.IsConditional, space.Value, before))
                     {
                         fits = true;
                         space.MergeLengths(new Dalronia.Core.FuzzyNumber[] { child.Edges.BeforeEdge.Space, child.Edges.AfterEdge.Space });
@@ -119,11 +119,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
             {
                 if (before)
                 {   // before
-                    value = space.Add - space.Length.Minimum + area.CrossExtent;
+                    value = space.Add - space.Value.Minimum + area.CrossExtent;
                 }
                 else
                 {	// after
-                    value = space.Add + space.Length.Minimum;
+                    value = space.Add + space.Value.Minimum;
                 }
             }
         }
@@ -150,9 +150,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
             {
                 // element
                 AreaBase child = children[i] as AreaBase;
-                if (child != null && child.Flags.IsBlock)
+                if (child != null && child.Behavior.IsBlock)
                 {
-                    if (child.TryFit(space.IsConditional, space.Length, false))
+                    if (child.TryFit(space.IsConditional, space.Value, false))
                     {
                         space.MergeLength(child.Edges.AfterEdge.Space);
                         space.MergeLength(child.Edges.BeforeEdge.Space);
@@ -176,7 +176,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                             foreach (AlignmentContext item in children)
                             {
                                 AreaBase sibling = item as AreaBase;
-                                if (sibling != null && sibling.Flags.IsBlock)
+                                if (sibling != null && sibling.Behavior.IsBlock)
                                     sibling.BlockPosition -= d;
                             }
                         }
@@ -209,7 +209,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                     foreach (AlignmentContext item in children)
                     {
                         AreaBase sibling = item as AreaBase;
-                        if (sibling != null && sibling.Flags.IsBlock)
+                        if (sibling != null && sibling.Behavior.IsBlock)
                             sibling.BlockPosition -= d;
                     }
                     area.CrossStart -= d;
@@ -653,11 +653,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
                             {
                                 // before
                                 AreaBase block = child as AreaBase;
-                                if (block != null && child.Flags.IsBlock)
+                                if (block != null && child.Behavior.IsBlock)
                                 {
                                     lastItem.Constraint.Restore(ref savedRun);
 
-                                    block.Justify(context.Initial, ref lastItem.Constraint, true, ref lastItem.MaximumLength, true, context);
+                                    block.Layout(context.Initial, ref lastItem.Constraint, true, ref lastItem.MaximumLength, true, context);
 
                                     // When the child added no float entry of its own, a new one is
                                     // opened for it. Otherwise the entry it created takes the
@@ -669,12 +669,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
                                     context.Floats.Last.Constraint.Restore(ref context.Run);
 
-                                    block.Justify(context.Final, ref context.Floats.Last.Constraint, true, ref context.Floats.Last.ResolvedLength, false, context);
+                                    block.Layout(context.Final, ref context.Floats.Last.Constraint, true, ref context.Floats.Last.ResolvedLength, false, context);
 
                                     // When the child absorbs the pending space, its edge spaces
                                     // merge into the current specifier. Otherwise the "after"
                                     // space restarts at the child's end and becomes unconditional.
-                                    if (block.TryFit(context.Current.IsConditional, context.Current.Length, true))
+                                    if (block.TryFit(context.Current.IsConditional, context.Current.Value, true))
                                     {   // full "after" inf size
                                         block.IsLaidOut = true;
                                         context.Current.MergeLengths(new Dalronia.Core.FuzzyNumber[] { child.Edges.BeforeEdge.Space, child.Edges.AfterEdge.Space });
@@ -682,7 +682,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                                     else
                                     {	// create "after"
                                         context.Current.Add = block.BlockPosition + block.Bounds.CrossEnd;
-                                        context.Current.Length = block.Edges.AfterEdge.Space;
+                                        context.Current.Value = block.Edges.AfterEdge.Space;
                                         context.Current.IsConditional = false;
                                     }
                                 }
@@ -709,8 +709,8 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
             // A normal length is replaced with none before the block size is taken, so it adds
             // nothing to CrossEnd.
-            if (context.Current.Length.IsNormal)
-                context.Current.Length = Dalronia.Core.FuzzyNumber.None;
+            if (context.Current.Value.IsNormal)
+                context.Current.Value = Dalronia.Core.FuzzyNumber.None;
 
 
             // added rels

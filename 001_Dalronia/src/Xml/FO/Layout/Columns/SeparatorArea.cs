@@ -63,7 +63,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 					if (flowObject != null && flowObject.Behavior.TryToConsumeSpaceAtRightSide)
 					{
-						if (flowObject.FitsInSpace (followingSpace.IsConditional, followingSpace.Length, false))
+						if (flowObject.FitsInSpace (followingSpace.IsConditional, followingSpace.Value, false))
 						{
 							flowObject.IsOutOfRectsReported = true;
                             followingSpace.MergeLengths (new FuzzyNumber[] { flowObject.Spaces.Start.Value, flowObject.Spaces.End.Value });
@@ -71,7 +71,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 						else
 						{
 							flowObject.CalculateRectsForAlignment (followingSpace, false);
-							mostRightX = flowObject.ContentEnd + flowObject.Indents.Start + FuzzyNumber.Combine (followingSpace.Length, flowObject.Spaces.Start.Value, followingSpace.IsConditional).Minimum;
+							mostRightX = flowObject.ContentEnd + flowObject.Indents.Start + FuzzyNumber.Combine (followingSpace.Value, flowObject.Spaces.Start.Value, followingSpace.IsConditional).Minimum;
 							break;
 						}						
 					}

@@ -156,7 +156,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 				this.output.CurrentDocument.BeginGroup().SetTransform( mat );
 			// This clip group must close before borders are drawn, so borders fall outside the
 			// clip while content and children stay inside it.
-			if ((int)box.Traits.Overflow == 2)
+			if ((int)box.Properties.Overflow == 2)
 				this.output.CurrentDocument.BeginGroup().SetClip(box.Boundaries.Translate(parent_state)).SetFlags(PageFlags.Bordered);
 
 			this.CollectLinkTargets( box, parent_state );
@@ -176,7 +176,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 				this.ProcessChildren(box, parent_state);
 			}
 			// The same overflow test as the opening keeps BeginGroup and EndGroup paired.
-			if ((int)box.Traits.Overflow == 2)
+			if ((int)box.Properties.Overflow == 2)
 				this.output.CurrentDocument.EndGroup();
 			box.PaintBackground( this.m_sourceHelper, parent_state );
 
