@@ -1,3 +1,5 @@
+using ResolveContext = Dalronia.Xml.IContext;
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using System;
 using Dalronia.Util;
 using Dalronia.Xml.XPath;
@@ -201,7 +203,7 @@ namespace Dalronia.Xml.FO.Borders
 						break;
 				}
 
-				LengthValue = StyleAttribute.n1B9A(context, 0).Value;
+				LengthValue = StyleAttribute.ToLength(context, 0).Value;
 			}
 			else
 			{

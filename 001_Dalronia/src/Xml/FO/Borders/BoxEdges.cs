@@ -1,3 +1,5 @@
+using FoAttribute = Dalronia.Xml.IAttributeValue;
+using ResolveContext = Dalronia.Xml.IContext;
 namespace Dalronia.Xml.FO.Borders
 {
     #region Using Directives

@@ -1,3 +1,6 @@
+using FormatResult = Dalronia.Xml.FO.Flow.Iterators.BreakFlag;
+using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 
@@ -11,6 +14,7 @@ using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Core.PageMasters;
 
 namespace Dalronia.Xml.FO.IndexRanges {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	
 	/// <summary>
 	/// Lays out a block area: resolves its before-space, borders, padding and indents, clears
@@ -36,7 +40,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			
 			// A container with no parent starts in RightUp; otherwise it inherits the parent's
 			// writing mode.
-			writingMode = (parent == null ? Dalronia.Core.Orientation.RightUp : parent.WritingMode);
+			writingMode = (parent == null ? Dalronia.Core.Orientation.RightUp : parent.BlockProgression);
 		}
 
         public
@@ -46,7 +50,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			startSide = Dalronia.Core.SideKind.Backward;
 			endSide = Dalronia.Core.SideKind.AfterEdge;
 			
-			writingMode = (parent == null ? Dalronia.Core.Orientation.RightUp : parent.WritingMode);
+			writingMode = (parent == null ? Dalronia.Core.Orientation.RightUp : parent.BlockProgression);
 
             isRetained = false;
 
@@ -101,7 +105,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
         /// </summary>
         public override void Accumulate(LevelTable table) {
             if (element != null && element.Name == XslFoSchema.BlockElement
-            	&& parent.IsRelative == true && parent.ChildItems.Count == 1
+            	&& parent.IsRelative == true && parent.Children.Count == 1
             	&& (children == null || children.Count == 0)) {
                 table[-1] += new Dalronia.Xml.FO.Borders.LengthSpec(0, 1000, 1000);
             } else {
@@ -115,7 +119,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
         /// </summary>
         public override double Measure(double available, LevelTable table, int level) {
             if (level == -1 && element != null && element.Name == XslFoSchema.BlockElement
-            	&& parent.IsRelative == true && parent.ChildItems.Count == 1) {
+            	&& parent.IsRelative == true && parent.Children.Count == 1) {
 				if (children == null || children.Count == 0) {
 				
 					double extra = new Dalronia.Xml.FO.Borders.LengthSpec(0, 1000, 1000).ToDouble(available);
@@ -240,14 +244,14 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					clearance += tracker.LineHeight.Minimum;
 					blockOffset = startOffset + clearance;
 
-					segments = LayoutHelper.ResolveBreakPosition(this, state, blockOffset + specifier.Space.Minimum, state.Leading, clear);
+					segments = LayoutHelper.ResolveBreakPosition(this, state, blockOffset + specifier.Value.Minimum, state.Leading, clear);
 				}
 				clearValue += clearance;
 				blockOffset = startOffset + clearValue;
 				
 				// The leading span is narrowed to the first and last free segments.
-				state.Leading.Start = Math.Min(state.Leading.Start, segments[0].Box.Start);
-				state.Leading.End = Math.Min(state.Leading.End, segments[segments.Items.Count - 1].Box.End);
+				state.Leading.Start = Math.Min(state.Leading.Start, segments[0].Extent.Start);
+				state.Leading.End = Math.Min(state.Leading.End, segments[segments.Items.Count - 1].Extent.End);
 			}
 			
 			state.Leading.CrossStart = 0d;
@@ -261,7 +265,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					state.Working = new SpaceSpecifier(state.Working);
 					state.Working.Add += blockOffset - state.Working.Combine(spacing.BlockBefore, lengths.Before, space, true);
 			
-			state.Floats.CurrentLine.Offset = state.Initial.Add - state.Initial.Space.Minimum;
+			state.Floats.CurrentLine.Offset = state.Initial.Add - state.Initial.Value.Minimum;
 			
 			if (state.Floats.CurrentLine.FirstBlock == null) {
 				state.Floats.CurrentLine.FirstBlock = this;

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.FO.IndexRanges {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	using System;
 	using System.Collections;
 	using Dalronia.Xml.FO.Formatting;
@@ -221,7 +222,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 		public LineArea(AlignmentContext parent, FoDocumentRenderer renderer, RetrieveMarker marker) {
 			parentArea = parent;
-			context = parent.Context;
+			context = parent.BlockProgression;
 			ownerElement = marker;
 
 			lineProperties = new LineHeightLength(this, renderer, marker);
@@ -465,7 +466,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// </summary>
 		private void PlaceArea(SegmentList.Segment segment, AlignmentContext area, LayoutState state, LayoutItem item, FloatBounds bounds) {
 			if(area != null) {
-				if(area.Positioning.InFlow) {
+				if(area.Behavior.InFlow) {
 					FormattingObject child = area as FormattingObject;
 
 					item.Constraint.Restore(ref bounds);
@@ -508,8 +509,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// Finished with no area.
 		/// </summary>
 		public BreakFlag Format(LayoutState state, ContentCursor cursor) {
-			if(!cursor.HasMore()) {
-				cursor.Advance();
+			if(!cursor.IsFinished()) {
+				cursor.Skip();
 				return BreakFlag.Create(false, FormatResultType.Finished);
 			}
 
@@ -527,7 +528,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			// Text indent applies only when the cursor has not yet advanced, that is, on the first
 			// line of the block. This also sets isContinued.
-			double startIndent = (isContinued = !cursor.HasAdvanced()) ? lineProperties.TextIndent : 0D;
+			double startIndent = (isContinued = !cursor.HasNext()) ? lineProperties.TextIndent : 0D;
 			double endIndent = double.NaN;
 
 			boxLayout.Arrange(state.Leading.Clone(), this);
@@ -593,7 +594,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 						UpdatePageNumbers(child.Element, lineState, lineState.Breaker);
 
-						FormattingObject area = child.ResolvePosition(this, lineState) as FormattingObject;
+						FormattingObject area = child.CreateBox(this, lineState) as FormattingObject;
 						if(area != null) {
 							item = lineState.Floats.Last;
 							bounds = lineState.Floats.Last.Constraint;
@@ -624,7 +625,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 									// If IndexOf returns -1, index becomes 0, and every in-flow
 									// child is removed from the segment.
 									int index = segment.Children.IndexOf(areaSplit.LastChild) + 1;
-									while(index < segment.Children.Count && !(segment.Children[index] as AlignmentContext).Positioning.InFlow) {
+									while(index < segment.Children.Count && !(segment.Children[index] as AlignmentContext).Behavior.InFlow) {
 										index++;
 									}
 									segment.Children.RemoveRange(index, segment.Children.Count - index);
@@ -894,7 +895,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				parentArea.Element.Font2 = font;
 			}
 
-			int adjustment = parentArea.LineProperties.Hyphenate;
+			int adjustment = parentArea.Properties.Hyphenate;
 
 			Alignment alignment = Alignment.CreateFromContext(this);
 
@@ -906,8 +907,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			double score = 0;
 
-			double depth = -parentArea.LineProperties.ResolveTextDepth(font.Metrics.Descender() * parentArea.Scale) + baselineOffset;
-			double altitude = parentArea.LineProperties.ResolveTextAltitude(font.Metrics.Ascender() * parentArea.Scale) - baselineOffset;
+			double depth = -parentArea.Properties.ResolveTextDepth(font.Metrics.Descender() * parentArea.Scale) + baselineOffset;
+			double altitude = parentArea.Properties.ResolveTextAltitude(font.Metrics.Ascender() * parentArea.Scale) - baselineOffset;
 
 			double before = altitude;
 			double after = depth;
@@ -916,8 +917,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			double maxAfter = double.NegativeInfinity;
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Positioning.InFlow) {
-					child.MeasureExtents(alignment, ref before, ref after, ref maxBefore, ref maxAfter, ref score, lineHeight.Minimum, 0, adjustment);
+				if(child.Behavior.InFlow) {
+					child.Align(alignment, ref before, ref after, ref maxBefore, ref maxAfter, ref score, lineHeight.Minimum, 0, adjustment);
 				}
 			}
 
@@ -932,12 +933,12 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Positioning.InFlow) {
+				if(child.Behavior.InFlow) {
 					child.AlignBaseline(alignment.Baseline, before, after);
 				}
 			}
 
-			int strategy = parentArea.LineProperties.WhiteSpaceCollapse;
+			int strategy = parentArea.Properties.WhiteSpaceCollapse;
 
 			// Resets to the font extents before the second pass, so the extents measured before
 			// alignment are not counted twice.
@@ -945,7 +946,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			after = depth;
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Positioning.InFlow) {
+				if(child.Behavior.InFlow) {
 					child.UpdateExtents(alignment.Baseline, ref before, ref after, strategy, adjustment, 0);
 				}
 			}
@@ -1089,7 +1090,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			while(iterator.HasMore()) {
 				ContentCursor child = iterator.Next(lineState);
-				AlignmentContext area = child.ResolvePosition(this, lineState);
+				AlignmentContext area = child.CreateBox(this, lineState);
 
 				if(area != null) {
 					LayoutState childState = lineState.Clone();
@@ -1158,7 +1159,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			if(span.MainExtent < maxGap) {
 				span.Expand(maxGap - span.MainExtent);
 			}
-			cursor.Advance();
+			cursor.Skip();
 			return false;
 		}
 
@@ -1200,8 +1201,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 						);
 
 					foreach(FormattingObject child in LayoutHelper.FilterNodes(segment.Children)) {
-						if(child != null && child.Positioning.InFlow) {
-							child.CollectDecorations(decorations, 0, 1, baselineOffset);
+						if(child != null && child.Behavior.InFlow) {
+							child.ApplyDecorations(decorations, 0, 1, baselineOffset);
 						}
 					}
 

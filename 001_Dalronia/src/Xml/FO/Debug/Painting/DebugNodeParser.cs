@@ -1,3 +1,4 @@
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Debug.Painting {
 	using System;
 	using System.Collections;
@@ -306,7 +307,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					case "generated-by-line-position":
 						return area.Element.LinePosition;
 					case "area-name":
-						Dalronia.Xml.FO.Formatting.Area aan = area.Category;
+						Dalronia.Xml.PropertyName aan = area.Display;
 						// Walks up to the nearest category that has an owner. The result may be
 						// null.
 						while (aan != null && aan.Owner == null) {
@@ -318,7 +319,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					case "area-id":
 						// Joined from position, category and hash code so that separate areas from
 						// the same source element get different strings.
-						return area.Category + " " + area.Element.LineNumber + " " + area.Element.LinePosition + " " + area.GetHashCode();
+						return area.Display + " " + area.Element.LineNumber + " " + area.Element.LinePosition + " " + area.GetHashCode();
 					case "parent.":
 						if (area.Parent != null) {
 							return this.inner.Evaluate(area.Parent, v, paintBox, envir);
@@ -383,38 +384,38 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				if (area != null) {
-					FlowBox c = area.ContentBox;
+					FlowBox c = area.ClipRange;
 					// An unknown or missing box value keeps the content box. "padding" and
 					// "border" also fall back to the content box when the area has no Boxes.
 					switch (this.box) {
 						case "content":
-							c = area.ContentBox;
+							c = area.ClipRange;
 							break;
 						case "allocation":
-							c = area.AllocationBox.Clone(area.Parent.WritingMode, area.Depth);
+							c = area.AllocationBox.Clone(area.Parent.BlockProgression, area.ChildCount);
 							break;
 						case "padding":
-							if (area.Boxes != null) {
-								c = area.Boxes.PaddingBox;
+							if (area.Placement != null) {
+								c = area.Placement.PaddingBox;
 							}
 							break;
 						case "border":
-							if (area.Boxes != null) {
-								c = area.Boxes.BorderBox;
+							if (area.Placement != null) {
+								c = area.Placement.BorderBox;
 							}
 							break;
 					}
 					// p1 is the start/before corner of the box, measured from the area origin v.
-					Point2D p1 = v - area.WritingMode.BlockDirection * c.CrossStart - area.WritingMode.InlineDirection * c.Start;
+					Point2D p1 = v - area.BlockProgression.BlockDirection * c.CrossStart - area.BlockProgression.InlineDirection * c.Start;
 					Point2D p2;
 					if (this.direction != null && this.direction == "block") {
-						p2 = v + area.WritingMode.BlockDirection * c.CrossEnd - area.WritingMode.InlineDirection * c.Start;
+						p2 = v + area.BlockProgression.BlockDirection * c.CrossEnd - area.BlockProgression.InlineDirection * c.Start;
 					} else {
-						p2 = v - area.WritingMode.BlockDirection * c.CrossStart + area.WritingMode.InlineDirection * c.End;
+						p2 = v - area.BlockProgression.BlockDirection * c.CrossStart + area.BlockProgression.InlineDirection * c.End;
 					}
 					// Start shifts move p1 forward along the arrow and end shifts pull p2 back. Bp
 					// shifts resolve percentages against the cross extent and ip shifts against
@@ -422,25 +423,25 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					if (this.startBpShift != null) {
 						double d = this.startBpShift.Resolve(FilterParser.Factory.LengthProperty, c.CrossExtent).Value;
 						if (!double.IsNaN(d)) {
-							p1 += area.WritingMode.BlockDirection * d;
+							p1 += area.BlockProgression.BlockDirection * d;
 						}
 					}
 					if (this.startIpShift != null) {
 						double d = this.startIpShift.Resolve(FilterParser.Factory.LengthProperty, c.MainExtent).Value;
 						if (!double.IsNaN(d)) {
-							p1 += area.WritingMode.InlineDirection * d;
+							p1 += area.BlockProgression.InlineDirection * d;
 						}
 					}
 					if (this.endBpShift != null) {
 						double d = this.endBpShift.Resolve(FilterParser.Factory.LengthProperty, c.CrossExtent).Value;
 						if (!double.IsNaN(d)) {
-							p2 -= area.WritingMode.BlockDirection * d;
+							p2 -= area.BlockProgression.BlockDirection * d;
 						}
 					}
 					if (this.endIpShift != null) {
 						double d = this.endIpShift.Resolve(FilterParser.Factory.LengthProperty, c.MainExtent).Value;
 						if (!double.IsNaN(d)) {
-							p2 -= area.WritingMode.InlineDirection * d;
+							p2 -= area.BlockProgression.InlineDirection * d;
 						}
 					}
 					paintBox.CurrentDocument.MoveTo(p1);
@@ -496,21 +497,21 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				System.Collections.ArrayList lst = null;
 				if (area != null) {
 					DebugEntry ln0;
 					FormattingObject ln = area as FormattingObject;
 					if (ln != null) {
-						lst = ln.GetGlyphInfos("nominal" == this.table);
+						lst = ln.GetLines("nominal" == this.table);
 					} else if (area is LineArea) {
 						lst = new System.Collections.ArrayList();
 						ln0 = new DebugEntry();
-						ln0.Box = area.ContentBox;
+						ln0.Box = area.ClipRange;
 						ln0.Offset = 0;
-						ln0.Baselines = new ScaledLength(new TextDirection(0, area.WritingMode), area.Font.Face, area.Font.Face.GetBaselines(BaselineMode.Alphabetic, area.WritingMode.Orientation), area.FontSize);
+						ln0.Baselines = new ScaledLength(new TextDirection(0, area.BlockProgression), area.Font.Face, area.Font.Face.GetBaselines(BaselineMode.Alphabetic, area.BlockProgression.Orientation), area.FontSize);
 						lst.Add(ln0);
 					}
 				}
@@ -582,7 +583,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				reader.Read();
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				foreach (IDebugElement p in this.children) {
 					p.Prepare(area, v, paintBox, envir);
 				}
@@ -591,7 +592,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 			}
 		} // Pre-Process
 
@@ -770,9 +771,9 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				LayerOrder.DocumentModel t = envir.Context;
 				LayerOrder.DocumentModel t2 = null;
 				if (this.isRoot) {
@@ -828,9 +829,9 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				reader.Read();
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 			}
 		} // No-Op
 
@@ -859,12 +860,12 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
 			/// <summary>
 			/// Glyph boxes are drawn only for text areas. All other areas are ignored.
 			/// </summary>
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				if (area != null && area is Dalronia.Xml.FO.Flow.Rules.Text) {
 					(area as Dalronia.Xml.FO.Flow.Rules.Text).DrawText(v, paintBox, this.expanded);
 				}
@@ -1004,13 +1005,13 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
 			/// <summary>
 			/// Draws only when at least one colour is set and box names a known box. Any other box
 			/// value returns before the path is painted.
 			/// </summary>
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				if (area != null) {
 					if (this.StrokeColor != null || this.FillColor != null) {
 						if (!double.IsNaN(this.LineWidth)) {
@@ -1018,20 +1019,20 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 						}
 						switch (this.box) {
 							case "content":
-								paintBox.CurrentDocument.AddRectangle(area.ContentBox.GetBoundsAt(v));
+								paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 								break;
 							case "padding":
-								if (area.Boxes != null) {
-									paintBox.CurrentDocument.AddRectangle(area.Boxes.PaddingBox.GetBoundsAt(v));
+								if (area.Placement != null) {
+									paintBox.CurrentDocument.AddRectangle(area.Placement.PaddingBox.GetBoundsAt(v));
 								} else {
-									paintBox.CurrentDocument.AddRectangle(area.ContentBox.GetBoundsAt(v));
+									paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 								}
 								break;
 							case "border":
-								if (area.Boxes != null) {
-									paintBox.CurrentDocument.AddRectangle(area.Boxes.BorderBox.GetBoundsAt(v));
+								if (area.Placement != null) {
+									paintBox.CurrentDocument.AddRectangle(area.Placement.BorderBox.GetBoundsAt(v));
 								} else {
-									paintBox.CurrentDocument.AddRectangle(area.ContentBox.GetBoundsAt(v));
+									paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 								}
 								break;
 							case "allocation":
@@ -1072,26 +1073,26 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				if (area != null) {
 					switch (this.box) {
 						case "content":
-							paintBox.CurrentDocument.AddRectangle(area.ContentBox.GetBoundsAt(v));
+							paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 							break;
 						case "padding":
-							if (area.Boxes != null) {
-								paintBox.CurrentDocument.AddRectangle(area.Boxes.PaddingBox.GetBoundsAt(v));
+							if (area.Placement != null) {
+								paintBox.CurrentDocument.AddRectangle(area.Placement.PaddingBox.GetBoundsAt(v));
 							} else {
-								paintBox.CurrentDocument.AddRectangle(area.ContentBox.GetBoundsAt(v));
+								paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 							}
 							break;
 						case "border":
-							if (area.Boxes != null) {
-								paintBox.CurrentDocument.AddRectangle(area.Boxes.BorderBox.GetBoundsAt(v));
+							if (area.Placement != null) {
+								paintBox.CurrentDocument.AddRectangle(area.Placement.BorderBox.GetBoundsAt(v));
 							} else {
-								paintBox.CurrentDocument.AddRectangle(area.ContentBox.GetBoundsAt(v));
+								paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 							}
 							break;
 						case "allocation":
@@ -1137,7 +1138,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
 			private double GetValue(Dimension c) {
 				FuzzyNumber r = c.Space;
@@ -1165,7 +1166,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				AreaBase spc = area as AreaBase;
 				if (spc != null) {
 					FlowBox b = spc.AllocationBox.Clone();
@@ -1183,7 +1184,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					}
 					// The grown box is converted back to page coordinates with the area's writing
 					// mode and negated depth before its bounds are taken.
-					paintBox.CurrentDocument.AddRectangle(b.Clone(spc.WritingMode, -spc.Depth).GetBoundsAt(v));
+					paintBox.CurrentDocument.AddRectangle(b.Clone(spc.BlockProgression, -spc.ChildCount).GetBoundsAt(v));
 				}
 			}
 		} // Spaces
@@ -1196,7 +1197,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 		private class EndPathElement : PaintElementBase, IDebugElement { // End-Path
 			private string pathType;
 
-			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
+			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) { }
 
 			public EndPathElement(System.Xml.XmlReader reader) : base(reader) {
 				if (!reader.IsEmptyElement) {
@@ -1218,7 +1219,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 			}
 
-			void IDebugElement.Apply(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
+			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				if (this.StrokeColor != null) {
 					paintBox.CurrentDocument.SetStrokeColor(this.StrokeColor);
 				}

@@ -1,5 +1,7 @@
+using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 namespace Dalronia.Xml.FO.Flow.Rules
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	using System;
 	using System.Collections;
 	using Dalronia.Core;
@@ -30,7 +32,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		{
 			public static ContentCursor Factory(FoElement element, ContentCursor position, LayoutState context)
 			{
-				if(position != null && position.IsContainer == true)
+				if(position != null && position.IsPositioned == true)
 				{
 					return new BlockIterator(position.Element, position as ContentIterator, context);
 				}
@@ -160,7 +162,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			this.characters = new CharacterRange(chars, 0, -1);
 			properties = new BlockProperties(this, context);
 
-			this.direction = this.parent.BidiDirection;
+			this.direction = this.parent.BlockProgression;
 
 			this.letterSpacing = properties.LetterSpacing;
 			
@@ -179,7 +181,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				}
 			}
 
-			if(this.direction == this.parent.BidiDirection)
+			if(this.direction == this.parent.BlockProgression)
 			{
 				paddings = Placement.CreateEmpty();
 			}
@@ -188,7 +190,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				paddings = Placement.Create(this, null);
 			}
 			
-			boundingRectangle = new BoxEdges(this.parent.BidiDirection);
+			boundingRectangle = new BoxEdges(this.parent.BlockProgression);
 		}
 
 		#endregion
@@ -218,7 +220,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				paddingItem.MaximumLength = (length = context.Current.GetLength(-1d)) + context.Initial.Add - (context.Initial.IsConditional && context.Initial.Value.IsNormal ? 0d : context.Initial.Value.Minimum);
 				paddingItem.Constraint = context.Breaker[i].Metrics;
 
-				bool right = direction != this.parent.BidiDirection;
+				bool right = direction != this.parent.BlockProgression;
 
 				SpaceSpecifier currentContext = new SpaceSpecifier(right ? context.Current : context.Final);
 				SpaceSpecifier rightContext = new SpaceSpecifier(right ? context.Final : context.Current);
@@ -645,7 +647,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 							
 			// For a run in the opposite direction, the pen starts at the run's far end and the
 			// painting direction flips.
-			if(this.direction == this.parent.BidiDirection)
+			if(this.direction == this.parent.BlockProgression)
 			{
 				absPos += sign * (length - paddings.Start);
 			}
@@ -838,7 +840,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 				#region Reconstruction of PaddingRectangle and Boundaries
 
-				if(direction != this.parent.BidiDirection)
+				if(direction != this.parent.BlockProgression)
 				{
 					paddings.ArrangeReversed(FlowBox.Create(direction, 0d, 0d, 0d, pos.lineBuilder.MeasureFrom(pos.current, -1d)), this);
 					boundingRectangle.Start = Dimension.Create(lwordMax = pos.lineBuilder.EndExtent);
@@ -876,7 +878,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				LengthSpec width = GetLength();
 				double delta = width.ToDouble(value) - width.ToDouble(pos);
 				
-				if (direction == this.parent.BidiDirection)
+				if (direction == this.parent.BlockProgression)
 				{
 					paddings.End += delta;
 				}
@@ -1141,7 +1143,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				// Text that has no content.
 				do
 				{
-					position.Advance();
+					position.Skip();
 				}
 				while(position.IsValid());
 
@@ -1193,7 +1195,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 					if (index == ((Cursor) local.Source).index)
 					{
-						local.MaximumLength = this.length + this.paddings.OuterArea.MainExtent - bounds.MeasureFrom(lword, pos) - FuzzyNumber.Combine(this.direction == this.parent.BidiDirection ? bounds.EndExtent : bounds.StartExtent, context.Working.Value, context.Working.IsConditional).Minimum + context.Working.Add;
+						local.MaximumLength = this.length + this.paddings.OuterArea.MainExtent - bounds.MeasureFrom(lword, pos) - FuzzyNumber.Combine(this.direction == this.parent.BlockProgression ? bounds.EndExtent : bounds.StartExtent, context.Working.Value, context.Working.IsConditional).Minimum + context.Working.Add;
 
 						i--;
 						local = null;
@@ -1209,7 +1211,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 			do
 			{
-				position.Advance();
+				position.Skip();
 			}
 			while(position.IsValid());
 
@@ -1218,7 +1220,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 		public void Process(AreaRenderer depth, Point2D absolute)
 		{
-			absolute += (length - this.parent.ContentBox.Start) * this.parent.BidiDirection.StartVector;
+			absolute += (length - this.parent.ClipRange.Start) * this.parent.BlockProgression.StartVector;
 
 			depth.Render(this, absolute);
 		}
@@ -1247,7 +1249,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				}
 			}
 			
-			DrawTextRun(print.Output, absolute, element[ElementNames.Color].Evaluate(properties) as ColorAttribute);
+			DrawTextRun(print.Output, absolute, element[ElementNames.Color].ToLength(properties) as ColorAttribute);
 		}
 
 		private void DrawTextRun(PageOutput output, Point2D absolute, ColorAttribute color)
@@ -1399,12 +1401,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 			// Shifts by the run's offset within the parent content box, with Start and End moving
 			// in opposite directions. A reversed run is then re-oriented to its own direction.
-			double flag = length - parent.ContentBox.Start;
+			double flag = length - parent.ClipRange.Start;
 
 			box.Start	+= flag;
 			box.End	-= flag;
 
-			if(direction == parent.BidiDirection)
+			if(direction == parent.BlockProgression)
 			{
 				return box;
 			}
@@ -1416,12 +1418,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		{
 			inter = inter.Clone();
 
-			if(direction != parent.BidiDirection)
+			if(direction != parent.BlockProgression)
 			{
-				inter = inter.Clone(parent.BidiDirection);
+				inter = inter.Clone(parent.BlockProgression);
 			}
 
-			double value = length - parent.ContentBox.Start;
+			double value = length - parent.ClipRange.Start;
 
 			inter.Start -= value;
 			inter.End	+= value;
@@ -1462,12 +1464,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				set {}
 			}
 
-			void AreaBase.UpdateOffset(SpaceSpecifier space, ref FloatBounds absPos, bool include, ref double value, bool atStart, LayoutState context)
+			void AreaBase.Layout(SpaceSpecifier space, ref FloatBounds absPos, bool include, ref double value, bool atStart, LayoutState context)
 			{
 				throw new NotSupportedException();
 			}
 
-			void AreaBase.UpdateBoundary(SpaceSpecifier space, bool atStart)
+			void AreaBase.ApplySpace(SpaceSpecifier space, bool atStart)
 			{
 				throw new NotSupportedException();
 			}
@@ -1477,22 +1479,22 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				throw new NotSupportedException();
 			}
 
-			void AreaBase.ExtendLength(LevelTable param)
+			void AreaBase.FillLevels(LevelTable param)
 			{
 				throw new NotSupportedException();
 			}
 
-			double AreaBase.AdjustLength(double value, LevelTable param, int level)
+			double AreaBase.GetLevelHeight(double value, LevelTable param, int level)
 			{
 				throw new NotSupportedException();
 			}
 
-			bool AreaBase.IsWhitespaceOnly(bool def, FuzzyNumber spacing, bool atStart)
+			bool AreaBase.Adjust(bool def, FuzzyNumber spacing, bool atStart)
 			{
 				throw new NotSupportedException();
 			}
 
-			bool AreaBase.Collapsed
+			bool AreaBase.IsDirty
 			{
 				get
 				{
@@ -1503,7 +1505,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				}
 			}
 
-			double AreaBase.OffsetValue
+			double AreaBase.Offset
 			{
 				get
 				{
@@ -1535,7 +1537,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 			public Orientation BidiDirection
 			{
-				get { return this.parent.BidiDirection; }
+				get { return this.parent.BlockProgression; }
 			}
 
 			public bool IsFixed
@@ -1563,7 +1565,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				get { return false; }
 			}
 
-			BoxEdges AlignmentContext.LineBoundary
+			BoxEdges AlignmentContext.Edges
 			{
 				get { throw new NotSupportedException(); }
 			}
@@ -1578,14 +1580,14 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				get { throw new NotSupportedException(); }
 			}
 
-			Placement AlignmentContext.Boxes
+			Placement AlignmentContext.Placement
 			{
 				get { throw new NotSupportedException(); }
 			}
 
 			public FoElement Element2
 			{
-				get { return this.parent.Element2; }
+				get { return this.parent.Element; }
 			}
 		
 			FlowBox AlignmentContext.ContentArea
@@ -1595,7 +1597,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 			public BlockProperties LayoutContextProperty
 			{
-				get { return this.parent.LayoutContextProperty; }
+				get { return this.parent.Properties; }
 			}
 			
 			public ContentCursor GetPosition(LayoutState context0, ContentCursor position)
@@ -1608,7 +1610,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				throw new NotSupportedException();
 			}
 
-			bool AlignmentContext.CanFit(LayoutState context0, bool override0)
+			bool AlignmentContext.Complete(LayoutState context0, bool override0)
 			{
 				throw new NotSupportedException();
 			}
@@ -1623,12 +1625,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				throw new NotSupportedException();
 			}
 
-			void AlignmentContext.DrawBorders(BackgroundPainter print, Point2D absolute)
+			void AlignmentContext.PaintBackground(BackgroundPainter print, Point2D absolute)
 			{
 				throw new NotSupportedException();
 			}
 
-			void AlignmentContext.ApplyStyles(BorderRenderer print, Point2D absolute)
+			void AlignmentContext.DrawCellBorder(BorderRenderer print, Point2D absolute)
 			{
 				throw new NotSupportedException();
 			}
@@ -1643,9 +1645,9 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				get { return parent.FontSize; }
 			}
 
-			IFont AlignmentContext.FontRef
+			IFont AlignmentContext.Font
 			{
-				get { return parent.FontRef; }
+				get { return parent.Font; }
 			}
 
 			public int ChildCount

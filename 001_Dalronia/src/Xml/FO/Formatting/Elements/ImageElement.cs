@@ -1,3 +1,7 @@
+using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
+using ElementName = Dalronia.Xml.PropertyName;
+using ElementType = Dalronia.Xml.PropertyName;
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 #pragma warning disable
 using Dalronia.Core;
 using Dalronia.Unicode;
@@ -96,7 +100,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             {
                 // Inside a container cursor, iteration continues over the container's block.
                 // Otherwise the image is a single layout unit.
-                if (cursor.IsContainer)
+                if (cursor.IsPositioned)
                 {
                     return new Dalronia.Xml.FO.Flow.Iterators.BlockIterator(cursor.Element, cursor as Dalronia.Xml.FO.Flow.Iterators.ContentIterator, layout);
                 }
