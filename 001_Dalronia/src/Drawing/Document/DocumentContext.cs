@@ -219,7 +219,7 @@ namespace Dalronia.Drawing.Document
             }
         }
 
-        public virtual ProgressTracker Metadata
+        public virtual ProgressTracker Context
         {
             get
             {
@@ -290,8 +290,8 @@ namespace Dalronia.Drawing.Document
             // A one-element array, so the dash pattern holds a single zero.
             style.DashArray = new double[1];
             style.MiterLimit = 10.0;
-            style.Text.Scale = 1.0;
-            style.Text.Flags = PageFlags.Right;
+            style.Text.HorizontalScale = 1.0;
+            style.Text.RenderMode = PageFlags.Right;
             style.Text.Matrix = new AffineMatrix();
             return style;
         }

@@ -46,6 +46,13 @@ namespace Dalronia.Drawing.Document {
         /// Mixed is Left | Right | Bordered (1 + 2 + 8); test it with a mask, not equality.
         /// </summary>
         Mixed = 11,
+        /// <summary>
+        /// Path painting names of bits above, as the PDF writer paints them: Stroke "S", Fill
+        /// "f", Close "h".
+        /// </summary>
+        Stroke = Left,
+        Fill = Right,
+        Close = Hidden,
     }
 
     /// <summary>

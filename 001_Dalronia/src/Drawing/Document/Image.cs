@@ -1,3 +1,4 @@
+using Canvas = Dalronia.Drawing.Document.Page2;
 using System.Collections;
 
 using Dalronia;
@@ -171,7 +172,7 @@ namespace Dalronia.Drawing.Document
         /// <returns>The page/panel was painted</returns>
         virtual protected bool DrawPage(Page page, Canvas destination, Dalronia.Core.Rectangle2 position, ContentWriter state, Dalronia.Core.ProgressTracker properties)
         {
-            destination.DrawCanvas(page.Renderer, position, state.GraphicsState);
+            destination.AddPosition(page.Renderer, position, state.Level);
             return true;
         }
 

@@ -163,7 +163,7 @@ namespace Dalronia.Drawing.Document
             }
         }
 
-        public virtual int NestingLevel
+        public virtual int PageNumber
         {
             get
             {

@@ -852,7 +852,7 @@ namespace Dalronia.Drawing.Document.AltXml {
             if (id == null) {
                 RequiredAttribute("id");
             }
-            page = (AltPage)document.CreatePage(mediaBox);
+            page = (AltPage)document.AddPage(mediaBox);
             page.Label = label;
             page.pageLabel = id;
             RegisterResource(2, id, page);

@@ -460,12 +460,12 @@ namespace Dalronia.Drawing.Document.AltXml
 
 		#region Document Members
 
-		public override Page2 CreateLayer( Rectangle2 rect )
+		public override Page2 CreatePage( Rectangle2 rect )
 		{
 			return new AltLayer( this, rect, this.resources );
 		}
 
-		public override PageBase CreatePage( Rectangle2 rect )
+		public override PageBase AddPage( Rectangle2 rect )
 		{
 			AltPage res = new AltPage( this, Pages.Count, rect, resources );
 			this.Pages.Add( res );
@@ -475,9 +475,9 @@ namespace Dalronia.Drawing.Document.AltXml
 		/// <summary>
 		/// Throws when no writer is set, for example after SetOutput with an empty format.
 		/// </summary>
-		public override void Write( Stream stream, string path, DocumentEncryption options, bool last )
+		public override void Save( Stream stream, string path, DocumentEncryption options, bool last )
 		{
-			base.Write( stream, path, options, last );
+			base.Save( stream, path, options, last );
 			writer.WriteContent( stream );
 		}
 
@@ -559,7 +559,7 @@ namespace Dalronia.Drawing.Document.AltXml
 			this.RootWriter = this[new OutlineLevel()];
 		}
 
-		protected override ContentWriter CreateState( OutlineLevel level )
+		protected override ContentWriter CreateLevel( OutlineLevel level )
 		{
 			return new AltGraphicsRecorder( this, level, resources );
 		}
@@ -571,7 +571,7 @@ namespace Dalronia.Drawing.Document.AltXml
 		/// by the mapping from global's bounds to position. When global is itself an AltLayer, each
 		/// of its states is referenced as a marker at the matching outline level.
 		/// </summary>
-		public override void AddPositionFrom( Page2 global, Rectangle2 position, OutlineLevel level )
+		public override void AddPosition( Page2 global, Rectangle2 position, OutlineLevel level )
 		{
 			AffineMatrix m = this.RootWriter.State.Matrix.Clone();
 			m.Multiply( AffineMatrix.FromRectangles( global.Bounds, position ) );
@@ -982,7 +982,7 @@ namespace Dalronia.Drawing.Document.AltXml
 			this.RootWriter = this[new OutlineLevel()];
 		}
 
-		protected override ContentWriter CreateState( OutlineLevel level )
+		protected override ContentWriter CreateLevel( OutlineLevel level )
 		{
 			return new AltGraphicsRecorder( this, level, resources );
 		}
@@ -992,7 +992,7 @@ namespace Dalronia.Drawing.Document.AltXml
 		/// <summary>
 		/// Same logic as AltLayer.AddPositionFrom.
 		/// </summary>
-		public override void AddPositionFrom( Page2 global, Rectangle2 position, OutlineLevel level )
+		public override void AddPosition( Page2 global, Rectangle2 position, OutlineLevel level )
 		{
 			AffineMatrix m = this.RootWriter.State.Matrix.Clone();
 			m.Multiply( AffineMatrix.FromRectangles( global.Bounds, position ) );

@@ -321,28 +321,28 @@ namespace Dalronia.Drawing.Document.PDF
 			}
 		}
 
-		public override PenStyle CreateResetState(bool reset)
+		public override PenStyle CreateStrokeStyle(bool reset)
 		{
-			PenStyle conf = base.CreateResetState(reset);
+			PenStyle conf = base.CreateStrokeStyle(reset);
 			if (reset)
 			{
 				conf.StrokeSet = conf.LineCapSet = conf.DashArraySet = conf.LineJoinSet =
 					conf.WidthSet = conf.MiterLimitSet = conf.FillSet = false;
-				conf.Text.FillSet = conf.Text.FontSet = conf.Text.SpacingSet = 
-					conf.Text.ScaleSet = conf.Text.SizeSet = conf.Text.AlphaSet = 
-					conf.Text.ColorSet = false;
+				conf.Text.RenderModeSet = conf.Text.FontSet = conf.Text.CharSpacingSet = 
+					conf.Text.HorizontalScaleSet = conf.Text.SizeSet = conf.Text.WordSpacingSet = 
+					conf.Text.RiseSet = false;
 			}
 			return conf;
 		}
 
-		public override Page2 CreateImageObject(Rectangle2 cfg)
+		public override Page2 CreatePage(Rectangle2 cfg)
 		{
 			PdfFormBuilder result = new PdfFormBuilder(this, cfg);
 			ImageObjects.Add(result);
 			return result;
 		}
 
-		public override PageBase CreatePage(Rectangle2 cfg)
+		public override PageBase AddPage(Rectangle2 cfg)
 		{
 			PdfPageRenderer result = new PdfPageRenderer(this, PageList.Count, cfg);
 			PageList.Add(result);

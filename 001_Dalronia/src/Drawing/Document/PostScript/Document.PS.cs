@@ -82,29 +82,29 @@ namespace Dalronia.Drawing.Document.PostScript
             font.IsFixedPitch = false;
         }
 
-        public override PenStyle ResetGraphicsState(bool reset)
+        public override PenStyle CreateStrokeStyle(bool reset)
         {
-            PenStyle settings = base.ResetGraphicsState(reset);
+            PenStyle settings = base.CreateStrokeStyle(reset);
             
             if (reset)
             {
                 // On reset every "already set" flag is cleared, so the next stroke, fill or text
                 // operator writes its value again instead of relying on earlier state.
                 settings.StrokeSet = settings.LineCapSet = settings.DashArraySet = settings.LineJoinSet = settings.WidthSet = settings.MiterLimitSet = settings.FillSet = false;
-                settings.Text.FontSet = settings.Text.SizeSet = settings.Text.CharSpacingSet = settings.Text.WordSpacingSet = settings.Text.ScaleSet = settings.Text.RiseSet = settings.Text.RenderModeSet = false;
+                settings.Text.FontSet = settings.Text.SizeSet = settings.Text.CharSpacingSet = settings.Text.WordSpacingSet = settings.Text.HorizontalScaleSet = settings.Text.RiseSet = settings.Text.RenderModeSet = false;
             }
             
             return settings;
         }
 
-        public override Page2 CreateSection(Rectangle2 bounds)
+        public override Page2 CreatePage(Rectangle2 bounds)
         {
             PatternContent page = new PatternContent(this, bounds, resources);
             Sections.Add(page);
             return page;
         }
 
-        public override PageBase CreatePage(Rectangle2 bounds)
+        public override PageBase AddPage(Rectangle2 bounds)
         {
             PostScriptDocument2 file = new PostScriptDocument2(this, Pages.Count, bounds, resources);
             Pages.Add(file);
@@ -115,7 +115,7 @@ namespace Dalronia.Drawing.Document.PostScript
         /// Pages must already exist; layout is finished first so every page is complete before the
         /// header and resources are written ahead of the page bodies.
         /// </summary>
-        public override void WriteDocument(Stream stream, String path, DocumentEncryption encryption, bool closeStream)
+        public override void Save(Stream stream, String path, DocumentEncryption encryption, bool closeStream)
         {
             if (Pages.Count == 0) throw new Core.Error("Can not save empty PS document.", null);
             FinishLayout(true);

@@ -250,11 +250,11 @@ namespace Dalronia.Drawing.Document.Rendering {
 			// Close is applied to the path here and then cleared from the flags, so the
 			// PathElement receives only the paint modes. Because XOR is used, passing no Close
 			// flag would set it instead.
-			if ((options & ShapeOptions.Hidden) != 0) {
+			if ((options & ShapeOptions.Close) != 0) {
 				State.Path.CloseFigure();
 			}
 
-			Commands.Add(new PathElement(State, options ^ ShapeOptions.Hidden));			
+			Commands.Add(new PathElement(State, options ^ ShapeOptions.Close));			
 			return this;
 		}
 		//--------------------------------------------------------------------------

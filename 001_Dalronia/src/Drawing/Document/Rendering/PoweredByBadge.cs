@@ -1,6 +1,7 @@
 using System.Collections;
 using Core=Dalronia.Core;
 using Dalronia.Drawing;
+using ShapeOptions = Dalronia.Drawing.Document.PageFlags;
 
 namespace Dalronia.Drawing.Document.Rendering {
 	//--------------------------------------------------------------------------
@@ -355,12 +356,12 @@ namespace Dalronia.Drawing.Document.Rendering {
 		}
 		//--------------------------------------------------------------------------
 		#region PageBase Members
-		protected override ContentWriter CreateRecorder(OutlineLevel level) {
+		protected override ContentWriter CreateLevel(OutlineLevel level) {
 			return new ContentRecorder(this, level);
 		}
 		//--------------------------------------------------------------------------
-		public override void BuildChildren(Page2 page, Core.Rectangle2 position, OutlineLevel level) {
-			base.BuildChildren(page, position, level);
+		public override void AddPosition(Page2 page, Core.Rectangle2 position, OutlineLevel level) {
+			base.AddPosition(page, position, level);
 
 			// For group pages, each source recorder is wrapped in a TransformedElement inside a
 			// recorder at the combined level, so its commands are replayed nested rather than

@@ -47,7 +47,7 @@ namespace Dalronia.Drawing.Document.Rendering
 		/// <summary>
 		/// Every font is accepted because pages are drawn through GDI+ rather than embedded.
 		/// </summary>
-		public override bool Accepts( IFont font )
+		public override bool IsSupported( IFont font )
 		{
 			return true;
 		}
@@ -66,7 +66,7 @@ namespace Dalronia.Drawing.Document.Rendering
 		/// Default state for a fresh page: identity transform, black stroke and fill, width 1,
 		/// miter limit 10.
 		/// </summary>
-		public override PenStyle CreateStyle( bool initial )
+		public override PenStyle CreateStrokeStyle( bool initial )
 		{
 			PathStyle style = new PathStyle();
 			style.Transform = new AffineMatrix();
@@ -76,13 +76,13 @@ namespace Dalronia.Drawing.Document.Rendering
 			style.Width = 1;
 			style.LineCap = System.Drawing.Drawing2D.LineCap.NoAnchor;
 			style.LineJoin = System.Drawing.Drawing2D.LineJoin.Miter;
-			style.Text.Mode = PageFlags.Right;
-			style.Text.Scale = 1;
+			style.Text.RenderMode = PageFlags.Right;
+			style.Text.HorizontalScale = 1;
 			style.Text.Matrix = new AffineMatrix();
 			return style;
 		}
 
-		public override Page2 CreateGroup( Rectangle2 bounds )
+		public override Page2 CreatePage( Rectangle2 bounds )
 		{
 			Page2 group = new TiffGroup( this, bounds );
 			this.groups.Add( group );

@@ -23,7 +23,7 @@ namespace Dalronia.Drawing.Document.Rendering
 				pattern.Render( graphics, matrix, options );
 		}
 		
-		protected override ContentWriter CreateNode( OutlineLevel level )
+		protected override ContentWriter CreateLevel( OutlineLevel level )
 		{
 			return new ContentRecorder( this, level );
 		}
@@ -32,9 +32,9 @@ namespace Dalronia.Drawing.Document.Rendering
 		/// Copying from another TiffGroup embeds each source recorder as a transformed reference,
 		/// not as copied elements.
 		/// </summary>
-		public override void CopyElementsFrom( Page2 source, Dalronia.Core.Rectangle2 position, OutlineLevel level )
+		public override void AddPosition( Page2 source, Dalronia.Core.Rectangle2 position, OutlineLevel level )
 		{
-			base.CopyElementsFrom( source, position, level );
+			base.AddPosition( source, position, level );
 			
 			TiffGroup group = source as TiffGroup;
 			if( group != null )

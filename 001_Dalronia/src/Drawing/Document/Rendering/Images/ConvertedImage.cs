@@ -1,3 +1,4 @@
+using Canvas = Dalronia.Drawing.Document.Page2;
 using System.Collections;
 
 using Dalronia;

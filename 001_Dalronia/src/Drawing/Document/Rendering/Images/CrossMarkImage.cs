@@ -17,7 +17,7 @@ namespace Dalronia.Drawing.Document.Rendering.Images
                         n0108.Add(new Page(this, 0));
                 }
 
-                protected override void InitializePage(out Dalronia.Drawing.Document.Faces.Canvas destination, out Dalronia.Core.Rectangle2 bounds, out AffineMatrix matrix, out Dalronia.Drawing.Document.Faces.LayerState level, out Dalronia.Drawing.Document.Content.IVisibilityRule visibilityRule, Dalronia.Drawing.Document.Image.Page page)
+                protected override void InitializePage(out Dalronia.Drawing.Document.Page2 destination, out Dalronia.Core.Rectangle2 bounds, out AffineMatrix matrix, out Dalronia.Drawing.Document.OutlineLevel level, out Dalronia.Drawing.Document.Content.IVisibilityRule visibilityRule, Dalronia.Drawing.Document.Image.Page page)
                 {
                         destination = null;
                         // A fixed 100 by 100 box is reported whatever the missing picture's size
@@ -28,7 +28,7 @@ namespace Dalronia.Drawing.Document.Rendering.Images
                         visibilityRule = null;
                 }
 
-                protected override bool DrawPage(Dalronia.Drawing.Document.Image.Page page, Dalronia.Drawing.Document.Faces.Canvas destination, Dalronia.Core.Rectangle2 position, Dalronia.Drawing.Document.Faces.PaintOptions writer, Dalronia.Core.ProgressTracker progress)
+                protected override bool DrawPage(Dalronia.Drawing.Document.Image.Page page, Dalronia.Drawing.Document.Page2 destination, Dalronia.Core.Rectangle2 position, Dalronia.Drawing.Document.ContentWriter writer, Dalronia.Core.ProgressTracker progress)
                 {
                         // The box is split into a 5 by 5 grid; with a 100 by 100 position each
                         // cell is 20 by 20.
