@@ -1,3 +1,5 @@
+using ConversionDocument = Dalronia.Drawing.Document.DocumentContext;
+using IRenderedDocument = Dalronia.Drawing.Document.IDocumentNode;
 using System.Collections;
 using Dalronia.Core;
 

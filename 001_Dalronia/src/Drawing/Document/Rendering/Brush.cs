@@ -7,6 +7,7 @@ using System.Drawing.Imaging;
 
 namespace Dalronia.Drawing.Document.Rendering
 {
+        using Graphics = System.Drawing.Graphics;
         /// <summary>
         /// Fill source that makes a fresh GDI+ brush on each call; the caller owns and disposes the
         /// returned brush.
@@ -519,7 +520,7 @@ namespace Dalronia.Drawing.Document.Rendering
                 /// Save and Restore must come in pairs on the same stack; a Restore with nothing
                 /// saved fails when it pops.
                 /// </summary>
-                public override void Apply(Graphics graphics, System.Collections.Stack states, AffineMatrix transform, VisibilityOptions options)
+                public override void Render(Graphics graphics, System.Collections.Stack states, AffineMatrix transform, VisibilityOptions options)
                 {
                         switch (nodeKind)
                         {

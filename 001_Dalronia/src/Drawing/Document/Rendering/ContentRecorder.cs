@@ -3,6 +3,7 @@ using System.Collections;
 using Core=Dalronia.Core;
 using TransformMatrix = Dalronia.Drawing.AffineMatrix;
 using ShapeOptions = Dalronia.Drawing.Document.PageFlags;
+using VisibilityFlags = Dalronia.Drawing.Document.VisibilityOptions;
 
 namespace Dalronia.Drawing.Document.Rendering {
 	//--------------------------------------------------------------------------

@@ -26,7 +26,7 @@ namespace Dalronia.Drawing.Document.Rendering
       return (options.Print2 ? this.PrintFlag : this.ShowFlag) && (this.ParentFilter == null || this.ParentFilter.Visible(options));
     }
 
-    public virtual void Draw(
+    public virtual void Render(
       System.Drawing.Graphics graphics,
       System.Collections.Stack stack,
       AffineMatrix matrix,

@@ -2,6 +2,8 @@ using System.Collections;
 using Core=Dalronia.Core;
 using Dalronia.Drawing;
 using ShapeOptions = Dalronia.Drawing.Document.PageFlags;
+using TransformMatrix = Dalronia.Drawing.AffineMatrix;
+using VisibilityFlags = Dalronia.Drawing.Document.VisibilityOptions;
 
 namespace Dalronia.Drawing.Document.Rendering {
 	//--------------------------------------------------------------------------

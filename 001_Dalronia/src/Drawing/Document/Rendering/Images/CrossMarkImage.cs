@@ -9,7 +9,7 @@ namespace Dalronia.Drawing.Document.Rendering.Images
         /// </summary>
         internal class CrossMarkImage : Dalronia.Drawing.Document.Image
         {
-                public CrossMarkImage(Dalronia.Drawing.Document.Faces.ConversionDocument document, Dalronia.Core.Source source)
+                public CrossMarkImage(Dalronia.Drawing.Document.DocumentContext document, Dalronia.Core.Source source)
                         : base(document, source)
                 {
                         // A single page with z-order 0 is added here, so the placeholder never has
@@ -24,7 +24,7 @@ namespace Dalronia.Drawing.Document.Rendering.Images
                         // was; callers scale the drawing into the position they pass.
                         bounds = new Rectangle2(0d, 0d, 100d, 100d);
                         matrix = new AffineMatrix();
-                        level = new Dalronia.Drawing.Document.Faces.LayerState();
+                        level = new Dalronia.Drawing.Document.OutlineLevel();
                         visibilityRule = null;
                 }
 

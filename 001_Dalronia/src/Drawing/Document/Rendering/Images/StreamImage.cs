@@ -1,3 +1,7 @@
+using LayerState = Dalronia.Drawing.Document.OutlineLevel;
+using PaintOptions = Dalronia.Drawing.Document.ContentWriter;
+using ConversionDocument = Dalronia.Drawing.Document.DocumentContext;
+using IRenderedDocument = Dalronia.Drawing.Document.IDocumentNode;
 using Canvas = Dalronia.Drawing.Document.Page2;
 using System;
 using System.Collections.Generic;
