@@ -4,10 +4,6 @@ using System.Collections;
 using System.Globalization;
 using Dalronia;
 using Dalronia.Core;
-using SrcInfo = Dalronia.Core.DynamicTypeDescriptor.SrcInfoAttribute;
-using SrcUnit = Dalronia.Core.DynamicTypeDescriptor.SrcUnitAttribute;
-using SrcPropertyControl = Dalronia.Core.DynamicTypeDescriptor.SrcPropertyControlAttribute;
-using SrcCancelConversion = Dalronia.Core.DynamicTypeDescriptor.SrcCancelConversionAttribute;
 using PropertyKind = Dalronia.Core.DynamicTypeDescriptor.PropertyKind;
 using ConverterMember = Dalronia.Core.DynamicTypeDescriptor.ConverterMember;
 

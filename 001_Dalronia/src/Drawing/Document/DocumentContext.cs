@@ -1,6 +1,7 @@
 using DocumentResources = Dalronia.Drawing.FontProvider;
 namespace Dalronia.Drawing.Document
 {
+    using Rectangle2 = Dalronia.Core.Rectangle2;
     using Dalronia;
     using Dalronia.Core;
     using Dalronia.Drawing;

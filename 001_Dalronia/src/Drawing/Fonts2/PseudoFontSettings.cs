@@ -3,6 +3,11 @@ using System.ComponentModel;
 using System.Globalization;
 
 using Dalronia.Core;
+using PropertyDefinitionAttribute = Dalronia.Core.DynamicTypeDescriptor.ConfigurationPropertyAttribute;
+using ToggleAttribute = Dalronia.Core.DynamicTypeDescriptor.PseudoPropertyAttribute;
+using ReflectAttribute = Dalronia.Core.DynamicTypeDescriptor.UnitsPropertyAttribute;
+using ValueListAttribute = Dalronia.Core.DynamicTypeDescriptor.UnitsAttribute;
+using PropertyChangeAttribute = Dalronia.Core.DynamicTypeDescriptor.PropertyHandlerAttribute;
 
 namespace Dalronia.Drawing.Fonts2
 {

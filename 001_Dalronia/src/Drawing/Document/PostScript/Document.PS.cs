@@ -11,6 +11,8 @@ using Dalronia.Xml;
 using Dalronia.Xml.n00D4;
 namespace Dalronia.Drawing.Document.PostScript
 {
+    using FontInfo = Dalronia.Drawing.Fonts2.FontInfo;
+    using String = System.String;
     class PostScriptDocument : DocumentContext
     {
         PdfExportOptions options;
