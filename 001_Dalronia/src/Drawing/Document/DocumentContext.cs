@@ -55,7 +55,7 @@ namespace Dalronia.Drawing.Document
             // The output is recorded before loading, so it is still marked on Save and disposed
             // with this context even when Load2 returns null.
             this.sources.Add(output);
-            IDocumentNode item = this.resources.ImageBuilder.Load2(source, this, output, this.attachments);
+            IDocumentNode item = this.resources.ImageBuilder.Convert(source, this, output, this.attachments);
             if (item != null)
             {
                 // Add rejects a node whose Document is another context, and gives the node a name
@@ -72,7 +72,7 @@ namespace Dalronia.Drawing.Document
                 throw new ObjectDisposedException("ArtDoc");
             }
             this.sources.Add(output);
-            IDocumentNode item = this.resources.ImageBuilder.Load2(source, this, output, this.attachments, name);
+            IDocumentNode item = this.resources.ImageBuilder.Convert(source, this, output, this.attachments, name);
             if (item != null)
             {
                 this.placedDocs.Add(item);
@@ -209,6 +209,10 @@ namespace Dalronia.Drawing.Document
             get
             {
                 return this.resources;
+            }
+            protected set
+            {
+                this.resources = value;
             }
         }
 

@@ -20,6 +20,7 @@ namespace Dalronia.Drawing.Document
         protected DocumentContext document;
         protected SortedList levels;
         protected ContentWriter currentLevel;
+        protected ContentWriter writer;
         protected Dalronia.Core.Rectangle2 bounds;
         protected bool disposed;
         protected internal Stack stateStack = new Stack();
@@ -89,6 +90,21 @@ namespace Dalronia.Drawing.Document
             get
             {
                 return this.currentLevel;
+            }
+        }
+
+        /// <summary>
+        /// The writer of the page's default level; a page sets it when it is built.
+        /// </summary>
+        public ContentWriter Writer
+        {
+            get
+            {
+                return this.writer;
+            }
+            protected set
+            {
+                this.writer = value;
             }
         }
 

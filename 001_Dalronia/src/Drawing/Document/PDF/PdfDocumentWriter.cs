@@ -43,20 +43,20 @@ namespace Dalronia.Drawing.Document.PDF
 			exporter.PrepareOptions(uiPrg);
 			exporter.ApplyOutputIntent(document.Catalog, uiPrg);
 
-			Renderer             = new PdfRenderer((FontMatcher)null, this.OutputOptions.Type1Fonts, !this.OutputOptions.OnlyType1Fonts, this.OutputOptions.EmbedSystemFonts, this.OutputOptions.MakeSubsets && this.OutputOptions.EmbedSystemFonts, uiPrg, config);
+			Resources             = new FontProvider((FontMatcher)null, this.OutputOptions.Type1Fonts, !this.OutputOptions.OnlyType1Fonts, this.OutputOptions.EmbedSystemFonts, this.OutputOptions.MakeSubsets && this.OutputOptions.EmbedSystemFonts, uiPrg, config);
 
 			if (exporter.SupportsPdfInput)
-				ExtraFormats.Add(new PdfDocument.PdfFormat());
+				attachments.Add(new PdfDocument.PdfFormat());
 
 			if (outputOptions.OnlyType1Fonts)
 			{
-				Renderer.Fonts.Clear(true);
+				Resources.Fonts.Clear(true);
 			}
 			else
 			{
-				Renderer.Fonts.Load(config);
+				Resources.Fonts.Load(config);
 			}
-			Renderer.Formats.AddRange(ExtraFormats);
+			Resources.resourceList.AddRange(attachments);
 
 			if (outputOptions.Type1Fonts)
 			{
@@ -68,10 +68,10 @@ namespace Dalronia.Drawing.Document.PDF
 				{
 					arr.Add(new Dalronia.Drawing.Documents.PDF.FontItem((Dalronia.Drawing.Documents.PDF.PdfGlyphCode)i, imgFontConfig.Settings));
 				}
-				Renderer.Fonts.AddFonts(arr);
+				Resources.Fonts.AddFonts(arr);
 			}
 
-			Renderer.ItemFilter += new NodePredicate(ShouldIncludeItem);
+			Resources.FontRequested += new NodePredicate(ShouldIncludeItem);
 		}
 
 		protected virtual void ApplyFontResource(IFont xobj, Hashtable fontTable)
@@ -345,15 +345,15 @@ namespace Dalronia.Drawing.Document.PDF
 
 		public override PageBase AddPage(Rectangle2 cfg)
 		{
-			PdfPageRenderer result = new PdfPageRenderer(this, PageList.Count, cfg);
-			PageList.Add(result);
+			PdfPageRenderer result = new PdfPageRenderer(this, pageList.Count, cfg);
+			pageList.Add(result);
 			return result;
 		}
 
 		public override void Save(Stream stream, string path, DocumentEncryption encryption, bool optimizeScans)
 		{
 			// A document with no pages cannot be written, so saving fails early.
-			if (PageList.Count == 0)
+			if (pageList.Count == 0)
 			{
 				throw new Error("Can not save empty PDF document.", (object)null);
 			}
@@ -381,7 +381,7 @@ namespace Dalronia.Drawing.Document.PDF
 					}
 				}
 
-				foreach (PdfPageRenderer page in PageList)
+				foreach (PdfPageRenderer page in pageList)
 				{
 					Dalronia.Pdf.Page curPg = document.Writer.Add();
 					page.WritePage(curPg, false);

@@ -26,11 +26,11 @@ namespace Dalronia.Drawing.Document.PostScript
             Dalronia.Dom.Nodes.NodeTypes.Init();
             options = config.GetChild("pdf-output") as PdfExportOptions;
             // Subsetting is requested only when system fonts are embedded.
-            FontSource = new FontProvider((FontMatcher)null, options.Type1Fonts, !options.OnlyType1Fonts, options.EmbedSystemFonts, options.MakeSubsets && options.EmbedSystemFonts, progress, config);
+            Resources = new FontProvider((FontMatcher)null, options.Type1Fonts, !options.OnlyType1Fonts, options.EmbedSystemFonts, options.MakeSubsets && options.EmbedSystemFonts, progress, config);
 
             // With only Type 1 fonts allowed the entry list is emptied instead of loaded from the
             // configuration.
-            if (options.OnlyType1Fonts) FontSource.Entries.Clear(true); else FontSource.Entries.Load(config);
+            if (options.OnlyType1Fonts) Resources.Fonts.Clear(true); else Resources.Fonts.Load(config);
             if (options.Type1Fonts)
             {
                 FontConfig settings = config.GetChild("font") as FontConfig;
@@ -40,13 +40,13 @@ namespace Dalronia.Drawing.Document.PostScript
                 {
                     fonts.Add(new FontItem((PdfGlyphCode)i, settings.Settings));
                 }
-                FontSource.Entries.AddFonts(fonts);                
+                Resources.Fonts.AddFonts(fonts);                
             }
 
-            FontSource.EntryFilter += new NodePredicate(FilterEntry); ;               
-            FontSource.FontLoaded +=new NodeAction(DisableLayoutPass);
+            Resources.FontRequested += new NodePredicate(FilterEntry); ;               
+            Resources.RenderCompleted +=new NodeAction(DisableLayoutPass);
             
-            resources = new PostScriptResourceWriter(config, FontSource, options);
+            resources = new PostScriptResourceWriter(config, Resources, options);
             resources.Report = progress;
             if (config != null)
             {

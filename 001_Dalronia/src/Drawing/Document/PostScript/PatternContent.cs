@@ -1,3 +1,6 @@
+using ImageContext = Dalronia.Drawing.Document.Page2;
+using GraphicsWriterBase = Dalronia.Drawing.Document.ContentWriter;
+using PageLevel = Dalronia.Drawing.Document.OutlineLevel;
 namespace Dalronia.Drawing.Document.PostScript
 {
 	using System.IO;
@@ -88,16 +91,16 @@ namespace Dalronia.Drawing.Document.PostScript
 		}
 
 		#region CreateEntry
-		protected override GraphicsWriterBase CreateEntry(PageLevel level)
+		protected override GraphicsWriterBase CreateLevel(PageLevel level)
 		{
 			return new PdfContentWriter(this, level, resources);
 		}
 		#endregion
 
 		#region MergeInto
-		public override void MergeInto(ImageContext source, Rectangle2 position, PageLevel level)
+		public override void AddPosition(ImageContext source, Rectangle2 position, PageLevel level)
 		{
-			base.MergeInto(source, position, level);
+			base.AddPosition(source, position, level);
 			PatternContent pattern = source as PatternContent;
 			if (pattern != null)
 			{

@@ -14,6 +14,7 @@ using Dalronia.Drawing.Images;
 
 namespace Dalronia.Drawing.Document.PostScript
 {
+    using Image = System.Drawing.Image;
     internal class PdfContentWriter : ContentWriter
     {
         protected const byte SpaceChar = (byte)' ';

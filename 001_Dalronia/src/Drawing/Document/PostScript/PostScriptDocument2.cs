@@ -1,3 +1,7 @@
+using DocumentBase = Dalronia.Drawing.Document.PageBase;
+using ImageContext = Dalronia.Drawing.Document.Page2;
+using GraphicsWriterBase = Dalronia.Drawing.Document.ContentWriter;
+using PageLevel = Dalronia.Drawing.Document.OutlineLevel;
 using System;
 using System.Collections;
 using System.IO;
@@ -18,9 +22,9 @@ namespace Dalronia.Drawing.Document.PostScript
 		
 		public PostScriptDocument2(PostScriptDocument document, int pageIndex, Rectangle2 mediaBox, PostScriptResourceWriter resources) : base(document, pageIndex, mediaBox) {
 			Resources = resources;
-			// Indexing with a new default level creates that level's writer through CreatePage, so
+			// Indexing with a new default level creates that level's writer through CreateLevel, so
 			// every page has at least one writer before any drawing happens.
-			DefaultWriter = this[new PageLevel()];
+			Writer = this[new PageLevel()];
 		}
 
 		/// <summary>
@@ -412,7 +416,7 @@ namespace Dalronia.Drawing.Document.PostScript
 			output.Write(aBytes, 0, aBytes.Length);
 		}
 
-		protected override GraphicsWriterBase CreatePage(PageLevel level) {
+		protected override GraphicsWriterBase CreateLevel(PageLevel level) {
 			// Every new level writer starts with a saved graphics state, which brackets that
 			// level's content on its own.
 			return new PdfContentWriter(this, level, Resources).SaveState();
@@ -422,8 +426,8 @@ namespace Dalronia.Drawing.Document.PostScript
 		/// After normal rendering, a pattern canvas also has each of its entries written as a form
 		/// call onto the page level that entry resolves to.
 		/// </summary>
-		public override void RenderPageContent(ImageContext canvas, Rectangle2 position, PageLevel level) {
-			base.RenderPageContent(canvas, position, level);
+		public override void AddPosition(ImageContext canvas, Rectangle2 position, PageLevel level) {
+			base.AddPosition(canvas, position, level);
 			if (canvas is PatternContent pattern) {
 				// The entries must be prepared before they are enumerated.
 				pattern.PrepareEntries();

@@ -1,3 +1,4 @@
+using ExportOptions = Dalronia.Drawing.FontProvider;
 namespace Dalronia.Drawing.Document.PostScript
 {
 	using System;
@@ -74,8 +75,8 @@ namespace Dalronia.Drawing.Document.PostScript
 				font = (font as DecoratedFont).Parent;
 
 			string vTag = (font.Metrics as FontFile2).FormatName;
-			if (vTag == "OpenType") options.n0067.Warnings.Add(new Error("OpenType fonts are not supported in conversion to PS", (object)font.FamilyName));
-			if (font.IsFixedPitch) options.n0067.Warnings.Add(new Warning("Vertical fonts are not supported in conversion to PS", font.FamilyName));
+			if (vTag == "OpenType") options.Resolver.Warnings.Add(new Error("OpenType fonts are not supported in conversion to PS", (object)font.FamilyName));
+			if (font.IsFixedPitch) options.Resolver.Warnings.Add(new Warning("Vertical fonts are not supported in conversion to PS", font.FamilyName));
 
 			TrueTypeFont s = new TrueTypeFont();
 			StreamWriter writer = new StreamWriter(stream);

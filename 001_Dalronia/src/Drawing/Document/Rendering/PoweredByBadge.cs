@@ -15,7 +15,7 @@ namespace Dalronia.Drawing.Document.Rendering {
 		//--------------------------------------------------------------------------
 		public PoweredByBadge(TiffDocument document, int index, Core.Rectangle2 bounds) : base(document, index, bounds) {
 			// Setting the default writer creates the recorder for the root outline level.
-			DefaultWriter = this[new OutlineLevel()];
+			Writer = this[new OutlineLevel()];
 		}
 		private void BuildBadge() {
 			// This makes the method safe to call on every Render, because the badge is recorded
