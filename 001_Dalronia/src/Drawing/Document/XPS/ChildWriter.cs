@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 
 using Dalronia.Core.Codes;
+using Dalronia.Filters.Zip;
 using Dalronia.Core;
 using Dalronia.Drawing.Fonts;
 using Dalronia.Fonts;
@@ -347,7 +348,7 @@ namespace Dalronia.Drawing.Document.XPS {
     /// </summary>
     public void WriteRelationships( string path, ZipOutputStream output ) {
       ZipEntry entry = new ZipEntry( path );
-      entry.ErrorCode = ErrorCode.Warning;
+      entry.CompressionMethod = CompressionMethod.Deflated;
       output.PutNextEntry( entry );
       XmlTextWriter xml = new XmlTextWriter( output, System.Text.Encoding.UTF8 );
       xml.Formatting = Formatting.Indented;

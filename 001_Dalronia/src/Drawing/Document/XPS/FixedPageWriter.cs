@@ -411,7 +411,7 @@ namespace Dalronia.Drawing.Document.XPS
 			string fileName = (document as XpsDocumentWriter).DocumentPath;
 
 			ZipEntry entry = new ZipEntry(fileName + "/Pages/" + (number + 1) + ".fpage");
-			entry.Method = CompressionMethod.Deflated;
+			entry.CompressionMethod = CompressionMethod.Deflated;
 			output.PutNextEntry(entry);
 
             // The watermark must be added before the layers and links are serialized below, or it

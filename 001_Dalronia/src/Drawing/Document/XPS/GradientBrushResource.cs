@@ -4,6 +4,7 @@ using System.IO;
 using System.Xml;
 
 using Dalronia.Core.Codes;
+using Dalronia.Filters.Zip;
 using Dalronia.Core;
 using Dalronia.Drawing.Colors;
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Xml;
 
 using Dalronia.Core.Codes;
+using Dalronia.Filters.Zip;
 
 namespace Dalronia.Drawing.Document.XPS {
   /// <summary>
@@ -81,7 +82,7 @@ namespace Dalronia.Drawing.Document.XPS {
     public void WriteRelationships( ZipOutputStream output ) {
       // The first character of basePath is dropped to form the zip entry name.
       ZipEntry entry = new ZipEntry( basePath.Substring( 1 ) + "_rels/FixedDocument.fdoc.rels" );
-      entry.ErrorCode = ErrorCode.Warning;
+      entry.CompressionMethod = CompressionMethod.Deflated;
       output.PutNextEntry( entry );
       XmlTextWriter xml = new XmlTextWriter( output, System.Text.Encoding.UTF8 );
       xml.Formatting = Formatting.Indented;

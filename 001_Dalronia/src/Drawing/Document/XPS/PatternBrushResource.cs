@@ -4,6 +4,7 @@ using System.Text;
 using System.Xml;
 
 using Dalronia.Core.Codes;
+using Dalronia.Filters.Zip;
 using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Drawing.Document.XPS {

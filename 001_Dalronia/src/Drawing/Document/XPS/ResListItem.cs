@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 
 using Dalronia.Core.Codes;
+using Dalronia.Filters.Zip;
 
 namespace Dalronia.Drawing.Document.XPS {
   /// <summary>
@@ -75,7 +76,7 @@ namespace Dalronia.Drawing.Document.XPS {
         // Zip entry names drop the first character of the part URI, so Path must start with that
         // separator.
         ZipEntry entry = new ZipEntry( partUri.Substring( 1 ) );
-        entry.ErrorCode = ErrorCode.Warning;
+        entry.CompressionMethod = CompressionMethod.Deflated;
         output.PutNextEntry( entry );
         // Width and height are treated as 1/72-inch units and become 96-per-inch pixels; for
         // example, 144 x 72 becomes 192 x 96. The casts truncate, so a size below 0.75 gives zero,

@@ -64,7 +64,7 @@ namespace Dalronia.Drawing.Document.XPS
             {
                 // The leading character of the part path is removed to form the zip entry name.
                 ZipEntry entry = new ZipEntry(_uri.Substring(1));
-                entry.Method = CompressionMethod.Deflated;
+                entry.CompressionMethod = CompressionMethod.Deflated;
                 output.PutNextEntry(entry);
 
                 MemoryStream stream = new MemoryStream();
