@@ -142,7 +142,7 @@ namespace Dalronia.Xml {
   /// <summary>
   /// Number with a unit. Type -1 marks it as a length for callers that switch on Type.
   /// </summary>
-  internal struct LengthValue : IAttributeValue
+  internal struct LengthValue : FO.IAttributeValue
   {
     private LengthUnit unit;
     private double amount;
@@ -188,11 +188,11 @@ namespace Dalronia.Xml {
       }
     }
 
-    public IAttributeValue Resolve(IContext context)
+    public FO.IAttributeValue Resolve(IContext context)
     {
       // The struct is passed by reference to the context and the result is boxed. With no context
       // the value comes back unchanged.
-      return (IAttributeValue)(context != null ? context.Resolve(ref this) : this);
+      return (FO.IAttributeValue)(context != null ? context.Resolve(ref this) : this);
     }
 
     public LengthValue ToLength(IContext context, double reference)
@@ -228,7 +228,7 @@ namespace Dalronia.Xml {
       return context != null ? context.Resolve(ref this) : this;
     }
 
-    LengthValue IAttributeValue.ToLength(IContext context, PropertyName reference, PropertyName name)
+    LengthValue FO.IAttributeValue.ToLength(IContext context, PropertyName reference, PropertyName name)
     {
       switch (Unit)
       {
@@ -330,7 +330,7 @@ namespace Dalronia.Xml {
     /// <summary>
     /// Compares units only, not amounts. Any value that is not a length gives false.
     /// </summary>
-    public bool HasSameUnit(IAttributeValue other)
+    public bool HasSameUnit(FO.IAttributeValue other)
     {
       if (other is LengthValue)
         return ((LengthValue)other).Unit == unit;

@@ -17,7 +17,7 @@ namespace Dalronia.Xml
 	/// An arithmetic expression is a combination of operands (values) and operators.
 	/// </para>
 	/// </remarks>
-	internal class BinaryExpression : IAttributeValue
+	internal class BinaryExpression : FO.IAttributeValue
 	{
 		#region Constructors
 
@@ -25,7 +25,7 @@ namespace Dalronia.Xml
 		/// Operands are stored as given; a null left or right is allowed and stands for a unary
 		/// form, which Resolve and Evaluate treat specially.
 		/// </summary>
-		public BinaryExpression(IAttributeValue leftOperand, IAttributeValue rightOperand, BinaryOperator operation): base()
+		public BinaryExpression(FO.IAttributeValue leftOperand, FO.IAttributeValue rightOperand, BinaryOperator operation): base()
 		{
 			left = leftOperand;
 			right = rightOperand;
@@ -151,7 +151,7 @@ namespace Dalronia.Xml
 		/// <summary>
 		/// Left operand
 		/// </summary>
-		public IAttributeValue Left
+		public FO.IAttributeValue Left
 		{
 			get
 			{
@@ -162,7 +162,7 @@ namespace Dalronia.Xml
 		/// <summary>
 		/// Right operand
 		/// </summary>
-		public IAttributeValue Right
+		public FO.IAttributeValue Right
 		{
 			get
 			{
@@ -182,9 +182,9 @@ namespace Dalronia.Xml
 		}
 
 		#endregion
-		#region [IAttributeValue] Interface Methods
+		#region [FO.IAttributeValue] Interface Methods
 
-		int IAttributeValue.Type
+		int FO.IAttributeValue.Type
 		{
 			get
 			{
@@ -194,7 +194,7 @@ namespace Dalronia.Xml
 			}
 		}
 
-		IAttributeValue IAttributeValue.Resolve(IContext context)
+		FO.IAttributeValue FO.IAttributeValue.Resolve(IContext context)
 		{
 			// A missing right operand means a unary form. Unary plus yields the left value, and
 			// unary minus on a length negates it, keeping its unit. Anything else stays
@@ -219,8 +219,8 @@ namespace Dalronia.Xml
 			{
 				// The left operand may be null here, and then the pair is never folded; the
 				// expression is returned unchanged.
-				IAttributeValue left = this.left == null ? null : this.left.Resolve(context);
-				IAttributeValue right = this.right.Resolve(context);
+				FO.IAttributeValue left = this.left == null ? null : this.left.Resolve(context);
+				FO.IAttributeValue right = this.right.Resolve(context);
 
 				if (left != null && left is LengthValue && right != null && right is LengthValue)
 				{
@@ -327,7 +327,7 @@ namespace Dalronia.Xml
 			return this;
 		}
 
-		LengthValue IAttributeValue.ToLength(IContext context, Double parentValue)
+		LengthValue FO.IAttributeValue.ToLength(IContext context, Double parentValue)
 		{
 			LengthValue left = null;
 			
@@ -448,7 +448,7 @@ namespace Dalronia.Xml
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 		
-		LengthValue IAttributeValue.ToLength(IContext context, PropertyName baseName)
+		LengthValue FO.IAttributeValue.ToLength(IContext context, PropertyName baseName)
 		{
 			// Unlike the parentValue overload, this one calls both operands directly, so it needs
 			// both left and right to be non-null.
@@ -544,7 +544,7 @@ namespace Dalronia.Xml
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		LengthValue IAttributeValue.ToLength(
+		LengthValue FO.IAttributeValue.ToLength(
 			IContext context, 
 			PropertyName baseName, 
 			PropertyName name)
@@ -644,11 +644,11 @@ namespace Dalronia.Xml
 			return new LengthValue(Double.NaN, LengthValue.LengthUnit.None);
 		}
 
-		double IAttributeValue.GetAbsolute(IContext context, PropertyName baseName)
+		double FO.IAttributeValue.GetAbsolute(IContext context, PropertyName baseName)
 		{
 			// The result is an absolute number only when the expression evaluates to points; any
 			// other unit, or no unit, gives NaN.
-			LengthValue left = ((IAttributeValue)this).ToLength(context, baseName);
+			LengthValue left = ((FO.IAttributeValue)this).ToLength(context, baseName);
 				
 			if (left.Unit == LengthValue.LengthUnit.Point)
 			{
@@ -658,7 +658,7 @@ namespace Dalronia.Xml
 			return double.NaN;
 		}
 
-		bool IAttributeValue.HasSameUnit(IAttributeValue other)
+		bool FO.IAttributeValue.HasSameUnit(FO.IAttributeValue other)
 		{
 			// True if either operand shares the other value's unit; the right operand is checked
 			// first.
@@ -674,12 +674,12 @@ namespace Dalronia.Xml
 		/// <summary>
 		/// Left operand
 		/// </summary>
-		protected IAttributeValue left;
+		protected FO.IAttributeValue left;
 
 		/// <summary>
 		/// Right operand
 		/// </summary>
-		protected IAttributeValue right;
+		protected FO.IAttributeValue right;
 
 		/// <summary>
 		/// <see cref="Dalronia.Xml.BinaryExpression.BinaryOperator" /> 

@@ -7,7 +7,7 @@ namespace Dalronia.Xml {
 #region RGB
 
 	// An RGB color attribute with an alpha component
-	internal class ColorAttribute : IAttributeValue {
+	internal class ColorAttribute : FO.IAttributeValue {
 		protected double alpha, red, green, blue;
 
 		/// <summary>
@@ -62,31 +62,31 @@ namespace Dalronia.Xml {
 		/// </summary>
 		public static readonly ColorAttribute Transparent = new ColorAttribute(0, 0, 0, 0);
 
-		int IAttributeValue.Type {
+		int FO.IAttributeValue.Type {
 			get {return ObjectKind.Color;}
 		}
-		IAttributeValue IAttributeValue.Resolve(IContext context) {
+		FO.IAttributeValue FO.IAttributeValue.Resolve(IContext context) {
 			return this;
 		}
 		/// <summary>
 		/// A colour has no length, so every length query gives NaN with no unit.
 		/// </summary>
-		LengthValue IAttributeValue.ToLength(IContext context, double reference) {
+		LengthValue FO.IAttributeValue.ToLength(IContext context, double reference) {
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
-		LengthValue IAttributeValue.ToLength(IContext context, PropertyName property) {
+		LengthValue FO.IAttributeValue.ToLength(IContext context, PropertyName property) {
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
-		LengthValue IAttributeValue.ToLength(IContext context, PropertyName property, PropertyName name) {
+		LengthValue FO.IAttributeValue.ToLength(IContext context, PropertyName property, PropertyName name) {
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
-		double IAttributeValue.GetAbsolute(IContext context, PropertyName property) {
+		double FO.IAttributeValue.GetAbsolute(IContext context, PropertyName property) {
 			return double.NaN;
 		}
 		/// <summary>
 		/// Always false, even when other is this same instance.
 		/// </summary>
-		bool IAttributeValue.HasSameUnit(IAttributeValue other) {
+		bool FO.IAttributeValue.HasSameUnit(FO.IAttributeValue other) {
 			return false;
 		}
 		/// <summary>
@@ -175,35 +175,35 @@ namespace Dalronia.Xml {
 	}
 
 	// An attribute that has a fixed set of possible values.
-	internal class XmlEnum : IAttributeValue {
+	internal class XmlEnum : FO.IAttributeValue {
 		private byte kind;
 		public XmlEnum(byte value) { kind = value; }
 
 		/// <summary>
 		/// The stored byte is reported as the type, so it is always from 0 to 255.
 		/// </summary>
-		int IAttributeValue.Type {
+		int FO.IAttributeValue.Type {
 			get {return kind;}
 		}
 		/// <summary>
 		/// Returns itself without using the context.
 		/// </summary>
-		IAttributeValue IAttributeValue.Resolve(IContext context) {
+		FO.IAttributeValue FO.IAttributeValue.Resolve(IContext context) {
 			return this;
 		}
-		LengthValue IAttributeValue.ToLength(IContext context, double reference) {
+		LengthValue FO.IAttributeValue.ToLength(IContext context, double reference) {
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
-		LengthValue IAttributeValue.ToLength(IContext context, PropertyName property) {
+		LengthValue FO.IAttributeValue.ToLength(IContext context, PropertyName property) {
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
-		LengthValue IAttributeValue.ToLength(IContext context, PropertyName property, PropertyName name) {
+		LengthValue FO.IAttributeValue.ToLength(IContext context, PropertyName property, PropertyName name) {
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
-		double IAttributeValue.GetAbsolute(IContext context, PropertyName property) {
+		double FO.IAttributeValue.GetAbsolute(IContext context, PropertyName property) {
 			return double.NaN;
 		}
-		bool IAttributeValue.HasSameUnit(IAttributeValue other) {
+		bool FO.IAttributeValue.HasSameUnit(FO.IAttributeValue other) {
 			return false;
 		}
 	}

@@ -24,19 +24,19 @@ namespace Dalronia.Xml {
     /// Groups several attribute values into one; resolving it resolves each part in place and
     /// yields the same instance.
     /// </summary>
-    internal class CompositeExpression : IAttributeValue
+    internal class CompositeExpression : FO.IAttributeValue
     {
         
-        public IAttributeValue[] Items;
+        public FO.IAttributeValue[] Items;
 
         
-        public CompositeExpression (IAttributeValue[] items)
+        public CompositeExpression (FO.IAttributeValue[] items)
         {
             this.Items = items;
         }
 
         
-        int IAttributeValue.Type
+        int FO.IAttributeValue.Type
         {
         
         	// Fixed type code -9 marks a compound value.
@@ -49,7 +49,7 @@ namespace Dalronia.Xml {
         /// result, so the array is changed in place and a second call resolves the already resolved
         /// parts.
         /// </summary>
-        IAttributeValue IAttributeValue.Resolve (IContext context)
+        FO.IAttributeValue FO.IAttributeValue.Resolve (IContext context)
         {
             if (Items != null)
             {
@@ -64,30 +64,30 @@ namespace Dalronia.Xml {
             return this;
         }
         
-        LengthValue IAttributeValue.ToLength (IContext context, double basis)
+        LengthValue FO.IAttributeValue.ToLength (IContext context, double basis)
         {
             // A compound value has no single length, so every length request yields NaN with no
             // unit.
             return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
         }
 
-        LengthValue IAttributeValue.ToLength (IContext context, PropertyName property)
+        LengthValue FO.IAttributeValue.ToLength (IContext context, PropertyName property)
         {
             return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
         }
 
-        LengthValue IAttributeValue.ToLength (IContext context, PropertyName property, PropertyName name)
+        LengthValue FO.IAttributeValue.ToLength (IContext context, PropertyName property, PropertyName name)
         {
             return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
         }
         
-        double IAttributeValue.GetAbsolute (IContext context, PropertyName property)
+        double FO.IAttributeValue.GetAbsolute (IContext context, PropertyName property)
         {
             // NaN for the same reason: no single number stands for the whole group.
             return double.NaN;
         }
 
-        bool IAttributeValue.HasSameUnit (IAttributeValue other)
+        bool FO.IAttributeValue.HasSameUnit (FO.IAttributeValue other)
         {
             // Never equal to anything, not even itself.
             return false;

@@ -11,7 +11,7 @@ namespace Dalronia.Xml
 	/// <summary>
 	/// This class represents a function call.
 	/// </summary>
-	internal class FunctionCall : IAttributeValue
+	internal class FunctionCall : FO.IAttributeValue
 	{
 		#region Constructors
 
@@ -19,7 +19,7 @@ namespace Dalronia.Xml
 		/// The arguments array is stored as given. Resolve and Evaluate read its Length, so it must
 		/// not be null when the context supplies a function.
 		/// </summary>
-		public FunctionCall(PropertyName name, IAttributeValue[] arguments)
+		public FunctionCall(PropertyName name, FO.IAttributeValue[] arguments)
 		{
 			this.name = name;
 			this.arguments = arguments;
@@ -57,7 +57,7 @@ namespace Dalronia.Xml
 		/// <summary>
 		/// Array of <see cref="Dalronia.Xml.IAttributeValue" />.
 		/// </summary>
-		public IAttributeValue[] Arguments
+		public FO.IAttributeValue[] Arguments
 		{
 			get
 			{
@@ -77,9 +77,9 @@ namespace Dalronia.Xml
 		}	
 
 		#endregion
-		#region [IAttributeValue] Interface Methods
+		#region [FO.IAttributeValue] Interface Methods
 		
-		int IAttributeValue.Type
+		int FO.IAttributeValue.Type
 		{
 			get
 			{
@@ -88,7 +88,7 @@ namespace Dalronia.Xml
 			}
 		}
 
-		IAttributeValue IAttributeValue.Resolve(IContext context)
+		FO.IAttributeValue FO.IAttributeValue.Resolve(IContext context)
 		{
 			// A null context, or a name the context doesn't know, leaves the call unresolved so it
 			// can be resolved later.
@@ -99,15 +99,15 @@ namespace Dalronia.Xml
 
 				if (function != null)
 				{
-					IAttributeValue[] pars =
-						new IAttributeValue[arguments.Length];
+					FO.IAttributeValue[] pars =
+						new FO.IAttributeValue[arguments.Length];
 
 					for (int i = 0; i < arguments.Length; i ++)
 					{
 						pars[i] = arguments[i].Resolve(context);
 					}
 	
-					IAttributeValue result = 
+					FO.IAttributeValue result = 
 						function(pars);
 
 					// A function returns null when it rejects its arguments; the call is then kept
@@ -126,7 +126,7 @@ namespace Dalronia.Xml
 			return this;
 		}
 
-		LengthValue IAttributeValue.ToLength(
+		LengthValue FO.IAttributeValue.ToLength(
 			IContext context, 
 			double parentValue)
 		{
@@ -143,15 +143,15 @@ namespace Dalronia.Xml
 
 				if (function != null)
 				{
-					IAttributeValue[] pars =
-						new IAttributeValue[arguments.Length];
+					FO.IAttributeValue[] pars =
+						new FO.IAttributeValue[arguments.Length];
 
 					for (int i = 0; i < arguments.Length; i ++)
 					{
 						pars[i] = arguments[i].Resolve(context);
 					}
 
-					IAttributeValue result =
+					FO.IAttributeValue result =
 						function(pars);
 
 					// Evaluate needs a number, so a function result that is a color or another
@@ -174,7 +174,7 @@ namespace Dalronia.Xml
 				LengthValue.LengthUnit.None);
 		}
 
-		LengthValue IAttributeValue.ToLength(
+		LengthValue FO.IAttributeValue.ToLength(
 			IContext context, 
 			PropertyName baseName)
 		{
@@ -185,15 +185,15 @@ namespace Dalronia.Xml
 
 				if (function != null)
 				{
-					IAttributeValue[] pars =
-						new IAttributeValue[arguments.Length];
+					FO.IAttributeValue[] pars =
+						new FO.IAttributeValue[arguments.Length];
 
 					for (int i = 0; i < arguments.Length; i ++)
 					{
 						pars[i] = arguments[i].Resolve(context);
 					}
 
-					IAttributeValue result =
+					FO.IAttributeValue result =
 						function(pars);
 
 					if (result == null || ! (result is LengthValue))
@@ -214,7 +214,7 @@ namespace Dalronia.Xml
 				LengthValue.LengthUnit.None);
 		}
 
-		LengthValue IAttributeValue.ToLength(
+		LengthValue FO.IAttributeValue.ToLength(
 			IContext context, 
 			PropertyName baseName,
 			PropertyName name)
@@ -237,8 +237,8 @@ namespace Dalronia.Xml
 				{
 					// One extra slot holds the target property name, wrapped as the last argument,
 					// so a context function can see which property it is computing.
-					IAttributeValue[] pars =
-						new IAttributeValue[this.arguments.Length + 1];
+					FO.IAttributeValue[] pars =
+						new FO.IAttributeValue[this.arguments.Length + 1];
 
 					for (int i = 0; i < this.arguments.Length; i ++)
 					{
@@ -247,7 +247,7 @@ namespace Dalronia.Xml
 					pars[pars.Length - 1] =
 						new n00D4.Name(name);
 
-					IAttributeValue result =
+					FO.IAttributeValue result =
 						function(pars);
 
 					if (result == null || ! (result is LengthValue))
@@ -267,12 +267,12 @@ namespace Dalronia.Xml
 				Double.NaN, 
 				LengthValue.LengthUnit.None);
 		}
-		double IAttributeValue.GetAbsolute(
+		double FO.IAttributeValue.GetAbsolute(
 			IContext context, 
 			PropertyName baseName)
 		{
 			LengthValue result = 
-				((IAttributeValue)this).ToLength(context, baseName);
+				((FO.IAttributeValue)this).ToLength(context, baseName);
 			
 			if (result.Unit == LengthValue.LengthUnit.Point)
 			{
@@ -281,7 +281,7 @@ namespace Dalronia.Xml
 			return double.NaN;
 		}
 
-		bool IAttributeValue.HasSameUnit(IAttributeValue other)
+		bool FO.IAttributeValue.HasSameUnit(FO.IAttributeValue other)
 		{
 			if (other != null)
 			{
@@ -310,7 +310,7 @@ namespace Dalronia.Xml
 
 		#region Protected members
 		
-		protected IAttributeValue[] arguments;
+		protected FO.IAttributeValue[] arguments;
 		protected PropertyName name;
 		#endregion
 	}
@@ -331,7 +331,7 @@ namespace Dalronia.Xml
 				return floorFunction;
 			}
 		}
-		private static IAttributeValue EvaluateFloor(IAttributeValue[] arguments)
+		private static FO.IAttributeValue EvaluateFloor(FO.IAttributeValue[] arguments)
 		{
 			if (arguments.Length == 1 && 
 				arguments[0] is LengthValue)
@@ -359,7 +359,7 @@ namespace Dalronia.Xml
 				return sqrtFunction;
 			}
 		}
-		private static IAttributeValue EvaluateSqrt(IAttributeValue[] arguments)
+		private static FO.IAttributeValue EvaluateSqrt(FO.IAttributeValue[] arguments)
 		{
 			if (arguments.Length == 1 && 
 				arguments[0] is LengthValue)
@@ -385,7 +385,7 @@ namespace Dalronia.Xml
 				return ceilingFunction;
 			}
 		}
-		private static IAttributeValue EvaluateCeiling(IAttributeValue[] arguments)
+		private static FO.IAttributeValue EvaluateCeiling(FO.IAttributeValue[] arguments)
 		{
 			if (arguments.Length == 1 && 
 				arguments[0] is LengthValue)
@@ -411,7 +411,7 @@ namespace Dalronia.Xml
 				return roundFunction;
 			}
 		}
-		private static IAttributeValue EvaluateRound(IAttributeValue[] arguments)
+		private static FO.IAttributeValue EvaluateRound(FO.IAttributeValue[] arguments)
 		{
 			if (arguments.Length == 1 && 
 				arguments[0] is LengthValue)
@@ -437,7 +437,7 @@ namespace Dalronia.Xml
 				return minFunction;
 			}
 		}
-		private static IAttributeValue EvaluateMin(IAttributeValue[] arguments)
+		private static FO.IAttributeValue EvaluateMin(FO.IAttributeValue[] arguments)
 		{
 			if (arguments.Length == 2 && 
 				arguments[0] is LengthValue && 
@@ -467,7 +467,7 @@ namespace Dalronia.Xml
 				return maxFunction;
 			}
 		}
-		private static IAttributeValue EvaluateMax(IAttributeValue[] arguments)
+		private static FO.IAttributeValue EvaluateMax(FO.IAttributeValue[] arguments)
 		{
 			if (arguments.Length == 2 && 
 				arguments[0] is LengthValue && 
@@ -495,7 +495,7 @@ namespace Dalronia.Xml
 				return absFunction;
 			}
 		}
-		private static IAttributeValue EvaluateAbs(IAttributeValue[] arguments)
+		private static FO.IAttributeValue EvaluateAbs(FO.IAttributeValue[] arguments)
 		{
 			if (arguments.Length == 1 && 
 				arguments[0] is LengthValue)
@@ -521,7 +521,7 @@ namespace Dalronia.Xml
 				return rgbFunction;
 			}
 		}
-		private static IAttributeValue EvaluateRgb(IAttributeValue[] arguments)
+		private static FO.IAttributeValue EvaluateRgb(FO.IAttributeValue[] arguments)
 		{
 			if (arguments.Length == 3 && 
 				arguments[0] is LengthValue && 
@@ -555,7 +555,7 @@ namespace Dalronia.Xml
 				return rgbIccFunction;
 			}
 		}
-		private static IAttributeValue EvaluateRgbIcc(IAttributeValue[] arguments)
+		private static FO.IAttributeValue EvaluateRgbIcc(FO.IAttributeValue[] arguments)
 		{
 			// Layout: r, g, b, then the profile name, then either the profile's own values or the
 			// spot and registration extras. Argument 3 must name the profile.
@@ -684,7 +684,7 @@ namespace Dalronia.Xml
 				return systemColorFunction;
 			}
 		}
-		private static IAttributeValue EvaluateSystemColor(IAttributeValue[] arguments)
+		private static FO.IAttributeValue EvaluateSystemColor(FO.IAttributeValue[] arguments)
 		{
 			if (arguments.Length == 1)
 			{
@@ -712,7 +712,7 @@ namespace Dalronia.Xml
 				return argbFunction;
 			}
 		}
-		private static IAttributeValue EvaluateArgb(IAttributeValue[] arguments)
+		private static FO.IAttributeValue EvaluateArgb(FO.IAttributeValue[] arguments)
 		{
 			if (arguments.Length == 4 && 
 				arguments[0] is LengthValue && 

@@ -124,21 +124,23 @@ using System.Collections;
     IXmlElement CreateElement(IAttributeCollection attributes, IList contents, Dalronia.Core.ProgressTracker tracker);
     }
 
+    namespace FO {
     internal interface IAttributeValue
     {
     int Type
     {
     get;
     }
-    IAttributeValue Resolve(IContext context);
+    FO.IAttributeValue Resolve(IContext context);
     LengthValue ToLength(IContext context, double reference);
     LengthValue ToLength(IContext context, PropertyName property);
     LengthValue ToLength(IContext context, PropertyName property, PropertyName name);
     double GetAbsolute(IContext context, PropertyName property);
-    bool HasSameUnit(IAttributeValue other);
+    bool HasSameUnit(FO.IAttributeValue other);
+    }
     }
 
-    internal interface IStringAttribute : IAttributeValue
+    internal interface IStringAttribute : FO.IAttributeValue
     {
     string Value
     {
@@ -149,15 +151,15 @@ using System.Collections;
     internal interface IContext
     {
     LengthValue Resolve(ref LengthValue value);
-    IAttributeValue FindAttribute(INamedAttribute name);
+    FO.IAttributeValue FindAttribute(INamedAttribute name);
     AttributeFunction GetFunction(PropertyName name);
     double GetNumber(PropertyName property);
     object GetValue();
     }
 
-    internal delegate IAttributeValue AttributeFunction(IAttributeValue[] arguments);
+    internal delegate FO.IAttributeValue AttributeFunction(FO.IAttributeValue[] arguments);
 
-    internal interface INamedAttribute : IAttributeValue
+    internal interface INamedAttribute : FO.IAttributeValue
     {
     PropertyName Name
     {
@@ -167,13 +169,13 @@ using System.Collections;
 
     internal interface IAttributeCollection
     {
-    void Add(PropertyName name, IAttributeValue value);
+    void Add(PropertyName name, FO.IAttributeValue value);
     int Count
     {
     get;
     }
     void Remove(PropertyName name);
-    IAttributeValue this[PropertyName name]
+    FO.IAttributeValue this[PropertyName name]
     {
     get;
     set;
@@ -195,7 +197,7 @@ using System.Collections;
     }
 
 
-    internal interface IBooleanAttribute : IAttributeValue
+    internal interface IBooleanAttribute : FO.IAttributeValue
     {
     bool Value
     {
@@ -592,7 +594,7 @@ namespace Dalronia.Xml.n00D4
 using System.Xml;
 
 
-    internal delegate IAttributeValue AttributeFactory(PropertyName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value);
+    internal delegate FO.IAttributeValue AttributeFactory(PropertyName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value);
 
 
 
@@ -611,7 +613,7 @@ namespace Dalronia.Xml.Parsing
     IXmlElement CreateTextNode(IXmlElement parent, 
         object data);
 
-    IAttributeValue ParseAttribute(  PropertyName name, IXmlElement element, IAttributeCollection attributes, string value);
+    FO.IAttributeValue ParseAttribute(  PropertyName name, IXmlElement element, IAttributeCollection attributes, string value);
 
     System.Xml.IXmlLineInfo LineInfo
     {

@@ -23,7 +23,7 @@ namespace Dalronia.Xml.n00D4 {
       }
     }
 
-    public void Add(PropertyName name, IAttributeValue value)
+    public void Add(PropertyName name, FO.IAttributeValue value)
     {
       // Hashtable.Add throws on a duplicate name. Use the indexer to replace an existing value.
       attributes.Add(name, value);
@@ -42,12 +42,12 @@ namespace Dalronia.Xml.n00D4 {
       attributes.Remove(name);
     }
 
-    public IAttributeValue this[PropertyName name]
+    public FO.IAttributeValue this[PropertyName name]
     {
       get
       {
-        // Gives null for a missing name or for a value that is not an IAttributeValue.
-        return attributes[name] as IAttributeValue;
+        // Gives null for a missing name or for a value that is not an FO.IAttributeValue.
+        return attributes[name] as FO.IAttributeValue;
       }
       set
       {

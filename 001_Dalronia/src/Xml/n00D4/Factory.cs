@@ -127,7 +127,7 @@ namespace Dalronia.Xml.n00D4
 			{
                 attrs = new AttributeCollection2(AttributeNameTable);
 				ElementName name = AttributeNameTable[xmlReader.Name];
-                IAttributeValue attr = ParseAttribute(name, element, attrs, xmlReader.Value);
+                FO.IAttributeValue attr = ParseAttribute(name, element, attrs, xmlReader.Value);
 				if (attr != null)
 				{
 					attrs[name] = attr;
@@ -352,7 +352,7 @@ namespace Dalronia.Xml.n00D4
         /// A handler registered in AttributeHandlers takes precedence. Otherwise the raw value is
         /// stored as a string attribute.
         /// </summary>
-        public virtual IAttributeValue ParseAttribute(ElementName name, IXmlElement element, IAttributeCollection attributes, string value)
+        public virtual FO.IAttributeValue ParseAttribute(ElementName name, IXmlElement element, IAttributeCollection attributes, string value)
 		{
 			if (this.AttributeHandlers != null) 
 			{
@@ -372,7 +372,7 @@ namespace Dalronia.Xml.n00D4
 		/// </summary>
 		/// <param name="attr">имя атрибута</param>
 		/// <param name="value">значение атрибута</param>
-		public static IAttributeValue CreateStringAttribute(ElementName attr, IXmlElement element, Factory factory, IAttributeCollection attrsCollection, string value, System.Xml.IXmlLineInfo lineInfo)
+		public static FO.IAttributeValue CreateStringAttribute(ElementName attr, IXmlElement element, Factory factory, IAttributeCollection attrsCollection, string value, System.Xml.IXmlLineInfo lineInfo)
 		{
 			// Only the value is kept. The name, element, collection and position are ignored.
 			return new String(value);

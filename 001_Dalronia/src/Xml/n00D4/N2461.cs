@@ -7,7 +7,7 @@ namespace Dalronia.Xml.n00D4 {
   /// <summary>
   /// Named value that is looked up through the context. Type -5 marks it as a name.
   /// </summary>
-  internal class Name : ImageMarker, IAttributeValue
+  internal class Name : ImageMarker, FO.IAttributeValue
   {
     protected readonly PropertyName name;
 
@@ -29,7 +29,7 @@ namespace Dalronia.Xml.n00D4 {
       }
     }
 
-    int IAttributeValue.Type
+    int FO.IAttributeValue.Type
     {
       get
       {
@@ -37,17 +37,17 @@ namespace Dalronia.Xml.n00D4 {
       }
     }
 
-    IAttributeValue IAttributeValue.Resolve(IContext context)
+    FO.IAttributeValue FO.IAttributeValue.Resolve(IContext context)
     {
       // With no context the name stays unresolved.
       return context == null ? this : context.Resolve(this);
     }
 
-    LengthValue IAttributeValue.ToLength(IContext context, double reference)
+    LengthValue FO.IAttributeValue.ToLength(IContext context, double reference)
     {
       if (context != null)
       {
-        IAttributeValue resolved = context.Resolve(this);
+        FO.IAttributeValue resolved = context.Resolve(this);
 
         // Only a resolved length (Type -1) is converted. Anything else, or a missing context,
         // gives NaN with no unit.
@@ -58,11 +58,11 @@ namespace Dalronia.Xml.n00D4 {
       return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }
 
-    LengthValue IAttributeValue.ToLength(IContext context, PropertyName reference)
+    LengthValue FO.IAttributeValue.ToLength(IContext context, PropertyName reference)
     {
       if (context != null)
       {
-        IAttributeValue resolved = context.Resolve(this);
+        FO.IAttributeValue resolved = context.Resolve(this);
 
         if (resolved.Type == -1)
           return resolved.ToLength(context, reference);
@@ -71,11 +71,11 @@ namespace Dalronia.Xml.n00D4 {
       return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }
 
-    LengthValue IAttributeValue.ToLength(IContext context, PropertyName reference, PropertyName name)
+    LengthValue FO.IAttributeValue.ToLength(IContext context, PropertyName reference, PropertyName name)
     {
       if (context != null)
       {
-        IAttributeValue resolved = context.Resolve(this);
+        FO.IAttributeValue resolved = context.Resolve(this);
 
         if (resolved.Type == -1)
           return resolved.ToLength(context, reference, name);
@@ -84,12 +84,12 @@ namespace Dalronia.Xml.n00D4 {
       return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }
 
-    double IAttributeValue.GetAbsolute(IContext context, PropertyName reference)
+    double FO.IAttributeValue.GetAbsolute(IContext context, PropertyName reference)
     {
       return double.NaN;
     }
     
-    bool IAttributeValue.HasSameUnit(IAttributeValue other)
+    bool FO.IAttributeValue.HasSameUnit(FO.IAttributeValue other)
     {
       // Two values match when the other one is an ImageMarker whose text equals this name.
       return other is ImageMarker && other.ToString() == name.Name;
@@ -105,7 +105,7 @@ namespace Dalronia.Xml.n00D4 {
   /// Literal text value with Type -6. It never resolves to a length, so every length query gives
   /// NaN.
   /// </summary>
-  internal class String : FoTextAttribute, IAttributeValue
+  internal class String : FoTextAttribute, FO.IAttributeValue
   {
     protected string value;
 
@@ -122,39 +122,39 @@ namespace Dalronia.Xml.n00D4 {
       }
     }
     
-    int IAttributeValue.Type{
+    int FO.IAttributeValue.Type{
       get 
       {
         return -6;
       }
     }
 
-    IAttributeValue IAttributeValue.Resolve(IContext context)
+    FO.IAttributeValue FO.IAttributeValue.Resolve(IContext context)
     {
       return this;
     }
     
-    LengthValue IAttributeValue.ToLength(IContext context, double reference)
+    LengthValue FO.IAttributeValue.ToLength(IContext context, double reference)
     {
       return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }
     
-    LengthValue IAttributeValue.ToLength(IContext context, PropertyName reference)
+    LengthValue FO.IAttributeValue.ToLength(IContext context, PropertyName reference)
     {
       return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }
     
-    LengthValue IAttributeValue.ToLength(IContext context, PropertyName reference, PropertyName name)
+    LengthValue FO.IAttributeValue.ToLength(IContext context, PropertyName reference, PropertyName name)
     {
       return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
     }
     
-    double IAttributeValue.GetAbsolute(IContext context, PropertyName reference)
+    double FO.IAttributeValue.GetAbsolute(IContext context, PropertyName reference)
     {
       return double.NaN;
     }
     
-    bool IAttributeValue.HasSameUnit(IAttributeValue other)
+    bool FO.IAttributeValue.HasSameUnit(FO.IAttributeValue other)
     {
       return false;
     }

@@ -12,6 +12,7 @@ using Dalronia.Pdf;
 
 namespace Dalronia.Drawing.Document.PDF
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using FontInfo = Dalronia.Drawing.Fonts2.FontInfo;
 	internal class PdfDocumentWriter : DocumentContext
 	{

@@ -11,6 +11,7 @@ using Dalronia.Xml;
 using Dalronia.Xml.n00D4;
 namespace Dalronia.Drawing.Document.PostScript
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     using FontInfo = Dalronia.Drawing.Fonts2.FontInfo;
     using String = System.String;
     class PostScriptDocument : DocumentContext

@@ -14,6 +14,7 @@ using Dalronia.Drawing.Images;
 
 namespace Dalronia.Drawing.Document.PostScript
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     using Image = System.Drawing.Image;
     internal class PdfContentWriter : ContentWriter
     {

@@ -7,6 +7,7 @@ using System.Drawing.Imaging;
 
 namespace Dalronia.Drawing.Document.Rendering
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
         using Graphics = System.Drawing.Graphics;
         /// <summary>
         /// Fill source that makes a fresh GDI+ brush on each call; the caller owns and disposes the
