@@ -151,8 +151,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
                 TableLayout.TableGrid.GridRow tail = gridRows[RowCount - 1];
                 // The outer top and bottom come from the first and last row when those are
                 // non-empty, else from the table box.
-                layout.Before = InsetBorder.IsEmpty(head.Spacing.Before) ? gridBox.Before : head.Spacing.Before.Clone();
-                layout.After = InsetBorder.IsEmpty(tail.Spacing.After) ? gridBox.After : tail.Spacing.After.Clone();
+                layout.Before = InsetBorder.IsEmpty(head.BoxSpan.Before) ? gridBox.Before : head.BoxSpan.Before.Clone();
+                layout.After = InsetBorder.IsEmpty(tail.BoxSpan.After) ? gridBox.After : tail.BoxSpan.After.Clone();
                 BorderSpecification extraBefore = ((BoxSpacing.ExtendedBox)this.gridBox).ExtraBefore;
                 BorderSpecification extraAfter = ((BoxSpacing.ExtendedBox)this.gridBox).ExtraAfter;
                 BorderSpecification start = this.gridBox.Start;
@@ -162,15 +162,15 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     TableLayout.TableGrid.GridRow _row = this.gridRows[i];
                     TableLayout.TableGrid.GridRow _prevRow = i == 0 ? null : this.gridRows[i - 1];
                     // Calculate layout.
-                    layout.Start = InsetBorder.IsEmpty(_row.Spacing.Start) ? start : _row.Spacing.Start;
-                    layout.End = InsetBorder.IsEmpty(_row.Spacing.End) ? end : _row.Spacing.End;
-                    layout.ExtraBefore = InsetBorder.IsEmpty(((BoxSpacing.ExtendedBox)_row.Spacing).ExtraBefore) ? extraBefore : ((BoxSpacing.ExtendedBox)_row.Spacing).ExtraBefore;
-                    layout.ExtraAfter = InsetBorder.IsEmpty(((BoxSpacing.ExtendedBox)_row.Spacing).ExtraAfter) ? extraAfter : ((BoxSpacing.ExtendedBox)_row.Spacing).ExtraAfter;
+                    layout.Start = InsetBorder.IsEmpty(_row.BoxSpan.Start) ? start : _row.BoxSpan.Start;
+                    layout.End = InsetBorder.IsEmpty(_row.BoxSpan.End) ? end : _row.BoxSpan.End;
+                    layout.ExtraBefore = InsetBorder.IsEmpty(((BoxSpacing.ExtendedBox)_row.BoxSpan).ExtraBefore) ? extraBefore : ((BoxSpacing.ExtendedBox)_row.BoxSpan).ExtraBefore;
+                    layout.ExtraAfter = InsetBorder.IsEmpty(((BoxSpacing.ExtendedBox)_row.BoxSpan).ExtraAfter) ? extraAfter : ((BoxSpacing.ExtendedBox)_row.BoxSpan).ExtraAfter;
 
                     // The previous row's ExtraBefore replaces this row's when IsAtLeast holds for
                     // it.
                     if (_prevRow != null) {
-                        BorderSpecification _prevVBranchWidth = ((BoxSpacing.ExtendedBox)_prevRow.Spacing).ExtraBefore;
+                        BorderSpecification _prevVBranchWidth = ((BoxSpacing.ExtendedBox)_prevRow.BoxSpan).ExtraBefore;
                         if (_prevVBranchWidth.IsAtLeast(layout.ExtraBefore)) {
                             layout.ExtraBefore = _prevVBranchWidth;
                         }
@@ -183,16 +183,16 @@ namespace Dalronia.Xml.FO.IndexRanges {
                         // Top line: the cell's Before or the outer top. The edge is collected as a
                         // first edge so it is later sized by half the line width.
                         if (i == 0) {
-                            this.grid.EndEdges[0, j] = _cell == null || InsetBorder.IsEmpty(_cell.Spacing.Before) ? layout.Before : _cell.Spacing.Before.Clone();
+                            this.grid.EndEdges[0, j] = _cell == null || InsetBorder.IsEmpty(_cell.BoxSpan.Before) ? layout.Before : _cell.BoxSpan.Before.Clone();
                             this.grid.CollectEdge(_cell, null, true);
                         } else if (_cell == null || _cell.IsLeading) {
-                            if (_cell != null && !InsetBorder.IsEmpty(_cell.Spacing.Before))
-                                this.grid.EndEdges[i, j] = _cell.Spacing.Before.Clone();
+                            if (_cell != null && !InsetBorder.IsEmpty(_cell.BoxSpan.Before))
+                                this.grid.EndEdges[i, j] = _cell.BoxSpan.Before.Clone();
                             // The lower cell's border is set first, and the upper cell replaces it
                             // only when IsAtLeast holds, so the comparison order decides the
                             // winner.
-                            if (_prevCell != null && _prevCell.IsTrailing && !InsetBorder.IsEmpty(_prevCell.Spacing.After) && _prevCell.Spacing.After.IsAtLeast(this.grid.EndEdges[i, j]))
-                                this.grid.EndEdges[i, j] = _prevCell.Spacing.After.Clone();
+                            if (_prevCell != null && _prevCell.IsTrailing && !InsetBorder.IsEmpty(_prevCell.BoxSpan.After) && _prevCell.BoxSpan.After.IsAtLeast(this.grid.EndEdges[i, j]))
+                                this.grid.EndEdges[i, j] = _prevCell.BoxSpan.After.Clone();
                             // If both slots are empty the edge stays null and adds nothing to the
                             // line width.
                             if (_cell != null || _prevCell != null) {
@@ -205,14 +205,14 @@ namespace Dalronia.Xml.FO.IndexRanges {
                         // Vertical edges follow the same pattern: the outer start, then at each
                         // inner slot the cell's Start against the left neighbour's End.
                         if (j == 0) {
-                            this.grid.StartEdges[i, 0] = _cell == null || InsetBorder.IsEmpty(_cell.Spacing.Start) ? layout.Start : _cell.Spacing.Start.Clone();
+                            this.grid.StartEdges[i, 0] = _cell == null || InsetBorder.IsEmpty(_cell.BoxSpan.Start) ? layout.Start : _cell.BoxSpan.Start.Clone();
                             this.grid.SetEdgeLengths(_cell, null, this.grid.StartEdges[i, 0].Length);
                         } else if (_cell == null || _cell.HasContentFlag) {
-                            if (_cell != null && !InsetBorder.IsEmpty(_cell.Spacing.Start))
-                                this.grid.StartEdges[i, j] = _cell.Spacing.Start.Clone();
+                            if (_cell != null && !InsetBorder.IsEmpty(_cell.BoxSpan.Start))
+                                this.grid.StartEdges[i, j] = _cell.BoxSpan.Start.Clone();
                             TableLayout.TableGrid.GridCell _prevCell1 = this.gridRows[i, j - 1];
-                            if (_prevCell1 != null && _prevCell1.IsFirstRow && !InsetBorder.IsEmpty(_prevCell1.Spacing.End) && _prevCell1.Spacing.End.IsAtLeast(this.grid.StartEdges[i, j]))
-                                this.grid.StartEdges[i, j] = _prevCell1.Spacing.End.Clone();
+                            if (_prevCell1 != null && _prevCell1.IsFirstRow && !InsetBorder.IsEmpty(_prevCell1.BoxSpan.End) && _prevCell1.BoxSpan.End.IsAtLeast(this.grid.StartEdges[i, j]))
+                                this.grid.StartEdges[i, j] = _prevCell1.BoxSpan.End.Clone();
                             if (_cell != null || _prevCell1 != null) {
                                 if (this.grid.StartEdges[i, j] == null)
                                     this.grid.StartEdges[i, j] = layout.ExtraAfter;
@@ -223,14 +223,14 @@ namespace Dalronia.Xml.FO.IndexRanges {
                         }
 
                         if (j == this.ColumnCountValue - 1) {
-                            this.grid.StartEdges[i, this.ColumnCountValue] = _cell == null || InsetBorder.IsEmpty(_cell.Spacing.End) ? layout.End : _cell.Spacing.End.Clone();
+                            this.grid.StartEdges[i, this.ColumnCountValue] = _cell == null || InsetBorder.IsEmpty(_cell.BoxSpan.End) ? layout.End : _cell.BoxSpan.End.Clone();
                             this.grid.SetEdgeLengths(null, _cell, this.grid.StartEdges[i, this.ColumnCountValue].Length);
                         }
 
                         // The bottom line is stored here, but its edges are collected later by
                         // Finish.
                         if (i == this.RowCount - 1) {
-                            this.grid.EndEdges[this.RowCount, j] = _cell == null || InsetBorder.IsEmpty(_cell.Spacing.After) ? layout.After : _cell.Spacing.After.Clone();
+                            this.grid.EndEdges[this.RowCount, j] = _cell == null || InsetBorder.IsEmpty(_cell.BoxSpan.After) ? layout.After : _cell.BoxSpan.After.Clone();
                         }
                     }
                     // Resolves line i, the line above row i. For i == 0 the index -1 marks the top
@@ -250,7 +250,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             public override void OnSplitRows(int rowIndex) {
                 BoxSpacing layout = BoxSpacing.Create(TableArea, true, 0, 3);
                 TableLayout.TableGrid.GridRow source = this.gridRows[rowIndex];
-                BorderSpecification beforeBorder = BorderSpecification.IsEmpty(source.Spacing.After) ? layout.After : source.Spacing.After.Clone();
+                BorderSpecification beforeBorder = BorderSpecification.IsEmpty(source.BoxSpan.After) ? layout.After : source.BoxSpan.After.Clone();
 
                 for (int j = 0; j < this.ColumnCountValue; j++) {
                     TableLayout.TableGrid.GridCell _cell = this.gridRows[rowIndex, j];
@@ -285,22 +285,22 @@ namespace Dalronia.Xml.FO.IndexRanges {
                 BorderSpecification beforeBorder = null;
                 BorderSpecification _newBorder;
                 if (this.headerIndex == -1) {
-                    beforeBorder = BorderSpecification.IsEmpty(_rowSource.Spacing.Before) ? layout.Before : _rowSource.Spacing.Before.Clone();
+                    beforeBorder = BorderSpecification.IsEmpty(_rowSource.BoxSpan.Before) ? layout.Before : _rowSource.BoxSpan.Before.Clone();
                 } else {
                     headerSource = this.gridRows[this.headerIndex];
-                    _newBorder = (_rowSource.Spacing as BoxSpacing.ExtendedBox).ExtraBefore.Clone();
+                    _newBorder = (_rowSource.BoxSpan as BoxSpacing.ExtendedBox).ExtraBefore.Clone();
                     beforeBorder = BorderSpecification.IsEmpty(_newBorder) ? (layout as BoxSpacing.ExtendedBox).ExtraBefore.Clone() : _newBorder.Clone();
                     if (headerSource != null) {
-                        if ((_newBorder = (headerSource.Spacing as BoxSpacing.ExtendedBox).ExtraBefore).IsAtLeast(beforeBorder)) {
+                        if ((_newBorder = (headerSource.BoxSpan as BoxSpacing.ExtendedBox).ExtraBefore).IsAtLeast(beforeBorder)) {
                             beforeBorder = _newBorder;
                         }
                     }
                 }
                 BorderSpecification afterBorder = null, _newBorder1;
                 if (_nextRow != null) {
-                    _newBorder1 = (_nextRow.Spacing as BoxSpacing.ExtendedBox).ExtraBefore.Clone();
+                    _newBorder1 = (_nextRow.BoxSpan as BoxSpacing.ExtendedBox).ExtraBefore.Clone();
                     afterBorder = BorderSpecification.IsEmpty(_newBorder1) ? (layout as BoxSpacing.ExtendedBox).ExtraBefore.Clone() : _newBorder1.Clone();
-                    if ((_newBorder1 = (_rowSource.Spacing as BoxSpacing.ExtendedBox).ExtraBefore.Clone()).IsAtLeast(beforeBorder))
+                    if ((_newBorder1 = (_rowSource.BoxSpan as BoxSpacing.ExtendedBox).ExtraBefore.Clone()).IsAtLeast(beforeBorder))
                         afterBorder = _newBorder1;
                 }
 
@@ -321,22 +321,22 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     // lengths and zeroed Before on lower cells.
                     if (_cell != null) {
                         BoxSpacing _layoutFullTable = BoxSpacing.Create(_cell.Owner, true, writingMode, 3);
-                        _cell.Spacing.Before = _layoutFullTable.Before;
-                        _cell.Spacing.After = _layoutFullTable.After;
+                        _cell.BoxSpan.Before = _layoutFullTable.Before;
+                        _cell.BoxSpan.After = _layoutFullTable.After;
                     }
                     if (_headerCell != null) {
                         BoxSpacing _layoutFullTable = BoxSpacing.Create(_headerCell.Owner, true, writingMode, 3);
-                        _headerCell.Spacing.After = _layoutFullTable.After;
+                        _headerCell.BoxSpan.After = _layoutFullTable.After;
                     }
                     if (_nextCell != null) {
                         BoxSpacing _layoutFullTable = BoxSpacing.Create(_nextCell.Owner, true, writingMode, 3);
-                        _nextCell.Spacing.Before = _layoutFullTable.Before;
+                        _nextCell.BoxSpan.Before = _layoutFullTable.Before;
                     }
 
-                    if (_cell != null && !BorderSpecification.IsEmpty(_cell.Spacing.Before))
-                        this.grid.EndEdges[rowIndex, j] = _cell.Spacing.Before.Clone();
-                    if (_headerCell != null && !BorderSpecification.IsEmpty(_headerCell.Spacing.After) && _headerCell.Spacing.After.IsAtLeast(this.grid.EndEdges[rowIndex, j]))
-                        this.grid.EndEdges[rowIndex, j] = _headerCell.Spacing.After.Clone();
+                    if (_cell != null && !BorderSpecification.IsEmpty(_cell.BoxSpan.Before))
+                        this.grid.EndEdges[rowIndex, j] = _cell.BoxSpan.Before.Clone();
+                    if (_headerCell != null && !BorderSpecification.IsEmpty(_headerCell.BoxSpan.After) && _headerCell.BoxSpan.After.IsAtLeast(this.grid.EndEdges[rowIndex, j]))
+                        this.grid.EndEdges[rowIndex, j] = _headerCell.BoxSpan.After.Clone();
 
                     if (this.grid.EndEdges[rowIndex, j] == null) {
                         // Under a header, the fallback applies only where the row cell or the
@@ -354,10 +354,10 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
                     if (_nextRow != null) {
                         if (_nextCell == null || _nextCell.IsLeading) {
-                            if (_nextCell != null && !BorderSpecification.IsEmpty(_nextCell.Spacing.Before))
-                                this.grid.EndEdges[rowIndex + 1, j] = _nextCell.Spacing.Before.Clone();
-                            if (_cell != null && _cell.IsTrailing && !BorderSpecification.IsEmpty(_cell.Spacing.After) && _cell.Spacing.After.IsAtLeast(this.grid.EndEdges[rowIndex + 1, j]))
-                                this.grid.EndEdges[rowIndex + 1, j] = _cell.Spacing.After.Clone();
+                            if (_nextCell != null && !BorderSpecification.IsEmpty(_nextCell.BoxSpan.Before))
+                                this.grid.EndEdges[rowIndex + 1, j] = _nextCell.BoxSpan.Before.Clone();
+                            if (_cell != null && _cell.IsTrailing && !BorderSpecification.IsEmpty(_cell.BoxSpan.After) && _cell.BoxSpan.After.IsAtLeast(this.grid.EndEdges[rowIndex + 1, j]))
+                                this.grid.EndEdges[rowIndex + 1, j] = _cell.BoxSpan.After.Clone();
                             if (_cell != null || _nextCell != null) {
                                 if (this.grid.EndEdges[rowIndex + 1, j] == null)
                                     this.grid.EndEdges[rowIndex + 1, j] = afterBorder;
@@ -556,8 +556,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// </summary>
             public void SetEdgeLengths(TableLayout.TableGrid.GridCell startCell, TableLayout.TableGrid.GridCell endCell, double width) {
                 if (startCell != null) {
-                    startCell.Spacing.Start.Style = 7;
-                    startCell.Spacing.Start.Length = width / 2;
+                    startCell.BoxSpan.Start.Style = 7;
+                    startCell.BoxSpan.Start.Length = width / 2;
                     // A spanned copy also widens the origin's spacing through CellSpan. Math.Max
                     // keeps the widest half seen over all rows of the span.
                     if (!startCell.IsOrigin) {
@@ -565,8 +565,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     }
                 }
                 if (endCell != null) {
-                    endCell.Spacing.End.Style = 7;
-                    endCell.Spacing.End.Length = width / 2;
+                    endCell.BoxSpan.End.Style = 7;
+                    endCell.BoxSpan.End.Length = width / 2;
                     if (!endCell.IsOrigin) {
                         endCell.CellSpan.End.Length = Math.Max(endCell.CellSpan.End.Length, width / 2);
                     }
@@ -636,17 +636,17 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
                 if (isFirst) {
                     if (upper != null) {
-                        _placeList.Add(upper.Spacing.Before);
+                        _placeList.Add(upper.BoxSpan.Before);
                     }
                 } else {
                     if (upper != null) {
-                        _placeList.Add(upper.Spacing.After);
+                        _placeList.Add(upper.BoxSpan.After);
                     }
                     if (lower != null) {
                         // The lower cell's Before is zeroed so the shared line is drawn once, by
                         // the upper cell's After.
-                        lower.Spacing.Before.Length = 0;
-                        lower.Spacing.Before.Style = 0;
+                        lower.BoxSpan.Before.Length = 0;
+                        lower.BoxSpan.Before.Style = 0;
                     }
                 }
             }

@@ -187,21 +187,21 @@ namespace Dalronia.Xml.FO.IndexRanges
               {
                 // On the top line a non-empty table Before always wins. Otherwise a non-empty cell
                 // Before wins, and the table's value is the fallback.
-                this.BuiltGrid.EndEdges[0, col] = !beforeEmpty || cell == null || BorderSegment.NoneBorder.IsEmpty(cell.Borders.Before) ? this.gridBox.Before : cell.Borders.Before.Clone();
+                this.BuiltGrid.EndEdges[0, col] = !beforeEmpty || cell == null || BorderSegment.NoneBorder.IsEmpty(cell.BoxSpan.Before) ? this.gridBox.Before : cell.BoxSpan.Before.Clone();
                 this.BuiltGrid.CollectEdge(cell, null, true);
               }
               else if (cell == null || cell.IsLeading)
               {
-                if (cell != null && !BorderSegment.InsetBorder.IsEmpty(cell.Borders.Before))
+                if (cell != null && !BorderSegment.InsetBorder.IsEmpty(cell.BoxSpan.Before))
                 {
-                  this.BuiltGrid.EndEdges[row, col] = cell.Borders.Before.Clone();
+                  this.BuiltGrid.EndEdges[row, col] = cell.BoxSpan.Before.Clone();
                 }
                 // The upper cell's After replaces the lower cell's Before only when that upper
                 // cell ends on this line and IsAtLeast holds. A tie therefore goes to the upper
                 // cell.
-                if (above != null && above.IsTrailing && !BorderSegment.NoneBorder.IsEmpty(above.Borders.After) && above.Borders.After.IsAtLeast(this.BuiltGrid.EndEdges[row, col]))
+                if (above != null && above.IsTrailing && !BorderSegment.NoneBorder.IsEmpty(above.BoxSpan.After) && above.BoxSpan.After.IsAtLeast(this.BuiltGrid.EndEdges[row, col]))
                 {
-                  this.BuiltGrid.EndEdges[row, col] = above.Borders.After.Clone();
+                  this.BuiltGrid.EndEdges[row, col] = above.BoxSpan.After.Clone();
                 }
                 // Null here means no candidate. The slot becomes None only when some cell touches
                 // the edge, so fully empty slots stay null and ResolveRowHeight skips them.
@@ -218,21 +218,21 @@ namespace Dalronia.Xml.FO.IndexRanges
               {
                 // The outer start side follows the same rule as the top line: a non-empty table
                 // border wins over the cell's.
-                this.BuiltGrid.StartEdges[row, 0] = !startEmpty || cell == null || BorderSegment.NoneBorder.IsEmpty(cell.Borders.Start) ? this.gridBox.Start : cell.Borders.Start.Clone();
+                this.BuiltGrid.StartEdges[row, 0] = !startEmpty || cell == null || BorderSegment.NoneBorder.IsEmpty(cell.BoxSpan.Start) ? this.gridBox.Start : cell.BoxSpan.Start.Clone();
                 // Vertical edges are split straight away. Each neighbour carries half of the
                 // resolved width (see SetEdgeLengths).
                 this.BuiltGrid.SetEdgeLengths(cell, null, this.BuiltGrid.StartEdges[row, 0].Length);
               }
               else if (cell == null || cell.HasContentFlag)
               {
-                if (cell != null && !BorderSegment.NoneBorder.IsEmpty(cell.Borders.Start))
+                if (cell != null && !BorderSegment.NoneBorder.IsEmpty(cell.BoxSpan.Start))
                 {
-                  this.BuiltGrid.StartEdges[row, col] = cell.Borders.Start.Clone();
+                  this.BuiltGrid.StartEdges[row, col] = cell.BoxSpan.Start.Clone();
                 }
                 TableLayout.TableGrid.GridCell left = this.gridRows[row, col - 1];
-                if (left != null && left.IsFirstRow && !BorderSegment.NoneBorder.IsEmpty(left.Borders.End) && left.Borders.End.IsAtLeast(this.BuiltGrid.StartEdges[row, col]))
+                if (left != null && left.IsFirstRow && !BorderSegment.NoneBorder.IsEmpty(left.BoxSpan.End) && left.BoxSpan.End.IsAtLeast(this.BuiltGrid.StartEdges[row, col]))
                 {
-                  this.BuiltGrid.StartEdges[row, col] = left.Borders.End.Clone();
+                  this.BuiltGrid.StartEdges[row, col] = left.BoxSpan.End.Clone();
                 }
                 if (cell != null || left != null)
                 {
@@ -245,12 +245,12 @@ namespace Dalronia.Xml.FO.IndexRanges
               }
               if (col == this.ColumnCountValue - 1)
               {
-                this.BuiltGrid.StartEdges[row, this.ColumnCountValue] = !endEmpty || cell == null || BorderSegment.NoneBorder.IsEmpty(cell.Borders.End) ? this.gridBox.End : cell.Borders.End.Clone();
+                this.BuiltGrid.StartEdges[row, this.ColumnCountValue] = !endEmpty || cell == null || BorderSegment.NoneBorder.IsEmpty(cell.BoxSpan.End) ? this.gridBox.End : cell.BoxSpan.End.Clone();
                 this.BuiltGrid.SetEdgeLengths(null, cell, this.BuiltGrid.StartEdges[row, this.ColumnCountValue].Length);
               }
               if (row == this.RowCount - 1)
               {
-                this.BuiltGrid.EndEdges[this.RowCount, col] = !afterEmpty || cell == null || BorderSegment.InsetBorder.IsEmpty(cell.Borders.After) ? this.gridBox.After : cell.Borders.After.Clone();
+                this.BuiltGrid.EndEdges[this.RowCount, col] = !afterEmpty || cell == null || BorderSegment.InsetBorder.IsEmpty(cell.BoxSpan.After) ? this.gridBox.After : cell.BoxSpan.After.Clone();
               }
             }
             // Resolves the line above this row (line index row). For row 0 this is the top line,
@@ -271,7 +271,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         TableLayout.TableGrid.GridRow row = this.gridRows[rowIndex];
         // Used for cells with no Before of their own and for empty slots. The row's After comes
         // first, then the table's.
-        BorderSpecification fallback = BorderSpecification.IsEmpty(row.Borders.After) ? tableBorders.After : row.Borders.After.Clone();
+        BorderSpecification fallback = BorderSpecification.IsEmpty(row.BoxSpan.After) ? tableBorders.After : row.BoxSpan.After.Clone();
         for (int col = 0; col < this.ColumnCountValue; ++col)
         {
           TableLayout.TableGrid.GridCell cell = this.gridRows[rowIndex, col];
@@ -310,19 +310,19 @@ namespace Dalronia.Xml.FO.IndexRanges
         BorderSpecification candidate;
         if (this.headerIndex == -1)
         {
-          before = BorderSpecification.IsEmpty(row.Borders.Before) ? tableBorders.Before : row.Borders.Before.Clone();
+          before = BorderSpecification.IsEmpty(row.BoxSpan.Before) ? tableBorders.Before : row.BoxSpan.Before.Clone();
         }
         else
         {
           header = this.gridRows[this.headerIndex];
-          BorderSpecification extra = (row.Borders as BoxSpacing.ExtendedBox).ExtraBefore.Clone();
+          BorderSpecification extra = (row.BoxSpan as BoxSpacing.ExtendedBox).ExtraBefore.Clone();
           candidate = extra;
           // The row's extra Before falls back to the table's. The header's extra Before replaces
           // it when IsAtLeast holds.
           before = BorderSpecification.IsEmpty(extra) ? (tableBorders as BoxSpacing.ExtendedBox).ExtraBefore.Clone() : candidate.Clone();
           if (header != null)
           {
-            candidate = (header.Borders as BoxSpacing.ExtendedBox).ExtraBefore;
+            candidate = (header.BoxSpan as BoxSpacing.ExtendedBox).ExtraBefore;
             if (candidate.IsAtLeast(before))
               before = candidate;
           }
@@ -330,10 +330,10 @@ namespace Dalronia.Xml.FO.IndexRanges
         BorderSpecification nextCandidate;
         if (next != null)
         {
-          BorderSpecification extra = (next.Borders as BoxSpacing.ExtendedBox).ExtraBefore.Clone();
+          BorderSpecification extra = (next.BoxSpan as BoxSpacing.ExtendedBox).ExtraBefore.Clone();
           nextCandidate = extra;
           nextBefore = BorderSpecification.IsEmpty(extra) ? (tableBorders as BoxSpacing.ExtendedBox).ExtraBefore.Clone() : nextCandidate.Clone();
-          nextCandidate = (row.Borders as BoxSpacing.ExtendedBox).ExtraBefore.Clone();
+          nextCandidate = (row.BoxSpan as BoxSpacing.ExtendedBox).ExtraBefore.Clone();
           if (nextCandidate.IsAtLeast(before))
             nextBefore = nextCandidate;
         }
@@ -355,26 +355,26 @@ namespace Dalronia.Xml.FO.IndexRanges
           {
             BoxSpacing cellBorders = BoxSpacing.Create((Area) cell.Owner, true, this.writingMode, 4);
             // Fresh cell borders restore lengths that CollectEdge set to zero in the earlier pass.
-            cell.Borders.Before = cellBorders.Before;
-            cell.Borders.After = cellBorders.After;
+            cell.BoxSpan.Before = cellBorders.Before;
+            cell.BoxSpan.After = cellBorders.After;
           }
           if (headerCell != null)
           {
             BoxSpacing cellBorders = BoxSpacing.Create((Area) headerCell.Owner, true, this.writingMode, 4);
-            headerCell.Borders.After = cellBorders.After;
+            headerCell.BoxSpan.After = cellBorders.After;
           }
           if (nextCell != null)
           {
             BoxSpacing cellBorders = BoxSpacing.Create((Area) nextCell.Owner, true, this.writingMode, 4);
-            nextCell.Borders.Before = cellBorders.Before;
+            nextCell.BoxSpan.Before = cellBorders.Before;
           }
-          if (cell != null && !BorderSpecification.IsEmpty(cell.Borders.Before))
+          if (cell != null && !BorderSpecification.IsEmpty(cell.BoxSpan.Before))
           {
-            this.BuiltGrid.EndEdges[rowIndex, col] = cell.Borders.Before.Clone();
+            this.BuiltGrid.EndEdges[rowIndex, col] = cell.BoxSpan.Before.Clone();
           }
-          if (headerCell != null && !BorderSpecification.IsEmpty(headerCell.Borders.After) && headerCell.Borders.After.IsAtLeast(this.BuiltGrid.EndEdges[rowIndex, col]))
+          if (headerCell != null && !BorderSpecification.IsEmpty(headerCell.BoxSpan.After) && headerCell.BoxSpan.After.IsAtLeast(this.BuiltGrid.EndEdges[rowIndex, col]))
           {
-            this.BuiltGrid.EndEdges[rowIndex, col] = headerCell.Borders.After.Clone();
+            this.BuiltGrid.EndEdges[rowIndex, col] = headerCell.BoxSpan.After.Clone();
           }
           if ((object) this.BuiltGrid.EndEdges[rowIndex, col] == null)
           {
@@ -397,13 +397,13 @@ namespace Dalronia.Xml.FO.IndexRanges
           {
             if (nextCell == null || nextCell.IsLeading)
             {
-              if (nextCell != null && !BorderSpecification.IsEmpty(nextCell.Borders.Before))
+              if (nextCell != null && !BorderSpecification.IsEmpty(nextCell.BoxSpan.Before))
               {
-                this.BuiltGrid.EndEdges[rowIndex + 1, col] = nextCell.Borders.Before.Clone();
+                this.BuiltGrid.EndEdges[rowIndex + 1, col] = nextCell.BoxSpan.Before.Clone();
               }
-              if (cell != null && cell.IsTrailing && !BorderSpecification.IsEmpty(cell.Borders.After) && cell.Borders.After.IsAtLeast(this.BuiltGrid.EndEdges[rowIndex + 1, col]))
+              if (cell != null && cell.IsTrailing && !BorderSpecification.IsEmpty(cell.BoxSpan.After) && cell.BoxSpan.After.IsAtLeast(this.BuiltGrid.EndEdges[rowIndex + 1, col]))
               {
-                this.BuiltGrid.EndEdges[rowIndex + 1, col] = cell.Borders.After.Clone();
+                this.BuiltGrid.EndEdges[rowIndex + 1, col] = cell.BoxSpan.After.Clone();
               }
               if (cell != null || nextCell != null)
               {
@@ -580,8 +580,8 @@ namespace Dalronia.Xml.FO.IndexRanges
       {
         if (leading != null)
         {
-          leading.Borders.Start.Style = (byte) 7;
-          leading.Borders.Start.Length = length / 2.0;
+          leading.BoxSpan.Start.Style = (byte) 7;
+          leading.BoxSpan.Start.Length = length / 2.0;
           if (!leading.IsOrigin)
           {
             leading.CellSpan.Start.Length = Math.Max(leading.CellSpan.Start.Length, length / 2.0);
@@ -589,8 +589,8 @@ namespace Dalronia.Xml.FO.IndexRanges
         }
         if (trailing != null)
         {
-          trailing.Borders.End.Style = (byte) 7;
-          trailing.Borders.End.Length = length / 2.0;
+          trailing.BoxSpan.End.Style = (byte) 7;
+          trailing.BoxSpan.End.Length = length / 2.0;
           if (!trailing.IsOrigin)
           {
             trailing.CellSpan.End.Length = Math.Max(trailing.CellSpan.End.Length, length / 2.0);
@@ -665,17 +665,17 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
           if (upper != null)
           {
-            arrayList.Add((object) upper.Borders.Before);
+            arrayList.Add((object) upper.BoxSpan.Before);
           }
         }
         else
         {
           if (upper != null)
-            arrayList.Add((object) upper.Borders.After);
+            arrayList.Add((object) upper.BoxSpan.After);
           if (lower != null)
           {
-            lower.Borders.Before.Length = 0.0;
-            lower.Borders.Before.Style = (byte) 0;
+            lower.BoxSpan.Before.Length = 0.0;
+            lower.BoxSpan.Before.Style = (byte) 0;
           }
         }
       }

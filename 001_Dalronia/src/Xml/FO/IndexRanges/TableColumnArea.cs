@@ -706,13 +706,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
                             if (current != null &&
                                 next != null &&
                                 next.IsPrimary) {
-                                if (current.Borders.End.IsAtLeast(next.Borders.Start)) {
-                                    next.Borders.Start = current.Borders.End;
-                                    next.startsAtRowStart = false;
+                                if (current.BoxSpan.End.IsAtLeast(next.BoxSpan.Start)) {
+                                    next.BoxSpan.Start = current.BoxSpan.End;
+                                    next.StartsHere = false;
                                 }
                                 else {
-                                    current.Borders.End = next.Borders.Start;
-                                    current.endsAtRowEnd = false;
+                                    current.BoxSpan.End = next.BoxSpan.Start;
+                                    current.EndsHere = false;
                                 }
                             }
                         }
@@ -722,16 +722,16 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     var group = rowGroups[0] as TableLayout.TableGrid.GridRowGroup;
                     // Expects the first and last row groups to hold at least one row.
                     var firstRow = group.Rows[0] as TableLayout.TableGrid.GridRow;
-                    startsAtCellStart = !(group.Borders.Before.IsAtLeast(gridBox.Before));
+                    startsAtCellStart = !(group.BoxSpan.Before.IsAtLeast(gridBox.Before));
                     if (startsAtCellStart) {
-                        group.Borders.Before = gridBox.Before;
+                        group.BoxSpan.Before = gridBox.Before;
                     }
 
                     group = rowGroups[rowGroups.Count - 1] as TableLayout.TableGrid.GridRowGroup;
                     var lastRow = group.Rows[group.Rows.Count - 1] as TableLayout.TableGrid.GridRow;
-                    endsAtCellEnd = !(group.Borders.After.IsAtLeast(gridBox.After));
+                    endsAtCellEnd = !(group.BoxSpan.After.IsAtLeast(gridBox.After));
                     if (endsAtCellEnd) {
-                        group.Borders.After = gridBox.After;
+                        group.BoxSpan.After = gridBox.After;
                     }
 
                     // firstColumn is null without column specs. lastColumn exists only when there
@@ -749,45 +749,45 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     // Set padding for rows
                     foreach (TableLayout.TableGrid.GridRowGroup rowGroup in rowGroups) {
                         // fo:table border rule
-                        startsAtRowStart = !rowGroup.Borders.Start.IsAtLeast(gridBox.Start);
+                        startsAtRowStart = !rowGroup.BoxSpan.Start.IsAtLeast(gridBox.Start);
                         if (startsAtRowStart) {
-                            rowGroup.Borders.Start = gridBox.Start;
+                            rowGroup.BoxSpan.Start = gridBox.Start;
                         }
 
                         if (firstColumn != null) {
-                            firstColumn.startsAtRowStart = !rowGroup.Borders.Start.IsAtLeast(
-                                    firstColumn.Borders.Start);
-                            if (firstColumn.startsAtRowStart) {
-                                rowGroup.Borders.Start = firstColumn.Borders.Start;
+                            firstColumn.StartsHere = !rowGroup.BoxSpan.Start.IsAtLeast(
+                                    firstColumn.BoxSpan.Start);
+                            if (firstColumn.StartsHere) {
+                                rowGroup.BoxSpan.Start = firstColumn.BoxSpan.Start;
                             }
                         }
 
                         // fo:table border rule
-                        endsAtRowEnd = !rowGroup.Borders.End.IsAtLeast(gridBox.End);
+                        endsAtRowEnd = !rowGroup.BoxSpan.End.IsAtLeast(gridBox.End);
                         if (endsAtRowEnd) {
-                            rowGroup.Borders.End = gridBox.End;
+                            rowGroup.BoxSpan.End = gridBox.End;
                         }
 
                         if (lastColumn != null) {
-                            lastColumn.endsAtRowEnd = !rowGroup.Borders.End.IsAtLeast(
-                                    lastColumn.Borders.End);
-                            if (lastColumn.endsAtRowEnd) {
-                                rowGroup.Borders.End = lastColumn.Borders.End;
+                            lastColumn.EndsHere = !rowGroup.BoxSpan.End.IsAtLeast(
+                                    lastColumn.BoxSpan.End);
+                            if (lastColumn.EndsHere) {
+                                rowGroup.BoxSpan.End = lastColumn.BoxSpan.End;
                             }
                         }
 
                         var edgeRow = rowGroup.Rows[0] as TableLayout.TableGrid.GridRow;
-                        rowGroup.startsAtCellStart = !(edgeRow.Borders.Before.IsAtLeast(
-                                rowGroup.Borders.Before));
-                        if (rowGroup.startsAtCellStart) {
-                            edgeRow.Borders.Before = rowGroup.Borders.Before;
+                        rowGroup.StartAligned = !(edgeRow.BoxSpan.Before.IsAtLeast(
+                                rowGroup.BoxSpan.Before));
+                        if (rowGroup.StartAligned) {
+                            edgeRow.BoxSpan.Before = rowGroup.BoxSpan.Before;
                         }
 
                         edgeRow = rowGroup.Rows[rowGroup.Rows.Count - 1] as TableLayout.TableGrid.GridRow;
-                        rowGroup.endsAtCellEnd = !(edgeRow.Borders.After.IsAtLeast(
-                                rowGroup.Borders.After));
-                        if (rowGroup.endsAtCellEnd) {
-                            edgeRow.Borders.After = rowGroup.Borders.After;
+                        rowGroup.EndAligned = !(edgeRow.BoxSpan.After.IsAtLeast(
+                                rowGroup.BoxSpan.After));
+                        if (rowGroup.EndAligned) {
+                            edgeRow.BoxSpan.After = rowGroup.BoxSpan.After;
                         }
 
                         TableLayout.TableGrid.GridRow previousRow = null;
@@ -797,30 +797,30 @@ namespace Dalronia.Xml.FO.IndexRanges {
                             var row = rowGroup.Rows[rowIndex] as TableLayout.TableGrid.GridRow;
 
                             // Set padding
-                            rowGroup.startsAtRowStart = !row.Borders.Start.IsAtLeast(
-                                    rowGroup.Borders.Start);
-                            if (rowGroup.startsAtRowStart) {
-                                row.Borders.Start = rowGroup.Borders.Start;
+                            rowGroup.StartsHere = !row.BoxSpan.Start.IsAtLeast(
+                                    rowGroup.BoxSpan.Start);
+                            if (rowGroup.StartsHere) {
+                                row.BoxSpan.Start = rowGroup.BoxSpan.Start;
                             }
 
-                            rowGroup.endsAtRowEnd = !row.Borders.End.IsAtLeast(
-                                    rowGroup.Borders.End);
-                            if (rowGroup.endsAtRowEnd) {
-                                row.Borders.End = rowGroup.Borders.End;
+                            rowGroup.EndsHere = !row.BoxSpan.End.IsAtLeast(
+                                    rowGroup.BoxSpan.End);
+                            if (rowGroup.EndsHere) {
+                                row.BoxSpan.End = rowGroup.BoxSpan.End;
                             }
 
                             var edgeCell = row[0];
 
                             // Table Rule
                             if (edgeCell != null &&
-                                edgeCell.Borders.Start == BorderSpecification.None) {
-                                row.startsAtRowStart = !edgeCell.Borders.Start.IsAtLeast(
-                                        row.Borders.Start);
-                                if (row.startsAtRowStart) {
+                                edgeCell.BoxSpan.Start == BorderSpecification.None) {
+                                row.StartsHere = !edgeCell.BoxSpan.Start.IsAtLeast(
+                                        row.BoxSpan.Start);
+                                if (row.StartsHere) {
                                     // The first cell's start is replaced only when it is None.
                                     // Clone gives the cell its own instance, so doubling the cell
                                     // border later leaves the row border as it was.
-                                    edgeCell.Borders.Start = row.Borders.Start.Clone();
+                                    edgeCell.BoxSpan.Start = row.BoxSpan.Start.Clone();
                                 }
                             }
 
@@ -831,11 +831,11 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
                             // Table Rule
                             if (edgeCell != null &&
-                                edgeCell.Borders.End == BorderSpecification.None) {
-                                row.endsAtRowEnd = !edgeCell.Borders.End.IsAtLeast(
-                                        row.Borders.End);
-                                if (row.endsAtRowEnd) {
-                                    edgeCell.Borders.End = row.Borders.End.Clone();
+                                edgeCell.BoxSpan.End == BorderSpecification.None) {
+                                row.EndsHere = !edgeCell.BoxSpan.End.IsAtLeast(
+                                        row.BoxSpan.End);
+                                if (row.EndsHere) {
+                                    edgeCell.BoxSpan.End = row.BoxSpan.End.Clone();
                                 }
                             }
 
@@ -851,21 +851,21 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
                                 // Table part rule
                                 if (!isFirstRow ||
-                                    cell.Borders.Before == BorderSpecification.None) {
-                                    row.startsAtCellStart = !cell.Borders.Before.IsAtLeast(
-                                            row.Borders.Before);
-                                    if (row.startsAtCellStart) {
-                                        cell.Borders.Before = row.Borders.Before;
+                                    cell.BoxSpan.Before == BorderSpecification.None) {
+                                    row.StartAligned = !cell.BoxSpan.Before.IsAtLeast(
+                                            row.BoxSpan.Before);
+                                    if (row.StartAligned) {
+                                        cell.BoxSpan.Before = row.BoxSpan.Before;
                                     }
                                 }
 
                                 // Table part rule
                                 if (!isLastRow ||
-                                    cell.Borders.After == BorderSpecification.None) {
-                                    row.endsAtCellEnd = !cell.Borders.After.IsAtLeast(
-                                            row.Borders.After);
-                                    if (row.endsAtCellEnd) {
-                                        cell.Borders.After = row.Borders.After;
+                                    cell.BoxSpan.After == BorderSpecification.None) {
+                                    row.EndAligned = !cell.BoxSpan.After.IsAtLeast(
+                                            row.BoxSpan.After);
+                                    if (row.EndAligned) {
+                                        cell.BoxSpan.After = row.BoxSpan.After;
                                     }
                                 }
 
@@ -880,13 +880,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                     nextCell != null &&
                                     nextCell.IsOrigin) {
                                     if (cell.RowSpanValue == nextCell.RowSpanValue) {
-                                        if (cell.Borders.End.IsAtLeast(nextCell.Borders.Start)) {
-                                            nextCell.Borders.Start = cell.Borders.End;
-                                            nextCell.startsAtRowStart = false;
+                                        if (cell.BoxSpan.End.IsAtLeast(nextCell.BoxSpan.Start)) {
+                                            nextCell.BoxSpan.Start = cell.BoxSpan.End;
+                                            nextCell.StartsHere = false;
                                         }
                                         else {
-                                            cell.Borders.End = nextCell.Borders.Start;
-                                            cell.endsAtRowEnd = false;
+                                            cell.BoxSpan.End = nextCell.BoxSpan.Start;
+                                            cell.EndsHere = false;
                                         }
                                     }
                                     else {
@@ -904,15 +904,15 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                         while (leftSpan != rightSpan) {
                                             var leftLonger = leftSpan > rightSpan;
                                             var border = leftLonger
-                                                            ? left.Borders.End
-                                                            : right.Borders.Start;
+                                                            ? left.BoxSpan.End
+                                                            : right.BoxSpan.Start;
 
                                             if (!conflict) {
                                                 if (leftLonger) {
-                                                    left.endsAtRowEnd = false;
+                                                    left.EndsHere = false;
                                                 }
                                                 else {
-                                                    right.startsAtRowStart = false;
+                                                    right.StartsHere = false;
                                                 }
                                             }
 
@@ -920,18 +920,18 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                                 if (!skipped) {
                                                     if (conflict) {
                                                         if (leftLonger) {
-                                                            right.startsAtRowStart = false;
+                                                            right.StartsHere = false;
                                                         }
                                                         else {
-                                                            left.endsAtRowEnd = false;
+                                                            left.EndsHere = false;
                                                         }
                                                     }
-                                                    else if (border.IsAtLeast(leftLonger ? right.Borders.Start : left.Borders.End)) {
+                                                    else if (border.IsAtLeast(leftLonger ? right.BoxSpan.Start : left.BoxSpan.End)) {
                                                         if (leftLonger) {
-                                                            right.Borders.Start = border;
+                                                            right.BoxSpan.Start = border;
                                                         }
                                                         else {
-                                                            left.Borders.End = border;
+                                                            left.BoxSpan.End = border;
                                                         }
                                                     }
                                                 }
@@ -979,19 +979,19 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                             if (conflict) {
                                                 if (leftLonger) {
                                                     if (right != null) {
-                                                        right.startsAtRowStart = false;
+                                                        right.StartsHere = false;
                                                     }
                                                 }
                                                 else if (left != null) {
-                                                    left.endsAtRowEnd = false;
+                                                    left.EndsHere = false;
                                                 }
                                             }
-                                            else if (border.IsAtLeast(leftLonger ? right.Borders.Start : left.Borders.End)) {
+                                            else if (border.IsAtLeast(leftLonger ? right.BoxSpan.Start : left.BoxSpan.End)) {
                                                 if (leftLonger) {
-                                                    right.Borders.Start = border;
+                                                    right.BoxSpan.Start = border;
                                                 }
                                                 else {
-                                                    left.Borders.End = border;
+                                                    left.BoxSpan.End = border;
                                                 }
                                             }
 
@@ -1013,45 +1013,45 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                         // instance goes to both cells; otherwise each cell is
                                         // compared on its own. Otherwise the current column's end
                                         // competes instead.
-                                        if (column != null && column.IsPrimary && column.startsAtRowStart) {
+                                        if (column != null && column.IsPrimary && column.StartsHere) {
                                             if (cell.RowSpanValue == nextCell.RowSpanValue) {
-                                                if (!cell.Borders.End.IsAtLeast(column.Borders.Start))
-                                                    cell.Borders.End = nextCell.Borders.Start =
-                                                        column.Borders.Start.Clone();
+                                                if (!cell.BoxSpan.End.IsAtLeast(column.BoxSpan.Start))
+                                                    cell.BoxSpan.End = nextCell.BoxSpan.Start =
+                                                        column.BoxSpan.Start.Clone();
                                                 else
-                                                    column.startsAtRowStart = false;
+                                                    column.StartsHere = false;
                                             }
                                             else {
-                                                if (!cell.Borders.End.IsAtLeast(column.Borders.Start))
-                                                    cell.Borders.End = column.Borders.Start.Clone();
+                                                if (!cell.BoxSpan.End.IsAtLeast(column.BoxSpan.Start))
+                                                    cell.BoxSpan.End = column.BoxSpan.Start.Clone();
                                                 else
-                                                    column.startsAtRowStart = false;
+                                                    column.StartsHere = false;
 
-                                                if (!nextCell.Borders.Start.IsAtLeast(column.Borders.Start))
-                                                    nextCell.Borders.Start = column.Borders.Start.Clone();
+                                                if (!nextCell.BoxSpan.Start.IsAtLeast(column.BoxSpan.Start))
+                                                    nextCell.BoxSpan.Start = column.BoxSpan.Start.Clone();
                                                 else
-                                                    column.startsAtRowStart = false;
+                                                    column.StartsHere = false;
                                             }
                                         }
-                                        else if (column == null || !column.startsAtRowStart) {
+                                        else if (column == null || !column.StartsHere) {
                                             column = spanRows[cellIndex] as TableLayout.TableGrid.GridColumnSpec;
                                             if (column != null) {
                                                 if (cell.RowSpanValue == nextCell.RowSpanValue) {
-                                                    column.endsAtRowEnd = !cell.Borders.End.IsAtLeast(column.Borders.End);
-                                                    if (column.endsAtRowEnd)
-                                                        cell.Borders.End = nextCell.Borders.Start =
-                                                            column.Borders.End.Clone();
+                                                    column.EndsHere = !cell.BoxSpan.End.IsAtLeast(column.BoxSpan.End);
+                                                    if (column.EndsHere)
+                                                        cell.BoxSpan.End = nextCell.BoxSpan.Start =
+                                                            column.BoxSpan.End.Clone();
                                                 }
                                                 else {
-                                                    if (!cell.Borders.End.IsAtLeast(column.Borders.End))
-                                                        cell.Borders.End = column.Borders.End.Clone();
+                                                    if (!cell.BoxSpan.End.IsAtLeast(column.BoxSpan.End))
+                                                        cell.BoxSpan.End = column.BoxSpan.End.Clone();
                                                     else
-                                                        column.endsAtRowEnd = false;
+                                                        column.EndsHere = false;
 
-                                                    if (!nextCell.Borders.Start.IsAtLeast(column.Borders.End))
-                                                        nextCell.Borders.Start = column.Borders.End.Clone();
+                                                    if (!nextCell.BoxSpan.Start.IsAtLeast(column.BoxSpan.End))
+                                                        nextCell.BoxSpan.Start = column.BoxSpan.End.Clone();
                                                     else
-                                                        column.endsAtRowEnd = false;
+                                                        column.EndsHere = false;
                                                 }
                                             }
                                         }
@@ -1074,13 +1074,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                     }
 
                                     if (upper.ColumnSpanValue == lower.ColumnSpanValue) { // the equal cells
-                                        if (upper.Borders.After.IsAtLeast(lower.Borders.Before)) {
-                                            lower.Borders.Before = upper.Borders.After;
-                                            lower.startsAtCellStart = false;
+                                        if (upper.BoxSpan.After.IsAtLeast(lower.BoxSpan.Before)) {
+                                            lower.BoxSpan.Before = upper.BoxSpan.After;
+                                            lower.StartAligned = false;
                                         }
                                         else {
-                                            upper.Borders.After = lower.Borders.Before;
-                                            upper.endsAtCellEnd = false;
+                                            upper.BoxSpan.After = lower.BoxSpan.Before;
+                                            upper.EndAligned = false;
                                         }
                                         continue;
                                     }
@@ -1097,15 +1097,15 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                     while (upperSpan != lowerSpan) {
                                         var upperLonger = upperSpan > lowerSpan;
                                         var border = upperLonger
-                                                        ? upperCell.Borders.After
-                                                        : lowerCell.Borders.Before;
+                                                        ? upperCell.BoxSpan.After
+                                                        : lowerCell.BoxSpan.Before;
 
                                         if (!conflict) {
                                             if (upperLonger) {
-                                                upperCell.endsAtCellEnd = false;
+                                                upperCell.EndAligned = false;
                                             }
                                             else {
-                                                lowerCell.startsAtCellStart = false;
+                                                lowerCell.StartAligned = false;
                                             }
                                         }
 
@@ -1113,15 +1113,15 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                             if (!skipped) {
                                                 if (conflict) {
                                                     if (upperLonger)
-                                                        lowerCell.startsAtCellStart = false;
+                                                        lowerCell.StartAligned = false;
                                                     else
-                                                        upperCell.endsAtCellEnd = false;
+                                                        upperCell.EndAligned = false;
                                                 }
-                                                else if (border.IsAtLeast(upperLonger ? lowerCell.Borders.Before : upperCell.Borders.After)) {
+                                                else if (border.IsAtLeast(upperLonger ? lowerCell.BoxSpan.Before : upperCell.BoxSpan.After)) {
                                                     if (upperLonger)
-                                                        lowerCell.Borders.Before = border;
+                                                        lowerCell.BoxSpan.Before = border;
                                                     else
-                                                        upperCell.Borders.After = border;
+                                                        upperCell.BoxSpan.After = border;
                                                 }
                                             }
 
@@ -1134,7 +1134,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                                 else {
                                                     lowerSpan++;
                                                     skipped = true;
-                                                    if (upperCell.Borders.After != BorderSpecification.None) {
+                                                    if (upperCell.BoxSpan.After != BorderSpecification.None) {
                                                         upperCell.SuppressedEdges.After = true;
                                                         conflict = true;
                                                     }
@@ -1148,7 +1148,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                                 else {
                                                     upperSpan++;
                                                     skipped = true;
-                                                    if (lowerCell.Borders.Before != BorderSpecification.None) {
+                                                    if (lowerCell.BoxSpan.Before != BorderSpecification.None) {
                                                         lowerCell.SuppressedEdges.Before = true;
                                                         conflict = true;
                                                     }
@@ -1158,16 +1158,16 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
                                         if (conflict) {
                                             if (upperLonger) {
-                                                if (lowerCell != null) lowerCell.startsAtCellStart = false;
+                                                if (lowerCell != null) lowerCell.StartAligned = false;
                                             }
-                                            else if (upperCell != null) upperCell.endsAtCellEnd = false;
+                                            else if (upperCell != null) upperCell.EndAligned = false;
                                         }
                                         else if (upperLonger ? lowerCell != null : upperCell != null) {
-                                            if (border.IsAtLeast(upperLonger ? lowerCell.Borders.Before : upperCell.Borders.After)) {
+                                            if (border.IsAtLeast(upperLonger ? lowerCell.BoxSpan.Before : upperCell.BoxSpan.After)) {
                                                 if (upperLonger)
-                                                    lowerCell.Borders.Before = border;
+                                                    lowerCell.BoxSpan.Before = border;
                                                 else
-                                                    upperCell.Borders.After = border;
+                                                    upperCell.BoxSpan.After = border;
                                             }
                                         }
 
@@ -1178,8 +1178,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                         // other side is None.
                                         if (conflict) {
                                             if (upperLonger
-                                                    ? lowerCell.Borders.Before == BorderSpecification.None
-                                                    : upperCell.Borders.After == BorderSpecification.None)
+                                                    ? lowerCell.BoxSpan.Before == BorderSpecification.None
+                                                    : upperCell.BoxSpan.After == BorderSpecification.None)
                                                 conflict = false;
                                         }
                                     }
@@ -1192,15 +1192,15 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
                     // If the first or the last cell will be craeted into iterative part then restore padding of closing
                     if (startsAtRowStart && firstColumn != null) {
-                        startsAtRowStart = !firstColumn.Borders.Start.IsAtLeast(gridBox.Start);
+                        startsAtRowStart = !firstColumn.BoxSpan.Start.IsAtLeast(gridBox.Start);
                         if (startsAtRowStart)
-                            firstColumn.startsAtRowStart = false;
+                            firstColumn.StartsHere = false;
                     }
 
                     if (endsAtRowEnd && lastColumn != null) {
-                        endsAtRowEnd = !lastColumn.Borders.End.IsAtLeast(gridBox.End);
+                        endsAtRowEnd = !lastColumn.BoxSpan.End.IsAtLeast(gridBox.End);
                         if (endsAtRowEnd)
-                            lastColumn.endsAtRowEnd = false;
+                            lastColumn.EndsHere = false;
                     }
 
                     // Reinit for all rows. Special problem for row with row span as column possition
@@ -1213,14 +1213,14 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                 var topCell = topRow[index];
                                 var bottomCell = bottomRow[index];
                                 if (topCell != null && topCell.IsOrigin && topCell.ColumnSpanValue <= column.SpanCount) {
-                                    column.startsAtCellStart = !(topCell.Borders.Before.IsAtLeast(column.Borders.Before));
-                                    if (column.startsAtCellStart)
-                                        topCell.Borders.Before = column.Borders.Before.Clone();
+                                    column.StartAligned = !(topCell.BoxSpan.Before.IsAtLeast(column.BoxSpan.Before));
+                                    if (column.StartAligned)
+                                        topCell.BoxSpan.Before = column.BoxSpan.Before.Clone();
                                 }
                                 if (bottomCell != null && bottomCell.IsOrigin && bottomCell.ColumnSpanValue <= column.SpanCount) {
-                                    column.endsAtCellEnd = !(bottomCell.Borders.After.IsAtLeast(column.Borders.After));
-                                    if (column.endsAtCellEnd)
-                                        bottomCell.Borders.After = column.Borders.After.Clone();
+                                    column.EndAligned = !(bottomCell.BoxSpan.After.IsAtLeast(column.BoxSpan.After));
+                                    if (column.EndAligned)
+                                        bottomCell.BoxSpan.After = column.BoxSpan.After.Clone();
                                 }
                             }
                         }
@@ -1245,17 +1245,17 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     // Cell border model rule
                     if (firstCell != null &&
                         firstCell.IsOrigin &&
-                        firstCell.Borders.Before.Length == 0 &&
-                        firstCell.Borders.Before.Style == NoneBorderStyle &&
-                        firstCell.Borders.Before.Color.A == 1d) {
-                        firstCell.Borders.Before.Style = HiddenBorderStyle;
+                        firstCell.BoxSpan.Before.Length == 0 &&
+                        firstCell.BoxSpan.Before.Style == NoneBorderStyle &&
+                        firstCell.BoxSpan.Before.Color.A == 1d) {
+                        firstCell.BoxSpan.Before.Style = HiddenBorderStyle;
                     }
                     if (lastCell != null &&
                         lastCell.IsOrigin &&
-                        lastCell.Borders.After.Length == 0 &&
-                        lastCell.Borders.After.Style == NoneBorderStyle &&
-                        lastCell.Borders.After.Color.A == 1d) {
-                        lastCell.Borders.After.Style = HiddenBorderStyle;
+                        lastCell.BoxSpan.After.Length == 0 &&
+                        lastCell.BoxSpan.After.Style == NoneBorderStyle &&
+                        lastCell.BoxSpan.After.Color.A == 1d) {
+                        lastCell.BoxSpan.After.Style = HiddenBorderStyle;
                     }
                 }
 
@@ -1266,16 +1266,16 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
                         // Cell border model rule
                         if (firstCell != null && firstCell.IsOrigin &&
-                            firstCell.Borders.Start.Length == 0 &&
-                            firstCell.Borders.Start.Style == NoneBorderStyle &&
-                            firstCell.Borders.Start.Color.A == 1d) {
-                            firstCell.Borders.Start.Style = HiddenBorderStyle;
+                            firstCell.BoxSpan.Start.Length == 0 &&
+                            firstCell.BoxSpan.Start.Style == NoneBorderStyle &&
+                            firstCell.BoxSpan.Start.Color.A == 1d) {
+                            firstCell.BoxSpan.Start.Style = HiddenBorderStyle;
                         }
                         if (lastCell != null && lastCell.IsFirstRow &&
-                            lastCell.Borders.End.Length == 0 &&
-                            lastCell.Borders.End.Style == NoneBorderStyle &&
-                            lastCell.Borders.End.Color.A == 1d) {
-                            lastCell.Borders.End.Style = HiddenBorderStyle;
+                            lastCell.BoxSpan.End.Length == 0 &&
+                            lastCell.BoxSpan.End.Style == NoneBorderStyle &&
+                            lastCell.BoxSpan.End.Color.A == 1d) {
+                            lastCell.BoxSpan.End.Style = HiddenBorderStyle;
                         }
                     }
                 }
@@ -1294,12 +1294,12 @@ namespace Dalronia.Xml.FO.IndexRanges {
                 TableLayout.TableGrid.GridRow followingRow = gridRows[headerIndex + 1];
                 foreach (TableLayout.TableGrid.GridCell cell in headerRow.Cells) {
                     if (cell != null)
-                        cell.endsAtCellEnd = false;
+                        cell.EndAligned = false;
                 }
 
                 foreach (TableLayout.TableGrid.GridCell cell in followingRow.Cells) {
                     if (cell != null)
-                        cell.startsAtCellStart = true;
+                        cell.StartAligned = true;
                 }
             }
 
@@ -1323,12 +1323,12 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     firstCell = column < topRow.Count ? topRow[column] : null;
                     lastCell = column < bottomRow.Count ? bottomRow[column] : null;
                     if (firstCell != null && firstCell.IsOrigin &&
-                        !ReferenceEquals(gridBox.Before, firstCell.Borders.Before)) {
-                        firstCell.Borders.Before.Length *= 2;
+                        !ReferenceEquals(gridBox.Before, firstCell.BoxSpan.Before)) {
+                        firstCell.BoxSpan.Before.Length *= 2;
                     }
                     if (lastCell != null && lastCell.IsOrigin &&
-                        !ReferenceEquals(gridBox.After, lastCell.Borders.After)) {
-                        lastCell.Borders.After.Length *= 2;
+                        !ReferenceEquals(gridBox.After, lastCell.BoxSpan.After)) {
+                        lastCell.BoxSpan.After.Length *= 2;
                     }
                 }
 
@@ -1340,13 +1340,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                 ? row[row.Count - 1]
                                 : null;
                         if (firstCell != null && firstCell.IsOrigin &&
-                            !ReferenceEquals(gridBox.Start, firstCell.Borders.Start)) {
-                            firstCell.Borders.Start.Length *= 2;
+                            !ReferenceEquals(gridBox.Start, firstCell.BoxSpan.Start)) {
+                            firstCell.BoxSpan.Start.Length *= 2;
                         }
                         if (lastCell != null && lastCell.IsFirstRow &&
                             lastCell.IsLeading &&
-                            !ReferenceEquals(gridBox.End, lastCell.Borders.End)) {
-                            lastCell.Borders.End.Length *= 2;
+                            !ReferenceEquals(gridBox.End, lastCell.BoxSpan.End)) {
+                            lastCell.BoxSpan.End.Length *= 2;
                         }
                     }
                 }

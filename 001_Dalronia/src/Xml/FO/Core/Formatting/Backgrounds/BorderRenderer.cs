@@ -268,7 +268,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 						// When both sides have a border, the taller cell (by row span) owns the
 						// boundary. Otherwise the side that has a border wins.
 						if (left != null && left.Owner.HasEndBorder && right != null && right.Owner.HasStartBorder)
-							forward = left.Owner.RowSpan >= right.Owner.RowSpan;
+							forward = left.Owner.RowSpanValue >= right.Owner.RowSpanValue;
 						else
 							forward = left != null && left.Owner.HasEndBorder || right == null;
 
@@ -279,22 +279,22 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 							 // B for A-B and C for C-D are however cells that come first from left to right				
 							first = last = left;
 							
-							firstBorder = left.Owner.Borders.End;							
+							firstBorder = left.Owner.BoxSpan.End;							
 							lastForward = forward = true;
-							span = left.Owner.RowSpan;
+							span = left.Owner.RowSpanValue;
 							
 							// A span of zero marks a cell that is continued from an earlier page
 							// or row. It is skipped so the loop below cannot stall.
-							if (left.Owner.RowSpan == 0)
+							if (left.Owner.RowSpanValue == 0)
 								continue;
 						}
 						else
 						{
 							first = last = right;
-							firstBorder = right.Owner.Borders.Start;
+							firstBorder = right.Owner.BoxSpan.Start;
 							forward = lastForward = false;
-							span = right.Owner.RowSpan;
-							if (right.Owner.RowSpan == 0)
+							span = right.Owner.RowSpanValue;
+							if (right.Owner.RowSpanValue == 0)
 								continue;
 						}
 
@@ -309,7 +309,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 							next = table.ChildItems.FindCell(row + span, column + ((forward) ? 0 : 1), true, ref spanned);
 
-							if (next != null && next.Owner.RowSpan == 0)
+							if (next != null && next.Owner.RowSpanValue == 0)
 								next = null;
 
 							if (next != null)
@@ -345,7 +345,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 							if ((forward && next.Owner.HasEndBorder) || (!forward && next.Owner.HasStartBorder))
 							{
-								BorderSpecification nextBorder = forward ? next.Owner.Borders.End : next.Owner.Borders.Start;
+								BorderSpecification nextBorder = forward ? next.Owner.BoxSpan.End : next.Owner.BoxSpan.Start;
 
 								// A border that differs from the current run closes that run and
 								// starts a new one at this cell.
@@ -362,7 +362,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 								row += span;
 
-								span = next.Owner.RowSpan;
+								span = next.Owner.RowSpanValue;
 								last = next;
 								lastForward = forward;
 							}
@@ -409,20 +409,20 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 					// Header cells with a column span of zero are skipped. A zero span here would
 					// stop the loop from moving forward.
-					if (previous != null && previous.Owner.ColumnSpan > 0)
+					if (previous != null && previous.Owner.ColumnSpanValue > 0)
 					{
 						bool isFirst = column == 0;
 
 						first = previous;
-						firstBorder = previous.Owner.Borders.After;
-						span = previous.Owner.ColumnSpan;
+						firstBorder = previous.Owner.BoxSpan.After;
+						span = previous.Owner.ColumnSpanValue;
 
 						while (column + span < columnCount)
 						{
 							next = table.ChildItems.FindCell(table.Layout.LastHeaderRow, column + span, false, ref spanned);
 
 							if ((next != null && !spanned && !next.Owner.EndsInRow) || 
-								(next != null && next.Owner.ColumnSpan == 0))
+								(next != null && next.Owner.ColumnSpanValue == 0))
 								next = null;
 							
 							if (next == null)
@@ -440,7 +440,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 							}
 							else
 							{
-								BorderSpecification nextBorder = next.Owner.Borders.After;
+								BorderSpecification nextBorder = next.Owner.BoxSpan.After;
 
 								if (first == null || !nextBorder.SameAs(firstBorder))
 								{
@@ -457,7 +457,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 								column += span;
 
-								span = next.Owner.ColumnSpan;
+								span = next.Owner.ColumnSpanValue;
 								previous = next;
 							}
 						}
@@ -521,7 +521,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 						// When both cells have a border, the wider cell (by column span) owns the
 						// boundary.
 						if (above != null && above.Owner.HasAfterBorder && below != null && below.Owner.HasBeforeBorder)
-							forward = above.Owner.ColumnSpan >= below.Owner.ColumnSpan;
+							forward = above.Owner.ColumnSpanValue >= below.Owner.ColumnSpanValue;
 						else
 							forward = above != null && above.Owner.HasAfterBorder || below == null;
 
@@ -530,19 +530,19 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 						{
 							// B for A-B and C for C-D are however cells that come first from left to right				
 							first = last = above;
-							firstBorder = above.Owner.Borders.After;
+							firstBorder = above.Owner.BoxSpan.After;
 							lastForward = forward = true;
-							span = above.Owner.ColumnSpan;
-							if (above.Owner.ColumnSpan == 0)
+							span = above.Owner.ColumnSpanValue;
+							if (above.Owner.ColumnSpanValue == 0)
 								continue;
 						}
 						else
 						{
 							first = last = below;
-							firstBorder = below.Owner.Borders.Before;
+							firstBorder = below.Owner.BoxSpan.Before;
 							forward = lastForward = false;
-							span = below.Owner.ColumnSpan;
-							if (below.Owner.ColumnSpan == 0)
+							span = below.Owner.ColumnSpanValue;
+							if (below.Owner.ColumnSpanValue == 0)
 								continue;
 						}
 
@@ -555,7 +555,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 																
 							next = table.ChildItems.FindCell(row + ((forward) ? 0 : 1), column + span, false, ref spanned);
 							
-							if (next != null && next.Owner.ColumnSpan == 0)
+							if (next != null && next.Owner.ColumnSpanValue == 0)
 								next = null;
 
 							if (next != null)
@@ -589,7 +589,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 							if ((forward && next.Owner.HasAfterBorder) || (!forward && next.Owner.HasBeforeBorder))
 							{
-								BorderSpecification nextBorder = forward ? next.Owner.Borders.After : next.Owner.Borders.Before;
+								BorderSpecification nextBorder = forward ? next.Owner.BoxSpan.After : next.Owner.BoxSpan.Before;
 
 								if (first == null || !nextBorder.SameAs(firstBorder))
 								{
@@ -604,7 +604,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 								column += span;
 
-								span = next.Owner.ColumnSpan;
+								span = next.Owner.ColumnSpanValue;
 								last = next;
 								lastForward = forward;
 							}
@@ -629,7 +629,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 		protected void DrawHorizontalEdge(InlineArea first, InlineArea last, bool forward, bool isFirst, bool isLast, bool isOuter)
 		{
-			BorderSpecification border = (forward) ? last.Owner.Borders.End : last.Owner.Borders.Start;
+			BorderSpecification border = (forward) ? last.Owner.BoxSpan.End : last.Owner.BoxSpan.Start;
 
 			// The run is stretched from the top of the first cell to the bottom of the last cell,
 			// so a merged vertical edge is painted as one band.
@@ -665,7 +665,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 		protected void DrawVerticalEdge(InlineArea first, InlineArea last, bool forward, bool isFirst, bool isLast, bool isOuter)
 		{
-			BorderSpecification border = (forward) ? last.Owner.Borders.After : last.Owner.Borders.Before;
+			BorderSpecification border = (forward) ? last.Owner.BoxSpan.After : last.Owner.BoxSpan.Before;
 
 			Rectangle2 firstBounds = first.Offsets.Outer.GetBoundsAt(first.Center);
 
