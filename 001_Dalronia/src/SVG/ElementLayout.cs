@@ -10,7 +10,7 @@ namespace Dalronia.SVG
 
 	/// <summary>
 	/// Groups the offset, bounds, layout, metrics, baseline and spacing values of an element. Only
-	/// Direction has a setter; the other values are set through the internal fields.
+	/// Origin has a setter; the other values are set through the internal fields.
 	/// </summary>
 	internal class ElementLayout
 	{
@@ -22,12 +22,12 @@ namespace Dalronia.SVG
 		internal BaselineValue origin;
 		internal BaselineValue baseline;
 		internal UnicodeBidiValue spacing;		
-		public BaselineValue Direction 
+		public BaselineValue Origin 
 		{
 			get { return origin; }
 			set { this.origin = value; }
 		}
-		public BaselineValue SavedDirection
+		public BaselineValue Baseline
 		{
 			get { return this.baseline; }
 		}

@@ -1,5 +1,6 @@
 namespace Dalronia.SVG
 {
+	using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System; 
 	using System.Collections; 
@@ -77,7 +78,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			Spread spread = gradient.GetSpreadAttribute();
 			// Values left unset fall back to the gradient chain. The first gradient in the chain
 			// that sets a value wins, and later ones never override it.
-			if (gradient.XLink.n2E16.Value.Length > 0)
+			if (gradient.XLink.Href.Value.Length > 0)
 			{
 				ArrayList specified = new ArrayList(8);
 				ArrayList visited = new ArrayList();
@@ -115,7 +116,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				{
 					specified.Add("stops");
 				}
-				string reference = gradient.XLink.n2E16.Value.Replace("#", "");
+				string reference = gradient.XLink.Href.Value.Replace("#", "");
 				while (!(reference == null || reference.Length == 0))
 				{
 					GradientElement referenced = null;
@@ -124,7 +125,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						if (element is GradientElement)
 						{
 							GradientElement candidate = element as GradientElement;
-							if (candidate.Identity.n0025.Value == reference)
+							if (candidate.Identity.Id.Value == reference)
 							{
 								referenced = candidate;
 								break;
@@ -136,7 +137,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					if (referenced != null && !visited.Contains(referenced))
 					{
 						visited.Add(referenced);
-						reference = referenced.XLink.n2E16.Value.Replace("#", "");
+						reference = referenced.XLink.Href.Value.Replace("#", "");
 						if (!referenced.UnitsDefaulted && !specified.Contains("units"))
 						{
 							boundingBoxUnits = referenced.GetUnitsAttribute().Value == 1;
@@ -401,7 +402,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					kind = GradientFill.GradientKind.Repeat;
 					break;
 			}
-			if (gradient.XLink.n2E16.Value.Length > 0)
+			if (gradient.XLink.Href.Value.Length > 0)
 			{
 				ArrayList specified = new ArrayList(8);
 				ArrayList visited = new ArrayList();
@@ -441,7 +442,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				{
 					specified.Add("stops");
 				}
-				string reference = gradient.XLink.n2E16.Value.Replace("#", "");
+				string reference = gradient.XLink.Href.Value.Replace("#", "");
 				while (!(reference == null || reference.Length == 0))
 				{
 					GradientElement referenced = null;
@@ -450,7 +451,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						if (element is GradientElement)
 						{
 							GradientElement candidate = element as GradientElement;
-							if (candidate.Identity.n0025.Value == reference)
+							if (candidate.Identity.Id.Value == reference)
 							{
 								referenced = candidate;
 								break;
@@ -546,7 +547,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						}
 						// The next reference is taken only after this gradient's values have been
 						// merged.
-						reference = referenced.XLink.n2E16.Value.Replace("#", "");
+						reference = referenced.XLink.Href.Value.Replace("#", "");
 					}
 					else
 					{

@@ -4,6 +4,10 @@ using Dalronia.Xml;
 
 namespace Dalronia.SVG
 {
+	using UnsupportedFeatureException = Dalronia.Xml.SvgException;
+	using FilterAttribute = Dalronia.SVG.UrlOrNoneAttribute;
+	using XLinkEmbedAttribute = Dalronia.Xml.StringAttribute;
+	using XLinkHrefAttribute = Dalronia.Xml.UrlAttribute;
 using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
     /// <summary>
     /// Parses an svg:image element: records its source position, reads viewport, link and geometry
@@ -439,12 +443,12 @@ using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 
         #region IXmlElement
         public Dalronia.Xml.IXmlElement Parent { get { return null; } }
-        public Dalronia.Xml.IXmlElement CreateElement(Dalronia.Xml.AttributeList attributes, System.Collections.IList contents, ProgressTracker progress) { return null; }
-        public Dalronia.Xml.AttributeList Attributes {get{return null;}set{}}
+        public Dalronia.Xml.IXmlElement CreateElement(Dalronia.Xml.IAttributeCollection attributes, System.Collections.IList contents, ProgressTracker progress) { return null; }
+        public Dalronia.Xml.IAttributeCollection Attributes {get{return null;}set{}}
         public System.Collections.IList Contents { get { return null; } }
         public PropertyName Name { get { return null; } }
-        public XmlContext Owner { get { return null; } }
-        public void Load(IList contents, Dalronia.Xml.n00D4.Element parent, object state, Dalronia.Xml.Parsing.ParserState stage) { }
+        public Dalronia.Xml.IDocumentElement Owner { get { return null; } }
+        public void Load(IList contents, Dalronia.Xml.n00D4.Element parent, object state, Dalronia.Xml.Parsing.IParserContext stage) { }
         #endregion
     }
 }

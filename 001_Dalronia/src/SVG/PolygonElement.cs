@@ -1,4 +1,5 @@
 namespace Dalronia.SVG {
+    using XmlParseException = Dalronia.XML.XmlParseException;
     using Dalronia.Xml;
     /// <summary>
     /// An SVG polygon with a required points attribute.

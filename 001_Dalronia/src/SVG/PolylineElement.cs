@@ -1,4 +1,5 @@
 namespace Dalronia.SVG {
+    using XmlParseException = Dalronia.XML.XmlParseException;
     using Dalronia.Xml;
     /// <summary>
     /// An SVG polyline with a required points attribute. It is parsed the same way as a polygon

@@ -1,5 +1,7 @@
 namespace Dalronia.SVG
 {
+	using PointValueAttribute = Dalronia.SVG.WhitespaceAttribute;
+	using ALengthAttribute = Dalronia.SVG.LengthAttribute;
 	#region FontSizeAttribute
 	/// <summary>
 	/// Font-size attribute that accepts the seven absolute keywords, the relative keywords larger
@@ -59,7 +61,7 @@ namespace Dalronia.SVG
 					{
 						// The host's current size is turned back into text so it goes through the
 						// same keyword and length parsing as a written value.
-						s = Dalronia.Core.UnitConverter.ToString((context as SvgElement).Host.States.FontSize, 2);
+						s = Dalronia.Core.UnitConverter.ToString((context as SvgElement).Host.Document.FontSize, 2);
 					}
 				}
 			}
@@ -294,37 +296,37 @@ namespace Dalronia.SVG
             SvgElement svg = context as SvgElement;
 			if(xxsmall)
 			{
-				return svg.Host.States.FontSize/1.728;
+				return svg.Host.Document.FontSize/1.728;
 			}
 
 			if (xsmall)
 			{
-				return svg.Host.States.FontSize/1.44;
+				return svg.Host.Document.FontSize/1.44;
 			}
 
 			if (small)
 			{
-				return svg.Host.States.FontSize/1.2;
+				return svg.Host.Document.FontSize/1.2;
 			}
 
 			if (medium)
 			{
-				return svg.Host.States.FontSize;
+				return svg.Host.Document.FontSize;
 			}
 
 			if (large)
 			{
-				return svg.Host.States.FontSize*1.2;
+				return svg.Host.Document.FontSize*1.2;
 			}
 
 			if (xlarge)
 			{
-				return svg.Host.States.FontSize*1.44;
+				return svg.Host.Document.FontSize*1.44;
 			}
 
 			if (xxlarge)
 			{
-				return svg.Host.States.FontSize*1.728;
+				return svg.Host.Document.FontSize*1.728;
 			}
 
 			return base.ComputeFontSize();
@@ -500,7 +502,7 @@ namespace Dalronia.SVG
 						str = s.Substring(0, pos);
 						s = s.Remove(0, pos + 1);
 					}
-					Dalronia.Xml.AFloat f = new Dalronia.Xml.AFloat(context, str); 
+					Dalronia.Xml.NumberAttribute f = new Dalronia.Xml.NumberAttribute(context, str); 
 					// Both bounds are inclusive. A value out of range throws, and the rest of the
 					// list is not parsed.
 					if ((f.Value < 0) ||(f.Value> 1))
@@ -540,9 +542,9 @@ namespace Dalronia.SVG
 			return this.keyTimesArray.Count;
 		}
 
-		public Dalronia.Xml.AFloat GetKeyPoint(int position)
+		public Dalronia.Xml.NumberAttribute GetKeyPoint(int position)
 		{
-			return (Dalronia.Xml.AFloat)keyTimesArray[position];
+			return (Dalronia.Xml.NumberAttribute)keyTimesArray[position];
 		}
 
 		public override string ToString()
@@ -687,7 +689,7 @@ namespace Dalronia.SVG
 						str = s.Substring(0, pos);
 						s = s.Remove(0, pos + 1);
 					}
-					Dalronia.Xml.AFloat f = new Dalronia.Xml.AFloat(context, str); 
+					Dalronia.Xml.NumberAttribute f = new Dalronia.Xml.NumberAttribute(context, str); 
 					// Both bounds are inclusive, so "0;1" is accepted.
 					if ((f.Value < 0) ||(f.Value> 1))
 					{
@@ -726,9 +728,9 @@ namespace Dalronia.SVG
 			return this.keyTimesArray.Count;
 		}
 
-		public Dalronia.Xml.AFloat GetKeyTime(int position)
+		public Dalronia.Xml.NumberAttribute GetKeyTime(int position)
 		{
-			return (Dalronia.Xml.AFloat)keyTimesArray[position];
+			return (Dalronia.Xml.NumberAttribute)keyTimesArray[position];
 		}
 
 		public override string ToString()
@@ -912,7 +914,7 @@ namespace Dalronia.SVG
 	/// <summary>
 	/// An exact "none" sets the flag. Any other value is handled by AUnsupportedAttribute.
 	/// </summary>
-	internal class NoneOrStringAttribute : Dalronia.Xml.AUnsupportedAttribute
+	internal class NoneOrStringAttribute : Dalronia.Xml.StringAttribute
 	{
 		bool none;
 

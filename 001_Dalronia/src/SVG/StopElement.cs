@@ -1,4 +1,5 @@
 namespace Dalronia.SVG {
+    using NumberAttribute = Dalronia.Xml.NumberAttribute;
     using System.Xml.XPath;
     using System.Collections;
 

@@ -78,7 +78,7 @@ namespace Dalronia.SVG
 		/// <summary>
 		/// attributeName
 		/// </summary>
-		private Dalronia.Xml.AttributeNameAttribute attributeName;
+		private Dalronia.Xml.StringAttribute attributeName;
 		
 		/// <summary>
 		/// attributeType
@@ -160,7 +160,7 @@ namespace Dalronia.SVG
 							break;
 							
 						case "attributeName": attributeName = 
-									   new Dalronia.Xml.AttributeNameAttribute(Document, value);
+									   new Dalronia.Xml.StringAttribute(Document, value);
 							break;
 							
 						case "attributeType": attributeType = 
@@ -292,7 +292,7 @@ namespace Dalronia.SVG
 		/// Get "attributeName" Attribute
 		/// @return attributeName attribute
 		/// </summary>
-		public Dalronia.Xml.AttributeNameAttribute GetAttributeName()
+		public Dalronia.Xml.StringAttribute GetAttributeName()
 		{
 			return attributeName;
 		}
@@ -355,7 +355,7 @@ namespace Dalronia.SVG
 			
 			xlink = new Dalronia.Xml.XlinkAttribute(Document);
 			
-			attributeName = new Dalronia.Xml.AttributeNameAttribute(Document);
+			attributeName = new Dalronia.Xml.StringAttribute(Document);
 			
 			attributeType = new AttributeTypeAttribute(Document);
 			

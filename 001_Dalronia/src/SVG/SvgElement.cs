@@ -14,6 +14,11 @@ using Dalronia.Css;
 using Dalronia.Core;
 
 namespace Dalronia.SVG {
+	using XmlValidationException = Dalronia.Xml.SvgException;
+	using VersionAttribute = Dalronia.Xml.StringAttribute;
+	using UriAttribute = Dalronia.Xml.UrlAttribute;
+	using AspectRatio = Dalronia.SVG.PreserveAspectRatioAttribute;
+	using BoolAttribute = Dalronia.Xml.BooleanAttribute;
 	internal class SvgElement : XmlLoader {
 		private double viewBoxHeight;
 		private double viewBoxWidth;

@@ -256,7 +256,7 @@ namespace Dalronia.SVG
     {
       get
       {
-        return (children[0] as Dalronia.Xml.CharacterData).CDATA;
+        return (children[0] as Dalronia.Xml.CDataContent).CDATA;
       }
     }
 

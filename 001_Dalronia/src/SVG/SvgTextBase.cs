@@ -1,5 +1,6 @@
 namespace Dalronia.SVG
 {
+    using CharacterData = Dalronia.Xml.CDataContent;
   using System;
   using System.Text;
   using System.Xml;

@@ -212,7 +212,7 @@ namespace Dalronia.SVG
     /// </summary>
     public string Text {
       get {
-        return (children[0] as Dalronia.Xml.CharacterData).CDATA;
+        return (children[0] as Dalronia.Xml.CDataContent).CDATA;
       }
     }
 

@@ -160,22 +160,22 @@ namespace Dalronia.SVG {
 
 		public BidiClass Direction {
 			get {
-				if(this.directionState.Direction != null && this.directionState.Direction.Value == 1) {
+				if(this.directionState.Origin != null && this.directionState.Origin.Value == 1) {
 					return BidiClass.RightToLeft;
 				}
 				return BidiClass.LeftToRight;
 			}
 			set {
 				if(value == BidiClass.RightToLeft) {
-					this.DirectionState.Direction = new DirectionAttribute(this.Document, "rtl");
+					this.DirectionState.Origin = new DirectionAttribute(this.Document, "rtl");
 					return;
 				}
-				this.DirectionState.Direction = new DirectionAttribute(this.Document, "ltr");
+				this.DirectionState.Origin = new DirectionAttribute(this.Document, "ltr");
 			}
 		}
 
 		public void Reset2() {
-			this.directionState.Direction = this.directionState.InitialDirection;
+			this.directionState.Origin = this.directionState.Baseline;
 		}
 
 		int ITextUnit.Height {

@@ -159,7 +159,7 @@ namespace Dalronia.SVG {
         /// </summary>
         public Dalronia.Unicode.BidiClass Direction {
             get {
-                if (owner.DirectionState.Direction != null && owner.DirectionState.Direction.Value == 1) {
+                if (owner.DirectionState.Origin != null && owner.DirectionState.Origin.Value == 1) {
                     return BidiClass.RightToLeft;
                 }
                 return BidiClass.LeftToRight;
@@ -167,17 +167,17 @@ namespace Dalronia.SVG {
             // Any value other than RightToLeft is stored as an "ltr" override on the owner.
             set {
                 if (value == BidiClass.RightToLeft) {
-                    owner.DirectionState.Direction = new DirectionAttribute(document,"rtl");
+                    owner.DirectionState.Origin = new DirectionAttribute(document,"rtl");
                     return;
                 }
-                owner.DirectionState.Direction = new DirectionAttribute(document,"ltr");
+                owner.DirectionState.Origin = new DirectionAttribute(document,"ltr");
             }
         }
         /// <summary>
         /// Restores the owner's direction from its saved value.
         /// </summary>
         public void Reset2() {
-            owner.DirectionState.Direction = owner.DirectionState.SavedDirection;
+            owner.DirectionState.Origin = owner.DirectionState.Baseline;
         }
         int Dalronia.Unicode.ITextUnit.Height {
             get {
