@@ -7,8 +7,6 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System.Drawing;
 	using Dalronia.Fonts;
 	using Dalronia.Xml;
-	using Dalronia.n0084;
-	using Dalronia.File;
 	using Dalronia.Drawing;
 	using Dalronia.Drawing.Document.Faces;
 	using Dalronia.Core;
@@ -197,7 +195,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			currentX += ReadNumber();
 			currentY += ReadNumber();
 			if(!suppressOutput)
-                output.CurrentDocument.n016F(currentX, currentY);
+                output.CurrentDocument.MoveTo(currentX, currentY);
 
 			IncludePoint(currentX, currentY, true);
 
@@ -221,7 +219,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				currentX = ReadNumber();
 				currentY = ReadNumber();
 			if(!suppressOutput)
-				 output.CurrentDocument.n016F(currentX, currentY);
+				 output.CurrentDocument.MoveTo(currentX, currentY);
 
 			lastCommand = 'M';
 			IncludePoint(currentX, currentY, true);
@@ -252,7 +250,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 
             if (!suppressOutput)
-                output.CurrentDocument.n0172(currentX, currentY );
+                output.CurrentDocument.LineTo(currentX, currentY );
 
             lastCommand = 'l';
             IncludePoint(currentX, currentY, true); 
@@ -273,7 +271,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			segments.Add(new LineSegment(startPoint,endPoint));
 
 			if (!suppressOutput)
-				output.CurrentDocument.n0172(currentX, currentY );
+				output.CurrentDocument.LineTo(currentX, currentY );
 
 			lastCommand = 'L';
 			IncludePoint(currentX, currentY, true); 
@@ -297,7 +295,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			segments.Add(new LineSegment(startPoint,endPoint));
 
 			if (!suppressOutput)
-				output.CurrentDocument.n0172(currentX, currentY );
+				output.CurrentDocument.LineTo(currentX, currentY );
 
 			lastCommand = 'h';
 			IncludePoint(currentX, currentY, true); 
@@ -321,7 +319,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			segments.Add(new LineSegment(startPoint,endPoint));
 
 			if (!suppressOutput)
-				output.CurrentDocument.n0172(currentX, currentY);
+				output.CurrentDocument.LineTo(currentX, currentY);
 
 			lastCommand = 'H';
 			IncludePoint(currentX, currentY, true); 
@@ -391,7 +389,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			if (rx == ry && rx == 0)
 			{	
                 if (!suppressOutput)
-                    output.CurrentDocument.n0172(x, y);
+                    output.CurrentDocument.LineTo(x, y);
 				currentX = x;
 				currentY = y;
 				return;
@@ -420,7 +418,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             if (!suppressOutput)
             {
                 foreach (BezierSegment pe in arcSegments)
-                    output.CurrentDocument.n0175(pe.n2F4B.n0170, pe.n2F4B.n0171, pe.n2F4C.n0170, pe.n2F4C.n0171, pe.n2F4D.n0170, pe.n2F4D.n0171);
+                    output.CurrentDocument.CurveTo(pe.n2F4B.n0170, pe.n2F4B.n0171, pe.n2F4C.n0170, pe.n2F4C.n0171, pe.n2F4D.n0170, pe.n2F4D.n0171);
             }
             else
             {
@@ -455,7 +453,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			segments.Add(new LineSegment(startPoint,endPoint));
 
 			if (!suppressOutput)
-				output.CurrentDocument.n0172(currentX, currentY );
+				output.CurrentDocument.LineTo(currentX, currentY );
 
 			lastCommand = 'v';
 			IncludePoint(currentX, currentY, true); 
@@ -478,7 +476,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			segments.Add(new LineSegment(startPoint,endPoint));
 
 			if (!suppressOutput)
-				output.CurrentDocument.n0172(currentX, currentY);
+				output.CurrentDocument.LineTo(currentX, currentY);
 
 			lastCommand = 'V';
 			IncludePoint(currentX, currentY, true); 
@@ -519,7 +517,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			quadReflectY = 0;
 			
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(controlX, controlY, control2X, control2Y, currentX, currentY );
+				output.CurrentDocument.CurveTo(controlX, controlY, control2X, control2Y, currentX, currentY );
 
 			lastCommand = 'c';
 			IncludePoint(currentX, currentY, true);
@@ -560,7 +558,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			
 			
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(controlX, controlY, control2X,control2Y, currentX, currentY);
+				output.CurrentDocument.CurveTo(controlX, controlY, control2X,control2Y, currentX, currentY);
 
 			lastCommand = 'C';
 			IncludePoint(currentX, currentY, true);
@@ -586,7 +584,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			currentX += ReadNumber();			// Access for P0.x .
 			currentY += ReadNumber();			// Access for P0.y .
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(previousX + cubicReflectX, previousY + cubicReflectY ,controlX, controlY , currentX, currentY);
+				output.CurrentDocument.CurveTo(previousX + cubicReflectX, previousY + cubicReflectY ,controlX, controlY , currentX, currentY);
 
             Dalronia.Core.Point control1=new Dalronia.Core.Point(previousX + cubicReflectX,previousY + cubicReflectY);
 			Dalronia.Core.Point control2=new Dalronia.Core.Point(controlX,controlY);
@@ -628,7 +626,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			currentX = ReadNumber();			// Access for P0.x .
 			currentY = ReadNumber();			// Access for P0.y .
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(previousX + cubicReflectX, previousY + cubicReflectY, controlX, controlY , currentX, currentY);
+				output.CurrentDocument.CurveTo(previousX + cubicReflectX, previousY + cubicReflectY, controlX, controlY , currentX, currentY);
 
 			Dalronia.Core.Point control1=new Dalronia.Core.Point(previousX + cubicReflectX,previousY + cubicReflectY);
 			Dalronia.Core.Point control2=new Dalronia.Core.Point(controlX,controlY);
@@ -679,7 +677,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			// the way from an end point toward the quadratic control point. For example, start
 			// (0,0), control (3,3) and end (6,0) give cubic controls (2,2) and (4,2).
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3 ,currentX - 2*(currentX - controlX)/3 ,  currentY - 2*(currentY - controlY)/3,  currentX, currentY);
+				output.CurrentDocument.CurveTo(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3 ,currentX - 2*(currentX - controlX)/3 ,  currentY - 2*(currentY - controlY)/3,  currentX, currentY);
 
 			Dalronia.Core.Point control1=new Dalronia.Core.Point(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3);
 			Dalronia.Core.Point control2=new Dalronia.Core.Point(currentX -2*(currentX - controlX)/3,currentY - 2*(currentY - controlY)/3);
@@ -717,7 +715,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			cubicReflectX = 0;
 			cubicReflectY = 0;
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3 ,currentX - 2*(currentX - controlX)/3 ,currentY - 2*(currentY - controlY)/3, currentX, currentY);
+				output.CurrentDocument.CurveTo(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3 ,currentX - 2*(currentX - controlX)/3 ,currentY - 2*(currentY - controlY)/3, currentX, currentY);
 			
 			Dalronia.Core.Point control1=new Dalronia.Core.Point(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3);
 			Dalronia.Core.Point control2=new Dalronia.Core.Point(currentX -2*(currentX - controlX)/3,currentY - 2*(currentY - controlY)/3);
@@ -757,7 +755,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			cubicReflectX = 0;
 			cubicReflectY = 0;
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3 ,currentX - 2*(currentX - controlX)/3 ,currentY - 2*(currentY - controlY)/3, currentX, currentY);
+				output.CurrentDocument.CurveTo(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3 ,currentX - 2*(currentX - controlX)/3 ,currentY - 2*(currentY - controlY)/3, currentX, currentY);
 
 			Dalronia.Core.Point control1=new Dalronia.Core.Point(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3);
 			Dalronia.Core.Point control2=new Dalronia.Core.Point(currentX -2*(currentX - controlX)/3,currentY - 2*(currentY - controlY)/3);
@@ -791,7 +789,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			cubicReflectX = 0;
 			cubicReflectY = 0;
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(previousX - 2*(previousX - controlX)/3 , previousY - 2*(previousY - controlY)/3,currentX - 2*(currentX - controlX)/3, currentY - 2*(currentY - controlY)/3, currentX, currentY);
+				output.CurrentDocument.CurveTo(previousX - 2*(previousX - controlX)/3 , previousY - 2*(previousY - controlY)/3,currentX - 2*(currentX - controlX)/3, currentY - 2*(currentY - controlY)/3, currentX, currentY);
 
 
 			Dalronia.Core.Point control1=new Dalronia.Core.Point(previousX - 2*(previousX - controlX)/3 , previousY - 2*(previousY - controlY)/3);
@@ -832,7 +830,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			currentY = subpathStartY;
 			newSubpath = true;
 			if (!suppressOutput)
-				output.CurrentDocument.n017E();
+				output.CurrentDocument.ClosePath();
 			// Removes the 'z' or 'Z' itself. It is also reached through implicit repetition after
 			// a close, where it drops one character.
 			if(pathData.Length != 0)
