@@ -210,7 +210,7 @@ namespace Dalronia.Dialogs
                 var empty = listType == PathKind.FormatterConfig ? DefaultConfigPath : PreferencesPath;
                 var current = listType == PathKind.FormatterConfig ? CurrentFormatterConfigPath : CurrentApplicationConfigPath;
                 comboBox.Items.Insert(0, empty);
-                comboBox.StateStyle.Text = (String.IsNullOrEmpty(current)) || !File.Exists(current) ? empty : current;
+                comboBox.ThemeStyle.Text = (String.IsNullOrEmpty(current)) || !File.Exists(current) ? empty : current;
             }
         }
 

@@ -13,7 +13,7 @@ namespace Dalronia.Dialogs
 	{
 		public delegate void ChangedHandler ();
 
-		public enum StateKind {Primary, Secondary};
+		public enum StateKind {Focused, Unfocused};
 
 		public delegate bool TextFilter (string value);
 
@@ -45,9 +45,9 @@ namespace Dalronia.Dialogs
 
 		public string GetText(StateKind state) 
 		{
-			// Primary always returns the raw text, even when null or empty; only Secondary falls
+			// Focused always returns the raw text, even when null or empty; only Unfocused falls
 			// back to DefaultText and applies the converter.
-			if (state == StateKind.Primary) return text;
+			if (state == StateKind.Focused) return text;
 			if (string.IsNullOrEmpty (text)) return defaultText;
 
 			return textConverter == null ? text : textConverter (text);
@@ -62,16 +62,16 @@ namespace Dalronia.Dialogs
 
 		public Color GetForeColor (StateKind state)
 		{
-			// Disabled gives DisabledPrimaryColor for both states; when enabled, Primary takes
-			// PrimaryAltColor and Secondary takes DisabledAltColor.
-			return ! IsEnabled ? disabledPrimaryColor : state == StateKind.Primary ? primaryAltColor : disabledAltColor;
+			// Disabled gives DisabledPrimaryColor for both states; when enabled, Focused takes
+			// PrimaryAltColor and Unfocused takes DisabledAltColor.
+			return ! IsEnabled ? disabledPrimaryColor : state == StateKind.Focused ? primaryAltColor : disabledAltColor;
 		}
 	
 		public Color GetBackColor (StateKind state)
 		{
-			// Disabled gives SecondaryColor for both states; when enabled, Primary takes
-			// PrimaryColor and Secondary takes DisabledSecondaryColor.
-			return ! IsEnabled ? secondaryColor : state == StateKind.Primary ? primaryColor : disabledSecondaryColor;
+			// Disabled gives SecondaryColor for both states; when enabled, Focused takes
+			// PrimaryColor and Unfocused takes DisabledSecondaryColor.
+			return ! IsEnabled ? secondaryColor : state == StateKind.Focused ? primaryColor : disabledSecondaryColor;
 		}
 	
 		public string Text 

@@ -7,6 +7,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 using Ui.Rendering;
+using PageCollection = Ui.Controls.TabPageCollection;
+using ColorScheme = Ui.Controls.TabColorScheme;
 
 [DefaultProperty("Appearance")]
 [Designer(typeof(TabControlDesigner))]
@@ -51,7 +53,7 @@ public class TabControl
 	/// Shared by every instance and loaded once; button images are picked by position in this
 	/// strip, so the order of frames in the bitmap is part of the contract.
 	/// </summary>
-	private static ImageList _internalImages 	= ResourceLoader.LoadBitmapStrip(typeof(TabControl),
+	private static ImageList _internalImages 	= ResourceLoader.LoadImageList(typeof(TabControl),
 															 "Crownwood.DotNetMagic.Resources.ImagesTabControl.bmp",
 															 new Size(_imageStripWidth, _imageStripHeight),
 															 new Point(0, 0));
@@ -155,7 +157,7 @@ public class TabControl
 	private VisualStyle _requestedStyle;
 	private ColorScheme _colorScheme;
 	private TabLook _tabStyle;
-	private TabAlignment _headerVisibility;
+	private TabHeaderVisibility _headerVisibility;
 
 	// Child components
 	private Timer _hoverTimer;
@@ -532,7 +534,7 @@ public class TabControl
 		_parentBorderEnabled = false;
 
 		_hotkeyPrefix = System.Drawing.Text.HotkeyPrefix.Show;
-		_headerVisibility = TabAlignment.ShowAlways;
+		_headerVisibility = TabHeaderVisibility.ShowAlways;
 		_keepFocus = true;
 
 		// Default metrics row
@@ -2150,9 +2152,9 @@ public class TabControl
 		HoverDelay = 200;
 	}
 
-	[DefaultValue(typeof(TabAlignment), "ShowAlways")]
+	[DefaultValue(typeof(TabHeaderVisibility), "ShowAlways")]
 	[Category("Appearance")]
-	public virtual TabAlignment HeaderVisibility
+	public virtual TabHeaderVisibility HeaderVisibility
 	{
 		get
 		{
@@ -2172,12 +2174,12 @@ public class TabControl
 
 	protected bool IsHeaderVisible()
 	{
-		return (HeaderVisibility != TabAlignment.ShowAlways);
+		return (HeaderVisibility != TabHeaderVisibility.ShowAlways);
 	}
 
 	public void ResetHeaderVisibility()
 	{
-		HeaderVisibility = TabAlignment.ShowAlways;
+		HeaderVisibility = TabHeaderVisibility.ShowAlways;
 	}
 
 	[Category("Behavior")]
@@ -4943,7 +4945,7 @@ public class TabControl
 			form.MouseEnter -= new EventHandler(this.OnChildMouseEnter);
 			form.MouseMove -= new MouseEventHandler(this.OnChildMouseMove);
 			form.MouseLeave -= new EventHandler(this.OnChildMouseLeave);
-			ControlHelper.RemoveForm(this, form);
+			ControlHelper.DetachFromForm(this, form);
 		}
 	}
 
@@ -6081,16 +6083,16 @@ public class TabControl
 			switch(_headerVisibility)
 			{
 				default:
-				case TabAlignment.ShowAlways:
+				case TabHeaderVisibility.ShowAlways:
 					closure = false;
 					break;
-				case TabAlignment.HideAlways:
+				case TabHeaderVisibility.HideAlways:
 					closure = true;
 					break;
-				case TabAlignment.HideWhenSingle:
+				case TabHeaderVisibility.HideWhenSingle:
 					closure = _pages.Count <= 1;
 					break;
-				case TabAlignment.ShowOnHover:
+				case TabHeaderVisibility.ShowOnHover:
 					closure = !_mouseOver;
 					break;
 			}
@@ -6183,7 +6185,7 @@ public class TabControl
 				try{_hoverTimer.Stop();}catch{}
 			}
 
-			if (_headerVisibility == TabAlignment.ShowOnHover)
+			if (_headerVisibility == TabHeaderVisibility.ShowOnHover)
 			{
 				UpdateLayout();
 				Refresh();
@@ -6204,7 +6206,7 @@ public class TabControl
 					// Dont allow ticks around mouse over position
 					try{_hoverTimer.Stop();}catch{}
 
-					if (_headerVisibility == TabAlignment.ShowOnHover)
+					if (_headerVisibility == TabHeaderVisibility.ShowOnHover)
 					{
 						UpdateLayout();
 						Refresh();
@@ -6256,7 +6258,7 @@ public class TabControl
 			_hoverTimer.Stop();
 
 			// Repaint to remove headers
-			if (_headerVisibility == TabAlignment.ShowOnHover)
+			if (_headerVisibility == TabHeaderVisibility.ShowOnHover)
 			{
 				UpdateLayout();
 				Invalidate();

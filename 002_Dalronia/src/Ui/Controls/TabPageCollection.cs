@@ -1,6 +1,8 @@
+using DocumentTab = Ui.Controls.TabPage;
+
 namespace Ui.Controls
 {
-	internal class TabPageCollection : Crownwood.DotNetMagic.Painting.ItemListBase
+	public class TabPageCollection : Crownwood.DotNetMagic.Painting.ItemListBase
 	{
 		public DocumentTab Add(DocumentTab value)
 		{

@@ -64,6 +64,68 @@ namespace Ui.Rendering
             }
         }
 
+        public static Color LightestBackground(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.BackBegin);
+        }
+
+        public static Color LightBackground(VisualStyle style)
+        {
+            return ColorHelper.MixColors(GetColor(style, StyleColor.BackBegin), 0.5f, GetColor(style, StyleColor.BackEnd), 0.5f);
+        }
+
+        public static Color MediumBackground(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.BackEnd);
+        }
+
+        public static Color DarkBackground(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.Border);
+        }
+
+        public static Color BorderColor(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.Dark);
+        }
+
+        // The tab colour schemes: Dark draws light text on the style's dark background, every other
+        // scheme the style's text colour.
+        private static bool IsDark(Ui.Controls.TabColorScheme scheme)
+        {
+            return scheme == Ui.Controls.TabColorScheme.Dark;
+        }
+
+        public static Color SelectedTextColor(VisualStyle style, Ui.Controls.TabColorScheme scheme)
+        {
+            return IsDark(scheme) ? Color.White : GetColor(style, StyleColor.Light);
+        }
+
+        public static Color InactiveTextColor(VisualStyle style, Ui.Controls.TabColorScheme scheme)
+        {
+            return IsDark(scheme) ? GetColor(style, StyleColor.BackEnd) : GetColor(style, StyleColor.Dark);
+        }
+
+        public static Color HotTextColor(VisualStyle style, Ui.Controls.TabColorScheme scheme)
+        {
+            return IsDark(scheme) ? GetColor(style, StyleColor.HotBegin) : GetColor(style, StyleColor.PressedBegin);
+        }
+
+        public static Color StyledLowShadeTri(VisualStyle style, Ui.Controls.TabColorScheme scheme)
+        {
+            return IsDark(scheme) ? GetColor(style, StyleColor.Dark) : GetColor(style, StyleColor.BackEnd);
+        }
+
+        public static Color StyledHighlightQuad(VisualStyle style, Ui.Controls.TabColorScheme scheme)
+        {
+            return IsDark(scheme) ? GetColor(style, StyleColor.Border) : GetColor(style, StyleColor.BackBegin);
+        }
+
+        public static Color ButtonImageColor(VisualStyle style, Ui.Controls.TabColorScheme scheme)
+        {
+            return IsDark(scheme) ? Color.White : GetColor(style, StyleColor.Light);
+        }
+
         /// <summary>
         /// Colour of an active caption in the style.
         /// </summary>

@@ -60,3 +60,16 @@ namespace Ui.Rendering
         Right,
     }
 }
+
+namespace Ui.Rendering
+{
+    /// <summary>
+    /// Raised before and after a collection is cleared.
+    /// </summary>
+    public delegate void ButtonsClearedHandler();
+
+    /// <summary>
+    /// Raised around inserting or removing the item at index.
+    /// </summary>
+    public delegate void ButtonAddedHandler(int index, object value);
+}

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using Dalronia.Dialogs;
 using Dalronia.Config.Formatting;
 using Dalronia.Publisher;
+using ConfigComboBox = Dalronia.Core.Ui.Controls.PathComboBox;
 
 namespace Dalronia.Controls.Configuration
 {

@@ -296,7 +296,7 @@ namespace Dalronia.Controls.Configuration
                                    // The path is set through StateStyle, not the combo's Text.
                                    // Storing it in publication relies on the style's Changed event
                                    // updating the combo's Text, which then fires TextChanged.
-                                   comboBoxCertificatePath.StateStyle.Text = result.FileName;
+                                   comboBoxCertificatePath.ThemeStyle.Text = result.FileName;
 
                                    // A path is added to the recent list only after the user
                                    // confirms a file in the dialog.
@@ -361,9 +361,9 @@ namespace Dalronia.Controls.Configuration
         /// </summary>
         void ConfigureCertificateStyle()
         {
-            comboBoxCertificatePath.StateStyle.TextConverter = Dalronia.Dialogs.Resources2.ToDisplayName;
-            comboBoxCertificatePath.StateStyle.DisabledAltColor = System.Drawing.Color.FromKnownColor( System.Drawing.KnownColor.Window );
-            comboBoxCertificatePath.StateStyle.EnabledRule = delegate( string path ) { return System.IO.File.Exists( path ); };
+            comboBoxCertificatePath.ThemeStyle.TextConverter = Dalronia.Dialogs.Resources2.ToDisplayName;
+            comboBoxCertificatePath.ThemeStyle.DisabledAltColor = System.Drawing.Color.FromKnownColor( System.Drawing.KnownColor.Window );
+            comboBoxCertificatePath.ThemeStyle.EnabledRule = delegate( string path ) { return System.IO.File.Exists( path ); };
         }
 
         /// <summary>
@@ -376,7 +376,7 @@ namespace Dalronia.Controls.Configuration
                 return;
             }
 
-            publication.Security.CertificatePath = comboBoxCertificatePath.StateStyle.Text;
+            publication.Security.CertificatePath = comboBoxCertificatePath.ThemeStyle.Text;
             RaiseClicked();
         }
 
@@ -392,7 +392,7 @@ namespace Dalronia.Controls.Configuration
         {
             isSuppressed = true;
 
-            comboBoxCertificatePath.StateStyle.Text = publication.Security.CertificatePath;
+            comboBoxCertificatePath.ThemeStyle.Text = publication.Security.CertificatePath;
             textBoxCertificatePassword.Text = publication.Security.CertificatePassword;
             textBoxSignerName.Text = publication.Security.SignerName;
             textBoxSigningReason.Text = publication.Security.SigningReason;

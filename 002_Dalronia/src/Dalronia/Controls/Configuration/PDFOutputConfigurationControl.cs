@@ -6,6 +6,7 @@ using Dalronia.Pdf;//For Icc profiles
 using Dalronia.Publisher;
 using Dalronia.Publisher.Configuration;
 using Dalronia.Dialogs;
+using ConfigComboBox = Dalronia.Core.Ui.Controls.PathComboBox;
 
 namespace Dalronia.Controls.Configuration
 {
