@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using Dalronia.Xml.Collections;
-using Dalronia.Publisher.Formatting;
 
 namespace Dalronia.Xml
 {
+	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	/// <summary>
 	/// Element in the parsed tree, holding attributes, children and the source position from the
 	/// tree at the time it is built.
@@ -95,9 +95,9 @@ namespace Dalronia.Xml
 		}
 		#region IInfoSource Members
 
-		public ElementEventKind n01EDAttribute
+		public ElementEventKind EventKind
 		{
-			get { return ElementEventKind.n01ED; }
+			get { return ElementEventKind.Element2; }
 		}
 
 		#endregion

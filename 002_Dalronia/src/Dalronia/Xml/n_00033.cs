@@ -31,19 +31,19 @@ namespace Dalronia.Xml
 		System.Collections.Generic.IList<Dalronia.Xml.IXmlNode> Children { get; }
 		
 		/// <summary>
-		/// Gets or sets the parent node.
+		/// Gets the parent node.
 		/// </summary>
-		Dalronia.Xml.IXmlNode Parent { get; set; }
+		Dalronia.Xml.IXmlNode Parent { get; }
 
 		/// <summary>
-		/// Gets the document node.
+		/// Gets the node whose values this node inherits (the nodes return their parent).
 		/// </summary>
-		Dalronia.Xml.IXmlNode Document { get; }
+		Dalronia.Xml.IXmlNode NextSibling { get; }
 
 		/// <summary>
 		/// Gets the tree connected with this node.
 		/// </summary>
-		Dalronia.Xml.XmlTree Tree { get; }
+		Dalronia.Xml.XmlTree Content { get; }
 
 		/// <summary>
 		/// Gets the line number of node start.
@@ -61,14 +61,9 @@ namespace Dalronia.Xml
 		void WriteTo(System.Xml.XmlWriter writer, IDictionary<string, string> namespaces);
 
 		/// <summary>
-		/// Gets the log level associated with the node.
+		/// Gets the kind of the node.
 		/// </summary>
-		Dalronia.Publisher.Events.LogLevel Level { get; }
-
-		/// <summary>
-		/// Gets the base URI of the node.
-		/// </summary>
-		string BaseURI { get; }
+		Dalronia.Publisher.Events.LogLevel EventKind { get; }
 	}
 
 	/// <summary>

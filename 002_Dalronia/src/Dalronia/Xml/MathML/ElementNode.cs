@@ -7,10 +7,10 @@ using Dalronia.Xml.Collections;
 using Dalronia.Xml.Styles;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
-using Dalronia.Publisher.Formatting;
 
 namespace Dalronia.Xml.MathMl
 {
+	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// MathML element node that keeps its attributes and children and writes itself back out as XML
@@ -114,7 +114,7 @@ namespace Dalronia.Xml.MathMl
             writer.WriteEndElement();
         }
 
-        public ElementEventKind EventKind { get { return ElementEventKind.Node; } }
+        public ElementEventKind EventKind { get { return ElementEventKind.Element2; } }
     }
 }
 

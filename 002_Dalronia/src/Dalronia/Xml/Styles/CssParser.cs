@@ -166,7 +166,7 @@ namespace Dalronia.Xml.Styles
 			tree.LineInfo = this;
 
 			this.styleInput = new ParseContext.CssReader(stylesheet);
-			this.attributeStorage.State = tree;
+			this.attributeStorage.Content = tree;
 			this.position = 0;
 			SkipInvalidCommentMarkers(ref this.position);
 
@@ -205,7 +205,7 @@ namespace Dalronia.Xml.Styles
 				return;
 			}
 
-			this.attributeStorage.State = tree;
+			this.attributeStorage.Content = tree;
 			this.position = 0;
 			SkipInvalidCommentMarkers(ref position);
 
@@ -417,7 +417,7 @@ namespace Dalronia.Xml.Styles
 			this.stylesheetSourceLinePosition = att.LinePosition;
 			IXmlLineInfo xmlLineInfo = tree.LineInfo;
 			tree.LineInfo = this;
-			this.attributeStorage.State = tree;
+			this.attributeStorage.Content = tree;
 
 			int firstNewItem = 0;
 			int screenedNewItem = 0;
@@ -1151,7 +1151,7 @@ namespace Dalronia.Xml.Styles
 					{
 						AttributeFactory attr;
 						if (this.attributes.TryGetValue(this.blockNode.Int, out attr))
-							attr.Parse(currentSelector, this.attributeStorage, null, attributeStorage.State);
+							attr.Parse(currentSelector, this.attributeStorage, null, attributeStorage.Content);
 					}
 
 					// Page declarations do not use the important split; UseSecondary stays false.
@@ -1221,7 +1221,7 @@ namespace Dalronia.Xml.Styles
 			{
 				AttributeFactory attr;
 				if (this.attributes.TryGetValue(this.blockNode.Int, out attr))
-					attr.Parse(currentSelector, this.attributeStorage, null, attributeStorage.State);
+					attr.Parse(currentSelector, this.attributeStorage, null, attributeStorage.Content);
 			}
 
 			marginAttributes = new ChainedDictionary<AttributeFactory, CssAttribute>(this.attributeStorage.Attributes.Count);

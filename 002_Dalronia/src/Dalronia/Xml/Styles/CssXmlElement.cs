@@ -3,9 +3,11 @@ using System.Xml;
 using System.Collections.Generic;
 using Dalronia;
 using Dalronia.Xml.Collections;
-using Dalronia.Publisher.Formatting;
 
 namespace Dalronia.Xml.Styles {
+	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using XmlName = Dalronia.Xml.QualifiedName;
 	/// <summary>
 	/// Ccss element representation class.
 	/// </summary>
@@ -65,7 +67,7 @@ namespace Dalronia.Xml.Styles {
 			}
 		}
 
-		public ErrorHandler State {
+		public ErrorHandler Content {
 			get { return state; }
 			set { state = value; }
 		}
@@ -107,7 +109,7 @@ namespace Dalronia.Xml.Styles {
 		/// <summary>
 		/// Gets <see cref="ElementEventKind"/>.
 		/// </summary>
-		public ElementEventKind EventKind { get { return ElementEventKind.CssAttribute; } }
+		public ElementEventKind EventKind { get { return ElementEventKind.StyleAttribute; } }
 	
 		#endregion
 	}

@@ -165,11 +165,11 @@ namespace Dalronia.Xml.Svg
 			writer.WriteEndElement();
 		}
 
-		public Dalronia.Publisher.Formatting.ElementEventKind ElementAttribute
+		public Dalronia.Publisher.Events.LogLevel EventKind
 		{
 			get
 			{
-				return Dalronia.Publisher.Formatting.ElementEventKind.Element;
+				return Dalronia.Publisher.Events.LogLevel.Element2;
 			}
 		}
 

@@ -308,7 +308,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <returns></returns>
         protected AttributeBase ReadUrlOrString(ParseInput text, ref int index, bool readSpaces, string endChars, IXmlNode element)
         {
-            string sourceDetails = string.Format("#{0}#{1}", element.Tree.LineNumber, element.Tree.LinePosition);
+            string sourceDetails = string.Format("#{0}#{1}", element.Content.LineNumber, element.Content.LinePosition);
             text.SkipWhitespace(ref index);
             int start = index;
             // Quoted strings are kept with their quotes in the returned value; an unclosed quote
@@ -367,7 +367,7 @@ namespace Dalronia.Xml.Css.Attributes
                         {
                             index++;
                             text.SkipWhitespace(ref index);
-                            return new UrlAttribute(text.ToString(urlStart, urlEnd - urlStart), element.Tree.Source.BaseUri, sourceDetails);
+                            return new UrlAttribute(text.ToString(urlStart, urlEnd - urlStart), element.Content.Source.BaseUri, sourceDetails);
                         }
                         // A url( with no closing ')' is not taken as plain text; the whole read
                         // fails and index is restored.
@@ -409,7 +409,7 @@ namespace Dalronia.Xml.Css.Attributes
             // index can step past the text when a quote is not closed, which this check rejects.
             if ((index > start) && (index <= text.Length))
             {
-                return new UrlAttribute(text.ToString(start, index - start), element.Tree.Source.BaseUri, sourceDetails);
+                return new UrlAttribute(text.ToString(start, index - start), element.Content.Source.BaseUri, sourceDetails);
             }
             index = start;
             return null;
@@ -1096,8 +1096,8 @@ namespace Dalronia.Xml.Css.Attributes
             // A data: URI is stored as the whole untrimmed text, with no url(...) parsing.
             if (text.StartsWith("data:", startIndex))
             {
-                sourceDetails = string.Format("#{0}#{1}", node.Tree.LineNumber, node.Tree.LinePosition);
-                node.Attributes[this] = new Dalronia.Xml.Attributes.UrlAttribute(text.ToString(), node.Tree.Source.BaseUri, sourceDetails);
+                sourceDetails = string.Format("#{0}#{1}", node.Content.LineNumber, node.Content.LinePosition);
+                node.Attributes[this] = new Dalronia.Xml.Attributes.UrlAttribute(text.ToString(), node.Content.Source.BaseUri, sourceDetails);
                 return true;
             }
             AttributeBase attribute = this.ReadUrlOrString(text, ref startIndex, false, null, node);
@@ -1161,7 +1161,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <returns>Attribute value for the node.</returns>
         public override AttributeBase GetAttribute(IXmlNode node)
         {
-            // Walks up through node.Document while the value is missing and the attribute is
+            // Walks up through node.NextSibling while the value is missing and the attribute is
             // inherited, or while it is explicitly inherit; the default is used when the walk
             // stops.
             Dalronia.Xml.Collections.AttributeCollection attributes;
@@ -1190,7 +1190,7 @@ namespace Dalronia.Xml.Css.Attributes
                 {
                     break;
                 }
-                node = node.Document;
+                node = node.NextSibling;
             }
             while (node != null);
             return this.DefaultValue;
