@@ -45,7 +45,7 @@ namespace Dalronia.Core.Ui.Controls
             TextChanged += HandleTextChanged;
             DrawItem += new DrawItemEventHandler( HandleDrawItem );
 
-            StateStyle.Changed += HandleStyleChanged;
+            ThemeStyle.Changed += HandleStyleChanged;
         }
 
         void InitializeDrawMode()
@@ -166,7 +166,7 @@ namespace Dalronia.Core.Ui.Controls
 
         #region Properties and methods
 
-        public ThemeStyle StateStyle
+        public ThemeStyle ThemeStyle
         {
             get { return style; }
         }
@@ -175,7 +175,7 @@ namespace Dalronia.Core.Ui.Controls
         /// Reapplies the focus-state text and colours, then reruns the text handler for the current
         /// state.
         /// </summary>
-        public void RefreshStyle()
+        public void RefreshState()
         {
             HandleFocusChanged( this, new System.EventArgs() );
             HandleTextChanged( this, new System.EventArgs() );
