@@ -45,7 +45,7 @@ namespace Dalronia.Core.Ui.Controls
             TextChanged += HandleTextChanged;
             DrawItem += new DrawItemEventHandler( HandleDrawItem );
 
-            StateStyle.Changed += HandleStyleChanged;
+            ThemeStyle.Changed += HandleStyleChanged;
         }
 
         void InitializeDrawMode()
