@@ -1,0 +1,28 @@
+namespace Dalronia.Core {
+	/// <summary>
+	/// A point of the drawing code (paths, markers, gradients). A class, so a list of points can be
+	/// read back with 'as'. n0170 and n0171 are the coordinates that X and Y read and write.
+	/// </summary>
+	internal class Point {
+		public double n0170;
+		public double n0171;
+
+		public Point() {
+		}
+
+		public Point(double x, double y) {
+			n0170 = x;
+			n0171 = y;
+		}
+
+		public double X {
+			get { return n0170; }
+			set { n0170 = value; }
+		}
+
+		public double Y {
+			get { return n0171; }
+			set { n0171 = value; }
+		}
+	}
+}
