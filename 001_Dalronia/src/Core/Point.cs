@@ -1,34 +1,28 @@
-namespace Dalronia.Core
-{
+namespace Dalronia.Core {
 	/// <summary>
-	/// A point with double coordinates. Unlike Point2D it is a class, so a Circle can extend it
-	/// and a point is shared, not copied. n0170 and n0171 are other names for X and Y.
+	/// A point of the drawing code (paths, markers, gradients). A class, so a list of points can be
+	/// read back with 'as'. n0170 and n0171 are the coordinates that X and Y read and write.
 	/// </summary>
-	internal class Point
-	{
-		public double X;
-		public double Y;
+	internal class Point {
+		public double n0170;
+		public double n0171;
 
-		public Point()
-		{
+		public Point() {
 		}
 
-		public Point(double x, double y)
-		{
-			X = x;
-			Y = y;
+		public Point(double x, double y) {
+			n0170 = x;
+			n0171 = y;
 		}
 
-		public double n0170
-		{
-			get { return X; }
-			set { X = value; }
+		public double X {
+			get { return n0170; }
+			set { n0170 = value; }
 		}
 
-		public double n0171
-		{
-			get { return Y; }
-			set { Y = value; }
+		public double Y {
+			get { return n0171; }
+			set { n0171 = value; }
 		}
 	}
 }

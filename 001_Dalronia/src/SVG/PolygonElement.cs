@@ -1,11 +1,12 @@
 namespace Dalronia.SVG {
+    using XmlParseException = Dalronia.XML.XmlParseException;
     using Dalronia.Xml;
     /// <summary>
     /// An SVG polygon with a required points attribute.
     /// </summary>
     internal class PolygonElement : SvgGraphicsElement {
         private TripleHolder pointList;
-        private PointsAttribute points;
+        private PointListAttribute points;
         public PolygonElement(SvgElement document) : 
                 base(document) {
         }
@@ -20,7 +21,7 @@ namespace Dalronia.SVG {
             if (!reader.LocalName.Equals("polygon")) {
                 Document.AddError("svg:polygon is called incorrectly");
             }
-            Document.renderer.RegisterTriple(pointList);
+            Document.renderer.ReadMarkerAttributes(pointList);
             if (reader.HasAttributes) {
                 string value = "";
                 bool pointsFound = false;
@@ -28,7 +29,7 @@ namespace Dalronia.SVG {
                     string name = reader.Name;
                     value = reader.Value;
                     if (name == "points") {
-                        points = new PointsAttribute(Document,value);
+                        points = new PointListAttribute(Document,value);
                         pointsFound = true;
                     }
                 }
@@ -52,13 +53,13 @@ namespace Dalronia.SVG {
                 return pointList;
             }
         }
-        public PointsAttribute GetPoints() {
+        public PointListAttribute GetPoints() {
             return points;
         }
         protected override void Initialize() {
             CurrentDepth = 5;
             pointList = new TripleHolder();
-            points = new PointsAttribute(Document);
+            points = new PointListAttribute(Document);
             base.Initialize();
         }
         public override string ToString() {

@@ -14,6 +14,11 @@ using Dalronia.Css;
 using Dalronia.Core;
 
 namespace Dalronia.SVG {
+	using XmlValidationException = Dalronia.Xml.SvgException;
+	using VersionAttribute = Dalronia.Xml.StringAttribute;
+	using UriAttribute = Dalronia.Xml.UrlAttribute;
+	using AspectRatio = Dalronia.SVG.PreserveAspectRatioAttribute;
+	using BoolAttribute = Dalronia.Xml.BooleanAttribute;
 	internal class SvgElement : XmlLoader {
 		private double viewBoxHeight;
 		private double viewBoxWidth;
@@ -390,25 +395,25 @@ namespace Dalronia.SVG {
 			attributeValue = reader.GetAttribute("width");
 			if(attributeValue != null && attributeValue.Length != 0) {
 				width = new SizeAttribute(this, attributeValue);
-				if(!width.IsPercent) {
+				if(!width.HasPercent) {
 					hasExplicitWidth = true;
 				}
 			}
 			attributeValue = reader.GetAttribute("height");
 			if(attributeValue != null && attributeValue.Length != 0) {
 				height = new SizeAttribute(this, attributeValue);
-				if(!height.IsPercent) {
+				if(!height.HasPercent) {
 					hasExplicitHeight = true;
 				}
 			}
 			if(viewBoxHeight == 0.0) {
-				viewBoxHeight = height.GetValue();
+				viewBoxHeight = height.Value;
 			}
 			if(viewBoxHeight == 0.0) {
 				viewBoxHeight = 100.0;
 			}
 			if(viewBoxWidth == 0.0) {
-				viewBoxWidth = width.GetValue();
+				viewBoxWidth = width.Value;
 			}
 			if(viewBoxWidth == 0.0) {
 				viewBoxWidth = 100.0;

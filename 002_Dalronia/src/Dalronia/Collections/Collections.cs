@@ -1286,4 +1286,95 @@ namespace Dalronia.Collections
 			}
 		}
 	}
+
+	/// <summary>
+	/// ChainedDictionary under the names its callers give it: a map keyed by tags or other values.
+	/// </summary>
+	public class TagMap<TKey, TValue> : ChainedDictionary<TKey, TValue>
+	{
+		public TagMap()
+		{
+		}
+
+		public TagMap(int initialCapacity)
+			: base(initialCapacity)
+		{
+		}
+	}
+
+	public class KeyValueMap<TKey, TValue> : ChainedDictionary<TKey, TValue>
+	{
+		public KeyValueMap()
+		{
+		}
+
+		public KeyValueMap(int initialCapacity)
+			: base(initialCapacity)
+		{
+		}
+	}
+
+	public class OrderedMap<TKey, TValue> : ChainedDictionary<TKey, TValue>
+	{
+		public OrderedMap()
+		{
+		}
+
+		public OrderedMap(int initialCapacity)
+			: base(initialCapacity)
+		{
+		}
+	}
+
+	/// <summary>
+	/// ChainedDictionary keyed by int, as its callers name it.
+	/// </summary>
+	public class BoundsMap<TValue> : ChainedDictionary<int, TValue>
+	{
+		public BoundsMap()
+		{
+		}
+
+		public BoundsMap(int initialCapacity)
+			: base(initialCapacity)
+		{
+		}
+	}
+
+	/// <summary>
+	/// StringKeyDictionary under the names its callers give it: keyword tables of attribute values.
+	/// </summary>
+	public class KeywordMap<T> : StringKeyDictionary<T>
+	{
+		public KeywordMap()
+		{
+		}
+
+		public KeywordMap(int initialCapacity, bool caseSensitive)
+			: base(initialCapacity, caseSensitive)
+		{
+		}
+
+		public KeywordMap(bool caseSensitive, params CacheSegment<T>[] items)
+			: base(caseSensitive, items)
+		{
+		}
+	}
+
+	public class ChoiceCollection<T> : StringKeyDictionary<T>
+	{
+		public ChoiceCollection()
+		{
+		}
+
+		public ChoiceCollection(int initialCapacity, bool caseSensitive)
+			: base(initialCapacity, caseSensitive)
+		{
+		}
+
+		public ChoiceCollection(bool caseSensitive, params CacheSegment<T>[] items)
+			: base(caseSensitive, items)
+		{
+		}
+	}
 }

@@ -7,6 +7,8 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
 	namespace Css
 	{
 		namespace Attributes
@@ -155,7 +157,7 @@ namespace Dalronia.Xml
 					}
 					if (length < 0)
 					{
-						length = input.GetNameLength(position);
+						length = input.GetIdentifierLength(position);
 					}
 					if (length > 0)
 					{

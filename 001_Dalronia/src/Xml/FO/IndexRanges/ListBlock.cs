@@ -1,8 +1,15 @@
+using SpaceState = Dalronia.Xml.FO.Flow.Iterators.SpaceSpecifier;
+using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
+using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
+using BlockBase = Dalronia.Xml.FO.Flow.Iterators.IColumnArea;
+using ISplittable = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
     using Dalronia.Core;
     using Dalronia.Drawing.Fonts;
     using Dalronia.Xml.FO.Borders;
@@ -51,7 +58,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             _parent = parent;
             _element = element;
             _properties = new BlockProperties(this, renderer);
-            _writingMode = parent.WritingMode;
+            _writingMode = parent.BlockProgression;
             _layout = AreaLayout.Create((Area)this, _element);
             _borders = new BoxEdges((Area)this, _element);
             _beforeSpace = _borders.BeforeEdge.Space;
@@ -74,7 +81,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// before edge, otherwise at the after edge. The caller's state is copied, so it is left
         /// unchanged.
         /// </summary>
-        void ISplittable.Resolve(SpaceState position, ref FloatBounds bounds, bool isStart, ref double value, bool isIPP, FormatState state)
+        void ISplittable.Layout(SpaceState position, ref FloatBounds bounds, bool isStart, ref double value, bool isIPP, FormatState state)
         {
             position = new SpaceState(position);
             if (isIPP)
@@ -82,14 +89,14 @@ namespace Dalronia.Xml.FO.IndexRanges
                 // At the before edge the resolved before spacing is subtracted. The result is the
                 // start minus the minimum pending area length.
                 position.Add += _allocationOrSize - _layout.OuterArea.CrossStart - position.Combine(_layout.Spacing.BeforeEdge, _layout.Lengths.BeforeEdge, _beforeSpace, false);
-                value = position.Add - position.AreaLength.Minimum;
+                value = position.Add - position.Value.Minimum;
             }
             else
             {
                 // The after spacing is treated as conditional unless the item is complete. An item
                 // that continues elsewhere therefore keeps its after space open.
                 position.Add += _allocationOrSize - _layout.OuterArea.CrossStart + position.Combine(_layout.Spacing.AfterEdge, _layout.Lengths.AfterEdge, _afterSpace, !_beforeFormatted);
-                value = position.Add + _layout.OuterArea.CrossExtent + position.AreaLength.Minimum;
+                value = position.Add + _layout.OuterArea.CrossExtent + position.Value.Minimum;
             }
         }
 
@@ -98,7 +105,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// otherwise from last to first. The walk stops at the first in-flow child that does not
         /// fit. If every child fits, the whole item collapses to zero extent on that side.
         /// </summary>
-        void ISplittable.Optimize(SpaceState position, bool isIPP)
+        void ISplittable.ApplySpace(SpaceState position, bool isIPP)
         {
             position = new SpaceState(position);
             bool isStart = isIPP ? !_afterFormatted : !_beforeFormatted;
@@ -124,11 +131,11 @@ namespace Dalronia.Xml.FO.IndexRanges
                 ISplittable item = _elements.Label[index] as ISplittable;
                 if (item != null && item.Behavior.InFlow)
                 {
-                    item.Optimize(position, before);
-                    if (item.TryFit(position.IsConditional, position.AreaLength, before))
+                    item.ApplySpace(position, before);
+                    if (item.TryFit(position.IsConditional, position.Value, before))
                     {
-                        position.MergeLengths(new FuzzyNumber[2] { item.Borders.BeforeEdge.Space, item.Borders.AfterEdge.Space });
-                        item.IsResolved = true;
+                        position.MergeLengths(new FuzzyNumber[2] { item.Edges.BeforeEdge.Space, item.Edges.AfterEdge.Space });
+                        item.IsDirty = true;
                         stop = true;
                     }
                     else
@@ -138,13 +145,13 @@ namespace Dalronia.Xml.FO.IndexRanges
                             // Distance from this child's before space to the current item origin.
                             // Every in-flow label child is pulled back by it, so the first child
                             // that does not fit starts at zero.
-                            double value = item.Position2 - item.FinalArea.CrossStart - item.Borders.BeforeEdge.Space.Minimum;
+                            double value = item.Offset - item.ContentArea.CrossStart - item.Edges.BeforeEdge.Space.Minimum;
                             foreach (Area item2 in _elements.Label)
                             {
                                 ISplittable tmp = item2 as ISplittable;
                                 if (tmp != null && tmp.Behavior.InFlow)
                                 {
-                                    tmp.Position2 -= value;
+                                    tmp.Offset -= value;
                                 }
                             }
                             left = Math.Min(left, value);
@@ -153,7 +160,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         {
                             // From the back, this keeps the furthest after edge of a child that
                             // does not fit, space included.
-                            left = Math.Max(left, item.Position2 + item.FinalArea.CrossEnd + item.Borders.AfterEdge.Space.Minimum);
+                            left = Math.Max(left, item.Offset + item.ContentArea.CrossEnd + item.Edges.AfterEdge.Space.Minimum);
                         }
                         stop = false;
                         break;
@@ -173,31 +180,31 @@ namespace Dalronia.Xml.FO.IndexRanges
                             ISplittable item = _elements.Body[index1] as ISplittable;
                             if (item != null && item.Behavior.InFlow)
                             {
-                                item.Optimize(position, before);
-                                if (item.TryFit(position.IsConditional, position.AreaLength, before))
+                                item.ApplySpace(position, before);
+                                if (item.TryFit(position.IsConditional, position.Value, before))
                                 {
-                                    position.MergeLengths(new FuzzyNumber[2] { item.Borders.BeforeEdge.Space, item.Borders.AfterEdge.Space });
-                                    item.IsResolved = true;
+                                    position.MergeLengths(new FuzzyNumber[2] { item.Edges.BeforeEdge.Space, item.Edges.AfterEdge.Space });
+                                    item.IsDirty = true;
                                     stop = true;
                                 }
                                 else
                                 {
                                     if (before)
                                     {
-                                        double value = item.Position2 - item.FinalArea.CrossStart - item.Borders.BeforeEdge.Space.Minimum;
+                                        double value = item.Offset - item.ContentArea.CrossStart - item.Edges.BeforeEdge.Space.Minimum;
                                         foreach (Area item2 in _elements.Body)
                                         {
                                             ISplittable tmp = item2 as ISplittable;
                                             if (tmp != null && tmp.Behavior.InFlow)
                                             {
-                                                tmp.Position2 -= value;
+                                                tmp.Offset -= value;
                                             }
                                         }
                                         left = Math.Min(left, value);
                                     }
                                     else
                                     {
-                                        left = Math.Max(left, item.Position2 + item.FinalArea.CrossEnd + item.Borders.AfterEdge.Space.Minimum);
+                                        left = Math.Max(left, item.Offset + item.ContentArea.CrossEnd + item.Edges.AfterEdge.Space.Minimum);
                                     }
                                     stop = false;
                                     break;
@@ -234,7 +241,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                                     ISplittable tmp = item as ISplittable;
                                     if (tmp != null && tmp.Behavior.InFlow)
                                     {
-                                        tmp.Position2 -= left;
+                                        tmp.Offset -= left;
                                     }
                                 }
 
@@ -354,14 +361,14 @@ namespace Dalronia.Xml.FO.IndexRanges
             }
         }
 
-        void ISplittable.Accumulate(LevelTable table)
+        void ISplittable.FillLevels(LevelTable table)
         {
             // Only level 0 grows, by the final extent of the whole item. The item is measured as
             // one unit.
             table[0] = table[0] + new LengthSpec(_layout.FinalArea.CrossExtent);
         }
 
-        double ISplittable.Measure(double length, LevelTable table, int level)
+        double ISplittable.GetLevelHeight(double length, LevelTable table, int level)
         {
             return 0;
         }
@@ -370,18 +377,18 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// Always false, so a parent never treats the item as an empty conditional piece it can
         /// drop.
         /// </summary>
-        bool ISplittable.TryFit(bool isConditional, FuzzyNumber length, bool isIPP)
+        bool ISplittable.Adjust(bool isConditional, FuzzyNumber length, bool isIPP)
         {
             return false;
         }
 
-        bool ISplittable.IsResolved
+        bool ISplittable.IsDirty
         {
             get { return false; }
             set { }
         }
 
-        double ISplittable.Position2
+        double ISplittable.Offset
         {
             get { return _allocationOrSize; }
             set { _allocationOrSize = value; }
@@ -398,14 +405,19 @@ namespace Dalronia.Xml.FO.IndexRanges
             get { return BreakKind.Normal; }
         }
 
-        AreaKind Area.Kind
+        AreaKind Area.Display
         {
             get { return AreaClasses.ListItem; }
         }
 
-        Orientation Area.WritingMode
+        Orientation Area.BlockProgression
         {
             get { return _writingMode; }
+        }
+
+        bool Area.IsFloating
+        {
+            get { return false; }
         }
 
         bool Area.IsRelative
@@ -413,12 +425,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             get { return false; }
         }
 
-        bool Area.IsFixed
-        {
-            get { return false; }
-        }
-
-        bool Area.UsesHorizontal
+        bool Area.IsPositioned
         {
             get { return true; }
         }
@@ -427,32 +434,32 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// Both flags are reported straight from the format state. No content is tracked
         /// separately.
         /// </summary>
-        bool Area.HasNoContent
+        bool Area.CanBreak
         {
             get { return _afterFormatted; }
         }
 
-        bool Area.IsComplete
+        bool Area.CanStretch
         {
             get { return _beforeFormatted; }
         }
 
-        BoxEdges Area.Borders
+        BoxEdges Area.Edges
         {
             get { return _borders; }
         }
 
-        FlowBox Area.FinalArea
+        FlowBox Area.ContentArea
         {
             get { return _layout.FinalArea; }
         }
 
-        FlowBox Area.OuterArea
+        FlowBox Area.FlowRange
         {
             get { return _layout.OuterArea; }
         }
 
-        AreaLayout Area.Offsets
+        AreaLayout Area.Placement
         {
             get { return _layout; }
         }
@@ -462,12 +469,12 @@ namespace Dalronia.Xml.FO.IndexRanges
             get { return _element; }
         }
 
-        FlowBox Area.Bounds
+        FlowBox Area.ClipRange
         {
             get { return _bounds; }
         }
 
-        BlockProperties Area.Tracker
+        BlockProperties Area.Properties
         {
             get { return _properties; }
         }
@@ -476,7 +483,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// Builds a fresh iterator for the remaining content. It returns null once formatting found
         /// nothing left.
         /// </summary>
-        AreaIterator Area.Iterate(FormatState state, AreaIterator parentIterator)
+        AreaIterator Area.CreateCursor(FormatState state, AreaIterator parentIterator)
         {
             if (_afterFormatted)
             {
@@ -495,7 +502,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         Area first = _elements.Label[0] as Area;
                         // Resumes the label from its first remaining child, which is the head of a
                         // split tail.
-                        label.SetChild(first.Iterate(state, label), first.Element);
+                        label.SetChild(first.CreateCursor(state, label), first.Element);
                     }
                     else
                     {
@@ -503,7 +510,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         // reports nothing more to lay out.
                         while (label.HasMore())
                         {
-                            ((AreaIterator)label).Advance();
+                            ((AreaIterator)label).Skip();
                         }
                     }
                 }
@@ -514,13 +521,13 @@ namespace Dalronia.Xml.FO.IndexRanges
                     if (_elements.Body.Count > 0)
                     {
                         Area first = _elements.Body[0] as Area;
-                        body.SetChild(first.Iterate(state, body), first.Element);
+                        body.SetChild(first.CreateCursor(state, body), first.Element);
                     }
                     else
                     {
                         while (body.HasMore())
                         {
-                            ((AreaIterator)body).Advance();
+                            ((AreaIterator)body).Skip();
                         }
                     }
                 }
@@ -535,7 +542,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// </summary>
         BreakFlag Area.Format(FormatState state, AreaIterator iterator)
         {
-            _afterFormatted = !iterator.HasAdvanced();
+            _afterFormatted = !iterator.HasNext();
             LayoutHelper.LayoutInline(state, this, out _bounds, true);
             LayoutHelper.AddStartChildren(state, this);
             List list = _parent as List;
@@ -543,9 +550,9 @@ namespace Dalronia.Xml.FO.IndexRanges
             BreakChain.MultiWidthChain labelChain = null;
             BreakChain.MultiWidthChain bodyChain = null;
 
-            if (iterator.HasMore())
+            if (iterator.IsFinished())
             {
-                while (iterator.HasMore())
+                while (iterator.IsFinished())
                 {
                     AreaIterator child = iterator.Next(state);
                     if (child != null && child.Element != null)
@@ -576,10 +583,10 @@ namespace Dalronia.Xml.FO.IndexRanges
             else
             {
                 // An empty item still advances, so the caller's loop makes progress.
-                iterator.Advance();
+                iterator.Skip();
             }
 
-            _beforeFormatted = !iterator.HasMore();
+            _beforeFormatted = !iterator.IsFinished();
             _layout.OuterArea.CrossStart = 0;
             _layout.OuterArea.CrossEnd = extent;
             _layout.Arrange(_layout.OuterArea, this);
@@ -659,7 +666,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// </summary>
         private double FormatColumn(FormatState state, FormatState columnState, AreaIterator iterator, ArrayList items, ref BreakChain.MultiWidthChain chain)
         {
-            if (!iterator.HasMore())
+            if (!iterator.IsFinished())
             {
                 return 0;
             }
@@ -679,11 +686,11 @@ namespace Dalronia.Xml.FO.IndexRanges
             // and Format skips it when copying.
             columnState.Floats.Add(columnState.Run, null, this);
 
-            while (iterator.HasMore())
+            while (iterator.IsFinished())
             {
                 AreaIterator child = iterator.Next(columnState);
                 FormatState childState = columnState.Clone();
-                Area area = child.ResolvePosition(this, columnState);
+                Area area = child.CreateBox(this, columnState);
                 if (area != null)
                 {
                     LayoutItem item = columnState.Floats.Last;
@@ -697,7 +704,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                             // The constraint is put back to its state from before the child was
                             // formatted, and then resolved for the child.
                             item.Constraint.Restore(ref bounds);
-                            splittable.Resolve(columnState.Initial, ref item.Constraint, true, ref item.MaximumLength, true, state);
+                            splittable.Layout(columnState.Initial, ref item.Constraint, true, ref item.MaximumLength, true, state);
                             if ((object)columnState.Floats.Last == (object)item)
                             {
                                 columnState.Floats.Add(columnState.Run, area, null);
@@ -707,18 +714,18 @@ namespace Dalronia.Xml.FO.IndexRanges
                                 columnState.Floats.Last.Source = splittable;
                             }
                             columnState.Floats.Last.Constraint.Restore(ref columnState.Run);
-                            splittable.Resolve(columnState.Final, ref columnState.Floats.Last.Constraint, true, ref columnState.Floats.Last.ResolvedLength, false, state);
-                            if (splittable.TryFit(columnState.Current.IsConditional, columnState.Current.AreaLength, true))
+                            splittable.Layout(columnState.Final, ref columnState.Floats.Last.Constraint, true, ref columnState.Floats.Last.ResolvedLength, false, state);
+                            if (splittable.TryFit(columnState.Current.IsConditional, columnState.Current.Value, true))
                             {
-                                splittable.IsResolved = true;
-                                columnState.Current.MergeLengths(new FuzzyNumber[2] { splittable.Borders.BeforeEdge.Space, splittable.Borders.AfterEdge.Space });
+                                splittable.IsDirty = true;
+                                columnState.Current.MergeLengths(new FuzzyNumber[2] { splittable.Edges.BeforeEdge.Space, splittable.Edges.AfterEdge.Space });
                             }
                             else
                             {
                                 columnState.Current.IsConditional = false;
                                 columnState.IsPending = true;
-                                columnState.Current.Add = splittable.Position2 + area.FinalArea.CrossEnd;
-                                columnState.Current.AreaLength = area.Borders.AfterEdge.Space;
+                                columnState.Current.Add = splittable.Offset + area.ContentArea.CrossEnd;
+                                columnState.Current.Value = area.Edges.AfterEdge.Space;
                                 columnState.Initial = columnState.Working;
                             }
                         }
@@ -727,12 +734,12 @@ namespace Dalronia.Xml.FO.IndexRanges
                 }
                 else
                 {
-                    iterator.Advance();
+                    iterator.Skip();
                 }
             }
             // For example, a current position of 40 plus a minimum pending space of 6 gives a
             // height of 46.
-            return columnState.Current.Add + columnState.Current.AreaLength.Minimum;
+            return columnState.Current.Add + columnState.Current.Value.Minimum;
         }
 
         /// <summary>
@@ -741,7 +748,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// is shifted. The shift is the gap between the offsets. For example, offsets of 3 and 8
         /// give a shift of 5. Either offset being NaN leaves both columns untouched.
         /// </summary>
-        bool Area.CanFit(FormatState state, bool final)
+        bool Area.Complete(FormatState state, bool final)
         {
             bool fits = LayoutHelper.RegisterIndexEntries(this, state, final);
             if (fits && _lastFit ^ final && _elements.Label != null && _elements.Label.Count > 0 && _elements.Body != null && _elements.Body.Count > 0)
@@ -760,7 +767,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                             {
                                 if (item.Behavior.InFlow)
                                 {
-                                    (item as ISplittable).Position2 += shift;
+                                    (item as ISplittable).Offset += shift;
                                 }
                             }
                         }
@@ -775,7 +782,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                             {
                                 if (item.Behavior.InFlow)
                                 {
-                                    (item as ISplittable).Position2 += shift;
+                                    (item as ISplittable).Offset += shift;
                                 }
                             }
                         }
@@ -800,9 +807,9 @@ namespace Dalronia.Xml.FO.IndexRanges
             span.Start -= _layout.Spacing.Start.Width + _layout.Lengths.Start.Length;
             span.End -= _layout.Spacing.End.Width + _layout.Lengths.End.Length;
 
-            if (iterator.HasMore())
+            if (iterator.IsFinished())
             {
-                while (iterator.HasMore())
+                while (iterator.IsFinished())
                 {
                     AreaIterator child = iterator.Next(state);
                     if (child != null)
@@ -818,7 +825,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         }
                         else
                         {
-                            child.Advance();
+                            child.Skip();
                             continue;
                         }
                         // A span narrowed below zero is widened back to zero.
@@ -830,32 +837,32 @@ namespace Dalronia.Xml.FO.IndexRanges
                         FormatState childState = state.Clone();
                         childState.Leading = childSpan;
                         childState.Trailing = trailing;
-                        if (child.HasMore())
+                        if (child.IsFinished())
                         {
-                            while (child.HasMore())
+                            while (child.IsFinished())
                             {
                                 AreaIterator grandChild = child.Next(state);
-                                Area area = grandChild.ResolvePosition(this, childState);
+                                Area area = grandChild.CreateBox(this, childState);
                                 if (area != null)
                                 {
                                     area.Width(childState, grandChild, measure);
                                 }
                                 else
                                 {
-                                    iterator.Advance();
+                                    iterator.Skip();
                                 }
                             }
                         }
                         else
                         {
-                            child.Advance();
+                            child.Skip();
                         }
                     }
                 }
             }
             else
             {
-                iterator.Advance();
+                iterator.Skip();
             }
             return false;
         }
@@ -865,40 +872,40 @@ namespace Dalronia.Xml.FO.IndexRanges
             LayoutHelper.ApplyPositionOffset(ref point, _element, this);
             // The item is drawn at its offset from the parent's outer start, along the parent's
             // end vector.
-            renderer.RenderArea(this, point + (_allocationOrSize - _parent.OuterArea.CrossStart) * _parent.WritingMode.EndVector);
+            renderer.RenderArea(this, point + (_allocationOrSize - _parent.FlowRange.CrossStart) * _parent.BlockProgression.EndVector);
         }
 
-        void Area.RenderText(BackgroundPainter painter, Point2D point)
+        void Area.PaintBackground(BackgroundPainter painter, Point2D point)
         {
             painter.PaintBackground(point, _layout.BorderArea, _element);
         }
 
-        void Area.RenderBlock(BorderRenderer painter, Point2D point)
+        void Area.DrawCellBorder(BorderRenderer painter, Point2D point)
         {
             painter.DrawCellBorder(point, _layout.BorderArea, _layout.PaddedArea, _layout.Lengths);
         }
 
-        ICollection Area.ChildItems
+        ICollection Area.Children
         {
             get { return _elements; }
         }
 
-        double Area.FontSizeValue
+        double Area.FontSize
         {
             get { return _element.ComputeFontSize(_properties.Configuration.Font.FontSize); }
         }
 
-        IFont Area.Extent
+        IFont Area.Font
         {
             get { return _element.Font2; }
         }
 
-        int Area.ColumnIndex
+        int Area.ChildCount
         {
             get { return 0; }
         }
 
-        Offset Area.Segment
+        Offset Area.RelativeOffset
         {
             get { return null; }
         }
@@ -907,17 +914,17 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// Converts from the parent's coordinates into the item's coordinates. OffsetFromChild
         /// applies the exact inverse, so a round trip gives back the same box.
         /// </summary>
-        FlowBox Area.OffsetToChild(FlowBox box)
+        FlowBox Area.ToOuter(FlowBox box)
         {
-            double shift = _allocationOrSize - _parent.OuterArea.CrossStart;
+            double shift = _allocationOrSize - _parent.FlowRange.CrossStart;
             box.CrossStart += shift;
             box.CrossEnd -= shift;
             return box;
         }
 
-        FlowBox Area.OffsetFromChild(FlowBox box)
+        FlowBox Area.ToInner(FlowBox box)
         {
-            double shift = _allocationOrSize - _parent.OuterArea.CrossStart;
+            double shift = _allocationOrSize - _parent.FlowRange.CrossStart;
             box.CrossStart -= shift;
             box.CrossEnd += shift;
             return box;
@@ -972,7 +979,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 return new ListBlock.Position(element);
             }
 
-            bool AreaIterator.IsContainer
+            bool AreaIterator.IsPositioned
             {
                 get { return true; }
             }
@@ -980,11 +987,11 @@ namespace Dalronia.Xml.FO.IndexRanges
             /// <summary>
             /// Looks only at slots not yet handed out by Next.
             /// </summary>
-            bool AreaIterator.HasMore()
+            bool AreaIterator.IsFinished()
             {
                 for (int k = _index; k < slots.Count; k++)
                 {
-                    if (slots[k] != null && (slots[k] as AreaIterator).HasMore())
+                    if (slots[k] != null && (slots[k] as AreaIterator).IsFinished())
                     {
                         return true;
                     }
@@ -1006,7 +1013,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 return null;
             }
 
-            Area AreaIterator.ResolvePosition(Area parent, FormatState state)
+            Area AreaIterator.CreateBox(Area parent, FormatState state)
             {
                 return _element.CreateBox(parent, state);
             }
@@ -1027,11 +1034,11 @@ namespace Dalronia.Xml.FO.IndexRanges
             /// <summary>
             /// True once any slot has advanced, or once both slots have been handed out.
             /// </summary>
-            bool AreaIterator.HasAdvanced()
+            bool AreaIterator.HasNext()
             {
                 foreach (AreaIterator item in slots)
                 {
-                    if (item != null && item.HasAdvanced())
+                    if (item != null && item.HasNext())
                     {
                         return true;
                     }
@@ -1039,7 +1046,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 return _index >= slots.Count;
             }
 
-            void AreaIterator.Advance()
+            void AreaIterator.Skip()
             {
                 _index++;
             }

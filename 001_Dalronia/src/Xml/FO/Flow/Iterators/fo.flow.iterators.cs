@@ -1,3 +1,6 @@
+using ImageMarker = Dalronia.Xml.INamedAttribute;
+using ElementName = Dalronia.Xml.PropertyName;
+using ElementType = Dalronia.Xml.PropertyName;
 using System;
 using System.Collections.Generic;
 using Dalronia.Xml.FO.Layout.Markers;
@@ -13,6 +16,7 @@ using LinkPosition = Dalronia.Xml.FO.Flow.Rules.LinkInline.Position;
 using NodePosition = Dalronia.Xml.FO.IndexRanges.PositionNodes.Position;
 
 namespace Dalronia.Xml.FO.Flow.Iterators {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	internal class BlockIterator : ContentIterator {
 		public int EndIndex;
 		private bool hasInitialPropertySet;
@@ -40,7 +44,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 		}
 
 		public BlockIterator(FoElement element, ContentIterator parent, LayoutState state) : base(element) {
-			LengthValue widowsValue = parent.Element[XslFoSchema.WidowsAttribute].GetLength(null, Double.NaN);
+			LengthValue widowsValue = parent.Element[XslFoSchema.WidowsAttribute].ToLength(null, Double.NaN);
 
 			double value = widowsValue.Value;
 			if (Double.IsNaN(value))
@@ -48,7 +52,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			else
 				widows = (int) value;
 
-			value = parent.Element[XslFoSchema.OrphansAttribute].GetLength(null, Double.NaN).Value;
+			value = parent.Element[XslFoSchema.OrphansAttribute].ToLength(null, Double.NaN).Value;
 			if (Double.IsNaN(value))
 				orphans = 2;
 			else
@@ -319,7 +323,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			if (Position3 < 0)
 				return true;
 			if (ChildIterator != null) {
-				if (ChildIterator.HasMore())
+				if (ChildIterator.IsFinished())
 					return true;
 				// The current element is finished, so more remains only if a later element exists.
 				return Position3 < Breaker.Elements.Count - 1;
@@ -349,7 +353,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 		public override ContentCursor Next(LayoutState state) {
 			// Moves to the next shaped element once the current child cursor is used up; past the
 			// last element this returns null.
-			if (ChildIterator != null && !ChildIterator.HasMore()) {
+			if (ChildIterator != null && !ChildIterator.IsFinished()) {
 				ChildIterator = null;
 				Position3++;
 			}

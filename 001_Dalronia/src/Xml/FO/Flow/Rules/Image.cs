@@ -1,3 +1,7 @@
+using ImageMarker = Dalronia.Xml.INamedAttribute;
+using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
+using Area = Dalronia.Xml.PropertyName;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -79,7 +83,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			ImageElement = element;
 			ImageLayoutState = new BlockProperties(this, renderer);
 			ImageSource = image;
-			BlockProgressionMode = ParentNode.WritingMode;
+			BlockProgressionMode = ParentNode.BlockProgression;
 			Init();
 		}
 
@@ -128,7 +132,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				// With no source a cross mark is drawn in place of the picture.
 				ImageSource = new CrossMarkImage(ImageLayoutState.Context.Document, null);
 			}
-			BlockProgressionMode = ParentNode.WritingMode;
+			BlockProgressionMode = ParentNode.BlockProgression;
 			Init();
 		}
 
@@ -152,7 +156,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		{
 			ImageAreaHolder = Placement.Create(this, ImageElement);
 			ImageContext = new BoxEdges(this, ImageElement);
-			endBorderWidth = ImageContext.End.Thickness;
+			endBorderWidth = ImageContext.End.Space;
 			// The content area starts with NaN extents; sizes are only known after Format runs
 			// GetDefaultSize.
 			ImageContentArea = FlowBox.Create(BlockProgressionMode, 0, double.NaN, 0, double.NaN);
@@ -253,7 +257,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				{
 					if (contentWidth.Minimum != null)
 					{
-						LengthValue lengthRange = contentWidth.Minimum.Evaluate(ImageLayoutState, position);
+						LengthValue lengthRange = contentWidth.Minimum.ToLength(ImageLayoutState, position);
 						if (!double.IsNaN(value = lengthRange.GetPoints()))
 						{
 							m_i.Minimum = value;
@@ -261,7 +265,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 					}
 					if (contentWidth.Optimum != null)
 					{
-						LengthValue lengthRange = contentWidth.Optimum.Evaluate(ImageLayoutState, position);
+						LengthValue lengthRange = contentWidth.Optimum.ToLength(ImageLayoutState, position);
 						if (!double.IsNaN(value = lengthRange.GetPoints()))
 						{
 							m_i.Optimum = value;
@@ -269,7 +273,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 					}
 					if (contentWidth.Maximum != null)
 					{
-						LengthValue lengthRange = contentWidth.Maximum.Evaluate(ImageLayoutState, position);
+						LengthValue lengthRange = contentWidth.Maximum.ToLength(ImageLayoutState, position);
 						if (!double.IsNaN(value = lengthRange.GetPoints()))
 						{
 							m_i.Maximum = value;
@@ -282,7 +286,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				{
 					if (contentHeight.Minimum != null)
 					{
-						LengthValue lengthRange = contentHeight.Minimum.Evaluate(ImageLayoutState, blockPosition);
+						LengthValue lengthRange = contentHeight.Minimum.ToLength(ImageLayoutState, blockPosition);
 						if (!double.IsNaN(value = lengthRange.GetPoints()))
 						{
 							m_b.Minimum = value;
@@ -290,7 +294,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 					}
 					if (contentHeight.Optimum != null)
 					{
-						LengthValue lengthRange = contentHeight.Optimum.Evaluate(ImageLayoutState, blockPosition);
+						LengthValue lengthRange = contentHeight.Optimum.ToLength(ImageLayoutState, blockPosition);
 						if (!double.IsNaN(value = lengthRange.GetPoints()))
 						{
 							m_b.Optimum = value;
@@ -298,7 +302,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 					}
 					if (contentHeight.Maximum != null)
 					{
-						LengthValue lengthRange = contentHeight.Maximum.Evaluate(ImageLayoutState, blockPosition);
+						LengthValue lengthRange = contentHeight.Maximum.ToLength(ImageLayoutState, blockPosition);
 						if (!double.IsNaN(value = lengthRange.GetPoints()))
 						{
 							m_b.Maximum = value;
@@ -747,18 +751,18 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			set => ParentNode = value;
 		}
 		IAreaBehavior IArea.Behavior => BreakKind.Normal;
-		Area IArea.Kind => AreaClasses.Image;
-		Orientation IArea.WritingMode => BlockProgressionMode;
-		bool IArea.IsContainer => false;
-		bool IArea.IsAtomic => true;
-		bool IArea.IsPositional => false;
-		bool IArea.IsInline => true;
-		bool IArea.IsLeaf => true;
+		Area IArea.Display => AreaClasses.Image;
+		Orientation IArea.BlockProgression => BlockProgressionMode;
+		bool IArea.IsFloating => false;
+		bool IArea.IsRelative => true;
+		bool IArea.IsPositioned => false;
+		bool IArea.CanBreak => true;
+		bool IArea.CanStretch => true;
 		BoxEdges IArea.Edges => ImageContext;
-		FlowBox IArea.FinalArea => ImageAreaHolder.FinalArea;
-		FlowBox IArea.OuterArea => ImageAreaHolder.OuterArea;
+		FlowBox IArea.ContentArea => ImageAreaHolder.FinalArea;
+		FlowBox IArea.FlowRange => ImageAreaHolder.OuterArea;
 		FoElement IArea.Element => ImageElement;
-		FlowBox IArea.ContentBox => ImageContentArea;
+		FlowBox IArea.ClipRange => ImageContentArea;
 		BlockProperties IArea.Properties => ImageLayoutState;
 
 		ContentCursor IArea.CreateCursor(LayoutState state, ContentCursor parent)
@@ -779,10 +783,10 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			SpaceSpecifier InlineProperty = new SpaceSpecifier(context.Current);
 			// The start offset combines the start space, start length and start border into the
 			// running space so adjacent spaces merge rather than add.
-			InlineProperty.Add += InlineProperty.Combine(ImageAreaHolder.Spacing.Start, ImageAreaHolder.Lengths.Start, ImageContext.Start.Thickness, false);
-			ImageOffset = InlineProperty.Add + InlineProperty.Space.Minimum;
+			InlineProperty.Add += InlineProperty.Combine(ImageAreaHolder.Spacing.Start, ImageAreaHolder.Lengths.Start, ImageContext.Start.Space, false);
+			ImageOffset = InlineProperty.Add + InlineProperty.Value.Minimum;
 			context.Initial = new SpaceSpecifier(context.Initial);
-			context.Initial.Add += ImageOffset - context.Initial.Combine(ImageAreaHolder.Spacing.Start, ImageAreaHolder.Lengths.Start, ImageContext.Start.Thickness, false);
+			context.Initial.Add += ImageOffset - context.Initial.Combine(ImageAreaHolder.Spacing.Start, ImageAreaHolder.Lengths.Start, ImageContext.Start.Space, false);
 			// Opens a new float run with this image as anchor when none exists, or fills in a
 			// missing anchor on the last one.
 			if (context.Floats.Last == null)
@@ -794,14 +798,14 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			{
 				context.Floats.Last.Anchor = this;
 			}
-			context.Floats.Last.StartPosition = context.Initial.Add - context.Initial.Space.Minimum;
+			context.Floats.Last.StartPosition = context.Initial.Add - context.Initial.Value.Minimum;
 			FlowBox box = FlowBox.Create(BlockProgressionMode, ConstraintsMinimum.Optimum, 0, 0, ConstraintsMaximum.Optimum);
 			ImageAreaHolder.Arrange(box, this);
 
 			SpaceSpecifier EndP = new SpaceSpecifier(context.Final);
 			EndP.Add += ImageOffset + ImageAreaHolder.OuterArea.End + EndP.Combine(ImageAreaHolder.Spacing.End, ImageAreaHolder.Lengths.End, endBorderWidth, false);
 			context.Floats.Add(context.Run, this, null);
-			context.Floats.Last.EndPosition = EndP.Add + EndP.Space.Minimum;
+			context.Floats.Last.EndPosition = EndP.Add + EndP.Value.Minimum;
 
 			// With more than two entries in a stopped float list the image does not fit and
 			// reports overflow.
@@ -818,7 +822,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return BreakFlag.Create(true, FormatResultType.Completed);
 		}
 
-		bool IArea.RegisterIndexEntries(LayoutState context, bool repeated)
+		bool IArea.Complete(LayoutState context, bool repeated)
 		{
 			ImageMarker anchor = ImageElement[XslFoSchema.IdAttribute] as ImageMarker;
 			if (anchor != null && !repeated)
@@ -836,12 +840,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return ((IArea)this).Format(context, whereFrom).Enabled;
 		}
 
-		void ISplittableArea.AddLevels(LevelTable levels)
+		void ISplittableArea.FillLevels(LevelTable levels)
 		{
 			levels[0] = levels[0] + new LengthSpec(ImageAreaHolder.FinalArea.MainExtent);
 		}
 
-		void ISplittableArea.ComputeEnd(SpaceSpecifier space, ref FloatBounds bounds, bool keepWithNext, ref double position, bool skip, LayoutState context)
+		void ISplittableArea.Layout(SpaceSpecifier space, ref FloatBounds bounds, bool keepWithNext, ref double position, bool skip, LayoutState context)
 		{
 			if (skip)
 			{
@@ -853,10 +857,10 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			{
 				ImageLayoutState.ApplyKeepWithNext(ref bounds);
 			}
-			position = space.Add + space.Space.Minimum;
+			position = space.Add + space.Value.Minimum;
 		}
 
-		double ISplittableArea.GetPenalty(double position, LevelTable levels, int level)
+		double ISplittableArea.GetLevelHeight(double position, LevelTable levels, int level)
 		{
 			return 0;
 		}
@@ -876,7 +880,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			LayoutHelper.ApplyPositionOffset(ref origin, ImageElement, this);
 			// The render origin is moved to this image's start offset in the parent and back by
 			// the baseline shift so the picture sits on the line.
-			renderer.Render(this, origin + (ImageOffset - ParentNode.OuterArea.Start) * ParentNode.WritingMode.StartVector - (currentAlignment.Shift + currentAlignment.FontSize) * BlockProgressionMode.EndVector);
+			renderer.Render(this, origin + (ImageOffset - ParentNode.FlowRange.Start) * ParentNode.BlockProgression.StartVector - (currentAlignment.Shift + currentAlignment.FontSize) * BlockProgressionMode.EndVector);
 		}
 
 		void IArea.PaintBackground(BackgroundPainter painter, Point2D origin)
@@ -896,17 +900,17 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 
-		void IArea.PaintBorder(BorderRenderer renderer, Point2D origin)
+		void IArea.DrawCellBorder(BorderRenderer renderer, Point2D origin)
 		{
 			renderer.DrawCellBorder(origin, ImageAreaHolder.BorderArea, ImageAreaHolder.PaddedArea, ImageAreaHolder.Lengths);
 		}
 
-		bool ISplittableArea.CanSplit(bool first, FuzzyNumber available, bool skip)
+		bool ISplittableArea.Adjust(bool first, FuzzyNumber available, bool skip)
 		{
 			return false;
 		}
 
-		bool ISplittableArea.IsConditional
+		bool ISplittableArea.IsDirty
 		{
 			get => false;
 			set
@@ -914,53 +918,53 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 
-		double ISplittableArea.StartOffset
+		double ISplittableArea.Offset
 		{
 			get => ImageOffset;
 			set => ImageOffset = value;
 		}
 
-		ICollection IArea.Markers => null;
+		ICollection IArea.Children => null;
 		double IArea.FontSize => ImageElement.ComputeFontSize(ImageLayoutState.Configuration.Defaults.FontSize);
 		IFont IArea.Font => ImageElement.Font2;
-		int IArea.ReferenceOrientation => 0;
-		Offset IArea.PositionOffset => null;
+		int IArea.ChildCount => 0;
+		Offset IArea.RelativeOffset => null;
 
-		FlowBox IArea.ToInnerBox(FlowBox box)
+		FlowBox IArea.ToOuter(FlowBox box)
 		{
 			// Inner and outer boxes differ by the image's offset from the parent start; ToOuterBox
 			// undoes ToInnerBox.
-			double shift = ImageOffset - ParentNode.OuterArea.Start;
+			double shift = ImageOffset - ParentNode.FlowRange.Start;
 			box = box.Clone();
 			box.Start += shift;
 			box.End -= shift;
 			return box;
 		}
 
-		FlowBox IArea.ToOuterBox(FlowBox box)
+		FlowBox IArea.ToInner(FlowBox box)
 		{
-			double shift = ImageOffset - ParentNode.OuterArea.Start;
+			double shift = ImageOffset - ParentNode.FlowRange.Start;
 			box = box.Clone();
 			box.Start -= shift;
 			box.End += shift;
 			return box;
 		}
 
-		void FormattingObject.AdjustShift(ScaledLength length, double before, double after)
+		void FormattingObject.SetIndents(ScaledLength length, double before, double after)
 		{
 			currentAlignment.AdjustShift(before, after);
 		}
 
-		void FormattingObject.ApplyBreaks(BreakChain chain)
+		void FormattingObject.AddBreaks(BreakChain chain)
 		{
 		}
 
-		void FormattingObject.UpdateVerticalExtents(ScaledLength length, ref double before, ref double after, int first, int last, double shift)
+		void FormattingObject.Justify(ScaledLength length, ref double before, ref double after, int first, int last, double shift)
 		{
 			LayoutHelper.UpdateVerticalExtents(this, shift, currentAlignment, first, last, ref before, ref after);
 		}
 
-		void FormattingObject.ResolveAlignment(Alignment parentAlignment, ref double before, ref double after, ref double lineBefore, ref double lineAfter, ref double reserved, double fontSize, double shift, int mode)
+		void FormattingObject.Align(Alignment parentAlignment, ref double before, ref double after, ref double lineBefore, ref double lineAfter, ref double reserved, double fontSize, double shift, int mode)
 		{
 			double ascent = double.NaN;
 			// Only sources that expose font metrics supply an ascent; otherwise NaN is passed to
@@ -996,7 +1000,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 		TextShaper FormattingObject.Shaper => textShaper;
 
-		ArrayList FormattingObject.GetDebugItems(bool detailed)
+		ArrayList FormattingObject.GetLines(bool detailed)
 		{
 			ArrayList arrayList = new ArrayList();
 			DebugArea item;
@@ -1008,7 +1012,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return arrayList;
 		}
 
-		void FormattingObject.BuildDecorations(DecorationBuilder builder, double position, double direction, double width)
+		void FormattingObject.ApplyDecorations(DecorationBuilder builder, double position, double direction, double width)
 		{
 			if (!builder.IsIdle)
 			{
@@ -1016,11 +1020,11 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				// positive direction, end then start otherwise.
 				if (direction > 0)
 				{
-					builder.SplitTracks(ImageElement, position + ImageOffset - ImageAreaHolder.FinalArea.Start, ImageContext.Start.Thickness, position + ImageOffset + ImageAreaHolder.FinalArea.End, ImageContext.End.Thickness);
+					builder.SplitTracks(ImageElement, position + ImageOffset - ImageAreaHolder.FinalArea.Start, ImageContext.Start.Space, position + ImageOffset + ImageAreaHolder.FinalArea.End, ImageContext.End.Space);
 				}
 				else
 				{
-					builder.SplitTracks(ImageElement, position - ImageOffset - ImageAreaHolder.FinalArea.End, ImageContext.End.Thickness, position - ImageOffset + ImageAreaHolder.FinalArea.Start, ImageContext.Start.Thickness);
+					builder.SplitTracks(ImageElement, position - ImageOffset - ImageAreaHolder.FinalArea.End, ImageContext.End.Space, position - ImageOffset + ImageAreaHolder.FinalArea.Start, ImageContext.Start.Space);
 				}
 				builder.EndElement(ImageElement);
 			}

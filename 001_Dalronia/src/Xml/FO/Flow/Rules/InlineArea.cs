@@ -1,3 +1,6 @@
+using KeywordAttribute = Dalronia.Xml.IStringAttribute;
+using ImageMarker = Dalronia.Xml.INamedAttribute;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using Dalronia.Xml.FO.Flow.Iterators;
 using AreaClasses = Dalronia.Xml.FO.Formatting.AreaClasses;
@@ -5,6 +8,7 @@ using XslFoSchema = Dalronia.Xml.FO.Formatting.XslFoSchema;
 
 namespace Dalronia.Xml.FO.Flow.Rules
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 internal class InlineArea : ContainerAreaBase, FormattingObject, AreaBase, AlignmentContext
 {
 private double offset;
@@ -18,7 +22,7 @@ protected InlineArea(Dalronia.Xml.FO.Formatting.Elements.FoElement source, Align
 {
 startSide = Dalronia.Core.SideKind.Start;
 endSide = Dalronia.Core.SideKind.End;
-writingMode = parent.WritingMode;
+writingMode = parent.BlockProgression;
 // Only direction values below 0x05 are treated as explicit directions that may override the
 // inherited orientation. FromDirections returns null for a combination it cannot build, and in
 // that case a warning is recorded.
@@ -44,7 +48,7 @@ public InlineArea(AlignmentContext parentArea, Dalronia.Xml.FO.Core.PageMasters.
 {
 startSide = Dalronia.Core.SideKind.Start;
 endSide = Dalronia.Core.SideKind.End;
-writingMode = parent.WritingMode;
+writingMode = parent.BlockProgression;
 if ((byte)element.Direction < 0x05)
 {
 Dalronia.Core.FlowDirection direction = (Dalronia.Core.FlowDirection)element.Direction;
@@ -110,7 +114,7 @@ double lineBelow = -depth;
 double lineAltAbove = Double.NegativeInfinity, lineAltBelow = Double.NegativeInfinity;
 foreach (FormattingObject child in children)
 if (child.Behavior.IsActive)
-child.ComputeLayout(alignment, ref lineAbove, ref lineBelow, ref lineAltAbove, ref lineAltBelow,
+child.Align(alignment, ref lineAbove, ref lineBelow, ref lineAltAbove, ref lineAltBelow,
 ref extra, minLineHeight, 0.0, mode);
 // Children that sit on an alternate dominant baseline report into lineAltAbove/lineAltBelow rather
 // than lineAbove/lineBelow. NegativeInfinity marks that no such child was seen, so the extents are
@@ -188,18 +192,18 @@ raise += alignment.Shift + alignment.FontSize;
 // follow the same swap.
 if (step > 0)
 decorations.BeginElement(element, position + offset -
-offsets.FinalArea.Start, borders.Start.Width,
-position + offset + offsets.FinalArea.End, borders.End.Width,
+offsets.FinalArea.Start, borders.Start.Space,
+position + offset + offsets.FinalArea.End, borders.End.Space,
 raise, false, writingMode.IsVertical);
 else
 decorations.BeginElement(element, position - offset - offsets.FinalArea.End,
-borders.End.Width,
-position - offset + offsets.FinalArea.Start, borders.Start.Width,
+borders.End.Space,
+position - offset + offsets.FinalArea.Start, borders.Start.Space,
 raise, false, writingMode.IsVertical);
 // Reference comparison is intended, because the constructor keeps the parent's orientation object
 // unless the direction differs. When it was replaced, children are laid out from the opposite
 // edge, so the position is moved past the start offset and the step direction is flipped.
-if ((object)writingMode == (object)parent.WritingMode)
+if ((object)writingMode == (object)parent.BlockProgression)
 position += step * (offset - offsets.Start);
 else
 {
@@ -211,7 +215,7 @@ for (int i = 0; i < children.Count; i++)
 {
 FormattingObject child = children[i] as FormattingObject;
 if (child != null && child.Behavior.IsActive)
-child.Render(decorations, position, step, raise);
+child.PaintBackground(decorations, position, step, raise);
 }
 decorations.EndElement(element);
 }
@@ -292,7 +296,7 @@ set { complete = value; }
 public override void Process(Dalronia.Xml.FO.Core.Formatting.Backgrounds.AreaRenderer renderer, Dalronia.Core.Point2D origin)
 {
 LayoutHelper.ApplyPositionOffset(ref origin, element, this);
-renderer.DrawInline(this, origin + (offset - parent.ContentBox.Start) * parent.WritingMode.StartVector - (alignment.Shift + alignment.FontSize) * writingMode.EndVector);
+renderer.DrawInline(this, origin + (offset - parent.ClipRange.Start) * parent.BlockProgression.StartVector - (alignment.Shift + alignment.FontSize) * writingMode.EndVector);
 }
 
 public override BreakFlag Format(LayoutState state, ContentCursor cursor)
@@ -310,12 +314,12 @@ tracker.ApplyKeepTogether(ref state.Run);
 LayoutItem last = null;
 Dalronia.Core.FloatBounds constraint;
 bool placed = false;
-if (cursor.HasMore())
+if (cursor.IsFinished())
 {
-while (cursor.HasMore())
+while (cursor.IsFinished())
 {
 ContentCursor next = cursor.Next(state);
-AlignmentContext child = next.ResolvePosition(this, state);
+AlignmentContext child = next.CreateBox(this, state);
 if (child != null)
 {
 LayoutState childState = state.Clone();
@@ -328,17 +332,17 @@ placed = true;
 }
 }
 else
-cursor.Advance();
+cursor.Skip();
 }
 }
 else
-cursor.Advance();
+cursor.Skip();
 End(state);
 // An inline with no placed children still counts as content when it has a start or end border,
 // padding or spacing. Otherwise an empty bordered inline would vanish.
 if (!placed)
-placed = !Dalronia.Core.FuzzyNumber.IsNone(borders.Start.Width) ||
-!Dalronia.Core.FuzzyNumber.IsNone(borders.End.Width) ||
+placed = !Dalronia.Core.FuzzyNumber.IsNone(borders.Start.Space) ||
+!Dalronia.Core.FuzzyNumber.IsNone(borders.End.Space) ||
 !Dalronia.Xml.FO.Borders.BorderSpecification.IsEmpty(offsets.Lengths.Start) ||
 !Dalronia.Xml.FO.Borders.BorderSpecification.IsEmpty(offsets.Lengths.End) ||
 !Dalronia.Xml.FO.Borders.Spacing.IsZeroWidth(offsets.Spacing.Start) ||
@@ -532,7 +536,7 @@ textState.Current = new SpaceSpecifier(0, false, Dalronia.Core.FuzzyNumber.None)
 
 
 ContentCursor textCursor = text.CreateLayoutItem(textState, null);
-characterText = (textCursor.ResolvePosition(this, textState) as Text);
+characterText = (textCursor.CreateBox(this, textState) as Text);
 // A character that cannot be resolved to text, or that formats without being enabled, falls back
 // to the ordinary inline content.
 if (characterText == null ||
@@ -622,7 +626,7 @@ public static ContentCursor Factory(Dalronia.Xml.FO.Formatting.Elements.FoElemen
 {
 // A container cursor continues as a block iterator over the previous element instead of starting a
 // new anchor position.
-if (previous != null && previous.IsContainer)
+if (previous != null && previous.IsPositioned)
 return new BlockIterator(previous.Element, previous as ContentIterator, state);
 return new Position(source);
 }

@@ -1,12 +1,15 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Reads direction as ltr or rtl; the value is inherited.
     /// </summary>
     internal class DirectionProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Ltr, "ltr",
             Rtl, "rtl");
@@ -31,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes
 
             // Any other text goes to n34D6.
             if (!TryReadKeyword(text, node, keywords))
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
         }
     }
 }

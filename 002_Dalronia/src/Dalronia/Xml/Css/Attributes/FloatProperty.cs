@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Reads float as inherit, none or a bare number; bit 4 is set once one of them is read.
     /// </summary>
@@ -8,8 +11,8 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int None = 1;
 
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             None, "none"
             );
@@ -22,7 +25,7 @@ namespace Dalronia.Xml.Css.Attributes
             // Keywords are tried before a plain number.
             if (!TryReadKeyword(text, node, keywords) && !TryReadNumberOnly(text, node))
             {
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
 

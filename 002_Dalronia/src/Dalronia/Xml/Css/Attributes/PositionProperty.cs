@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     // per CSS2.1
     // static | relative | absolute | fixed | inherit
     internal class PositionProperty : CssAttributeParser
@@ -12,8 +15,8 @@ namespace Dalronia.Xml.Css.Attributes
 
         private readonly n1CC6Attribute defaultValue;
 
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Static, "static",
             Relative, "relative",
@@ -29,7 +32,7 @@ namespace Dalronia.Xml.Css.Attributes
             // Bit 64 is set only after a keyword is read.
             if (!TryReadKeyword(text, node, keywords))
             {
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
             ApplyFlags(node);

@@ -1,3 +1,5 @@
+using FoAttribute = Dalronia.Xml.IAttributeValue;
+using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using System;
 
 using Dalronia.Core;
@@ -108,7 +110,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 				// Percentages are resolved against the free space. For a 200-wide box and an
 				// 80-wide image, 50% gives 60.
-				LengthValue offset = horizontal.GetLength(null,box.Width - image.Bounds.Width);
+				LengthValue offset = horizontal.ToLength(null,box.Width - image.Bounds.Width);
 				x = offset.Value;
 				if(double.IsNaN(x))
 					{
@@ -118,7 +120,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					x = .5d * (box.Width - image.Bounds.Width);
 					}
 
-				y = vertical.GetLength(null, box.Height - image.Bounds.Height).Value;
+				y = vertical.ToLength(null, box.Height - image.Bounds.Height).Value;
 				if(double.IsNaN(y))
 					{
 					output.CurrentDocument.Parent.Document.Report.Warnings.Add(new Warning("Invalid background-position-vertical value", "FO", ErrorLocation.Create(element)));
