@@ -1,4 +1,5 @@
 using Dalronia.Core;
+using IMergeFieldResolver = Dalronia.WordML.IMergeFieldResolver;
 
 namespace Dalronia.Xml2PDF
 {
