@@ -518,6 +518,15 @@ namespace Dalronia.Core
 			ownsXslt = takeOwnership;
 		}
 
+		// The callers name several members otherwise; these are the same members.
+		public void ApplyTransform(Source xslt, bool takeOwnership) { SetXslt(xslt, takeOwnership); }
+		public Stream GetStream(ProgressTracker tracker) { return OpenStream(tracker); }
+		public void ReadHeader(XmlResolver resolver, Evidence evidence, ProgressTracker tracker) { ReadRootElement(resolver, evidence, tracker); }
+		public void ReadHeader() { ReadRootElement(); }
+		public string RootPrefix { get { return Prefix; } }
+		public string RootLocalName { get { return LocalName; } }
+		public string RootName { get { return LocalName; } }
+
 		/// <summary>
 		/// Parser context value
 		/// </summary>

@@ -475,6 +475,18 @@ public static int ParseIntOrDefault(string text, int defaultValue)
 			}  // try
 			return result;
 		}
+
+	// The callers name several of the members above otherwise; these are the same members.
+	public static bool Parse2(string text) { return ParseBool(text); }
+	public static double ParseDouble(string text) { return ParseNumber(text); }
+	public static double ToDouble(string text) { return ParseNumber(text); }
+	public static int ParseInt32(string text, int defaultValue) { return ParseIntOrDefault(text, defaultValue); }
+	public static int ToInt32(string text, int defaultValue) { return ParseIntOrDefault(text, defaultValue); }
+	public static int ToInt(string text, int defaultValue) { return ParseIntOrDefault(text, defaultValue); }
+	public static double ParseLength(string text, out string units) { return ParseToPoints(text, out units); }
+	public static double Parse(string text, out string units) { return ParseToPoints(text, out units); }
+	public static int ConvertLength(string text, ref double result, params string[] units) { return ParseUnitIndex(text, ref result, units); }
+	public static string ReadListItem(string text, ref int pos) { return ReadToken(text, ref pos); }
 }
 
 }
