@@ -69,7 +69,7 @@ namespace Dalronia
 	internal interface IBoxMetrics : ISideValues<double>
 	{
 		double GetValue(Side side);
-		BoundingBox GetBox(Vector origin, [n35D0.BufferAttribute] LayoutContext context);
+		BoundingBox GetBox(Vector origin, [n35D0.TrackedAttribute] LayoutContext context);
 		NodeBase GetPadding();
 	}
 

@@ -6,7 +6,7 @@ namespace Dalronia
 	/// </summary>
 	public class ByteBufferWriter
 	{
-		[Core.Codes.FieldMarker]
+		[n35D0.Tracked]
 		byte[] buffer;
 		
 		int count;

@@ -1,0 +1,10 @@
+namespace Dalronia.n35D0
+{
+    /// <summary>
+    /// The kind a ParameterKindAttribute records on a parameter. No value of it is named anywhere in
+    /// the code, so it declares none.
+    /// </summary>
+    internal enum ParameterKind
+    {
+    }
+}
