@@ -19,17 +19,17 @@ namespace Dalronia
 		T Clone();
 	}
 
-	internal interface IXmlPersistable
+	public interface IXmlPersistable
 	{
 		void WriteXml(System.Xml.XmlWriter writer);
 		void ReadXml(System.Xml.XmlReader reader);
 	}
 
-	internal delegate void StyleSetHandler(string srcType, string destType, double scale);
+	public delegate void StyleSetHandler(string srcType, string destType, double scale);
 
-	internal delegate void PairedValueHandler(string name, double first, double second);
+	public delegate void PairedValueHandler(string name, double first, double second);
 	
-	internal delegate void PublisherEventHandler(Dalronia.Publisher.Events.LogLevel level, string message, object data);
+	public delegate void PublisherEventHandler(Dalronia.Publisher.Events.LogLevel level, string message, object data);
 
 	/// <summary>
 	/// Single-bit values in the same order as Direction, so sides can be combined as masks and
@@ -108,9 +108,9 @@ namespace Dalronia
 		int Depth { get; }
 	}
 
-	internal delegate void PublisherCallback(Dalronia.Publisher.Events.LogSeverity level, string message, object data);
+	public delegate void PublisherCallback(Dalronia.Publisher.Events.LogSeverity level, string message, object data);
 
-	internal enum BlendMode
+	public enum BlendMode
 	{
 		Normal, Multiply, Transparent
 	}

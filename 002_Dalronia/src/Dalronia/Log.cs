@@ -9,6 +9,8 @@ using Dalronia.Collections;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Events;
 using Dalronia.Xml;
+using CompositeFormat = Dalronia.Xml.ParseContext;
+using AttributeName = Dalronia.Xml.AttributeFactory;
 
 
 namespace Dalronia

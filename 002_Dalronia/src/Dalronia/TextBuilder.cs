@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Dalronia
 {
-    class TextBuilder
+    public class TextBuilder
     {
         public delegate void ResizeHandler(TextBuilder sender);
         public event ResizeHandler ResizeRequested;

@@ -1,3 +1,4 @@
+using CompositeFormat = Dalronia.Xml.ParseContext;
 using System.Collections.Generic;
 using System;
 using Dalronia.Publisher.Events;
@@ -12,7 +13,7 @@ namespace Dalronia
     /// One timed stage of the log. Its Items hold nested stages, messages, warnings and errors in
     /// the order they were added. That order is the order they are written and read back.
     /// </summary>
-    internal class LogStage : IXmlPersistable
+    public class LogStage : IXmlPersistable
     {
         #region Data
 

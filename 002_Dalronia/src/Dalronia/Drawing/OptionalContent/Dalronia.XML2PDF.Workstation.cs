@@ -939,7 +939,7 @@ namespace Dalronia.Publisher.Events
 		PageBreak,
 	}
 
-	internal enum LogSeverity
+	public enum LogSeverity
 	{
 		/// <summary>
 		/// Only None exists, so any other severity value passed in is a cast integer with no
@@ -1585,7 +1585,7 @@ namespace Dalronia.Text
 }
 namespace Dalronia.Xml
 {
-	public interface IAttributeValue : System.IEquatable<IAttributeValue>
+	public interface IAttribute : System.IEquatable<IAttribute>
 	{
 		int Type
 		{
