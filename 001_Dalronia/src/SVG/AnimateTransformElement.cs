@@ -43,7 +43,7 @@ namespace Dalronia.SVG {
 		protected DescElement descElement = null;
 		protected MetadataElement metadataElement = null;
 
-		private Dalronia.Xml.ExternalResourcesAttribute externalResources;
+		private Dalronia.Xml.BooleanAttribute externalResources;
 		private Dalronia.Xml.XlinkAttribute xlink;
 
 		private Dalronia.Xml.StringAttribute attributeName;
@@ -52,7 +52,7 @@ namespace Dalronia.SVG {
 		private AdditiveAttribute additive;
 		private AccumulateAttribute accumulate;
 
-		private TypeAttribute type;
+		private TransformTypeAttribute type;
 
 		/**
 		 * Constructor
@@ -91,10 +91,10 @@ namespace Dalronia.SVG {
 			}
 
 			if (reader.HasAttributes) {
-				this.Document.renderer.ReadCore(core);
-                this.Document.renderer.ReadConditional(conditional);
-				this.Document.renderer.ReadPaint(paintAttributes);
-				this.Document.renderer.ReadRectangle(rectangleAttributes);
+				this.Document.renderer.ReadCoreAttributes(core);
+                this.Document.renderer.ReadConditionalAttributes(conditional);
+				this.Document.renderer.ReadAnimationValues(paintAttributes);
+				this.Document.renderer.ReadAnimationEvents(rectangleAttributes);
  
 				string qName = "";
 				// Only externalResourcesRequired, additive, accumulate and type are handled here.
@@ -106,7 +106,7 @@ namespace Dalronia.SVG {
 
 					switch (localName) {
 					case "externalResourcesRequired":
-						externalResources = new Dalronia.Xml.ExternalResourcesAttribute(Document, qName);
+						externalResources = new Dalronia.Xml.BooleanAttribute(Document, qName);
 						break;
 					case "additive":
 						additive = new AdditiveAttribute(Document, qName);
@@ -115,12 +115,12 @@ namespace Dalronia.SVG {
 						accumulate = new AccumulateAttribute(Document, qName);
 						break;
 					case "type":
-						type = new TypeAttribute(Document, qName);
+						type = new TransformTypeAttribute(Document, qName);
 						break;
 					}
 				}
                 // The xlink attributes are read after the attribute loop.
-                xlink.Read(reader);
+                xlink.ReadAttributes(reader);
 
 				// Puts the reader back on the element node before the IsEmptyElement check.
 				reader.MoveToElement();
@@ -202,7 +202,7 @@ namespace Dalronia.SVG {
 		/**
 		 * Attribute : externalResourcesRequired
 		 */
-		public Dalronia.Xml.ExternalResourcesAttribute GetExternalResourcesRequiredAttribute() {
+		public Dalronia.Xml.BooleanAttribute GetExternalResourcesRequiredAttribute() {
 			return externalResources;
 		}
 
@@ -238,7 +238,7 @@ namespace Dalronia.SVG {
 		/**
 		 * Attribute : type
 		 */
-		public TypeAttribute GetTypeAttribute() {
+		public TransformTypeAttribute GetTypeAttribute() {
 			return type;
 		}
 
@@ -258,7 +258,7 @@ namespace Dalronia.SVG {
 			descElement = null;
 			metadataElement = null;
 
-			externalResources = new Dalronia.Xml.ExternalResourcesAttribute(Document);
+			externalResources = new Dalronia.Xml.BooleanAttribute(Document);
 			xlink = new Dalronia.Xml.XlinkAttribute(Document);
 
 			attributeName = new Dalronia.Xml.StringAttribute(Document);
@@ -267,7 +267,7 @@ namespace Dalronia.SVG {
 			additive = new AdditiveAttribute(Document);
 			accumulate = new AccumulateAttribute(Document);
 
-			type = new TypeAttribute(Document);
+			type = new TransformTypeAttribute(Document);
 		}
 
 		/// <summary>

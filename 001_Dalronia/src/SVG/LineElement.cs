@@ -70,7 +70,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                     }
                 }
                 base.ReadAttributes(reader);
-                Document.renderer.PushShape(shape);
+                Document.renderer.ReadMarkerAttributes(shape);
                 SkipUntilEnd(reader, "line");
             }
             // The id comes from the Fill holder kept by the base class, not from a separate core

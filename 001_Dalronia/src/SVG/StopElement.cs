@@ -1,4 +1,5 @@
 namespace Dalronia.SVG {
+    using NumberAttribute = Dalronia.Xml.NumberAttribute;
     using System.Xml.XPath;
     using System.Collections;
 
@@ -59,12 +60,12 @@ namespace Dalronia.SVG {
             // the reading of attributes and their decoding are fulfilled
             if (reader.HasAttributes) {
                 //appropriate initialisation of the object - characteristics (properties)
-                Document.renderer.ApplyStyle(style);
+                Document.renderer.LoadStyleOverrides(style);
                 // The renderer fills the style, core, stop-colour and fill/stroke holders before
                 // the attributes are scanned.
-                Document.renderer.ApplyCoreAttributes(coreAttributes);
-                Document.renderer.ApplyStyleProperty(styleProperty);
-                Document.renderer.ApplyFillAndStroke(presentation);
+                Document.renderer.ReadCoreAttributes(coreAttributes);
+                Document.renderer.ReadStopAttributes(styleProperty);
+                Document.renderer.ReadPaintAttributes(presentation);
                 value = "";
 
                 while (reader.MoveToNextAttribute()) {
@@ -227,7 +228,7 @@ namespace Dalronia.SVG {
         /// <summary>
         /// exemplar of Attribute stop color
         /// </summary> 
-        public Dalronia.Xml.ColorAttribute GetStopColor() {
+        public Dalronia.Xml.XmlColorAttribute GetStopColor() {
             // The stop colour is taken from the first value of the style-property pair the
             // renderer filled.
             return styleProperty.First;

@@ -1,3 +1,6 @@
+using FormatResult = Dalronia.Xml.FO.Flow.Iterators.BreakFlag;
+using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -14,6 +17,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
 using Dalronia.Xml.FO.Layout.Columns;
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
     /// <summary>
     /// Viewport for a block container that is laid out apart from the normal flow. Its single child
     /// is a RotatedArea, and every override here assumes children[0] is that area.
@@ -108,7 +112,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             // is already empty.
             do {
                 cursor.Skip();
-            } while (cursor.HasMore());
+            } while (cursor.IsFinished());
             return false;
         }
         public override FormatResult Format(LayoutState state, ContentCursor cursor)
@@ -129,7 +133,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 state.Floats.Add(state.Run, this, null);
                 // The weight is the final space plus the minimum of that space combined with the
                 // cross-end border space.
-                state.Floats.Last.BaseWeight = state.Final.Add + FuzzyNumber.Combine(state.Final.Range, this.borders.CrossEnd.Space, state.Final.IsConditional).Minimum;
+                state.Floats.Last.BaseWeight = state.Final.Add + FuzzyNumber.Combine(state.Final.Value, this.borders.CrossEnd.Space, state.Final.IsConditional).Minimum;
                 if (state.Floats.Stop)
                 {
                     // Returns before any inner layout runs when the float chain asks to stop.
@@ -186,7 +190,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 this.offsets.Indents.CrossStart = 0;
                 this.offsets.Update(this.offsets.ContentBox, this);
                 // Retained only when the cursor is empty, meaning all content fit.
-                this.isRetained = !cursor.HasMore();
+                this.isRetained = !cursor.IsFinished();
                 return FormatResult.Create(true, FormatResultType.Completed);
             }
             if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
@@ -197,13 +201,13 @@ namespace Dalronia.Xml.FO.IndexRanges
             // Inline path: the current space advances past the child's position plus its cross
             // extent, and its range is cleared.
             state.Current.Add = this.rotatedArea.Position2 + ((IArea) this.rotatedArea).Bounds.CrossExtent;
-            state.Current.Range = FuzzyNumber.None;
+            state.Current.Value = FuzzyNumber.None;
             this.End(state);
             if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
             {
                 this.offsets.ContentBox.End = this.rotatedArea.MainSize.Peak - this.offsets.ContentBox.Start;
             }
-            this.isRetained = !cursor.HasMore();
+            this.isRetained = !cursor.IsFinished();
             // Even when interrupted, this path still reports that content was placed (true).
             if (state.Floats.Stop)
             {
@@ -227,7 +231,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 // At the start, space before and after on the start side is combined and
                 // subtracted. At the end, the end side is combined and added.
                 space.Add += this.Position2 - this.offsets.Indents[this.startSide] - space.Combine(this.offsets.SpacesBefore[this.startSide], this.offsets.SpacesAfter[this.startSide], this.startLength, createdByChild);
-                value = space.Add - space.Range.Minimum;
+                value = space.Add - space.Value.Minimum;
                 if (applyKeeps)
                 {
                     // An area with no content releases its keep, because keep-together would hold
@@ -245,7 +249,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             else
             {
                 space.Add += this.Position2 - this.offsets.Indents[this.startSide] + space.Combine(this.offsets.SpacesBefore[this.endSide], this.offsets.SpacesAfter[this.endSide], this.endLength, createdByChild);
-                value = space.Add + this.offsets.ContentBox.GetExtent(this.startSide) + space.Range.Minimum;
+                value = space.Add + this.offsets.ContentBox.GetExtent(this.startSide) + space.Value.Minimum;
                 if (applyKeeps)
                 {
                     // Keep-with-next applies only after the area is complete. A split part
@@ -278,7 +282,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             if (isStart)
             {
                 // A conditional normal space at a break drops the cross border on that side.
-                if (this.startLength.IsNormal && space.Range.IsNormal && space.IsConditional)
+                if (this.startLength.IsNormal && space.Value.IsNormal && space.IsConditional)
                 {
                     this.borders.CrossStart = Dimension.None;
                     return ;
@@ -288,7 +292,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             }
             else
             {
-                if (this.endLength.IsNormal && space.Range.IsNormal && space.IsConditional)
+                if (this.endLength.IsNormal && space.Value.IsNormal && space.IsConditional)
                 {
                     this.borders.CrossEnd = Dimension.None;
                     return ;
@@ -356,9 +360,9 @@ namespace Dalronia.Xml.FO.IndexRanges
                 // Normal flow places nothing. The item counts as complete and empty, and all of
                 // its content is consumed here, because layout happens in CanFit.
                 this.HasNoContent = (this.IsComplete = true);
-                if (cursor.HasMore())
+                if (cursor.IsFinished())
                 {
-                    while (cursor.HasMore())
+                    while (cursor.IsFinished())
                     {
                         cursor.Skip();
                     }
@@ -373,7 +377,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 do {
                     cursor.Skip();
-                } while (cursor.HasMore());
+                } while (cursor.IsFinished());
                 return false;
             }
             virtual protected FlowBox GetAnchorArea()
@@ -396,7 +400,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // left/right are evaluated against the anchor width and top/bottom against its
                 // height. An unset side stays NaN and is treated as auto below.
-                this.position = FlowBox.Create(this.element[XslFoSchema.Left].Evaluate(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Right].Evaluate(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Bottom].Evaluate(this.tracker, this.anchorBox.Height).ToNumber(), this.element[XslFoSchema.Top].Evaluate(this.tracker, this.anchorBox.Height).ToNumber(), this.writingMode);
+                this.position = FlowBox.Create(this.element[XslFoSchema.Left].ToLength(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Right].ToLength(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Bottom].ToLength(this.tracker, this.anchorBox.Height).ToNumber(), this.element[XslFoSchema.Top].ToLength(this.tracker, this.anchorBox.Height).ToNumber(), this.writingMode);
                 switch (this.borders.Start.Type)
                 {
                     // An indent supplies the offset only when the property is auto. Any other

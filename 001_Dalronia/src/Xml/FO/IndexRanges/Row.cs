@@ -1,3 +1,8 @@
+using FormatResult = Dalronia.Xml.FO.Flow.Iterators.BreakFlag;
+using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
+using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
+using ISplittable = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -254,7 +259,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                                         {
                                             if (child.BreakBefore.IsSet)
                                             {
-                                                ((ISplittable) child).Position2 += delta;												
+                                                ((ISplittable) child).Offset += delta;												
                                             }
                                         }
                                     }

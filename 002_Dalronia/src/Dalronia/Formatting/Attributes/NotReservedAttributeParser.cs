@@ -1,4 +1,6 @@
 namespace Dalronia.Formatting.Attributes {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     using System.Xml;
 
     public class NotReservedAttributeParser : EnumAttributeBase {
@@ -8,8 +10,8 @@ namespace Dalronia.Formatting.Attributes {
                 IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree) {
             // Boolean literals are tried first, and ParseDefault runs only when TryReadTableList
             // against BooleanAttribute2.BooleanLiterals returns false.
-            if(!TryReadTableList(context, node, BooleanAttribute2.BooleanLiterals)) {
-                ParseDefault(context, node, lineInfo, tree);
+            if(!TryReadKeyedList(context, node, BooleanAttribute2.BooleanLiterals)) {
+                ReportInvalidValue(context, node, lineInfo, tree);
             } //if
         } //Parse
     } //Attribute

@@ -6,6 +6,7 @@ using Dalronia.n7058;
 
 namespace Dalronia.Xml.Attributes3
 {
+	using CompositeFormat = Dalronia.Xml.ParseContext;
 	class AttributeParser : XmlAttributeNode
 	{
         public AttributeParser()
@@ -34,7 +35,7 @@ namespace Dalronia.Xml.Attributes3
             {
             }
             else
-                n34D6(context, node, lineInfo, tree);
+                ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
 }

@@ -1,3 +1,5 @@
+using ElementName = Dalronia.Xml.PropertyName;
+using ElementType = Dalronia.Xml.PropertyName;
 namespace Dalronia.Xml.FO.Elements.Tabs
 {
     using System;
@@ -46,7 +48,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             this.element = element;
             this.parent = parent;
             this.properties = new BlockProperties(this, renderer);
-            this.writingMode = this.parent.TransformOptions;
+            this.writingMode = this.parent.BlockProgression;
             this.borders = new BoxEdges(this, this.element);
             this.placement = Placement.Create(this, this.element);
         }
@@ -91,11 +93,11 @@ namespace Dalronia.Xml.FO.Elements.Tabs
         {
             Orientation rotated = Orientation.Rotate(this.writingMode, Index);
             space = new SpaceSpecifier(space);
-            bool discard = ((rotated == this.parent.TransformOptions) ^ before) ? !IsTrailing : !IsLeading;
+            bool discard = ((rotated == this.parent.BlockProgression) ^ before) ? !IsTrailing : !IsLeading;
             if (before)
             {
                 space.Add += ContentStart - placement.ResolvedOuterArea.Start - space.Combine(placement.ResolvedSpacing.Start, placement.ResolvedLengths.Start, FuzzyNumber.None, discard);
-                value = space.Add - space.Range.Minimum;
+                value = space.Add - space.Value.Minimum;
                 if (applyKeeps)
                 {
                     properties.ApplyKeepWithPrevious(ref bounds);
@@ -104,7 +106,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             else
             {
                 space.Add += ContentStart - placement.ResolvedOuterArea.Start + space.Combine(placement.ResolvedSpacing.Start, placement.ResolvedLengths.Start, FuzzyNumber.None, discard);
-                value = space.Add + placement.OuterArea.MainExtent + space.Range.Minimum;
+                value = space.Add + placement.OuterArea.MainExtent + space.Value.Minimum;
                 if (applyKeeps)
                 {
                     properties.ApplyKeepWithNext(ref bounds);
@@ -277,7 +279,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             // natural width.
             this.tab.Offset = double.NaN;
             this.typeface = state.Breaker;
-            this.blockOffset = state.Current.Add + state.Current.Combine(this.placement.Spacing.Start, this.placement.Lengths.Start, this.borders.Start.Space, false) + state.Current.Range.ToDouble(-1);
+            this.blockOffset = state.Current.Add + state.Current.Combine(this.placement.Spacing.Start, this.placement.Lengths.Start, this.borders.Start.Space, false) + state.Current.Value.ToDouble(-1);
             if (state.Floats.Last != null)
             {
                 state.Floats.Last.EndArea = this;
@@ -286,7 +288,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             {
                 state.Floats.Add(state.Run, null, this);
             }
-            FlowBox box = FlowBox.Create(this.parent.TransformOptions);
+            FlowBox box = FlowBox.Create(this.parent.BlockProgression);
             // Begins in the parent's coordinates; Accumulate in the loop converts it upward, one
             // container at a time.
             box.Start = 0 - (box.End = 0 - (this.parent.Extent.Start - this.blockOffset));
@@ -300,7 +302,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                     // the block's start edge.
                     if (this.line.IsContinued)
                     {
-                        double indent = this.line.Parent.Tracker.TextIndent;
+                        double indent = this.line.Parent.Properties.TextIndent;
                         if (!Double.IsNaN(indent))
                         {
                             box.Start -= indent;
@@ -370,10 +372,10 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             // Consumes the rest of the tab's content; the tab holds no text of its own to lay out.
             do
             {
-                cursor.Advance();
-            } while (cursor.HasMore());
+                cursor.Skip();
+            } while (cursor.IsFinished());
             state.Floats.Add(state.Run, this, null);
-            state.Floats.Last.BaseWeight = this.blockOffset + this.Margin.End + state.Final.Add + state.Final.Range.Minimum;
+            state.Floats.Last.BaseWeight = this.blockOffset + this.Margin.End + state.Final.Add + state.Final.Value.Minimum;
             return BreakFlag.Create(true, FormatResultType.Complete);
         }
 
@@ -386,15 +388,15 @@ namespace Dalronia.Xml.FO.Elements.Tabs
         {
             do
             {
-                cursor.Advance();
-            } while (cursor.HasMore());
+                cursor.Skip();
+            } while (cursor.IsFinished());
             this.typeface = state.Breaker;
             return false;
         }
 
         public void Process(AreaRenderer renderer, Point2D origin)
         {
-            Point2D position = origin + (this.blockOffset - this.parent.Extent.Start) * this.parent.TransformOptions.StartVector;
+            Point2D position = origin + (this.blockOffset - this.parent.Extent.Start) * this.parent.BlockProgression.StartVector;
             renderer.DrawArea(this, position);
         }
 

@@ -1,3 +1,6 @@
+using KeywordAttribute = Dalronia.Xml.IStringAttribute;
+using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -15,6 +18,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
 
 namespace Dalronia.Xml.FO.Flow.Rules
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	#region + BidiInline
 	internal class BidiInline : ContainerAreaBase, FormattingObject, AreaBase, AlignmentContext
 	{
@@ -29,7 +33,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
         {
             startSide = SideKind.Start;
             endSide = SideKind.End;
-			writingMode = this.parent.WritingMode;
+			writingMode = this.parent.BlockProgression;
             if ((byte)element.Direction < 5)
             {
                 FlowDirection direction = (FlowDirection)element.Direction;
@@ -47,7 +51,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
             return new BidiInline(parent, element, layout.State);
         }
 
-        TextShaper FormattingObject.Font2
+        TextShaper FormattingObject.Shaper
         {
             get
             {
@@ -55,12 +59,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
             }
         }
 
-        void FormattingObject.AlignArea(ScaledLength baseline, double before, double after)
+        void FormattingObject.SetIndents(ScaledLength baseline, double before, double after)
         {
             _positionSpaces.AdjustShift(before, after);
         }
 
-        void FormattingObject.ArrangeInline(Alignment parentAlignment, ref double before, ref double after, ref double topBefore, ref double bottomAfter, ref double extra, double fontSize, double shift, int mode)
+        void FormattingObject.Align(Alignment parentAlignment, ref double before, ref double after, ref double topBefore, ref double bottomAfter, ref double extra, double fontSize, double shift, int mode)
 		{
 			if (children != null && children.Count > 0)
 			{
@@ -101,12 +105,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
             }
         }
 
-        void FormattingObject.LayoutChildren(ScaledLength baseline, ref double before, ref double after, int first, int last, double shift)
+        void FormattingObject.Justify(ScaledLength baseline, ref double before, ref double after, int first, int last, double shift)
 		{
 			LayoutHelper.UpdateVerticalExtents(this, shift, _positionSpaces, first, last, ref before, ref after);
 		}
 
-        void FormattingObject.OnFloatsChanged(BreakChain chain)
+        void FormattingObject.AddBreaks(BreakChain chain)
         {}
 
 		public override double Measure(double available, LevelTable table, Int32 level)
@@ -114,7 +118,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return 0;
 		}
 		
-		ArrayList FormattingObject.GetDebugInfo(bool detailed)
+		ArrayList FormattingObject.GetLines(bool detailed)
 		{
 			var list = new ArrayList();
 			var box = default(DebugBox);
@@ -125,7 +129,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return list;
 		}
 
-		void FormattingObject.RenderBorder(DecorationBuilder builder, double baseline, double direction, double extra)
+		void FormattingObject.ApplyDecorations(DecorationBuilder builder, double baseline, double direction, double extra)
 		{
 			if (!builder.IsIdle)
 			{
@@ -134,10 +138,10 @@ namespace Dalronia.Xml.FO.Flow.Rules
 					// The direction sign picks which side's border width goes with which track
 					// edge. For a negative direction, start and end are swapped around the
 					// baseline.
-					builder.SplitTracks(element, baseline + position - offsets.FinalArea.Start, borders.Start.Width, baseline + position + offsets.FinalArea.End, borders.End.Width);
+					builder.SplitTracks(element, baseline + position - offsets.FinalArea.Start, borders.Start.Space, baseline + position + offsets.FinalArea.End, borders.End.Space);
 				}
 				else {
-					builder.SplitTracks(element, baseline - position - offsets.FinalArea.End, borders.End.Width, baseline - position + offsets.FinalArea.Start, borders.Start.Width);
+					builder.SplitTracks(element, baseline - position - offsets.FinalArea.End, borders.End.Space, baseline - position + offsets.FinalArea.Start, borders.Start.Space);
 				}
 				builder.EndElement(element);
 			}
@@ -214,7 +218,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 // start along the parent's start vector, then moved back along this area's own end
                 // vector by shift plus font size, so the baseline lands where ArrangeInline placed
                 // it.
-                renderer.DrawChildren(this, origin + (position - parent.OuterArea.Start) * parent.WritingMode.StartVector - (_positionSpaces.Shift + _positionSpaces.FontSize) * writingMode.EndVector);
+                renderer.DrawChildren(this, origin + (position - parent.FlowRange.Start) * parent.BlockProgression.StartVector - (_positionSpaces.Shift + _positionSpaces.FontSize) * writingMode.EndVector);
                 if (group != null)
                     renderer.Target.Page.EndGroup(group);
                 // This End closes the Begin on the derived level. It must run after EndGroup so
@@ -224,7 +228,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
             }
             else
             {
-                renderer.DrawChildren(this, origin + (position - parent.OuterArea.Start) * parent.WritingMode.StartVector - (_positionSpaces.Shift + _positionSpaces.FontSize) * writingMode.EndVector);
+                renderer.DrawChildren(this, origin + (position - parent.FlowRange.Start) * parent.BlockProgression.StartVector - (_positionSpaces.Shift + _positionSpaces.FontSize) * writingMode.EndVector);
             }
         }
 
@@ -247,15 +251,15 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			var empty = FlowBox.Create(writingMode, 0, 0, 0, 0);
 			offsets.Arrange(empty, this);
 
-			startLength = this.borders[startSide].Width;
-			endLength = this.borders[endSide].Width;
+			startLength = this.borders[startSide].Space;
+			endLength = this.borders[endSide].Space;
 
 			BoxSpacing lengths = offsets.ResolvedLengths;
 			SideSet spacings = offsets.ResolvedSpacing;
 			// Conditionality comes from content emptiness when this area keeps the parent's
 			// writing mode, and from completeness when it does not.
-			var conditional = (this.writingMode == this.parent.WritingMode ? !HasNoContent : !IsComplete);
-			var startWidth = this.borders[startSide].Width;
+			var conditional = (this.writingMode == this.parent.BlockProgression ? !HasNoContent : !IsComplete);
+			var startWidth = this.borders[startSide].Space;
 
 			SpaceSpecifier current = new SpaceSpecifier(layout.Current);
 			var border = lengths[startSide];
@@ -287,12 +291,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			layout.Initial.Add += Position2 - layout.Initial.Combine(spacings[startSide], lengths[startSide], startWidth, conditional);
 			layout.Working = new SpaceSpecifier(layout.Working);
 			layout.Working.Add += Position2 - layout.Working.Combine(spacings[startSide], lengths[startSide], startWidth, true);
-			layout.Floats.Last.EndOffset = layout.Initial.Add - layout.Initial.Range.Minimum;
+			layout.Floats.Last.EndOffset = layout.Initial.Add - layout.Initial.Value.Minimum;
 			if (layout.Floats.Last.Area == null)
 				layout.Floats.Last.Area = this;
 
 			layout.Final = new SpaceSpecifier(layout.Final);
-            var endSpace = layout.Final.Combine(spacings[endSide], lengths[endSide], this.borders[endSide].Width, false);
+            var endSpace = layout.Final.Combine(spacings[endSide], lengths[endSide], this.borders[endSide].Space, false);
 			layout.Final.Add += Position2 + endSpace;
 
 			#region Clone border padding resolved
@@ -301,7 +305,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			// When the rotated orientation differs from the parent's, the Initial, Working and
 			// Final specifiers are rotated: Final becomes the old Working, and Current restarts
 			// from it with zero added.
-			if (Orientation.Rotate(writingMode, ColumnIndex) != parent.WritingMode)
+			if (Orientation.Rotate(writingMode, ColumnIndex) != parent.BlockProgression)
 			{
 				leading = leading.Clone(this.writingMode, 0);
 
@@ -326,7 +330,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			this.shaper = layout.Breaker;
 			this.CreateInnerArea(layout, cursor);
             layout.Floats.Add(layout.Run, this, null);
-            layout.Floats.Last.StartOffset = inlineLength.Minimum + layout.Final.Add + layout.Final.Range.Minimum;
+            layout.Floats.Last.StartOffset = inlineLength.Minimum + layout.Final.Add + layout.Final.Value.Minimum;
             // With float stopping on and more than two chain entries, the container is deferred
             // before the cursor is consumed, so the same cursor can be retried.
             if (layout.Floats.Stop && layout.Floats.Count > 2)
@@ -355,7 +359,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
             if (!Double.IsNaN(this.blockLength.Optimum))
                 box = FlowBox.Create(this.writingMode, this.blockLength.Optimum, 0, 0, this.inlineLength.Optimum);
             else
-                box = FlowBox.Create(this.writingMode, ((AlignmentContext)this.innerArea).FinalArea.CrossExtent + ((AlignmentContext)this.innerArea).Borders.BeforeEdge.Width.Minimum, 0, 0, this.inlineLength.Optimum);
+                box = FlowBox.Create(this.writingMode, ((AlignmentContext)this.innerArea).ContentArea.CrossExtent + ((AlignmentContext)this.innerArea).Edges.BeforeEdge.Space.Minimum, 0, 0, this.inlineLength.Optimum);
 
 			offsets.Arrange(box, this);
 			return BreakFlag.Create(true, FormatResultType.Complete);
@@ -390,7 +394,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 // For the start edge, the result is the position less the resolved outer start and
                 // the combined start spacing, measured from the range minimum.
                 tmpContext.Add += Position2 - offsets.ResolvedOuterArea[startSide] - tmpContext.Combine(offsets.ResolvedSpacing[startSide], offsets.ResolvedLengths[startSide], startLength, conditional);
-                result = tmpContext.Add - tmpContext.Range.Minimum;
+                result = tmpContext.Add - tmpContext.Value.Minimum;
                 if (isH)
                 {
                     if (HasNoContent)
@@ -403,7 +407,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
             {
                 // The end edge adds the end spacing and this area's extent on the start side.
                 tmpContext.Add += Position2 - offsets.ResolvedOuterArea[startSide] + tmpContext.Combine(offsets.ResolvedSpacing[endSide], offsets.ResolvedLengths[endSide], endLength, conditional);
-                result = tmpContext.Add + offsets.OuterArea.GetExtent(startSide) + tmpContext.Range.Minimum;
+                result = tmpContext.Add + offsets.OuterArea.GetExtent(startSide) + tmpContext.Value.Minimum;
                 if (isH)
                 {
                     if (IsComplete)
@@ -467,30 +471,30 @@ namespace Dalronia.Xml.FO.Flow.Rules
                     switch (k)
                     {
                         case MetricKey.ItalicAngle:
-                            return this.layout.FinalArea.CrossStart;
+                            return this.layout.ContentArea.CrossStart;
                         case MetricKey.StemV:
-                            return this.layout.Offsets.ResolvedOuterArea.CrossStart;
+                            return this.layout.Placement.ResolvedOuterArea.CrossStart;
                         case MetricKey.XHeight:
                             // Several keys map to a fixed blend of the final area's cross start
                             // and negated cross end. For example, with start 10 and end 4, XHeight
                             // gives 0.5·10 − 0.5·4 = 3 and Descender gives 0.8·10 − 0.2·4 = 7.2.
-                            return 0.5 * this.layout.FinalArea.CrossStart - 0.5 * this.layout.FinalArea.CrossEnd;
+                            return 0.5 * this.layout.ContentArea.CrossStart - 0.5 * this.layout.ContentArea.CrossEnd;
                         case MetricKey.Underline:
-                            return -this.layout.FinalArea.CrossEnd;
+                            return -this.layout.ContentArea.CrossEnd;
                         case MetricKey.StemH:
-                            return -this.layout.Offsets.ResolvedOuterArea.CrossEnd;
+                            return -this.layout.Placement.ResolvedOuterArea.CrossEnd;
                         case MetricKey.Ascender:
-                            return 0.3 * this.layout.FinalArea.CrossStart - 0.7 * this.layout.FinalArea.CrossEnd;
+                            return 0.3 * this.layout.ContentArea.CrossStart - 0.7 * this.layout.ContentArea.CrossEnd;
                         case MetricKey.None:
-                            return 0.4 * this.layout.FinalArea.CrossStart - 0.6 * this.layout.FinalArea.CrossEnd;
+                            return 0.4 * this.layout.ContentArea.CrossStart - 0.6 * this.layout.ContentArea.CrossEnd;
                         case MetricKey.Descender:
-                            return 0.8 * this.layout.FinalArea.CrossStart - 0.2 * this.layout.FinalArea.CrossEnd;
+                            return 0.8 * this.layout.ContentArea.CrossStart - 0.2 * this.layout.ContentArea.CrossEnd;
                         case MetricKey.LineGap:
-                            return 0.5 * this.layout.FinalArea.CrossStart - 0.5 * this.layout.FinalArea.CrossEnd;
+                            return 0.5 * this.layout.ContentArea.CrossStart - 0.5 * this.layout.ContentArea.CrossEnd;
                         default:
                             // Unlisted keys fall back to the negated cross end, the same value as
                             // Underline.
-                            return -this.layout.FinalArea.CrossEnd;
+                            return -this.layout.ContentArea.CrossEnd;
                     }
                 }
             }

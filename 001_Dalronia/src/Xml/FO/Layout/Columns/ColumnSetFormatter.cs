@@ -1,3 +1,5 @@
+using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
+using ElementType = Dalronia.Xml.PropertyName;
 using System;
 using System.Collections;
 
@@ -13,6 +15,7 @@ using Dalronia.Xml.FO.IndexRanges;
 
 namespace Dalronia.Xml.FO.Layout.Columns
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	internal class ColumnSetFormatter : AlignmentContext
 	{
 		#region Position
@@ -44,12 +47,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			#region ContentCursor Members
 
-			bool ContentCursor.IsContainer { get {return true;} }
+			bool ContentCursor.IsPositioned { get {return true;} }
 
-			bool ContentCursor.HasMore()
+			bool ContentCursor.IsFinished()
 			{
 				ContentCursor copy = iterator.Clone( null );
-				if( copy.HasMore() )
+				if( copy.IsFinished() )
 				{
 					ContentCursor next = copy.Next( layoutState );
 
@@ -74,7 +77,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				return iterator.Next( state );
 			}
 
-			AlignmentContext ContentCursor.ResolvePosition( AlignmentContext parent, LayoutState state )
+			AlignmentContext ContentCursor.CreateBox( AlignmentContext parent, LayoutState state )
 			{
 				return new ColumnSetFormatter( parent, state.State );
 			}
@@ -84,12 +87,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				return MemberwiseClone() as ContentCursor;
 			}
 
-			bool ContentCursor.HasAdvanced()
+			bool ContentCursor.HasNext()
 			{
 				throw new Exception( "Invalid call" );
 			}
 
-			void ContentCursor.Advance()
+			void ContentCursor.Skip()
 			{
 				iterator.Advance();
 			}
@@ -113,7 +116,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			this.parent = parent;
 			properties = new BlockProperties( this, renderer );
-			element = this.parent.Source;
+			element = this.parent.Element;
 			writingMode = this.parent.Extent;
 			children = new System.Collections.ArrayList();
 			borders = new BoxEdges( writingMode );
@@ -291,9 +294,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					FoElement spanElement = position.Sequence.Clone( null ).Next(null).Element;
 					// The column count is clamped to at least 1, so the division below never runs
 					// with zero or a negative count.
-					int count = Math.Max( 1, (int)spanElement[ElementNames.ColumnCountAttribute].Evaluate( properties, double.NaN ).GetNumber( properties ) );
+					int count = Math.Max( 1, (int)spanElement[ElementNames.ColumnCountAttribute].ToLength( properties, double.NaN ).GetNumber( properties ) );
 
-					double gap = spanElement[ElementNames.ColumnGapAttribute].Evaluate( properties, state.Leading.MainExtent ).GetValue();
+					double gap = spanElement[ElementNames.ColumnGapAttribute].ToLength( properties, state.Leading.MainExtent ).GetValue();
 					if( double.IsNaN(gap) )
 					{
 						properties.Diagnostics.Warnings.Add( new Warning(
@@ -357,12 +360,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					// spaces are merged in. The first child that does not fit fixes the shift.
 					if( child.TryFit( space.IsConditional, space.Value, true ) )
 					{
-						space.MergeLengths( new FuzzyNumber[] { child.Borders.BeforeEdge.Space, child.Borders.AfterEdge.Space } );
-						child.IsResolved = true;
+						space.MergeLengths( new FuzzyNumber[] { child.Edges.BeforeEdge.Space, child.Edges.AfterEdge.Space } );
+						child.IsDirty = true;
 					}
 					else
 					{
-						shift = child.BlockPosition - child.Bounds.CrossStart - FuzzyNumber.Combine( child.Borders.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
+						shift = child.BlockPosition - child.Bounds.CrossStart - FuzzyNumber.Combine( child.Edges.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
 						break;
 					}
 				}
@@ -432,7 +435,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			float breakPosition = (parent.Parent as BalancedColumnArea).BreakPosition;
 			// The trailing flag is true when more content exists but belongs to a section with a
 			// different span.
-			Split[] splits = state.Floats.FindSplits( out breakPosition, position.Sequence.HasMore() && !((ContentCursor)position).HasMore(), flow );
+			Split[] splits = state.Floats.FindSplits( out breakPosition, position.Sequence.HasMore() && !((ContentCursor)position).IsFinished(), flow );
 			bool handled = false;
 			bool forced = false;
 			if( splits != null )
@@ -447,7 +450,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 						if( splits[i] != null )
 						{
 							if( handled == false )
-								(parent.Parent as BalancedColumnArea).LastSplit = splits[i] as BreakChain.ColumnChain.WrappedSplit;
+								(parent.Parent as BalancedColumnArea).PendingSplit = splits[i] as BreakChain.ColumnChain.WrappedSplit;
 
 							BreakChain.ColumnChain.WrappedSplit wrapped = splits[i] as BreakChain.ColumnChain.WrappedSplit;
 							if( wrapped.inner.Owner == null )
@@ -476,7 +479,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 								position.Sequence.IsFinished = rest.IsFinished;
 								
 								if( properties.Context.Markers is ContentMarkerState )
-									(properties.Context.Markers as ContentMarkerState).state = (parent.Parent as BalancedColumnArea).LastSplit.SplitKind;
+									(properties.Context.Markers as ContentMarkerState).state = (parent.Parent as BalancedColumnArea).PendingSplit.SplitKind;
 							}
 
 							areaSplit.Container.ColumnSet.AfterEdge = width - areaSplit.Container.ColumnSet.BeforeEdge;
@@ -509,17 +512,17 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			double height = 0;
 			foreach( AlignmentContext child in children )
-				height = Math.Max( height, child.StartEdge.CrossExtent );
+				height = Math.Max( height, child.ContentArea.CrossExtent );
 
 			// The section is as tall as its tallest column, less the leading cross start, which is
 			// stored as the before edge.
 			placement.AfterEdge = height - state.Leading.CrossStart;
 			placement.BeforeEdge = state.Leading.CrossStart;
 
-			if( !forced && cursor.HasMore() )
+			if( !forced && cursor.IsFinished() )
 				result.Type = FormatResultType.Last;
 
-			BreakChain.ColumnChain.WrappedSplit lastSplit = (parent.Parent as BalancedColumnArea).LastSplit;
+			BreakChain.ColumnChain.WrappedSplit lastSplit = (parent.Parent as BalancedColumnArea).PendingSplit;
 			(parent.Parent as ColumnArea).Items.AddRange( state.Floats.Items, 0, lastSplit == null ? state.Floats.Items.Count : lastSplit.SplitOrder, false );
 
 			return result;
@@ -541,7 +544,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		public void Process( AreaRenderer renderer, Point2D origin )
 		{
-			renderer.Render( this, origin + (blockOffset - parent.EndEdge.CrossStart)*writingMode.EndVector );
+			renderer.Render( this, origin + (blockOffset - parent.FlowRange.CrossStart)*writingMode.EndVector );
 		}
 
 		public void OnStart( BackgroundPainter painter, Point2D origin )
@@ -564,7 +567,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			// The offset is the block position captured in Format relative to the parent's end
 			// edge. ShiftEnd applies the same offset in the opposite direction.
-			double offset = (blockOffset - parent.EndEdge.CrossStart);
+			double offset = (blockOffset - parent.FlowRange.CrossStart);
 			box = box.Clone();
 			box.CrossStart += offset;
 			box.CrossEnd -= offset;
@@ -574,7 +577,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		public FlowBox ShiftEnd( FlowBox box )
 		{
-			double offset = (blockOffset - parent.EndEdge.CrossStart);
+			double offset = (blockOffset - parent.FlowRange.CrossStart);
 			box = box.Clone();
 			box.CrossStart -= offset;
 			box.CrossEnd += offset;

@@ -1,6 +1,8 @@
+using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Layout.Columns
 {
-using Rectangle2 = Dalronia.Core.Rectangle2;
+    using AreaKind = Dalronia.Xml.PropertyName;
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
@@ -156,7 +158,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			{}
 		}
 
-		IAreaBehavior AlignmentContext.Kind
+		IAreaBehavior AlignmentContext.Behavior
 		{
 			get
 			{
@@ -164,7 +166,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		AreaKind AlignmentContext.Category2
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -172,7 +174,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		Orientation AlignmentContext.Bounds
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -229,7 +231,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		BoxEdges AlignmentContext.Spacing
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -253,7 +255,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		FoElement AlignmentContext.Element2
+		FoElement AlignmentContext.Element
 		{
 			get
 			{
@@ -269,7 +271,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		BlockProperties AlignmentContext.Context
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -277,7 +279,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		ContentCursor AlignmentContext.Measure (LayoutState state, ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor (LayoutState state, ContentCursor cursor)
 		{
 			throw new Exception ("Invalid call");
 		}
@@ -309,10 +311,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			// so any real value replaces it.
 			state.Run = new FloatBounds (float.NegativeInfinity,
 				float.NegativeInfinity, float.NegativeInfinity);
-			return ((AlignmentContext) this).TryLayout (state, isFinal);
+			return ((AlignmentContext) this).Complete (state, isFinal);
 		}
 
-		bool AlignmentContext.TryLayout (LayoutState state, bool isFinal)
+		bool AlignmentContext.Complete (LayoutState state, bool isFinal)
 		{
 			// Missing regions are added only on non-final passes; the final pass lays out just the
 			// regions that already exist.
@@ -344,7 +346,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			// The result is true only when every region lays out; one region failing makes the
 			// whole page report failure.
-			return regionSet.TryLayout (state, isFinal);
+			return regionSet.Complete (state, isFinal);
 		}
 
 		bool AlignmentContext.Width (LayoutState state, ContentCursor cursor, bool strict)
@@ -352,7 +354,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			throw new Exception ("Invalid call");
 		}
 
-		Placement AlignmentContext.Builder
+		Placement AlignmentContext.Placement
 		{
 			get
 			{
@@ -436,10 +438,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			renderer.n0F3A.n00A6 (graphicsState);
 		}
 
-		void AlignmentContext.ApplyBlockVisit (BackgroundPainter painter, Point2D offset)
+		void AlignmentContext.PaintBackground (BackgroundPainter painter, Point2D offset)
 		{}
 
-		void AlignmentContext.ApplyInlineVisit (BorderRenderer painter, Point2D offset)
+		void AlignmentContext.DrawCellBorder (BorderRenderer painter, Point2D offset)
 		{}
 
 		ICollection AlignmentContext.Children
@@ -458,7 +460,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		IFont AlignmentContext.FontInfo
+		IFont AlignmentContext.Font
 		{
 			get
 			{
@@ -466,7 +468,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		int AlignmentContext.Depth
+		int AlignmentContext.ChildCount
 		{
 			get
 			{
@@ -474,7 +476,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		Offset AlignmentContext.Origin
+		Offset AlignmentContext.RelativeOffset
 		{
 			get
 			{
@@ -573,7 +575,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				state.Trailing = extent.Clone ();
 				state.Run = new FloatBounds (float.NegativeInfinity,
 					float.NegativeInfinity, float.NegativeInfinity);
-				((AlignmentContext) this).TryLayout (state, isFinal);
+				((AlignmentContext) this).Complete (state, isFinal);
 
 				// This page is stored on the context before rendering, so the render step can
 				// reach the page being drawn.
@@ -632,7 +634,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		IAreaBehavior AlignmentContext.Kind
+		IAreaBehavior AlignmentContext.Behavior
 		{
 			get
 			{
@@ -640,7 +642,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		AreaKind AlignmentContext.Category2
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -648,7 +650,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		Orientation AlignmentContext.Bounds
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -656,7 +658,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		bool AlignmentContext.IsInline
+		bool AlignmentContext.IsFloating
 		{
 			get
 			{
@@ -664,7 +666,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		bool AlignmentContext.IsBlock
+		bool AlignmentContext.IsRelative
 		{
 			get
 			{
@@ -672,7 +674,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		bool AlignmentContext.IsContainer
+		bool AlignmentContext.IsPositioned
 		{
 			get
 			{
@@ -680,55 +682,23 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		bool AlignmentContext.KeepTogetherFlag
+		bool AlignmentContext.CanBreak
 		{
 			get
 			{
-				return parent.KeepTogetherFlag;
+				return parent.CanBreak;
 			}
 		}
 
-		bool AlignmentContext.KeepWithNextFlag
+		bool AlignmentContext.CanStretch
 		{
 			get
 			{
-				return parent.KeepWithNextFlag;
+				return parent.CanStretch;
 			}
 		}
 
-		BoxEdges AlignmentContext.Spacing
-		{
-			get
-			{
-				return null;
-			}
-		}
-
-		FlowBox AlignmentContext.Start2
-		{
-			get
-			{
-				return extent;
-			}
-		}
-
-		FlowBox AlignmentContext.Content2
-		{
-			get
-			{
-				return extent;
-			}
-		}
-
-		FoElement AlignmentContext.Element2
-		{
-			get
-			{
-				return parent.Element2;
-			}
-		}
-
-		FlowBox AlignmentContext.Finish
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -736,7 +706,39 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		BlockProperties AlignmentContext.Context
+		FlowBox AlignmentContext.ContentArea
+		{
+			get
+			{
+				return extent;
+			}
+		}
+
+		FlowBox AlignmentContext.FlowRange
+		{
+			get
+			{
+				return extent;
+			}
+		}
+
+		FoElement AlignmentContext.Element
+		{
+			get
+			{
+				return parent.Element;
+			}
+		}
+
+		FlowBox AlignmentContext.ClipRange
+		{
+			get
+			{
+				return null;
+			}
+		}
+
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -744,7 +746,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		ContentCursor AlignmentContext.Measure (LayoutState state, ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor (LayoutState state, ContentCursor cursor)
 		{
 			throw new Exception ("Invalid call");
 		}
@@ -754,7 +756,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			throw new Exception ("Invalid call");
 		}
 
-		Placement AlignmentContext.Builder
+		Placement AlignmentContext.Placement
 		{
 			get
 			{
@@ -764,7 +766,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		bool AlignmentContext.TryLayout (LayoutState state, bool isFinal)
+		bool AlignmentContext.Complete (LayoutState state, bool isFinal)
 		{
 			bool success = true;
 
@@ -772,7 +774,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			// pass.
 			foreach (AlignmentContext region in regions.Values)
 			{
-				if (!region.TryLayout (state, isFinal))
+				if (!region.Complete (state, isFinal))
 				{
 					success = false;
 				}
@@ -791,10 +793,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			renderer.n1C0C (this, offset);
 		}
 
-		void AlignmentContext.ApplyBlockVisit (BackgroundPainter painter, Point2D offset)
+		void AlignmentContext.PaintBackground (BackgroundPainter painter, Point2D offset)
 		{}
 
-		void AlignmentContext.ApplyInlineVisit (BorderRenderer painter, Point2D offset)
+		void AlignmentContext.DrawCellBorder (BorderRenderer painter, Point2D offset)
 		{}
 
 		ICollection AlignmentContext.Children
@@ -813,15 +815,15 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		IFont AlignmentContext.FontInfo
+		IFont AlignmentContext.Font
 		{
 			get
 			{
-				return parent.FontInfo;
+				return parent.Font;
 			}
 		}
 
-		int AlignmentContext.Depth
+		int AlignmentContext.ChildCount
 		{
 			get
 			{
@@ -829,7 +831,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		Offset AlignmentContext.Origin
+		Offset AlignmentContext.RelativeOffset
 		{
 			get
 			{
@@ -837,12 +839,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		FlowBox AlignmentContext.AdjustStart (FlowBox box)
+		FlowBox AlignmentContext.ToOuter (FlowBox box)
 		{
 			return box;
 		}
 
-		FlowBox AlignmentContext.AdjustEnd (FlowBox box)
+		FlowBox AlignmentContext.ToInner (FlowBox box)
 		{
 			return box;
 		}
@@ -982,7 +984,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		IAreaBehavior AlignmentContext.Kind
+		IAreaBehavior AlignmentContext.Behavior
 		{
 			get
 			{
@@ -990,7 +992,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		AreaKind AlignmentContext.Category2
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -998,7 +1000,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		Orientation AlignmentContext.Bounds
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -1034,7 +1036,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			get
 			{
-				return parent.KeepTogetherFlag;
+				return parent.CanBreak;
 			}
 		}
 
@@ -1042,11 +1044,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			get
 			{
-				return parent.KeepWithNextFlag;
+				return parent.CanStretch;
 			}
 		}
 
-		BoxEdges AlignmentContext.Spacing
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -1074,7 +1076,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			get
 			{
-				return parent.Element2;
+				return parent.Element;
 			}
 		}
 
@@ -1086,7 +1088,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		BlockProperties AlignmentContext.Context
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -1094,7 +1096,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		ContentCursor AlignmentContext.Measure (LayoutState state, ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor (LayoutState state, ContentCursor cursor)
 		{
 			throw new Exception ("Invalid call");
 		}
@@ -1104,7 +1106,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			return null;
 		}
 
-		Placement AlignmentContext.Builder
+		Placement AlignmentContext.Placement
 		{
 			get
 			{
@@ -1144,13 +1146,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			return layout.Format (state, cursor);
 		}
 
-		bool AlignmentContext.TryLayout (LayoutState state, bool isFinal)
+		bool AlignmentContext.Complete (LayoutState state, bool isFinal)
 		{
 			bool success = true;
 
 			foreach (AlignmentContext child in children)
 			{
-				if (!child.TryLayout (state, isFinal))
+				if (!child.Complete (state, isFinal))
 				{
 					success = false;
 				}
@@ -1169,12 +1171,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			renderer.n1C0C (this, offset);
 		}
 
-		void AlignmentContext.ApplyBlockVisit (BackgroundPainter painter, Point2D offset)
+		void AlignmentContext.PaintBackground (BackgroundPainter painter, Point2D offset)
 		{
 			painter.PaintBackground (offset, placement.BorderArea, element);
 		}
 
-		void AlignmentContext.ApplyInlineVisit (BorderRenderer painter, Point2D offset)
+		void AlignmentContext.DrawCellBorder (BorderRenderer painter, Point2D offset)
 		{
 			painter.DrawCellBorder (offset, placement.BorderArea, placement.PaddedArea, placement.Lengths);
 		}
@@ -1195,11 +1197,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		IFont AlignmentContext.FontInfo
+		IFont AlignmentContext.Font
 		{
 			get
 			{
-				return parent.FontInfo;
+				return parent.Font;
 			}
 		}
 
