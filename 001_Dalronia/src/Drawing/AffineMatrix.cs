@@ -444,7 +444,7 @@ namespace Dalronia.Drawing
 			double det = this.M11 * this.M22 - this.M12 * this.M21;
 
 			// Point2D is passed by value, so only the copy is changed and returned.
-			TransformPoint(ref point.n0170, ref point.n0171, new double[] {
+			TransformPoint(ref point.X, ref point.Y, new double[] {
 						  this.M22 / det, -this.M12 / det,
 						- this.M21 / det, this.M11 / det,
 						-(this.OffsetX * this.M22 - this.OffsetY * this.M21) / det,

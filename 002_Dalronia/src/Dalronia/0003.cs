@@ -73,12 +73,12 @@ namespace Dalronia
 		NodeBase GetPadding();
 	}
 
-	internal interface ISideValues<T>
+	public interface ISideValues<T>
 	{
 		T this[Side side] { get; }
 	}
 
-	internal interface IMutableSideValues<T> : ISideValues<T>
+	public interface IMutableSideValues<T> : ISideValues<T>
 	{
 		new T this[Side side] { get; set; }
 		IMutableSideValues<T> Clone(bool deep);

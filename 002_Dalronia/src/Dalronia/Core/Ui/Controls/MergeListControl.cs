@@ -445,7 +445,7 @@ namespace Dalronia.Core.Ui.Controls
             foreach (string s in files)
             {
                 //quality of files is being checked by AddDocument
-                FileTypeHelper.CheckFileType(s, FileTypeHelper.FileTypeKind.Document);
+                FileTypeHelper.IsFileOfType(s, FileTypeHelper.FileTypeKind.Document);
                 AddDocument(s);
             }
             if (recurse)
