@@ -3,6 +3,7 @@ using IPropertyValue = Dalronia.Xml.IAttributeValue;
 namespace Dalronia.Xml.FO.Attributes
 {
 	using Dalronia.Xml;
+	using ErrorLocation = Dalronia.Xml.FO.ErrorLocation;
 	using Dalronia.Xml.n00D4;
 	using Dalronia.Xml.FO.Formatting;
 

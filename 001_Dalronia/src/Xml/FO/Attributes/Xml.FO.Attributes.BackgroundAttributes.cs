@@ -5,6 +5,7 @@ namespace Dalronia.Xml.FO.Attributes
 	using System.Collections;
 	
 	using Dalronia.Xml;
+	using ErrorLocation = Dalronia.Xml.FO.ErrorLocation;
 	using Dalronia.Xml.n00D4;
 
 	/// <summary>

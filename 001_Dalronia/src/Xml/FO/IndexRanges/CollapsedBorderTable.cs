@@ -63,7 +63,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             // Background and borders.
             foreach (RowGroup group in Rows2.RowGroupList) {
                 // Loop through break-columns.
-                Point2D groupStart = start + Direction.EndVector * (group.Position2 - areaLayout.CrossStart);
+                Point2D groupStart = start + Direction.EndVector * (group.Position2 - areaLayout.BeforeEdge);
 
                 painter.PaintBackground(groupStart, group.Area2.Box, group.Element3);
 

@@ -86,8 +86,8 @@ namespace Dalronia.Xml.FO.IndexRanges
             // Offsets are updated twice: once from the full span, then again after border and
             // padding are taken off, so the second call sees the inner content span.
             this.offsets.Update(span.Clone(), this);
-            span.Start -= this.offsets.BorderWidths.Start.Width + this.offsets.Paddings.Start.Length;
-            span.End -= this.offsets.BorderWidths.End.Width + this.offsets.Paddings.End.Length;
+            span.Start -= this.offsets.Lengths.Start.Width + this.offsets.Spacing.Start.Length;
+            span.End -= this.offsets.Lengths.End.Width + this.offsets.Spacing.End.Length;
             this.offsets.Update(span.Clone(), this);
             // Leaves the end open so ResolveSizes is not limited by the span measured so far.
             this.offsets.End = double.PositiveInfinity;
@@ -123,7 +123,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.WritingMode, -this.rotatedArea.ColumnIndex).IsVertical;
             // The cross end is set before ResolveSizes so that sizes are resolved against the
             // space left after the block offset, padding and border.
-            this.offsets.ContentBox.CrossEnd = state.Leading.CrossEnd - this.blockOffset - this.offsets.Paddings.CrossEnd.Length - this.offsets.BorderWidths.CrossEnd.Width;
+            this.offsets.FinalArea.CrossEnd = state.Leading.CrossEnd - this.blockOffset - this.offsets.Spacing.CrossEnd.Length - this.offsets.Lengths.CrossEnd.Width;
             this.rotatedArea.ResolveSizes(this.endAnchored, this.startAnchored);
             // The area is laid out as an isolated float unless it is reversed with no fixed cross
             // size and is not end-anchored. That last case flows inline in the branch after this
@@ -165,30 +165,30 @@ namespace Dalronia.Xml.FO.IndexRanges
                 this.rotatedArea.OnPaintPass(new SpaceSpecifier(), false);
                 // The outer Leading is replaced with the box from before the update below, not the
                 // final size.
-                state.Leading = this.offsets.ContentBox.Clone();
+                state.Leading = this.offsets.FinalArea.Clone();
                 // With auto size (NaN), the box takes the laid-out extent of the child. Otherwise
                 // it takes the fixed peak.
                 if (double.IsNaN(this.rotatedArea.MainSize.Peak))
                 {
-                    this.offsets.ContentBox.End = ((IArea) this.rotatedArea).Bounds.MainExtent - this.offsets.ContentBox.Start;
+                    this.offsets.FinalArea.End = ((IArea) this.rotatedArea).Bounds.MainExtent - this.offsets.FinalArea.Start;
                 }
                 else
                 {
-                    this.offsets.ContentBox.End = this.rotatedArea.MainSize.Peak - this.offsets.ContentBox.Start;
+                    this.offsets.FinalArea.End = this.rotatedArea.MainSize.Peak - this.offsets.FinalArea.Start;
                 }
                 if (double.IsNaN(this.rotatedArea.CrossSize.Peak))
                 {
-                    this.offsets.ContentBox.CrossEnd = ((IArea) this.rotatedArea).Bounds.CrossExtent - this.offsets.ContentBox.CrossStart;
+                    this.offsets.FinalArea.CrossEnd = ((IArea) this.rotatedArea).Bounds.CrossExtent - this.offsets.FinalArea.CrossStart;
                 }
                 else
                 {
-                    this.offsets.ContentBox.CrossEnd = this.rotatedArea.CrossSize.Peak - this.offsets.ContentBox.CrossStart;
+                    this.offsets.FinalArea.CrossEnd = this.rotatedArea.CrossSize.Peak - this.offsets.FinalArea.CrossStart;
                 }
                 // Indents collapse so the cross start is 0 and the cross end equals the former
                 // cross extent.
                 this.offsets.Indents.CrossEnd = this.offsets.Indents.CrossExtent;
                 this.offsets.Indents.CrossStart = 0;
-                this.offsets.Update(this.offsets.ContentBox, this);
+                this.offsets.Update(this.offsets.FinalArea, this);
                 // Retained only when the cursor is empty, meaning all content fit.
                 this.isRetained = !cursor.IsFinished();
                 return FormatResult.Create(true, FormatResultType.Completed);
@@ -205,7 +205,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             this.End(state);
             if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
             {
-                this.offsets.ContentBox.End = this.rotatedArea.MainSize.Peak - this.offsets.ContentBox.Start;
+                this.offsets.FinalArea.End = this.rotatedArea.MainSize.Peak - this.offsets.FinalArea.Start;
             }
             this.isRetained = !cursor.IsFinished();
             // Even when interrupted, this path still reports that content was placed (true).
@@ -249,7 +249,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             else
             {
                 space.Add += this.Position2 - this.offsets.Indents[this.startSide] + space.Combine(this.offsets.SpacesBefore[this.endSide], this.offsets.SpacesAfter[this.endSide], this.endLength, createdByChild);
-                value = space.Add + this.offsets.ContentBox.GetExtent(this.startSide) + space.Value.Minimum;
+                value = space.Add + this.offsets.FinalArea.GetExtent(this.startSide) + space.Value.Minimum;
                 if (applyKeeps)
                 {
                     // Keep-with-next applies only after the area is complete. A split part
@@ -530,25 +530,25 @@ namespace Dalronia.Xml.FO.IndexRanges
                     }
                     if (!double.IsNaN(this.position.CrossStart) && !double.IsNaN(this.position.CrossEnd) && double.IsNaN(this.rotatedArea.CrossSize.Peak))
                     {
-                        this.offsets.CrossEnd = box.CrossEnd;
-                        this.offsets.CrossStart = box.CrossStart;
+                        this.offsets.AfterEdge = box.CrossEnd;
+                        this.offsets.BeforeEdge = box.CrossStart;
                     }
                     else if (box.CrossExtent != ((IArea) this.rotatedArea).Bounds.MainExtent)
                     {
                         if (!double.IsNaN(this.position.CrossStart))
                         {
-                            this.offsets.CrossEnd -= box.CrossStart - this.offsets.CrossStart - this.borders.CrossStart.Space.Minimum;
-                            this.offsets.CrossStart += box.CrossStart - this.offsets.CrossStart - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.AfterEdge -= box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.BeforeEdge += box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
                         }
                         else if (!double.IsNaN(this.position.CrossEnd))
                         {
-                            this.offsets.CrossStart -= box.CrossEnd - this.offsets.CrossEnd - this.borders.CrossEnd.Space.Minimum;
-                            this.offsets.CrossEnd += box.CrossEnd - this.offsets.CrossEnd - this.borders.CrossEnd.Space.Minimum;
+                            this.offsets.BeforeEdge -= box.CrossEnd - this.offsets.AfterEdge - this.borders.CrossEnd.Space.Minimum;
+                            this.offsets.AfterEdge += box.CrossEnd - this.offsets.AfterEdge - this.borders.CrossEnd.Space.Minimum;
                         }
                         else
                         {
-                            this.offsets.CrossEnd -= box.CrossStart - this.offsets.CrossStart - this.borders.CrossStart.Space.Minimum;
-                            this.offsets.CrossStart += box.CrossStart - this.offsets.CrossStart - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.AfterEdge -= box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.BeforeEdge += box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
                         }
                     }
                 }

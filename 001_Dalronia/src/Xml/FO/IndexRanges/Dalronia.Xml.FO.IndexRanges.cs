@@ -39,9 +39,9 @@ namespace Dalronia.Xml.FO.IndexRanges
       {
         // A reference match with BoxSpacing.None means no borders were set up for this area, so
         // nothing is drawn.
-        if ((object) areaLayout.Borders == (object) BoxSpacing.None)
+        if ((object) areaLayout.Lengths == (object) BoxSpacing.None)
           return;
-        renderer.DrawCellBorder(origin, areaLayout.Box, areaLayout.ContentBox, areaLayout.Borders);
+        renderer.DrawCellBorder(origin, areaLayout.Box, areaLayout.FinalArea, areaLayout.Lengths);
       }
     }
 
@@ -49,7 +49,7 @@ namespace Dalronia.Xml.FO.IndexRanges
     {
       if (Element3[XslFoSchema.BorderCollapseAttribute].Type == 3)
         return;
-      areaLayout.Borders = grid.Padding;
+      areaLayout.Lengths = grid.Padding;
     }
 
     protected override BoxSpacing CreateOuterArea()

@@ -35,7 +35,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				if ( !usesParentFontSize ) {
 					return new LengthValue( CurrentNode.FontSize, LengthValue.LengthUnit.Point );
 				}
-				return new LengthValue( CurrentNode.Placement.Content.CrossExtent, LengthValue.LengthUnit.Point );
+				return new LengthValue( CurrentNode.Placement.FinalArea.CrossExtent, LengthValue.LengthUnit.Point );
 			}
 			return base.FindAttribute(name);
 		}

@@ -56,8 +56,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			inner = new Borders.ExpandableSpan( inner, outer, borders.Start, borders.End );
 			// Border and padding are removed from the inner span before offsets are measured from
 			// it.
-			inner.Start -= offsets.Border.Start.Width+offsets.Padding.Start.Length;
-			inner.End -= offsets.Border.End.Width+offsets.Padding.End.Length;
+			inner.Start -= offsets.BorderArea.Start.Width+offsets.PaddedArea.Start.Length;
+			inner.End -= offsets.BorderArea.End.Width+offsets.PaddedArea.End.Length;
 			// The content is widened to at least the distance between starts so label and body
 			// fit.
 			if ( inner.MainExtent < distanceBetweenStarts ) {

@@ -400,12 +400,12 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 							break;
 						case "padding":
 							if (area.Placement != null) {
-								c = area.Placement.PaddingBox;
+								c = area.Placement.PaddedArea;
 							}
 							break;
 						case "border":
 							if (area.Placement != null) {
-								c = area.Placement.BorderBox;
+								c = area.Placement.BorderArea;
 							}
 							break;
 					}
@@ -1023,14 +1023,14 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 								break;
 							case "padding":
 								if (area.Placement != null) {
-									paintBox.CurrentDocument.AddRectangle(area.Placement.PaddingBox.GetBoundsAt(v));
+									paintBox.CurrentDocument.AddRectangle(area.Placement.PaddedArea.GetBoundsAt(v));
 								} else {
 									paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 								}
 								break;
 							case "border":
 								if (area.Placement != null) {
-									paintBox.CurrentDocument.AddRectangle(area.Placement.BorderBox.GetBoundsAt(v));
+									paintBox.CurrentDocument.AddRectangle(area.Placement.BorderArea.GetBoundsAt(v));
 								} else {
 									paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 								}
@@ -1083,14 +1083,14 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 							break;
 						case "padding":
 							if (area.Placement != null) {
-								paintBox.CurrentDocument.AddRectangle(area.Placement.PaddingBox.GetBoundsAt(v));
+								paintBox.CurrentDocument.AddRectangle(area.Placement.PaddedArea.GetBoundsAt(v));
 							} else {
 								paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 							}
 							break;
 						case "border":
 							if (area.Placement != null) {
-								paintBox.CurrentDocument.AddRectangle(area.Placement.BorderBox.GetBoundsAt(v));
+								paintBox.CurrentDocument.AddRectangle(area.Placement.BorderArea.GetBoundsAt(v));
 							} else {
 								paintBox.CurrentDocument.AddRectangle(area.ClipRange.GetBoundsAt(v));
 							}

@@ -167,12 +167,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			//! if this or parent element has margin border or padding if it doesn't need stop
 			if (
-				(!area.Placement.BorderSides[before].ShouldKeep(!runToEnd|| !space.IsNormal ? false : conditional)) ||
-				(!area.Placement.PaddingSides[before].AllowsCollapse(!runToEnd || !space.IsNormal ? false : conditional)))
+				(!area.Placement.Lengths[before].ShouldKeep(!runToEnd|| !space.IsNormal ? false : conditional)) ||
+				(!area.Placement.Spacing[before].AllowsCollapse(!runToEnd || !space.IsNormal ? false : conditional)))
 				return false;
 
-			if (!area.Placement.BorderSides[after].ShouldKeep(false) ||
-				(!area.Placement.PaddingSides[after].AllowsCollapse(false)))
+			if (!area.Placement.Lengths[after].ShouldKeep(false) ||
+				(!area.Placement.Spacing[after].AllowsCollapse(false)))
 				return false;
 
 			if (area.IsRelative)
@@ -355,8 +355,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			FlowBox offsets = FlowBox.Create(area.BlockProgression, 0,0,0,0);
 			area.Placement.Apply(offsets, area);
 
-			BoxSpacing borders = area.Placement.Border;
-			SideSet padding = area.Placement.Padding;
+			BoxSpacing borders = area.Placement.BorderArea;
+			SideSet padding = area.Placement.PaddedArea;
 
 			bounds = context.Leading.Clone();
 
@@ -460,8 +460,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				if (baseline == 2)
 					shift = 0;
 
-				ascent = Math.Max(ascent,area.Placement.ContentBox.CrossStart + shift);
-				descent = Math.Max(descent,area.Placement.ContentBox.CrossEnd - shift);
+				ascent = Math.Max(ascent,area.Placement.FinalArea.CrossStart + shift);
+				descent = Math.Max(descent,area.Placement.FinalArea.CrossEnd - shift);
 				break;
 			case 3:
 				//! case margin top auto and margin bottom auto it middle align it factor become 
@@ -473,8 +473,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				if (baseline == 2)
 					shift = 0;
 
-				ascent = Math.Max(ascent, area.Placement.ContentBox.CrossStart + shift + half);
-				descent = Math.Max(descent, area.Placement.ContentBox.CrossEnd - shift + half);
+				ascent = Math.Max(ascent, area.Placement.FinalArea.CrossStart + shift + half);
+				descent = Math.Max(descent, area.Placement.FinalArea.CrossEnd - shift + half);
 				break;
 			// Mode 2 leaves ascent and descent unchanged.
 			case 2:
@@ -491,7 +491,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				LevelTable table = new LevelTable();
 				// Level 0 starts with the content extent minus the margin extent. It then gathers
 				// collapsed spaces between unresolved block children.
-				table[0] += new LengthSpec(area.Placement.ContentBox.CrossExtent - area.Placement.Margin.CrossExtent);
+				table[0] += new LengthSpec(area.Placement.FinalArea.CrossExtent - area.Placement.Margin.CrossExtent);
 
 				FuzzyNumber trailing = FuzzyNumber.None;
 				foreach (AlignmentContext child in area.Children)
@@ -512,7 +512,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 				table[0] += trailing;
 
-				Double available = area.Placement.ContentBox.CrossExtent;
+				Double available = area.Placement.FinalArea.CrossExtent;
 				Double used = 0;
 				foreach (LengthSpec spec in table.Values)
 					used += spec.Minimum;
