@@ -1,8 +1,9 @@
+using AreaKindType = Dalronia.Xml.PropertyName;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges
 {
-    using AreaKind = Dalronia.Xml.PropertyName;
+    using AreaKind = Dalronia.Xml.FO.Formatting.AreaClasses;
     using Dalronia.Core;
     using Dalronia.Xml.FO.Formatting.Elements;
     using Dalronia.Xml.FO.Core.Formatting.Backgrounds;

@@ -1,3 +1,4 @@
+using AreaKindType = Dalronia.Xml.PropertyName;
 using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
@@ -12,7 +13,7 @@ using Dalronia.Xml.FO.Core.PageMasters;
 using InsetBorder = Dalronia.Xml.FO.Borders.BorderSegment.InsetBorder;
 
 namespace Dalronia.Xml.FO.IndexRanges {
-    using AreaKind = Dalronia.Xml.PropertyName;
+    using AreaKind = Dalronia.Xml.FO.Formatting.AreaClasses;
 
     /// <summary>
     /// Table area with collapsed borders: each shared edge carries a single winning border,

@@ -1,3 +1,4 @@
+using AreaKindType = Dalronia.Xml.PropertyName;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
@@ -10,7 +11,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
 
 namespace Dalronia.Xml.FO.IndexRanges
 {
-    using AreaKind = Dalronia.Xml.PropertyName;
+    using AreaKind = Dalronia.Xml.FO.Formatting.AreaClasses;
 
   /// <summary>
   /// Table area for the collapsed border model. Border-collapse type 3 keeps the plain path; every

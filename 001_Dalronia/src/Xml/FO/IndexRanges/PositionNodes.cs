@@ -1,3 +1,4 @@
+using AreaKindType = Dalronia.Xml.PropertyName;
 using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
 using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
@@ -7,7 +8,7 @@ using Dalronia.Xml.FO.Flow.Iterators;
 
 namespace Dalronia.Xml.FO.IndexRanges
 {
-    using AreaKind = Dalronia.Xml.PropertyName;
+    using AreaKind = Dalronia.Xml.FO.Formatting.AreaClasses;
 	class PositionNodes :
 		FlowContainer
 	{

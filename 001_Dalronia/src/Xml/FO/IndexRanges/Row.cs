@@ -1,3 +1,4 @@
+using AreaKindType = Dalronia.Xml.PropertyName;
 using FormatResult = Dalronia.Xml.FO.Flow.Iterators.BreakFlag;
 using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
 using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;

@@ -1,3 +1,4 @@
+using AreaKindType = Dalronia.Xml.PropertyName;
 using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
@@ -10,7 +11,7 @@ using Dalronia.Xml.FO.Borders;
 using Dalronia.Core;
 
 namespace Dalronia.Xml.FO.IndexRanges {
-    using AreaKind = Dalronia.Xml.PropertyName;
+    using AreaKind = Dalronia.Xml.FO.Formatting.AreaClasses;
     internal class TableColumnArea : TableLayout {
         #region -- Constructors --
 

@@ -434,19 +434,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 			var group = _rows.Groups[0] as RowGroup;
 			iterator.Phase = group.GroupIndex;
 			var row = group.Rows[0] as Row;
-			iterator.SequenceStep = row.RowIndex;
+			iterator.SequenceStep = row.ColumnIndex;
 			(row.ChildItems as ArrayList).Sort(new CellOrderComparer());
 			var offset = 0;
 			for(int j = 0; j < grid.ColumnCountValue; j++)
 			{
-				if (grid.Rows3[row.RowIndex][j] == null)
+				if (grid.Rows3[row.ColumnIndex][j] == null)
 				{
 					iterator.Slots.Add(null);
 					offset++;
 				}
 				else if (j < row.ChildItems.Count + offset)
 				{
-					var cell = row.Cells[j - offset] as InlineArea;
+					var cell = row.Items[j - offset] as InlineArea;
 
 					if (cell != null)
 					{
@@ -516,7 +516,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				trgrp.GroupIndex = j;
 				trgrp.Init(contentStart, contentWidth);
 				Row fx = grid.Rows3[i].Owner.CreateForParent(trgrp);
-				fx.RowIndex = i;
+				fx.ColumnIndex = i;
 				double offset = 0d;
 				var oldSlotCursor = iterator.SlotCursor;
 				var oldSequenceStep = iterator.SequenceStep;
@@ -604,7 +604,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							if (iterator.SequenceStep + 1 <= lastRow)
 							{
 								fx = grid.Rows3[iterator.SequenceStep + 1].Owner.CreateForParent(trgrp);
-								fx.RowIndex = iterator.SequenceStep + 1;
+								fx.ColumnIndex = iterator.SequenceStep + 1;
 								fx.Position2 = offset - trgrp.Position2;
 							}
 						}
@@ -795,7 +795,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				if(grid.RowCount > currentColumn)
 				{
 					trgrp1 = grid.Rows3[currentColumn].Owner.CreateForParent(trgrp);
-					trgrp1.RowIndex = currentColumn;
+					trgrp1.ColumnIndex = currentColumn;
 					if(tf3.HasRemainingEntries)
 					{
 						trgrp1.HasNoContent = false;
@@ -916,7 +916,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						n9 = trgrp1;
 						trgrp1 = grid.Rows3[tf3.SequenceStep + 1].Owner.CreateForParent(trgrp);
-						trgrp1.RowIndex = tf3.SequenceStep + 1;
+						trgrp1.ColumnIndex = tf3.SequenceStep + 1;
 						trgrp1.Position2 = offset - trgrp.Position2;
 						temp_initialftd = context.Clone();
 						trgrp1.Tracker.ApplyKeepTogether(ref temp_initialftd.Run);
@@ -1041,7 +1041,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 									if(tableRow != null)
 									{
-										k3 = tableRow.RowIndex;
+										k3 = tableRow.ColumnIndex;
 									}
 								}
 								else
@@ -1275,7 +1275,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						if (row != null)
 						{
-							foreach (InlineArea cell in row.Cells)
+							foreach (InlineArea cell in row.Items)
 							{
 								if (cell != null)
 								{
@@ -1329,7 +1329,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							if (row != null)
 							{
-								foreach (InlineArea cell in row.Cells)
+								foreach (InlineArea cell in row.Items)
 								{
 									if (cell != null)
 									{
@@ -1537,7 +1537,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						second.Position2 -= nextRow.Position2 - (second.Parent as ISplittable).Offset;
 						second.Parent = nextRow;
 						nextCells.Add(second);
-						grid.Rows3[nextRow.RowIndex][second.Owner.ColumnIndex].IsOrigin = true;
+						grid.Rows3[nextRow.ColumnIndex][second.Owner.ColumnIndex].IsOrigin = true;
 					}
 				}
 			}
@@ -1604,7 +1604,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					Row firstRow = firstGroup.Rows[0] as Row;
 					if (splitRow != null)
 					{
-						foreach (InlineArea cell in firstRow.Cells)
+						foreach (InlineArea cell in firstRow.Items)
 						{
 							cell.Owner.StartAligned = true;
 						}
@@ -1797,7 +1797,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			RowGroup group = area as RowGroup;
 			if(group != null && nextArea is RowGroup)
 			{
-				grid.OnSplitRows((group.Rows[group.Rows.Count - 1] as Row).RowIndex);
+				grid.OnSplitRows((group.Rows[group.Rows.Count - 1] as Row).ColumnIndex);
 				TableLayout continuation = MemberwiseClone() as TableLayout;
 				continuation.outerSpan = outerSpan.Clone(writingMode);
 				continuation.isResolved = isResolved;
@@ -1831,15 +1831,15 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							if(firstRow)
 							{
-								foreach(InlineArea cell in row.Cells)
+								foreach(InlineArea cell in row.Items)
 								{
 									cell.Owner.StartAligned = true;
 								}
 								firstRow = false;
 							}
-							if(row.RowIndex < continuation.Grid.RowCount)
+							if(row.ColumnIndex < continuation.Grid.RowCount)
 							{
-								TableGrid.GridRow gridRow = continuation.Grid.Rows3[row.RowIndex];
+								TableGrid.GridRow gridRow = continuation.Grid.Rows3[row.ColumnIndex];
 								if(gridRow != null)
 								{
 									gridRow.isVisible = true;
@@ -1883,7 +1883,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				edge = row.Tracker.BlockProgressionDimension.Optimum;
 			}
 			double cellEdge;
-			foreach(InlineArea cell in row.Cells)
+			foreach(InlineArea cell in row.Items)
 			{
 				cell.OnPaintPass(space, first);
 				if(first)
@@ -1930,7 +1930,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			{
 				row.Offsets.AfterEdge = edge - row.Offsets.BeforeEdge;
 				row.Offsets.Arrange(row.Offsets.OuterArea, row);
-				foreach(InlineArea cell in row.Cells)
+				foreach(InlineArea cell in row.Items)
 				{
 					cell.Offsets.AfterEdge += row.Offsets.OuterArea.CrossExtent - cell.Position2 - cell.Offsets.FinalArea.CrossEnd;
 				}
@@ -4016,7 +4016,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					foreach(Row fx in group.Rows)
 					{
-						cellCount += fx.Cells.Count;
+						cellCount += fx.Items.Count;
 					}
 				}
 				groups.Add(group);
@@ -4030,7 +4030,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						foreach(Row fx in group.Rows)
 						{
-							cellCount += fx.Cells.Count;
+							cellCount += fx.Items.Count;
 						}
 					}
 					groups.Insert(index, group);
@@ -4044,7 +4044,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					foreach(Row fx in group.Rows)
 					{
-						cellCount += fx.Cells.Count;
+						cellCount += fx.Items.Count;
 					}
 				}
 			}
@@ -4076,15 +4076,15 @@ using Dalronia.Xml.FO.Layout.Markers;
 					if(rowIndex < temp + group.Rows.Count)
 					{
 						Row row = group.Rows[rowIndex - temp] as Row;
-						if(columnIndex < row.Cells.Count &&
-								row.Cells[columnIndex] != null &&
-								(row.Cells[columnIndex] as
+						if(columnIndex < row.Items.Count &&
+								row.Items[columnIndex] != null &&
+								(row.Items[columnIndex] as
 								 InlineArea).Owner.ColumnIndex == columnIndex)
 						{
-							return row.Cells[columnIndex]
+							return row.Items[columnIndex]
 								as InlineArea;
 						}
-						foreach(InlineArea tn0 in row.Cells)
+						foreach(InlineArea tn0 in row.Items)
 						{
 							if(tn0 != null && tn0.Owner.ColumnIndex == columnIndex)
 							{
@@ -4093,7 +4093,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						if(matchEnd)
 						{
-							foreach(InlineArea tn0 in row.Cells)
+							foreach(InlineArea tn0 in row.Items)
 							{
 								if(tn0 != null &&
 								tn0.Owner.ColumnIndex + tn0.Owner.ColumnSpanValue - 1 == columnIndex)
@@ -4209,7 +4209,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							{
 								Row row = group.Rows[j] as Row;
 								tail.Rows.Add(row);
-								cellCount -= row.Cells.Count;
+								cellCount -= row.Items.Count;
 							}
 							tgn.Add(tail);
 							group.Rows.RemoveRange(i + 1, group.Rows.Count - i - 1);
@@ -4221,7 +4221,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						groups.Remove(group);
 						foreach(Row row in group.Rows)
 						{
-							cellCount -= row.Cells.Count;
+							cellCount -= row.Items.Count;
 						}
 					}
 				}
@@ -4273,19 +4273,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						currentRow =
 						currentGroup.Rows[0] as Row;
-						if(currentRow.Cells.Count == 0)
+						if(currentRow.Items.Count == 0)
 						{
 							return false;
 						}
-						current = currentRow.Cells[0];
+						current = currentRow.Items[0];
 						groupIndex = 0;
 						return true;
 					}
 
 					cellIndex++;
-					if(cellIndex < currentRow.Cells.Count)
+					if(cellIndex < currentRow.Items.Count)
 					{
-						current = currentRow.Cells[cellIndex];
+						current = currentRow.Items[cellIndex];
 						return true;
 					}
 
@@ -4296,9 +4296,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						currentRow =
 						currentGroup.Rows[rowIndex] as Row;
-						if(currentRow.Cells.Count > 0)
+						if(currentRow.Items.Count > 0)
 						{
-							current = currentRow.Cells[0];
+							current = currentRow.Items[0];
 							return true;
 						}
 						rowIndex++;
@@ -4314,7 +4314,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							as RowGroup;
 						currentRow =
 						currentGroup.Rows[0] as Row;
-						current = currentRow.Cells[0];
+						current = currentRow.Items[0];
 						return true;
 					}
 					return false;

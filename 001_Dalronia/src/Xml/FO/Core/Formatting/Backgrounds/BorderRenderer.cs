@@ -718,7 +718,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 			int columnCount = layout.ColumnCount;
 
-			int firstRow = row.RowIndex;
+			int firstRow = row.ColumnIndex;
 
 			// When a header is repeated, the body starts at the first row of the second group, not
 			// at the header.
@@ -1297,7 +1297,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 			int columnCount = layout.ColumnCount;
 
-			int firstRow = row.RowIndex;
+			int firstRow = row.ColumnIndex;
 
 			if (layout.HasRepeatedHeader && table.ChildItems.Count > 1)
 				firstRow = ((table.ChildItems.RowGroups[1] as RowGroup).Rows[0] as Row).RowIndex;
