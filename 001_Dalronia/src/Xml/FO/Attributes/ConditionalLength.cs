@@ -259,7 +259,7 @@ namespace Dalronia.Xml.FO.Attributes
 		    }
 		}
 
-		public AttributeNameTable DefaultScope
+		public AttributeNameTable Owner
 		{
 			get { return BorderAttribute.Properties; }
 		}

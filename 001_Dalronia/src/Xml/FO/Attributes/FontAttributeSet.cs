@@ -161,7 +161,7 @@ namespace Dalronia.Xml.FO.Attributes
         public int Count { get { return 9;}}
         public void Remove( AttributeName name) { slots[ name.Id] = null;}
         public IAttributeValue this[ AttributeName name] { get { return slots[ name.Id]; } set { slots[ name.Id] = value;}}
-        public AttributeNameTable Names { get { return nameTable;}}
+        public AttributeNameTable Owner { get { return nameTable;}}
 
         /// <summary>
         /// Finds the set stored under the shorthand of the given name, or creates and stores one,

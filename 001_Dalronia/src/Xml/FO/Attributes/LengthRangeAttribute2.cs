@@ -181,7 +181,7 @@ namespace Dalronia.Xml.FO.Attributes
 			}
 		}
 
-		public AttributeNameTable AttributeNames
+		public AttributeNameTable Owner
 		{
 			get
 			{

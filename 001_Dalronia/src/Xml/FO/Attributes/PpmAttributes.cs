@@ -310,7 +310,7 @@ namespace Dalronia.Xml.FO.Attributes
 		public IAttributeValue this[AttributeName name]
 		{ get { return slots[name.Id]; } set { slots[name.Id] = value; } }
 
-		public AttributeNameTable NameTable { get { return names; } }
+		public AttributeNameTable Owner { get { return names; } }
 
 		private static ConditionalSpacingSet GetOrCreate( AttributeStore attributes, AttributeName name )
 		{
@@ -495,7 +495,7 @@ namespace Dalronia.Xml.FO.Attributes
 		public IAttributeValue this[AttributeName name]
 		{ get { return slots[name.Id]; } set { slots[name.Id] = value; } }
 
-		public AttributeNameTable NameTable { get { return names; } }
+		public AttributeNameTable Owner { get { return names; } }
 
 		private static LengthRangeSet GetOrCreate( AttributeStore attributes, AttributeName name )
 		{
@@ -909,7 +909,7 @@ namespace Dalronia.Xml.FO.Attributes
 		public IAttributeValue this[AttributeName name]
 		{ get { return slots[name.Id]; } set { slots[name.Id] = value; } }
 
-		public AttributeNameTable NameTable { get { return names; } }
+		public AttributeNameTable Owner { get { return names; } }
 
 		private static LanguageSet GetOrCreate( AttributeStore attributes, AttributeName name )
 		{

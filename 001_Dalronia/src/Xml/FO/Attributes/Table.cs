@@ -207,7 +207,7 @@ namespace Dalronia.Xml.FO.Attributes
 		}
 
 
-		public AttributeNameTable NameTable
+		public AttributeNameTable Owner
 		{
 			get { return names; }
 		}

@@ -50,7 +50,7 @@ namespace Dalronia.Xml.FO.Formatting
 				return factory.ParseElementContent(new TableColumn(name,parent,context,lineInfo), parent, null) as FoElement;
 			return factory.CreateElement(name, parent, null) as FoElement;
 		}
-		public virtual AlignmentContext FilterArea(FoElement element, AlignmentContext context, LayoutState state)
+		public virtual AlignmentContext CreateBox(FoElement element, AlignmentContext context, LayoutState state)
 		{
 			if(areaFilter != null)
 				return areaFilter.Invoke(element,context,state);
@@ -59,7 +59,7 @@ namespace Dalronia.Xml.FO.Formatting
 		/// <summary>
 		/// With no filter, the element's content is walked as is through a new ContentIterator.
 		/// </summary>
-		public virtual ContentCursor FilterInline(FoElement element, ContentCursor cursor, LayoutState state)
+		public virtual ContentCursor CreateCursor(FoElement element, ContentCursor cursor, LayoutState state)
 		{
 			if(inlineFilter != null)
 				return inlineFilter.Invoke(element,cursor,state);
@@ -68,15 +68,15 @@ namespace Dalronia.Xml.FO.Formatting
 		/// <summary>
 		/// The element argument is ignored; the mode is fixed for each handler.
 		/// </summary>
-		public UnitKind GetWhitespaceMode(FoElement element)
+		public UnitKind GetUnitKind(FoElement element)
 		{
 			return whitespaceMode;
 		}
-		public virtual bool AllowsText(FoElement element)
+		public virtual bool IsBlockLevel(FoElement element)
 		{
 			return allowsText;
 		}
-		public virtual bool ShouldWrapChildren(FoElement element)
+		public virtual bool IsInlineLevel(FoElement element)
 		{
 			return wrapChildren;
 		}

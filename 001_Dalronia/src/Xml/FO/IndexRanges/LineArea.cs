@@ -248,7 +248,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// float chain. It can also save the caller's bounds into this line's stored before or
 		/// after bounds.
 		/// </summary>
-		public void ResolveFloatOffset(SpaceSpecifier space, ref FloatBounds bounds, bool updateBounds, ref double value, bool before, LayoutState state) {
+		public void Layout(SpaceSpecifier space, ref FloatBounds bounds, bool updateBounds, ref double value, bool before, LayoutState state) {
 			space = new SpaceSpecifier(space);
 			if(before) {
 				space.Add += offset - boxLayout.OuterArea.CrossStart - space.Combine(boxLayout.Spacing.Before, boxLayout.Lengths.Before, spaceBefore, false);
@@ -266,7 +266,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 		}
 
-		public void ApplySpacing(SpaceSpecifier space, bool before) {
+		public void ApplySpace(SpaceSpecifier space, bool before) {
 			if(before) {
 				// Normal space that meets a conditional neighbour is dropped entirely, not just
 				// set to zero.
@@ -291,7 +291,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			throw new Exception("Line can not be splitted");
 		}
 
-		public void AccumulateSpacing(LevelTable table) {
+		public void FillLevels(LevelTable table) {
 			table[0] += boxLayout.FinalArea.CrossExtent;
 			if(extraSpace != null) {
 				table[0] += extraSpace;
@@ -302,7 +302,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// Only level 0 stretches the line box. Half of the extra space goes to each edge, and the
 		/// content offset is moved so it stays centred. The return value is the total width used.
 		/// </summary>
-		public double DistributeIndent(double ratio, LevelTable table, int level) {
+		public double GetLevelHeight(double ratio, LevelTable table, int level) {
 			if(extraSpace != null && level == 0) {
 				double half = extraSpace.DistanceFromMinimum(ratio) / 2D;
 				boxLayout.BeforeEdge += half;
@@ -313,11 +313,11 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			return 0D;
 		}
 
-		public bool CanDiscard(bool conditional, FuzzyNumber length, bool before) {
+		public bool Adjust(bool conditional, FuzzyNumber length, bool before) {
 			return false;
 		}
 
-		public bool IsDiscarded {
+		public bool IsDirty {
 			get { return false; }
 			set {
 				if(value) {
@@ -330,37 +330,37 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 		public AlignmentContext Parent { get { return parentArea; } set { parentArea = value; } }
 
-		public IAreaBehavior Positioning { get { return BreakKind.Normal; } }
+		public IAreaBehavior Behavior { get { return BreakKind.Normal; } }
 
-		public AreaKind Category { get { return AreaClasses.Line; } }
+		public AreaKind Display { get { return AreaClasses.Line; } }
 
-		public Orientation Context { get { return context; } }
+		public Orientation BlockProgression { get { return context; } }
 
-		public bool AllowsChildren { get { return true; } }
+		public bool IsFloating { get { return true; } }
 
-		public bool IsPlaceholder { get { return false; } }
+		public bool IsRelative { get { return false; } }
 
-		public bool HasLayout { get { return true; } }
+		public bool IsPositioned { get { return true; } }
 
-		public bool IsContinued { get { return isContinued; } }
+		public bool CanBreak { get { return isContinued; } }
 
-		public bool IsFinished { get { return isFinished; } }
+		public bool CanStretch { get { return isFinished; } }
 
-		public BoxEdges Spacing { get { return spacing; } }
+		public BoxEdges Edges { get { return spacing; } }
 
-		public FlowBox Padding { get { return boxLayout.FinalArea; } }
+		public FlowBox ContentArea { get { return boxLayout.FinalArea; } }
 
-		public FlowBox Margin { get { return boxLayout.OuterArea; } }
+		public FlowBox FlowRange { get { return boxLayout.OuterArea; } }
 
-		public Placement BoxLayout { get { return boxLayout; } }
+		public Placement Placement { get { return boxLayout; } }
 
 		public virtual FoElement Element { get { return parentArea.Element; } }
 
-		public FlowBox MarginArea { get { return boxLayout.OuterArea; } }
+		public FlowBox ClipRange { get { return boxLayout.OuterArea; } }
 
-		public BlockProperties LineProperties { get { return lineProperties; } }
+		public BlockProperties Properties { get { return lineProperties; } }
 
-		public ContentCursor GetResumeCursor(LayoutState state, ContentCursor cursor) {
+		public ContentCursor CreateCursor(LayoutState state, ContentCursor cursor) {
 			return resumeCursor;
 		}
 
@@ -1033,7 +1033,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// where all children are done or final is set. It is skipped later because arranged then
 		/// holds the result of that call.
 		/// </summary>
-		public bool Arrange(LayoutState state, bool final) {
+		public bool Complete(LayoutState state, bool final) {
 			LayoutState childState = state.Clone();
 			bool done = true;
 			foreach(AlignmentContext child in segments) {
@@ -1174,13 +1174,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			renderer.RenderArea(this, position);
 		}
 
-		public void RenderElement(BackgroundPainter painter, Point2D origin) {
+		public void PaintBackground(BackgroundPainter painter, Point2D origin) {
 			if(ownerElement != null) {
 				painter.PaintBackground(origin, boxLayout.BorderArea, ownerElement);
 			}
 		}
 
-		public void RenderDecorations(BorderRenderer renderer, Point2D origin) {
+		public void DrawCellBorder(BorderRenderer renderer, Point2D origin) {
 			if(boxLayout.Lengths != BoxSpacing.None) {
 				renderer.DrawCellBorder(origin, boxLayout.BorderArea, boxLayout.PaddedArea, boxLayout.Lengths);
 			}
@@ -1299,21 +1299,21 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 		}
 
-		public ICollection Segments { get { return segments; } }
+		public ICollection Children { get { return segments; } }
 
-		public virtual double Scale { get { return parentArea.Scale; } }
+		public virtual double FontSize { get { return parentArea.Scale; } }
 
 		public virtual IFont Font { get { return parentArea.Font; } }
 
-		public int Depth { get { return 0; } }
+		public int ChildCount { get { return 0; } }
 
-		public Offset Outline { get { return null; } }
+		public Offset RelativeOffset { get { return null; } }
 
 		/// <summary>
 		/// Shifts both cross edges inward by this line's offset from the parent margin.
 		/// OutsetBounds reverses it exactly.
 		/// </summary>
-		public FlowBox InsetBounds(FlowBox bounds) {
+		public FlowBox ToOuter(FlowBox bounds) {
 			double shift = offset - parentArea.Margin.CrossStart;
 
 			bounds = bounds.Clone();
@@ -1323,7 +1323,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			return bounds;
 		}
 
-		public FlowBox OutsetBounds(FlowBox bounds) {
+		public FlowBox ToInner(FlowBox bounds) {
 			double shift = offset - parentArea.Margin.CrossStart;
 
 			bounds = bounds.Clone();

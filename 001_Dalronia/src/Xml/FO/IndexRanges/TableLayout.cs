@@ -640,7 +640,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				return null;
 			}
 
-			isContinuation = !tf3.HasPendingChildren();
+			isContinuation = !tf3.IsFinished();
 			if (!isContinuation)
 			{
 				grid.OnSplit(tf3.SequenceStep);
@@ -784,7 +784,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				trgrp = gridGroup.Owner.CloneWithParent(this);
 				trgrp.GroupIndex = span;
 				trgrp.Init(contentStart, contentWidth);
-				if(rowInGroup == 0 && !tf3.HasChildEntries())
+				if(rowInGroup == 0 && !tf3.HasNext())
 				{
 					trgrp.HasNoContent = true;
 				}

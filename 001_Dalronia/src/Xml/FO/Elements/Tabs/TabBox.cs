@@ -53,30 +53,30 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             this.placement = Placement.Create(this, this.element);
         }
 
-        public TextShaper Typeface => this.typeface;
+        public TextShaper Shaper => this.typeface;
 
-        public void SetPosition(ScaledLength length, double start, double end)
+        public void SetIndents(ScaledLength length, double start, double end)
         {
         }
 
-        public void ComputeLayout(Dalronia.Xml.FO.Flow.Iterators.Alignment alignment, ref double start, ref double end, ref double ascent, ref double descent, ref double leading, double baseline, double lineHeight, int level)
+        public void Align(Dalronia.Xml.FO.Flow.Iterators.Alignment alignment, ref double start, ref double end, ref double ascent, ref double descent, ref double leading, double baseline, double lineHeight, int level)
         {
         }
 
-        public void ApplyOffset(ScaledLength length, ref double start, ref double end, int first, int level, double lineHeight)
+        public void Justify(ScaledLength length, ref double start, ref double end, int first, int level, double lineHeight)
         {
         }
 
-        public void ApplyBreakSettings(Dalronia.Xml.FO.Flow.Iterators.BreakChain chain)
+        public void AddBreaks(Dalronia.Xml.FO.Flow.Iterators.BreakChain chain)
         {
         }
 
-        public ArrayList GetAreas(bool all)
+        public ArrayList GetLines(bool all)
         {
             return null;
         }
 
-        public void Render(DecorationBuilder builder, double position, double direction, double depth)
+        public void ApplyDecorations(DecorationBuilder builder, double position, double direction, double depth)
         {
             if (direction > 0)
             {
@@ -89,7 +89,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             builder.EndElement(this.element);
         }
 
-        public void ComputeAdjustment(SpaceSpecifier space, ref FloatBounds bounds, bool applyKeeps, ref double value, bool before, LayoutState state)
+        public void Layout(SpaceSpecifier space, ref FloatBounds bounds, bool applyKeeps, ref double value, bool before, LayoutState state)
         {
             Orientation rotated = Orientation.Rotate(this.writingMode, Index);
             space = new SpaceSpecifier(space);
@@ -114,7 +114,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             }
         }
 
-        public void SetBreakHint(SpaceSpecifier space, bool before)
+        public void ApplySpace(SpaceSpecifier space, bool before)
         {
         }
 
@@ -123,7 +123,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             return null;
         }
 
-        public void ApplyTabSpacing(LevelTable levels)
+        public void FillLevels(LevelTable levels)
         {
             if (!double.IsNaN(this.tab.Offset))
             {
@@ -133,7 +133,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                 {
                     double contentEnd = 0;
                     FuzzyNumber pending = FuzzyNumber.None;
-                    LineArea.SegmentList segments = this.line.Segments as LineArea.SegmentList;
+                    LineArea.SegmentList segments = this.line.Children as LineArea.SegmentList;
                     // Scans the line backwards to find where the last non-absolute content ends,
                     // summing the spacing of any absolute children it passes.
                     for (int segmentIndex = segments.Items.Count - 1; segmentIndex > -1; segmentIndex--)
@@ -151,7 +151,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                                         contentEnd = child.ContentStart + child.Margin.End + FuzzyNumber.Combine(pending, child.Spacing.End.Space, true).Minimum;
                                         AlignmentContext container = this.line;
                                         FlowBox box = FlowBox.Create(this.line.Context, 0, 0, 0, 0);
-                                        box.Start = 0 - (box.End = 0 - (this.line.Margin.Start - contentEnd));
+                                        box.Start = 0 - (box.End = 0 - (this.line.FlowRange.Start - contentEnd));
                                         // Walks up to the page or enclosing inline area so that
                                         // end is measured on the same axis as the stop offsets.
                                         while (container != null && !(container is Dalronia.Xml.FO.Layout.Columns.Page) && !(container is InlineArea))
@@ -197,7 +197,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             }
         }
 
-        public double ComputeTabExtent(double available, LevelTable levels, int level)
+        public double GetLevelHeight(double available, LevelTable levels, int level)
         {
             if (level == 2 && !double.IsNaN(this.tab.Offset))
             {
@@ -209,18 +209,18 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             return 0;
         }
 
-        public bool CanSplitAt(bool force, FuzzyNumber space, bool before)
+        public bool Adjust(bool force, FuzzyNumber space, bool before)
         {
             return false;
         }
 
-        public bool IsAbsolute
+        public bool IsDirty
         {
             get { return false; }
             set { }
         }
 
-        public double ContentStart
+        public double Offset
         {
             get { return this.blockOffset; }
             set { this.blockOffset = value; }
@@ -238,37 +238,37 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             set { this.parent = value; }
         }
 
-        public Dalronia.Xml.FO.Flow.Iterators.IAreaBehavior Positioning => Dalronia.Xml.FO.Flow.Iterators.BreakKind.Normal;
+        public Dalronia.Xml.FO.Flow.Iterators.IAreaBehavior Behavior => Dalronia.Xml.FO.Flow.Iterators.BreakKind.Normal;
 
-        public ElementName ElementType => AreaClasses.Leader;
+        public ElementName Display => AreaClasses.Leader;
 
-        public Orientation TransformOptions => this.writingMode;
+        public Orientation BlockProgression => this.writingMode;
 
-        public bool IsHidden => false;
+        public bool IsFloating => false;
 
-        public bool IsVisible => true;
+        public bool IsRelative => true;
 
-        public bool ForceBreak => false;
+        public bool IsPositioned => false;
 
-        public bool IsLeading => true;
+        public bool CanBreak => true;
 
-        public bool IsTrailing => true;
+        public bool CanStretch => true;
 
-        public BoxEdges Spacing => this.borders;
+        public BoxEdges Edges => this.borders;
 
-        public FlowBox Margin => this.placement.FinalArea;
+        public FlowBox ContentArea => this.placement.FinalArea;
 
-        public FlowBox Extent => this.placement.OuterArea;
+        public FlowBox FlowRange => this.placement.OuterArea;
 
-        public Placement Anchor => this.placement;
+        public Placement Placement => this.placement;
 
-        public FoElement SourceNode => this.element;
+        public FoElement Element => this.element;
 
-        public FlowBox Size => this.placement.OuterArea;
+        public FlowBox ClipRange => this.placement.OuterArea;
 
-        public BlockProperties Tracker => this.properties;
+        public BlockProperties Properties => this.properties;
 
-        public ContentCursor CreateWrapper(LayoutState state, ContentCursor cursor)
+        public ContentCursor CreateCursor(LayoutState state, ContentCursor cursor)
         {
             return new LayoutCursor(this.element);
         }
@@ -300,7 +300,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                     this.line = container as LineArea;
                     // Continued lines subtract the text indent so stop offsets stay measured from
                     // the block's start edge.
-                    if (this.line.IsContinued)
+                    if (this.line.CanBreak)
                     {
                         double indent = this.line.Parent.Properties.TextIndent;
                         if (!Double.IsNaN(indent))
@@ -320,7 +320,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                 this.tabStart = 0 - box.Start + container.Extent.Start;
                 if (this.line != null)
                 {
-                    this.lineExtent = this.line.Margin.MainExtent;
+                    this.lineExtent = this.line.FlowRange.MainExtent;
                     // When an earlier tab is on this line, its right or centre alignment is
                     // settled now, because this tab's start marks where that tab's text ends; the
                     // earlier tab is then frozen so ApplyTabSpacing leaves it as it is.
@@ -375,11 +375,11 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                 cursor.Skip();
             } while (cursor.IsFinished());
             state.Floats.Add(state.Run, this, null);
-            state.Floats.Last.BaseWeight = this.blockOffset + this.Margin.End + state.Final.Add + state.Final.Value.Minimum;
+            state.Floats.Last.BaseWeight = this.blockOffset + this.ContentArea.End + state.Final.Add + state.Final.Value.Minimum;
             return BreakFlag.Create(true, FormatResultType.Complete);
         }
 
-        public bool TryBreak(LayoutState state, bool force)
+        public bool Complete(LayoutState state, bool force)
         {
             return LayoutHelper.RegisterIndexEntries(this, state, force);
         }
@@ -400,12 +400,12 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             renderer.DrawArea(this, position);
         }
 
-        public void DrawTab(BackgroundPainter painter, Point2D origin)
+        public void PaintBackground(BackgroundPainter painter, Point2D origin)
         {
             painter.PaintBackground(origin, this.placement.BorderArea, this.element);
         }
 
-        public void DrawLeader(BorderRenderer renderer, Point2D origin)
+        public void DrawCellBorder(BorderRenderer renderer, Point2D origin)
         {
             renderer.DrawCellBorder(origin, this.placement.BorderArea, this.placement.PaddedArea, this.placement.Lengths);
         }
@@ -414,18 +414,18 @@ namespace Dalronia.Xml.FO.Elements.Tabs
 
         public double FontSize => this.element.ComputeFontSize(properties.Configuration.Font.FontSize);
 
-        public IFont Color => this.element.Font2;
+        public IFont Font => this.element.Font2;
 
-        public int Index => 0;
+        public int ChildCount => 0;
 
-        public Offset Metadata => null;
+        public Offset RelativeOffset => null;
 
-        public FlowBox Prepare(FlowBox box)
+        public FlowBox ToOuter(FlowBox box)
         {
             return box;
         }
 
-        public FlowBox Accumulate(FlowBox box)
+        public FlowBox ToInner(FlowBox box)
         {
             return box;
         }

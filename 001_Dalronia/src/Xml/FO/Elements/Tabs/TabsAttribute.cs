@@ -233,7 +233,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                 return false;
             }
 
-            public ElementName TargetElement => Dalronia.Xml.FO.Elements.Tabs.TabsAttribute.TabsPositionsElement;
+            public ElementName ElementName => Dalronia.Xml.FO.Elements.Tabs.TabsAttribute.TabsPositionsElement;
         }
     }
 }

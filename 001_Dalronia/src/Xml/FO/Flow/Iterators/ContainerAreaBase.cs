@@ -48,7 +48,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		}
 
 
-		public virtual void Resolve(SpaceSpecifier space, ref FloatBounds bounds, bool applyKeeps, ref double value, bool forward, LayoutState state)
+		public virtual void Layout(SpaceSpecifier space, ref FloatBounds bounds, bool applyKeeps, ref double value, bool forward, LayoutState state)
 		{
 			// The caller's state is cloned and its Working specifier copied, so the adjustments
 			// below never leak back into the caller's LayoutState.
@@ -217,7 +217,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			return BorderSpecification.IsEmpty(border) && Spacing.IsZeroWidth(spacing);
 		}
 
-		public virtual void OnPaintPass(SpaceSpecifier space, bool forward)
+		public virtual void ApplySpace(SpaceSpecifier space, bool forward)
 		{
 			OnPaintPass(space, forward, true);
 		}
@@ -408,7 +408,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			return null;
 		}
 
-		public virtual void Accumulate(LevelTable levels)
+		public virtual void FillLevels(LevelTable levels)
 		{
 			// Level 0 first receives the padding-plus-border thickness: padded extent minus outer
 			// extent.
@@ -447,7 +447,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			levels[0] += pending;
 		}
 
-		public virtual double Measure(double available, LevelTable levels, int level)
+		public virtual double GetLevelHeight(double available, LevelTable levels, int level)
 		{
 			double position = 0;
 			FuzzyNumber pending = FuzzyNumber.None;
@@ -511,13 +511,13 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			return stretch;
 		}
 
-		public virtual bool TryFit(bool conditional, FuzzyNumber length, bool forward)
+		public virtual bool Adjust(bool conditional, FuzzyNumber length, bool forward)
 		{
 			return LayoutHelper.CanPlaceSegment(this, children, conditional, length, forward, startSide, endSide);
 		}
 
-		public virtual bool IsResolved { get { return false; } set { } }
-		public virtual double Position2 { get { return 0; } set { } }
+		public virtual bool IsDirty { get { return false; } set { } }
+		public virtual double Offset { get { return 0; } set { } }
 
 		public AlignmentContext Parent
 		{

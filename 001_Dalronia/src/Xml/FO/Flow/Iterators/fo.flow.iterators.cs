@@ -807,7 +807,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			}
 		}
 
-		public int TypeIndex {
+		public int Index {
 			get {
 				return typeIndex;
 			}
@@ -832,7 +832,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 		public void Measure(AlignmentContext area, ref double start, ref double end) {
 		}
 
-		public void Arrange(AlignmentContext area, double offset) {
+		public void Apply(AlignmentContext area, double offset) {
 		}
 
 		public enum MarkerKind {
@@ -898,7 +898,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			}
 		}
 
-		public int TypeIndex {
+		public int Index {
 			get {
 				return typeIndex;
 			}
@@ -926,7 +926,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 		/// <summary>
 		/// Copies the positioned bounds into the shared range; clones share the same range object.
 		/// </summary>
-		public void Arrange(AlignmentContext area, double offset) {
+		public void Apply(AlignmentContext area, double offset) {
 			(inner as RelativePosition).UpdateAnchor(area, offset);
 			FlowBox bounds = (inner as RelativePosition).Bounds2;
 			range.CrossStart = bounds.CrossStart;
@@ -967,7 +967,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			}
 		}
 
-		public int TypeIndex {
+		public int Index {
 			get {
 				return typeIndex;
 			}
@@ -986,7 +986,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			return new ElementItem(element);
 		}
 
-		public void Arrange(AlignmentContext area, double offset) {
+		public void Apply(AlignmentContext area, double offset) {
 		}
 
 		public void Measure(AlignmentContext area, ref double start, ref double end) {
@@ -1023,7 +1023,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			}
 		}
 
-		public int TypeIndex {
+		public int Index {
 			get {
 				return typeIndex;
 			}
@@ -1042,7 +1042,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			return new PositionItem(element);
 		}
 
-		public void Arrange(AlignmentContext area, double offset) {
+		public void Apply(AlignmentContext area, double offset) {
 		}
 
 		public void Measure(AlignmentContext area, ref double start, ref double end) {

@@ -148,7 +148,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
       /// A row index above zero always reports pending work; only row zero inspects its slots,
       /// where an empty slot counts as pending.
       /// </summary>
-      public virtual bool HasPendingChildren()
+      public virtual bool IsFinished()
       {
         if (SequenceIndex < 0)
           return false;
@@ -169,7 +169,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
       /// <summary>
       /// Check that the breaker has at least one BreakerElement instance.
       /// </summary>
-      public virtual bool HasChildEntries()
+      public virtual bool HasNext()
       {
         foreach (ContentCursor slot in SlotList)
         {

@@ -78,20 +78,20 @@ element.Font2 = font;
 
 }
 
-public Dalronia.Unicode.TextShaper Layout {
+public Dalronia.Unicode.TextShaper Shaper {
 get
 {
 return layout;
 }
 }
 
-public void PositionChildren(Dalronia.Xml.FO.Borders.ScaledLength baseline, double above, double below)
+public void SetIndents(Dalronia.Xml.FO.Borders.ScaledLength baseline, double above, double below)
 {
 alignment.AdjustShift(above, below);
 }
 
 
-public void ComputeLayout(Alignment parentAlignment, ref double above, ref double below, ref double altAbove, ref double altBelow, ref double extra, double lineHeight, double shift, int mode)
+public void Align(Alignment parentAlignment, ref double above, ref double below, ref double altAbove, ref double altBelow, ref double extra, double lineHeight, double shift, int mode)
 {
 // The constructor may leave Font2 null, so the parent's font is used as a fallback before any
 // metrics are read.
@@ -152,7 +152,7 @@ break;
 }
 }
 
-public void Adjust(Dalronia.Xml.FO.Borders.ScaledLength baseline, ref double above, ref double below, int level, int mode, double shift)
+public void Justify(Dalronia.Xml.FO.Borders.ScaledLength baseline, ref double above, ref double below, int level, int mode, double shift)
 {
 if (children != null)
 {
@@ -162,13 +162,13 @@ child.Adjust(alignment.Baseline, ref above, ref below, level, mode, shift);
 LayoutHelper.UpdateVerticalExtents(this, shift, alignment, level, mode, ref above, ref below);
 }
 
-public virtual void RegisterChildren(BreakChain chain)
+public virtual void AddBreaks(BreakChain chain)
 {
 foreach (FormattingObject child in children)
 child.RegisterChildren(chain);
 }
 
-public System.Collections.ArrayList GetDebugInfo(bool scaled)
+public System.Collections.ArrayList GetLines(bool scaled)
 {
 System.Collections.ArrayList list = new System.Collections.ArrayList();
 Dalronia.Xml.FO.Debug.Painting.DebugBox box = new Dalronia.Xml.FO.Debug.Painting.DebugBox();
@@ -182,7 +182,7 @@ list.Add(box);
 return list;
 }
 
-public void Render(Dalronia.Xml.FO.Borders.DecorationBuilder decorations, double position, double step, double raise)
+public void ApplyDecorations(Dalronia.Xml.FO.Borders.DecorationBuilder decorations, double position, double step, double raise)
 {
 // Raise accumulates the baseline shift of every enclosing inline, so nested decorations are drawn
 // at the child's own baseline.

@@ -465,12 +465,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 
-		public TextShaper Characters
+		public TextShaper Shaper
 		{
 			get{return characters.Shaper;}
 		}		
 		
-		public void SetBoxBounds(ScaledLength rExtent, double size, double direction)
+		public void SetIndents(ScaledLength rExtent, double size, double direction)
 		{
 		}
 
@@ -479,7 +479,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		/// to the shared baseline, then widens the line's baselines with them. Both start at 0, so
 		/// an empty run contributes nothing.
 		/// </summary>
-		public void MeasureHeights(Alignment alignment, ref double majorBaseline, ref double minorBaseline, ref double majorExtent, ref double minorExtent, ref double majorExtent1, double majorMargin, double minorMargin, int anchorBaseline)
+		public void Align(Alignment alignment, ref double majorBaseline, ref double minorBaseline, ref double majorExtent, ref double minorExtent, ref double majorExtent1, double majorMargin, double minorMargin, int anchorBaseline)
 		{
 			rectangleInfo = alignment.Baseline;
 
@@ -529,7 +529,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			paddings.AfterEdge = minorShift;
 		}
 
-		public void AdjustBaseline(ScaledLength rExtent, ref double majorExtent, ref double minorExtent, int shiftWithdisplayAlign, int anchorAlign, double majorMargin)
+		public void Justify(ScaledLength rExtent, ref double majorExtent, ref double minorExtent, int shiftWithdisplayAlign, int anchorAlign, double majorMargin)
 		{
 			double lxintermediate;
 
@@ -557,14 +557,14 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 
-		public void AttachBreakList(BreakChain context)
+		public void AddBreaks(BreakChain context)
 		{
 		}
 
 		/// <summary>
 		/// Debug
 		/// </summary>
-		public ArrayList GetGlyphInfos(bool perGlyph)
+		public ArrayList GetLines(bool perGlyph)
 		{
 			ArrayList debugInfo = new ArrayList();
 
@@ -632,7 +632,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		/// sign gives the painting direction along the line (+1 or -1). The element's extents are
 		/// mirrored to suit whichever side the pen moves toward.
 		/// </summary>
-		public void DrawDecorations(DecorationBuilder context, double absPos, double sign, double position)
+		public void ApplyDecorations(DecorationBuilder context, double absPos, double sign, double position)
 		{
 			if(sign > 0)
 			{
@@ -707,7 +707,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			set{}
 		}
 
-		public void UpdateOffset(SpaceSpecifier space, ref FloatBounds lRectangle, bool include, ref double value, bool atStart, LayoutState context)
+		public void Layout(SpaceSpecifier space, ref FloatBounds lRectangle, bool include, ref double value, bool atStart, LayoutState context)
 		{
 			if(atStart == true)
 			{
@@ -785,7 +785,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 		
-		public void UpdateBoundary(SpaceSpecifier space, bool atStart)
+		public void ApplySpace(SpaceSpecifier space, bool atStart)
 		{			
 			if(atStart == true)
 			{
@@ -861,14 +861,14 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return null;
 		}
 
-		public void ExtendLength(LevelTable param)
+		public void FillLevels(LevelTable param)
 		{
 			LevelTable temporary = param;
 
 			temporary[0] = temporary[0] + this.GetLength();
 		}
 
-		public double AdjustLength(double value, LevelTable param, int level)
+		public double GetLevelHeight(double value, LevelTable param, int level)
 		{
 			// Only top-level adjustments (level 0) to a new ratio take effect. The width change
 			// between the old ratio and the new one goes into the trailing padding, or into the
@@ -983,7 +983,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				size + spacing.Maximum * spaceCount + letterSpacing.Maximum * leftCharsCount);
 		}
 
-		public bool IsWhitespaceOnly(bool def, FuzzyNumber spacing, bool atStart)
+		public bool Adjust(bool def, FuzzyNumber spacing, bool atStart)
 		{
 			foreach(TextShaper.Glyph item in characters)
 			{
@@ -993,13 +993,13 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return true;
 		}
 		
-		public bool Collapsed
+		public bool IsDirty
 		{
 			get { return last; }
 			set { last = value; }
 		}
 
-		public double OffsetValue
+		public double Offset
 		{
 			get { return length; }
 			set { length = value; }
@@ -1939,7 +1939,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 				if (this.info != null && this.info.IsJoined == true)
 				{
-					phontomChar = parent.Characters.CreateTrailingGlyph(this.info, parent.LayoutContextProperty.Context.Resources, parent.Element2.Font);
+					phontomChar = parent.Shaper.CreateTrailingGlyph(this.info, parent.LayoutContextProperty.Context.Resources, parent.Element2.Font);
 				}
 
 				if(phontomChar != null)

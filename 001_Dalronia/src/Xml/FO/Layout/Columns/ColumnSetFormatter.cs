@@ -137,7 +137,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public IAreaBehavior Kind
+		public IAreaBehavior Behavior
 		{
 			get
 			{
@@ -145,7 +145,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public AreaKind FormatKind
+		public AreaKind Display
 		{
 			get
 			{
@@ -153,7 +153,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public Orientation Extent
+		public Orientation BlockProgression
 		{
 			get
 			{
@@ -161,7 +161,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public bool IsBreakable
+		public bool IsRelative
 		{
 			get
 			{
@@ -177,7 +177,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public bool IsContainer
+		public bool IsPositioned
 		{
 			get
 			{
@@ -185,7 +185,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public bool HasBreakBefore
+		public bool CanBreak
 		{
 			get
 			{
@@ -193,7 +193,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public bool HasBreakAfter
+		public bool CanStretch
 		{
 			get
 			{
@@ -201,7 +201,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public BoxEdges Style
+		public BoxEdges Edges
 		{
 			get
 			{
@@ -209,7 +209,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public FlowBox StartEdge
+		public FlowBox ContentArea
 		{
 			get
 			{
@@ -217,7 +217,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public FlowBox EndEdge
+		public FlowBox FlowRange
 		{
 			get
 			{
@@ -225,7 +225,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public Placement ColumnSet
+		public Placement Placement
 		{
 			get
 			{
@@ -233,7 +233,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public FoElement Source
+		public FoElement Element
 		{
 			get
 			{
@@ -241,7 +241,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public FlowBox ContentEnd
+		public FlowBox ClipRange
 		{
 			get
 			{
@@ -249,7 +249,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public BlockProperties Context
+		public BlockProperties Properties
 		{
 			get
 			{
@@ -257,7 +257,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public ContentCursor FindNext( LayoutState state, ContentCursor cursor )
+		public ContentCursor CreateCursor( LayoutState state, ContentCursor cursor )
 		{
 			return null;
 		}
@@ -528,7 +528,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			return result;
 		}
 
-		public bool TryArrange( LayoutState state, bool force )
+		public bool Complete( LayoutState state, bool force )
 		{
 			bool result = true;
 			foreach( AlignmentContext child in children )
@@ -547,23 +547,23 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.Render( this, origin + (blockOffset - parent.FlowRange.CrossStart)*writingMode.EndVector );
 		}
 
-		public void OnStart( BackgroundPainter painter, Point2D origin )
+		public void PaintBackground( BackgroundPainter painter, Point2D origin )
 		{
 		}
 
-		public void OnEnd( BorderRenderer painter, Point2D origin )
+		public void DrawCellBorder( BorderRenderer painter, Point2D origin )
 		{
 		}
 
 		public ICollection Children { get { return children; }}
 
 		public double FontSize { get {return element.ComputeFontSize(properties.Configuration.Defaults.FontSize);} }
-		public IFont Paint { get {return element.Font2;} }
-		public int Index { get{ return 0;} }
+		public IFont Font { get {return element.Font2;} }
+		public int ChildCount { get{ return 0;} }
 
-		public Offset Margins	{ get { return null; } }
+		public Offset RelativeOffset	{ get { return null; } }
 
-		public FlowBox ShiftStart( FlowBox box )
+		public FlowBox ToOuter( FlowBox box )
 		{
 			// The offset is the block position captured in Format relative to the parent's end
 			// edge. ShiftEnd applies the same offset in the opposite direction.
@@ -575,7 +575,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			return box;
 		}
 
-		public FlowBox ShiftEnd( FlowBox box )
+		public FlowBox ToInner( FlowBox box )
 		{
 			double offset = (blockOffset - parent.FlowRange.CrossStart);
 			box = box.Clone();

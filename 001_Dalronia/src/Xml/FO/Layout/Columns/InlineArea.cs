@@ -62,7 +62,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public void Justify(SpaceSpecifier space, ref Dalronia.Core.FloatBounds bounds, bool first, ref double value, bool before, LayoutState context)
+        public void Layout(SpaceSpecifier space, ref Dalronia.Core.FloatBounds bounds, bool first, ref double value, bool before, LayoutState context)
         {
             space = new SpaceSpecifier(space);
 
@@ -128,7 +128,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public void PlaceChildren(SpaceSpecifier space, bool before)
+        public void ApplySpace(SpaceSpecifier space, bool before)
         {
             // The specifier is copied so the caller's instance is not changed. Its consumed length
             // is folded into Add, and the specifier is then treated as conditional.
@@ -335,23 +335,23 @@ namespace Dalronia.Xml.FO.Layout.Columns
             return splitArea;
         }
 
-        public void ClearBreak(LevelTable levels)
+        public void FillLevels(LevelTable levels)
         {
 
         }
 
-        public double MeasureDepth(double length, LevelTable levels, int level)
+        public double GetLevelHeight(double length, LevelTable levels, int level)
         {
             return 0.0;
         }
 
-        public bool TryFit(bool conditional, Dalronia.Core.FuzzyNumber length, bool before)
+        public bool Adjust(bool conditional, Dalronia.Core.FuzzyNumber length, bool before)
         {
             return false;
         }
 
 
-        public bool IsLaidOut
+        public bool IsDirty
         {
             get
             {
@@ -362,7 +362,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public double BlockPosition
+        public double Offset
         {
             get
             {

@@ -173,7 +173,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			}
 			else
 			{
-				this.ProcessChildren(box, parent_state);
+				this.RenderContent(box, parent_state);
 			}
 			// The same overflow test as the opening keeps BeginGroup and EndGroup paired.
 			if ((int)box.Properties.Overflow == 2)

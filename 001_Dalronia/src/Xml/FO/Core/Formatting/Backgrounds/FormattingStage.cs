@@ -22,7 +22,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 		protected PageOutput output;
 		protected AreaRenderer nextStage;
 
-		public virtual AreaRenderer RootStage
+		public virtual AreaRenderer Next
 		{
 			get
 			{
@@ -46,14 +46,14 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			}
 		}
 
-		public virtual void Dispatch(AlignmentContext context, Point2D origin)
+		public virtual void Render(AlignmentContext context, Point2D origin)
 		{
 			if(NextStage != null)
 				NextStage.ProcessNode(context, origin);
 			else
 				ProcessChildren(context, origin);
 		}
-		public virtual void ProcessChildren(AlignmentContext context, Point2D origin)
+		public virtual void RenderContent(AlignmentContext context, Point2D origin)
 		{
 			// A leaf context with no children ends the walk here.
 			if(context.Children != null)
@@ -66,7 +66,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 				context.Process(this, origin);
 		}
 		
-		public virtual void Flush(ContentNode node)
+		public virtual void BeginDocument(ContentNode node)
 		{
 			if(nextStage != null)
 				nextStage.Flush(node);
