@@ -60,7 +60,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             return wi;
         }
 
-        public override AreaKindType Kind
+        public override AreaKindType Display
         {
             get { return AreaKind.TableCellIe; }
         }

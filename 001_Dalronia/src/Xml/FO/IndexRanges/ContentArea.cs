@@ -58,14 +58,14 @@ namespace Dalronia.Xml.FO.IndexRanges
                     return new ContentArea(parent, element, state.State);
             }
         }
-        public override AreaKind Kind
+        public override AreaKind Display
         {
             get
             {
                 return AreaClasses.BlockContainerViewport;
             }
         }
-        public override bool IsFixed
+        public override bool IsRelative
         {
             get
             {
@@ -81,7 +81,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             state.IsPending = true;
             // True when the rotated child's flow direction, after undoing its column rotation,
             // runs across this area's writing mode. The layout paths below branch on this flag.
-            this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.WritingMode, -this.rotatedArea.ColumnIndex).IsVertical;
+            this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.BlockProgression, -this.rotatedArea.ChildCount).IsVertical;
             span = new ExpandableSpan(span, trailing, this.borders.Start, this.borders.End);
             // Offsets are updated twice: once from the full span, then again after border and
             // padding are taken off, so the second call sees the inner content span.
@@ -117,10 +117,10 @@ namespace Dalronia.Xml.FO.IndexRanges
         }
         public override FormatResult Format(LayoutState state, ContentCursor cursor)
         {
-            this.HasNoContent = !cursor.HasContent();
+            this.CanBreak = !cursor.HasContent();
             state.IsPending = true;
             this.Begin2(state);
-            this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.WritingMode, -this.rotatedArea.ColumnIndex).IsVertical;
+            this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.BlockProgression, -this.rotatedArea.ChildCount).IsVertical;
             // The cross end is set before ResolveSizes so that sizes are resolved against the
             // space left after the block offset, padding and border.
             this.offsets.FinalArea.CrossEnd = state.Leading.CrossEnd - this.blockOffset - this.offsets.Spacing.CrossEnd.Length - this.offsets.Lengths.CrossEnd.Width;
@@ -236,7 +236,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 {
                     // An area with no content releases its keep, because keep-together would hold
                     // an empty box to the next item.
-                    if (this.HasNoContent)
+                    if (this.CanBreak)
                     {
                         this.tracker.ReleaseKeep(ref run);
                     }
@@ -254,7 +254,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 {
                     // Keep-with-next applies only after the area is complete. A split part
                     // releases the keep instead.
-                    if (this.IsComplete)
+                    if (this.CanStretch)
                     {
                         this.tracker.ApplyKeepWithNext(ref run);
                     }
@@ -313,14 +313,14 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
             return MemberwiseClone() as FlowContainer;
         }
-        public override ContentCursor Iterate(LayoutState state, ContentCursor parent)
+        public override ContentCursor CreateCursor(LayoutState state, ContentCursor parent)
         {
             // An empty area yields null and is not iterated.
-            if (this.HasNoContent)
+            if (this.CanBreak)
             {
                 return null;
             }
-            return this.rotatedArea.Iterate(state, parent);
+            return this.rotatedArea.CreateCursor(state, parent);
         }
         public override void Accumulate(LevelTable table)
         {
@@ -359,7 +359,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // Normal flow places nothing. The item counts as complete and empty, and all of
                 // its content is consumed here, because layout happens in CanFit.
-                this.HasNoContent = (this.IsComplete = true);
+                this.CanBreak = (this.CanStretch = true);
                 if (cursor.IsFinished())
                 {
                     while (cursor.IsFinished())
@@ -430,7 +430,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 this.position.CrossStart = this.position.CrossStart + this.borders.CrossStart.Space.Minimum;
                 this.position.CrossEnd = this.position.CrossEnd + this.borders.CrossEnd.Space.Minimum;
             }
-            public override bool CanFit(LayoutState state, bool resolved)
+            public override bool Complete(LayoutState state, bool resolved)
             {
                 // Positioning is worked out once, on the unresolved call. A resolved call goes
                 // straight to the base class.
@@ -472,7 +472,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     // Sets the anchor flag on the axis the child flows along. With exactly one
                     // offset set on that axis, the area is end-anchored. With both or neither set,
                     // it is start-anchored.
-                    if (Orientation.Rotate(this.rotatedArea.WritingMode, this.rotatedArea.ColumnIndex).IsHorizontal ^ this.writingMode.IsVertical)
+                    if (Orientation.Rotate(this.rotatedArea.BlockProgression, this.rotatedArea.ChildCount).IsHorizontal ^ this.writingMode.IsVertical)
                     {
                         if (!double.IsNaN(this.position.Start) ^ !double.IsNaN(this.position.End))
                         {
@@ -552,7 +552,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         }
                     }
                 }
-                return base.CanFit(state, resolved);
+                return base.Complete(state, resolved);
             }
             public override void Process(AreaRenderer renderer, Point2D origin)
             {
@@ -573,7 +573,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     level = new OutlineLevel(values);
                     renderer.Writer.Surface.Parent[level].Begin();
                     OptionalContentGroup group = null;
-                    FoElement layer = this.Tracker.Document.FindLayer(zIndex);
+                    FoElement layer = this.Properties.Document.FindLayer(zIndex);
                     if (layer != null)
                     {
                         string levelName = ((layer[XslFoSchema.LevelNameAttribute] as Dalronia.Xml.n00D4.String).Value);

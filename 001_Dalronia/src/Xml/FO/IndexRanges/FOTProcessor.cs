@@ -292,7 +292,7 @@ internal class TableBox : ISplittable, Area {
             // caption's own inline-progression-dimension is used when it is set.
             if( captionSide == 3 || captionSide == 4 ) {
 
-                diff  = caption.Tracker.InlineProgressionDimension.Optimum;
+                diff  = caption.Properties.InlineProgressionDimension.Optimum;
 
                 // No width was given, so the caption is measured by running its Width pass against
                 // a scratch state instead of the real one.
@@ -841,7 +841,7 @@ internal class TableColumnBox : FlowContainer {
 
     //------------------------------------------------------------
 
-    public override AreaKind Kind {
+    public override AreaKind Display {
 
         get {
 

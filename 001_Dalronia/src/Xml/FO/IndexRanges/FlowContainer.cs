@@ -75,13 +75,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		}
 
 		
-		public override AreaKind Kind {
+		public override AreaKind Display {
 			get {
 				return AreaClasses.Block;
 			}
 		}
 
-        public override bool HasNoContent {
+        public override bool CanBreak {
             get {
                 return isLayoutPending;
             }
@@ -90,7 +90,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             }
         }
 
-        public override bool IsComplete {
+        public override bool CanStretch {
             get {
                 return isRetained;
             }
@@ -157,7 +157,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			LayoutState childState = (LayoutState) state.Clone();
 			childState.Leading = span;
 			
-			if (IsRelative) {
+			if (IsFloating) {
 				// A relative container also becomes the trailing reference for its children, so
 				// their indents are measured from it and not from the outer context.
 				childState.Trailing = span;
@@ -183,7 +183,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		}
 		
 		
-		public override FlowBox Bounds {
+		public override FlowBox ClipRange {
             get {
                 return currentArea;
             }
@@ -237,7 +237,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			// Displace value 5, or value 1 on a relative or fixed area, moves the block down one
 			// line height at a time until a free segment is found beside floats.
-			if ((displace == 5) || (((IsRelative || IsFixed) && (displace == 1)))) {
+			if ((displace == 5) || (((IsFloating || IsRelative) && (displace == 1)))) {
 				// Loops for as long as no segment fits, so it relies on ResolveBreakPosition
 				// finding one at some lower offset.
 				while (segments.Items.Count == 0) {
@@ -311,8 +311,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			currentArea = bounds;
 			
-			if (IsRelative == true) {
-				state.Leading = state.Leading.Clone(writingMode, -ColumnIndex);
+			if (IsFloating == true) {
+				state.Leading = state.Leading.Clone(writingMode, -ChildCount);
 				state.Trailing = state.Leading.Clone();
 			}
             

@@ -172,7 +172,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
 			return newRange;
 		}
-		public override Offset Segment
+		public override Offset RelativeOffset
 		{
 			get {return segment;}
 		}
@@ -204,7 +204,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		  set { fixedWidth = value; }
 		}
 
-		public override AreaKind Kind
+		public override AreaKind Display
 		{
 			get {return AreaClasses.TableCell;}
 		}
@@ -232,7 +232,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 		  get { return center; }
 		}
-		public override bool IsRelative
+		public override bool IsFloating
 		{
 			get { return true; }
 		}
@@ -261,7 +261,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			// If the children reached further than the padded area, the after edge grows by the
 			// difference, so the cell encloses its tallest content. A NaN peak means nothing was
 			// measured.
-			double maximum = Tracker.CrossExtent.Peak;
+			double maximum = Properties.CrossExtent.Peak;
 			if (!Double.IsNaN(maximum) && maximum > offsets.PaddedArea.CrossExtent)
 				offsets.AfterEdge += maximum - offsets.PaddedArea.CrossExtent;
 
@@ -280,8 +280,8 @@ namespace Dalronia.Xml.FO.IndexRanges
 		public override void OnPaintPass(SpaceSpecifier propMgr, bool is_set_call, bool bpd) 
 		{
 			if (!tracker.CrossExtent.IsSpecified)
-				if ((is_set_call && HasNoContent) ||
-				    (!is_set_call && IsComplete))
+				if ((is_set_call && CanBreak) ||
+				    (!is_set_call && CanStretch))
 					return;
 			
 			base.OnPaintPass(propMgr, is_set_call, bpd);
@@ -335,7 +335,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
 			return clone;
 		}
-		public override bool CanFit(LayoutState area, bool is_first) 
+		public override bool Complete(LayoutState area, bool is_first) 
 		{
 			TableLayout currArea;
 			
@@ -358,7 +358,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 				offsets.AfterEdge += Parent.Placement.OuterArea.CrossExtent - offsets.FinalArea.CrossExtent - 2d * currArea.HalfSpacing;
 			}
 			
-			bool isOk = base.CanFit (area, is_first);
+			bool isOk = base.Complete (area, is_first);
 			
 			// DistributeHeight runs only when isOk and lastResult differs from is_first, so after
 			// a successful fit the next first-pass call redistributes heights. A repeated
@@ -390,7 +390,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			
 			// It deliberately calls the base CanFit rather than this class's override, so the
 			// padding and position adjustments above are not applied twice.
-			bool isOk = base.CanFit (area, is_first);
+			bool isOk = base.Complete (area, is_first);
 			
 			if (isOk && lastResult ^ is_first)
 			{

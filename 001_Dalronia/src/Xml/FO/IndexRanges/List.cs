@@ -30,7 +30,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			return new List( parentArea, listElement, state.State );
 		}
 
-		public override AreaKind Kind {
+		public override AreaKind Display {
 			get {
 				return AreaClasses.ListBlock;
 			}
@@ -41,7 +41,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			// as it was before the base begin.
 			LayoutState copy = state.Clone();
 			Borders.ExpandableSpan outer = new Borders.ExpandableSpan( state.Trailing, state.Trailing );
-			Borders.ExpandableSpan inner = new Borders.ExpandableSpan( outer, outer, Borders.Dimension.None, Borders.Dimension.None );
+			Borders.ExpandableSpan inner = new Borders.ExpandableSpan( outer, outer, Edges.Dimension.None, Edges.Dimension.None );
 			inner.Start = state.Leading.Start;
 			inner.End = state.Leading.End;
 			copy.Trailing = outer;

@@ -20,7 +20,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 		}
 
-		public override AreaKindType Kind { get { return AreaKind.PositionNodes; } }
+		public override AreaKindType Display { get { return AreaKind.PositionNodes; } }
 		public override IAreaBehavior Role { get { return BreakKind.Medium; } }
 
 		protected override FlowContainer Clone()
@@ -32,7 +32,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		public override AreaIterator Layout(FormatState state, AreaIterator parent)
 		{
 			// An area without content yields no position, and callers get null.
-			if (HasNoContent)
+			if (CanBreak)
 				return null;
 
 			AreaIterator position = new Position(SourceElement);

@@ -22,7 +22,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
             return new ReferenceArea(parent, element, state.State);
         }
-        public override AreaKind Kind
+        public override AreaKind Display
         {
             get
             {

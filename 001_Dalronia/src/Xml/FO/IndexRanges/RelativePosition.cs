@@ -161,11 +161,11 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		#endregion
 
 		#region Areas
-		public override ContentCursor Iterate(LayoutState state, ContentCursor cursor) {
-			if (HasNoContent) {
+		public override ContentCursor CreateCursor(LayoutState state, ContentCursor cursor) {
+			if (CanBreak) {
 				return element.CreateLayoutItem(state, cursor);
 			} else {
-				return base.Iterate(state, cursor);
+				return base.CreateCursor(state, cursor);
 			}
 		}
 
@@ -181,7 +181,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// <summary>
 		/// Get area kind.
 		/// </summary>
-		public override AreaKind Kind {
+		public override AreaKind Display {
 			get {
 				return AreaClasses.SideFloat;
 			}			
@@ -409,7 +409,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		}
 
 		public override void OnPaintPass(SpaceSpecifier space, bool before, bool propagate) {
-			Dalronia.Core.Orientation orientation = Dalronia.Core.Orientation.Rotate(writingMode, ColumnIndex);
+			Dalronia.Core.Orientation orientation = Dalronia.Core.Orientation.Rotate(writingMode, ChildCount);
 			// Spacing is resolved only when the float and its parent run along the same axis;
 			// across axes there is nothing to merge.
 			if (orientation.IsVertical ^ parent.BlockProgression.IsVertical) {//if not same writing mode direction return.                
@@ -424,7 +424,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 			space = new SpaceSpecifier(space);
 
-			bool keep = orientation == parent.BlockProgression ^ before ? !IsComplete : !HasNoContent;
+			bool keep = orientation == parent.BlockProgression ^ before ? !CanStretch : !CanBreak;
 
 			Dalronia.Core.SideKind edge = before ? startSide : endSide;
 			Dalronia.Core.SideKind oppositeEdge = edge;
@@ -512,7 +512,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			offsets.Arrange(offsets.OuterArea, this);
 		}
 
-		public override bool IsRelative {
+		public override bool IsFloating {
 			get {
 				return true;
 			}

@@ -216,10 +216,10 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 			Row row = new Row(parent, tableElement, TableBox.DocumentRenderer);
 			row.ColumnIndex = ColumnIndex;			
-			row.IsComplete = row.HasNoContent = true;
+			row.CanStretch = row.CanBreak = true;
 			return row;
 		}
-		public override AreaKindType Kind
+		public override AreaKindType Display
 		{
 			get { return AreaClasses.AnyArea; }
 		}

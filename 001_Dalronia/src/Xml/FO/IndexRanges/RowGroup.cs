@@ -34,7 +34,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public void Init(double start, double end)
         {
-            FlowBox box = FlowBox.Create(WritingMode, 0.0, 0.0, start, end);
+            FlowBox box = FlowBox.Create(BlockProgression, 0.0, 0.0, start, end);
             placement = Placement.CreateEmpty();
             placement.Arrange(box, this);
         }
@@ -61,7 +61,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 extent += row.CurrentPlacement.OuterArea.CrossExtent;
             }
-            FlowBox box = FlowBox.Create(this.WritingMode, 0.0, extent, firstRow.CurrentPlacement.BorderArea.Start, firstRow.CurrentPlacement.BorderArea.End);
+            FlowBox box = FlowBox.Create(this.BlockProgression, 0.0, extent, firstRow.CurrentPlacement.BorderArea.Start, firstRow.CurrentPlacement.BorderArea.End);
             this.placement = Placement.CreateEmpty();
             this.placement.Arrange(box, this);
         }
@@ -85,7 +85,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 extent += row.CurrentPlacement.PaddedArea.CrossExtent;
             }
-            FlowBox box = FlowBox.Create(this.WritingMode, 0.0, extent, 0.0, width);
+            FlowBox box = FlowBox.Create(this.BlockProgression, 0.0, extent, 0.0, width);
             this.placement = Placement.CreateEmpty();
             this.placement.Arrange(box, this);
         }
@@ -105,7 +105,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             return copy;
         }
 
-        public override AreaKindType Kind
+        public override AreaKindType Display
         {
             get
             {

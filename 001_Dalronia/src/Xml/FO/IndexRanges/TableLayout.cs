@@ -435,7 +435,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			iterator.Phase = group.GroupIndex;
 			var row = group.Rows[0] as Row;
 			iterator.SequenceStep = row.ColumnIndex;
-			(row.ChildItems as ArrayList).Sort(new CellOrderComparer());
+			(row.Children as ArrayList).Sort(new CellOrderComparer());
 			var offset = 0;
 			for(int j = 0; j < grid.ColumnCountValue; j++)
 			{
@@ -444,13 +444,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 					iterator.Slots.Add(null);
 					offset++;
 				}
-				else if (j < row.ChildItems.Count + offset)
+				else if (j < row.Children.Count + offset)
 				{
 					var cell = row.Items[j - offset] as InlineArea;
 
 					if (cell != null)
 					{
-						var cursor = cell.Iterate(context, iterator);
+						var cursor = cell.CreateCursor(context, iterator);
 						iterator.Slots.Add(cursor);
 						for(int k = 1; k < cell.Owner.ColumnSpanValue; k++)
 						{
@@ -597,7 +597,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						if (iterator.IsExhausted)
 						{
 							offset += fx.Complete(contentStart, contentWidth);
-							fx.Offsets.OuterArea.CrossEnd += ColumnExtent(currentColumn);
+							fx.Placement.OuterArea.CrossEnd += ColumnExtent(currentColumn);
 							trgrp.Add(fx);
 							front = true;
 							offset += ColumnExtent(currentColumn);
@@ -708,11 +708,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 					stackBefore);
 			}
 			if (headerGroup != null) {
-				headerExtent = headerGroup.Offsets.FinalArea.CrossExtent;
+				headerExtent = headerGroup.Placement.FinalArea.CrossExtent;
 			}
 			if(footerGroup != null)
 			{
-				footerExtent = footerGroup.Offsets.FinalArea.CrossExtent;
+				footerExtent = footerGroup.Placement.FinalArea.CrossExtent;
 			}
 
 			if(isContinuation || !omitHeaderAtBreak)
@@ -786,7 +786,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				trgrp.Init(contentStart, contentWidth);
 				if(rowInGroup == 0 && !tf3.HasNext())
 				{
-					trgrp.HasNoContent = true;
+					trgrp.CanBreak = true;
 				}
 				LayoutHelper.AddStartChildrenOnly(context, trgrp);
 
@@ -798,13 +798,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 					trgrp1.ColumnIndex = currentColumn;
 					if(tf3.HasRemainingEntries)
 					{
-						trgrp1.HasNoContent = false;
+						trgrp1.CanBreak = false;
 					}
 					temp_initialftd = context.Clone();
-					trgrp1.Tracker.ApplyKeepTogether(ref temp_initialftd.Run);
+					trgrp1.Properties.ApplyKeepTogether(ref temp_initialftd.Run);
 					if(currentColumn == 0 || grid.Rows3[currentColumn - 1].IsRowEndMarked)
 					{
-						trgrp1.Tracker.ApplyKeepWithPrevious(ref temp_initialftd.Run);
+						trgrp1.Properties.ApplyKeepWithPrevious(ref temp_initialftd.Run);
 						LayoutHelper.AddStartChildren(temp_initialftd, trgrp1);
 					}
 				}
@@ -886,7 +886,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					offset += trgrp1.Complete(contentStart,
 					contentWidth);
-					trgrp1.Offsets.OuterArea.CrossEnd +=
+					trgrp1.Placement.OuterArea.CrossEnd +=
 					ColumnExtent(currentColumn);
 					trgrp.Add(trgrp1);
 					flag6 = true;
@@ -908,7 +908,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							trgrp.Init(contentStart, contentWidth);
 							trgrp.GroupIndex = span;
 							trgrp.Position2 = offset;
-							trgrp.HasNoContent = true;
+							trgrp.CanBreak = true;
 							LayoutHelper.AddStartChildrenOnly(context, trgrp);
 						}
 					}
@@ -919,7 +919,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						trgrp1.ColumnIndex = tf3.SequenceStep + 1;
 						trgrp1.Position2 = offset - trgrp.Position2;
 						temp_initialftd = context.Clone();
-						trgrp1.Tracker.ApplyKeepTogether(ref temp_initialftd.Run);
+						trgrp1.Properties.ApplyKeepTogether(ref temp_initialftd.Run);
 					}
 
 					if(tf3.IsSequenceComplete)
@@ -1004,12 +1004,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						else
 						{
-							trgrp1.Tracker.ApplyKeepWithNext(ref temp_initialftd.Run);
+							trgrp1.Properties.ApplyKeepWithNext(ref temp_initialftd.Run);
 							LayoutHelper.AddEndChildren(temp_initialftd, trgrp1);
 						}
 						if(tf3.IsSequenceComplete)
 						{
-							trgrp1.Tracker.ApplyKeepWithPrevious(ref temp_initialftd.Run);
+							trgrp1.Properties.ApplyKeepWithPrevious(ref temp_initialftd.Run);
 							LayoutHelper.AddStartChildren(temp_initialftd, trgrp1);
 						}
 
@@ -1033,9 +1033,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 									if(tableRow == null)
 									{
 										var tableGroup = con4.Destination as RowGroup;
-										if(tableGroup != null && tableGroup.ChildItems.Count > 0)
+										if(tableGroup != null && tableGroup.Children.Count > 0)
 										{
-											tableRow = (tableGroup.ChildItems as IList)[0] as Row;
+											tableRow = (tableGroup.Children as IList)[0] as Row;
 										}
 									}
 
@@ -1116,7 +1116,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							areaLayout.BorderArea.CrossStart,
 							areaLayout.BorderArea.CrossEnd,
 							-offsetStart, offsetEnd);
-						column.Owner.Offsets.Arrange(columnArea, column.Owner);
+						column.Owner.Placement.Arrange(columnArea, column.Owner);
 					}
 				}
 			}
@@ -1145,7 +1145,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 		private void AddRowGroup(RowGroup trgrp)
 		{
 			_rows.Add(trgrp);
-			contentExtent += trgrp.Offsets.PaddedArea.CrossExtent;
+			contentExtent += trgrp.Placement.PaddedArea.CrossExtent;
 		}
 
 		protected void FinishArea(LayoutState context)
@@ -1319,7 +1319,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						if (_rows.Groups.Count > 0)
 						{
 							var lastGroup = _rows.Groups[_rows.Groups.Count - 1] as RowGroup;
-							footerGroup.Position2 = lastGroup.Position2 + lastGroup.Offsets.FinalArea.CrossExtent;
+							footerGroup.Position2 = lastGroup.Position2 + lastGroup.Placement.FinalArea.CrossExtent;
 						}
 						else
 						{
@@ -1345,7 +1345,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					foreach (Row row in group.Rows)
 					{
-						row.CanFit(context, final);
+						row.Complete(context, final);
 					}
 				}
 			}
@@ -1458,7 +1458,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						cell = item;
 						break;
 					}
-					if (cell != null && cell.Tracker.BlockProgressionDimension.IsUndefined)
+					if (cell != null && cell.Properties.BlockProgressionDimension.IsUndefined)
 					{
 						LevelTable cellLevels = new LevelTable();
 						cell.Accumulate(cellLevels);
@@ -1496,7 +1496,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				nextRow = (splitRow as Row).Split(null, null, markerIndex) as Row;
 			}
 
-			ArrayList nextCells = nextRow.ChildItems as ArrayList;
+			ArrayList nextCells = nextRow.Children as ArrayList;
 			Split split;
 			foreach (Split item in splits)
 			{
@@ -1559,10 +1559,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 					if (!found)
 					{
 						InlineArea empty = cell.CloneWithParent(nextRow);
-						empty.HasNoContent = false;
+						empty.CanBreak = false;
 						nextCells.Add(empty);
-						cell.IsComplete = false;
-						ContentCursor cursor = cell.Iterate(null, null);
+						cell.CanStretch = false;
+						ContentCursor cursor = cell.CreateCursor(null, null);
 						if (cursor != null)
 						{
 							do
@@ -1628,13 +1628,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 						break;
 					}
 
-					if (cell != null && cell.Tracker.BlockProgressionDimension.IsUndefined)
+					if (cell != null && cell.Properties.BlockProgressionDimension.IsUndefined)
 					{
 						double extra = cell.Measure(available, levels, level);
 						areaLayout.AfterEdge += extra;
 						var group = _rows.Groups[0] as RowGroup;
-						group.Offsets.AfterEdge += extra;
-						(group.Rows[0] as Row).Offsets.AfterEdge += extra;
+						group.Placement.AfterEdge += extra;
+						(group.Rows[0] as Row).Placement.AfterEdge += extra;
 					}
 				}
 			}
@@ -1665,7 +1665,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					var column = grid.SpanRowList[i] as TableGrid.GridColumnSpec;
 					if(column != null && column.IsPrimary)
 					{
-						painter.PaintBackground(position, column.Owner.Offsets.BorderArea, column.Element);
+						painter.PaintBackground(position, column.Owner.Placement.BorderArea, column.Element);
 					}
 				}
 			}
@@ -1680,11 +1680,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 			foreach(RowGroup group in _rows.Groups)
 			{
 				Point2D vector1 = vector + writingMode.EndVector * (group.Position2 - areaLayout.BeforeEdge);
-				painter.PaintBackground(vector1, group.Offsets.BorderArea, group.Element);
+				painter.PaintBackground(vector1, group.Placement.BorderArea, group.Element);
 				foreach(Row row in group.Rows)
 				{
-					Point2D vector2 = vector1 + writingMode.EndVector * (row.Position2 - group.Offsets.BeforeEdge);
-					painter.PaintBackground(vector2, row.Offsets.BorderArea, row.Element);
+					Point2D vector2 = vector1 + writingMode.EndVector * (row.Position2 - group.Placement.BeforeEdge);
+					painter.PaintBackground(vector2, row.Placement.BorderArea, row.Element);
 				}
 			}
 		}
@@ -1878,9 +1878,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 			double edge = before ? double.PositiveInfinity : 0d;
 			RowGroup group = _rows.Groups[first ? 0 : _rows.Groups.Count - 1] as RowGroup;
 			Row row = group.Rows[first ? 0 : group.Rows.Count - 1] as Row;
-			if(edge == 0d && row.IsVisible && !double.IsNaN(row.Tracker.BlockProgressionDimension.Optimum))
+			if(edge == 0d && row.IsVisible && !double.IsNaN(row.Properties.BlockProgressionDimension.Optimum))
 			{
-				edge = row.Tracker.BlockProgressionDimension.Optimum;
+				edge = row.Properties.BlockProgressionDimension.Optimum;
 			}
 			double cellEdge;
 			foreach(InlineArea cell in row.Items)
@@ -1888,33 +1888,33 @@ using Dalronia.Xml.FO.Layout.Markers;
 				cell.OnPaintPass(space, first);
 				if(first)
 				{
-					cellEdge = cell.Position2 - cell.InnerArea.CrossStart - cell.Borders.BeforeEdge.Space.Minimum - fullSpacing;
+					cellEdge = cell.Position2 - cell.InnerArea.CrossStart - cell.Edges.BeforeEdge.Space.Minimum - fullSpacing;
 					edge = Math.Min(edge, cellEdge);
 				}
 				else
 				{
-					edge = Math.Max(edge, cell.Position2 + cell.InnerArea.CrossEnd + cell.Borders.AfterEdge.Space.Minimum + fullSpacing);
+					edge = Math.Max(edge, cell.Position2 + cell.InnerArea.CrossEnd + cell.Edges.AfterEdge.Space.Minimum + fullSpacing);
 				}
 			}
 			if(first)
 			{
-				row.Offsets.AfterEdge -= edge;
-				row.Offsets.Arrange(row.Offsets.OuterArea, row);
+				row.Placement.AfterEdge -= edge;
+				row.Placement.Arrange(row.Placement.OuterArea, row);
 				row.Position2 += edge;
-				foreach(InlineArea cell in row.ChildItems)
+				foreach(InlineArea cell in row.Children)
 				{
 					cell.Position2 -= edge;
-					cell.Offsets.BeforeEdge += cell.Position2 - cell.Offsets.FinalArea.CrossStart - fullSpacing;
+					cell.Placement.BeforeEdge += cell.Position2 - cell.Placement.FinalArea.CrossStart - fullSpacing;
 				}
-				edge = row.Position2 - row.Offsets.FinalArea.CrossStart;
-				group.Offsets.AfterEdge -= edge;
-				group.Offsets.Arrange(group.Offsets.OuterArea, group);
+				edge = row.Position2 - row.Placement.FinalArea.CrossStart;
+				group.Placement.AfterEdge -= edge;
+				group.Placement.Arrange(group.Placement.OuterArea, group);
 				group.Position2 += edge;
-				foreach(Row groupRow in group.ChildItems)
+				foreach(Row groupRow in group.Children)
 				{
 					groupRow.Position2 -= edge;
 				}
-				edge = group.Position2 - group.Offsets.FinalArea.CrossStart;
+				edge = group.Position2 - group.Placement.FinalArea.CrossStart;
 				if(isContinuation || !omitHeaderAtBreak)
 				{
 					edge -= headerExtent;
@@ -1928,16 +1928,16 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 			else
 			{
-				row.Offsets.AfterEdge = edge - row.Offsets.BeforeEdge;
-				row.Offsets.Arrange(row.Offsets.OuterArea, row);
+				row.Placement.AfterEdge = edge - row.Placement.BeforeEdge;
+				row.Placement.Arrange(row.Placement.OuterArea, row);
 				foreach(InlineArea cell in row.Items)
 				{
-					cell.Offsets.AfterEdge += row.Offsets.OuterArea.CrossExtent - cell.Position2 - cell.Offsets.FinalArea.CrossEnd;
+					cell.Placement.AfterEdge += row.Placement.OuterArea.CrossExtent - cell.Position2 - cell.Placement.FinalArea.CrossEnd;
 				}
-				edge = row.Position2 + row.Offsets.FinalArea.CrossEnd;
-				group.Offsets.AfterEdge = edge - group.Offsets.BeforeEdge;
-				group.Offsets.Arrange(group.Offsets.OuterArea, group);
-				edge = group.Position2 + group.Offsets.FinalArea.CrossEnd;
+				edge = row.Position2 + row.Placement.FinalArea.CrossEnd;
+				group.Placement.AfterEdge = edge - group.Placement.BeforeEdge;
+				group.Placement.Arrange(group.Placement.OuterArea, group);
+				edge = group.Position2 + group.Placement.FinalArea.CrossEnd;
 				if(isComplete || !omitFooterAtBreak)
 				{
 					edge += footerExtent;
@@ -2689,7 +2689,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 									as GridColumnSpec;
 								if(luc != null)
 								{
-									double d1 = luc.Owner.Tracker
+									double d1 = luc.Owner.Properties
 										.SpaceBefore(remainingWidth);
 									if(double.IsNaN(d1) || luc.SpanCount > 1)
 									{
@@ -2742,7 +2742,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 								GridCell tn2 = gridRows[0][i];
 								if(tn2 != null)
 								{
-									double d2 = tn2.Owner.Tracker.InlineProgressionDimension.Optimum;
+									double d2 = tn2.Owner.Properties.InlineProgressionDimension.Optimum;
 									if(!double.IsNaN(d2))
 									{
 										for(int j = 1; j <= tn2.ColumnSpanValue; j++)
@@ -2786,7 +2786,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 										if(columnOffsets[i] == 0d && tn8 !=
 										null && tn8.SpanCount == 1)
 										{
-											double d3 = tn8.Owner.Tracker
+											double d3 = tn8.Owner.Properties
 											.SpaceBefore(0d);
 											if(double.IsNaN(d3))
 											{
@@ -3817,7 +3817,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					if(n1F3E == 3 || n1F3E == 4)
 					{
 						cellRow = new Row
-							((IArea)n1DF5.Owner, element, n1DF5.Owner.Tracker.Context);
+							((IArea)n1DF5.Owner, element, n1DF5.Owner.Properties.Context);
 						boxSpan = BoxSpacing.Create((IArea)cellRow, true, n1F00, n1F3E);
 					}
 					group = n1DF5;

@@ -600,12 +600,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 							}
 							break;
 						case 4:
-							if(position != 0 || Column.Tracker.Settings.ForceColumnBreak) {
+							if(position != 0 || Column.Properties.Settings.ForceColumnBreak) {
 								return 2;
 							}
 							break;
 						case 5:
-							if(position != 0 || Column.Tracker.Settings.ForcePageBreak) {
+							if(position != 0 || Column.Properties.Settings.ForcePageBreak) {
 								return 2;
 							}
 							break;

@@ -24,7 +24,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		protected SideKind endSide;
 		protected double clearValue;
 
-		public abstract AreaKind Kind { get; }
+		public abstract AreaKind Display { get; }
 
 		protected ArrayList children = new ArrayList();
 
@@ -58,15 +58,15 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				offsets.ResolvedOuterArea[startSide] - state.Working.Combine(
 					offsets.ResolvedSpacing[startSide],
 					offsets.ResolvedLengths[startSide],
-					borders.Start.Space, !HasNoContent);
+					borders.Start.Space, !CanBreak);
 
-			Orientation orientation = Orientation.Rotate(writingMode, ColumnIndex);
+			Orientation orientation = Orientation.Rotate(writingMode, ChildCount);
 			space = new SpaceSpecifier(space);
 
 			// When this area's rotated orientation matches the parent and the pass runs forward
 			// (or both differ), conditionality follows HasNoContent; otherwise it follows
 			// IsComplete.
-			bool conditional = (orientation == parent.BlockProgression) ^ forward ? !IsComplete : !HasNoContent;
+			bool conditional = (orientation == parent.BlockProgression) ^ forward ? !CanStretch : !CanBreak;
 
 			if (forward)
 			{
@@ -80,7 +80,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 				if (applyKeeps)
 				{
-					if (HasNoContent)
+					if (CanBreak)
 					{
 						tracker.ApplyKeepWithPrevious(ref bounds);
 					}
@@ -103,7 +103,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 				if (applyKeeps)
 				{
-					if (IsComplete)
+					if (CanStretch)
 					{
 						tracker.ApplyKeepWithNext(ref bounds);
 					}
@@ -224,9 +224,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 		public virtual void OnPaintPass(SpaceSpecifier space, bool forward, bool retry)
 		{
-			Orientation orientation = Orientation.Rotate(writingMode, ColumnIndex);
+			Orientation orientation = Orientation.Rotate(writingMode, ChildCount);
 
-			bool sameDirection = UsesHorizontal ? orientation.EndDirection == parent.BlockProgression.EndDirection :
+			bool sameDirection = IsPositioned ? orientation.EndDirection == parent.BlockProgression.EndDirection :
 				orientation.StartDirection == parent.BlockProgression.StartDirection;
 
 			// Areas whose rotated orientation is perpendicular to the parent are not adjusted in
@@ -248,7 +248,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			space = new SpaceSpecifier(space);
 
-			bool conditional = sameDirection ^ forward ? !IsComplete : !HasNoContent;
+			bool conditional = sameDirection ^ forward ? !CanStretch : !CanBreak;
 			SideKind nearSide = forward ? startSide : endSide;
 			SideKind keepSide = nearSide;
 
@@ -337,9 +337,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 								}
 							}
 
-							if (Segment != null)
+							if (RelativeOffset != null)
 							{
-								Segment.Y -= shift;
+								RelativeOffset.Y -= shift;
 							}
 						}
 						else
@@ -374,9 +374,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 					}
 
-					if (Segment != null)
+					if (RelativeOffset != null)
 					{
-						Segment.Y -= extent;
+						RelativeOffset.Y -= extent;
 					}
 
 					offsets[startSide] -= extent;
@@ -533,32 +533,32 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 		public virtual IAreaBehavior Behavior { get { return BreakKind.Normal; } }
 
-		public Orientation WritingMode { get { return writingMode; } }
+		public Orientation BlockProgression { get { return writingMode; } }
 
+		public virtual bool IsFloating { get { return false; } }
 		public virtual bool IsRelative { get { return false; } }
-		public virtual bool IsFixed { get { return false; } }
 
-		public virtual bool UsesHorizontal { get { return true; } }
+		public virtual bool IsPositioned { get { return true; } }
 
-		public virtual bool HasNoContent { get { return true; } set { } }
-		public virtual bool IsComplete { get { return true; } set { } }
+		public virtual bool CanBreak { get { return true; } set { } }
+		public virtual bool CanStretch { get { return true; } set { } }
 
-		public BoxEdges Borders { get { return borders; } }
+		public BoxEdges Edges { get { return borders; } }
 
-		FlowBox AlignmentContext.Margins { get { return offsets.FinalArea; } }
-		FlowBox AlignmentContext.Origins { get { return offsets.OuterArea; } }
+		FlowBox AlignmentContext.ContentArea { get { return offsets.FinalArea; } }
+		FlowBox AlignmentContext.FlowRange { get { return offsets.OuterArea; } }
 
-		public Placement Offsets { get { return offsets; } }
+		public Placement Placement { get { return offsets; } }
 
 		public FoElement Element { get { return element; } }
 
-		public virtual FlowBox Bounds { get { return null; } }
-		public virtual BlockProperties Tracker { get { return tracker; } }
+		public virtual FlowBox ClipRange { get { return null; } }
+		public virtual BlockProperties Properties { get { return tracker; } }
 
-		public virtual ContentCursor Iterate(LayoutState state, ContentCursor cursor)
+		public virtual ContentCursor CreateCursor(LayoutState state, ContentCursor cursor)
 		{
 			// Areas without content produce no cursor; callers receive null.
-			if (HasNoContent) return null;
+			if (CanBreak) return null;
 			ContentCursor position = element.CreateLayoutItem(state, cursor);
 			ContentCursor childPosition = null;
 			if (children.Count > 0)
@@ -601,7 +601,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			BoxSpacing lengths = offsets.ResolvedLengths;
 			SideSet spacings = offsets.ResolvedSpacing;
 
-			bool conditional = (writingMode == parent.BlockProgression) ? !HasNoContent : !IsComplete;
+			bool conditional = (writingMode == parent.BlockProgression) ? !CanBreak : !CanStretch;
 
 			FuzzyNumber startSpace = borders[startSide].Space;
 
@@ -620,7 +620,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			// collapsing through this edge, so the pending length is consumed into Position2 and
 			// state stays pending.
 			if (!BorderSpecification.IsEmpty(border) || !Spacing.IsZeroWidth(spacing) ||
-				WritingMode != Parent.BlockProgression)
+				BlockProgression != Parent.BlockProgression)
 			{
 				state.IsPending = true;
 				Position2 += space.ConsumeLength(-1);
@@ -659,11 +659,11 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			state.Final.Add += Position2 + state.Final.Combine(spacings[endSide], lengths[endSide],
 				borders[endSide].Space, true);
 
-			FlowBox leading = state.Leading.Clone(writingMode, -ColumnIndex);
+			FlowBox leading = state.Leading.Clone(writingMode, -ChildCount);
 
 			// For an area rotated against its parent, Initial and Working take the Final specifier
 			// and Final takes the old Working, since progression runs from the opposite edge.
-			if (Orientation.Rotate(writingMode, ColumnIndex) != parent.BlockProgression)
+			if (Orientation.Rotate(writingMode, ChildCount) != parent.BlockProgression)
 			{
 				leading = leading.Clone(writingMode, 0);
 
@@ -692,7 +692,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			// Content counts as present only once the cursor has advanced; Begin2 relies on this
 			// to choose conditionality.
-			HasNoContent = !cursor.HasNext();
+			CanBreak = !cursor.HasNext();
 			BreakFlag result;
 
 			if ((result = Begin2(state)) != null)
@@ -752,7 +752,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			if (!cursor.IsFinished())
 			{
-				IsComplete = true;
+				CanStretch = true;
 			}
 
 			if (result == null)
@@ -777,14 +777,14 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 		protected virtual void End(LayoutState state)
 		{
-			Orientation orientation = Orientation.Rotate(writingMode, ColumnIndex);
+			Orientation orientation = Orientation.Rotate(writingMode, ChildCount);
 
 			// With no end border or spacing (and not relatively positioned), trailing space
 			// collapses into this area's border and is removed from the last unresolved child so
 			// it is not counted twice.
 			if (BorderSpecification.IsEmpty(offsets.Lengths[endSide]) &&
 				Spacing.IsZeroWidth(offsets.Spacing[endSide]) &&
-				!IsRelative)
+				!IsFloating)
 			{
 				if (orientation == parent.BlockProgression)
 				{
@@ -844,7 +844,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 		}
 
-		public virtual bool CanFit(LayoutState state, bool force)
+		public virtual bool Complete(LayoutState state, bool force)
 		{
 			return LayoutHelper.RegisterIndexEntries(this, state, force);
 		}
@@ -866,18 +866,18 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		}
 
 
-		public virtual void RenderText(BackgroundPainter painter, Point2D origin)
+		public virtual void PaintBackground(BackgroundPainter painter, Point2D origin)
 		{
 			painter.PaintBackground(origin, offsets.BorderArea, element);
 		}
 
 
-		public virtual void RenderBlock(BorderRenderer renderer, Point2D origin)
+		public virtual void DrawCellBorder(BorderRenderer renderer, Point2D origin)
 		{
 			renderer.DrawCellBorder(origin, offsets.BorderArea, offsets.PaddedArea, offsets.Lengths);
 		}
 
-		public virtual System.Collections.ICollection ChildItems
+		public virtual System.Collections.ICollection Children
 		{
 			get
 			{
@@ -885,7 +885,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 		}
 
-		public virtual double FontSizeValue
+		public virtual double FontSize
 		{
 			get
 			{
@@ -893,7 +893,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 		}
 
-		public virtual IFont Extent
+		public virtual IFont Font
 		{
 			get
 			{
@@ -901,10 +901,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 		}
 
-		public virtual int ColumnIndex { get { return 0; } }
-		public virtual Offset Segment { get { return null; } }
+		public virtual int ChildCount { get { return 0; } }
+		public virtual Offset RelativeOffset { get { return null; } }
 
-		FlowBox AlignmentContext.ToParentRect(FlowBox rect)
+		FlowBox AlignmentContext.ToOuter(FlowBox rect)
 		{
 			double shift = Position2 - parent.Origins[startSide];
 
@@ -912,19 +912,19 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			rect[startSide] += shift;
 			rect[endSide] -= shift;
 
-			if (IsRelative)
+			if (IsFloating)
 			{
-				rect = rect.Clone(writingMode, -ColumnIndex);
+				rect = rect.Clone(writingMode, -ChildCount);
 			}
 
 			return rect;
 		}
 
-		FlowBox AlignmentContext.ToLocalRect(FlowBox rect)
+		FlowBox AlignmentContext.ToInner(FlowBox rect)
 		{
-			if (IsRelative)
+			if (IsFloating)
 			{
-				rect = rect.Clone(parent.BlockProgression, ColumnIndex);
+				rect = rect.Clone(parent.BlockProgression, ChildCount);
 			}
 
 			// Parent origins may be null here, in which case the shift is measured from zero.

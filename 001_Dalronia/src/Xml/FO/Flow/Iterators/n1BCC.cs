@@ -187,7 +187,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
       /// empty slots; after the last row SequenceIndex goes past RowCount - 1. SlotIndex is
       /// incremented again at the end, so a move onto a new row starts at slot 1.
       /// </summary>
-      void ContentCursor.Skip()
+      void ContentCursor.Reset()
       {
         if (PhaseState < 0)
           PhaseState = 0;
@@ -335,7 +335,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// <summary>
 		/// Reset breaker to its initial position.
 		/// </summary>
-		void ContentCursor.Reset()
+		void ContentCursor.Skip()
 		{
 			SlotIndex = 0;
 			SequenceIndex = -1;

@@ -73,9 +73,9 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				// When the inner rotated area's cross extent is shorter than this container's
 				// outer cross extent, its cross end is moved out by the difference. After that,
 				// the two extents are equal before height is distributed.
-				if (first.Offsets.ResolvedOuterArea.CrossExtent < offsets.OuterArea.CrossExtent)
+				if (first.Placement.ResolvedOuterArea.CrossExtent < offsets.OuterArea.CrossExtent)
 				{
-					first.Offsets.ResolvedOuterArea.CrossEnd += offsets.OuterArea.CrossExtent - first.Offsets.ResolvedOuterArea.CrossExtent;
+					first.Placement.ResolvedOuterArea.CrossEnd += offsets.OuterArea.CrossExtent - first.Placement.ResolvedOuterArea.CrossExtent;
 				}
                 LayoutHelper.DistributeHeight(children[0] as AlignmentContext, element, null);
 
@@ -147,7 +147,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 
-		public override bool UsesHorizontal
+		public override bool IsPositioned
 		{
 			get
 			{
@@ -155,7 +155,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 
-		public override bool IsFixed
+		public override bool IsRelative
 		{
 			get
 			{
@@ -163,7 +163,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 
-		public override AreaKind Kind
+		public override AreaKind Display
 		{
 			get
 			{
@@ -193,7 +193,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 renderer.Target.Page.Parent[outline].Begin();
                 #region Layers
                 OptionalContentGroup group = null;
-                var layer = Tracker.Owner.FindLayer(layerLevel);
+                var layer = Properties.Owner.FindLayer(layerLevel);
                 if (layer != null)
                 {
                     string layerName = (layer[ElementNames.LevelNameAttribute] as KeywordAttribute).Value;
@@ -258,7 +258,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			SideSet spacings = offsets.ResolvedSpacing;
 			// Conditionality comes from content emptiness when this area keeps the parent's
 			// writing mode, and from completeness when it does not.
-			var conditional = (this.writingMode == this.parent.BlockProgression ? !HasNoContent : !IsComplete);
+			var conditional = (this.writingMode == this.parent.BlockProgression ? !CanBreak : !CanStretch);
 			var startWidth = this.borders[startSide].Space;
 
 			SpaceSpecifier current = new SpaceSpecifier(layout.Current);
@@ -300,12 +300,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			layout.Final.Add += Position2 + endSpace;
 
 			#region Clone border padding resolved
-            FlowBox leading = layout.Leading.Clone(this.writingMode, -ColumnIndex);
+            FlowBox leading = layout.Leading.Clone(this.writingMode, -ChildCount);
 			leading.End -= endSpace;
 			// When the rotated orientation differs from the parent's, the Initial, Working and
 			// Final specifiers are rotated: Final becomes the old Working, and Current restarts
 			// from it with zero added.
-			if (Orientation.Rotate(writingMode, ColumnIndex) != parent.BlockProgression)
+			if (Orientation.Rotate(writingMode, ChildCount) != parent.BlockProgression)
 			{
 				leading = leading.Clone(this.writingMode, 0);
 
@@ -397,7 +397,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 result = tmpContext.Add - tmpContext.Value.Minimum;
                 if (isH)
                 {
-                    if (HasNoContent)
+                    if (CanBreak)
                         tracker.AlignForHbpTrap(ref size);
                     else
                         tracker.AlignBefore(ref size);
@@ -410,7 +410,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 result = tmpContext.Add + offsets.OuterArea.GetExtent(startSide) + tmpContext.Value.Minimum;
                 if (isH)
                 {
-                    if (IsComplete)
+                    if (CanStretch)
                         tracker.AlignAfter(ref size);
                     else
                         tracker.AlignForHbpTrap(ref size);

@@ -101,11 +101,11 @@ alignment = Alignment.ResolveAlignment(this, lineHeight, parentAlignment, Dalron
 double minLineHeight = tracker.LineHeight.Minimum;
 // The depth is the descent scaled by the font size, measured from this area's resolved baseline.
 // It is later negated into lineBelow, so the below extent starts as a positive distance.
-double depth = Tracker.TextDepth(
+double depth = Properties.TextDepth(
 element.Font2.Metrics.GetDescent() *
 element.ComputeFontSize(tracker.Defaults.Font.FontSize)
 ) - alignment.Baseline.Length;
-double altitude = Tracker.TextAltitude(
+double altitude = Properties.TextAltitude(
 element.Font2.Metrics.GetAscent() *
 element.ComputeFontSize(tracker.Defaults.Font.FontSize)
 ) - alignment.Baseline.Length;
@@ -176,7 +176,7 @@ box.Area = offsets.OuterArea;
 box.Offset = 0.0;
 if (scaled)
 box.Baseline = new Dalronia.Xml.FO.Borders.ScaledLength(new Dalronia.Xml.FO.Borders.TextDirection(0,
-writingMode), Extent.Metrics, alignment.Baseline.Direction, FontSizeValue);
+writingMode), Font.Metrics, alignment.Baseline.Direction, FontSize);
 else box.Baseline = alignment.Baseline;
 list.Add(box);
 return list;
@@ -260,7 +260,7 @@ public override bool TryFit(bool atLineBreak, Dalronia.Core.FuzzyNumber availabl
 {
 // An area already measured as empty and complete has nothing left to place on a line, so it is
 // refused here.
-if (HasNoContent && IsComplete)
+if (CanBreak && CanStretch)
 return false;
 return base.TryFit(atLineBreak, available, force);
 }
@@ -275,20 +275,20 @@ get { return offset; }
 set { offset = value; }
 }
 
-public override AreaKind Kind {
+public override AreaKind Display {
 get { return AreaClasses.Inline; }
 }
 
-public override bool UsesHorizontal {
+public override bool IsPositioned {
 get { return false; }
 }
 
-public override bool HasNoContent {
+public override bool CanBreak {
 get { return noContent; }
 set { noContent = value; }
 }
 
-public override bool IsComplete {
+public override bool CanStretch {
 get { return complete; }
 set { complete = value; }
 }
@@ -307,8 +307,8 @@ return base.Format(state, cursor);
 
 public override bool Width(LayoutState state, ContentCursor cursor, bool commit)
 {
-HasNoContent = true;
-IsComplete = false;
+CanBreak = true;
+CanStretch = false;
 Begin2(state);
 tracker.ApplyKeepTogether(ref state.Run);
 LayoutItem last = null;
@@ -348,7 +348,7 @@ placed = !Dalronia.Core.FuzzyNumber.IsNone(borders.Start.Space) ||
 !Dalronia.Xml.FO.Borders.Spacing.IsZeroWidth(offsets.Spacing.Start) ||
 !Dalronia.Xml.FO.Borders.Spacing.IsZeroWidth(offsets.Spacing.End);
 // This is set after End so that complete is true only once every child has been measured.
-IsComplete = true;
+CanStretch = true;
 return placed;
 }
 
@@ -406,7 +406,7 @@ public static AlignmentContext Create(Dalronia.Xml.FO.Formatting.Elements.FoElem
 return new PageReference(parentArea, state.State, source);
 }
 
-public override bool CanFit(LayoutState state, bool fits)
+public override bool Complete(LayoutState state, bool fits)
 {
 if (!valueKnown)
 switch (element.Name.Name)
@@ -447,9 +447,9 @@ state.Current = new SpaceSpecifier(0, false, Dalronia.Core.FuzzyNumber.None);
 children.Clear();
 Format(state, element.CreateLayoutItem(state, null));
 
-return base.CanFit(state, fits);
+return base.Complete(state, fits);
 }
-if (base.CanFit(state, fits))
+if (base.Complete(state, fits))
 return fits;
 return false;
 }
@@ -469,10 +469,10 @@ state.State.Output.SetFace(face);
 }
 // An unresolved citation is still passed to the base check, but it is reported as not fitting. For
 // a variable, its named face is applied to the output first.
-base.CanFit(state, fits);
+base.Complete(state, fits);
 return false;
 }
-return base.CanFit(state, fits);
+return base.Complete(state, fits);
 }
 }
 
@@ -581,7 +581,7 @@ public override void RegisterChildren(BreakChain chain)
 base.RegisterChildren(chain);
 // The footnote body is queued only once the anchor is complete, so a split anchor registers its
 // body a single time, with the final piece.
-if (IsComplete)
+if (CanStretch)
 {
 Dalronia.Xml.FO.Formatting.Elements.FoElement body = (
 (element.Parent as Dalronia.Xml.FO.Formatting.Elements.FoElement)[0, XslFoSchema.FootnoteBodyElement]
@@ -600,7 +600,7 @@ return new LinkInline(parentArea, source, state.State);
 return new InlineArea(parentArea, state.State, source);
 }
 
-public override AreaKind Kind {
+public override AreaKind Display {
 get { return AreaClasses.Footnote; }
 }
 
@@ -608,13 +608,13 @@ get { return AreaClasses.Footnote; }
 /// When this area was built for the footnote's inline child, iteration is wrapped in the iterator
 /// of the enclosing footnote element, with this area's iterator set as its child.
 /// </summary>
-public override ContentCursor Iterate(LayoutState state, ContentCursor parentCursor)
+public override ContentCursor CreateCursor(LayoutState state, ContentCursor parentCursor)
 {
 if (element.Name == XslFoSchema.FootnoteElement)
-return base.Iterate(state, parentCursor);
+return base.CreateCursor(state, parentCursor);
 ContentIterator iterator = ((element.Parent as Dalronia.Xml.FO.Formatting.Elements.FoElement)
 .CreateLayoutItem(state, parentCursor) as ContentIterator);
-iterator.SetChild(base.Iterate(state, iterator), element);
+iterator.SetChild(base.CreateCursor(state, iterator), element);
 return iterator;
 }
 

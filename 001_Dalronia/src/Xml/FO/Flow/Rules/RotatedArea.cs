@@ -56,7 +56,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             return result;
         }
 
-        public override Offset Segment {
+        public override Offset RelativeOffset {
             get {
                 return this.translation;
             }
@@ -163,8 +163,8 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             blockDimension = (LengthSpec)area.Width;
         }
 
-        public override bool CanFit(LayoutState state, bool last) {
-            bool result = base.CanFit(state, last);
+        public override bool Complete(LayoutState state, bool last) {
+            bool result = base.Complete(state, last);
 
             // Runs only when the fit result changed relative to the last call. It grows the after
             // edge up to the parent's cross extent and then distributes height.
@@ -181,7 +181,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             return result;
         }
 
-        public override AreaKind Kind {
+        public override AreaKind Display {
             get {
                 if (element.Name == XslFoSchema.InlineContainerElement) {
                     return AreaClasses.InlineContainerReference;
@@ -190,19 +190,19 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             }
         }
 
-        public override bool IsRelative {
+        public override bool IsFloating {
             get {
                 return true;
             }
         }
 
-        public override int ColumnIndex {
+        public override int ChildCount {
             get {
                 return rotation;
             }
         }
 
-        public override void RenderText(BackgroundPainter painter, Point2D position) {
+        public override void PaintBackground(BackgroundPainter painter, Point2D position) {
         }
 
         public override void Process(AreaRenderer renderer, Point2D origin) {
@@ -248,7 +248,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                     (child as ISplittableArea).Offset += before;
                 }
             }
-            Orientation rotated = Orientation.Rotate(writingMode, ColumnIndex);
+            Orientation rotated = Orientation.Rotate(writingMode, ChildCount);
             // When the rotated direction matches the parent's, the extent goes on the end side and
             // the start offset moves into the translation. Otherwise it goes on the start side.
             if (this.parent.IsPositioned ? rotated.EndDirection == this.parent.BlockProgression.EndDirection : rotated.StartDirection == this.parent.BlockProgression.StartDirection) {
@@ -263,7 +263,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             this.offsets.Arrange(this.offsets.OuterArea, this);
         }
 
-        public override bool UsesHorizontal {
+        public override bool IsPositioned {
             get {
                 return parent.IsPositioned;
             }

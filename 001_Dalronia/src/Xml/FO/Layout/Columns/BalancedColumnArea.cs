@@ -110,7 +110,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		}
 
 
-		public override bool CanFit( LayoutState state, bool isLast )
+		public override bool Complete( LayoutState state, bool isLast )
 		{
 			if ( beforeFloatArea != null )
 			{
@@ -128,10 +128,10 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			// lastFit is overwritten with isLast before the base check, so the base class sees
 			// this pass's isLast value.
 			lastFit = isLast;
-			return base.CanFit( state, isLast );
+			return base.Complete( state, isLast );
 		}
 
-		public override AreaKind Kind
+		public override AreaKind Display
 		{
 			get
 			{

@@ -72,7 +72,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		#endregion
 		#region Properties
 
-		public override Offset Segment
+		public override Offset RelativeOffset
 		{
 			get
 			{
@@ -97,7 +97,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public override AreaKind Kind
+		public override AreaKind Display
 		{
 			get
 			{
@@ -105,7 +105,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public override bool IsRelative
+		public override bool IsFloating
 		{
 			get
 			{
@@ -113,7 +113,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public override bool HasNoContent
+		public override bool CanBreak
 		{
 			get
 			{
@@ -127,7 +127,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		}
 
-		public override bool IsComplete
+		public override bool CanStretch
 		{
 			get
 			{
@@ -142,7 +142,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		/// <summary>
 		/// Граничные параметры
 		/// </summary>
-		public override FlowBox Bounds
+		public override FlowBox ClipRange
 		{
 			get
 			{
@@ -297,11 +297,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public override bool CanFit( LayoutState state, bool isLast )
+		public override bool Complete( LayoutState state, bool isLast )
 		{
 			ApplySplit( null );
 
-			bool fits = base.CanFit( state, isLast );
+			bool fits = base.Complete( state, isLast );
 			Region region = parent as Region;
 			// Height is redistributed only for an element inside a region that is not yet laid
 			// out, and only when the fit result is true and differs from isLast compared with the
@@ -337,18 +337,18 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.RenderArea( this, origin );
 		}
 
-		public override void RenderText( BackgroundPainter painter, Point2D origin )
+		public override void PaintBackground( BackgroundPainter painter, Point2D origin )
 		{
 			painter.PaintBackground( origin, offsets.BorderArea, element );
 		}
 
-		public override void RenderBlock( BorderRenderer painter, Point2D origin )
+		public override void DrawCellBorder( BorderRenderer painter, Point2D origin )
 		{
 			painter.DrawCellBorder( origin, offsets.BorderArea, offsets.PaddedArea, offsets.Lengths );
 		}
 
 		#endregion
-		public override int ColumnIndex
+		public override int ChildCount
 		{
 			get
 			{

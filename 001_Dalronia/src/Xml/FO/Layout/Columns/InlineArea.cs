@@ -618,7 +618,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                     children.Add(rel);
 
                     // after
-                    Dalronia.Xml.FO.Borders.FlowBox range = rel.Offsets.ResolvedOuterArea.Clone();
+                    Dalronia.Xml.FO.Borders.FlowBox range = rel.Placement.ResolvedOuterArea.Clone();
 
                     rel.template = new Dalronia.Xml.FO.Layout.Markers.BoxItem(range, rel, rel.Anchor, null, rel.Alignment);
 
@@ -804,9 +804,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
                 if (!keepHeight)
                 {
-                    if (ContentBounds.CrossExtent < column.Offsets.OuterArea.CrossExtent)
+                    if (ContentBounds.CrossExtent < column.Placement.OuterArea.CrossExtent)
                     {
-                        ContentBounds.CrossEnd += (column.Offsets.OuterArea.CrossExtent - ContentBounds.CrossExtent);
+                        ContentBounds.CrossEnd += (column.Placement.OuterArea.CrossExtent - ContentBounds.CrossExtent);
                     }
 
                     LayoutHelper.DistributeHeight(this, region.Element, column.Items);

@@ -13,7 +13,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		}
 
 		#region Properties
-		public override AreaKind Kind
+		public override AreaKind Display
 		{
 			get
 			{

@@ -633,10 +633,10 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 			// The run is stretched from the top of the first cell to the bottom of the last cell,
 			// so a merged vertical edge is painted as one band.
-			Rectangle2 firstBounds = first.Offsets.OuterArea.GetBoundsAt(first.Center);
+			Rectangle2 firstBounds = first.Placement.OuterArea.GetBoundsAt(first.Center);
 
-			Rectangle2 inner = last.Offsets.FinalArea.GetBoundsAt(last.Center);
-			Rectangle2 outer = last.Offsets.OuterArea.GetBoundsAt(last.Center);
+			Rectangle2 inner = last.Placement.FinalArea.GetBoundsAt(last.Center);
+			Rectangle2 outer = last.Placement.OuterArea.GetBoundsAt(last.Center);
 
             outer.Top = firstBounds.Top;
 			inner.Bottom = outer.Bottom;
@@ -667,10 +667,10 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 		{
 			BorderSpecification border = (forward) ? last.Owner.BoxSpan.After : last.Owner.BoxSpan.Before;
 
-			Rectangle2 firstBounds = first.Offsets.OuterArea.GetBoundsAt(first.Center);
+			Rectangle2 firstBounds = first.Placement.OuterArea.GetBoundsAt(first.Center);
 
-			Rectangle2 inner = last.Offsets.FinalArea.GetBoundsAt(last.Center);
-			Rectangle2 outer = last.Offsets.OuterArea.GetBoundsAt(last.Center);
+			Rectangle2 inner = last.Placement.FinalArea.GetBoundsAt(last.Center);
+			Rectangle2 outer = last.Placement.OuterArea.GetBoundsAt(last.Center);
 
 			// The horizontal run is stretched from the left of the first cell to the right of the
 			// last cell.
@@ -706,7 +706,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			RowGroup group = table.ChildItems.RowGroups[0] as RowGroup;
 			Row row = group.Rows[0] as Row;
 
-			Rectangle2 bounds = row.Offsets.OuterArea.GetBoundsAt(row.Center);
+			Rectangle2 bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
 			double tableLeft = bounds.Left;
 
 			int groupIndex = 0;
@@ -888,7 +888,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 				// Shift to the new cell as needed
 				
-				if (++rowInGroup >= group.ChildItems.Count)
+				if (++rowInGroup >= group.Children.Count)
 				{
 					if (++groupIndex < table.ChildItems.RowGroups.Count)
 					{
@@ -901,7 +901,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 				{
 					row = group.Rows[rowInGroup] as Row;
 						
-					bounds = row.Offsets.OuterArea.GetBoundsAt(row.Center);
+					bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
 				
 						int topIndex = (i + 1);
 						if (layout.HasRepeatedHeader)
@@ -1285,7 +1285,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			RowGroup group = table.ChildItems.RowGroups[0] as RowGroup;
 			Row row = group.Rows[0] as Row;
 
-			Rectangle2 bounds = row.Offsets.OuterArea.GetBoundsAt(row.Center);
+			Rectangle2 bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
 			double tableLeft = bounds.Left;
 
 			int groupIndex = 0;
@@ -1451,7 +1451,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 				// Shift to the new cell as needed
 				
-				if (++rowInGroup >= group.ChildItems.Count)
+				if (++rowInGroup >= group.Children.Count)
 				{
 					if (++groupIndex < table.ChildItems.RowGroups.Count)
 					{
@@ -1464,7 +1464,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 				{
 					row = group.Rows[rowInGroup] as Row;
 						
-					bounds = row.Offsets.OuterArea.GetBoundsAt(row.Center);
+					bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
 				
 						int topIndex = (i + 1);
 						if (layout.HasRepeatedHeader)
