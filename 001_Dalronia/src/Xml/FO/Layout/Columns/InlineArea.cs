@@ -62,7 +62,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public void Justify(SpaceSpecifier space, ref Dalronia.Core.FloatBounds bounds, bool first, ref double value, bool before, LayoutState context)
+        public void Layout(SpaceSpecifier space, ref Dalronia.Core.FloatBounds bounds, bool first, ref double value, bool before, LayoutState context)
         {
             space = new SpaceSpecifier(space);
 
@@ -128,7 +128,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public void PlaceChildren(SpaceSpecifier space, bool before)
+        public void ApplySpace(SpaceSpecifier space, bool before)
         {
             // The specifier is copied so the caller's instance is not changed. Its consumed length
             // is folded into Add, and the specifier is then treated as conditional.
@@ -335,23 +335,23 @@ namespace Dalronia.Xml.FO.Layout.Columns
             return splitArea;
         }
 
-        public void ClearBreak(LevelTable levels)
+        public void FillLevels(LevelTable levels)
         {
 
         }
 
-        public double MeasureDepth(double length, LevelTable levels, int level)
+        public double GetLevelHeight(double length, LevelTable levels, int level)
         {
             return 0.0;
         }
 
-        public bool TryFit(bool conditional, Dalronia.Core.FuzzyNumber length, bool before)
+        public bool Adjust(bool conditional, Dalronia.Core.FuzzyNumber length, bool before)
         {
             return false;
         }
 
 
-        public bool IsLaidOut
+        public bool IsDirty
         {
             get
             {
@@ -362,7 +362,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public double BlockPosition
+        public double Offset
         {
             get
             {
@@ -618,7 +618,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                     children.Add(rel);
 
                     // after
-                    Dalronia.Xml.FO.Borders.FlowBox range = rel.Offsets.ResolvedOuterArea.Clone();
+                    Dalronia.Xml.FO.Borders.FlowBox range = rel.Placement.ResolvedOuterArea.Clone();
 
                     rel.template = new Dalronia.Xml.FO.Layout.Markers.BoxItem(range, rel, rel.Anchor, null, rel.Alignment);
 
@@ -804,9 +804,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
                 if (!keepHeight)
                 {
-                    if (ContentBounds.CrossExtent < column.Offsets.OuterArea.CrossExtent)
+                    if (ContentBounds.CrossExtent < column.Placement.OuterArea.CrossExtent)
                     {
-                        ContentBounds.CrossEnd += (column.Offsets.OuterArea.CrossExtent - ContentBounds.CrossExtent);
+                        ContentBounds.CrossEnd += (column.Placement.OuterArea.CrossExtent - ContentBounds.CrossExtent);
                     }
 
                     LayoutHelper.DistributeHeight(this, region.Element, column.Items);
