@@ -1,5 +1,6 @@
 namespace Dalronia.Xml
 {
+    using IG_Attribute = Dalronia.Xml.IAttributeValue;
     internal class AttributeParser
     {
         /// <summary>

@@ -3,11 +3,13 @@ using System.Xml;
 using Dalronia.Xml.FO.Formatting;
 using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Attributes;
-using Dalronia.Xml.FO.Attributes.Conversions;
 using Dalronia.Unicode;
 
 namespace Dalronia.Xml.n00D4
 {
+	using ElementName = Dalronia.Xml.PropertyName;
+	using ContentNode = Dalronia.Xml.IDocumentElement;
+
 	internal class Element: IXmlElement, IXmlLineInfo
 	{
 		public Element(ElementName name, IXmlElement parentElement, ContentNode context, IXmlLineInfo lineInfo)
@@ -33,7 +35,7 @@ namespace Dalronia.Xml.n00D4
 		/// The base element adds nothing to the list. FoElement overrides this to apply the filter
 		/// table.
 		/// </summary>
-		public virtual void Load(IList list, Element parentElement, object state, n2551.n255A loader)
+		public virtual void Load(IList list, Element parentElement, object state, Dalronia.Xml.Parsing.IParserContext loader)
 		{}
 		public virtual IAttributeCollection Attributes{get{return attributeSet;} set{attributeSet = value;}}
 		
@@ -41,10 +43,16 @@ namespace Dalronia.Xml.n00D4
 		/// Stores the item list as given, without copying it. The attributes argument is ignored
 		/// here.
 		/// </summary>
-		public virtual IXmlElement SetContents(IAttributeCollection attributes, IList items, Core.ProgressTracker progress)
+		public virtual IXmlElement SetContents(IAttributeCollection attributes, IList items, Dalronia.Core.ProgressTracker progress)
 		{
 			contents = items;
 			return this;
+		}
+
+		IDocumentElement IXmlElement.Owner{get{return elementContext;}}
+		IXmlElement IXmlElement.CreateElement(IAttributeCollection attributes, IList items, Dalronia.Core.ProgressTracker progress)
+		{
+			return SetContents(attributes, items, progress);
 		}
 
 		public int LineNumber{get{return line;}}

@@ -3,11 +3,14 @@ using System.Xml;
 
 namespace Dalronia.Xml.n00D4
 {
+	using ElementName = Dalronia.Xml.PropertyName;
+	using ContentNode = Dalronia.Xml.IDocumentElement;
+	using ResolveContext = Dalronia.Xml.n00D4.LengthContext;
 
 	/// <summary>
 	/// Реализует базовый функционал создания и разбора элементов xml-документа
 	/// </summary>
-	internal class Factory : Dalronia.Xml.n2551.n255A
+	internal class Factory : Dalronia.Xml.Parsing.IParserContext
 	{
 		#region Конструкторы
 		

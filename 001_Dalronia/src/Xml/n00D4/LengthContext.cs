@@ -2,6 +2,9 @@ using System.Collections;
 
 namespace Dalronia.Xml.n00D4
 {
+	using AttributeValue = Dalronia.Xml.IAttributeValue;
+	using ImageMarker = Dalronia.Xml.INamedAttribute;
+	using ExpressionFunction = Dalronia.Xml.AttributeFunction;
 	/// <summary>
 	/// Converts lengths to points and holds the functions and attribute values used when
 	/// expressions are evaluated.
@@ -73,7 +76,7 @@ namespace Dalronia.Xml.n00D4
 			set { enabled = value; }
 		}
 
-		double IContext.GetBaseLength( PropertyName property )
+		double IContext.GetNumber( PropertyName property )
 		{
 			return double.NaN;
 		}
@@ -138,6 +141,21 @@ namespace Dalronia.Xml.n00D4
 		public virtual object GetSourceLocation()
 		{
 			return null;
+		}
+
+		LengthValue IContext.Resolve( ref LengthValue length )
+		{
+			return ToPoints( ref length );
+		}
+
+		IAttributeValue IContext.FindAttribute( INamedAttribute name )
+		{
+			return ResolveAttribute( name );
+		}
+
+		object IContext.GetValue()
+		{
+			return GetSourceLocation();
 		}
 	}
 }

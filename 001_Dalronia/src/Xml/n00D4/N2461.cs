@@ -1,7 +1,10 @@
 namespace Dalronia.Xml.n00D4 {
   using System;
   using Dalronia.Core;
-  using Dalronia.Xml.Factories;
+  using ImageMarker = Dalronia.Xml.INamedAttribute;
+  using FoTextAttribute = Dalronia.Xml.IStringAttribute;
+  using ContentNode = Dalronia.Xml.IDocumentElement;
+  using IFactoryElement = Dalronia.Xml.Parsing.IParserContext;
   using System.Xml;
 
   /// <summary>
@@ -22,6 +25,14 @@ namespace Dalronia.Xml.n00D4 {
     }
 
     public PropertyName Identifier
+    {
+      get
+      {
+        return name;
+      }
+    }
+
+    PropertyName INamedAttribute.Name
     {
       get
       {

@@ -3,6 +3,7 @@ namespace Dalronia.Xml.n00D4
 	using System;
 
 	using Dalronia.Xml.FO.Attributes;
+	using IPropertyValue = Dalronia.Xml.IAttributeValue;
 
 	/// <summary>
 	/// Base for a property made of several sub-values, stored in one array indexed by
@@ -14,6 +15,14 @@ namespace Dalronia.Xml.n00D4
 		protected IPropertyValue[] items;
 
 		public abstract NameTable PropertyNames { get; }
+
+		NameTable IAttributeCollection.Owner
+		{
+			get
+			{
+				return PropertyNames;
+			}
+		}
 
 		#region IPropertyValue Members
 		int IPropertyValue.Type
@@ -41,19 +50,19 @@ namespace Dalronia.Xml.n00D4
 		}
 
 		// should never be called
-		LengthValue IPropertyValue.GetLength(IContext context, double reference)
+		LengthValue IPropertyValue.ToLength(IContext context, double reference)
 		{
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
 
 		// should never be called
-		LengthValue IPropertyValue.GetLength(IContext context, PropertyName propertyName)
+		LengthValue IPropertyValue.ToLength(IContext context, PropertyName propertyName)
 		{
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
 
 		// should never be called
-		LengthValue IPropertyValue.GetLength(IContext context, PropertyName propertyName, PropertyName name)
+		LengthValue IPropertyValue.ToLength(IContext context, PropertyName propertyName, PropertyName name)
 		{
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
