@@ -4,7 +4,6 @@ using System.Collections;
 using System.Drawing;
 using System.Text;
 using Dalronia.Xml.Schema;
-using Dalronia.Xml.Dom.Xsl;
 using Dalronia.Data;
 
 namespace Dalronia.XML

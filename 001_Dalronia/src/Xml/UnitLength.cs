@@ -1,7 +1,6 @@
 using System.Drawing;
 using System;
 using System.Windows.Forms;
-using Dalronia.Xml.Dom.Svg;
 using Dalronia.Data;
 using System.Text;
 

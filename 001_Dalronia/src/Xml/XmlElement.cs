@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using n22D4 = Dalronia.Xml.LineInfo;
 
 namespace Dalronia.Xml
 {

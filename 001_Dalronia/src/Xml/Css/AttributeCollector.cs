@@ -2,9 +2,10 @@ namespace Dalronia.XML.Css
 {
 	using Dalronia.XML;
 	using Dalronia.XML.Css;
+	using Node = Dalronia.XML.XmlTreeElement;
 
 	/// <summary>
-	/// Gathers declaration values into two lists, normal and important. IsImportant chooses which
+	/// Gathers declaration values into two lists, normal and important. Important chooses which
 	/// list Attributes returns, so set it before adding values.
 	/// </summary>
 	internal class AttributeCollector : Node
@@ -20,7 +21,7 @@ namespace Dalronia.XML.Css
 			this.document = document;
 		}
 
-		public ValueCollection Attributes
+		public override ValueCollection Attributes
 		{
 			get
 			{
@@ -40,7 +41,7 @@ namespace Dalronia.XML.Css
 			}
 		}
 
-		public bool IsImportant
+		public bool Important
 		{
 			set 
 			{

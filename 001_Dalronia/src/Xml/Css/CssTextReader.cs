@@ -428,10 +428,29 @@ namespace Dalronia.XML.Css
                 return href;
             }
         }
-        public CssTextReader.ReaderState NodeType
+        public CssTextReader.ReaderState State
         {
             get
             { return state; }
+        }
+
+        // A style sheet is read as rules, not as a stream of XML nodes, so the node-stream
+        // members of XmlReaderBase are not available on this reader.
+        public override XmlNodeType NodeType
+        {
+            get { throw new System.NotSupportedException("CssTextReader reads rules, not XML nodes"); }
+        }
+        public override bool IsEmptyElement
+        {
+            get { throw new System.NotSupportedException("CssTextReader reads rules, not XML nodes"); }
+        }
+        public override bool MoveToFirstAttribute()
+        {
+            throw new System.NotSupportedException("CssTextReader reads rules, not XML nodes");
+        }
+        public override void Skip()
+        {
+            throw new System.NotSupportedException("CssTextReader reads rules, not XML nodes");
         }
         public StyleSheetLoader.MediaTypes Media
         {

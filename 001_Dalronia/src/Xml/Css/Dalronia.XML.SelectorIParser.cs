@@ -42,7 +42,7 @@ namespace Dalronia.XML.Css
 			int childCount=0;
 			while(reader.Read())
 			{
-				switch(reader.NodeType)
+				switch(reader.State)
 				{
 					case CssTextReader.ReaderState.Selector:
 						// A selector group such as "a, b" arrives as several Selector nodes before
@@ -134,7 +134,7 @@ namespace Dalronia.XML.Css
 			{
 				while(reader.Read())
 				{
-					switch(reader.NodeType)
+					switch(reader.State)
 					{
 						case CssTextReader.ReaderState.Selector:
 							result.Add(new SelectorEntry(new CompoundSelector(reader.Selectors, reader.Media, reader.Flags)));

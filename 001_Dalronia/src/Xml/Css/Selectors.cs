@@ -1,6 +1,7 @@
 using System;
 
 namespace Dalronia.XML.Css {
+    using Element2 = Dalronia.XML.XmlTreeElement;
 
     /// <summary>
     /// None is 1 rather than 0, so a zero value has no named member and a test for None must check

@@ -47,6 +47,14 @@ namespace Dalronia.XML.Css
 			return entries[type] as Resource;
 		}
 
+		/// <summary>
+		/// Drops the style sheets parsed so far; a later load parses them again.
+		/// </summary>
+		public override void Dispose()
+		{
+			cache.Clear();
+		}
+
 		#endregion
 
 		public RuleCollection LoadStyleSheet(string uri, ElementInfo element, StyleSheetLoader.MediaTypes media)
