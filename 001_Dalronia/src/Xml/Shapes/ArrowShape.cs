@@ -31,7 +31,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// Builds a single line from 'from' to 'to' in local shape space, then adds an arrowhead
 		/// when the style asks for one.
 		/// </summary>
-		public override void BuildPath()
+		public override void OnRendering()
 		{
 			ArrayList objects = new ArrayList();
 

@@ -1,5 +1,8 @@
 namespace Dalronia.XML.Shapes
 {
+    using AttributeKey = Dalronia.XML.QualifiedName;
+    using NodeContext = Dalronia.XML.IXmlNode;
+    using NodeSource = Dalronia.XML.ElementInfo;
     internal class BehaviorSettings : FormulaShape
     {
         /// <summary>

@@ -4,6 +4,10 @@ using System.Collections;
 
 namespace Dalronia.XML.Shapes
 {
+    using AttributeKey = Dalronia.XML.QualifiedName;
+    using NodeContext = Dalronia.XML.IXmlNode;
+    using NodeSource = Dalronia.XML.ElementInfo;
+    using DoubleValue = Dalronia.XML.NumberLength;
     /// <summary>
     /// Outline of a rectangle with rounded corners, sized from the parent group's bounds, with the
     /// corner size set by an arc-size attribute.
@@ -26,7 +30,7 @@ namespace Dalronia.XML.Shapes
 
 		}
 
-		public override void BuildGeometry()
+		public override void OnRendering()
 		{
             // The extent has to be set before Path.Init so the path sees the group's current width
             // and height.

@@ -107,7 +107,7 @@ namespace Dalronia.XML.Shapes {
             }
         }
 
-		public virtual void ApplyStyleSizes( Core.Rectangle2 bounds) {
+		public virtual void Arrange( Core.Rectangle2 bounds) {
 
 			UnitLength width = Style.GetValue(VmlSchema.Width) as UnitLength;
 			UnitLength height = Style.GetValue(VmlSchema.Height) as UnitLength;
@@ -151,7 +151,7 @@ namespace Dalronia.XML.Shapes {
 			// subtree.
 			foreach( XmlTreeElement e in Children) {
 				if( e is DrawingElement)
-					((DrawingElement) e).ApplyStyleSizes( bounds);
+					((DrawingElement) e).Arrange( bounds);
 			}
 		}
 

@@ -9,6 +9,11 @@ using Dalronia.XML.Vml.Drawing;
 
 namespace Dalronia.XML.Shapes
 {
+    using AttributeKey = Dalronia.XML.QualifiedName;
+    using NodeContext = Dalronia.XML.IXmlNode;
+    using NodeSource = Dalronia.XML.ElementInfo;
+    using AttributeValue = Dalronia.XML.Token;
+    using DoubleValue = Dalronia.XML.NumberLength;
     /// <summary>
     /// Fill settings read from a shape's attributes, which paint the shape with a solid,
     /// linear-gradient or radial-gradient colour.

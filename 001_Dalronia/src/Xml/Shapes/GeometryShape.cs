@@ -1,4 +1,7 @@
 namespace Dalronia.XML.Shapes  {
+    using AttributeKey = Dalronia.XML.QualifiedName;
+    using NodeContext = Dalronia.XML.IXmlNode;
+    using NodeSource = Dalronia.XML.ElementInfo;
     internal class GeometryShape : FormulaShape {
         public virtual void OnRendering() {
         }

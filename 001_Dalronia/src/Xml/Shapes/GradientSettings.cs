@@ -1,4 +1,4 @@
-using Dalronia.Core.Source;
+using static Dalronia.Core.Source;
 using Dalronia.Drawing.Document;
 using System.IO;
 using Dalronia.Drawing;

@@ -6,6 +6,11 @@ using Dalronia.XML.Vml.Drawing;
 
 namespace Dalronia.XML.Shapes
 {
+    using AttributeKey = Dalronia.XML.QualifiedName;
+    using NodeContext = Dalronia.XML.IXmlNode;
+    using NodeSource = Dalronia.XML.ElementInfo;
+    using AttributeValue = Dalronia.XML.Token;
+    using DoubleValue = Dalronia.XML.NumberLength;
     /// <summary>
     /// Outline style: reads colour, width, dash and arrow attributes, then writes them to the page
     /// before the path is stroked.

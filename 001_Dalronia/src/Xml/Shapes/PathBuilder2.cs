@@ -1,4 +1,7 @@
 namespace Dalronia.XML.Shapes {
+    using AttributeKey = Dalronia.XML.QualifiedName;
+    using NodeContext = Dalronia.XML.IXmlNode;
+    using NodeSource = Dalronia.XML.ElementInfo;
 	internal class PathBuilder2 : GeometryShape {
 		public PathBuilder2(AttributeKey name, NodeContext context, NodeSource source) : base(name, context, source) { }
 		public override void OnRendering() {

@@ -6,6 +6,10 @@ using Point = Dalronia.Core.Point;
 
 namespace Dalronia.XML.Shapes
 {
+    using AttributeKey = Dalronia.XML.QualifiedName;
+    using NodeContext = Dalronia.XML.IXmlNode;
+    using NodeSource = Dalronia.XML.ElementInfo;
+    using AttributeValue = Dalronia.XML.Token;
     /// <summary>
     /// Draws one path element of a FormulaShape: Init reads the path data and flags, then Draw
     /// turns each path command into PDF path operators through the shape's transform.

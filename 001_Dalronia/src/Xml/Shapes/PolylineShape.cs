@@ -32,7 +32,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
         public PolylineShape(QualifiedName name, IXmlNode parent, ElementInfo info)
               : base(name, parent, info) { }
-        public override void BuildPath()
+        public override void OnRendering()
         {
             System.Collections.ArrayList list = new ArrayList();
 
@@ -70,7 +70,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             Path.PathData = new PathData2(list);
         }
 
-        public override void ComputeBounds(Rectangle2 boundRect)
+        public override void Arrange(Rectangle2 boundRect)
         {
             double minX = Double.PositiveInfinity;
             double maxX = Double.NegativeInfinity;

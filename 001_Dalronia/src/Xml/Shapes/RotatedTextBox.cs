@@ -9,6 +9,11 @@ using Dalronia.Unicode;
 
 namespace Dalronia.XML.Shapes
 {
+    using StyleValue = Dalronia.XML.IdentifierValue;
+    using AttributeKey = Dalronia.XML.QualifiedName;
+    using NodeContext = Dalronia.XML.IXmlNode;
+    using NodeSource = Dalronia.XML.ElementInfo;
+    using DoubleValue = Dalronia.XML.NumberLength;
 using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Draws a text box's content stream inside the shape's padded bounds, optionally turned a

@@ -8,6 +8,11 @@ using Dalronia.XML.Vml.Drawing;
 
 namespace Dalronia.XML.Shapes
 {
+    using AttributeKey = Dalronia.XML.QualifiedName;
+    using NodeContext = Dalronia.XML.IXmlNode;
+    using NodeSource = Dalronia.XML.ElementInfo;
+    using AttributeValue = Dalronia.XML.Token;
+    using DoubleValue = Dalronia.XML.NumberLength;
 using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Draws a single or double drop shadow by drawing the shape's path again, offset and
@@ -149,7 +154,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         /// Если есть "тень", расширить bounds на размер x, y "тени"
         /// </summary>
         /// <param name="bounds">bounds текущей фигуры</param>
-        public override void AdjustBounds(Rectangle2 bounds)
+        public override void Arrange(Rectangle2 bounds)
         {
             double x=offset.X==null?0:offset.X.GetLength(LengthContext.Fraction, context);
             double y = offset.Y == null ? 0 : offset.Y.GetLength(LengthContext.Fraction, context);

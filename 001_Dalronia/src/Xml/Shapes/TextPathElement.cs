@@ -9,6 +9,12 @@ using Dalronia.Core;
 
 namespace Dalronia.XML.Shapes
 {
+    using StyleValue = Dalronia.XML.IdentifierValue;
+    using AttributeKey = Dalronia.XML.QualifiedName;
+    using NodeContext = Dalronia.XML.IXmlNode;
+    using NodeSource = Dalronia.XML.ElementInfo;
+    using AttributeValue = Dalronia.XML.Token;
+    using DoubleValue = Dalronia.XML.NumberLength;
 using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Lays out a single text string with one font at a fixed size and maps it onto the shape's

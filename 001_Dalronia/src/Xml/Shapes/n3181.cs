@@ -33,7 +33,7 @@ namespace Dalronia.XML.Shapes {
         /// BuildPath changes the angle fields in place from degrees to radians. A second call would
         /// convert them again.
         /// </summary>
-        public override void BuildPath() {
+        public override void OnRendering() {
             ArrayList list = new ArrayList();
             this.startAngle = ((this.startAngle / 180) * 3.1415926535897931);
             this.endAngle = ((this.endAngle / 180) * 3.1415926535897931);
@@ -108,7 +108,7 @@ namespace Dalronia.XML.Shapes {
                 base(name, parent, info) {
         }
         
-        public override void BuildPath() {
+        public override void OnRendering() {
             ArrayList list = new ArrayList();
             // The first number of each segment carries the command, and the following numbers use
             // None. The order is move, then two control points, then the end point.
