@@ -6,6 +6,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
   public class VisibilityAttribute : EnumAttributeBase
   {
     /// <summary>
@@ -29,9 +34,9 @@ namespace Dalronia.Formatting.Attributes
 
     public override void Parse(ParseContext reader, IXmlNode node, IXmlLineInfo xmlInfo, XmlTree tree)
     {
-      if (n2F3A(reader, node, values) == false)
+      if (TryReadKeyword(reader, node, values) == false)
       {
-        n2F0C(reader, node, xmlInfo, tree);
+        ReportInvalidValue(reader, node, xmlInfo, tree);
       }
     }
   }

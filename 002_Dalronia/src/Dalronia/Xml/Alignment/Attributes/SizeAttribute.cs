@@ -6,6 +6,10 @@ using System.Xml;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using LineInfo = Dalronia.Xml.XmlTree;
+	using TreeNode2 = Dalronia.Xml.IXmlNode;
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
 	public class SizeAttribute : CssValueParser
 	{
 		internal SizeAttribute(Tag tag, Tag ownerTag)
@@ -45,7 +49,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 				return;
 			}
 
-			n2F0C(value, node, lineInfo, location);
+			ReportInvalidValue(value, node, lineInfo, location);
 		}
 	}
 }

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     using Dalronia.Xml.Attributes;
 
     /// <summary>
@@ -25,8 +28,8 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// The paper names are matched in upper case as written here, such as "A4".
         /// </summary>
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
             Landscape, "landscape",
@@ -62,7 +65,7 @@ namespace Dalronia.Xml.Css.Attributes
                 if (i == text.Length && list.Items.Count > 0 && list.Items.Count < 3)
                     node.Attributes[(PropertyName)this] = list;
                 else
-                    n34D6(text, node, lineInfo, tree);
+                    ReportInvalidValue(text, node, lineInfo, tree);
             }
         }
     }

@@ -1,5 +1,9 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
+	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
     using Dalronia.Xml.Attributes;
 
     /// <summary>
@@ -8,8 +12,8 @@ namespace Dalronia.Xml.Css.Attributes
     /// </summary>
     internal class ShadowListProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             None, "none");
 
@@ -43,7 +47,7 @@ namespace Dalronia.Xml.Css.Attributes
                         }
                         else
                         {
-                            n34D6(text, node, lineInfo, tree);
+                            ReportInvalidValue(text, node, lineInfo, tree);
                             return;
                         }
                     }
@@ -53,7 +57,7 @@ namespace Dalronia.Xml.Css.Attributes
                     // n34D6.
                     if ((length = ReadNumberValue(text, ref i, node)) == null)
                     {
-                        n34D6(text, node, lineInfo, tree);
+                        ReportInvalidValue(text, node, lineInfo, tree);
                         return;
                     }
                     shadow.Items.Add(length);
@@ -66,7 +70,7 @@ namespace Dalronia.Xml.Css.Attributes
                     // else goes to n34D6.
                     if (!text.n3451(',', ref i) && text.n3448(ref i))
                     {
-                        n34D6(text, node, lineInfo, tree);
+                        ReportInvalidValue(text, node, lineInfo, tree);
                         return;
                     }
                 }
@@ -75,7 +79,7 @@ namespace Dalronia.Xml.Css.Attributes
                 // an empty list.
                 if (shadow.Items.Count == 0)
                 {
-                    n34D6(text, node, lineInfo, tree);
+                    ReportInvalidValue(text, node, lineInfo, tree);
                     return;
                 }
 

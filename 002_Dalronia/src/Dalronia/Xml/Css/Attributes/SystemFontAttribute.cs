@@ -3,6 +3,8 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// The font shorthand, which is either a system font keyword or a sequence of parts read by the
     /// given readers. Slots 0 to 2 hold the first three readers' results, 3 holds the fourth, 4
@@ -17,7 +19,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int SmallCaption = 5;
         public const int StatusBar = 6;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
             0, "inherit",
             1, "caption",
             2, "icon",
@@ -68,7 +70,7 @@ namespace Dalronia.Xml.Css.Attributes {
                 int j = 0;
                 int l = -1;
 
-                while (input.SkipWhiteSpace(ref j)) {
+                while (input.SkipWhitespace(ref j)) {
                     // Until slot 3 is set, each token is offered to the optional readers 0, 1 and
                     // 2, and each of those fills its slot only once. A token they all reject must
                     // then be read by reader 3, or the whole value fails.
@@ -96,12 +98,12 @@ namespace Dalronia.Xml.Css.Attributes {
 
                         r.Items[3] = readers[3].Read(input, ref j, ref l, node);
                         if (r.Items[3] == null) {
-                            ReportError(input, node, lineInfo, log);
+                            ReportInvalidValue(input, node, lineInfo, log);
                             return;
                         }
 
                         // A '/' directly after the slot 3 part starts the value stored in slot 4.
-                        if (input.SkipWhiteSpace(ref j) && input[j] == '/') {
+                        if (input.SkipWhitespace(ref j) && input[j] == '/') {
                             j++;
                             r.Items[4] = ReadLineHeight(input, ref j);
                         }
@@ -111,7 +113,7 @@ namespace Dalronia.Xml.Css.Attributes {
                         // read overwrites slot 5.
                         r.Items[5] = readers[4].Read(input, ref j, ref l, node);
                         if (r.Items[5] == null) {
-                            ReportError(input, node, lineInfo, log);
+                            ReportInvalidValue(input, node, lineInfo, log);
                             return;
                         }
                     }
@@ -119,14 +121,14 @@ namespace Dalronia.Xml.Css.Attributes {
 
                 // The value is stored only when slots 3 and 5 are set and no input remains.
                 // Otherwise nothing is stored and nothing is logged.
-                if (!input.SkipWhiteSpace(ref j) && r.Items[3] != null && r.Items[5] != null) {
+                if (!input.SkipWhitespace(ref j) && r.Items[3] != null && r.Items[5] != null) {
                     node.Attributes[this] = r;
                 }
             }
 
             // DefinesValue is set on every path that reaches here, including a keyword and a
             // shorthand that was dropped without being stored.
-            MarkFlagsChanged(node);
+            ApplyFlags(node);
         }
 
         /// <summary>
@@ -134,7 +136,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// </summary>
         /// <param name="node">Свойства атрибутов, к которым относится
         ///    текущий тэг.</param>
-        public override void MarkFlagsChanged(IXmlNode node) {
+        public override void ApplyFlags(IXmlNode node) {
             node.Depth |= AttributeFlags.DefinesValue; ;
         }
     }
