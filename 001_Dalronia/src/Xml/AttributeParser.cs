@@ -1,6 +1,6 @@
 namespace Dalronia.Xml
 {
-    using IG_Attribute = Dalronia.Xml.IAttributeValue;
+    using IG_Attribute = Dalronia.Xml.FO.IAttributeValue;
     internal class AttributeParser
     {
         /// <summary>

@@ -2,7 +2,7 @@ using System.Collections;
 
 namespace Dalronia.Xml.n00D4
 {
-	using AttributeValue = Dalronia.Xml.IAttributeValue;
+	using AttributeValue = Dalronia.Xml.FO.IAttributeValue;
 	using ImageMarker = Dalronia.Xml.INamedAttribute;
 	using ExpressionFunction = Dalronia.Xml.AttributeFunction;
 	/// <summary>
@@ -148,7 +148,7 @@ namespace Dalronia.Xml.n00D4
 			return ToPoints( ref length );
 		}
 
-		IAttributeValue IContext.FindAttribute( INamedAttribute name )
+		FO.IAttributeValue IContext.FindAttribute( INamedAttribute name )
 		{
 			return ResolveAttribute( name );
 		}

@@ -3,7 +3,7 @@ namespace Dalronia.Xml.n00D4
 	using System;
 
 	using Dalronia.Xml.FO.Attributes;
-	using IPropertyValue = Dalronia.Xml.IAttributeValue;
+	using IPropertyValue = Dalronia.Xml.FO.IAttributeValue;
 
 	/// <summary>
 	/// Base for a property made of several sub-values, stored in one array indexed by
