@@ -1,3 +1,16 @@
+using DocumentWriterBase = Dalronia.Drawing.Document.DocumentContext;
+using WriterContext = Dalronia.Drawing.FontProvider;
+using WriterOptions = Dalronia.Drawing.Document.DocumentMerger;
+using ContextBase = Dalronia.Drawing.Document.Page2;
+using PageHandle = Dalronia.Drawing.Document.PageBase;
+using LayerBase = Dalronia.Drawing.Document.ContentWriter;
+using NestingLevel = Dalronia.Drawing.Document.OutlineLevel;
+using OutlineNode = Dalronia.Drawing.Document.Bookmark;
+using OutlineTarget = Dalronia.Drawing.Document.Destination;
+using LinkTarget = Dalronia.Drawing.Document.PageLocation;
+using PositionRecord = Dalronia.Drawing.Document.PageVisit;
+using Transform = Dalronia.Drawing.AffineMatrix;
+using FontInfo = Dalronia.Drawing.Fonts2.FontInfo;
 using System;
 using System.IO;
 using System.Collections;
@@ -39,12 +52,12 @@ namespace Dalronia.Drawing.Document.XPS
 		{
 	        // Installs IsLinkedTarget as the node filter and turns filtering on, so only valid
 	        // cached font entries pass.
-	        document.Filter += new NodePredicate(IsLinkedTarget);
-	        document.FilterEnabled = true;
+	        document.FontRequested += new NodePredicate(IsLinkedTarget);
+	        document.ClipToPage = true;
 	        _document_resources = new PartName("/Documents/1/");
 		}
 		//-----------------------------------------------------------------------
-		public override ContextBase CreateSubContext(Rectangle2 size)
+		public override ContextBase CreatePage(Rectangle2 size)
 		{
 			return new PositionedPage(this, size);
 		}
@@ -53,12 +66,12 @@ namespace Dalronia.Drawing.Document.XPS
 		{
 			// The page gets the current page count as its index, so indexes run 0, 1, 2 in the
 			// order pages are added.
-			FixedPageWriter result = new FixedPageWriter(this, _Pages.Count, size);
-			_Pages.Add(result);
+			FixedPageWriter result = new FixedPageWriter(this, pageList.Count, size);
+			pageList.Add(result);
 			return result;
 		}
 		//-----------------------------------------------------------------------
-        public override PenStyle CreateDefaultPen(bool type)
+        public override PenStyle CreateStrokeStyle(bool type)
         {
             PenStyle result = new XpsPenStyle();
             result.Stroke = new RgbColor(0,0,0);
@@ -107,7 +120,7 @@ namespace Dalronia.Drawing.Document.XPS
 			return result.ToString();
 		}
 		//-----------------------------------------------------------------------
-		public override bool CanHandle(IFont context)
+		public override bool IsSupported(IFont context)
 		{
 			return false;
 		}
@@ -131,11 +144,11 @@ namespace Dalronia.Drawing.Document.XPS
 			}
 		}
 		//-----------------------------------------------------------------------
-		public override void WritePackage(Stream stream, string path, Dalronia.Core.DocumentEncryption config, bool store)
+		public override void Save(Stream stream, string path, Dalronia.Core.DocumentEncryption config, bool store)
 		{
 			// An XPS package needs at least one page, so an empty page list is rejected before any
 			// zip entry is written.
-			if (_Pages.Count == 0) {
+			if (pageList.Count == 0) {
 				throw new Error("Can not save empty XPS document.", null);
 			}
 			ZipOutputStream zip = new ZipOutputStream(stream);
@@ -220,7 +233,7 @@ namespace Dalronia.Drawing.Document.XPS
 				xml.WriteStartElement("DocumentStructure");
 				xml.WriteAttributeString("xmlns", "http://schemas.microsoft.com/xps/2005/06/documentstructure");
 				{
-					OutlineNode root = Merger.BuildBookmarks(this);
+					OutlineNode root = Settings.BuildBookmarks(this);
 					// The outline element is written only when there is at least one bookmark;
 					// otherwise DocStruct.struct holds an empty DocumentStructure.
 					if (root.Items.Count > 0)
@@ -251,15 +264,15 @@ namespace Dalronia.Drawing.Document.XPS
 				xml.WriteAttributeString("xmlns", "http://schemas.microsoft.com/xps/2005/06");
 				Hashtable hash = new Hashtable();
 				{
-					foreach (IDocumentNode vars in _ResourceHolders) {
+					foreach (IDocumentNode vars in placedDocs) {
 						foreach (NamedAnchor item in vars.Properties.Values) {
-							LinkTarget[] namedDestinations = Merger.MergeAnchors(item);
+							LinkTarget[] namedDestinations = Settings.MergeAnchors(item);
 							foreach (LinkTarget namedDestination in namedDestinations) {
 								// Targets are grouped by zero-based page index so the page list
 								// and each page's Save can look up the same list.
-								ArrayList list = hash[namedDestination.Page._Index] as ArrayList;
+								ArrayList list = hash[namedDestination.Page.PageNumber] as ArrayList;
 								if (list == null) {
-									hash[namedDestination.Page._Index] = list = new ArrayList();
+									hash[namedDestination.Page.PageNumber] = list = new ArrayList();
 								}
 								list.Add(namedDestination);
 								// Only the first merged target of each anchor is recorded, so each
@@ -269,14 +282,14 @@ namespace Dalronia.Drawing.Document.XPS
 							}
 						}
 					}
-					foreach (FixedPageWriter page in _Pages) {
+					foreach (FixedPageWriter page in pageList) {
 						xml.WriteStartElement("PageContent");
 						// Page part names are one-based: the page with index 0 is stored as
 						// /Documents/1/Pages/1.fpage.
-						xml.WriteAttributeString("Source", "/Documents/1/Pages/" + (page._Index + 1).ToString() + ".fpage");
+						xml.WriteAttributeString("Source", "/Documents/1/Pages/" + (page.PageNumber + 1).ToString() + ".fpage");
 						// Pages without named targets have no list in the table and get no
 						// PageContent.LinkTargets element.
-						ArrayList list = hash[page._Index] as ArrayList;
+						ArrayList list = hash[page.PageNumber] as ArrayList;
 						if (list != null) {
 							xml.WriteStartElement("PageContent.LinkTargets");
 							foreach (LinkTarget namedDestination in list) {
@@ -296,10 +309,10 @@ namespace Dalronia.Drawing.Document.XPS
 					zip.CloseEntry();
 				}
 
-				foreach (FixedPageWriter page in _Pages) {
+				foreach (FixedPageWriter page in pageList) {
 					// Each page receives the same target list written into FixedDocument.fdoc for
 					// it, or null when it has none.
-					page.Save(zip, hash[page._Index] as ArrayList);
+					page.Save(zip, hash[page.PageNumber] as ArrayList);
 				}
 				
 				// Shared resources are written after all pages, and the manifest after the
@@ -356,31 +369,31 @@ namespace Dalronia.Drawing.Document.XPS
 		{
 			// Nested content writes into the shared document resource part of the owning writer.
 			writer = new ChildWriter(part.Part);
-			_Visual = this[new NestingLevel()];
+			Writer = this[new NestingLevel()];
 		}
 		//-----------------------------------------------------------------------
-		protected override LayerBase CreateLayer(NestingLevel level)
+		protected override LayerBase CreateLevel(NestingLevel level)
 		{
 			return new XpsWriter(this, level);
 		}
 		//-----------------------------------------------------------------------
-		public override void Paint(ContextBase visual, Rectangle2 position, NestingLevel level)
+		public override void AddPosition(ContextBase visual, Rectangle2 position, NestingLevel level)
 		{
 			// The placement transform combines the current transform with the mapping from the
 			// sub-context's size to the target rectangle.
-			Transform matrix = _Visual._CurrentState.Transform.Clone();
-			matrix.Multiply(Transform.FromRectangles(visual._Size, position));
+			Transform matrix = Writer.State.Transform.Clone();
+			matrix.Multiply(Transform.FromRectangles(visual.Bounds, position));
 			// The saved-state stack is cloned so later changes on this page do not alter the
 			// recorded position.
-			PositionRecord executable = new PositionRecord(this, matrix, _Visual.Level, _SaveStates.Clone() as Stack);
+			PositionRecord executable = new PositionRecord(this, matrix, Writer.Level, stateStack.Clone() as Stack);
 			visual.Positions.Add(executable);
-			_Executables.Add(executable);
+			entries.Add(executable);
 			PositionedPage sub = visual as PositionedPage;
 			if (sub != null) {
 				// Each XPS layer of a nested page is finished before it is drawn as a symbol into
 				// the matching layer here.
-				foreach (XpsWriter cloneVisual in sub.XpsCloneVisuals) {
-					XpsWriter lp = (XpsWriter) this[ContextBase.CreateIndex(cloneVisual, level)];
+				foreach (XpsWriter cloneVisual in sub.LevelValues) {
+					XpsWriter lp = (XpsWriter) this[ResolveLevel(cloneVisual, level)];
 					cloneVisual.Finish();
 					lp.Begin();
 					lp.DrawSymbol(cloneVisual, position);

@@ -1,3 +1,6 @@
+using ResourceDictionary = Dalronia.Drawing.Document.XPS.ChildWriter;
+using BufferStream = Dalronia.Drawing.Document.XPS.XpsStream;
+using NestingLevel = Dalronia.Drawing.Document.OutlineLevel;
 using System;
 
 namespace Dalronia.Drawing.Document.XPS
@@ -55,7 +58,7 @@ namespace Dalronia.Drawing.Document.XPS
 			Xml.WriteStartElement("Canvas");
 			// Scales by 96/72 = 1.3333 so point coordinates become the 1/96-inch units XPS uses;
 			// 72 points give 96 units.
-			Xml.WriteAttributeString("RenderTransform", NumberWriter.ToString(new double[] { 1.3333333333333333d, 0.0d, 0.0d, 1.3333333333333333d, 0.0d, 0.0d }, Renderer.Document.NumberFormat, ","));
+			Xml.WriteAttributeString("RenderTransform", NumberWriter.ToString(new double[] { 1.3333333333333333d, 0.0d, 0.0d, 1.3333333333333333d, 0.0d, 0.0d }, Parent.Document.Precision, ","));
 		}
 		
 		/// <summary>
@@ -68,7 +71,7 @@ namespace Dalronia.Drawing.Document.XPS
 			{
 				if (part is double)
 				{
-					NumberWriter.Write((double)part, pathData, Renderer.Document.NumberFormat);
+					NumberWriter.Write((double)part, pathData, Parent.Document.Precision);
 				}
 				else if (part is char)
 				{
@@ -109,7 +112,7 @@ namespace Dalronia.Drawing.Document.XPS
 			if (transform.IsIdentity == false)
 			{
 				Xml.WriteStartElement("Canvas");
-				Xml.WriteAttributeString("RenderTransform", NumberWriter.ToString(transform.Elements, Renderer.Document.NumberFormat, ","));
+				Xml.WriteAttributeString("RenderTransform", NumberWriter.ToString(transform.Elements, Parent.Document.Precision, ","));
 				((XpsPenStyle)State).StyleIndex++;
 			}
 			return base.ConcatMatrix(matrix);
@@ -184,12 +187,12 @@ namespace Dalronia.Drawing.Document.XPS
 		
 		private string GetFillBrush()
 		{
-			return resources[GraphicsState.FillColor, viewTransform, Renderer.Document.NumberFormat, GraphicsState.Opacity];
+			return resources[State.Fill, viewTransform, Parent.Document.Precision, GraphicsState.Opacity];
 		}
 		
 		private string GetStrokeBrush()
 		{
-			return resources[GraphicsState.StrokeColor, viewTransform, Renderer.Document.NumberFormat, GraphicsState.Opacity];
+			return resources[State.Stroke, viewTransform, Parent.Document.Precision, GraphicsState.Opacity];
 		}
 		
 		/// <summary>
@@ -228,15 +231,15 @@ namespace Dalronia.Drawing.Document.XPS
 					{
 						Xml.WriteAttributeString("Data", pathData.ToString());
 					}
-					if ((flags & PageFlags.Left) != 0 && GraphicsState.StrokeColor.A > 0)
+					if ((flags & PageFlags.Left) != 0 && State.Stroke.Alpha > 0)
 					{
 						Xml.WriteAttributeString("Stroke", GetStrokeBrush());
 						// A dash pattern of length 1 holds only an offset and no dashes, so it is
 						// skipped. Dash lengths are divided by the line width because XPS dash
 						// values are multiples of the stroke thickness.
-						if (GraphicsState.DashPattern != null && GraphicsState.DashPattern.Length != 1 && GraphicsState.LineWidth > 0.0d)
+						if (State.DashArray != null && State.DashArray.Length != 1 && State.Width > 0.0d)
 						{
-							switch (GraphicsState.LineCap)
+							switch (State.LineCap)
 							{
 								case System.Drawing.Drawing2D.LineCap.Round:
 								case System.Drawing.Drawing2D.LineCap.RoundAnchor:
@@ -250,32 +253,32 @@ namespace Dalronia.Drawing.Document.XPS
 									Xml.WriteAttributeString("StrokeDashCap", "Triangle");
 									break;
 							}
-							double width = GraphicsState.LineWidth;
-							switch (GraphicsState.DashPattern.Length)
+							double width = State.Width;
+							switch (State.DashArray.Length)
 							{
 									case 2:
-										Xml.WriteAttributeString("StrokeDashArray", NumberWriter.ToString(new double[] { GraphicsState.DashPattern[0] / width, GraphicsState.DashPattern[0] / width }, Renderer.Document.NumberFormat, " "));
-										Xml.WriteAttributeString("StrokeDashOffset", NumberWriter.ToString(GraphicsState.DashPattern[1] / width, Renderer.Document.NumberFormat));
+										Xml.WriteAttributeString("StrokeDashArray", NumberWriter.ToString(new double[] { State.DashArray[0] / width, State.DashArray[0] / width }, Parent.Document.Precision, " "));
+										Xml.WriteAttributeString("StrokeDashOffset", NumberWriter.ToString(State.DashArray[1] / width, Parent.Document.Precision));
 										break;
 									case 3:
-										Xml.WriteAttributeString("StrokeDashArray", NumberWriter.ToString(new double[] { GraphicsState.DashPattern[0] / width, GraphicsState.DashPattern[1] / width }, Renderer.Document.NumberFormat, " "));
-										Xml.WriteAttributeString("StrokeDashOffset", NumberWriter.ToString(GraphicsState.DashPattern[2] / width, Renderer.Document.NumberFormat));
+										Xml.WriteAttributeString("StrokeDashArray", NumberWriter.ToString(new double[] { State.DashArray[0] / width, State.DashArray[1] / width }, Parent.Document.Precision, " "));
+										Xml.WriteAttributeString("StrokeDashOffset", NumberWriter.ToString(State.DashArray[2] / width, Parent.Document.Precision));
 										break;
 									default:
 										// Everything except the last entry is the dash array,
 										// trimmed to an even count; the last entry is the offset.
 										// For example, length 6 gives 4 dashes and an offset.
-										double[] dashes = new double[((GraphicsState.DashPattern.Length - 1)	/ 2) * 2];
+										double[] dashes = new double[((State.DashArray.Length - 1)	/ 2) * 2];
 										for (int i = 0; i < dashes.Length; i++)
 										{
-											dashes[i] = GraphicsState.DashPattern[i] / width;
+											dashes[i] = State.DashArray[i] / width;
 										}
-										Xml.WriteAttributeString("StrokeDashArray", NumberWriter.ToString(dashes, Renderer.Document.NumberFormat, " "));
-										Xml.WriteAttributeString("StrokeDashOffset", NumberWriter.ToString(GraphicsState.DashPattern[GraphicsState.DashPattern.Length - 1] / width, Renderer.Document.NumberFormat));
+										Xml.WriteAttributeString("StrokeDashArray", NumberWriter.ToString(dashes, Parent.Document.Precision, " "));
+										Xml.WriteAttributeString("StrokeDashOffset", NumberWriter.ToString(State.DashArray[State.DashArray.Length - 1] / width, Parent.Document.Precision));
 										break;
 							}
 						}
-						switch (GraphicsState.LineCap)
+						switch (State.LineCap)
 						{
 							case System.Drawing.Drawing2D.LineCap.Round:
 							case System.Drawing.Drawing2D.LineCap.RoundAnchor:
@@ -292,7 +295,7 @@ namespace Dalronia.Drawing.Document.XPS
 								Xml.WriteAttributeString("StrokeEndLineCap", "Triangle");
 								break;
 						}
-						switch (GraphicsState.LineJoin)
+						switch (State.LineJoin)
 						{
 							case System.Drawing.Drawing2D.LineJoin.Bevel:
 								Xml.WriteAttributeString("StrokeLineJoin", "Bevel");
@@ -303,16 +306,16 @@ namespace Dalronia.Drawing.Document.XPS
 						}
 						// 10 and 1 are the XPS default miter limit and thickness, so those values
 						// are left out of the markup.
-						if (GraphicsState.MiterLimit != 10.0d)
+						if (State.MiterLimit != 10.0d)
 						{
-							Xml.WriteAttributeString("StrokeMiterLimit", NumberWriter.ToString(GraphicsState.MiterLimit, Renderer.Document.NumberFormat));
+							Xml.WriteAttributeString("StrokeMiterLimit", NumberWriter.ToString(State.MiterLimit, Parent.Document.Precision));
 						}
-						if (GraphicsState.LineWidth != 1.0d)
+						if (State.Width != 1.0d)
 						{
-							Xml.WriteAttributeString("StrokeThickness", NumberWriter.ToString(GraphicsState.LineWidth, Renderer.Document.NumberFormat));
+							Xml.WriteAttributeString("StrokeThickness", NumberWriter.ToString(State.Width, Parent.Document.Precision));
 						}
 					}
-					if ((flags & PageFlags.Horizontal) != 0 && GraphicsState.FillColor.A > 0)
+					if ((flags & PageFlags.Horizontal) != 0 && State.Fill.Alpha > 0)
 					{
 						Xml.WriteAttributeString("Fill", GetFillBrush());
 					}
@@ -354,9 +357,9 @@ namespace Dalronia.Drawing.Document.XPS
 					code = (code << 10) + text[i] + SurrogateOffset;
 				}
 				codes.Add(code);
-				if (GraphicsState.Text.Font != null && GraphicsState.Text.Font.HasGlyph(code, true))
+				if (State.Text.Font != null && State.Text.Font.HasGlyph(code, true))
 				{
-					glyphs.Add(GraphicsState.Text.Font.GetGlyphWidth((int)GraphicsState.Text.Font.Glyphs[code]));
+					glyphs.Add(State.Text.Font.GetGlyphWidth((int)State.Text.Font.Glyphs[code]));
 				}
 				else
 				{
@@ -368,9 +371,9 @@ namespace Dalronia.Drawing.Document.XPS
 		
 		public override ContentWriter ShowText(System.Collections.ArrayList glyphs, System.Collections.ArrayList codes)
 		{
-			if (GraphicsState.Text.Font != null && (GraphicsState.Text.RenderMode & PageFlags.Horizontal) != 0)
+			if (State.Text.Font != null && (State.Text.RenderMode & PageFlags.Horizontal) != 0)
 			{
-				Dalronia.Drawing.Fonts.IFont font = GraphicsState.Text.Font;
+				Dalronia.Drawing.Fonts.IFont font = State.Text.Font;
 				Dalronia.Drawing.Fonts.DecoratedFont decorated = font as Dalronia.Drawing.Fonts.DecoratedFont;
 				if (decorated != null)
 				{
@@ -380,24 +383,24 @@ namespace Dalronia.Drawing.Document.XPS
 					// decorated font.
 					if ((decorated.Style != font.Style) && ((decorated.Style != Dalronia.Drawing.Fonts.FontStyle.Italic || font.Style != Dalronia.Drawing.Fonts.FontStyle.Regular)) && ((decorated.Style != Dalronia.Drawing.Fonts.FontStyle.Regular || font.Style != Dalronia.Drawing.Fonts.FontStyle.BoldItalic)))
 					{
-						decorated.WriteGlyphs(GraphicsState.Text.Matrix.OffsetX, GraphicsState.Text.Matrix.OffsetY, this, glyphs, codes, GraphicsState.Text.FontSize);
+						decorated.WriteGlyphs(State.Text.Matrix.OffsetX, State.Text.Matrix.OffsetY, this, glyphs, codes, State.Text.FontSize);
 						return this;
 					}
 					// An em-size difference of exactly 300 is read as simulated bold, and any
 					// other difference is drawn by the decorated font.
 					if (decorated.UnitsPerEm != font.UnitsPerEm && decorated.UnitsPerEm - font.UnitsPerEm != 300)
 					{
-						decorated.WriteGlyphs(GraphicsState.Text.Matrix.OffsetX, GraphicsState.Text.Matrix.OffsetY, this, glyphs, codes, GraphicsState.Text.FontSize);
+						decorated.WriteGlyphs(State.Text.Matrix.OffsetX, State.Text.Matrix.OffsetY, this, glyphs, codes, State.Text.FontSize);
 						return this;
 					}
 				}
 				Xml.WriteStartElement("Glyphs");
 				Xml.WriteAttributeString("Fill", GetFillBrush());
 				Xml.WriteAttributeString("FontUri", resources[font].Path);
-				Xml.WriteAttributeString("FontRenderingEmSize", NumberWriter.ToString(GraphicsState.Text.FontSize, Renderer.Document.NumberFormat));
-				AffineMatrix matrix = GraphicsState.Text.GetScaledMatrix(1.0d / GraphicsState.Text.FontSize);
+				Xml.WriteAttributeString("FontRenderingEmSize", NumberWriter.ToString(State.Text.FontSize, Parent.Document.Precision));
+				AffineMatrix matrix = State.Text.GetScaledMatrix(1.0d / State.Text.FontSize);
 				// For fixed-pitch fonts the glyphs are set sideways and turned 90 degrees.
-				if (GraphicsState.Text.Font.IsFixedPitch)
+				if (State.Text.Font.IsFixedPitch)
 				{
 					Xml.WriteAttributeString("IsSideways", "true");
 					matrix.Rotate(Math.PI / 2.0d, AffineMatrix.MatrixOrder2.Prepend);
@@ -411,14 +414,14 @@ namespace Dalronia.Drawing.Document.XPS
 					originX = matrix.OffsetX;
 					originY = matrix.OffsetY;
 					viewTransform.Transform(ref originX, ref originY);
-					Xml.WriteAttributeString("OriginX", NumberWriter.ToString(originX, Renderer.Document.NumberFormat));
-					Xml.WriteAttributeString("OriginY", NumberWriter.ToString(originY, Renderer.Document.NumberFormat));
+					Xml.WriteAttributeString("OriginX", NumberWriter.ToString(originX, Parent.Document.Precision));
+					Xml.WriteAttributeString("OriginY", NumberWriter.ToString(originY, Parent.Document.Precision));
 				}
 				else
 				{
-					Xml.WriteAttributeString("OriginX", NumberWriter.ToString(viewTransform.OffsetX, Renderer.Document.NumberFormat));
-					Xml.WriteAttributeString("OriginY", NumberWriter.ToString(viewTransform.OffsetY, Renderer.Document.NumberFormat));
-					Xml.WriteAttributeString("RenderTransform", NumberWriter.ToString(transform.Elements, Renderer.Document.NumberFormat, ","));
+					Xml.WriteAttributeString("OriginX", NumberWriter.ToString(viewTransform.OffsetX, Parent.Document.Precision));
+					Xml.WriteAttributeString("OriginY", NumberWriter.ToString(viewTransform.OffsetY, Parent.Document.Precision));
+					Xml.WriteAttributeString("RenderTransform", NumberWriter.ToString(transform.Elements, Parent.Document.Precision, ","));
 				}
 				if (decorated != null)
 				{
@@ -440,8 +443,8 @@ namespace Dalronia.Drawing.Document.XPS
 				}
 				System.Text.StringBuilder indices = new System.Text.StringBuilder();
 				System.Text.StringBuilder unicode = new System.Text.StringBuilder();
-				double wordSpacing = GraphicsState.Text.WordSpacing;
-				double charSpacing = GraphicsState.Text.CharSpacing;
+				double wordSpacing = State.Text.WordSpacing;
+				double charSpacing = State.Text.CharSpacing;
 				int clusterCount = 1;
 				// 65535 marks "no glyph". A code of 65535 is skipped, and a glyph of 65535 joins
 				// its character to the previous glyph's cluster.
@@ -552,9 +555,9 @@ namespace Dalronia.Drawing.Document.XPS
 				Xml.WriteAttributeString("TileMode", "None");
 				// The viewbox is the image size in 1/96-inch units; for example, 72 points becomes
 				// 96.
-				Xml.WriteAttributeString("Viewbox", NumberWriter.ToString(new double[] { 0.0d, 0.0d, rect.Width * 96.0d / 72.0d, rect.Height * 96.0d / 72.0d }, Renderer.Document.NumberFormat, ","));
+				Xml.WriteAttributeString("Viewbox", NumberWriter.ToString(new double[] { 0.0d, 0.0d, rect.Width * 96.0d / 72.0d, rect.Height * 96.0d / 72.0d }, Parent.Document.Precision, ","));
 				rect = viewTransform.Transform(rect);
-				Xml.WriteAttributeString("Viewport", NumberWriter.ToString(new double[] { rect.Left, rect.Bottom, rect.Width, rect.Height }, Renderer.Document.NumberFormat, ","));
+				Xml.WriteAttributeString("Viewport", NumberWriter.ToString(new double[] { rect.Left, rect.Bottom, rect.Width, rect.Height }, Parent.Document.Precision, ","));
 				Xml.WriteAttributeString("ViewportUnits", "Absolute");
 				Xml.WriteAttributeString("ViewboxUnits", "Absolute");
 				Xml.WriteEndElement();
@@ -589,7 +592,7 @@ namespace Dalronia.Drawing.Document.XPS
 				AffineMatrix transform = viewTransform.Clone();
 				transform.Multiply(AffineMatrix.FromRectangles(symbol.Parent.Bounds, position));
 				transform.Multiply(symbol.viewTransform.Invert());
-				Xml.WriteAttributeString("RenderTransform", NumberWriter.ToString(transform.Elements, Renderer.Document.NumberFormat, ","));
+				Xml.WriteAttributeString("RenderTransform", NumberWriter.ToString(transform.Elements, Parent.Document.Precision, ","));
 				Xml.WriteEndElement();
 				// Marks the symbol's resources as used so the package also writes them for this
 				// page.
