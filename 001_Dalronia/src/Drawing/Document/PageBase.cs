@@ -42,7 +42,7 @@ namespace Dalronia.Drawing.Document
 		public System.Collections.ArrayList CollectDestinations()
 		{
 			System.Collections.ArrayList result = new System.Collections.ArrayList();
-			System.Collections.IEnumerator e = GetVisitStates();
+			System.Collections.IEnumerator e = GetPositionEnumerator();
 			while (e.MoveNext())
 			{
 				PageVisit.VisitState state = (PageVisit.VisitState)e.Current;
@@ -57,7 +57,7 @@ namespace Dalronia.Drawing.Document
 						foreach (Destination destination in view.Elements)
 						{
 							resolved = new ResolvedDestination(destination, state);
-							this.Context.Merger.RemapDestination(resolved);
+							this.Document.Settings.RemapDestination(resolved);
 							result.Add(resolved);
 						}
 					}

@@ -1,13 +1,14 @@
-namespace Dalronia.Core.Modes
+namespace Dalronia.Filters.n0261
 {
 	using System;
 	using System.IO;
 	using System.IO.Compression;
 
 	/// <summary>
-	/// Raw deflate (no zlib header) in the push style: input is handed over with SetInput and the
-	/// compressed bytes are taken out with Deflate, which gives 0 when none are ready. Finish ends
-	/// the data, so the last bytes can be taken out.
+	/// Deflate in the push style: input is handed over with SetInput and the compressed bytes are
+	/// taken out with Deflate, which gives 0 when none are ready. Without noHeader the data has
+	/// the zlib frame (header and Adler-32), as PDF's FlateDecode wants; with it, raw deflate.
+	/// Flush makes what was handed over so far available; Finish ends the data.
 	/// </summary>
 	internal class DeflateCompressor
 	{
@@ -15,17 +16,23 @@ namespace Dalronia.Core.Modes
 
 		private MemoryStream compressed = new MemoryStream();
 		private DeflateStream deflate;
+		private bool zlib;
+		private uint adler = 1;
 		private long readPosition;
 		private long totalIn;
 
 		/// <summary>
-		/// The level is the one System.IO.Compression uses; only raw deflate (noHeader true) is
-		/// made.
+		/// System.IO.Compression chooses the compression itself; the level is not used.
 		/// </summary>
 		public DeflateCompressor(int level, bool noHeader)
 		{
-			if (!noHeader)
-				throw new NotSupportedException("Only raw deflate data is written.");
+			zlib = !noHeader;
+			if (zlib)
+			{
+				// CMF 0x78: deflate with a 32K window; FLG 0x9C: default level, check bits.
+				compressed.WriteByte(0x78);
+				compressed.WriteByte(0x9C);
+			}
 			deflate = new DeflateStream(compressed, CompressionMode.Compress, true);
 		}
 
@@ -40,6 +47,22 @@ namespace Dalronia.Core.Modes
 				throw new InvalidOperationException("The deflater is finished.");
 			deflate.Write(buffer, offset, count);
 			totalIn += count;
+			if (zlib)
+			{
+				uint a = adler & 0xFFFF, b = adler >> 16;
+				for (int i = offset; i < offset + count; i++)
+				{
+					a = (a + buffer[i]) % 65521;
+					b = (b + a) % 65521;
+				}
+				adler = (b << 16) | a;
+			}
+		}
+
+		public void Flush()
+		{
+			if (deflate != null)
+				deflate.Flush();
 		}
 
 		public void Finish()
@@ -48,6 +71,13 @@ namespace Dalronia.Core.Modes
 			{
 				deflate.Close();
 				deflate = null;
+				if (zlib)
+				{
+					compressed.WriteByte((byte)(adler >> 24));
+					compressed.WriteByte((byte)(adler >> 16));
+					compressed.WriteByte((byte)(adler >> 8));
+					compressed.WriteByte((byte)adler);
+				}
 			}
 		}
 
