@@ -1,5 +1,10 @@
 namespace Dalronia.SVG 
 {
+	using BaselineValue = Dalronia.SVG.DirectionAttribute;
+	using MetricsValue = Dalronia.SVG.TextDecorationValue;
+	using LayoutValue = Dalronia.SVG.BaselineShiftValue;
+	using BoundsValue = Dalronia.SVG.TextAnchorAttribute;
+	using OffsetValue = Dalronia.SVG.SpacingValue;
 	using Dalronia.Xml;
 
 
@@ -16,7 +21,7 @@ namespace Dalronia.SVG
 		internal MetricsValue metrics;
 		internal BaselineValue origin;
 		internal BaselineValue baseline;
-		internal SpacingValue spacing;		
+		internal UnicodeBidiValue spacing;		
 		public BaselineValue Origin 
 		{
 			get { return origin; }
@@ -26,27 +31,27 @@ namespace Dalronia.SVG
 		{
 			get { return this.baseline; }
 		}
-		public SpacingValue Spacing
+		public UnicodeBidiValue Spacing
 		{
 			get { return this.spacing; }
 		}
-		public MetricsValue Metrics
+		public MetricsValue TextDecoration
 		{
 			get { return this.metrics; }
 		}
-		public LayoutValue Layout
+		public LayoutValue BaselineShift
 		{
 			get { return this.layout; }
 		}
-		public BoundsValue Bounds
+		public BoundsValue TextAnchor
 		{
 			get { return this.bounds; }
 		}
-		public OffsetValue Offset
+		public OffsetValue WordSpacing
 		{
 			get { return this.offset; }
 		}
-		public OffsetValue Anchor
+		public OffsetValue LetterSpacing
 		{
 			get { return this.anchor; }
 		}

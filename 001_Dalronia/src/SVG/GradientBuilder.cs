@@ -1,5 +1,7 @@
 namespace Dalronia.SVG
 {
+	using RgbColor = Dalronia.Drawing.Colors.RgbColor;
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System; 
 	using System.Collections; 
 	using Dalronia.Drawing;
@@ -76,7 +78,7 @@ namespace Dalronia.SVG
 			Spread spread = gradient.GetSpreadAttribute();
 			// Values left unset fall back to the gradient chain. The first gradient in the chain
 			// that sets a value wins, and later ones never override it.
-			if (gradient.XLink.n2E16.Value.Length > 0)
+			if (gradient.XLink.Href.Value.Length > 0)
 			{
 				ArrayList specified = new ArrayList(8);
 				ArrayList visited = new ArrayList();
@@ -114,7 +116,7 @@ namespace Dalronia.SVG
 				{
 					specified.Add("stops");
 				}
-				string reference = gradient.XLink.n2E16.Value.Replace("#", "");
+				string reference = gradient.XLink.Href.Value.Replace("#", "");
 				while (!(reference == null || reference.Length == 0))
 				{
 					GradientElement referenced = null;
@@ -123,7 +125,7 @@ namespace Dalronia.SVG
 						if (element is GradientElement)
 						{
 							GradientElement candidate = element as GradientElement;
-							if (candidate.Identity.n0025.Value == reference)
+							if (candidate.Identity.Id.Value == reference)
 							{
 								referenced = candidate;
 								break;
@@ -135,7 +137,7 @@ namespace Dalronia.SVG
 					if (referenced != null && !visited.Contains(referenced))
 					{
 						visited.Add(referenced);
-						reference = referenced.XLink.n2E16.Value.Replace("#", "");
+						reference = referenced.XLink.Href.Value.Replace("#", "");
 						if (!referenced.UnitsDefaulted && !specified.Contains("units"))
 						{
 							boundingBoxUnits = referenced.GetUnitsAttribute().Value == 1;
@@ -191,19 +193,19 @@ namespace Dalronia.SVG
 			}
 			// The percent check reads the flags of this gradient, not of the gradient a value was
 			// inherited from. For example, 50 becomes 0.5.
-			if (gradient.StartX.n1FF9 == true)
+			if (gradient.StartX.HasPercent == true)
 			{
 				x1 /= 100;
 			}
-			if (gradient.StartY.n1FF9 == true)
+			if (gradient.StartY.HasPercent == true)
 			{
 				y1 /= 100;
 			}
-			if (gradient.EndX.n1FF9 == true)
+			if (gradient.EndX.HasPercent == true)
 			{
 				x2 /= 100;
 			}
-			if (gradient.EndY.n1FF9 == true)
+			if (gradient.EndY.HasPercent == true)
 			{
 				y2 /= 100;
 			}
@@ -211,19 +213,19 @@ namespace Dalronia.SVG
 			// unlike the radial path. For example, 0.5 with a width of 200 gives 100.
 			if (boundingBoxUnits == false)
 			{
-				if (gradient.StartX.n1FF9 == true)
+				if (gradient.StartX.HasPercent == true)
 				{
 					x1 = viewport.Width * x1;
 				}
-				if (gradient.StartY.n1FF9 == true)
+				if (gradient.StartY.HasPercent == true)
 				{
 					y1 = viewport.Height * y1;
 				}
-				if (gradient.EndX.n1FF9 == true)
+				if (gradient.EndX.HasPercent == true)
 				{
 					x2 = viewport.Width * x2;
 				}
-				if (gradient.EndY.n1FF9 == true)
+				if (gradient.EndY.HasPercent == true)
 				{
 					y2 = viewport.Height * y2;
 				}
@@ -400,7 +402,7 @@ namespace Dalronia.SVG
 					kind = GradientFill.GradientKind.Repeat;
 					break;
 			}
-			if (gradient.XLink.n2E16.Value.Length > 0)
+			if (gradient.XLink.Href.Value.Length > 0)
 			{
 				ArrayList specified = new ArrayList(8);
 				ArrayList visited = new ArrayList();
@@ -440,7 +442,7 @@ namespace Dalronia.SVG
 				{
 					specified.Add("stops");
 				}
-				string reference = gradient.XLink.n2E16.Value.Replace("#", "");
+				string reference = gradient.XLink.Href.Value.Replace("#", "");
 				while (!(reference == null || reference.Length == 0))
 				{
 					GradientElement referenced = null;
@@ -449,7 +451,7 @@ namespace Dalronia.SVG
 						if (element is GradientElement)
 						{
 							GradientElement candidate = element as GradientElement;
-							if (candidate.Identity.n0025.Value == reference)
+							if (candidate.Identity.Id.Value == reference)
 							{
 								referenced = candidate;
 								break;
@@ -484,68 +486,68 @@ namespace Dalronia.SVG
 							RadialGradientElement radial = referenced as RadialGradientElement;
 							if (!radial.RIsDefault && !specified.Contains("r"))
 							{
-								if (radial.R.n1FF9)
+								if (radial.R.HasPercent)
 								{
 									r = radial.R.Value;
 								}
 								else
 								{
-									r = radial.R.n291D();
+									r = radial.R.ToPoints();
 								}
 								specified.Add("r");
 							}
 							if (!radial.CxIsDefault && !specified.Contains("cx"))
 							{
-								if (radial.CxAttribute.n1FF9)
+								if (radial.CxAttribute.HasPercent)
 								{
 									cx = radial.CxAttribute.Value;
 								}
 								else
 								{
-									cx = radial.CxAttribute.n291D();
+									cx = radial.CxAttribute.ToPoints();
 								}
 								specified.Add("cx");
 							}
 							if (!radial.CyIsDefault && !specified.Contains("cy"))
 							{
-								if (radial.CyAttribute.n1FF9)
+								if (radial.CyAttribute.HasPercent)
 								{
 									cy = radial.CyAttribute.Value;
 								}
 								else
 								{
-									cy = radial.CyAttribute.n291D();
+									cy = radial.CyAttribute.ToPoints();
 								}
 								specified.Add("cy");
 							}
 							if (!radial.FxIsDefault && !specified.Contains("fx"))
 							{
-								if (radial.FxAttribute.n1FF9)
+								if (radial.FxAttribute.HasPercent)
 								{
 									fx = radial.FxAttribute.Value;
 								}
 								else
 								{
-									fx = radial.FxAttribute.n291D();
+									fx = radial.FxAttribute.ToPoints();
 								}
 								specified.Add("fx");
 							}
 							if (!radial.FyIsDefault && !specified.Contains("fy"))
 							{
-								if (radial.FyAttribute.n1FF9)
+								if (radial.FyAttribute.HasPercent)
 								{
 									fy = radial.FyAttribute.Value;
 								}
 								else
 								{
-									fy = radial.FyAttribute.n291D();
+									fy = radial.FyAttribute.ToPoints();
 								}
 								specified.Add("fy");
 							}
 						}
 						// The next reference is taken only after this gradient's values have been
 						// merged.
-						reference = referenced.XLink.n2E16.Value.Replace("#", "");
+						reference = referenced.XLink.Href.Value.Replace("#", "");
 					}
 					else
 					{
@@ -555,7 +557,7 @@ namespace Dalronia.SVG
 			}
 			// When the attribute is not a percentage, the element's own n291D value replaces any
 			// value inherited through the chain.
-			if (gradient.CxAttribute.n1FF9)
+			if (gradient.CxAttribute.HasPercent)
 			{
 				cx /= 100;
 				if (!boundingBoxUnits)
@@ -567,9 +569,9 @@ namespace Dalronia.SVG
 			}
 			else
 			{
-				cx = gradient.CxAttribute.n291D();
+				cx = gradient.CxAttribute.ToPoints();
 			}
-			if (gradient.CyAttribute.n1FF9)
+			if (gradient.CyAttribute.HasPercent)
 			{
 				cy /= 100;
 				if (!boundingBoxUnits)
@@ -579,9 +581,9 @@ namespace Dalronia.SVG
 			}
 			else
 			{
-				cy = gradient.CyAttribute.n291D();
+				cy = gradient.CyAttribute.ToPoints();
 			}
-			if (gradient.FxAttribute.n1FF9)
+			if (gradient.FxAttribute.HasPercent)
 			{
 				fx /= 100;
 				if (!boundingBoxUnits)
@@ -591,9 +593,9 @@ namespace Dalronia.SVG
 			}
 			else
 			{
-				fx = gradient.FxAttribute.n291D();
+				fx = gradient.FxAttribute.ToPoints();
 			}
-			if (gradient.FyAttribute.n1FF9)
+			if (gradient.FyAttribute.HasPercent)
 			{
 				fy /= 100;
 				if (!boundingBoxUnits)
@@ -603,9 +605,9 @@ namespace Dalronia.SVG
 			}
 			else
 			{
-				fy = gradient.FyAttribute.n291D();
+				fy = gradient.FyAttribute.ToPoints();
 			}
-			if (gradient.R.n1FF9)
+			if (gradient.R.HasPercent)
 			{
 				r /= 100;
 				if (!boundingBoxUnits)
@@ -617,7 +619,7 @@ namespace Dalronia.SVG
 			}
 			else
 			{
-				r = gradient.R.n291D();
+				r = gradient.R.ToPoints();
 			}
 			{
 				bool noStops = false;

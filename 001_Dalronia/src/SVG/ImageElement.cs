@@ -4,6 +4,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.SVG
 {
+	using UnsupportedFeatureException = Dalronia.Xml.SvgException;
+	using FilterAttribute = Dalronia.SVG.UrlOrNoneAttribute;
+	using XLinkEmbedAttribute = Dalronia.Xml.StringAttribute;
+	using XLinkHrefAttribute = Dalronia.Xml.UrlAttribute;
+using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
     /// <summary>
     /// Parses an svg:image element: records its source position, reads viewport, link and geometry
     /// attributes, and collects title, desc, metadata and animation children. The IXmlElement
@@ -35,7 +40,7 @@ namespace Dalronia.SVG
         private ElementListHolder elementList;
         private FilterAttribute filter;
         private PreserveAspectRatioAttribute preserveAspectRatio;
-        private ExternalResourcesRequiredAttribute externalResourcesRequired;
+        private Dalronia.Xml.BooleanAttribute externalResourcesRequired;
         private CoordinateAttribute x;
         private CoordinateAttribute y;
         private SizeAttribute width;
@@ -82,14 +87,14 @@ namespace Dalronia.SVG
             // pushes.
             if(reader.HasAttributes)
             {
-				Document.renderer.PushStyle(style);
-				Document.renderer.PushLengths(lengths);
-				Document.renderer.PushCore(coreAttributes);
-                Document.renderer.PushPresentation(presentation);
-				Document.renderer.PushRendering(rendering);
-				Document.renderer.PushClip(clip);
-                Document.renderer.PushElementList(elementList);
-				Document.renderer.PushColor(ColorValue);
+				Document.renderer.LoadStyleOverrides(style);
+				Document.renderer.ReadOpacityAttributes(lengths);
+				Document.renderer.ReadCoreAttributes(coreAttributes);
+                Document.renderer.ReadFocusEvents(presentation);
+				Document.renderer.ReadRenderingAttributes(rendering);
+				Document.renderer.ReadClipAttributes(clip);
+                Document.renderer.ReadMaskAttribute(elementList);
+				Document.renderer.ReadPaintAttributes(ColorValue);
 				string value = "";
 				bool hasWidth; bool hasHeight; bool aspectRatioSupported;
 				// aspectRatioSupported is never set to false in the loop, because the
@@ -130,7 +135,7 @@ namespace Dalronia.SVG
 							xLinkEmbed = new XLinkEmbedAttribute(Document, value);
 							break;
 						case "externalResourcesRequired":
-							externalResourcesRequired = new ExternalResourcesRequiredAttribute(Document, value);
+							externalResourcesRequired = new Dalronia.Xml.BooleanAttribute(Document, value);
 							break;
 						case "x":
 							x = new CoordinateAttribute(Document, value);
@@ -230,7 +235,7 @@ namespace Dalronia.SVG
 			filter = new FilterAttribute( this.Document );
             cursor = new CursorAttribute( this.Document );
 			xLinkEmbed = new XLinkEmbedAttribute( this.Document );
-			externalResourcesRequired = new ExternalResourcesRequiredAttribute( this.Document );
+			externalResourcesRequired = new Dalronia.Xml.BooleanAttribute( this.Document );
 			x = new CoordinateAttribute( this.Document );
 			y = new CoordinateAttribute( this.Document );
 			width = new SizeAttribute( this.Document );
@@ -409,7 +414,7 @@ namespace Dalronia.SVG
 		{
 			return xLinkEmbed;
 		}
-		public ExternalResourcesRequiredAttribute GetExternalResourcesAttribute()
+		public Dalronia.Xml.BooleanAttribute GetExternalResourcesAttribute()
 		{
 			return externalResourcesRequired;
 		}
@@ -438,12 +443,12 @@ namespace Dalronia.SVG
 
         #region IXmlElement
         public Dalronia.Xml.IXmlElement Parent { get { return null; } }
-        public Dalronia.Xml.IXmlElement CreateElement(Dalronia.Xml.AttributeList attributes, System.Collections.IList contents, ProgressTracker progress) { return null; }
-        public Dalronia.Xml.AttributeList Attributes {get{return null;}set{}}
+        public Dalronia.Xml.IXmlElement CreateElement(Dalronia.Xml.IAttributeCollection attributes, System.Collections.IList contents, ProgressTracker progress) { return null; }
+        public Dalronia.Xml.IAttributeCollection Attributes {get{return null;}set{}}
         public System.Collections.IList Contents { get { return null; } }
         public PropertyName Name { get { return null; } }
-        public XmlContext Owner { get { return null; } }
-        public void Load(IList contents, Dalronia.Xml.n00D4.Element parent, object state, Dalronia.Xml.Parsing.ParserState stage) { }
+        public Dalronia.Xml.IDocumentElement Owner { get { return null; } }
+        public void Load(IList contents, Dalronia.Xml.n00D4.Element parent, object state, Dalronia.Xml.Parsing.IParserContext stage) { }
         #endregion
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Xml;
 using Dalronia.Xml;
-using Dalronia.Media;
 namespace Dalronia.SVG
 {
    #region MetadataElement
@@ -28,7 +27,7 @@ namespace Dalronia.SVG
 
          if (reader.HasAttributes)
          {
-            Document.renderer.n2F94(core);
+            Document.renderer.ReadCoreAttributes(core);
             reader.MoveToElement();
          }
          if (false == reader.IsEmptyElement)

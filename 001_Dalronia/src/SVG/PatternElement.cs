@@ -24,7 +24,7 @@ namespace Dalronia.SVG {
         private bool patternTransformIsDefault;
         private GradientTransform patternTransform;
         private Dalronia.Core.Rectangle2 viewBox;
-        private Dalronia.Xml.XLinkAttribute xlink;
+        private Dalronia.Xml.XlinkAttribute xlink;
         private bool childrenIsDefault;
         private ElementListHolder containerAttributes;
         public PatternElement(SvgElement document) : 
@@ -42,10 +42,10 @@ namespace Dalronia.SVG {
             if (reader.HasAttributes) {
                 // The holders are registered with the renderer before attribute parsing, and only
                 // when the element has attributes at all.
-                Document.renderer.RegisterStyle(style);
-                Document.renderer.RegisterCore(coreAttributes);
-                Document.renderer.RegisterConditional(conditional);
-                Document.renderer.RegisterElementList(containerAttributes);
+                Document.renderer.LoadStyleOverrides(style);
+                Document.renderer.ReadCoreAttributes(coreAttributes);
+                Document.renderer.ReadConditionalAttributes(conditional);
+                Document.renderer.ReadMaskAttribute(containerAttributes);
                 string value = "";
                 while (reader.MoveToNextAttribute()) {
                     string name = reader.Name;
@@ -95,11 +95,11 @@ namespace Dalronia.SVG {
                             // there is none.
                             for (int index = 0; index < 3; index++) {
                                 number = new CoordinateAttribute(Document, text.Substring(0, text.IndexOf(' ')));
-                                values[index] = number.ToDouble();
+                                values[index] = number.ToPoints();
                                 text = text.Remove(0, text.IndexOf(' ')+1);
                             }
                             number = new CoordinateAttribute(Document, text);
-                            values[3] = number.ToDouble();
+                            values[3] = number.ToPoints();
                             // The viewBox is stored as corners, not as origin plus size. For
                             // example, "10 20 100 50" gives (10,20)-(110,70).
                             viewBox = new Dalronia.Core.Rectangle2(values[0],values[1], values[0]+values[2], values[1]+values[3]);
@@ -109,7 +109,7 @@ namespace Dalronia.SVG {
                     }
                 }
                 // The xlink attributes are read after the main loop, from the same reader.
-                xlink.Read(reader);
+                xlink.ReadAttributes(reader);
                 // A non-empty href adds the referenced element, looked up by id, as a child. Only
                 // elements registered before this point can be found.
                 if (xlink.Href.Value != null && xlink.Href.Value.Length != 0) {
@@ -287,7 +287,7 @@ namespace Dalronia.SVG {
                 return viewBox;
             }
         }
-        public Dalronia.Xml.XLinkAttribute XLinkAttributes {
+        public Dalronia.Xml.XlinkAttribute XLinkAttributes {
             get {
                 return xlink;
             }
@@ -317,7 +317,7 @@ namespace Dalronia.SVG {
             coreAttributes = new CoreAttributes();
             style = new StyleContainer();
             conditional = new ConditionalAttributes();
-            xlink = new Dalronia.Xml.XLinkAttribute(Document);
+            xlink = new Dalronia.Xml.XlinkAttribute(Document);
             containerAttributes = new ElementListHolder();
             x = new CoordinateAttribute(Document,"0");
             y = new CoordinateAttribute(Document,"0");

@@ -1,4 +1,5 @@
 namespace Dalronia.SVG {
+    using XmlParseException = Dalronia.XML.XmlParseException;
     using Dalronia.Xml;
     /// <summary>
     /// An SVG polyline with a required points attribute. It is parsed the same way as a polygon
@@ -6,7 +7,7 @@ namespace Dalronia.SVG {
     /// </summary>
     internal class PolylineElement : SvgGraphicsElement {
         private TripleHolder pointList;
-        private PointsAttribute points;
+        private PointListAttribute points;
         public PolylineElement(SvgElement document) : 
                 base(document) {
         }
@@ -21,7 +22,7 @@ namespace Dalronia.SVG {
             if (!reader.LocalName.Equals("polyline")) {
                 Document.AddError("svg:polyline is called incorrectly");
             }
-            Document.renderer.RegisterTriple(pointList);
+            Document.renderer.ReadMarkerAttributes(pointList);
             if (reader.HasAttributes) {
                 string value = "";
                 bool pointsFound = false;
@@ -29,7 +30,7 @@ namespace Dalronia.SVG {
                     string name = reader.Name;
                     value = reader.Value;
                     if (name == "points") {
-                        points = new PointsAttribute(Document,value);
+                        points = new PointListAttribute(Document,value);
                         pointsFound = true;
                     }
                 }
@@ -51,13 +52,13 @@ namespace Dalronia.SVG {
                 return pointList;
             }
         }
-        public PointsAttribute GetPoints() {
+        public PointListAttribute GetPoints() {
             return points;
         }
         protected override void Initialize() {
             CurrentDepth = 4;
             pointList = new TripleHolder();
-            points = new PointsAttribute(Document);
+            points = new PointListAttribute(Document);
             base.Initialize();
         }
         public override string ToString() {

@@ -8,6 +8,8 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyValue = Dalronia.Xml.IAttributeValue;
 	namespace Css
 	{
 		namespace Attributes
@@ -32,13 +34,13 @@ namespace Dalronia.Xml
 				public const int Counters = 8;
 				public const int String = 9;
 				public const int Attr = 10;
-				private readonly KeywordMap<CounterStyle> counterStyles;
-				private readonly KeywordMap<PropertyValue> keywords = PropertyName.CreateTable(new object[] { 2, "normal", 1, "none", 3, "open-quote", 4, "close-quote", 5, "no-open-quote", 6, "no-close-quote" });
+				private readonly StringKeyDictionary<CounterStyle> counterStyles;
+				private readonly StringKeyDictionary<PropertyValue> keywords = Dalronia.Xml.AttributeFactory.CreateTable(new object[] { 2, "normal", 1, "none", 3, "open-quote", 4, "close-quote", 5, "no-open-quote", 6, "no-close-quote" });
 				private readonly StringBuilder buffer = new StringBuilder();
 				public ContentPropertyParser(Tag tag, Tag ownerTag)
 					: base(tag, ownerTag)
 				{
-					counterStyles = new KeywordMap<CounterStyle>(15, true)
+					counterStyles = new StringKeyDictionary<CounterStyle>(15, true)
 					{
 						{
 							"none",
@@ -228,7 +230,7 @@ namespace Dalronia.Xml
 					{
 						return null;
 					}
-					int length = input.GetNameLength(position);
+					int length = input.GetIdentifierLength(position);
 					if (length < 1)
 					{
 						return null;
@@ -258,7 +260,7 @@ namespace Dalronia.Xml
 					{
 						return null;
 					}
-					int length = input.GetNameLength(position);
+					int length = input.GetIdentifierLength(position);
 					string counterName;
 					if (length > 0)
 					{
@@ -322,7 +324,7 @@ namespace Dalronia.Xml
 						return null;
 					}
 					CounterStyle style;
-					int styleLength = input.GetNameLength(position);
+					int styleLength = input.GetIdentifierLength(position);
 					if (styleLength < 1)
 					{
 						return null;
@@ -362,7 +364,7 @@ namespace Dalronia.Xml
 					{
 						return null;
 					}
-					int length = input.GetNameLength(position);
+					int length = input.GetIdentifierLength(position);
 					string counterName;
 					if (length > 0)
 					{
@@ -394,7 +396,7 @@ namespace Dalronia.Xml
 					CounterStyle style;
 
 
-					int styleLength = input.GetNameLength(position);
+					int styleLength = input.GetIdentifierLength(position);
 					if (styleLength < 1)
 					{
 						return null;

@@ -3,6 +3,7 @@ using GraphicsWriterBase = Dalronia.Drawing.Document.ContentWriter;
 using PageLevel = Dalronia.Drawing.Document.OutlineLevel;
 namespace Dalronia.Drawing.Document.PostScript
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System.IO;
 	using System.Collections;
 	using System.Windows.Forms;

@@ -1,6 +1,7 @@
 using ExportOptions = Dalronia.Drawing.FontProvider;
 namespace Dalronia.Drawing.Document.PostScript
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System;
 	using System.IO;
 	using System.Reflection;

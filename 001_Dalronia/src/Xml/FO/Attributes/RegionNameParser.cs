@@ -1,8 +1,5 @@
+using n1B74Attribute = Dalronia.Xml.IAttributeValue;
 using Dalronia.Xml.n00D4;
-using Dalronia.Xml.xPath.n22B2;
-using Dalronia.Xml.xPath;
-using Dalronia.Xml.xPath.n0ECF;
-using Dalronia.Xml.n0B46;
 using Dalronia.Xml.FO.Attributes;
 
 namespace Dalronia.Xml.FO.Attributes
@@ -18,15 +15,15 @@ namespace Dalronia.Xml.FO.Attributes
 			switch (element.Name.Name)
 			{
 			case "region-body":
-				return new Name("xsl-region-body", element.n21D7.Factory.NameTable);
+				return new Name("xsl-region-body", element.Owner.Factory.NameTable);
 			case "region-before":
-				return new Name("xsl-region-before", element.n21D7.Factory.NameTable);
+				return new Name("xsl-region-before", element.Owner.Factory.NameTable);
 			case "region-after":
-				return new Name("xsl-region-after", element.n21D7.Factory.NameTable);
+				return new Name("xsl-region-after", element.Owner.Factory.NameTable);
 			case "region-start":
-				return new Name("xsl-region-start", element.n21D7.Factory.NameTable);
+				return new Name("xsl-region-start", element.Owner.Factory.NameTable);
 			case "region-end":
-				return new Name("xsl-region-end", element.n21D7.Factory.NameTable);
+				return new Name("xsl-region-end", element.Owner.Factory.NameTable);
 			default:
 				return null;
 			}

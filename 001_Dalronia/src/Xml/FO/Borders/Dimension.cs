@@ -1,3 +1,5 @@
+using ResolveContext = Dalronia.Xml.IContext;
+using Area = Dalronia.Xml.PropertyName;
 namespace Dalronia.Xml.FO.Borders {
 	using System;
 	using Dalronia.Core;
@@ -98,7 +100,7 @@ namespace Dalronia.Xml.FO.Borders {
 				if(double.IsNaN(length)) {
 					// Warnings are recorded only when a tracker is passed; a null tracker silently
 					// yields 0.
-					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid margin width.", "FO", context.GetLocation()));
+					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid margin width.", "FO", context.GetValue()));
 					length=0;
 				}
 			}
@@ -117,7 +119,7 @@ namespace Dalronia.Xml.FO.Borders {
 					length=attribute.Evaluate(context, parent, name).Value;
 				}
 				if(double.IsNaN(length)) {
-					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid margin width.", "FO", context.GetLocation()));
+					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid margin width.", "FO", context.GetValue()));
 					length=0;
 				}
 			}
@@ -177,10 +179,10 @@ namespace Dalronia.Xml.FO.Borders {
 					// In this overload a missing min, opt or max becomes NaN, whereas the Area
 					// overload uses 0.0; callers may depend on the difference.
 					space=FuzzyNumber.CreateFilled(
-						attribute.Minimum!=null?attribute.Minimum.Evaluate(context, parentSize).Value:double.NaN,
-						attribute.Optimum!=null?attribute.Optimum.Evaluate(context, parentSize).Value:double.NaN,
-						attribute.Maximum!=null?attribute.Maximum.Evaluate(context, parentSize).Value:double.NaN,
-						(attribute.Precedence!=null&&attribute.Precedence.Type==3)?int.MaxValue:attribute.Precedence!=null?(int)attribute.Precedence.Evaluate(context, 0).Value:0,
+						attribute.Minimum!=null?attribute.Minimum.ToLength(context, parentSize).Value:double.NaN,
+						attribute.Optimum!=null?attribute.Optimum.ToLength(context, parentSize).Value:double.NaN,
+						attribute.Maximum!=null?attribute.Maximum.ToLength(context, parentSize).Value:double.NaN,
+						(attribute.Precedence!=null&&attribute.Precedence.Type==3)?int.MaxValue:attribute.Precedence!=null?(int)attribute.Precedence.ToLength(context, 0).Value:0,
 						attribute.Conditionality==null||attribute.Conditionality.Type==1
 						);
 				}
@@ -196,10 +198,10 @@ namespace Dalronia.Xml.FO.Borders {
 			public override void Init(ResolveContext context, Area parent, Area name, double conditionalLength, ProgressTracker progress) {
 				if(attribute!=null) {
 					space=FuzzyNumber.CreateFilled(
-						attribute.Minimum!=null?attribute.Minimum.Evaluate(context, parent, name).Value:0.0,
-						attribute.Optimum!=null?attribute.Optimum.Evaluate(context, parent, name).Value:0.0,
-						attribute.Maximum!=null?attribute.Maximum.Evaluate(context, parent, name).Value:0.0,
-						(attribute.Precedence!=null&&attribute.Precedence.Type==3)?int.MaxValue:attribute.Precedence!=null?(int)attribute.Precedence.Evaluate(context, 0).Value:0,
+						attribute.Minimum!=null?attribute.Minimum.ToLength(context, parent, name).Value:0.0,
+						attribute.Optimum!=null?attribute.Optimum.ToLength(context, parent, name).Value:0.0,
+						attribute.Maximum!=null?attribute.Maximum.ToLength(context, parent, name).Value:0.0,
+						(attribute.Precedence!=null&&attribute.Precedence.Type==3)?int.MaxValue:attribute.Precedence!=null?(int)attribute.Precedence.ToLength(context, 0).Value:0,
 						attribute.Conditionality==null||attribute.Conditionality.Type==1
 						);
 				}
@@ -350,7 +352,7 @@ namespace Dalronia.Xml.FO.Borders {
 				// Indents have no conditional form, so conditionalLength is ignored here.
 				length=attribute.Evaluate(context, parentSize).Value;
 				if(double.IsNaN(length)) {
-					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid indent width.", "FO", context.GetLocation()));
+					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid indent width.", "FO", context.GetValue()));
 					length=0;
 				}
 			}
@@ -365,7 +367,7 @@ namespace Dalronia.Xml.FO.Borders {
 			public override void Init(ResolveContext context, Area parent, Area name, double conditionalLength, ProgressTracker progress) {
 				length=attribute.Evaluate(context, parent, name).Value;
 				if(double.IsNaN(length)) {
-					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid indent value.", "FO", context.GetLocation()));
+					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid indent value.", "FO", context.GetValue()));
 					length=0;
 				}
 			}

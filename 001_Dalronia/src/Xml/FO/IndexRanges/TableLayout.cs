@@ -1,5 +1,11 @@
+using IPropertySource = Dalronia.Xml.IContext;
+using BlockBase = Dalronia.Xml.FO.Flow.Iterators.IColumnArea;
+using ISplittable = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 
 using System;
 using System.Collections;
@@ -59,7 +65,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 		{
 			this.parent = parent;
 			element = node;
-			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.WritingMode);
+			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.BlockProgression);
 			TableBox = new BlockProperties(this, renderer);
 		}
 
@@ -68,7 +74,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 		{
 			this.parent = parent;
 			element = node;
-			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.WritingMode);
+			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.BlockProgression);
 			TableBox = new BlockProperties(this, renderer);
 			isComplete = false;
 
@@ -274,7 +280,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			context.Working.Add += blockOffset - context.Working.Combine(br.BlockBefore,
 			cn.Before, bt, true);
 
-			context.Floats.Last.MaximumLength = context.Initial.Add - context.Initial.Range.Minimum;
+			context.Floats.Last.MaximumLength = context.Initial.Add - context.Initial.Value.Minimum;
 			if (context.Floats.Last.Destination == null)
 			{
 				context.Floats.Last.Destination = this;
@@ -286,7 +292,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			cn.After, borderSpecs.AfterEdge.Space, true);
 
 			outerSpan = eo;
-			if ((object)writingMode != (object)parent.WritingMode)
+			if ((object)writingMode != (object)parent.BlockProgression)
 			{
 				savedLeading = context.Leading;
 				context.Leading = context.Leading.Clone(writingMode);
@@ -376,7 +382,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		BoxEdges IArea.Borders
+		BoxEdges IArea.Edges
 		{
 			get
 			{
@@ -409,7 +415,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		BlockProperties IArea.Tracker
+		BlockProperties IArea.Properties
 		{
 			get
 			{
@@ -417,7 +423,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		ContentCursor IArea.Iterate(LayoutState context, ContentCursor parentCursor)
+		ContentCursor IArea.CreateCursor(LayoutState context, ContentCursor parentCursor)
 		{
 			if (isContinuation)
 				return null;
@@ -509,7 +515,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				var trgrp = (grid.RowGroupList[j] as TableGrid.GridRowGroup).Owner.CloneWithParent(this);
 				trgrp.GroupIndex = j;
 				trgrp.Init(contentStart, contentWidth);
-				Row fx = grid.Rows3[i].Owner.CloneWithParent(trgrp);
+				Row fx = grid.Rows3[i].Owner.CreateForParent(trgrp);
 				fx.RowIndex = i;
 				double offset = 0d;
 				var oldSlotCursor = iterator.SlotCursor;
@@ -597,7 +603,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							offset += ColumnExtent(currentColumn);
 							if (iterator.SequenceStep + 1 <= lastRow)
 							{
-								fx = grid.Rows3[iterator.SequenceStep + 1].Owner.CloneWithParent(trgrp);
+								fx = grid.Rows3[iterator.SequenceStep + 1].Owner.CreateForParent(trgrp);
 								fx.RowIndex = iterator.SequenceStep + 1;
 								fx.Position2 = offset - trgrp.Position2;
 							}
@@ -788,7 +794,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				if(grid.RowCount > currentColumn)
 				{
-					trgrp1 = grid.Rows3[currentColumn].Owner.CloneWithParent(trgrp);
+					trgrp1 = grid.Rows3[currentColumn].Owner.CreateForParent(trgrp);
 					trgrp1.RowIndex = currentColumn;
 					if(tf3.HasRemainingEntries)
 					{
@@ -909,7 +915,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					if(tf3.SequenceStep + 1 < grid.RowCount)
 					{
 						n9 = trgrp1;
-						trgrp1 = grid.Rows3[tf3.SequenceStep + 1].Owner.CloneWithParent(trgrp);
+						trgrp1 = grid.Rows3[tf3.SequenceStep + 1].Owner.CreateForParent(trgrp);
 						trgrp1.RowIndex = tf3.SequenceStep + 1;
 						trgrp1.Position2 = offset - trgrp.Position2;
 						temp_initialftd = context.Clone();
@@ -959,11 +965,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 								ref context.Run);
 							}
 							context.Floats.Last.ResolvedLength = context.Final.Add +
-							offset + context.Final.Range.Minimum;
+							offset + context.Final.Value.Minimum;
 
 							context.Floats.Last.Destination = trgrp1;
 							context.Floats.Last.MaximumLength = context.Working.Add +
-							offset - context.Working.Range.Minimum;
+							offset - context.Working.Value.Minimum;
 						}
 						else
 						{
@@ -977,11 +983,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 							}
 							context.Floats.Last.ResolvedLength = context.Final.Add +
-							offset + context.Final.Range.Minimum;
+							offset + context.Final.Value.Minimum;
 
 							context.Floats.Last.Destination = trgrp;
 							context.Floats.Last.MaximumLength = context.Working.Add +
-							offset - context.Working.Range.Minimum;
+							offset - context.Working.Value.Minimum;
 						}
 
 						acolumnmanager = new LayoutHelper.ColumnBalancer.Column[grid.ColumnCountValue];
@@ -992,8 +998,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						if(n9 != null && currentColumn != grid.RowCount - 1)
 						{
-							n9.Tracker.ApplyKeepWithNext(ref temp_initialftd.Run);
-							n9.Tracker.ApplyKeepWithNext(ref context.Floats.Last.Constraint);
+							n9.Properties.ApplyKeepWithNext(ref temp_initialftd.Run);
+							n9.Properties.ApplyKeepWithNext(ref context.Floats.Last.Constraint);
 							LayoutHelper.AddEndChildren(temp_initialftd, n9);
 						}
 						else
@@ -1147,13 +1153,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 			if (BorderSpecification.IsEmpty(areaLayout.Lengths.After) &&
 				Spacing.IsZeroWidth(areaLayout.Spacing.BlockAfter))
 			{
-				context.Current.Range = FuzzyNumber.Combine(context.Current.Range, borderSpecs.AfterEdge.Space, false);
-				borderSpecs.AfterEdge = Dimension.Create(context.Current.Range);
-				context.Current.Range = FuzzyNumber.None;
+				context.Current.Value = FuzzyNumber.Combine(context.Current.Value, borderSpecs.AfterEdge.Space, false);
+				borderSpecs.AfterEdge = Dimension.Create(context.Current.Value);
+				context.Current.Value = FuzzyNumber.None;
 			}
 			else
 			{
-				context.Current.Add += context.Current.Range.Minimum;
+				context.Current.Add += context.Current.Value.Minimum;
 			}
 
 			areaLayout.BeforeEdge = 0d;
@@ -1172,7 +1178,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 			areaLayout.Arrange(areaLayout.OuterArea, this);
 
-			if((object)writingMode != (object)parent.WritingMode)
+			if((object)writingMode != (object)parent.BlockProgression)
 			{
 				areaLayout.ResolvedOuterArea.CrossEnd += areaLayout.ResolvedOuterArea.CrossStart;
 				areaLayout.ResolvedOuterArea.CrossStart = 0d;
@@ -1182,7 +1188,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		void ISplittable.Resolve(SpaceSpecifier space, ref FloatBounds bounds, bool flag, ref double value,
+		void ISplittable.Layout(SpaceSpecifier space, ref FloatBounds bounds, bool flag, ref double value,
 		bool flag1, LayoutState context)
 		{
 			space = new SpaceSpecifier(space);
@@ -1194,7 +1200,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				areaLayout.ResolvedOuterArea.CrossStart -
 				space.Combine(areaLayout.ResolvedSpacing.BlockBefore,
 				areaLayout.ResolvedLengths.Before, beforeSpace, flag2);
-				value = space.Add - space.Range.Minimum;
+				value = space.Add - space.Value.Minimum;
 				if(flag)
 				{
 					if(isContinuation)
@@ -1213,7 +1219,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				areaLayout.ResolvedOuterArea.CrossStart + space.Combine(areaLayout.ResolvedSpacing.BlockAfter,
 				areaLayout.ResolvedLengths.After, afterSpace,
 				flag2);
-				value = space.Add + areaLayout.OuterArea.CrossExtent + space.Range.Minimum;
+				value = space.Add + areaLayout.OuterArea.CrossExtent + space.Value.Minimum;
 				if(flag)
 				{
 					if(isComplete)
@@ -1228,7 +1234,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		bool IArea.CanFit(LayoutState context, bool final)
+		bool IArea.Complete(LayoutState context, bool final)
 		{
 			bool fits = LayoutHelper.RegisterIndexEntries(this, context, final);
 			if (fits && lastCanFit ^ final)
@@ -1363,7 +1369,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 		public bool Width(LayoutState context, ContentCursor cursor, bool minimum)
 		{
-			if ((object)writingMode == (object)parent.WritingMode)
+			if ((object)writingMode == (object)parent.BlockProgression)
 			{
 				ExpandableSpan span = context.Leading as ExpandableSpan;
 				grid.ComputeColumnWidths(context, minimum ? LayoutPhase.Minimum : LayoutPhase.Maximum);
@@ -1376,7 +1382,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 			do
 			{
-				cursor.Advance();
+				cursor.Skip();
 			}
 			while (cursor.HasMoreContent());
 			return false;
@@ -1438,7 +1444,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		void ISplittable.Accumulate(LevelTable levels)
+		void ISplittable.FillLevels(LevelTable levels)
 		{
 			levels[0] = levels[0] + new LengthSpec(areaLayout.FinalArea.CrossExtent);
 			if (_rows.Count == 1)
@@ -1476,14 +1482,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 			ArrayList oldCells = null;
 			if (afterRow)
 			{
-				ArrayList siblings = splitRow.Parent.ChildItems as ArrayList;
+				ArrayList siblings = splitRow.Parent.Children as ArrayList;
 				int index = siblings.IndexOf(splitRow);
 				nextRow = siblings[index + 1] as Row;
 			}
 			else
 			{
 				oldCells = new ArrayList();
-				foreach (InlineArea cell in splitRow.ChildItems)
+				foreach (InlineArea cell in splitRow.Children)
 				{
 					oldCells.Add(cell);
 				}
@@ -1519,16 +1525,16 @@ using Dalronia.Xml.FO.Layout.Markers;
 						InlineArea first = cellSplit.FirstPart as InlineArea;
 						if ((object)first.Parent != (object)splitRow)
 						{
-							(first.Parent.ChildItems as ArrayList).Remove(first);
-							first.Position2 -= (splitRow as ISplittable).Position2 - (first.Parent as ISplittable).Position2;
+							(first.Parent.Children as ArrayList).Remove(first);
+							first.Position2 -= (splitRow as ISplittable).Offset - (first.Parent as ISplittable).Offset;
 							first.Parent = splitRow;
-							(splitRow.ChildItems as ArrayList).Add(first);
+							(splitRow.Children as ArrayList).Add(first);
 						}
 					}
 					if (cellSplit.SecondPart != null)
 					{
 						InlineArea second = cellSplit.SecondPart as InlineArea;
-						second.Position2 -= nextRow.Position2 - (second.Parent as ISplittable).Position2;
+						second.Position2 -= nextRow.Position2 - (second.Parent as ISplittable).Offset;
 						second.Parent = nextRow;
 						nextCells.Add(second);
 						grid.Rows3[nextRow.RowIndex][second.Owner.ColumnIndex].IsOrigin = true;
@@ -1561,7 +1567,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							do
 							{
-								cursor.Advance();
+								cursor.Skip();
 							}
 							while (cursor.HasMoreContent());
 						}
@@ -1608,7 +1614,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			return continuation;
 		}
 
-		double ISplittable.Measure(double available, LevelTable levels, int level)
+		double ISplittable.GetLevelHeight(double available, LevelTable levels, int level)
 		{
 			if(level < 0 && _rows.Count == 1)
 			{
@@ -1641,12 +1647,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 			if(parent != null)
 			{
 				position += (blockOffset -
-				parent.AreaSpan.CrossStart) * parent.WritingMode.EndVector;
+				parent.AreaSpan.CrossStart) * parent.BlockProgression.EndVector;
 			}
 			renderer.Render(this, position);
 		}
 
-		void IArea.RenderText(BackgroundPainter painter, Point2D position)
+		void IArea.PaintBackground(BackgroundPainter painter, Point2D position)
 		{
 			//Borders, backgrounds
 			painter.PaintBackground(position, areaLayout.BorderArea, element);
@@ -1691,12 +1697,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		bool ISplittable.TryFit(bool flag, FuzzyNumber space, bool flag1)
+		bool ISplittable.Adjust(bool flag, FuzzyNumber space, bool flag1)
 		{
 			return false;
 		}
 
-		bool ISplittable.IsResolved
+		bool ISplittable.IsDirty
 		{
 			get
 			{
@@ -1720,7 +1726,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		ICollection IArea.ChildItems
+		ICollection IArea.Children
 		{
 			get
 			{
@@ -1728,7 +1734,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		double IArea.FontSizeValue
+		double IArea.FontSize
 		{
 			get
 			{
@@ -1736,7 +1742,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		IFont IArea.Extent
+		IFont IArea.Font
 		{
 			get
 			{
@@ -1744,7 +1750,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		int IArea.ColumnIndex
+		int IArea.ChildCount
 		{
 			get
 			{
@@ -1752,7 +1758,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		Dalronia.Core.Offset IArea.Segment
+		Dalronia.Core.Offset IArea.RelativeOffset
 		{
 			get
 			{
@@ -1850,7 +1856,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			return null;
 		}
 
-		void ISplittable.OnPaintPass(SpaceSpecifier space, bool before)
+		void ISplittable.ApplySpace(SpaceSpecifier space, bool before)
 		{
 			space = new SpaceSpecifier(space);
 			bool conditional = before ? !isContinuation : !isComplete;
@@ -3546,7 +3552,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				public virtual void Init(IArea parent, byte n1F00)
 				{
-					cellRow = new Row(parent, element, parent.Tracker.Context);
+					cellRow = new Row(parent, element, parent.Properties.Context);
 					boxSpan = BoxSpacing.Create((IArea)cellRow, true, n1F00);
 				}
 
@@ -3679,7 +3685,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				public override void Init(IArea parent,  byte n1F00)
 				{
-					ownerCell = new InlineArea(parent, element, parent.Tracker.Context);
+					ownerCell = new InlineArea(parent, element, parent.Properties.Context);
 					boxSpan = BoxSpacing.Create((IArea)ownerCell, true, n1F00);
 				}
 
@@ -3855,7 +3861,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					element = n0645;
 					cellRow = new Row(cellRow.Parent, element,
-						cellRow.Parent.Tracker.Context);
+						cellRow.Parent.Properties.Context);
 					boxSpan = BoxSpacing.Create((IArea)cellRow, true,
 						borderModel, rowKind);
 				}
@@ -3935,7 +3941,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				public override void Init(IArea parent, byte n1F00)
 				{
-					owner = new RowGroup(parent, element, parent.Tracker.Context);
+					owner = new RowGroup(parent, element, parent.Properties.Context);
 					boxSpan = BoxSpacing.Create((IArea)owner, true, n1F00);
 				}
 			}

@@ -5,6 +5,11 @@ using Dalronia.Components;
 
 namespace Dalronia.Formatting.Attributes
 {
+	using ParseContext = Dalronia.Xml.ParseContext;
+	using IXmlNode = Dalronia.Xml.IXmlNode;
+	using XmlTree = Dalronia.Xml.XmlTree;
+	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Speed keywords map to codes 0 to 2: fast, med and slow.
     /// </summary>
@@ -30,9 +35,9 @@ namespace Dalronia.Formatting.Attributes
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
             // Any other value is sent to n2F0C.
-            if (!n2F3A(context, node, values))
+            if (!TryReadKeyword(context, node, values))
             {
-                n2F0C(context, node, lineInfo, tree);
+                ReportInvalidValue(context, node, lineInfo, tree);
             }
         }
     }

@@ -1,5 +1,8 @@
+using ImageMarker = Dalronia.Xml.INamedAttribute;
+using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 namespace Dalronia.Xml.FO.Layout.Columns
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	using Dalronia.Core;
 	using Dalronia.Drawing.Fonts;
 	using Dalronia.Xml.FO.Borders;
@@ -27,14 +30,14 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			parent = parentArea;
 			element = parentArea.Element;
 
-			writingMode = parentArea.WritingMode;
+			writingMode = parentArea.BlockProgression;
 			properties = new BlockProperties(this, documentRenderer);
 
 			placement = Placement.CreateEmpty();
 			borders = new BoxEdges(writingMode);
 
 			children = new System.Collections.ArrayList();
-			FlowBox box = parent.EndEdge.Clone();
+			FlowBox box = parent.FlowRange.Clone();
 			placement.Arrange(box, this);
 
 			state = new LayoutState(documentRenderer);
@@ -75,7 +78,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					return;
 				}
 				children.Add(separator);
-				separatorHeight = separator.StartEdge.CrossExtent;
+				separatorHeight = separator.ContentArea.CrossExtent;
 			}
 		}
 
@@ -104,7 +107,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			if(cursor == null)
 				return;
-			AlignmentContext  area = cursor.ResolvePosition(this,state);
+			AlignmentContext  area = cursor.CreateBox(this,state);
 			if(area == null)
 				return;
 			// The last chain item and its constraint are captured before Format, since the
@@ -118,7 +121,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			AreaBase  areaBase = area as AreaBase;
 			lastItem.Constraint.Restore(ref savedRun);
-			areaBase.Resolve(state.Initial,ref lastItem.Constraint,true,ref lastItem.MaximumLength,true,state);
+			areaBase.Layout(state.Initial,ref lastItem.Constraint,true,ref lastItem.MaximumLength,true,state);
 			// When Resolve added no new chain item, one is appended for this area; otherwise the
 			// item it created takes this area as its source.
 			if(state.Floats.Last == lastItem)
@@ -130,22 +133,22 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				state.Floats.Last.Source = areaBase;
 			}
 			state.Floats.Last.Constraint.Restore(ref state.Run);
-			areaBase.Resolve(state.Final,ref state.Floats.Last.Constraint,true,ref state.Floats.Last.ResolvedLength,false,state);
+			areaBase.Layout(state.Final,ref state.Floats.Last.Constraint,true,ref state.Floats.Last.ResolvedLength,false,state);
 
 			// If the area fits after the pending space, that space merges with the area's after
 			// space. Otherwise the running position moves past the area and a new, unconditional
 			// space starts from its after space.
-			if(areaBase.TryFit(state.Current.IsConditional,state.Current.Length,true))
+			if(areaBase.TryFit(state.Current.IsConditional,state.Current.Value,true))
 			{
-				areaBase.IsResolved = true;
-				state.Current.MergeLength(area.Borders.AfterEdge.Space);
+				areaBase.IsDirty = true;
+				state.Current.MergeLength(area.Edges.AfterEdge.Space);
 			}
 			else
 			{
 				state.IsPending = true;
-				state.Current.Add = areaBase.Position2 + area.StartEdge.CrossEnd;
+				state.Current.Add = areaBase.Offset + area.ContentArea.CrossEnd;
 				state.Current.IsConditional = false;
-				state.Current.Length = area.Borders.AfterEdge.Space;				
+				state.Current.Value = area.Edges.AfterEdge.Space;				
 				state.Initial = state.Working;
 			}
 			children.Add(area);
@@ -171,7 +174,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		AreaKind AlignmentContext.Kind
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -179,7 +182,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Orientation AlignmentContext.WritingMode
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -187,7 +190,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsRelative
+		bool AlignmentContext.IsFloating
 		{
 			get
 			{
@@ -195,7 +198,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsFixed
+		bool AlignmentContext.IsRelative
 		{
 			get
 			{
@@ -203,7 +206,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.UsesHorizontal
+		bool AlignmentContext.IsPositioned
 		{
 			get
 			{
@@ -211,23 +214,23 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.HasNoContent
+		bool AlignmentContext.CanBreak
 		{
 			get
 			{
-				return parent.HasNoContent;
+				return parent.CanBreak;
 			}
 		}
 
-		bool AlignmentContext.IsComplete
+		bool AlignmentContext.CanStretch
 		{
 			get
 			{
-				return parent.IsComplete;
+				return parent.CanStretch;
 			}
 		}
 
-		BoxEdges AlignmentContext.Borders
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -235,7 +238,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.StartEdge
+		FlowBox AlignmentContext.ContentArea
 		{
 			get
 			{
@@ -243,7 +246,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.EndEdge
+		FlowBox AlignmentContext.FlowRange
 		{
 			get
 			{
@@ -251,7 +254,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Placement AlignmentContext.Extent
+		Placement AlignmentContext.Placement
 		{
 			get
 			{
@@ -267,7 +270,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Bounds
+		FlowBox AlignmentContext.ClipRange
 		{
 			get
 			{
@@ -275,7 +278,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BlockProperties AlignmentContext.Tracker
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -283,7 +286,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		ContentCursor AlignmentContext.Iterate(LayoutState  state,ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor(LayoutState  state,ContentCursor cursor)
 		{
 			throw new System.Exception("Invalid call");
 		}
@@ -298,7 +301,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		/// content adds no separator. The result is true only when every remaining child fits, and
 		/// an empty region always fits.
 		/// </summary>
-		bool AlignmentContext.CanFit(LayoutState state,bool force)
+		bool AlignmentContext.Complete(LayoutState state,bool force)
 		{
 			bool onlySeparators = true;
 			foreach(AlignmentContext node in children)
@@ -315,7 +318,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			bool result = true;
 			foreach(AlignmentContext node in children)
 			{
-				if(!node.CanFit(state,force))
+				if(!node.Complete(state,force))
 				{
 					result = false;
 				}
@@ -333,11 +336,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.RenderArea(this, origin);
 		}
 
-		void AlignmentContext.RenderText(BackgroundPainter painter, Point2D origin)
+		void AlignmentContext.PaintBackground(BackgroundPainter painter, Point2D origin)
 		{
 		}
 
-		void AlignmentContext.RenderBlock(BorderRenderer painter, Point2D origin)
+		void AlignmentContext.DrawCellBorder(BorderRenderer painter, Point2D origin)
 		{
 		}
 
@@ -349,7 +352,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		double AlignmentContext.FontSizeValue
+		double AlignmentContext.FontSize
 		{
 			get
 			{
@@ -357,7 +360,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IFont AlignmentContext.Font2
+		IFont AlignmentContext.Font
 		{
 			get
 			{
@@ -365,7 +368,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		int AlignmentContext.ColumnIndex
+		int AlignmentContext.ChildCount
 		{
 			get
 			{
@@ -373,7 +376,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Offset AlignmentContext.Segment
+		Offset AlignmentContext.RelativeOffset
 		{
 			get
 			{
@@ -381,12 +384,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.ShiftStart(FlowBox box)
+		FlowBox AlignmentContext.ToOuter(FlowBox box)
 		{
 			return box;
 		}
 
-		FlowBox AlignmentContext.ShiftEnd(FlowBox box)
+		FlowBox AlignmentContext.ToInner(FlowBox box)
 		{
 			return box;
 		}
@@ -402,7 +405,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			{
 				if(node.Behavior.IsPositioned && node is AreaBase)
 				{
-					(node as AreaBase).Position2 -= Floats.BaseWeight;
+					(node as AreaBase).Offset -= Floats.BaseWeight;
 				}
 			}
 			placement.AfterEdge = Split.MeasureWidth((AlignmentContext)this, ref split) + separatorHeight - placement.BeforeEdge;
@@ -419,11 +422,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		#endregion // Clear
 		#region AreaBase
 		
-		void AreaBase.Resolve(SpaceSpecifier space, ref FloatBounds bounds, bool isBefore, ref double value, bool isFirst, LayoutState state)
+		void AreaBase.Layout(SpaceSpecifier space, ref FloatBounds bounds, bool isBefore, ref double value, bool isFirst, LayoutState state)
 		{
 		}
 
-		void AreaBase.OnPaintPass(SpaceSpecifier space, bool flag)
+		void AreaBase.ApplySpace(SpaceSpecifier space, bool flag)
 		{
 		}
 
@@ -446,7 +449,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					{
 						markers.trailingContent.Add((children[i] as AlignmentContext).Element);
 					}
-					markers.trailingMarker = nextArea.Iterate(state,null);
+					markers.trailingMarker = nextArea.CreateCursor(state,null);
 				}
 				children.RemoveRange(start,children.Count-start);
 			}
@@ -455,21 +458,21 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			return null;
 		}
 
-		void AreaBase.Accumulate(LevelTable table)
+		void AreaBase.FillLevels(LevelTable table)
 		{
 		}
 
-		double AreaBase.Measure(double length, LevelTable table, int level)
+		double AreaBase.GetLevelHeight(double length, LevelTable table, int level)
 		{
 			return 0;
 		}
 
-		bool AreaBase.TryFit(bool conditional, FuzzyNumber length, bool isFirst)
+		bool AreaBase.Adjust(bool conditional, FuzzyNumber length, bool isFirst)
 		{
 			return false;
 		}
 
-		bool AreaBase.IsResolved
+		bool AreaBase.IsDirty
 		{
 			get
 			{ 
@@ -480,7 +483,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		double AreaBase.Position2
+		double AreaBase.Offset
 		{
 			get
 			{
@@ -518,14 +521,14 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			parent = parentArea;
 			element = parentArea.Element;
 
-			writingMode = parentArea.WritingMode;
+			writingMode = parentArea.BlockProgression;
 			properties = new BlockProperties(this, documentRenderer);
 
 			placement = Placement.CreateEmpty();
 			borders = new BoxEdges(writingMode);
 
 			children = new System.Collections.ArrayList();
-			FlowBox box = parent.EndEdge.Clone();
+			FlowBox box = parent.FlowRange.Clone();
 			placement.Arrange(box, this);
 
 			state = new LayoutState(documentRenderer);
@@ -563,7 +566,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				}
 				// The separator's extent is added to the running position, so the first footnote
 				// starts below the separator.
-				separatorHeight = separator.StartEdge.CrossExtent;
+				separatorHeight = separator.ContentArea.CrossExtent;
 				state.Current.Add += separatorHeight;
 				children.Add(separator);
 			}
@@ -589,7 +592,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			if(cursor == null)
 				return;
-			AlignmentContext  area = cursor.ResolvePosition(this,state);
+			AlignmentContext  area = cursor.CreateBox(this,state);
 			if(area == null)
 				return;
 			LayoutState  trial = state.Clone();
@@ -601,7 +604,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			AreaBase  areaBase = area as AreaBase;
 			lastItem.Constraint.Restore(ref savedRun);
-			areaBase.Resolve(state.Initial,ref lastItem.Constraint,true,ref lastItem.MaximumLength,true,state);
+			areaBase.Layout(state.Initial,ref lastItem.Constraint,true,ref lastItem.MaximumLength,true,state);
 			if(state.Floats.Last == lastItem)
 			{
 				state.Floats.Add(state.Run,area,null);
@@ -611,19 +614,19 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				state.Floats.Last.Source = areaBase;
 			}
 			state.Floats.Last.Constraint.Restore(ref state.Run);
-			areaBase.Resolve(state.Final,ref state.Floats.Last.Constraint,true,ref state.Floats.Last.ResolvedLength,false,state);
+			areaBase.Layout(state.Final,ref state.Floats.Last.Constraint,true,ref state.Floats.Last.ResolvedLength,false,state);
 
-			if(areaBase.TryFit(state.Current.IsConditional,state.Current.Length,true))
+			if(areaBase.TryFit(state.Current.IsConditional,state.Current.Value,true))
 			{
-				areaBase.IsResolved = true;
-				state.Current.MergeLength(area.Borders.AfterEdge.Space);
+				areaBase.IsDirty = true;
+				state.Current.MergeLength(area.Edges.AfterEdge.Space);
 			}
 			else
 			{
 				state.IsPending = true;
-				state.Current.Add = areaBase.Position2 + area.StartEdge.CrossEnd;
+				state.Current.Add = areaBase.Offset + area.ContentArea.CrossEnd;
 				state.Current.IsConditional = false;
-				state.Current.Length = area.Borders.AfterEdge.Space;				
+				state.Current.Value = area.Edges.AfterEdge.Space;				
 				state.Initial = state.Working;
 			}
 			children.Add(area);			
@@ -649,7 +652,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		AreaKind AlignmentContext.Kind
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -657,7 +660,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Orientation AlignmentContext.WritingMode
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -665,7 +668,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsRelative
+		bool AlignmentContext.IsFloating
 		{
 			get
 			{
@@ -673,7 +676,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsFixed
+		bool AlignmentContext.IsRelative
 		{
 			get
 			{
@@ -681,7 +684,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.UsesHorizontal
+		bool AlignmentContext.IsPositioned
 		{
 			get
 			{
@@ -689,23 +692,23 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.HasNoContent
+		bool AlignmentContext.CanBreak
 		{
 			get
 			{
-				return parent.HasNoContent;
+				return parent.CanBreak;
 			}
 		}
 
-		bool AlignmentContext.IsComplete
+		bool AlignmentContext.CanStretch
 		{
 			get
 			{
-				return parent.IsComplete;
+				return parent.CanStretch;
 			}
 		}
 
-		BoxEdges AlignmentContext.Borders
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -713,7 +716,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.StartEdge
+		FlowBox AlignmentContext.ContentArea
 		{
 			get
 			{
@@ -721,7 +724,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.EndEdge
+		FlowBox AlignmentContext.FlowRange
 		{
 			get
 			{
@@ -729,7 +732,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Placement AlignmentContext.Extent
+		Placement AlignmentContext.Placement
 		{
 			get
 			{
@@ -745,7 +748,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Bounds
+		FlowBox AlignmentContext.ClipRange
 		{
 			get
 			{
@@ -753,7 +756,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BlockProperties AlignmentContext.Tracker
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -761,7 +764,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		ContentCursor AlignmentContext.Iterate(LayoutState  state,ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor(LayoutState  state,ContentCursor cursor)
 		{
 			throw new System.Exception("Invalid call");
 		}
@@ -774,7 +777,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		/// <summary>
 		/// Children are checked with the area's own layout state, not the layoutState passed in.
 		/// </summary>
-		bool AlignmentContext.CanFit(LayoutState layoutState,bool force)
+		bool AlignmentContext.Complete(LayoutState layoutState,bool force)
 		{
 			bool onlySeparators = true;
 			foreach(AlignmentContext node in children)
@@ -791,7 +794,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			bool result = true;
 			foreach(AlignmentContext node in children)
 			{
-				if(!node.CanFit(state,force))
+				if(!node.Complete(state,force))
 				{
 					result = false;
 				}
@@ -809,11 +812,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.RenderArea(this, origin);
 		}
 
-		void AlignmentContext.RenderText(BackgroundPainter painter, Point2D origin)
+		void AlignmentContext.PaintBackground(BackgroundPainter painter, Point2D origin)
 		{
 		}
 
-		void AlignmentContext.RenderBlock(BorderRenderer painter, Point2D origin)
+		void AlignmentContext.DrawCellBorder(BorderRenderer painter, Point2D origin)
 		{
 		}
 
@@ -825,7 +828,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		double AlignmentContext.FontSizeValue
+		double AlignmentContext.FontSize
 		{
 			get
 			{
@@ -833,7 +836,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IFont AlignmentContext.Font2
+		IFont AlignmentContext.Font
 		{
 			get
 			{
@@ -841,7 +844,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		int AlignmentContext.ColumnIndex
+		int AlignmentContext.ChildCount
 		{
 			get
 			{
@@ -849,7 +852,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Offset AlignmentContext.Segment
+		Offset AlignmentContext.RelativeOffset
 		{
 			get
 			{
@@ -857,12 +860,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.ShiftStart(FlowBox box)
+		FlowBox AlignmentContext.ToOuter(FlowBox box)
 		{
 			return box;
 		}
 
-		FlowBox AlignmentContext.ShiftEnd(FlowBox box)
+		FlowBox AlignmentContext.ToInner(FlowBox box)
 		{
 			return box;
 		}
@@ -880,7 +883,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			{
 				if(node.Behavior.IsPositioned && node is AreaBase)
 				{
-					(node as AreaBase).Position2 -= Floats.BaseWeight - separatorHeight;
+					(node as AreaBase).Offset -= Floats.BaseWeight - separatorHeight;
 				}
 			}
 			placement.BeforeEdge = Split.MeasureWidth((AlignmentContext)this, ref split) - placement.AfterEdge;
@@ -897,11 +900,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		#endregion // Clear
 		#region AreaBase
 		
-		void AreaBase.Resolve(SpaceSpecifier space, ref FloatBounds bounds, bool isBefore, ref double value, bool isFirst, LayoutState state)
+		void AreaBase.Layout(SpaceSpecifier space, ref FloatBounds bounds, bool isBefore, ref double value, bool isFirst, LayoutState state)
 		{
 		}
 
-		void AreaBase.OnPaintPass(SpaceSpecifier space, bool flag)
+		void AreaBase.ApplySpace(SpaceSpecifier space, bool flag)
 		{
 		}
 
@@ -923,7 +926,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					{
 						markers.leadingContent.Add((children[i] as AlignmentContext).Element);
 					}
-					markers.leadingMarker = nextArea.Iterate(state,null);
+					markers.leadingMarker = nextArea.CreateCursor(state,null);
 				}
 				children.RemoveRange(start,children.Count-start);
 			}
@@ -932,21 +935,21 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			return null;
 		}
 
-		void AreaBase.Accumulate(LevelTable table)
+		void AreaBase.FillLevels(LevelTable table)
 		{
 		}
 
-		double AreaBase.Measure(double length, LevelTable table, int level)
+		double AreaBase.GetLevelHeight(double length, LevelTable table, int level)
 		{
 			return 0;
 		}
 
-		bool AreaBase.TryFit(bool conditional, FuzzyNumber length, bool isFirst)
+		bool AreaBase.Adjust(bool conditional, FuzzyNumber length, bool isFirst)
 		{
 			return false;
 		}
 
-		bool AreaBase.IsResolved
+		bool AreaBase.IsDirty
 		{
 			get
 			{ 
@@ -957,7 +960,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		double AreaBase.Position2
+		double AreaBase.Offset
 		{
 			get
 			{
@@ -988,7 +991,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			parent = parentArea;
 			element = parentArea.Element;
 			mainFlow = flow;
-			writingMode = parentArea.WritingMode;
+			writingMode = parentArea.BlockProgression;
 			properties = new BlockProperties(this,documentRenderer);
 
 			placement = Placement.CreateEmpty();
@@ -1017,7 +1020,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		AreaKind AlignmentContext.Kind
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -1025,7 +1028,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Orientation AlignmentContext.WritingMode
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -1061,7 +1064,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.HasNoContent;
+				return parent.CanBreak;
 			}
 		}
 
@@ -1069,11 +1072,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.IsComplete;
+				return parent.CanStretch;
 			}
 		}
 
-		BoxEdges AlignmentContext.Borders
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -1121,7 +1124,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BlockProperties AlignmentContext.Tracker
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -1129,7 +1132,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		ContentCursor AlignmentContext.Iterate(LayoutState  state,ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor(LayoutState  state,ContentCursor cursor)
 		{
 			throw new System.Exception("Invalid call");
 		}
@@ -1142,12 +1145,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		/// </summary>
 		public BreakFlag Format(LayoutState state, ContentCursor cursor)
 		{
-			if(cursor.HasMore())
+			if(cursor.IsFinished())
 			{
-				while(cursor.HasMore())
+				while(cursor.IsFinished())
 				{
 					ContentCursor position = new ColumnSetFormatter.Position(cursor as ContentIterator.BufferedContentIterator, state);
-					ColumnSetFormatter columnSet = position.ResolvePosition(this, state) as ColumnSetFormatter;
+					ColumnSetFormatter columnSet = position.CreateBox(this, state) as ColumnSetFormatter;
 					// Placement is set up only once, from the leading box at the time of the first
 					// set.
 					if(placement.OuterArea == null)
@@ -1158,7 +1161,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					if(result.Enabled)
 					{
 						children.Add(columnSet);
-						state.Current.Add += (columnSet as AlignmentContext).StartEdge.CrossExtent;
+						state.Current.Add += (columnSet as AlignmentContext).ContentArea.CrossExtent;
 					}
 					placement.AfterEdge = state.Current.Add - placement.BeforeEdge;
 					if(result.IsClearing)
@@ -1169,17 +1172,17 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 			else
 			{
-				cursor.Advance();
+				cursor.Skip();
 			}
 			return BreakFlag.Create(true,FormatResultType.Complete);
 		}
 
-		bool AlignmentContext.CanFit(LayoutState state,bool force)
+		bool AlignmentContext.Complete(LayoutState state,bool force)
 		{
 			bool result = true;
 			foreach(AlignmentContext node in children)
 			{
-				if(!node.CanFit(state,force))
+				if(!node.Complete(state,force))
 				{
 					result = false;
 				}
@@ -1207,11 +1210,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.RenderArea(this, origin);
 		}
 
-		void AlignmentContext.RenderText(BackgroundPainter painter, Point2D origin)
+		void AlignmentContext.PaintBackground(BackgroundPainter painter, Point2D origin)
 		{
 		}
 
-		void AlignmentContext.RenderBlock(BorderRenderer painter, Point2D origin)
+		void AlignmentContext.DrawCellBorder(BorderRenderer painter, Point2D origin)
 		{
 		}
 
@@ -1223,7 +1226,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		double AlignmentContext.FontSizeValue
+		double AlignmentContext.FontSize
 		{
 			get
 			{
@@ -1231,7 +1234,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IFont AlignmentContext.Font2
+		IFont AlignmentContext.Font
 		{
 			get
 			{
@@ -1239,7 +1242,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		int AlignmentContext.ColumnIndex
+		int AlignmentContext.ChildCount
 		{
 			get
 			{
@@ -1247,7 +1250,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Offset AlignmentContext.Segment
+		Offset AlignmentContext.RelativeOffset
 		{
 			get
 			{

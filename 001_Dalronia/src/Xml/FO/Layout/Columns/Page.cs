@@ -1,5 +1,8 @@
+using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Layout.Columns
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
@@ -155,7 +158,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			{}
 		}
 
-		IAreaBehavior AlignmentContext.Kind
+		IAreaBehavior AlignmentContext.Behavior
 		{
 			get
 			{
@@ -163,7 +166,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		AreaKind AlignmentContext.Category2
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -171,7 +174,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Orientation AlignmentContext.Bounds
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -228,7 +231,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BoxEdges AlignmentContext.Spacing
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -252,7 +255,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FoElement AlignmentContext.Element2
+		FoElement AlignmentContext.Element
 		{
 			get
 			{
@@ -268,7 +271,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BlockProperties AlignmentContext.Context
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -276,7 +279,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		ContentCursor AlignmentContext.Measure (LayoutState state, ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor (LayoutState state, ContentCursor cursor)
 		{
 			throw new Exception ("Invalid call");
 		}
@@ -308,10 +311,10 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			// so any real value replaces it.
 			state.Run = new FloatBounds (float.NegativeInfinity,
 				float.NegativeInfinity, float.NegativeInfinity);
-			return ((AlignmentContext) this).TryLayout (state, isFinal);
+			return ((AlignmentContext) this).Complete (state, isFinal);
 		}
 
-		bool AlignmentContext.TryLayout (LayoutState state, bool isFinal)
+		bool AlignmentContext.Complete (LayoutState state, bool isFinal)
 		{
 			// Missing regions are added only on non-final passes; the final pass lays out just the
 			// regions that already exist.
@@ -343,7 +346,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			// The result is true only when every region lays out; one region failing makes the
 			// whole page report failure.
-			return regionSet.TryLayout (state, isFinal);
+			return regionSet.Complete (state, isFinal);
 		}
 
 		bool AlignmentContext.Width (LayoutState state, ContentCursor cursor, bool strict)
@@ -351,7 +354,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			throw new Exception ("Invalid call");
 		}
 
-		Placement AlignmentContext.Builder
+		Placement AlignmentContext.Placement
 		{
 			get
 			{
@@ -435,10 +438,10 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.n0F3A.n00A6 (graphicsState);
 		}
 
-		void AlignmentContext.ApplyBlockVisit (BackgroundPainter painter, Point2D offset)
+		void AlignmentContext.PaintBackground (BackgroundPainter painter, Point2D offset)
 		{}
 
-		void AlignmentContext.ApplyInlineVisit (BorderRenderer painter, Point2D offset)
+		void AlignmentContext.DrawCellBorder (BorderRenderer painter, Point2D offset)
 		{}
 
 		ICollection AlignmentContext.Children
@@ -457,7 +460,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IFont AlignmentContext.FontInfo
+		IFont AlignmentContext.Font
 		{
 			get
 			{
@@ -465,7 +468,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		int AlignmentContext.Depth
+		int AlignmentContext.ChildCount
 		{
 			get
 			{
@@ -473,7 +476,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Offset AlignmentContext.Origin
+		Offset AlignmentContext.RelativeOffset
 		{
 			get
 			{
@@ -572,7 +575,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				state.Trailing = extent.Clone ();
 				state.Run = new FloatBounds (float.NegativeInfinity,
 					float.NegativeInfinity, float.NegativeInfinity);
-				((AlignmentContext) this).TryLayout (state, isFinal);
+				((AlignmentContext) this).Complete (state, isFinal);
 
 				// This page is stored on the context before rendering, so the render step can
 				// reach the page being drawn.
@@ -631,7 +634,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IAreaBehavior AlignmentContext.Kind
+		IAreaBehavior AlignmentContext.Behavior
 		{
 			get
 			{
@@ -639,7 +642,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		AreaKind AlignmentContext.Category2
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -647,7 +650,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Orientation AlignmentContext.Bounds
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -655,7 +658,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsInline
+		bool AlignmentContext.IsFloating
 		{
 			get
 			{
@@ -663,7 +666,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsBlock
+		bool AlignmentContext.IsRelative
 		{
 			get
 			{
@@ -671,7 +674,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsContainer
+		bool AlignmentContext.IsPositioned
 		{
 			get
 			{
@@ -679,55 +682,23 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.KeepTogetherFlag
+		bool AlignmentContext.CanBreak
 		{
 			get
 			{
-				return parent.KeepTogetherFlag;
+				return parent.CanBreak;
 			}
 		}
 
-		bool AlignmentContext.KeepWithNextFlag
+		bool AlignmentContext.CanStretch
 		{
 			get
 			{
-				return parent.KeepWithNextFlag;
+				return parent.CanStretch;
 			}
 		}
 
-		BoxEdges AlignmentContext.Spacing
-		{
-			get
-			{
-				return null;
-			}
-		}
-
-		FlowBox AlignmentContext.Start2
-		{
-			get
-			{
-				return extent;
-			}
-		}
-
-		FlowBox AlignmentContext.Content2
-		{
-			get
-			{
-				return extent;
-			}
-		}
-
-		FoElement AlignmentContext.Element2
-		{
-			get
-			{
-				return parent.Element2;
-			}
-		}
-
-		FlowBox AlignmentContext.Finish
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -735,7 +706,39 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BlockProperties AlignmentContext.Context
+		FlowBox AlignmentContext.ContentArea
+		{
+			get
+			{
+				return extent;
+			}
+		}
+
+		FlowBox AlignmentContext.FlowRange
+		{
+			get
+			{
+				return extent;
+			}
+		}
+
+		FoElement AlignmentContext.Element
+		{
+			get
+			{
+				return parent.Element;
+			}
+		}
+
+		FlowBox AlignmentContext.ClipRange
+		{
+			get
+			{
+				return null;
+			}
+		}
+
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -743,7 +746,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		ContentCursor AlignmentContext.Measure (LayoutState state, ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor (LayoutState state, ContentCursor cursor)
 		{
 			throw new Exception ("Invalid call");
 		}
@@ -753,7 +756,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			throw new Exception ("Invalid call");
 		}
 
-		Placement AlignmentContext.Builder
+		Placement AlignmentContext.Placement
 		{
 			get
 			{
@@ -763,7 +766,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.TryLayout (LayoutState state, bool isFinal)
+		bool AlignmentContext.Complete (LayoutState state, bool isFinal)
 		{
 			bool success = true;
 
@@ -771,7 +774,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			// pass.
 			foreach (AlignmentContext region in regions.Values)
 			{
-				if (!region.TryLayout (state, isFinal))
+				if (!region.Complete (state, isFinal))
 				{
 					success = false;
 				}
@@ -790,10 +793,10 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.n1C0C (this, offset);
 		}
 
-		void AlignmentContext.ApplyBlockVisit (BackgroundPainter painter, Point2D offset)
+		void AlignmentContext.PaintBackground (BackgroundPainter painter, Point2D offset)
 		{}
 
-		void AlignmentContext.ApplyInlineVisit (BorderRenderer painter, Point2D offset)
+		void AlignmentContext.DrawCellBorder (BorderRenderer painter, Point2D offset)
 		{}
 
 		ICollection AlignmentContext.Children
@@ -812,15 +815,15 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IFont AlignmentContext.FontInfo
+		IFont AlignmentContext.Font
 		{
 			get
 			{
-				return parent.FontInfo;
+				return parent.Font;
 			}
 		}
 
-		int AlignmentContext.Depth
+		int AlignmentContext.ChildCount
 		{
 			get
 			{
@@ -828,7 +831,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Offset AlignmentContext.Origin
+		Offset AlignmentContext.RelativeOffset
 		{
 			get
 			{
@@ -836,12 +839,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.AdjustStart (FlowBox box)
+		FlowBox AlignmentContext.ToOuter (FlowBox box)
 		{
 			return box;
 		}
 
-		FlowBox AlignmentContext.AdjustEnd (FlowBox box)
+		FlowBox AlignmentContext.ToInner (FlowBox box)
 		{
 			return box;
 		}
@@ -981,7 +984,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IAreaBehavior AlignmentContext.Kind
+		IAreaBehavior AlignmentContext.Behavior
 		{
 			get
 			{
@@ -989,7 +992,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		AreaKind AlignmentContext.Category2
+		AreaKind AlignmentContext.Display
 		{
 			get
 			{
@@ -997,7 +1000,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		Orientation AlignmentContext.Bounds
+		Orientation AlignmentContext.BlockProgression
 		{
 			get
 			{
@@ -1033,7 +1036,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.KeepTogetherFlag;
+				return parent.CanBreak;
 			}
 		}
 
@@ -1041,11 +1044,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.KeepWithNextFlag;
+				return parent.CanStretch;
 			}
 		}
 
-		BoxEdges AlignmentContext.Spacing
+		BoxEdges AlignmentContext.Edges
 		{
 			get
 			{
@@ -1073,7 +1076,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.Element2;
+				return parent.Element;
 			}
 		}
 
@@ -1085,7 +1088,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		BlockProperties AlignmentContext.Context
+		BlockProperties AlignmentContext.Properties
 		{
 			get
 			{
@@ -1093,7 +1096,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		ContentCursor AlignmentContext.Measure (LayoutState state, ContentCursor cursor)
+		ContentCursor AlignmentContext.CreateCursor (LayoutState state, ContentCursor cursor)
 		{
 			throw new Exception ("Invalid call");
 		}
@@ -1103,7 +1106,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			return null;
 		}
 
-		Placement AlignmentContext.Builder
+		Placement AlignmentContext.Placement
 		{
 			get
 			{
@@ -1143,13 +1146,13 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			return layout.Format (state, cursor);
 		}
 
-		bool AlignmentContext.TryLayout (LayoutState state, bool isFinal)
+		bool AlignmentContext.Complete (LayoutState state, bool isFinal)
 		{
 			bool success = true;
 
 			foreach (AlignmentContext child in children)
 			{
-				if (!child.TryLayout (state, isFinal))
+				if (!child.Complete (state, isFinal))
 				{
 					success = false;
 				}
@@ -1168,12 +1171,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.n1C0C (this, offset);
 		}
 
-		void AlignmentContext.ApplyBlockVisit (BackgroundPainter painter, Point2D offset)
+		void AlignmentContext.PaintBackground (BackgroundPainter painter, Point2D offset)
 		{
 			painter.PaintBackground (offset, placement.BorderArea, element);
 		}
 
-		void AlignmentContext.ApplyInlineVisit (BorderRenderer painter, Point2D offset)
+		void AlignmentContext.DrawCellBorder (BorderRenderer painter, Point2D offset)
 		{
 			painter.DrawCellBorder (offset, placement.BorderArea, placement.PaddedArea, placement.Lengths);
 		}
@@ -1194,11 +1197,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		IFont AlignmentContext.FontInfo
+		IFont AlignmentContext.Font
 		{
 			get
 			{
-				return parent.FontInfo;
+				return parent.Font;
 			}
 		}
 

@@ -5,6 +5,9 @@ using Dalronia.Xml.Html;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using HtmlDocument = Dalronia.Xml.XmlTree;
+	using HtmlNode = Dalronia.Xml.IXmlNode;
+	using ParseBuffer = Dalronia.Xml.ParseContext;
     internal class SignedValueAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         internal SignedValueAttribute(Tag tag, Tag alternateTag) : base(tag, alternateTag) { }
@@ -14,7 +17,7 @@ namespace Dalronia.Xml.Alignment.Attributes
             Dalronia.Xml.Attributes.CompositeAttributeValue composite = new Dalronia.Xml.Attributes.CompositeAttributeValue();
             int result = 0;
 
-            if (input.TrySkipWhitespace(ref result))
+            if (input.SkipWhitespace(ref result))
             {
                 // A leading '+' or '-' makes the value relative, otherwise absolute; the sign is
                 // only peeked at, and result does not advance.

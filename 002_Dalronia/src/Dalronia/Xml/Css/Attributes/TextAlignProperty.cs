@@ -1,12 +1,15 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Reads text-align: a keyword first, then the raw text as given; only when both fail does the
     /// value go to n34D6.
     /// </summary>
     internal class TextAlignProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute> keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute> keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Start, "start",
             Center, "center",
@@ -33,7 +36,7 @@ namespace Dalronia.Xml.Css.Attributes
             // listed keyword is always stored as its code, never as plain text.
             if (!TryReadKeyword(text, node, keywords))
                 if (!TryReadRawText(text, node))
-                    n34D6(text, node, lineInfo, tree);
+                    ReportInvalidValue(text, node, lineInfo, tree);
         }
 
         /// <summary>

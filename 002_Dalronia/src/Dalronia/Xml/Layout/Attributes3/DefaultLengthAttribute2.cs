@@ -3,6 +3,8 @@ using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Length parser with a fixed default; text that does not read as a number goes to the fallback
     /// handler.
@@ -21,7 +23,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
             if (!TryReadNumber(value, element)) {
-                n2F0C(value, element, lineInfo, state);
+                ReportInvalidValue(value, element, lineInfo, state);
             }
 		}
 	}
@@ -43,7 +45,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 
         public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
             if (!TryReadInteger(value, element)) {
-                n2F0C(value, element, lineInfo, state);
+                ReportInvalidValue(value, element, lineInfo, state);
             }
         }
     }
@@ -60,7 +62,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 
         private readonly n2EEFAttribute defaultValue;
         private readonly Collections.StringKeyDictionary<n1CE3Attribute> keywords =
-			AttributeFactory.CreateAttributeMapFromPairs(1, "left",2, "right",3, "center",4, "decimalpoint");
+			AttributeFactory.CreateAttributeMap(1, "left",2, "right",3, "center",4, "decimalpoint");
 
         public AlignmentAttribute2(Tag localName, Tag namespaceName)
             : base(localName, namespaceName) {
@@ -78,16 +80,16 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 			// Leading whitespace is skipped before checking for the opening brace.
 			value.n22CB(ref position);
 			if (value[position] != '{') {
-				n2F0C(value, element, lineInfo, state);
+				ReportInvalidValue(value, element, lineInfo, state);
 				return;
 			}
 
 			position++;
-			n2EEFAttribute list = ReadTableList(value, ref position, element, keywords);
+			n2EEFAttribute list = ReadKeyedList(value, ref position, element, keywords);
 			value.n22CB(ref position);
 			// After the list, whitespace is skipped and a closing brace is required.
 			if (value[position] != '}') {
-				n2F0C(value, element, lineInfo, state);
+				ReportInvalidValue(value, element, lineInfo, state);
 				return;
 			}
 			position++;
@@ -97,7 +99,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 			if (list != null && !value.n22CB(ref position))
 				element.Attributes[this] = list;
 			else
-				n2F0C(value, element, lineInfo, state);
+				ReportInvalidValue(value, element, lineInfo, state);
         }
     }
 
@@ -124,11 +126,11 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
 			int position = 0;
-			n2EEFAttribute list = ReadTableList(value, ref position, element, keywords);
+			n2EEFAttribute list = ReadKeyedList(value, ref position, element, keywords);
 			if (list != null && !value.n22CB(ref position))
 				element.Attributes[this] = list;
 			else
-				n2F0C(value, element, lineInfo, state);
+				ReportInvalidValue(value, element, lineInfo, state);
 		}
 	}
 }
