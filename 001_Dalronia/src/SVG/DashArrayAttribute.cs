@@ -109,7 +109,7 @@ namespace Dalronia.SVG
 			this.dashes = null;
 		}
 
-		public IEnumerator GetEnumerator()
+		public IEnumerator GetValues()
 		{
 			return dashes.GetEnumerator();
 		}

@@ -8,7 +8,7 @@ namespace Dalronia.SVG
 	{
 		internal MaskProperty items;
 		
-		public MaskProperty Items 
+		public MaskProperty Mask 
 		{
 			get{return this.items;}
 		}

@@ -240,7 +240,7 @@ using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 			y = new CoordinateAttribute( this.Document );
 			width = new SizeAttribute( this.Document );
 			height = new SizeAttribute( this.Document );
-			preserveAspectRatio = new PreserveAspectRatioAttribute( this.Document , "xMidYMid meet" );
+			preserveAspectRatio = PreserveAspectRatioAttribute.Create( this.Document , "xMidYMid meet" );
 			transform = null;
 		}
         #endregion
@@ -397,7 +397,7 @@ using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 		{
 			return overflow;
 		}
-		public LengthTriple StyleAttributes { get { return lengths; } }
+		public LengthTriple Opacity { get { return lengths; } }
 		public ColorProfileAttribute GetColorProfileAttribute()
 		{
 			return colorProfile;

@@ -43,7 +43,7 @@ namespace Dalronia.SVG
 		public bool IsAuto
 		{ get { return this.isAuto; } }
 
-		public AngleAttribute LengthValue
+		public AngleAttribute Angle
 		{ get { return this.angle; } }
 	}
 }

@@ -93,8 +93,8 @@ using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 		public bool IsNone {get{return isNone;}}
 		public bool IsDefaulted {get{return isDefaulted;}}
 		public bool IsCurrentColor {get{return isCurrentColor;}}
-		public bool IsUrl {get{return isUrl;}}
-		public UrlAttribute GetUrl()
+		public bool IsReference {get{return isUrl;}}
+		public UrlAttribute GetReference()
 		{
 			return uri;
 		}
@@ -124,7 +124,7 @@ using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 			if (this.IsCurrentColor)
 				return result + "currentColor";
 
-			if (this.IsUrl)
+			if (this.IsReference)
 				return result + this.uri.ToString();
 			else
 				return result + this.color.ToString();

@@ -77,6 +77,22 @@ namespace Dalronia.SVG
 			nested = new System.Collections.ArrayList();
 		}
 		
+		/// <summary>
+		/// The leading number: x of an "x,y" point.
+		/// </summary>
+		public Dalronia.Xml.NumberAttribute X
+		{
+			get { return Start; }
+		}
+
+		/// <summary>
+		/// The trailing number: y of an "x,y" point.
+		/// </summary>
+		public Dalronia.Xml.NumberAttribute Y
+		{
+			get { return End; }
+		}
+
 		public bool HasPrimary()
 		{
 			return (primary != null) && (0 != PrimaryCount());

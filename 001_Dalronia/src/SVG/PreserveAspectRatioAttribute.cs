@@ -93,7 +93,7 @@ namespace Dalronia.SVG
 				isSlice = true;
 		}
 
-		public bool IsSlice
+		public bool Slice
 		{
 			get
 			{

@@ -214,7 +214,7 @@ namespace Dalronia.SVG
 		}
 
 		/// <summary>
-		/// Medium is the default, so ComputeFontSize returns the host size unchanged until a value
+		/// Medium is the default, so ToPoints returns the host size unchanged until a value
 		/// is parsed.
 		/// </summary>
 		protected override void InitDefaults()
@@ -291,7 +291,7 @@ namespace Dalronia.SVG
 		/// host size of 12, x-large gives 17.28 and xx-small gives about 6.94. larger, smaller and
 		/// explicit lengths fall through to the base computation.
 		/// </summary>
-		public override double ComputeFontSize()
+		public override double ToPoints()
 		{
             SvgElement svg = context as SvgElement;
 			if(xxsmall)
@@ -329,7 +329,7 @@ namespace Dalronia.SVG
 				return svg.Host.Document.FontSize*1.728;
 			}
 
-			return base.ComputeFontSize();
+			return base.ToPoints();
 		}
 	}
 	#endregion

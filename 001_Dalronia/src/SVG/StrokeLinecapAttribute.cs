@@ -59,7 +59,7 @@ namespace Dalronia.SVG
 			}
 		}
 
-		public LineCap LineCap
+		public LineCap CapStyle
 		{
 			get {return this.lineCap;}
 		}

@@ -59,7 +59,7 @@ namespace Dalronia.SVG
 			}
 		}
 
-		public LineJoin LineJoin {get{return this.lineJoin;}}
+		public LineJoin JoinStyle {get{return this.lineJoin;}}
 		protected override void InitDefaults()
 		{
 			this.lineJoin = System.Drawing.Drawing2D.LineJoin.Miter;

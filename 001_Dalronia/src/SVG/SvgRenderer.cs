@@ -1,4 +1,6 @@
 namespace Dalronia.SVG {
+	using PathPoint = Dalronia.SVG.PathSegmentAttribute;
+	using AspectRatio = Dalronia.SVG.PreserveAspectRatioAttribute;
 	using PaintValue = Dalronia.SVG.PaintAttribute;
     using System;
     using System.Collections;
@@ -1254,7 +1256,7 @@ namespace Dalronia.SVG {
 
             input.Open(null);
 
-            SvgElement imported = new SvgElement(input.Open(null), this.options, this.element.Progress);
+            SvgElement imported = new SvgElement(input.Open(null), this.options, this.element.Log);
 
             Hashtable symbols = imported.GetIds();
             if (symbols == null) return;

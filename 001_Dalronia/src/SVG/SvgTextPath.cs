@@ -126,7 +126,7 @@ namespace Dalronia.SVG
       result.HorizontalAlignment = 1;
 
       result.FontQuery = renderRoot;
-      result.FontSize = font.Size.ComputeValue();
+      result.FontSize = font.Size.ToPoints();
       result.HorizontalScaling = 1.0d;
       result.LineMode = 2;
       result.Font = Font2;

@@ -78,7 +78,7 @@ namespace Dalronia.SVG {
 			format = new TextFormat(maxWidth);
 			format.Mode = 1;
 			format.Owner = renderRoot;
-			format.FontSize = this.font.Size.GetValue();
+			format.FontSize = this.font.Size.ToPoints();
 			format.LineSpacing = 1.0;
 			format.Alignment = 2;
 			format.Font = this.Font2;

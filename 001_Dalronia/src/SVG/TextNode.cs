@@ -82,7 +82,7 @@ namespace Dalronia.SVG {
             Dalronia.Unicode.TextFormat result = new Dalronia.Unicode.TextFormat(width);
             result.Mode = 1;
             result.Renderer = owner.CreateTextRenderer();
-            result.FontSize = owner.Font.Size.ToDouble();
+            result.FontSize = owner.Font.Size.ToPoints();
             result.LineHeight = double.NaN;
             result.Alignment = 2;
             result.Font = Font2;

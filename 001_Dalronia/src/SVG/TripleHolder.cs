@@ -13,15 +13,15 @@ namespace Dalronia.SVG
 		#endregion
 
 		#region propertys
-		public MarkerProperty Primary 
+		public MarkerProperty MarkerStart 
 		{
 			get { return this.primary; }
 		}
-		public MarkerProperty Secondary
+		public MarkerProperty MarkerEnd
 		{
 			get { return this.secondary; }
 		}
-		public MarkerProperty Tertiary
+		public MarkerProperty MarkerMid
 		{
 			get { return this.tertiary; }
 		}
