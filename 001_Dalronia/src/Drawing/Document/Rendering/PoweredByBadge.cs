@@ -1,6 +1,9 @@
 using System.Collections;
 using Core=Dalronia.Core;
 using Dalronia.Drawing;
+using ShapeOptions = Dalronia.Drawing.Document.PageFlags;
+using TransformMatrix = Dalronia.Drawing.AffineMatrix;
+using VisibilityFlags = Dalronia.Drawing.Document.VisibilityOptions;
 
 namespace Dalronia.Drawing.Document.Rendering {
 	//--------------------------------------------------------------------------
@@ -12,7 +15,7 @@ namespace Dalronia.Drawing.Document.Rendering {
 		//--------------------------------------------------------------------------
 		public PoweredByBadge(TiffDocument document, int index, Core.Rectangle2 bounds) : base(document, index, bounds) {
 			// Setting the default writer creates the recorder for the root outline level.
-			DefaultWriter = this[new OutlineLevel()];
+			Writer = this[new OutlineLevel()];
 		}
 		private void BuildBadge() {
 			// This makes the method safe to call on every Render, because the badge is recorded
@@ -355,12 +358,12 @@ namespace Dalronia.Drawing.Document.Rendering {
 		}
 		//--------------------------------------------------------------------------
 		#region PageBase Members
-		protected override ContentWriter CreateRecorder(OutlineLevel level) {
+		protected override ContentWriter CreateLevel(OutlineLevel level) {
 			return new ContentRecorder(this, level);
 		}
 		//--------------------------------------------------------------------------
-		public override void BuildChildren(Page2 page, Core.Rectangle2 position, OutlineLevel level) {
-			base.BuildChildren(page, position, level);
+		public override void AddPosition(Page2 page, Core.Rectangle2 position, OutlineLevel level) {
+			base.AddPosition(page, position, level);
 
 			// For group pages, each source recorder is wrapped in a TransformedElement inside a
 			// recorder at the combined level, so its commands are replayed nested rather than

@@ -1,3 +1,9 @@
+using SpaceState = Dalronia.Xml.FO.Flow.Iterators.SpaceSpecifier;
+using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
+using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
+using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
+using ISplittable = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -8,6 +14,7 @@ using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Formatting;
 
 namespace Dalronia.Xml.FO.IndexRanges {
+    using AreaKind = Dalronia.Xml.PropertyName;
 
 /// <summary>
 /// Lays out a table together with its optional caption as one box. The caption-side code picks the
@@ -197,7 +204,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    BoxEdges Area.Spacing {
+    BoxEdges Area.Edges {
 
         get {
             return borders;
@@ -241,7 +248,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    BlockProperties Area.Context {
+    BlockProperties Area.Properties {
 
         get {
 
@@ -251,7 +258,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    AreaIterator Area.Resolve(FormatState state, AreaIterator iterator) {
+    AreaIterator Area.CreateCursor(FormatState state, AreaIterator iterator) {
 
         return null;
     }
@@ -260,7 +267,7 @@ internal class TableBox : ISplittable, Area {
 
     BreakFlag Area.Format(FormatState state, AreaIterator iterator) {
 
-        hasNoContent = !iterator.HasAdvanced();
+        hasNoContent = !iterator.HasNext();
 
         LayoutHelper.LayoutInline(state, this, out bounds, true);
 
@@ -340,7 +347,7 @@ internal class TableBox : ISplittable, Area {
                     // only stepped over, so it is not laid out a second time.
                     case "table-caption": {
 
-                        iterator.Advance();
+                        iterator.Skip();
 
                         break;
                     }
@@ -348,7 +355,7 @@ internal class TableBox : ISplittable, Area {
 
                         FormatState tableState = state.Clone();
 
-                        table = item.ResolvePosition(this, tableState) as TableLayout;
+                        table = item.CreateBox(this, tableState) as TableLayout;
                         
                         tableState.Initial  = new SpaceState();
                         tableState.Working  = new SpaceState();
@@ -436,7 +443,7 @@ internal class TableBox : ISplittable, Area {
         }
 
 
-        isComplete = !iterator.HasMore();
+        isComplete = !iterator.IsFinished();
 
         areaLayout.OuterArea.CrossStart = 0;
         areaLayout.OuterArea.CrossEnd  = width;
@@ -454,7 +461,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    void ISplittable.ApplyAlignment(
+    void ISplittable.Layout(
         SpaceState space, 
         ref FloatBounds run, 
         bool isFirst,
@@ -465,7 +472,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    bool Area.TryLayout(FormatState state, bool force) {
+    bool Area.Complete(FormatState state, bool force) {
 
         return LayoutHelper.RegisterIndexEntries( this, state, force);
     }
@@ -501,12 +508,12 @@ internal class TableBox : ISplittable, Area {
         childState.Trailing = size;
 
         // When no items remain, the iterator is still advanced so the caller sees progress.
-        if( iterator.HasMore()) {
+        if( iterator.IsFinished()) {
 
-            while( iterator.HasMore()) {
+            while( iterator.IsFinished()) {
 
                 AreaIterator next = iterator.Next(state);
-                Area area = next.ResolvePosition(this, state);
+                Area area = next.CreateBox(this, state);
 
                 if( area != null) {
 
@@ -516,7 +523,7 @@ internal class TableBox : ISplittable, Area {
         }
         else {
 
-            iterator.Advance();
+            iterator.Skip();
         }
 
         return false;
@@ -524,7 +531,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    void ISplittable.Arrange(LevelTable levels) {
+    void ISplittable.FillLevels(LevelTable levels) {
 
         FuzzyNumber clear;
 
@@ -545,7 +552,7 @@ internal class TableBox : ISplittable, Area {
 
                 area = box as ISplittable;
 
-                if( !area.IsSplit) {
+                if( !area.IsDirty) {
 
                     LevelTable sum_cs = levels; 
 
@@ -569,7 +576,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    double ISplittable.MeasureExtent( double scale, LevelTable levels, int level) {
+    double ISplittable.GetLevelHeight( double scale, LevelTable levels, int level) {
 
         // Only level 0 contributes. Every other level measures as zero.
         if( level == 0) {
@@ -586,7 +593,7 @@ internal class TableBox : ISplittable, Area {
 
                     ISplittable area = box as ISplittable;
 
-                    if( !area.IsSplit) {
+                    if( !area.IsDirty) {
 
                         currentClear = FuzzyNumber.Combine( 
                             currentClear, 
@@ -600,9 +607,9 @@ internal class TableBox : ISplittable, Area {
                         // position used to place each child.
                         total += currentClear.DistanceFromMinimum(scale);
 
-                        area.Position2 = sumClear + box.ContentRange.Start + area.Clear;
+                        area.Offset = sumClear + box.ContentRange.Start + area.Clear;
 
-                        total += area.MeasureExtent( scale, levels, level);
+                        total += area.GetLevelHeight( scale, levels, level);
 
                         sumClear += box.ContentRange.MainExtent;
 
@@ -665,14 +672,14 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    void Area.Draw( BackgroundPainter painter, Point2D origin) {
+    void Area.PaintBackground( BackgroundPainter painter, Point2D origin) {
 
         painter.PaintBackground( origin, areaLayout.BorderArea, element);
     }
 
     //------------------------------------------------------------
 
-    void Area.DrawBorder( BorderRenderer painter, Point2D origin) {
+    void Area.DrawCellBorder( BorderRenderer painter, Point2D origin) {
 
         // Borders are drawn only when border lengths exist.
         if( areaLayout.Lengths != BoxSpacing.None) {
@@ -683,14 +690,14 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    bool ISplittable.ShouldBreak( bool isFirst, FuzzyNumber amount, bool isFinal) {
+    bool ISplittable.Adjust( bool isFirst, FuzzyNumber amount, bool isFinal) {
 
         return false;
     }
 
     //------------------------------------------------------------
 
-    bool ISplittable.IsSplit {
+    bool ISplittable.IsDirty {
 
         get {
             return isSplit;
@@ -702,7 +709,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    double ISplittable.Position2 {
+    double ISplittable.Offset {
 
         get {
             return blockOffset;
@@ -723,7 +730,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    double Area.ResolvedFontSize {
+    double Area.FontSize {
 
         get { 
 
@@ -733,7 +740,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    Dalronia.Drawing.Fonts.IFont Area.Background {
+    Dalronia.Drawing.Fonts.IFont Area.Font {
 
         get {
             return element.Font2;
@@ -742,7 +749,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    int Area.Level {
+    int Area.ChildCount {
 
         get {
 
@@ -752,7 +759,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    Offset Area.Label {
+    Offset Area.RelativeOffset {
 
         get {
             return null;
@@ -807,7 +814,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    void ISplittable.Reset2(SpaceState space, bool isFinal) {
+    void ISplittable.ApplySpace(SpaceState space, bool isFinal) {
     }
 }
 

@@ -5,6 +5,9 @@ using Dalronia.Xml.Parsing.Attributes;
 
 namespace Dalronia.Xml.Attributes
 {
+	using ParseErrorSink = Dalronia.Xml.XmlTree;
+	using AttributeNode = Dalronia.Xml.IXmlNode;
+	using TagAttribute = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	// *********************************************************************
     /// <summary>
     /// Parses an attribute value into a list of tokens.
@@ -50,7 +53,7 @@ namespace Dalronia.Xml.Attributes
             // The list is stored only when nothing but tokens remains after position. Leftover
             // text, including text where ReadToken returned null, is reported as an invalid value
             // and the list is not stored.
-            if (!context.HasTrailingContent(ref position))
+            if (!context.SkipWhitespace(ref position))
             {
                 node.Attributes[(AttributeKey)this] = list;
                 return;

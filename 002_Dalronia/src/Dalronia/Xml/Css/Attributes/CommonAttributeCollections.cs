@@ -7,6 +7,11 @@ using Dalronia.Xml.Styles.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseContext = Dalronia.Xml.XmlTree;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using TextCursor = Dalronia.Xml.ParseContext;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Base for style attributes: holds the default value and whether lookup may climb to parent
 	/// nodes.
@@ -111,7 +116,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// Walks up the parents while a value is missing or has Type 0 (treated as inherit). If
 		/// inheritance is off, an absent value stops the walk at once.
 		/// </summary>
-		public override n1CC6Attribute ResolveValue(XmlNode node)
+		public override n1CC6Attribute GetAttribute(XmlNode node)
 		{
 			do
 			{
@@ -141,7 +146,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Same as above, but starts from a value the caller already has for this node.
 		/// </summary>
-		public override n1CC6Attribute ResolveValue(XmlNode node, n1CC6Attribute value)
+		public override n1CC6Attribute GetAttribute(XmlNode node, n1CC6Attribute value)
 		{
 			while (true)
 			{
@@ -180,7 +185,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Only "any" is a keyword here; the Inherit code is declared but not in the table.
 		/// </summary>
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(Any, "any");
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Any, "any");
 
 		internal ValueListAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -213,7 +218,7 @@ namespace Dalronia.Xml.Css.Attributes
 			if (index == value.Length && attr.Items.Count > 0)
 				node.Attributes[this] = attr;
 			else
-				n34C3(value, node, lineInfo, context);
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -221,7 +226,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Blank = 1, NotBlank = 2, Any = 3;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(Inherit, "inherit", Blank, "blank", NotBlank, "not-blank", Any, "any");
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Blank, "blank", NotBlank, "not-blank", Any, "any");
 
 		internal BlankStateAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -231,8 +236,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -244,7 +249,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 False = 1, True = 2;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(False, "false", True, "true");
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(False, "false", True, "true");
 
 		/// <summary>
 		/// The caller decides both the default and whether the value is inherited.
@@ -258,8 +263,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -271,7 +276,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public const Int32 Inherit = 0, False = 1, True = 2;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(Inherit, "inherit", False, "false", True, "true");
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", False, "false", True, "true");
 
 		internal TriStateBooleanAttribute(Tag tag, Tag aliasTag, Boolean defaultValue, Boolean inherits)
 			: base(tag, aliasTag)
@@ -282,8 +287,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -295,7 +300,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Collapse = 1, CollapseWithPrecedence = 2, Separate = 3;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(Inherit, "inherit", Collapse, "collapse", CollapseWithPrecedence, "collapse-with-precedence", Separate, "separate");
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Collapse, "collapse", CollapseWithPrecedence, "collapse-with-precedence", Separate, "separate");
 
 		internal BorderCollapseAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -306,8 +311,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
-			if (!n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -315,7 +320,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Force = 1;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(Inherit, "inherit", Force, "force");
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Force, "force");
 
 		internal KeepTogetherAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
@@ -324,8 +329,8 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
 			// Tries n3448 first, then a keyword.
-			if (!n3448(value, node) && !n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!n3448(value, node) && !TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 
@@ -338,12 +343,12 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
 			if (n4FB8(value, node) || n4094(value, node))
-				SetLayoutFlag(node);
+				ApplyFlags(node);
 			else
-				n34C3(value, node, lineInfo, context);
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 
-		public override void SetLayoutFlag(XmlNode node)
+		public override void ApplyFlags(XmlNode node)
 		{
 			// Bit 2 of node.n40C3 is set for any value that parses, length or string.
 			node.n40C3 |= 2;
@@ -354,7 +359,7 @@ namespace Dalronia.Xml.Css.Attributes
 	{
 		public const Int32 Inherit = 0, Auto = 1, ScaleToFit = 2, ScaleDownToFit = 3, ScaleUpToFit = 4;
 
-		private readonly AttributeLookup<n1CC6Attribute> values = AttributeKey.n34C1(
+		private readonly StringKeyDictionary<n1CC6Attribute> values = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit", Auto, "auto", ScaleToFit, "scale-to-fit", ScaleDownToFit, "scale-down-to-fit", ScaleUpToFit, "scale-up-to-fit");
 
 		internal ImageScalingAttribute(Tag tag, Tag aliasTag)
@@ -366,8 +371,8 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
 		{
 			// Tries n4093 first, then a keyword.
-			if (!n4093(value, node) && !n34C2(value, node, values))
-				n34C3(value, node, lineInfo, context);
+			if (!n4093(value, node) && !TryReadKeyword(value, node, values))
+				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
 

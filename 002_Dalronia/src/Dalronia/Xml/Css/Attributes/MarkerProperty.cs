@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
     using Dalronia.Xml.Attributes;
 
     /// <summary>
@@ -8,22 +11,22 @@ namespace Dalronia.Xml.Css.Attributes
     /// </summary>
     internal class MarkerProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+            keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "none" 
             );
 
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
-            markerKeywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+            markerKeywords = AttributeFactory.CreateAttributeMap(
             2, "accent",
             3, "dot",
             4, "circle",
             5, "disc" 
             );
 
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
-            positionKeywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+            positionKeywords = AttributeFactory.CreateAttributeMap(
             6, "before",
             7, "after"
            );
@@ -68,7 +71,7 @@ namespace Dalronia.Xml.Css.Attributes
                     return;
                 }
             }
-            n34D6(text, node, lineInfo, tree);
+            ReportInvalidValue(text, node, lineInfo, tree);
         }
     }
 }

@@ -5,6 +5,7 @@ using Dalronia.Xml.Schema;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     public class RowSpacingAttributeType : CssValueParser
     {
         internal RowSpacingAttributeType(Tag tag, Tag parentTag) : base(tag, parentTag) { }
@@ -24,7 +25,7 @@ namespace Dalronia.Xml.Layout.Attributes3
             }
             // The list is stored only if nothing but ignorable content follows the last length;
             // otherwise no partial list is kept and the whole setting is reported invalid.
-            if (!text.HasMoreContent(ref position))
+            if (!text.SkipWhitespace(ref position))
             {
                 node.Attributes[this] = values;
                 return;
