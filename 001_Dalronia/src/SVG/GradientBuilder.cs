@@ -262,8 +262,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						new GradientFill.GradientStop
 						(
 							stop.Offset, 
-							stop.GetStopColor().n2AE8(null), 
-							stop.GetStopColor().n2AE8(null)
+							stop.GetStopColor().ToColor(null), 
+							stop.GetStopColor().ToColor(null)
 						)
 					);
 					minOffset = Math.Min(minOffset, stop.Offset);
@@ -639,8 +639,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 										new GradientFill.GradientStop
 										(
 											stop.Offset,
-											stop.GetStopColor().n2AE8(null),
-											stop.GetStopColor().n2AE8(null)
+											stop.GetStopColor().ToColor(null),
+											stop.GetStopColor().ToColor(null)
 										)
 									);
 									minOffset = Math.Min(minOffset, stop.Offset);

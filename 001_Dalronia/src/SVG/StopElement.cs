@@ -1,5 +1,5 @@
 namespace Dalronia.SVG {
-    using NumberAttribute = Dalronia.Xml.NumberAttribute;
+    using NumberAttribute = Dalronia.SVG.LengthAttribute;
     using System.Xml.XPath;
     using System.Collections;
 
@@ -79,7 +79,7 @@ namespace Dalronia.SVG {
                                 // scaled to a fraction.
                                 offsetAttribute = new NumberAttribute(Document, value);
                                 offset = offsetAttribute.Value;
-                                if (offsetAttribute.IsPercentage) {
+                                if (offsetAttribute.HasPercent) {
                                     // Example: offset="50%" gives 50 / 100 = 0.5, while
                                     // offset="0.5" stays 0.5.
                                     offset /= 100.0;

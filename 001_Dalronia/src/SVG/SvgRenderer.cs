@@ -85,7 +85,7 @@ namespace Dalronia.SVG {
             if (paint.IsNone) return null;
             if (paint.GetColor() == null && !paint.IsReference) return null;
             if (!paint.IsReference && !paint.IsNone)
-                return paint.GetColor().CreateColor(this.output.Resources, opacity);
+                return paint.GetColor().ToColor(this.output.Resources, opacity);
             else {
                 SvgElementBase server = FindPaintServer(paint.GetReference().Value.Replace("#", ""), this.element.PaintServers);
                 if (server == null) return null;
@@ -773,7 +773,7 @@ namespace Dalronia.SVG {
         }
 
         private void RenderTextPath(SvgTextPath textPath) {
-            if (!textPath.Link.HasValue) return;
+            if (textPath.Link.Value == null || textPath.Link.Value.Length == 0) return;
             string id = textPath.Link.Value.Remove(0, 1);
             PathElement path = element.FindById(id) as PathElement;
             if (path == null || path.GetDAttribute().Value == null || path.GetDAttribute().Value.Length == 0) return;

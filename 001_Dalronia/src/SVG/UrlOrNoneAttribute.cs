@@ -15,8 +15,8 @@ namespace Dalronia.SVG
 		//********************************************************************
 		//	Constructors
 		//********************************************************************
-		public UrlOrNoneAttribute(Dalronia.Xml.ParseContext owner) : base(owner){}
-		public UrlOrNoneAttribute(Dalronia.Xml.ParseContext owner, string value) : 
+		public UrlOrNoneAttribute(Dalronia.Xml.XmlLoader owner) : base(owner){}
+		public UrlOrNoneAttribute(Dalronia.Xml.XmlLoader owner, string value) : 
 			base(owner, value){}
 
 
@@ -48,7 +48,7 @@ namespace Dalronia.SVG
 		//********************************************************************
 		//	Misc methods
 		//********************************************************************
-		protected override void n28BA()
+		protected override void InitDefaults()
 		{
 			// Default is none.
 			this.m_none = true; 
