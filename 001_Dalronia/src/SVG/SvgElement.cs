@@ -158,7 +158,7 @@ namespace Dalronia.SVG {
 			}
 		}
 
-		public void CountCharacter(char character, Dalronia.Css.CssFont font) {
+		public void CountCharacter(char character, FontSelector font) {
 			int num = (int)character;
 			if(charUsage[font] == null) {
 				charUsage[font] = new Hashtable();
@@ -177,7 +177,7 @@ namespace Dalronia.SVG {
 			return usedFonts;
 		}
 
-		public Hashtable GetCharUsage(Dalronia.Css.CssFont font) {
+		public Hashtable GetCharUsage(FontSelector font) {
 			Hashtable hashtable = charUsage[font] as Hashtable;
 			if(hashtable != null) {
 				return hashtable;

@@ -297,7 +297,7 @@ namespace Dalronia.SVG
 
       FontSelector selector =
         new FontSelector(
-        (IFontQuery)Document.Host.FontSource,
+        (IFontQuery)Document.Host.Document,
         font.Name,
         font.Label,
         font.Style,
@@ -317,7 +317,7 @@ namespace Dalronia.SVG
     /// </summary>
     public IFontQuery CreateTextRenderer()
     {
-      return new FontSelector((IFontQuery)Document.Host.FontSource,
+      return new FontSelector((IFontQuery)Document.Host.Document,
         font.Name,
         font.Label,
         font.Style,
