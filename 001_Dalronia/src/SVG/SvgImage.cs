@@ -33,7 +33,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			double height;
 			renderer.MeasureContent(out width, out height);
 			// The page bounds come from the measured drawing size, with the origin at 0,0.
-			destination = Document.n00A2(bounds = new Rectangle2(0, 0, width, height));
+			destination = Document.CreatePage(bounds = new Rectangle2(0, 0, width, height));
 			// Painting is bracketed by n05BF and n05C1 on the same page, so the calls must stay
 			// paired and in this order.
 			destination.n05BF(page);

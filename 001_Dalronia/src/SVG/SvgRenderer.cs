@@ -550,13 +550,13 @@ namespace Dalronia.SVG {
             if (!this.measureOnly) {
 
                 if (rect.GetRxAttribute().ToDouble(FontSize, xHeight, viewport.Width) != 0 || rect.GetRyAttribute().ToDouble(FontSize, xHeight, viewport.Height) != 0) this.DrawRoundedRect(rect);
-                else output.CurrentDocument.Rectangle(rect.ComputeBounds(FontSize, xHeight, viewport));
+                else output.CurrentDocument.AddRectangle(rect.ComputeBounds(FontSize, xHeight, viewport));
 
                 if (shape.Color.HasVisibleFill() && shape.Color.HasVisibleStroke() && shape.Color.StrokeOpacity.Value != 0) {
                     output.CurrentDocument.PaintPath((shape.Color.FillRule.Value == 0) ? PageFlags.Right : PageFlags.Center);
 
                     if (rect.GetRxAttribute().ToDouble(FontSize, xHeight, viewport.Width) != 0 || rect.GetRyAttribute().ToDouble(FontSize, xHeight, viewport.Height) != 0) this.DrawRoundedRect(rect);
-                    else output.CurrentDocument.Rectangle(rect.ComputeBounds(FontSize, xHeight, viewport));
+                    else output.CurrentDocument.AddRectangle(rect.ComputeBounds(FontSize, xHeight, viewport));
                     output.CurrentDocument.PaintPath(PageFlags.Left);
                 } else {
                     this.PaintPath(shape.Color);
@@ -568,9 +568,9 @@ namespace Dalronia.SVG {
         private Dalronia.Core.Rectangle2 RenderCircle(SvgGraphicsElement shape) {
             CircleElement circle = shape as CircleElement;
             if (!measureOnly) {
-                output.CurrentDocument.Circle(circle.GetCxAttribute().ToDouble(FontSize, xHeight, viewport.Width), circle.GetCyAttribute().ToDouble(FontSize, xHeight, viewport.Height), circle.GetRadiusAttribute().ToDouble(FontSize, xHeight, System.Math.Sqrt(viewport.Width * viewport.Width + viewport.Height * viewport.Height) / System.Math.Sqrt(2)));
+                output.CurrentDocument.AddCircle(circle.GetCxAttribute().ToDouble(FontSize, xHeight, viewport.Width), circle.GetCyAttribute().ToDouble(FontSize, xHeight, viewport.Height), circle.GetRadiusAttribute().ToDouble(FontSize, xHeight, System.Math.Sqrt(viewport.Width * viewport.Width + viewport.Height * viewport.Height) / System.Math.Sqrt(2)));
                 if (shape.Color.HasVisibleFill() && shape.Color.HasVisibleStroke() && shape.Color.StrokeOpacity.Value != 0) {
-                    output.CurrentDocument.PaintPath((shape.Color.FillRule.Value == 0) ? PageFlags.Right : PageFlags.Center).Circle(circle.GetCxAttribute().ToDouble(FontSize, xHeight, viewport.Width), circle.GetCyAttribute().ToDouble(FontSize, xHeight, viewport.Height), circle.GetRadiusAttribute().ToDouble(FontSize, xHeight, System.Math.Sqrt(viewport.Width * viewport.Width + viewport.Height * viewport.Height) / System.Math.Sqrt(2))).PaintPath(PageFlags.Left);
+                    output.CurrentDocument.PaintPath((shape.Color.FillRule.Value == 0) ? PageFlags.Right : PageFlags.Center).AddCircle(circle.GetCxAttribute().ToDouble(FontSize, xHeight, viewport.Width), circle.GetCyAttribute().ToDouble(FontSize, xHeight, viewport.Height), circle.GetRadiusAttribute().ToDouble(FontSize, xHeight, System.Math.Sqrt(viewport.Width * viewport.Width + viewport.Height * viewport.Height) / System.Math.Sqrt(2))).PaintPath(PageFlags.Left);
                 } else {
                     this.PaintPath(shape.Color);
                 }
@@ -1073,24 +1073,24 @@ namespace Dalronia.SVG {
 
         private void SetTextRenderMode(FillAndStrokeStyle style) {
             if (clipping) {
-                output.CurrentDocument.SetTextRenderingMode(PageFlags.Bordered);
+                output.CurrentDocument.SetTextRenderMode(PageFlags.Bordered);
                 return;
             }
             bool hasStroke = style.HasVisibleStroke();
             bool hasFill = style.HasVisibleFill();
             if (!hasStroke && hasFill) {
-                output.CurrentDocument.SetTextRenderingMode(PageFlags.Right);
+                output.CurrentDocument.SetTextRenderMode(PageFlags.Right);
                 return;
             }
             if (hasStroke && !hasFill) {
-                output.CurrentDocument.SetTextRenderingMode(PageFlags.Left);
+                output.CurrentDocument.SetTextRenderMode(PageFlags.Left);
                 return;
             }
             if (hasStroke && hasFill) {
-                output.CurrentDocument.SetTextRenderingMode(PageFlags.Left | PageFlags.Right);
+                output.CurrentDocument.SetTextRenderMode(PageFlags.Left | PageFlags.Right);
                 return;
             }
-            output.CurrentDocument.SetTextRenderingMode(PageFlags.None);
+            output.CurrentDocument.SetTextRenderMode(PageFlags.None);
         }
 
         private void CreateDestination(CoreAttributes core, Dalronia.Core.Rectangle2 bounds) {
@@ -1291,7 +1291,7 @@ namespace Dalronia.SVG {
 
             if (input != null) {
                 input.Owner = image;
-                img = fontProvider.LoadImage(input, output.CurrentDocument.Parent.Document);
+                img = fontProvider.GetImage(input, output.CurrentDocument.Parent.Document);
                 output.CurrentDocument.ConcatMatrix(new Dalronia.Drawing.AffineMatrix(1, 0, 0, -1, bounds.Left, bounds.Bottom + bounds.Height));
                 Dalronia.Core.Rectangle2 targetRect = new Dalronia.Core.Rectangle2(0, 0, bounds.Width, bounds.Height);
                 ApplyPaintAttributes(image.Color, targetRect);
@@ -1581,7 +1581,7 @@ namespace Dalronia.SVG {
                 height = this.element.GetHeight().ToPoints();
             }
             this.viewport = new Dalronia.Core.Rectangle2(left, top, left + width, top + height);
-            output.CurrentDocument.Rectangle(this.viewport).PaintPath(Dalronia.Drawing.Document.PageFlags.Shaded).ConcatMatrix(new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, viewport.Left, viewport.Bottom));
+            output.CurrentDocument.AddRectangle(this.viewport).PaintPath(Dalronia.Drawing.Document.PageFlags.Shaded).ConcatMatrix(new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, viewport.Left, viewport.Bottom));
             if (!this.measureOnly && !(this.element.SizeSettings.Mask.IsNone))
                 this.ApplyMaskReference(this.element.SizeSettings.Mask.Value, this.viewport);
             if (!this.element.ViewBox.IsEmpty) {

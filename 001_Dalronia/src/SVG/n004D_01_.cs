@@ -119,11 +119,11 @@ namespace Dalronia.SVG
 				// loading counts as "not SVG" rather than failing the whole lookup.
 				case SourceKind.Xml:
 					try{
-						source.LoadXml(new Dalronia.Xml.SvgXmlResolver(), new System.Security.Policy.Evidence(), progress);
+						source.ReadRootElement(new Dalronia.Xml.SvgXmlResolver(), new System.Security.Policy.Evidence(), progress);
 						// One of three tests is enough: local root name "svg", the SVG namespace,
 						// or the prefix "svg". So a root such as <svg:drawing> is accepted because
 						// of its prefix alone.
-						if("svg".Equals(source.RootName) || "http://www.w3.org/2000/svg".Equals(source.NamespaceURI) || "svg".Equals(source.RootPrefix))
+						if("svg".Equals(source.RootLocalName) || "http://www.w3.org/2000/svg".Equals(source.NamespaceURI) || "svg".Equals(source.RootPrefix))
 						{
 							result = true;
 						}
