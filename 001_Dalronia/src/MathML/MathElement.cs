@@ -156,63 +156,63 @@ namespace Dalronia.MathML
 			switch (reader.LocalName)
 			{
 			case "mi":
-				return new n2C32(parser, reader);
+				return new IdentifierElement(parser, reader);
 			case "mo":
-				return new FractionNode(parser, reader);
+				return new OperatorElement(parser, reader);
 			case "mn":
-				return new n2C33(parser, reader);
+				return new NumberElement(parser, reader);
 			case "mtext":
-				return new n2C34(parser, reader);
+				return new TextElement(parser, reader);
 			case "mspace":
-				return new RadicalNode(parser, reader);
+				return new TextNode(parser, reader);
 			case "ms":
-				return new n2C35(parser, reader);
+				return new StringLiteralElement(parser, reader);
 			case "mrow":
 				return new InferredRow(parser, reader);
 			case "mfrac":
-				return new SpaceNode(parser, reader);
+				return new Fraction(parser, reader);
 			case "mroot":
-				return new ScriptNode(parser, reader);
+				return new RadicalNode(parser, reader);
 			case "msqrt":
-				return new n2C36(parser, reader);
+				return new SquareRootElement(parser, reader);
 			case "msubsup":
-				return new SubSupNode(parser, reader);
+				return new SubSupElement(parser, reader);
 			case "msub":
-				return new n2C37(parser, reader);
+				return new SubElement(parser, reader);
 			case "msup":
-				return new n2C38(parser, reader);
+				return new SupElement(parser, reader);
 			case "mstyle":
 				return new MStyleElement(parser, reader);
 			case "mpadded":
-				return new TableNode(parser, reader);
+				return new RowNode(parser, reader);
 			case "mfenced":
-				return new n2C39(parser, reader);
+				return new Fenced(parser, reader);
 			case "mphantom":
-				return new StyleNode(parser, reader);
+				return new ContainerNode(parser, reader);
 			case "munderover":
-				return new LeafNode(parser, reader);
+				return new UnderOverElement(parser, reader);
 			case "munder":
-				return new n2C3A(parser, reader);
+				return new UnderElement(parser, reader);
 			case "mover":
-				return new n2C3B(parser, reader);
+				return new OverElement(parser, reader);
 			case "mmultiscripts":
-				return new ActionNode(parser, reader);
+				return new MultiScripts(parser, reader);
 			case "none":
 				return new None(parser, reader);
 			case "mprescripts":
-				return new n2C3C(parser, reader);
+				return new PrescriptsElement(parser, reader);
 			case "mtable":
-				return new EncloseNode(parser, reader);
+				return new TableElement(parser, reader);
 			case "mtr":
-				return new FenceNode(parser, reader);
+				return new TableRow(parser, reader);
 			case "mlabeledtr":
-				return new n2C3D(parser, reader);
+				return new LabeledTableRow(parser, reader);
 			case "mtd":
-				return new ErrorNode(parser, reader);
+				return new TableCell(parser, reader);
 			case "menclose":
-				return new PaddedNode(parser, reader);
+				return new Menclose(parser, reader);
 			case "maction":
-				return new DefaultNode(parser, reader);
+				return new ActionBox(parser, reader);
 			case "math":
 				// A math element nested inside another is not built. It logs a warning, returns
 				// null, and callers must handle the null.
