@@ -16,6 +16,7 @@ namespace Dalronia.Workstation
 	using Dalronia.Dialogs;
 	using Dalronia.Publisher;
 	using Dalronia.Workstation.Forms;
+	using AppSettings = Dalronia.Configuration.Settings.AppSettings;
 	using Ui.Controls;
 	using Ui.Rendering;
 
