@@ -13,8 +13,8 @@ namespace Dalronia.Arabic {
 			if (loaded)
 				return;
 			loaded = true;
-			// Arguments after the character are the final, initial, medial and isolated forms,
-			// then the joining type; a 0 form means the letter has none.
+			// Arguments after the character are the medial, initial and final forms, then the
+			// joining type; a 0 form means the letter has none.
 			table.Add(0x621, new GlyphForms(0x621, 0, 0, 0, -1));
 			table.Add(0x624, new GlyphForms(0x624, 65158, 0, 65158, 0));
 			table.Add(0x626, new GlyphForms(0x626, 0xFE8C, 0xFE8B, 0xFE8A, 1));

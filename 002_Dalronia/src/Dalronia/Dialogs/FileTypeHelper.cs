@@ -9,13 +9,14 @@ namespace Dalronia.Dialogs
     /// <summary>
     /// Builds Windows Forms dialog filter strings from the formats APEngine reports and maps a
     /// chosen FilterIndex back to a format. The entry order built here and the counting in
-    /// GetFormatAt and GetOutputTypeAt have to stay in step.
+    /// GetTransformKind and GetOutputFormat have to stay in step.
     /// </summary>
     public static class FileTypeHelper
     {
         public enum FileTypeKind
         {
-            Any, Pdf, AllFiltered, OutputTypes, Xsl, FormatterConfigFiles, ApplicationConfigFiles, DigitalCertificateFiles, IccProfileFiles
+            Source, FormattedOutput, Transformable, Output, Stylesheet, FormatConfig, AppConfig, Certificate, IccProfile,
+            Document = Source, Styles = Stylesheet
         }
 
         #region OpenFileDialog-related methods
@@ -23,30 +24,30 @@ namespace Dalronia.Dialogs
         /// <summary>
         /// Gets filter string for FileTypeKind
         /// </summary>
-        public static string GetDialogFilter(FileTypeKind dialogOpenFileType)
+        public static string GetFilter(FileTypeKind dialogOpenFileType)
         {
             // Filters are "description|pattern" pairs joined by "|"; several patterns inside one
             // entry are separated by ";".
             switch (dialogOpenFileType)
             {
-                case FileTypeKind.FormatterConfigFiles:
+                case FileTypeKind.FormatConfig:
                     return "Formatting configuration files (*.conf)|*.conf|All files (*.*)|*.*";
-                case FileTypeKind.ApplicationConfigFiles:
+                case FileTypeKind.AppConfig:
                     return "Application configuration files (*.appconf)|*.appconf|All files (*.*)|*.*";
-                case FileTypeKind.DigitalCertificateFiles:
+                case FileTypeKind.Certificate:
                     return "Digital certificate files (*.pfx)|*.pfx|All files (*.*)|*.*";
-                case FileTypeKind.IccProfileFiles:
+                case FileTypeKind.IccProfile:
                     return "ICC profile files (*.icc, *.icm)|*.icc;*.icm|All files (*.*)|*.*";
-                case FileTypeKind.Pdf:
+                case FileTypeKind.FormattedOutput:
                     return "PDF (*.pdf)|*.pdf";
-                case FileTypeKind.Any:
-                case FileTypeKind.AllFiltered:
-                    // Any and AllFiltered share one builder; AllFiltered only leaves DynamicXML
+                case FileTypeKind.Source:
+                case FileTypeKind.Transformable:
+                    // Source and Transformable share one builder; Transformable only leaves DynamicXML
                     // out of the per-format entries.
-                    return GetFilterString(dialogOpenFileType == FileTypeKind.AllFiltered);
-                case FileTypeKind.OutputTypes:
+                    return GetFilterString(dialogOpenFileType == FileTypeKind.Transformable);
+                case FileTypeKind.Output:
                     return GetOutputFilterString();
-                case FileTypeKind.Xsl:
+                case FileTypeKind.Stylesheet:
                     return "XSL and XSLT documents (*.xsl;*.xslt)|*.xsl;*.xslt|All files (*.*)|*.*";
                 default:
                     return String.Empty;
@@ -111,7 +112,7 @@ namespace Dalronia.Dialogs
             StringBuilder sb = new StringBuilder();
             List<TransformSourceKind> list = APEngine.GetInputFormats();
             // Entry 1 is always "All Documents" and the last is "All files", so per-format entries
-            // start at FilterIndex 2, which is where GetFormatAt starts counting.
+            // start at FilterIndex 2, which is where GetTransformKind starts counting.
             sb.Append(GetFilterStringForPair("All Documents", GetFilterStringAll()));
             sb.Append("|");
             foreach (TransformSourceKind type in list)
@@ -151,9 +152,9 @@ namespace Dalronia.Dialogs
         /// </summary>
         /// <param name="index"></param>
         /// <returns></returns>
-        public static TransformSourceKind? GetFormatAt(int index)
+        public static TransformSourceKind? GetTransformKind(int index)
         {
-            // Maps a 1-based FilterIndex in the AllFiltered layout back to a format. It walks the
+            // Maps a 1-based FilterIndex in the Transformable layout back to a format. It walks the
             // GetInputFilters keys, not GetInputFormats, so it matches the dialog only while both
             // list formats in the same order. Index 1, "All files" and out-of-range values give
             // null. Example: keys X, DynamicXML, Y map 2 to X and 3 to Y.
@@ -178,7 +179,7 @@ namespace Dalronia.Dialogs
         /// </summary>
         /// <param name="index"></param>
         /// <returns></returns>
-        public static OutputFormatFlag? GetOutputTypeAt(int index)
+        public static OutputFormatFlag? GetOutputFormat(int index)
         {
             Dictionary<OutputFormatFlag, string> dict = APEngine.GetOutputFilters();
             // Output filters have no leading group entry, so the first format is FilterIndex 1; 0
@@ -201,7 +202,7 @@ namespace Dalronia.Dialogs
         /// </summary>
         /// <param name="fileName"></param>
         /// <returns></returns>
-        public static TransformSourceKind GetFormatByName(string fileName)
+        public static TransformSourceKind GetDocumentFormat(string fileName)
         {
             return APEngine.DetectInputFormat(fileName);
         }
@@ -209,7 +210,7 @@ namespace Dalronia.Dialogs
         /// Gets the list of the input formats.
         /// </summary>
         /// <returns></returns>
-        public static List<TransformSourceKind> GetFormats()
+        public static List<TransformSourceKind> GetSupportedFormats()
         {
             return APEngine.GetInputFormats();
         }
@@ -227,7 +228,7 @@ namespace Dalronia.Dialogs
         /// </summary>
         /// <param name="type"></param>
         /// <returns></returns>
-        public static string GetDescription(TransformSourceKind type)
+        public static string GetExtension(TransformSourceKind type)
         {
             return APEngine.GetPrimaryInputExtension(type);
         }
@@ -236,7 +237,7 @@ namespace Dalronia.Dialogs
         /// </summary>
         /// <param name="type"></param>
         /// <returns></returns>
-        public static string GetDescription(OutputFormatFlag type)
+        public static string GetExtension(OutputFormatFlag type)
         {
             return APEngine.GetPrimaryOutputExtension(type);
         }
@@ -258,7 +259,7 @@ namespace Dalronia.Dialogs
         /// <param name="fileName"></param>
         /// <param name="dialogOpenFileType"></param>
         /// <returns></returns>
-        public static bool IsFileAcceptable(string fileName, FileTypeKind dialogOpenFileType)
+        public static bool IsFileOfType(string fileName, FileTypeKind dialogOpenFileType)
         {
             // Any well-formed absolute URI is accepted without checking that it exists or what it
             // holds; anything else must be an existing file.
@@ -270,15 +271,15 @@ namespace Dalronia.Dialogs
             {
                 return false;
             }
-            // Any and AllFiltered pass only detected formats, AllFiltered also rejecting
-            // DynamicXML. OutputTypes and Xsl take any existing file; every other kind rejects all
+            // Source and Transformable pass only detected formats, Transformable also rejecting
+            // DynamicXML. Output and Stylesheet take any existing file; every other kind rejects all
             // local files.
             switch (dialogOpenFileType)
             {
-                case FileTypeKind.AllFiltered:
-                case FileTypeKind.Any:
+                case FileTypeKind.Transformable:
+                case FileTypeKind.Source:
                     {
-                        if ((dialogOpenFileType == FileTypeKind.AllFiltered))
+                        if ((dialogOpenFileType == FileTypeKind.Transformable))
                         {
                             return ((APEngine.DetectInputFormat(fileName) != TransformSourceKind.Unknown) && (APEngine.DetectInputFormat(fileName) != TransformSourceKind.DynamicXML));
                         }
@@ -287,11 +288,11 @@ namespace Dalronia.Dialogs
                             return (APEngine.DetectInputFormat(fileName) != TransformSourceKind.Unknown);
                         }
                     }
-                case FileTypeKind.OutputTypes:
+                case FileTypeKind.Output:
                     {
                         return true;
                     }
-                case FileTypeKind.Xsl:
+                case FileTypeKind.Stylesheet:
                     {
                         return true;
                     }
@@ -306,7 +307,7 @@ namespace Dalronia.Dialogs
         /// </summary>
         /// <param name="transformation"></param>
         /// <returns></returns>
-        public static bool IsGroupedOutput(OutputFormatFlag transformation)
+        public static bool IsImageFormat(OutputFormatFlag transformation)
         {
             // Only these six XSLFO flags count as grouped; a new flag is not grouped until it is
             // listed here.

@@ -1021,7 +1021,7 @@ namespace Dalronia.Workstation
 				// A document is accepted if it is of a known document type. An XML file is also
 				// accepted when it exists and a valid, non-empty stylesheet is set. Any exception
 				// counts as not enabled.
-				enabled = FileTypeHelper.IsOfType(path, FileTypeHelper.FileTypeKind.Document) || APEngine.DetectInputFormat(path) == TransformSourceKind.Xml && File.Exists(path) && DocumentState.StylesAreValid && !string.IsNullOrEmpty(DocumentState.StylesPath);
+				enabled = FileTypeHelper.IsFileOfType(path, FileTypeHelper.FileTypeKind.Document) || APEngine.DetectInputFormat(path) == TransformSourceKind.Xml && File.Exists(path) && DocumentState.StylesAreValid && !string.IsNullOrEmpty(DocumentState.StylesPath);
 			}
 			catch
 			{
@@ -1031,7 +1031,7 @@ namespace Dalronia.Workstation
 
 		private bool IsStylesheetEnabled(string path)
 		{
-			return FileTypeHelper.IsOfType(path, FileTypeHelper.FileTypeKind.Stylesheet);
+			return FileTypeHelper.IsFileOfType(path, FileTypeHelper.FileTypeKind.Stylesheet);
 		}
 
 		protected override void Dispose(bool disposing)
