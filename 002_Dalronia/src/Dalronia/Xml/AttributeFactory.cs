@@ -5,7 +5,7 @@ using System.Xml;
 
 namespace Dalronia.Xml
 {
-	using AttributeBase = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.IAttribute;
 	using ExpressionAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	/// <summary>
 	/// Two factories are equal when both the local name and the namespace match. The hash combines

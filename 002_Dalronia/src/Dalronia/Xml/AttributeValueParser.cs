@@ -8,7 +8,7 @@ using Dalronia.Xml.Collections;
 namespace Dalronia.Xml
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	namespace Css
 	{
 		namespace Attributes

@@ -9,7 +9,7 @@ using Dalronia.Collections;
 namespace Dalronia.Xml
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	namespace Css
 	{
 		namespace Attributes

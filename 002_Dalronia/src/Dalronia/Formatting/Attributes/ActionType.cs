@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue>;
+using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute>;
 
     /// <summary>
     /// Maps action kinds to codes: "call" 0, "evt" 1, "verb" 2.

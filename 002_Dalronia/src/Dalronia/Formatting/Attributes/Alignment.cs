@@ -5,7 +5,7 @@ namespace Dalronia.Formatting.Attributes
 	using ParseContext = Dalronia.Xml.ParseContext;
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
+	using EnumValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Alignment codes. Each constant must equal the number its keyword maps to in the map.
 	/// </summary>

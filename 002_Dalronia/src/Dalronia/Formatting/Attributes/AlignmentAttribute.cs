@@ -7,7 +7,7 @@ namespace Dalronia.Formatting.Attributes {
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using XmlValueAttribute = Dalronia.Xml.IAttributeValue;
+	using XmlValueAttribute = Dalronia.Xml.IAttribute;
 /// <summary>
 /// The XML uses the short names "ctr", "l" and "r", not the constant names. The constants are
 /// listed in the same order as these codes.

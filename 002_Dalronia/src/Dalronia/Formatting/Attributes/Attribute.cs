@@ -10,7 +10,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
+	using KeywordAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Each class below maps the keyword values of one attribute to integer codes. Its Parse
     /// reports the value as invalid when no keyword matches.

@@ -18,7 +18,7 @@ namespace Dalronia.Formatting.Attributes
 	    public const int FullPage = 1;
 	    public const int None = 2;
 	    public const int TextFit = 3;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "bestFit", 1, "fullPage", 2, "none", 3, "textFit" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "bestFit", 1, "fullPage", 2, "none", 3, "textFit" });
 
 		internal FitTypeAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -45,7 +45,7 @@ namespace Dalronia.Formatting.Attributes
 		/// The single letters stand for bottom, east, north and south, matching the constants in
 		/// order.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "b", 1, "e", 2, "n", 3, "s" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "b", 1, "e", 2, "n", 3, "s" });
 
 		internal EdgeAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -68,7 +68,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int Outline = 3;
 		public const int Print = 4;
 	    public const int Web = 5;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "masterPages", 1, "none", 2, "normal", 3, "outline", 4, "print", 5, "web" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "masterPages", 1, "none", 2, "normal", 3, "outline", 4, "print", 5, "web" });
 
 		internal ViewModeAttribute3(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -88,7 +88,7 @@ namespace Dalronia.Formatting.Attributes
 	    public const int Always = 0;
 	    public const int Never = 1;
 	    public const int UserSet = 2;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "always", 1, "never", 2, "userSet" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "always", 1, "never", 2, "userSet" });
 
 		internal ShowPolicyAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -112,7 +112,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// Single letters are matched exactly, so "down" or "D" would be reported as invalid.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "d", 1, "l", 2, "r", 3, "u" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "d", 1, "l", 2, "r", 3, "u" });
 
 		internal DirectionAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -133,7 +133,7 @@ namespace Dalronia.Formatting.Attributes
 	    public const int Low = 1;
 		public const int NextTo = 2;
 	    public const int None = 3;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "high", 1, "low", 2, "nextTo", 3, "none" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "high", 1, "low", 2, "nextTo", 3, "none" });
 
 		internal PositionAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -158,7 +158,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int MinorBidi = 5;
 		public const int MinorEastAsia = 6;
 		public const int MinorHAnsi = 7;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "majorAscii", 1, "majorBidi", 2, "majorEastAsia", 3, "majorHAnsi", 4, "minorAscii", 5, "minorBidi", 6, "minorEastAsia", 7, "minorHAnsi" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "majorAscii", 1, "majorBidi", 2, "majorEastAsia", 3, "majorHAnsi", 4, "minorAscii", 5, "minorBidi", 6, "minorEastAsia", 7, "minorHAnsi" });
 
 		internal ThemeFontAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -190,7 +190,7 @@ namespace Dalronia.Formatting.Attributes
 		/// The keys are literal strings, so "1024x768" matches but "1024 x 768" does not. The
 		/// constants follow string order, not size order.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "1024x768", 1, "1152x882", 2, "1152x900", 3, "1280x1024", 4, "1600x1200", 5, "1800x1440", 6, "1920x1200", 7, "544x376", 8, "640x480", 9, "720x512", 10, "800x600" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "1024x768", 1, "1152x882", 2, "1152x900", 3, "1280x1024", 4, "1600x1200", 5, "1800x1440", 6, "1920x1200", 7, "544x376", 8, "640x480", 9, "720x512", 10, "800x600" });
 
 		internal ScreenSizeAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -210,7 +210,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int Maximized = 0;
 		public const int Minimized = 1;
 		public const int Restored = 2;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "maximized", 1, "minimized", 2, "restored" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "maximized", 1, "minimized", 2, "restored" });
 
 		internal WindowStateAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -236,7 +236,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int NextColumn = 2;
 		public const int NextPage = 3;
 		public const int OddPage = 4;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 5, "continuous", 1, "evenPage", 2, "nextColumn", 3, "nextPage", 4, "oddPage" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 5, "continuous", 1, "evenPage", 2, "nextColumn", 3, "nextPage", 4, "oddPage" });
 
 		internal SectionTypeAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -256,7 +256,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int Data = 0;
 		public const int Field = 1;
 		public const int Selection = 2;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "data", 1, "field", 2, "selection" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "data", 1, "field", 2, "selection" });
 
 		internal SelectionModeAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -279,7 +279,7 @@ namespace Dalronia.Formatting.Attributes
 		/// </summary>
 		public const int Page = 2;
 		public const int Text = 1;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 2, "page", 1, "text" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 2, "page", 1, "text" });
 
 		internal TargetTypeAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -299,7 +299,7 @@ namespace Dalronia.Formatting.Attributes
 	    public const int Default = 0;
 	    public const int Landscape = 1;
 		public const int Portrait = 2;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "default", 1, "landscape", 2, "portrait" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "default", 1, "landscape", 2, "portrait" });
 
 		internal OrientationAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -318,7 +318,7 @@ namespace Dalronia.Formatting.Attributes
 	{
 		public const int DbColumn = 0;
 		public const int Null = 1;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "dbColumn", 1, "null" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "dbColumn", 1, "null" });
 
 		internal DataSourceAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -343,7 +343,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// "tr" is a separate key, so it maps to TopRight and not to Top followed by Right.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "b", 1, "l", 2, "r", 3, "t", 4, "tr" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "b", 1, "l", 2, "r", 3, "t", 4, "tr" });
 
 		internal SideAttribute2(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -362,7 +362,7 @@ namespace Dalronia.Formatting.Attributes
 	{
 	    public const int Parallel = 0;
 		public const int Perspective = 1;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "parallel", 1, "perspective" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "parallel", 1, "perspective" });
 
 		internal ProjectionAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -386,7 +386,7 @@ namespace Dalronia.Formatting.Attributes
 		/// The short keys "p" and "pg" map to Paragraph and PageGroup. The full words are not
 		/// accepted.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "content", 1, "p", 2, "pg" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "content", 1, "p", 2, "pg" });
 
 		internal ContentTypeAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -407,7 +407,7 @@ namespace Dalronia.Formatting.Attributes
 	    public const int DataTable = 1;
 		public const int Normal = 2;
 		public const int Shared = 3;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "array", 1, "dataTable", 2, "normal", 3, "shared" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "array", 1, "dataTable", 2, "normal", 3, "shared" });
 
 		internal FormulaTypeAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -430,7 +430,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// The keys are the abbreviations "ctr" and "lvl", not the constant names.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "ctr", 1, "lvl", 2, "none" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "ctr", 1, "lvl", 2, "none" });
 
 		internal ListLevelAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{
@@ -450,7 +450,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int Center = 0;
 		public const int Left = 1;
 		public const int Right = 2;
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "center", 1, "left", 2, "right" });
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = AttributeFactory.CreateAttributeMap(new object[] { 0, "center", 1, "left", 2, "right" });
 
 		internal HorizontalAlignAttribute(Tag namespaceTag, Tag nameTag) : base(namespaceTag, nameTag)
 		{

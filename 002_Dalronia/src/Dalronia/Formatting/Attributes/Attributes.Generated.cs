@@ -339,7 +339,7 @@ namespace Dalronia.Formatting.Attributes
         /// even number of items. Each number must equal the constant of the same name above, or the
         /// parsed value and the public constant will disagree.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "cross", 
                         1, 
@@ -581,7 +581,7 @@ namespace Dalronia.Formatting.Attributes
         /// Code 12 is keyed by "softmetal", all lower case, unlike the mixed-case pattern of the
         /// other words. Input must use that exact spelling to parse.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "clear", 
                         1, 
@@ -668,7 +668,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Codes 0 to 2 must stay equal to AllPages, FirstPage and NotFirstPage above.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "allPages", 
                         1, 
@@ -728,7 +728,7 @@ namespace Dalronia.Formatting.Attributes
         /// "def" maps to 0, "off" to 1 and "on" to 2. Off and On are not 0 and 1, so these codes
         /// must not be used as a boolean.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "def", 
                         1, 
@@ -806,7 +806,7 @@ namespace Dalronia.Formatting.Attributes
         /// Codes 0 to 5 must match the constants above; None is deliberately in the middle because
         /// the order is alphabetical.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "arrow", 
                         1, 
@@ -902,7 +902,7 @@ namespace Dalronia.Formatting.Attributes
         /// Each word is lower case, one or two letters: "b", "bl", "br", "l", "r", "t", "tl", "tr".
         /// Upper-case input does not match.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "b", 
                         1, 
@@ -989,7 +989,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// "equ" is the word for Equal, not "eq"; only the six words listed here parse.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "equ", 
                         1, 
@@ -1097,7 +1097,7 @@ namespace Dalronia.Formatting.Attributes
         /// lookup that works in both directions only from word to code; turning code 6 back into a
         /// word cannot pick between them.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "none", 
                         1, 
@@ -1170,7 +1170,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Input word for Columns is "cols", not "columns".
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "cols", 
                         1, 
@@ -1419,7 +1419,7 @@ namespace Dalronia.Formatting.Attributes
         /// Month words "M1" to "M12" and quarter words "Q1" to "Q4" begin with a capital letter,
         /// unlike every other word here, and must be written that way in the input.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "aboveAverage", 
                         1, 
@@ -1541,7 +1541,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// "eMail" must keep its capital M to parse; "email" would go to HandleUnknownValue here.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "eMail", 
                         1, 
@@ -1592,7 +1592,7 @@ namespace Dalronia.Formatting.Attributes
         /// </summary>
         public const int Warning = 2;
         
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "information", 
                         1, 
@@ -1659,7 +1659,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// "hqprint" is one lower-case word; "hqPrint" does not match.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "email", 
                         1, 
@@ -1802,7 +1802,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// All words are lower case; "BSTR" or "UI4" written in upper case will not parse.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] {
                         0, 
                         "bool", 
                         1, 

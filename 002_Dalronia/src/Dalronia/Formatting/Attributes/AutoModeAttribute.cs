@@ -14,7 +14,7 @@ namespace Dalronia.Formatting.Attributes
 	{
 		public const int Auto = 1;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
 			1, "auto");
 
 		internal AutoModeAttribute(Tag elementTag, Tag attributeTag) : base(elementTag, attributeTag)

@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using XmlAttributeValue3 = Dalronia.Xml.IAttributeValue;
+	using XmlAttributeValue3 = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Boolean tag attribute
     /// </summary>

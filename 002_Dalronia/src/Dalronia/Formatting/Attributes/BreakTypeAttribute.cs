@@ -7,7 +7,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using AttributeValue = Dalronia.Xml.IAttributeValue;
+	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// The codes do not start at zero: page is 1, textWrapping is 2 and column is 3, so no keyword
     /// maps to 0.

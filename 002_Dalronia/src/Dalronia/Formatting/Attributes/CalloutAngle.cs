@@ -6,7 +6,7 @@ namespace Dalronia.Formatting.Attributes
 	using ParseContext = Dalronia.Xml.ParseContext;
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
+	using EnumValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Callout angle codes. The numeric keywords are matched as text, so "30" gives code 0, not the
 	/// number 30. For example, "90" parses to 3.

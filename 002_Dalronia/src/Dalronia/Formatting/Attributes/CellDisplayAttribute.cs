@@ -18,7 +18,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int Formatting = 2;
 		public const int Formula = 3;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
 			0, "blank",
 			1, "drill",
 			2, "formatting",

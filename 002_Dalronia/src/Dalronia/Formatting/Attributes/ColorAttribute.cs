@@ -9,7 +9,7 @@ namespace Dalronia.Formatting.Attributes {
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using XmlValueAttribute = Dalronia.Xml.IAttributeValue;
+	using XmlValueAttribute = Dalronia.Xml.IAttribute;
 /// <summary>
 /// Maps the named colour values a layout attribute may take to integer codes. Each constant must
 /// equal the code paired with the same name in the values map, since parsing yields the code and

@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue>;
+using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute>;
 
     /// <summary>
     /// Comparison operators keyed by two-letter abbreviations and coded alphabetically by key: "eq"

@@ -23,7 +23,7 @@ namespace Dalronia.Formatting.Attributes
 		/// Keys keep their camel case, for example greaterThanOrEqual maps to 2; a keyword spelt
 		/// with other casing reaches the fallback.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
 			0, "equal",
 			1, "greaterThan",
 			2, "greaterThanOrEqual",

@@ -21,7 +21,7 @@ namespace Dalronia.Formatting.Attributes
 		/// Each code here must match the constant of the same name, or parsed values and the
 		/// constants disagree.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
 			0, "char",
 			1, "margin",
 			2, "page",

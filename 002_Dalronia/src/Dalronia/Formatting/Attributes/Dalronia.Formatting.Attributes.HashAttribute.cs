@@ -17,7 +17,7 @@ namespace Dalronia.Formatting.Attributes
 		/// The integer keys must match the public constants above, so adding a value means adding
 		/// both.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> attributeMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> attributeMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap
 		(
 			0, "hash"
 		);

@@ -19,7 +19,7 @@ namespace Dalronia.Formatting.Attributes
 		/// Each integer key equals the matching constant above; the strings are matched as written
 		/// in the source XML.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> attributeMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> attributeMap = Dalronia.Xml.AttributeFactory.CreateAttributeMap
 		(
 			0, "backwardCompatible",
 			1, "edit",

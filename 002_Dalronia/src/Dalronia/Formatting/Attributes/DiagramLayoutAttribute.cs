@@ -6,7 +6,7 @@ namespace Dalronia.Formatting.Attributes {
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using AttributeValue = Dalronia.Xml.IAttributeValue;
+	using AttributeValue = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Maps the XML attribute keywords to integer codes. The constants below must keep the same
   /// numbers as the map entries, because a parsed value carries the number and not the keyword.

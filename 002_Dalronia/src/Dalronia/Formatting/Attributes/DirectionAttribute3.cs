@@ -4,7 +4,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using NamedValueAttribute = Dalronia.Xml.IAttributeValue;
+	using NamedValueAttribute = Dalronia.Xml.IAttribute;
     using Dalronia.Collections;
     using Dalronia.Xml;
     using System.Xml;

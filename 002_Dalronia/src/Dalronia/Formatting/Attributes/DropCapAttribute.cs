@@ -3,7 +3,7 @@ namespace Dalronia.Formatting.Attributes{
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using AttributeValue = Dalronia.Xml.IAttributeValue;
+	using AttributeValue = Dalronia.Xml.IAttribute;
 using Dalronia;
 using Dalronia.Collections;
 using Dalronia.Core;

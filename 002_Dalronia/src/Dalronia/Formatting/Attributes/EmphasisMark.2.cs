@@ -7,7 +7,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
+	using EnumValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Emphasis mark parser. None is an ordinary keyword with code 3.
 	/// </summary>

@@ -204,7 +204,7 @@ namespace Dalronia.Formatting.Attributes
 		/// Pairs are given as number then text, alternating. Adding a shape means adding both a
 		/// constant above and a pair here with the same number.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "accentBorderCallout1", 1, "accentBorderCallout2", 2, "accentBorderCallout3",
 				3, "accentCallout1", 4, "accentCallout2", 5, "accentCallout3", 6, "actionButtonBackPrevious",
 				7, "actionButtonBeginning", 8, "actionButtonBlank", 9, "actionButtonDocument", 10, "actionButtonEnd",
@@ -286,7 +286,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// The numbers here must match the constants above one for one.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "all", 1, "button", 2, "data", 3, "none", 4, "normal", 5, "origin", 6, "topRight");
 
 		internal ObjectVisibilityAttribute(Tag elementTag, Tag attributeTag)
@@ -319,7 +319,7 @@ namespace Dalronia.Formatting.Attributes
 		/// The keys are the short forms "ctr" and "in". Longer spellings such as "center" are not
 		/// in the map.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "ctr", 1, "in");
 
 		internal TextInsetModeAttribute(Tag elementTag, Tag attributeTag)
@@ -346,7 +346,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int TopLeft = 2;
 		public const int TopRight = 3;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "bottomLeft", 1, "bottomRight", 2, "topLeft", 3, "topRight");
 
 		internal CornerPositionAttribute(Tag elementTag, Tag attributeTag)
@@ -373,7 +373,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int SdtLocked = 2;
 		public const int Unlocked = 3;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "contentLocked", 1, "sdtContentLocked", 2, "sdtLocked", 3, "unlocked");
 
 		internal LockingModeAttribute(Tag elementTag, Tag attributeTag)
@@ -403,7 +403,7 @@ namespace Dalronia.Formatting.Attributes
 		/// The map uses 1 to 3, matching the constants. A new entry added here should keep the
 		/// number the same as its constant.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(1, "atLeast", 2, "auto", 3, "exact");
 
 		internal LineSpacingRuleAttribute(Tag elementTag, Tag attributeTag)
@@ -431,7 +431,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// The keys are "subSup" and "undOvr" exactly as they appear in the input.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "subSup", 1, "undOvr");
 
 		internal FontEffectAttribute(Tag elementTag, Tag attributeTag)
@@ -456,7 +456,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int InsertDelete = 1;
 		public const int OverwriteClear = 2;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "insertClear", 1, "insertDelete", 2, "overwriteClear");
 
 		internal RevisionModeAttribute(Tag elementTag, Tag attributeTag)
@@ -485,7 +485,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int Script = 4;
 		public const int Swiss = 5;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "auto", 1, "decorative", 2, "modern", 3, "roman", 4, "script", 5, "swiss");
 
 		internal FontFamilyAttribute(Tag elementTag, Tag attributeTag)
@@ -513,7 +513,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int Number = 4;
 		public const int Regular = 5;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "calculated", 1, "currentDate", 2, "currentTime", 3, "date", 4, "number", 5, "regular");
 
 		internal FieldTypeAttribute(Tag elementTag, Tag attributeTag)
@@ -539,7 +539,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int Max = 1;
 		public const int Min = 2;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "autoZero", 1, "max", 2, "min");
 
 		internal AxisScaleAttribute(Tag elementTag, Tag attributeTag)
@@ -578,7 +578,7 @@ namespace Dalronia.Formatting.Attributes
 		/// All twelve pairs must stay aligned with the constants above, from 0 for "beginsWith" to
 		/// 11 for "notEqual".
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "beginsWith", 1, "between", 2, "containsText", 3, "endsWith", 4, "equal", 5,
 				"greaterThan", 6, "greaterThanOrEqual", 7, "lessThan", 8, "lessThanOrEqual", 9, "notBetween",
 				10, "notContains", 11, "notEqual");
@@ -615,7 +615,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// There are nine pairs, 0 to 8, each matching the constant of the same name.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "billions", 1, "hundredMillions", 2, "hundreds", 3, "hundredThousands",
 				4, "millions", 5, "tenMillions", 6, "tenThousands", 7, "thousands", 8, "trillions");
 
@@ -646,7 +646,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// The numbers must match the constants above, from 0 for "curved" to 3 for "straight".
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> valueMap =
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> valueMap =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "curved", 1, "elbow", 2, "none", 3, "straight");
 
 		internal ConnectorStyleAttribute(Tag elementTag, Tag attributeTag)

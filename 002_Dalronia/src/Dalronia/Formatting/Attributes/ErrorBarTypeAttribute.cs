@@ -9,7 +9,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Error bar type keywords map to codes 0 to 4 in alphabetical order of keyword.
     /// </summary>

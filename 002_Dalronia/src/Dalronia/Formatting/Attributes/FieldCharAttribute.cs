@@ -20,7 +20,7 @@ namespace Dalronia.Formatting.Attributes
 		/// Keys are matched as written, so the lowercase keywords here must stay as the markup
 		/// spells them.
 		/// </summary>
-		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
 			1, "begin",
 			2, "end",
 			3, "separate");

@@ -6,7 +6,7 @@ namespace Dalronia.Formatting.Attributes {
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using AttributeValue = Dalronia.Xml.IAttributeValue;
+	using AttributeValue = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Parses the geometry type keyword. Each constant equals the number paired with its keyword in
   /// the map below.

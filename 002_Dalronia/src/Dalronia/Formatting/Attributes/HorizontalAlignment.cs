@@ -7,7 +7,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
+	using EnumValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Horizontal alignment keyword parser. The codes are in alphabetical keyword order, so Center
 	/// is 0, not Left.

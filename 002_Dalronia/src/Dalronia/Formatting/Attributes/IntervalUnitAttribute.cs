@@ -7,7 +7,7 @@ namespace Dalronia.Formatting.Attributes {
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using XmlValueAttribute = Dalronia.Xml.IAttributeValue;
+	using XmlValueAttribute = Dalronia.Xml.IAttribute;
 /// <summary>
 /// Maps time interval units to codes 0 to 7. Codes follow alphabetical order, so Range (5) sits
 /// between Quarters and Seconds, not in order of duration. Do not compare codes as sizes.

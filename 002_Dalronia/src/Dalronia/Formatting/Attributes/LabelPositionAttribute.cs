@@ -7,7 +7,7 @@ namespace Dalronia.Formatting.Attributes {
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using XmlValueAttribute = Dalronia.Xml.IAttributeValue;
+	using XmlValueAttribute = Dalronia.Xml.IAttribute;
 /// <summary>
 /// Maps label positions to codes 0 to 3. Left and Right here are 2 and 3, unlike AlignmentAttribute
 /// where they are 1 and 2, so codes must not be shared between the two types.

@@ -6,7 +6,7 @@ namespace Dalronia.Formatting.Attributes
 	using ParseContext = Dalronia.Xml.ParseContext;
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
+	using EnumValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Line end width codes. Each constant must match the number paired with its keyword in the
 	/// map.

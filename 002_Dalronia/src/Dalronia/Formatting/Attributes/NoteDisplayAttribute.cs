@@ -7,7 +7,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using AttributeValue = Dalronia.Xml.IAttributeValue;
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Maps asDisplayed, atEnd and none to the codes 0, 1 and 2.
 	/// </summary>

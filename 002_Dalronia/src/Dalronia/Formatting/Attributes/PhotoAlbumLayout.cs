@@ -7,7 +7,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
+	using KeywordAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Photo album layout keyword. Keywords begin with digits, so the constants spell the counts
 	/// out as words.

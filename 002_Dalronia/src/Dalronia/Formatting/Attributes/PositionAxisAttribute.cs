@@ -5,12 +5,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Attributes
 {
-	using IAttribute = Dalronia.Xml.IAttributeValue;
 	using ParseContext = Dalronia.Xml.ParseContext;
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	public class PositionAxisAttribute: EnumAttributeBase
 	{
 		public const int X = 0,

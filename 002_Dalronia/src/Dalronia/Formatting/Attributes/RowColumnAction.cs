@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue>;
+using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute>;
 
     /// <summary>
     /// Row and column edits, coded alphabetically: "deleteCol" 0, "deleteRow" 1, "insertCol" 2,

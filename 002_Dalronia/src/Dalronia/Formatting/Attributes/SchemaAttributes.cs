@@ -35,7 +35,7 @@ namespace Dalronia.Formatting.Attributes
 		/// Pairs each constant with its markup keyword, and the numbers must match the constants
 		/// above. The field is not static, so every instance builds its own map.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "all", 1, "first", 2, "last");
 
 		internal SelectionModeAttribute2(Tag start, Tag end) : base(start, end)
@@ -76,7 +76,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// One pair per constant; a new node type needs an entry both here and above.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "afterEffect", 1, "afterGroup", 2, "clickEffect", 3, "clickPar", 4, "interactiveSeq", 5, "mainSeq", 6, "tmRoot", 7, "withEffect", 8, "withGroup");
 
 		internal AnimationNodeTypeAttribute(Tag start, Tag end) : base(start, end)
@@ -105,7 +105,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int Normal = 1;
 		#endregion
 
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "childStyle", 1, "normal");
 
 		internal StyleTypeAttribute(Tag start, Tag end) : base(start, end)
@@ -141,7 +141,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// Zero is "clip"; "overflow" must be given as 1.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "clip", 1, "overflow");
 
 		internal OverflowAttribute(Tag start, Tag end) : base(start, end)
@@ -171,7 +171,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int Small = 2;
 		#endregion
 
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "all", 1, "none", 2, "small");
 
 		internal BorderModeAttribute(Tag start, Tag end) : base(start, end)
@@ -205,7 +205,7 @@ namespace Dalronia.Formatting.Attributes
 		/// Uses CreateAttributeMapFromPairs, unlike the other maps; the pairs must still match the
 		/// constants above.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			AttributeFactory.CreateAttributeMap(1, "auto", 2, "baseline", 3, "bottom", 4, "center", 5, "top");
 
 		internal VerticalAlignAttribute(Tag start, Tag end) : base(start, end)
@@ -250,7 +250,7 @@ namespace Dalronia.Formatting.Attributes
 		/// Pairs appear in alphabetical order, not numeric order. Each number must still equal its
 		/// constant, e.g. "firstRow" to 1 and "wholeTable" to 13.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			AttributeFactory.CreateAttributeMap(7, "band1Horz", 5, "band1Vert", 8, "band2Horz", 6, "band2Vert", 3, "firstCol", 1, "firstRow", 4, "lastCol", 2, "lastRow", 9, "neCell", 10, "nwCell", 11, "seCell", 12, "swCell", 13, "wholeTable");
 
 		internal ConditionalFormatAttribute(Tag start, Tag end) : base(start, end)
@@ -286,7 +286,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// Zero is "never", so an unset value does not allow overlap.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "never", 1, "overlap");
 
 		internal OverlapAttribute(Tag start, Tag end) : base(start, end)
@@ -340,7 +340,7 @@ namespace Dalronia.Formatting.Attributes
         /// <summary>
         /// Keywords and numbers follow the constants in order, 0 to 3.
         /// </summary>
-        readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+        readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
             Dalronia.Xml.AttributeFactory.CreateAttributeMap(0, "consolidation", 1, "external", 2, "scenario", 3, "worksheet");
 
         #endregion
@@ -371,7 +371,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// Zero is "date", and "dateTime" is 1.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			AttributeFactory.CreateAttributeMap(0, "date", 1, "dateTime", 2, "text");
 
 		internal DateTypeAttribute(Tag start, Tag end) : base(start, end)
@@ -412,7 +412,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// "standard" is 2, not the zero value; zero means "filled".
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			AttributeFactory.CreateAttributeMap(0, "filled", 1, "marker", 2, "standard");
 
 		internal ChartStyleAttribute(Tag start, Tag end) : base(start, end)
@@ -436,7 +436,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int Bar = 0;
 		public const int Pie = 1;
 
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			AttributeFactory.CreateAttributeMap(0, "bar", 1, "pie");
 
 		internal ChartTypeAttribute(Tag start, Tag end) : base(start, end)
@@ -466,7 +466,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int EastAsia = 2;
 		#endregion
 
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			AttributeFactory.CreateAttributeMap(0, "cs", 1, "default", 2, "eastAsia");
 
 		internal FontSchemeAttribute(Tag start, Tag end) : base(start, end)
@@ -502,7 +502,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// Zero is "linear"; "path" is 1.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			AttributeFactory.CreateAttributeMap(0, "linear", 1, "path");
 
 		internal GradientTypeAttribute(Tag start, Tag end) : base(start, end)
@@ -531,7 +531,7 @@ namespace Dalronia.Formatting.Attributes
 		public const int LinesAndChars = 2;
 		public const int SnapToChars = 3;
 
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			AttributeFactory.CreateAttributeMap(0, "default", 1, "lines", 2, "linesAndChars", 3, "snapToChars");
 
 		internal TextSelectionAttribute(Tag start, Tag end) : base(start, end)
@@ -567,7 +567,7 @@ namespace Dalronia.Formatting.Attributes
 		/// <summary>
 		/// Zero is horizontal flow, and 1 is vertical flow.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			AttributeFactory.CreateAttributeMap(0, "horz", 1, "vert");
 
 		internal DirectionAttribute2(Tag start, Tag end) : base(start, end)
@@ -597,7 +597,7 @@ namespace Dalronia.Formatting.Attributes
 		/// Numbers 0 to 3 follow the constants above; the keyword for each must match its
 		/// constant's name apart from the first letter's case.
 		/// </summary>
-		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values =
+		readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values =
 			AttributeFactory.CreateAttributeMap(0, "one", 1, "lvlOne", 2, "lvlAtOnce", 3, "allAtOnce");
 
 		internal BuildOrderAttribute3(Tag start, Tag end) : base(start, end)

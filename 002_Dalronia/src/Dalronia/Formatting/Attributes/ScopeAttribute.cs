@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using AttributeValue = Dalronia.Xml.IAttributeValue;
+	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Keyword attribute with three scope values. The integer constants are the stored values and
     /// must stay in step with the keyword map below.

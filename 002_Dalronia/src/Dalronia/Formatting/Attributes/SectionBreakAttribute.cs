@@ -7,7 +7,7 @@ namespace Dalronia.Formatting.Attributes {
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using XmlValueAttribute = Dalronia.Xml.IAttributeValue;
+	using XmlValueAttribute = Dalronia.Xml.IAttribute;
 /// <summary>
 /// Maps the section break kinds to codes 0 to 2. Each constant must equal the code paired with its
 /// name in the values map.

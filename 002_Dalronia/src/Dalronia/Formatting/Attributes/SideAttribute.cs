@@ -28,7 +28,7 @@ namespace Dalronia.Formatting.Attributes
         /// Each code sits just before its keyword, and the code matches the Bottom, Left, Right and
         /// Top constants, so the constants and this table have to change together.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
             new object[] {
 				0, "b",
 				1, "l",

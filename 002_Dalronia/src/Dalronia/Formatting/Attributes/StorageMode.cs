@@ -10,7 +10,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using MappedAttribute = Dalronia.Xml.IAttributeValue;
+	using MappedAttribute = Dalronia.Xml.IAttribute;
 	public class StorageMode : EnumAttributeBase
 	{
 		public const Int32 Integrated     = 0;

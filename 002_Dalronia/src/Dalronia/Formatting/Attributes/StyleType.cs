@@ -8,7 +8,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue>;
+using AttributeMap=Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute>;
 
     /// <summary>
     /// Style kinds with codes starting at 1, so no name maps to 0. Numbering is 3 even though it is

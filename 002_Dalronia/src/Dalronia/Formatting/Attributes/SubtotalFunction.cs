@@ -7,7 +7,7 @@ namespace Dalronia.Formatting.Attributes
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using XmlTree = Dalronia.Xml.XmlTree;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
+	using KeywordAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Subtotal function keyword with 15 values. The constants match the alphabetical map order and
 	/// not any function numbering.

@@ -6,7 +6,7 @@ namespace Dalronia.Formatting.Attributes
 	using ParseContext = Dalronia.Xml.ParseContext;
 	using IXmlNode = Dalronia.Xml.IXmlNode;
 	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using EnumValueAttribute = Dalronia.Xml.IAttributeValue;
+	using EnumValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Version codes. V3V4 sits between V3 and V4 because the keywords are in text order.
 	/// </summary>

@@ -17,12 +17,12 @@ namespace Dalronia.Xml.Attributes3
         {
         }
 
-        internal BooleanAttribute(Tag tag, Tag parentTag, Dalronia.Xml.IAttributeValue defaultValue) : base(tag, parentTag)
+        internal BooleanAttribute(Tag tag, Tag parentTag, Dalronia.Xml.IAttribute defaultValue) : base(tag, parentTag)
         {
             this.defaultValue = defaultValue;
         }
 
-        protected override Dalronia.Xml.IAttributeValue DefaultValue
+        protected override Dalronia.Xml.IAttribute DefaultValue
         {
             get
             {
@@ -44,8 +44,8 @@ namespace Dalronia.Xml.Attributes3
         /// true ones, matching False and TrueValue, so keep these numbers in step with those
         /// constants.
         /// </summary>
-        public static readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> BooleanLiterals = Dalronia.Xml.AttributeName.n40CE(new object[] { 2, "false", 2, "off", 2, "f", 2, "0", 2, "no", 1, "true", 1, "t", 1, "on", 1, "1", 1, "yes" });
+        public static readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> BooleanLiterals = Dalronia.Xml.AttributeName.n40CE(new object[] { 2, "false", 2, "off", 2, "f", 2, "0", 2, "no", 1, "true", 1, "t", 1, "on", 1, "1", 1, "yes" });
         public const int TrueValue = 1;
-        private readonly Dalronia.Xml.IAttributeValue defaultValue;
+        private readonly Dalronia.Xml.IAttribute defaultValue;
     }
 }

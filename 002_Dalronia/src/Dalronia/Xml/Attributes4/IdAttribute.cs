@@ -5,7 +5,7 @@ namespace Dalronia.Xml.Attributes4
 {
 	using CompositeFormat = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
     internal class IdAttribute : ValueAttribute
     {
         public IdAttribute()

@@ -5,7 +5,6 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Collections
 {
-	using IAttribute = Dalronia.Xml.IAttributeValue;
 	/// <summary>
 	/// Attributes stored on one element. The table is created on the first write, so an empty
 	/// collection costs nothing.

@@ -2,6 +2,7 @@ using Dalronia.Publisher.Paging;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using IAttributeValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Two values are equal only when they share the same PageContext instance; the source text is
 	/// not compared.

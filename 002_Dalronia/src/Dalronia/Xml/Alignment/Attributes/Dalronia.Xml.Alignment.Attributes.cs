@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 	using HtmlDocument = Dalronia.Xml.XmlTree;
 	using HtmlNode = Dalronia.Xml.IXmlNode;
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
+	using KeywordAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Represents the 'align' attribute in the HTML.
 	/// </summary>

@@ -4,6 +4,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using IAttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	/// <summary>
 	/// Accepts only integers and falls back to the supplied default when the attribute is unset.

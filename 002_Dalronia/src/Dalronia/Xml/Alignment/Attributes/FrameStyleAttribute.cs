@@ -5,7 +5,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Each constant matches the number paired with its keyword in the map below, so the two must
 	/// change together.

@@ -5,6 +5,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using IAttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>

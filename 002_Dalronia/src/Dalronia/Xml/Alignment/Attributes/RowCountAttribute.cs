@@ -4,7 +4,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 {
 	using LineInfo = Dalronia.Xml.XmlTree;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Row count value made of a list of numbers, each possibly followed by '%'.
   /// </summary>

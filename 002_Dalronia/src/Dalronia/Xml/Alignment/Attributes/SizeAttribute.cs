@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 	using LineInfo = Dalronia.Xml.XmlTree;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	public class SizeAttribute : CssValueParser
 	{
 		internal SizeAttribute(Tag tag, Tag ownerTag)

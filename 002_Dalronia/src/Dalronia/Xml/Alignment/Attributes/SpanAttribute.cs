@@ -5,7 +5,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts only an integer value. The value used when the attribute is absent comes from
 	/// whoever creates the instance.

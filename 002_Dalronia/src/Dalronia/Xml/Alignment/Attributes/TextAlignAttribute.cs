@@ -6,8 +6,7 @@ using Dalronia.Configuration.Resources;
 namespace Dalronia.Xml.Alignment.Attributes
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Maps CSS text-align keywords; the numbers follow ParagraphAlignAttribute for center and
 	/// justify but not for left and right.

@@ -7,7 +7,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
 	class BooleanAttribute : CssAttributeParser
 	{
 		

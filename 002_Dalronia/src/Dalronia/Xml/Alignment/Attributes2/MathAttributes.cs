@@ -7,7 +7,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// This reads either a number or the keyword "auto". Anything else is reported, and "auto"
 	/// stands in when the attribute is absent.

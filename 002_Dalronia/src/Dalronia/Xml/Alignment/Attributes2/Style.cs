@@ -5,7 +5,7 @@ using Dalronia.Xml.Css.Attributes;
 namespace Dalronia.Xml.Alignment.Attributes2 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
+	using KeywordAttribute = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Вертикальное выравнивание ячейки исходя из выравнивания в строке.
   /// </summary>

@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Core.Attributes
 {
 	using ErrorSink = Dalronia.Xml.XmlTree;
 	using ElementScope = Dalronia.Xml.IXmlNode;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Parses the colour-interpolation keyword. The keyword text is matched as written, with sRGB
 	/// and linearRGB in mixed case.

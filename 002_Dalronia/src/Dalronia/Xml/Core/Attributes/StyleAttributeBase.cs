@@ -3,7 +3,7 @@ using Dalronia.Xml.Attributes2;
 namespace Dalronia.Xml.Core.Attributes {
 	using ErrorSink = Dalronia.Xml.XmlTree;
 	using ElementScope = Dalronia.Xml.IXmlNode;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 internal class StyleAttributeBase : Dalronia.Xml.Attributes.AttributeDefinition {
 public StyleAttributeBase(Tag tag, Tag ownerTag) : base(tag,ownerTag) {}
 /// <summary>

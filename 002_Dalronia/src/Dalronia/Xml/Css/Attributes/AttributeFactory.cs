@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using ParseContext = Dalronia.Xml.XmlTree;
 	using XmlNode = Dalronia.Xml.IXmlNode;
 	using TextCursor = Dalronia.Xml.ParseContext;
-	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// For each keyword class here, a value is either one of the listed keywords or it is reported
 	/// through n34C3.

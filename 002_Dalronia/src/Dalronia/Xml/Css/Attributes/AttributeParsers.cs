@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using ErrorCallback = Dalronia.Xml.XmlTree;
 	using StyleNode = Dalronia.Xml.IXmlNode;
 	using ValueReader = Dalronia.Xml.ParseContext;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	internal class QuotedStringsAttribute : CssAttributeParser
 	{
 		public QuotedStringsAttribute(Tag tag, Tag parent) : base(tag, parent)

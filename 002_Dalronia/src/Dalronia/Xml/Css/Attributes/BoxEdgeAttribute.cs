@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using IAttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorCallback = Dalronia.Xml.XmlTree;
 	using StyleNode = Dalronia.Xml.IXmlNode;
 	using ValueReader = Dalronia.Xml.ParseContext;

@@ -5,7 +5,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
 	using ErrorHandler = Dalronia.Xml.XmlTree;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Parses the CSS "clip" property: "inherit", "auto" (the default), or "rect(a, b, c, d)".
 	/// </summary>

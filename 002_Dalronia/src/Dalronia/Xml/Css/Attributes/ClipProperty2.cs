@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// <code>Свойство clip: задаёт прямоугольную область отсечения</code>
 	/// </summary>

@@ -1,7 +1,7 @@
 namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
-	using AttributeBase = Dalronia.Xml.IAttributeValue;
+	using AttributeBase = Dalronia.Xml.IAttribute;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;

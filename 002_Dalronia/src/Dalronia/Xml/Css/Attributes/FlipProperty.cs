@@ -1,7 +1,7 @@
 namespace Dalronia.Xml.Css.Attributes
 {
 	using ErrorHandler = Dalronia.Xml.XmlTree;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Keywords none, x, xy and y map to codes 0 to 3, matching the constants.
     /// </summary>

@@ -5,7 +5,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
 	using ErrorHandler = Dalronia.Xml.XmlTree;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Parses the CSS "font" shorthand, either one of the named keywords below or a list of up to
 	/// three leading parts, a size, an optional "/line-height" and a trailing family.

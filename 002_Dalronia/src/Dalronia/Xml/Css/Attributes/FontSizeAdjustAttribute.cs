@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
     using System.Xml;
     using Dalronia.Collections;
-    using AttributeBase = Dalronia.Xml.IAttributeValue;
+    using AttributeBase = Dalronia.Xml.IAttribute;
 
     /// <summary>
     /// font-size-adjust: none | &lt;number&gt; | inherit. The value is inherited; the default is none.

@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads font-size as a length or a size keyword; also used as one part of a compound value
     /// through Read.

@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads font-stretch from its keyword list; bit 4 is set only after a value is read.
     /// </summary>

@@ -7,7 +7,6 @@ namespace Dalronia.Xml.Css.Attributes
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
 	public class FontStyleAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
 	{
 		public const int Inherit = 0;

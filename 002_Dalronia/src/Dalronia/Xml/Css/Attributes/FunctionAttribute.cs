@@ -2,6 +2,7 @@ using System;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using IAttributeValue = Dalronia.Xml.IAttribute;
     internal partial class FunctionAttribute : IAttributeValue, IEquatable<IAttributeValue>
     {
         #region Variables

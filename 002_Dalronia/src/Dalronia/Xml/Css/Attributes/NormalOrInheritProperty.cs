@@ -8,7 +8,6 @@ namespace Dalronia.Xml.Css.Attributes
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
     public class NormalOrInheritProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;

@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// Each code sits just before its keyword; "inherit" maps to Unspecified.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttributeValue> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
+        private readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> values = Dalronia.Xml.AttributeFactory.CreateAttributeMap(
             new object[] {
 				0, "inherit",
 				1, "visible",

@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     // per CSS2.1
     // static | relative | absolute | fixed | inherit
     internal class PositionProperty : CssAttributeParser

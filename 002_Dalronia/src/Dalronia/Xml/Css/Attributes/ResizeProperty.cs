@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads resize as a length or as auto or none; bit 4096 is set in node.Depth.
     /// </summary>

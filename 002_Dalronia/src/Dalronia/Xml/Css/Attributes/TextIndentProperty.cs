@@ -2,7 +2,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads text-indent from a fixed keyword list only; numbers and lengths are not accepted here.
     /// </summary>

@@ -11,7 +11,6 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
     /// <summary>
     /// Base class for properties whose values are lists or combinations of items. Subclasses supply
     /// Read and override ReadItem or ReadMultiItem.

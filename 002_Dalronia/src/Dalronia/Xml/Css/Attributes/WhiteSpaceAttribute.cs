@@ -6,7 +6,7 @@ using Dalronia.Xml.Styles;
 namespace Dalronia.Xml.Css.Attributes {
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Represents the white-space property.
 	/// </summary>

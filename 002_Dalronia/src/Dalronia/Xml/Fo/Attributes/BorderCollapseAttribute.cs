@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Fo.Attributes
 	using CharCursor = Dalronia.Xml.ParseContext;
 	using PropertyAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Property with the keywords merge and leave-separate; it is inherited and starts as merge.
 	/// </summary>

@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Fo.Attributes
 	using CharCursor = Dalronia.Xml.ParseContext;
 	using PropertyAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// A true/false property that also accepts inherit; it is inherited and starts as true.
 	/// </summary>

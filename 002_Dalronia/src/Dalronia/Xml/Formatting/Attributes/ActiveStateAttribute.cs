@@ -8,7 +8,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 {
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Reads one of six state keywords. It sets no default and leaves IsInherited unchanged.

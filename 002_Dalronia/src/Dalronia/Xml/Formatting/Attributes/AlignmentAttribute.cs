@@ -5,7 +5,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 {
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Inherited property; the default "auto" applies only where no ancestor sets a value.

@@ -8,7 +8,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 {
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// No default is set, so the base class default applies. Accepts a number or keyword and sets

@@ -4,7 +4,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 {
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// Not inherited; default "auto". Codes 7 to 15 stand for multiple-of(1) to (9) and 17 to 25

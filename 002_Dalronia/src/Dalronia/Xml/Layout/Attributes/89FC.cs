@@ -4,7 +4,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// The default is the integer 2, and n2F66 is set. inherit is checked before an integer, and
 	/// n2F0C is reached only when both fail.

@@ -2,7 +2,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
     /*************************************************************/
     public class ZeroLength : AttributeBase
     {

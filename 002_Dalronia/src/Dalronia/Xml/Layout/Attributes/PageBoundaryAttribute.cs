@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Layout.Attributes
 	using CharCursor = Dalronia.Xml.ParseContext;
 	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Page boundary keyword; the hyphenated forms are separate choices from open and closed.
 	/// </summary>

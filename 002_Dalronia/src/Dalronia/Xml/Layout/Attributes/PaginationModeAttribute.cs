@@ -6,7 +6,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
     public class PaginationModeAttribute : AttributeBase
     {
         public const int Auto = 1;

@@ -6,7 +6,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
     public class ReferenceAreaModeAttribute : AttributeBase
     {
         public const int Inherit = 0;

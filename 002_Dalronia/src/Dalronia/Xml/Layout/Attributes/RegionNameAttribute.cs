@@ -4,7 +4,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	public class RegionNameAttribute : AttributeBase
 	{
 		public const int Inherit = 0;

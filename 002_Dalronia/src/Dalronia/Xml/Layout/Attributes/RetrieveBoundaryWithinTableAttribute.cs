@@ -6,7 +6,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Attribute whose value is one of four boundary keywords or, failing that, an expression.
     /// </summary>

@@ -5,7 +5,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
     public class ShiftModeAttribute : AttributeBase
     {
         public const int Inherit = 0;

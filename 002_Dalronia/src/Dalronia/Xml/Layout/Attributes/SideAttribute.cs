@@ -6,7 +6,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Side keyword covering relative sides (before, after, start, end) and absolute ones (top,
     /// bottom, left, right).

@@ -3,7 +3,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Layout.Attributes;
 namespace Dalronia.Xml.Layout.Attributes {
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	public class OverflowHandling : AttributeBase {
 		public const int Inherit = 0;
 		public const int Auto = 1;

@@ -4,7 +4,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	public class TextExtentAttribute : AttributeBase
 	{
 		public const int Inherit = 0;

@@ -3,7 +3,7 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	public class WrapOptionAttribute : AttributeBase
 	{
 		public const int Inherit = 0;

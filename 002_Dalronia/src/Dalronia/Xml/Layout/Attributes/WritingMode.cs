@@ -7,7 +7,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	public class NormalStylesheetAttribute : AttributeBase
 	{
 		public const int UseNormalStylesheet = 1;

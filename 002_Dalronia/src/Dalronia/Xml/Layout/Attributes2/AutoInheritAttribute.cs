@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 {
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	using Dalronia.Xml.Svg;
 
 	class AutoInheritAttribute : StyleAttributeBase

@@ -3,7 +3,7 @@ using Dalronia.Xml.Svg.Tables;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
-	using KeywordAttribute = Dalronia.Xml.IAttributeValue;
+	using KeywordAttribute = Dalronia.Xml.IAttribute;
     class ColorProfileAttribute : StyleAttributeBase
     {
         /// <summary>

@@ -3,7 +3,7 @@ using System.Xml;
 namespace Dalronia.Xml.Layout.Attributes2 {
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Attribute whose fallback depends on the element it is resolved for.
 	/// </summary>

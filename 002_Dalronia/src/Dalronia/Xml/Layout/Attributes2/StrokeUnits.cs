@@ -4,8 +4,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Parses the stroke-width or userSpaceOnUse keyword; text that matches neither goes to the
 	/// fallback handler.

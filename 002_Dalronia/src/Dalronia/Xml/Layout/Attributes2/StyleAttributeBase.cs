@@ -3,7 +3,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 using System.Xml;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Svg;

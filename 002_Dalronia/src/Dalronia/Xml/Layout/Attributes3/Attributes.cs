@@ -5,8 +5,7 @@ using Dalronia.Xml.Css.Attributes;
 namespace Dalronia.Xml.Layout.Attributes3
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	#region VerticalAlignAttribute
 	public class VerticalAlignAttribute: CssValueParser
 	{

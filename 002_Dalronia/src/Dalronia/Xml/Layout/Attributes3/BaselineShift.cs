@@ -8,7 +8,7 @@ using Dalronia.Formatting.Layout;
 namespace Dalronia.Xml.Layout.Attributes3
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// This accepts only the four keywords. Anything else goes to n2F0C.
     /// </summary>

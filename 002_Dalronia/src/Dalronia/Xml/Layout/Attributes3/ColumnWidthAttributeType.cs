@@ -6,7 +6,7 @@ using Dalronia.Xml.Css.Attributes;
 namespace Dalronia.Xml.Layout.Attributes3
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Reads a list of lengths and the keywords namedspace, auto and fit into one list value. With
 	/// no value the default is auto.

@@ -6,7 +6,7 @@ using Dalronia.Xml.Css.Attributes;
 namespace Dalronia.Xml.Layout.Attributes3
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts only an integer, and anything else goes to n2F0C. With no value the default is the
 	/// integer 1.

@@ -1,5 +1,5 @@
 namespace Dalronia.Xml.Layout.Attributes3 {
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts one of five keywords, optionally followed by one integer.
 	/// </summary>

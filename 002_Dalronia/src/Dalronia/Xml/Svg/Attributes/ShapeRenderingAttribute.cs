@@ -6,6 +6,7 @@ using Dalronia.Xml.Svg.Attributes;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using IAttributeValue = Dalronia.Xml.IAttribute;
 	using NodeStyle = Dalronia.Xml.XmlTree;
 	using Node = Dalronia.Xml.IXmlNode;
 	using ParseInput = Dalronia.Xml.ParseContext;

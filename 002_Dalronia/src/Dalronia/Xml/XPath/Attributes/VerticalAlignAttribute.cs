@@ -3,7 +3,7 @@ namespace Dalronia.Xml.XPath.Attributes
 	using n34BA = Dalronia.Xml.XmlTree;
 	using n340C = Dalronia.Xml.IXmlNode;
 	using n1CC5 = Dalronia.Xml.ParseContext;
-	using n1CC6Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
 	using System;
 	using System.Xml;
     using Dalronia.Xml.n337C.Attributes;

@@ -3,7 +3,7 @@ using Dalronia.Xml.Layout.Attributes;
 
 namespace Dalronia.Xml.Fo.Attributes.Wrappers
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     /// <summary>
     /// Same keyword parsing as the other attributes, but flag setting is passed on to the wrapped

@@ -5,7 +5,7 @@ namespace Dalronia.Xml.Formatting.Attributes.Conditional
 {
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Accepts "discard" or "retain" only. No default is set, and flags are delegated to the CSS
