@@ -9,6 +9,8 @@ using Dalronia.Formatting.Layout.Nodes;
 
 namespace Dalronia.Formatting
 {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	internal class Border : IComparable<Border>, IEquatable<Border>
 	{
 		/// <summary>

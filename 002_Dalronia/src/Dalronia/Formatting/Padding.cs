@@ -7,6 +7,7 @@ using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 namespace Dalronia.Formatting
 {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Immutable pair of padding length and whether it is enabled; equal values compare and hash
     /// alike, so instances can be shared through a Set.
@@ -214,7 +215,7 @@ namespace Dalronia.Formatting
             /// as a length is still accepted when it is the plain number 0. Any other type goes to
             /// the owner's HandleAttributeBegin.
             /// </summary>
-            private void ReadLength(KeyValuePair<AttributeName, Dalronia.Xml.ValueAttribute> attribute, Side side, int priority)
+            private void ReadLength(KeyValuePair<AttributeName, Dalronia.Xml.IAttribute> attribute, Side side, int priority)
             {
                 var value = attribute.Key.Resolve(currentNode, attribute.Value);
                 if (value != null)
@@ -245,7 +246,7 @@ namespace Dalronia.Formatting
             /// Type 1 turns the side's padding on and type 2 turns it off; any other type goes to
             /// the owner.
             /// </summary>
-            private void ReadConditionality(KeyValuePair<AttributeName, Dalronia.Xml.ValueAttribute> attribute, Side side, int priority)
+            private void ReadConditionality(KeyValuePair<AttributeName, Dalronia.Xml.IAttribute> attribute, Side side, int priority)
             {
                 var value = attribute.Key.Resolve(currentNode, attribute.Value);
                 if (value != null)
@@ -265,7 +266,7 @@ namespace Dalronia.Formatting
             /// and bottom take item 0, and left takes right. For example, two values a and b give
             /// top=a, right=b, bottom=a, left=b.
             /// </summary>
-            void ReadShorthand(KeyValuePair<AttributeName, Dalronia.Xml.ValueAttribute> attribute, int priority)
+            void ReadShorthand(KeyValuePair<AttributeName, Dalronia.Xml.IAttribute> attribute, int priority)
             {
                 var value = attribute.Key.Resolve(currentNode, attribute.Value);
                 if (value != null)
@@ -278,10 +279,10 @@ namespace Dalronia.Formatting
                             // The loop has an empty body; it only counts items until the first
                             // null.
                             for (i = 0; i < 4 && items.Items[i] != null; i++) ;
-                            ReadLength(new KeyValuePair<AttributeName, Dalronia.Xml.ValueAttribute>(attribute.Key, items.Items[0]), currentOwner.Edges.Top, priority);
-                            ReadLength(new KeyValuePair<AttributeName, Dalronia.Xml.ValueAttribute>(attribute.Key, items.Items[i > 1 ? 1 : 0]), currentOwner.Edges.Right, priority);
-                            ReadLength(new KeyValuePair<AttributeName, Dalronia.Xml.ValueAttribute>(attribute.Key, items.Items[i > 2 ? 2 : 0]), currentOwner.Edges.Bottom, priority);
-                            ReadLength(new KeyValuePair<AttributeName, Dalronia.Xml.ValueAttribute>(attribute.Key, items.Items[i > 3 ? 3 : i > 1 ? 1 : 0]), currentOwner.Edges.Left, priority);
+                            ReadLength(new KeyValuePair<AttributeName, Dalronia.Xml.IAttribute>(attribute.Key, items.Items[0]), currentOwner.Edges.Top, priority);
+                            ReadLength(new KeyValuePair<AttributeName, Dalronia.Xml.IAttribute>(attribute.Key, items.Items[i > 1 ? 1 : 0]), currentOwner.Edges.Right, priority);
+                            ReadLength(new KeyValuePair<AttributeName, Dalronia.Xml.IAttribute>(attribute.Key, items.Items[i > 2 ? 2 : 0]), currentOwner.Edges.Bottom, priority);
+                            ReadLength(new KeyValuePair<AttributeName, Dalronia.Xml.IAttribute>(attribute.Key, items.Items[i > 3 ? 3 : i > 1 ? 1 : 0]), currentOwner.Edges.Left, priority);
                             break;
                         default:
                             currentOwner.HandleAttributeBegin(value, attribute.Key, currentNode);

@@ -441,7 +441,7 @@ namespace Dalronia.Formatting
                 // Each attribute routes by its number to one side and one priority; the last
                 // argument is the priority passed to the accumulator, so a shorthand (2) loses to
                 // a single edge (6) and fixed lengths (3) lose to spacing parts (4).
-                foreach (KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> kv in o.Attributes)
+                foreach (KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> kv in o.Attributes)
                 {
                     switch (kv.Key.Number)
                     {
@@ -552,9 +552,9 @@ namespace Dalronia.Formatting
                 // while Before and After use stackable, so the two axes can differ in kind.
                 return SideTable<Margin>.Create(which, sides[which.Before].Create(stackable), sides[which.After].Create(stackable), sides[which.Start].Create(vertical), sides[which.End].Create(vertical));
             }
-            private void ApplyIndent(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool vertical, int scLi)
+            private void ApplyIndent(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool vertical, int scLi)
             {
-                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
                 {
                     // In vertical mode the indent is not accumulated here; it is handed on to the
@@ -588,9 +588,9 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyShorthand(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, CellRange which, int scLi)
+            private void ApplyShorthand(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, CellRange which, int scLi)
             {
-                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
                 {
                     if (v.Type == -6)
@@ -602,20 +602,20 @@ namespace Dalronia.Formatting
                         // give top, right/left and bottom, four give each side in turn.
                         while (count < 4 && list.Items[count] != null)
                             count++;
-                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue>(attr.Key, list.Items[0]), which.Top, which, scLi);
-                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue>(attr.Key, list.Items[count > 1 ? 1 : 0]), which.Right, which, scLi);
-                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue>(attr.Key, list.Items[count > 2 ? 2 : 0]), which.Bottom, which, scLi);
+                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute>(attr.Key, list.Items[0]), which.Top, which, scLi);
+                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute>(attr.Key, list.Items[count > 1 ? 1 : 0]), which.Right, which, scLi);
+                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute>(attr.Key, list.Items[count > 2 ? 2 : 0]), which.Bottom, which, scLi);
                         // Left reuses the right value unless a fourth item is given; with a single
                         // item it falls back to the first.
-                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue>(attr.Key, list.Items[count > 3 ? 3 : count > 1 ? 1 : 0]), which.Left, which, scLi);
+                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute>(attr.Key, list.Items[count > 3 ? 3 : count > 1 ? 1 : 0]), which.Left, which, scLi);
                         return;
                     }
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            public void ApplyEdge(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, CellRange which, int scLi)
+            public void ApplyEdge(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, CellRange which, int scLi)
             {
-                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
                 {
                     switch (v.Type)
@@ -641,9 +641,9 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyLength(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool passThrough, int scLi)
+            private void ApplyLength(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
             {
-                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
                 {
                     // When passThrough is set, the value is handed to the evaluator rather than
@@ -668,9 +668,9 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyMinimum(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool passThrough, int scLi)
+            private void ApplyMinimum(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
             {
-                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
                 {
                     if (passThrough)
@@ -693,9 +693,9 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyMaximum(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool passThrough, int scLi)
+            private void ApplyMaximum(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
             {
-                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
                 {
                     if (passThrough)
@@ -718,9 +718,9 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyStretch(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool passThrough, int scLi)
+            private void ApplyStretch(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
             {
-                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
                 {
                     if (passThrough)
@@ -743,9 +743,9 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyCount(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool passThrough, int scLi)
+            private void ApplyCount(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
             {
-                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
                 {
                     if (passThrough)
@@ -767,9 +767,9 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyFlag(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.AttributeValue> attr, Side side, bool passThrough, int scLi)
+            private void ApplyFlag(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
             {
-                Dalronia.Xml.AttributeValue v = attr.Key.GetValue(m_o, attr.Value);
+                Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
                 {
                     if (passThrough)

@@ -5,6 +5,7 @@ using System.Xml;
 
 namespace Dalronia.Xml
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.IAttribute;
 	using ExpressionAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	/// <summary>
@@ -51,7 +52,7 @@ namespace Dalronia.Xml
 		}
 		public bool Equals(Dalronia.Xml.AttributeFactory other)
 		{
-			return !object.ReferenceEquals(other, null) && this.localName.Equals(other.localName) && Dalronia.Xml.NameComparer.Equals<Dalronia.Xml.Tag>(this.namespaceTag, other.namespaceTag);
+			return !object.ReferenceEquals(other, null) && this.localName.Equals(other.localName) && Dalronia.Xml.NameComparer.Equals<Tag>(this.namespaceTag, other.namespaceTag);
 		}
 		public override bool Equals(object obj)
 		{

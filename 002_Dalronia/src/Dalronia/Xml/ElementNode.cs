@@ -3,6 +3,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	/// <summary>
 	/// Element in the parsed tree, holding attributes, children and the source position from the

@@ -3,12 +3,13 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml
 {
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	namespace Collections
 	{
 		/// <summary>
 		/// Maps keyword names to AttributeValue objects that carry numeric ids.
 		/// </summary>
-		internal class NamedAttributeTable : KeywordMap<PropertyValue>
+		internal class NamedAttributeTable : StringKeyDictionary<PropertyValue>
 		{
 			public NamedAttributeTable()
 				: base(7, true)

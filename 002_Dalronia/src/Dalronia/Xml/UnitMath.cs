@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes.Functions;
 
 namespace Dalronia.Xml
 {
+	using ValueAttribute = Dalronia.Xml.IAttribute;
     using ConversionMode = Dalronia.Xml.Attributes.FillRule;
     static class UnitMath
     {

@@ -4,6 +4,8 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml
 {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	internal class XmlElementNode : IXmlNode, IXmlLineInfo
 	{
 		protected readonly ElementDefinition qualifiedName;

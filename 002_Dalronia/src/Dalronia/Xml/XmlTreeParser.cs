@@ -9,6 +9,8 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Xml
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	internal class XmlTreeParser
 	{
 		private XmlTree tree;

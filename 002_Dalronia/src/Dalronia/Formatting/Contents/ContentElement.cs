@@ -11,6 +11,8 @@ using System.Collections.Generic;
 using System.Xml;
 namespace Dalronia.Formatting.Contents
 {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
     /// <summary>

@@ -332,8 +332,8 @@ namespace Dalronia.Formatting.Contents {
 			}
 			Dalronia.Xml.Collections.AttributeCollection2 attrs = element.Attributes;
 			if (attrs != null && element.Kind != Dalronia.Formatting.Layout.ElementKind.Text) {
-				foreach (KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.ValueAttribute> attr in attrs) {
-					Dalronia.Xml.ValueAttribute value = attr.Key.ResolveAttribute(element, attr.Value);
+				foreach (KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attr in attrs) {
+					Dalronia.Xml.IAttribute value = attr.Key.ResolveAttribute(element, attr.Value);
 					FormatBuilder sw = new FormatBuilder();
 					// Attributes that resolve to null are left out.
 					if (value != null) {

@@ -13,6 +13,8 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Formatting.Contents
 {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	/// <summary>

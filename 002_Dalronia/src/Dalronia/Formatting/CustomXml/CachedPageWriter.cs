@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting.CustomXml
 {
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     using Dalronia.Charting;
     using Dalronia.Layout.Formatting;
     using Dalronia.Xml;

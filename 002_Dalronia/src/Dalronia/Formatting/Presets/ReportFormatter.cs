@@ -32,6 +32,7 @@ using Dalronia.Xml.Styles;
 
 
 namespace Dalronia.Formatting.Presets {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     public class ReportFormatter : ContentFormatter {
         private readonly ComponentGroup formatNames;
         internal DecorationNode.LayoutBuilder styleSheet;

@@ -8,7 +8,7 @@ using Dalronia.IO;
 using Dalronia.Collections;
 using Dalronia.Components2;
 using Dalronia.Docx2Pdf.Logging;
-using Tag = Dalronia.Xml.Tag;
+using Tag = Tag;
 
 namespace Dalronia.Formatting.Presets
 {

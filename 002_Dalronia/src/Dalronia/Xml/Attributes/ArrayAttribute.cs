@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 
 namespace Dalronia.Xml.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
 	
 	
 	

@@ -1,6 +1,8 @@
 using System;
 
 namespace Dalronia.Xml.Attributes {
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	

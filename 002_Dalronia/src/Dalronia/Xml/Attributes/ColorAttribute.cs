@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Attributes {
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
 	
 	
 	

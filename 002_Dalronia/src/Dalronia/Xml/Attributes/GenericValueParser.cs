@@ -4,6 +4,8 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	namespace Values
 	{
 		/// <summary>

@@ -1,6 +1,7 @@
 using System;
 
 namespace Dalronia.Xml.Attributes {
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
 	
 	
 	

@@ -4,6 +4,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// A length value that can be evaluated through an IAttributeEvaluator. Its + - * / operators
 	/// build ExpressionAttribute trees rather than computing numbers.

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 
 namespace Dalronia.Xml.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	

@@ -4,6 +4,7 @@ using Dalronia.Script;
 
 namespace Dalronia.Xml.Attributes
 {
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// An attribute value that remembers where it was read (line and column). Identity depends on
     /// the text alone.

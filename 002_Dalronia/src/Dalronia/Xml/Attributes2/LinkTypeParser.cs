@@ -4,6 +4,7 @@ using Dalronia.IO;
 
 namespace Dalronia.Xml.Attributes2
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeParserBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -27,7 +28,7 @@ namespace Dalronia.Xml.Attributes2
 		/// Keyword values equal the public constants above, so a parsed value can be compared
 		/// against Simple through None.
 		/// </summary>
-		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateKeywordMap(1, "simple", 2, "extended", 3, "locator", 4, "arc", 5, "resource", 6, "title", 7, "none");
+		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(1, "simple", 2, "extended", 3, "locator", 4, "arc", 5, "resource", 6, "title", 7, "none");
 
 		public LinkTypeParser()
 		{

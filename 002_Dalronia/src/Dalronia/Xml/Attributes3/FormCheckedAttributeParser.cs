@@ -27,7 +27,7 @@ namespace Dalronia.Xml.Attributes3
                 return;
 
             // Runs only when n73C7 returned false.
-            n34D6(context, node, lineInfo, tree);
+            ReportInvalidValue(context, node, lineInfo, tree);
         }
 #endregion
     }

@@ -27,7 +27,7 @@ namespace Dalronia.Xml.Attributes3
                 return;
 
             // Reached only when n5084 returned false.
-            n34D6(context, node, lineInfo, tree);
+            ReportInvalidValue(context, node, lineInfo, tree);
         }
 #endregion
     }

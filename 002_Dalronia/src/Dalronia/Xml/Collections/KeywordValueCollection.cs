@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Collections
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	public class KeywordValueCollection : Dalronia.Collections.StringKeyDictionary<n1CE3Attribute>
 	{
 		/// <summary>

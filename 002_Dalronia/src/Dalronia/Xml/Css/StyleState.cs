@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css
 {
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Immutable from outside: only Set and the nested Builder write these fields, so a finished
     /// state can be used as a key in hashed collections.

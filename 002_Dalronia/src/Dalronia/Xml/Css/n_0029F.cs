@@ -6,6 +6,8 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css
 {
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Raised when a property value of a node changes.
     /// </summary>
@@ -398,7 +400,7 @@ namespace Dalronia.Xml.Css
         /// position and end are passed by reference so the caller continues after the consumed
         /// text.
         /// </summary>
-        Dalronia.Xml.AttributeValue Read(Dalronia.Xml.ParseInput input, ref int position, ref int end, Dalronia.Xml.IXmlNode node);
+        Dalronia.Xml.IAttribute Read(ParseContext input, ref int position, ref int end, Dalronia.Xml.IXmlNode node);
 	}
 
     /// <summary>

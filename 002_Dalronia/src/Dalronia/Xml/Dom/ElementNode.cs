@@ -12,6 +12,8 @@ using Dalronia.Xml.Collections;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Dom {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 
 	public class ElementNode : TreeNode2, IStyleContainer {
 

@@ -12,6 +12,7 @@ using Dalronia.Publisher.Formatting;
 
 namespace Dalronia.Xml.Dom
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	public class HtmlParser : System.Xml.IXmlLineInfo {
 		public HtmlParser(QualifiedName docNode, TagTable tags, IEnumerable<QualifiedName> autoOpenElements,
 			TagTable cssTags, ChainedDictionary<int, AttributeFactory> dictCssTagA) {

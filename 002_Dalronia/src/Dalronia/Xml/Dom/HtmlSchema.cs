@@ -7,6 +7,7 @@ using Dalronia.Xml.Alignment.Attributes;
 
 namespace Dalronia.Xml.Dom
 {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using NodeName = Dalronia.Xml.QualifiedName;
 	/// <summary>
 	/// HTML 4.0 schema.

@@ -11,6 +11,7 @@ using Dalronia.Xml2PDF.Compiler;
 using Dalronia.Xml2PDF.Macros;
 
 namespace Dalronia.Xml.Elements {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     internal class SectionRefElement : SectionElement {
         /// <summary>
         /// Only a resolved section is cached. A failed lookup returns null and is retried on the

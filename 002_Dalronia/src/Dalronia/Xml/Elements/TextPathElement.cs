@@ -2,6 +2,7 @@ using System;
 using Dalronia.Text;
 using Dalronia.Xml.n2EEB;
 namespace Dalronia.Xml.Elements {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     internal class TextPathElement : ContainerElement {
         private Section targetSection;
         public TextPathElement(IElementContext context, INodeInfo node, IElementSettings settings) : base(context, node, settings) {

@@ -2,6 +2,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting
 {
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// Registry of every style property the layout engine knows. Each property is kept twice: once
 	/// as a named readonly field for direct typed access, and once in the hashed store for lookup.

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Xml.Formatting
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Attribute values of an element together with those passed on to its children, descendants and inheritors.
     /// </summary>

@@ -10,6 +10,8 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Xml.Html
 {
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	internal class HtmlReader : IXmlLineInfo
 	{
 		private HtmlDocument document;

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Layout {
+	using ValueAttribute = Dalronia.Xml.IAttribute;
     using System;
     using System.Collections.Generic;
     using Dalronia.Configuration;

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.MathML {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using NodeStyle = Dalronia.Xml.XmlTree;
 	using Node = Dalronia.Xml.IXmlNode;
 	using ParseInput = Dalronia.Xml.ParseContext;

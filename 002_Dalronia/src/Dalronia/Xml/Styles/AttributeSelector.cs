@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Styles {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     using System;
     using System.Text.RegularExpressions;
 

@@ -4,6 +4,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Styles
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Matches the four nth-* pseudo-classes against a node's position among its siblings, using
 	/// the form step*n+offset.

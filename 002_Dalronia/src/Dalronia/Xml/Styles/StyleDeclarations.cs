@@ -4,6 +4,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Styles
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Contains CSS property attribute values for an element.
 	/// </summary>

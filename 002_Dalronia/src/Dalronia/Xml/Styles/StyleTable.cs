@@ -4,6 +4,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Styles
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Attribute values of one style name, with per-node-kind groups kept beside the shared values.
     /// </summary>

@@ -5,6 +5,7 @@ using Dalronia.Charting.n0475;
 
 namespace Dalronia.Xml.Templates
 {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	class TemplateReader
 	{
 		private System.IO.Stream stream;

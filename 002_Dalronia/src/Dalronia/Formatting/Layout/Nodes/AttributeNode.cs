@@ -5,6 +5,8 @@ using CssAttributeKind = Dalronia.Xml.Css.AttributeKind;
 
 namespace Dalronia.Formatting.Layout.Nodes
 {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using AttributeValue = Dalronia.Xml.IAttribute;
     internal class AttributeNode : LayoutBox, IAttributeEvaluator
     {
         public AttributeNode(LayoutBox other)

@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const System.Int32 Right = 6;
 		public const System.Int32 Char = 15;
 
-		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(new System.Object[] { Center, "center", Char, "char", Justify, "justify", Left, "left", Right, "right" });
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(new System.Object[] { Center, "center", Char, "char", Justify, "justify", Left, "left", Right, "right" });
 
 		internal CellAlignAttribute(Tag name, Tag alternateName)
 			: base(name, alternateName)

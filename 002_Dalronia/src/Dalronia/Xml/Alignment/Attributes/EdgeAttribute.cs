@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const System.Int32 Top = 3;
 		public const System.Int32 Bottom = 4;
 
-		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Left, "left", Right, "right", Top, "top", Bottom, "bottom");
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(Left, "left", Right, "right", Top, "top", Bottom, "bottom");
 
 		public EdgeAttribute(Tag name, Tag alternateName)
 			: base(name, alternateName)

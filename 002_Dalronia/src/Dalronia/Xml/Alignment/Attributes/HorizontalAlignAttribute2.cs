@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const System.Int32 Right = 2;
 		public const System.Int32 Center = 3;
 
-		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Left, "left", Center, "center", Right, "right");
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(Left, "left", Center, "center", Right, "right");
 
 		public HorizontalAlignAttribute2(Tag name, Tag alternateName)
 			: base(name, alternateName)

@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		/// Maps image alignment keywords; note that Bottom is 3 and Top is 4 here, the reverse of
 		/// EdgeAttribute.
 		/// </summary>
-		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Left, "left", Right, "right", Bottom, "bottom", Top, "top", Middle, "middle");
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(Left, "left", Right, "right", Bottom, "bottom", Top, "top", Middle, "middle");
 
 		public ImageAlignAttribute(Tag name, Tag alternateName)
 			: base(name, alternateName)

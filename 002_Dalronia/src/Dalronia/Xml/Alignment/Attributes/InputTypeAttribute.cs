@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const System.Int32 Submit = 9;
 		public const System.Int32 Text = 10;
 
-		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Button, "button", Checkbox, "checkbox", File, "file", Hidden, "hidden", Image, "image", Password, "password", Radio, "radio", Reset, "reset", Submit, "submit", Text, "text");
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(Button, "button", Checkbox, "checkbox", File, "file", Hidden, "hidden", Image, "image", Password, "password", Radio, "radio", Reset, "reset", Submit, "submit", Text, "text");
 
 		public InputTypeAttribute(Tag name, Tag alternateName)
 			: base(name, alternateName)

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ValueAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using System;
 	using System.Xml;

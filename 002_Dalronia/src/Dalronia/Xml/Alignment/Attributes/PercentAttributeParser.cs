@@ -4,6 +4,7 @@ using Dalronia.Xml.Html;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using HtmlDocument = Dalronia.Xml.XmlTree;
 	using HtmlNode = Dalronia.Xml.IXmlNode;
 	using ParseBuffer = Dalronia.Xml.ParseContext;

@@ -3,6 +3,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using ParseBuffer = Dalronia.Xml.ParseContext;
 	internal class RemainderAttributeParser : PercentLengthAttribute {
 		internal RemainderAttributeParser(Tag primaryTag, Tag secondaryTag, AttributeFlags flags)
 			: base(primaryTag, secondaryTag, flags) {

@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		public const System.Int32 Box = 8;
 		public const System.Int32 Border = 9;
 
-		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(Void, "void", Above, "above", Below, "below", HorizontalSides, "hsides", VerticalSides, "vsides", LeftHandSide, "lhs", RightHandSide, "rhs", Box, "box", Border, "border");
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(Void, "void", Above, "above", Below, "below", HorizontalSides, "hsides", VerticalSides, "vsides", LeftHandSide, "lhs", RightHandSide, "rhs", Box, "box", Border, "border");
 
 		public TableFramesAttribute(Tag name, Tag alternateName)
 			: base(name, alternateName)

@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		/// <summary>
 		/// Columns are written as "cols" in input.
 		/// </summary>
-		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeName.CreateKeywordMap(None, "none", Groups, "groups", Rows, "rows", Columns, "cols", All, "all");
+		private readonly StringKeyDictionary<IAttributeValue> keywords = AttributeFactory.CreateAttributeMap(None, "none", Groups, "groups", Rows, "rows", Columns, "cols", All, "all");
 
 		public TableRulesAttribute(Tag name, Tag alternateName)
 			: base(name, alternateName)

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     using System.Xml;
 
     using Dalronia.Collections;

@@ -22,7 +22,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		/// Code 2 here matches the Auto constant. Unset and Fit have no keyword in this map, so the
 		/// parser never produces them.
 		/// </summary>
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			2, "auto");
 
 		public AutoLengthAttribute() {}
@@ -94,7 +94,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int False = 1;
 		public const int True = 2;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "false",
 			2, "true");
 
@@ -130,7 +130,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int OpenClosed = 3;
 		public const int ClosedOpen = 4;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "open",
 			2, "closed",
 			3, "open-closed",
@@ -167,7 +167,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Left = 2;
 		public const int Right = 3;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "center",
 			2, "left",
 			3, "right");
@@ -201,7 +201,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Left = 2;
 		public const int Right = 3;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "center",
 			2, "left",
 			3, "right");
@@ -246,7 +246,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Solid = 2;
 		public const int Dashed = 3;
 		
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "none",
 			2, "solid",
 			3, "dashed");
@@ -291,7 +291,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 	{
 		public const int NamedSpace = 1;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "namedspace");
 
 		/// <summary>
@@ -393,7 +393,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Auto = 2;
 		public const int Fit = 3;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "namedspace",
 			2, "auto",
 			3, "fit");
@@ -456,7 +456,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Block = 1;
 		public const int Inline = 2;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "block",
 			2, "inline");
 
@@ -490,7 +490,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int False = 1;
 		public const int True = 2;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "false",
 			2, "true");
 
@@ -554,7 +554,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Left = 1;
 		public const int Right = 2;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "left",
 			2, "right");
 
@@ -589,7 +589,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Infix = 2;
 		public const int Postfix = 2;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "prefix",
 			2, "infix",
 			2, "postfix");
@@ -616,7 +616,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Solid = 2;
 		public const int Dashed = 3;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "none",
 			2, "solid",
 			3, "dashed");
@@ -654,7 +654,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 	{
 		public const int NamedSpace = 1;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "namedspace");
 
 		private readonly ListAttribute defaultValue;
@@ -722,7 +722,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Center = 3;
 		public const int DecimalPoint = 4;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "left",
 			2, "right",
 			3, "center",
@@ -764,7 +764,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Center = 3;
 		public const int DecimalPoint = 4;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "left",
 			2, "right",
 			3, "center",
@@ -872,7 +872,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int GoodBreak = 5;
 		public const int BadBreak = 6;
 		
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "auto",
 			2, "newline", 
 			3, "indentingnewline",
@@ -917,7 +917,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		/// </summary>
 		private NumberAttribute defaultValue = new NumberAttribute(1.0, AttributeKind.Scale);
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "thin",
 			2, "medium",
 			3, "thick");
@@ -958,7 +958,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 	{
 		public const int NamedSpace = 1;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "namedspace");
 
 		public NamedSpaceAttribute() {}
@@ -987,7 +987,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Normal = 2;
 		public const int Big = 3;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "small",
 			2, "normal",
 			3, "big");
@@ -1032,7 +1032,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		/// Hyphenated names such as "bold-italic" are single keywords. Their parts are not
 		/// combined.
 		/// </summary>
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "normal",
 			2, "bold",
 			3, "italic",
@@ -1079,7 +1079,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int NamedSpace = 1;
 		public const int Infinity = 1;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "namedspace",
 			1, "infinity");
 
@@ -1113,7 +1113,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 	{
 		public const int NamedSpace = 1;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "namedspace");
 
 		private readonly NumberAttribute defaultValue;
@@ -1151,7 +1151,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 	{
 		public const int NamedSpace = 1;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "namedspace");
 
 		public SpaceNameAttribute() {}
@@ -1176,7 +1176,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 	{
 		public const int Nary = 1;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "nary");
 
 		public NaryAttribute() {}
@@ -1237,7 +1237,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Infix = 1;
 		public const int FunctionModel = 1;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "prefix",
 			1, "infix",
 			1, "function-model");
@@ -1272,7 +1272,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Lexicographic = 1;
 		public const int Numeric = 2;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "lexicographic",
 			2, "numeric");
 
@@ -1309,7 +1309,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 		public const int Baseline = 4;
 		public const int Axis = 5;
 		
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateKeywords(
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			1, "top",
 			2, "bottom",
 			3, "center",

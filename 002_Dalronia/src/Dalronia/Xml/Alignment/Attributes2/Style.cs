@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Alignment.Attributes2 {
     public const int Baseline = 4;
     public const int Axis = 5;
 
-    private readonly StringKeyDictionary<KeywordAttribute> keywords = AttributeName.CreateKeywords(
+    private readonly StringKeyDictionary<KeywordAttribute> keywords = AttributeFactory.CreateAttributeMap(
       Top, "top", Bottom, "bottom", Center, "center", Baseline, "baseline", Axis, "axis"
     );
 
@@ -54,7 +54,7 @@ namespace Dalronia.Xml.Alignment.Attributes2 {
     public const int Local = 1;
     public const int Global = 2;
 
-    private readonly StringKeyDictionary<KeywordAttribute> keywords = AttributeName.CreateKeywords(
+    private readonly StringKeyDictionary<KeywordAttribute> keywords = AttributeFactory.CreateAttributeMap(
       Local, "local", Global, "global"
     );
 
@@ -79,7 +79,7 @@ namespace Dalronia.Xml.Alignment.Attributes2 {
     public const int LeftOverlap = 3;
     public const int RightOverlap = 4;
 
-    private readonly StringKeyDictionary<KeywordAttribute> keywords = AttributeName.CreateKeywords(
+    private readonly StringKeyDictionary<KeywordAttribute> keywords = AttributeFactory.CreateAttributeMap(
       Left, "left", Right, "right", LeftOverlap, "leftoverlap", RightOverlap, "rightoverlap"
     );
 

@@ -9,10 +9,10 @@ namespace Dalronia.Xml.Attributes.ColumnWidth
     {
         public static global::Dalronia.Collections.TagTable ProportionalWidthTable;
         private readonly FunctionAttribute function;
-        private readonly global::Dalronia.Xml.Tag tag;
+        private readonly global::Tag tag;
         public ColumnWidthAttribute(
             FunctionAttribute function,
-            global::Dalronia.Xml.Tag tag)
+            global::Tag tag)
         {
             this.function = function;
             this.tag = tag;
@@ -23,7 +23,7 @@ namespace Dalronia.Xml.Attributes.ColumnWidth
             // The table holds a single name, "proportional-column-width", under id 1.
             ProportionalWidthTable = new global::Dalronia.Collections.TagTable(
                 false,
-                new global::Dalronia.Collections.CacheSegment<global::Dalronia.Xml.Tag>[0]);
+                new global::Dalronia.Collections.CacheSegment<global::Tag>[0]);
             ProportionalWidthTable.Register(
                 "proportional-column-width",
                 1);

@@ -1,6 +1,7 @@
 using System;
 
 namespace Dalronia.Xml.Attributes.Functions {
+	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	

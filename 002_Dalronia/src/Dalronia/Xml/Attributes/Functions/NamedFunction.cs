@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Attributes.Functions {
+	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	

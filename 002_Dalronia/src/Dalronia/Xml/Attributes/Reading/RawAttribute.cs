@@ -16,7 +16,7 @@ namespace Dalronia.Xml.Attributes.Reading
 
         protected internal override bool Read(ParseContext context, ref int start, ref int end, bool fFromRoot, IXmlNode reader, out AttributeValue value)
         {
-            return ReadRawValue(context, ref start, ref end, fFromRoot, out value, reader);
+            return ReadUrlOrString(context, ref start, ref end, fFromRoot, out value, reader);
         }
     }
 }

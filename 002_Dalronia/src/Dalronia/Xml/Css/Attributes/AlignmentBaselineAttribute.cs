@@ -4,6 +4,8 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	public class AlignmentBaselineAttribute : ValueListProperty
 	{
 		public const int None = 0;
@@ -56,7 +58,7 @@ namespace Dalronia.Xml.Css.Attributes
 				|| ReadLengthValue(source, ref position, ref end, important, out value);
 		}
 
-		public override n1CE3Attribute GetComputedValue(ElementNode element)
+		public override n1CE3Attribute GetAttribute(ElementNode element)
 		{
 			// Without flag bit 128 on the element, the property is ignored and falls back to auto.
 			if (element == null || (element.n2F3E & 128) == 0)

@@ -1,6 +1,7 @@
 using System;
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ValueAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Each registered keyword's code equals the constant of the same name. Read accepts only the
     /// keywords added in the constructor.
@@ -26,7 +27,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int TextBottom = 16;
         private readonly global::Dalronia.Xml.Collections.KeywordValueCollection values = new global::Dalronia.Xml.Collections.KeywordValueCollection();
 
-        internal AlignmentBaselineProperty(global::Dalronia.Xml.Tag tag, global::Dalronia.Xml.Tag ownerTag) : base(tag, ownerTag, false, KeywordMode.Enumerated)
+        internal AlignmentBaselineProperty(global::Tag tag, global::Tag ownerTag) : base(tag, ownerTag, false, KeywordMode.Enumerated)
         {
             // The "auto" entry becomes the fallback that ResolveAlignment returns when nothing
             // else decides the value.

@@ -12,7 +12,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int Auto = 1;
 
 		private readonly StringKeyDictionary<IAttribute> values =
-			AttributeName.CreateAttributeMapFromPairs( Inherit, "inherit",
+			AttributeFactory.CreateAttributeMap( Inherit, "inherit",
 				Auto, "auto" );
 
 		public AutoInheritAttribute( Tag owner, Tag tag )

@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int Always = 3;
 
 		private readonly StringKeyDictionary<IAttribute> values =
-			AttributeName.CreateAttributeMapFromPairs( Inherit, "inherit",
+			AttributeFactory.CreateAttributeMap( Inherit, "inherit",
 				Auto, "auto",
 				Never, "never",
 				Always, "always" );

@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         public const int Auto = 1;
 
-        private readonly StringKeyDictionary<IAttribute> autoAttributes = AttributeName.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<IAttribute> autoAttributes = AttributeFactory.CreateAttributeMap(
             Auto, "auto"
         );
 

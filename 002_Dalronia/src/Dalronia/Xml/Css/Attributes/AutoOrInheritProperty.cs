@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Auto = 1;
 
         private readonly IAttribute defaultValue;
-        private readonly StringKeyDictionary<IAttribute> autoAttributes = AttributeName.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<IAttribute> autoAttributes = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto"
         );

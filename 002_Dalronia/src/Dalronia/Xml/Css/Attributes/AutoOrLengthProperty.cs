@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     // per CSS2.1
     // <margin-width> = <length> | <percentage> | auto
     internal class AutoOrLengthProperty : AttributeValueParser

@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int Auto = 1;
         private readonly StringKeyDictionary<IAttribute> autoAttributes =
-            AttributeName.CreateAttributeMapFromPairs(Inherit, "inherit", Auto, "auto");
+            AttributeFactory.CreateAttributeMap(Inherit, "inherit", Auto, "auto");
 
         internal AutoReadableProperty(Tag setTag, Tag unsetTag)
             : base(setTag, unsetTag)

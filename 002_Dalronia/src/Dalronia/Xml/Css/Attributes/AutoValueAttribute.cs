@@ -1,10 +1,10 @@
 namespace Dalronia.Xml.Css.Attributes{
+	using AttributeValue = Dalronia.Xml.IAttribute;
 using System.Xml;
 using System.Xml.Serialization;
 using Xml;
 using Dalronia.Core;
 using Dalronia.Collections;
-using Dalronia.Xml.Tags;
 
 	public class AutoValueAttribute: ValueListProperty{
 		public const int Auto = 1;

@@ -4,6 +4,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     // Defines the box that a background is positioned against.
     internal class BackgroundOrigin : ValueListProperty
     {
@@ -26,7 +27,7 @@ namespace Dalronia.Xml.Css.Attributes
                 return ReadKeyword(context, ref position, ref limit, true, out value, values);
 
             // Read multiple value.
-            return ReadList(context, ref position, ref limit, singleValue, node, out value, ',');
+            return ReadAttributeList(context, ref position, ref limit, singleValue, node, out value, ',');
         }
 
         // Get an attribute value.

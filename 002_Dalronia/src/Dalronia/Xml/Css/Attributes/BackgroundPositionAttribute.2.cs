@@ -26,14 +26,14 @@ namespace Dalronia.Xml.Css.Attributes
 		private const int LeftCode = Left + 2;
 		private const int RightCode = Right + 2;
 
-		private readonly StringKeyDictionary<IAttribute> valuesN = AttributeName.CreateAttributeMapFromPairs( new object[] {
+		private readonly StringKeyDictionary<IAttribute> valuesN = AttributeFactory.CreateAttributeMap( new object[] {
 			Top, "top",
 			Center, "center",
 			Bottom, "bottom",
 			Left, "left",
 			Right, "right" } );
 
-		private readonly StringKeyDictionary<IAttribute> values = AttributeName.CreateAttributeMapFromPairs(
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit",
 			Auto, "auto" );
 

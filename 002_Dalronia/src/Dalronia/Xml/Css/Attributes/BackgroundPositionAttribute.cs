@@ -4,6 +4,7 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
@@ -23,7 +24,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// The side keywords are kept apart from the whole-value keywords, so that Read accepts
         /// them as list items but never accepts "inherit" or "auto".
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> positionKeywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> positionKeywords = AttributeFactory.CreateAttributeMap(
             1, "top",
             2, "center",
             3, "bottom",
@@ -31,7 +32,7 @@ namespace Dalronia.Xml.Css.Attributes {
             5, "right"
         );
 
-        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             6, "auto"
         );

@@ -4,6 +4,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     internal class BackgroundPositionHorizontalProperty : ValueListProperty
     {
         /// <summary>

@@ -5,6 +5,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     // Defines how a background image is repeated.
     internal class BackgroundRepeat : ValueListProperty
     {
@@ -43,7 +44,7 @@ namespace Dalronia.Xml.Css.Attributes
                 return ReadItem(context, ref position, ref limit, singleValue, node, out value);
 
             // Read multiple value.
-            return ReadList(context, ref position, ref limit, singleValue, node, out value, ',');
+            return ReadAttributeList(context, ref position, ref limit, singleValue, node, out value, ',');
         }
 
         // Read the BackgroundRepeat attribute.

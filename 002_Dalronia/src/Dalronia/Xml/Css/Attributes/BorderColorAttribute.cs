@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes
 						 None = 1
 			;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateAttributeMapFromPairs(0, "inherit", 1, "none");
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "none");
 
 		internal BorderColorAttribute(Tag ownerTag, Tag attributeTag): base(ownerTag, attributeTag)
 		{}

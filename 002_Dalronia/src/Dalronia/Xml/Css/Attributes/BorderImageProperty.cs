@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     using Dalronia.Collections;
     using Dalronia.Xml.Attributes;
     using Dalronia.Xml.Styles;
@@ -41,7 +42,7 @@ namespace Dalronia.Xml.Css.Attributes
             }
             int num = position;
             List<AttributeValue> items = new List<AttributeValue>();
-            if (this.ReadRawValue(text, ref position, ref itemIndex, true, out value, node))
+            if (this.ReadUrlOrString(text, ref position, ref itemIndex, true, out value, node))
             {
                 items.Add(value);
                 List<AttributeValue> list2 = new List<AttributeValue>();

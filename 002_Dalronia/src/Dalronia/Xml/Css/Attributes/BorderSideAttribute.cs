@@ -21,7 +21,7 @@ namespace Dalronia.Xml.Css.Attributes
 						 End = 8,
 						 None = 9;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateAttributeMapFromPairs(new object[]
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(new object[]
 			{
 				(object)0, "inherit", 	(object)1, "left", 	(object)3, "top", 	(object)2, "right", 	(object)4, "bottom", 
 				(object)5, "inside", 	(object)6, "outside", 	(object)7, "start", 	(object)8, "end", 	(object)9, "none"});

@@ -3,6 +3,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     // Defines the width of border edges.
     public class BorderWidth : ValueListProperty
     {

@@ -2,6 +2,7 @@ using Dalronia.Xml;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Reads a box area keyword, "border", "padding" or "content", with "padding" as the fallback.
 	/// </summary>
@@ -21,7 +22,7 @@ namespace Dalronia.Xml.Css.Attributes {
 			// read by ReadItem.
 			if (omitCheck) 
 				return ReadKeyword(source, ref n, ref n1, true, out value, mappings);
-			return ReadList(source, ref n, ref n1, omitCheck, treeNode, out value, ',');
+			return ReadAttributeList(source, ref n, ref n1, omitCheck, treeNode, out value, ',');
 		}
 
 		protected override bool ReadItem(ParseContext source, ref int n, ref int n1, 

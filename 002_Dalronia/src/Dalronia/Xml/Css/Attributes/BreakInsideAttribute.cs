@@ -4,6 +4,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -16,7 +17,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Auto = 1;
         public const int Avoid = 2;
 
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateMap(0, "inherit", 1, "auto", 2, "avoid");
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto", 2, "avoid");
 
         internal BreakInsideAttribute(Tag name, Tag parentName) : base(name, parentName)
         {

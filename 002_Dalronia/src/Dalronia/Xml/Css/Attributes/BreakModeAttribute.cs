@@ -2,6 +2,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	internal class BreakModeAttribute: ValueListProperty
 	{
 		private readonly KeywordValueCollection keywords = new KeywordValueCollection();

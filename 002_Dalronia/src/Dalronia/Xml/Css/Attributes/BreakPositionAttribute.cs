@@ -4,6 +4,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -18,7 +19,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// The codes are inherit 0, before 1 and after 2, shared by Parse and Read.
 		/// </summary>
-		private readonly StringKeyDictionary<AttributeValue> values = AttributeName.CreateAttributeMapFromPairs(0, "inherit", 1, "before", 2, "after");
+		private readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "before", 2, "after");
 
 		internal BreakPositionAttribute(Tag namespaceTag, Tag localName) : base(namespaceTag, localName)
 		{

@@ -1,7 +1,7 @@
-using i548BLY998s33l994l;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Reads a list of up to three values. The item at each index is parsed as the left border
 	/// width, style or color in turn.

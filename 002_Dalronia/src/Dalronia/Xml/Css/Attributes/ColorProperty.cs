@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Css.Attributes
 		private readonly PropertyName colorName;
 
 		private readonly StringKeyDictionary<ValueAttribute> keywords =
-			PropertyName.CreateKeywords(Inherit, "inherit", CurrentColor, "currentColor");
+			AttributeFactory.CreateAttributeMap(Inherit, "inherit", CurrentColor, "currentColor");
 
 		public ColorProperty(Tag ownerTag, Tag valueTag, PropertyName colorName)
 				: base(ownerTag, valueTag)

@@ -6,6 +6,7 @@ using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
     public class ColorValueAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {

@@ -4,6 +4,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Holds a counters() value that has no separator string: a counter name plus the style used to
 	/// format it.

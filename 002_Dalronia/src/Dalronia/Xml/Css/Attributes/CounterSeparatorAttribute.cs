@@ -4,6 +4,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Holds a counters() value with a separator string between the counter name and the style.
 	/// </summary>

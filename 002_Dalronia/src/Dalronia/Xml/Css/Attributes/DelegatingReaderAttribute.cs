@@ -1,7 +1,7 @@
-using i548BLY998s33l994l;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Reads up to four values, each parsed with the same rule as padding-left.
 	/// </summary>

@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Like IndirectProperty, but with flag n50C1 and with the inner parser taken from names.n50C3.
     /// </summary>

@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// The keywords are hyphenated, as in "list-item" and "table-row-group", while the
 		/// constants use Pascal case.
 		/// </summary>
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateAttributeMapFromPairs(new object[]
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(new object[]
 			{
 				(object)0, "inherit", 	(object)1, "inline", 	(object)2, "block", 	(object)3, "list-item", 	(object)4, "run-in", 	(object)5, "compact", 
 				(object)6, "marker", 	(object)7, "table", 	(object)8, "inline-table", 	(object)9, "table-row-group", 	(object)10, "table-header-group", 	(object)11, "table-footer-group", 

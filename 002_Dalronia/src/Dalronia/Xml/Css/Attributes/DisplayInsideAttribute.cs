@@ -3,6 +3,7 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
@@ -15,7 +16,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Table = 3;
         public const int Ruby = 4;
 
-        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "inline-inside",
             2, "block-inside",

@@ -2,6 +2,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Accepts a single number or the keyword inherit or normal. Any accepted value then sets flag
   /// bit 4 on the node.

@@ -19,9 +19,9 @@ namespace Dalronia.Xml.Css.Attributes {
 		public const int End = 3;
 		public const int EndEdge = 4;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> keywords = AttributeName.CreateMap(Inherit, "inherit", None, "none");
+		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", None, "none");
 		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> edges =
-			AttributeName.CreateMap(Start, "start", End, "end", EndEdge, "end-edge");
+			AttributeFactory.CreateAttributeMap(Start, "start", End, "end", EndEdge, "end-edge");
 
 		internal EdgeAttribute(Tag tag, Tag groupTag)
 			: base(tag, groupTag) {

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -126,7 +127,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Pairs are read as value first, then keyword. Adding a style needs both a constant above
         /// and a pair here with the same number, or the constant will never be produced by parsing.
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(new object[] { 
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(new object[] { 
             0, "inherit", 1, "normal", 2, "none", 3, "box", 4, "check", 5, "circle", 6, "diamond", 7, "disc", 8, "hyphen", 9, "square", 
             10, "armenian", 11, "cjk-ideographic", 12, "ethiopic-numeric", 13, "georgian", 14, "hebrew", 15, "japanese-formal", 0x10, "japanese-informal", 0x11, "lower-armenian", 0x12, "lower-roman", 0x13, "simp-chinese-formal", 
             20, "simp-chinese-informal", 0x15, "syriac", 0x16, "tamil", 0x17, "trad-chinese-formal", 0x18, "trad-chinese-informal", 0x19, "upper-armenian", 0x1a, "upper-roman", 0x1b, "arabic-indic", 0x1c, "binary", 0x1d, 

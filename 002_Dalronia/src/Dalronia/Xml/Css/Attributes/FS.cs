@@ -75,7 +75,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int CurrentColor = 2;
 
 		private readonly StringKeyDictionary<StyleAttribute> keywords =
-			AttributeName.CreateAttributeMapFromPairs((int)Inherit, "inherit",
+			AttributeFactory.CreateAttributeMap((int)Inherit, "inherit",
 			(int)None, "none",
 			(int)CurrentColor, "currentColor"
 		);
@@ -213,7 +213,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int None = 1;
 
 		private readonly StringKeyDictionary<StyleAttribute> keywords =
-			AttributeName.CreateAttributeMapFromPairs(Inherit, "inherit",
+			AttributeFactory.CreateAttributeMap(Inherit, "inherit",
 			None, "none"
 		);
 
@@ -328,7 +328,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int RubyTextGroup = 18;
 
 		private readonly StringKeyDictionary<StyleAttribute> keywords =
-			AttributeName.CreateAttributeMapFromPairs((int)Inherit, "inherit",
+			AttributeFactory.CreateAttributeMap((int)Inherit, "inherit",
 			(int)None, "none",
 			(int)Block, "block",
 			(int)Inline, "inline",
@@ -376,7 +376,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int Ruby = 4;
 
 		private readonly StringKeyDictionary<StyleAttribute> keywords =
-			AttributeName.CreateAttributeMapFromPairs((int)Inherit, "inherit",
+			AttributeFactory.CreateAttributeMap((int)Inherit, "inherit",
 			(int)InlineInside, "inline-inside",
 			(int)BlockInside, "block-inside",
 			(int)Table, "table",

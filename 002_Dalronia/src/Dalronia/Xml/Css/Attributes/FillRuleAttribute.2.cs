@@ -16,7 +16,7 @@ namespace Dalronia.Xml.Css.Attributes {
 		public const int NonZero = 1;
 		public const int EvenOdd = 2;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> keywords = AttributeName.CreateMap(Inherit, "inherit", NonZero, "nonzero", EvenOdd, "evenodd");
+		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", NonZero, "nonzero", EvenOdd, "evenodd");
 
 		public FillRuleAttribute(Tag tag, Tag groupTag)
 			: base(tag, groupTag) {

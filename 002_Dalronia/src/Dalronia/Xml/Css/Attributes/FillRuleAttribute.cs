@@ -3,6 +3,7 @@ using Dalronia.Xml.Attributes;
 using System.Xml;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
@@ -13,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int NonZero = 1; 
         public const int EvenOdd = 2; 
 
-        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "nonzero",
             2, "evenodd"

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -18,7 +19,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int None = 2;
         public const int Meet = 3;
         public const int Slice = 4;
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(new object[] { 0, "inherit", 1, "fill", 2, "none", 3, "meet", 4, "slice" });
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(new object[] { 0, "inherit", 1, "fill", 2, "none", 3, "meet", 4, "slice" });
 
         internal FitProperty(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag)
         {

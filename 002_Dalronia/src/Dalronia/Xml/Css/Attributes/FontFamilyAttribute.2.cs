@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -27,7 +28,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// "inherit" is not in this map. It is handled first, in Parse, through TryReadInherit.
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(new object[] { 1, "serif", 2, "sans-serif", 3, "cursive", 4, "fantasy", 5, "monospace" });
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(new object[] { 1, "serif", 2, "sans-serif", 3, "cursive", 4, "fantasy", 5, "monospace" });
 
         public FontFamilyAttribute(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag)
         {

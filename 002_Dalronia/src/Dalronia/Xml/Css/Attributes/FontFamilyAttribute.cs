@@ -4,6 +4,7 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
@@ -21,7 +22,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// <summary>
         /// "inherit" is left out of this map because Parse handles it with TryReadInherit.
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             1, "serif",
             2, "sans-serif",
             3, "cursive",

@@ -3,6 +3,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -27,7 +28,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int UltraExpanded = 11;
 
         // A set of values that identifies an attribute value.
-        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> values = AttributeName.CreateAttributeMapFromPairs(
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "normal",
             2, "wider",

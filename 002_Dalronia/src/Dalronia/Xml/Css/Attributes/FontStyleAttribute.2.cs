@@ -16,7 +16,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int Backslant = 4;
 
 		private readonly StringKeyDictionary<IAttribute> values =
-			AttributeName.CreateAttributeMapFromPairs( new object[] {
+			AttributeFactory.CreateAttributeMap( new object[] {
 				Inherit, "inherit",
 				Normal, "normal",
 				Oblique,  "oblique",

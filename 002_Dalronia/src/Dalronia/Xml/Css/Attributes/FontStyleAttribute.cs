@@ -3,6 +3,7 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
@@ -15,7 +16,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Italic = 3;
         public const int Backslant = 4;
 
-        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "normal",
             2, "oblique",

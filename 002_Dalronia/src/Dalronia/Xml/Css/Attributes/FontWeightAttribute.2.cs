@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -19,7 +20,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Bold = 2;
         public const int Bolder = 3;
         public const int Lighter = 4;
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(new object[] { 
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(new object[] { 
             0, "inherit", 1, "normal", 2, "bold", 3, "bolder", 4, "lighter", new IntegerValue(100), "100", new IntegerValue(200), "200", new IntegerValue(300), "300", new IntegerValue(400), "400", 
             new IntegerValue(500), "500", new IntegerValue(600), "600", new IntegerValue(700), "700", new IntegerValue(800), "800", new IntegerValue(900), "900"
          });

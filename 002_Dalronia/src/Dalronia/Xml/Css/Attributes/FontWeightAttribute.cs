@@ -3,6 +3,7 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
@@ -20,7 +21,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// Numbers are matched as text, so only those nine exact spellings are accepted. "450" and
         /// "0700" fail.
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "normal",
             2, "bold",

@@ -5,6 +5,8 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts the keyword "force" or a named function value.
 	/// </summary>

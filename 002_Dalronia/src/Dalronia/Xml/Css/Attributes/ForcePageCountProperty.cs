@@ -27,7 +27,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// told apart by its type.
 		/// </summary>
 		private readonly StringKeyDictionary<ValueAttribute> keywords =
-			PropertyName.CreateKeywords(
+			AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit",
 			Auto, "auto",
 			Even, "even",

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -13,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes
     {
         public const int Inherit = 0;
         public const int Auto = 1;
-        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(0, "inherit", 1, "auto");
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto");
 
         internal ImageOrientationProperty(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag)
         {

@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads up to four values in order, each read by the parser held in names.n50BE.
     /// </summary>

@@ -3,6 +3,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
     public class InheritedDefaultAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser

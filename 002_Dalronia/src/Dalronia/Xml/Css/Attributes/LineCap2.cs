@@ -3,6 +3,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>

@@ -4,6 +4,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -20,7 +21,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// The default is miter, which is 1, and the property is inherited.
 		/// </summary>
-		private readonly StringKeyDictionary<AttributeValue> values = AttributeName.CreateAttributeMapFromPairs(0, "inherit", 1, "miter", 2, "round", 3, "bevel");
+		private readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "miter", 2, "round", 3, "bevel");
 
 		protected override AttributeValue DefaultValue
 		{

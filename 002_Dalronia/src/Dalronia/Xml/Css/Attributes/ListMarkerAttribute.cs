@@ -21,10 +21,10 @@ namespace Dalronia.Xml.Css.Attributes {
 		public const int Before = 6;
 		public const int After = 7;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> keywords = AttributeName.CreateMap(Inherit, "inherit", None, "none");
-		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> markers = AttributeName.CreateMap(Accent, "accent", Dot, "dot",
+		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> keywords = AttributeFactory.CreateAttributeMap(Inherit, "inherit", None, "none");
+		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> markers = AttributeFactory.CreateAttributeMap(Accent, "accent", Dot, "dot",
 			Circle, "circle", Disc, "disc");
-		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> positions = AttributeName.CreateMap(Before, "before", After, "after");
+		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> positions = AttributeFactory.CreateAttributeMap(Before, "before", After, "after");
 
 		internal ListMarkerAttribute(Tag tag, Tag groupTag)
 			: base(tag, groupTag) {

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -39,7 +40,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// The pair order here does not follow the numbers, since lookup is by keyword. Each number
         /// must still match its constant above.
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(new object[] { 0, "inherit", 2, "none", 4, "circle", 3, "disc", 5, "square", 11, "armenian", 10, "georgian", 8, "lower-roman", 9, "upper-roman", 
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(new object[] { 0, "inherit", 2, "none", 4, "circle", 3, "disc", 5, "square", 11, "armenian", 10, "georgian", 8, "lower-roman", 9, "upper-roman", 
             6, "decimal", 7, "decimal-leading-zero", 13, "lower-alpha", 0x10, "lower-greek", 12, "lower-latin", 15, "upper-alpha", 14, "upper-latin"
          });
 

@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int None = 1;
 
 		private readonly StringKeyDictionary<IAttribute> values =
-			AttributeName.CreateAttributeMapFromPairs( Inherit, "inherit",
+			AttributeFactory.CreateAttributeMap( Inherit, "inherit",
 				None, "none" );
 
 		public NoneInheritAttribute( Tag owner, Tag tag )

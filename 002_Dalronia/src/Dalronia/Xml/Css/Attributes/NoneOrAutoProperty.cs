@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int Auto = 1;
         public const int None = 2;
-        private readonly StringKeyDictionary<IAttribute> noneOrAutoAttributes = AttributeName.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<IAttribute> noneOrAutoAttributes = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
             None, "none"

@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Inherit = 0;
         public const int Normal = 1;
 
-        private readonly StringKeyDictionary<IAttribute> normalAttributes = AttributeName.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<IAttribute> normalAttributes = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Normal, "normal"
         );

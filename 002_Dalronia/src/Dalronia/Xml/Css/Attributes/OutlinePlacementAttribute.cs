@@ -4,6 +4,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -18,7 +19,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public const int Inside = 2;
 
-		private readonly StringKeyDictionary<AttributeValue> values = AttributeName.CreateAttributeMapFromPairs(0, "inherit", 1, "outside", 2, "inside");
+		private readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "outside", 2, "inside");
 
 		internal OutlinePlacementAttribute(Tag namespaceTag, Tag localName) : base(namespaceTag, localName)
 		{

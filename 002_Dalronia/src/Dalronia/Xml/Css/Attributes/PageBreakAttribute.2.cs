@@ -4,6 +4,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -20,7 +21,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Left = 4;
         public const int Right = 5;
 
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateMap(0, "inherit", 1, "auto", 2, "always", 3, "avoid", 4, "left", 5, "right");
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto", 2, "always", 3, "avoid", 4, "left", 5, "right");
 
         public PageBreakAttribute(Tag name, Tag parentName) : base(name, parentName)
         {

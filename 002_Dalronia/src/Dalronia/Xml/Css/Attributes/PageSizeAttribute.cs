@@ -27,7 +27,7 @@ namespace Dalronia.Xml.Css.Attributes {
 		public const int B5 = 11;
 
 		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> keywords =
-			AttributeName.CreateMap(Inherit, "inherit", Auto, "auto",
+			AttributeFactory.CreateAttributeMap(Inherit, "inherit", Auto, "auto",
 				Landscape, "landscape", Portrait, "portrait",
 				Letter, "letter", Legal, "legal",
 				Ledger, "ledger", A4, "A4",

@@ -2,6 +2,7 @@ using System.Xml;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Reads two parts with two readers, in either order, and stores them as [readers[0] part,

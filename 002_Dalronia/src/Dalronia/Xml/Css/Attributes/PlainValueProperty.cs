@@ -4,6 +4,8 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Value read only through ReadFunction, with no keywords.
 	/// </summary>

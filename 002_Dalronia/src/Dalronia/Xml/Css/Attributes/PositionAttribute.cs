@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -18,7 +19,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Absolute = 3;
         public const int Fixed = 4;
         private readonly AttributeValue defaultValue;
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(new object[] { 0, "inherit", 1, "static", 2, "relative", 3, "absolute", 4, "fixed" });
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(new object[] { 0, "inherit", 1, "static", 2, "relative", 3, "absolute", 4, "fixed" });
 
         public PositionAttribute(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag)
         {

@@ -32,7 +32,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// matching pair too. Each keyword in a pair yields the same constant.
 		/// </summary>
 		private readonly StringKeyDictionary<ValueAttribute> keywords =
-			PropertyName.CreateKeywords(
+			AttributeFactory.CreateAttributeMap(
 			Absolete, "absolete",
 			Left, "left-margin-area",
 			Center, "center",

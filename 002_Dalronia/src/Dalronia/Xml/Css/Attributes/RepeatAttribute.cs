@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	internal class RepeatAttribute: ValueListProperty
 	{
 		internal RepeatAttribute(Tag ownerTag, Tag attributeTag): base(ownerTag, attributeTag, false, KeywordMode.Delegating)

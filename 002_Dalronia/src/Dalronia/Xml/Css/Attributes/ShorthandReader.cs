@@ -2,6 +2,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Shorthand background reader. Items are comma separated, and each item holds up to eight
     /// parts handled by the background sub-properties.
@@ -34,7 +35,7 @@ namespace Dalronia.Xml.Css.Attributes
             bool strict, ElementNode node, out AttributeValue value)
         {
             // A comma separates layers; each layer is read by ReadItem.
-            return ReadList (context, ref position, ref end, strict, node, out value, ',');
+            return ReadAttributeList(context, ref position, ref end, strict, node, out value, ',');
         }
 
         protected override bool ReadItem (ParseContext context, ref int position, ref int end,

@@ -3,6 +3,7 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
@@ -21,7 +22,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int End = 8;
         public const int None = 9;
 
-        private readonly StringKeyDictionary<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "left",
             3, "top",

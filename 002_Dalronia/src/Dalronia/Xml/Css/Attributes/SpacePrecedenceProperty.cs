@@ -3,6 +3,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Styles;
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     public class SpacePrecedenceProperty : ValueListProperty
     {
         public const int ForceValue = 1;

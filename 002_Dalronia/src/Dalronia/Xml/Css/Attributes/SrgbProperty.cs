@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Auto = 1;
         public const int SRgb = 2;
 
-        private readonly StringKeyDictionary<IAttribute> colorAdjustAttributes = AttributeName.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<IAttribute> colorAdjustAttributes = AttributeFactory.CreateAttributeMap(
         Inherit, "inherit",
         Auto, "auto",
         SRgb, "sRGB");

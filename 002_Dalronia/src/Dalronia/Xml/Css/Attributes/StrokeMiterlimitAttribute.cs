@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 public class StrokeMiterlimitAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser

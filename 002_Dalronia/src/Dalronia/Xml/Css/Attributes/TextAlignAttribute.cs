@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Css.Attributes{
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -18,7 +19,7 @@ using Dalronia.Core;
 		public const int Justify = 5;
 		public const int Size = 6;
 
-		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(
+		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
 			0, "inherit", 
 			1, "relative", 
 			2, "start", 

@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Css.Attributes {
 		public const int Middle = 2;
 		public const int End = 3;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> keywords = AttributeName.CreateMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			Start, "start", Middle, "middle", End, "end");
 
 		public TextAnchorAttribute(Tag tag, Tag groupTag)

@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int End = 3;
 
 		private readonly StringKeyDictionary<ValueAttribute> keywords =
-			PropertyName.CreateKeywords(Start, "start", Middle, "middle", End, "end");
+			AttributeFactory.CreateAttributeMap(Start, "start", Middle, "middle", End, "end");
 
 		public TextAnchorProperty(Tag ownerTag, Tag valueTag)
 				: base(ownerTag, valueTag)

@@ -4,6 +4,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -21,7 +22,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int InterCluster = 6;
         public const int Kashida = 7;
 
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateMap(0, "inherit", 1, "auto", 2, "inter-word", 3, "newspaper", 4, "inter-ideograph", 5, "distribute", 6, "inter-cluster", 7, "kashida");
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto", 2, "inter-word", 3, "newspaper", 4, "inter-ideograph", 5, "distribute", 6, "inter-cluster", 7, "kashida");
 
         internal TextJustifyAttribute(Tag name, Tag parentName) : base(name, parentName)
         {

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Css.Attributes{
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -18,7 +19,7 @@ using Dalronia.Xml.Attributes;
 		public const int Inherit = 0;
 		public const int None = 1;
 		
-		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(
+		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
 			0, "inherit",
 			1, "none"
 		);

@@ -16,7 +16,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int BottomToTop = 2;
 
 		private readonly StringKeyDictionary<ValueAttribute> keywords =
-			PropertyName.CreateKeywords(Vertical, "vertical", BottomToTop, "bottom-to-top");
+			AttributeFactory.CreateAttributeMap(Vertical, "vertical", BottomToTop, "bottom-to-top");
 
 		public TextOrientationProperty(Tag ownerTag, Tag valueTag)
 				: base(ownerTag, valueTag)

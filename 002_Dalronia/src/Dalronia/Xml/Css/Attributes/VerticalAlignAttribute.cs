@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Represents the alignment attribute specification.
     /// </summary>

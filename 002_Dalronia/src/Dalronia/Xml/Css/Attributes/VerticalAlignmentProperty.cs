@@ -5,6 +5,8 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Vertical alignment given as a keyword or a function value. Its default is the number 0.
 	/// </summary>

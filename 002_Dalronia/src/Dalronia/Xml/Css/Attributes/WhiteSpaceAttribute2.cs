@@ -5,6 +5,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -22,7 +23,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		private readonly AttributeValue defaultValue;
 
-		private readonly StringKeyDictionary<AttributeValue> values = AttributeName.CreateAttributeMapFromPairs(new object[]
+		private readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(new object[]
 		{
 			0,
 			"inherit",

@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int Discard = 3;
 
 		private readonly StringKeyDictionary<ValueAttribute> keywords =
-			PropertyName.CreateKeywords(Preserve, "preserve", Collapse, "collapse", PreserveBreaks, "preserve-breaks", Discard, "discard");
+			AttributeFactory.CreateAttributeMap(Preserve, "preserve", Collapse, "collapse", PreserveBreaks, "preserve-breaks", Discard, "discard");
 
 		private readonly ValueAttribute defaultValue;
 

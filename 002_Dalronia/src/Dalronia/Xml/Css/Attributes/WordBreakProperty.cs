@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Keyword table for this property; any other text falls through to the unknown-or-invalid
         /// handler.
         /// </summary>
-        private readonly StringKeyDictionary<IAttribute> wordBreakAttributes = AttributeName.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<IAttribute> wordBreakAttributes = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Normal, "normal",
             BreakWord, "break-word"

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -29,7 +30,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Numbers run from 0 to 9 in the same order as the constants above. The two must change
         /// together.
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(new object[] { 0, "inherit", 1, "lr-tb", 2, "rl-tb", 3, "tb-rl", 4, "tb-lr", 5, "bt-lr", 6, "bt-rl", 7, "lr", 8, "rl", 9, "tb" });
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(new object[] { 0, "inherit", 1, "lr-tb", 2, "rl-tb", 3, "tb-rl", 4, "tb-lr", 5, "bt-lr", 6, "bt-rl", 7, "lr", 8, "rl", 9, "tb" });
 
         internal WritingModeProperty(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag)
         {

@@ -3,6 +3,8 @@ using System.Xml;
 
 namespace Dalronia.Xml.Document.Elements
 {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	public class FoElement : FoNode
 	{
 		public FoElement(QualifiedName context, IXmlNode parent, XmlTree document)

@@ -18,6 +18,8 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Formatting.Layout
 {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	using Alignment = Dalronia.Formatting.Alignment;

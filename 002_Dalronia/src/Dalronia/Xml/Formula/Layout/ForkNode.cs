@@ -3,6 +3,7 @@ using Dalronia.Xml.MathML;
 
 namespace Dalronia.Xml.Formula.Layout
 {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Stacks two expressions about a horizontal rule. Format must run before Paint, because Paint
     /// needs top, bottom and width.

@@ -5,6 +5,7 @@ using AttributeValue = Dalronia.Xml.Attributes.n1CE3Attribute;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using XmlContext = Dalronia.Xml.ParseContext;
     public class AttributeBase : Dalronia.Xml.Css.Attributes.CssValueParser
     {
         public AttributeValue InitialValue;
@@ -135,7 +136,7 @@ namespace Dalronia.Xml.Layout.Attributes
             return null;
         }
 
-        public override AttributeValue GetComputedValue(XmlNode2 node)
+        public override AttributeValue GetAttribute(XmlNode2 node)
         {
             while (true)
             {
@@ -163,7 +164,7 @@ namespace Dalronia.Xml.Layout.Attributes
             return this.GetDefaultAttribute(node);
         }
 
-        public override AttributeValue GetComputedValue(XmlNode2 node, AttributeValue attribute)
+        public override AttributeValue GetAttribute(XmlNode2 node, AttributeValue attribute)
         {
             while (true)
             {

@@ -2,6 +2,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	public class AutoProperty :AttributeBase 
 	{
 		public const int Auto=1;

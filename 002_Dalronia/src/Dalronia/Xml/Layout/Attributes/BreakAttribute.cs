@@ -3,6 +3,7 @@ using Dalronia.Xml;
 using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Break position keywords; the initial value "none" means no forced break.
   /// </summary>

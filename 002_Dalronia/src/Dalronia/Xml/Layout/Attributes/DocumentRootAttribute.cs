@@ -3,6 +3,7 @@ using Dalronia.Xml;
 using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Takes the keyword "document-root" or an expression, and defaults to the keyword.
   /// </summary>

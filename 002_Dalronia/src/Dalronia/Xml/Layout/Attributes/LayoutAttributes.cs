@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Layout.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Inheritable keyword attribute whose initial value is "before".
     /// </summary>

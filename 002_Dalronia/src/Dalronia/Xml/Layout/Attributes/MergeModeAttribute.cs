@@ -5,6 +5,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     public class MergeModeAttribute : AttributeBase
     {
         public const int Merge = 1;

@@ -3,6 +3,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	public class OverflowProperty :AttributeBase 
 	{
 		/// <summary>

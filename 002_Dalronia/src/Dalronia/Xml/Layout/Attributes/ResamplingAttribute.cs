@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
   using Dalronia.Collections;
   using Attributes;
   using Dalronia.Collections;

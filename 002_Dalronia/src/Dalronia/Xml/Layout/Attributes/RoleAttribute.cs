@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using XmlParseInfo = Dalronia.Xml.XmlTree;
 	using XmlNode2 = Dalronia.Xml.IXmlNode;
 	using XmlContext = Dalronia.Xml.ParseContext;

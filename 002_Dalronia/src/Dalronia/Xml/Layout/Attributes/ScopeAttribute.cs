@@ -3,6 +3,7 @@ using Dalronia.Xml;
 using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Scope keywords; Inherit is 0 so that it differs from every concrete scope.
   /// </summary>

@@ -3,6 +3,7 @@ using Dalronia.Xml;
 using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Chooses among table, table-fragment and page, with "table" as the initial value.
   /// </summary>

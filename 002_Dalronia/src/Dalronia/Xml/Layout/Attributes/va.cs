@@ -4,6 +4,7 @@ using Dalronia.Xml.Styles.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseContext = Dalronia.Xml.XmlTree;
 	using XmlNode = Dalronia.Xml.IXmlNode;
 	using TextCursor = Dalronia.Xml.ParseContext;

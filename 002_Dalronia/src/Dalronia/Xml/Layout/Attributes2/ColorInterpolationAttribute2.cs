@@ -3,6 +3,7 @@ using Dalronia.Xml.Svg.Formatters;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes2 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Named values for the colour-interpolation attribute; the constants match the numbers in the
 	/// map.

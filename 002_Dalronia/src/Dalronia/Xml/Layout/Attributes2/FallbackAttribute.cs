@@ -2,6 +2,7 @@ using System.Xml;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Layout.Attributes2 {
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Resolution order: explicit attribute, then the provider for content elements only, then the
 	/// fixed default.
@@ -14,7 +15,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
             this.defaultProvider = defaultProvider;
 		}
 
-		public override n1CE3Attribute ResolveValue(ElementNode element) {
+		public override n1CE3Attribute GetAttribute(ElementNode element) {
 			n1CE3Attribute attribute = element.Attributes.Get(this);
 
 			// The provider is consulted only for content elements; others fall straight to the

@@ -6,6 +6,7 @@ using System.Xml;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// Accepts a length, a unitless number, or thin, medium or thick.

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using System.Xml;
 	using Dalronia.Collections;
 	using Dalronia.Xml.Attributes;

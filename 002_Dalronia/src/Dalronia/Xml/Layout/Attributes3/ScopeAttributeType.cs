@@ -1,6 +1,7 @@
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Accepts only the keywords local or global; any other text is reported through ParseError.

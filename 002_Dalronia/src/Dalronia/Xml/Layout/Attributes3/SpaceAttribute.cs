@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	  /// <summary>
 	  /// Accepts a number or one of two keywords; both keywords map to 1, matching the two

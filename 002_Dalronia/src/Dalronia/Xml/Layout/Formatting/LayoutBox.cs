@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using System.Collections.Generic;
 	using Dalronia;
 	using Dalronia.Collections;

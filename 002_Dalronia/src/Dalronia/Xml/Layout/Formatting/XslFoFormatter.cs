@@ -25,6 +25,9 @@ using Dalronia.Xml.PageLayout.Elements;
 
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using AttributeBase = Dalronia.Xml.IAttribute;
+	using AttributeValue = Dalronia.Xml.IAttribute;
     internal partial class XslFoFormatter : ContentLayoutBase
     {
         private const int LengthType = -1;

@@ -4,6 +4,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Markup.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	public class RelationModeAttribute : MarkupEnumAttribute
 	{
 		public const int New = 1;

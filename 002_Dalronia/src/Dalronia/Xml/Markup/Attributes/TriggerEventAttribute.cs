@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Markup.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using System.Xml;
 	using Dalronia.Collections;
 

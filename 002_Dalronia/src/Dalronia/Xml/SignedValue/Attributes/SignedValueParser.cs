@@ -3,6 +3,7 @@ using Dalronia.Xml.Attributes2;
 
 namespace Dalronia.Xml.SignedValue.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseContext = Dalronia.Xml.XmlTree;
 	using XmlNode = Dalronia.Xml.IXmlNode;
 	using AttributeName2 = Dalronia.Xml.ParseContext;

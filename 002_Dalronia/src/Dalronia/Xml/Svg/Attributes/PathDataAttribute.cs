@@ -5,6 +5,7 @@ using Dalronia.Drawing.Graphics;
 
 namespace Dalronia.Xml.Svg.Attributes
 {   
+	using ParseInput = Dalronia.Xml.ParseContext;
 	using IAttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Holds a parsed path outline as a ClipPath of measures. Only parsing and Path are supported;

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Supplies the default value of an attribute for a node when none is set.
     /// </summary>

@@ -9,6 +9,7 @@ using Dalronia.Publisher.Elements;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Text-bearing element that can be stretched to a target length; scales flow from parent to
 	/// children.

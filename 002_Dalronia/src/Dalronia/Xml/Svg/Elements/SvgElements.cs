@@ -13,6 +13,7 @@ using Dalronia.Xml.Svg.Shapes;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     internal class MarkerElement : SvgElement
     {
         private Matrix2 transform;

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Xsl.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseContext = Dalronia.Xml.XmlTree;
 	using XmlNode = Dalronia.Xml.IXmlNode;
 	using CharCursor = Dalronia.Xml.ParseContext;
