@@ -10,14 +10,14 @@ namespace Dalronia.Formatting
 	/// Base edge values of a cell together with the per-side margins used to compute margin-area
 	/// coordinates.
 	/// </summary>
-	public class ContentMargins : IIndexedCloneable<double>, IIndexedReadOnly<double>
+	public class ContentMargins : IMutableSideValues<double>, IIndexedReadOnly<double>
 	{
 		internal readonly Vector baseValues;
 		internal readonly Layout.CellLayout owner;
 
-		internal IIndexedCloneable<Margin> marginValues;
+		internal IMutableSideValues<Margin> marginValues;
 
-		public ContentMargins(Layout.CellLayout owner, Vector baseValues, IIndexedCloneable<Margin> marginValues)
+		public ContentMargins(Layout.CellLayout owner, Vector baseValues, IMutableSideValues<Margin> marginValues)
 		{
 			this.owner = owner;
 			this.baseValues = baseValues;
@@ -118,7 +118,7 @@ namespace Dalronia.Formatting
 			return Border.Empty;
 		}
 
-		public IIndexedCloneable<Margin> MarginItems
+		public IMutableSideValues<Margin> MarginItems
 		{
 			get
 			{
@@ -126,10 +126,10 @@ namespace Dalronia.Formatting
 			}
 		}
 
-		public static readonly IIndexedCloneable<Padding> EmptyPaddings = 
+		public static readonly IMutableSideValues<Padding> EmptyPaddings = 
 			new SingleValue<Padding>(Padding.Empty);
 
-		public static readonly IIndexedCloneable<Border> EmptyInsets = 
+		public static readonly IMutableSideValues<Border> EmptyInsets = 
 			new SingleValue<Border>(Border.Empty);
 
 		public virtual ContentMargins Clone(Layout.CellLayout newOwner)
@@ -161,7 +161,7 @@ namespace Dalronia.Formatting
 		}
 
 		#region IIndexedCloneable Members
-		IIndexedCloneable<double> IIndexedCloneable<double>.Clone(bool deep)
+		IMutableSideValues<double> IMutableSideValues<double>.Clone(bool deep)
 		{
 			// Cloning through this interface always throws; callers use Clone(newOwner).
 			throw new InvalidOperationException();

@@ -21,7 +21,7 @@ public class BorderCell
 /// </summary>
 /// <param name="position">Position of the cell.</param>
 /// <param name="borders">Styles which are described borders in four directions.</param>
-public BorderCell(Offset position, IIndexedCloneable<BorderDrawing.BorderEdge> borders)
+public BorderCell(Offset position, IMutableSideValues<BorderDrawing.BorderEdge> borders)
 {
 // Borders keeps every input edge; resolvedBorders is a shallow clone whose losing sides are set to
 // null, so painting can still read edges that lost.
@@ -29,8 +29,8 @@ this.position = position;
 this.borders = borders;
 resolvedBorders = borders.Clone(false);
 }
-IIndexedCloneable<BorderDrawing.BorderEdge> resolvedBorders;
-IIndexedCloneable<BorderDrawing.BorderEdge> borders;
+IMutableSideValues<BorderDrawing.BorderEdge> resolvedBorders;
+IMutableSideValues<BorderDrawing.BorderEdge> borders;
 Offset position;
 
 internal BorderDrawing.BorderEdge RightBorder

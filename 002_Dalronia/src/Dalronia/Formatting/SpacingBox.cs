@@ -10,19 +10,19 @@ namespace Dalronia.Formatting
     /// </summary>
     public class SpacingBox : ContentMargins
     {
-        private readonly IIndexedCloneable<Border> _Borders;
+        private readonly IMutableSideValues<Border> _Borders;
 
-        private readonly IIndexedCloneable<Padding> _Paddings;
+        private readonly IMutableSideValues<Padding> _Paddings;
 
         private readonly IColorSource _PaddedValues;
 
         private readonly IColorSource _BorderedValues;
 
-        private readonly IIndexedCloneable<Border> _AlternateBorders;
+        private readonly IMutableSideValues<Border> _AlternateBorders;
 
-        private readonly IIndexedCloneable<Padding> _AlternatePaddings;
+        private readonly IMutableSideValues<Padding> _AlternatePaddings;
 
-        public SpacingBox(CellLayout owner, LayoutContent baseValues, IIndexedCloneable<Margin> marginValues, IIndexedCloneable<Border> borders, IIndexedCloneable<Padding> paddings)
+        public SpacingBox(CellLayout owner, LayoutContent baseValues, IMutableSideValues<Margin> marginValues, IMutableSideValues<Border> borders, IMutableSideValues<Padding> paddings)
             : base(owner, baseValues, marginValues)
         {
             _Borders = borders;
@@ -42,7 +42,7 @@ namespace Dalronia.Formatting
             _BorderedValues = new OffsetCoordinates(_PaddedValues, borderSizes);
         }
 
-        public SpacingBox(CellLayout owner, LayoutContent baseValues, IIndexedCloneable<Margin> marginValues, IIndexedCloneable<Border> borders, IIndexedCloneable<Padding> paddings, IIndexedCloneable<Border> alternateBorders, IIndexedCloneable<Padding> alternatePaddings)
+        public SpacingBox(CellLayout owner, LayoutContent baseValues, IMutableSideValues<Margin> marginValues, IMutableSideValues<Border> borders, IMutableSideValues<Padding> paddings, IMutableSideValues<Border> alternateBorders, IMutableSideValues<Padding> alternatePaddings)
             : this(owner, baseValues, marginValues, borders, paddings)
         {
             _AlternateBorders = alternateBorders;
@@ -75,7 +75,7 @@ namespace Dalronia.Formatting
                 _BorderedValues = new OffsetCoordinates(_PaddedValues, ((OffsetCoordinates)source._BorderedValues).offsets.Clone());
         }
 
-        public IIndexedCloneable<Padding> Paddings
+        public IMutableSideValues<Padding> Paddings
         {
             get { return _Paddings; }
         }

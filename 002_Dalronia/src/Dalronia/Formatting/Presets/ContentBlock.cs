@@ -1487,7 +1487,7 @@ namespace Dalronia.Formatting.Presets
             return tab;
         }
 
-        protected override Dalronia.Formatting.Layout.CellLayout.AxisLayout CreateAxisLayout(IIndexedCloneable<AxisLength> extents)
+        protected override Dalronia.Formatting.Layout.CellLayout.AxisLayout CreateAxisLayout(IMutableSideValues<AxisLength> extents)
         {
             var layout = GetData(Dalronia.Formatting.Layout.DataKey.n5FE6, (Dalronia.Formatting.Layout.CellLayout.AxisLayout)null);
 
@@ -2712,7 +2712,7 @@ namespace Dalronia.Formatting.Presets
             base.PaintBorders(origin, isLast, span, parentSpan);
         }
 
-        public override IIndexedCloneable<AxisLength> GetAnchorOffsets()
+        public override IMutableSideValues<AxisLength> GetAnchorOffsets()
         {
             var offsets = base.GetAnchorOffsets();
 

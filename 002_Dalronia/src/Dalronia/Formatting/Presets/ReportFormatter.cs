@@ -2408,10 +2408,10 @@ namespace Dalronia.Formatting.Presets {
              Boolean withBorder,
              LayoutState state) {
             SideMap<Margin> margins = GetMargin((ContentElement)node, block, stackBlock, stackInline, withMargin);
-            IIndexedCloneable<Padding> padding = GetPadding((ContentElement)node, block, withPadding);
-            IIndexedCloneable<Border> border = GetBorder((ContentElement)node, block, withBorder, state);
-            IIndexedCloneable<Border> borderOverride = GetBorderOverride((ContentElement)node, block, withBorder);
-            IIndexedCloneable<Padding> innerPadding = GetInnerPadding((ContentElement)node, block, withPadding);
+            IMutableSideValues<Padding> padding = GetPadding((ContentElement)node, block, withPadding);
+            IMutableSideValues<Border> border = GetBorder((ContentElement)node, block, withBorder, state);
+            IMutableSideValues<Border> borderOverride = GetBorderOverride((ContentElement)node, block, withBorder);
+            IMutableSideValues<Padding> innerPadding = GetInnerPadding((ContentElement)node, block, withPadding);
 
             // A plain ContentMargins is used only when both border and padding are the shared
             // empty instances and the block is not Fixed. The check is by reference, so an equal
@@ -2792,7 +2792,7 @@ namespace Dalronia.Formatting.Presets {
                 endMargin);
         }
 
-        internal IIndexedCloneable<Padding> GetPadding(ContentElement element, ContentBlock block, Boolean withPadding) {
+        internal IMutableSideValues<Padding> GetPadding(ContentElement element, ContentBlock block, Boolean withPadding) {
             if (withPadding && block.Definition.Kind == ElementKind.Frame) {
                 return GetFramePadding(element, block);
             }
@@ -2818,7 +2818,7 @@ namespace Dalronia.Formatting.Presets {
             return ContentMargins.EmptyPaddings;
         }
 
-        private IIndexedCloneable<Padding> GetImagePadding(ContentElement element, ContentBlock block) {
+        private IMutableSideValues<Padding> GetImagePadding(ContentElement element, ContentBlock block) {
             Padding padding = new Padding(2.5, false);
 
             return SideMap<Padding>.FromStartEnd(
@@ -2829,7 +2829,7 @@ namespace Dalronia.Formatting.Presets {
                 Padding.Empty);
         }
 
-        private IIndexedCloneable<Padding> GetCellPadding(ContentElement element, ContentBlock block) {
+        private IMutableSideValues<Padding> GetCellPadding(ContentElement element, ContentBlock block) {
             // Synthetic spacer cells made by CreateSpacerCell carry the spacer attribute and get
             // no padding.
             if (((ElementNode)element.SourceNode).Attributes[formatNames.SpacerAttribute] != null) {
@@ -2883,7 +2883,7 @@ namespace Dalronia.Formatting.Presets {
             row.style.IsFixed = true;
         }
 
-        private IIndexedCloneable<Padding> GetFramePadding(ContentElement element, ContentBlock block) {
+        private IMutableSideValues<Padding> GetFramePadding(ContentElement element, ContentBlock block) {
             ElementNode node = (ElementNode)element.SourceNode;
             if (node != null) {
                 IXmlNode borders = node.FindChild(this.FormatNames.FrameBordersName);
@@ -2963,7 +2963,7 @@ namespace Dalronia.Formatting.Presets {
             }
             return ContentMargins.EmptyPaddings;
         }
-        internal IIndexedCloneable<Padding> GetInnerPadding(ContentElement element, ContentBlock block, Boolean withPadding) {
+        internal IMutableSideValues<Padding> GetInnerPadding(ContentElement element, ContentBlock block, Boolean withPadding) {
             // Inner padding and the border override below apply only to children of a Row element
             // that has no source node, which is a synthetic paragraph group. Everything else gets
             // null.
@@ -2980,7 +2980,7 @@ namespace Dalronia.Formatting.Presets {
             return null;
         }
 
-        internal IIndexedCloneable<Border> GetBorder(ContentElement element, ContentBlock block, Boolean withBorder, LayoutState state) {
+        internal IMutableSideValues<Border> GetBorder(ContentElement element, ContentBlock block, Boolean withBorder, LayoutState state) {
             if (withBorder && block.Definition.Type == ElementKind.Image && element.SourceNode != null) {
                 return GetImageBorders(element, block);
             }
@@ -3036,7 +3036,7 @@ namespace Dalronia.Formatting.Presets {
             return ContentMargins.EmptyInsets;
         }
 
-        private IIndexedCloneable<Border> GetImageBorders(ContentElement element, ContentBlock block) {
+        private IMutableSideValues<Border> GetImageBorders(ContentElement element, ContentBlock block) {
             Int32 name = element.SourceNode.Name.Code;
             if (name == 696) {
                 return GetPictureBorders(element.SourceNode, block);
@@ -3045,7 +3045,7 @@ namespace Dalronia.Formatting.Presets {
             return ContentMargins.EmptyInsets;
         }
 
-        private IIndexedCloneable<Border> GetPictureBorders(IXmlNode node, ContentBlock block) {
+        private IMutableSideValues<Border> GetPictureBorders(IXmlNode node, ContentBlock block) {
             Double topWidth = 0d;
             Border top = new Border(topWidth,
                 new ColorValue(SRgbColorSpace.Instance, new double[3]),
@@ -3210,7 +3210,7 @@ namespace Dalronia.Formatting.Presets {
             return new Border(width, new ColorValue(SRgbColorSpace.Instance, new Double[] { 1d, 1d, 1d }), borderStyle, false);
         }
 
-        private IIndexedCloneable<Border> GetFrameBorders(ContentElement element, ContentBlock block) {
+        private IMutableSideValues<Border> GetFrameBorders(ContentElement element, ContentBlock block) {
             ElementNode node = (ElementNode)element.SourceNode;
             if (node != null) {
                 IXmlNode borders = node.FindChild(this.FormatNames.FrameBordersName);
@@ -3242,7 +3242,7 @@ namespace Dalronia.Formatting.Presets {
             return ContentMargins.EmptyInsets;
         }
 
-        private IIndexedCloneable<Border> GetGroupBorders(ContentElement element, ContentBlock block) {
+        private IMutableSideValues<Border> GetGroupBorders(ContentElement element, ContentBlock block) {
             Style style = null;
             if (element.Children2 == null) {
                 return ContentMargins.EmptyInsets;
@@ -3271,7 +3271,7 @@ namespace Dalronia.Formatting.Presets {
             return new SideMap<Border>(left, bottom, right, top);
         }
 
-        internal IIndexedCloneable<Border> GetBorderOverride(ContentElement element, ContentBlock block, Boolean withBorder) {
+        internal IMutableSideValues<Border> GetBorderOverride(ContentElement element, ContentBlock block, Boolean withBorder) {
             if (!withBorder || element.ParentElement.Kind != ElementKind.Row || element.ParentElement.SourceNode != null) {
                 return null;
             }
@@ -3285,7 +3285,7 @@ namespace Dalronia.Formatting.Presets {
             return null;
         }
 
-        internal IIndexedCloneable<Padding> GetPaddingFromStyle(ContentElement element, ContentBlock block) {
+        internal IMutableSideValues<Padding> GetPaddingFromStyle(ContentElement element, ContentBlock block) {
             Style style = ((ElementNode)element.SourceNode).CurrentStyle;
             if (style == null || style.Get<Padding2>(Keys.Margin) == null) {
                 return ContentMargins.EmptyPaddings;
@@ -3306,7 +3306,7 @@ namespace Dalronia.Formatting.Presets {
                 right,
                 top);
         }
-        internal IIndexedCloneable<Padding> GetSingleSidePadding(ContentElement element, ContentBlock block) {
+        internal IMutableSideValues<Padding> GetSingleSidePadding(ContentElement element, ContentBlock block) {
             Style style = ((ElementNode)element.SourceNode).CurrentStyle;
             if (style == null ||
                 style.Get<Padding2>(Keys.Margin) == null ||
@@ -3320,7 +3320,7 @@ namespace Dalronia.Formatting.Presets {
             // fourth side is empty. A between-border of size 0 counts as none.
             return new SideMap<Padding>(null, between, null, Padding.Empty);
         }
-        internal IIndexedCloneable<Border> GetStyleBorders(ContentElement element, ContentBlock block) {
+        internal IMutableSideValues<Border> GetStyleBorders(ContentElement element, ContentBlock block) {
             Style style = ((ElementNode)element.SourceNode).CurrentStyle;
             if (style == null || style.Get<Padding2>(Keys.Margin) == null) {
                 return ContentMargins.EmptyInsets;
@@ -3340,7 +3340,7 @@ namespace Dalronia.Formatting.Presets {
 
             return new SideMap<Border>(left, bottom, right, top);
         }
-        internal IIndexedCloneable<Border> GetRuleBorder(ContentElement element, ContentBlock block) {
+        internal IMutableSideValues<Border> GetRuleBorder(ContentElement element, ContentBlock block) {
             Style style = ((ElementNode)element.SourceNode).CurrentStyle;
             if (style == null || style.Get<Padding2>(Keys.Margin) == null ||
                 style.Get<Padding2>(Keys.Margin).Between == null ||
@@ -3377,7 +3377,7 @@ namespace Dalronia.Formatting.Presets {
                 ((ElementCollection)block.Parent.Elements).Count == 0 ? null : Border.Empty);
         }
 
-        internal IIndexedCloneable<Border> GetCellBorders(ContentElement element, ContentBlock block) {
+        internal IMutableSideValues<Border> GetCellBorders(ContentElement element, ContentBlock block) {
             // Cells inside a floating synthetic group draw no borders of their own. The group
             // draws them, as in GetGroupBorders.
             if (block.Parent.Definition.Type == ElementKind.Row && element.ParentElement.SourceNode == null && element.ParentElement.Options.IsFloating) {

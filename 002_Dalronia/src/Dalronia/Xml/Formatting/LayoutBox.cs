@@ -1006,7 +1006,7 @@ namespace Dalronia.Xml.Formatting
             foreach(IXmlNode e in obj.Children){
                 switch(e.Name.LocalName.Index){
                     case 785:
-                        IIndexedCloneable<Dalronia.Formatting.Border> columnBorders=borders.Resolve(e, this, false);
+                        IMutableSideValues<Dalronia.Formatting.Border> columnBorders=borders.Resolve(e, this, false);
                         CssAttribute c = e.Attributes[env.NumberColumnsSpanned];
                         int span;
                         if (c.Type==-1){
@@ -1137,7 +1137,7 @@ namespace Dalronia.Xml.Formatting
             // before.
             if (node.Children!=null && node.Children.Count>0)
             {
-                IIndexedCloneable<Dalronia.Formatting.Border> groupBorders = borders.Resolve(node, this, false);
+                IMutableSideValues<Dalronia.Formatting.Border> groupBorders = borders.Resolve(node, this, false);
                 int count=table.RowCounts[groupIndex];
                 Dalronia.Formatting.Contents.TableContent.RowGroup rowGroup = 
                     new Dalronia.Formatting.Contents.TableContent.RowGroup(firstRow, count, groupBorders);
@@ -1159,7 +1159,7 @@ namespace Dalronia.Xml.Formatting
             FoLayoutBuilder builder=(FoLayoutBuilder)style;
             builder.EnsureLayout();
             table.Borders=builder.borders.Resolve(Content2, this, false);
-            IIndexedCloneable<Dalronia.Formatting.Padding> padding=((FoLayoutBuilder)style).paddings.Resolve(Content2, this, false);
+            IMutableSideValues<Dalronia.Formatting.Padding> padding=((FoLayoutBuilder)style).paddings.Resolve(Content2, this, false);
             // The label column width is the provisional distance between starts plus the start
             // padding; the body gets the remaining 100% of the width.
             double labelWidth = ((Dalronia.Xml.Attributes.MeasureAttribute)builder.names.ProvisionalDistanceBetweenStarts.GetComputedValue(Content2)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, 0xA00 | (int)Span.End)+padding[Span.Start].Length;
@@ -1362,7 +1362,7 @@ namespace Dalronia.Xml.Formatting
         }
 
         /// <inheritdoc/>
-        protected override Dalronia.Formatting.Layout.CellLayout.AxisLayout CreateAxisLayout(IIndexedCloneable<AxisLength> extents)
+        protected override Dalronia.Formatting.Layout.CellLayout.AxisLayout CreateAxisLayout(IMutableSideValues<AxisLength> extents)
         {            
             // The axis layout is cached per box, so images load only once.
             Dalronia.Formatting.Layout.CellLayout.AxisLayout axis = this.GetData<Dalronia.Formatting.Layout.CellLayout.AxisLayout>(Dalronia.Formatting.Layout.DataKey.Axes, null);
@@ -1462,7 +1462,7 @@ namespace Dalronia.Xml.Formatting
         }
 
         private void ApplyScaling(Dalronia.Formatting.Layout.CellLayout.AxisLayout axis, Dalronia.Xml.Document.Elements.FoElement element, 
-            IIndexedCloneable<AxisLength> extents, Dalronia.Xml.Css.Attributes.CssValueParser key, Side side
+            IMutableSideValues<AxisLength> extents, Dalronia.Xml.Css.Attributes.CssValueParser key, Side side
         )
         {
             CssAttribute space = element.Attributes[key];
@@ -1613,7 +1613,7 @@ namespace Dalronia.Xml.Formatting
         }
         
         /// <inheritdoc/>
-        public override IIndexedCloneable<AxisLength> GetAnchorOffsets()
+        public override IMutableSideValues<AxisLength> GetAnchorOffsets()
         {            
             Dalronia.Xml.Document.Elements.FoElement element=(Content2 == null ? null : (Dalronia.Xml.Document.Elements.FoElement)Content2.SourceNode);
             // Offsets are built only when bit 4096 of Depth is set; otherwise both axes come back
@@ -1639,7 +1639,7 @@ namespace Dalronia.Xml.Formatting
                     // Side names come from the parent when there is one, so left and top map
                     // through the parent's writing mode.
                     SideNames names = (Parent ?? this).Span;                       
-                    IIndexedCloneable<AxisLength.Builder> offset=new SideMap<AxisLength.Builder>(new AxisLength.Builder(Double.NaN), new AxisLength.Builder(Double.NaN));
+                    IMutableSideValues<AxisLength.Builder> offset=new SideMap<AxisLength.Builder>(new AxisLength.Builder(Double.NaN), new AxisLength.Builder(Double.NaN));
                     foreach(KeyValuePair<AttributeFactory, CssAttribute> att in element.Attributes){  
                         // Each attribute feeds the minimum, optimum or maximum of one axis with a
                         // priority, so a later, more specific entry can override an earlier,

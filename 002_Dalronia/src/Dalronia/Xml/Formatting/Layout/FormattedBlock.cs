@@ -32,9 +32,9 @@ namespace Dalronia.Xml.Formatting.Layout
 		/// </summary>
 		private const double DefaultBorderSpacing = 1.4886;
 
-		private IIndexedCloneable<Border> cellBorders;
-		private IIndexedCloneable<Border> rowRules;
-		private IIndexedCloneable<Border> columnRules;
+		private IMutableSideValues<Border> cellBorders;
+		private IMutableSideValues<Border> rowRules;
+		private IMutableSideValues<Border> columnRules;
 
 		private int rulesMode;
 
@@ -720,7 +720,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				{
 					side = Side.Bottom;
 				}
-				IIndexedCloneable<Border> borders = GetBorders( table.RowGroups[ i ], BorderTarget.Row, side );
+				IMutableSideValues<Border> borders = GetBorders( table.RowGroups[ i ], BorderTarget.Row, side );
 				table.Rows[ i ] = new TableContent.RowInfo( borders, gap, width );
 
 				{
@@ -931,7 +931,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				{
 					side = Side.Bottom;
 				}
-				IIndexedCloneable<Border> borders = GetBorders( group, BorderTarget.RowGroup, side );
+				IMutableSideValues<Border> borders = GetBorders( group, BorderTarget.RowGroup, side );
 				int rowCount = table.GroupRowCounts[ groupIndex ];
 				TableContent.RowBand data = new TableContent.RowBand( firstRow, rowCount, borders );
 				int i;
@@ -978,7 +978,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				side = Side.Right;
 			}
 
-			IIndexedCloneable<Border> borders = GetBorders( column, target, side );
+			IMutableSideValues<Border> borders = GetBorders( column, target, side );
 			TableContent.Column data = new TableContent.Column( columnIndex, i, width, borders, column );
 			int index = columnIndex;
 			columnIndex = columnIndex + i;
@@ -1026,7 +1026,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			{
 				side = Side.Right;
 			}
-			IIndexedCloneable<Border> borders = GetBorders( group, BorderTarget.ColumnGroup, side );
+			IMutableSideValues<Border> borders = GetBorders( group, BorderTarget.ColumnGroup, side );
 			TableContent.ColumnGroup data = new TableContent.ColumnGroup( groupColumnIndex, count, borders, group );
 			int index = groupColumnIndex;
 			groupColumnIndex = groupColumnIndex + count;
@@ -1116,10 +1116,10 @@ namespace Dalronia.Xml.Formatting.Layout
 			return result * ConvertUnit( AttributeKind.Absolute3, AttributeKind.Absolute2, null );
 		}
 
-		private IIndexedCloneable<Border> BuildTableBorders( TreeNode2 node, bool separated )
+		private IMutableSideValues<Border> BuildTableBorders( TreeNode2 node, bool separated )
 		{
 			BorderCollection collection = ( (TableFormatter) style ).borders;
-			IIndexedCloneable<Border> borders = collection.Resolve( node, this, false );
+			IMutableSideValues<Border> borders = collection.Resolve( node, this, false );
 
 			LengthValue borderAttribute = node.Attributes[ NameTable.BorderAttribute ] as LengthValue;
 			AttributeValue frame = node.Attributes.Get( 312 );// border
@@ -1242,10 +1242,10 @@ namespace Dalronia.Xml.Formatting.Layout
 			return borders;
 		}
 
-		private IIndexedCloneable<Border> GetBorders( TreeNode2 node, BorderTarget target, Side side  )
+		private IMutableSideValues<Border> GetBorders( TreeNode2 node, BorderTarget target, Side side  )
 		{
 			BorderCollection collection = ( (TableFormatter) style ).borders;
-			IIndexedCloneable<Border> borders = collection.Resolve( node, this, false );
+			IMutableSideValues<Border> borders = collection.Resolve( node, this, false );
 
 			// Only elements that resolve to the shared empty-insets instance get the cached
 			// table-level rule borders. Anything with its own border style keeps it.
@@ -1277,13 +1277,13 @@ namespace Dalronia.Xml.Formatting.Layout
 									// the right-hand case below mirrors this.
 									case Side.Left:
 										{
-											IIndexedCloneable<Border> copy = columnRules.Clone( false );
+											IMutableSideValues<Border> copy = columnRules.Clone( false );
 											copy[ Side.Left ] = null;
 											return copy;
 										}
 									case Side.Right:
 										{
-											IIndexedCloneable<Border> copy = columnRules.Clone( false );
+											IMutableSideValues<Border> copy = columnRules.Clone( false );
 											copy[ Side.Right ] = null;
 											return copy;
 										}
@@ -1305,13 +1305,13 @@ namespace Dalronia.Xml.Formatting.Layout
 
 								case Side.Left:
 									{
-										IIndexedCloneable<Border> copy = columnRules.Clone( false );
+										IMutableSideValues<Border> copy = columnRules.Clone( false );
 										copy[ Side.Left ] = null;
 										return copy;
 									}
 								case Side.Right:
 									{
-										IIndexedCloneable<Border> copy = columnRules.Clone( false );
+										IMutableSideValues<Border> copy = columnRules.Clone( false );
 										copy[ Side.Right ] = null;
 										return copy;
 									}
@@ -1335,13 +1335,13 @@ namespace Dalronia.Xml.Formatting.Layout
 
 									case Side.Bottom:
 										{
-											IIndexedCloneable<Border> copy = rowRules.Clone( false );
+											IMutableSideValues<Border> copy = rowRules.Clone( false );
 											copy[ Side.Bottom ] = null;
 											return copy;
 										}
 									case Side.Top:
 										{
-											IIndexedCloneable<Border> copy = rowRules.Clone( false );
+											IMutableSideValues<Border> copy = rowRules.Clone( false );
 											copy[ Side.Top ] = null;
 											return copy;
 										}
@@ -1363,13 +1363,13 @@ namespace Dalronia.Xml.Formatting.Layout
 
 									case Side.Bottom:
 										{
-											IIndexedCloneable<Border> copy = rowRules.Clone( false );
+											IMutableSideValues<Border> copy = rowRules.Clone( false );
 											copy[ Side.Bottom ] = null;
 											return copy;
 										}
 									case Side.Top:
 										{
-											IIndexedCloneable<Border> copy = rowRules.Clone( false );
+											IMutableSideValues<Border> copy = rowRules.Clone( false );
 											copy[ Side.Top ] = null;
 											return copy;
 										}
@@ -1385,7 +1385,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			return borders;
 		}
 
-		protected override CellLayout.AxisLayout CreateAxisLayout( IIndexedCloneable<AxisLength> lengths )
+		protected override CellLayout.AxisLayout CreateAxisLayout( IMutableSideValues<AxisLength> lengths )
 		{
 			CellLayout.AxisLayout data = GetData<CellLayout.AxisLayout>( DataKey.AxisLayoutKey, null );
 			if( data != null )
@@ -1502,7 +1502,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			return null;
 		}
 
-		public override IIndexedCloneable<AxisLength> GetAnchorOffsets()
+		public override IMutableSideValues<AxisLength> GetAnchorOffsets()
 		{
 			// Суммарное (дополнительное) смещение блока 
 			TreeNode2 node = ( Content2 == null ) ? null : Content2.SourceNode;
@@ -1510,7 +1510,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			// both axes.
 			if( node != null && ( node.Flags & 4096 ) != 0 )
 			{
-				IIndexedCloneable<AxisLength.Builder> builders = new SideMap<AxisLength.Builder>( new AxisLength.Builder( double.NaN ), new AxisLength.Builder( double.NaN ) );
+				IMutableSideValues<AxisLength.Builder> builders = new SideMap<AxisLength.Builder>( new AxisLength.Builder( double.NaN ), new AxisLength.Builder( double.NaN ) );
 
 				if( node.Name.Code == 5004 )
 				{

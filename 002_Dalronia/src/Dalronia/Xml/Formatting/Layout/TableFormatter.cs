@@ -149,7 +149,7 @@ namespace Dalronia.Xml.Formatting.Layout
                 margin = margins.BuildDefault(leading, block.Parent.Span, trailing);
             }
 
-            IIndexedCloneable<Dalronia.Formatting.Padding> padding;
+            IMutableSideValues<Dalronia.Formatting.Padding> padding;
             if (hasPaddings)
             {
                 bool hasPadding = false;
@@ -189,7 +189,7 @@ namespace Dalronia.Xml.Formatting.Layout
                 padding = Dalronia.Formatting.ContentMargins.EmptyPaddings;
             }
 
-            IIndexedCloneable<Dalronia.Formatting.Border> border;
+            IMutableSideValues<Dalronia.Formatting.Border> border;
             // A container placed directly inside a Fixed parent while a left run is active gets
             // dotted start and end borders. Their width is the gap between the left run and the
             // current run on each side.
