@@ -1,4 +1,6 @@
 namespace Dalronia.SVG {
+	using PathPoint = Dalronia.SVG.PathSegmentAttribute;
+	using AspectRatio = Dalronia.SVG.PreserveAspectRatioAttribute;
 	using PaintValue = Dalronia.SVG.PaintAttribute;
     using System;
     using System.Collections;
@@ -83,7 +85,7 @@ namespace Dalronia.SVG {
             if (paint.IsNone) return null;
             if (paint.GetColor() == null && !paint.IsReference) return null;
             if (!paint.IsReference && !paint.IsNone)
-                return paint.GetColor().CreateColor(this.output.Resources, opacity);
+                return paint.GetColor().ToColor(this.output.Resources, opacity);
             else {
                 SvgElementBase server = FindPaintServer(paint.GetReference().Value.Replace("#", ""), this.element.PaintServers);
                 if (server == null) return null;
@@ -548,13 +550,13 @@ namespace Dalronia.SVG {
             if (!this.measureOnly) {
 
                 if (rect.GetRxAttribute().ToDouble(FontSize, xHeight, viewport.Width) != 0 || rect.GetRyAttribute().ToDouble(FontSize, xHeight, viewport.Height) != 0) this.DrawRoundedRect(rect);
-                else output.CurrentDocument.Rectangle(rect.ComputeBounds(FontSize, xHeight, viewport));
+                else output.CurrentDocument.AddRectangle(rect.ComputeBounds(FontSize, xHeight, viewport));
 
                 if (shape.Color.HasVisibleFill() && shape.Color.HasVisibleStroke() && shape.Color.StrokeOpacity.Value != 0) {
                     output.CurrentDocument.PaintPath((shape.Color.FillRule.Value == 0) ? PageFlags.Right : PageFlags.Center);
 
                     if (rect.GetRxAttribute().ToDouble(FontSize, xHeight, viewport.Width) != 0 || rect.GetRyAttribute().ToDouble(FontSize, xHeight, viewport.Height) != 0) this.DrawRoundedRect(rect);
-                    else output.CurrentDocument.Rectangle(rect.ComputeBounds(FontSize, xHeight, viewport));
+                    else output.CurrentDocument.AddRectangle(rect.ComputeBounds(FontSize, xHeight, viewport));
                     output.CurrentDocument.PaintPath(PageFlags.Left);
                 } else {
                     this.PaintPath(shape.Color);
@@ -566,9 +568,9 @@ namespace Dalronia.SVG {
         private Dalronia.Core.Rectangle2 RenderCircle(SvgGraphicsElement shape) {
             CircleElement circle = shape as CircleElement;
             if (!measureOnly) {
-                output.CurrentDocument.Circle(circle.GetCxAttribute().ToDouble(FontSize, xHeight, viewport.Width), circle.GetCyAttribute().ToDouble(FontSize, xHeight, viewport.Height), circle.GetRadiusAttribute().ToDouble(FontSize, xHeight, System.Math.Sqrt(viewport.Width * viewport.Width + viewport.Height * viewport.Height) / System.Math.Sqrt(2)));
+                output.CurrentDocument.AddCircle(circle.GetCxAttribute().ToDouble(FontSize, xHeight, viewport.Width), circle.GetCyAttribute().ToDouble(FontSize, xHeight, viewport.Height), circle.GetRadiusAttribute().ToDouble(FontSize, xHeight, System.Math.Sqrt(viewport.Width * viewport.Width + viewport.Height * viewport.Height) / System.Math.Sqrt(2)));
                 if (shape.Color.HasVisibleFill() && shape.Color.HasVisibleStroke() && shape.Color.StrokeOpacity.Value != 0) {
-                    output.CurrentDocument.PaintPath((shape.Color.FillRule.Value == 0) ? PageFlags.Right : PageFlags.Center).Circle(circle.GetCxAttribute().ToDouble(FontSize, xHeight, viewport.Width), circle.GetCyAttribute().ToDouble(FontSize, xHeight, viewport.Height), circle.GetRadiusAttribute().ToDouble(FontSize, xHeight, System.Math.Sqrt(viewport.Width * viewport.Width + viewport.Height * viewport.Height) / System.Math.Sqrt(2))).PaintPath(PageFlags.Left);
+                    output.CurrentDocument.PaintPath((shape.Color.FillRule.Value == 0) ? PageFlags.Right : PageFlags.Center).AddCircle(circle.GetCxAttribute().ToDouble(FontSize, xHeight, viewport.Width), circle.GetCyAttribute().ToDouble(FontSize, xHeight, viewport.Height), circle.GetRadiusAttribute().ToDouble(FontSize, xHeight, System.Math.Sqrt(viewport.Width * viewport.Width + viewport.Height * viewport.Height) / System.Math.Sqrt(2))).PaintPath(PageFlags.Left);
                 } else {
                     this.PaintPath(shape.Color);
                 }
@@ -771,7 +773,7 @@ namespace Dalronia.SVG {
         }
 
         private void RenderTextPath(SvgTextPath textPath) {
-            if (!textPath.Link.HasValue) return;
+            if (textPath.Link.Value == null || textPath.Link.Value.Length == 0) return;
             string id = textPath.Link.Value.Remove(0, 1);
             PathElement path = element.FindById(id) as PathElement;
             if (path == null || path.GetDAttribute().Value == null || path.GetDAttribute().Value.Length == 0) return;
@@ -1071,24 +1073,24 @@ namespace Dalronia.SVG {
 
         private void SetTextRenderMode(FillAndStrokeStyle style) {
             if (clipping) {
-                output.CurrentDocument.SetTextRenderingMode(PageFlags.Bordered);
+                output.CurrentDocument.SetTextRenderMode(PageFlags.Bordered);
                 return;
             }
             bool hasStroke = style.HasVisibleStroke();
             bool hasFill = style.HasVisibleFill();
             if (!hasStroke && hasFill) {
-                output.CurrentDocument.SetTextRenderingMode(PageFlags.Right);
+                output.CurrentDocument.SetTextRenderMode(PageFlags.Right);
                 return;
             }
             if (hasStroke && !hasFill) {
-                output.CurrentDocument.SetTextRenderingMode(PageFlags.Left);
+                output.CurrentDocument.SetTextRenderMode(PageFlags.Left);
                 return;
             }
             if (hasStroke && hasFill) {
-                output.CurrentDocument.SetTextRenderingMode(PageFlags.Left | PageFlags.Right);
+                output.CurrentDocument.SetTextRenderMode(PageFlags.Left | PageFlags.Right);
                 return;
             }
-            output.CurrentDocument.SetTextRenderingMode(PageFlags.None);
+            output.CurrentDocument.SetTextRenderMode(PageFlags.None);
         }
 
         private void CreateDestination(CoreAttributes core, Dalronia.Core.Rectangle2 bounds) {
@@ -1254,7 +1256,7 @@ namespace Dalronia.SVG {
 
             input.Open(null);
 
-            SvgElement imported = new SvgElement(input.Open(null), this.options, this.element.Progress);
+            SvgElement imported = new SvgElement(input.Open(null), this.options, this.element.Log);
 
             Hashtable symbols = imported.GetIds();
             if (symbols == null) return;
@@ -1289,7 +1291,7 @@ namespace Dalronia.SVG {
 
             if (input != null) {
                 input.Owner = image;
-                img = fontProvider.LoadImage(input, output.CurrentDocument.Parent.Document);
+                img = fontProvider.GetImage(input, output.CurrentDocument.Parent.Document);
                 output.CurrentDocument.ConcatMatrix(new Dalronia.Drawing.AffineMatrix(1, 0, 0, -1, bounds.Left, bounds.Bottom + bounds.Height));
                 Dalronia.Core.Rectangle2 targetRect = new Dalronia.Core.Rectangle2(0, 0, bounds.Width, bounds.Height);
                 ApplyPaintAttributes(image.Color, targetRect);
@@ -1579,7 +1581,7 @@ namespace Dalronia.SVG {
                 height = this.element.GetHeight().ToPoints();
             }
             this.viewport = new Dalronia.Core.Rectangle2(left, top, left + width, top + height);
-            output.CurrentDocument.Rectangle(this.viewport).PaintPath(Dalronia.Drawing.Document.PageFlags.Shaded).ConcatMatrix(new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, viewport.Left, viewport.Bottom));
+            output.CurrentDocument.AddRectangle(this.viewport).PaintPath(Dalronia.Drawing.Document.PageFlags.Shaded).ConcatMatrix(new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, viewport.Left, viewport.Bottom));
             if (!this.measureOnly && !(this.element.SizeSettings.Mask.IsNone))
                 this.ApplyMaskReference(this.element.SizeSettings.Mask.Value, this.viewport);
             if (!this.element.ViewBox.IsEmpty) {

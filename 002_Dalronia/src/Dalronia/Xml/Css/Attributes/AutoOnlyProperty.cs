@@ -8,7 +8,6 @@ namespace Dalronia.Xml.Css.Attributes
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
     public class AutoOnlyProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         /// <summary>
@@ -16,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         public const int Auto = 1;
 
-        private readonly StringKeyDictionary<IAttribute> autoAttributes = AttributeName.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<IAttribute> autoAttributes = AttributeFactory.CreateAttributeMap(
             Auto, "auto"
         );
 

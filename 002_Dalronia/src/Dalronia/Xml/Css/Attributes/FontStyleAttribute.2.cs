@@ -7,7 +7,6 @@ namespace Dalronia.Xml.Css.Attributes
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
 	public class FontStyleAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
 	{
 		public const int Inherit = 0;
@@ -17,7 +16,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int Backslant = 4;
 
 		private readonly StringKeyDictionary<IAttribute> values =
-			AttributeName.CreateAttributeMapFromPairs( new object[] {
+			AttributeFactory.CreateAttributeMap( new object[] {
 				Inherit, "inherit",
 				Normal, "normal",
 				Oblique,  "oblique",

@@ -8,13 +8,12 @@ namespace Dalronia.Xml.Css.Attributes
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
     public class NormalOrInheritProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Normal = 1;
 
-        private readonly StringKeyDictionary<IAttribute> normalAttributes = AttributeName.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<IAttribute> normalAttributes = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Normal, "normal"
         );

@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Text anchor keywords. The property is inherited and defaults to the start keyword.
 	/// </summary>
@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int End = 3;
 
 		private readonly StringKeyDictionary<ValueAttribute> keywords =
-			PropertyName.CreateKeywords(Start, "start", Middle, "middle", End, "end");
+			AttributeFactory.CreateAttributeMap(Start, "start", Middle, "middle", End, "end");
 
 		public TextAnchorProperty(Tag ownerTag, Tag valueTag)
 				: base(ownerTag, valueTag)
