@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 using System.Xml.XPath;
 using System.Xml.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using Dalronia.n0145;
 using System.Xml.Schema;
 
 namespace Dalronia.Core {
