@@ -5,7 +5,6 @@ namespace Dalronia.Fonts
 	using System.IO;
     using Dalronia.Core;
     using PsObject = Dalronia.Fonts.CffValue;
-    using PsObjectType = Dalronia.Fonts.CffValueType;
 
 	#region CharString writer class
 
@@ -773,11 +772,11 @@ namespace Dalronia.Fonts
 			return;
 		}
 
-		public PsObjectType Type
+		public CffValueType Type
 		{
 			get
 			{
-				return PsObjectType.Type2;
+				return CffValueType.Type2;
 			}
 		}
 
@@ -1028,11 +1027,11 @@ namespace Dalronia.Fonts
 			return;
 		}
 
-		public PsObjectType Type
+		public CffValueType Type
 		{
 			get
 			{
-				return PsObjectType.Type1Mode;
+				return CffValueType.Type1Mode;
 			}
 		}
 
