@@ -24,5 +24,13 @@ namespace Dalronia.Core {
 			get { return n0171; }
 			set { n0171 = value; }
 		}
+
+		/// <summary>
+		/// Kind of point class; a subclass with more fields returns a higher kind, and its Equals
+		/// decides when two kinds are compared.
+		/// </summary>
+		protected virtual int GetKind() {
+			return 0;
+		}
 	}
 }

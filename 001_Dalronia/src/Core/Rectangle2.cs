@@ -24,8 +24,36 @@ namespace Dalronia.Core
 		public double Right { get { return right; } set { right = value; } }
 		public double Top { get { return top; } set { top = value; } }
 
+		/// <summary>
+		/// Other names of the edges, as code that grows a rectangle point by point uses them.
+		/// </summary>
+		public double MinX { get { return left; } set { left = value; } }
+		public double MaxX { get { return right; } set { right = value; } }
+		public double MinY { get { return bottom; } set { bottom = value; } }
+		public double MaxY { get { return top; } set { top = value; } }
+
 		public double Width { get { return right - left; } }
 		public double Height { get { return top - bottom; } }
+
+		/// <summary>
+		/// Takes the four edges of the other rectangle.
+		/// </summary>
+		public void CopyFrom(Rectangle2 other)
+		{
+			left = other.left;
+			bottom = other.bottom;
+			right = other.right;
+			top = other.top;
+		}
+
+		/// <summary>
+		/// True when the point lies inside or on an edge, whichever way round the edges were given.
+		/// </summary>
+		public bool Contains(double x, double y)
+		{
+			return x >= Math.Min(left, right) && x <= Math.Max(left, right)
+				&& y >= Math.Min(bottom, top) && y <= Math.Max(bottom, top);
+		}
 
 		/// <summary>
 		/// The GDI+ rectangle with the same corners: X is Left, Y is Bottom.

@@ -270,7 +270,7 @@ namespace Dalronia.WordML
                     AffineMatrix matr = AffineMatrix.CreateRotation(angle, 0, 0);
                     // The box is widened to the bounds of the rotated rectangle. For example, 100
                     // x 50 at 90 degrees becomes 50 x 100, and at 45 degrees about 106 x 106.
-                    Rectangle2 rt1 = matr.Transform(new Quadrilateral(new Rectangle2(0, 0, w, h))).Bounds();
+                    Rectangle2 rt1 = matr.Transform(new Quadrilateral(new Rectangle2(0, 0, w, h))).GetBounds();
                     width = Convert.ToString(rt1.Width);
                     height = Convert.ToString(rt1.Height);
 
