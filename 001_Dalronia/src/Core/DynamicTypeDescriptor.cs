@@ -110,6 +110,11 @@ namespace Dalronia.Core
             public string Name { get { return name; } }
             public object Value { get { return value; } }
             public int Index { get { return index; } }
+
+            /// <summary>
+            /// Each instance is its own attribute, so a descriptor keeps every standard value.
+            /// </summary>
+            public override object TypeId { get { return this; } }
         }
 
         /// <summary>
@@ -142,6 +147,11 @@ namespace Dalronia.Core
 
             public string Unit { get { return unit; } }
             public double Factor { get { return factor; } }
+
+            /// <summary>
+            /// Each instance is its own attribute, so a descriptor keeps every unit.
+            /// </summary>
+            public override object TypeId { get { return this; } }
         }
 
         public class SrcUnitAttribute : UnitsAttribute
@@ -445,10 +455,9 @@ namespace Dalronia.Core
             {
                 get
                 {
-                    ArrayList list = new ArrayList();
-                    foreach (Attribute attribute in Attributes)
-                        if (attribute is EnumValueAttribute) list.Add(attribute);
-                    EnumValueAttribute[] values = (EnumValueAttribute[])list.ToArray(typeof(EnumValueAttribute));
+                    // Read from the property itself: a descriptor's attribute collection may keep
+                    // only one attribute of a type.
+                    EnumValueAttribute[] values = (EnumValueAttribute[])Attribute.GetCustomAttributes(property, typeof(EnumValueAttribute), true);
                     Array.Sort(values, delegate (EnumValueAttribute a, EnumValueAttribute b) { return a.Index.CompareTo(b.Index); });
                     return values;
                 }
@@ -458,10 +467,7 @@ namespace Dalronia.Core
             {
                 get
                 {
-                    ArrayList list = new ArrayList();
-                    foreach (Attribute attribute in Attributes)
-                        if (attribute is UnitsAttribute) list.Add(attribute);
-                    return (UnitsAttribute[])list.ToArray(typeof(UnitsAttribute));
+                    return (UnitsAttribute[])Attribute.GetCustomAttributes(property, typeof(UnitsAttribute), true);
                 }
             }
 
