@@ -89,11 +89,11 @@ return XhtmlBootstrap.DisplayType.Unknown;
 }
 }
 public static void CopyCssAttributes(System.Xml.XmlReader reader, FoXmlWriter writer) {
-writer.Stylesheets.n2A20(reader,true);
+writer.Stylesheets.Extend(reader,true);
 // The call above can leave the reader positioned on an attribute. The element has to be current
-// again before n2907 looks up its style.
+// again before ComputeStyle looks up its style.
 reader.MoveToElement();
-Dalronia.Css.CssStyle style=writer.Stylesheets.n2907(reader);
+Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 // Supported properties are written as attributes. Every other key adds one warning that records
 // the property name and the writer's position.
@@ -104,9 +104,9 @@ else writer.ConversionContext.Warnings.Add(new Dalronia.Core.Warning("unsupporte
 }
 }
 public static void CopyCssAttributes(System.Xml.XmlReader reader,FoXmlWriter writer,System.Collections.ArrayList excludedProperties) {
-writer.Stylesheets.n2A20(reader,true);
+writer.Stylesheets.Extend(reader,true);
 reader.MoveToElement();
-Dalronia.Css.CssStyle style=writer.Stylesheets.n2907(reader);
+Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
 if (XhtmlBootstrap.n2930.Contains(property)) {
@@ -116,9 +116,9 @@ if (!excludedProperties.Contains(property)) writer.WriteAttributeString(property
 }
 }
 public static void CopyCssAttributes(System.Xml.XmlReader reader,FoXmlWriter writer,System.Collections.ArrayList excludedProperties,System.Collections.Hashtable deferredProperties) {
-writer.Stylesheets.n2A20(reader,true);
+writer.Stylesheets.Extend(reader,true);
 reader.MoveToElement();
-Dalronia.Css.CssStyle style=writer.Stylesheets.n2907(reader);
+Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
 if (XhtmlBootstrap.n2930.Contains(property)) {
@@ -131,9 +131,9 @@ else if (!deferredProperties.Contains(property)) deferredProperties.Add(property
 }
 }
 public static void CopyCssAttributes(System.Xml.XmlReader reader,FoXmlWriter writer,System.Collections.ArrayList excludedProperties,bool important) {
-writer.Stylesheets.n2A20(reader,true);
+writer.Stylesheets.Extend(reader,true);
 reader.MoveToElement();
-Dalronia.Css.CssStyle style=writer.Stylesheets.n2907(reader);
+Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
 if (XhtmlBootstrap.n2930.Contains(property)) {
@@ -143,9 +143,9 @@ if (!excludedProperties.Contains(property)) writer.WriteAttributeString(property
 }
 }
 public static void CopyCssAttributes(System.Xml.XmlReader reader,FoXmlWriter writer,System.Collections.Hashtable deferredProperties) {
-writer.Stylesheets.n2A20(reader,true);
+writer.Stylesheets.Extend(reader,true);
 reader.MoveToElement();
-Dalronia.Css.CssStyle style=writer.Stylesheets.n2907(reader);
+Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
 if (XhtmlBootstrap.n2930.Contains(property)) {
@@ -157,9 +157,9 @@ if (!deferredProperties.Contains(property)) deferredProperties.Add(property,styl
 }
 public static string GetAttributeValue(System.Xml.XmlReader reader,FoXmlWriter writer,string propertyName) {
 string value=null;
-writer.Stylesheets.n2A20(reader,true);
+writer.Stylesheets.Extend(reader,true);
 reader.MoveToElement();
-Dalronia.Css.CssStyle style=writer.Stylesheets.n2907(reader);
+Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
 // The loop does not stop at the first match. It returns null when no style or no matching key
