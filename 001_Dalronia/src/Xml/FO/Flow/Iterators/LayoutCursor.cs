@@ -44,7 +44,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			return new LayoutCursor(foElement);
 		}
 
-		public virtual bool IsPositional
+		public virtual bool IsPositioned
 		{
 			get
 			{
@@ -54,7 +54,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 		}
 
-		public virtual bool HasMore()
+		public virtual bool HasNext()
 		{
 			// A cursor yields its element once; after it is consumed, HasMore and IsFinished
 			// report completion.
@@ -75,7 +75,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			return null;
 		}
 
-		public virtual AlignmentContext ResolveParent(AlignmentContext parent, LayoutState layout)
+		public virtual AlignmentContext CreateBox(AlignmentContext parent, LayoutState layout)
 		{
 			return element.CreateBox(parent, layout);
 		}

@@ -441,7 +441,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				return new BidiInline.Position(parent);
 			}
 
-			public override bool IsPositional
+			public override bool IsPositioned
 			{
 				get
 				{

@@ -829,7 +829,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 				Text text0 = new Text(this.parent, element, characters.Shaper, properties.Context);
 
-				text0.Boxes.ArrangeReversed(paddings.OuterArea.Clone(), text0);
+				text0.Placement.ArrangeReversed(paddings.OuterArea.Clone(), text0);
 				// The new run takes the glyphs from the cursor index onward. This run is cut down
 				// to end just before that index.
 				text0.characters.startIndex = pos.index;
@@ -1020,32 +1020,32 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			get { return BreakKind.Normal; }
 		}
 
-		public AreaKind Category
+		public AreaKind Display
 		{
 			get { return AreaClasses.Text; }
 		}
 
-		public Orientation BidiDirection
+		public Orientation BlockProgression
 		{
 			get {return this.direction;}
 		}
 
-		public bool IsFixed
+		public bool IsFloating
 		{
 			get { return false; }
 		}
 
-		public bool IsOutOfFlow
+		public bool IsRelative
 		{
 			get { return false; }
 		}
 
-		public bool IsReplaced
+		public bool IsPositioned
 		{
 			get { return false; }
 		}
 
-		public bool AtElementStart
+		public bool CanBreak
 		{
 			get
 			{
@@ -1053,7 +1053,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 
-		public bool AtElementEnd
+		public bool CanStretch
 		{
 			get
 			{
@@ -1061,37 +1061,37 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 
-		public BoxEdges LineBoundary
+		public BoxEdges Edges
 		{
 			get { return this.boundingRectangle; }
 		}
 
-		public FlowBox LeadingBox
+		public FlowBox ContentArea
 		{
 			get { return this.paddings.FinalArea; }
 		}
 
-		public FlowBox ContentBox
+		public FlowBox FlowRange
 		{
 			get { return this.paddings.OuterArea; }
 		}
 
-		public Placement Boxes
+		public Placement Placement
 		{
 			get { return this.paddings; }
 		}
 
-		public FoElement Element2
+		public FoElement Element
 		{
 			get { return element; }
 		}
 
-		public FlowBox ContentArea
+		public FlowBox ClipRange
 		{
 			get { return this.paddings.OuterArea; }
 		}
 
-		public BlockProperties LayoutContextProperty
+		public BlockProperties Properties
 		{
 			get { return this.properties; }
 		}
@@ -1100,9 +1100,9 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 		#region AlignmentContext Members
 		
-		public ContentCursor GetPosition(LayoutState context0, ContentCursor position)
+		public ContentCursor CreateCursor(LayoutState context0, ContentCursor position)
 		{
-			if(AtElementStart) return null;
+			if(CanBreak) return null;
 			return new Position(element, this.characters.FirstIndex);
 		}
 
@@ -1116,12 +1116,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				// permission to overflow unless the layout is splitting.
 				this.split(context, position0, float.MaxValue, context.HasOverflow, !context.IsSplitting);
 				
-				if(AtElementEnd)
+				if(CanStretch)
 				{
 					this.properties.Context.Complete();
 				}
 
-				if(AtElementEnd && context.Floats.Stop == false)
+				if(CanStretch && context.Floats.Stop == false)
 				{
 					return BreakFlag.Create(!this.characters.IsEmpty, FormatResultType.Finished);
 				}
@@ -1151,7 +1151,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 
-		public bool CanFit(LayoutState context0, bool override0)
+		public bool Complete(LayoutState context0, bool override0)
 		{
 			return LayoutHelper.RegisterIndexEntries(this, context0, override0);
 		}
@@ -1225,7 +1225,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			depth.Render(this, absolute);
 		}
 
-		public void DrawBorders(BackgroundPainter print, Point2D absolute)
+		public void PaintBackground(BackgroundPainter print, Point2D absolute)
 		{
 			CompositeExpression val = element[ElementNames.TextShadowAttribute] as CompositeExpression;
 
@@ -1326,7 +1326,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		/// </summary>
 		bool ApplyFont()
 		{
-			if (AtElementEnd == false) return true;
+			if (CanStretch == false) return true;
 
 			AlignmentContext next = this;
 
@@ -1366,7 +1366,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return false;
 		}
 
-		public void ApplyStyles(BorderRenderer print, Point2D absolute)
+		public void DrawCellBorder(BorderRenderer print, Point2D absolute)
 		{
 		}
 
@@ -1380,7 +1380,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			get { return element.ComputeFontSize(properties.Configuration.Defaults.FontSize); }
 		}
 
-		public IFont FontRef
+		public IFont Font
 		{
 			get { return element.Font2; }
 		}
@@ -1390,12 +1390,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			get { return 0; }
 		}
 
-		public Dalronia.Core.Offset Background
+		public Dalronia.Core.Offset RelativeOffset
 		{
 			get { return null; }
 		}
 
-		public FlowBox ToOuterBox(FlowBox box)
+		public FlowBox ToOuter(FlowBox box)
 		{
 			box = box.Clone();
 
@@ -1414,7 +1414,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return box.Clone(direction);
 		}
 
-		public FlowBox ToInnerBox(FlowBox inter)
+		public FlowBox ToInner(FlowBox inter)
 		{
 			inter = inter.Clone();
 
@@ -1530,37 +1530,37 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				get { return BreakKind.Normal; }
 			}
 
-			public AreaKind Category
+			public AreaKind Display
 			{
 				get { return AreaClasses.Text; }
 			}
 
-			public Orientation BidiDirection
+			public Orientation BlockProgression
 			{
 				get { return this.parent.BlockProgression; }
 			}
 
-			public bool IsFixed
+			public bool IsFloating
 			{
 				get { return false; }
 			}
 
-			public bool IsOutOfFlow
+			public bool IsRelative
 			{
 				get { return false; }
 			}
 
-			public bool IsReplaced
+			public bool IsPositioned
 			{
 				get { return false; }
 			}
 
-			public bool AtElementStart
+			public bool CanBreak
 			{
 				get { return false; }
 			}
 
-			public bool AtElementEnd
+			public bool CanStretch
 			{
 				get { return false; }
 			}
@@ -1570,12 +1570,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				get { throw new NotSupportedException(); }
 			}
 
-			FlowBox AlignmentContext.LeadingBox
+			FlowBox AlignmentContext.ContentArea
 			{
 				get { throw new NotSupportedException(); }
 			}
 
-			FlowBox AlignmentContext.ContentBox
+			FlowBox AlignmentContext.FlowRange
 			{
 				get { throw new NotSupportedException(); }
 			}
@@ -1585,24 +1585,24 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				get { throw new NotSupportedException(); }
 			}
 
-			public FoElement Element2
+			public FoElement Element
 			{
 				get { return this.parent.Element; }
 			}
 		
-			FlowBox AlignmentContext.ContentArea
+			FlowBox AlignmentContext.ClipRange
 			{
 				get { throw new NotSupportedException(); }
 			}
 
-			public BlockProperties LayoutContextProperty
+			public BlockProperties Properties
 			{
 				get { return this.parent.Properties; }
 			}
 			
-			public ContentCursor GetPosition(LayoutState context0, ContentCursor position)
+			public ContentCursor CreateCursor(LayoutState context0, ContentCursor position)
 			{
-				return new Position(Element2, this.index);
+				return new Position(Element, this.index);
 			}
 
 			BreakFlag AlignmentContext.Format(LayoutState context, ContentCursor position)
@@ -1655,17 +1655,17 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				get { return 0; }
 			}
 
-			public Dalronia.Core.Offset Background
+			public Dalronia.Core.Offset RelativeOffset
 			{
 				get { return null; }
 			}
 
-			FlowBox AlignmentContext.ToOuterBox(FlowBox box)
+			FlowBox AlignmentContext.ToOuter(FlowBox box)
 			{
 				throw new NotSupportedException();
 			}
 
-			FlowBox AlignmentContext.ToInnerBox(FlowBox inter)
+			FlowBox AlignmentContext.ToInner(FlowBox inter)
 			{
 				throw new NotSupportedException();
 			}
@@ -1760,7 +1760,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			{
 				if(wordSpacing == null)
 				{
-					wordSpacing = parent.wordSpacing = parent.LayoutContextProperty.GetWordSpacing(parent.swordLength = item.Width(vertical));
+					wordSpacing = parent.wordSpacing = parent.Properties.GetWordSpacing(parent.swordLength = item.Width(vertical));
 				}
 				return wordSpacing;
 			}
@@ -1939,7 +1939,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 				if (this.info != null && this.info.IsJoined == true)
 				{
-					phontomChar = parent.Shaper.CreateTrailingGlyph(this.info, parent.LayoutContextProperty.Context.Resources, parent.Element2.Font);
+					phontomChar = parent.Shaper.CreateTrailingGlyph(this.info, parent.Properties.Context.Resources, parent.Element.Font);
 				}
 
 				if(phontomChar != null)
