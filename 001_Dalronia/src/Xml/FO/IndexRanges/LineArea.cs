@@ -589,7 +589,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					}
 					FloatBounds bounds = lineState.Floats.Last.Constraint;
 
-					while(iterator.HasMore()) {
+					while(iterator.IsFinished()) {
 						ContentCursor child = iterator.Next(lineState);
 
 						UpdatePageNumbers(child.Element, lineState, lineState.Breaker);
@@ -652,7 +652,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							}
 						}
 						else {
-							iterator.Advance();
+							iterator.Skip();
 						}
 					}
 
@@ -676,7 +676,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				// Once the iterator is exhausted, this pass treats the line as the last one and
 				// takes LastLineEndIndent. That can narrow the segments, so the loop runs again
 				// with the new end indent. The NaN check sets it only once.
-				if(isFinished = !iterator.HasMore()) {
+				if(isFinished = !iterator.IsFinished()) {
 					isLastLine = true;
 					if(Double.IsNaN(endIndent)) {
 						endIndent = lineProperties.LastLineEndIndent;
@@ -1088,7 +1088,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			SegmentList.Segment segment = new SegmentList.Segment(new ArrayList(), span.Clone());
 
-			while(iterator.HasMore()) {
+			while(iterator.IsFinished()) {
 				ContentCursor child = iterator.Next(lineState);
 				AlignmentContext area = child.CreateBox(this, lineState);
 
@@ -1101,7 +1101,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					}
 				}
 				else {
-					iterator.Advance();
+					iterator.Skip();
 				}
 			}
 

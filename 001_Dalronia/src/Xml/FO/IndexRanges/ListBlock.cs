@@ -508,7 +508,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     {
                         // No label children are left. The iterator is drained so the label column
                         // reports nothing more to lay out.
-                        while (label.HasMore())
+                        while (label.IsFinished())
                         {
                             ((AreaIterator)label).Skip();
                         }
@@ -525,7 +525,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     }
                     else
                     {
-                        while (body.HasMore())
+                        while (body.IsFinished())
                         {
                             ((AreaIterator)body).Skip();
                         }

@@ -59,7 +59,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			{
 			}
 
-			public override Area ResolvePosition(Area parent, FormatState state)
+			public override Area CreateBox(Area parent, FormatState state)
 			{
 				return new PositionNodes(
 					parent,

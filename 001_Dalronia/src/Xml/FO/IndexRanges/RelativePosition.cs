@@ -526,7 +526,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		public class Position : ContentIterator {
 			public Position(Dalronia.Xml.FO.Formatting.Elements.FoElement foElement) : base(foElement) { }            
 
-			public override IArea ResolvePosition(IArea area, LayoutState state) {
+			public override IArea CreateBox(IArea area, LayoutState state) {
 				IArea container = area;
 
 				// Without a ref-parent attribute, the nearest relative container is used; any

@@ -68,13 +68,13 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
       ChildIterator = child;
     }
 
-    public virtual bool	IsContainer {
+    public virtual bool	IsPositioned {
       get {
         return (ContentElement.IsBlockLevel || ContentElement.Name == ElementNames.InlineContainerElement);
       }
     }
 
-    public virtual bool	HasMore() {
+    public virtual bool	IsFinished() {
       if (ContentElement == null || ContentElement.Contents == null || ContentElement.Contents.Count == 0) {
         return false;
       }
@@ -126,7 +126,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
       return ChildIterator;
     }
 
-    public virtual AlignmentContext ResolvePosition(AlignmentContext area, LayoutState state) {
+    public virtual AlignmentContext CreateBox(AlignmentContext area, LayoutState state) {
       return ContentElement.CreateBox(area, state);
     }
 
@@ -149,12 +149,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
       }
     }
 
-    public virtual bool HasAdvanced() {
+    public virtual bool HasNext() {
       // Position 0 counts as advanced only once the first child itself has advanced.
       return ((Position3 > 0) || (Position3 == 0 && ChildIterator != null &&ChildIterator.HasNext()));
     }
 
-    public void Advance() {
+    public void Skip() {
       if (ChildIterator != null) {
         ChildIterator = null;
       }
@@ -207,7 +207,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
         }
       }
 
-      public bool IsFinished {
+      public bool IsCompleted {
         get {
           return Finished;
         }
@@ -216,23 +216,23 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
         }
       }
 
-      public override bool	HasMore() {
+      public override bool	IsFinished() {
 
         // Pending items keep the cursor open even when every child has been consumed.
         if (PendingItems != null && PendingItems.Count > 0) {
           return true;
         }
         
-        return base.HasMore();
+        return base.IsFinished();
       }
 
       public override ContentCursor Clone(ContentCursor parent) {
         return new BufferedContentIterator(this);
       }
 
-      public override bool HasAdvanced() {
+      public override bool HasNext() {
         // Setting Finished makes the cursor count as advanced whatever its position.
-        return Finished || base.HasAdvanced();
+        return Finished || base.HasNext();
 	    }
     }
   }

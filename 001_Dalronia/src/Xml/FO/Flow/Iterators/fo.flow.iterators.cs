@@ -175,7 +175,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			ChildIterator = ((FoElement) Breaker.Elements[Position3]).CreateLayoutItem(state, this);
 		}
 
-		public override bool IsContainer {
+		public override bool IsPositioned {
 			get {
 				return false;
 			}
@@ -189,9 +189,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			} else {
 				ChildIterator = null;
 			}
-			if (!other.HasMore()) {
-				while (HasMore()) {
-					Advance();
+			if (!other.IsFinished()) {
+				while (IsFinished()) {
+					Skip();
 				}
 			}
 		}
@@ -212,7 +212,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 		public bool Stop(LayoutState state) {
 			StopCount++;
 
-			bool hasMore = HasMore();
+			bool hasMore = IsFinished();
 			if (state.Floats.Stop) {
 				StopHits++;
 
@@ -315,7 +315,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			}
 		}
 
-		public override bool HasMore() {
+		public override bool IsFinished() {
 			if (ContentElement.Contents == null || ContentElement.Contents.Count == 0)
 				return false;
 			// A negative position means layout has not yet reached the first element, so there is
@@ -364,7 +364,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			return ChildIterator;
 		}
 
-		public override AlignmentContext ResolvePosition(AlignmentContext parent, LayoutState state) {
+		public override AlignmentContext CreateBox(AlignmentContext parent, LayoutState state) {
 			LineArea line = new LineArea(parent, state.State, initialPropertySet);
 			// The first-line marker is passed to the first line area only; later lines get null.
 			initialPropertySet = null;

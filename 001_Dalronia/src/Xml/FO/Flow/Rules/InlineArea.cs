@@ -637,7 +637,7 @@ public Position(Dalronia.Xml.FO.Formatting.Elements.FoElement source)
 anchorElement = source;
 }
 
-public override AlignmentContext ResolvePosition(AlignmentContext parentArea, LayoutState state)
+public override AlignmentContext CreateBox(AlignmentContext parentArea, LayoutState state)
 {
 // A footnote with no inline child still gets an Anchor, so its position in the flow is kept.
 if (ContentElement == null)

@@ -94,7 +94,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			void ContentCursor.Skip()
 			{
-				iterator.Advance();
+				iterator.Skip();
 			}
 
 			FoElement ContentCursor.Element { get { return iterator.Element; } }
@@ -423,7 +423,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			InlineArea flow = new InlineArea( this, element, properties.Context, cursor.Element );
 			BreakFlag result = flow.Format( state, position );
 
-			if( position.Sequence.HasMore() == false )
+			if( position.Sequence.IsFinished() == false )
 			{
 				// Once the sequence is exhausted, keep constraints on the last chain are switched
 				// off, so nothing is held back for a following column or page.
@@ -435,7 +435,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			float breakPosition = (parent.Parent as BalancedColumnArea).BreakPosition;
 			// The trailing flag is true when more content exists but belongs to a section with a
 			// different span.
-			Split[] splits = state.Floats.FindSplits( out breakPosition, position.Sequence.HasMore() && !((ContentCursor)position).IsFinished(), flow );
+			Split[] splits = state.Floats.FindSplits( out breakPosition, position.Sequence.IsFinished() && !((ContentCursor)position).IsFinished(), flow );
 			bool handled = false;
 			bool forced = false;
 			if( splits != null )
@@ -476,7 +476,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 								foreach( AlignmentContext moved in (areaSplit.Content as InlineArea).Floats )
 									(moved.Parent.Children as System.Collections.ArrayList).Remove( moved );
 
-								position.Sequence.IsFinished = rest.IsFinished;
+								position.Sequence.IsCompleted = rest.IsCompleted;
 								
 								if( properties.Context.Markers is ContentMarkerState )
 									(properties.Context.Markers as ContentMarkerState).state = (parent.Parent as BalancedColumnArea).PendingSplit.SplitKind;

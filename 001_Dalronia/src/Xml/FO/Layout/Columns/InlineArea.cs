@@ -530,9 +530,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
             {
                 do
                 {
-                    iterator.Advance();
+                    iterator.Skip();
                 }
-                while (iterator.HasMore());
+                while (iterator.IsFinished());
             }
 
             // added rels
