@@ -371,13 +371,13 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				}
 			}
 
-			double start = -area.ContentBounds.CrossEnd;
-			double end = area.ContentBounds.CrossEnd;
+			double start = -area.FlowRange.CrossEnd;
+			double end = area.FlowRange.CrossEnd;
 
 			foreach( RelativePosition floating in area.Floats )
 				floating.AdjustSpan( area, ref start, ref end );
 
-			shift = Math.Min( shift, area.ContentBounds.CrossStart - start );
+			shift = Math.Min( shift, area.FlowRange.CrossStart - start );
 			for( int i = 0; i < area.Children.Count; i++ )
 			{
 				AreaBase child = items[i] as AreaBase;
@@ -387,8 +387,8 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				}
 			}
 
-			area.Transform.Y -= shift;
-			area.Builder.AfterEdge -= shift;
+			area.RelativeOffset.Y -= shift;
+			area.Placement.AfterEdge -= shift;
 
 			area.ApplyFloatOffsets();
 		}

@@ -396,7 +396,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public IAreaBehavior Flags
+        public IAreaBehavior Behavior
         {
             get
             {
@@ -404,7 +404,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public Dalronia.Core.Orientation WritingDirection
+        public Dalronia.Core.Orientation BlockProgression
         {
             get
             {
@@ -412,7 +412,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public AreaKind Role
+        public AreaKind Display
         {
             get
             {
@@ -420,7 +420,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public bool IsBreakable
+        public bool IsFloating
         {
             get
             {
@@ -428,7 +428,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public bool IsReplaced
+        public bool IsRelative
         {
             get
             {
@@ -444,7 +444,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public bool IsSuppressed
+        public bool CanBreak
         {
             get
             {
@@ -452,7 +452,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public bool HasLeadingBreak
+        public bool CanStretch
         {
             get
             {
@@ -468,7 +468,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public Dalronia.Xml.FO.Borders.FlowBox Bounds
+        public Dalronia.Xml.FO.Borders.FlowBox ContentArea
         {
             get
             {
@@ -476,7 +476,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public Dalronia.Xml.FO.Borders.FlowBox ContentBounds
+        public Dalronia.Xml.FO.Borders.FlowBox FlowRange
         {
             get
             {
@@ -492,7 +492,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public Dalronia.Xml.FO.Borders.FlowBox LayoutBounds
+        public Dalronia.Xml.FO.Borders.FlowBox ClipRange
         {
             get
             {
@@ -500,7 +500,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public BlockProperties Context
+        public BlockProperties Properties
         {
             get
             {
@@ -508,7 +508,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public ContentCursor BuildNodes(LayoutState context, ContentCursor parentCursor)
+        public ContentCursor CreateCursor(LayoutState context, ContentCursor parentCursor)
         {
             ContentIterator.BufferedContentIterator iterator = contentElement.CreateLayoutItem(context, parentCursor) as ContentIterator.BufferedContentIterator;
 
@@ -583,7 +583,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             return null;
         }
 
-        public Placement Builder
+        public Placement Placement
         {
             get
             {
@@ -761,7 +761,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public bool ResolveFloats(LayoutState context, bool final)
+        public bool Complete(LayoutState context, bool final)
         {
             // Floats are moved from their current parent into this area's children before
             // resolution. This means Floats must be set, which Format does.
@@ -804,9 +804,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
                 if (!keepHeight)
                 {
-                    if (ContentBounds.CrossExtent < column.Placement.OuterArea.CrossExtent)
+                    if (FlowRange.CrossExtent < column.Placement.OuterArea.CrossExtent)
                     {
-                        ContentBounds.CrossEnd += (column.Placement.OuterArea.CrossExtent - ContentBounds.CrossExtent);
+                        FlowRange.CrossEnd += (column.Placement.OuterArea.CrossExtent - FlowRange.CrossExtent);
                     }
 
                     LayoutHelper.DistributeHeight(this, region.Element, column.Items);
@@ -834,11 +834,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
             renderer.Render(this, origin);
         }
 
-        public void BeginRender(Dalronia.Xml.FO.Core.Formatting.Backgrounds.BackgroundPainter painter, Dalronia.Core.Point2D origin)
+        public void PaintBackground(Dalronia.Xml.FO.Core.Formatting.Backgrounds.BackgroundPainter painter, Dalronia.Core.Point2D origin)
         {
         }
 
-        public void EndRender(Dalronia.Xml.FO.Core.Formatting.Backgrounds.BorderRenderer painter, Dalronia.Core.Point2D origin)
+        public void DrawCellBorder(Dalronia.Xml.FO.Core.Formatting.Backgrounds.BorderRenderer painter, Dalronia.Core.Point2D origin)
         {
         }
 
@@ -851,7 +851,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
         }
 
         
-        public double EmSize 
+        public double FontSize 
         {
             get
             {
@@ -859,7 +859,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public Dalronia.Drawing.Fonts.IFont Background
+        public Dalronia.Drawing.Fonts.IFont Font
         {
             get
             {
@@ -867,7 +867,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public int Depth
+        public int ChildCount
         {
             get
             {
@@ -875,7 +875,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public Dalronia.Core.Offset Transform
+        public Dalronia.Core.Offset RelativeOffset
         {
             get
             {
@@ -883,7 +883,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             }
         }
 
-        public Dalronia.Xml.FO.Borders.FlowBox ShiftExtentForward(Dalronia.Xml.FO.Borders.FlowBox box)
+        public Dalronia.Xml.FO.Borders.FlowBox ToOuter(Dalronia.Xml.FO.Borders.FlowBox box)
         {
             // d1 is this area's offset within the parent content. Forward moves a box into this
             // area's frame and Backward moves it back out.
@@ -898,7 +898,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             return box;
         }
 
-        public Dalronia.Xml.FO.Borders.FlowBox ShiftExtentBackward(Dalronia.Xml.FO.Borders.FlowBox box)
+        public Dalronia.Xml.FO.Borders.FlowBox ToInner(Dalronia.Xml.FO.Borders.FlowBox box)
         {
             double d1 = area.CrossStart - parent.ContentBounds.CrossStart;
 
