@@ -182,7 +182,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsInline
+		bool AlignmentContext.IsFloating
 		{
 			get
 			{
@@ -190,7 +190,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsBlock
+		bool AlignmentContext.IsRelative
 		{
 			get
 			{
@@ -198,7 +198,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsContainer
+		bool AlignmentContext.IsPositioned
 		{
 			get
 			{
@@ -206,7 +206,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public bool KeepTogetherFlag
+		public bool CanBreak
 		{
 			get
 			{
@@ -219,7 +219,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		}
 
 
-		public bool KeepWithNextFlag
+		public bool CanStretch
 		{
 			get
 			{
@@ -239,7 +239,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Start2
+		FlowBox AlignmentContext.ContentArea
 		{
 			get
 			{
@@ -247,7 +247,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Content2
+		FlowBox AlignmentContext.FlowRange
 		{
 			get
 			{
@@ -263,7 +263,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Finish
+		FlowBox AlignmentContext.ClipRange
 		{
 			get
 			{
@@ -484,12 +484,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.AdjustStart (FlowBox box)
+		FlowBox AlignmentContext.ToOuter (FlowBox box)
 		{
 			return box;
 		}
 
-		FlowBox AlignmentContext.AdjustEnd (FlowBox box)
+		FlowBox AlignmentContext.ToInner (FlowBox box)
 		{
 			return box;
 		}
@@ -1008,7 +1008,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsInline
+		bool AlignmentContext.IsFloating
 		{
 			get
 			{
@@ -1016,7 +1016,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsBlock
+		bool AlignmentContext.IsRelative
 		{
 			get
 			{
@@ -1024,7 +1024,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsContainer
+		bool AlignmentContext.IsPositioned
 		{
 			get
 			{
@@ -1032,7 +1032,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.KeepTogetherFlag
+		bool AlignmentContext.CanBreak
 		{
 			get
 			{
@@ -1040,7 +1040,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.KeepWithNextFlag
+		bool AlignmentContext.CanStretch
 		{
 			get
 			{
@@ -1056,7 +1056,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Start2
+		FlowBox AlignmentContext.ContentArea
 		{
 			get
 			{
@@ -1064,7 +1064,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Content2
+		FlowBox AlignmentContext.FlowRange
 		{
 			get
 			{
@@ -1072,7 +1072,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FoElement AlignmentContext.Element2
+		FoElement AlignmentContext.Element
 		{
 			get
 			{
@@ -1080,7 +1080,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Finish
+		FlowBox AlignmentContext.ClipRange
 		{
 			get
 			{
@@ -1205,7 +1205,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public int Depth
+		public int ChildCount
 		{
 			get
 			{
@@ -1213,7 +1213,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public Offset Origin
+		public Offset RelativeOffset
 		{
 			get
 			{
@@ -1221,12 +1221,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.AdjustStart (FlowBox box)
+		FlowBox AlignmentContext.ToOuter (FlowBox box)
 		{
 			return box;
 		}
 
-		FlowBox AlignmentContext.AdjustEnd (FlowBox box)
+		FlowBox AlignmentContext.ToInner (FlowBox box)
 		{
 			return box;
 		}
