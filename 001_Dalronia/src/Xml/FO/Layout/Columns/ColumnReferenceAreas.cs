@@ -1036,7 +1036,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsRelative
+		bool AlignmentContext.IsFloating
 		{
 			get
 			{
@@ -1044,7 +1044,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsFixed
+		bool AlignmentContext.IsRelative
 		{
 			get
 			{
@@ -1052,7 +1052,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.UsesHorizontal
+		bool AlignmentContext.IsPositioned
 		{
 			get
 			{
@@ -1060,7 +1060,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.HasNoContent
+		bool AlignmentContext.CanBreak
 		{
 			get
 			{
@@ -1068,7 +1068,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		bool AlignmentContext.IsComplete
+		bool AlignmentContext.CanStretch
 		{
 			get
 			{
@@ -1084,7 +1084,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.StartEdge
+		FlowBox AlignmentContext.ContentArea
 		{
 			get
 			{
@@ -1092,7 +1092,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.EndEdge
+		FlowBox AlignmentContext.FlowRange
 		{
 			get
 			{
@@ -1100,7 +1100,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public Placement Extent
+		public Placement Placement
 		{
 			get
 			{
@@ -1116,7 +1116,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		FlowBox AlignmentContext.Bounds
+		FlowBox AlignmentContext.ClipRange
 		{
 			get
 			{
@@ -1264,7 +1264,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		/// and 470. The two must stay inverse; the box is cloned so the caller's box is left as it
 		/// was.
 		/// </summary>
-		FlowBox AlignmentContext.ShiftStart(FlowBox box)
+		FlowBox AlignmentContext.ToOuter(FlowBox box)
 		{
 			double offset = 0;
 			BalancedColumnArea columns = parent as BalancedColumnArea;
@@ -1278,7 +1278,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			return box;
 		}
 
-		FlowBox AlignmentContext.ShiftEnd(FlowBox box)
+		FlowBox AlignmentContext.ToInner(FlowBox box)
 		{
 			double offset = 0;
 			BalancedColumnArea columns = parent as BalancedColumnArea;
