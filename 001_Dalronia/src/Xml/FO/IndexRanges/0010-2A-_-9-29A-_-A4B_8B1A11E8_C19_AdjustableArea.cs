@@ -101,7 +101,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			TableLayout table = parentArea.Parent.Parent as TableLayout;
             // Any Type other than 3 paints the background here; Type 3 defers to the base
             // painting.
-            if (table.Element3[ElementNames.BorderCollapseAttribute].Type != 3)
+            if (table.Element[ElementNames.BorderCollapseAttribute].Type != 3)
             {
                 int i = (parentArea as Row).ColumnIndex;
                 CollapsedBorderBox.BorderGridBuilder builder = table.Grid as CollapsedBorderBox.BorderGridBuilder;
@@ -132,7 +132,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
 			TableLayout table = parentArea.Parent.Parent as TableLayout;
             // Cell borders are drawn here only for Type 3, and only when some spacing is set.
-            if (table.Element3[ElementNames.BorderCollapseAttribute].Type == 3 && areaLayout.Spacing != BoxSpacing.None)
+            if (table.Element[ElementNames.BorderCollapseAttribute].Type == 3 && areaLayout.Spacing != BoxSpacing.None)
             {
                 renderer.DrawCellBorder(origin, areaLayout.OuterBox, areaLayout.ContentBox, areaLayout.Spacing);
             }

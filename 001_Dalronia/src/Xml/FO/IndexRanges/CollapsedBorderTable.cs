@@ -37,7 +37,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
         #endregion
 
-        public override void Paint(BorderRenderer renderer, Point2D origin) {
+        public override void DrawCellBorder(BorderRenderer renderer, Point2D origin) {
             renderer.DrawCollapsedBorders(this, origin);
         }
 
@@ -97,7 +97,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             }
         }
 
-        public override AreaKindType BreakAfter {
+        public override AreaKindType Display {
             get { return AreaKind.Table; }
         }
 

@@ -30,9 +30,9 @@ namespace Dalronia.Xml.FO.IndexRanges
     {
     }
 
-    public override void Paint(BorderRenderer renderer, Point2D origin)
+    public override void DrawCellBorder(BorderRenderer renderer, Point2D origin)
     {
-      if (Element3[XslFoSchema.BorderCollapseAttribute].Type != 3)
+      if (Element[XslFoSchema.BorderCollapseAttribute].Type != 3)
       {
         renderer.DrawSimpleBorders(this, origin);
       }
@@ -48,14 +48,14 @@ namespace Dalronia.Xml.FO.IndexRanges
 
     protected override void ResetLayout()
     {
-      if (Element3[XslFoSchema.BorderCollapseAttribute].Type == 3)
+      if (Element[XslFoSchema.BorderCollapseAttribute].Type == 3)
         return;
       areaLayout.Lengths = grid.Padding;
     }
 
     protected override BoxSpacing CreateOuterArea()
     {
-      if (Element3[XslFoSchema.BorderCollapseAttribute].Type != 3)
+      if (Element[XslFoSchema.BorderCollapseAttribute].Type != 3)
         return BoxSpacing.None;
       // The outer area is built from the table's own collapsed borders. Their widths are halves
       // written back by BorderGrid.UpdateOwnerSides and UpdateOwnerBeforeAfter.
@@ -76,7 +76,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
     protected override void AppendBackground(BackgroundPainter painter, Point2D origin)
     {
-      if (Element3[XslFoSchema.BorderCollapseAttribute].Type == 3)
+      if (Element[XslFoSchema.BorderCollapseAttribute].Type == 3)
         return;
       Point2D start = new Point2D(origin.X, origin.Y);
       // Enumerators are disposed in finally blocks, just as foreach would do.
@@ -130,7 +130,7 @@ namespace Dalronia.Xml.FO.IndexRanges
       }
     }
 
-    public override AreaKindType BreakAfter
+    public override AreaKindType Display
     {
       get
       {
@@ -264,7 +264,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
       public override void OnSplitRows(int rowIndex)
       {
-        if (this.Owner.Element3[XslFoSchema.BorderCollapseAttribute].Type == 3)
+        if (this.Owner.Element[XslFoSchema.BorderCollapseAttribute].Type == 3)
           return;
         // Borders are rebuilt from the table and its cells, because earlier resolution overwrote
         // lengths and styles on the cached copies.
@@ -300,7 +300,7 @@ namespace Dalronia.Xml.FO.IndexRanges
       /// </summary>
       public override void OnSplit(int rowIndex)
       {
-        if (this.Owner.Element3[XslFoSchema.BorderCollapseAttribute].Type == 3)
+        if (this.Owner.Element[XslFoSchema.BorderCollapseAttribute].Type == 3)
           return;
         BoxSpacing tableBorders = BoxSpacing.Create((Area) this.TableArea, true, (byte) 0, 4);
         TableLayout.TableGrid.GridRow row = this.gridRows[rowIndex];

@@ -399,7 +399,7 @@ internal class TableBox : ISplittable, Area {
         // extent, which is known only after the table has been formatted.
         if( caption != null && table != null && captionSide == 4) {
 
-            caption.CaptionOffset = table.Area2.FinalArea.MainExtent;	
+            caption.CaptionOffset = table.Placement.FinalArea.MainExtent;	
         }
 
         double width  = 0;
@@ -415,16 +415,16 @@ internal class TableBox : ISplittable, Area {
             case 1: 
             case 2: { 
 
-                width  = (caption != null ? caption.LayoutBox.FinalArea.CrossExtent : 0) + (table != null ? table.Area2.FinalArea.CrossExtent : 0);
-                height = Math.Max( (caption != null ? caption.LayoutBox.FinalArea.MainExtent : 0), (table != null ? table.Area2.FinalArea.MainExtent : 0));
+                width  = (caption != null ? caption.LayoutBox.FinalArea.CrossExtent : 0) + (table != null ? table.Placement.FinalArea.CrossExtent : 0);
+                height = Math.Max( (caption != null ? caption.LayoutBox.FinalArea.MainExtent : 0), (table != null ? table.Placement.FinalArea.MainExtent : 0));
 
                 break;
             }
             case 3: 
             case 4: { 
 
-                height = (caption != null ? caption.LayoutBox.FinalArea.MainExtent : 0) + (table != null ? table.Area2.FinalArea.MainExtent : 0);
-                width  = Math.Max( (caption != null ? caption.LayoutBox.FinalArea.CrossExtent : 0), (table != null ? table.Area2.FinalArea.CrossExtent : 0));
+                height = (caption != null ? caption.LayoutBox.FinalArea.MainExtent : 0) + (table != null ? table.Placement.FinalArea.MainExtent : 0);
+                width  = Math.Max( (caption != null ? caption.LayoutBox.FinalArea.CrossExtent : 0), (table != null ? table.Placement.FinalArea.CrossExtent : 0));
 
                 break;
             }
@@ -647,13 +647,13 @@ internal class TableBox : ISplittable, Area {
                 // children again each time it runs.
                 case 1: {
 
-                    area1.BlockStart += area0.LayoutBox.FinalArea.CrossExtent; 
+                    area1.Offset += area0.LayoutBox.FinalArea.CrossExtent; 
 
                     break;
                 }
                 case 2: {
 
-                    area0.Position2 += area1.Area2.FinalArea.CrossExtent;	
+                    area0.Position2 += area1.Placement.FinalArea.CrossExtent;	
 
                     break;
                 }

@@ -76,8 +76,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
         /// <summary>
         /// Row borders are drawn after the base painting, so they lie over it.
         /// </summary>
-        public override void Paint(BorderRenderer renderer, Point2D origin) {
-            base.Paint(renderer, origin);
+        public override void DrawCellBorder(BorderRenderer renderer, Point2D origin) {
+            base.DrawCellBorder(renderer, origin);
 
             renderer.DrawRowBorders(this); 
         }
@@ -86,7 +86,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
         #region Properties
 
-        public override AreaKindType BreakAfter {
+        public override AreaKindType Display {
             get {
                 return AreaKind.Table;
             }

@@ -100,7 +100,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 		{
 		}
 
-		public FoElement Element3
+		public FoElement Element
 		{
 			get
 			{
@@ -315,7 +315,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		public virtual IAreaBehavior BreakBefore
+		public virtual IAreaBehavior Behavior
 		{
 			get
 			{
@@ -323,7 +323,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		public virtual AreaKind BreakAfter
+		public virtual AreaKind Display
 		{
 			get
 			{
@@ -334,11 +334,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 		/**
 		 * @return the directionality of this table.
 		 */
-		public Orientation ContainerBox
+		public Orientation BlockProgression
 		{
 			get
 			{
 				return writingMode;
+			}
+		}
+
+		bool IArea.IsFloating
+		{
+			get
+			{
+				return false;
 			}
 		}
 
@@ -350,15 +358,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		bool IArea.IsFixed
-		{
-			get
-			{
-				return false;
-			}
-		}
-
-		bool IArea.UsesHorizontal
+		bool IArea.IsPositioned
 		{
 			get
 			{
@@ -366,7 +366,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		bool IArea.HasNoContent
+		bool IArea.CanBreak
 		{
 			get
 			{
@@ -374,7 +374,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		bool IArea.IsComplete
+		bool IArea.CanStretch
 		{
 			get
 			{
@@ -390,7 +390,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		FlowBox IArea.InnerArea
+		FlowBox IArea.ContentArea
 		{
 			get
 			{
@@ -398,7 +398,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		public FlowBox AreaSpan
+		public FlowBox FlowRange
 		{
 			get { return areaLayout.OuterArea; }
 			set
@@ -407,7 +407,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		FlowBox IArea.Bounds
+		FlowBox IArea.ClipRange
 		{
 			get
 			{
@@ -1112,7 +1112,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						int endColumn = column.SpanCount + j < grid.ColumnCountValue ?
 							column.SpanCount + j : grid.ColumnCountValue;
 						double offsetEnd = grid.columnPositions[endColumn] - areaLayout.BorderArea.Start;
-						FlowBox columnArea = FlowBox.Create(ContainerBox,
+						FlowBox columnArea = FlowBox.Create(BlockProgression,
 							areaLayout.BorderArea.CrossStart,
 							areaLayout.BorderArea.CrossEnd,
 							-offsetStart, offsetEnd);
@@ -1196,7 +1196,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 			if(flag1)
 			{
-				space.Add += BlockStart -
+				space.Add += Offset -
 				areaLayout.ResolvedOuterArea.CrossStart -
 				space.Combine(areaLayout.ResolvedSpacing.BlockBefore,
 				areaLayout.ResolvedLengths.Before, beforeSpace, flag2);
@@ -1215,7 +1215,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 			else
 			{
-				space.Add += BlockStart -
+				space.Add += Offset -
 				areaLayout.ResolvedOuterArea.CrossStart + space.Combine(areaLayout.ResolvedSpacing.BlockAfter,
 				areaLayout.ResolvedLengths.After, afterSpace,
 				flag2);
@@ -1689,7 +1689,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		public virtual void Paint(BorderRenderer renderer, Point2D position)
+		public virtual void DrawCellBorder(BorderRenderer renderer, Point2D position)
 		{
 			if((object)areaLayout.Lengths != (object)BoxSpacing.None)
 			{
@@ -1714,7 +1714,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		public double BlockStart
+		public double Offset
 		{
 			get
 			{
@@ -1766,7 +1766,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		public Placement Area2
+		public Placement Placement
 		{
 			get
 			{
@@ -1774,7 +1774,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		FlowBox IArea.ToLocal(FlowBox box)
+		FlowBox IArea.ToOuter(FlowBox box)
 		{
 			var n00 = blockOffset - parent.AreaSpan.CrossStart;
 			box = box.Clone();
@@ -1783,7 +1783,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			return box;
 		}
 
-		FlowBox IArea.ToGlobal(FlowBox box)
+		FlowBox IArea.ToInner(FlowBox box)
 		{
 			double n00 = blockOffset - parent.AreaSpan.CrossStart;
 			box = box.Clone();
@@ -2046,9 +2046,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 				gridRows = new GridRowList();
 
 				GridRowGroup group;
-				if(table.Element3.Count(XslFoSchema.TableHeaderElement) > 0)
+				if(table.Element.Count(XslFoSchema.TableHeaderElement) > 0)
 				{
-					AddBody(RowCount, table.Element3[0, XslFoSchema.TableHeaderElement]);
+					AddBody(RowCount, table.Element[0, XslFoSchema.TableHeaderElement]);
 					headerIndex = RowCount - 1;
 
 					if(rowGroups.Count > 0)
@@ -2060,9 +2060,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				int i = rowGroups.Count;
 				//add all the fo: elements to the rows
-				for(int j = table.Element3.Count(XslFoSchema.TableBodyElement), k = 0; k < j; k++)
+				for(int j = table.Element.Count(XslFoSchema.TableBodyElement), k = 0; k < j; k++)
 				{
-					AddBody(RowCount, table.Element3[k, XslFoSchema.TableBodyElement]);
+					AddBody(RowCount, table.Element[k, XslFoSchema.TableBodyElement]);
 				}
 
 				bool noBody = i == rowGroups.Count;
@@ -2076,9 +2076,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				footerIndex = RowCount;
 
-				if(table.Element3.Count(XslFoSchema.TableFooterElement) > 0)
+				if(table.Element.Count(XslFoSchema.TableFooterElement) > 0)
 				{
-					AddBody(RowCount, table.Element3[0, XslFoSchema.TableFooterElement]);
+					AddBody(RowCount, table.Element[0, XslFoSchema.TableFooterElement]);
 					GridRowGroup row = rowGroups[rowGroups.Count - 1] as GridRowGroup;
 					(row.Rows[row.Rows.Count - 1] as GridRow).IsRowEndMarked = true;
 
@@ -2489,7 +2489,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 			private void ApplyColumnVisibility()
 			{
-				int j = table.Element3.Count(XslFoSchema.TableColumnElement);
+				int j = table.Element.Count(XslFoSchema.TableColumnElement);
 				if(j > 0)
 				{
 					BuildColumnSpecs();
@@ -2539,7 +2539,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			private void BuildColumnSpecs()
 			{
 				spanRows = new ArrayList();
-				int j = table.Element3.Count(XslFoSchema.TableColumnElement);
+				int j = table.Element.Count(XslFoSchema.TableColumnElement);
 
 				for(int i = 0; i < columnCount; i++)
 				{
@@ -2548,7 +2548,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				for(int i = 0; i < j; i++)
 				{
-					FoElement n0645 = table.Element3[i, XslFoSchema.TableColumnElement];
+					FoElement n0645 = table.Element[i, XslFoSchema.TableColumnElement];
 
 					//add the specifics provided in the column markers
 					int tempFirstcolumn = table.CellStyle.ResolveIntegerProperty(XslFoSchema.ColumnNumberAttribute,
@@ -2583,7 +2583,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				//add in the columns without an explicit column number
 				for(int i = 0; i < j; i++)
 				{
-					FoElement colNode = table.Element3[i, XslFoSchema.TableColumnElement];
+					FoElement colNode = table.Element[i, XslFoSchema.TableColumnElement];
 
 					if(table.CellStyle.ResolveIntegerProperty(XslFoSchema.ColumnNumberAttribute, colNode, -1,
 					false) == -1)
@@ -2663,20 +2663,20 @@ using Dalronia.Xml.FO.Layout.Markers;
 					double[] rd_width = null;
 
 					FlowBox cliprect, cliprect1;
-					if(table.AreaSpan == null)
+					if(table.FlowRange == null)
 					{
-						cliprect = FlowBox.Create(table.ContainerBox, 0d, 0d,
+						cliprect = FlowBox.Create(table.BlockProgression, 0d, 0d,
 						0d, remainingWidth);
-						table.Area2.Arrange(cliprect, table);
+						table.Placement.Arrange(cliprect, table);
 					}
-					else if(remainingWidth < table.AreaSpan.MainExtent)
+					else if(remainingWidth < table.FlowRange.MainExtent)
 					{
-						cliprect1 = FlowBox.Create(table.ContainerBox,
-						table.AreaSpan.CrossStart,
-						table.AreaSpan.CrossEnd,
-						table.AreaSpan.Start,
-						remainingWidth - table.AreaSpan.Start);
-						table.Area2.Arrange(cliprect1, table);
+						cliprect1 = FlowBox.Create(table.BlockProgression,
+						table.FlowRange.CrossStart,
+						table.FlowRange.CrossEnd,
+						table.FlowRange.Start,
+						remainingWidth - table.FlowRange.Start);
+						table.Placement.Arrange(cliprect1, table);
 					}
 					if(spanRows != null)
 					{
@@ -3027,9 +3027,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 			protected LayoutState CreateWidthScope(LayoutState n1D30)
 			{
 				FlowBox extra = n1D30.Leading.Clone(
-				table.ContainerBox);
+				table.BlockProgression);
 				FlowBox n1ct = n1D30.Trailing.Clone(
-				table.ContainerBox);
+				table.BlockProgression);
 				LayoutState bolc = new LayoutState(table.CellStyle.Context);
 				bolc.Initial = bolc.Working = bolc.Final =
 				new SpaceSpecifier();
@@ -3063,7 +3063,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			 */
 			protected virtual void Resolve()
 			{
-				gridBox = table.Area2.Lengths;
+				gridBox = table.Placement.Lengths;
 				if(rowGroups.Count == 0)
 				{
 					return;

@@ -480,7 +480,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
           Dalronia.Xml.FO.Formatting.Elements.TableAndCaption caption = OwnerElement as Dalronia.Xml.FO.Formatting.Elements.TableAndCaption;
           if (caption != null)
           {
-            caption.ProcessCaption(element.ContainerBox);
+            caption.ProcessCaption(element.BlockProgression);
           }
 
           SequenceModel = CreateSequence(element);
