@@ -1,3 +1,4 @@
+using AreaLayout = Dalronia.Xml.FO.Flow.Iterators.Placement;
 using SpaceState = Dalronia.Xml.FO.Flow.Iterators.SpaceSpecifier;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
@@ -88,7 +89,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    public BlockProperties Context {
+    public BlockProperties Properties {
 
         get {
             return properties;
@@ -128,7 +129,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    bool Area.IsRendered {
+    bool Area.IsFloating {
         get {
             return true;
         }
@@ -136,7 +137,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    public virtual IAreaBehavior DisplayMode {
+    public virtual IAreaBehavior Behavior {
 
         get { 
 
@@ -146,7 +147,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    public virtual AreaKind Kind {
+    public virtual AreaKind Display {
 
         get {
 
@@ -156,7 +157,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    public Orientation UnitScale {
+    public Orientation BlockProgression {
 
         get {
             return writingMode;
@@ -165,7 +166,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    bool Area.IsFloating {
+    bool Area.IsRelative {
 
         get {
 
@@ -174,7 +175,7 @@ internal class TableBox : ISplittable, Area {
     }
     //------------------------------------------------------------
 
-    bool Area.IsAbsolute {
+    bool Area.IsPositioned {
 
         get {
 
@@ -184,7 +185,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    bool Area.HasContent {
+    bool Area.CanBreak {
 
         get {
 
@@ -194,7 +195,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    bool Area.IsLastChild {
+    bool Area.CanStretch {
 
         get {
 
@@ -213,7 +214,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    FlowBox Area.ContentRange {
+    FlowBox Area.ContentArea {
 
         get {
 
@@ -223,7 +224,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    public FlowBox Extent {
+    public FlowBox FlowRange {
 
         get {
 
@@ -238,7 +239,17 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    FlowBox Area.Bounds {
+    Placement Area.Placement {
+
+        get {
+
+            return areaLayout;
+        }
+    }
+
+    //------------------------------------------------------------
+
+    FlowBox Area.ClipRange {
 
         get {
 
@@ -273,7 +284,7 @@ internal class TableBox : ISplittable, Area {
 
         LayoutHelper.AddStartChildren(state, this);
 
-        captionSide = DirectionalSideParser.GetSideCode( Element[ElementNames.CaptionSideAttribute], UnitScale);
+        captionSide = DirectionalSideParser.GetSideCode( Element[ElementNames.CaptionSideAttribute], BlockProgression);
 
         AreaIterator       item = null;
         TableColumnBox     caption = null;
@@ -640,7 +651,7 @@ internal class TableBox : ISplittable, Area {
             TableColumnBox area0 = children[0] as TableColumnBox;
             TableLayout area1 = children[1] as TableLayout;
 
-            switch( DirectionalSideParser.GetSideCode( Element[ElementNames.CaptionSideAttribute], UnitScale)) {
+            switch( DirectionalSideParser.GetSideCode( Element[ElementNames.CaptionSideAttribute], BlockProgression)) {
 
                 // With a caption on side 1 the table moves past the caption's cross extent. With
                 // side 2 the caption moves past the table's cross extent. Process moves the
@@ -777,7 +788,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    Dalronia.Xml.FO.Borders.FlowBox Area.ExtendStart( Dalronia.Xml.FO.Borders.FlowBox box) {
+    Dalronia.Xml.FO.Borders.FlowBox Area.ToOuter( Dalronia.Xml.FO.Borders.FlowBox box) {
 
         // The box is cloned first, so the caller's box is left unchanged. The parent must not be
         // null here, unlike in Process.
@@ -793,7 +804,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    Dalronia.Xml.FO.Borders.FlowBox Area.ExtendEnd( Dalronia.Xml.FO.Borders.FlowBox box) {
+    Dalronia.Xml.FO.Borders.FlowBox Area.ToInner( Dalronia.Xml.FO.Borders.FlowBox box) {
 
         double delta = (blockOffset - parent.Extent.CrossStart);
 

@@ -1,3 +1,4 @@
+using AreaLayout = Dalronia.Xml.FO.Flow.Iterators.Placement;
 using SpaceState = Dalronia.Xml.FO.Flow.Iterators.SpaceSpecifier;
 using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
 using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
