@@ -128,7 +128,9 @@ namespace Dalronia.Xml.FO
     {
         namespace Cursors
         {
-            using Pages;
+            using CursorItem = Dalronia.Xml.FO.Core.PageMasters.PageLayout;
+            using PageContext = Dalronia.Xml.FO.Borders.FlowBox;
+            using FormatConfig = Dalronia.Xml.FO.Formatting.FoOptions;
 
             internal interface ICursorSource
             {
@@ -156,6 +158,11 @@ namespace Dalronia.Xml.FO
 }
 namespace Dalronia.Xml
 {
+    using XmlContext = Dalronia.Xml.PropertyName;
+    using Factory = Dalronia.Xml.n00D4.Factory;
+    using ElementFactory = Dalronia.Xml.Parsing.IParserContext;
+    using IFoAttribute = Dalronia.Xml.FO.IAttributeValue;
+
     namespace Readers
     {
         #region Delegates
@@ -176,7 +183,7 @@ namespace Dalronia.Xml
         ElementFactory Factory { get; }
     }
 
-    internal interface IBooleanAttribute : IFoAttribute
+    internal interface IFactoryBooleanAttribute : IFoAttribute
     {
         bool Value { get; }
     }
