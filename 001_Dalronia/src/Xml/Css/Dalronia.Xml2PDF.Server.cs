@@ -928,7 +928,7 @@ namespace Dalronia.Fonts
     CffValueType Type { get; }
     CffValue Clone();
 
-    bool IsExecutable { get; }
+    bool IsTrue { get; }
     }
 
     /// <summary>
@@ -947,6 +947,10 @@ namespace Dalronia.Fonts
         Operator = 8,
         Mark = 9,
         Procedure = 10,
+        Numeric = Integer,
+        Stream = 11,
+        Type1Mode = 12,
+        Type2 = 13,
     }
 
     internal struct CffGlyphRef
@@ -965,7 +969,12 @@ namespace Dalronia.Fonts
         ByCode,
         ByName,
         ByUnicode,
+        ByIndex = ByCode,
+        GlyphId = 3,
+        ByGlyphId = GlyphId,
         }
+    public int Index { get { return Code; } set { Code = value; } }
+    public int Value { get { return Code; } set { Code = value; } }
     }
 
     internal delegate void NotifyHandler();

@@ -1,6 +1,7 @@
 namespace Dalronia.XML.Css {
     using Dalronia.Core;
     using System.Collections;
+    using n44B6Attribute = Dalronia.XML.UrlValue;
 
     internal class ListStyle {
         public class Image {

@@ -64,7 +64,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			objects.Add(new PathSegment2(end.X, PathCommand.LineTo));
 			objects.Add(new PathSegment2(end.Y, PathCommand.None));
 			objects.Add(new PathSegment2(null, PathCommand.End));
-			if (Glow.n328D != 2)
+			if (Glow.EndArrowType != 2)
 				AddArrowHeads(objects);
 			if (Path == null)
 				Path = new PathShape();
@@ -84,7 +84,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		private void AddArrowHeads(ArrayList segments)
 		{
 			// Only type 3 adds a head; other values add nothing.
-			int arrowType = Glow.n328D;
+			int arrowType = Glow.EndArrowType;
 			switch (arrowType)
 			{
 				case 3:
@@ -144,10 +144,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			double x2 = ToLength(to.X);
 			double y2 = ToLength(to.Y);
 
-			area.n0176 = x1;
-			area.n0177 = y1;
-			area.n0178 = x2;
-			area.n0179 = y2;
+			area.Left = x1;
+			area.Bottom = y1;
+			area.Right = x2;
+			area.Top = y2;
 
 			if (area.Width == 0)
 				area.Right += 3 * ToLength(CornerRadius);

@@ -63,7 +63,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				{
 					// For this kind of element a pica width above 1 is truncated to whole units
 					// instead of being converted.
-					if (cWidth.Unit == LengthUnit.Pica && DrawingElement.n3274(this) && cWidth.Value > 1)
+					if (cWidth.Unit == LengthUnit.Pica && DrawingElement.ContainsLinkTarget(this) && cWidth.Value > 1)
 						width = (int)cWidth.Value;
 					else
 						width = cWidth.GetLength(LengthUnit.Pica,null);
@@ -76,7 +76,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			{
 				if (cHeight.Unit != LengthUnit.None)
 				{
-					if (cHeight.Unit == LengthUnit.Pica && DrawingElement.n3274(this) && cHeight.Value > 1)
+					if (cHeight.Unit == LengthUnit.Pica && DrawingElement.ContainsLinkTarget(this) && cHeight.Value > 1)
 						height = (int)cHeight.Value;
 					else
 						height = cHeight.GetLength(LengthUnit.Pica,null);
@@ -161,7 +161,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				// group leave it unchanged until Transform is set again.
 				if (transform == null)
 				{
-					if (Parent == null || Parent.Name.n0BA5 != VmlSchema.Group.n0BA5)
+					if (Parent == null || Parent.Name.Id != VmlSchema.Group.Id)
 					{
 						// Outside a group the matrix is cached here and returned at once.
 						return transform = VmlHelper.CreateMatrix(Offset, Extent, Bounds);
@@ -200,7 +200,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			{
 				// Ids 139 and 137 carry the extent and offset pairs, and 701 sets Default when its
 				// value's type is 2.
-				switch (((QualifiedName)attr.Key).n0BA5)
+				switch (((QualifiedName)attr.Key).Id)
 				{
 					case 139:
 						extent = (CoordinatePair)attr.Value;
@@ -222,11 +222,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			// Shape templates are registered before the other children are initialised so lookups
 			// made during their Init find them.
 			foreach (FormulaShape node in Children)
-				if(node.Name.n0BA5 == VmlSchema.ShapeType.n0BA5)
+				if(node.Name.Id == VmlSchema.ShapeType.Id)
 					RegisterChild(node);
 
 			foreach (FormulaShape node in Children)
-				if (node.Name.n0BA5 != VmlSchema.ShapeType.n0BA5)
+				if (node.Name.Id != VmlSchema.ShapeType.Id)
 					node.Init();
 		}
 
@@ -250,7 +250,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			foreach (FormulaShape child in Children)
 			{
 				// Templates and style elements only supply data and are never drawn.
-				if (child.Name.n0BA5 != VmlSchema.ShapeType.n0BA5 && child.Name.n0BA5 != VmlSchema.VmlStyle.n0BA5)
+				if (child.Name.Id != VmlSchema.ShapeType.Id && child.Name.Id != VmlSchema.VmlStyle.Id)
 					child.Render(writer);
 			}
 		}

@@ -6,6 +6,8 @@ namespace Dalronia.Xml.n00D4
 	using ElementName = Dalronia.Xml.PropertyName;
 	using ContentNode = Dalronia.Xml.IDocumentElement;
 	using ResolveContext = Dalronia.Xml.n00D4.LengthContext;
+	using n25EF = Dalronia.Xml.n00D4.ElementFactory;
+	using n243E = Dalronia.Xml.n00D4.AttributeFactory;
 
 	/// <summary>
 	/// Реализует базовый функционал создания и разбора элементов xml-документа
@@ -277,7 +279,7 @@ namespace Dalronia.Xml.n00D4
 						}
 						else 
 						{
-							Dalronia.Xml.n2551.n265E ff = o as Dalronia.Xml.n2551.n265E;
+							Dalronia.Xml.Parsing.ElementBuilder ff = o as Dalronia.Xml.Parsing.ElementBuilder;
 							if (ff != null) 
 							{
 								return ff.Invoke(key, null, this, null) as ContentNode;
@@ -299,7 +301,7 @@ namespace Dalronia.Xml.n00D4
 			// The local name is used, so a namespace prefix does not affect which handler or table
 			// entry is chosen.
 			ElementName key = this.ElementNameTable[this.xmlReader.LocalName];
-			object fac = key.n2552;
+			object fac = key.Value;
 
 			if (fac != null) 
 			{
@@ -310,7 +312,7 @@ namespace Dalronia.Xml.n00D4
 				}
 				else 
 				{
-					Dalronia.Xml.n2551.n265E ff = fac as Dalronia.Xml.n2551.n265E;
+					Dalronia.Xml.Parsing.ElementBuilder ff = fac as Dalronia.Xml.Parsing.ElementBuilder;
 					if (ff != null) 
 					{
 						return ff.Invoke(key, parent, this, state); 
@@ -325,7 +327,7 @@ namespace Dalronia.Xml.n00D4
 		{
 			// Text nodes are keyed by the reader's Name, whereas elements above use LocalName.
 			ElementName key = this.ElementNameTable[this.xmlReader.Name];
-			object fac = key.n2552;
+			object fac = key.Value;
 
 			if (fac != null) 
 			{
@@ -336,7 +338,7 @@ namespace Dalronia.Xml.n00D4
 				}
 				else 
 				{
-                    Dalronia.Xml.n2551.n265E ff = fac as Dalronia.Xml.n2551.n265E;
+                    Dalronia.Xml.Parsing.ElementBuilder ff = fac as Dalronia.Xml.Parsing.ElementBuilder;
 					if (ff != null) 
 					{
 						return ff.Invoke(key, parent, this, state); 

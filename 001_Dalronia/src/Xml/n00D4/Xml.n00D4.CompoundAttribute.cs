@@ -7,7 +7,7 @@ namespace Dalronia.Xml.n00D4
 
 	/// <summary>
 	/// Base for a property made of several sub-values, stored in one array indexed by
-	/// PropertyName.Index. Each index must be below the length set by the subclass, or the indexer
+	/// PropertyName.Id. Each index must be below the length set by the subclass, or the indexer
 	/// throws.
 	/// </summary>
 	internal abstract class CompoundAttribute : IPropertyValue, IAttributeCollection
@@ -76,7 +76,7 @@ namespace Dalronia.Xml.n00D4
 		#region IAttributeCollection Members
 		public void Add(PropertyName name, IPropertyValue value)
 		{
-			items[name.Index] = value;
+			items[name.Id] = value;
 		}
 
 		public int Count
@@ -89,18 +89,18 @@ namespace Dalronia.Xml.n00D4
 
 		public void Remove(PropertyName name)
 		{
-			items[name.Index] = null;
+			items[name.Id] = null;
 		}
 
 		public IPropertyValue this[PropertyName name]
 		{
 			get
 			{
-				return items[name.Index];
+				return items[name.Id];
 			}
 			set
 			{
-				items[name.Index] = value;
+				items[name.Id] = value;
 			}
 		}
 
