@@ -3,6 +3,8 @@ using System.Xml;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.EnterpriseServices;
 using Dalronia.Xml;
+using ParseContext = Dalronia.Xml.XmlLoader;
+using n1B7AAttribute = Dalronia.Xml.StringAttribute;
 
 namespace Dalronia.Xml
 {
@@ -38,17 +40,17 @@ namespace Dalronia.Xml
 		{
 			// Clears every slot first, so an attribute missing on this element never keeps a value
 			// left over from an earlier element. After this call no property returns null.
-			ResetAttributes();
+			InitDefaults();
 		  string value = "";
 		  // A missing attribute (null) and an empty one ("") are treated the same: the slot keeps
-		  // the empty holder made by ResetAttributes.
+		  // the empty holder made by InitDefaults.
 		  value = reader.GetAttribute( "xlink:type" );
 		  
 		  if( value != null )
 		  {
 		  	if( value.Length != 0 )
 		  	{
-		  		TypeAttribute = new n1B7AAttribute( n274A, value );
+		  		TypeAttribute = new n1B7AAttribute( context, value );
 		  	}
 		  }
 		  
@@ -58,7 +60,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		HrefAttribute = new n1B7AAttribute( n274A, value );
+           		HrefAttribute = new n1B7AAttribute( context, value );
 		  	}
 		  }
            
@@ -68,7 +70,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		RoleAttribute = new n1B7AAttribute( n274A, value );
+           		RoleAttribute = new n1B7AAttribute( context, value );
 		  	}
 		  }
 
@@ -78,7 +80,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		ArcroleAttribute = new n1B7AAttribute( n274A, value );
+           		ArcroleAttribute = new n1B7AAttribute( context, value );
 		  	}
 		  }
  
@@ -88,7 +90,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		TitleAttribute = new n1B7AAttribute( n274A, value );
+           		TitleAttribute = new n1B7AAttribute( context, value );
 		  	}
 		  }
 
@@ -98,7 +100,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		ShowAttribute = new n1B7AAttribute( n274A, value );
+           		ShowAttribute = new n1B7AAttribute( context, value );
 		  	}
 		  }
 
@@ -108,7 +110,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		ActuateAttribute = new n1B7AAttribute( n274A, value );
+           		ActuateAttribute = new n1B7AAttribute( context, value );
 		  	}
 		  }
 
@@ -118,7 +120,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		LabelAttribute = new n1B7AAttribute( n274A, value );
+           		LabelAttribute = new n1B7AAttribute( context, value );
 		  	}
 		  }
 
@@ -128,7 +130,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		FromAttribute = new n1B7AAttribute( n274A, value );
+           		FromAttribute = new n1B7AAttribute( context, value );
 		  	}
 		  }
 
@@ -138,7 +140,7 @@ namespace Dalronia.Xml
 		  {
 		  	if( value.Length != 0 )
 		  	{
-           		ToAttribute = new n1B7AAttribute( n274A, value );
+           		ToAttribute = new n1B7AAttribute( context, value );
 		  	}
 		  }
 		}
@@ -147,18 +149,18 @@ namespace Dalronia.Xml
 		/// Every slot gets an empty holder, never null, so the property getters and ToString can
 		/// use Value without a null check.
 		/// </summary>
-		protected override void ResetAttributes( )
+		protected override void InitDefaults( )
 		{
-			TypeAttribute = new n1B7AAttribute( n274A );
-			HrefAttribute = new n1B7AAttribute( n274A );
-			RoleAttribute = new n1B7AAttribute( n274A );
-			ArcroleAttribute = new n1B7AAttribute( n274A );
-			TitleAttribute = new n1B7AAttribute( n274A );
-			ShowAttribute = new n1B7AAttribute( n274A );
-			ActuateAttribute = new n1B7AAttribute( n274A );
-			LabelAttribute = new n1B7AAttribute( n274A );
-			FromAttribute = new n1B7AAttribute( n274A );
-			ToAttribute = new n1B7AAttribute( n274A );
+			TypeAttribute = new n1B7AAttribute( context );
+			HrefAttribute = new n1B7AAttribute( context );
+			RoleAttribute = new n1B7AAttribute( context );
+			ArcroleAttribute = new n1B7AAttribute( context );
+			TitleAttribute = new n1B7AAttribute( context );
+			ShowAttribute = new n1B7AAttribute( context );
+			ActuateAttribute = new n1B7AAttribute( context );
+			LabelAttribute = new n1B7AAttribute( context );
+			FromAttribute = new n1B7AAttribute( context );
+			ToAttribute = new n1B7AAttribute( context );
 		}
 		
 		public n1B7AAttribute Type
@@ -249,7 +251,7 @@ namespace Dalronia.Xml
 		{
 			string text = "";
 			
-			// Relies on ResetAttributes having run, so that each slot exists and Value is never
+			// Relies on InitDefaults having run, so that each slot exists and Value is never
 			// null.
 			if( TypeAttribute.Value.Length != 0 )
 			{
