@@ -60,7 +60,7 @@ namespace Dalronia.Css {
 						case "'serif'":
 						case "serif":
 							isDefault = false;
-							families.Add(FontFamily.n1197);
+							families.Add(FontFamily.Serif);
 							break;
 						case "'sans-serif'":
 						case "'sans serif'":
@@ -72,17 +72,17 @@ namespace Dalronia.Css {
 						case "'cursive'":
 						case "cursive":
 							isDefault = false;
-							families.Add(FontFamily.n1198);
+							families.Add(FontFamily.Cursive);
 							break;
 						case "'fantasy'":
 						case "fantasy":
 							isDefault = false;
-							families.Add(FontFamily.n1199);
+							families.Add(FontFamily.Fantasy);
 							break;
 						case "'monospace'":
 						case "monospace":
 							isDefault = false;
-							families.Add(FontFamily.n119A);
+							families.Add(FontFamily.Monospace);
 							break;
 						case "'Serif'":
 						case "Serif":
