@@ -150,7 +150,7 @@ namespace Dalronia.Css
 		/// </summary>
 		public void ResetSelectors() 
 		{
-			selectorIndex.n2A57();
+			selectorIndex.Reset();
 		}
 
 		/// <summary>
@@ -159,7 +159,7 @@ namespace Dalronia.Css
 		/// <param name="reader"></param>
 		public void Load(XmlReader reader) 
 		{
-			selectorIndex.n2A56(reader);
+			selectorIndex.Load(reader);
 		}
 
 		/// <summary>
@@ -169,7 +169,7 @@ namespace Dalronia.Css
 		/// <param name="lowerCaseSelectors"></param>
 		public void Load(XmlReader reader, bool lowerCaseSelectors) 
 		{
-			selectorIndex.n2A56(reader, lowerCaseSelectors);
+			selectorIndex.Load(reader, lowerCaseSelectors);
 		}
 
 		/// <summary>
@@ -179,7 +179,7 @@ namespace Dalronia.Css
 		public void Extend(XmlReader reader) 
 		{
 			if (reader != null)
-				selectorIndex.n2A20(reader);
+				selectorIndex.Extend(reader);
 		}
 
 		/// <summary>
@@ -190,7 +190,7 @@ namespace Dalronia.Css
 		public void Extend(XmlReader reader, bool lowerCaseSelectors) 
 		{
 			if (reader != null)
-				selectorIndex.n2A20(reader, lowerCaseSelectors);
+				selectorIndex.Extend(reader, lowerCaseSelectors);
 		}
 
 
@@ -662,11 +662,11 @@ namespace Dalronia.Css
 					if (chars[pos] == '.')
 					{
 						classCount ++;
-						part.n1BC2 = token;
+						part.ClassName = token;
 					}
 					else if (chars[pos] == '#')
 					{
-						part.n034B =token;
+						part.Id = token;
 						idCount ++;
 					}
 					else if( chars[pos] == '[')
@@ -675,16 +675,16 @@ namespace Dalronia.Css
 						token = token.Replace("]", "");
 						if(token.IndexOf("=") == -1)
 						{
-							part.n338C(token, null);
+							part.AddAttribute(token, null);
 						}
 						else if(token.IndexOf("~=") == -1 && token.IndexOf("|=") == -1)
 						{
 							string[] attributeParts = token.Split('=');
-							part.n338C(attributeParts[0], "=" + attributeParts[1]);
+							part.AddAttribute(attributeParts[0], "=" + attributeParts[1]);
 						}
 						else
 						{
-							part.n338C(token.Substring(0, token.IndexOf("=")-2), token.Substring(token.IndexOf("=") - 1, token.Length - token.IndexOf("=") - 1));
+							part.AddAttribute(token.Substring(0, token.IndexOf("=")-2), token.Substring(token.IndexOf("=") - 1, token.Length - token.IndexOf("=") - 1));
 						}
 					}
 					else if (chars[pos]==':')
@@ -713,10 +713,10 @@ namespace Dalronia.Css
 				token = "";
 			}
 
-			int level = selectorIndex.n4A45;
+			int level = selectorIndex.Level;
 			if (!part.Equals(reader))
 				return new SelectorSpecificity(true);
-			if (firstChild == true && level != -1 && !selectorIndex.n4A46(part, level))
+			if (firstChild == true && level != -1 && !selectorIndex.IsFirstChild(part, level))
 				return new SelectorSpecificity(true);
 			else
 			{
@@ -750,12 +750,12 @@ namespace Dalronia.Css
 							if (chars[pos] == '.')
 							{
 								classCount ++;
-								part.n1BC2 = token;
+								part.ClassName = token;
 							}
 							else if (chars[pos] == '#')
 							{
 								idCount ++;
-								part.n034B = token;
+								part.Id = token;
 							}
 							else if( chars[pos] == '[' )
 							{
@@ -763,16 +763,16 @@ namespace Dalronia.Css
 								token = token.Replace("]", "");
 								if(token.IndexOf("=") == -1)
 								{
-									part.n338C(token, null);
+									part.AddAttribute(token, null);
 								}
 								else if (token.IndexOf("~=") == -1 && token.IndexOf("|=") == -1)
 								{
 									string[] attributeParts = token.Split('=');
-									part.n338C(attributeParts[0], "=" + attributeParts[1]);
+									part.AddAttribute(attributeParts[0], "=" + attributeParts[1]);
 								}
 								else
 								{
-									part.n338C(token.Substring(0,token.IndexOf("=")-2), token.Substring(token.IndexOf("=") - 1, token.Length - token.IndexOf("=") - 1));
+									part.AddAttribute(token.Substring(0,token.IndexOf("=")-2), token.Substring(token.IndexOf("=") - 1, token.Length - token.IndexOf("=") - 1));
 								}
 
 							}
@@ -810,9 +810,9 @@ namespace Dalronia.Css
 					}
 
 					
-					level = selectorIndex.n05AE(part, separator, level, previous);
+					level = selectorIndex.FindMatch(part, separator, level, previous);
 
-					if (firstChild == true && level != -1 && !selectorIndex.n4A46(part, level))
+					if (firstChild == true && level != -1 && !selectorIndex.IsFirstChild(part, level))
 						return new SelectorSpecificity (true);
 
 					if (level == -2)
@@ -872,7 +872,7 @@ namespace Dalronia.Css
 				if(selector.Trim().IndexOfAny(new char[]{' ','+','>'}) != -1)
 				{
 					SelectorSpecificity specificity = MatchSelector (reader, selector);
-					if (!specificity.n06A3)
+					if (!specificity.NoMatch)
 					{
 						matches.Add(specificity, selector);				
 					}
