@@ -832,6 +832,8 @@ namespace Dalronia.Fonts
         GlyphId = 3,
         ByGlyphId = GlyphId,
         }
+    public int Index { get { return Code; } set { Code = value; } }
+    public int Value { get { return Code; } set { Code = value; } }
     }
 
     internal delegate void NotifyHandler();
