@@ -651,49 +651,49 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			return this;
 		}
 
-		public override ContentWriter CurveTo( double x1, double y1, double x2, double y2 )
+		public override ContentWriter DrawLine( double x1, double y1, double x2, double y2 )
 		{
 			pd.AddArc( x1, y1, x2, y2 );
 			return this;
 		}
 
-		public override ContentWriter CurveTo( Point2D p, Point2D o )
+		public override ContentWriter DrawLine( Point2D p, Point2D o )
 		{
 			pd.AddArc( p.X, p.Y, o.X, o.Y );
 			return this;
 		}
 
-		public override ContentWriter CurveTo( Dalronia.Core.Point p, Dalronia.Core.Point o )
+		public override ContentWriter DrawLine( Dalronia.Core.Point p, Dalronia.Core.Point o )
 		{
 			pd.AddArc( p.X, p.Y, o.X, o.Y );
 			return this;
 		}
 
-		public override ContentWriter PolyTo( params double[] values )
+		public override ContentWriter PolyLine( params double[] values )
 		{
 			pd.AddPolyline( values );
 			return this;
 		}
 
 		/// <summary>
-		/// QuadTo puts a rectangle into the path.
+		/// AddRectangle puts a rectangle into the path.
 		/// </summary>
-		public override ContentWriter QuadTo( double x, double y, double width, double height )
+		public override ContentWriter AddRectangle( double x, double y, double width, double height )
 		{
 			pd.AddRect( x, y, width, height );
 			return this;
 		}
 
-		public override ContentWriter BezierTo( double x1, double y1, double x2, double y2, double x3, double y3 )
+		public override ContentWriter CurveTo( double x1, double y1, double x2, double y2, double x3, double y3 )
 		{
 			pd.AddCurve( x1, y1, x2, y2, x3, y3 );
 			return this;
 		}
 
 		/// <summary>
-		/// AddRectangle puts an ellipse into the path.
+		/// AddEllipse puts an ellipse into the path.
 		/// </summary>
-		public override ContentWriter AddRectangle( double x, double y, double width, double height )
+		public override ContentWriter AddEllipse( double x, double y, double width, double height )
 		{
 			pd.AddEllipse( x, y, width, height );
 			return this;
@@ -715,7 +715,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// Path-only modes add nothing here: only bits in PageFlags.All turn the pending path into
 		/// a PathShape in the current group.
 		/// </summary>
-		public override ContentWriter DrawPath( PageFlags mode )
+		public override ContentWriter PaintPath( PageFlags mode )
 		{
 			if( (mode & PageFlags.All) != 0 )
 			{
@@ -799,7 +799,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// Each paint opens its own group carrying the resolved soft mask. ResetPaint relies on
 		/// FlagPaint to find and close it.
 		/// </summary>
-		public override ContentWriter SetPaint( IVisibilityRule color )
+		public override ContentWriter BeginOptionalContent( IVisibilityRule color )
 		{
 			ShapeGroup cg = new ShapeGroup();
 			cg.softMask = resources[color];
@@ -807,7 +807,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			currentGroup.items.Add( cg );
 			stack.Push( currentGroup );
 			currentGroup = cg;
-			return base.SetPaint( color );
+			return base.BeginOptionalContent( color );
 		}
 
 		/// <summary>
@@ -815,14 +815,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// group becomes current again. Any groups nested inside it, such as transforms, are left
 		/// behind as well.
 		/// </summary>
-		public override ContentWriter ResetPaint( IVisibilityRule color )
+		public override ContentWriter EndOptionalContent( IVisibilityRule color )
 		{
 			while( (currentGroup.flags & FlagPaint) == 0 )
 			{
 				currentGroup = stack.Pop() as ShapeGroup;
 			}
 			currentGroup = stack.Pop() as ShapeGroup;
-			return base.ResetPaint( color );
+			return base.EndOptionalContent( color );
 		}
 
 		/// <summary>
@@ -830,7 +830,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// with no matrix takes the matrix directly; any other group gets a new child group
 		/// instead, so a matrix or flag already set is never replaced.
 		/// </summary>
-		public override ContentWriter SetTransform( AffineMatrix matrix )
+		public override ContentWriter ConcatMatrix( AffineMatrix matrix )
 		{
 			if( matrix.IsIdentity ) return this;
 			if( currentGroup.matrix != null ||
@@ -843,7 +843,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 			currentGroup.matrix = matrix;
 			currentGroup.flags |= FlagTransform;
-			return base.SetTransform( matrix );
+			return base.ConcatMatrix( matrix );
 		}
 
 		public override ContentWriter DrawImage( System.Drawing.Image image, Rectangle2 rect )
@@ -864,14 +864,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			currentGroup.items = list;
 		}
 
-		public override ContentWriter DrawText( string v )
+		public override ContentWriter ShowText( string v )
 		{
 			TextShape g = TextShape.Create( Bounds, resources, v );
 			if( null != g ) currentGroup.items.Add( g );
 			return this;
 		}
 
-		public override ContentWriter DrawText( System.Collections.ArrayList widths, System.Collections.ArrayList chars )
+		public override ContentWriter ShowText( System.Collections.ArrayList widths, System.Collections.ArrayList chars )
 		{
 			TextShape g = TextShape.Create( Bounds, resources, chars, widths );
 			if( null != g ) currentGroup.items.Add( g );

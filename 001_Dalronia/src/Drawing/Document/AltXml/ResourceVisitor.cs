@@ -8,9 +8,9 @@ namespace Dalronia.Drawing.Document.AltXml
 
 	using Dalronia.Drawing.Colors;
 	using Dalronia.Drawing.Fonts;
-	using Dalronia.Drawing.Document.Alt.Resources;
+	using Dalronia.Drawing.Document.AltXml.Resources;
 
-	using Dalronia.Drawing.Document.Alt.Graphics;
+	using Dalronia.Drawing.Document.AltXml.Graphics;
 
 	/// <summary>
 	/// Base walker over a laid-out document: each Visit method enumerates one resource table or

@@ -1,4 +1,4 @@
-namespace Dalronia.Drawing.Document.Alt.Graphics
+namespace Dalronia.Drawing.Document.AltXml.Graphics
 {
 using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System;

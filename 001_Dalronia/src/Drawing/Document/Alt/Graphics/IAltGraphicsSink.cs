@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using Dalronia.Drawing.Document.AltXml;
 
-namespace Dalronia.Drawing.Document.Alt.Graphics {
+namespace Dalronia.Drawing.Document.AltXml.Graphics {
 
     /// <summary>
     /// Disposable sink for graphics output; dispose it after the last write so the output is

@@ -1,4 +1,4 @@
-namespace Dalronia.Drawing.Document.Alt.Graphics
+namespace Dalronia.Drawing.Document.AltXml.Graphics
 {
 using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System;
@@ -10,7 +10,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 	using Dalronia.Drawing.Output.Alt;
 	using Dalronia.Drawing.Document.AltXml;
-	using Dalronia.Drawing.Document.Alt.Resources;
+	using Dalronia.Drawing.Document.AltXml.Resources;
 
 	/// <summary>
 	/// A placed image that holds one reference on its image entry from Create until Dispose.
