@@ -1,3 +1,6 @@
+using RenderContext = Dalronia.Drawing.Document.Page2;
+using RenderLevel = Dalronia.Drawing.Document.OutlineLevel;
+using Matrix2 = Dalronia.Drawing.AffineMatrix;
 using System;
 using System.IO;
 using System.Collections;

@@ -1,3 +1,6 @@
+using RenderContext = Dalronia.Drawing.Document.Page2;
+using RenderLevel = Dalronia.Drawing.Document.OutlineLevel;
+using GraphicsRenderer = Dalronia.Drawing.Document.ContentWriter;
 using System;
 using System.IO;
 using System.Collections;
@@ -15,7 +18,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         public PdfFormBuilder(PdfDocumentWriter document, Rectangle2 bounds) : base(document, bounds)
         {
             pageResources = new PdfResourceManager(document);
-            defaultRenderer = this[new RenderLevel()];
+            Writer = this[new RenderLevel()];
         }
 
         public PdfStream CreateFormXObject()
@@ -87,14 +90,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             }
         }
 
-        protected override GraphicsRenderer CreateStream(RenderLevel level)
+        protected override GraphicsRenderer CreateLevel(RenderLevel level)
         {
             return new PdfContentWriter(this, level, pageResources);
         }
 
-        public override void MergeInto(RenderContext other, Rectangle2 position, RenderLevel level)
+        public override void AddPosition(RenderContext other, Rectangle2 position, RenderLevel level)
         {
-            base.MergeInto(other, position, level);
+            base.AddPosition(other, position, level);
             PdfFormBuilder	page = other as PdfFormBuilder;
             PdfContentWriter	cnt1;
             if (page != null)
@@ -106,7 +109,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                     string		res = pageResources.RegisterXObject(resRef);
                     // Each collected form is drawn on the level made by combining its own level
                     // with the merge level, which keeps the layering of the source form.
-                    cnt1 = this[RenderContext.CombineLevels(this[(RenderLevel)np.Key], level)] as PdfContentWriter;
+                    cnt1 = this[ResolveLevel(this[(RenderLevel)np.Key], level)] as PdfContentWriter;
                     cnt1.Begin();
                     cnt1.SaveState();
                     cnt1.DrawXObject(res);

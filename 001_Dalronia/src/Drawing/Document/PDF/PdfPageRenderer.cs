@@ -1,3 +1,7 @@
+using ScreenSurface = Dalronia.Drawing.Document.PageBase;
+using RenderContext = Dalronia.Drawing.Document.Page2;
+using RenderLevel = Dalronia.Drawing.Document.OutlineLevel;
+using GraphicsRenderer = Dalronia.Drawing.Document.ContentWriter;
 using System.Collections;
 using System.IO;
 
@@ -21,7 +25,7 @@ namespace Dalronia.Drawing.Document.PDF
       res[ "DefaultRGB" ] = document.CalRgbColorSpace;
       Resources.Dictionary[ "ColorSpace" ] = res;
       //---
-      BaseLayer   = this[ new RenderLevel() ];
+      Writer   = this[ new RenderLevel() ];
     }
     //-------------------------------
     Pdf.PdfArray GetZ( RenderLevel level )
@@ -74,19 +78,19 @@ namespace Dalronia.Drawing.Document.PDF
           page.Contents.Add( c.GetContentStream() ).Dictionary[ "ZIndex" ] = GetZ( c.Level );
     }
     //-------------------------------
-    protected override GraphicsRenderer CreateLayer( RenderLevel level )
+    protected override GraphicsRenderer CreateLevel( RenderLevel level )
     {
       // Each new layer opens with a saved graphics state so later state changes stay inside that
       // layer.
       return new PdfContentWriter( this, level, Resources ).SaveState();
     }
     //-------------------------------
-    public override void Render( RenderContext context, Core.Rectangle2 position, RenderLevel level )
+    public override void AddPosition( RenderContext context, Core.Rectangle2 position, RenderLevel level )
     {
       // Brackets the whole render in a save/restore on the base layer so state set while rendering
       // does not leak into later content.
-      BaseLayer.SaveState();
-      base.Render( context, position, level );
+      Writer.SaveState();
+      base.AddPosition( context, position, level );
       //---
       PdfFormBuilder o = context as PdfFormBuilder;
       if ( o != null )
@@ -98,7 +102,7 @@ namespace Dalronia.Drawing.Document.PDF
           // and is registered as such.
           Pdf.PdfIndirectObject obj = p.Value as Pdf.PdfIndirectObject;
           string n = Resources.RegisterXObject( obj );
-          PdfContentWriter c = (PdfContentWriter)this[ RenderContext.Combine( this[ (RenderLevel)p.Key ], level ) ];
+          PdfContentWriter c = (PdfContentWriter)this[ ResolveLevel( this[ (RenderLevel)p.Key ], level ) ];
           // Save/restore around the draw keeps the form's drawing state from affecting later
           // content in that layer.
           c.Begin();
@@ -109,7 +113,7 @@ namespace Dalronia.Drawing.Document.PDF
         }
       }
       //---
-      BaseLayer.RestoreState();
+      Writer.RestoreState();
     }
   }
 }
