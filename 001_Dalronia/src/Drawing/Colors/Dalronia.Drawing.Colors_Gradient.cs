@@ -5,6 +5,7 @@ using Dalronia.Core;
 
 namespace Dalronia.Drawing.Colors {
 using Rectangle2 = Dalronia.Core.Rectangle2;
+using AffineTransform = Dalronia.Drawing.AffineMatrix;
     internal class GradientFill : IColor {
         public enum GradientKind {
             Reflect = 2,
