@@ -1,3 +1,4 @@
+using DocumentBase = Dalronia.Drawing.Document.DocumentContext;
 using Canvas = Dalronia.Drawing.Document.Page2;
 using System;
 using Dalronia.Xml;

@@ -1,3 +1,4 @@
+using DocumentBase = Dalronia.Drawing.Document.DocumentContext;
 using System;
 using System.IO;
 using System.Collections;
