@@ -1,3 +1,4 @@
+using AreaKindType = Dalronia.Xml.PropertyName;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
@@ -10,7 +11,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
 
 namespace Dalronia.Xml.FO.IndexRanges
 {
-    using AreaKind = Dalronia.Xml.PropertyName;
+    using AreaKind = Dalronia.Xml.FO.Formatting.AreaClasses;
 
   /// <summary>
   /// Table area for the collapsed border model. Border-collapse type 3 keeps the plain path; every
@@ -39,9 +40,9 @@ namespace Dalronia.Xml.FO.IndexRanges
       {
         // A reference match with BoxSpacing.None means no borders were set up for this area, so
         // nothing is drawn.
-        if ((object) areaLayout.Borders == (object) BoxSpacing.None)
+        if ((object) areaLayout.Lengths == (object) BoxSpacing.None)
           return;
-        renderer.DrawCellBorder(origin, areaLayout.Box, areaLayout.ContentBox, areaLayout.Borders);
+        renderer.DrawCellBorder(origin, areaLayout.Box, areaLayout.FinalArea, areaLayout.Lengths);
       }
     }
 
@@ -49,7 +50,7 @@ namespace Dalronia.Xml.FO.IndexRanges
     {
       if (Element3[XslFoSchema.BorderCollapseAttribute].Type == 3)
         return;
-      areaLayout.Borders = grid.Padding;
+      areaLayout.Lengths = grid.Padding;
     }
 
     protected override BoxSpacing CreateOuterArea()
