@@ -47,7 +47,7 @@ namespace Dalronia.MathML
         {
             base.BindFields();
 
-            ElementType = 27;
+            elementType = 27;
             ContentList = new ArrayList();
         }
     }

@@ -75,7 +75,7 @@ namespace Dalronia.MathML
 		protected override void BindFields()
 		{
 			base.BindFields();
-			elementKind = 12;
+			elementType = 12;
 			// ReadSuffix adds to this list, so it has to be created here.
 			contents = new System.Collections.ArrayList();
 		}

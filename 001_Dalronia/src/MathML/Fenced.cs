@@ -237,7 +237,7 @@ namespace Dalronia.MathML
             // Style values are copied in first, so any attribute read later in ReadPrefix replaces
             // them.
             base.BindFields();
-            n2BEB = 11;
+            elementType = 11;
             openAttribute = context.Style.Open;
             closeAttribute = context.Style.Close;
             separatorsAttribute = context.Style.Separators;

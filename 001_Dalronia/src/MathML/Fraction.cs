@@ -247,7 +247,7 @@ namespace Dalronia.MathML
             // The style values are copied here, so an attribute found in ReadPrefix replaces them.
             // The getters' fallbacks apply only when the style gave null.
             base.BindFields();
-            n2BEB = 4;
+            elementType = 4;
             lineThickness = context.Style.LineThickness;
             numAlign = context.Style.NumAlign;
             denomAlign = context.Style.DenomAlign;

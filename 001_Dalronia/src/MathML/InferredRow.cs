@@ -128,7 +128,7 @@ namespace Dalronia.MathML
         protected override void BindFields()
         {   // default values
             base.BindFields();
-            n2BEB = 3;
+            elementType = 3;
             children = new System.Collections.ArrayList();
         }
 

@@ -48,7 +48,7 @@ namespace Dalronia.MathML
 
 		protected MathColorAttribute scriptSizeCache;
 
-		protected Xml.Dalronia.Xml.BooleanAttribute backgroundCache;
+		protected Xml.BooleanAttribute backgroundCache;
 
 		protected Xml.n2A8CAttribute colorCache;
 
@@ -291,7 +291,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public Xml.Dalronia.Xml.BooleanAttribute Background
+		public Xml.BooleanAttribute Background
 		{
 			get
 			{

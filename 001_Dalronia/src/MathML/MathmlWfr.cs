@@ -637,13 +637,13 @@ namespace Dalronia.MathML
 					case 2:
 					{
 						AttributeHelper helper = element as AttributeHelper;
-						if (helper.Kind == 3)
+						if (helper.TokenKind == 3)
 						{
-							child = new StretchBox(this, helper as FractionNode);
+							child = new StretchBox(this, helper as OperatorElement);
 						}
-						else if (helper.Kind == 5)
+						else if (helper.TokenKind == 5)
 						{
-							child = new RadicalBox(this, helper as RadicalNode);
+							child = new LabelBox(this, helper as TextNode);
 						}
 						else
 						{
@@ -654,52 +654,52 @@ namespace Dalronia.MathML
 					case 3:
 					case 11:
 					{
-						child = new FractionBox(this, element as InferredRow);
+						child = new AlignedRowBox(this, element as InferredRow);
 						break;
 					}
 					case 4:
 					{
-						child = new SpaceBox(this, element as SpaceNode);
+						child = new FractionBox(this, element as Fraction);
 						break;
 					}
 					case 5:
 					case 6:
 					{
-						child = new ScriptBox(this, element as ScriptNode);
+						child = new RadicalBox(this, element as RadicalNode);
 						break;
 					}
 					case 7:
 					case 8:
 					case 9:
 					{
-						child = new SubSupBox(this, element as SubSupNode);
+						child = new ScriptBox(this, element as SubSupElement);
 						break;
 					}
 					case 10:
 					{
-						child = new OperatorBox(this, element as MStyleElement);
+						child = new SequenceBox(this, element as MStyleElement);
 						break;
 					}
 					case 13:
 					{
-						child = new TableBox(this, element as TableNode);
+						child = new ContentBox(this, element as RowNode);
 						break;
 					}
 					case 12:
 					{
-						child = new StyleBox(this, element as StyleNode);
+						child = new ContainerBox(this, element as ContainerNode);
 						break;
 					}
 					case 14:
 					case 15:
 					case 16:
 					{
-						child = new LeafBox(this, element as LeafNode);
+						child = new UnderOverBox(this, element as UnderOverElement);
 						break;
 					}
 					case 17:
 					{
-						child = new ActionBox(this, element as ActionNode);
+						child = new PairedRowsBox(this, element as MultiScripts);
 						break;
 					}
 					case 18:
@@ -725,12 +725,12 @@ namespace Dalronia.MathML
 					}
 					case 26:
 					{
-						child = new PaddedBox(this, element as PaddedNode);
+						child = new EnclosureBox(this, element as Menclose);
 						break;
 					}
 					case 27:
 					{
-						child = new DefaultBox(this, element as DefaultNode);
+						child = new RowBox2(this, element as ActionBox);
 						break;
 					}
 				}

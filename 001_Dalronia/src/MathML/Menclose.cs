@@ -131,7 +131,7 @@ namespace Dalronia.MathML
         protected override void BindFields()
         {   // default values
             base.BindFields();
-            n2BEB = 26;
+            elementType = 26;
             children = new System.Collections.ArrayList();
         }
 

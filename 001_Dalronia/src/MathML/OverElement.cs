@@ -120,7 +120,7 @@ namespace Dalronia.MathML
 			base.BindFields();
 			// Overwrites the value from UnderOverElement.BindFields, so it must follow the base
 			// call.
-			elementKind = 15;
+			elementType = 15;
 		}
 	}
 }

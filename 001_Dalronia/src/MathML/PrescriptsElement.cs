@@ -49,7 +49,7 @@ namespace Dalronia.MathML
 		{
 			base.BindFields();
 			// Set after base.BindFields so it replaces the base value.
-			elementKind = 19;
+			elementType = 19;
 		}
 	}
 }

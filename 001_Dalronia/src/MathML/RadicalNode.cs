@@ -163,7 +163,7 @@ namespace Dalronia.MathML
 		{
 			base.BindFields();
 			// Overwritten by subclasses such as SquareRootElement after this call.
-			elementKind = 5;
+			elementType = 5;
 		}
 	}
 }

@@ -225,7 +225,7 @@ namespace Dalronia.MathML
 		protected override void BindFields()
 		{
 			base.BindFields();
-			elementKind = 13;
+			elementType = 13;
 			// Must exist before ReadSuffix, which adds children without checking for null.
 			contents = new System.Collections.ArrayList();
 		}

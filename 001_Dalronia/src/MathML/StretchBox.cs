@@ -22,7 +22,7 @@ namespace Dalronia.MathML
 
 		public StretchBox (
 			LayoutBox parent,
-			FractionNode node
+			OperatorElement node
 			): base(parent, node)
 		{
 			if (node != null)
@@ -33,7 +33,7 @@ namespace Dalronia.MathML
 
 		protected override void Format(FontProvider container)
 		{
-			FractionNode item = this.Node;
+			OperatorElement item = this.Node;
 
 			Stretchy = item.Stretchy.Value;
 
@@ -162,7 +162,7 @@ namespace Dalronia.MathML
 			// Stretching only applies inside a FractionBox or an ErrorBox, and it is skipped when
 			// a neighbour is itself a stretchy box with Background set.
 			if (!(Parent is FractionBox) && !(Parent is ErrorBox)) return;
-			FractionNode _c = this.Node;
+			OperatorElement _c = this.Node;
 			StretchBox _s = previous as StretchBox;
 			if (_s != null && _s.Node.Background.Value && _s.Node.Stretchy.Value)
 			{
@@ -275,9 +275,9 @@ namespace Dalronia.MathML
 		}
 
 
-		public FractionNode Node
+		public OperatorElement Node
 		{
-			get { return this.node as FractionNode; }
+			get { return this.node as OperatorElement; }
 		}
 	}
 }

@@ -254,7 +254,7 @@ namespace Dalronia.MathML
 		{
 			base.BindFields();
 			// Set after base.BindFields so this value replaces whatever the base class stored.
-			elementKind = 16;
+			elementType = 16;
 		}
 	}
 }
