@@ -14,9 +14,9 @@ namespace Dalronia.MathML
     internal class Fenced : InferredRow
     {
         // private data members
-        protected n1B7AAttribute openAttribute;                       // open
-        protected n1B7AAttribute closeAttribute;                      // close
-        protected n1B7AAttribute separatorsAttribute;                  // separators
+        protected StringAttribute openAttribute;                       // open
+        protected StringAttribute closeAttribute;                      // close
+        protected StringAttribute separatorsAttribute;                  // separators
 
         // constructors
         public Fenced(MathMlParser parser) : base(parser)
@@ -48,15 +48,15 @@ namespace Dalronia.MathML
                 switch (reader.Name)
                 {
                     case "open":
-                        openAttribute = new n1B7AAttribute(context,AttributeHelper.n2113(reader.n2C68()));
+                        openAttribute = new StringAttribute(context,AttributeHelper.NormalizeWhitespace(reader.ExpandEntities()));
                         break;
                     case "close":
-                        closeAttribute = new n1B7AAttribute(context,AttributeHelper.n2113(reader.n2C68()));
+                        closeAttribute = new StringAttribute(context,AttributeHelper.NormalizeWhitespace(reader.ExpandEntities()));
                         break;
                     case "separators":
                         // Spaces are removed so each remaining character is one separator; " , ; "
                         // becomes ",;".
-                        separatorsAttribute = new n1B7AAttribute(context,AttributeHelper.n2113(reader.n2C68()).Replace(" ",""));
+                        separatorsAttribute = new StringAttribute(context,AttributeHelper.NormalizeWhitespace(reader.ExpandEntities()).Replace(" ",""));
                         break;
                 }
             }
@@ -164,7 +164,7 @@ namespace Dalronia.MathML
         //
         // public accessors for atties
         //
-        public n1B7AAttribute Open
+        public StringAttribute Open
         {
             get
             {
@@ -176,7 +176,7 @@ namespace Dalronia.MathML
                 {
                     // The fallback is "(" for open, ")" for close and "," for separators, used
                     // only when the style supplies no value.
-                    openAttribute = new n1B7AAttribute(context,"(");
+                    openAttribute = new StringAttribute(context,"(");
                 }
                 return openAttribute;
             }
@@ -187,7 +187,7 @@ namespace Dalronia.MathML
             }
         }   // open
 
-        public n1B7AAttribute Close
+        public StringAttribute Close
         {
             get
             {
@@ -197,7 +197,7 @@ namespace Dalronia.MathML
                 }
                 if (closeAttribute == null)
                 {
-                    closeAttribute = new n1B7AAttribute(context,")");
+                    closeAttribute = new StringAttribute(context,")");
                 }
                 return closeAttribute;
             }
@@ -208,7 +208,7 @@ namespace Dalronia.MathML
             }
         }     // close
 
-        public n1B7AAttribute Separators
+        public StringAttribute Separators
         {
             get
             {
@@ -218,7 +218,7 @@ namespace Dalronia.MathML
                 }
                 if (separatorsAttribute == null)
                 {
-                    separatorsAttribute = new n1B7AAttribute(context,",");
+                    separatorsAttribute = new StringAttribute(context,",");
                 }
                 return separatorsAttribute;
             }

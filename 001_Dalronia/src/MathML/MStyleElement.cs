@@ -188,13 +188,13 @@ namespace Dalronia.MathML
 					case "open":
 						// Entities are expanded and the text normalized before the fence string is
 						// stored, so an entity reference becomes the character it names.
-						OpenAttr = new Dalronia.Xml.StringAttribute(context, AttributeHelper.NormalizeText(reader.ExpandEntities()));
+						OpenAttr = new Dalronia.Xml.StringAttribute(context, AttributeHelper.NormalizeWhitespace(reader.ExpandEntities()));
 						savedValues.Add("open");
 						savedValues.Add(context.Style.Open);
 						context.Style.Open = OpenAttr;
 						break;
 					case "close":
-						CloseAttr = new Dalronia.Xml.StringAttribute(context, AttributeHelper.NormalizeText(reader.ExpandEntities()));
+						CloseAttr = new Dalronia.Xml.StringAttribute(context, AttributeHelper.NormalizeWhitespace(reader.ExpandEntities()));
 						savedValues.Add("close");
 						savedValues.Add(context.Style.Close);
 						context.Style.Close = CloseAttr;
@@ -202,7 +202,7 @@ namespace Dalronia.MathML
 					case "separators":
 						// All spaces are removed, so ", ;" is stored as ",;". Each remaining
 						// character is then one separator.
-						SeparatorsAttr = new Dalronia.Xml.StringAttribute(context, AttributeHelper.NormalizeText(reader.ExpandEntities()).Replace(" ", ""));
+						SeparatorsAttr = new Dalronia.Xml.StringAttribute(context, AttributeHelper.NormalizeWhitespace(reader.ExpandEntities()).Replace(" ", ""));
 						savedValues.Add("separators");
 						savedValues.Add(context.Style.Separators);
 						context.Style.Separators = SeparatorsAttr;

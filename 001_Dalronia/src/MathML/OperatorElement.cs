@@ -84,7 +84,7 @@ using Dalronia.PDF;
                     // Read as text or parse entity
                     if (xmlReader.NodeType == System.Xml.XmlNodeType.CDATA ||
                         xmlReader.NodeType == System.Xml.XmlNodeType.Text) {
-                        String lazy = AttributeHelper.NormalizeSpace(xmlReader.Value);
+                        String lazy = AttributeHelper.NormalizeWhitespace(xmlReader.Value);
                         int entityPos;
 
                         // Text is cut after each character found in SpaceCharacters, and the piece
@@ -108,12 +108,12 @@ using Dalronia.PDF;
                     }
 
                     if (xmlReader.NodeType == System.Xml.XmlNodeType.EntityReference) {
-                        String value = xmlReader.ResolveEntity ();
+                        String value = xmlReader.ResolveEntityName();
                         // An unresolved entity adds only a warning and contributes no text.
                         if (value.Length == 0) {
                             this.Context.Log.Warnings.Add (new Dalronia.Core.Warning("Unknown entity (" + xmlReader.Name + ")", "Dalronia.MathML", MathElement.CreateSource (this)));
                         } else {
-                            String lazy = AttributeHelper.NormalizeSpace (xmlReader.ResolveEntity ());
+                            String lazy = AttributeHelper.NormalizeWhitespace(xmlReader.ResolveEntityName());
                             // Only single-character replacements are recorded, keyed by
                             // text.Length before appending, which is the index that character will
                             // occupy.

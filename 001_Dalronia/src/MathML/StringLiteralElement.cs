@@ -51,10 +51,10 @@ namespace Dalronia.MathML
 					case "lquote":
 						// Uses ReadResolvedValue rather than Value, unlike the other attributes
 						// read in these classes.
-						leftQuoteAttribute = new Dalronia.Xml.StringAttribute((Xml.XmlLoader)context, reader.ReadResolvedValue());
+						leftQuoteAttribute = new Dalronia.Xml.StringAttribute((Xml.XmlLoader)context, reader.ExpandEntities());
 						break;
 					case "rquote":
-						rightQuoteAttribute = new Dalronia.Xml.StringAttribute((Xml.XmlLoader)context, reader.ReadResolvedValue());
+						rightQuoteAttribute = new Dalronia.Xml.StringAttribute((Xml.XmlLoader)context, reader.ExpandEntities());
 						break;
 				}
 			}    
@@ -66,7 +66,7 @@ namespace Dalronia.MathML
 			// lquote, rquote or style values, text abc becomes "abc" with double quotes on both
 			// sides.
 			ReadSuffix(reader, "ms");
-			textContent = NormalizeText(LeftQuote.Value) + textContent + NormalizeText(RightQuote.Value);
+			textContent = NormalizeWhitespace(LeftQuote.Value) + textContent + NormalizeWhitespace(RightQuote.Value);
 		}
 		
 		/// <summary>
