@@ -1,4 +1,4 @@
-namespace Dalronia.SVG
+namespace Dalronia.Xml
 {		
 	/// <summary>
 	///Representation for XML attributes with values of type Length

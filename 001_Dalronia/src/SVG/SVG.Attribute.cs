@@ -1,7 +1,7 @@
 namespace Dalronia.SVG
 {
 	using PointValueAttribute = Dalronia.SVG.WhitespaceAttribute;
-	using ALengthAttribute = Dalronia.SVG.LengthAttribute;
+	using ALengthAttribute = Dalronia.Xml.LengthAttribute;
 	#region FontSizeAttribute
 	/// <summary>
 	/// Font-size attribute that accepts the seven absolute keywords, the relative keywords larger

@@ -1,5 +1,5 @@
 namespace Dalronia.SVG {
-    using NumberAttribute = Dalronia.SVG.LengthAttribute;
+    using NumberAttribute = Dalronia.Xml.LengthAttribute;
     using System.Xml.XPath;
     using System.Collections;
 

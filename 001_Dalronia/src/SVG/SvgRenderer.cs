@@ -1,4 +1,5 @@
 namespace Dalronia.SVG {
+	using LengthAttribute = Dalronia.Xml.LengthAttribute;
 	using PathPoint = Dalronia.SVG.PathSegmentAttribute;
 	using AspectRatio = Dalronia.SVG.PreserveAspectRatioAttribute;
 	using PaintValue = Dalronia.SVG.PaintAttribute;
