@@ -734,8 +734,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 												double distance = Math.Sqrt((geometry.Start.n0170 - geometry.End.n0170) * (geometry.Start.n0170 - geometry.End.n0170) + (geometry.Start.n0171 - geometry.End.n0171) * (geometry.Start.n0171 - geometry.End.n0171));
 												geometry.Start = new Point
 												(
-													geometry.End.n0170 + 0.96 * (geometry.End as Circle).n00E1 / distance * (geometry.Start.n0170 - geometry.End.n0170),
-													geometry.End.n0171 + 0.96 * (geometry.End as Circle).n00E1 / distance * (geometry.Start.n0171 - geometry.End.n0171)
+													geometry.End.n0170 + 0.96 * (geometry.End as Circle).Radius / distance * (geometry.Start.n0170 - geometry.End.n0170),
+													geometry.End.n0171 + 0.96 * (geometry.End as Circle).Radius / distance * (geometry.Start.n0171 - geometry.End.n0171)
 												);
 											}
 											paint = new GradientFill(geometry, 1);
