@@ -7,7 +7,7 @@ namespace Dalronia.MathML
 	/// Font size is either one of nine keywords or a measure parsed by the base class. Keywords are
 	/// tested in order, and the first match wins.
 	/// </summary>
-	internal class FontSizeAttribute:Dalronia.Xml.MeasureAttribute
+	internal class FontSizeAttribute:Dalronia.Xml.LengthAttribute
 	{
 		private bool xxSmall;
 		private bool xSmall;
@@ -123,8 +123,8 @@ namespace Dalronia.MathML
 		/// </summary>
 		public void SetValue(double size)
 		{
-			measure=size;
-			unit=7;
+			NumericValue=size;
+			Unit=7;
 		}
 
 		public bool XxSmall

@@ -2,7 +2,7 @@ using System.Xml.Serialization;
 
 namespace Dalronia.MathML
 {
-	internal class LineThicknessValue:Dalronia.Xml.MeasureAttribute
+	internal class LineThicknessValue:Dalronia.Xml.LengthAttribute
 	{
 		public LineThicknessValue(MathMlParser context):base(context)
 		{
@@ -19,18 +19,18 @@ namespace Dalronia.MathML
 			switch(value)
 			{
 				case "thin":
-					measure=0.5;
-					unit=0;
+					NumericValue=0.5;
+					Unit=0;
 					return ;
 
 				case "medium":
-					measure=1.0;
-					unit=0;
+					NumericValue=1.0;
+					Unit=0;
 					return ;
                 
 				case "thick":
-					measure=1.5;
-					unit=0;
+					NumericValue=1.5;
+					Unit=0;
 					return ;
 			}
 
@@ -39,8 +39,8 @@ namespace Dalronia.MathML
 
 		protected override void SetDefault()
 		{
-			measure=1.0;
-			unit=0;
+			NumericValue=1.0;
+			Unit=0;
 		}
 
 	}

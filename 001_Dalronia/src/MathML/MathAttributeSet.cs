@@ -9,6 +9,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.MathML
 {
+	using MeasureAttribute = Dalronia.Xml.LengthAttribute;
 	using SymbolAttribute = Dalronia.Xml.StringAttribute;
 	/// <summary>
 	/// Holds the math attributes in effect for one element; every property creates its default

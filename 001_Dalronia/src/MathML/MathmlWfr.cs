@@ -4,7 +4,7 @@ namespace Dalronia.MathML
 	/// <summary>
 	/// Tracks whether a colour was given or the default should apply.
 	/// </summary>
-	internal class MathColorAttribute : Dalronia.Xml.ColorPropertyAttribute
+	internal class MathColorAttribute : Dalronia.Xml.XmlColorAttribute
 	{
 		private bool useDefault = true;
 
@@ -24,21 +24,21 @@ namespace Dalronia.MathML
 		{
 		}
 
-        public MathColorAttribute(MathMlParser parser, Dalronia.Xml.PropertyAttribute attribute) : base(parser)
+        public MathColorAttribute(MathMlParser parser, Dalronia.Xml.FO.IAttributeValue attribute) : base(parser)
         {
             // Only an alpha of exactly 0 counts as transparent. An attribute that is not a colour
             // gives R, G and B of 0.
-            Dalronia.Xml.XmlColorAttribute color = attribute as Dalronia.Xml.XmlColorAttribute;
+            Dalronia.Xml.ColorAttribute color = attribute as Dalronia.Xml.ColorAttribute;
             if (color != null)
             {
-                R = color.R;
-                G = color.G;
-                B = color.B;
-                Transparent = color.A == 0.0;
+                RedValue = color.R;
+                GreenValue = color.G;
+                BlueValue = color.B;
+                TransparentFlag = color.A == 0.0;
             }
             else
             {
-                R = G = B = 0;
+                RedValue = GreenValue = BlueValue = 0;
             }
         }
 
@@ -62,7 +62,7 @@ namespace Dalronia.MathML
 
 	}
 
-	internal class MathSizeAttribute : Dalronia.Xml.LengthPropertyAttribute
+	internal class MathSizeAttribute : Dalronia.Xml.LengthAttribute
 	{
 		private bool isSmall;
 
@@ -87,8 +87,8 @@ namespace Dalronia.MathML
 
 		public MathSizeAttribute(MathMlParser parser, double size, bool explicitSize) : base(parser)
 		{
-			Value = size;
-			ValueKind = 7;
+			NumericValue = size;
+			Unit = 7;
 			isExplicit = explicitSize;
 		}
 
@@ -96,15 +96,15 @@ namespace Dalronia.MathML
 		{
             // fontSize / 100 is passed as the percent base, so with fontSize 12 a value of 50
             // percent resolves to 6.
-            Value = ToDouble(fontSize, 0, fontSize / 100);
-			ValueKind = 7;
+            NumericValue = ToDouble(fontSize, 0, fontSize / 100);
+			Unit = 7;
 			isExplicit = false;
 		}
 
 		public MathSizeAttribute(MathMlParser parser, string value, double fontSize, bool explicitSize) : base(parser, value)
 		{
-            Value = ToDouble(fontSize, 0, fontSize / 100);
-			ValueKind = 7;
+            NumericValue = ToDouble(fontSize, 0, fontSize / 100);
+			Unit = 7;
 			isExplicit = explicitSize;
 		}
 
@@ -118,22 +118,22 @@ namespace Dalronia.MathML
 			isNormal = value.Equals("normal");
 			if (isNormal)
 			{
-				Value = 1.0;
-				ValueKind = 1;
+				NumericValue = 1.0;
+				Unit = 1;
 				return;
 			}
 			isSmall = value.Equals("small");
 			if (isSmall)
 			{
-				Value = 0.75;
-				ValueKind = 1;
+				NumericValue = 0.75;
+				Unit = 1;
 				return;
 			}
 			isBig = value.Equals("big");
 			if (isBig)
 			{
-				Value = 1.15;
-				ValueKind = 1;
+				NumericValue = 1.15;
+				Unit = 1;
 				return;
 			}
 			base.Parse(value);
@@ -187,7 +187,7 @@ namespace Dalronia.MathML
 
 	}
 
-	internal class MathLengthAttribute : Dalronia.Xml.LengthPropertyAttribute
+	internal class MathLengthAttribute : Dalronia.Xml.LengthAttribute
 	{
 		private string referenceDimension;
 
@@ -299,7 +299,7 @@ namespace Dalronia.MathML
 			base.Parse(value);
 			// A result of kind 0 with no reference name falls back to the default dimension, so a
 			// plain number scales width, lspace, height or depth.
-			if (ValueKind == 0)
+			if (Unit == 0)
 			{
 				if (referenceDimension == null || referenceDimension.Length == 0)
 				{
@@ -313,7 +313,7 @@ namespace Dalronia.MathML
 			double reference = 0;
 			double result;
 			double baseValue;
-            if (ValueKind == 9)
+            if (Unit == 9)
 			{
                 switch (referenceDimension)
                 {
@@ -338,7 +338,7 @@ namespace Dalronia.MathML
 				}
 			}
 			result = ToDouble(fontSize, xHeight, reference);
-			if (ValueKind == 0)
+			if (Unit == 0)
 			{
                 switch (referenceDimension)
                 {
@@ -401,10 +401,10 @@ namespace Dalronia.MathML
 			// length.
 			if (IsExpression)
 			{
-				Dalronia.Xml.LengthPropertyAttribute attribute = new Dalronia.Xml.LengthPropertyAttribute(Loader, Evaluate(Expression, fontSize, xHeight, percentBase));
+				Dalronia.Xml.LengthAttribute attribute = new Dalronia.Xml.LengthAttribute(Loader, Evaluate(Expression, fontSize, xHeight, percentBase));
 				return attribute.ToPoints();
 			}
-			switch (ValueKind)
+			switch (Unit)
 			{
 				case 9:
 				{

@@ -105,38 +105,38 @@ namespace Dalronia.MathML {
             string spaceName = value;
             // Named spaces copy value and unit from the parser's current style at parse time.
             if ((spaceName == "veryverythinmathspace")) {
-                this.lengthValue = parser.Style.VeryVeryThinMathSpace.Value;
-                this.lengthUnit = parser.Style.VeryVeryThinMathSpace.Unit;
+                this.NumericValue = parser.Style.VeryVeryThinMathSpace.Value;
+                this.Unit = parser.Style.VeryVeryThinMathSpace.Unit;
                 return;
             }
             if ((spaceName == "verythinmathspace")) {
-                this.lengthValue = parser.Style.VeryThinMathSpace.Value;
-                this.lengthUnit = parser.Style.VeryThinMathSpace.Unit;
+                this.NumericValue = parser.Style.VeryThinMathSpace.Value;
+                this.Unit = parser.Style.VeryThinMathSpace.Unit;
                 return;
             }
             if ((spaceName == "thinmathspace")) {
-                this.lengthValue = parser.Style.ThinMathSpace.Value;
-                this.lengthUnit = parser.Style.ThinMathSpace.Unit;
+                this.NumericValue = parser.Style.ThinMathSpace.Value;
+                this.Unit = parser.Style.ThinMathSpace.Unit;
                 return;
             }
             if ((spaceName == "mediummathspace")) {
-                this.lengthValue = parser.Style.MediumMathSpace.Value;
-                this.lengthUnit = parser.Style.MediumMathSpace.Unit;
+                this.NumericValue = parser.Style.MediumMathSpace.Value;
+                this.Unit = parser.Style.MediumMathSpace.Unit;
                 return;
             }
             if ((spaceName == "thickmathspace")) {
-                this.lengthValue = parser.Style.ThickMathSpace.Value;
-                this.lengthUnit = parser.Style.ThickMathSpace.Unit;
+                this.NumericValue = parser.Style.ThickMathSpace.Value;
+                this.Unit = parser.Style.ThickMathSpace.Unit;
                 return;
             }
             if ((spaceName == "verythickmathspace")) {
-                this.lengthValue = parser.Style.VeryThickMathSpace.Value;
-                this.lengthUnit = parser.Style.VeryThickMathSpace.Unit;
+                this.NumericValue = parser.Style.VeryThickMathSpace.Value;
+                this.Unit = parser.Style.VeryThickMathSpace.Unit;
                 return;
             }
             if ((spaceName == "veryverythickmathspace")) {
-                this.lengthValue = parser.Style.VeryVeryThickMathSpace.Value;
-                this.lengthUnit = parser.Style.VeryVeryThickMathSpace.Unit;
+                this.NumericValue = parser.Style.VeryVeryThickMathSpace.Value;
+                this.Unit = parser.Style.VeryVeryThickMathSpace.Unit;
                 return;
             }
             // Anything that is not a named space is parsed as an ordinary length.
