@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+using MathDisplayStyle = Dalronia.MathML.DisplayValueAttribute;
 namespace Dalronia.MathML
 {
 
@@ -356,15 +357,15 @@ namespace Dalronia.MathML
 		/// parents in turn. An explicit inherit value always looks at the parent, even when inherit
 		/// is false. defaultValue is returned when nothing is found.
 		/// </summary>
-		public static Dalronia.Xml.PropertyValue Get( Dalronia.Xml.IXmlElement element, Dalronia.Xml.PropertyName name, bool inherit, Dalronia.Xml.PropertyValue defaultValue)
+		public static Dalronia.Xml.FO.IAttributeValue Get( Dalronia.Xml.IXmlElement element, Dalronia.Xml.PropertyName name, bool inherit, Dalronia.Xml.FO.IAttributeValue defaultValue)
 		{
-			Dalronia.Xml.PropertyValue value = null;
+			Dalronia.Xml.FO.IAttributeValue value = null;
 
 			// A sub-property such as one part of a compound attribute is read from its base
 			// property on this element only, then inherited as a whole if missing.
 			if( name.SubProperty != null)
 			{
-				Dalronia.Xml.CompoundAttribute attrs = Get( element, name.BaseProperty, false, null) as Dalronia.Xml.CompoundAttribute;
+				Dalronia.Xml.n00D4.CompoundAttribute attrs = Get( element, name.BaseProperty, false, null) as Dalronia.Xml.n00D4.CompoundAttribute;
 				if( attrs != null)
 				{
 					value = attrs[ name.SubProperty];
