@@ -25,8 +25,8 @@ namespace Dalronia.MathML
 		protected DirectionValue scriptLevel;
 		protected FontStyleAttribute fontStyle;
 		protected FamilySource fontFamily;
-		protected StringAttribute displayStyle;
-		protected NumberAttribute opacity;
+		protected Dalronia.Xml.BooleanAttribute displayStyle;
+		protected Dalronia.Xml.IntegerAttribute opacity;
 		protected MeasureAttribute axisHeight;
 		protected MeasureAttribute lineThickness;
 		protected SymbolAttribute open;
@@ -42,7 +42,7 @@ namespace Dalronia.MathML
 		protected LineThicknessValue scale;
 		protected AlignmentValue leadingSpace;
 		protected AlignmentValue trailingSpace;
-		protected StringAttribute stretchy;
+		protected Dalronia.Xml.BooleanAttribute stretchy;
 		protected MathLengthAttribute widthAttribute;
 		protected MathLengthAttribute leftSpaceAttribute;
 		protected MathLengthAttribute heightAttribute;
@@ -60,8 +60,8 @@ namespace Dalronia.MathML
 		protected TokenList closingSymbol;
 		protected FrameStyleValue lineBreaking;
 		protected FrameSpacingValue operatorForm;
-		protected StringAttribute id;
-		protected StringAttribute alias;
+		protected Dalronia.Xml.BooleanAttribute id;
+		protected Dalronia.Xml.BooleanAttribute alias;
 		protected AccentAttribute accent;
 		protected Length2 minsize;
 		protected SizeAttribute maxsize;
@@ -86,7 +86,7 @@ namespace Dalronia.MathML
 		/// getter never returns null, and assigning null just restores the default on the next
 		/// read.
 		/// </summary>
-		public ColorSpec StyleSheet
+		public ColorSpec Variant
 		{
 			get
 			{
@@ -102,7 +102,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathSizeAttribute FontSize
+		public MathSizeAttribute ScriptLevel
 		{
 			get
 			{
@@ -119,7 +119,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathColorAttribute ForegroundColor
+		public MathColorAttribute Size
 		{
 			get
 			{
@@ -135,7 +135,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathColorAttribute BackgroundColor
+		public MathColorAttribute ScriptSize
 		{
 			get
 			{
@@ -151,7 +151,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public DirectionValue ScriptLevel
+		public DirectionValue Direction
 		{
 			get
 			{
@@ -199,7 +199,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public StringAttribute DisplayStyle
+		public Dalronia.Xml.BooleanAttribute Background
 		{
 			get
 			{
@@ -210,11 +210,11 @@ namespace Dalronia.MathML
 					// to the parser are not seen.
 					if (parser.DisplayStyle.Value == 0)
 					{
-						displayStyle = new StringAttribute(parser, "false");
+						displayStyle = new Dalronia.Xml.BooleanAttribute(parser, "false");
 					}
 					else
 					{
-						displayStyle = new StringAttribute(parser, "true");
+						displayStyle = new Dalronia.Xml.BooleanAttribute(parser, "true");
 					}
 				}
 				return displayStyle;
@@ -225,14 +225,14 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public NumberAttribute Opacity
+		public Dalronia.Xml.IntegerAttribute Color
 		{
 			get
 			{
 				if (opacity == null)
 				{
-					// Default opacity is the string "0" unless a value is assigned.
-					opacity = new NumberAttribute(parser, "0");
+					// Default scriptlevel is "0" unless a value is assigned.
+					opacity = new Dalronia.Xml.IntegerAttribute(parser, "0");
 				}
 				return opacity;
 			}
@@ -242,7 +242,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute AxisHeight
+		public MeasureAttribute Spacing
 		{
 			get
 			{
@@ -259,7 +259,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute LineThickness
+		public MeasureAttribute MinSpacing
 		{
 			get
 			{
@@ -307,7 +307,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public SymbolAttribute Comma
+		public SymbolAttribute Separators
 		{
 			get
 			{
@@ -328,7 +328,7 @@ namespace Dalronia.MathML
 		/// 2/18 = 0.111111, 3/18 = 0.166667, 4/18 = 0.222222, 5/18 = 0.277778, 6/18 = 0.333333,
 		/// 7/18 = 0.388889.
 		/// </summary>
-		public MeasureAttribute SpaceVeryThin
+		public MeasureAttribute VeryVeryThinMathSpace
 		{
 			get
 			{
@@ -344,7 +344,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute SpaceThin
+		public MeasureAttribute VeryThinMathSpace
 		{
 			get
 			{
@@ -360,7 +360,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute SpaceSixth
+		public MeasureAttribute ThinMathSpace
 		{
 			get
 			{
@@ -376,7 +376,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute SpaceTwoNinths
+		public MeasureAttribute MediumMathSpace
 		{
 			get
 			{
@@ -392,7 +392,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute SpaceFiveEighteenths
+		public MeasureAttribute ThickMathSpace
 		{
 			get
 			{
@@ -408,7 +408,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute SpaceThird
+		public MeasureAttribute VeryThickMathSpace
 		{
 			get
 			{
@@ -424,7 +424,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute SpaceSevenEighteenths
+		public MeasureAttribute VeryVeryThickMathSpace
 		{
 			get
 			{
@@ -440,7 +440,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public LineThicknessValue Scale
+		public LineThicknessValue LineThickness
 		{
 			get
 			{
@@ -456,7 +456,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public AlignmentValue LeadingSpace
+		public AlignmentValue NumAlign
 		{
 			get
 			{
@@ -472,7 +472,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public AlignmentValue TrailingSpace
+		public AlignmentValue DenomAlign
 		{
 			get
 			{
@@ -488,13 +488,13 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public StringAttribute Stretchy
+		public Dalronia.Xml.BooleanAttribute Bevelled
 		{
 			get
 			{
 				if (stretchy == null)
 				{
-					stretchy = new StringAttribute(parser, "false");
+					stretchy = new Dalronia.Xml.BooleanAttribute(parser, "false");
 				}
 				return stretchy;
 			}
@@ -504,7 +504,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathLengthAttribute WidthAttribute
+		public MathLengthAttribute PaddedWidth
 		{
 			get
 			{
@@ -523,7 +523,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathLengthAttribute LeftSpaceAttribute
+		public MathLengthAttribute PaddedLeftSpace
 		{
 			get
 			{
@@ -542,7 +542,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathLengthAttribute HeightAttribute
+		public MathLengthAttribute PaddedHeight
 		{
 			get
 			{
@@ -559,7 +559,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathLengthAttribute DepthAttribute
+		public MathLengthAttribute PaddedDepth
 		{
 			get
 			{
@@ -608,7 +608,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public Length2 Offset
+		public Length2 Depth
 		{
 			get
 			{
@@ -624,7 +624,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public VariantAttribute MathVariantStyle
+		public VariantAttribute Align
 		{
 			get
 			{
@@ -640,7 +640,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public RowAlignAttribute ColumnAlignment
+		public RowAlignAttribute RowAlign
 		{
 			get
 			{
@@ -656,7 +656,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public ColumnAlignList Direction
+		public ColumnAlignList ColumnAlign
 		{
 			get
 			{
@@ -672,7 +672,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public SpaceSeparatedAttribute Notation
+		public SpaceSeparatedAttribute ColumnWidth
 		{
 			get
 			{
@@ -688,7 +688,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public LengthListAttribute Alignment
+		public LengthListAttribute RowSpacing
 		{
 			get
 			{
@@ -704,7 +704,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public LengthList Fence
+		public LengthList ColumnSpacing
 		{
 			get
 			{
@@ -720,7 +720,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public TokenList SeparatorSymbol
+		public TokenList RowLines
 		{
 			get
 			{
@@ -736,7 +736,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public TokenList ClosingSymbol
+		public TokenList ColumnLines
 		{
 			get
 			{
@@ -752,7 +752,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public FrameStyleValue LineBreaking
+		public FrameStyleValue Frame
 		{
 			get
 			{
@@ -768,7 +768,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public FrameSpacingValue OperatorForm
+		public FrameSpacingValue FrameSpacing
 		{
 			get
 			{
@@ -784,13 +784,13 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public StringAttribute Id
+		public Dalronia.Xml.BooleanAttribute EqualRows
 		{
 			get
 			{
 				if (id == null)
 				{
-					id = new StringAttribute(parser);
+					id = new Dalronia.Xml.BooleanAttribute(parser);
 				}
 				return id;
 			}
@@ -800,13 +800,13 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public StringAttribute Alias
+		public Dalronia.Xml.BooleanAttribute EqualColumns
 		{
 			get
 			{
 				if (alias == null)
 				{
-					alias = new StringAttribute(parser);
+					alias = new Dalronia.Xml.BooleanAttribute(parser);
 				}
 				return alias;
 			}
@@ -816,7 +816,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public AccentAttribute Accent
+		public AccentAttribute Side
 		{
 			get
 			{
@@ -832,7 +832,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public Length2 Minsize
+		public Length2 MinLabelSpacing
 		{
 			get
 			{
@@ -849,7 +849,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public SizeAttribute Maxsize
+		public SizeAttribute RowSpan
 		{
 			get
 			{
@@ -865,7 +865,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public SizeAttribute Stretch
+		public SizeAttribute ColumnSpan
 		{
 			get
 			{
@@ -881,7 +881,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public SymbolAttribute QuoteOpen
+		public SymbolAttribute LQuote
 		{
 			get
 			{
@@ -898,7 +898,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public SymbolAttribute QuoteClose
+		public SymbolAttribute RQuote
 		{
 			get
 			{
@@ -914,7 +914,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute Margin
+		public MeasureAttribute SubscriptShift
 		{
 			get
 			{
@@ -930,7 +930,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute Padding
+		public MeasureAttribute SuperscriptShift
 		{
 			get
 			{
@@ -946,7 +946,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public NotationValue Table
+		public NotationValue Notation
 		{
 			get
 			{

@@ -437,14 +437,14 @@ namespace Dalronia.MathML
 				double points = fontSize.GetPoints();
 				if( !System.Double.IsNaN( points))
 				{
-					Style.FontSize = new MathSizeAttribute( this, fontSize.GetPoints(), true);
+					Style.ScriptLevel = new MathSizeAttribute( this, fontSize.GetPoints(), true);
 				}
 				// When the owner has no value, font style, weight and family fall back to the
 				// MathML keyword, and colour falls back to black.
 				Style.FontStyle = new FontStyleAttribute( this, Get( owner, owner.Attributes.PropertyNames[ "font-style"], true, new Dalronia.Xml.XmlEnum( Dalronia.Xml.XmlKeyword.MathML)));
-				Style.ScriptLevel     = new DirectionValue( this, Get( owner, owner.Attributes.PropertyNames[ "font-weight"], true, new Dalronia.Xml.XmlEnum( Dalronia.Xml.XmlKeyword.MathML)));
+				Style.Direction     = new DirectionValue( this, Get( owner, owner.Attributes.PropertyNames[ "font-weight"], true, new Dalronia.Xml.XmlEnum( Dalronia.Xml.XmlKeyword.MathML)));
 				Style.FontFamily = new FamilySource( this, Get( owner, owner.Attributes.PropertyNames[ "font-family"], true, new Dalronia.Xml.XmlEnum( Dalronia.Xml.XmlKeyword.MathML)) as Dalronia.Xml.CompositeExpression);
-				Style.ForegroundColor  = new MathColorAttribute( this, Get( owner, owner.Attributes.PropertyNames[ "color"], true, new Dalronia.Xml.ColorAttribute( 0, 0, 0)));
+				Style.Size  = new MathColorAttribute( this, Get( owner, owner.Attributes.PropertyNames[ "color"], true, new Dalronia.Xml.ColorAttribute( 0, 0, 0)));
 			}
 		}
 

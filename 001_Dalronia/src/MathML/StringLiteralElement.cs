@@ -79,11 +79,11 @@ namespace Dalronia.MathML
 		{
 			get
 			{
-				// Fallback order is attribute, then context.Style.LeftQuote, then a double quote.
+				// Fallback order is attribute, then context.Style.LQuote, then a double quote.
 				// The result is cached in the field.
 				if (leftQuoteAttribute == null)
 				{
-					leftQuoteAttribute = context.Style.LeftQuote;
+					leftQuoteAttribute = context.Style.LQuote;
 				}
 				if (leftQuoteAttribute == null)
 				{
@@ -108,7 +108,7 @@ namespace Dalronia.MathML
 			{
 				if (rightQuoteAttribute == null)
 				{
-					rightQuoteAttribute = context.Style.RightQuote;
+					rightQuoteAttribute = context.Style.RQuote;
 				}
 				if (rightQuoteAttribute == null)
 				{
@@ -127,8 +127,8 @@ namespace Dalronia.MathML
 			tokenKind = 6;
 			// Each quote starts as the style value, and the getters still fall back to a double
 			// quote if it is null.
-			leftQuoteAttribute = context.Style.LeftQuote;
-			rightQuoteAttribute = context.Style.RightQuote;
+			leftQuoteAttribute = context.Style.LQuote;
+			rightQuoteAttribute = context.Style.RQuote;
 		}
 	}
 }
