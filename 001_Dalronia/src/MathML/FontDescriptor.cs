@@ -119,11 +119,11 @@ namespace Dalronia.MathML
 			// empty list falls back to a single Serif2 family.
 			if (!complete)
 			{
-				if (families.n2A74() > 0)
+				if (families.GetFamilyCount() > 0)
 				{
-					fontFamilies = new Dalronia.Drawing.Fonts.FontFamily[families.n2A74()];
+					fontFamilies = new Dalronia.Drawing.Fonts.FontFamily[families.GetFamilyCount()];
 					for (int i = 0; i < fontFamilies.Length; i++)
-						fontFamilies[i] = families.n2A75(i);
+						fontFamilies[i] = families.GetFamily(i);
 				}
 				else
 					fontFamilies = new Dalronia.Drawing.Fonts.FontFamily[] { Dalronia.Drawing.Fonts.FontFamily.Serif2 };

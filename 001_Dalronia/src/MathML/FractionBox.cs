@@ -38,7 +38,7 @@ namespace Dalronia.MathML
 
 			// Character 45 is the hyphen-minus. The vertical middle of its glyph defines the axis
 			// the rule sits on, and fonts without it fall back to the bounding-box bottom.
-			if (Font.HasChar(45, true))
+			if (Font.HasGlyph(45, true))
 			{
 				charIndex=(int) (Font.CharMap[45]); 
 				glyphTop=Font.Metrics[ charIndex].Top;

@@ -103,7 +103,7 @@ namespace Dalronia.MathML
 				}
 				else 
 				{
-					MathAlphabetEntry xmlReader = this.Node.Context.XmlReader.FindSubstitution(chars[i]);
+					MathAlphabetEntry xmlReader = this.Node.Context.XmlReader.GetGlyph(chars[i]);
 					if(xmlReader != null)
 					{
 						this.Node.Context.Log.Warnings.Add(new Warning("Character wasn't found in fonts ( charCode=" + (int)chars[i] + " ): appropriate substitution used", "Dalronia.MathML", MathElement.CreateSource(this.Node)));

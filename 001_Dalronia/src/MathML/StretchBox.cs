@@ -45,7 +45,7 @@ namespace Dalronia.MathML
 
 			base.Format(container);
 
-			if (chars.Length == 1 && chars[0] == '+' && Font.Exists(45, true))
+			if (chars.Length == 1 && chars[0] == '+' && Font.HasGlyph(45, true))
 			{
 				// When a one-character "+" is drawn and glyph 45 exists, the box is shifted so
 				// that glyph 45's vertical centre lands on the box's centre; the same offset
