@@ -81,7 +81,7 @@ namespace Dalronia.MathML
             // The style is changed while the children are read and restored at the end, so
             // elements after the fraction see the original values. Both are saved here, before
             // either change.
-            n2A8CAttribute savedColor = Color;
+            Dalronia.Xml.IntegerAttribute savedColor = Color;
             Dalronia.Xml.BooleanAttribute savedBackground = Background;
             // With a background set, children are read with background off. Otherwise their color
             // value is one higher than this element's: a value of 2 gives 3 inside the fraction.
@@ -91,7 +91,7 @@ namespace Dalronia.MathML
             }
             else
             {
-                context.Style.Color = new n2A8CAttribute(context, (Color.Value + 1).ToString());
+                context.Style.Color = new Dalronia.Xml.IntegerAttribute(context, (Color.Value + 1).ToString());
             }
             if (!reader.IsEmptyElement)
             {

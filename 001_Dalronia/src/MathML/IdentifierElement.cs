@@ -22,7 +22,7 @@ using Dalronia.PDF;
 
         // Reading
         protected override void ReadSuffix (Dalronia.Xml.MathEntityReader xmlReader) {
-            ReadSuffix (xmlReader, "mi");
+            ReadText (xmlReader, "mi");
 
             // If no font style is given and it's just one character, then it's a variable
             if (this.text.Length == 1 && this.FontStyle.IsUnknown) this.FontStyle = new FontStyleAttribute(context, "italic");

@@ -2,8 +2,6 @@ using System.Drawing;
 
 using Dalronia.Collections;
 using Dalronia.Drawing;
-using Dalronia.Drawing.Pdf;
-using Dalronia.Drawing.PostScript;
 using Dalronia.Core;
 using Dalronia.Xml;
 

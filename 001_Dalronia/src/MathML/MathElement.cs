@@ -50,11 +50,11 @@ namespace Dalronia.MathML
 
 		protected Xml.BooleanAttribute backgroundCache;
 
-		protected Xml.n2A8CAttribute colorCache;
+		protected Xml.IntegerAttribute colorCache;
 
-		protected Xml.n28B5Attribute spacingCache;
+		protected Xml.LengthAttribute spacingCache;
 
-		protected Xml.n28B5Attribute minSpacingCache;
+		protected Xml.LengthAttribute minSpacingCache;
 
 		protected DirectionValue directionCache;
 
@@ -307,7 +307,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public Xml.n2A8CAttribute Color
+		public Xml.IntegerAttribute Color
 		{
 			get
 			{
@@ -323,7 +323,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public Xml.n28B5Attribute Spacing
+		public Xml.LengthAttribute Spacing
 		{
 			get
 			{
@@ -339,7 +339,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public Xml.n28B5Attribute MinSpacing
+		public Xml.LengthAttribute MinSpacing
 		{
 			get
 			{

@@ -19,7 +19,7 @@ using Dalronia.PDF;
         protected override void ReadSuffix (Dalronia.Xml.MathEntityReader xmlReader) {
             // Read like an identifier but without the single-character italic default, so the text
             // keeps whatever font style the markup or context gives.
-            ReadSuffix (xmlReader, "mn");
+            ReadText (xmlReader, "mn");
         }
 
         protected override void BindFields () {

@@ -97,8 +97,8 @@ using Dalronia.PDF;
 
                             // Remember the entity found at this position
                             if (entityValue != null) {
-                                if (entityTable == null) entityTable = new Hashtable ();
-                                entityTable[text.Length - 1] = entityValue;
+                                if (entityNames == null) entityNames = new Hashtable ();
+                                entityNames[text.Length - 1] = entityValue;
                             }
 
                             lazy = lazy.Remove (0, entityPos + 1);
@@ -120,8 +120,8 @@ using Dalronia.PDF;
                             if (lazy.Length == 1) {
                                 String entityValue = xmlReader.LookupEntity (xmlReader.Name);
                                 if (entityValue != null) {
-                                    if (entityTable == null) entityTable = new Hashtable ();
-                                    entityTable[text.Length] = entityValue;
+                                    if (entityNames == null) entityNames = new Hashtable ();
+                                    entityNames[text.Length] = entityValue;
                                 }
                             }
                             text = text + lazy;

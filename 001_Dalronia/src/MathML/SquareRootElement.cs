@@ -71,7 +71,7 @@ namespace Dalronia.MathML
 		{
 			base.BindFields();
 			// Set after base.BindFields so it replaces the RadicalNode value.
-			elementKind = 6;
+			elementType = 6;
 		}
 	}
 }

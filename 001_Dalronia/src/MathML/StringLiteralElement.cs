@@ -65,8 +65,8 @@ namespace Dalronia.MathML
 			// The text must be read first, and the quotes are added around it afterwards. With no
 			// lquote, rquote or style values, text abc becomes "abc" with double quotes on both
 			// sides.
-			ReadSuffix(reader, "ms");
-			textContent = NormalizeWhitespace(LeftQuote.Value) + textContent + NormalizeWhitespace(RightQuote.Value);
+			ReadText(reader, "ms");
+			text = NormalizeWhitespace(LeftQuote.Value) + text + NormalizeWhitespace(RightQuote.Value);
 		}
 		
 		/// <summary>

@@ -436,7 +436,7 @@ namespace Dalronia.MathML
 		}
 	}
 	
-	internal class SizeAttribute : n2A8CAttribute
+	internal class SizeAttribute : Dalronia.Xml.IntegerAttribute
 	{
 		public SizeAttribute(MathMlParser context) : base(context){}		
 		public SizeAttribute(MathMlParser context, string value) : base(context, value){}
