@@ -51,7 +51,7 @@ namespace Dalronia.MathML{
 		/// <summary>
 		/// sets the auto flag and clears the fit flag
 		/// </summary>
-		protected override void SetAuto()
+		protected virtual void SetAuto()
 		{
 			AutoSet = true;
 			FitSet = false;

@@ -45,7 +45,7 @@ namespace Dalronia.MathML{
 		/// overriden reset() method.</br>
 		/// sets auto flag to true
 		/// </summary>
-		protected override void SetAuto()
+		protected virtual void SetAuto()
 		{
 			AutoSet = true;
 		}

@@ -39,7 +39,7 @@ namespace Dalronia.MathML
 				// With no value and no attribute name, the size defaults to medium.
 				if(attributeName==null || attributeName.Length==0)
 				{
-					SetDefault();
+					InitDefaults();
 					return ;
 				}
 
@@ -211,7 +211,7 @@ namespace Dalronia.MathML
 			}
 		}
 		
-		protected override void SetDefault()
+		protected override void InitDefaults()
 		{
 			xxSmall=false;
 			xSmall=false;

@@ -37,7 +37,7 @@ namespace Dalronia.MathML
 			base.Parse(value);
 		}
 
-		protected override void SetDefault()
+		protected override void InitDefaults()
 		{
 			NumericValue=1.0;
 			Unit=0;

@@ -166,7 +166,7 @@ namespace Dalronia.MathML
 		/// <summary>
 		/// A reset leaves the normal flag as the only one set.
 		/// </summary>
-		protected override void ResetToNormal()
+		protected override void InitDefaults()
 		{
 			isNormal = true;
 			isBig = false;
@@ -251,7 +251,7 @@ namespace Dalronia.MathML
 				referenceDimension = "lspace";
 				value = value.Replace("lspace", "");
 			}
-			MathMlParser parser = Loader as MathMlParser;
+			MathMlParser parser = context as MathMlParser;
 			if (parser != null)
 			{
 				if (defaultDimension.Equals("lspace") || defaultDimension.Equals("width"))
@@ -399,9 +399,9 @@ namespace Dalronia.MathML
 		{
 			// An expression is evaluated first, and the resulting text is parsed again as a plain
 			// length.
-			if (IsExpression)
+			if (NeedsContext)
 			{
-				Dalronia.Xml.LengthAttribute attribute = new Dalronia.Xml.LengthAttribute(Loader, Evaluate(Expression, fontSize, xHeight, percentBase));
+				Dalronia.Xml.LengthAttribute attribute = new Dalronia.Xml.LengthAttribute(context, ExpandUnits(DeferredText, fontSize, xHeight, percentBase));
 				return attribute.ToPoints();
 			}
 			switch (Unit)

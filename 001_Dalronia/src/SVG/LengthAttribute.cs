@@ -220,7 +220,7 @@ namespace Dalronia.Xml
 		/// <param name="exSize">value of "ex"</param>
 		/// <param name="percents">value of "%"</param>
 		/// <returns>converted value</returns>
-		private string ExpandUnits(string value,double emSize,double exSize,double percents)
+		protected string ExpandUnits(string value,double emSize,double exSize,double percents)
 		{
 			System.Globalization.NumberFormatInfo format=new System.Globalization.NumberFormatInfo();
 			format.NumberDecimalSeparator=".";
