@@ -55,7 +55,7 @@ namespace Dalronia.MathML
 
 			// Unit 0 means the value is a multiple of the default rule, which is a fifteenth of
 			// the unit height.
-			if (fraction.LineThickness.Unit==0)
+			if (fraction.LineThickness.UnitType==0)
 			{
 				lineWidth = fraction.LineThickness.Value * fontSize * Font.Metrics.GetUnitHeight() / 15;
 			}

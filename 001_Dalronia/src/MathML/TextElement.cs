@@ -21,9 +21,9 @@ namespace Dalronia.MathML
 		{
 		}
 
-		protected override void ReadChildren(Dalronia.Xml.MathEntityReader reader)
+		protected override void ReadSuffix(Dalronia.Xml.MathEntityReader reader)
 		{
-			ReadChildren(reader, "mtext");
+			ReadText(reader, "mtext");
 		}
 
 		protected override void BindFields()

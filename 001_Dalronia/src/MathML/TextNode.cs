@@ -62,7 +62,7 @@ namespace Dalronia.MathML
 		}
 		protected override void ReadSuffix(MathEntityReader reader)
 		{
-			ReadSuffix(reader, "mspace");
+			ReadText(reader, "mspace");
 		}
 		/// <summary>
 		/// Gets the width attribute.

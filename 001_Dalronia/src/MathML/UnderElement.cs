@@ -40,8 +40,8 @@ namespace Dalronia.MathML
 							switch (i)
 							{
 								case 0:
-									BaseChild = MathElement.CreateElement(reader, context);
-									OperatorElement token0 = BaseChild as OperatorElement;
+									baseElement = MathElement.CreateElement(reader, context);
+									OperatorElement token0 = baseElement as OperatorElement;
 									if (token0 != null && token0.IsResolved == false)
 									{
 										token0.Form = new FormAttribute(this.context, "prefix");
@@ -52,14 +52,14 @@ namespace Dalronia.MathML
 									Dalronia.Xml.IntegerAttribute savedColor = Color;
 									Dalronia.Xml.BooleanAttribute savedBackground = Background;
 									this.context.Style.Background = new Dalronia.Xml.BooleanAttribute(this.context, "false");
-									if (this.accentUnder == null || this.accentUnder.Value == false)
+									if (this.accentUnderAttribute == null || this.accentUnderAttribute.Value == false)
 										this.context.Style.Color = new Dalronia.Xml.IntegerAttribute(this.context, (Color.Value+1).ToString());
-									underChild = MathElement.CreateElement(reader, context);
+									underscriptElement = MathElement.CreateElement(reader, context);
 									OperatorElement token1 = null;
-									if (accentUnder == null && (token1 = underChild as OperatorElement) != null)
+									if (accentUnderAttribute == null && (token1 = underscriptElement as OperatorElement) != null)
 									{
-										accentUnder = token1.Accent;
-										if (accentUnder.Value == true)
+										accentUnderAttribute = token1.Accent;
+										if (accentUnderAttribute.Value == true)
 											token1.Color = new Dalronia.Xml.IntegerAttribute(this.context, (Color.Value+1).ToString());
 									}
 									this.context.Style.Background = savedBackground;
@@ -77,7 +77,7 @@ namespace Dalronia.MathML
 				}
 			}
 
-			if (BaseChild == null || underChild == null)
+			if (baseElement == null || underscriptElement == null)
 			{
 				Context.Log.Warnings.Add(new Dalronia.Core.Warning("Not enough kids in munder", "Dalronia.MathML", MathElement.CreateSource(this)));
 			}

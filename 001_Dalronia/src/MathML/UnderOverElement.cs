@@ -190,7 +190,7 @@ namespace Dalronia.MathML
 		/// <value>
 		/// The accentunder atribute.
 		/// </value>
-		public Dalronia.Xml.BooleanAttribute OverAccent
+		public Dalronia.Xml.BooleanAttribute AccentUnder
 		{
 			get
 			{
@@ -211,7 +211,7 @@ namespace Dalronia.MathML
 		/// <value>
 		/// The accent atribute.
 		/// </value>
-		public Dalronia.Xml.BooleanAttribute UnderAccent
+		public Dalronia.Xml.BooleanAttribute Accent
 		{
 			get
 			{
@@ -240,7 +240,7 @@ namespace Dalronia.MathML
 		/// <value>
 		/// the underscript expression
 		/// </value>
-		public MathElement Over => underscriptElement;
+		public MathElement Underscript => underscriptElement;
 
 		/// <summary>
 		/// Gets the overscript expression.
@@ -248,7 +248,7 @@ namespace Dalronia.MathML
 		/// <value>
 		/// the overscript expression
 		/// </value>
-		public MathElement Under => overscriptElement;
+		public MathElement Overscript => overscriptElement;
 
 		protected override void BindFields()
 		{

@@ -174,18 +174,18 @@ namespace Dalronia.MathML
 		
 			if(spaceIndex == -1)
 			{		
-				Length2 length = new Length2((object)(context as MathMlParser), value);
+				Length2 length = new Length2(context as MathMlParser, value);
 				// A single value fills only the slot matching its unit kind. The other slot gets
 				// "infinity", so both slots are set after any finite value.
-				if(length.UnitKind == (int)LengthUnit.Relative)
+				if(length.UnitType == Dalronia.Xml.LengthAttribute.UnitNone)
 				{
 					secondary = length;
-					primary = new Length2((object)(context as MathMlParser), "infinity");	
+					primary = new Length2(context as MathMlParser, "infinity");	
 				}
 				else
 				{
 					primary = length;
-					secondary = new Length2((object)(context as MathMlParser), "infinity");	
+					secondary = new Length2(context as MathMlParser, "infinity");	
 				}		
 			}
 			else
@@ -194,8 +194,8 @@ namespace Dalronia.MathML
 				// Primary. Anything after a second space stays in Primary's text.
 				string first = value.Substring(0, spaceIndex);
 				string second = value.Remove(0, spaceIndex + 1);				
-				primary = new Length2((object)(context as MathMlParser), second);
-				secondary = new Length2((object)(context as MathMlParser), first);
+				primary = new Length2(context as MathMlParser, second);
+				secondary = new Length2(context as MathMlParser, first);
 			}	
 		}
 
@@ -263,25 +263,25 @@ namespace Dalronia.MathML
 		
 			if(spaceIndex == -1)
 			{		
-				Length2 length = new Length2((object)(context as MathMlParser), value);
+				Length2 length = new Length2(context as MathMlParser, value);
 				// For example, a lone relative "1.5" gives Secondary 1.5 and Primary "1".
-				if(length.UnitKind == (int)LengthUnit.Relative)
+				if(length.UnitType == Dalronia.Xml.LengthAttribute.UnitNone)
 				{
 					secondary = length;
-					primary = new Length2((object)(context as MathMlParser), "1");	
+					primary = new Length2(context as MathMlParser, "1");	
 				}
 				else
 				{
 					primary = length;
-					secondary = new Length2((object)(context as MathMlParser), "1");	
+					secondary = new Length2(context as MathMlParser, "1");	
 				}		
 			}
 			else
 			{		
 				string first = value.Substring(0, spaceIndex);
 				string second = value.Remove(0, spaceIndex + 1);				
-				primary = new Length2((object)(context as MathMlParser), second);
-				secondary = new Length2((object)(context as MathMlParser), first);
+				primary = new Length2(context as MathMlParser, second);
+				secondary = new Length2(context as MathMlParser, first);
 			}	
 		}
 

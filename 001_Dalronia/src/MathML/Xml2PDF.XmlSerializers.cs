@@ -106,37 +106,37 @@ namespace Dalronia.MathML {
             // Named spaces copy value and unit from the parser's current style at parse time.
             if ((spaceName == "veryverythinmathspace")) {
                 this.NumericValue = parser.Style.VeryVeryThinMathSpace.Value;
-                this.Unit = parser.Style.VeryVeryThinMathSpace.Unit;
+                this.Unit = parser.Style.VeryVeryThinMathSpace.UnitType;
                 return;
             }
             if ((spaceName == "verythinmathspace")) {
                 this.NumericValue = parser.Style.VeryThinMathSpace.Value;
-                this.Unit = parser.Style.VeryThinMathSpace.Unit;
+                this.Unit = parser.Style.VeryThinMathSpace.UnitType;
                 return;
             }
             if ((spaceName == "thinmathspace")) {
                 this.NumericValue = parser.Style.ThinMathSpace.Value;
-                this.Unit = parser.Style.ThinMathSpace.Unit;
+                this.Unit = parser.Style.ThinMathSpace.UnitType;
                 return;
             }
             if ((spaceName == "mediummathspace")) {
                 this.NumericValue = parser.Style.MediumMathSpace.Value;
-                this.Unit = parser.Style.MediumMathSpace.Unit;
+                this.Unit = parser.Style.MediumMathSpace.UnitType;
                 return;
             }
             if ((spaceName == "thickmathspace")) {
                 this.NumericValue = parser.Style.ThickMathSpace.Value;
-                this.Unit = parser.Style.ThickMathSpace.Unit;
+                this.Unit = parser.Style.ThickMathSpace.UnitType;
                 return;
             }
             if ((spaceName == "verythickmathspace")) {
                 this.NumericValue = parser.Style.VeryThickMathSpace.Value;
-                this.Unit = parser.Style.VeryThickMathSpace.Unit;
+                this.Unit = parser.Style.VeryThickMathSpace.UnitType;
                 return;
             }
             if ((spaceName == "veryverythickmathspace")) {
                 this.NumericValue = parser.Style.VeryVeryThickMathSpace.Value;
-                this.Unit = parser.Style.VeryVeryThickMathSpace.Unit;
+                this.Unit = parser.Style.VeryVeryThickMathSpace.UnitType;
                 return;
             }
             // Anything that is not a named space is parsed as an ordinary length.
