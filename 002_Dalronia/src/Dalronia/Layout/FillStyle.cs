@@ -12,6 +12,7 @@ using Dalronia.Xml.Styles;
 using Dalronia.Xml.Css.Attributes;
 using Dalronia.Components;
 using Dalronia.Xml.Collections;
+using ElementNode = Dalronia.Components.ElementNode;
 
 
 namespace Dalronia.Layout

@@ -5,6 +5,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml;
 using Dalronia.Components;
 using Dalronia.Layout.Attributes;
+using ElementNode = Dalronia.Components.ElementNode;
 
 namespace Dalronia.Layout
 {

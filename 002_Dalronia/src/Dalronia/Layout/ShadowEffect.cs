@@ -6,6 +6,7 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Drawing;
 using Dalronia.Components;
+using ElementNode = Dalronia.Components.ElementNode;
 
 namespace Dalronia.Layout
 {

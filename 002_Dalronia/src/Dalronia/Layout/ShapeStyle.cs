@@ -11,6 +11,7 @@ using Dalronia.Xml.Layout.Attributes;
 using Dalronia.Collections;
 using Dalronia.Layout.Attributes;
 using Dalronia.Drawing;
+using ElementNode = Dalronia.Components.ElementNode;
 
 namespace Dalronia.Layout
 {

@@ -10,6 +10,7 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Xml.Collections;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Drawing;
+using ElementNode = Dalronia.Components.ElementNode;
 
 namespace Dalronia.Layout
 {

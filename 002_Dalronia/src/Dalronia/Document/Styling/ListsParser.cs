@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Dalronia.Components;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
+using ElementNode = Dalronia.Components.ElementNode;
 
 namespace Dalronia.Document.Styling {
 	public class ListStyleReader {

@@ -9,6 +9,7 @@ using Dalronia.Components;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 using Dalronia.Drawing.Colors;
+using ElementNode = Dalronia.Components.ElementNode;
 #endregion
 
 namespace Dalronia.Document.Styling

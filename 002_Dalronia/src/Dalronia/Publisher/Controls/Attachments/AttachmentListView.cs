@@ -11,6 +11,7 @@ using Dalronia.Publisher.Controls.Properties;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Rendering.Collections;
 namespace Dalronia.Publisher.Controls.Attachments {
+	using Graphics = System.Drawing.Graphics;
 /// <summary>
 /// Tile list of the embedded files in a Document, with a context menu for sorting, opening files
 /// and browsing folders.

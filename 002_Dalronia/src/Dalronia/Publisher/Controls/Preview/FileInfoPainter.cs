@@ -9,6 +9,7 @@ using Dalronia.Publisher.Controls.Options;
 
 namespace Dalronia.Publisher.Controls.Preview
 {
+	using Graphics = System.Drawing.Graphics;
     /// <summary>
     /// Static painter with one shared state. Initialize must run before DrawItem: DrawItem draws on
     /// the Graphics stored there and uses the column metrics measured there, which stay null and 0

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Ui.Controls;
 namespace Dalronia.Publisher.Controls.Rendering {
+	using Graphics = System.Drawing.Graphics;
 /// <summary>
 /// Tree node renderer that draws an optional underlined label before the node text and sizes nodes
 /// whose text may wrap over several lines.

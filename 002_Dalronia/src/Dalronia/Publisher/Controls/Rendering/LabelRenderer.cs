@@ -5,6 +5,7 @@ using Ui.Controls;
 
 namespace Dalronia.Publisher.Controls.Rendering
 {
+	using Graphics = System.Drawing.Graphics;
     public class LabelRenderer : NodeRenderer2
     {
         private void DrawWaterMark(TreeNode2 node, Graphics graphics, Rectangle rect, Font font)
