@@ -58,14 +58,14 @@ namespace Dalronia.Xml.FO.IndexRanges
                     return new ContentArea(parent, element, state.State);
             }
         }
-        public override AreaKind Kind
+        public override AreaKind Display
         {
             get
             {
                 return AreaClasses.BlockContainerViewport;
             }
         }
-        public override bool IsFixed
+        public override bool IsRelative
         {
             get
             {
@@ -81,13 +81,13 @@ namespace Dalronia.Xml.FO.IndexRanges
             state.IsPending = true;
             // True when the rotated child's flow direction, after undoing its column rotation,
             // runs across this area's writing mode. The layout paths below branch on this flag.
-            this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.WritingMode, -this.rotatedArea.ColumnIndex).IsVertical;
+            this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.BlockProgression, -this.rotatedArea.ChildCount).IsVertical;
             span = new ExpandableSpan(span, trailing, this.borders.Start, this.borders.End);
             // Offsets are updated twice: once from the full span, then again after border and
             // padding are taken off, so the second call sees the inner content span.
             this.offsets.Update(span.Clone(), this);
-            span.Start -= this.offsets.BorderWidths.Start.Width + this.offsets.Paddings.Start.Length;
-            span.End -= this.offsets.BorderWidths.End.Width + this.offsets.Paddings.End.Length;
+            span.Start -= this.offsets.Lengths.Start.Width + this.offsets.Spacing.Start.Length;
+            span.End -= this.offsets.Lengths.End.Width + this.offsets.Spacing.End.Length;
             this.offsets.Update(span.Clone(), this);
             // Leaves the end open so ResolveSizes is not limited by the span measured so far.
             this.offsets.End = double.PositiveInfinity;
@@ -117,13 +117,13 @@ namespace Dalronia.Xml.FO.IndexRanges
         }
         public override FormatResult Format(LayoutState state, ContentCursor cursor)
         {
-            this.HasNoContent = !cursor.HasContent();
+            this.CanBreak = !cursor.HasContent();
             state.IsPending = true;
             this.Begin2(state);
-            this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.WritingMode, -this.rotatedArea.ColumnIndex).IsVertical;
+            this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.BlockProgression, -this.rotatedArea.ChildCount).IsVertical;
             // The cross end is set before ResolveSizes so that sizes are resolved against the
             // space left after the block offset, padding and border.
-            this.offsets.ContentBox.CrossEnd = state.Leading.CrossEnd - this.blockOffset - this.offsets.Paddings.CrossEnd.Length - this.offsets.BorderWidths.CrossEnd.Width;
+            this.offsets.FinalArea.CrossEnd = state.Leading.CrossEnd - this.blockOffset - this.offsets.Spacing.CrossEnd.Length - this.offsets.Lengths.CrossEnd.Width;
             this.rotatedArea.ResolveSizes(this.endAnchored, this.startAnchored);
             // The area is laid out as an isolated float unless it is reversed with no fixed cross
             // size and is not end-anchored. That last case flows inline in the branch after this
@@ -165,30 +165,30 @@ namespace Dalronia.Xml.FO.IndexRanges
                 this.rotatedArea.OnPaintPass(new SpaceSpecifier(), false);
                 // The outer Leading is replaced with the box from before the update below, not the
                 // final size.
-                state.Leading = this.offsets.ContentBox.Clone();
+                state.Leading = this.offsets.FinalArea.Clone();
                 // With auto size (NaN), the box takes the laid-out extent of the child. Otherwise
                 // it takes the fixed peak.
                 if (double.IsNaN(this.rotatedArea.MainSize.Peak))
                 {
-                    this.offsets.ContentBox.End = ((IArea) this.rotatedArea).Bounds.MainExtent - this.offsets.ContentBox.Start;
+                    this.offsets.FinalArea.End = ((IArea) this.rotatedArea).Bounds.MainExtent - this.offsets.FinalArea.Start;
                 }
                 else
                 {
-                    this.offsets.ContentBox.End = this.rotatedArea.MainSize.Peak - this.offsets.ContentBox.Start;
+                    this.offsets.FinalArea.End = this.rotatedArea.MainSize.Peak - this.offsets.FinalArea.Start;
                 }
                 if (double.IsNaN(this.rotatedArea.CrossSize.Peak))
                 {
-                    this.offsets.ContentBox.CrossEnd = ((IArea) this.rotatedArea).Bounds.CrossExtent - this.offsets.ContentBox.CrossStart;
+                    this.offsets.FinalArea.CrossEnd = ((IArea) this.rotatedArea).Bounds.CrossExtent - this.offsets.FinalArea.CrossStart;
                 }
                 else
                 {
-                    this.offsets.ContentBox.CrossEnd = this.rotatedArea.CrossSize.Peak - this.offsets.ContentBox.CrossStart;
+                    this.offsets.FinalArea.CrossEnd = this.rotatedArea.CrossSize.Peak - this.offsets.FinalArea.CrossStart;
                 }
                 // Indents collapse so the cross start is 0 and the cross end equals the former
                 // cross extent.
                 this.offsets.Indents.CrossEnd = this.offsets.Indents.CrossExtent;
                 this.offsets.Indents.CrossStart = 0;
-                this.offsets.Update(this.offsets.ContentBox, this);
+                this.offsets.Update(this.offsets.FinalArea, this);
                 // Retained only when the cursor is empty, meaning all content fit.
                 this.isRetained = !cursor.IsFinished();
                 return FormatResult.Create(true, FormatResultType.Completed);
@@ -205,7 +205,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             this.End(state);
             if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
             {
-                this.offsets.ContentBox.End = this.rotatedArea.MainSize.Peak - this.offsets.ContentBox.Start;
+                this.offsets.FinalArea.End = this.rotatedArea.MainSize.Peak - this.offsets.FinalArea.Start;
             }
             this.isRetained = !cursor.IsFinished();
             // Even when interrupted, this path still reports that content was placed (true).
@@ -236,7 +236,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 {
                     // An area with no content releases its keep, because keep-together would hold
                     // an empty box to the next item.
-                    if (this.HasNoContent)
+                    if (this.CanBreak)
                     {
                         this.tracker.ReleaseKeep(ref run);
                     }
@@ -249,12 +249,12 @@ namespace Dalronia.Xml.FO.IndexRanges
             else
             {
                 space.Add += this.Position2 - this.offsets.Indents[this.startSide] + space.Combine(this.offsets.SpacesBefore[this.endSide], this.offsets.SpacesAfter[this.endSide], this.endLength, createdByChild);
-                value = space.Add + this.offsets.ContentBox.GetExtent(this.startSide) + space.Value.Minimum;
+                value = space.Add + this.offsets.FinalArea.GetExtent(this.startSide) + space.Value.Minimum;
                 if (applyKeeps)
                 {
                     // Keep-with-next applies only after the area is complete. A split part
                     // releases the keep instead.
-                    if (this.IsComplete)
+                    if (this.CanStretch)
                     {
                         this.tracker.ApplyKeepWithNext(ref run);
                     }
@@ -313,14 +313,14 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
             return MemberwiseClone() as FlowContainer;
         }
-        public override ContentCursor Iterate(LayoutState state, ContentCursor parent)
+        public override ContentCursor CreateCursor(LayoutState state, ContentCursor parent)
         {
             // An empty area yields null and is not iterated.
-            if (this.HasNoContent)
+            if (this.CanBreak)
             {
                 return null;
             }
-            return this.rotatedArea.Iterate(state, parent);
+            return this.rotatedArea.CreateCursor(state, parent);
         }
         public override void Accumulate(LevelTable table)
         {
@@ -359,7 +359,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // Normal flow places nothing. The item counts as complete and empty, and all of
                 // its content is consumed here, because layout happens in CanFit.
-                this.HasNoContent = (this.IsComplete = true);
+                this.CanBreak = (this.CanStretch = true);
                 if (cursor.IsFinished())
                 {
                     while (cursor.IsFinished())
@@ -430,7 +430,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 this.position.CrossStart = this.position.CrossStart + this.borders.CrossStart.Space.Minimum;
                 this.position.CrossEnd = this.position.CrossEnd + this.borders.CrossEnd.Space.Minimum;
             }
-            public override bool CanFit(LayoutState state, bool resolved)
+            public override bool Complete(LayoutState state, bool resolved)
             {
                 // Positioning is worked out once, on the unresolved call. A resolved call goes
                 // straight to the base class.
@@ -472,7 +472,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     // Sets the anchor flag on the axis the child flows along. With exactly one
                     // offset set on that axis, the area is end-anchored. With both or neither set,
                     // it is start-anchored.
-                    if (Orientation.Rotate(this.rotatedArea.WritingMode, this.rotatedArea.ColumnIndex).IsHorizontal ^ this.writingMode.IsVertical)
+                    if (Orientation.Rotate(this.rotatedArea.BlockProgression, this.rotatedArea.ChildCount).IsHorizontal ^ this.writingMode.IsVertical)
                     {
                         if (!double.IsNaN(this.position.Start) ^ !double.IsNaN(this.position.End))
                         {
@@ -530,29 +530,29 @@ namespace Dalronia.Xml.FO.IndexRanges
                     }
                     if (!double.IsNaN(this.position.CrossStart) && !double.IsNaN(this.position.CrossEnd) && double.IsNaN(this.rotatedArea.CrossSize.Peak))
                     {
-                        this.offsets.CrossEnd = box.CrossEnd;
-                        this.offsets.CrossStart = box.CrossStart;
+                        this.offsets.AfterEdge = box.CrossEnd;
+                        this.offsets.BeforeEdge = box.CrossStart;
                     }
                     else if (box.CrossExtent != ((IArea) this.rotatedArea).Bounds.MainExtent)
                     {
                         if (!double.IsNaN(this.position.CrossStart))
                         {
-                            this.offsets.CrossEnd -= box.CrossStart - this.offsets.CrossStart - this.borders.CrossStart.Space.Minimum;
-                            this.offsets.CrossStart += box.CrossStart - this.offsets.CrossStart - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.AfterEdge -= box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.BeforeEdge += box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
                         }
                         else if (!double.IsNaN(this.position.CrossEnd))
                         {
-                            this.offsets.CrossStart -= box.CrossEnd - this.offsets.CrossEnd - this.borders.CrossEnd.Space.Minimum;
-                            this.offsets.CrossEnd += box.CrossEnd - this.offsets.CrossEnd - this.borders.CrossEnd.Space.Minimum;
+                            this.offsets.BeforeEdge -= box.CrossEnd - this.offsets.AfterEdge - this.borders.CrossEnd.Space.Minimum;
+                            this.offsets.AfterEdge += box.CrossEnd - this.offsets.AfterEdge - this.borders.CrossEnd.Space.Minimum;
                         }
                         else
                         {
-                            this.offsets.CrossEnd -= box.CrossStart - this.offsets.CrossStart - this.borders.CrossStart.Space.Minimum;
-                            this.offsets.CrossStart += box.CrossStart - this.offsets.CrossStart - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.AfterEdge -= box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.BeforeEdge += box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
                         }
                     }
                 }
-                return base.CanFit(state, resolved);
+                return base.Complete(state, resolved);
             }
             public override void Process(AreaRenderer renderer, Point2D origin)
             {
@@ -573,7 +573,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     level = new OutlineLevel(values);
                     renderer.Writer.Surface.Parent[level].Begin();
                     OptionalContentGroup group = null;
-                    FoElement layer = this.Tracker.Document.FindLayer(zIndex);
+                    FoElement layer = this.Properties.Document.FindLayer(zIndex);
                     if (layer != null)
                     {
                         string levelName = ((layer[XslFoSchema.LevelNameAttribute] as Dalronia.Xml.n00D4.String).Value);

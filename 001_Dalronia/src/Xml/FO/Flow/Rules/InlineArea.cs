@@ -78,20 +78,20 @@ element.Font2 = font;
 
 }
 
-public Dalronia.Unicode.TextShaper Layout {
+public Dalronia.Unicode.TextShaper Shaper {
 get
 {
 return layout;
 }
 }
 
-public void PositionChildren(Dalronia.Xml.FO.Borders.ScaledLength baseline, double above, double below)
+public void SetIndents(Dalronia.Xml.FO.Borders.ScaledLength baseline, double above, double below)
 {
 alignment.AdjustShift(above, below);
 }
 
 
-public void ComputeLayout(Alignment parentAlignment, ref double above, ref double below, ref double altAbove, ref double altBelow, ref double extra, double lineHeight, double shift, int mode)
+public void Align(Alignment parentAlignment, ref double above, ref double below, ref double altAbove, ref double altBelow, ref double extra, double lineHeight, double shift, int mode)
 {
 // The constructor may leave Font2 null, so the parent's font is used as a fallback before any
 // metrics are read.
@@ -101,11 +101,11 @@ alignment = Alignment.ResolveAlignment(this, lineHeight, parentAlignment, Dalron
 double minLineHeight = tracker.LineHeight.Minimum;
 // The depth is the descent scaled by the font size, measured from this area's resolved baseline.
 // It is later negated into lineBelow, so the below extent starts as a positive distance.
-double depth = Tracker.TextDepth(
+double depth = Properties.TextDepth(
 element.Font2.Metrics.GetDescent() *
 element.ComputeFontSize(tracker.Defaults.Font.FontSize)
 ) - alignment.Baseline.Length;
-double altitude = Tracker.TextAltitude(
+double altitude = Properties.TextAltitude(
 element.Font2.Metrics.GetAscent() *
 element.ComputeFontSize(tracker.Defaults.Font.FontSize)
 ) - alignment.Baseline.Length;
@@ -152,7 +152,7 @@ break;
 }
 }
 
-public void Adjust(Dalronia.Xml.FO.Borders.ScaledLength baseline, ref double above, ref double below, int level, int mode, double shift)
+public void Justify(Dalronia.Xml.FO.Borders.ScaledLength baseline, ref double above, ref double below, int level, int mode, double shift)
 {
 if (children != null)
 {
@@ -162,13 +162,13 @@ child.Adjust(alignment.Baseline, ref above, ref below, level, mode, shift);
 LayoutHelper.UpdateVerticalExtents(this, shift, alignment, level, mode, ref above, ref below);
 }
 
-public virtual void RegisterChildren(BreakChain chain)
+public virtual void AddBreaks(BreakChain chain)
 {
 foreach (FormattingObject child in children)
 child.RegisterChildren(chain);
 }
 
-public System.Collections.ArrayList GetDebugInfo(bool scaled)
+public System.Collections.ArrayList GetLines(bool scaled)
 {
 System.Collections.ArrayList list = new System.Collections.ArrayList();
 Dalronia.Xml.FO.Debug.Painting.DebugBox box = new Dalronia.Xml.FO.Debug.Painting.DebugBox();
@@ -176,13 +176,13 @@ box.Area = offsets.OuterArea;
 box.Offset = 0.0;
 if (scaled)
 box.Baseline = new Dalronia.Xml.FO.Borders.ScaledLength(new Dalronia.Xml.FO.Borders.TextDirection(0,
-writingMode), Extent.Metrics, alignment.Baseline.Direction, FontSizeValue);
+writingMode), Font.Metrics, alignment.Baseline.Direction, FontSize);
 else box.Baseline = alignment.Baseline;
 list.Add(box);
 return list;
 }
 
-public void Render(Dalronia.Xml.FO.Borders.DecorationBuilder decorations, double position, double step, double raise)
+public void ApplyDecorations(Dalronia.Xml.FO.Borders.DecorationBuilder decorations, double position, double step, double raise)
 {
 // Raise accumulates the baseline shift of every enclosing inline, so nested decorations are drawn
 // at the child's own baseline.
@@ -260,7 +260,7 @@ public override bool TryFit(bool atLineBreak, Dalronia.Core.FuzzyNumber availabl
 {
 // An area already measured as empty and complete has nothing left to place on a line, so it is
 // refused here.
-if (HasNoContent && IsComplete)
+if (CanBreak && CanStretch)
 return false;
 return base.TryFit(atLineBreak, available, force);
 }
@@ -275,20 +275,20 @@ get { return offset; }
 set { offset = value; }
 }
 
-public override AreaKind Kind {
+public override AreaKind Display {
 get { return AreaClasses.Inline; }
 }
 
-public override bool UsesHorizontal {
+public override bool IsPositioned {
 get { return false; }
 }
 
-public override bool HasNoContent {
+public override bool CanBreak {
 get { return noContent; }
 set { noContent = value; }
 }
 
-public override bool IsComplete {
+public override bool CanStretch {
 get { return complete; }
 set { complete = value; }
 }
@@ -307,8 +307,8 @@ return base.Format(state, cursor);
 
 public override bool Width(LayoutState state, ContentCursor cursor, bool commit)
 {
-HasNoContent = true;
-IsComplete = false;
+CanBreak = true;
+CanStretch = false;
 Begin2(state);
 tracker.ApplyKeepTogether(ref state.Run);
 LayoutItem last = null;
@@ -348,7 +348,7 @@ placed = !Dalronia.Core.FuzzyNumber.IsNone(borders.Start.Space) ||
 !Dalronia.Xml.FO.Borders.Spacing.IsZeroWidth(offsets.Spacing.Start) ||
 !Dalronia.Xml.FO.Borders.Spacing.IsZeroWidth(offsets.Spacing.End);
 // This is set after End so that complete is true only once every child has been measured.
-IsComplete = true;
+CanStretch = true;
 return placed;
 }
 
@@ -406,7 +406,7 @@ public static AlignmentContext Create(Dalronia.Xml.FO.Formatting.Elements.FoElem
 return new PageReference(parentArea, state.State, source);
 }
 
-public override bool CanFit(LayoutState state, bool fits)
+public override bool Complete(LayoutState state, bool fits)
 {
 if (!valueKnown)
 switch (element.Name.Name)
@@ -447,9 +447,9 @@ state.Current = new SpaceSpecifier(0, false, Dalronia.Core.FuzzyNumber.None);
 children.Clear();
 Format(state, element.CreateLayoutItem(state, null));
 
-return base.CanFit(state, fits);
+return base.Complete(state, fits);
 }
-if (base.CanFit(state, fits))
+if (base.Complete(state, fits))
 return fits;
 return false;
 }
@@ -469,10 +469,10 @@ state.State.Output.SetFace(face);
 }
 // An unresolved citation is still passed to the base check, but it is reported as not fitting. For
 // a variable, its named face is applied to the output first.
-base.CanFit(state, fits);
+base.Complete(state, fits);
 return false;
 }
-return base.CanFit(state, fits);
+return base.Complete(state, fits);
 }
 }
 
@@ -581,7 +581,7 @@ public override void RegisterChildren(BreakChain chain)
 base.RegisterChildren(chain);
 // The footnote body is queued only once the anchor is complete, so a split anchor registers its
 // body a single time, with the final piece.
-if (IsComplete)
+if (CanStretch)
 {
 Dalronia.Xml.FO.Formatting.Elements.FoElement body = (
 (element.Parent as Dalronia.Xml.FO.Formatting.Elements.FoElement)[0, XslFoSchema.FootnoteBodyElement]
@@ -600,7 +600,7 @@ return new LinkInline(parentArea, source, state.State);
 return new InlineArea(parentArea, state.State, source);
 }
 
-public override AreaKind Kind {
+public override AreaKind Display {
 get { return AreaClasses.Footnote; }
 }
 
@@ -608,13 +608,13 @@ get { return AreaClasses.Footnote; }
 /// When this area was built for the footnote's inline child, iteration is wrapped in the iterator
 /// of the enclosing footnote element, with this area's iterator set as its child.
 /// </summary>
-public override ContentCursor Iterate(LayoutState state, ContentCursor parentCursor)
+public override ContentCursor CreateCursor(LayoutState state, ContentCursor parentCursor)
 {
 if (element.Name == XslFoSchema.FootnoteElement)
-return base.Iterate(state, parentCursor);
+return base.CreateCursor(state, parentCursor);
 ContentIterator iterator = ((element.Parent as Dalronia.Xml.FO.Formatting.Elements.FoElement)
 .CreateLayoutItem(state, parentCursor) as ContentIterator);
-iterator.SetChild(base.Iterate(state, iterator), element);
+iterator.SetChild(base.CreateCursor(state, iterator), element);
 return iterator;
 }
 

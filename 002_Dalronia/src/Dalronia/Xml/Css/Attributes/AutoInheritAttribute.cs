@@ -6,14 +6,13 @@ namespace Dalronia.Xml.Css.Attributes
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
 	public class AutoInheritAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 		public const int Auto = 1;
 
 		private readonly StringKeyDictionary<IAttribute> values =
-			AttributeName.CreateAttributeMapFromPairs( Inherit, "inherit",
+			AttributeFactory.CreateAttributeMap( Inherit, "inherit",
 				Auto, "auto" );
 
 		public AutoInheritAttribute( Tag owner, Tag tag )

@@ -8,13 +8,12 @@ namespace Dalronia.Xml.Css.Attributes
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
     public class AutoReadableProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
     {
         public const int Inherit = 0;
         public const int Auto = 1;
         private readonly StringKeyDictionary<IAttribute> autoAttributes =
-            AttributeName.CreateAttributeMapFromPairs(Inherit, "inherit", Auto, "auto");
+            AttributeFactory.CreateAttributeMap(Inherit, "inherit", Auto, "auto");
 
         internal AutoReadableProperty(Tag setTag, Tag unsetTag)
             : base(setTag, unsetTag)

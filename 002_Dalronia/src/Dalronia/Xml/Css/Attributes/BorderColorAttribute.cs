@@ -8,15 +8,14 @@ namespace Dalronia.Xml.Css.Attributes
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	public class BorderColorAttribute: Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0,
 						 None = 1
 			;
 
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateAttributeMapFromPairs(0, "inherit", 1, "none");
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "none");
 
 		internal BorderColorAttribute(Tag ownerTag, Tag attributeTag): base(ownerTag, attributeTag)
 		{}

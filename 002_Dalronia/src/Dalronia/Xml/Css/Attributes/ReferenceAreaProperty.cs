@@ -7,7 +7,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Keyword map for reference areas. Several keywords share one constant.
 	/// </summary>
@@ -32,7 +32,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// matching pair too. Each keyword in a pair yields the same constant.
 		/// </summary>
 		private readonly StringKeyDictionary<ValueAttribute> keywords =
-			PropertyName.CreateKeywords(
+			AttributeFactory.CreateAttributeMap(
 			Absolete, "absolete",
 			Left, "left-margin-area",
 			Center, "center",

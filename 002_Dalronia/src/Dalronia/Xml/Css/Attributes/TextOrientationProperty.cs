@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Orientation keywords. A parsed value also sets a layout bit on the node.
 	/// </summary>
@@ -16,7 +16,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int BottomToTop = 2;
 
 		private readonly StringKeyDictionary<ValueAttribute> keywords =
-			PropertyName.CreateKeywords(Vertical, "vertical", BottomToTop, "bottom-to-top");
+			AttributeFactory.CreateAttributeMap(Vertical, "vertical", BottomToTop, "bottom-to-top");
 
 		public TextOrientationProperty(Tag ownerTag, Tag valueTag)
 				: base(ownerTag, valueTag)

@@ -8,7 +8,6 @@ namespace Dalronia.Xml.Css.Attributes
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
     public class WordBreakProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
@@ -19,7 +18,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Keyword table for this property; any other text falls through to the unknown-or-invalid
         /// handler.
         /// </summary>
-        private readonly StringKeyDictionary<IAttribute> wordBreakAttributes = AttributeName.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<IAttribute> wordBreakAttributes = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Normal, "normal",
             BreakWord, "break-word"

@@ -634,10 +634,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			// The run is stretched from the top of the first cell to the bottom of the last cell,
 			// so a merged vertical edge is painted as one band.
-			Rectangle2 firstBounds = first.Offsets.Outer.GetBoundsAt(first.Center);
+			Rectangle2 firstBounds = first.Placement.OuterArea.GetBoundsAt(first.Center);
 
-			Rectangle2 inner = last.Offsets.Inner.GetBoundsAt(last.Center);
-			Rectangle2 outer = last.Offsets.Outer.GetBoundsAt(last.Center);
+			Rectangle2 inner = last.Placement.FinalArea.GetBoundsAt(last.Center);
+			Rectangle2 outer = last.Placement.OuterArea.GetBoundsAt(last.Center);
 
             outer.Top = firstBounds.Top;
 			inner.Bottom = outer.Bottom;
@@ -668,10 +668,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			BorderSpecification border = (forward) ? last.Owner.BoxSpan.After : last.Owner.BoxSpan.Before;
 
-			Rectangle2 firstBounds = first.Offsets.Outer.GetBoundsAt(first.Center);
+			Rectangle2 firstBounds = first.Placement.OuterArea.GetBoundsAt(first.Center);
 
-			Rectangle2 inner = last.Offsets.Inner.GetBoundsAt(last.Center);
-			Rectangle2 outer = last.Offsets.Outer.GetBoundsAt(last.Center);
+			Rectangle2 inner = last.Placement.FinalArea.GetBoundsAt(last.Center);
+			Rectangle2 outer = last.Placement.OuterArea.GetBoundsAt(last.Center);
 
 			// The horizontal run is stretched from the left of the first cell to the right of the
 			// last cell.
@@ -707,7 +707,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			RowGroup group = table.ChildItems.RowGroups[0] as RowGroup;
 			Row row = group.Rows[0] as Row;
 
-			Rectangle2 bounds = row.Offsets.Outer.GetBoundsAt(row.Center);
+			Rectangle2 bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
 			double tableLeft = bounds.Left;
 
 			int groupIndex = 0;
@@ -719,7 +719,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			int columnCount = layout.ColumnCount;
 
-			int firstRow = row.RowIndex;
+			int firstRow = row.ColumnIndex;
 
 			// When a header is repeated, the body starts at the first row of the second group, not
 			// at the header.
@@ -889,7 +889,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 				// Shift to the new cell as needed
 				
-				if (++rowInGroup >= group.ChildItems.Count)
+				if (++rowInGroup >= group.Children.Count)
 				{
 					if (++groupIndex < table.ChildItems.RowGroups.Count)
 					{
@@ -902,7 +902,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				{
 					row = group.Rows[rowInGroup] as Row;
 						
-					bounds = row.Offsets.Outer.GetBoundsAt(row.Center);
+					bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
 				
 						int topIndex = (i + 1);
 						if (layout.HasRepeatedHeader)
@@ -1286,7 +1286,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			RowGroup group = table.ChildItems.RowGroups[0] as RowGroup;
 			Row row = group.Rows[0] as Row;
 
-			Rectangle2 bounds = row.Offsets.Outer.GetBoundsAt(row.Center);
+			Rectangle2 bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
 			double tableLeft = bounds.Left;
 
 			int groupIndex = 0;
@@ -1298,7 +1298,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			int columnCount = layout.ColumnCount;
 
-			int firstRow = row.RowIndex;
+			int firstRow = row.ColumnIndex;
 
 			if (layout.HasRepeatedHeader && table.ChildItems.Count > 1)
 				firstRow = ((table.ChildItems.RowGroups[1] as RowGroup).Rows[0] as Row).RowIndex;
@@ -1452,7 +1452,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 				// Shift to the new cell as needed
 				
-				if (++rowInGroup >= group.ChildItems.Count)
+				if (++rowInGroup >= group.Children.Count)
 				{
 					if (++groupIndex < table.ChildItems.RowGroups.Count)
 					{
@@ -1465,7 +1465,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				{
 					row = group.Rows[rowInGroup] as Row;
 						
-					bounds = row.Offsets.Outer.GetBoundsAt(row.Center);
+					bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
 				
 						int topIndex = (i + 1);
 						if (layout.HasRepeatedHeader)
