@@ -45,7 +45,7 @@ namespace Dalronia.Xml.Attributes
 		Pixels
 	}
 
-	internal interface IAttributeEvaluator
+	public interface IAttributeEvaluator
 	{
 		/// <summary>
 		/// Returns the factor that converts a value from one kind to another.
@@ -61,7 +61,7 @@ namespace Dalronia.Xml.Attributes
 		/// <summary>
 		/// Picks the one attribute value out of the candidates that applies to the tag.
 		/// </summary>
-		AttributeValue SelectAttribute(AttributeValue[] candidates, Tag tag, object context);
+		IAttribute SelectAttribute(IAttribute[] candidates, Tag tag, object context);
 	}
 
 	/// <summary>

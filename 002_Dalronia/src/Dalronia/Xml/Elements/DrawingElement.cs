@@ -4,6 +4,9 @@ using Dalronia.Xml.n2EEB.n0074;
 
 namespace Dalronia.Xml.Elements
 {
+	using IElementContext = Dalronia.Xml.QualifiedName;
+	using INodeInfo = Dalronia.Xml.IXmlNode;
+	using IElementSettings = Dalronia.Xml.XmlTree;
 	internal class DrawingElement : ElementBase
 	{
 		/// <summary>

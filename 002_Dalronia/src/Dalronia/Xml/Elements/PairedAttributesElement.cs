@@ -4,6 +4,9 @@ using Dalronia.Xml.Attributes2;
 
 namespace Dalronia.Xml.Elements
 {
+	using IElementContext = Dalronia.Xml.QualifiedName;
+	using INodeInfo = Dalronia.Xml.IXmlNode;
+	using IElementSettings = Dalronia.Xml.XmlTree;
     internal class PairedAttributesElement : ElementBase
     {
         private PairedAttributesElement(IElementContext parent, INodeInfo header, IElementSettings aux)

@@ -11,6 +11,9 @@ using Dalronia.Xml2PDF.Compiler;
 using Dalronia.Xml2PDF.Macros;
 
 namespace Dalronia.Xml.Elements {
+	using IElementContext = Dalronia.Xml.QualifiedName;
+	using INodeInfo = Dalronia.Xml.IXmlNode;
+	using IElementSettings = Dalronia.Xml.XmlTree;
     internal class SectionElement : ContainerElement {
         /// <summary>
         /// Set by n2E05 just before it calls n8117, so n8117 skips its own Begin and End. The flag

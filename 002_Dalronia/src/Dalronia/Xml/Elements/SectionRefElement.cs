@@ -11,6 +11,9 @@ using Dalronia.Xml2PDF.Compiler;
 using Dalronia.Xml2PDF.Macros;
 
 namespace Dalronia.Xml.Elements {
+	using IElementContext = Dalronia.Xml.QualifiedName;
+	using INodeInfo = Dalronia.Xml.IXmlNode;
+	using IElementSettings = Dalronia.Xml.XmlTree;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
     internal class SectionRefElement : SectionElement {
         /// <summary>

@@ -2,6 +2,9 @@ using Dalronia.Xml.Elements;
 
 namespace Dalronia.Xml.Elements
 {
+	using IElementContext = Dalronia.Xml.QualifiedName;
+	using INodeInfo = Dalronia.Xml.IXmlNode;
+	using IElementSettings = Dalronia.Xml.XmlTree;
     class StyledElement : ElementBase
     {
         private StyledElement(IElementContext context, INodeInfo node, IElementSettings settings) : base(context, node, settings) { }

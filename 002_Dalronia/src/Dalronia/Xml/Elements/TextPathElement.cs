@@ -2,6 +2,9 @@ using System;
 using Dalronia.Text;
 using Dalronia.Xml.n2EEB;
 namespace Dalronia.Xml.Elements {
+	using IElementContext = Dalronia.Xml.QualifiedName;
+	using INodeInfo = Dalronia.Xml.IXmlNode;
+	using IElementSettings = Dalronia.Xml.XmlTree;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
     internal class TextPathElement : ContainerElement {
         private Section targetSection;

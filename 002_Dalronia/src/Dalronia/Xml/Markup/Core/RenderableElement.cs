@@ -5,6 +5,9 @@ using Dalronia.Xml.Svg;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Markup.Core {
+	using ElementHandler = Dalronia.Xml.QualifiedName;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using ParseSettings = Dalronia.Xml.XmlTree;
     /// <summary>
     /// Base for drawable markup elements; attributes are built once, on first visit.
     /// </summary>

@@ -6,6 +6,9 @@ using System;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using SvgElementContext = Dalronia.Xml.QualifiedName;
+	using SvgNode = Dalronia.Xml.IXmlNode;
+	using SvgDocumentContext = Dalronia.Xml.XmlTree;
 	/// <summary>
 	/// Draws one marker at a path vertex. Initialize must run before Draw, and segment must be set
 	/// before Draw, which reads its point and its OutLength and InLength angles.

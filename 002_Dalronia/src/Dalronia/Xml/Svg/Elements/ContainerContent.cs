@@ -3,6 +3,9 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using SvgElementContext = Dalronia.Xml.QualifiedName;
+	using SvgNode = Dalronia.Xml.IXmlNode;
+	using SvgDocumentContext = Dalronia.Xml.XmlTree;
 	internal class ContainerContent : ContainerElement
 	{
 		private ContainerContent(SvgElementContext context, SvgNode node, SvgDocumentContext document) : base(context, node, document)

@@ -2,6 +2,9 @@ using Dalronia.Xml.Markup.Core;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using SvgElementContext = Dalronia.Xml.QualifiedName;
+	using SvgNode = Dalronia.Xml.IXmlNode;
+	using SvgDocumentContext = Dalronia.Xml.XmlTree;
 	class EllipseContent : RenderableElement
 	{
 		private EllipseContent(SvgElementContext element, SvgNode node, SvgDocumentContext document)

@@ -3,6 +3,9 @@
 #endregion 
 
 namespace Dalronia.Xml.Svg.Elements {
+	using SvgElementContext = Dalronia.Xml.QualifiedName;
+	using SvgNode = Dalronia.Xml.IXmlNode;
+	using SvgDocumentContext = Dalronia.Xml.XmlTree;
     internal class ImageContent : ContainerElement {
         private Dalronia.Publisher.Layout.PageBuilder content;
 

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Svg.Elements
 {
+	using SvgElementContext = Dalronia.Xml.QualifiedName;
+	using SvgNode = Dalronia.Xml.IXmlNode;
+	using SvgDocumentContext = Dalronia.Xml.XmlTree;
     internal class PolylineContent : Dalronia.Xml.Markup.Core.RenderableElement
     {
         private PolylineContent(SvgElementContext context, SvgNode parent, SvgDocumentContext document)

@@ -5,6 +5,9 @@ using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using SvgElementContext = Dalronia.Xml.QualifiedName;
+	using SvgNode = Dalronia.Xml.IXmlNode;
+	using SvgDocumentContext = Dalronia.Xml.XmlTree;
 	internal class StopContent : ISvgElement
 	{
         public StopContent(SvgElementContext context, SvgNode node, SvgDocumentContext document)

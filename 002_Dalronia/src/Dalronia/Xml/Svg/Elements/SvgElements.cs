@@ -13,6 +13,9 @@ using Dalronia.Xml.Svg.Shapes;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ElementContext = Dalronia.Xml.QualifiedName;
+	using XmlNode = Dalronia.Xml.IXmlNode;
+	using ParseContext = Dalronia.Xml.XmlTree;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     internal class MarkerElement : SvgElement
     {

@@ -8,6 +8,9 @@ using Dalronia.Publisher.Configuration;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using SvgElementContext = Dalronia.Xml.QualifiedName;
+	using SvgNode = Dalronia.Xml.IXmlNode;
+	using SvgDocumentContext = Dalronia.Xml.XmlTree;
     internal class SvgTextElement : ContainerElement
     {
         private SvgTextElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document)

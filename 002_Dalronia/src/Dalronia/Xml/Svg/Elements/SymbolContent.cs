@@ -3,6 +3,9 @@ using Dalronia.Drawing;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using SvgElementContext = Dalronia.Xml.QualifiedName;
+	using SvgNode = Dalronia.Xml.IXmlNode;
+	using SvgDocumentContext = Dalronia.Xml.XmlTree;
 	class SymbolContent : ContainerElement
 	{
 		private SymbolContent(SvgElementContext element, SvgNode node, SvgDocumentContext document)

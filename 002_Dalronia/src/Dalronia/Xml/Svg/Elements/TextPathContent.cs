@@ -1,4 +1,7 @@
 namespace Dalronia.Xml.Svg.Elements {
+	using SvgElementContext = Dalronia.Xml.QualifiedName;
+	using SvgNode = Dalronia.Xml.IXmlNode;
+	using SvgDocumentContext = Dalronia.Xml.XmlTree;
     using System;
     using System.Xml;
     using Dalronia.Formatting.Layout;

@@ -9,6 +9,9 @@ using Dalronia.Xml.Layout;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ElementRule = Dalronia.Xml.QualifiedName;
+	using Node = Dalronia.Xml.IXmlNode;
+	using NodeStyle = Dalronia.Xml.XmlTree;
 	internal class TextScope : ContainerElement
 	{
 		internal int Depth;
