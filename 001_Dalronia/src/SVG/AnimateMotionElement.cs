@@ -44,7 +44,7 @@ namespace Dalronia.SVG {
 
 		protected MotionPathElement mpathElement = null;
 
-		private Dalronia.Xml.ExternalResourcesAttribute externalResources;
+		private Dalronia.Xml.BooleanAttribute externalResources;
 		private Dalronia.Xml.XlinkAttribute xlink;
 
 		private AdditiveAttribute additive;
@@ -95,10 +95,10 @@ namespace Dalronia.SVG {
 			}
 
 			if (reader.HasAttributes) {
-				this.Document.renderer.ReadCore(core);
-                this.Document.renderer.ReadConditional(conditional);
-				this.Document.renderer.ReadRectangle(rectangleAttributes);
-				this.Document.renderer.ReadPaint(paintAttributes);
+				this.Document.renderer.ReadCoreAttributes(core);
+                this.Document.renderer.ReadConditionalAttributes(conditional);
+				this.Document.renderer.ReadAnimationEvents(rectangleAttributes);
+				this.Document.renderer.ReadAnimationValues(paintAttributes);
 
 				string qName = "";
 				// Only the listed names are handled; any other attribute is ignored.
@@ -108,7 +108,7 @@ namespace Dalronia.SVG {
 
 					switch (localName) {
 					case "externalResourcesRequired":
-                        externalResources = new Dalronia.Xml.ExternalResourcesAttribute(Document, qName);
+                        externalResources = new Dalronia.Xml.BooleanAttribute(Document, qName);
 						break;
 					case "additive":
                         additive = new AdditiveAttribute(Document, qName);
@@ -131,14 +131,14 @@ namespace Dalronia.SVG {
 					}
 				}
 				// The xlink attributes are read once the attribute loop has finished.
-				xlink.Read(reader);
+				xlink.ReadAttributes(reader);
 				
 				// origin defaults to "default" in Initialize, so this throws only when an explicit
 				// origin has some other value.
 				if(origin != null && origin.Value != null)
 				{
 					if(!origin.Value.Equals("default"))
-						throw new Dalronia.Xml.SvgFormatException("origin does not equal 'default' in the svg:animateMotion element");
+						throw new Dalronia.Xml.SvgException("origin does not equal 'default' in the svg:animateMotion element");
 				}
 
 				// Puts the reader back on the element so the IsEmptyElement check below refers to
@@ -256,7 +256,7 @@ namespace Dalronia.SVG {
 		/**
 		 * Attribute : externalResourcesRequired
 		 */
-		public Dalronia.Xml.ExternalResourcesAttribute GetExternalResourcesRequiredAttribute() {
+		public Dalronia.Xml.BooleanAttribute GetExternalResourcesRequiredAttribute() {
 			return externalResources;
 		}
 
@@ -327,7 +327,7 @@ namespace Dalronia.SVG {
 			metadatas = new ArrayList();
 			mpathElement = null;
 
-			externalResources = new Dalronia.Xml.ExternalResourcesAttribute(Document);
+			externalResources = new Dalronia.Xml.BooleanAttribute(Document);
 			xlink = new Dalronia.Xml.XlinkAttribute(Document);
 
 			additive = new AdditiveAttribute(Document);

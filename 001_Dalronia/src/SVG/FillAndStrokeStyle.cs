@@ -1,5 +1,10 @@
 namespace Dalronia.SVG
 {
+	using StrokeWidthAttribute = Dalronia.SVG.ColorInterpolationAttribute;
+	using LineJoinAttribute = Dalronia.SVG.StrokeLinejoinAttribute;
+	using LineCapAttribute = Dalronia.SVG.StrokeLinecapAttribute;
+	using PaintValue = Dalronia.SVG.PaintAttribute;
+using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 	using System.Drawing;
 	using Dalronia.Xml;
 
@@ -20,10 +25,10 @@ namespace Dalronia.SVG
 		internal MiterLimitAttribute strokeMiterLimit;
 		internal SizeAttribute strokeOpacity;
 		internal StrokeWidthAttribute strokeWidth;
-		internal OpacityAttribute opacity;
+		internal ColorRenderingAttribute opacity;
 		#endregion		
 		#region propertys
-		public Dalronia.Xml.ColorAttribute Color 
+		public Dalronia.Xml.XmlColorAttribute Color 
 		{
 			get{return this.color;}
 		}
@@ -67,7 +72,7 @@ namespace Dalronia.SVG
 		{
 			get{return this.strokeWidth;}
 		}
-		public OpacityAttribute Opacity
+		public ColorRenderingAttribute Opacity
 		{
 			get{return this.opacity;}
 		}

@@ -1,5 +1,6 @@
 namespace Dalronia.SVG
 {
+using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 	using System;
 	using Dalronia.Xml;
 
@@ -13,7 +14,7 @@ namespace Dalronia.SVG
 		private bool	isDefaulted;
 		private bool	isCurrentColor;
 		private bool	isUrl;
-		private UriAttribute		uri;
+		private UrlAttribute		uri;
 		private bool	isColor;
 		private ColorAttribute		color;
 
@@ -75,11 +76,11 @@ namespace Dalronia.SVG
 
 			value.Trim();
 			// Text beginning with "url(" and longer than four characters is handed whole to
-			// UriAttribute.
+			// UrlAttribute.
 			if (value.Length > 4 && value.Substring(0,4).Equals("url("))
 			{
 				this.isUrl = true;
-				uri = new UriAttribute(this.context,value);
+				uri = new UrlAttribute(this.context,value);
 				return;
 			}
 
@@ -92,8 +93,8 @@ namespace Dalronia.SVG
 		public bool IsNone {get{return isNone;}}
 		public bool IsDefaulted {get{return isDefaulted;}}
 		public bool IsCurrentColor {get{return isCurrentColor;}}
-		public bool IsUrl {get{return isUrl;}}
-		public UriAttribute GetUrl()
+		public bool IsReference {get{return isUrl;}}
+		public UrlAttribute GetReference()
 		{
 			return uri;
 		}
@@ -123,7 +124,7 @@ namespace Dalronia.SVG
 			if (this.IsCurrentColor)
 				return result + "currentColor";
 
-			if (this.IsUrl)
+			if (this.IsReference)
 				return result + this.uri.ToString();
 			else
 				return result + this.color.ToString();

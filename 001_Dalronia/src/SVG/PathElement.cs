@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.IO;
 using Dalronia.Xml;
-using Dalronia.Media;
 namespace Dalronia.SVG
 {
    #region PathElement
@@ -28,7 +27,7 @@ namespace Dalronia.SVG
             Document.AddError("svg:path is called incorrectly");
 
          // The renderer gets data before any attribute is read, even when there are none.
-         Document.renderer.n306F(data);
+         Document.renderer.ReadMarkerAttributes(data);
          if (reader.HasAttributes)
          {
             string lValue = "";

@@ -77,6 +77,22 @@ namespace Dalronia.SVG
 			nested = new System.Collections.ArrayList();
 		}
 		
+		/// <summary>
+		/// The leading number: x of an "x,y" point.
+		/// </summary>
+		public Dalronia.Xml.NumberAttribute X
+		{
+			get { return Start; }
+		}
+
+		/// <summary>
+		/// The trailing number: y of an "x,y" point.
+		/// </summary>
+		public Dalronia.Xml.NumberAttribute Y
+		{
+			get { return End; }
+		}
+
 		public bool HasPrimary()
 		{
 			return (primary != null) && (0 != PrimaryCount());
@@ -92,9 +108,9 @@ namespace Dalronia.SVG
 			return primary.Count;
 		}
 		
-		public n2CF5 PrimaryAt(int position)
+		public WhitespaceAttribute PrimaryAt(int position)
 		{
-			return (n2CF5) (primary[position]);
+			return (WhitespaceAttribute) (primary[position]);
 		}
 		
 		public bool HasSecondary()
@@ -112,9 +128,9 @@ namespace Dalronia.SVG
 			return secondary.Count;
 		}
 		
-		public n2CF5 SecondaryAt(int position)
+		public WhitespaceAttribute SecondaryAt(int position)
 		{
-			return (n2CF5) (secondary[position]);
+			return (WhitespaceAttribute) (secondary[position]);
 		}
 		
 		public bool HasNested()

@@ -3,10 +3,6 @@ using System.Drawing.Drawing2D;
 
 using Dalronia.Drawing;
 using Dalronia.Drawing.Document;
-using Dalronia.Drawing.Document.Vector;
-using Dalronia.Drawing.Document.Styles;
-using Dalronia.Drawing.Document.Styles.Vector;
-using Dalronia.Drawing.Document.Paths;
 
 namespace Dalronia.SVG
 {
@@ -66,7 +62,7 @@ namespace Dalronia.SVG
 		/// <summary>
 		/// externalResourceRequired
 		/// </summary>
-		private Dalronia.Xml.ExternalResourcesRequiredAttribute externalResourcesRequired;
+		private Dalronia.Xml.BooleanAttribute externalResourcesRequired;
 		#endregion //External
 		
 		#region Animation
@@ -82,7 +78,7 @@ namespace Dalronia.SVG
 		/// <summary>
 		/// attributeName
 		/// </summary>
-		private Dalronia.Xml.AttributeNameAttribute attributeName;
+		private Dalronia.Xml.StringAttribute attributeName;
 		
 		/// <summary>
 		/// attributeType
@@ -132,13 +128,13 @@ namespace Dalronia.SVG
 
 				// The holders must already exist, as Initialize creates them; these calls do not
 				// create them.
-				Document.renderer.ReadCore(core);  //read attributes
+				Document.renderer.ReadCoreAttributes(core);  //read attributes
 				
-				Document.renderer.ReadConditional(conditional);  //read attributes
+				Document.renderer.ReadConditionalAttributes(conditional);  //read attributes
 				
-				Document.renderer.ReadAnimationEvents(animationEvents);  //read attributes
+				Document.renderer.ReadAnimationValues(animationEvents);  //read attributes
 
-				Document.renderer.ReadAnimationTiming(animationTiming);   //read attributes
+				Document.renderer.ReadAnimationEvents(animationTiming);   //read attributes
 				
 				string value ="";
 				// Attribute names are compared in full as written, including any prefix. Names
@@ -152,7 +148,7 @@ namespace Dalronia.SVG
 					switch (attrName)
 					{
 						case "externalResourcesRequired": externalResourcesRequired   = 
-									 new Dalronia.Xml.ExternalResourcesRequiredAttribute(Document, value);
+									 new Dalronia.Xml.BooleanAttribute(Document, value);
 							break;
 							
 						case "additive": additive = 
@@ -164,7 +160,7 @@ namespace Dalronia.SVG
 							break;
 							
 						case "attributeName": attributeName = 
-									   new Dalronia.Xml.AttributeNameAttribute(Document, value);
+									   new Dalronia.Xml.StringAttribute(Document, value);
 							break;
 							
 						case "attributeType": attributeType = 
@@ -175,7 +171,7 @@ namespace Dalronia.SVG
 				
 				// xlink is read only after the loop, which leaves the reader on the last
 				// attribute. This relies on xlink.Read reading from that position.
-				xlink.Read(reader);
+				xlink.ReadAttributes(reader);
 				
 				// Moves back to the element node so that IsEmptyElement and the child loop below
 				// see the element, not an attribute.
@@ -278,7 +274,7 @@ namespace Dalronia.SVG
 		/// Get "externalRequiredResources" Attribute
 		/// @return externalRequiredResources attribute
 		/// </summary>
-		public Dalronia.Xml.ExternalResourcesRequiredAttribute GetExternalResourcesRequired()
+		public Dalronia.Xml.BooleanAttribute GetExternalResourcesRequired()
 		{
 			return externalResourcesRequired;
 		}
@@ -296,7 +292,7 @@ namespace Dalronia.SVG
 		/// Get "attributeName" Attribute
 		/// @return attributeName attribute
 		/// </summary>
-		public Dalronia.Xml.AttributeNameAttribute GetAttributeName()
+		public Dalronia.Xml.StringAttribute GetAttributeName()
 		{
 			return attributeName;
 		}
@@ -355,11 +351,11 @@ namespace Dalronia.SVG
 			
 			// Each attribute gets a default object, so the getters and ToString never return or
 			// touch null when the attribute is absent.
-			externalResourcesRequired = new Dalronia.Xml.ExternalResourcesRequiredAttribute(Document);
+			externalResourcesRequired = new Dalronia.Xml.BooleanAttribute(Document);
 			
 			xlink = new Dalronia.Xml.XlinkAttribute(Document);
 			
-			attributeName = new Dalronia.Xml.AttributeNameAttribute(Document);
+			attributeName = new Dalronia.Xml.StringAttribute(Document);
 			
 			attributeType = new AttributeTypeAttribute(Document);
 			

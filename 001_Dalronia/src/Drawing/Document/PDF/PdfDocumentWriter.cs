@@ -13,6 +13,7 @@ using Dalronia.Pdf;
 namespace Dalronia.Drawing.Document.PDF
 {
 using Rectangle2 = Dalronia.Core.Rectangle2;
+	using FontInfo = Dalronia.Drawing.Fonts2.FontInfo;
 	internal class PdfDocumentWriter : DocumentContext
 	{
 		internal ConformanceHandler     exporter;
@@ -43,20 +44,20 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			exporter.PrepareOptions(uiPrg);
 			exporter.ApplyOutputIntent(document.Catalog, uiPrg);
 
-			Renderer             = new PdfRenderer((FontMatcher)null, this.OutputOptions.Type1Fonts, !this.OutputOptions.OnlyType1Fonts, this.OutputOptions.EmbedSystemFonts, this.OutputOptions.MakeSubsets && this.OutputOptions.EmbedSystemFonts, uiPrg, config);
+			Resources             = new FontProvider((FontMatcher)null, this.OutputOptions.Type1Fonts, !this.OutputOptions.OnlyType1Fonts, this.OutputOptions.EmbedSystemFonts, this.OutputOptions.MakeSubsets && this.OutputOptions.EmbedSystemFonts, uiPrg, config);
 
 			if (exporter.SupportsPdfInput)
-				ExtraFormats.Add(new PdfDocument.PdfFormat());
+				attachments.Add(new PdfDocument.PdfFormat());
 
 			if (outputOptions.OnlyType1Fonts)
 			{
-				Renderer.Fonts.Clear(true);
+				Resources.Fonts.Clear(true);
 			}
 			else
 			{
-				Renderer.Fonts.Load(config);
+				Resources.Fonts.Load(config);
 			}
-			Renderer.Formats.AddRange(ExtraFormats);
+			Resources.resourceList.AddRange(attachments);
 
 			if (outputOptions.Type1Fonts)
 			{
@@ -68,10 +69,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				{
 					arr.Add(new Dalronia.Drawing.Documents.PDF.FontItem((Dalronia.Drawing.Documents.PDF.PdfGlyphCode)i, imgFontConfig.Settings));
 				}
-				Renderer.Fonts.AddFonts(arr);
+				Resources.Fonts.AddFonts(arr);
 			}
 
-			Renderer.ItemFilter += new NodePredicate(ShouldIncludeItem);
+			Resources.FontRequested += new NodePredicate(ShouldIncludeItem);
 		}
 
 		protected virtual void ApplyFontResource(IFont xobj, Hashtable fontTable)
@@ -322,38 +323,38 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		public override PenStyle CreateResetState(bool reset)
+		public override PenStyle CreateStrokeStyle(bool reset)
 		{
-			PenStyle conf = base.CreateResetState(reset);
+			PenStyle conf = base.CreateStrokeStyle(reset);
 			if (reset)
 			{
 				conf.StrokeSet = conf.LineCapSet = conf.DashArraySet = conf.LineJoinSet =
 					conf.WidthSet = conf.MiterLimitSet = conf.FillSet = false;
-				conf.Text.FillSet = conf.Text.FontSet = conf.Text.SpacingSet = 
-					conf.Text.ScaleSet = conf.Text.SizeSet = conf.Text.AlphaSet = 
-					conf.Text.ColorSet = false;
+				conf.Text.RenderModeSet = conf.Text.FontSet = conf.Text.CharSpacingSet = 
+					conf.Text.HorizontalScaleSet = conf.Text.SizeSet = conf.Text.WordSpacingSet = 
+					conf.Text.RiseSet = false;
 			}
 			return conf;
 		}
 
-		public override Page2 CreateImageObject(Rectangle2 cfg)
+		public override Page2 CreatePage(Rectangle2 cfg)
 		{
 			PdfFormBuilder result = new PdfFormBuilder(this, cfg);
 			ImageObjects.Add(result);
 			return result;
 		}
 
-		public override PageBase CreatePage(Rectangle2 cfg)
+		public override PageBase AddPage(Rectangle2 cfg)
 		{
-			PdfPageRenderer result = new PdfPageRenderer(this, PageList.Count, cfg);
-			PageList.Add(result);
+			PdfPageRenderer result = new PdfPageRenderer(this, pageList.Count, cfg);
+			pageList.Add(result);
 			return result;
 		}
 
 		public override void Save(Stream stream, string path, DocumentEncryption encryption, bool optimizeScans)
 		{
 			// A document with no pages cannot be written, so saving fails early.
-			if (PageList.Count == 0)
+			if (pageList.Count == 0)
 			{
 				throw new Error("Can not save empty PDF document.", (object)null);
 			}
@@ -381,7 +382,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					}
 				}
 
-				foreach (PdfPageRenderer page in PageList)
+				foreach (PdfPageRenderer page in pageList)
 				{
 					Dalronia.Pdf.Page curPg = document.Writer.Add();
 					page.WritePage(curPg, false);

@@ -3,6 +3,7 @@ using System.Collections;
 using Core=Dalronia.Core;
 using TransformMatrix = Dalronia.Drawing.AffineMatrix;
 using ShapeOptions = Dalronia.Drawing.Document.PageFlags;
+using VisibilityFlags = Dalronia.Drawing.Document.VisibilityOptions;
 
 namespace Dalronia.Drawing.Document.Rendering {
 	//--------------------------------------------------------------------------
@@ -250,11 +251,11 @@ namespace Dalronia.Drawing.Document.Rendering {
 			// Close is applied to the path here and then cleared from the flags, so the
 			// PathElement receives only the paint modes. Because XOR is used, passing no Close
 			// flag would set it instead.
-			if ((options & ShapeOptions.Hidden) != 0) {
+			if ((options & ShapeOptions.Close) != 0) {
 				State.Path.CloseFigure();
 			}
 
-			Commands.Add(new PathElement(State, options ^ ShapeOptions.Hidden));			
+			Commands.Add(new PathElement(State, options ^ ShapeOptions.Close));			
 			return this;
 		}
 		//--------------------------------------------------------------------------

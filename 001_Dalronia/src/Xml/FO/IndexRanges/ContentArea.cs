@@ -1,3 +1,6 @@
+using FormatResult = Dalronia.Xml.FO.Flow.Iterators.BreakFlag;
+using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -14,6 +17,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
 using Dalronia.Xml.FO.Layout.Columns;
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
     /// <summary>
     /// Viewport for a block container that is laid out apart from the normal flow. Its single child
     /// is a RotatedArea, and every override here assumes children[0] is that area.
@@ -54,14 +58,14 @@ namespace Dalronia.Xml.FO.IndexRanges
                     return new ContentArea(parent, element, state.State);
             }
         }
-        public override AreaKind Kind
+        public override AreaKind Display
         {
             get
             {
                 return AreaClasses.BlockContainerViewport;
             }
         }
-        public override bool IsFixed
+        public override bool IsRelative
         {
             get
             {
@@ -77,13 +81,13 @@ namespace Dalronia.Xml.FO.IndexRanges
             state.IsPending = true;
             // True when the rotated child's flow direction, after undoing its column rotation,
             // runs across this area's writing mode. The layout paths below branch on this flag.
-            this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.WritingMode, -this.rotatedArea.ColumnIndex).IsVertical;
+            this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.BlockProgression, -this.rotatedArea.ChildCount).IsVertical;
             span = new ExpandableSpan(span, trailing, this.borders.Start, this.borders.End);
             // Offsets are updated twice: once from the full span, then again after border and
             // padding are taken off, so the second call sees the inner content span.
             this.offsets.Update(span.Clone(), this);
-            span.Start -= this.offsets.BorderWidths.Start.Width + this.offsets.Paddings.Start.Length;
-            span.End -= this.offsets.BorderWidths.End.Width + this.offsets.Paddings.End.Length;
+            span.Start -= this.offsets.Lengths.Start.Width + this.offsets.Spacing.Start.Length;
+            span.End -= this.offsets.Lengths.End.Width + this.offsets.Spacing.End.Length;
             this.offsets.Update(span.Clone(), this);
             // Leaves the end open so ResolveSizes is not limited by the span measured so far.
             this.offsets.End = double.PositiveInfinity;
@@ -108,18 +112,18 @@ namespace Dalronia.Xml.FO.IndexRanges
             // is already empty.
             do {
                 cursor.Skip();
-            } while (cursor.HasMore());
+            } while (cursor.IsFinished());
             return false;
         }
         public override FormatResult Format(LayoutState state, ContentCursor cursor)
         {
-            this.HasNoContent = !cursor.HasContent();
+            this.CanBreak = !cursor.HasContent();
             state.IsPending = true;
             this.Begin2(state);
-            this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.WritingMode, -this.rotatedArea.ColumnIndex).IsVertical;
+            this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.BlockProgression, -this.rotatedArea.ChildCount).IsVertical;
             // The cross end is set before ResolveSizes so that sizes are resolved against the
             // space left after the block offset, padding and border.
-            this.offsets.ContentBox.CrossEnd = state.Leading.CrossEnd - this.blockOffset - this.offsets.Paddings.CrossEnd.Length - this.offsets.BorderWidths.CrossEnd.Width;
+            this.offsets.FinalArea.CrossEnd = state.Leading.CrossEnd - this.blockOffset - this.offsets.Spacing.CrossEnd.Length - this.offsets.Lengths.CrossEnd.Width;
             this.rotatedArea.ResolveSizes(this.endAnchored, this.startAnchored);
             // The area is laid out as an isolated float unless it is reversed with no fixed cross
             // size and is not end-anchored. That last case flows inline in the branch after this
@@ -129,7 +133,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 state.Floats.Add(state.Run, this, null);
                 // The weight is the final space plus the minimum of that space combined with the
                 // cross-end border space.
-                state.Floats.Last.BaseWeight = state.Final.Add + FuzzyNumber.Combine(state.Final.Range, this.borders.CrossEnd.Space, state.Final.IsConditional).Minimum;
+                state.Floats.Last.BaseWeight = state.Final.Add + FuzzyNumber.Combine(state.Final.Value, this.borders.CrossEnd.Space, state.Final.IsConditional).Minimum;
                 if (state.Floats.Stop)
                 {
                     // Returns before any inner layout runs when the float chain asks to stop.
@@ -161,32 +165,32 @@ namespace Dalronia.Xml.FO.IndexRanges
                 this.rotatedArea.OnPaintPass(new SpaceSpecifier(), false);
                 // The outer Leading is replaced with the box from before the update below, not the
                 // final size.
-                state.Leading = this.offsets.ContentBox.Clone();
+                state.Leading = this.offsets.FinalArea.Clone();
                 // With auto size (NaN), the box takes the laid-out extent of the child. Otherwise
                 // it takes the fixed peak.
                 if (double.IsNaN(this.rotatedArea.MainSize.Peak))
                 {
-                    this.offsets.ContentBox.End = ((IArea) this.rotatedArea).Bounds.MainExtent - this.offsets.ContentBox.Start;
+                    this.offsets.FinalArea.End = ((IArea) this.rotatedArea).Bounds.MainExtent - this.offsets.FinalArea.Start;
                 }
                 else
                 {
-                    this.offsets.ContentBox.End = this.rotatedArea.MainSize.Peak - this.offsets.ContentBox.Start;
+                    this.offsets.FinalArea.End = this.rotatedArea.MainSize.Peak - this.offsets.FinalArea.Start;
                 }
                 if (double.IsNaN(this.rotatedArea.CrossSize.Peak))
                 {
-                    this.offsets.ContentBox.CrossEnd = ((IArea) this.rotatedArea).Bounds.CrossExtent - this.offsets.ContentBox.CrossStart;
+                    this.offsets.FinalArea.CrossEnd = ((IArea) this.rotatedArea).Bounds.CrossExtent - this.offsets.FinalArea.CrossStart;
                 }
                 else
                 {
-                    this.offsets.ContentBox.CrossEnd = this.rotatedArea.CrossSize.Peak - this.offsets.ContentBox.CrossStart;
+                    this.offsets.FinalArea.CrossEnd = this.rotatedArea.CrossSize.Peak - this.offsets.FinalArea.CrossStart;
                 }
                 // Indents collapse so the cross start is 0 and the cross end equals the former
                 // cross extent.
                 this.offsets.Indents.CrossEnd = this.offsets.Indents.CrossExtent;
                 this.offsets.Indents.CrossStart = 0;
-                this.offsets.Update(this.offsets.ContentBox, this);
+                this.offsets.Update(this.offsets.FinalArea, this);
                 // Retained only when the cursor is empty, meaning all content fit.
-                this.isRetained = !cursor.HasMore();
+                this.isRetained = !cursor.IsFinished();
                 return FormatResult.Create(true, FormatResultType.Completed);
             }
             if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
@@ -197,13 +201,13 @@ namespace Dalronia.Xml.FO.IndexRanges
             // Inline path: the current space advances past the child's position plus its cross
             // extent, and its range is cleared.
             state.Current.Add = this.rotatedArea.Position2 + ((IArea) this.rotatedArea).Bounds.CrossExtent;
-            state.Current.Range = FuzzyNumber.None;
+            state.Current.Value = FuzzyNumber.None;
             this.End(state);
             if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
             {
-                this.offsets.ContentBox.End = this.rotatedArea.MainSize.Peak - this.offsets.ContentBox.Start;
+                this.offsets.FinalArea.End = this.rotatedArea.MainSize.Peak - this.offsets.FinalArea.Start;
             }
-            this.isRetained = !cursor.HasMore();
+            this.isRetained = !cursor.IsFinished();
             // Even when interrupted, this path still reports that content was placed (true).
             if (state.Floats.Stop)
             {
@@ -227,12 +231,12 @@ namespace Dalronia.Xml.FO.IndexRanges
                 // At the start, space before and after on the start side is combined and
                 // subtracted. At the end, the end side is combined and added.
                 space.Add += this.Position2 - this.offsets.Indents[this.startSide] - space.Combine(this.offsets.SpacesBefore[this.startSide], this.offsets.SpacesAfter[this.startSide], this.startLength, createdByChild);
-                value = space.Add - space.Range.Minimum;
+                value = space.Add - space.Value.Minimum;
                 if (applyKeeps)
                 {
                     // An area with no content releases its keep, because keep-together would hold
                     // an empty box to the next item.
-                    if (this.HasNoContent)
+                    if (this.CanBreak)
                     {
                         this.tracker.ReleaseKeep(ref run);
                     }
@@ -245,12 +249,12 @@ namespace Dalronia.Xml.FO.IndexRanges
             else
             {
                 space.Add += this.Position2 - this.offsets.Indents[this.startSide] + space.Combine(this.offsets.SpacesBefore[this.endSide], this.offsets.SpacesAfter[this.endSide], this.endLength, createdByChild);
-                value = space.Add + this.offsets.ContentBox.GetExtent(this.startSide) + space.Range.Minimum;
+                value = space.Add + this.offsets.FinalArea.GetExtent(this.startSide) + space.Value.Minimum;
                 if (applyKeeps)
                 {
                     // Keep-with-next applies only after the area is complete. A split part
                     // releases the keep instead.
-                    if (this.IsComplete)
+                    if (this.CanStretch)
                     {
                         this.tracker.ApplyKeepWithNext(ref run);
                     }
@@ -278,7 +282,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             if (isStart)
             {
                 // A conditional normal space at a break drops the cross border on that side.
-                if (this.startLength.IsNormal && space.Range.IsNormal && space.IsConditional)
+                if (this.startLength.IsNormal && space.Value.IsNormal && space.IsConditional)
                 {
                     this.borders.CrossStart = Dimension.None;
                     return ;
@@ -288,7 +292,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             }
             else
             {
-                if (this.endLength.IsNormal && space.Range.IsNormal && space.IsConditional)
+                if (this.endLength.IsNormal && space.Value.IsNormal && space.IsConditional)
                 {
                     this.borders.CrossEnd = Dimension.None;
                     return ;
@@ -309,14 +313,14 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
             return MemberwiseClone() as FlowContainer;
         }
-        public override ContentCursor Iterate(LayoutState state, ContentCursor parent)
+        public override ContentCursor CreateCursor(LayoutState state, ContentCursor parent)
         {
             // An empty area yields null and is not iterated.
-            if (this.HasNoContent)
+            if (this.CanBreak)
             {
                 return null;
             }
-            return this.rotatedArea.Iterate(state, parent);
+            return this.rotatedArea.CreateCursor(state, parent);
         }
         public override void Accumulate(LevelTable table)
         {
@@ -355,10 +359,10 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // Normal flow places nothing. The item counts as complete and empty, and all of
                 // its content is consumed here, because layout happens in CanFit.
-                this.HasNoContent = (this.IsComplete = true);
-                if (cursor.HasMore())
+                this.CanBreak = (this.CanStretch = true);
+                if (cursor.IsFinished())
                 {
-                    while (cursor.HasMore())
+                    while (cursor.IsFinished())
                     {
                         cursor.Skip();
                     }
@@ -373,7 +377,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 do {
                     cursor.Skip();
-                } while (cursor.HasMore());
+                } while (cursor.IsFinished());
                 return false;
             }
             virtual protected FlowBox GetAnchorArea()
@@ -396,7 +400,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // left/right are evaluated against the anchor width and top/bottom against its
                 // height. An unset side stays NaN and is treated as auto below.
-                this.position = FlowBox.Create(this.element[XslFoSchema.Left].Evaluate(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Right].Evaluate(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Bottom].Evaluate(this.tracker, this.anchorBox.Height).ToNumber(), this.element[XslFoSchema.Top].Evaluate(this.tracker, this.anchorBox.Height).ToNumber(), this.writingMode);
+                this.position = FlowBox.Create(this.element[XslFoSchema.Left].ToLength(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Right].ToLength(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Bottom].ToLength(this.tracker, this.anchorBox.Height).ToNumber(), this.element[XslFoSchema.Top].ToLength(this.tracker, this.anchorBox.Height).ToNumber(), this.writingMode);
                 switch (this.borders.Start.Type)
                 {
                     // An indent supplies the offset only when the property is auto. Any other
@@ -426,7 +430,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 this.position.CrossStart = this.position.CrossStart + this.borders.CrossStart.Space.Minimum;
                 this.position.CrossEnd = this.position.CrossEnd + this.borders.CrossEnd.Space.Minimum;
             }
-            public override bool CanFit(LayoutState state, bool resolved)
+            public override bool Complete(LayoutState state, bool resolved)
             {
                 // Positioning is worked out once, on the unresolved call. A resolved call goes
                 // straight to the base class.
@@ -468,7 +472,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     // Sets the anchor flag on the axis the child flows along. With exactly one
                     // offset set on that axis, the area is end-anchored. With both or neither set,
                     // it is start-anchored.
-                    if (Orientation.Rotate(this.rotatedArea.WritingMode, this.rotatedArea.ColumnIndex).IsHorizontal ^ this.writingMode.IsVertical)
+                    if (Orientation.Rotate(this.rotatedArea.BlockProgression, this.rotatedArea.ChildCount).IsHorizontal ^ this.writingMode.IsVertical)
                     {
                         if (!double.IsNaN(this.position.Start) ^ !double.IsNaN(this.position.End))
                         {
@@ -526,29 +530,29 @@ namespace Dalronia.Xml.FO.IndexRanges
                     }
                     if (!double.IsNaN(this.position.CrossStart) && !double.IsNaN(this.position.CrossEnd) && double.IsNaN(this.rotatedArea.CrossSize.Peak))
                     {
-                        this.offsets.CrossEnd = box.CrossEnd;
-                        this.offsets.CrossStart = box.CrossStart;
+                        this.offsets.AfterEdge = box.CrossEnd;
+                        this.offsets.BeforeEdge = box.CrossStart;
                     }
                     else if (box.CrossExtent != ((IArea) this.rotatedArea).Bounds.MainExtent)
                     {
                         if (!double.IsNaN(this.position.CrossStart))
                         {
-                            this.offsets.CrossEnd -= box.CrossStart - this.offsets.CrossStart - this.borders.CrossStart.Space.Minimum;
-                            this.offsets.CrossStart += box.CrossStart - this.offsets.CrossStart - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.AfterEdge -= box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.BeforeEdge += box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
                         }
                         else if (!double.IsNaN(this.position.CrossEnd))
                         {
-                            this.offsets.CrossStart -= box.CrossEnd - this.offsets.CrossEnd - this.borders.CrossEnd.Space.Minimum;
-                            this.offsets.CrossEnd += box.CrossEnd - this.offsets.CrossEnd - this.borders.CrossEnd.Space.Minimum;
+                            this.offsets.BeforeEdge -= box.CrossEnd - this.offsets.AfterEdge - this.borders.CrossEnd.Space.Minimum;
+                            this.offsets.AfterEdge += box.CrossEnd - this.offsets.AfterEdge - this.borders.CrossEnd.Space.Minimum;
                         }
                         else
                         {
-                            this.offsets.CrossEnd -= box.CrossStart - this.offsets.CrossStart - this.borders.CrossStart.Space.Minimum;
-                            this.offsets.CrossStart += box.CrossStart - this.offsets.CrossStart - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.AfterEdge -= box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.BeforeEdge += box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
                         }
                     }
                 }
-                return base.CanFit(state, resolved);
+                return base.Complete(state, resolved);
             }
             public override void Process(AreaRenderer renderer, Point2D origin)
             {
@@ -569,7 +573,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     level = new OutlineLevel(values);
                     renderer.Writer.Surface.Parent[level].Begin();
                     OptionalContentGroup group = null;
-                    FoElement layer = this.Tracker.Document.FindLayer(zIndex);
+                    FoElement layer = this.Properties.Document.FindLayer(zIndex);
                     if (layer != null)
                     {
                         string levelName = ((layer[XslFoSchema.LevelNameAttribute] as Dalronia.Xml.n00D4.String).Value);

@@ -1,5 +1,8 @@
+using FormatResult = Dalronia.Xml.FO.Flow.Iterators.BreakFlag;
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	using System;
 
 	using Dalronia.Core;
@@ -30,14 +33,14 @@ namespace Dalronia.Xml.FO.IndexRanges
 			             FoDocumentRenderer ev, 
 			             IArea parent) : base(el, ev, parent)
 		{
-			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.WritingMode);
+			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.BlockProgression);
 			borders = new BoxEdges(writingMode);
 		}
 
 		public InlineArea(IArea parent, FoElement new_el, FoDocumentRenderer new_ev) : base(parent, 
 			                        new_el, new_ev)
 		{
-			writingMode = (this.parent == null) ? Orientation.RightUp : this.parent.WritingMode;
+			writingMode = (this.parent == null) ? Orientation.RightUp : this.parent.BlockProgression;
 			borders = new BoxEdges(writingMode);
 		}
 
@@ -169,7 +172,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
 			return newRange;
 		}
-		public override Offset Segment
+		public override Offset RelativeOffset
 		{
 			get {return segment;}
 		}
@@ -201,7 +204,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		  set { fixedWidth = value; }
 		}
 
-		public override AreaKind Kind
+		public override AreaKind Display
 		{
 			get {return AreaClasses.TableCell;}
 		}
@@ -213,11 +216,11 @@ namespace Dalronia.Xml.FO.IndexRanges
 			// before edges of the parent, grandparent and great-grandparent. This casts the parent
 			// and grandparent to AreaBase and the parent to Row, so the nesting must always match
 			// that shape.
-			double br = blockOffset + ((AreaBase)parent).Position2 + parent.Offsets.BeforeEdge
-			                  + ((AreaBase)parent.Parent).Position2 - parent.Parent.Offsets.BeforeEdge
-			                  - parent.Parent.Parent.Offsets.BeforeEdge
+			double br = blockOffset + ((AreaBase)parent).Offset + parent.Placement.BeforeEdge
+			                  + ((AreaBase)parent.Parent).Offset - parent.Parent.Placement.BeforeEdge
+			                  - parent.Parent.Parent.Placement.BeforeEdge
 			                 ;
-			center = state + parent.WritingMode.EndVector * br;
+			center = state + parent.BlockProgression.EndVector * br;
 			if (segment != null)
 				segment.Position = center + segment * writingMode;
 
@@ -229,7 +232,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 		  get { return center; }
 		}
-		public override bool IsRelative
+		public override bool IsFloating
 		{
 			get { return true; }
 		}
@@ -258,7 +261,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			// If the children reached further than the padded area, the after edge grows by the
 			// difference, so the cell encloses its tallest content. A NaN peak means nothing was
 			// measured.
-			double maximum = Tracker.CrossExtent.Peak;
+			double maximum = Properties.CrossExtent.Peak;
 			if (!Double.IsNaN(maximum) && maximum > offsets.PaddedArea.CrossExtent)
 				offsets.AfterEdge += maximum - offsets.PaddedArea.CrossExtent;
 
@@ -277,8 +280,8 @@ namespace Dalronia.Xml.FO.IndexRanges
 		public override void OnPaintPass(SpaceSpecifier propMgr, bool is_set_call, bool bpd) 
 		{
 			if (!tracker.CrossExtent.IsSpecified)
-				if ((is_set_call && HasNoContent) ||
-				    (!is_set_call && IsComplete))
+				if ((is_set_call && CanBreak) ||
+				    (!is_set_call && CanStretch))
 					return;
 			
 			base.OnPaintPass(propMgr, is_set_call, bpd);
@@ -332,7 +335,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
 			return clone;
 		}
-		public override bool CanFit(LayoutState area, bool is_first) 
+		public override bool Complete(LayoutState area, bool is_first) 
 		{
 			TableLayout currArea;
 			
@@ -352,10 +355,10 @@ namespace Dalronia.Xml.FO.IndexRanges
 				// Grows the after edge so the cell's cross extent plus twice the table's half
 				// spacing matches the parent's outer cross extent. For example, an outer extent of
 				// 50, a final area of 40 and a half spacing of 2 add 6.
-				offsets.AfterEdge += Parent.Offsets.OuterArea.CrossExtent - offsets.FinalArea.CrossExtent - 2d * currArea.HalfSpacing;
+				offsets.AfterEdge += Parent.Placement.OuterArea.CrossExtent - offsets.FinalArea.CrossExtent - 2d * currArea.HalfSpacing;
 			}
 			
-			bool isOk = base.CanFit (area, is_first);
+			bool isOk = base.Complete (area, is_first);
 			
 			// DistributeHeight runs only when isOk and lastResult differs from is_first, so after
 			// a successful fit the next first-pass call redistributes heights. A repeated
@@ -382,12 +385,12 @@ namespace Dalronia.Xml.FO.IndexRanges
 					Position2 = offsets.FinalArea.CrossStart + currArea.HalfSpacing;
 				}
 				
-				offsets.AfterEdge += Parent.Offsets.OuterArea.CrossExtent - offsets.FinalArea.CrossExtent - 2d * currArea.HalfSpacing;
+				offsets.AfterEdge += Parent.Placement.OuterArea.CrossExtent - offsets.FinalArea.CrossExtent - 2d * currArea.HalfSpacing;
 			}
 			
 			// It deliberately calls the base CanFit rather than this class's override, so the
 			// padding and position adjustments above are not applied twice.
-			bool isOk = base.CanFit (area, is_first);
+			bool isOk = base.Complete (area, is_first);
 			
 			if (isOk && lastResult ^ is_first)
 			{

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.FO.IndexRanges {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	using System;
 	using System.Collections;
 	using Dalronia.Xml.FO.Formatting;
@@ -221,7 +222,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 		public LineArea(AlignmentContext parent, FoDocumentRenderer renderer, RetrieveMarker marker) {
 			parentArea = parent;
-			context = parent.Context;
+			context = parent.BlockProgression;
 			ownerElement = marker;
 
 			lineProperties = new LineHeightLength(this, renderer, marker);
@@ -247,7 +248,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// float chain. It can also save the caller's bounds into this line's stored before or
 		/// after bounds.
 		/// </summary>
-		public void ResolveFloatOffset(SpaceSpecifier space, ref FloatBounds bounds, bool updateBounds, ref double value, bool before, LayoutState state) {
+		public void Layout(SpaceSpecifier space, ref FloatBounds bounds, bool updateBounds, ref double value, bool before, LayoutState state) {
 			space = new SpaceSpecifier(space);
 			if(before) {
 				space.Add += offset - boxLayout.OuterArea.CrossStart - space.Combine(boxLayout.Spacing.Before, boxLayout.Lengths.Before, spaceBefore, false);
@@ -265,7 +266,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 		}
 
-		public void ApplySpacing(SpaceSpecifier space, bool before) {
+		public void ApplySpace(SpaceSpecifier space, bool before) {
 			if(before) {
 				// Normal space that meets a conditional neighbour is dropped entirely, not just
 				// set to zero.
@@ -290,7 +291,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			throw new Exception("Line can not be splitted");
 		}
 
-		public void AccumulateSpacing(LevelTable table) {
+		public void FillLevels(LevelTable table) {
 			table[0] += boxLayout.FinalArea.CrossExtent;
 			if(extraSpace != null) {
 				table[0] += extraSpace;
@@ -301,7 +302,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// Only level 0 stretches the line box. Half of the extra space goes to each edge, and the
 		/// content offset is moved so it stays centred. The return value is the total width used.
 		/// </summary>
-		public double DistributeIndent(double ratio, LevelTable table, int level) {
+		public double GetLevelHeight(double ratio, LevelTable table, int level) {
 			if(extraSpace != null && level == 0) {
 				double half = extraSpace.DistanceFromMinimum(ratio) / 2D;
 				boxLayout.BeforeEdge += half;
@@ -312,11 +313,11 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			return 0D;
 		}
 
-		public bool CanDiscard(bool conditional, FuzzyNumber length, bool before) {
+		public bool Adjust(bool conditional, FuzzyNumber length, bool before) {
 			return false;
 		}
 
-		public bool IsDiscarded {
+		public bool IsDirty {
 			get { return false; }
 			set {
 				if(value) {
@@ -329,37 +330,37 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 		public AlignmentContext Parent { get { return parentArea; } set { parentArea = value; } }
 
-		public IAreaBehavior Positioning { get { return BreakKind.Normal; } }
+		public IAreaBehavior Behavior { get { return BreakKind.Normal; } }
 
-		public AreaKind Category { get { return AreaClasses.Line; } }
+		public AreaKind Display { get { return AreaClasses.Line; } }
 
-		public Orientation Context { get { return context; } }
+		public Orientation BlockProgression { get { return context; } }
 
-		public bool AllowsChildren { get { return true; } }
+		public bool IsFloating { get { return true; } }
 
-		public bool IsPlaceholder { get { return false; } }
+		public bool IsRelative { get { return false; } }
 
-		public bool HasLayout { get { return true; } }
+		public bool IsPositioned { get { return true; } }
 
-		public bool IsContinued { get { return isContinued; } }
+		public bool CanBreak { get { return isContinued; } }
 
-		public bool IsFinished { get { return isFinished; } }
+		public bool CanStretch { get { return isFinished; } }
 
-		public BoxEdges Spacing { get { return spacing; } }
+		public BoxEdges Edges { get { return spacing; } }
 
-		public FlowBox Padding { get { return boxLayout.FinalArea; } }
+		public FlowBox ContentArea { get { return boxLayout.FinalArea; } }
 
-		public FlowBox Margin { get { return boxLayout.OuterArea; } }
+		public FlowBox FlowRange { get { return boxLayout.OuterArea; } }
 
-		public Placement BoxLayout { get { return boxLayout; } }
+		public Placement Placement { get { return boxLayout; } }
 
 		public virtual FoElement Element { get { return parentArea.Element; } }
 
-		public FlowBox MarginArea { get { return boxLayout.OuterArea; } }
+		public FlowBox ClipRange { get { return boxLayout.OuterArea; } }
 
-		public BlockProperties LineProperties { get { return lineProperties; } }
+		public BlockProperties Properties { get { return lineProperties; } }
 
-		public ContentCursor GetResumeCursor(LayoutState state, ContentCursor cursor) {
+		public ContentCursor CreateCursor(LayoutState state, ContentCursor cursor) {
 			return resumeCursor;
 		}
 
@@ -465,7 +466,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// </summary>
 		private void PlaceArea(SegmentList.Segment segment, AlignmentContext area, LayoutState state, LayoutItem item, FloatBounds bounds) {
 			if(area != null) {
-				if(area.Positioning.InFlow) {
+				if(area.Behavior.InFlow) {
 					FormattingObject child = area as FormattingObject;
 
 					item.Constraint.Restore(ref bounds);
@@ -508,8 +509,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// Finished with no area.
 		/// </summary>
 		public BreakFlag Format(LayoutState state, ContentCursor cursor) {
-			if(!cursor.HasMore()) {
-				cursor.Advance();
+			if(!cursor.IsFinished()) {
+				cursor.Skip();
 				return BreakFlag.Create(false, FormatResultType.Finished);
 			}
 
@@ -527,7 +528,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			// Text indent applies only when the cursor has not yet advanced, that is, on the first
 			// line of the block. This also sets isContinued.
-			double startIndent = (isContinued = !cursor.HasAdvanced()) ? lineProperties.TextIndent : 0D;
+			double startIndent = (isContinued = !cursor.HasNext()) ? lineProperties.TextIndent : 0D;
 			double endIndent = double.NaN;
 
 			boxLayout.Arrange(state.Leading.Clone(), this);
@@ -593,7 +594,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 						UpdatePageNumbers(child.Element, lineState, lineState.Breaker);
 
-						FormattingObject area = child.ResolvePosition(this, lineState) as FormattingObject;
+						FormattingObject area = child.CreateBox(this, lineState) as FormattingObject;
 						if(area != null) {
 							item = lineState.Floats.Last;
 							bounds = lineState.Floats.Last.Constraint;
@@ -624,7 +625,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 									// If IndexOf returns -1, index becomes 0, and every in-flow
 									// child is removed from the segment.
 									int index = segment.Children.IndexOf(areaSplit.LastChild) + 1;
-									while(index < segment.Children.Count && !(segment.Children[index] as AlignmentContext).Positioning.InFlow) {
+									while(index < segment.Children.Count && !(segment.Children[index] as AlignmentContext).Behavior.InFlow) {
 										index++;
 									}
 									segment.Children.RemoveRange(index, segment.Children.Count - index);
@@ -894,7 +895,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				parentArea.Element.Font2 = font;
 			}
 
-			int adjustment = parentArea.LineProperties.Hyphenate;
+			int adjustment = parentArea.Properties.Hyphenate;
 
 			Alignment alignment = Alignment.CreateFromContext(this);
 
@@ -906,8 +907,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			double score = 0;
 
-			double depth = -parentArea.LineProperties.ResolveTextDepth(font.Metrics.Descender() * parentArea.Scale) + baselineOffset;
-			double altitude = parentArea.LineProperties.ResolveTextAltitude(font.Metrics.Ascender() * parentArea.Scale) - baselineOffset;
+			double depth = -parentArea.Properties.ResolveTextDepth(font.Metrics.Descender() * parentArea.Scale) + baselineOffset;
+			double altitude = parentArea.Properties.ResolveTextAltitude(font.Metrics.Ascender() * parentArea.Scale) - baselineOffset;
 
 			double before = altitude;
 			double after = depth;
@@ -916,8 +917,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			double maxAfter = double.NegativeInfinity;
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Positioning.InFlow) {
-					child.MeasureExtents(alignment, ref before, ref after, ref maxBefore, ref maxAfter, ref score, lineHeight.Minimum, 0, adjustment);
+				if(child.Behavior.InFlow) {
+					child.Align(alignment, ref before, ref after, ref maxBefore, ref maxAfter, ref score, lineHeight.Minimum, 0, adjustment);
 				}
 			}
 
@@ -932,12 +933,12 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Positioning.InFlow) {
+				if(child.Behavior.InFlow) {
 					child.AlignBaseline(alignment.Baseline, before, after);
 				}
 			}
 
-			int strategy = parentArea.LineProperties.WhiteSpaceCollapse;
+			int strategy = parentArea.Properties.WhiteSpaceCollapse;
 
 			// Resets to the font extents before the second pass, so the extents measured before
 			// alignment are not counted twice.
@@ -945,7 +946,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			after = depth;
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Positioning.InFlow) {
+				if(child.Behavior.InFlow) {
 					child.UpdateExtents(alignment.Baseline, ref before, ref after, strategy, adjustment, 0);
 				}
 			}
@@ -1032,7 +1033,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// where all children are done or final is set. It is skipped later because arranged then
 		/// holds the result of that call.
 		/// </summary>
-		public bool Arrange(LayoutState state, bool final) {
+		public bool Complete(LayoutState state, bool final) {
 			LayoutState childState = state.Clone();
 			bool done = true;
 			foreach(AlignmentContext child in segments) {
@@ -1089,7 +1090,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			while(iterator.HasMore()) {
 				ContentCursor child = iterator.Next(lineState);
-				AlignmentContext area = child.ResolvePosition(this, lineState);
+				AlignmentContext area = child.CreateBox(this, lineState);
 
 				if(area != null) {
 					LayoutState childState = lineState.Clone();
@@ -1158,7 +1159,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			if(span.MainExtent < maxGap) {
 				span.Expand(maxGap - span.MainExtent);
 			}
-			cursor.Advance();
+			cursor.Skip();
 			return false;
 		}
 
@@ -1173,13 +1174,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			renderer.RenderArea(this, position);
 		}
 
-		public void RenderElement(BackgroundPainter painter, Point2D origin) {
+		public void PaintBackground(BackgroundPainter painter, Point2D origin) {
 			if(ownerElement != null) {
 				painter.PaintBackground(origin, boxLayout.BorderArea, ownerElement);
 			}
 		}
 
-		public void RenderDecorations(BorderRenderer renderer, Point2D origin) {
+		public void DrawCellBorder(BorderRenderer renderer, Point2D origin) {
 			if(boxLayout.Lengths != BoxSpacing.None) {
 				renderer.DrawCellBorder(origin, boxLayout.BorderArea, boxLayout.PaddedArea, boxLayout.Lengths);
 			}
@@ -1200,8 +1201,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 						);
 
 					foreach(FormattingObject child in LayoutHelper.FilterNodes(segment.Children)) {
-						if(child != null && child.Positioning.InFlow) {
-							child.CollectDecorations(decorations, 0, 1, baselineOffset);
+						if(child != null && child.Behavior.InFlow) {
+							child.ApplyDecorations(decorations, 0, 1, baselineOffset);
 						}
 					}
 
@@ -1298,21 +1299,21 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 		}
 
-		public ICollection Segments { get { return segments; } }
+		public ICollection Children { get { return segments; } }
 
-		public virtual double Scale { get { return parentArea.Scale; } }
+		public virtual double FontSize { get { return parentArea.Scale; } }
 
 		public virtual IFont Font { get { return parentArea.Font; } }
 
-		public int Depth { get { return 0; } }
+		public int ChildCount { get { return 0; } }
 
-		public Offset Outline { get { return null; } }
+		public Offset RelativeOffset { get { return null; } }
 
 		/// <summary>
 		/// Shifts both cross edges inward by this line's offset from the parent margin.
 		/// OutsetBounds reverses it exactly.
 		/// </summary>
-		public FlowBox InsetBounds(FlowBox bounds) {
+		public FlowBox ToOuter(FlowBox bounds) {
 			double shift = offset - parentArea.Margin.CrossStart;
 
 			bounds = bounds.Clone();
@@ -1322,7 +1323,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			return bounds;
 		}
 
-		public FlowBox OutsetBounds(FlowBox bounds) {
+		public FlowBox ToInner(FlowBox bounds) {
 			double shift = offset - parentArea.Margin.CrossStart;
 
 			bounds = bounds.Clone();

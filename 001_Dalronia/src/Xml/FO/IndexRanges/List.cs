@@ -1,9 +1,12 @@
+using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using Dalronia.Xml.FO.Borders;
 using Dalronia.Xml.FO.Flow.Iterators;
 using Dalronia.Xml.FO.Formatting;
 
 namespace Dalronia.Xml.FO.IndexRanges {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	
 	/// <summary>
 	/// List block area; tracks the label end offset and body start offset for its items.
@@ -27,7 +30,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			return new List( parentArea, listElement, state.State );
 		}
 
-		public override AreaKind Kind {
+		public override AreaKind Display {
 			get {
 				return AreaClasses.ListBlock;
 			}
@@ -38,7 +41,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			// as it was before the base begin.
 			LayoutState copy = state.Clone();
 			Borders.ExpandableSpan outer = new Borders.ExpandableSpan( state.Trailing, state.Trailing );
-			Borders.ExpandableSpan inner = new Borders.ExpandableSpan( outer, outer, Borders.Dimension.None, Borders.Dimension.None );
+			Borders.ExpandableSpan inner = new Borders.ExpandableSpan( outer, outer, Edges.Dimension.None, Edges.Dimension.None );
 			inner.Start = state.Leading.Start;
 			inner.End = state.Leading.End;
 			copy.Trailing = outer;
@@ -53,8 +56,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			inner = new Borders.ExpandableSpan( inner, outer, borders.Start, borders.End );
 			// Border and padding are removed from the inner span before offsets are measured from
 			// it.
-			inner.Start -= offsets.Border.Start.Width+offsets.Padding.Start.Length;
-			inner.End -= offsets.Border.End.Width+offsets.Padding.End.Length;
+			inner.Start -= offsets.BorderArea.Start.Width+offsets.PaddedArea.Start.Length;
+			inner.End -= offsets.BorderArea.End.Width+offsets.PaddedArea.End.Length;
 			// The content is widened to at least the distance between starts so label and body
 			// fit.
 			if ( inner.MainExtent < distanceBetweenStarts ) {

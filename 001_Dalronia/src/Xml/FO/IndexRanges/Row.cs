@@ -1,3 +1,9 @@
+using AreaKindType = Dalronia.Xml.PropertyName;
+using FormatResult = Dalronia.Xml.FO.Flow.Iterators.BreakFlag;
+using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
+using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
+using ISplittable = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -210,10 +216,10 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 			Row row = new Row(parent, tableElement, TableBox.DocumentRenderer);
 			row.ColumnIndex = ColumnIndex;			
-			row.IsComplete = row.HasNoContent = true;
+			row.CanStretch = row.CanBreak = true;
 			return row;
 		}
-		public override AreaKindType Kind
+		public override AreaKindType Display
 		{
 			get { return AreaClasses.AnyArea; }
 		}
@@ -254,7 +260,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                                         {
                                             if (child.BreakBefore.IsSet)
                                             {
-                                                ((ISplittable) child).Position2 += delta;												
+                                                ((ISplittable) child).Offset += delta;												
                                             }
                                         }
                                     }

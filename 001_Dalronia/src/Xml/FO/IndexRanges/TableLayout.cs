@@ -1,5 +1,11 @@
+using IPropertySource = Dalronia.Xml.IContext;
+using BlockBase = Dalronia.Xml.FO.Flow.Iterators.IColumnArea;
+using ISplittable = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
+using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 
 using System;
 using System.Collections;
@@ -59,7 +65,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 		{
 			this.parent = parent;
 			element = node;
-			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.WritingMode);
+			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.BlockProgression);
 			TableBox = new BlockProperties(this, renderer);
 		}
 
@@ -68,7 +74,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 		{
 			this.parent = parent;
 			element = node;
-			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.WritingMode);
+			writingMode = WritingModeParser.Parse(element[XslFoSchema.WritingModeAttribute], parent.BlockProgression);
 			TableBox = new BlockProperties(this, renderer);
 			isComplete = false;
 
@@ -274,7 +280,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			context.Working.Add += blockOffset - context.Working.Combine(br.BlockBefore,
 			cn.Before, bt, true);
 
-			context.Floats.Last.MaximumLength = context.Initial.Add - context.Initial.Range.Minimum;
+			context.Floats.Last.MaximumLength = context.Initial.Add - context.Initial.Value.Minimum;
 			if (context.Floats.Last.Destination == null)
 			{
 				context.Floats.Last.Destination = this;
@@ -286,7 +292,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			cn.After, borderSpecs.AfterEdge.Space, true);
 
 			outerSpan = eo;
-			if ((object)writingMode != (object)parent.WritingMode)
+			if ((object)writingMode != (object)parent.BlockProgression)
 			{
 				savedLeading = context.Leading;
 				context.Leading = context.Leading.Clone(writingMode);
@@ -376,7 +382,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		BoxEdges IArea.Borders
+		BoxEdges IArea.Edges
 		{
 			get
 			{
@@ -409,7 +415,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		BlockProperties IArea.Tracker
+		BlockProperties IArea.Properties
 		{
 			get
 			{
@@ -417,7 +423,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		ContentCursor IArea.Iterate(LayoutState context, ContentCursor parentCursor)
+		ContentCursor IArea.CreateCursor(LayoutState context, ContentCursor parentCursor)
 		{
 			if (isContinuation)
 				return null;
@@ -428,23 +434,23 @@ using Dalronia.Xml.FO.Layout.Markers;
 			var group = _rows.Groups[0] as RowGroup;
 			iterator.Phase = group.GroupIndex;
 			var row = group.Rows[0] as Row;
-			iterator.SequenceStep = row.RowIndex;
-			(row.ChildItems as ArrayList).Sort(new CellOrderComparer());
+			iterator.SequenceStep = row.ColumnIndex;
+			(row.Children as ArrayList).Sort(new CellOrderComparer());
 			var offset = 0;
 			for(int j = 0; j < grid.ColumnCountValue; j++)
 			{
-				if (grid.Rows3[row.RowIndex][j] == null)
+				if (grid.Rows3[row.ColumnIndex][j] == null)
 				{
 					iterator.Slots.Add(null);
 					offset++;
 				}
-				else if (j < row.ChildItems.Count + offset)
+				else if (j < row.Children.Count + offset)
 				{
-					var cell = row.Cells[j - offset] as InlineArea;
+					var cell = row.Items[j - offset] as InlineArea;
 
 					if (cell != null)
 					{
-						var cursor = cell.Iterate(context, iterator);
+						var cursor = cell.CreateCursor(context, iterator);
 						iterator.Slots.Add(cursor);
 						for(int k = 1; k < cell.Owner.ColumnSpanValue; k++)
 						{
@@ -509,8 +515,8 @@ using Dalronia.Xml.FO.Layout.Markers;
 				var trgrp = (grid.RowGroupList[j] as TableGrid.GridRowGroup).Owner.CloneWithParent(this);
 				trgrp.GroupIndex = j;
 				trgrp.Init(contentStart, contentWidth);
-				Row fx = grid.Rows3[i].Owner.CloneWithParent(trgrp);
-				fx.RowIndex = i;
+				Row fx = grid.Rows3[i].Owner.CreateForParent(trgrp);
+				fx.ColumnIndex = i;
 				double offset = 0d;
 				var oldSlotCursor = iterator.SlotCursor;
 				var oldSequenceStep = iterator.SequenceStep;
@@ -591,14 +597,14 @@ using Dalronia.Xml.FO.Layout.Markers;
 						if (iterator.IsExhausted)
 						{
 							offset += fx.Complete(contentStart, contentWidth);
-							fx.Offsets.OuterArea.CrossEnd += ColumnExtent(currentColumn);
+							fx.Placement.OuterArea.CrossEnd += ColumnExtent(currentColumn);
 							trgrp.Add(fx);
 							front = true;
 							offset += ColumnExtent(currentColumn);
 							if (iterator.SequenceStep + 1 <= lastRow)
 							{
-								fx = grid.Rows3[iterator.SequenceStep + 1].Owner.CloneWithParent(trgrp);
-								fx.RowIndex = iterator.SequenceStep + 1;
+								fx = grid.Rows3[iterator.SequenceStep + 1].Owner.CreateForParent(trgrp);
+								fx.ColumnIndex = iterator.SequenceStep + 1;
 								fx.Position2 = offset - trgrp.Position2;
 							}
 						}
@@ -634,7 +640,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				return null;
 			}
 
-			isContinuation = !tf3.HasPendingChildren();
+			isContinuation = !tf3.IsFinished();
 			if (!isContinuation)
 			{
 				grid.OnSplit(tf3.SequenceStep);
@@ -702,11 +708,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 					stackBefore);
 			}
 			if (headerGroup != null) {
-				headerExtent = headerGroup.Offsets.FinalArea.CrossExtent;
+				headerExtent = headerGroup.Placement.FinalArea.CrossExtent;
 			}
 			if(footerGroup != null)
 			{
-				footerExtent = footerGroup.Offsets.FinalArea.CrossExtent;
+				footerExtent = footerGroup.Placement.FinalArea.CrossExtent;
 			}
 
 			if(isContinuation || !omitHeaderAtBreak)
@@ -778,9 +784,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 				trgrp = gridGroup.Owner.CloneWithParent(this);
 				trgrp.GroupIndex = span;
 				trgrp.Init(contentStart, contentWidth);
-				if(rowInGroup == 0 && !tf3.HasChildEntries())
+				if(rowInGroup == 0 && !tf3.HasNext())
 				{
-					trgrp.HasNoContent = true;
+					trgrp.CanBreak = true;
 				}
 				LayoutHelper.AddStartChildrenOnly(context, trgrp);
 
@@ -788,17 +794,17 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				if(grid.RowCount > currentColumn)
 				{
-					trgrp1 = grid.Rows3[currentColumn].Owner.CloneWithParent(trgrp);
-					trgrp1.RowIndex = currentColumn;
+					trgrp1 = grid.Rows3[currentColumn].Owner.CreateForParent(trgrp);
+					trgrp1.ColumnIndex = currentColumn;
 					if(tf3.HasRemainingEntries)
 					{
-						trgrp1.HasNoContent = false;
+						trgrp1.CanBreak = false;
 					}
 					temp_initialftd = context.Clone();
-					trgrp1.Tracker.ApplyKeepTogether(ref temp_initialftd.Run);
+					trgrp1.Properties.ApplyKeepTogether(ref temp_initialftd.Run);
 					if(currentColumn == 0 || grid.Rows3[currentColumn - 1].IsRowEndMarked)
 					{
-						trgrp1.Tracker.ApplyKeepWithPrevious(ref temp_initialftd.Run);
+						trgrp1.Properties.ApplyKeepWithPrevious(ref temp_initialftd.Run);
 						LayoutHelper.AddStartChildren(temp_initialftd, trgrp1);
 					}
 				}
@@ -880,7 +886,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					offset += trgrp1.Complete(contentStart,
 					contentWidth);
-					trgrp1.Offsets.OuterArea.CrossEnd +=
+					trgrp1.Placement.OuterArea.CrossEnd +=
 					ColumnExtent(currentColumn);
 					trgrp.Add(trgrp1);
 					flag6 = true;
@@ -902,18 +908,18 @@ using Dalronia.Xml.FO.Layout.Markers;
 							trgrp.Init(contentStart, contentWidth);
 							trgrp.GroupIndex = span;
 							trgrp.Position2 = offset;
-							trgrp.HasNoContent = true;
+							trgrp.CanBreak = true;
 							LayoutHelper.AddStartChildrenOnly(context, trgrp);
 						}
 					}
 					if(tf3.SequenceStep + 1 < grid.RowCount)
 					{
 						n9 = trgrp1;
-						trgrp1 = grid.Rows3[tf3.SequenceStep + 1].Owner.CloneWithParent(trgrp);
-						trgrp1.RowIndex = tf3.SequenceStep + 1;
+						trgrp1 = grid.Rows3[tf3.SequenceStep + 1].Owner.CreateForParent(trgrp);
+						trgrp1.ColumnIndex = tf3.SequenceStep + 1;
 						trgrp1.Position2 = offset - trgrp.Position2;
 						temp_initialftd = context.Clone();
-						trgrp1.Tracker.ApplyKeepTogether(ref temp_initialftd.Run);
+						trgrp1.Properties.ApplyKeepTogether(ref temp_initialftd.Run);
 					}
 
 					if(tf3.IsSequenceComplete)
@@ -959,11 +965,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 								ref context.Run);
 							}
 							context.Floats.Last.ResolvedLength = context.Final.Add +
-							offset + context.Final.Range.Minimum;
+							offset + context.Final.Value.Minimum;
 
 							context.Floats.Last.Destination = trgrp1;
 							context.Floats.Last.MaximumLength = context.Working.Add +
-							offset - context.Working.Range.Minimum;
+							offset - context.Working.Value.Minimum;
 						}
 						else
 						{
@@ -977,11 +983,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 							}
 							context.Floats.Last.ResolvedLength = context.Final.Add +
-							offset + context.Final.Range.Minimum;
+							offset + context.Final.Value.Minimum;
 
 							context.Floats.Last.Destination = trgrp;
 							context.Floats.Last.MaximumLength = context.Working.Add +
-							offset - context.Working.Range.Minimum;
+							offset - context.Working.Value.Minimum;
 						}
 
 						acolumnmanager = new LayoutHelper.ColumnBalancer.Column[grid.ColumnCountValue];
@@ -992,18 +998,18 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						if(n9 != null && currentColumn != grid.RowCount - 1)
 						{
-							n9.Tracker.ApplyKeepWithNext(ref temp_initialftd.Run);
-							n9.Tracker.ApplyKeepWithNext(ref context.Floats.Last.Constraint);
+							n9.Properties.ApplyKeepWithNext(ref temp_initialftd.Run);
+							n9.Properties.ApplyKeepWithNext(ref context.Floats.Last.Constraint);
 							LayoutHelper.AddEndChildren(temp_initialftd, n9);
 						}
 						else
 						{
-							trgrp1.Tracker.ApplyKeepWithNext(ref temp_initialftd.Run);
+							trgrp1.Properties.ApplyKeepWithNext(ref temp_initialftd.Run);
 							LayoutHelper.AddEndChildren(temp_initialftd, trgrp1);
 						}
 						if(tf3.IsSequenceComplete)
 						{
-							trgrp1.Tracker.ApplyKeepWithPrevious(ref temp_initialftd.Run);
+							trgrp1.Properties.ApplyKeepWithPrevious(ref temp_initialftd.Run);
 							LayoutHelper.AddStartChildren(temp_initialftd, trgrp1);
 						}
 
@@ -1027,15 +1033,15 @@ using Dalronia.Xml.FO.Layout.Markers;
 									if(tableRow == null)
 									{
 										var tableGroup = con4.Destination as RowGroup;
-										if(tableGroup != null && tableGroup.ChildItems.Count > 0)
+										if(tableGroup != null && tableGroup.Children.Count > 0)
 										{
-											tableRow = (tableGroup.ChildItems as IList)[0] as Row;
+											tableRow = (tableGroup.Children as IList)[0] as Row;
 										}
 									}
 
 									if(tableRow != null)
 									{
-										k3 = tableRow.RowIndex;
+										k3 = tableRow.ColumnIndex;
 									}
 								}
 								else
@@ -1110,7 +1116,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							areaLayout.BorderArea.CrossStart,
 							areaLayout.BorderArea.CrossEnd,
 							-offsetStart, offsetEnd);
-						column.Owner.Offsets.Arrange(columnArea, column.Owner);
+						column.Owner.Placement.Arrange(columnArea, column.Owner);
 					}
 				}
 			}
@@ -1139,7 +1145,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 		private void AddRowGroup(RowGroup trgrp)
 		{
 			_rows.Add(trgrp);
-			contentExtent += trgrp.Offsets.PaddedArea.CrossExtent;
+			contentExtent += trgrp.Placement.PaddedArea.CrossExtent;
 		}
 
 		protected void FinishArea(LayoutState context)
@@ -1147,13 +1153,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 			if (BorderSpecification.IsEmpty(areaLayout.Lengths.After) &&
 				Spacing.IsZeroWidth(areaLayout.Spacing.BlockAfter))
 			{
-				context.Current.Range = FuzzyNumber.Combine(context.Current.Range, borderSpecs.AfterEdge.Space, false);
-				borderSpecs.AfterEdge = Dimension.Create(context.Current.Range);
-				context.Current.Range = FuzzyNumber.None;
+				context.Current.Value = FuzzyNumber.Combine(context.Current.Value, borderSpecs.AfterEdge.Space, false);
+				borderSpecs.AfterEdge = Dimension.Create(context.Current.Value);
+				context.Current.Value = FuzzyNumber.None;
 			}
 			else
 			{
-				context.Current.Add += context.Current.Range.Minimum;
+				context.Current.Add += context.Current.Value.Minimum;
 			}
 
 			areaLayout.BeforeEdge = 0d;
@@ -1172,7 +1178,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 			areaLayout.Arrange(areaLayout.OuterArea, this);
 
-			if((object)writingMode != (object)parent.WritingMode)
+			if((object)writingMode != (object)parent.BlockProgression)
 			{
 				areaLayout.ResolvedOuterArea.CrossEnd += areaLayout.ResolvedOuterArea.CrossStart;
 				areaLayout.ResolvedOuterArea.CrossStart = 0d;
@@ -1182,7 +1188,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		void ISplittable.Resolve(SpaceSpecifier space, ref FloatBounds bounds, bool flag, ref double value,
+		void ISplittable.Layout(SpaceSpecifier space, ref FloatBounds bounds, bool flag, ref double value,
 		bool flag1, LayoutState context)
 		{
 			space = new SpaceSpecifier(space);
@@ -1194,7 +1200,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				areaLayout.ResolvedOuterArea.CrossStart -
 				space.Combine(areaLayout.ResolvedSpacing.BlockBefore,
 				areaLayout.ResolvedLengths.Before, beforeSpace, flag2);
-				value = space.Add - space.Range.Minimum;
+				value = space.Add - space.Value.Minimum;
 				if(flag)
 				{
 					if(isContinuation)
@@ -1213,7 +1219,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				areaLayout.ResolvedOuterArea.CrossStart + space.Combine(areaLayout.ResolvedSpacing.BlockAfter,
 				areaLayout.ResolvedLengths.After, afterSpace,
 				flag2);
-				value = space.Add + areaLayout.OuterArea.CrossExtent + space.Range.Minimum;
+				value = space.Add + areaLayout.OuterArea.CrossExtent + space.Value.Minimum;
 				if(flag)
 				{
 					if(isComplete)
@@ -1228,7 +1234,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		bool IArea.CanFit(LayoutState context, bool final)
+		bool IArea.Complete(LayoutState context, bool final)
 		{
 			bool fits = LayoutHelper.RegisterIndexEntries(this, context, final);
 			if (fits && lastCanFit ^ final)
@@ -1269,7 +1275,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						if (row != null)
 						{
-							foreach (InlineArea cell in row.Cells)
+							foreach (InlineArea cell in row.Items)
 							{
 								if (cell != null)
 								{
@@ -1313,7 +1319,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						if (_rows.Groups.Count > 0)
 						{
 							var lastGroup = _rows.Groups[_rows.Groups.Count - 1] as RowGroup;
-							footerGroup.Position2 = lastGroup.Position2 + lastGroup.Offsets.FinalArea.CrossExtent;
+							footerGroup.Position2 = lastGroup.Position2 + lastGroup.Placement.FinalArea.CrossExtent;
 						}
 						else
 						{
@@ -1323,7 +1329,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							if (row != null)
 							{
-								foreach (InlineArea cell in row.Cells)
+								foreach (InlineArea cell in row.Items)
 								{
 									if (cell != null)
 									{
@@ -1339,7 +1345,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					foreach (Row row in group.Rows)
 					{
-						row.CanFit(context, final);
+						row.Complete(context, final);
 					}
 				}
 			}
@@ -1363,7 +1369,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 		public bool Width(LayoutState context, ContentCursor cursor, bool minimum)
 		{
-			if ((object)writingMode == (object)parent.WritingMode)
+			if ((object)writingMode == (object)parent.BlockProgression)
 			{
 				ExpandableSpan span = context.Leading as ExpandableSpan;
 				grid.ComputeColumnWidths(context, minimum ? LayoutPhase.Minimum : LayoutPhase.Maximum);
@@ -1376,7 +1382,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 			do
 			{
-				cursor.Advance();
+				cursor.Skip();
 			}
 			while (cursor.HasMoreContent());
 			return false;
@@ -1438,7 +1444,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		void ISplittable.Accumulate(LevelTable levels)
+		void ISplittable.FillLevels(LevelTable levels)
 		{
 			levels[0] = levels[0] + new LengthSpec(areaLayout.FinalArea.CrossExtent);
 			if (_rows.Count == 1)
@@ -1452,7 +1458,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						cell = item;
 						break;
 					}
-					if (cell != null && cell.Tracker.BlockProgressionDimension.IsUndefined)
+					if (cell != null && cell.Properties.BlockProgressionDimension.IsUndefined)
 					{
 						LevelTable cellLevels = new LevelTable();
 						cell.Accumulate(cellLevels);
@@ -1476,21 +1482,21 @@ using Dalronia.Xml.FO.Layout.Markers;
 			ArrayList oldCells = null;
 			if (afterRow)
 			{
-				ArrayList siblings = splitRow.Parent.ChildItems as ArrayList;
+				ArrayList siblings = splitRow.Parent.Children as ArrayList;
 				int index = siblings.IndexOf(splitRow);
 				nextRow = siblings[index + 1] as Row;
 			}
 			else
 			{
 				oldCells = new ArrayList();
-				foreach (InlineArea cell in splitRow.ChildItems)
+				foreach (InlineArea cell in splitRow.Children)
 				{
 					oldCells.Add(cell);
 				}
 				nextRow = (splitRow as Row).Split(null, null, markerIndex) as Row;
 			}
 
-			ArrayList nextCells = nextRow.ChildItems as ArrayList;
+			ArrayList nextCells = nextRow.Children as ArrayList;
 			Split split;
 			foreach (Split item in splits)
 			{
@@ -1519,19 +1525,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 						InlineArea first = cellSplit.FirstPart as InlineArea;
 						if ((object)first.Parent != (object)splitRow)
 						{
-							(first.Parent.ChildItems as ArrayList).Remove(first);
-							first.Position2 -= (splitRow as ISplittable).Position2 - (first.Parent as ISplittable).Position2;
+							(first.Parent.Children as ArrayList).Remove(first);
+							first.Position2 -= (splitRow as ISplittable).Offset - (first.Parent as ISplittable).Offset;
 							first.Parent = splitRow;
-							(splitRow.ChildItems as ArrayList).Add(first);
+							(splitRow.Children as ArrayList).Add(first);
 						}
 					}
 					if (cellSplit.SecondPart != null)
 					{
 						InlineArea second = cellSplit.SecondPart as InlineArea;
-						second.Position2 -= nextRow.Position2 - (second.Parent as ISplittable).Position2;
+						second.Position2 -= nextRow.Position2 - (second.Parent as ISplittable).Offset;
 						second.Parent = nextRow;
 						nextCells.Add(second);
-						grid.Rows3[nextRow.RowIndex][second.Owner.ColumnIndex].IsOrigin = true;
+						grid.Rows3[nextRow.ColumnIndex][second.Owner.ColumnIndex].IsOrigin = true;
 					}
 				}
 			}
@@ -1553,15 +1559,15 @@ using Dalronia.Xml.FO.Layout.Markers;
 					if (!found)
 					{
 						InlineArea empty = cell.CloneWithParent(nextRow);
-						empty.HasNoContent = false;
+						empty.CanBreak = false;
 						nextCells.Add(empty);
-						cell.IsComplete = false;
-						ContentCursor cursor = cell.Iterate(null, null);
+						cell.CanStretch = false;
+						ContentCursor cursor = cell.CreateCursor(null, null);
 						if (cursor != null)
 						{
 							do
 							{
-								cursor.Advance();
+								cursor.Skip();
 							}
 							while (cursor.HasMoreContent());
 						}
@@ -1598,7 +1604,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					Row firstRow = firstGroup.Rows[0] as Row;
 					if (splitRow != null)
 					{
-						foreach (InlineArea cell in firstRow.Cells)
+						foreach (InlineArea cell in firstRow.Items)
 						{
 							cell.Owner.StartAligned = true;
 						}
@@ -1608,7 +1614,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			return continuation;
 		}
 
-		double ISplittable.Measure(double available, LevelTable levels, int level)
+		double ISplittable.GetLevelHeight(double available, LevelTable levels, int level)
 		{
 			if(level < 0 && _rows.Count == 1)
 			{
@@ -1622,13 +1628,13 @@ using Dalronia.Xml.FO.Layout.Markers;
 						break;
 					}
 
-					if (cell != null && cell.Tracker.BlockProgressionDimension.IsUndefined)
+					if (cell != null && cell.Properties.BlockProgressionDimension.IsUndefined)
 					{
 						double extra = cell.Measure(available, levels, level);
 						areaLayout.AfterEdge += extra;
 						var group = _rows.Groups[0] as RowGroup;
-						group.Offsets.AfterEdge += extra;
-						(group.Rows[0] as Row).Offsets.AfterEdge += extra;
+						group.Placement.AfterEdge += extra;
+						(group.Rows[0] as Row).Placement.AfterEdge += extra;
 					}
 				}
 			}
@@ -1641,12 +1647,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 			if(parent != null)
 			{
 				position += (blockOffset -
-				parent.AreaSpan.CrossStart) * parent.WritingMode.EndVector;
+				parent.AreaSpan.CrossStart) * parent.BlockProgression.EndVector;
 			}
 			renderer.Render(this, position);
 		}
 
-		void IArea.RenderText(BackgroundPainter painter, Point2D position)
+		void IArea.PaintBackground(BackgroundPainter painter, Point2D position)
 		{
 			//Borders, backgrounds
 			painter.PaintBackground(position, areaLayout.BorderArea, element);
@@ -1659,7 +1665,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					var column = grid.SpanRowList[i] as TableGrid.GridColumnSpec;
 					if(column != null && column.IsPrimary)
 					{
-						painter.PaintBackground(position, column.Owner.Offsets.BorderArea, column.Element);
+						painter.PaintBackground(position, column.Owner.Placement.BorderArea, column.Element);
 					}
 				}
 			}
@@ -1674,11 +1680,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 			foreach(RowGroup group in _rows.Groups)
 			{
 				Point2D vector1 = vector + writingMode.EndVector * (group.Position2 - areaLayout.BeforeEdge);
-				painter.PaintBackground(vector1, group.Offsets.BorderArea, group.Element);
+				painter.PaintBackground(vector1, group.Placement.BorderArea, group.Element);
 				foreach(Row row in group.Rows)
 				{
-					Point2D vector2 = vector1 + writingMode.EndVector * (row.Position2 - group.Offsets.BeforeEdge);
-					painter.PaintBackground(vector2, row.Offsets.BorderArea, row.Element);
+					Point2D vector2 = vector1 + writingMode.EndVector * (row.Position2 - group.Placement.BeforeEdge);
+					painter.PaintBackground(vector2, row.Placement.BorderArea, row.Element);
 				}
 			}
 		}
@@ -1691,12 +1697,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		bool ISplittable.TryFit(bool flag, FuzzyNumber space, bool flag1)
+		bool ISplittable.Adjust(bool flag, FuzzyNumber space, bool flag1)
 		{
 			return false;
 		}
 
-		bool ISplittable.IsResolved
+		bool ISplittable.IsDirty
 		{
 			get
 			{
@@ -1720,7 +1726,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		ICollection IArea.ChildItems
+		ICollection IArea.Children
 		{
 			get
 			{
@@ -1728,7 +1734,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		double IArea.FontSizeValue
+		double IArea.FontSize
 		{
 			get
 			{
@@ -1736,7 +1742,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		IFont IArea.Extent
+		IFont IArea.Font
 		{
 			get
 			{
@@ -1744,7 +1750,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		int IArea.ColumnIndex
+		int IArea.ChildCount
 		{
 			get
 			{
@@ -1752,7 +1758,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 		}
 
-		Dalronia.Core.Offset IArea.Segment
+		Dalronia.Core.Offset IArea.RelativeOffset
 		{
 			get
 			{
@@ -1791,7 +1797,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			RowGroup group = area as RowGroup;
 			if(group != null && nextArea is RowGroup)
 			{
-				grid.OnSplitRows((group.Rows[group.Rows.Count - 1] as Row).RowIndex);
+				grid.OnSplitRows((group.Rows[group.Rows.Count - 1] as Row).ColumnIndex);
 				TableLayout continuation = MemberwiseClone() as TableLayout;
 				continuation.outerSpan = outerSpan.Clone(writingMode);
 				continuation.isResolved = isResolved;
@@ -1825,15 +1831,15 @@ using Dalronia.Xml.FO.Layout.Markers;
 						{
 							if(firstRow)
 							{
-								foreach(InlineArea cell in row.Cells)
+								foreach(InlineArea cell in row.Items)
 								{
 									cell.Owner.StartAligned = true;
 								}
 								firstRow = false;
 							}
-							if(row.RowIndex < continuation.Grid.RowCount)
+							if(row.ColumnIndex < continuation.Grid.RowCount)
 							{
-								TableGrid.GridRow gridRow = continuation.Grid.Rows3[row.RowIndex];
+								TableGrid.GridRow gridRow = continuation.Grid.Rows3[row.ColumnIndex];
 								if(gridRow != null)
 								{
 									gridRow.isVisible = true;
@@ -1850,7 +1856,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			return null;
 		}
 
-		void ISplittable.OnPaintPass(SpaceSpecifier space, bool before)
+		void ISplittable.ApplySpace(SpaceSpecifier space, bool before)
 		{
 			space = new SpaceSpecifier(space);
 			bool conditional = before ? !isContinuation : !isComplete;
@@ -1872,43 +1878,43 @@ using Dalronia.Xml.FO.Layout.Markers;
 			double edge = before ? double.PositiveInfinity : 0d;
 			RowGroup group = _rows.Groups[first ? 0 : _rows.Groups.Count - 1] as RowGroup;
 			Row row = group.Rows[first ? 0 : group.Rows.Count - 1] as Row;
-			if(edge == 0d && row.IsVisible && !double.IsNaN(row.Tracker.BlockProgressionDimension.Optimum))
+			if(edge == 0d && row.IsVisible && !double.IsNaN(row.Properties.BlockProgressionDimension.Optimum))
 			{
-				edge = row.Tracker.BlockProgressionDimension.Optimum;
+				edge = row.Properties.BlockProgressionDimension.Optimum;
 			}
 			double cellEdge;
-			foreach(InlineArea cell in row.Cells)
+			foreach(InlineArea cell in row.Items)
 			{
 				cell.OnPaintPass(space, first);
 				if(first)
 				{
-					cellEdge = cell.Position2 - cell.InnerArea.CrossStart - cell.Borders.BeforeEdge.Space.Minimum - fullSpacing;
+					cellEdge = cell.Position2 - cell.InnerArea.CrossStart - cell.Edges.BeforeEdge.Space.Minimum - fullSpacing;
 					edge = Math.Min(edge, cellEdge);
 				}
 				else
 				{
-					edge = Math.Max(edge, cell.Position2 + cell.InnerArea.CrossEnd + cell.Borders.AfterEdge.Space.Minimum + fullSpacing);
+					edge = Math.Max(edge, cell.Position2 + cell.InnerArea.CrossEnd + cell.Edges.AfterEdge.Space.Minimum + fullSpacing);
 				}
 			}
 			if(first)
 			{
-				row.Offsets.AfterEdge -= edge;
-				row.Offsets.Arrange(row.Offsets.OuterArea, row);
+				row.Placement.AfterEdge -= edge;
+				row.Placement.Arrange(row.Placement.OuterArea, row);
 				row.Position2 += edge;
-				foreach(InlineArea cell in row.ChildItems)
+				foreach(InlineArea cell in row.Children)
 				{
 					cell.Position2 -= edge;
-					cell.Offsets.BeforeEdge += cell.Position2 - cell.Offsets.FinalArea.CrossStart - fullSpacing;
+					cell.Placement.BeforeEdge += cell.Position2 - cell.Placement.FinalArea.CrossStart - fullSpacing;
 				}
-				edge = row.Position2 - row.Offsets.FinalArea.CrossStart;
-				group.Offsets.AfterEdge -= edge;
-				group.Offsets.Arrange(group.Offsets.OuterArea, group);
+				edge = row.Position2 - row.Placement.FinalArea.CrossStart;
+				group.Placement.AfterEdge -= edge;
+				group.Placement.Arrange(group.Placement.OuterArea, group);
 				group.Position2 += edge;
-				foreach(Row groupRow in group.ChildItems)
+				foreach(Row groupRow in group.Children)
 				{
 					groupRow.Position2 -= edge;
 				}
-				edge = group.Position2 - group.Offsets.FinalArea.CrossStart;
+				edge = group.Position2 - group.Placement.FinalArea.CrossStart;
 				if(isContinuation || !omitHeaderAtBreak)
 				{
 					edge -= headerExtent;
@@ -1922,16 +1928,16 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 			else
 			{
-				row.Offsets.AfterEdge = edge - row.Offsets.BeforeEdge;
-				row.Offsets.Arrange(row.Offsets.OuterArea, row);
-				foreach(InlineArea cell in row.Cells)
+				row.Placement.AfterEdge = edge - row.Placement.BeforeEdge;
+				row.Placement.Arrange(row.Placement.OuterArea, row);
+				foreach(InlineArea cell in row.Items)
 				{
-					cell.Offsets.AfterEdge += row.Offsets.OuterArea.CrossExtent - cell.Position2 - cell.Offsets.FinalArea.CrossEnd;
+					cell.Placement.AfterEdge += row.Placement.OuterArea.CrossExtent - cell.Position2 - cell.Placement.FinalArea.CrossEnd;
 				}
-				edge = row.Position2 + row.Offsets.FinalArea.CrossEnd;
-				group.Offsets.AfterEdge = edge - group.Offsets.BeforeEdge;
-				group.Offsets.Arrange(group.Offsets.OuterArea, group);
-				edge = group.Position2 + group.Offsets.FinalArea.CrossEnd;
+				edge = row.Position2 + row.Placement.FinalArea.CrossEnd;
+				group.Placement.AfterEdge = edge - group.Placement.BeforeEdge;
+				group.Placement.Arrange(group.Placement.OuterArea, group);
+				edge = group.Position2 + group.Placement.FinalArea.CrossEnd;
 				if(isComplete || !omitFooterAtBreak)
 				{
 					edge += footerExtent;
@@ -2683,7 +2689,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 									as GridColumnSpec;
 								if(luc != null)
 								{
-									double d1 = luc.Owner.Tracker
+									double d1 = luc.Owner.Properties
 										.SpaceBefore(remainingWidth);
 									if(double.IsNaN(d1) || luc.SpanCount > 1)
 									{
@@ -2736,7 +2742,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 								GridCell tn2 = gridRows[0][i];
 								if(tn2 != null)
 								{
-									double d2 = tn2.Owner.Tracker.InlineProgressionDimension.Optimum;
+									double d2 = tn2.Owner.Properties.InlineProgressionDimension.Optimum;
 									if(!double.IsNaN(d2))
 									{
 										for(int j = 1; j <= tn2.ColumnSpanValue; j++)
@@ -2780,7 +2786,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 										if(columnOffsets[i] == 0d && tn8 !=
 										null && tn8.SpanCount == 1)
 										{
-											double d3 = tn8.Owner.Tracker
+											double d3 = tn8.Owner.Properties
 											.SpaceBefore(0d);
 											if(double.IsNaN(d3))
 											{
@@ -3546,7 +3552,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				public virtual void Init(IArea parent, byte n1F00)
 				{
-					cellRow = new Row(parent, element, parent.Tracker.Context);
+					cellRow = new Row(parent, element, parent.Properties.Context);
 					boxSpan = BoxSpacing.Create((IArea)cellRow, true, n1F00);
 				}
 
@@ -3679,7 +3685,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				public override void Init(IArea parent,  byte n1F00)
 				{
-					ownerCell = new InlineArea(parent, element, parent.Tracker.Context);
+					ownerCell = new InlineArea(parent, element, parent.Properties.Context);
 					boxSpan = BoxSpacing.Create((IArea)ownerCell, true, n1F00);
 				}
 
@@ -3811,7 +3817,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					if(n1F3E == 3 || n1F3E == 4)
 					{
 						cellRow = new Row
-							((IArea)n1DF5.Owner, element, n1DF5.Owner.Tracker.Context);
+							((IArea)n1DF5.Owner, element, n1DF5.Owner.Properties.Context);
 						boxSpan = BoxSpacing.Create((IArea)cellRow, true, n1F00, n1F3E);
 					}
 					group = n1DF5;
@@ -3855,7 +3861,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					element = n0645;
 					cellRow = new Row(cellRow.Parent, element,
-						cellRow.Parent.Tracker.Context);
+						cellRow.Parent.Properties.Context);
 					boxSpan = BoxSpacing.Create((IArea)cellRow, true,
 						borderModel, rowKind);
 				}
@@ -3935,7 +3941,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 				public override void Init(IArea parent, byte n1F00)
 				{
-					owner = new RowGroup(parent, element, parent.Tracker.Context);
+					owner = new RowGroup(parent, element, parent.Properties.Context);
 					boxSpan = BoxSpacing.Create((IArea)owner, true, n1F00);
 				}
 			}
@@ -4010,7 +4016,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					foreach(Row fx in group.Rows)
 					{
-						cellCount += fx.Cells.Count;
+						cellCount += fx.Items.Count;
 					}
 				}
 				groups.Add(group);
@@ -4024,7 +4030,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						foreach(Row fx in group.Rows)
 						{
-							cellCount += fx.Cells.Count;
+							cellCount += fx.Items.Count;
 						}
 					}
 					groups.Insert(index, group);
@@ -4038,7 +4044,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				{
 					foreach(Row fx in group.Rows)
 					{
-						cellCount += fx.Cells.Count;
+						cellCount += fx.Items.Count;
 					}
 				}
 			}
@@ -4070,15 +4076,15 @@ using Dalronia.Xml.FO.Layout.Markers;
 					if(rowIndex < temp + group.Rows.Count)
 					{
 						Row row = group.Rows[rowIndex - temp] as Row;
-						if(columnIndex < row.Cells.Count &&
-								row.Cells[columnIndex] != null &&
-								(row.Cells[columnIndex] as
+						if(columnIndex < row.Items.Count &&
+								row.Items[columnIndex] != null &&
+								(row.Items[columnIndex] as
 								 InlineArea).Owner.ColumnIndex == columnIndex)
 						{
-							return row.Cells[columnIndex]
+							return row.Items[columnIndex]
 								as InlineArea;
 						}
-						foreach(InlineArea tn0 in row.Cells)
+						foreach(InlineArea tn0 in row.Items)
 						{
 							if(tn0 != null && tn0.Owner.ColumnIndex == columnIndex)
 							{
@@ -4087,7 +4093,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						if(matchEnd)
 						{
-							foreach(InlineArea tn0 in row.Cells)
+							foreach(InlineArea tn0 in row.Items)
 							{
 								if(tn0 != null &&
 								tn0.Owner.ColumnIndex + tn0.Owner.ColumnSpanValue - 1 == columnIndex)
@@ -4203,7 +4209,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							{
 								Row row = group.Rows[j] as Row;
 								tail.Rows.Add(row);
-								cellCount -= row.Cells.Count;
+								cellCount -= row.Items.Count;
 							}
 							tgn.Add(tail);
 							group.Rows.RemoveRange(i + 1, group.Rows.Count - i - 1);
@@ -4215,7 +4221,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						groups.Remove(group);
 						foreach(Row row in group.Rows)
 						{
-							cellCount -= row.Cells.Count;
+							cellCount -= row.Items.Count;
 						}
 					}
 				}
@@ -4267,19 +4273,19 @@ using Dalronia.Xml.FO.Layout.Markers;
 						}
 						currentRow =
 						currentGroup.Rows[0] as Row;
-						if(currentRow.Cells.Count == 0)
+						if(currentRow.Items.Count == 0)
 						{
 							return false;
 						}
-						current = currentRow.Cells[0];
+						current = currentRow.Items[0];
 						groupIndex = 0;
 						return true;
 					}
 
 					cellIndex++;
-					if(cellIndex < currentRow.Cells.Count)
+					if(cellIndex < currentRow.Items.Count)
 					{
-						current = currentRow.Cells[cellIndex];
+						current = currentRow.Items[cellIndex];
 						return true;
 					}
 
@@ -4290,9 +4296,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 					{
 						currentRow =
 						currentGroup.Rows[rowIndex] as Row;
-						if(currentRow.Cells.Count > 0)
+						if(currentRow.Items.Count > 0)
 						{
-							current = currentRow.Cells[0];
+							current = currentRow.Items[0];
 							return true;
 						}
 						rowIndex++;
@@ -4308,7 +4314,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							as RowGroup;
 						currentRow =
 						currentGroup.Rows[0] as Row;
-						current = currentRow.Cells[0];
+						current = currentRow.Items[0];
 						return true;
 					}
 					return false;

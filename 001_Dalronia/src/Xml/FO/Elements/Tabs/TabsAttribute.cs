@@ -1,3 +1,8 @@
+using ParseHandler = Dalronia.Xml.n00D4.AttributeFactory;
+using ResolveContext = Dalronia.Xml.IContext;
+using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
+using ElementName = Dalronia.Xml.PropertyName;
+using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 namespace Dalronia.Xml.FO.Elements.Tabs
 {
     using System.Collections;
@@ -52,32 +57,32 @@ namespace Dalronia.Xml.FO.Elements.Tabs
         /// </summary>
         int IAttributeValue.Type => -10;
 
-        IAttributeValue IAttributeValue.ResolveContext(IContext context)
+        IAttributeValue IAttributeValue.Resolve(IContext context)
         {
             return this;
         }
 
-        LengthValue IAttributeValue.GetValue2(IContext context, double reference)
+        LengthValue IAttributeValue.ToLength(IContext context, double reference)
         {
             return new LengthValue(double.NaN, LengthValue.LengthUnit.Point);
         }
 
-        LengthValue IAttributeValue.GetValue2(IContext context, ElementName property)
+        LengthValue IAttributeValue.ToLength(IContext context, ElementName property)
         {
             return new LengthValue(double.NaN, LengthValue.LengthUnit.Point);
         }
 
-        LengthValue IAttributeValue.GetValue2(IContext context, ElementName property, ElementName name)
+        LengthValue IAttributeValue.ToLength(IContext context, ElementName property, ElementName name)
         {
             return new LengthValue(double.NaN, LengthValue.LengthUnit.Point);
         }
 
-        double IAttributeValue.GetNumber(IContext context, ElementName property)
+        double IAttributeValue.GetAbsolute(IContext context, ElementName property)
         {
             return double.NaN;
         }
 
-        bool IAttributeValue.IsSameAs(IAttributeValue other)
+        bool IAttributeValue.HasSameUnit(IAttributeValue other)
         {
             return false;
         }
@@ -128,7 +133,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                             offset = child[TabOffsetName];
                             if (offset != null)
                             {
-                                LengthValue length = offset.GetValue2(null, double.NaN);
+                                LengthValue length = offset.ToLength(null, double.NaN);
                                 tab.Offset = length.GetPoints();
                             }
                             if (!double.IsNaN(tab.Offset))
@@ -149,14 +154,14 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                     double end;
                     double position;
                     TabAlignment defaultAlignment;
-                    LengthValue startValue = element[DefaultTabStartName].GetValue2(factory.Resolver, double.NaN);
+                    LengthValue startValue = element[DefaultTabStartName].ToLength(factory.Resolver, double.NaN);
                     position = startValue.GetPoints();
                     {
-                        LengthValue endValue = element[DefaultTabEndName].GetValue2(factory.Resolver, double.NaN);
+                        LengthValue endValue = element[DefaultTabEndName].ToLength(factory.Resolver, double.NaN);
                         end = endValue.GetPoints();
                         // The step length resolves against the start-to-end span, so a percentage
                         // step is a share of that span.
-                        double step = element[DefaultTabStepName].GetValue2(factory.Resolver, end - position).GetPoints();
+                        double step = element[DefaultTabStepName].ToLength(factory.Resolver, end - position).GetPoints();
                         defaultAlignment = TabAlignment.Left;
                         String defaultSide = element[DefaultTabSideName] as String;
                         if (defaultSide != null)
@@ -228,7 +233,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                 return false;
             }
 
-            public ElementName TargetElement => Dalronia.Xml.FO.Elements.Tabs.TabsAttribute.TabsPositionsElement;
+            public ElementName ElementName => Dalronia.Xml.FO.Elements.Tabs.TabsAttribute.TabsPositionsElement;
         }
     }
 }

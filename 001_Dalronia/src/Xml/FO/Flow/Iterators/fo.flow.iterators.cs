@@ -1,3 +1,6 @@
+using ImageMarker = Dalronia.Xml.INamedAttribute;
+using ElementName = Dalronia.Xml.PropertyName;
+using ElementType = Dalronia.Xml.PropertyName;
 using System;
 using System.Collections.Generic;
 using Dalronia.Xml.FO.Layout.Markers;
@@ -13,6 +16,7 @@ using LinkPosition = Dalronia.Xml.FO.Flow.Rules.LinkInline.Position;
 using NodePosition = Dalronia.Xml.FO.IndexRanges.PositionNodes.Position;
 
 namespace Dalronia.Xml.FO.Flow.Iterators {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	internal class BlockIterator : ContentIterator {
 		public int EndIndex;
 		private bool hasInitialPropertySet;
@@ -40,7 +44,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 		}
 
 		public BlockIterator(FoElement element, ContentIterator parent, LayoutState state) : base(element) {
-			LengthValue widowsValue = parent.Element[XslFoSchema.WidowsAttribute].GetLength(null, Double.NaN);
+			LengthValue widowsValue = parent.Element[XslFoSchema.WidowsAttribute].ToLength(null, Double.NaN);
 
 			double value = widowsValue.Value;
 			if (Double.IsNaN(value))
@@ -48,7 +52,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			else
 				widows = (int) value;
 
-			value = parent.Element[XslFoSchema.OrphansAttribute].GetLength(null, Double.NaN).Value;
+			value = parent.Element[XslFoSchema.OrphansAttribute].ToLength(null, Double.NaN).Value;
 			if (Double.IsNaN(value))
 				orphans = 2;
 			else
@@ -319,7 +323,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			if (Position3 < 0)
 				return true;
 			if (ChildIterator != null) {
-				if (ChildIterator.HasMore())
+				if (ChildIterator.IsFinished())
 					return true;
 				// The current element is finished, so more remains only if a later element exists.
 				return Position3 < Breaker.Elements.Count - 1;
@@ -349,7 +353,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 		public override ContentCursor Next(LayoutState state) {
 			// Moves to the next shaped element once the current child cursor is used up; past the
 			// last element this returns null.
-			if (ChildIterator != null && !ChildIterator.HasMore()) {
+			if (ChildIterator != null && !ChildIterator.IsFinished()) {
 				ChildIterator = null;
 				Position3++;
 			}
@@ -803,7 +807,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			}
 		}
 
-		public int TypeIndex {
+		public int Index {
 			get {
 				return typeIndex;
 			}
@@ -828,7 +832,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 		public void Measure(AlignmentContext area, ref double start, ref double end) {
 		}
 
-		public void Arrange(AlignmentContext area, double offset) {
+		public void Apply(AlignmentContext area, double offset) {
 		}
 
 		public enum MarkerKind {
@@ -894,7 +898,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			}
 		}
 
-		public int TypeIndex {
+		public int Index {
 			get {
 				return typeIndex;
 			}
@@ -922,7 +926,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 		/// <summary>
 		/// Copies the positioned bounds into the shared range; clones share the same range object.
 		/// </summary>
-		public void Arrange(AlignmentContext area, double offset) {
+		public void Apply(AlignmentContext area, double offset) {
 			(inner as RelativePosition).UpdateAnchor(area, offset);
 			FlowBox bounds = (inner as RelativePosition).Bounds2;
 			range.CrossStart = bounds.CrossStart;
@@ -963,7 +967,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			}
 		}
 
-		public int TypeIndex {
+		public int Index {
 			get {
 				return typeIndex;
 			}
@@ -982,7 +986,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			return new ElementItem(element);
 		}
 
-		public void Arrange(AlignmentContext area, double offset) {
+		public void Apply(AlignmentContext area, double offset) {
 		}
 
 		public void Measure(AlignmentContext area, ref double start, ref double end) {
@@ -1019,7 +1023,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			}
 		}
 
-		public int TypeIndex {
+		public int Index {
 			get {
 				return typeIndex;
 			}
@@ -1038,7 +1042,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			return new PositionItem(element);
 		}
 
-		public void Arrange(AlignmentContext area, double offset) {
+		public void Apply(AlignmentContext area, double offset) {
 		}
 
 		public void Measure(AlignmentContext area, ref double start, ref double end) {

@@ -139,7 +139,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			return new SubtreeIterator(element);
 		}
 
-      bool ContentCursor.IsRepeatable
+      bool ContentCursor.IsPositioned
       {
         get { return true; }
       }
@@ -148,7 +148,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
       /// A row index above zero always reports pending work; only row zero inspects its slots,
       /// where an empty slot counts as pending.
       /// </summary>
-      public virtual bool HasPendingChildren()
+      public virtual bool IsFinished()
       {
         if (SequenceIndex < 0)
           return false;
@@ -169,7 +169,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
       /// <summary>
       /// Check that the breaker has at least one BreakerElement instance.
       /// </summary>
-      public virtual bool HasChildEntries()
+      public virtual bool HasNext()
       {
         foreach (ContentCursor slot in SlotList)
         {
@@ -187,7 +187,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
       /// empty slots; after the last row SequenceIndex goes past RowCount - 1. SlotIndex is
       /// incremented again at the end, so a move onto a new row starts at slot 1.
       /// </summary>
-      void ContentCursor.Skip()
+      void ContentCursor.Reset()
       {
         if (PhaseState < 0)
           PhaseState = 0;
@@ -335,7 +335,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// <summary>
 		/// Reset breaker to its initial position.
 		/// </summary>
-		void ContentCursor.Reset()
+		void ContentCursor.Skip()
 		{
 			SlotIndex = 0;
 			SequenceIndex = -1;
@@ -501,7 +501,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				return element;
 			}
 
-			void ContentCursor.Attach(Dalronia.Xml.FO.Formatting.Elements.FoElement element)
+			void ContentCursor.SetElement(Dalronia.Xml.FO.Formatting.Elements.FoElement element)
 			{
 			}
 
@@ -694,12 +694,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				this.kind = value;
 			}
 
-			bool IAreaBehavior.IsAnchor
+			bool IAreaBehavior.IsContainer
 			{
 				get { return kind == AnchorValue; }
 			}
 
-			bool IAreaBehavior.IsSoft {
+			bool IAreaBehavior.IsBlock {
 				get {
 					switch (kind)
 					{
@@ -713,7 +713,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 				}
 			}
-			bool IAreaBehavior.IsMedium
+			bool IAreaBehavior.IsInline
 			{
 				get
 				{
@@ -730,7 +730,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				}
 			}
 
-			bool IAreaBehavior.IsHard
+			bool IAreaBehavior.IsTable
 			{
 				get
 				{
@@ -746,7 +746,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				}
 			}
 
-			bool IAreaBehavior.IsConditional
+			bool IAreaBehavior.IsList
 			{
 				get
 				{

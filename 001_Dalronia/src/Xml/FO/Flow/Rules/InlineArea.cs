@@ -1,3 +1,6 @@
+using KeywordAttribute = Dalronia.Xml.IStringAttribute;
+using ImageMarker = Dalronia.Xml.INamedAttribute;
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using Dalronia.Xml.FO.Flow.Iterators;
 using AreaClasses = Dalronia.Xml.FO.Formatting.AreaClasses;
@@ -5,6 +8,7 @@ using XslFoSchema = Dalronia.Xml.FO.Formatting.XslFoSchema;
 
 namespace Dalronia.Xml.FO.Flow.Rules
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 internal class InlineArea : ContainerAreaBase, FormattingObject, AreaBase, AlignmentContext
 {
 private double offset;
@@ -18,7 +22,7 @@ protected InlineArea(Dalronia.Xml.FO.Formatting.Elements.FoElement source, Align
 {
 startSide = Dalronia.Core.SideKind.Start;
 endSide = Dalronia.Core.SideKind.End;
-writingMode = parent.WritingMode;
+writingMode = parent.BlockProgression;
 // Only direction values below 0x05 are treated as explicit directions that may override the
 // inherited orientation. FromDirections returns null for a combination it cannot build, and in
 // that case a warning is recorded.
@@ -44,7 +48,7 @@ public InlineArea(AlignmentContext parentArea, Dalronia.Xml.FO.Core.PageMasters.
 {
 startSide = Dalronia.Core.SideKind.Start;
 endSide = Dalronia.Core.SideKind.End;
-writingMode = parent.WritingMode;
+writingMode = parent.BlockProgression;
 if ((byte)element.Direction < 0x05)
 {
 Dalronia.Core.FlowDirection direction = (Dalronia.Core.FlowDirection)element.Direction;
@@ -74,20 +78,20 @@ element.Font2 = font;
 
 }
 
-public Dalronia.Unicode.TextShaper Layout {
+public Dalronia.Unicode.TextShaper Shaper {
 get
 {
 return layout;
 }
 }
 
-public void PositionChildren(Dalronia.Xml.FO.Borders.ScaledLength baseline, double above, double below)
+public void SetIndents(Dalronia.Xml.FO.Borders.ScaledLength baseline, double above, double below)
 {
 alignment.AdjustShift(above, below);
 }
 
 
-public void ComputeLayout(Alignment parentAlignment, ref double above, ref double below, ref double altAbove, ref double altBelow, ref double extra, double lineHeight, double shift, int mode)
+public void Align(Alignment parentAlignment, ref double above, ref double below, ref double altAbove, ref double altBelow, ref double extra, double lineHeight, double shift, int mode)
 {
 // The constructor may leave Font2 null, so the parent's font is used as a fallback before any
 // metrics are read.
@@ -97,11 +101,11 @@ alignment = Alignment.ResolveAlignment(this, lineHeight, parentAlignment, Dalron
 double minLineHeight = tracker.LineHeight.Minimum;
 // The depth is the descent scaled by the font size, measured from this area's resolved baseline.
 // It is later negated into lineBelow, so the below extent starts as a positive distance.
-double depth = Tracker.TextDepth(
+double depth = Properties.TextDepth(
 element.Font2.Metrics.GetDescent() *
 element.ComputeFontSize(tracker.Defaults.Font.FontSize)
 ) - alignment.Baseline.Length;
-double altitude = Tracker.TextAltitude(
+double altitude = Properties.TextAltitude(
 element.Font2.Metrics.GetAscent() *
 element.ComputeFontSize(tracker.Defaults.Font.FontSize)
 ) - alignment.Baseline.Length;
@@ -110,7 +114,7 @@ double lineBelow = -depth;
 double lineAltAbove = Double.NegativeInfinity, lineAltBelow = Double.NegativeInfinity;
 foreach (FormattingObject child in children)
 if (child.Behavior.IsActive)
-child.ComputeLayout(alignment, ref lineAbove, ref lineBelow, ref lineAltAbove, ref lineAltBelow,
+child.Align(alignment, ref lineAbove, ref lineBelow, ref lineAltAbove, ref lineAltBelow,
 ref extra, minLineHeight, 0.0, mode);
 // Children that sit on an alternate dominant baseline report into lineAltAbove/lineAltBelow rather
 // than lineAbove/lineBelow. NegativeInfinity marks that no such child was seen, so the extents are
@@ -148,7 +152,7 @@ break;
 }
 }
 
-public void Adjust(Dalronia.Xml.FO.Borders.ScaledLength baseline, ref double above, ref double below, int level, int mode, double shift)
+public void Justify(Dalronia.Xml.FO.Borders.ScaledLength baseline, ref double above, ref double below, int level, int mode, double shift)
 {
 if (children != null)
 {
@@ -158,13 +162,13 @@ child.Adjust(alignment.Baseline, ref above, ref below, level, mode, shift);
 LayoutHelper.UpdateVerticalExtents(this, shift, alignment, level, mode, ref above, ref below);
 }
 
-public virtual void RegisterChildren(BreakChain chain)
+public virtual void AddBreaks(BreakChain chain)
 {
 foreach (FormattingObject child in children)
 child.RegisterChildren(chain);
 }
 
-public System.Collections.ArrayList GetDebugInfo(bool scaled)
+public System.Collections.ArrayList GetLines(bool scaled)
 {
 System.Collections.ArrayList list = new System.Collections.ArrayList();
 Dalronia.Xml.FO.Debug.Painting.DebugBox box = new Dalronia.Xml.FO.Debug.Painting.DebugBox();
@@ -172,13 +176,13 @@ box.Area = offsets.OuterArea;
 box.Offset = 0.0;
 if (scaled)
 box.Baseline = new Dalronia.Xml.FO.Borders.ScaledLength(new Dalronia.Xml.FO.Borders.TextDirection(0,
-writingMode), Extent.Metrics, alignment.Baseline.Direction, FontSizeValue);
+writingMode), Font.Metrics, alignment.Baseline.Direction, FontSize);
 else box.Baseline = alignment.Baseline;
 list.Add(box);
 return list;
 }
 
-public void Render(Dalronia.Xml.FO.Borders.DecorationBuilder decorations, double position, double step, double raise)
+public void ApplyDecorations(Dalronia.Xml.FO.Borders.DecorationBuilder decorations, double position, double step, double raise)
 {
 // Raise accumulates the baseline shift of every enclosing inline, so nested decorations are drawn
 // at the child's own baseline.
@@ -188,18 +192,18 @@ raise += alignment.Shift + alignment.FontSize;
 // follow the same swap.
 if (step > 0)
 decorations.BeginElement(element, position + offset -
-offsets.FinalArea.Start, borders.Start.Width,
-position + offset + offsets.FinalArea.End, borders.End.Width,
+offsets.FinalArea.Start, borders.Start.Space,
+position + offset + offsets.FinalArea.End, borders.End.Space,
 raise, false, writingMode.IsVertical);
 else
 decorations.BeginElement(element, position - offset - offsets.FinalArea.End,
-borders.End.Width,
-position - offset + offsets.FinalArea.Start, borders.Start.Width,
+borders.End.Space,
+position - offset + offsets.FinalArea.Start, borders.Start.Space,
 raise, false, writingMode.IsVertical);
 // Reference comparison is intended, because the constructor keeps the parent's orientation object
 // unless the direction differs. When it was replaced, children are laid out from the opposite
 // edge, so the position is moved past the start offset and the step direction is flipped.
-if ((object)writingMode == (object)parent.WritingMode)
+if ((object)writingMode == (object)parent.BlockProgression)
 position += step * (offset - offsets.Start);
 else
 {
@@ -211,7 +215,7 @@ for (int i = 0; i < children.Count; i++)
 {
 FormattingObject child = children[i] as FormattingObject;
 if (child != null && child.Behavior.IsActive)
-child.Render(decorations, position, step, raise);
+child.PaintBackground(decorations, position, step, raise);
 }
 decorations.EndElement(element);
 }
@@ -256,7 +260,7 @@ public override bool TryFit(bool atLineBreak, Dalronia.Core.FuzzyNumber availabl
 {
 // An area already measured as empty and complete has nothing left to place on a line, so it is
 // refused here.
-if (HasNoContent && IsComplete)
+if (CanBreak && CanStretch)
 return false;
 return base.TryFit(atLineBreak, available, force);
 }
@@ -271,20 +275,20 @@ get { return offset; }
 set { offset = value; }
 }
 
-public override AreaKind Kind {
+public override AreaKind Display {
 get { return AreaClasses.Inline; }
 }
 
-public override bool UsesHorizontal {
+public override bool IsPositioned {
 get { return false; }
 }
 
-public override bool HasNoContent {
+public override bool CanBreak {
 get { return noContent; }
 set { noContent = value; }
 }
 
-public override bool IsComplete {
+public override bool CanStretch {
 get { return complete; }
 set { complete = value; }
 }
@@ -292,7 +296,7 @@ set { complete = value; }
 public override void Process(Dalronia.Xml.FO.Core.Formatting.Backgrounds.AreaRenderer renderer, Dalronia.Core.Point2D origin)
 {
 LayoutHelper.ApplyPositionOffset(ref origin, element, this);
-renderer.DrawInline(this, origin + (offset - parent.ContentBox.Start) * parent.WritingMode.StartVector - (alignment.Shift + alignment.FontSize) * writingMode.EndVector);
+renderer.DrawInline(this, origin + (offset - parent.ClipRange.Start) * parent.BlockProgression.StartVector - (alignment.Shift + alignment.FontSize) * writingMode.EndVector);
 }
 
 public override BreakFlag Format(LayoutState state, ContentCursor cursor)
@@ -303,19 +307,19 @@ return base.Format(state, cursor);
 
 public override bool Width(LayoutState state, ContentCursor cursor, bool commit)
 {
-HasNoContent = true;
-IsComplete = false;
+CanBreak = true;
+CanStretch = false;
 Begin2(state);
 tracker.ApplyKeepTogether(ref state.Run);
 LayoutItem last = null;
 Dalronia.Core.FloatBounds constraint;
 bool placed = false;
-if (cursor.HasMore())
+if (cursor.IsFinished())
 {
-while (cursor.HasMore())
+while (cursor.IsFinished())
 {
 ContentCursor next = cursor.Next(state);
-AlignmentContext child = next.ResolvePosition(this, state);
+AlignmentContext child = next.CreateBox(this, state);
 if (child != null)
 {
 LayoutState childState = state.Clone();
@@ -328,23 +332,23 @@ placed = true;
 }
 }
 else
-cursor.Advance();
+cursor.Skip();
 }
 }
 else
-cursor.Advance();
+cursor.Skip();
 End(state);
 // An inline with no placed children still counts as content when it has a start or end border,
 // padding or spacing. Otherwise an empty bordered inline would vanish.
 if (!placed)
-placed = !Dalronia.Core.FuzzyNumber.IsNone(borders.Start.Width) ||
-!Dalronia.Core.FuzzyNumber.IsNone(borders.End.Width) ||
+placed = !Dalronia.Core.FuzzyNumber.IsNone(borders.Start.Space) ||
+!Dalronia.Core.FuzzyNumber.IsNone(borders.End.Space) ||
 !Dalronia.Xml.FO.Borders.BorderSpecification.IsEmpty(offsets.Lengths.Start) ||
 !Dalronia.Xml.FO.Borders.BorderSpecification.IsEmpty(offsets.Lengths.End) ||
 !Dalronia.Xml.FO.Borders.Spacing.IsZeroWidth(offsets.Spacing.Start) ||
 !Dalronia.Xml.FO.Borders.Spacing.IsZeroWidth(offsets.Spacing.End);
 // This is set after End so that complete is true only once every child has been measured.
-IsComplete = true;
+CanStretch = true;
 return placed;
 }
 
@@ -402,7 +406,7 @@ public static AlignmentContext Create(Dalronia.Xml.FO.Formatting.Elements.FoElem
 return new PageReference(parentArea, state.State, source);
 }
 
-public override bool CanFit(LayoutState state, bool fits)
+public override bool Complete(LayoutState state, bool fits)
 {
 if (!valueKnown)
 switch (element.Name.Name)
@@ -443,9 +447,9 @@ state.Current = new SpaceSpecifier(0, false, Dalronia.Core.FuzzyNumber.None);
 children.Clear();
 Format(state, element.CreateLayoutItem(state, null));
 
-return base.CanFit(state, fits);
+return base.Complete(state, fits);
 }
-if (base.CanFit(state, fits))
+if (base.Complete(state, fits))
 return fits;
 return false;
 }
@@ -465,10 +469,10 @@ state.State.Output.SetFace(face);
 }
 // An unresolved citation is still passed to the base check, but it is reported as not fitting. For
 // a variable, its named face is applied to the output first.
-base.CanFit(state, fits);
+base.Complete(state, fits);
 return false;
 }
-return base.CanFit(state, fits);
+return base.Complete(state, fits);
 }
 }
 
@@ -532,7 +536,7 @@ textState.Current = new SpaceSpecifier(0, false, Dalronia.Core.FuzzyNumber.None)
 
 
 ContentCursor textCursor = text.CreateLayoutItem(textState, null);
-characterText = (textCursor.ResolvePosition(this, textState) as Text);
+characterText = (textCursor.CreateBox(this, textState) as Text);
 // A character that cannot be resolved to text, or that formats without being enabled, falls back
 // to the ordinary inline content.
 if (characterText == null ||
@@ -577,7 +581,7 @@ public override void RegisterChildren(BreakChain chain)
 base.RegisterChildren(chain);
 // The footnote body is queued only once the anchor is complete, so a split anchor registers its
 // body a single time, with the final piece.
-if (IsComplete)
+if (CanStretch)
 {
 Dalronia.Xml.FO.Formatting.Elements.FoElement body = (
 (element.Parent as Dalronia.Xml.FO.Formatting.Elements.FoElement)[0, XslFoSchema.FootnoteBodyElement]
@@ -596,7 +600,7 @@ return new LinkInline(parentArea, source, state.State);
 return new InlineArea(parentArea, state.State, source);
 }
 
-public override AreaKind Kind {
+public override AreaKind Display {
 get { return AreaClasses.Footnote; }
 }
 
@@ -604,13 +608,13 @@ get { return AreaClasses.Footnote; }
 /// When this area was built for the footnote's inline child, iteration is wrapped in the iterator
 /// of the enclosing footnote element, with this area's iterator set as its child.
 /// </summary>
-public override ContentCursor Iterate(LayoutState state, ContentCursor parentCursor)
+public override ContentCursor CreateCursor(LayoutState state, ContentCursor parentCursor)
 {
 if (element.Name == XslFoSchema.FootnoteElement)
-return base.Iterate(state, parentCursor);
+return base.CreateCursor(state, parentCursor);
 ContentIterator iterator = ((element.Parent as Dalronia.Xml.FO.Formatting.Elements.FoElement)
 .CreateLayoutItem(state, parentCursor) as ContentIterator);
-iterator.SetChild(base.Iterate(state, iterator), element);
+iterator.SetChild(base.CreateCursor(state, iterator), element);
 return iterator;
 }
 
@@ -622,7 +626,7 @@ public static ContentCursor Factory(Dalronia.Xml.FO.Formatting.Elements.FoElemen
 {
 // A container cursor continues as a block iterator over the previous element instead of starting a
 // new anchor position.
-if (previous != null && previous.IsContainer)
+if (previous != null && previous.IsPositioned)
 return new BlockIterator(previous.Element, previous as ContentIterator, state);
 return new Position(source);
 }

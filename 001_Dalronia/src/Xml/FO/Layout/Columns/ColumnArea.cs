@@ -1,3 +1,4 @@
+using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
 using System.Collections;
 using Dalronia.Core;
@@ -13,6 +14,7 @@ using AreaClasses = Dalronia.Xml.FO.Formatting.AreaClasses;
 
 namespace Dalronia.Xml.FO.Layout.Columns
 {
+    using AreaKind = Dalronia.Xml.PropertyName;
 
 	/// <summary>
 	///  Area
@@ -43,14 +45,14 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				writingMode = WritingModeParser.Parse( element[ XslFoSchema.WritingModeAttribute ] );
 				// Any whole-degree value is mapped into 0..359 by adding 360 before the modulo, so
 				// -90 becomes 270; values below -360 stay negative.
-				referenceOrientation = ( ( int ) element[ XslFoSchema.ReferenceOrientationAttribute ].Evaluate( this.tracker, Double.NaN ).ToNumber( null ) + 360 ) % 360;
+				referenceOrientation = ( ( int ) element[ XslFoSchema.ReferenceOrientationAttribute ].ToLength( this.tracker, Double.NaN ).ToNumber( null ) + 360 ) % 360;
 				offsets = Placement.Create( this, foElement );
 			}
 			else
 			{
 				// Without an element the area inherits the parent's writing mode and keeps an
 				// unrotated orientation of 0.
-				writingMode = parent.WritingMode;
+				writingMode = parent.BlockProgression;
 				referenceOrientation = 0;
 				offsets = Placement.Create( this, ( FoElement ) null );
 			}
@@ -70,7 +72,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		#endregion
 		#region Properties
 
-		public override Offset Segment
+		public override Offset RelativeOffset
 		{
 			get
 			{
@@ -95,7 +97,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public override AreaKind Kind
+		public override AreaKind Display
 		{
 			get
 			{
@@ -103,7 +105,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public override bool IsRelative
+		public override bool IsFloating
 		{
 			get
 			{
@@ -111,13 +113,13 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public override bool HasNoContent
+		public override bool CanBreak
 		{
 			get
 			{
 				// Emptiness and completion come from the parent; the setters discard assigned
 				// values so this area never holds its own flag.
-				return parent.HasNoContent;
+				return parent.CanBreak;
 			}
 			set
 			{
@@ -125,11 +127,11 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		}
 
-		public override bool IsComplete
+		public override bool CanStretch
 		{
 			get
 			{
-				return parent.IsComplete;
+				return parent.CanStretch;
 			}
 			set
 			{
@@ -140,7 +142,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		/// <summary>
 		/// Граничные параметры
 		/// </summary>
-		public override FlowBox Bounds
+		public override FlowBox ClipRange
 		{
 			get
 			{
@@ -288,18 +290,18 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					AreaSplit areaSplit = splits[ 0 ] as AreaSplit;
 					if ( areaSplit !=null && areaSplit.SecondArea != null )
 					{
-					( cursor as ContentIterator ).SetChild( ( ( areaSplit.SecondArea.ChildItems as IList )[ 0 ] as AlignmentContext ).Iterate( innerState, cursor ), ( ( areaSplit.SecondArea.ChildItems as IList )[ 0 ] as AlignmentContext ).Element );
+					( cursor as ContentIterator ).SetChild( ( ( areaSplit.SecondArea.Children as IList )[ 0 ] as AlignmentContext ).CreateCursor( innerState, cursor ), ( ( areaSplit.SecondArea.Children as IList )[ 0 ] as AlignmentContext ).Element );
 					}
 				
 				}
 			}
 		}
 
-		public override bool CanFit( LayoutState state, bool isLast )
+		public override bool Complete( LayoutState state, bool isLast )
 		{
 			ApplySplit( null );
 
-			bool fits = base.CanFit( state, isLast );
+			bool fits = base.Complete( state, isLast );
 			Region region = parent as Region;
 			// Height is redistributed only for an element inside a region that is not yet laid
 			// out, and only when the fit result is true and differs from isLast compared with the
@@ -335,18 +337,18 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			renderer.RenderArea( this, origin );
 		}
 
-		public override void RenderText( BackgroundPainter painter, Point2D origin )
+		public override void PaintBackground( BackgroundPainter painter, Point2D origin )
 		{
 			painter.PaintBackground( origin, offsets.BorderArea, element );
 		}
 
-		public override void RenderBlock( BorderRenderer painter, Point2D origin )
+		public override void DrawCellBorder( BorderRenderer painter, Point2D origin )
 		{
 			painter.DrawCellBorder( origin, offsets.BorderArea, offsets.PaddedArea, offsets.Lengths );
 		}
 
 		#endregion
-		public override int ColumnIndex
+		public override int ChildCount
 		{
 			get
 			{

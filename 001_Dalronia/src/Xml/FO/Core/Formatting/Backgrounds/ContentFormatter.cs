@@ -1,3 +1,5 @@
+using FoTextAttribute = Dalronia.Xml.IStringAttribute;
+using ImageMarker = Dalronia.Xml.INamedAttribute;
 using System;
 using System.IO;
 using Dalronia.Core;
@@ -54,13 +56,13 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 
 		protected virtual void CollectLinkTargets( AlignmentContext box, Point2D parent_state )
 		{
-			if( box != null && box.ContentElement != null )
+			if( box != null && box.Element != null )
 			{
 				//register index and id targets of all parents up to the parent box's element
-				FoElement cur = box.ContentElement;
+				FoElement cur = box.Element;
 				// The walk stops at the parent box's element, so ancestors shared with the parent
 				// box are registered by that box and not again here.
-				FoElement stop = (box.Parent == null) ? null : box.Parent.ContentElement;
+				FoElement stop = (box.Parent == null) ? null : box.Parent.Element;
 				while( cur != stop && cur != null )
 				{
 					FoTextAttribute id = cur[XslFoSchema.IndexKeyAttribute] as FoTextAttribute;
@@ -84,18 +86,18 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			}
 
 			FoElement link = null;
-			if( box.ContentElement != null )
+			if( box.Element != null )
 			{
 				// The enclosing basic link is tested before the element itself.
-				if( box.ContentElement.Parent != null && box.ContentElement.Parent.Name == XslFoSchema.BasicLinkElement )
-					link = box.ContentElement.Parent as FoElement;
-				else if( box.ContentElement.Name == XslFoSchema.BasicLinkElement )
-					link = box.ContentElement;
+				if( box.Element.Parent != null && box.Element.Parent.Name == XslFoSchema.BasicLinkElement )
+					link = box.Element.Parent as FoElement;
+				else if( box.Element.Name == XslFoSchema.BasicLinkElement )
+					link = box.Element;
 			}
 
-			if( box.ContentElement != null && box.ContentElement.Name == XslFoSchema.IndexEntryElement )
+			if( box.Element != null && box.Element.Name == XslFoSchema.IndexEntryElement )
 			{
-				PageReference page_ref = box.ContentElement as PageReference;
+				PageReference page_ref = box.Element as PageReference;
 				string name = page_ref.ReferenceText;
 
 				output.Layout.Links.Add(
@@ -128,8 +130,8 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 		public override void Dispatch( AlignmentContext box, Point2D parent_state )
 		{
 			//      skip content that is not visible
-			if( box.ContentElement != null && 
-				(int)box.ContentElement[XslFoSchema.VisibilityAttribute].Type != 1 )
+			if( box.Element != null && 
+				(int)box.Element[XslFoSchema.VisibilityAttribute].Type != 1 )
 			{
 
 				return;
@@ -154,7 +156,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 				this.output.CurrentDocument.BeginGroup().SetTransform( mat );
 			// This clip group must close before borders are drawn, so borders fall outside the
 			// clip while content and children stay inside it.
-			if ((int)box.Traits.Overflow == 2)
+			if ((int)box.Properties.Overflow == 2)
 				this.output.CurrentDocument.BeginGroup().SetClip(box.Boundaries.Translate(parent_state)).SetFlags(PageFlags.Bordered);
 
 			this.CollectLinkTargets( box, parent_state );
@@ -171,12 +173,12 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			}
 			else
 			{
-				this.ProcessChildren(box, parent_state);
+				this.RenderContent(box, parent_state);
 			}
 			// The same overflow test as the opening keeps BeginGroup and EndGroup paired.
-			if ((int)box.Traits.Overflow == 2)
+			if ((int)box.Properties.Overflow == 2)
 				this.output.CurrentDocument.EndGroup();
-			box.DrawBorders( this.m_sourceHelper, parent_state );
+			box.PaintBackground( this.m_sourceHelper, parent_state );
 
 			if( this.debugTracer != null )
 				this.debugTracer.Apply( box, parent_state, this.output );
