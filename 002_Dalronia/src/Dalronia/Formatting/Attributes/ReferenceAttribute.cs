@@ -9,7 +9,7 @@ namespace Dalronia.Formatting.Attributes
 		public override void Parse(ParseContext context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
 		{
 			int position = 0;
-			Dalronia.Xml.Attributes.StringAttribute identifier = Dalronia.Xml.Css.Attributes.CssValueParser.ReadIdentifier(context, ref position, node);
+			Dalronia.Xml.Attributes.StringAttribute identifier = Dalronia.Xml.Css.Attributes.CssAttributeParser.ReadIdentifier(context, ref position, node);
 			// Only a value that is exactly one identifier is recorded; anything else is dropped
 			// without any report.
 			if (identifier != null && !context.SkipWhitespace(ref position))

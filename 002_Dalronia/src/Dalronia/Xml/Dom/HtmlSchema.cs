@@ -7,6 +7,7 @@ using Dalronia.Xml.Alignment.Attributes;
 
 namespace Dalronia.Xml.Dom
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using NodeName = Dalronia.Xml.QualifiedName;
 	/// <summary>

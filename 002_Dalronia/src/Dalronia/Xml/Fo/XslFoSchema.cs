@@ -10,6 +10,7 @@ using Dalronia.Xml.Fo.Attributes.Wrappers;
 using Dalronia.Xml.Document.Elements;
 namespace Dalronia.Xml.Fo
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
 	/// <summary>

@@ -1462,7 +1462,7 @@ namespace Dalronia.Xml.Formatting
         }
 
         private void ApplyScaling(Dalronia.Formatting.Layout.CellLayout.AxisLayout axis, Dalronia.Xml.Document.Elements.FoElement element, 
-            IMutableSideValues<AxisLength> extents, Dalronia.Xml.Css.Attributes.CssValueParser key, Side side
+            IMutableSideValues<AxisLength> extents, Dalronia.Xml.Css.Attributes.CssAttributeParser key, Side side
         )
         {
             CssAttribute space = element.Attributes[key];
@@ -1497,7 +1497,7 @@ namespace Dalronia.Xml.Formatting
             axis.Extents[side].Limits=limits;
         }
 
-        private void ApplyAllowedScale(Dalronia.Formatting.Layout.CellLayout.AxisLayout axis, Dalronia.Xml.Document.Elements.FoElement element, Dalronia.Xml.Css.Attributes.CssValueParser key, Side side)
+        private void ApplyAllowedScale(Dalronia.Formatting.Layout.CellLayout.AxisLayout axis, Dalronia.Xml.Document.Elements.FoElement element, Dalronia.Xml.Css.Attributes.CssAttributeParser key, Side side)
         {
             CssAttribute sizeList = element.Attributes[key];
             switch(sizeList.Type){

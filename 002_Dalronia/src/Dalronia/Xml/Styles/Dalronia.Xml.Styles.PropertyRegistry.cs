@@ -3,6 +3,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Styles
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
 	using Collections = Dalronia.Collections;
     /// <summary>

@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Styles
 {
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using SourceReader = Dalronia.Xml.ParseContext;
-    public class StyleAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+    public class StyleAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public StyleAttribute(Tag tag, Tag parentTag)
             : base(tag, parentTag)

@@ -20,6 +20,7 @@ using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Svg
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Walks an element tree in one of four modes: Paint draws to the target, Measure grows

@@ -6,6 +6,7 @@ using Dalronia.Xml.Styles;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Svg {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using ElementHandler = Dalronia.Xml.QualifiedName;
     internal class SvgSchema {

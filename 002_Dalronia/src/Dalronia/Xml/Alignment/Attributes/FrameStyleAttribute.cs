@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 	/// Each constant matches the number paired with its keyword in the map below, so the two must
 	/// change together.
 	/// </summary>
-	public class FrameStyleAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class FrameStyleAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Void = 1;
 		public const int Above = 2;

@@ -62,7 +62,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 	/// Codes are not contiguous (2, 4, 5, 6, 15). Store and compare the constants, not positions in
 	/// the map.
 	/// </summary>
-	public class TableAlignAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class TableAlignAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Center = 2;
 		public const int Justify = 4;
@@ -95,7 +95,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 	/// <summary>
 	/// Four keywords with codes 1 to 4.
 	/// </summary>
-	public class CaptionAlignAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class CaptionAlignAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Left = 1;
 

@@ -8,7 +8,7 @@ namespace Dalronia.Xml.Alignment.Attributes
   /// <summary>
   /// Row count value made of a list of numbers, each possibly followed by '%'.
   /// </summary>
-  public class RowCountAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+  public class RowCountAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
   {
     internal RowCountAttribute(Tag name, Tag name2) : base(name, name2)
     {

@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 	/// Accepts only an integer value. The value used when the attribute is absent comes from
 	/// whoever creates the instance.
 	/// </summary>
-	public class SpanAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class SpanAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		private readonly Dalronia.Xml.Attributes.IntegerValue defaultValue;
 		

@@ -1,6 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class BorderSpacingProperty : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class BorderSpacingProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public BorderSpacingProperty(Tag tag, Tag baseTag):base(tag, baseTag)
 		{
@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes
 				// Reads numbers until the first token that is not one.
 				while (position < context.Length)
 				{
-					Dalronia.Xml.Attributes.NumberAttribute number = Dalronia.Xml.Css.Attributes.CssValueParser.ReadNumber(context, ref position, node);
+					Dalronia.Xml.Attributes.NumberAttribute number = Dalronia.Xml.Css.Attributes.CssAttributeParser.ReadNumber(context, ref position, node);
 					if (number == null)
 					{
 						break;

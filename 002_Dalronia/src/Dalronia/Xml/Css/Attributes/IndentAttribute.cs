@@ -1,6 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class IndentAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class IndentAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public IndentAttribute(Tag tag, Tag baseTag):base(tag, baseTag)
 		{

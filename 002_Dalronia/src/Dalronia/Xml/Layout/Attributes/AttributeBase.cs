@@ -6,7 +6,7 @@ using AttributeValue = Dalronia.Xml.Attributes.n1CE3Attribute;
 namespace Dalronia.Xml.Layout.Attributes
 {
 	using XmlContext = Dalronia.Xml.ParseContext;
-    public class AttributeBase : Dalronia.Xml.Css.Attributes.CssValueParser
+    public class AttributeBase : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public AttributeValue InitialValue;
         /// <summary>

@@ -4,6 +4,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Either one of the fixed keywords, or a list of identifiers that must cover the whole text;

@@ -57,7 +57,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
-    public class NamedSpaceAttribute2 : Dalronia.Xml.Css.Attributes.CssValueParser
+    public class NamedSpaceAttribute2 : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int NamedSpace = 1;
 

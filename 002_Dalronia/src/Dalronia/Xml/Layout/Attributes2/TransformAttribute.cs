@@ -5,6 +5,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using IAttributeValue = Dalronia.Xml.IAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;

@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
     /// <summary>
     /// Keyword values for math font style; each name maps to the constant with the same number.
     /// </summary>
-    public class FontStyleAttribute : Dalronia.Xml.Css.Attributes.CssValueParser {
+    public class FontStyleAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser {
         public const int Normal = 1;
         public const int Bold = 2;
         public const int Italic = 3;
@@ -67,7 +67,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
     /// <summary>
     /// Three keyword alignment; there is no inherit value.
     /// </summary>
-    public class AlignmentAttribute : Dalronia.Xml.Css.Attributes.CssValueParser {
+    public class AlignmentAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser {
         public const int Center = 1;
         public const int Left = 2;
         public const int Right = 3;

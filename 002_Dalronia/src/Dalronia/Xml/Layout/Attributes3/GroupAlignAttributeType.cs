@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 	/// <summary>
 	/// Keyword attribute with codes 1 to 4. Left is the default.
 	/// </summary>
-	public class GroupAlignAttributeType : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class GroupAlignAttributeType : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Left = 1;
 		public const int Right = 2;
@@ -49,7 +49,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 	/// <summary>
 	/// Value is a list of true and false keywords, read by ReadTableList.
 	/// </summary>
-	public class AlignmentScopeAttributeType : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class AlignmentScopeAttributeType : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int False = 1;
 		public const int True = 2;
@@ -79,7 +79,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 			ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
-	internal class WidthAttributeType : Dalronia.Xml.Css.Attributes.CssValueParser
+	internal class WidthAttributeType : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int LengthValue = 1;
 		public const int Auto = 2;

@@ -3,7 +3,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 	/// <summary>
 	/// Accepts one of five keywords, optionally followed by one integer.
 	/// </summary>
-	public class VerticalAlignment : Dalronia.Xml.Css.Attributes.CssValueParser {
+	public class VerticalAlignment : Dalronia.Xml.Css.Attributes.CssAttributeParser {
 		public const int Top = 1;
 		public const int Bottom = 2;
 		public const int Center = 3;

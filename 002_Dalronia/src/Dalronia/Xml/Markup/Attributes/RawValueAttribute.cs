@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Markup.Attributes
 	/// <summary>
 	/// Attribute that keeps its value as plain text
 	/// </summary>
-	public class RawValueAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class RawValueAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		#region ctors
 

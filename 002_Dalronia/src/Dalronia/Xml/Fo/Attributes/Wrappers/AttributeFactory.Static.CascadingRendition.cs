@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
         public const int Discard = 1;
         public const int Retain = 2;
 
-        private readonly Dalronia.Xml.Css.Attributes.CssValueParser inner;
+        private readonly Dalronia.Xml.Css.Attributes.CssAttributeParser inner;
 
         private readonly Dalronia.Collections.StringKeyDictionary<n1CE3Attribute> n2F27 =
             AttributeFactory.CreateAttributeMap(
@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
         /// <summary>
         /// No initial value is set here, unlike the other keyword attributes.
         /// </summary>
-        internal CarryoverHandling(Tag parent, Tag element, Dalronia.Xml.Css.Attributes.CssValueParser inner)
+        internal CarryoverHandling(Tag parent, Tag element, Dalronia.Xml.Css.Attributes.CssAttributeParser inner)
             : base(parent, element)
         {
             this.inner = inner;

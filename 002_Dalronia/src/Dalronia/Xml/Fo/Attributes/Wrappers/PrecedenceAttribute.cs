@@ -6,6 +6,7 @@ using Dalronia.Xml.Layout.Attributes;
 
 namespace Dalronia.Xml.Fo.Attributes.Wrappers
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
