@@ -134,7 +134,7 @@ namespace Dalronia.Core
                 if(!file.Directory.Exists)
                     file.Directory.Create();
                 writer = new XmlTextWriter(path, System.Text.Encoding.UTF8);
-                writer.Formatting = Formatting.Indented;
+                writer.Formatting = System.Xml.Formatting.Indented;
                 writer.IndentChar = ' ';
                 writer.Indentation = 3;
 

@@ -351,6 +351,13 @@ namespace Dalronia.Core
             return m_data[m_bottom];
         }
 
+        // Other names the callers use: n09D1 appends at the end, the rest work on the first entity.
+        public void n09D1(object entity) { Push(entity); }
+        public object n09D2() { return PopFront(); }
+        public object PopBottom() { return PopFront(); }
+        public object RemoveFirst() { return PopFront(); }
+        public object PeekBottom() { return PeekFront(); }
+
         /// <summary>
         /// Get entity by index.
         /// </summary>

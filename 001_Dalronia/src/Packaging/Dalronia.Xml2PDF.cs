@@ -201,7 +201,7 @@ namespace Dalronia.Packaging {
     using System.IO;
     using System.Xml;
 
-    using Zip.Archive;
+    using global::Zip.Archive;
 
     internal class PackagePart {
         internal XmlElement XmlContent;
@@ -485,7 +485,7 @@ namespace Dalronia.Packaging {
     using System.IO;
     using System.Xml;
 
-    using Zip.Archive;
+    using global::Zip.Archive;
 
     internal class Package {
         internal XmlDocument Xml;

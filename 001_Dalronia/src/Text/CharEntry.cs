@@ -1,6 +1,6 @@
 namespace Dalronia.Text
 {
-    using Dalronia.Text.Unicode;
+    using static Dalronia.Text.Unicode;
     using System.Collections.Specialized;
 
     internal struct CharEntry

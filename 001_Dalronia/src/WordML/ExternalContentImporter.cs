@@ -90,7 +90,7 @@ namespace Dalronia.WordML
                 contentType = _Xml;
 		
 		
-            Zip.Archive.ZipEntry entry = part.Package.Archive.n4D2B(target);
+            global::Zip.Archive.ZipEntry entry = part.Package.Archive.n4D2B(target);
 			
 			Stream entryStream = part.Package.Archive.n4D2C(entry);
 			MemoryStream buffer = new MemoryStream();
