@@ -4,6 +4,11 @@ namespace Dalronia.BinaryData {
         /// <summary>
         /// Begin is zero, so default(ElementMatchRule) is Begin.
         /// </summary>
-        Begin = 0, Skip = 1, Finish = 2
+        Begin = 0, Skip = 1, Finish = 2,
+        /// <summary>
+        /// The names the rule tables use: Ignore leaves an element out of a comparison, Disable
+        /// turns merging off for the whole document; n21B9 is another name of Ignore.
+        /// </summary>
+        Ignore = Begin, Disable = Finish, n21B9 = Ignore
     }
 }

@@ -32,5 +32,13 @@ namespace Dalronia.Core {
 		protected virtual int GetKind() {
 			return 0;
 		}
+
+		/// <summary>
+		/// Takes the coordinates of the other point.
+		/// </summary>
+		public void n0026(Point source) {
+			n0170 = source.n0170;
+			n0171 = source.n0171;
+		}
 	}
 }
