@@ -6,9 +6,10 @@ namespace Dalronia.Collections {
 	/// <summary>
 	/// Maps names to Tag objects, so that a name seen twice yields the same Tag. Names added with
 	/// Add carry a fixed numeric id; a name first met through a lookup gets id 0, or is not added
-	/// at all when AddOnLookup is off.
+	/// at all when AddOnLookup is off. As an XmlNameTable it hands XML readers the Tag's string, so
+	/// the names they report are the ones the table holds.
 	/// </summary>
-	internal class NameTable {
+	internal class NameTable : System.Xml.XmlNameTable {
 		public static readonly StringComparer Default = StringComparer.Ordinal;
 		public static readonly StringComparer IgnoreCaseComparer = StringComparer.OrdinalIgnoreCase;
 
@@ -53,6 +54,15 @@ namespace Dalronia.Collections {
 			set { addOnLookup = value; }
 		}
 
+		/// <summary>
+		/// A read-only table hands out only the names it holds; a lookup of any other name gives
+		/// null. The other side of AddOnLookup.
+		/// </summary>
+		public bool IsReadOnly {
+			get { return !addOnLookup; }
+			set { addOnLookup = !value; }
+		}
+
 		public int Count {
 			get { return entries.Count; }
 		}
@@ -77,6 +87,10 @@ namespace Dalronia.Collections {
 			return tag;
 		}
 
+		public Tag Insert(string name, int id) {
+			return Add(name, id);
+		}
+
 		public Tag this[string name] {
 			get { return Lookup(name); }
 		}
@@ -99,6 +113,34 @@ namespace Dalronia.Collections {
 
 		public Tag Lookup(StringBuilder text, int start, int length) {
 			return GetName(text, start, length);
+		}
+
+		public override string Add(string key) {
+			if (key == null) {
+				throw new ArgumentNullException("key");
+			}
+			Tag tag;
+			if (!entries.TryGetValue(key, out tag)) {
+				tag = new Tag(0, key);
+				entries.Add(key, tag);
+			}
+			return tag.name;
+		}
+
+		public override string Add(char[] key, int start, int length) {
+			return Add(new string(key, start, length));
+		}
+
+		public override string Get(string value) {
+			if (value == null) {
+				throw new ArgumentNullException("value");
+			}
+			Tag tag;
+			return entries.TryGetValue(value, out tag) ? tag.name : null;
+		}
+
+		public override string Get(char[] key, int start, int length) {
+			return Get(new string(key, start, length));
 		}
 
 		private Tag Lookup(string name) {

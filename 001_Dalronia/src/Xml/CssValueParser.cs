@@ -9,7 +9,7 @@ namespace Dalronia.XML {
   /// <summary>
   /// Парсер значений CSS.
   /// </summary>
-  internal class CssValueParser {
+  internal partial class CssValueParser {
 
     static NameTable unitNames = new NameTable(14);
     static NameTable colorValues;

@@ -17,6 +17,8 @@ namespace Dalronia.XML {
         Ratio = 10,
         Degree = 11,
         Radian = 12,
+        Number = None,
+        FixedDecimal = 14,
     }
 
     interface ILengthContext {

@@ -72,7 +72,7 @@ namespace Dalronia.XML
 			{
 				StringBuilder result = new StringBuilder ();
 
-				Dalronia.Text.NumberFormatter.AppendDouble ((double)number,result);
+				Dalronia.Utils.AppendDouble ((double)number,result,0);
 				return result.ToString();
 			}
 	}

@@ -38,7 +38,7 @@ namespace Dalronia.XML {
 		public override string ReadInnerXml() {
 			string inn = this.m_Reader.ReadInnerXml();
 			if (this.m_Reader.NodeType == XmlNodeType.Element) {
-				CurrentElement = this.GetQualified(this.m_Reader.LocalName, this.m_Reader.NamespaceURI,this.m_Reader.Prefix);
+				CurrentElement = this.GetTag(this.m_Reader.LocalName, this.m_Reader.NamespaceURI,this.m_Reader.Prefix);
 			}
 			return inn;
 		}
@@ -52,7 +52,7 @@ namespace Dalronia.XML {
 				BaseTag = null;
 				switch(this.m_Reader.NodeType) {
 					case XmlNodeType.Element:
-						CurrentElement = this.GetQualified(this.m_Reader.LocalName, this.m_Reader.NamespaceURI, this.m_Reader.Prefix);
+						CurrentElement = this.GetTag(this.m_Reader.LocalName, this.m_Reader.NamespaceURI, this.m_Reader.Prefix);
 						break;
 					case XmlNodeType.Text:
 						IsRawText = false;
@@ -82,7 +82,7 @@ namespace Dalronia.XML {
 			BaseTag = null;
 			switch(this.m_Reader.NodeType) {
 				case XmlNodeType.Element:
-					CurrentElement = this.GetQualified(this.m_Reader.LocalName, this.m_Reader.NamespaceURI,this.m_Reader.Prefix);
+					CurrentElement = this.GetTag(this.m_Reader.LocalName, this.m_Reader.NamespaceURI,this.m_Reader.Prefix);
 					break;
 				case XmlNodeType.Text:
 					IsRawText = false;
@@ -120,7 +120,7 @@ namespace Dalronia.XML {
 		/// <returns>True on success, False otherwise.</returns>
 		public override bool MoveToFirstAttribute() {
 			if (this.m_Reader.MoveToFirstAttribute()) {
-				BaseTag = this.GetQualified(
+				BaseTag = this.GetTag(
 					this.m_Reader.LocalName,
 					this.m_Reader.NamespaceURI,
 					this.m_Reader.Prefix);
@@ -138,7 +138,7 @@ namespace Dalronia.XML {
 		public override bool MoveToNextAttribute() {
 			if (this.m_Reader.MoveToNextAttribute()) {
 				Buffer = (Dalronia.Core.TextSlice)this.m_Reader.Value;
-				BaseTag = this.GetQualified(
+				BaseTag = this.GetTag(
 					this.m_Reader.LocalName,
 					this.m_Reader.NamespaceURI,
 					this.m_Reader.Prefix);

@@ -172,7 +172,7 @@ namespace Dalronia.XML
 			public override string ToString()
 			{
 					StringBuilder result = new StringBuilder ();
-					Dalronia.Text.NumberFormatter.AppendDouble (number, result, 6);
+					Dalronia.Utils.AppendDouble (number, result, 6);
 					// An unknown enum value throws, so a new LengthUnit member needs a case here.
 					switch (lengthUnit)
 					{

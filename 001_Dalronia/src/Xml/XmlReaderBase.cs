@@ -5,6 +5,7 @@ using System.Collections;
 
 namespace Dalronia.XML
 {
+    using XmlEventReader = Dalronia.XML.SvgReader;
     /// <summary>
     /// The abstract class for StAX event readers.
     /// </summary>

@@ -4,6 +4,7 @@ using Dalronia.XML;
 
 namespace Dalronia.XML.Css
 {
+    using PropertyNames = Dalronia.XML.Css.CssProperties;
 	/// <summary>
 	/// Format:
 	/// background: [ background-color || background-image || background-repeat || background-attachment || background-position ] | inherit
@@ -73,7 +74,7 @@ namespace Dalronia.XML.Css
 			/// Default for a missing half of a position pair: 50 Em, the centre used when only one
 			/// axis or center is given.
 			/// </summary>
-			public static UnitLength Default = new UnitLength(50, LengthUnit.Em);
+			public static UnitLength Default = new UnitLength(50, Dalronia.XML.LengthUnit.Em);
 		}
 
 		public static readonly XmlTreeParser.AttributeParseHandler ColorParser = new XmlTreeParser.AttributeParseHandler(ParseColor);

@@ -5,6 +5,7 @@ using Dalronia.Core;
 
 namespace Dalronia.XML.Css
 {
+    using PropertyNames = Dalronia.XML.Css.CssProperties;
 	/// <summary>
 	/// Parsers for CSS box-edge properties; each handler either stores the parsed value under the
 	/// current attribute or falls back to ElementInfo.ValidateAttribute.

@@ -4,6 +4,7 @@ using Dalronia.XML;
 
 namespace Dalronia.XML.Css
 {
+    using PropertyNames = Dalronia.XML.Css.CssProperties;
 	/// <summary>
 	/// Format:
 	/// border: border-width || border-style || border-color

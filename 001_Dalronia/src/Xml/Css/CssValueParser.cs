@@ -1,9 +1,11 @@
 using System;
 using Dalronia.Core;
 
-namespace Dalronia.XML.Css
+namespace Dalronia.XML
 {
-	internal class CssValueParser
+	using Dalronia.XML.Css;
+
+	internal partial class CssValueParser
 	{
 		
 		#region static methods

@@ -101,12 +101,12 @@ namespace Dalronia.XML.Css
 		{
 			get{return items;}
 		}
-		public StyleSheetLoader.MediaTypes Filter
+		public StyleSheetLoader.MediaTypes MediaTypes
 		{
 			get{return media;}
 			set{media = value;}
 		}
-		public SelectorFlags Scope
+		public SelectorFlags Flags
 		{
 			get{return scope;}
 		}

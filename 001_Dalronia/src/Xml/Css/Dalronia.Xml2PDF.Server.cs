@@ -34,7 +34,8 @@ namespace Dalronia.XML.Css
     Root,
     Selection,
     Target,
-    Visited
+    Visited,
+    Indeterminate
     }
     internal enum AttributeMatchType
     {

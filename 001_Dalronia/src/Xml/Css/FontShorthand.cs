@@ -1,5 +1,6 @@
 namespace Dalronia.XML.Css
 {
+    using PropertyNames = Dalronia.XML.Css.CssProperties;
 	using System;
 	using System.Collections;
 

@@ -202,7 +202,7 @@ namespace Dalronia.XML.Css {
             if (type == null) type = Type.Default;
             // Unlike image and type, a missing position does not use Position.Default. It gets a
             // pair of two 0em lengths.
-            if (position == null) position = new ValuePair(new UnitLength(0d, LengthUnit.Em), new UnitLength(0d, LengthUnit.Em));
+            if (position == null) position = new ValuePair(new UnitLength(0d, Dalronia.XML.LengthUnit.Em), new UnitLength(0d, Dalronia.XML.LengthUnit.Em));
 
             // All three longhand attributes are always written, even when the shorthand named only
             // one part. The raw trimmed text is also kept under ListStyle.

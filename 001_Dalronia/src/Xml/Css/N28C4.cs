@@ -1,4 +1,5 @@
 namespace Dalronia.XML.Css {
+    using PropertyNames = Dalronia.XML.Css.CssProperties;
   using System;
   using System.Collections;
 

@@ -29,7 +29,7 @@ namespace Dalronia.XML.Css
         {
 		}
 
-		public ValueCollection Values
+		public ValueCollection Declarations
         {
 			get
 			{
@@ -46,7 +46,18 @@ namespace Dalronia.XML.Css
 			}
 		}
 
-		public void SetValues(ValueCollection newValues, bool alternate)
+		/// <summary>
+		/// The declarations marked !important, kept apart from the others.
+		/// </summary>
+		public ValueCollection ImportantDeclarations
+        {
+			get
+			{
+				return this.alternateValues;
+			}
+		}
+
+		public void AddDeclarations(ValueCollection newValues, bool alternate)
         {
 			if (alternate)
             {

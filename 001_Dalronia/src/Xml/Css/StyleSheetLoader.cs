@@ -6,6 +6,7 @@ using Dalronia.Core;
 
 namespace Dalronia.XML.Css
 {
+    using PropertyNames = Dalronia.XML.Css.CssProperties;
 	/// <summary>
 	/// Owns the cache of parsed style sheets by address and the map from property ids to value
 	/// parsers.
@@ -25,9 +26,9 @@ namespace Dalronia.XML.Css
 
 			// Names must be registered before Load, and SharedMap is read from PropertyNames only
 			// afterwards.
-			PropertyNames.Register(names);
+			PropertyNames.Initialize(names);
 			this.Load();
-			sharedMap = PropertyNames.SharedMap;
+			sharedMap = PropertyNames.Properties;
 		}
 
 		#endregion

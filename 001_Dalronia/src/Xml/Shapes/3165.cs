@@ -657,7 +657,7 @@ namespace Dalronia.XML.Shapes
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
             // This throws if the matrix is null, which happens when the list constructor received
             // a count other than six.
-            Dalronia.Text.NumberFormatter.AppendDoubles(matrix.Elements, builder, 4, " , ");
+            Dalronia.Utils.AppendDoubleArray(matrix.Elements, builder, " , ", 4);
             return builder.ToString();
         }
 
