@@ -4,6 +4,7 @@ namespace Dalronia.Fonts
 	using System.Collections;
 	using System.IO;
     using Dalronia.Core;
+    using PsObject = Dalronia.Fonts.CffValue;
 
 	#region CharString writer class
 
@@ -751,6 +752,11 @@ namespace Dalronia.Fonts
 			return new Type1CharString(data, true);
 		}
 
+		public bool IsTrue
+		{
+			get { throw new FontErrorException("CharString has no boolean value!"); }
+		}
+
 		public Type1CharString(Stream stream) : base(stream)
 		{
 			return;
@@ -766,11 +772,11 @@ namespace Dalronia.Fonts
 			return;
 		}
 
-		public PsObjectType Type
+		public CffValueType Type
 		{
 			get
 			{
-				return PsObjectType.Type2;
+				return CffValueType.Type2;
 			}
 		}
 
@@ -1001,6 +1007,11 @@ namespace Dalronia.Fonts
 			return new Type2CharString(data, true);
 		}
 
+		public bool IsTrue
+		{
+			get { throw new FontErrorException("CharString has no boolean value!"); }
+		}
+
 		public Type2CharString(Stream stream) : base(stream)
 		{
 			return;
@@ -1016,11 +1027,11 @@ namespace Dalronia.Fonts
 			return;
 		}
 
-		public PsObjectType Type
+		public CffValueType Type
 		{
 			get
 			{
-				return PsObjectType.Type1Mode;
+				return CffValueType.Type1Mode;
 			}
 		}
 

@@ -5,7 +5,8 @@ using System.Xml;
 
 namespace Dalronia.Xml
 {
-	using AttributeBase = Dalronia.Xml.IAttributeValue;
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using AttributeBase = Dalronia.Xml.IAttribute;
 	using ExpressionAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	/// <summary>
 	/// Two factories are equal when both the local name and the namespace match. The hash combines
@@ -51,7 +52,7 @@ namespace Dalronia.Xml
 		}
 		public bool Equals(Dalronia.Xml.AttributeFactory other)
 		{
-			return !object.ReferenceEquals(other, null) && this.localName.Equals(other.localName) && Dalronia.Xml.NameComparer.Equals<Dalronia.Xml.Tag>(this.namespaceTag, other.namespaceTag);
+			return !object.ReferenceEquals(other, null) && this.localName.Equals(other.localName) && Dalronia.Xml.NameComparer.Equals<Tag>(this.namespaceTag, other.namespaceTag);
 		}
 		public override bool Equals(object obj)
 		{

@@ -5,12 +5,12 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Each constant matches the number paired with its keyword in the map below, so the two must
 	/// change together.
 	/// </summary>
-	public class FrameStyleAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class FrameStyleAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Void = 1;
 		public const int Above = 2;

@@ -4,11 +4,11 @@ namespace Dalronia.Xml.Alignment.Attributes
 {
 	using LineInfo = Dalronia.Xml.XmlTree;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
-	using ValueAttribute = Dalronia.Xml.IAttributeValue;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Row count value made of a list of numbers, each possibly followed by '%'.
   /// </summary>
-  public class RowCountAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+  public class RowCountAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
   {
     internal RowCountAttribute(Tag name, Tag name2) : base(name, name2)
     {

@@ -7,14 +7,13 @@ namespace Dalronia.Xml.Css.Attributes
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
 	public class NoneInheritAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 		public const int None = 1;
 
 		private readonly StringKeyDictionary<IAttribute> values =
-			AttributeName.CreateAttributeMapFromPairs( Inherit, "inherit",
+			AttributeFactory.CreateAttributeMap( Inherit, "inherit",
 				None, "none" );
 
 		public NoneInheritAttribute( Tag owner, Tag tag )

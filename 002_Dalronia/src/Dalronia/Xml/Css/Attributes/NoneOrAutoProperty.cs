@@ -8,13 +8,12 @@ namespace Dalronia.Xml.Css.Attributes
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
     public class NoneOrAutoProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Auto = 1;
         public const int None = 2;
-        private readonly StringKeyDictionary<IAttribute> noneOrAutoAttributes = AttributeName.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<IAttribute> noneOrAutoAttributes = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Auto, "auto",
             None, "none"

@@ -8,14 +8,13 @@ namespace Dalronia.Xml.Css.Attributes
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
-	using IAttribute = Dalronia.Xml.IAttributeValue;
     public class SrgbProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Auto = 1;
         public const int SRgb = 2;
 
-        private readonly StringKeyDictionary<IAttribute> colorAdjustAttributes = AttributeName.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<IAttribute> colorAdjustAttributes = AttributeFactory.CreateAttributeMap(
         Inherit, "inherit",
         Auto, "auto",
         SRgb, "sRGB");
