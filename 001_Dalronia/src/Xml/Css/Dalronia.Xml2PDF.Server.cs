@@ -822,8 +822,6 @@ namespace Dalronia.Fonts
     /// lookup by Code.
     /// </summary>
     public GlyphReferenceKind Kind;
-    public int Index { get { return Code; } set { Code = value; } }
-    public int Value { get { return Code; } set { Code = value; } }
     public enum GlyphReferenceKind 
         {
         ByCode,
