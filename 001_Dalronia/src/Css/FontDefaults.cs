@@ -9,15 +9,5 @@ namespace Dalronia.Drawing.FontDefaults {
 		Oblique = 2,
 		Backslant = 3,
 	}
-
-	/// <summary>
-	/// The generic font families a font-family list may name besides real family names.
-	/// </summary>
-	internal enum FontFamily {
-		Serif,
-		SansSerif,
-		Cursive,
-		Fantasy,
-		Monospace,
-	}
 }
+

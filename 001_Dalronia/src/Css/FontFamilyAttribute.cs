@@ -4,7 +4,7 @@ namespace Dalronia.Css {
 	using System.Drawing.Text;
 	using Dalronia.Xml;
 	using ParseContext = Dalronia.Xml.XmlLoader;
-	using FontFamily = Dalronia.Drawing.FontDefaults.FontFamily;
+	using FontFamily = Dalronia.Drawing.Fonts.FontFamily;
 
 	/// <summary>
 	/// Holds the ordered family list parsed from a comma-separated font-family value.
@@ -60,7 +60,7 @@ namespace Dalronia.Css {
 						case "'serif'":
 						case "serif":
 							isDefault = false;
-							families.Add(FontFamily.Serif);
+							families.Add(FontFamily.Serif2);
 							break;
 						case "'sans-serif'":
 						case "'sans serif'":
@@ -72,17 +72,17 @@ namespace Dalronia.Css {
 						case "'cursive'":
 						case "cursive":
 							isDefault = false;
-							families.Add(FontFamily.Cursive);
+							families.Add(FontFamily.Cursive2);
 							break;
 						case "'fantasy'":
 						case "fantasy":
 							isDefault = false;
-							families.Add(FontFamily.Fantasy);
+							families.Add(FontFamily.Fantasy2);
 							break;
 						case "'monospace'":
 						case "monospace":
 							isDefault = false;
-							families.Add(FontFamily.Monospace);
+							families.Add(FontFamily.Monospace2);
 							break;
 						case "'Serif'":
 						case "Serif":
