@@ -210,7 +210,7 @@ namespace Dalronia.XML.Shapes
                     break;
             }
 
-			writer.SetFill(color);
+			writer.SetFillColor(color);
 
 			// The flag is set only after SetFill, once a fill has actually been written.
 			owner.Owner |= PageFlags.Right;

@@ -123,9 +123,9 @@ namespace Dalronia.XML.Shapes
             Dalronia.Drawing.AffineMatrix matrix = AffineMatrix.FromRectangles(sourceRect, targetRect);
 
             // Keeps the image matrix from leaking into later drawing.
-            writer.SaveGraphicsState();
+            writer.SaveState();
             image[0].Paint(writer.Parent, matrix.Transform(new Dalronia.Core.Rectangle2(image[0].Bounds)), writer, null);
-            writer.RestoreGraphicsState();
+            writer.RestoreState();
 
             this.imageData.Close();
         }

@@ -217,7 +217,7 @@ namespace Dalronia.XML.Shapes
 
 			doc.SetLineWidth(lineWidth);
 
-            doc.SetDash(DashStyleKeywords.GetDashArray(DashStyle));
+            doc.SetDashPattern(DashStyleKeywords.GetDashArray(DashStyle));
 
             // The Left flag is set only after the width and dash are written.
             context.Owner |= (PageFlags.Left);

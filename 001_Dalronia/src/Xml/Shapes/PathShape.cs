@@ -199,7 +199,7 @@ namespace Dalronia.XML.Shapes
             width = (x1 - lt.X) * 2;
             height = Math.Abs((y1 - lt.Y) * 2);
 
-            ContentWriter.AppendArc(x1, y1, width, height, startAngle, endAngle, doc.MoveTo(px, py));
+            ContentWriter.AddArc(x1, y1, width, height, startAngle, endAngle, doc.MoveTo(px, py));
 			if ((int)data.GetCommand(index + 6) == 0)
 				DrawAngleArc(doc, data, index + 6);
 		}
@@ -273,7 +273,7 @@ namespace Dalronia.XML.Shapes
         {
             // Ends the path using the owner's page flags, which LineStyle.ApplyLineStyle sets or
             // clears.
-            doc.EndPath(this.context.Owner);
+            doc.PaintPath(this.context.Owner);
         }
 		/// <summary>
 		/// Можно ли рисовать путь. Для FreeForm при отрисовке использует новые значения переменных,
@@ -396,7 +396,7 @@ namespace Dalronia.XML.Shapes
             double height = y1 - y2;
 
             // A line is drawn to the arc start first, so the arc joins the existing path.
-            ContentWriter.AppendArc(a, b, width, height, x3, y3, x4, y4, doc.LineTo(x3, y3));
+            ContentWriter.AddArc(a, b, width, height, x3, y3, x4, y4, doc.LineTo(x3, y3));
 
 			if ((int) data.GetCommand(index + 8) == 0)
 			{
@@ -427,7 +427,7 @@ namespace Dalronia.XML.Shapes
             double height = y1 - y2;
 
             // Moves to the start instead of drawing a line, so this arc begins a new subpath.
-            ContentWriter.AppendClockwiseArc(a, b, width, height, x3, y3, x4, y4, doc.MoveTo(x3, y3));
+            ContentWriter.AddArcReversed(a, b, width, height, x3, y3, x4, y4, doc.MoveTo(x3, y3));
 
 			if ((int) data.GetCommand(index + 8) == 0)
 			{
@@ -457,7 +457,7 @@ namespace Dalronia.XML.Shapes
 			double width = x2 - x1;
 			double height = y1 - y2;
 
-            ContentWriter.AppendArc(a, b, width, height, x3, y3, x4, y4, doc.LineTo(x3, y3));
+            ContentWriter.AddArc(a, b, width, height, x3, y3, x4, y4, doc.LineTo(x3, y3));
 			
 			if ((int)data.GetCommand(index + 8) == 0)
 			{
@@ -487,7 +487,7 @@ namespace Dalronia.XML.Shapes
 			double width = x2 - x1;
 			double height = y1 - y2;
 
-            ContentWriter.AppendArc(a, b, width, height, x3, y3, x4, y4, doc.MoveTo(x3, y3));
+            ContentWriter.AddArc(a, b, width, height, x3, y3, x4, y4, doc.MoveTo(x3, y3));
 
 			if ((int)data.GetCommand(index + 8) == 0)
 			{

@@ -209,8 +209,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				Transform.Multiply(new AffineMatrix(1, (shapeHeight - offset) / shapeWidth, 0, offset / shapeHeight, 0, 0), AffineMatrix.MatrixOrder2.Append);
 			}
 
-			writer.SetMatrix(Transform);
-			writer.ApplyShape(element.Owner);
+			writer.ConcatMatrix(Transform);
+			writer.SetTextRenderMode(element.Owner);
 			// Draw all glyphs.
 			RowLayouter layouter = RowLayouter.Create(writer, FuzzyNumber.Create(spacing, 1, false), FuzzyNumber.None, spacing, 0);
 			// Layout starts at the transformed origin.
