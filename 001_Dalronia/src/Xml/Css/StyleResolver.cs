@@ -217,7 +217,7 @@ namespace Dalronia.XML.Css
 		/// <summary>
 		/// Styles the whole tree under info.Owner for all media.
 		/// </summary>
-		public void ApplyStyles(ElementInfo info)
+		public void Apply(ElementInfo info)
 		{
 			ApplyStylesRecursive(info.Owner);
 		}
