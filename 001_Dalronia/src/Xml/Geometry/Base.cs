@@ -886,6 +886,10 @@ namespace Zip
 {
     namespace Events
     {
+        using EntryEventArgs = System.EventArgs;
+        using ProgressEventArgs = System.EventArgs;
+        using SaveEventArgs = System.EventArgs;
+
         #region Interfaces
 
         /// <summary>
@@ -953,6 +957,8 @@ namespace Zip
 }
 namespace Zip.Archive
 {
+    using LogSource = Zip.Archive.ZipArchive;
+
     #region Enums
 
     /// <summary>
@@ -1231,6 +1237,9 @@ namespace n380D.n380E.n39D2
 }
 namespace Zip.Messages
 {
+    using ZipSender = Zip.Archive.ZipArchive;
+    using ZipEventArgs = Zip.Archive.ZipEntry;
+
     #region Delegates
 
     internal delegate void ZipMessageHandler(
