@@ -58,7 +58,7 @@ namespace Dalronia.Core
 		/// <summary>
 		/// The GDI+ rectangle with the same corners: X is Left, Y is Bottom.
 		/// </summary>
-		public static explicit operator System.Drawing.RectangleF(Rectangle2 rect)
+		public static implicit operator System.Drawing.RectangleF(Rectangle2 rect)
 		{
 			return new System.Drawing.RectangleF((float)rect.left, (float)rect.bottom, (float)rect.Width, (float)rect.Height);
 		}

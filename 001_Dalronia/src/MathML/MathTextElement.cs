@@ -245,7 +245,7 @@ namespace Dalronia.MathML
 							x_pos += glyphs[i].Metrics[x].Width * scale;
 						}
 					
-						output.CurrentDocument.ShowGlyphs(gls, x_pos_arr);
+						output.CurrentDocument.ShowText(gls, x_pos_arr);
 						output.CurrentDocument.SetTextPosition(x_pos, baseline - this.AbsoluteShift);
 						
 						gls.Clear();

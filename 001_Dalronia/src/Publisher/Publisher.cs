@@ -314,31 +314,31 @@ namespace Dalronia.Publisher {
 		/// </summary>
 		internal void AttachHandlers() {
 			if(OnProgress != null) {
-				document.Context.OnProgress += new ProgressTracker.ProgressHandler2(OnProgress);
+				document.Tracker.OnProgress += new ProgressTracker.ProgressHandler2(OnProgress);
 			}
 			if(OnWarning != null) {
-                document.Context.Warnings.WarningRaised += new ProgressTracker.WarningCollection.WarningHandler2(OnWarning);
+                document.Tracker.Warnings.WarningRaised += new ProgressTracker.WarningCollection.WarningHandler2(OnWarning);
 			}
 			if(OnBeginStage != null) {
-                document.Context.StageStarted += new ProgressTracker.StageStartedHandler(OnBeginStage);
+                document.Tracker.StageStarted += new ProgressTracker.StageStartedHandler(OnBeginStage);
 			}
 			if(OnEndStage != null) {
-                document.Context.OnEndStage += new ProgressTracker.StageEndedHandler(OnEndStage);
+                document.Tracker.OnEndStage += new ProgressTracker.StageEndedHandler(OnEndStage);
 			}
 		}
 
 		internal void DetachHandlers() {
 			if(OnProgress != null) {
-                document.Context.OnProgress -= new ProgressTracker.ProgressHandler2(OnProgress);
+                document.Tracker.OnProgress -= new ProgressTracker.ProgressHandler2(OnProgress);
 			}
 			if(OnWarning != null) {
-                document.Context.Warnings.WarningRaised -= new ProgressTracker.WarningCollection.WarningHandler2(OnWarning);
+                document.Tracker.Warnings.WarningRaised -= new ProgressTracker.WarningCollection.WarningHandler2(OnWarning);
 			}
 			if(OnBeginStage != null) {
-                document.Context.StageStarted -= new ProgressTracker.StageStartedHandler(OnBeginStage);
+                document.Tracker.StageStarted -= new ProgressTracker.StageStartedHandler(OnBeginStage);
 			}
 			if(OnEndStage != null) {
-                document.Context.OnEndStage -= new ProgressTracker.StageEndedHandler(OnEndStage);
+                document.Tracker.OnEndStage -= new ProgressTracker.StageEndedHandler(OnEndStage);
 			}
 		}
 
@@ -443,7 +443,7 @@ namespace Dalronia.Publisher {
 
                 // Only warnings counted from here on belong to this save. APLog gets the starting
                 // count so it can tell them apart.
-                int warnings = document.Context.Warnings.Count;
+                int warnings = document.Tracker.Warnings.Count;
                 DateTime start = DateTime.Now;
                 Exception e = null;
                 try {

@@ -114,7 +114,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				x = offset.Value;
 				if(double.IsNaN(x))
 					{
-					output.CurrentDocument.Parent.Document.Report.Warnings.Add(new Warning("Invalid background-position-horizontal value", "FO", ErrorLocation.Create(element)));
+					output.CurrentDocument.Parent.Document.Tracker.Warnings.Add(new Warning("Invalid background-position-horizontal value", "FO", ErrorLocation.Create(element)));
 					// An invalid value falls back to centering in the free space: (200 - 80) / 2 =
 					// 60.
 					x = .5d * (box.Width - image.Bounds.Width);
@@ -123,7 +123,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				y = vertical.ToLength(null, box.Height - image.Bounds.Height).Value;
 				if(double.IsNaN(y))
 					{
-					output.CurrentDocument.Parent.Document.Report.Warnings.Add(new Warning("Invalid background-position-vertical value", "FO", ErrorLocation.Create(element)));
+					output.CurrentDocument.Parent.Document.Tracker.Warnings.Add(new Warning("Invalid background-position-vertical value", "FO", ErrorLocation.Create(element)));
 					y = .5d * (box.Height - image.Bounds.Height);
 					}
 								
