@@ -383,7 +383,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			state.IsPending = true;
 			BreakFlag result = Format(state, cursor);
-			Resolve(new SpaceSpecifier(0.0, false, Dalronia.Core.FuzzyNumber.None), ref layout.Last.Constraint, true, ref layout.Last.ResolvedLength, false, state);
+			Layout(new SpaceSpecifier(0.0, false, Dalronia.Core.FuzzyNumber.None), ref layout.Last.Constraint, true, ref layout.Last.ResolvedLength, false, state);
 
 			// If nothing after the opening sentinel was added, a closing sentinel is appended;
 			// otherwise the last entry is marked as coming from this float.

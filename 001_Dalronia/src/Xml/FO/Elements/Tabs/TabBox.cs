@@ -93,10 +93,10 @@ namespace Dalronia.Xml.FO.Elements.Tabs
         {
             Orientation rotated = Orientation.Rotate(this.writingMode, Index);
             space = new SpaceSpecifier(space);
-            bool discard = ((rotated == this.parent.BlockProgression) ^ before) ? !IsTrailing : !IsLeading;
+            bool discard = ((rotated == this.parent.BlockProgression) ^ before) ? !CanStretch : !CanBreak;
             if (before)
             {
-                space.Add += ContentStart - placement.ResolvedOuterArea.Start - space.Combine(placement.ResolvedSpacing.Start, placement.ResolvedLengths.Start, FuzzyNumber.None, discard);
+                space.Add += Offset - placement.ResolvedOuterArea.Start - space.Combine(placement.ResolvedSpacing.Start, placement.ResolvedLengths.Start, FuzzyNumber.None, discard);
                 value = space.Add - space.Value.Minimum;
                 if (applyKeeps)
                 {
@@ -105,7 +105,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             }
             else
             {
-                space.Add += ContentStart - placement.ResolvedOuterArea.Start + space.Combine(placement.ResolvedSpacing.Start, placement.ResolvedLengths.Start, FuzzyNumber.None, discard);
+                space.Add += Offset - placement.ResolvedOuterArea.Start + space.Combine(placement.ResolvedSpacing.Start, placement.ResolvedLengths.Start, FuzzyNumber.None, discard);
                 value = space.Add + placement.OuterArea.MainExtent + space.Value.Minimum;
                 if (applyKeeps)
                 {

@@ -54,7 +54,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			// below never leak back into the caller's LayoutState.
 			state = state.Clone();
 			state.Working = new SpaceSpecifier(state.Working);
-			state.Working.Add += Position2 -
+			state.Working.Add += Offset -
 				offsets.ResolvedOuterArea[startSide] - state.Working.Combine(
 					offsets.ResolvedSpacing[startSide],
 					offsets.ResolvedLengths[startSide],
@@ -70,7 +70,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			if (forward)
 			{
-				space.Add += Position2 -
+				space.Add += Offset -
 					offsets.ResolvedOuterArea[startSide] - space.Combine(
 						offsets.ResolvedSpacing[startSide],
 						offsets.ResolvedLengths[startSide],
@@ -92,7 +92,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 			else
 			{
-				space.Add += Position2 -
+				space.Add += Offset -
 					offsets.ResolvedOuterArea[startSide] + space.Combine(
 						offsets.ResolvedSpacing[endSide],
 						offsets.ResolvedLengths[endSide],
@@ -638,12 +638,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			state.Current = space;
 
 			state.Initial = new SpaceSpecifier(state.Initial);
-			state.Initial.Add += Position2 - state.Initial.Combine(
+			state.Initial.Add += Offset - state.Initial.Combine(
 				spacings[startSide], lengths[startSide], startSpace, conditional);
 
 			state.Working = new SpaceSpecifier(state.Working);
 
-			state.Working.Add += Position2 - state.Working.Combine(spacings[startSide], lengths[startSide],
+			state.Working.Add += Offset - state.Working.Combine(spacings[startSide], lengths[startSide],
 				startSpace, true);
 
 			// Example: with Initial.Add 100 and a minimum pending length 12, floats may extend 88.
@@ -656,7 +656,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 
 			state.Final = new SpaceSpecifier(state.Final);
-			state.Final.Add += Position2 + state.Final.Combine(spacings[endSide], lengths[endSide],
+			state.Final.Add += Offset + state.Final.Combine(spacings[endSide], lengths[endSide],
 				borders[endSide].Space, true);
 
 			FlowBox leading = state.Leading.Clone(writingMode, -ChildCount);
@@ -861,7 +861,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			LayoutHelper.ApplyPositionOffset(ref origin, element, this);
 			// Drawing position moves along the parent's end direction by this area's offset from
 			// the parent origin on the start side.
-			Point2D position = origin + (Position2 - parent.Origins[startSide]) * parent.BlockProgression[endSide];
+			Point2D position = origin + (Offset - parent.Origins[startSide]) * parent.BlockProgression[endSide];
 			renderer.RenderArea(this, position);
 		}
 
@@ -906,7 +906,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 		FlowBox AlignmentContext.ToOuter(FlowBox rect)
 		{
-			double shift = Position2 - parent.Origins[startSide];
+			double shift = Offset - parent.Origins[startSide];
 
 			rect = rect.Clone();
 			rect[startSide] += shift;
@@ -928,7 +928,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 
 			// Parent origins may be null here, in which case the shift is measured from zero.
-			double shift = Position2 - (parent.Origins == null ? 0 : parent.Origins[startSide]);
+			double shift = Offset - (parent.Origins == null ? 0 : parent.Origins[startSide]);
 			rect[startSide] -= shift;
 			rect[endSide] += shift;
 

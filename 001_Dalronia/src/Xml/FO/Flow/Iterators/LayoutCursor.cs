@@ -25,7 +25,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 		}
 
-		void ContentCursor.Skip()
+		void ContentCursor.Reset()
 		{
 			consumed = true;
 		}
@@ -61,7 +61,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			return !consumed;
 		}
 
-		void ContentCursor.Reset()
+		void ContentCursor.Skip()
 		{
 		}
 

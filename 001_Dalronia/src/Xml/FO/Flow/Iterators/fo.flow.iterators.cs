@@ -919,7 +919,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 
 		public void Measure(AlignmentContext area, ref double start, ref double end) {
 			// Arranges at offset 0 first, so the bounds are current before the span is adjusted.
-			Arrange(area, 0);
+			Apply(area, 0);
 			((RelativePosition) inner).AdjustSpan(area, ref start, ref end);
 		}
 

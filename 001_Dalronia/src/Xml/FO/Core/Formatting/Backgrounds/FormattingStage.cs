@@ -51,7 +51,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			if(NextStage != null)
 				NextStage.ProcessNode(context, origin);
 			else
-				ProcessChildren(context, origin);
+				RenderContent(context, origin);
 		}
 		public virtual void RenderContent(AlignmentContext context, Point2D origin)
 		{
