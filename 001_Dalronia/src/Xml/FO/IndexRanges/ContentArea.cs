@@ -596,7 +596,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     // Moves the origin from the current anchor to the anchor saved in CanFit. X
                     // and Y use opposite signs because the y axis is flipped.
                     Point2D position = new Point2D(origin.X - anchor.Left + this.anchorBox.Left, origin.Y + anchor.Top - this.anchorBox.Top);
-                    renderer.RenderArea(this, position);
+                    renderer.Render(this, position);
                     // The group is ended before the level so that begin and end calls nest.
                     if (group != null)
                     {
@@ -608,7 +608,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 {
                     FlowBox anchor = this.GetAnchorArea();
                     Point2D position = new Point2D(origin.X - anchor.Left + this.anchorBox.Left, origin.Y + anchor.Top - this.anchorBox.Top);
-                    renderer.RenderArea(this, position);
+                    renderer.Render(this, position);
                 }
             }
         }

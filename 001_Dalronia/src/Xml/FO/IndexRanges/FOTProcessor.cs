@@ -678,7 +678,7 @@ internal class TableBox : ISplittable, Area {
             position += (blockOffset - parent.Extent.CrossStart) * writingMode.EndVector;
         }
 
-        renderer.RenderArea( this, position);
+        renderer.Render( this, position);
     }
 
     //------------------------------------------------------------
@@ -887,7 +887,7 @@ internal class TableColumnBox : FlowContainer {
             // stays zero otherwise.
             position.Y = position.Y + captionOffset;
 
-            renderer.RenderArea( this, position);               
+            renderer.Render( this, position);               
     }
 }
 

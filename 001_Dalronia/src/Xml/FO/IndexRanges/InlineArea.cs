@@ -226,7 +226,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
 			((Row)parent).SetPosition(state);
 
-			set.RenderArea(this, center);
+			set.Render(this, center);
 		}
 		public Point2D Center
 		{

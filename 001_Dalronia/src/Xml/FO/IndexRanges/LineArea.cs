@@ -1171,7 +1171,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			// Moves the line along the block axis by its offset, measured from the parent's margin
 			// start.
 			Point2D position = origin + (offset - parentArea.Margin.CrossStart) * context.EndVector;
-			renderer.RenderArea(this, position);
+			renderer.Render(this, position);
 		}
 
 		public void PaintBackground(BackgroundPainter painter, Point2D origin) {

@@ -133,7 +133,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 if (item != null && item.Behavior.InFlow)
                 {
                     item.ApplySpace(position, before);
-                    if (item.TryFit(position.IsConditional, position.Value, before))
+                    if (item.Adjust(position.IsConditional, position.Value, before))
                     {
                         position.MergeLengths(new FuzzyNumber[2] { item.Edges.BeforeEdge.Space, item.Edges.AfterEdge.Space });
                         item.IsDirty = true;
@@ -182,7 +182,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                             if (item != null && item.Behavior.InFlow)
                             {
                                 item.ApplySpace(position, before);
-                                if (item.TryFit(position.IsConditional, position.Value, before))
+                                if (item.Adjust(position.IsConditional, position.Value, before))
                                 {
                                     position.MergeLengths(new FuzzyNumber[2] { item.Edges.BeforeEdge.Space, item.Edges.AfterEdge.Space });
                                     item.IsDirty = true;
@@ -716,7 +716,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                             }
                             columnState.Floats.Last.Constraint.Restore(ref columnState.Run);
                             splittable.Layout(columnState.Final, ref columnState.Floats.Last.Constraint, true, ref columnState.Floats.Last.ResolvedLength, false, state);
-                            if (splittable.TryFit(columnState.Current.IsConditional, columnState.Current.Value, true))
+                            if (splittable.Adjust(columnState.Current.IsConditional, columnState.Current.Value, true))
                             {
                                 splittable.IsDirty = true;
                                 columnState.Current.MergeLengths(new FuzzyNumber[2] { splittable.Edges.BeforeEdge.Space, splittable.Edges.AfterEdge.Space });
@@ -873,7 +873,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             LayoutHelper.ApplyPositionOffset(ref point, _element, this);
             // The item is drawn at its offset from the parent's outer start, along the parent's
             // end vector.
-            renderer.RenderArea(this, point + (_allocationOrSize - _parent.FlowRange.CrossStart) * _parent.BlockProgression.EndVector);
+            renderer.Render(this, point + (_allocationOrSize - _parent.FlowRange.CrossStart) * _parent.BlockProgression.EndVector);
         }
 
         void Area.PaintBackground(BackgroundPainter painter, Point2D point)

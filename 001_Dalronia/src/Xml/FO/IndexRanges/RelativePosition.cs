@@ -455,7 +455,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				if (child != null && child.Behavior.IsInFlow) {
 					child.ApplySpace(space, forward);
 
-					if (child.TryFit(space.IsConditional, space.Value, forward)) {
+					if (child.Adjust(space.IsConditional, space.Value, forward)) {
 						space.MergeLengths(new Dalronia.Core.FuzzyNumber[] { child.Edges[startSide].Space, child.Edges[endSide].Space });
 						child.IsDirty = true;
 

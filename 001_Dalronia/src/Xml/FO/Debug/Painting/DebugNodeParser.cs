@@ -1,3 +1,4 @@
+using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Debug.Painting {
 	using System;

@@ -166,7 +166,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 					// The first child that cannot be placed stops the walk; fits then stays false
 					// and the result falls back to nextHeight below.
-					if (child.TryFit(space.IsConditional, space.Value, ascending))
+					if (child.Adjust(space.IsConditional, space.Value, ascending))
 					{
 						fits = true;
 						space.MergeLengths(new FuzzyNumber[] {
@@ -285,7 +285,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				{
 					child.ApplySpace(space, ascending);
 
-					if (child.TryFit(space.IsConditional, space.Value, ascending))
+					if (child.Adjust(space.IsConditional, space.Value, ascending))
 					{
 						space.MergeLengths(new FuzzyNumber[] {
 							child.Edges[startSide].Space,
@@ -318,7 +318,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						if (ascending)
 						{
 							double shift = child.Offset -
-								child.Margins[startSide] -
+								child.ContentArea[startSide] -
 								child.Edges[startSide].Space.Minimum;
 
 							offsets[endSide] -= shift;
@@ -345,7 +345,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						else
 						{
 							double end = child.Offset +
-								child.Margins[endSide] +
+								child.ContentArea[endSide] +
 								child.Edges[endSide].Space.Minimum;
 
 							offsets[endSide] = end - offsets[startSide];
@@ -482,9 +482,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							stretch += before.DistanceFromMinimum(available);
 						}
 
-						child.Offset = position + child.Margins[startSide] + child.Clear;
+						child.Offset = position + child.ContentArea[startSide] + child.Clear;
 						stretch += child.Measure(available, levels, level);
-						position += child.Margins.GetExtent(startSide);
+						position += child.ContentArea.GetExtent(startSide);
 						pending = child.Edges[endSide].Space;
 					}
 				}
@@ -861,8 +861,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			LayoutHelper.ApplyPositionOffset(ref origin, element, this);
 			// Drawing position moves along the parent's end direction by this area's offset from
 			// the parent origin on the start side.
-			Point2D position = origin + (Offset - parent.Origins[startSide]) * parent.BlockProgression[endSide];
-			renderer.RenderArea(this, position);
+			Point2D position = origin + (Offset - parent.FlowRange[startSide]) * parent.BlockProgression[endSide];
+			renderer.Render(this, position);
 		}
 
 
@@ -906,7 +906,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 		FlowBox AlignmentContext.ToOuter(FlowBox rect)
 		{
-			double shift = Offset - parent.Origins[startSide];
+			double shift = Offset - parent.FlowRange[startSide];
 
 			rect = rect.Clone();
 			rect[startSide] += shift;
@@ -928,7 +928,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 
 			// Parent origins may be null here, in which case the shift is measured from zero.
-			double shift = Offset - (parent.Origins == null ? 0 : parent.Origins[startSide]);
+			double shift = Offset - (parent.FlowRange == null ? 0 : parent.FlowRange[startSide]);
 			rect[startSide] -= shift;
 			rect[endSide] += shift;
 

@@ -184,7 +184,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				// Children are tested in the search direction, front to back or back to front. The
 				// first block child that cannot fit stops the whole segment.
 				for (Int32 i = forward ? 0:children.Count-1; forward ? i < children.Count : i > -1; i += forward ? 1:-1)
-					if (children[i] is ISplittableArea && ((ISplittableArea)children[i]).Behavior.IsBlock && !((ISplittableArea)children[i]).TryFit(runToEnd, space, forward))
+					if (children[i] is ISplittableArea && ((ISplittableArea)children[i]).Behavior.IsBlock && !((ISplittableArea)children[i]).Adjust(runToEnd, space, forward))
 						return false;
 			}
 
@@ -217,7 +217,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 					context.Floats.Last.Constraint.Restore(ref context.Run);
 					box.Layout(context.Final, ref context.Floats.Last.Constraint, true, ref context.Floats.Last.ResolvedLength, false, context);
-					if (box.TryFit(context.Current.IsConditional,context.Current.Value,true))
+					if (box.Adjust(context.Current.IsConditional,context.Current.Value,true))
 					{
 						// end this area
 						box.IsDirty = true;

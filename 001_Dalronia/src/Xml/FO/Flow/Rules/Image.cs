@@ -1,3 +1,4 @@
+using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;

@@ -334,7 +334,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		public override void Process( AreaRenderer renderer, Point2D origin )
 		{
 			segment.Position = origin + segment * writingMode;
-			renderer.RenderArea( this, origin );
+			renderer.Render( this, origin );
 		}
 
 		public override void PaintBackground( BackgroundPainter painter, Point2D origin )

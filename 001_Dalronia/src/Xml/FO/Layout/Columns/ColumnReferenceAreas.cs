@@ -138,7 +138,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			// If the area fits after the pending space, that space merges with the area's after
 			// space. Otherwise the running position moves past the area and a new, unconditional
 			// space starts from its after space.
-			if(areaBase.TryFit(state.Current.IsConditional,state.Current.Value,true))
+			if(areaBase.Adjust(state.Current.IsConditional,state.Current.Value,true))
 			{
 				areaBase.IsDirty = true;
 				state.Current.MergeLength(area.Edges.AfterEdge.Space);
@@ -333,7 +333,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		void AlignmentContext.Process(AreaRenderer renderer, Point2D origin)
 		{
-			renderer.RenderArea(this, origin);
+			renderer.Render(this, origin);
 		}
 
 		void AlignmentContext.PaintBackground(BackgroundPainter painter, Point2D origin)
@@ -616,7 +616,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			state.Floats.Last.Constraint.Restore(ref state.Run);
 			areaBase.Layout(state.Final,ref state.Floats.Last.Constraint,true,ref state.Floats.Last.ResolvedLength,false,state);
 
-			if(areaBase.TryFit(state.Current.IsConditional,state.Current.Value,true))
+			if(areaBase.Adjust(state.Current.IsConditional,state.Current.Value,true))
 			{
 				areaBase.IsDirty = true;
 				state.Current.MergeLength(area.Edges.AfterEdge.Space);
@@ -809,7 +809,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		void AlignmentContext.Process(AreaRenderer renderer, Point2D origin)
 		{
-			renderer.RenderArea(this, origin);
+			renderer.Render(this, origin);
 		}
 
 		void AlignmentContext.PaintBackground(BackgroundPainter painter, Point2D origin)
@@ -1207,7 +1207,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			{
 				origin += (columns.BeforeFloats as AlignmentContext).StartEdge.CrossExtent * writingMode.EndVector;
 			}
-			renderer.RenderArea(this, origin);
+			renderer.Render(this, origin);
 		}
 
 		void AlignmentContext.PaintBackground(BackgroundPainter painter, Point2D origin)

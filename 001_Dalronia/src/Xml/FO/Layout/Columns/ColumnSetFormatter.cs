@@ -358,7 +358,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					child.PlaceChildren( space, true );
 					// Children that fit within the merged leading space are resolved, and their
 					// spaces are merged in. The first child that does not fit fixes the shift.
-					if( child.TryFit( space.IsConditional, space.Value, true ) )
+					if( child.Adjust( space.IsConditional, space.Value, true ) )
 					{
 						space.MergeLengths( new FuzzyNumber[] { child.Edges.BeforeEdge.Space, child.Edges.AfterEdge.Space } );
 						child.IsDirty = true;

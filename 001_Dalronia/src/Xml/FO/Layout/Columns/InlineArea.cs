@@ -100,7 +100,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                     // Each child that absorbs the space merges its edge spaces into the running
                     // specifier. The first child that cannot absorb it stops the walk and leaves
                     // value as it was set above.
-                    if (child.TryFit(space.IsConditional, space.Value, before))
+                    if (child.Adjust(space.IsConditional, space.Value, before))
                     {
                         fits = true;
                         space.MergeLengths(new Dalronia.Core.FuzzyNumber[] { child.Edges.BeforeEdge.Space, child.Edges.AfterEdge.Space });
@@ -152,7 +152,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                 AreaBase child = children[i] as AreaBase;
                 if (child != null && child.Behavior.IsBlock)
                 {
-                    if (child.TryFit(space.IsConditional, space.Value, false))
+                    if (child.Adjust(space.IsConditional, space.Value, false))
                     {
                         space.MergeLength(child.Edges.AfterEdge.Space);
                         space.MergeLength(child.Edges.BeforeEdge.Space);
@@ -674,7 +674,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                                     // When the child absorbs the pending space, its edge spaces
                                     // merge into the current specifier. Otherwise the "after"
                                     // space restarts at the child's end and becomes unconditional.
-                                    if (block.TryFit(context.Current.IsConditional, context.Current.Value, true))
+                                    if (block.Adjust(context.Current.IsConditional, context.Current.Value, true))
                                     {   // full "after" inf size
                                         block.IsLaidOut = true;
                                         context.Current.MergeLengths(new Dalronia.Core.FuzzyNumber[] { child.Edges.BeforeEdge.Space, child.Edges.AfterEdge.Space });

@@ -1,3 +1,4 @@
+using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 using FoAttribute = Dalronia.Xml.IAttributeValue;
 using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using System;

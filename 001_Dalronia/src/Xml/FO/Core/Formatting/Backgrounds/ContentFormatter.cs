@@ -1,3 +1,4 @@
+using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using System;
