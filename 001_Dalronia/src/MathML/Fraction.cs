@@ -22,7 +22,7 @@ namespace Dalronia.MathML
         protected LineThicknessValue lineThickness;              // linethickness
         protected AlignmentValue numAlign;                   // numalign
         protected AlignmentValue denomAlign;                 // denomalign
-        protected n2BF2Attribute bevelled;                   // bevelled
+        protected Dalronia.Xml.BooleanAttribute bevelled;                   // bevelled
         protected MathElement numerator;                            // numerator
         protected MathElement denominator;                          // denominator
 
@@ -65,7 +65,7 @@ namespace Dalronia.MathML
                         denomAlign = new AlignmentValue(context,reader.Value);
                         break;
                     case "bevelled":
-                        bevelled = new n2BF2Attribute(context,reader.Value);
+                        bevelled = new Dalronia.Xml.BooleanAttribute(context,reader.Value);
                         break;
                 }
             }
@@ -81,17 +81,17 @@ namespace Dalronia.MathML
             // The style is changed while the children are read and restored at the end, so
             // elements after the fraction see the original values. Both are saved here, before
             // either change.
-            n2A8CAttribute savedColor = Color;
-            n2BF2Attribute savedBackground = Background;
+            Dalronia.Xml.IntegerAttribute savedColor = Color;
+            Dalronia.Xml.BooleanAttribute savedBackground = Background;
             // With a background set, children are read with background off. Otherwise their color
             // value is one higher than this element's: a value of 2 gives 3 inside the fraction.
             if (Background.Value)
             {
-                context.Style.Background = new n2BF2Attribute(context, "false");
+                context.Style.Background = new Dalronia.Xml.BooleanAttribute(context, "false");
             }
             else
             {
-                context.Style.Color = new n2A8CAttribute(context, (Color.Value + 1).ToString());
+                context.Style.Color = new Dalronia.Xml.IntegerAttribute(context, (Color.Value + 1).ToString());
             }
             if (!reader.IsEmptyElement)
             {
@@ -202,7 +202,7 @@ namespace Dalronia.MathML
             }
         }  //denomalign
 
-        public n2BF2Attribute Bevelled
+        public Dalronia.Xml.BooleanAttribute Bevelled
         {
             get
             {
@@ -212,7 +212,7 @@ namespace Dalronia.MathML
                 }
                 if (bevelled == null)
                 {
-                    bevelled = new n2BF2Attribute(context,"false");
+                    bevelled = new Dalronia.Xml.BooleanAttribute(context,"false");
                 }
                 return bevelled;
             }
@@ -247,7 +247,7 @@ namespace Dalronia.MathML
             // The style values are copied here, so an attribute found in ReadPrefix replaces them.
             // The getters' fallbacks apply only when the style gave null.
             base.BindFields();
-            n2BEB = 4;
+            elementType = 4;
             lineThickness = context.Style.LineThickness;
             numAlign = context.Style.NumAlign;
             denomAlign = context.Style.DenomAlign;

@@ -8,14 +8,6 @@ using Dalronia.Xml;
 using Dalronia.Collections;
 using Dalronia.Text;
 using Dalronia.PDF;
-using Dalronia.PDF.Document;
-using Dalronia.PDF.Document.Barcode;
-using Dalronia.PDF.Document.Font;
-using Dalronia.PDF.Document.OpenType;
-using Dalronia.PDF.Measure;
-using Dalronia.PDF.Schema;
-using Dalronia.Syst;
-using Dalronia.Watermark;
 
 
     /// <summary>
@@ -30,7 +22,7 @@ using Dalronia.Watermark;
 
         // Reading
         protected override void ReadSuffix (Dalronia.Xml.MathEntityReader xmlReader) {
-            ReadSuffix (xmlReader, "mi");
+            ReadText (xmlReader, "mi");
 
             // If no font style is given and it's just one character, then it's a variable
             if (this.text.Length == 1 && this.FontStyle.IsUnknown) this.FontStyle = new FontStyleAttribute(context, "italic");

@@ -4,7 +4,7 @@ namespace Dalronia.MathML
 	/// <summary>
 	/// Tracks whether a colour was given or the default should apply.
 	/// </summary>
-	internal class MathColorAttribute : Dalronia.Xml.ColorPropertyAttribute
+	internal class MathColorAttribute : Dalronia.Xml.XmlColorAttribute
 	{
 		private bool useDefault = true;
 
@@ -24,21 +24,21 @@ namespace Dalronia.MathML
 		{
 		}
 
-        public MathColorAttribute(MathMlParser parser, Dalronia.Xml.PropertyAttribute attribute) : base(parser)
+        public MathColorAttribute(MathMlParser parser, Dalronia.Xml.FO.IAttributeValue attribute) : base(parser)
         {
             // Only an alpha of exactly 0 counts as transparent. An attribute that is not a colour
             // gives R, G and B of 0.
             Dalronia.Xml.ColorAttribute color = attribute as Dalronia.Xml.ColorAttribute;
             if (color != null)
             {
-                R = color.R;
-                G = color.G;
-                B = color.B;
-                Transparent = color.A == 0.0;
+                RedValue = color.R;
+                GreenValue = color.G;
+                BlueValue = color.B;
+                TransparentFlag = color.A == 0.0;
             }
             else
             {
-                R = G = B = 0;
+                RedValue = GreenValue = BlueValue = 0;
             }
         }
 
@@ -62,7 +62,7 @@ namespace Dalronia.MathML
 
 	}
 
-	internal class MathSizeAttribute : Dalronia.Xml.LengthPropertyAttribute
+	internal class MathSizeAttribute : Dalronia.Xml.LengthAttribute
 	{
 		private bool isSmall;
 
@@ -87,8 +87,8 @@ namespace Dalronia.MathML
 
 		public MathSizeAttribute(MathMlParser parser, double size, bool explicitSize) : base(parser)
 		{
-			Value = size;
-			ValueKind = 7;
+			NumericValue = size;
+			Unit = 7;
 			isExplicit = explicitSize;
 		}
 
@@ -96,15 +96,15 @@ namespace Dalronia.MathML
 		{
             // fontSize / 100 is passed as the percent base, so with fontSize 12 a value of 50
             // percent resolves to 6.
-            Value = ToDouble(fontSize, 0, fontSize / 100);
-			ValueKind = 7;
+            NumericValue = ToDouble(fontSize, 0, fontSize / 100);
+			Unit = 7;
 			isExplicit = false;
 		}
 
 		public MathSizeAttribute(MathMlParser parser, string value, double fontSize, bool explicitSize) : base(parser, value)
 		{
-            Value = ToDouble(fontSize, 0, fontSize / 100);
-			ValueKind = 7;
+            NumericValue = ToDouble(fontSize, 0, fontSize / 100);
+			Unit = 7;
 			isExplicit = explicitSize;
 		}
 
@@ -118,22 +118,22 @@ namespace Dalronia.MathML
 			isNormal = value.Equals("normal");
 			if (isNormal)
 			{
-				Value = 1.0;
-				ValueKind = 1;
+				NumericValue = 1.0;
+				Unit = 1;
 				return;
 			}
 			isSmall = value.Equals("small");
 			if (isSmall)
 			{
-				Value = 0.75;
-				ValueKind = 1;
+				NumericValue = 0.75;
+				Unit = 1;
 				return;
 			}
 			isBig = value.Equals("big");
 			if (isBig)
 			{
-				Value = 1.15;
-				ValueKind = 1;
+				NumericValue = 1.15;
+				Unit = 1;
 				return;
 			}
 			base.Parse(value);
@@ -166,7 +166,7 @@ namespace Dalronia.MathML
 		/// <summary>
 		/// A reset leaves the normal flag as the only one set.
 		/// </summary>
-		protected override void ResetToNormal()
+		protected override void InitDefaults()
 		{
 			isNormal = true;
 			isBig = false;
@@ -187,7 +187,7 @@ namespace Dalronia.MathML
 
 	}
 
-	internal class MathLengthAttribute : Dalronia.Xml.LengthPropertyAttribute
+	internal class MathLengthAttribute : Dalronia.Xml.LengthAttribute
 	{
 		private string referenceDimension;
 
@@ -251,7 +251,7 @@ namespace Dalronia.MathML
 				referenceDimension = "lspace";
 				value = value.Replace("lspace", "");
 			}
-			MathMlParser parser = Loader as MathMlParser;
+			MathMlParser parser = context as MathMlParser;
 			if (parser != null)
 			{
 				if (defaultDimension.Equals("lspace") || defaultDimension.Equals("width"))
@@ -299,7 +299,7 @@ namespace Dalronia.MathML
 			base.Parse(value);
 			// A result of kind 0 with no reference name falls back to the default dimension, so a
 			// plain number scales width, lspace, height or depth.
-			if (ValueKind == 0)
+			if (Unit == 0)
 			{
 				if (referenceDimension == null || referenceDimension.Length == 0)
 				{
@@ -313,7 +313,7 @@ namespace Dalronia.MathML
 			double reference = 0;
 			double result;
 			double baseValue;
-            if (ValueKind == 9)
+            if (Unit == 9)
 			{
                 switch (referenceDimension)
                 {
@@ -338,7 +338,7 @@ namespace Dalronia.MathML
 				}
 			}
 			result = ToDouble(fontSize, xHeight, reference);
-			if (ValueKind == 0)
+			if (Unit == 0)
 			{
                 switch (referenceDimension)
                 {
@@ -399,12 +399,12 @@ namespace Dalronia.MathML
 		{
 			// An expression is evaluated first, and the resulting text is parsed again as a plain
 			// length.
-			if (IsExpression)
+			if (NeedsContext)
 			{
-				Dalronia.Xml.LengthPropertyAttribute attribute = new Dalronia.Xml.LengthPropertyAttribute(Loader, Evaluate(Expression, fontSize, xHeight, percentBase));
+				Dalronia.Xml.LengthAttribute attribute = new Dalronia.Xml.LengthAttribute(context, ExpandUnits(DeferredText, fontSize, xHeight, percentBase));
 				return attribute.ToPoints();
 			}
-			switch (ValueKind)
+			switch (Unit)
 			{
 				case 9:
 				{
@@ -617,7 +617,7 @@ namespace Dalronia.MathML
 			{
 				return;
 			}
-			Dalronia.Drawing.Colors.IColor color = this.Node.ScriptSize.GetColor(output.Resources);
+			Dalronia.Drawing.Colors.IColor color = this.Node.ScriptSize.ToColor(output.Resources);
 			// The rectangle spans from Start left of the box origin to End right of it, and from
 			// Ascent above the shifted baseline to Descent below it, measured down from originY.
 			output.CurrentDocument.SetFillColor(color).Rectangle(new Dalronia.Core.Rectangle2(AbsoluteX - Start, originY - AbsoluteShift - Ascent, AbsoluteX + End, originY - AbsoluteShift + Descent)).Fill(Dalronia.Drawing.Document.PageFlags.Right);
@@ -637,13 +637,13 @@ namespace Dalronia.MathML
 					case 2:
 					{
 						AttributeHelper helper = element as AttributeHelper;
-						if (helper.Kind == 3)
+						if (helper.TokenKind == 3)
 						{
-							child = new StretchBox(this, helper as FractionNode);
+							child = new StretchBox(this, helper as OperatorElement);
 						}
-						else if (helper.Kind == 5)
+						else if (helper.TokenKind == 5)
 						{
-							child = new RadicalBox(this, helper as RadicalNode);
+							child = new LabelBox(this, helper as TextNode);
 						}
 						else
 						{
@@ -654,52 +654,52 @@ namespace Dalronia.MathML
 					case 3:
 					case 11:
 					{
-						child = new FractionBox(this, element as InferredRow);
+						child = new AlignedRowBox(this, element as InferredRow);
 						break;
 					}
 					case 4:
 					{
-						child = new SpaceBox(this, element as SpaceNode);
+						child = new FractionBox(this, element as Fraction);
 						break;
 					}
 					case 5:
 					case 6:
 					{
-						child = new ScriptBox(this, element as ScriptNode);
+						child = new RadicalBox(this, element as RadicalNode);
 						break;
 					}
 					case 7:
 					case 8:
 					case 9:
 					{
-						child = new SubSupBox(this, element as SubSupNode);
+						child = new ScriptBox(this, element as SubSupElement);
 						break;
 					}
 					case 10:
 					{
-						child = new OperatorBox(this, element as MStyleElement);
+						child = new SequenceBox(this, element as MStyleElement);
 						break;
 					}
 					case 13:
 					{
-						child = new TableBox(this, element as TableNode);
+						child = new ContentBox(this, element as RowNode);
 						break;
 					}
 					case 12:
 					{
-						child = new StyleBox(this, element as StyleNode);
+						child = new ContainerBox(this, element as ContainerNode);
 						break;
 					}
 					case 14:
 					case 15:
 					case 16:
 					{
-						child = new LeafBox(this, element as LeafNode);
+						child = new UnderOverBox(this, element as UnderOverElement);
 						break;
 					}
 					case 17:
 					{
-						child = new ActionBox(this, element as ActionNode);
+						child = new PairedRowsBox(this, element as MultiScripts);
 						break;
 					}
 					case 18:
@@ -725,12 +725,12 @@ namespace Dalronia.MathML
 					}
 					case 26:
 					{
-						child = new PaddedBox(this, element as PaddedNode);
+						child = new EnclosureBox(this, element as Menclose);
 						break;
 					}
 					case 27:
 					{
-						child = new DefaultBox(this, element as DefaultNode);
+						child = new RowBox2(this, element as ActionBox);
 						break;
 					}
 				}

@@ -7,14 +7,6 @@ using Dalronia.Xml;
 using Dalronia.Collections;
 using Dalronia.Text;
 using Dalronia.PDF;
-using Dalronia.PDF.Document;
-using Dalronia.PDF.Document.Barcode;
-using Dalronia.PDF.Document.Font;
-using Dalronia.PDF.Document.OpenType;
-using Dalronia.PDF.Measure;
-using Dalronia.PDF.Schema;
-using Dalronia.Syst;
-using Dalronia.Watermark;
 
 
     internal class NumberElement : AttributeHelper {
@@ -27,7 +19,7 @@ using Dalronia.Watermark;
         protected override void ReadSuffix (Dalronia.Xml.MathEntityReader xmlReader) {
             // Read like an identifier but without the single-character italic default, so the text
             // keeps whatever font style the markup or context gives.
-            ReadSuffix (xmlReader, "mn");
+            ReadText (xmlReader, "mn");
         }
 
         protected override void BindFields () {

@@ -4,6 +4,7 @@ using Dalronia.Core;
 
 namespace Dalronia.SVG
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Parses an svg:line element. Each of the four end coordinates keeps its default from
     /// Initialize unless the matching attribute is present.
@@ -69,7 +70,7 @@ namespace Dalronia.SVG
                     }
                 }
                 base.ReadAttributes(reader);
-                Document.renderer.PushShape(shape);
+                Document.renderer.ReadMarkerAttributes(shape);
                 SkipUntilEnd(reader, "line");
             }
             // The id comes from the Fill holder kept by the base class, not from a separate core

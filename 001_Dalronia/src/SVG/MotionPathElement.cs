@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using Dalronia.Xml;
-using Dalronia.Media;
 namespace Dalronia.SVG
 {
    #region MotionPathElement
@@ -15,9 +14,9 @@ namespace Dalronia.SVG
       protected SvgTitle title = null;
       protected DescElement description = null;
       protected MetadataElement metadata = null;
-      private n2FB9Attribute xLinkRequired = null;
+      private Dalronia.Xml.BooleanAttribute xLinkRequired = null;
 
-      private n2BF2Attribute externalResourcesRequired = null;
+      private Dalronia.Xml.BooleanAttribute externalResourcesRequired = null;
       public MotionPathElement(SvgElement document) : base(document)
       {}
       public MotionPathElement(SvgElement document, XmlReader reader) : base(document, reader)
@@ -33,7 +32,7 @@ namespace Dalronia.SVG
 
          if (reader.HasAttributes)
          {
-            Document.renderer.n2F94(core);
+            Document.renderer.ReadCoreAttributes(core);
             string lValue = "";
             while (reader.MoveToNextAttribute())
             {
@@ -42,8 +41,8 @@ namespace Dalronia.SVG
                {
                   switch(lKey)
                   {
-                     case "xLinkRequired": xLinkRequired = new n2FB9Attribute(Document, lValue);continue;
-                     case "externalResourcesRequired": externalResourcesRequired = new n2BF2Attribute(Document, lValue);continue;
+                     case "xLinkRequired": xLinkRequired = new Dalronia.Xml.BooleanAttribute(Document, lValue);continue;
+                     case "externalResourcesRequired": externalResourcesRequired = new Dalronia.Xml.BooleanAttribute(Document, lValue);continue;
                   }
                }
             }
@@ -111,12 +110,12 @@ namespace Dalronia.SVG
       {
          return metadata;
       }
-      public n2FB9Attribute GetXLinkRequired()
+      public Dalronia.Xml.BooleanAttribute GetXLinkRequired()
       {
          return xLinkRequired;
       }
 
-      public n2BF2Attribute GetExternalResourcesRequired()
+      public Dalronia.Xml.BooleanAttribute GetExternalResourcesRequired()
       {
          return externalResourcesRequired;
       }
@@ -131,8 +130,8 @@ namespace Dalronia.SVG
          title = null;
          description = null;
          metadata = null;
-         xLinkRequired = new n2FB9Attribute(Document);
-         externalResourcesRequired = new n2BF2Attribute(Document);
+         xLinkRequired = new Dalronia.Xml.BooleanAttribute(Document);
+         externalResourcesRequired = new Dalronia.Xml.BooleanAttribute(Document);
       }
       /// <summary>
       /// A debug dump that adds title, desc and metadata only when they are present.

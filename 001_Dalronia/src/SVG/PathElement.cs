@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.IO;
 using Dalronia.Xml;
-using Dalronia.Media;
 namespace Dalronia.SVG
 {
    #region PathElement
@@ -12,7 +11,7 @@ namespace Dalronia.SVG
    internal class PathElement : SvgGraphicsElement
    {
       private TripleHolder data = null;
-      private n1B7AAttribute dAttribute = null;
+      private StringAttribute dAttribute = null;
       private SizeAttribute pathLength = null;
       public PathElement(SvgElement document)
          : base(document)
@@ -28,7 +27,7 @@ namespace Dalronia.SVG
             Document.AddError("svg:path is called incorrectly");
 
          // The renderer gets data before any attribute is read, even when there are none.
-         Document.renderer.n306F(data);
+         Document.renderer.ReadMarkerAttributes(data);
          if (reader.HasAttributes)
          {
             string lValue = "";
@@ -39,7 +38,7 @@ namespace Dalronia.SVG
                {
                   switch (lKey)
                   {
-                     case "d": dAttribute = new n1B7AAttribute(Document, lValue); continue;
+                     case "d": dAttribute = new StringAttribute(Document, lValue); continue;
                      case "pathLength": pathLength = new SizeAttribute(Document, lValue); continue;
                   }
                }
@@ -61,7 +60,7 @@ namespace Dalronia.SVG
       {
          get { return data; }
       }
-      public n1B7AAttribute GetDAttribute()
+      public StringAttribute GetDAttribute()
       {
          return dAttribute;
       }
@@ -74,7 +73,7 @@ namespace Dalronia.SVG
          // The fields are created before base.Initialize runs.
          CurrentDepth = 7;
          data = new TripleHolder();
-         dAttribute = new n1B7AAttribute(Document);
+         dAttribute = new StringAttribute(Document);
          pathLength = new SizeAttribute(Document);
          base.Initialize();
       }

@@ -1,13 +1,12 @@
 namespace Dalronia.SVG 
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System;
 	using System.Collections;
 	using System.Xml;
 	using System.Drawing;
 	using Dalronia.Fonts;
 	using Dalronia.Xml;
-	using Dalronia.n0084;
-	using Dalronia.File;
 	using Dalronia.Drawing;
 	using Dalronia.Drawing.Document.Faces;
 	using Dalronia.Core;
@@ -173,8 +172,8 @@ namespace Dalronia.SVG
 			}
 
 
-            n2CD0Attribute am2=new n2CD0Attribute((Dalronia.Xml.XmlLoader)null, am);
-            double result=am2.n291D();
+            CoordinateAttribute am2=new CoordinateAttribute((Dalronia.Xml.XmlLoader)null, am);
+            double result=am2.ToPoints();
 
 			
 			// The consumed characters are removed only after a successful parse. If parsing
@@ -196,7 +195,7 @@ namespace Dalronia.SVG
 			currentX += ReadNumber();
 			currentY += ReadNumber();
 			if(!suppressOutput)
-                output.CurrentDocument.n016F(currentX, currentY);
+                output.CurrentDocument.MoveTo(currentX, currentY);
 
 			IncludePoint(currentX, currentY, true);
 
@@ -220,7 +219,7 @@ namespace Dalronia.SVG
 				currentX = ReadNumber();
 				currentY = ReadNumber();
 			if(!suppressOutput)
-				 output.CurrentDocument.n016F(currentX, currentY);
+				 output.CurrentDocument.MoveTo(currentX, currentY);
 
 			lastCommand = 'M';
 			IncludePoint(currentX, currentY, true);
@@ -251,7 +250,7 @@ namespace Dalronia.SVG
 
 
             if (!suppressOutput)
-                output.CurrentDocument.n0172(currentX, currentY );
+                output.CurrentDocument.LineTo(currentX, currentY );
 
             lastCommand = 'l';
             IncludePoint(currentX, currentY, true); 
@@ -272,7 +271,7 @@ namespace Dalronia.SVG
 			segments.Add(new LineSegment(startPoint,endPoint));
 
 			if (!suppressOutput)
-				output.CurrentDocument.n0172(currentX, currentY );
+				output.CurrentDocument.LineTo(currentX, currentY );
 
 			lastCommand = 'L';
 			IncludePoint(currentX, currentY, true); 
@@ -296,7 +295,7 @@ namespace Dalronia.SVG
 			segments.Add(new LineSegment(startPoint,endPoint));
 
 			if (!suppressOutput)
-				output.CurrentDocument.n0172(currentX, currentY );
+				output.CurrentDocument.LineTo(currentX, currentY );
 
 			lastCommand = 'h';
 			IncludePoint(currentX, currentY, true); 
@@ -320,7 +319,7 @@ namespace Dalronia.SVG
 			segments.Add(new LineSegment(startPoint,endPoint));
 
 			if (!suppressOutput)
-				output.CurrentDocument.n0172(currentX, currentY);
+				output.CurrentDocument.LineTo(currentX, currentY);
 
 			lastCommand = 'H';
 			IncludePoint(currentX, currentY, true); 
@@ -390,7 +389,7 @@ namespace Dalronia.SVG
 			if (rx == ry && rx == 0)
 			{	
                 if (!suppressOutput)
-                    output.CurrentDocument.n0172(x, y);
+                    output.CurrentDocument.LineTo(x, y);
 				currentX = x;
 				currentY = y;
 				return;
@@ -419,7 +418,7 @@ namespace Dalronia.SVG
             if (!suppressOutput)
             {
                 foreach (BezierSegment pe in arcSegments)
-                    output.CurrentDocument.n0175(pe.n2F4B.n0170, pe.n2F4B.n0171, pe.n2F4C.n0170, pe.n2F4C.n0171, pe.n2F4D.n0170, pe.n2F4D.n0171);
+                    output.CurrentDocument.CurveTo(pe.n2F4B.n0170, pe.n2F4B.n0171, pe.n2F4C.n0170, pe.n2F4C.n0171, pe.n2F4D.n0170, pe.n2F4D.n0171);
             }
             else
             {
@@ -454,7 +453,7 @@ namespace Dalronia.SVG
 			segments.Add(new LineSegment(startPoint,endPoint));
 
 			if (!suppressOutput)
-				output.CurrentDocument.n0172(currentX, currentY );
+				output.CurrentDocument.LineTo(currentX, currentY );
 
 			lastCommand = 'v';
 			IncludePoint(currentX, currentY, true); 
@@ -477,7 +476,7 @@ namespace Dalronia.SVG
 			segments.Add(new LineSegment(startPoint,endPoint));
 
 			if (!suppressOutput)
-				output.CurrentDocument.n0172(currentX, currentY);
+				output.CurrentDocument.LineTo(currentX, currentY);
 
 			lastCommand = 'V';
 			IncludePoint(currentX, currentY, true); 
@@ -518,7 +517,7 @@ namespace Dalronia.SVG
 			quadReflectY = 0;
 			
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(controlX, controlY, control2X, control2Y, currentX, currentY );
+				output.CurrentDocument.CurveTo(controlX, controlY, control2X, control2Y, currentX, currentY );
 
 			lastCommand = 'c';
 			IncludePoint(currentX, currentY, true);
@@ -559,7 +558,7 @@ namespace Dalronia.SVG
 			
 			
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(controlX, controlY, control2X,control2Y, currentX, currentY);
+				output.CurrentDocument.CurveTo(controlX, controlY, control2X,control2Y, currentX, currentY);
 
 			lastCommand = 'C';
 			IncludePoint(currentX, currentY, true);
@@ -585,7 +584,7 @@ namespace Dalronia.SVG
 			currentX += ReadNumber();			// Access for P0.x .
 			currentY += ReadNumber();			// Access for P0.y .
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(previousX + cubicReflectX, previousY + cubicReflectY ,controlX, controlY , currentX, currentY);
+				output.CurrentDocument.CurveTo(previousX + cubicReflectX, previousY + cubicReflectY ,controlX, controlY , currentX, currentY);
 
             Dalronia.Core.Point control1=new Dalronia.Core.Point(previousX + cubicReflectX,previousY + cubicReflectY);
 			Dalronia.Core.Point control2=new Dalronia.Core.Point(controlX,controlY);
@@ -627,7 +626,7 @@ namespace Dalronia.SVG
 			currentX = ReadNumber();			// Access for P0.x .
 			currentY = ReadNumber();			// Access for P0.y .
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(previousX + cubicReflectX, previousY + cubicReflectY, controlX, controlY , currentX, currentY);
+				output.CurrentDocument.CurveTo(previousX + cubicReflectX, previousY + cubicReflectY, controlX, controlY , currentX, currentY);
 
 			Dalronia.Core.Point control1=new Dalronia.Core.Point(previousX + cubicReflectX,previousY + cubicReflectY);
 			Dalronia.Core.Point control2=new Dalronia.Core.Point(controlX,controlY);
@@ -678,7 +677,7 @@ namespace Dalronia.SVG
 			// the way from an end point toward the quadratic control point. For example, start
 			// (0,0), control (3,3) and end (6,0) give cubic controls (2,2) and (4,2).
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3 ,currentX - 2*(currentX - controlX)/3 ,  currentY - 2*(currentY - controlY)/3,  currentX, currentY);
+				output.CurrentDocument.CurveTo(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3 ,currentX - 2*(currentX - controlX)/3 ,  currentY - 2*(currentY - controlY)/3,  currentX, currentY);
 
 			Dalronia.Core.Point control1=new Dalronia.Core.Point(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3);
 			Dalronia.Core.Point control2=new Dalronia.Core.Point(currentX -2*(currentX - controlX)/3,currentY - 2*(currentY - controlY)/3);
@@ -716,7 +715,7 @@ namespace Dalronia.SVG
 			cubicReflectX = 0;
 			cubicReflectY = 0;
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3 ,currentX - 2*(currentX - controlX)/3 ,currentY - 2*(currentY - controlY)/3, currentX, currentY);
+				output.CurrentDocument.CurveTo(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3 ,currentX - 2*(currentX - controlX)/3 ,currentY - 2*(currentY - controlY)/3, currentX, currentY);
 			
 			Dalronia.Core.Point control1=new Dalronia.Core.Point(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3);
 			Dalronia.Core.Point control2=new Dalronia.Core.Point(currentX -2*(currentX - controlX)/3,currentY - 2*(currentY - controlY)/3);
@@ -756,7 +755,7 @@ namespace Dalronia.SVG
 			cubicReflectX = 0;
 			cubicReflectY = 0;
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3 ,currentX - 2*(currentX - controlX)/3 ,currentY - 2*(currentY - controlY)/3, currentX, currentY);
+				output.CurrentDocument.CurveTo(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3 ,currentX - 2*(currentX - controlX)/3 ,currentY - 2*(currentY - controlY)/3, currentX, currentY);
 
 			Dalronia.Core.Point control1=new Dalronia.Core.Point(previousX - 2*(previousX - controlX)/3 ,previousY - 2*(previousY - controlY)/3);
 			Dalronia.Core.Point control2=new Dalronia.Core.Point(currentX -2*(currentX - controlX)/3,currentY - 2*(currentY - controlY)/3);
@@ -790,7 +789,7 @@ namespace Dalronia.SVG
 			cubicReflectX = 0;
 			cubicReflectY = 0;
 			if (!suppressOutput)
-				output.CurrentDocument.n0175(previousX - 2*(previousX - controlX)/3 , previousY - 2*(previousY - controlY)/3,currentX - 2*(currentX - controlX)/3, currentY - 2*(currentY - controlY)/3, currentX, currentY);
+				output.CurrentDocument.CurveTo(previousX - 2*(previousX - controlX)/3 , previousY - 2*(previousY - controlY)/3,currentX - 2*(currentX - controlX)/3, currentY - 2*(currentY - controlY)/3, currentX, currentY);
 
 
 			Dalronia.Core.Point control1=new Dalronia.Core.Point(previousX - 2*(previousX - controlX)/3 , previousY - 2*(previousY - controlY)/3);
@@ -831,7 +830,7 @@ namespace Dalronia.SVG
 			currentY = subpathStartY;
 			newSubpath = true;
 			if (!suppressOutput)
-				output.CurrentDocument.n017E();
+				output.CurrentDocument.ClosePath();
 			// Removes the 'z' or 'Z' itself. It is also reached through implicit repetition after
 			// a close, where it drops one character.
 			if(pathData.Length != 0)

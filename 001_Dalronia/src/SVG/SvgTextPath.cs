@@ -126,7 +126,7 @@ namespace Dalronia.SVG
       result.HorizontalAlignment = 1;
 
       result.FontQuery = renderRoot;
-      result.FontSize = font.Size.ComputeValue();
+      result.FontSize = font.Size.ToPoints();
       result.HorizontalScaling = 1.0d;
       result.LineMode = 2;
       result.Font = Font2;
@@ -212,7 +212,7 @@ namespace Dalronia.SVG
     /// </summary>
     public string Text {
       get {
-        return (children[0] as Dalronia.Xml.CharacterData).CDATA;
+        return (children[0] as Dalronia.Xml.CDataContent).CDATA;
       }
     }
 

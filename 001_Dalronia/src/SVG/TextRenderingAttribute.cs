@@ -13,15 +13,15 @@ namespace Dalronia.SVG
 		public const int OptimizeLegibility = 2;
 		public const int GeometricPrecision = 3;
 
-		public TextRenderingAttribute(ParseContext context): base(context)
+		public TextRenderingAttribute(XmlLoader context): base(context)
 		{
 		}
 
-		public TextRenderingAttribute(ParseContext context, string value): base(context, value)
+		public TextRenderingAttribute(XmlLoader context, string value): base(context, value)
 		{
 		}
 
-		public TextRenderingAttribute(ParseContext context, string value, string name): 
+		public TextRenderingAttribute(XmlLoader context, string value, string name): 
 			base(context, value, name)
 		{
 		}
@@ -30,33 +30,33 @@ namespace Dalronia.SVG
 		{
 			if(value == null)
 			{
-				SetDefaults();
+				InitDefaults();
 				return;
 			}
 
 			switch(value)
 			{
 				case "auto":
-					NumericValue = 0;
+					enumValue = 0;
 					return;
 				case "optimizeSpeed":
-					NumericValue = 1;
+					enumValue = 1;
 					return;
 				case "optimizeLegibility":
-					NumericValue = 2;
+					enumValue = 2;
 					return;
 				case "geometricPrecision":
-					NumericValue = 3;
+					enumValue = 3;
 					return;
 			}
 
-			n274A.n1C1C("Unknown text-rendering value", value);
+			context.AddWarning("Unknown text-rendering value", value);
 
 		}//Parse
 
-		protected override	void SetDefaults()
+		protected override	void InitDefaults()
 		{
-			NumericValue = Auto;
+			enumValue = Auto;
 		}//SetDefaults
 
 		public override string ToString()

@@ -8,11 +8,11 @@ namespace Dalronia.SVG
 	{
 		private ArrayList transformTypes;
 		
-		public TransformListAttribute(ParseContext context): base(context)
+		public TransformListAttribute(XmlLoader context): base(context)
 		{
 		}
 
-		public TransformListAttribute(ParseContext context, string value): base(context, value)
+		public TransformListAttribute(XmlLoader context, string value): base(context, value)
 		{
 		}
 
@@ -24,7 +24,7 @@ namespace Dalronia.SVG
 		{
 			if(value == null)
 			{
-				SetDefaults();
+				InitDefaults();
 				return;
 			}
 			transformTypes = new ArrayList();
@@ -46,12 +46,12 @@ namespace Dalronia.SVG
 					value = value.Remove(0, n);
 				}
 
-				transformTypes.Add(new TransformType(n274A, nn));
+				transformTypes.Add(new TransformTypeAttribute(context, nn));
 			}
 			// A value made only of spaces yields no items and throws.
 			if(!HasTransformTypes())
 			{
-				throw new AttributeParseException("There are no any transformType in tramsform");
+				throw new XmlNodeException("There are no any transformType in tramsform");
 			}
 		}
 
@@ -73,12 +73,12 @@ namespace Dalronia.SVG
 			return transformTypes.Count;
 		}
 
-		public	TransformType GetTransformType(int position)
+		public	TransformTypeAttribute GetTransformType(int position)
 		{
-			return (TransformType)transformTypes[position];
+			return (TransformTypeAttribute)transformTypes[position];
 		}
 
-		protected override	void SetDefaults()
+		protected override	void InitDefaults()
 		{
 			transformTypes = null;
 		}

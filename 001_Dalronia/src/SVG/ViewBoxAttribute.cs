@@ -5,17 +5,18 @@ namespace Dalronia.SVG
 {
 	internal class ViewBoxAttribute : XmlAttribute
 	{
-		private	n0001.Bounds viewBox;
+		private	Dalronia.Core.Rectangle2 viewBox;
+		private bool isEmpty;
 
-		public ViewBoxAttribute(ParseContext context): base(context)
+		public ViewBoxAttribute(XmlLoader context): base(context)
 		{
 		}
 
-		public ViewBoxAttribute(ParseContext context, string value): base(context, value)
+		public ViewBoxAttribute(XmlLoader context, string value): base(context, value)
 		{
 		}
 
-		public ViewBoxAttribute(ParseContext context, string value, string name): 
+		public ViewBoxAttribute(XmlLoader context, string value, string name): 
 			base(context, value, name)
 		{
 		}
@@ -37,11 +38,11 @@ namespace Dalronia.SVG
 			{
 
 				double[] vt = new double[4];
-				n2CCEAttribute a = null;
+				LengthAttribute a = null;
 				
 				for (int i = 0; i < 3; i++)
 				{
-					a = new n2CCEAttribute(n274A, 
+					a = new LengthAttribute(context, 
 						value.Substring(0, value.IndexOf(' ')));
 					vt[i] = a.ToPoints();
 					//delete founded _double_ from string and do trim
@@ -49,29 +50,37 @@ namespace Dalronia.SVG
 						TrimStart();
 				}
 
-				a = new n2CCEAttribute(n274A, value);
+				a = new LengthAttribute(context, value);
 				vt[3] = a.ToPoints();
 				
-				viewBox = new n0001.Bounds(
+				viewBox = new Dalronia.Core.Rectangle2(
 					vt[0], vt[1], vt[0] + vt[2], vt[1] + vt[3]);
-				n2A65 = false;
+				isEmpty = false;
 			}
 			catch(Exception)
 			{
-				n2A65 = true;
+				isEmpty = true;
 			}
 			
 		}
 
-		public n0001.Bounds ViewBox
+		public Dalronia.Core.Rectangle2 Rect
 		{
 			get{return viewBox;}
 		}
 
-		protected override	void SetDefaults()
+		/// <summary>
+		/// True when no box was given or the value could not be read.
+		/// </summary>
+		public bool IsEmpty
 		{
-			viewBox = new n0001.Bounds();
-			n2A65 = true;
+			get{return isEmpty;}
+		}
+
+		protected override	void InitDefaults()
+		{
+			viewBox = new Dalronia.Core.Rectangle2();
+			isEmpty = true;
 		}
 
 		public override string ToString()

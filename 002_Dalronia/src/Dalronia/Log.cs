@@ -9,6 +9,8 @@ using Dalronia.Collections;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Events;
 using Dalronia.Xml;
+using CompositeFormat = Dalronia.Xml.ParseContext;
+using AttributeName = Dalronia.Xml.AttributeFactory;
 
 
 namespace Dalronia
@@ -17,7 +19,7 @@ namespace Dalronia
     /// Collects messages, warnings and exceptions into a tree of timed stages, and reports stage
     /// and progress changes through events.
     /// </summary>
-    internal class Log
+    public class Log
     {
         #region Constants
 

@@ -4,6 +4,8 @@ using System.Drawing.Drawing2D;
 using Dalronia.Core;
 
 namespace Dalronia.Drawing.Colors {
+using Rectangle2 = Dalronia.Core.Rectangle2;
+using AffineTransform = Dalronia.Drawing.AffineMatrix;
     internal class GradientFill : IColor {
         public enum GradientKind {
             Reflect = 2,

@@ -1,5 +1,7 @@
+using DocumentResources = Dalronia.Drawing.FontProvider;
 namespace Dalronia.Drawing.Document
 {
+    using Rectangle2 = Dalronia.Core.Rectangle2;
     using Dalronia;
     using Dalronia.Core;
     using Dalronia.Drawing;
@@ -53,7 +55,7 @@ namespace Dalronia.Drawing.Document
             // The output is recorded before loading, so it is still marked on Save and disposed
             // with this context even when Load2 returns null.
             this.sources.Add(output);
-            IDocumentNode item = this.resources.ImageBuilder.Load2(source, this, output, this.attachments);
+            IDocumentNode item = this.resources.ImageBuilder.Convert(source, this, output, this.attachments);
             if (item != null)
             {
                 // Add rejects a node whose Document is another context, and gives the node a name
@@ -70,7 +72,7 @@ namespace Dalronia.Drawing.Document
                 throw new ObjectDisposedException("ArtDoc");
             }
             this.sources.Add(output);
-            IDocumentNode item = this.resources.ImageBuilder.Load2(source, this, output, this.attachments, name);
+            IDocumentNode item = this.resources.ImageBuilder.Convert(source, this, output, this.attachments, name);
             if (item != null)
             {
                 this.placedDocs.Add(item);
@@ -208,6 +210,10 @@ namespace Dalronia.Drawing.Document
             {
                 return this.resources;
             }
+            protected set
+            {
+                this.resources = value;
+            }
         }
 
         public Dalronia.Core.ConfigNode Defaults
@@ -218,7 +224,7 @@ namespace Dalronia.Drawing.Document
             }
         }
 
-        public virtual ProgressTracker Metadata
+        public virtual ProgressTracker Context
         {
             get
             {
@@ -226,7 +232,7 @@ namespace Dalronia.Drawing.Document
             }
         }
 
-        public LayerOrder ColorContext
+        public LayerOrder Layers
         {
             get
             {
@@ -289,8 +295,8 @@ namespace Dalronia.Drawing.Document
             // A one-element array, so the dash pattern holds a single zero.
             style.DashArray = new double[1];
             style.MiterLimit = 10.0;
-            style.Text.Scale = 1.0;
-            style.Text.Flags = PageFlags.Right;
+            style.Text.HorizontalScale = 1.0;
+            style.Text.RenderMode = PageFlags.Right;
             style.Text.Matrix = new AffineMatrix();
             return style;
         }

@@ -20,6 +20,7 @@ namespace Dalronia.Drawing.Document
         protected DocumentContext document;
         protected SortedList levels;
         protected ContentWriter currentLevel;
+        protected ContentWriter writer;
         protected Dalronia.Core.Rectangle2 bounds;
         protected bool disposed;
         protected internal Stack stateStack = new Stack();
@@ -92,6 +93,21 @@ namespace Dalronia.Drawing.Document
             }
         }
 
+        /// <summary>
+        /// The writer of the page's default level; a page sets it when it is built.
+        /// </summary>
+        public ContentWriter Writer
+        {
+            get
+            {
+                return this.writer;
+            }
+            protected set
+            {
+                this.writer = value;
+            }
+        }
+
         internal void SetCurrentLevel(ContentWriter writer)
         {
             this.currentLevel = writer;
@@ -154,7 +170,7 @@ namespace Dalronia.Drawing.Document
                 // The mapping is concatenated onto the current writer, so it stays in that
                 // writer's state after return. currentLevel must have been set through
                 // SetCurrentLevel.
-                this.currentLevel.ConcatenateMatrix(AffineMatrix.FromRectangles(page.Bounds, position));
+                this.currentLevel.ConcatMatrix(AffineMatrix.FromRectangles(page.Bounds, position));
                 AffineMatrix matrix = this.currentLevel.State.Transform;
                 PageVisit item = new PageVisit(this, matrix, this.currentLevel.Level, this.stateStack.Clone() as Stack);
                 // The same visit goes into the placed page's Positions and this page's entries.
@@ -163,7 +179,7 @@ namespace Dalronia.Drawing.Document
             }
         }
 
-        public virtual int NestingLevel
+        public virtual int PageNumber
         {
             get
             {

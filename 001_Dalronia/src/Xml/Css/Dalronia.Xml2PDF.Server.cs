@@ -124,21 +124,23 @@ using System.Collections;
     IXmlElement CreateElement(IAttributeCollection attributes, IList contents, Dalronia.Core.ProgressTracker tracker);
     }
 
+    namespace FO {
     internal interface IAttributeValue
     {
     int Type
     {
     get;
     }
-    IAttributeValue Resolve(IContext context);
+    FO.IAttributeValue Resolve(IContext context);
     LengthValue ToLength(IContext context, double reference);
     LengthValue ToLength(IContext context, PropertyName property);
     LengthValue ToLength(IContext context, PropertyName property, PropertyName name);
     double GetAbsolute(IContext context, PropertyName property);
-    bool HasSameUnit(IAttributeValue other);
+    bool HasSameUnit(FO.IAttributeValue other);
+    }
     }
 
-    internal interface IStringAttribute : IAttributeValue
+    internal interface IStringAttribute : FO.IAttributeValue
     {
     string Value
     {
@@ -149,15 +151,15 @@ using System.Collections;
     internal interface IContext
     {
     LengthValue Resolve(ref LengthValue value);
-    IAttributeValue FindAttribute(INamedAttribute name);
+    FO.IAttributeValue FindAttribute(INamedAttribute name);
     AttributeFunction GetFunction(PropertyName name);
     double GetNumber(PropertyName property);
     object GetValue();
     }
 
-    internal delegate IAttributeValue AttributeFunction(IAttributeValue[] arguments);
+    internal delegate FO.IAttributeValue AttributeFunction(FO.IAttributeValue[] arguments);
 
-    internal interface INamedAttribute : IAttributeValue
+    internal interface INamedAttribute : FO.IAttributeValue
     {
     PropertyName Name
     {
@@ -167,13 +169,13 @@ using System.Collections;
 
     internal interface IAttributeCollection
     {
-    void Add(PropertyName name, IAttributeValue value);
+    void Add(PropertyName name, FO.IAttributeValue value);
     int Count
     {
     get;
     }
     void Remove(PropertyName name);
-    IAttributeValue this[PropertyName name]
+    FO.IAttributeValue this[PropertyName name]
     {
     get;
     set;
@@ -195,7 +197,7 @@ using System.Collections;
     }
 
 
-    internal interface IBooleanAttribute : IAttributeValue
+    internal interface IBooleanAttribute : FO.IAttributeValue
     {
     bool Value
     {
@@ -563,6 +565,8 @@ namespace Dalronia.Xml.FO.Debug.Painting
 }
 namespace Dalronia.Xml.FO.Core.PageMasters
 {
+    using LayoutConfig = Dalronia.Xml.FO.Formatting.FoOptions;
+
     internal interface IStepSource
     {
     IPageMasterCursor CreateCursor();
@@ -590,7 +594,7 @@ namespace Dalronia.Xml.n00D4
 using System.Xml;
 
 
-    internal delegate IAttributeValue AttributeFactory(PropertyName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value);
+    internal delegate FO.IAttributeValue AttributeFactory(PropertyName name, IXmlElement element, Factory factory, IAttributeCollection attributes, string value);
 
 
 
@@ -609,7 +613,7 @@ namespace Dalronia.Xml.Parsing
     IXmlElement CreateTextNode(IXmlElement parent, 
         object data);
 
-    IAttributeValue ParseAttribute(  PropertyName name, IXmlElement element, IAttributeCollection attributes, string value);
+    FO.IAttributeValue ParseAttribute(  PropertyName name, IXmlElement element, IAttributeCollection attributes, string value);
 
     System.Xml.IXmlLineInfo LineInfo
     {
@@ -757,149 +761,6 @@ namespace Dalronia.Xml2PDF
         bool NextRecord();
     }
 }
-namespace Dalronia.Core
-{
-    using System.Collections;
-
-    /// <summary>
-    /// The members match IMergeFieldResolver in name and signature, so one class can implement both
-    /// interfaces with a single set of public methods.
-    /// </summary>
-    internal interface ConfigTarget
-    {
-        string ResolveMergeField(string name);
-        int RecordNumber();
-        bool NextRecord();
-    }
-
-    internal interface FormatWarning
-    {
-        string Message { get; }
-        object Source { get; }
-        string HelpLink { get; }
-        double Level { get; }
-        string Type { get; }
-    }
-
-    internal enum RenderingIntent
-    {
-    Unknown,
-    Perceptual,
-    RelativeColorimetric,
-    Saturation,
-    AbsoluteColorimetric
-    }
-    /// <summary>
-    /// The values are implicit and depend on declaration order, so new members belong at the end.
-    /// </summary>
-    internal enum BaselineMode
-    {
-    Unknown,
-    Common,
-    Script2,
-    Script3,
-    Script4,
-    Script5,
-    Script6,
-    Script7,
-    Script8,
-    Script9,
-    Script10,
-    Script11,
-    Script12,
-    Script13,
-    Script14,
-    Script15,
-    Script16,
-    Script17,
-    Script18,
-    Script19,
-    Script20,
-    Script21,
-    Script22,
-    Script23,
-    Script24,
-    Script25,
-    Script26,
-    Script27,
-    Script28,
-    Script29,
-    Script30,
-    Script31,
-    Script32,
-    Script33,
-    Script34,
-    Script35,
-    Script36,
-    Script37,
-    Script38,
-    Script39,
-    Script40,
-    /// <summary>
-    /// Unknown takes 0 and Common takes 1, so Inherited lands on 41 and every ScriptN member keeps
-    /// the value N. Inserting or removing a member above Script54 breaks that match for everything
-    /// after it.
-    /// </summary>
-    Inherited,
-    Script42,
-    Script43,
-    Script44,
-    Script45,
-    Script46,
-    Script47,
-    Script48,
-    Script49,
-    Script50,
-    Script51,
-    Script52,
-    Script53,
-    Script54
-    }
-
-    internal delegate void ListChangedHandler(object sender, ListChangedEventArgs e);
-    internal interface ITitled : ICollection, IEnumerable
-    {
-    int Type { get; }
-    string Title { get; }
-    }
-
-    internal interface IIndexedAccess
-    {
-        object Decode( int code);
-
-        object Decode( LogEntry entry);
-
-        void Record( int code);
-
-        void Record( LogEntry entry);
-    }
-
-    /// <summary>
-    /// No member has the value 0, so default(FlowDirection) and a zeroed field match no name. Check
-    /// for it before switching on the value.
-    /// </summary>
-    internal enum FlowDirection : byte
-    {
-        Right2 = 1,
-        Left2 = 2,
-        Up = 3,
-        Down = 4,
-    }
-
-
-    internal enum SideKind : byte
-    {
-    AfterEdge,
-    Backward,
-    End,
-    Start,
-    /// <summary>
-    /// Reverse shares Backward's value 1, so a switch cannot have case labels for both.
-    /// Enum.ToString on that value may print either name.
-    /// </summary>
-    Reverse = Backward
-    }
-}
 namespace Dalronia.Fonts
 {
     using System;
@@ -924,7 +785,7 @@ namespace Dalronia.Fonts
     CffValueType Type { get; }
     CffValue Clone();
 
-    bool IsExecutable { get; }
+    bool IsTrue { get; }
     }
 
     /// <summary>
@@ -943,6 +804,10 @@ namespace Dalronia.Fonts
         Operator = 8,
         Mark = 9,
         Procedure = 10,
+        Numeric = Integer,
+        Stream = 11,
+        Type1Mode = 12,
+        Type2 = 13,
     }
 
     internal struct CffGlyphRef
@@ -956,12 +821,19 @@ namespace Dalronia.Fonts
     /// lookup by Code.
     /// </summary>
     public GlyphReferenceKind Kind;
+    public int Index { get { return Code; } set { Code = value; } }
+    public int Value { get { return Code; } set { Code = value; } }
     public enum GlyphReferenceKind 
         {
         ByCode,
         ByName,
         ByUnicode,
+        ByIndex = ByCode,
+        GlyphId = 3,
+        ByGlyphId = GlyphId,
         }
+    public int Index { get { return Code; } set { Code = value; } }
+    public int Value { get { return Code; } set { Code = value; } }
     }
 
     internal delegate void NotifyHandler();
@@ -1082,474 +954,4 @@ namespace Dalronia.Fonts
 
     internal delegate bool WarningCallback(WarningEvent warning);
 
-}
-namespace Dalronia.Pdf
-{
-    using System;
-    using System.Collections;
-    using System.IO;
-
-    internal interface PdfArray : PdfDirectObject, PdfObject, ICloneable, ICollection, IEnumerable
-    {
-    PdfObject this[ int index] { get; set; }
-    PdfObject this[ int index, bool resolve] { get; }
-
-    void Clear();
-
-    void Add(PdfObject value);
-
-    void Insert( int position, PdfObject value);
-
-    PdfObject RemoveAt( int index);
-
-    void Remove(PdfObject value);
-    }
-
-    internal delegate void ArrayChangedHandler(PdfArray sender, int index, PdfObject value);
-
-    internal interface PdfObject : ICloneable
-    {
-    ActionBase Metadata  { get; set; }
-    long Size { get; }
-    PdfType NodeKind { get; }
-    bool IsEmpty { get; }
-    Document Document { get; }
-    bool IsReadOnly { get; set; }
-    PdfObject Parent { get; set; }
-    PdfIndirectObject ParentList { get; }
-    PdfDirectObject Content { get; set; }
-    object Tag { get; set; }
-    }
-
-    internal interface PdfIndirectObject : PdfObject, ICloneable
-    {
-    PdfDirectObject GetValue();
-
-    int ChildCount { get; }
-
-    int Depth { get; }
-    }
-
-    /// <summary>
-    /// These numbers differ from CffValueType for the same names: Array is 4 here and 6 there, and
-    /// Name is 7 here and 4 there. Converting between the two enums needs a mapping, not a cast.
-    /// </summary>
-    internal enum PdfType
-    {
-        Null = 0,
-        Integer = 1,
-        Real = 2,
-        Boolean = 3,
-        Array = 4,
-        String = 5,
-        Dictionary = 6,
-        Name = 7,
-        Stream = 8,
-    }
-
-    internal interface PdfNumber : PdfDirectObject, PdfObject, ICloneable
-    {
-    double Ratio { get; }
-
-    int Precision { get; }
-
-    long ByteLength { get; }
-    }
-
-    internal interface PdfNumber2 : PdfNumber, PdfDirectObject, PdfObject, ICloneable
-    {
-    long Value { get; set; }
-    }
-
-    internal interface PdfInteger : PdfNumber, PdfDirectObject, PdfObject, ICloneable
-    {
-    double Value { get; set; }
-    }
-
-    internal interface PdfString : PdfDirectObject, PdfObject, ICloneable
-    {
-    string Value { get; set; }
-
-    byte[] Bytes { get; set; }
-    }
-
-    internal interface PdfName : PdfDirectObject, PdfObject, ICloneable
-    {
-    string Value { get; set; }
-    }
-
-    internal interface PdfBoolean : PdfDirectObject, PdfObject, ICloneable
-    {
-    bool Value { get; set; }
-    }
-
-    internal interface PdfDictionary : PdfDirectObject, PdfObject, ICloneable, ICollection, IEnumerable
-    {
-    PdfObject this[PdfName key] { get; set; }
-    PdfObject this[ string key] { get; set; }
-    PdfObject this[PdfName key, bool resolve] { get; }
-    PdfObject this[string key, bool resolve] { get; }
-
-    PdfObject Remove(PdfName key);
-    PdfObject Remove( string key);
-
-    void Clear();
-
-    bool ContainsKey(PdfName key);
-    bool ContainsKey( string key);
-    bool ContainsValue(PdfObject value);
-
-    ICollection Keys { get; }
-    ICollection Values { get; }
-    }
-
-    internal delegate void DictionaryChangedHandler(PdfDictionary sender, string key, PdfObject value);
-
-    [Flags]
-    internal enum FileAccess2
-    {
-        Read = 1,
-        Write = 2,
-        /// <summary>
-        /// ReadWrite is Read | Write (1 | 2), so HasFlag(Read) and HasFlag(Write) are both true for
-        /// it.
-        /// </summary>
-        ReadWrite = 3,
-        Append = 4,
-        Create = 0x100,
-        Truncate = 0x200,
-        /// <summary>
-        /// CreateNew (0x500) includes the Create bit (0x100), so a test such as (x &amp; Create) !=
-        /// 0 is also true for CreateNew. Check CreateNew first, or compare the masked value for
-        /// equality.
-        /// </summary>
-        CreateNew = 0x500
-    }
-
-    internal interface PasswordProvider
-    {
-        string GetName();
-        string GetDescription();
-    }
-
-    internal interface IStreamCodec
-    {
-        Stream OpenStream(Document document, ExternalResource resource);
-        void WriteStream(Document document, ExternalResource resource, Stream stream);
-    }
-
-    internal delegate EncryptionOptions SecurityHandlerFactory(PdfDictionary encryptDictionary, PasswordProvider passwordProvider);
-
-    internal interface PdfStream : PdfDirectObject, PdfObject, ICloneable
-    {
-    PdfDictionary Dictionary { get; }
-    Stream GetStream();
-    Stream Decode();
-
-    Stream GetEncodedStream();
-    Stream GetEncodedStream(
-        PdfObject filter, 
-        PdfObject decodeParameters);
-
-    void SetStream(Stream stream);
-    void Write(Stream stream);
-    void SetEncodedStream(Stream stream);
-    void Encode(
-        Stream stream, 
-        PdfObject filter, 
-        PdfObject decodeParameters);
-
-    void SetStream(
-        Stream stream, 
-        bool closeStream);
-    void Write(
-        Stream stream, 
-        bool closeStream);
-    void SetEncodedStream(
-        Stream stream, 
-        bool closeStream);
-    void Encode(
-        Stream stream, 
-        PdfObject filter, 
-        PdfObject decodeParameters, 
-        bool closeStream);
-
-    bool IsCompressed { get; }
-    ExternalResource Compression { get; }
-    }
-
-    internal interface EncryptionOptions
-    {
-    PdfDictionary EncryptDictionary { get; }
-    /// <summary>
-    /// Pass the number and generation of the indirect object that holds the data. Handlers using
-    /// the standard PDF security scheme mix them into the key, so the wrong pair gives unusable
-    /// output.
-    /// </summary>
-    byte[] Decrypt(PdfString data, int objectNumber, int generation);
-    byte[] Encrypt(PdfString data, int objectNumber, int generation);
-
-    /// <summary>
-    /// The same object number and generation rule applies to the stream wrappers as to the
-    /// byte-array methods.
-    /// </summary>
-    Stream CreateDecryptStream(Stream data, int objectNumber, int generation);
-    Stream CreateEncryptStream(Stream data, int objectNumber, int generation);
-
-    PdfDictionary CreateDictionary(Document document);
-
-    string Filter { get; }
-    int KeyLength { get; }
-    /// <summary>
-    /// This is unsigned, so a signed mask with only the lowest two bits clear (-4) reads here as
-    /// 4294967292 (0xFFFFFFFC).
-    /// </summary>
-    uint Permissions { get; }
-    }
-
-    internal interface IStreamHandler
-    {
-    bool Handle(PdfStream stream);
-    }
-
-    internal interface IndirectObjectTable : ICollection, IEnumerable
-    {
-    PdfIndirectObject this[ int number] { get; }
-
-    PdfIndirectObject Add();
-    PdfIndirectObject Add(PdfDirectObject value);
-
-    void Delete( int number);
-    }
-
-
-    internal enum ActionOperation
-    {
-        /// <summary>
-        /// Open2 is 0, so a default ActionOperation means Open2.
-        /// </summary>
-        Open2 = 0,
-        Print = 1,
-    }
-
-    internal enum CompatibilityLevel
-    {
-        Default = 0,
-        Level1 = 1,
-        Level2 = 2,
-        Level3 = 3,
-        Level4 = 4,
-        Level5 = 5,
-        Level6 = 6,
-        Level7 = 7,
-        /// <summary>
-        /// Unknown (0xFFFF) is numerically above every level. An ordered check such as level &gt;=
-        /// Level3 is therefore true for Unknown, so test for it separately.
-        /// </summary>
-        Unknown = 0xFFFF
-    }
-
-    internal enum ResultKind
-    {
-        /// <summary>
-        /// Unknown is -1, not zero, so default(ResultKind) and an unassigned field read as None.
-        /// </summary>
-        Unknown = -1,
-        None = 0,
-        Succeeded = 1,
-        Failed = 2,
-        Cancelled = 3,
-        Skipped = 4,
-        Partial = 5
-    }
-
-    internal enum PlatformKind
-    {
-        Win32 = 0,
-        Unix = 1,
-        Mac = 2
-    }
-
-    internal delegate void ObjectChangedHandler(PdfObject sender);
-
-    internal enum ThreadOptions
-    {
-    GoTo,
-    GoToRemote,
-    Launch,
-    Thread,
-    Uri,
-    Sound,
-    Movie,
-    Hide,
-    Named,
-    SubmitForm,
-    ResetForm,
-    ImportData,
-    Action,
-    SetOcgState,
-    Rendition,
-    Transition
-    }
-
-    internal enum PlayMode
-    {
-    Play,
-    Stop
-    }
-
-    /// <summary>
-    /// Every member is a distinct power of two, so any options can be combined. None (0) cannot be
-    /// detected with HasFlag, because HasFlag(0) is always true.
-    /// </summary>
-    [Flags]
-    internal enum BindingOptions
-    {
-    None = 0,
-    Exclude = 1,
-    IncludeNoValueFields = 2,
-    ExportFormat = 4,
-    GetMethod = 8, 
-    SubmitCoordinates = 16,
-    Xfdf = 32,
-    IncludeAppendSaves = 64,
-    IncludeAnnotations = 128,
-    SubmitPdf = 256,
-    CanonicalFormat = 512,
-    ExcludeNonUserAnnotations = 1024,
-    ExcludeFKey = 2048,
-    EmbedForm = 4096
-    }
-    /// <summary>
-    /// Exclude is the only bit. Any other set bit has no name.
-    /// </summary>
-    [Flags]
-    internal enum ResetOptions
-    {
-        None = 0,
-        Exclude = 1
-    }
-
-    /// <summary>
-    /// On is 0, so an unset StateChange field means On, not Toggle.
-    /// </summary>
-    internal enum StateChange
-    {
-    On,
-    Off,
-    Toggle
-    }
-
-    internal enum AnnotationIcon
-    {
-    Comment,
-    Key,
-    Note,
-    Help,
-    Paragraph,
-    Insert
-    }
-
-    internal enum BorderStyle
-    {
-    Solid,
-    Dashed,
-    Beveled,
-    Inset,
-    Underline
-    }
-
-    internal enum LineIntent
-    {
-    Arrow,
-    Dimension
-    }
-
-    internal enum LineCap
-    {
-    Square,
-    Circle,
-    Diamond,
-    OpenArrow,
-    ClosedArrow,
-    None,
-    Butt,
-    ReversedOpenArrow,
-    ReversedClosedArrow
-    }
-
-    internal enum MarkedState
-    {
-    Default,
-    Marked,
-    None
-    }
-
-    internal enum ReviewState
-    {
-    Default,
-    Accepted,
-    Rejected,
-    Cancelled,
-    Completed,
-    Pending,
-    None
-    }
-
-    internal enum Justification
-    {
-    Left,
-    Center,
-    Right
-    }
-
-    internal enum Visibility
-    {
-    Visible,
-    Hidden,
-    NoView
-    }
-
-    internal enum PushMode
-    {
-    None,
-    Invert,
-    Outline,
-    Push,
-    Toggle
-    }
-
-    internal enum LineStyle
-    {
-    Solid,
-    Dashed
-    }
-
-    internal enum TransitionStyle
-    {
-    Split,
-    Blinds,
-    Box,
-    Wipe,
-    Dissolve,
-    Glitter,
-    Replace
-    }
-
-    /// <summary>
-    /// Always is 0, so a default ExpireMode is Always, not Never.
-    /// </summary>
-    internal enum ExpireMode
-    {
-    Always,
-    Session,
-    Date,
-    Never
-    }
-
-    internal enum TransitionDirection
-    {
-    Horizontal,
-    Vertical
-    }
 }

@@ -9,6 +9,7 @@ using System.IO;
 
 namespace Dalronia.XML.Shapes
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	internal class PolylineShape : GeometryShape
 	{
         internal override void Init()
@@ -31,7 +32,7 @@ namespace Dalronia.XML.Shapes
 
         public PolylineShape(QualifiedName name, IXmlNode parent, ElementInfo info)
               : base(name, parent, info) { }
-        public override void BuildPath()
+        public override void OnRendering()
         {
             System.Collections.ArrayList list = new ArrayList();
 
@@ -69,7 +70,7 @@ namespace Dalronia.XML.Shapes
             Path.PathData = new PathData2(list);
         }
 
-        public override void ComputeBounds(Rectangle2 boundRect)
+        public override void Arrange(Rectangle2 boundRect)
         {
             double minX = Double.PositiveInfinity;
             double maxX = Double.NegativeInfinity;

@@ -3,11 +3,16 @@ using System.Xml;
 
 namespace Dalronia.Xml.n00D4
 {
+	using ElementName = Dalronia.Xml.PropertyName;
+	using ContentNode = Dalronia.Xml.IDocumentElement;
+	using ResolveContext = Dalronia.Xml.n00D4.LengthContext;
+	using n25EF = Dalronia.Xml.n00D4.ElementFactory;
+	using n243E = Dalronia.Xml.n00D4.AttributeFactory;
 
 	/// <summary>
 	/// Реализует базовый функционал создания и разбора элементов xml-документа
 	/// </summary>
-	internal class Factory : Dalronia.Xml.n2551.n255A
+	internal class Factory : Dalronia.Xml.Parsing.IParserContext
 	{
 		#region Конструкторы
 		
@@ -127,7 +132,7 @@ namespace Dalronia.Xml.n00D4
 			{
                 attrs = new AttributeCollection2(AttributeNameTable);
 				ElementName name = AttributeNameTable[xmlReader.Name];
-                n1B74Attribute attr = ParseAttribute(name, element, attrs, xmlReader.Value);
+                FO.IAttributeValue attr = ParseAttribute(name, element, attrs, xmlReader.Value);
 				if (attr != null)
 				{
 					attrs[name] = attr;
@@ -274,7 +279,7 @@ namespace Dalronia.Xml.n00D4
 						}
 						else 
 						{
-							Dalronia.Xml.n2551.n265E ff = o as Dalronia.Xml.n2551.n265E;
+							Dalronia.Xml.Parsing.ElementBuilder ff = o as Dalronia.Xml.Parsing.ElementBuilder;
 							if (ff != null) 
 							{
 								return ff.Invoke(key, null, this, null) as ContentNode;
@@ -296,7 +301,7 @@ namespace Dalronia.Xml.n00D4
 			// The local name is used, so a namespace prefix does not affect which handler or table
 			// entry is chosen.
 			ElementName key = this.ElementNameTable[this.xmlReader.LocalName];
-			object fac = key.n2552;
+			object fac = key.Value;
 
 			if (fac != null) 
 			{
@@ -307,7 +312,7 @@ namespace Dalronia.Xml.n00D4
 				}
 				else 
 				{
-					Dalronia.Xml.n2551.n265E ff = fac as Dalronia.Xml.n2551.n265E;
+					Dalronia.Xml.Parsing.ElementBuilder ff = fac as Dalronia.Xml.Parsing.ElementBuilder;
 					if (ff != null) 
 					{
 						return ff.Invoke(key, parent, this, state); 
@@ -322,7 +327,7 @@ namespace Dalronia.Xml.n00D4
 		{
 			// Text nodes are keyed by the reader's Name, whereas elements above use LocalName.
 			ElementName key = this.ElementNameTable[this.xmlReader.Name];
-			object fac = key.n2552;
+			object fac = key.Value;
 
 			if (fac != null) 
 			{
@@ -333,7 +338,7 @@ namespace Dalronia.Xml.n00D4
 				}
 				else 
 				{
-                    Dalronia.Xml.n2551.n265E ff = fac as Dalronia.Xml.n2551.n265E;
+                    Dalronia.Xml.Parsing.ElementBuilder ff = fac as Dalronia.Xml.Parsing.ElementBuilder;
 					if (ff != null) 
 					{
 						return ff.Invoke(key, parent, this, state); 
@@ -352,7 +357,7 @@ namespace Dalronia.Xml.n00D4
         /// A handler registered in AttributeHandlers takes precedence. Otherwise the raw value is
         /// stored as a string attribute.
         /// </summary>
-        public virtual n1B74Attribute ParseAttribute(ElementName name, IXmlElement element, IAttributeCollection attributes, string value)
+        public virtual FO.IAttributeValue ParseAttribute(ElementName name, IXmlElement element, IAttributeCollection attributes, string value)
 		{
 			if (this.AttributeHandlers != null) 
 			{
@@ -372,7 +377,7 @@ namespace Dalronia.Xml.n00D4
 		/// </summary>
 		/// <param name="attr">имя атрибута</param>
 		/// <param name="value">значение атрибута</param>
-		public static n1B74Attribute CreateStringAttribute(ElementName attr, IXmlElement element, Factory factory, IAttributeCollection attrsCollection, string value, System.Xml.IXmlLineInfo lineInfo)
+		public static FO.IAttributeValue CreateStringAttribute(ElementName attr, IXmlElement element, Factory factory, IAttributeCollection attrsCollection, string value, System.Xml.IXmlLineInfo lineInfo)
 		{
 			// Only the value is kept. The name, element, collection and position are ignored.
 			return new String(value);

@@ -1220,4 +1220,161 @@ namespace Dalronia.Collections
 			#endregion
 		}
 	}
+
+	/// <summary>
+	/// A set that counts how often each item was added; Entries[i].value holds the count.
+	/// </summary>
+	public class Set<T> : ChainedDictionary<T, int>
+	{
+		public Set()
+		{
+		}
+
+		/// <summary>
+		/// Adds the item with a count of 1, or raises the count of an item already held.
+		/// </summary>
+		public void Add(T item)
+		{
+			int hash = GetHashCode(item);
+			int index = FindEntry(item, hash);
+			if (index != -1)
+			{
+				++Entries[index].value;
+			}
+			else
+			{
+				AddEntry(hash, item, 1);
+			}
+		}
+	}
+
+	/// <summary>
+	/// A string key and its value, for filling a StringKeyDictionary in one call.
+	/// </summary>
+	public struct CacheSegment<T>
+	{
+		public string Key;
+		public T value;
+
+		public CacheSegment(string key, T value)
+		{
+			this.Key = key;
+			this.value = value;
+		}
+	}
+
+	/// <summary>
+	/// What the debugger shows for a ChainedDictionary: its pairs.
+	/// </summary>
+	internal sealed class ChainedDictionaryDebugView<TKey, TValue>
+	{
+		private readonly ChainedDictionary<TKey, TValue> dictionary;
+
+		public ChainedDictionaryDebugView(ChainedDictionary<TKey, TValue> dictionary)
+		{
+			this.dictionary = dictionary;
+		}
+
+		[DebuggerBrowsable(DebuggerBrowsableState.RootHidden)]
+		public KeyValuePair<TKey, TValue>[] Items
+		{
+			get
+			{
+				KeyValuePair<TKey, TValue>[] items = new KeyValuePair<TKey, TValue>[dictionary.Count];
+				((ICollection<KeyValuePair<TKey, TValue>>)dictionary).CopyTo(items, 0);
+				return items;
+			}
+		}
+	}
+
+	/// <summary>
+	/// ChainedDictionary under the names its callers give it: a map keyed by tags or other values.
+	/// </summary>
+	public class TagMap<TKey, TValue> : ChainedDictionary<TKey, TValue>
+	{
+		public TagMap()
+		{
+		}
+
+		public TagMap(int initialCapacity)
+			: base(initialCapacity)
+		{
+		}
+	}
+
+	public class KeyValueMap<TKey, TValue> : ChainedDictionary<TKey, TValue>
+	{
+		public KeyValueMap()
+		{
+		}
+
+		public KeyValueMap(int initialCapacity)
+			: base(initialCapacity)
+		{
+		}
+	}
+
+	public class OrderedMap<TKey, TValue> : ChainedDictionary<TKey, TValue>
+	{
+		public OrderedMap()
+		{
+		}
+
+		public OrderedMap(int initialCapacity)
+			: base(initialCapacity)
+		{
+		}
+	}
+
+	/// <summary>
+	/// ChainedDictionary keyed by int, as its callers name it.
+	/// </summary>
+	public class BoundsMap<TValue> : ChainedDictionary<int, TValue>
+	{
+		public BoundsMap()
+		{
+		}
+
+		public BoundsMap(int initialCapacity)
+			: base(initialCapacity)
+		{
+		}
+	}
+
+	/// <summary>
+	/// StringKeyDictionary under the names its callers give it: keyword tables of attribute values.
+	/// </summary>
+	public class KeywordMap<T> : StringKeyDictionary<T>
+	{
+		public KeywordMap()
+		{
+		}
+
+		public KeywordMap(int initialCapacity, bool caseSensitive)
+			: base(initialCapacity, caseSensitive)
+		{
+		}
+
+		public KeywordMap(bool caseSensitive, params CacheSegment<T>[] items)
+			: base(caseSensitive, items)
+		{
+		}
+	}
+
+	public class ChoiceCollection<T> : StringKeyDictionary<T>
+	{
+		public ChoiceCollection()
+		{
+		}
+
+		public ChoiceCollection(int initialCapacity, bool caseSensitive)
+			: base(initialCapacity, caseSensitive)
+		{
+		}
+
+		public ChoiceCollection(bool caseSensitive, params CacheSegment<T>[] items)
+			: base(caseSensitive, items)
+		{
+		}
+	}
 }

@@ -6,6 +6,7 @@ using System.IO;
 using Dalronia.Configuration2;
 using Dalronia.Core.Ui.Controls;
 using Dalronia.Interop.Controls;
+using AppSettings = Dalronia.Configuration.Settings.AppSettings;
 
 namespace Dalronia.Dialogs
 {
@@ -210,7 +211,7 @@ namespace Dalronia.Dialogs
                 var empty = listType == PathKind.FormatterConfig ? DefaultConfigPath : PreferencesPath;
                 var current = listType == PathKind.FormatterConfig ? CurrentFormatterConfigPath : CurrentApplicationConfigPath;
                 comboBox.Items.Insert(0, empty);
-                comboBox.StateStyle.Text = (String.IsNullOrEmpty(current)) || !File.Exists(current) ? empty : current;
+                comboBox.ThemeStyle.Text = (String.IsNullOrEmpty(current)) || !File.Exists(current) ? empty : current;
             }
         }
 

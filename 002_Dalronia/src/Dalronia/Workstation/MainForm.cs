@@ -16,6 +16,7 @@ namespace Dalronia.Workstation
 	using Dalronia.Dialogs;
 	using Dalronia.Publisher;
 	using Dalronia.Workstation.Forms;
+	using AppSettings = Dalronia.Configuration.Settings.AppSettings;
 	using Ui.Controls;
 	using Ui.Rendering;
 
@@ -643,7 +644,7 @@ namespace Dalronia.Workstation
 
 			// In PDF mode the save dialog offers only PDF and the output format is forced to PDF.
 			// Otherwise the format chosen in the dialog is used.
-			DialogHelper.SaveDialogResult saveResult = DialogHelper.ShowSaveDialog(Resources2.PDFMode ? DialogHelper.SaveFileKind.Pdf : DialogHelper.SaveFileKind.Document, Path.GetFileNameWithoutExtension(DocumentState.Document), ((FormatOptions)this.configurationControl.GetSettings(ExportKind.Preferences)).SaveFormat);
+			DialogHelper.SaveDialogResult saveResult = DialogHelper.ShowSaveDialog(Resources2.PDFMode ? DialogHelper.SaveFileKind.Pdf : DialogHelper.SaveFileKind.Document, Path.GetFileNameWithoutExtension(DocumentState.Document), ((FormatOptions)this.configurationControl.GetSettings(ExportKind.Preferences)).SaveOptions);
 			if (saveResult.DialogResult != DialogResult.OK)
 				return;
 
@@ -710,7 +711,7 @@ namespace Dalronia.Workstation
 				return;
 
 			string name = Path.GetFileNameWithoutExtension(sourceResult.FileName);
-			DialogHelper.SaveDialogResult outputResult = DialogHelper.ShowSaveDialog(DialogHelper.SaveFileKind.Transform, name, ((FormatOptions)this.configurationControl.GetSettings(ExportKind.Preferences)).SaveFormat);
+			DialogHelper.SaveDialogResult outputResult = DialogHelper.ShowSaveDialog(DialogHelper.SaveFileKind.Transform, name, ((FormatOptions)this.configurationControl.GetSettings(ExportKind.Preferences)).SaveOptions);
 			if (outputResult.DialogResult != DialogResult.OK)
 				return;
 
@@ -1020,7 +1021,7 @@ namespace Dalronia.Workstation
 				// A document is accepted if it is of a known document type. An XML file is also
 				// accepted when it exists and a valid, non-empty stylesheet is set. Any exception
 				// counts as not enabled.
-				enabled = FileTypeHelper.IsOfType(path, FileTypeHelper.FileTypeKind.Document) || APEngine.DetectInputFormat(path) == TransformSourceKind.Xml && File.Exists(path) && DocumentState.StylesAreValid && !string.IsNullOrEmpty(DocumentState.StylesPath);
+				enabled = FileTypeHelper.IsFileOfType(path, FileTypeHelper.FileTypeKind.Document) || APEngine.DetectInputFormat(path) == TransformSourceKind.Xml && File.Exists(path) && DocumentState.StylesAreValid && !string.IsNullOrEmpty(DocumentState.StylesPath);
 			}
 			catch
 			{
@@ -1030,7 +1031,7 @@ namespace Dalronia.Workstation
 
 		private bool IsStylesheetEnabled(string path)
 		{
-			return FileTypeHelper.IsOfType(path, FileTypeHelper.FileTypeKind.Stylesheet);
+			return FileTypeHelper.IsFileOfType(path, FileTypeHelper.FileTypeKind.Stylesheet);
 		}
 
 		protected override void Dispose(bool disposing)

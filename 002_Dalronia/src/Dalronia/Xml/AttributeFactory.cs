@@ -5,6 +5,9 @@ using System.Xml;
 
 namespace Dalronia.Xml
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using AttributeBase = Dalronia.Xml.IAttribute;
+	using ExpressionAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	/// <summary>
 	/// Two factories are equal when both the local name and the namespace match. The hash combines
 	/// both, so equal factories hash alike.
@@ -49,7 +52,7 @@ namespace Dalronia.Xml
 		}
 		public bool Equals(Dalronia.Xml.AttributeFactory other)
 		{
-			return !object.ReferenceEquals(other, null) && this.localName.Equals(other.localName) && Dalronia.Xml.NameComparer.Equals<Dalronia.Xml.Tag>(this.namespaceTag, other.namespaceTag);
+			return !object.ReferenceEquals(other, null) && this.localName.Equals(other.localName) && Dalronia.Xml.NameComparer.Equals<Tag>(this.namespaceTag, other.namespaceTag);
 		}
 		public override bool Equals(object obj)
 		{
@@ -71,7 +74,7 @@ namespace Dalronia.Xml
 		{
 			return node.Attributes.Get(this.localName, this.namespaceTag);
 		}
-		protected void ReportUnknownValue(ParseContext text, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+		protected void ReportInvalidValue(ParseContext text, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			tree.Log.Warning(node.SourceAttribute, "Unknown attribute value", node, lineInfo, text, this);
 		}
@@ -155,7 +158,7 @@ namespace Dalronia.Xml
 			case '8':
 			case '9':
 				{
-					LengthValue number = this.ParseNumber(text, ref current);
+					Dalronia.Xml.Attributes.NumberAttribute number = this.ParseNumber(text, ref current);
 					result = number;
 					if (number == null)
 					{
@@ -236,7 +239,7 @@ namespace Dalronia.Xml
 			}
 			if (nameLength < 0)
 			{
-				nameLength = text.GetNameLength(position);
+				nameLength = text.GetIdentifierLength(position);
 			}
 			int start = position;
 			position += nameLength;
@@ -254,7 +257,7 @@ namespace Dalronia.Xml
 						break;
 					}
 					arguments.Items.Add(argument);
-					if (!text.SkipChar(',', ref position))
+					if (!text.SkipSeparator(',', ref position))
 					{
 						break;
 					}
@@ -262,7 +265,7 @@ namespace Dalronia.Xml
 				if (text.SkipWhitespace(ref position) && text[position] == ')')
 				{
 					position++;
-					return new Dalronia.Xml.Attributes.ColumnWidth.ColumnWidthAttribute(arguments, Dalronia.Xml.Attributes.ColumnWidth.ColumnWidthAttribute.FunctionName.FromName(text.ToString(start, nameLength)));
+					return new Dalronia.Xml.Attributes.ColumnWidth.ColumnWidthAttribute(arguments, Dalronia.Xml.Attributes.ColumnWidth.ColumnWidthAttribute.ProportionalWidthTable.Intern(text.ToString(start, nameLength)));
 				}
 			}
 			position = start;
@@ -331,12 +334,12 @@ namespace Dalronia.Xml
 		{
 			return Dalronia.Xml.Attributes.AttributeKind.None;
 		}
-		protected LengthValue ParseNumber(ParseContext text, ref int position)
+		protected Dalronia.Xml.Attributes.NumberAttribute ParseNumber(ParseContext text, ref int position)
 		{
 			double value;
-			if (text.TryParseDouble(ref position, out value))
+			if (text.TryReadDouble(ref position, out value))
 			{
-				return new LengthValue(value, this.ParseUnitSuffix(text, ref position));
+				return new Dalronia.Xml.Attributes.NumberAttribute(value, this.ParseUnitSuffix(text, ref position));
 			}
 			return null;
 		}
@@ -347,17 +350,17 @@ namespace Dalronia.Xml
 		{
 			node.Attributes[this] = new Dalronia.Xml.Attributes.StringAttribute(text.ToString());
 		}
-		public virtual void Reset(IXmlNode node)
+		public virtual void ApplyFlags(IXmlNode node)
 		{
 		}
-		public static StringKeyDictionary<AttributeBase> CreateAttributes(int id1, string name1)
+		public static StringKeyDictionary<AttributeBase> CreateAttributeMap(int id1, string name1)
 		{
 			return new StringKeyDictionary<AttributeBase>(true, new CacheSegment<AttributeBase>[]
 			{
 				new CacheSegment<AttributeBase>(name1, new Dalronia.Xml.Attributes.AttributeValue(id1, name1))
 			});
 		}
-		public static StringKeyDictionary<AttributeBase> CreateAttributes(int id1, string name1, int id2, string name2)
+		public static StringKeyDictionary<AttributeBase> CreateAttributeMap(int id1, string name1, int id2, string name2)
 		{
 			return new StringKeyDictionary<AttributeBase>(true, new CacheSegment<AttributeBase>[]
 			{
@@ -365,7 +368,7 @@ namespace Dalronia.Xml
 				new CacheSegment<AttributeBase>(name2, new Dalronia.Xml.Attributes.AttributeValue(id2, name2))
 			});
 		}
-		public static StringKeyDictionary<AttributeBase> CreateAttributes(int id1, string name1, int id2, string name2, int id3, string name3)
+		public static StringKeyDictionary<AttributeBase> CreateAttributeMap(int id1, string name1, int id2, string name2, int id3, string name3)
 		{
 			return new StringKeyDictionary<AttributeBase>(true, new CacheSegment<AttributeBase>[]
 			{
@@ -374,7 +377,7 @@ namespace Dalronia.Xml
 				new CacheSegment<AttributeBase>(name3, new Dalronia.Xml.Attributes.AttributeValue(id3, name3))
 			});
 		}
-		public static StringKeyDictionary<AttributeBase> CreateAttributes(int id1, string name1, int id2, string name2, int id3, string name3, int id4, string name4)
+		public static StringKeyDictionary<AttributeBase> CreateAttributeMap(int id1, string name1, int id2, string name2, int id3, string name3, int id4, string name4)
 		{
 			return new StringKeyDictionary<AttributeBase>(true, new CacheSegment<AttributeBase>[]
 			{
@@ -389,7 +392,7 @@ namespace Dalronia.Xml
 		/// that id. Anything else must already be an AttributeBase. An odd count throws when the
 		/// last name is read.
 		/// </summary>
-		public static StringKeyDictionary<AttributeBase> CreateAttributes(params object[] pairs)
+		public static StringKeyDictionary<AttributeBase> CreateAttributeMap(params object[] pairs)
 		{
 			StringKeyDictionary<AttributeBase> map = new StringKeyDictionary<AttributeBase>(pairs.Length / 2, true);
 			for (int index = 0; index < pairs.Length; index += 2)
@@ -406,7 +409,7 @@ namespace Dalronia.Xml
 			return map;
 		}
 		/// <summary>
-		/// This matches CreateAttributes except that false is passed to the dictionary.
+		/// This matches CreateAttributeMap except that false is passed to the dictionary.
 		/// </summary>
 		public static StringKeyDictionary<AttributeBase> CreateAttributesUnordered(params object[] pairs)
 		{

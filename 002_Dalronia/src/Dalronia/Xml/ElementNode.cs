@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using Dalronia.Xml.Collections;
-using Dalronia.Publisher.Formatting;
 
 namespace Dalronia.Xml
 {
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	/// <summary>
 	/// Element in the parsed tree, holding attributes, children and the source position from the
 	/// tree at the time it is built.
@@ -95,9 +96,9 @@ namespace Dalronia.Xml
 		}
 		#region IInfoSource Members
 
-		public ElementEventKind n01EDAttribute
+		public ElementEventKind EventKind
 		{
-			get { return ElementEventKind.n01ED; }
+			get { return ElementEventKind.Element2; }
 		}
 
 		#endregion

@@ -5,8 +5,8 @@ using System.Text;
 using System.Drawing;
 using System.Drawing.Imaging;
 using Dalronia.Core;
-using Dalronia.Drawing.Document.Alt.Graphics;
-using Dalronia.Drawing.Document.Alt.Resources;
+using Dalronia.Drawing.Document.AltXml.Graphics;
+using Dalronia.Drawing.Document.AltXml.Resources;
 using Dalronia.Drawing.Fonts;
 using Dalronia.Drawing.Document;
 using Dalronia.Drawing.Document.Content;
@@ -16,6 +16,7 @@ using Dalronia.Drawing.Output.Alt;
 
 namespace Dalronia.Drawing.Document.AltXml
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <summary>
 	/// Serialises a laid-out document as PDF 1.3. Every object gets its number on first request, so
 	/// a reference can be written before its target. Each object's byte offset is recorded when it

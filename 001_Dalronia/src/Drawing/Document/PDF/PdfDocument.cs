@@ -1,3 +1,6 @@
+using RenderContext = Dalronia.Drawing.Document.Page2;
+using RenderLevel = Dalronia.Drawing.Document.OutlineLevel;
+using Matrix2 = Dalronia.Drawing.AffineMatrix;
 using System;
 using System.IO;
 using System.Collections;
@@ -11,6 +14,7 @@ using Dalronia.Drawing.Document.Content;
 
 namespace Dalronia.Drawing.Document.PDF
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
     internal class		PdfDocument	:	IDocumentNode
     {
         private Dalronia.Pdf.Document	pdfDocument				= null;

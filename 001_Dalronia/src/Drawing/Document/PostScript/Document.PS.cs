@@ -11,6 +11,9 @@ using Dalronia.Xml;
 using Dalronia.Xml.n00D4;
 namespace Dalronia.Drawing.Document.PostScript
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
+    using FontInfo = Dalronia.Drawing.Fonts2.FontInfo;
+    using String = System.String;
     class PostScriptDocument : DocumentContext
     {
         PdfExportOptions options;
@@ -24,11 +27,11 @@ namespace Dalronia.Drawing.Document.PostScript
             Dalronia.Dom.Nodes.NodeTypes.Init();
             options = config.GetChild("pdf-output") as PdfExportOptions;
             // Subsetting is requested only when system fonts are embedded.
-            FontSource = new FontProvider((FontMatcher)null, options.Type1Fonts, !options.OnlyType1Fonts, options.EmbedSystemFonts, options.MakeSubsets && options.EmbedSystemFonts, progress, config);
+            Resources = new FontProvider((FontMatcher)null, options.Type1Fonts, !options.OnlyType1Fonts, options.EmbedSystemFonts, options.MakeSubsets && options.EmbedSystemFonts, progress, config);
 
             // With only Type 1 fonts allowed the entry list is emptied instead of loaded from the
             // configuration.
-            if (options.OnlyType1Fonts) FontSource.Entries.Clear(true); else FontSource.Entries.Load(config);
+            if (options.OnlyType1Fonts) Resources.Fonts.Clear(true); else Resources.Fonts.Load(config);
             if (options.Type1Fonts)
             {
                 FontConfig settings = config.GetChild("font") as FontConfig;
@@ -38,13 +41,13 @@ namespace Dalronia.Drawing.Document.PostScript
                 {
                     fonts.Add(new FontItem((PdfGlyphCode)i, settings.Settings));
                 }
-                FontSource.Entries.AddFonts(fonts);                
+                Resources.Fonts.AddFonts(fonts);                
             }
 
-            FontSource.EntryFilter += new NodePredicate(FilterEntry); ;               
-            FontSource.FontLoaded +=new NodeAction(DisableLayoutPass);
+            Resources.FontRequested += new NodePredicate(FilterEntry); ;               
+            Resources.RenderCompleted +=new NodeAction(DisableLayoutPass);
             
-            resources = new PostScriptResourceWriter(config, FontSource, options);
+            resources = new PostScriptResourceWriter(config, Resources, options);
             resources.Report = progress;
             if (config != null)
             {
@@ -82,29 +85,29 @@ namespace Dalronia.Drawing.Document.PostScript
             font.IsFixedPitch = false;
         }
 
-        public override PenStyle ResetGraphicsState(bool reset)
+        public override PenStyle CreateStrokeStyle(bool reset)
         {
-            PenStyle settings = base.ResetGraphicsState(reset);
+            PenStyle settings = base.CreateStrokeStyle(reset);
             
             if (reset)
             {
                 // On reset every "already set" flag is cleared, so the next stroke, fill or text
                 // operator writes its value again instead of relying on earlier state.
                 settings.StrokeSet = settings.LineCapSet = settings.DashArraySet = settings.LineJoinSet = settings.WidthSet = settings.MiterLimitSet = settings.FillSet = false;
-                settings.Text.FontSet = settings.Text.SizeSet = settings.Text.CharSpacingSet = settings.Text.WordSpacingSet = settings.Text.ScaleSet = settings.Text.RiseSet = settings.Text.RenderModeSet = false;
+                settings.Text.FontSet = settings.Text.SizeSet = settings.Text.CharSpacingSet = settings.Text.WordSpacingSet = settings.Text.HorizontalScaleSet = settings.Text.RiseSet = settings.Text.RenderModeSet = false;
             }
             
             return settings;
         }
 
-        public override Page2 CreateSection(Rectangle2 bounds)
+        public override Page2 CreatePage(Rectangle2 bounds)
         {
             PatternContent page = new PatternContent(this, bounds, resources);
             Sections.Add(page);
             return page;
         }
 
-        public override PageBase CreatePage(Rectangle2 bounds)
+        public override PageBase AddPage(Rectangle2 bounds)
         {
             PostScriptDocument2 file = new PostScriptDocument2(this, Pages.Count, bounds, resources);
             Pages.Add(file);
@@ -115,7 +118,7 @@ namespace Dalronia.Drawing.Document.PostScript
         /// Pages must already exist; layout is finished first so every page is complete before the
         /// header and resources are written ahead of the page bodies.
         /// </summary>
-        public override void WriteDocument(Stream stream, String path, DocumentEncryption encryption, bool closeStream)
+        public override void Save(Stream stream, String path, DocumentEncryption encryption, bool closeStream)
         {
             if (Pages.Count == 0) throw new Core.Error("Can not save empty PS document.", null);
             FinishLayout(true);

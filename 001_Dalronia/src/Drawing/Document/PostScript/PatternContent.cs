@@ -1,5 +1,9 @@
+using ImageContext = Dalronia.Drawing.Document.Page2;
+using GraphicsWriterBase = Dalronia.Drawing.Document.ContentWriter;
+using PageLevel = Dalronia.Drawing.Document.OutlineLevel;
 namespace Dalronia.Drawing.Document.PostScript
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System.IO;
 	using System.Collections;
 	using System.Windows.Forms;
@@ -88,16 +92,16 @@ namespace Dalronia.Drawing.Document.PostScript
 		}
 
 		#region CreateEntry
-		protected override GraphicsWriterBase CreateEntry(PageLevel level)
+		protected override GraphicsWriterBase CreateLevel(PageLevel level)
 		{
 			return new PdfContentWriter(this, level, resources);
 		}
 		#endregion
 
 		#region MergeInto
-		public override void MergeInto(ImageContext source, Rectangle2 position, PageLevel level)
+		public override void AddPosition(ImageContext source, Rectangle2 position, PageLevel level)
 		{
-			base.MergeInto(source, position, level);
+			base.AddPosition(source, position, level);
 			PatternContent pattern = source as PatternContent;
 			if (pattern != null)
 			{

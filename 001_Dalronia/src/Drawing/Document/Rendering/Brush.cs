@@ -7,6 +7,8 @@ using System.Drawing.Imaging;
 
 namespace Dalronia.Drawing.Document.Rendering
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
+        using Graphics = System.Drawing.Graphics;
         /// <summary>
         /// Fill source that makes a fresh GDI+ brush on each call; the caller owns and disposes the
         /// returned brush.
@@ -519,7 +521,7 @@ namespace Dalronia.Drawing.Document.Rendering
                 /// Save and Restore must come in pairs on the same stack; a Restore with nothing
                 /// saved fails when it pops.
                 /// </summary>
-                public override void Apply(Graphics graphics, System.Collections.Stack states, AffineMatrix transform, VisibilityOptions options)
+                public override void Render(Graphics graphics, System.Collections.Stack states, AffineMatrix transform, VisibilityOptions options)
                 {
                         switch (nodeKind)
                         {

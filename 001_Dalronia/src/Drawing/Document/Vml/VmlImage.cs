@@ -1,3 +1,5 @@
+using DocumentBase = Dalronia.Drawing.Document.DocumentContext;
+using Canvas = Dalronia.Drawing.Document.Page2;
 using System;
 using Dalronia.Xml;
 using Dalronia.XML;

@@ -4,16 +4,16 @@ namespace Dalronia.Formatting.Presets
 {
     public class ContentBlock : Dalronia.Formatting.Layout.CellLayout
     {
-        protected internal ContentBlock([Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Layout.CellLayout source) : base(source)
+        protected internal ContentBlock([Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.CellLayout source) : base(source)
         {
         }
 
-        protected internal ContentBlock([Dalronia.Core.Codes.FieldMarker] ReportFormatter formatter, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Layout.BaseMarginFormatter definition, [Dalronia.Core.Codes.Children] Dalronia.Formatting.Layout.CellLayout parent, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Contents.ContentElement content, [Dalronia.Core.Codes.FieldMarker] SideNames span, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.LayoutState state)
+        protected internal ContentBlock([Dalronia.n35D0.Tracked] ReportFormatter formatter, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.BaseMarginFormatter definition, [Dalronia.n35D0.Untracked] Dalronia.Formatting.Layout.CellLayout parent, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.ContentElement content, [Dalronia.n35D0.Tracked] SideNames span, [Dalronia.n35D0.Tracked] Dalronia.Formatting.LayoutState state)
             : base((Dalronia.Formatting.Contents.ContentFormatter)formatter, definition, parent, content, (Dalronia.Xml.IXmlNode)content, span, state)
         {
         }
 
-        protected internal ContentBlock([Dalronia.Core.Codes.FieldMarker] ReportFormatter formatter, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Layout.BaseMarginFormatter definition, [Dalronia.Core.Codes.Children] Dalronia.Formatting.Layout.CellLayout parent, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.Contents.ContentElement content, Dalronia.Xml.IXmlNode source, [Dalronia.Core.Codes.FieldMarker] SideNames span, [Dalronia.Core.Codes.FieldMarker] Dalronia.Formatting.LayoutState state)
+        protected internal ContentBlock([Dalronia.n35D0.Tracked] ReportFormatter formatter, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.BaseMarginFormatter definition, [Dalronia.n35D0.Untracked] Dalronia.Formatting.Layout.CellLayout parent, [Dalronia.n35D0.Tracked] Dalronia.Formatting.Contents.ContentElement content, Dalronia.Xml.IXmlNode source, [Dalronia.n35D0.Tracked] SideNames span, [Dalronia.n35D0.Tracked] Dalronia.Formatting.LayoutState state)
             : base((Dalronia.Formatting.Contents.ContentFormatter)formatter, definition, parent, content, source, span, state)
         {
         }
@@ -1487,7 +1487,7 @@ namespace Dalronia.Formatting.Presets
             return tab;
         }
 
-        protected override Dalronia.Formatting.Layout.CellLayout.AxisLayout CreateAxisLayout(IIndexedCloneable<AxisLength> extents)
+        protected override Dalronia.Formatting.Layout.CellLayout.AxisLayout CreateAxisLayout(IMutableSideValues<AxisLength> extents)
         {
             var layout = GetData(Dalronia.Formatting.Layout.DataKey.n5FE6, (Dalronia.Formatting.Layout.CellLayout.AxisLayout)null);
 
@@ -2712,7 +2712,7 @@ namespace Dalronia.Formatting.Presets
             base.PaintBorders(origin, isLast, span, parentSpan);
         }
 
-        public override IIndexedCloneable<AxisLength> GetAnchorOffsets()
+        public override IMutableSideValues<AxisLength> GetAnchorOffsets()
         {
             var offsets = base.GetAnchorOffsets();
 

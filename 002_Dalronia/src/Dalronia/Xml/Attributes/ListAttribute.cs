@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 
 namespace Dalronia.Xml.Attributes {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	
@@ -8,7 +11,7 @@ namespace Dalronia.Xml.Attributes {
 	/// A space-separated sequence of attributes, optionally carrying the source text it was parsed
 	/// from.
 	/// </summary>
-	internal class ListAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute> {
+	public class ListAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute> {
 		
 		private readonly List<n1CC6Attribute> items;
 		

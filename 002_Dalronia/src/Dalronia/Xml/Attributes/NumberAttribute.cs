@@ -1,13 +1,14 @@
 using System;
 
 namespace Dalronia.Xml.Attributes {
+	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
 	
 	
 	
 	/// <summary>
 	/// A number with a unit. Conversion to other units happens only when a length is requested.
 	/// </summary>
-	internal class NumberAttribute : n4087Attribute, System.IEquatable<NumberAttribute> {
+	public class NumberAttribute : n4087Attribute, System.IEquatable<NumberAttribute> {
 		
 		private readonly double number;
 		

@@ -1,10 +1,11 @@
 using System;
 
 namespace Dalronia.Xml.Attributes {
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
 	
 	
 	
-	internal class StringAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute>, System.IEquatable<StringAttribute> {
+	public class StringAttribute : n1CC6Attribute, System.IEquatable<n1CC6Attribute>, System.IEquatable<StringAttribute> {
 		
 		private readonly string value;
 		

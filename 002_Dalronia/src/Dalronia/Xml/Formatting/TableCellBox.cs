@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Formatting
 {
+	using ValueAttribute = Dalronia.Xml.IAttribute;
+	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Include = Dalronia.n35D0.UntrackedAttribute;
     using System;
     using System.Collections.Generic;
     using Dalronia.Drawing.Colors;

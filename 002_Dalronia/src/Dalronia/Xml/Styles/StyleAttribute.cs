@@ -4,7 +4,9 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Styles
 {
-    public class StyleAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using SourceReader = Dalronia.Xml.ParseContext;
+    public class StyleAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public StyleAttribute(Tag tag, Tag parentTag)
             : base(tag, parentTag)

@@ -1,5 +1,6 @@
-namespace Dalronia.Drawing.Document.Alt.Graphics
+namespace Dalronia.Drawing.Document.AltXml.Graphics
 {
+using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System;
 	using System.Collections;
 	using System.Drawing;
@@ -9,7 +10,7 @@ namespace Dalronia.Drawing.Document.Alt.Graphics
 
 	using Dalronia.Drawing.Output.Alt;
 	using Dalronia.Drawing.Document.AltXml;
-	using Dalronia.Drawing.Document.Alt.Resources;
+	using Dalronia.Drawing.Document.AltXml.Resources;
 
 	/// <summary>
 	/// A placed image that holds one reference on its image entry from Create until Dispose.

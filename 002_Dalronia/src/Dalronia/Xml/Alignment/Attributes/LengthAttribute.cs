@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ValueAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using System;
 	using System.Xml;
 	using Dalronia.Collections;
@@ -60,7 +62,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 	/// Codes are not contiguous (2, 4, 5, 6, 15). Store and compare the constants, not positions in
 	/// the map.
 	/// </summary>
-	public class TableAlignAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class TableAlignAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Center = 2;
 		public const int Justify = 4;
@@ -84,7 +86,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}
@@ -93,7 +95,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 	/// <summary>
 	/// Four keywords with codes 1 to 4.
 	/// </summary>
-	public class CaptionAlignAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class CaptionAlignAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Left = 1;
 
@@ -119,7 +121,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}

@@ -1,15 +1,16 @@
 using Dalronia.Xml;
-using Tag = Dalronia.Xml.Tag;
+using Tag = Tag;
 using Dalronia.Xml.Attributes;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts only an integer value. The value used when the attribute is absent comes from
 	/// whoever creates the instance.
 	/// </summary>
-	public class SpanAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class SpanAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		private readonly Dalronia.Xml.Attributes.IntegerValue defaultValue;
 		
@@ -26,7 +27,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		{
 			if (!TryReadInteger(context, node))
 			{
-				ReportError(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 		

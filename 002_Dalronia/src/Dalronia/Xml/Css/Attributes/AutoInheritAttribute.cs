@@ -3,13 +3,16 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class AutoInheritAttribute : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	public class AutoInheritAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 		public const int Auto = 1;
 
 		private readonly StringKeyDictionary<IAttribute> values =
-			AttributeName.CreateAttributeMapFromPairs( Inherit, "inherit",
+			AttributeFactory.CreateAttributeMap( Inherit, "inherit",
 				Auto, "auto" );
 
 		public AutoInheritAttribute( Tag owner, Tag tag )
@@ -25,10 +28,10 @@ namespace Dalronia.Xml.Css.Attributes
 			if ( TryReadNumber( node, element ) )
 				return;
 
-			if ( TryReadNamedValue( node, element, values ) )
+			if ( TryReadKeyword( node, element, values ) )
 				return;
 
-			ParseFallback( node, element, li, errors );
+			ReportInvalidValue( node, element, li, errors );
 		}
 	}
 }

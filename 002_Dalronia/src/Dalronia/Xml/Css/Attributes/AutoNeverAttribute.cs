@@ -3,7 +3,10 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class AutoNeverAttribute : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	public class AutoNeverAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 		public const int Auto = 1;
@@ -11,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int Always = 3;
 
 		private readonly StringKeyDictionary<IAttribute> values =
-			AttributeName.CreateAttributeMapFromPairs( Inherit, "inherit",
+			AttributeFactory.CreateAttributeMap( Inherit, "inherit",
 				Auto, "auto",
 				Never, "never",
 				Always, "always" );
@@ -26,8 +29,8 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse( ParseContext node, ElementNode element, System.Xml.IXmlLineInfo li, ErrorHandler errors )
 		{
 			if ( TryReadNumber( node, element ) ) return;
-			if ( TryReadNamedValue( node, element, values ) ) return;
-			ParseFallback( node, element, li, errors );
+			if ( TryReadKeyword( node, element, values ) ) return;
+			ReportInvalidValue( node, element, li, errors );
 		}
 	}
 }

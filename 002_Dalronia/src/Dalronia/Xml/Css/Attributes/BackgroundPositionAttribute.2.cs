@@ -5,7 +5,10 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class BackgroundPositionAttribute : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	public class BackgroundPositionAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 		public const int Top = 1;
@@ -23,14 +26,14 @@ namespace Dalronia.Xml.Css.Attributes
 		private const int LeftCode = Left + 2;
 		private const int RightCode = Right + 2;
 
-		private readonly StringKeyDictionary<IAttribute> valuesN = AttributeName.CreateAttributeMapFromPairs( new object[] {
+		private readonly StringKeyDictionary<IAttribute> valuesN = AttributeFactory.CreateAttributeMap( new object[] {
 			Top, "top",
 			Center, "center",
 			Bottom, "bottom",
 			Left, "left",
 			Right, "right" } );
 
-		private readonly StringKeyDictionary<IAttribute> values = AttributeName.CreateAttributeMapFromPairs(
+		private readonly StringKeyDictionary<IAttribute> values = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit",
 			Auto, "auto" );
 
@@ -44,7 +47,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public override void Parse( ParseContext node, ElementNode element, System.Xml.IXmlLineInfo li, ErrorHandler errors )
 		{
-			if ( !TryReadNamedValue( node, element, values ) )
+			if ( !TryReadKeyword( node, element, values ) )
 			{
 				int p = 0, size = -1;
 				var v = Read( node, ref p, ref size, element );
@@ -57,7 +60,7 @@ namespace Dalronia.Xml.Css.Attributes
 					return; 
 				}
 
-				ParseFallback( node, element, li, errors );
+				ReportInvalidValue( node, element, li, errors );
 			}
 		}
 
@@ -80,7 +83,7 @@ namespace Dalronia.Xml.Css.Attributes
 				IAttribute value = ReadPercentage( node, ref p, element );
 
 				if ( value == null )
-					value = ReadTableValue( node, ref p, ref e, element, valuesN );
+					value = ReadKeyedValue( node, ref p, ref e, element, valuesN );
 
 				if ( value == null )
 					break;

@@ -4,7 +4,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class BreakPositionAttribute : CssValueParser, IStyleInheritance
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	public class BreakPositionAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
 	{
 		public const int Inherit = 0;
 
@@ -15,7 +19,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// The codes are inherit 0, before 1 and after 2, shared by Parse and Read.
 		/// </summary>
-		private readonly StringKeyDictionary<AttributeValue> values = AttributeName.CreateAttributeMapFromPairs(0, "inherit", 1, "before", 2, "after");
+		private readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "before", 2, "after");
 
 		internal BreakPositionAttribute(Tag namespaceTag, Tag localName) : base(namespaceTag, localName)
 		{
@@ -23,9 +27,9 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				HandleUnknownValue(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 
@@ -34,7 +38,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public AttributeValue Read(ParseContext context, ref int position, ref int end, ElementNode node)
 		{
-			return ReadTableValue(context, ref position, ref end, node, values);
+			return ReadKeyedValue(context, ref position, ref end, node, values);
 		}
 	}
 }

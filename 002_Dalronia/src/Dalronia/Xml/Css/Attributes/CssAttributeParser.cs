@@ -1,5 +1,10 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeBase = Dalronia.Xml.IAttribute;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
     using Dalronia.Collections;
     using Dalronia.Drawing.Colors;
     using Dalronia.Xml;
@@ -18,7 +23,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// <para>A new attribute overrides Parse, where it defines which values are accepted, and GetEffectiveValue, where it 
     /// defines default values and how a value is inherited.</para>
     /// </summary>
-    internal class CssAttributeParser : PropertyName
+    public class CssAttributeParser : PropertyName
     {
         public CssAttributeParser()
         {
@@ -36,13 +41,13 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="node">Node of the attribute</param>
         /// <param name="map">Keywords and their values</param>
         /// <returns></returns>
-        protected static AttributeBase ReadKeyedValue(ParseInput text, ref int index, IXmlNode node, KeywordMap<AttributeBase> map)
+        protected static AttributeBase ReadKeyedValue(ParseInput text, ref int index, IXmlNode node, StringKeyDictionary<AttributeBase> map)
         {
             int length = -1;
             return ReadKeyedValue(text, ref index, ref length, node, map);
         }
 
-        protected static AttributeBase ReadKeyedValue(ParseInput text, ref int index, ref int length, IXmlNode node, KeywordMap<AttributeBase> map)
+        protected static AttributeBase ReadKeyedValue(ParseInput text, ref int index, ref int length, IXmlNode node, StringKeyDictionary<AttributeBase> map)
         {
             if (!text.SkipWhitespace(ref index))
             {
@@ -69,7 +74,7 @@ namespace Dalronia.Xml.Css.Attributes
             return null;
         }
 
-        private static ColorAttribute ReadNamedColor(ParseInput text, ref int index, ref int length, KeywordMap<Dalronia.Drawing.Colors.ColorValue> map)
+        private static ColorAttribute ReadNamedColor(ParseInput text, ref int index, ref int length, StringKeyDictionary<Dalronia.Drawing.Colors.ColorValue> map)
         {
             // A null map means no color keywords are accepted at all.
             if (map == null)
@@ -142,7 +147,7 @@ namespace Dalronia.Xml.Css.Attributes
                     // not a number, and at least one number is needed before ')'.
                     while (txt.SkipSeparator(',', ref startIndex))
                     {
-                        txt.ReadNumber(ref startIndex, out value);
+                        txt.TryReadDouble(ref startIndex, out value);
                         if (double.IsNaN(value))
                         {
                             break;
@@ -165,7 +170,7 @@ namespace Dalronia.Xml.Css.Attributes
         protected AttributeBase ReadInteger(ParseInput text, ref int index, IXmlNode node)
         {
             int value;
-            if (text.ReadInteger(ref index, out value))
+            if (text.TryReadInteger(ref index, out value))
             {
                 return new Dalronia.Xml.Attributes.IntegerAttribute(value);
             }
@@ -218,7 +223,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="node">Node of the attribute</param>
         /// <param name="map">Keywords and their values</param>
         /// <returns></returns>
-        protected Dalronia.Xml.Attributes.ListAttribute ReadKeyedList(ParseInput text, ref int index, IXmlNode node, KeywordMap<AttributeBase> map)
+        protected Dalronia.Xml.Attributes.ListAttribute ReadKeyedList(ParseInput text, ref int index, IXmlNode node, StringKeyDictionary<AttributeBase> map)
         {
             text.SkipWhitespace(ref index);
             int start = index;
@@ -247,7 +252,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="text">Text with the list of values</param>
         /// <param name="node">Node of the attribute</param>
         /// <param name="map">Keywords and their values</param>
-        protected bool TryReadKeyedList(ParseInput text, IXmlNode node, KeywordMap<AttributeBase> map)
+        protected bool TryReadKeyedList(ParseInput text, IXmlNode node, StringKeyDictionary<AttributeBase> map)
         {
             int startIndex = 0;
             AttributeBase attribute = this.ReadKeyedList(text, ref startIndex, node, map);
@@ -272,7 +277,7 @@ namespace Dalronia.Xml.Css.Attributes
             double value;
             int start = index;
             // A number directly followed by '%' with no space; anything else restores index.
-            if (text.ReadNumber(ref index, out value) && (text[index] == '%'))
+            if (text.TryReadDouble(ref index, out value) && (text[index] == '%'))
             {
                 index++;
                 return new Dalronia.Xml.Attributes.NumberAttribute(value, Dalronia.Xml.Attributes.AttributeKind.Percent);
@@ -286,7 +291,7 @@ namespace Dalronia.Xml.Css.Attributes
             return this.ReadLength(text, ref index, 0, true, false, false);
         }
 
-        protected AttributeBase ReadColorValue(ParseInput txt, ref int startIndex, IXmlNode element, KeywordMap<Dalronia.Drawing.Colors.ColorValue> colorStorage)
+        protected AttributeBase ReadColorValue(ParseInput txt, ref int startIndex, IXmlNode element, StringKeyDictionary<Dalronia.Drawing.Colors.ColorValue> colorStorage)
         {
             int length = -1;
             return this.ReadColorValue(txt, ref startIndex, ref length, element, colorStorage);
@@ -303,7 +308,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <returns></returns>
         protected AttributeBase ReadUrlOrString(ParseInput text, ref int index, bool readSpaces, string endChars, IXmlNode element)
         {
-            string sourceDetails = string.Format("#{0}#{1}", element.Tree.LineNumber, element.Tree.LinePosition);
+            string sourceDetails = string.Format("#{0}#{1}", element.Content.LineNumber, element.Content.LinePosition);
             text.SkipWhitespace(ref index);
             int start = index;
             // Quoted strings are kept with their quotes in the returned value; an unclosed quote
@@ -362,7 +367,7 @@ namespace Dalronia.Xml.Css.Attributes
                         {
                             index++;
                             text.SkipWhitespace(ref index);
-                            return new UrlAttribute(text.ToString(urlStart, urlEnd - urlStart), element.Tree.Source.BaseUri, sourceDetails);
+                            return new UrlAttribute(text.ToString(urlStart, urlEnd - urlStart), element.Content.Source.BaseUri, sourceDetails);
                         }
                         // A url( with no closing ')' is not taken as plain text; the whole read
                         // fails and index is restored.
@@ -404,7 +409,7 @@ namespace Dalronia.Xml.Css.Attributes
             // index can step past the text when a quote is not closed, which this check rejects.
             if ((index > start) && (index <= text.Length))
             {
-                return new UrlAttribute(text.ToString(start, index - start), element.Tree.Source.BaseUri, sourceDetails);
+                return new UrlAttribute(text.ToString(start, index - start), element.Content.Source.BaseUri, sourceDetails);
             }
             index = start;
             return null;
@@ -459,12 +464,12 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="text">Text with the attribute value</param>
         /// <param name="index">Index where the color starts</param>
         /// <returns>New attribute with the color</returns>
-        protected virtual AttributeBase ReadColorValue(ParseInput text, ref int index, ref int length, IXmlNode node, KeywordMap<Dalronia.Drawing.Colors.ColorValue> map)
+        protected virtual AttributeBase ReadColorValue(ParseInput text, ref int index, ref int length, IXmlNode node, StringKeyDictionary<Dalronia.Drawing.Colors.ColorValue> map)
         {
             return this.ReadColorCore(text, ref index, ref length, node, map);
         }
 
-        protected AttributeBase ReadColorCore(ParseInput text, ref int index, ref int length, IXmlNode node, KeywordMap<Dalronia.Drawing.Colors.ColorValue> map)
+        protected AttributeBase ReadColorCore(ParseInput text, ref int index, ref int length, IXmlNode node, StringKeyDictionary<Dalronia.Drawing.Colors.ColorValue> map)
         {
             int digit1;
             int digit2;
@@ -567,7 +572,7 @@ namespace Dalronia.Xml.Css.Attributes
                                 if (text.SkipOptionalSeparator(',', ref index) && ((name = this.ReadString(text, ref index)) != null))
                                 {
                                     text.SkipOptionalSeparator(',', ref index);
-                                    if (!text.ReadNumber(ref index, out tint))
+                                    if (!text.TryReadDouble(ref index, out tint))
                                     {
                                         tint = 1.0;
                                     }
@@ -597,7 +602,7 @@ namespace Dalronia.Xml.Css.Attributes
                                 length = -1;
                                 components = new List<double>();
                                 double maximum = 0.0;
-                                while (text.SkipOptionalSeparator(',', ref index) && text.ReadNumber(ref index, out component))
+                                while (text.SkipOptionalSeparator(',', ref index) && text.TryReadDouble(ref index, out component))
                                 {
                                     bool isPercent = false;
                                     if (text[index] == '%')
@@ -789,7 +794,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="node">Node of the attribute</param>
         /// <param name="map">Keywords and their values</param>
         /// <returns></returns>
-        protected bool TryReadKeyword(ParseInput text, IXmlNode node, KeywordMap<AttributeBase> map)
+        protected bool TryReadKeyword(ParseInput text, IXmlNode node, StringKeyDictionary<AttributeBase> map)
         {
             // The whole trimmed text must equal one keyword; partial matches are not accepted.
             text = text.Trim();
@@ -814,7 +819,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             int position = 0;
             int value;
-            if (text.ReadInteger(ref position, out value) && !text.SkipWhitespace(ref position))
+            if (text.TryReadInteger(ref position, out value) && !text.SkipWhitespace(ref position))
             {
                 node.Attributes[this] = new Dalronia.Xml.Attributes.IntegerAttribute(value);
                 return true;
@@ -828,7 +833,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="text">Text with the unit</param>
         /// <param name="index">Index where the unit starts</param>
         /// <returns>Kind of the unit</returns>
-        protected override Dalronia.Xml.Attributes.AttributeKind ReadUnit(ParseInput text, ref int index)
+        protected override Dalronia.Xml.Attributes.AttributeKind ParseUnitSuffix(ParseInput text, ref int index)
         {
             // Units are matched by hand and are case sensitive. The result is Scale for "pt" and
             // Factor for "px" as defined by AttributeKind. An unknown unit leaves index unchanged
@@ -941,7 +946,7 @@ namespace Dalronia.Xml.Css.Attributes
             int index = 0;
             // index is advanced past the character after the number even when it is not '%', but
             // index is local so nothing is lost.
-            if (text.ReadNumber(ref index, out value) && ((text[index++] == '%') && !text.SkipWhitespace(ref index)))
+            if (text.TryReadDouble(ref index, out value) && ((text[index++] == '%') && !text.SkipWhitespace(ref index)))
             {
                 node.Attributes[this] = new Dalronia.Xml.Attributes.NumberAttribute(value, Dalronia.Xml.Attributes.AttributeKind.Percent);
                 return true;
@@ -956,7 +961,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="node">Node that gets the attribute</param>
         /// <param name="map">Color keywords and their values</param>
         /// <returns>True - if the value was read and stored on the node</returns>
-        protected bool TryReadColorComplete(ParseInput text, IXmlNode node, KeywordMap<Dalronia.Drawing.Colors.ColorValue> map)
+        protected bool TryReadColorComplete(ParseInput text, IXmlNode node, StringKeyDictionary<Dalronia.Drawing.Colors.ColorValue> map)
         {
             int index = 0;
             AttributeBase attribute = this.ReadColorValue(text, ref index, node, map);
@@ -1011,7 +1016,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             double value;
             int index = 0;
-            if (text.ReadNumber(ref index, out value) && !text.SkipWhitespace(ref index))
+            if (text.TryReadDouble(ref index, out value) && !text.SkipWhitespace(ref index))
             {
                 node.Attributes[this] = new Dalronia.Xml.Attributes.NumberAttribute(value, Dalronia.Xml.Attributes.AttributeKind.None);
                 return true;
@@ -1027,7 +1032,7 @@ namespace Dalronia.Xml.Css.Attributes
             while (text.SkipOptionalSeparator(',', ref index))
             {
                 double value;
-                if (!text.ReadNumber(ref index, out value))
+                if (!text.TryReadDouble(ref index, out value))
                 {
                     break;
                 }
@@ -1091,8 +1096,8 @@ namespace Dalronia.Xml.Css.Attributes
             // A data: URI is stored as the whole untrimmed text, with no url(...) parsing.
             if (text.StartsWith("data:", startIndex))
             {
-                sourceDetails = string.Format("#{0}#{1}", node.Tree.LineNumber, node.Tree.LinePosition);
-                node.Attributes[this] = new Dalronia.Xml.Attributes.UrlAttribute(text.ToString(), node.Tree.Source.BaseUri, sourceDetails);
+                sourceDetails = string.Format("#{0}#{1}", node.Content.LineNumber, node.Content.LinePosition);
+                node.Attributes[this] = new Dalronia.Xml.Attributes.UrlAttribute(text.ToString(), node.Content.Source.BaseUri, sourceDetails);
                 return true;
             }
             AttributeBase attribute = this.ReadUrlOrString(text, ref startIndex, false, null, node);
@@ -1154,9 +1159,9 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         /// <param name="node">Node for which the attribute value is returned.</param>
         /// <returns>Attribute value for the node.</returns>
-        public override AttributeBase GetEffectiveValue(IXmlNode node)
+        public override AttributeBase GetAttribute(IXmlNode node)
         {
-            // Walks up through node.Document while the value is missing and the attribute is
+            // Walks up through node.NextSibling while the value is missing and the attribute is
             // inherited, or while it is explicitly inherit; the default is used when the walk
             // stops.
             Dalronia.Xml.Collections.AttributeCollection attributes;
@@ -1185,7 +1190,7 @@ namespace Dalronia.Xml.Css.Attributes
                 {
                     break;
                 }
-                node = node.Document;
+                node = node.NextSibling;
             }
             while (node != null);
             return this.DefaultValue;
@@ -1210,7 +1215,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="node">Node for which the value is returned.</param>
         /// <param name="value">Value already known for the node, or null.</param>
         /// <returns>Returns the value found or the default value.</returns>
-        public override AttributeBase GetEffectiveValue(IXmlNode node, AttributeBase value)
+        public override AttributeBase GetAttribute(IXmlNode node, AttributeBase value)
         {
             // A value given by the caller is checked first; after that each step reads the
             // attribute from the parent. An explicit inherit always moves to the parent, even when

@@ -4,7 +4,11 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class DisplayAttribute: CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
+	public class DisplayAttribute: Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0,
 						 Inline = 1,
@@ -30,7 +34,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// The keywords are hyphenated, as in "list-item" and "table-row-group", while the
 		/// constants use Pascal case.
 		/// </summary>
-		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeName.CreateAttributeMapFromPairs(new object[]
+		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(new object[]
 			{
 				(object)0, "inherit", 	(object)1, "inline", 	(object)2, "block", 	(object)3, "list-item", 	(object)4, "run-in", 	(object)5, "compact", 
 				(object)6, "marker", 	(object)7, "table", 	(object)8, "inline-table", 	(object)9, "table-row-group", 	(object)10, "table-header-group", 	(object)11, "table-footer-group", 
@@ -45,7 +49,7 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			// Setting flag 0x10000 on the node happens only after a successful parse; an invalid
 			// value leaves the node's flags as they were.
-			if(TryReadNamedValue(context, node, keywords))
+			if(TryReadKeyword(context, node, keywords))
 				node.Flags |= 0x10000;
 			else
 				ReportInvalidValue(context, node, lineInfo, errorHandler);

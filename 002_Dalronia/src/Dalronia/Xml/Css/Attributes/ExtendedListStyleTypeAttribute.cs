@@ -1,5 +1,9 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     using Dalronia.Collections;
     using Dalronia.Xml.Styles;
     using System;
@@ -9,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// Extended list marker styles. Every constant equals the number paired with its keyword in the
     /// map below, and the values run without gaps from 0 to 0x67 (103).
     /// </summary>
-    public class ExtendedListStyleTypeAttribute : CssValueParser, IStyleInheritance
+    public class ExtendedListStyleTypeAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
     {
         /// <summary>
         /// The constants mix decimal and hex literals. Only the values matter, and they must stay
@@ -123,7 +127,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Pairs are read as value first, then keyword. Adding a style needs both a constant above
         /// and a pair here with the same number, or the constant will never be produced by parsing.
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(new object[] { 
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(new object[] { 
             0, "inherit", 1, "normal", 2, "none", 3, "box", 4, "check", 5, "circle", 6, "diamond", 7, "disc", 8, "hyphen", 9, "square", 
             10, "armenian", 11, "cjk-ideographic", 12, "ethiopic-numeric", 13, "georgian", 14, "hebrew", 15, "japanese-formal", 0x10, "japanese-informal", 0x11, "lower-armenian", 0x12, "lower-roman", 0x13, "simp-chinese-formal", 
             20, "simp-chinese-informal", 0x15, "syriac", 0x16, "tamil", 0x17, "trad-chinese-formal", 0x18, "trad-chinese-informal", 0x19, "upper-armenian", 0x1a, "upper-roman", 0x1b, "arabic-indic", 0x1c, "binary", 0x1d, 
@@ -148,7 +152,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         public AttributeValue Read(ParseContext text, ref int position, ref int itemIndex, ElementNode node)
         {
-            return CssValueParser.ReadTableValue(text, ref position, ref itemIndex, node, this.keywords);
+            return Dalronia.Xml.Css.Attributes.CssAttributeParser.ReadTableValue(text, ref position, ref itemIndex, node, this.keywords);
         }
 
         /// <summary>
@@ -157,7 +161,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         public override void Parse(ParseContext text, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
-            if (!this.TryReadNamedValue(text, node, this.keywords))
+            if (!this.TryReadKeyword(text, node, this.keywords))
             {
                 this.ReportInvalidValue(text, node, lineInfo, errorHandler);
             }

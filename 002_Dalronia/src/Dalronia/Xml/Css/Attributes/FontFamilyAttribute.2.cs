@@ -1,5 +1,9 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     using Dalronia.Collections;
     using Dalronia.Xml;
     using Dalronia.Xml.Attributes;
@@ -13,7 +17,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// Parses a comma-separated list of font families into a ValueGroup. The generic family
     /// keywords become constants, and every other name is kept as a string.
     /// </summary>
-    public class FontFamilyAttribute : CssValueParser, IStyleInheritance
+    public class FontFamilyAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
     {
         public const int Inherit = 0;
         public const int Serif = 1;
@@ -24,7 +28,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <summary>
         /// "inherit" is not in this map. It is handled first, in Parse, through TryReadInherit.
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(new object[] { 1, "serif", 2, "sans-serif", 3, "cursive", 4, "fantasy", 5, "monospace" });
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(new object[] { 1, "serif", 2, "sans-serif", 3, "cursive", 4, "fantasy", 5, "monospace" });
 
         public FontFamilyAttribute(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag)
         {

@@ -1,13 +1,16 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads font-size as a length or a size keyword; also used as one part of a compound value
     /// through Read.
     /// </summary>
     internal class FontSizeProperty : CssAttributeParser, CompoundReader
     {
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             XxSmall, "xx-small",
             XSmall, "x-small",
@@ -52,7 +55,7 @@ namespace Dalronia.Xml.Css.Attributes
             // has been read.
             if ( !TryReadLength(text, node) && !TryReadKeyword(text, node, keywords))
             {
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
 

@@ -3,8 +3,12 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     // Defines how wide or narrow the glyphs of a font are.
-    public class FontStretch : CssValueParser
+    public class FontStretch : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         /// <summary>
         /// These codes must match the numbers paired with each keyword in the values map below,
@@ -24,7 +28,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int UltraExpanded = 11;
 
         // A set of values that identifies an attribute value.
-        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> values = AttributeName.CreateAttributeMapFromPairs(
+        private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "normal",
             2, "wider",
@@ -46,7 +50,7 @@ namespace Dalronia.Xml.Css.Attributes
         public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
             // Try to read as a value.
-            if (!TryReadNamedValue(context, node, values))
+            if (!TryReadKeyword(context, node, values))
             {
                 // An unmatched keyword is reported and the node is left without the flag set
                 // below.

@@ -3,6 +3,9 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Height is a number, "auto" or "inherit". It is inherited and defaults to "auto".
     /// </summary>
@@ -10,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Inherit = 0;
         public const int Auto = 1;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "auto"
         );
@@ -47,7 +50,7 @@ namespace Dalronia.Xml.Css.Attributes {
             // The number is tried before the keywords, and a value that matches neither is logged.
             if (!TryReadNumber(input, node) && !TryReadKeyword(input, node, keywords))
             {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
     }

@@ -4,7 +4,11 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class LineJoinAttribute : CssValueParser
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	public class LineJoinAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 
@@ -17,7 +21,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// The default is miter, which is 1, and the property is inherited.
 		/// </summary>
-		private readonly StringKeyDictionary<AttributeValue> values = AttributeName.CreateAttributeMapFromPairs(0, "inherit", 1, "miter", 2, "round", 3, "bevel");
+		private readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "miter", 2, "round", 3, "bevel");
 
 		protected override AttributeValue DefaultValue
 		{
@@ -41,9 +45,9 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				HandleUnknownValue(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 		}
 	}

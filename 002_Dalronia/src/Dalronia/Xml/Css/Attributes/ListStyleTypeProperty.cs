@@ -1,5 +1,9 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     using Dalronia.Collections;
     using Dalronia.Xml.Styles;
     using System;
@@ -10,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// The narrower list-style-type set. Its numbers differ from ExtendedListStyleTypeAttribute
     /// (disc is 3 here and 7 there), so values from the two classes must not be mixed.
     /// </summary>
-    public class ListStyleTypeProperty : CssValueParser, IStyleInheritance
+    public class ListStyleTypeProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser, IStyleInheritance
     {
         /// <summary>
         /// No constant uses 1. The numbers go straight from Inherit (0) to None (2).
@@ -36,7 +40,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// The pair order here does not follow the numbers, since lookup is by keyword. Each number
         /// must still match its constant above.
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(new object[] { 0, "inherit", 2, "none", 4, "circle", 3, "disc", 5, "square", 11, "armenian", 10, "georgian", 8, "lower-roman", 9, "upper-roman", 
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(new object[] { 0, "inherit", 2, "none", 4, "circle", 3, "disc", 5, "square", 11, "armenian", 10, "georgian", 8, "lower-roman", 9, "upper-roman", 
             6, "decimal", 7, "decimal-leading-zero", 13, "lower-alpha", 0x10, "lower-greek", 12, "lower-latin", 15, "upper-alpha", 14, "upper-latin"
          });
 
@@ -48,12 +52,12 @@ namespace Dalronia.Xml.Css.Attributes
 
         public AttributeValue Read(ParseContext text, ref int position, ref int itemIndex, ElementNode node)
         {
-            return CssValueParser.ReadTableValue(text, ref position, ref itemIndex, node, this.keywords);
+            return Dalronia.Xml.Css.Attributes.CssAttributeParser.ReadTableValue(text, ref position, ref itemIndex, node, this.keywords);
         }
 
         public override void Parse(ParseContext text, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
-            if (!this.TryReadNamedValue(text, node, this.keywords))
+            if (!this.TryReadKeyword(text, node, this.keywords))
             {
                 this.ReportInvalidValue(text, node, lineInfo, errorHandler);
             }

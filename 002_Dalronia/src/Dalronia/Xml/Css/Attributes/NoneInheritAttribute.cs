@@ -4,13 +4,16 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-	public class NoneInheritAttribute : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	public class NoneInheritAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 		public const int None = 1;
 
 		private readonly StringKeyDictionary<IAttribute> values =
-			AttributeName.CreateAttributeMapFromPairs( Inherit, "inherit",
+			AttributeFactory.CreateAttributeMap( Inherit, "inherit",
 				None, "none" );
 
 		public NoneInheritAttribute( Tag owner, Tag tag )
@@ -28,8 +31,8 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public override void Parse( ParseContext node, ElementNode element, System.Xml.IXmlLineInfo li, ErrorHandler errors )
 		{
-			if ( !TryReadNamedValue( node, element, values ) && !TryReadColor( node, element, CssColorTable.Colors ) )
-				ParseFallback( node, element, li, errors );
+			if ( !TryReadKeyword( node, element, values ) && !TryReadColorComplete( node, element, CssColorTable.Colors ) )
+				ReportInvalidValue( node, element, li, errors );
 		}
 	}
 }

@@ -4,11 +4,15 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Page-break keywords. A valid value also sets flag 32 on the element; the constants match the
     /// map codes.
     /// </summary>
-    public class PageBreakAttribute : CssValueParser
+    public class PageBreakAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Auto = 1;
@@ -17,7 +21,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Left = 4;
         public const int Right = 5;
 
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateMap(0, "inherit", 1, "auto", 2, "always", 3, "avoid", 4, "left", 5, "right");
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto", 2, "always", 3, "avoid", 4, "left", 5, "right");
 
         public PageBreakAttribute(Tag name, Tag parentName) : base(name, parentName)
         {
@@ -27,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // An invalid value returns before ApplyFlags, so the flag is set only for an accepted
             // keyword.
-            if (!TryReadNamedValue(context, element, keywords))
+            if (!TryReadKeyword(context, element, keywords))
             {
                 ReportInvalidValue(context, element, lineInfo, errors);
                 return;

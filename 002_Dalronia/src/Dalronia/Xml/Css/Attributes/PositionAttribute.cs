@@ -1,5 +1,9 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     using Dalronia.Collections;
     using Dalronia.Xml.Styles;
 
@@ -7,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// Parses the position keywords. Each constant must equal the number paired with its keyword in
     /// the map below.
     /// </summary>
-    public class PositionAttribute : CssValueParser
+    public class PositionAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Static = 1;
@@ -15,7 +19,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int Absolute = 3;
         public const int Fixed = 4;
         private readonly AttributeValue defaultValue;
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(new object[] { 0, "inherit", 1, "static", 2, "relative", 3, "absolute", 4, "fixed" });
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(new object[] { 0, "inherit", 1, "static", 2, "relative", 3, "absolute", 4, "fixed" });
 
         public PositionAttribute(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag)
         {
@@ -26,7 +30,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         public override void Parse(ParseContext text, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
-            if (this.TryReadNamedValue(text, node, this.keywords))
+            if (this.TryReadKeyword(text, node, this.keywords))
             {
                 // The flag is set only after a successful parse. A rejected value reports an error
                 // and leaves node.Depth unchanged.

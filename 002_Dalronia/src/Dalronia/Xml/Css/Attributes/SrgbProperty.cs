@@ -5,13 +5,16 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class SrgbProperty : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+    public class SrgbProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Auto = 1;
         public const int SRgb = 2;
 
-        private readonly StringKeyDictionary<IAttribute> colorAdjustAttributes = AttributeName.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<IAttribute> colorAdjustAttributes = AttributeFactory.CreateAttributeMap(
         Inherit, "inherit",
         Auto, "auto",
         SRgb, "sRGB");
@@ -23,8 +26,8 @@ namespace Dalronia.Xml.Css.Attributes
             // The order is keywords, then url(...), then any identifier. "sRGB" is matched through
             // the table, so an identifier with the same spelling never reaches the identifier
             // branch.
-            if (!TryReadNamedValue(l, theState, colorAdjustAttributes) && !TryReadUrl(l, theState) && !TryReadIdentifier(l, theState))
-                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+            if (!TryReadKeyword(l, theState, colorAdjustAttributes) && !TryReadUriOrData(l, theState) && !TryReadIdentifier(l, theState))
+                ReportInvalidValue(l, theState, lineInfo, tagLocker);
         }
     }
 }

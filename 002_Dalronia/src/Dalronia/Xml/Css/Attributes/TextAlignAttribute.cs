@@ -1,14 +1,16 @@
 namespace Dalronia.Xml.Css.Attributes{
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 using Dalronia;
 using Dalronia.Collections;
-using Dalronia.Common;
 using System.Xml;
 using System.Xml.Serialization;
 using Xml;
 using Dalronia.Core;
-using Dalronia.Xml.Tags;
 
-	public class TextAlignAttribute: CssValueParser{
+	public class TextAlignAttribute: Dalronia.Xml.Css.Attributes.CssAttributeParser{
 		public const int Inherit = 0;
 		public const int Relative = 1;
 		public const int Start = 2;
@@ -17,7 +19,7 @@ using Dalronia.Xml.Tags;
 		public const int Justify = 5;
 		public const int Size = 6;
 
-		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(
+		private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
 			0, "inherit", 
 			1, "relative", 
 			2, "start", 
@@ -31,7 +33,7 @@ using Dalronia.Xml.Tags;
 		}
 
 		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler){
-			if(!TryReadNamedValue(context, node, keywords)){
+			if(!TryReadKeyword(context, node, keywords)){
 				ReportInvalidValue(context, node, lineInfo, errorHandler);
 			}
 		}

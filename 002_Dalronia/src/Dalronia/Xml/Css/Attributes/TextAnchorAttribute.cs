@@ -5,16 +5,19 @@ using Dalronia.Xml.Attributes;
 
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// Text anchor keyword; inherited and defaulting to start. It has no inherit keyword.
 	/// </summary>
-	public class TextAnchorAttribute : CssValueParser {
+	public class TextAnchorAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser {
 
 		public const int Start = 1;
 		public const int Middle = 2;
 		public const int End = 3;
 
-		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> keywords = AttributeName.CreateMap(
+		private readonly Dalronia.Collections.StringKeyDictionary<PairsAttribute> keywords = AttributeFactory.CreateAttributeMap(
 			Start, "start", Middle, "middle", End, "end");
 
 		public TextAnchorAttribute(Tag tag, Tag groupTag)
@@ -28,10 +31,10 @@ namespace Dalronia.Xml.Css.Attributes {
 		public override bool Inherited { get { return true; } }
 
 		public override void Parse(ParseContext value, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler) {
-			if (TryReadNamedValue(value, node, keywords))
+			if (TryReadKeyword(value, node, keywords))
 				return;
 
-			ReportError(value, node, lineInfo, errorHandler);
+			ReportInvalidValue(value, node, lineInfo, errorHandler);
 		}
 	}
 }

@@ -4,6 +4,9 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Text anchor keywords. The property is inherited and defaults to the start keyword.
 	/// </summary>
@@ -13,8 +16,8 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int Middle = 2;
 		public const int End = 3;
 
-		private readonly KeywordMap<ValueAttribute> keywords =
-			PropertyName.CreateKeywords(Start, "start", Middle, "middle", End, "end");
+		private readonly StringKeyDictionary<ValueAttribute> keywords =
+			AttributeFactory.CreateAttributeMap(Start, "start", Middle, "middle", End, "end");
 
 		public TextAnchorProperty(Tag ownerTag, Tag valueTag)
 				: base(ownerTag, valueTag)
@@ -37,7 +40,7 @@ namespace Dalronia.Xml.Css.Attributes
 	
 		public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadKeyword(input, node, keywords)) ReportInvalid(input, node, lineInfo, tree);
+			if (!TryReadKeyword(input, node, keywords)) ReportInvalidValue(input, node, lineInfo, tree);
 		}
 	}
 }

@@ -3,6 +3,9 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Text effect keywords. Any value outside the list is logged.
     /// </summary>
@@ -13,7 +16,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Emboss = 3;
         public const int Outline = 4;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "none",
             2, "engrave",
@@ -35,7 +38,7 @@ namespace Dalronia.Xml.Css.Attributes {
         ///необходимо выводить сообщения об ошибках.</param>
         public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree log) {
             if (!TryReadKeyword(input, node, keywords)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
     }

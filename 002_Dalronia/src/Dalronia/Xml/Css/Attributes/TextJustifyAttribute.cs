@@ -4,10 +4,14 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Text justification keywords; the constants match the codes passed to CreateMap.
     /// </summary>
-    public class TextJustifyAttribute : CssValueParser
+    public class TextJustifyAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Auto = 1;
@@ -18,7 +22,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int InterCluster = 6;
         public const int Kashida = 7;
 
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateMap(0, "inherit", 1, "auto", 2, "inter-word", 3, "newspaper", 4, "inter-ideograph", 5, "distribute", 6, "inter-cluster", 7, "kashida");
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "auto", 2, "inter-word", 3, "newspaper", 4, "inter-ideograph", 5, "distribute", 6, "inter-cluster", 7, "kashida");
 
         internal TextJustifyAttribute(Tag name, Tag parentName) : base(name, parentName)
         {
@@ -27,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes
         public override void Parse(ParseContext context, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler errors)
         {
             // Only keywords are valid; anything else is reported and no value is stored.
-            if (!TryReadNamedValue(context, element, keywords))
+            if (!TryReadKeyword(context, element, keywords))
             {
                 ReportInvalidValue(context, element, lineInfo, errors);
             }

@@ -5,10 +5,14 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// The CSS white-space keywords map to codes 0 to 5; the default is normal, which is 1.
 	/// </summary>
-	public class WhiteSpaceAttribute2 : CssValueParser
+	public class WhiteSpaceAttribute2 : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0;
 		public const int Normal = 1;
@@ -19,7 +23,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		private readonly AttributeValue defaultValue;
 
-		private readonly StringKeyDictionary<AttributeValue> values = AttributeName.CreateAttributeMapFromPairs(new object[]
+		private readonly StringKeyDictionary<AttributeValue> values = AttributeFactory.CreateAttributeMap(new object[]
 		{
 			0,
 			"inherit",
@@ -52,9 +56,9 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
-				HandleUnknownValue(context, node, lineInfo, tree);
+				ReportInvalidValue(context, node, lineInfo, tree);
 			}
 			else
 			{

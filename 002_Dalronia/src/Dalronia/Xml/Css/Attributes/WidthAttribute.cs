@@ -3,6 +3,9 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Width takes "inherit", "auto" or a number. As a compound reader it can also be read as part
     /// of a longer value.
@@ -11,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public const int Inherit = 0;
         public const int Auto = 1;
 
-        private readonly KeywordMap<AttributeValue> keywords = PropertyName.CreateKeywords(
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "auto"
         );
@@ -32,7 +35,7 @@ namespace Dalronia.Xml.Css.Attributes {
             // Keywords are tried before numbers, so "auto" is stored as a keyword and not as a
             // failed number.
             if (!TryReadKeyword(input, node, keywords) && !TryReadNumber(input, node)) {
-                ReportError(input, node, lineInfo, log);
+                ReportInvalidValue(input, node, lineInfo, log);
             }
         }
 

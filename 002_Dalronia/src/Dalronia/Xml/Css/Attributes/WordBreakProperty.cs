@@ -5,7 +5,10 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
-    public class WordBreakProperty : CssValueParser
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+    public class WordBreakProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int Normal = 1;
@@ -15,7 +18,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Keyword table for this property; any other text falls through to the unknown-or-invalid
         /// handler.
         /// </summary>
-        private readonly StringKeyDictionary<IAttribute> wordBreakAttributes = AttributeName.CreateAttributeMapFromPairs(
+        private readonly StringKeyDictionary<IAttribute> wordBreakAttributes = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             Normal, "normal",
             BreakWord, "break-word"
@@ -28,8 +31,8 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         public override void Parse(ParseContext l, ElementNode theState, IXmlLineInfo lineInfo, ErrorHandler tagLocker)
         {
-            if (!TryReadNamedValue(l, theState, wordBreakAttributes))
-                ParseUnknownOrInvalidValue(l, theState, lineInfo, tagLocker);
+            if (!TryReadKeyword(l, theState, wordBreakAttributes))
+                ReportInvalidValue(l, theState, lineInfo, tagLocker);
         }
     }
 }

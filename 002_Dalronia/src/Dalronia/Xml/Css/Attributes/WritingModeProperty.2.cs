@@ -1,5 +1,9 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ErrorHandler = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
     using Dalronia.Collections;
     using Dalronia.Xml.Attributes;
     using Dalronia.Xml.Styles;
@@ -10,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// Parses writing-mode keywords only. There is no default override and no flag, so a rejected
     /// value only reports an error.
     /// </summary>
-    public class WritingModeProperty : CssValueParser
+    public class WritingModeProperty : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Inherit = 0;
         public const int LrTb = 1;
@@ -26,7 +30,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Numbers run from 0 to 9 in the same order as the constants above. The two must change
         /// together.
         /// </summary>
-        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeName.CreateAttributeMapFromPairs(new object[] { 0, "inherit", 1, "lr-tb", 2, "rl-tb", 3, "tb-rl", 4, "tb-lr", 5, "bt-lr", 6, "bt-rl", 7, "lr", 8, "rl", 9, "tb" });
+        private readonly StringKeyDictionary<AttributeValue> keywords = AttributeFactory.CreateAttributeMap(new object[] { 0, "inherit", 1, "lr-tb", 2, "rl-tb", 3, "tb-rl", 4, "tb-lr", 5, "bt-lr", 6, "bt-rl", 7, "lr", 8, "rl", 9, "tb" });
 
         internal WritingModeProperty(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag)
         {
@@ -34,7 +38,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         public override void Parse(ParseContext text, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
-            if (!this.TryReadNamedValue(text, node, this.keywords))
+            if (!this.TryReadKeyword(text, node, this.keywords))
             {
                 this.ReportInvalidValue(text, node, lineInfo, errorHandler);
             }

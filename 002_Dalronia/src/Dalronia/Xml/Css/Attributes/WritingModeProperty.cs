@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     /*
      *  writing-mode = writing-mode | inherit 
 
@@ -9,8 +12,8 @@ namespace Dalronia.Xml.Css.Attributes
 
     internal class WritingModeProperty : CssAttributeParser
     {
-        private readonly Dalronia.Collections.KeywordMap<n1CC6Attribute>
-            keywords = PropertyName.n34D4(
+        private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
+            keywords = AttributeFactory.CreateAttributeMap(
             Inherit, "inherit",
             LrTb, "lr-tb",
             RlTb, "rl-tb",
@@ -41,7 +44,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // Text outside the ten keywords goes to n34D6.
             if (!TryReadKeyword(text, node, keywords))
-                n34D6(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
         }
     }
 }

@@ -6,6 +6,10 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Role attribute. A keyword value is tried first, then a generic value, then an expression;
     /// input matching none of these raises a parse warning.

@@ -3,6 +3,7 @@ using Dalronia.Xml;
 using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
   /// <summary>
   /// Scope keywords; Inherit is 0 so that it differs from every concrete scope.
   /// </summary>
@@ -15,7 +16,7 @@ namespace Dalronia.Xml.Layout.Attributes {
     public const int Any = 5;
 
     readonly StringKeyDictionary<AttributeValue> values
-      = AttributeFactory.CreateAttributeMapFromPairs(Inherit, "inherit", Only, "only", First, "first", Last, "last", Rest, "rest", Any, "any");
+      = AttributeFactory.CreateAttributeMap(Inherit, "inherit", Only, "only", First, "first", Last, "last", Rest, "rest", Any, "any");
 
     internal ScopeAttribute(Tag namespaceName, Tag localName) : base(namespaceName, localName) {
       // "any" is the default, so an absent attribute applies to every scope.
@@ -23,7 +24,7 @@ namespace Dalronia.Xml.Layout.Attributes {
     }
 
     public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree) {
-      if (!TryReadNamedValue(context, node, values))
+      if (!TryReadKeyword(context, node, values))
         ReportInvalidValue(context, node, lineInfo, tree);
     }
   }

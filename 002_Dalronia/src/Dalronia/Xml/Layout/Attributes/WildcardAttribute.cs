@@ -12,6 +12,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// For VML dashStyle attribute
 	/// </summary>
@@ -23,7 +24,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		/// <summary>
 		/// Keywords of the attribute.
 		/// </summary>
-		private readonly StringKeyDictionary<AttributeItem> keywords = AttributeFactory.CreateAttributeMapFromPairs(1,"any");
+		private readonly StringKeyDictionary<AttributeItem> keywords = AttributeFactory.CreateAttributeMap(1,"any");
 
 		/// <summary>
 		/// Create instance.
@@ -74,7 +75,7 @@ namespace Dalronia.Xml.Layout.Attributes
 					owner.Attributes[this] = list;
 					return;
 				}
-				ReportInvalid(source, owner, lineInfo, tree);
+				ReportInvalidValue(source, owner, lineInfo, tree);
 			}
 		}
 	}

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using System.Xml;
 	using Dalronia.Collections;
 	using Dalronia.Xml.Attributes;
@@ -39,7 +40,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 		/// </summary>
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}

@@ -2,6 +2,7 @@ using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes2 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	internal class OpacityValueAttribute : StyleAttributeBase {
 		internal OpacityValueAttribute( Tag primaryTag, Tag secondaryTag ) : base( primaryTag, secondaryTag ) {}
 
@@ -14,7 +15,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
 			} else {
 				if ( TryReadNumber( context, node ) ) {
 				} else {
-					ReportUnknownValue( context, node, lineInfo, tree );
+					ReportInvalidValue( context, node, lineInfo, tree );
 				}
 			}
 		}

@@ -2,10 +2,11 @@ using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Keyword values for math font style; each name maps to the constant with the same number.
     /// </summary>
-    public class FontStyleAttribute : Dalronia.Xml.Css.Attributes.CssValueParser {
+    public class FontStyleAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser {
         public const int Normal = 1;
         public const int Bold = 2;
         public const int Italic = 3;
@@ -28,7 +29,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         private readonly StringKeyDictionary<AttributeValue>
         values =
                 AttributeFactory.
-                CreateAttributeMapFromPairs(1,
+                CreateAttributeMap(1,
                         "normal", 2,
                         "bold", 3,
                         "italic", 4,
@@ -49,7 +50,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         }
 
         public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree settings) {
-            if (!TryReadNamedValue(context, node, values)) {
+            if (!TryReadKeyword(context, node, values)) {
                 ReportInvalidValue(context, node, lineInfo, settings);
             }
         }
@@ -66,7 +67,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
     /// <summary>
     /// Three keyword alignment; there is no inherit value.
     /// </summary>
-    public class AlignmentAttribute : Dalronia.Xml.Css.Attributes.CssValueParser {
+    public class AlignmentAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser {
         public const int Center = 1;
         public const int Left = 2;
         public const int Right = 3;
@@ -74,7 +75,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         private readonly StringKeyDictionary<AttributeValue>
         values =
                 AttributeFactory.
-                CreateAttributeMapFromPairs(1,
+                CreateAttributeMap(1,
                         "center", 2,
                         "left", 3,
                         "right");
@@ -84,7 +85,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         }
 
         public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree settings) {
-            if (!TryReadNamedValue(context, node, values)) {
+            if (!TryReadKeyword(context, node, values)) {
                 ReportInvalidValue(context, node, lineInfo, settings);
             }
         }

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
 	using System.Xml;
 	using Dalronia.Collections;
 	using Dalronia.Xml.Attributes;
@@ -8,7 +9,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 	/// <summary>
 	/// Keyword attribute with codes 1 to 4. Left is the default.
 	/// </summary>
-	public class GroupAlignAttributeType : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class GroupAlignAttributeType : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Left = 1;
 		public const int Right = 2;
@@ -31,7 +32,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (!TryReadNamedValue(context, node, values))
+			if (!TryReadKeyword(context, node, values))
 			{
 				ReportInvalidValue(context, node, lineInfo, tree);
 			}
@@ -48,7 +49,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 	/// <summary>
 	/// Value is a list of true and false keywords, read by ReadTableList.
 	/// </summary>
-	public class AlignmentScopeAttributeType : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class AlignmentScopeAttributeType : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int False = 1;
 		public const int True = 2;
@@ -68,9 +69,9 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			int position = 0;
-			ListValue value = ReadTableList(context, ref position, node, values);
+			ListValue value = ReadKeyedList(context, ref position, node, values);
 			// Any content after the list makes the whole value invalid.
-			if ((value != null) && (!context.HasTrailingContent(ref position)))
+			if ((value != null) && (!context.SkipWhitespace(ref position)))
 			{
 				node.Attributes[this] = value;
 				return;
@@ -78,7 +79,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 			ReportInvalidValue(context, node, lineInfo, tree);
 		}
 	}
-	internal class WidthAttributeType : Dalronia.Xml.Css.Attributes.CssValueParser
+	internal class WidthAttributeType : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int LengthValue = 1;
 		public const int Auto = 2;
@@ -98,7 +99,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		{
 			// A number is tried before the keyword. Only "auto" is a keyword, and it is also the
 			// default.
-			if (TryReadNumber(context, node) || TryReadNamedValue(context, node, values))
+			if (TryReadNumber(context, node) || TryReadKeyword(context, node, values))
 			{
 				return;
 			}
