@@ -2,7 +2,7 @@ using ValueResolver = Dalronia.Xml.AttributeParser;
 using PropertyIds = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System.Collections;
 using Dalronia.Xml.n00D4;

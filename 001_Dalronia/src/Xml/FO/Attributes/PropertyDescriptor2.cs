@@ -1,4 +1,4 @@
-using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using Dalronia.Xml.n00D4;
 
 namespace Dalronia.Xml.FO.Attributes

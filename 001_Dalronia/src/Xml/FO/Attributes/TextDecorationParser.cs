@@ -1,7 +1,7 @@
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
-using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Core;
 using Dalronia.Xml.n00D4;

@@ -1,5 +1,5 @@
 using IResolveContext = Dalronia.Xml.IContext;
-using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using System;
 using System.Collections.Generic;

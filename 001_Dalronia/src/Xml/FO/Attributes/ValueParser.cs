@@ -1,7 +1,7 @@
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
-using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using AttributeName = Dalronia.Xml.PropertyName;
 using Dalronia.Xml.n00D4;
 using Dalronia.Xml.FO.Attributes;

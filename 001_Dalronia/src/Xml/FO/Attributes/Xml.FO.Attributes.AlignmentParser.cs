@@ -1,5 +1,5 @@
 using ImageMarker = Dalronia.Xml.INamedAttribute;
-using IPropertyValue = Dalronia.Xml.IAttributeValue;
+using IPropertyValue = Dalronia.Xml.FO.IAttributeValue;
 namespace Dalronia.Xml.FO.Attributes
 {
 	using Dalronia.Xml;

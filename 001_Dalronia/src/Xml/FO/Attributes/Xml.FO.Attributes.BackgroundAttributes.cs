@@ -1,5 +1,5 @@
 using FoTextAttribute = Dalronia.Xml.IStringAttribute;
-using IPropertyValue = Dalronia.Xml.IAttributeValue;
+using IPropertyValue = Dalronia.Xml.FO.IAttributeValue;
 namespace Dalronia.Xml.FO.Attributes
 {
 	using System.Collections;

@@ -1,4 +1,4 @@
-using IPropertyValue = Dalronia.Xml.IAttributeValue;
+using IPropertyValue = Dalronia.Xml.FO.IAttributeValue;
 namespace Dalronia.Xml.FO.Attributes
 {
 	using Dalronia.Xml;

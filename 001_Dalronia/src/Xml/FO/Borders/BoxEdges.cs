@@ -1,4 +1,4 @@
-using FoAttribute = Dalronia.Xml.IAttributeValue;
+using FoAttribute = Dalronia.Xml.FO.IAttributeValue;
 using ResolveContext = Dalronia.Xml.IContext;
 namespace Dalronia.Xml.FO.Borders
 {

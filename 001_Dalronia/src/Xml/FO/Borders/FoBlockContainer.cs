@@ -1,5 +1,5 @@
 using ResolveContext = Dalronia.Xml.IContext;
-using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using System;
 using Dalronia.Xml.FO.Formatting;
 using Dalronia.Xml.n00D4;

@@ -1,4 +1,4 @@
-using FoAttribute = Dalronia.Xml.IAttributeValue;
+using FoAttribute = Dalronia.Xml.FO.IAttributeValue;
 using IPropertySource = Dalronia.Xml.IContext;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;

@@ -1,6 +1,6 @@
 using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using SourceInfo = Dalronia.Xml.FO.ErrorLocation;
-using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   using System;
   using System.Collections;

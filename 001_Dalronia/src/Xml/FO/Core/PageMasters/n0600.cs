@@ -1,4 +1,4 @@
-using FoAttribute = Dalronia.Xml.IAttributeValue;
+using FoAttribute = Dalronia.Xml.FO.IAttributeValue;
 using SourceInfo = Dalronia.Xml.FO.ErrorLocation;
 namespace Dalronia.Xml.FO.Core.PageMasters {
 using System;

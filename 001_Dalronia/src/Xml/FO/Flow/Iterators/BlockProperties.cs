@@ -1,6 +1,6 @@
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ExpressionFunction = Dalronia.Xml.AttributeFunction;
-using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Flow.Iterators
 {

@@ -1,4 +1,4 @@
-using FoAttribute = Dalronia.Xml.IAttributeValue;
+using FoAttribute = Dalronia.Xml.FO.IAttributeValue;
 using FormatResult = Dalronia.Xml.FO.Flow.Iterators.BreakFlag;
 using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;

@@ -1,5 +1,5 @@
 using FoTextAttribute = Dalronia.Xml.IStringAttribute;
-using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using ElementName = Dalronia.Xml.PropertyName;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;

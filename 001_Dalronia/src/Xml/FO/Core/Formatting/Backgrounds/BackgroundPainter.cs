@@ -1,5 +1,5 @@
 using RgbColor = Dalronia.Drawing.Colors.RgbColor;
-using FoAttribute = Dalronia.Xml.IAttributeValue;
+using FoAttribute = Dalronia.Xml.FO.IAttributeValue;
 using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using System;
 
