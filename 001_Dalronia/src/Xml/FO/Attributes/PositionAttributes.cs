@@ -1,3 +1,4 @@
+using AttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;
 using AttributeStore = Dalronia.Xml.IAttributeCollection;
 using AttributeName = Dalronia.Xml.PropertyName;

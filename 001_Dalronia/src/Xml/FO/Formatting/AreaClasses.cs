@@ -1,3 +1,4 @@
+using AreaRegistry = Dalronia.Xml.NameTable;
 using Area = Dalronia.Xml.PropertyName;
 using System;
 

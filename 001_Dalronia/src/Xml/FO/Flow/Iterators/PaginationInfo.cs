@@ -1,3 +1,4 @@
+using AreaRegistry = Dalronia.Xml.NameTable;
 using KeywordAttribute = Dalronia.Xml.IStringAttribute;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
