@@ -1,3 +1,4 @@
+using ValueList = Dalronia.Xml.CompositeExpression;
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using PropertyIds = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using AttributeNameTable = Dalronia.Xml.NameTable;

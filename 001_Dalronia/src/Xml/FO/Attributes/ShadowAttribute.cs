@@ -1,3 +1,4 @@
+using ValueList = Dalronia.Xml.CompositeExpression;
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using AttributeNameTable = Dalronia.Xml.NameTable;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;

@@ -1,3 +1,4 @@
+using ValueList = Dalronia.Xml.CompositeExpression;
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ErrorFactory = Dalronia.Xml.FO.ErrorLocation;

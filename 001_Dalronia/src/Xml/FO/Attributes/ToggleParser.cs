@@ -1,3 +1,4 @@
+using ValueList = Dalronia.Xml.CompositeExpression;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ExpressionFunction = Dalronia.Xml.AttributeFunction;
 using AttributeNameTable = Dalronia.Xml.NameTable;

@@ -1,3 +1,4 @@
+using EnumAttribute = Dalronia.Xml.FO.IAttributeValue;
 namespace Dalronia.Xml.FO.Borders
 {
 using System;

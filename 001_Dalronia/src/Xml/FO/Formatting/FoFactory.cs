@@ -1,3 +1,4 @@
+using ContentNode = Dalronia.Xml.IDocumentElement;
 using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using ElementName = Dalronia.Xml.PropertyName;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;

@@ -1,3 +1,6 @@
+using IPageMasterReference = Dalronia.Xml.FO.Core.PageMasters.IStepSource;
+using LayoutConfig = Dalronia.Xml.FO.Formatting.FoOptions;
+using MasterReference = Dalronia.Xml.INamedAttribute;
 using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using SourceInfo = Dalronia.Xml.FO.ErrorLocation;
 using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;

@@ -1,3 +1,4 @@
+using IPageMasterReference = Dalronia.Xml.FO.Core.PageMasters.IStepSource;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using Dalronia.Xml.FO.Formatting;
 using Dalronia.Xml.FO.Flow.Iterators;

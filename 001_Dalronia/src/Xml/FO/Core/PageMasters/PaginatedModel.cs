@@ -1,3 +1,4 @@
+using IPageMasterReference = Dalronia.Xml.FO.Core.PageMasters.IStepSource;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;

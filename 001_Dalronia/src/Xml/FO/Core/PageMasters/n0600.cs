@@ -1,3 +1,5 @@
+using LayoutConfig = Dalronia.Xml.FO.Formatting.FoOptions;
+using MasterReference = Dalronia.Xml.INamedAttribute;
 using FoAttribute = Dalronia.Xml.FO.IAttributeValue;
 using SourceInfo = Dalronia.Xml.FO.ErrorLocation;
 namespace Dalronia.Xml.FO.Core.PageMasters {

@@ -1,3 +1,4 @@
+using PropertyAttribute = Dalronia.Xml.FO.IAttributeValue;
 using KeywordAttribute = Dalronia.Xml.IStringAttribute;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
