@@ -1,3 +1,5 @@
+using PropertyAttribute = Dalronia.Xml.FO.IAttributeValue;
+using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;

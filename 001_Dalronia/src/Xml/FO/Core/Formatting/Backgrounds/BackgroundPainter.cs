@@ -1,4 +1,5 @@
-using FoAttribute = Dalronia.Xml.IAttributeValue;
+using RgbColor = Dalronia.Drawing.Colors.RgbColor;
+using FoAttribute = Dalronia.Xml.FO.IAttributeValue;
 using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using System;
 
