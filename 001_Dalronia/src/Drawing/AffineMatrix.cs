@@ -504,10 +504,10 @@ namespace Dalronia.Drawing
 			// Only the two stored corners are mapped; after rotation or shear the result is not
 			// the bounding box of the rotated rectangle.
 			return new Dalronia.Core.Rectangle2(
-				this.M11 * rect.n0176 + this.M21 * rect.n0177 + this.OffsetX,
-				this.M12 * rect.n0176 + this.M22 * rect.n0177 + this.OffsetY,
-				this.M11 * rect.n0178 + this.M21 * rect.n0179 + this.OffsetX,
-				this.M12 * rect.n0178 + this.M22 * rect.n0179 + this.OffsetY
+				this.M11 * rect.Left + this.M21 * rect.Bottom + this.OffsetX,
+				this.M12 * rect.Left + this.M22 * rect.Bottom + this.OffsetY,
+				this.M11 * rect.Right + this.M21 * rect.Top + this.OffsetX,
+				this.M12 * rect.Right + this.M22 * rect.Top + this.OffsetY
 				);
 		}
 
@@ -516,10 +516,10 @@ namespace Dalronia.Drawing
 		{
 			// Quadrilateral is updated in place as a copy; the caller's value changes only through
 			// the return value.
-			TransformPoint(ref quad.n0176, ref quad.n0177, this.elements);
-			TransformPoint(ref quad.n0178, ref quad.n0179, this.elements);
-			TransformPoint(ref quad.n017A, ref quad.n017B, this.elements);
-			TransformPoint(ref quad.n027C, ref quad.n027D, this.elements);
+			TransformPoint(ref quad.X1, ref quad.Y1, this.elements);
+			TransformPoint(ref quad.X2, ref quad.Y2, this.elements);
+			TransformPoint(ref quad.X3, ref quad.Y3, this.elements);
+			TransformPoint(ref quad.X4, ref quad.Y4, this.elements);
 			return quad;
 		}
 

@@ -29,7 +29,7 @@ namespace Dalronia.Drawing.Document
             ParentElement = parent;
             ContentLevel = level;
             // The flag is true for every parent that is not a PageBase.
-            CurrentState = parent.Document.CreatePenStyle(!(parent is PageBase));
+            CurrentState = parent.Document.CreateStrokeStyle(!(parent is PageBase));
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace Dalronia.Drawing.Document
             }
             else
             {
-                ParentElement.Document.Report.Warnings.Add(new Dalronia.Core.Error("Invalid LoadGS - stack is empty.", "Drawing", "LoadGS"));
+                ParentElement.Document.Context.Warnings.Add(new Dalronia.Core.Error("Invalid LoadGS - stack is empty.", "Drawing", "LoadGS"));
             }
             return this;
         }

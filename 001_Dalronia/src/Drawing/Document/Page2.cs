@@ -219,9 +219,9 @@ namespace Dalronia.Drawing.Document
             // parent.
             PageVisit.PageVisitEnumerator enumerator = new PageVisit.PageVisitEnumerator();
             enumerator.state.Current = this;
-            enumerator.state.Matrix = new AffineMatrix();
+            enumerator.state.Transform = new AffineMatrix();
             enumerator.state.Items = new Stack();
-            enumerator.state.Parent = null;
+            enumerator.state.Visit = null;
             enumerator.state.Page = this;
             return enumerator;
         }

@@ -11,12 +11,12 @@ namespace Dalronia.Drawing.Document {
         private readonly Dalronia.Drawing.Document.Bookmark context = new Dalronia.Drawing.Document.Bookmark();
 
         /// <summary>
-        /// The section registers itself in the document's n0CCE list, which DocumentMerger walks in
+        /// The section registers itself in the document's PlacedDocs list, which DocumentMerger walks in
         /// this order for bookmarks, metadata and attachments.
         /// </summary>
         internal DocumentSection(DocumentContext document) {
             this.document = document;
-            document.n0CCE.Add(this);
+            document.PlacedDocs.Add(this);
         }
 
         public DocumentContext Document {get{
@@ -63,12 +63,12 @@ namespace Dalronia.Drawing.Document {
             private readonly OutlineLevel level = new OutlineLevel();
 
             /// <summary>
-            /// The view belongs to the page document's n0DC7 node and starts with an identity
+            /// The view belongs to the page document's DefaultPlacedDoc node and starts with an identity
             /// layout and level 0.
             /// </summary>
             public DocumentPage(Dalronia.Drawing.Document.Page2 page) {
                 this.destination = page;
-                this.node = page.Document.n0DC7;
+                this.node = page.Document.DefaultPlacedDoc;
                 this.layout = new Dalronia.Drawing.AffineMatrix();
             }
 
@@ -81,7 +81,7 @@ namespace Dalronia.Drawing.Document {
                 }
             }
             public Dalronia.Core.Rectangle2 Bounds {get{
-                    return this.destination.n0078;
+                    return this.destination.Bounds;
                 }
             }
             public Dalronia.Drawing.AffineMatrix Layout {get{
@@ -101,10 +101,10 @@ namespace Dalronia.Drawing.Document {
                 }
             }
             /// <summary>
-            /// Comes from the page's n013A, the same value AnchorPosition sorts on first.
+            /// Comes from the page's PageNumber, the same value AnchorPosition sorts on first.
             /// </summary>
             public int ZOrder {get{
-                    return this.destination.n013A;
+                    return this.destination.PageNumber;
                 }
             }
             /// <summary>
@@ -481,11 +481,11 @@ namespace Dalronia.Drawing.Document {
                 }
             }
             public int Order {get{
-                    return this.view.Renderer.n013A;
+                    return this.view.Renderer.PageNumber;
                 }
             }
             /// <summary>
-            /// Sorts by the page's n013A, then by Top ascending, then by Left, Right and Bottom
+            /// Sorts by the page's PageNumber, then by Top ascending, then by Left, Right and Bottom
             /// descending (the operands are swapped). Two positions that tie on all of these
             /// compare equal.
             /// </summary>
@@ -543,9 +543,9 @@ namespace Dalronia.Drawing.Document {
             private System.Collections.SortedList positions;
 
             public AnchorCollection(Dalronia.Drawing.Document.NamedAnchor anchor) {
-                // The sort order comes from the owning document's n005D comparer, not from
+                // The sort order comes from the owning document's Settings comparer, not from
                 // AnchorPosition.CompareTo.
-                this.positions = new System.Collections.SortedList(anchor.Document.Document.n005D.Comparer);
+                this.positions = new System.Collections.SortedList(anchor.Document.Document.Settings.Comparer);
             }
             public int Count {get{
                     return this.positions.Count;
@@ -644,14 +644,14 @@ namespace Dalronia.Drawing.Document {
             }
         }
         /// <summary>
-        /// Pages with a non-negative n013A take the anchor directly. Other pages are expanded
+        /// Pages with a non-negative PageNumber take the anchor directly. Other pages are expanded
         /// through their Positions, and each level applies its own transform to the area before
         /// recursing, so nested placements compose their transforms.
         /// </summary>
         private void AddPositions(Dalronia.Drawing.Document.PageVisit visit, Dalronia.Core.Quadrilateral area, Dalronia.Drawing.Document.NamedAnchor anchor) {
             area = visit.Transform.Transform(area);
-            if ((visit.TargetPage.n013A > -1)) {
-                anchor.Positions.Add(visit.TargetPage.n0DC7, area.n0A62());
+            if ((visit.TargetPage.PageNumber > -1)) {
+                anchor.Positions.Add(visit.TargetPage.DefaultLayer, area.GetBounds());
                 return ;
             }
             foreach (Dalronia.Drawing.Document.PageVisit p in visit.TargetPage.Positions) {
@@ -659,15 +659,15 @@ namespace Dalronia.Drawing.Document {
             }
         }
         /// <summary>
-        /// Rebuilds an anchor under the document's n0DC7 node with a unique name, flattening
+        /// Rebuilds an anchor under the document's DefaultPlacedDoc node with a unique name, flattening
         /// positions through nested pages as AddPositions does. Only the first position in sort
         /// order is reported in the single returned location.
         /// </summary>
         public virtual Dalronia.Drawing.Document.PageLocation[] MergeAnchors(Dalronia.Drawing.Document.NamedAnchor anchor) {
-            Dalronia.Drawing.Document.NamedAnchor newReference = new Dalronia.Drawing.Document.NamedAnchor(anchor.Document.Document.n0DC7, this.GetName(anchor.Name, anchor.Document));
+            Dalronia.Drawing.Document.NamedAnchor newReference = new Dalronia.Drawing.Document.NamedAnchor(anchor.Document.Document.DefaultPlacedDoc, this.GetName(anchor.Name, anchor.Document));
             foreach (Dalronia.Drawing.Document.NamedAnchor.AnchorPosition pos in anchor.Positions) {
-                if ((pos.Context.Renderer.n013A > -1)) {
-                    newReference.Positions.Add(pos.Context.Renderer.n0DC7, pos.Position);
+                if ((pos.Context.Renderer.PageNumber > -1)) {
+                    newReference.Positions.Add(pos.Context.Renderer.DefaultLayer, pos.Position);
                     continue;
                 }
                 foreach (Dalronia.Drawing.Document.PageVisit child in pos.Context.Renderer.Positions) {
@@ -692,7 +692,7 @@ namespace Dalronia.Drawing.Document {
             // Counts sections that have at least one bookmark; this decides flat versus grouped
             // output.
             int Total = 0;
-            foreach (Dalronia.Drawing.Document.IDocumentNode n in document.n0CCE) {
+            foreach (Dalronia.Drawing.Document.IDocumentNode n in document.PlacedDocs) {
                 if (((n.Context != null) 
                             && ((n.Context.Items != null) 
                             && (n.Context.Items.Count > 0)))) {
@@ -702,7 +702,7 @@ namespace Dalronia.Drawing.Document {
             Dalronia.Drawing.Document.Bookmark result = new Dalronia.Drawing.Document.Bookmark();
             result.Items = new System.Collections.ArrayList();
             if ((Total == 1)) {
-                foreach (Dalronia.Drawing.Document.IDocumentNode n in document.n0CCE) {
+                foreach (Dalronia.Drawing.Document.IDocumentNode n in document.PlacedDocs) {
                     if ((((n.Name != null) 
                                 && (n.Name.Length > 0)) 
                                 && ((n.Context != null) 
@@ -715,7 +715,7 @@ namespace Dalronia.Drawing.Document {
                 }
                 return result;
             }
-            foreach (Dalronia.Drawing.Document.IDocumentNode n in document.n0CCE) {
+            foreach (Dalronia.Drawing.Document.IDocumentNode n in document.PlacedDocs) {
                 if ((((n.Name != null) 
                             && (n.Name.Length > 0)) 
                             && ((n.Context != null) 
@@ -762,12 +762,12 @@ namespace Dalronia.Drawing.Document {
             return result;
         }
         /// <summary>
-        /// When two sections share a metadata key, the first section in n0CCE order wins and later
+        /// When two sections share a metadata key, the first section in PlacedDocs order wins and later
         /// values are ignored.
         /// </summary>
         public virtual System.Collections.IDictionary MergeMetadata(Dalronia.Drawing.Document.DocumentContext document) {
             Hashtable r = new Hashtable();
-            foreach (Dalronia.Drawing.Document.IDocumentNode d in document.n0CCE) {
+            foreach (Dalronia.Drawing.Document.IDocumentNode d in document.PlacedDocs) {
                 if ((d.Attributes != null)) {
                     foreach (System.Collections.DictionaryEntry en in d.Attributes) {
                         if (!r.ContainsKey(en.Key)) {
@@ -783,7 +783,7 @@ namespace Dalronia.Drawing.Document {
         /// </summary>
         public virtual System.Collections.IList MergeAttachments(Dalronia.Drawing.Document.DocumentContext document) {
             System.Collections.ArrayList result = new System.Collections.ArrayList();
-            foreach (Dalronia.Drawing.Document.IDocumentNode d in document.n0CCE) {
+            foreach (Dalronia.Drawing.Document.IDocumentNode d in document.PlacedDocs) {
                 if ((d.Children != null)) {
                     result.AddRange(d.Children);
                 }
@@ -809,11 +809,11 @@ namespace Dalronia.Drawing.Document {
             this.level = level;
             // The stack is cloned so that later pushes on this visit do not change dest's own
             // stack.
-            this.ancestors = dest.n014E.Clone() as System.Collections.Stack;
+            this.ancestors = dest.stateStack.Clone() as System.Collections.Stack;
         }
     
         /// <summary>
-        /// A root visit: identity transform, level 0, and the page's n0DC7 node as the only
+        /// A root visit: identity transform, level 0, and the page's DefaultLayer node as the only
         /// ancestor.
         /// </summary>
         internal PageVisit(Dalronia.Drawing.Document.Page2 dest) {
@@ -821,7 +821,7 @@ namespace Dalronia.Drawing.Document {
             transform = new Dalronia.Drawing.AffineMatrix();
             level = new Dalronia.Drawing.Document.OutlineLevel();
             ancestors = new System.Collections.Stack();
-            ancestors.Push(dest.n0DC7);
+            ancestors.Push(dest.DefaultLayer);
         }
         public PageVisit(Dalronia.Drawing.Document.Page2 dest, Dalronia.Drawing.AffineMatrix transform, Dalronia.Drawing.Document.OutlineLevel level, System.Collections.Stack ancestors) {
             this.page = dest;
@@ -869,7 +869,7 @@ namespace Dalronia.Drawing.Document {
             }
             public bool MoveNext() {
                 if ((inner == null)) {
-                    inner = state.Current.n0EAC.GetEnumerator();
+                    inner = state.Current.Entries.GetEnumerator();
                 }
                 if ((child != null)) {
                     if (!child.MoveNext()) {
@@ -935,7 +935,7 @@ namespace Dalronia.Drawing.Document {
         protected bool hasFont = false;
         protected double fontSize = 0;
         protected bool hasFontSize = false;
-        protected Dalronia.Drawing.Document.PageFlags fill = null;
+        protected Dalronia.Drawing.Document.PageFlags fill = Dalronia.Drawing.Document.PageFlags.None;
         protected bool hasFill = false;
         protected double rise = 0;
         protected bool hasRise = false;

@@ -154,6 +154,12 @@ namespace Dalronia.Drawing.Fonts
             get {return style;}
             set {style = value;}
         }
+        FontStyle IFont.Style
+        {
+            // IFont counts Italic as 1 and Bold as 2; System.Drawing counts Bold as 1 and Italic as 2.
+            get {return (FontStyle)((((int)style & 1) << 1) | (((int)style & 2) >> 1));}
+            set {style = (System.Drawing.FontStyle)((((int)value & 1) << 1) | (((int)value & 2) >> 1));}
+        }
         public ushort UnitsPerEm
         {
             // Units per em scale with weight, so a weight of 1.5 on a 1000-unit font reports 1500.
