@@ -680,9 +680,15 @@ namespace Dalronia.Drawing.Document
             return this;
         }
 
-        public virtual ContentContext SetTextRise(double leading)
+        public virtual ContentContext SetLeading(double leading)
         {
-            CurrentState.Text.Rise = leading;
+            CurrentState.Text.Leading = leading;
+            return this;
+        }
+
+        public virtual ContentContext SetTextRise(double rise)
+        {
+            CurrentState.Text.Rise = rise;
             return this;
         }
 

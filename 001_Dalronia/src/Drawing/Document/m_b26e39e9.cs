@@ -939,6 +939,7 @@ namespace Dalronia.Drawing.Document {
         protected bool hasFill = false;
         protected double rise = 0;
         protected bool hasRise = false;
+        protected double leading = 0;
         protected Dalronia.Drawing.AffineMatrix matrix = null;
 
         public TextState() {
@@ -959,14 +960,15 @@ namespace Dalronia.Drawing.Document {
             this.hasFont = source.hasFont;
             this.FontSize = source.FontSize;
             this.hasFontSize = source.hasFontSize;
-            this.WordSpacing = source.WordSpacing;
-            this.hasScale = source.hasScale;
             this.CharSpacing = source.CharSpacing;
+            this.hasScale = source.hasScale;
+            this.WordSpacing = source.WordSpacing;
             this.hasSpacing = source.hasSpacing;
             this.RenderMode = source.RenderMode;
             this.hasFill = source.hasFill;
             this.Rise = source.Rise;
             this.hasRise = source.hasRise;
+            this.Leading = source.Leading;
             this.HorizontalScale = source.HorizontalScale;
             this.hasOffset = source.hasOffset;
             // The matrix is cloned so that the two states can be transformed independently. The
@@ -985,7 +987,7 @@ namespace Dalronia.Drawing.Document {
                 this.matrix = value;
             }
         }
-        public double CharSpacing {get{
+        public double WordSpacing {get{
                 return this.spacing;
             }set{
                 this.spacing = value;
@@ -996,20 +998,20 @@ namespace Dalronia.Drawing.Document {
         /// Setting a Has flag directly lets a value be marked unset without changing the stored
         /// value.
         /// </summary>
-        public virtual bool CharSpacingSet {get{
+        public virtual bool WordSpacingSet {get{
                 return this.hasSpacing;
             }set{
                 this.hasSpacing = value;
             }
         }
-        public double WordSpacing {get{
+        public double CharSpacing {get{
                 return this.scale;
             }set{
                 this.scale = value;
                 this.hasScale = true;
             }
         }
-        public virtual bool WordSpacingSet {get{
+        public virtual bool CharSpacingSet {get{
                 return this.hasScale;
             }set{
                 this.hasScale = value;
@@ -1072,6 +1074,15 @@ namespace Dalronia.Drawing.Document {
             }set{
                 this.rise = value;
                 this.hasRise = true;
+            }
+        }
+        /// <summary>
+        /// Text leading, the distance between baselines that a move to the next line uses.
+        /// </summary>
+        public double Leading {get{
+                return this.leading;
+            }set{
+                this.leading = value;
             }
         }
         public virtual bool RiseSet {get{

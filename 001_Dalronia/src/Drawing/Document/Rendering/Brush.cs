@@ -344,7 +344,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                                         // off-center start gives a focal point inside the circle.
                                         Point2D focus = brushTransform.Transform(new Dalronia.Core.Point2D(geometry.Start.n0170, geometry.Start.n0171));
 
-                                        path.AddEllipse((float)(center.n0170 - circle.n00E1), (float)(center.n0171 - circle.n00E1), (float)(2 * circle.n00E1), (float)(2 * circle.n00E1));
+                                        path.AddEllipse((float)(center.n0170 - circle.Radius), (float)(center.n0171 - circle.Radius), (float)(2 * circle.Radius), (float)(2 * circle.Radius));
                                         path.CloseFigure();
 
                                         PathData pathData = path.PathData;
@@ -490,9 +490,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 {
                         // The flags are set together before the owner and the matrix are taken
                         // from the style.
-                        n0F8B = n0F8C = true;
+                        ShowFlag = PrintFlag = true;
 
-                        n0F8D = style.Owner;
+                        ParentFilter = style.Owner;
 
                         nodeKind = kind;
 

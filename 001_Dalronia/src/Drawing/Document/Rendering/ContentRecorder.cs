@@ -58,7 +58,7 @@ namespace Dalronia.Drawing.Document.Rendering {
 		protected override void Dispose(bool disposing) {
 			// Guard against double disposal. Recorded elements may own GDI+ resources and are
 			// released before the base class cleans up.
-			if (!Disposed) {
+			if (!disposed) {
 				if (disposing) {
 					foreach (ElementBase item in Commands) {
 						item.Dispose();
@@ -94,7 +94,7 @@ namespace Dalronia.Drawing.Document.Rendering {
 			if (StateStack.Count > 0) {
 				CurrentState = (PenStyle)StateStack.Pop();				
 			} else {
-				Renderer.Document.Context.Warnings.Add(new Core.Error("Invalid LoadGS - stack is empty.", "Drawing", "LoadGS"));
+				Parent.Document.Context.Warnings.Add(new Core.Error("Invalid LoadGS - stack is empty.", "Drawing", "LoadGS"));
 			}
 
 			// The Restore node is appended even when the stack was empty, so the recording mirrors
@@ -105,9 +105,9 @@ namespace Dalronia.Drawing.Document.Rendering {
 		//--------------------------------------------------------------------------
 		public override ContentWriter ApplyState(PenStyle style) {
 			SetFont(style.Text.Font, style.Text.FontSize);
-			SetCharSpacing(style.Text.CharSpacing);
+			SetCharacterSpacing(style.Text.CharSpacing);
 			SetWordSpacing(style.Text.WordSpacing);
-			SetHorizontalScaling(style.Text.HorizontalScaling);
+			SetHorizontalScale(style.Text.HorizontalScale);
 			SetLeading(style.Text.Leading);
 			SetTextRise(style.Text.Rise);
 			// Fill and stroke are swapped here, and the two setters below swap them again, so

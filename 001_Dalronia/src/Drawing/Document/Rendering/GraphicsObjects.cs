@@ -27,7 +27,7 @@ namespace Dalronia.Drawing.Document.Rendering
         /// </summary>
         public PathElement(GraphicsPath path, StrokeStyle stroke)
         {
-            displayable = printable = true;
+            ShowFlag = PrintFlag = true;
             options = PageFlags.Left;
             pen = stroke;
             this.path = path;
@@ -38,8 +38,8 @@ namespace Dalronia.Drawing.Document.Rendering
 
         public PathElement(GraphicsPath path, PageFlags flags, StrokeStyle stroke, Paint fill, IVisibilityRule rule)
         {
-            displayable = printable = true;
-            visibilityRule = rule;
+            ShowFlag = PrintFlag = true;
+            ParentFilter = rule;
             options = flags;
             this.path = path;
             pen = stroke;
@@ -55,9 +55,9 @@ namespace Dalronia.Drawing.Document.Rendering
         /// </summary>
         public PathElement(PathStyle style, PageFlags flags)
         {
-            displayable = printable = true;
+            ShowFlag = PrintFlag = true;
             options = flags;
-            visibilityRule = style.Owner;
+            ParentFilter = style.Owner;
             path = style.Path;
             style.Path = null;
             if ((flags & PageFlags.Left) != 0)
@@ -116,11 +116,11 @@ namespace Dalronia.Drawing.Document.Rendering
 
         #region void Dispose(bool disposing)
         /// <summary>
-        /// The path is always disposed; pen and brush may be null when their flag bit was not set.
+        /// The path is always Disposed; pen and brush may be null when their flag bit was not set.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (!disposed)
+            if (!Disposed)
             {
                 if (disposing)
                 {
@@ -262,19 +262,19 @@ namespace Dalronia.Drawing.Document.Rendering
 
         public TextElement(PathStyle style, string text, ContentRecorder recorder)
         {
-            displayable = printable = true;
+            ShowFlag = PrintFlag = true;
             content = text;
             format = recorder;
-            visibilityRule = style.Owner;
+            ParentFilter = style.Owner;
             textState = style.Text.Clone();
             // The style transform is appended to the cloned text matrix, so the text matrix
             // applies first and the style transform after it.
             textState.Matrix.Multiply(style.Transform, AffineMatrix.MatrixOrder2.Append);
-            if ((textState.Fill & PageFlags.Horizontal) != 0)
+            if ((textState.RenderMode & PageFlags.Horizontal) != 0)
             {
                 brush = style.Brush;
             }
-            if ((textState.Fill & PageFlags.Left) != 0)
+            if ((textState.RenderMode & PageFlags.Left) != 0)
             {
                 // This pen wraps the style's pen without cloning it, so disposing this element
                 // disposes that shared pen too.
@@ -362,7 +362,7 @@ namespace Dalronia.Drawing.Document.Rendering
         #region void Dispose(bool disposing)
         protected override void Dispose(bool disposing)
         {
-            if (!disposed)
+            if (!Disposed)
             {
                 if (disposing)
                 {
@@ -400,7 +400,7 @@ namespace Dalronia.Drawing.Document.Rendering
                     AffineMatrix transform = AffineMatrix.Multiply(textState.GetScaledMatrix(scale), matrix);
                     System.Drawing.Drawing2D.Matrix saved = graphics.Transform;
                     System.Drawing.Drawing2D.Matrix scaled = (System.Drawing.Drawing2D.Matrix)transform;
-                    // Assigning Transform copies the matrix, so the temporary can be disposed
+                    // Assigning Transform copies the matrix, so the temporary can be Disposed
                     // right away; the saved matrix is restored afterwards.
                     graphics.Transform = scaled;
                     scaled.Dispose();
@@ -432,13 +432,13 @@ namespace Dalronia.Drawing.Document.Rendering
                 {
                     // Only the Right fill bit draws text; stroke-only text produces no output
                     // here.
-                    if ((textState.Fill & PageFlags.Right) != 0)
+                    if ((textState.RenderMode & PageFlags.Right) != 0)
                     {
                         // Three layouts: whole string at once, words split at spaces when only
                         // Spacing is set, or one glyph at a time when Scale is set.
-                        if (textState.Scale == 0)
+                        if (textState.CharSpacing == 0)
                         {
-                            if (textState.Spacing == 0)
+                            if (textState.WordSpacing == 0)
                             {
                                 double width = 0;
                                 foreach (char ch in content)
@@ -471,11 +471,11 @@ namespace Dalronia.Drawing.Document.Rendering
                                             // Spacing is in text space, so dividing by the font
                                             // size turns it into the glyph units of the 1-unit
                                             // font.
-                                            position.Y += glyph.Height + textState.Spacing / textState.FontSize;
+                                            position.Y += glyph.Height + textState.WordSpacing / textState.FontSize;
                                         }
                                         else
                                         {
-                                            position.X += glyph.Width + textState.Spacing / textState.FontSize;
+                                            position.X += glyph.Width + textState.WordSpacing / textState.FontSize;
                                         }
                                         // Spaces are never drawn; the next word starts after the
                                         // space and its spacing.
@@ -515,11 +515,11 @@ namespace Dalronia.Drawing.Document.Rendering
                                     {
                                         // Spaces get both word spacing and character spacing added
                                         // to their advance.
-                                        position.Y += glyph.Height + (textState.Spacing + textState.Scale) / textState.FontSize;
+                                        position.Y += glyph.Height + (textState.WordSpacing + textState.CharSpacing) / textState.FontSize;
                                     }
                                     else
                                     {
-                                        position.X += glyph.Width + (textState.Spacing + textState.Scale) / textState.FontSize;
+                                        position.X += glyph.Width + (textState.WordSpacing + textState.CharSpacing) / textState.FontSize;
                                     }
                                     start = position;
                                 }
@@ -527,11 +527,11 @@ namespace Dalronia.Drawing.Document.Rendering
                                 {
                                     if (textState.Font.IsFixedPitch)
                                     {
-                                        position.Y += glyph.Height + textState.Scale / textState.FontSize;
+                                        position.Y += glyph.Height + textState.CharSpacing / textState.FontSize;
                                     }
                                     else
                                     {
-                                        position.X += glyph.Width + textState.Scale / textState.FontSize;
+                                        position.X += glyph.Width + textState.CharSpacing / textState.FontSize;
                                     }
                                     // Each glyph is stretched to its own advance including the
                                     // extra spacing.

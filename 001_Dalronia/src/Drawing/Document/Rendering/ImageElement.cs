@@ -18,10 +18,10 @@ namespace Dalronia.Drawing.Document.Rendering
 
 		public ImageElement( System.Drawing.Image image, Dalronia.Core.Rectangle2 position, Dalronia.Drawing.Document.Content.IVisibilityRule rule )
 		{
-			visibleOnScreen = visibleInPrint = true;
+			ShowFlag = PrintFlag = true;
 			this.image = image;
 			this.position = position;
-			visibilityRule = rule;
+			ParentFilter = rule;
 		}
 
 		public System.Drawing.Image Image

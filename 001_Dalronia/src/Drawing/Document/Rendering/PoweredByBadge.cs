@@ -289,9 +289,9 @@ namespace Dalronia.Drawing.Document.Rendering {
 			// These are the extremes of the logo outline in design units. They are transformed
 			// with the same matrix, so the link area matches the drawn logo.
 			Core.Rectangle2 rect = new Core.Rectangle2(213.04785, 417.52783, 453.6001, 324.50391);
-			Destination link = new Destination(LinkOwner, new TransformMatrix(ax, 0, 0, ay, bx, by).Transform(new Core.Quadrilateral(rect)), new OutlineLevel());
+			Destination link = new Destination(DefaultLayer, new TransformMatrix(ax, 0, 0, ay, bx, by).Transform(new Core.Quadrilateral(rect)), new OutlineLevel());
 			link.Attributes.Add("URI", "http://www.vendor.example/");
-			LinkOwner.Links.Add(link);
+			DefaultLayer.Elements.Add(link);
 
 			double pageWidth = Bounds.Width;
 			double boxWidth;
@@ -318,16 +318,16 @@ namespace Dalronia.Drawing.Document.Rendering {
 			badge.SaveState();
 
 			bool substituted = false;
-			// The second argument is the character code passed to FindFont. Substitution may
+			// The second argument is the character code passed to GetFont. Substitution may
 			// return a font other than Arial.
-			Drawing.Fonts.IFont font = Document.Resources.FindFont(new ArialFontSource(), 97, false, ref substituted);
+			Drawing.Fonts.IFont font = Document.Resources.GetFont(new ArialFontSource(), 97, false, ref substituted);
 			badge.SetFont(font, textSize);
-			badge.MoveTextTo(textX, textY);
+			badge.MoveTextPosition(textX, textY);
 			badge.SetFillColor((Colors.RgbColor)System.Drawing.Color.Black);
 			badge.ShowText("Produced by ");
 			badge.SetFillColor((Colors.RgbColor)System.Drawing.Color.FromArgb(102, 0, 0));
 			badge.SetStrokeColor((Colors.RgbColor)System.Drawing.Color.FromArgb(102, 0, 0));
-			badge.MoveTextTo(brandX, textY);
+			badge.MoveTextPosition(brandX, textY);
 			badge.ShowText("Dalronia Xml2PDF");
 			badge.SetLineWidth(textSize/20);
 			badge.MoveTo(brandX, underlineY)
@@ -335,9 +335,9 @@ namespace Dalronia.Drawing.Document.Rendering {
 				.PaintPath(ShapeOptions.Stroke);
 
 			Core.Rectangle2 rect2 = new Core.Rectangle2(linkX, linkY, linkX+underlineLength, linkY+boxHeight);
-			Destination link2 = new Destination(LinkOwner, new Core.Quadrilateral(rect2), new OutlineLevel());
+			Destination link2 = new Destination(DefaultLayer, new Core.Quadrilateral(rect2), new OutlineLevel());
 			link2.Attributes.Add("URI", "http://www.vendor.example/");
-			LinkOwner.Links.Add(link2);
+			DefaultLayer.Elements.Add(link2);
 			
 			badge.RestoreState();
 			
@@ -349,7 +349,7 @@ namespace Dalronia.Drawing.Document.Rendering {
 			if (Core.FloatBounds.IsEvaluation()) {
 				BuildBadge();
 			}
-			foreach (ContentRecorder page in Writers.Values) {
+			foreach (ContentRecorder page in levels.Values) {
 				page.Render(graphics, transform, flags);
 			}
 			if (Core.FloatBounds.IsEvaluation()) {
@@ -370,9 +370,9 @@ namespace Dalronia.Drawing.Document.Rendering {
 			// copied.
 			TiffGroup group = page as TiffGroup;
 			if (group != null) {
-				foreach (ContentRecorder source in group.Recorders) {
+				foreach (ContentRecorder source in group.LevelValues) {
 					ContentRecorder recorder;
-					recorder = (ContentRecorder)this[Page2.CombineLevel(source, level)];
+					recorder = (ContentRecorder)this[ResolveLevel(source, level)];
 					// The Begin and End calls bracket the insertion of the element into that
 					// recorder.
 					recorder.Begin();

@@ -18,6 +18,7 @@ using Dalronia.Drawing.Document.Content;
 
 namespace Dalronia.Drawing.Document.Rendering
 {
+	using Graphics = System.Drawing.Graphics;
 using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <summary>
 	/// Document context that renders each laid-out page to a GDI+ bitmap and writes it as an image;
@@ -59,7 +60,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public override PageBase AddPage( Rectangle2 bounds )
 		{
 			PageBase page = new PoweredByBadge( this, pages.Count, bounds );
-			pages.Add( page );
+			pageList.Add( page );
 			return page;
 		}
 
@@ -86,7 +87,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public override Page2 CreatePage( Rectangle2 bounds )
 		{
 			Page2 group = new TiffGroup( this, bounds );
-			this.groups.Add( group );
+			this.pageObjects.Add( group );
 			return group;
 		}
 
@@ -107,12 +108,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			if( formatName == null )
 				return;
 
-			// Physical page counts must be marked before CompleteLayout so that layout can use the
+			// Physical page counts must be marked before FlushDeferred so that layout can use the
 			// final page total.
-			foreach( PageOutput output in this.outputs )
+			foreach( PageOutput output in this.sources )
 				output.MarkPhysicalPageCount();
 						
-			CompleteLayout( true );			
+			FlushDeferred( true );			
 						
 			// Only TIFF is written to a stream; any other format name finishes layout and writes
 			// nothing.
@@ -207,10 +208,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			// out.png, out1.png, out2.png.
 			string file = path.Substring( 0, path.Length - info.Extension.Length );
 
-			foreach( PageOutput output in this.outputs )
+			foreach( PageOutput output in this.sources )
 				output.MarkPhysicalPageCount();
 						
-			CompleteLayout( true );
+			FlushDeferred( true );
 
 			switch( this.formatName )
 			{
@@ -377,7 +378,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		
 		public DocumentContext Load( string fileName )
 		{
-			DocumentContext result = FormatRegistry.Create( fileName, progress, configuration );
+			DocumentContext result = FormatRegistry.Create( fileName, Context, Defaults );
 			return result;
 		}
 		
@@ -387,17 +388,17 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		public void CollectNamedItems( IViewer viewer, bool showFirst )
 		{
-			foreach( PageOutput output in this.outputs )
+			foreach( PageOutput output in this.sources )
 				output.MarkPhysicalPageCount();
 						
-			CompleteLayout( true );
+			FlushDeferred( true );
 			
 			System.Collections.Hashtable table = new System.Collections.Hashtable();
-			foreach( IDocumentNode node in nodes )
+			foreach( IDocumentNode node in placedDocs )
 			{
 				foreach( NamedAnchor anchor in node.Properties.Values )
 				{
-					PageLocation[] locations = merger.MergeAnchors( anchor );
+					PageLocation[] locations = options.MergeAnchors( anchor );
 					foreach( PageLocation location in locations )
 						table[ location.Name ] = location;
 				}
@@ -484,10 +485,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		public void Save( string fileName, int pageNr, double dpiX, double dpiY )
 		{	
-			foreach( PageOutput output in this.outputs )
+			foreach( PageOutput output in this.sources )
 				output.MarkPhysicalPageCount();
 						
-			CompleteLayout( true );
+			FlushDeferred( true );
 			
 			if( pageNr != -1 )
 			{

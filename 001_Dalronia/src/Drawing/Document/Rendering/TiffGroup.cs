@@ -14,12 +14,12 @@ namespace Dalronia.Drawing.Document.Rendering
 		public TiffGroup( TiffDocument document, Dalronia.Core.Rectangle2 bounds ) : base( document, bounds )
 		{
 			// Starts writing into the recorder for a default outline level.
-			currentWriter = this[ new OutlineLevel() ];
+			Writer = this[ new OutlineLevel() ];
 		}
 		
 		public void Render( System.Drawing.Graphics graphics, AffineMatrix matrix, VisibilityOptions options )
 		{			
-			foreach( ContentRecorder pattern in writers.Values )				
+			foreach( ContentRecorder pattern in levels.Values )				
 				pattern.Render( graphics, matrix, options );
 		}
 		
@@ -39,9 +39,9 @@ namespace Dalronia.Drawing.Document.Rendering
 			TiffGroup group = source as TiffGroup;
 			if( group != null )
 			{
-				foreach( ContentRecorder recorder in group.Recorders )
+				foreach( ContentRecorder recorder in group.LevelValues )
 				{
-					ContentRecorder target = this[ LevelOf( recorder, level ) ] as ContentRecorder;
+					ContentRecorder target = this[ ResolveLevel( recorder, level ) ] as ContentRecorder;
 					target.Begin();
 					target.AddCommand( new TransformedElement( target.State, recorder, target ) );
 					target.End();

@@ -19,9 +19,9 @@ namespace Dalronia.Drawing.Document.Rendering
 
 		public TransformedElement( PathStyle style, ContentRecorder source, ContentRecorder recorder )
 		{
-			visibleOnScreen = visibleInPrint = true;
+			ShowFlag = PrintFlag = true;
 			target = source;
-			visibilityRule = style.Owner;
+			ParentFilter = style.Owner;
 			transform = style.Transform.Clone();
 			// Applies a vertical flip for each recorder's page height, so content from a page of
 			// another height lands in the right place.
