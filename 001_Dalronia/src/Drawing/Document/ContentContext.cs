@@ -70,7 +70,7 @@ namespace Dalronia.Drawing.Document
             }
             else
             {
-                ParentElement.Document.Context.Warnings.Add(new Dalronia.Core.Error("Invalid LoadGS - stack is empty.", "Drawing", "LoadGS"));
+                ParentElement.Document.Tracker.Warnings.Add(new Dalronia.Core.Error("Invalid LoadGS - stack is empty.", "Drawing", "LoadGS"));
             }
             return this;
         }

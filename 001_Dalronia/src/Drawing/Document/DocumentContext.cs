@@ -216,7 +216,7 @@ namespace Dalronia.Drawing.Document
             }
         }
 
-        public Dalronia.Core.ConfigNode Defaults
+        public Dalronia.Core.ConfigNode Config
         {
             get
             {
@@ -224,7 +224,7 @@ namespace Dalronia.Drawing.Document
             }
         }
 
-        public virtual ProgressTracker Context
+        public virtual ProgressTracker Tracker
         {
             get
             {

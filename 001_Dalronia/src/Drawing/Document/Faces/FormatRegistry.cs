@@ -32,13 +32,13 @@ namespace Dalronia.Drawing.Document.Faces
                 /// </summary>
                 public static void RegisterDefaults()
                 {
-                        Register(new TiffDocument.n04D0(BMP, new string[] { ".bmp" }));
-                        Register(new TiffDocument.n04D0(EMF, new string[] { ".emf" }));
-                        Register(new TiffDocument.n04D0(GIF, new string[] { ".gif" }));
-                        Register(new TiffDocument.n04D0(JPEG, new string[] { ".jpeg", ".jpg" }));
-                        Register(new TiffDocument.n04D0(PNG, new string[] { ".png" }));
-                        Register(new TiffDocument.n04D0(TIFF, new string[] { ".tif", ".tiff" }));
-                        Register(new TiffDocument.n04D0(WMF, new string[] { ".wmf" }));
+                        Register(new TiffDocument.TiffDocumentFactory(BMP, new string[] { ".bmp" }));
+                        Register(new TiffDocument.TiffDocumentFactory(EMF, new string[] { ".emf" }));
+                        Register(new TiffDocument.TiffDocumentFactory(GIF, new string[] { ".gif" }));
+                        Register(new TiffDocument.TiffDocumentFactory(JPEG, new string[] { ".jpeg", ".jpg" }));
+                        Register(new TiffDocument.TiffDocumentFactory(PNG, new string[] { ".png" }));
+                        Register(new TiffDocument.TiffDocumentFactory(TIFF, new string[] { ".tif", ".tiff" }));
+                        Register(new TiffDocument.TiffDocumentFactory(WMF, new string[] { ".wmf" }));
                 }
 
                 private static System.Collections.ArrayList factories = new System.Collections.ArrayList();

@@ -80,7 +80,7 @@ namespace Dalronia.Drawing.Document.Faces
             }
             if (stream == null)
             {
-                con.Resources.Tracker.Warnings.Add(new Dalronia.Core.Warning("Cannot open image file.", "PDFP", source.Path));
+                con.Resources.Resolver.Warnings.Add(new Dalronia.Core.Warning("Cannot open image file.", "PDFP", source.Path));
                 return new CrossMarkImage(con, source);
             }
 
@@ -235,7 +235,7 @@ namespace Dalronia.Drawing.Document.Faces
             }
             if (stream == null)
             {
-                con.Resources.Tracker.Warnings.Add(new Dalronia.Core.Warning("Cannot open image file.", "PDFP", source.Path));
+                con.Resources.Resolver.Warnings.Add(new Dalronia.Core.Warning("Cannot open image file.", "PDFP", source.Path));
                 return new CrossMarkImage(con, source);
             }
 

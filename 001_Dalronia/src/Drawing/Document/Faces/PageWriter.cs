@@ -57,10 +57,10 @@ namespace Dalronia.Drawing.Document.Faces
             CurrentDocument.SaveState();
             // Concatenating the inverse of the current matrix resets the state to identity, so
             // only currentContext applies to the page content.
-            CurrentDocument.ConcatMatrix(CurrentDocument.State.Matrix.Invert());
+            CurrentDocument.ConcatMatrix(CurrentDocument.State.Transform.Invert());
             CurrentDocument.ConcatMatrix(currentContext);
             if (currentCanvas != null)
-                CurrentDocument.BeginLayer(currentCanvas);
+                CurrentDocument.BeginOptionalContent(currentCanvas);
 
             // The handle keeps the index of the page just added, so ResumePage can find it again
             // later.
@@ -79,10 +79,10 @@ namespace Dalronia.Drawing.Document.Faces
 
             currentPage[pageStyle].Begin();
             CurrentDocument.SaveState();
-            CurrentDocument.ConcatMatrix(CurrentDocument.State.Matrix.Invert());
+            CurrentDocument.ConcatMatrix(CurrentDocument.State.Transform.Invert());
             CurrentDocument.ConcatMatrix(currentContext);
             if (currentCanvas != null)
-                CurrentDocument.BeginLayer(currentCanvas);
+                CurrentDocument.BeginOptionalContent(currentCanvas);
         }
         
         /// <summary>
@@ -92,7 +92,7 @@ namespace Dalronia.Drawing.Document.Faces
         public override void EndPage(Object handle)
         {
             if (currentCanvas != null)
-                CurrentDocument.EndLayer(currentCanvas);
+                CurrentDocument.EndOptionalContent(currentCanvas);
 
             CurrentDocument.RestoreState();
             CurrentDocument.End();

@@ -169,7 +169,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		public override ProgressTracker Context
+		public override ProgressTracker Tracker
 		{
 			get { return sourceContext; }
 		}

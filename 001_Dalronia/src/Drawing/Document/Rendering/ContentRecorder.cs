@@ -94,7 +94,7 @@ namespace Dalronia.Drawing.Document.Rendering {
 			if (StateStack.Count > 0) {
 				CurrentState = (PenStyle)StateStack.Pop();				
 			} else {
-				Parent.Document.Context.Warnings.Add(new Core.Error("Invalid LoadGS - stack is empty.", "Drawing", "LoadGS"));
+				Parent.Document.Tracker.Warnings.Add(new Core.Error("Invalid LoadGS - stack is empty.", "Drawing", "LoadGS"));
 			}
 
 			// The Restore node is appended even when the stack was empty, so the recording mirrors

@@ -378,7 +378,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		
 		public DocumentContext Load( string fileName )
 		{
-			DocumentContext result = FormatRegistry.Create( fileName, Context, Defaults );
+			DocumentContext result = FormatRegistry.Create( fileName, Tracker, Config );
 			return result;
 		}
 		

@@ -119,7 +119,7 @@ namespace Dalronia.Drawing.Document.Rendering.Images
                 if (currentContext == null) currentContext = new AffineMatrix();
 
                 currentBounds = bounds;
-                owner.canvases.Add(currentPage = owner.Document.CreateCanvas(bounds));
+                owner.canvases.Add(currentPage = owner.Document.CreatePage(bounds));
                 return owner.canvases.Count - 1;
             }
 

@@ -15,7 +15,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 {
                         // A single page with z-order 0 is added here, so the placeholder never has
                         // more than one page.
-                        n0108.Add(new Page(this, 0));
+                        pages.Add(new Page(this, 0));
                 }
 
                 protected override void InitializePage(out Dalronia.Drawing.Document.Page2 destination, out Dalronia.Core.Rectangle2 bounds, out AffineMatrix matrix, out Dalronia.Drawing.Document.OutlineLevel level, out Dalronia.Drawing.Document.Content.IVisibilityRule visibilityRule, Dalronia.Drawing.Document.Image.Page page)
@@ -38,20 +38,20 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                         // The cross arms start 1.2 cells in from each corner and are half a cell
                         // wide, so with 20-unit cells they run from 24 to 76 with a stroke of 10.
                         writer
-                                .n01DC()
-                                        .n01DE(new RgbColor(0, 0, 0))
-                                        .n01F2(1.0)
-                                        .n0079(position)
-                                        .n0182(Dalronia.Drawing.Document.PageFlags.Left)
-                                        .n01DE(new Dalronia.Drawing.Colors.RgbColor(1, 0, 0))
-                                        .n01F2(cellWidth / 2.0)
-                                        .n016F(position.n0176 + 1.2 * cellWidth, position.n0177 + 1.2 * cellHeight)
-                                        .n0172(position.n0178 - 1.2 * cellWidth, position.n0179 - 1.2 * cellHeight)
-                                        .n0182(Dalronia.Drawing.Document.PageFlags.Left)
-                                        .n016F(position.n0176 + 1.2 * cellWidth, position.n0179 - 1.2 * cellHeight)
-                                        .n0172(position.n0178 - 1.2 * cellWidth, position.n0177 + 1.2 * cellHeight)
-                                        .n0182(Dalronia.Drawing.Document.PageFlags.Left)
-                                .n0166();
+                                .SaveState()
+                                        .SetStrokeColor(new RgbColor(0, 0, 0))
+                                        .SetLineWidth(1.0)
+                                        .AddRectangle(position)
+                                        .PaintPath(Dalronia.Drawing.Document.PageFlags.Left)
+                                        .SetStrokeColor(new Dalronia.Drawing.Colors.RgbColor(1, 0, 0))
+                                        .SetLineWidth(cellWidth / 2.0)
+                                        .MoveTo(position.Left + 1.2 * cellWidth, position.Bottom + 1.2 * cellHeight)
+                                        .LineTo(position.Right - 1.2 * cellWidth, position.Top - 1.2 * cellHeight)
+                                        .PaintPath(Dalronia.Drawing.Document.PageFlags.Left)
+                                        .MoveTo(position.Left + 1.2 * cellWidth, position.Top - 1.2 * cellHeight)
+                                        .LineTo(position.Right - 1.2 * cellWidth, position.Bottom + 1.2 * cellHeight)
+                                        .PaintPath(Dalronia.Drawing.Document.PageFlags.Left)
+                                .RestoreState();
                         return true;
                 }
         }

@@ -25,7 +25,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 {
                         // The stream stays open for the life of the image, because GDI+ may read
                         // from it again after FromStream returns.
-                        stream = source.n03B1(document.n0067);
+                        stream = source.OpenStream(document.Tracker);
                         image = System.Drawing.Image.FromStream(stream);
 
                         // Only the first frame is offered as a page, even when the file holds
@@ -34,7 +34,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
                         for (int i = 0; i < pageCount; ++i)
                         {
-                                n0108.Add(new Page(this, i));
+                                pages.Add(new Page(this, i));
                         }
                 }
 
@@ -104,7 +104,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                         // Pages past the frame count draw nothing and report false.
                         if (page.ZOrder < pageCount)
                         {
-                                writer.n01B2(image, position);
+                                writer.DrawImage(image, position);
 
                                 return true;
                         }
