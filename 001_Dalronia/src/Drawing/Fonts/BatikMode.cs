@@ -210,11 +210,11 @@ namespace Dalronia.Drawing.Fonts
 
             // The current line width, rendering mode and stroke color are saved here so they can
             // be restored after the text is drawn.
-            double fontSigma = output.State.LineWidth;
-            if (!output.State.IsLineWidthSet)
+            double fontSigma = output.State.Width;
+            if (!output.State.WidthSet)
                 fontSigma = 1;
-            PageFlags fontRendering = output.State.Text.RenderingMode;
-            if (!output.State.Text.IsRenderingModeSet)
+            PageFlags fontRendering = output.State.Text.RenderMode;
+            if (!output.State.Text.RenderModeSet)
                 fontRendering = PageFlags.Bordered;
 
             Colors.IColor fontStrokeColor = null;
@@ -223,16 +223,16 @@ namespace Dalronia.Drawing.Fonts
             // rounding noise.
             if (Math.Abs(weight - 1) >= 0.01)
             {
-                fontStrokeColor = output.State.StrokeColor;
+                fontStrokeColor = output.State.Stroke;
                 // Stroke width grows with font size, Settings.Size and weight: at fontSize 12,
                 // Size 10, weight 1 it is 2*12*4*10*0.02*1/7, about 2.74.
                 float strokeWidth = (float)(2 * fontSize * 4 * Settings.Size * 0.02 * weight / 7);
                 output.SetLineWidth(strokeWidth);
 
-                output.SetRenderingMode(PageFlags.Left | PageFlags.Right);
+                output.SetTextRenderMode(PageFlags.Left | PageFlags.Right);
                 // The stroke takes the fill color so the outline thickens the glyph without a
                 // visible border.
-                output.SetStrokeColor(output.State.FillColor);
+                output.SetStrokeColor(output.State.Fill);
             }
             
             double skew = 0;
@@ -248,66 +248,66 @@ namespace Dalronia.Drawing.Fonts
                 skew = -skew;
             // A mirrored page matrix (negative determinant) flips the skew so the text still leans
             // the same way on the page.
-            if (output.State.Matrix.Determinant < 0)
+            if (output.State.Transform.Determinant < 0)
                 skew = -skew;
             if (styleDelta != 0)
             {
                 // With a skew, the position goes into the transform's translation and the pen
                 // starts at the origin; the inverse transform below has to undo both.
                 output.MoveTo(0, 0);
-                output.Transform(new AffineMatrix(1, 0, skew, 1, x, y));
+                output.ConcatMatrix(new AffineMatrix(1, 0, skew, 1, x, y));
             }
             else
                 output.MoveTo(x, y);
 
-            double horizontalScaling = output.State.Text.HorizontalScaling;
+            double horizontalScaling = output.State.Text.HorizontalScale;
             if (Math.Abs(1 - widthScale) >= 0.01)
             {
                 // Width scaling multiplies the current horizontal scaling and must be put back
                 // right after ShowText so later text is unaffected.
-                output.SetHorizontalScaling(horizontalScaling * widthScale);
+                output.SetHorizontalScale(horizontalScaling * widthScale);
             }
             output.ShowText(text);
             if (Math.Abs(1 - widthScale) >= 0.01)
             {
-                output.SetHorizontalScaling(horizontalScaling);
+                output.SetHorizontalScale(horizontalScaling);
             }
 
             // The restore happens only when the stroke state was changed, the same test as above.
             if (Math.Abs(weight - 1) >= 0.01)
             {
                 output.SetLineWidth(fontSigma);
-                output.SetRenderingMode(fontRendering);
+                output.SetTextRenderMode(fontRendering);
                 output.SetStrokeColor(fontStrokeColor);
             }
 
             // The skew and the offset are removed with one opposite matrix; the next call in the
             // stream sees the state from before this method.
             if (styleDelta != 0)
-                output.Transform(new AffineMatrix(1, 0, -skew, 1, -x, -y));
+                output.ConcatMatrix(new AffineMatrix(1, 0, -skew, 1, -x, -y));
         }  
         public void WriteGlyphs(double x, double y, Document.ContentWriter output, System.Collections.ArrayList glyphs, System.Collections.ArrayList positions, double fontSize)
         {
             // Same steps as WriteText, but for glyph runs with explicit positions.
             output.SetFont(baseFont, fontSize);
 
-            double fontSigma = output.State.LineWidth;
-            if (!output.State.IsLineWidthSet)
+            double fontSigma = output.State.Width;
+            if (!output.State.WidthSet)
                 fontSigma = 1;
-            PageFlags fontRendering = output.State.Text.RenderingMode;
-            if (!output.State.Text.IsRenderingModeSet)
+            PageFlags fontRendering = output.State.Text.RenderMode;
+            if (!output.State.Text.RenderModeSet)
                 fontRendering = PageFlags.Right;
 
             Colors.IColor fontStrokeColor = null;
 
             if (Math.Abs(weight - 1) >= 0.01)
             {
-                fontStrokeColor = output.State.StrokeColor;
-                output.SetStrokeColor(output.State.FillColor);
+                fontStrokeColor = output.State.Stroke;
+                output.SetStrokeColor(output.State.Fill);
                 float strokeWidth = (float)(2 * fontSize * 4 * Settings.Size * 0.02 * weight / 7);
 
                 output.SetLineWidth(strokeWidth);
-                output.SetRenderingMode(PageFlags.Left | PageFlags.Right);
+                output.SetTextRenderMode(PageFlags.Left | PageFlags.Right);
             }
 
             double skew = 0;
@@ -321,35 +321,35 @@ namespace Dalronia.Drawing.Fonts
 
             if (styleDelta < 0)
                 skew = -skew;
-            if (output.State.Matrix.Determinant < 0)
+            if (output.State.Transform.Determinant < 0)
                 skew = -skew;
             if (styleDelta != 0)
             {
                 output.MoveTo(0, 0);
-                output.Transform(new AffineMatrix(1, 0, skew, 1, x, y));
+                output.ConcatMatrix(new AffineMatrix(1, 0, skew, 1, x, y));
             }
             else
                 output.MoveTo(x, y);
 
-            double horizontalScaling = output.State.Text.HorizontalScaling;
+            double horizontalScaling = output.State.Text.HorizontalScale;
             if (Math.Abs(1 - widthScale) >= 0.01)
-                output.SetHorizontalScaling(horizontalScaling * widthScale);
+                output.SetHorizontalScale(horizontalScaling * widthScale);
 
             output.ShowText(glyphs, positions);
 
             if (Math.Abs(1 - widthScale) >= 0.01)
             {
-                output.SetHorizontalScaling(horizontalScaling);
+                output.SetHorizontalScale(horizontalScaling);
             }
             if (Math.Abs(weight - 1) >= 0.01)
             {
                 output.SetLineWidth(fontSigma);
-                output.SetRenderingMode(fontRendering);
+                output.SetTextRenderMode(fontRendering);
                 output.SetStrokeColor(fontStrokeColor);
             }
 
             if (styleDelta != 0)
-                output.Transform(new AffineMatrix(1, 0, -skew, 1, -x + skew * y, -y));
+                output.ConcatMatrix(new AffineMatrix(1, 0, -skew, 1, -x + skew * y, -y));
         }
         public void Subset(int code)
         {
@@ -452,14 +452,14 @@ namespace Dalronia.Drawing.Fonts
             GlyphMetrics metrics = new GlyphMetrics();
             // Here the scale is treated as a percentage: a scale of 100 leaves values unchanged.
             double factor = scale / 100;
-            metrics.None *= factor;
-            metrics.CapHeight *= factor;
-            metrics.Descender *= factor;
-            metrics.Ascender *= factor;
-            metrics.LineGap *= factor;
-            metrics.XHeight *= factor;
-            metrics.StemH *= factor;
-            metrics.StemV *= factor;
+            metrics.WidthScale *= factor;
+            metrics.HeightScale *= factor;
+            metrics.LeftOffset *= factor;
+            metrics.RightOffset *= factor;
+            metrics.TopOffset *= factor;
+            metrics.BottomOffset *= factor;
+            metrics.HorizontalOffset *= factor;
+            metrics.VerticalOffset *= factor;
             return metrics;
         }
 
@@ -549,7 +549,7 @@ namespace Dalronia.Drawing.Fonts
                 Dalronia.Core.Rectangle2 bbox;
                 if (!expanded)
                 {
-                    bbox = new Dalronia.Core.Rectangle2(baseMetrics.Bounds.X1 * scale / 100, baseMetrics.Bounds.Y1, baseMetrics.Bounds.X2 * scale / 100, baseMetrics.Bounds.Y2);
+                    bbox = new Dalronia.Core.Rectangle2(baseMetrics.Bounds.Left * scale / 100, baseMetrics.Bounds.Bottom, baseMetrics.Bounds.Right * scale / 100, baseMetrics.Bounds.Top);
                 }
                 else
                 {

@@ -24,14 +24,14 @@ namespace Dalronia.Drawing.Fonts2
         {
             // The &= operators can only clear these flags, so a provider that disallows subsetting
             // or embedding overrides the font.
-            font.IsSubset &= provider.AllowSubset;
-            font.IsEmbedded &= provider.AllowEmbed;
+            font.IsSubset &= provider.AllowOverflow;
+            font.IsEmbedded &= provider.ClipToPage;
             bool prototyping = settings.Filled;
             font.Subset(charCode);
             font.IsFixedPitch = fixedPitch;
             if (fixedPitch)
             {
-                provider.RegisterFixedPitchFont(font);
+                provider.RaiseRenderCompleted(font);
             }
             if (prototyping)
             {
@@ -71,7 +71,7 @@ namespace Dalronia.Drawing.Fonts2
 
 				// Weight and width are passed as ratios to the font's own values. For example,
 				// weight 700 on a font with UnitsPerEm 1000 gives 0.7.
-				return new DecoratedFont(font, styleToAlter, (float) stemVDelta / (float) font.UnitsPerEm, capHeightDelta / font.Size, settings);
+				return new DecoratedFont(font, (System.Drawing.FontStyle)((((int)styleToAlter & 1) << 1) | (((int)styleToAlter & 2) >> 1)), (float) stemVDelta / (float) font.UnitsPerEm, capHeightDelta / font.Size, settings);
 			}
             return font;
         }
@@ -291,12 +291,12 @@ namespace Dalronia.Drawing.Fonts2
                 // offset 0.
                 float capHeight = 100f * ((float) System.Math.Pow(2, key.parts.Count - 1));
                 int rankIndex = 0;
-                Hashtable hashtable = provider.Catalog.FindMatches(key);
+                Hashtable hashtable = provider.Fonts.CountMatches(key);
                 FontCandidate best = new FontCandidate();
                 bool anyAllowed = false;
                 foreach (DictionaryEntry entry in hashtable)
                 {
-                    if (provider.IsAllowed(entry.Key as FontInfo))
+                    if (provider.RaiseFontRequested(entry.Key as FontInfo))
                     {
                         anyAllowed = true;
                         FontCandidate candidate = new FontCandidate(entry.Key as FontInfo, stretch, weight, style);
@@ -363,11 +363,11 @@ namespace Dalronia.Drawing.Fonts2
                     {
                         if (!anyAllowed)
                         {
-                            provider.Log.Warnings.Add(new Warning("Can not find font with given family ", "", family.Name));
+                            provider.Resolver.Warnings.Add(new Warning("Can not find font with given family ", "", family.Name));
                         }
                         else
                         {
-                            provider.Log.Warnings.Add(new Warning("Can not find font with given family " + family.Name + " for given charcode", "", charCode));
+                            provider.Resolver.Warnings.Add(new Warning("Can not find font with given family " + family.Name + " for given charcode", "", charCode));
                         }
                         singleFamily = false;
                         fallbackAdded = true;
@@ -377,9 +377,9 @@ namespace Dalronia.Drawing.Fonts2
                     }
                 }
 
-                foreach (FontInfo info in provider.Catalog.Values)
+                foreach (FontInfo info in provider.Fonts.Values)
                 {
-                    if (!provider.IsAllowed(info))
+                    if (!provider.RaiseFontRequested(info))
                     {
                         continue;
                     }
@@ -429,9 +429,9 @@ namespace Dalronia.Drawing.Fonts2
             else
             {
                 int rankIndex = 0;
-                foreach (FontInfo info in provider.Catalog.Values)
+                foreach (FontInfo info in provider.Fonts.Values)
                 {
-                    if (!provider.IsAllowed(info))
+                    if (!provider.RaiseFontRequested(info))
                     {
                         continue;
                     }
@@ -490,10 +490,10 @@ namespace Dalronia.Drawing.Fonts2
             this.useFontSize = query.HasBitmaps;
             // The catalog is loaded on every call but sorted only once per matcher. Ranking by
             // rankIndex relies on the catalog keeping the same order across all family passes.
-            provider.Catalog.Load(provider.Config);
+            provider.Fonts.Load(provider.Config);
             if (this.needsSort)
             {
-                provider.Catalog.Sort();
+                provider.Fonts.Sort();
                 this.needsSort = false;
             }
             ArrayList ranked = new ArrayList();

@@ -69,7 +69,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				{
 					arr.Add(new Dalronia.Drawing.Documents.PDF.FontItem((Dalronia.Drawing.Documents.PDF.PdfGlyphCode)i, imgFontConfig.Settings));
 				}
-				Resources.Fonts.AddFonts(arr);
+				Resources.Fonts.AddRange(arr);
 			}
 
 			Resources.FontRequested += new NodePredicate(ShouldIncludeItem);

@@ -41,7 +41,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 {
                     fonts.Add(new FontItem((PdfGlyphCode)i, settings.Settings));
                 }
-                Resources.Fonts.AddFonts(fonts);                
+                Resources.Fonts.AddRange(fonts);                
             }
 
             Resources.FontRequested += new NodePredicate(FilterEntry); ;               
