@@ -161,7 +161,7 @@ namespace Dalronia.Drawing.Document
 				if (last.Rotation != 0)
 				{
 					output.SaveState();
-					output.SetTransform(AffineMatrix.CreateRotation(last.Rotation * System.Math.PI / 2.0, center.X, center.Y));
+					output.ConcatMatrix(AffineMatrix.CreateRotation(last.Rotation * System.Math.PI / 2.0, center.X, center.Y));
 				}
 				// When perGlyph is set every glyph gets its own text position; otherwise the whole
 				// run is written in one call from origin.
@@ -198,28 +198,28 @@ namespace Dalronia.Drawing.Document
 						if (rotated.IsVertical && !last.Font.IsFixedPitch)
 						{
 							GlyphBox box = last.Font.Metrics[item.GlyphIndex];
-							position.Y -= box.VerticalOriginY * item.Scale;
-							position.X -= box.VerticalOriginX * item.Scale;
+							position.Y -= box.TopSideBearing * item.Scale;
+							position.X -= box.LeftSideBearing * item.Scale;
 						}
 						if (rotated.IsHorizontal && last.Font.IsFixedPitch)
 						{
 							GlyphBox box2 = last.Font.Metrics[item.GlyphIndex];
-							position.Y += box2.VerticalOriginY * item.Scale;
-							position.X += box2.VerticalOriginX * item.Scale;
+							position.Y += box2.TopSideBearing * item.Scale;
+							position.X += box2.LeftSideBearing * item.Scale;
 						}
 						glyphs[0] = item.Font.GetGlyphWidth(item.GlyphIndex);
 						codes[0] = item.CharCode;
 						// Italic fonts the document cannot style natively are written through the
 						// font itself, which slants the glyphs.
-						if (item.Font.IsItalic && !output.Parent.Document.HasNativeStyle(item.Font))
+						if (item.Font.IsItalic && !output.Parent.Document.IsSupported(item.Font))
 						{
 							item.Font.WriteGlyphs(position.X, position.Y, output, glyphs, codes, last.Scale);
 						}
 						else
 						{
 							output.SetFont(last.Font, last.Scale);
-							output.SetTextPosition(position.X, position.Y);
-							output.DrawText(glyphs, codes);
+							output.MoveTextPosition(position.X, position.Y);
+							output.ShowText(glyphs, codes);
 						}
 						// Spaces (code 32) advance by word spacing as well as letter spacing;
 						// other glyphs only by letter spacing.
@@ -254,15 +254,15 @@ namespace Dalronia.Drawing.Document
 							}
 						}
 					}
-					if (last.Font.IsItalic && !output.Parent.Document.HasNativeStyle(last.Font))
+					if (last.Font.IsItalic && !output.Parent.Document.IsSupported(last.Font))
 					{
 						last.Font.WriteGlyphs(origin.X, origin.Y, output, runGlyphs, runCodes, last.Scale);
 					}
 					else
 					{
-						output.SetTextPosition(origin.X, origin.Y);
+						output.MoveTextPosition(origin.X, origin.Y);
 						output.SetFont(last.Font, last.Scale);
-						output.DrawText(runGlyphs, runCodes);
+						output.ShowText(runGlyphs, runCodes);
 					}
 				}
 				// The pen always moves along the unrotated line direction by the summed advance,
@@ -380,7 +380,7 @@ namespace Dalronia.Drawing.Document
 				center += orientation.StartVector * pending;
 				pending = 0.0;
 				output.SetFont(null, 1.0);
-				output.SetTextPosition(center.X, center.Y);
+				output.MoveTextPosition(center.X, center.Y);
 				recorder.currentGroup.Children.Add(TextShape.Create(recorder.graphicsState, recorder.resources, glyphs, runRotation, orientation));
 				glyphs = new TextShape.GlyphRun(1);
 				current = new TextShape.GlyphRun.Cursor(glyphs);
@@ -585,7 +585,7 @@ namespace Dalronia.Drawing.Document
 				if (last.Rotation != 0)
 				{
 					output.SaveState();
-					output.SetTransform(AffineMatrix.CreateRotation(last.Rotation * System.Math.PI / 2.0, center.X, center.Y));
+					output.ConcatMatrix(AffineMatrix.CreateRotation(last.Rotation * System.Math.PI / 2.0, center.X, center.Y));
 				}
 				if (perGlyph)
 				{
@@ -614,26 +614,26 @@ namespace Dalronia.Drawing.Document
 						if (rotated.IsVertical && !font.IsFixedPitch)
 						{
 							GlyphBox box = font.Metrics[item.GlyphIndex];
-							position.Y -= box.VerticalOriginY * item.Scale;
-							position.X -= box.VerticalOriginX * item.Scale;
+							position.Y -= box.TopSideBearing * item.Scale;
+							position.X -= box.LeftSideBearing * item.Scale;
 						}
 						if (rotated.IsHorizontal && font.IsFixedPitch)
 						{
 							GlyphBox box2 = font.Metrics[item.GlyphIndex];
-							position.Y += box2.VerticalOriginY * item.Scale;
-							position.X += box2.VerticalOriginX * item.Scale;
+							position.Y += box2.TopSideBearing * item.Scale;
+							position.X += box2.LeftSideBearing * item.Scale;
 						}
 						glyphs[0] = item.Font.GetGlyphWidth(item.GlyphIndex);
 						codes[0] = item.CharCode;
-						if (font.IsItalic && !output.Parent.Document.HasNativeStyle(item.Font))
+						if (font.IsItalic && !output.Parent.Document.IsSupported(item.Font))
 						{
 							font.WriteGlyphs(position.X, position.Y, output, glyphs, codes, last.Scale);
 						}
 						else
 						{
 							output.SetFont(font, last.Scale);
-							output.SetTextPosition(position.X, position.Y);
-							output.DrawText(glyphs, codes);
+							output.MoveTextPosition(position.X, position.Y);
+							output.ShowText(glyphs, codes);
 						}
 						if (item.CharCode != 32)
 						{
@@ -668,15 +668,15 @@ namespace Dalronia.Drawing.Document
 							}
 						}
 					}
-					if (font.IsItalic && !output.Parent.Document.HasNativeStyle(font))
+					if (font.IsItalic && !output.Parent.Document.IsSupported(font))
 					{
 						font.WriteGlyphs(origin.X, origin.Y, output, runGlyphs, runCodes, last.Scale);
 					}
 					else
 					{
 						output.SetFont(font, last.Scale);
-						output.SetTextPosition(origin.X, origin.Y);
-						output.DrawText(runGlyphs, runCodes);
+						output.MoveTextPosition(origin.X, origin.Y);
+						output.ShowText(runGlyphs, runCodes);
 					}
 				}
 				center += orientation.StartVector * advance;
