@@ -13,6 +13,7 @@ using Dalronia.Fonts;
 using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Drawing.Document.XPS {
+	using Formatting = System.Xml.Formatting;
   /// <summary>
   /// Keeps the resources used by a part of the XPS document, creates unique names for them 
   /// and writes them as a resource dictionary and as package relationships.

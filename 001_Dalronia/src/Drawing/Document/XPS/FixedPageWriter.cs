@@ -17,6 +17,7 @@ using Color = System.Drawing.Color;
 
 namespace Dalronia.Drawing.Document.XPS
 {
+	using Formatting = System.Xml.Formatting;
 using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <exclude/>
 	/// <remarks>
@@ -347,9 +348,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                     // The link area is the artwork's bounding box, passed through the same
                     // transform as the image, so the clickable region lines up with the drawn
                     // mark.
-                    OutlineTarget link = new OutlineTarget(outline, new AffineMatrix(xRatio, 0, 0, yRatio, watermarkImageLeft, watermarkImageBottom).Transform(new Quadrilateral(linkPosition)), minimumLevel);
+                    OutlineTarget link = new OutlineTarget(DefaultLayer, new AffineMatrix(xRatio, 0, 0, yRatio, watermarkImageLeft, watermarkImageBottom).Transform(new Quadrilateral(linkPosition)), minimumLevel);
                     link.Attributes["URI"] = "http://www.vendor.example/";
-                    outline.Links.Add(link);
+                    DefaultLayer.Elements.Add(link);
 
                     double width = position.Width;
 
@@ -403,9 +404,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
                         Rectangle2 linkPosition2 = new Rectangle2(linkLeft, linkBottom, linkLeft + underlineWidth, linkBottom + linkHeight);
 
-                        OutlineTarget link2 = new OutlineTarget(outline, new Quadrilateral(linkPosition2), minimumLevel);
+                        OutlineTarget link2 = new OutlineTarget(DefaultLayer, new Quadrilateral(linkPosition2), minimumLevel);
                         link2.Attributes["URI"] = "http://www.vendor.example/";
-                        outline.Links.Add(link2);
+                        DefaultLayer.Elements.Add(link2);
                     }
                     collection.RestoreState();
                 }
@@ -417,7 +418,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			string fileName = (document as XpsDocumentWriter).DocumentPath;
 
-			ZipEntry entry = new ZipEntry(fileName + "/Pages/" + (number + 1) + ".fpage");
+			ZipEntry entry = new ZipEntry(fileName + "/Pages/" + (pageNumber + 1) + ".fpage");
 			entry.CompressionMethod = CompressionMethod.Deflated;
 			output.PutNextEntry(entry);
 
@@ -562,7 +563,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			
 			// The relationships part is written after the page entry is closed, because the zip
 			// stream holds only one open entry at a time.
-			resources.Save(fileName + "/Pages/_rels/" + (number + 1) + ".fpage.rels", output);
+			resources.Save(fileName + "/Pages/_rels/" + (pageNumber + 1) + ".fpage.rels", output);
 		}
 
 		/// <summary>

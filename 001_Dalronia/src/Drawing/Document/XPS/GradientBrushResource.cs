@@ -89,15 +89,15 @@ namespace Dalronia.Drawing.Document.XPS {
         if ( isLinear ) {
           output.WriteStartElement( "LinearGradientBrush" );
           Point A = this.transform.Transform( axial.Start );
-          output.WriteAttributeString( "StartPoint", NumberWriter.ToString( new double[ ] { A.x, A.y }, this.decimals, "," ) );
+          output.WriteAttributeString( "StartPoint", NumberWriter.ToString( new double[ ] { A.X, A.Y }, this.decimals, "," ) );
           Point B = this.transform.Transform( axial.End );
-          output.WriteAttributeString( "EndPoint", NumberWriter.ToString( new double[ ] { B.x, B.y }, this.decimals, "," ) );
+          output.WriteAttributeString( "EndPoint", NumberWriter.ToString( new double[ ] { B.X, B.Y }, this.decimals, "," ) );
         } else {
           output.WriteStartElement( "RadialGradientBrush" );
           Point Start = this.transform.Transform( axial.Start );
-          output.WriteAttributeString( "GradientOrigin", NumberWriter.ToString( new double[ ] { Start.x, Start.y }, this.decimals, "," ) );
+          output.WriteAttributeString( "GradientOrigin", NumberWriter.ToString( new double[ ] { Start.X, Start.Y }, this.decimals, "," ) );
           Point End = this.transform.Transform( axial.End );
-          output.WriteAttributeString( "Center", NumberWriter.ToString( new double[ ] { End.x, End.y }, this.decimals, "," ) );
+          output.WriteAttributeString( "Center", NumberWriter.ToString( new double[ ] { End.X, End.Y }, this.decimals, "," ) );
           // End must be a Circle here. Its one radius is used for both axes, so the radial brush
           // is always circular.
           output.WriteAttributeString( "RadiusX", NumberWriter.ToString( ( (Circle)axial.End ).Radius, this.decimals ) );

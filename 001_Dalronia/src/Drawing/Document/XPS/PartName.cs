@@ -7,6 +7,7 @@ using Dalronia.Core.Codes;
 using Dalronia.Filters.Zip;
 
 namespace Dalronia.Drawing.Document.XPS {
+	using Formatting = System.Xml.Formatting;
   /// <summary>
   /// Describes the container for the resources of the XPS document.
   /// </summary>

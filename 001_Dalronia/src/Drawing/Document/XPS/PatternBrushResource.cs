@@ -79,8 +79,8 @@ namespace Dalronia.Drawing.Document.XPS {
       output.WriteStartElement( "VisualBrush" );
       // Tile repeats one cell, which is the page bounds used for both Viewbox and Viewport.
       output.WriteAttributeString( "TileMode", "Tile" );
-      output.WriteAttributeString( "Viewbox", NumberWriter.ToString( page.Bounds, page.Document.Decimals ) );
-      output.WriteAttributeString( "Viewport", NumberWriter.ToString( page.Bounds, page.Document.Decimals ) );
+      output.WriteAttributeString( "Viewbox", NumberWriter.ToString( page.Bounds, page.Document.Precision ) );
+      output.WriteAttributeString( "Viewport", NumberWriter.ToString( page.Bounds, page.Document.Precision ) );
       output.WriteAttributeString( "ViewboxUnits", "Absolute" );
       output.WriteAttributeString( "ViewportUnits", "Absolute" );
       output.WriteAttributeString( "x:Key", partUri );
@@ -91,8 +91,8 @@ namespace Dalronia.Drawing.Document.XPS {
       AffineMatrix Transformation = this.transform.Invert().Clone();
       Transformation.Multiply( documentTransform.Invert() );
       Transformation.Multiply( ( (PatternColor.PatternColorSpace)this.color.ColorSpace ).Transform );
-      Transformation.Multiply( ( (XpsWriter)page.Content ).viewTransform );
-      output.WriteAttributeString( "Transform", NumberWriter.ToString( Transformation.Elements, page.Document.Decimals, "," ) );
+      Transformation.Multiply( ( (XpsWriter)page.Writer ).viewTransform );
+      output.WriteAttributeString( "Transform", NumberWriter.ToString( Transformation.Elements, page.Document.Precision, "," ) );
       output.WriteStartElement( "VisualBrush.Visual" );
       output.WriteStartElement( "Canvas" );
       // The page resources are written before the layers so StaticResource references in them
@@ -106,7 +106,7 @@ namespace Dalronia.Drawing.Document.XPS {
       }
       // Each layer is finished and switched to Read. Because XpsStream mode changes only once,
       // writing this pattern a second time throws.
-      foreach ( XpsWriter xpsPage in page.Layers ) {
+      foreach ( XpsWriter xpsPage in page.LevelValues ) {
         xpsPage.Finish();
         xpsPage.Xml.Flush();
         xpsPage.Stream.Mode = AccessMode.Read;

@@ -203,8 +203,8 @@ namespace Dalronia.Drawing.Document.XPS {
       output.WriteAttributeString( "TileMode", "None" );
       // Viewbox and Viewport are the same absolute rectangle, so form content is drawn at 1:1
       // without scaling.
-      output.WriteAttributeString( "Viewbox", NumberWriter.ToString( page.Parent.Bounds, page.Parent.Document.Decimals ) );
-      output.WriteAttributeString( "Viewport", NumberWriter.ToString( page.Parent.Bounds, page.Parent.Document.Decimals ) );
+      output.WriteAttributeString( "Viewbox", NumberWriter.ToString( page.Parent.Bounds, page.Parent.Document.Precision ) );
+      output.WriteAttributeString( "Viewport", NumberWriter.ToString( page.Parent.Bounds, page.Parent.Document.Precision ) );
       output.WriteAttributeString( "ViewboxUnits", "Absolute" );
       output.WriteAttributeString( "ViewportUnits", "Absolute" );
       // This key is the name that {StaticResource} references use.

@@ -366,7 +366,7 @@ namespace Dalronia.Drawing.Document.XPS
 					glyphs.Add(0);
 				}
 			}
-			return DrawText(glyphs, codes);
+			return ShowText(glyphs, codes);
 		}
 		
 		public override ContentWriter ShowText(System.Collections.ArrayList glyphs, System.Collections.ArrayList codes)

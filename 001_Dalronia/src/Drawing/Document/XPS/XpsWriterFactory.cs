@@ -1,3 +1,5 @@
+using WriterContext = Dalronia.Drawing.FontProvider;
+using WriterOptions = Dalronia.Drawing.Document.DocumentMerger;
 namespace Dalronia.Drawing.Document.XPS
 {
 	/// <summary>
