@@ -412,15 +412,15 @@ using AffineTransform = Dalronia.Drawing.AffineMatrix;
         /// space, and any other mix is blended in RGB. Alpha is blended too.
         /// </summary>
         private IColor Interpolate(IColor first, IColor second, double weight) {
-            GrayColor firstGray = first as GrayColor;
-            GrayColor secondGray = second as GrayColor;
+            GrayColor? firstGray = first as GrayColor?;
+            GrayColor? secondGray = second as GrayColor?;
             if (firstGray != null && secondGray != null) {
-                return new GrayColor(firstGray.Gray * weight + secondGray.Gray * (1.0 - weight), firstGray.Alpha * weight + secondGray.Alpha * (1.0 - weight));
+                return new GrayColor(firstGray.Value.Gray * weight + secondGray.Value.Gray * (1.0 - weight), firstGray.Value.Alpha * weight + secondGray.Value.Alpha * (1.0 - weight));
             }
-            CmykColor firstCmyk = first as CmykColor;
-            CmykColor secondCmyk = second as CmykColor;
+            CmykColor? firstCmyk = first as CmykColor?;
+            CmykColor? secondCmyk = second as CmykColor?;
             if (firstCmyk != null && secondCmyk != null) {
-                return new CmykColor(firstCmyk.Cyan * weight + secondCmyk.Cyan * (1.0 - weight), firstCmyk.Magenta * weight + secondCmyk.Magenta * (1.0 - weight), firstCmyk.Yellow * weight + secondCmyk.Yellow * (1.0 - weight), firstCmyk.Black * weight + secondCmyk.Black * (1.0 - weight), firstCmyk.Alpha * weight + secondCmyk.Alpha * (1.0 - weight));
+                return new CmykColor(firstCmyk.Value.Cyan * weight + secondCmyk.Value.Cyan * (1.0 - weight), firstCmyk.Value.Magenta * weight + secondCmyk.Value.Magenta * (1.0 - weight), firstCmyk.Value.Yellow * weight + secondCmyk.Value.Yellow * (1.0 - weight), firstCmyk.Value.Black * weight + secondCmyk.Value.Black * (1.0 - weight), firstCmyk.Value.Alpha * weight + secondCmyk.Value.Alpha * (1.0 - weight));
             }
             RgbColor firstRgb = first.ToRgb();
             RgbColor secondRgb = second.ToRgb();

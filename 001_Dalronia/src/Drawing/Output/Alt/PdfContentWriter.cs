@@ -189,10 +189,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			Write('[');
 			this.Write(new double[] { 
-				rect.xStart,
-				rect.yStart,
-				rect.xEnd,
-				rect.yEnd });
+				rect.Left,
+				rect.Bottom,
+				rect.Right,
+				rect.Top });
 			Write(']');
 			this.WriteSpace();
 		}
