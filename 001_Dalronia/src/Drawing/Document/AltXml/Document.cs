@@ -407,9 +407,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			this.resources = new ResourceCache();
 			this.config = context.Config.GetChild( "alt-output" ) as AltOutputSettings;
-			context.SubsetFonts = this.config.EmbedSystemFonts && this.config.MakeFontSubsets;
-			context.EmbedFonts = this.config.EmbedSystemFonts;
-			this.FontCatalog.Filter += new NodePredicate( ShouldInclude );
+			context.AllowOverflow = this.config.EmbedSystemFonts && this.config.MakeFontSubsets;
+			context.ClipToPage = this.config.EmbedSystemFonts;
+			this.Resources.FontRequested += new NodePredicate( ShouldInclude );
 		}
 
 		#endregion 
@@ -469,7 +469,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public override PageBase AddPage( Rectangle2 rect )
 		{
 			AltPage res = new AltPage( this, Pages.Count, rect, resources );
-			this.Pages.Add( res );
+			this.pageList.Add( res );
 			return res;
 		}
 
@@ -518,7 +518,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		System.Collections.IList IDocumentNode.Items
 		{
-			get { return Pages; }
+			get { return pageList; }
 		}
 
 		public System.Collections.IDictionary Properties
@@ -557,7 +557,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public AltLayer( AltDocument document, Rectangle2 rect, ResourceCache resources ) : base( document, rect )
 		{
 			this.resources = resources;
-			this.RootWriter = this[new OutlineLevel()];
+			this.Writer = this[new OutlineLevel()];
 		}
 
 		protected override ContentWriter CreateLevel( OutlineLevel level )
@@ -574,25 +574,25 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		public override void AddPosition( Page2 global, Rectangle2 position, OutlineLevel level )
 		{
-			AffineMatrix m = this.RootWriter.State.Matrix.Clone();
+			AffineMatrix m = this.Writer.State.Transform.Clone();
 			m.Multiply( AffineMatrix.FromRectangles( global.Bounds, position ) );
 
 			PageVisit pos = new PageVisit(
 				this,
 				m,
-				this.RootWriter.Level,
-				(System.Collections.Stack) LevelStack.Clone() );
+				this.Writer.Level,
+				(System.Collections.Stack) stateStack.Clone() );
 
 			global.Positions.Add( pos );
-			Visits.Add( pos );
+			entries.Add( pos );
 
 			AltLayer src = global as AltLayer;
 
 			if( null != src )
 			{
-				foreach( AltGraphicsRecorder val in src.States )
+				foreach( AltGraphicsRecorder val in src.LevelValues )
 				{
-					AltGraphicsRecorder original = (AltGraphicsRecorder) this[Page2.GetLevel( val, level )];
+					AltGraphicsRecorder original = (AltGraphicsRecorder) this[ResolveLevel( val, level )];
 					original.Begin();
 					original.AddMarker( val, position );
 					original.End();
@@ -719,7 +719,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			if( (mode & PageFlags.All) != 0 )
 			{
-				PathShape g = PathShape.Create( Bounds, pd, mode, resources );
+				PathShape g = PathShape.Create( State, pd, mode, resources );
 				if( null != g ) currentGroup.items.Add( g );
 			}
 			if( (mode & PageFlags.Framed) != 0 )
@@ -866,14 +866,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public override ContentWriter ShowText( string v )
 		{
-			TextShape g = TextShape.Create( Bounds, resources, v );
+			TextShape g = TextShape.Create( State, resources, v );
 			if( null != g ) currentGroup.items.Add( g );
 			return this;
 		}
 
 		public override ContentWriter ShowText( System.Collections.ArrayList widths, System.Collections.ArrayList chars )
 		{
-			TextShape g = TextShape.Create( Bounds, resources, chars, widths );
+			TextShape g = TextShape.Create( State, resources, chars, widths );
 			if( null != g ) currentGroup.items.Add( g );
 			return this;
 		}
@@ -980,7 +980,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			base( document, pageNr, rect )
 		{
 			this.resources = resources;
-			this.RootWriter = this[new OutlineLevel()];
+			this.Writer = this[new OutlineLevel()];
 		}
 
 		protected override ContentWriter CreateLevel( OutlineLevel level )
@@ -995,25 +995,25 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		public override void AddPosition( Page2 global, Rectangle2 position, OutlineLevel level )
 		{
-			AffineMatrix m = this.RootWriter.State.Matrix.Clone();
+			AffineMatrix m = this.Writer.State.Transform.Clone();
 			m.Multiply( AffineMatrix.FromRectangles( global.Bounds, position ) );
 
 			PageVisit pos = new PageVisit(
 				this,
 				m,
-				this.RootWriter.Level,
-				(System.Collections.Stack) LevelStack.Clone() );
+				this.Writer.Level,
+				(System.Collections.Stack) stateStack.Clone() );
 
 			global.Positions.Add( pos );
-			Visits.Add( pos );
+			entries.Add( pos );
 
 			AltLayer src = global as AltLayer;
 
 			if( null != src )
 			{
-				foreach( AltGraphicsRecorder val in src.States )
+				foreach( AltGraphicsRecorder val in src.LevelValues )
 				{
-					AltGraphicsRecorder original = (AltGraphicsRecorder) this[Page2.GetLevel( val, level )];
+					AltGraphicsRecorder original = (AltGraphicsRecorder) this[ResolveLevel( val, level )];
 					original.Begin();
 					original.AddMarker( val, position );
 					original.End();
@@ -1027,7 +1027,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public IDocumentNode Node
 		{
-			get { return Owner as IDocumentNode; }
+			get { return Document.DefaultPlacedDoc; }
 		}
 
 		public Page2 Renderer
@@ -1057,7 +1057,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public int ZOrder
 		{
-			get { return Index; }
+			get { return PageNumber; }
 		}
 
 		public bool ApplyChange( bool apply )

@@ -8,6 +8,7 @@ using Dalronia.Drawing.Images;
 
 namespace Dalronia.Drawing.Document.AltXml.Resources
 {
+    using Image = System.Drawing.Image;
     #region RefCountedEntry
 
     /// <summary>
@@ -466,7 +467,7 @@ namespace Dalronia.Drawing.Document.AltXml.Resources
             {
                 var result = levelEntries[resource] as ImageEntry;
                 if (result == null)
-                    levelEntries[resource] = result = new ImageEntry(this, resource.Parent, resource.ObjectClipMasksHolder);
+                    levelEntries[resource] = result = new ImageEntry(this, resource.Parent, resource.Level);
 
                 // Marks the parent as referenced even when the entry was already cached.
                 referenced[resource.Parent] = true;
