@@ -12,6 +12,7 @@ using System.Drawing.Imaging;
 
 namespace Dalronia.Drawing.Document.AltXml
 {
+	using Formatting = System.Xml.Formatting;
 using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Creates ALT XML version
@@ -764,12 +765,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                     AddAttribute(AttributeNames.description, item[2] as string);
                     if (item[1] != null)
                     {
-                        AddBinary(((Source)item[1]).OpenStream(context.Owner));
+                        AddBinary(((Source)item[1]).OpenStream(context.Tracker));
                     }
                 }
                 catch (Exception exc)
                 {
-                    context.Owner.Warnings.Add(new Warning(@"Can not add attachment to Alt", @"Alt", exc.Message));
+                    context.Tracker.Warnings.Add(new Warning(@"Can not add attachment to Alt", @"Alt", exc.Message));
                 }
                 EndElement(ElementNames.AttachmentElement);
             }
@@ -1051,7 +1052,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 }
                 catch (Exception exc)
                 {
-                    context.Owner.Warnings.Add(new Warning(exc.Message, @"PDFP", item.Key as string));
+                    context.Tracker.Warnings.Add(new Warning(exc.Message, @"PDFP", item.Key as string));
                 }
                 EndElement(ElementNames.IccProfileElement);
             }

@@ -111,14 +111,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		private static void Extend(Rectangle2 bounds, double x, double y)
 		{
-			if (x > bounds.MaxX)
-				bounds.MaxX = x;
-			if (x < bounds.MinX)
-				bounds.MinX = x;
-			if (y > bounds.MaxY)
-				bounds.MaxY = y;
-			if (y < bounds.MinY)
-				bounds.MinY = y;
+			if (x > bounds.Right)
+				bounds.Right = x;
+			if (x < bounds.Left)
+				bounds.Left = x;
+			if (y > bounds.Top)
+				bounds.Top = y;
+			if (y < bounds.Bottom)
+				bounds.Bottom = y;
 		}
 
 		public void Dispose()

@@ -24,9 +24,9 @@ namespace Dalronia.Drawing.Document.AltXml.Graphics
         {
             TextShape @this = new TextShape();
             TextState text = pen.Text;
-            if ((text.Fill & PageFlags.Horizontal) != 0)
+            if ((text.RenderMode & PageFlags.Horizontal) != 0)
                 @this.Fill = ColorSpaceScope.Create(pen, cache, null);
-            if ((text.Fill & PageFlags.Left) != 0)
+            if ((text.RenderMode & PageFlags.Left) != 0)
                 @this.Stroke = StrokeStyle.Create(pen, cache, null);
             // Fixed-pitch fonts get UpRight and all other fonts get RightUp.
             @this.RenderMode = text.Font.IsFixedPitch ? Orientation.UpRight : Orientation.RightUp;
@@ -37,8 +37,8 @@ namespace Dalronia.Drawing.Document.AltXml.Graphics
                 glyphs,
                 cache[text.Font],
                 text.FontSize,
-                text.Spacing,
-                text.Scale
+                text.WordSpacing,
+                text.CharSpacing
             );
             @this.Outline = text.GetScaledMatrix(1);
             return @this;
@@ -51,9 +51,9 @@ namespace Dalronia.Drawing.Document.AltXml.Graphics
         {
             TextShape @this = new TextShape();
             TextState text = pen.Text;
-            if ((text.Fill & PageFlags.Horizontal) != 0)
+            if ((text.RenderMode & PageFlags.Horizontal) != 0)
                 @this.Fill = ColorSpaceScope.Create(pen, cache, null);
-            if ((text.Fill & PageFlags.Left) != 0)
+            if ((text.RenderMode & PageFlags.Left) != 0)
                 @this.Stroke = StrokeStyle.Create(pen, cache, null);
             @this.RenderMode = text.Font.IsFixedPitch ? Orientation.UpRight : Orientation.RightUp;
             @this.Options = 0x00;
@@ -63,8 +63,8 @@ namespace Dalronia.Drawing.Document.AltXml.Graphics
                 cache[text.Font],
                 text.Font,
                 text.FontSize,
-                text.Spacing,
-                text.Scale
+                text.WordSpacing,
+                text.CharSpacing
             );
             @this.Outline = text.GetScaledMatrix(1);
             return @this;
@@ -78,9 +78,9 @@ namespace Dalronia.Drawing.Document.AltXml.Graphics
         {
             TextShape @this = new TextShape();
             TextState text = pen.Text;
-            if ((text.Fill & PageFlags.Horizontal) != 0)
+            if ((text.RenderMode & PageFlags.Horizontal) != 0)
                 @this.Fill = ColorSpaceScope.Create(pen, cache, null);
-            if ((text.Fill & PageFlags.Left) != 0)
+            if ((text.RenderMode & PageFlags.Left) != 0)
                 @this.Stroke = StrokeStyle.Create(pen, cache, null);
             @this.Glyphs = glyphRun;
             @this.RenderMode = renderMode;
