@@ -97,11 +97,11 @@ namespace Dalronia.MathML
             {
                 if (hasFontStyle)
                 {
-                    Variant.Italic = true;
+                    Variant.IsPreferred = true;
                 }
                 if (hasFontWeight)
                 {
-                    Variant.Bold = true;
+                    Variant.IsStrict = true;
                 }
             }
             // The math* attributes win over color, background and fontsize whatever their order in
@@ -199,6 +199,15 @@ namespace Dalronia.MathML
                 }
             }
         }
+        /// <summary>
+        /// The entities met in the text, by character position; the layout replaces each with its
+        /// width.
+        /// </summary>
+        public Hashtable Spacings
+        {
+            get { return entityNames; }
+        }
+
         public int TokenKind
         {
             get

@@ -5,6 +5,7 @@ using Dalronia.Core;
 
 namespace Dalronia.MathML
 {
+	using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Lays out a MathML formula once at construction and exposes it as a single-page image whose

@@ -75,7 +75,7 @@ namespace Dalronia.MathML
 			// Height and Width still describe the bare content here. The padding is gathered in
 			// start, end, extraDescent and extraAscent and is only added once every notation has
 			// been measured.
-			if (enclose.Notation.LongDiv)
+			if (enclose.Notation.LongDivision)
 			{
 				// The long-division curve bulges a third of the content height to the right of the
 				// left edge.
@@ -170,7 +170,7 @@ namespace Dalronia.MathML
 			Dalronia.Drawing.Colors.IColor color = this.Node.Size.ToColor(output.Resources);
 			output.CurrentDocument.SetFillPaint(color);
 
-			if (enclose.Notation.LongDiv)
+			if (enclose.Notation.LongDivision)
 			{
 				output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift + Descent);
 				double control1X = AbsoluteX - Start + longDivWidth;

@@ -103,9 +103,9 @@ namespace Dalronia.MathML
 				}
 				// These flags let explicit style or weight attributes override whatever the
 				// variant chose, while the variant's family choice stays as it is.
-				if (variant.n2AAF)
+				if (variant.IsPreferred)
 					StyleFlags = fontStyle.Value;
-				if (variant.n2AB1)
+				if (variant.IsStrict)
 					Weight = (ushort)fontWeight.Value;
 			}
 			else

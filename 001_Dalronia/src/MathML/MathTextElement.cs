@@ -1,5 +1,6 @@
 namespace Dalronia.MathML
 {
+	using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 	using System;
 	using System.Drawing;
 	using System.Collections;
@@ -43,7 +44,7 @@ namespace Dalronia.MathML
 			double ascent = double.NegativeInfinity;
 
 			FontDescriptor descriptor = new FontDescriptor(this.Node.Variant, this.Node.Direction,
-				this.Node.FontStyle, this.Node.FontFamily, this.Node.Context.FontSize);
+				this.Node.FontStyle, this.Node.FontFamily, this.Node.Context.Config);
 
 			// Sized to the current text; a multi-character substitution grows this array and chars
 			// together so indices stay aligned.
@@ -56,7 +57,7 @@ namespace Dalronia.MathML
 				if(needAdditional)
 				{
 					descriptor = new FontDescriptor(this.Node.Variant, this.Node.Direction,
-						this.Node.FontStyle, this.Node.FontFamily, element.Context.FontSize);
+						this.Node.FontStyle, this.Node.FontFamily, element.Context.Config);
 				}
 
 				if(element.Spacings != null)
@@ -199,7 +200,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public override void Paint(DocumentFormats.PageOutput output, double baseline)
+		public override void Paint(Dalronia.Drawing.Document.Faces.PageOutput output, double baseline)
 		{
 			PaintBackground(output, baseline);
 			AttributeHelper element = this.Node as AttributeHelper;

@@ -62,7 +62,7 @@ using Dalronia.PDF;
                             context.Style.Color = new IntegerAttribute ((XmlLoader)this.context, (this.Color.Value + 1).ToString ());
                         }
                     } else if (! postscripts) {
-                        if (node is PreScriptsMarker) {
+                        if (node is PrescriptsElement) {
                             postscripts = true;
                         } else {
                             preScripts.Add (node);
