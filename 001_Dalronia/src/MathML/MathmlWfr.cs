@@ -859,7 +859,7 @@ namespace Dalronia.MathML
 				Ascent += amount;
 				return;
 			}
-			if (Parent is SubSupBox)
+			if (Parent is ScriptBox)
 			{
 				return;
 			}

@@ -159,9 +159,9 @@ namespace Dalronia.MathML
 
 		public void StretchToMatch (LayoutBox previous, LayoutBox next, bool insertion)
 		{
-			// Stretching only applies inside a FractionBox or an ErrorBox, and it is skipped when
+			// Stretching only applies inside a row (AlignedRowBox) or an ErrorBox, and it is skipped when
 			// a neighbour is itself a stretchy box with Background set.
-			if (!(Parent is FractionBox) && !(Parent is ErrorBox)) return;
+			if (!(Parent is AlignedRowBox) && !(Parent is ErrorBox)) return;
 			OperatorElement _c = this.Node;
 			StretchBox _s = previous as StretchBox;
 			if (_s != null && _s.Node.Background.Value && _s.Node.Stretchy.Value)
@@ -177,14 +177,14 @@ namespace Dalronia.MathML
 			double _nextAscent = next.Ascent;
 
 			bool _spaced =
-				next is SpaceBox ||
-				previous is SpaceBox ||
+				next is FractionBox ||
+				previous is FractionBox ||
 				next is MathTextElement ||
 				previous is MathTextElement ||
-				next is OperatorBox ||
-				previous is OperatorBox ||
-				next is FractionBox ||
-				previous is FractionBox;
+				next is SequenceBox ||
+				previous is SequenceBox ||
+				next is AlignedRowBox ||
+				previous is AlignedRowBox;
 
 			if (!_spaced && _c.Symmetric.Value)
 			{
