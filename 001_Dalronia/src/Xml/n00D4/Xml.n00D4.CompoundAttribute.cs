@@ -3,10 +3,11 @@ namespace Dalronia.Xml.n00D4
 	using System;
 
 	using Dalronia.Xml.FO.Attributes;
+	using IPropertyValue = Dalronia.Xml.FO.IAttributeValue;
 
 	/// <summary>
 	/// Base for a property made of several sub-values, stored in one array indexed by
-	/// PropertyName.Index. Each index must be below the length set by the subclass, or the indexer
+	/// PropertyName.Id. Each index must be below the length set by the subclass, or the indexer
 	/// throws.
 	/// </summary>
 	internal abstract class CompoundAttribute : IPropertyValue, IAttributeCollection
@@ -14,6 +15,14 @@ namespace Dalronia.Xml.n00D4
 		protected IPropertyValue[] items;
 
 		public abstract NameTable PropertyNames { get; }
+
+		NameTable IAttributeCollection.Owner
+		{
+			get
+			{
+				return PropertyNames;
+			}
+		}
 
 		#region IPropertyValue Members
 		int IPropertyValue.Type
@@ -41,19 +50,19 @@ namespace Dalronia.Xml.n00D4
 		}
 
 		// should never be called
-		LengthValue IPropertyValue.GetLength(IContext context, double reference)
+		LengthValue IPropertyValue.ToLength(IContext context, double reference)
 		{
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
 
 		// should never be called
-		LengthValue IPropertyValue.GetLength(IContext context, PropertyName propertyName)
+		LengthValue IPropertyValue.ToLength(IContext context, PropertyName propertyName)
 		{
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
 
 		// should never be called
-		LengthValue IPropertyValue.GetLength(IContext context, PropertyName propertyName, PropertyName name)
+		LengthValue IPropertyValue.ToLength(IContext context, PropertyName propertyName, PropertyName name)
 		{
 			return new LengthValue(double.NaN, LengthValue.LengthUnit.None);
 		}
@@ -67,7 +76,7 @@ namespace Dalronia.Xml.n00D4
 		#region IAttributeCollection Members
 		public void Add(PropertyName name, IPropertyValue value)
 		{
-			items[name.Index] = value;
+			items[name.Id] = value;
 		}
 
 		public int Count
@@ -80,18 +89,18 @@ namespace Dalronia.Xml.n00D4
 
 		public void Remove(PropertyName name)
 		{
-			items[name.Index] = null;
+			items[name.Id] = null;
 		}
 
 		public IPropertyValue this[PropertyName name]
 		{
 			get
 			{
-				return items[name.Index];
+				return items[name.Id];
 			}
 			set
 			{
-				items[name.Index] = value;
+				items[name.Id] = value;
 			}
 		}
 

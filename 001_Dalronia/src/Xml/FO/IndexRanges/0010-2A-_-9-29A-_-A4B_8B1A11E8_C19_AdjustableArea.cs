@@ -1,8 +1,9 @@
+using AreaKindType = Dalronia.Xml.PropertyName;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges
 {
-    using AreaKind = Dalronia.Xml.PropertyName;
+    using AreaKind = Dalronia.Xml.FO.Formatting.AreaClasses;
     using Dalronia.Core;
     using Dalronia.Xml.FO.Formatting.Elements;
     using Dalronia.Xml.FO.Core.Formatting.Backgrounds;
@@ -59,7 +60,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             return wi;
         }
 
-        public override AreaKindType Kind
+        public override AreaKindType Display
         {
             get { return AreaKind.TableCellIe; }
         }
@@ -100,7 +101,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			TableLayout table = parentArea.Parent.Parent as TableLayout;
             // Any Type other than 3 paints the background here; Type 3 defers to the base
             // painting.
-            if (table.Element3[ElementNames.BorderCollapseAttribute].Type != 3)
+            if (table.Element[ElementNames.BorderCollapseAttribute].Type != 3)
             {
                 int i = (parentArea as Row).ColumnIndex;
                 CollapsedBorderBox.BorderGridBuilder builder = table.Grid as CollapsedBorderBox.BorderGridBuilder;
@@ -131,7 +132,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
 			TableLayout table = parentArea.Parent.Parent as TableLayout;
             // Cell borders are drawn here only for Type 3, and only when some spacing is set.
-            if (table.Element3[ElementNames.BorderCollapseAttribute].Type == 3 && areaLayout.Spacing != BoxSpacing.None)
+            if (table.Element[ElementNames.BorderCollapseAttribute].Type == 3 && areaLayout.Spacing != BoxSpacing.None)
             {
                 renderer.DrawCellBorder(origin, areaLayout.OuterBox, areaLayout.ContentBox, areaLayout.Spacing);
             }

@@ -1,3 +1,4 @@
+using AreaLayout = Dalronia.Xml.FO.Flow.Iterators.Placement;
 using SpaceState = Dalronia.Xml.FO.Flow.Iterators.SpaceSpecifier;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
@@ -88,7 +89,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    public BlockProperties Context {
+    public BlockProperties Properties {
 
         get {
             return properties;
@@ -128,7 +129,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    bool Area.IsRendered {
+    bool Area.IsFloating {
         get {
             return true;
         }
@@ -136,7 +137,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    public virtual IAreaBehavior DisplayMode {
+    public virtual IAreaBehavior Behavior {
 
         get { 
 
@@ -146,7 +147,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    public virtual AreaKind Kind {
+    public virtual AreaKind Display {
 
         get {
 
@@ -156,7 +157,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    public Orientation UnitScale {
+    public Orientation BlockProgression {
 
         get {
             return writingMode;
@@ -165,7 +166,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    bool Area.IsFloating {
+    bool Area.IsRelative {
 
         get {
 
@@ -174,7 +175,7 @@ internal class TableBox : ISplittable, Area {
     }
     //------------------------------------------------------------
 
-    bool Area.IsAbsolute {
+    bool Area.IsPositioned {
 
         get {
 
@@ -184,7 +185,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    bool Area.HasContent {
+    bool Area.CanBreak {
 
         get {
 
@@ -194,7 +195,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    bool Area.IsLastChild {
+    bool Area.CanStretch {
 
         get {
 
@@ -213,7 +214,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    FlowBox Area.ContentRange {
+    FlowBox Area.ContentArea {
 
         get {
 
@@ -223,7 +224,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    public FlowBox Extent {
+    public FlowBox FlowRange {
 
         get {
 
@@ -238,7 +239,17 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    FlowBox Area.Bounds {
+    Placement Area.Placement {
+
+        get {
+
+            return areaLayout;
+        }
+    }
+
+    //------------------------------------------------------------
+
+    FlowBox Area.ClipRange {
 
         get {
 
@@ -273,7 +284,7 @@ internal class TableBox : ISplittable, Area {
 
         LayoutHelper.AddStartChildren(state, this);
 
-        captionSide = DirectionalSideParser.GetSideCode( Element[ElementNames.CaptionSideAttribute], UnitScale);
+        captionSide = DirectionalSideParser.GetSideCode( Element[ElementNames.CaptionSideAttribute], BlockProgression);
 
         AreaIterator       item = null;
         TableColumnBox     caption = null;
@@ -292,7 +303,7 @@ internal class TableBox : ISplittable, Area {
             // caption's own inline-progression-dimension is used when it is set.
             if( captionSide == 3 || captionSide == 4 ) {
 
-                diff  = caption.Tracker.InlineProgressionDimension.Optimum;
+                diff  = caption.Properties.InlineProgressionDimension.Optimum;
 
                 // No width was given, so the caption is measured by running its Width pass against
                 // a scratch state instead of the real one.
@@ -399,7 +410,7 @@ internal class TableBox : ISplittable, Area {
         // extent, which is known only after the table has been formatted.
         if( caption != null && table != null && captionSide == 4) {
 
-            caption.CaptionOffset = table.Area2.FinalArea.MainExtent;	
+            caption.CaptionOffset = table.Placement.FinalArea.MainExtent;	
         }
 
         double width  = 0;
@@ -415,16 +426,16 @@ internal class TableBox : ISplittable, Area {
             case 1: 
             case 2: { 
 
-                width  = (caption != null ? caption.LayoutBox.FinalArea.CrossExtent : 0) + (table != null ? table.Area2.FinalArea.CrossExtent : 0);
-                height = Math.Max( (caption != null ? caption.LayoutBox.FinalArea.MainExtent : 0), (table != null ? table.Area2.FinalArea.MainExtent : 0));
+                width  = (caption != null ? caption.LayoutBox.FinalArea.CrossExtent : 0) + (table != null ? table.Placement.FinalArea.CrossExtent : 0);
+                height = Math.Max( (caption != null ? caption.LayoutBox.FinalArea.MainExtent : 0), (table != null ? table.Placement.FinalArea.MainExtent : 0));
 
                 break;
             }
             case 3: 
             case 4: { 
 
-                height = (caption != null ? caption.LayoutBox.FinalArea.MainExtent : 0) + (table != null ? table.Area2.FinalArea.MainExtent : 0);
-                width  = Math.Max( (caption != null ? caption.LayoutBox.FinalArea.CrossExtent : 0), (table != null ? table.Area2.FinalArea.CrossExtent : 0));
+                height = (caption != null ? caption.LayoutBox.FinalArea.MainExtent : 0) + (table != null ? table.Placement.FinalArea.MainExtent : 0);
+                width  = Math.Max( (caption != null ? caption.LayoutBox.FinalArea.CrossExtent : 0), (table != null ? table.Placement.FinalArea.CrossExtent : 0));
 
                 break;
             }
@@ -640,20 +651,20 @@ internal class TableBox : ISplittable, Area {
             TableColumnBox area0 = children[0] as TableColumnBox;
             TableLayout area1 = children[1] as TableLayout;
 
-            switch( DirectionalSideParser.GetSideCode( Element[ElementNames.CaptionSideAttribute], UnitScale)) {
+            switch( DirectionalSideParser.GetSideCode( Element[ElementNames.CaptionSideAttribute], BlockProgression)) {
 
                 // With a caption on side 1 the table moves past the caption's cross extent. With
                 // side 2 the caption moves past the table's cross extent. Process moves the
                 // children again each time it runs.
                 case 1: {
 
-                    area1.BlockStart += area0.LayoutBox.FinalArea.CrossExtent; 
+                    area1.Offset += area0.LayoutBox.FinalArea.CrossExtent; 
 
                     break;
                 }
                 case 2: {
 
-                    area0.Position2 += area1.Area2.FinalArea.CrossExtent;	
+                    area0.Position2 += area1.Placement.FinalArea.CrossExtent;	
 
                     break;
                 }
@@ -777,7 +788,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    Dalronia.Xml.FO.Borders.FlowBox Area.ExtendStart( Dalronia.Xml.FO.Borders.FlowBox box) {
+    Dalronia.Xml.FO.Borders.FlowBox Area.ToOuter( Dalronia.Xml.FO.Borders.FlowBox box) {
 
         // The box is cloned first, so the caller's box is left unchanged. The parent must not be
         // null here, unlike in Process.
@@ -793,7 +804,7 @@ internal class TableBox : ISplittable, Area {
 
     //------------------------------------------------------------
 
-    Dalronia.Xml.FO.Borders.FlowBox Area.ExtendEnd( Dalronia.Xml.FO.Borders.FlowBox box) {
+    Dalronia.Xml.FO.Borders.FlowBox Area.ToInner( Dalronia.Xml.FO.Borders.FlowBox box) {
 
         double delta = (blockOffset - parent.Extent.CrossStart);
 
@@ -841,7 +852,7 @@ internal class TableColumnBox : FlowContainer {
 
     //------------------------------------------------------------
 
-    public override AreaKind Kind {
+    public override AreaKind Display {
 
         get {
 

@@ -1,3 +1,4 @@
+using AreaLayout = Dalronia.Xml.FO.Flow.Iterators.Placement;
 using SpaceState = Dalronia.Xml.FO.Flow.Iterators.SpaceSpecifier;
 using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
 using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
@@ -508,7 +509,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     {
                         // No label children are left. The iterator is drained so the label column
                         // reports nothing more to lay out.
-                        while (label.HasMore())
+                        while (label.IsFinished())
                         {
                             ((AreaIterator)label).Skip();
                         }
@@ -525,7 +526,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     }
                     else
                     {
-                        while (body.HasMore())
+                        while (body.IsFinished())
                         {
                             ((AreaIterator)body).Skip();
                         }

@@ -1,3 +1,4 @@
+using AreaKindType = Dalronia.Xml.PropertyName;
 using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
 using AreaIterator = Dalronia.Xml.FO.Flow.Iterators.ContentCursor;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
@@ -7,7 +8,7 @@ using Dalronia.Xml.FO.Flow.Iterators;
 
 namespace Dalronia.Xml.FO.IndexRanges
 {
-    using AreaKind = Dalronia.Xml.PropertyName;
+    using AreaKind = Dalronia.Xml.FO.Formatting.AreaClasses;
 	class PositionNodes :
 		FlowContainer
 	{
@@ -19,7 +20,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 		}
 
-		public override AreaKindType Kind { get { return AreaKind.PositionNodes; } }
+		public override AreaKindType Display { get { return AreaKind.PositionNodes; } }
 		public override IAreaBehavior Role { get { return BreakKind.Medium; } }
 
 		protected override FlowContainer Clone()
@@ -31,7 +32,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		public override AreaIterator Layout(FormatState state, AreaIterator parent)
 		{
 			// An area without content yields no position, and callers get null.
-			if (HasNoContent)
+			if (CanBreak)
 				return null;
 
 			AreaIterator position = new Position(SourceElement);
@@ -58,7 +59,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			{
 			}
 
-			public override Area ResolvePosition(Area parent, FormatState state)
+			public override Area CreateBox(Area parent, FormatState state)
 			{
 				return new PositionNodes(
 					parent,

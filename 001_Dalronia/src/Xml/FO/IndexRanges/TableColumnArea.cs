@@ -1,3 +1,4 @@
+using AreaKindType = Dalronia.Xml.PropertyName;
 using FormatState = Dalronia.Xml.FO.Flow.Iterators.LayoutState;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
@@ -10,7 +11,7 @@ using Dalronia.Xml.FO.Borders;
 using Dalronia.Core;
 
 namespace Dalronia.Xml.FO.IndexRanges {
-    using AreaKind = Dalronia.Xml.PropertyName;
+    using AreaKind = Dalronia.Xml.FO.Formatting.AreaClasses;
     internal class TableColumnArea : TableLayout {
         #region -- Constructors --
 
@@ -75,8 +76,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
         /// <summary>
         /// Row borders are drawn after the base painting, so they lie over it.
         /// </summary>
-        public override void Paint(BorderRenderer renderer, Point2D origin) {
-            base.Paint(renderer, origin);
+        public override void DrawCellBorder(BorderRenderer renderer, Point2D origin) {
+            base.DrawCellBorder(renderer, origin);
 
             renderer.DrawRowBorders(this); 
         }
@@ -85,7 +86,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
         #region Properties
 
-        public override AreaKindType BreakAfter {
+        public override AreaKindType Display {
             get {
                 return AreaKind.Table;
             }

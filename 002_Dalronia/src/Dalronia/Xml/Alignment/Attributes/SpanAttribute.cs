@@ -5,12 +5,12 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts only an integer value. The value used when the attribute is absent comes from
 	/// whoever creates the instance.
 	/// </summary>
-	public class SpanAttribute : Dalronia.Xml.Css.Attributes.CssValueParser
+	public class SpanAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		private readonly Dalronia.Xml.Attributes.IntegerValue defaultValue;
 		

@@ -4,7 +4,8 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes {
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Either one of the fixed keywords, or a list of identifiers that must cover the whole text;
 	/// defaults to any.

@@ -1,9 +1,9 @@
 namespace Dalronia.Xml.Layout.Attributes3 {
-	using PropertyValue = Dalronia.Xml.IAttributeValue;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts one of five keywords, optionally followed by one integer.
 	/// </summary>
-	public class VerticalAlignment : Dalronia.Xml.Css.Attributes.CssValueParser {
+	public class VerticalAlignment : Dalronia.Xml.Css.Attributes.CssAttributeParser {
 		public const int Top = 1;
 		public const int Bottom = 2;
 		public const int Center = 3;

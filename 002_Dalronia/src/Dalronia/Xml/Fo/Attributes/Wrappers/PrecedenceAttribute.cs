@@ -6,7 +6,8 @@ using Dalronia.Xml.Layout.Attributes;
 
 namespace Dalronia.Xml.Fo.Attributes.Wrappers
 {
-	using n1CE3Attribute = Dalronia.Xml.IAttributeValue;
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
 	/// Accepts an integer or the keyword force. On success it applies the wrapped source parser to
