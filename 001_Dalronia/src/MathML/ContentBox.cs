@@ -50,7 +50,7 @@ namespace Dalronia.MathML {
 			double xHeight       = Font.Metrics.GetXHeight();
 			double exHeight      = xHeight * LineHeight;
 
-			double offset        = element.Position.ToDouble(LineHeight, exHeight, StandardWidth, ContainerWidth, ContainerBelow, ContainerAbove);
+			double offset        = element.LeftSpace.ToDouble(LineHeight, exHeight, StandardWidth, ContainerWidth, ContainerBelow, ContainerAbove);
 			Start               += offset;
 			X                   += offset;
 			End                  = element.Width.ToDouble(LineHeight, exHeight, StandardWidth, ContainerWidth, ContainerBelow, ContainerAbove);

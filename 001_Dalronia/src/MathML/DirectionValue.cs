@@ -34,7 +34,7 @@ namespace Dalronia.MathML
 			this.WeightValue=weight;
 		}
 
-		public DirectionValue(MathMlParser context,Dalronia.Xml.KeywordAttribute weight):base(context)
+		public DirectionValue(MathMlParser context,Dalronia.Xml.FO.IAttributeValue weight):base(context)
 		{
 			if(weight==null)
 			{

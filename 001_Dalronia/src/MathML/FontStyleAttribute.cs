@@ -64,7 +64,7 @@ namespace Dalronia.MathML
 			this.enumValue=(int)style;
 		}
 
-		public FontStyleAttribute(MathMlParser context,Dalronia.Xml.KeywordAttribute style):base(context)
+		public FontStyleAttribute(MathMlParser context,Dalronia.Xml.FO.IAttributeValue style):base(context)
 		{
 			if(style==null)
 			{

@@ -77,7 +77,7 @@ namespace Dalronia.MathML
 		public MathElement(MathMlParser parser, Xml.MathEntityReader reader)
 		{
 			context = parser;
-			position = Xml.n22D4.Create(reader);
+			position = Xml.LineInfo.Create(reader);
 			if (parser != null)
 			{
 				// As in the base class, the element name is left null when no parser is given.
