@@ -30,7 +30,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             out Dalronia.Drawing.Document.Content.IVisibilityRule visibility, Page page)
         {
             // The page is exactly as large as the formatted formula, with its origin at zero.
-            destination = Document.n00A2(new Dalronia.Core.Rectangle2(0, 0, root.Width, root.Height));
+            destination = Document.CreatePage(new Dalronia.Core.Rectangle2(0, 0, root.Width, root.Height));
             bounds = destination.Bounds;
             transform = new Dalronia.Drawing.AffineMatrix();
             visibility = null;

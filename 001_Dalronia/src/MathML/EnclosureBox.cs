@@ -168,7 +168,7 @@ namespace Dalronia.MathML
 
 			output.CurrentDocument.SetLineWidth(lineWidth);
 			Dalronia.Drawing.Colors.IColor color = this.Node.Size.ToColor(output.Resources);
-			output.CurrentDocument.SetFillPaint(color);
+			output.CurrentDocument.SetFillColor(color);
 
 			if (enclose.Notation.LongDivision)
 			{
@@ -182,14 +182,14 @@ namespace Dalronia.MathML
 				output.CurrentDocument.CurveTo(control1X, control1Y, control2X, control2Y, endX, endY);
 				// After the curve, the long-division bar runs along the Descent edge to the right
 				// end.
-				output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift + Descent).LineTo(AbsoluteX + End, y - AbsoluteShift + Descent).SetBrush(PageFlags.Left);
+				output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift + Descent).LineTo(AbsoluteX + End, y - AbsoluteShift + Descent).PaintPath(PageFlags.Left);
 			}
 			if (enclose.Notation.Circle)
-				output.CurrentDocument.AddCircle(AbsoluteX + Width / 2, y - AbsoluteShift - Ascent + Height / 2, circleRadius).SetBrush(PageFlags.Left);
+				output.CurrentDocument.AddCircle(AbsoluteX + Width / 2, y - AbsoluteShift - Ascent + Height / 2, circleRadius).PaintPath(PageFlags.Left);
 			if (enclose.Notation.Actuarial)
-				output.CurrentDocument.MoveTo(AbsoluteX + End, y - AbsoluteShift - Ascent).LineTo(AbsoluteX + End, y - AbsoluteShift + Descent).LineTo(AbsoluteX - Start, y - AbsoluteShift + Descent).SetBrush(PageFlags.Left);
+				output.CurrentDocument.MoveTo(AbsoluteX + End, y - AbsoluteShift - Ascent).LineTo(AbsoluteX + End, y - AbsoluteShift + Descent).LineTo(AbsoluteX - Start, y - AbsoluteShift + Descent).PaintPath(PageFlags.Left);
 			if ((enclose.Notation.Box || enclose.Notation.RoundedBox))
-				output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift + Descent).LineTo(AbsoluteX - Start, y - AbsoluteShift - Ascent).LineTo(AbsoluteX + End, y - AbsoluteShift - Ascent).LineTo(AbsoluteX + End, y - AbsoluteShift + Descent).LineTo(AbsoluteX - Start, y - AbsoluteShift + Descent).SetBrush(PageFlags.Left);
+				output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift + Descent).LineTo(AbsoluteX - Start, y - AbsoluteShift - Ascent).LineTo(AbsoluteX + End, y - AbsoluteShift - Ascent).LineTo(AbsoluteX + End, y - AbsoluteShift + Descent).LineTo(AbsoluteX - Start, y - AbsoluteShift + Descent).PaintPath(PageFlags.Left);
 			else
 			{
 				if (enclose.Notation.Left)
@@ -201,19 +201,19 @@ namespace Dalronia.MathML
 				if (enclose.Notation.Bottom)
 					output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift - Ascent).LineTo(AbsoluteX + End, y - AbsoluteShift - Ascent);
 				// The chosen sides are gathered into one path and stroked once.
-				output.CurrentDocument.SetBrush(PageFlags.Left);
+				output.CurrentDocument.PaintPath(PageFlags.Left);
 			}
 			if (enclose.Notation.UpDiagonalStrike)
-				output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift - Ascent).LineTo(AbsoluteX + End, y - AbsoluteShift + Descent).SetBrush(PageFlags.Left);
+				output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift - Ascent).LineTo(AbsoluteX + End, y - AbsoluteShift + Descent).PaintPath(PageFlags.Left);
 			if (enclose.Notation.DownDiagonalStrike)
-				output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift + Descent).LineTo(AbsoluteX + End, y - AbsoluteShift - Ascent).SetBrush(PageFlags.Left);
+				output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift + Descent).LineTo(AbsoluteX + End, y - AbsoluteShift - Ascent).PaintPath(PageFlags.Left);
 			if (enclose.Notation.HorizontalStrike)
 			{
 				double middle = ((Descent > Ascent) ? Height / 2 - Ascent : Descent - Height / 2);
-				output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift + middle).LineTo(AbsoluteX + End, y - AbsoluteShift + middle).SetBrush(PageFlags.Left);
+				output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift + middle).LineTo(AbsoluteX + End, y - AbsoluteShift + middle).PaintPath(PageFlags.Left);
 			}
 			if (enclose.Notation.VerticalStrike)
-				output.CurrentDocument.MoveTo(AbsoluteX - Start + Width / 2, y - AbsoluteShift + Descent).LineTo(AbsoluteX + Width / 2, y - AbsoluteShift - Ascent).SetBrush(PageFlags.Left);
+				output.CurrentDocument.MoveTo(AbsoluteX - Start + Width / 2, y - AbsoluteShift + Descent).LineTo(AbsoluteX + Width / 2, y - AbsoluteShift - Ascent).PaintPath(PageFlags.Left);
 			if (enclose.Notation.Radical)
 			{
 				double x = AbsoluteX;
@@ -225,7 +225,7 @@ namespace Dalronia.MathML
 				Dalronia.Drawing.Document.ContentWriter upStroke = downStroke.LineTo(x += Height / 4, lineY = y - AbsoluteShift + Descent - 0.5 * lineWidth);
 				double rightX = (AbsoluteX + End - 0.5 * lineWidth);
 				x = rightX;
-				upStroke.LineTo(rightX, lineY).LineTo(x, lineY - radicalTick).SetBrush(PageFlags.Left);
+				upStroke.LineTo(rightX, lineY).LineTo(x, lineY - radicalTick).PaintPath(PageFlags.Left);
 			}
 		}
 	}

@@ -149,7 +149,7 @@ namespace Dalronia.MathML
 			{
 				output.CurrentDocument.SetLineWidth(lineWidth);
 				Dalronia.Drawing.Colors.IColor colorR= this.Node.Size.ToColor(output.Resources);
-				output.CurrentDocument.SetFillPaint(colorR);
+				output.CurrentDocument.SetFillColor(colorR);
 				if(!((this.Node as Fraction).Bevelled).Value)
 				{
 					output.CurrentDocument.MoveTo(AbsoluteX, y-AbsoluteShift);
@@ -160,7 +160,7 @@ namespace Dalronia.MathML
 					output.CurrentDocument.MoveTo(AbsoluteX+ slashStart, y-AbsoluteShift-Ascent-axisOffset);
 					output.CurrentDocument.LineTo(AbsoluteX+slashEnd, y-AbsoluteShift+Descent-axisOffset);
 				}
-				output.CurrentDocument.SetBrush(PageFlags.Left);
+				output.CurrentDocument.PaintPath(PageFlags.Left);
 			}
 		}
 
@@ -171,10 +171,10 @@ namespace Dalronia.MathML
 				return;
 			}
 			Dalronia.Drawing.Colors.IColor color = this.Node.ScriptSize.ToColor(output.Resources);
-			output.CurrentDocument.SetStrokePaint(color);
+			output.CurrentDocument.SetStrokeColor(color);
 			// The rectangle uses the same axis-shifted bounds as the bevelled slash.
 			output.CurrentDocument.AddRectangle(new Dalronia.Core.Rectangle2(AbsoluteX, y - AbsoluteShift - Ascent-axisOffset, AbsoluteX + End - sidePadding, y - AbsoluteShift + Descent-axisOffset));
-			output.CurrentDocument.SetBrush(PageFlags.Right);
+			output.CurrentDocument.PaintPath(PageFlags.Right);
 		}
 
 		public double LineWidth

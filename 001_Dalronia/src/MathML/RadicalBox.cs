@@ -72,7 +72,7 @@ namespace Dalronia.MathML {
 			output.CurrentDocument.LineTo(x += this.Height / 4, y = originY - AbsoluteShift + Descent - 0.5 * lineThickness);
 			output.CurrentDocument.LineTo(x = AbsoluteX + this.End - 0.5 * lineThickness, y);
 			output.CurrentDocument.LineTo(x, y - thickness);
-			output.CurrentDocument.DrawPath(PageFlags.Left);
+			output.CurrentDocument.PaintPath(PageFlags.Left);
 		}
 	}
 }

@@ -129,7 +129,7 @@ namespace Dalronia.MathML
                 output.CurrentDocument.SetLineWidth(lineThickness);
                 output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift + Descent - lineThickness);
                 output.CurrentDocument.LineTo(AbsoluteX + End, y - AbsoluteShift + Descent - lineThickness);
-                output.CurrentDocument.Stroke(PageFlags.Left);
+                output.CurrentDocument.PaintPath(PageFlags.Left);
             }
             if (drawUnderBar)
             {
@@ -137,7 +137,7 @@ namespace Dalronia.MathML
                 output.CurrentDocument.SetLineWidth(lineThickness);
                 output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift - Ascent + lineThickness);
                 output.CurrentDocument.LineTo(AbsoluteX + End, y - AbsoluteShift - Ascent + lineThickness);
-                output.CurrentDocument.Stroke(PageFlags.Left);
+                output.CurrentDocument.PaintPath(PageFlags.Left);
             }
         }
     }
