@@ -1,4 +1,3 @@
-[assembly: System.Reflection.AssemblyVersion("0.0.0.0")]
 namespace Dalronia.Publisher {
   public class ElementPublisher {
     private readonly Dalronia.Publisher.Rendering.PublishingContext context;
