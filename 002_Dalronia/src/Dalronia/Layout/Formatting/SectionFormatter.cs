@@ -21,7 +21,7 @@ using Dalronia.Xml;
 namespace Dalronia.Layout.Formatting
 {
     [SuppressMessage("Microsoft.Maintainability", "CA1506")]
-    internal class SectionFormatter : ContentFormatter
+    internal partial class SectionFormatter : ContentFormatter
     {
         #region fields
 
