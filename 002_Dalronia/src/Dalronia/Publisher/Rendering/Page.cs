@@ -4,6 +4,7 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Layout;
 using Dalronia.Fonts;
 using Dalronia.Publisher.Graphics;
+using GraphicsState = Dalronia.Publisher.Graphics.GraphicsState;
 using Dalronia.Text;
 namespace Dalronia.Publisher.Rendering
 {

@@ -5,6 +5,7 @@ using Dalronia.IO;
 using Dalronia.Fonts;
 using Dalronia.Publisher.Collections;
 using Dalronia.Publisher.Graphics;
+using GraphicsState = Dalronia.Publisher.Graphics.GraphicsState;
 using Dalronia.Text;
 using Dalronia.Publisher.Layout;
 using Dalronia.Drawing;

@@ -12,6 +12,7 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Publisher.Rendering.Collections;
 using Dalronia.Drawing.Graphics;
 using Utils=Dalronia.Publisher.Rendering.Utils;
+using GraphicsState = Dalronia.Publisher.Rendering.Graphics.GraphicsState;
 
 namespace Dalronia.Publisher.Rendering
 {
