@@ -3,6 +3,7 @@ using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using Collections = Dalronia.Collections;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
