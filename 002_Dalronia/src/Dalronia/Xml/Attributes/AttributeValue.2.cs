@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Attributes
 {
+	using ValueWriter = Dalronia.TextBuilder;
 	/// <summary>
 	/// Two values are equal only when both type and text match.
 	/// </summary>

@@ -2,6 +2,7 @@ using System;
 
 namespace Dalronia.Xml.Attributes
 {
+	using ValueWriter = Dalronia.TextBuilder;
     /// <summary>
     /// Represents color in style attribute
     /// </summary>

@@ -2,6 +2,7 @@ using System;
 
 namespace Dalronia.Xml.Attributes
 {
+	using ValueWriter = Dalronia.TextBuilder;
     /// <summary>
     /// Base type for length expressions. The +, -, * and / operators build trees of
     /// LengthBinaryOperation rather than computing numbers.

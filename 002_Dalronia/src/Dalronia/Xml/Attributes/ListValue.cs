@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Xml.Attributes
 {
+	using ValueWriter = Dalronia.TextBuilder;
     /// <summary>
     /// Represents an attribute holding a list of nested values.
     /// </summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Xml.Attributes
 {
+	using ValueWriter = Dalronia.TextBuilder;
     /// <summary>
     /// Represents a mixed value attribute.
     /// </summary>

@@ -10,6 +10,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.MathMl
 {
+	using ValueWriter = Dalronia.TextBuilder;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;

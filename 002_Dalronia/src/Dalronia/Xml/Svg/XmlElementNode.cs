@@ -9,6 +9,7 @@ using Dalronia.Collections;
 using XmlAttributeCollection = Dalronia.Xml.Collections.AttributeCollection2;
 namespace Dalronia.Xml.Svg
 {
+	using ValueWriter = Dalronia.TextBuilder;
 	internal class XmlElementNode : IXmlNode
 	{
 	    public static SvgSchema Schema = null;

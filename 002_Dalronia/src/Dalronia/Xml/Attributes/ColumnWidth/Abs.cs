@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Attributes.ColumnWidth
 {
+	using ValueWriter = Dalronia.TextBuilder;
 public class Abs : LengthExpression
 {
 	private readonly LengthExpression operand;

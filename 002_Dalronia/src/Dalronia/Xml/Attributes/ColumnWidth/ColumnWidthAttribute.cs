@@ -1,6 +1,7 @@
 using System;
 namespace Dalronia.Xml.Attributes.ColumnWidth
 {
+	using ValueWriter = Dalronia.TextBuilder;
     /// <summary>
     /// A column width given as a function. The function items are evaluated again on every call and
     /// the result is not stored.

@@ -1,5 +1,6 @@
 
 namespace Dalronia.Xml.Css.Attributes {
+	using IAttributeReader = Dalronia.Xml.Css.CompoundReader;
 	/// <summary>
 	/// Tries each reader in the order given and accepts the first one that succeeds. The value is
 	/// reported as invalid only if none of them match.

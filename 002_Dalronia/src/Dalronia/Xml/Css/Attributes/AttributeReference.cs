@@ -4,6 +4,7 @@ using Dalronia.Publisher.Layout;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ValueWriter = Dalronia.TextBuilder;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Content value attr(name); two references are equal when they hold the same tag, compared

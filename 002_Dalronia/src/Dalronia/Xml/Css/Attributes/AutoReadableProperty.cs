@@ -5,6 +5,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using IStyleInheritance = Dalronia.Xml.Css.CompoundReader;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using CssValue = Dalronia.Xml.IAttribute;
    /// <summary>
    /// Parses the caption-side keyword; the constants match the codes in the keyword map. No default
    /// value is set here.

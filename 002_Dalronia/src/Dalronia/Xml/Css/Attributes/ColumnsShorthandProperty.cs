@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using IAttributeReader = Dalronia.Xml.Css.CompoundReader;
    /// <summary>
    /// Parses a two-part shorthand; readers[0] and readers[1] read the parts, so at least two
    /// readers must be passed.

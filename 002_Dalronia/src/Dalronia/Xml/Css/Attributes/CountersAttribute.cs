@@ -4,6 +4,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ValueWriter = Dalronia.TextBuilder;
 	/// <summary>
 	/// Style attribute holding a CSS counters() value: a counter name plus the list style used to
 	/// format each nested level.

@@ -4,6 +4,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ValueWriter = Dalronia.TextBuilder;
 	/// <summary>
 	/// Style attribute for CSS counters() with an explicit separator string between nested counter
 	/// levels.

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using CssValue = Dalronia.Xml.IAttribute;
    /// <summary>
    /// Parses the direction keyword; the constants match the codes in the keyword map. No default
    /// value or node flag is set here.

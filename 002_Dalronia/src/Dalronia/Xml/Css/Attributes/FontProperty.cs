@@ -4,6 +4,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using IAttributeReader = Dalronia.Xml.Css.CompoundReader;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>

@@ -5,6 +5,7 @@ using Dalronia.Xml.Attributes;
 
 
 namespace Dalronia.Xml.Css.Attributes {
+	using PairsAttribute = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;

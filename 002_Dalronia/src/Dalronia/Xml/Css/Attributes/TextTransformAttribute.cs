@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using CssValue = Dalronia.Xml.IAttribute;
    /// <summary>
    /// Parses the text-transform keyword; the constants match the codes in the keyword map.
    /// </summary>

@@ -4,6 +4,7 @@ using Dalronia.Xml.Fo;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using ConstantAttribute = Dalronia.Xml.IAttribute;
 	using XmlParseInfo = Dalronia.Xml.XmlTree;
 	using XmlNode2 = Dalronia.Xml.IXmlNode;
 	using XmlContext = Dalronia.Xml.ParseContext;
@@ -17,7 +18,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public const int Medium = 2;
 		public const int Thick = 3;
 
-		private readonly StringKeyDictionary<ConstantAttribute> _attrConstants = XmlAttributeFactory.CreateAttributeMapFromPairs(
+		private readonly StringKeyDictionary<ConstantAttribute> _attrConstants = AttributeFactory.CreateAttributeMap(
 			Thin, "thin",
 			Medium, "medium",
 		    Thick, "thick");

@@ -23,7 +23,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public const int None = 8;
 
 		private readonly StringKeyDictionary<AttributeValue> attributes =
-			XmlAttributeFactory.CreateAttributeMapFromPairs(
+			AttributeFactory.CreateAttributeMap(
 				Inherit, "inherit",
 				Start, "start",
 				End, "end",

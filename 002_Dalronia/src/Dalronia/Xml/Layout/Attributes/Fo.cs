@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using KeywordValue = Dalronia.Xml.IAttribute;
 	using XmlParseInfo = Dalronia.Xml.XmlTree;
 	using XmlNode2 = Dalronia.Xml.IXmlNode;
 	using XmlContext = Dalronia.Xml.ParseContext;
@@ -15,7 +16,7 @@ namespace Dalronia.Xml.Layout.Attributes
         /// Each number here must match the constant of the same keyword above. A value that is not
         /// one of these keywords goes to ParseOther instead.
         /// </summary>
-        private readonly Dalronia.Collections.StringKeyDictionary<KeywordValue> valueMap = XmlAttributeFactory.CreateAttributeMapFromPairs(
+        private readonly Dalronia.Collections.StringKeyDictionary<KeywordValue> valueMap = AttributeFactory.CreateAttributeMap(
             0, "inherit",
             1, "odd",
             2, "even",
@@ -46,7 +47,7 @@ namespace Dalronia.Xml.Layout.Attributes
         public const int Alphabetic = 2;
         public const int Traditional = 3;
 
-        private readonly Dalronia.Collections.StringKeyDictionary<KeywordValue> valueMap = XmlAttributeFactory.CreateAttributeMapFromPairs(
+        private readonly Dalronia.Collections.StringKeyDictionary<KeywordValue> valueMap = AttributeFactory.CreateAttributeMap(
             1, "auto",
             2, "alphabetic",
             3, "traditional"

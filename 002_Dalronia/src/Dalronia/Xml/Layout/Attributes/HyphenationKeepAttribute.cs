@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public const int Page = 3;
 
 		private readonly StringKeyDictionary<AttributeValue> attributes =
-			XmlAttributeFactory.CreateAttributeMapFromPairs(
+			AttributeFactory.CreateAttributeMap(
 				Inherit, "inherit",
 				Auto, "auto",
 				Column, "column",

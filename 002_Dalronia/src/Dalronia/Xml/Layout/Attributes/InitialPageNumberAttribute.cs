@@ -4,6 +4,7 @@ using Dalronia.Xml.Fo;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using ConstantAttribute = Dalronia.Xml.IAttribute;
 	using XmlParseInfo = Dalronia.Xml.XmlTree;
 	using XmlNode2 = Dalronia.Xml.IXmlNode;
 	using XmlContext = Dalronia.Xml.ParseContext;
@@ -14,7 +15,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public const int AutoOdd = 2;
 		public const int AutoEven = 3;
 
-		private readonly StringKeyDictionary<ConstantAttribute> _attrConstants = XmlAttributeFactory.CreateAttributeMapFromPairs(
+		private readonly StringKeyDictionary<ConstantAttribute> _attrConstants = AttributeFactory.CreateAttributeMap(
 			Inherit, "inherit",
 			Auto, "auto",
 			AutoOdd, "auto-odd",

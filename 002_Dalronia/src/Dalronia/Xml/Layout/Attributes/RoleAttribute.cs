@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public const int None = 1;
 
 		private readonly StringKeyDictionary<AttributeValue> attributes =
-			XmlAttributeFactory.CreateAttributeMapFromPairs(
+			AttributeFactory.CreateAttributeMap(
 				Inherit, "inherit",
 				None, "none"
 			);

@@ -12,6 +12,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using AttributeItem = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// For VML dashStyle attribute

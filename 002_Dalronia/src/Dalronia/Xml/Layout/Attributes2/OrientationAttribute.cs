@@ -4,6 +4,7 @@ using Dalronia.Xml.Svg;
 using Tag = Dalronia.Formatting.Layout.Tag;
 
 namespace Dalronia.Xml.Layout.Attributes2 {
+	using KeywordValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// The class-handler of an orientation attribute with the values "h" and "v".
 	/// </summary>

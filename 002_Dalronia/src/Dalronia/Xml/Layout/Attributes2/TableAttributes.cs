@@ -2,6 +2,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using ReportAttribute = Dalronia.Xml.IAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
     using Dalronia.Xml.Svg;

@@ -6,6 +6,7 @@ using Dalronia.Xml.Svg;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using KeywordValue = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// The value-handler of an ordering attribute.
