@@ -8,7 +8,7 @@ using Dalronia.IO;
 using Dalronia.Collections;
 using Dalronia.Components2;
 using Dalronia.Docx2Pdf.Logging;
-using Tag = Tag;
+using Tag = Dalronia.Tag;
 
 namespace Dalronia.Formatting.Presets
 {

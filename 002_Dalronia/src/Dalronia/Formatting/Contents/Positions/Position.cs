@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using CellLayout = Dalronia.Formatting.Layout.CellLayout;
-using ChildMap = Dalronia.Collections.ChainedDictionary<Dalronia.Formatting.Contents.Tag, Dalronia.Formatting.Contents.Positions.PositionInfo>;
-using ContentEntry = System.Collections.Generic.KeyValuePair<Dalronia.Formatting.Contents.Tag, Dalronia.Formatting.Contents.ContentElement>;
-using ChildEntry = System.Collections.Generic.KeyValuePair<Dalronia.Formatting.Contents.Tag, Dalronia.Formatting.Contents.Positions.PositionInfo>;
+using ChildMap = Dalronia.Collections.ChainedDictionary<Dalronia.Tag, Dalronia.Formatting.Contents.Positions.PositionInfo>;
+using ContentEntry = System.Collections.Generic.KeyValuePair<Dalronia.Tag, Dalronia.Formatting.Contents.ContentElement>;
+using ChildEntry = System.Collections.Generic.KeyValuePair<Dalronia.Tag, Dalronia.Formatting.Contents.Positions.PositionInfo>;
 
 namespace Dalronia.Formatting.Contents.Positions
 {

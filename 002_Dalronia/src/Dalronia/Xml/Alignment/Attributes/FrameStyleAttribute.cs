@@ -1,6 +1,6 @@
 using System;
 using Dalronia.Xml;
-using Tag = Tag;
+using Tag = Dalronia.Tag;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes

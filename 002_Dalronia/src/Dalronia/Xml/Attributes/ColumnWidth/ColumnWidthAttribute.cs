@@ -10,10 +10,10 @@ namespace Dalronia.Xml.Attributes.ColumnWidth
     {
         public static global::Dalronia.Collections.TagTable ProportionalWidthTable;
         private readonly FunctionAttribute function;
-        private readonly global::Tag tag;
+        private readonly global::Dalronia.Tag tag;
         public ColumnWidthAttribute(
             FunctionAttribute function,
-            global::Tag tag)
+            global::Dalronia.Tag tag)
         {
             this.function = function;
             this.tag = tag;
@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Attributes.ColumnWidth
             // The table holds a single name, "proportional-column-width", under id 1.
             ProportionalWidthTable = new global::Dalronia.Collections.TagTable(
                 false,
-                new global::Dalronia.Collections.CacheSegment<global::Tag>[0]);
+                new global::Dalronia.Collections.CacheSegment<global::Dalronia.Tag>[0]);
             ProportionalWidthTable.Register(
                 "proportional-column-width",
                 1);

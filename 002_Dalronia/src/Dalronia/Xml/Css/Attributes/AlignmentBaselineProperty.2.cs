@@ -27,7 +27,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int TextBottom = 16;
         private readonly global::Dalronia.Xml.Collections.KeywordValueCollection values = new global::Dalronia.Xml.Collections.KeywordValueCollection();
 
-        internal AlignmentBaselineProperty(global::Tag tag, global::Tag ownerTag) : base(tag, ownerTag, false, KeywordMode.Enumerated)
+        internal AlignmentBaselineProperty(global::Dalronia.Tag tag, global::Dalronia.Tag ownerTag) : base(tag, ownerTag, false, KeywordMode.Enumerated)
         {
             // The "auto" entry becomes the fallback that ResolveAlignment returns when nothing
             // else decides the value.

@@ -1,5 +1,5 @@
 using Dalronia.Xml;
-using Tag = Tag;
+using Tag = Dalronia.Tag;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
