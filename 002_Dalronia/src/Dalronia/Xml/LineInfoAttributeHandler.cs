@@ -20,7 +20,7 @@ namespace Dalronia.Xml
 				// text.
 				node.Attributes[(Dalronia.Xml.AttributeFactory) this] = new PositionedValueAttribute(input.ToString(), tree.LineNumber, tree.LinePosition);
 			}
-			public override void SetFlags(IXmlNode node)
+			public override void ApplyFlags(IXmlNode node)
 			{
 				// OR sets one bit and keeps the other bits of Depth, so repeating this changes
 				// nothing.

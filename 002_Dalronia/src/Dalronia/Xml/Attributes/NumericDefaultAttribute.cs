@@ -39,7 +39,7 @@ namespace Dalronia.Xml.Attributes
 		/// <summary>
 		/// Parses an attribute.
 		/// </summary>
-		public override void Parse(ParseContext cursor, Formatting.ReadSettings settings, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.ParseContext errors)
+		public override void Parse(ParseContext cursor, Formatting.ReadSettings settings, System.Xml.IXmlLineInfo lineInfo, XmlTree errors)
 		{
 			if(!TryReadInherit(cursor, settings) && !TryReadKeyword(cursor, settings))
 				ParseNumericValue(cursor, settings, lineInfo, errors);

@@ -8,7 +8,7 @@ namespace Dalronia.Xml.Attributes
   internal class QuotesProperty : AttributeDefinition
   {
     public QuotesProperty(Tag tag, Tag alternateTag) : base(tag, alternateTag) {}
-    public override void Parse(ParseContext cursor, ReadSettings settings, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+    public override void Parse(ParseContext cursor, ReadSettings settings, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
     {
       int index = 0;
       Dalronia.Xml.Attributes2.ListAttribute quotes = new Dalronia.Xml.Attributes2.ListAttribute(4);

@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Attributes
             get { return true; }
         }
 
-        public override void Parse(ParseContext context, ReadSettings settings, IXmlLineInfo lineInfo, Dalronia.Xml.ParseContext errors)
+        public override void Parse(ParseContext context, ReadSettings settings, IXmlLineInfo lineInfo, XmlTree errors)
         {
             // If either check returns true, parsing stops here; n23AB runs only when both return
             // false.

@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Attributes
 		{
 		}
 
-		public override void Parse(ParseContext convertParams, ReadSettings attribute, System.Xml.IXmlLineInfo info, ParseContext attributes)
+		public override void Parse(ParseContext convertParams, ReadSettings attribute, System.Xml.IXmlLineInfo info, XmlTree attributes)
 		{
 			// Inherit is tried before keyword, and each later step runs only when the earlier ones
 			// return false, so standard parsing sees only leftover values.

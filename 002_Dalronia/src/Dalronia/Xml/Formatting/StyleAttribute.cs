@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Formatting
         /// <summary>
         /// Ham phan tich tung thuoc tinh xml
         /// </summary>
-        public override void Parse( ParseContext value, ReadSettings settings, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.ParseContext context )
+        public override void Parse( ParseContext value, ReadSettings settings, System.Xml.IXmlLineInfo lineInfo, XmlTree context )
         {
             // Keeps the raw text with the line and column from context, so later stages can report
             // where it appeared.

@@ -40,7 +40,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		/// the end counts as the unit. A unit starting with code 37 is Relative2; any other is
 		/// Absolute3.
 		/// </summary>
-		protected override AttributeKind ParseUnit(ParseContext text, ref int position)
+		protected override AttributeKind ParseUnitSuffix(ParseContext text, ref int position)
 		{
 			if (text[position] == 37)
 			{

@@ -35,7 +35,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		/// Only '%' gives Percent; '*' and any other suffix become a Factor, and the rest of the
 		/// input is consumed.
 		/// </summary>
-		protected override AttributeKind ParseUnit(ParseInput input, ref System.Int32 position)
+		protected override AttributeKind ParseUnitSuffix(ParseInput input, ref System.Int32 position)
 		{
 			if (input[position] == '%')
 			{

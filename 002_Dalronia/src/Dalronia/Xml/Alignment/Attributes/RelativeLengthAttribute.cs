@@ -37,7 +37,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 		/// The whole remaining input is consumed whatever the unit, so text after the first unit
 		/// character is ignored.
 		/// </summary>
-		protected override AttributeKind ParseUnit(ParseInput input, ref System.Int32 position)
+		protected override AttributeKind ParseUnitSuffix(ParseInput input, ref System.Int32 position)
 		{
 			if (input[position] == '%')
 			{

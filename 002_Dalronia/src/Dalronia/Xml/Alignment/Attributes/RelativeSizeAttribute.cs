@@ -33,7 +33,7 @@ namespace Dalronia.Xml.Alignment.Attributes {
 		/// Percent and star both give a relative length; any other unit text is taken as absolute.
 		/// The index always moves to the end, so text after the number is consumed.
 		/// </summary>
-		protected override AttributeKind ParseUnit(ParseContext text, ref int index) {
+		protected override AttributeKind ParseUnitSuffix(ParseContext text, ref int index) {
 			if (text[index] == '%') {
 				index = text.Length;
 				return AttributeKind.Relative2;

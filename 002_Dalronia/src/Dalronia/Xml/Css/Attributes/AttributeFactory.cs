@@ -26,7 +26,7 @@ namespace Dalronia.Xml.Css.Attributes
 			: base(tag, aliasTag)
 		{ }
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -48,7 +48,7 @@ namespace Dalronia.Xml.Css.Attributes
 			this.DefaultValue = values["auto"];
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!TryReadKeyword(value, node, values))
 			{
@@ -85,7 +85,7 @@ namespace Dalronia.Xml.Css.Attributes
 			inheritsFromParent = true;
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -110,7 +110,7 @@ namespace Dalronia.Xml.Css.Attributes
 			inheritsFromParent = true;
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -135,7 +135,7 @@ namespace Dalronia.Xml.Css.Attributes
 			inheritsFromParent = true;
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -156,7 +156,7 @@ namespace Dalronia.Xml.Css.Attributes
 			inheritsFromParent = true;
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			// Tries a length first, then a keyword, so "medium" and "2pt" are both accepted.
 			if (!n4FB8(value, node) && !TryReadKeyword(value, node, values))
@@ -174,7 +174,7 @@ namespace Dalronia.Xml.Css.Attributes
 			inheritsFromParent = true;
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			// Accepts a value of the PropertyGroup.n40D2 kind; anything else is reported.
 			if (!n4FAA(value, node, PropertyGroup.n40D2))
@@ -192,7 +192,7 @@ namespace Dalronia.Xml.Css.Attributes
 			inheritsFromParent = true;
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!n4FB8(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -205,7 +205,7 @@ namespace Dalronia.Xml.Css.Attributes
 			: base(tag, aliasTag)
 		{ }
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!n506A(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -226,7 +226,7 @@ namespace Dalronia.Xml.Css.Attributes
 			DefaultValue = values["none"];
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -239,7 +239,7 @@ namespace Dalronia.Xml.Css.Attributes
 			: base(tag, aliasTag)
 		{ }
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			// Tries a string first, then a number.
 			if (!n4094(value, node) && !n506A(value, node))
@@ -256,7 +256,7 @@ namespace Dalronia.Xml.Css.Attributes
 			DefaultValue = new LengthValue(1d);
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!n3448(value, node) && !n4094(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -271,7 +271,7 @@ namespace Dalronia.Xml.Css.Attributes
 			DefaultValue = new LengthValue(12d, LengthUnit.n3CAB);
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			// Tries n4093 first, then the string parser n4094, in that order.
 			if (!n4093(value, node) && !n4094(value, node))
@@ -285,7 +285,7 @@ namespace Dalronia.Xml.Css.Attributes
 			: base(tag, aliasTag)
 		{ }
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!n5058(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -298,7 +298,7 @@ namespace Dalronia.Xml.Css.Attributes
 			: base(tag, aliasTag)
 		{ }
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!n4093(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);

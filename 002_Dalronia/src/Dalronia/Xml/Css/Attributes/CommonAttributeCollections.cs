@@ -194,7 +194,7 @@ namespace Dalronia.Xml.Css.Attributes
 			inheritsFromParent = true;
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			// A single string replaces the whole list.
 			if (n4094(value, node))
@@ -234,7 +234,7 @@ namespace Dalronia.Xml.Css.Attributes
 			DefaultValue = values["any"];
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -261,7 +261,7 @@ namespace Dalronia.Xml.Css.Attributes
 			this.DefaultValue = values[defaultValue ? "true" : "false"];
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -285,7 +285,7 @@ namespace Dalronia.Xml.Css.Attributes
 			this.DefaultValue = values[defaultValue ? "true" : "false"];
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -309,7 +309,7 @@ namespace Dalronia.Xml.Css.Attributes
 			inheritsFromParent = true;
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (!TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -326,7 +326,7 @@ namespace Dalronia.Xml.Css.Attributes
 			: base(tag, aliasTag)
 		{ }
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			// Tries n3448 first, then a keyword.
 			if (!n3448(value, node) && !TryReadKeyword(value, node, values))
@@ -340,7 +340,7 @@ namespace Dalronia.Xml.Css.Attributes
 			: base(tag, aliasTag)
 		{ }
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			if (n4FB8(value, node) || n4094(value, node))
 				ApplyFlags(node);
@@ -368,7 +368,7 @@ namespace Dalronia.Xml.Css.Attributes
 			this.DefaultValue = values["auto"];
 		}
 
-		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			// Tries n4093 first, then a keyword.
 			if (!n4093(value, node) && !TryReadKeyword(value, node, values))

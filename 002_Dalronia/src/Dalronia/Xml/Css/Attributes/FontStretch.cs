@@ -58,10 +58,10 @@ namespace Dalronia.Xml.Css.Attributes
                 return;
             }
             // Flags are set only after a keyword has been read successfully.
-            SetFlags(node);
+            ApplyFlags(node);
         }
 
-        public override void SetFlags(ElementNode node)
+        public override void ApplyFlags(ElementNode node)
         {
             // Bitwise OR keeps any flags already set on the node by other attributes.
             node.Flags |= 4;

@@ -49,7 +49,7 @@ namespace Dalronia.Xml.Css.Attributes
 				return;
 			}
 
-			SetFlags( element );
+			ApplyFlags( element );
 		}
 
 		/// <summary>
@@ -64,7 +64,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Sets bit 4 on the element whenever a slant keyword is stored through Parse.
 		/// </summary>
-		public override void SetFlags( ElementNode element )
+		public override void ApplyFlags( ElementNode element )
 		{
 			element.Flags |= 4;
 		}

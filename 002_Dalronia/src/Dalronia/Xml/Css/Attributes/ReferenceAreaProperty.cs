@@ -60,11 +60,11 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// The 0x40 Depth bit is set only when a keyword was read.
-			if (TryReadKeyword(input, node, keywords)) ApplyLayoutFlags(node);
+			if (TryReadKeyword(input, node, keywords)) ApplyFlags(node);
 			else ReportInvalidValue(input, node, lineInfo, tree);
 		}
 
-		public override void ApplyLayoutFlags(IXmlNode node)
+		public override void ApplyFlags(IXmlNode node)
 		{
 			node.Depth |= 0x40;
 		}

@@ -29,11 +29,11 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public override void Parse(ParseInput input, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			if (TryReadKeyword(input, node, keywords)) ApplyLayoutFlags(node);
+			if (TryReadKeyword(input, node, keywords)) ApplyFlags(node);
 			else ReportInvalidValue(input, node, lineInfo, tree);
 		}
 		
-		public override void ApplyLayoutFlags(IXmlNode node)
+		public override void ApplyFlags(IXmlNode node)
 		{
 			// Sets bit 0x40 in Depth. ReferenceAreaProperty sets the same bit.
 			node.Depth |= 0x40;

@@ -34,11 +34,11 @@ namespace Dalronia.Xml.Css.Attributes
 		{
 			// A valid keyword also sets the 0x04 Depth bit. Invalid input is reported and leaves
 			// Depth unchanged.
-			if (TryReadKeyword(input, node, keywords)) ApplyLayoutFlags(node);
+			if (TryReadKeyword(input, node, keywords)) ApplyFlags(node);
 			else ReportInvalidValue(input, node, lineInfo, tree);
 		}
 		
-		public override void ApplyLayoutFlags(IXmlNode node)
+		public override void ApplyFlags(IXmlNode node)
 		{
 			node.Depth |= 0x04;
 		}

@@ -28,7 +28,7 @@ namespace Dalronia.Xml.Fo.Attributes
 			IsInherited = true;
 		}
 
-		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, ParseContext errors)
+		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, XmlTree errors)
 		{
 			if (!TryReadKeyword(input, element, choices))
 			{

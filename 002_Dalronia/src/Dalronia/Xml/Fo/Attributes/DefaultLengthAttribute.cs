@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Fo.Attributes
 			InitialValue = new NumberAttribute(12d, LengthUnit.Point);
 		}
 
-		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, ParseContext errors)
+		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, XmlTree errors)
 		{
 			// A length is tried first, then a percentage; anything else is reported as invalid.
 			if (!TryParseLength(input, element)

@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Fo.Attributes
 			InitialValue = choices["auto"];
 		}
 
-		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, ParseContext errors)
+		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, XmlTree errors)
 		{
 			if (!TryReadKeyword(input, element, choices))
 			{

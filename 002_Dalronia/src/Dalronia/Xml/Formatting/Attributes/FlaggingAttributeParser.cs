@@ -20,10 +20,10 @@ namespace Dalronia.Xml.Formatting.Attributes
                 return;
             }
 
-            MarkSpecial(state);
+            ApplyFlags(state);
         }
 
-        public override void MarkSpecial(FormatState state)
+        public override void ApplyFlags(FormatState state)
         {
             // ORs in the bit with value 8 and leaves the other flag bits untouched.
             state.Flags |= 8;

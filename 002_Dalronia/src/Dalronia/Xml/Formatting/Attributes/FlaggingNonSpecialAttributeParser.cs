@@ -20,10 +20,10 @@ namespace Dalronia.Xml.Formatting.Attributes
                 return;
             }
 
-            MarkSpecial(state);
+            ApplyFlags(state);
         }
 
-        public override void MarkSpecial(FormatState state)
+        public override void ApplyFlags(FormatState state)
         {
             // Sets only the bit with value 8; other flags are kept.
             state.Flags |= 8;

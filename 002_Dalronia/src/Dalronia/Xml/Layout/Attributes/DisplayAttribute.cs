@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
         public override void Parse(CharCursor text,
             XmlNode element, System.Xml.IXmlLineInfo lineInfo,
-            ParseContext errors)
+            XmlTree errors)
         {
             // Only a keyword is accepted; when absent, DefaultValue gives a fixed default.
             if (!TryReadKeyword(text, element))

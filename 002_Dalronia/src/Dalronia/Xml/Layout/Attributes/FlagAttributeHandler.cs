@@ -23,10 +23,10 @@ namespace Dalronia.Xml.Layout.Attributes
         if (!this.TryReadInherit(value, node) && !this.TryReadNumber(value, node))
           this.ReportInvalidValue(value, node, lineInfo, tree);
         else
-          this.SetFlags(node);
+          this.ApplyFlags(node);
       }
 
-      public override void SetFlags(XmlNode2 node)
+      public override void ApplyFlags(XmlNode2 node)
       {
         // The OR keeps every other bit of Depth.
         node.Depth |= 8;

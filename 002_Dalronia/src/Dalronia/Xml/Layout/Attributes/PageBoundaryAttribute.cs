@@ -35,7 +35,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		{
 		}
 
-		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, ParseContext errors)
+		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, XmlTree errors)
 		{
 			if (!TryReadKeyword(input, element, choices))
 			{

@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Layout.Attributes
             CharCursor text,
             XmlNode element,
             IXmlLineInfo lineInfo,
-            ParseContext errors)
+            XmlTree errors)
         {
             // Only a number is accepted; when the attribute is absent, the default passed to the
             // constructor is used.

@@ -39,10 +39,10 @@ namespace Dalronia.Xml.Layout.Attributes
 				return;
 			}
 			
-			ApplyTo(node);
+			ApplyFlags(node);
 		}
 		
-		public override void ApplyTo(IXmlNode target)
+		public override void ApplyFlags(IXmlNode target)
 		{
 			// This sets bit 4 of Depth and leaves the other bits as they were. Depth is used as a
 			// flag field here.

@@ -27,10 +27,10 @@ namespace Dalronia.Xml.Layout.Attributes
 			}
 			// Bit 0x4 of Depth is set only after a keyword is recognised. Rejected input returns
 			// first and leaves Depth unchanged.
-			ApplyTo(context);
+			ApplyFlags(context);
 		}
 		
-		public override void ApplyTo(IXmlNode context)
+		public override void ApplyFlags(IXmlNode context)
 		{
 			// The OR keeps the other Depth bits, so applying this more than once changes nothing
 			// further.

@@ -39,7 +39,7 @@ namespace Dalronia.Xml.Layout.Attributes
          get { return _values["axis"];  }
       }
 
-      public override void Parse(TextCursor cursor, XmlNode element, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+      public override void Parse(TextCursor cursor, XmlNode element, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
       {
          int i = 0;
          AttributeValue attrtype = ParseLocation(cursor, ref i, element, _values);
@@ -90,7 +90,7 @@ namespace Dalronia.Xml.Layout.Attributes
       public BooleanAttribute() : base() { }
       public BooleanAttribute(Tag name, Tag defaultValue) : base(name, defaultValue) { }
 
-      public override void Parse(TextCursor cursor, XmlNode element, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+      public override void Parse(TextCursor cursor, XmlNode element, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
       {
          int i = 0;
          // A value counts only if the lookup matched and the cursor then reached the end.

@@ -15,7 +15,7 @@ namespace Dalronia.Xml.SignedValue.Attributes
 		{
 		}
 
-		public override void Parse(AttributeName2 value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+		public override void Parse(AttributeName2 value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			CompositeAttribute composite = new CompositeAttribute();
 

@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Xsl.Attributes
         /// </summary>			
         /// <param name="element">Element that owns the attribute.</param>
         /// <param name="info">Information about attribute presence.</param>
-        public override void Parse(AttributeName2 element, XmlNode info, IXmlLineInfo geometer, ParseContext context)
+        public override void Parse(AttributeName2 element, XmlNode info, IXmlLineInfo geometer, XmlTree context)
         {
             // Inherited or defaulted values are only flagged as resolved, so ParseValue sees
             // explicit values only.

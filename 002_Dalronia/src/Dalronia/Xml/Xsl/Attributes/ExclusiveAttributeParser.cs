@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Xsl.Attributes
         {
         }
 
-        public override void Parse(AttributeName2 value, XmlNode node, IXmlLineInfo lineInfo, ParseContext context)
+        public override void Parse(AttributeName2 value, XmlNode node, IXmlLineInfo lineInfo, XmlTree context)
         {
 
             // Both checks must be false before n23AB runs; && stops early, so n28DF isn't called

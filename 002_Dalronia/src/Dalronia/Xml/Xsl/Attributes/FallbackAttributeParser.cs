@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Xsl.Attributes
 
         #region Public methods ---------------------------
 
-        public override void Parse(AttributeName2 cursor, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context)
+        public override void Parse(AttributeName2 cursor, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
         {
             // Only a value that TryParseKeyword rejects reaches the invalid-value handling, which
             // also receives the source line information.

@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Xsl.Attributes
         {
         }
 
-        public override void Parse(AttributeName2 value, XmlNode node, IXmlLineInfo lineInfo, ParseContext context)
+        public override void Parse(AttributeName2 value, XmlNode node, IXmlLineInfo lineInfo, XmlTree context)
         {
             // Whitespace is trimmed first, so ids differing only in padding collide, and a blank
             // id is ignored silently.

@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Xsl.Attributes {
         }
 
 
-        public override void Parse(CharCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context) {
+        public override void Parse(CharCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context) {
             if (!TryParseNumber(value, node))
                 ReportInvalidValue(value, node, lineInfo, context);
         }

@@ -21,7 +21,7 @@ namespace Dalronia.Xml.Xsl.Attributes {
         }
 
 
-        public override void Parse(CharCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context) {
+        public override void Parse(CharCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context) {
             if (!TryReadKeyword(value, node, choices)) {
                 Dalronia.Xml.Attributes.StringListAttribute list =
                     new Dalronia.Xml.Attributes.StringListAttribute();

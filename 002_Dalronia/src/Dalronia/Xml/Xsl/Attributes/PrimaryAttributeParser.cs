@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Xsl.Attributes
         {
         }
 
-        public override void Parse(AttributeName2 text, XmlNode e, IXmlLineInfo lineInfo, ParseContext element)
+        public override void Parse(AttributeName2 text, XmlNode e, IXmlLineInfo lineInfo, XmlTree element)
         {
             // The || skips n3ED6 once n2FBB returns true, and either check returning true ends
             // parsing without calling n23AB.
@@ -30,7 +30,7 @@ namespace Dalronia.Xml.Xsl.Attributes
         {
         }
 
-        public override void Parse(AttributeName2 text, XmlNode e, IXmlLineInfo lineInfo, ParseContext element)
+        public override void Parse(AttributeName2 text, XmlNode e, IXmlLineInfo lineInfo, XmlTree element)
         {
             // Same sequence as the primary parser, with n3FC2 as the second check.
             if (n2FBB(text, e) || n3FC2(text, e))

@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Xsl.Attributes {
         }
 
 
-        public override void Parse(CharCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context) {
+        public override void Parse(CharCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context) {
             if (!TryReadKeyword(value, node, choices))
                 ReportInvalidValue(value, node, lineInfo, context);
         }

@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Xsl.Attributes
         {
         }
 
-        public override void Parse(AttributeName2 value, XmlNode node, IXmlLineInfo lineInfo, ParseContext context)
+        public override void Parse(AttributeName2 value, XmlNode node, IXmlLineInfo lineInfo, XmlTree context)
         {
 
             // n23AB is skipped entirely when n3F84 returns true; nothing is logged then.

@@ -32,14 +32,14 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 				ReportInvalidValue(data, context, line, tree);
 				return;
 			}
-			ApplyTo(context);
+			ApplyFlags(context);
 		}
 
 		/// <summary>
 		/// This delegates entirely to source, so whatever source.ApplyTo changes on the node also
 		/// happens when this attribute applies.
 		/// </summary>
-		public override void ApplyTo(IXmlNode context)
+		public override void ApplyFlags(IXmlNode context)
 		{
 			source.ApplyTo(context);
 		}

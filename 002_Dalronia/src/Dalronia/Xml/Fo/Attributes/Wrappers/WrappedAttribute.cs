@@ -23,10 +23,10 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
             // Only a single number is accepted. On success the wrapped parser's ApplyTo runs, not
             // this attribute's own.
             if (!this.TryReadLength(context, node)) this.ReportInvalidValue(context, node, lineInfo, tree);
-            else this.ApplyTo(node);
+            else this.ApplyFlags(node);
         }
 
-        public override void ApplyTo(IXmlNode node)
+        public override void ApplyFlags(IXmlNode node)
         {
             this.inner.ApplyTo(node);
         }
