@@ -13,6 +13,8 @@ namespace Dalronia.Xml
 	{
 		namespace Attributes
 		{
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 			/// <summary>
 			/// Base for parsers that read one property value from ParseInput. In all Read* helpers,
 			/// position is the cursor. length holds a cached name length, or -1 when none has been

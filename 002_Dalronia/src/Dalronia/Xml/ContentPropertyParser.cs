@@ -14,6 +14,8 @@ namespace Dalronia.Xml
 	{
 		namespace Attributes
 		{
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 			/// <summary>
 			/// Parser for the content property: strings, attr(), counter(), counters(), url() and
 			/// quote keywords.
@@ -430,6 +432,7 @@ namespace Dalronia.Xml
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using PropertyValue = Dalronia.Xml.IAttribute;
 	internal class AttrValue : PropertyValue, System.IEquatable<PropertyValue>
 	{
 		private readonly string name;

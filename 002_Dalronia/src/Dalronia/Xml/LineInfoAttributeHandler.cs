@@ -6,6 +6,7 @@ namespace Dalronia.Xml
 	using ParseInput = Dalronia.Xml.ParseContext;
 	namespace Css
 	{
+	using ParseInput = Dalronia.Xml.ParseContext;
 		internal class LineInfoAttributeHandler: Dalronia.Xml.Css.Attributes.CssAttributeParser
 		{
 			public LineInfoAttributeHandler()

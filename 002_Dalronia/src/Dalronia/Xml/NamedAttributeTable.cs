@@ -6,6 +6,7 @@ namespace Dalronia.Xml
 	using PropertyValue = Dalronia.Xml.IAttribute;
 	namespace Collections
 	{
+	using PropertyValue = Dalronia.Xml.IAttribute;
 		/// <summary>
 		/// Maps keyword names to AttributeValue objects that carry numeric ids.
 		/// </summary>

@@ -8,6 +8,8 @@ namespace Dalronia.Xml.Attributes
 	using PropertyValue = Dalronia.Xml.IAttribute;
 	namespace Values
 	{
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using PropertyValue = Dalronia.Xml.IAttribute;
 		/// <summary>
 		/// Accepts any single token, quoted string or url() as the value, with no flags and not
 		/// required.

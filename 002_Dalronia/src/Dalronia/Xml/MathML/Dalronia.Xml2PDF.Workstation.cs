@@ -426,6 +426,11 @@ namespace Dalronia.Xml.MathML {
     }
 }
 namespace Dalronia.Xml.Svg.Attributes {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     using Dalronia.Xml.Layout;
 
     internal class PresentationAttribute : AttributeDefinition {

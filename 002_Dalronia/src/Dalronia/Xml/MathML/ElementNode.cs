@@ -122,6 +122,8 @@ namespace Dalronia.Xml.MathMl
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     public class AffixAttribute : CssValueParser
     {
         public const int Prefix = 1;

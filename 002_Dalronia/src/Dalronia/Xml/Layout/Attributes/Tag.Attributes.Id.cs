@@ -41,6 +41,9 @@ namespace Dalronia.Xml.Layout.Attributes
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using XmlParseInfo = Dalronia.Xml.XmlTree;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using XmlContext = Dalronia.Xml.ParseContext;
 	public class CharacterAttribute : AttributeBase
 	{
 		public CharacterAttribute(Tag tag, Tag parent) : base(tag, parent)

@@ -58,6 +58,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using ReportAttribute = Dalronia.Xml.IAttribute;
     public class NamedSpaceAttribute2 : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int NamedSpace = 1;

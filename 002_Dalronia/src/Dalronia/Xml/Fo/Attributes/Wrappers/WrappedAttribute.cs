@@ -35,6 +35,8 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     public class ForceAttribute : AttributeBase
     {
         public const int Inherit = 0;
