@@ -6,6 +6,7 @@ using UnaryOperation = Dalronia.Xml.Attributes.Expressions.Operators.UnaryOperat
 
 namespace Dalronia.Xml
 {
+	using NumericAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	/// <summary>
 	/// Summary description for CssFunctions.
 	/// </summary>

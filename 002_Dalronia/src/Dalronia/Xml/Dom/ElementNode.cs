@@ -12,6 +12,9 @@ using Dalronia.Xml.Collections;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Dom {
+	using TreeNode2 = Dalronia.Xml.IXmlNode;
+	using NodeName = Dalronia.Xml.QualifiedName;
+	using LineInfo = Dalronia.Xml.XmlTree;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 

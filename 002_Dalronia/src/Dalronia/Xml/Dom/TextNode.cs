@@ -5,6 +5,9 @@ using Dalronia.Xml.Collections;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Dom {
+	using TreeNode2 = Dalronia.Xml.IXmlNode;
+	using NodeName = Dalronia.Xml.QualifiedName;
+	using LineInfo = Dalronia.Xml.XmlTree;
 
 	/// <summary>
 	/// A text leaf. It reuses the element members but is written out as character data only.

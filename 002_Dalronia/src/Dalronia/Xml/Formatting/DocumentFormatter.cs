@@ -28,6 +28,7 @@ using Dalronia.Xml.Html.Elements;
 
 namespace Dalronia.Xml.Formatting
 {
+	using HtmlNode = Dalronia.Xml.IXmlNode;
 	/// <summary>
 	///     Provides formatting algorithms that convert the structured content into the layout model.
 	/// </summary>

@@ -10,6 +10,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Xml.Html
 {
+	using HtmlNode = Dalronia.Xml.IXmlNode;
 	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	internal class HtmlReader : IXmlLineInfo

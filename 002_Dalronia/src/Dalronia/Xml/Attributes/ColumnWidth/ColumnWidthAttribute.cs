@@ -1,6 +1,7 @@
 using System;
 namespace Dalronia.Xml.Attributes.ColumnWidth
 {
+	using NumericAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using ValueWriter = Dalronia.TextBuilder;
     /// <summary>
     /// A column width given as a function. The function items are evaluated again on every call and

@@ -18,6 +18,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Formatting.Layout
 {
+	using TreeNode2 = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;

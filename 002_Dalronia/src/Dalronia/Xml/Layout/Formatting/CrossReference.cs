@@ -3,6 +3,7 @@ using Dalronia.Xml.PageLayout.Elements;
 
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using FoElement = Dalronia.Xml.IXmlNode;
 	/// <summary>
 	/// Storage class for element and references data
 	/// </summary>

@@ -10,6 +10,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using FoElement = Dalronia.Xml.IXmlNode;
 	using IAttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Stores references registered by element ID, grouped by page and by content.

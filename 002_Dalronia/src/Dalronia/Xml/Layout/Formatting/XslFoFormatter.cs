@@ -25,6 +25,7 @@ using Dalronia.Xml.PageLayout.Elements;
 
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using FoElement = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeBase = Dalronia.Xml.IAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
