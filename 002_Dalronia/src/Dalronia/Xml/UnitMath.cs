@@ -8,6 +8,7 @@ namespace Dalronia.Xml
 {
 	using ValueAttribute = Dalronia.Xml.IAttribute;
     using ConversionMode = Dalronia.Xml.Attributes.FillRule;
+    using FunctionBase = Dalronia.Xml.Attributes.Functions.NamedFunction;
     static class UnitMath
     {
         private static readonly double[][] factors;

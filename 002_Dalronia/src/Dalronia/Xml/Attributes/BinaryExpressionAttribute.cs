@@ -71,12 +71,12 @@ namespace Dalronia.Xml.Attributes
                     // Raw values are multiplied first, then scaled by the factor for the combined
                     // operand kinds and by the factor converting that result kind into the
                     // requested kind.
-                    return leftOperand.GetValue(out left, evaluator, context) * rightOperand.GetValue(out right, evaluator, context) * CssFunctions.Evaluate(left, right, operation, out mul, evaluator, context) * CssFunctions.Evaluate(mul, kind, evaluator, context);
+                    return leftOperand.GetLengthWithUnit(out left, evaluator, context) * rightOperand.GetLengthWithUnit(out right, evaluator, context) * UnitMath.Convert(left, right, operation, out mul, evaluator, context) * UnitMath.Convert(mul, kind, evaluator, context);
                 case FillRule.Divide:
                     AttributeKind dividendKind, divisorKind, quotientKind;
                     // Same two-step scaling as multiplication, applied to the quotient of the raw
                     // values.
-                    return leftOperand.GetValue(out dividendKind, evaluator, context) / rightOperand.GetValue(out divisorKind, evaluator, context) * CssFunctions.Evaluate(dividendKind, divisorKind, operation, out quotientKind, evaluator, context) * CssFunctions.Evaluate(quotientKind, kind, evaluator, context);
+                    return leftOperand.GetLengthWithUnit(out dividendKind, evaluator, context) / rightOperand.GetLengthWithUnit(out divisorKind, evaluator, context) * UnitMath.Convert(dividendKind, divisorKind, operation, out quotientKind, evaluator, context) * UnitMath.Convert(quotientKind, kind, evaluator, context);
                 default:
                     return Double.NaN;
             }
@@ -89,27 +89,27 @@ namespace Dalronia.Xml.Attributes
         /// <param name="evaluator">evaluator</param>
         /// <param name="context">evaluation context</param>
         /// <returns>metric value</returns>
-        public override double GetValue(out AttributeKind kind, IAttributeEvaluator evaluator, Object context)
+        public override double GetLengthWithUnit(out AttributeKind kind, IAttributeEvaluator evaluator, Object context)
         {
             switch (operation)
             {
                 case FillRule.Subtract:
                     // The result takes the left operand's kind, and the right operand is converted
                     // into that kind before subtracting.
-                    return (ReferenceEquals(leftOperand, null) ? -rightOperand.GetValue(out kind, evaluator, context) : leftOperand.GetValue(out kind, evaluator, context) - rightOperand.GetLength(kind, evaluator, context));
+                    return (ReferenceEquals(leftOperand, null) ? -rightOperand.GetLengthWithUnit(out kind, evaluator, context) : leftOperand.GetLengthWithUnit(out kind, evaluator, context) - rightOperand.GetLength(kind, evaluator, context));
                 case FillRule.Add:
                     // Unary plus reports the right operand's own kind and value.
-                    return (ReferenceEquals(leftOperand, null) ? rightOperand.GetValue(out kind, evaluator, context) : leftOperand.GetValue(out kind, evaluator, context) + rightOperand.GetLength(kind, evaluator, context));
+                    return (ReferenceEquals(leftOperand, null) ? rightOperand.GetLengthWithUnit(out kind, evaluator, context) : leftOperand.GetLengthWithUnit(out kind, evaluator, context) + rightOperand.GetLength(kind, evaluator, context));
                 case FillRule.Modulo:
-                    return leftOperand.GetValue(out kind, evaluator, context)%rightOperand.GetLength(kind, evaluator, context);
+                    return leftOperand.GetLengthWithUnit(out kind, evaluator, context)%rightOperand.GetLength(kind, evaluator, context);
                 case FillRule.Multiply:
                     AttributeKind left, right;
                     // The resulting kind comes from combining both operand kinds, and the value is
                     // not converted further.
-                    return leftOperand.GetValue(out left, evaluator, context) * rightOperand.GetValue(out right, evaluator, context) * CssFunctions.Evaluate(left, right, operation, out kind, evaluator, context);
+                    return leftOperand.GetLengthWithUnit(out left, evaluator, context) * rightOperand.GetLengthWithUnit(out right, evaluator, context) * UnitMath.Convert(left, right, operation, out kind, evaluator, context);
                 case FillRule.Divide:
                     AttributeKind dividendKind, divisorKind;
-                    return leftOperand.GetValue(out dividendKind, evaluator, context) / rightOperand.GetValue(out divisorKind, evaluator, context) * CssFunctions.Evaluate(dividendKind, divisorKind, operation, out kind, evaluator, context);
+                    return leftOperand.GetLengthWithUnit(out dividendKind, evaluator, context) / rightOperand.GetLengthWithUnit(out divisorKind, evaluator, context) * UnitMath.Convert(dividendKind, divisorKind, operation, out kind, evaluator, context);
                 default:
                     kind = AttributeKind.None;
                     return Double.NaN;
@@ -119,20 +119,20 @@ namespace Dalronia.Xml.Attributes
         /// <summary>
         /// Defined length
         /// </summary>
-        public override double GetLengthInUnit(AttributeKind kind)
+        public override double GetUnitLength(AttributeKind kind)
         {
             // Returns the first operand with a defined length in this unit instead of a computed
             // result, so the left operand wins whenever it is defined.
             if (leftOperand != null)
             {
                 double length;
-                if (!Double.IsNaN(length = leftOperand.GetLengthInUnit(kind)))
+                if (!Double.IsNaN(length = leftOperand.GetUnitLength(kind)))
                     return length;
             }
             if (rightOperand != null)
             {
                 double length;
-                if (!Double.IsNaN(length = rightOperand.GetLengthInUnit(kind)))
+                if (!Double.IsNaN(length = rightOperand.GetUnitLength(kind)))
                     switch (operation)
                     {
                         case FillRule.Subtract:

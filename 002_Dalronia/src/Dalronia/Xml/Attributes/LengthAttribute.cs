@@ -5,11 +5,12 @@ using Dalronia.Xml.Collections;
 namespace Dalronia.Xml.Attributes
 {
 	using PropertyValue = Dalronia.Xml.IAttribute;
+	using ConversionMode = Dalronia.Xml.Attributes.FillRule;
 	/// <summary>
 	/// A length value that can be evaluated through an IAttributeEvaluator. Its + - * / operators
 	/// build ExpressionAttribute trees rather than computing numbers.
 	/// </summary>
-	internal abstract class LengthAttribute : PropertyValue, System.IEquatable<PropertyValue>, System.IEquatable<LengthAttribute>
+	public abstract class LengthAttribute : PropertyValue, System.IEquatable<PropertyValue>, System.IEquatable<LengthAttribute>
 	{
 		public abstract double GetLength(AttributeKind kind, IAttributeEvaluator evaluator, object state);
 		public abstract double GetLengthWithUnit(out AttributeKind kind, IAttributeEvaluator evaluator, object state);

@@ -1,6 +1,7 @@
 namespace Dalronia.Xml.Attributes.ColumnWidth
 {
 	using ValueWriter = Dalronia.TextBuilder;
+	using LengthExpression = Dalronia.Xml.Attributes.LengthAttribute;
 public class Abs : LengthExpression
 {
 	private readonly LengthExpression operand;
@@ -18,9 +19,9 @@ public class Abs : LengthExpression
 	/// <summary>
 	/// The kind comes from the operand unchanged; only the magnitude is altered.
 	/// </summary>
-	public override double GetValue(out AttributeKind kind, IAttributeEvaluator evaluator, object state)
+	public override double GetLengthWithUnit(out AttributeKind kind, IAttributeEvaluator evaluator, object state)
 	{
-		return System.Math.Abs(operand.GetValue(out kind, evaluator, state));
+		return System.Math.Abs(operand.GetLengthWithUnit(out kind, evaluator, state));
 	}
 	public override void ToString(ValueWriter writer)
 	{

@@ -2,6 +2,7 @@ using System;
 namespace Dalronia.Xml.Attributes.ColumnWidth
 {
 	using NumericAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using FunctionAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ValueWriter = Dalronia.TextBuilder;
     /// <summary>
     /// A column width given as a function. The function items are evaluated again on every call and
@@ -42,10 +43,10 @@ namespace Dalronia.Xml.Attributes.ColumnWidth
             object state)
         {
             AttributeKind valueKind;
-            return GetValue(
+            return GetLengthWithUnit(
                 out valueKind,
                 evaluator,
-                state) * CssFunctions.Evaluate(
+                state) * UnitMath.Convert(
                 valueKind,
                 kind,
                 evaluator,
@@ -56,20 +57,20 @@ namespace Dalronia.Xml.Attributes.ColumnWidth
         /// With an evaluator the function is resolved through it; without one it is evaluated as a
         /// math function.
         /// </summary>
-        public override double GetValue(
+        public override double GetLengthWithUnit(
             out AttributeKind kind,
             IAttributeEvaluator evaluator,
             object state)
         {
             if (evaluator != null)
             {
-                NumericAttribute resolved = evaluator.ResolveAttribute(
+                NumericAttribute resolved = evaluator.SelectAttribute(
                     function.Items.ToArray(),
                     tag,
                     state) as NumericAttribute;
                 if (resolved != null)
                 {
-                    return resolved.GetValue(
+                    return resolved.GetLengthWithUnit(
                         out kind,
                         evaluator,
                         state);
@@ -77,15 +78,15 @@ namespace Dalronia.Xml.Attributes.ColumnWidth
             }
             else
             {
-                LengthValue length = CssFunctions.EvaluateMathFunction(
+                NumberAttribute length = UnitMath.EvaluateFunction(
                     function.Items.ToArray(),
                     tag,
                     null,
-                    state) as LengthValue;
+                    state) as NumberAttribute;
                 if (length != null)
                 {
-                    kind = length.Kind;
-                    return length.Value;
+                    kind = length.Unit;
+                    return length.Number;
                 }
             }
             // Reached when neither path gives a numeric result. Callers receive kind None and NaN,
