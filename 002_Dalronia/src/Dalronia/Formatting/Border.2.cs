@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Dalronia.Collections;
 using Dalronia.Drawing.Colors;
-using Dalronia.Formatting.Layout.Styling;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 namespace Dalronia.Formatting

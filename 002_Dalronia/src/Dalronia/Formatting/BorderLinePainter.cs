@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Dalronia.Utility;
-using Dalronia.xPublisher;
-using Dalronia.PostScript;
 using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Formatting

@@ -1,6 +1,4 @@
-using Dalronia.PostScript;
 using Dalronia.Xml.MathMl;
-using Dalronia.Utility;
 using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Formatting

@@ -1,7 +1,6 @@
 using System;
 using Dalronia.Collections;
 using Dalronia.Drawing.Colors;
-using Dalronia.Formatting.Grid.Areas;
 
 namespace Dalronia.Formatting {
 	/// <summary>

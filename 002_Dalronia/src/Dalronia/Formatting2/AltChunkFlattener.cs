@@ -5,7 +5,6 @@ using System.IO;
 using System.Xml;
 using Dalronia.Publisher;
 using Dalronia.Packaging;
-using n34E0.n34E1.n38FF;
 
 namespace Dalronia.Formatting2
 {

@@ -1,4 +1,3 @@
-using Dalronia.Definitions;
 using Dalronia.Fonts;
 using Dalronia.Formatting.Contents.Positions;
 using Dalronia.Formatting.Layout;

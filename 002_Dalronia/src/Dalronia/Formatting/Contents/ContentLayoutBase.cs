@@ -4,7 +4,6 @@ using Dalronia.Collections;
 using Dalronia.Formatting.Layout;
 using Dalronia.Publisher;
 using Dalronia.Text;
-using Dalronia.Text.Unicode;
 using Dalronia.IO;
 using Dalronia.Formatting.Contents.Positions;
 using Dalronia.n35D0;

@@ -16,7 +16,6 @@ using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Imaging.Effects;
 using Dalronia.IO;
-using PixelConversion;
 
 namespace Dalronia.Formatting.DrawingML
 {

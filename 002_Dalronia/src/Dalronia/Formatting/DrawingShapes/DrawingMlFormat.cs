@@ -5,8 +5,6 @@ using System.Drawing.Imaging;
 using System.Reflection;
 using Dalronia.Collections;
 using Dalronia.Drawing.Colors;
-using Dalronia.Drawing.Filters;
-using Dalronia.Drawing.Filters.Effects;
 using Dalronia.IO;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Documents;

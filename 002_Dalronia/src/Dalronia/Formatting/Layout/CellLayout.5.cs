@@ -1,17 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dalronia.Formatting.Contents;
-using Dalronia.n15A0;
-using Dalronia.n1CD2;
 using Dalronia.Core.Codes;
-using Dalronia.n246B;
-using Dalronia.n3CD0;
-using Dalronia.n4348;
-using Dalronia.n58DD;
-using Dalronia.n5C1F;
-using Dalronia.n703D;
-using Dalronia.n86EB;
-using Dalronia.n8F85;
 using Math = System.Math;
 
 namespace Dalronia.Formatting.Layout

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Dalronia.Core.Codes;
 using Dalronia.Drawing;
 using Dalronia.Formatting.Contents.Positions;
-using Dalronia.Publisher.Formatting;
 using Dalronia.Text;
 
 namespace Dalronia.Formatting.Layout

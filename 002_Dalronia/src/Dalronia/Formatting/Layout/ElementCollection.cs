@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Dalronia.Utility;
 
 namespace Dalronia.Formatting.Layout
 {

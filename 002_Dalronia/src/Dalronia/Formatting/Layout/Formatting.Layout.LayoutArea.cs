@@ -4,7 +4,6 @@ using Dalronia.Collections;
 using Dalronia.Fonts;
 using Dalronia.Formatting.Contents;
 using Dalronia.Formatting.Contents.Positions;
-using Dalronia.n24AE;
 using Dalronia.Text;
 
 namespace Dalronia.Formatting.Layout {

@@ -3,15 +3,10 @@ using Dalronia.Drawing;
 using Dalronia.Xml.Attributes;
 using Dalronia.Drawing.Graphics;
 using Dalronia.Drawing.Colors; 
-using Dalronia.Services; 
 using Dalronia.IO;
 using Dalronia.Publisher; 
 using Dalronia.Xml;
-using Dalronia.Services.Collections; 
-using Dalronia.Publisher.Services;
-using Dalronia.Drawing.Texts;
 using Dalronia.Drawing.Fonts;
-using Dalronia.Drawing.Index;
 
 namespace Dalronia.Formatting.Layout
 { 

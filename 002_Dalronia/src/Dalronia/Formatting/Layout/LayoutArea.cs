@@ -2,7 +2,6 @@ using Dalronia.Collections;
 using Dalronia.Formatting;
 using Dalronia.Formatting.Contents;
 using Dalronia.Formatting.Contents.Positions;
-using Dalronia.n24AE;
 using System;
 
 namespace Dalronia.Formatting.Layout

@@ -3,8 +3,6 @@ using Dalronia.Formatting;
 using Dalronia.Formatting.Contents.Positions;
 using Dalronia.Collections;
 using Dalronia.Formatting.Contents;
-using Dalronia.Formatting.Services;
-using Dalronia.Formatting.Operations;
 namespace Dalronia.Formatting.Layout {
  internal partial class LayoutBox:FormatNode.AreaBase {
   /// <summary>

@@ -1,7 +1,5 @@
 using Dalronia.n35D0;
 using Dalronia.Formatting.Contents;
-using Dalronia.Formatting.Primitives.Shapes;
-using Dalronia.Formatting.Templates;
 using Dalronia.Collections;
 
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Dalronia.Drawing;
-using Dalronia.Diagnostics;
-using Dalronia.Formatting.Fundamental;
 
 namespace Dalronia.Formatting.Layout
 {

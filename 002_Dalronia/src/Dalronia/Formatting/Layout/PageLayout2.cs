@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Dalronia.Annotations;
 using Dalronia.Collections;
 namespace Dalronia.Formatting.Layout
 {

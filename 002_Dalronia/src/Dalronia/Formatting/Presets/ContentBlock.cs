@@ -1523,7 +1523,7 @@ namespace Dalronia.Formatting.Presets
                         // shape is then laid out at full page width.
                         if (((Dalronia.Xml.Attributes.n2EEEAttribute)width).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) == 0)
                         {
-                            node.Attributes[style.Document3.n3148.WidthReal] = new Dalronia.Xml.Attributes.LengthValue(GetParent(Dalronia.Formatting.Layout.ElementKind.Page).Extents.baseValues.GetValue(Span.End), Dalronia.Xml.Attributes.AttributeKind.Absolute2);
+                            node.Attributes[style.Document3.n3148.WidthReal] = new Dalronia.Xml.Attributes.NumberAttribute(GetParent(Dalronia.Formatting.Layout.ElementKind.Page).Extents.baseValues.GetValue(Span.End), Dalronia.Xml.Attributes.AttributeKind.Absolute2);
                         }
                     }
                 }
@@ -2811,7 +2811,7 @@ namespace Dalronia.Formatting.Presets
                             var hidden = new Dalronia.Formatting.Border(0, new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 1, 1, 1 }), Dalronia.Formatting.BorderStyle.n60E8, false);
 
                             table.n60E5[row, column] = new Dalronia.Formatting.Contents.TableContent.CellBorder(new SideMap<Dalronia.Formatting.Border>(hidden, hidden));
-                            table[row, column].Width = cellStyle.Get<Dalronia.Xml.Attributes.LengthValue>(Dalronia.Document.Styling.Keys.ClassRef);
+                            table[row, column].Width = cellStyle.Get<Dalronia.Xml.Attributes.NumberAttribute>(Dalronia.Document.Styling.Keys.ClassRef);
                         }
                         else
                         {
@@ -2927,7 +2927,7 @@ namespace Dalronia.Formatting.Presets
                             var cellBorders = new SideMap<Dalronia.Formatting.Border>(leftBorder ?? Dalronia.Formatting.Border.Empty, bottomBorder ?? Dalronia.Formatting.Border.Empty,
                                                                                      rightBorder ?? Dalronia.Formatting.Border.Empty, topBorder ?? Dalronia.Formatting.Border.Empty);
 
-                            table[row, column].Width = cellStyle.Get<Dalronia.Xml.Attributes.n2EEEAttribute>(Dalronia.Document.Styling.Keys.ValueSource) as Dalronia.Xml.Attributes.LengthValue;
+                            table[row, column].Width = cellStyle.Get<Dalronia.Xml.Attributes.n2EEEAttribute>(Dalronia.Document.Styling.Keys.ValueSource) as Dalronia.Xml.Attributes.NumberAttribute;
 
                             table.n60E5[row, column] = new Dalronia.Formatting.Contents.TableContent.CellBorder(cellBorders);
                             table[row, column].n610B = ((ReportFormatter)style).MapVerticalAlignment(cellStyle.Get<Dalronia.Document.Styling.VerticalAlign>(Dalronia.Document.Styling.Keys.VerticalAlign));

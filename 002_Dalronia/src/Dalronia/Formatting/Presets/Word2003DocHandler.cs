@@ -7,9 +7,7 @@ using Dalronia.Publisher;
 using Dalronia.Publisher.Layout;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Collections;
-using Dalronia.Components2.Doc.Binary;
 using App.Drawing.Shapes;
-using Engine.Common.Errors;
 
 namespace Dalronia.Formatting.Presets
 {

@@ -7,7 +7,6 @@ using Dalronia.Publisher.Rendering;
 using Dalronia.IO;
 using Dalronia.Collections;
 using Dalronia.Components2;
-using Dalronia.Docx2Pdf.Logging;
 using Tag = Dalronia.Tag;
 
 namespace Dalronia.Formatting.Presets

@@ -1,7 +1,5 @@
 using Dalronia.Text;
 using Dalronia.Publisher.Documents;
-using Dalronia.Publisher.n22B4;
-using Dalronia.Publisher.n2248;
 
 namespace Dalronia.Xml.Attributes
 {

@@ -1,6 +1,5 @@
 using System;
 
-using Dalronia.Script;
 
 namespace Dalronia.Xml.Attributes
 {

@@ -2,10 +2,10 @@ using System.Xml;
 using System.Text;
 using Dalronia.Xml;
 using Dalronia.Charting;
-using Dalronia.n7058;
 
 namespace Dalronia.Xml.Attributes3
 {
+	using XmlAttributeNode = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using CompositeFormat = Dalronia.Xml.ParseContext;
 	class AttributeParser : XmlAttributeNode
 	{

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Attributes3
 {
+	using XmlAttributeNode = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using CompositeFormat = Dalronia.Xml.ParseContext;
     using Dalronia.Charting;
     using Dalronia.Collections;

@@ -5,6 +5,7 @@ using Dalronia.Charting;
 
 namespace Dalronia.Xml.Attributes3
 {
+	using XmlAttributeNode = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using CompositeFormat = Dalronia.Xml.ParseContext;
     /// <summary>
     /// Default attribute parser.

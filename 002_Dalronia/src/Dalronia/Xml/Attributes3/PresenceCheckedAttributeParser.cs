@@ -2,6 +2,7 @@ using Dalronia.Charting;
 
 namespace Dalronia.Xml.Attributes3
 {
+	using XmlAttributeNode = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class PresenceCheckedAttributeParser : XmlAttributeNode
     {
         public PresenceCheckedAttributeParser()

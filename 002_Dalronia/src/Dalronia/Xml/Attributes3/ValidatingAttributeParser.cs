@@ -2,6 +2,7 @@ using Dalronia.Charting;
 
 namespace Dalronia.Xml.Attributes3
 {
+	using XmlAttributeNode = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using CompositeFormat = Dalronia.Xml.ParseContext;
 	/// <summary>
 	/// Provides ability to exclude properties from serialization if they have a not valid value.

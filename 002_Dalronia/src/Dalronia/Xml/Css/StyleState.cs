@@ -1,6 +1,5 @@
 using System;
 
-using Dalronia.Script;
 using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 

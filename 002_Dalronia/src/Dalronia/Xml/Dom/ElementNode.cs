@@ -4,7 +4,6 @@ using System.Text;
 using System.Xml;
 
 using Dalronia.Publisher;
-using Dalronia.Publisher.Formatting;
 
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;

@@ -7,7 +7,6 @@ using Dalronia.Xml.Styles;
 using Dalronia.Collections;
 using Dalronia.IO;
 using Dalronia.Xml;
-using Dalronia.Publisher.Formatting;
 
 
 namespace Dalronia.Xml.Dom

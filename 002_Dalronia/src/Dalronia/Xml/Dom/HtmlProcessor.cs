@@ -2,8 +2,6 @@ using System;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Styles;
 using Dalronia.Xml.Css.Attributes;
-using Dalronia.Configuration.Resources;
-using Dalronia.Publisher.Ports;
 using System.Reflection;
 using Dalronia.Publisher.Configuration;
 using Dalronia.Xml.Collections;
@@ -11,17 +9,11 @@ using Dalronia.Xml.Formatting.Layout;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Layout;
-using Dalronia.Publisher.n1F41;
-using Dalronia.Publisher.n0372;
 using Dalronia.Formatting;
-using Dalronia.Publisher.Elements;
-using Dalronia.Publisher.Objects;
 using Dalronia.Collections;
-using Dalronia.Publisher.Objects.Pictures;
 using Dalronia.Formatting.Layout;
 using Dalronia.Text;
 using Dalronia.IO;
-using Dalronia.Publisher.n17FA;
 
 namespace Dalronia.Xml.Dom
 {

@@ -1,6 +1,4 @@
 using Dalronia.Drawing;
-using Dalronia.Xml.n2EEB;
-using Dalronia.Xml.n2EEB.n0074;
 
 namespace Dalronia.Xml.Elements
 {

@@ -1,5 +1,3 @@
-using Dalronia.Xml.n2EEB;
-using Dalronia.Xml.n2EEB.n0074;
 using Dalronia.Xml.Attributes2;
 
 namespace Dalronia.Xml.Elements

@@ -1,14 +1,8 @@
 using System.Net.Mime;
 using Dalronia.Text;
 using Dalronia.Xml;
-using Dalronia.Xml.n2EEB;
-using Dalronia.Xml.n2EEB.XPath;
 using Dalronia.Xml.Xsl;
-using Dalronia.Globalization;
 using Dalronia.Xml2PDF;
-using Dalronia.Xml2PDF.Extensibility;
-using Dalronia.Xml2PDF.Compiler;
-using Dalronia.Xml2PDF.Macros;
 
 namespace Dalronia.Xml.Elements {
 	using IElementContext = Dalronia.Xml.QualifiedName;

@@ -1,6 +1,5 @@
 using System;
 using Dalronia.Text;
-using Dalronia.Xml.n2EEB;
 namespace Dalronia.Xml.Elements {
 	using IElementContext = Dalronia.Xml.QualifiedName;
 	using INodeInfo = Dalronia.Xml.IXmlNode;

@@ -1,6 +1,5 @@
 using System;
 using Dalronia.IO;
-using Dalronia.Logging;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Paging;
 using Dalronia.Publisher.Rendering;

@@ -9,7 +9,6 @@ namespace Dalronia.Xml.Fo
 	using Dalronia.Xml.Attributes;
 	using Dalronia.Xml.Formatting;
 	using Dalronia.Xml.Fo.Attributes;
-	using Dalronia.Xml.Fo.Elements;
 
 	/// <summary>
 	/// Schema for XSL-FO

@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using Dalronia.Collections;
 using Dalronia.Core.Codes;
 using Dalronia.Publisher;
-using Dalronia.Publisher.Formatting;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Layout;
 using Dalronia.Xml;

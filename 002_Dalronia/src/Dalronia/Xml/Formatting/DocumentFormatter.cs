@@ -24,7 +24,6 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css;
 using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Html;
-using Dalronia.Xml.Html.Elements;
 
 namespace Dalronia.Xml.Formatting
 {

@@ -1155,7 +1155,7 @@ namespace Dalronia.Xml.Formatting
             table.SizingMode=Dalronia.Formatting.Contents.AutoMode.Auto;
             table.RowLayout = Dalronia.Formatting.Contents.TableContent.LayoutMode.Standard;
             table.ColumnLayout = Dalronia.Formatting.Contents.TableContent.LayoutMode.Standard;
-            table.TableWidth=new Dalronia.Xml.Attributes.LengthValue(100, Dalronia.Xml.Attributes.AttributeKind.Relative2);
+            table.TableWidth=new Dalronia.Xml.Attributes.NumberAttribute(100, Dalronia.Xml.Attributes.AttributeKind.Relative2);
             FoLayoutBuilder builder=(FoLayoutBuilder)style;
             builder.EnsureLayout();
             table.Borders=builder.borders.Resolve(Content2, this, false);
@@ -1173,9 +1173,9 @@ namespace Dalronia.Xml.Formatting
                         cell.MinWidth=Double.NaN;
                         cell.MaxWidth=Double.NaN;
                         if (j==0){
-                            cell.Width=new Dalronia.Xml.Attributes.LengthValue(labelWidth, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
+                            cell.Width=new Dalronia.Xml.Attributes.NumberAttribute(labelWidth, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
                         } else {
-                            cell.Width=new Dalronia.Xml.Attributes.LengthValue(100, Dalronia.Xml.Attributes.AttributeKind.Relative2)-new Dalronia.Xml.Attributes.LengthValue(labelWidth, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
+                            cell.Width=new Dalronia.Xml.Attributes.NumberAttribute(100, Dalronia.Xml.Attributes.AttributeKind.Relative2)-new Dalronia.Xml.Attributes.NumberAttribute(labelWidth, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
                         }
                         table.CellBorders[i, j]=emptyCellBorder;
                     }                    
@@ -1432,14 +1432,14 @@ namespace Dalronia.Xml.Formatting
         {
             switch(element.Attributes[Styles.DisplayAlign].Type){
                 case 2:
-                    axis.Extents[Span.After].Width=new Dalronia.Xml.Attributes.LengthValue(0, Dalronia.Xml.Attributes.AttributeKind.Relative2);
+                    axis.Extents[Span.After].Width=new Dalronia.Xml.Attributes.NumberAttribute(0, Dalronia.Xml.Attributes.AttributeKind.Relative2);
                     break;
                 case 4:
-                    axis.Extents[Span.After].Width=new Dalronia.Xml.Attributes.LengthValue(100, Dalronia.Xml.Attributes.AttributeKind.Relative2);
+                    axis.Extents[Span.After].Width=new Dalronia.Xml.Attributes.NumberAttribute(100, Dalronia.Xml.Attributes.AttributeKind.Relative2);
                     break;
                 case 1:
                 case 3:
-                    axis.Extents[Span.After].Width=new Dalronia.Xml.Attributes.LengthValue(50, Dalronia.Xml.Attributes.AttributeKind.Relative2);
+                    axis.Extents[Span.After].Width=new Dalronia.Xml.Attributes.NumberAttribute(50, Dalronia.Xml.Attributes.AttributeKind.Relative2);
                     break;
             }
         }
@@ -1450,13 +1450,13 @@ namespace Dalronia.Xml.Formatting
                 Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Resolve(element.Attributes[Styles.TextAlign], this)
             ){
                 case 1:
-                    axis.Extents[Span.Start].Width=new Dalronia.Xml.Attributes.LengthValue(0, Dalronia.Xml.Attributes.AttributeKind.Relative2);
+                    axis.Extents[Span.Start].Width=new Dalronia.Xml.Attributes.NumberAttribute(0, Dalronia.Xml.Attributes.AttributeKind.Relative2);
                     break;
                 case 3:
-                    axis.Extents[Span.Start].Width=new Dalronia.Xml.Attributes.LengthValue(100, Dalronia.Xml.Attributes.AttributeKind.Relative2);
+                    axis.Extents[Span.Start].Width=new Dalronia.Xml.Attributes.NumberAttribute(100, Dalronia.Xml.Attributes.AttributeKind.Relative2);
                     break;
                 case 2:
-                    axis.Extents[Span.Start].Width=new Dalronia.Xml.Attributes.LengthValue(50, Dalronia.Xml.Attributes.AttributeKind.Relative2);
+                    axis.Extents[Span.Start].Width=new Dalronia.Xml.Attributes.NumberAttribute(50, Dalronia.Xml.Attributes.AttributeKind.Relative2);
                     break;
             }
         }
@@ -1514,7 +1514,7 @@ namespace Dalronia.Xml.Formatting
                                 axis.Extents[side].IsFlexible=true;
                                 break;
                             case -1:
-                                Dalronia.Xml.Attributes.LengthValue len = (Dalronia.Xml.Attributes.LengthValue)item;
+                                Dalronia.Xml.Attributes.NumberAttribute len = (Dalronia.Xml.Attributes.NumberAttribute)item;
                                 if (len.Unit==Dalronia.Xml.Attributes.AttributeKind.Relative2){
                                     // Only percentage entries become candidates, as fractions
                                     // sorted in ascending order. For example, 50% becomes 0.5.

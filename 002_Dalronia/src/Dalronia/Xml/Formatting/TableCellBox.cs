@@ -21,7 +21,6 @@ namespace Dalronia.Xml.Formatting
     using Dalronia.Xml.Alignment.Attributes;
     using Dalronia.Xml.Attributes;
     using Dalronia.Xml.Css;
-    using Dalronia.Xml.Html.Elements;
 
     /// <summary>
     /// Class that represent IMAGE and TABLE tags in the formatting tree.

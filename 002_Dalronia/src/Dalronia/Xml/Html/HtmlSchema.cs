@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
-using Dalronia.Xml.Attributes.Html;
-using Dalronia.Xml.Extensions;
 using Dalronia.Xml.Formatting;
-using Dalronia.Xml.Html.Attributes;
 using Dalronia.Xml.MathML;
 
 namespace Dalronia.Xml.Html

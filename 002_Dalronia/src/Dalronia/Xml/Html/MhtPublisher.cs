@@ -2,7 +2,6 @@ using Dalronia.Collections;
 using Dalronia.Publisher;
 using Dalronia.IO;
 using Dalronia.Publisher.Documents;
-using Dalronia.Publisher.n2259;
 namespace Dalronia.Xml.Html
 {
 	/// <summary>

@@ -13,8 +13,6 @@ namespace Dalronia.Xml.Layout {
     using Dalronia.Text;
     using Dalronia.IO;
     using Dalronia.Xml.Css.Attributes;
-    using Dalronia.Xml.Geometry.Paths;
-    using Dalronia.Xml.Layout.Paths;
     using Dalronia.Xml.Svg.Elements;
     using Collections;
     using Attributes;

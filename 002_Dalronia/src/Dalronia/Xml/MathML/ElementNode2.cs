@@ -2,7 +2,6 @@ using System.Xml;
 using Dalronia.Collections;
 using Dalronia.Xml2PDF;
 using Dalronia.Xml.Layout.Attributes2;
-using Dalronia.Xml.Schemes;
 
 namespace Dalronia.Xml.MathMl
 {

@@ -5,7 +5,6 @@ using Dalronia.Collections;
 using Dalronia.Drawing.Colors;
 using Dalronia.IO;
 using Dalronia.Xml.Attributes;
-using Dalronia.Xml.Styles.Attributes;
 
 namespace Dalronia.Xml.Styles
 {

@@ -7,7 +7,6 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Graphics;
 using Dalronia.IO;
 using Dalronia.Publisher.Configuration;
-using Dalronia.Publisher.Formatting;
 using Dalronia.Publisher.Layout;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Text;

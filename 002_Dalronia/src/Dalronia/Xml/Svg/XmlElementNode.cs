@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 
 using System.Security.Permissions;
-using Dalronia.Shared;
 using Dalronia.Collections;
 using XmlAttributeCollection = Dalronia.Xml.Collections.AttributeCollection2;
 namespace Dalronia.Xml.Svg

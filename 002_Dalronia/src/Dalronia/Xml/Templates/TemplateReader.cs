@@ -1,7 +1,6 @@
 using System;
 using Dalronia.Collections;
 using Dalronia.Xml;
-using Dalronia.Charting.n0475;
 
 namespace Dalronia.Xml.Templates
 {

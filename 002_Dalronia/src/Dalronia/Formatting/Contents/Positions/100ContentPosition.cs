@@ -1,8 +1,6 @@
-using Dalronia.Definitions;
 using Dalronia.Formatting.Layout;
 using Dalronia.Text;
 using Dalronia.Xml;
-using Dalronia.Xml.Expressions;
 using System;
 using System.Collections.Generic;
 using Dalronia.Formatting;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
-using Dalronia.Drawing.Style;
 using Dalronia.Drawing;
 using Dalronia.Formatting.Layout;
 using Dalronia.Text;

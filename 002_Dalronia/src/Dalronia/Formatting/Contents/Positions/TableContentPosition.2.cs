@@ -3,7 +3,6 @@ using Dalronia.Formatting.Layout;
 using Dalronia.Formatting.Contents.Positions;
 using Dalronia.Collections;
 using System.Collections.Generic;
-using Dalronia.Xml.Namespaces;
 
 namespace Dalronia.Formatting.Contents.Positions
 {

@@ -100,10 +100,10 @@ namespace Dalronia.Xml.Alignment.Attributes
 			}
 
 			// this property will affect the total alignment of the element, so set its flag.
-            SetAlignFlag(node);
+            ApplyFlags(node);
 		}
 
-        public override void SetAlignFlag(HtmlNode node)
+        public override void ApplyFlags(HtmlNode node)
 		{
             // Only bit 128 is ORed in, so any other bits already held in Depth are kept and
             // setting the flag twice changes nothing.

@@ -1,5 +1,4 @@
 using System;
-using Dalronia.Formatting.Areas;
 using Dalronia.Xml.Css;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;

@@ -1,7 +1,6 @@
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Layout.Attributes;
-using Dalronia.Configuration.Resources;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {

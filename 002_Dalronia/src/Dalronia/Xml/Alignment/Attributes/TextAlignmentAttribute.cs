@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Alignment.Attributes
     /// <summary>
     /// Parses a text alignment keyword into one of the Left, Right or Center codes declared here.
     /// </summary>
-    public class TextAlignmentAttribute : X.CssValueParser
+    public class TextAlignmentAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int Left = 1;
         public const int Right = 2;

@@ -9,7 +9,6 @@ using System.Windows.Forms.Design;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes2;
 using Dalronia.Xml.Elements;
-using Dalronia.Xml.n2EEB;
 
 namespace Dalronia.Xml.Core.Attributes
 {

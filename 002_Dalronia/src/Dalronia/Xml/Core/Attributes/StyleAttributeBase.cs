@@ -4,7 +4,7 @@ namespace Dalronia.Xml.Core.Attributes {
 	using ErrorSink = Dalronia.Xml.XmlTree;
 	using ElementScope = Dalronia.Xml.IXmlNode;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
-internal class StyleAttributeBase : Dalronia.Xml.Attributes.AttributeDefinition {
+internal class StyleAttributeBase : Dalronia.Xml.Css.Attributes.CssAttributeParser {
 public StyleAttributeBase(Tag tag, Tag ownerTag) : base(tag,ownerTag) {}
 /// <summary>
 /// Parsing numbers
@@ -44,7 +44,7 @@ protected static ValueAttribute ParseAttributeList(ParseContext context, ref int
 // iterate x-es
 	while(context.SkipSeparator(',', ref pos)) {
 // x
-		ValueAttribute x=Dalronia.Xml.Attributes.AttributeDefinition.ParseValue(context, ref pos, scope);
+		ValueAttribute x=Dalronia.Xml.Css.Attributes.CssAttributeParser.ParseValue(context, ref pos, scope);
 		// Same stop rule: a null value ends the list early.
 		if(x==null) {
 			break;

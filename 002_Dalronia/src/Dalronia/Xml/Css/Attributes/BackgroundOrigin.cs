@@ -1,6 +1,5 @@
 using Dalronia.Xml.Collections;
  using Dalronia.Xml.Attributes;
- using Dalronia.Xml.Styles.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Dalronia.Xml.Collections;
  using Dalronia.Xml.Attributes;
- using Dalronia.Xml.Styles.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {

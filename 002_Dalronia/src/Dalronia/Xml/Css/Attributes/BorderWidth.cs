@@ -1,5 +1,4 @@
 using Dalronia.Xml.Collections;
- using Dalronia.Xml.Styles.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {

@@ -3,7 +3,6 @@ using System.Xml;
 using Dalronia.Collections;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
-using Dalronia.Xml.Styles.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {

@@ -76,10 +76,10 @@ namespace Dalronia.Xml.Css.Attributes {
 				// family are present; otherwise nothing is stored and no error is reported here.
 				if (!source.TrimStart(ref n) && attr.Items[3] != null && attr.Items[5] != null) treeNode.Attributes[this] = attr;
 			}
-			MarkCompleted(treeNode);
+			ApplyFlags(treeNode);
 		}
 
-		public override void MarkCompleted(IXmlNode treeNode) {
+		public override void ApplyFlags(IXmlNode treeNode) {
 			treeNode.Depth |= 4;
 		}
 	}

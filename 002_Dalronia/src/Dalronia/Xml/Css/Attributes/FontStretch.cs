@@ -1,5 +1,4 @@
 using Dalronia.Xml.Attributes;
- using Dalronia.Xml.Styles.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {

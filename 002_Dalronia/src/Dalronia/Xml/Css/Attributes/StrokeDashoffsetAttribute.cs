@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Css.Attributes
             {
                 // A fresh zero-length value is built on every read rather than one shared
                 // instance.
-                return new Dalronia.Xml.Attributes.LengthValue(0d);
+                return new Dalronia.Xml.Attributes.NumberAttribute(0d);
             }
         }
 

@@ -15,7 +15,7 @@ public class StrokeMiterlimitAttribute : Dalronia.Xml.Css.Attributes.CssAttribut
 	{
 		get
 		{
-			return new Dalronia.Xml.Attributes.LengthValue(4d);
+			return new Dalronia.Xml.Attributes.NumberAttribute(4d);
 		}
 	}
 	public override bool Inherited

@@ -10,7 +10,6 @@ using System.Xml.Serialization;
 using Xml;
 using Dalronia.Core;
 using Dalronia.Xml.Parsing;
-using Dalronia.Xml.Values;
 using Dalronia.Xml.Collections;
 using Dalronia.Drawing.Colors;
 using Dalronia.Xml.Attributes;

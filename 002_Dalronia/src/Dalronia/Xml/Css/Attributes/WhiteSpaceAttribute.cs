@@ -55,11 +55,11 @@ namespace Dalronia.Xml.Css.Attributes {
 				ParseValue(context, element, lineInfo, handler);
 			}
 			else {
-				SetPreserveFlag(element);
+				ApplyFlags(element);
 			}
 		}
 
-		public override void SetPreserveFlag(ElementNode element) {
+		public override void ApplyFlags(ElementNode element) {
 			// Bit 4 of Depth marks the element as having white-space handling set; other bits are
 			// kept.
 			element.Depth |= 4;

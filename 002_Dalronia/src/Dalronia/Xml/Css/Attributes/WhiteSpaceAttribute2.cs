@@ -63,11 +63,11 @@ namespace Dalronia.Xml.Css.Attributes
 			else
 			{
 				// Flag 4 on Depth is set only when a keyword was recognized.
-				UpdateNodeFlags(node);
+				ApplyFlags(node);
 			}
 		}
 
-		public override void UpdateNodeFlags(ElementNode node)
+		public override void ApplyFlags(ElementNode node)
 		{
 			// OR keeps the other flag bits already set on Depth.
 			node.Depth |= 4;

@@ -47,7 +47,7 @@ namespace Dalronia.Xml.Formatting.Attributes
             }
            else
             {
-                ApplyToState(state);
+                ApplyFlags(state);
             }
         }
 
@@ -55,7 +55,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         /// Sets bit 32 in state.Depth with a bitwise OR, which keeps every other bit. Applying it
         /// twice has the same effect as applying it once.
         /// </summary>
-        public override void ApplyToState(FormatState state)
+        public override void ApplyFlags(FormatState state)
 		{
 			 state.Depth |= 32;
 		}

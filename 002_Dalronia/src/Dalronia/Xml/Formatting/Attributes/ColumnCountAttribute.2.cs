@@ -1,4 +1,3 @@
-using Dalronia.Design;
 using Dalronia.Xml.Attributes;
 using System.Xml;
 

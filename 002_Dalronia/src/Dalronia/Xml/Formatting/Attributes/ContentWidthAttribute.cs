@@ -3,7 +3,6 @@ using System.Xml;
 using Dalronia.Text;
 using System.Xml.Schema;
 using Dalronia.Xml.Attributes;
-using Dalronia.Design;
 using System.Drawing.Design;
 using Dalronia.Xml.Formatting;
 

@@ -123,8 +123,8 @@ namespace Dalronia.Xml.Formatting.Layout
                     {
                         case 362:
                         case 519:
-                            Dalronia.Xml.Attributes.LengthValue vertical = node.Attributes.Get(863) as Dalronia.Xml.Attributes.LengthValue;
-                            Dalronia.Xml.Attributes.LengthValue horizontal = node.Attributes.Get(347) as Dalronia.Xml.Attributes.LengthValue;
+                            Dalronia.Xml.Attributes.NumberAttribute vertical = node.Attributes.Get(863) as Dalronia.Xml.Attributes.NumberAttribute;
+                            Dalronia.Xml.Attributes.NumberAttribute horizontal = node.Attributes.Get(347) as Dalronia.Xml.Attributes.NumberAttribute;
                             // The horizontal spacing applies only when it is positive. Vertical
                             // spacing is applied whenever it is present, including when it is 0.
                             if (horizontal != null && horizontal.Length > 0)
@@ -169,7 +169,7 @@ namespace Dalronia.Xml.Formatting.Layout
                             }
                             if (table != null)
                             {
-                                Dalronia.Xml.Attributes.LengthValue cellPadding = table.Attributes.Get(139) as Dalronia.Xml.Attributes.LengthValue;
+                                Dalronia.Xml.Attributes.NumberAttribute cellPadding = table.Attributes.Get(139) as Dalronia.Xml.Attributes.NumberAttribute;
                                 if (cellPadding != null)
                                 {
                                     paddings.Sides[block.Span.Left].SetLength(cellPadding.Length * scale, 0);
@@ -213,7 +213,7 @@ namespace Dalronia.Xml.Formatting.Layout
                     {
                         case 362:
                         case 519:
-                            Dalronia.Xml.Attributes.LengthValue borderValue = node.Attributes.Get(78) as Dalronia.Xml.Attributes.LengthValue;
+                            Dalronia.Xml.Attributes.NumberAttribute borderValue = node.Attributes.Get(78) as Dalronia.Xml.Attributes.NumberAttribute;
                             double borderWidth = double.NaN;
                             Dalronia.Drawing.Colors.ColorValue borderColor = null;
                             // A positive border attribute gives a solid black border of that
@@ -321,7 +321,7 @@ namespace Dalronia.Xml.Formatting.Layout
                         {
                             Builder.IsScriptActive = false;
                             Builder.Decoration = Dalronia.Text.LineBreakKind.None;
-                            element.SourceNode.Attributes[registry.PaddingRight] = new Dalronia.Xml.Attributes.LengthValue(0d, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
+                            element.SourceNode.Attributes[registry.PaddingRight] = new Dalronia.Xml.Attributes.NumberAttribute(0d, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
                             element.SourceNode.Depth |= 16;
                         }
                         break;

@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Layout.Attributes
             : base(parent, element)
         {
             // Initial value is zero in absolute units.
-            n1DAC = new Dalronia.Xml.Attributes.LengthValue(0, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
+            n1DAC = new Dalronia.Xml.Attributes.NumberAttribute(0, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
             n2F66 = true;
         }
 
@@ -32,7 +32,7 @@ namespace Dalronia.Xml.Layout.Attributes
             owner.Depth |= 8;
         }
 
-        public override n1CE3Attribute NormalizeValue(IXmlNode owner, n1CE3Attribute baseAttribute)
+        public override n1CE3Attribute GetAttribute(IXmlNode owner, n1CE3Attribute baseAttribute)
         {
             // A value of type 0 normalises to null; every other value is returned unchanged.
             if (baseAttribute.Type == 0)

@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public ColumnCountAttribute(Tag attributeTag, Tag elementTag)
 			: base(attributeTag, elementTag)
 		{
-			defaultValue = new Dalronia.Xml.Attributes.LengthValue(1.0);
+			defaultValue = new Dalronia.Xml.Attributes.NumberAttribute(1.0);
 		}
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)

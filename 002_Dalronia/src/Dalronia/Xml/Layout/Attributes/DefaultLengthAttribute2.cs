@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Layout.Attributes {
   /// </summary>
   public class DefaultLengthAttribute2 : AttributeBase {
     public DefaultLengthAttribute2(Tag namespaceName, Tag localName) : base(namespaceName, localName) {
-      InitialValue = new Dalronia.Xml.Attributes.LengthValue(1);
+      InitialValue = new Dalronia.Xml.Attributes.NumberAttribute(1);
     }
 
     public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {

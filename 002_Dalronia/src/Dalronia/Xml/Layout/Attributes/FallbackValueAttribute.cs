@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Layout.Attributes
     /// <summary>
     /// Attribute whose default value is a given number attribute.
     /// </summary>
-    internal class FallbackValueAttribute : Dalronia.Xml.Attributes.AttributeDefinition 
+    internal class FallbackValueAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser 
     {
         private readonly Dalronia.Xml.Attributes.NumberAttribute fallback;
 

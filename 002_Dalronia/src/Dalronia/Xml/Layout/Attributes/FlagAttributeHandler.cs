@@ -1,4 +1,3 @@
-using Dalronia.Xml.n1704;
 
 namespace Dalronia.Xml.Layout.Attributes
 {

@@ -91,10 +91,10 @@ namespace Dalronia.Xml.Layout.Attributes {
             }
             // This runs for any valid keyword, auto and inherit included, not only for
             // character-by-character.
-            ApplyCharacterWrap(node);
+            ApplyFlags(node);
         }
 
-        public override void ApplyCharacterWrap(IXmlNode node) {
+        public override void ApplyFlags(IXmlNode node) {
             // Sets bit 4 on the node's Depth and leaves the other bits as they are; applying it
             // again changes nothing.
             node.Depth |= 4;

@@ -1,7 +1,6 @@
 using System;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
-using Dalronia.Configuration.Resources;
 using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes

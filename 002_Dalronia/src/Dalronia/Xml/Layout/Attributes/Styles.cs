@@ -123,13 +123,13 @@ namespace Dalronia.Xml.Layout.Attributes {
 			} else {
 				// Only a successful parse flags the node, so UpdateColumnMetrics ignores nodes
 				// whose value was invalid.
-				MarkColumnWidths(node);
+				ApplyFlags(node);
 			}
 		}
 		/// <summary>
 		/// Sets bit 32 of Depth as a flag; other bits of Depth are kept by the OR.
 		/// </summary>
-		public override void MarkColumnWidths(IXmlNode node) { node.Depth |= 32; }
+		public override void ApplyFlags(IXmlNode node) { node.Depth |= 32; }
 		/// <summary>
 		/// Maps "auto" (type 1) and unset values to negative infinity so they never win a Math.Max,
 		/// "always" (type 2) to positive infinity so it always wins, and a length (type -1) to its

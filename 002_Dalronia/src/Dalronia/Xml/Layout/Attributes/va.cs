@@ -1,6 +1,5 @@
 using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
-using Dalronia.Xml.Styles.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {

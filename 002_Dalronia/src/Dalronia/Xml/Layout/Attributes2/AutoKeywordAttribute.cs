@@ -10,7 +10,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
     internal class AutoKeywordAttribute
       : StyleAttributeBase {
         public const int Auto = 1;
-        private Dalronia.Xml.Attributes.LengthValue defaultValue = new Dalronia.Xml.Attributes.LengthValue(0.0);
+        private Dalronia.Xml.Attributes.NumberAttribute defaultValue = new Dalronia.Xml.Attributes.NumberAttribute(0.0);
         private readonly Dalronia.Collections.StringKeyDictionary<AttributeValue>
         values = StyleKey.
                 CreateAttributeMap(1, "auto");

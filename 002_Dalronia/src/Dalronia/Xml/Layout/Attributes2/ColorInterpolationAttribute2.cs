@@ -1,5 +1,3 @@
-using Dalronia.Formatting.Grid.Areas;
-using Dalronia.Xml.Svg.Formatters;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes2 {

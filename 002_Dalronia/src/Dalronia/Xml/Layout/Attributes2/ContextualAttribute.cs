@@ -33,9 +33,9 @@ namespace Dalronia.Xml.Layout.Attributes2 {
                 if (LocalName.n22AB == 868 || LocalName.n22AB == 339) {
                     switch ((int)element.Name.LocalName.n22AB) {
                         case 775:
-                            return new Dalronia.Xml.Attributes.LengthValue(100d, Dalronia.Xml.Attributes.AttributeKind.Relative2);
+                            return new Dalronia.Xml.Attributes.NumberAttribute(100d, Dalronia.Xml.Attributes.AttributeKind.Relative2);
                         case 476:
-                            return new Dalronia.Xml.Attributes.LengthValue(120d, Dalronia.Xml.Attributes.AttributeKind.Relative2);
+                            return new Dalronia.Xml.Attributes.NumberAttribute(120d, Dalronia.Xml.Attributes.AttributeKind.Relative2);
                     }
                 }
                 return defaultValue;

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using EnumeratedAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using System.Xml;
 	using Dalronia.Collections;

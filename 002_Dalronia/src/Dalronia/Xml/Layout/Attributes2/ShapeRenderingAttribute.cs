@@ -1,5 +1,4 @@
 using System.Xml;
-using Dalronia.Xml.Svg.Tables;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {

@@ -3,7 +3,6 @@ using Dalronia.Collections;
 using Dalronia.Drawing;
 using Dalronia.Xml2PDF;
 using Dalronia.Xml.Attributes;
-using Dalronia.Xml.Schemes;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes2

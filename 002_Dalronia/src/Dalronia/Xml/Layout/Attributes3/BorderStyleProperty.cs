@@ -1,7 +1,6 @@
 using System.Xml;
 using Dalronia.Collections;
 using Dalronia.Drawing;
-using Dalronia.Xml.Schemes;
 using Dalronia.Xml2PDF;
 using Dalronia.Xml.Css.Attributes;
 

@@ -1,7 +1,6 @@
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Styles;
 using Dalronia.Xml.Css.Attributes;
-using Dalronia.Stylesheet;
 using System.Xml;
 using Dalronia.Collections;
 

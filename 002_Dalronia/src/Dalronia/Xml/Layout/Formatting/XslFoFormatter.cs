@@ -16,7 +16,6 @@ using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Rendering.Collections;
 using Dalronia.Publisher.Rendering.Metadata;
 using Dalronia.Text;
-using Dalronia.Text.Unicode;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css;

@@ -4,6 +4,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Markup.Attributes
 {
+	using MarkupEnumAttribute = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	public class RelationModeAttribute : MarkupEnumAttribute
 	{

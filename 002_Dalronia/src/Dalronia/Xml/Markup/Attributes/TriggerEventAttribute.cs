@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Markup.Attributes {
+	using MarkupAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using System.Xml;
 	using Dalronia.Collections;

@@ -4,7 +4,6 @@ namespace Dalronia.Xml.Parsing.Attributes
 	using ParseState = Dalronia.Xml.IXmlNode;
 	using StringSegment = Dalronia.Xml.ParseContext;
 	using Dalronia.Xml.Attributes;
-	using Dalronia.Xml.n337C.Attributes;
 
 	internal class AttributeListParser : n34BD
 	{

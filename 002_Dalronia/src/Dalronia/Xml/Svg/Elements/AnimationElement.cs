@@ -65,10 +65,10 @@ namespace Dalronia.Xml.Svg.Elements
 			}
 			else
 			{
-				viewX = ((Dalronia.Xml.Attributes.LengthValue)viewBox.Items[0]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.X);
-				viewY = ((Dalronia.Xml.Attributes.LengthValue)viewBox.Items[1]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Y);
-				viewWidth = ((Dalronia.Xml.Attributes.LengthValue)viewBox.Items[2]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Width);
-				viewHeight = ((Dalronia.Xml.Attributes.LengthValue)viewBox.Items[3]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Height);
+				viewX = ((Dalronia.Xml.Attributes.NumberAttribute)viewBox.Items[0]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.X);
+				viewY = ((Dalronia.Xml.Attributes.NumberAttribute)viewBox.Items[1]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Y);
+				viewWidth = ((Dalronia.Xml.Attributes.NumberAttribute)viewBox.Items[2]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Width);
+				viewHeight = ((Dalronia.Xml.Attributes.NumberAttribute)viewBox.Items[3]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Height);
 			}
 			Dalronia.Xml.Attributes.ListAttribute aspectRatio = (Dalronia.Xml.Attributes.ListAttribute)Attributes[visitor.names.PreserveAspectRatio];
 			// Type 1 stretches each axis on its own. It is not a case in the switch below, so this

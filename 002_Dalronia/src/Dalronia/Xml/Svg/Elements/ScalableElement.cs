@@ -2,10 +2,8 @@ using System;
 using Dalronia.Text;
 using Dalronia.Formatting;
 using Dalronia.Xml.Layout.Attributes2;
-using Dalronia.Configuration.Resources;
 using Dalronia.Xml.Svg;
 using Dalronia.Xml.Attributes;
-using Dalronia.Publisher.Elements;
 
 namespace Dalronia.Xml.Svg.Elements
 {

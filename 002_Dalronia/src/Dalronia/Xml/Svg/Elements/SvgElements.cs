@@ -7,9 +7,7 @@ using Dalronia.Drawing;
 using Dalronia.Publisher.Configuration;
 using Dalronia.Text;
 using Dalronia.Xml.Attributes;
-using Dalronia.Xml.Graphics.Shapes;
 using Dalronia.Xml.Svg.Attributes;
-using Dalronia.Xml.Svg.Shapes;
 
 namespace Dalronia.Xml.Svg.Elements
 {

@@ -6,8 +6,6 @@ namespace Dalronia.Xml.XPath.Attributes
 	using n1CC6Attribute = Dalronia.Xml.IAttribute;
 	using System;
 	using System.Xml;
-    using Dalronia.Xml.n337C.Attributes;
-    using Dalronia.Xml.n337C;
     using Dalronia.Collections;
     
 

@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Xsl.Attributes {
                 int position = 0;
                 while (position < value.Length) {
                     Dalronia.Xml.Attributes.StringAttribute item =
-                     Dalronia.Xml.Attributes.AttributeDefinition.ParseString(value, ref position, node);
+                     Dalronia.Xml.Css.Attributes.CssAttributeParser.ParseString(value, ref position, node);
 
                     AttributeValue entry = item;
                     if (entry == null)
