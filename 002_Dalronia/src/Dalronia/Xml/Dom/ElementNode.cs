@@ -4,7 +4,6 @@ using System.Text;
 using System.Xml;
 
 using Dalronia.Publisher;
-using Dalronia.Publisher.Formatting;
 
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
@@ -12,6 +11,9 @@ using Dalronia.Xml.Collections;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Dom {
+	using TreeNode2 = Dalronia.Xml.IXmlNode;
+	using NodeName = Dalronia.Xml.QualifiedName;
+	using LineInfo = Dalronia.Xml.XmlTree;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 

@@ -24,10 +24,10 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css;
 using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Html;
-using Dalronia.Xml.Html.Elements;
 
 namespace Dalronia.Xml.Formatting
 {
+	using HtmlNode = Dalronia.Xml.IXmlNode;
 	/// <summary>
 	///     Provides formatting algorithms that convert the structured content into the layout model.
 	/// </summary>
