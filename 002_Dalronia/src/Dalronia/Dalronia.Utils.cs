@@ -15,7 +15,7 @@ namespace Dalronia
     using System.Text.RegularExpressions;
     using System.Xml;
 
-    public static class Utils
+    internal static class Utils
     {
         private const char HighSurrogateStart = '\ud800';
         private const char PrivateHighSurrogateStart = '\udb80';

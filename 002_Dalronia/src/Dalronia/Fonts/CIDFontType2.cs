@@ -29,7 +29,7 @@ namespace Dalronia.Fonts {
 			this.Widths = fontFile.Stretch;
 			this.FontFullName = fontFile.FullName;
 			this.Familyname = fontFile.FontFamily;
-			this.EnumType = FontKind.CIDFontType2;
+			this.EnumType = FontFormat.CIDFontType2;
 			this.NumGlyphs = fontFile.GlyphCount;
 			this.Flags = fontFile.Style;
 			this.UnderlinePosition = fontFile.UnderlinePosition;

@@ -141,7 +141,7 @@ namespace Dalronia.Fonts
 	/// <summary>
 	/// Font formats; Unknown is 0.
 	/// </summary>
-	internal enum FontKind
+	internal enum FontFormat
 	{
 		Unknown = 0,
 		Type1 = 1,

@@ -63,7 +63,7 @@ namespace Dalronia.Fonts
 				italicAngle = -settings.MatchWeights.ItalicAngle;
 			}
 			emScale = baseFont.EmScale;
-			kind = Dalronia.Fonts.FontKind.Slanted;
+			kind = Dalronia.Fonts.FontFormat.Slanted;
 			flags = baseFont.Flags;
 			embeddingLicense = new EmbeddingLicense(baseFont.EmbeddingAllowed, baseFont.SubsettingAllowed);
 			generic = baseFont.Generic.Clone();

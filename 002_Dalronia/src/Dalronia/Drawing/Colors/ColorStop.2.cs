@@ -35,5 +35,23 @@ namespace Dalronia.Drawing.Colors
             get { return endColor; }
             set { endColor = value; }
         }
+
+        /// <summary>
+        /// The offset, under the name the renderers read it by.
+        /// </summary>
+        public double Position
+        {
+            get { return offset; }
+            set { offset = value; }
+        }
+
+        /// <summary>
+        /// The colour leaving this stop, under the name the renderers read it by.
+        /// </summary>
+        public ColorValue Out
+        {
+            get { return endColor; }
+            set { endColor = value; }
+        }
     }
 }

@@ -4,6 +4,7 @@ using Dalronia.Drawing.n1DBA.n1DBC;
 
 namespace Dalronia.Drawing.Imaging.Blending
 {
+	using Pixel = Dalronia.Drawing.Pixels.Pixel;
 	/// <summary>
 	/// Sepia filter, using the same ARGB routing as the other blends.
 	/// </summary>

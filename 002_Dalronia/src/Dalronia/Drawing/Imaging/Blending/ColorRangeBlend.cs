@@ -5,6 +5,7 @@ using Dalronia.Drawing.n1DBA.n1DBC;
 
 namespace Dalronia.Drawing.Imaging.Blending
 {
+	using Pixel = Dalronia.Drawing.Pixels.Pixel;
 	/// <summary>
 	/// Maps pixels onto the two colours through ArgbConverter.Duotone. Neither colour is validated,
 	/// and both are kept as given.

@@ -4,6 +4,7 @@ using Dalronia.Drawing.n1DBA.n1DBC;
 
 namespace Dalronia.Drawing.Imaging.Blending
 {
+	using Pixel = Dalronia.Drawing.Pixels.Pixel;
 	/// <summary>
 	/// Applies ArgbConverter.AdjustBrightness by percent, decoding through 32-bit ARGB when either
 	/// side uses another format.

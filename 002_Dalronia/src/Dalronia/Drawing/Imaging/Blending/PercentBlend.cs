@@ -3,6 +3,7 @@ using Dalronia.Drawing.Pixels;
 using Dalronia.Drawing.n1DBA.n1DBC;
 
 namespace Dalronia.Drawing.Imaging.Blending {
+    using Pixel = Dalronia.Drawing.Pixels.Pixel;
     /// <summary>
     /// Applies Threshold with a percent from 0 to 100, going through ARGB in the same way as
     /// TwoColorBlend.

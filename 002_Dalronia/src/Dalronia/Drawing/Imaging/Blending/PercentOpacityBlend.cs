@@ -4,6 +4,7 @@ using Dalronia.Drawing.n1DBA.n1DBC;
 
 namespace Dalronia.Drawing.Imaging.Blending
 {
+	using Pixel = Dalronia.Drawing.Pixels.Pixel;
 	/// <summary>
 	/// Same routing as PercentAlphaBlend, but it applies ArgbConverter.AdjustContrast instead of
 	/// brightness.

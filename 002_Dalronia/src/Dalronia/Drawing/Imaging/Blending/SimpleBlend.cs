@@ -4,6 +4,7 @@ using Dalronia.Drawing.n1DBA.n1DBC;
 
 namespace Dalronia.Drawing.Imaging.Blending
 {
+	using Pixel = Dalronia.Drawing.Pixels.Pixel;
 	/// <summary>
 	/// Grayscale filter; its routing matches the other blends, with conversion through 32-bit ARGB.
 	/// </summary>

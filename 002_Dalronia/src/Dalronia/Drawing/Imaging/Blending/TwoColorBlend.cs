@@ -3,6 +3,7 @@ using Dalronia.Drawing.Pixels;
 using Dalronia.Drawing.n1DBA.n1DBC;
 
 namespace Dalronia.Drawing.Imaging.Blending {
+    using Pixel = Dalronia.Drawing.Pixels.Pixel;
     /// <summary>
     /// Replaces colours using m_FirstColor and m_SecondColor, working in ARGB and converting
     /// through scratch buffers when either format is not ARGB.

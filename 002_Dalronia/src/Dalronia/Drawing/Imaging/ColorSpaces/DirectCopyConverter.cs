@@ -3,6 +3,7 @@ using Dalronia.Drawing.Pixels;
 
 namespace Dalronia.Drawing.Imaging.ColorSpaces
 {
+	using Pixel = Dalronia.Drawing.Pixels.Pixel;
 	/// <summary>
 	/// Passes both directions to the other side's Encode instead of converting values itself.
 	/// </summary>

@@ -3,6 +3,7 @@ using Dalronia.Drawing.Pixels;
 
 namespace Dalronia.Drawing.Imaging.ColorSpaces
 {
+	using Pixel = Dalronia.Drawing.Pixels.Pixel;
 	/// <summary>
 	/// Singleton; its channel maximum and its alpha range are both 255.
 	/// </summary>

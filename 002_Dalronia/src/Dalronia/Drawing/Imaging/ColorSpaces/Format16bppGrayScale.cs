@@ -3,6 +3,7 @@ using Dalronia.Drawing.Pixels;
 
 namespace Dalronia.Drawing.Imaging.ColorSpaces
 {
+	using Pixel = Dalronia.Drawing.Pixels.Pixel;
 	/// <summary>
 	/// Two 16-bit samples share each 32-bit word. The choice of half depends on whether bitOffset
 	/// falls on a word boundary.

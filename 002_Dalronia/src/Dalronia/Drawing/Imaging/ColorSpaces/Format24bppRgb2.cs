@@ -3,6 +3,7 @@ using Dalronia.Drawing.Pixels;
 
 namespace Dalronia.Drawing.Imaging.ColorSpaces
 {
+	using Pixel = Dalronia.Drawing.Pixels.Pixel;
 	/// <summary>
 	/// Singleton sharing the copy converter; its channel maximum is LowWordMask and its alpha range
 	/// is 255.

@@ -2,6 +2,7 @@ using Dalronia.Drawing.Pixels;
 
 namespace Dalronia.Drawing.Imaging.ColorSpaces
 {
+	using Pixel = Dalronia.Drawing.Pixels.Pixel;
 	/// <summary>
 	/// Rescales the single gray component between formats. Alpha is rescaled by the ratio of the
 	/// two ColorMask values.

@@ -3,6 +3,7 @@ using Dalronia.Drawing.Pixels;
 
 namespace Dalronia.Drawing.Imaging.HueModels
 {
+	using Pixel = Dalronia.Drawing.Pixels.Pixel;
 	/// <summary>
 	/// The hue range is 360, and saturation and value run up to 100. BitsPerPixel is -1 because
 	/// this format is not packed.
