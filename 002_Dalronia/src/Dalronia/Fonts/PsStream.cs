@@ -17,7 +17,7 @@ namespace Dalronia.Fonts
         /// </summary>
         public PsStream(Stream s, int start, int length)
         {
-            _stream = SubStream.Create(s, start, length);
+            _stream = new Dalronia.Core.SubStream(s, start, length);
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using AsciiHelper = Dalronia.Core.CodecUtils;
 namespace Dalronia.Fonts
 {
     /// <summary>
