@@ -1,0 +1,66 @@
+namespace Dalronia.Xml.FO
+{
+    namespace Formatting
+    {
+        namespace Cursors
+        {
+            using CursorItem = Dalronia.Xml.FO.Core.PageMasters.PageLayout;
+            using PageContext = Dalronia.Xml.FO.Borders.FlowBox;
+            using FormatConfig = Dalronia.Xml.FO.Formatting.FoOptions;
+
+            internal interface ICursorSource
+            {
+                ICursor GetCursor();
+            }
+
+            /// <summary>
+            /// Cursors are cloned before being advanced elsewhere, so a clone must keep its own
+            /// position for MoveNext to stay independent.
+            /// </summary>
+            internal interface ICursor
+            {
+                ICursor Clone();
+
+                /// <summary>
+                /// The four switches are positional and unnamed, so every caller must pass them in
+                /// the same order.
+                /// </summary>
+                bool MoveNext(bool option1, bool option2, bool option3, bool option4);
+
+                CursorItem Current(int index, PageContext context, FormatConfig config, Elements.FoElement element);
+            }
+        }
+    }
+}
+namespace Dalronia.Xml
+{
+    using XmlContext = Dalronia.Xml.PropertyName;
+    using Factory = Dalronia.Xml.n00D4.Factory;
+    using ElementFactory = Dalronia.Xml.Parsing.IParserContext;
+    using IFoAttribute = Dalronia.Xml.FO.IAttributeValue;
+
+    namespace Readers
+    {
+        #region Delegates
+
+        internal delegate IXmlElement ReadElementHandler(XmlContext context, System.Xml.XmlReader reader, Factory factory, IXmlElement parent, IFactoryElement owner, System.Xml.IXmlLineInfo lineInfo);
+        #endregion Delegates
+    }
+    namespace Builders
+    {
+        #region Delegates
+
+        internal delegate IXmlElement CreateElementHandler(XmlContext context, IXmlElement parent, ElementFactory factory, object state);
+        #endregion Delegates
+    }
+
+    internal interface IFactoryElement : IXmlElement
+    {
+        ElementFactory Factory { get; }
+    }
+
+    internal interface IFactoryBooleanAttribute : IFoAttribute
+    {
+        bool Value { get; }
+    }
+}
