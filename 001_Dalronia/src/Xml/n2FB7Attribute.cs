@@ -16,11 +16,11 @@ namespace Dalronia.Xml
 		/// <summary>
 		/// Builds the holder with no value; ReadAttributes fills the attribute slots.
 		/// </summary>
-		public XlinkAttribute( ParseContext context ) : base( context )
+		public XlinkAttribute( XmlLoader context ) : base( context )
 		{
 		}
 
-		public XlinkAttribute( ParseContext context, string value ) : base( context, value )
+		public XlinkAttribute( XmlLoader context, string value ) : base( context, value )
 		{
 		}
 
