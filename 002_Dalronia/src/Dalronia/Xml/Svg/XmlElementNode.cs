@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 
 using System.Security.Permissions;
-using Dalronia.Shared;
 using Dalronia.Collections;
 using XmlAttributeCollection = Dalronia.Xml.Collections.AttributeCollection2;
 namespace Dalronia.Xml.Svg
 {
+	using ValueWriter = Dalronia.TextBuilder;
 	internal class XmlElementNode : IXmlNode
 	{
 	    public static SvgSchema Schema = null;

@@ -16,7 +16,6 @@ using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Rendering.Collections;
 using Dalronia.Publisher.Rendering.Metadata;
 using Dalronia.Text;
-using Dalronia.Text.Unicode;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css;
@@ -25,6 +24,7 @@ using Dalronia.Xml.PageLayout.Elements;
 
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using FoElement = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeBase = Dalronia.Xml.IAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
