@@ -350,6 +350,7 @@ namespace Dalronia.Core
             if (m_top == m_bottom) return null;
             return m_data[m_bottom];
         }
+        public object PeekFirst() { return PeekFront(); }
 
         // Other names the callers use: n09D1 appends at the end, the rest work on the first entity.
         public void n09D1(object entity) { Push(entity); }

@@ -129,6 +129,9 @@ namespace Dalronia.WordML
 		{
 			return borderWidth;
 		}
+		// Other names: the style is the w:val, the width in points is the w:bdrwidth expression.
+		public string GetValue() { return GetStyle(); }
+		public string GetSizeInPoints() { return GetBorderWidth(); }
 		public string GetSpace()
 		{
 			return space;

@@ -156,6 +156,9 @@ namespace Dalronia.WordML
 		{
 			return width;
 		}
+		// Other names: the style is the w:val, the size is the w:sz width expression.
+		public string GetValue() { return GetStyle(); }
+		public string GetSize() { return GetWidth(); }
 
 		public string GetDrawingWidth()
 		{

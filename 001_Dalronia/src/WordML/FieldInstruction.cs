@@ -59,6 +59,8 @@ namespace Dalronia.WordML
 		public int GetState(){
 			return state;
 		}
+		// Other name of GetState.
+		public int GetFieldState() { return GetState(); }
 
 		public int GetNestingDepth(){
 			return nestingDepth;

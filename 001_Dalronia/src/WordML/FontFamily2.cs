@@ -96,6 +96,8 @@ namespace Dalronia.WordML
 		{
 			return complexScript;
 		}
+		// Other name of GetComplexScript.
+		public string GetComplexScriptFont() { return GetComplexScript(); }
 
 		public void SetComplexScript(string value)
 		{

@@ -295,6 +295,8 @@ namespace Dalronia.WordML
         {
             return state;
         }
+        // Other name of GetState.
+        public string GetValue() { return GetState(); }
 
         protected void Reset()
         {

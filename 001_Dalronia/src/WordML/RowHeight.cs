@@ -88,6 +88,8 @@ namespace Dalronia.WordML
         {
             return hRule;
         }
+        // Other name of GetHRule.
+        public string GetRule() { return GetHRule(); }
 
         protected void Initialize()
         {

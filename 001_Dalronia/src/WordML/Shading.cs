@@ -101,6 +101,8 @@ namespace Dalronia.WordML
 		public string GetValue(){
 			return value;
 		}
+		// Other name: the w:val of a shading is its pattern.
+		public string GetPattern() { return GetValue(); }
 		
 		public string GetColor(){
 			return color;
