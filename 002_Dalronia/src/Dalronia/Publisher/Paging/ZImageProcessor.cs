@@ -1,3 +1,4 @@
+using FormatterScope = Dalronia.BoundingBox;
 using System;
 using Dalronia.IO;
 using Dalronia.Publisher.Rendering;

@@ -1,3 +1,4 @@
+using FormatterScope = Dalronia.BoundingBox;
 using Dalronia.IO;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Configuration;

@@ -3,7 +3,7 @@ using System;
 using Colors = Dalronia.Drawing.Colors;
 using ContentNode = Dalronia.Drawing.Destinations.ContentNode;
 using FontStyle2 = Dalronia.Drawing.Destinations.FontStyle2;
-using GoToAction = Dalronia.Drawing.Destinations.n34F8.GoToAction;
+using GoToAction = Dalronia.Drawing.Navigation.GoToAction;
 
 namespace Dalronia.Publisher.Controls.Attachments
 {

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using GoToAction = Dalronia.Drawing.Destinations.n34F8.GoToAction;
+using GoToAction = Dalronia.Drawing.Navigation.GoToAction;
 
 namespace Dalronia.Publisher.Controls.Attachments
 {
