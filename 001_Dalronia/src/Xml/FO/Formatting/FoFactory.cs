@@ -136,7 +136,7 @@ namespace Dalronia.Xml.FO.Formatting
 							}
 							else 
 							{
-								Dalronia.Xml.n2551.n265E ff = o as Dalronia.Xml.n2551.n265E;
+								Dalronia.Xml.Parsing.ElementBuilder ff = o as Dalronia.Xml.Parsing.ElementBuilder;
 								if (ff != null) 
 								{
 									return ff.Invoke(key, null, this, null) as ContentNode;
@@ -188,7 +188,7 @@ namespace Dalronia.Xml.FO.Formatting
 				}
 				else 
 				{
-					Dalronia.Xml.n2551.n265E ff = fac as Dalronia.Xml.n2551.n265E;
+					Dalronia.Xml.Parsing.ElementBuilder ff = fac as Dalronia.Xml.Parsing.ElementBuilder;
 					if (ff != null) 
 					{
 						return ff.Invoke(key, parent, this, state); 

@@ -12,6 +12,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.FO.Formatting.Elements
 {
+    using DocumentFactory = Dalronia.Xml.Parsing.IParserContext;
     /// <summary>
     /// Handler for the marker element. On Load it registers itself with its container and flags the
     /// enclosing table, flow or static-content elements as having markers.
@@ -50,7 +51,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
                 while(parent != null && 
                     !(parent.Name.Name.Equals("table") || parent.Name.Name.Equals("flow") || parent.Name.Name.Equals("static-content")))
                 {
-                    parent = parent.Parent2;
+                    parent = parent.Parent;
                 }
                 if(parent != null)
                 {
@@ -70,7 +71,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
                     // Only a table lets the walk continue to its parent. A flow or static-content
                     // element ends it.
                     if (element.Name.Name.Equals("table"))
-                        parent = parent.Parent2;
+                        parent = parent.Parent;
                     else
                         found = false;
                 }

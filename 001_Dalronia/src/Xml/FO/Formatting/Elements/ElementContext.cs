@@ -1,3 +1,4 @@
+using IElementSelf = Dalronia.Xml.IDocumentElement;
 using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
 using ElementType = Dalronia.Xml.PropertyName;
 #pragma warning disable
@@ -11,6 +12,7 @@ using Dalronia.Drawing.Fonts;
 
 namespace Dalronia.Xml.FO.Formatting.Elements
 {
+    using DocumentFactory = Dalronia.Xml.Parsing.IParserContext;
     /// <summary>
     /// Root element of a parsed document. It holds the parser factory and tracker that descendants
     /// reach through their context.
@@ -49,7 +51,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
         /// Parent2 is the plain Parent here, and it is the end point for the upward walks that stop
         /// on null.
         /// </summary>
-        IXmlElement IXmlElement.Parent2 { get { return Parent; } } 
+        IXmlElement IXmlElement.Parent { get { return Parent; } } 
 
 		AttributeCollection2 IXmlElement.Attributes
 		{ 
@@ -66,7 +68,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 			get { return Name; } 
 		}
 
-		IElementSelf IXmlElement.Self { get { return this; } }
+		IElementSelf IXmlElement.Owner { get { return this; } }
 
         void IXmlElement.Load(IList list, Dalronia.Xml.n00D4.Element container, object data, DocumentFactory documentFactory)
         {

@@ -136,7 +136,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 			return o;
 		}
 
-		public override void Load(IList list, Element parentElement, object state, n2551.n255A loader)
+		public override void Load(IList list, Element parentElement, object state, Dalronia.Xml.Parsing.IParserContext loader)
 		{
 			// Root elements are always kept. A child is dropped when the table has no rule for it
 			// under this parent.

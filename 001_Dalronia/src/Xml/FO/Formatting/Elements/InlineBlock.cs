@@ -12,6 +12,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.FO.Formatting.Elements
 {
+    using DocumentFactory = Dalronia.Xml.Parsing.IParserContext;
     /// <summary>
     /// Handler for the table-and-caption element. On Load it is replaced by a table-and-caption
     /// node built around this element.

@@ -45,7 +45,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
                 // content, nothing is flagged.
                 while(parent != null && !parent.Name.Name.Equals("static-content"))
                 {
-                    parent = parent.Parent2;
+                    parent = parent.Parent;
                 }
                 if(parent != null)
                 {

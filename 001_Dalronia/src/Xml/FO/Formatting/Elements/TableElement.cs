@@ -1,3 +1,4 @@
+using IElementSelf = Dalronia.Xml.IDocumentElement;
 using ElementType = Dalronia.Xml.PropertyName;
 #pragma warning disable
 using System.Collections;

@@ -53,7 +53,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 				// name. Inside a table body, nothing is flagged.
 				while(parent != null && !(parent.Name.Name.Equals("table-footer") || parent.Name.Name.Equals("table-header")))
 				{
-					parent = parent.Parent2;
+					parent = parent.Parent;
 				}
 				if(parent != null)
 				{
