@@ -15,13 +15,13 @@ namespace Dalronia.Xml.FO.Borders
 	{
 		public static BorderSpecification Create(BorderAttribute attr, ElementVisitor.AlignmentContext alignment, int style, byte mode, int transform_style)
 		{
-			if (alignment.n1B55 != null && attr != null && (attr.Style == null || attr.Style.Type != 0))
+			if (alignment.Element != null && attr != null && (attr.Style == null || attr.Style.Type != 0))
 			{
 				if (attr.Color == null)
 				{
 					// This writes the inherited colour back into attr, so later readers of the
 					// same attribute see it too.
-					attr.Color = alignment.n1B55[AttributeNames.Color];
+					attr.Color = alignment.Element[AttributeNames.Color];
 				}
 				
 				// A missing conditionality counts as auto, which marks the segment as forced.
@@ -48,13 +48,13 @@ namespace Dalronia.Xml.FO.Borders
 				if (style == 3)
 				{
 					ln = new InsetBorder(0, line_type, color, attr.Width);
-					ln.Init((FoOptions)alignment.n1B70.n0007, (ResolveContext)alignment.n1B70);
+					ln.Init((FoOptions)alignment.Properties.n0007, (ResolveContext)alignment.Properties);
 				}
 				else
 					if (style == 4)
 				{
 					ln = new NoneBorder(0, line_type, color, attr.Width);
-					ln.Init((FoOptions)alignment.n1B70.n0007, (ResolveContext)alignment.n1B70);
+					ln.Init((FoOptions)alignment.Properties.n0007, (ResolveContext)alignment.Properties);
 				}
 				else
 				{
@@ -63,7 +63,7 @@ namespace Dalronia.Xml.FO.Borders
 					ln.IsCollapsed = mode == 2;
 					ln.Priority = transform_style;
 					ln.SetForced(is_auto);
-					ln.Init((FoOptions)alignment.n1B70.n0007, (ResolveContext)alignment.n1B70);
+					ln.Init((FoOptions)alignment.Properties.n0007, (ResolveContext)alignment.Properties);
 					// This runs after Init because Init overwrites LengthValue. Every mode except
 					// 3 keeps half the resolved width, for example 2pt becomes 1pt.
 					if(mode != 3)
@@ -243,11 +243,11 @@ namespace Dalronia.Xml.FO.Borders
 
 			public static BorderSpecification Create(BorderAttribute attr, ElementVisitor.AlignmentContext alignment)
 			{
-				if (alignment.n1B55 != null && attr != null && (attr.Style == null || attr.Style.Type != 0))
+				if (alignment.Element != null && attr != null && (attr.Style == null || attr.Style.Type != 0))
 				{
 					if (attr.Color == null)
 					{
-						attr.Color = alignment.n1B55[AttributeNames.Color];
+						attr.Color = alignment.Element[AttributeNames.Color];
 					}
 
 					IColor color = RgbColor.Transparent;
@@ -265,7 +265,7 @@ namespace Dalronia.Xml.FO.Borders
 
 					NoneBorder ln = new NoneBorder(0, line_type, color, attr.Width);
 
-					ln.Init((FoOptions)alignment.n1B70.n0007, (ResolveContext)alignment.n1B70);
+					ln.Init((FoOptions)alignment.Properties.n0007, (ResolveContext)alignment.Properties);
 
 					return ln;
 				}
@@ -391,11 +391,11 @@ namespace Dalronia.Xml.FO.Borders
 		{
 			public static BorderSpecification Create(BorderAttribute attr, ElementVisitor.AlignmentContext alignment)
 			{
-				if (alignment.n1B55 != null && attr != null && (attr.Style == null || attr.Style.Type != 0))
+				if (alignment.Element != null && attr != null && (attr.Style == null || attr.Style.Type != 0))
 				{
 					if (attr.Color == null)
 					{
-						attr.Color = alignment.n1B55[AttributeNames.Color];
+						attr.Color = alignment.Element[AttributeNames.Color];
 					}
 
 					IColor color = RgbColor.Transparent;
@@ -413,7 +413,7 @@ namespace Dalronia.Xml.FO.Borders
 
 					InsetBorder ln = new InsetBorder(0, line_type, color, attr.Width);
 
-					ln.Init((FoOptions)alignment.n1B70.n0007, (ResolveContext)alignment.n1B70);
+					ln.Init((FoOptions)alignment.Properties.n0007, (ResolveContext)alignment.Properties);
 
 					return ln;
 				}

@@ -569,12 +569,12 @@ internal class TableBox : ISplittable, Area {
 
                     sum_cs[ 0] = sum_cs[ 0] + FuzzyNumber.Combine( 
                         clear, 
-                        box.Spacing.BeforeEdge.Space,
+                        box.Edges.BeforeEdge.Space,
                         false);
 
                     area.Arrange(levels);
 
-                    clear = box.Spacing.AfterEdge.Space;  
+                    clear = box.Edges.AfterEdge.Space;  
                 }
             }
         }
@@ -608,7 +608,7 @@ internal class TableBox : ISplittable, Area {
 
                         currentClear = FuzzyNumber.Combine( 
                             currentClear, 
-                            box.Spacing.Start.Space,
+                            box.Edges.Start.Space,
                             false);
 
                         sumClear += currentClear.ToDouble(scale);
@@ -624,7 +624,7 @@ internal class TableBox : ISplittable, Area {
 
                         sumClear += box.ContentRange.MainExtent;
 
-                        currentClear       = box.Spacing.End.Space;
+                        currentClear       = box.Edges.End.Space;
                     }
                 }
             }

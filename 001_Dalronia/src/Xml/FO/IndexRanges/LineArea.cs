@@ -485,13 +485,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					// is no longer conditional.
 					if(child.CanDiscard(state.Current.IsConditional, state.Current.Value, true)) {
 						child.IsDiscarded = true;
-						state.Current.MergeLengths(new FuzzyNumber[] { area.Spacing.End.Space, area.Spacing.Start.Space });
+						state.Current.MergeLengths(new FuzzyNumber[] { area.Edges.End.Space, area.Edges.Start.Space });
 					}
 					else {
 						state.IsPending = true;
 						state.Current.Add = child.Offset + area.Padding.End;
 						state.Current.IsConditional = false;
-						state.Current.Value = area.Spacing.End.Space;
+						state.Current.Value = area.Edges.End.Space;
 						state.Initial = state.Working;
 					}
 				}
@@ -637,7 +637,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 										break;
 									}
 									first.IsDiscarded = true;
-									space.MergeLengths(new FuzzyNumber[] { first.Spacing.Start.Space, first.Spacing.End.Space });
+									space.MergeLengths(new FuzzyNumber[] { first.Edges.Start.Space, first.Edges.End.Space });
 								}
 								space = new SpaceSpecifier(0D, (treatment == 3 || treatment == 5), FuzzyNumber.None);
 								foreach(FormattingObject last in LayoutHelper.ReverseNodes(segment.Children)) {
@@ -646,7 +646,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 										break;
 									}
 									last.IsDiscarded = true;
-									space.MergeLengths(new FuzzyNumber[] { last.Spacing.Start.Space, last.Spacing.End.Space });
+									space.MergeLengths(new FuzzyNumber[] { last.Edges.Start.Space, last.Edges.End.Space });
 								}
 								break;
 							}
@@ -743,13 +743,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				FuzzyNumber pending = FuzzyNumber.None;
 				foreach(AreaBase child in LayoutHelper.FilterNodes(segment.Children)) {
 					if(child.IsDiscarded) {
-						pending = FuzzyNumber.Combine(suppress, new FuzzyNumber[] { pending, child.Spacing.Start.Space, child.Spacing.End.Space });
+						pending = FuzzyNumber.Combine(suppress, new FuzzyNumber[] { pending, child.Edges.Start.Space, child.Edges.End.Space });
 					}
 					else {
-						table[0] += FuzzyNumber.Combine(pending, child.Spacing.Start.Space, suppress);
+						table[0] += FuzzyNumber.Combine(pending, child.Edges.Start.Space, suppress);
 						suppress = false;
 						child.AccumulateSpacing(table);
-						pending = child.Spacing.End.Space;
+						pending = child.Edges.End.Space;
 					}
 				}
 				if(!(pending.IsNormal && (treatment == 5 || treatment == 3))) {
@@ -794,10 +794,10 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 					foreach(FormattingObject child in LayoutHelper.FilterNodes(segment.Children) ) {
 						if(child.IsDiscarded) {
-							pending = FuzzyNumber.Combine(false, new FuzzyNumber[] { pending, child.Spacing.Start.Space, child.Spacing.End.Space });
+							pending = FuzzyNumber.Combine(false, new FuzzyNumber[] { pending, child.Edges.Start.Space, child.Edges.End.Space });
 						}
 						else {
-							pending = FuzzyNumber.Combine(pending, child.Spacing.Start.Space, false);
+							pending = FuzzyNumber.Combine(pending, child.Edges.Start.Space, false);
 
 							if(level == 0) {
 								double value = pending.ToDouble(ratio);
@@ -811,7 +811,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							child.Offset = position + child.Padding.Start + child.Clear;
 							available -= child.DistributeIndent(ratio, table, level);
 							position += child.Padding.MainExtent;
-							pending = child.Spacing.End.Space;
+							pending = child.Edges.End.Space;
 						}
 					}
 					if(level == 0) {

@@ -125,12 +125,12 @@ internal class PageMasterReference
 			MasterReference master = element[XslFoSchema.MasterReferenceAttribute] as MasterReference;
 			// An empty reference that names no known master falls back to the older master-name
 			// attribute, which is used with a warning.
-			if(master != null && master.ToString().Length == 0 && sequence.FindPageMaster(master.MasterName) == null)
+			if(master != null && master.ToString().Length == 0 && sequence.FindPageMaster(master.Name) == null)
 				master = null;
 			if(master == null)
 				{
 				master = element[XslFoSchema.MasterNameAttribute] as MasterReference;
-				if(master != null && master.MasterName.Name.Length==0 && sequence.FindPageMaster(master.MasterName) == null)
+				if(master != null && master.Name.Name.Length==0 && sequence.FindPageMaster(master.Name) == null)
 					master = null;
 				if(master == null)
 					{
@@ -140,7 +140,7 @@ internal class PageMasterReference
 				else
 					sequence.Report.Warnings.Add(new Dalronia.Core.Warning("Master-name is used instead of master-reference.","FO",SourceInfo.Create(element)));
 				}
-			PageMaster tmp = sequence.FindPageMaster(master.MasterName);
+			PageMaster tmp = sequence.FindPageMaster(master.Name);
 			if(tmp != null)
 				return new PageMasterReference(tmp, element[XslFoSchema.OddOrEvenAttribute].Type, element[XslFoSchema.PagePositionAttribute].Type, element[XslFoSchema.BlankOrNotBlankAttribute].Type);
 			sequence.Report.Warnings.Add(new Dalronia.Core.Warning("Master-reference "+master+" is undefined.","FO",SourceInfo.Create(element)));
@@ -224,12 +224,12 @@ internal class RepeatablePageMaster
 		if(element!=null)
 			{
 			MasterReference master = element[XslFoSchema.MasterReferenceAttribute] as MasterReference;
-			if(master != null && master.ToString().Length == 0 && sequence.FindPageMaster(master.MasterName) == null)
+			if(master != null && master.ToString().Length == 0 && sequence.FindPageMaster(master.Name) == null)
 				master = null;
 			if(master == null)
 				{
 				master = element[XslFoSchema.MasterNameAttribute] as MasterReference;
-				if(master != null && master.ToString().Length == 0 && sequence.FindPageMaster(master.MasterName) == null)
+				if(master != null && master.ToString().Length == 0 && sequence.FindPageMaster(master.Name) == null)
 					master = null;
 				if(master == null)
 					{
@@ -239,7 +239,7 @@ internal class RepeatablePageMaster
 				else
 					sequence.Report.Warnings.Add(new Dalronia.Core.Warning("Master-name is used instead of master-reference.","FO",SourceInfo.Create(element)));
 				}
-			PageMaster tmp = sequence.FindPageMaster(master.MasterName);
+			PageMaster tmp = sequence.FindPageMaster(master.Name);
 			// A single-page-master-reference gets exactly one page.
 			int count = 1;
 			if(element.Name == XslFoSchema.RepeatablePageMasterReferenceElement)

@@ -1172,16 +1172,16 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				if (spc != null) {
 					FlowBox b = spc.AllocationBox.Clone();
 					if (this.direction == "before" || this.direction == "block" || this.direction == "all") {
-						b.CrossStart += GetValue(spc.Spacing.CrossStart);
+						b.CrossStart += GetValue(spc.Edges.CrossStart);
 					}
 					if (this.direction == "after" || this.direction == "block" || this.direction == "all") {
-						b.CrossEnd += GetValue(spc.Spacing.CrossEnd);
+						b.CrossEnd += GetValue(spc.Edges.CrossEnd);
 					}
 					if (this.direction == "start" || this.direction == "inline" || this.direction == "all") {
-						b.Start += GetValue(spc.Spacing.Start);
+						b.Start += GetValue(spc.Edges.Start);
 					}
 					if (this.direction == "end" || this.direction == "inline" || this.direction == "all") {
-						b.End += GetValue(spc.Spacing.End);
+						b.End += GetValue(spc.Edges.End);
 					}
 					// The grown box is converted back to page coordinates with the area's writing
 					// mode and negated depth before its bounds are taken.

@@ -148,7 +148,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                                 {
                                     if (!child.IsAbsolute)
                                     {
-                                        contentEnd = child.ContentStart + child.Margin.End + FuzzyNumber.Combine(pending, child.Spacing.End.Space, true).Minimum;
+                                        contentEnd = child.ContentStart + child.Margin.End + FuzzyNumber.Combine(pending, child.Edges.End.Space, true).Minimum;
                                         AlignmentContext container = this.line;
                                         FlowBox box = FlowBox.Create(this.line.Context, 0, 0, 0, 0);
                                         box.Start = 0 - (box.End = 0 - (this.line.FlowRange.Start - contentEnd));
@@ -181,7 +181,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                                         break;
                                     }
                                     bool merge = true;
-                                    pending = FuzzyNumber.Combine(merge, pending, child.Spacing.Start.Space, child.Spacing.End.Space);
+                                    pending = FuzzyNumber.Combine(merge, pending, child.Edges.Start.Space, child.Edges.End.Space);
                                 }
                             }
                         }

@@ -37,12 +37,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 				if(box != null && box.Behavior.ON_COLUMN) {
 					box.ApplySpacing(space,false);
 					if (box.CanDiscard(space.IsConditional,space.Amount,false)) {
-						space.MergeLengths(new FuzzyNumber[] { box.Spacing.Start2.Length, box.Spacing.End2.Length });
+						space.MergeLengths(new FuzzyNumber[] { box.Edges.Start2.Length, box.Edges.End2.Length });
 						box.IsDiscarded = true;
 					} else {
 						// Width is the kept box's offset plus its end padding plus the smallest
 						// combined end space; 0.0 is returned when every box was discarded.
-						result = box.Offset + box.Padding.End2 + FuzzyNumber.Combine(box.Spacing.End2.Length, space.Amount, true).Minimum;
+						result = box.Offset + box.Padding.End2 + FuzzyNumber.Combine(box.Edges.End2.Length, space.Amount, true).Minimum;
 						break;
 					}
 				}

@@ -365,7 +365,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					}
 					else
 					{
-						shift = child.BlockPosition - child.Bounds.CrossStart - FuzzyNumber.Combine( child.Edges.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
+						shift = child.Offset - child.Bounds.CrossStart - FuzzyNumber.Combine( child.Edges.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
 						break;
 					}
 				}
@@ -383,7 +383,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				AreaBase child = items[i] as AreaBase;
 				if( child != null && child.Behavior.IsInFlow )
 				{
-					child.BlockPosition -= shift;
+					child.Offset -= shift;
 				}
 			}
 

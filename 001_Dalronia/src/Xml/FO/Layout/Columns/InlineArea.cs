@@ -169,7 +169,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                             // For "before", d is the gap between the child's placed start and its
                             // content start, less its before space. The area start and every block
                             // sibling are shifted by d, so relative offsets are kept.
-                            double d = child.BlockPosition
+                            double d = child.Offset
                                 - child.Bounds.CrossStart
                                 - child.Edges.BeforeEdge.Space.Minimum;
                             area.CrossStart -= d;
@@ -177,12 +177,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
                             {
                                 AreaBase sibling = item as AreaBase;
                                 if (sibling != null && sibling.Behavior.IsBlock)
-                                    sibling.BlockPosition -= d;
+                                    sibling.Offset -= d;
                             }
                         }
                         else
                         {
-                            double d = child.BlockPosition
+                            double d = child.Offset
                                 + child.Bounds.CrossEnd
                                 + child.Edges.AfterEdge.Space.Minimum;
                             // For "after", the area ends at the child's end plus its after space.
@@ -210,7 +210,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                     {
                         AreaBase sibling = item as AreaBase;
                         if (sibling != null && sibling.Behavior.IsBlock)
-                            sibling.BlockPosition -= d;
+                            sibling.Offset -= d;
                     }
                     area.CrossStart -= d;
                 }
@@ -681,7 +681,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                                     }
                                     else
                                     {	// create "after"
-                                        context.Current.Add = block.BlockPosition + block.Bounds.CrossEnd;
+                                        context.Current.Add = block.Offset + block.Bounds.CrossEnd;
                                         context.Current.Value = block.Edges.AfterEdge.Space;
                                         context.Current.IsConditional = false;
                                     }
