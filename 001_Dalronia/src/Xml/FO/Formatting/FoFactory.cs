@@ -59,7 +59,7 @@ namespace Dalronia.Xml.FO.Formatting
 			value = value.Trim();
 			// A property descriptor attached to the attribute name takes priority over the
 			// AttributeHandlers table used by the base class.
-			Dalronia.Xml.FO.Attributes.PropertyDescriptor2 atf = name.n2552 as Dalronia.Xml.FO.Attributes.PropertyDescriptor2;
+			Dalronia.Xml.FO.Attributes.PropertyDescriptor2 atf = name.Value as Dalronia.Xml.FO.Attributes.PropertyDescriptor2;
 
 			if (atf != null) 
 			{
@@ -176,7 +176,7 @@ namespace Dalronia.Xml.FO.Formatting
         public override IXmlElement ParseChildElement(IXmlElement parent, object state)
 		{
             ElementName key = this.ElementNameTable[this.xmlReader.LocalName];
-			object fac = key.n2552;
+			object fac = key.Value;
 			if (fac != null) 
 			{
 				IElementFactory xf = fac as IElementFactory;

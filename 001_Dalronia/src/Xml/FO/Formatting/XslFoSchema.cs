@@ -1192,7 +1192,7 @@ namespace Dalronia.Xml.FO.Formatting {
         /// </summary>
         private static Area Register(string name) {
             Area entry = elementTable[name];
-            entry.elementFactory = new ElementHandler(entry);
+            entry.Value = new ElementHandler(entry);
             return entry;
         }
         /// <summary>
@@ -1200,7 +1200,7 @@ namespace Dalronia.Xml.FO.Formatting {
         /// </summary>
         private static Area Register(string name, ElementHandlerBase factory) {
             Area entry = elementTable[name];
-            entry.elementFactory = factory;
+            entry.Value = factory;
             return entry;
         }
         /// <summary>
@@ -1209,7 +1209,7 @@ namespace Dalronia.Xml.FO.Formatting {
         /// </summary>
         private static Area Register(string name, bool isBlock, bool isInline) {
             Area entry = elementTable[name];
-            entry.elementFactory = new ElementHandler(entry, isBlock, isInline, Dalronia.Unicode.UnitKind.None, (ElementHandler.AreaFilter)null, (ElementHandler.InlineFilter)null);
+            entry.Value = new ElementHandler(entry, isBlock, isInline, Dalronia.Unicode.UnitKind.None, (ElementHandler.AreaFilter)null, (ElementHandler.InlineFilter)null);
             return entry;
         }
         /// <summary>
@@ -1218,7 +1218,7 @@ namespace Dalronia.Xml.FO.Formatting {
         /// </summary>
         private static Area Register(string name, bool isBlock, bool isInline, ElementHandler.AreaFilter areaFilter, ElementHandler.InlineFilter inlineFilter) {
             Area entry = elementTable[name];
-            entry.elementFactory = new ElementHandler(entry, isBlock, isInline, Dalronia.Unicode.UnitKind.None, areaFilter, inlineFilter);
+            entry.Value = new ElementHandler(entry, isBlock, isInline, Dalronia.Unicode.UnitKind.None, areaFilter, inlineFilter);
             return entry;
         }
         /// <summary>
@@ -1227,7 +1227,7 @@ namespace Dalronia.Xml.FO.Formatting {
         /// </summary>
         public static Area Register(string name, bool isBlock, bool isInline, Dalronia.Unicode.UnitKind unitKind, ElementHandler.AreaFilter areaFilter, ElementHandler.InlineFilter inlineFilter) {
             Area entry = elementTable[name];
-            entry.elementFactory = new ElementHandler(entry, isBlock, isInline, unitKind, areaFilter, inlineFilter);
+            entry.Value = new ElementHandler(entry, isBlock, isInline, unitKind, areaFilter, inlineFilter);
             return entry;
         }
     }

@@ -108,7 +108,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 											{
 												Hashtable defin = defs[rdr.Name] as Hashtable;
 												foreach(ElementName en in defin.Keys)
-													filters[elem.n0BA5,en.n0BA5] = (Filter)defin[en];
+													filters[elem.Id,en.Id] = (Filter)defin[en];
 											}
 											else
 											{
@@ -117,19 +117,19 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 													switch(count)
 													{
 														case "0..1": 
-															filters[elem.n0BA5,XslFoSchema.ElementTable[rdr.Name].n0BA5] = Filter.n253D;
+															filters[elem.Id,XslFoSchema.ElementTable[rdr.Name].Id] = Filter.n253D;
 															break;
 
 														case "0+":
-															filters[elem.n0BA5,XslFoSchema.ElementTable[rdr.Name].n0BA5] = Filter.n253E;
+															filters[elem.Id,XslFoSchema.ElementTable[rdr.Name].Id] = Filter.n253E;
 															break;
 
 														case "1+":
-															filters[elem.n0BA5,XslFoSchema.ElementTable[rdr.Name].n0BA5] = Filter.n253F;
+															filters[elem.Id,XslFoSchema.ElementTable[rdr.Name].Id] = Filter.n253F;
 															break;
 
 														case "1":
-															filters[elem.n0BA5,XslFoSchema.ElementTable[rdr.Name].n0BA5] = Filter.n253C;
+															filters[elem.Id,XslFoSchema.ElementTable[rdr.Name].Id] = Filter.n253C;
 															break;
 													}
 											}
@@ -164,9 +164,9 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 		/// </summary>
 		public static Filter Get(ElementName parent, ElementName child)
 		{
-            if (parent.n0BA5 >= elementCount || child.n0BA5 >= elementCount || filters == null)
+            if (parent.Id >= elementCount || child.Id >= elementCount || filters == null)
 				return Filter.n253E;
-			return filters[parent.n0BA5,child.n0BA5];
+			return filters[parent.Id,child.Id];
 		}
 
         static int elementCount;

@@ -30,7 +30,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 		{
 			// Elements whose name carries no IElementFactory get no box, are neither block- nor
 			// inline-level, and lay out through a plain ContentIterator.
-			elementFactory = name.n2552 as IElementFactory;
+			elementFactory = name.Value as IElementFactory;
 			CreateStyleState();
 		}
 		public virtual bool Visit(LayoutState state)
@@ -284,11 +284,11 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 		{
 			if(collection != null)
 			{
-				if(key.n2329 != null)
+				if(key.Right != null)
 				{
-					IAttributeCollection group = Get(key.n22F9, collection) as IAttributeCollection;
+					IAttributeCollection group = Get(key.Left, collection) as IAttributeCollection;
 					if(group != null)
-						return group[key.n2329];
+						return group[key.Right];
 				}
 				else
 					return collection[key];
@@ -341,7 +341,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
                     else
                         return r.Resolve(context);
 
-                PropertyDescriptor2 ao = key.n2552 as PropertyDescriptor2;
+                PropertyDescriptor2 ao = key.Value as PropertyDescriptor2;
                 if (ao != null && ao.Inherited || inherit)
                 {
                     if (source != null)
