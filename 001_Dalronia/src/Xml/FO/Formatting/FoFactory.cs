@@ -79,7 +79,7 @@ namespace Dalronia.Xml.FO.Formatting
 			{
 				// The filter matrix decides whether this child is allowed under this parent.
 				Elements.Filter lookup = Elements.FilterMatrix.Get(parent.Name, name);
-				if (lookup == Elements.Filter.n253B) 
+				if (lookup == Elements.Filter.None) 
 				{
 					// Skip consumes the whole rejected subtree, including its end tag. Returning
 					// null keeps it out of the parent's contents, and the caller's loop continues
@@ -203,7 +203,7 @@ namespace Dalronia.Xml.FO.Formatting
 		{
 			// Text is dropped where the parent does not allow it. The caller still advances the
 			// reader past the text node.
-			if (Dalronia.Xml.FO.Formatting.Elements.FilterMatrix.Get(parent.Name, Dalronia.Xml.FO.Formatting.XslFoSchema.TextElement) == Elements.Filter.n253B) 
+			if (Dalronia.Xml.FO.Formatting.Elements.FilterMatrix.Get(parent.Name, Dalronia.Xml.FO.Formatting.XslFoSchema.TextElement) == Elements.Filter.None) 
 			{
 				return null;
 			}

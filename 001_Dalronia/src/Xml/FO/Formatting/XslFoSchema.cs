@@ -605,7 +605,7 @@ namespace Dalronia.Xml.FO.Formatting {
             FolioSuffixElement = Register("folio-suffix");
             ScalingValueCitationElement = Register("scaling-value-citation", Dalronia.Xml.FO.Formatting.Elements.CounterReference.Factory);
             TableAndCaptionElement = Register("table-and-caption", Dalronia.Xml.FO.Formatting.Elements.InlineBlock.Factory);
-            TableElement = Register("table", true, false, new ElementHandler.AreaFilter(Dalronia.Xml.FO.IndexRanges.TableArea.Create), new ElementHandler.InlineFilter(Dalronia.Xml.FO.Flow.Iterators.SequenceIterator.Factory));
+            TableElement = Register("table", true, false, new ElementHandler.AreaFilter(Dalronia.Xml.FO.IndexRanges.TableColumnArea.Create), new ElementHandler.InlineFilter(Dalronia.Xml.FO.Flow.Iterators.SequenceIterator.Factory));
             // Both flags are false, so table-column has no block or inline role. It gets no area
             // or inline filter and contributes no content of its own.
             TableColumnElement = Register("table-column", false, false);
