@@ -544,7 +544,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				if(element != null)
 				{
 					double min, opt, max;
-					n1B74Attribute attribute = element[XslFoSchema.n1C2E];
+					n1B74Attribute attribute = element[XslFoSchema.BlockProgressionDimensionMinimumAttribute];
 					if(attribute.Type == 1)
 					{
 						min = height;
@@ -562,7 +562,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							min = height;
 						}
 					}
-					attribute = element[XslFoSchema.n1C32];
+					attribute = element[XslFoSchema.BlockProgressionDimensionOptimumAttribute];
 					if(attribute.Type == 1)
 					{
 						opt = height;
@@ -580,7 +580,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							opt = height;
 						}
 					}
-					attribute = element[XslFoSchema.n1C34];
+					attribute = element[XslFoSchema.BlockProgressionDimensionMaximumAttribute];
 					if(attribute.Type == 1)
 					{
 						max = height;
@@ -647,7 +647,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				if(element != null)
 				{
 					double min, opt, max;
-					n1B74Attribute attribute = element[XslFoSchema.n1C36];
+					n1B74Attribute attribute = element[XslFoSchema.InlineProgressionDimensionMinimumAttribute];
 
 					if(attribute.Type == 1)
 					{
@@ -666,7 +666,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							min = width;
 						}
 					}
-					attribute = element[XslFoSchema.n1C38];
+					attribute = element[XslFoSchema.InlineProgressionDimensionOptimumAttribute];
 					if(attribute.Type == 1)
 					{
 						opt = width;
@@ -684,7 +684,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							opt = width;
 						}
 					}
-					attribute = element[XslFoSchema.n1C39];
+					attribute = element[XslFoSchema.InlineProgressionDimensionMaximumAttribute];
 					if(attribute.Type == 1)
 					{
 						max = width;
@@ -789,7 +789,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				double min, opt, max;
 				bool minIsPercent, optIsPercent, maxIsPercent;
-				n1B74Attribute attribute = element[XslFoSchema.n1C36];
+				n1B74Attribute attribute = element[XslFoSchema.InlineProgressionDimensionMinimumAttribute];
 				// A component that is not a plain LengthValue, such as an expression, is replaced
 				// by the width/height fallback rather than being evaluated.
 				if(attribute.Type == 1 ||
@@ -819,7 +819,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 					}
 				}
-				attribute = element[XslFoSchema.n1C38];
+				attribute = element[XslFoSchema.InlineProgressionDimensionOptimumAttribute];
 				if(attribute.Type == 1 ||
 					!(attribute is LengthValue))
 				{
@@ -847,7 +847,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 					}
 				}
-				attribute = element[XslFoSchema.n1C39];
+				attribute = element[XslFoSchema.InlineProgressionDimensionMaximumAttribute];
 				if(attribute.Type == 1 ||
 					!(attribute is LengthValue))
 				{
@@ -1032,7 +1032,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				if(element != null)
 				{
 					n1B74Attribute attrObj = element[
-						XslFoSchema.n1C53];
+						XslFoSchema.LineHeightMinimumAttribute];
 
 					double min;
 					{
@@ -1072,7 +1072,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 					}
 
-					attrObj = element[XslFoSchema.n1C57];
+					attrObj = element[XslFoSchema.LineHeightOptimumAttribute];
 					double opt;
 					{
 						if(attrObj.Type == 1)
@@ -1108,7 +1108,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 					}
 
-					attrObj = element[XslFoSchema.n1C59];
+					attrObj = element[XslFoSchema.LineHeightMaximumAttribute];
 					double max;
 					{
 						if(attrObj.Type == 1)
@@ -1144,7 +1144,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 					}
 
-					attrObj = element[XslFoSchema.n1C5B];
+					attrObj = element[XslFoSchema.LineHeightPrecedenceAttribute];
 					double precedence;
 					// Type 3 precedence becomes Int32.MaxValue. An invalid precedence is also
 					// treated as Int32.MaxValue, and other values are truncated to int.
@@ -1164,7 +1164,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					}
 
 					// The value is conditional unless the conditionality attribute has type 2.
-					bool conditional = (element[XslFoSchema.n1C60].Type != 2);
+					bool conditional = (element[XslFoSchema.LineHeightConditionalityAttribute].Type != 2);
 
 					return global::Dalronia.Core.FuzzyNumber.CreateFilled(
 						min, opt, max, (int)precedence, conditional);
@@ -1262,7 +1262,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					n1B74Attribute attr = element[XslFoSchema.LetterSpacingAttribute];
 					if(attr != null && attr.Type != 1)
 					{
-						attr = element[XslFoSchema.n1C68];
+						attr = element[XslFoSchema.LetterSpacingMinimumAttribute];
 						double min;
 						if(attr.Type == 1)
 						{
@@ -1283,7 +1283,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							}
 						}
 
-						attr = element[XslFoSchema.n1C69];
+						attr = element[XslFoSchema.LetterSpacingOptimumAttribute];
 						double opt;
 						if(attr.Type == 1)
 						{
@@ -1304,7 +1304,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							}
 						}
 
-						attr = element[XslFoSchema.n1C6A];
+						attr = element[XslFoSchema.LetterSpacingMaximumAttribute];
 						double max;
 						if(attr.Type == 1)
 						{
@@ -1325,7 +1325,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							}
 						}
 
-						attr = element[XslFoSchema.n1C6B];
+						attr = element[XslFoSchema.LetterSpacingPrecedenceAttribute];
 						double precedence;
 						if(attr.Type == 3)
 						{
@@ -1345,7 +1345,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 								precedence = Int32.MaxValue;
 							}
 						}
-						bool conditional = (element[XslFoSchema.n1C6C].Type != 2);
+						bool conditional = (element[XslFoSchema.LetterSpacingConditionalityAttribute].Type != 2);
 
 						return global::Dalronia.Core.FuzzyNumber.CreateFilled(
 							min, opt, max, (int)precedence, conditional);
@@ -1372,7 +1372,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				n1B74Attribute attr = element[XslFoSchema.WordSpacingAttribute];
 				if(attr != null && attr.Type != 1)
 				{
-					attr = element[XslFoSchema.n1C6F];
+					attr = element[XslFoSchema.WordSpacingMinimumAttribute];
 					double min;
 					if(attr.Type == 1)
 					{
@@ -1393,7 +1393,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 					}
 
-					attr = element[XslFoSchema.n1C70];
+					attr = element[XslFoSchema.WordSpacingOptimumAttribute];
 					double opt;
 					if(attr.Type == 1)
 					{
@@ -1414,7 +1414,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 					}
 
-					attr = element[XslFoSchema.n1C71];
+					attr = element[XslFoSchema.WordSpacingMaximumAttribute];
 					double max;
 					if(attr.Type == 1)
 					{
@@ -1435,7 +1435,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 					}
 
-					attr = element[XslFoSchema.n1C73];
+					attr = element[XslFoSchema.WordSpacingPrecedenceAttribute];
 					double precedence;
 					if(attr.Type == 3)
 					{
@@ -1455,7 +1455,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							precedence = Int32.MaxValue;
 						}
 					}
-					bool conditional = (element[XslFoSchema.n1C74].Type != 2);
+					bool conditional = (element[XslFoSchema.WordSpacingConditionalityAttribute].Type != 2);
 
 					return global::Dalronia.Core.FuzzyNumber.CreateFilled(
 						min, opt, max, (int)precedence, conditional);
@@ -1828,7 +1828,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				if(CurrentNode.Element != null && BorderCollapse == 3)
 				{
-					double value = CurrentNode.Element[XslFoSchema.n1C97].n1B9A(this,
+					double value = CurrentNode.Element[XslFoSchema.BorderSeparationInlineProgressionDirectionAttribute].n1B9A(this,
 						Double.NaN).GetPoints();
 					if(Double.IsNaN(value))
 					{
@@ -1890,7 +1890,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				if(CurrentNode.Element != null && BorderCollapse == 3)
 				{
-					double value = CurrentNode.Element[XslFoSchema.n1C9D].n1B9A(
+					double value = CurrentNode.Element[XslFoSchema.BorderSeparationBlockProgressionDirectionAttribute].n1B9A(
 						this,
 						Double.NaN).GetPoints();
 					if(Double.IsNaN(value))
