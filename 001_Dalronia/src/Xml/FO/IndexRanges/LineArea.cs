@@ -466,7 +466,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// </summary>
 		private void PlaceArea(SegmentList.Segment segment, AlignmentContext area, LayoutState state, LayoutItem item, FloatBounds bounds) {
 			if(area != null) {
-				if(area.Behavior.InFlow) {
+				if(area.Behavior.IsBlock) {
 					FormattingObject child = area as FormattingObject;
 
 					item.Constraint.Restore(ref bounds);
@@ -625,7 +625,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 									// If IndexOf returns -1, index becomes 0, and every in-flow
 									// child is removed from the segment.
 									int index = segment.Children.IndexOf(areaSplit.LastChild) + 1;
-									while(index < segment.Children.Count && !(segment.Children[index] as AlignmentContext).Behavior.InFlow) {
+									while(index < segment.Children.Count && !(segment.Children[index] as AlignmentContext).Behavior.IsBlock) {
 										index++;
 									}
 									segment.Children.RemoveRange(index, segment.Children.Count - index);
@@ -917,7 +917,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			double maxAfter = double.NegativeInfinity;
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Behavior.InFlow) {
+				if(child.Behavior.IsBlock) {
 					child.Align(alignment, ref before, ref after, ref maxBefore, ref maxAfter, ref score, lineHeight.Minimum, 0, adjustment);
 				}
 			}
@@ -933,7 +933,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Behavior.InFlow) {
+				if(child.Behavior.IsBlock) {
 					child.AlignBaseline(alignment.Baseline, before, after);
 				}
 			}
@@ -946,7 +946,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			after = depth;
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Behavior.InFlow) {
+				if(child.Behavior.IsBlock) {
 					child.UpdateExtents(alignment.Baseline, ref before, ref after, strategy, adjustment, 0);
 				}
 			}
@@ -1201,7 +1201,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 						);
 
 					foreach(FormattingObject child in LayoutHelper.FilterNodes(segment.Children)) {
-						if(child != null && child.Behavior.InFlow) {
+						if(child != null && child.Behavior.IsBlock) {
 							child.ApplyDecorations(decorations, 0, 1, baselineOffset);
 						}
 					}

@@ -130,7 +130,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             while (before ? index < _elements.Label.Count : index > -1)
             {
                 ISplittable item = _elements.Label[index] as ISplittable;
-                if (item != null && item.Behavior.InFlow)
+                if (item != null && item.Behavior.IsBlock)
                 {
                     item.ApplySpace(position, before);
                     if (item.Adjust(position.IsConditional, position.Value, before))
@@ -150,7 +150,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                             foreach (Area item2 in _elements.Label)
                             {
                                 ISplittable tmp = item2 as ISplittable;
-                                if (tmp != null && tmp.Behavior.InFlow)
+                                if (tmp != null && tmp.Behavior.IsBlock)
                                 {
                                     tmp.Offset -= value;
                                 }
@@ -179,7 +179,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         while (before ? index1 < _elements.Body.Count : index1 > -1)
                         {
                             ISplittable item = _elements.Body[index1] as ISplittable;
-                            if (item != null && item.Behavior.InFlow)
+                            if (item != null && item.Behavior.IsBlock)
                             {
                                 item.ApplySpace(position, before);
                                 if (item.Adjust(position.IsConditional, position.Value, before))
@@ -196,7 +196,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                                         foreach (Area item2 in _elements.Body)
                                         {
                                             ISplittable tmp = item2 as ISplittable;
-                                            if (tmp != null && tmp.Behavior.InFlow)
+                                            if (tmp != null && tmp.Behavior.IsBlock)
                                             {
                                                 tmp.Offset -= value;
                                             }
@@ -240,7 +240,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                                 foreach (Area item in _elements)
                                 {
                                     ISplittable tmp = item as ISplittable;
-                                    if (tmp != null && tmp.Behavior.InFlow)
+                                    if (tmp != null && tmp.Behavior.IsBlock)
                                     {
                                         tmp.Offset -= left;
                                     }
@@ -699,7 +699,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     BreakFlag result = area.Format(childState, child);
                     if (result.Enabled)
                     {
-                        if (area.Behavior.InFlow)
+                        if (area.Behavior.IsBlock)
                         {
                             ISplittable splittable = area as ISplittable;
                             // The constraint is put back to its state from before the child was
@@ -766,7 +766,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         {
                             foreach (Area item in _elements.Body)
                             {
-                                if (item.Behavior.InFlow)
+                                if (item.Behavior.IsBlock)
                                 {
                                     (item as ISplittable).Offset += shift;
                                 }
@@ -781,7 +781,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         {
                             foreach (Area item in _elements.Label)
                             {
-                                if (item.Behavior.InFlow)
+                                if (item.Behavior.IsBlock)
                                 {
                                     (item as ISplittable).Offset += shift;
                                 }

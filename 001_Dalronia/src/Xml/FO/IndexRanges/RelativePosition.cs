@@ -452,7 +452,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			// in-flow child whose space does not fit.
 			while (forward ? i < children.Count : i > -1) {
 				AreaBase child = children[i] as AreaBase;
-				if (child != null && child.Behavior.IsInFlow) {
+				if (child != null && child.Behavior.IsBlock) {
 					child.ApplySpace(space, forward);
 
 					if (child.Adjust(space.IsConditional, space.Value, forward)) {
@@ -477,7 +477,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							}
 							foreach (IArea area in children) {
 								child = area as AreaBase;
-								if (child != null && child.Behavior.IsInFlow) {
+								if (child != null && child.Behavior.IsBlock) {
 									child.Offset -= len;
 								}
 							}
@@ -499,7 +499,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				if (forward) {
 					foreach (IArea area in children) {
 						AreaBase child = area as AreaBase;
-						if (child != null && child.Behavior.IsInFlow) {
+						if (child != null && child.Behavior.IsBlock) {
 							child.Offset -= len;
 						}
 					}

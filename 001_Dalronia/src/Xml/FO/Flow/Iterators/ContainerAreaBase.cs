@@ -131,7 +131,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						i += forward ? 1 : -1)
 					{
 						AreaBase child = children[i] as AreaBase;
-						if (child != null && child.Behavior.IsInFlow)
+						if (child != null && child.Behavior.IsBlock)
 						{
 							child.Layout(space, ref bounds, true,
 								ref nextHeight, forward, state);
@@ -155,7 +155,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				AreaBase child = children[i] as AreaBase;
 
-				if (child != null && child.Behavior.IsInFlow)
+				if (child != null && child.Behavior.IsBlock)
 				{
 					child.Layout(childSpace, ref bounds,
 						writingMode != parent.BlockProgression ? false : applyKeeps,
@@ -281,7 +281,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				i += ascending ? 1 : -1)
 			{
 				AreaBase child = children[i] as AreaBase;
-				if (child != null && child.Behavior.IsInFlow)
+				if (child != null && child.Behavior.IsBlock)
 				{
 					child.ApplySpace(space, ascending);
 
@@ -331,7 +331,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							foreach (AlignmentContext item in children)
 							{
 								child = item as AreaBase;
-								if (child != null && child.Behavior.IsInFlow)
+								if (child != null && child.Behavior.IsBlock)
 								{
 									child.Offset -= shift;
 								}
@@ -368,7 +368,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					foreach (AlignmentContext item in children)
 					{
 						AreaBase nextChild = item as AreaBase;
-						if (nextChild != null && nextChild.Behavior.IsInFlow)
+						if (nextChild != null && nextChild.Behavior.IsBlock)
 						{
 							nextChild.Offset -= extent;
 						}
@@ -418,7 +418,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			foreach (AlignmentContext item in children)
 			{
-				if (item.Behavior.IsInFlow)
+				if (item.Behavior.IsBlock)
 				{
 					AreaBase child = item as AreaBase;
 
@@ -457,7 +457,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				AreaBase child = children[i] as AreaBase;
 
-				if (child != null && child.Behavior.IsInFlow)
+				if (child != null && child.Behavior.IsBlock)
 				{
 					if (child.IsDirty)
 					{

@@ -119,7 +119,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				foreach ( AlignmentContext child in children )
 				{
 					AreaBase area = child as AreaBase;
-					if ( area != null && area.Behavior.IsFlowing )
+					if ( area != null && area.Behavior.IsBlock )
 					{
 						area.Offset += ( ( ( AlignmentContext ) beforeFloatArea ).ContentArea.CrossExtent );
 					}

@@ -353,7 +353,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			for( int i = 0; i < items.Count; i++ )
 			{
 				AreaBase child = items[i] as AreaBase;
-				if( child != null && child.Behavior.IsInFlow )
+				if( child != null && child.Behavior.IsBlock )
 				{
 					child.PlaceChildren( space, true );
 					// Children that fit within the merged leading space are resolved, and their
@@ -381,7 +381,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			for( int i = 0; i < area.Children.Count; i++ )
 			{
 				AreaBase child = items[i] as AreaBase;
-				if( child != null && child.Behavior.IsInFlow )
+				if( child != null && child.Behavior.IsBlock )
 				{
 					child.Offset -= shift;
 				}
