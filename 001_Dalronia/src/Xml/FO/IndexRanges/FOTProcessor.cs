@@ -467,7 +467,7 @@ internal class TableBox : ISplittable, Area {
         LayoutHelper.AddEndChildren(state, this);
 
         // The whole box is always reported complete. This area never breaks or splits itself.
-        return BreakFlag.Create(true, FormatResultType.Complete);
+        return BreakFlag.Create(true, FormatResultType.Completed);
     }
 
     //------------------------------------------------------------

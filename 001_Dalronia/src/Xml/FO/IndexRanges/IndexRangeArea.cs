@@ -156,7 +156,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             this.xBase = context.Current.Add + context.Current.Value.Minimum;
 
 			// The marker always fits whole and is never split.
-			return BreakFlag.Create(true, FormatResultType.Complete);
+			return BreakFlag.Create(true, FormatResultType.Completed);
 		}
 
         bool AlignmentContext.Complete(LayoutState context, bool execute)

@@ -511,7 +511,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		public BreakFlag Format(LayoutState state, ContentCursor cursor) {
 			if(!cursor.IsFinished()) {
 				cursor.Skip();
-				return BreakFlag.Create(false, FormatResultType.Finished);
+				return BreakFlag.Create(false, FormatResultType.Completed);
 			}
 
 			(cursor as BlockIterator).RefreshFont(state);
@@ -604,7 +604,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							if(result.Enabled) {
 								PlaceArea(segment, area, lineState, item, bounds);
 							}
-							if(result.Type == FormatResultType.LineBreak) {
+							if(result.Type == FormatResultType.Fixed) {
 								isLastLine = true;
 							}
 							// A clearing result cuts the line at the single split found. The
@@ -715,16 +715,16 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					}
 
 					if(isFinished) {
-						return BreakFlag.Create(true, FormatResultType.Finished);
+						return BreakFlag.Create(true, FormatResultType.Completed);
 					}
 
-					return BreakFlag.Create(true, FormatResultType.Continue);
+					return BreakFlag.Create(true, FormatResultType.Continued);
 				}
 				else {
 					if(state.Floats.Last.Destination == this) {
 						state.Floats.Last.Destination = destination;
 					}
-					return BreakFlag.Create(false, FormatResultType.Continue);
+					return BreakFlag.Create(false, FormatResultType.Continued);
 				}
 			}
 		}

@@ -658,7 +658,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 return BreakFlag.Create(true, FormatResultType.Interrupted);
             }
-            return BreakFlag.Create(true, FormatResultType.Complete);
+            return BreakFlag.Create(true, FormatResultType.Completed);
         }
 
         /// <summary>

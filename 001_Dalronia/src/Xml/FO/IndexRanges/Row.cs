@@ -274,7 +274,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		}
 		public override FormatResult Format(FormatState state, AreaIterator iterator)
 		{
-			return FormatResult.Create(true, FormatResultType.Finished);
+			return FormatResult.Create(true, FormatResultType.Completed);
 		}
 		protected override FormatResult Begin2(FormatState state)
 		{

@@ -115,7 +115,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override BreakFlag Format(FormatState state, AreaIterator iterator)
         {
-            return BreakFlag.Create(true, FormatResultType.Complete);
+            return BreakFlag.Create(true, FormatResultType.Completed);
         }
 
         protected override BreakFlag Begin2(FormatState state)

@@ -1123,7 +1123,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 			if(breaks == null)
 			{
-				breaks = BreakFlag.Create(true, FormatResultType.Complete);
+				breaks = BreakFlag.Create(true, FormatResultType.Completed);
 			}
 			breaks.Enabled = true;
 

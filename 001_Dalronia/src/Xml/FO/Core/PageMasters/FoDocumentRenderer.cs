@@ -769,7 +769,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
           BreakFlag result = bndsRgn.Format(null, ref pos);
           flow.Position = pos;
   
-          if (result.Type == FormatResultType.Complete)
+          if (result.Type == FormatResultType.Completed)
           {
             return true;
           }

@@ -376,7 +376,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             } while (cursor.IsFinished());
             state.Floats.Add(state.Run, this, null);
             state.Floats.Last.BaseWeight = this.blockOffset + this.ContentArea.End + state.Final.Add + state.Final.Value.Minimum;
-            return BreakFlag.Create(true, FormatResultType.Complete);
+            return BreakFlag.Create(true, FormatResultType.Completed);
         }
 
         public bool Complete(LayoutState state, bool force)

@@ -757,7 +757,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			if (result == null)
 			{
-				result = BreakFlag.Create(true, FormatResultType.Complete);
+				result = BreakFlag.Create(true, FormatResultType.Completed);
 			}
 
 			result.Enabled = true;

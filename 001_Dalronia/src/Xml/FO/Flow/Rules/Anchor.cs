@@ -215,7 +215,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                     cursor.Skip();
                 }
             }
-            return FormatResult.Create(true, FormatResultType.Complete);
+            return FormatResult.Create(true, FormatResultType.Completed);
         }
 
         bool IArea.Complete(LayoutState state, bool last) {

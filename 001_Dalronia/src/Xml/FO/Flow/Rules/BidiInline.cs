@@ -362,7 +362,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 box = FlowBox.Create(this.writingMode, ((AlignmentContext)this.innerArea).ContentArea.CrossExtent + ((AlignmentContext)this.innerArea).Edges.BeforeEdge.Space.Minimum, 0, 0, this.inlineLength.Optimum);
 
 			offsets.Arrange(box, this);
-			return BreakFlag.Create(true, FormatResultType.Complete);
+			return BreakFlag.Create(true, FormatResultType.Completed);
 		}
 		public override bool Width(LayoutState layout, ContentCursor cursor, bool force)
 		{

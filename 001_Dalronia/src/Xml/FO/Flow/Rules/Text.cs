@@ -1123,7 +1123,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 				if(CanStretch && context.Floats.Stop == false)
 				{
-					return BreakFlag.Create(!this.characters.IsEmpty, FormatResultType.Finished);
+					return BreakFlag.Create(!this.characters.IsEmpty, FormatResultType.Completed);
 				}
 
 				TextShaper.Glyph item = context.Breaker.Get(position0.Index);
@@ -1132,10 +1132,10 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				// run.
 				if (item.Metrics.Flags == 3)
 				{
-					return BreakFlag.Create(true, FormatResultType.Break);
+					return BreakFlag.Create(true, FormatResultType.Fixed);
 				}
 
-				return BreakFlag.Create(!this.characters.IsEmpty, FormatResultType.Continue);
+				return BreakFlag.Create(!this.characters.IsEmpty, FormatResultType.Continued);
 			}
 			else
 			{
@@ -1147,7 +1147,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				}
 				while(position.IsValid());
 
-				return BreakFlag.Create(false, FormatResultType.Finished);
+				return BreakFlag.Create(false, FormatResultType.Completed);
 			}
 		}
 

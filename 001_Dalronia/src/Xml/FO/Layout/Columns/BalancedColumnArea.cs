@@ -97,7 +97,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			PrepareLayout( state );
 			if ( isFormatted )
 			{
-				return BreakFlag.Create( true, FormatResultType.Complete );
+				return BreakFlag.Create( true, FormatResultType.Completed );
 			}
 
 			BreakFlag result = mainArea.Format( innerState, cursor );

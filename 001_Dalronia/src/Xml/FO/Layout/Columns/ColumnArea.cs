@@ -192,7 +192,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			// content again.
 			if ( isFormatted )
 			{
-				return BreakFlag.Create( true, FormatResultType.Complete );
+				return BreakFlag.Create( true, FormatResultType.Completed );
 			}
 
 			// Content is laid out against innerState, the region's own coordinate space, not the

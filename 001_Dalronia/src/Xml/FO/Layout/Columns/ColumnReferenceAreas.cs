@@ -1174,7 +1174,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			{
 				cursor.Skip();
 			}
-			return BreakFlag.Create(true,FormatResultType.Complete);
+			return BreakFlag.Create(true,FormatResultType.Completed);
 		}
 
 		bool AlignmentContext.Complete(LayoutState state,bool force)

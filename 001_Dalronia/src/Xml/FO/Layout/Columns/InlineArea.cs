@@ -735,7 +735,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             ApplyFloatOffsets();
 
             if (result == null)
-                result = BreakFlag.Create(true, FormatResultType.Finished);
+                result = BreakFlag.Create(true, FormatResultType.Completed);
             else
                 result.Enabled = children.Count > 0;
 
