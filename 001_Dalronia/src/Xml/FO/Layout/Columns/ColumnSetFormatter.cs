@@ -353,7 +353,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			for( int i = 0; i < items.Count; i++ )
 			{
 				AreaBase child = items[i] as AreaBase;
-				if( child != null && child.Behavior.IsInFlow )
+				if( child != null && child.Behavior.IsBlock )
 				{
 					child.PlaceChildren( space, true );
 					// Children that fit within the merged leading space are resolved, and their
@@ -365,7 +365,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					}
 					else
 					{
-						shift = child.BlockPosition - child.Bounds.CrossStart - FuzzyNumber.Combine( child.Edges.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
+						shift = child.Offset - child.Bounds.CrossStart - FuzzyNumber.Combine( child.Edges.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
 						break;
 					}
 				}
@@ -381,9 +381,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			for( int i = 0; i < area.Children.Count; i++ )
 			{
 				AreaBase child = items[i] as AreaBase;
-				if( child != null && child.Behavior.IsInFlow )
+				if( child != null && child.Behavior.IsBlock )
 				{
-					child.BlockPosition -= shift;
+					child.Offset -= shift;
 				}
 			}
 
