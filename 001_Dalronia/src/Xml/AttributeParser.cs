@@ -135,7 +135,7 @@ namespace Dalronia.Xml
                 System.Uri url;
                 try
                 {
-                    url = new System.Uri(factory.CurrentSource.BaseDir, str);
+                    url = new System.Uri(factory.CurrentSource.BaseUri, str);
                     return new Dalronia.Xml.n00D4.String(url.AbsoluteUri);
                 }
                 catch
@@ -442,7 +442,7 @@ namespace Dalronia.Xml
         {
             LengthValue length = new LengthValue(IG_Css_Number_Read(ref str, ref pos), ReadUnit(ref str, ref pos));
             if (context != null)
-                return context.Evaluate(ref length);
+                return context.Resolve(ref length);
             return length;
         }
 
@@ -645,7 +645,7 @@ namespace Dalronia.Xml
                                 parameters.CopyTo(param);
                                 pos++;
                                 FunctionCall func = new FunctionCall(BuiltinFunctions.FunctionNames.Table[function], param);
-                                return func.Evaluate(context);
+                                return ((IG_Attribute)func).Resolve(context);
                             }
                         // Read stops on ',' and ')' without consuming them, so the separator is
                         // consumed here and the closing ')' is handled by the case above.
@@ -676,7 +676,7 @@ namespace Dalronia.Xml
                 // Without parentheses the token is a name, and its value comes from evaluating it
                 // in the context.
                 Dalronia.Xml.n00D4.Name n = new Dalronia.Xml.n00D4.Name(function, ns);
-                return n.Evaluate(context);
+                return ((IG_Attribute)n).Resolve(context);
             }
             // Reached only when the string ends before the closing ')' of a function call.
             return null;

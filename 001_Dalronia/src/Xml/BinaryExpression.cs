@@ -329,7 +329,7 @@ namespace Dalronia.Xml
 
 		LengthValue FO.IAttributeValue.ToLength(IContext context, Double parentValue)
 		{
-			LengthValue left = null;
+			LengthValue left;
 			
 			if (this.left != null)
 			{

@@ -5,6 +5,7 @@ namespace Dalronia.Xml
 	using System;
 	using System.Text;
 	using ExpressionFunction = Dalronia.Xml.AttributeFunction;
+	using ImageMarker = Dalronia.Xml.INamedAttribute;
 
 	#endregion
 	

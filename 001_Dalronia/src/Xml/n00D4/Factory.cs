@@ -214,7 +214,7 @@ namespace Dalronia.Xml.n00D4
 			
 			// SetContents may return a different element or null, and that result is what the
 			// caller receives.
-			return element.SetContents(attrs, contents, ParseContext);
+			return element.CreateElement(attrs, contents, ParseContext);
 		}
 
 		/// <summary>

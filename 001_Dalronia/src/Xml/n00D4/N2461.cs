@@ -2,6 +2,7 @@ namespace Dalronia.Xml.n00D4 {
   using System;
   using Dalronia.Core;
   using ImageMarker = Dalronia.Xml.INamedAttribute;
+  using NameTable = Dalronia.Xml.NameTable;
   using FoTextAttribute = Dalronia.Xml.IStringAttribute;
   using ContentNode = Dalronia.Xml.IDocumentElement;
   using IFactoryElement = Dalronia.Xml.Parsing.IParserContext;
@@ -51,14 +52,14 @@ namespace Dalronia.Xml.n00D4 {
     FO.IAttributeValue FO.IAttributeValue.Resolve(IContext context)
     {
       // With no context the name stays unresolved.
-      return context == null ? this : context.Resolve(this);
+      return context == null ? this : context.FindAttribute(this);
     }
 
     LengthValue FO.IAttributeValue.ToLength(IContext context, double reference)
     {
       if (context != null)
       {
-        FO.IAttributeValue resolved = context.Resolve(this);
+        FO.IAttributeValue resolved = context.FindAttribute(this);
 
         // Only a resolved length (Type -1) is converted. Anything else, or a missing context,
         // gives NaN with no unit.
@@ -73,7 +74,7 @@ namespace Dalronia.Xml.n00D4 {
     {
       if (context != null)
       {
-        FO.IAttributeValue resolved = context.Resolve(this);
+        FO.IAttributeValue resolved = context.FindAttribute(this);
 
         if (resolved.Type == -1)
           return resolved.ToLength(context, reference);
@@ -86,7 +87,7 @@ namespace Dalronia.Xml.n00D4 {
     {
       if (context != null)
       {
-        FO.IAttributeValue resolved = context.Resolve(this);
+        FO.IAttributeValue resolved = context.FindAttribute(this);
 
         if (resolved.Type == -1)
           return resolved.ToLength(context, reference, name);
