@@ -149,7 +149,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			// Precision 4 takes the fixed three-decimal path above. Any other precision builds up
 			// to Precision digits in the shared buffer, so Precision must not exceed its 12 bytes.
-			if (Page.Document.Precision == 4) { WriteReal(value); return; }
+			if (Parent.Document.Precision == 4) { WriteReal(value); return; }
 
 			int i = (int)value;
 			if (i == 0 && value < 0) Output.WriteByte((byte)'-');
@@ -157,7 +157,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			if (value < 0) value = -value;
 			// Each pass shifts one more decimal into the units place and keeps it truncated. For
 			// 0.375 with Precision 2 this gives "37", written as "0.37 ".
-			for (i = 0; i < Page.Document.Precision; ++i)
+			for (i = 0; i < Parent.Document.Precision; ++i)
 			{
 				value *= 10;
 				buffer[i] = (byte)(((byte)(value % 10)) + ZeroByte);
@@ -227,10 +227,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			dictionary["Type"] = (PdfObject)PdfFactory.CreateName("XObject");
 			dictionary["Subtype"] = (PdfObject)PdfFactory.CreateName("Form");
 			dictionary["BBox"] = (PdfObject)PdfFactory.CreateArray(false,
-				new object[] { Page.Bounds.Left, Page.Bounds.Bottom, Page.Bounds.Right, Page.Bounds.Top });
+				new object[] { Parent.Bounds.Left, Parent.Bounds.Bottom, Parent.Bounds.Right, Parent.Bounds.Top });
 			dictionary["Resources"] =
-				(PdfObject)((PdfDocumentWriter)Page.Document).Document.IndirectObjects.Add(Context.Dictionary);
-			return ((PdfDocumentWriter)Page.Document).Document.IndirectObjects.Add(PdfFactory.CreateStream(Output, 0, Output.Length, dictionary, true));
+				(PdfObject)((PdfDocumentWriter)Parent.Document).Document.IndirectObjects.Add(Context.Dictionary);
+			return ((PdfDocumentWriter)Parent.Document).Document.IndirectObjects.Add(PdfFactory.CreateStream(Output, 0, Output.Length, dictionary, true));
 		}
 
 		public void DrawXObject(string name)
@@ -284,7 +284,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			// The value is written when it changed. It is also written once when the state never
 			// marked it as set, unless the page is a PageBase. The same rule guards every setter
 			// below.
-			if (hidden || State.Width == width && (State.WidthSet || this.Page is PageBase)) return this;
+			if (hidden || State.Width == width && (State.WidthSet || this.Parent is PageBase)) return this;
 			State.Width = width;
 			Context.ProcSets.PDF = true;
 			Write(width, "w\n");
@@ -303,7 +303,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				for (int i = 0; i < dashArray.Length; i++)
 					if (dashArray[i] != State.DashArray[i]) { same = false; break; }
 			}
-			if (same && (State.DashArraySet || this.Page is PageBase)) return this;
+			if (same && (State.DashArraySet || this.Parent is PageBase)) return this;
 			// A copy is stored so that later changes to the caller's array do not alter the
 			// remembered pattern.
 			State.DashArray = (double[])dashArray.Clone();
@@ -316,7 +316,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public override ContentWriter SetMiterLimit(double miterLimit)
 		{
-			if (hidden || miterLimit == State.MiterLimit && (State.MiterLimitSet || this.Page is PageBase)) return this;
+			if (hidden || miterLimit == State.MiterLimit && (State.MiterLimitSet || this.Parent is PageBase)) return this;
 			State.MiterLimit = miterLimit;
 			Context.ProcSets.PDF = true;
 			Write(miterLimit, "M\n");
@@ -325,7 +325,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public override ContentWriter SetLineJoin(System.Drawing.Drawing2D.LineJoin lineJoin)
 		{
-			if (hidden || State.LineJoin == lineJoin && (State.LineJoinSet || this.Page is PageBase)) return this;
+			if (hidden || State.LineJoin == lineJoin && (State.LineJoinSet || this.Parent is PageBase)) return this;
 			Context.ProcSets.PDF = true;
 			switch (lineJoin)
 			{
@@ -343,7 +343,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public override ContentWriter SetLineCap(System.Drawing.Drawing2D.LineCap lineCap)
 		{
-			if (hidden || State.LineCap == lineCap && (State.LineCapSet || this.Page is PageBase)) return this;
+			if (hidden || State.LineCap == lineCap && (State.LineCapSet || this.Parent is PageBase)) return this;
 			Context.ProcSets.PDF = true;
 			switch (lineCap)
 			{
@@ -366,18 +366,18 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			if (hidden) return this;
 			// The colour is first passed through the conformance converter, so the space switched
 			// on below is the output space, not the caller's one.
-			color = ((PdfDocumentWriter)Page.Document).exporter.ConvertColor(color);
+			color = ((PdfDocumentWriter)Parent.Document).exporter.ConvertColor(color);
 			Context.ProcSets.PDF = true;
 			switch (color.ColorSpace.Name)
 			{
 				case "DeviceGray":
-					if (State.Fill.Equals(color) && (State.FillSet || this.Page is PageBase)) break;
+					if (State.Fill.Equals(color) && (State.FillSet || this.Parent is PageBase)) break;
 					Write(color.Components[0], "G\n"); break;
 				case "DeviceRGB":
-					if (State.Fill.Equals(color) && (State.FillSet || this.Page is PageBase)) break;
+					if (State.Fill.Equals(color) && (State.FillSet || this.Parent is PageBase)) break;
 					Write(color.Components, "RG\n"); break;
 				case "DeviceCMYK":
-					if (State.Fill.Equals(color) && (State.FillSet || this.Page is PageBase)) break;
+					if (State.Fill.Equals(color) && (State.FillSet || this.Parent is PageBase)) break;
 					Write(color.Components, "K\n"); break;
 				case "PatternCS":
 					Write("/Pattern CS /", Context.RegisterPattern(color.ColorSpace as PatternColor.PatternColorSpace), " SCN\n");
@@ -386,12 +386,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					// An ICC colour is written when it differs or when the state was never set. If
 					// its profile cannot be registered, a warning is recorded and the call retries
 					// with the RGB equivalent.
-					if (!State.Fill.Equals(color) || !State.FillSet && !(this.Page is PageBase))
+					if (!State.Fill.Equals(color) || !State.FillSet && !(this.Parent is PageBase))
 					{
 						string colorSpaceName = Context.RegisterIccColorSpace((IccColor)color);
 						if (colorSpaceName == null)
 						{
-							Page.Document.Context.Warnings.Add(new Warning(
+							Parent.Document.Context.Warnings.Add(new Warning(
 								"ICC color profile not found", "PDFP", ((IccColor.IccColorSpace)color.ColorSpace).Path));
 							return SetStrokeColor(color.ToRgb());
 						}
@@ -399,7 +399,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					}
 					break;
 				case "GradientCS":
-					Write("/Pattern CS /", Context.RegisterShading(ref color, Page.Bounds), " SCN\n");
+					Write("/Pattern CS /", Context.RegisterShading(ref color, Parent.Bounds), " SCN\n");
 					break;
 				case "Spot":
 					Write("/", Context.RegisterSeparation(ref color), " CS ", ((SeparationColor)color).Tint.ToString(CultureInfo.InvariantCulture), " SCN\n");
@@ -413,7 +413,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			// Opacity goes into a separate graphics state. When the conformance setting does not
 			// allow annotations, no opacity is emitted; only near-invisible strokes get a warning,
 			// because those are then skipped through StrokeSkipped.
-			if (State.Fill.Alpha != color.Alpha || !State.FillSet && !(this.Page is PageBase))
+			if (State.Fill.Alpha != color.Alpha || !State.FillSet && !(this.Parent is PageBase))
 			{
 				if (Conformance.AllowsAnnotations)
 				{
@@ -430,29 +430,29 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public override ContentWriter SetFillColor(IColor color)
 		{
 			if (hidden) return this;
-			color = ((PdfDocumentWriter)Page.Document).exporter.ConvertColor(color);
+			color = ((PdfDocumentWriter)Parent.Document).exporter.ConvertColor(color);
 			Context.ProcSets.PDF = true;
 			switch (color.ColorSpace.Name)
 			{
 				case "DeviceGray":
-					if (State.Stroke.Equals(color) && (State.StrokeSet || this.Page is PageBase)) break;
+					if (State.Stroke.Equals(color) && (State.StrokeSet || this.Parent is PageBase)) break;
 					Write(color.Components[0], "g\n"); break;
 				case "DeviceRGB":
-					if (State.Stroke.Equals(color) && (State.StrokeSet || this.Page is PageBase)) break;
+					if (State.Stroke.Equals(color) && (State.StrokeSet || this.Parent is PageBase)) break;
 					Write(color.Components, "rg\n"); break;
 				case "DeviceCMYK":
-					if (State.Stroke.Equals(color) && (State.StrokeSet || this.Page is PageBase)) break;
+					if (State.Stroke.Equals(color) && (State.StrokeSet || this.Parent is PageBase)) break;
 					Write(color.Components, "k\n"); break;
 				case "PatternCS":
 					Write("/Pattern cs /", Context.RegisterPattern(color.ColorSpace as PatternColor.PatternColorSpace), " scn\n");
 					break;
 				case "ICCBased":
-					if (!State.Stroke.Equals(color) || !State.StrokeSet && !(this.Page is PageBase))
+					if (!State.Stroke.Equals(color) || !State.StrokeSet && !(this.Parent is PageBase))
 					{
 						string colorSpaceName = Context.RegisterIccColorSpace((IccColor)color);
 						if (colorSpaceName == null)
 						{
-							Page.Document.Context.Warnings.Add(new Warning(
+							Parent.Document.Context.Warnings.Add(new Warning(
 								"ICC color profile not found", "PDFP", ((IccColor.IccColorSpace)color.ColorSpace).Path));
 							return SetFillColor(color.ToRgb());
 						}
@@ -460,7 +460,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					}
 					break;
 				case "GradientCS":
-					Write("/Pattern cs /", Context.RegisterShading(ref color, Page.Bounds), " scn\n");
+					Write("/Pattern cs /", Context.RegisterShading(ref color, Parent.Bounds), " scn\n");
 					break;
 				case "Spot":
 					Write("/", Context.RegisterSeparation(ref color), " cs ", ((SeparationColor)color).Tint.ToString(CultureInfo.InvariantCulture), " scn\n");
@@ -469,7 +469,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					color = (IColor)color.ToRgb();
 					goto case "DeviceRGB";
 			}
-			if (State.Stroke.Alpha != color.Alpha || !State.StrokeSet && !(this.Page is PageBase))
+			if (State.Stroke.Alpha != color.Alpha || !State.StrokeSet && !(this.Parent is PageBase))
 			{
 				if (Conformance.AllowsAnnotations)
 				{
@@ -505,7 +505,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			{
 				// When the conformance setting forbids it, the mask is dropped with a warning, and
 				// the page number is added only for page renderers.
-				Conformance.AddWarning("Opacity mask is ignored", Page.GetType() == typeof(PdfPageRenderer) ? "on page " + Page.PageNumber : "");
+				Conformance.AddWarning("Opacity mask is ignored", Parent.GetType() == typeof(PdfPageRenderer) ? "on page " + Parent.PageNumber : "");
 				return this;
 			}
 			if (State.Image != mask)
@@ -609,7 +609,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public override ContentWriter SetFont(IFont font, double fontSize)
 		{
 			if (hidden || font == null ||
-				State.Text.Font == font && State.Text.FontSize == fontSize && (State.Text.FontSet || this.Page is PageBase)) return this;
+				State.Text.Font == font && State.Text.FontSize == fontSize && (State.Text.FontSet || this.Parent is PageBase)) return this;
 			// "Tf" is valid only inside a text object, so a font change opens one. BeginText also
 			// resets the tracked text matrix to identity.
 			BeginText();
@@ -645,7 +645,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public override ContentWriter SetTextRenderMode(PageFlags mode)
 		{
-			if (hidden || State.Text.RenderMode == mode && (State.Text.RenderModeSet || this.Page is PageBase)) return this;
+			if (hidden || State.Text.RenderMode == mode && (State.Text.RenderModeSet || this.Parent is PageBase)) return this;
 			Context.ProcSets.Text = true;
 			State.Text.RenderMode = mode;
 			// Only the bits in PageFlags.Mixed pick the PDF mode number, and combinations that are
@@ -667,7 +667,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public override ContentWriter SetHorizontalScale(double scale)
 		{
-			if (hidden || State.Text.HorizontalScale == scale && (State.Text.HorizontalScaleSet || this.Page is PageBase)) return this;
+			if (hidden || State.Text.HorizontalScale == scale && (State.Text.HorizontalScaleSet || this.Parent is PageBase)) return this;
 			State.Text.HorizontalScale = scale;
 			Context.ProcSets.Text = true;
 			// The operator takes a percentage. The value is truncated, so a scale of 0.855 writes
@@ -678,7 +678,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public override ContentWriter SetWordSpacing(double spacing)
 		{
-			if (hidden || State.Text.WordSpacing == spacing && (State.Text.WordSpacingSet || this.Page is PageBase)) return this;
+			if (hidden || State.Text.WordSpacing == spacing && (State.Text.WordSpacingSet || this.Parent is PageBase)) return this;
 			State.Text.WordSpacing = spacing;
 			Context.ProcSets.Text = true;
 			Write(spacing, "Tw\n");
@@ -687,7 +687,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public override ContentWriter SetCharacterSpacing(double spacing)
 		{
-			if (hidden || State.Text.CharSpacing == spacing && (State.Text.CharSpacingSet || this.Page is PageBase)) return this;
+			if (hidden || State.Text.CharSpacing == spacing && (State.Text.CharSpacingSet || this.Parent is PageBase)) return this;
 			State.Text.CharSpacing = spacing;
 			Context.ProcSets.Text = true;
 			Write(spacing, "Tc\n");
@@ -696,7 +696,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public override ContentWriter SetTextRise(double rise)
 		{
-			if (hidden || State.Text.Rise == rise && (State.Text.RiseSet || this.Page is PageBase)) return this;
+			if (hidden || State.Text.Rise == rise && (State.Text.RiseSet || this.Parent is PageBase)) return this;
 			State.Text.Rise = rise;
 			Context.ProcSets.Text = true;
 			Write(rise, "Ts\n");
@@ -760,9 +760,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				// and resolution, so one bitmap drawn at two sizes may be embedded twice.
 				double dpiX = image.Width * 72.0 / rect.Width;
 				double dpiY = image.Height * 72.0 / rect.Height;
-				PdfExportOptions options = ((PdfDocumentWriter)Page.Document).OutputOptions;
+				PdfExportOptions options = ((PdfDocumentWriter)Parent.Document).OutputOptions;
 				bool resample = options.ClampToMaxSize(image, ref dpiX, ref dpiY);
-				PdfIndirectObject imageObject = ((PdfDocumentWriter)Page.Document).FindImageLink(image, dpiX, dpiY);
+				PdfIndirectObject imageObject = ((PdfDocumentWriter)Parent.Document).FindImageLink(image, dpiX, dpiY);
 				if (imageObject == null)
 				{
 					System.Drawing.Bitmap bitmap;
@@ -772,7 +772,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						bitmap = image as System.Drawing.Bitmap;
 					else
 						bitmap = new System.Drawing.Bitmap(image, image.Width, image.Height);
-					Dalronia.Pdf.Document pdfDocument = ((PdfDocumentWriter)Page.Document).Document;
+					Dalronia.Pdf.Document pdfDocument = ((PdfDocumentWriter)Parent.Document).Document;
 					PdfDictionary dictionary = PdfFactory.CreateDictionary();
 					dictionary["Type"] = (PdfObject)PdfFactory.CreateName("XObject");
 					dictionary["Subtype"] = (PdfObject)PdfFactory.CreateName("Image");
@@ -1107,7 +1107,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							PdfFactory.CreateName(gray ? "DeviceGray" : (cmyk ? "DeviceCMYK" : "DeviceRGB"));
 						dictionary["BitsPerComponent"] = (PdfObject)PdfFactory.CreateNumber(8L);
 					}
-					((PdfDocumentWriter)Page.Document).AddImageLink(image, dpiX, dpiY, imageObject = imageWriter.CreateStreamObject(pdfDocument, dictionary));
+					((PdfDocumentWriter)Parent.Document).AddImageLink(image, dpiX, dpiY, imageObject = imageWriter.CreateStreamObject(pdfDocument, dictionary));
 					// Only a bitmap this method created is disposed. The caller's own Bitmap is
 					// left alone.
 					if (!ReferenceEquals(image, bitmap)) bitmap.Dispose();
@@ -1123,7 +1123,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			return this;
 		}
 
-		private ConformanceHandler Conformance { get { return ((PdfDocumentWriter)Page.Document).exporter; } }
+		private ConformanceHandler Conformance { get { return ((PdfDocumentWriter)Parent.Document).exporter; } }
 
 		public override ContentWriter BeginOptionalContent(IVisibilityRule rule)
 		{

@@ -14,6 +14,7 @@ namespace Dalronia.Drawing.Document.PostScript
 using Rectangle2 = Dalronia.Core.Rectangle2;
     using FontInfo = Dalronia.Drawing.Fonts2.FontInfo;
     using String = System.String;
+    using StreamWriter = System.IO.StreamWriter;
     class PostScriptDocument : DocumentContext
     {
         PdfExportOptions options;
@@ -103,14 +104,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         public override Page2 CreatePage(Rectangle2 bounds)
         {
             PatternContent page = new PatternContent(this, bounds, resources);
-            Sections.Add(page);
+            pageObjects.Add(page);
             return page;
         }
 
         public override PageBase AddPage(Rectangle2 bounds)
         {
             PostScriptDocument2 file = new PostScriptDocument2(this, Pages.Count, bounds, resources);
-            Pages.Add(file);
+            pageList.Add(file);
             return file;
         }
 
@@ -121,7 +122,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         public override void Save(Stream stream, String path, DocumentEncryption encryption, bool closeStream)
         {
             if (Pages.Count == 0) throw new Core.Error("Can not save empty PS document.", null);
-            FinishLayout(true);
+            FlushDeferred(true);
             // Evaluation builds draw the branding logo on every page before output.
             if (Core.FloatBounds.IsEvaluation())
                 foreach (PostScriptDocument2 page in Pages)

@@ -29,7 +29,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public PatternContent(PostScriptDocument document, Rectangle2 bounds, PostScriptResourceWriter writer) : base(document, bounds)
 		{
 			this.resources = writer;
-			n0147 = this[new PageLevel()];
+			Writer = this[new PageLevel()];
 		}
 		#endregion
 
@@ -40,14 +40,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			// With several levels, each writer's output is wrapped in q/Q so graphics state set at
 			// one level cannot leak into the next.
-			if (n01D5.Count > 1)
+			if (levels.Count > 1)
 			{
 				stream = new MemoryStream();
 
 				byte[] buffer = new byte[2048];
 				int l;
 				Stream stream1;
-				foreach (PdfContentWriter instr in n01D5.Values)
+				foreach (PdfContentWriter instr in levels.Values)
 				{
 					stream.WriteByte((byte)'q');
 					stream.WriteByte((byte)'\n');
@@ -62,8 +62,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					stream.WriteByte((byte)'\n');
 				}
 			}
-			else if (n01D5.Count == 1) 
-				stream = ((PdfContentWriter)n01D5.GetValueList()[0]).FinishStream();
+			else if (levels.Count == 1) 
+				stream = ((PdfContentWriter)levels.GetValueList()[0]).FinishStream();
 			else stream = new MemoryStream();
 
 			// Rewound so callers read from the start, whichever branch produced the stream.
@@ -80,8 +80,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			if (sortedEntries == null)
 			{
 				sortedEntries = new SortedList();
-				foreach (PdfContentWriter instr in n01D5.Values)
-					sortedEntries[instr.n00F3] = instr.GetStreamText();
+				foreach (PdfContentWriter instr in levels.Values)
+					sortedEntries[instr.Level] = instr.GetStreamText();
 			}
 		}
 		#endregion
@@ -111,7 +111,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				foreach (DictionaryEntry de in pattern.Entries)
 				{
 					string name = de.Value as string;
-					PdfContentWriter info = (PdfContentWriter)this[ImageContext.n0154(this[(PageLevel)de.Key], level)];
+					PdfContentWriter info = (PdfContentWriter)this[ResolveLevel(this[(PageLevel)de.Key], level)];
 					info.Begin();
 					info.SaveState();
 					info.WriteExecForm(name);

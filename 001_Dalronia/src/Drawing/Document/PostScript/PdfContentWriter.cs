@@ -318,7 +318,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         protected void Write(double value)
         {
             // A setting of 4 digits is routed to the three-decimal writer.
-            if (Page.Document.DecimalDigits == 4)
+            if (Parent.Document.Precision == 4)
             {
                 WriteFixedDecimal(value);
                 return;
@@ -331,7 +331,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             if (value < 0)
                 value = -value;
             int i = 0;
-            for (; i < Page.Document.DecimalDigits; ++i)
+            for (; i < Parent.Document.Precision; ++i)
             {
                 // Each step shifts the next decimal into the units place; the digits are
                 // truncated, not rounded, and trailing zeros are trimmed after the loop.
@@ -404,7 +404,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         {
             contentBuffer.Position = 0;
             string formName = resources.NextFormName();
-            resources.WriteForm(contentBuffer, Page.Bounds);
+            resources.WriteForm(contentBuffer, Parent.Bounds);
             return formName;
         }
 
@@ -461,7 +461,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             // PageBase, so the first use on such a page emits the operator even when it equals the
             // default.
             if (State.Width != width
-                || (!State.WidthSet && !(Page is PageBase))
+                || (!State.WidthSet && !(Parent is PageBase))
                 )
             {
                 State.Width = width;
@@ -479,7 +479,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                     if (dashArray[i] != State.DashArray[i])
                         same = false;
             if (!same
-                || (!State.DashArraySet && !(Page is PageBase))
+                || (!State.DashArraySet && !(Parent is PageBase))
                 )
             {
                 // A pattern whose dash lengths are all zero, or that has only one element, is
@@ -500,7 +500,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         public override ContentWriter SetMiterLimit(double miterLimit)
         {
             if (miterLimit != State.MiterLimit
-                || (!State.MiterLimitSet && !(Page is PageBase))
+                || (!State.MiterLimitSet && !(Parent is PageBase))
                 )
             {
                 State.MiterLimit = miterLimit;
@@ -511,7 +511,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         public override ContentWriter SetLineJoin(LineJoin lineJoin)
         {
             if (lineJoin != State.LineJoin
-                || (!State.LineJoinSet && !(Page is PageBase))
+                || (!State.LineJoinSet && !(Parent is PageBase))
                 )
             {
                 switch (lineJoin)
@@ -535,7 +535,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         public override ContentWriter SetLineCap(LineCap lineCap)
         {
             if (State.LineCap != lineCap
-                || (!State.LineCapSet && !(Page is PageBase))
+                || (!State.LineCapSet && !(Parent is PageBase))
                 )
             {
                 switch (lineCap)
@@ -600,8 +600,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 case "GradientCS":
                     {
                         string shadingName;
-                        if ((shadingName = resources.GetGradientName(ref color, Page.Bounds)) == null)
-                            shadingName = resources.WriteGradient(color as GradientFill, Page.Bounds);
+                        if ((shadingName = resources.GetGradientName(ref color, Parent.Bounds)) == null)
+                            shadingName = resources.WriteGradient(color as GradientFill, Parent.Bounds);
                         GradientFill.GradientGeometry geometry = color.ColorSpace as GradientFill.GradientGeometry;
 
                         Write("/Pattern setcolorspace\n");
@@ -646,8 +646,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 case "GradientCS":
                     {
                         string shadingName;
-                        if ((shadingName = resources.GetGradientName(ref color, Page.Bounds)) == null)
-                            shadingName = resources.WriteGradient(color as GradientFill, Page.Bounds);
+                        if ((shadingName = resources.GetGradientName(ref color, Parent.Bounds)) == null)
+                            shadingName = resources.WriteGradient(color as GradientFill, Parent.Bounds);
                         GradientFill.GradientGeometry geometry = color.ColorSpace as GradientFill.GradientGeometry;
 
                         Write("/Pattern setcolorspace\n");
@@ -772,7 +772,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 if (
                     State.Text.Font != font
                     || State.Text.FontSize != fontSize
-                    || (!State.Text.FontSet && !(Page is PageBase))
+                    || (!State.Text.FontSet && !(Parent is PageBase))
                     )
                 {
                     BeginTextBlock();
@@ -815,7 +815,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         {
             BeginTextBlock();
             if (State.Text.RenderMode != renderMode
-                || (!State.Text.RenderModeSet && !(Page is PageBase))
+                || (!State.Text.RenderModeSet && !(Parent is PageBase))
                 )
             {
                 State.Text.RenderMode = renderMode;
@@ -837,7 +837,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         {
             BeginTextBlock();
             if (State.Text.HorizontalScale != scale
-                || (!State.Text.HorizontalScaleSet && !(Page is PageBase))
+                || (!State.Text.HorizontalScaleSet && !(Parent is PageBase))
                 )
             {
                 // PostScript scale is cumulative, so only the ratio to the current horizontal
@@ -853,7 +853,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         {
             BeginTextBlock();
             if (State.Text.WordSpacing != spacing
-                || (!State.Text.WordSpacingSet && !(Page is PageBase))
+                || (!State.Text.WordSpacingSet && !(Parent is PageBase))
                 )
                 State.Text.WordSpacing = spacing;
             return this;
@@ -862,7 +862,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         {
             BeginTextBlock();
             if (State.Text.CharSpacing != spacing
-                || (!State.Text.CharSpacingSet && !(Page is PageBase))
+                || (!State.Text.CharSpacingSet && !(Parent is PageBase))
                 )
                 State.Text.CharSpacing = spacing;
             return this;
@@ -870,7 +870,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         public override ContentWriter SetTextRise(double rise)
         {
             if (State.Text.Rise != rise
-                || (!State.Text.RiseSet && !(Page is PageBase))
+                || (!State.Text.RiseSet && !(Parent is PageBase))
                 )
             {
                 // The rise is written as a relative move by the difference from the current rise,
