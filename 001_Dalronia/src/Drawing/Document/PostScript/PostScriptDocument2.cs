@@ -2,6 +2,8 @@ using DocumentBase = Dalronia.Drawing.Document.PageBase;
 using ImageContext = Dalronia.Drawing.Document.Page2;
 using GraphicsWriterBase = Dalronia.Drawing.Document.ContentWriter;
 using PageLevel = Dalronia.Drawing.Document.OutlineLevel;
+using PathCommand = Dalronia.Drawing.Document.PageFlags;
+using LinkAnnotation = Dalronia.Drawing.Document.Destination;
 using System;
 using System.Collections;
 using System.IO;
@@ -36,15 +38,15 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			PageLevel comparableLevel = new PageLevel();
 			// Keeps the key that a fresh PageLevel does not rank below, so the branding lands on
 			// the level picked by CompareTo rather than on the default writer.
-			foreach (PageLevel key in Writers.Keys) {
+			foreach (PageLevel key in levels.Keys) {
 				if (comparableLevel.CompareTo(key) != 1) comparableLevel = key;
 			}
 			GraphicsWriterBase printableLevel = this[comparableLevel];
 
             double width = 14.0;
             double s = width * 2.5;
-            double offsetX = MediaBox.Left;
-            double offsetY = MediaBox.Bottom;
+            double offsetX = Bounds.Left;
+            double offsetY = Bounds.Bottom;
             // The logo path is drawn in its own coordinate space and scaled down; with width 14,
             // kx = 35 / 250 = 0.14 and ky = 14 / 100 = 0.14, so the scaling is uniform.
             double kx = s / 250;        //横幅調整用
@@ -296,9 +298,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			Rectangle2 position = new Rectangle2(213.04785, 417.52783, 453.6001, 324.50391);
 			// The annotation is placed on the same level as the drawing and transformed by the
 			// same matrix, so the clickable area covers the scaled logo.
-			LinkAnnotation ln = new LinkAnnotation(AnnotationHost, new AffineMatrix(kx, 0, 0, ky, offsetX, offsetY).Transform(new Quadrilateral(position)), comparableLevel);
+			LinkAnnotation ln = new LinkAnnotation(DefaultLayer, new AffineMatrix(kx, 0, 0, ky, offsetX, offsetY).Transform(new Quadrilateral(position)), comparableLevel);
 			ln.Attributes["URI"] = "http://www.vendor.example/";
-			AnnotationHost.Annotations.Add(ln);
+			DefaultLayer.Elements.Add(ln);
 
             //「Produced by Dalronia Xml2PDF」の表示
 			double fontSize = 9;
@@ -306,8 +308,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			// to the media box and raised 3 units above the bottom edge.
 			double rectHeight = fontSize + 4,
 				   rectWidth = 122,
-                   xPos = MediaBox.Left + MediaBox.Width - rectWidth,
-                   yPos = MediaBox.Bottom + 3;
+                   xPos = Bounds.Left + Bounds.Width - rectWidth,
+                   yPos = Bounds.Bottom + 3;
             double padding = 3;
             // The link text and its underline sit in the rightmost 69 units of the box; the
             // underline is 66 units long, starting at x1.
@@ -317,8 +319,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                    x2 = x1 + lineWidth;
             // The underline is drawn 1.5 units below the text baseline.
             double y1 = yPos - padding / 2,
-                   linkX = MediaBox.Right - textWidth,
-                   linkY = MediaBox.Bottom;
+                   linkX = Bounds.Right - textWidth,
+                   linkY = Bounds.Bottom;
 
             printableLevel.SaveState();
 
@@ -328,7 +330,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 bool created = false;
                 // The font is looked up on each call; the created flag reports whether the
                 // resource manager had to add a new font entry.
-                IFont font = FontManager.Resources.FindFont(fontQuery, 1 * 97, false, ref created);
+                IFont font = Document.Resources.GetFont(fontQuery, 1 * 97, false, ref created);
                 printableLevel.SetFont(font, fontSize);
                 printableLevel.MoveTextPosition(xPos, yPos);
 
@@ -349,9 +351,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 // The clickable area is measured from the media box bottom-right corner, not from
                 // the text position, and spans the underline length and the box height.
                 position = new Rectangle2(linkX, linkY, linkX + lineWidth, linkY + rectHeight);
-                LinkAnnotation link = new LinkAnnotation(AnnotationHost, new Quadrilateral(position), comparableLevel);
+                LinkAnnotation link = new LinkAnnotation(DefaultLayer, new Quadrilateral(position), comparableLevel);
                 link.Attributes["URI"] = "http://www.vendor.example/";
-                AnnotationHost.Annotations.Add(link);
+                DefaultLayer.Elements.Add(link);
 
                 printableLevel.RestoreState();
             }
@@ -367,13 +369,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			output.Seek(0, SeekOrigin.End);
 
 			// DSC page labels and ordinals are 1-based, so a page index of 0 is written as page 1.
-			string text = "\n\n%%Page: " + (PageIndex + 1) + " " + (PageIndex + 1) + "\n" +
-				"%%BeginPageSetup\n<< /PageSize [" + MediaBox.Width.ToString().Replace(',', '.') + " " + MediaBox.Height.ToString().Replace(',', '.') + "] >> spd\n/_defaultmatrix matrix currentmatrix def\n";
+			string text = "\n\n%%Page: " + (PageNumber + 1) + " " + (PageNumber + 1) + "\n" +
+				"%%BeginPageSetup\n<< /PageSize [" + Bounds.Width.ToString().Replace(',', '.') + " " + Bounds.Height.ToString().Replace(',', '.') + "] >> spd\n/_defaultmatrix matrix currentmatrix def\n";
 			Resources.AppendGradientShadings(ref text);
 			Resources.AppendPatternResources(ref text);
 			// The translation by the negated media box origin moves the box's bottom-left corner
 			// to the device origin.
-			text += "%%EndPageSetup\n[1 0 0 1 " + (-MediaBox.Left).ToString().Replace(',', '.') + " " + (-MediaBox.Bottom).ToString().Replace(',', '.') + "] cm\n";
+			text += "%%EndPageSetup\n[1 0 0 1 " + (-Bounds.Left).ToString().Replace(',', '.') + " " + (-Bounds.Bottom).ToString().Replace(',', '.') + "] cm\n";
 
 			// The header is ASCII only, so each character is cast straight to one byte; any
 			// character above 255 would lose its high bits.
@@ -385,13 +387,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			// With several levels and merging requested, all streams are copied into one buffer
 			// and written in a single call; otherwise each level is written on its own.
-			if (Writers.Count > 1 && mergeStreams) {
+			if (levels.Count > 1 && mergeStreams) {
 				MemoryStream memoryStream = new MemoryStream();
 				byte[] buffer = new byte[2048];
 				int n;
-				// Values are enumerated in the order the Writers collection gives them, which sets
+				// Values are enumerated in the order the levels collection gives them, which sets
 				// the stacking order of the levels on the page.
-				foreach (PdfContentWriter printableLevel in Writers.Values) {
+				foreach (PdfContentWriter printableLevel in levels.Values) {
 					Stream ins = printableLevel.FinishStream();
 					while ((n = ins.Read(buffer, 0, buffer.Length)) != 0) {
 						memoryStream.Write(buffer, 0, n);
@@ -399,7 +401,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				}
 				output.Write(memoryStream.ToArray(), 0, (int) memoryStream.Length);
 			} else {
-				foreach (PdfContentWriter printableLevel in Writers.Values) {
+				foreach (PdfContentWriter printableLevel in levels.Values) {
 					// This branch assumes FinishStream returns a MemoryStream and throws
 					// InvalidCastException if it does not.
 					MemoryStream memoryStream = (MemoryStream) printableLevel.FinishStream();
