@@ -381,7 +381,7 @@ namespace Dalronia.Drawing.Document
 				pending = 0.0;
 				output.SetFont(null, 1.0);
 				output.MoveTextPosition(center.X, center.Y);
-				recorder.currentGroup.Children.Add(TextShape.Create(recorder.graphicsState, recorder.resources, glyphs, runRotation, orientation));
+				recorder.currentGroup.items.Add(TextShape.Create(recorder.State, recorder.resources, glyphs, runRotation, orientation));
 				glyphs = new TextShape.GlyphRun(1);
 				current = new TextShape.GlyphRun.Cursor(glyphs);
 			}

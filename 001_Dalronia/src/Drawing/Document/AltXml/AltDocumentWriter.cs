@@ -833,7 +833,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
             // The font-files section must come after the fonts section, because fontFiles is
             // filled only while VisitFont runs.
-            if (fontFiles.Count > 0 && context.config.EmbedFonts)
+            if (fontFiles.Count > 0 && context.config.EmbedSystemFonts)
             {
                 StartElement(ElementNames.FontFilesElement);
                 foreach (DictionaryEntry item in fontFiles)
@@ -871,11 +871,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 // The font-path check runs before the path is added to fontFiles below. A font
                 // that gets embedded therefore still gets its path. Later fonts with a path
                 // already in fontFiles get neither attribute.
-                if (context.config.WriteFontPaths && !fontFiles.Contains(resource.Path))
+                if (context.config.EmbedSystemFontsPaths && !fontFiles.Contains(resource.Path))
                 {
                     AddAttribute(AttributeNames.FontPathAttr, resource.Path);
                 }
-                if (resource.IsEmbedded && context.config.EmbedFonts && !fontFiles.Contains(resource.Path))
+                if (resource.IsEmbedded && context.config.EmbedSystemFonts && !fontFiles.Contains(resource.Path))
                 {
                     MemoryStream file = new MemoryStream();
                     // The font program is written into memory now and turned into base64 later, in
@@ -1032,7 +1032,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             {
                 StartElement(ElementNames.IccProfileElement);
                 AddAttribute(AttributeNames.IdAttr, item.Value as string);
-                if (context.config.WriteIccPaths)
+                if (context.config.EmbedIccProfilesPaths)
                 {
                     AddAttribute(AttributeNames.path, item.Key as string);
                 }
@@ -1995,7 +1995,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         /// </summary>
         private string ToString(Quadrilateral quad)
         {
-            Rectangle2 r = quad.ToRectangle();
+            Rectangle2 r = quad.ToRect();
             if (r != null)
             {
                 return ToString(r);

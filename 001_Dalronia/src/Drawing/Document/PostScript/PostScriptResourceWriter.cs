@@ -1,6 +1,7 @@
 using ExportOptions = Dalronia.Drawing.FontProvider;
 namespace Dalronia.Drawing.Document.PostScript
 {
+    using StreamWriter = System.IO.StreamWriter;
 using Rectangle2 = Dalronia.Core.Rectangle2;
 	using System;
 	using System.IO;
@@ -408,7 +409,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			MemoryStream pattern = (space.Document as PatternContent).GetContentStream() as MemoryStream;
 			MemoryStream temp = new MemoryStream();
 			StreamWriter writer = new StreamWriter(temp);
-			Rectangle2 position = space.Document.n0078;
+			Rectangle2 position = space.Document.Bounds;
 
 			writer.Write('/');
 			writer.WriteLine(name);
@@ -480,7 +481,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				writer.Write(" 0 ");
 				writer.Write(axialShader.End.n0170.ToString().Replace(',', '.')); writer.Write(' ');
 				writer.Write(axialShader.End.n0171.ToString().Replace(',', '.')); writer.Write(' ');
-				writer.Write((axialShader.End as Circle).n00E1.ToString().Replace(',', '.')); writer.WriteLine("] ");
+				writer.Write((axialShader.End as Circle).Radius.ToString().Replace(',', '.')); writer.WriteLine("] ");
 			}
 			else
 			{

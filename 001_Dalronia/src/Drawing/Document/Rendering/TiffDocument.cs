@@ -372,7 +372,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public void ShowPreview()
 		{
 			PreviewForm viewer = new PreviewForm();
-			viewer.SetPages( pages );
+			viewer.SetPages( pageList );
 			viewer.ShowDialog();			
 		}
 		
@@ -406,7 +406,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			viewer.Context = table;
 			viewer.Selection = new PreviewHost( viewer );
-			viewer.SetPages( pages );
+			viewer.SetPages( pageList );
 			if( showFirst )
 				viewer.SetRotation( 0 );
 		}

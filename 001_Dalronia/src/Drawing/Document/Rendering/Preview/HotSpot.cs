@@ -36,11 +36,11 @@ namespace Dalronia.Drawing.Document.Rendering.Preview
         {
             if (target.Attributes["ID"] != null)
             {
-                return new IdLink(target.Attributes["ID"] as string, matrix.Transform(target.Position.ToRectangle()), host);
+                return new IdLink(target.Attributes["ID"] as string, matrix.Transform(target.Position.ToRect()), host);
             }
             if (target.Attributes["URI"] != null)
             {
-                return new UriLink(target.Attributes["URI"] as string, matrix.Transform(target.Position.ToRectangle()), host);
+                return new UriLink(target.Attributes["URI"] as string, matrix.Transform(target.Position.ToRect()), host);
             }
             return null;
         }
