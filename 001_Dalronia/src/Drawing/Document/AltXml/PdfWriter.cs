@@ -555,13 +555,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			VisitPages();
 			VisitPatterns();
 
-			Bookmark outlines = context.n005D.n0130(context);
+			Bookmark outlines = context.Settings.BuildBookmarks(context);
 			if (outlines.Items.Count > 0)
 			{
 				VisitItems(outlines);
 			}
 
-			IList attachments = (IList)context.n005D.n0577(context);
+			IList attachments = (IList)context.Settings.MergeAttachments(context);
 			if (attachments != null && attachments.Count > 0)
 			{
 				VisitList(attachments);
@@ -578,11 +578,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		protected override void VisitPages()
 		{
-			Object[] pages = new Object[context.Items.Count];
+			Object[] pages = new Object[context.Pages.Count];
 
-			for (int index = 0; index < context.Items.Count; index++)
+			for (int index = 0; index < context.Pages.Count; index++)
 			{
-				pages[index] = context.Items[index];
+				pages[index] = context.Pages[index];
 			}
 
 			if (pages.Length > 10)
@@ -681,7 +681,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			resources = new PdfResources(this);
 
-			VisitEntries(page.n0152);
+			VisitEntries(page.LevelValues);
 
 			BeginObject(GetObjectNumber(page));
 			BeginDictionary();
@@ -695,12 +695,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				WriteReference(GetObjectNumber(resources));
 			}
 			WriteKey(PdfNames.Contents);
-			WriteReference(GetObjectNumber(page.n0152));
-			if (page.n0DC7.Elements.Count > 0)
+			WriteReference(GetObjectNumber(page.LevelValues));
+			if (page.DefaultLayer.Elements.Count > 0)
 			{
 				WriteKey(PdfNames.Annots);
 				BeginArray();
-				foreach (Destination link in page.n0DC7.Elements)
+				foreach (Destination link in page.DefaultLayer.Elements)
 				{
 					WriteReference(GetObjectNumber(link));
 				}
@@ -710,7 +710,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			EndObject();
 			// Link annotations are written after the page object; their numbers were already
 			// reserved by the /Annots array.
-			VisitPageItems(page, page.n0DC7.Elements);
+			VisitPageItems(page, page.DefaultLayer.Elements);
 		}
 
 		/// <summary>
@@ -886,7 +886,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 				// An attachment whose source yields no stream gets no stream object, though its
 				// file specification still refers to that number.
-				Stream content = (item[1] as Source).n03B1(new ProgressTracker());
+				Stream content = (item[1] as Source).OpenStream(new ProgressTracker());
 				if (content != null)
 				{
 					BeginObject(GetObjectNumber(item[1]));
@@ -962,7 +962,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		protected override void VisitPatterns()
 		{
-			if (context.n0CCE.Count == 0) return;
+			if (context.PlacedDocs.Count == 0) return;
 
 			if (!catalog.ContainsKey(PdfNames.Names))
 			{
@@ -973,7 +973,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			BeginDictionary();
 			WriteKey(PdfNames.Kids);
 			BeginArray();
-			foreach (IDocumentNode node in (context.n0CCE as System.Collections.IEnumerable))
+			foreach (IDocumentNode node in (context.PlacedDocs as System.Collections.IEnumerable))
 			{
 				if (node.Properties.Count == 0) continue;
 				WriteReference(GetObjectNumber(node));
@@ -982,7 +982,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			EndDictionary();
 			EndObject();
 
-			foreach (IDocumentNode node in (context.n0CCE as System.Collections.IEnumerable))
+			foreach (IDocumentNode node in (context.PlacedDocs as System.Collections.IEnumerable))
 			{
 				if (node.Properties.Count == 0) continue;
 				// /Limits needs the smallest and largest name in the leaf. They start empty and
@@ -996,7 +996,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				BeginArray();
 				foreach (NamedAnchor anchor in node.Properties.Values)
 				{
-					PageLocation[] locations = context.n005D.n0137(anchor);
+					PageLocation[] locations = context.Settings.MergeAnchors(anchor);
 					// Anchors with no resolved location add nothing to the leaf.
 					if (locations.Length <= 0) continue;
 
@@ -1055,14 +1055,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		protected override void VisitPageItems(AltPage page, IList elements)
 		{
-			foreach (Destination link in page.n0DC7.Elements)
+			foreach (Destination link in page.DefaultLayer.Elements)
 			{
 				BeginObject(GetObjectNumber(link));
 				BeginDictionary();
 				WriteKey(PdfNames.type, PdfNames.Annot);
 				WriteKey(PdfNames.Subtype, PdfNames.Link);
 				WriteKey(PdfNames.Rect);
-				writer.Write(link.Position.n0A62());
+				writer.Write(link.Position.GetBounds());
 				if (link.Attributes["ID"] != null)
 				{
 					WriteKey(PdfNames.dest);
@@ -1119,7 +1119,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				WriteKey(PdfNames.ShadingType, 3);
 				WriteKey(PdfNames.Coords);
 				BeginArray();
-				writer.Write(new double[] { geometry.Start.n0170, geometry.Start.n0171, 0, geometry.End.n0170, geometry.End.n0171, (geometry.End as Circle).n00E1 });
+				writer.Write(new double[] { geometry.Start.n0170, geometry.Start.n0171, 0, geometry.End.n0170, geometry.End.n0171, (geometry.End as Circle).Radius });
 				EndArray();
 			}
 			else
@@ -1289,7 +1289,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			long start = stream.Position;
 			// q and Q keep the tile's graphics state from leaking out of the pattern.
 			writer.Write("q\n");
-			base.VisitEntries(colorSpace.Document.n0152);
+			base.VisitEntries(colorSpace.Document.LevelValues);
 			writer.Write("Q\n");
 			writer.Flush();
 			long length = stream.Position - start;
@@ -1428,7 +1428,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			long startOfStream = stream.Position;
 			writer.Write("q\n");
-			base.VisitEntries(form.n0152);
+			base.VisitEntries(form.LevelValues);
 			writer.Write("Q\n");
 			writer.Flush();
 			long length = stream.Position - startOfStream;
@@ -1512,7 +1512,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			BeginDictionary();
 			WriteKey("OCGs");
 			BeginArray();
-			foreach (DictionaryEntry item in context.resources.n0CDA)
+			foreach (DictionaryEntry item in context.resources.documentObjectEntries)
 			{
 				WriteReference(GetObjectNumber(item.Key));
 			}
@@ -1520,10 +1520,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			WriteKey("/D");
 			BeginDictionary();
 			WriteKey("/Order");
-			if (context.n0DD3.n01A2.Count > 0)
+			if (context.Layers.Entries.Count > 0)
 			{
 				BeginArray();
-				foreach (LayerOrder.Entry entry in context.n0DD3.n01A2)
+				foreach (LayerOrder.Entry entry in context.Layers.Entries)
 				{
 					WriteOrderEntry(entry);
 				}

@@ -40,7 +40,7 @@ namespace Dalronia.Drawing.Document.AltXml
 
 			// The outline's Items is read without a null check, so GetOutline must return a
 			// bookmark object even when there is no outline.
-			Bookmark outline = context.navigation.GetOutline(context);
+			Bookmark outline = context.Settings.BuildBookmarks(context);
 			if (outline.Items.Count > 0)
 				VisitItems(outline);
 
@@ -63,12 +63,12 @@ namespace Dalronia.Drawing.Document.AltXml
 		/// </summary>
 		protected virtual void VisitPatterns()
 		{  
-			foreach (IDocumentNode node in context.Nodes)
+			foreach (IDocumentNode node in context.PlacedDocs)
 			{
 				foreach (NamedAnchor anchor in node.Properties.Values)
 				{
 					PageLocation[] locations = 
-						context.navigation.GetAnchorLocations(anchor);
+						context.Settings.MergeAnchors(anchor);
 
 					if (locations.Length > 0)
 						VisitPatternParts(locations);
@@ -234,7 +234,7 @@ namespace Dalronia.Drawing.Document.AltXml
 
 		protected virtual void VisitXObjectEntry(AltLayer key, ImageEntry result)
 		{  
-			VisitEntries(key.Contents);
+			VisitEntries(key.LevelValues);
 		}
 
 		protected virtual void VisitObjectEntry(AltGraphicsRecorder key, ImageEntry result)
@@ -285,17 +285,17 @@ namespace Dalronia.Drawing.Document.AltXml
 
 		protected virtual void VisitPages()
 		{   
-			foreach (AltPage page in context.Items)
+			foreach (AltPage page in context.Pages)
 				VisitPage(page);
 		}
 
 		protected virtual void VisitPage(AltPage page)
 		{
-			VisitEntries(page.Contents);
+			VisitEntries(page.LevelValues);
 
-			ArrayList pageItems = page.GetItems();
+			ArrayList pageItems = page.CollectDestinations();
 
-			// Sorts the list GetItems returns in place, so the items must be comparable with each
+			// Sorts the list CollectDestinations returns in place, so the items must be comparable with each
 			// other.
 			pageItems.Sort();
 
