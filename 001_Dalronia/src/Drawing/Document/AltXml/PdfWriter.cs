@@ -1827,7 +1827,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						writer.Write(resources.GetName(fill.colorSpace));
 						writer.WriteSpace();
 						writer.Write(GraphicsOperators.SetFillColorSpace);
-						writer.Write((color as IccColor).Components2);
+						writer.Write(((IccColor)color).Components2);
 						writer.Write(GraphicsOperators.SetFillColor);
 						break;
 					}
@@ -1885,7 +1885,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						writer.Write(resources.GetName(stroke.Paint));
 						writer.WriteSpace();
 						writer.Write(GraphicsOperators.SetStrokeColorSpace);
-						writer.Write((color as IccColor).Components2);
+						writer.Write(((IccColor)color).Components2);
 						writer.Write(GraphicsOperators.SetStrokeColor);
 						break;
 					}
@@ -2014,7 +2014,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				{
 					WriteKey(PdfNames.Color);
 					BeginArray();
-					writer.Write(new double[] { (parent.Items[i] as Bookmark).Color.ToRgb().R, (parent.Items[i] as Bookmark).Color.ToRgb().G, (parent.Items[i] as Bookmark).Color.ToRgb().B });
+					writer.Write(new double[] { (parent.Items[i] as Bookmark).Color.ToRgb().Red, (parent.Items[i] as Bookmark).Color.ToRgb().Green, (parent.Items[i] as Bookmark).Color.ToRgb().Blue });
 					EndArray();
 				}
 				// Outline flag bits: 1 italic, 2 bold, 3 both; other styles omit /F.

@@ -4,6 +4,7 @@ using LayerBase = Dalronia.Drawing.Document.ContentWriter;
 using NestingLevel = Dalronia.Drawing.Document.OutlineLevel;
 using PositionRecord = Dalronia.Drawing.Document.PageVisit;
 using OutlineTarget = Dalronia.Drawing.Document.Destination;
+using LinkTarget = Dalronia.Drawing.Document.PageLocation;
 using System;
 using System.IO;
 using System.Collections;
@@ -442,7 +443,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			// A resource dictionary is written only when the page uses fonts. An empty
 			// FixedPage.Resources element is never emitted.
-			if ( resources._fonts.Count > 0 )
+			if ( resources.usedResources.Count > 0 )
 			{
 				StringWriter resourceWriter = new StringWriter();
 				XmlTextWriter resourceXml = new XmlTextWriter(resourceWriter);
@@ -452,7 +453,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			
 				resourceXml.WriteStartElement("FixedPage.Resources");
 				resourceXml.WriteStartElement("ResourceDictionary");
-				resources.Save(resourceXml);
+				resources.WriteResources(resourceXml);
 				resourceXml.WriteEndElement();
 				resourceXml.WriteEndElement();
 
@@ -515,7 +516,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				output.Write(System.Text.Encoding.UTF8.GetBytes(sw.GetStringBuilder().ToString()), 0, System.Text.Encoding.UTF8.GetByteCount(sw.GetStringBuilder().ToString()));
 			}
 		
-			ArrayList hyperlinks = GetHyperlinks();
+			ArrayList hyperlinks = CollectDestinations();
 			// Hyperlinks are registered with the document cache before sorting, so every target is
 			// known to the cache whatever order the paths are written in.
 			for ( int count = 0; count < hyperlinks.Count; count ++ )
@@ -563,7 +564,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			
 			// The relationships part is written after the page entry is closed, because the zip
 			// stream holds only one open entry at a time.
-			resources.Save(fileName + "/Pages/_rels/" + (pageNumber + 1) + ".fpage.rels", output);
+			resources.WriteRelationships(fileName + "/Pages/_rels/" + (pageNumber + 1) + ".fpage.rels", output);
 		}
 
 		/// <summary>

@@ -86,7 +86,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             result.DashArray = new double[1];
             result.MiterLimit = 10;
             
-            result.Text.Opacity = 1;
+            result.Text.HorizontalScale = 1;
             result.Text.RenderMode = PageFlags.Right; 
             result.Text.Matrix = new Transform();
 
@@ -319,8 +319,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				
 				// Shared resources are written after all pages, and the manifest after the
 				// resources.
-				_document_resources.Save(zip);
-				_document_resources.SaveManifest(zip);
+				_document_resources.WriteResources(zip);
+				_document_resources.WriteRelationships(zip);
 
 				zip.Close();
 			}	

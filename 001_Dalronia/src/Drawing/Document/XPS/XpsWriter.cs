@@ -1,6 +1,7 @@
 using ResourceDictionary = Dalronia.Drawing.Document.XPS.ChildWriter;
 using BufferStream = Dalronia.Drawing.Document.XPS.XpsStream;
 using NestingLevel = Dalronia.Drawing.Document.OutlineLevel;
+using BrushResource = Dalronia.Drawing.Document.XPS.FormBrushResource;
 using System;
 
 namespace Dalronia.Drawing.Document.XPS
@@ -187,12 +188,12 @@ namespace Dalronia.Drawing.Document.XPS
 		
 		private string GetFillBrush()
 		{
-			return resources[State.Fill, viewTransform, Parent.Document.Precision, GraphicsState.Opacity];
+			return resources[State.Fill, viewTransform, Parent.Document.Precision, State.Transform];
 		}
 		
 		private string GetStrokeBrush()
 		{
-			return resources[State.Stroke, viewTransform, Parent.Document.Precision, GraphicsState.Opacity];
+			return resources[State.Stroke, viewTransform, Parent.Document.Precision, State.Transform];
 		}
 		
 		/// <summary>
@@ -381,7 +382,7 @@ namespace Dalronia.Drawing.Document.XPS
 					// Only the Italic-over-Regular and Regular-over-BoldItalic style pairs can be
 					// shown with XPS StyleSimulations; any other style change is drawn by the
 					// decorated font.
-					if ((decorated.Style != font.Style) && ((decorated.Style != Dalronia.Drawing.Fonts.FontStyle.Italic || font.Style != Dalronia.Drawing.Fonts.FontStyle.Regular)) && ((decorated.Style != Dalronia.Drawing.Fonts.FontStyle.Regular || font.Style != Dalronia.Drawing.Fonts.FontStyle.BoldItalic)))
+					if ((((Dalronia.Drawing.Fonts.IFont)decorated).Style != font.Style) && ((((Dalronia.Drawing.Fonts.IFont)decorated).Style != Dalronia.Drawing.Fonts.FontStyle.Italic || font.Style != Dalronia.Drawing.Fonts.FontStyle.Normal)) && ((((Dalronia.Drawing.Fonts.IFont)decorated).Style != Dalronia.Drawing.Fonts.FontStyle.Normal || font.Style != Dalronia.Drawing.Fonts.FontStyle.BoldItalic)))
 					{
 						decorated.WriteGlyphs(State.Text.Matrix.OffsetX, State.Text.Matrix.OffsetY, this, glyphs, codes, State.Text.FontSize);
 						return this;
@@ -425,7 +426,7 @@ namespace Dalronia.Drawing.Document.XPS
 				}
 				if (decorated != null)
 				{
-					if (decorated.Style != font.Style)
+					if (((Dalronia.Drawing.Fonts.IFont)decorated).Style != font.Style)
 					{
 						if (decorated.UnitsPerEm != font.UnitsPerEm)
 						{
@@ -596,9 +597,9 @@ namespace Dalronia.Drawing.Document.XPS
 				Xml.WriteEndElement();
 				// Marks the symbol's resources as used so the package also writes them for this
 				// page.
-				foreach (IXpsResource resource in symbol.resources.UsedResources.Keys)
+				foreach (IXpsResource resource in symbol.resources.usedResources.Keys)
 				{
-					resources.UsedResources[resource] = true;
+					resources.usedResources[resource] = true;
 				}
 			}
 		}
