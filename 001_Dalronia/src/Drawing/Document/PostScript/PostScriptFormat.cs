@@ -6,11 +6,11 @@ namespace Dalronia.Drawing.Document.PostScript
 {
 	/// <summary>
 	/// Factory registered for the PostScript output format; each call to Create builds a fresh
-	/// document with its own empty resource table.
+	/// document with its own document merger.
 	/// </summary>
 	internal class PostScriptFormat : IDocumentFactory {
 		public DocumentContext Create(ProgressTracker progress, ConfigNode config) {
-			return new PostScriptDocument(progress, config, new ResourceTable());
+			return new PostScriptDocument(progress, config, new DocumentMerger());
 		}
 
 		/// <summary>
