@@ -89,11 +89,11 @@ return XhtmlBootstrap.DisplayType.Unknown;
 }
 }
 public static void CopyCssAttributes(System.Xml.XmlReader reader, FoXmlWriter writer) {
-writer.Stylesheets.n2A20(reader,true);
+writer.Stylesheets.Extend(reader,true);
 // The call above can leave the reader positioned on an attribute. The element has to be current
-// again before n2907 looks up its style.
+// again before ComputeStyle looks up its style.
 reader.MoveToElement();
-Dalronia.Css.CssStyle style=writer.Stylesheets.n2907(reader);
+Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 // Supported properties are written as attributes. Every other key adds one warning that records
 // the property name and the writer's position.
@@ -104,9 +104,9 @@ else writer.ConversionContext.Warnings.Add(new Dalronia.Core.Warning("unsupporte
 }
 }
 public static void CopyCssAttributes(System.Xml.XmlReader reader,FoXmlWriter writer,System.Collections.ArrayList excludedProperties) {
-writer.Stylesheets.n2A20(reader,true);
+writer.Stylesheets.Extend(reader,true);
 reader.MoveToElement();
-Dalronia.Css.CssStyle style=writer.Stylesheets.n2907(reader);
+Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
 if (XhtmlBootstrap.n2930.Contains(property)) {
@@ -116,9 +116,9 @@ if (!excludedProperties.Contains(property)) writer.WriteAttributeString(property
 }
 }
 public static void CopyCssAttributes(System.Xml.XmlReader reader,FoXmlWriter writer,System.Collections.ArrayList excludedProperties,System.Collections.Hashtable deferredProperties) {
-writer.Stylesheets.n2A20(reader,true);
+writer.Stylesheets.Extend(reader,true);
 reader.MoveToElement();
-Dalronia.Css.CssStyle style=writer.Stylesheets.n2907(reader);
+Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
 if (XhtmlBootstrap.n2930.Contains(property)) {
@@ -131,9 +131,9 @@ else if (!deferredProperties.Contains(property)) deferredProperties.Add(property
 }
 }
 public static void CopyCssAttributes(System.Xml.XmlReader reader,FoXmlWriter writer,System.Collections.ArrayList excludedProperties,bool important) {
-writer.Stylesheets.n2A20(reader,true);
+writer.Stylesheets.Extend(reader,true);
 reader.MoveToElement();
-Dalronia.Css.CssStyle style=writer.Stylesheets.n2907(reader);
+Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
 if (XhtmlBootstrap.n2930.Contains(property)) {
@@ -143,9 +143,9 @@ if (!excludedProperties.Contains(property)) writer.WriteAttributeString(property
 }
 }
 public static void CopyCssAttributes(System.Xml.XmlReader reader,FoXmlWriter writer,System.Collections.Hashtable deferredProperties) {
-writer.Stylesheets.n2A20(reader,true);
+writer.Stylesheets.Extend(reader,true);
 reader.MoveToElement();
-Dalronia.Css.CssStyle style=writer.Stylesheets.n2907(reader);
+Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
 if (XhtmlBootstrap.n2930.Contains(property)) {
@@ -157,9 +157,9 @@ if (!deferredProperties.Contains(property)) deferredProperties.Add(property,styl
 }
 public static string GetAttributeValue(System.Xml.XmlReader reader,FoXmlWriter writer,string propertyName) {
 string value=null;
-writer.Stylesheets.n2A20(reader,true);
+writer.Stylesheets.Extend(reader,true);
 reader.MoveToElement();
-Dalronia.Css.CssStyle style=writer.Stylesheets.n2907(reader);
+Dalronia.Css.CssStyle style=writer.Stylesheets.ComputeStyle(reader);
 if (style!=null) {
 foreach (string property in style.Keys) {
 // The loop does not stop at the first match. It returns null when no style or no matching key
@@ -337,51 +337,6 @@ writer.WriteAttributeString("stroke",color);
 writer.WriteEndElement();
 writer.WriteEndElement();
 writer.WriteEndElement();
-}
-}}
-namespace Dalronia.Xml {
-using System.Collections;
-using System.Xml;
-/// <summary>
-/// A stack of per-element attribute tables. Get searches from the innermost scope outward, and a
-/// null scope from an element without attributes is skipped.
-/// </summary>
-internal abstract class ScopedAttributeStack {
-protected ArrayList attributeScopes;
-private ArrayList savedScopes;
-public abstract Hashtable Parse(XmlReader reader);
-public ScopedAttributeStack() {
-attributeScopes=new ArrayList();
-}
-public void Push(XmlReader reader) {
-attributeScopes.Add(Parse(reader));
-}
-public void Pop() {
-int last=attributeScopes.Count-1;
-// Popping an empty stack is ignored.
-if (0<=last) attributeScopes.RemoveAt(last);
-}
-public string Get(string name) {
-string value=null;
-for (int i=attributeScopes.Count-1;i>=0;i--) {
-Hashtable scope=attributeScopes[i] as Hashtable;
-if (scope!=null) {
-value=(string)scope[name];
-if (value!=null) return value;
-}
-}
-return null;
-}
-/// <summary>
-/// Save clears the active stack. Restore copies the saved scopes back, and calling it before any
-/// Save would pass null to the ArrayList constructor.
-/// </summary>
-public void Save() {
-savedScopes=new ArrayList(attributeScopes);
-attributeScopes=new ArrayList();
-}
-public void Restore() {
-attributeScopes=new ArrayList(savedScopes);
 }
 }}
 namespace Dalronia.HtmlToFo {

@@ -2,13 +2,13 @@ using System.Drawing;
 
 using Dalronia.Collections;
 using Dalronia.Drawing;
-using Dalronia.Drawing.Pdf;
-using Dalronia.Drawing.PostScript;
 using Dalronia.Core;
 using Dalronia.Xml;
 
 namespace Dalronia.MathML
 {
+	using MeasureAttribute = Dalronia.Xml.LengthAttribute;
+	using SymbolAttribute = Dalronia.Xml.StringAttribute;
 	/// <summary>
 	/// Holds the math attributes in effect for one element; every property creates its default
 	/// value on first read, bound to the parser given at construction.
@@ -23,8 +23,8 @@ namespace Dalronia.MathML
 		protected DirectionValue scriptLevel;
 		protected FontStyleAttribute fontStyle;
 		protected FamilySource fontFamily;
-		protected StringAttribute displayStyle;
-		protected NumberAttribute opacity;
+		protected Dalronia.Xml.BooleanAttribute displayStyle;
+		protected Dalronia.Xml.IntegerAttribute opacity;
 		protected MeasureAttribute axisHeight;
 		protected MeasureAttribute lineThickness;
 		protected SymbolAttribute open;
@@ -40,7 +40,7 @@ namespace Dalronia.MathML
 		protected LineThicknessValue scale;
 		protected AlignmentValue leadingSpace;
 		protected AlignmentValue trailingSpace;
-		protected StringAttribute stretchy;
+		protected Dalronia.Xml.BooleanAttribute stretchy;
 		protected MathLengthAttribute widthAttribute;
 		protected MathLengthAttribute leftSpaceAttribute;
 		protected MathLengthAttribute heightAttribute;
@@ -58,8 +58,8 @@ namespace Dalronia.MathML
 		protected TokenList closingSymbol;
 		protected FrameStyleValue lineBreaking;
 		protected FrameSpacingValue operatorForm;
-		protected StringAttribute id;
-		protected StringAttribute alias;
+		protected Dalronia.Xml.BooleanAttribute id;
+		protected Dalronia.Xml.BooleanAttribute alias;
 		protected AccentAttribute accent;
 		protected Length2 minsize;
 		protected SizeAttribute maxsize;
@@ -84,7 +84,7 @@ namespace Dalronia.MathML
 		/// getter never returns null, and assigning null just restores the default on the next
 		/// read.
 		/// </summary>
-		public ColorSpec StyleSheet
+		public ColorSpec Variant
 		{
 			get
 			{
@@ -100,7 +100,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathSizeAttribute FontSize
+		public MathSizeAttribute ScriptLevel
 		{
 			get
 			{
@@ -117,7 +117,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathColorAttribute ForegroundColor
+		public MathColorAttribute Size
 		{
 			get
 			{
@@ -133,7 +133,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathColorAttribute BackgroundColor
+		public MathColorAttribute ScriptSize
 		{
 			get
 			{
@@ -149,7 +149,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public DirectionValue ScriptLevel
+		public DirectionValue Direction
 		{
 			get
 			{
@@ -197,7 +197,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public StringAttribute DisplayStyle
+		public Dalronia.Xml.BooleanAttribute Background
 		{
 			get
 			{
@@ -208,11 +208,11 @@ namespace Dalronia.MathML
 					// to the parser are not seen.
 					if (parser.DisplayStyle.Value == 0)
 					{
-						displayStyle = new StringAttribute(parser, "false");
+						displayStyle = new Dalronia.Xml.BooleanAttribute(parser, "false");
 					}
 					else
 					{
-						displayStyle = new StringAttribute(parser, "true");
+						displayStyle = new Dalronia.Xml.BooleanAttribute(parser, "true");
 					}
 				}
 				return displayStyle;
@@ -223,14 +223,14 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public NumberAttribute Opacity
+		public Dalronia.Xml.IntegerAttribute Color
 		{
 			get
 			{
 				if (opacity == null)
 				{
-					// Default opacity is the string "0" unless a value is assigned.
-					opacity = new NumberAttribute(parser, "0");
+					// Default scriptlevel is "0" unless a value is assigned.
+					opacity = new Dalronia.Xml.IntegerAttribute(parser, "0");
 				}
 				return opacity;
 			}
@@ -240,7 +240,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute AxisHeight
+		public MeasureAttribute Spacing
 		{
 			get
 			{
@@ -257,7 +257,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute LineThickness
+		public MeasureAttribute MinSpacing
 		{
 			get
 			{
@@ -305,7 +305,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public SymbolAttribute Comma
+		public SymbolAttribute Separators
 		{
 			get
 			{
@@ -326,7 +326,7 @@ namespace Dalronia.MathML
 		/// 2/18 = 0.111111, 3/18 = 0.166667, 4/18 = 0.222222, 5/18 = 0.277778, 6/18 = 0.333333,
 		/// 7/18 = 0.388889.
 		/// </summary>
-		public MeasureAttribute SpaceVeryThin
+		public MeasureAttribute VeryVeryThinMathSpace
 		{
 			get
 			{
@@ -342,7 +342,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute SpaceThin
+		public MeasureAttribute VeryThinMathSpace
 		{
 			get
 			{
@@ -358,7 +358,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute SpaceSixth
+		public MeasureAttribute ThinMathSpace
 		{
 			get
 			{
@@ -374,7 +374,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute SpaceTwoNinths
+		public MeasureAttribute MediumMathSpace
 		{
 			get
 			{
@@ -390,7 +390,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute SpaceFiveEighteenths
+		public MeasureAttribute ThickMathSpace
 		{
 			get
 			{
@@ -406,7 +406,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute SpaceThird
+		public MeasureAttribute VeryThickMathSpace
 		{
 			get
 			{
@@ -422,7 +422,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute SpaceSevenEighteenths
+		public MeasureAttribute VeryVeryThickMathSpace
 		{
 			get
 			{
@@ -438,7 +438,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public LineThicknessValue Scale
+		public LineThicknessValue LineThickness
 		{
 			get
 			{
@@ -454,7 +454,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public AlignmentValue LeadingSpace
+		public AlignmentValue NumAlign
 		{
 			get
 			{
@@ -470,7 +470,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public AlignmentValue TrailingSpace
+		public AlignmentValue DenomAlign
 		{
 			get
 			{
@@ -486,13 +486,13 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public StringAttribute Stretchy
+		public Dalronia.Xml.BooleanAttribute Bevelled
 		{
 			get
 			{
 				if (stretchy == null)
 				{
-					stretchy = new StringAttribute(parser, "false");
+					stretchy = new Dalronia.Xml.BooleanAttribute(parser, "false");
 				}
 				return stretchy;
 			}
@@ -502,7 +502,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathLengthAttribute WidthAttribute
+		public MathLengthAttribute PaddedWidth
 		{
 			get
 			{
@@ -521,7 +521,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathLengthAttribute LeftSpaceAttribute
+		public MathLengthAttribute PaddedLeftSpace
 		{
 			get
 			{
@@ -540,7 +540,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathLengthAttribute HeightAttribute
+		public MathLengthAttribute PaddedHeight
 		{
 			get
 			{
@@ -557,7 +557,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MathLengthAttribute DepthAttribute
+		public MathLengthAttribute PaddedDepth
 		{
 			get
 			{
@@ -606,7 +606,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public Length2 Offset
+		public Length2 Depth
 		{
 			get
 			{
@@ -622,7 +622,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public VariantAttribute MathVariantStyle
+		public VariantAttribute Align
 		{
 			get
 			{
@@ -638,7 +638,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public RowAlignAttribute ColumnAlignment
+		public RowAlignAttribute RowAlign
 		{
 			get
 			{
@@ -654,7 +654,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public ColumnAlignList Direction
+		public ColumnAlignList ColumnAlign
 		{
 			get
 			{
@@ -670,7 +670,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public SpaceSeparatedAttribute Notation
+		public SpaceSeparatedAttribute ColumnWidth
 		{
 			get
 			{
@@ -686,7 +686,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public LengthListAttribute Alignment
+		public LengthListAttribute RowSpacing
 		{
 			get
 			{
@@ -702,7 +702,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public LengthList Fence
+		public LengthList ColumnSpacing
 		{
 			get
 			{
@@ -718,7 +718,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public TokenList SeparatorSymbol
+		public TokenList RowLines
 		{
 			get
 			{
@@ -734,7 +734,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public TokenList ClosingSymbol
+		public TokenList ColumnLines
 		{
 			get
 			{
@@ -750,7 +750,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public FrameStyleValue LineBreaking
+		public FrameStyleValue Frame
 		{
 			get
 			{
@@ -766,7 +766,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public FrameSpacingValue OperatorForm
+		public FrameSpacingValue FrameSpacing
 		{
 			get
 			{
@@ -782,13 +782,13 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public StringAttribute Id
+		public Dalronia.Xml.BooleanAttribute EqualRows
 		{
 			get
 			{
 				if (id == null)
 				{
-					id = new StringAttribute(parser);
+					id = new Dalronia.Xml.BooleanAttribute(parser);
 				}
 				return id;
 			}
@@ -798,13 +798,13 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public StringAttribute Alias
+		public Dalronia.Xml.BooleanAttribute EqualColumns
 		{
 			get
 			{
 				if (alias == null)
 				{
-					alias = new StringAttribute(parser);
+					alias = new Dalronia.Xml.BooleanAttribute(parser);
 				}
 				return alias;
 			}
@@ -814,7 +814,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public AccentAttribute Accent
+		public AccentAttribute Side
 		{
 			get
 			{
@@ -830,7 +830,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public Length2 Minsize
+		public Length2 MinLabelSpacing
 		{
 			get
 			{
@@ -847,7 +847,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public SizeAttribute Maxsize
+		public SizeAttribute RowSpan
 		{
 			get
 			{
@@ -863,7 +863,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public SizeAttribute Stretch
+		public SizeAttribute ColumnSpan
 		{
 			get
 			{
@@ -879,7 +879,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public SymbolAttribute QuoteOpen
+		public SymbolAttribute LQuote
 		{
 			get
 			{
@@ -896,7 +896,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public SymbolAttribute QuoteClose
+		public SymbolAttribute RQuote
 		{
 			get
 			{
@@ -912,7 +912,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute Margin
+		public MeasureAttribute SubscriptShift
 		{
 			get
 			{
@@ -928,7 +928,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public MeasureAttribute Padding
+		public MeasureAttribute SuperscriptShift
 		{
 			get
 			{
@@ -944,7 +944,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public NotationValue Table
+		public NotationValue Notation
 		{
 			get
 			{

@@ -122,65 +122,6 @@ namespace Dalronia.Xml.FO
         }
     }
 }
-namespace Dalronia.Xml.FO
-{
-    namespace Formatting
-    {
-        namespace Cursors
-        {
-            using Pages;
-
-            internal interface ICursorSource
-            {
-                ICursor GetCursor();
-            }
-
-            /// <summary>
-            /// Cursors are cloned before being advanced elsewhere, so a clone must keep its own
-            /// position for MoveNext to stay independent.
-            /// </summary>
-            internal interface ICursor
-            {
-                ICursor Clone();
-
-                /// <summary>
-                /// The four switches are positional and unnamed, so every caller must pass them in
-                /// the same order.
-                /// </summary>
-                bool MoveNext(bool option1, bool option2, bool option3, bool option4);
-
-                CursorItem Current(int index, PageContext context, FormatConfig config, Elements.FoElement element);
-            }
-        }
-    }
-}
-namespace Dalronia.Xml
-{
-    namespace Readers
-    {
-        #region Delegates
-
-        internal delegate IXmlElement ReadElementHandler(XmlContext context, System.Xml.XmlReader reader, Factory factory, IXmlElement parent, IFactoryElement owner, System.Xml.IXmlLineInfo lineInfo);
-        #endregion Delegates
-    }
-    namespace Builders
-    {
-        #region Delegates
-
-        internal delegate IXmlElement CreateElementHandler(XmlContext context, IXmlElement parent, ElementFactory factory, object state);
-        #endregion Delegates
-    }
-
-    internal interface IFactoryElement : IXmlElement
-    {
-        ElementFactory Factory { get; }
-    }
-
-    internal interface IBooleanAttribute : IFoAttribute
-    {
-        bool Value { get; }
-    }
-}
 namespace Dalronia.Core
 {
     #region Enums
@@ -879,6 +820,10 @@ namespace Zip
 {
     namespace Events
     {
+        using EntryEventArgs = System.EventArgs;
+        using ProgressEventArgs = System.EventArgs;
+        using SaveEventArgs = System.EventArgs;
+
         #region Interfaces
 
         /// <summary>
@@ -946,6 +891,8 @@ namespace Zip
 }
 namespace Zip.Archive
 {
+    using LogSource = Zip.Archive.ZipArchive;
+
     #region Enums
 
     /// <summary>
@@ -1224,6 +1171,9 @@ namespace n380D.n380E.n39D2
 }
 namespace Zip.Messages
 {
+    using ZipSender = Zip.Archive.ZipArchive;
+    using ZipEventArgs = Zip.Archive.ZipEntry;
+
     #region Delegates
 
     internal delegate void ZipMessageHandler(

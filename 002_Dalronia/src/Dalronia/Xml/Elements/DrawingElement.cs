@@ -1,9 +1,10 @@
 using Dalronia.Drawing;
-using Dalronia.Xml.n2EEB;
-using Dalronia.Xml.n2EEB.n0074;
 
 namespace Dalronia.Xml.Elements
 {
+	using IElementContext = Dalronia.Xml.QualifiedName;
+	using INodeInfo = Dalronia.Xml.IXmlNode;
+	using IElementSettings = Dalronia.Xml.XmlTree;
 	internal class DrawingElement : ElementBase
 	{
 		/// <summary>

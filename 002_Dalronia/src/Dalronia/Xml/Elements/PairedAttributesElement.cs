@@ -1,9 +1,10 @@
-using Dalronia.Xml.n2EEB;
-using Dalronia.Xml.n2EEB.n0074;
 using Dalronia.Xml.Attributes2;
 
 namespace Dalronia.Xml.Elements
 {
+	using IElementContext = Dalronia.Xml.QualifiedName;
+	using INodeInfo = Dalronia.Xml.IXmlNode;
+	using IElementSettings = Dalronia.Xml.XmlTree;
     internal class PairedAttributesElement : ElementBase
     {
         private PairedAttributesElement(IElementContext parent, INodeInfo header, IElementSettings aux)

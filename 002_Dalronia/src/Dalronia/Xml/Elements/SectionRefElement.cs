@@ -1,16 +1,13 @@
 using System.Net.Mime;
 using Dalronia.Text;
 using Dalronia.Xml;
-using Dalronia.Xml.n2EEB;
-using Dalronia.Xml.n2EEB.XPath;
 using Dalronia.Xml.Xsl;
-using Dalronia.Globalization;
 using Dalronia.Xml2PDF;
-using Dalronia.Xml2PDF.Extensibility;
-using Dalronia.Xml2PDF.Compiler;
-using Dalronia.Xml2PDF.Macros;
 
 namespace Dalronia.Xml.Elements {
+	using IElementContext = Dalronia.Xml.QualifiedName;
+	using INodeInfo = Dalronia.Xml.IXmlNode;
+	using IElementSettings = Dalronia.Xml.XmlTree;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
     internal class SectionRefElement : SectionElement {
         /// <summary>

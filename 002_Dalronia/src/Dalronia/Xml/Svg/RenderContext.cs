@@ -7,7 +7,6 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Graphics;
 using Dalronia.IO;
 using Dalronia.Publisher.Configuration;
-using Dalronia.Publisher.Formatting;
 using Dalronia.Publisher.Layout;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Text;
@@ -20,6 +19,7 @@ using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Svg
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Walks an element tree in one of four modes: Paint draws to the target, Measure grows

@@ -25,7 +25,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 		}
 
-		void ContentCursor.Skip()
+		void ContentCursor.Reset()
 		{
 			consumed = true;
 		}
@@ -44,7 +44,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			return new LayoutCursor(foElement);
 		}
 
-		public virtual bool IsPositional
+		public virtual bool IsPositioned
 		{
 			get
 			{
@@ -54,14 +54,14 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			}
 		}
 
-		public virtual bool HasMore()
+		public virtual bool HasNext()
 		{
 			// A cursor yields its element once; after it is consumed, HasMore and IsFinished
 			// report completion.
 			return !consumed;
 		}
 
-		void ContentCursor.Reset()
+		void ContentCursor.Skip()
 		{
 		}
 
@@ -75,7 +75,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			return null;
 		}
 
-		public virtual AlignmentContext ResolveParent(AlignmentContext parent, LayoutState layout)
+		public virtual AlignmentContext CreateBox(AlignmentContext parent, LayoutState layout)
 		{
 			return element.CreateBox(parent, layout);
 		}

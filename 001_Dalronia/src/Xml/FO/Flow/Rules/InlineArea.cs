@@ -1,3 +1,4 @@
+using EnumAttribute = Dalronia.Xml.FO.IAttributeValue;
 using KeywordAttribute = Dalronia.Xml.IStringAttribute;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
@@ -637,7 +638,7 @@ public Position(Dalronia.Xml.FO.Formatting.Elements.FoElement source)
 anchorElement = source;
 }
 
-public override AlignmentContext ResolvePosition(AlignmentContext parentArea, LayoutState state)
+public override AlignmentContext CreateBox(AlignmentContext parentArea, LayoutState state)
 {
 // A footnote with no inline child still gets an Anchor, so its position in the flow is kept.
 if (ContentElement == null)

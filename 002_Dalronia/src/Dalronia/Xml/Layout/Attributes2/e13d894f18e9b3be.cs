@@ -3,11 +3,11 @@ using Dalronia.Collections;
 using Dalronia.Drawing;
 using Dalronia.Xml2PDF;
 using Dalronia.Xml.Attributes;
-using Dalronia.Xml.Schemes;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	internal class AspectRatioProperty : StyleAttributeBase

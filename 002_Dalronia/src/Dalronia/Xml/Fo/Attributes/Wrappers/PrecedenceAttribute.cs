@@ -6,6 +6,7 @@ using Dalronia.Xml.Layout.Attributes;
 
 namespace Dalronia.Xml.Fo.Attributes.Wrappers
 {
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
 	/// <summary>
@@ -31,14 +32,14 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 				ReportInvalidValue(data, context, line, tree);
 				return;
 			}
-			ApplyTo(context);
+			ApplyFlags(context);
 		}
 
 		/// <summary>
 		/// This delegates entirely to source, so whatever source.ApplyTo changes on the node also
 		/// happens when this attribute applies.
 		/// </summary>
-		public override void ApplyTo(IXmlNode context)
+		public override void ApplyFlags(IXmlNode context)
 		{
 			source.ApplyTo(context);
 		}
