@@ -63,6 +63,13 @@ namespace Dalronia.Drawing.Document.AltXml {
                 return false;
             }
         }
+        /// <summary>
+        /// An ALT document has no preview (SupportsPreview is false), so the image registry gets
+        /// no image from this format and asks the next one.
+        /// </summary>
+        public Image CreateThumbnail(Core.Source source, DocumentContext document) {
+            return null;
+        }
         public System.Collections.IDictionary Metadata {
             get {
                 return null;
