@@ -23,7 +23,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             // Formatting must finish before the page is added, because InitializePage sizes the
             // page from root.Width and root.Height.
             root.Format(fontProvider);
-            n0108.Add(new Page(this, 0));
+            pages.Add(new Page(this, 0));
         }
 
         protected override void InitializePage(out Dalronia.Drawing.Document.Page2 destination, out Rectangle2 bounds, out Dalronia.Drawing.AffineMatrix transform, out Dalronia.Drawing.Document.OutlineLevel level,

@@ -23,7 +23,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			renderer.BaseURI = source.n0B32;
 			// There is always exactly one page, at index 0.
 			Page firstPage = new Page(this, 0);
-			n0108.Add(firstPage);
+			pages.Add(firstPage);
 		}
 		protected override void InitializePage(out Page2 destination, out Rectangle2 bounds, out AffineMatrix transform, out OutlineLevel level, out IVisibilityRule visibilityRule, Page page)
 		{

@@ -229,7 +229,7 @@ namespace Dalronia.SVG {
             }
             ElementRenderer renderer = new ElementRenderer(this.element, mask, output.CurrentDocument.Parent.Document, bounds, transform, this.baseURI);
 
-            output.CurrentDocument.DrawImage(new Dalronia.Drawing.Images.ImagePlacement(renderer.DocumentPage, viewport));
+            output.CurrentDocument.SetImage(new Dalronia.Drawing.Images.ImagePlacement(renderer.DocumentPage, viewport));
         }
 
         private void ApplyMaskReference(string maskId, Dalronia.Core.Rectangle2 bounds) {
