@@ -15,12 +15,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		private SvgRenderer renderer;
 		public SvgImage(DocumentContext context, Dalronia.Core.Source source): base(context, source)
 		{
-			document = new SvgElement(source.n093C(
+			document = new SvgElement(source.CreateReader(
 				new SvgXmlResolver(), new System.Security.Policy.Evidence(), context.Log), 
-				context.n0007.GetChild("svg") as SvgOptions, 
+				context.Defaults.GetChild("svg") as SvgOptions, 
 				context.Log);
 			renderer = new SvgRenderer(document, context.Log, context.Resources);
-			renderer.BaseURI = source.n0B32;
+			renderer.BaseURI = source.BaseUri;
 			// There is always exactly one page, at index 0.
 			Page firstPage = new Page(this, 0);
 			pages.Add(firstPage);
