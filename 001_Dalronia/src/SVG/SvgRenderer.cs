@@ -1255,9 +1255,9 @@ namespace Dalronia.SVG {
             Dalronia.Core.Source input = baseURI == null ? null : Dalronia.Core.Source.Parse(baseURI.ToString(), null, 0, 0);
             input = Dalronia.Core.Source.Parse(import.Source, input, 0, 0);
 
-            input.Open(null);
+            input.OpenStream(null);
 
-            SvgElement imported = new SvgElement(input.Open(null), this.options, this.element.Log);
+            SvgElement imported = new SvgElement(input.OpenStream(null), this.options, this.element.Log);
 
             Hashtable symbols = imported.GetIds();
             if (symbols == null) return;
