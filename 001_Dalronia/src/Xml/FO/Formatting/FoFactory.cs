@@ -1,4 +1,5 @@
-using n1B74Attribute = Dalronia.Xml.IAttributeValue;
+using ContentNode = Dalronia.Xml.IDocumentElement;
+using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using ElementName = Dalronia.Xml.PropertyName;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;
 using System;

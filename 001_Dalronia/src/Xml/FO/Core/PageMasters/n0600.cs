@@ -1,4 +1,6 @@
-using FoAttribute = Dalronia.Xml.IAttributeValue;
+using LayoutConfig = Dalronia.Xml.FO.Formatting.FoOptions;
+using MasterReference = Dalronia.Xml.INamedAttribute;
+using FoAttribute = Dalronia.Xml.FO.IAttributeValue;
 using SourceInfo = Dalronia.Xml.FO.ErrorLocation;
 namespace Dalronia.Xml.FO.Core.PageMasters {
 using System;

@@ -1,5 +1,5 @@
 using Dalronia.Xml;
-using Tag = Tag;
+using Tag = Dalronia.Tag;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public ColumnCountAttribute(Tag attributeTag, Tag elementTag)
 			: base(attributeTag, elementTag)
 		{
-			defaultValue = new Dalronia.Xml.Attributes.LengthValue(1.0);
+			defaultValue = new Dalronia.Xml.Attributes.NumberAttribute(1.0);
 		}
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
