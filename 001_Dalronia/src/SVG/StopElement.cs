@@ -1,5 +1,4 @@
 namespace Dalronia.SVG {
-    using NumberAttribute = Dalronia.Xml.LengthAttribute;
     using System.Xml.XPath;
     using System.Collections;
 
@@ -30,7 +29,7 @@ namespace Dalronia.SVG {
         private System.Collections.ArrayList animateColors;
 
         /// <summary> Element transition offset attribute</summary>
-        private NumberAttribute offsetAttribute;
+        private Dalronia.Xml.LengthAttribute offsetAttribute;
 
         /// <summary> Attribute transition offset as Real</summary>
         private double offset;
@@ -77,7 +76,7 @@ namespace Dalronia.SVG {
                         case "offset": {
                                 // Both plain numbers and percentages are accepted; a percentage is
                                 // scaled to a fraction.
-                                offsetAttribute = new NumberAttribute(Document, value);
+                                offsetAttribute = new Dalronia.Xml.LengthAttribute(Document, value);
                                 offset = offsetAttribute.Value;
                                 if (offsetAttribute.HasPercent) {
                                     // Example: offset="50%" gives 50 / 100 = 0.5, while
@@ -237,7 +236,7 @@ namespace Dalronia.SVG {
         /// <summary>
         /// exemplar of Offset attribute
         /// </summary> 
-        public NumberAttribute GetOffsetAttribute() {
+        public Dalronia.Xml.LengthAttribute GetOffsetAttribute() {
             return offsetAttribute;
         }
 
@@ -279,7 +278,7 @@ namespace Dalronia.SVG {
             animateColors = new System.Collections.ArrayList();
 
             //Element transition offset attribute
-            offsetAttribute = new NumberAttribute(Document);
+            offsetAttribute = new Dalronia.Xml.LengthAttribute(Document);
 
             //Attribute transition offset as Real
             offset = 0.0;
