@@ -102,14 +102,9 @@ namespace Ui.Rendering {
         /// Screen color depth in bits
         /// </summary>
         public static int ColorDepth() {            
-            // The screen device context is taken with a null window and released right after, so
-            // every call pairs GetDC with ReleaseDC.
-            System.IntPtr hdc = n006D.n006E.Win32.NativeMethods.GetDC(System.IntPtr.Zero);
-            int planes = n006D.n006E.Win32.GdiNative.GetDeviceCaps(hdc, 14);
-            int bitsPerPixel = n006D.n006E.Win32.GdiNative.GetDeviceCaps(hdc, 12);
-            n006D.n006E.Win32.NativeMethods.ReleaseDC(System.IntPtr.Zero, hdc);
-            // Depth is planes times bits per pixel; one plane at 32 bits gives 32.
-            return planes * bitsPerPixel;
+            // Asked through Windows Forms rather than the screen device context, so it also
+            // answers where there is no Win32 GDI (Mono).
+            return System.Windows.Forms.Screen.PrimaryScreen.BitsPerPixel;
         }
 
 

@@ -2,16 +2,14 @@ namespace Ui.Rendering
 {
     /// <summary>
     /// Look a control is painted in. MenuItem and IDE2005 take their colours from the theme cache
-    /// (see ColorScheme); the Office 2007 styles use their own fixed palettes.
+    /// (see ColorScheme); the Office 2007 styles use their own fixed palettes. The values index
+    /// the TabControl's per-style metrics rows (six rows), so there are six of them.
     /// </summary>
     public enum VisualStyle
     {
         MenuItem,
-        IDE2005,
-        Plain,
-        Standard,
         Button2,
-        Office2003,
+        IDE2005,
         Office2007Blue,
         Office2007Silver,
         Office2007Black,
