@@ -4,6 +4,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml
 {
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	internal class XmlElementNode : IXmlNode, IXmlLineInfo

@@ -12,6 +12,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Elements
 {
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Element node that also produces generated content: ::before and ::after pseudo-elements,

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Formatting
 {
+	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;

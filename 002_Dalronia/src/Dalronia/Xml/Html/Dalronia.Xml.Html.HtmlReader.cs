@@ -10,6 +10,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Xml.Html
 {
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using HtmlNode = Dalronia.Xml.IXmlNode;
 	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeValue = Dalronia.Xml.IAttribute;

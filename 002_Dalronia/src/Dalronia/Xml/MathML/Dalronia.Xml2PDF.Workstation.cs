@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.MathML {
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using NodeStyle = Dalronia.Xml.XmlTree;
 	using Node = Dalronia.Xml.IXmlNode;

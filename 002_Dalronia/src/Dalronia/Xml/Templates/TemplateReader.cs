@@ -4,6 +4,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Templates
 {
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	class TemplateReader
 	{

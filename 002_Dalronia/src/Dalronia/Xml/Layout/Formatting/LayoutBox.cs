@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using FoElement = Dalronia.Xml.IXmlNode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using System.Collections.Generic;
