@@ -7,7 +7,7 @@ namespace Dalronia.MathML
 	/// Font size is either one of nine keywords or a measure parsed by the base class. Keywords are
 	/// tested in order, and the first match wins.
 	/// </summary>
-	internal class FontSizeAttribute:Dalronia.Xml.MeasureAttribute
+	internal class FontSizeAttribute:Dalronia.Xml.LengthAttribute
 	{
 		private bool xxSmall;
 		private bool xSmall;
@@ -39,7 +39,7 @@ namespace Dalronia.MathML
 				// With no value and no attribute name, the size defaults to medium.
 				if(attributeName==null || attributeName.Length==0)
 				{
-					SetDefault();
+					InitDefaults();
 					return ;
 				}
 
@@ -123,8 +123,8 @@ namespace Dalronia.MathML
 		/// </summary>
 		public void SetValue(double size)
 		{
-			measure=size;
-			unit=7;
+			NumericValue=size;
+			Unit=7;
 		}
 
 		public bool XxSmall
@@ -211,7 +211,7 @@ namespace Dalronia.MathML
 			}
 		}
 		
-		protected override void SetDefault()
+		protected override void InitDefaults()
 		{
 			xxSmall=false;
 			xSmall=false;

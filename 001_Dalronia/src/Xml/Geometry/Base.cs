@@ -128,7 +128,9 @@ namespace Dalronia.Xml.FO
     {
         namespace Cursors
         {
-            using Pages;
+            using CursorItem = Dalronia.Xml.FO.Core.PageMasters.PageLayout;
+            using PageContext = Dalronia.Xml.FO.Borders.FlowBox;
+            using FormatConfig = Dalronia.Xml.FO.Formatting.FoOptions;
 
             internal interface ICursorSource
             {
@@ -156,6 +158,11 @@ namespace Dalronia.Xml.FO
 }
 namespace Dalronia.Xml
 {
+    using XmlContext = Dalronia.Xml.PropertyName;
+    using Factory = Dalronia.Xml.n00D4.Factory;
+    using ElementFactory = Dalronia.Xml.Parsing.IParserContext;
+    using IFoAttribute = Dalronia.Xml.FO.IAttributeValue;
+
     namespace Readers
     {
         #region Delegates
@@ -176,7 +183,7 @@ namespace Dalronia.Xml
         ElementFactory Factory { get; }
     }
 
-    internal interface IBooleanAttribute : IFoAttribute
+    internal interface IFactoryBooleanAttribute : IFoAttribute
     {
         bool Value { get; }
     }
@@ -879,6 +886,10 @@ namespace Zip
 {
     namespace Events
     {
+        using EntryEventArgs = System.EventArgs;
+        using ProgressEventArgs = System.EventArgs;
+        using SaveEventArgs = System.EventArgs;
+
         #region Interfaces
 
         /// <summary>
@@ -946,6 +957,8 @@ namespace Zip
 }
 namespace Zip.Archive
 {
+    using LogSource = Zip.Archive.ZipArchive;
+
     #region Enums
 
     /// <summary>
@@ -1224,6 +1237,9 @@ namespace n380D.n380E.n39D2
 }
 namespace Zip.Messages
 {
+    using ZipSender = Zip.Archive.ZipArchive;
+    using ZipEventArgs = Zip.Archive.ZipEntry;
+
     #region Delegates
 
     internal delegate void ZipMessageHandler(

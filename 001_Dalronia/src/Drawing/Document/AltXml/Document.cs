@@ -407,9 +407,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			this.resources = new ResourceCache();
 			this.config = context.Config.GetChild( "alt-output" ) as AltOutputSettings;
-			context.SubsetFonts = this.config.EmbedSystemFonts && this.config.MakeFontSubsets;
-			context.EmbedFonts = this.config.EmbedSystemFonts;
-			this.FontCatalog.Filter += new NodePredicate( ShouldInclude );
+			context.AllowOverflow = this.config.EmbedSystemFonts && this.config.MakeFontSubsets;
+			context.ClipToPage = this.config.EmbedSystemFonts;
+			this.Resources.FontRequested += new NodePredicate( ShouldInclude );
 		}
 
 		#endregion 
@@ -469,7 +469,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public override PageBase AddPage( Rectangle2 rect )
 		{
 			AltPage res = new AltPage( this, Pages.Count, rect, resources );
-			this.Pages.Add( res );
+			this.pageList.Add( res );
 			return res;
 		}
 
@@ -518,7 +518,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		System.Collections.IList IDocumentNode.Items
 		{
-			get { return Pages; }
+			get { return pageList; }
 		}
 
 		public System.Collections.IDictionary Properties
@@ -557,7 +557,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public AltLayer( AltDocument document, Rectangle2 rect, ResourceCache resources ) : base( document, rect )
 		{
 			this.resources = resources;
-			this.RootWriter = this[new OutlineLevel()];
+			this.Writer = this[new OutlineLevel()];
 		}
 
 		protected override ContentWriter CreateLevel( OutlineLevel level )
@@ -574,25 +574,25 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		public override void AddPosition( Page2 global, Rectangle2 position, OutlineLevel level )
 		{
-			AffineMatrix m = this.RootWriter.State.Matrix.Clone();
+			AffineMatrix m = this.Writer.State.Transform.Clone();
 			m.Multiply( AffineMatrix.FromRectangles( global.Bounds, position ) );
 
 			PageVisit pos = new PageVisit(
 				this,
 				m,
-				this.RootWriter.Level,
-				(System.Collections.Stack) LevelStack.Clone() );
+				this.Writer.Level,
+				(System.Collections.Stack) stateStack.Clone() );
 
 			global.Positions.Add( pos );
-			Visits.Add( pos );
+			entries.Add( pos );
 
 			AltLayer src = global as AltLayer;
 
 			if( null != src )
 			{
-				foreach( AltGraphicsRecorder val in src.States )
+				foreach( AltGraphicsRecorder val in src.LevelValues )
 				{
-					AltGraphicsRecorder original = (AltGraphicsRecorder) this[Page2.GetLevel( val, level )];
+					AltGraphicsRecorder original = (AltGraphicsRecorder) this[ResolveLevel( val, level )];
 					original.Begin();
 					original.AddMarker( val, position );
 					original.End();
@@ -651,49 +651,49 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			return this;
 		}
 
-		public override ContentWriter CurveTo( double x1, double y1, double x2, double y2 )
+		public override ContentWriter DrawLine( double x1, double y1, double x2, double y2 )
 		{
 			pd.AddArc( x1, y1, x2, y2 );
 			return this;
 		}
 
-		public override ContentWriter CurveTo( Point2D p, Point2D o )
+		public override ContentWriter DrawLine( Point2D p, Point2D o )
 		{
 			pd.AddArc( p.X, p.Y, o.X, o.Y );
 			return this;
 		}
 
-		public override ContentWriter CurveTo( Dalronia.Core.Point p, Dalronia.Core.Point o )
+		public override ContentWriter DrawLine( Dalronia.Core.Point p, Dalronia.Core.Point o )
 		{
 			pd.AddArc( p.X, p.Y, o.X, o.Y );
 			return this;
 		}
 
-		public override ContentWriter PolyTo( params double[] values )
+		public override ContentWriter PolyLine( params double[] values )
 		{
 			pd.AddPolyline( values );
 			return this;
 		}
 
 		/// <summary>
-		/// QuadTo puts a rectangle into the path.
+		/// AddRectangle puts a rectangle into the path.
 		/// </summary>
-		public override ContentWriter QuadTo( double x, double y, double width, double height )
+		public override ContentWriter AddRectangle( double x, double y, double width, double height )
 		{
 			pd.AddRect( x, y, width, height );
 			return this;
 		}
 
-		public override ContentWriter BezierTo( double x1, double y1, double x2, double y2, double x3, double y3 )
+		public override ContentWriter CurveTo( double x1, double y1, double x2, double y2, double x3, double y3 )
 		{
 			pd.AddCurve( x1, y1, x2, y2, x3, y3 );
 			return this;
 		}
 
 		/// <summary>
-		/// AddRectangle puts an ellipse into the path.
+		/// AddEllipse puts an ellipse into the path.
 		/// </summary>
-		public override ContentWriter AddRectangle( double x, double y, double width, double height )
+		public override ContentWriter AddEllipse( double x, double y, double width, double height )
 		{
 			pd.AddEllipse( x, y, width, height );
 			return this;
@@ -715,11 +715,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// Path-only modes add nothing here: only bits in PageFlags.All turn the pending path into
 		/// a PathShape in the current group.
 		/// </summary>
-		public override ContentWriter DrawPath( PageFlags mode )
+		public override ContentWriter PaintPath( PageFlags mode )
 		{
 			if( (mode & PageFlags.All) != 0 )
 			{
-				PathShape g = PathShape.Create( Bounds, pd, mode, resources );
+				PathShape g = PathShape.Create( State, pd, mode, resources );
 				if( null != g ) currentGroup.items.Add( g );
 			}
 			if( (mode & PageFlags.Framed) != 0 )
@@ -799,7 +799,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// Each paint opens its own group carrying the resolved soft mask. ResetPaint relies on
 		/// FlagPaint to find and close it.
 		/// </summary>
-		public override ContentWriter SetPaint( IVisibilityRule color )
+		public override ContentWriter BeginOptionalContent( IVisibilityRule color )
 		{
 			ShapeGroup cg = new ShapeGroup();
 			cg.softMask = resources[color];
@@ -807,7 +807,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			currentGroup.items.Add( cg );
 			stack.Push( currentGroup );
 			currentGroup = cg;
-			return base.SetPaint( color );
+			return base.BeginOptionalContent( color );
 		}
 
 		/// <summary>
@@ -815,14 +815,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// group becomes current again. Any groups nested inside it, such as transforms, are left
 		/// behind as well.
 		/// </summary>
-		public override ContentWriter ResetPaint( IVisibilityRule color )
+		public override ContentWriter EndOptionalContent( IVisibilityRule color )
 		{
 			while( (currentGroup.flags & FlagPaint) == 0 )
 			{
 				currentGroup = stack.Pop() as ShapeGroup;
 			}
 			currentGroup = stack.Pop() as ShapeGroup;
-			return base.ResetPaint( color );
+			return base.EndOptionalContent( color );
 		}
 
 		/// <summary>
@@ -830,7 +830,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// with no matrix takes the matrix directly; any other group gets a new child group
 		/// instead, so a matrix or flag already set is never replaced.
 		/// </summary>
-		public override ContentWriter SetTransform( AffineMatrix matrix )
+		public override ContentWriter ConcatMatrix( AffineMatrix matrix )
 		{
 			if( matrix.IsIdentity ) return this;
 			if( currentGroup.matrix != null ||
@@ -843,7 +843,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 			currentGroup.matrix = matrix;
 			currentGroup.flags |= FlagTransform;
-			return base.SetTransform( matrix );
+			return base.ConcatMatrix( matrix );
 		}
 
 		public override ContentWriter DrawImage( System.Drawing.Image image, Rectangle2 rect )
@@ -864,16 +864,16 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			currentGroup.items = list;
 		}
 
-		public override ContentWriter DrawText( string v )
+		public override ContentWriter ShowText( string v )
 		{
-			TextShape g = TextShape.Create( Bounds, resources, v );
+			TextShape g = TextShape.Create( State, resources, v );
 			if( null != g ) currentGroup.items.Add( g );
 			return this;
 		}
 
-		public override ContentWriter DrawText( System.Collections.ArrayList widths, System.Collections.ArrayList chars )
+		public override ContentWriter ShowText( System.Collections.ArrayList widths, System.Collections.ArrayList chars )
 		{
-			TextShape g = TextShape.Create( Bounds, resources, chars, widths );
+			TextShape g = TextShape.Create( State, resources, chars, widths );
 			if( null != g ) currentGroup.items.Add( g );
 			return this;
 		}
@@ -980,7 +980,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			base( document, pageNr, rect )
 		{
 			this.resources = resources;
-			this.RootWriter = this[new OutlineLevel()];
+			this.Writer = this[new OutlineLevel()];
 		}
 
 		protected override ContentWriter CreateLevel( OutlineLevel level )
@@ -995,25 +995,25 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		public override void AddPosition( Page2 global, Rectangle2 position, OutlineLevel level )
 		{
-			AffineMatrix m = this.RootWriter.State.Matrix.Clone();
+			AffineMatrix m = this.Writer.State.Transform.Clone();
 			m.Multiply( AffineMatrix.FromRectangles( global.Bounds, position ) );
 
 			PageVisit pos = new PageVisit(
 				this,
 				m,
-				this.RootWriter.Level,
-				(System.Collections.Stack) LevelStack.Clone() );
+				this.Writer.Level,
+				(System.Collections.Stack) stateStack.Clone() );
 
 			global.Positions.Add( pos );
-			Visits.Add( pos );
+			entries.Add( pos );
 
 			AltLayer src = global as AltLayer;
 
 			if( null != src )
 			{
-				foreach( AltGraphicsRecorder val in src.States )
+				foreach( AltGraphicsRecorder val in src.LevelValues )
 				{
-					AltGraphicsRecorder original = (AltGraphicsRecorder) this[Page2.GetLevel( val, level )];
+					AltGraphicsRecorder original = (AltGraphicsRecorder) this[ResolveLevel( val, level )];
 					original.Begin();
 					original.AddMarker( val, position );
 					original.End();
@@ -1027,7 +1027,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public IDocumentNode Node
 		{
-			get { return Owner as IDocumentNode; }
+			get { return Document.DefaultPlacedDoc; }
 		}
 
 		public Page2 Renderer
@@ -1057,7 +1057,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		public int ZOrder
 		{
-			get { return Index; }
+			get { return PageNumber; }
 		}
 
 		public bool ApplyChange( bool apply )
