@@ -66,11 +66,11 @@ namespace Dalronia.Xml
 		{
 			return this.localName.ToString();
 		}
-		public virtual AttributeBase GetAttribute(IXmlNode node)
+		public virtual AttributeBase GetEffectiveValue(IXmlNode node)
 		{
 			return node.Attributes.Get(this.localName, this.namespaceTag);
 		}
-		public virtual AttributeBase GetAttribute(IXmlNode node, AttributeBase defaultValue)
+		public virtual AttributeBase GetEffectiveValue(IXmlNode node, AttributeBase defaultValue)
 		{
 			return node.Attributes.Get(this.localName, this.namespaceTag);
 		}

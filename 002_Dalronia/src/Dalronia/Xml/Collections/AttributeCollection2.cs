@@ -154,7 +154,7 @@ namespace Dalronia.Xml.Collections
 		{
 			// Reads go through the factory's computed value, which can differ from the stored
 			// entry; use Get for the raw stored value.
-			get { return tag.GetComputedValue( element ); }
+			get { return tag.GetEffectiveValue( element ); }
 
 			set
 			{

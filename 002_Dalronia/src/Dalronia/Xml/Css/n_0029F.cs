@@ -6,6 +6,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Css
 {
+	using Rule = Dalronia.Xml.Styles.NodeDescriptor;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>

@@ -12,6 +12,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Elements
 {
+	using Rule = Dalronia.Xml.Styles.NodeDescriptor;
 	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
     /// <summary>

@@ -95,14 +95,14 @@ namespace Dalronia.Xml.Formatting
                 result.Alignment=Dalronia.Formatting.Layout.CellLayout.Alignment2.Fill;
                 // Pattern 2 draws a rule, so it has fixed height and a border style, width and
                 // colour; patterns 3 and 4 take their height from the content.
-                int pattern=builder.names.LeaderPattern.GetComputedValue(Content2).Type;
+                int pattern=builder.names.LeaderPattern.GetEffectiveValue(Content2).Type;
                 switch(pattern){
                     case 3:
                         result.HeightMode=Dalronia.Formatting.Layout.CellLayout.HeightMode.Content;
                         break;
                     case 2:
                         result.HeightMode=Dalronia.Formatting.Layout.CellLayout.HeightMode.Fixed;
-                        int ruleStyle=builder.names.RuleStyle.GetComputedValue(Content2).Type;
+                        int ruleStyle=builder.names.RuleStyle.GetEffectiveValue(Content2).Type;
                         switch(ruleStyle){
                             case 3:
                                 result.BorderStyle=Dalronia.Formatting.BorderStyle.Dashed;
@@ -126,7 +126,7 @@ namespace Dalronia.Xml.Formatting
                                 result.BorderStyle=Dalronia.Formatting.BorderStyle.Solid;
                                 break;
                         }
-                        attribute=builder.names.RuleThickness.GetComputedValue(Content2);
+                        attribute=builder.names.RuleThickness.GetEffectiveValue(Content2);
                         double thickness = ((Dalronia.Xml.Attributes.MeasureAttribute)attribute).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                         // A negative rule thickness falls back to a width of 1.
                         if (thickness>=0.0){
@@ -134,7 +134,7 @@ namespace Dalronia.Xml.Formatting
                         } else {                            
                             result.BorderWidth=1.0;
                         }
-                        Dalronia.Xml.Attributes.ColorAttribute color=builder.names.Color.GetComputedValue(Content2) as Dalronia.Xml.Attributes.ColorAttribute;
+                        Dalronia.Xml.Attributes.ColorAttribute color=builder.names.Color.GetEffectiveValue(Content2) as Dalronia.Xml.Attributes.ColorAttribute;
                         if (color!=null){
                             result.BorderColor=color.Color;
                         } else {
@@ -149,7 +149,7 @@ namespace Dalronia.Xml.Formatting
                 }
                 // A pattern width of type 1 or an absent one gives NaN spacing; a measure is
                 // resolved, and any other type throws.
-                attribute=builder.names.LeaderPatternWidth.GetComputedValue(Content2);
+                attribute=builder.names.LeaderPatternWidth.GetEffectiveValue(Content2);
                 if (attribute != null){
                     switch(attribute.Type){
                         case 1:
@@ -178,7 +178,7 @@ namespace Dalronia.Xml.Formatting
                 foreach(KeyValuePair<AttributeFactory, CssAttribute> entry in element.Attributes){
                     switch(entry.Key.Code){
                         case 423:
-                            attribute = entry.Key.GetComputedValue(Content2, entry.Value);
+                            attribute = entry.Key.GetEffectiveValue(Content2, entry.Value);
                             if (attribute != null){
                                 value = ((Dalronia.Xml.Attributes.MeasureAttribute)attribute).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, 0xB00);
                                 if (!Double.IsNaN(value)){
@@ -187,7 +187,7 @@ namespace Dalronia.Xml.Formatting
                             }
                             break;
                         case 425:
-                            attribute = entry.Key.GetComputedValue(Content2, entry.Value);
+                            attribute = entry.Key.GetEffectiveValue(Content2, entry.Value);
                             if (attribute != null){
                                 value = ((Dalronia.Xml.Attributes.MeasureAttribute)attribute).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, 0xB00);
                                 if (!Double.IsNaN(value)){
@@ -196,7 +196,7 @@ namespace Dalronia.Xml.Formatting
                             }
                             break;
                         case 426:
-                            attribute = entry.Key.GetComputedValue(Content2, entry.Value);
+                            attribute = entry.Key.GetEffectiveValue(Content2, entry.Value);
                             if (attribute != null){
                                 value = ((Dalronia.Xml.Attributes.MeasureAttribute)attribute).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, 0xB00);
                                 if (!Double.IsNaN(value)){
@@ -205,7 +205,7 @@ namespace Dalronia.Xml.Formatting
                             }
                             break;
                         case 424:
-                            attribute = entry.Key.GetComputedValue(Content2, entry.Value);
+                            attribute = entry.Key.GetEffectiveValue(Content2, entry.Value);
                             if (attribute != null){
                                 value = ((Dalronia.Xml.Attributes.MeasureAttribute)attribute).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, 0xB00);
                                 if (!Double.IsNaN(value)){
@@ -246,7 +246,7 @@ namespace Dalronia.Xml.Formatting
                 return null;
             }
             // Overflow values 2 and 3 clip to the content rectangle.
-            switch (Styles.Overflow.GetComputedValue(element).Type){
+            switch (Styles.Overflow.GetEffectiveValue(element).Type){
                 case 2:
                 case 3:
                     Dalronia.Drawing.Graphics.ClipPath<double> rec=new Dalronia.Drawing.Graphics.ClipPath<double>();
@@ -256,7 +256,7 @@ namespace Dalronia.Xml.Formatting
                     result.Items.Add(rec);
                     break;                    
             }
-            CssAttribute clip=Styles.Clip.GetComputedValue(element);
+            CssAttribute clip=Styles.Clip.GetEffectiveValue(element);
             if (clip.Type==-5){
                 Vector offsets=Extents.ContentValues;                    
                 Side side=Side.Top;
@@ -312,7 +312,7 @@ namespace Dalronia.Xml.Formatting
             // to text-align and turns justify into start alignment.
             if (isLast){
                 if (useLastAlign){
-                    int alignLast=Styles.TextAlignLast.GetComputedValue(OwnerElement).Type;
+                    int alignLast=Styles.TextAlignLast.GetEffectiveValue(OwnerElement).Type;
                     switch(alignLast){
                         case 2:
                         case 8:
@@ -342,7 +342,7 @@ namespace Dalronia.Xml.Formatting
                     }
                 }
             }
-            switch(Styles.TextAlign.GetComputedValue(OwnerElement).Type){
+            switch(Styles.TextAlign.GetEffectiveValue(OwnerElement).Type){
                 case 1:
                 case 7:
                     return 0;
@@ -601,7 +601,7 @@ namespace Dalronia.Xml.Formatting
         {
             Dalronia.Formatting.BorderOptions mode = base.GetBorder();
             if (mode!=null){
-                switch(Styles.ScoreSpaces.GetComputedValue(NearestContent).Type){
+                switch(Styles.ScoreSpaces.GetEffectiveValue(NearestContent).Type){
                     case 1:
                         mode.TopJoins = false;
                         mode.SuppressBottom = false;
@@ -712,7 +712,7 @@ namespace Dalronia.Xml.Formatting
             double res=0.0;
             Dalronia.Formatting.Layout.CellLayout container=state.Kind.Margins.owner as Dalronia.Formatting.Layout.CellLayout;
             if (container.Children!=null){
-                int clear=Styles.Clear.GetComputedValue(Content2).Type;
+                int clear=Styles.Clear.GetEffectiveValue(Content2).Type;
                 bool blocks;
                 Dalronia.Formatting.Layout.CellLayout line;
                 foreach(Dalronia.Formatting.Layout.CellLayout child in container.Children){
@@ -781,7 +781,7 @@ namespace Dalronia.Xml.Formatting
             }
             placement.Cell=container;
             Dalronia.Formatting.Layout.CellLayout line;
-            switch(Styles.Float.GetComputedValue(Content2).Type){
+            switch(Styles.Float.GetEffectiveValue(Content2).Type){
                 case 2:
                 case 4:
                     // The float occupies every side except the container's start side; 15 is the
@@ -851,7 +851,7 @@ namespace Dalronia.Xml.Formatting
             string name = null;
             if (Content2 != null)
             {
-                CssAttribute value = Styles.Id.GetComputedValue(Content2);
+                CssAttribute value = Styles.Id.GetEffectiveValue(Content2);
                 if (value != null)
                 {
                     name = value.ToString();
@@ -886,13 +886,13 @@ namespace Dalronia.Xml.Formatting
                 if (page != null)
                 {
                     Dalronia.Drawing.Layout.IStyled link = null;
-                    CssAttribute destination = Styles.ExternalDestination.GetComputedValue(Content2);
+                    CssAttribute destination = Styles.ExternalDestination.GetEffectiveValue(Content2);
                     if (destination != null)
                     {
                         link =
                             style.Host.Document.Links.CreateExternalLink(destination.ToString(), null, true, style);
                     }
-                    else if ((destination = Styles.InternalDestination.GetComputedValue(Content2)) != null)
+                    else if ((destination = Styles.InternalDestination.GetEffectiveValue(Content2)) != null)
                     {
                         link =
                             style.Host.Document.Links.CreateInternalLink(destination.ToString(), (Dalronia.Publisher.Layout.PageBuilder)style);
@@ -1088,7 +1088,7 @@ namespace Dalronia.Xml.Formatting
                         cell.MaxWidth=Double.NaN;
                         cell.Width=null;
                         Dalronia.Formatting.Contents.ContentElement inline=cell.Content;
-                        CssAttribute v=env.DisplayAlign.GetComputedValue(inline.SourceNode);
+                        CssAttribute v=env.DisplayAlign.GetEffectiveValue(inline.SourceNode);
                         // display-align type 1 counts as auto, and relative-align type 2 then
                         // gives justified alignment instead.
                         if (v.Type != 1){
@@ -1107,7 +1107,7 @@ namespace Dalronia.Xml.Formatting
                                     break;
                             }
                         } else {                           
-                            v=env.RelativeAlign.GetComputedValue(inline.SourceNode);
+                            v=env.RelativeAlign.GetEffectiveValue(inline.SourceNode);
                             switch(v.Type){
                                 case 2:
                                     cell.VerticalAlign=Dalronia.Formatting.Contents.ContentEdge.Justify;
@@ -1162,7 +1162,7 @@ namespace Dalronia.Xml.Formatting
             IMutableSideValues<Dalronia.Formatting.Padding> padding=((FoLayoutBuilder)style).paddings.Resolve(Content2, this, false);
             // The label column width is the provisional distance between starts plus the start
             // padding; the body gets the remaining 100% of the width.
-            double labelWidth = ((Dalronia.Xml.Attributes.MeasureAttribute)builder.names.ProvisionalDistanceBetweenStarts.GetComputedValue(Content2)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, 0xA00 | (int)Span.End)+padding[Span.Start].Length;
+            double labelWidth = ((Dalronia.Xml.Attributes.MeasureAttribute)builder.names.ProvisionalDistanceBetweenStarts.GetEffectiveValue(Content2)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, 0xA00 | (int)Span.End)+padding[Span.Start].Length;
             for(int i=0;i<table.RowNodes.Count;i++){
                 table.Rows[i]=new Dalronia.Formatting.Contents.TableContent.RowInfo(borders.Resolve(table.RowNodes[i], this, false), Double.NaN, Double.NaN);
             }
@@ -1245,22 +1245,22 @@ namespace Dalronia.Xml.Formatting
                     }
                     if (flag){
                         Vector margin = new Vector(Double.NaN, Double.NaN, Double.NaN, Double.NaN);
-                        CssAttribute leftValue=Styles.Left.GetComputedValue(Content2);
+                        CssAttribute leftValue=Styles.Left.GetEffectiveValue(Content2);
                         if (leftValue.Type==-1){
                             margin[names.Left]=((Dalronia.Xml.Attributes.MeasureAttribute)leftValue).
                                 GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, 0x701);
                         }
-                        CssAttribute bottomValue=Styles.Bottom.GetComputedValue(Content2);
+                        CssAttribute bottomValue=Styles.Bottom.GetEffectiveValue(Content2);
                         if (bottomValue.Type==-1){
                             margin[names.Bottom]=((Dalronia.Xml.Attributes.MeasureAttribute)bottomValue).
                                 GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, 0x702);
                         }
-                        CssAttribute rightValue=Styles.Right.GetComputedValue(Content2);
+                        CssAttribute rightValue=Styles.Right.GetEffectiveValue(Content2);
                         if (rightValue.Type==-1){
                             margin[names.Right]=((Dalronia.Xml.Attributes.MeasureAttribute)rightValue).
                                 GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, 0x704);
                         }
-                        CssAttribute topValue=Styles.Top.GetComputedValue(Content2);
+                        CssAttribute topValue=Styles.Top.GetEffectiveValue(Content2);
                         if (topValue.Type==-1){
                             margin[names.Top]=((Dalronia.Xml.Attributes.MeasureAttribute)topValue).
                                 GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, 0x708);
@@ -1551,7 +1551,7 @@ namespace Dalronia.Xml.Formatting
             if (element==null){ 
                 return -1;
             }
-            switch(Styles.DisplayAlign.GetComputedValue(element).Type){
+            switch(Styles.DisplayAlign.GetEffectiveValue(element).Type){
                 case 1:
                 case 2:
                     return 0;
@@ -1575,11 +1575,11 @@ namespace Dalronia.Xml.Formatting
                 int remainCount=2;
                 int pushCount=2;
                 char hyphString='-';
-                if (names.Hyphenate.GetComputedValue(Content2).Type==2){
+                if (names.Hyphenate.GetEffectiveValue(Content2).Type==2){
                     cultureInfo=Content2.Run.Group;
-                    remainCount=((Dalronia.Xml.Attributes.IntegerValue)names.HyphenationRemainCharacterCount.GetComputedValue(Content2)).Value;
-                    pushCount=((Dalronia.Xml.Attributes.IntegerValue)names.HyphenationPushCharacterCount.GetComputedValue(Content2)).Value;
-                    CssAttribute character=names.HyphenationCharacter.GetComputedValue(Content2);
+                    remainCount=((Dalronia.Xml.Attributes.IntegerValue)names.HyphenationRemainCharacterCount.GetEffectiveValue(Content2)).Value;
+                    pushCount=((Dalronia.Xml.Attributes.IntegerValue)names.HyphenationPushCharacterCount.GetEffectiveValue(Content2)).Value;
+                    CssAttribute character=names.HyphenationCharacter.GetEffectiveValue(Content2);
                     if (character!=null && character.Type==-2){
                         hyphString=character.ToString()[0];
                     }
@@ -1701,7 +1701,7 @@ namespace Dalronia.Xml.Formatting
             bool setMinimum, bool setOptimum, bool setMaximum, int priority, Side side
         )
         {
-            CssAttribute att=entry.Key.GetComputedValue(element, entry.Value);
+            CssAttribute att=entry.Key.GetEffectiveValue(element, entry.Value);
             if (att!=null){
                 switch(att.Type){
                     case 2:
@@ -1721,7 +1721,7 @@ namespace Dalronia.Xml.Formatting
             Dalronia.Xml.Document.Elements.FoElement element= 
                 Content2 == null ? null : Content2.SourceNode as Dalronia.Xml.Document.Elements.FoElement;
             if (element!=null){
-                CssAttribute z=Styles.ZIndex.GetComputedValue(element);
+                CssAttribute z=Styles.ZIndex.GetEffectiveValue(element);
                 switch(z.Type){
                     case -3:
                         return IResourceSet.Create(((Dalronia.Xml.Attributes.IntegerValue) z).Value);
@@ -1779,7 +1779,7 @@ namespace Dalronia.Xml.Formatting
 
         private void ApplyOffset(IXmlNode node, Vector reference, KeyValuePair<AttributeFactory, CssAttribute> entry, Vector offsets, Side side)
         {
-            CssAttribute att=entry.Key.GetComputedValue(node, entry.Value);
+            CssAttribute att=entry.Key.GetEffectiveValue(node, entry.Value);
             if (att.Type==-1){
                 offsets[side]=((Dalronia.Xml.Attributes.MeasureAttribute) att).GetLength(
                     Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, reference.ValueAt(side));
@@ -1789,7 +1789,7 @@ namespace Dalronia.Xml.Formatting
         /// <inheritdoc/>
         protected override double GetLeadingSpace()
         {            
-            CssAttribute textIndent=Styles.TextIndent.GetComputedValue(OwnerElement);
+            CssAttribute textIndent=Styles.TextIndent.GetEffectiveValue(OwnerElement);
             if (textIndent!=null){
                 // A NaN text-indent is treated as no indent.
                 double indent=((Dalronia.Xml.Attributes.MeasureAttribute) textIndent).GetLength(

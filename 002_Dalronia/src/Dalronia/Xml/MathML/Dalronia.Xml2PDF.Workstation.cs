@@ -449,7 +449,7 @@ namespace Dalronia.Xml.Svg.Attributes {
         /// 120% for another. Every other case falls back to the fixed default. A value set
         /// explicitly on the node always wins.
         /// </summary>
-        public override AttributeValue GetAttribute(Node node) {
+        public override AttributeValue GetEffectiveValue(Node node) {
             AttributeValue value = node.Attributes.Get(this);
             if (value == null) {
                 if (LocalName.Id == 5996 || LocalName.Id == 2486) {
@@ -477,7 +477,7 @@ namespace Dalronia.Xml.Svg.Attributes {
         /// value is present. If the callback also returns null, the static default is used, so the
         /// result is null only when that default is null.
         /// </summary>
-        public override AttributeValue GetAttribute(Node node) {
+        public override AttributeValue GetEffectiveValue(Node node) {
             AttributeValue value = node.Attributes.Get(this);
             if (value == null && node is Dalronia.Xml.Svg.Elements.StyledElement) {
                 value = computeDefault(node, this);

@@ -113,7 +113,7 @@ namespace Dalronia.Xml.Core.Attributes
             ReportInvalidValue(text, element, lineInfo, errors);
         }
 
-        public override AttributeValue GetAttribute(ElementScope element)
+        public override AttributeValue GetEffectiveValue(ElementScope element)
         {
             AttributeValue a =
                 element.Attributes.Get(this);

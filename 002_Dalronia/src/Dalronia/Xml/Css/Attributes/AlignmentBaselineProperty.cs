@@ -72,7 +72,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// Otherwise an explicit value wins. Failing that, attribute 5908 is used only when its
 		/// Type is -1.
 		/// </summary>
-		public override ValueAttribute GetAttribute(IXmlNode node)
+		public override ValueAttribute GetEffectiveValue(IXmlNode node)
 		{
 			if (node == null || (node.Depth & 0x80) == 0) return DefaultValue2;
 			ValueAttribute value = node.Attributes.Get(this);
@@ -141,7 +141,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// If there is no explicit value, the Type of attribute 5908 is mapped to a baseline
 		/// keyword. For example, Type 9 gives central. Unlisted types fall to baseline.
 		/// </summary>
-		public override ValueAttribute GetAttribute(IXmlNode node)
+		public override ValueAttribute GetEffectiveValue(IXmlNode node)
 		{
 			if (node == null || (node.Depth & 0x80) == 0) return DefaultValue2;
 			ValueAttribute value = node.Attributes.Get(this);
@@ -189,7 +189,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// Type 0 means inherit. The loop climbs through node.Document until it finds a non-inherit
 		/// value, or returns the default once the chain ends.
 		/// </summary>
-		public override ValueAttribute GetAttribute(IXmlNode node)
+		public override ValueAttribute GetEffectiveValue(IXmlNode node)
 		{
 		    if (node == null || (node.Depth & 0x80) == 0) return DefaultValue2;
 		    ValueAttribute value = node.Attributes.Get(this);

@@ -38,7 +38,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// tighter than ||, it climbs when the value is "inherit", or when no value is set and the
 		/// property is inherited. If the chain ends, it falls back to black.
 		/// </summary>
-		public override ValueAttribute GetAttribute(IXmlNode node)
+		public override ValueAttribute GetEffectiveValue(IXmlNode node)
 		{
 			while (node != null)
 			{

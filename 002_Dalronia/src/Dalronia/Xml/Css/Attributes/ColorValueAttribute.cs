@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// Walks forward through NextSibling while the value is "inherit", or is absent and the
         /// property is Inherited. Black is used if the walk ends without a concrete value.
         /// </summary>
-        public override AttributeValue GetAttribute(IXmlNode node)
+        public override AttributeValue GetEffectiveValue(IXmlNode node)
         {
             do
             {

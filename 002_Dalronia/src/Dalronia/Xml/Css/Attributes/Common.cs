@@ -244,7 +244,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// node where it was found. Any other value is returned as is. DefaultValue is used once
         /// the chain runs out.
         /// </summary>
-        public override IAttributeValue GetAttribute(StyleNode node)
+        public override IAttributeValue GetEffectiveValue(StyleNode node)
         {
             do
             {

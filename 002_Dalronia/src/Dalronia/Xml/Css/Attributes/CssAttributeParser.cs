@@ -1159,7 +1159,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         /// <param name="node">Node for which the attribute value is returned.</param>
         /// <returns>Attribute value for the node.</returns>
-        public override AttributeBase GetAttribute(IXmlNode node)
+        public override AttributeBase GetEffectiveValue(IXmlNode node)
         {
             // Walks up through node.NextSibling while the value is missing and the attribute is
             // inherited, or while it is explicitly inherit; the default is used when the walk
@@ -1215,7 +1215,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="node">Node for which the value is returned.</param>
         /// <param name="value">Value already known for the node, or null.</param>
         /// <returns>Returns the value found or the default value.</returns>
-        public override AttributeBase GetAttribute(IXmlNode node, AttributeBase value)
+        public override AttributeBase GetEffectiveValue(IXmlNode node, AttributeBase value)
         {
             // A value given by the caller is checked first; after that each step reads the
             // attribute from the parent. An explicit inherit always moves to the parent, even when

@@ -872,7 +872,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Fetches value of the attribute by walking through the element tree.
 		/// </summary>
-		public override CssAttribute GetAttribute(ElementNode element)
+		public override CssAttribute GetEffectiveValue(ElementNode element)
 		{
 			bool inherited = Inherited;
 			CssAttribute defaultAttribute;
@@ -914,7 +914,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Fetches value of the attribute by walking through the element tree.
 		/// </summary>
-		public override CssAttribute GetAttribute(ElementNode element, CssAttribute value)
+		public override CssAttribute GetEffectiveValue(ElementNode element, CssAttribute value)
 		{
 			// Same walk as the overload above, but it starts from a value the caller supplies and
 			// climbs through Parent, not InheritanceParent.

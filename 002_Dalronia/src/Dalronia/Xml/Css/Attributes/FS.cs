@@ -110,7 +110,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// Resolves inherit and currentColor. A missing value or inherit moves on to
 		/// element.NextSibling, and the default is returned when the chain ends.
 		/// </summary>
-		public override StyleAttribute GetAttribute(ElementNode element)
+		public override StyleAttribute GetEffectiveValue(ElementNode element)
 		{
 			do
 			{

@@ -136,7 +136,7 @@ namespace Dalronia.Xml.Layout.Attributes
             return null;
         }
 
-        public override AttributeValue GetAttribute(XmlNode2 node)
+        public override AttributeValue GetEffectiveValue(XmlNode2 node)
         {
             while (true)
             {
@@ -164,7 +164,7 @@ namespace Dalronia.Xml.Layout.Attributes
             return this.GetDefaultAttribute(node);
         }
 
-        public override AttributeValue GetAttribute(XmlNode2 node, AttributeValue attribute)
+        public override AttributeValue GetEffectiveValue(XmlNode2 node, AttributeValue attribute)
         {
             while (true)
             {

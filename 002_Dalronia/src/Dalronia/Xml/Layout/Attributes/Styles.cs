@@ -136,7 +136,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 		/// numeric size.
 		/// </summary>
 		private static float Value(IXmlNode node, AttributeFactory attribute) {
-			PropertyValue value = attribute.GetComputedValue(node);
+			PropertyValue value = attribute.GetEffectiveValue(node);
 			if(value != null) {
 				switch(value.Type) {
 					case 1: return float.NegativeInfinity;
@@ -160,7 +160,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 				// kind may be null to skip the flags; when given, its computed value must not be
 				// null because Type is read without a check.
 				if(kind != null) {
-					PropertyValue kindValue = kind.GetComputedValue(node);
+					PropertyValue kindValue = kind.GetEffectiveValue(node);
 					switch(kindValue.Type) {
 						// Flags are only set, never cleared, so several nodes can each set a
 						// different flag.

@@ -75,7 +75,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 			ReportInvalidValue(value, element, lineInfo, settings);
 		}
 
-		public override AttributeValueBase GetAttribute(ElementNode element)
+		public override AttributeValueBase GetEffectiveValue(ElementNode element)
 		{
 			AttributeValueBase result = element.Attributes.Get(this);
 			// Without an explicit value the shared fallback list is returned, not a copy.

@@ -33,7 +33,7 @@ namespace Dalronia.Xml.Markup.Core {
         //-------------------------
 
         public StyleAttribute Get(KeywordFactory attribute) {
-            return (StyleAttribute)attribute.GetComputedValue(this);
+            return (StyleAttribute)attribute.GetEffectiveValue(this);
         }
 
         public override void Accept(RenderContext visitor) {

@@ -99,7 +99,7 @@ namespace Dalronia.Xml.Svg.Attributes
         /// <summary>
         /// An attribute that is not set yields the shared default list, not null.
         /// </summary>
-        public override IAttributeValue GetAttribute(Node node)
+        public override IAttributeValue GetEffectiveValue(Node node)
         {
             IAttributeValue value = node.Attributes.Get(this);
             if (value == null) value = defaultAspect;
