@@ -35,7 +35,7 @@ namespace Dalronia
 	/// Single-bit values in the same order as Direction, so sides can be combined as masks and
 	/// match Alignment2's low bits.
 	/// </summary>
-	internal enum Side
+	public enum Side
 	{
 		Left = 1,
 		Bottom = 2,

@@ -5,7 +5,7 @@ namespace Dalronia {
     /// Stores one value per physical side; the start/end factories map logical sides through a
     /// SideNames.
     /// </summary>
-    public class SideMap<T> : IIndexedCloneable<T>, IIndexedReadOnly<T> {
+    public class SideMap<T> : IMutableSideValues<T>, ISideValues<T> {
 
         T left;
         T bottom;
@@ -122,7 +122,7 @@ namespace Dalronia {
         /// <summary>
         /// A shallow clone shares the side values; a deep clone copies each through ICloneable.
         /// </summary>
-        public IIndexedCloneable<T> Clone(bool deep) {
+        public IMutableSideValues<T> Clone(bool deep) {
             if (!deep)
                 return new SideMap<T>(left, bottom, right, top);
             return new SideMap<T>(Clone(left), Clone(bottom), Clone(right), Clone(top));

@@ -1,3 +1,4 @@
+using BoundsSpace = Dalronia.IBoxGeometry;
 using Dalronia.Publisher.Paging;
 using Dalronia.Drawing.OptionalContent;
 

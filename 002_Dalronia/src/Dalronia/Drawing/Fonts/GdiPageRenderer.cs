@@ -1,3 +1,4 @@
+using BoundsSpace = Dalronia.IBoxGeometry;
 using System;
 using System.IO;
 using System.Drawing;

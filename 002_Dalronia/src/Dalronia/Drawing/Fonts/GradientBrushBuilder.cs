@@ -1,3 +1,4 @@
+using BoundsSpace = Dalronia.IBoxGeometry;
 using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using Dalronia.Drawing.Colors;

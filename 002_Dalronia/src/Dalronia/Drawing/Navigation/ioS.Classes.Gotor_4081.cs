@@ -10,7 +10,7 @@ namespace Dalronia.Drawing.Navigation {
             this.owner = owner;
         }
 
-        public PlacementSet Payload { get { return payload; } }
+        public PlacementSet Destination { get { return payload; } }
         public Dalronia.Publisher.Paging.PageSet Owner { get { return owner; } }
 
         public bool Equals(GoToAction other) {

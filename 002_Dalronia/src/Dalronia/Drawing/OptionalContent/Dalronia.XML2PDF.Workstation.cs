@@ -187,6 +187,7 @@ namespace Dalronia.Drawing.Codes
 }
 namespace Dalronia.Drawing.Destinations
 {
+	using BoundsSpace = Dalronia.IBoxGeometry;
 	internal interface DrawingFactory
 	{
 		PlacementSet Payload
@@ -912,7 +913,7 @@ namespace Dalronia.Publisher.Controls.Attachments
 		Thumbnails,
 	}
 
-	internal delegate void PageEventHandler(object sender, Dalronia.Drawing.Destinations.Actions.GoToAction action);
+	internal delegate void PageEventHandler(object sender, Dalronia.Drawing.Navigation.GoToAction action);
 
 	internal delegate void PageChangedHandler(object sender, NavigationState state);
 
@@ -1100,6 +1101,7 @@ namespace Dalronia.Publisher.Rendering.Graphics
 }
 namespace Dalronia.Publisher.Paging
 {
+	using FormatterScope = Dalronia.BoundingBox;
 	/// <summary>
 	/// This enum has no explicit values, so it counts from 0 in declaration order; inserting a
 	/// member shifts every later value, and its numbers do not match LegacyFormat (for example Xaml
@@ -1148,20 +1150,20 @@ namespace Dalronia.Publisher.Paging
 		/// <summary>
 		/// Tags that will be considered as linking (HREF) points.
 		/// </summary>
-		[Dalronia.Annotations.Include]
+		[Dalronia.n35D0.Untracked]
 		Dalronia.Collections.TagMap<Tag, Tag> Mappings
 		{
 			get;
 		}
 
-		[Dalronia.Annotations.Buffer]
+		[Dalronia.n35D0.Tracked]
 		Dalronia.Xml.ElementDefinition[] Attachments
 		{
 			get;
 		}
 
-		[Dalronia.Annotations.Include]
-		PageSet Process([Dalronia.Annotations.Buffer] Dalronia.Xml.IXmlNode node, [Dalronia.Annotations.Include] Dalronia.Xml.Css.StyleSheet styleSheet, [Dalronia.Annotations.Buffer] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.Annotations.Buffer] Log log, [Dalronia.Annotations.Include] FormatterScope bounds);
+		[Dalronia.n35D0.Untracked]
+		PageSet Process([Dalronia.n35D0.Tracked] Dalronia.Xml.IXmlNode node, [Dalronia.n35D0.Untracked] Dalronia.Xml.Css.StyleSheet styleSheet, [Dalronia.n35D0.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.n35D0.Tracked] Log log, [Dalronia.n35D0.Untracked] FormatterScope bounds);
 	}
 
 	internal interface IStreamProcessor : INamedItem
@@ -1171,8 +1173,8 @@ namespace Dalronia.Publisher.Paging
 			get;
 		}
 
-		[Dalronia.Annotations.Include]
-		PageSet Process([Dalronia.Annotations.Buffer] Dalronia.IO.Resource source, [Dalronia.Annotations.Buffer] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.Annotations.Buffer] Log log, [Dalronia.Annotations.Include] FormatterScope bounds);
+		[Dalronia.n35D0.Untracked]
+		PageSet Process([Dalronia.n35D0.Tracked] Dalronia.IO.Resource source, [Dalronia.n35D0.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.n35D0.Tracked] Log log, [Dalronia.n35D0.Untracked] FormatterScope bounds);
 	}
 
 	internal interface IDestinationHolder
@@ -1192,7 +1194,7 @@ namespace Dalronia.Publisher.Paging
 	internal interface INamedItem
 	{
 		/// <summary>Returns friendly name of this source.</summary>
-		[Dalronia.Annotations.Buffer]
+		[Dalronia.n35D0.Tracked]
 		string Name
 		{
 			get;
