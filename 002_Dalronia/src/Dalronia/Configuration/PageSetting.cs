@@ -1,6 +1,6 @@
 namespace Dalronia.Configuration
 {
-	internal enum PageSetting
+	public enum PageSetting
 	{
 		PageSettings,
 		Margins,

@@ -6,7 +6,7 @@ namespace Dalronia.Compression.Deflate {
     /// Represents an entry in a ZipFile.  The name of the file must conform to
     /// portable pathname syntax.
     /// </summary>
-    public class ZipEntry : ICloneable {
+    internal class ZipEntry : ICloneable {
 
         /// <summary>
         /// Bit set recording which optional values were set; the bits are the known* constants at

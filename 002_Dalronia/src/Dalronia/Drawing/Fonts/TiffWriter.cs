@@ -8,6 +8,7 @@ namespace Dalronia.Drawing.Fonts
     using Dalronia.Publisher.Rendering;
     using Dalronia.Publisher.Configuration;
     using Dalronia.Configuration;
+    using Document2 = Dalronia.Publisher.Rendering.Document2;
 
 	/// <summary>
 	/// Writes every page of the document into one multi-frame TIFF: call RenderToStream first, then

@@ -1,3 +1,4 @@
+using FontFamily = System.Drawing.FontFamily;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
