@@ -5,6 +5,7 @@ using Dalronia.Core;
 
 namespace Dalronia.MathML
 {
+	using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Lays out a MathML formula once at construction and exposes it as a single-page image whose
@@ -29,7 +30,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             out Dalronia.Drawing.Document.Content.IVisibilityRule visibility, Page page)
         {
             // The page is exactly as large as the formatted formula, with its origin at zero.
-            destination = Document.n00A2(new Dalronia.Core.Rectangle2(0, 0, root.Width, root.Height));
+            destination = Document.CreatePage(new Dalronia.Core.Rectangle2(0, 0, root.Width, root.Height));
             bounds = destination.Bounds;
             transform = new Dalronia.Drawing.AffineMatrix();
             visibility = null;

@@ -1,4 +1,4 @@
-using FoAttribute = Dalronia.Xml.IAttributeValue;
+using FoAttribute = Dalronia.Xml.FO.IAttributeValue;
 using IPropertySource = Dalronia.Xml.IContext;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
@@ -383,7 +383,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			state.IsPending = true;
 			BreakFlag result = Format(state, cursor);
-			Resolve(new SpaceSpecifier(0.0, false, Dalronia.Core.FuzzyNumber.None), ref layout.Last.Constraint, true, ref layout.Last.ResolvedLength, false, state);
+			Layout(new SpaceSpecifier(0.0, false, Dalronia.Core.FuzzyNumber.None), ref layout.Last.Constraint, true, ref layout.Last.ResolvedLength, false, state);
 
 			// If nothing after the opening sentinel was added, a closing sentinel is appended;
 			// otherwise the last entry is marked as coming from this float.
@@ -455,7 +455,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				if (child != null && child.Behavior.IsInFlow) {
 					child.ApplySpace(space, forward);
 
-					if (child.TryFit(space.IsConditional, space.Value, forward)) {
+					if (child.Adjust(space.IsConditional, space.Value, forward)) {
 						space.MergeLengths(new Dalronia.Core.FuzzyNumber[] { child.Edges[startSide].Space, child.Edges[endSide].Space });
 						child.IsDirty = true;
 

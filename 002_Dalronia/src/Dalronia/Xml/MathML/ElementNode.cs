@@ -10,6 +10,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.MathMl
 {
+	using ValueWriter = Dalronia.TextBuilder;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
@@ -121,6 +122,8 @@ namespace Dalronia.Xml.MathMl
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using AttributeValue = Dalronia.Xml.IAttribute;
+	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     public class AffixAttribute : CssValueParser
     {
         public const int Prefix = 1;

@@ -4,6 +4,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using IAttributeReader = Dalronia.Xml.Css.CompoundReader;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
@@ -75,10 +76,10 @@ namespace Dalronia.Xml.Css.Attributes {
 				// family are present; otherwise nothing is stored and no error is reported here.
 				if (!source.TrimStart(ref n) && attr.Items[3] != null && attr.Items[5] != null) treeNode.Attributes[this] = attr;
 			}
-			MarkCompleted(treeNode);
+			ApplyFlags(treeNode);
 		}
 
-		public override void MarkCompleted(IXmlNode treeNode) {
+		public override void ApplyFlags(IXmlNode treeNode) {
 			treeNode.Depth |= 4;
 		}
 	}
