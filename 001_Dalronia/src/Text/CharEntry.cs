@@ -1,6 +1,5 @@
 namespace Dalronia.Text
 {
-    using static Dalronia.Text.Unicode;
     using System.Collections.Specialized;
 
     internal struct CharEntry
