@@ -526,6 +526,7 @@ namespace Dalronia.Core
 		public string RootPrefix { get { return Prefix; } }
 		public string RootLocalName { get { return LocalName; } }
 		public string RootName { get { return LocalName; } }
+		public Uri n0B32 { get { return Uri; } }
 
 		/// <summary>
 		/// Parser context value

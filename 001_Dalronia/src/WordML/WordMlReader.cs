@@ -432,6 +432,12 @@ namespace Dalronia.WordML {
 			fontName = value;
 		}
 
+		// Other name of the font name, as the default-fonts reader sets it.
+		public string DefaultFontName {
+			get { return fontName; }
+			set { fontName = value; }
+		}
+
 		public string GetBackgroundColor() {
 			return backgroundColor;
 		}

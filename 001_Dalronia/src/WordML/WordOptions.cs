@@ -99,6 +99,15 @@ namespace Dalronia.WordML {
 			element.GetOrAddSection("word").GetOrAddProperty("overlap").Value = UnitConverter.ToString(overlap, overlapUnits);
 		}
 
+		/// <summary>
+		/// Other name of units: the mail-merge data the fields are resolved from.
+		/// </summary>
+		[Browsable(false)]
+		public ConfigTarget MergeFieldSource {
+			get { return units; }
+			set { units = value; }
+		}
+
 		[Browsable(false)]
 		public ConfigNode BaseConfig {
 			get {
