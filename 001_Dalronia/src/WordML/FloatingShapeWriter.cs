@@ -77,9 +77,9 @@ namespace Dalronia.WordML
                 vertical = null;
                 textIndent = null;
                 startIndent = null;
-                for (int i = 0; i < svg_obj.PropertyCount(); ++i)
+                for (int i = 0; i < svg_obj.GetCount(); ++i)
                 {
-                    string val = svg_obj.GetPropertyStyle(i).Value;
+                    string val = svg_obj.GetItem(i).Value;
 
                     // Each declaration is split at its first colon into a name and a value.
                     // Entries without a colon are ignored.

@@ -68,9 +68,9 @@ namespace Dalronia.WordML
             {
                 // Each declaration is split at the first colon only, so a value that contains a
                 // colon keeps its remainder; a declaration with no colon is ignored.
-                for (int i = 0; i < styles.n28FC(); i++)
+                for (int i = 0; i < styles.GetCount(); i++)
                 {
-                    string declaration = styles.n28FD(i).Value;
+                    string declaration = styles.GetItem(i).Value;
                     int colon = declaration.IndexOf(":");
                     if (colon != -1)
                     {
@@ -254,10 +254,10 @@ namespace Dalronia.WordML
 
             if (textBoxStyles != null)
             {
-                for (int i = 0; i < textBoxStyles.n28FC(); i++)
+                for (int i = 0; i < textBoxStyles.GetCount(); i++)
                 {
 
-                    string declaration = textBoxStyles.n28FD(i).Value;
+                    string declaration = textBoxStyles.GetItem(i).Value;
 
                     int colon = declaration.IndexOf(":");
                     if (colon != -1)

@@ -38,8 +38,8 @@ namespace Dalronia.WordML {
 				style = reader.GetAttribute("style"); 
 				if(style != null && style != "") {
 					Dalronia.SVG.CssDeclarationList declarations = new Dalronia.SVG.CssDeclarationList(null,style);
-					for(int i = 0; i < declarations.n28FC(); i++) {
-						string declaration = declarations.n28FD(i).Value;
+					for(int i = 0; i < declarations.GetCount(); i++) {
+						string declaration = declarations.GetItem(i).Value;
 						int colonIndex = declaration.IndexOf(":");
 						if(colonIndex != -1) {
 							string propertyName = declaration.Substring(0,colonIndex);
