@@ -142,6 +142,14 @@ namespace Dalronia.Packaging
 			return "";
 		}
 
+		/// <summary>
+		/// Other name of GetPart, as the DOCX converter calls it.
+		/// </summary>
+		public PackagePart GetTargetPart()
+		{
+			return GetPart();
+		}
+
 		public PackagePart GetPart()
 		{
 			if (!this.external)

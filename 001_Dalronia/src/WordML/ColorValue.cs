@@ -62,6 +62,10 @@ namespace Dalronia.WordML
 			return isDefault;
 		}
 
+		// Other names of IsDefault: a colour that no w:val set is the automatic colour.
+		public bool IsAuto() { return IsDefault(); }
+		public bool GetIsAuto() { return IsDefault(); }
+
 		/// <summary>
 		/// IsDefault lets callers tell an explicit colour from the "black" fallback.
 		/// </summary>

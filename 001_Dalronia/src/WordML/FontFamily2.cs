@@ -86,6 +86,8 @@ namespace Dalronia.WordML
 		{
 			return ascii;
 		}
+		// Other name of GetAscii, the main font of a run.
+		public string GetValue() { return GetAscii(); }
 
 		public void SetAscii(string value)
 		{

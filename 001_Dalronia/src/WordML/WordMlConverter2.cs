@@ -107,7 +107,7 @@ namespace Dalronia.WordML
 			// the body is walked.
 			foreach ( PackageRelationship part in package.Relationships )
 			{
-				if ( part.Type == PackageRelationshipType.OfficeDocument )
+				if ( part.Type == PackageRelationshipType.WordML.Main )
 				{
 					PackagePart data = part.GetTargetPart();
 					if ( data != null )
@@ -129,7 +129,7 @@ namespace Dalronia.WordML
 			// lets GetData prefer the part whose item id matches a binding's storeItemID.
 			foreach ( PackageRelationship relationship in mainPart.Relationships )
 			{
-				if ( relationship.Type == PackageRelationshipType.CustomXml )
+				if ( relationship.Type == PackageRelationshipType.WordML.CustomXml )
 				{
 					ItemIdLoader loader = new ItemIdLoader();
 					PackagePart data = relationship.GetTargetPart();
@@ -145,21 +145,21 @@ namespace Dalronia.WordML
 			// same type replaces an earlier one. Every header and footer is kept in its list.
 			foreach ( PackageRelationship part in mainPart.Relationships )
 			{
-				if ( part.Type == PackageRelationshipType.Styles )
+				if ( part.Type == PackageRelationshipType.WordML.Styles )
 				{
 					stylesPart = part.GetTargetPart();
 					stylesFile = stylesPart.GetStream();
 					hasStyles = true;
 				}
 				
-				if ( part.Type == PackageRelationshipType.Numbering )
+				if ( part.Type == PackageRelationshipType.WordML.Numbering )
 				{
 					numberingPart = part.GetTargetPart();
 					numberingFile = numberingPart.GetStream();
 					hasNumbering = true;
 				}
 				
-				if ( part.Type == PackageRelationshipType.Settings )
+				if ( part.Type == PackageRelationshipType.WordML.Settings )
 				{
 					settingsFile = part.GetTargetPart().GetStream();
 					hasSettings = true;
@@ -169,7 +169,7 @@ namespace Dalronia.WordML
 				// its own document, using the footer part's relationships. The processed XML is
 				// stored in ContentOverride so it is not lost when the local document goes out of
 				// scope.
-				if ( part.Type == PackageRelationshipType.Footer )
+				if ( part.Type == PackageRelationshipType.WordML.Footer )
 				{
 					footerPart = part.GetTargetPart();
 					XmlDocument doc = new XmlDocument();
@@ -181,7 +181,7 @@ namespace Dalronia.WordML
 					footerPart = null;
 				}
 
-				if ( part.Type == PackageRelationshipType.Header )
+				if ( part.Type == PackageRelationshipType.WordML.Header )
 				{
 					headerPart = part.GetTargetPart();
 					XmlDocument doc = new XmlDocument();
@@ -202,7 +202,7 @@ namespace Dalronia.WordML
 
 				// Footnote bodies are collected into a table keyed by w:id. The footnoteReference
 				// elements in the body are later replaced by the full footnote content.
-				if ( part.Type == PackageRelationshipType.Footnotes )
+				if ( part.Type == PackageRelationshipType.WordML.Footnotes )
 				{
 					footnotesPart = part.GetTargetPart();
 					XmlDocument doc = new XmlDocument();
@@ -2249,7 +2249,7 @@ namespace Dalronia.WordML
 			/// </summary>
 			public int Load( PackageRelationship relationship )
 			{
-				if ( relationship.Type == PackageRelationshipType.CustomXml )
+				if ( relationship.Type == PackageRelationshipType.WordML.CustomXml )
 				{
 					XmlDocument doc = new XmlDocument();
 					doc.XmlResolver = null;
