@@ -125,6 +125,8 @@ namespace Dalronia.Core
         Left2 = 2,
         Up = 3,
         Down = 4,
+        Auto = 5,
+        Inherit = 6,
     }
 
 

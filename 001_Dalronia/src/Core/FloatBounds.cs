@@ -248,5 +248,10 @@ namespace Dalronia.Core
         {
             return (bool)Security.Invoke("b", new object[0]);
         }
+
+        public static bool IsEvaluation()
+        {
+            return !IsLicensed();
+        }
     }
 }

@@ -484,6 +484,7 @@ public static int ParseIntOrDefault(string text, int defaultValue)
 	public static int ToInt32(string text, int defaultValue) { return ParseIntOrDefault(text, defaultValue); }
 	public static int ToInt(string text, int defaultValue) { return ParseIntOrDefault(text, defaultValue); }
 	public static double ParseLength(string text, out string units) { return ParseToPoints(text, out units); }
+	public static int ParseLength(string text, ref double result, params string[] units) { return ParseUnitIndex(text, ref result, units); }
 	public static double Parse(string text, out string units) { return ParseToPoints(text, out units); }
 	public static int ConvertLength(string text, ref double result, params string[] units) { return ParseUnitIndex(text, ref result, units); }
 	public static string ReadListItem(string text, ref int pos) { return ReadToken(text, ref pos); }

@@ -139,6 +139,11 @@ namespace Dalronia.Drawing
 		}
 		#endregion
         #region Functions
+        public Dalronia.Drawing.Fonts.IFont FindFont(IFontQuery query, int size, bool exactMatch, ref bool substituted)
+        {
+            return GetFont(query, size, exactMatch, ref substituted);
+        }
+
         public Dalronia.Drawing.Fonts.IFont GetFont(IFontQuery query, int size, bool exactMatch, ref bool substituted)
         {
 			if (metrics != null)

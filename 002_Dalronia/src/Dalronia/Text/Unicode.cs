@@ -10,7 +10,7 @@ namespace Dalronia.Text
   /// Break and bidi tables are built once in the static constructor and only read afterwards, so
   /// every method here can be called from any thread without locking.
   /// </summary>
-  internal class Unicode
+  internal partial class Unicode
   {
     private const int MaxLevel = 61;
 
