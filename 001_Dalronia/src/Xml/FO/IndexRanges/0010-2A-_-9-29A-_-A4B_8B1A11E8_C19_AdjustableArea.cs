@@ -44,7 +44,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         protected override FlowContainer Clone()
         {
             // Only IsFixedWidth, Stretch and Owner carry over to the copy.
-            InlineArea wi = new AdjustableArea(tableElement, TableBox.Renderer, parentArea);
+            InlineArea wi = new AdjustableArea(tableElement, TableBox.Context, parentArea);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -53,7 +53,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override InlineArea CloneWithParent(Area parent)
         {
-            AdjustableArea wi = new AdjustableArea(parent, tableElement, TableBox.Renderer);
+            AdjustableArea wi = new AdjustableArea(parent, tableElement, TableBox.Context);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -78,7 +78,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         protected override FlowContainer Clone()
         {
-            InlineArea wi = new StartSpaceArea(tableElement, TableBox.Renderer, parentArea);
+            InlineArea wi = new StartSpaceArea(tableElement, TableBox.Context, parentArea);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -87,7 +87,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override InlineArea CloneWithParent(Area parent)
         {
-            AdjustableArea wi = new StartSpaceArea(parent, tableElement, TableBox.Renderer);
+            AdjustableArea wi = new StartSpaceArea(parent, tableElement, TableBox.Context);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -151,7 +151,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         protected override FlowContainer Clone()
         {
-            InlineArea wi = new EndSpaceArea(tableElement, TableBox.Renderer, parentArea);
+            InlineArea wi = new EndSpaceArea(tableElement, TableBox.Context, parentArea);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -160,7 +160,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override InlineArea CloneWithParent(Area parent)
         {
-            AdjustableArea wi = new EndSpaceArea(parent, tableElement, TableBox.Renderer);
+            AdjustableArea wi = new EndSpaceArea(parent, tableElement, TableBox.Context);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;

@@ -745,7 +745,7 @@ internal class TableBox : ISplittable, Area {
 
         get { 
 
-            return element.ComputeFontSize(properties.Configuration.Font.FontSize);
+            return element.ComputeFontSize(properties.Configuration.Fonts.FontSize);
         }
     }
 

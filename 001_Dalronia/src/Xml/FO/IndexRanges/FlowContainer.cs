@@ -345,7 +345,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
         }
 
         protected virtual FlowContainer Clone() {
-            return new FlowContainer(element, tracker.Renderer, parent);
+            return new FlowContainer(element, tracker.Context, parent);
         }
 
         /// <summary>

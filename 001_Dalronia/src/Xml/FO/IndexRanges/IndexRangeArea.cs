@@ -179,7 +179,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         // only raises a warning and the first stays registered.
                         if (!info.byName.Contains(collection.ToString()))
                             info.byName.Add(collection.ToString(), new Info.Index(context, element));
-                        else context.State.Diagnostics.Warnings.Add(
+                        else context.State.Progress.Warnings.Add(
                                 new Warning("Opening non-closed index range.", "FO", ErrorLocation.Create(element)));
                     }
                     else
@@ -187,10 +187,10 @@ namespace Dalronia.Xml.FO.IndexRanges
                         // The two checks are independent, so a begin with neither id nor index-key
                         // raises both warnings.
                         if(collection == null)
-                            context.State.Diagnostics.Warnings.Add(
+                            context.State.Progress.Warnings.Add(
                                 new Warning("Unspecified id.", "FO", ErrorLocation.Create(element)));
                         if (rid == null)
-                            context.State.Diagnostics.Warnings.Add(
+                            context.State.Progress.Warnings.Add(
                                 new Warning("Unspecified index-key", "FO", ErrorLocation.Create(element)));
                     }
                 }
@@ -223,12 +223,12 @@ namespace Dalronia.Xml.FO.IndexRanges
                                     info.Add((Info.Index)info.byName[collection.ToString()],
                                         new Info.Index(context, element), collection.Name.Name);
                                 }
-                                else context.State.Diagnostics.Warnings.Add(new Warning(
+                                else context.State.Progress.Warnings.Add(new Warning(
                                     "Corresponding fo:index-range-begin not found.", "FO", ErrorLocation.Create(element)));
                             }                                                                                
                         }
                     }
-                    else context.State.Diagnostics.Warnings.Add(
+                    else context.State.Progress.Warnings.Add(
                                 new Warning("Unspecified ref-id.", "FO", ErrorLocation.Create(element)));
 
                 }
@@ -263,7 +263,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		
 		double AlignmentContext.FontSize
 		{
-			get { return element.ComputeFontSize(properties.Configuration.Font.FontSize); }
+			get { return element.ComputeFontSize(properties.Configuration.Fonts.FontSize); }
 		}
 
         IFont AlignmentContext.Font

@@ -388,7 +388,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			// leading span, shifted by the indents. It reports no floats, so layout continues and
 			// the lost floats are only warned about.
 			if(result == null) {
-				state.State.Settings.Warnings.Add(new Warning("Inconsistent floats - some floats can disappear.", "FO", ErrorLocation.Create(this)));
+				state.State.Progress.Warnings.Add(new Warning("Inconsistent floats - some floats can disappear.", "FO", ErrorLocation.Create(this)));
 				result = new SegmentList();
 				SegmentList.Segment fallback = new SegmentList.Segment(null, state.Leading.Clone());
 				fallback.Extent.Start -= startIndent;

@@ -893,7 +893,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         double Area.FontSize
         {
-            get { return _element.ComputeFontSize(_properties.Configuration.Font.FontSize); }
+            get { return _element.ComputeFontSize(_properties.Configuration.Fonts.FontSize); }
         }
 
         IFont Area.Font

@@ -1738,7 +1738,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 		{
 			get
 			{
-				return element.ComputeFontSize(TableBox.Configuration.TextSettings.FontSize);
+				return element.ComputeFontSize(TableBox.Configuration.Fonts.FontSize);
 			}
 		}
 

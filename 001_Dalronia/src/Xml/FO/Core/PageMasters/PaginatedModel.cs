@@ -307,7 +307,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			public ComputedPageLayout( PageMaster master, FoOptions config, FlowBox pageArea, Dalronia.Core.ProgressTracker tracker )
 			{
 				CurrentElementLengthContext oDefaultContext = new CurrentElementLengthContext();
-				oDefaultContext.FontSize = config.Defaults.FontSize;
+				oDefaultContext.FontSize = config.Fonts.FontSize;
 				oDefaultContext.Current = master;
 
 				Hashtable hashPage = new Hashtable();

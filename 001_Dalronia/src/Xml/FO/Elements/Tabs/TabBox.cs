@@ -412,7 +412,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
 
         public ICollection Children => null;
 
-        public double FontSize => this.element.ComputeFontSize(properties.Configuration.Font.FontSize);
+        public double FontSize => this.element.ComputeFontSize(properties.Configuration.Fonts.FontSize);
 
         public IFont Font => this.element.Font2;
 

@@ -143,7 +143,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
             }
             catch
             {
-                context.Properties.Session.Warnings.Add(new Error("No fonts available.", "FO"));
+                context.Properties.Diagnostics.Warnings.Add(new Error("No fonts available.", "FO"));
             }
             return result;
         }
@@ -252,7 +252,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     byKey = true;
                     break;
                 default:
-                    area.Properties.Session.Warnings.Add(new Warning("Invalid dominant-baseline value.", "FO", ErrorLocation.Create(area)));
+                    area.Properties.Diagnostics.Warnings.Add(new Warning("Invalid dominant-baseline value.", "FO", ErrorLocation.Create(area)));
                     result.baseline = parent.baseline;
                     break;
             }
@@ -389,7 +389,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 default:
-                    area.Properties.Session.Warnings.Add(new Warning("Invalid dominant-baseline value.", "FO", ErrorLocation.Create(area)));
+                    area.Properties.Diagnostics.Warnings.Add(new Warning("Invalid dominant-baseline value.", "FO", ErrorLocation.Create(area)));
                     result.dominantBaseline = parent.baseline.Direction;
                     break;
             }
@@ -528,7 +528,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     adjust = adjustAttribute.ToLength((IPropertySource)area.Properties, referenceLength).ToDouble();
                     if (double.IsNaN(adjust))
                     {
-                        area.Properties.Session.Warnings.Add(new Warning("Invalid alignment-adjust value", "FO", ErrorLocation.Create(area)));
+                        area.Properties.Diagnostics.Warnings.Add(new Warning("Invalid alignment-adjust value", "FO", ErrorLocation.Create(area)));
                     }
                     else
                     {

@@ -347,7 +347,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return renderer.n0007;
+				return renderer.Config;
 			}
 		}
 
@@ -1462,7 +1462,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				}
 				else
 					return global::Dalronia.Core.FuzzyNumber.CreateFilled(
-						normalSpacing, normalSpacing, GetReferenceDimension(CurrentNode, renderer.n0007),
+						normalSpacing, normalSpacing, GetReferenceDimension(CurrentNode, renderer.Config),
 						Int32.MaxValue, true);
 			}
 			else
@@ -2079,7 +2079,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return renderer.n0067;
+				return renderer.Progress;
 			}
 		}
 
@@ -2122,7 +2122,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				DimensionCalculators[name] as DimensionCalculator;
 
 			if(calculator != null)
-				return calculator(CurrentNode, renderer.n0007);
+				return calculator(CurrentNode, renderer.Config);
 
 			return Double.NaN;
 		}

@@ -601,12 +601,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 							}
 							break;
 						case 4:
-							if(position != 0 || Column.Properties.Settings.ForceColumnBreak) {
+							if(position != 0 || Column.Properties.Diagnostics.ForceColumnBreak) {
 								return 2;
 							}
 							break;
 						case 5:
-							if(position != 0 || Column.Properties.Settings.ForcePageBreak) {
+							if(position != 0 || Column.Properties.Diagnostics.ForcePageBreak) {
 								return 2;
 							}
 							break;

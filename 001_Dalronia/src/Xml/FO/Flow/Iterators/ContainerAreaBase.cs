@@ -889,7 +889,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			get
 			{
-				return element.ComputeFontSize(tracker.Configuration.Font.FontSize);
+				return element.ComputeFontSize(tracker.Configuration.Fonts.FontSize);
 			}
 		}
 

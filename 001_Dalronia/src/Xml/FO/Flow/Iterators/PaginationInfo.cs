@@ -186,10 +186,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			get { return renderer.Resources; }
 		}
 		public FoOptions Culture {
-			get { return renderer.Culture; }
+			get { return renderer.Config; }
 		}
 		public ProgressTracker Settings {
-			get { return renderer.Settings; }
+			get { return renderer.Progress; }
 		}
 		public FlowBox Leading;
 		public FlowBox Trailing;
@@ -393,7 +393,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			public Index(LayoutState state, FoElement element) {
 				Level = state.State.MappedOffset;
 				Element = ((AlignmentContext)state.State.CurrentArea).Element;
-				Id = state.State.IndexInfo.NextId();
+				Id = state.State.PageInfo.NextId();
 				if (element != null) {
 					KeywordAttribute attribute = element[XslFoSchema.IndexClassAttribute] as KeywordAttribute;
 					if (attribute != null) {
@@ -411,7 +411,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			}
 
 			public string GetString(LayoutState state) {
-				return state.State.GetTextValue(Level);
+				return state.State.GetPageNumberString(Level);
 			}
 		}
 

@@ -254,7 +254,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
 
         double IArea.FontSize {
             get {
-                return this.element.ComputeFontSize(properties.Configuration.Defaults.FontSize);
+                return this.element.ComputeFontSize(properties.Configuration.Fonts.FontSize);
             }
         }
 

@@ -40,7 +40,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 if (direction != this.writingMode.StartDirection)
                     this.writingMode = Orientation.FromDirections(direction, this.writingMode.EndDirection);
                 if (this.writingMode == null)
-                    renderer.Settings.Warnings.Add(new Dalronia.Core.Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(this.element)));
+                    renderer.Progress.Warnings.Add(new Dalronia.Core.Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(this.element)));
             }
             borders = new BoxEdges(this, element);
             offsets = Placement.Create(this, element);

@@ -107,7 +107,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			{
 				fontElement.Attributes = new AttributeCollection2(XslFoSchema.AttributeTable);
 			}
-			fontElement.Attributes[XslFoSchema.FontSize] = new LengthValue(fontElement.ComputeFontSize(ImageElement.ComputeFontSize(ImageLayoutState.Configuration.Defaults.FontSize)), LengthValue.LengthUnit.Point);
+			fontElement.Attributes[XslFoSchema.FontSize] = new LengthValue(fontElement.ComputeFontSize(ImageElement.ComputeFontSize(ImageLayoutState.Configuration.Fonts.FontSize)), LengthValue.LengthUnit.Point);
 			// The source comes from the src attribute for external graphics; for other image
 			// elements it is read from the element itself, which must then be an ImageElement or
 			// the cast throws.
@@ -927,7 +927,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		}
 
 		ICollection IArea.Children => null;
-		double IArea.FontSize => ImageElement.ComputeFontSize(ImageLayoutState.Configuration.Defaults.FontSize);
+		double IArea.FontSize => ImageElement.ComputeFontSize(ImageLayoutState.Configuration.Fonts.FontSize);
 		IFont IArea.Font => ImageElement.Font2;
 		int IArea.ChildCount => 0;
 		Offset IArea.RelativeOffset => null;

@@ -33,13 +33,13 @@ Dalronia.Core.FlowDirection direction = (Dalronia.Core.FlowDirection)element.Dir
 if (direction != writingMode.StartDirection)
 writingMode = Dalronia.Core.Orientation.FromDirections(direction, writingMode.EndDirection);
 if (writingMode == null)
-renderer.Settings.Warnings.Add(new Dalronia.Core.Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(element)));
+renderer.Progress.Warnings.Add(new Dalronia.Core.Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(element)));
 }
 Dalronia.Drawing.Fonts.IFont font = element.Font2;
 if (font == null)
 {
 bool substituted = false;
-font = tracker.Renderer.Resources.FindFont(element.Font, 97, writingMode.IsVertical, ref substituted);
+font = tracker.Context.Resources.FindFont(element.Font, 97, writingMode.IsVertical, ref substituted);
 element.Font2 = font;
 }
 }
@@ -56,7 +56,7 @@ Dalronia.Core.FlowDirection direction = (Dalronia.Core.FlowDirection)element.Dir
 if (direction != writingMode.StartDirection)
 writingMode = Dalronia.Core.Orientation.FromDirections(direction, writingMode.EndDirection);
 if (writingMode == null)
-renderer.Settings.Warnings.Add(new Dalronia.Core.Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(element)));
+renderer.Progress.Warnings.Add(new Dalronia.Core.Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(element)));
 }
 complete = false;
 borders = new Dalronia.Xml.FO.Borders.BoxEdges(this, element);
@@ -68,7 +68,7 @@ bool substituted = false;
 Dalronia.Drawing.Fonts.IFontQuery query = element.Font;
 if (query != null)
 {
-font = tracker.Renderer.Resources.FindFont(element.Font, 97, writingMode.IsVertical, ref substituted);
+font = tracker.Context.Resources.FindFont(element.Font, 97, writingMode.IsVertical, ref substituted);
 }
 else if (parent.Extent != null)
 {
@@ -223,7 +223,7 @@ decorations.EndElement(element);
 
 public override AreaBase Split(AlignmentContext after, AlignmentContext first, int level)
 {
-InlineArea tail = new InlineArea(element, parent, tracker.Renderer);
+InlineArea tail = new InlineArea(element, parent, tracker.Context);
 tail.resolved = resolved;
 tail.noContent = false;
 tail.complete = complete;
@@ -486,7 +486,7 @@ public CharacterInline(AlignmentContext parentArea, Dalronia.Xml.FO.Core.PageMas
 {
 KeywordAttribute character = element[XslFoSchema.CharacterAttribute] as KeywordAttribute;
 if (character == null)
-tracker.Settings.Warnings.Add(new Dalronia.Core.Warning("Chracter value is not specified", "FO", ErrorLocation.Create(element)));
+tracker.Diagnostics.Warnings.Add(new Dalronia.Core.Warning("Chracter value is not specified", "FO", ErrorLocation.Create(element)));
 }
 
 
@@ -501,7 +501,7 @@ case 0x02: return atLineBreak;
 case 0x03: return false;
 case 0x01: break;
 default:
-tracker.Settings.Warnings.Add(new Dalronia.Core.Warning("Invalid suppres-at-line-break value.", "FO", ErrorLocation.Create(element)));
+tracker.Diagnostics.Warnings.Add(new Dalronia.Core.Warning("Invalid suppres-at-line-break value.", "FO", ErrorLocation.Create(element)));
 break;
 }
 return base.TryFit(atLineBreak, available, force);

@@ -177,7 +177,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 				if(this.direction == null)
 				{
-					context.Diagnostics.Warnings.Add(new Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(this.element)));
+					context.Progress.Warnings.Add(new Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(this.element)));
 				}
 			}
 
@@ -1377,7 +1377,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		
 		public double FontSize
 		{
-			get { return element.ComputeFontSize(properties.Configuration.Defaults.FontSize); }
+			get { return element.ComputeFontSize(properties.Configuration.Fonts.FontSize); }
 		}
 
 		public IFont Font

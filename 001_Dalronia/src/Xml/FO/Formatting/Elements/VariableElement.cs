@@ -25,11 +25,11 @@ namespace Dalronia.Xml.FO.Formatting.Elements {
 					ResetStyleState();
 					return HasValue = (variable.IsTriggered && variable.Value != null);
 				} else {
-					renderer.Settings.Warnings.Add(new Dalronia.Core.Warning("Variable is not declared", "FO", ErrorLocation.Create(this)));
+					renderer.Progress.Warnings.Add(new Dalronia.Core.Warning("Variable is not declared", "FO", ErrorLocation.Create(this)));
 					return false;
 				}
 			} else {
-				renderer.Settings.Warnings.Add(new Dalronia.Core.Warning("Variable name is not specified", "FO", ErrorLocation.Create(this)));
+				renderer.Progress.Warnings.Add(new Dalronia.Core.Warning("Variable name is not specified", "FO", ErrorLocation.Create(this)));
 				return false;
 			}
 		}

@@ -54,7 +54,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				// creating them.
 				if ( beforeFloatArea == null )
 				{
-					beforeFloatArea = new BeforeFloatArea( this, tracker.Renderer );
+					beforeFloatArea = new BeforeFloatArea( this, tracker.Context );
 					children.Add( beforeFloatArea );
 				}
 				return beforeFloatArea;
@@ -75,7 +75,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			{
 				if ( footnoteArea == null )
 				{
-					footnoteArea = new FootnoteArea( this, tracker.Renderer );
+					footnoteArea = new FootnoteArea( this, tracker.Context );
 					children.Add( footnoteArea );
 				}
 				return footnoteArea;
@@ -184,7 +184,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				innerState.Trailing = offsets.OuterArea.Clone();
 				// Pending footnote and before-float content from the markers is laid out once,
 				// then cleared so the next page does not repeat it.
-				MarkerState.ContentMarkerState markers = tracker.Renderer.CurrentMarkers as MarkerState.ContentMarkerState;
+				MarkerState.ContentMarkerState markers = tracker.Context.CurrentMarkers as MarkerState.ContentMarkerState;
 				if ( markers != null )
 				{
 					if ( markers.leadingMarker != null )
@@ -224,7 +224,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					double columnGap=element[ XslFoSchema.ColumnGapAttribute ].ToLength( tracker, innerState.Leading.MainExtent ).ToLength();
 					if(Double.IsNaN(columnGap))
 					{
-						tracker.Settings.Warnings.Add(new Warning("Invalid attribute value.","FO",ErrorLocation.Create(element,XslFoSchema.ColumnGapAttribute,element)));
+						tracker.Diagnostics.Warnings.Add(new Warning("Invalid attribute value.","FO",ErrorLocation.Create(element,XslFoSchema.ColumnGapAttribute,element)));
 						// An unresolvable gap is reported as a warning and replaced by 12.
 						columnGap=12;
 					}

@@ -158,7 +158,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			// The new area copies offsets, borders and start/end lengths but starts with an empty
 			// child list, which is filled from the tail of this one.
-			ColumnArea area = new ColumnArea( parent, tracker.Renderer, element );
+			ColumnArea area = new ColumnArea( parent, tracker.Context, element );
 			area.offsets = offsets.Clone();
 			area.borders = borders.Clone();
 			area.children = new ArrayList();

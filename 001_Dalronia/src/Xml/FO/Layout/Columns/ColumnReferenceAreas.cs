@@ -356,7 +356,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return element.ComputeFontSize(properties.Configuration.Font.FontSize);
+				return element.ComputeFontSize(properties.Configuration.Fonts.FontSize);
 			}
 		}
 
@@ -832,7 +832,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return element.ComputeFontSize(properties.Configuration.Font.FontSize);
+				return element.ComputeFontSize(properties.Configuration.Fonts.FontSize);
 			}
 		}
 
@@ -1230,7 +1230,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return element.ComputeFontSize(properties.Configuration.Font.FontSize);
+				return element.ComputeFontSize(properties.Configuration.Fonts.FontSize);
 			}
 		}
 

@@ -557,7 +557,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		public ICollection Children { get { return children; }}
 
-		public double FontSize { get {return element.ComputeFontSize(properties.Configuration.Defaults.FontSize);} }
+		public double FontSize { get {return element.ComputeFontSize(properties.Configuration.Fonts.FontSize);} }
 		public IFont Font { get {return element.Font2;} }
 		public int ChildCount { get{ return 0;} }
 

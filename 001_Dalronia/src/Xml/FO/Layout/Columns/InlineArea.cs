@@ -855,7 +855,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
         {
             get
             {
-                return (element.ComputeFontSize(properties.Configuration.Defaults.FontSize));
+                return (element.ComputeFontSize(properties.Configuration.Fonts.FontSize));
             }
         }
 

@@ -456,7 +456,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return element.ComputeFontSize (properties.Configuration.n0002.FontSize);
+				return element.ComputeFontSize (properties.Configuration.Fonts.FontSize);
 			}
 		}
 
