@@ -1090,7 +1090,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				LayoutHelper.AddEndChildrenOnly(context, n0660);
 			}
 
-			if(!omitFooterAtBreak || !areaIterator.HasMoreContent())
+			if(!omitFooterAtBreak || !areaIterator.IsFinished())
 			{
 				context.Current.Add += footerExtent + context.Current.ConsumeLength(-1d);
 			}
@@ -1127,7 +1127,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			}
 			breaks.Enabled = true;
 
-			if(!areaIterator.HasMoreContent())
+			if(!areaIterator.IsFinished())
 			{
 				isComplete = true;
 			}
@@ -1384,7 +1384,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			{
 				cursor.Skip();
 			}
-			while (cursor.HasMoreContent());
+			while (cursor.IsFinished());
 			return false;
 		}
 
@@ -1569,7 +1569,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							{
 								cursor.Skip();
 							}
-							while (cursor.HasMoreContent());
+							while (cursor.IsFinished());
 						}
 						missing--;
 					}

@@ -303,7 +303,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
         for (int i = SlotIndex; i < SlotList.Count; i++)
         {
           ContentCursor slot = SlotList[i] as ContentCursor;
-          if (slot != null && slot.HasMoreContent())
+          if (slot != null && slot.IsFinished())
             return true;
         }
         return false;
@@ -326,7 +326,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
         for (int i = SlotIndex; i < SlotList.Count; i++)
         {
           ContentCursor slot = SlotList[i] as ContentCursor;
-          if (slot != null && slot.HasMoreContent())
+          if (slot != null && slot.IsFinished())
             return true;
         }
         return false;

@@ -335,7 +335,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				PropertyAttribute minimum = ImageElement[XslFoSchema.MinWidthAttribute];
 				if (minimum != null)
 				{
-					LengthValue length = minimum.Evaluate(ImageLayoutState, blockPos);
+					LengthValue length = minimum.ToLength(ImageLayoutState, blockPos);
 					if (!double.IsNaN(value = length.GetPoints()))
 					{
 						// min-width and max-width narrow the range: the larger minimum and the
@@ -348,7 +348,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				PropertyAttribute width = ImageElement[XslFoSchema.Width];
 				if (width.Type != 1)
 				{
-					LengthValue length = width.Evaluate(ImageLayoutState, blockPos);
+					LengthValue length = width.ToLength(ImageLayoutState, blockPos);
 					if (!double.IsNaN(value = length.GetPoints()))
 					{
 						// An explicit progression-dimension optimum takes precedence over width;
@@ -360,7 +360,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 						}
 						else
 						{
-							LengthValue length0 = width.Evaluate(ImageLayoutState, blockPos);
+							LengthValue length0 = width.ToLength(ImageLayoutState, blockPos);
 							ipd.Optimum = length0.GetPoints();
 						}
 					}
@@ -369,7 +369,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				PropertyAttribute maximum = ImageElement[XslFoSchema.MaxWidthAttribute];
 				if (maximum != null)
 				{
-					LengthValue length = maximum.Evaluate(ImageLayoutState, blockPos);
+					LengthValue length = maximum.ToLength(ImageLayoutState, blockPos);
 					if (!double.IsNaN(value = length.GetPoints()))
 					{
 						ipd.Maximum = Math.Min(ipd.Maximum, value);
@@ -379,7 +379,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				PropertyAttribute minimum0 = ImageElement[XslFoSchema.MinHeightAttribute];
 				if (minimum0 != null)
 				{
-					LengthValue length = minimum0.Evaluate(ImageLayoutState, inlinePosition);
+					LengthValue length = minimum0.ToLength(ImageLayoutState, inlinePosition);
 					if (!double.IsNaN(value = length.GetPoints()))
 					{
 						bpd.Minimum = Math.Max(bpd.Minimum, value);
@@ -389,7 +389,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				PropertyAttribute height = ImageElement[XslFoSchema.Height];
 				if (height.Type != 1)
 				{
-					LengthValue length = height.Evaluate(ImageLayoutState, inlinePosition);
+					LengthValue length = height.ToLength(ImageLayoutState, inlinePosition);
 					if (!double.IsNaN(value = length.GetPoints()))
 					{
 						if (!double.IsNaN(bpd.Optimum))
@@ -400,7 +400,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 						}
 						else
 						{
-							LengthValue length0 = height.Evaluate(ImageLayoutState, inlinePosition);
+							LengthValue length0 = height.ToLength(ImageLayoutState, inlinePosition);
 							bpd.Optimum = length0.GetPoints();
 						}
 					}
@@ -409,7 +409,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				PropertyAttribute maximum0 = ImageElement[XslFoSchema.MaxHeightAttribute];
 				if (maximum0 != null)
 				{
-					LengthValue length = maximum0.Evaluate(ImageLayoutState, inlinePosition);
+					LengthValue length = maximum0.ToLength(ImageLayoutState, inlinePosition);
 					if (!double.IsNaN(value = length.GetPoints()))
 					{
 						bpd.Maximum = Math.Min(bpd.Maximum, value);
@@ -463,7 +463,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 						{
 							// A length content-width fixes the scale exactly: e.g. 200pt over a
 							// 100pt picture pins minimum, optimum and maximum to 2.
-							LengthValue length = scaling.Evaluate(ImageLayoutState, defaultWidth);
+							LengthValue length = scaling.ToLength(ImageLayoutState, defaultWidth);
 							value = length.GetPoints();
 							if (double.IsNaN(value))
 							{
@@ -544,7 +544,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 						break;
 					default:
 						{
-							LengthValue length = scaling.Evaluate(ImageLayoutState, defaultHeight);
+							LengthValue length = scaling.ToLength(ImageLayoutState, defaultHeight);
 							value = length.GetPoints();
 							if (double.IsNaN(value))
 							{
