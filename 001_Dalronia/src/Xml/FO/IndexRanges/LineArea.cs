@@ -471,7 +471,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 					item.Constraint.Restore(ref bounds);
 
-					child.ResolveFloatOffset(state.Initial, ref item.Constraint, true, ref item.MaximumLength, true, state);
+					child.Layout(state.Initial, ref item.Constraint, true, ref item.MaximumLength, true, state);
 					if(state.Floats.Last == item) {
 						state.Floats.Add(state.Run, area, null);
 					}
@@ -479,12 +479,12 @@ namespace Dalronia.Xml.FO.IndexRanges {
 						state.Floats.Last.Source = child;
 					}
 					state.Floats.Last.Constraint.Restore(ref state.Run);
-					child.ResolveFloatOffset(state.Final, ref state.Floats.Last.Constraint, true, ref state.Floats.Last.ResolvedLength, false, state);
+					child.Layout(state.Final, ref state.Floats.Last.Constraint, true, ref state.Floats.Last.ResolvedLength, false, state);
 					// A discardable child collapses its start and end spaces into the pending
 					// space. Otherwise the pending space restarts from this child's end space and
 					// is no longer conditional.
-					if(child.CanDiscard(state.Current.IsConditional, state.Current.Value, true)) {
-						child.IsDiscarded = true;
+					if(child.Adjust(state.Current.IsConditional, state.Current.Value, true)) {
+						child.IsDirty = true;
 						state.Current.MergeLengths(new FuzzyNumber[] { area.Edges.End.Space, area.Edges.Start.Space });
 					}
 					else {
@@ -632,20 +632,20 @@ namespace Dalronia.Xml.FO.IndexRanges {
 								}
 								space = new SpaceSpecifier(0D, (treatment == 4 || treatment == 5), FuzzyNumber.None);
 								foreach(FormattingObject first in LayoutHelper.FilterNodes(segment.Children)) {
-									first.ApplySpacing(space, true);
-									if(!first.CanDiscard(space.IsConditional, space.Value, true)) {
+									first.ApplySpace(space, true);
+									if(!first.Adjust(space.IsConditional, space.Value, true)) {
 										break;
 									}
-									first.IsDiscarded = true;
+									first.IsDirty = true;
 									space.MergeLengths(new FuzzyNumber[] { first.Edges.Start.Space, first.Edges.End.Space });
 								}
 								space = new SpaceSpecifier(0D, (treatment == 3 || treatment == 5), FuzzyNumber.None);
 								foreach(FormattingObject last in LayoutHelper.ReverseNodes(segment.Children)) {
-									last.ApplySpacing(space, false);
-									if(!last.CanDiscard(space.IsConditional, space.Value, false)) {
+									last.ApplySpace(space, false);
+									if(!last.Adjust(space.IsConditional, space.Value, false)) {
 										break;
 									}
-									last.IsDiscarded = true;
+									last.IsDirty = true;
 									space.MergeLengths(new FuzzyNumber[] { last.Edges.Start.Space, last.Edges.End.Space });
 								}
 								break;
@@ -742,13 +742,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				bool suppress = (treatment == 5 || treatment == 4);
 				FuzzyNumber pending = FuzzyNumber.None;
 				foreach(AreaBase child in LayoutHelper.FilterNodes(segment.Children)) {
-					if(child.IsDiscarded) {
+					if(child.IsDirty) {
 						pending = FuzzyNumber.Combine(suppress, new FuzzyNumber[] { pending, child.Edges.Start.Space, child.Edges.End.Space });
 					}
 					else {
 						table[0] += FuzzyNumber.Combine(pending, child.Edges.Start.Space, suppress);
 						suppress = false;
-						child.AccumulateSpacing(table);
+						child.FillLevels(table);
 						pending = child.Edges.End.Space;
 					}
 				}
@@ -793,7 +793,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					pending = FuzzyNumber.None;
 
 					foreach(FormattingObject child in LayoutHelper.FilterNodes(segment.Children) ) {
-						if(child.IsDiscarded) {
+						if(child.IsDirty) {
 							pending = FuzzyNumber.Combine(false, new FuzzyNumber[] { pending, child.Edges.Start.Space, child.Edges.End.Space });
 						}
 						else {
@@ -809,7 +809,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							}
 
 							child.Offset = position + child.Padding.Start + child.Clear;
-							available -= child.DistributeIndent(ratio, table, level);
+							available -= child.GetLevelHeight(ratio, table, level);
 							position += child.Padding.MainExtent;
 							pending = child.Edges.End.Space;
 						}

@@ -35,10 +35,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			for(int i = area.Segments.Count - 1; i > -1; --i) {
 				AreaBase box = segments[i] as AreaBase;
 				if(box != null && box.Behavior.ON_COLUMN) {
-					box.ApplySpacing(space,false);
-					if (box.CanDiscard(space.IsConditional,space.Amount,false)) {
+					box.ApplySpace(space,false);
+					if (box.Adjust(space.IsConditional,space.Amount,false)) {
 						space.MergeLengths(new FuzzyNumber[] { box.Edges.Start2.Length, box.Edges.End2.Length });
-						box.IsDiscarded = true;
+						box.IsDirty = true;
 					} else {
 						// Width is the kept box's offset plus its end padding plus the smallest
 						// combined end space; 0.0 is returned when every box was discarded.
