@@ -65,12 +65,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 			private FoElement element;
 
-			public bool IsContainer
+			public bool IsPositioned
 			{
 				get{return false;}
 			}
 
-			public bool IsValid()
+			public bool IsFinished()
 			{
 				return pos <= element.EndIndex;
 			}
@@ -86,7 +86,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				throw new NotSupportedException();
 			}
 
-			public AlignmentContext CreateInline(AlignmentContext parent, LayoutState context)
+			public AlignmentContext CreateBox(AlignmentContext parent, LayoutState context)
 			{
 				return new Text(parent, element, context.Breaker, context.State);
 			}
@@ -100,12 +100,12 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				return new Position(element, pos);
 			}
 
-			public bool HasPrevious()
+			public bool HasNext()
 			{
 				return pos > element.StartIndex;
 			}
 
-			public void Advance()
+			public void Skip()
 			{
 				pos = element.EndIndex + 2;
 			}
@@ -199,7 +199,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 		void split(LayoutState context, Position position, float level, bool splitAtMarks, bool allowOverflow)
 		{
-			if(position.IsValid())
+			if(position.IsFinished())
 			{
 				int i = characters.startIndex = position.Index;
 				LayoutItem paddingItem = context.Floats.Last;
@@ -1110,7 +1110,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		{
 			Position position0 = position as Position;
 
-			if(position0 != null && position0.IsValid())
+			if(position0 != null && position0.IsFinished())
 			{
 				// split is given the full level, mark splitting only when there is overflow, and
 				// permission to overflow unless the layout is splitting.
@@ -1161,7 +1161,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			bool resultMask = true;
 			Position position0 = position as Position;
 
-			if(position0 != null && position0.IsValid())
+			if(position0 != null && position0.IsFinished())
 			{
 				int backUp = context.Floats.Count;
 
