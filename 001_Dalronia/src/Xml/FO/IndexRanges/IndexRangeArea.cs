@@ -20,6 +20,7 @@ using Info = Dalronia.Xml.FO.Flow.Iterators.Info;
 
 namespace Dalronia.Xml.FO.IndexRanges
 {	
+    using Alignment = Dalronia.Xml.FO.Flow.Iterators.Alignment;
     using AreaKind = Dalronia.Xml.PropertyName;
 	/// <summary>
 	/// Represents the area of an index range marker.

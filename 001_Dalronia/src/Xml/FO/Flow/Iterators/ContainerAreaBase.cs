@@ -325,7 +325,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 							if (sameDirection)
 							{
-								Position2 += shift;
+								Offset += shift;
 							}
 
 							foreach (AlignmentContext item in children)
@@ -610,7 +610,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			BorderSpecification border = lengths[startSide];
 			Spacing spacing = spacings[startSide];
 
-			Position2 = state.Current.Add + space.Combine(
+			Offset = state.Current.Add + space.Combine(
 				ref spacing, ref border, startSpace, conditional);
 
 			lengths[startSide] = border;
@@ -623,7 +623,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				BlockProgression != Parent.BlockProgression)
 			{
 				state.IsPending = true;
-				Position2 += space.ConsumeLength(-1);
+				Offset += space.ConsumeLength(-1);
 			}
 			else
 			{

@@ -18,6 +18,7 @@ using Dalronia.Xml.FO.Formatting.Elements;
 
 namespace Dalronia.Xml.FO.Flow.Rules
 {
+    using Alignment = Dalronia.Xml.FO.Flow.Iterators.Alignment;
     using AreaKind = Dalronia.Xml.PropertyName;
 	#region + BidiInline
 	internal class BidiInline : ContainerAreaBase, FormattingObject, AreaBase, AlignmentContext

@@ -23,6 +23,7 @@ using Dalronia.Xml.n00D4;
 
 namespace Dalronia.Xml.FO.Flow.Rules
 {
+    using Alignment = Dalronia.Xml.FO.Flow.Iterators.Alignment;
 	/// <summary>
 	/// This class represents FO Image class.
 	/// </summary>	

@@ -9,6 +9,7 @@ using XslFoSchema = Dalronia.Xml.FO.Formatting.XslFoSchema;
 
 namespace Dalronia.Xml.FO.Flow.Rules
 {
+    using Alignment = Dalronia.Xml.FO.Flow.Iterators.Alignment;
     using AreaKind = Dalronia.Xml.PropertyName;
 internal class InlineArea : ContainerAreaBase, FormattingObject, AreaBase, AlignmentContext
 {
