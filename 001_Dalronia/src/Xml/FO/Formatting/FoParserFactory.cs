@@ -62,12 +62,12 @@ namespace Dalronia.Xml.FO.Formatting
                 return UnitKind.None;
             }
 
-            bool IElementFactory.n1BD1(Elements.FoElement element)
+            bool IElementFactory.IsBlockLevel(Elements.FoElement element)
             {
                 return true;
             }
 
-            public bool IsInlineContainer(Elements.FoElement element)
+            public bool IsInlineLevel(Elements.FoElement element)
             {
                 // Here the kind is resolved with a fixed orientation and flag, so the answer does
                 // not depend on the current writing mode.
