@@ -569,7 +569,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
             return r;
         }
 
-        public byte HitTest(Core.Orientation orientation, TextShaper.Glyph glyph)
+        public byte HitTest(Dalronia.Core.Orientation orientation, TextShaper.Glyph glyph)
         {
             if(orientation.IsHorizontal)
                 return glyph.Container.n256D;

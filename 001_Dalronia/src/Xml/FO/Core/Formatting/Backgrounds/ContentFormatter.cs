@@ -1,3 +1,4 @@
+using ContentNode = Dalronia.Xml.IDocumentElement;
 using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 using FoTextAttribute = Dalronia.Xml.IStringAttribute;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
@@ -48,11 +49,11 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			this.m_drawHelper.SetSource(source);
 		}
 
-		public override void Flush( ContentNode node )
+		public override void BeginDocument( ContentNode node )
 		{
 			// Bookmarks are built before the base flush runs.
 			this.ProcessBookmarks(node);
-			base.Flush(node);
+			base.BeginDocument(node);
 		}
 
 		protected virtual void CollectLinkTargets( AlignmentContext box, Point2D parent_state )
@@ -128,7 +129,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			}
 		}
 
-		public override void Dispatch( AlignmentContext box, Point2D parent_state )
+		public override void Render( AlignmentContext box, Point2D parent_state )
 		{
 			//      skip content that is not visible
 			if( box.Element != null && 
@@ -170,7 +171,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			// itself.
 			if( this.NextStage != null )
 			{
-				this.NextStage.Dispatch(box, parent_state);
+				this.NextStage.Render(box, parent_state);
 			}
 			else
 			{

@@ -1,3 +1,4 @@
+using ContentNode = Dalronia.Xml.IDocumentElement;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Document;
@@ -34,7 +35,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 				// first stage.
 				rootStage = value;
 				if(nextStage != null)
-					nextStage.RootStage = value;
+					nextStage.Next = value;
 			}
 		}
 		
@@ -49,7 +50,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 		public virtual void Render(AlignmentContext context, Point2D origin)
 		{
 			if(NextStage != null)
-				NextStage.ProcessNode(context, origin);
+				NextStage.Render(context, origin);
 			else
 				RenderContent(context, origin);
 		}
@@ -69,7 +70,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 		public virtual void BeginDocument(ContentNode node)
 		{
 			if(nextStage != null)
-				nextStage.Flush(node);
+				nextStage.BeginDocument(node);
 		}
 		protected FormattingStage(PageOutput output, AreaRenderer next)
 		{
@@ -79,7 +80,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			rootStage = this;
 			nextStage = next;
 			if(nextStage != null)
-				nextStage.RootStage = this;
+				nextStage.Next = this;
 		}
 		
 		public AreaRenderer NextStage
