@@ -3,8 +3,6 @@ using Dalronia.Collections;
 using System.Collections;
 using System.Drawing;
 using System.Text;
-using Dalronia.Xml.Schema;
-using Dalronia.Data;
 
 namespace Dalronia.XML
 {

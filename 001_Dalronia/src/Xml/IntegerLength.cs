@@ -72,7 +72,7 @@ namespace Dalronia.XML
 			{
 				StringBuilder result = new StringBuilder ();
 
-				Dalronia.Utils.AppendDouble ((double)number,result,0);
+				Dalronia.Core.UnitConverter.Write ((double)number,result,0);
 				return result.ToString();
 			}
 	}

@@ -63,7 +63,7 @@ namespace Dalronia.XML
 			public override string ToString()
 			{
 					StringBuilder result = new StringBuilder ();
-					Dalronia.Utils.AppendDouble (number, result, 6);
+					Dalronia.Core.UnitConverter.Write (number, result, 6);
 					return result.ToString ();
 			}
 

@@ -1,6 +1,4 @@
 using System;
-using Dalronia.Xml.Dom;
-using Dalronia.Data;
 
 namespace Dalronia.XML
 {

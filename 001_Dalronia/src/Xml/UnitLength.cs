@@ -1,7 +1,6 @@
 using System.Drawing;
 using System;
 using System.Windows.Forms;
-using Dalronia.Data;
 using System.Text;
 
 namespace Dalronia.XML
@@ -172,7 +171,7 @@ namespace Dalronia.XML
 			public override string ToString()
 			{
 					StringBuilder result = new StringBuilder ();
-					Dalronia.Utils.AppendDouble (number, result, 6);
+					Dalronia.Core.UnitConverter.Write (number, result, 6);
 					// An unknown enum value throws, so a new LengthUnit member needs a case here.
 					switch (lengthUnit)
 					{
