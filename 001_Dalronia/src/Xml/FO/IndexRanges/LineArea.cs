@@ -466,7 +466,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// </summary>
 		private void PlaceArea(SegmentList.Segment segment, AlignmentContext area, LayoutState state, LayoutItem item, FloatBounds bounds) {
 			if(area != null) {
-				if(area.Behavior.InFlow) {
+				if(area.Behavior.IsBlock) {
 					FormattingObject child = area as FormattingObject;
 
 					item.Constraint.Restore(ref bounds);
@@ -485,13 +485,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					// is no longer conditional.
 					if(child.CanDiscard(state.Current.IsConditional, state.Current.Value, true)) {
 						child.IsDiscarded = true;
-						state.Current.MergeLengths(new FuzzyNumber[] { area.Spacing.End.Space, area.Spacing.Start.Space });
+						state.Current.MergeLengths(new FuzzyNumber[] { area.Edges.End.Space, area.Edges.Start.Space });
 					}
 					else {
 						state.IsPending = true;
 						state.Current.Add = child.Offset + area.Padding.End;
 						state.Current.IsConditional = false;
-						state.Current.Value = area.Spacing.End.Space;
+						state.Current.Value = area.Edges.End.Space;
 						state.Initial = state.Working;
 					}
 				}
@@ -511,7 +511,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		public BreakFlag Format(LayoutState state, ContentCursor cursor) {
 			if(!cursor.IsFinished()) {
 				cursor.Skip();
-				return BreakFlag.Create(false, FormatResultType.Finished);
+				return BreakFlag.Create(false, FormatResultType.Completed);
 			}
 
 			(cursor as BlockIterator).RefreshFont(state);
@@ -604,7 +604,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							if(result.Enabled) {
 								PlaceArea(segment, area, lineState, item, bounds);
 							}
-							if(result.Type == FormatResultType.LineBreak) {
+							if(result.Type == FormatResultType.Fixed) {
 								isLastLine = true;
 							}
 							// A clearing result cuts the line at the single split found. The
@@ -625,7 +625,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 									// If IndexOf returns -1, index becomes 0, and every in-flow
 									// child is removed from the segment.
 									int index = segment.Children.IndexOf(areaSplit.LastChild) + 1;
-									while(index < segment.Children.Count && !(segment.Children[index] as AlignmentContext).Behavior.InFlow) {
+									while(index < segment.Children.Count && !(segment.Children[index] as AlignmentContext).Behavior.IsBlock) {
 										index++;
 									}
 									segment.Children.RemoveRange(index, segment.Children.Count - index);
@@ -637,7 +637,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 										break;
 									}
 									first.IsDiscarded = true;
-									space.MergeLengths(new FuzzyNumber[] { first.Spacing.Start.Space, first.Spacing.End.Space });
+									space.MergeLengths(new FuzzyNumber[] { first.Edges.Start.Space, first.Edges.End.Space });
 								}
 								space = new SpaceSpecifier(0D, (treatment == 3 || treatment == 5), FuzzyNumber.None);
 								foreach(FormattingObject last in LayoutHelper.ReverseNodes(segment.Children)) {
@@ -646,7 +646,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 										break;
 									}
 									last.IsDiscarded = true;
-									space.MergeLengths(new FuzzyNumber[] { last.Spacing.Start.Space, last.Spacing.End.Space });
+									space.MergeLengths(new FuzzyNumber[] { last.Edges.Start.Space, last.Edges.End.Space });
 								}
 								break;
 							}
@@ -715,16 +715,16 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					}
 
 					if(isFinished) {
-						return BreakFlag.Create(true, FormatResultType.Finished);
+						return BreakFlag.Create(true, FormatResultType.Completed);
 					}
 
-					return BreakFlag.Create(true, FormatResultType.Continue);
+					return BreakFlag.Create(true, FormatResultType.Continued);
 				}
 				else {
 					if(state.Floats.Last.Destination == this) {
 						state.Floats.Last.Destination = destination;
 					}
-					return BreakFlag.Create(false, FormatResultType.Continue);
+					return BreakFlag.Create(false, FormatResultType.Continued);
 				}
 			}
 		}
@@ -743,13 +743,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				FuzzyNumber pending = FuzzyNumber.None;
 				foreach(AreaBase child in LayoutHelper.FilterNodes(segment.Children)) {
 					if(child.IsDiscarded) {
-						pending = FuzzyNumber.Combine(suppress, new FuzzyNumber[] { pending, child.Spacing.Start.Space, child.Spacing.End.Space });
+						pending = FuzzyNumber.Combine(suppress, new FuzzyNumber[] { pending, child.Edges.Start.Space, child.Edges.End.Space });
 					}
 					else {
-						table[0] += FuzzyNumber.Combine(pending, child.Spacing.Start.Space, suppress);
+						table[0] += FuzzyNumber.Combine(pending, child.Edges.Start.Space, suppress);
 						suppress = false;
 						child.AccumulateSpacing(table);
-						pending = child.Spacing.End.Space;
+						pending = child.Edges.End.Space;
 					}
 				}
 				if(!(pending.IsNormal && (treatment == 5 || treatment == 3))) {
@@ -794,10 +794,10 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 					foreach(FormattingObject child in LayoutHelper.FilterNodes(segment.Children) ) {
 						if(child.IsDiscarded) {
-							pending = FuzzyNumber.Combine(false, new FuzzyNumber[] { pending, child.Spacing.Start.Space, child.Spacing.End.Space });
+							pending = FuzzyNumber.Combine(false, new FuzzyNumber[] { pending, child.Edges.Start.Space, child.Edges.End.Space });
 						}
 						else {
-							pending = FuzzyNumber.Combine(pending, child.Spacing.Start.Space, false);
+							pending = FuzzyNumber.Combine(pending, child.Edges.Start.Space, false);
 
 							if(level == 0) {
 								double value = pending.ToDouble(ratio);
@@ -811,7 +811,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							child.Offset = position + child.Padding.Start + child.Clear;
 							available -= child.DistributeIndent(ratio, table, level);
 							position += child.Padding.MainExtent;
-							pending = child.Spacing.End.Space;
+							pending = child.Edges.End.Space;
 						}
 					}
 					if(level == 0) {
@@ -917,7 +917,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			double maxAfter = double.NegativeInfinity;
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Behavior.InFlow) {
+				if(child.Behavior.IsBlock) {
 					child.Align(alignment, ref before, ref after, ref maxBefore, ref maxAfter, ref score, lineHeight.Minimum, 0, adjustment);
 				}
 			}
@@ -933,7 +933,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Behavior.InFlow) {
+				if(child.Behavior.IsBlock) {
 					child.AlignBaseline(alignment.Baseline, before, after);
 				}
 			}
@@ -946,7 +946,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			after = depth;
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
-				if(child.Behavior.InFlow) {
+				if(child.Behavior.IsBlock) {
 					child.UpdateExtents(alignment.Baseline, ref before, ref after, strategy, adjustment, 0);
 				}
 			}
@@ -1201,7 +1201,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 						);
 
 					foreach(FormattingObject child in LayoutHelper.FilterNodes(segment.Children)) {
-						if(child != null && child.Behavior.InFlow) {
+						if(child != null && child.Behavior.IsBlock) {
 							child.ApplyDecorations(decorations, 0, 1, baselineOffset);
 						}
 					}

@@ -12,6 +12,8 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Elements
 {
+	using Rule = Dalronia.Xml.Styles.NodeDescriptor;
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
     /// <summary>
     /// Element node that also produces generated content: ::before and ::after pseudo-elements,

@@ -97,7 +97,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			PrepareLayout( state );
 			if ( isFormatted )
 			{
-				return BreakFlag.Create( true, FormatResultType.Complete );
+				return BreakFlag.Create( true, FormatResultType.Completed );
 			}
 
 			BreakFlag result = mainArea.Format( innerState, cursor );
@@ -119,7 +119,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				foreach ( AlignmentContext child in children )
 				{
 					AreaBase area = child as AreaBase;
-					if ( area != null && area.Behavior.IsFlowing )
+					if ( area != null && area.Behavior.IsBlock )
 					{
 						area.Offset += ( ( ( AlignmentContext ) beforeFloatArea ).ContentArea.CrossExtent );
 					}
