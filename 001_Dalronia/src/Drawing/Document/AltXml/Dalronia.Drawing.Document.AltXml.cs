@@ -750,7 +750,7 @@ namespace Dalronia.Drawing.Document.AltXml {
             if (source == null) {
                 RegisterResource(0, id, entry);
             } else {
-                RegisterResource(0, id, document.Resources.CreateFont(source, entry, vertical));
+                RegisterResource(0, id, document.Resources.GetFont(source, entry, vertical));
             }
             return SkipElement(reader);
         }
@@ -1076,7 +1076,7 @@ namespace Dalronia.Drawing.Document.AltXml {
                     break;
                 case System.Xml.XmlNodeType.EndElement:
                     if (anchor.Positions.Count == 0) {
-                        document.Context.Warnings.Add(new Core.Warning("Named destination has no valid positions.", "PDFP", name));
+                        document.Tracker.Warnings.Add(new Core.Warning("Named destination has no valid positions.", "PDFP", name));
                     } else {
                         document.Properties[name] = anchor;
                     }
@@ -1110,7 +1110,7 @@ namespace Dalronia.Drawing.Document.AltXml {
             }
             page = FindResource(2, pageId) as AltPage;
             if (page == null) {
-                document.Context.Warnings.Add(new Core.Warning("Page references by position of named destination is not found.", "PDFP", anchor.Name));
+                document.Tracker.Warnings.Add(new Core.Warning("Page references by position of named destination is not found.", "PDFP", anchor.Name));
             } else {
                 anchor.Positions.Add(page, position);
             }
