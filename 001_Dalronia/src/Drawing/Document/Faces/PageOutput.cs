@@ -92,7 +92,7 @@ namespace Dalronia.Drawing.Document.Faces
 			// CurrentDocument is read for Level even when bounds is null, so a current page is
 			// required.
 			Destination element = new Destination(layout,
-				bounds != null && CurrentDocument != null ? CurrentDocument.State.Matrix.Transform(new Dalronia.Core.Quadrilateral(bounds)) : null,
+				bounds != null && CurrentDocument != null ? CurrentDocument.State.Transform.Transform(new Dalronia.Core.Quadrilateral(bounds)) : null,
 				CurrentDocument.Level);
 			element.Attributes["ID"] = name;
 
@@ -102,7 +102,7 @@ namespace Dalronia.Drawing.Document.Faces
 		public Destination CreateUriElement(Dalronia.Core.Rectangle2 bounds, string uri)
 		{
 			Destination element = new Destination(layout,
-				bounds != null && CurrentDocument != null ? CurrentDocument.State.Matrix.Transform(new Dalronia.Core.Quadrilateral(bounds)) : null,
+				bounds != null && CurrentDocument != null ? CurrentDocument.State.Transform.Transform(new Dalronia.Core.Quadrilateral(bounds)) : null,
 				CurrentDocument.Level);
 			element.Attributes["URI"] = uri;
 
@@ -124,7 +124,7 @@ namespace Dalronia.Drawing.Document.Faces
 				NamedAnchor anchor = node.Properties[name] as NamedAnchor;
 				if (anchor == null)
 					node.Properties[name] = anchor = new NamedAnchor(node, name);
-				anchor.Positions.Add(this.layout, this.CurrentDocument.State.Matrix.Transform(bounds));
+				anchor.Positions.Add(this.layout, this.CurrentDocument.State.Transform.Transform(bounds));
 			}
 		}
 
@@ -160,7 +160,7 @@ namespace Dalronia.Drawing.Document.Faces
 			{
 				get
 				{
-					// Page numbers are one-based: PageIndex 0 reports 1. When not triggered, Value
+					// Page numbers are one-based: PageNumber 0 reports 1. When not triggered, Value
 					// is -1.
 					return owner.currentPage != null && owner.currentPage is Dalronia.Drawing.Document.PageBase;
 				}
@@ -171,7 +171,7 @@ namespace Dalronia.Drawing.Document.Faces
 				get
 				{
 					return IsTriggered ? 
-						(object) (owner.currentPage.PageIndex+1) :
+						(object) (owner.currentPage.PageNumber+1) :
 						(object) (-1);
 				}
 				set
@@ -190,7 +190,7 @@ namespace Dalronia.Drawing.Document.Faces
 			public override object Value 
 			{
 				// Total page count of the current page's document, or -1 with no page.
-				get {return owner.currentPage != null ? owner.currentPage.Document.Items.Count : -1;}
+				get {return owner.currentPage != null ? owner.currentPage.Document.Pages.Count : -1;}
 				set {}
 			}
 		}
