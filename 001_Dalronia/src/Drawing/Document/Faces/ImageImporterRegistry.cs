@@ -80,7 +80,7 @@ namespace Dalronia.Drawing.Document.Faces
             }
             if (stream == null)
             {
-                con.Resources.Resolver.Warnings.Add(new Dalronia.Core.Warning("Cannot open image file.", "PDFP", source.Path));
+                con.Resources.Resolver.Warnings.Add(new Dalronia.Core.Warning("Cannot open image file.", "PDFP", source.Text));
                 return new CrossMarkImage(con, source);
             }
 
@@ -156,7 +156,7 @@ namespace Dalronia.Drawing.Document.Faces
                             // A failed conversion only resets the result, so the next importer can
                             // still try.
                             rs = new ConvertedImage(con, source, x, position);
-                            con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Document is converted to image", "PDFP", source.Path));
+                            con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Document is converted to image", "PDFP", source.Text));
                         }
                         catch
                         {
@@ -175,7 +175,7 @@ namespace Dalronia.Drawing.Document.Faces
 						try
 						{
 							rs = new ConvertedImage(con, source, x, position);
-							con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Document is converted to image", "PDFP", source.Path));
+							con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Document is converted to image", "PDFP", source.Text));
 						}
 						catch
 						{
@@ -194,7 +194,7 @@ namespace Dalronia.Drawing.Document.Faces
 						try
 						{
 							rs = new ConvertedImage(con, source, x, position);
-							con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Document is converted to image", "PDFP", source.Path));
+							con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Document is converted to image", "PDFP", source.Text));
 						}
 						catch
 						{
@@ -206,7 +206,7 @@ namespace Dalronia.Drawing.Document.Faces
 
             if (rs == null)
             {
-                con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Cannot open image. File is incorrect or has unsupported format.", "PDFP", source.Path));
+                con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Cannot open image. File is incorrect or has unsupported format.", "PDFP", source.Text));
                 rs = new CrossMarkImage(con, source);
             }
             
@@ -235,7 +235,7 @@ namespace Dalronia.Drawing.Document.Faces
             }
             if (stream == null)
             {
-                con.Resources.Resolver.Warnings.Add(new Dalronia.Core.Warning("Cannot open image file.", "PDFP", source.Path));
+                con.Resources.Resolver.Warnings.Add(new Dalronia.Core.Warning("Cannot open image file.", "PDFP", source.Text));
                 return new CrossMarkImage(con, source);
             }
 
@@ -306,7 +306,7 @@ namespace Dalronia.Drawing.Document.Faces
                         try
                         {
                             rs = new ConvertedImage(con, source, z, position);
-                            con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Document is converted to image", "PDFP", source.Path));
+                            con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Document is converted to image", "PDFP", source.Text));
                         }
                         catch
                         {
@@ -325,7 +325,7 @@ namespace Dalronia.Drawing.Document.Faces
 						try
 						{
 							rs = new ConvertedImage(con, source, z, position);
-							con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Document is converted to image", "PDFP", source.Path));
+							con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Document is converted to image", "PDFP", source.Text));
 						}
 						catch
 						{
@@ -344,7 +344,7 @@ namespace Dalronia.Drawing.Document.Faces
 						try
 						{
 							rs = new ConvertedImage(con, source, z, position);
-							con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Document is converted to image", "PDFP", source.Path));
+							con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Document is converted to image", "PDFP", source.Text));
 						}
 						catch
 						{
@@ -356,7 +356,7 @@ namespace Dalronia.Drawing.Document.Faces
 
             if (rs == null)
             {
-                con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Cannot open image. File is incorrect or has unsupported format.", "PDFP", source.Path));
+                con.Tracker.Warnings.Add(new Dalronia.Core.Warning("Cannot open image. File is incorrect or has unsupported format.", "PDFP", source.Text));
                 rs = new CrossMarkImage(con, source);
             }
             
@@ -496,7 +496,7 @@ namespace Dalronia.Drawing.Document.Faces
                 }
             }
             
-            if (!(source is Dalronia.Core.Source.UriSource))
+            if (!(source is Dalronia.Core.Source.WebSource))
             if (source != null)
             {
                 foreach(IDocumentFormat ex in Importers)

@@ -267,7 +267,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                                 }
                                 preview = new StreamImage(document,
                                                           new Dalronia.Core.Source.StreamSource
-                                                              (st, true, source.BaseUri,
+                                                              (st, true, source,
                                                                "Tiff preview"));
                             }
                             catch
@@ -313,7 +313,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                                                               new
                                                                   Dalronia.Core.Source.
                                                                   StreamSource(st, true,
-                                                                               source.BaseUri,
+                                                                               source,
                                                                                "WMF preview"));
                                 }
                                 catch
