@@ -6,7 +6,6 @@ using System.IO;
 using Dalronia.Configuration2;
 using Dalronia.Core.Ui.Controls;
 using Dalronia.Interop.Controls;
-using AppSettings = Dalronia.Configuration.Settings.AppSettings;
 
 namespace Dalronia.Dialogs
 {

@@ -16,7 +16,6 @@ namespace Dalronia.Workstation
 	using Dalronia.Dialogs;
 	using Dalronia.Publisher;
 	using Dalronia.Workstation.Forms;
-	using AppSettings = Dalronia.Configuration.Settings.AppSettings;
 	using Ui.Controls;
 	using Ui.Rendering;
 

@@ -7,7 +7,6 @@ using Dalronia.Configuration2;
 using Dalronia.Dialogs;
 using Dalronia.Publisher.Controls.Preview;
 using Ui.Controls;
-using AppSettings = Dalronia.Configuration.Settings.AppSettings;
 
 namespace Dalronia.Workstation.Forms {
     /// <summary>
