@@ -8,7 +8,7 @@ namespace Dalronia.Xml.Css.Attributes
     {
         public StrokeWidthAttribute(Tag sourceTag, Tag targetTag) : base(sourceTag, targetTag) { }
 
-        protected override Dalronia.Xml.Layout.Attributes.AttributeBase DefaultValue
+        protected override Dalronia.Xml.IAttribute DefaultValue
         {
             get { return new LengthValue(1d); }
         }

@@ -5,6 +5,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Svg.Attributes
 {
+	using Attribute = Dalronia.Xml.IAttribute;
 	using NodeStyle = Dalronia.Xml.XmlTree;
 	using Node = Dalronia.Xml.IXmlNode;
 	using ParseInput = Dalronia.Xml.ParseContext;
