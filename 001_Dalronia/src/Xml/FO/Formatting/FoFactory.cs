@@ -59,7 +59,7 @@ namespace Dalronia.Xml.FO.Formatting
 			value = value.Trim();
 			// A property descriptor attached to the attribute name takes priority over the
 			// AttributeHandlers table used by the base class.
-			Dalronia.Xml.FO.Attributes.PropertyDescriptor2 atf = name.n2552 as Dalronia.Xml.FO.Attributes.PropertyDescriptor2;
+			Dalronia.Xml.FO.Attributes.PropertyDescriptor2 atf = name.Value as Dalronia.Xml.FO.Attributes.PropertyDescriptor2;
 
 			if (atf != null) 
 			{
@@ -79,7 +79,7 @@ namespace Dalronia.Xml.FO.Formatting
 			{
 				// The filter matrix decides whether this child is allowed under this parent.
 				Elements.Filter lookup = Elements.FilterMatrix.Get(parent.Name, name);
-				if (lookup == Elements.Filter.n253B) 
+				if (lookup == Elements.Filter.None) 
 				{
 					// Skip consumes the whole rejected subtree, including its end tag. Returning
 					// null keeps it out of the parent's contents, and the caller's loop continues
@@ -136,7 +136,7 @@ namespace Dalronia.Xml.FO.Formatting
 							}
 							else 
 							{
-								Dalronia.Xml.n2551.n265E ff = o as Dalronia.Xml.n2551.n265E;
+								Dalronia.Xml.Parsing.ElementBuilder ff = o as Dalronia.Xml.Parsing.ElementBuilder;
 								if (ff != null) 
 								{
 									return ff.Invoke(key, null, this, null) as ContentNode;
@@ -176,7 +176,7 @@ namespace Dalronia.Xml.FO.Formatting
         public override IXmlElement ParseChildElement(IXmlElement parent, object state)
 		{
             ElementName key = this.ElementNameTable[this.xmlReader.LocalName];
-			object fac = key.n2552;
+			object fac = key.Value;
 			if (fac != null) 
 			{
 				IElementFactory xf = fac as IElementFactory;
@@ -188,7 +188,7 @@ namespace Dalronia.Xml.FO.Formatting
 				}
 				else 
 				{
-					Dalronia.Xml.n2551.n265E ff = fac as Dalronia.Xml.n2551.n265E;
+					Dalronia.Xml.Parsing.ElementBuilder ff = fac as Dalronia.Xml.Parsing.ElementBuilder;
 					if (ff != null) 
 					{
 						return ff.Invoke(key, parent, this, state); 
@@ -203,7 +203,7 @@ namespace Dalronia.Xml.FO.Formatting
 		{
 			// Text is dropped where the parent does not allow it. The caller still advances the
 			// reader past the text node.
-			if (Dalronia.Xml.FO.Formatting.Elements.FilterMatrix.Get(parent.Name, Dalronia.Xml.FO.Formatting.XslFoSchema.TextElement) == Elements.Filter.n253B) 
+			if (Dalronia.Xml.FO.Formatting.Elements.FilterMatrix.Get(parent.Name, Dalronia.Xml.FO.Formatting.XslFoSchema.TextElement) == Elements.Filter.None) 
 			{
 				return null;
 			}
