@@ -1,6 +1,6 @@
 namespace Dalronia.Text
 {
-    using Dalronia.Text.Unicode;
+    using static Dalronia.Text.Unicode;
     using System.Collections.Specialized;
 
     internal struct CharEntry
@@ -63,7 +63,7 @@ namespace Dalronia.Text
                         return 0x1b;
 
                     case 0x21:
-                        if ((CharProperties.Table[this.c].Category == GeneralCategory.Punctuation_starting) || (CharProperties.Table[this.c].Category == GeneralCategory.Punctuation_opening))
+                        if ((CharProperties.Table[this.c].Category == GeneralCategory.InitialQuotePunctuation) || (CharProperties.Table[this.c].Category == GeneralCategory.OpenPunctuation))
                         {
                             return 3;
                         }

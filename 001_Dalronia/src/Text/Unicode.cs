@@ -2518,7 +2518,7 @@ namespace Dalronia.Text
 
 				while (ReadLine(out start, out end, stream, out tag, mapping, sb))
 					for (int i = start; i <= end; ++i)
-						Table[i].WordBreak = (byte)(tag.Value);
+						Table[i].WordBreak = (byte)(tag.Id);
 
 				stream.Close();
 			}
@@ -2541,7 +2541,7 @@ namespace Dalronia.Text
 
 				while (ReadLine(out start, out end, stream, out tag, mapping, sb))
 					for (int i = start; i <= end; ++i)
-						Table[i].GraphemeBreak = (byte)(tag.Value);
+						Table[i].GraphemeBreak = (byte)(tag.Id);
 
 				stream.Close();
 			}
@@ -2564,7 +2564,7 @@ namespace Dalronia.Text
 
 				while (ReadLine(out start, out end, stream, out tag, mapping, sb))
 					for (int i = start; i <= end; ++i)
-						Table[i].SentenceProperty = (SentenceBreak)(tag.Value);
+						Table[i].SentenceProperty = (SentenceBreak)(tag.Id);
 
 				stream.Close();
 			}
@@ -2613,7 +2613,7 @@ namespace Dalronia.Text
 
 				while (ReadLine(out start, out end, stream, out tag, mapping, sb))
 					for (int i = start; i <= end; ++i)
-						Table[i].LineBreak = (byte)tag.Value;
+						Table[i].LineBreak = (byte)tag.Id;
 
 				stream.Close();
 			}
@@ -2693,7 +2693,7 @@ namespace Dalronia.Text
 
 				while (ReadLine(out start, out end, stream, out tag, mapping, sb))
 					for (int i = start; i <= end; ++i)
-						Table[i].ScriptValue = (Script)(tag.Value);
+						Table[i].ScriptValue = (Script)(tag.Id);
 
 				stream.Close();
 			}
@@ -2712,7 +2712,7 @@ namespace Dalronia.Text
 
 				while (ReadLine(out start, out end, stream, out tag, mapping, sb))
 					for (int i = start; i <= end; ++i)
-						Table[i].WidthClass = (EastAsianWidth)(tag.Value);
+						Table[i].WidthClass = (EastAsianWidth)(tag.Id);
 
 				stream.Close();
 			}
@@ -2744,7 +2744,7 @@ namespace Dalronia.Text
 
 				while (ReadLine(out start, out end, stream, out tag, mapping, sb))
 					for (int i = start; i <= end; ++i)
-						Table[i].BidiClass = (byte)tag.Value;
+						Table[i].BidiClass = (byte)tag.Id;
 
 				stream.Close();
 
@@ -2806,7 +2806,7 @@ namespace Dalronia.Text
 
 				while (ReadLine(out start, out end, stream, out tag, mapping, sb))
 					for (int i = start; i <= end; ++i)
-						Table[i].Category = (GeneralCategory)(tag.Value);
+						Table[i].Category = (GeneralCategory)(tag.Id);
 
 				stream.Close();
 			}
@@ -2913,9 +2913,8 @@ namespace Dalronia.Text
 						buffer.Append((char)c);
 						c = stream.ReadByte();
 					} while (c != ' ');
-					// The name is looked up in the mapping; an unmapped name leaves tag null and
-					// the loaders then fail on tag.Value.
-					tag = names.Get(buffer, 0, buffer.Length);
+					// The name is looked up in the mapping; an unmapped name gets a tag with id 0.
+					tag = names.GetName(buffer, 0, buffer.Length);
 					SkipLine(stream, c);
 					return true;
 				}
