@@ -35,7 +35,7 @@ namespace Dalronia.Unicode {
 			// lookup.
 			if(stream!=null) {
 				RangeTableReader reader = new RangeTableReader();
-				reader.ReadTables(stream, ref infoIndices, ref infos);
+				reader.Load(stream, ref infoIndices, ref infos);
 			}
 		}
 		public static CharInfo GetInfo ( int codePoint ) {
