@@ -715,12 +715,12 @@ namespace Dalronia.Unicode
 												glyph.CodePoint += glyph.Category.MirrorOffset;
 
 												if (glyph.Font.HasGlyph(glyph.CodePoint, true))
-													glyph.GlyphIndex = (int)glyph.Font.GlyphIndices[glyph.CodePoint];
+													glyph.GlyphIndex = (int)glyph.Font.Glyphs[glyph.CodePoint];
 												else
 												{
 													bool alternate = false;
 													glyph.Font = fontProvider.FindFont(glyph.Container.FontFamily, glyph.CodePoint, glyph.Font.Style, ref alternate);
-													object index = glyph.Font.GlyphIndices[glyph.CodePoint];
+													object index = glyph.Font.Glyphs[glyph.CodePoint];
 
 													if (index != null)
 														glyph.GlyphIndex = (int)index;
@@ -809,12 +809,12 @@ namespace Dalronia.Unicode
 										glyph.CodePoint += glyph.Category.MirrorOffset;
 
 										if (glyph.Font.HasGlyph(glyph.CodePoint, true))
-											glyph.GlyphIndex = (int)glyph.Font.GlyphIndices[glyph.CodePoint];
+											glyph.GlyphIndex = (int)glyph.Font.Glyphs[glyph.CodePoint];
 										else
 										{
 											bool alternate = false;
 											glyph.Font = fontProvider.FindFont(glyph.Container.FontFamily, glyph.CodePoint, glyph.Font.Style, ref alternate);
-											object index = glyph.Font.GlyphIndices[glyph.CodePoint];
+											object index = glyph.Font.Glyphs[glyph.CodePoint];
 
 											if (index != null)
 												glyph.GlyphIndex = (int)index;

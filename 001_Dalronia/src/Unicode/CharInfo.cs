@@ -16,6 +16,10 @@ namespace Dalronia.Unicode {
 		public byte CombiningClass;
 		public bool IsWhiteSpace;
 		public byte LineBreak;
+		// The bidi resolver reads the block as the script and the last table field (Flags) as the
+		// offset to the mirrored character (32767: none in the plane).
+		public ScriptCode Script { get { return Block; } }
+		public short MirrorOffset { get { return Flags; } }
 		private static ushort[] infoIndices;
 		private static CharInfo[] infos;
 		public bool IsLetter {

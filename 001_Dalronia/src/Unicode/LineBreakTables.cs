@@ -32,5 +32,8 @@ new Byte[]{(Byte)0,(Byte)9,(Byte)0,(Byte)0,(Byte)0,(Byte)0,(Byte)0,(Byte)10}};pr
 /// 40 to 42 are results only and have no row.
 /// </summary>
 public static Byte[,] PairTable{get{return pairTable;}}
+// The shaper's names for the tables: grapheme breaks between two classes, the grapheme state
+// machine (0 and GraphemeEnd settle a break) and the line-break pair table.
+public static bool[][] PairBreaks{get{return GraphemeBreaks;}}public static Byte[][] BidiPairs{get{return GraphemeStates;}}public static Byte[,] JoiningPairs{get{return pairTable;}}
 }
 }
