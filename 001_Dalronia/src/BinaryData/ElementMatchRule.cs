@@ -5,8 +5,10 @@ namespace Dalronia.BinaryData {
         /// Begin is zero, so default(ElementMatchRule) is Begin.
         /// </summary>
         Begin = 0, Skip = 1, Finish = 2,
-        // The WordML run comparers (WRAnalyzer, BorderGroupConverter) name the other two rules by
-        // what they do: Ignore leaves the node out of the comparison, Disable stops all merging.
+        /// <summary>
+        /// The names the rule tables use: Ignore leaves an element out of a comparison, Disable
+        /// turns merging off for the whole document; n21B9 is another name of Ignore.
+        /// </summary>
         Ignore = Begin, Disable = Finish, n21B9 = Ignore
     }
 }
