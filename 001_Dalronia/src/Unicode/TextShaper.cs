@@ -158,7 +158,7 @@ namespace Dalronia.Unicode
                 Dalronia.Core.BaselineMode baseline,
                 Dalronia.Core.Orientation orientation)
             {
-                if (baseline == Dalronia.Core.BaselineMode.None)
+                if (baseline == Dalronia.Core.BaselineMode.Unknown)
                 { 
                     baseline = Category.Category; 
                 }
@@ -173,7 +173,7 @@ namespace Dalronia.Unicode
                 Dalronia.Core.BaselineMode baseline,
                 Dalronia.Core.Orientation orientation)
             {
-                if (baseline == Dalronia.Core.BaselineMode.None)
+                if (baseline == Dalronia.Core.BaselineMode.Unknown)
                 {
                     baseline = Category.Category;
                 }
