@@ -1323,7 +1323,7 @@ namespace Dalronia.Unicode
             return glyphs[index] as Glyph;
         }
 
-        public TextShaper.Glyph CreateHyphen(
+        public TextShaper.Glyph CreateTrailingGlyph(
             TextShaper.Glyph source,
             Dalronia.Drawing.FontProvider fontProvider, 
             Dalronia.Drawing.Fonts.IFontQuery query)
@@ -1383,7 +1383,7 @@ namespace Dalronia.Unicode
             return hyphen;
         }
 
-        public TextShaper.Glyph CreateHyphen(
+        public TextShaper.Glyph CreateTrailingGlyph(
             int index,
             Dalronia.Drawing.FontProvider fontProvider,
             Dalronia.Drawing.Fonts.IFontQuery query)
