@@ -13,7 +13,7 @@ namespace Dalronia.Text
 	//
 	// Class aimed to obtain attributes of each character in Unicode string
 	//
-	class Unicode
+	partial class Unicode
 	{
 		//
 		// Grapheme cluster classes
