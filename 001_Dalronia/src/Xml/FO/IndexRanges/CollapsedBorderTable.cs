@@ -64,13 +64,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
             // Background and borders.
             foreach (RowGroup group in Rows2.RowGroupList) {
                 // Loop through break-columns.
-                Point2D groupStart = start + Direction.EndVector * (group.Position2 - areaLayout.BeforeEdge);
+                Point2D groupStart = start + Direction.EndVector * (group.Offset - areaLayout.BeforeEdge);
 
                 painter.PaintBackground(groupStart, group.Area2.Box, group.Element3);
 
                 foreach (Row row in group.Rows) {
                     // Loop through rows.
-                    Point2D rowStart = groupStart + Direction.EndVector * (row.Position2 - group.Area2.CrossStart);
+                    Point2D rowStart = groupStart + Direction.EndVector * (row.Offset - group.Area2.CrossStart);
                     // The row area's own box is cloned so the shifts below do not move the
                     // laid-out row.
                     FlowBox rowBox = row.Area2.Box.Clone();

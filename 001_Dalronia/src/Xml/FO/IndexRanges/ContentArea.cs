@@ -38,7 +38,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         /// <summary>
         /// Always returns false, so the flow never fits this area by adjusting space.
         /// </summary>
-        public override bool TryFit(bool force, FuzzyNumber space, bool isStart)
+        public override bool Adjust(bool force, FuzzyNumber space, bool isStart)
         {
             return false;
         }
@@ -200,7 +200,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             this.rotatedArea.Format(state, cursor);
             // Inline path: the current space advances past the child's position plus its cross
             // extent, and its range is cleared.
-            state.Current.Add = this.rotatedArea.Position2 + ((IArea) this.rotatedArea).Bounds.CrossExtent;
+            state.Current.Add = this.rotatedArea.Offset + ((IArea) this.rotatedArea).Bounds.CrossExtent;
             state.Current.Value = FuzzyNumber.None;
             this.End(state);
             if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
@@ -215,7 +215,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             }
             return FormatResult.Create(true, FormatResultType.Completed);
         }
-        public override void Resolve(SpaceSpecifier space, ref FloatBounds run, bool applyKeeps, ref double value, bool isStart, LayoutState state)
+        public override void Layout(SpaceSpecifier space, ref FloatBounds run, bool applyKeeps, ref double value, bool isStart, LayoutState state)
         {
             // The same condition as the inline path in Format, so that case resolves spacing
             // through the base class.
@@ -230,7 +230,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // At the start, space before and after on the start side is combined and
                 // subtracted. At the end, the end side is combined and added.
-                space.Add += this.Position2 - this.offsets.Indents[this.startSide] - space.Combine(this.offsets.SpacesBefore[this.startSide], this.offsets.SpacesAfter[this.startSide], this.startLength, createdByChild);
+                space.Add += this.Offset - this.offsets.Indents[this.startSide] - space.Combine(this.offsets.SpacesBefore[this.startSide], this.offsets.SpacesAfter[this.startSide], this.startLength, createdByChild);
                 value = space.Add - space.Value.Minimum;
                 if (applyKeeps)
                 {
@@ -248,7 +248,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             }
             else
             {
-                space.Add += this.Position2 - this.offsets.Indents[this.startSide] + space.Combine(this.offsets.SpacesBefore[this.endSide], this.offsets.SpacesAfter[this.endSide], this.endLength, createdByChild);
+                space.Add += this.Offset - this.offsets.Indents[this.startSide] + space.Combine(this.offsets.SpacesBefore[this.endSide], this.offsets.SpacesAfter[this.endSide], this.endLength, createdByChild);
                 value = space.Add + this.offsets.FinalArea.GetExtent(this.startSide) + space.Value.Minimum;
                 if (applyKeeps)
                 {
@@ -322,13 +322,13 @@ namespace Dalronia.Xml.FO.IndexRanges
             }
             return this.rotatedArea.CreateCursor(state, parent);
         }
-        public override void Accumulate(LevelTable table)
+        public override void FillLevels(LevelTable table)
         {
             // Uses the base sum only for a reversed area with auto cross size. Otherwise the full
             // cross extent goes into level 0.
             if (double.IsNaN(this.tracker.CrossExtent.Peak) && this.isReversed)
             {
-                base.Accumulate(table);
+                base.FillLevels(table);
                 return ;
             }
             table[0] = table[0] + new LengthSpec(this.offsets.Bounds.CrossExtent);
@@ -351,7 +351,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     return BreakKind.Strong;
                 }
             }
-            public override bool TryFit(bool force, FuzzyNumber space, bool isStart)
+            public override bool Adjust(bool force, FuzzyNumber space, bool isStart)
             {
                 return false;
             }

@@ -664,7 +664,7 @@ internal class TableBox : ISplittable, Area {
                 }
                 case 2: {
 
-                    area0.Position2 += area1.Placement.FinalArea.CrossExtent;	
+                    area0.Offset += area1.Placement.FinalArea.CrossExtent;	
 
                     break;
                 }

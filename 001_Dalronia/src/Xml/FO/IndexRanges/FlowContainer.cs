@@ -103,13 +103,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
         /// An empty block that is the only child of a relative parent gets a stretch length of 0
         /// minimum, 1000 optimum and 1000 maximum in level -1, so it can grow to fill its parent.
         /// </summary>
-        public override void Accumulate(LevelTable table) {
+        public override void FillLevels(LevelTable table) {
             if (element != null && element.Name == XslFoSchema.BlockElement
             	&& parent.IsRelative == true && parent.Children.Count == 1
             	&& (children == null || children.Count == 0)) {
                 table[-1] += new Dalronia.Xml.FO.Borders.LengthSpec(0, 1000, 1000);
             } else {
-                base.Accumulate(table);
+                base.FillLevels(table);
             }
         }
         
@@ -117,7 +117,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
         /// Matches Accumulate: at level -1 the empty block takes the stretch amount resolved
         /// against the available space and adds it to its after edge.
         /// </summary>
-        public override double Measure(double available, LevelTable table, int level) {
+        public override double GetLevelHeight(double available, LevelTable table, int level) {
             if (level == -1 && element != null && element.Name == XslFoSchema.BlockElement
             	&& parent.IsRelative == true && parent.Children.Count == 1) {
 				if (children == null || children.Count == 0) {
@@ -326,7 +326,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			return null;
 		}
 
-		public override bool IsResolved {
+		public override bool IsDirty {
 			get {
 				return needsBreak;
 			}
@@ -335,7 +335,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 		}
 		
-		public override double Position2 {
+		public override double Offset {
             get {
                 return blockOffset;
             }

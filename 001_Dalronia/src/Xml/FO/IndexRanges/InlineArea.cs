@@ -176,7 +176,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 			get {return segment;}
 		}
-		public override bool TryFit(bool start, FuzzyNumber cond, bool is_conref) 
+		public override bool Adjust(bool start, FuzzyNumber cond, bool is_conref) 
 		{
 			return false;
 		}
@@ -347,9 +347,9 @@ namespace Dalronia.Xml.FO.IndexRanges
 				
 				// Clamps Position2 so it never lies beyond the final area's cross start plus the
 				// table's half spacing. Position2 can only move down to that bound, never up.
-				if (Position2 > offsets.FinalArea.CrossStart + currArea.HalfSpacing)
+				if (Offset > offsets.FinalArea.CrossStart + currArea.HalfSpacing)
 				{
-					Position2 = offsets.FinalArea.CrossStart + currArea.HalfSpacing;
+					Offset = offsets.FinalArea.CrossStart + currArea.HalfSpacing;
 				}
 				
 				// Grows the after edge so the cell's cross extent plus twice the table's half
@@ -380,9 +380,9 @@ namespace Dalronia.Xml.FO.IndexRanges
 			{
 				currArea = Parent.Parent.Parent as TableLayout;
 				
-				if (Position2 > offsets.FinalArea.CrossStart + currArea.HalfSpacing)
+				if (Offset > offsets.FinalArea.CrossStart + currArea.HalfSpacing)
 				{
-					Position2 = offsets.FinalArea.CrossStart + currArea.HalfSpacing;
+					Offset = offsets.FinalArea.CrossStart + currArea.HalfSpacing;
 				}
 				
 				offsets.AfterEdge += Parent.Placement.OuterArea.CrossExtent - offsets.FinalArea.CrossExtent - 2d * currArea.HalfSpacing;

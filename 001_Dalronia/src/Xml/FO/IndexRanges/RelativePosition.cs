@@ -473,7 +473,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							this.floatOffset.Y += len;
 							offsets[endSide] -= len;
 							if (parent.BlockProgression == orientation) {
-								Position2 += len;
+								Offset += len;
 							}
 							foreach (IArea area in children) {
 								child = area as AreaBase;

@@ -295,7 +295,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		}
 		public void ComputeCenter(Dalronia.Core.Point2D origin)
 		{
-			center = origin + (Position2 - ContainerArea.AreaSpan[Initial] + (ContainerArea as ISplittable).Position2) * ContainerArea.ContainerBox[Final];
+			center = origin + (Offset - ContainerArea.AreaSpan[Initial] + (ContainerArea as ISplittable).Position2) * ContainerArea.ContainerBox[Final];
 		}
 		public Dalronia.Core.Point2D Center
 		{

@@ -605,7 +605,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							{
 								fx = grid.Rows3[iterator.SequenceStep + 1].Owner.CreateForParent(trgrp);
 								fx.ColumnIndex = iterator.SequenceStep + 1;
-								fx.Position2 = offset - trgrp.Position2;
+								fx.Offset = offset - trgrp.Offset;
 							}
 						}
 					}
@@ -790,7 +790,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 				LayoutHelper.AddStartChildrenOnly(context, trgrp);
 
-				trgrp.Position2 = offset;
+				trgrp.Offset = offset;
 
 				if(grid.RowCount > currentColumn)
 				{
@@ -907,7 +907,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							trgrp = gridGroup.Owner.CloneWithParent(this);
 							trgrp.Init(contentStart, contentWidth);
 							trgrp.GroupIndex = span;
-							trgrp.Position2 = offset;
+							trgrp.Offset = offset;
 							trgrp.CanBreak = true;
 							LayoutHelper.AddStartChildrenOnly(context, trgrp);
 						}
@@ -917,7 +917,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						n9 = trgrp1;
 						trgrp1 = grid.Rows3[tf3.SequenceStep + 1].Owner.CreateForParent(trgrp);
 						trgrp1.ColumnIndex = tf3.SequenceStep + 1;
-						trgrp1.Position2 = offset - trgrp.Position2;
+						trgrp1.Offset = offset - trgrp.Offset;
 						temp_initialftd = context.Clone();
 						trgrp1.Properties.ApplyKeepTogether(ref temp_initialftd.Run);
 					}
@@ -1319,11 +1319,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 						if (_rows.Groups.Count > 0)
 						{
 							var lastGroup = _rows.Groups[_rows.Groups.Count - 1] as RowGroup;
-							footerGroup.Position2 = lastGroup.Position2 + lastGroup.Placement.FinalArea.CrossExtent;
+							footerGroup.Offset = lastGroup.Offset + lastGroup.Placement.FinalArea.CrossExtent;
 						}
 						else
 						{
-							footerGroup.Position2 = 0d;
+							footerGroup.Offset = 0d;
 						}
 						foreach (Row row in footerGroup.Rows)
 						{
@@ -1461,7 +1461,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					if (cell != null && cell.Properties.BlockProgressionDimension.IsUndefined)
 					{
 						LevelTable cellLevels = new LevelTable();
-						cell.Accumulate(cellLevels);
+						cell.FillLevels(cellLevels);
 						for (int i = cellLevels.Count - 1; i > -1; i--)
 						{
 							int level = (int)cellLevels.GetKeyList()[i];
@@ -1526,7 +1526,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						if ((object)first.Parent != (object)splitRow)
 						{
 							(first.Parent.Children as ArrayList).Remove(first);
-							first.Position2 -= (splitRow as ISplittable).Offset - (first.Parent as ISplittable).Offset;
+							first.Offset -= (splitRow as ISplittable).Offset - (first.Parent as ISplittable).Offset;
 							first.Parent = splitRow;
 							(splitRow.Children as ArrayList).Add(first);
 						}
@@ -1534,7 +1534,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					if (cellSplit.SecondPart != null)
 					{
 						InlineArea second = cellSplit.SecondPart as InlineArea;
-						second.Position2 -= nextRow.Position2 - (second.Parent as ISplittable).Offset;
+						second.Offset -= nextRow.Offset - (second.Parent as ISplittable).Offset;
 						second.Parent = nextRow;
 						nextCells.Add(second);
 						grid.Rows3[nextRow.ColumnIndex][second.Owner.ColumnIndex].IsOrigin = true;
@@ -1679,11 +1679,11 @@ using Dalronia.Xml.FO.Layout.Markers;
 				position.X, position.Y);
 			foreach(RowGroup group in _rows.Groups)
 			{
-				Point2D vector1 = vector + writingMode.EndVector * (group.Position2 - areaLayout.BeforeEdge);
+				Point2D vector1 = vector + writingMode.EndVector * (group.Offset - areaLayout.BeforeEdge);
 				painter.PaintBackground(vector1, group.Placement.BorderArea, group.Element);
 				foreach(Row row in group.Rows)
 				{
-					Point2D vector2 = vector1 + writingMode.EndVector * (row.Position2 - group.Placement.BeforeEdge);
+					Point2D vector2 = vector1 + writingMode.EndVector * (row.Offset - group.Placement.BeforeEdge);
 					painter.PaintBackground(vector2, row.Placement.BorderArea, row.Element);
 				}
 			}
@@ -1888,33 +1888,33 @@ using Dalronia.Xml.FO.Layout.Markers;
 				cell.OnPaintPass(space, first);
 				if(first)
 				{
-					cellEdge = cell.Position2 - cell.InnerArea.CrossStart - cell.Edges.BeforeEdge.Space.Minimum - fullSpacing;
+					cellEdge = cell.Offset - cell.InnerArea.CrossStart - cell.Edges.BeforeEdge.Space.Minimum - fullSpacing;
 					edge = Math.Min(edge, cellEdge);
 				}
 				else
 				{
-					edge = Math.Max(edge, cell.Position2 + cell.InnerArea.CrossEnd + cell.Edges.AfterEdge.Space.Minimum + fullSpacing);
+					edge = Math.Max(edge, cell.Offset + cell.InnerArea.CrossEnd + cell.Edges.AfterEdge.Space.Minimum + fullSpacing);
 				}
 			}
 			if(first)
 			{
 				row.Placement.AfterEdge -= edge;
 				row.Placement.Arrange(row.Placement.OuterArea, row);
-				row.Position2 += edge;
+				row.Offset += edge;
 				foreach(InlineArea cell in row.Children)
 				{
-					cell.Position2 -= edge;
-					cell.Placement.BeforeEdge += cell.Position2 - cell.Placement.FinalArea.CrossStart - fullSpacing;
+					cell.Offset -= edge;
+					cell.Placement.BeforeEdge += cell.Offset - cell.Placement.FinalArea.CrossStart - fullSpacing;
 				}
-				edge = row.Position2 - row.Placement.FinalArea.CrossStart;
+				edge = row.Offset - row.Placement.FinalArea.CrossStart;
 				group.Placement.AfterEdge -= edge;
 				group.Placement.Arrange(group.Placement.OuterArea, group);
-				group.Position2 += edge;
+				group.Offset += edge;
 				foreach(Row groupRow in group.Children)
 				{
-					groupRow.Position2 -= edge;
+					groupRow.Offset -= edge;
 				}
-				edge = group.Position2 - group.Placement.FinalArea.CrossStart;
+				edge = group.Offset - group.Placement.FinalArea.CrossStart;
 				if(isContinuation || !omitHeaderAtBreak)
 				{
 					edge -= headerExtent;
@@ -1923,7 +1923,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				blockOffset += edge;
 				foreach(RowGroup rowGroup in _rows.Groups)
 				{
-					rowGroup.Position2 -= edge;
+					rowGroup.Offset -= edge;
 				}
 			}
 			else
@@ -1932,12 +1932,12 @@ using Dalronia.Xml.FO.Layout.Markers;
 				row.Placement.Arrange(row.Placement.OuterArea, row);
 				foreach(InlineArea cell in row.Items)
 				{
-					cell.Placement.AfterEdge += row.Placement.OuterArea.CrossExtent - cell.Position2 - cell.Placement.FinalArea.CrossEnd;
+					cell.Placement.AfterEdge += row.Placement.OuterArea.CrossExtent - cell.Offset - cell.Placement.FinalArea.CrossEnd;
 				}
-				edge = row.Position2 + row.Placement.FinalArea.CrossEnd;
+				edge = row.Offset + row.Placement.FinalArea.CrossEnd;
 				group.Placement.AfterEdge = edge - group.Placement.BeforeEdge;
 				group.Placement.Arrange(group.Placement.OuterArea, group);
-				edge = group.Position2 + group.Placement.FinalArea.CrossEnd;
+				edge = group.Offset + group.Placement.FinalArea.CrossEnd;
 				if(isComplete || !omitFooterAtBreak)
 				{
 					edge += footerExtent;

@@ -114,7 +114,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
         void FormattingObject.AddBreaks(BreakChain chain)
         {}
 
-		public override double Measure(double available, LevelTable table, Int32 level)
+		public override double GetLevelHeight(double available, LevelTable table, Int32 level)
 		{
 			return 0;
 		}
@@ -233,7 +233,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
             }
         }
 
-        public override void Accumulate(LevelTable table)
+        public override void FillLevels(LevelTable table)
 		{
 			var current = table[0];
             table[0] = current + new LengthSpec(offsets.FinalArea.MainExtent);
@@ -265,7 +265,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			SpaceSpecifier current = new SpaceSpecifier(layout.Current);
 			var border = lengths[startSide];
             var space = spacings[startSide];
-			Position2 = layout.Current.Add
+			Offset = layout.Current.Add
 							+ current.Combine(ref space, ref border, startWidth, conditional);
 			lengths[startSide] = border;
 			spacings[startSide] = space;
@@ -275,7 +275,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			if (!BorderSpecification.IsEmpty(border) || !Spacing.IsZeroWidth(space))
 			{
 				layout.IsPending = true;
-				Position2 += current.ConsumeLength(-1);
+				Offset += current.ConsumeLength(-1);
 			}
 			else
 			{
@@ -289,16 +289,16 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			layout.Initial = new SpaceSpecifier(layout.Initial);
 			// Initial and Working are re-offset so that, after their own combine, each ends at the
 			// same Position2. Working always combines conditionally.
-			layout.Initial.Add += Position2 - layout.Initial.Combine(spacings[startSide], lengths[startSide], startWidth, conditional);
+			layout.Initial.Add += Offset - layout.Initial.Combine(spacings[startSide], lengths[startSide], startWidth, conditional);
 			layout.Working = new SpaceSpecifier(layout.Working);
-			layout.Working.Add += Position2 - layout.Working.Combine(spacings[startSide], lengths[startSide], startWidth, true);
+			layout.Working.Add += Offset - layout.Working.Combine(spacings[startSide], lengths[startSide], startWidth, true);
 			layout.Floats.Last.EndOffset = layout.Initial.Add - layout.Initial.Value.Minimum;
 			if (layout.Floats.Last.Area == null)
 				layout.Floats.Last.Area = this;
 
 			layout.Final = new SpaceSpecifier(layout.Final);
             var endSpace = layout.Final.Combine(spacings[endSide], lengths[endSide], this.borders[endSide].Space, false);
-			layout.Final.Add += Position2 + endSpace;
+			layout.Final.Add += Offset + endSpace;
 
 			#region Clone border padding resolved
             FlowBox leading = layout.Leading.Clone(this.writingMode, -ChildCount);
@@ -372,7 +372,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			return result.Enabled;
 		}
 
-		public override double Position2
+		public override double Offset
 		{
 			get
 			{
@@ -384,7 +384,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			}
 		}
 
-        public override void Resolve(SpaceSpecifier context, ref FloatBounds size, bool isH, ref double result, bool direction, LayoutState layout)
+        public override void Layout(SpaceSpecifier context, ref FloatBounds size, bool isH, ref double result, bool direction, LayoutState layout)
         {
             var tmpContext = new SpaceSpecifier(context);
 
@@ -394,7 +394,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
             {
                 // For the start edge, the result is the position less the resolved outer start and
                 // the combined start spacing, measured from the range minimum.
-                tmpContext.Add += Position2 - offsets.ResolvedOuterArea[startSide] - tmpContext.Combine(offsets.ResolvedSpacing[startSide], offsets.ResolvedLengths[startSide], startLength, conditional);
+                tmpContext.Add += Offset - offsets.ResolvedOuterArea[startSide] - tmpContext.Combine(offsets.ResolvedSpacing[startSide], offsets.ResolvedLengths[startSide], startLength, conditional);
                 result = tmpContext.Add - tmpContext.Value.Minimum;
                 if (isH)
                 {
@@ -407,7 +407,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
             else
             {
                 // The end edge adds the end spacing and this area's extent on the start side.
-                tmpContext.Add += Position2 - offsets.ResolvedOuterArea[startSide] + tmpContext.Combine(offsets.ResolvedSpacing[endSide], offsets.ResolvedLengths[endSide], endLength, conditional);
+                tmpContext.Add += Offset - offsets.ResolvedOuterArea[startSide] + tmpContext.Combine(offsets.ResolvedSpacing[endSide], offsets.ResolvedLengths[endSide], endLength, conditional);
                 result = tmpContext.Add + offsets.OuterArea.GetExtent(startSide) + tmpContext.Value.Minimum;
                 if (isH)
                 {

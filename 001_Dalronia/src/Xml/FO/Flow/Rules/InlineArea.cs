@@ -258,7 +258,7 @@ children.RemoveRange(children.IndexOf(first), children.Count - children.IndexOf(
 return tail;
 }
 
-public override bool TryFit(bool atLineBreak, Dalronia.Core.FuzzyNumber available, bool force)
+public override bool Adjust(bool atLineBreak, Dalronia.Core.FuzzyNumber available, bool force)
 {
 // An area already measured as empty and complete has nothing left to place on a line, so it is
 // refused here.
@@ -267,12 +267,12 @@ return false;
 return base.TryFit(atLineBreak, available, force);
 }
 
-public override bool IsResolved {
+public override bool IsDirty {
 get { return resolved; }
 set { resolved = value; }
 }
 
-public override double Position2 {
+public override double Offset {
 get { return offset; }
 set { offset = value; }
 }
@@ -392,7 +392,7 @@ break;
 }
 }
 
-public override double Measure(double length, LevelTable levels, int level)
+public override double GetLevelHeight(double length, LevelTable levels, int level)
 {
 // Once a citation's value has been resolved, the measured length changes from the placeholder's.
 // The difference from the length recorded at that moment is added, so the line accounts for the
@@ -491,7 +491,7 @@ tracker.Diagnostics.Warnings.Add(new Dalronia.Core.Warning("Chracter value is no
 }
 
 
-public override bool TryFit(bool atLineBreak, Dalronia.Core.FuzzyNumber available, bool force)
+public override bool Adjust(bool atLineBreak, Dalronia.Core.FuzzyNumber available, bool force)
 {
 EnumAttribute suppress = element[XslFoSchema.SuppressAtLineBreakAttribute];
 // Type 0x02 drops the character only at a line break, and 0x03 always drops it. Type 0x01 keeps
@@ -562,7 +562,7 @@ Text first = null;
 if (children.Count>1)
 first = children[0] as Text;
 if (first != null)
-characterText.OffsetValue-=first.OffsetValue;
+characterText.Offset-=first.Offset;
 children.Clear();
 children.Add(characterText);
 }
@@ -578,9 +578,9 @@ public LinkInline(AlignmentContext parentArea, Dalronia.Xml.FO.Formatting.Elemen
 {
 }
 
-public override void RegisterChildren(BreakChain chain)
+public override void AddBreaks(BreakChain chain)
 {
-base.RegisterChildren(chain);
+base.AddBreaks(chain);
 // The footnote body is queued only once the anchor is complete, so a split anchor registers its
 // body a single time, with the final piece.
 if (CanStretch)
