@@ -20,6 +20,7 @@ using Info = Dalronia.Xml.FO.Flow.Iterators.Info;
 
 namespace Dalronia.Xml.FO.IndexRanges
 {	
+    using Alignment = Dalronia.Xml.FO.Flow.Iterators.Alignment;
     using AreaKind = Dalronia.Xml.PropertyName;
 	/// <summary>
 	/// Represents the area of an index range marker.
@@ -179,7 +180,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         // only raises a warning and the first stays registered.
                         if (!info.byName.Contains(collection.ToString()))
                             info.byName.Add(collection.ToString(), new Info.Index(context, element));
-                        else context.State.Diagnostics.Warnings.Add(
+                        else context.State.Progress.Warnings.Add(
                                 new Warning("Opening non-closed index range.", "FO", ErrorLocation.Create(element)));
                     }
                     else
@@ -187,10 +188,10 @@ namespace Dalronia.Xml.FO.IndexRanges
                         // The two checks are independent, so a begin with neither id nor index-key
                         // raises both warnings.
                         if(collection == null)
-                            context.State.Diagnostics.Warnings.Add(
+                            context.State.Progress.Warnings.Add(
                                 new Warning("Unspecified id.", "FO", ErrorLocation.Create(element)));
                         if (rid == null)
-                            context.State.Diagnostics.Warnings.Add(
+                            context.State.Progress.Warnings.Add(
                                 new Warning("Unspecified index-key", "FO", ErrorLocation.Create(element)));
                     }
                 }
@@ -223,12 +224,12 @@ namespace Dalronia.Xml.FO.IndexRanges
                                     info.Add((Info.Index)info.byName[collection.ToString()],
                                         new Info.Index(context, element), collection.Name.Name);
                                 }
-                                else context.State.Diagnostics.Warnings.Add(new Warning(
+                                else context.State.Progress.Warnings.Add(new Warning(
                                     "Corresponding fo:index-range-begin not found.", "FO", ErrorLocation.Create(element)));
                             }                                                                                
                         }
                     }
-                    else context.State.Diagnostics.Warnings.Add(
+                    else context.State.Progress.Warnings.Add(
                                 new Warning("Unspecified ref-id.", "FO", ErrorLocation.Create(element)));
 
                 }
@@ -263,7 +264,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		
 		double AlignmentContext.FontSize
 		{
-			get { return element.ComputeFontSize(properties.Configuration.Font.FontSize); }
+			get { return element.ComputeFontSize(properties.Configuration.Fonts.FontSize); }
 		}
 
         IFont AlignmentContext.Font
