@@ -34,6 +34,10 @@ namespace Dalronia.Core
         static MethodInfo mi = null;
         static public string LoadedKey = null;
 
+        // Other names of the loaded key, as the callers read it (APDestination.Save, Xml2PDFConnector.Init).
+        static public string Token { get { return LoadedKey; } }
+        static public string KEY { get { return LoadedKey; } }
+
         /// <summary>
         /// Reads a 32-bit big-endian word. A -1 from ReadByte at end of stream is clamped to 0, so
         /// reading past the end gives zeros instead of throwing. Example: bytes 00 00 01 02 give

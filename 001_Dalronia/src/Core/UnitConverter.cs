@@ -478,6 +478,7 @@ public static int ParseIntOrDefault(string text, int defaultValue)
 
 	// The callers name several of the members above otherwise; these are the same members.
 	public static bool Parse2(string text) { return ParseBool(text); }
+	public static bool Parse2(string text, bool defaultValue) { return ParseBoolOrDefault(text, defaultValue); }
 	public static double ParseDouble(string text) { return ParseNumber(text); }
 	public static double ToDouble(string text) { return ParseNumber(text); }
 	public static int ParseInt32(string text, int defaultValue) { return ParseIntOrDefault(text, defaultValue); }

@@ -242,6 +242,15 @@ namespace Dalronia.Publisher
 				Source.Create(baseURI), null), inputFormat);
 		}
 
+		// The caller keeps ownership of the stream (Xml2PDFConnector's stream overloads).
+		public static APSource Create(Stream stream, string baseURI) {
+			return Create(stream, baseURI, APSourceFormat.Unknown, false);
+		}
+
+		public static APSource Create(Stream stream, string baseURI, APSourceFormat inputFormat) {
+			return Create(stream, baseURI, inputFormat, false);
+		}
+
 		public static APSource Create(Stream stream, APSourceFormat inputFormat) {
 			// The caller keeps ownership of the stream.
 			return Create(stream, null, inputFormat, false);
@@ -309,6 +318,11 @@ namespace Dalronia.Publisher
 		///	</possible_values>
 		///</ATTRIBUTE>
 		///<SUMMARY>Create external Word2007 docx instance</SUMMARY>
+		// Other name of CreateWord2003Xml (Xml2PDFConnector.WordML2PDF).
+		public static APSource CreateWordML(string uri) {
+			return CreateWord2003Xml(uri);
+		}
+
 		internal static APSource CreateWord2007DocX(string uri) {
 			return Create(uri, APSourceFormat.Word2007DocX);
 		}

@@ -26,7 +26,7 @@ namespace Dalronia.WordML
         /// <summary>
         /// Only pages are measured; any other context leaves Heights unchanged.
         /// </summary>
-        public override void Dispatch(AlignmentContext context, Point2D origin)
+        public override void Render(AlignmentContext context, Point2D origin)
         {
             Page page = context as Page;
             if (page != null)

@@ -117,9 +117,9 @@ namespace Dalronia.Xml2PDF {
 				// the wrapper too.
 				resolver = value;
 				if (resolver != null)
-					config.WordML.row = new MergeFieldResolver(value);
+					config.WordML.MergeFieldSource = new MergeFieldResolver(value);
 				else
-					config.WordML.row = null;
+					config.WordML.MergeFieldSource = null;
 			}
 		}
 	}
