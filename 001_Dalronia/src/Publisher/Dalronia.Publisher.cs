@@ -86,11 +86,11 @@ namespace Dalronia.Publisher
                 // argument.
                 string configuration = GetAppendConfiguration((int)source.inputFormat, destination.PageCount);
                 if (configuration == null)
-                    source.document = destination.document.Load(source.source,
+                    source.document = destination.document.Place(source.source,
                       new PageWriter(destination.document, 
                         new Dalronia.Core.Rectangle2(0, 0, 600, 800)));
                 else
-                    source.document = destination.document.Load(source.source,
+                    source.document = destination.document.Place(source.source,
                       new PageWriter(destination.document,
                         new Dalronia.Core.Rectangle2(0, 0, 600, 800)), configuration);
 			}
@@ -137,12 +137,12 @@ namespace Dalronia.Publisher
 				string configuration = GetBackgroundConfiguration((int)source.inputFormat);
 				if (configuration == null)
 					source.document = destination.document.
-						Load(source.source, doc =new PhysicalDocument(
+						Place(source.source, doc =new PhysicalDocument(
 						destination.document, fromPage, toPage,
 						useOnlyFirstPage, level));
 				else 
 					source.document = destination.document.
-						Load(source.source, doc = new PhysicalDocument(
+						Place(source.source, doc = new PhysicalDocument(
 						destination.document, fromPage, toPage,
 						useOnlyFirstPage, level), configuration);
 				// The page-count parameter is triggered after loading and before rendering onto
@@ -218,7 +218,7 @@ namespace Dalronia.Publisher
 			{
 				int index = 0;
 				for (int i = fromPage; i <= toPage; i++) {
-					document.Items[i].BuildChildren(pages[index] as Page2, document.Items[i].Bounds, new OutlineLevel(level));
+					document.Pages[i].AddPosition(pages[index] as Page2, document.Pages[i].Bounds, new OutlineLevel(level));
 					if (!useOnlyFirstPage) {
 						index++;
 						if (index == pages.Count) index = 0;
@@ -306,7 +306,7 @@ namespace Dalronia.Publisher
 			void OnPrintPage(object s, System.Drawing.Printing.PrintPageEventArgs e)
 			{
 				// currentPage is one-based while Items is zero-based.
-				Dalronia.Drawing.Document.Rendering.PoweredByBadge page = gdiPlus.document.Items[currentPage-1] as Dalronia.Drawing.Document.Rendering.PoweredByBadge;
+				Dalronia.Drawing.Document.Rendering.PoweredByBadge page = gdiPlus.document.Pages[currentPage-1] as Dalronia.Drawing.Document.Rendering.PoweredByBadge;
 				// Maps the page's own bounds onto the printer page bounds.
 				Dalronia.Drawing.AffineMatrix matrix = Dalronia.Drawing.AffineMatrix.FromRectangles(page.Bounds,
 					new Dalronia.Core.Rectangle2(

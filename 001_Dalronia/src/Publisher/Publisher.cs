@@ -78,8 +78,8 @@ namespace Dalronia.Publisher {
 		public string FontFamily 	{ get { return config.Fonts.FontFamily.ToString(); } set { config.Fonts.FontFamily = Dalronia.Drawing.Fonts.FontFamily.Create(value);  } }
 		public double FontSize 		{ get { return config.Fonts.FontSize;            } set { config.Fonts.FontSize = value;            } }
 		
-		public bool ImageDownsampling	{ get { return config.Image.Downsampling;	} 	set { config.Image.Downsampling = value;   } }
-		public int ImageMaxResolution 	{ get { return config.Image.MaxResolution; } 	set { config.Image.MaxResolution = value;   } }
+		public bool ImageDownsampling	{ get { return config.Image.DownsampleImages;	} 	set { config.Image.DownsampleImages = value;   } }
+		public int ImageMaxResolution 	{ get { return config.Image.MaxImageResolution; } 	set { config.Image.MaxImageResolution = value;   } }
 		
 		public bool PDFMakeEmbedding 		{ get { return config.PDF.MakeEmbedding; 		} set { config.PDF.MakeEmbedding = value;  		} }
 		public bool PDFMakeSubsets 			{ get { return config.PDF.MakeSubsets; 		} set { config.PDF.MakeSubsets = value;  		} }
@@ -98,10 +98,10 @@ namespace Dalronia.Publisher {
 
 		public bool PDFIgnoreImageOpacity {get { return config.PDF.IgnoreImageOpacity;}	set { config.PDF.IgnoreImageOpacity = value;}}
 
-		public bool WordAddBookmarks { get { return config.WordML.AddBookmarks;  } set { config.WordML.AddBookmarks = value;   } }
+		public bool WordAddBookmarks { get { return config.WordML.Bookmarks;  } set { config.WordML.Bookmarks = value;   } }
 		public bool WordAvoidBlankPages { get { return config.WordML.AvoidBlankPages;  } set { config.WordML.AvoidBlankPages = value;   } }
 		public double WordOverlap { get { return config.WordML.Overlap;  } set { config.WordML.Overlap = value;   } }
-		public bool WordUsePhysicalPageNumbers { get { return config.WordML.UsePhysicalPageNumbers;  } set { config.WordML.UsePhysicalPageNumbers = value;   } }
+		public bool WordUsePhysicalPageNumbers { get { return config.WordML.PhysicalPageNumbers;  } set { config.WordML.PhysicalPageNumbers = value;   } }
 
 		public bool HtmlAddBookmarks 		{ get { return config.Xhtml.AddBookmarks;  } set { config.Xhtml.AddBookmarks = value;   } }
 
@@ -355,12 +355,12 @@ namespace Dalronia.Publisher {
         public void SaveGDIPage(int pageNr, System.Drawing.Image image, System.Drawing.RectangleF position) {
             if (outputFormat == APDestinationFormat.GDIPlus) {
                 // Page numbers are zero-based and range up to PageCount - 1.
-                if (pageNr < 0 || pageNr >= document.Items.Count) throw new ArgumentOutOfRangeException("pageNr");
+                if (pageNr < 0 || pageNr >= document.Pages.Count) throw new ArgumentOutOfRangeException("pageNr");
 
                 using (Graphics g = Graphics.FromImage(image)) {
                     // Every item of the document is expected to be a PoweredByBadge. Any other
                     // item type throws InvalidCastException.
-                    PoweredByBadge page = (PoweredByBadge) document.Items[pageNr];
+                    PoweredByBadge page = (PoweredByBadge) document.Pages[pageNr];
                     // The target rectangle is built as left, bottom, right, top, so the page is
                     // mapped with its y axis flipped into the GDI+ rectangle.
                     g.Transform = (System.Drawing.Drawing2D.Matrix) AffineMatrix.FromRectangles(page.Bounds, new Rectangle2(position.Left, position.Bottom, position.Right, position.Top));
@@ -377,9 +377,9 @@ namespace Dalronia.Publisher {
 
         public void SaveGDIPage(int pageNr, System.Drawing.Graphics dest, System.Drawing.RectangleF position) {
             if (outputFormat == APDestinationFormat.GDIPlus) {
-                if (pageNr < 0 || pageNr >= document.Items.Count) throw new ArgumentOutOfRangeException("pageNr");
+                if (pageNr < 0 || pageNr >= document.Pages.Count) throw new ArgumentOutOfRangeException("pageNr");
 
-                PoweredByBadge page = (PoweredByBadge) document.Items[pageNr];
+                PoweredByBadge page = (PoweredByBadge) document.Pages[pageNr];
                 // This overwrites the caller's Transform, SmoothingMode and TextRenderingHint on
                 // dest, and they are not restored afterwards.
                 dest.Transform = (System.Drawing.Drawing2D.Matrix) AffineMatrix.FromRectangles(page.Bounds, new Rectangle2(position.Left, position.Bottom, position.Right, position.Top));
@@ -397,9 +397,9 @@ namespace Dalronia.Publisher {
             if (dpi <= 10f || dpi > 600f) throw new ArgumentOutOfRangeException("dpi");
 
             if (outputFormat == APDestinationFormat.GDIPlus) {
-                if (pageNr < 0 || pageNr >= document.Items.Count) throw new ArgumentOutOfRangeException("pageNr");
+                if (pageNr < 0 || pageNr >= document.Pages.Count) throw new ArgumentOutOfRangeException("pageNr");
 
-                PoweredByBadge page = (PoweredByBadge) document.Items[pageNr];
+                PoweredByBadge page = (PoweredByBadge) document.Pages[pageNr];
 
                 // Page bounds are in points (72 per inch). A 612 x 792 page at 150 dpi gives a
                 // 1275 x 1650 bitmap. The int cast truncates, so 612 * 100 / 72 = 850.0 stays 850,
@@ -428,11 +428,11 @@ namespace Dalronia.Publisher {
         public event WarningHandler OnWarning;
         public event ProgressHandler OnProgress;
 
-        public int PageCount { get { return document.Items.Count; } }
+        public int PageCount { get { return document.Pages.Count; } }
 
         public RectangleF GetPageBox(int pageNr) {
-            if (pageNr < 0 || pageNr >= document.Items.Count) throw new ArgumentOutOfRangeException("pageNr");
-            return (RectangleF) document.Items[pageNr].Bounds;
+            if (pageNr < 0 || pageNr >= document.Pages.Count) throw new ArgumentOutOfRangeException("pageNr");
+            return (RectangleF) document.Pages[pageNr].Bounds;
         }
 
         public APLog Save() {
@@ -474,7 +474,7 @@ namespace Dalronia.Publisher {
 
                 DetachHandlers();
 
-                return new APLog(DateTime.Now - start, document.Context, warnings, e);
+                return new APLog(DateTime.Now - start, document.Tracker, warnings, e);
             }
             // Save does not throw here. The error is returned inside the log, just as an exception
             // from the writer is.
