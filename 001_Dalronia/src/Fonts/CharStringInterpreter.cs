@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 namespace Dalronia.Fonts
 {
+    using OpcodeHandler = Dalronia.Fonts.NotifyHandler;
     #region CharStringInterpreter
 
     /// <summary>

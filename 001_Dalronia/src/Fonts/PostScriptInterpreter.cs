@@ -1,5 +1,6 @@
 namespace Dalronia.Fonts
 {
+    using OpcodeHandler = Dalronia.Fonts.NotifyHandler;
 	class PostScriptInterpreter
 	{
 
