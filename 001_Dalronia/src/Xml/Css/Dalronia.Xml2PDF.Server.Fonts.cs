@@ -15,7 +15,12 @@ namespace Dalronia.Fonts
         CidType0,
         CidType2,
         OpenType,
-        Other
+        Other,
+        MultipleMaster,
+        TYPE1,
+        Type0,
+        TrueType,
+        Cff2
     }
     internal interface CffValue
     {
@@ -112,23 +117,23 @@ namespace Dalronia.Fonts
 
     /// <summary>
     /// Copying this struct copies the three list references, not the lists. A copy and its source
-    /// share Starts, Ends and Values, so adding to one shows up in the other.
+    /// share the three lists, so adding to one shows up in the other.
     /// </summary>
     internal struct CffStemRange
     {
-    public ArrayList Starts;
+    public ArrayList resAxeValues;
 
-    public ArrayList Ends;
+    public ArrayList paramAxeValues;
 
-    public ArrayList Values;
+    public ArrayList pointsRegularity;
 
-    public int Min;
+    public int MinX;
 
-    public int Max;
+    public int MaxX;
 
-    public int First;
+    public int MinY;
 
-    public int Last;
+    public int MaxY;
     }
 
     internal struct HorizontalMetric
