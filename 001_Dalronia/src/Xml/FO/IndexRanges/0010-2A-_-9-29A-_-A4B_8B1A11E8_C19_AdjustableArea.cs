@@ -36,8 +36,8 @@ namespace Dalronia.Xml.FO.IndexRanges
             span = new ExpandableSpan(span, available, borderSpecs.Start, borderSpecs.End);
             // Each edge loses its border width plus its spacing length, so a border of 2 and a
             // spacing of 3 move Start by 5.
-            span.Start -= areaLayout.Border.Start.Width + areaLayout.Spacing.Start.Length;
-            span.End -= areaLayout.Border.End.Width + areaLayout.Spacing.End.Length;
+            span.Start -= offsets.Border.Start.Width + offsets.Spacing.Start.Length;
+            span.End -= offsets.Border.End.Width + offsets.Spacing.End.Length;
             return span;
         }
 
@@ -98,14 +98,14 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
 			// parentArea's grandparent must be the TableLayout; any other type makes the cast
 			// yield null and the next line throws.
-			TableLayout table = parentArea.Parent.Parent as TableLayout;
+			TableLayout table = parent.Parent.Parent as TableLayout;
             // Any Type other than 3 paints the background here; Type 3 defers to the base
             // painting.
             if (table.Element[ElementNames.BorderCollapseAttribute].Type != 3)
             {
-                int i = (parentArea as Row).ColumnIndex;
+                int i = (parent as Row).ColumnIndex;
                 CollapsedBorderBox.BorderGridBuilder builder = table.Grid as CollapsedBorderBox.BorderGridBuilder;
-                FlowBox box = areaLayout.ContentBox.Clone();
+                FlowBox box = offsets.ContentBox.Clone();
 				// A HeaderRowIndex of -1 is read as no header row.
 				bool alignindex = builder.HeaderRowIndex != -1 ? true : false;
                 // With a header row every column but the first takes the full width of border i;
@@ -130,11 +130,11 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override void ApplyConditionalSpacing(BorderRenderer renderer, Point2D origin)
         {
-			TableLayout table = parentArea.Parent.Parent as TableLayout;
+			TableLayout table = parent.Parent.Parent as TableLayout;
             // Cell borders are drawn here only for Type 3, and only when some spacing is set.
-            if (table.Element[ElementNames.BorderCollapseAttribute].Type == 3 && areaLayout.Spacing != BoxSpacing.None)
+            if (table.Element[ElementNames.BorderCollapseAttribute].Type == 3 && offsets.Spacing != BoxSpacing.None)
             {
-                renderer.DrawCellBorder(origin, areaLayout.OuterBox, areaLayout.ContentBox, areaLayout.Spacing);
+                renderer.DrawCellBorder(origin, offsets.OuterBox, offsets.ContentBox, offsets.Spacing);
             }
         }
     }
@@ -169,10 +169,10 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override void ApplyStartSpacing(BackgroundPainter painter, Point2D origin)
         {
-            int i = (parentArea as Row).ColumnIndex;
-			TableLayout table = parentArea.Parent.Parent as TableLayout;
+            int i = (parent as Row).ColumnIndex;
+			TableLayout table = parent.Parent.Parent as TableLayout;
             CollapsedBorderTable.CollapsedBorderResolver resolver = table.Grid as CollapsedBorderTable.CollapsedBorderResolver;
-            FlowBox box = areaLayout.ContentBox.Clone();
+            FlowBox box = offsets.ContentBox.Clone();
 			bool hasHeader = resolver.HeaderRowIndex != -1 ? true : false;
             // Same column rule as in StartSpaceArea, but here the start edge is pulled back
             // instead of pushed in.

@@ -837,10 +837,10 @@ internal class TableColumnBox : FlowContainer {
 
     public TableColumnBox(Area parentArea, Dalronia.Xml.FO.Formatting.Elements.FoElement foElement, Dalronia.Xml.FO.Core.PageMasters.FoDocumentRenderer renderer) : base( parentArea, foElement, renderer) {
 
-        areaLayout = AreaLayout.Create((Area)this, foElement);
+        offsets = AreaLayout.Create((Area)this, foElement);
 
-        areaLayout.Lengths.Initialize( tracker.Configuration, tracker);
-        areaLayout.Spacing.Initialize( tracker);
+        offsets.Lengths.Initialize( tracker.Configuration, tracker);
+        offsets.Spacing.Initialize( tracker);
     }
 
     //------------------------------------------------------------

@@ -35,13 +35,13 @@ namespace Dalronia.Xml.FO.IndexRanges
 		protected override void CreatePlacement()
 		{
 			BoxSpacing lengths = BoxSpacing.Create(this, tableElement, false);
-			areaLayout = Placement.Create(this, tableElement, lengths, SideSet.None);
+			offsets = Placement.Create(this, tableElement, lengths, SideSet.None);
 			FlowBox box = FlowBox.Create(ContainerBox, 0.0, 0.0, 0.0, 0.0);
-			areaLayout.Arrange(box, this);
+			offsets.Arrange(box, this);
 		}
 		public void Add(InlineArea item)
 		{
-			rowCollection.Add(item);
+			children.Add(item);
 		}
 		public void AddItem(InlineArea item, bool isFloat)
 		{
@@ -68,7 +68,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
 		public ArrayList Items
 		{
-			get { return rowCollection; }
+			get { return children; }
 		}
 
 		/// <summary>
@@ -86,7 +86,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			if (table is CollapsedBorderTable && floatItems != null)
 			{
 				double maxAfter = 0.0;
-				foreach (InlineArea item in rowCollection)
+				foreach (InlineArea item in children)
 				{
 					if (!item.IsFixedWidth)
 					{
@@ -106,7 +106,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 					bool grew = false;
 					{
 						double extent = 0.0;
-						foreach (InlineArea item in rowCollection)
+						foreach (InlineArea item in children)
 						{
 							if (!item.IsFixedWidth)
 							{
@@ -117,7 +117,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 							double contentExtent = extent;
 							if (!double.IsNaN(fixedExtent))
 							{
-								foreach (InlineArea item in rowCollection)
+								foreach (InlineArea item in children)
 								{
 									if (!item.IsFixedWidth)
 									{
@@ -151,7 +151,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 								}
 							}
 
-							foreach (InlineArea item in rowCollection)
+							foreach (InlineArea item in children)
 							{
 								if (item.IsFixedWidth)
 								{
@@ -188,8 +188,8 @@ namespace Dalronia.Xml.FO.IndexRanges
 								deferredItems.Clear();
 							}
 							FlowBox box = FlowBox.Create(ContainerBox, 0, extent, crossStart, crossEnd);
-							areaLayout = Placement.CreateEmpty();
-							areaLayout.Arrange(box, this);
+							offsets = Placement.CreateEmpty();
+							offsets.Arrange(box, this);
 							// After the first arrangement the grid row is hidden, so later calls
 							// size from content alone.
 							if (gridRow.isVisible)
@@ -233,7 +233,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{			
 			double minOffset = Double.PositiveInfinity;
 			double offset;			
-			foreach (InlineArea item in rowCollection)
+			foreach (InlineArea item in children)
 			{
                 if (!item.IsFixedWidth)
                 {
@@ -248,7 +248,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 					{
                         if (minOffset != Double.PositiveInfinity)
                         {
-                            foreach (InlineArea item in rowCollection)
+                            foreach (InlineArea item in children)
                             {
                                 if (!item.IsFixedWidth && item.Element3[XslFoSchema.DisplayAlignAttribute].Type == 1 && item.Element3[XslFoSchema.RelativeAlignAttribute].Type == 2)
                                 {                                    
@@ -286,7 +286,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			// new half starts with no cells.
 			Row clone = MemberwiseClone() as Row;
 			clone.blockOffset = blockOffset;
-			clone.areaLayout = areaLayout.Clone();
+			clone.areaLayout = offsets.Clone();
 			clone.borderSpecs = borderSpecs.Clone();
 			clone.rowCollection = new ArrayList();
 			clone.splitStart = splitStart;

@@ -1,6 +1,6 @@
-using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Debug.Painting {
+    using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 	using System;
 	using System.Collections;
 	using Dalronia.Core;
