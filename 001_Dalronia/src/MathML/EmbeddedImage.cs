@@ -5,6 +5,7 @@ using Dalronia.Core;
 
 namespace Dalronia.MathML
 {
+	using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Lays out a MathML formula once at construction and exposes it as a single-page image whose
@@ -22,14 +23,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             // Formatting must finish before the page is added, because InitializePage sizes the
             // page from root.Width and root.Height.
             root.Format(fontProvider);
-            n0108.Add(new Page(this, 0));
+            pages.Add(new Page(this, 0));
         }
 
         protected override void InitializePage(out Dalronia.Drawing.Document.Page2 destination, out Rectangle2 bounds, out Dalronia.Drawing.AffineMatrix transform, out Dalronia.Drawing.Document.OutlineLevel level,
             out Dalronia.Drawing.Document.Content.IVisibilityRule visibility, Page page)
         {
             // The page is exactly as large as the formatted formula, with its origin at zero.
-            destination = Document.n00A2(new Dalronia.Core.Rectangle2(0, 0, root.Width, root.Height));
+            destination = Document.CreatePage(new Dalronia.Core.Rectangle2(0, 0, root.Width, root.Height));
             bounds = destination.Bounds;
             transform = new Dalronia.Drawing.AffineMatrix();
             visibility = null;

@@ -122,72 +122,6 @@ namespace Dalronia.Xml.FO
         }
     }
 }
-namespace Dalronia.Xml.FO
-{
-    namespace Formatting
-    {
-        namespace Cursors
-        {
-            using CursorItem = Dalronia.Xml.FO.Core.PageMasters.PageLayout;
-            using PageContext = Dalronia.Xml.FO.Borders.FlowBox;
-            using FormatConfig = Dalronia.Xml.FO.Formatting.FoOptions;
-
-            internal interface ICursorSource
-            {
-                ICursor GetCursor();
-            }
-
-            /// <summary>
-            /// Cursors are cloned before being advanced elsewhere, so a clone must keep its own
-            /// position for MoveNext to stay independent.
-            /// </summary>
-            internal interface ICursor
-            {
-                ICursor Clone();
-
-                /// <summary>
-                /// The four switches are positional and unnamed, so every caller must pass them in
-                /// the same order.
-                /// </summary>
-                bool MoveNext(bool option1, bool option2, bool option3, bool option4);
-
-                CursorItem Current(int index, PageContext context, FormatConfig config, Elements.FoElement element);
-            }
-        }
-    }
-}
-namespace Dalronia.Xml
-{
-    using XmlContext = Dalronia.Xml.PropertyName;
-    using Factory = Dalronia.Xml.n00D4.Factory;
-    using ElementFactory = Dalronia.Xml.Parsing.IParserContext;
-    using IFoAttribute = Dalronia.Xml.FO.IAttributeValue;
-
-    namespace Readers
-    {
-        #region Delegates
-
-        internal delegate IXmlElement ReadElementHandler(XmlContext context, System.Xml.XmlReader reader, Factory factory, IXmlElement parent, IFactoryElement owner, System.Xml.IXmlLineInfo lineInfo);
-        #endregion Delegates
-    }
-    namespace Builders
-    {
-        #region Delegates
-
-        internal delegate IXmlElement CreateElementHandler(XmlContext context, IXmlElement parent, ElementFactory factory, object state);
-        #endregion Delegates
-    }
-
-    internal interface IFactoryElement : IXmlElement
-    {
-        ElementFactory Factory { get; }
-    }
-
-    internal interface IFactoryBooleanAttribute : IFoAttribute
-    {
-        bool Value { get; }
-    }
-}
 namespace Dalronia.Core
 {
     #region Enums
@@ -886,6 +820,10 @@ namespace Zip
 {
     namespace Events
     {
+        using EntryEventArgs = System.EventArgs;
+        using ProgressEventArgs = System.EventArgs;
+        using SaveEventArgs = System.EventArgs;
+
         #region Interfaces
 
         /// <summary>
@@ -953,6 +891,8 @@ namespace Zip
 }
 namespace Zip.Archive
 {
+    using LogSource = Zip.Archive.ZipArchive;
+
     #region Enums
 
     /// <summary>
@@ -1231,6 +1171,9 @@ namespace n380D.n380E.n39D2
 }
 namespace Zip.Messages
 {
+    using ZipSender = Zip.Archive.ZipArchive;
+    using ZipEventArgs = Zip.Archive.ZipEntry;
+
     #region Delegates
 
     internal delegate void ZipMessageHandler(

@@ -6,6 +6,7 @@ namespace Dalronia.Xml
 	using ParseInput = Dalronia.Xml.ParseContext;
 	namespace Css
 	{
+	using ParseInput = Dalronia.Xml.ParseContext;
 		internal class LineInfoAttributeHandler: Dalronia.Xml.Css.Attributes.CssAttributeParser
 		{
 			public LineInfoAttributeHandler()
@@ -20,7 +21,7 @@ namespace Dalronia.Xml
 				// text.
 				node.Attributes[(Dalronia.Xml.AttributeFactory) this] = new PositionedValueAttribute(input.ToString(), tree.LineNumber, tree.LinePosition);
 			}
-			public override void SetFlags(IXmlNode node)
+			public override void ApplyFlags(IXmlNode node)
 			{
 				// OR sets one bit and keeps the other bits of Depth, so repeating this changes
 				// nothing.

@@ -4,6 +4,7 @@ using LayerBase = Dalronia.Drawing.Document.ContentWriter;
 using NestingLevel = Dalronia.Drawing.Document.OutlineLevel;
 using PositionRecord = Dalronia.Drawing.Document.PageVisit;
 using OutlineTarget = Dalronia.Drawing.Document.Destination;
+using LinkTarget = Dalronia.Drawing.Document.PageLocation;
 using System;
 using System.IO;
 using System.Collections;
@@ -17,6 +18,7 @@ using Color = System.Drawing.Color;
 
 namespace Dalronia.Drawing.Document.XPS
 {
+	using Formatting = System.Xml.Formatting;
 using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <exclude/>
 	/// <remarks>
@@ -347,9 +349,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                     // The link area is the artwork's bounding box, passed through the same
                     // transform as the image, so the clickable region lines up with the drawn
                     // mark.
-                    OutlineTarget link = new OutlineTarget(outline, new AffineMatrix(xRatio, 0, 0, yRatio, watermarkImageLeft, watermarkImageBottom).Transform(new Quadrilateral(linkPosition)), minimumLevel);
+                    OutlineTarget link = new OutlineTarget(DefaultLayer, new AffineMatrix(xRatio, 0, 0, yRatio, watermarkImageLeft, watermarkImageBottom).Transform(new Quadrilateral(linkPosition)), minimumLevel);
                     link.Attributes["URI"] = "http://www.vendor.example/";
-                    outline.Links.Add(link);
+                    DefaultLayer.Elements.Add(link);
 
                     double width = position.Width;
 
@@ -403,9 +405,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
                         Rectangle2 linkPosition2 = new Rectangle2(linkLeft, linkBottom, linkLeft + underlineWidth, linkBottom + linkHeight);
 
-                        OutlineTarget link2 = new OutlineTarget(outline, new Quadrilateral(linkPosition2), minimumLevel);
+                        OutlineTarget link2 = new OutlineTarget(DefaultLayer, new Quadrilateral(linkPosition2), minimumLevel);
                         link2.Attributes["URI"] = "http://www.vendor.example/";
-                        outline.Links.Add(link2);
+                        DefaultLayer.Elements.Add(link2);
                     }
                     collection.RestoreState();
                 }
@@ -417,7 +419,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			string fileName = (document as XpsDocumentWriter).DocumentPath;
 
-			ZipEntry entry = new ZipEntry(fileName + "/Pages/" + (number + 1) + ".fpage");
+			ZipEntry entry = new ZipEntry(fileName + "/Pages/" + (pageNumber + 1) + ".fpage");
 			entry.CompressionMethod = CompressionMethod.Deflated;
 			output.PutNextEntry(entry);
 
@@ -441,7 +443,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			// A resource dictionary is written only when the page uses fonts. An empty
 			// FixedPage.Resources element is never emitted.
-			if ( resources._fonts.Count > 0 )
+			if ( resources.usedResources.Count > 0 )
 			{
 				StringWriter resourceWriter = new StringWriter();
 				XmlTextWriter resourceXml = new XmlTextWriter(resourceWriter);
@@ -451,7 +453,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			
 				resourceXml.WriteStartElement("FixedPage.Resources");
 				resourceXml.WriteStartElement("ResourceDictionary");
-				resources.Save(resourceXml);
+				resources.WriteResources(resourceXml);
 				resourceXml.WriteEndElement();
 				resourceXml.WriteEndElement();
 
@@ -514,7 +516,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				output.Write(System.Text.Encoding.UTF8.GetBytes(sw.GetStringBuilder().ToString()), 0, System.Text.Encoding.UTF8.GetByteCount(sw.GetStringBuilder().ToString()));
 			}
 		
-			ArrayList hyperlinks = GetHyperlinks();
+			ArrayList hyperlinks = CollectDestinations();
 			// Hyperlinks are registered with the document cache before sorting, so every target is
 			// known to the cache whatever order the paths are written in.
 			for ( int count = 0; count < hyperlinks.Count; count ++ )
@@ -562,7 +564,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			
 			// The relationships part is written after the page entry is closed, because the zip
 			// stream holds only one open entry at a time.
-			resources.Save(fileName + "/Pages/_rels/" + (number + 1) + ".fpage.rels", output);
+			resources.WriteRelationships(fileName + "/Pages/_rels/" + (pageNumber + 1) + ".fpage.rels", output);
 		}
 
 		/// <summary>

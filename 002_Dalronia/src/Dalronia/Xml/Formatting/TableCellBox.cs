@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Formatting
 {
+	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
@@ -21,7 +22,6 @@ namespace Dalronia.Xml.Formatting
     using Dalronia.Xml.Alignment.Attributes;
     using Dalronia.Xml.Attributes;
     using Dalronia.Xml.Css;
-    using Dalronia.Xml.Html.Elements;
 
     /// <summary>
     /// Class that represent IMAGE and TABLE tags in the formatting tree.

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Layout {
+	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
     using System;
     using System.Collections.Generic;
@@ -13,8 +14,6 @@ namespace Dalronia.Xml.Layout {
     using Dalronia.Text;
     using Dalronia.IO;
     using Dalronia.Xml.Css.Attributes;
-    using Dalronia.Xml.Geometry.Paths;
-    using Dalronia.Xml.Layout.Paths;
     using Dalronia.Xml.Svg.Elements;
     using Collections;
     using Attributes;

@@ -1,10 +1,10 @@
 using System;
 using Dalronia.Collections;
 using Dalronia.Xml;
-using Dalronia.Charting.n0475;
 
 namespace Dalronia.Xml.Templates
 {
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	class TemplateReader
 	{

@@ -9,6 +9,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using IStyleInheritance = Dalronia.Xml.Css.CompoundReader;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
@@ -871,7 +872,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Fetches value of the attribute by walking through the element tree.
 		/// </summary>
-		public override CssAttribute GetAttribute(ElementNode element)
+		public override CssAttribute GetEffectiveValue(ElementNode element)
 		{
 			bool inherited = Inherited;
 			CssAttribute defaultAttribute;
@@ -913,7 +914,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Fetches value of the attribute by walking through the element tree.
 		/// </summary>
-		public override CssAttribute GetAttribute(ElementNode element, CssAttribute value)
+		public override CssAttribute GetEffectiveValue(ElementNode element, CssAttribute value)
 		{
 			// Same walk as the overload above, but it starts from a value the caller supplies and
 			// climbs through Parent, not InheritanceParent.

@@ -123,20 +123,20 @@ namespace Dalronia.Xml.Layout.Attributes {
 			} else {
 				// Only a successful parse flags the node, so UpdateColumnMetrics ignores nodes
 				// whose value was invalid.
-				MarkColumnWidths(node);
+				ApplyFlags(node);
 			}
 		}
 		/// <summary>
 		/// Sets bit 32 of Depth as a flag; other bits of Depth are kept by the OR.
 		/// </summary>
-		public override void MarkColumnWidths(IXmlNode node) { node.Depth |= 32; }
+		public override void ApplyFlags(IXmlNode node) { node.Depth |= 32; }
 		/// <summary>
 		/// Maps "auto" (type 1) and unset values to negative infinity so they never win a Math.Max,
 		/// "always" (type 2) to positive infinity so it always wins, and a length (type -1) to its
 		/// numeric size.
 		/// </summary>
 		private static float Value(IXmlNode node, AttributeFactory attribute) {
-			PropertyValue value = attribute.GetComputedValue(node);
+			PropertyValue value = attribute.GetEffectiveValue(node);
 			if(value != null) {
 				switch(value.Type) {
 					case 1: return float.NegativeInfinity;
@@ -160,7 +160,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 				// kind may be null to skip the flags; when given, its computed value must not be
 				// null because Type is read without a check.
 				if(kind != null) {
-					PropertyValue kindValue = kind.GetComputedValue(node);
+					PropertyValue kindValue = kind.GetEffectiveValue(node);
 					switch(kindValue.Type) {
 						// Flags are only set, never cleared, so several nodes can each set a
 						// different flag.

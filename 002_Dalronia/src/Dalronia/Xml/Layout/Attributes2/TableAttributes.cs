@@ -2,6 +2,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using ReportAttribute = Dalronia.Xml.IAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
     using Dalronia.Xml.Svg;
@@ -57,6 +58,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using ReportAttribute = Dalronia.Xml.IAttribute;
     public class NamedSpaceAttribute2 : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public const int NamedSpace = 1;

@@ -3,7 +3,6 @@ using Dalronia.Collections;
 using Dalronia.Drawing;
 using Dalronia.Xml2PDF;
 using Dalronia.Xml.Attributes;
-using Dalronia.Xml.Schemes;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes2
@@ -76,7 +75,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 			ReportInvalidValue(value, element, lineInfo, settings);
 		}
 
-		public override AttributeValueBase GetAttribute(ElementNode element)
+		public override AttributeValueBase GetEffectiveValue(ElementNode element)
 		{
 			AttributeValueBase result = element.Attributes.Get(this);
 			// Without an explicit value the shared fallback list is returned, not a copy.

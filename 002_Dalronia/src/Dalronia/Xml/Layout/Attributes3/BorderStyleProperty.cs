@@ -1,12 +1,12 @@
 using System.Xml;
 using Dalronia.Collections;
 using Dalronia.Drawing;
-using Dalronia.Xml.Schemes;
 using Dalronia.Xml2PDF;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using AttributeValueBase = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	public class BorderStyleProperty : CssValueParser
 	{

@@ -7,12 +7,11 @@ using Dalronia.Drawing;
 using Dalronia.Publisher.Configuration;
 using Dalronia.Text;
 using Dalronia.Xml.Attributes;
-using Dalronia.Xml.Graphics.Shapes;
 using Dalronia.Xml.Svg.Attributes;
-using Dalronia.Xml.Svg.Shapes;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ElementContext = Dalronia.Xml.QualifiedName;
 	using XmlNode = Dalronia.Xml.IXmlNode;
 	using ParseContext = Dalronia.Xml.XmlTree;

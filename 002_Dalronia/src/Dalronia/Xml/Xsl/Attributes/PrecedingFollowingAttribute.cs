@@ -21,7 +21,7 @@ namespace Dalronia.Xml.Xsl.Attributes {
         }
 
 
-        public override void Parse(CharCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, ParseContext context) {
+        public override void Parse(CharCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context) {
             if (!TryReadKeyword(value, node, choices)) {
                 Dalronia.Xml.Attributes.StringListAttribute list =
                     new Dalronia.Xml.Attributes.StringListAttribute();
@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Xsl.Attributes {
                 int position = 0;
                 while (position < value.Length) {
                     Dalronia.Xml.Attributes.StringAttribute item =
-                     Dalronia.Xml.Attributes.AttributeDefinition.ParseString(value, ref position, node);
+                     Dalronia.Xml.Css.Attributes.CssAttributeParser.ParseString(value, ref position, node);
 
                     AttributeValue entry = item;
                     if (entry == null)
