@@ -389,10 +389,10 @@ internal class TableBox : ISplittable, Area {
                         if( caption != null ) { 
 
                             if( captionSide == 3 ) { 
-                                tableState.Leading.Start -= caption.LayoutBox.FinalArea.MainExtent;
+                                tableState.Leading.Start -= caption.Placement.FinalArea.MainExtent;
                             }
                             else if( captionSide == 4 ) {
-                                tableState.Leading.End -= caption.LayoutBox.FinalArea.MainExtent;
+                                tableState.Leading.End -= caption.Placement.FinalArea.MainExtent;
                             }
                         }
 
@@ -426,16 +426,16 @@ internal class TableBox : ISplittable, Area {
             case 1: 
             case 2: { 
 
-                width  = (caption != null ? caption.LayoutBox.FinalArea.CrossExtent : 0) + (table != null ? table.Placement.FinalArea.CrossExtent : 0);
-                height = Math.Max( (caption != null ? caption.LayoutBox.FinalArea.MainExtent : 0), (table != null ? table.Placement.FinalArea.MainExtent : 0));
+                width  = (caption != null ? caption.Placement.FinalArea.CrossExtent : 0) + (table != null ? table.Placement.FinalArea.CrossExtent : 0);
+                height = Math.Max( (caption != null ? caption.Placement.FinalArea.MainExtent : 0), (table != null ? table.Placement.FinalArea.MainExtent : 0));
 
                 break;
             }
             case 3: 
             case 4: { 
 
-                height = (caption != null ? caption.LayoutBox.FinalArea.MainExtent : 0) + (table != null ? table.Placement.FinalArea.MainExtent : 0);
-                width  = Math.Max( (caption != null ? caption.LayoutBox.FinalArea.CrossExtent : 0), (table != null ? table.Placement.FinalArea.CrossExtent : 0));
+                height = (caption != null ? caption.Placement.FinalArea.MainExtent : 0) + (table != null ? table.Placement.FinalArea.MainExtent : 0);
+                width  = Math.Max( (caption != null ? caption.Placement.FinalArea.CrossExtent : 0), (table != null ? table.Placement.FinalArea.CrossExtent : 0));
 
                 break;
             }
@@ -658,7 +658,7 @@ internal class TableBox : ISplittable, Area {
                 // children again each time it runs.
                 case 1: {
 
-                    area1.Offset += area0.LayoutBox.FinalArea.CrossExtent; 
+                    area1.Offset += area0.Placement.FinalArea.CrossExtent; 
 
                     break;
                 }

@@ -29,7 +29,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             // Each added row grows the group's after edge by the row's final cross extent, so the
             // running height is the sum over rows. Init replaces the placement and discards this
             // total, so call it before adding rows.
-            placement.AfterEdge += row.CurrentPlacement.FinalArea.CrossExtent;
+            placement.AfterEdge += row.Placement.FinalArea.CrossExtent;
         }
 
         public void Init(double start, double end)
@@ -47,7 +47,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         protected override void CreatePlacement()
         {
             BoxSpacing spacing = BoxSpacing.Create(this, this.Element, false);
-            this.placement = Placement.Create(this, this.Element, spacing, SideSet.None);
+            this.Placement = Placement.Create(this, this.Element, spacing, SideSet.None);
         }
 
         public void SizeToRowExtent()
@@ -59,11 +59,11 @@ namespace Dalronia.Xml.FO.IndexRanges
             Row firstRow = this.Items[0] as Row;
             foreach (Row row in this.Items)
             {
-                extent += row.CurrentPlacement.OuterArea.CrossExtent;
+                extent += row.Placement.OuterArea.CrossExtent;
             }
-            FlowBox box = FlowBox.Create(this.BlockProgression, 0.0, extent, firstRow.CurrentPlacement.BorderArea.Start, firstRow.CurrentPlacement.BorderArea.End);
-            this.placement = Placement.CreateEmpty();
-            this.placement.Arrange(box, this);
+            FlowBox box = FlowBox.Create(this.BlockProgression, 0.0, extent, firstRow.Placement.BorderArea.Start, firstRow.Placement.BorderArea.End);
+            this.Placement = Placement.CreateEmpty();
+            this.Placement.Arrange(box, this);
         }
 
         public ArrayList Rows
@@ -83,11 +83,11 @@ namespace Dalronia.Xml.FO.IndexRanges
             // group yields zero extent.
             foreach (Row row in this.Items)
             {
-                extent += row.CurrentPlacement.PaddedArea.CrossExtent;
+                extent += row.Placement.PaddedArea.CrossExtent;
             }
             FlowBox box = FlowBox.Create(this.BlockProgression, 0.0, extent, 0.0, width);
-            this.placement = Placement.CreateEmpty();
-            this.placement.Arrange(box, this);
+            this.Placement = Placement.CreateEmpty();
+            this.Placement.Arrange(box, this);
         }
 
         protected override FlowContainer Clone()
