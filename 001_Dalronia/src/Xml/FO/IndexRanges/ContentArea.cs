@@ -170,7 +170,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 // it takes the fixed peak.
                 if (double.IsNaN(this.rotatedArea.MainSize.Peak))
                 {
-                    this.offsets.FinalArea.End = ((IArea) this.rotatedArea).Bounds.MainExtent - this.offsets.FinalArea.Start;
+                    this.offsets.FinalArea.End = ((IArea) this.rotatedArea).ClipRange.MainExtent - this.offsets.FinalArea.Start;
                 }
                 else
                 {
@@ -178,7 +178,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 }
                 if (double.IsNaN(this.rotatedArea.CrossSize.Peak))
                 {
-                    this.offsets.FinalArea.CrossEnd = ((IArea) this.rotatedArea).Bounds.CrossExtent - this.offsets.FinalArea.CrossStart;
+                    this.offsets.FinalArea.CrossEnd = ((IArea) this.rotatedArea).ClipRange.CrossExtent - this.offsets.FinalArea.CrossStart;
                 }
                 else
                 {
@@ -200,7 +200,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             this.rotatedArea.Format(state, cursor);
             // Inline path: the current space advances past the child's position plus its cross
             // extent, and its range is cleared.
-            state.Current.Add = this.rotatedArea.Offset + ((IArea) this.rotatedArea).Bounds.CrossExtent;
+            state.Current.Add = this.rotatedArea.Offset + ((IArea) this.rotatedArea).ClipRange.CrossExtent;
             state.Current.Value = FuzzyNumber.None;
             this.End(state);
             if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
@@ -388,7 +388,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 {
                     path.Add(area);
                 }
-                FlowBox box = area.Bounds;
+                FlowBox box = area.ClipRange;
                 for (int index = path.Count - 1; index > -1; index--)
                 {
                     area = (path[index] as IArea);
@@ -533,7 +533,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         this.offsets.AfterEdge = box.CrossEnd;
                         this.offsets.BeforeEdge = box.CrossStart;
                     }
-                    else if (box.CrossExtent != ((IArea) this.rotatedArea).Bounds.MainExtent)
+                    else if (box.CrossExtent != ((IArea) this.rotatedArea).ClipRange.MainExtent)
                     {
                         if (!double.IsNaN(this.position.CrossStart))
                         {
@@ -636,7 +636,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 {
                     path.Add(area);
                 }
-                FlowBox box = area.Bounds;
+                FlowBox box = area.ClipRange;
                 for (int index = path.Count - 1; index > -1; index--)
                 {
                     area = (path[index] as IArea);

@@ -1170,7 +1170,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			// Moves the line along the block axis by its offset, measured from the parent's margin
 			// start.
-			Point2D position = origin + (offset - parentArea.Margin.CrossStart) * context.EndVector;
+			Point2D position = origin + (offset - parentArea.FlowRange.CrossStart) * context.EndVector;
 			renderer.Render(this, position);
 		}
 
@@ -1314,7 +1314,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// OutsetBounds reverses it exactly.
 		/// </summary>
 		public FlowBox ToOuter(FlowBox bounds) {
-			double shift = offset - parentArea.Margin.CrossStart;
+			double shift = offset - parentArea.FlowRange.CrossStart;
 
 			bounds = bounds.Clone();
 			bounds.CrossStart += shift;
@@ -1324,7 +1324,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		}
 
 		public FlowBox ToInner(FlowBox bounds) {
-			double shift = offset - parentArea.Margin.CrossStart;
+			double shift = offset - parentArea.FlowRange.CrossStart;
 
 			bounds = bounds.Clone();
 			bounds.CrossStart -= shift;

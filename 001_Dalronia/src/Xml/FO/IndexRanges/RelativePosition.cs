@@ -212,23 +212,23 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// </summary>
 		private Dalronia.Xml.FO.Borders.FlowBox ResolveInsets() {
 			Dalronia.Xml.FO.Borders.FlowBox insets = Dalronia.Xml.FO.Borders.FlowBox.Create(anchor.BlockProgression);
-			insets.Left = element[XslFoSchema.Left].ToLength((IPropertySource)tracker, anchor.Margin.Width).GetPoints();
-			insets.Right = element[XslFoSchema.Right].ToLength((IPropertySource)tracker, anchor.Margin.Width).GetPoints();
-			insets.Top = element[XslFoSchema.Top].ToLength((IPropertySource)tracker, anchor.Margin.Height).GetPoints();
-			insets.Bottom = element[XslFoSchema.Bottom].ToLength((IPropertySource)tracker, anchor.Margin.Height).GetPoints();
+			insets.Left = element[XslFoSchema.Left].ToLength((IPropertySource)tracker, anchor.FlowRange.Width).GetPoints();
+			insets.Right = element[XslFoSchema.Right].ToLength((IPropertySource)tracker, anchor.FlowRange.Width).GetPoints();
+			insets.Top = element[XslFoSchema.Top].ToLength((IPropertySource)tracker, anchor.FlowRange.Height).GetPoints();
+			insets.Bottom = element[XslFoSchema.Bottom].ToLength((IPropertySource)tracker, anchor.FlowRange.Height).GetPoints();
 			// Physical left, right, top and bottom are read first; logical start, end, before and
 			// after fill only the sides those left as NaN.
 			if (double.IsNaN(insets.Start)) {
-				insets.Start = element[XslFoSchema.Start].ToLength((IPropertySource)tracker, anchor.Margin.MainExtent).GetPoints();
+				insets.Start = element[XslFoSchema.Start].ToLength((IPropertySource)tracker, anchor.FlowRange.MainExtent).GetPoints();
 			}
 			if (double.IsNaN(insets.End)) {
-				insets.End = element[XslFoSchema.End].ToLength((IPropertySource)tracker, anchor.Margin.MainExtent).GetPoints();
+				insets.End = element[XslFoSchema.End].ToLength((IPropertySource)tracker, anchor.FlowRange.MainExtent).GetPoints();
 			}
 			if (double.IsNaN(insets.CrossStart)) {
-				insets.CrossStart = element[XslFoSchema.Before].ToLength((IPropertySource)tracker, anchor.Margin.CrossExtent).GetPoints();
+				insets.CrossStart = element[XslFoSchema.Before].ToLength((IPropertySource)tracker, anchor.FlowRange.CrossExtent).GetPoints();
 			}
 			if (double.IsNaN(insets.CrossEnd)) {
-				insets.CrossEnd = element[XslFoSchema.After].ToLength((IPropertySource)tracker, anchor.Margin.CrossExtent).GetPoints();
+				insets.CrossEnd = element[XslFoSchema.After].ToLength((IPropertySource)tracker, anchor.FlowRange.CrossExtent).GetPoints();
 			}
 			return insets;
 		}
@@ -238,7 +238,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// </summary>
 		public BreakFlag Format(LayoutState state, ContentCursor cursor, Dalronia.Xml.FO.Layout.Markers.ItemList items) {
 			// Works on a copy of the anchor's margin box so the anchor area is not changed.
-			Dalronia.Xml.FO.Borders.FlowBox box = anchor.Margin.Clone();						
+			Dalronia.Xml.FO.Borders.FlowBox box = anchor.FlowRange.Clone();						
 
 			//
 			//Create area to save content for block floater.
@@ -276,9 +276,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				if (!double.IsNaN(d)) {
 					// The pending space already consumed in the current state is subtracted so the
 					// float starts below that space, not at the container's raw edge.
-					bounds.CrossEnd = - (bounds.CrossStart = reference.Margin.CrossStart - state.Current.Add - state.Current.Value.Minimum - d);
+					bounds.CrossEnd = - (bounds.CrossStart = reference.FlowRange.CrossStart - state.Current.Add - state.Current.Value.Minimum - d);
 				} else {
-					bounds.CrossEnd = - (bounds.CrossStart = reference.Margin.CrossStart - state.Current.Add - state.Current.Value.Minimum);
+					bounds.CrossEnd = - (bounds.CrossStart = reference.FlowRange.CrossStart - state.Current.Add - state.Current.Value.Minimum);
 				}
 				bounds.Start = - (bounds.End = 0.0);
 				for (; reference != anchor; reference = reference.Parent) {
@@ -335,8 +335,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			// A full-width float spans the whole anchor margin, minus any explicit start and end
 			// insets.
 			if (side == FloatAcross) {
-				box.Start = anchor.Margin.Start;
-				box.End = anchor.Margin.End;
+				box.Start = anchor.FlowRange.Start;
+				box.End = anchor.FlowRange.End;
 				if (!double.IsNaN(reserved.MainExtent)) {
 					box.Start -= reserved.Start;
 					box.End -= reserved.End;
@@ -348,9 +348,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					positioned = false;
 					double margin = element[XslFoSchema.MarginTopAttribute].ToLength((IPropertySource)tracker, double.NaN).GetPoints();
 					if (!double.IsNaN(margin)) {
-						box.CrossStart = anchor.Margin.CrossStart - reserved.CrossStart - margin;
+						box.CrossStart = anchor.FlowRange.CrossStart - reserved.CrossStart - margin;
 					} else {
-						box.CrossStart = anchor.Margin.CrossStart - reserved.CrossStart;
+						box.CrossStart = anchor.FlowRange.CrossStart - reserved.CrossStart;
 					}					
 					floatOffset.Y = -anchor.RelativeOffset.Y - box.CrossStart;
 				}

@@ -522,7 +522,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				PropertyAttribute align = element[XslFoSchema.DisplayAlignAttribute];
 
 				// In this case the position is already decided.
-				Double before = area.Margin.CrossStart;
+				Double before = area.FlowRange.CrossStart;
 				Double after = used - before;
 
 				if (markers != null)
@@ -559,7 +559,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					if (child.Behavior.IsBlock)
 					{
 						// Shift down the area by the space
-						((ISplittableArea)child).Offset += shift + before - area.Margin.CrossStart;
+						((ISplittableArea)child).Offset += shift + before - area.FlowRange.CrossStart;
 					}
 				}
 
@@ -567,7 +567,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				{
 					foreach (Dalronia.Xml.FO.Layout.Markers.LayoutItem marker in markers)
 					{
-						marker.Apply(area, shift + before - area.Margin.CrossStart);
+						marker.Apply(area, shift + before - area.FlowRange.CrossStart);
 					}
 				}
 			}
@@ -638,7 +638,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					// Each level adds the distance between its parent's margin start and its own
 					// Position2. For example, a margin of 10 with a position of 4 adds 6, before
 					// the line's baseline offset is added at the end.
-					offset += first.Parent.Margin.CrossStart - first.Offset;
+					offset += first.Parent.FlowRange.CrossStart - first.Offset;
 					if (Object.ReferenceEquals(Orientation.Rotate(first.BlockProgression, first.ChildCount), area.BlockProgression))
 					{
 						if (first is LineArea)

@@ -170,7 +170,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                             // content start, less its before space. The area start and every block
                             // sibling are shifted by d, so relative offsets are kept.
                             double d = child.Offset
-                                - child.Bounds.CrossStart
+                                - child.ClipRange.CrossStart
                                 - child.Edges.BeforeEdge.Space.Minimum;
                             area.CrossStart -= d;
                             foreach (AlignmentContext item in children)
@@ -183,7 +183,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                         else
                         {
                             double d = child.Offset
-                                + child.Bounds.CrossEnd
+                                + child.ClipRange.CrossEnd
                                 + child.Edges.AfterEdge.Space.Minimum;
                             // For "after", the area ends at the child's end plus its after space.
                             // CrossEnd is stored relative to CrossStart.
@@ -681,7 +681,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                                     }
                                     else
                                     {	// create "after"
-                                        context.Current.Add = block.Offset + block.Bounds.CrossEnd;
+                                        context.Current.Add = block.Offset + block.ClipRange.CrossEnd;
                                         context.Current.Value = block.Edges.AfterEdge.Space;
                                         context.Current.IsConditional = false;
                                     }

@@ -876,7 +876,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			parent = owner;
 			properties = new BlockProperties (this, renderer);
 			extent = regionExtent;
-			writingMode = parent.Bounds;
+			writingMode = parent.ClipRange;
 			element = regionElement;
 			borders = new BoxEdges (writingMode, regionElement);
 			placement = Placement.Create (this, (FoElement) null);
