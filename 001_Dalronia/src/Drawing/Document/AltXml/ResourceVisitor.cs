@@ -45,14 +45,14 @@ namespace Dalronia.Drawing.Document.AltXml
 				VisitItems(outline);
 
 
-			IList globalLinks = context.navigation.GetGlobalLinks(context);
+			IList globalLinks = context.Settings.MergeAttachments(context);
 			if ((globalLinks != null) && (globalLinks.Count > 0))
 				VisitList(globalLinks);
 
 
 			// Forms are visited whenever the dictionary is non-null, even if it is empty, unlike
 			// global links, which also need a count above zero.
-			IDictionary forms = context.navigation.GetForms(context);			
+			IDictionary forms = context.Settings.MergeMetadata(context);			
 			if (forms != null)
 				VisitDictionary(forms);
 		}
