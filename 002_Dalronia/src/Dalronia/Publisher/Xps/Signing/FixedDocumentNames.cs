@@ -2,6 +2,8 @@ using Dalronia.Publisher.Rendering.Xaml;
 
 namespace Dalronia.Publisher.Xps.Signing
 {
+    using MarkupNames = Dalronia.Publisher.Rendering.Xaml.MarkupNames;
+
     /// <summary>
     /// Adds names for fixed document, relationship and content-type files to the shared markup
     /// names.
