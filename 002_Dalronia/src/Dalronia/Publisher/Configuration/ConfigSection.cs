@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Xml;
 using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
+using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 
 namespace Dalronia.Publisher.Configuration {
 	/// <summary>
@@ -498,16 +499,16 @@ namespace Dalronia.Publisher.Configuration {
 				get { return max; }
 				set { max = value; }
 			}
-			public double ReadNumber( ConfigSection section ) { return GetValue( section ).Value; }
+			public double ReadNumber( ConfigSection section ) { return GetValue( section ).Number; }
 			public void WriteNumber( ConfigSection section, double value ) { SetValue( section, new LengthValue( value, AttributeKind.Absolute2 ) ); }
 			/// <summary>
 			/// Limits are compared against the bare number regardless of unit, so 10mm and 10pt are
 			/// checked against the same bound.
 			/// </summary>
 			protected override Exception ValidateValue(ConfigSection section, LengthValue value) {
-				if( min > value.Value )
+				if( min > value.Number )
 					return new ArgumentOutOfRangeException( "value", value, string.Format( "Value must be non less than {0}", new LengthValue( min, AttributeKind.Absolute2 ) ) );
-				if( max < value.Value )
+				if( max < value.Number )
 					return new ArgumentOutOfRangeException( "value", value, string.Format( "Value must be non greater than {0}", new LengthValue( max, AttributeKind.Absolute2 ) ) );
 				return base.ValidateValue(section, value);
 			}

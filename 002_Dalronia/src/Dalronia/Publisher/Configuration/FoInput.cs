@@ -15,7 +15,7 @@ namespace Dalronia.Publisher.Configuration {
     /// The second constructor argument is the property's slot index; the indices must stay unique
     /// because the properties array is laid out by them.
     /// </summary>
-    private static readonly MeasureProperty borderThick = new MeasureProperty("border-thick", 0, new Inflate.LengthValue(10.0, Inflate.AttributeKind.Absolute2))
+    private static readonly MeasureProperty borderThick = new MeasureProperty("border-thick", 0, new Inflate.NumberAttribute(10.0, Inflate.AttributeKind.Absolute2))
     {
       DisplayName = "Border (Thick)",
       Description = "Thick border width.",
@@ -24,7 +24,7 @@ namespace Dalronia.Publisher.Configuration {
       Maximum = 100.0
     };
 
-    private static readonly MeasureProperty borderMedium = new MeasureProperty("border-medium", 1, new Inflate.LengthValue(5.0, Inflate.AttributeKind.Absolute2))
+    private static readonly MeasureProperty borderMedium = new MeasureProperty("border-medium", 1, new Inflate.NumberAttribute(5.0, Inflate.AttributeKind.Absolute2))
     {
       DisplayName = "Border (Medium)",
       Description = "Medium border width.",
@@ -33,7 +33,7 @@ namespace Dalronia.Publisher.Configuration {
       Maximum = 100.0
     };
 
-    private static readonly MeasureProperty borderThin = new MeasureProperty("border-thin", 2, new Inflate.LengthValue(1, Inflate.AttributeKind.Absolute2))
+    private static readonly MeasureProperty borderThin = new MeasureProperty("border-thin", 2, new Inflate.NumberAttribute(1, Inflate.AttributeKind.Absolute2))
     {
       DisplayName = "Border (Thin)",
       Description = "Thin border width.",
@@ -42,7 +42,7 @@ namespace Dalronia.Publisher.Configuration {
       Maximum = 100.0
     };
 
-    private static readonly MeasureProperty marginAuto = new MeasureProperty("margin-auto", 3, new Inflate.LengthValue(10.0, Inflate.AttributeKind.Absolute2))
+    private static readonly MeasureProperty marginAuto = new MeasureProperty("margin-auto", 3, new Inflate.NumberAttribute(10.0, Inflate.AttributeKind.Absolute2))
     {
       DisplayName = "Margin Auto",
       Description = "Auto margin width.",
