@@ -20,7 +20,7 @@ namespace Dalronia.Xml
 			/// position is the cursor. length holds a cached name length, or -1 when none has been
 			/// measured yet.
 			/// </summary>
-			internal abstract class AttributeValueParser : CssAttributeParser
+			public abstract class AttributeValueParser : CssAttributeParser
 			{
 				internal AttributeFlags Flags;
 				internal bool IsRequired;

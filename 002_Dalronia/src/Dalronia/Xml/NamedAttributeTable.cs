@@ -10,7 +10,7 @@ namespace Dalronia.Xml
 		/// <summary>
 		/// Maps keyword names to AttributeValue objects that carry numeric ids.
 		/// </summary>
-		internal class NamedAttributeTable : StringKeyDictionary<PropertyValue>
+		public class NamedAttributeTable : StringKeyDictionary<PropertyValue>
 		{
 			public NamedAttributeTable()
 				: base(7, true)

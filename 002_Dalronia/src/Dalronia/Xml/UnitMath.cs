@@ -214,17 +214,17 @@ namespace Dalronia.Xml
 		}
 
 		#region Функции
-		public static LengthAttribute Sin(LengthAttribute a)
+		public static Dalronia.Xml.Attributes.LengthAttribute Sin(Dalronia.Xml.Attributes.LengthAttribute a)
         {
             return new UnaryFunction(a, Math.Sin, AttributeKind.Radian, AttributeKind.None, ViewportBase.UnitContext.Default, "sin");
         }
 
-		public static LengthAttribute Cos(LengthAttribute a)
+		public static Dalronia.Xml.Attributes.LengthAttribute Cos(Dalronia.Xml.Attributes.LengthAttribute a)
         {
             return new UnaryFunction(a, Math.Cos, AttributeKind.Radian, AttributeKind.None, ViewportBase.UnitContext.Default, "cos");
         }
 
-        public static LengthAttribute Angle(LengthAttribute x, LengthAttribute y)
+        public static Dalronia.Xml.Attributes.LengthAttribute Angle(Dalronia.Xml.Attributes.LengthAttribute x, Dalronia.Xml.Attributes.LengthAttribute y)
         {
             // The arguments are passed as (y, x) to match the argument order of Math.Atan2.
             return new BinaryFunction(y, x, Math.Atan2, AttributeKind.None, AttributeKind.Radian, ViewportBase.UnitContext.Default, "angle");
@@ -235,14 +235,14 @@ namespace Dalronia.Xml
             return Math.Sqrt(x * x + y * y);
 		}
 
-		public static LengthAttribute Magnitude(LengthAttribute x, LengthAttribute y)
+		public static Dalronia.Xml.Attributes.LengthAttribute Magnitude(Dalronia.Xml.Attributes.LengthAttribute x, Dalronia.Xml.Attributes.LengthAttribute y)
         {
             return new BinaryFunction(x, y, Length, AttributeKind.None, AttributeKind.None, ViewportBase.UnitContext.Default, "length");
         }
         #endregion
 
 		/// <summary>
-		/// Only arguments whose Type is -1 are cast to LengthAttribute. A wrong name, argument
+		/// Only arguments whose Type is -1 are cast to Dalronia.Xml.Attributes.LengthAttribute. A wrong name, argument
 		/// count or type falls through to a unitless NaN.
 		/// </summary>
 		public static ValueAttribute EvaluateFunction(ValueAttribute[] arguments, Tag tag, IAttributeEvaluator evaluator, object context)
@@ -253,46 +253,46 @@ namespace Dalronia.Xml
                 case "round":
 					if (arguments.Length == 1 && arguments[0].Type == -1)
                     {
-                        var val = ((LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
+                        var val = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
                         return new NumberAttribute(Math.Round(val), unit);
                     }
                     break;
                 case "floor":
                     if (arguments.Length == 1 && arguments[0].Type == -1)
                     {
-                        var val = ((LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
+                        var val = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
                         return new NumberAttribute(Math.Floor(val), unit);
                     }
                     break;
                 case "ceiling":
                     if (arguments.Length == 1 && arguments[0].Type == -1)
                     {
-                        var val = ((LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
+                        var val = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
                         return new NumberAttribute(Math.Ceiling(val), unit);
                     }
                     break;
                 case "abs":
                     if (arguments.Length == 1 && arguments[0].Type == -1)
                     {
-                        var val = ((LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
+                        var val = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
                         return new NumberAttribute(Math.Abs(val), unit);
                     }
                     break;
                 case "min":
                     if (arguments.Length == 2 && arguments[0].Type == -1 && arguments[1].Type == -1)
                     {
-                        var val0 = ((LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
+                        var val0 = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
                         // The second argument is converted into the first argument's unit before
                         // comparing, so the result keeps that unit.
-                        var val1 = ((LengthAttribute)arguments[1]).GetLength(unit, evaluator, context);
+                        var val1 = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[1]).GetLength(unit, evaluator, context);
                         return new NumberAttribute(Math.Min(val0, val1), unit);
                     }
                     break;
                 case "max":
                     if (arguments.Length == 2 && arguments[0].Type == -1 && arguments[1].Type == -1)
                     {
-                        var val0 = ((LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
-                        var val1 = ((LengthAttribute)arguments[1]).GetLength(unit, evaluator, context);
+                        var val0 = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
+                        var val1 = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[1]).GetLength(unit, evaluator, context);
                         return new NumberAttribute(Math.Max(val0, val1), unit);
                     }
                     break;
@@ -304,16 +304,16 @@ namespace Dalronia.Xml
         /// Lazily applies a one-argument math function. The operand is read in inputUnit using the
         /// stored argumentContext, not the caller's context.
         /// </summary>
-        private class UnaryFunction : LengthAttribute
+        private class UnaryFunction : Dalronia.Xml.Attributes.LengthAttribute
         {
-            private readonly LengthAttribute operand;
+            private readonly Dalronia.Xml.Attributes.LengthAttribute operand;
             private readonly FunctionBase.UnaryOperation operation;
             private readonly AttributeKind inputUnit;
             private readonly AttributeKind outputUnit;
             private readonly string name;
             private readonly object argumentContext;
 
-            public UnaryFunction(LengthAttribute operand, FunctionBase.UnaryOperation operation, AttributeKind inputUnit, AttributeKind outputUnit, object argumentContext, string name)
+            public UnaryFunction(Dalronia.Xml.Attributes.LengthAttribute operand, FunctionBase.UnaryOperation operation, AttributeKind inputUnit, AttributeKind outputUnit, object argumentContext, string name)
             {
                 this.operand = operand;
                 this.operation = operation;
@@ -349,7 +349,7 @@ namespace Dalronia.Xml
             /// <summary>
             /// Equality compares only the name and the operand, not the delegate or the units.
             /// </summary>
-            public override bool Equals(LengthAttribute other)
+            public override bool Equals(Dalronia.Xml.Attributes.LengthAttribute other)
             {
                 UnaryFunction function = other as UnaryFunction;
                 return function != null &&
@@ -361,10 +361,10 @@ namespace Dalronia.Xml
         /// <summary>
         /// Same as UnaryFunction, but with two operands that share one input unit.
         /// </summary>
-        private class BinaryFunction : LengthAttribute
+        private class BinaryFunction : Dalronia.Xml.Attributes.LengthAttribute
         {
-            private readonly LengthAttribute first;
-            private readonly LengthAttribute second;
+            private readonly Dalronia.Xml.Attributes.LengthAttribute first;
+            private readonly Dalronia.Xml.Attributes.LengthAttribute second;
             private readonly BinaryOperation operation;
             private readonly AttributeKind inputUnit;
             private readonly AttributeKind outputUnit;
@@ -372,8 +372,8 @@ namespace Dalronia.Xml
             private readonly object argumentContext;
 
             public BinaryFunction(
-                LengthAttribute first,
-                LengthAttribute second, 
+                Dalronia.Xml.Attributes.LengthAttribute first,
+                Dalronia.Xml.Attributes.LengthAttribute second, 
                 BinaryOperation operation,
                 AttributeKind inputUnit, AttributeKind outputUnit,
                 object argumentContext,
@@ -416,7 +416,7 @@ namespace Dalronia.Xml
             /// Equality compares the name and both operands in order, so swapped operands are not
             /// equal.
             /// </summary>
-            public override bool Equals(LengthAttribute other)
+            public override bool Equals(Dalronia.Xml.Attributes.LengthAttribute other)
             {
                 BinaryFunction function = other as BinaryFunction;
                 return function != null && 

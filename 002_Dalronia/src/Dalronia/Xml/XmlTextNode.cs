@@ -3,6 +3,7 @@ using System.Xml;
 
 namespace Dalronia.Xml
 {
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	internal class XmlTextNode : XmlElementNode
 	{
 		internal readonly string Text;

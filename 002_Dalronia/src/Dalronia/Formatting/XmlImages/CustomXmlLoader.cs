@@ -4,7 +4,7 @@ using Dalronia.Packaging;
 
 namespace Dalronia.Formatting.XmlImages
 {
-    public class CustomXmlLoader : XmlDocument
+    internal class CustomXmlLoader : XmlDocument
     {
         public string ItemId = "";
 

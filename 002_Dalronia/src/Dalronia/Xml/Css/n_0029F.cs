@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Css
 	/// Describes the properties of the element.
 	/// </summary>
 	[Flags]
-	internal enum AttributeFlags
+	public enum AttributeFlags
 	{
 		/// <summary>
 		/// The element is empty: it has no child elements and no child nodes.

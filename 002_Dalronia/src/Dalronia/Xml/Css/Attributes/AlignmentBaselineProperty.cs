@@ -12,7 +12,7 @@ namespace Dalronia.Xml.Css.Attributes
 	/// <summary>
 	/// Alignment baseline: a keyword from the table or a function value. The default is auto.
 	/// </summary>
-	internal class AlignmentBaselineProperty : AttributeValueParser
+	public class AlignmentBaselineProperty : AttributeValueParser
 	{
 		public const int Inherit = 0;
 		public const int Auto = 1;

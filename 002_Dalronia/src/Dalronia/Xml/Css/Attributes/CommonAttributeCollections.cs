@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Css.Attributes
 	/// Base for style attributes: holds the default value and whether lookup may climb to parent
 	/// nodes.
 	/// </summary>
-	internal class CssAttribute : AttributeBase
+	public class CssAttribute : AttributeBase
 	{
 		public n1CC6Attribute DefaultValue;
 		protected bool inheritsFromParent;
