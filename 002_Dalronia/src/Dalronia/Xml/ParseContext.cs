@@ -430,6 +430,37 @@ namespace Dalronia.Xml
 		}
 
 		/// <summary>
+		/// A view over the whole text of a style sheet (or a style attribute) that the CSS parser reads.
+		/// </summary>
+		public sealed class CssReader : ParseContext
+		{
+			private readonly string text;
+
+			public CssReader(string text)
+			{
+				this.text = text ?? string.Empty;
+			}
+
+			internal override char CharAt(int index)
+			{
+				return text[index];
+			}
+
+			public override int Length
+			{
+				get
+				{
+					return text.Length;
+				}
+			}
+
+			public override string ToString(int start, int length)
+			{
+				return text.Substring(start, length);
+			}
+		}
+
+		/// <summary>
 		/// A view that the tree parser fills again with each attribute value it reads.
 		/// </summary>
 		public sealed class ValueWriter : ParseContext

@@ -80,7 +80,7 @@ namespace Dalronia.Xml
 	/// <summary>
 	/// Represents the nature of the condition between parent and child.
 	/// </summary>
-	internal enum NodeKind
+	public enum NodeKind
 	{
 		/// <summary>
 		/// The parent and child are siblings: parentTag +childTag.

@@ -9,6 +9,8 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Styles
 {
+	using CssAttribute = Dalronia.Xml.IAttribute;
+	using XAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	/// <summary>
 	/// Implements CSS stylesheet parser.
 	/// </summary>

@@ -109,4 +109,15 @@ namespace Dalronia.Xml.Styles
 		After = 0x8,
 		FirstLetter = 0x10
 	}
+
+	/// <summary>
+	/// Which pages an @page rule applies to: every page, or the :left, :right or :first pages.
+	/// </summary>
+	public enum TextAlignMode
+	{
+		All,
+		Left,
+		Right,
+		First
+	}
 }
