@@ -1,6 +1,8 @@
 namespace Dalronia.Text
 {
     using System.Collections.Specialized;
+    using CharProperties = Dalronia.Text.Unicode.CharProperties;
+    using GeneralCategory = Dalronia.Text.Unicode.GeneralCategory;
 
     internal struct CharEntry
     {
