@@ -95,17 +95,17 @@ namespace Dalronia.Xml.FO.IndexRanges
             // The span grows in steps toward minimum, then peak, then maximum. A minimal pass
             // stops at the minimum. For example, with extent 50, minimum 60 and peak 80, a minimal
             // pass ends at 60 and a full pass ends at 80.
-            if (span.MainExtent < this.rotatedArea.MainSize.Minimum)
+            if (span.MainExtent < this.rotatedArea.inlineDimension.Minimum)
             {
-                span.Expand(this.rotatedArea.MainSize.Minimum - span.MainExtent);
+                span.Expand(this.rotatedArea.inlineDimension.Minimum - span.MainExtent);
             }
-            if (!minimal && span.MainExtent < this.rotatedArea.MainSize.Peak)
+            if (!minimal && span.MainExtent < this.rotatedArea.inlineDimension.Peak)
             {
-                span.Expand(this.rotatedArea.MainSize.Peak - span.MainExtent);
+                span.Expand(this.rotatedArea.inlineDimension.Peak - span.MainExtent);
             }
-            if (!minimal && span.MainExtent < this.rotatedArea.MainSize.Maximum)
+            if (!minimal && span.MainExtent < this.rotatedArea.inlineDimension.Maximum)
             {
-                span.Expand(this.rotatedArea.MainSize.Maximum - span.MainExtent);
+                span.Expand(this.rotatedArea.inlineDimension.Maximum - span.MainExtent);
             }
             // Consumes every remaining item, because the content is measured through the rotated
             // child and not item by item here. The do-while calls Skip once even when the cursor
@@ -128,7 +128,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             // The area is laid out as an isolated float unless it is reversed with no fixed cross
             // size and is not end-anchored. That last case flows inline in the branch after this
             // block.
-            if (!this.isReversed || !double.IsNaN(this.rotatedArea.CrossSize.Peak) || this.endAnchored)
+            if (!this.isReversed || !double.IsNaN(this.rotatedArea.blockDimension.Peak) || this.endAnchored)
             {
                 state.Floats.Add(state.Run, this, null);
                 // The weight is the final space plus the minimum of that space combined with the
@@ -150,13 +150,13 @@ namespace Dalronia.Xml.FO.IndexRanges
                 inner.Leading = inner.Leading.Clone();
                 // A resolved size caps the inner extent. NaN means auto, and then the cloned
                 // extent is kept.
-                if (!double.IsNaN(this.rotatedArea.CrossSize.Peak))
+                if (!double.IsNaN(this.rotatedArea.blockDimension.Peak))
                 {
-                    inner.Leading.CrossEnd = this.rotatedArea.CrossSize.Peak - inner.Leading.CrossStart;
+                    inner.Leading.CrossEnd = this.rotatedArea.blockDimension.Peak - inner.Leading.CrossStart;
                 }
-                if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
+                if (!double.IsNaN(this.rotatedArea.inlineDimension.Peak))
                 {
-                    inner.Leading.End = this.rotatedArea.MainSize.Peak - inner.Leading.Start;
+                    inner.Leading.End = this.rotatedArea.inlineDimension.Peak - inner.Leading.Start;
                 }
                 this.rotatedArea.Format(inner, cursor);
                 // Both paint passes run here, start and then end, because this isolated layout
@@ -168,21 +168,21 @@ namespace Dalronia.Xml.FO.IndexRanges
                 state.Leading = this.offsets.FinalArea.Clone();
                 // With auto size (NaN), the box takes the laid-out extent of the child. Otherwise
                 // it takes the fixed peak.
-                if (double.IsNaN(this.rotatedArea.MainSize.Peak))
+                if (double.IsNaN(this.rotatedArea.inlineDimension.Peak))
                 {
                     this.offsets.FinalArea.End = ((IArea) this.rotatedArea).ClipRange.MainExtent - this.offsets.FinalArea.Start;
                 }
                 else
                 {
-                    this.offsets.FinalArea.End = this.rotatedArea.MainSize.Peak - this.offsets.FinalArea.Start;
+                    this.offsets.FinalArea.End = this.rotatedArea.inlineDimension.Peak - this.offsets.FinalArea.Start;
                 }
-                if (double.IsNaN(this.rotatedArea.CrossSize.Peak))
+                if (double.IsNaN(this.rotatedArea.blockDimension.Peak))
                 {
                     this.offsets.FinalArea.CrossEnd = ((IArea) this.rotatedArea).ClipRange.CrossExtent - this.offsets.FinalArea.CrossStart;
                 }
                 else
                 {
-                    this.offsets.FinalArea.CrossEnd = this.rotatedArea.CrossSize.Peak - this.offsets.FinalArea.CrossStart;
+                    this.offsets.FinalArea.CrossEnd = this.rotatedArea.blockDimension.Peak - this.offsets.FinalArea.CrossStart;
                 }
                 // Indents collapse so the cross start is 0 and the cross end equals the former
                 // cross extent.
@@ -193,9 +193,9 @@ namespace Dalronia.Xml.FO.IndexRanges
                 this.isRetained = !cursor.IsFinished();
                 return FormatResult.Create(true, FormatResultType.Completed);
             }
-            if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
+            if (!double.IsNaN(this.rotatedArea.inlineDimension.Peak))
             {
-                state.Leading.End = this.rotatedArea.MainSize.Peak - state.Leading.Start;
+                state.Leading.End = this.rotatedArea.inlineDimension.Peak - state.Leading.Start;
             }
             this.rotatedArea.Format(state, cursor);
             // Inline path: the current space advances past the child's position plus its cross
@@ -203,9 +203,9 @@ namespace Dalronia.Xml.FO.IndexRanges
             state.Current.Add = this.rotatedArea.Offset + ((IArea) this.rotatedArea).ClipRange.CrossExtent;
             state.Current.Value = FuzzyNumber.None;
             this.End(state);
-            if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
+            if (!double.IsNaN(this.rotatedArea.inlineDimension.Peak))
             {
-                this.offsets.FinalArea.End = this.rotatedArea.MainSize.Peak - this.offsets.FinalArea.Start;
+                this.offsets.FinalArea.End = this.rotatedArea.inlineDimension.Peak - this.offsets.FinalArea.Start;
             }
             this.isRetained = !cursor.IsFinished();
             // Even when interrupted, this path still reports that content was placed (true).
@@ -219,7 +219,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
             // The same condition as the inline path in Format, so that case resolves spacing
             // through the base class.
-            if (this.isReversed && double.IsNaN(this.rotatedArea.CrossSize.Peak))
+            if (this.isReversed && double.IsNaN(this.rotatedArea.blockDimension.Peak))
             {
                 base.Resolve(space, ref run, applyKeeps, ref value, isStart, state);
                 return ;
@@ -275,7 +275,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             // another instance's child.
             this.rotatedArea = this.children[0] as RotatedArea;
             // This base call does not return, so the border handling below still runs after it.
-            if (this.isReversed && double.IsNaN(this.rotatedArea.CrossSize.Peak))
+            if (this.isReversed && double.IsNaN(this.rotatedArea.blockDimension.Peak))
             {
                 base.OnPaintPass(space, isStart, last);
             }
@@ -495,12 +495,12 @@ namespace Dalronia.Xml.FO.IndexRanges
                     // Both offsets set and auto size, so the area stretches between them. With a
                     // fixed size, the area is shifted to the anchored side and keeps its extent,
                     // since End and Start move by the same amount.
-                    if (!double.IsNaN(this.position.Start) && !double.IsNaN(this.position.End) && double.IsNaN(this.rotatedArea.MainSize.Peak))
+                    if (!double.IsNaN(this.position.Start) && !double.IsNaN(this.position.End) && double.IsNaN(this.rotatedArea.inlineDimension.Peak))
                     {
                         this.offsets.End = box.End;
                         this.offsets.Start = box.Start;
                     }
-                    else if (!double.IsNaN(this.rotatedArea.MainSize.Peak))
+                    else if (!double.IsNaN(this.rotatedArea.inlineDimension.Peak))
                     {
                         if (!double.IsNaN(this.position.Start))
                         {
@@ -528,7 +528,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                             this.offsets.Start += box.Start - this.offsets.Start - this.borders.Start.Space.Minimum;
                         }
                     }
-                    if (!double.IsNaN(this.position.CrossStart) && !double.IsNaN(this.position.CrossEnd) && double.IsNaN(this.rotatedArea.CrossSize.Peak))
+                    if (!double.IsNaN(this.position.CrossStart) && !double.IsNaN(this.position.CrossEnd) && double.IsNaN(this.rotatedArea.blockDimension.Peak))
                     {
                         this.offsets.AfterEdge = box.CrossEnd;
                         this.offsets.BeforeEdge = box.CrossStart;
