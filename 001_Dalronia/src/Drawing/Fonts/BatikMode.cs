@@ -452,14 +452,14 @@ namespace Dalronia.Drawing.Fonts
             GlyphMetrics metrics = new GlyphMetrics();
             // Here the scale is treated as a percentage: a scale of 100 leaves values unchanged.
             double factor = scale / 100;
-            metrics.WidthScale *= factor;
-            metrics.HeightScale *= factor;
-            metrics.LeftOffset *= factor;
-            metrics.RightOffset *= factor;
-            metrics.TopOffset *= factor;
-            metrics.BottomOffset *= factor;
-            metrics.HorizontalOffset *= factor;
-            metrics.VerticalOffset *= factor;
+            metrics.None *= factor;
+            metrics.Ascender *= factor;
+            metrics.Descender *= factor;
+            metrics.LineGap *= factor;
+            metrics.CapHeight *= factor;
+            metrics.XHeight *= factor;
+            metrics.StemV *= factor;
+            metrics.StemH *= factor;
             return metrics;
         }
 

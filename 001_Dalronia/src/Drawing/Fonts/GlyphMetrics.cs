@@ -1,8 +1,8 @@
 namespace Dalronia.Drawing.Fonts
 {
 	/// <summary>
-	/// Plain holder of scale and offset values with no checks, so any double, including NaN, is
-	/// stored as given.
+	/// Plain holder of one offset per baseline, named after the MetricKey values (as FontFile2 and
+	/// EmbeddedImage set them), with no checks, so any double, including NaN, is stored as given.
 	/// </summary>
 	internal class GlyphMetrics
 	{
@@ -14,42 +14,42 @@ namespace Dalronia.Drawing.Fonts
 		private double _bottomOffset;
 		private double _horizontalOffset;
 		private double _verticalOffset;
-		public double WidthScale
+		public double None
 		{
 			get { return _widthScale; }
 			set { _widthScale = value; }
 		}
-		public double HeightScale
+		public double Ascender
 		{
 			get { return _heightScale; }
 			set { _heightScale = value; }
 		}
-		public double LeftOffset
+		public double Descender
 		{
 			get { return _leftOffset; }
 			set { _leftOffset = value; }
 		}
-		public double RightOffset
+		public double LineGap
 		{
 			get { return _rightOffset; }
 			set { _rightOffset = value; }
 		}
-		public double TopOffset
+		public double CapHeight
 		{
 			get { return _topOffset; }
 			set { _topOffset = value; }
 		}
-		public double BottomOffset
+		public double XHeight
 		{
 			get { return _bottomOffset; }
 			set { _bottomOffset = value; }
 		}
-		public double HorizontalOffset
+		public double StemV
 		{
 			get { return _horizontalOffset; }
 			set { _horizontalOffset = value; }
 		}
-		public double VerticalOffset
+		public double StemH
 		{
 			get { return _verticalOffset; }
 			set { _verticalOffset = value; }

@@ -46,13 +46,13 @@ namespace Dalronia.Drawing.Documents.PDF
     public override string Path
       { get { return "PDFType1Font : " + font.Name; }  }
     public override string FamilyName
-      {get {return font.BaseName;}}
+      {get {return font.FamilyName;}}
 
-		public override float Rank { get { return font.UnitsPerEm; } }
+		public override float Rank { get { return font.Size; } }
     public override System.Collections.IDictionary Properties
-      {get {return font.FamilyScores;}}
-    public override ushort Weight { get { return font.Weight; } }
-    public override System.Drawing.FontStyle Style { get { return font.Style; } }
+      {get {return font.Tables;}}
+    public override ushort Weight { get { return font.UnitsPerEm; } }
+    public override FontStyle Style { get { return font.Style; } }
 
     public override IFont CreateFont(bool vertical)
 		{
@@ -67,7 +67,7 @@ namespace Dalronia.Drawing.Documents.PDF
   /// Metrics for the standard PDF fonts, stored as fractions of the em (1000 units per em). For
   /// example, ascent 0.718 stands for 718 font units.
   /// </summary>
-  class Type1Embedder : FontEmbedder
+  class Type1Embedder : IFontMetrics
 	{
     private PdfGlyphCode fontName;
     private double heightPadding;
@@ -320,7 +320,7 @@ namespace Dalronia.Drawing.Documents.PDF
         // A width of 278 units gives an advance of 0.278 em.
         double advance = widths[j] / unitsPerEm;
 
-        glyphMetrics[j] = new GlyphMetrics(advance, height, left, bottom, right, top);
+        glyphMetrics[j] = new GlyphBox(advance, height, left, bottom, right, top);
       }
 
       System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
@@ -395,68 +395,68 @@ namespace Dalronia.Drawing.Documents.PDF
     /// <summary>
     /// An index with no stored metrics yields GlyphMetrics.NaN rather than null.
     /// </summary>
-    GlyphMetrics FontEmbedder.this[int index]
+    GlyphBox IFontMetrics.this[int index]
     {
       get
       {
         if (glyphMetrics[index] != null)
-          return (GlyphMetrics)glyphMetrics[index];
-        return GlyphMetrics.NaN;
+          return (GlyphBox)glyphMetrics[index];
+        return GlyphBox.NaN;
       }
     }
 
-    public BaselineKind GetBaselineKind(Dalronia.Core.BaselineMode mode,
+    public MetricKey GetBox(Dalronia.Core.BaselineMode mode,
                        bool vertical)
     {
       if (vertical)
-        return BaselineKind.Central;
+        return MetricKey.CapHeight;
       else
-        return BaselineKind.Alphabetic;
+        return MetricKey.None;
     }
 
     /// <summary>
     /// Vertical placements are measured from the centre of the ascent-descent span; horizontal ones
     /// are measured from the alphabetic baseline.
     /// </summary>
-    public GlyphPlacement GetCharacterPlacement(BaselineKind baseline,
+    public GlyphMetrics GetPosition(MetricKey baseline,
                        bool vertical)
     {
-      GlyphPlacement ret = new GlyphPlacement();
+      GlyphMetrics ret = new GlyphMetrics();
       if (vertical)
       {
-        ret.Central = 0.0;
-        ret.TextBeforeEdge = (ascent - descent) / 2;
-        ret.TextAfterEdge = (descent - ascent) / 2;
-        ret.Alphabetic = -(ascent + descent) / 2;
-        ret.Hanging = (ascent - descent) * 0.3;
-        ret.Ideographic = descent / 3 - ascent / 2;
-        ret.Middle = xHeight / 2 - (ascent + descent) / 2;
-        ret.Mathematical = xHeight / 2 - (ascent + descent) / 2;
+        ret.CapHeight = 0.0;
+        ret.StemV = (ascent - descent) / 2;
+        ret.StemH = (descent - ascent) / 2;
+        ret.None = -(ascent + descent) / 2;
+        ret.Descender = (ascent - descent) * 0.3;
+        ret.Ascender = descent / 3 - ascent / 2;
+        ret.LineGap = xHeight / 2 - (ascent + descent) / 2;
+        ret.XHeight = xHeight / 2 - (ascent + descent) / 2;
       }
       else
       {
-        ret.Alphabetic = 0;
-        ret.TextBeforeEdge = ascent;
-        ret.TextAfterEdge = descent;
-        ret.Central = (ascent + descent) / 2.0;
+        ret.None = 0;
+        ret.StemV = ascent;
+        ret.StemH = descent;
+        ret.CapHeight = (ascent + descent) / 2.0;
         // For Helvetica this is (0.718 × 635 − 0.207 × 365) / 1000 ≈ 0.380.
-        ret.Hanging = (ascent * 635 + descent * 365) / 1000.0;
-        ret.Ideographic = (5 * descent / 6);
-        ret.Middle = xHeight / 2;
-        ret.Mathematical = xHeight / 2;
+        ret.Descender = (ascent * 635 + descent * 365) / 1000.0;
+        ret.Ascender = (5 * descent / 6);
+        ret.LineGap = xHeight / 2;
+        ret.XHeight = xHeight / 2;
       }
 
       return ret;
     }
 
-    public double GetSpaceAdjustment(BaselineKind baseline,
+    public double GetDistance(MetricKey baseline,
                         Dalronia.Core.BaselineMode mode,
                         bool vertical)
     {
       return 0;
     }
 
-    public double GetKerningPair(int first, int second)
+    public double GetKerning(int first, int second)
 		{
       // Only the low byte of each code is used, so codes above 255 alias lower ones. For example,
       // 65 and 86 form key 16726, and a stored value of -80 returns -0.08.
@@ -468,29 +468,29 @@ namespace Dalronia.Drawing.Documents.PDF
 				return 0.0;
 		}
 
-    public Dalronia.Core.Rectangle2 BoundingBox { get { return boundingBox; } }
-    public double GetXHeight() { return xHeight; }
-    public double GetCapHeight() { return capHeight; }
-    public double GetAscent() { return ascent; }
-    public double GetDescent() { return descent; }
-    public double GetSlantOffset() { return slantOffset; }
-    public double GetStemThickness() { return stemThickness; }
-    public double GetShearOffset() { return shearOffset; }
-    public double GetAverageWidth() { return averageWidth; }
-    public double GetLineSpacing(bool vertical)
+    public Dalronia.Core.Rectangle2 Bounds { get { return boundingBox; } }
+    public double GetAscent() { return xHeight; }
+    public double GetDescent() { return capHeight; }
+    public double GetLineGap() { return ascent; }
+    public double GetCapHeight() { return descent; }
+    public double GetXHeight() { return slantOffset; }
+    public double GetStemV() { return stemThickness; }
+    public double GetStemH() { return shearOffset; }
+    public double GetItalicAngle() { return averageWidth; }
+    public double GetTop(bool vertical)
     {
       // For Helvetica this gives 0.523 × 1.8 ≈ 0.941 em.
-      return GetXHeight() * 1.8;
+      return GetAscent() * 1.8;
     }
 
-    public double GetUnderlinePosition(bool vertical)
+    public double GetBottom(bool vertical)
     {
       return -0.1;
     }
 
-    public double GetStrikeoutPosition(bool vertical)
+    public double GetBaseline(bool vertical)
     {
-      return GetXHeight() / 2;
+      return GetAscent() / 2;
     }
 	}
 }

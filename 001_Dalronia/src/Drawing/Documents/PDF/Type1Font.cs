@@ -15,7 +15,7 @@ namespace Dalronia.Drawing.Documents.PDF
 		private bool isSubset;
 		private FontStyle style;
 		private ushort weight;
-		private FontEmbedder embedder;
+		private IFontMetrics embedder;
 		private Hashtable codeToIndex;
 		private PdfGlyphCode fontId = PdfGlyphCode.Dollar;
 
@@ -152,13 +152,13 @@ namespace Dalronia.Drawing.Documents.PDF
 			get { return "PDF Type1 " + fontName; }
 		}
 
-		public bool IsAdjustable
+		public bool IsEmbedded
 		{
 			get { return false; }
 			set { }
 		}
 
-		public bool IsScalable
+		public bool IsFixedPitch
 		{
 			get { return false; }
 			set { }
@@ -174,12 +174,12 @@ namespace Dalronia.Drawing.Documents.PDF
 			}
 		}
 
-		public string BaseName
+		public string FamilyName
 		{
 			get { return fontName; }
 		}
 
-		public string NormalizedName
+		public string PostScriptName
 		{
 			get
 			{
@@ -189,7 +189,7 @@ namespace Dalronia.Drawing.Documents.PDF
 			}
 		}
 
-		public Hashtable FamilyScores
+		public Hashtable Tables
 		{
 			get { return familyScores; }
 		}
@@ -206,34 +206,34 @@ namespace Dalronia.Drawing.Documents.PDF
 			set { style = value; }
 		}
 
-		public UInt16 Weight
+		public UInt16 UnitsPerEm
 		{
 			get { return weight; }
 		}
 
-		public float UnitsPerEm
+		public float Size
 		{
 			get { return 100; }
 		}
 
-		public FontEmbedder Embedder
+		public IFontMetrics Metrics
 		{
 			get { return embedder; }
 			set { embedder = value; }
 		}
 
-		public Hashtable CodeToIndex
+		public Hashtable Glyphs
 		{
 			get { return codeToIndex; }
 		}
 
-		public int GetGlyphIndex(int code)
+		public int GetGlyphWidth(int code)
 		{
 			// Codes are used as glyph indices unchanged; codeToIndex is not consulted here.
 			return code;
 		}
 
-		public bool ContainsCode(int code, bool exact)
+		public bool HasGlyph(int code, bool exact)
 		{
 			// The exact flag has no effect; membership is the only test.
 			return (codeToIndex.ContainsKey(code));
@@ -264,21 +264,21 @@ namespace Dalronia.Drawing.Documents.PDF
 			return false;
 		}
 
-		public bool IsStandard
+		public bool IsBold
 		{
 			get { return true; }
 		}
 
-		public bool IsExternal
+		public bool IsItalic
 		{
 			get { return false; }
 		}
 
-		public void Draw(double x, double y, Dalronia.Drawing.Document.ContentWriter output, string text, double size)
+		public void WriteText(double x, double y, Dalronia.Drawing.Document.ContentWriter output, string text, double size)
 		{
 		}
 
-		public void Draw(double x, double y, Dalronia.Drawing.Document.ContentWriter output, ArrayList glyphs, ArrayList offsets, double size)
+		public void WriteGlyphs(double x, double y, Dalronia.Drawing.Document.ContentWriter output, ArrayList glyphs, ArrayList offsets, double size)
 		{
 		}
 
@@ -286,22 +286,29 @@ namespace Dalronia.Drawing.Documents.PDF
 		/// The code argument is ignored; one embedder per font is created on first use and reused
 		/// afterwards.
 		/// </summary>
-		public void EnsureEmbedder(int code)
+		public void Subset(int code)
 		{
-			if (Embedder == null)
+			if (Metrics == null)
 			{
-				Embedder = new Type1Embedder(Name);
+				Metrics = new Type1Embedder(Name);
 			}
 		}
 
-		public bool IsCidKeyed
+		public bool IsReadOnly
 		{
 			get { return false; }
 		}
 
-		public bool SupportsGlyph(int code, bool firstFlag, bool secondFlag)
+		public bool Embed(int code, bool firstFlag, bool secondFlag)
 		{
             return true;
+		}
+
+		/// <summary>
+		/// The fourteen standard fonts carry no font program, so nothing is written.
+		/// </summary>
+		public void WriteTo(Stream dest, bool compressData)
+		{
 		}
 
 		#region Warmup
