@@ -14,7 +14,7 @@ namespace Ui.Controls
 	public class EdgePadding
 	{
 		// Needed to modify the values without raising event
-		private Ui.Rendering.ItemPadding padding;
+		private System.Windows.Forms.Padding padding;
 		
 		/// <summary>
 		/// Occurs when one of the padding values changes.
@@ -28,7 +28,7 @@ namespace Ui.Controls
 		public EdgePadding()
 		{
 			// Create a padding with no values
-			padding = new Ui.Rendering.ItemPadding();
+			padding = new System.Windows.Forms.Padding();
 
 			// Configure with the default values
 			ResetLeft();

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Ui.Controls
 {
-    public class ElementCollection : Ui.Rendering.ItemListBase
+    public class ElementCollection : Crownwood.DotNetMagic.Painting.ItemListBase
     {
         public TabNode Add(TabNode value)
         {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Ui.Controls
 {
-    public class FieldCollection : Ui.Rendering.ItemListBase
+    public class FieldCollection : Crownwood.DotNetMagic.Painting.ItemListBase
     {
         public ImagePanel Add(ImagePanel value)
         {
