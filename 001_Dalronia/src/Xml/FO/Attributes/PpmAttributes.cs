@@ -9,7 +9,6 @@ using System;
 using Dalronia.Xml.FO.Attributes;
 using Dalronia.Xml.FO.Formatting;
 using Dalronia.Xml.n00D4;
-using Dalronia.Xml.n00D4.n0D18;
 
 namespace Dalronia.Xml.FO.Attributes
 {

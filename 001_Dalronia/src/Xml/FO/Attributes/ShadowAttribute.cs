@@ -1,3 +1,4 @@
+using n22E1Attribute = Dalronia.Xml.n00D4.CompoundAttribute;
 using ValueList = Dalronia.Xml.CompositeExpression;
 using ValueResolver = Dalronia.Xml.AttributeParser;
 using AttributeNameTable = Dalronia.Xml.NameTable;

@@ -13,8 +13,6 @@ using Dalronia.Xml.n00D4;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 using Dalronia.Xml.FO.Borders;
-using Dalronia.Xml.FO.Formatting.Datatypes;
-using Dalronia.Xml.FO.Formatting.Cache;
 
 namespace Dalronia.Xml.FO.Attributes
 {

@@ -1,3 +1,4 @@
+using ValueAttribute = Dalronia.Xml.FO.IAttributeValue;
 using ResolveContext = Dalronia.Xml.IContext;
 using Area = Dalronia.Xml.PropertyName;
 namespace Dalronia.Xml.FO.Borders {
@@ -93,7 +94,7 @@ namespace Dalronia.Xml.FO.Borders {
 				if(attribute.Type==1) {
 					length=conditionalLength;
 				} else {
-					length=attribute.Evaluate(context, parentSize).Value;
+					length=attribute.ToLength(context, parentSize).Value;
 				}
 				// A length that cannot be evaluated becomes 0 with a warning, so later sums never
 				// carry NaN.
@@ -116,7 +117,7 @@ namespace Dalronia.Xml.FO.Borders {
 				if(attribute.Type==1) {
 					length=conditionalLength;
 				} else {
-					length=attribute.Evaluate(context, parent, name).Value;
+					length=attribute.ToLength(context, parent, name).Value;
 				}
 				if(double.IsNaN(length)) {
 					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid margin width.", "FO", context.GetValue()));
@@ -350,7 +351,7 @@ namespace Dalronia.Xml.FO.Borders {
 			/// <param name="progress">Отчет о выполнении. В него добавляются ошибки во время работы.</param>
 			public override void Init(ResolveContext context, double parentSize, double conditionalLength, ProgressTracker progress) {
 				// Indents have no conditional form, so conditionalLength is ignored here.
-				length=attribute.Evaluate(context, parentSize).Value;
+				length=attribute.ToLength(context, parentSize).Value;
 				if(double.IsNaN(length)) {
 					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid indent width.", "FO", context.GetValue()));
 					length=0;
@@ -365,7 +366,7 @@ namespace Dalronia.Xml.FO.Borders {
 			/// <param name="conditionalLength">Длина интервала замены. Если атрибут задан как conditional, то используется этот параметр.</param>
 			/// <param name="progress">Отчет о выполнении. В него добавляются ошибки во время работы.</param>
 			public override void Init(ResolveContext context, Area parent, Area name, double conditionalLength, ProgressTracker progress) {
-				length=attribute.Evaluate(context, parent, name).Value;
+				length=attribute.ToLength(context, parent, name).Value;
 				if(double.IsNaN(length)) {
 					if(progress!=null) progress.Warnings.Add(new Dalronia.Core.Warning("Invalid indent value.", "FO", context.GetValue()));
 					length=0;

@@ -3,7 +3,6 @@ using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using System;
 using Dalronia.Xml.FO.Formatting;
 using Dalronia.Xml.n00D4;
-using Dalronia.Xml.n019A;
 using Dalronia.Xml.FO.Formatting.Elements;
 namespace Dalronia.Xml.FO.Borders
 {

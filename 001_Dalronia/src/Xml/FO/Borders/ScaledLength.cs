@@ -1,3 +1,4 @@
+using BaselineAttribute = Dalronia.Xml.FO.IAttributeValue;
 using System;
 using Dalronia.Core;
 using Dalronia.Drawing.Fonts;

@@ -1,3 +1,4 @@
+using FontAttribute = Dalronia.Xml.FO.Attributes.FontAttributeSet;
 namespace Dalronia.Xml.FO.Borders
 {
 using System;

@@ -27,7 +27,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
         }
 
-        public override void ApplyConditionalSpacing(BorderRenderer renderer, Point2D origin)
+        public override void DrawCellBorder(BorderRenderer renderer, Point2D origin)
         {
         }
 
@@ -94,7 +94,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             return wi;
         }
 
-        public override void ApplyStartSpacing(BackgroundPainter painter, Point2D origin)
+        public override void PaintBackground(BackgroundPainter painter, Point2D origin)
         {
 			// parentArea's grandparent must be the TableLayout; any other type makes the cast
 			// yield null and the next line throws.
@@ -125,10 +125,10 @@ namespace Dalronia.Xml.FO.IndexRanges
                 painter.PaintBackground(center, box, tableElement);
             }
             else
-                base.ApplyStartSpacing(painter, origin);
+                base.PaintBackground(painter, origin);
         }
 
-        public override void ApplyConditionalSpacing(BorderRenderer renderer, Point2D origin)
+        public override void DrawCellBorder(BorderRenderer renderer, Point2D origin)
         {
 			TableLayout table = parent.Parent.Parent as TableLayout;
             // Cell borders are drawn here only for Type 3, and only when some spacing is set.
@@ -167,7 +167,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             return wi;
         }
 
-        public override void ApplyStartSpacing(BackgroundPainter painter, Point2D origin)
+        public override void PaintBackground(BackgroundPainter painter, Point2D origin)
         {
             int i = (parent as Row).ColumnIndex;
 			TableLayout table = parent.Parent.Parent as TableLayout;

@@ -21,7 +21,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		}
 
 		public override AreaKindType Display { get { return AreaKind.PositionNodes; } }
-		public override IAreaBehavior Role { get { return BreakKind.Medium; } }
+		public override IAreaBehavior Behavior { get { return BreakKind.Medium; } }
 
 		protected override FlowContainer Clone()
 		{
@@ -29,7 +29,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		}
 
 		#region Position
-		public override AreaIterator Layout(FormatState state, AreaIterator parent)
+		public override AreaIterator CreateCursor(FormatState state, AreaIterator parent)
 		{
 			// An area without content yields no position, and callers get null.
 			if (CanBreak)

@@ -229,7 +229,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		/// the second by 6. Cells with a NaN offset are ignored, and nothing moves when none has an
 		/// offset.
 		/// </summary>
-		public override bool AdjustChildren(FormatState state, bool commit)
+		public override bool Complete(FormatState state, bool commit)
 		{			
 			double minOffset = Double.PositiveInfinity;
 			double offset;			

@@ -17,7 +17,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 	{
 		PageSequence pageSequence;
 
-		public PageMasterSelector( PropertyName name, Dalronia.Xml.n00D4.IXmlElement parent, ElementContext context, System.Xml.IXmlLineInfo lineInfo )
+		public PageMasterSelector( PropertyName name, Dalronia.Xml.IXmlElement parent, ElementContext context, System.Xml.IXmlLineInfo lineInfo )
 			: base( name, parent, context, lineInfo )
 		{
 			pageSequence = parent as PageSequence;

@@ -1,3 +1,4 @@
+using InlineElementBase = Dalronia.Xml.FO.Formatting.Elements.TableColumn;
 using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
 using ElementName = Dalronia.Xml.PropertyName;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;

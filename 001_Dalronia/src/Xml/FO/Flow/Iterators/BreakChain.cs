@@ -343,7 +343,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 				this.table = table;
 			}
 			public class Point : MultiWidthChain.Point {
-				private InlineArea cell;
+				private Dalronia.Xml.FO.IndexRanges.InlineArea cell;
 				public bool Forced;
 				private int column;
 				private IArea rowGroup;

@@ -1,3 +1,4 @@
+using AttributeCollection2 = Dalronia.Xml.IAttributeCollection;
 using IElementSelf = Dalronia.Xml.IDocumentElement;
 using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
 using ElementType = Dalronia.Xml.PropertyName;

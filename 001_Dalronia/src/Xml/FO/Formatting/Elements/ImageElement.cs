@@ -1,3 +1,4 @@
+using AttributeCollection2 = Dalronia.Xml.IAttributeCollection;
 using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
 using ElementName = Dalronia.Xml.PropertyName;
 using ElementType = Dalronia.Xml.PropertyName;
@@ -41,7 +42,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
         /// innerXml must already be set by Parse before Load runs, or the source is built from null
         /// markup.
         /// </summary>
-        public override void Load(System.Collections.IList list, Dalronia.Xml.n00D4.Element container, object data, Dalronia.Xml.Parsing.DocumentFactory documentFactory)
+        public override void Load(System.Collections.IList list, Dalronia.Xml.n00D4.Element container, object data, Dalronia.Xml.Parsing.IParserContext documentFactory)
         {
             // The cast assumes the document factory is a ParserFactory. Any other factory makes
             // this line throw.

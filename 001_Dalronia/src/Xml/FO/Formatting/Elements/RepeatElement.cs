@@ -35,10 +35,10 @@ namespace Dalronia.Xml.FO.Formatting.Elements {
 			YMaxName = XslFoSchema.AttributeTable["dalronia:y.max", new PropertyDescriptor2(new ParseHandler(AutoLengthParser.Parse), new LengthValue(0.0d, LengthValue.LengthUnit.None), true)];
 			YStepName = XslFoSchema.AttributeTable["dalronia:y.step", new PropertyDescriptor2(new ParseHandler(AutoLengthParser.Parse), new LengthValue(1.0d, LengthValue.LengthUnit.None), true)];
 		}
-		private void LoadBase(System.Collections.IList results, Dalronia.Xml.n00D4.Element parent, object data, Dalronia.Xml.Loading.ContentLoader loader) {
+		private void LoadBase(System.Collections.IList results, Dalronia.Xml.n00D4.Element parent, object data, Dalronia.Xml.Parsing.IParserContext loader) {
 			base.Load(results, parent, data, loader);
 		}
-		public override void Load(System.Collections.IList results, Dalronia.Xml.n00D4.Element parent, object data, Dalronia.Xml.Loading.ContentLoader loader) {
+		public override void Load(System.Collections.IList results, Dalronia.Xml.n00D4.Element parent, object data, Dalronia.Xml.Parsing.IParserContext loader) {
 			xMin = this[XMinName].ToLength((loader as ParserFactory).Resolver, double.NaN);
 			xMax = this[XMaxName].ToLength((loader as ParserFactory).Resolver, double.NaN);
 			xStep = this[XStepName].ToLength((loader as ParserFactory).Resolver, xMax.Value - xMin.Value);

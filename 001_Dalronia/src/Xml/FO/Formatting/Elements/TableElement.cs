@@ -1,3 +1,4 @@
+using AttributeCollection2 = Dalronia.Xml.IAttributeCollection;
 using IElementSelf = Dalronia.Xml.IDocumentElement;
 using ElementType = Dalronia.Xml.PropertyName;
 #pragma warning disable
