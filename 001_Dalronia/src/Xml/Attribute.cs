@@ -53,7 +53,7 @@ namespace Dalronia.Xml {
       // the ToLower calls below would throw.
       if (warning != null)
       {
-        provider.Context.Warnings.Add(new Dalronia.Core.Warning(warning, "FO", null));
+        provider.Resolver.Warnings.Add(new Dalronia.Core.Warning(warning, "FO", null));
         return new RgbColor(R, G, B);
       }
       // The name is lowercased before an ordinal compare, so "#CMYK" also matches. With fewer than
@@ -82,7 +82,7 @@ namespace Dalronia.Xml {
 
       // Any other color-space name is treated as a profile. SourceText is passed along to look the
       // profile up.
-      return new IccColor(new RgbColor(R, G, B, A), colorSpace, provider.GetCmykProfile(SourceText, colorSpace),
+      return new IccColor(new RgbColor(R, G, B, A), colorSpace, provider.GetOrCreateColor(SourceText, colorSpace),
                               Components);
     }
 
@@ -98,7 +98,7 @@ namespace Dalronia.Xml {
         {
           if (factory != null && factory.SharedData[colorSpace] != null)
           {
-            if ((name = (factory.SharedData[colorSpace] as Source).Name) != null)
+            if ((name = (factory.SharedData[colorSpace] as Source).Text) != null)
             {
               return name;
             }
@@ -188,7 +188,7 @@ namespace Dalronia.Xml {
         {
           if (factory != null && factory.SharedData[colorSpace] != null)
           {
-            if ((name = (factory.SharedData[colorSpace] as Source).Name) != null)
+            if ((name = (factory.SharedData[colorSpace] as Source).Text) != null)
             {
               return name;
             }
