@@ -2,7 +2,6 @@ using System;
 using System.Text;
 
 using Dalronia.Pdf;
-using Dalronia.Dom.Nodes;
 using Dalronia.Core;
 
 namespace Dalronia.Drawing.Document.XPS
