@@ -255,11 +255,11 @@ namespace Dalronia.Drawing.Documents.PDF
 			string name = fontName.Replace(" ", "").Replace("-", "").ToUpper().Replace("HELVETICA", "ARIAL").Replace("TIMESROMAN", "TIMES");
 			// A family code scoring at least 100 is accepted at once. A code outside the table
 			// would give a null entry, and the cast would then throw.
-			if (query.Families[0].n0711 != 0 && (int)familyScores[query.Families[0].n0711] >= 100)
+			if (query.Families[0].Kind != 0 && (int)familyScores[query.Families[0].Kind] >= 100)
 				return true;
 			// The requested name is normalised the same way as fontName, so "Helvetica-Bold"
 			// matches "Arial Bold".
-			if (query.Families[0].n04E5.Replace(" ", "").Replace("-", "").ToUpper().Replace("HELVETICA", "ARIAL").Replace("TIMESROMAN", "TIMES") == name)
+			if (query.Families[0].Name.Replace(" ", "").Replace("-", "").ToUpper().Replace("HELVETICA", "ARIAL").Replace("TIMESROMAN", "TIMES") == name)
 				return true;
 			return false;
 		}
