@@ -204,4 +204,14 @@ namespace Dalronia.Xml.Styles {
 			return 0;
 		}
 	}
+
+	/// <summary>
+	/// One simple selector or combinator of a style rule's selector.
+	/// </summary>
+	public interface IStyleFilter
+	{
+		BorderStyle2 Kind { get; }
+
+		bool Matches(IXmlNode node);
+	}
 }

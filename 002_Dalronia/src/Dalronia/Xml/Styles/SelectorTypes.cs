@@ -3,16 +3,6 @@ using System;
 namespace Dalronia.Xml.Styles
 {
 	/// <summary>
-	/// One simple selector or combinator of a style rule's selector.
-	/// </summary>
-	public interface IStyleFilter
-	{
-		BorderStyle2 Kind { get; }
-
-		bool Matches(IXmlNode node);
-	}
-
-	/// <summary>
 	/// The kind of a selector part; Selector.Weight counts ids, class-like parts and element names.
 	/// </summary>
 	public enum BorderStyle2
