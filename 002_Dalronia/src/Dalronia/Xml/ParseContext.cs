@@ -104,6 +104,29 @@ namespace Dalronia.Xml
 			return -1;
 		}
 
+		/// <summary>
+		/// Like IndexOf, but gives Length when the character is not found, so the caller reads '\0'
+		/// there and a position past it ends the text.
+		/// </summary>
+		public int FindFirstIndex(char value, int startIndex)
+		{
+			int index = IndexOf(value, startIndex);
+			return index < 0 ? Length : index;
+		}
+
+		/// <summary>
+		/// The length of the identifier that starts at position (0 when none starts there).
+		/// </summary>
+		public int IsIdentifier(int position)
+		{
+			return GetIdentifierLength(position);
+		}
+
+		public string GetText(int start, int length)
+		{
+			return ToString(start, length);
+		}
+
 		public bool StartsWith(string value, int position)
 		{
 			if (position < 0 || position + value.Length > Length)

@@ -110,4 +110,14 @@ namespace Dalronia.Xml.Styles
 		Right,
 		First
 	}
+
+	/// <summary>
+	/// The namespace condition of an element selector: |E (no namespace), *|E (any namespace) or ns|E (that namespace).
+	/// </summary>
+	public enum SelectorKind
+	{
+		None,
+		Any,
+		Tag
+	}
 }
