@@ -42,7 +42,26 @@ namespace Dalronia.Xml.Attributes
 		F,
 		Percent,
 		// Pixel
-		Pixels
+		Pixels,
+		// The names the CSS unit code (UnitMath, CssAttributeParser, the length values) uses; UnitMath.GetFactor
+		// reads its conversion table by these values: 1 mm, 2 cm, 3 pt, 4 px, 5 in, 6 pc, 8 rad, 9 deg, 10 grad,
+		// 11 em, 12 ex (Percent and the kinds past 12 have no fixed factor).
+		Millimeter = 1,
+		Centimeter = 2,
+		Inch = 5,
+		Pica = 6,
+		Radian = 8,
+		Degree = 9,
+		Grad = 10,
+		Em = 11,
+		Ex = 12,
+		// Points, pixels and percent under the names the layout and drawing code gives them.
+		Absolute2 = Scale,
+		Absolute3 = Factor,
+		Relative2 = Percent,
+		Turn = 18,
+		Number = 19,
+		Proportional = 20
 	}
 
 	public interface IAttributeEvaluator
