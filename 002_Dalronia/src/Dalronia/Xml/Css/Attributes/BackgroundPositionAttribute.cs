@@ -7,6 +7,7 @@ namespace Dalronia.Xml.Css.Attributes {
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
+	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
     /// <summary>
     /// Parses one or two position tokens, each a percentage or a side keyword. The result is always
     /// a two-item list in horizontal, vertical order.

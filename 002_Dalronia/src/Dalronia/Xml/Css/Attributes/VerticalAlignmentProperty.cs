@@ -7,6 +7,7 @@ namespace Dalronia.Xml.Css.Attributes
 {
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
+	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
 	/// <summary>
 	/// Vertical alignment given as a keyword or a function value. Its default is the number 0.
 	/// </summary>
