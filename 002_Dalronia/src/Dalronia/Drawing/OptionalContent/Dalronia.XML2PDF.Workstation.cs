@@ -92,30 +92,6 @@ namespace Dalronia.Drawing.Text
 		bool HasGlyph(int code);
 	}
 }
-namespace Dalronia.Drawing.Pixels
-{
-	internal interface IPixelProcessor
-	{
-		void Process(Pixel[] source, int sourceIndex, PixelFormatBase sourceFormat, Pixel[] destination, int destinationIndex, PixelFormatBase destinationFormat, int count);
-	}
-
-	internal enum PixelFormat2
-	{
-		Gray,
-
-		GrayAlpha,
-
-		Indexed,
-
-		ColorSpace,
-
-		Rgb,
-
-		Rgba,
-
-		Cmyk,
-	}
-}
 namespace Dalronia.Drawing.Codes
 {
 	internal enum AlphaMode
@@ -570,100 +546,6 @@ namespace Dalronia.IO
 	/// </returns>
 	internal delegate bool RedirectHandler(string baseUri, Resource resource, out Resource result);
 }
-namespace Dalronia.PDF
-{
-	internal enum ObjectKind
-	{
-		/// <summary>Uncompressed content.</summary>
-		Content,
-
-		/// <summary>Uncompressed file.</summary>
-		File,
-
-		/// <summary>Image.</summary>
-		Image,
-	}
-
-	internal enum RenderingIntent
-	{
-		None,
-
-		Perceptual,
-
-		RelativeColorimetric,
-
-		Saturation,
-
-		AbsoluteColorimetric,
-	}
-
-	internal static class PdfTokens
-	{
-		/// <summary>
-		/// Must be the last marker in the file, after startxref and its offset.
-		/// </summary>
-		public const string EofMarker = "%%EOF";
-
-		public const string EndObjectToken = "endobj";
-
-		public const string EndStreamToken = "endstream";
-
-		/// <summary>
-		/// Ten spaces, a fixed-width filler for byte layout; changing its length changes the byte
-		/// offsets that follow it.
-		/// </summary>
-		public const string Padding = "          ";
-
-		/// <summary>
-		/// Written first in the output file; the version in this header has to match the features
-		/// actually written.
-		/// </summary>
-		public const string Header = "%PDF-1.6";
-
-		/// <summary>
-		/// The generation number is always 0 here, so a caller writes only the object number in
-		/// front of this.
-		/// </summary>
-		public const string ObjectStartToken = "0 obj";
-
-		/// <summary>
-		/// Leading and trailing spaces separate the object number and the next token, so callers
-		/// append this token right after the number without adding a separator.
-		/// </summary>
-		public const string ReferenceToken = " 0 R ";
-
-		public const string StartXrefToken = "startxref";
-
-		public const string StreamToken = "stream";
-
-		public const string TrailerToken = "trailer";
-
-		public const string XrefToken = "xref";
-	}
-
-	internal interface IPdfEncoder
-	{
-		/// <summary>Wraps stream for subsequentially writing encoded data.</summary>
-		/// <remarks>
-		/// Any underlying objects, used to encode data should be deallocated when stream <see cref="M:System.IO.Stream.Dispose" />.
-		/// </remarks>
-		System.IO.Stream Encode(System.IO.Stream stream);
-
-		string Name
-		{
-			get;
-		}
-
-		void Attach(PdfWriter writer);
-
-		bool IsEnabled
-		{
-			get;
-		}
-	}
-
-	internal delegate void ObjectWriteHandler(PdfWriter writer, object value);
-}
 namespace Dalronia.PDF.n3390
 {
 	/// <summary>
@@ -919,44 +801,6 @@ namespace Dalronia.Publisher.Controls.Attachments
 
 	internal delegate void PageIndexHandler(object sender, int pageIndex);
 }
-namespace Dalronia.Publisher.Events
-{
-	public enum LogLevel
-	{
-		Element2,
-
-		StyleAttribute,
-
-		PageAttribute,
-
-		/// <summary>
-		/// Processing instruction open new level bookmark.
-		/// </summary>
-		Bookmark,
-
-		/// <summary>
-		/// Processing instruction create new page.
-		/// </summary>
-		PageBreak,
-	}
-
-	public enum LogSeverity
-	{
-		/// <summary>
-		/// Only None exists, so any other severity value passed in is a cast integer with no
-		/// declared name.
-		/// </summary>
-		None,
-	}
-
-	internal delegate void ProgressHandler(string message, double current, double total);
-
-	internal delegate void SeverityLogHandler(LogSeverity severity, string message, object source);
-
-	internal delegate void LevelLogHandler(LogLevel level, string message, object source);
-
-	internal delegate void NamedValueHandler(string name, string text, double value);
-}
 namespace Dalronia.Publisher.Rendering
 {
 	internal interface IRenderer
@@ -1097,118 +941,6 @@ namespace Dalronia.Publisher.Rendering.Graphics
 		Shading,
 
 		Form,
-	}
-}
-namespace Dalronia.Publisher.Paging
-{
-	using FormatterScope = Dalronia.BoundingBox;
-	/// <summary>
-	/// This enum has no explicit values, so it counts from 0 in declaration order; inserting a
-	/// member shifts every later value, and its numbers do not match LegacyFormat (for example Xaml
-	/// is 5 here but Image is 6).
-	/// </summary>
-	internal enum SourceFormat
-	{
-		/// <summary>Model source object to create the target with XSLT transformation.</summary>
-		[System.Obsolete("XSLT sources are obsolete. Use Source.ApplyXSLT methods instead.")]
-		Xslt,
-
-		Pdf,
-
-		Html,
-
-		Text,
-
-		Xml,
-
-		Xaml,
-
-		/// <summary>
-		/// Image where text is not rendered.
-		/// </summary>
-		Image,
-		Word2007DocX,
-
-		Excel2007XlsX,
-
-		Rtf,
-
-		PowerPoint2007PptX,
-
-		/// <summary>
-		/// Scalable Vector Graphics — Vector graphic image format.
-		/// </summary>
-		Svg,
-
-		MHT,
-
-		Unknown,
-	}
-
-	internal interface IProcessor : INamedItem
-	{
-		/// <summary>
-		/// Tags that will be considered as linking (HREF) points.
-		/// </summary>
-		[Dalronia.n35D0.Untracked]
-		Dalronia.Collections.TagMap<Tag, Tag> Mappings
-		{
-			get;
-		}
-
-		[Dalronia.n35D0.Tracked]
-		Dalronia.Xml.ElementDefinition[] Attachments
-		{
-			get;
-		}
-
-		[Dalronia.n35D0.Untracked]
-		PageSet Process([Dalronia.n35D0.Tracked] Dalronia.Xml.IXmlNode node, [Dalronia.n35D0.Untracked] Dalronia.Xml.Css.StyleSheet styleSheet, [Dalronia.n35D0.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.n35D0.Tracked] Log log, [Dalronia.n35D0.Untracked] FormatterScope bounds);
-	}
-
-	internal interface IStreamProcessor : INamedItem
-	{
-		string[] Extensions
-		{
-			get;
-		}
-
-		[Dalronia.n35D0.Untracked]
-		PageSet Process([Dalronia.n35D0.Tracked] Dalronia.IO.Resource source, [Dalronia.n35D0.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.n35D0.Tracked] Log log, [Dalronia.n35D0.Untracked] FormatterScope bounds);
-	}
-
-	internal interface IDestinationHolder
-	{
-		Dalronia.Publisher.Rendering.StateTrackingCanvas Dest
-		{
-			get;
-			set;
-		}
-
-		FormatterScope BBox
-		{
-			get;
-		}
-	}
-
-	internal interface INamedItem
-	{
-		/// <summary>Returns friendly name of this source.</summary>
-		[Dalronia.n35D0.Tracked]
-		string Name
-		{
-			get;
-		}
-
-		bool IsEnabled
-		{
-			get;
-		}
-
-		string[] Aliases
-		{
-			get;
-		}
 	}
 }
 namespace Dalronia.Text
@@ -1584,20 +1316,4 @@ namespace Dalronia.Text
 
 		Strikeout,
 	}
-}
-namespace Dalronia.Xml
-{
-	public interface IAttribute : System.IEquatable<IAttribute>
-	{
-		int Type
-		{
-			get;
-		}
-
-		void ToString(TextBuilder builder);
-	}
-
-	internal delegate IXmlNode NodeTransformer(ElementDefinition definition, IXmlNode node, XmlTree tree, string name, bool deep);
-
-	internal delegate AttributeName TagComparer(Tag left, Tag right);
 }

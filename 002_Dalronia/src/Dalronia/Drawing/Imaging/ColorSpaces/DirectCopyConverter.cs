@@ -4,6 +4,7 @@ using Dalronia.Drawing.Pixels;
 namespace Dalronia.Drawing.Imaging.ColorSpaces
 {
 	using Pixel = Dalronia.Drawing.Pixels.Pixel;
+	using PixelConverter = Dalronia.Drawing.Pixels.PixelConverter;
 	/// <summary>
 	/// Passes both directions to the other side's Encode instead of converting values itself.
 	/// </summary>

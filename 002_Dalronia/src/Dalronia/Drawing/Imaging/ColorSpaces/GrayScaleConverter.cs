@@ -3,6 +3,7 @@ using Dalronia.Drawing.Pixels;
 namespace Dalronia.Drawing.Imaging.ColorSpaces
 {
 	using Pixel = Dalronia.Drawing.Pixels.Pixel;
+	using PixelConverter = Dalronia.Drawing.Pixels.PixelConverter;
 	/// <summary>
 	/// Rescales the single gray component between formats. Alpha is rescaled by the ratio of the
 	/// two ColorMask values.

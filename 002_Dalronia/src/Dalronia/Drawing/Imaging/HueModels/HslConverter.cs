@@ -4,6 +4,7 @@ using Dalronia.Drawing.Pixels;
 namespace Dalronia.Drawing.Imaging.HueModels
 {
 	using Pixel = Dalronia.Drawing.Pixels.Pixel;
+	using PixelConverter = Dalronia.Drawing.Pixels.PixelConverter;
 	/// <summary>
 	/// HSL conversion; decoding uses doubles with the hue normalised to 0..1, while encoding uses
 	/// integer maths.

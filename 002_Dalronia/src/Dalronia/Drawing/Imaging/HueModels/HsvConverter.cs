@@ -4,6 +4,7 @@ using Dalronia.Drawing.Pixels;
 namespace Dalronia.Drawing.Imaging.HueModels
 {
 	using Pixel = Dalronia.Drawing.Pixels.Pixel;
+	using PixelConverter = Dalronia.Drawing.Pixels.PixelConverter;
 	/// <summary>
 	/// HSV has hue in degrees 0..359, with saturation and value scaled by the format's GreenBits
 	/// and BlueBits.

@@ -1,0 +1,112 @@
+namespace Dalronia.Publisher.Paging
+{
+	using FormatterScope = Dalronia.BoundingBox;
+	/// <summary>
+	/// This enum has no explicit values, so it counts from 0 in declaration order; inserting a
+	/// member shifts every later value, and its numbers do not match LegacyFormat (for example Xaml
+	/// is 5 here but Image is 6).
+	/// </summary>
+	internal enum SourceFormat
+	{
+		/// <summary>Model source object to create the target with XSLT transformation.</summary>
+		[System.Obsolete("XSLT sources are obsolete. Use Source.ApplyXSLT methods instead.")]
+		Xslt,
+
+		Pdf,
+
+		Html,
+
+		Text,
+
+		Xml,
+
+		Xaml,
+
+		/// <summary>
+		/// Image where text is not rendered.
+		/// </summary>
+		Image,
+		Word2007DocX,
+
+		Excel2007XlsX,
+
+		Rtf,
+
+		PowerPoint2007PptX,
+
+		/// <summary>
+		/// Scalable Vector Graphics — Vector graphic image format.
+		/// </summary>
+		Svg,
+
+		MHT,
+
+		Unknown,
+	}
+
+	internal interface IProcessor : INamedItem
+	{
+		/// <summary>
+		/// Tags that will be considered as linking (HREF) points.
+		/// </summary>
+		[Dalronia.n35D0.Untracked]
+		Dalronia.Collections.TagMap<Tag, Tag> Mappings
+		{
+			get;
+		}
+
+		[Dalronia.n35D0.Tracked]
+		Dalronia.Xml.ElementDefinition[] Attachments
+		{
+			get;
+		}
+
+		[Dalronia.n35D0.Untracked]
+		PageSet Process([Dalronia.n35D0.Tracked] Dalronia.Xml.IXmlNode node, [Dalronia.n35D0.Untracked] Dalronia.Xml.Css.StyleSheet styleSheet, [Dalronia.n35D0.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.n35D0.Tracked] Log log, [Dalronia.n35D0.Untracked] FormatterScope bounds);
+	}
+
+	internal interface IStreamProcessor : INamedItem
+	{
+		string[] Extensions
+		{
+			get;
+		}
+
+		[Dalronia.n35D0.Untracked]
+		PageSet Process([Dalronia.n35D0.Tracked] Dalronia.IO.Resource source, [Dalronia.n35D0.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.n35D0.Tracked] Log log, [Dalronia.n35D0.Untracked] FormatterScope bounds);
+	}
+
+	internal interface IDestinationHolder
+	{
+		Dalronia.Publisher.Rendering.StateTrackingCanvas Dest
+		{
+			get;
+			set;
+		}
+
+		FormatterScope BBox
+		{
+			get;
+		}
+	}
+
+	internal interface INamedItem
+	{
+		/// <summary>Returns friendly name of this source.</summary>
+		[Dalronia.n35D0.Tracked]
+		string Name
+		{
+			get;
+		}
+
+		bool IsEnabled
+		{
+			get;
+		}
+
+		string[] Aliases
+		{
+			get;
+		}
+	}
+}

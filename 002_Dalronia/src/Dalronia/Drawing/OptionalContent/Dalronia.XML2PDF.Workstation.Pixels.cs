@@ -1,0 +1,24 @@
+namespace Dalronia.Drawing.Pixels
+{
+	internal interface IPixelProcessor
+	{
+		void Process(Pixel[] source, int sourceIndex, PixelFormatBase sourceFormat, Pixel[] destination, int destinationIndex, PixelFormatBase destinationFormat, int count);
+	}
+
+	internal enum PixelFormat2
+	{
+		Gray,
+
+		GrayAlpha,
+
+		Indexed,
+
+		ColorSpace,
+
+		Rgb,
+
+		Rgba,
+
+		Cmyk,
+	}
+}

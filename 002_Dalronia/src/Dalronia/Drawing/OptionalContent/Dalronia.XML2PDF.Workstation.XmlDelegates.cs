@@ -1,0 +1,6 @@
+namespace Dalronia.Xml
+{
+	internal delegate IXmlNode NodeTransformer(ElementDefinition definition, IXmlNode node, XmlTree tree, string name, bool deep);
+
+	internal delegate AttributeName TagComparer(Tag left, Tag right);
+}
