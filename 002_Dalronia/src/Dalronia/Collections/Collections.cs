@@ -1230,6 +1230,10 @@ namespace Dalronia.Collections
 		{
 		}
 
+		public Set(int capacity) : base(capacity)
+		{
+		}
+
 		/// <summary>
 		/// Adds the item with a count of 1, or raises the count of an item already held.
 		/// </summary>
