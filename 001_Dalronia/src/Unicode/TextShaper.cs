@@ -158,7 +158,7 @@ namespace Dalronia.Unicode
                 Dalronia.Core.BaselineMode baseline,
                 Dalronia.Core.Orientation orientation)
             {
-                if (baseline == Dalronia.Core.BaselineMode.None)
+                if (baseline == Dalronia.Core.BaselineMode.Unknown)
                 { 
                     baseline = Category.Category; 
                 }
@@ -173,7 +173,7 @@ namespace Dalronia.Unicode
                 Dalronia.Core.BaselineMode baseline,
                 Dalronia.Core.Orientation orientation)
             {
-                if (baseline == Dalronia.Core.BaselineMode.None)
+                if (baseline == Dalronia.Core.BaselineMode.Unknown)
                 {
                     baseline = Category.Category;
                 }
@@ -1323,7 +1323,7 @@ namespace Dalronia.Unicode
             return glyphs[index] as Glyph;
         }
 
-        public TextShaper.Glyph CreateHyphen(
+        public TextShaper.Glyph CreateTrailingGlyph(
             TextShaper.Glyph source,
             Dalronia.Drawing.FontProvider fontProvider, 
             Dalronia.Drawing.Fonts.IFontQuery query)
@@ -1383,7 +1383,7 @@ namespace Dalronia.Unicode
             return hyphen;
         }
 
-        public TextShaper.Glyph CreateHyphen(
+        public TextShaper.Glyph CreateTrailingGlyph(
             int index,
             Dalronia.Drawing.FontProvider fontProvider,
             Dalronia.Drawing.Fonts.IFontQuery query)

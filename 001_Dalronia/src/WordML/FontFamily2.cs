@@ -86,6 +86,8 @@ namespace Dalronia.WordML
 		{
 			return ascii;
 		}
+		// Other name of GetAscii, the main font of a run.
+		public string GetValue() { return GetAscii(); }
 
 		public void SetAscii(string value)
 		{
@@ -96,6 +98,8 @@ namespace Dalronia.WordML
 		{
 			return complexScript;
 		}
+		// Other name of GetComplexScript.
+		public string GetComplexScriptFont() { return GetComplexScript(); }
 
 		public void SetComplexScript(string value)
 		{

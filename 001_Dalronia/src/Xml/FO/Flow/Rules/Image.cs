@@ -23,6 +23,7 @@ using Dalronia.Xml.n00D4;
 
 namespace Dalronia.Xml.FO.Flow.Rules
 {
+    using Alignment = Dalronia.Xml.FO.Flow.Iterators.Alignment;
 	/// <summary>
 	/// This class represents FO Image class.
 	/// </summary>	
@@ -107,7 +108,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			{
 				fontElement.Attributes = new AttributeCollection2(XslFoSchema.AttributeTable);
 			}
-			fontElement.Attributes[XslFoSchema.FontSize] = new LengthValue(fontElement.ComputeFontSize(ImageElement.ComputeFontSize(ImageLayoutState.Configuration.Defaults.FontSize)), LengthValue.LengthUnit.Point);
+			fontElement.Attributes[XslFoSchema.FontSize] = new LengthValue(fontElement.ComputeFontSize(ImageElement.ComputeFontSize(ImageLayoutState.Configuration.Fonts.FontSize)), LengthValue.LengthUnit.Point);
 			// The source comes from the src attribute for external graphics; for other image
 			// elements it is read from the element itself, which must then be an ImageElement or
 			// the cast throws.
@@ -335,7 +336,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				PropertyAttribute minimum = ImageElement[XslFoSchema.MinWidthAttribute];
 				if (minimum != null)
 				{
-					LengthValue length = minimum.Evaluate(ImageLayoutState, blockPos);
+					LengthValue length = minimum.ToLength(ImageLayoutState, blockPos);
 					if (!double.IsNaN(value = length.GetPoints()))
 					{
 						// min-width and max-width narrow the range: the larger minimum and the
@@ -348,7 +349,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				PropertyAttribute width = ImageElement[XslFoSchema.Width];
 				if (width.Type != 1)
 				{
-					LengthValue length = width.Evaluate(ImageLayoutState, blockPos);
+					LengthValue length = width.ToLength(ImageLayoutState, blockPos);
 					if (!double.IsNaN(value = length.GetPoints()))
 					{
 						// An explicit progression-dimension optimum takes precedence over width;
@@ -360,7 +361,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 						}
 						else
 						{
-							LengthValue length0 = width.Evaluate(ImageLayoutState, blockPos);
+							LengthValue length0 = width.ToLength(ImageLayoutState, blockPos);
 							ipd.Optimum = length0.GetPoints();
 						}
 					}
@@ -369,7 +370,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				PropertyAttribute maximum = ImageElement[XslFoSchema.MaxWidthAttribute];
 				if (maximum != null)
 				{
-					LengthValue length = maximum.Evaluate(ImageLayoutState, blockPos);
+					LengthValue length = maximum.ToLength(ImageLayoutState, blockPos);
 					if (!double.IsNaN(value = length.GetPoints()))
 					{
 						ipd.Maximum = Math.Min(ipd.Maximum, value);
@@ -379,7 +380,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				PropertyAttribute minimum0 = ImageElement[XslFoSchema.MinHeightAttribute];
 				if (minimum0 != null)
 				{
-					LengthValue length = minimum0.Evaluate(ImageLayoutState, inlinePosition);
+					LengthValue length = minimum0.ToLength(ImageLayoutState, inlinePosition);
 					if (!double.IsNaN(value = length.GetPoints()))
 					{
 						bpd.Minimum = Math.Max(bpd.Minimum, value);
@@ -389,7 +390,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				PropertyAttribute height = ImageElement[XslFoSchema.Height];
 				if (height.Type != 1)
 				{
-					LengthValue length = height.Evaluate(ImageLayoutState, inlinePosition);
+					LengthValue length = height.ToLength(ImageLayoutState, inlinePosition);
 					if (!double.IsNaN(value = length.GetPoints()))
 					{
 						if (!double.IsNaN(bpd.Optimum))
@@ -400,7 +401,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 						}
 						else
 						{
-							LengthValue length0 = height.Evaluate(ImageLayoutState, inlinePosition);
+							LengthValue length0 = height.ToLength(ImageLayoutState, inlinePosition);
 							bpd.Optimum = length0.GetPoints();
 						}
 					}
@@ -409,7 +410,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				PropertyAttribute maximum0 = ImageElement[XslFoSchema.MaxHeightAttribute];
 				if (maximum0 != null)
 				{
-					LengthValue length = maximum0.Evaluate(ImageLayoutState, inlinePosition);
+					LengthValue length = maximum0.ToLength(ImageLayoutState, inlinePosition);
 					if (!double.IsNaN(value = length.GetPoints()))
 					{
 						bpd.Maximum = Math.Min(bpd.Maximum, value);
@@ -463,7 +464,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 						{
 							// A length content-width fixes the scale exactly: e.g. 200pt over a
 							// 100pt picture pins minimum, optimum and maximum to 2.
-							LengthValue length = scaling.Evaluate(ImageLayoutState, defaultWidth);
+							LengthValue length = scaling.ToLength(ImageLayoutState, defaultWidth);
 							value = length.GetPoints();
 							if (double.IsNaN(value))
 							{
@@ -544,7 +545,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 						break;
 					default:
 						{
-							LengthValue length = scaling.Evaluate(ImageLayoutState, defaultHeight);
+							LengthValue length = scaling.ToLength(ImageLayoutState, defaultHeight);
 							value = length.GetPoints();
 							if (double.IsNaN(value))
 							{
@@ -927,7 +928,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		}
 
 		ICollection IArea.Children => null;
-		double IArea.FontSize => ImageElement.ComputeFontSize(ImageLayoutState.Configuration.Defaults.FontSize);
+		double IArea.FontSize => ImageElement.ComputeFontSize(ImageLayoutState.Configuration.Fonts.FontSize);
 		IFont IArea.Font => ImageElement.Font2;
 		int IArea.ChildCount => 0;
 		Offset IArea.RelativeOffset => null;

@@ -9,6 +9,7 @@ using XslFoSchema = Dalronia.Xml.FO.Formatting.XslFoSchema;
 
 namespace Dalronia.Xml.FO.Flow.Rules
 {
+    using Alignment = Dalronia.Xml.FO.Flow.Iterators.Alignment;
     using AreaKind = Dalronia.Xml.PropertyName;
 internal class InlineArea : ContainerAreaBase, FormattingObject, AreaBase, AlignmentContext
 {
@@ -33,13 +34,13 @@ Dalronia.Core.FlowDirection direction = (Dalronia.Core.FlowDirection)element.Dir
 if (direction != writingMode.StartDirection)
 writingMode = Dalronia.Core.Orientation.FromDirections(direction, writingMode.EndDirection);
 if (writingMode == null)
-renderer.Settings.Warnings.Add(new Dalronia.Core.Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(element)));
+renderer.Progress.Warnings.Add(new Dalronia.Core.Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(element)));
 }
 Dalronia.Drawing.Fonts.IFont font = element.Font2;
 if (font == null)
 {
 bool substituted = false;
-font = tracker.Renderer.Resources.FindFont(element.Font, 97, writingMode.IsVertical, ref substituted);
+font = tracker.Context.Resources.FindFont(element.Font, 97, writingMode.IsVertical, ref substituted);
 element.Font2 = font;
 }
 }
@@ -56,7 +57,7 @@ Dalronia.Core.FlowDirection direction = (Dalronia.Core.FlowDirection)element.Dir
 if (direction != writingMode.StartDirection)
 writingMode = Dalronia.Core.Orientation.FromDirections(direction, writingMode.EndDirection);
 if (writingMode == null)
-renderer.Settings.Warnings.Add(new Dalronia.Core.Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(element)));
+renderer.Progress.Warnings.Add(new Dalronia.Core.Warning("Invalid bidi-direction.", "FO", ErrorLocation.Create(element)));
 }
 complete = false;
 borders = new Dalronia.Xml.FO.Borders.BoxEdges(this, element);
@@ -68,7 +69,7 @@ bool substituted = false;
 Dalronia.Drawing.Fonts.IFontQuery query = element.Font;
 if (query != null)
 {
-font = tracker.Renderer.Resources.FindFont(element.Font, 97, writingMode.IsVertical, ref substituted);
+font = tracker.Context.Resources.FindFont(element.Font, 97, writingMode.IsVertical, ref substituted);
 }
 else if (parent.Extent != null)
 {
@@ -223,7 +224,7 @@ decorations.EndElement(element);
 
 public override AreaBase Split(AlignmentContext after, AlignmentContext first, int level)
 {
-InlineArea tail = new InlineArea(element, parent, tracker.Renderer);
+InlineArea tail = new InlineArea(element, parent, tracker.Context);
 tail.resolved = resolved;
 tail.noContent = false;
 tail.complete = complete;
@@ -257,7 +258,7 @@ children.RemoveRange(children.IndexOf(first), children.Count - children.IndexOf(
 return tail;
 }
 
-public override bool TryFit(bool atLineBreak, Dalronia.Core.FuzzyNumber available, bool force)
+public override bool Adjust(bool atLineBreak, Dalronia.Core.FuzzyNumber available, bool force)
 {
 // An area already measured as empty and complete has nothing left to place on a line, so it is
 // refused here.
@@ -266,12 +267,12 @@ return false;
 return base.TryFit(atLineBreak, available, force);
 }
 
-public override bool IsResolved {
+public override bool IsDirty {
 get { return resolved; }
 set { resolved = value; }
 }
 
-public override double Position2 {
+public override double Offset {
 get { return offset; }
 set { offset = value; }
 }
@@ -391,7 +392,7 @@ break;
 }
 }
 
-public override double Measure(double length, LevelTable levels, int level)
+public override double GetLevelHeight(double length, LevelTable levels, int level)
 {
 // Once a citation's value has been resolved, the measured length changes from the placeholder's.
 // The difference from the length recorded at that moment is added, so the line accounts for the
@@ -486,11 +487,11 @@ public CharacterInline(AlignmentContext parentArea, Dalronia.Xml.FO.Core.PageMas
 {
 KeywordAttribute character = element[XslFoSchema.CharacterAttribute] as KeywordAttribute;
 if (character == null)
-tracker.Settings.Warnings.Add(new Dalronia.Core.Warning("Chracter value is not specified", "FO", ErrorLocation.Create(element)));
+tracker.Diagnostics.Warnings.Add(new Dalronia.Core.Warning("Chracter value is not specified", "FO", ErrorLocation.Create(element)));
 }
 
 
-public override bool TryFit(bool atLineBreak, Dalronia.Core.FuzzyNumber available, bool force)
+public override bool Adjust(bool atLineBreak, Dalronia.Core.FuzzyNumber available, bool force)
 {
 EnumAttribute suppress = element[XslFoSchema.SuppressAtLineBreakAttribute];
 // Type 0x02 drops the character only at a line break, and 0x03 always drops it. Type 0x01 keeps
@@ -501,7 +502,7 @@ case 0x02: return atLineBreak;
 case 0x03: return false;
 case 0x01: break;
 default:
-tracker.Settings.Warnings.Add(new Dalronia.Core.Warning("Invalid suppres-at-line-break value.", "FO", ErrorLocation.Create(element)));
+tracker.Diagnostics.Warnings.Add(new Dalronia.Core.Warning("Invalid suppres-at-line-break value.", "FO", ErrorLocation.Create(element)));
 break;
 }
 return base.TryFit(atLineBreak, available, force);
@@ -561,7 +562,7 @@ Text first = null;
 if (children.Count>1)
 first = children[0] as Text;
 if (first != null)
-characterText.OffsetValue-=first.OffsetValue;
+characterText.Offset-=first.Offset;
 children.Clear();
 children.Add(characterText);
 }
@@ -577,9 +578,9 @@ public LinkInline(AlignmentContext parentArea, Dalronia.Xml.FO.Formatting.Elemen
 {
 }
 
-public override void RegisterChildren(BreakChain chain)
+public override void AddBreaks(BreakChain chain)
 {
-base.RegisterChildren(chain);
+base.AddBreaks(chain);
 // The footnote body is queued only once the anchor is complete, so a split anchor registers its
 // body a single time, with the final piece.
 if (CanStretch)

@@ -365,7 +365,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					}
 					else
 					{
-						shift = child.Offset - child.Bounds.CrossStart - FuzzyNumber.Combine( child.Edges.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
+						shift = child.Offset - child.ClipRange.CrossStart - FuzzyNumber.Combine( child.Edges.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
 						break;
 					}
 				}
@@ -557,7 +557,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		public ICollection Children { get { return children; }}
 
-		public double FontSize { get {return element.ComputeFontSize(properties.Configuration.Defaults.FontSize);} }
+		public double FontSize { get {return element.ComputeFontSize(properties.Configuration.Fonts.FontSize);} }
 		public IFont Font { get {return element.Font2;} }
 		public int ChildCount { get{ return 0;} }
 
