@@ -3,6 +3,7 @@ using System.Xml;
 
 using Dalronia.Core;
 using Dalronia.Drawing;
+using EntityLookup = Dalronia.Xml.HtmlEntities;
 
 namespace Dalronia.Xml
 {
