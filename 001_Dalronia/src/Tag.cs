@@ -53,6 +53,12 @@ namespace Dalronia
 		public int HashValue
 		{ get { return GetHashCode(); } }
 
+		public int Code
+		{ get { return numericId; } }
+
+		public string Name
+		{ get { return name; } }
+
 		internal string name;
 		internal int numericId;
 	}

@@ -1,5 +1,6 @@
 namespace Dalronia.Drawing
 {
+using Quadrilateral = Dalronia.Core.Quadrilateral;
 
 	/// <summary>
 	/// Six elements in the order m11, m12, m21, m22, offsetX, offsetY; points are row vectors, x' =

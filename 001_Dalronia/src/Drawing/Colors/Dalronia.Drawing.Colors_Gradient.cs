@@ -4,6 +4,7 @@ using System.Drawing.Drawing2D;
 using Dalronia.Core;
 
 namespace Dalronia.Drawing.Colors {
+using Quadrilateral = Dalronia.Core.Quadrilateral;
 using Rectangle2 = Dalronia.Core.Rectangle2;
 using AffineTransform = Dalronia.Drawing.AffineMatrix;
     internal class GradientFill : IColor {

@@ -1,6 +1,7 @@
 using System.Collections;
 
 namespace Dalronia.Drawing.Document {
+using Quadrilateral = Dalronia.Core.Quadrilateral;
     internal sealed class DocumentSection: IDocumentNode {
         private readonly DocumentContext document;
         private readonly System.Collections.ArrayList items = new System.Collections.ArrayList();

@@ -1,4 +1,5 @@
 namespace Dalronia.XML.Shapes {
+using Quadrilateral = Dalronia.Core.Quadrilateral;
 using Rectangle2 = Dalronia.Core.Rectangle2;
     using System;
     using System.Collections;

@@ -12,6 +12,7 @@ using System.Drawing.Imaging;
 
 namespace Dalronia.Drawing.Document.AltXml
 {
+using Quadrilateral = Dalronia.Core.Quadrilateral;
 	using Formatting = System.Xml.Formatting;
 using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>

@@ -1,4 +1,5 @@
 namespace Dalronia.Drawing.Document.AltXml {
+using Quadrilateral = Dalronia.Core.Quadrilateral;
     internal partial class AltDocumentFormat : Faces.IDocumentFormat {
         public string Name {
             get {

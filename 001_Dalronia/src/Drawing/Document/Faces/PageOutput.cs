@@ -9,6 +9,7 @@ using Dalronia.Drawing.Document;
 
 namespace Dalronia.Drawing.Document.Faces
 {
+using Quadrilateral = Dalronia.Core.Quadrilateral;
 	/// <summary>
 	/// Base for page writers. It holds the state of the page being written and a name-keyed table
 	/// of dynamic page parameters.

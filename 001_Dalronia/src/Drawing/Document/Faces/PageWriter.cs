@@ -4,6 +4,7 @@ using Dalronia.Drawing.Document.Content;
 
 namespace Dalronia.Drawing.Document.Faces
 {
+using Quadrilateral = Dalronia.Core.Quadrilateral;
 	internal class PageWriter: PageOutput
     {
 		protected DocumentContext document;

@@ -15,6 +15,7 @@ using Dalronia.Core;
 
 namespace Dalronia.Drawing.Document.PostScript
 {
+using Quadrilateral = Dalronia.Core.Quadrilateral;
 using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <summary>
 	/// One page of a PostScript document, holding one content writer per page level and writing

@@ -18,6 +18,7 @@ using Color = System.Drawing.Color;
 
 namespace Dalronia.Drawing.Document.XPS
 {
+using Quadrilateral = Dalronia.Core.Quadrilateral;
 	using Formatting = System.Xml.Formatting;
 using Rectangle2 = Dalronia.Core.Rectangle2;
 	/// <exclude/>

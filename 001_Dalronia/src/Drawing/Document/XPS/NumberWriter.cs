@@ -6,6 +6,7 @@ using Dalronia.Core;
 
 namespace Dalronia.Drawing.Document.XPS
 {
+using Quadrilateral = Dalronia.Core.Quadrilateral;
 using Rectangle2 = Dalronia.Core.Rectangle2;
 	internal class NumberWriter
 	{
