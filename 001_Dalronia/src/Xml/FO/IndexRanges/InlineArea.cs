@@ -1,3 +1,4 @@
+using PageContext = Dalronia.Xml.FO.Flow.Iterators.BreakChain;
 using FormatResult = Dalronia.Xml.FO.Flow.Iterators.BreakFlag;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges

@@ -1,3 +1,4 @@
+using SegmentList = Dalronia.Xml.FO.IndexRanges.LineArea.SegmentList;
 using PropertyAttribute = Dalronia.Xml.FO.IAttributeValue;
 using KeywordAttribute = Dalronia.Xml.IStringAttribute;
 using ImageMarker = Dalronia.Xml.INamedAttribute;

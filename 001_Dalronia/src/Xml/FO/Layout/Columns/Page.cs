@@ -1,3 +1,4 @@
+using n0F67 = Dalronia.Drawing.Document.Faces.PageParameter;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Layout.Columns
