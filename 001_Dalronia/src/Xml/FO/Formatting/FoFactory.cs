@@ -220,7 +220,7 @@ namespace Dalronia.Xml.FO.Formatting
 				{
 					// The whitespace is kept unless the parent's property has type 2. Without an
 					// FO parent the flag stays false.
-					preserveSpace = !(pa[Dalronia.Xml.FO.Formatting.XslFoSchema.n1C74].Type == 2);
+					preserveSpace = !(pa[Dalronia.Xml.FO.Formatting.XslFoSchema.WhiteSpaceTreatmentAttribute].Type == 2);
 				}
 
 				text = new Dalronia.Xml.FO.Formatting.Elements.FlaggedTextElement(parent, this.FlowRoot, this.lineInfo, this.xmlReader.Value, preserveSpace, 10);

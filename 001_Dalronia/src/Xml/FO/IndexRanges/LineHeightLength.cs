@@ -1,3 +1,4 @@
+using AttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 using System;
