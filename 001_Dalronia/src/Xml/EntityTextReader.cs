@@ -6,6 +6,7 @@ using Dalronia.Drawing;
 
 namespace Dalronia.Xml
 {
+	using EntityLookup = Dalronia.Xml.HtmlEntities;
 	/// <summary>
 	/// XmlTextReader that resolves named entities through EntityLookup and installs a
 	/// DtdBlockingResolver in every constructor.

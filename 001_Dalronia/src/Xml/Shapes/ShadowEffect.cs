@@ -8,6 +8,7 @@ using Dalronia.XML.Vml.Drawing;
 
 namespace Dalronia.XML.Shapes
 {
+    using ColorValue = Dalronia.XML.RgbColorValue;
     using AttributeKey = Dalronia.XML.QualifiedName;
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
