@@ -7,6 +7,7 @@ using EntityLookup = Dalronia.Xml.HtmlEntities;
 
 namespace Dalronia.Xml
 {
+	using EntityLookup = Dalronia.Xml.HtmlEntities;
 	/// <summary>
 	/// XmlTextReader that resolves named entities through EntityLookup and installs a
 	/// DtdBlockingResolver in every constructor.
