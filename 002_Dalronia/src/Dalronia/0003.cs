@@ -66,12 +66,6 @@ namespace Dalronia
 		Move, Clear
 	}
 
-	internal interface IBoxMetrics : ISideValues<double>
-	{
-		double GetValue(Side side);
-		BoundingBox GetBox(Vector origin, [n35D0.TrackedAttribute] LayoutContext context);
-		NodeBase GetPadding();
-	}
 
 	public interface ISideValues<T>
 	{

@@ -8,7 +8,6 @@ using System.Runtime.Remoting;
 using System.Xml.Xsl;
 using Dalronia.Publisher;
 using System.Reflection;
-using Dalronia.Publisher.api.internalapi;
 
 namespace Dalronia.IO
 {

@@ -1,0 +1,11 @@
+using System;
+
+namespace Dalronia
+{
+	internal interface IBoxMetrics : ISideValues<double>
+	{
+		double GetValue(Side side);
+		BoundingBox GetBox(Vector origin, [n35D0.TrackedAttribute] LayoutContext context);
+		NodeBase GetPadding();
+	}
+}
