@@ -2,7 +2,6 @@ using ElementVisitor = Dalronia.Xml.FO.Flow.Iterators;
 using ResolveContext = Dalronia.Xml.IContext;
 using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;
 using System;
-using Dalronia.Xml.XPath;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 using Dalronia.Xml.FO.Formatting;

@@ -1,6 +1,7 @@
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Debug.Painting {
     using RgbColor = Dalronia.Drawing.Colors.RgbColor;
+    using AttributeExpression = Dalronia.Xml.FO.IAttributeValue;
 	using System;
 	using System.Collections;
 	using Dalronia.Core;
@@ -113,7 +114,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 							// A value that does not resolve to a number gives NaN and leaves the
 							// counter value at 0. Fractions are truncated, so "2.7" gives 2 and
 							// "-2.7" gives -2.
-							double value = AttributeParser.ParseValue(FilterParser.Factory, reader.Value).Resolve(FilterParser.Factory.LengthProperty, double.NaN).ToNumber(null);
+							double value = AttributeParser.ParseValue(FilterParser.Factory, reader.Value).ToLength(FilterParser.Factory.Resolver, double.NaN).ToNumber(null);
 							if (!double.IsNaN(value)) {
 								this.counterValue = (int)value;
 							}
@@ -422,25 +423,25 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					// shifts resolve percentages against the cross extent and ip shifts against
 					// the main extent. Values that resolve to NaN are ignored.
 					if (this.startBpShift != null) {
-						double d = this.startBpShift.Resolve(FilterParser.Factory.LengthProperty, c.CrossExtent).Value;
+						double d = this.startBpShift.ToLength(FilterParser.Factory.Resolver, c.CrossExtent).Value;
 						if (!double.IsNaN(d)) {
 							p1 += area.BlockProgression.BlockDirection * d;
 						}
 					}
 					if (this.startIpShift != null) {
-						double d = this.startIpShift.Resolve(FilterParser.Factory.LengthProperty, c.MainExtent).Value;
+						double d = this.startIpShift.ToLength(FilterParser.Factory.Resolver, c.MainExtent).Value;
 						if (!double.IsNaN(d)) {
 							p1 += area.BlockProgression.InlineDirection * d;
 						}
 					}
 					if (this.endBpShift != null) {
-						double d = this.endBpShift.Resolve(FilterParser.Factory.LengthProperty, c.CrossExtent).Value;
+						double d = this.endBpShift.ToLength(FilterParser.Factory.Resolver, c.CrossExtent).Value;
 						if (!double.IsNaN(d)) {
 							p2 -= area.BlockProgression.BlockDirection * d;
 						}
 					}
 					if (this.endIpShift != null) {
-						double d = this.endIpShift.Resolve(FilterParser.Factory.LengthProperty, c.MainExtent).Value;
+						double d = this.endIpShift.ToLength(FilterParser.Factory.Resolver, c.MainExtent).Value;
 						if (!double.IsNaN(d)) {
 							p2 -= area.BlockProgression.InlineDirection * d;
 						}
@@ -905,7 +906,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 						}
 						return true;
 					case "stroke-transparency":
-						double tr = AttributeParser.ParseValue(FilterParser.Factory, reader.Value).Resolve(FilterParser.Factory.LengthProperty, 0).ToNumber(null);
+						double tr = AttributeParser.ParseValue(FilterParser.Factory, reader.Value).ToLength(FilterParser.Factory.Resolver, 0).ToNumber(null);
 						// Transparency outside 0 to 1 is ignored.
 						if (tr >= 0 && tr <= 1) {
 							if (this.StrokeColor == null) {
@@ -930,7 +931,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 						}
 						return true;
 					case "fill-transparency":
-						double tr2 = AttributeParser.ParseValue(FilterParser.Factory, reader.Value).Resolve(FilterParser.Factory.LengthProperty, 0).ToNumber(null);
+						double tr2 = AttributeParser.ParseValue(FilterParser.Factory, reader.Value).ToLength(FilterParser.Factory.Resolver, 0).ToNumber(null);
 						if (tr2 >= 0 && tr2 <= 1) {
 							if (this.FillColor == null) {
 								FillColor = (RgbColor)System.Drawing.Color.Black;
@@ -941,7 +942,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 						}
 						return true;
 					case "line-width":
-						double lw = AttributeParser.ParseValue(FilterParser.Factory, reader.Value).Resolve(FilterParser.Factory.LengthProperty, 0).ToNumber(null);
+						double lw = AttributeParser.ParseValue(FilterParser.Factory, reader.Value).ToLength(FilterParser.Factory.Resolver, 0).ToNumber(null);
 						// A negative width is ignored.
 						if (lw >= 0) {
 							this.LineWidth = lw;

@@ -27,7 +27,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			}
 		}
 
-		public override bool IsSeparatorRegion
+		public override bool IsRelative
 		{
 			get
 			{

@@ -10,6 +10,9 @@ using Dalronia.Xml.FO.IndexRanges;
 namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 {
 using Rectangle2 = Dalronia.Core.Rectangle2;
+using TableBodyArea = Dalronia.Xml.FO.IndexRanges.TableColumnArea;
+using CollapsedTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderTable;
+using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 	internal class BorderRenderer
 	{
 		/// <summary>
@@ -216,9 +219,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			/* Cell Borders */
 
-			int rowCount = table.ChildItems.GetRowCount();
+			int rowCount = table.Rows2.RowCount();
 
-			int columnCount = table.Layout.ColumnCount;
+			int columnCount = table.Grid.ColumnCountValue;
 
 			// Find The cell-Columns
 
@@ -244,12 +247,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				do
 				{
 					row++;
-					left = table.ChildItems.FindCell(row, column, true, ref spanned);
+					left = table.Rows2.FindCell(row, column, true, ref spanned);
 
 					if (left != null && !spanned && !left.Owner.EndsInColumn)
 						left = null;
 
-					right = table.ChildItems.FindCell(row, column + 1, true, ref spanned);
+					right = table.Rows2.FindCell(row, column + 1, true, ref spanned);
 					if (spanned)
 						right = null;
 				}
@@ -308,7 +311,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						while (row + span < rowCount)
 						{
 
-							next = table.ChildItems.FindCell(row + span, column + ((forward) ? 0 : 1), true, ref spanned);
+							next = table.Rows2.FindCell(row + span, column + ((forward) ? 0 : 1), true, ref spanned);
 
 							if (next != null && next.Owner.RowSpanValue == 0)
 								next = null;
@@ -384,9 +387,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			// The last header row gets its own pass along its after edge, so the line under the
 			// header is merged across columns.
-			if (table.Layout.LastHeaderRow != -1)
+			if (table.Grid.HeaderRowIndex != -1)
 			{
-				Row headerRow = table.ChildItems.GetRow(table.Layout.LastHeaderRow);
+				Row headerRow = table.Rows2.GetRow(table.Grid.HeaderRowIndex);
 				if (headerRow != null)
 				{
 
@@ -400,7 +403,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					do
 					{
 						column++;
-						previous = table.ChildItems.FindCell(table.Layout.LastHeaderRow, column, false, ref spanned);
+						previous = table.Rows2.FindCell(table.Grid.HeaderRowIndex, column, false, ref spanned);
 
 						if (previous != null && !spanned && !previous.Owner.EndsInRow)
 							previous = null;
@@ -420,7 +423,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 						while (column + span < columnCount)
 						{
-							next = table.ChildItems.FindCell(table.Layout.LastHeaderRow, column + span, false, ref spanned);
+							next = table.Rows2.FindCell(table.Grid.HeaderRowIndex, column + span, false, ref spanned);
 
 							if ((next != null && !spanned && !next.Owner.EndsInRow) || 
 								(next != null && next.Owner.ColumnSpanValue == 0))
@@ -496,12 +499,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				do
 				{
 					column++;
-					above = table.ChildItems.FindCell(row, column, false, ref spanned);
+					above = table.Rows2.FindCell(row, column, false, ref spanned);
 
 					if (above != null && !spanned && !above.Owner.EndsInRow)
 						above = null;
 
-					below = table.ChildItems.FindCell(row + 1, column, false, ref spanned);
+					below = table.Rows2.FindCell(row + 1, column, false, ref spanned);
 					if (spanned)
 						below = null;
 				}
@@ -554,7 +557,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						while (column + span < columnCount)
 						{
 																
-							next = table.ChildItems.FindCell(row + ((forward) ? 0 : 1), column + span, false, ref spanned);
+							next = table.Rows2.FindCell(row + ((forward) ? 0 : 1), column + span, false, ref spanned);
 							
 							if (next != null && next.Owner.ColumnSpanValue == 0)
 								next = null;
@@ -700,11 +703,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public void DrawCollapsedBorders(CollapsedTableArea table, Point2D origin)
 		{
 			/* Cell Borders */
-			CollapsedTableArea.TableLayout layout = table.Layout;
+			CollapsedTableArea.CollapsedBorderResolver layout = table.Grid;
 
 			// The first row of the first group gives the table's left edge and the top of row
 			// zero. This needs at least one group with at least one row.
-			RowGroup group = table.ChildItems.RowGroups[0] as RowGroup;
+			RowGroup group = table.Rows2.Groups[0] as RowGroup;
 			Row row = group.Rows[0] as Row;
 
 			Rectangle2 bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
@@ -712,23 +715,23 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			int groupIndex = 0;
 			int rowInGroup = 0;
-			int rowCount = table.ChildItems.GetRowCount ();
+			int rowCount = table.Rows2.RowCount ();
 			double[] rowTops = new double[rowCount + 1];
 
 			rowTops[0] = bounds.Top;
 
-			int columnCount = layout.ColumnCount;
+			int columnCount = layout.ColumnCountValue;
 
 			int firstRow = row.ColumnIndex;
 
 			// When a header is repeated, the body starts at the first row of the second group, not
 			// at the header.
-			if (layout.HasRepeatedHeader && table.ChildItems.Count > 1)
-				firstRow = ((table.ChildItems.RowGroups[1] as RowGroup).Rows[0] as Row).RowIndex;
+			if (layout.HasHeader && table.Rows2.Count > 1)
+				firstRow = ((table.Rows2.Groups[1] as RowGroup).Rows[0] as Row).RowIndex;
 
-			int lastRow = table.ChildItems.GetRowCount () + firstRow;
-			if (layout.HasRepeatedHeader) 
-				lastRow -= layout.LastHeaderRow + 1;
+			int lastRow = table.Rows2.RowCount () + firstRow;
+			if (layout.HasHeader) 
+				lastRow -= layout.HeaderRowIndex + 1;
 
 			// If the whole outline can be drawn by one frame painter, merged is 1. The outer row
 			// and column passes then leave out their edges so the outline is not painted twice.
@@ -739,21 +742,21 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			// each segment begins and ends.
 			bool[,] isRightShift = new bool[lastRow + 1, columnCount + 1];
 
-			for (int i = (layout.HasRepeatedHeader) ? 0 : firstRow; i <= lastRow; i++)
+			for (int i = (layout.HasHeader) ? 0 : firstRow; i <= lastRow; i++)
 			{
 				// With a repeated header, the loop jumps from just after the header straight to
 				// the body rows. The rows in between belong to earlier pages.
-				if (layout.HasRepeatedHeader && i == layout.LastHeaderRow + 1 && layout.LastHeaderRow + 1 != firstRow)
+				if (layout.HasHeader && i == layout.HeaderRowIndex + 1 && layout.HeaderRowIndex + 1 != firstRow)
 				{
 					i = firstRow - 1;
 				}
 				else
 				{
-				if (!(i < ((layout.HasRepeatedHeader) ? 0 : firstRow) + merged || i > lastRow - merged))
+				if (!(i < ((layout.HasHeader) ? 0 : firstRow) + merged || i > lastRow - merged))
 				{
 
 					BorderSide side = BorderSide.Default;
-					if (i == ((layout.HasRepeatedHeader) ? 0 : firstRow))
+					if (i == ((layout.HasHeader) ? 0 : firstRow))
 					{
 						side = BorderSide.Top;
 					} 
@@ -782,7 +785,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 						if (startPending)
 						{
-							border = layout.Grid.HorizontalBorders[i, j];
+							border = layout.Grid.EndEdges[i, j];
 							
 							if (!BorderSpecification.IsEmpty(border))
 							{
@@ -795,19 +798,19 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 									offset = -GetHalfAdjacentWidth(i, j, firstRow, lastRow, layout);
 								else 
 									offset = 
-										(((object)layout.Grid.VerticalBorders[(i < lastRow) ? i : i - 1, j] != null)?
-										layout.Grid.VerticalBorders[(i < lastRow) ? i : i - 1, j].Length : 0) / 2;
+										(((object)layout.Grid.StartEdges[(i < lastRow) ? i : i - 1, j] != null)?
+										layout.Grid.StartEdges[(i < lastRow) ? i : i - 1, j].Length : 0) / 2;
 								
 
-								segmentStart = layout.ColumnPositions[j] + offset;
+								segmentStart = layout.columnPositions[j] + offset;
 
 								startPending = false;
 							}
 							else
 							{
 								isRightShift[i, j] = ((j == 0 || j == columnCount - 1) ||
-									(BorderSpecification.IsEmpty(layout.Grid.HorizontalBorders[i, j + 1]) || 
-									 BorderSpecification.IsEmpty(layout.Grid.HorizontalBorders[i, j - 1])) ||
+									(BorderSpecification.IsEmpty(layout.Grid.EndEdges[i, j + 1]) || 
+									 BorderSpecification.IsEmpty(layout.Grid.EndEdges[i, j - 1])) ||
 									IsSharedSegment(i, j, firstRow, lastRow, layout));
 
 								isRightShift[i, j + 1] = ((j + 1 == columnCount) || 
@@ -825,13 +828,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							bool segmentEnds = false;
 							shiftLeft = false;
 
-							bool isEmpty = BorderSpecification.IsEmpty(layout.Grid.HorizontalBorders[i, j]);
+							bool isEmpty = BorderSpecification.IsEmpty(layout.Grid.EndEdges[i, j]);
 
 							if (!isEmpty)
 							{
-								if (border.SameAs(layout.Grid.HorizontalBorders[i, j]))
+								if (border.SameAs(layout.Grid.EndEdges[i, j]))
 								{
-									isRightShift[i, j] = isRightShift[i, j] && layout.Grid.VerticalBorders[i, j].IsAtLeast(border);
+									isRightShift[i, j] = isRightShift[i, j] && layout.Grid.StartEdges[i, j].IsAtLeast(border);
 									segmentEnds = isRightShift[i, j];
 								}
 								else
@@ -855,10 +858,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							if (segmentEnds)
 							{
 								double halfWidth = GetHalfAdjacentWidth(i, j, firstRow, lastRow, layout);
-								double segmentEnd = layout.ColumnPositions[j] + halfWidth * ((shiftLeft ||
+								double segmentEnd = layout.columnPositions[j] + halfWidth * ((shiftLeft ||
 									isRightShift[i, j]) ? -1 : 1);
 
-								DrawHorizontalSegment(border, segmentStart, segmentEnd, bounds, layout.Grid.RowSpacing[i],
+								DrawHorizontalSegment(border, segmentStart, segmentEnd, bounds, layout.Grid.RowHeights[i],
 									side);
 
 								startPending = true;
@@ -878,9 +881,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							bool lastShared;
 							isRightShift[i, columnCount] = lastShared =
 								IsSharedSegment(i, columnCount, firstRow, lastRow, layout);
-							double segmentEnd = layout.ColumnPositions[columnCount] + (halfWidth) * (lastShared ? -1 : 1);
+							double segmentEnd = layout.columnPositions[columnCount] + (halfWidth) * (lastShared ? -1 : 1);
 
-							DrawHorizontalSegment(border, segmentStart, segmentEnd, bounds, layout.Grid.RowSpacing[i],
+							DrawHorizontalSegment(border, segmentStart, segmentEnd, bounds, layout.Grid.RowHeights[i],
 								side);
 
 						}
@@ -891,23 +894,23 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				
 				if (++rowInGroup >= group.Children.Count)
 				{
-					if (++groupIndex < table.ChildItems.RowGroups.Count)
+					if (++groupIndex < table.Rows2.Groups.Count)
 					{
-						group = table.ChildItems.RowGroups[groupIndex] as RowGroup;
+						group = table.Rows2.Groups[groupIndex] as RowGroup;
 						rowInGroup = 0;
 					}
 				}
 
-				if (groupIndex < table.ChildItems.RowGroups.Count)
+				if (groupIndex < table.Rows2.Groups.Count)
 				{
 					row = group.Rows[rowInGroup] as Row;
 						
 					bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
 				
 						int topIndex = (i + 1);
-						if (layout.HasRepeatedHeader)
+						if (layout.HasHeader)
 						{
-							topIndex += ((i <= layout.LastHeaderRow) ? 0 : -firstRow + layout.LastHeaderRow + 1);
+							topIndex += ((i <= layout.HeaderRowIndex) ? 0 : -firstRow + layout.HeaderRowIndex + 1);
 						}
 						else
 						{ 
@@ -917,14 +920,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						// The stored top is the middle of the spacing above the row. Vertical
 						// segments start and end at these positions.
 						rowTops[topIndex] = bounds.Top +
-							layout.Grid.RowSpacing[i + 1] / 2;
+							layout.Grid.RowHeights[i + 1] / 2;
 
                     }
 
 					// The slot after the last row stores the bottom of the last row.
 					if (i == lastRow - 1) // Save last value
 					{
-						rowTops[lastRow - firstRow + ((layout.HasRepeatedHeader) ? layout.LastHeaderRow + 1 : 0)] = bounds.Bottom;
+						rowTops[lastRow - firstRow + ((layout.HasHeader) ? layout.HeaderRowIndex + 1 : 0)] = bounds.Bottom;
 					}
         
 				}
@@ -953,10 +956,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 				bool segmentEnds;
 
-				for (int i = (layout.HasRepeatedHeader) ? 0 : firstRow; i < lastRow; i++)
+				for (int i = (layout.HasHeader) ? 0 : firstRow; i < lastRow; i++)
 				{
 
-					if (layout.HasRepeatedHeader && i == layout.LastHeaderRow + 1 && layout.LastHeaderRow + 1 != firstRow)
+					if (layout.HasHeader && i == layout.HeaderRowIndex + 1 && layout.HeaderRowIndex + 1 != firstRow)
 					{
 						i = firstRow - 1;
 					}
@@ -964,9 +967,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					{
 					int topIndex = i;
 
-					if (layout.HasRepeatedHeader)
+					if (layout.HasHeader)
 					{
-						topIndex += (i <= layout.LastHeaderRow) ? 0 : -firstRow + layout.LastHeaderRow + 1;
+						topIndex += (i <= layout.HeaderRowIndex) ? 0 : -firstRow + layout.HeaderRowIndex + 1;
 					}
 					else
 					{
@@ -975,7 +978,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 					if (startPending)
 					{
-						border = layout.Grid.VerticalBorders[i, j];
+						border = layout.Grid.StartEdges[i, j];
 
 						if (!BorderSpecification.IsEmpty(border))
 						{
@@ -983,20 +986,20 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							// starts above the horizontal line so the corner joins cleanly.
 							if (!isRightShift[i, j])
 							{
-								double adjacent = ((object)layout.Grid.HorizontalBorders[i, j - ((j == columnCount) ? 1 : 0)] != null) ?
-									layout.Grid.HorizontalBorders[i, j - ((j == columnCount) ? 1 : 0)].Length : 0;
+								double adjacent = ((object)layout.Grid.EndEdges[i, j - ((j == columnCount) ? 1 : 0)] != null) ?
+									layout.Grid.EndEdges[i, j - ((j == columnCount) ? 1 : 0)].Length : 0;
 
 								if (adjacent == 0 && j > 0 && 
-									((object)layout.Grid.HorizontalBorders[i, j - 1] != null))
-									adjacent = layout.Grid.HorizontalBorders[i, j - 1].Length;
+									((object)layout.Grid.EndEdges[i, j - 1] != null))
+									adjacent = layout.Grid.EndEdges[i, j - 1].Length;
 
 								segmentStart = rowTops[topIndex] - adjacent +
-									layout.Grid.RowSpacing[i] / 2;
+									layout.Grid.RowHeights[i] / 2;
 							}
 							else
 							{
 								
-								segmentStart = rowTops[topIndex] + layout.Grid.RowSpacing[i] / 2;
+								segmentStart = rowTops[topIndex] + layout.Grid.RowHeights[i] / 2;
 							}
 
 							startPending = false;
@@ -1006,12 +1009,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					{
 						segmentEnds = false;
 
-						bool isEmpty = BorderSpecification.IsEmpty(layout.Grid.VerticalBorders[i, j]);
+						bool isEmpty = BorderSpecification.IsEmpty(layout.Grid.StartEdges[i, j]);
 
 						// A vertical segment ends where the border is empty, where the style
 						// changes, or where the crossing is not shared.
 						segmentEnds = isEmpty ||
-							!border.SameAs(layout.Grid.VerticalBorders[i, j]) ||
+							!border.SameAs(layout.Grid.StartEdges[i, j]) ||
 							!isRightShift[i, j];
 
 						if (segmentEnds)
@@ -1020,14 +1023,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							double segmentEnd = 0.0;
 							if (isRightShift[i, j])
 							{
-								segmentEnd = rowTops[topIndex] - layout.Grid.RowSpacing[i] / 2;
+								segmentEnd = rowTops[topIndex] - layout.Grid.RowHeights[i] / 2;
 							}
 							else
 							{
-								segmentEnd = rowTops[topIndex] + layout.Grid.RowSpacing[i] / 2;
+								segmentEnd = rowTops[topIndex] + layout.Grid.RowHeights[i] / 2;
 							}
 
-							DrawVerticalSegment(border, segmentStart, segmentEnd, layout.ColumnPositions[j] + tableLeft, side);
+							DrawVerticalSegment(border, segmentStart, segmentEnd, layout.columnPositions[j] + tableLeft, side);
 
 							startPending = true;
 							// When the border changed instead of stopping, i steps back so the new
@@ -1044,12 +1047,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						// The final segment is extended by the width of the table's after border,
 						// so it closes the bottom corners.
 						double segmentEnd = rowTops[lastRow - firstRow +
-							((layout.HasRepeatedHeader) ? layout.LastHeaderRow + 1 : 0)]
-							+ table.Offsets.Borders.After.Length;
+							((layout.HasHeader) ? layout.HeaderRowIndex + 1 : 0)]
+							+ table.Placement.Lengths.After.Length;
 
 						DrawVerticalSegment(border, segmentStart,
 							segmentEnd,
-							layout.ColumnPositions[j] + tableLeft, side);
+							layout.columnPositions[j] + tableLeft, side);
 					}
 
 					}
@@ -1060,12 +1063,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 		}
 
-		protected bool TryDrawMergedBorder(CollapsedTableArea table, CollapsedTableArea.TableLayout layout, Point2D origin, int firstRow, int lastRow)
+		protected bool TryDrawMergedBorder(CollapsedTableArea table, CollapsedTableArea.CollapsedBorderResolver layout, Point2D origin, int firstRow, int lastRow)
 		{
 			// Check if the cells are the same colors and if they are advance the
 			// raster rendering beacuse it create smoother borders
 
-			BorderSpecification border = layout.Grid.HorizontalBorders[firstRow, 0];
+			BorderSpecification border = layout.Grid.EndEdges[firstRow, 0];
 
 			// The merged outline needs every outer side to match the top-left horizontal border. A
 			// single mismatch sends every edge through the segment passes.
@@ -1075,10 +1078,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			/* First and last must consist with row value to use raster renderer */
 
 			int j;
-			for (j = 0; j < layout.ColumnCount; j++)
+			for (j = 0; j < layout.ColumnCountValue; j++)
 			{
-				BorderSpecification top = layout.Grid.HorizontalBorders[firstRow, j];
-				BorderSpecification bottom = layout.Grid.HorizontalBorders[lastRow, j];
+				BorderSpecification top = layout.Grid.EndEdges[firstRow, j];
+				BorderSpecification bottom = layout.Grid.EndEdges[lastRow, j];
 				if ((object)top == null || (object)bottom == null ||
 					!top.SameAs(border) || !bottom.SameAs(border))
 					return false;
@@ -1091,12 +1094,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			// between the repeated header and the body.
 			for (i = 0; i < lastRow; i++)
 			{
-				if (layout.HasRepeatedHeader && i == layout.LastHeaderRow + 1 && layout.LastHeaderRow + 1 != firstRow)
+				if (layout.HasHeader && i == layout.HeaderRowIndex + 1 && layout.HeaderRowIndex + 1 != firstRow)
 					i = firstRow - 1;
 				else
 				{
-					BorderSpecification left = layout.Grid.VerticalBorders[i, 0];
-					BorderSpecification right = layout.Grid.VerticalBorders[i, layout.ColumnCount];
+					BorderSpecification left = layout.Grid.StartEdges[i, 0];
+					BorderSpecification right = layout.Grid.StartEdges[i, layout.ColumnCountValue];
 
 					if ((object)left == null || (object)right == null || !left.SameAs(border) || 
 						!right.SameAs(border))
@@ -1105,7 +1108,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 
 
-			FlowBox box = table.Offsets.Inner.Clone() as FlowBox;
+			FlowBox box = table.Placement.BorderArea.Clone() as FlowBox;
 
 
 
@@ -1124,7 +1127,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 				CornerPainter painter = (CornerPainter)CornerPainters[(byte)border.Style];
 
-				painter(origin, box, layout.Table.Offsets.Outer,
+				painter(origin, box, layout.Owner.Placement.PaddedArea,
 					true, border.Color);
 				
 			}
@@ -1137,25 +1140,25 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// from the row above and the row below. Missing borders count as zero.
 		/// </summary>
 		protected double GetHalfAdjacentWidth(int row, int column, int firstRow, int lastRow, 
-			CollapsedTableArea.TableLayout layout)
+			CollapsedTableArea.CollapsedBorderResolver layout)
 		{
-			double current = (row < lastRow && (object)layout.Grid.VerticalBorders[row, column] != null)
-				? layout.Grid.VerticalBorders[row, column].Length : 0.0;
+			double current = (row < lastRow && (object)layout.Grid.StartEdges[row, column] != null)
+				? layout.Grid.StartEdges[row, column].Length : 0.0;
 
 			double previous;
 
-			if (!layout.HasRepeatedHeader)
+			if (!layout.HasHeader)
 			{
-				previous = (row > firstRow && (object)layout.Grid.VerticalBorders[row - 1, column] != null)
-					? layout.Grid.VerticalBorders[row - 1, column].Length : 0.0;
+				previous = (row > firstRow && (object)layout.Grid.StartEdges[row - 1, column] != null)
+					? layout.Grid.StartEdges[row - 1, column].Length : 0.0;
 			}
 			else
 			{
 				// With a repeated header, the row above the first body row is the last header row.
-				int k = (row == firstRow) ? layout.LastHeaderRow : row - 1;
+				int k = (row == firstRow) ? layout.HeaderRowIndex : row - 1;
 
-				previous = (row > 0 && (object)layout.Grid.VerticalBorders[k, column] != null)
-					? layout.Grid.VerticalBorders[k, column].Length : 0.0;
+				previous = (row > 0 && (object)layout.Grid.StartEdges[k, column] != null)
+					? layout.Grid.StartEdges[k, column].Length : 0.0;
 			}
 
 			return System.Math.Max(current, previous) / 2;
@@ -1167,22 +1170,22 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// and not empty, so one stroke can pass straight through.
 		/// </summary>
 		protected bool IsSharedSegment(int row, int column, int firstRow, int lastRow, 
-			CollapsedTableArea.TableLayout layout)
+			CollapsedTableArea.CollapsedBorderResolver layout)
 		{
-			if (!layout.HasRepeatedHeader)
+			if (!layout.HasHeader)
 				return row > firstRow && row < lastRow
-					&& (object)layout.Grid.VerticalBorders[row, column] != null
-					&& (object)layout.Grid.VerticalBorders[row - 1, column] != null
-					&& !BorderSpecification.IsEmpty(layout.Grid.VerticalBorders[row, column])
-					&& layout.Grid.VerticalBorders[row, column].Equals(layout.Grid.VerticalBorders[row - 1, column]);
+					&& (object)layout.Grid.StartEdges[row, column] != null
+					&& (object)layout.Grid.StartEdges[row - 1, column] != null
+					&& !BorderSpecification.IsEmpty(layout.Grid.StartEdges[row, column])
+					&& layout.Grid.StartEdges[row, column].Equals(layout.Grid.StartEdges[row - 1, column]);
 
-            int k = (row == firstRow) ? layout.LastHeaderRow : row - 1;
+            int k = (row == firstRow) ? layout.HeaderRowIndex : row - 1;
 
 			return row > 0 && row < lastRow
-				&& (object)layout.Grid.VerticalBorders[row, column] != null
-				&& (object)layout.Grid.VerticalBorders[row, column] != null
-				&& !BorderSpecification.IsEmpty(layout.Grid.VerticalBorders[k, column])
-				&& layout.Grid.VerticalBorders[row, column].Equals(layout.Grid.VerticalBorders[k, column]);
+				&& (object)layout.Grid.StartEdges[row, column] != null
+				&& (object)layout.Grid.StartEdges[row, column] != null
+				&& !BorderSpecification.IsEmpty(layout.Grid.StartEdges[k, column])
+				&& layout.Grid.StartEdges[row, column].Equals(layout.Grid.StartEdges[k, column]);
 
 		}
 
@@ -1281,9 +1284,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		/// </summary>
 		public void DrawSimpleBorders(SeparateTableArea table, Point2D origin)
 		{
-			SeparateTableArea.TableLayout layout = table.Layout;
+			SeparateTableArea.BorderGridBuilder layout = table.Grid;
 
-			RowGroup group = table.ChildItems.RowGroups[0] as RowGroup;
+			RowGroup group = table.Rows2.Groups[0] as RowGroup;
 			Row row = group.Rows[0] as Row;
 
 			Rectangle2 bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
@@ -1291,39 +1294,39 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			int groupIndex = 0;
 			int rowInGroup = 0;
-			int rowCount = table.ChildItems.GetRowCount ();
+			int rowCount = table.Rows2.RowCount ();
 			double[] rowTops = new double[rowCount + 1];
 
 			rowTops[0] = bounds.Top;
 
-			int columnCount = layout.ColumnCount;
+			int columnCount = layout.ColumnCountValue;
 
 			int firstRow = row.ColumnIndex;
 
-			if (layout.HasRepeatedHeader && table.ChildItems.Count > 1)
-				firstRow = ((table.ChildItems.RowGroups[1] as RowGroup).Rows[0] as Row).RowIndex;
+			if (layout.HasHeader && table.Rows2.Count > 1)
+				firstRow = ((table.Rows2.Groups[1] as RowGroup).Rows[0] as Row).RowIndex;
 
-			int lastRow = table.ChildItems.GetRowCount () + firstRow;
-			if (layout.HasRepeatedHeader) 
-				lastRow -= layout.LastHeaderRow + 1;
+			int lastRow = table.Rows2.RowCount () + firstRow;
+			if (layout.HasHeader) 
+				lastRow -= layout.HeaderRowIndex + 1;
 
 			int merged = (TryDrawMergedBorderAlt(table, layout, origin, firstRow, lastRow)) ? 1 : 0;
 
 			bool[,] isRightShift = new bool[lastRow + 1, columnCount + 1];
 
-			for (int i = (layout.HasRepeatedHeader) ? 0 : firstRow; i <= lastRow; i++)
+			for (int i = (layout.HasHeader) ? 0 : firstRow; i <= lastRow; i++)
 			{
-				if (layout.HasRepeatedHeader && i == layout.LastHeaderRow + 1 && layout.LastHeaderRow + 1 != firstRow)
+				if (layout.HasHeader && i == layout.HeaderRowIndex + 1 && layout.HeaderRowIndex + 1 != firstRow)
 				{
 					i = firstRow - 1;
 				}
 				else
 				{
-				if (!(i < ((layout.HasRepeatedHeader) ? 0 : firstRow) + merged || i > lastRow - merged))
+				if (!(i < ((layout.HasHeader) ? 0 : firstRow) + merged || i > lastRow - merged))
 				{
 
 					BorderSide side = BorderSide.Default;
-					if (i == ((layout.HasRepeatedHeader) ? 0 : firstRow))
+					if (i == ((layout.HasHeader) ? 0 : firstRow))
 					{
 						side = BorderSide.Top;
 					} 
@@ -1352,7 +1355,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 						if (startPending)
 						{
-							border = layout.Grid.HorizontalBorders[i, j];
+							border = layout.Grid.EndEdges[i, j];
 							
 							if (!BorderSpecification.IsEmpty(border))
 							{
@@ -1362,19 +1365,19 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 									offset = -GetHalfAdjacentWidthAlt(i, j, firstRow, lastRow, layout);
 								else 
 									offset = 
-										(((object)layout.Grid.VerticalBorders[(i < lastRow) ? i : i - 1, j] != null)?
-										layout.Grid.VerticalBorders[(i < lastRow) ? i : i - 1, j].Length : 0) / 2;
+										(((object)layout.Grid.StartEdges[(i < lastRow) ? i : i - 1, j] != null)?
+										layout.Grid.StartEdges[(i < lastRow) ? i : i - 1, j].Length : 0) / 2;
 								
 
-								segmentStart = layout.ColumnPositions[j] + offset;
+								segmentStart = layout.columnPositions[j] + offset;
 
 								startPending = false;
 							}
 							else
 							{
 								isRightShift[i, j] = ((j == 0 || j == columnCount - 1) ||
-									(BorderSpecification.IsEmpty(layout.Grid.HorizontalBorders[i, j + 1]) || 
-									 BorderSpecification.IsEmpty(layout.Grid.HorizontalBorders[i, j - 1])) ||
+									(BorderSpecification.IsEmpty(layout.Grid.EndEdges[i, j + 1]) || 
+									 BorderSpecification.IsEmpty(layout.Grid.EndEdges[i, j - 1])) ||
 									IsSharedSegmentAlt(i, j, firstRow, lastRow, layout));
 
 								isRightShift[i, j + 1] = ((j + 1 == columnCount) || 
@@ -1392,13 +1395,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							bool segmentEnds = false;
 							shiftLeft = false;
 
-							bool isEmpty = BorderSpecification.IsEmpty(layout.Grid.HorizontalBorders[i, j]);
+							bool isEmpty = BorderSpecification.IsEmpty(layout.Grid.EndEdges[i, j]);
 
 							if (!isEmpty)
 							{
-								if (border.SameAs(layout.Grid.HorizontalBorders[i, j]))
+								if (border.SameAs(layout.Grid.EndEdges[i, j]))
 								{
-									isRightShift[i, j] = isRightShift[i, j] && layout.Grid.VerticalBorders[i, j].IsAtLeast(border);
+									isRightShift[i, j] = isRightShift[i, j] && layout.Grid.StartEdges[i, j].IsAtLeast(border);
 									segmentEnds = isRightShift[i, j];
 								}
 								else
@@ -1422,10 +1425,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							if (segmentEnds)
 							{
 								double halfWidth = GetHalfAdjacentWidthAlt(i, j, firstRow, lastRow, layout);
-								double segmentEnd = layout.ColumnPositions[j] + halfWidth * ((shiftLeft ||
+								double segmentEnd = layout.columnPositions[j] + halfWidth * ((shiftLeft ||
 									isRightShift[i, j]) ? -1 : 1);
 
-								DrawHorizontalSegment(border, segmentStart, segmentEnd, bounds, layout.Grid.RowSpacing[i],
+								DrawHorizontalSegment(border, segmentStart, segmentEnd, bounds, layout.Grid.RowHeights[i],
 									side);
 
 								startPending = true;
@@ -1441,9 +1444,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							bool lastShared;
 							isRightShift[i, columnCount] = lastShared =
 								IsSharedSegmentAlt(i, columnCount, firstRow, lastRow, layout);
-							double segmentEnd = layout.ColumnPositions[columnCount] + (halfWidth) * (lastShared ? -1 : 1);
+							double segmentEnd = layout.columnPositions[columnCount] + (halfWidth) * (lastShared ? -1 : 1);
 
-							DrawHorizontalSegment(border, segmentStart, segmentEnd, bounds, layout.Grid.RowSpacing[i],
+							DrawHorizontalSegment(border, segmentStart, segmentEnd, bounds, layout.Grid.RowHeights[i],
 								side);
 
 						}
@@ -1454,23 +1457,23 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				
 				if (++rowInGroup >= group.Children.Count)
 				{
-					if (++groupIndex < table.ChildItems.RowGroups.Count)
+					if (++groupIndex < table.Rows2.Groups.Count)
 					{
-						group = table.ChildItems.RowGroups[groupIndex] as RowGroup;
+						group = table.Rows2.Groups[groupIndex] as RowGroup;
 						rowInGroup = 0;
 					}
 				}
 
-				if (groupIndex < table.ChildItems.RowGroups.Count)
+				if (groupIndex < table.Rows2.Groups.Count)
 				{
 					row = group.Rows[rowInGroup] as Row;
 						
 					bounds = row.Placement.OuterArea.GetBoundsAt(row.Center);
 				
 						int topIndex = (i + 1);
-						if (layout.HasRepeatedHeader)
+						if (layout.HasHeader)
 						{
-							topIndex += ((i <= layout.LastHeaderRow) ? 0 : -firstRow + layout.LastHeaderRow + 1);
+							topIndex += ((i <= layout.HeaderRowIndex) ? 0 : -firstRow + layout.HeaderRowIndex + 1);
 						}
 						else
 						{ 
@@ -1478,13 +1481,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						}
 
 						rowTops[topIndex] = bounds.Top +
-							layout.Grid.RowSpacing[i + 1] / 2;
+							layout.Grid.RowHeights[i + 1] / 2;
 
                     }
 
 					if (i == lastRow - 1) // Save last value
 					{
-						rowTops[lastRow - firstRow + ((layout.HasRepeatedHeader) ? layout.LastHeaderRow + 1 : 0)] = bounds.Bottom;
+						rowTops[lastRow - firstRow + ((layout.HasHeader) ? layout.HeaderRowIndex + 1 : 0)] = bounds.Bottom;
 					}
         
 				}
@@ -1513,10 +1516,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 				bool segmentEnds;
 
-				for (int i = (layout.HasRepeatedHeader) ? 0 : firstRow; i < lastRow; i++)
+				for (int i = (layout.HasHeader) ? 0 : firstRow; i < lastRow; i++)
 				{
 
-					if (layout.HasRepeatedHeader && i == layout.LastHeaderRow + 1 && layout.LastHeaderRow + 1 != firstRow)
+					if (layout.HasHeader && i == layout.HeaderRowIndex + 1 && layout.HeaderRowIndex + 1 != firstRow)
 					{
 						i = firstRow - 1;
 					}
@@ -1524,9 +1527,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					{
 					int topIndex = i;
 
-					if (layout.HasRepeatedHeader)
+					if (layout.HasHeader)
 					{
-						topIndex += (i <= layout.LastHeaderRow) ? 0 : -firstRow + layout.LastHeaderRow + 1;
+						topIndex += (i <= layout.HeaderRowIndex) ? 0 : -firstRow + layout.HeaderRowIndex + 1;
 					}
 					else
 					{
@@ -1535,26 +1538,26 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 					if (startPending)
 					{
-						border = layout.Grid.VerticalBorders[i, j];
+						border = layout.Grid.StartEdges[i, j];
 
 						if (!BorderSpecification.IsEmpty(border))
 						{
 							if (!isRightShift[i, j])
 							{
-								double adjacent = ((object)layout.Grid.HorizontalBorders[i, j - ((j == columnCount) ? 1 : 0)] != null) ?
-									layout.Grid.HorizontalBorders[i, j - ((j == columnCount) ? 1 : 0)].Length : 0;
+								double adjacent = ((object)layout.Grid.EndEdges[i, j - ((j == columnCount) ? 1 : 0)] != null) ?
+									layout.Grid.EndEdges[i, j - ((j == columnCount) ? 1 : 0)].Length : 0;
 
 								if (adjacent == 0 && j > 0 && 
-									((object)layout.Grid.HorizontalBorders[i, j - 1] != null))
-									adjacent = layout.Grid.HorizontalBorders[i, j - 1].Length;
+									((object)layout.Grid.EndEdges[i, j - 1] != null))
+									adjacent = layout.Grid.EndEdges[i, j - 1].Length;
 
 								segmentStart = rowTops[topIndex] - adjacent +
-									layout.Grid.RowSpacing[i] / 2;
+									layout.Grid.RowHeights[i] / 2;
 							}
 							else
 							{
 								
-								segmentStart = rowTops[topIndex] + layout.Grid.RowSpacing[i] / 2;
+								segmentStart = rowTops[topIndex] + layout.Grid.RowHeights[i] / 2;
 							}
 
 							startPending = false;
@@ -1564,10 +1567,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					{
 						segmentEnds = false;
 
-						bool isEmpty = BorderSpecification.IsEmpty(layout.Grid.VerticalBorders[i, j]);
+						bool isEmpty = BorderSpecification.IsEmpty(layout.Grid.StartEdges[i, j]);
 
 						segmentEnds = isEmpty ||
-							!border.SameAs(layout.Grid.VerticalBorders[i, j]) ||
+							!border.SameAs(layout.Grid.StartEdges[i, j]) ||
 							!isRightShift[i, j];
 
 						if (segmentEnds)
@@ -1576,14 +1579,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							double segmentEnd = 0.0;
 							if (isRightShift[i, j])
 							{
-								segmentEnd = rowTops[topIndex] - layout.Grid.RowSpacing[i] / 2;
+								segmentEnd = rowTops[topIndex] - layout.Grid.RowHeights[i] / 2;
 							}
 							else
 							{
-								segmentEnd = rowTops[topIndex] + layout.Grid.RowSpacing[i] / 2;
+								segmentEnd = rowTops[topIndex] + layout.Grid.RowHeights[i] / 2;
 							}
 
-							DrawVerticalSegment(border, segmentStart, segmentEnd, layout.ColumnPositions[j] + tableLeft, side);
+							DrawVerticalSegment(border, segmentStart, segmentEnd, layout.columnPositions[j] + tableLeft, side);
 
 							startPending = true;
 							if (!isEmpty)
@@ -1596,12 +1599,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					{
 
 						double segmentEnd = rowTops[lastRow - firstRow +
-							((layout.HasRepeatedHeader) ? layout.LastHeaderRow + 1 : 0)]
-							+ table.Offsets.Borders.After.Length;
+							((layout.HasHeader) ? layout.HeaderRowIndex + 1 : 0)]
+							+ table.Placement.Lengths.After.Length;
 
 						DrawVerticalSegment(border, segmentStart,
 							segmentEnd,
-							layout.ColumnPositions[j] + tableLeft, side);
+							layout.columnPositions[j] + tableLeft, side);
 					}
 
 					}
@@ -1610,13 +1613,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		}
 
-		protected bool TryDrawMergedBorderAlt(SeparateTableArea table, SeparateTableArea.TableLayout layout,
+		protected bool TryDrawMergedBorderAlt(SeparateTableArea table, SeparateTableArea.BorderGridBuilder layout,
 						  Point2D origin, int firstRow, int lastRow)
 		{
 			// Check if the cells are the same colors and if they are advance the
 			// raster rendering beacuse it create smoother borders
 
-			BorderSpecification border = layout.Grid.HorizontalBorders[firstRow, 0];
+			BorderSpecification border = layout.Grid.EndEdges[firstRow, 0];
 
 			if ((object)border == null || BorderSpecification.IsEmpty(border))
 				return false;
@@ -1624,10 +1627,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			/* First and last must consist with row value to use raster renderer */
 
 			int j;
-			for (j = 0; j < layout.ColumnCount; j++)
+			for (j = 0; j < layout.ColumnCountValue; j++)
 			{
-				BorderSpecification top = layout.Grid.HorizontalBorders[firstRow, j];
-				BorderSpecification bottom = layout.Grid.HorizontalBorders[lastRow, j];
+				BorderSpecification top = layout.Grid.EndEdges[firstRow, j];
+				BorderSpecification bottom = layout.Grid.EndEdges[lastRow, j];
 				if ((object)top == null || (object)bottom == null ||
 					!top.SameAs(border) || !bottom.SameAs(border))
 					return false;
@@ -1638,12 +1641,12 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			int i;
 			for (i = 0; i < lastRow; i++)
 			{
-				if (layout.HasRepeatedHeader && i == layout.LastHeaderRow + 1 && layout.LastHeaderRow + 1 != firstRow)
+				if (layout.HasHeader && i == layout.HeaderRowIndex + 1 && layout.HeaderRowIndex + 1 != firstRow)
 					i = firstRow - 1;
 				else
 				{
-					BorderSpecification left = layout.Grid.VerticalBorders[i, 0];
-					BorderSpecification right = layout.Grid.VerticalBorders[i, layout.ColumnCount];
+					BorderSpecification left = layout.Grid.StartEdges[i, 0];
+					BorderSpecification right = layout.Grid.StartEdges[i, layout.ColumnCountValue];
 
 					if ((object)left == null || (object)right == null || !left.SameAs(border) || 
 						!right.SameAs(border))
@@ -1651,7 +1654,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				}
 			}
 
-			FlowBox box = table.Offsets.Inner.Clone() as FlowBox;
+			FlowBox box = table.Placement.BorderArea.Clone() as FlowBox;
 
 
 
@@ -1666,7 +1669,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 				CornerPainter painter = (CornerPainter)CornerPainters[(byte)border.Style];
 
-				painter(origin, box, layout.Table.Offsets.Outer,
+				painter(origin, box, layout.Owner.Placement.PaddedArea,
 					true, border.Color);
 				
 			}
@@ -1675,24 +1678,24 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		}
 
 		protected double GetHalfAdjacentWidthAlt(int row, int column, int firstRow, int lastRow, 
-			SeparateTableArea.TableLayout layout)
+			SeparateTableArea.BorderGridBuilder layout)
 		{
-			double current = (row < lastRow && (object)layout.Grid.VerticalBorders[row, column] != null)
-				? layout.Grid.VerticalBorders[row, column].Length : 0;
+			double current = (row < lastRow && (object)layout.Grid.StartEdges[row, column] != null)
+				? layout.Grid.StartEdges[row, column].Length : 0;
 
 			double previous;
 
-			if (!layout.HasRepeatedHeader)
+			if (!layout.HasHeader)
 			{
-				previous = (row > firstRow && (object)layout.Grid.VerticalBorders[row - 1, column] != null)
-					? layout.Grid.VerticalBorders[row - 1, column].Length : 0;
+				previous = (row > firstRow && (object)layout.Grid.StartEdges[row - 1, column] != null)
+					? layout.Grid.StartEdges[row - 1, column].Length : 0;
 			}
 			else
 			{
-				int previousRow = (row == firstRow) ? layout.LastHeaderRow : row - 1;
+				int previousRow = (row == firstRow) ? layout.HeaderRowIndex : row - 1;
 
-				previous = (row > 0 && (object)layout.Grid.VerticalBorders[previousRow, column] != null)
-					? layout.Grid.VerticalBorders[previousRow, column].Length : 0;
+				previous = (row > 0 && (object)layout.Grid.StartEdges[previousRow, column] != null)
+					? layout.Grid.StartEdges[previousRow, column].Length : 0;
 			}
 
 			return System.Math.Max(current, previous) / 2;
@@ -1700,22 +1703,22 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		}
 
 		protected bool IsSharedSegmentAlt(int row, int column, int firstRow, int lastRow, 
-			SeparateTableArea.TableLayout layout)
+			SeparateTableArea.BorderGridBuilder layout)
 		{
-			if (!layout.HasRepeatedHeader)
+			if (!layout.HasHeader)
 				return row > firstRow && row < lastRow
-					&& (object)layout.Grid.VerticalBorders[row, column] != null
-					&& (object)layout.Grid.VerticalBorders[row - 1, column] != null
-					&& !BorderSpecification.IsEmpty(layout.Grid.VerticalBorders[row, column])
-					&& layout.Grid.VerticalBorders[row, column].Equals(layout.Grid.VerticalBorders[row - 1, column]);
+					&& (object)layout.Grid.StartEdges[row, column] != null
+					&& (object)layout.Grid.StartEdges[row - 1, column] != null
+					&& !BorderSpecification.IsEmpty(layout.Grid.StartEdges[row, column])
+					&& layout.Grid.StartEdges[row, column].Equals(layout.Grid.StartEdges[row - 1, column]);
 
-            int previousRow = (row == firstRow) ? layout.LastHeaderRow : row - 1;
+            int previousRow = (row == firstRow) ? layout.HeaderRowIndex : row - 1;
 
 			return row > 0 && row < lastRow
-				&& (object)layout.Grid.VerticalBorders[row, column] != null
-				&& (object)layout.Grid.VerticalBorders[row, column] != null
-				&& !BorderSpecification.IsEmpty(layout.Grid.VerticalBorders[previousRow, column])
-				&& layout.Grid.VerticalBorders[row, column].Equals(layout.Grid.VerticalBorders[previousRow, column]);
+				&& (object)layout.Grid.StartEdges[row, column] != null
+				&& (object)layout.Grid.StartEdges[row, column] != null
+				&& !BorderSpecification.IsEmpty(layout.Grid.StartEdges[previousRow, column])
+				&& layout.Grid.StartEdges[row, column].Equals(layout.Grid.StartEdges[previousRow, column]);
 
 		}
 
