@@ -69,7 +69,7 @@ namespace Dalronia.Xml.FO.Attributes
 				}
 				// Every item of the list is resolved as one value, so an "auto" inside the list
 				// maps to the same enum value as a lone "auto".
-				return ((n1B74Attribute)new ValueList(values)).n1CCA(keywordContext);
+				return ((n1B74Attribute)new ValueList(values)).Resolve(keywordContext);
 			}
 		}
 

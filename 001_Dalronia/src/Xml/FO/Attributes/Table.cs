@@ -531,7 +531,7 @@ namespace Dalronia.Xml.FO.Attributes
 		/// <summary>
 		/// Converts the writing-mode code to an orientation; null or unknown codes give RightUp.
 		/// </summary>
-		public static Dalronia.Core.Orientation GetOrientation( n1B74Attribute instruction )
+		public static Dalronia.Core.Orientation Parse( n1B74Attribute instruction )
 		{
 			if ( instruction != null)
 			{
@@ -548,7 +548,7 @@ namespace Dalronia.Xml.FO.Attributes
 		}
 
 
-		public static Dalronia.Core.Orientation GetOrientation( n1B74Attribute instruction, Dalronia.Core.Orientation @default )
+		public static Dalronia.Core.Orientation Parse( n1B74Attribute instruction, Dalronia.Core.Orientation @default )
 		{
 			if ( instruction != null)
 			{

@@ -42,7 +42,7 @@ namespace Dalronia.Xml.FO.Formatting
             {
                 // Only kind 8, resolved against the current writing mode, produces a flow
                 // container. Every other float kind is laid out through an anchor.
-                if (SideAttribute.ResolveKind(element[XslFoSchema.FloatAttribute], state.Leading.WritingMode, state.State.n1C78) != 8)
+                if (SideAttribute.ResolveKind(element[XslFoSchema.FloatAttribute], state.Leading.WritingMode, state.State.IsOddPage) != 8)
                 {
                     return new Anchor(parentContext, element, state.State);
                 }

@@ -561,8 +561,8 @@ namespace Dalronia.Xml.FO.IndexRanges
                 double zIndex = this.tracker.ZIndex;
                 if (!double.IsNaN(zIndex))
                 {
-                    DocumentContext document = renderer.Writer.Surface.Parent.Document;
-                    OutlineLevel level = renderer.Writer.Surface.Level;
+                    DocumentContext document = renderer.Output.CurrentDocument.Parent.Document;
+                    OutlineLevel level = renderer.Output.CurrentDocument.Level;
                     double[] values = new double[level.Depth];
                     int index;
                     for (index = 0; index < level.Depth - 1; index++)
@@ -571,7 +571,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     }
                     values[index] = zIndex;
                     level = new OutlineLevel(values);
-                    renderer.Writer.Surface.Parent[level].Begin();
+                    renderer.Output.CurrentDocument.Parent[level].Begin();
                     OptionalContentGroup group = null;
                     FoElement layer = this.Properties.Document.FindLayer(zIndex);
                     if (layer != null)
@@ -590,7 +590,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         {
                             group = document.Properties.OptionalContent[levelName].Group;
                         }
-                        renderer.Writer.Surface.BeginGroup(group);
+                        renderer.Output.CurrentDocument.BeginOptionalContent(group);
                     }
                     FlowBox anchor = this.GetAnchorArea();
                     // Moves the origin from the current anchor to the anchor saved in CanFit. X
@@ -600,9 +600,9 @@ namespace Dalronia.Xml.FO.IndexRanges
                     // The group is ended before the level so that begin and end calls nest.
                     if (group != null)
                     {
-                        renderer.Writer.Surface.EndGroup(group);
+                        renderer.Output.CurrentDocument.EndOptionalContent(group);
                     }
-                    renderer.Writer.Surface.End();
+                    renderer.Output.CurrentDocument.End();
                 }
                 else
                 {

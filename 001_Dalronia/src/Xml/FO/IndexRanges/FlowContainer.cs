@@ -229,7 +229,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			double clearance = 0d;
 			
 			int displace = element[XslFoSchema.IntrusionDisplaceAttribute].Type;
-			int clear = Dalronia.Xml.FO.Attributes.SideAttribute.ResolveKind(element[XslFoSchema.Clear], writingMode, state.State.IsRightToLeft);
+			int clear = Dalronia.Xml.FO.Attributes.SideAttribute.ResolveKind(element[XslFoSchema.Clear], writingMode, state.State.IsOddPage);
 			
 			LineArea.SegmentList segments = LayoutHelper.ResolveBreakPosition(this, state, blockOffset, state.Leading, clear);
 			

@@ -173,7 +173,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
                     if (rid != null && collection != null)
                     {
-                        Info.IndexGroup info = context.State.Index[rid.Value];
+                        Info.IndexGroup info = context.State.PageInfo[rid.Value];
 
                         // A begin is stored under its id in the group for its index-key. If that
                         // id is already stored, the earlier begin was never closed, so this one
@@ -213,7 +213,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                             KeywordAttribute rid = target[XslFoSchema.IndexKeyAttribute] as KeywordAttribute;
                             if (rid != null)
                             {
-                                Info.IndexGroup info = context.State.Index[rid.Value];
+                                Info.IndexGroup info = context.State.PageInfo[rid.Value];
                                 // The begin is found here only if it was registered on this pass.
                                 // An end whose begin came later in the pass, or was rejected as a
                                 // duplicate id, raises this warning.

@@ -397,7 +397,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
         public void Process(AreaRenderer renderer, Point2D origin)
         {
             Point2D position = origin + (this.blockOffset - this.parent.Extent.Start) * this.parent.BlockProgression.StartVector;
-            renderer.DrawArea(this, position);
+            renderer.Render(this, position);
         }
 
         public void PaintBackground(BackgroundPainter painter, Point2D origin)

@@ -1491,7 +1491,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					8 :
 					global::Dalronia.Xml.FO.Attributes.ConditionalityParser.ResolveConditionalityCode(CurrentNode.Element[XslFoSchema.Clear],
 						CurrentNode.BlockProgression,
-						renderer.n1C78);
+						renderer.IsOddPage);
 			}
 		}
 
@@ -1503,7 +1503,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					8 :
 					global::Dalronia.Xml.FO.Attributes.SideAttribute.ResolveKind(CurrentNode.Element[XslFoSchema.FloatAttribute],
 						CurrentNode.BlockProgression,
-						renderer.n1C78);
+						renderer.IsOddPage);
 			}
 		}
 

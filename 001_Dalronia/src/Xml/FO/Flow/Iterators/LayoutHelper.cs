@@ -303,10 +303,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				do
 				{
 					ImageMarker marker = element[XslFoSchema.IdAttribute] as ImageMarker;
-					if (marker != null && context.State.Index[marker.ToString(), 2] == null)
+					if (marker != null && context.State.PageInfo[marker.ToString(), 2] == null)
 					{
-						context.State.Index[marker.ToString(), 2] = ((AlignmentContext)context.State.CurrentArea).Element;
-						context.State.Index[marker.ToString(), 1] = context.State.CurrentArea.PageNumber;
+						context.State.PageInfo[marker.ToString(), 2] = ((AlignmentContext)context.State.CurrentPage).Element;
+						context.State.PageInfo[marker.ToString(), 1] = context.State.PageNumber;
 					}
 
 					element = element.Parent as FoElement;
@@ -327,7 +327,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					// the area starts and closes when the area completes.
 					if (key != null && !element.Name.Name.Equals("index-range-begin") && !element.Name.Name.Equals("index-range-end"))
 					{
-						Info.IndexGroup group = context.State.Index[key.Value];
+						Info.IndexGroup group = context.State.PageInfo[key.Value];
 						if (area.CanBreak && !group.byElement.Contains(element))
 							group.byElement.Add(element, new Info.Index(context, element));
 						if (area.CanStretch && group.byElement.Contains(element))

@@ -392,7 +392,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			/// </summary>
 			public Index(LayoutState state, FoElement element) {
 				Level = state.State.MappedOffset;
-				Element = ((AlignmentContext)state.State.CurrentArea).Element;
+				Element = ((AlignmentContext)state.State.CurrentPage).Element;
 				Id = state.State.PageInfo.NextId();
 				if (element != null) {
 					KeywordAttribute attribute = element[XslFoSchema.IndexClassAttribute] as KeywordAttribute;

@@ -237,7 +237,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             LayoutHelper.ApplyPositionOffset(ref origin, element, this);
             // Shifts the drawing origin by the recorded offset along the parent's end vector when
             // the parent is vertical, and along its start vector otherwise.
-            renderer.Draw(this, origin + this.offset * (this.parent.IsPositioned ? this.parent.BlockProgression.EndVector : this.parent.BlockProgression.StartVector));
+            renderer.Render(this, origin + this.offset * (this.parent.IsPositioned ? this.parent.BlockProgression.EndVector : this.parent.BlockProgression.StartVector));
         }
 
         void IArea.PaintBackground(BackgroundPainter painter, Point2D position) {

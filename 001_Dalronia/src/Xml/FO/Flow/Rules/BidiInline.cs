@@ -178,8 +178,8 @@ namespace Dalronia.Xml.FO.Flow.Rules
             var layerLevel = tracker.LayerLevel;
             if (!Double.IsNaN(layerLevel))
             {
-                var doc = renderer.Target.Page.Parent.Document;
-                var outline = renderer.Target.Page.Level;
+                var doc = renderer.Output.CurrentDocument.Parent.Document;
+                var outline = renderer.Output.CurrentDocument.Level;
                 // The copied level keeps every entry from the page level except the last, which is
                 // replaced by this area's layer level; the new level has the same depth.
                 Double[] widths = new Double[outline.Depth];
@@ -191,7 +191,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 widths[ik] = layerLevel;
                 outline = new OutlineLevel(widths);
                 
-                renderer.Target.Page.Parent[outline].Begin();
+                renderer.Output.CurrentDocument.Parent[outline].Begin();
                 #region Layers
                 OptionalContentGroup group = null;
                 var layer = Properties.Owner.FindLayer(layerLevel);
@@ -212,24 +212,24 @@ namespace Dalronia.Xml.FO.Flow.Rules
                     {
                         group = doc.Catalog.Groups[layerName].Group;
                     }
-                    renderer.Target.Page.BeginGroup(group);
+                    renderer.Output.CurrentDocument.BeginOptionalContent(group);
                 }
                 #endregion
                 // The children are drawn at the inline position measured from the parent's outer
                 // start along the parent's start vector, then moved back along this area's own end
                 // vector by shift plus font size, so the baseline lands where ArrangeInline placed
                 // it.
-                renderer.DrawChildren(this, origin + (position - parent.FlowRange.Start) * parent.BlockProgression.StartVector - (_positionSpaces.Shift + _positionSpaces.FontSize) * writingMode.EndVector);
+                renderer.Render(this, origin + (position - parent.FlowRange.Start) * parent.BlockProgression.StartVector - (_positionSpaces.Shift + _positionSpaces.FontSize) * writingMode.EndVector);
                 if (group != null)
-                    renderer.Target.Page.EndGroup(group);
+                    renderer.Output.CurrentDocument.EndOptionalContent(group);
                 // This End closes the Begin on the derived level. It must run after EndGroup so
                 // that the group nests inside the level.
-                renderer.Target.Page.End();
+                renderer.Output.CurrentDocument.End();
                 
             }
             else
             {
-                renderer.DrawChildren(this, origin + (position - parent.FlowRange.Start) * parent.BlockProgression.StartVector - (_positionSpaces.Shift + _positionSpaces.FontSize) * writingMode.EndVector);
+                renderer.Render(this, origin + (position - parent.FlowRange.Start) * parent.BlockProgression.StartVector - (_positionSpaces.Shift + _positionSpaces.FontSize) * writingMode.EndVector);
             }
         }
 

@@ -213,7 +213,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                 + (offsets.FinalArea.CrossStart - this.parent.FlowRange.CrossStart) * this.parent.BlockProgression.EndVector
                 + (borders.BeforeEdge.Space.Minimum) * Orientation.Rotate(writingMode, this.rotation).EndVector;
             translation.Position = position + translation * this.writingMode;
-            renderer.Draw(this, position);
+            renderer.Render(this, position);
         }
 
         protected override FormatResult Begin2(LayoutState state) {

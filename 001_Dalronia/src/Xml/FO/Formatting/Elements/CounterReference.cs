@@ -29,7 +29,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 			{
                 // Slot 3 of the reference table holds this text. Until it is filled, an empty
                 // string is shown.
-                string trpg = layout.State.References[ident.ToString(), 3] as string;
+                string trpg = layout.State.PageInfo[ident.ToString(), 3] as string;
 				// Content is appended, not replaced, so each visit adds another text node.
 				contents.Add(layout.State.Factory.CreateTextNode(this, trpg == null ? "" : trpg, null));
 

@@ -102,12 +102,12 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 
                 // Slot 1 of the reference table holds the resolved page text. It is null until the
                 // target has been laid out, and then the citation returns false.
-                type = layout.State.References[l, 1] as string;
+                type = layout.State.PageInfo[l, 1] as string;
 
                 // If the registry has no such object in a page sequence, the sequence recorded in
                 // slot 2 of the reference table is used instead.
                 if(block == null)
-                    block = layout.State.References[l, 2] as FoElement;
+                    block = layout.State.PageInfo[l, 2] as FoElement;
 			}
 			return BuildContents(block, type, layout.State.Factory);
 		}

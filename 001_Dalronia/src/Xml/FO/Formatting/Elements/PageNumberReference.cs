@@ -77,7 +77,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 		{
 			// The sequence and number come from the page being laid out, so the same element gives
 			// different text on each page.
-			return BuildContents(layout.State.CurrentPage.PageSequence.Element, layout.State.PageNumberText, layout.State.Factory);
+			return BuildContents(((AlignmentContext)layout.State.CurrentPage).Element, layout.State.PageNumberString, layout.State.Factory);
 		}
 
         public new static IElementFactory Factory

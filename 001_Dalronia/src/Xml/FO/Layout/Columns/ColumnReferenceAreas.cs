@@ -438,7 +438,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		/// </summary>
 		AreaBase AreaBase.Split(AlignmentContext lastArea, AlignmentContext nextArea, int level)
 		{
-			MarkerState.ContentMarkerState markers = properties.Context.Markers as MarkerState.ContentMarkerState;
+			MarkerState.ContentMarkerState markers = properties.Context.CurrentFlow as MarkerState.ContentMarkerState;
 			if(nextArea != null)
 			{
 				int start = children.IndexOf(lastArea)+1;
@@ -915,7 +915,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		/// </summary>
 		AreaBase AreaBase.Split(AlignmentContext lastArea, AlignmentContext nextArea, int level)
 		{
-			MarkerState.ContentMarkerState markers = properties.Context.Markers as MarkerState.ContentMarkerState;
+			MarkerState.ContentMarkerState markers = properties.Context.CurrentFlow as MarkerState.ContentMarkerState;
 			if(nextArea != null)
 			{
 				int start = children.IndexOf(lastArea)+1;

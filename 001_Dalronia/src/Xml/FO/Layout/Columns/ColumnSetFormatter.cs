@@ -478,8 +478,8 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 								position.Sequence.IsCompleted = rest.IsCompleted;
 								
-								if( properties.Context.Markers is ContentMarkerState )
-									(properties.Context.Markers as ContentMarkerState).state = (parent.Parent as BalancedColumnArea).PendingSplit.SplitKind;
+								if( properties.Context.CurrentFlow is ContentMarkerState )
+									(properties.Context.CurrentFlow as ContentMarkerState).state = (parent.Parent as BalancedColumnArea).PendingSplit.SplitKind;
 							}
 
 							areaSplit.Container.ColumnSet.AfterEdge = width - areaSplit.Container.ColumnSet.BeforeEdge;

@@ -50,18 +50,18 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			regionSet = new NamedRegionSet (this, regionExtent, renderer);
 			children = new ArrayList ();
 			children.Add (regionSet);
-			index = renderer.n013A;
+			index = renderer.AbsolutePageNumber;
 			pageLayout = layoutMaster;
-			name = renderer.n222C;
-			graphicsState = renderer.n2107.n0F3A.n009B (pageExtent.GetBoundsAt (new Point2D (0, 0)));
-			pageBounds = renderer.n2107.n0F3A.n0078;
-			ownerPage = renderer.n2107.n0F3A.n05C0.Parent;
-			layout = renderer.n2107.n0F3A.n05A4;
+			name = renderer.PageNumberString;
+			graphicsState = renderer.renderer.Output.BeginPage (pageExtent.GetBoundsAt (new Point2D (0, 0)));
+			pageBounds = renderer.renderer.Output.Bounds;
+			ownerPage = renderer.renderer.Output.CurrentDocument.Parent;
+			layout = renderer.renderer.Output.Context;
 			// The page-to-output transform maps the page extent at the origin onto the target page
 			// bounds; it is multiplied into the matrix taken from the renderer.
 			layout.Multiply (AffineMatrix.FromRectangles (pageExtent.GetBoundsAt (new Point2D (0, 0)), pageBounds));
-			style = renderer.n2107.n0F3A.n05A5;
-			visibility = renderer.n2107.n0F3A.n05A6;
+			style = renderer.renderer.Output.PageStyle;
+			visibility = renderer.renderer.Output.Canvas;
 			// The origin is the negated start and cross-start of the extent, so a page whose
 			// extent starts at (10, 20) has origin (-10, -20).
 			origin = new Offset (-extent.Start, -extent.CrossStart);
@@ -367,23 +367,23 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		public void Process (AreaRenderer renderer, Point2D offset)
 		{
-			if (renderer.n0F3A.n05C0 != null)
+			if (renderer.Output.CurrentDocument != null)
 			{
-				renderer.n0F3A.n0EF0 = this;
+				renderer.Output.Layout = this;
 
-				renderer.n0F3A.n0099.n05BF (this);
+				renderer.Output.CurrentPage.PushState (this);
 
 				PageVisit visit = new PageVisit (
-					renderer.n0F3A.n05C0.Parent,
-					renderer.n0F3A.n05C0.n014C.n0112,
-					renderer.n0F3A.n05C0.n00F3,
-					renderer.n0F3A.n0099.n0EAB);
+					renderer.Output.CurrentDocument.Parent,
+					renderer.Output.CurrentDocument.State.Transform,
+					renderer.Output.CurrentDocument.Level,
+					renderer.Output.CurrentPage.StateSnapshot);
 				// The visit is built before the page's content is drawn, so it captures the state
 				// as it was on entry to this page.
-				renderer.n1C0C (this, offset);
+				renderer.Render(this, offset);
 
 				visits.Add (visit);
-				PageBase page = renderer.n0F3A.n05C0.Parent as PageBase;
+				PageBase page = renderer.Output.CurrentDocument.Parent as PageBase;
 				if (page != null)
 				{
 					// Only the first page drawn onto a given target records its visit and name
@@ -395,35 +395,35 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					}
 				}
 
-				renderer.n0F3A.n0099.n05C1 (this);
+				renderer.Output.CurrentPage.PopState (this);
 			}
 
 			// This restores the saved graphics state here but never saves one, so the caller must
 			// already have saved the state that graphicsState refers to.
-			renderer.n0F3A.n00A6 (graphicsState);
+			renderer.Output.EndPage (graphicsState);
 		}
 
 		public void RenderPage (AreaRenderer renderer, Point2D offset)
 		{
 			// The saved graphics state is applied before any drawing and restored at the end, so
 			// this page's transform does not leak to the next page.
-			renderer.n0F3A.n00A4 (graphicsState);
+			renderer.Output.ResumePage (graphicsState);
 
-			if (renderer.n0F3A.n05C0 != null)
+			if (renderer.Output.CurrentDocument != null)
 			{
-				renderer.n0F3A.n0EF0 = this;
+				renderer.Output.Layout = this;
 
-				renderer.n0F3A.n0099.n05BF (this);
+				renderer.Output.CurrentPage.PushState (this);
 
 				PageVisit visit = new PageVisit (
-					renderer.n0F3A.n05C0.Parent,
-					renderer.n0F3A.n05C0.n014C.n0112,
-					renderer.n0F3A.n05C0.n00F3,
-					renderer.n0F3A.n0099.n0EAB);
-				renderer.n1C0C (this, offset);
+					renderer.Output.CurrentDocument.Parent,
+					renderer.Output.CurrentDocument.State.Transform,
+					renderer.Output.CurrentDocument.Level,
+					renderer.Output.CurrentPage.StateSnapshot);
+				renderer.Render(this, offset);
 
 				visits.Add (visit);
-				PageBase page = renderer.n0F3A.n05C0.Parent as PageBase;
+				PageBase page = renderer.Output.CurrentDocument.Parent as PageBase;
 				if (page != null)
 				{
 					if (page.n0661 == null)
@@ -433,10 +433,10 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					}
 				}
 
-				renderer.n0F3A.n0099.n05C1 (this);
+				renderer.Output.CurrentPage.PopState (this);
 			}
 
-			renderer.n0F3A.n00A6 (graphicsState);
+			renderer.Output.EndPage (graphicsState);
 		}
 
 		void AlignmentContext.PaintBackground (BackgroundPainter painter, Point2D offset)
@@ -580,9 +580,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 				// This page is stored on the context before rendering, so the render step can
 				// reach the page being drawn.
-				properties.Context.n223F = this;
+				properties.Context.currentPage = this;
 
-				RenderPage (properties.Context.n2107, new Point2D (0, 0));
+				RenderPage (properties.Context.renderer, new Point2D (0, 0));
 
 				return true;
 			}
@@ -791,7 +791,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		void AlignmentContext.Process (AreaRenderer renderer, Point2D offset)
 		{
-			renderer.n1C0C (this, offset);
+			renderer.Render(this, offset);
 		}
 
 		void AlignmentContext.PaintBackground (BackgroundPainter painter, Point2D offset)
@@ -1169,7 +1169,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 		void AlignmentContext.Process (AreaRenderer renderer, Point2D offset)
 		{
-			renderer.n1C0C (this, offset);
+			renderer.Render(this, offset);
 		}
 
 		void AlignmentContext.PaintBackground (BackgroundPainter painter, Point2D offset)

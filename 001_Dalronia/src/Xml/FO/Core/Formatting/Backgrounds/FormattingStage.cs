@@ -59,7 +59,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			// A leaf context with no children ends the walk here.
 			if(context.Children != null)
 				foreach(AlignmentContext child in context.Children)
-					child.Process(RootStage, origin);
+					child.Process(rootStage, origin);
 		}
 		public virtual void ProcessNode(AlignmentContext context, Point2D origin)
 		{
