@@ -33,7 +33,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         protected override ExpandableSpan BuildBox(ExpandableSpan span, ExpandableSpan available)
         {
-            span = new ExpandableSpan(span, available, borderSpecs.Start, borderSpecs.End);
+            span = new ExpandableSpan(span, available, borders.Start, borders.End);
             // Each edge loses its border width plus its spacing length, so a border of 2 and a
             // spacing of 3 move Start by 5.
             span.Start -= offsets.Border.Start.Width + offsets.Spacing.Start.Length;
@@ -44,7 +44,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         protected override FlowContainer Clone()
         {
             // Only IsFixedWidth, Stretch and Owner carry over to the copy.
-            InlineArea wi = new AdjustableArea(tableElement, TableBox.Context, parentArea);
+            InlineArea wi = new AdjustableArea(element, TableBox.Context, parent);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -53,7 +53,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override InlineArea CloneWithParent(Area parent)
         {
-            AdjustableArea wi = new AdjustableArea(parent, tableElement, TableBox.Context);
+            AdjustableArea wi = new AdjustableArea(parent, element, TableBox.Context);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -78,7 +78,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         protected override FlowContainer Clone()
         {
-            InlineArea wi = new StartSpaceArea(tableElement, TableBox.Context, parentArea);
+            InlineArea wi = new StartSpaceArea(element, TableBox.Context, parent);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -87,7 +87,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override InlineArea CloneWithParent(Area parent)
         {
-            AdjustableArea wi = new StartSpaceArea(parent, tableElement, TableBox.Context);
+            AdjustableArea wi = new StartSpaceArea(parent, element, TableBox.Context);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -122,7 +122,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 // Half of the following border comes off the end only while i is below RowCount,
                 // so BorderWidths[i + 1] is read only in that range; a width of 6 trims 3.
                 box.CrossEnd -= i < builder.RowCount ? builder.Grid.BorderWidths[i + 1] / 2 : 0;
-                painter.PaintBackground(center, box, tableElement);
+                painter.PaintBackground(center, box, element);
             }
             else
                 base.PaintBackground(painter, origin);
@@ -151,7 +151,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         protected override FlowContainer Clone()
         {
-            InlineArea wi = new EndSpaceArea(tableElement, TableBox.Context, parentArea);
+            InlineArea wi = new EndSpaceArea(element, TableBox.Context, parent);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -160,7 +160,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override InlineArea CloneWithParent(Area parent)
         {
-            AdjustableArea wi = new EndSpaceArea(parent, tableElement, TableBox.Context);
+            AdjustableArea wi = new EndSpaceArea(parent, element, TableBox.Context);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -185,7 +185,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 box.CrossStart -= resolver.Grid.BorderWidths[0] / 2;
             }
             box.CrossEnd -= i < resolver.RowCount ? resolver.Grid.BorderWidths[i + 1] / 2 : 0;
-            painter.PaintBackground(center, box, tableElement);
+            painter.PaintBackground(center, box, element);
         }
     }
 }

@@ -138,7 +138,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// neighbours already wrote.
             /// </summary>
             protected override void Resolve() {
-                this.gridBox = BoxSpacing.Create(TableArea, true, 0, 3);
+                this.gridBox = BoxSpacing.Create(table, true, 0, 3);
 
                 // An empty table returns before a BorderGrid is built, so grid keeps whatever it
                 // held before.
@@ -249,7 +249,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// passes.
             /// </summary>
             public override void OnSplitRows(int rowIndex) {
-                BoxSpacing layout = BoxSpacing.Create(TableArea, true, 0, 3);
+                BoxSpacing layout = BoxSpacing.Create(table, true, 0, 3);
                 TableLayout.TableGrid.GridRow source = this.gridRows[rowIndex];
                 BorderSpecification beforeBorder = BorderSpecification.IsEmpty(source.BoxSpan.After) ? layout.After : source.BoxSpan.After.Clone();
 
@@ -278,7 +278,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// page, optionally under the repeated header row.
             /// </summary>
             public override void OnSplit(int rowIndex) {
-                BoxSpacing layout = BoxSpacing.Create(TableArea, true, 0, 3);
+                BoxSpacing layout = BoxSpacing.Create(table, true, 0, 3);
                 TableLayout.TableGrid.GridRow _rowSource = this.gridRows[rowIndex];
                 TableLayout.TableGrid.GridRow _nextRow = rowIndex + 1 < this.RowCount ? this.gridRows[rowIndex + 1] : null;
 
@@ -394,7 +394,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// Maximum phase. NaN is returned as it is, and values within 0.01 of zero become 0.
             /// </summary>
             protected override double GetColumnWidth(FormatState state, TableLayout.LayoutPhase phase) {
-                double _height = TableArea.CellStyle.Height;
+                double _height = table.CellStyle.Height;
 
                 if (!double.IsNaN(_height) && _height > state.Leading.MainExtent && phase != TableLayout.LayoutPhase.Maximum)
                     _height = state.Leading.MainExtent;

@@ -907,8 +907,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			double score = 0;
 
-			double depth = -parentArea.Properties.ResolveTextDepth(font.Metrics.Descender() * parentArea.Scale) + baselineOffset;
-			double altitude = parentArea.Properties.ResolveTextAltitude(font.Metrics.Ascender() * parentArea.Scale) - baselineOffset;
+			double depth = -parentArea.Properties.ResolveTextDepth(font.Metrics.Descender() * parentArea.FontSize) + baselineOffset;
+			double altitude = parentArea.Properties.ResolveTextAltitude(font.Metrics.Ascender() * parentArea.FontSize) - baselineOffset;
 
 			double before = altitude;
 			double after = depth;
@@ -1212,9 +1212,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					if(underlines.Count > 0 && parentArea.Font != null) {
 						ColorAttribute color = parentArea.Element[XslFoSchema.Color] as ColorAttribute;
 						if(color != null) {
-							renderer.Output.Canvas.SetStrokeColor(color.Create(renderer.Output.Canvas.Parent.Document.Resources));
+							renderer.Output.CurrentDocument.SetStrokeColor(color.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 						}
-						double basePosition = parentArea.Font.Metrics.GetUnderlinePosition(context.IsVertical) * parentArea.Scale + baselineOffset;
+						double basePosition = parentArea.Font.Metrics.GetUnderlinePosition(context.IsVertical) * parentArea.FontSize + baselineOffset;
 						foreach(Span run in underlines) {
 							double position = basePosition;
 							if(run.Element != null) {
@@ -1224,75 +1224,75 @@ namespace Dalronia.Xml.FO.IndexRanges {
 									// stroke width is a twentieth of the font size, so a 12 pt
 									// font gives 0.6.
 									position = run.Element.Font2.Metrics.GetUnderlinePosition(context.IsVertical) * run.Element.ComputeFontSize(fontSize) + run.Length;
-									renderer.Output.Canvas.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
+									renderer.Output.CurrentDocument.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
 								}
 								else {
-									renderer.Output.Canvas.SetLineWidth((parentArea.Scale / 20D));
+									renderer.Output.CurrentDocument.SetLineWidth((parentArea.FontSize / 20D));
 								}
 								ColorAttribute runColor = run.Element[XslFoSchema.Color] as ColorAttribute;
 								if(runColor != null) {
-									renderer.Output.Canvas.SetStrokeColor(runColor.Create(renderer.Output.Canvas.Parent.Document.Resources));
+									renderer.Output.CurrentDocument.SetStrokeColor(runColor.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 								}
 							}
 							// Decoration lines are drawn relative to the box start, and their
 							// cross position is taken against EndVector.
 							Point2D start = origin + context.StartVector * (run.Start - boxLayout.Start) - context.EndVector * position;
 							Point2D end = start + context.StartVector * (run.End - run.Start);
-							renderer.Output.Canvas.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
+							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
 						}
 					}
 					IList overlines = decorations.GetOverlineRuns();
 					if(overlines.Count > 0 && parentArea.Font != null) {
 						ColorAttribute color = parentArea.Element[XslFoSchema.Color] as ColorAttribute;
 						if(color != null) {
-							renderer.Output.Canvas.SetStrokeColor(color.Create(renderer.Output.Canvas.Parent.Document.Resources));
+							renderer.Output.CurrentDocument.SetStrokeColor(color.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 						}
-						double basePosition = parentArea.Font.Metrics.GetOverlinePosition(context.IsVertical) * parentArea.Scale + baselineOffset;
+						double basePosition = parentArea.Font.Metrics.GetOverlinePosition(context.IsVertical) * parentArea.FontSize + baselineOffset;
 						foreach(Span run in overlines) {
 							double position = basePosition;
 							if(run.Element != null) {
 								if(run.Element.Font2 != null) {
 									position = run.Element.Font2.Metrics.GetOverlinePosition(context.IsVertical) * run.Element.ComputeFontSize(fontSize) + run.Length;
-									renderer.Output.Canvas.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
+									renderer.Output.CurrentDocument.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
 								}
 								else {
-									renderer.Output.Canvas.SetLineWidth((parentArea.Scale / 20D));
+									renderer.Output.CurrentDocument.SetLineWidth((parentArea.FontSize / 20D));
 								}
 								ColorAttribute runColor = run.Element[XslFoSchema.Color] as ColorAttribute;
 								if(runColor != null) {
-									renderer.Output.Canvas.SetStrokeColor(runColor.Create(renderer.Output.Canvas.Parent.Document.Resources));
+									renderer.Output.CurrentDocument.SetStrokeColor(runColor.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 								}
 							}
 							Point2D start = origin + context.StartVector * (run.Start - boxLayout.Start) - context.EndVector * position;
 							Point2D end = start + context.StartVector * (run.End - run.Start);
-							renderer.Output.Canvas.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
+							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
 						}
 					}
 					IList strikes = decorations.GetStrikeRuns();
 					if(strikes.Count > 0 && parentArea.Font != null) {
 						ColorAttribute color = parentArea.Element[XslFoSchema.Color] as ColorAttribute;
 						if(color != null) {
-							renderer.Output.Canvas.SetStrokeColor(color.Create(renderer.Output.Canvas.Parent.Document.Resources));
+							renderer.Output.CurrentDocument.SetStrokeColor(color.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 						}
-						double basePosition = parentArea.Font.Metrics.GetStrikeoutPosition(context.IsVertical) * parentArea.Scale + baselineOffset;
+						double basePosition = parentArea.Font.Metrics.GetStrikeoutPosition(context.IsVertical) * parentArea.FontSize + baselineOffset;
 						foreach(Span run in strikes) {
 							double position = basePosition;
 							if(run.Element != null) {
 								if(run.Element.Font2 != null) {
 									position = run.Element.Font2.Metrics.GetStrikeoutPosition(context.IsVertical) * run.Element.ComputeFontSize(fontSize) + run.Length;
-									renderer.Output.Canvas.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
+									renderer.Output.CurrentDocument.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
 								}
 								else {
-									renderer.Output.Canvas.SetLineWidth((parentArea.Scale / 20D));
+									renderer.Output.CurrentDocument.SetLineWidth((parentArea.FontSize / 20D));
 								}
 								ColorAttribute runColor = run.Element[XslFoSchema.Color] as ColorAttribute;
 								if(runColor != null) {
-									renderer.Output.Canvas.SetStrokeColor(runColor.Create(renderer.Output.Canvas.Parent.Document.Resources));
+									renderer.Output.CurrentDocument.SetStrokeColor(runColor.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 								}
 							}
 							Point2D start = origin + context.StartVector * (run.Start - boxLayout.Start) - context.EndVector * position;
 							Point2D end = start + context.StartVector * (run.End - run.Start);
-							renderer.Output.Canvas.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
+							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
 						}
 					}
 				}
@@ -1301,7 +1301,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 		public ICollection Children { get { return segments; } }
 
-		public virtual double FontSize { get { return parentArea.Scale; } }
+		public virtual double FontSize { get { return parentArea.FontSize; } }
 
 		public virtual IFont Font { get { return parentArea.Font; } }
 

@@ -34,8 +34,8 @@ namespace Dalronia.Xml.FO.IndexRanges
 		}
 		protected override void CreatePlacement()
 		{
-			BoxSpacing lengths = BoxSpacing.Create(this, tableElement, false);
-			offsets = Placement.Create(this, tableElement, lengths, SideSet.None);
+			BoxSpacing lengths = BoxSpacing.Create(this, element, false);
+			offsets = Placement.Create(this, element, lengths, SideSet.None);
 			FlowBox box = FlowBox.Create(ContainerBox, 0.0, 0.0, 0.0, 0.0);
 			offsets.Arrange(box, this);
 		}
@@ -214,7 +214,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		}
 		public Row CreateForParent(RowGroup parent)
 		{
-			Row row = new Row(parent, tableElement, TableBox.DocumentRenderer);
+			Row row = new Row(parent, element, TableBox.DocumentRenderer);
 			row.ColumnIndex = ColumnIndex;			
 			row.CanStretch = row.CanBreak = true;
 			return row;
@@ -287,7 +287,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			Row clone = MemberwiseClone() as Row;
 			clone.blockOffset = blockOffset;
 			clone.areaLayout = offsets.Clone();
-			clone.borderSpecs = borderSpecs.Clone();
+			clone.borders = borders.Clone();
 			clone.rowCollection = new ArrayList();
 			clone.splitStart = splitStart;
 			clone.splitEnd = splitEnd;

@@ -29,14 +29,14 @@ namespace Dalronia.Xml.FO.IndexRanges
             // Each added row grows the group's after edge by the row's final cross extent, so the
             // running height is the sum over rows. Init replaces the placement and discards this
             // total, so call it before adding rows.
-            placement.AfterEdge += row.Placement.FinalArea.CrossExtent;
+            offsets.AfterEdge += row.Placement.FinalArea.CrossExtent;
         }
 
         public void Init(double start, double end)
         {
             FlowBox box = FlowBox.Create(BlockProgression, 0.0, 0.0, start, end);
-            placement = Placement.CreateEmpty();
-            placement.Arrange(box, this);
+            offsets = Placement.CreateEmpty();
+            offsets.Arrange(box, this);
         }
 
         public override ISplittable Split(Area first, Area second, int index)

@@ -133,7 +133,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     var availableWidth = remainingWidth;
 
                     double[] minimumWidths, maximumWidths;
-                    TableColumnArea table = OwnerTable as TableColumnArea;
+                    TableColumnArea table = table as TableColumnArea;
                     TableColumnArea.SlotGroup slots = new TableColumnArea.SlotGroup(columnCount);
 
                     System.Collections.IDictionary spanTable = table.BuildSpanTable();
@@ -161,8 +161,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     // FullSpacing 2 adds 4 to both.
                     if (writingMode == 3) {
                         for (int column = 0; column < minimumWidths.Length; column++) {
-                            minimumWidths[column] += OwnerTable.FullSpacing * 2;
-                            maximumWidths[column] += OwnerTable.FullSpacing * 2;
+                            minimumWidths[column] += table.FullSpacing * 2;
+                            maximumWidths[column] += table.FullSpacing * 2;
                         }
                     }
 
@@ -683,9 +683,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// </summary>
             protected override void Resolve() {
                 gridBox = BoxSpacing.Create(
-                        OwnerTable,
+                        table,
                         true,
-                        (byte)OwnerTable.CellStyle.BorderCollapse);
+                        (byte)table.CellStyle.BorderCollapse);
                 // Returns before OnResolved, so no border is doubled for a table without row
                 // groups.
                 if (rowGroups.Count == 0) {

@@ -151,14 +151,14 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 					copy.SetParent(initialPropertySet);
 					nodes.Add(copy);
 				}
-				format = initialPropertySet.Measure(null, state.State.Config.Font.FontSize);
+				format = initialPropertySet.Measure(null, state.State.Config.Fonts.FontSize);
 				format.Element = initialPropertySet;
 			} else {
-				format = parent.Element.Measure(null, state.State.Config.Font.FontSize);
+				format = parent.Element.Measure(null, state.State.Config.Fonts.FontSize);
 				format.Element = parent.Element;
 			}
 
-			Breaker = new TextShaper(nodes, format, state.Resources, state.Leading.WritingMode, new BidiRunResolver.RunFactory(CloneFlowNode), state.State.Config.Font.FontSize);
+			Breaker = new TextShaper(nodes, format, state.Resources, state.Leading.WritingMode, new BidiRunResolver.RunFactory(CloneFlowNode), state.State.Config.Fonts.FontSize);
 			// With nothing to lay out, the iterator is placed at the end and EndIndex is one past
 			// the parent's cursor, so the parent skips just this child.
 			if (Breaker.Count == 0 || Breaker.Elements.Count == 0) {
@@ -336,7 +336,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			// After the first line, the paragraph is shaped again from the original nodes in the
 			// parent's own format, so that lines after the first lose the first-line styling.
 			if (hasInitialPropertySet && StopCount > 0) {
-				Breaker = new TextShaper(originalNodes, Parent.Element.Measure(null, state.State.Config.Font.FontSize), state.Resources, state.Leading.WritingMode, new BidiRunResolver.RunFactory(CloneFlowNode), state.State.Config.Font.FontSize);
+				Breaker = new TextShaper(originalNodes, Parent.Element.Measure(null, state.State.Config.Fonts.FontSize), state.Resources, state.Leading.WritingMode, new BidiRunResolver.RunFactory(CloneFlowNode), state.State.Config.Fonts.FontSize);
 				if (Breaker.Count == 0) {
 					Position3 = Breaker.Elements.Count;
 					return;

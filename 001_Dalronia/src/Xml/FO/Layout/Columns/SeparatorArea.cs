@@ -47,7 +47,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			    styleContext.Settings.Warnings.Add (new Warning ("Too large separator region.", "FO", ErrorLocation.Create (cursor.Element)));
 				
 				children.Clear ();
-				areaExtent.Start = -areaExtent.End;
+				offsets.Start = -offsets.End;
 			}
 			else
 			{
@@ -78,7 +78,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				}
 
 				// For example, mostRightX 120 and End 200 give Start -80.
-				areaExtent.Start = mostRightX - areaExtent.End;
+				offsets.Start = mostRightX - offsets.End;
 			}
 			return result;
 		}
@@ -90,12 +90,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				// Footnote separators move forward along the content direction by the end-indent
 				// difference, and before-float separators move back by the start-indent
 				// difference.
-				offset = offset + (formattingContext.ContentDirection * (areaExtent.Indents.End - parent.ContentIndents.End));
+				offset = offset + (formattingContext.ContentDirection * (offsets.Indents.End - parent.ContentIndents.End));
 			}
 			
 			if (parent is BeforeFloatArea)
 			{
-				offset = offset - (formattingContext.ContentDirection * (areaExtent.Indents.Start - parent.ContentIndents.Start));
+				offset = offset - (formattingContext.ContentDirection * (offsets.Indents.Start - parent.ContentIndents.Start));
 			}
 
 			base.Process (renderer, offset);

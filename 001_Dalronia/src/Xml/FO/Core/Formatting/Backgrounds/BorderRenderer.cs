@@ -1813,14 +1813,14 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 				rest = length - count * (gap + dash);
 				gap += (rest / count);
 				offset += dash / 2.0;
-				Canvas.CurrentDocument.SetLineColor(color);
+				Canvas.CurrentDocument.SetStrokeColor(color);
 				switch (current)
 				{
 					case BorderSide.Left:
 						// The corner pieces are filled first as quads that each reach half a dash
 						// into the side. After that, the dashed centre line runs between them
 						// using the same colour.
-						Canvas.CurrentDocument.MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo(outer.Left, (inner.Top + outer.Top - dash) * 0.5).LineTo(inner.Left, (inner.Top + outer.Top - dash) * 0.5).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo(outer.Left, (inner.Bottom + outer.Bottom + dash) * 0.5).LineTo(inner.Left, (inner.Bottom + outer.Bottom + dash) * 0.5).ClosePath().Paint(PageFlags.Right).SetDash(new double[]
+						Canvas.CurrentDocument.MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo(outer.Left, (inner.Top + outer.Top - dash) * 0.5).LineTo(inner.Left, (inner.Top + outer.Top - dash) * 0.5).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo(outer.Left, (inner.Bottom + outer.Bottom + dash) * 0.5).LineTo(inner.Left, (inner.Bottom + outer.Bottom + dash) * 0.5).ClosePath().PaintPath(PageFlags.Right).SetDashPattern(new double[]
 						{
 							dash,
 							gap,
@@ -1828,7 +1828,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						}).SetLineWidth(width).MoveTo((inner.Left + outer.Left) * 0.5, (inner.Top + outer.Top - dash) * 0.5).LineTo((inner.Left + outer.Left) * 0.5, (inner.Bottom + outer.Bottom + dash) * 0.5);
 						break;
 					case BorderSide.Right:
-						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo(outer.Right, (inner.Top + outer.Top - dash) * 0.5).LineTo(inner.Right, (inner.Top + outer.Top - dash) * 0.5).ClosePath().MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo(outer.Right, (inner.Bottom + outer.Bottom + dash) * 0.5).LineTo(inner.Right, (inner.Bottom + outer.Bottom + dash) * 0.5).ClosePath().Paint(PageFlags.Right).SetDash(new double[]
+						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo(outer.Right, (inner.Top + outer.Top - dash) * 0.5).LineTo(inner.Right, (inner.Top + outer.Top - dash) * 0.5).ClosePath().MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo(outer.Right, (inner.Bottom + outer.Bottom + dash) * 0.5).LineTo(inner.Right, (inner.Bottom + outer.Bottom + dash) * 0.5).ClosePath().PaintPath(PageFlags.Right).SetDashPattern(new double[]
 						{
 							dash,
 							gap,
@@ -1836,7 +1836,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						}).SetLineWidth(width).MoveTo((inner.Right + outer.Right) * 0.5, (inner.Top + outer.Top - dash) * 0.5).LineTo((inner.Right + outer.Right) * 0.5, (inner.Bottom + outer.Bottom + dash) * 0.5);
 						break;
 					case BorderSide.Top:
-						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo((inner.Right + outer.Right - dash) * 0.5, outer.Top).LineTo((inner.Right + outer.Right - dash) * 0.5, inner.Top).ClosePath().MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo((inner.Left + outer.Left + dash) * 0.5, outer.Top).LineTo((inner.Left + outer.Left + dash) * 0.5, inner.Top).ClosePath().Paint(PageFlags.Right).SetDash(new double[]
+						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo((inner.Right + outer.Right - dash) * 0.5, outer.Top).LineTo((inner.Right + outer.Right - dash) * 0.5, inner.Top).ClosePath().MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo((inner.Left + outer.Left + dash) * 0.5, outer.Top).LineTo((inner.Left + outer.Left + dash) * 0.5, inner.Top).ClosePath().PaintPath(PageFlags.Right).SetDashPattern(new double[]
 						{
 							dash,
 							gap,
@@ -1844,7 +1844,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						}).SetLineWidth(width).MoveTo((inner.Left + outer.Left + dash) * 0.5, (inner.Top + outer.Top) * 0.5).LineTo((inner.Right + outer.Right - dash) * 0.5, (inner.Top + outer.Top) * 0.5);
 						break;
 					default:
-						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo((inner.Right + outer.Right - dash) * 0.5, outer.Bottom).LineTo((inner.Right + outer.Right - dash) * 0.5, inner.Bottom).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo((inner.Left + outer.Left + dash) * 0.5, outer.Bottom).LineTo((inner.Left + outer.Left + dash) * 0.5, inner.Bottom).ClosePath().Paint(PageFlags.Right).SetDash(new double[]
+						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo((inner.Right + outer.Right - dash) * 0.5, outer.Bottom).LineTo((inner.Right + outer.Right - dash) * 0.5, inner.Bottom).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo((inner.Left + outer.Left + dash) * 0.5, outer.Bottom).LineTo((inner.Left + outer.Left + dash) * 0.5, inner.Bottom).ClosePath().PaintPath(PageFlags.Right).SetDashPattern(new double[]
 						{
 							dash,
 							gap,
@@ -1853,27 +1853,27 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						break;
 				}
 				// The dash pattern is cleared so that later strokes on the page come out solid.
-				Canvas.CurrentDocument.Paint(PageFlags.Left).SetDash(null);
+				Canvas.CurrentDocument.PaintPath(PageFlags.Left).SetDashPattern(null);
 			}
 			else
 			{
 				// A zero line width with the fill keeps the corner triangles from being enlarged
 				// by a stroke outline.
 				Canvas.CurrentDocument.SetLineWidth(0.0);
-				Canvas.CurrentDocument.SetLineColor(color);
+				Canvas.CurrentDocument.SetStrokeColor(color);
 				switch (current)
 				{
 					case BorderSide.Left:
-						Canvas.CurrentDocument.MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo(outer.Left, inner.Top).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo(outer.Left, inner.Bottom).ClosePath().Paint(PageFlags.Right);
+						Canvas.CurrentDocument.MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo(outer.Left, inner.Top).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo(outer.Left, inner.Bottom).ClosePath().PaintPath(PageFlags.Right);
 						break;
 					case BorderSide.Right:
-						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo(outer.Right, inner.Top).ClosePath().MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo(outer.Right, inner.Bottom).ClosePath().Paint(PageFlags.Right);
+						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo(outer.Right, inner.Top).ClosePath().MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo(outer.Right, inner.Bottom).ClosePath().PaintPath(PageFlags.Right);
 						break;
 					case BorderSide.Top:
-						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo(inner.Right, outer.Top).ClosePath().MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo(inner.Left, outer.Top).ClosePath().Paint(PageFlags.Right);
+						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo(inner.Right, outer.Top).ClosePath().MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo(inner.Left, outer.Top).ClosePath().PaintPath(PageFlags.Right);
 						break;
 					default:
-						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo(inner.Right, outer.Bottom).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo(inner.Left, outer.Bottom).ClosePath().Paint(PageFlags.Right);
+						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo(inner.Right, outer.Bottom).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo(inner.Left, outer.Bottom).ClosePath().PaintPath(PageFlags.Right);
 						break;
 				}
 			}
@@ -1915,7 +1915,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 					break;
 			}
 			// Any path still pending is painted before the dash and cap state is changed.
-			Canvas.CurrentDocument.Paint(PageFlags.Right);
+			Canvas.CurrentDocument.PaintPath(PageFlags.Right);
 			double dot = width;
 			double gap = width;
 			// A zero width means no visible border. Returning true still counts the side as drawn.
@@ -1937,22 +1937,22 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 				// The zero-length dash with round caps draws each dot as a circle of diameter
 				// width. The third entry shifts the pattern so the first dot sits half a dot in
 				// from the start.
-				Canvas.CurrentDocument.SetDash(new double[]
+				Canvas.CurrentDocument.SetDashPattern(new double[]
 				{
 					0.0,
 					gap + dot,
 					extra + dot / 2.0
 				});
 				Canvas.CurrentDocument.SetLineWidth(width);
-				Canvas.CurrentDocument.SetLineColor(color);
+				Canvas.CurrentDocument.SetStrokeColor(color);
 				LineCap savedCap = Canvas.CurrentDocument.GraphicsState.LineCap;
 				Canvas.CurrentDocument.SetLineCap(LineCap.Round);
 				Canvas.CurrentDocument.MoveTo(start);
 				// The stroke ends just past the last dot, so the pattern never starts a partial
 				// dot at the far end.
 				Canvas.CurrentDocument.LineTo(start + (extra + (gap + dot) * count + dot) * direction);
-				Canvas.CurrentDocument.Paint(PageFlags.Left);
-				Canvas.CurrentDocument.SetDash(savedDash);
+				Canvas.CurrentDocument.PaintPath(PageFlags.Left);
+				Canvas.CurrentDocument.SetDashPattern(savedDash);
 				Canvas.CurrentDocument.SetLineCap(savedCap);
 			}
 			return true;
@@ -1961,12 +1961,12 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 		public bool DrawGrooveBorder(Rectangle2 inner, Rectangle2 outer, IColor color, BorderSide side)
 		{
 			Canvas.CurrentDocument.SetFillColor(color);
-			Canvas.CurrentDocument.SetLineColor(color);
+			Canvas.CurrentDocument.SetStrokeColor(color);
 			// Groove fills the inner and outer thirds of the band and leaves the middle third
 			// unpainted.
 			FillSide(inner, InterpolateRect(inner, outer, 0.3333333333333333), side);
 			FillSide(InterpolateRect(inner, outer, 0.6666666666666666), outer, side);
-			Canvas.CurrentDocument.Paint(PageFlags.Right);
+			Canvas.CurrentDocument.PaintPath(PageFlags.Right);
 			return true;
 		}
 
@@ -1983,7 +1983,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 				case BorderSide.Top:
 					if (stroke)
 					{
-						Canvas.CurrentDocument.SetLineColor(leadingColor);
+						Canvas.CurrentDocument.SetStrokeColor(leadingColor);
 						return;
 					}
 					Canvas.CurrentDocument.SetFillColor(leadingColor);
@@ -1993,7 +1993,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 				default:
 					if (stroke)
 					{
-						Canvas.CurrentDocument.SetLineColor(trailingColor);
+						Canvas.CurrentDocument.SetStrokeColor(trailingColor);
 						return;
 					}
 					Canvas.CurrentDocument.SetFillColor(trailingColor);
@@ -2001,7 +2001,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			}
 			if (stroke)
 			{
-				Canvas.CurrentDocument.SetLineColor(trailingColor);
+				Canvas.CurrentDocument.SetStrokeColor(trailingColor);
 				return;
 			}
 			Canvas.CurrentDocument.SetFillColor(trailingColor);
@@ -2013,13 +2013,13 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			// the plain colour.
 			SetStrokeColor(color.Opposite, color.Complement, side, false);
 			FillSide(inner, InterpolateRect(inner, outer, 0.3333333333333333), side);
-			Canvas.CurrentDocument.Paint(PageFlags.Right);
+			Canvas.CurrentDocument.PaintPath(PageFlags.Right);
 			Canvas.CurrentDocument.SetFillColor(color);
 			FillSide(InterpolateRect(inner, outer, 0.3333333333333333), InterpolateRect(inner, outer, 0.6666666666666666), side);
-			Canvas.CurrentDocument.Paint(PageFlags.Right);
+			Canvas.CurrentDocument.PaintPath(PageFlags.Right);
 			SetStrokeColor(color.Complement, color.Opposite, side, false);
 			FillSide(InterpolateRect(inner, outer, 0.6666666666666666), outer, side);
-			Canvas.CurrentDocument.Paint(PageFlags.Right);
+			Canvas.CurrentDocument.PaintPath(PageFlags.Right);
 			return true;
 		}
 
@@ -2027,7 +2027,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 		{
 			SetStrokeColor(color.Complement, color.Opposite, side, false);
 			FillSide(inner, outer, side);
-			Canvas.CurrentDocument.Paint(PageFlags.Right);
+			Canvas.CurrentDocument.PaintPath(PageFlags.Right);
 			return true;
 		}
 
@@ -2035,7 +2035,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 		{
 			SetStrokeColor(color.Opposite, color.Complement, side, false);
 			FillSide(inner, outer, side);
-			Canvas.CurrentDocument.Paint(PageFlags.Right);
+			Canvas.CurrentDocument.PaintPath(PageFlags.Right);
 			return true;
 		}
 
@@ -2043,13 +2043,13 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 		{
 			SetStrokeColor(color.Complement, color.Opposite, side, false);
 			FillSide(inner, InterpolateRect(inner, outer, 0.3333333333333333), side);
-			Canvas.CurrentDocument.Paint(PageFlags.Right);
+			Canvas.CurrentDocument.PaintPath(PageFlags.Right);
 			Canvas.CurrentDocument.SetFillColor(color);
 			FillSide(InterpolateRect(inner, outer, 0.3333333333333333), InterpolateRect(inner, outer, 0.6666666666666666), side);
-			Canvas.CurrentDocument.Paint(PageFlags.Right);
+			Canvas.CurrentDocument.PaintPath(PageFlags.Right);
 			SetStrokeColor(color.Opposite, color.Complement, side, false);
 			FillSide(InterpolateRect(inner, outer, 0.6666666666666666), outer, side);
-			Canvas.CurrentDocument.Paint(PageFlags.Right);
+			Canvas.CurrentDocument.PaintPath(PageFlags.Right);
 			return true;
 		}
 
@@ -2057,7 +2057,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 		{
 			Canvas.CurrentDocument.SetFillColor(color);
 			FillSide(inner, outer, side);
-			Canvas.CurrentDocument.Paint(PageFlags.Right);
+			Canvas.CurrentDocument.PaintPath(PageFlags.Right);
 			return true;
 		}
 
@@ -2129,7 +2129,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			if (uniform)
 			{				
 				double width = outer.Start - inner.Start;
-				Canvas.CurrentDocument.SetLineWidth(width).SetLineColor(color).SetDash(new double[]
+				Canvas.CurrentDocument.SetLineWidth(width).SetStrokeColor(color).SetDashPattern(new double[]
 				{
 					GetOuterGap(width),
 					GetInnerGap(width),
@@ -2154,13 +2154,13 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 				double width = outer.Start - inner.Start;
 				// The two thin strokes, each one third of the width, sit at 1/6 and 5/6 of the
 				// band. Together they form the groove.
-				Canvas.CurrentDocument.SetLineWidth(width / 3.0).SetLineColor(color).Rectangle(InflateRect(inner.GetBoundsAt(origin), width / 6.0)).Rectangle(InflateRect(inner.GetBoundsAt(origin), width * 5.0 / 6.0)).Paint(PageFlags.Left);
+				Canvas.CurrentDocument.SetLineWidth(width / 3.0).SetStrokeColor(color).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width / 6.0)).Rectangle(InflateRect(inner.GetBoundsAt(origin), width * 5.0 / 6.0)).Paint(PageFlags.Left);
 			}
 			else
 			{
 				// This uses rectangles nested inside each other with center-flagged painting, so
 				// the alternate rings are filled.
-				Canvas.CurrentDocument.SetFillColor(color).SetLineWidth(0.0).Rectangle(outer.GetBoundsAt(origin)).Rectangle(InterpolateBounds(origin, inner, outer, 0.6666666666666666)).Rectangle(InterpolateBounds(origin, inner, outer, 0.3333333333333333)).Rectangle(inner.GetBoundsAt(origin)).Paint(PageFlags.Center);
+				Canvas.CurrentDocument.SetFillColor(color).SetLineWidth(0.0).AddRectangle(outer.GetBoundsAt(origin)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.6666666666666666)).Rectangle(InterpolateBounds(origin, inner, outer, 0.3333333333333333)).Rectangle(inner.GetBoundsAt(origin)).Paint(PageFlags.Center);
 			}
 			return true;
 		}
@@ -2170,13 +2170,13 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			if (uniform)
 			{
 				double width = outer.Start - inner.Start;
-				Canvas.CurrentDocument.SetLineWidth(width).SetLineColor(color).Rectangle(InflateRect(inner.GetBoundsAt(origin), width * 0.5)).Paint(PageFlags.Left);
+				Canvas.CurrentDocument.SetLineWidth(width).SetStrokeColor(color).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width * 0.5)).Paint(PageFlags.Left);
 			}
 			else
 			{
 				// The outer and inner rectangles are filled together, which leaves just the frame
 				// between them.
-				Canvas.CurrentDocument.SetFillColor(color).Rectangle(outer.GetBoundsAt(origin)).Rectangle(inner.GetBoundsAt(origin)).Paint(PageFlags.Center);
+				Canvas.CurrentDocument.SetFillColor(color).AddRectangle(outer.GetBoundsAt(origin)).AddRectangle(inner.GetBoundsAt(origin)).Paint(PageFlags.Center);
 			}
 			return true;
 		}
