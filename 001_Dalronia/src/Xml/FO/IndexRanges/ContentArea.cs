@@ -99,9 +99,9 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 span.Expand(this.rotatedArea.inlineDimension.Minimum - span.MainExtent);
             }
-            if (!minimal && span.MainExtent < this.rotatedArea.inlineDimension.Peak)
+            if (!minimal && span.MainExtent < this.rotatedArea.inlineDimension.Value)
             {
-                span.Expand(this.rotatedArea.inlineDimension.Peak - span.MainExtent);
+                span.Expand(this.rotatedArea.inlineDimension.Value - span.MainExtent);
             }
             if (!minimal && span.MainExtent < this.rotatedArea.inlineDimension.Maximum)
             {
@@ -128,12 +128,12 @@ namespace Dalronia.Xml.FO.IndexRanges
             // The area is laid out as an isolated float unless it is reversed with no fixed cross
             // size and is not end-anchored. That last case flows inline in the branch after this
             // block.
-            if (!this.isReversed || !double.IsNaN(this.rotatedArea.blockDimension.Peak) || this.endAnchored)
+            if (!this.isReversed || !double.IsNaN(this.rotatedArea.blockDimension.Value) || this.endAnchored)
             {
                 state.Floats.Add(state.Run, this, null);
                 // The weight is the final space plus the minimum of that space combined with the
                 // cross-end border space.
-                state.Floats.Last.BaseWeight = state.Final.Add + FuzzyNumber.Combine(state.Final.Value, this.borders.CrossEnd.Space, state.Final.IsConditional).Minimum;
+                state.Floats.Last.BaseWeight = state.Final.Add + FuzzyNumber.Combine(state.Final.Value, this.borders.AfterEdge.Space, state.Final.IsConditional).Minimum;
                 if (state.Floats.Stop)
                 {
                     // Returns before any inner layout runs when the float chain asks to stop.
@@ -150,13 +150,13 @@ namespace Dalronia.Xml.FO.IndexRanges
                 inner.Leading = inner.Leading.Clone();
                 // A resolved size caps the inner extent. NaN means auto, and then the cloned
                 // extent is kept.
-                if (!double.IsNaN(this.rotatedArea.blockDimension.Peak))
+                if (!double.IsNaN(this.rotatedArea.blockDimension.Value))
                 {
-                    inner.Leading.CrossEnd = this.rotatedArea.blockDimension.Peak - inner.Leading.CrossStart;
+                    inner.Leading.CrossEnd = this.rotatedArea.blockDimension.Value - inner.Leading.CrossStart;
                 }
-                if (!double.IsNaN(this.rotatedArea.inlineDimension.Peak))
+                if (!double.IsNaN(this.rotatedArea.inlineDimension.Value))
                 {
-                    inner.Leading.End = this.rotatedArea.inlineDimension.Peak - inner.Leading.Start;
+                    inner.Leading.End = this.rotatedArea.inlineDimension.Value - inner.Leading.Start;
                 }
                 this.rotatedArea.Format(inner, cursor);
                 // Both paint passes run here, start and then end, because this isolated layout
@@ -168,21 +168,21 @@ namespace Dalronia.Xml.FO.IndexRanges
                 state.Leading = this.offsets.FinalArea.Clone();
                 // With auto size (NaN), the box takes the laid-out extent of the child. Otherwise
                 // it takes the fixed peak.
-                if (double.IsNaN(this.rotatedArea.inlineDimension.Peak))
+                if (double.IsNaN(this.rotatedArea.inlineDimension.Value))
                 {
                     this.offsets.FinalArea.End = ((IArea) this.rotatedArea).ClipRange.MainExtent - this.offsets.FinalArea.Start;
                 }
                 else
                 {
-                    this.offsets.FinalArea.End = this.rotatedArea.inlineDimension.Peak - this.offsets.FinalArea.Start;
+                    this.offsets.FinalArea.End = this.rotatedArea.inlineDimension.Value - this.offsets.FinalArea.Start;
                 }
-                if (double.IsNaN(this.rotatedArea.blockDimension.Peak))
+                if (double.IsNaN(this.rotatedArea.blockDimension.Value))
                 {
                     this.offsets.FinalArea.CrossEnd = ((IArea) this.rotatedArea).ClipRange.CrossExtent - this.offsets.FinalArea.CrossStart;
                 }
                 else
                 {
-                    this.offsets.FinalArea.CrossEnd = this.rotatedArea.blockDimension.Peak - this.offsets.FinalArea.CrossStart;
+                    this.offsets.FinalArea.CrossEnd = this.rotatedArea.blockDimension.Value - this.offsets.FinalArea.CrossStart;
                 }
                 // Indents collapse so the cross start is 0 and the cross end equals the former
                 // cross extent.
@@ -193,9 +193,9 @@ namespace Dalronia.Xml.FO.IndexRanges
                 this.isRetained = !cursor.IsFinished();
                 return FormatResult.Create(true, FormatResultType.Completed);
             }
-            if (!double.IsNaN(this.rotatedArea.inlineDimension.Peak))
+            if (!double.IsNaN(this.rotatedArea.inlineDimension.Value))
             {
-                state.Leading.End = this.rotatedArea.inlineDimension.Peak - state.Leading.Start;
+                state.Leading.End = this.rotatedArea.inlineDimension.Value - state.Leading.Start;
             }
             this.rotatedArea.Format(state, cursor);
             // Inline path: the current space advances past the child's position plus its cross
@@ -203,9 +203,9 @@ namespace Dalronia.Xml.FO.IndexRanges
             state.Current.Add = this.rotatedArea.Offset + ((IArea) this.rotatedArea).ClipRange.CrossExtent;
             state.Current.Value = FuzzyNumber.None;
             this.End(state);
-            if (!double.IsNaN(this.rotatedArea.inlineDimension.Peak))
+            if (!double.IsNaN(this.rotatedArea.inlineDimension.Value))
             {
-                this.offsets.FinalArea.End = this.rotatedArea.inlineDimension.Peak - this.offsets.FinalArea.Start;
+                this.offsets.FinalArea.End = this.rotatedArea.inlineDimension.Value - this.offsets.FinalArea.Start;
             }
             this.isRetained = !cursor.IsFinished();
             // Even when interrupted, this path still reports that content was placed (true).
@@ -219,7 +219,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
             // The same condition as the inline path in Format, so that case resolves spacing
             // through the base class.
-            if (this.isReversed && double.IsNaN(this.rotatedArea.blockDimension.Peak))
+            if (this.isReversed && double.IsNaN(this.rotatedArea.blockDimension.Value))
             {
                 base.Resolve(space, ref run, applyKeeps, ref value, isStart, state);
                 return ;
@@ -275,7 +275,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             // another instance's child.
             this.rotatedArea = this.children[0] as RotatedArea;
             // This base call does not return, so the border handling below still runs after it.
-            if (this.isReversed && double.IsNaN(this.rotatedArea.blockDimension.Peak))
+            if (this.isReversed && double.IsNaN(this.rotatedArea.blockDimension.Value))
             {
                 base.OnPaintPass(space, isStart, last);
             }
@@ -284,20 +284,20 @@ namespace Dalronia.Xml.FO.IndexRanges
                 // A conditional normal space at a break drops the cross border on that side.
                 if (this.startLength.IsNormal && space.Value.IsNormal && space.IsConditional)
                 {
-                    this.borders.CrossStart = Dimension.None;
+                    this.borders.BeforeEdge = Dimension.None;
                     return ;
                 }
-                this.borders.CrossStart = Dimension.Create(this.startLength);
+                this.borders.BeforeEdge = Dimension.Create(this.startLength);
                 return ;
             }
             else
             {
                 if (this.endLength.IsNormal && space.Value.IsNormal && space.IsConditional)
                 {
-                    this.borders.CrossEnd = Dimension.None;
+                    this.borders.AfterEdge = Dimension.None;
                     return ;
                 }
-                this.borders.CrossEnd = Dimension.Create(this.endLength);
+                this.borders.AfterEdge = Dimension.Create(this.endLength);
                 return ;
             }
         }
@@ -427,8 +427,8 @@ namespace Dalronia.Xml.FO.IndexRanges
                         this.position.End = this.position.End + this.borders.End.Space.Minimum;
                         break;
                 }
-                this.position.CrossStart = this.position.CrossStart + this.borders.CrossStart.Space.Minimum;
-                this.position.CrossEnd = this.position.CrossEnd + this.borders.CrossEnd.Space.Minimum;
+                this.position.CrossStart = this.position.CrossStart + this.borders.BeforeEdge.Space.Minimum;
+                this.position.CrossEnd = this.position.CrossEnd + this.borders.AfterEdge.Space.Minimum;
             }
             public override bool Complete(LayoutState state, bool resolved)
             {
@@ -495,12 +495,12 @@ namespace Dalronia.Xml.FO.IndexRanges
                     // Both offsets set and auto size, so the area stretches between them. With a
                     // fixed size, the area is shifted to the anchored side and keeps its extent,
                     // since End and Start move by the same amount.
-                    if (!double.IsNaN(this.position.Start) && !double.IsNaN(this.position.End) && double.IsNaN(this.rotatedArea.inlineDimension.Peak))
+                    if (!double.IsNaN(this.position.Start) && !double.IsNaN(this.position.End) && double.IsNaN(this.rotatedArea.inlineDimension.Value))
                     {
                         this.offsets.End = box.End;
                         this.offsets.Start = box.Start;
                     }
-                    else if (!double.IsNaN(this.rotatedArea.inlineDimension.Peak))
+                    else if (!double.IsNaN(this.rotatedArea.inlineDimension.Value))
                     {
                         if (!double.IsNaN(this.position.Start))
                         {
@@ -528,7 +528,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                             this.offsets.Start += box.Start - this.offsets.Start - this.borders.Start.Space.Minimum;
                         }
                     }
-                    if (!double.IsNaN(this.position.CrossStart) && !double.IsNaN(this.position.CrossEnd) && double.IsNaN(this.rotatedArea.blockDimension.Peak))
+                    if (!double.IsNaN(this.position.CrossStart) && !double.IsNaN(this.position.CrossEnd) && double.IsNaN(this.rotatedArea.blockDimension.Value))
                     {
                         this.offsets.AfterEdge = box.CrossEnd;
                         this.offsets.BeforeEdge = box.CrossStart;
@@ -537,18 +537,18 @@ namespace Dalronia.Xml.FO.IndexRanges
                     {
                         if (!double.IsNaN(this.position.CrossStart))
                         {
-                            this.offsets.AfterEdge -= box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
-                            this.offsets.BeforeEdge += box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.AfterEdge -= box.CrossStart - this.offsets.BeforeEdge - this.borders.BeforeEdge.Space.Minimum;
+                            this.offsets.BeforeEdge += box.CrossStart - this.offsets.BeforeEdge - this.borders.BeforeEdge.Space.Minimum;
                         }
                         else if (!double.IsNaN(this.position.CrossEnd))
                         {
-                            this.offsets.BeforeEdge -= box.CrossEnd - this.offsets.AfterEdge - this.borders.CrossEnd.Space.Minimum;
-                            this.offsets.AfterEdge += box.CrossEnd - this.offsets.AfterEdge - this.borders.CrossEnd.Space.Minimum;
+                            this.offsets.BeforeEdge -= box.CrossEnd - this.offsets.AfterEdge - this.borders.AfterEdge.Space.Minimum;
+                            this.offsets.AfterEdge += box.CrossEnd - this.offsets.AfterEdge - this.borders.AfterEdge.Space.Minimum;
                         }
                         else
                         {
-                            this.offsets.AfterEdge -= box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
-                            this.offsets.BeforeEdge += box.CrossStart - this.offsets.BeforeEdge - this.borders.CrossStart.Space.Minimum;
+                            this.offsets.AfterEdge -= box.CrossStart - this.offsets.BeforeEdge - this.borders.BeforeEdge.Space.Minimum;
+                            this.offsets.BeforeEdge += box.CrossStart - this.offsets.BeforeEdge - this.borders.BeforeEdge.Space.Minimum;
                         }
                     }
                 }

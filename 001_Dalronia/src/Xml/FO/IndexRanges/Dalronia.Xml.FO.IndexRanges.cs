@@ -89,16 +89,16 @@ namespace Dalronia.Xml.FO.IndexRanges
           // Group and row origins move along the block axis by their offset from the enclosing
           // area, so backgrounds line up with the painted cells.
           Point2D groupOrigin = start + this.Orientation.BlockAxis * (group.BlockStart - this.areaLayout.Offset);
-          painter.PaintBackground(groupOrigin, group.Area2.Box, group.Element3);
+          painter.PaintBackground(groupOrigin, group.Placement.Box, group.Element3);
           IEnumerator rows = group.Rows.GetEnumerator();
           try
           {
             while (rows.MoveNext())
             {
               Row row = (Row) rows.Current;
-              Point2D rowOrigin = groupOrigin + this.Orientation.BlockAxis * (row.BlockStart - group.Area2.Offset);
+              Point2D rowOrigin = groupOrigin + this.Orientation.BlockAxis * (row.BlockStart - group.Placement.Offset);
               // The row box is cloned so that insetting it never changes the row's layout box.
-              FlowBox box = row.Area2.Box.Clone();
+              FlowBox box = row.Placement.Box.Clone();
               bool hasHeader = this.grid.HeaderRowIndex != -1;
               if (!hasHeader && row.ColumnIndex > this.lastColumn || hasHeader && row.ColumnIndex != 0)
               {

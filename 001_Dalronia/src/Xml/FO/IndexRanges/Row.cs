@@ -90,14 +90,14 @@ namespace Dalronia.Xml.FO.IndexRanges
 				{
 					if (!item.IsFixedWidth)
 					{
-						maxAfter = Math.Max(maxAfter, item.Area2.Spacing.BlockAfter.Width);
+						maxAfter = Math.Max(maxAfter, item.Placement.Spacing.BlockAfter.Width);
 					}
 				}
 				foreach (InlineArea floatItem in floatItems)
 				{
-					if (floatItem != null && floatItem.Area2.Spacing.BlockAfter.Width < maxAfter)
+					if (floatItem != null && floatItem.Placement.Spacing.BlockAfter.Width < maxAfter)
 					{
-						floatItem.Area2.AfterEdge += maxAfter - floatItem.Area2.Spacing.BlockAfter.Width;
+						floatItem.Placement.AfterEdge += maxAfter - floatItem.Placement.Spacing.BlockAfter.Width;
 					}
 				}				
 			}
@@ -110,7 +110,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 						{
 							if (!item.IsFixedWidth)
 							{
-								extent = Math.Max(extent, item.Area2.PaddedArea.CrossExtent);
+								extent = Math.Max(extent, item.Placement.PaddedArea.CrossExtent);
 							}
 						}						
 						{
@@ -124,7 +124,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 										// A fixed row height is a minimum for the content box, so
 										// each cell also needs its own before and after lengths on
 										// top of it.
-										extent = Math.Max(extent, fixedExtent + item.Area2.Lengths.Before.Length + item.Area2.Lengths.After.Length);
+										extent = Math.Max(extent, fixedExtent + item.Placement.Lengths.Before.Length + item.Placement.Lengths.After.Length);
 									}
 								}
 
@@ -145,7 +145,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 									{
 										// A float only demands the part of its height not already
 										// covered by its Stretch.
-										double required = floatItem.Area2.PaddedArea.CrossExtent - floatItem.Stretch;
+										double required = floatItem.Placement.PaddedArea.CrossExtent - floatItem.Stretch;
 										extent = Math.Max(extent, required);
 									}
 								}
@@ -161,7 +161,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 								{
 									// Pads each cell's after edge by its shortfall. Example:
 									// extent 30 and a cell of 22 gets 8 more.
-									item.Area2.AfterEdge += extent - item.Area2.PaddedArea.CrossExtent;
+									item.Placement.AfterEdge += extent - item.Placement.PaddedArea.CrossExtent;
 								}
 							}
 
@@ -172,7 +172,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 									if (item != null)
 									{
 										// Floats grow to the row extent plus their own Stretch.
-										item.Area2.AfterEdge += extent + item.Stretch - item.Area2.PaddedArea.CrossExtent;
+										item.Placement.AfterEdge += extent + item.Stretch - item.Placement.PaddedArea.CrossExtent;
 									}
 								}
 							}

@@ -510,7 +510,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   
             if (currentPage != null)
             {
-            foreach (Region twin in currentPage.RegionSet.Regions)
+            foreach (Region twin in currentPage.RegionSet.Children)
             {
               // Markers on a finished page are passed on so the next sequence can retrieve them.
               pendingItems.AddRange(twin.Layout.Children, true);
@@ -563,7 +563,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   
           if (currentPage != null)
           {
-            foreach (Region twin in currentPage.RegionSet.Regions)
+            foreach (Region twin in currentPage.RegionSet.Children)
             {
               pendingItems.AddRange(twin.Layout.Children, true);
             }
@@ -597,7 +597,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
       {
         if (currentPage != null)
         {
-          foreach (Region twin in currentPage.RegionSet.Regions)
+          foreach (Region twin in currentPage.RegionSet.Children)
           {
             pendingItems.AddRange(twin.Layout.Children, true);
           }

@@ -227,7 +227,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 					if (obj != null && (bool)obj)
 					{
 						ItemList pageMarkers = new ItemList();
-						foreach (Region region in page.RegionSet.Regions)
+						foreach (Region region in page.RegionSet.Children)
 						{
 							pageMarkers.AddRange(region.Layout.Children, true);
 						}

@@ -1173,10 +1173,10 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				if (spc != null) {
 					FlowBox b = spc.AllocationBox.Clone();
 					if (this.direction == "before" || this.direction == "block" || this.direction == "all") {
-						b.CrossStart += GetValue(spc.Edges.CrossStart);
+						b.CrossStart += GetValue(spc.Edges.BeforeEdge);
 					}
 					if (this.direction == "after" || this.direction == "block" || this.direction == "all") {
-						b.CrossEnd += GetValue(spc.Edges.CrossEnd);
+						b.CrossEnd += GetValue(spc.Edges.AfterEdge);
 					}
 					if (this.direction == "start" || this.direction == "inline" || this.direction == "all") {
 						b.Start += GetValue(spc.Edges.Start);

@@ -389,7 +389,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				context.Leading.End -= margin.Minimum + padding.End.Width + borders.End.Length;
 			}
 
-			FuzzyNumber spaceBefore = area.Edges.Before.Space;
+			FuzzyNumber spaceBefore = area.Edges.BeforeEdge.Space;
 
 			// allocate padding.
 			SpaceSpecifier current = new SpaceSpecifier(context.Current);
@@ -432,7 +432,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				context.Floats.Last.Destination = area;
 
 			context.Final = new SpaceSpecifier(context.Final);
-			context.Final.Add += offset + context.Final.Combine(padding.BlockAfter, borders.After, area.Edges.After.Space, true);
+			context.Final.Add += offset + context.Final.Combine(padding.BlockAfter, borders.After, area.Edges.AfterEdge.Space, true);
 
 			// Set lineheight space before element
 			if (area.Behavior.IsBlock)
@@ -503,12 +503,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						ISplittableArea box = child as ISplittableArea;
 						if (!box.IsDirty)
 						{
-							table[0] += FuzzyNumber.Combine(trailing, box.Edges.Before.Space,false);
+							table[0] += FuzzyNumber.Combine(trailing, box.Edges.BeforeEdge.Space,false);
 							box.FillLevels(table);
-							trailing = box.Edges.After.Space;
+							trailing = box.Edges.AfterEdge.Space;
 						}
 						else
-							trailing = FuzzyNumber.Combine(false, trailing, box.Edges.Before.Space, box.Edges.After.Space);
+							trailing = FuzzyNumber.Combine(false, trailing, box.Edges.BeforeEdge.Space, box.Edges.AfterEdge.Space);
 					}
 				}
 

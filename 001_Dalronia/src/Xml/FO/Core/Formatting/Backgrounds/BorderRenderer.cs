@@ -1820,7 +1820,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						// The corner pieces are filled first as quads that each reach half a dash
 						// into the side. After that, the dashed centre line runs between them
 						// using the same colour.
-						Canvas.CurrentDocument.MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo(outer.Left, (inner.Top + outer.Top - dash) * 0.5).LineTo(inner.Left, (inner.Top + outer.Top - dash) * 0.5).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo(outer.Left, (inner.Bottom + outer.Bottom + dash) * 0.5).LineTo(inner.Left, (inner.Bottom + outer.Bottom + dash) * 0.5).ClosePath().PaintPath(PageFlags.Right).SetDashPattern(new double[]
+						Canvas.CurrentDocument.MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo(outer.Left, (inner.Top + outer.Top - dash) * 0.5).LineTo(inner.Left, (inner.Top + outer.Top - dash) * 0.5).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo(outer.Left, (inner.Bottom + outer.Bottom + dash) * 0.5).LineTo(inner.Left, (inner.Bottom + outer.Bottom + dash) * 0.5).ClosePath().PaintPath(PageFlags.Right).SetDashPatternPattern(new double[]
 						{
 							dash,
 							gap,
@@ -1828,7 +1828,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						}).SetLineWidth(width).MoveTo((inner.Left + outer.Left) * 0.5, (inner.Top + outer.Top - dash) * 0.5).LineTo((inner.Left + outer.Left) * 0.5, (inner.Bottom + outer.Bottom + dash) * 0.5);
 						break;
 					case BorderSide.Right:
-						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo(outer.Right, (inner.Top + outer.Top - dash) * 0.5).LineTo(inner.Right, (inner.Top + outer.Top - dash) * 0.5).ClosePath().MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo(outer.Right, (inner.Bottom + outer.Bottom + dash) * 0.5).LineTo(inner.Right, (inner.Bottom + outer.Bottom + dash) * 0.5).ClosePath().PaintPath(PageFlags.Right).SetDashPattern(new double[]
+						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo(outer.Right, (inner.Top + outer.Top - dash) * 0.5).LineTo(inner.Right, (inner.Top + outer.Top - dash) * 0.5).ClosePath().MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo(outer.Right, (inner.Bottom + outer.Bottom + dash) * 0.5).LineTo(inner.Right, (inner.Bottom + outer.Bottom + dash) * 0.5).ClosePath().PaintPath(PageFlags.Right).SetDashPatternPattern(new double[]
 						{
 							dash,
 							gap,
@@ -1836,7 +1836,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						}).SetLineWidth(width).MoveTo((inner.Right + outer.Right) * 0.5, (inner.Top + outer.Top - dash) * 0.5).LineTo((inner.Right + outer.Right) * 0.5, (inner.Bottom + outer.Bottom + dash) * 0.5);
 						break;
 					case BorderSide.Top:
-						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo((inner.Right + outer.Right - dash) * 0.5, outer.Top).LineTo((inner.Right + outer.Right - dash) * 0.5, inner.Top).ClosePath().MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo((inner.Left + outer.Left + dash) * 0.5, outer.Top).LineTo((inner.Left + outer.Left + dash) * 0.5, inner.Top).ClosePath().PaintPath(PageFlags.Right).SetDashPattern(new double[]
+						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo((inner.Right + outer.Right - dash) * 0.5, outer.Top).LineTo((inner.Right + outer.Right - dash) * 0.5, inner.Top).ClosePath().MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo((inner.Left + outer.Left + dash) * 0.5, outer.Top).LineTo((inner.Left + outer.Left + dash) * 0.5, inner.Top).ClosePath().PaintPath(PageFlags.Right).SetDashPatternPattern(new double[]
 						{
 							dash,
 							gap,
@@ -1844,7 +1844,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						}).SetLineWidth(width).MoveTo((inner.Left + outer.Left + dash) * 0.5, (inner.Top + outer.Top) * 0.5).LineTo((inner.Right + outer.Right - dash) * 0.5, (inner.Top + outer.Top) * 0.5);
 						break;
 					default:
-						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo((inner.Right + outer.Right - dash) * 0.5, outer.Bottom).LineTo((inner.Right + outer.Right - dash) * 0.5, inner.Bottom).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo((inner.Left + outer.Left + dash) * 0.5, outer.Bottom).LineTo((inner.Left + outer.Left + dash) * 0.5, inner.Bottom).ClosePath().PaintPath(PageFlags.Right).SetDashPattern(new double[]
+						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo((inner.Right + outer.Right - dash) * 0.5, outer.Bottom).LineTo((inner.Right + outer.Right - dash) * 0.5, inner.Bottom).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo((inner.Left + outer.Left + dash) * 0.5, outer.Bottom).LineTo((inner.Left + outer.Left + dash) * 0.5, inner.Bottom).ClosePath().PaintPath(PageFlags.Right).SetDashPatternPattern(new double[]
 						{
 							dash,
 							gap,
@@ -1853,7 +1853,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						break;
 				}
 				// The dash pattern is cleared so that later strokes on the page come out solid.
-				Canvas.CurrentDocument.PaintPath(PageFlags.Left).SetDashPattern(null);
+				Canvas.CurrentDocument.PaintPath(PageFlags.Left).SetDashPatternPattern(null);
 			}
 			else
 			{
@@ -2129,7 +2129,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			if (uniform)
 			{				
 				double width = outer.Start - inner.Start;
-				Canvas.CurrentDocument.SetLineWidth(width).SetStrokeColor(color).SetDashPattern(new double[]
+				Canvas.CurrentDocument.SetLineWidth(width).SetStrokeColor(color).SetDashPatternPattern(new double[]
 				{
 					GetOuterGap(width),
 					GetInnerGap(width),
@@ -2154,13 +2154,13 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 				double width = outer.Start - inner.Start;
 				// The two thin strokes, each one third of the width, sit at 1/6 and 5/6 of the
 				// band. Together they form the groove.
-				Canvas.CurrentDocument.SetLineWidth(width / 3.0).SetStrokeColor(color).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width / 6.0)).Rectangle(InflateRect(inner.GetBoundsAt(origin), width * 5.0 / 6.0)).Paint(PageFlags.Left);
+				Canvas.CurrentDocument.SetLineWidth(width / 3.0).SetStrokeColor(color).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width / 6.0)).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width * 5.0 / 6.0)).Paint(PageFlags.Left);
 			}
 			else
 			{
 				// This uses rectangles nested inside each other with center-flagged painting, so
 				// the alternate rings are filled.
-				Canvas.CurrentDocument.SetFillColor(color).SetLineWidth(0.0).AddRectangle(outer.GetBoundsAt(origin)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.6666666666666666)).Rectangle(InterpolateBounds(origin, inner, outer, 0.3333333333333333)).Rectangle(inner.GetBoundsAt(origin)).Paint(PageFlags.Center);
+				Canvas.CurrentDocument.SetFillColor(color).SetLineWidth(0.0).AddRectangle(outer.GetBoundsAt(origin)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.6666666666666666)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.3333333333333333)).Rectangle(inner.GetBoundsAt(origin)).Paint(PageFlags.Center);
 			}
 			return true;
 		}
@@ -2170,13 +2170,13 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			if (uniform)
 			{
 				double width = outer.Start - inner.Start;
-				Canvas.CurrentDocument.SetLineWidth(width).SetStrokeColor(color).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width * 0.5)).Paint(PageFlags.Left);
+				Canvas.CurrentDocument.SetLineWidth(width).SetStrokeColor(color).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width * 0.5)).PaintPath(PageFlags.Left);
 			}
 			else
 			{
 				// The outer and inner rectangles are filled together, which leaves just the frame
 				// between them.
-				Canvas.CurrentDocument.SetFillColor(color).AddRectangle(outer.GetBoundsAt(origin)).AddRectangle(inner.GetBoundsAt(origin)).Paint(PageFlags.Center);
+				Canvas.CurrentDocument.SetFillColor(color).AddRectangle(outer.GetBoundsAt(origin)).AddRectangle(inner.GetBoundsAt(origin)).PaintPath(PageFlags.Center);
 			}
 			return true;
 		}

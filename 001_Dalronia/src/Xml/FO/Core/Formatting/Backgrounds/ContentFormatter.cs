@@ -155,11 +155,11 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 					mat = null;
 			}
 			if( mat != null )
-				this.output.CurrentDocument.BeginOptionalContent().SetTransform( mat );
+				this.output.CurrentDocument.SaveState().SetTransform( mat );
 			// This clip group must close before borders are drawn, so borders fall outside the
 			// clip while content and children stay inside it.
 			if ((int)box.Properties.Overflow == 2)
-				this.output.CurrentDocument.BeginOptionalContent().SetClip(box.Boundaries.Translate(parent_state)).SetFlags(PageFlags.Bordered);
+				this.output.CurrentDocument.SaveState().SetClip(box.Boundaries.Translate(parent_state)).SetFlags(PageFlags.Bordered);
 
 			this.CollectLinkTargets( box, parent_state );
 			if( debugTracer != null )
@@ -179,7 +179,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			}
 			// The same overflow test as the opening keeps BeginGroup and EndGroup paired.
 			if ((int)box.Properties.Overflow == 2)
-				this.output.CurrentDocument.EndOptionalContent();
+				this.output.CurrentDocument.RestoreState();
 			box.PaintBackground( this.m_sourceHelper, parent_state );
 
 			if( this.debugTracer != null )
@@ -188,7 +188,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			// The rotation group closes last because it was opened first, so background, children,
 			// borders and debug output are all rotated.
 			if( mat != null )
-				this.output.CurrentDocument.EndOptionalContent();
+				this.output.CurrentDocument.RestoreState();
 
 		}
 
