@@ -105,7 +105,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 int i = (parent as Row).ColumnIndex;
                 CollapsedBorderBox.BorderGridBuilder builder = table.Grid as CollapsedBorderBox.BorderGridBuilder;
-                FlowBox box = offsets.ContentBox.Clone();
+                FlowBox box = offsets.PaddedArea.Clone();
 				// A HeaderRowIndex of -1 is read as no header row.
 				bool alignindex = builder.HeaderRowIndex != -1 ? true : false;
                 // With a header row every column but the first takes the full width of border i;
@@ -134,7 +134,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             // Cell borders are drawn here only for Type 3, and only when some spacing is set.
             if (table.Element[ElementNames.BorderCollapseAttribute].Type == 3 && offsets.Spacing != BoxSpacing.None)
             {
-                renderer.DrawCellBorder(origin, offsets.OuterBox, offsets.ContentBox, offsets.Spacing);
+                renderer.DrawCellBorder(origin, offsets.BorderArea, offsets.PaddedArea, offsets.Spacing);
             }
         }
     }
@@ -172,7 +172,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             int i = (parent as Row).ColumnIndex;
 			TableLayout table = parent.Parent.Parent as TableLayout;
             CollapsedBorderTable.CollapsedBorderResolver resolver = table.Grid as CollapsedBorderTable.CollapsedBorderResolver;
-            FlowBox box = offsets.ContentBox.Clone();
+            FlowBox box = offsets.PaddedArea.Clone();
 			bool hasHeader = resolver.HeaderRowIndex != -1 ? true : false;
             // Same column rule as in StartSpaceArea, but here the start edge is pulled back
             // instead of pushed in.

@@ -66,14 +66,14 @@ namespace Dalronia.Xml.FO.IndexRanges {
                 // Loop through break-columns.
                 Point2D groupStart = start + Direction.EndVector * (group.Offset - areaLayout.BeforeEdge);
 
-                painter.PaintBackground(groupStart, group.Placement.Box, group.Element3);
+                painter.PaintBackground(groupStart, group.Placement.BorderArea, group.Element3);
 
                 foreach (Row row in group.Rows) {
                     // Loop through rows.
                     Point2D rowStart = groupStart + Direction.EndVector * (row.Offset - group.Placement.CrossStart);
                     // The row area's own box is cloned so the shifts below do not move the
                     // laid-out row.
-                    FlowBox rowBox = row.Placement.Box.Clone();
+                    FlowBox rowBox = row.Placement.BorderArea.Clone();
                     bool hasHeader = (grid.HeaderRowIndex != -1);
 
                     // && binds tighter than ||. The top row (ColumnIndex 0 with a header,

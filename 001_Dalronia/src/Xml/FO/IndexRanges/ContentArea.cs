@@ -85,10 +85,10 @@ namespace Dalronia.Xml.FO.IndexRanges
             span = new ExpandableSpan(span, trailing, this.borders.Start, this.borders.End);
             // Offsets are updated twice: once from the full span, then again after border and
             // padding are taken off, so the second call sees the inner content span.
-            this.offsets.Update(span.Clone(), this);
+            this.offsets.Arrange(span.Clone(), this);
             span.Start -= this.offsets.Lengths.Start.Width + this.offsets.Spacing.Start.Length;
             span.End -= this.offsets.Lengths.End.Width + this.offsets.Spacing.End.Length;
-            this.offsets.Update(span.Clone(), this);
+            this.offsets.Arrange(span.Clone(), this);
             // Leaves the end open so ResolveSizes is not limited by the span measured so far.
             this.offsets.End = double.PositiveInfinity;
             this.rotatedArea.ResolveSizes(true, this.startAnchored);
@@ -188,7 +188,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 // cross extent.
                 this.offsets.Indents.CrossEnd = this.offsets.Indents.CrossExtent;
                 this.offsets.Indents.CrossStart = 0;
-                this.offsets.Update(this.offsets.FinalArea, this);
+                this.offsets.Arrange(this.offsets.FinalArea, this);
                 // Retained only when the cursor is empty, meaning all content fit.
                 this.isRetained = !cursor.IsFinished();
                 return FormatResult.Create(true, FormatResultType.Completed);

@@ -42,7 +42,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         // nothing is drawn.
         if ((object) areaLayout.Lengths == (object) BoxSpacing.None)
           return;
-        renderer.DrawCellBorder(origin, areaLayout.Box, areaLayout.FinalArea, areaLayout.Lengths);
+        renderer.DrawCellBorder(origin, areaLayout.BorderArea, areaLayout.FinalArea, areaLayout.Lengths);
       }
     }
 
@@ -89,7 +89,7 @@ namespace Dalronia.Xml.FO.IndexRanges
           // Group and row origins move along the block axis by their offset from the enclosing
           // area, so backgrounds line up with the painted cells.
           Point2D groupOrigin = start + this.Orientation.BlockAxis * (group.BlockStart - this.areaLayout.Offset);
-          painter.PaintBackground(groupOrigin, group.Placement.Box, group.Element3);
+          painter.PaintBackground(groupOrigin, group.Placement.BorderArea, group.Element3);
           IEnumerator rows = group.Rows.GetEnumerator();
           try
           {
@@ -98,7 +98,7 @@ namespace Dalronia.Xml.FO.IndexRanges
               Row row = (Row) rows.Current;
               Point2D rowOrigin = groupOrigin + this.Orientation.BlockAxis * (row.BlockStart - group.Placement.Offset);
               // The row box is cloned so that insetting it never changes the row's layout box.
-              FlowBox box = row.Placement.Box.Clone();
+              FlowBox box = row.Placement.BorderArea.Clone();
               bool hasHeader = this.grid.HeaderRowIndex != -1;
               if (!hasHeader && row.ColumnIndex > this.lastColumn || hasHeader && row.ColumnIndex != 0)
               {

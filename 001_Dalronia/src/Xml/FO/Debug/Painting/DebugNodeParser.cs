@@ -412,12 +412,12 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 							break;
 					}
 					// p1 is the start/before corner of the box, measured from the area origin v.
-					Point2D p1 = v - area.BlockProgression.BlockDirection * c.CrossStart - area.BlockProgression.InlineDirection * c.Start;
+					Point2D p1 = v - area.BlockProgression.EndVector * c.CrossStart - area.BlockProgression.StartVector * c.Start;
 					Point2D p2;
 					if (this.direction != null && this.direction == "block") {
-						p2 = v + area.BlockProgression.BlockDirection * c.CrossEnd - area.BlockProgression.InlineDirection * c.Start;
+						p2 = v + area.BlockProgression.EndVector * c.CrossEnd - area.BlockProgression.StartVector * c.Start;
 					} else {
-						p2 = v - area.BlockProgression.BlockDirection * c.CrossStart + area.BlockProgression.InlineDirection * c.End;
+						p2 = v - area.BlockProgression.EndVector * c.CrossStart + area.BlockProgression.StartVector * c.End;
 					}
 					// Start shifts move p1 forward along the arrow and end shifts pull p2 back. Bp
 					// shifts resolve percentages against the cross extent and ip shifts against
@@ -425,25 +425,25 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					if (this.startBpShift != null) {
 						double d = this.startBpShift.ToLength(FilterParser.Factory.Resolver, c.CrossExtent).Value;
 						if (!double.IsNaN(d)) {
-							p1 += area.BlockProgression.BlockDirection * d;
+							p1 += area.BlockProgression.EndVector * d;
 						}
 					}
 					if (this.startIpShift != null) {
 						double d = this.startIpShift.ToLength(FilterParser.Factory.Resolver, c.MainExtent).Value;
 						if (!double.IsNaN(d)) {
-							p1 += area.BlockProgression.InlineDirection * d;
+							p1 += area.BlockProgression.StartVector * d;
 						}
 					}
 					if (this.endBpShift != null) {
 						double d = this.endBpShift.ToLength(FilterParser.Factory.Resolver, c.CrossExtent).Value;
 						if (!double.IsNaN(d)) {
-							p2 -= area.BlockProgression.BlockDirection * d;
+							p2 -= area.BlockProgression.EndVector * d;
 						}
 					}
 					if (this.endIpShift != null) {
 						double d = this.endIpShift.ToLength(FilterParser.Factory.Resolver, c.MainExtent).Value;
 						if (!double.IsNaN(d)) {
-							p2 -= area.BlockProgression.InlineDirection * d;
+							p2 -= area.BlockProgression.StartVector * d;
 						}
 					}
 					paintBox.CurrentDocument.MoveTo(p1);

@@ -137,7 +137,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
             Alignment result = new Alignment();
             try
             {
-                result.baseline = new ScaledLength(new TextDirection(0, context.BlockProgression), context.Font.Metrics, context.Font.Metrics.GetBaseline(BaselineMode.Latin, context.BlockProgression.IsFlipped), context.FontSize);
+                result.baseline = new ScaledLength(new TextDirection(0, context.BlockProgression), context.Font.Metrics, context.Font.Metrics.GetBaseline(BaselineMode.Latin, context.BlockProgression.IsVertical), context.FontSize);
                 result.fontSize = 0;
                 result.shift = 0;
             }
@@ -182,7 +182,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                             BaselineMode parsedScript = ScriptTags.ParseScript(scriptAttribute.Value);
                             if (parsedScript != BaselineMode.Unknown)
                             {
-                                dominant = area.Font.Metrics.GetBaseline(parsedScript, area.BlockProgression.IsFlipped);
+                                dominant = area.Font.Metrics.GetBaseline(parsedScript, area.BlockProgression.IsVertical);
                             }
                         }
                     }
@@ -192,7 +192,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                         {
                             if (area.FontSize == parent.baseline.Factor)
                             {
-                                if (area.BlockProgression.IsFlipped == parent.baseline.Context.IsFlipped)
+                                if (area.BlockProgression.IsVertical == parent.baseline.Context.IsFlipped)
                                 {
                                     result.baseline = parent.baseline;
                                     break;
@@ -261,7 +261,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                 if (dominant == parent.baseline.Direction
                     && (area.Font == null || (object)area.Font == (object)parent.baseline.Source)
                     && area.FontSize == parent.baseline.Factor
-                    && area.BlockProgression.IsFlipped == parent.baseline.Context.IsFlipped)
+                    && area.BlockProgression.IsVertical == parent.baseline.Context.IsFlipped)
                 {
                     result.baseline = parent.baseline;
                 }
@@ -276,7 +276,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                 case 1:
                     if (script != BaselineMode.Unknown && area.Font != null)
                     {
-                        result.dominantBaseline = area.Font.Metrics.GetBaseline(script, area.BlockProgression.IsFlipped);
+                        result.dominantBaseline = area.Font.Metrics.GetBaseline(script, area.BlockProgression.IsVertical);
                         result.shift = parent.baseline[result.dominantBaseline];
                     }
                     else

@@ -260,8 +260,8 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 
 				if (left != null || right != null)
 				{
-					bool leftOpen = left != null && !left.Owner.HasEndBorder;
-					bool rightOpen = right != null && !right.Owner.HasStartBorder;
+					bool leftOpen = left != null && !left.Owner.EndsHere;
+					bool rightOpen = right != null && !right.Owner.StartsHere;
 
 					// Nothing is drawn when exactly one side has a border with no cell beside it,
 					// or when neither side has a border.
@@ -271,10 +271,10 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 					{
 						// When both sides have a border, the taller cell (by row span) owns the
 						// boundary. Otherwise the side that has a border wins.
-						if (left != null && left.Owner.HasEndBorder && right != null && right.Owner.HasStartBorder)
+						if (left != null && left.Owner.EndsHere && right != null && right.Owner.StartsHere)
 							forward = left.Owner.RowSpanValue >= right.Owner.RowSpanValue;
 						else
-							forward = left != null && left.Owner.HasEndBorder || right == null;
+							forward = left != null && left.Owner.EndsHere || right == null;
 
 						bool isFirst = row == 0; // first row of the column
 
@@ -347,7 +347,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 								continue;
 							}							
 
-							if ((forward && next.Owner.HasEndBorder) || (!forward && next.Owner.HasStartBorder))
+							if ((forward && next.Owner.EndsHere) || (!forward && next.Owner.StartsHere))
 							{
 								BorderSpecification nextBorder = forward ? next.Owner.BoxSpan.End : next.Owner.BoxSpan.Start;
 
@@ -512,8 +512,8 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 
 				if (above != null || below != null)
 				{
-					bool aboveOpen = above != null && !above.Owner.HasAfterBorder;
-					bool belowOpen = below != null && !below.Owner.HasBeforeBorder;
+					bool aboveOpen = above != null && !above.Owner.EndAligned;
+					bool belowOpen = below != null && !below.Owner.StartAligned;
 
 					if ((!aboveOpen || below != null) &&
 						(!belowOpen || above != null) &&
@@ -524,10 +524,10 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 
 						// When both cells have a border, the wider cell (by column span) owns the
 						// boundary.
-						if (above != null && above.Owner.HasAfterBorder && below != null && below.Owner.HasBeforeBorder)
+						if (above != null && above.Owner.EndAligned && below != null && below.Owner.StartAligned)
 							forward = above.Owner.ColumnSpanValue >= below.Owner.ColumnSpanValue;
 						else
-							forward = above != null && above.Owner.HasAfterBorder || below == null;
+							forward = above != null && above.Owner.EndAligned || below == null;
 
 
 						if (forward)
@@ -591,7 +591,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 							}
 							
 
-							if ((forward && next.Owner.HasAfterBorder) || (!forward && next.Owner.HasBeforeBorder))
+							if ((forward && next.Owner.EndAligned) || (!forward && next.Owner.StartAligned))
 							{
 								BorderSpecification nextBorder = forward ? next.Owner.BoxSpan.After : next.Owner.BoxSpan.Before;
 
@@ -1820,7 +1820,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						// The corner pieces are filled first as quads that each reach half a dash
 						// into the side. After that, the dashed centre line runs between them
 						// using the same colour.
-						Canvas.CurrentDocument.MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo(outer.Left, (inner.Top + outer.Top - dash) * 0.5).LineTo(inner.Left, (inner.Top + outer.Top - dash) * 0.5).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo(outer.Left, (inner.Bottom + outer.Bottom + dash) * 0.5).LineTo(inner.Left, (inner.Bottom + outer.Bottom + dash) * 0.5).ClosePath().PaintPath(PageFlags.Right).SetDashPatternPattern(new double[]
+						Canvas.CurrentDocument.MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo(outer.Left, (inner.Top + outer.Top - dash) * 0.5).LineTo(inner.Left, (inner.Top + outer.Top - dash) * 0.5).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo(outer.Left, (inner.Bottom + outer.Bottom + dash) * 0.5).LineTo(inner.Left, (inner.Bottom + outer.Bottom + dash) * 0.5).ClosePath().PaintPath(PageFlags.Right).SetDashPattern(new double[]
 						{
 							dash,
 							gap,
@@ -1828,7 +1828,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						}).SetLineWidth(width).MoveTo((inner.Left + outer.Left) * 0.5, (inner.Top + outer.Top - dash) * 0.5).LineTo((inner.Left + outer.Left) * 0.5, (inner.Bottom + outer.Bottom + dash) * 0.5);
 						break;
 					case BorderSide.Right:
-						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo(outer.Right, (inner.Top + outer.Top - dash) * 0.5).LineTo(inner.Right, (inner.Top + outer.Top - dash) * 0.5).ClosePath().MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo(outer.Right, (inner.Bottom + outer.Bottom + dash) * 0.5).LineTo(inner.Right, (inner.Bottom + outer.Bottom + dash) * 0.5).ClosePath().PaintPath(PageFlags.Right).SetDashPatternPattern(new double[]
+						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo(outer.Right, (inner.Top + outer.Top - dash) * 0.5).LineTo(inner.Right, (inner.Top + outer.Top - dash) * 0.5).ClosePath().MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo(outer.Right, (inner.Bottom + outer.Bottom + dash) * 0.5).LineTo(inner.Right, (inner.Bottom + outer.Bottom + dash) * 0.5).ClosePath().PaintPath(PageFlags.Right).SetDashPattern(new double[]
 						{
 							dash,
 							gap,
@@ -1836,7 +1836,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						}).SetLineWidth(width).MoveTo((inner.Right + outer.Right) * 0.5, (inner.Top + outer.Top - dash) * 0.5).LineTo((inner.Right + outer.Right) * 0.5, (inner.Bottom + outer.Bottom + dash) * 0.5);
 						break;
 					case BorderSide.Top:
-						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo((inner.Right + outer.Right - dash) * 0.5, outer.Top).LineTo((inner.Right + outer.Right - dash) * 0.5, inner.Top).ClosePath().MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo((inner.Left + outer.Left + dash) * 0.5, outer.Top).LineTo((inner.Left + outer.Left + dash) * 0.5, inner.Top).ClosePath().PaintPath(PageFlags.Right).SetDashPatternPattern(new double[]
+						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Top).LineTo(outer.Right, outer.Top).LineTo((inner.Right + outer.Right - dash) * 0.5, outer.Top).LineTo((inner.Right + outer.Right - dash) * 0.5, inner.Top).ClosePath().MoveTo(inner.Left, inner.Top).LineTo(outer.Left, outer.Top).LineTo((inner.Left + outer.Left + dash) * 0.5, outer.Top).LineTo((inner.Left + outer.Left + dash) * 0.5, inner.Top).ClosePath().PaintPath(PageFlags.Right).SetDashPattern(new double[]
 						{
 							dash,
 							gap,
@@ -1844,7 +1844,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						}).SetLineWidth(width).MoveTo((inner.Left + outer.Left + dash) * 0.5, (inner.Top + outer.Top) * 0.5).LineTo((inner.Right + outer.Right - dash) * 0.5, (inner.Top + outer.Top) * 0.5);
 						break;
 					default:
-						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo((inner.Right + outer.Right - dash) * 0.5, outer.Bottom).LineTo((inner.Right + outer.Right - dash) * 0.5, inner.Bottom).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo((inner.Left + outer.Left + dash) * 0.5, outer.Bottom).LineTo((inner.Left + outer.Left + dash) * 0.5, inner.Bottom).ClosePath().PaintPath(PageFlags.Right).SetDashPatternPattern(new double[]
+						Canvas.CurrentDocument.MoveTo(inner.Right, inner.Bottom).LineTo(outer.Right, outer.Bottom).LineTo((inner.Right + outer.Right - dash) * 0.5, outer.Bottom).LineTo((inner.Right + outer.Right - dash) * 0.5, inner.Bottom).ClosePath().MoveTo(inner.Left, inner.Bottom).LineTo(outer.Left, outer.Bottom).LineTo((inner.Left + outer.Left + dash) * 0.5, outer.Bottom).LineTo((inner.Left + outer.Left + dash) * 0.5, inner.Bottom).ClosePath().PaintPath(PageFlags.Right).SetDashPattern(new double[]
 						{
 							dash,
 							gap,
@@ -1853,7 +1853,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						break;
 				}
 				// The dash pattern is cleared so that later strokes on the page come out solid.
-				Canvas.CurrentDocument.PaintPath(PageFlags.Left).SetDashPatternPattern(null);
+				Canvas.CurrentDocument.PaintPath(PageFlags.Left).SetDashPattern(null);
 			}
 			else
 			{
@@ -2129,12 +2129,12 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			if (uniform)
 			{				
 				double width = outer.Start - inner.Start;
-				Canvas.CurrentDocument.SetLineWidth(width).SetStrokeColor(color).SetDashPatternPattern(new double[]
+				Canvas.CurrentDocument.SetLineWidth(width).SetStrokeColor(color).SetDashPattern(new double[]
 				{
 					GetOuterGap(width),
 					GetInnerGap(width),
 					0.0
-				}).Rectangle(InflateRect(inner.GetBoundsAt(origin), width * 0.5)).Paint(PageFlags.Left).SetDash(new double[1]);
+				}).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width * 0.5)).Paint(PageFlags.Left).SetDash(new double[1]);
 				return true;
 			}
 			return false;
@@ -2154,13 +2154,13 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 				double width = outer.Start - inner.Start;
 				// The two thin strokes, each one third of the width, sit at 1/6 and 5/6 of the
 				// band. Together they form the groove.
-				Canvas.CurrentDocument.SetLineWidth(width / 3.0).SetStrokeColor(color).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width / 6.0)).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width * 5.0 / 6.0)).Paint(PageFlags.Left);
+				Canvas.CurrentDocument.SetLineWidth(width / 3.0).SetStrokeColor(color).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width / 6.0)).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width * 5.0 / 6.0)).PaintPath(PageFlags.Left);
 			}
 			else
 			{
 				// This uses rectangles nested inside each other with center-flagged painting, so
 				// the alternate rings are filled.
-				Canvas.CurrentDocument.SetFillColor(color).SetLineWidth(0.0).AddRectangle(outer.GetBoundsAt(origin)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.6666666666666666)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.3333333333333333)).Rectangle(inner.GetBoundsAt(origin)).Paint(PageFlags.Center);
+				Canvas.CurrentDocument.SetFillColor(color).SetLineWidth(0.0).AddRectangle(outer.GetBoundsAt(origin)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.6666666666666666)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.3333333333333333)).AddRectangle(inner.GetBoundsAt(origin)).PaintPathPath(PageFlags.Center);
 			}
 			return true;
 		}
