@@ -513,7 +513,7 @@ namespace Dalronia.Xml.FO.Attributes
                 while( position<value.Length)
                 {
                     start = position;
-                    token = ValueResolver.ParseToken (ref value, ref position, factory.Resolver, factory.NameTable);
+                    token = ValueResolver.Read(ref value, ref position, factory.Resolver, factory.NameTable);
                     if( token!= null)
                     {
                         // Tokens are read only until the size is set; every branch after the size
@@ -603,7 +603,7 @@ namespace Dalronia.Xml.FO.Attributes
                                 break;
                             position++;
                             start = position;
-                            if( (next = ValueResolver.ParseToken( ref value, ref position, factory.Resolver, factory.NameTable)) != null)
+                            if( (next = ValueResolver.Read( ref value, ref position, factory.Resolver, factory.NameTable)) != null)
                             {
                                 if( next is LengthValue || next is FunctionCall)
                                 {

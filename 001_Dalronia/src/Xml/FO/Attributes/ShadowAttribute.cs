@@ -65,7 +65,7 @@ namespace Dalronia.Xml.FO.Attributes
 			{
 				if (token == null)
 				{
-					token = ValueResolver.n2382(ref value, ref position, factory.Resolver, factory.NameTable, false);
+					token = ValueResolver.ReadExpression(ref value, ref position, factory.Resolver, factory.NameTable, false);
 				}
 				if (token == null)
 				{
@@ -89,7 +89,7 @@ namespace Dalronia.Xml.FO.Attributes
 					failed = true;
 					break;
 				}
-				token = ValueResolver.n2382(ref value, ref position, factory.Resolver, factory.NameTable, false);
+				token = ValueResolver.ReadExpression(ref value, ref position, factory.Resolver, factory.NameTable, false);
 				// Offsets must be type -1 tokens.
 				if (token == null || token.Type != -1)
 				{
@@ -97,7 +97,7 @@ namespace Dalronia.Xml.FO.Attributes
 					break;
 				}
 				x[XOffset] = token;
-				token = ValueResolver.n2382(ref value, ref position, factory.Resolver, factory.NameTable, false);
+				token = ValueResolver.ReadExpression(ref value, ref position, factory.Resolver, factory.NameTable, false);
 				if (token == null || token.Type != -1)
 				{
 					failed = true;
@@ -106,7 +106,7 @@ namespace Dalronia.Xml.FO.Attributes
 				x[YOffset] = token;
 				// This read uses the overload without the final false argument, unlike the reads
 				// above.
-				token = ValueResolver.n2382(ref value, ref position, factory.Resolver, factory.NameTable);
+				token = ValueResolver.ReadExpression(ref value, ref position, factory.Resolver, factory.NameTable);
 				if (token != null)
 				{
 					if (token.Type == -1)

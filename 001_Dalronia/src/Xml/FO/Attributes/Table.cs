@@ -42,7 +42,7 @@ namespace Dalronia.Xml.FO.Attributes
 					return new LengthValue( double.PositiveInfinity, LengthValue.LengthUnit.Point );
 			}
 
-			n1B74Attribute lng = ValueResolver.n22D9( factory, value );
+			n1B74Attribute lng = ValueResolver.ParseValue( factory, value );
 
 			if ( lng != null )
 				return lng;

@@ -1,3 +1,4 @@
+using AttributeNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using ElementVisitor = Dalronia.Xml.FO.Flow.Iterators;
 using ResolveContext = Dalronia.Xml.IContext;
 using n1B74Attribute = Dalronia.Xml.FO.IAttributeValue;

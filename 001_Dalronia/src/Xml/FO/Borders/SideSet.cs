@@ -1,3 +1,4 @@
+using LengthList = Dalronia.Xml.CompositeExpression;
 using ResolveContext = Dalronia.Xml.IContext;
 using Dalronia.Core;
 using Dalronia.Xml.FO.Attributes;

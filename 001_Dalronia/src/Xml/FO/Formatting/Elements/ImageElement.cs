@@ -1,3 +1,4 @@
+using ParsedAttribute = Dalronia.Xml.FO.IAttributeValue;
 using AttributeCollection2 = Dalronia.Xml.IAttributeCollection;
 using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
 using ElementName = Dalronia.Xml.PropertyName;

@@ -1,3 +1,4 @@
+using ExpressionAttribute = Dalronia.Xml.FO.IAttributeValue;
 using ParseHandler = Dalronia.Xml.n00D4.AttributeFactory;
 using ParserFactory = Dalronia.Xml.FO.Formatting.FoFactory;
 using ElementType = Dalronia.Xml.PropertyName;
