@@ -64,13 +64,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
             // Background and borders.
             foreach (RowGroup group in Rows2.RowGroupList) {
                 // Loop through break-columns.
-                Point2D groupStart = start + Direction.EndVector * (group.Offset - areaLayout.BeforeEdge);
+                Point2D groupStart = start + writingMode.EndVector * (group.Offset - areaLayout.BeforeEdge);
 
                 painter.PaintBackground(groupStart, group.Placement.BorderArea, group.Element3);
 
                 foreach (Row row in group.Rows) {
                     // Loop through rows.
-                    Point2D rowStart = groupStart + Direction.EndVector * (row.Offset - group.Placement.CrossStart);
+                    Point2D rowStart = groupStart + writingMode.EndVector * (row.Offset - group.Placement.CrossStart);
                     // The row area's own box is cloned so the shifts below do not move the
                     // laid-out row.
                     FlowBox rowBox = row.Placement.BorderArea.Clone();

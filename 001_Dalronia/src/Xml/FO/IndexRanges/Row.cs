@@ -36,7 +36,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 			BoxSpacing lengths = BoxSpacing.Create(this, element, false);
 			offsets = Placement.Create(this, element, lengths, SideSet.None);
-			FlowBox box = FlowBox.Create(ContainerBox, 0.0, 0.0, 0.0, 0.0);
+			FlowBox box = FlowBox.Create(BlockProgression, 0.0, 0.0, 0.0, 0.0);
 			offsets.Arrange(box, this);
 		}
 		public void Add(InlineArea item)
@@ -187,7 +187,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 								// second time.
 								deferredItems.Clear();
 							}
-							FlowBox box = FlowBox.Create(ContainerBox, 0, extent, crossStart, crossEnd);
+							FlowBox box = FlowBox.Create(BlockProgression, 0, extent, crossStart, crossEnd);
 							offsets = Placement.CreateEmpty();
 							offsets.Arrange(box, this);
 							// After the first arrangement the grid row is hidden, so later calls
@@ -295,7 +295,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		}
 		public void ComputeCenter(Dalronia.Core.Point2D origin)
 		{
-			center = origin + (Offset - ContainerArea.AreaSpan[Initial] + (ContainerArea as ISplittable).Position2) * ContainerArea.ContainerBox[Final];
+			center = origin + (Offset - parent.AreaSpan[Initial] + (parent as ISplittable).Position2) * parent.ContainerBox[Final];
 		}
 		public Dalronia.Core.Point2D Center
 		{

@@ -1,3 +1,5 @@
+using FlowName = Dalronia.Xml.PropertyName;
+using ValueContext = Dalronia.Xml.IContext;
 using IPageMasterReference = Dalronia.Xml.FO.Core.PageMasters.IStepSource;
 using LayoutConfig = Dalronia.Xml.FO.Formatting.FoOptions;
 using MasterReference = Dalronia.Xml.INamedAttribute;

@@ -1,3 +1,4 @@
+using AttributeValue = Dalronia.Xml.FO.IAttributeValue;
 using IPageMasterReference = Dalronia.Xml.FO.Core.PageMasters.IStepSource;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using IElementFactory = Dalronia.Xml.FO.Formatting.ElementHandlerBase;

@@ -26,7 +26,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				return;
 
 			PropertyAttribute position = element.Attributes[XslFoSchema.RelativePositionAttribute];
-			if (position != null && position.Type == ShiftType.Relative)
+			if (position != null && position.Type == (int) ShiftType.Relative)
 			{
 				FlowBox shifts;
 

@@ -1,3 +1,4 @@
+using MarkerPositionAttribute = Dalronia.Xml.FO.IAttributeValue;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ElementName = Dalronia.Xml.PropertyName;
 using ElementType = Dalronia.Xml.PropertyName;
@@ -635,7 +636,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			switch (position.Type) {
 				// First starting prefers a marker that begins here, and otherwise uses one carried
 				// over from a previous page.
-				case MarkerPosition.Types.FirstStarting:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.FirstStartingValue:
 					for (int k = 0; k < items.Count; k++) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {
@@ -655,7 +656,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 						}
 					}
 					break;
-				case MarkerPosition.Types.FirstIncludingCarryover:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.FirstIncludingCarryoverValue:
 					for (int k = 0; k < items.Count; k++) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {
@@ -666,7 +667,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 						}
 					}
 					break;
-				case MarkerPosition.Types.LastEnding:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.LastEndingValue:
 					// The last-* positions search from the end of the list backwards.
 					for (int k = items.Count - 1; k > -1; k--) {
 						LayoutItem item = items[k] as LayoutItem;
@@ -678,7 +679,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 						}
 					}
 					break;
-				case MarkerPosition.Types.LastStarting:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.LastStartingValue:
 					for (int k = items.Count - 1; k > -1; k--) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {
@@ -701,7 +702,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			// attribute.
 			MarkerPositionAttribute position = retrieve[XslFoSchema.RetrievePositionWithinTableAttribute];
 			switch (position.Type) {
-				case MarkerPosition.Types.FirstStarting:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.FirstStartingValue:
 					for (int k = 0; k < items.Count; k++) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {
@@ -721,7 +722,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 						}
 					}
 					break;
-				case MarkerPosition.Types.FirstIncludingCarryover:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.FirstIncludingCarryoverValue:
 					for (int k = 0; k < items.Count; k++) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {
@@ -732,7 +733,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 						}
 					}
 					break;
-				case MarkerPosition.Types.LastEnding:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.LastEndingValue:
 					for (int k = items.Count - 1; k > -1; k--) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {
@@ -743,7 +744,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 						}
 					}
 					break;
-				case MarkerPosition.Types.LastStarting:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.LastStartingValue:
 					for (int k = items.Count - 1; k > -1; k--) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {

@@ -133,7 +133,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
       public static ContentCursor Factory(Dalronia.Xml.FO.Formatting.Elements.FoElement element, Dalronia.Xml.FO.Flow.Iterators.ContentCursor parent, Dalronia.Xml.FO.Flow.Iterators.LayoutState state)
       {
-        if (element[XslFoSchema.TableFormatAttribute].Type == TableFormat.Block)
+        if (element[XslFoSchema.TableFormatAttribute].Type == Dalronia.Xml.FO.Attributes.RendererTargetParser.FormattingObjects)
           return new SequenceIterator(element);
 
 			return new SubtreeIterator(element);
@@ -521,7 +521,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						if (child.Name.Name.Equals("retrieve-table-marker"))
 						{
 							Dalronia.Xml.FO.Formatting.Elements.FoElement marker = null;
-							Dalronia.Xml.FO.Attributes.AttributeValue boundary = child[XslFoSchema.RetrieveBoundaryWithinTableAttribute];
+							Dalronia.Xml.FO.IAttributeValue boundary = child[XslFoSchema.RetrieveBoundaryWithinTableAttribute];
 
 							switch (boundary.Type)
 							{
@@ -563,9 +563,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			protected virtual Dalronia.Xml.FO.IndexRanges.TableLayout.TableGrid CreateSequence(Dalronia.Xml.FO.IndexRanges.TableLayout layout)
 			{
-				if (layout is Dalronia.Xml.FO.IndexRanges.ListBodyLayout)
+				if (layout is Dalronia.Xml.FO.IndexRanges.TableColumnArea)
 				{
-					return new Dalronia.Xml.FO.IndexRanges.ListBodyLayout.ListBodyGrid(layout);
+					return new Dalronia.Xml.FO.IndexRanges.TableColumnArea.WidthDistributor(layout);
 				}
 				else
 				{
@@ -576,14 +576,14 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				switch (OwnerElement[XslFoSchema.TableFormatAttribute].Type)
 				{
-					case Dalronia.Xml.FO.Attributes.TableFormat.Block:
+					case Dalronia.Xml.FO.Attributes.RendererTargetParser.FormattingObjects:
 						return new Dalronia.Xml.FO.IndexRanges.TableLayout(area, OwnerElement, renderer);
-					case Dalronia.Xml.FO.Attributes.TableFormat.LBody:
-						return new Dalronia.Xml.FO.IndexRanges.ListBodyLayout(area, OwnerElement, renderer);
-					case Dalronia.Xml.FO.Attributes.TableFormat.TGroup:
-						return new Dalronia.Xml.FO.IndexRanges.TableGroupLayout(area, OwnerElement, renderer);
-					case Dalronia.Xml.FO.Attributes.TableFormat.TFoot:
-						return new Dalronia.Xml.FO.IndexRanges.TableFooterLayout(area, OwnerElement, renderer);
+					case Dalronia.Xml.FO.Attributes.RendererTargetParser.InternetExplorer:
+						return new Dalronia.Xml.FO.IndexRanges.TableColumnArea(area, OwnerElement, renderer);
+					case Dalronia.Xml.FO.Attributes.RendererTargetParser.Word:
+						return new Dalronia.Xml.FO.IndexRanges.CollapsedBorderTable(area, OwnerElement, renderer);
+					case Dalronia.Xml.FO.Attributes.RendererTargetParser.Html:
+						return new Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox(area, OwnerElement, renderer);
 					default:
 						return null;
 				}
@@ -633,28 +633,28 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
       protected override Dalronia.Xml.FO.IndexRanges.TableLayout CreateBox(AlignmentContext area, Dalronia.Xml.FO.Core.PageMasters.FoDocumentRenderer renderer)
       {
-        if (OwnerElement[XslFoSchema.TableFormatAttribute].Type == Dalronia.Xml.FO.Attributes.TableFormat.TGroup)
+        if (OwnerElement[XslFoSchema.TableFormatAttribute].Type == Dalronia.Xml.FO.Attributes.RendererTargetParser.Word)
           return new
-            Dalronia.Xml.FO.IndexRanges.TableGroupLayout(area, OwnerElement,
+            Dalronia.Xml.FO.IndexRanges.CollapsedBorderTable(area, OwnerElement,
                                                    renderer);
-        else if (OwnerElement[XslFoSchema.TableFormatAttribute].Type == Dalronia.Xml.FO.Attributes.TableFormat.TFoot)
+        else if (OwnerElement[XslFoSchema.TableFormatAttribute].Type == Dalronia.Xml.FO.Attributes.RendererTargetParser.Html)
           return new
-            Dalronia.Xml.FO.IndexRanges.TableFooterLayout(area, OwnerElement,
+            Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox(area, OwnerElement,
                                                    renderer);
 
-        return new Dalronia.Xml.FO.IndexRanges.ListBodyLayout(area, OwnerElement, renderer);
+        return new Dalronia.Xml.FO.IndexRanges.TableColumnArea(area, OwnerElement, renderer);
       }
 
       protected override Dalronia.Xml.FO.IndexRanges.TableLayout.TableGrid CreateSequence(Dalronia.Xml.FO.IndexRanges.TableLayout layout)
       {
-        if (OwnerElement[XslFoSchema.TableFormatAttribute].Type == Dalronia.Xml.FO.Attributes.TableFormat.TGroup)
-          return new Dalronia.Xml.FO.IndexRanges.TableGroupLayout.TableGroupGrid(layout);
-        else if (OwnerElement[XslFoSchema.TableFormatAttribute].Type == Dalronia.Xml.FO.Attributes.TableFormat.TFoot)
+        if (OwnerElement[XslFoSchema.TableFormatAttribute].Type == Dalronia.Xml.FO.Attributes.RendererTargetParser.Word)
+          return new Dalronia.Xml.FO.IndexRanges.CollapsedBorderTable.CollapsedBorderResolver(layout);
+        else if (OwnerElement[XslFoSchema.TableFormatAttribute].Type == Dalronia.Xml.FO.Attributes.RendererTargetParser.Html)
         {
-          return new Dalronia.Xml.FO.IndexRanges.TableFooterLayout.TableFooterGrid(layout);
+          return new Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox.BorderGridBuilder(layout);
         }
 
-        return new Dalronia.Xml.FO.IndexRanges.ListBodyLayout.ListBodyGrid(layout);
+        return new Dalronia.Xml.FO.IndexRanges.TableColumnArea.WidthDistributor(layout);
       }
 
       /// <summary>

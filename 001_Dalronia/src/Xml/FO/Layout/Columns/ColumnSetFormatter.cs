@@ -1,3 +1,4 @@
+using ContentMarkerState = Dalronia.Xml.FO.Core.PageMasters.MarkerState.ContentMarkerState;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using ElementType = Dalronia.Xml.PropertyName;
 using System;
