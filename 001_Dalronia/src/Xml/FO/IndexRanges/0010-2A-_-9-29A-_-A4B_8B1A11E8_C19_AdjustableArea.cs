@@ -36,8 +36,8 @@ namespace Dalronia.Xml.FO.IndexRanges
             span = new ExpandableSpan(span, available, borders.Start, borders.End);
             // Each edge loses its border width plus its spacing length, so a border of 2 and a
             // spacing of 3 move Start by 5.
-            span.Start -= offsets.Border.Start.Width + offsets.Spacing.Start.Length;
-            span.End -= offsets.Border.End.Width + offsets.Spacing.End.Length;
+            span.Start -= offsets.Lengths.Start.Width + offsets.Spacing.Start.Width;
+            span.End -= offsets.Lengths.End.Width + offsets.Spacing.End.Width;
             return span;
         }
 

@@ -859,14 +859,14 @@ namespace Dalronia.Xml.FO.IndexRanges {
 						parentArea.Element[XslFoSchema.TextAlignLastAttribute],
 						parentArea.Element[XslFoSchema.TextAlign],
 						context,
-						lineProperties.Context.IsRightToLeft
+						lineProperties.Context.IsOddPage
 					);
 				}
 				else {
 					textAlign = AlignmentParser2.MapAlignmentCode(
 						parentArea.Element[XslFoSchema.TextAlign],
 						context,
-						lineProperties.Context.IsRightToLeft
+						lineProperties.Context.IsOddPage
 					);
 				}
 			}
@@ -1185,7 +1185,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				renderer.DrawCellBorder(origin, boxLayout.BorderArea, boxLayout.PaddedArea, boxLayout.Lengths);
 			}
 
-			double fontSize = lineProperties.Context.Defaults.Font.FontSize;
+			double fontSize = lineProperties.Context.Config.Fonts.FontSize;
 			if(segments != null) {
 				foreach(SegmentList.Segment segment in segments.Items) {
 					DecorationBuilder decorations = new DecorationBuilder(segment.Overhang, fontSize);

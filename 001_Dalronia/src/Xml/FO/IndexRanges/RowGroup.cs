@@ -56,8 +56,8 @@ namespace Dalronia.Xml.FO.IndexRanges
             // Items[0] requires at least one row; on an empty group ArrayList throws before any
             // sizing happens. The inline start and end come from the first row's border area
             // alone.
-            Row firstRow = this.Items[0] as Row;
-            foreach (Row row in this.Items)
+            Row firstRow = this.children[0] as Row;
+            foreach (Row row in this.children)
             {
                 extent += row.Placement.OuterArea.CrossExtent;
             }
@@ -72,7 +72,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // This is the group's own list, not a copy, so changes through it affect the
                 // group.
-                return this.Items;
+                return this.children;
             }
         }
 
@@ -81,7 +81,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             double extent = 0.0;
             // Unlike SizeToRowExtent, this sums padded areas and spans 0 to width, so an empty
             // group yields zero extent.
-            foreach (Row row in this.Items)
+            foreach (Row row in this.children)
             {
                 extent += row.Placement.PaddedArea.CrossExtent;
             }

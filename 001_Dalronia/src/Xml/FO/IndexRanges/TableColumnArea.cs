@@ -1248,14 +1248,14 @@ namespace Dalronia.Xml.FO.IndexRanges {
                         firstCell.IsOrigin &&
                         firstCell.BoxSpan.Before.Length == 0 &&
                         firstCell.BoxSpan.Before.Style == NoneBorderStyle &&
-                        firstCell.BoxSpan.Before.Color.A == 1d) {
+                        firstCell.BoxSpan.Before.Color.Alpha == 1d) {
                         firstCell.BoxSpan.Before.Style = HiddenBorderStyle;
                     }
                     if (lastCell != null &&
                         lastCell.IsOrigin &&
                         lastCell.BoxSpan.After.Length == 0 &&
                         lastCell.BoxSpan.After.Style == NoneBorderStyle &&
-                        lastCell.BoxSpan.After.Color.A == 1d) {
+                        lastCell.BoxSpan.After.Color.Alpha == 1d) {
                         lastCell.BoxSpan.After.Style = HiddenBorderStyle;
                     }
                 }
@@ -1269,13 +1269,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
                         if (firstCell != null && firstCell.IsOrigin &&
                             firstCell.BoxSpan.Start.Length == 0 &&
                             firstCell.BoxSpan.Start.Style == NoneBorderStyle &&
-                            firstCell.BoxSpan.Start.Color.A == 1d) {
+                            firstCell.BoxSpan.Start.Color.Alpha == 1d) {
                             firstCell.BoxSpan.Start.Style = HiddenBorderStyle;
                         }
                         if (lastCell != null && lastCell.IsFirstRow &&
                             lastCell.BoxSpan.End.Length == 0 &&
                             lastCell.BoxSpan.End.Style == NoneBorderStyle &&
-                            lastCell.BoxSpan.End.Color.A == 1d) {
+                            lastCell.BoxSpan.End.Color.Alpha == 1d) {
                             lastCell.BoxSpan.End.Style = HiddenBorderStyle;
                         }
                     }

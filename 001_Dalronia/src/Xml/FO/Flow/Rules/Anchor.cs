@@ -325,7 +325,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                             break;
                         }
                     case "float": {
-                            int kind = SideAttribute.ResolveKind(this.element[XslFoSchema.FloatAttribute], this.writingMode, this.properties.Context.IsRightToLeft);
+                            int kind = SideAttribute.ResolveKind(this.element[XslFoSchema.FloatAttribute], this.writingMode, this.properties.Context.IsOddPage);
                             switch (kind) {
                                 // Kind 8 queues nothing. Kind 9 queues a position item. Kinds 1, 2
                                 // and 7 build a relative-position box against a containing area.

@@ -105,11 +105,11 @@ double minLineHeight = tracker.LineHeight.Minimum;
 // It is later negated into lineBelow, so the below extent starts as a positive distance.
 double depth = Properties.TextDepth(
 element.Font2.Metrics.GetDescent() *
-element.ComputeFontSize(tracker.Defaults.Font.FontSize)
+element.ComputeFontSize(tracker.Context.Config.Fonts.FontSize)
 ) - alignment.Baseline.Length;
 double altitude = Properties.TextAltitude(
 element.Font2.Metrics.GetAscent() *
-element.ComputeFontSize(tracker.Defaults.Font.FontSize)
+element.ComputeFontSize(tracker.Context.Config.Fonts.FontSize)
 ) - alignment.Baseline.Length;
 double lineAbove = altitude;
 double lineBelow = -depth;
@@ -431,11 +431,11 @@ nodes.Add(element);
 state = state.Clone();
 Dalronia.Unicode.TextFormat format = element.Measure(
 null,
-state.State.Defaults.Font.FontSize);
+state.State.Config.Fonts.FontSize);
 state.Breaker = new Dalronia.Unicode.TextShaper(
 nodes, format, state.Resources, writingMode,
 new Dalronia.Unicode.BidiRunResolver.RunFactory(BlockIterator.CloneFlowNode),
-tracker.Defaults.Font.FontSize);
+tracker.Context.Config.Fonts.FontSize);
 
 state.Floats = new BreakChain.SingleWidthChain(Double.NaN);
 state.Floats.Add(state.Run, null, this);
@@ -524,11 +524,11 @@ nodes.Add(text);
 state = state.Clone();
 Dalronia.Unicode.TextFormat format = element.Measure(
 null,
-state.State.Defaults.Font.FontSize);
+state.State.Config.Fonts.FontSize);
 textState.Breaker = new Dalronia.Unicode.TextShaper(
 nodes, format, textState.Resources, writingMode,
 new Dalronia.Unicode.BidiRunResolver.RunFactory(BlockIterator.CloneFlowNode),
-tracker.Defaults.Font.FontSize);
+tracker.Context.Config.Fonts.FontSize);
 
 textState.Floats = new BreakChain.SingleWidthChain(Double.NaN);
 textState.Floats.Add(textState.Run, null, this);

@@ -2134,7 +2134,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 					GetOuterGap(width),
 					GetInnerGap(width),
 					0.0
-				}).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width * 0.5)).PaintPath(PageFlags.Left).SetDash(new double[1]);
+				}).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width * 0.5)).PaintPath(PageFlags.Left).SetDashPattern(new double[1]);
 				return true;
 			}
 			return false;
