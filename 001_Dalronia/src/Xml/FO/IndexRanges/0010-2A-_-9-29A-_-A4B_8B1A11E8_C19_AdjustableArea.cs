@@ -44,7 +44,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         protected override FlowContainer Clone()
         {
             // Only IsFixedWidth, Stretch and Owner carry over to the copy.
-            InlineArea wi = new AdjustableArea(element, TableBox.Context, parent);
+            InlineArea wi = new AdjustableArea(element, tracker.Context, parent);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -53,7 +53,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override InlineArea CloneWithParent(Area parent)
         {
-            AdjustableArea wi = new AdjustableArea(parent, element, TableBox.Context);
+            AdjustableArea wi = new AdjustableArea(parent, element, tracker.Context);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -78,7 +78,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         protected override FlowContainer Clone()
         {
-            InlineArea wi = new StartSpaceArea(element, TableBox.Context, parent);
+            InlineArea wi = new StartSpaceArea(element, tracker.Context, parent);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -87,7 +87,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override InlineArea CloneWithParent(Area parent)
         {
-            AdjustableArea wi = new StartSpaceArea(parent, element, TableBox.Context);
+            AdjustableArea wi = new StartSpaceArea(parent, element, tracker.Context);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -151,7 +151,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         protected override FlowContainer Clone()
         {
-            InlineArea wi = new EndSpaceArea(element, TableBox.Context, parent);
+            InlineArea wi = new EndSpaceArea(element, tracker.Context, parent);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -160,7 +160,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override InlineArea CloneWithParent(Area parent)
         {
-            AdjustableArea wi = new EndSpaceArea(parent, element, TableBox.Context);
+            AdjustableArea wi = new EndSpaceArea(parent, element, tracker.Context);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;

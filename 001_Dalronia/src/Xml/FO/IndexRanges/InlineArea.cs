@@ -56,7 +56,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
 		protected override FlowContainer Clone()
 		{
-			InlineArea clone = new InlineArea(element, tracker.DocumentRenderer, parent);
+			InlineArea clone = new InlineArea(element, tracker.Context, parent);
 			clone.IsFixedWidth = fixedWidth;
 			clone.Stretch = stretch;
 			clone.Owner = Owner;
@@ -67,7 +67,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
 		public virtual InlineArea CloneWithParent(IArea parent)
 		{
-			InlineArea clone = new InlineArea(parent, element, tracker.DocumentRenderer);
+			InlineArea clone = new InlineArea(parent, element, tracker.Context);
 			clone.IsFixedWidth = fixedWidth;
 			clone.Stretch = stretch;
 			clone.Owner = Owner;

@@ -6,6 +6,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges
 {
     using AreaKind = Dalronia.Xml.PropertyName;
+    using LayoutItem = Dalronia.Xml.FO.Flow.Iterators.LayoutItem;
 
 using System;
 using System.Collections;

@@ -3,6 +3,7 @@ using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Flow.Rules {
     using AreaKind = Dalronia.Xml.PropertyName;
+    using LayoutItem = Dalronia.Xml.FO.Layout.Markers.LayoutItem;
     using Dalronia.Xml.FO.Formatting;
 
     using System;
