@@ -313,7 +313,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 AreaSplit areaSplit = current as AreaSplit;
                 if (areaSplit != null)
                 {
-                    MoveTail(ret, areaSplit.Before, areaSplit.After);
+                    MoveTail(ret, areaSplit.FirstArea, areaSplit.SecondArea);
                 }
             }
             return ret;

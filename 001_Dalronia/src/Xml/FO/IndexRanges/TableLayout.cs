@@ -1504,10 +1504,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 				for (split = item; split != null; split = split.Next())
 				{
 					AreaSplit areaSplit = split as AreaSplit;
-					if (areaSplit != null && (object)areaSplit.FirstPart == (object)areaSplit.SecondPart &&
-						areaSplit.FirstPart is InlineArea)
+					if (areaSplit != null && (object)areaSplit.FirstArea == (object)areaSplit.SecondArea &&
+						areaSplit.FirstArea is InlineArea)
 					{
-						areaSplit.Owner = areaSplit.SecondPart;
+						areaSplit.Owner = areaSplit.SecondArea;
 					}
 					if (split.Owner is InlineArea && (object)split.Owner.Parent.Parent.Parent == (object)this)
 					{
@@ -1521,9 +1521,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 				AreaSplit cellSplit = split as AreaSplit;
 				if (cellSplit != null)
 				{
-					if (cellSplit.FirstPart != null)
+					if (cellSplit.FirstArea != null)
 					{
-						InlineArea first = cellSplit.FirstPart as InlineArea;
+						InlineArea first = cellSplit.FirstArea as InlineArea;
 						if ((object)first.Parent != (object)splitRow)
 						{
 							(first.Parent.Children as ArrayList).Remove(first);
@@ -1532,9 +1532,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 							(splitRow.Children as ArrayList).Add(first);
 						}
 					}
-					if (cellSplit.SecondPart != null)
+					if (cellSplit.SecondArea != null)
 					{
-						InlineArea second = cellSplit.SecondPart as InlineArea;
+						InlineArea second = cellSplit.SecondArea as InlineArea;
 						second.Offset -= nextRow.Offset - (second.Parent as ISplittable).Offset;
 						second.Parent = nextRow;
 						nextCells.Add(second);

@@ -415,7 +415,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			// Set before adding, so Position equals the list index. TypeIndex stays -1 unless a
 			// sublist for this type is present.
 			item.Position = items.Count;
-			item.TypeIndex = -1;
+			item.Index = -1;
 			items.Add(item);
 			TypedItems typed = typedLists[item.Type] as TypedItems;
 			if (typed != null)
@@ -469,16 +469,16 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			}
 
 			internal void Add(LayoutItem item) {
-				item.TypeIndex = Count;
+				item.Index = Count;
 				items.Add(item);
 			}
 
 			internal void Remove(LayoutItem item) {
-				int index = item.TypeIndex;
+				int index = item.Index;
 				// Items after the removed one move down by one, keeping TypeIndex equal to the
 				// index.
 				for (int k = index + 1; k < Count; k++) {
-					this[k].TypeIndex--;
+					this[k].Index--;
 				}
 
 				items.RemoveAt(index);

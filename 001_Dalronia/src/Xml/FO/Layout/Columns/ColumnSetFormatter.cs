@@ -465,7 +465,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 							if( handled == false )
 							{
 								handled = true;
-								ContentIterator.BufferedContentIterator rest = areaSplit.Content.FindNext( state, null ) as ContentIterator.BufferedContentIterator;
+								ContentIterator.BufferedContentIterator rest = areaSplit.SecondArea.FindNext( state, null ) as ContentIterator.BufferedContentIterator;
 
 								// The shared sequence is rewound to the split point, and a copy of
 								// the split's pending list is taken. This lets the next page
@@ -474,7 +474,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 								position.Sequence.Pending = new System.Collections.ArrayList( rest.Pending );
 								// Floats carried by the content after the split are detached from
 								// their current parents, so they are not placed twice.
-								foreach( AlignmentContext moved in (areaSplit.Content as InlineArea).Floats )
+								foreach( AlignmentContext moved in (areaSplit.SecondArea as InlineArea).Floats )
 									(moved.Parent.Children as System.Collections.ArrayList).Remove( moved );
 
 								position.Sequence.IsCompleted = rest.IsCompleted;
@@ -483,13 +483,13 @@ namespace Dalronia.Xml.FO.Layout.Columns
 									(properties.Context.CurrentFlow as ContentMarkerState).state = (parent.Parent as BalancedColumnArea).PendingSplit.SplitKind;
 							}
 
-							areaSplit.Container.ColumnSet.AfterEdge = width - areaSplit.Container.ColumnSet.BeforeEdge;
+							areaSplit.Owner.ColumnSet.AfterEdge = width - areaSplit.Owner.ColumnSet.BeforeEdge;
 							// A column is kept as a separate child only when a non-terminal split
 							// follows it. Its Shift moves it from the first column's start to the
 							// start of column i+1.
-							if( i < splits.Length-1 && splits[i+1] != Split.Terminal && areaSplit.Content != null )
+							if( i < splits.Length-1 && splits[i+1] != Split.Terminal && areaSplit.SecondArea != null )
 							{
-								InlineArea column = areaSplit.Content as InlineArea;
+								InlineArea column = areaSplit.SecondArea as InlineArea;
 								CollapseSpaceBefore( column );
 								column.Shift = columns.Columns[0].Start - columns.Columns[i+1].Start;
 								children.Add( column );

@@ -312,7 +312,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
                             splitArea.Floats.Remove(owner);
 
-                            AreaBase remainder = (split as AreaSplit).Remainder;
+                            AreaBase remainder = (split as AreaSplit).SecondArea;
                             remainder.PlaceChildren(new SpaceSpecifier(), true);
                             splitArea.Floats.Add(remainder);
 
