@@ -36,8 +36,8 @@ namespace Dalronia.Xml.FO.IndexRanges
             span = new ExpandableSpan(span, available, borders.Start, borders.End);
             // Each edge loses its border width plus its spacing length, so a border of 2 and a
             // spacing of 3 move Start by 5.
-            span.Start -= offsets.Lengths.Start.Width + offsets.Spacing.Start.Width;
-            span.End -= offsets.Lengths.End.Width + offsets.Spacing.End.Width;
+            span.Start -= offsets.Lengths.Start.Length + offsets.Spacing.Start.Width;
+            span.End -= offsets.Lengths.End.Length + offsets.Spacing.End.Width;
             return span;
         }
 
@@ -113,15 +113,15 @@ namespace Dalronia.Xml.FO.IndexRanges
                 // border 0, so a border 0 of 4 moves the edge by 2.
                 if (alignindex && i != 0 || !alignindex && i > table.lastColumn)
                 {
-                    box.CrossStart += builder.Grid.BorderWidths[i];
+                    box.CrossStart += builder.Grid.RowHeights[i];
                 }
                 else
                 {
-                    box.CrossStart += builder.Grid.BorderWidths[0] / 2;
+                    box.CrossStart += builder.Grid.RowHeights[0] / 2;
                 }
                 // Half of the following border comes off the end only while i is below RowCount,
                 // so BorderWidths[i + 1] is read only in that range; a width of 6 trims 3.
-                box.CrossEnd -= i < builder.RowCount ? builder.Grid.BorderWidths[i + 1] / 2 : 0;
+                box.CrossEnd -= i < builder.RowCount ? builder.Grid.RowHeights[i + 1] / 2 : 0;
                 painter.PaintBackground(center, box, element);
             }
             else
@@ -178,13 +178,13 @@ namespace Dalronia.Xml.FO.IndexRanges
             // instead of pushed in.
             if (hasHeader && i != 0 || !hasHeader && i > table.lastColumn)
             {
-                box.CrossStart -= resolver.Grid.BorderWidths[i];
+                box.CrossStart -= resolver.Grid.RowHeights[i];
             }
             else
             {
-                box.CrossStart -= resolver.Grid.BorderWidths[0] / 2;
+                box.CrossStart -= resolver.Grid.RowHeights[0] / 2;
             }
-            box.CrossEnd -= i < resolver.RowCount ? resolver.Grid.BorderWidths[i + 1] / 2 : 0;
+            box.CrossEnd -= i < resolver.RowCount ? resolver.Grid.RowHeights[i + 1] / 2 : 0;
             painter.PaintBackground(center, box, element);
         }
     }

@@ -86,8 +86,8 @@ namespace Dalronia.Xml.FO.IndexRanges
             // Offsets are updated twice: once from the full span, then again after border and
             // padding are taken off, so the second call sees the inner content span.
             this.offsets.Arrange(span.Clone(), this);
-            span.Start -= this.offsets.Lengths.Start.Width + this.offsets.Spacing.Start.Width;
-            span.End -= this.offsets.Lengths.End.Width + this.offsets.Spacing.End.Width;
+            span.Start -= this.offsets.Lengths.Start.Length + this.offsets.Spacing.Start.Width;
+            span.End -= this.offsets.Lengths.End.Length + this.offsets.Spacing.End.Width;
             this.offsets.Arrange(span.Clone(), this);
             // Leaves the end open so ResolveSizes is not limited by the span measured so far.
             this.offsets.End = double.PositiveInfinity;

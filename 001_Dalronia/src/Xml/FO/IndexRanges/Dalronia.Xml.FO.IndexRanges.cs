@@ -80,7 +80,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         return;
       Point2D start = new Point2D(origin.X, origin.Y);
       // Enumerators are disposed in finally blocks, just as foreach would do.
-      IEnumerator groups = Rows2.RowGroupList.GetEnumerator();
+      IEnumerator groups = Rows2.Groups.GetEnumerator();
       try
       {
         while (groups.MoveNext())
@@ -161,11 +161,11 @@ namespace Dalronia.Xml.FO.IndexRanges
         // Type 3 uses the table's own borders as they are, and no grid is built.
         if (writingMode == 3)
         {
-          this.gridBox = this.TableArea.Area2.Borders;
+          this.gridBox = this.table.Area2.Borders;
         }
         else
         {
-          this.gridBox = BoxSpacing.Create((Area) this.TableArea, true, (byte) 0, 4);
+          this.gridBox = BoxSpacing.Create((Area) this.table, true, (byte) 0, 4);
           // With no rows or columns, no grid is built and BuiltGrid keeps its previous value.
           if (this.RowCount == 0 || this.ColumnCountValue == 0)
           {
@@ -268,7 +268,7 @@ namespace Dalronia.Xml.FO.IndexRanges
           return;
         // Borders are rebuilt from the table and its cells, because earlier resolution overwrote
         // lengths and styles on the cached copies.
-        BoxSpacing tableBorders = BoxSpacing.Create((Area) this.TableArea, true, (byte) 0, 4);
+        BoxSpacing tableBorders = BoxSpacing.Create((Area) this.table, true, (byte) 0, 4);
         TableLayout.TableGrid.GridRow row = this.gridRows[rowIndex];
         // Used for cells with no Before of their own and for empty slots. The row's After comes
         // first, then the table's.
@@ -302,7 +302,7 @@ namespace Dalronia.Xml.FO.IndexRanges
       {
         if (this.Owner.Element[XslFoSchema.BorderCollapseAttribute].Type == 3)
           return;
-        BoxSpacing tableBorders = BoxSpacing.Create((Area) this.TableArea, true, (byte) 0, 4);
+        BoxSpacing tableBorders = BoxSpacing.Create((Area) this.table, true, (byte) 0, 4);
         TableLayout.TableGrid.GridRow row = this.gridRows[rowIndex];
         TableLayout.TableGrid.GridRow header = null;
         TableLayout.TableGrid.GridRow next = rowIndex + 1 < this.RowCount ? this.gridRows[rowIndex + 1] : null;

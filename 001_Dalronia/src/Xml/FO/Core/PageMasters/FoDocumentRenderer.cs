@@ -91,7 +91,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   
         FoFactory parser = new FoFactory(input.GetBaseUri(), config.Version);
         parser.CurrentSource = input;
-        ElementContext rootElement = parser.Parse(document.Progress) as ElementContext;
+        ElementContext rootElement = parser.Parse(document.Tracker) as ElementContext;
         if (rootElement != null)
         {
           (renderer as ContentFormatter).ProcessSource(input);
@@ -115,7 +115,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
        
         FoFactory parser = new FoFactory(input.GetBaseUri(), config.Version);
         parser.CurrentSource = input;
-        ElementContext rootElement = parser.Parse(document.Progress) as ElementContext;
+        ElementContext rootElement = parser.Parse(document.Tracker) as ElementContext;
         if (rootElement != null)
         {
           Format(rootElement, null);
@@ -1113,7 +1113,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
       {
         get
         {
-          return ownerDocument.Progress;
+          return ownerDocument.Tracker;
         }
       }
 

@@ -165,7 +165,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					// Coordinates grow upward, so a tile sits ih below the top minus the vertical
 					// offset.
 					tile = new Rectangle2(area.Left+mx,area.Top-ih-my,area.Left+mx+iw,area.Top-my);
-					image.Paint(output.CurrentDocument.Parent, tile, output.CurrentDocument, output.CurrentDocument.Parent.Document.Report);
+					image.Paint(output.CurrentDocument.Parent, tile, output.CurrentDocument, output.CurrentDocument.Parent.Document.Tracker);
 					break;
 				case "repeat-x":
 					// Tiling is done only when the image is narrower than the area; otherwise one
@@ -173,7 +173,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					if(iw < area.Width)
 						{
 						rowPattern = output.CurrentPage.Document.CreatePattern(image.Bounds);
-						image.Paint(rowPattern, rowPattern.Bounds, rowPattern.Content, output.CurrentDocument.Parent.Document.Report);
+						image.Paint(rowPattern, rowPattern.Bounds, rowPattern.Writer, output.CurrentDocument.Parent.Document.Tracker);
 						// One extra tile covers the partial remainder: a 250-wide area and
 						// 100-wide image give 3 tiles.
 						n = (int)(area.Width / iw) + 1;
@@ -195,14 +195,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					else
 						{
 						tile = new Rectangle2(area.Left+mx,area.Top-ih-my,area.Left+mx+iw,area.Top-my);
-						image.Paint(output.CurrentDocument.Parent, tile, output.CurrentDocument, output.CurrentDocument.Parent.Document.Report);
+						image.Paint(output.CurrentDocument.Parent, tile, output.CurrentDocument, output.CurrentDocument.Parent.Document.Tracker);
 						}
 					break;
 				case "repeat-y":
 					if(ih < area.Height)
 						{
 						pattern = output.CurrentPage.Document.CreatePattern(image.Bounds);
-						image.Paint(pattern, pattern.Bounds, pattern.Content, output.CurrentDocument.Parent.Document.Report);
+						image.Paint(pattern, pattern.Bounds, pattern.Writer, output.CurrentDocument.Parent.Document.Tracker);
 						m = (int)(area.Height / ih) + 1;
 						dx = 0d;
 						for(x2 = 0; x2 < m; x2++)
@@ -220,7 +220,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					else
 						{
 						tile = new Rectangle2(area.Left+mx,area.Top-ih-my,area.Left+mx+iw,area.Top-my);
-						image.Paint(output.CurrentDocument.Parent, tile, output.CurrentDocument, output.CurrentDocument.Parent.Document.Report);
+						image.Paint(output.CurrentDocument.Parent, tile, output.CurrentDocument, output.CurrentDocument.Parent.Document.Tracker);
 						}
 					break;
 				case "repeat":
@@ -231,7 +231,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					if(iw < area.Width)
 						{
 						pattern = output.CurrentPage.Document.CreatePattern(image.Bounds);
-						image.Paint(pattern, pattern.Bounds, pattern.Content, output.CurrentDocument.Parent.Document.Report);
+						image.Paint(pattern, pattern.Bounds, pattern.Writer, output.CurrentDocument.Parent.Document.Tracker);
 						dx = 0;
 						for(x3 = 0; x3 < nx; x3++)
 							{
@@ -279,7 +279,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					else
 						{
 						tile = new Rectangle2(area.Left+mx,area.Top-ih-my,area.Left+mx+iw,area.Top-my);
-						image.Paint(output.CurrentDocument.Parent, tile, output.CurrentDocument, output.CurrentDocument.Parent.Document.Report);
+						image.Paint(output.CurrentDocument.Parent, tile, output.CurrentDocument, output.CurrentDocument.Parent.Document.Tracker);
 						}
 					break;
 				}

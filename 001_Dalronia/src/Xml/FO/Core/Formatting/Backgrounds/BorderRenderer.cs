@@ -727,7 +727,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			// When a header is repeated, the body starts at the first row of the second group, not
 			// at the header.
 			if (layout.HasHeader && table.Rows2.Count > 1)
-				firstRow = ((table.Rows2.Groups[1] as RowGroup).Rows[0] as Row).RowIndex;
+				firstRow = ((table.Rows2.Groups[1] as RowGroup).Rows[0] as Row).ColumnIndex;
 
 			int lastRow = table.Rows2.RowCount () + firstRow;
 			if (layout.HasHeader) 
@@ -1304,7 +1304,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			int firstRow = row.ColumnIndex;
 
 			if (layout.HasHeader && table.Rows2.Count > 1)
-				firstRow = ((table.Rows2.Groups[1] as RowGroup).Rows[0] as Row).RowIndex;
+				firstRow = ((table.Rows2.Groups[1] as RowGroup).Rows[0] as Row).ColumnIndex;
 
 			int lastRow = table.Rows2.RowCount () + firstRow;
 			if (layout.HasHeader) 
