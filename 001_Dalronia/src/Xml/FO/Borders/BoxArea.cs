@@ -296,7 +296,7 @@ namespace Dalronia.Xml.FO.Borders
             }
         }
         public BoxArea(Orientation mode)
-            : this(mode, null, null, null, null)
+            : this(mode, null, null, null, (object)null)
         {
         }
         /// <summary>

@@ -417,7 +417,7 @@ namespace Dalronia.Xml.FO.Borders
             // inline-level.
             double defFontSize = 0;
 
-            if (alignment.IsAreaContainer)
+            if (alignment.Behavior.IsContainer)
             {
                 defFontSize = alignment.Properties.Configuration.DefaultBlockFontSize;
             }

@@ -89,7 +89,7 @@ namespace Dalronia.Xml.FO.Borders {
                 this.inner = parent.inner.Clone();
                 this.Parent = parent;
                 this.Depth = parent.Depth + 1;
-                if (startIndent.Type == Dimension.DimensionType.Absolute)
+                if (startIndent.Type == Dimension.DimensionType.Margin)
                 {
                     this.inner.Start = reference.inner.Start - startIndent.Length;
                     this.StartNeighbor = reference;
@@ -99,7 +99,7 @@ namespace Dalronia.Xml.FO.Borders {
                     this.inner.Start = parent.inner.Start - startIndent.Space.Minimum;
                     this.StartNeighbor = parent;
                 }
-                if (endIndent.Type == Dimension.DimensionType.Absolute)
+                if (endIndent.Type == Dimension.DimensionType.Margin)
                 {
                     this.inner.End = reference.inner.End - endIndent.Length;
                     this.EndNeighbor = reference;

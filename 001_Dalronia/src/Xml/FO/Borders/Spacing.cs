@@ -53,7 +53,7 @@ namespace Dalronia.Xml.FO.Borders
                 // The value is resolved against the parent block's inline-progression dimension. A
                 // NaN result is replaced by 0, and a warning is added when the context is a
                 // BlockProperties.
-                this.width = lengthAttribute.GetDouble(ResolverTarget, BlockProperties.InlineProgressionDimOfParentBlock).Value;
+                this.width = lengthAttribute.ToLength(ResolverTarget, BlockProperties.InlineProgressionDimOfParentBlock).Value;
 
                 if (Double.IsNaN(this.width))
                 {

@@ -117,7 +117,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         }
         public override FormatResult Format(LayoutState state, ContentCursor cursor)
         {
-            this.CanBreak = !cursor.HasContent();
+            this.CanBreak = !cursor.HasNext();
             state.IsPending = true;
             this.Begin2(state);
             this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.BlockProgression, -this.rotatedArea.ChildCount).IsVertical;

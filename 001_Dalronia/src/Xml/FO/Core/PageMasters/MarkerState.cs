@@ -146,7 +146,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			{
 				// Pending content includes any cursor or list that still holds items, not only the
 				// main position.
-				return this.Position.HasContent() || (this.leadingContent != null && this.leadingContent.Count > 0) || (this.trailingContent != null && this.trailingContent.Count > 0) || (this.leadingMarker != null && this.leadingMarker.HasContent()) || (this.trailingMarker != null && this.trailingMarker.HasContent());
+				return this.Position.HasNext() || (this.leadingContent != null && this.leadingContent.Count > 0) || (this.trailingContent != null && this.trailingContent.Count > 0) || (this.leadingMarker != null && this.leadingMarker.HasNext()) || (this.trailingMarker != null && this.trailingMarker.HasNext());
 			}
 
 			/// <summary>

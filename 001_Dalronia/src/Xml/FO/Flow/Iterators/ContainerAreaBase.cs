@@ -647,12 +647,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				startSpace, true);
 
 			// Example: with Initial.Add 100 and a minimum pending length 12, floats may extend 88.
-			state.Floats.CurrentItem.MaximumLength = state.Initial.Add -
+			state.Floats.Last.MaximumLength = state.Initial.Add -
 				state.Initial.Value.Minimum;
 
-			if (state.Floats.CurrentItem.Destination == null)
+			if (state.Floats.Last.Destination == null)
 			{
-				state.Floats.CurrentItem.Destination = this;
+				state.Floats.Last.Destination = this;
 			}
 
 			state.Final = new SpaceSpecifier(state.Final);
@@ -724,9 +724,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 					LayoutState childState = state.Clone();
 
-					item = state.Floats.CurrentItem;
+					item = state.Floats.Last;
 
-					FloatBounds bounds = state.Floats.CurrentItem.Constraint;
+					FloatBounds bounds = state.Floats.Last.Constraint;
 
 					result = childArea.Format(childState, next);
 

@@ -39,7 +39,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			// A positional predecessor is continued as a block iterator. Otherwise this element
 			// gets a fresh cursor.
-			if (previous != null && previous.IsPositional)
+			if (previous != null && previous.IsPositioned)
 				return new BlockIterator(previous.Element, previous as ContentIterator, layout);
 			return new LayoutCursor(foElement);
 		}

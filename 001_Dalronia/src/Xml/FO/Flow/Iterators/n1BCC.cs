@@ -158,7 +158,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
         foreach (ContentCursor slot in SlotList)
         {
-          if (slot == null || slot.HasPendingChildren())
+          if (slot == null || slot.HasNext())
           {
             return true;
           }

@@ -356,7 +356,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                                         }
                                         if (type == 2) {
                                             while (target != null) {
-                                                if (target.IsContainer && !(target is LineArea)) {
+                                                if (target.Behavior.IsContainer && !(target is LineArea)) {
                                                     break;
                                                 }
                                                 target = target.Parent;

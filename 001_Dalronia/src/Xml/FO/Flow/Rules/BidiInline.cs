@@ -437,7 +437,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			/// </summary>
 			public static ContentCursor Factory(FoElement parent, ContentCursor lastLayoutManager, LayoutState layout)
 			{
-				if (lastLayoutManager != null && lastLayoutManager.IsPositional)
+				if (lastLayoutManager != null && lastLayoutManager.IsPositioned)
 					return new BlockIterator(lastLayoutManager.Element, lastLayoutManager as ContentIterator, layout);
 				return new BidiInline.Position(parent);
 			}
