@@ -66,7 +66,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                 // Loop through break-columns.
                 Point2D groupStart = start + writingMode.EndVector * (group.Offset - areaLayout.BeforeEdge);
 
-                painter.PaintBackground(groupStart, group.Placement.BorderArea, group.Element3);
+                painter.PaintBackground(groupStart, group.Placement.BorderArea, group.Element);
 
                 foreach (Row row in group.Rows) {
                     // Loop through rows.
@@ -92,7 +92,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     // The end was pulled in by half of the next line's width, or by nothing once
                     // ColumnIndex reaches Grid.RowCount. Example: RowHeights 4 above and 6 below
                     // give CrossStart + 2 on the top row and CrossEnd - 3.
-                    painter.PaintBackground(rowStart, rowBox, row.Element3);
+                    painter.PaintBackground(rowStart, rowBox, row.Element);
                 }
             }
         }

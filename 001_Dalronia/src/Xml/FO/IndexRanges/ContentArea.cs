@@ -326,7 +326,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
             // Uses the base sum only for a reversed area with auto cross size. Otherwise the full
             // cross extent goes into level 0.
-            if (double.IsNaN(this.tracker.CrossExtent.Peak) && this.isReversed)
+            if (double.IsNaN(this.tracker.BlockProgressionDimension.Value) && this.isReversed)
             {
                 base.FillLevels(table);
                 return ;

@@ -89,7 +89,7 @@ namespace Dalronia.Xml.FO.IndexRanges
           // Group and row origins move along the block axis by their offset from the enclosing
           // area, so backgrounds line up with the painted cells.
           Point2D groupOrigin = start + this.Orientation.BlockAxis * (group.BlockStart - this.areaLayout.Offset);
-          painter.PaintBackground(groupOrigin, group.Placement.BorderArea, group.Element3);
+          painter.PaintBackground(groupOrigin, group.Placement.BorderArea, group.Element);
           IEnumerator rows = group.Rows.GetEnumerator();
           try
           {
@@ -111,7 +111,7 @@ namespace Dalronia.Xml.FO.IndexRanges
               // The end inset is half the width of the next edge line. An index at or beyond
               // RowCount has no next line and gets no inset.
               box.CrossEnd -= row.ColumnIndex >= this.Grid.RowCount ? 0.0 : this.Grid.Grid.RowHeights[row.ColumnIndex + 1] / 2.0;
-              painter.PaintBackground(rowOrigin, box, row.Element3);
+              painter.PaintBackground(rowOrigin, box, row.Element);
             }
           }
           finally

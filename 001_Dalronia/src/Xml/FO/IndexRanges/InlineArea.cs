@@ -100,7 +100,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			} else {
 				// A NaN maximum means there is no upper bound, so an unlimited span is used.
 				// Otherwise a LimitedSpan caps the width.
-				maximum = tracker.MainExtent.Maximum;
+				maximum = tracker.InlineProgressionDimension.Maximum;
 				if (Double.IsNaN(maximum))
 					newRange = new ExpandableSpan(newRange, maxRange, borders.Start, borders.End);
 				else
@@ -111,7 +111,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 				// available to the children.
 				newRange.Start -= offsets.Spacing.Start.Width + offsets.Lengths.Start.Length;
 				newRange.End -= offsets.Spacing.End.Width + offsets.Lengths.End.Length;
-				minimum = tracker.MainExtent.Minimum;
+				minimum = tracker.InlineProgressionDimension.Minimum;
 				if (newRange.MainExtent < minimum)
 					newRange.Expand(minimum - newRange.MainExtent);
 			}
@@ -147,7 +147,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		}
 		protected virtual void ExpandToMinimum(ExpandableSpan new_range)
 		{
-			double minimum = tracker.MainExtent.Minimum;
+			double minimum = tracker.InlineProgressionDimension.Minimum;
 			if (new_range.MainExtent < minimum)
 				new_range.Expand(minimum - new_range.MainExtent);
 		}
@@ -155,7 +155,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			                                          ExpandableSpan maxRange)
 		{
 			ExpandableSpan newRange = new_range;
-			double maximum = tracker.MainExtent.Maximum;
+			double maximum = tracker.InlineProgressionDimension.Maximum;
 			if (Double.IsNaN(maximum))
 				newRange = new ExpandableSpan(newRange, maxRange,
 				                                        borders.Start, borders.End);
@@ -167,7 +167,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			newRange.Start -= offsets.Spacing.Start.Width + offsets.Lengths.Start.Length;
 			newRange.End -= offsets.Spacing.End.Width + offsets.Lengths.End.Length;
 
-			double minimum = tracker.MainExtent.Minimum;
+			double minimum = tracker.InlineProgressionDimension.Minimum;
 			if (newRange.MainExtent < minimum)
 				newRange.Expand(minimum - newRange.MainExtent);
 
@@ -262,7 +262,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			// If the children reached further than the padded area, the after edge grows by the
 			// difference, so the cell encloses its tallest content. A NaN peak means nothing was
 			// measured.
-			double maximum = Properties.CrossExtent.Peak;
+			double maximum = Properties.BlockProgressionDimension.Value;
 			if (!Double.IsNaN(maximum) && maximum > offsets.PaddedArea.CrossExtent)
 				offsets.AfterEdge += maximum - offsets.PaddedArea.CrossExtent;
 
@@ -280,7 +280,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		}
 		public override void OnPaintPass(SpaceSpecifier propMgr, bool is_set_call, bool bpd) 
 		{
-			if (!tracker.CrossExtent.IsSpecified)
+			if (!tracker.BlockProgressionDimension.IsSpecified)
 				if ((is_set_call && CanBreak) ||
 				    (!is_set_call && CanStretch))
 					return;

@@ -79,7 +79,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 			TableLayout table = Parent.Parent as TableLayout;
 			TableLayout.TableGrid.GridRow gridRow = table.Grid.Rows3[ColumnIndex];
-			double fixedExtent = gridRow.isVisible? TableBox.CrossExtent.Value : double.NaN;
+			double fixedExtent = gridRow.isVisible? tracker.BlockProgressionDimension.Value : double.NaN;
 			// In collapsed-border tables, each float's after edge is raised so its after-border
 			// width reaches the widest non-fixed cell's. Example: widths 2 and 5 raise the float
 			// by 3.
@@ -214,7 +214,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		}
 		public Row CreateForParent(RowGroup parent)
 		{
-			Row row = new Row(parent, element, TableBox.DocumentRenderer);
+			Row row = new Row(parent, element, tracker.Context);
 			row.ColumnIndex = ColumnIndex;			
 			row.CanStretch = row.CanBreak = true;
 			return row;
@@ -250,7 +250,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         {
                             foreach (InlineArea item in children)
                             {
-                                if (!item.IsFixedWidth && item.Element3[XslFoSchema.DisplayAlignAttribute].Type == 1 && item.Element3[XslFoSchema.RelativeAlignAttribute].Type == 2)
+                                if (!item.IsFixedWidth && item.Element[XslFoSchema.DisplayAlignAttribute].Type == 1 && item.Element[XslFoSchema.RelativeAlignAttribute].Type == 2)
                                 {                                    
                                     double d =  LayoutHelper.FindLeadingOffset(item);		
                                     if (!Double.IsNaN(d))
@@ -286,9 +286,9 @@ namespace Dalronia.Xml.FO.IndexRanges
 			// new half starts with no cells.
 			Row clone = MemberwiseClone() as Row;
 			clone.blockOffset = blockOffset;
-			clone.areaLayout = offsets.Clone();
+			clone.offsets = offsets.Clone();
 			clone.borders = borders.Clone();
-			clone.rowCollection = new ArrayList();
+			clone.children = new ArrayList();
 			clone.splitStart = splitStart;
 			clone.splitEnd = splitEnd;
 			return clone;

@@ -25,7 +25,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public void Add(Row row)
         {
-            Items.Add(row);
+            children.Add(row);
             // Each added row grows the group's after edge by the row's final cross extent, so the
             // running height is the sum over rows. Init replaces the placement and discards this
             // total, so call it before adding rows.
@@ -47,7 +47,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         protected override void CreatePlacement()
         {
             BoxSpacing spacing = BoxSpacing.Create(this, this.Element, false);
-            this.Placement = Placement.Create(this, this.Element, spacing, SideSet.None);
+            this.offsets = Placement.Create(this, this.Element, spacing, SideSet.None);
         }
 
         public void SizeToRowExtent()
@@ -62,7 +62,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 extent += row.Placement.OuterArea.CrossExtent;
             }
             FlowBox box = FlowBox.Create(this.BlockProgression, 0.0, extent, firstRow.Placement.BorderArea.Start, firstRow.Placement.BorderArea.End);
-            this.Placement = Placement.CreateEmpty();
+            this.offsets = Placement.CreateEmpty();
             this.Placement.Arrange(box, this);
         }
 
@@ -86,21 +86,21 @@ namespace Dalronia.Xml.FO.IndexRanges
                 extent += row.Placement.PaddedArea.CrossExtent;
             }
             FlowBox box = FlowBox.Create(this.BlockProgression, 0.0, extent, 0.0, width);
-            this.Placement = Placement.CreateEmpty();
+            this.offsets = Placement.CreateEmpty();
             this.Placement.Arrange(box, this);
         }
 
         protected override FlowContainer Clone()
         {
             // Only ColumnSpan is copied; the copy starts with no rows.
-            RowGroup copy = new RowGroup(this.Element, this.Context.Renderer, this.Parent);
+            RowGroup copy = new RowGroup(this.Element, this.tracker.Context, this.Parent);
             copy.ColumnSpan = this.ColumnSpan;
             return copy;
         }
 
         public RowGroup CloneWithParent(Area parent)
         {
-            RowGroup copy = new RowGroup(parent, this.Element, this.Context.Renderer);
+            RowGroup copy = new RowGroup(parent, this.Element, this.tracker.Context);
             copy.ColumnSpan = this.ColumnSpan;
             return copy;
         }
