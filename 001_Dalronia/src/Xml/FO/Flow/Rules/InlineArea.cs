@@ -399,7 +399,7 @@ public override double GetLevelHeight(double length, LevelTable levels, int leve
 // real text width.
 if (!Double.IsNaN(initialLength))
 return base.Measure(length, levels, level) +
-offsets.OuterArea.Length - initialLength;
+offsets.OuterArea.MainExtent - initialLength;
 return base.Measure(length, levels, level);
 }
 
@@ -424,7 +424,7 @@ if (element.Visit(state))
 {
 // The length is recorded before reformatting so that Measure can report the growth. After this,
 // valueKnown stops the citation from being reformatted again.
-initialLength = offsets.OuterArea.Length;
+initialLength = offsets.OuterArea.MainExtent;
 valueKnown = true;
 Dalronia.Unicode.FlowNodeList nodes = new Dalronia.Unicode.FlowNodeList();
 nodes.Add(element);

@@ -444,7 +444,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 				// The cell box is rotated by 90 degrees per bidi level so that glyphs in rotated
 				// runs get their boxes turned to match.
-				FlowBox charRect = FlowBox.Create(metrics.CellLeft * info.FontSize, metrics.CellRight * info.FontSize, metrics.CellBottom * info.FontSize, metrics.CellTop * info.FontSize, direction).Clone(direction, 90 * -info.BidiLevel);
+				FlowBox charRect = FlowBox.Create(metrics.Left * info.FontSize, metrics.Right * info.FontSize, metrics.Bottom * info.FontSize, metrics.Top * info.FontSize, direction).Clone(direction, 90 * -info.BidiLevel);
 				MetricKey style = info.GetOrigin(BaselineMode.Unknown, direction);
 
 				// Baseline offset: the alignment baseline value for this glyph's origin key minus
@@ -590,7 +590,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 					GlyphBox metrics = item.Font.Metrics[item.GlyphIndex];
 
-					info.Bounds = FlowBox.Create(metrics.CellLeft * item.FontSize, metrics.CellRight * item.FontSize, metrics.CellBottom * item.FontSize, metrics.CellTop * item.FontSize, direction).Clone(direction, 90 * item.BidiLevel);
+					info.Bounds = FlowBox.Create(metrics.Left * item.FontSize, metrics.Right * item.FontSize, metrics.Bottom * item.FontSize, metrics.Top * item.FontSize, direction).Clone(direction, 90 * item.BidiLevel);
 
 					// The debug box is shifted to the glyph's pen position. Start and End move in
 					// opposite directions because they measure from opposite sides.
