@@ -31,7 +31,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// Create <see cref="RelativePosition"/>
 		/// </summary>
 		public RelativePosition(IArea parentArea, IArea anchorArea, Dalronia.Xml.FO.Formatting.Elements.FoElement foElement, Dalronia.Xml.FO.Core.PageMasters.FoDocumentRenderer documentRenderer) : base(parentArea, foElement, documentRenderer) {
-			side = Dalronia.Xml.FO.Attributes.ConditionalityParser.ResolveConditionalityCode(foElement[XslFoSchema.FloatAttribute], parentArea.BlockProgression, documentRenderer.IsStrict);
+			side = Dalronia.Xml.FO.Attributes.ConditionalityParser.ResolveConditionalityCode(foElement[XslFoSchema.FloatAttribute], parentArea.BlockProgression, documentRenderer.IsOddPage);
 			anchor = anchorArea;
 			borders = new Dalronia.Xml.FO.Borders.BoxEdges(writingMode);
 			startLength = endLength = Dalronia.Core.FuzzyNumber.None;
@@ -305,7 +305,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 			double previousOffset = blockOffset;
 			double shift = 0.0;			
-			int clear = Dalronia.Xml.FO.Attributes.SideAttribute.ResolveKind(element[XslFoSchema.Clear], writingMode, state.State.IsStrict);			
+			int clear = Dalronia.Xml.FO.Attributes.SideAttribute.ResolveKind(element[XslFoSchema.Clear], writingMode, state.State.IsOddPage);			
 			int intrusion = element[XslFoSchema.IntrusionDisplaceAttribute].Type;
 			LineArea.SegmentList segments = LayoutHelper.ResolveBreakPosition(this, state, 0, box, clear);									
 			// The pre-clear offset is kept in previousOffset so each retry adds to a fixed base

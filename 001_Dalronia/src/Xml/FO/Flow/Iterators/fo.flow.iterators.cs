@@ -630,7 +630,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 		public FoElement FindStartMarker(FoElement retrieve) {
 			ImageMarker classNameValue = retrieve[XslFoSchema.RetrieveClassNameAttribute] as ImageMarker;
 			// A retrieve element without a class name looks up markers in the unnamed class.
-			AreaKind className = classNameValue == null ? retrieve.Context.Factory.Names[""] : classNameValue.Name;
+			AreaKind className = classNameValue == null ? retrieve.Context.Factory.NameTable[""] : classNameValue.Name;
 
 			MarkerPositionAttribute position = retrieve[XslFoSchema.RetrievePositionAttribute];
 			switch (position.Type) {
@@ -696,7 +696,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 
 		public FoElement FindEndMarker(FoElement retrieve) {
 			ImageMarker classNameValue = retrieve[XslFoSchema.RetrieveClassNameAttribute] as ImageMarker;
-			AreaKind className = classNameValue == null ? retrieve.Context.Factory.Names[""] : classNameValue.Name;
+			AreaKind className = classNameValue == null ? retrieve.Context.Factory.NameTable[""] : classNameValue.Name;
 
 			// Same lookup as FindStartMarker, but the position is read from the within-table
 			// attribute.
@@ -778,7 +778,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			if (className != null)
 				elementName = className.Name;
 			else
-				elementName = element.Context.Factory.Names[String.Empty];
+				elementName = element.Context.Factory.NameTable[String.Empty];
 		}
 
 		public AreaKind ElementName {

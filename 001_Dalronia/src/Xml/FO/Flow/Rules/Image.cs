@@ -178,7 +178,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				// Places the picture inside the outer area along the main direction by text-align
 				// and along the cross direction by display-align; codes are those returned by the
 				// alignment parser.
-				int Align = AlignmentParser2.MapAlignmentCode(ImageElement[XslFoSchema.TextAlign], BlockProgressionMode, ImageLayoutState.Context.RightToLeft);
+				int Align = AlignmentParser2.MapAlignmentCode(ImageElement[XslFoSchema.TextAlign], BlockProgressionMode, ImageLayoutState.Context.IsOddPage);
 				switch (Align)
 				{
 					case 4:
@@ -832,8 +832,8 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			{
 				// Both id slots are marked resolved only on the first registration, so repeated
 				// layouts do not register the id again.
-				context.State.ResolvedIds[anchor.ToString(), 3] = 1;
-				context.State.ResolvedIds[anchor.ToString(), 4] = 1;
+				context.State.PageInfo[anchor.ToString(), 3] = 1;
+				context.State.PageInfo[anchor.ToString(), 4] = 1;
 			}
 			return LayoutHelper.RegisterIndexEntries(this, context, repeated);
 		}

@@ -71,9 +71,9 @@ if (query != null)
 {
 font = tracker.Context.Resources.FindFont(element.Font, 97, writingMode.IsVertical, ref substituted);
 }
-else if (parent.Extent != null)
+else if (parent.Font != null)
 {
-font = parent.Extent;
+font = parent.Font;
 }
 element.Font2 = font;
 }
@@ -98,7 +98,7 @@ public void Align(Alignment parentAlignment, ref double above, ref double below,
 // The constructor may leave Font2 null, so the parent's font is used as a fallback before any
 // metrics are read.
 if (element.Font2 == null)
-element.Font2 = parent.Extent;
+element.Font2 = parent.Font;
 alignment = Alignment.ResolveAlignment(this, lineHeight, parentAlignment, Dalronia.Core.BaselineMode.Unknown);
 double minLineHeight = tracker.LineHeight.Minimum;
 // The depth is the descent scaled by the font size, measured from this area's resolved baseline.
@@ -377,7 +377,7 @@ case "page-number-citation-last":
 case "index-page-citation-list":
 case "variable":
 if (source.Name.Name == "page-number-citation-last")
-valueKnown = renderer.IdRegistry["#LastPage", 1] != null;
+valueKnown = renderer.PageInfo["#LastPage", 1] != null;
 else if (source.Name.Name == "index-page-citation-list")
 valueKnown = false;
 else if (source.Name.Name == "variable")
@@ -386,7 +386,7 @@ else
 {
 ImageMarker refId = element[XslFoSchema.RefIdAttribute] as ImageMarker;
 if (refId != null)
-valueKnown = renderer.IdRegistry[refId.ToString(), 1] != null;
+valueKnown = renderer.PageInfo[refId.ToString(), 1] != null;
 }
 break;
 }

@@ -184,7 +184,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				innerState.Trailing = offsets.OuterArea.Clone();
 				// Pending footnote and before-float content from the markers is laid out once,
 				// then cleared so the next page does not repeat it.
-				MarkerState.ContentMarkerState markers = tracker.Context.CurrentMarkers as MarkerState.ContentMarkerState;
+				MarkerState.ContentMarkerState markers = tracker.Context.CurrentFlow as MarkerState.ContentMarkerState;
 				if ( markers != null )
 				{
 					if ( markers.leadingMarker != null )
