@@ -1238,7 +1238,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							// cross position is taken against EndVector.
 							Point2D start = origin + context.StartVector * (run.Start - boxLayout.Start) - context.EndVector * position;
 							Point2D end = start + context.StartVector * (run.End - run.Start);
-							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
+							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).PaintPath(PageFlags.Left);
 						}
 					}
 					IList overlines = decorations.GetOverlineRuns();
@@ -1265,7 +1265,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							}
 							Point2D start = origin + context.StartVector * (run.Start - boxLayout.Start) - context.EndVector * position;
 							Point2D end = start + context.StartVector * (run.End - run.Start);
-							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
+							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).PaintPath(PageFlags.Left);
 						}
 					}
 					IList strikes = decorations.GetStrikeRuns();
@@ -1292,7 +1292,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							}
 							Point2D start = origin + context.StartVector * (run.Start - boxLayout.Start) - context.EndVector * position;
 							Point2D end = start + context.StartVector * (run.End - run.Start);
-							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
+							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).PaintPath(PageFlags.Left);
 						}
 					}
 				}

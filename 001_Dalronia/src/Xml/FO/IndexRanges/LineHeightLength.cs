@@ -44,7 +44,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		public override FuzzyNumber LineHeight {
 			get {
 				// Fallback for any component that is normal or invalid.
-				Double normal = Configuration.NormalLineHeightFactor*CurrentNode.FontSize;
+				Double normal = Configuration.NormalLineHeight*CurrentNode.FontSize;
 				if ( element != null ) {
 					AttributeValue attribute = element[XslFoSchema.LineHeightMinimumAttribute];
 					Double minimum;

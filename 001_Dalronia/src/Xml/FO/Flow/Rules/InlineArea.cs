@@ -167,7 +167,7 @@ LayoutHelper.UpdateVerticalExtents(this, shift, alignment, level, mode, ref abov
 public virtual void AddBreaks(BreakChain chain)
 {
 foreach (FormattingObject child in children)
-child.RegisterChildren(chain);
+child.AddBreaks(chain);
 }
 
 public System.Collections.ArrayList GetLines(bool scaled)

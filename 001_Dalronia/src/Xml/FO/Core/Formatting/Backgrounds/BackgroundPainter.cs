@@ -83,7 +83,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			if(background.Alpha != 0)
 				{
-				output.CurrentDocument.SetFill(background).AddRectangle(box.GetBoundsAt(origin)).Apply(PageFlags.Right);
+				output.CurrentDocument.SetFillColor(background).AddRectangle(box.GetBoundsAt(origin)).PaintPath(PageFlags.Right);
 				}
 
 			if(image != null)
@@ -146,7 +146,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			my = y;
 			// Saves the state and clips to the area; RestoreState at the end must stay paired with
 			// it.
-			output.CurrentDocument.SaveState().AddRectangle(area).Apply(PageFlags.Bordered);
+			output.CurrentDocument.SaveState().AddRectangle(area).PaintPath(PageFlags.Bordered);
 
 			Rectangle2 tile;
 			int n;

@@ -2160,7 +2160,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			{
 				// This uses rectangles nested inside each other with center-flagged painting, so
 				// the alternate rings are filled.
-				Canvas.CurrentDocument.SetFillColor(color).SetLineWidth(0.0).AddRectangle(outer.GetBoundsAt(origin)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.6666666666666666)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.3333333333333333)).AddRectangle(inner.GetBoundsAt(origin)).PaintPathPath(PageFlags.Center);
+				Canvas.CurrentDocument.SetFillColor(color).SetLineWidth(0.0).AddRectangle(outer.GetBoundsAt(origin)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.6666666666666666)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.3333333333333333)).AddRectangle(inner.GetBoundsAt(origin)).PaintPath(PageFlags.Center);
 			}
 			return true;
 		}

@@ -155,7 +155,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 					mat = null;
 			}
 			if( mat != null )
-				this.output.CurrentDocument.SaveState().SetTransform( mat );
+				this.output.CurrentDocument.SaveState().ConcatMatrix( mat );
 			// This clip group must close before borders are drawn, so borders fall outside the
 			// clip while content and children stay inside it.
 			if ((int)box.Properties.Overflow == 2)
