@@ -1,3 +1,4 @@
+using PageContext = Dalronia.Xml.FO.Flow.Iterators.BreakChain;
 using AreaLayout = Dalronia.Xml.FO.Flow.Iterators.Placement;
 using SpaceState = Dalronia.Xml.FO.Flow.Iterators.SpaceSpecifier;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;

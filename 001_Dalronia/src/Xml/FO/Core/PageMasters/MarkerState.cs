@@ -1,3 +1,4 @@
+using BoundaryAttribute = Dalronia.Xml.FO.IAttributeValue;
 using System;
 using System.Collections;
 using Dalronia.Xml.FO.Flow.Iterators;

@@ -1,3 +1,4 @@
+using ListBlockBase = Dalronia.Xml.FO.Flow.Iterators.IColumnArea;
 using SegmentList = Dalronia.Xml.FO.IndexRanges.LineArea.SegmentList;
 using PropertyAttribute = Dalronia.Xml.FO.IAttributeValue;
 using KeywordAttribute = Dalronia.Xml.IStringAttribute;
