@@ -51,7 +51,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					if ( attribute.Type == AttributeValueType.Normal ) {
 						minimum = normal;
 					} else {
-						LengthValue minLength = attribute.Evaluate( this, CurrentNode.FontSize );
+						LengthValue minLength = attribute.ToLength( this, CurrentNode.FontSize );
 						// A unitless value is a factor of the font size: 1.2 at 10pt gives 12pt.
 						if ( minLength.Unit == LengthValue.LengthUnit.None ) {
 							minimum = minLength.Value*CurrentNode.FontSize;
@@ -72,7 +72,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					if ( attribute.Type == AttributeValueType.Normal ) {
 						optimum = normal;
 					} else {
-						LengthValue optLength = attribute.Evaluate( this, CurrentNode.FontSize );
+						LengthValue optLength = attribute.ToLength( this, CurrentNode.FontSize );
 						if ( optLength.Unit == LengthValue.LengthUnit.None ) {
 							optimum = optLength.Value*CurrentNode.FontSize;
 						} else if ( optLength.Unit == LengthValue.LengthUnit.Point ) {
@@ -90,7 +90,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					if ( attribute.Type == AttributeValueType.Normal ) {
 						maximum = normal;
 					} else {
-						LengthValue maxLength = attribute.Evaluate( this, CurrentNode.FontSize );
+						LengthValue maxLength = attribute.ToLength( this, CurrentNode.FontSize );
 						if ( maxLength.Unit == LengthValue.LengthUnit.None ) {
 							maximum = maxLength.Value*CurrentNode.FontSize;
 						} else if ( maxLength.Unit == LengthValue.LengthUnit.Point ) {
@@ -110,7 +110,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					if ( attribute.Type == AttributeValueType.Force ) {
 						precedence = Int32.MaxValue;
 					} else {
-						precedence = attribute.Evaluate( this, Double.NaN ).ToNumber( this );
+						precedence = attribute.ToLength( this, Double.NaN ).ToNumber( this );
 						if ( Double.IsNaN(precedence) ) {
 							Diagnostics.Warnings.Add( new Dalronia.Core.Warning( "Invalid line-height.precedence value.", "FO", ErrorLocation.Create(element) ) );
 							precedence = Int32.MaxValue;

@@ -323,10 +323,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 
 				// Trackers are rebuilt around the copied boxes rather than cloned, so they follow
 				// the copy and not the source.
-				copy.outerTracker = new FlowBox.AreaTracker(outerTracker.WritingMode, outerTracker.ColumnIndex, copy.OuterArea);
-				copy.finalTracker = new FlowBox.AreaTracker(finalTracker.WritingMode, finalTracker.ColumnIndex, copy.FinalArea);
-				copy.resolvedLengths = copy.Lengths.Clone(outerTracker.WritingMode, outerTracker.ColumnIndex);
-				copy.resolvedSpacing = copy.Spacing.Clone(outerTracker.WritingMode, outerTracker.ColumnIndex);
+				copy.outerTracker = new FlowBox.AreaTracker(outerTracker.WritingMode, outerTracker.ChildCount, copy.OuterArea);
+				copy.finalTracker = new FlowBox.AreaTracker(finalTracker.WritingMode, finalTracker.ChildCount, copy.FinalArea);
+				copy.resolvedLengths = copy.Lengths.Clone(outerTracker.WritingMode, outerTracker.ChildCount);
+				copy.resolvedSpacing = copy.Spacing.Clone(outerTracker.WritingMode, outerTracker.ChildCount);
 
 				return copy;
 			}
@@ -340,7 +340,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 				if (outerTracker == null) {
 					outerTracker = new FlowBox.AreaTracker((area.Parent == null ? area.BlockProgression : area.Parent.BlockProgression), area.ChildCount, box);
                 } else {
-        		    outerTracker.Update(box);
+        		    outerTracker.SetInner(box);
                 }
 
 				if (resolvedLengths == null) {
@@ -367,7 +367,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
                 // Padded box = border box plus the padding lengths, measured from the border box,
                 // not the outer box.
                 if (lengths != BoxSpacing.None) {
-	                lengths.Initialize(area.Properties.Culture, area.Properties);
+	                lengths.Initialize(area.Properties.Configuration, area.Properties);
 	                paddedArea = FlowBox.Create(box.WritingMode,
 	                    (borderArea.CrossStart + lengths.Before.Length),
 	                    (borderArea.CrossEnd + lengths.After.Length),
@@ -389,7 +389,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 					// The final tracker is made with the negated column index.
 					finalTracker = new FlowBox.AreaTracker(area.BlockProgression, -area.ChildCount, FinalArea);
                 } else {
-		            finalTracker.Update(FinalArea);
+		            finalTracker.SetInner(FinalArea);
                 }
 			}
 			
@@ -401,7 +401,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 				if (outerTracker == null) {
 					outerTracker = new FlowBox.AreaTracker(area.Parent.BlockProgression, -area.ChildCount, box);
                 } else {
-        		    outerTracker.Update(box);
+        		    outerTracker.SetInner(box);
                 }
 
 				if (resolvedLengths == null) {
@@ -424,7 +424,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
                 }
 
                 if (lengths != BoxSpacing.None) {
-	                lengths.Initialize(area.Properties.Culture, area.Properties);
+	                lengths.Initialize(area.Properties.Configuration, area.Properties);
 	                paddedArea = FlowBox.Create(box.WritingMode,
 	                    (borderArea.CrossStart + lengths.Before.Length),
 	                    (borderArea.CrossEnd + lengths.After.Length),
@@ -448,7 +448,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
                 if (finalTracker == null) {
 					finalTracker = new FlowBox.AreaTracker(area.BlockProgression, -area.ChildCount, FinalArea);
                 } else {
-		            finalTracker.Update(FinalArea);
+		            finalTracker.SetInner(FinalArea);
                 }
 			}
 

@@ -36,13 +36,13 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 				AreaBase box = segments[i] as AreaBase;
 				if(box != null && box.Behavior.ON_COLUMN) {
 					box.ApplySpace(space,false);
-					if (box.Adjust(space.IsConditional,space.Amount,false)) {
-						space.MergeLengths(new FuzzyNumber[] { box.Edges.Start2.Length, box.Edges.End2.Length });
+					if (box.Adjust(space.IsConditional,space.Value,false)) {
+						space.MergeLengths(new FuzzyNumber[] { box.Edges.Start.Space, box.Edges.End.Space });
 						box.IsDirty = true;
 					} else {
 						// Width is the kept box's offset plus its end padding plus the smallest
 						// combined end space; 0.0 is returned when every box was discarded.
-						result = box.Offset + box.Padding.End2 + FuzzyNumber.Combine(box.Edges.End2.Length, space.Amount, true).Minimum;
+						result = box.Offset + box.Padding.End2 + FuzzyNumber.Combine(box.Edges.End.Space, space.Value, true).Minimum;
 						break;
 					}
 				}
