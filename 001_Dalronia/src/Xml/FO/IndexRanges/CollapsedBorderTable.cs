@@ -42,7 +42,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
         }
 
         protected override void ResetLayout() {
-            areaLayout.Spacing = grid.Padding;
+            areaLayout.Lengths = grid.Padding;
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
                 foreach (Row row in group.Rows) {
                     // Loop through rows.
-                    Point2D rowStart = groupStart + writingMode.EndVector * (row.Offset - group.Placement.CrossStart);
+                    Point2D rowStart = groupStart + writingMode.EndVector * (row.Offset - group.Placement.BeforeEdge);
                     // The row area's own box is cloned so the shifts below do not move the
                     // laid-out row.
                     FlowBox rowBox = row.Placement.BorderArea.Clone();
@@ -441,8 +441,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// its lengths.
             /// </summary>
             public override void Init(Area area, byte mode) {
-                this.ownerCell = new EndSpaceArea(area, this.Element, area.CellStyle.Options);
-                this.CellBox = BoxSpacing.Create(this.ownerCell, true, mode, 3);
+                this.ownerCell = new EndSpaceArea(area, this.Element, area.Properties.Context);
+                this.BoxSpan = BoxSpacing.Create(this.ownerCell, true, mode, 3);
             }
 
             /// <summary>
@@ -451,8 +451,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// </summary>
             public override TableLayout.TableGrid.GridCell Clone() {
                 CollapsedBorderTable.BorderSegment copy = this.MemberwiseClone() as CollapsedBorderTable.BorderSegment;
-                copy.CellSpan = copy.Spacing;
-                copy.Spacing = copy.Spacing.Clone();
+                copy.CellSpan = copy.BoxSpan;
+                copy.BoxSpan = copy.BoxSpan.Clone();
                 copy.IsOrigin = false;
                 copy.hasContent = false;
                 copy.isBreakable = false;

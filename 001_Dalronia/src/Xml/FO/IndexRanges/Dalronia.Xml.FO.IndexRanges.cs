@@ -88,7 +88,7 @@ namespace Dalronia.Xml.FO.IndexRanges
           RowGroup group = (RowGroup) groups.Current;
           // Group and row origins move along the block axis by their offset from the enclosing
           // area, so backgrounds line up with the painted cells.
-          Point2D groupOrigin = start + this.Orientation.BlockAxis * (group.BlockStart - this.areaLayout.Offset);
+          Point2D groupOrigin = start + writingMode.EndVector * (group.Offset - this.areaLayout.BeforeEdge);
           painter.PaintBackground(groupOrigin, group.Placement.BorderArea, group.Element);
           IEnumerator rows = group.Rows.GetEnumerator();
           try
@@ -96,7 +96,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             while (rows.MoveNext())
             {
               Row row = (Row) rows.Current;
-              Point2D rowOrigin = groupOrigin + this.Orientation.BlockAxis * (row.BlockStart - group.Placement.Offset);
+              Point2D rowOrigin = groupOrigin + writingMode.EndVector * (row.Offset - group.Placement.BeforeEdge);
               // The row box is cloned so that insetting it never changes the row's layout box.
               FlowBox box = row.Placement.BorderArea.Clone();
               bool hasHeader = this.grid.HeaderRowIndex != -1;
@@ -161,7 +161,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         // Type 3 uses the table's own borders as they are, and no grid is built.
         if (writingMode == 3)
         {
-          this.gridBox = this.table.Area2.Borders;
+          this.gridBox = this.table.Placement.Borders;
         }
         else
         {
@@ -457,8 +457,8 @@ namespace Dalronia.Xml.FO.IndexRanges
 
       public override void Init(Area area, byte mode)
       {
-        this.ownerCell = new StartSpaceArea(area, this.CellElement, area.CellStyle.Renderer);
-        this.InitialBorders = BoxSpacing.Create((Area) this.ownerCell, true, mode, (byte) 4);
+        this.ownerCell = new StartSpaceArea(area, this.Element, area.Properties.Context);
+        this.BoxSpan = BoxSpacing.Create((Area) this.ownerCell, true, mode, (byte) 4);
       }
 
       public override TableLayout.TableGrid.GridCell Clone()
@@ -466,8 +466,8 @@ namespace Dalronia.Xml.FO.IndexRanges
         // MemberwiseClone shares Borders, so CellSpan points at the source cell's borders while
         // the copy gets its own. The reset flags mark the copy as a continuation, not an origin.
         CollapsedBorderBox.BorderCell copy = this.MemberwiseClone() as CollapsedBorderBox.BorderCell;
-        copy.CellSpan = copy.Borders;
-        copy.Borders = copy.Borders.Clone();
+        copy.CellSpan = copy.BoxSpan;
+        copy.BoxSpan = copy.BoxSpan.Clone();
         copy.IsOrigin = false;
         copy.hasContent = false;
         copy.isBreakable = false;

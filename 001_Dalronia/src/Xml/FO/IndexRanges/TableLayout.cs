@@ -548,7 +548,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							InlineArea tn = cell.parentCell;
 							if (cell.HasContentFlag)
 							{
-								fx.AddCell(tn, cell.IsTrailing);
+								fx.Add(tn, cell.IsTrailing);
 							}
 						}
 						else
@@ -824,7 +824,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						var tn = cell.parentCell;
 						if(cell.HasContentFlag)
 						{
-							trgrp1.AddCell(tn, cell.IsTrailing);
+							trgrp1.Add(tn, cell.IsTrailing);
 						}
 					}
 					else
