@@ -123,7 +123,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             this.isReversed = this.writingMode.IsHorizontal ^ Orientation.Rotate(this.rotatedArea.BlockProgression, -this.rotatedArea.ChildCount).IsVertical;
             // The cross end is set before ResolveSizes so that sizes are resolved against the
             // space left after the block offset, padding and border.
-            this.offsets.FinalArea.CrossEnd = state.Leading.CrossEnd - this.blockOffset - this.offsets.Spacing.CrossEnd.Length - this.offsets.Lengths.CrossEnd.Width;
+            this.offsets.FinalArea.CrossEnd = state.Leading.CrossEnd - this.blockOffset - this.offsets.Spacing.BlockAfter.Width - this.offsets.Lengths.After.Length;
             this.rotatedArea.ResolveSizes(this.endAnchored, this.startAnchored);
             // The area is laid out as an isolated float unless it is reversed with no fixed cross
             // size and is not end-anchored. That last case flows inline in the branch after this
@@ -400,7 +400,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // left/right are evaluated against the anchor width and top/bottom against its
                 // height. An unset side stays NaN and is treated as auto below.
-                this.position = FlowBox.Create(this.element[XslFoSchema.Left].ToLength(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Right].ToLength(this.tracker, this.anchorBox.Width).ToNumber(), this.element[XslFoSchema.Bottom].ToLength(this.tracker, this.anchorBox.Height).ToNumber(), this.element[XslFoSchema.Top].ToLength(this.tracker, this.anchorBox.Height).ToNumber(), this.writingMode);
+                this.position = FlowBox.Create(this.element[XslFoSchema.Left].ToLength(this.tracker, this.anchorBox.Width).ToNumber(null), this.element[XslFoSchema.Right].ToLength(this.tracker, this.anchorBox.Width).ToNumber(null), this.element[XslFoSchema.Bottom].ToLength(this.tracker, this.anchorBox.Height).ToNumber(null), this.element[XslFoSchema.Top].ToLength(this.tracker, this.anchorBox.Height).ToNumber(null), this.writingMode);
                 switch (this.borders.Start.Type)
                 {
                     // An indent supplies the offset only when the property is auto. Any other
@@ -438,7 +438,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 {
                     this.anchorBox = this.GetAnchorArea();
                     LayoutState inner;
-                    (inner = new LayoutState(this.tracker.Document)).Trailing = this.anchorBox.Clone();
+                    (inner = new LayoutState(this.tracker.Context)).Trailing = this.anchorBox.Clone();
                     this.ResolvePosition();
                     FlowBox box = this.anchorBox.Clone();
                     // Each set offset shrinks the anchor box on that side and clears the matching
@@ -573,7 +573,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     level = new OutlineLevel(values);
                     renderer.Output.CurrentDocument.Parent[level].Begin();
                     OptionalContentGroup group = null;
-                    FoElement layer = this.Properties.Document.FindLayer(zIndex);
+                    FoElement layer = this.Properties.Context.GetLayer(zIndex);
                     if (layer != null)
                     {
                         string levelName = ((layer[XslFoSchema.LevelNameAttribute] as Dalronia.Xml.n00D4.String).Value);

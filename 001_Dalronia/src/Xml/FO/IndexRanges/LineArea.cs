@@ -251,14 +251,14 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		public void Layout(SpaceSpecifier space, ref FloatBounds bounds, bool updateBounds, ref double value, bool before, LayoutState state) {
 			space = new SpaceSpecifier(space);
 			if(before) {
-				space.Add += offset - boxLayout.OuterArea.CrossStart - space.Combine(boxLayout.Spacing.Before, boxLayout.Lengths.Before, spaceBefore, false);
+				space.Add += offset - boxLayout.OuterArea.CrossStart - space.Combine(boxLayout.Spacing.BlockBefore, boxLayout.Lengths.Before, spaceBefore, false);
 				value = space.Add - space.Value.Minimum;
 				if(updateBounds) {
 					bounds.Store(ref beforeBounds);
 				}
 			}
 			else {
-				space.Add += offset - boxLayout.OuterArea.CrossStart + space.Combine(boxLayout.Spacing.After, boxLayout.Lengths.After, spaceAfter, false);
+				space.Add += offset - boxLayout.OuterArea.CrossStart + space.Combine(boxLayout.Spacing.BlockAfter, boxLayout.Lengths.After, spaceAfter, false);
 				value = space.Add + boxLayout.OuterArea.CrossExtent + space.Value.Minimum;
 				if(updateBounds) {
 					bounds.Store(ref afterBounds);
@@ -907,8 +907,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			double score = 0;
 
-			double depth = -parentArea.Properties.ResolveTextDepth(font.Metrics.Descender() * parentArea.FontSize) + baselineOffset;
-			double altitude = parentArea.Properties.ResolveTextAltitude(font.Metrics.Ascender() * parentArea.FontSize) - baselineOffset;
+			double depth = -parentArea.Properties.ResolveTextDepth(font.Metrics.GetDescent() * parentArea.FontSize) + baselineOffset;
+			double altitude = parentArea.Properties.ResolveTextAltitude(font.Metrics.GetAscent() * parentArea.FontSize) - baselineOffset;
 
 			double before = altitude;
 			double after = depth;

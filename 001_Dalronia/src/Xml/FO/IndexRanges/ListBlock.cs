@@ -89,14 +89,14 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // At the before edge the resolved before spacing is subtracted. The result is the
                 // start minus the minimum pending area length.
-                position.Add += _allocationOrSize - _layout.OuterArea.CrossStart - position.Combine(_layout.Spacing.BeforeEdge, _layout.Lengths.BeforeEdge, _beforeSpace, false);
+                position.Add += _allocationOrSize - _layout.OuterArea.CrossStart - position.Combine(_layout.Spacing.BlockBefore, _layout.Lengths.Before, _beforeSpace, false);
                 value = position.Add - position.Value.Minimum;
             }
             else
             {
                 // The after spacing is treated as conditional unless the item is complete. An item
                 // that continues elsewhere therefore keeps its after space open.
-                position.Add += _allocationOrSize - _layout.OuterArea.CrossStart + position.Combine(_layout.Spacing.AfterEdge, _layout.Lengths.AfterEdge, _afterSpace, !_beforeFormatted);
+                position.Add += _allocationOrSize - _layout.OuterArea.CrossStart + position.Combine(_layout.Spacing.BlockAfter, _layout.Lengths.After, _afterSpace, !_beforeFormatted);
                 value = position.Add + _layout.OuterArea.CrossExtent + position.Value.Minimum;
             }
         }
@@ -651,7 +651,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 state.Floats.Last.Destination = null;
             }
             // The after space is conditional only while the item is incomplete.
-            state.Floats.Last.ResolvedLength = _layout.OuterArea.CrossEnd + state.Final.Combine(_layout.Spacing.AfterEdge, _layout.Lengths.AfterEdge, _afterSpace, !_beforeFormatted);
+            state.Floats.Last.ResolvedLength = _layout.OuterArea.CrossEnd + state.Final.Combine(_layout.Spacing.BlockAfter, _layout.Lengths.After, _afterSpace, !_beforeFormatted);
             LayoutHelper.AddEndChildren(state, this);
 
             if (state.Floats.Stop)
