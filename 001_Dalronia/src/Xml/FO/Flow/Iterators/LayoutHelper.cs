@@ -88,7 +88,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Middle)));
 		}
 		public static void AddEndChildren(LayoutState context,AlignmentContext area)
 		{
@@ -115,7 +115,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Middle)));
 		}
 
 
@@ -124,14 +124,14 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Middle)));
 		}
 		public static void AddEndChildrenOnly(LayoutState context,AlignmentContext area)
 		{
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Middle)));
 		}
 
 		public static Boolean CanPlaceSegment(AlignmentContext area, IList children, Boolean runToEnd, FuzzyNumber space, Boolean forward, SideKind before, SideKind after)
@@ -358,8 +358,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			FlowBox offsets = FlowBox.Create(area.BlockProgression, 0,0,0,0);
 			area.Placement.Apply(offsets, area);
 
-			BoxSpacing borders = area.Placement.BorderArea;
-			SideSet padding = area.Placement.PaddedArea;
+			BoxSpacing borders = area.Placement.Lengths;
+			SideSet padding = area.Placement.Spacing;
 
 			bounds = context.Leading.Clone();
 

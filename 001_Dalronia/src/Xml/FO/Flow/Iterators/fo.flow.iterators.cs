@@ -383,6 +383,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 }
 
 namespace Dalronia.Xml.FO.Layout.Markers {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	internal sealed class Types {
 		public const int ElementType = 1;
 		public const int PositionType = 2;
