@@ -48,7 +48,7 @@ internal class TableBox : ISplittable, Area {
 
         element = foElement;
 
-            writingMode = parentArea.UnitScale;
+            writingMode = parentArea.BlockProgression;
 
         properties = new BlockProperties(this, renderer);
     }
@@ -61,7 +61,7 @@ internal class TableBox : ISplittable, Area {
 
         element = foElement;
 
-            writingMode = parentArea.UnitScale;
+            writingMode = parentArea.BlockProgression;
 
         properties = new BlockProperties(this, renderer);
 
@@ -560,7 +560,7 @@ internal class TableBox : ISplittable, Area {
         // child's after-space, so adjacent spaces merge instead of stacking.
         foreach( Area box in children) {
 
-            if( box.DisplayMode.IsInFlow) {
+            if( box.Behavior.IsBlock) {
 
                 area = box as ISplittable;
 
@@ -573,7 +573,7 @@ internal class TableBox : ISplittable, Area {
                         box.Edges.BeforeEdge.Space,
                         false);
 
-                    area.Arrange(levels);
+                    area.FillLevels(levels);
 
                     clear = box.Edges.AfterEdge.Space;  
                 }
@@ -601,7 +601,7 @@ internal class TableBox : ISplittable, Area {
 
             foreach( Area  box in children) {
 
-                if( box.DisplayMode.IsInFlow) {
+                if( box.Behavior.IsBlock) {
 
                     ISplittable area = box as ISplittable;
 

@@ -1037,7 +1037,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			LayoutState childState = state.Clone();
 			bool done = true;
 			foreach(AlignmentContext child in segments) {
-				if(!child.Arrange(
+				if(!child.Complete(
 					childState, final
 				)) {
 					done = false;

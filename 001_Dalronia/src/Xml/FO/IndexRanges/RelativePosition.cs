@@ -135,7 +135,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				// Each ancestor up to the anchor adds its own outset, so bounds ends up expressed
 				// in the anchor's coordinate space.
 				for (; container != anchor; container = container.Parent) {
-					bounds = container.OutsetBounds(bounds);
+					bounds = container.ToOuter(bounds);
 				}
 				// Negated because floatOffset measures from the anchor segment to the float's
 				// start corner, not the reverse.
@@ -261,7 +261,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				}				
 				bounds.Start = - (bounds.End = 0.0);
 				for (; container != anchor; container = container.Parent) {
-					bounds = container.OutsetBounds(bounds);
+					bounds = container.ToOuter(bounds);
 				}					
 			} else {				
 				IArea reference;
@@ -282,7 +282,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				}
 				bounds.Start = - (bounds.End = 0.0);
 				for (; reference != anchor; reference = reference.Parent) {
-					bounds = reference.OutsetBounds(bounds);
+					bounds = reference.ToOuter(bounds);
 				}					
 			}
 			floatOffset = new Dalronia.Core.Offset(-anchor.RelativeOffset.X - bounds.Start, -anchor.RelativeOffset.Y - bounds.CrossStart);

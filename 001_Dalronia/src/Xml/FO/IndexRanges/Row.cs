@@ -295,7 +295,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		}
 		public void ComputeCenter(Dalronia.Core.Point2D origin)
 		{
-			center = origin + (Offset - parent.AreaSpan[Initial] + (parent as ISplittable).Position2) * parent.ContainerBox[Final];
+			center = origin + (Offset - parent.AreaSpan[Initial] + (parent as ISplittable).Position2) * parent.BlockProgression[Final];
 		}
 		public Dalronia.Core.Point2D Center
 		{

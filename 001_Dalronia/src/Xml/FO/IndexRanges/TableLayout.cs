@@ -1631,7 +1631,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 					if (cell != null && cell.Properties.BlockProgressionDimension.IsUndefined)
 					{
-						double extra = cell.Measure(available, levels, level);
+						double extra = cell.GetLevelHeight(available, levels, level);
 						areaLayout.AfterEdge += extra;
 						var group = _rows.Groups[0] as RowGroup;
 						group.Placement.AfterEdge += extra;

@@ -438,7 +438,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			n1B74Attribute orientation = element[XslFoSchema.DominantBaselineAttribute];
 			global::Dalronia.Drawing.Fonts.MetricKey style =
 				global::Dalronia.Xml.FO.Attributes.AlignmentParser.ToVerticalAlignment(orientation);
-			if(style != global::Dalronia.Drawing.Fonts.MetricKey.Undefined)
+			if(style != global::Dalronia.Drawing.Fonts.MetricKey.None)
 			{
 				global::Dalronia.Drawing.Fonts.IFont fret =
 					element.Font2;

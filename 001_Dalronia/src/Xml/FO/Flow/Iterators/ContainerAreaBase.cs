@@ -483,7 +483,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						}
 
 						child.Offset = position + child.ContentArea[startSide] + child.Clear;
-						stretch += child.Measure(available, levels, level);
+						stretch += child.GetLevelHeight(available, levels, level);
 						position += child.ContentArea.GetExtent(startSide);
 						pending = child.Edges[endSide].Space;
 					}

@@ -237,7 +237,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 								// Popping applies insets from the outermost context inward.
 								while (path.Count > 0) {
 									current = path.Pop() as AlignmentContext;
-									range = current.InsetBounds(range);
+									range = current.ToInner(range);
 								}
 								result.Items.Add(new Exclusions.ExclusionItem.ExclusionArea(range, box.Rule));
 							}

@@ -356,7 +356,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				AreaBase child = items[i] as AreaBase;
 				if( child != null && child.Behavior.IsBlock )
 				{
-					child.PlaceChildren( space, true );
+					child.ApplySpace( space, true );
 					// Children that fit within the merged leading space are resolved, and their
 					// spaces are merged in. The first child that does not fit fixes the shift.
 					if( child.Adjust( space.IsConditional, space.Value, true ) )
@@ -465,7 +465,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 							if( handled == false )
 							{
 								handled = true;
-								ContentIterator.BufferedContentIterator rest = areaSplit.SecondArea.FindNext( state, null ) as ContentIterator.BufferedContentIterator;
+								ContentIterator.BufferedContentIterator rest = areaSplit.SecondArea.CreateCursor( state, null ) as ContentIterator.BufferedContentIterator;
 
 								// The shared sequence is rewound to the split point, and a copy of
 								// the split's pending list is taken. This lets the next page
@@ -533,7 +533,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			bool result = true;
 			foreach( AlignmentContext child in children )
-				if( child.TryArrange(state, force ) == false )
+				if( child.Complete(state, force ) == false )
 					result = false;
 			return result;
 		}

@@ -161,7 +161,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                     }
                     else
                     {
-                        child.PlaceChildren(space, before);
+                        child.ApplySpace(space, before);
                         
                         // after
                         if (before)
@@ -308,12 +308,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
                             // The part of the float before the break is closed at its end (before
                             // = false). The remainder is closed at its start and travels with the
                             // split area, while the owner stays here.
-                            owner.PlaceChildren(new SpaceSpecifier(), false);
+                            owner.ApplySpace(new SpaceSpecifier(), false);
 
                             splitArea.Floats.Remove(owner);
 
                             AreaBase remainder = (split as AreaSplit).SecondArea;
-                            remainder.PlaceChildren(new SpaceSpecifier(), true);
+                            remainder.ApplySpace(new SpaceSpecifier(), true);
                             splitArea.Floats.Add(remainder);
 
                             Floats.Add(owner);
@@ -519,7 +519,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             {
                 if (!(child is Dalronia.Xml.FO.IndexRanges.RelativePosition))
                 {
-                    iterator.SetChild(child.BuildNodes(context, iterator), child.Element);
+                    iterator.SetChild(child.CreateCursor(context, iterator), child.Element);
 
                     some = true;
                     break;
@@ -549,7 +549,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                     }
 
                     if (ancestor == null || !floatArea.IsSuppressed)
-                        iterator.Pending.Add(floatArea.BuildNodes(null, iterator));
+                        iterator.Pending.Add(floatArea.CreateCursor(null, iterator));
                 }
             }
 
@@ -775,7 +775,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
             LayoutState childContext = context.Clone();
             foreach (AlignmentContext child in children)
             {
-                if (!child.ResolveFloats(childContext, final))
+                if (!child.Complete(childContext, final))
                     resolved = false;
             }
 

@@ -18,7 +18,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			get
 			{
 				// Any parent kind other than these two falls back to the generic separator region.
-				switch (parent.Kind.Name)
+				switch (parent.Display.Name)
 				{
 					case "footnote-reference": return AreaClasses.FootnoteSeparator;
 					case "before-float-reference": return AreaClasses.BeforeFloatSeparator;
