@@ -254,14 +254,14 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				space.Add += offset - boxLayout.OuterArea.CrossStart - space.Combine(boxLayout.Spacing.BlockBefore, boxLayout.Lengths.Before, spaceBefore, false);
 				value = space.Add - space.Value.Minimum;
 				if(updateBounds) {
-					bounds.Store(ref beforeBounds);
+					bounds.Restore(ref beforeBounds);
 				}
 			}
 			else {
 				space.Add += offset - boxLayout.OuterArea.CrossStart + space.Combine(boxLayout.Spacing.BlockAfter, boxLayout.Lengths.After, spaceAfter, false);
 				value = space.Add + boxLayout.OuterArea.CrossExtent + space.Value.Minimum;
 				if(updateBounds) {
-					bounds.Store(ref afterBounds);
+					bounds.Restore(ref afterBounds);
 				}
 			}
 		}
@@ -537,7 +537,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			object destination = state.Floats.Last.Destination;
 
 			LayoutItem floatItem = state.Floats.GetOrAddLast(state.Run, this);
-			floatItem.Constraint.Store(ref beforeBounds);
+			floatItem.Constraint.Restore(ref beforeBounds);
 
 			SpaceSpecifier space = new SpaceSpecifier(state.Current);
 
@@ -700,7 +700,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					}
 
 					LayoutItem lineItem = state.Floats.Add(state.Run, this, null);
-					lineItem.Constraint.Store(ref afterBounds);
+					lineItem.Constraint.Restore(ref afterBounds);
 
 					lineItem.ResolvedLength = offset + boxLayout.FinalArea.CrossEnd + FuzzyNumber.Combine(state.Final.Value, spacing.AfterEdge.Space, state.Final.IsConditional).Minimum + state.Final.Add;
 
@@ -1132,7 +1132,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					// The useLimits branch compares the Extent value against float.MaxValue. The
 					// other branch tests IsBounded. The first and last items are always included
 					// in both.
-					if(current.Constraint.Extent <= float.MaxValue || i == count-1 || i == 0) {
+					if(current.Constraint.Minimum <= float.MaxValue || i == count-1 || i == 0) {
 						if(previous != null) {
 							maxGap = Math.Max(maxGap, current.ResolvedLength - previous.MaximumLength);
 						}

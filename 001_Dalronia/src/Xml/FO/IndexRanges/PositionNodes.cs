@@ -25,7 +25,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
 		protected override FlowContainer Clone()
 		{
-			return new PositionNodes(ParentArea, SourceElement, Owner.DocumentRenderer);
+			return new PositionNodes(parent, element, tracker.Context);
 		}
 
 		#region Position
@@ -35,15 +35,15 @@ namespace Dalronia.Xml.FO.IndexRanges
 			if (CanBreak)
 				return null;
 
-			AreaIterator position = new Position(SourceElement);
+			AreaIterator position = new Position(element);
 			// Content without any children throws.
 			if (Children.Count > 0)
 			{
 				// Only the first child is laid out, with this position passed as its parent
 				// iterator.
-				AreaIterator child = (Children[0] as Area).Layout(state, position);
+				AreaIterator child = (children[0] as Area).CreateCursor(state, position);
 				if (position is ContentIterator)
-					((ContentIterator)position).SetChild(child, (Children[0] as Area).Element);
+					((ContentIterator)position).SetChild(child, (children[0] as Area).Element);
 				else
 					throw new System.Exception("Invalid fo position");
 
@@ -64,7 +64,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 				return new PositionNodes(
 					parent,
 					ContentElement,
-					state.DocumentRenderer);
+					state.State);
 			}
 
 			public override AreaIterator Clone(AreaIterator parent)

@@ -171,7 +171,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 							Point point = (Children[i] as Point);
 							// A point with kind 1 and extent -1 can be a break point whatever the
 							// threshold.
-							if(point.TryLimitExtent(threshold, ref nextThreshold) || (point.Constraint.Flags == 1 && point.Constraint.Extent == -1f)) {
+							if(point.TryLimitExtent(threshold, ref nextThreshold) || (point.Constraint.Flags == 1 && point.Constraint.Minimum == -1f)) {
 								if(point.IsResolvedWithin(limit)) {
 									best = point;
 								}
@@ -185,7 +185,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 					if(best != null) {
 						// No split is needed if the whole chain fits and its end is allowed at the
 						// chosen threshold.
-						if(Last.IsResolvedWithin(limit) && Last.TryLimitExtent(best.Constraint.Extent, ref nextThreshold)) {
+						if(Last.IsResolvedWithin(limit) && Last.TryLimitExtent(best.Constraint.Minimum, ref nextThreshold)) {
 							return null;
 						}
 						Split[] result = new Split[1];
@@ -199,8 +199,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 				public Point(BreakChain chain, FloatBounds constraint, object source, object destination) : base(chain, constraint, source, destination) {
 				}
 				public override bool TryLimitExtent(float threshold, ref float next) {
-					if(Constraint.Extent > threshold) {
-						next = Math.Min(next, Constraint.Extent);
+					if(Constraint.Minimum > threshold) {
+						next = Math.Min(next, Constraint.Minimum);
 						return false;
 					}
 					return true;

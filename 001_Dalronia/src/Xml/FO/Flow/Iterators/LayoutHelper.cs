@@ -739,7 +739,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 										previous.MaximumLength = item.MaximumLength;
 										previous.Destination = item.Destination;
 										((BreakChain.ConstrainedChain.Point)previous).Forced = true;
-										previous.Constraint.Merge(ref item.Constraint);
+										previous.Constraint.MergeWith(ref item.Constraint);
 										previous.IsResolved |= item.IsResolved;
 									}
 
@@ -868,7 +868,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							if (!Double.IsNaN(item.MaximumLength))
 								lowest = Math.Min(lowest,item.MaximumLength);
 
-							bounds.Merge(ref item.Constraint);
+							bounds.MergeWith(ref item.Constraint);
 
 							//! keep parent and child each cell point element list in case the cell has anything over the cell
 							parent.AddItem(Split.Create(item));
@@ -1022,7 +1022,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 								else
 									item.MaximumLength = Math.Min(item.MaximumLength, point.MaximumLength);
 
-								item.Constraint.Merge(ref point.Constraint);
+								item.Constraint.MergeWith(ref point.Constraint);
 							}
 
 							// A column's first point is the one already folded into the opening
