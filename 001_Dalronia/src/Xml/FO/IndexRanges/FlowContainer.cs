@@ -129,7 +129,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				}
             }
 			
-			return base.Measure(available, table, level);
+			return base.GetLevelHeight(available, table, level);
         }
 
         

@@ -133,7 +133,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     var availableWidth = remainingWidth;
 
                     double[] minimumWidths, maximumWidths;
-                    TableColumnArea table = table as TableColumnArea;
+                    TableColumnArea table = this.table as TableColumnArea;
                     TableColumnArea.SlotGroup slots = new TableColumnArea.SlotGroup(columnCount);
 
                     System.Collections.IDictionary spanTable = table.BuildSpanTable();

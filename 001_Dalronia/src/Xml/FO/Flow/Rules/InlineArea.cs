@@ -398,9 +398,9 @@ public override double GetLevelHeight(double length, LevelTable levels, int leve
 // The difference from the length recorded at that moment is added, so the line accounts for the
 // real text width.
 if (!Double.IsNaN(initialLength))
-return base.Measure(length, levels, level) +
+return base.GetLevelHeight(length, levels, level) +
 offsets.OuterArea.MainExtent - initialLength;
-return base.Measure(length, levels, level);
+return base.GetLevelHeight(length, levels, level);
 }
 
 public static AlignmentContext Create(Dalronia.Xml.FO.Formatting.Elements.FoElement source, AlignmentContext parentArea, LayoutState state)
