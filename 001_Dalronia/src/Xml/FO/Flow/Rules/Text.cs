@@ -1237,8 +1237,8 @@ namespace Dalronia.Xml.FO.Flow.Rules
 										
 					// A NaN default makes an unresolvable offset skip that shadow. Shadows are
 					// drawn before the text so the text paints on top of them.
-					double x0 = par[ShadowAttribute.XOffset].Resolve(properties, double.NaN).GetPoints();
-					double y0 = par[ShadowAttribute.YOffset].Resolve(properties, double.NaN).GetPoints();
+					double x0 = par[ShadowAttribute.XOffset].ToLength(properties, double.NaN).GetPoints();
+					double y0 = par[ShadowAttribute.YOffset].ToLength(properties, double.NaN).GetPoints();
 
 					if(!double.IsNaN(x0) && !double.IsNaN(y0))
 					{
@@ -1249,7 +1249,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				}
 			}
 			
-			DrawTextRun(print.Output, absolute, element[ElementNames.Color].ToLength(properties) as ColorAttribute);
+			DrawTextRun(print.Output, absolute, element[ElementNames.Color].Resolve(properties) as ColorAttribute);
 		}
 
 		private void DrawTextRun(PageOutput output, Point2D absolute, ColorAttribute color)

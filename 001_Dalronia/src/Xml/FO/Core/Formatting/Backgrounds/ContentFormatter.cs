@@ -180,7 +180,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			// The same overflow test as the opening keeps BeginGroup and EndGroup paired.
 			if ((int)box.Properties.Overflow == 2)
 				this.output.CurrentDocument.RestoreState();
-			box.PaintBackground( this.m_sourceHelper, parent_state );
+			box.DrawCellBorder( this.m_sourceHelper, parent_state );
 
 			if( this.debugTracer != null )
 				this.debugTracer.Apply( box, parent_state, this.output );
@@ -238,7 +238,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 							break;
 						default:
 							// Other weight values count as bold when they resolve to 700 or more.
-							if( block[XslFoSchema.FontWeightAttribute].Resolve( (IContext)null, 0 ).Value >= 700.0 )
+							if( block[XslFoSchema.FontWeightAttribute].ToLength( (IContext)null, 0 ).Value >= 700.0 )
 								style |= Bookmark.Style.Bold;
 							break;
 					}
