@@ -525,7 +525,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 default:
-                    adjust = adjustAttribute.ToLength((IPropertySource)area.Properties, referenceLength).ToDouble();
+                    adjust = adjustAttribute.ToLength((IPropertySource)area.Properties, referenceLength).GetPoints();
                     if (double.IsNaN(adjust))
                     {
                         area.Properties.Diagnostics.Warnings.Add(new Warning("Invalid alignment-adjust value", "FO", ErrorLocation.Create(area)));

@@ -103,11 +103,11 @@ alignment = Alignment.ResolveAlignment(this, lineHeight, parentAlignment, Dalron
 double minLineHeight = tracker.LineHeight.Minimum;
 // The depth is the descent scaled by the font size, measured from this area's resolved baseline.
 // It is later negated into lineBelow, so the below extent starts as a positive distance.
-double depth = Properties.TextDepth(
+double depth = Properties.ResolveTextDepth(
 element.Font2.Metrics.GetDescent() *
 element.ComputeFontSize(tracker.Context.Config.Fonts.FontSize)
 ) - alignment.Baseline.Length;
-double altitude = Properties.TextAltitude(
+double altitude = Properties.ResolveTextAltitude(
 element.Font2.Metrics.GetAscent() *
 element.ComputeFontSize(tracker.Context.Config.Fonts.FontSize)
 ) - alignment.Baseline.Length;

@@ -295,9 +295,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					FoElement spanElement = position.Sequence.Clone( null ).Next(null).Element;
 					// The column count is clamped to at least 1, so the division below never runs
 					// with zero or a negative count.
-					int count = Math.Max( 1, (int)spanElement[ElementNames.ColumnCountAttribute].ToLength( properties, double.NaN ).GetAbsolute( properties ) );
+					int count = Math.Max( 1, (int)spanElement[ElementNames.ColumnCountAttribute].ToLength( properties, double.NaN ).ToNumber( properties ) );
 
-					double gap = spanElement[ElementNames.ColumnGapAttribute].ToLength( properties, state.Leading.MainExtent ).GetValue();
+					double gap = spanElement[ElementNames.ColumnGapAttribute].ToLength( properties, state.Leading.MainExtent ).GetPoints();
 					if( double.IsNaN(gap) )
 					{
 						properties.Diagnostics.Warnings.Add( new Warning(
