@@ -7,6 +7,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 {
     using AreaKind = Dalronia.Xml.PropertyName;
     using LayoutItem = Dalronia.Xml.FO.Flow.Iterators.LayoutItem;
+    using LengthAttribute = Dalronia.Xml.FO.IAttributeValue;
 
 using System;
 using System.Collections;
@@ -2765,7 +2766,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						if(remainingWidth > 0d)
 						{
 							table.columnUnit = table.columnWidths != null ?
-								table.columnWidths.Evaluate((IPropertySource)table.CellStyle, BlockProperties.BlockProgressionDimOfParentBlock).Value : 0d;
+								table.columnWidths.ToLength((IPropertySource)table.CellStyle, BlockProperties.BlockProgressionDimOfParentBlock).Value : 0d;
 
 							if(table.columnUnit > 0d)
 							{

@@ -351,7 +351,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 						case "page-number":
 							// The page number may be an expression. It is evaluated once at parse
 							// time with 0 as the base value, then cast to int.
-							pageNumber = (int)AttributeParser.ParseValue(FilterParser.Factory, reader.Value).ToLength(FilterParser.Factory.Resolver, 0d).GetPoints(null);
+							pageNumber = (int)AttributeParser.ParseValue(FilterParser.Factory, reader.Value).ToLength(FilterParser.Factory.Resolver, 0d).ToNumber(null);
 							break;
 						case "id":
 							id = reader.Value;

@@ -79,7 +79,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							// Simplifies the accumulated sum right away, so the expression does
 							// not grow with every column.
 							blockArea.columnWidths =
-								blockArea.columnWidths.n1CCA(this);
+								blockArea.columnWidths.Resolve(this);
 						}
 						else
 						{
@@ -1828,7 +1828,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				if(CurrentNode.Element != null && BorderCollapse == 3)
 				{
-					double value = CurrentNode.Element[XslFoSchema.BorderSeparationInlineProgressionDirectionAttribute].n1B9A(this,
+					double value = CurrentNode.Element[XslFoSchema.BorderSeparationInlineProgressionDirectionAttribute].ToLength(this,
 						Double.NaN).GetPoints();
 					if(Double.IsNaN(value))
 					{
@@ -1890,7 +1890,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				if(CurrentNode.Element != null && BorderCollapse == 3)
 				{
-					double value = CurrentNode.Element[XslFoSchema.BorderSeparationBlockProgressionDirectionAttribute].n1B9A(
+					double value = CurrentNode.Element[XslFoSchema.BorderSeparationBlockProgressionDirectionAttribute].ToLength(
 						this,
 						Double.NaN).GetPoints();
 					if(Double.IsNaN(value))
