@@ -89,7 +89,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
         renderer = new ContentFormatter(output, this, null, null);
         name = "FO";
   
-        FoFactory parser = new FoFactory(input.GetBaseUri(), config.Version);
+        FoFactory parser = new FoFactory(input.CreateReader(), config.Fonts);
         parser.CurrentSource = input;
         ElementContext rootElement = parser.Parse(document.Tracker) as ElementContext;
         if (rootElement != null)
@@ -113,7 +113,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
         name = "FO";
         
        
-        FoFactory parser = new FoFactory(input.GetBaseUri(), config.Version);
+        FoFactory parser = new FoFactory(input.CreateReader(), config.Fonts);
         parser.CurrentSource = input;
         ElementContext rootElement = parser.Parse(document.Tracker) as ElementContext;
         if (rootElement != null)
@@ -515,7 +515,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
             foreach (Region twin in currentPage.RegionSet.Children)
             {
               // Markers on a finished page are passed on so the next sequence can retrieve them.
-              pendingItems.AddRange(twin.Layout.Children, true);
+              pendingItems.AddRange(twin.Layout.Items, true);
             }
   
             pages.Add(currentPage);
@@ -546,7 +546,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   
           if (flowMapRef != null)
           {
-            flowAssignments = this.MasterSet.GetSimpleMaster(flowMapRef.Identifier).GetMappings(sequence);
+            flowAssignments = this.MasterSet.GetSimpleMaster(flowMapRef.Name).GetMappings(sequence);
           }
           else
           {
@@ -567,7 +567,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
           {
             foreach (Region twin in currentPage.RegionSet.Children)
             {
-              pendingItems.AddRange(twin.Layout.Children, true);
+              pendingItems.AddRange(twin.Layout.Items, true);
             }
   
             pages.Add(currentPage);
@@ -601,7 +601,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
         {
           foreach (Region twin in currentPage.RegionSet.Children)
           {
-            pendingItems.AddRange(twin.Layout.Children, true);
+            pendingItems.AddRange(twin.Layout.Items, true);
           }
   
           pages.Add(currentPage);
@@ -815,7 +815,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
   
         if (masterRef != null)
         {
-          IPageMasterReference par = this.MasterSet.GetPageMasterReference(masterRef.Identifier);
+          IPageMasterReference par = this.MasterSet.GetPageMasterReference(masterRef.Name);
   
           if (par == null)
           {

@@ -230,7 +230,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 						ItemList pageMarkers = new ItemList();
 						foreach (Region region in page.RegionSet.Children)
 						{
-							pageMarkers.AddRange(region.Layout.Children, true);
+							pageMarkers.AddRange(region.Layout.Items, true);
 						}
 						// Markers are added in order: earlier markers, then sequence markers, then
 						// page markers. The three lists give each retrieve boundary its own scope.
