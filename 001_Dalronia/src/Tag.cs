@@ -2,7 +2,7 @@ using System;
 
 namespace Dalronia
 {
-	public sealed class Tag
+	public sealed class Tag : IEquatable<Tag>
 	{
 		internal Tag(int numericId, string name)
 		{
@@ -58,6 +58,15 @@ namespace Dalronia
 
 		public string Name
 		{ get { return name; } }
+
+		public int Length
+		{ get { return numericId; } }
+
+		public int Int
+		{ get { return numericId; } }
+
+		public int TypeId
+		{ get { return numericId; } }
 
 		internal string name;
 		internal int numericId;

@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Html.Parsing
             if (ReferenceEquals(tags, null))
             {
                 tags = new Hashtable(154);
-                PcData = new QualifiedName(nameTable.Add("#PCDATA", 1), null);
+                PcData = new Dalronia.XML.QualifiedName(nameTable.Add("#PCDATA", 1), null);
             }
         }
     }
