@@ -481,6 +481,7 @@ public static int ParseIntOrDefault(string text, int defaultValue)
 	public static bool Parse2(string text, bool defaultValue) { return ParseBoolOrDefault(text, defaultValue); }
 	public static double ParseDouble(string text) { return ParseNumber(text); }
 	public static double ToDouble(string text) { return ParseNumber(text); }
+	public static bool ParseNumber(string text, ref int pos, ref double result) { return TryParseNumber(text, ref pos, ref result); }
 	public static int ParseInt32(string text, int defaultValue) { return ParseIntOrDefault(text, defaultValue); }
 	public static int ToInt32(string text, int defaultValue) { return ParseIntOrDefault(text, defaultValue); }
 	public static int ToInt(string text, int defaultValue) { return ParseIntOrDefault(text, defaultValue); }

@@ -81,12 +81,12 @@ namespace Dalronia.Publisher {
 		public bool ImageDownsampling	{ get { return config.Image.DownsampleImages;	} 	set { config.Image.DownsampleImages = value;   } }
 		public int ImageMaxResolution 	{ get { return config.Image.MaxImageResolution; } 	set { config.Image.MaxImageResolution = value;   } }
 		
-		public bool PDFMakeEmbedding 		{ get { return config.PDF.MakeEmbedding; 		} set { config.PDF.MakeEmbedding = value;  		} }
+		public bool PDFMakeEmbedding 		{ get { return config.PDF.EmbedSystemFonts; 		} set { config.PDF.EmbedSystemFonts = value;  		} }
 		public bool PDFMakeSubsets 			{ get { return config.PDF.MakeSubsets; 		} set { config.PDF.MakeSubsets = value;  		} }
-		public bool PDFEmbeddAlways 		{ get { return config.PDF.EmbedAlways;  		} set { config.PDF.EmbedAlways = value;   	} }
+		public bool PDFEmbeddAlways 		{ get { return config.PDF.EmbedSystemFontsAlways;  		} set { config.PDF.EmbedSystemFontsAlways = value;   	} }
 		
-		public bool PDFUseType1Fonts 		{ get { return config.PDF.UseType1Fonts;		} set { config.PDF.UseType1Fonts = value;   	} }
-		public bool PDFUseType1FontsOnly 	{ get { return config.PDF.UseType1FontsOnly;  		} set { config.PDF.UseType1FontsOnly = value;   	} }
+		public bool PDFUseType1Fonts 		{ get { return config.PDF.Type1Fonts;		} set { config.PDF.Type1Fonts = value;   	} }
+		public bool PDFUseType1FontsOnly 	{ get { return config.PDF.OnlyType1Fonts;  		} set { config.PDF.OnlyType1Fonts = value;   	} }
 		/// <summary>
 		/// Conformance is stored as a parsed value, and the string is rebuilt from it when read
 		/// back.

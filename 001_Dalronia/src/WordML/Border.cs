@@ -75,6 +75,8 @@ namespace Dalronia.WordML
 		{
 			return this.value;
 		}
+		// Other names of GetValue, as the writers call them.
+		public string GetState() { return GetValue(); }
 
 		public string GetColor()
 		{

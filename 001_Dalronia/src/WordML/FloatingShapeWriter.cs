@@ -9,6 +9,7 @@ using System.Text;
 namespace Dalronia.WordML
 {
 	using Rectangle2 = Dalronia.Core.Rectangle2;
+	using Quadrilateral = Dalronia.Core.Quadrilateral;
     internal class FloatingShapeWriter
     {
         public FloatingShapeWriter()

@@ -54,6 +54,10 @@ namespace Dalronia.WordML {
         public string GetRawValue() {
             return rawValue;
         }
+        // Other names: the size expression, and the half-point count as read.
+        public string n33C8() { return GetValue(); }
+        public string GetState() { return GetValue(); }
+        public string GetIntValue() { return GetRawValue(); }
         protected void Initialize() {
             value=null; 
             rawValue=null; 

@@ -72,7 +72,7 @@ namespace Dalronia.WordML
 		{
 			m_output = new StringWriter();
 			m_writer = new FoWriter(m_output);
-			m_writer.Formatting = Formatting.Indented;
+			m_writer.Formatting = System.Xml.Formatting.Indented;
 			m_listPicBulletId = null;
 		}				
 	}

@@ -198,6 +198,11 @@ namespace Dalronia.WordML
             return value;
         }
 
+        public string GetWidth()
+        {
+            return ToCalcExpression();
+        }
+
         /// <summary>
         /// Returns an expression for a later calculation step, not a final length, or null for auto
         /// or a missing value. A dxa value is in twentieths of a point: "1440" gives "1440pt*0.05",
@@ -297,6 +302,8 @@ namespace Dalronia.WordML
         }
         // Other name of GetState.
         public string GetValue() { return GetState(); }
+        // Other names of GetValue, as the writers call them.
+        public string n33C8() { return GetValue(); }
 
         protected void Reset()
         {
@@ -979,13 +986,13 @@ namespace Dalronia.WordML
 
                 if (format != null)
                 {
-                    result = reader.GetNestingTracker().FormatDate(new RunProperties(), format);
+                    result = reader.GetNestingTracker().FormatNow(new RunProperties(), format);
                     return;
                 }
                 
                 else
                 {
-                    result = reader.GetNestingTracker().FormatDate(new RunProperties());
+                    result = reader.GetNestingTracker().FormatNow(new RunProperties());
                     return;
                 }
             }
@@ -1438,6 +1445,13 @@ namespace Dalronia.WordML
         {
             return InsideV;
         }
+        // Other names, as the table writer calls them.
+        public BorderStyle GetTopBorder() { return GetTop(); }
+        public BorderStyle GetLeftBorder() { return GetLeft(); }
+        public BorderStyle GetBottomBorder() { return GetBottom(); }
+        public BorderStyle GetRightBorder() { return GetRight(); }
+        public BorderStyle GetInsideHorizontalBorder() { return GetInsideH(); }
+        public BorderStyle GetInsideVerticalBorder() { return GetInsideV(); }
 
         public BorderStyle GetTopLeftToBottomRight()
         {

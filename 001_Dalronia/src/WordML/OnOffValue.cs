@@ -63,6 +63,8 @@ namespace Dalronia.WordML
         {
             return value;
         }
+        // Other name of GetValue: w:gridBefore and w:gridSpan give a count.
+        public string GetCount() { return GetValue(); }
         
         protected void Reset()
         {

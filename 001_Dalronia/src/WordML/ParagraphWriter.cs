@@ -15,7 +15,7 @@ namespace Dalronia.WordML
 	/// fields and then calls WriteParagraph, so creating an instance consumes the paragraph from
 	/// the reader.
 	/// </summary>
-	internal class ParagraphWriter
+	internal class ParagraphReader
 	{
 		
 		private ParagraphProperties paragraphProperties;
@@ -32,7 +32,7 @@ namespace Dalronia.WordML
 		/// properties are wrapped in a new ParagraphProperties, while the run and row properties
 		/// are kept by reference. A non-null rowProperties enables the exact-row-height handling.
 		/// </summary>
-		public ParagraphWriter(WordMlReader reader, FoWriter layoutWriter, FoWriter writer, TableRowProperties tableRowProperties, ParagraphProperties parentProperties, RunProperties parentRunProperties)
+		public ParagraphReader(WordMlReader reader, FoWriter layoutWriter, FoWriter writer, TableRowProperties tableRowProperties, ParagraphProperties parentProperties, RunProperties parentRunProperties)
 		{
 			InitializeFields();
             inheritedProperties = new ParagraphProperties(parentProperties);
@@ -41,7 +41,7 @@ namespace Dalronia.WordML
             WriteParagraph(reader, layoutWriter, writer);
         }
 
-        public ParagraphWriter(WordMlReader reader, FoWriter layoutWriter, FoWriter writer)
+        public ParagraphReader(WordMlReader reader, FoWriter layoutWriter, FoWriter writer)
         {
             InitializeFields();
             WriteParagraph(reader, layoutWriter, writer);
@@ -51,7 +51,7 @@ namespace Dalronia.WordML
         /// isFirst controls only the top border drawn between paragraphs. The other constructors
         /// leave it true.
         /// </summary>
-        public ParagraphWriter(WordMlReader reader, FoWriter layoutWriter, FoWriter writer, bool isFirst)
+        public ParagraphReader(WordMlReader reader, FoWriter layoutWriter, FoWriter writer, bool isFirst)
         {
             InitializeFields();
             if (isFirst) { isFirstParagraph = true; }
@@ -68,7 +68,7 @@ namespace Dalronia.WordML
         /// are returned through the ref parameters after rendering. resultIndentation is null when
         /// the paragraph has no indentation.
         /// </summary>
-        public ParagraphWriter(WordMlReader reader, FoWriter layoutWriter, FoWriter writer, ref ParagraphProperties resultProperties, Spacing prevSpacing, ref Indentation resultIndentation, bool isFirst)
+        public ParagraphReader(WordMlReader reader, FoWriter layoutWriter, FoWriter writer, ref ParagraphProperties resultProperties, Spacing prevSpacing, ref Indentation resultIndentation, bool isFirst)
         {
             InitializeFields();
             if (isFirst) { isFirstParagraph = true; }
@@ -326,7 +326,7 @@ namespace Dalronia.WordML
                             // writer into this paragraph's buffer. It shares the reader, so it
                             // resets the reader flags set at the top.
                             reader.Resources.Warnings.Add(new Warning("Incorrect tag p used inside p.", "Dalronia.WordML", ElementLocation.Create(reader, "incorrect tag p ")));
-                            new ParagraphWriter(reader, layoutWriter, contentWriter);
+                            new ParagraphReader(reader, layoutWriter, contentWriter);
 
                             break;
 
@@ -1524,12 +1524,12 @@ namespace Dalronia.WordML
                             String lineText = spacing.GetLine();
                             String styleLineText = reader.currentStyleName;
 
-                            Dalronia.Xml.n28B5Attribute lineAttribute = new Dalronia.Xml.n28B5Attribute((XmlLoader)null, lineText);
-                            Dalronia.Xml.n28B5Attribute styleLineAttribute = new Dalronia.Xml.n28B5Attribute((XmlLoader)null, styleLineText);
+                            Dalronia.Xml.LengthAttribute lineAttribute = new Dalronia.Xml.LengthAttribute((XmlLoader)null, lineText);
+                            Dalronia.Xml.LengthAttribute styleLineAttribute = new Dalronia.Xml.LengthAttribute((XmlLoader)null, styleLineText);
 
                             String effectiveLine = reader.currentStyleName;
 
-                            if (reader.currentStyleName != null && lineAttribute.n291D() >= styleLineAttribute.n291D())
+                            if (reader.currentStyleName != null && lineAttribute.ToPoints() >= styleLineAttribute.ToPoints())
                             {
                                 writer.WriteAttributeString("line-stacking-strategy", "font-height");
                                 effectiveLine = styleLineText;
@@ -1904,7 +1904,7 @@ namespace Dalronia.WordML
                                     {
                                         writer.WriteAttributeString("background-color", shading.GetColor());
                                     }
-                                    Dalronia.Xml.n28B5Attribute widthAttribute = new Dalronia.Xml.n28B5Attribute((XmlLoader)null, labelWidth);
+                                    Dalronia.Xml.LengthAttribute widthAttribute = new Dalronia.Xml.LengthAttribute((XmlLoader)null, labelWidth);
 
                                     if (labelWidth != null)
                                     {

@@ -18,6 +18,12 @@ namespace Dalronia.WordML {
 			note=null;
 		}
 
+		// Other name of value: the entry's text, collected while the reader is in the entry.
+		public string Author {
+			get { return value; }
+			set { this.value = value; }
+		}
+
 		public bool IsIncomplete() {
 			if (level==-1)
 				return true;

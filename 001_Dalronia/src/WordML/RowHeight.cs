@@ -90,6 +90,7 @@ namespace Dalronia.WordML
         }
         // Other name of GetHRule.
         public string GetRule() { return GetHRule(); }
+        public string n3690() { return GetHRule(); }
 
         protected void Initialize()
         {

@@ -128,6 +128,7 @@ namespace Dalronia.WordML
         {
             return position;
         }
+        public string n33DE() { return GetPosition(); }
 
         public void SetPosition(string value)
         {

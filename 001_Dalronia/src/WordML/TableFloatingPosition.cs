@@ -251,6 +251,13 @@ namespace Dalronia.WordML
         {
             return this.tblpY;
         }
+        // Other names, as the table writer calls them.
+        public string GetHorizontalAnchor() { return GetHorzAnchor(); }
+        public string GetVerticalAnchor() { return GetVertAnchor(); }
+        public string GetHorizontalAlignment() { return GetTblpXSpec(); }
+        public string GetVerticalAlignment() { return GetTblpYSpec(); }
+        public string GetHorizontalPosition() { return GetTblpX(); }
+        public string GetVerticalPosition() { return GetTblpY(); }
         //
         // Internal functions
         //

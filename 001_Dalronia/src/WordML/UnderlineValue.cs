@@ -45,6 +45,8 @@ namespace Dalronia.WordML {
         public string GetValue() {
             return value;
         }
+        // Other names of GetValue, as the writers call them.
+        public string GetState() { return GetValue(); }
         protected void Initialize() {
             value=null; 
         }

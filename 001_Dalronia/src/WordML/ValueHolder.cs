@@ -54,6 +54,10 @@ namespace Dalronia.WordML
 		public string GetValue(){
 			return value;
 		}
+		// Other names of GetValue, as the writers call them.
+		public string n33C8() { return GetValue(); }
+		public string GetState() { return GetValue(); }
+		public void n33EE(string text) { SetValue(text); }
 
 		public void SetValue(string text){ 
 			value = text;

@@ -286,11 +286,11 @@ namespace Dalronia.WordML
 						Dalronia.Xml.LengthAttribute attr_y1=new Dalronia.Xml.LengthAttribute(null,y1);
 
 						
-						x ="" + attr_x.GetValue();
-						y =""+attr_y.GetValue();
+						x ="" + attr_x.ToPoints();
+						y =""+attr_y.ToPoints();
 
-						x1 =""+attr_x1.GetValue();
-						y1 = ""+attr_y1.GetValue();
+						x1 =""+attr_x1.ToPoints();
+						y1 = ""+attr_y1.ToPoints();
 
 						// Uses the top-left of the from/to box, e.g. from "10,40" to "30,5" gives
 						// 10,5.

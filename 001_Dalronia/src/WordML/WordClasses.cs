@@ -238,6 +238,7 @@ namespace Dalronia.WordML {
 		public string GetSpacing() {
 			return spacing;
 		}
+		public string GetSpace() { return GetSpacing(); }
 		public string GetCount() {
 			return count;
 		}
@@ -800,6 +801,8 @@ namespace Dalronia.WordML {
 		public string GetHeight() {
 			return height;
 		}
+		public string n33E8() { return GetWidth(); }
+		public string n3584() { return GetHeight(); }
 		public void SetHeight(string value) {
 			height=value;
 		}
@@ -849,6 +852,7 @@ namespace Dalronia.WordML {
 		public bool IsEnabled() {
 			return enabled;
 		}
+		public bool IsOn() { return IsEnabled(); }
 
 		protected void InitializeDefaults() {
 			enabled=false;

@@ -11,7 +11,6 @@ using Dalronia.Core;
 using Dalronia.BinaryData;
 using Dalronia.Drawing.Document.PDF;
 using Dalronia.Drawing.Document;
-using Dalronia.Xml.FO.Core.PageMasters;
 using Dalronia.Xml;
 
 

@@ -176,7 +176,7 @@ namespace Dalronia.WordML
 					doc.XmlResolver = null;
 					doc.Load( footerPart.GetStream() );
 					ProcessPartContent( doc, doc, footerPart, Context );
-					footerPart.ContentOverride = doc.InnerXml;
+					footerPart.InlineContent = doc.InnerXml;
 					footerParts.Add( footerPart );
 					footerPart = null;
 				}
@@ -188,7 +188,7 @@ namespace Dalronia.WordML
 					doc.XmlResolver = null;
 					doc.Load(headerPart.GetStream());
 					ProcessPartContent(doc, doc, headerPart, Context);
-					headerPart.ContentOverride = doc.InnerXml;
+					headerPart.InlineContent = doc.InnerXml;
 					headerParts.Add( headerPart );
 					headerPart = null;
 				}
@@ -1460,7 +1460,7 @@ namespace Dalronia.WordML
 								element1.Attributes.Append( attribute2 );
 								// This starts from the processed override. It is replaced only if
 								// the part stream read below contains an hdr element.
-								string ss = headerPart.ContentOverride;
+								string ss = headerPart.InlineContent;
 
 								#region Process header XML content
 								Stream stream = new MemoryStream();
@@ -2290,7 +2290,7 @@ namespace Dalronia.WordML
 				// This is checked after the typed relationships above, so custom XML and custom
 				// properties never reach it. Core properties with an XML content type are handled
 				// here, and their values do not enter DocumentProperties.
-				if ( relationship.GetTargetPart().Type == ContentType.Xml )
+				if ( relationship.GetTargetPart().Type == ContentType.XML )
 				{
 					XmlDocument doc = new XmlDocument();
 					doc.XmlResolver = null;

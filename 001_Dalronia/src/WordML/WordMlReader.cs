@@ -437,6 +437,9 @@ namespace Dalronia.WordML {
 			get { return fontName; }
 			set { fontName = value; }
 		}
+		public string DefaultFontFamily {
+			get { return fontName; }
+		}
 
 		public string GetBackgroundColor() {
 			return backgroundColor;

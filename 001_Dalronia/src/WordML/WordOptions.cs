@@ -108,6 +108,28 @@ namespace Dalronia.WordML {
 			set { units = value; }
 		}
 
+		/// <summary>
+		/// Other names, as the WordML writers read them: the source file's name and size (the
+		/// FILENAME and FILESIZE fields), the overlap in points (taken off every body bottom
+		/// margin), and avoid-blanks (trailing empty blocks are removed).
+		/// </summary>
+		[Browsable(false)]
+		public string FileName { get { return sourceName; } }
+		[Browsable(false)]
+		public string n02E4 { get { return sourceName; } }
+		[Browsable(false)]
+		public long FileSize { get { return sourceLength; } }
+		[Browsable(false)]
+		public long n34C5 { get { return sourceLength; } }
+		[Browsable(false)]
+		public ConfigTarget FieldData { get { return units; } }
+		[Browsable(false)]
+		public double ReservedBottomHeight { get { return overlap; } }
+		[Browsable(false)]
+		public double BottomPadding { get { return overlap; } }
+		[Browsable(false)]
+		public bool RemoveEmptyBlocks { get { return avoidBlankPages; } }
+
 		[Browsable(false)]
 		public ConfigNode BaseConfig {
 			get {
