@@ -23,6 +23,10 @@ namespace Dalronia.WordML {
 			get { return value; }
 			set { this.value = value; }
 		}
+		public string title {
+			get { return value; }
+			set { this.value = value; }
+		}
 
 		public bool IsIncomplete() {
 			if (level==-1)
