@@ -18,7 +18,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
         public EmbeddedImage(Source source, Dalronia.Drawing.Document.DocumentContext context, FontProvider fontProvider)
             : base(context, source)
         {
-            MathMlParser parser = new MathMlParser(source, fontProvider.Config, context.Log);
+            MathMlParser parser = new MathMlParser(source, fontProvider.Config, context.Tracker);
             root = new RowBox(parser);
             // Formatting must finish before the page is added, because InitializePage sizes the
             // page from root.Width and root.Height.
@@ -35,14 +35,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             transform = new Dalronia.Drawing.AffineMatrix();
             visibility = null;
             level = new OutlineLevel();
-            // The paint calls sit between n05BF and n05C1 on the same page. Black is set before
+            // The paint calls sit between PushState and PopState of the same page. Black is set before
             // painting, so parts without their own colour draw in black.
-            destination.n05BF(page);
-            destination.n024F.n01DD((RgbColor)System.Drawing.Color.Black);
+            destination.PushState(page);
+            destination.Writer.SetFillColor((RgbColor)System.Drawing.Color.Black);
             PagePainter Graph = new PagePainter(destination, bounds);
             Graph.BeginPage(bounds);
             root.Paint(Graph);
-            destination.n05C1(page);
+            destination.PopState(page);
         }
 
         public double GetTop(bool vertical)

@@ -70,8 +70,8 @@ namespace Dalronia.MathML
 			scale = FontDescriptor.ComputeScale(this.Node);
 			// The default stroke is a fifteenth of the unit height, so borders scale with the
 			// font.
-			verticalGap = scale * Font.Metrics.GetUnitHeight();
-			lineWidth = scale * Font.Metrics.GetUnitHeight() / 15;
+			verticalGap = scale * Font.Metrics.GetXHeight();
+			lineWidth = scale * Font.Metrics.GetXHeight() / 15;
 			// Height and Width still describe the bare content here. The padding is gathered in
 			// start, end, extraDescent and extraAscent and is only added once every notation has
 			// been measured.

@@ -40,14 +40,14 @@ namespace Dalronia.MathML
 			// the rule sits on, and fonts without it fall back to the bounding-box bottom.
 			if (Font.HasGlyph(45, true))
 			{
-				charIndex=(int) (Font.CharMap[45]); 
+				charIndex=(int) (Font.Glyphs[45]); 
 				glyphTop=Font.Metrics[ charIndex].Top;
 				glyphHeight=Font.Metrics[ charIndex].Height;
 				axisOffset = (fontSize * (glyphTop - glyphHeight / 2));
 			}
 			else
 			{
-				axisOffset=(-fontSize * Font.Metrics.BoundingBox.Bottom);
+				axisOffset=(-fontSize * Font.Metrics.Bounds.Bottom);
 			}
 
 			// Shifting by the axis offset puts the rule on that axis instead of on the baseline.
@@ -57,11 +57,11 @@ namespace Dalronia.MathML
 			// the unit height.
 			if (fraction.LineThickness.UnitType==0)
 			{
-				lineWidth = fraction.LineThickness.Value * fontSize * Font.Metrics.GetUnitHeight() / 15;
+				lineWidth = fraction.LineThickness.Value * fontSize * Font.Metrics.GetXHeight() / 15;
 			}
 			else
 			{
-				lineWidth = fraction.LineThickness.ToDouble(fontSize, fontSize * Font.Metrics.GetUnitHeight(), 0);
+				lineWidth = fraction.LineThickness.ToDouble(fontSize, fontSize * Font.Metrics.GetXHeight(), 0);
 			}
 
 			double numeratorGap;

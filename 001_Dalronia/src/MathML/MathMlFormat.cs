@@ -173,7 +173,7 @@ namespace Dalronia.MathML
 		/// <param name="parent">A reference to the parent object.</param>
 		/// <param name="log">Context of the error report</param>
 		public MathMlParser( Dalronia.Core.Source source, object parent, Dalronia.Core.ProgressTracker log) :
-			this( source.OpenStream( log), parent, log, source.OwnerElement as Dalronia.Xml.IXmlElement)
+			this( source.OpenStream( log), parent, log, source.Owner as Dalronia.Xml.IXmlElement)
 		{
 		}
 
@@ -363,12 +363,12 @@ namespace Dalronia.MathML
 
 			// A sub-property such as one part of a compound attribute is read from its base
 			// property on this element only, then inherited as a whole if missing.
-			if( name.SubProperty != null)
+			if( name.Right != null)
 			{
-				Dalronia.Xml.n00D4.CompoundAttribute attrs = Get( element, name.BaseProperty, false, null) as Dalronia.Xml.n00D4.CompoundAttribute;
+				Dalronia.Xml.n00D4.CompoundAttribute attrs = Get( element, name.Left, false, null) as Dalronia.Xml.n00D4.CompoundAttribute;
 				if( attrs != null)
 				{
-					value = attrs[ name.SubProperty];
+					value = attrs[ name.Right];
 				}
 			}
 			else if( element.Attributes != null)
@@ -433,7 +433,7 @@ namespace Dalronia.MathML
 			{
 				// The owner's font size is taken from its own attributes without inheritance; a
 				// NaN point value leaves the MathAttributeSet default in place.
-				Dalronia.Xml.LengthValue fontSize = (Dalronia.Xml.LengthValue) owner.Attributes[ owner.Attributes.PropertyNames[ "font-size"]];
+				Dalronia.Xml.LengthValue fontSize = (Dalronia.Xml.LengthValue) owner.Attributes[ owner.Attributes.Owner[ "font-size"]];
 				double points = fontSize.GetPoints();
 				if( !System.Double.IsNaN( points))
 				{
@@ -441,10 +441,10 @@ namespace Dalronia.MathML
 				}
 				// When the owner has no value, font style, weight and family fall back to the
 				// MathML keyword, and colour falls back to black.
-				Style.FontStyle = new FontStyleAttribute( this, Get( owner, owner.Attributes.PropertyNames[ "font-style"], true, new Dalronia.Xml.XmlEnum( Dalronia.Xml.XmlKeyword.MathML)));
-				Style.Direction     = new DirectionValue( this, Get( owner, owner.Attributes.PropertyNames[ "font-weight"], true, new Dalronia.Xml.XmlEnum( Dalronia.Xml.XmlKeyword.MathML)));
-				Style.FontFamily = new FamilySource( this, Get( owner, owner.Attributes.PropertyNames[ "font-family"], true, new Dalronia.Xml.XmlEnum( Dalronia.Xml.XmlKeyword.MathML)) as Dalronia.Xml.CompositeExpression);
-				Style.Size  = new MathColorAttribute( this, Get( owner, owner.Attributes.PropertyNames[ "color"], true, new Dalronia.Xml.ColorAttribute( 0, 0, 0)));
+				Style.FontStyle = new FontStyleAttribute( this, Get( owner, owner.Attributes.Owner[ "font-style"], true, new Dalronia.Xml.XmlEnum( Dalronia.Xml.XmlKeyword.MathML)));
+				Style.Direction     = new DirectionValue( this, Get( owner, owner.Attributes.Owner[ "font-weight"], true, new Dalronia.Xml.XmlEnum( Dalronia.Xml.XmlKeyword.MathML)));
+				Style.FontFamily = new FamilySource( this, Get( owner, owner.Attributes.Owner[ "font-family"], true, new Dalronia.Xml.XmlEnum( Dalronia.Xml.XmlKeyword.MathML)) as Dalronia.Xml.CompositeExpression);
+				Style.Size  = new MathColorAttribute( this, Get( owner, owner.Attributes.Owner[ "color"], true, new Dalronia.Xml.ColorAttribute( 0, 0, 0)));
 			}
 		}
 

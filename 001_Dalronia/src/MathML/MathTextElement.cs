@@ -99,8 +99,8 @@ namespace Dalronia.MathML
 					width += scale*System.Math.Max(glyphs[i].Metrics[glyphIndex].Width, 
 						glyphs[i].Metrics[glyphIndex].Left + 
 						glyphs[i].Metrics[glyphIndex].Right);
-					descent = System.Math.Max(descent, scale * glyphs[i].Metrics[glyphIndex].Descent);
-					ascent = System.Math.Max(ascent, scale * glyphs[i].Metrics[glyphIndex].Ascent);				
+					descent = System.Math.Max(descent, scale * -glyphs[i].Metrics[glyphIndex].Bottom);
+					ascent = System.Math.Max(ascent, scale * glyphs[i].Metrics[glyphIndex].Top);				
 				}
 				else 
 				{
@@ -149,8 +149,8 @@ namespace Dalronia.MathML
 								width += scale*System.Math.Max(glyphs[j].Metrics[glyphIndex].Width, 
 									glyphs[j].Metrics[glyphIndex].Left + 
 									glyphs[j].Metrics[glyphIndex].Right);
-								descent = System.Math.Max(descent, scale * glyphs[j].Metrics[glyphIndex].Descent);
-								ascent = System.Math.Max(ascent, scale * glyphs[j].Metrics[glyphIndex].Ascent);				
+								descent = System.Math.Max(descent, scale * -glyphs[j].Metrics[glyphIndex].Bottom);
+								ascent = System.Math.Max(ascent, scale * glyphs[j].Metrics[glyphIndex].Top);				
 							}
 							else
 							{
@@ -222,7 +222,7 @@ namespace Dalronia.MathML
 				output.CurrentDocument.SetFillColor(color);
 
 				double x_pos = this.AbsoluteX;
-				output.CurrentDocument.SetTextPosition(x_pos, baseline - this.AbsoluteShift);
+				output.CurrentDocument.MoveTextPosition(x_pos, baseline - this.AbsoluteShift);
 				
 				ArrayList gls = new ArrayList();
 				ArrayList x_pos_arr = new ArrayList();
@@ -247,7 +247,7 @@ namespace Dalronia.MathML
 						}
 					
 						output.CurrentDocument.ShowText(gls, x_pos_arr);
-						output.CurrentDocument.SetTextPosition(x_pos, baseline - this.AbsoluteShift);
+						output.CurrentDocument.MoveTextPosition(x_pos, baseline - this.AbsoluteShift);
 						
 						gls.Clear();
 						x_pos_arr.Clear();
@@ -260,7 +260,7 @@ namespace Dalronia.MathML
 							double offset = (double) element.Spacings[i];
 							// Spacing offsets are measured from the box's left edge, not from the
 							// current pen position.
-							output.CurrentDocument.SetTextPosition(this.AbsoluteX + offset, baseline - this.AbsoluteShift);
+							output.CurrentDocument.MoveTextPosition(this.AbsoluteX + offset, baseline - this.AbsoluteShift);
 						}
 						++i;
 					}

@@ -1,5 +1,8 @@
 namespace Dalronia.MathML
 {
+	using EncloseNode = Dalronia.MathML.TableElement;
+	using FenceNode = Dalronia.MathML.TableRow;
+	using ErrorNode = Dalronia.MathML.TableCell;
 
 	/// <summary>
 	/// Tracks whether a colour was given or the default should apply.
@@ -620,7 +623,7 @@ namespace Dalronia.MathML
 			Dalronia.Drawing.Colors.IColor color = this.Node.ScriptSize.ToColor(output.Resources);
 			// The rectangle spans from Start left of the box origin to End right of it, and from
 			// Ascent above the shifted baseline to Descent below it, measured down from originY.
-			output.CurrentDocument.SetFillColor(color).AddRectangle(new Dalronia.Core.Rectangle2(AbsoluteX - Start, originY - AbsoluteShift - Ascent, AbsoluteX + End, originY - AbsoluteShift + Descent)).Fill(Dalronia.Drawing.Document.PageFlags.Right);
+			output.CurrentDocument.SetFillColor(color).AddRectangle(new Dalronia.Core.Rectangle2(AbsoluteX - Start, originY - AbsoluteShift - Ascent, AbsoluteX + End, originY - AbsoluteShift + Descent)).PaintPath(Dalronia.Drawing.Document.PageFlags.Right);
 		}
 
 		protected LayoutBox CreateChild(MathElement element, Dalronia.Drawing.FontProvider fonts)

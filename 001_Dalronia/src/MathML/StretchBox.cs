@@ -50,9 +50,9 @@ namespace Dalronia.MathML
 				// When a one-character "+" is drawn and glyph 45 exists, the box is shifted so
 				// that glyph 45's vertical centre lands on the box's centre; the same offset
 				// leaves Descent and grows Ascent, so the total Height is unchanged.
-				int barID = (int)Font.CharIndex[45];
-				double font_topBearing = Font.Fonts[barID].TopBearing;
-				double _fontHeight = Font.Fonts[barID].Height;
+				int barID = (int)Font.Glyphs[45];
+				double font_topBearing = Font.Metrics[barID].Top;
+				double _fontHeight = Font.Metrics[barID].Height;
 				double _offset = Descent - Height/2.0 - scale * (font_topBearing - _fontHeight/2.0);
 				shift = _offset;
 				Descent -= _offset;
@@ -63,7 +63,7 @@ namespace Dalronia.MathML
 			// only the glyph width.
 			widthOld = Width;
 
-			double _em = Font != null ? glyphs[0].Font.GetWidth() * scale : 0.0;
+			double _em = Font != null ? glyphs[0].Metrics.GetXHeight() * scale : 0.0;
 
 			double _left = item.LeftSpace.ToDouble(scale, _em, 0.0);
 			startMargin += _left;

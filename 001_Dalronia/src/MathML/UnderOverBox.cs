@@ -88,7 +88,7 @@ namespace Dalronia.MathML
                 {
                     if (macc.Text[0] == '\u00AF' || macc.Text[0] == '\u0332')
                     {
-                        lineThickness = pixel * Font.Metrics.GetEmSize() / 15;
+                        lineThickness = pixel * Font.UnitsPerEm / 15;
                         Descent = Descent + lineThickness - superscript.Height;
                         drawOverBar = true;
                         macc.Text.Remove(0, macc.Text.Length);
@@ -103,7 +103,7 @@ namespace Dalronia.MathML
                 {
                     if (macc.Text[0] == '\u00AF' || macc.Text[0] == '\u0332')
                     {
-                        lineThickness = pixel * Font.Metrics.GetEmSize() / 15;
+                        lineThickness = pixel * Font.UnitsPerEm / 15;
                         Ascent = Ascent + lineThickness - subscript.Height;
                         drawUnderBar = true;
                         macc.Text.Remove(0, macc.Text.Length);
@@ -124,8 +124,8 @@ namespace Dalronia.MathML
 
             if (drawOverBar)
             {
-                // The script's size is applied before the line width is set.
-                root.Overscript.Size.Apply(output.Resources);
+                // The script's colour becomes the stroke colour before the line width is set.
+                output.CurrentDocument.SetStrokeColor(root.Overscript.Size.ToColor(output.Resources));
                 output.CurrentDocument.SetLineWidth(lineThickness);
                 output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift + Descent - lineThickness);
                 output.CurrentDocument.LineTo(AbsoluteX + End, y - AbsoluteShift + Descent - lineThickness);
@@ -133,7 +133,7 @@ namespace Dalronia.MathML
             }
             if (drawUnderBar)
             {
-                root.Underscript.Size.Apply(output.Resources);
+                output.CurrentDocument.SetStrokeColor(root.Underscript.Size.ToColor(output.Resources));
                 output.CurrentDocument.SetLineWidth(lineThickness);
                 output.CurrentDocument.MoveTo(AbsoluteX - Start, y - AbsoluteShift - Ascent + lineThickness);
                 output.CurrentDocument.LineTo(AbsoluteX + End, y - AbsoluteShift - Ascent + lineThickness);

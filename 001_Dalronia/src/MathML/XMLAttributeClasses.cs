@@ -147,7 +147,7 @@ namespace Dalronia.MathML
 	#endregion
 
 	/// <summary>
-	/// Holds a maxsize as two lengths: Primary takes a non-relative length and Secondary a relative
+	/// Holds a maxsize as two lengths: Vertical takes a non-relative length and Horizontal a relative
 	/// one.
 	/// </summary>
 	internal class MaxSizeAttribute : XmlAttribute
@@ -190,8 +190,8 @@ namespace Dalronia.MathML
 			}
 			else
 			{		
-				// Splits only at the first space. With "2 10pt", "2" becomes Secondary and "10pt"
-				// Primary. Anything after a second space stays in Primary's text.
+				// Splits only at the first space. With "2 10pt", "2" becomes Horizontal and "10pt"
+				// Vertical. Anything after a second space stays in Vertical's text.
 				string first = value.Substring(0, spaceIndex);
 				string second = value.Remove(0, spaceIndex + 1);				
 				primary = new Length2(context as MathMlParser, second);
@@ -199,7 +199,7 @@ namespace Dalronia.MathML
 			}	
 		}
 
-		public Length2 Primary
+		public Length2 Vertical
 		{
 			get
 			{
@@ -211,7 +211,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public Length2 Secondary
+		public Length2 Horizontal
 		{
 			get
 			{
@@ -264,7 +264,7 @@ namespace Dalronia.MathML
 			if(spaceIndex == -1)
 			{		
 				Length2 length = new Length2(context as MathMlParser, value);
-				// For example, a lone relative "1.5" gives Secondary 1.5 and Primary "1".
+				// For example, a lone relative "1.5" gives Horizontal 1.5 and Vertical "1".
 				if(length.UnitType == Dalronia.Xml.LengthAttribute.UnitNone)
 				{
 					secondary = length;
@@ -285,7 +285,7 @@ namespace Dalronia.MathML
 			}	
 		}
 
-		public Length2 Primary
+		public Length2 Vertical
 		{
 			get
 			{
@@ -297,7 +297,7 @@ namespace Dalronia.MathML
 			}
 		}
 
-		public Length2 Secondary
+		public Length2 Horizontal
 		{
 			get
 			{

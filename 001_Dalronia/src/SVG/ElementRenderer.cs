@@ -23,7 +23,7 @@ namespace Dalronia.SVG
 
 			try
 			{
-				img = new SvgRenderer(parser, doc.Loader, doc.Resources);
+				img = new SvgRenderer(parser, doc.Tracker, doc.Resources);
 				img.BaseURI = baseUri;
 
 				if(node is PatternElement)
@@ -31,13 +31,13 @@ namespace Dalronia.SVG
 					// pendingMatrix is set only through PendingMatrix after construction, so here
 					// it is still null and no matrix is applied.
 					if(pendingMatrix != null)
-						image.transform.prepend(pendingMatrix);
+						image.Writer.ConcatMatrix(pendingMatrix);
 				}
 				else if(node is MarkerElement ||
 					node is MaskElement)
 				{
 					// Markers and masks take the caller's matrix ahead of the page transform.
-					image.transform.prepend(matrix);
+					image.Writer.ConcatMatrix(matrix);
 				}
 
 				img.Paint(new PositionTarget(image, pos), node, pos);
@@ -85,7 +85,7 @@ namespace Dalronia.SVG
 			{
 				currentPage = page;
 				currentBounds = position;
-				layout = page.Layout;
+				layout = page.DefaultLayer;
 				return null;
 			}
 

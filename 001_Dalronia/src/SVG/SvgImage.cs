@@ -16,10 +16,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public SvgImage(DocumentContext context, Dalronia.Core.Source source): base(context, source)
 		{
 			document = new SvgElement(source.CreateReader(
-				new SvgXmlResolver(), new System.Security.Policy.Evidence(), context.Log), 
-				context.Defaults.GetChild("svg") as SvgOptions, 
-				context.Log);
-			renderer = new SvgRenderer(document, context.Log, context.Resources);
+				new SvgXmlResolver(), new System.Security.Policy.Evidence(), context.Tracker), 
+				context.Config.GetChild("svg") as SvgOptions, 
+				context.Tracker);
+			renderer = new SvgRenderer(document, context.Tracker, context.Resources);
 			renderer.BaseURI = source.BaseUri;
 			// There is always exactly one page, at index 0.
 			Page firstPage = new Page(this, 0);
@@ -34,11 +34,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			renderer.MeasureContent(out width, out height);
 			// The page bounds come from the measured drawing size, with the origin at 0,0.
 			destination = Document.CreatePage(bounds = new Rectangle2(0, 0, width, height));
-			// Painting is bracketed by n05BF and n05C1 on the same page, so the calls must stay
+			// Painting is bracketed by PushState and PopState of the same page, so the calls must stay
 			// paired and in this order.
-			destination.n05BF(page);
+			destination.PushState(page);
 			renderer.Paint(new ElementRenderer.PositionTarget(destination, bounds), bounds);
-			destination.n05C1(page);
+			destination.PopState(page);
 		}
 	}
 }

@@ -1227,7 +1227,7 @@ namespace Dalronia.SVG {
             }
             ElementRenderer renderer = new ElementRenderer(this.element, marker, output.CurrentDocument.Parent.Document, bounds, transform, this.baseURI);
 
-            output.CurrentDocument.Parent.PlaceForm(renderer.DocumentPage, bounds, output.CurrentDocument.GraphicsState);
+            output.CurrentDocument.Parent.AddPosition(renderer.DocumentPage, bounds, output.CurrentDocument.Level);
         }
         private Dalronia.Core.Rectangle2 RenderSymbol(SymbolElement symbol) {
             Dalronia.Core.Rectangle2 bounds = symbol.ViewBox.Rect;
@@ -1247,7 +1247,7 @@ namespace Dalronia.SVG {
                 return bounds;
             ElementRenderer renderer = new ElementRenderer(this.element, symbol, output.CurrentDocument.Parent.Document, bounds, new Dalronia.Drawing.AffineMatrix(), this.baseURI);
 
-            output.CurrentDocument.Parent.PlaceForm(renderer.DocumentPage, bounds, output.CurrentDocument.GraphicsState);
+            output.CurrentDocument.Parent.AddPosition(renderer.DocumentPage, bounds, output.CurrentDocument.Level);
             return bounds;
         }
         private void ImportSymbols(ImportSymbolsElement import) {
@@ -1629,11 +1629,11 @@ namespace Dalronia.SVG {
         }
         public void Paint(Dalronia.Drawing.Document.Faces.PageOutput page, Dalronia.Core.Rectangle2 bounds) {
             object state = page.BeginPage(bounds);
-            int bits = page.CurrentPage.Document.BitsPerComponent;
-            page.CurrentPage.Document.BitsPerComponent = 8;
+            int bits = page.CurrentPage.Document.Precision;
+            page.CurrentPage.Document.Precision = 8;
             this.output = page;
             viewport = bounds;
-            output.CurrentDocument.SaveState().Rectangle(viewport).PaintPath(Dalronia.Drawing.Document.PageFlags.Shaded);
+            output.CurrentDocument.SaveState().AddRectangle(viewport).PaintPath(Dalronia.Drawing.Document.PageFlags.Shaded);
             options = this.element.Host;
             Dalronia.Core.Rectangle2 contentBounds;
             if (element.GetWidth().HasPercent && element.GetHeight().HasPercent && !element.HasExplicitWidth && !element.HasExplicitHeight) {
@@ -1655,7 +1655,7 @@ namespace Dalronia.SVG {
             measureOnly = false;
             RenderSvg(element.GetChildren());
             output.CurrentDocument.RestoreState();
-            page.CurrentPage.Document.BitsPerComponent = bits;
+            page.CurrentPage.Document.Precision = bits;
             page.EndPage(state);
         }
         public void Paint(Dalronia.Drawing.Document.Faces.PageOutput page, SvgElementBase target, Dalronia.Core.Rectangle2 bounds) {

@@ -172,7 +172,7 @@ namespace Dalronia.SVG
 					// Layout is set to the page before rendering, so the output refers to the page
 					// that is being drawn.
 					output.Layout = page;
-					output.CurrentDocument.Parent.RenderPage(page.Renderer, page.Bounds, output.CurrentDocument.Transform);
+					output.CurrentDocument.Parent.AddPosition(page.Renderer, page.Bounds, output.CurrentDocument.Level);
 				}
 				
 				output.EndPage(pageState);
