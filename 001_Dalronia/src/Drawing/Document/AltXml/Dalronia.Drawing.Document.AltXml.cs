@@ -19,7 +19,7 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
             switch (kind) {
             case Faces.SourceKind.Unknown:
                 if (source is Core.Source.FileSource) {
-                    extension = System.IO.Path.GetExtension((source as Core.Source.FileSource).FileName);
+                    extension = System.IO.Path.GetExtension((source as Core.Source.FileSource).Text);
                     foreach (string candidate in extensions) {
                         if (candidate.ToLower().Equals(extension.ToLower())) {
                             return true;
@@ -30,7 +30,7 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
             case Faces.SourceKind.Xml:
                 try {
                     source.ReadHeader();
-                    if ("document".Equals(source.RootElementName)) {
+                    if ("document".Equals(source.RootName)) {
                         result = true;
                     }
                 } catch {
@@ -49,7 +49,7 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
             }
         }
         public IDocumentNode Load2(Core.Source source, DocumentContext context, Core.ProgressTracker progress, Core.ConfigNode config, Faces.PageOutput output) {
-            System.Xml.XmlReader reader = source.CreateXmlReader(progress);
+            System.Xml.XmlReader reader = source.CreateReader(progress);
             AltDocument document = Load(reader, context.Resources, progress);
             document.PlaceDocument(context, output);
             return document;
@@ -302,7 +302,7 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
                 reader.MoveToElement();
             }
             if (!reader.IsEmptyElement) {
-                source = new Core.Source.InlineSource(reader.ReadString(), 0, 0, document.Source);
+                source = new Core.Source.DataSource(reader.ReadString(), 0, 0, document.Source);
             } else {
                 source = Core.Source.Parse(path, document.Source);
             }
@@ -791,7 +791,7 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
             }
             source = null;
             if (!reader.IsEmptyElement) {
-                source = new Core.Source.InlineSource(reader.ReadString(), 0, 0, document.Source);
+                source = new Core.Source.DataSource(reader.ReadString(), 0, 0, document.Source);
             }
             RegisterResource(1, id, source);
             return reader.Read();

@@ -136,8 +136,8 @@ namespace Dalronia.Drawing.Document.Faces
       // exception.
       try
       {
-        Stream str = Decompress(source.GetStream(document.Uri));
-        return new StreamImage(document, new Source.StreamSource(str, true, source.BaseUri, source.Encoding));
+        Stream str = Decompress(source.GetStream(document.Tracker));
+        return new StreamImage(document, new Source.StreamSource(str, true, source, null));
       }
       catch
       {

@@ -70,7 +70,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 }
                 if (source is Dalronia.Core.Source.FileSource)
                 {
-                    string extension = new FileInfo((source as Dalronia.Core.Source.FileSource).Path).Extension;
+                    string extension = new FileInfo((source as Dalronia.Core.Source.FileSource).Text).Extension;
 
                     foreach (string ext in extensions)
                     {
