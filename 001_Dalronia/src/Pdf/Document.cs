@@ -185,7 +185,7 @@ namespace Dalronia.Pdf
 			if (source is PdfIndirectObject)
 			{
 				var result = document.IndirectObjects.Add();
-				result.DirectObject=(PdfDirectObject)CopyObject(document,source.DirectObject);
+				result.Direct=(PdfDirectObject)CopyObject(document,source.Direct);
 				return result;
 			}
 			PdfDirectObject duplicate=null;
@@ -196,10 +196,10 @@ namespace Dalronia.Pdf
 						duplicate = Dalronia.Pdf.PdfFactory.CreateBoolean(((PdfBoolean)directObject).Value);
 					break;
 				case PdfType.Integer:
-						duplicate = Dalronia.Pdf.PdfFactory.CreateInteger(((PdfInteger)directObject).Value);
+						duplicate = Dalronia.Pdf.PdfFactory.CreateInteger(((PdfNumber2)directObject).Value);
 					break;
-				case PdfType.Number:
-						duplicate = Dalronia.Pdf.PdfFactory.CreateNumber(((PdfNumber2)directObject).Value);
+				case PdfType.Real:
+						duplicate = Dalronia.Pdf.PdfFactory.CreateNumber(((PdfInteger)directObject).Value);
 					break;
 				case PdfType.Name:
 						duplicate = Dalronia.Pdf.PdfFactory.CreateName(((PdfName)directObject).Value);

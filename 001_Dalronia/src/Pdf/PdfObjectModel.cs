@@ -26,23 +26,23 @@ namespace Dalronia.Pdf
     {
     ActionBase Metadata  { get; set; }
     long Size { get; }
-    PdfType NodeKind { get; }
-    bool IsEmpty { get; }
-    Document Document { get; }
-    bool IsReadOnly { get; set; }
+    PdfType Type { get; }
+    bool IsContained { get; }
+    Document OwnerDocument { get; }
+    bool IsModified { get; set; }
     PdfObject Parent { get; set; }
-    PdfIndirectObject ParentList { get; }
-    PdfDirectObject Content { get; set; }
-    object Tag { get; set; }
+    PdfIndirectObject HoldingObject { get; }
+    PdfDirectObject Direct { get; set; }
+    object RawValue { get; set; }
     }
 
     internal interface PdfIndirectObject : PdfObject, ICloneable
     {
-    PdfDirectObject GetValue();
+    PdfDirectObject TakeValue();
 
-    int ChildCount { get; }
+    int Number { get; }
 
-    int Depth { get; }
+    int Generation { get; }
     }
 
     /// <summary>
@@ -60,15 +60,16 @@ namespace Dalronia.Pdf
         Dictionary = 6,
         Name = 7,
         Stream = 8,
+        Indirect = 9,
     }
 
     internal interface PdfNumber : PdfDirectObject, PdfObject, ICloneable
     {
-    double Ratio { get; }
+    double AsDouble { get; }
 
-    int Precision { get; }
+    int AsInt { get; }
 
-    long ByteLength { get; }
+    long AsLong { get; }
     }
 
     internal interface PdfNumber2 : PdfNumber, PdfDirectObject, PdfObject, ICloneable
@@ -235,6 +236,8 @@ namespace Dalronia.Pdf
     PdfIndirectObject Add(PdfDirectObject value);
 
     void Delete( int number);
+
+    void Insert(PdfIndirectObject value);
     }
 
 

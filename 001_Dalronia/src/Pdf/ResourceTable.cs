@@ -132,8 +132,8 @@ namespace Dalronia.Pdf
 		{
 			get
 			{
-				object key = reference.Content.Size;
-				ActionBase item = Resources.Get(reference, type);
+				object key = reference.Direct.Size;
+				ActionBase item = Resources.Get(reference, type) as ActionBase;
 				_items[key] = item;
 				return item;
 			}
@@ -145,21 +145,21 @@ namespace Dalronia.Pdf
 		public ActionBase Add(ActionBase obj)
 		{
 			// Already part of this document
-			if (obj.Content.Document == _document)
+			if (obj.Content.OwnerDocument == _document)
 				return obj;
 
 			PdfObject source;
-			if (!obj.Content.IsEmpty)
+			if (!obj.Content.IsContained)
 				source = obj.Content;
 			else
-				source = obj.Content.ParentList;
+				source = obj.Content.HoldingObject;
 
 			// Copy into this document
 			PdfObject copy = _document.Copy(source);
-			if (copy.IsEmpty)
+			if (copy.IsContained)
 				return this[copy, obj.GetType()];
 
-			_document.IndirectObjects.AddNew().Content = (PdfDirectObject)copy;
+			_document.IndirectObjects.Add().Direct = (PdfDirectObject)copy;
 			return this[copy, obj.GetType()];
 		}
 

@@ -12,12 +12,14 @@ namespace Dalronia.Pdf
 	{
 		/// <summary>
 		/// Null when the object is null, or when the type has no Factory, or its Factory gives
-		/// nothing of that type. An object that already is of the type is returned itself.
+		/// nothing of that type. An object that already is of the type is returned itself; an
+		/// indirect object stands for the object it holds.
 		/// </summary>
-		public static object Get(PdfDirectObject obj, Type type)
+		public static object Get(PdfObject reference, Type type)
 		{
-			if (obj == null)
+			if (reference == null)
 				return null;
+			PdfDirectObject obj = reference.Direct;
 			if (type.IsInstanceOfType(obj))
 				return obj;
 			ActionBase known = obj.Metadata;

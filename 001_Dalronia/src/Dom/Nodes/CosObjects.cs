@@ -7,11 +7,31 @@ using Dalronia.Pdf;
 
 namespace Dalronia.Dom.Nodes
 {
+	using INode = Dalronia.Pdf.PdfObject;
+	using IDirectNode = Dalronia.Pdf.PdfDirectObject;
+	using IDirectObject = Dalronia.Pdf.PdfIndirectObject;
+	using INodeArray = Dalronia.Pdf.PdfArray;
+	using INumericNode = Dalronia.Pdf.PdfNumber;
+	using ILongNode = Dalronia.Pdf.PdfNumber2;
+	using IDoubleNode = Dalronia.Pdf.PdfInteger;
+	using IStringNode = Dalronia.Pdf.PdfString;
+	using INameKey = Dalronia.Pdf.PdfName;
+	using IBooleanNode = Dalronia.Pdf.PdfBoolean;
+	using INullNode = Dalronia.Pdf.PdfDirectObject;
+	using IDictionaryNode = Dalronia.Pdf.PdfDictionary;
+	using NodeType = Dalronia.Pdf.PdfType;
+	using NodeAnnotation = Dalronia.Pdf.ActionBase;
+	using NodeChangedHandler = Dalronia.Pdf.ObjectChangedHandler;
+	using ArrayChangeHandler = Dalronia.Pdf.ArrayChangedHandler;
+	using DictionaryChangeHandler = Dalronia.Pdf.DictionaryChangedHandler;
+	using Document = Dalronia.Pdf.Document;
+	using NodeFactory = Dalronia.Pdf.PdfFactory;
+
 	#region base class implementation
 	internal abstract class ObjectNode : INode, ICloneable
 	{
 		NodeAnnotation annotation;
-		public NodeAnnotation Annotation
+		public NodeAnnotation Metadata
 		{
 			get { return this.annotation; }
 			set { this.annotation = value; }
@@ -105,7 +125,7 @@ namespace Dalronia.Dom.Nodes
 			// Interlocked keeps ids unique even when nodes are created on several threads.
 			this.id = System.Threading.Interlocked.Increment(ref ObjectNode.lastId);
 		}
-		public long Id
+		public long Size
 		{
 			get { return this.id; }
 		}

@@ -3,6 +3,12 @@ using Dalronia.Pdf;
 
 namespace Dalronia.Dom.Nodes
 {
+    using INode = Dalronia.Pdf.PdfObject;
+    using IDirectNode = Dalronia.Pdf.PdfDirectObject;
+    using IDirectObject = Dalronia.Pdf.PdfIndirectObject;
+    using NodeType = Dalronia.Pdf.PdfType;
+    using Document = Dalronia.Pdf.Document;
+
     /// <summary>
     /// Holder for an indirect object. Its value is loaded lazily from the owner document by object
     /// number.
@@ -39,7 +45,7 @@ namespace Dalronia.Dom.Nodes
   /// </summary>
   public override object Clone() {
    if (OwnerDocument != null)
-    return OwnerDocument.IndirectObjects.CreateIndirect(this.Direct);
+    return OwnerDocument.IndirectObjects.Add(this.Direct);
    NodeContainer copy = new NodeContainer();
    copy.Direct = (IDirectNode)this.Direct.Clone();
    return copy;

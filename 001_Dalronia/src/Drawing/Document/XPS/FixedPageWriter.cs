@@ -518,10 +518,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 		
 			ArrayList hyperlinks = CollectDestinations();
-			// Hyperlinks are registered with the document cache before sorting, so every target is
-			// known to the cache whatever order the paths are written in.
+			// Hyperlinks are registered with the document's merger settings before sorting, so every
+			// target is known to them whatever order the paths are written in.
 			for ( int count = 0; count < hyperlinks.Count; count ++ )
-				document.Cache.Register((ResolvedDestination)hyperlinks[count]);
+				document.Settings.RemapDestination((ResolvedDestination)hyperlinks[count]);
 
 			hyperlinks.Sort();
 
