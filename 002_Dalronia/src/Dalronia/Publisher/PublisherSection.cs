@@ -21,7 +21,7 @@ namespace Dalronia.Publisher
       /// Lookup by each section's own name, used when reading &lt;section name="..."&gt; elements;
       /// two sections with the same name would make Add throw.
       /// </summary>
-      private readonly System.Collections.Generic.Dictionary<string, Publisher.Configuration.ConfigSection> sectionsByName = new System.Collections.Generic.Dictionary<string, Publisher.Configuration.ConfigSection>();
+      private readonly System.Collections.Generic.Dictionary<string, Dalronia.Publisher.Configuration.ConfigSection> sectionsByName = new System.Collections.Generic.Dictionary<string, Dalronia.Publisher.Configuration.ConfigSection>();
       /// <summary>
       /// Builds each section once; the order of Add calls is the order in which sections are
       /// written by Save and SerializeElement.
@@ -341,7 +341,7 @@ namespace Dalronia.Publisher
          ArgumentValidator.ValidateWeight(weight);
          // Progress task is started before validation of the document so a bad reader is reported
          // against this task.
-         int task = log.StartTask("Loading configuration data",
+         int task = log.AppendEntry("Loading configuration data",
             weight);
          try
          {
@@ -364,11 +364,11 @@ namespace Dalronia.Publisher
                   "xml");
             }
             DeserializeElement(xml, true);
-            log.FinishTask(task);
+            log.EndEntry(task);
          }
          catch (System.ArgumentException error)
          {
-            log.ReportError(error, task);
+            log.LogException(error, task);
          }
       }
 
@@ -539,7 +539,7 @@ namespace Dalronia.Publisher
                true))
          {
             if (property.PropertyType.IsSubclassOf(
-               typeof(Publisher.Configuration.ConfigSection)))
+               typeof(Dalronia.Publisher.Configuration.ConfigSection)))
             {
                properties.Add(property);
             }

@@ -53,7 +53,7 @@ namespace Dalronia.Publisher.Configuration {
 			get { return propertyList; }
 		}
 
-		protected override ConfigurableBase.ConfigurableProperty[] AllProperties
+		protected override ConfigurableBase.ConfigurableProperty[] PropertyList
 		{
 			get { return propertyList; }
 		}

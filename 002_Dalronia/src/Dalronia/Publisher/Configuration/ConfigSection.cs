@@ -16,7 +16,7 @@ namespace Dalronia.Publisher.Configuration {
 	/// members of the derived class.
 	/// </summary>
 	[TypeDescriptionProvider(typeof(ConfigSection.ConfigSectionProvider))]
-	public abstract class ConfigSection {
+	public abstract partial class ConfigSection {
 		private class ConfigSectionProvider : TypeDescriptionProvider {
 			public override ICustomTypeDescriptor GetTypeDescriptor( Type objectType, object instance )
 			{
@@ -126,7 +126,7 @@ namespace Dalronia.Publisher.Configuration {
 		/// Values are read from this section first, then from each ancestor in turn, and finally
 		/// from the built-in default.
 		/// </summary>
-		protected abstract class ConfigProperty<T> : ConfigProperty where T : IEquatable<T> {
+		protected abstract class ConfigProperty<T> : ConfigurableProperty where T : IEquatable<T> {
 			private PropertyDescriptorCollection properties;
 			private TypeConverter.StandardValuesCollection standardValues;
 			private bool exclusiveStandardValues;

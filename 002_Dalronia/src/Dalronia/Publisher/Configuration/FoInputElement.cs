@@ -201,7 +201,7 @@ namespace Dalronia.Publisher.Configuration
             get { return properties; }
 		}
 
-		protected override ConfigurableProperty[] AllProperties
+		protected override ConfigurableProperty[] PropertyList
 		{
 			get { return properties; }
 		}

@@ -4,6 +4,7 @@ using Dalronia.Fonts;
 using Dalronia.Fonts.Callbacks;
 
 namespace Dalronia.Publisher.Configuration {
+	using PageLayout = Dalronia.Fonts.Callbacks.PageLayout;
 	/// <summary>
 	/// Three default-font options, each stored under its own index (0 to 2) in the section's value
 	/// store.

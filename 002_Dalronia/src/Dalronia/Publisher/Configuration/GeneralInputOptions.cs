@@ -63,7 +63,7 @@ namespace Dalronia.Publisher.Configuration
 		/// </summary>
 		private static readonly ConfigurableProperty[] Options = new ConfigurableProperty[] { PixelsPerInchOption, RasterizeWmfOption };
 		
-		protected override ConfigurableProperty[] OptionDescriptors
+		protected override ConfigurableProperty[] PropertyList
 		{
 			get { return Options; }
 		}

@@ -115,7 +115,7 @@ namespace Dalronia.Publisher.Configuration
 		/// </summary>
 		private static readonly ConfigurableProperty[] Options = new ConfigurableProperty[] { DpiOption, DownsampleImagesOption, CreationTimeOption, PageNumberingOption, AntiAliasingOption };
 		
-		protected override ConfigurableProperty[] OptionDescriptors
+		protected override ConfigurableProperty[] PropertyList
 		{
 			get { return Options; }
 		}

@@ -7,7 +7,7 @@ namespace Dalronia.Publisher.Configuration
     /// HTML input options: the CSS media type, default border widths and which heading levels
     /// become bookmarks.
     /// </summary>
-    internal class HtmlInputSettings : ConfigurableBase
+    public class HtmlInputSettings : ConfigurableBase
     {
         private readonly PageSettings page;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dalronia.Drawing;
+using IDrawingSurface = Dalronia.Drawing.IImageResource;
 
 namespace Dalronia.Publisher.Configuration
 {
@@ -139,7 +140,7 @@ namespace Dalronia.Publisher.Configuration
             return ConfigurationLevel.Default;
         }
 
-        public bool IsJpegImage(IDrawingSurface surface)
+        internal bool IsJpegImage(IDrawingSurface surface)
         {
             return surface.Format.Equals(System.Drawing.Imaging.ImageFormat.Jpeg);
         }

@@ -119,7 +119,7 @@ namespace Dalronia.Publisher.Configuration
         /// <summary>
         /// Определяет полный список свойств.
         /// </summary>
-        protected override ConfigurableProperty[] PropertyDefinitions
+        protected override ConfigurableProperty[] PropertyList
         {
             get { return AllProperties; }
         }

@@ -183,7 +183,7 @@ namespace Dalronia.Publisher.Configuration
             get { return allOptions; }
         }
 
-        protected override ConfigurableProperty[] SettingItems
+        protected override ConfigurableProperty[] PropertyList
         {
             get { return allOptions; }
         }

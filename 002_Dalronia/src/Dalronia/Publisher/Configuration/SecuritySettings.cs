@@ -16,7 +16,7 @@ namespace Dalronia.Publisher.Configuration {
     /// Settings group "security" holding the signature and encryption options, and the source of
     /// the values passed to PDF encryption.
     /// </summary>
-    internal class SecuritySettings : ConfigurableBase {
+    public class PdfSecurity : ConfigurableBase {
 
         #region Properties
 
@@ -110,7 +110,7 @@ namespace Dalronia.Publisher.Configuration {
             }
         }
 
-        public bool CanModify {
+        public bool CanModifyContent {
             get {
                 return m_CanModify.GetValue(this);
             }
@@ -120,7 +120,7 @@ namespace Dalronia.Publisher.Configuration {
             }
         }
 
-        public bool CanExtract {
+        public bool CanExtractContent {
             get {
                 return m_CanExtract.GetValue(this);
             }
@@ -156,7 +156,7 @@ namespace Dalronia.Publisher.Configuration {
         /// Groups returns the flat list of child options, while Properties shows only the two grid
         /// properties that wrap them.
         /// </summary>
-        protected override ConfigurableProperty[] Groups {
+        protected override ConfigurableProperty[] PropertyList {
             get {
                 return m_ChildProperties;
             }
@@ -167,11 +167,11 @@ namespace Dalronia.Publisher.Configuration {
 
         #region Constructors
 
-        public SecuritySettings()
+        public PdfSecurity()
             : base("security") {
         }
 
-        public SecuritySettings(ConfigurableBase parent)
+        public PdfSecurity(ConfigSection parent)
             : base("security", parent) {
         }
 
@@ -193,7 +193,7 @@ namespace Dalronia.Publisher.Configuration {
         private static readonly DefaultValueGridProperty m_DigitalSignatureGrid;
         private static readonly DefaultValueGridProperty m_EncryptionGrid;
 
-        static SecuritySettings() {
+        static PdfSecurity() {
             // The signature strings have null defaults. ResolveEncryption turns null passwords
             // into empty strings.
             m_CertificatePath = new StringOption("certificate-path", 0, null) {
@@ -321,12 +321,12 @@ namespace Dalronia.Publisher.Configuration {
             permissionKeys = (UInt32)0xFFFFFFFC;
             // Bit value 4 is cleared when printing is denied.
             if (CanPrint != true) permissionKeys ^= (UInt32)4;
-            if (CanExtract != true) {
+            if (CanExtractContent != true) {
                 // Denying extraction clears two bits, 16 and 512.
                 permissionKeys ^= (UInt32)16;
                 permissionKeys ^= (UInt32)512;
             }
-            if (CanModify != true) permissionKeys ^= (UInt32)8;
+            if (CanModifyContent != true) permissionKeys ^= (UInt32)8;
             // With every permission denied the mask is 0xFFFFFFFC minus 4+8+16+512+2048, which
             // gives 0xFFFFF5E0.
             if (CanPrintHighQuality != true) permissionKeys ^= (UInt32)2048;
@@ -339,7 +339,7 @@ namespace Dalronia.Publisher.Configuration {
                 // If a user password is set, or modification is denied, an owner password is
                 // needed. A random one is generated so the restrictions cannot be lifted with an
                 // empty owner password.
-                if (!String.IsNullOrEmpty(userPass) || (String.IsNullOrEmpty(userPass) && !CanModify)) {
+                if (!String.IsNullOrEmpty(userPass) || (String.IsNullOrEmpty(userPass) && !CanModifyContent)) {
                     // Generate random
                     byte[] rndPass = new byte[32];
                     using (RandomNumberGenerator rnd = RandomNumberGenerator.Create()) {

@@ -89,7 +89,7 @@ namespace Dalronia.Publisher.Configuration
       }
     }
 
-    protected override ConfigurableProperty [ ] PropertyDescriptors
+    protected override ConfigurableProperty [ ] PropertyList
     {
       get
       {

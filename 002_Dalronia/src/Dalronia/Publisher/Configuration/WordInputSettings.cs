@@ -93,7 +93,7 @@ namespace Dalronia.Publisher.Configuration
 			get { return pluginProperties; }
 		}
 
-		protected override ConfigurableProperty[] EditableProperties
+		protected override ConfigurableProperty[] PropertyList
 		{
 			get { return pluginProperties; }
 		}

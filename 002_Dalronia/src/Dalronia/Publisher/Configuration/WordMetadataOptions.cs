@@ -87,7 +87,7 @@ namespace Dalronia.Publisher.Configuration {
         /// Groups returns the same flat array as Properties, because this group has no nested
         /// grids.
         /// </summary>
-        protected override ConfigurableProperty[] Groups {
+        protected override ConfigurableProperty[] PropertyList {
             get {
                 return m_Properties;
             }

@@ -67,7 +67,7 @@ namespace Dalronia.Publisher.Configuration
 		/// <summary>
 		/// Gets the property descriptors.
 		/// </summary>
-		protected override ConfigurableBase.ConfigurableProperty[] AllOptions
+		protected override ConfigurableBase.ConfigurableProperty[] PropertyList
 		{
 			get
 			{
