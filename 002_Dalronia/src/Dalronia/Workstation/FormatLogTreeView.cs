@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 namespace Dalronia.Workstation {
+    using LogGroup = Dalronia.LogStage;
     /// <summary>
     /// Shows a formatting log as a tree; every node draws its icon from one image list, looked up
     /// by file-name key.

@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
 using Dalronia.Publisher;
-using Dalronia.Publisher.Formatting;
+using Dalronia.Publisher.Events;
 using Dalronia.Dialogs;
 using System.Threading;
 using Dalronia.Config.Formatting;
 
 namespace Dalronia.Workstation {
+    using ElementEventKind = Dalronia.Publisher.Events.LogSeverity;
+    using TextMeasureHandler = Dalronia.StyleSetHandler;
+    using PositionHandler = Dalronia.PairedValueHandler;
+    using ObjectEventHandler = Dalronia.PublisherCallback;
     /// <summary>
     /// Класс для конвертирования и объединения нескольких документов в один
     /// </summary>
@@ -45,9 +49,9 @@ namespace Dalronia.Workstation {
             outputFormat = format;
             this.options = options;
             document = DocumentState.Reader.CreateDocument(sections);
-            logger.Log.MessageReceived += new TextMeasureHandler(OnMessage);
+            logger.Log.StageStarted += new TextMeasureHandler(OnMessage);
             logger.Log.ProgressChanged += new PositionHandler(OnProgress);
-            logger.Log.ElementEvent += new ObjectEventHandler(OnElementEvent);
+            logger.Log.MessageRaised += new ObjectEventHandler(OnElementEvent);
             // Guards against duplicating entries when the caller passed this.inputs itself.
             if (this.inputs != inputs) {
                 this.inputs.AddRange(inputs);

@@ -2,9 +2,13 @@ using System;
 using System.IO;
 using System.Threading;
 using Dalronia.Publisher;
-using Dalronia.Publisher.Formatting;
+using Dalronia.Publisher.Events;
 
 namespace Dalronia.Workstation {
+    using ElementEventKind = Dalronia.Publisher.Events.LogSeverity;
+    using TextMeasureHandler = Dalronia.StyleSetHandler;
+    using PositionHandler = Dalronia.PairedValueHandler;
+    using ObjectEventHandler = Dalronia.PublisherCallback;
     /// <summary>
     /// Класс для XSLT-преобразования документа и сохранения результата в файл
     /// </summary>
@@ -16,9 +20,9 @@ namespace Dalronia.Workstation {
             this.input = input;
             this.outputPath = outputPath;
             worker = new Thread(new ThreadStart(Process));
-            logger.Log.MessageReceived += new TextMeasureHandler(OnMessage);
+            logger.Log.StageStarted += new TextMeasureHandler(OnMessage);
             logger.Log.ProgressChanged += new PositionHandler(OnProgress);
-            logger.Log.ElementEvent += new ObjectEventHandler(OnElementEvent);
+            logger.Log.MessageRaised += new ObjectEventHandler(OnElementEvent);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Attributes {
+	using NamedAttributeParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	internal class ArgumentListAttribute : NamedAttributeParser {
 		internal ArgumentListAttribute( Tag primaryTag, Tag secondaryTag ) : base( primaryTag, secondaryTag ) {}
 

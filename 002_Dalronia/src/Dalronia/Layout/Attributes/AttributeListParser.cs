@@ -1,5 +1,7 @@
 namespace Dalronia.Layout.Attributes
 {
+	using FormatTemplate = Dalronia.Xml.ParseContext;
+	using NamedAttributeParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using Dalronia.Xml;
 	using Dalronia.Xml.Attributes;
 

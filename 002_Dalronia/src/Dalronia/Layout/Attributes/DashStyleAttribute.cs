@@ -1,5 +1,6 @@
 namespace Dalronia.Layout.Attributes
 {
+	using AttributeParserBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
   using System.Xml;
   using Dalronia.Collections;
   using Dalronia.Xml;

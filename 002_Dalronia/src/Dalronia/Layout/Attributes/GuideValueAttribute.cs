@@ -7,6 +7,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Attributes
 {
+	using FormatTemplate = Dalronia.Xml.ParseContext;
 	public class GuideValueAttribute : NumericAttribute
 	{
 		public const int Adjust = 1;

@@ -7,6 +7,8 @@ using Dalronia.Xml.Names;
 
 namespace Dalronia.Layout.Attributes
 {
+	using FormatTemplate = Dalronia.Xml.ParseContext;
+	using NamedAttributeParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     internal class LengthValueHandler :
       NamedAttributeParser
     {

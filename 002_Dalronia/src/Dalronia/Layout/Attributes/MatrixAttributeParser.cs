@@ -6,6 +6,8 @@ using System.Xml;
 using Dalronia.Xml.Attributes;
 namespace Dalronia.Layout.Attributes
 {
+	using FormatTemplate = Dalronia.Xml.ParseContext;
+	using NamedAttributeParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     /// <summary>
     /// Reads a six-entry matrix. Entries not given take the identity values: 1 at positions 0 and
     /// 3, and 0 elsewhere.

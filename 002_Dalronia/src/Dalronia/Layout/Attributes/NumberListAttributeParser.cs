@@ -4,6 +4,8 @@ using System.Xml;
 
 namespace Dalronia.Layout.Attributes
 {
+	using FormatTemplate = Dalronia.Xml.ParseContext;
+	using NamedAttributeParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     class NumberListAttributeParser : NamedAttributeParser
     {
         internal NumberListAttributeParser(Tag tag, Tag parentTag)

@@ -1,4 +1,6 @@
 namespace Dalronia.Layout.Attributes {
+	using FormatTemplate = Dalronia.Xml.ParseContext;
+	using NamedAttributeParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 //==============================================================================
 using System;
 using System.Xml;

@@ -5,6 +5,8 @@ using Dalronia.Text;
 using Dalronia.Layout.Attributes;
 
 namespace Dalronia.Layout.Attributes {
+	using FormatTemplate = Dalronia.Xml.ParseContext;
+	using NamedAttributeParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	internal class SingleValueParser : NamedAttributeParser {
 		internal SingleValueParser( Tag primaryTag, Tag secondaryTag )
 		: base(primaryTag, secondaryTag)

@@ -2,6 +2,7 @@ using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Attributes {
+	using AttributeParserBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// Reads up to four comma-separated numbers, and any slot that is empty or missing takes its
 	/// default.

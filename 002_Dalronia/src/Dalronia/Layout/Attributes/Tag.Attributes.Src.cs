@@ -5,6 +5,8 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Attributes
 {
+	using FormatTemplate = Dalronia.Xml.ParseContext;
+	using NamedAttributeParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	internal class LookupAttribute : NamedAttributeParser
 	{
 		public LookupAttribute(Tag tag, Tag parent) : base(tag, parent)

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Dalronia.Publisher;
 using Dalronia.Xml.Attributes;
 using System.Drawing.Design;
-using Dalronia.Publisher.Drawing;
 
 namespace Dalronia.Publisher.Configuration
 {

@@ -16,7 +16,7 @@ namespace Dalronia.Publisher.Controls.Preview
 			// Pages are counted from 1 here, while Document builds its pages with indexes starting
 			// at 0.
 			currentPage = 1;
-			layoutMode = ControlPart.n2FF0;
+			layoutMode = ControlPart.Continuous;
 			this.pageCount = pageCount;
 		}
 

@@ -364,7 +364,7 @@ namespace Dalronia.Publisher.Controls.Preview
 
 		private void buttonSinglePageMode_Click(object sender, EventArgs e)
 		{
-			setPageMode(ControlPart.Single);
+			setPageMode(ControlPart.SinglePage);
 		}
 
 		private void buttonContinuousPageMode_Click(object sender, EventArgs e)
@@ -443,7 +443,7 @@ namespace Dalronia.Publisher.Controls.Preview
 				m_settingText = false;
 
 				buttonContinuousPageMode.BackColor = m_state.LayoutMode == ControlPart.Continuous ? SystemColors.ControlDark : BackColor;
-				buttonSinglePageMode.BackColor = m_state.LayoutMode == ControlPart.Single ? SystemColors.ControlDark : BackColor;
+				buttonSinglePageMode.BackColor = m_state.LayoutMode == ControlPart.SinglePage ? SystemColors.ControlDark : BackColor;
 			}
 			if(changeEnabled)
 			{

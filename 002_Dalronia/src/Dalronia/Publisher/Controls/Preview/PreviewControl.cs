@@ -6,6 +6,7 @@ using Ui.Controls;
 
 namespace Dalronia.Publisher.Controls.Preview
 {
+    using PageDocument = Dalronia.Publisher.PublishDocument;
     /// <summary>
     /// This control shows the pages of a document with a navigator along the top. A collapsible
     /// strip on the left switches a side panel between the page list, bookmarks, document info and

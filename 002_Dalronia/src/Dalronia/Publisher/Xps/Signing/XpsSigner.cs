@@ -472,7 +472,7 @@ namespace Dalronia.Publisher.Xps.Signing
 
             private X509Certificate2 certificate;
 
-            public SigningCredentials(Publisher.Configuration.PdfSecurity security)
+            public SigningCredentials(Dalronia.Publisher.Configuration.PdfSecurity security)
             {
                 certificateFile = security.CertificateFile;
                 password =new Dalronia.Geometry.PasswordHolder( security.Password);
