@@ -17,6 +17,7 @@ using ElementNode = Dalronia.Components.ElementNode;
 
 namespace Dalronia.Layout
 {
+	using PageBounds = Dalronia.BoundingBox;
 	/// <summary>
 	/// Эффект для VML фигуры.
 	/// </summary>

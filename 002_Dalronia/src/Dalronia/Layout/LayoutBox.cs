@@ -9,6 +9,7 @@ using ElementNode = Dalronia.Components.ElementNode;
 
 namespace Dalronia.Layout
 {
+    using PageBounds = Dalronia.BoundingBox;
     /// <summary>
     /// Корневой узел декларации.
     /// </summary>

@@ -15,6 +15,7 @@ using Dalronia.Layout.Attributes;
 
 namespace Dalronia.Layout
 {
+	using PageBounds = Dalronia.BoundingBox;
 	public class VmlProcessor : ITransformStep, INamed
 	{
 		/// <summary>

@@ -1,4 +1,5 @@
 namespace Dalronia.Publisher {
+  using PageBounds = Dalronia.BoundingBox;
   public class ElementPublisher {
     private readonly Dalronia.Publisher.Rendering.PublishingContext context;
     private readonly Dalronia.Publisher.DocumentPublisher publisher;

@@ -13,6 +13,7 @@ using Dalronia.Publisher.Layout;
 using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher {
+    using PageBounds = Dalronia.BoundingBox;
     /// <summary>
     /// Publication sections.
     /// </summary>

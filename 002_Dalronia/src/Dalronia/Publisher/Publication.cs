@@ -9,6 +9,7 @@ using System.Drawing;
 using System.Drawing.Printing;
 namespace Dalronia.Publisher
 {
+    using PageBounds = Dalronia.BoundingBox;
     [
         ClassInterface(ClassInterfaceType.AutoDual),
         Guid("940DF1C9-22CE-452d-BDBC-808140CA8232")

@@ -18,6 +18,7 @@ using Dalronia.Publisher.Xps.Signing;
 
 namespace Dalronia.Publisher
 {
+    using PageBounds = Dalronia.BoundingBox;
     /// <summary>
     /// Exposed to COM with a dual interface. The fixed Guid keeps the class identity stable for COM
     /// clients.

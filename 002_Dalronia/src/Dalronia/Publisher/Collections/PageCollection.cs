@@ -5,6 +5,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Collections
 {
+    using PageBounds = Dalronia.BoundingBox;
     /// <summary>
     /// Ordered page list. A page's number is its position when added, starting at 0.
     /// </summary>

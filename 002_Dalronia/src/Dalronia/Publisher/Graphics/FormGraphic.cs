@@ -8,6 +8,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Graphics
 {
+	using PageBounds = Dalronia.BoundingBox;
 	#region GrForm
 	/// <summary>
 	/// Represents information about custom form.

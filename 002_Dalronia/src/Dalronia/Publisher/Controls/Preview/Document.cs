@@ -3,6 +3,7 @@ using System.Windows.Forms;
 
 namespace Dalronia.Publisher.Controls.Preview
 {
+	using PageBounds = Dalronia.BoundingBox;
 	// Maintains the scale level and the current page.
 	internal struct PageViewState
 	{

@@ -8,6 +8,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Controls.Preview
 {
+	using PageBounds = Dalronia.BoundingBox;
 	/// <summary>
 	/// Vertical scrolling preview of document pages. It tracks the current page, zoom and layout
 	/// mode, and reports changes through PageChanged.

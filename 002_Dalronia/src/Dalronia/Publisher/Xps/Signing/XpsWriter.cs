@@ -12,6 +12,7 @@ using Dalronia.Publisher.Rendering.Xaml;
 
 namespace Dalronia.Publisher.Xps.Signing
 {
+    using PageBounds = Dalronia.BoundingBox;
     public class XpsWriter : XamlRenderer
     {
         /// <summary>
