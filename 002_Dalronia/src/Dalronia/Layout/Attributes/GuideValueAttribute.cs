@@ -7,6 +7,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Attributes
 {
+	using NumericAttribute = Dalronia.Xml.Css.Attributes.NumericAttribute;
 	using FormatTemplate = Dalronia.Xml.ParseContext;
 	public class GuideValueAttribute : NumericAttribute
 	{

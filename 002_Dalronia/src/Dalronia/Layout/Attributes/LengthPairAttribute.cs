@@ -9,6 +9,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Layout.Attributes
 {
+	using NumericAttribute = Dalronia.Xml.Css.Attributes.NumericAttribute;
 	/// <summary>
 	/// Внутренний класс point2D.
 	/// </summary>

@@ -29,6 +29,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Layout.Formatting
 {
+	using StyledElement = Dalronia.Xml.Elements.StyledElement;
 	internal abstract class ContentFormatter : ContentLayoutBase
 	{
         protected readonly ConverterContext Context3;

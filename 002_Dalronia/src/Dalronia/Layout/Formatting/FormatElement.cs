@@ -31,6 +31,8 @@ using TextAlignment = Dalronia.Numbering.Alignment2;
 
 namespace Dalronia.Layout.Formatting
 {
+    using AlignmentInfo = Dalronia.Formatting.Layout.AlignmentInfo;
+    using BoxConstraint = Dalronia.Formatting.Layout.BoxConstraint;
     internal class FormatElement : LayoutBox
     {
         private ElementNode markupNode;

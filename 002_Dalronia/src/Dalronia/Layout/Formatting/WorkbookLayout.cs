@@ -37,6 +37,7 @@ using ValueType = Dalronia.Spreadsheet.Formulas.ValueType;
 
 namespace Dalronia.Layout.Formatting
 {
+	using Cell = Dalronia.Formatting.Contents.Cell;
 	/// <summary>
 	/// Lays out an Xlsx workbook.
 	/// </summary>

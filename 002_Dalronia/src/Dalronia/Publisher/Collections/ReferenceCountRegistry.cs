@@ -9,6 +9,8 @@ using Dalronia.Publisher.Documents;
 
 namespace Dalronia.Publisher.Collections
 {
+    using FontResource = Dalronia.Drawing.Markup.Fragments.FontResource;
+    using ImageResource = Dalronia.Drawing.Markup.Fragments.ImageResource;
     /// <summary>Provides shared font and image resources and counts how often each one is requested.</summary>
     internal class ReferenceCountRegistry
     {

@@ -7,6 +7,8 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Collections
 {
+	using FontResource = Dalronia.Drawing.Markup.Fragments.FontResource;
+	using ImageResource = Dalronia.Drawing.Markup.Fragments.ImageResource;
 	/// <summary>Кэширует ресурсы шрифтов и изображений</summary>
 	public class ResourceRegistry
 	{

@@ -8,6 +8,8 @@ using Dalronia.Fonts;
 using Dalronia.Text;
 using Dalronia.Publisher.Documents.Graphics;
 namespace Dalronia.Publisher.Documents {
+	using FormCollection = Dalronia.Publisher.Rendering.Collections.FormCollection;
+	using StyleCollection = Dalronia.Publisher.Rendering.Collections.StyleCollection;
 
 
 

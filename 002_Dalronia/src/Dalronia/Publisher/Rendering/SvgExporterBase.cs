@@ -22,6 +22,7 @@ using Dalronia.Drawing;
 
 namespace Dalronia.Publisher.Rendering
 {
+	using FillOptions = Dalronia.Publisher.Rendering.Graphics.FillOptions;
 	/// <summary>
 	/// Base for XML vector exporters. It turns path segments into path-data text through the
 	/// PathBuilder overrides, writes groups, text, forms and images, and hands out resource ids.

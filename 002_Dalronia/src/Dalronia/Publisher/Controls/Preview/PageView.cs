@@ -8,6 +8,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Controls.Preview
 {
+	using ImageResource = Dalronia.Drawing.Markup.Fragments.ImageResource;
 	using PageBounds = Dalronia.BoundingBox;
 	/// <summary>
 	/// Vertical scrolling preview of document pages. It tracks the current page, zoom and layout

@@ -5,6 +5,7 @@ using Dalronia.Drawing;
 using Dalronia.Drawing.Destinations;
 
 namespace Dalronia.Publisher.Rendering.Collections {
+	using NamedDestinationAction = Dalronia.Drawing.NamedDestinationAction;
 	/// <summary>
 	/// Removes duplicate navigation actions: an equal action returns the first stored instance and
 	/// raises its use count.

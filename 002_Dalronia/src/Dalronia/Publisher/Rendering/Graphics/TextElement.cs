@@ -5,6 +5,7 @@ using Text = Dalronia.Text;
 
 namespace Dalronia.Publisher.Rendering.Graphics
 {
+    using TextStyle = Dalronia.Text.TextStyle;
     /// <summary>
     /// A run of text with the paint settings and transform in effect when it was placed.
     /// </summary>

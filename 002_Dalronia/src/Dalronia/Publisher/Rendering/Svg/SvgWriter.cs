@@ -17,6 +17,7 @@ using System.Xml;
 
 namespace Dalronia.Publisher.Rendering.Svg
 {
+	using FillOptions = Dalronia.Publisher.Rendering.Graphics.FillOptions;
 	using PageBounds = Dalronia.BoundingBox;
 	/// <summary>
 	///     Экспортер страниц в SVG формат.
