@@ -9,6 +9,7 @@ using System.Drawing;
 using System.Drawing.Printing;
 namespace Dalronia.Publisher
 {
+    using PublisherConfigurationSection = Dalronia.Publisher.PublisherSection;
     using PageBounds = Dalronia.BoundingBox;
     [
         ClassInterface(ClassInterfaceType.AutoDual),

@@ -5,6 +5,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Publisher.Formats
 {
+    using Publisher = Dalronia.Publisher;
     /// <summary>
     /// Fallback for input nobody could handle. It draws a placeholder box with a red cross and
     /// marks the document. It is never matched by type, so its lookup members throw.

@@ -3,6 +3,7 @@ using Dalronia.Publisher.Layouts;
 
 namespace Dalronia.Publisher.Formats
 {
+    using Publisher = Dalronia.Publisher;
     internal class TextBox
     {
         private readonly Rectangle2 bbox;

@@ -6,6 +6,7 @@ using Dalronia.Publisher.Layouts;
 
 namespace Dalronia.Publisher.Formats
 {
+	using Publisher = Dalronia.Publisher;
 	/// <summary>
 	/// Layout that adds one real page per unit rather than a form.
 	/// </summary>

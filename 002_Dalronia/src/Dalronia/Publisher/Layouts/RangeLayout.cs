@@ -5,6 +5,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Publisher.Layouts
 {
+    using Publisher = Dalronia.Publisher;
     /// <summary>
     /// Layout that draws each imported unit onto a form and stamps that form onto every page in
     /// firstPage..lastPage, either one shared form or one form per page.

@@ -2,6 +2,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Paging
 {
+  using Publisher = Dalronia.Publisher;
   /// <summary>
   /// Adds a new document page for every item and hands it to the owner once the item is done.
   /// </summary>
