@@ -476,7 +476,7 @@ namespace Dalronia.Workstation
 
         private void Configure()
         {
-            textBoxBackground.Scheme.TextConverter = new ThemeStyle.TextTransform(Resources2.ConvertText);
+            textBoxBackground.Scheme.TextConverter = new ThemeStyle.TextTransform(Resources2.FormatPath);
             textBoxBackground.Scheme.EnabledRule = new ThemeStyle.TextFilter(IsValidBackground);
             textBoxBackground.Scheme.DefaultText = "Background";
 

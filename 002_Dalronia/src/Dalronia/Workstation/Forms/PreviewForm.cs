@@ -9,6 +9,8 @@ using Dalronia.Publisher.Controls.Preview;
 using Ui.Controls;
 
 namespace Dalronia.Workstation.Forms {
+    using ResourceLoader = Dalronia.AboutBox.ResourceLoader;
+    using ColorScheme = Ui.Controls.TabColorScheme;
     /// <summary>
     /// A window that shows each opened document in its own tab, reusing an existing tab for the
     /// same publisher.
