@@ -3,6 +3,7 @@ using System.Windows.Forms;
 
 namespace Dalronia.Publisher.Controls.Preview
 {
+	using PageBounds = Dalronia.BoundingBox;
 	// Maintains the scale level and the current page.
 	internal struct PageViewState
 	{
@@ -16,7 +17,7 @@ namespace Dalronia.Publisher.Controls.Preview
 			// Pages are counted from 1 here, while Document builds its pages with indexes starting
 			// at 0.
 			currentPage = 1;
-			layoutMode = ControlPart.n2FF0;
+			layoutMode = ControlPart.Continuous;
 			this.pageCount = pageCount;
 		}
 
