@@ -8,6 +8,7 @@ namespace Dalronia.Xml
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using AttributeBase = Dalronia.Xml.IAttribute;
 	using ExpressionAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using NameComparer = Dalronia.Utils;
 	/// <summary>
 	/// Two factories are equal when both the local name and the namespace match. The hash combines
 	/// both, so equal factories hash alike.
@@ -52,7 +53,7 @@ namespace Dalronia.Xml
 		}
 		public bool Equals(Dalronia.Xml.AttributeFactory other)
 		{
-			return !object.ReferenceEquals(other, null) && this.localName.Equals(other.localName) && Dalronia.Xml.NameComparer.Equals<Tag>(this.namespaceTag, other.namespaceTag);
+			return !object.ReferenceEquals(other, null) && this.localName.Equals(other.localName) && NameComparer.Equals<Tag>(this.namespaceTag, other.namespaceTag);
 		}
 		public override bool Equals(object obj)
 		{
@@ -60,7 +61,7 @@ namespace Dalronia.Xml
 		}
 		public override int GetHashCode()
 		{
-			return Dalronia.Xml.NameComparer.GetHashCode(this.namespaceTag) ^ this.localName.GetHashCode();
+			return NameComparer.GetHashCode(this.namespaceTag) ^ this.localName.GetHashCode();
 		}
 		public override string ToString()
 		{
@@ -76,7 +77,7 @@ namespace Dalronia.Xml
 		}
 		protected void ReportInvalidValue(ParseContext text, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
-			tree.Log.Warning(node.SourceAttribute, "Unknown attribute value", node, lineInfo, text, this);
+			tree.Log.Warning(node.EventKind, "Unknown attribute value", node, lineInfo, text, this);
 		}
 		/// <summary>
 		/// A unit matches only when the next character is not a letter or digit, so "degx" is

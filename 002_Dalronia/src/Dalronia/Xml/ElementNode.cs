@@ -5,6 +5,7 @@ namespace Dalronia.Xml
 {
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
+	using ValueWriter = Dalronia.TextBuilder;
 	/// <summary>
 	/// Element in the parsed tree, holding attributes, children and the source position from the
 	/// tree at the time it is built.
@@ -70,19 +71,19 @@ namespace Dalronia.Xml
 			string prefix;
 			// An element with no namespace, or one not in prefixes, is written with an empty
 			// prefix.
-			if (elementName.n30D0 == null || !prefixes.TryGetValue(elementName.n30D0.Name, out prefix))
+			if (elementName.Namespace == null || !prefixes.TryGetValue(elementName.Namespace.Name, out prefix))
 				prefix = "";
-			writer.WriteStartElement(prefix, elementName.LocalName.Name, elementName.n30D0 == null ? null : elementName.n30D0.Name);
+			writer.WriteStartElement(prefix, elementName.LocalName.Name, elementName.Namespace == null ? null : elementName.Namespace.Name);
 			foreach(KeyValuePair<AttributeFactory, n1CE3Attribute> pair in attributeMap)
 			{
 				ValueWriter builder = new ValueWriter();
 				pair.Value.ToString(builder);
 				// A namespaced attribute is written only if its namespace has a prefix; otherwise
 				// it is dropped from the output.
-				if ((pair.Key.n30D0 != null) && (pair.Key.n30D0.n22AB > 0))
+				if ((pair.Key.Namespace != null) && (pair.Key.Namespace.Name.Length > 0))
 				{
-					if (prefixes.TryGetValue(pair.Key.n30D0.Name, out prefix))
-						writer.WriteAttributeString(prefix, pair.Key.LocalName.Name, pair.Key.n30D0.Name, builder.ToString());
+					if (prefixes.TryGetValue(pair.Key.Namespace.Name, out prefix))
+						writer.WriteAttributeString(prefix, pair.Key.LocalName.Name, pair.Key.Namespace.Name, builder.ToString());
 				}
 				else
 					writer.WriteAttributeString(pair.Key.LocalName.Name, builder.ToString());

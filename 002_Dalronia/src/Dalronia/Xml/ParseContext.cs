@@ -393,6 +393,20 @@ namespace Dalronia.Xml
 			return map.FindEntry(ToString(start, length), 0, length, hashCode);
 		}
 
+		/// <summary>
+		/// The tag that the table holds for the text from start on, length characters long (the
+		/// table adds one when it has none).
+		/// </summary>
+		public Tag GetItem(TagTable table, int start, int length)
+		{
+			return table.Intern(ToString(start, length));
+		}
+
+		public static explicit operator ParseContext(string text)
+		{
+			return Create(text);
+		}
+
 		public override bool Equals(object obj)
 		{
 			ParseContext other = obj as ParseContext;
@@ -462,6 +476,47 @@ namespace Dalronia.Xml
 			public CssReader(string text)
 			{
 				this.text = text ?? string.Empty;
+			}
+
+			internal override char CharAt(int index)
+			{
+				return text[index];
+			}
+
+			public override int Length
+			{
+				get
+				{
+					return text.Length;
+				}
+			}
+
+			public override string ToString(int start, int length)
+			{
+				return text.Substring(start, length);
+			}
+		}
+
+		/// <summary>
+		/// A copy of a range of a text being built (a selector, an attribute value), which its
+		/// owner may fill again.
+		/// </summary>
+		public sealed class CssBuffer : ParseContext
+		{
+			private string text = string.Empty;
+
+			public CssBuffer()
+			{
+			}
+
+			public CssBuffer(StringBuilder source, int start, int length)
+			{
+				Assign(source, start, length);
+			}
+
+			public void Assign(StringBuilder source, int start, int length)
+			{
+				text = source.ToString(start, length);
 			}
 
 			internal override char CharAt(int index)

@@ -5,6 +5,7 @@ namespace Dalronia.Xml
 	using System.Collections.Generic;
 	using Dalronia.Collections;
 	using Dalronia.Publisher;
+	using NameComparer = Dalronia.Utils;
 
 	/// <summary>
 	/// <![CDATA[Класс описывает XML-элемент шаблона.]]>
@@ -164,6 +165,25 @@ namespace Dalronia.Xml
 		}
 
 		/// <summary>
+		/// Creates the node of an element of this definition and adds it to the parent's children
+		/// (a plain element node here; the definitions of each format make their own nodes).
+		/// </summary>
+		public virtual IXmlNode CreateNode(IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			IXmlNode node = new ElementNode(this, parent, tree);
+			if (parent != null)
+				parent.Children.Add(node);
+			return node;
+		}
+
+		/// <summary>
+		/// Adds a text node under the parent; the base keeps no text.
+		/// </summary>
+		public virtual void AddText(string text, bool isWhiteSpace, IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+		{
+		}
+
+		/// <summary>
 		/// <![CDATA[Добавляет разрешенные дочерние элементы.]]>
 		/// </summary>
 		/// <param name="publisher"><![CDATA[Публикатор, индекс которого задаёт разрешённые дочерние элементы.]]></param>
@@ -241,7 +261,7 @@ namespace Dalronia.Xml
 		/// <param name="prefix"><![CDATA[Префикс пространства имён XML документа.]]></param>
 		/// <param name="localName"><![CDATA[Имя XML элемента.]]></param>
 		/// <returns><![CDATA[The allowed child element.]]></returns>
-		public virtual QualifiedName FindChild2(Tag prefix, Tag localName)
+		public virtual QualifiedName FindChild(Tag prefix, Tag localName)
 		{
 			if (this.children != null)
 			{
@@ -301,12 +321,12 @@ namespace Dalronia.Xml
 		/// <param name="prefix"><![CDATA[The name prefix.]]></param>
 		/// <param name="localName"><![CDATA[The attribute name.]]></param>
 		/// <returns><![CDATA[The attribute.]]></returns>
-		public AttributeFactory FindAnnotation(Tag prefix, Tag localName)
+		public AttributeFactory FindAttribute(Tag prefix, Tag localName)
 		{
 			if (this.annotations != null)
 			{
 				AttributeFactory attribute;
-				// Uses the same key as FindChild2: a null localName counts as zero and a null
+				// Uses the same key as FindChild: a null localName counts as zero and a null
 				// prefix throws.
 				if (this.annotations.TryGetValue(prefix.Length + (localName == null ? 0 : localName.Length), out attribute))
 					return attribute;

@@ -254,28 +254,28 @@ namespace Dalronia.Xml
 					if (arguments.Length == 1 && arguments[0].Type == -1)
                     {
                         var val = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
-                        return new NumberAttribute(Math.Round(val), unit);
+                        return new Dalronia.Xml.Attributes.NumberAttribute(Math.Round(val), unit);
                     }
                     break;
                 case "floor":
                     if (arguments.Length == 1 && arguments[0].Type == -1)
                     {
                         var val = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
-                        return new NumberAttribute(Math.Floor(val), unit);
+                        return new Dalronia.Xml.Attributes.NumberAttribute(Math.Floor(val), unit);
                     }
                     break;
                 case "ceiling":
                     if (arguments.Length == 1 && arguments[0].Type == -1)
                     {
                         var val = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
-                        return new NumberAttribute(Math.Ceiling(val), unit);
+                        return new Dalronia.Xml.Attributes.NumberAttribute(Math.Ceiling(val), unit);
                     }
                     break;
                 case "abs":
                     if (arguments.Length == 1 && arguments[0].Type == -1)
                     {
                         var val = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
-                        return new NumberAttribute(Math.Abs(val), unit);
+                        return new Dalronia.Xml.Attributes.NumberAttribute(Math.Abs(val), unit);
                     }
                     break;
                 case "min":
@@ -285,7 +285,7 @@ namespace Dalronia.Xml
                         // The second argument is converted into the first argument's unit before
                         // comparing, so the result keeps that unit.
                         var val1 = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[1]).GetLength(unit, evaluator, context);
-                        return new NumberAttribute(Math.Min(val0, val1), unit);
+                        return new Dalronia.Xml.Attributes.NumberAttribute(Math.Min(val0, val1), unit);
                     }
                     break;
                 case "max":
@@ -293,11 +293,11 @@ namespace Dalronia.Xml
                     {
                         var val0 = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[0]).GetLengthWithUnit(out unit, evaluator, context);
                         var val1 = ((Dalronia.Xml.Attributes.LengthAttribute)arguments[1]).GetLength(unit, evaluator, context);
-                        return new NumberAttribute(Math.Max(val0, val1), unit);
+                        return new Dalronia.Xml.Attributes.NumberAttribute(Math.Max(val0, val1), unit);
                     }
                     break;
             }
-            return new NumberAttribute(double.NaN, AttributeKind.None);
+            return new Dalronia.Xml.Attributes.NumberAttribute(double.NaN, AttributeKind.None);
         }
 
         /// <summary>

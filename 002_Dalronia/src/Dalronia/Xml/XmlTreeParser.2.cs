@@ -10,6 +10,9 @@ using Dalronia.IO;
 
 namespace Dalronia.Xml
 {
+	using NameComparer = Dalronia.Utils;
+	using IXmlNodeParser = Dalronia.Xml.IXmlParser;
+	using ParseException = global::Parsing.Errors.ParseException;
 	/// <summary>
 	/// Reads an XML source into an XmlTree. It resolves default namespaces, counts and logs unknown
 	/// children, and may collect embedded style sheets. One instance keeps reader state between
@@ -161,11 +164,11 @@ namespace Dalronia.Xml
 								}
 								if (tree.LineInfo != null && tree.LineInfo.HasLineInfo())
 								{
-									log.Warning(node.LogSource, "Unknown child", string.Format("{0} in {1} at line {2} pos {3}", reader.Name, definition, tree.LineInfo.LineNumber, tree.LineInfo.LinePosition));
+									log.Warning(node.EventKind, "Unknown child", string.Format("{0} in {1} at line {2} pos {3}", reader.Name, definition, tree.LineInfo.LineNumber, tree.LineInfo.LinePosition));
 								}
 								else
 								{
-									log.Warning(node.LogSource, "Unknown child", string.Format("{0} in {1}", reader.Name, definition));
+									log.Warning(node.EventKind, "Unknown child", string.Format("{0} in {1}", reader.Name, definition));
 								}
 								// Skip leaves the reader on the unknown element's end tag, or on
 								// the tag itself if it is empty, and Read then moves past it.
@@ -289,7 +292,7 @@ namespace Dalronia.Xml
 				XmlResolver = new DtdBlockingResolver(),
 				ProhibitDtd = false
 			};
-			NameTable nameTable = new NameTable();
+			System.Xml.NameTable nameTable = new System.Xml.NameTable();
 			XmlNamespaceManager nsmgr = new XmlNamespaceManager(nameTable);
 			// The svg and xlink prefixes are bound ahead of time, so documents that use them
 			// without declaring them still parse.
@@ -299,7 +302,7 @@ namespace Dalronia.Xml
 			{
 				BaseURI = source.Location
 			};
-			reader = XmlReader.Create(source.OpenStream(), settings, context);
+			reader = XmlReader.Create(source.GetStream(), settings, context);
 			if (parseStyles)
 			{
 				// The style sheet is cleared at the start of each parse so earlier documents do
@@ -327,7 +330,7 @@ namespace Dalronia.Xml
 				Close();
 				return null;
 			}
-			tree = new XmlTree(source, this.log, NameComparer.CreateLocator(reader));
+			tree = new XmlTree(source, this.log, NameComparer.GetLineInfo(reader));
 			Tag tag = tags.Intern(reader.LocalName);
 			Tag tag2 = tags.Intern(reader.NamespaceURI);
 			int key = tag.Id + tag2.Id;
@@ -394,7 +397,7 @@ namespace Dalronia.Xml
 				XmlResolver = new DtdBlockingResolver(),
 				ProhibitDtd = false
 			};
-			NameTable nameTable = new NameTable();
+			System.Xml.NameTable nameTable = new System.Xml.NameTable();
 			XmlNamespaceManager nsmgr = new XmlNamespaceManager(nameTable);
 			nsmgr.AddNamespace("svg", "http://www.w3.org/2000/svg");
 			nsmgr.AddNamespace("xlink", "http://www.w3.org/1999/xlink");
@@ -402,7 +405,7 @@ namespace Dalronia.Xml
 			{
 				BaseURI = source.Location
 			};
-			reader = XmlReader.Create(source.OpenStream(), settings, context);
+			reader = XmlReader.Create(source.GetStream(), settings, context);
 			this.log = log;
 			hasDefaultNamespace = false;
 			currentDefaultNamespace = null;

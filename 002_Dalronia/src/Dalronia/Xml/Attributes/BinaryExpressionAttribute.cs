@@ -3,6 +3,8 @@ using System;
 namespace Dalronia.Xml.Attributes
 {
 	using ValueWriter = Dalronia.TextBuilder;
+	using NameComparer = Dalronia.Utils;
+	using StyleAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     /// <summary>
     /// Represents binary metric
     /// </summary>

@@ -67,13 +67,13 @@ namespace Dalronia.Xml.Attributes {
 				case CollectionAction.Remove: {
 						AttributeKind leftUnit, rightUnit, resultUnit;
 						return left.GetLengthWithUnit(out leftUnit, evaluator, parameter) * right.GetLengthWithUnit(out rightUnit, evaluator, parameter) *
-							   UnitMath.Convert(leftUnit, rightUnit, operation, out resultUnit, evaluator, parameter) *
+							   UnitMath.Convert(leftUnit, rightUnit, (FillRule)operation, out resultUnit, evaluator, parameter) *
 							   UnitMath.Convert(resultUnit, unit, evaluator, parameter);
 					}
 				case CollectionAction.Move: {
 						AttributeKind leftUnit, rightUnit, resultUnit;
 						return left.GetLengthWithUnit(out leftUnit, evaluator, parameter) / right.GetLengthWithUnit(out rightUnit, evaluator, parameter) *
-							   UnitMath.Convert(leftUnit, rightUnit, operation, out resultUnit, evaluator, parameter) *
+							   UnitMath.Convert(leftUnit, rightUnit, (FillRule)operation, out resultUnit, evaluator, parameter) *
 							   UnitMath.Convert(resultUnit, unit, evaluator, parameter);
 					}
 			}
@@ -101,13 +101,13 @@ namespace Dalronia.Xml.Attributes {
 					AttributeKind leftUnit, rightUnit;
 					
 					return left.GetLengthWithUnit(out leftUnit, evaluator, parameter) * right.GetLengthWithUnit(out rightUnit, evaluator, parameter) *
-						   UnitMath.Convert(leftUnit, rightUnit, operation, out unit, evaluator, parameter);
+						   UnitMath.Convert(leftUnit, rightUnit, (FillRule)operation, out unit, evaluator, parameter);
 				}
 				case CollectionAction.Move: {
 					AttributeKind leftUnit, rightUnit;
 					
 					return left.GetLengthWithUnit(out leftUnit, evaluator, parameter) / right.GetLengthWithUnit(out rightUnit, evaluator, parameter) *
-						   UnitMath.Convert(leftUnit, rightUnit, operation, out unit, evaluator, parameter);
+						   UnitMath.Convert(leftUnit, rightUnit, (FillRule)operation, out unit, evaluator, parameter);
 				}
 			}
 			// For an unhandled operation the unit is None and the value is NaN.

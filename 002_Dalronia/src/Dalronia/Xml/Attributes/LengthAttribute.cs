@@ -6,6 +6,7 @@ namespace Dalronia.Xml.Attributes
 {
 	using PropertyValue = Dalronia.Xml.IAttribute;
 	using ConversionMode = Dalronia.Xml.Attributes.FillRule;
+	using ExpressionAttribute = Dalronia.Xml.Attributes.BinaryExpressionAttribute;
 	/// <summary>
 	/// A length value that can be evaluated through an IAttributeEvaluator. Its + - * / operators
 	/// build ExpressionAttribute trees rather than computing numbers.

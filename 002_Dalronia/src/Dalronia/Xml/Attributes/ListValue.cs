@@ -4,14 +4,15 @@ using System.Collections.Generic;
 namespace Dalronia.Xml.Attributes
 {
 	using ValueWriter = Dalronia.TextBuilder;
+	using NameComparer = Dalronia.Utils;
     /// <summary>
     /// Represents an attribute holding a list of nested values.
     /// </summary>
-    public class ListValue : AttributeValue, System.IEquatable<AttributeValue>
+    public class ListValue : IAttribute, System.IEquatable<IAttribute>
     {
         #region ---- Private State ----
 
-        private readonly List<AttributeValue> items;
+        private readonly List<IAttribute> items;
         /// <summary>
         /// When set, this text replaces the joined children in the text form; equality and hashing
         /// look only at the children.
@@ -29,7 +30,7 @@ namespace Dalronia.Xml.Attributes
         /// <param name="initialCapacity">The initial children space.</param>
         public ListValue(int initialCapacity)
         {
-            items = new List<AttributeValue>(initialCapacity);
+            items = new List<IAttribute>(initialCapacity);
         }
 
         /// <summary>
@@ -39,7 +40,7 @@ namespace Dalronia.Xml.Attributes
         /// <param name="value">The value whose text is stored.</param>
         public ListValue(int initialCapacity, ParseContext value)
         {
-            items = new List<AttributeValue>(initialCapacity);
+            items = new List<IAttribute>(initialCapacity);
             // Only the text of the context at this moment is kept; a null context throws.
             this.value = value.ToString();
         }
@@ -49,7 +50,7 @@ namespace Dalronia.Xml.Attributes
         /// </summary>
         /// <param name="items">The children to store in the attribute.</param>
         /// <param name="value">The value whose text is stored.</param>
-        public ListValue(List<AttributeValue> items, ParseContext value)
+        public ListValue(List<IAttribute> items, ParseContext value)
         {
             // The given list is shared, not copied, so edits made through it by the caller change
             // this value too.
@@ -67,11 +68,11 @@ namespace Dalronia.Xml.Attributes
         /// <summary>
         /// Constructs a list attribute holding the given children.
         /// </summary>
-        public ListValue(params AttributeValue[] items)
+        public ListValue(params IAttribute[] items)
         {
             // The array is copied, so the list is independent of it; no arguments give an empty
             // list.
-            this.items = new List<AttributeValue>(items);
+            this.items = new List<IAttribute>(items);
         }
 
 
@@ -85,7 +86,7 @@ namespace Dalronia.Xml.Attributes
         /// <summary>
         /// Returns the list of all nested attributes.
         /// </summary>
-        public List<AttributeValue> Items
+        public List<IAttribute> Items
         {
             get { return items; }
         }
@@ -187,7 +188,7 @@ namespace Dalronia.Xml.Attributes
             // Order-free XOR of non-null children: hashes 6 and 3 give 5, and an empty list gives
             // 0.
             int hash = 0;
-            foreach (AttributeValue item in items)
+            foreach (IAttribute item in items)
                 if (item != null)
                     hash ^= item.GetHashCode();
             return hash;
@@ -219,7 +220,7 @@ namespace Dalronia.Xml.Attributes
 
         #region IEquatable<AttributeValue> Members
 
-        public bool Equals(AttributeValue other)
+        public bool Equals(IAttribute other)
         {
             return Equals(other as ListValue);
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 namespace Dalronia.Xml.Attributes
 {
 	using ValueWriter = Dalronia.TextBuilder;
+	using NameComparer = Dalronia.Utils;
     /// <summary>
     /// Represents a mixed value attribute.
     /// </summary>

@@ -59,9 +59,9 @@ namespace Dalronia.Xml.Attributes {
 		}
 		
 		public override double GetLengthWithUnit(out AttributeKind target, IAttributeEvaluator evaluator, object parameter) {
-			// Values in n40F4 are reported in Scale. Every other unit is returned unconverted with
+			// Percentages are reported in Scale. Every other unit is returned unconverted with
 			// its own unit.
-			if (unit == AttributeKind.n40F4) {
+			if (unit == AttributeKind.Percent) {
 				target = AttributeKind.Scale;
 				return number * UnitMath.Convert(unit, target, evaluator, parameter);
 			}

@@ -32,10 +32,10 @@ namespace Dalronia.Xml.Collections
 				while ( index >= 0 )
 				{
 					// Keys are compared by hash code alone, never by equality.
-					if ( hashCode == Entries[index].hashCode && hash == Entries[index].key.GetHashCode() )
+					if ( hashCode == Entries[index].HashCode && hash == Entries[index].Key.GetHashCode() )
 						return index;
 
-					index = Entries[index].next;
+					index = Entries[index].Next;
 				}
 
 				return -1;
@@ -118,12 +118,17 @@ namespace Dalronia.Xml.Collections
 		/// Does nothing if a table already exists. A new table gets room for count times 1.5
 		/// entries, e.g. 4 gives 6.
 		/// </summary>
-		public void EnsureTable( int count )
+		public void EnsureCapacity( int count )
 		{
 			if ( dic == null )
 			{
 				dic = new Table( (int)(count * FillRatio) );
 			}
+		}
+
+		public IAttribute Get( Tag owner )
+		{
+			return Get( owner, null );
 		}
 
 		public IAttribute Get( int owner )

@@ -2,6 +2,7 @@ using System.Xml;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Dom {
+	using ContentModel = Dalronia.Xml.QualifiedName;
 	/// <summary>
 	/// Builds plain element and text nodes, attaching each to its parent when one is given.
 	/// </summary>
@@ -23,7 +24,7 @@ namespace Dalronia.Xml.Dom {
 		/// <summary>
 		/// The text node is not returned, so a text node with no parent stays detached.
 		/// </summary>
-		public override void CreateTextNode(string text, bool preserveSpace, IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
+		public override void AddText(string text, bool preserveSpace, IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
 			IXmlNode node = new TextNode(this, parent, tree, text, preserveSpace);
 			if (parent != null)
 				parent.Children.Add(node);

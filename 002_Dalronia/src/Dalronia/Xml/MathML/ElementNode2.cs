@@ -5,6 +5,7 @@ using Dalronia.Xml.Layout.Attributes2;
 
 namespace Dalronia.Xml.MathMl
 {
+	using ParseNode = Dalronia.Xml.QualifiedName;
 	internal class ElementNode2 : ParseNode
 	{
 		private readonly NodeCallback factory;
@@ -25,7 +26,7 @@ namespace Dalronia.Xml.MathMl
 		/// The node is attached to its parent only when there is one, so a root node is returned
 		/// without being added anywhere.
 		/// </summary>
-		public override IXmlNode StartElement (IXmlNode parent, IXmlLineInfo lineInfo, XmlTree tree)
+		public override IXmlNode CreateNode (IXmlNode parent, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			IXmlNode node = factory(this, parent, tree);
 			if (parent != null) parent.Children.Add(node);

@@ -30,7 +30,7 @@ namespace Dalronia.Xml.Styles {
             if (node == null)
                 return false;
 
-            AttributeValue attribute = node.Attributes.Get(name.Key);
+            AttributeValue attribute = node.Attributes.Get(name);
             if (attribute == null)
                 return false;
 

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Styles {
+	using ParseException = global::Parsing.Errors.ParseException;
 	/// <summary>
 	/// Marks the link between two compound groups; Selector handles it and never calls Matches.
 	/// </summary>

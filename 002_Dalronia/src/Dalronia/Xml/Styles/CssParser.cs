@@ -10,7 +10,8 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Styles
 {
 	using CssAttribute = Dalronia.Xml.IAttribute;
-	using XAttribute = Dalronia.Xml.Attributes.StringAttribute;
+	using XAttribute = Dalronia.Xml.Attributes.PositionedValueAttribute;
+	using ParseException = global::Parsing.Errors.ParseException;
 	/// <summary>
 	/// Implements CSS stylesheet parser.
 	/// </summary>
@@ -196,7 +197,7 @@ namespace Dalronia.Xml.Styles
 			//load file contents
 			try
 			{
-				StreamReader sr = new StreamReader(fileItem.OpenStream(), Encoding.UTF8);
+				StreamReader sr = new StreamReader(fileItem.GetStream(), Encoding.UTF8);
 				this.styleInput = new ParseContext.CssReader(sr.ReadToEnd());
 				sr.Close();
 			}
@@ -286,7 +287,7 @@ namespace Dalronia.Xml.Styles
 									cssData[i].AddAttributes(this.attributeStorage.Attributes, true);
 									this.attributeStorage.UseSecondary = false;
 									cssData[i].AddAttributes(this.attributeStorage.Attributes, false);
-									cssData[i].Depth = this.attributeStorage.Depth;
+									cssData[i].Index = this.attributeStorage.Depth;
 								}
 								// Committed rules are closed off so the next selector list starts
 								// a fresh span.
@@ -342,12 +343,12 @@ namespace Dalronia.Xml.Styles
 
 			try
 			{
-				itm = DataSource.GetFileItem(url, "text/css", tree.Source, string.Empty, fileProvider, tree.Log);
+				itm = DataSource.TryCreate(url, "text/css", tree.Source, string.Empty, fileProvider, tree.Log);
 
 				if (itm == null)
 					return;
 
-				StreamReader sr = new StreamReader(itm.OpenStream(), Encoding.UTF8);
+				StreamReader sr = new StreamReader(itm.GetStream(), Encoding.UTF8);
 				content = sr.ReadToEnd();
 				sr.Close();
 			}
@@ -459,7 +460,7 @@ namespace Dalronia.Xml.Styles
 										rules[i].AddAttributes(this.attributeStorage.Attributes, true);
 										this.attributeStorage.UseSecondary = false;
 										rules[i].AddAttributes(this.attributeStorage.Attributes, false);
-										rules[i].Depth = this.attributeStorage.Depth;
+										rules[i].Index = this.attributeStorage.Depth;
 									}
 									firstNewItem = screenedNewItem;
 								}
@@ -498,7 +499,7 @@ namespace Dalronia.Xml.Styles
 				this.attributeStorage.UseSecondary = false;
 				rules[0].AddAttributes(this.attributeStorage.Attributes, this.attributeStorage.UseSecondary);
 
-				rules[0].Depth = this.attributeStorage.Depth;
+				rules[0].Index = this.attributeStorage.Depth;
 			}
 
 			tree.LineInfo = xmlLineInfo;
@@ -2503,7 +2504,7 @@ namespace Dalronia.Xml.Styles
 			//read integer value
 			if (char.IsDigit(this.styleInput[index]) || (this.styleInput[index] == '-') || (this.styleInput[index] == '+'))
 			{
-				if (!this.styleInput.IsInt(ref index, out n))
+				if (!this.styleInput.TryReadInteger(ref index, out n))
 					return false;
 			}
 			else
@@ -2554,7 +2555,7 @@ namespace Dalronia.Xml.Styles
 			//read "b" element
 			if (char.IsDigit(this.styleInput[index]) || (this.styleInput[index] == '-'))
 			{
-				if (!this.styleInput.IsInt(ref index, out a))
+				if (!this.styleInput.TryReadInteger(ref index, out a))
 					return false;
 				return true;
 			}

@@ -303,7 +303,7 @@ namespace Dalronia.Xml.Styles
 			}
 		}
 
-		public BorderStyle2 InnerItemType
+		public BorderStyle2 NegatedKind
 		{
 			get
 			{
@@ -417,9 +417,9 @@ namespace Dalronia.Xml.Styles
 
 		public bool Matches(IXmlNode node)
 		{
-			// The namespace id and the attribute code must both be equal to the numbers here.
+			// The element name id and the attribute code must both be equal to the numbers here.
 			// node.Name is assumed to be non-null.
-			return node != null && node.Name.NamespaceId == 2 && node.Attributes.Get(345) != null;
+			return node != null && node.Name.LocalNameId == 2 && node.Attributes.Get(345) != null;
 		}
 
 		public override string ToString()

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Styles {
     using System;
+    using NameComparer = Dalronia.Utils;
 
     /// <summary>
     /// Pseudo-classes that need arguments or produce pseudo-elements are refused in the
@@ -103,7 +104,7 @@ namespace Dalronia.Xml.Styles {
                     }
                     return false;
                 case PseudoState.Link:
-                    if (node.Name.ElementId == 2 && node.Attributes.Get(345) != null)
+                    if (node.Name.LocalNameId == 2 && node.Attributes.Get(345) != null)
                         return true;
                     return false;
                 case PseudoState.OnlyChild:

@@ -75,7 +75,7 @@ namespace Dalronia.Xml.Styles {
 			get { return items; }
 		}
 
-		public PrintFlags MatchFlags {
+		public PrintFlags Media {
 			get { return matchFlags; }
 			set { matchFlags = value; }
 		}

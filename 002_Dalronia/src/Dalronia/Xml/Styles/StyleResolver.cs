@@ -5,6 +5,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Styles
 {
+	using StringAttributeValue = Dalronia.Xml.Attributes.PositionedValueAttribute;
 	/// <summary>
 	/// Represents a generator of CSS property values.
 	/// </summary>

@@ -20,8 +20,8 @@ namespace Dalronia.Xml.Attributes.Functions
 		}
 		static ProportionalWidthFunction()
 		{
-			KnownFunctions = new TagTable(false, new TableEntry<Tag>[0]);
-			KnownFunctions.Add("proportional-column-width", 1);
+			KnownFunctions = new TagTable(false, new CacheSegment<Tag>[0]);
+			KnownFunctions.Register("proportional-column-width", 1);
 		}
 		public override double GetLength(AttributeKind kind, IAttributeEvaluator evaluator, object state)
 		{

@@ -9,6 +9,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
 	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ColumnType = Dalronia.Xml.Css.Attributes.CounterStyle;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 

@@ -70,6 +70,22 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Date format catetory. Pattern: ;;MMM d, yyyy
 		/// </summary>
-		LongDate
+		LongDate,
+
+		// The list-style-type names the counter code uses, with the numbers of
+		// ListStyleTypeProperty (a list-style-type value's Type is cast to this enum).
+		Disc = 3,
+		Circle = 4,
+		Square = 5,
+		DecimalLeadingZero = 7,
+		LowerRoman = 8,
+		UpperRoman = 9,
+		Georgian = 10,
+		Armenian = 11,
+		LowerLatin = 12,
+		LowerAlpha = 13,
+		UpperLatin = 14,
+		UpperAlpha = 15,
+		LowerGreek = 16
 	}
 }

@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Document.Elements {
   public class ElementBuilder : QualifiedName {
     public ElementBuilder(Tag namespaceName, Tag localName, Cache<AttributeFactory> attributes) : base(namespaceName, localName, attributes) { }
 
-    public override IXmlNode CreateElement(IXmlNode parent, IXmlLineInfo lineInfo, XmlTree tree) {
+    public override IXmlNode CreateNode(IXmlNode parent, IXmlLineInfo lineInfo, XmlTree tree) {
       IXmlNode node = new FoElement(this, parent, tree);
       // A null parent gives a detached root node that is returned but not added anywhere.
       if (parent != null) {
@@ -18,7 +18,7 @@ namespace Dalronia.Xml.Document.Elements {
       return node;
     }
 
-    public override void CreateText(string content, bool preserveSpace, IXmlNode parent, IXmlLineInfo lineInfo, XmlTree tree) {
+    public override void AddText(string content, bool preserveSpace, IXmlNode parent, IXmlLineInfo lineInfo, XmlTree tree) {
       IXmlNode node = new TextNode(this, parent, tree, content, preserveSpace);
       if (parent != null) {
         parent.Children.Add(node);
