@@ -24,7 +24,7 @@ namespace Dalronia.Arabic
 }
 namespace Dalronia
 {
-    internal struct Vector
+    public struct Vector
     {
         private double x;
         private double y;

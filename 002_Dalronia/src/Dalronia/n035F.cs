@@ -723,7 +723,7 @@ namespace Dalronia
     /// An axis-aligned box given by two corners in any order. Include and DrawLine change it in
     /// place.
     /// </summary>
-    internal class BoundingBox : IBoxGeometry, ILineRenderer
+    public class BoundingBox : IBoxGeometry, ILineRenderer
     {
         #region Data
 

@@ -1,5 +1,7 @@
 using Dalronia.Drawing.Colors;
 using Dalronia.Xml;
+using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+using FormatTemplate = Dalronia.Xml.ParseContext;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 

@@ -1,6 +1,7 @@
 using System.Xml;
 
 using Dalronia.Xml;
+using FormatTemplate = Dalronia.Xml.ParseContext;
 
 namespace Dalronia.Components
 {

@@ -3,6 +3,7 @@ using System.Xml;
 using Dalronia.Drawing.Colors;
 using Dalronia.Layout.Attributes;
 using Dalronia.Xml;
+using FormatTemplate = Dalronia.Xml.ParseContext;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Components

@@ -5,6 +5,8 @@ namespace Dalronia.Components2 {
   using System.Xml.Schema;
   using Dalronia.Xml;
   using Dalronia.Xml.Css.Attributes;
+  using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+  using FormatTemplate = Dalronia.Xml.ParseContext;
   //==============================================================================
   /// <summary>
   /// An attribute parser that rewrites a value and hands it on to an inner parser.
