@@ -2,6 +2,7 @@ using System;
 
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
+using AffineTransform = Dalronia.Drawing.Matrix2;
 
 namespace Dalronia.PDF {
     /// <summary>

@@ -23,6 +23,8 @@ using Dalronia.Publisher.Documents.Graphics;
 using Dalronia.Publisher.n0378;
 using Dalronia.Publisher.Number;
 using Dalronia.Text;
+using AffineTransform = Dalronia.Drawing.Matrix2;
+using ExportOptions = Dalronia.BoundingBox;
 
 namespace Dalronia.PDF
 {

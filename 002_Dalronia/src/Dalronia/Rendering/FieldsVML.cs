@@ -10,6 +10,8 @@ using Dalronia.Formatting.DrawingShapes;
 using Dalronia.Spreadsheet.Functions.Attributes;
 using Dalronia.Collections;
 using Dalronia.n5619;
+using AffineTransform = Dalronia.Drawing.Matrix2;
+using ExportOptions = Dalronia.BoundingBox;
 
 namespace Dalronia.Rendering
 {
@@ -101,7 +103,7 @@ namespace Dalronia.Rendering
             }
             int state = gc.SaveGraphics();
 
-            gc.Transform(new Dalronia.Drawing.AffineTransform(scaleWidth, 0, 0, scaleHeight, 0, 0));
+            gc.Transform(new AffineTransform(scaleWidth, 0, 0, scaleHeight, 0, 0));
             // Dividing by the length of the scale vector keeps the stroke from being thickened by
             // the transform; with scales 2 and 2 the width is divided by about 2.83.
             gc.SetLineWidth(gc.GraphicsState.LineWidth / Math.Sqrt(scaleWidth * scaleWidth + scaleHeight * scaleHeight));
@@ -264,7 +266,7 @@ namespace Dalronia.Rendering
             {
                 // Maps the shape's box onto the bounds and flips y so paths drawn top-down appear
                 // upright.
-                parWri.Dest.Transform(Dalronia.Drawing.AffineTransform.FromRectangles(new ExportOptions(0d, 0d, Bounds.Width, Bounds.Height), Bounds).Multiply(new Dalronia.Drawing.AffineTransform(1, 0, 0, -1, 0, Bounds.Height)));
+                parWri.Dest.Transform(AffineTransform.FromRectangles(new ExportOptions(0d, 0d, Bounds.Width, Bounds.Height), Bounds).Multiply(new AffineTransform(1, 0, 0, -1, 0, Bounds.Height)));
 
                 SpreadsheetElement borderNode = base.Element.FindChild(536875039);
                 if (borderNode != null)

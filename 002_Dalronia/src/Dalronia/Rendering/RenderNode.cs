@@ -11,6 +11,8 @@ namespace Dalronia.Rendering
     using Dalronia.Styling;
     using Dalronia.Xml;
     using Dalronia.Xml.Attributes;
+    using AffineTransform = Dalronia.Drawing.Matrix2;
+    using ExportOptions = Dalronia.BoundingBox;
 
     /// <summary>
     /// One shape read from spreadsheet drawing XML. The constructor resolves the anchor, shadow,

@@ -1,4 +1,6 @@
 using Dalronia.Drawing;
+using AffineTransform = Dalronia.Drawing.Matrix2;
+using ExportOptions = Dalronia.BoundingBox;
 
 namespace Dalronia.Rendering
 {

@@ -4,6 +4,7 @@ using Dalronia.Text;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using AffineTransform = Dalronia.Drawing.Matrix2;
 
 namespace Dalronia.Drawing.Text
 {
