@@ -1235,20 +1235,20 @@ namespace Dalronia.Collections
 		}
 
 		/// <summary>
-		/// Adds the item with a count of 1, or raises the count of an item already held.
+		/// Adds the item with a count of 1, or raises the count of an item already held. Returns
+		/// the item the set holds: the one given, or the equal one held before.
 		/// </summary>
-		public void Add(T item)
+		public T Add(T item)
 		{
 			int hash = GetHashCode(item);
 			int index = FindEntry(item, hash);
 			if (index != -1)
 			{
 				++Entries[index].value;
+				return Entries[index].Key;
 			}
-			else
-			{
-				AddEntry(hash, item, 1);
-			}
+			AddEntry(hash, item, 1);
+			return item;
 		}
 	}
 

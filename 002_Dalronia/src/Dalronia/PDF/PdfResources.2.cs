@@ -14,6 +14,9 @@ using Dalronia.Fonts;
 using Dalronia.Publisher.Configuration;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Graphics;
+using TreeSource = Dalronia.Drawing.OptionalContent.OptionalContentGroup;
+using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
+using VisibilityExpression = Dalronia.Drawing.OptionalContent.VisibilityExpression;
 
 namespace Dalronia.Pdf
 {
@@ -254,11 +257,11 @@ namespace Dalronia.Pdf
 			else
 				writer.Dictionary.AddName("/ViewState", "/ON");
 			writer.Dictionary.Close();
-			if (!string.IsNullOrEmpty(ocg.UserName))
+			if (!string.IsNullOrEmpty(ocg.User))
 			{
 				writer.Dictionary.BeginDictionary("/User");
 				writer.Dictionary.AddName("/Type", "/" + ocg.UserType);
-				writer.Dictionary.AddString("/Name", ocg.UserName);
+				writer.Dictionary.AddString("/Name", ocg.User);
 				writer.Dictionary.Close();
 			}
 			// Closes /Usage, then the group dictionary.

@@ -592,7 +592,7 @@ namespace Dalronia.PDF.n3390
             }
             if (member.ContainsKey(212))
             {
-                dict.Locked = member[212].GetDict()[213].GetString().Equals("/ON");
+                dict.Printable = member[212].GetDict()[213].GetString().Equals("/ON");
                 if (member[212].GetDict().ContainsKey(245))
                 {
                     dict.PrintSubtype = member[212].GetDict()[245].GetString();
@@ -601,13 +601,13 @@ namespace Dalronia.PDF.n3390
             if (member.ContainsKey(266))
             {
                 PDFDict oText = member[266].GetDict();
-                // A state matching none of the three names leaves PrintState unchanged.
+                // A type matching none of the three names leaves UserType unchanged.
                 if (oText[259].Equals("/Ind"))
-                    dict.PrintState = NameKind.Ind;
+                    dict.UserType = NameKind.Ind;
                 if (oText[259].Equals("/Org"))
-                    dict.PrintState = NameKind.Org;
+                    dict.UserType = NameKind.Org;
                 if (oText[259].Equals("/Ttl"))
-                    dict.PrintState = NameKind.Ttl;
+                    dict.UserType = NameKind.Ttl;
                 dict.User = oText[173].GetString();
             }
         }
