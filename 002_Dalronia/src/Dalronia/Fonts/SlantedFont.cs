@@ -8,6 +8,7 @@ using Dalronia.Publisher.Configuration;
 using Dalronia.Publisher.Rendering.Metadata;
 using Dalronia.Publisher.Drawing;
 using Dalronia.Publisher.Rendering;
+using EmbeddingLicense = Dalronia.Fonts.FontEmbeddingPermissions;
 
 namespace Dalronia.Fonts
 {
