@@ -22,10 +22,14 @@ namespace Dalronia.Publisher.Events
 	public enum LogSeverity
 	{
 		/// <summary>
-		/// Only None exists, so any other severity value passed in is a cast integer with no
-		/// declared name.
+		/// None is the only severity; Unknown (written as "unknown" in a saved log) and Default
+		/// are the names the log and its callers give it.
 		/// </summary>
 		None,
+
+		Unknown = None,
+
+		Default = None,
 	}
 
 	internal delegate void ProgressHandler(string message, double current, double total);
