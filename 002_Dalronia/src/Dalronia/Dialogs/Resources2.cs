@@ -21,7 +21,7 @@ namespace Dalronia.Dialogs
             Document, Stylesheet, Background, FormatterConfig, ApplicationConfig, DigitalCertificate, CustomIccProfile
         }
         /// <summary>
-        /// Maps display names made by ToDisplayName back to full paths. Entries are only added or
+        /// Maps display names made by FormatPath back to full paths. Entries are only added or
         /// overwritten, never removed, for as long as the process runs.
         /// </summary>
         private static Dictionary<string, string> _RecentItemsFullPaths;
@@ -91,7 +91,7 @@ namespace Dalronia.Dialogs
             foreach (string recent in recents)
             {
                 // The literal "empty" entry is kept although no such file exists; it is a
-                // placeholder that PopulateRecentList also skips.
+                // placeholder that FillComboBox also skips.
                 if (recent != "empty" && !File.Exists(recent))
                 {
                     toRemove.Add(recent);
@@ -109,7 +109,7 @@ namespace Dalronia.Dialogs
         /// </summary>
         /// <param name="fullpath"></param>
         /// <returns></returns>
-        public static string ToDisplayName(string fullpath)
+        public static string FormatPath(string fullpath)
         {
             // Null or empty input gives String.Empty and records nothing.
             if (String.IsNullOrEmpty(fullpath))
@@ -139,7 +139,7 @@ namespace Dalronia.Dialogs
         /// <returns></returns>
         public static string ResolveDisplayName(string itemKey)
         {
-            // Only names produced by ToDisplayName resolve; anything else, a raw path included,
+            // Only names produced by FormatPath resolve; anything else, a raw path included,
             // gives String.Empty rather than null. A null key makes ContainsKey throw
             // ArgumentNullException.
             if (_RecentItemsFullPaths.ContainsKey(itemKey))
@@ -186,7 +186,7 @@ namespace Dalronia.Dialogs
         /// </summary>
         /// <param name="listType"></param>
         /// <param name="comboBox"></param>
-        public static void PopulateRecentList(PathKind listType, PathComboBox comboBox)
+        public static void FillComboBox(PathKind listType, PathComboBox comboBox)
         {
             // Pruning first keeps vanished files out of the box, and saves the settings as a side
             // effect.
@@ -223,7 +223,7 @@ namespace Dalronia.Dialogs
         /// </summary>
         /// <param name="listType"></param>
         /// <param name="toolStripMenuItem"></param>
-        public static void PopulateRecentMenu(PathKind listType, ToolStripMenuItem toolStripMenuItem)
+        public static void FillMenu(PathKind listType, ToolStripMenuItem toolStripMenuItem)
         {
             // Prunes first, so a file deleted since the last run never shows in the menu.
             RemoveNonExistingRecents(listType);
@@ -363,7 +363,7 @@ namespace Dalronia.Dialogs
         }
 
         /// <summary>
-        /// A stale value is tolerated: PopulateRecentList shows the default path instead when this
+        /// A stale value is tolerated: FillComboBox shows the default path instead when this
         /// file no longer exists.
         /// </summary>
         public static string CurrentFormatterConfigPath

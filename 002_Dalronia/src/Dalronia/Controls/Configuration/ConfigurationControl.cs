@@ -88,7 +88,7 @@ namespace Dalronia.Controls.Configuration
             titles[ExportKind.Application] = "Application Configuration";
             titles[ExportKind.Formatter] = "Formatter Configuration";
 
-            pathKinds[ExportKind.Application] = Resources2.PathKind.AppConfig;
+            pathKinds[ExportKind.Application] = Resources2.PathKind.ApplicationConfig;
             pathKinds[ExportKind.Formatter] = Resources2.PathKind.FormatterConfig;
         }
 
@@ -105,21 +105,21 @@ namespace Dalronia.Controls.Configuration
             {
                 // If the user config is missing or unreadable, the default file is loaded instead;
                 // a failure there is not caught and escapes the constructor.
-                appConfig.Load(Resources2.AppConfigPath);
+                appConfig.Load(Resources2.CurrentApplicationConfigPath);
             }
             catch
             {
-                appConfig.Load(Resources2.DefaultAppConfigPath);
+                appConfig.Load(Resources2.PreferencesPath);
             }
 
             // Loading formatter config.
             try
             {
-                formatterConfig.Load(Resources2.FormatterConfigPath);
+                formatterConfig.Load(Resources2.CurrentFormatterConfigPath);
             }
             catch
             {
-                formatterConfig.Load(Resources2.DefaultFormatterConfigPath);
+                formatterConfig.Load(Resources2.DefaultConfigPath);
             }
 
             // Collection of all configuration obj.
@@ -264,7 +264,7 @@ namespace Dalronia.Controls.Configuration
             }
 
             // Only accepted paths are remembered for the recent list.
-            Resources2.RememberPath(pathKinds[current.Key], result.FileName);
+            Resources2.AddRecent(pathKinds[current.Key], result.FileName);
             return result.FileName;
         }
 
@@ -280,7 +280,7 @@ namespace Dalronia.Controls.Configuration
                 return string.Empty;
             }
 
-            Resources2.RememberPath(pathKinds[current.Key], result.FileName);
+            Resources2.AddRecent(pathKinds[current.Key], result.FileName);
             return result.FileName;
         }
 
@@ -294,15 +294,15 @@ namespace Dalronia.Controls.Configuration
         {
             comboBoxConfig.ThemeStyle.DefaultText = titles[current.Key];
             comboBoxConfig.ThemeStyle.EnabledRule = SettingsProvider.GetConverter(current.Key);
-            comboBoxConfig.ThemeStyle.TextConverter = new ThemeStyle.TextTransform(Resources2.DisplayPath);
+            comboBoxConfig.ThemeStyle.TextConverter = new ThemeStyle.TextTransform(Resources2.FormatPath);
 
             switch (current.Key)
             {
                 case ExportKind.Application:
-                    comboBoxConfig.ThemeStyle.Text = Resources2.AppConfigPath;
+                    comboBoxConfig.ThemeStyle.Text = Resources2.CurrentApplicationConfigPath;
                     break;
                 case ExportKind.Formatter:
-                    comboBoxConfig.ThemeStyle.Text = Resources2.FormatterConfigPath;
+                    comboBoxConfig.ThemeStyle.Text = Resources2.CurrentFormatterConfigPath;
                     break;
             }
         }
@@ -312,7 +312,7 @@ namespace Dalronia.Controls.Configuration
         /// </summary>
         private void FillComboBox(ExportKind value)
         {
-            Resources2.FillRecentPaths(pathKinds[current.Key], comboBoxConfig);
+            Resources2.FillComboBox(pathKinds[current.Key], comboBoxConfig);
         }
 
         #region Public

@@ -262,7 +262,7 @@ namespace Dalronia.Controls.Configuration
             ApplyLayout();
             // The recent list is filled once here and again on every DropDown. Paths added since
             // construction then show up without rebuilding the panel.
-            Dalronia.Dialogs.Resources2.PopulateRecentList( Dalronia.Dialogs.Resources2.PathKind.DigitalCertificate, comboBoxCertificatePath );
+            Dalronia.Dialogs.Resources2.FillComboBox( Dalronia.Dialogs.Resources2.PathKind.DigitalCertificate, comboBoxCertificatePath );
         }
 
         void AttachEvents()
@@ -276,7 +276,7 @@ namespace Dalronia.Controls.Configuration
 
             comboBoxCertificatePath.DropDown += delegate
             {
-                Dalronia.Dialogs.Resources2.PopulateRecentList( Dalronia.Dialogs.Resources2.PathKind.DigitalCertificate, comboBoxCertificatePath );
+                Dalronia.Dialogs.Resources2.FillComboBox( Dalronia.Dialogs.Resources2.PathKind.DigitalCertificate, comboBoxCertificatePath );
             };
 
             comboBoxCertificatePath.SelectionChangeCommitted += delegate
@@ -361,7 +361,7 @@ namespace Dalronia.Controls.Configuration
         /// </summary>
         void ConfigureCertificateStyle()
         {
-            comboBoxCertificatePath.ThemeStyle.TextConverter = Dalronia.Dialogs.Resources2.ToDisplayName;
+            comboBoxCertificatePath.ThemeStyle.TextConverter = Dalronia.Dialogs.Resources2.FormatPath;
             comboBoxCertificatePath.ThemeStyle.DisabledAltColor = System.Drawing.Color.FromKnownColor( System.Drawing.KnownColor.Window );
             comboBoxCertificatePath.ThemeStyle.EnabledRule = delegate( string path ) { return System.IO.File.Exists( path ); };
         }

@@ -260,7 +260,7 @@ namespace Dalronia.Controls.Configuration
 					// Setting the text raises TextChanged on the combobox, and that handler stores
 					// the path in the publication.
 					comboBoxIccProfileFile.ThemeStyle.Text = dialog.FileName;
-					Resources2.SaveRecentPath(Resources2.PathKind.IccProfile,dialog.FileName);
+					Resources2.AddRecent(Resources2.PathKind.CustomIccProfile,dialog.FileName);
 				};
 			checkBoxPdfMode.CheckedChanged+=delegate(object sender ,EventArgs e){
 				Resources2.PDFMode=checkBoxPdfMode.Checked;
@@ -312,7 +312,7 @@ namespace Dalronia.Controls.Configuration
 			comboBoxIccProfileFile.DropDown+=delegate(object sender ,EventArgs e){
                 // The recent paths are refilled each time the list opens, so paths saved by the
                 // browse button show up at once.
-                Resources2.FillRecentPaths(Resources2.PathKind.IccProfile,comboBoxIccProfileFile);
+                Resources2.FillComboBox(Resources2.PathKind.CustomIccProfile,comboBoxIccProfileFile);
 			};//end event
 			comboBoxConformanceLevel.SelectionChangeCommitted+=delegate(object sender ,EventArgs e)
 				{
@@ -364,8 +364,8 @@ namespace Dalronia.Controls.Configuration
 			comboBoxConformanceLevel.Items.Add(PdfOutputOptions.ConformanceToString(ConfigurationPreset.PdfA1b));
 			comboBoxConformanceLevel.Items.Add(PdfOutputOptions.ConformanceToString(ConfigurationPreset.PdfX1a2001));
 			comboBoxConformanceLevel.Items.Add(PdfOutputOptions.ConformanceToString(ConfigurationPreset.PdfX1a2003));
-			comboBoxConformanceLevel.Items.Add(PdfOutputOptions.ConformanceToString(ConfigurationPreset.PdfX3_2002));
-			comboBoxConformanceLevel.Items.Add(PdfOutputOptions.ConformanceToString(ConfigurationPreset.PdfX3_2003));
+			comboBoxConformanceLevel.Items.Add(PdfOutputOptions.ConformanceToString(ConfigurationPreset.PdfX32002));
+			comboBoxConformanceLevel.Items.Add(PdfOutputOptions.ConformanceToString(ConfigurationPreset.PdfX32003));
 		}//-------------------
 		/// <summary>
 		/// Loads data to ICC Profile Registry Name Combobox
