@@ -71,9 +71,14 @@ namespace Dalronia.Fonts
         ByIndex = ByCode,
         GlyphId = 3,
         ByGlyphId = GlyphId,
+        GlyphIndex = ByIndex,
         }
     public int Index { get { return Code; } set { Code = value; } }
     public int Value { get { return Code; } set { Code = value; } }
+    public GlyphReferenceKind Type { get { return Kind; } set { Kind = value; } }
+    public GlyphReferenceKind GlyphType { get { return Kind; } set { Kind = value; } }
+    public int GlyphIndex { get { return Code; } set { Code = value; } }
+    public string GlyphName { get { return Name; } set { Name = value; } }
     }
 
     internal delegate void NotifyHandler();
@@ -134,6 +139,17 @@ namespace Dalronia.Fonts
     public int MinY;
 
     public int MaxY;
+
+    public ArrayList XCoordinates { get { return resAxeValues; } set { resAxeValues = value; } }
+    public ArrayList XCoords { get { return resAxeValues; } set { resAxeValues = value; } }
+    public ArrayList YCoordinates { get { return paramAxeValues; } set { paramAxeValues = value; } }
+    public ArrayList YCoords { get { return paramAxeValues; } set { paramAxeValues = value; } }
+    public ArrayList OnCurve { get { return pointsRegularity; } set { pointsRegularity = value; } }
+    public ArrayList OnCurveFlags { get { return pointsRegularity; } set { pointsRegularity = value; } }
+    public int Min { get { return MinY; } set { MinY = value; } }
+    public int Bottom { get { return MinY; } set { MinY = value; } }
+    public int Max { get { return MaxY; } set { MaxY = value; } }
+    public int Top { get { return MaxY; } set { MaxY = value; } }
     }
 
     internal struct HorizontalMetric
@@ -141,6 +157,9 @@ namespace Dalronia.Fonts
     public int AdvanceWidth;
 
     public int LeftSideBearing;
+
+    public int Advance { get { return AdvanceWidth; } set { AdvanceWidth = value; } }
+    public int SideBearing { get { return LeftSideBearing; } set { LeftSideBearing = value; } }
     }
 
     internal delegate bool ErrorFilter(Exception exception);
@@ -154,6 +173,14 @@ namespace Dalronia.Fonts
         RotateTranslate,
         Skew,
         Full,
+        String,
+        Name,
+        Literal,
+        Real,
+        Number,
+        Boolean,
+        Required,
+        Optional,
     }
 
     /// <summary>

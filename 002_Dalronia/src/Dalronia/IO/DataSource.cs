@@ -287,6 +287,12 @@ namespace Dalronia.IO
                 return baseUri.LocalPath;
             }
         }
+
+        public string BaseUri
+        {
+            get { return Location; }
+        }
+
         public string ContentType
         {
             get {
