@@ -19,6 +19,10 @@ namespace Dalronia.Core
 			this.top = top;
 		}
 
+		public Rectangle2() { }
+
+		public Rectangle2(Rectangle2 other) { CopyFrom(other); }
+
 		public double Left { get { return left; } set { left = value; } }
 		public double Bottom { get { return bottom; } set { bottom = value; } }
 		public double Right { get { return right; } set { right = value; } }

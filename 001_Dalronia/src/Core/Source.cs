@@ -527,6 +527,7 @@ namespace Dalronia.Core
 		public string RootLocalName { get { return LocalName; } }
 		public string RootName { get { return LocalName; } }
 		public Uri n0B32 { get { return Uri; } }
+		public object Owner { get { return UserData; } set { UserData = value; } }
 
 		/// <summary>
 		/// Parser context value
@@ -714,6 +715,11 @@ namespace Dalronia.Core
 			/// Local path of file
 			/// </summary>
 			private readonly string localPath;
+
+			/// <summary>
+			/// Local path of file
+			/// </summary>
+			public string FileName { get { return localPath; } }
 
 			public FileSource(string path, Source parent) : base(parent)
 			{

@@ -52,6 +52,8 @@ namespace Dalronia.Drawing.Document {
         /// </summary>
         Stroke = Left,
         Fill = Right,
+        NonZeroFill = Right,
+        EvenOddFill = Center,
         Close = Hidden,
     }
 

@@ -54,6 +54,11 @@ namespace Dalronia.Fonts
             get { return deltas; }
         }
 
+        public int[] Baselines
+        {
+            get { return BaselineDeltas; }
+        }
+
         public void Save(Stream stream, IFontInfo collector)
         {
             switch (Format)
