@@ -284,6 +284,24 @@ namespace Dalronia.Core
 		}
 
 		/// <summary>
+		/// The rest of the current line, without its leading and trailing blanks; the line end is
+		/// read too.
+		/// </summary>
+		public string ReadToEndOfLine()
+		{
+			StringBuilder text = new StringBuilder();
+			int c;
+			while ((c = ReadChar()) >= 0 && c != '\r' && c != '\n')
+				text.Append((char)c);
+			return text.ToString().Trim();
+		}
+
+		public void SkipLine()
+		{
+			ReadToEndOfLine();
+		}
+
+		/// <summary>
 		/// Reads on until the keyword (or, with literal, the name /key) and stops after it; false
 		/// when the input ends first.
 		/// </summary>

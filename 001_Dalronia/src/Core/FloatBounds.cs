@@ -62,6 +62,28 @@ namespace Dalronia.Core
             get { return m_floating; }
             set { m_floating = value; }
         }
+        /// <summary>
+        /// The names the text shaper and the FO keep/wrap properties use: IsLocked and NoWrap are
+        /// the floating flag (no break at all), Threshold and Line the raw line limit (RawMinimum).
+        /// </summary>
+        public bool IsLocked
+        {
+            get { return m_floating; }
+        }
+        public bool NoWrap
+        {
+            get { return m_floating; }
+            set { m_floating = value; }
+        }
+        public float Threshold
+        {
+            get { return m_page; }
+        }
+        public float Line
+        {
+            get { return m_page; }
+            set { m_page = value; }
+        }
 
         /// <summary>
         /// First state is set.

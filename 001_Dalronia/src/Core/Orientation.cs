@@ -335,6 +335,12 @@ internal class Orientation
 				return directionTable[transform][(byte)direction];
 			}
 
+			// The text shaper's name: a glyph's transform byte (odd ones swap its width and height)
+			// turns the unit's direction.
+			public static FlowDirection ResolveDirection(FlowDirection direction, byte transform) {
+				return RotateDirection(direction, transform);
+			}
+
 			public bool IsHorizontal {
 				get {
 					return startDirection == FlowDirection.Right2 || startDirection == FlowDirection.Left2;

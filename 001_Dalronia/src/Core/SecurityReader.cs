@@ -412,6 +412,7 @@ namespace Dalronia.Core
         private ListChangedHandler onInsert;
         private ListChangedHandler onRemoveAt;
         private ListChangedHandler onClear;
+        private ListChangedHandler onSet;
 
         
         public override int Add(object value)
@@ -448,6 +449,19 @@ namespace Dalronia.Core
         }
 
         
+        /// <summary>
+        /// Setting an item raises the set event with its index and new value.
+        /// </summary>
+        public override object this[int index]
+        {
+            get { return base[index]; }
+            set
+            {
+                base[index] = value;
+                DispatchEvent(this.onSet, index, value);
+            }
+        }
+
         public override void Clear()
         {
             base.Clear();
@@ -499,6 +513,39 @@ namespace Dalronia.Core
             add { this.onClear += value; }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             remove { this.onClear -= value; }
+        }
+
+        /// <summary>
+        /// The names the font tables subscribe under.
+        /// </summary>
+        public event ListChangedHandler ItemAdded
+        {
+            add { this.onAdd += value; }
+            remove { this.onAdd -= value; }
+        }
+
+        public event ListChangedHandler ItemInserted
+        {
+            add { this.onInsert += value; }
+            remove { this.onInsert -= value; }
+        }
+
+        public event ListChangedHandler ItemRemoved
+        {
+            add { this.onRemoveAt += value; }
+            remove { this.onRemoveAt -= value; }
+        }
+
+        public event ListChangedHandler ItemSet
+        {
+            add { this.onSet += value; }
+            remove { this.onSet -= value; }
+        }
+
+        public event ListChangedHandler ItemReplaced
+        {
+            add { this.onSet += value; }
+            remove { this.onSet -= value; }
         }
 
         /// <summary>

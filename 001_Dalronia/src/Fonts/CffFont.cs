@@ -219,6 +219,13 @@ namespace Dalronia.Fonts
             }
         }
 
+        // Other name of Strings: the font's own strings, after the standard ones.
+        public ArrayValue CustomStrings
+        {
+            get { return Strings; }
+            set { Strings = value; }
+        }
+
         public ArrayValue GlobalSubrs
         {
             get

@@ -5,6 +5,7 @@ using System.Collections;
 
 namespace Dalronia.Fonts
 {
+	using GlyphRefType = Dalronia.Fonts.CffGlyphRef.GlyphReferenceKind;
 
 internal class CffFont2 : Font
 {
@@ -98,7 +99,7 @@ internal class CffFont2 : Font
     {
         get
         {
-            return FontKind.Cff;
+            return FontKind.Cff2;
         }
     }
 

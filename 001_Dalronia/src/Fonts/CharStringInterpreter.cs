@@ -1170,7 +1170,7 @@ namespace Dalronia.Fonts
             {
                 charstring = ((CffFontFile)m_Font).GetSubroutine((int)index);
             }
-            else if (m_Font.Kind == FontKind.n1419)
+            else if (m_Font.Kind == FontKind.Cff2)
             {
                 charstring = ((CffFont2)m_Font).GetLocalSubr((int)index, 0, true);
             }
@@ -1355,17 +1355,17 @@ namespace Dalronia.Fonts
                     cs1 = new Type1CharString((Stream)charStrings[((CffFontFile)m_Font).Charset.n1268(StandardStrings.n1423[(int)baseChar])]);
                     cs2 = new Type1CharString((Stream)charStrings[((CffFontFile)m_Font).Charset.n1268(StandardStrings.n1423[(int)accentChar])]);
                     break;
-                case FontKind.n1320:
+                case FontKind.TYPE1:
                     charStrings = ((MultipleMasterFont)m_Font)[PostScriptKeywords.CharStrings] as ArrayValue;
                     cs1 = new Type1CharString((Stream)charStrings[((MultipleMasterFont)m_Font).GlyphMap.n1268(StandardStrings.n1423[(int)baseChar])]);
                     cs2 = new Type1CharString((Stream)charStrings[((MultipleMasterFont)m_Font).GlyphMap.n1268(StandardStrings.n1423[(int)accentChar])]);
                     break;
-                case FontKind.n1419:
+                case FontKind.Cff2:
                     charStrings = ((CffFont2)m_Font)[PostScriptKeywords.CharStrings] as ArrayValue;
                     cs1 = new Type1CharString((Stream)charStrings[((CffFont2)m_Font).Encoding.n1268(StandardStrings.n1423[(int)baseChar])]);
                     cs2 = new Type1CharString((Stream)charStrings[((CffFont2)m_Font).Encoding.n1268(StandardStrings.n1423[(int)accentChar])]);
                     break;
-                case FontKind.n1424:
+                case FontKind.MultipleMaster:
                     cs1 = ((MultipleMasterFont2)m_Font).n134E((int)baseChar);
                     cs2 = ((MultipleMasterFont2)m_Font).n134E((int)accentChar);
                     break;

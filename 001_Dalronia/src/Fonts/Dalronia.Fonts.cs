@@ -447,6 +447,19 @@ namespace Dalronia.Fonts {
 			if (index >= Length) return 0;
 			return (int)glyphs[index];
 		}
+		// Other name of GetGlyph: the entries are string ids (SIDs).
+		public int GetStringId(int index) {
+			return GetGlyph(index);
+		}
+		/// <summary>
+		/// The index of the glyph with a standard name (a standard string, as the seac accents
+		/// are); 0 when the name is none or the charset lacks it.
+		/// </summary>
+		public int n1268(string name) {
+			int sid = Array.IndexOf(StandardStrings.Names, name);
+			if (sid < 0) return 0;
+			return FindIndex(sid);
+		}
 		/// <summary>
 		/// A copy-constructor.
 		/// </summary>

@@ -868,11 +868,11 @@ namespace Dalronia.Fonts
 				return false;
 			}
 			string name = familyName.Replace(" ", "").Replace("-", "").Replace("_", "").ToUpper().Replace("HELVETICA", "ARIAL").Replace("TIMESROMAN", "TIMES");
-			if (query.Families[0].GenericFamily != 0 && (int)weights[query.Families[0].GenericFamily] >= 100)
+			if (query.Families[0].Kind != 0 && (int)weights[query.Families[0].Kind] >= 100)
 			{
 				return true;
 			}
-			if (query.Families[0].FamilyName.Replace(" ", "").Replace("-", "").ToUpper().Replace("HELVETICA", "ARIAL").Replace("TIMESROMAN", "TIMES") == name)
+			if (query.Families[0].Name.Replace(" ", "").Replace("-", "").ToUpper().Replace("HELVETICA", "ARIAL").Replace("TIMESROMAN", "TIMES") == name)
 			{
 				return true;
 			}

@@ -764,6 +764,15 @@ namespace Dalronia.Fonts {
 				return Tables.LoadTable(name);
 			}
 
+			// The names OpenTypeFont gives the same two calls.
+			public void ReplaceTable(System.IO.Stream data, string name) {
+				WriteTable(data, name);
+			}
+
+			public System.IO.Stream GetTableStream(string name) {
+				return GetTable(name);
+			}
+
 			public int GetTableLength(string name) {
 				return Tables.FindTableOffset(name);
 			}

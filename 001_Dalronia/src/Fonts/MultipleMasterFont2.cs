@@ -436,6 +436,11 @@ namespace Dalronia.Fonts
 			return -1; // No support for saving Type 1 fonts at this time
 		}
 
+		// Other names, as the glyph renderer and the seac accents call them.
+		public int DrawGlyph(int index, CharStringSink sink) { return Render(index, sink); }
+		public int GetAdvanceWidth(int index) { return GetWidth(index); }
+		internal CharStringBase n134E(int index) { return GetCharString(index); }
+
 		internal CharStringBase GetCharString(int index)
 		{
 			DictionaryValue charStrings = fontDict[PostScriptKeywords.CharStrings] as DictionaryValue;
