@@ -94,7 +94,20 @@ namespace Dalronia.Core
     Script51,
     Script52,
     Script53,
-    Script54
+    Script54,
+    // The scripts by name, as the font baseline tables use them (the values index
+    // ScriptTags.ScriptCodes: latn, grek, cyrl, deva, beng, guru, gujr, tibt, hira, kana, hani).
+    Latin = Script2,
+    Greek = Script3,
+    Cyrillic = Script4,
+    Devanagari = Script10,
+    Bengali = Script11,
+    Gurmukhi = Script12,
+    Gujarati = Script13,
+    Tibetan = Script22,
+    Hiragana = Script33,
+    Katakana = Script34,
+    Han = Script36
     }
 
     internal delegate void ListChangedHandler(object sender, ListChangedEventArgs e);

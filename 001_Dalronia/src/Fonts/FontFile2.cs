@@ -317,6 +317,23 @@ namespace Dalronia.Fonts
             return substitutionTable.GetSubstitutions(glyphId, scriptCode);
         }
 
+        // The names the text shaper and FontFile call: a glyph in use is loaded into the glyph
+        // cache; contextual forms are GSUB single substitutions, ligatures GSUB ligatures.
+        public void AddGlyph(int glyphId)
+        {
+            LoadGlyph(glyphId);
+        }
+
+        public int GetContextualForm(int glyphId, string feature, BaselineMode script)
+        {
+            return GetSubstituteGlyph(glyphId, feature, script);
+        }
+
+        public ArrayList GetLigatures(int glyphId, BaselineMode script)
+        {
+            return GetSubstitutions(glyphId, script);
+        }
+
         private void InitScriptBaselines()
         {
             // Each script is mapped to the metric key its text aligns on. Scripts not listed fall
