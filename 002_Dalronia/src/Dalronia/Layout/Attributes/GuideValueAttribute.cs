@@ -7,6 +7,8 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Attributes
 {
+	using NumericAttribute = Dalronia.Xml.Css.Attributes.NumericAttribute;
+	using FormatTemplate = Dalronia.Xml.ParseContext;
 	public class GuideValueAttribute : NumericAttribute
 	{
 		public const int Adjust = 1;

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Dalronia.Publisher;
 using Dalronia.Xml.Attributes;
 using System.Drawing.Design;
-using Dalronia.Publisher.Drawing;
 
 namespace Dalronia.Publisher.Configuration
 {
@@ -201,7 +200,7 @@ namespace Dalronia.Publisher.Configuration
             get { return properties; }
 		}
 
-		protected override ConfigurableProperty[] AllProperties
+		protected override ConfigurableProperty[] PropertyList
 		{
 			get { return properties; }
 		}

@@ -303,10 +303,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				do
 				{
 					ImageMarker marker = element[XslFoSchema.IdAttribute] as ImageMarker;
-					if (marker != null && context.State.Index[marker.ToString(), 2] == null)
+					if (marker != null && context.State.PageInfo[marker.ToString(), 2] == null)
 					{
-						context.State.Index[marker.ToString(), 2] = ((AlignmentContext)context.State.CurrentArea).Element;
-						context.State.Index[marker.ToString(), 1] = context.State.CurrentArea.PageNumber;
+						context.State.PageInfo[marker.ToString(), 2] = ((AlignmentContext)context.State.CurrentPage).Element;
+						context.State.PageInfo[marker.ToString(), 1] = context.State.PageNumber;
 					}
 
 					element = element.Parent as FoElement;
@@ -327,7 +327,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					// the area starts and closes when the area completes.
 					if (key != null && !element.Name.Name.Equals("index-range-begin") && !element.Name.Name.Equals("index-range-end"))
 					{
-						Info.IndexGroup group = context.State.Index[key.Value];
+						Info.IndexGroup group = context.State.PageInfo[key.Value];
 						if (area.CanBreak && !group.byElement.Contains(element))
 							group.byElement.Add(element, new Info.Index(context, element));
 						if (area.CanStretch && group.byElement.Contains(element))
@@ -389,7 +389,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				context.Leading.End -= margin.Minimum + padding.End.Width + borders.End.Length;
 			}
 
-			FuzzyNumber spaceBefore = area.Edges.Before.Space;
+			FuzzyNumber spaceBefore = area.Edges.BeforeEdge.Space;
 
 			// allocate padding.
 			SpaceSpecifier current = new SpaceSpecifier(context.Current);
@@ -432,7 +432,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				context.Floats.Last.Destination = area;
 
 			context.Final = new SpaceSpecifier(context.Final);
-			context.Final.Add += offset + context.Final.Combine(padding.BlockAfter, borders.After, area.Edges.After.Space, true);
+			context.Final.Add += offset + context.Final.Combine(padding.BlockAfter, borders.After, area.Edges.AfterEdge.Space, true);
 
 			// Set lineheight space before element
 			if (area.Behavior.IsBlock)
@@ -503,12 +503,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						ISplittableArea box = child as ISplittableArea;
 						if (!box.IsDirty)
 						{
-							table[0] += FuzzyNumber.Combine(trailing, box.Edges.Before.Space,false);
+							table[0] += FuzzyNumber.Combine(trailing, box.Edges.BeforeEdge.Space,false);
 							box.FillLevels(table);
-							trailing = box.Edges.After.Space;
+							trailing = box.Edges.AfterEdge.Space;
 						}
 						else
-							trailing = FuzzyNumber.Combine(false, trailing, box.Edges.Before.Space, box.Edges.After.Space);
+							trailing = FuzzyNumber.Combine(false, trailing, box.Edges.BeforeEdge.Space, box.Edges.AfterEdge.Space);
 					}
 				}
 

@@ -8,6 +8,8 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Controls.Preview
 {
+	using ImageResource = Dalronia.Drawing.Markup.Fragments.ImageResource;
+	using PageBounds = Dalronia.BoundingBox;
 	/// <summary>
 	/// Vertical scrolling preview of document pages. It tracks the current page, zoom and layout
 	/// mode, and reports changes through PageChanged.
