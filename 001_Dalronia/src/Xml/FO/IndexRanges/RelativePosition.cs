@@ -31,7 +31,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		/// Create <see cref="RelativePosition"/>
 		/// </summary>
 		public RelativePosition(IArea parentArea, IArea anchorArea, Dalronia.Xml.FO.Formatting.Elements.FoElement foElement, Dalronia.Xml.FO.Core.PageMasters.FoDocumentRenderer documentRenderer) : base(parentArea, foElement, documentRenderer) {
-			side = Dalronia.Xml.FO.Attributes.ConditionalityParser.ResolveConditionalityCode(foElement[XslFoSchema.FloatAttribute], parentArea.BlockProgression, documentRenderer.IsStrict);
+			side = Dalronia.Xml.FO.Attributes.ConditionalityParser.ResolveConditionalityCode(foElement[XslFoSchema.FloatAttribute], parentArea.BlockProgression, documentRenderer.IsOddPage);
 			anchor = anchorArea;
 			borders = new Dalronia.Xml.FO.Borders.BoxEdges(writingMode);
 			startLength = endLength = Dalronia.Core.FuzzyNumber.None;
@@ -135,7 +135,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				// Each ancestor up to the anchor adds its own outset, so bounds ends up expressed
 				// in the anchor's coordinate space.
 				for (; container != anchor; container = container.Parent) {
-					bounds = container.OutsetBounds(bounds);
+					bounds = container.ToOuter(bounds);
 				}
 				// Negated because floatOffset measures from the anchor segment to the float's
 				// start corner, not the reverse.
@@ -261,7 +261,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				}				
 				bounds.Start = - (bounds.End = 0.0);
 				for (; container != anchor; container = container.Parent) {
-					bounds = container.OutsetBounds(bounds);
+					bounds = container.ToOuter(bounds);
 				}					
 			} else {				
 				IArea reference;
@@ -282,7 +282,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				}
 				bounds.Start = - (bounds.End = 0.0);
 				for (; reference != anchor; reference = reference.Parent) {
-					bounds = reference.OutsetBounds(bounds);
+					bounds = reference.ToOuter(bounds);
 				}					
 			}
 			floatOffset = new Dalronia.Core.Offset(-anchor.RelativeOffset.X - bounds.Start, -anchor.RelativeOffset.Y - bounds.CrossStart);
@@ -305,7 +305,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			}
 			double previousOffset = blockOffset;
 			double shift = 0.0;			
-			int clear = Dalronia.Xml.FO.Attributes.SideAttribute.ResolveKind(element[XslFoSchema.Clear], writingMode, state.State.IsStrict);			
+			int clear = Dalronia.Xml.FO.Attributes.SideAttribute.ResolveKind(element[XslFoSchema.Clear], writingMode, state.State.IsOddPage);			
 			int intrusion = element[XslFoSchema.IntrusionDisplaceAttribute].Type;
 			LineArea.SegmentList segments = LayoutHelper.ResolveBreakPosition(this, state, 0, box, clear);									
 			// The pre-clear offset is kept in previousOffset so each retry adds to a fixed base

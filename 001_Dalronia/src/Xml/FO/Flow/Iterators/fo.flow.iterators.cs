@@ -1,3 +1,4 @@
+using MarkerPositionAttribute = Dalronia.Xml.FO.IAttributeValue;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
 using ElementName = Dalronia.Xml.PropertyName;
 using ElementType = Dalronia.Xml.PropertyName;
@@ -382,6 +383,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 }
 
 namespace Dalronia.Xml.FO.Layout.Markers {
+    using AreaKind = Dalronia.Xml.PropertyName;
 	internal sealed class Types {
 		public const int ElementType = 1;
 		public const int PositionType = 2;
@@ -414,7 +416,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			// Set before adding, so Position equals the list index. TypeIndex stays -1 unless a
 			// sublist for this type is present.
 			item.Position = items.Count;
-			item.TypeIndex = -1;
+			item.Index = -1;
 			items.Add(item);
 			TypedItems typed = typedLists[item.Type] as TypedItems;
 			if (typed != null)
@@ -468,16 +470,16 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			}
 
 			internal void Add(LayoutItem item) {
-				item.TypeIndex = Count;
+				item.Index = Count;
 				items.Add(item);
 			}
 
 			internal void Remove(LayoutItem item) {
-				int index = item.TypeIndex;
+				int index = item.Index;
 				// Items after the removed one move down by one, keeping TypeIndex equal to the
 				// index.
 				for (int k = index + 1; k < Count; k++) {
-					this[k].TypeIndex--;
+					this[k].Index--;
 				}
 
 				items.RemoveAt(index);
@@ -629,13 +631,13 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 		public FoElement FindStartMarker(FoElement retrieve) {
 			ImageMarker classNameValue = retrieve[XslFoSchema.RetrieveClassNameAttribute] as ImageMarker;
 			// A retrieve element without a class name looks up markers in the unnamed class.
-			AreaKind className = classNameValue == null ? retrieve.Context.Factory.Names[""] : classNameValue.Name;
+			AreaKind className = classNameValue == null ? retrieve.Context.Factory.NameTable[""] : classNameValue.Name;
 
 			MarkerPositionAttribute position = retrieve[XslFoSchema.RetrievePositionAttribute];
 			switch (position.Type) {
 				// First starting prefers a marker that begins here, and otherwise uses one carried
 				// over from a previous page.
-				case MarkerPosition.Types.FirstStarting:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.FirstStartingValue:
 					for (int k = 0; k < items.Count; k++) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {
@@ -655,7 +657,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 						}
 					}
 					break;
-				case MarkerPosition.Types.FirstIncludingCarryover:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.FirstIncludingCarryoverValue:
 					for (int k = 0; k < items.Count; k++) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {
@@ -666,7 +668,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 						}
 					}
 					break;
-				case MarkerPosition.Types.LastEnding:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.LastEndingValue:
 					// The last-* positions search from the end of the list backwards.
 					for (int k = items.Count - 1; k > -1; k--) {
 						LayoutItem item = items[k] as LayoutItem;
@@ -678,7 +680,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 						}
 					}
 					break;
-				case MarkerPosition.Types.LastStarting:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.LastStartingValue:
 					for (int k = items.Count - 1; k > -1; k--) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {
@@ -695,13 +697,13 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 
 		public FoElement FindEndMarker(FoElement retrieve) {
 			ImageMarker classNameValue = retrieve[XslFoSchema.RetrieveClassNameAttribute] as ImageMarker;
-			AreaKind className = classNameValue == null ? retrieve.Context.Factory.Names[""] : classNameValue.Name;
+			AreaKind className = classNameValue == null ? retrieve.Context.Factory.NameTable[""] : classNameValue.Name;
 
 			// Same lookup as FindStartMarker, but the position is read from the within-table
 			// attribute.
 			MarkerPositionAttribute position = retrieve[XslFoSchema.RetrievePositionWithinTableAttribute];
 			switch (position.Type) {
-				case MarkerPosition.Types.FirstStarting:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.FirstStartingValue:
 					for (int k = 0; k < items.Count; k++) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {
@@ -721,7 +723,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 						}
 					}
 					break;
-				case MarkerPosition.Types.FirstIncludingCarryover:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.FirstIncludingCarryoverValue:
 					for (int k = 0; k < items.Count; k++) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {
@@ -732,7 +734,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 						}
 					}
 					break;
-				case MarkerPosition.Types.LastEnding:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.LastEndingValue:
 					for (int k = items.Count - 1; k > -1; k--) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {
@@ -743,7 +745,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 						}
 					}
 					break;
-				case MarkerPosition.Types.LastStarting:
+				case Dalronia.Xml.FO.Attributes.KeepOverlapParser.LastStartingValue:
 					for (int k = items.Count - 1; k > -1; k--) {
 						LayoutItem item = items[k] as LayoutItem;
 						if (item.Type == Types.MarkerType) {
@@ -777,7 +779,7 @@ namespace Dalronia.Xml.FO.Layout.Markers {
 			if (className != null)
 				elementName = className.Name;
 			else
-				elementName = element.Context.Factory.Names[String.Empty];
+				elementName = element.Context.Factory.NameTable[String.Empty];
 		}
 
 		public AreaKind ElementName {
