@@ -8,6 +8,7 @@ namespace Dalronia.XML.Shapes
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
     using DoubleValue = Dalronia.XML.NumberLength;
+    using Coordinate = Dalronia.XML.NumberLength;
     /// <summary>
     /// Outline of a rectangle with rounded corners, sized from the parent group's bounds, with the
     /// corner size set by an arc-size attribute.
@@ -76,7 +77,7 @@ namespace Dalronia.XML.Shapes
             // The null End entry closes the list. The path data depends on it.
             parameters.Add(new PathSegment2(null, PathCommand.End));
 
-            Path.Data = new PathData2(parameters);
+            Path.PathData = new PathData2(parameters);
 
 		}
 	}

@@ -15,6 +15,7 @@ namespace Dalronia.XML.Shapes
     using NodeSource = Dalronia.XML.ElementInfo;
     using AttributeValue = Dalronia.XML.Token;
     using DoubleValue = Dalronia.XML.NumberLength;
+    using Coordinate = Dalronia.XML.NumberLength;
     /// <summary>
     /// Fill settings read from a shape's attributes, which paint the shape with a solid,
     /// linear-gradient or radial-gradient colour.

@@ -646,7 +646,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             }
             // The template's settings are merged before the defaults below. The defaults then fill
             // only what is still missing.
-            this.InheritFrom(this.TemplateShape);
+            this.MergeFrom(this.TemplateShape);
             if ((this.offset == null)) {
                 this.offset = new CoordinatePair(new NumberLength(0), new NumberLength(0));
             }
@@ -889,7 +889,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 this.path.Draw(writer);
             }
             this.textBox.Paint2(writer);
-            this.gradient.Draw(writer);
+            this.gradient.PaintImage(writer);
             writer.RestoreState();
         }
         

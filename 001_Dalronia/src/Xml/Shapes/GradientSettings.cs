@@ -66,14 +66,14 @@ namespace Dalronia.XML.Shapes
             if (this.imageData == null || this.imageData.Length == 0) return;
 
             StreamSource imageOrigin = new StreamSource(this.imageData, false, null, "imageData" + imageCounter++);
-            Image image = writer.Parent.Document.Resources.LoadImage(imageOrigin, writer.Parent.Document);
+            Image image = writer.Parent.Document.Resources.GetImage(imageOrigin, writer.Parent.Document);
 
             context.TopValue.GetLength(LengthUnit.Pica, this.context);
             Dalronia.Core.Rectangle2 targetRect = 
-                new Dalronia.Core.Rectangle2(this.context.Offset.GetX(), 
-                 this.context.Offset.GetY(),
-                    this.context.Extent.GetX() + context.Offset.GetX(), 
-                    this.context.Extent.GetY() + context.Offset.GetY());
+                new Dalronia.Core.Rectangle2(this.context.Offset.GetXLength(), 
+                 this.context.Offset.GetYLength(),
+                    this.context.Extent.GetXLength() + context.Offset.GetXLength(), 
+                    this.context.Extent.GetYLength() + context.Offset.GetYLength());
             double t = 0;
             double r = 0;
             double b = 0;

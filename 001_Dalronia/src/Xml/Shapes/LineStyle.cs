@@ -11,7 +11,8 @@ namespace Dalronia.XML.Shapes
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
     using AttributeValue = Dalronia.XML.Token;
-    using DoubleValue = Dalronia.XML.NumberLength;
+    using DoubleValue = Dalronia.XML.UnitLength;
+    using Coordinate = Dalronia.XML.NumberLength;
     /// <summary>
     /// Outline style: reads colour, width, dash and arrow attributes, then writes them to the page
     /// before the path is stroked.

@@ -24,8 +24,8 @@ namespace Dalronia.XML.Shapes
         public override void OnRendering()
         {
             System.Collections.ArrayList args = new System.Collections.ArrayList();
-            double w = Extent.GetX();
-            double h = Extent.GetY();
+            double w = Extent.GetXLength();
+            double h = Extent.GetYLength();
 
             args.Add(new PathSegment2(new NumberLength(0), PathCommand.MoveTo));
             args.Add(new PathSegment2(new NumberLength(0), PathCommand.None));
@@ -39,7 +39,7 @@ namespace Dalronia.XML.Shapes
             args.Add(new PathSegment2(new NumberLength(0), PathCommand.None));
             args.Add(new PathSegment2(null, PathCommand.End));
 
-            this.Path.Data = new PathData2(args);
+            this.Path.PathData = new PathData2(args);
         }
 
         #endregion
@@ -117,7 +117,7 @@ namespace Dalronia.XML.Shapes
 
             // A true Hr flag takes the width from the parent group and overrides both styles. The
             // parent group must exist and carry a width.
-            if (this.Attributes[VmlSchema.Hr] != null && ((Token)this.Attributes[VmlSchema.Hr]).Type == TokenType.True)
+            if (this.Attributes[VmlSchema.Hr] != null && ((Token)this.Attributes[VmlSchema.Hr]).Type == BooleanParser.KeywordTrue)
                 width = ((ILengthValue)this.ParentGroup.Attributes[VmlSchema.Width]).GetLength(LengthUnit.Pica, null);
 
             // Bounds only ever grow. A smaller or missing size leaves them unchanged.

@@ -126,8 +126,8 @@ namespace Dalronia.XML.Shapes
             transform = context.Transform;
 
 			// Nothing is written when there is no path, the element is switched off, or the
-			// context has no connection points.
-			if (pathData == null || !IsVisible || context.Connections.IsEmpty) return;
+			// shape's text path is on (the text then takes the place of the outline).
+			if (pathData == null || !IsVisible || context.Connections.Enabled) return;
 			
 			int first;
 
@@ -191,7 +191,7 @@ namespace Dalronia.XML.Shapes
 			Point lt = new Point(x1 - width/2, y1 - height/2);
 
             Transform.Transform(ref x1, ref y1);
-            Transform.Transform(ref lt.X, ref lt.Y);
+            lt = Transform.Transform(lt);
             Transform.Transform(ref px, ref py);
 
             // Width and height are measured again after the transform, from the centre to the

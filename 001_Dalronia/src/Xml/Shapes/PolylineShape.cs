@@ -46,8 +46,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
                 matrix.Invert().Transform(ref X, ref Y);
 
-                X /= ConvertLength(LengthUnit.Pica, LengthUnit.None);
-                Y /= ConvertLength(LengthUnit.Pica, LengthUnit.None);
+                X /= ConvertUnit(LengthUnit.Pica, LengthUnit.None);
+                Y /= ConvertUnit(LengthUnit.Pica, LengthUnit.None);
 
                 points.Items[i] = (new CoordinatePair
                                                    (new UnitLength(X, LengthUnit.Pica),
@@ -90,10 +90,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 minY = Math.Min(minY, Y);
             }
 
-            boundRect.X = minX;
-            boundRect.Y = minY;
-            boundRect.Width = maxX;
-            boundRect.Y = maxY;
+            boundRect.Left = minX;
+            boundRect.Bottom = minY;
+            boundRect.Right = maxX;
+            boundRect.Top = maxY;
         }
 	}
 }

@@ -13,7 +13,8 @@ namespace Dalronia.XML.Shapes
     using AttributeKey = Dalronia.XML.QualifiedName;
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
-    using DoubleValue = Dalronia.XML.NumberLength;
+    using DoubleValue = Dalronia.XML.UnitLength;
+    using AttributeList = Dalronia.XML.ValueList;
 using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Draws a text box's content stream inside the shape's padded bounds, optionally turned a
@@ -97,7 +98,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			System.Collections.ArrayList items;
 			foreach (System.Collections.DictionaryEntry entry in Attributes)
 			{
-				if (((AttributeKey)entry.Key).Code == 700)
+				if (((AttributeKey)entry.Key).Id == 700)
 				{
 					items = ((AttributeList)entry.Value).Items;
 					// A list shorter than four items stops the scan and keeps the padding already
@@ -126,7 +127,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                 return;
             }
             // Set temporary page dimensions.
-            PageSetup page = writer.Parent.Document.Settings.GetChild("page") as PageSetup;
+            PageSetup page = writer.Parent.Document.Config.GetChild("page") as PageSetup;
             // The page size is changed only for the duration of this paint and is put back at the
             // end.
             Double oldWidth = page.Width;
@@ -134,7 +135,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 			// Get rectangle to which the layouting is done.
 			Point2D topLeft = element.Transform.Transform(new Point2D(0, 0));
-			Point2D bottomRight = element.Transform.Transform(new Point2D(element.Extent.GetWidth(), element.Extent.GetHeight()));
+			Point2D bottomRight = element.Transform.Transform(new Point2D(element.Extent.GetXLength(), element.Extent.GetYLength()));
             bool vertical = layoutFlow != null && layoutFlow.ToString() == "vertical";
 
 			// Padding moves each edge inward: left and bottom grow, top and right shrink.
@@ -162,7 +163,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			bool closeStream = false;
 			string namePrefix = "textBox";
 			Dalronia.Core.Source.StreamSource source = new Dalronia.Core.Source.StreamSource(stream, closeStream, null, namePrefix + textBoxCounter++.ToString());
-			Image image = writer.Parent.Document.Resources.LoadImage(source, writer.Parent.Document);
+			Image image = writer.Parent.Document.Resources.GetImage(source, writer.Parent.Document);
 
 			if(vertical)
 			{
@@ -170,7 +171,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				double angle = 1.5707963267948966;
 				StyleValue flowDirection = null;
 				if (Style != null) {
-					flowDirection = (StyleValue)Style.GetValue(Dalronia.XML.Css.CssProperties.LayoutFlowAlt);
+					flowDirection = (StyleValue)Style.GetValue(Dalronia.XML.Css.CssProperties.MsoLayoutFlowAlt);
 				}
 				if (flowDirection != null && flowDirection.String == "bottom-to-top")
 				{

@@ -13,7 +13,7 @@ namespace Dalronia.XML.Shapes
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
     using AttributeValue = Dalronia.XML.Token;
-    using DoubleValue = Dalronia.XML.NumberLength;
+    using DoubleValue = Dalronia.XML.UnitLength;
 using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Draws a single or double drop shadow by drawing the shape's path again, offset and

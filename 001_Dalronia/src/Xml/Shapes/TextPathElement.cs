@@ -14,7 +14,8 @@ namespace Dalronia.XML.Shapes
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
     using AttributeValue = Dalronia.XML.Token;
-    using DoubleValue = Dalronia.XML.NumberLength;
+    using DoubleValue = Dalronia.XML.UnitLength;
+    using AttributeList = Dalronia.XML.ValueList;
 using Rectangle2 = Dalronia.Core.Rectangle2;
     /// <summary>
     /// Lays out a single text string with one font at a fixed size and maps it onto the shape's
@@ -67,10 +68,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			element = shape;
 			foreach (DictionaryEntry entry in Attributes)
 			{
-				switch (((AttributeKey)entry.Key).Code)
+				switch (((AttributeKey)entry.Key).Id)
 				{
 				case 406:
-					if (((AttributeValue)entry.Value).Type == AttributeValueType.True)
+					if (((AttributeValue)entry.Value).Type == BooleanParser.KeywordTrue)
 					{
 						enabled = true;
 					}
@@ -83,7 +84,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					text = ((StyleValue)entry.Value).String;
 					break;
 				case 232:
-					if (((AttributeValue)entry.Value).Type == AttributeValueType.True)
+					if (((AttributeValue)entry.Value).Type == BooleanParser.KeywordTrue)
 					{
 						fitPath = true;
 					}
@@ -93,7 +94,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					}
 					break;
 				case 233:
-					if (((AttributeValue)entry.Value).Type == AttributeValueType.True)
+					if (((AttributeValue)entry.Value).Type == BooleanParser.KeywordTrue)
 					{
 						fitShape = true;
 					}
@@ -106,9 +107,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 			if (Style != null)
 			{
-				foreach (DictionaryEntry styleEntry in Style.Properties)
+				foreach (DictionaryEntry styleEntry in Style.DefaultValues)
 				{
-					if (((AttributeKey)styleEntry.Key).Code == 247)
+					if (((AttributeKey)styleEntry.Key).Id == 247)
 					{
 						// Only the first family in the font list is used.
 						fontFamily = ((StyleValue)((AttributeList)styleEntry.Value).Items[0]).String;
@@ -149,8 +150,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					glyphIndices.Add(glyph.GlyphIndex);
 					codePoints.Add(glyph.CodePoint);
 
-					maxDescent = Math.Max(maxDescent, glyph.Font.Metrics[glyph.GlyphIndex].Descent);
-					maxAscent = Math.Max(maxAscent, glyph.Font.Metrics[glyph.GlyphIndex].Ascent);
+					maxDescent = Math.Max(maxDescent, -glyph.Font.Metrics[glyph.GlyphIndex].Bottom);
+					maxAscent = Math.Max(maxAscent, glyph.Font.Metrics[glyph.GlyphIndex].Top);
 					width += glyph.Width(false);
 				}
 			}

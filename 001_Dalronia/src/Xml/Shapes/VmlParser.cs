@@ -4,6 +4,10 @@ using Dalronia.XML;
 using Dalronia.Collections;
 using System.IO;
 using Dalronia.XML.Shapes;
+using NameTable = Dalronia.Collections.NameTable;
+using VmlArc = Dalronia.XML.Shapes.PathElement;
+using VmlOval = Dalronia.XML.Shapes.PathBuilder2;
+using VmlBinaryData = Dalronia.XML.Shapes.GradientSettings;
 
 namespace Dalronia.XML.Shapes
 {
@@ -130,7 +134,7 @@ namespace Dalronia.XML.Shapes
 			VmlBinaryData imageData = new VmlBinaryData(reader.Element, parent, info);
 			((XmlTreeElement)parent).AddChild( imageData );
 			
-			imageData.ImageStream = stream;
+			imageData.ImageData = stream;
 			ParseAttributes( reader, info, imageData );
 
 			if( reader.IsEmptyElement == false )

@@ -22,7 +22,7 @@ namespace Dalronia.XML.Shapes
 			XmlTextWriter writer = new XmlTextWriter(fileName, Encoding.UTF8);
 			try
 			{
-				writer.Formatting = Formatting.Indented;
+				writer.Formatting = System.Xml.Formatting.Indented;
 				writer.Indentation = 3;
 				writer.IndentChar = ' ';
 				WriteDocument(source, writer);
