@@ -7,7 +7,7 @@ namespace Dalronia.XML.Shapes
     using AttributeKey = Dalronia.XML.QualifiedName;
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
-    using DoubleValue = Dalronia.XML.NumberLength;
+    using DoubleValue = Dalronia.XML.UnitLength;
     using Coordinate = Dalronia.XML.NumberLength;
     /// <summary>
     /// Outline of a rectangle with rounded corners, sized from the parent group's bounds, with the

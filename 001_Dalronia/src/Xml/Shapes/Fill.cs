@@ -14,7 +14,7 @@ namespace Dalronia.XML.Shapes
     using NodeContext = Dalronia.XML.IXmlNode;
     using NodeSource = Dalronia.XML.ElementInfo;
     using AttributeValue = Dalronia.XML.Token;
-    using DoubleValue = Dalronia.XML.NumberLength;
+    using DoubleValue = Dalronia.XML.UnitLength;
     using Coordinate = Dalronia.XML.NumberLength;
     /// <summary>
     /// Fill settings read from a shape's attributes, which paint the shape with a solid,

@@ -12,7 +12,7 @@ namespace Dalronia.XML.Shapes
     using NodeSource = Dalronia.XML.ElementInfo;
     using AttributeValue = Dalronia.XML.Token;
     using DoubleValue = Dalronia.XML.UnitLength;
-    using Coordinate = Dalronia.XML.NumberLength;
+    using Coordinate = Dalronia.XML.UnitLength;
     /// <summary>
     /// Outline style: reads colour, width, dash and arrow attributes, then writes them to the page
     /// before the path is stroked.
