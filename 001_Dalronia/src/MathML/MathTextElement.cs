@@ -99,8 +99,8 @@ namespace Dalronia.MathML
 					width += scale*System.Math.Max(glyphs[i].Metrics[glyphIndex].Width, 
 						glyphs[i].Metrics[glyphIndex].Left + 
 						glyphs[i].Metrics[glyphIndex].Right);
-					descent = System.Math.Max(descent, scale * -glyphs[i].Metrics[glyphIndex].Bottom);
-					ascent = System.Math.Max(ascent, scale * glyphs[i].Metrics[glyphIndex].Top);				
+					descent = System.Math.Max(descent, scale * glyphs[i].Metrics[glyphIndex].Top);
+					ascent = System.Math.Max(ascent, scale * glyphs[i].Metrics[glyphIndex].Bottom);				
 				}
 				else 
 				{
@@ -149,8 +149,8 @@ namespace Dalronia.MathML
 								width += scale*System.Math.Max(glyphs[j].Metrics[glyphIndex].Width, 
 									glyphs[j].Metrics[glyphIndex].Left + 
 									glyphs[j].Metrics[glyphIndex].Right);
-								descent = System.Math.Max(descent, scale * -glyphs[j].Metrics[glyphIndex].Bottom);
-								ascent = System.Math.Max(ascent, scale * glyphs[j].Metrics[glyphIndex].Top);				
+								descent = System.Math.Max(descent, scale * glyphs[j].Metrics[glyphIndex].Top);
+								ascent = System.Math.Max(ascent, scale * glyphs[j].Metrics[glyphIndex].Bottom);				
 							}
 							else
 							{

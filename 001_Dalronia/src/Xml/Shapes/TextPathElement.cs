@@ -150,7 +150,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					glyphIndices.Add(glyph.GlyphIndex);
 					codePoints.Add(glyph.CodePoint);
 
-					maxDescent = Math.Max(maxDescent, -glyph.Font.Metrics[glyph.GlyphIndex].Bottom);
+					maxDescent = Math.Max(maxDescent, glyph.Font.Metrics[glyph.GlyphIndex].Bottom);
 					maxAscent = Math.Max(maxAscent, glyph.Font.Metrics[glyph.GlyphIndex].Top);
 					width += glyph.Width(false);
 				}
