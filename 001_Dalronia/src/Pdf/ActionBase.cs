@@ -30,6 +30,19 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>
+		/// The resource dictionary of the wrapped object (a page, form or pattern), or null.
+		/// </summary>
+		public Resources Resources
+		{
+			get
+			{
+				PdfDictionary dictionary = Dictionary;
+				PdfDictionary resources = dictionary == null ? null : dictionary["Resources"] as PdfDictionary;
+				return resources == null ? null : new Resources(resources);
+			}
+		}
+
+		/// <summary>
 		/// The same as Dictionary.
 		/// </summary>
 		public PdfDictionary Entries

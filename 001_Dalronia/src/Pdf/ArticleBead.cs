@@ -21,7 +21,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public Page BeadPage { set { page = value; Dictionary["P"] = (PdfObject)page.Dictionary;  } get { if(page != null) return page;
 			// "P" is fetched without resolving, so the page is found only for an indirect
 			// reference that has a document; otherwise this returns null.
-			PdfIndirectObject reference = Dictionary["P", false] as PdfIndirectObject; if(reference == null || reference.Document == null) return null; page = reference.Document.Pages[reference]; return page;} }
+			PdfIndirectObject reference = Dictionary["P", false] as PdfIndirectObject; if(reference == null || reference.OwnerDocument == null) return null; page = reference.OwnerDocument.Pages[reference]; return page;} }
 
 		public ArticleThread Thread { set { thread = value; Dictionary["T"] = (PdfObject)thread.Dictionary;  } get { if(thread != null) return thread; PdfDictionary dict = Dictionary["T"] as PdfDictionary; if(dict == null) return thread;
 			// A wrapper from Resources is preferred, and a new one is made only when none comes

@@ -4,6 +4,8 @@ using System.Xml.Serialization;
 
 namespace Dalronia.Pdf
 {
+	using PdfSpacing = Dalronia.Drawing.Document.PDF.PdfSpacing;
+
 	/// <summary>
 	/// This is the common base class for all PdfDocuments
 	/// </summary>
@@ -367,7 +369,7 @@ namespace Dalronia.Pdf
 				return Dalronia.Pdf.Resources.Get(preferences, typeof(ViewerPreferences)) as ViewerPreferences;
 			}
 		}
-		public PageMode PageModeSetting
+		public PdfSpacing PageModeSetting
 		{
 			get
 			{
@@ -375,18 +377,18 @@ namespace Dalronia.Pdf
 				// A missing or non-name PageMode entry reads as UseNone, as does any unknown name.
 				if(val==null)
 				{
-					return PageMode.UseNone;
+					return PdfSpacing.None;
 				}
 				switch(val.Value)
 				{
 					case "UseOutlines":
-						return PageMode.UseOutlines;
+						return PdfSpacing.Outlines;
 					case "UseOS":
-						return PageMode.UseOC;
+						return PdfSpacing.None2;
 					case "Thumbs":
-						return PageMode.UseThumbs;
+						return PdfSpacing.Thumbnails;
 					default:
-						return PageMode.UseNone;
+						return PdfSpacing.None;
 				}
 			}
 			set
@@ -394,13 +396,13 @@ namespace Dalronia.Pdf
 				string val="";
 				switch(value)
 				{
-					case PageMode.UseOutlines:
+					case PdfSpacing.Outlines:
 						val="UseOutlines";
 						break;
-					case PageMode.UseOC:
+					case PdfSpacing.None2:
 						val="UseOS";
 						break;
-					case PageMode.UseThumbs:
+					case PdfSpacing.Thumbnails:
 						val="Thumbs";
 						break;
 					default:

@@ -130,6 +130,56 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>
+		/// A stream object without filters that holds the data of the stream.
+		/// </summary>
+		public static PdfStream CreateStream(System.IO.Stream data)
+		{
+			return CreateStream(data, null, true);
+		}
+
+		/// <summary>
+		/// A stream object whose data is the decoded data given, encoded by the filters the
+		/// dictionary names.
+		/// </summary>
+		public static PdfStream CreateStream(System.IO.Stream data, PdfDictionary dictionary, bool closeStream)
+		{
+			StreamNode result = new StreamNode((DictionaryNode)dictionary);
+			result.SetStream(data, closeStream);
+			return result;
+		}
+
+		/// <summary>
+		/// A stream object whose data is length bytes from offset of the data given, already
+		/// encoded by the filters the dictionary names.
+		/// </summary>
+		public static PdfStream CreateStream(System.IO.Stream data, long offset, long length, PdfDictionary dictionary, bool closeStream)
+		{
+			byte[] encoded = new byte[length];
+			data.Position = offset;
+			int done = 0, count;
+			while (done < length && (count = data.Read(encoded, done, (int)(length - done))) > 0)
+				done += count;
+			if (closeStream)
+				data.Close();
+			StreamNode result = new StreamNode((DictionaryNode)dictionary);
+			result.SetEncodedStream(new System.IO.MemoryStream(encoded, 0, done), true);
+			return result;
+		}
+
+		/// <summary>
+		/// Copies count numbers of the array, from index, into values from offset; an element
+		/// that is no number gives 0.
+		/// </summary>
+		public static void CopyNumbers(PdfArray array, int index, int count, double[] values, int offset)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				PdfNumber number = array[index + i] as PdfNumber;
+				values[offset + i] = number == null ? 0 : number.AsDouble;
+			}
+		}
+
+		/// <summary>
 		/// An indirect object that belongs to no document and holds the value; storing it in a
 		/// container of a document registers it there.
 		/// </summary>
