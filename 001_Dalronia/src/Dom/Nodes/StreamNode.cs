@@ -7,6 +7,7 @@ using Dalronia.Filters.n0261.n0757;
 namespace Dalronia.Dom.Nodes
 {
 	using NodeType = Dalronia.Pdf.PdfType;
+	using Document = Dalronia.Pdf.Document;
 
 	/// <summary>
 	/// A stream object: its dictionary and its data as stored in the file (encoded by the filters
