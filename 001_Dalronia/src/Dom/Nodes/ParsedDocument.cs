@@ -73,12 +73,12 @@ namespace Dalronia.Dom.Nodes
 		}
 
 		/// <summary>
-		/// The value of an object that is not in memory. A new document holds every object in
-		/// memory, so there is nothing to load.
+		/// The value of an object that is not in memory. A new document holds every value it was
+		/// given in memory, so an object not given one holds the null object.
 		/// </summary>
 		internal ContainedNode LoadObject(int number)
 		{
-			return null;
+			return NullNode.Instance;
 		}
 
 		public override PdfDictionary Catalog
@@ -388,7 +388,6 @@ namespace Dalronia.Dom.Nodes
 				entry.type = 1;
 				document.entries.Add(entry);
 				entry.Holder = new NodeContainer(document, document.entries.Count - 1);
-				entry.Holder.Direct = NullNode.Instance;
 				return entry.Holder;
 			}
 
