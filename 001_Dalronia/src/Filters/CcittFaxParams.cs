@@ -3,10 +3,10 @@ namespace Dalronia.Filters {
     /// Mutable value type: assignments copy it, and fields start at zero or false.
     /// </summary>
     internal struct CcittFaxParams {
-        public int Width;
-        public bool IsVisible;
-        public bool IsEnabled;
-        public int Height;
-        public int Depth;
+        public int Columns;
+        public bool EncodedByteAlign;
+        public bool BlackIs1;
+        public int Rows;
+        public int K;
     }
 }

@@ -3,14 +3,14 @@ namespace Dalronia.Filters {
     /// Value type; every field starts at zero until it is set.
     /// </summary>
     internal struct DctParameters {
-        public int Left;
+        public int Width;
 
-        public int Top;
+        public int Height;
 
-        public int Right;
+        public int InputComponents;
 
-        public int Bottom;
+        public int Quality;
 
-        public int Padding;
+        public int ColorTransform;
     }
 }

@@ -25,9 +25,9 @@ namespace Dalronia.Filters
 			Dalronia.Pdf.PdfObject value     = null;
 			PredictorParameters	    parameters = new PredictorParameters();
 
-			parameters.Rows = 8;
+			parameters.BitsPerComponent = 8;
 			parameters.Colors   = 1;
-			parameters.Format = PredictorType.Gray;
+			parameters.Predictor = PredictorType.None;
 			parameters.Columns  = 1;
 
 			if(decodeParms != null)
@@ -39,12 +39,12 @@ namespace Dalronia.Filters
 
 				if((value = decodeParms["Predictor"]) != null)
 				{
-					parameters.Format = (PredictorType)(int)((Dalronia.Pdf.PdfNumber2)value).Value;
+					parameters.Predictor = (PredictorType)(int)((Dalronia.Pdf.PdfNumber2)value).Value;
 				}
 
 				if((value = decodeParms["BitsPerComponent"]) != null)
 				{
-					parameters.Rows = (int)((Dalronia.Pdf.PdfNumber2)value).Value;
+					parameters.BitsPerComponent = (int)((Dalronia.Pdf.PdfNumber2)value).Value;
 				}
 
 				if((value = decodeParms["Columns"]) != null)

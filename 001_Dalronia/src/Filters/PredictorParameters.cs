@@ -1,11 +1,11 @@
 namespace Dalronia.Filters {
     /// <summary>
-    /// Format defaults to 0, which no PredictorType member names.
+    /// Predictor defaults to 0, which no PredictorType member names.
     /// </summary>
     internal struct PredictorParameters {
-        public PredictorType Format;
+        public PredictorType Predictor;
         public int Columns;
         public int Colors;
-        public int Rows;
+        public int BitsPerComponent;
     }
 }

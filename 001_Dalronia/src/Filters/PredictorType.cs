@@ -3,13 +3,13 @@ namespace Dalronia.Filters {
     /// Values jump from 2 to 10, and no member is zero.
     /// </summary>
     internal enum PredictorType {
-        Gray = 1,
-        Rgb = 2,
-        Cmyk   = 10,
-        Lab    = 11,
-        Indexed = 12,
-        Palette   = 13,
-        AlphaChannel = 14,
-        Mask = 15,
+        None = 1,
+        Tiff = 2,
+        PngNone   = 10,
+        PngSub    = 11,
+        PngUp = 12,
+        PngAverage   = 13,
+        PngPaeth = 14,
+        PngOptimum = 15,
     }
 }

@@ -57,5 +57,37 @@ namespace Dalronia.Pdf
 	internal class Action : ActionBase
 	{
 		public Action(PdfDirectObject dictionary) : base(dictionary) { }
+
+		/// <summary>
+		/// The kind of action its S entry names (JavaScript is ThreadOptions.Action); a missing or
+		/// unknown S throws.
+		/// </summary>
+		public ThreadOptions ActionType
+		{
+			get
+			{
+				PdfName kind = Dictionary == null ? null : Dictionary["S"] as PdfName;
+				switch (kind == null ? null : kind.Value)
+				{
+					case "GoTo": return ThreadOptions.GoTo;
+					case "GoToR": return ThreadOptions.GoToRemote;
+					case "Launch": return ThreadOptions.Launch;
+					case "Thread": return ThreadOptions.Thread;
+					case "URI": return ThreadOptions.Uri;
+					case "Sound": return ThreadOptions.Sound;
+					case "Movie": return ThreadOptions.Movie;
+					case "Hide": return ThreadOptions.Hide;
+					case "Named": return ThreadOptions.Named;
+					case "SubmitForm": return ThreadOptions.SubmitForm;
+					case "ResetForm": return ThreadOptions.ResetForm;
+					case "ImportData": return ThreadOptions.ImportData;
+					case "JavaScript": return ThreadOptions.Action;
+					case "SetOCGState": return ThreadOptions.SetOcgState;
+					case "Rendition": return ThreadOptions.Rendition;
+					case "Trans": return ThreadOptions.Transition;
+				}
+				throw new PdfException("Unknown action type");
+			}
+		}
 	}
 }

@@ -51,7 +51,7 @@ namespace Dalronia.Pdf
         {
             get
             {
-                Document document = Content.Document;
+                Document document = Content.OwnerDocument;
                 // A detached destination or an empty name gives null; otherwise the name is looked
                 // up anew on each read.
                 if (document == null || Name == "")

@@ -15,7 +15,7 @@ namespace Dalronia.Pdf
 		public static string GetFilePath(
 			PdfObject file )
 		{
-			ExternalResource index = new ExternalResource( file.Content );
+			ExternalResource index = new ExternalResource( file.Direct );
 			if (index.IsValid)
 				return index.Path;
 			return "";

@@ -28,13 +28,13 @@ namespace Dalronia.Pdf
 					Dictionary[
 					"Pg",
 					false ] as PdfIndirectObject;
-				if (value == null || value.Document == null)
+				if (value == null || value.OwnerDocument == null)
 					return null;
-				return value.Document.Writer[value];
+				return value.OwnerDocument.Writer[value];
 			}
 			set
 			{
-				Dictionary[ "Pg" ] = value.ParentList;
+				Dictionary[ "Pg" ] = value.Content.HoldingObject;
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace Dalronia.Pdf
 			set
 			{
 				// Stores the owner's content, not the wrapper.
-				Dictionary[ "StmOwn" ] = value.Content;
+				Dictionary[ "StmOwn" ] = value.Direct;
 			}
 		}
 	}

@@ -22,6 +22,14 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>
+		/// The named destinations of the document (the catalog's Dests dictionary).
+		/// </summary>
+		public DestinationTable Destinations
+		{
+			get { return new DestinationTable(document); }
+		}
+
+		/// <summary>
 		/// The page a reference points to, or null when it is no page dictionary.
 		/// </summary>
 		public Page this[PdfIndirectObject reference]
@@ -32,6 +40,37 @@ namespace Dalronia.Pdf
 				if (page == null || !(page["Type"] is PdfName) || ((PdfName)page["Type"]).Value != "Page")
 					return null;
 				return Resources.Get(page, typeof(Page)) as Page;
+			}
+		}
+
+		/// <summary>
+		/// Looks named destinations up in the catalog's Dests dictionary; an entry is the
+		/// destination array itself or a dictionary whose D entry holds it.
+		/// </summary>
+		internal class DestinationTable
+		{
+			private Document document;
+
+			public DestinationTable(Document document)
+			{
+				this.document = document;
+			}
+
+			/// <summary>
+			/// The destination of the name, or null.
+			/// </summary>
+			public Destination this[string name]
+			{
+				get
+				{
+					PdfDictionary dests = document.Catalog["Dests"] as PdfDictionary;
+					if (dests == null)
+						return null;
+					PdfObject target = dests[name];
+					if (target is PdfDictionary)
+						target = ((PdfDictionary)target)["D"];
+					return target == null ? null : Resources.Get(target, typeof(Destination)) as Destination;
+				}
 			}
 		}
 	}

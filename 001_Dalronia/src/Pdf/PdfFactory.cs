@@ -180,6 +180,41 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>
+		/// Wraps the value in an indirect object of no document (as CreateIndirect), so that a
+		/// container it is stored in refers to it.
+		/// </summary>
+		public static PdfIndirectObject MakeIndirect(PdfDirectObject value)
+		{
+			return CreateIndirect(value);
+		}
+
+		/// <summary>
+		/// The PDF object for a value: a PDF object itself, null, a boolean, an integer or real
+		/// number, a string or bytes (a string object); indirect wraps it in an indirect object.
+		/// </summary>
+		public static PdfObject CreateObject(bool indirect, object value)
+		{
+			PdfDirectObject result;
+			if (value is PdfObject)
+				return (PdfObject)value;
+			if (value == null)
+				result = CreateNull();
+			else if (value is bool)
+				result = CreateBoolean((bool)value);
+			else if (value is int || value is long || value is short || value is byte || value is uint || value is ushort || value is sbyte)
+				result = CreateInteger(System.Convert.ToInt64(value));
+			else if (value is double || value is float || value is decimal)
+				result = CreateReal(System.Convert.ToDouble(value));
+			else if (value is byte[])
+				result = CreateString(Dalronia.Core.CodecUtils.ToByteString((byte[])value));
+			else if (value is string)
+				result = CreateString((string)value);
+			else
+				throw new System.ArgumentException("No PDF object for a " + value.GetType().Name, "value");
+			return indirect ? (PdfObject)MakeIndirect(result) : result;
+		}
+
+		/// <summary>
 		/// An indirect object that belongs to no document and holds the value; storing it in a
 		/// container of a document registers it there.
 		/// </summary>

@@ -27,6 +27,22 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>
+		/// The page a reference points to, or null when it is none of the document's pages.
+		/// </summary>
+		public Page this[PdfIndirectObject reference]
+		{
+			get
+			{
+				foreach (Page page in pages)
+				{
+					if (page.Content == reference.Direct)
+						return page;
+				}
+				return null;
+			}
+		}
+
+		/// <summary>
 		/// A new empty page at the end of the document.
 		/// </summary>
 		public Page Add()
