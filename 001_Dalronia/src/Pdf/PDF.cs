@@ -11,6 +11,12 @@ namespace Dalronia.Pdf
 				value );
 		}
 
+		public static PdfNumber2 CreateNumber( long value )
+		{
+			return
+				PdfFactory.CreateNumber( value );
+		}
+
 		public static PdfName CreateName( string name )
 		{
 			return

@@ -7,6 +7,7 @@ namespace Dalronia.Pdf
 	using System.Security.Cryptography;
 
 	using Dalronia.Core;
+	using AccessPermissions = Dalronia.Xml2PDF.AccessPermissions;
 
 	/// <summary>
 	/// Represents the standard security handler of a <b>Document</b>.
@@ -92,20 +93,20 @@ namespace Dalronia.Pdf
 			_md5csp = new MD5CryptoServiceProvider();
 			_edict = dict;
 
-			_r = ((PdfNumber2)_edict["R"]).Precision;
+			_r = ((PdfNumber2)_edict["R"]).AsInt;
 
 			if (_edict["Length"] is PdfNumber2)
-				_length = ((PdfNumber2)_edict["Length"]).Precision;
+				_length = ((PdfNumber2)_edict["Length"]).AsInt;
 			else
 				_length = 40;
 
 			if (_edict["V"] is PdfNumber2)
-				_v = ((PdfNumber2)_edict["V"]).Precision;
+				_v = ((PdfNumber2)_edict["V"]).AsInt;
 			else
 				_v = 0;
 
 			_p = BitConverter.ToUInt32(BitConverter.GetBytes(
-				((PdfNumber2)_edict["P"]).Precision), 0);
+				((PdfNumber2)_edict["P"]).AsInt), 0);
 			_oValue = (_edict["O"] as PdfString).Bytes;
 			_uValue = (_edict["U"] as PdfString).Bytes;
 
@@ -115,7 +116,7 @@ namespace Dalronia.Pdf
 			if (pdfbool != null)
 				_encryptMetadata = pdfbool.Value;
 
-			_documentId = _edict.Document.RawContent;
+			_documentId = _edict.OwnerDocument.RawContent;
 
 			_ownerPassword = "";
 			if (passwordProvider != null)

@@ -41,7 +41,7 @@ namespace Dalronia.Dom.Nodes
 		private EncryptionOptions encryption;
 		private DocumentSettings settings = new DocumentSettings();
 		private StreamWriter2 writer;
-		private byte[] written;
+		private byte[] id;
 
 		/// <summary>
 		/// A new document with an empty catalog (and page tree) and an empty info dictionary;
@@ -50,6 +50,8 @@ namespace Dalronia.Dom.Nodes
 		internal ParsedDocument(string path)
 		{
 			this.path = path;
+			string seed = DateTime.Now.Ticks + " " + path + " " + Guid.NewGuid();
+			id = System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(seed));
 			OrderedItem head = new OrderedItem();
 			head.Generation = 65535;
 			entries.Add(head);
@@ -98,19 +100,21 @@ namespace Dalronia.Dom.Nodes
 		}
 
 		/// <summary>
-		/// The bytes of the last file written, or null.
+		/// The permanent file identifier (the first element of the trailer's ID), which the
+		/// standard security handler mixes into its keys.
 		/// </summary>
 		public override byte[] RawContent
 		{
-			get { return written; }
+			get { return id; }
 		}
 
 		/// <summary>
-		/// A new document was read from no file.
+		/// The identifier of this version of the file (the second element of ID); a new document
+		/// has not changed, so both are the same.
 		/// </summary>
 		public override byte[] OriginalContent
 		{
-			get { return null; }
+			get { return id; }
 		}
 
 		public override EncryptionOptions Encryption
@@ -168,7 +172,7 @@ namespace Dalronia.Dom.Nodes
 
 		/// <summary>
 		/// Writes the whole document; with options, strings and streams are encrypted and the
-		/// trailer names the encryption dictionary.
+		/// trailer names the encryption dictionary. The trailer gives the file identifier (ID).
 		/// </summary>
 		public override void Write(Stream stream, string version, EncryptionOptions options)
 		{
@@ -203,13 +207,19 @@ namespace Dalronia.Dom.Nodes
 			table.Append(" /Root ").Append(catalog.Number).Append(" 0 R /Info ").Append(info.Number).Append(" 0 R");
 			if (encrypt != null)
 				table.Append(" /Encrypt ").Append(encrypt.Number).Append(" 0 R");
+			table.Append(" /ID [<").Append(Hex(RawContent)).Append("> <").Append(Hex(OriginalContent)).Append(">]");
 			table.Append(" >>\nstartxref\n").Append(start).Append("\n%%EOF\n");
 			WriteText(output, table.ToString());
 			if (encrypt != null)
 				objects.Delete(encrypt.Number);
 			encryption = null;
-			written = output.ToArray();
-			stream.Write(written, 0, written.Length);
+			byte[] file = output.ToArray();
+			stream.Write(file, 0, file.Length);
+		}
+
+		private static string Hex(byte[] bytes)
+		{
+			return BitConverter.ToString(bytes).Replace("-", "");
 		}
 
 		private static void WriteText(Stream output, string text)
