@@ -4,6 +4,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Collections
 {
+	using ProcessOptions = Dalronia.BoundingBox;
 	public class ElementCollection2 : IEnumerable<GraphicsContext>
 	{
 		internal ElementCollection2 (PublishingContext context)

@@ -5,6 +5,7 @@ using Dalronia.Drawing;
 
 namespace Dalronia.Publisher.Graphics
 {
+	using ProcessOptions = Dalronia.BoundingBox;
 
 	public class BitmapDrawOp : GraphicsElement
 	{

@@ -1,4 +1,5 @@
 namespace Dalronia.Publisher.Layout {
+    using Box = Dalronia.BoundingBox;
     using Dalronia.Drawing.Graphics;
     using Dalronia.IO;
     using Dalronia.Publisher.Rendering;

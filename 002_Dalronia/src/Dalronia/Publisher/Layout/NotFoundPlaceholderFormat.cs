@@ -8,6 +8,7 @@ using Dalronia.IO;
 
 namespace Dalronia.Publisher.Layout
 {
+    using Box = Dalronia.BoundingBox;
     public class NotFoundPlaceholderFormat : IDataStep, ITransformStep, INamed
 	{
         public string Name

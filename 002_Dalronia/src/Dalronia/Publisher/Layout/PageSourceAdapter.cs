@@ -1,8 +1,8 @@
-using Dalronia.Global;
 using Dalronia.Drawing;
 using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Layout {
+	using Box = Dalronia.BoundingBox;
 	public class PageSourceAdapter : IProcessingContext {
 		private Box defaultBox;
 		private PublishingContext context;
@@ -20,7 +20,7 @@ namespace Dalronia.Publisher.Layout {
 		/// A null box falls back to the default. The returned index is the new page's position,
 		/// which is always the last one.
 		/// </summary>
-		int IProcessingContext.AddPage(Box box, IOwnable owner) {
+		int IProcessingContext.Open(Box box, IOwnable owner) {
 			if (box == null) {
 				box = defaultBox;
 			}
@@ -31,7 +31,7 @@ namespace Dalronia.Publisher.Layout {
 			return context.Pages.Count - 1;
 		}
 
-		void IProcessingContext.SelectPage(int index, IOwnable owner) {
+		void IProcessingContext.Restore(int index, IOwnable owner) {
 			page = context.Pages[index];
 		}
 
@@ -39,7 +39,7 @@ namespace Dalronia.Publisher.Layout {
 		/// The page is written only when the context has a current page, but the reference is
 		/// cleared either way.
 		/// </summary>
-		void IProcessingContext.RemovePage(int index) {
+		void IProcessingContext.Close(int index) {
 			if (context.CurrentPage != null) {
 				context.CurrentPage.Write(page);
 				page.Dispose();
@@ -47,7 +47,7 @@ namespace Dalronia.Publisher.Layout {
 			page = null;
 		}
 
-		GraphicsContext IProcessingContext.CurrentPage {
+		GraphicsContext IProcessingContext.Source {
 			get { 
 				return page;
 			}

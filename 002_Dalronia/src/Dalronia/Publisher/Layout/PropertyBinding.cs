@@ -5,6 +5,7 @@ using Dalronia.Formatting.Grid;
 using Dalronia.Formatting.Grid.Areas;
 
 namespace Dalronia.Publisher.Layout {
+	using Box = Dalronia.BoundingBox;
 	/// <summary>
 	/// Holds a box value with a fallback default, plus the target, the source context and the text
 	/// boxes bound to it.

@@ -1,6 +1,7 @@
 using Dalronia.Xml;
 
 namespace Dalronia.Publisher.Layout {
+  using Box = Dalronia.BoundingBox;
   /// <summary>
   /// Completed text boxes for PDF generation.
   /// </summary>

@@ -1,8 +1,8 @@
-using Dalronia.Drawing.Diagnostics;
 using Dalronia.Publisher.Layout;
 
 namespace Dalronia.Publisher.Rendering
 {
+	using ProcessOptions = Dalronia.BoundingBox;
 	// Класс для рисвоания изображения
 	// Представляет макет документа для размещения тэгов xml
 	public class ImageLayout : IProcessingContext

@@ -8,6 +8,7 @@ using GraphicsState = Dalronia.Publisher.Graphics.GraphicsState;
 using Dalronia.Text;
 namespace Dalronia.Publisher.Rendering
 {
+	using ProcessOptions = Dalronia.BoundingBox;
 	public class Page : GraphicsContext
 	{
 		public interface IPageVisitor

@@ -22,6 +22,7 @@ using Dalronia.Drawing;
 
 namespace Dalronia.Publisher.Rendering
 {
+	using ProcessOptions = Dalronia.BoundingBox;
 	using FillOptions = Dalronia.Publisher.Rendering.Graphics.FillOptions;
 	/// <summary>
 	/// Base for XML vector exporters. It turns path segments into path-data text through the

@@ -2,6 +2,7 @@ using Dalronia.Publisher.Layout;
 using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Wmf {
+    using Box = Dalronia.BoundingBox;
     /// <summary>
     /// Image step for WMF sources. It either hands the source to the wrapped GDI filter or replays
     /// the metafile records straight onto the canvas.

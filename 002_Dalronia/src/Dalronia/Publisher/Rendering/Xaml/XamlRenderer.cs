@@ -17,6 +17,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Publisher.Rendering.Xaml
 {
+	using ProcessOptions = Dalronia.BoundingBox;
 	/// <summary>
 	/// Writes pages as XAML: the page size goes on the root element, shared brushes and forms go
 	/// into a resource dictionary, and drawing becomes Path, TextBlock and Canvas elements.

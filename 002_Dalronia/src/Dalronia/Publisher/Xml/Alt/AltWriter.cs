@@ -16,6 +16,7 @@ using Dalronia.Text;
 
 namespace Dalronia.Publisher.Xml.Alt
 {
+    using ProcessOptions = Dalronia.BoundingBox;
     using FillOptions = Dalronia.Publisher.Rendering.Graphics.FillOptions;
     /// <summary>
     ///   Переносит изображения страниц в формат ALT.
