@@ -11,7 +11,7 @@ using Dalronia.Fonts.Callbacks;
 using Dalronia.Pdf;
 using Dalronia.Publisher.Collections;
 using Dalronia.Publisher.Rendering;
-using Dalronia.Publisher.Rendering.Alt;
+using Dalronia.Publisher.Xml.Alt;
 using Dalronia.Publisher.Rendering.Svg;
 using Dalronia.Publisher.Rendering.Xaml;
 using Dalronia.Publisher.Xps.Signing;
@@ -476,7 +476,7 @@ namespace Dalronia.Publisher
         /// <summary>
         /// The renderer is created on first use and reused for every later page.
         /// </summary>
-        public void DrawPage(int pageIndex, Graphics graphics, RectangleF pageBounds)
+        public void DrawPage(int pageIndex, System.Drawing.Graphics graphics, RectangleF pageBounds)
         {
             if (outputStream != null)
                 throw new InvalidOperationException("Can not save fast destinations - use Close instead.");
