@@ -118,7 +118,7 @@ namespace Dalronia.Xml
 		/// equal precedence stops the inner call. On failure it returns null, with position moved
 		/// at most past leading whitespace.
 		/// </summary>
-		protected ExpressionAttribute ParseExpression(ParseContext text, ref int position, int precedence, bool allowSign, bool whitespaceSensitive, bool inFunction)
+		protected ExpressionAttribute ReadLength(ParseContext text, ref int position, int precedence, bool allowSign, bool whitespaceSensitive, bool inFunction)
 		{
 			if (!text.SkipWhitespace(ref position))
 			{
@@ -174,7 +174,7 @@ namespace Dalronia.Xml
 					return null;
 				}
 				current++;
-				if ((result = this.ParseExpression(text, ref current, 0, true, false, inFunction)) == null || !text.SkipWhitespace(ref current))
+				if ((result = this.ReadLength(text, ref current, 0, true, false, inFunction)) == null || !text.SkipWhitespace(ref current))
 				{
 					return null;
 				}
@@ -219,7 +219,7 @@ namespace Dalronia.Xml
 				{
 					break;
 				}
-				ExpressionAttribute right = this.ParseExpression(text, ref current, opPrecedence, false, whitespaceSensitive, inFunction);
+				ExpressionAttribute right = this.ReadLength(text, ref current, opPrecedence, false, whitespaceSensitive, inFunction);
 				if (right == null)
 				{
 					break;
@@ -252,7 +252,7 @@ namespace Dalronia.Xml
 				ExpressionAttribute argument;
 				while (text.SkipWhitespace(ref position))
 				{
-					argument = this.ParseExpression(text, ref position, 0, true, false, true);
+					argument = this.ReadLength(text, ref position, 0, true, false, true);
 					if (argument == null)
 					{
 						break;

@@ -164,7 +164,7 @@ namespace Dalronia.Xml
 					if (length > 0)
 					{
 						int hashCode = input.GetHashCode<PropertyValue>(table, position, length);
-						int index = input.FindKey(table, position, length, hashCode);
+						int index = input.FindKeyword(table, position, length, hashCode);
 						if (index != -1)
 						{
 							position += length;

@@ -332,7 +332,7 @@ namespace Dalronia.Xml
 						return null;
 					}
 					int hashCode = input.GetHashCode<CounterStyle>(counterStyles, position, styleLength);
-					int index = input.FindKey(counterStyles, position, styleLength, hashCode);
+					int index = input.FindKeyword(counterStyles, position, styleLength, hashCode);
 					// Unlike ReadCounter, the cursor moves past the style name before it is known
 					// to be valid. Both paths return null on an unknown style.
 					position += styleLength;
@@ -404,7 +404,7 @@ namespace Dalronia.Xml
 						return null;
 					}
 					int hashCode = input.GetHashCode<CounterStyle>(counterStyles, position, styleLength);
-					int index = input.FindKey(counterStyles, position, styleLength, hashCode);
+					int index = input.FindKeyword(counterStyles, position, styleLength, hashCode);
 					if (index != -1)
 					{
 						style = counterStyles.Entries[index].value;

@@ -175,6 +175,15 @@ namespace Dalronia.Xml
 		}
 
 		/// <summary>
+		/// Reads white space and a comma if one is there, as between the numbers of a list such as
+		/// a view box. False only when the text ends.
+		/// </summary>
+		public bool SkipSeparators(ref int position)
+		{
+			return SkipOptionalSeparator(',', ref position);
+		}
+
+		/// <summary>
 		/// Reads white space and the separator if it is there. False only when the text ends.
 		/// </summary>
 		public bool SkipOptionalSeparator(char separator, ref int position)
@@ -402,7 +411,7 @@ namespace Dalronia.Xml
 			return table.Intern(ToString(start, length));
 		}
 
-		public static explicit operator ParseContext(string text)
+		public static implicit operator ParseContext(string text)
 		{
 			return Create(text);
 		}

@@ -7,11 +7,11 @@ namespace Dalronia.Xml.Attributes
     /// <summary>
     /// Represents a mixed value attribute.
     /// </summary>
-    public class MixedAttribute : AttributeValue, System.IEquatable<AttributeValue>
+    public class MixedAttribute : IAttribute, System.IEquatable<IAttribute>
     {
         #region ---- Private State ----
 
-        private readonly List<AttributeValue> items;
+        private readonly List<IAttribute> items;
         /// <summary>
         /// When not null, this text is written verbatim in place of the children; it plays no part
         /// in Equals or GetHashCode.
@@ -28,7 +28,7 @@ namespace Dalronia.Xml.Attributes
         /// <param name="initialCapacity">The initial children space.</param>
         public MixedAttribute(int initialCapacity)
         {
-            items = new List<AttributeValue>(initialCapacity);
+            items = new List<IAttribute>(initialCapacity);
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace Dalronia.Xml.Attributes
         /// <param name="value">The value whose text is stored.</param>
         public MixedAttribute(int initialCapacity, ParseContext value)
         {
-            items = new List<AttributeValue>(initialCapacity);
+            items = new List<IAttribute>(initialCapacity);
             // Keeps the text of the context as it reads now; a null context throws here.
             this.value = value.ToString();
         }
@@ -48,7 +48,7 @@ namespace Dalronia.Xml.Attributes
         /// </summary>
         /// <param name="items">The children to store in the attribute.</param>
         /// <param name="value">The value whose text is stored.</param>
-        public MixedAttribute(List<AttributeValue> items, ParseContext value)
+        public MixedAttribute(List<IAttribute> items, ParseContext value)
         {
             // The list is kept by reference, not copied, so the caller's later changes show here;
             // a null list is not rejected.
@@ -66,11 +66,11 @@ namespace Dalronia.Xml.Attributes
         /// <summary>
         /// Constructs a mixed attribute holding the given children.
         /// </summary>
-        public MixedAttribute(params AttributeValue[] items)
+        public MixedAttribute(params IAttribute[] items)
         {
             // Copies the array, so later changes to it do not show here; with no arguments the
             // list starts empty.
-            this.items = new List<AttributeValue>(items);
+            this.items = new List<IAttribute>(items);
         }
 
 
@@ -84,7 +84,7 @@ namespace Dalronia.Xml.Attributes
         /// <summary>
         /// Returns the list of all nested attributes.
         /// </summary>
-        public List<AttributeValue> Items
+        public List<IAttribute> Items
         {
             get { return items; }
         }
@@ -197,7 +197,7 @@ namespace Dalronia.Xml.Attributes
             // XOR ignores order and null slots; hashes 5 and 3 give 6, and two children with equal
             // hashes cancel to 0, as an empty list does.
             int hash = 0;
-            foreach (AttributeValue item in items)
+            foreach (IAttribute item in items)
                 if (item != null)
                     hash ^= item.GetHashCode();
             return hash;
@@ -220,7 +220,7 @@ namespace Dalronia.Xml.Attributes
 
         #region IEquatable<AttributeValue> Members
 
-        public bool Equals(AttributeValue other)
+        public bool Equals(IAttribute other)
         {
             return Equals(other as MixedAttribute);
         }

@@ -8,6 +8,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Styles
 {
+	using UriAttribute = Dalronia.Xml.Attributes.CssUrlAttribute;
 	internal class Style : IEquatable<Style>
 	{
 		private List<StyleLayer> layers;

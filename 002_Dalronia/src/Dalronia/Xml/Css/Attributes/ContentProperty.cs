@@ -10,6 +10,7 @@ using Dalronia.Xml.Styles;
 namespace Dalronia.Xml.Css.Attributes {
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ColumnType = Dalronia.Xml.Css.Attributes.CounterStyle;
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 
@@ -57,7 +58,7 @@ namespace Dalronia.Xml.Css.Attributes {
         /// it.
         /// </summary>
         public override void Parse(ParseContext value, ElementNode element, IXmlLineInfo lineInfo, ErrorHandler document) {
-            CompositeAttribute result = new CompositeAttribute();
+            ListAttribute result = new ListAttribute();
             // The location text is "#line#position", for example "#12#5", and is passed to url()
             // resolution.
             string location = string.Format("#{0}#{1}", element.Content.LineNumber, element.Content.LinePosition);
@@ -79,7 +80,7 @@ namespace Dalronia.Xml.Css.Attributes {
                 else if (current == 'c' && value.StartsWith("counters(", position))
                     attr = this.ReadCounters(value, ref position);
                 else if (current == 'u' && value.StartsWith("url(", position))
-                    attr = this.ReadUrl(value, ref position, document.Source.BaseUrl, location);
+                    attr = this.ReadUrl(value, ref position, document.Source.BaseUri, location);
                 else
                     attr = Dalronia.Xml.Css.Attributes.CssAttributeParser.ReadTableValue(value, ref position, element, this.contentKeywords);
 
@@ -121,7 +122,7 @@ namespace Dalronia.Xml.Css.Attributes {
             if (length < 1)
                 return null;
 
-            Tag tag = value.Intern(this.tags, position, length);
+            Tag tag = value.GetItem(this.tags, position, length);
             position += length;
 
             if (!value.SkipWhitespace(ref position))
@@ -205,7 +206,7 @@ namespace Dalronia.Xml.Css.Attributes {
             // The style name is looked up in listStyles; an unknown name rejects the whole
             // counters() value.
             int hashCode = value.GetHashCode<ColumnType>(this.listStyles, position, length);
-            int index = value.FindEntry<ColumnType>(this.listStyles, position, length, hashCode);
+            int index = value.FindKeyword<ColumnType>(this.listStyles, position, length, hashCode);
 
             position += length;
             if (index != -1)
@@ -260,7 +261,7 @@ namespace Dalronia.Xml.Css.Attributes {
                 return null;
 
             int hashCode = value.GetHashCode<ColumnType>(this.listStyles, position, length0);
-            int index = value.FindEntry<ColumnType>(this.listStyles, position, length0, hashCode);
+            int index = value.FindKeyword<ColumnType>(this.listStyles, position, length0, hashCode);
             if (index != -1)
                 listStyle = this.listStyles.Entries[index].value;
             else

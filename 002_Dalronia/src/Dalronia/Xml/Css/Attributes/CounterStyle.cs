@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Css.Attributes
 	/// <summary>
 	/// Formats for counter output; values start at 2, so DateTime is 3 and LongDate is 16.
 	/// </summary>
-	internal enum CounterStyle
+	public enum CounterStyle
 	{
 		/// <summary>
 		/// No format. Display as is.

@@ -5,6 +5,8 @@ using Dalronia.Xml;
 namespace Dalronia.Xml.Css.Attributes
 {
 	using ValueWriter = Dalronia.TextBuilder;
+	using IStyleAttribute = Dalronia.Xml.IAttribute;
+	using ColumnType = Dalronia.Xml.Css.Attributes.CounterStyle;
 	/// <summary>
 	/// Style attribute for CSS counters() with an explicit separator string between nested counter
 	/// levels.

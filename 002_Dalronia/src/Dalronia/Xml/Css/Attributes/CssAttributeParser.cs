@@ -5,6 +5,8 @@ namespace Dalronia.Xml.Css.Attributes
 	using PropertyName = Dalronia.Xml.AttributeFactory;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using UrlAttribute = Dalronia.Xml.Attributes.CssUrlAttribute;
+	using CssFunctionValue = Dalronia.Xml.Css.Attributes.FunctionAttribute;
     using Dalronia.Collections;
     using Dalronia.Drawing.Colors;
     using Dalronia.Xml;
@@ -25,7 +27,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// </summary>
     public class CssAttributeParser : PropertyName
     {
-        public CssAttributeParser()
+        public CssAttributeParser() : base(null, null)
         {
         }
 
@@ -41,6 +43,19 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="node">Node of the attribute</param>
         /// <param name="map">Keywords and their values</param>
         /// <returns></returns>
+        /// <summary>
+        /// ReadKeyedValue under the name the property parsers call it.
+        /// </summary>
+        protected internal static AttributeBase ReadTableValue(ParseInput text, ref int index, IXmlNode node, StringKeyDictionary<AttributeBase> map)
+        {
+            return ReadKeyedValue(text, ref index, node, map);
+        }
+
+        protected internal static AttributeBase ReadTableValue(ParseInput text, ref int index, ref int length, IXmlNode node, StringKeyDictionary<AttributeBase> map)
+        {
+            return ReadKeyedValue(text, ref index, ref length, node, map);
+        }
+
         protected static AttributeBase ReadKeyedValue(ParseInput text, ref int index, IXmlNode node, StringKeyDictionary<AttributeBase> map)
         {
             int length = -1;
@@ -110,7 +125,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// <param name="element">Node of the attribute</param>
         protected AttributeBase ReadColorWithIcc(ParseInput txt, ref int startIndex, IXmlNode element)
         {
-            AttributeBase attribute = this.ReadColorValue(txt, ref startIndex, element, ColorNames.Table);
+            AttributeBase attribute = this.ReadColorValue(txt, ref startIndex, element, Dalronia.Xml.Styles.CssColorTable.Colors);
             if (attribute == null)
             {
                 return null;
@@ -200,7 +215,7 @@ namespace Dalronia.Xml.Css.Attributes
             while (text.SkipOptionalSeparator(',', ref index))
             {
                 Dalronia.Xml.Attributes.NumberAttribute number;
-                if ((number = this.ReadNumberAttribute(text, ref index)) == null)
+                if ((number = this.ParseNumber(text, ref index)) == null)
                 {
                     break;
                 }
@@ -504,11 +519,11 @@ namespace Dalronia.Xml.Css.Attributes
                     // Short form #abc: three hex digits, each scaled by 15, so #f80 gives 1.0,
                     // 0.533 and 0.0; index is reset to just after the third digit and the source
                     // text kept is the four characters "#f80".
-                    return new Dalronia.Xml.Attributes.ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { ((double) digit1) / 15.0, ((double) digit2) / 15.0, ((double) digit3) / 15.0 }), text.ToString(index - 4, 4));
+                    return new Dalronia.Xml.Attributes.ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.RgbColorSpace.Instance, new double[] { ((double) digit1) / 15.0, ((double) digit2) / 15.0, ((double) digit3) / 15.0 }), text.ToString(index - 4, 4));
                 }
                 // Long form #rrggbb: each pair forms one byte scaled by 255, so #ff8000 gives 1.0,
                 // 0.502 and 0.0; the kept source text is the seven characters including '#'.
-                return new Dalronia.Xml.Attributes.ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { ((double) ((digit1 << 4) + digit2)) / 255.0, ((double) ((digit3 << 4) + digit4)) / 255.0, ((double) ((digit5 << 4) + digit6)) / 255.0 }), text.ToString(index - 7, 7));
+                return new Dalronia.Xml.Attributes.ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.RgbColorSpace.Instance, new double[] { ((double) ((digit1 << 4) + digit2)) / 255.0, ((double) ((digit3 << 4) + digit4)) / 255.0, ((double) ((digit5 << 4) + digit6)) / 255.0 }), text.ToString(index - 7, 7));
             }
             if (text.StartsWith("rgb(", index))
             {
@@ -528,7 +543,7 @@ namespace Dalronia.Xml.Css.Attributes
                         blue = (int) blueValue.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, 255.0);
                         index++;
                         length = -1;
-                        return new Dalronia.Xml.Attributes.ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { ((double) red) / 255.0, ((double) green) / 255.0, ((double) blue) / 255.0 }), text.ToString(start, index - start));
+                        return new Dalronia.Xml.Attributes.ColorAttribute(new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.RgbColorSpace.Instance, new double[] { ((double) red) / 255.0, ((double) green) / 255.0, ((double) blue) / 255.0 }), text.ToString(start, index - start));
                     }
                 }
             }
@@ -555,7 +570,7 @@ namespace Dalronia.Xml.Css.Attributes
                         // and closing ')' are checked further on.
                         index++;
                         length = -1;
-                        Dalronia.Drawing.Colors.ColorValue rgbColor = new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { ((double) red) / 255.0, ((double) green) / 255.0, ((double) blue) / 255.0 });
+                        Dalronia.Drawing.Colors.ColorValue rgbColor = new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.RgbColorSpace.Instance, new double[] { ((double) red) / 255.0, ((double) green) / 255.0, ((double) blue) / 255.0 });
                         if (text.SkipOptionalSeparator(',', ref index))
                         {
                             double tint = 0.0;
@@ -1097,7 +1112,7 @@ namespace Dalronia.Xml.Css.Attributes
             if (text.StartsWith("data:", startIndex))
             {
                 sourceDetails = string.Format("#{0}#{1}", node.Content.LineNumber, node.Content.LinePosition);
-                node.Attributes[this] = new Dalronia.Xml.Attributes.UrlAttribute(text.ToString(), node.Content.Source.BaseUri, sourceDetails);
+                node.Attributes[this] = new UrlAttribute(text.ToString(), node.Content.Source.BaseUri, sourceDetails);
                 return true;
             }
             AttributeBase attribute = this.ReadUrlOrString(text, ref startIndex, false, null, node);
@@ -1164,7 +1179,7 @@ namespace Dalronia.Xml.Css.Attributes
             // Walks up through node.NextSibling while the value is missing and the attribute is
             // inherited, or while it is explicitly inherit; the default is used when the walk
             // stops.
-            Dalronia.Xml.Collections.AttributeCollection attributes;
+            Dalronia.Xml.Collections.AttributeCollection2 attributes;
             bool inherited = this.Inherited;
             do
             {

@@ -1,0 +1,19 @@
+namespace Dalronia.Drawing
+{
+	/// <summary>
+	/// Base of the drawing contexts that evaluate lengths while they draw (Xml/Layout's
+	/// DrawingContext, the chart ShapeRenderer). Written from its callers; so far only the part
+	/// that the unit functions use stands here.
+	/// </summary>
+	public abstract partial class ViewportBase
+	{
+		/// <summary>
+		/// What a length is measured against when it is evaluated. UnitMath's functions (sin, cos,
+		/// angle, length) evaluate their operands with Default: no axis of the viewport in particular.
+		/// </summary>
+		public enum UnitContext
+		{
+			Default
+		}
+	}
+}
