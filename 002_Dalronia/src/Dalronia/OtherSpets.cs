@@ -76,7 +76,7 @@ namespace Dalronia
 
         public double Angle()
         {
-            return Utils.Angle(x, y, 1, 0);
+            return Utils.GetAngle(x, y, 1, 0);
         }
 
         public bool HasNaN()

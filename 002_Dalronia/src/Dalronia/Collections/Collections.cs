@@ -1250,6 +1250,15 @@ namespace Dalronia.Collections
 			AddEntry(hash, item, 1);
 			return item;
 		}
+
+		/// <summary>
+		/// Enumerates the items held (not their counts), so a set reads as a collection of its
+		/// items: foreach (T item in set).
+		/// </summary>
+		public new IEnumerator<T> GetEnumerator()
+		{
+			return Keys.GetEnumerator();
+		}
 	}
 
 	/// <summary>

@@ -11,7 +11,7 @@ namespace Dalronia.Drawing.OptionalContent
 	{
 		private readonly string name;
 		private readonly object id;
-		private readonly Dalronia.Publisher.Document2 document;
+		private readonly object document;
 
 		private ViewMode intent = ViewMode.View;
 		private string creator;
@@ -26,7 +26,11 @@ namespace Dalronia.Drawing.OptionalContent
 		private string user;
 		private NameKind userType = NameKind.Ind;
 
-		public OptionalContentGroup(string name, object id, Dalronia.Publisher.Document2 document)
+		/// <summary>
+		/// A group of <paramref name="document"/> (the document being written, or read from a PDF);
+		/// a null id is given by the caller's registry.
+		/// </summary>
+		public OptionalContentGroup(string name, object id, object document)
 		{
 			this.name = name;
 			this.id = id;

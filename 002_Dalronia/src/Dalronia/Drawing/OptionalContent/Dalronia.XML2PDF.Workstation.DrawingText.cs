@@ -1,0 +1,7 @@
+namespace Dalronia.Drawing.Text
+{
+	internal interface ICharacterSupport
+	{
+		bool HasGlyph(int code);
+	}
+}

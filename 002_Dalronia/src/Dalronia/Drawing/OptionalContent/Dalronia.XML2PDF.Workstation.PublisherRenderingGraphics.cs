@@ -1,0 +1,26 @@
+namespace Dalronia.Publisher.Rendering.Graphics
+{
+	internal interface IGraphicsGroup : System.IDisposable
+	{
+		GraphicsKind Kind
+		{
+			get;
+		}
+	}
+
+	internal enum GraphicsKind
+	{
+		/// <summary>Group element anchor.</summary>
+		Group,
+
+		Text,
+
+		Path,
+
+		Bitmap,
+
+		Shading,
+
+		Form,
+	}
+}
