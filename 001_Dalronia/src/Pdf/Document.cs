@@ -4,6 +4,8 @@ using System.Xml.Serialization;
 
 namespace Dalronia.Pdf
 {
+	using PdfSpacing = Dalronia.Drawing.Document.PDF.PdfSpacing;
+
 	/// <summary>
 	/// This is the common base class for all PdfDocuments
 	/// </summary>
@@ -185,7 +187,7 @@ namespace Dalronia.Pdf
 			if (source is PdfIndirectObject)
 			{
 				var result = document.IndirectObjects.Add();
-				result.DirectObject=(PdfDirectObject)CopyObject(document,source.DirectObject);
+				result.Direct=(PdfDirectObject)CopyObject(document,source.Direct);
 				return result;
 			}
 			PdfDirectObject duplicate=null;
@@ -196,10 +198,10 @@ namespace Dalronia.Pdf
 						duplicate = Dalronia.Pdf.PdfFactory.CreateBoolean(((PdfBoolean)directObject).Value);
 					break;
 				case PdfType.Integer:
-						duplicate = Dalronia.Pdf.PdfFactory.CreateInteger(((PdfInteger)directObject).Value);
+						duplicate = Dalronia.Pdf.PdfFactory.CreateInteger(((PdfNumber2)directObject).Value);
 					break;
-				case PdfType.Number:
-						duplicate = Dalronia.Pdf.PdfFactory.CreateNumber(((PdfNumber2)directObject).Value);
+				case PdfType.Real:
+						duplicate = Dalronia.Pdf.PdfFactory.CreateNumber(((PdfInteger)directObject).Value);
 					break;
 				case PdfType.Name:
 						duplicate = Dalronia.Pdf.PdfFactory.CreateName(((PdfName)directObject).Value);
@@ -367,7 +369,7 @@ namespace Dalronia.Pdf
 				return Dalronia.Pdf.Resources.Get(preferences, typeof(ViewerPreferences)) as ViewerPreferences;
 			}
 		}
-		public PageMode PageModeSetting
+		public PdfSpacing PageModeSetting
 		{
 			get
 			{
@@ -375,18 +377,18 @@ namespace Dalronia.Pdf
 				// A missing or non-name PageMode entry reads as UseNone, as does any unknown name.
 				if(val==null)
 				{
-					return PageMode.UseNone;
+					return PdfSpacing.None;
 				}
 				switch(val.Value)
 				{
 					case "UseOutlines":
-						return PageMode.UseOutlines;
+						return PdfSpacing.Outlines;
 					case "UseOS":
-						return PageMode.UseOC;
+						return PdfSpacing.None2;
 					case "Thumbs":
-						return PageMode.UseThumbs;
+						return PdfSpacing.Thumbnails;
 					default:
-						return PageMode.UseNone;
+						return PdfSpacing.None;
 				}
 			}
 			set
@@ -394,13 +396,13 @@ namespace Dalronia.Pdf
 				string val="";
 				switch(value)
 				{
-					case PageMode.UseOutlines:
+					case PdfSpacing.Outlines:
 						val="UseOutlines";
 						break;
-					case PageMode.UseOC:
+					case PdfSpacing.None2:
 						val="UseOS";
 						break;
-					case PageMode.UseThumbs:
+					case PdfSpacing.Thumbnails:
 						val="Thumbs";
 						break;
 					default:
