@@ -434,7 +434,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			iterator.Sequence = grid;
 			iterator.Slots = new ArrayList();
 			var group = _rows.Groups[0] as RowGroup;
-			iterator.Phase = group.GroupIndex;
+			iterator.Phase = group.ColumnSpan;
 			var row = group.Rows[0] as Row;
 			iterator.SequenceStep = row.ColumnIndex;
 			(row.Children as ArrayList).Sort(new CellOrderComparer());
@@ -515,7 +515,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				int j = isHeader ? 0 : grid.RowGroupList.Count - 1;
 
 				var trgrp = (grid.RowGroupList[j] as TableGrid.GridRowGroup).Owner.CloneWithParent(this);
-				trgrp.GroupIndex = j;
+				trgrp.ColumnSpan = j;
 				trgrp.Init(contentStart, contentWidth);
 				Row fx = grid.Rows3[i].Owner.CreateForParent(trgrp);
 				fx.ColumnIndex = i;
@@ -784,7 +784,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					rowInGroup = gridGroup.Rows.IndexOf(grid.Rows3[currentColumn]);
 				}
 				trgrp = gridGroup.Owner.CloneWithParent(this);
-				trgrp.GroupIndex = span;
+				trgrp.ColumnSpan = span;
 				trgrp.Init(contentStart, contentWidth);
 				if(rowInGroup == 0 && !tf3.HasNext())
 				{
@@ -908,7 +908,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							gridGroup = grid.RowGroupList[span] as TableGrid.GridRowGroup;
 							trgrp = gridGroup.Owner.CloneWithParent(this);
 							trgrp.Init(contentStart, contentWidth);
-							trgrp.GroupIndex = span;
+							trgrp.ColumnSpan = span;
 							trgrp.Offset = offset;
 							trgrp.CanBreak = true;
 							LayoutHelper.AddStartChildrenOnly(context, trgrp);
@@ -1072,7 +1072,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							if(!flag)
 							{
 								AddRowGroup(trgrp);
-								trgrp.GroupIndex = span;
+								trgrp.ColumnSpan = span;
 							}
 							pageFull = true;
 						}

@@ -1203,9 +1203,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		void AlignmentContext.Process(AreaRenderer renderer, Point2D origin)
 		{
 			BalancedColumnArea columns = parent as BalancedColumnArea;
-			if(columns != null && columns.HasBeforeFloats)
+			if(columns != null && columns.HasBeforeFloat)
 			{
-				origin += (columns.BeforeFloats as AlignmentContext).StartEdge.CrossExtent * writingMode.EndVector;
+				origin += (columns.BeforeFloat as AlignmentContext).StartEdge.CrossExtent * writingMode.EndVector;
 			}
 			renderer.Render(this, origin);
 		}
@@ -1268,9 +1268,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			double offset = 0;
 			BalancedColumnArea columns = parent as BalancedColumnArea;
-			if(columns != null && columns.HasBeforeFloats)
+			if(columns != null && columns.HasBeforeFloat)
 			{
-				offset += (columns.BeforeFloats as AlignmentContext).StartEdge.CrossExtent;
+				offset += (columns.BeforeFloat as AlignmentContext).StartEdge.CrossExtent;
 			}
 			box = box.Clone();
 			box.CrossStart += offset;
@@ -1282,9 +1282,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			double offset = 0;
 			BalancedColumnArea columns = parent as BalancedColumnArea;
-			if(columns != null && columns.HasBeforeFloats)
+			if(columns != null && columns.HasBeforeFloat)
 			{
-				offset += (columns.BeforeFloats as AlignmentContext).StartEdge.CrossExtent;
+				offset += (columns.BeforeFloat as AlignmentContext).StartEdge.CrossExtent;
 			}
 			box = box.Clone();
 			box.CrossStart -= offset;
