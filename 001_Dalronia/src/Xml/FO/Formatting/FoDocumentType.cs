@@ -67,7 +67,7 @@ namespace Dalronia.Xml.FO.Formatting
 					// accepted.
 					if (source is Dalronia.Core.Source.FileSource)
 					{
-                        string ext = new FileInfo((source as Dalronia.Core.Source.FileSource).n0025).Extension;
+                        string ext = new FileInfo((source as Dalronia.Core.Source.FileSource).FileName).Extension;
 						foreach (string ex in _exts) 
 						{
 							if (ex.ToLower().Equals(ext.ToLower())) 
@@ -85,10 +85,10 @@ namespace Dalronia.Xml.FO.Formatting
 						{
 							// The root is inspected through a resolver that blocks DTDs. Any
 							// failure to read the source means the source is not FO.
-							source.n043F(new Dalronia.Core.DtdBlockingResolver(),this.GetType().Assembly.Evidence,new Dalronia.Core.ProgressTracker());
+							source.ReadHeader(new Dalronia.Core.DtdBlockingResolver(),this.GetType().Assembly.Evidence,new Dalronia.Core.ProgressTracker());
 							// Either the "fo" value or the XSL-FO namespace on the source
 							// identifies an FO document.
-							if ("fo".Equals(source.n0B39) || "http://www.w3.org/1999/XSL/Format".Equals(source.NamespaceURI)) 
+							if ("fo".Equals(source.Prefix) || "http://www.w3.org/1999/XSL/Format".Equals(source.NamespaceURI)) 
 							{
 								return true;
 							}

@@ -132,9 +132,9 @@ namespace Dalronia.Xml.FO.IndexRanges
         {
 			TableLayout table = parent.Parent.Parent as TableLayout;
             // Cell borders are drawn here only for Type 3, and only when some spacing is set.
-            if (table.Element[ElementNames.BorderCollapseAttribute].Type == 3 && offsets.Spacing != BoxSpacing.None)
+            if (table.Element[ElementNames.BorderCollapseAttribute].Type == 3 && offsets.Lengths != BoxSpacing.None)
             {
-                renderer.DrawCellBorder(origin, offsets.BorderArea, offsets.PaddedArea, offsets.Spacing);
+                renderer.DrawCellBorder(origin, offsets.BorderArea, offsets.PaddedArea, offsets.Lengths);
             }
         }
     }

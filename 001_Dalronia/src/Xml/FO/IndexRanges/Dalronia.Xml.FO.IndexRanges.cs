@@ -161,7 +161,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         // Type 3 uses the table's own borders as they are, and no grid is built.
         if (writingMode == 3)
         {
-          this.gridBox = this.table.Placement.Borders;
+          this.gridBox = this.table.Placement.Lengths;
         }
         else
         {

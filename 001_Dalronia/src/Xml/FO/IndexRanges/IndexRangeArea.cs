@@ -204,7 +204,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                         // An end carries no index-key of its own. The key is taken from the
                         // element its ref-id names, and only if that element is an
                         // index-range-begin.
-                        FoElement target = context.State.Factory.Ids[collection.ToString()] as FoElement;
+                        FoElement target = context.State.Factory.FlowObjectRegistry[collection.ToString()] as FoElement;
                         // If ref-id names no element, or one that is not a begin, nothing is
                         // recorded and no warning is raised. The same holds when that begin has no
                         // index-key.
