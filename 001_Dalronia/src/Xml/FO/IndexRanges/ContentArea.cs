@@ -133,7 +133,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 state.Floats.Add(state.Run, this, null);
                 // The weight is the final space plus the minimum of that space combined with the
                 // cross-end border space.
-                state.Floats.Last.BaseWeight = state.Final.Add + FuzzyNumber.Combine(state.Final.Value, this.borders.AfterEdge.Space, state.Final.IsConditional).Minimum;
+                state.Floats.Last.ResolvedLength = state.Final.Add + FuzzyNumber.Combine(state.Final.Value, this.borders.AfterEdge.Space, state.Final.IsConditional).Minimum;
                 if (state.Floats.Stop)
                 {
                     // Returns before any inner layout runs when the float chain asks to stop.

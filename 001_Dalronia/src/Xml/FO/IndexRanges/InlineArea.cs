@@ -267,7 +267,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 				offsets.AfterEdge += maximum - offsets.PaddedArea.CrossExtent;
 
 			// This assumes that formatting left at least one float entry in area.Floats.
-			area.Floats.Last.Cell = this;
+			area.Floats.Last.Destination = this;
 			floatItems = new Dalronia.Xml.FO.Layout.Markers.ItemList();
 
 			// Copies the range from firstEl to the end. If no floats were added, the count is zero

@@ -282,7 +282,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             this.blockOffset = state.Current.Add + state.Current.Combine(this.placement.Spacing.Start, this.placement.Lengths.Start, this.borders.Start.Space, false) + state.Current.Value.ToDouble(-1);
             if (state.Floats.Last != null)
             {
-                state.Floats.Last.EndArea = this;
+                state.Floats.Last.Destination = this;
             }
             else
             {
@@ -375,7 +375,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                 cursor.Skip();
             } while (cursor.IsFinished());
             state.Floats.Add(state.Run, this, null);
-            state.Floats.Last.BaseWeight = this.blockOffset + this.ContentArea.End + state.Final.Add + state.Final.Value.Minimum;
+            state.Floats.Last.ResolvedLength = this.blockOffset + this.ContentArea.End + state.Final.Add + state.Final.Value.Minimum;
             return BreakFlag.Create(true, FormatResultType.Completed);
         }
 

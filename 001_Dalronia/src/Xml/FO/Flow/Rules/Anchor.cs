@@ -194,17 +194,17 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             // a new run owned by this anchor.
             if (state.Breaker == null && element[XslFoSchema.FloatAttribute].Type == 9) {
                 this.isFloat = true;
-                state.Floats.Last.Owner = this;
+                state.Floats.Last.Destination = this;
                 // The previous run ends at this anchor's offset plus the initial space. The new
                 // run below starts at the same offset plus the final space.
-                state.Floats.Last.EndOffset = this.offset + state.Initial.Add;
+                state.Floats.Last.MaximumLength = this.offset + state.Initial.Add;
                 // Inside a line, the body is collected later through the BreakChain overload. Only
                 // a vertical non-line parent collects here.
                 if (!(this.parent is LineArea) && this.parent.IsPositioned) {
                     CollectOutOfFlow(state, null);
                 }
                 state.Floats.Add(state.Run, this, null);
-                state.Floats.Last.StartOffset = this.offset + state.Final.Add;
+                state.Floats.Last.ResolvedLength = this.offset + state.Final.Add;
             } else if (!(this.parent is LineArea) && this.parent.IsPositioned) {
                 CollectOutOfFlow(state, null);
             }

@@ -292,9 +292,9 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			layout.Initial.Add += Offset - layout.Initial.Combine(spacings[startSide], lengths[startSide], startWidth, conditional);
 			layout.Working = new SpaceSpecifier(layout.Working);
 			layout.Working.Add += Offset - layout.Working.Combine(spacings[startSide], lengths[startSide], startWidth, true);
-			layout.Floats.Last.EndOffset = layout.Initial.Add - layout.Initial.Value.Minimum;
-			if (layout.Floats.Last.Area == null)
-				layout.Floats.Last.Area = this;
+			layout.Floats.Last.MaximumLength = layout.Initial.Add - layout.Initial.Value.Minimum;
+			if (layout.Floats.Last.Destination == null)
+				layout.Floats.Last.Destination = this;
 
 			layout.Final = new SpaceSpecifier(layout.Final);
             var endSpace = layout.Final.Combine(spacings[endSide], lengths[endSide], this.borders[endSide].Space, false);
@@ -331,7 +331,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			this.shaper = layout.Breaker;
 			this.CreateInnerArea(layout, cursor);
             layout.Floats.Add(layout.Run, this, null);
-            layout.Floats.Last.StartOffset = inlineLength.Minimum + layout.Final.Add + layout.Final.Value.Minimum;
+            layout.Floats.Last.ResolvedLength = inlineLength.Minimum + layout.Final.Add + layout.Final.Value.Minimum;
             // With float stopping on and more than two chain entries, the container is deferred
             // before the cursor is consumed, so the same cursor can be retried.
             if (layout.Floats.Stop && layout.Floats.Count > 2)

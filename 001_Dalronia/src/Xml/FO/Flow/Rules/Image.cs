@@ -797,18 +797,18 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				context.Floats.Add(context.Run, null, this);
 			}
 			else
-				if (context.Floats.Last.Anchor == null)
+				if (context.Floats.Last.Destination == null)
 			{
-				context.Floats.Last.Anchor = this;
+				context.Floats.Last.Destination = this;
 			}
-			context.Floats.Last.StartPosition = context.Initial.Add - context.Initial.Value.Minimum;
+			context.Floats.Last.MaximumLength = context.Initial.Add - context.Initial.Value.Minimum;
 			FlowBox box = FlowBox.Create(BlockProgressionMode, ConstraintsMinimum.Optimum, 0, 0, ConstraintsMaximum.Optimum);
 			ImageAreaHolder.Arrange(box, this);
 
 			SpaceSpecifier EndP = new SpaceSpecifier(context.Final);
 			EndP.Add += ImageOffset + ImageAreaHolder.OuterArea.End + EndP.Combine(ImageAreaHolder.Spacing.End, ImageAreaHolder.Lengths.End, endBorderWidth, false);
 			context.Floats.Add(context.Run, this, null);
-			context.Floats.Last.EndPosition = EndP.Add + EndP.Value.Minimum;
+			context.Floats.Last.ResolvedLength = EndP.Add + EndP.Value.Minimum;
 
 			// With more than two entries in a stopped float list the image does not fit and
 			// reports overflow.
