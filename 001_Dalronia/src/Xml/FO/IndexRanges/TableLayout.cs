@@ -549,7 +549,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							InlineArea tn = cell.parentCell;
 							if (cell.HasContentFlag)
 							{
-								fx.Add(tn, cell.IsTrailing);
+								fx.AddCell(tn, cell.IsTrailing);
 							}
 						}
 						else
@@ -825,7 +825,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						var tn = cell.parentCell;
 						if(cell.HasContentFlag)
 						{
-							trgrp1.Add(tn, cell.IsTrailing);
+							trgrp1.AddCell(tn, cell.IsTrailing);
 						}
 					}
 					else

@@ -221,7 +221,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					int columnCount = System.Math.Max( 1, (int)element[ XslFoSchema.ColumnCountAttribute ].ToLength( tracker, Double.NaN ).ToNumber( tracker ) );
 					
 					//Column gap
-					double columnGap=element[ XslFoSchema.ColumnGapAttribute ].ToLength( tracker, innerState.Leading.MainExtent ).ToLength();
+					double columnGap=element[ XslFoSchema.ColumnGapAttribute ].ToLength( tracker, innerState.Leading.MainExtent ).GetPoints();
 					if(Double.IsNaN(columnGap))
 					{
 						tracker.Diagnostics.Warnings.Add(new Warning("Invalid attribute value.","FO",ErrorLocation.Create(element,XslFoSchema.ColumnGapAttribute,element)));

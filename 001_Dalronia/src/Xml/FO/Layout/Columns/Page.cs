@@ -877,7 +877,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			parent = owner;
 			properties = new BlockProperties (this, renderer);
 			extent = regionExtent;
-			writingMode = parent.ClipRange;
+			writingMode = parent.BlockProgression;
 			element = regionElement;
 			borders = new BoxEdges (writingMode, regionElement);
 			placement = Placement.Create (this, (FoElement) null);
