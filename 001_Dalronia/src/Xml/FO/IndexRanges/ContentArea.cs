@@ -161,8 +161,8 @@ namespace Dalronia.Xml.FO.IndexRanges
                 this.rotatedArea.Format(inner, cursor);
                 // Both paint passes run here, start and then end, because this isolated layout
                 // never returns to the outer paint sequence.
-                this.rotatedArea.OnPaintPass(new SpaceSpecifier(), true);
-                this.rotatedArea.OnPaintPass(new SpaceSpecifier(), false);
+                this.rotatedArea.ApplySpace(new SpaceSpecifier(), true);
+                this.rotatedArea.ApplySpace(new SpaceSpecifier(), false);
                 // The outer Leading is replaced with the box from before the update below, not the
                 // final size.
                 state.Leading = this.offsets.FinalArea.Clone();

@@ -1887,7 +1887,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			double cellEdge;
 			foreach(InlineArea cell in row.Items)
 			{
-				cell.OnPaintPass(space, first);
+				cell.ApplySpace(space, first);
 				if(first)
 				{
 					cellEdge = cell.Offset - cell.InnerArea.CrossStart - cell.Edges.BeforeEdge.Space.Minimum - fullSpacing;

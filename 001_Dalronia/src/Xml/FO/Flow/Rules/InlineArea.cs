@@ -159,7 +159,7 @@ public void Justify(Dalronia.Xml.FO.Borders.ScaledLength baseline, ref double ab
 if (children != null)
 {
 foreach (FormattingObject child in children)
-child.Adjust(alignment.Baseline, ref above, ref below, level, mode, shift);
+child.Justify(alignment.Baseline, ref above, ref below, level, mode, shift);
 }
 LayoutHelper.UpdateVerticalExtents(this, shift, alignment, level, mode, ref above, ref below);
 }
@@ -217,7 +217,7 @@ for (int i = 0; i < children.Count; i++)
 {
 FormattingObject child = children[i] as FormattingObject;
 if (child != null && child.Behavior.IsActive)
-child.PaintBackground(decorations, position, step, raise);
+child.ApplyDecorations(decorations, position, step, raise);
 }
 decorations.EndElement(element);
 }
