@@ -705,7 +705,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					lineItem.ResolvedLength = offset + boxLayout.FinalArea.CrossEnd + FuzzyNumber.Combine(state.Final.Value, spacing.AfterEdge.Space, state.Final.IsConditional).Minimum + state.Final.Add;
 
 					foreach(FormattingObject child in segments) {
-						child.CommitFloats(state.Floats);
+						child.AddBreaks(state.Floats);
 					}
 
 					if(blockIterator.Stop(state)) {
@@ -934,7 +934,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
 				if(child.Behavior.IsBlock) {
-					child.AlignBaseline(alignment.Baseline, before, after);
+					child.SetIndents(alignment.Baseline, before, after);
 				}
 			}
 
@@ -947,7 +947,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			foreach(FormattingObject child in LayoutHelper.FilterNodes(segments)) {
 				if(child.Behavior.IsBlock) {
-					child.UpdateExtents(alignment.Baseline, ref before, ref after, strategy, adjustment, 0);
+					child.Justify(alignment.Baseline, ref before, ref after, strategy, adjustment, 0);
 				}
 			}
 

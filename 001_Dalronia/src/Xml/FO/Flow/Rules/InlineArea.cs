@@ -115,7 +115,7 @@ double lineAbove = altitude;
 double lineBelow = -depth;
 double lineAltAbove = Double.NegativeInfinity, lineAltBelow = Double.NegativeInfinity;
 foreach (FormattingObject child in children)
-if (child.Behavior.IsActive)
+if (child.Behavior.IsBlock)
 child.Align(alignment, ref lineAbove, ref lineBelow, ref lineAltAbove, ref lineAltBelow,
 ref extra, minLineHeight, 0.0, mode);
 // Children that sit on an alternate dominant baseline report into lineAltAbove/lineAltBelow rather
@@ -126,8 +126,8 @@ lineBelow = Math.Max(lineBelow, Math.Max(lineAltAbove, lineAltBelow) - lineAbove
 else if (!Double.IsNegativeInfinity(altBelow))
 lineAbove = Math.Max(lineAbove, lineAltBelow - lineBelow);
 foreach (FormattingObject child in children)
-if (child.Behavior.IsActive)
-child.PositionChildren(alignment.Baseline, lineAbove, lineBelow);
+if (child.Behavior.IsBlock)
+child.SetIndents(alignment.Baseline, lineAbove, lineBelow);
 offsets.BeforeEdge = lineAbove;
 offsets.AfterEdge = lineBelow;
 offsets.ArrangeReversed(offsets.OuterArea, this);
@@ -216,7 +216,7 @@ if (children != null)
 for (int i = 0; i < children.Count; i++)
 {
 FormattingObject child = children[i] as FormattingObject;
-if (child != null && child.Behavior.IsActive)
+if (child != null && child.Behavior.IsBlock)
 child.ApplyDecorations(decorations, position, step, raise);
 }
 decorations.EndElement(element);
