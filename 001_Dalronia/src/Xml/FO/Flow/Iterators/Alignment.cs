@@ -137,7 +137,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
             Alignment result = new Alignment();
             try
             {
-                result.baseline = new ScaledLength(new TextDirection(0, context.BlockProgression), context.Font.Metrics, context.Font.Metrics.GetBaseline(BaselineMode.Latin, context.BlockProgression.IsVertical), context.FontSize);
+                result.baseline = new ScaledLength(new TextDirection(0, context.BlockProgression), context.Font.Metrics, context.Font.Metrics.GetBox(BaselineMode.Latin, context.BlockProgression.IsVertical), context.FontSize);
                 result.fontSize = 0;
                 result.shift = 0;
             }
@@ -182,7 +182,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                             BaselineMode parsedScript = ScriptTags.ParseScript(scriptAttribute.Value);
                             if (parsedScript != BaselineMode.Unknown)
                             {
-                                dominant = area.Font.Metrics.GetBaseline(parsedScript, area.BlockProgression.IsVertical);
+                                dominant = area.Font.Metrics.GetBox(parsedScript, area.BlockProgression.IsVertical);
                             }
                         }
                     }
@@ -276,7 +276,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                 case 1:
                     if (script != BaselineMode.Unknown && area.Font != null)
                     {
-                        result.dominantBaseline = area.Font.Metrics.GetBaseline(script, area.BlockProgression.IsVertical);
+                        result.dominantBaseline = area.Font.Metrics.GetBox(script, area.BlockProgression.IsVertical);
                         result.shift = parent.baseline[result.dominantBaseline];
                     }
                     else
@@ -421,7 +421,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                         case MetricKey.Descender:
                             if (useEdges)
                             {
-                                alignment.shift += area.Edges.AfterEdge;
+                                alignment.shift += area.Edges.AfterEdge.Length;
                             }
                             else
                             {
