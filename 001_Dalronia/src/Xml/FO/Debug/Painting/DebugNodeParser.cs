@@ -512,8 +512,8 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 						lst = new System.Collections.ArrayList();
 						ln0 = new DebugEntry();
 						ln0.Box = area.ClipRange;
-						ln0.Offset = 0;
-						ln0.Baselines = new ScaledLength(new TextDirection(0, area.BlockProgression), area.Font.Face, area.Font.Face.GetBaselines(BaselineMode.Alphabetic, area.BlockProgression.Orientation), area.FontSize);
+						ln0.Y = 0;
+						ln0.Length = new ScaledLength(new TextDirection(0, area.BlockProgression), area.Font.Face, area.Font.Face.GetBaselines(BaselineMode.Alphabetic, area.BlockProgression.Orientation), area.FontSize);
 						lst.Add(ln0);
 					}
 				}
@@ -522,27 +522,27 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					FlowBox pb;
 					foreach (DebugEntry ln in lst) {
 						if ("dominant" == this.baselines) {
-							coord = ln.Baselines[ln.Baselines.Direction];
+							coord = ln.Length[ln.Length.Direction];
 							pb = ln.Box.Clone();
 							// Setting CrossStart and CrossEnd to opposite values collapses the box
 							// onto the baseline, so the diagonal from its top-left to its
 							// bottom-right is a line at that height. With coord 3 and offset 2,
 							// CrossStart is 5 and CrossEnd is -5.
-							pb.CrossStart = coord + ln.Offset;
-							pb.CrossEnd = -coord - ln.Offset;
+							pb.CrossStart = coord + ln.Y;
+							pb.CrossEnd = -coord - ln.Y;
 							paintBox.CurrentDocument.MoveTo(v.X - pb.Left, v.Y + pb.Top);
 							paintBox.CurrentDocument.LineTo(v.X + pb.Right, v.Y - pb.Bottom);
 						} else if ("non-dominant" == this.baselines) {
-							var dom = (int)ln.Baselines.Direction;
+							var dom = (int)ln.Length.Direction;
 							// Baseline keys are taken as the indices 0 to 9. Baselines that the
 							// font does not define read as NaN and are skipped.
 							for (int i = 0; i < 10; i++) {
 								if (i != dom) {
-									coord = ln.Baselines[(MetricKey)i];
+									coord = ln.Length[(MetricKey)i];
 									if (!double.IsNaN(coord)) {
 										pb = ln.Box.Clone();
-										pb.CrossStart = coord + ln.Offset;
-										pb.CrossEnd = -coord - ln.Offset;
+										pb.CrossStart = coord + ln.Y;
+										pb.CrossEnd = -coord - ln.Y;
 										paintBox.CurrentDocument.MoveTo(v.X - pb.Left, v.Y + pb.Top);
 										paintBox.CurrentDocument.LineTo(v.X + pb.Right, v.Y - pb.Bottom);
 									}
@@ -550,11 +550,11 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 							}
 						} else {
 							for (int i = 0; i < 10; i++) {
-								coord = ln.Baselines[(MetricKey)i];
+								coord = ln.Length[(MetricKey)i];
 								if (!double.IsNaN(coord)) {
 									pb = ln.Box.Clone();
-									pb.CrossStart = coord + ln.Offset;
-									pb.CrossEnd = -coord - ln.Offset;
+									pb.CrossStart = coord + ln.Y;
+									pb.CrossEnd = -coord - ln.Y;
 									paintBox.CurrentDocument.MoveTo(v.X - pb.Left, v.Y + pb.Top);
 									paintBox.CurrentDocument.LineTo(v.X + pb.Right, v.Y - pb.Bottom);
 								}

@@ -1,3 +1,4 @@
+using DebugBox = Dalronia.Xml.FO.Debug.Painting.DebugEntry;
 using KeywordAttribute = Dalronia.Xml.IStringAttribute;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
@@ -123,9 +124,9 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		{
 			var list = new ArrayList();
 			var box = default(DebugBox);
-			box.Bounds = offsets.OuterArea;
-			box.Offset = 0;
-			box.Baseline = this._positionSpaces.Baseline;
+			box.Box = offsets.OuterArea;
+			box.Y = 0;
+			box.Length = this._positionSpaces.Baseline;
 			list.Add(box);
 			return list;
 		}

@@ -1,3 +1,4 @@
+using DebugArea = Dalronia.Xml.FO.Debug.Painting.DebugEntry;
 using PropertyAttribute = Dalronia.Xml.FO.IAttributeValue;
 using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
@@ -896,7 +897,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				painter.Output.CurrentDocument.SaveState().AddRectangle(ImageAreaHolder.OuterArea.GetBoundsAt(origin)).Clip(Dalronia.Drawing.Document.PageFlags.Bordered);
 			}
 			painter.Output.CurrentDocument.SetFillColor(new RgbColor(0, 0, 0));
-			ImageSource[0].Paint(painter.Output.CurrentDocument.Parent, ContentArea.GetBoundsAt(origin), painter.Output.Canvas, ImageLayoutState.Diagnostics);
+			ImageSource[0].Paint(painter.Output.CurrentDocument.Parent, ContentArea.GetBoundsAt(origin), painter.Output.CurrentDocument, ImageLayoutState.Diagnostics);
 			if (ImageLayoutState.Overlap != 1)
 			{
 				painter.Output.CurrentDocument.RestoreState();
@@ -1010,7 +1011,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			item = default(DebugArea);
 			item.Box = ImageAreaHolder.OuterArea;
 			item.Y = 0;
-			item.Baseline = currentAlignment.Baseline;
+			item.Length = currentAlignment.Baseline;
 			arrayList.Add(item);
 			return arrayList;
 		}

@@ -173,13 +173,13 @@ child.AddBreaks(chain);
 public System.Collections.ArrayList GetLines(bool scaled)
 {
 System.Collections.ArrayList list = new System.Collections.ArrayList();
-Dalronia.Xml.FO.Debug.Painting.DebugBox box = new Dalronia.Xml.FO.Debug.Painting.DebugBox();
-box.Area = offsets.OuterArea;
-box.Offset = 0.0;
+Dalronia.Xml.FO.Debug.Painting.DebugEntry box = new Dalronia.Xml.FO.Debug.Painting.DebugEntry();
+box.Box = offsets.OuterArea;
+box.Y = 0.0;
 if (scaled)
-box.Baseline = new Dalronia.Xml.FO.Borders.ScaledLength(new Dalronia.Xml.FO.Borders.TextDirection(0,
+box.Length = new Dalronia.Xml.FO.Borders.ScaledLength(new Dalronia.Xml.FO.Borders.TextDirection(0,
 writingMode), Font.Metrics, alignment.Baseline.Direction, FontSize);
-else box.Baseline = alignment.Baseline;
+else box.Length = alignment.Baseline;
 list.Add(box);
 return list;
 }

@@ -1,3 +1,4 @@
+using GlyphInfo = Dalronia.Xml.FO.Debug.Painting.DebugEntry;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 namespace Dalronia.Xml.FO.Flow.Rules
 {
@@ -590,20 +591,20 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 					GlyphBox metrics = item.Font.Metrics[item.GlyphIndex];
 
-					info.Bounds = FlowBox.Create(metrics.Left * item.FontSize, metrics.Right * item.FontSize, metrics.Bottom * item.FontSize, metrics.Top * item.FontSize, direction).Clone(direction, 90 * item.BidiLevel);
+					info.Box = FlowBox.Create(metrics.Left * item.FontSize, metrics.Right * item.FontSize, metrics.Bottom * item.FontSize, metrics.Top * item.FontSize, direction).Clone(direction, 90 * item.BidiLevel);
 
 					// The debug box is shifted to the glyph's pen position. Start and End move in
 					// opposite directions because they measure from opposite sides.
-					double shift = -paddings.OuterArea.Start - info.Bounds.End + bounds.MeasureFrom(lword, pos);
+					double shift = -paddings.OuterArea.Start - info.Box.End + bounds.MeasureFrom(lword, pos);
 
-					info.Bounds.Start -= shift;
-					info.Bounds.End += shift;
+					info.Box.Start -= shift;
+					info.Box.End += shift;
 
 					MetricKey stype = item.GetOrigin(styleType, direction);
 
-					info.Metrics = new ScaledLength(new TextDirection(90 * item.BidiLevel, direction), item.Font.Metrics, stype, item.FontSize);
+					info.Length = new ScaledLength(new TextDirection(90 * item.BidiLevel, direction), item.Font.Metrics, stype, item.FontSize);
 
-					info.Baseline = rectangleInfo[stype] - item.MeasureAdvance(baseKey, styleType, direction) + info.Metrics.Length;
+					info.Y = rectangleInfo[stype] - item.MeasureAdvance(baseKey, styleType, direction) + info.Length.Length;
 
 					debugInfo.Add(info);
 				}
@@ -614,9 +615,9 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			{
 				GlyphInfo info = new GlyphInfo();
 
-				info.Bounds = this.paddings.OuterArea;
-				info.Baseline = 0.0;
-				info.Metrics = rectangleInfo;
+				info.Box = this.paddings.OuterArea;
+				info.Y = 0.0;
+				info.Length = rectangleInfo;
 
 				debugInfo.Add(info);
 			}
