@@ -66,19 +66,19 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 												switch(count)
 												{
 													case "0..1": 
-														defin[XslFoSchema.ElementTable[rdr.Name]] = Filter.n253D;
+														defin[XslFoSchema.ElementTable[rdr.Name]] = Filter.Inline;
 														break;
 
 													case "0+":
-														defin[XslFoSchema.ElementTable[rdr.Name]] = Filter.n253E;
+														defin[XslFoSchema.ElementTable[rdr.Name]] = Filter.Block;
 														break;
 
 													case "1+":
-														defin[XslFoSchema.ElementTable[rdr.Name]] = Filter.n253F;
+														defin[XslFoSchema.ElementTable[rdr.Name]] = Filter.All;
 														break;
 
 													case "1":
-														defin[XslFoSchema.ElementTable[rdr.Name]] = Filter.n253C;
+														defin[XslFoSchema.ElementTable[rdr.Name]] = Filter.Text;
 														break;
 												}
 
@@ -117,19 +117,19 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 													switch(count)
 													{
 														case "0..1": 
-															filters[elem.Id,XslFoSchema.ElementTable[rdr.Name].Id] = Filter.n253D;
+															filters[elem.Id,XslFoSchema.ElementTable[rdr.Name].Id] = Filter.Inline;
 															break;
 
 														case "0+":
-															filters[elem.Id,XslFoSchema.ElementTable[rdr.Name].Id] = Filter.n253E;
+															filters[elem.Id,XslFoSchema.ElementTable[rdr.Name].Id] = Filter.Block;
 															break;
 
 														case "1+":
-															filters[elem.Id,XslFoSchema.ElementTable[rdr.Name].Id] = Filter.n253F;
+															filters[elem.Id,XslFoSchema.ElementTable[rdr.Name].Id] = Filter.All;
 															break;
 
 														case "1":
-															filters[elem.Id,XslFoSchema.ElementTable[rdr.Name].Id] = Filter.n253C;
+															filters[elem.Id,XslFoSchema.ElementTable[rdr.Name].Id] = Filter.Text;
 															break;
 													}
 											}
@@ -160,12 +160,12 @@ namespace Dalronia.Xml.FO.Formatting.Elements
 
 		/// <summary>
 		/// Returns the count rule for a child under a parent. Out-of-range indexes and a failed
-		/// load both fall back to Filter.n253E, the rule read from "0+".
+		/// load both fall back to Filter.Block, the rule read from "0+".
 		/// </summary>
 		public static Filter Get(ElementName parent, ElementName child)
 		{
             if (parent.Id >= elementCount || child.Id >= elementCount || filters == null)
-				return Filter.n253E;
+				return Filter.Block;
 			return filters[parent.Id,child.Id];
 		}
 
