@@ -841,7 +841,7 @@ internal class TableColumnBox : FlowContainer {
         offsets = AreaLayout.Create((Area)this, foElement);
 
         offsets.Lengths.Initialize( tracker.Configuration, tracker);
-        offsets.Spacing.Initialize( tracker);
+        offsets.Spacing.Resolve( tracker);
     }
 
     //------------------------------------------------------------

@@ -388,10 +388,10 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				{
 					// Only the first page drawn onto a given target records its visit and name
 					// there; later pages on the same target add only to their own visit list.
-					if (page.n0661 == null)
+					if (page.Label == null)
 					{
-						page.n0EAC.Add (visit);
-						page.n0661 = name;
+						page.Entries.Add (visit);
+						page.Label = name;
 					}
 				}
 
@@ -426,10 +426,10 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				PageBase page = renderer.Output.CurrentDocument.Parent as PageBase;
 				if (page != null)
 				{
-					if (page.n0661 == null)
+					if (page.Label == null)
 					{
-						page.n0EAC.Add (visit);
-						page.n0661 = name;
+						page.Entries.Add (visit);
+						page.Label = name;
 					}
 				}
 
