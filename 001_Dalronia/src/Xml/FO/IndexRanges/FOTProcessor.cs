@@ -676,7 +676,7 @@ internal class TableBox : ISplittable, Area {
 
             // The box moves along the writing mode's end vector by its block offset, measured from
             // the parent's cross start.
-            position += (blockOffset - parent.Extent.CrossStart) * writingMode.EndVector;
+            position += (blockOffset - parent.FlowRange.CrossStart) * writingMode.EndVector;
         }
 
         renderer.Render( this, position);
@@ -793,7 +793,7 @@ internal class TableBox : ISplittable, Area {
 
         // The box is cloned first, so the caller's box is left unchanged. The parent must not be
         // null here, unlike in Process.
-        double delta = (blockOffset - parent.Extent.CrossStart);
+        double delta = (blockOffset - parent.FlowRange.CrossStart);
 
         box = box.Clone();    
 
@@ -807,7 +807,7 @@ internal class TableBox : ISplittable, Area {
 
     Dalronia.Xml.FO.Borders.FlowBox Area.ToInner( Dalronia.Xml.FO.Borders.FlowBox box) {
 
-        double delta = (blockOffset - parent.Extent.CrossStart);
+        double delta = (blockOffset - parent.FlowRange.CrossStart);
 
         box = box.Clone();
 
@@ -881,7 +881,7 @@ internal class TableColumnBox : FlowContainer {
 
             if( parent != null) { 
 
-                position += (blockOffset - parent.Extent.CrossStart) * writingMode.EndVector;
+                position += (blockOffset - parent.FlowRange.CrossStart) * writingMode.EndVector;
             }
 
             // The caption offset is added to Y alone, so it is set only for captions on side 4 and

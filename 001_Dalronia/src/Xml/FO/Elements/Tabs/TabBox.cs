@@ -163,7 +163,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                                         {
                                             break;
                                         }
-                                        double end = 0 - box.Start + container.Extent.Start;
+                                        double end = 0 - box.Start + container.FlowRange.Start;
                                         switch (this.tab.Alignment)
                                         {
                                             case TabAlignment.Right:
@@ -291,7 +291,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             FlowBox box = FlowBox.Create(this.parent.BlockProgression);
             // Begins in the parent's coordinates; Accumulate in the loop converts it upward, one
             // container at a time.
-            box.Start = 0 - (box.End = 0 - (this.parent.Extent.Start - this.blockOffset));
+            box.Start = 0 - (box.End = 0 - (this.parent.FlowRange.Start - this.blockOffset));
             AlignmentContext container = this.parent;
             while (container != null && !(container is Dalronia.Xml.FO.Layout.Columns.Page) && !(container is InlineArea))
             {
@@ -317,7 +317,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             double shift = 0;
             if (container != null)
             {
-                this.tabStart = 0 - box.Start + container.Extent.Start;
+                this.tabStart = 0 - box.Start + container.FlowRange.Start;
                 if (this.line != null)
                 {
                     this.lineExtent = this.line.FlowRange.MainExtent;
@@ -357,7 +357,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                             {
                                 // A left stop is reached right away by padding the box out to the
                                 // stop's offset.
-                                this.placement.ArrangeReversed(FlowBox.Create(this.writingMode, 0, 0, 0, stop.Offset + box.Start - container.Extent.Start), this);
+                                this.placement.ArrangeReversed(FlowBox.Create(this.writingMode, 0, 0, 0, stop.Offset + box.Start - container.FlowRange.Start), this);
                             }
                             break;
                         }
@@ -396,7 +396,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
 
         public void Process(AreaRenderer renderer, Point2D origin)
         {
-            Point2D position = origin + (this.blockOffset - this.parent.Extent.Start) * this.parent.BlockProgression.StartVector;
+            Point2D position = origin + (this.blockOffset - this.parent.FlowRange.Start) * this.parent.BlockProgression.StartVector;
             renderer.Render(this, position);
         }
 
