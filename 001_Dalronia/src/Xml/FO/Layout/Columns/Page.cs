@@ -1131,7 +1131,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				state.Current = new SpaceSpecifier ();
 
 				// Elements with this name get balanced columns; all others get plain columns.
-				if (element.Name == ElementNames.n2248)
+				if (element.Name == ElementNames.RegionBodyElement)
 				{
 					layout = new BalancedColumnArea (this, properties.Context, element);
 				}
