@@ -41,7 +41,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			// as it was before the base begin.
 			LayoutState copy = state.Clone();
 			Borders.ExpandableSpan outer = new Borders.ExpandableSpan( state.Trailing, state.Trailing );
-			Borders.ExpandableSpan inner = new Borders.ExpandableSpan( outer, outer, Edges.Dimension.None, Edges.Dimension.None );
+			Borders.ExpandableSpan inner = new Borders.ExpandableSpan( outer, outer, Borders.Dimension.None, Borders.Dimension.None );
 			inner.Start = state.Leading.Start;
 			inner.End = state.Leading.End;
 			copy.Trailing = outer;
@@ -56,8 +56,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			inner = new Borders.ExpandableSpan( inner, outer, borders.Start, borders.End );
 			// Border and padding are removed from the inner span before offsets are measured from
 			// it.
-			inner.Start -= offsets.BorderArea.Start.Width+offsets.PaddedArea.Start.Length;
-			inner.End -= offsets.BorderArea.End.Width+offsets.PaddedArea.End.Length;
+			inner.Start -= offsets.Spacing.Start.Width+offsets.Lengths.Start.Length;
+			inner.End -= offsets.Spacing.End.Width+offsets.Lengths.End.Length;
 			// The content is widened to at least the distance between starts so label and body
 			// fit.
 			if ( inner.MainExtent < distanceBetweenStarts ) {
