@@ -280,7 +280,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		}
 		public override void OnPaintPass(SpaceSpecifier propMgr, bool is_set_call, bool bpd) 
 		{
-			if (!tracker.BlockProgressionDimension.IsSpecified)
+			if (tracker.BlockProgressionDimension.IsUndefined)
 				if ((is_set_call && CanBreak) ||
 				    (!is_set_call && CanStretch))
 					return;
