@@ -176,7 +176,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		public override void Process(AreaRenderer renderer, Point2D origin)
         {
             LayoutHelper.ApplyPositionOffset(ref origin, element, this);
-            var layerLevel = tracker.LayerLevel;
+            var layerLevel = tracker.ZIndex;
             if (!Double.IsNaN(layerLevel))
             {
                 var doc = renderer.Output.CurrentDocument.Parent.Document;
@@ -195,7 +195,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 renderer.Output.CurrentDocument.Parent[outline].Begin();
                 #region Layers
                 OptionalContentGroup group = null;
-                var layer = Properties.Owner.FindLayer(layerLevel);
+                var layer = Properties.Context.GetLayer(layerLevel);
                 if (layer != null)
                 {
                     string layerName = (layer[ElementNames.LevelNameAttribute] as KeywordAttribute).Value;
@@ -242,7 +242,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 		void CreateInnerArea(LayoutState layout, ContentCursor cursor)
 		{
-			innerArea = new RotatedArea(this, this.element, tracker.Owner);
+			innerArea = new RotatedArea(this, this.element, tracker.Context);
 			innerArea.Configure(false, false);
             inlineLength = innerArea.InlineLength;
             blockLength = innerArea.BlockLength;
