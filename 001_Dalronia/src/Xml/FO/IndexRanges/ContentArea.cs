@@ -91,7 +91,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             this.offsets.Arrange(span.Clone(), this);
             // Leaves the end open so ResolveSizes is not limited by the span measured so far.
             this.offsets.End = double.PositiveInfinity;
-            this.rotatedArea.ResolveSizes(true, this.startAnchored);
+            this.rotatedArea.ResolveDimensions(true, this.startAnchored);
             // The span grows in steps toward minimum, then peak, then maximum. A minimal pass
             // stops at the minimum. For example, with extent 50, minimum 60 and peak 80, a minimal
             // pass ends at 60 and a full pass ends at 80.
@@ -124,7 +124,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             // The cross end is set before ResolveSizes so that sizes are resolved against the
             // space left after the block offset, padding and border.
             this.offsets.FinalArea.CrossEnd = state.Leading.CrossEnd - this.blockOffset - this.offsets.Spacing.BlockAfter.Width - this.offsets.Lengths.After.Length;
-            this.rotatedArea.ResolveSizes(this.endAnchored, this.startAnchored);
+            this.rotatedArea.ResolveDimensions(this.endAnchored, this.startAnchored);
             // The area is laid out as an isolated float unless it is reversed with no fixed cross
             // size and is not end-anchored. That last case flows inline in the branch after this
             // block.

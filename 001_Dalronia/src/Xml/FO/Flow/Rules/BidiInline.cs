@@ -243,9 +243,9 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		void CreateInnerArea(LayoutState layout, ContentCursor cursor)
 		{
 			innerArea = new RotatedArea(this, this.element, tracker.Context);
-			innerArea.Configure(false, false);
-            inlineLength = innerArea.InlineLength;
-            blockLength = innerArea.BlockLength;
+			innerArea.ResolveDimensions(false, false);
+            inlineLength = innerArea.inlineDimension;
+            blockLength = innerArea.blockDimension;
 		}
 
 		protected override BreakFlag Begin2(LayoutState layout)
