@@ -186,8 +186,8 @@ namespace Dalronia.Xml.FO.IndexRanges
                 }
                 // Indents collapse so the cross start is 0 and the cross end equals the former
                 // cross extent.
-                this.offsets.Indents.CrossEnd = this.offsets.Indents.CrossExtent;
-                this.offsets.Indents.CrossStart = 0;
+                this.offsets.ResolvedOuterArea.CrossEnd = this.offsets.ResolvedOuterArea.CrossExtent;
+                this.offsets.ResolvedOuterArea.CrossStart = 0;
                 this.offsets.Arrange(this.offsets.FinalArea, this);
                 // Retained only when the cursor is empty, meaning all content fit.
                 this.isRetained = !cursor.IsFinished();
@@ -221,7 +221,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             // through the base class.
             if (this.isReversed && double.IsNaN(this.rotatedArea.blockDimension.Value))
             {
-                base.Resolve(space, ref run, applyKeeps, ref value, isStart, state);
+                base.Layout(space, ref run, applyKeeps, ref value, isStart, state);
                 return ;
             }
             space = new SpaceSpecifier(space);
@@ -230,7 +230,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // At the start, space before and after on the start side is combined and
                 // subtracted. At the end, the end side is combined and added.
-                space.Add += this.Offset - this.offsets.Indents[this.startSide] - space.Combine(this.offsets.SpacesBefore[this.startSide], this.offsets.SpacesAfter[this.startSide], this.startLength, createdByChild);
+                space.Add += this.Offset - this.offsets.ResolvedOuterArea[this.startSide] - space.Combine(this.offsets.ResolvedSpacing[this.startSide], this.offsets.ResolvedLengths[this.startSide], this.startLength, createdByChild);
                 value = space.Add - space.Value.Minimum;
                 if (applyKeeps)
                 {
@@ -238,7 +238,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     // an empty box to the next item.
                     if (this.CanBreak)
                     {
-                        this.tracker.ReleaseKeep(ref run);
+                        this.tracker.ApplyKeepWithPrevious(ref run);
                     }
                     else
                     {
@@ -248,7 +248,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             }
             else
             {
-                space.Add += this.Offset - this.offsets.Indents[this.startSide] + space.Combine(this.offsets.SpacesBefore[this.endSide], this.offsets.SpacesAfter[this.endSide], this.endLength, createdByChild);
+                space.Add += this.Offset - this.offsets.ResolvedOuterArea[this.startSide] + space.Combine(this.offsets.ResolvedSpacing[this.endSide], this.offsets.ResolvedLengths[this.endSide], this.endLength, createdByChild);
                 value = space.Add + this.offsets.FinalArea.GetExtent(this.startSide) + space.Value.Minimum;
                 if (applyKeeps)
                 {
@@ -260,7 +260,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     }
                     else
                     {
-                        this.tracker.ReleaseKeep(ref run);
+                        this.tracker.ApplyKeepWithPrevious(ref run);
                     }
                 }
             }

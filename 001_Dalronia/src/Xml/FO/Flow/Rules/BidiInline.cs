@@ -400,9 +400,9 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 if (isH)
                 {
                     if (CanBreak)
-                        tracker.AlignForHbpTrap(ref size);
+                        tracker.ApplyKeepWithPrevious(ref size);
                     else
-                        tracker.AlignBefore(ref size);
+                        tracker.ApplyKeepTogether(ref size);
                 }
             }
             else
@@ -413,9 +413,9 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 if (isH)
                 {
                     if (CanStretch)
-                        tracker.AlignAfter(ref size);
+                        tracker.ApplyKeepWithNext(ref size);
                     else
-                        tracker.AlignForHbpTrap(ref size);
+                        tracker.ApplyKeepWithPrevious(ref size);
                 }
             }
         }

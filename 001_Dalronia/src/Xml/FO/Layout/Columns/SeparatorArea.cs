@@ -90,12 +90,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				// Footnote separators move forward along the content direction by the end-indent
 				// difference, and before-float separators move back by the start-indent
 				// difference.
-				offset = offset + (formattingContext.ContentDirection * (offsets.Indents.End - parent.ContentIndents.End));
+				offset = offset + (formattingContext.ContentDirection * (offsets.ResolvedOuterArea.End - parent.ContentIndents.End));
 			}
 			
 			if (parent is BeforeFloatArea)
 			{
-				offset = offset - (formattingContext.ContentDirection * (offsets.Indents.Start - parent.ContentIndents.Start));
+				offset = offset - (formattingContext.ContentDirection * (offsets.ResolvedOuterArea.Start - parent.ContentIndents.Start));
 			}
 
 			base.Process (renderer, offset);
