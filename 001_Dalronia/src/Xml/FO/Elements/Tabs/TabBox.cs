@@ -91,7 +91,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
 
         public void Layout(SpaceSpecifier space, ref FloatBounds bounds, bool applyKeeps, ref double value, bool before, LayoutState state)
         {
-            Orientation rotated = Orientation.Rotate(this.writingMode, Index);
+            Orientation rotated = Orientation.Rotate(this.writingMode, ChildCount);
             space = new SpaceSpecifier(space);
             bool discard = ((rotated == this.parent.BlockProgression) ^ before) ? !CanStretch : !CanBreak;
             if (before)
@@ -150,7 +150,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                                     {
                                         contentEnd = child.ContentStart + child.Margin.End + FuzzyNumber.Combine(pending, child.Edges.End.Space, true).Minimum;
                                         AlignmentContext container = this.line;
-                                        FlowBox box = FlowBox.Create(this.line.Context, 0, 0, 0, 0);
+                                        FlowBox box = FlowBox.Create(this.line.BlockProgression, 0, 0, 0, 0);
                                         box.Start = 0 - (box.End = 0 - (this.line.FlowRange.Start - contentEnd));
                                         // Walks up to the page or enclosing inline area so that
                                         // end is measured on the same axis as the stop offsets.
