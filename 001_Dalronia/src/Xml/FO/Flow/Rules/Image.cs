@@ -894,7 +894,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			// EndGroup must stay paired under the same condition.
 			if (ImageLayoutState.Overlap != 1)
 			{
-				painter.Output.CurrentDocument.SaveState().AddRectangle(ImageAreaHolder.OuterArea.GetBoundsAt(origin)).Clip(Dalronia.Drawing.Document.PageFlags.Bordered);
+				painter.Output.CurrentDocument.SaveState().AddRectangle(ImageAreaHolder.OuterArea.GetBoundsAt(origin)).PaintPath(Dalronia.Drawing.Document.PageFlags.Bordered);
 			}
 			painter.Output.CurrentDocument.SetFillColor(new RgbColor(0, 0, 0));
 			ImageSource[0].Paint(painter.Output.CurrentDocument.Parent, ContentArea.GetBoundsAt(origin), painter.Output.CurrentDocument, ImageLayoutState.Diagnostics);
