@@ -65,8 +65,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
         }
 
         protected override void ComputeHalfSpacing() {
-            halfSpacing = (TableBox.FullSpacing / 2d);
-            fullSpacing = (TableBox.HalfSpacing / 2d);
+            halfSpacing = (TableBox.BorderSeparationBlock / 2d);
+            fullSpacing = (TableBox.BorderSeparationInline / 2d);
         }
 
         #endregion
@@ -1387,8 +1387,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
             public override void Init(
                 Area area, 
                 byte flags) {
-                ownerCell = new AdjustableArea(area, Element, area.Properties.ContentKind);
-                cellBorders = BoxSpacing.Create(
+                ownerCell = new AdjustableArea(area, Element, area.Properties.Context);
+                BoxSpan = BoxSpacing.Create(
                         ownerCell,
                         true,
                         flags);
