@@ -264,7 +264,7 @@ public override bool Adjust(bool atLineBreak, Dalronia.Core.FuzzyNumber availabl
 // refused here.
 if (CanBreak && CanStretch)
 return false;
-return base.TryFit(atLineBreak, available, force);
+return base.Adjust(atLineBreak, available, force);
 }
 
 public override bool IsDirty {
@@ -505,7 +505,7 @@ default:
 tracker.Diagnostics.Warnings.Add(new Dalronia.Core.Warning("Invalid suppres-at-line-break value.", "FO", ErrorLocation.Create(element)));
 break;
 }
-return base.TryFit(atLineBreak, available, force);
+return base.Adjust(atLineBreak, available, force);
 }
 
 public override BreakFlag Format(LayoutState state, ContentCursor cursor)
@@ -515,7 +515,7 @@ KeywordAttribute character = element[XslFoSchema.CharacterAttribute] as KeywordA
 // run. That run is appended after the normal children.
 if (character != null && element[XslFoSchema.TreatAsWordSpaceAttribute].Type == 0x02)
 {
-Dalronia.Xml.FO.Formatting.Elements.TextElement text = state.State.Factory.CreateText(element, character.Value, null) as Dalronia.Xml.FO.Formatting.Elements.TextElement;
+Dalronia.Xml.FO.Formatting.Elements.TextElement text = state.State.Factory.CreateTextNode(element, character.Value, null) as Dalronia.Xml.FO.Formatting.Elements.TextElement;
 if (text != null)
 {
 LayoutState textState = state.Clone();
