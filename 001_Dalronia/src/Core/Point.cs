@@ -25,6 +25,14 @@ namespace Dalronia.Core {
 			set { n0171 = value; }
 		}
 
+		public static Point operator +(Point a, Point b) {
+			return new Point(a.X + b.X, a.Y + b.Y);
+		}
+
+		public static Point operator -(Point a, Point b) {
+			return new Point(a.X - b.X, a.Y - b.Y);
+		}
+
 		/// <summary>
 		/// Kind of point class; a subclass with more fields returns a higher kind, and its Equals
 		/// decides when two kinds are compared.
