@@ -331,6 +331,31 @@ namespace Dalronia
         }
 
         /// <summary>
+        /// Calls AddRef when the value is IReferenceCounted.
+        /// </summary>
+        public static void AddRef<T>(T value)
+        {
+            IReferenceCounted counted = value as IReferenceCounted;
+            if (!ReferenceEquals(counted, null))
+            {
+                counted.AddRef();
+            }
+        }
+
+        /// <summary>
+        /// Calls Release when the value is IReferenceCounted and then sets the reference to its default.
+        /// </summary>
+        public static void Release<T>(ref T value)
+        {
+            IReferenceCounted counted = value as IReferenceCounted;
+            if (!ReferenceEquals(counted, null))
+            {
+                counted.Release();
+            }
+            value = default(T);
+        }
+
+        /// <summary>
         /// Two nulls count as equal, while a null and a non-null value are not equal.
         /// </summary>
         public static bool Equals<T>(T first, T second) where T : IEquatable<T>
