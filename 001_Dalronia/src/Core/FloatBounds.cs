@@ -271,6 +271,14 @@ namespace Dalronia.Core
             return (bool)Security.Invoke("b", new object[0]);
         }
 
+        /// <summary>
+        /// The XPS page writer's name: the watermark is drawn exactly when IsEvaluation holds.
+        /// </summary>
+        public static bool ShowWatermark()
+        {
+            return IsEvaluation();
+        }
+
         public static bool IsEvaluation()
         {
             return !IsLicensed();
