@@ -231,6 +231,82 @@ namespace Dalronia.Core
             }
         }
 
+        /// <summary>
+        /// The names the FO layout uses. The forced breaks are the states of break-before/after
+        /// codes 2 to 5 (column, page, even page, odd page); Extent/Width is the clamped line
+        /// limit (Minimum), LowerExtent and UpperExtent the column and page limits; n0A1A is the
+        /// keep-together.within-line value (the raw line limit), n0A0D wrap-option="no-wrap"
+        /// (the floating flag). Merge, Combine and Include take the larger constraints of both;
+        /// a break is allowed, and the bounds bounded, while the floating flag is clear.
+        /// </summary>
+        public bool ColumnBreak
+        {
+            get { return IsStateTwo; }
+            set { IsStateTwo = value; }
+        }
+        public bool PageBreak
+        {
+            get { return IsStateThree; }
+            set { IsStateThree = value; }
+        }
+        public bool EvenPageBreak
+        {
+            get { return IsStateFour; }
+            set { IsStateFour = value; }
+        }
+        public bool OddPageBreak
+        {
+            get { return IsStateFive; }
+            set { IsStateFive = value; }
+        }
+        public float Extent
+        {
+            get { return Minimum; }
+        }
+        public float Width
+        {
+            get { return Minimum; }
+        }
+        public float LowerExtent
+        {
+            get { return ColumnLimit; }
+        }
+        public float UpperExtent
+        {
+            get { return PageLimit; }
+        }
+        public float n0A1A
+        {
+            get { return m_page; }
+            set { m_page = value; }
+        }
+        public bool n0A0D
+        {
+            get { return m_floating; }
+            set { m_floating = value; }
+        }
+        public bool Allowed
+        {
+            get { return !m_floating; }
+            set { m_floating = !value; }
+        }
+        public bool IsBounded
+        {
+            get { return !m_floating; }
+        }
+        public void Merge(ref FloatBounds coords)
+        {
+            MergeWith(ref coords);
+        }
+        public void Combine(ref FloatBounds coords)
+        {
+            MergeWith(ref coords);
+        }
+        public void Include(ref FloatBounds coords)
+        {
+            MergeWith(ref coords);
+        }
+
         public bool IsStateThreeFixed
         {
             get { return m_flags == StateThree; }
