@@ -36,15 +36,15 @@ namespace Dalronia.Xml.FO.IndexRanges
             span = new ExpandableSpan(span, available, borders.Start, borders.End);
             // Each edge loses its border width plus its spacing length, so a border of 2 and a
             // spacing of 3 move Start by 5.
-            span.Start -= offsets.Border.Start.Width + offsets.Spacing.Start.Length;
-            span.End -= offsets.Border.End.Width + offsets.Spacing.End.Length;
+            span.Start -= offsets.Lengths.Start.Length + offsets.Spacing.Start.Width;
+            span.End -= offsets.Lengths.End.Length + offsets.Spacing.End.Width;
             return span;
         }
 
         protected override FlowContainer Clone()
         {
             // Only IsFixedWidth, Stretch and Owner carry over to the copy.
-            InlineArea wi = new AdjustableArea(element, TableBox.Context, parent);
+            InlineArea wi = new AdjustableArea(element, tracker.Context, parent);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -53,7 +53,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override InlineArea CloneWithParent(Area parent)
         {
-            AdjustableArea wi = new AdjustableArea(parent, element, TableBox.Context);
+            AdjustableArea wi = new AdjustableArea(parent, element, tracker.Context);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -78,7 +78,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         protected override FlowContainer Clone()
         {
-            InlineArea wi = new StartSpaceArea(element, TableBox.Context, parent);
+            InlineArea wi = new StartSpaceArea(element, tracker.Context, parent);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -87,7 +87,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override InlineArea CloneWithParent(Area parent)
         {
-            AdjustableArea wi = new StartSpaceArea(parent, element, TableBox.Context);
+            AdjustableArea wi = new StartSpaceArea(parent, element, tracker.Context);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -113,15 +113,15 @@ namespace Dalronia.Xml.FO.IndexRanges
                 // border 0, so a border 0 of 4 moves the edge by 2.
                 if (alignindex && i != 0 || !alignindex && i > table.lastColumn)
                 {
-                    box.CrossStart += builder.Grid.BorderWidths[i];
+                    box.CrossStart += builder.Grid.RowHeights[i];
                 }
                 else
                 {
-                    box.CrossStart += builder.Grid.BorderWidths[0] / 2;
+                    box.CrossStart += builder.Grid.RowHeights[0] / 2;
                 }
                 // Half of the following border comes off the end only while i is below RowCount,
                 // so BorderWidths[i + 1] is read only in that range; a width of 6 trims 3.
-                box.CrossEnd -= i < builder.RowCount ? builder.Grid.BorderWidths[i + 1] / 2 : 0;
+                box.CrossEnd -= i < builder.RowCount ? builder.Grid.RowHeights[i + 1] / 2 : 0;
                 painter.PaintBackground(center, box, element);
             }
             else
@@ -151,7 +151,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         protected override FlowContainer Clone()
         {
-            InlineArea wi = new EndSpaceArea(element, TableBox.Context, parent);
+            InlineArea wi = new EndSpaceArea(element, tracker.Context, parent);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -160,7 +160,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public override InlineArea CloneWithParent(Area parent)
         {
-            AdjustableArea wi = new EndSpaceArea(parent, element, TableBox.Context);
+            AdjustableArea wi = new EndSpaceArea(parent, element, tracker.Context);
             wi.IsFixedWidth = fixedWidth;
             wi.Stretch = stretch;
             wi.Owner = Owner;
@@ -178,13 +178,13 @@ namespace Dalronia.Xml.FO.IndexRanges
             // instead of pushed in.
             if (hasHeader && i != 0 || !hasHeader && i > table.lastColumn)
             {
-                box.CrossStart -= resolver.Grid.BorderWidths[i];
+                box.CrossStart -= resolver.Grid.RowHeights[i];
             }
             else
             {
-                box.CrossStart -= resolver.Grid.BorderWidths[0] / 2;
+                box.CrossStart -= resolver.Grid.RowHeights[0] / 2;
             }
-            box.CrossEnd -= i < resolver.RowCount ? resolver.Grid.BorderWidths[i + 1] / 2 : 0;
+            box.CrossEnd -= i < resolver.RowCount ? resolver.Grid.RowHeights[i + 1] / 2 : 0;
             painter.PaintBackground(center, box, element);
         }
     }

@@ -1,3 +1,4 @@
+using PageContext = Dalronia.Xml.FO.Flow.Iterators.BreakChain;
 using AreaLayout = Dalronia.Xml.FO.Flow.Iterators.Placement;
 using SpaceState = Dalronia.Xml.FO.Flow.Iterators.SpaceSpecifier;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
@@ -47,7 +48,7 @@ internal class TableBox : ISplittable, Area {
 
         element = foElement;
 
-            writingMode = parentArea.UnitScale;
+            writingMode = parentArea.BlockProgression;
 
         properties = new BlockProperties(this, renderer);
     }
@@ -60,7 +61,7 @@ internal class TableBox : ISplittable, Area {
 
         element = foElement;
 
-            writingMode = parentArea.UnitScale;
+            writingMode = parentArea.BlockProgression;
 
         properties = new BlockProperties(this, renderer);
 
@@ -559,7 +560,7 @@ internal class TableBox : ISplittable, Area {
         // child's after-space, so adjacent spaces merge instead of stacking.
         foreach( Area box in children) {
 
-            if( box.DisplayMode.IsInFlow) {
+            if( box.Behavior.IsBlock) {
 
                 area = box as ISplittable;
 
@@ -572,7 +573,7 @@ internal class TableBox : ISplittable, Area {
                         box.Edges.BeforeEdge.Space,
                         false);
 
-                    area.Arrange(levels);
+                    area.FillLevels(levels);
 
                     clear = box.Edges.AfterEdge.Space;  
                 }
@@ -600,7 +601,7 @@ internal class TableBox : ISplittable, Area {
 
             foreach( Area  box in children) {
 
-                if( box.DisplayMode.IsInFlow) {
+                if( box.Behavior.IsBlock) {
 
                     ISplittable area = box as ISplittable;
 

@@ -251,17 +251,17 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		public void Layout(SpaceSpecifier space, ref FloatBounds bounds, bool updateBounds, ref double value, bool before, LayoutState state) {
 			space = new SpaceSpecifier(space);
 			if(before) {
-				space.Add += offset - boxLayout.OuterArea.CrossStart - space.Combine(boxLayout.Spacing.Before, boxLayout.Lengths.Before, spaceBefore, false);
+				space.Add += offset - boxLayout.OuterArea.CrossStart - space.Combine(boxLayout.Spacing.BlockBefore, boxLayout.Lengths.Before, spaceBefore, false);
 				value = space.Add - space.Value.Minimum;
 				if(updateBounds) {
-					bounds.Store(ref beforeBounds);
+					bounds.Restore(ref beforeBounds);
 				}
 			}
 			else {
-				space.Add += offset - boxLayout.OuterArea.CrossStart + space.Combine(boxLayout.Spacing.After, boxLayout.Lengths.After, spaceAfter, false);
+				space.Add += offset - boxLayout.OuterArea.CrossStart + space.Combine(boxLayout.Spacing.BlockAfter, boxLayout.Lengths.After, spaceAfter, false);
 				value = space.Add + boxLayout.OuterArea.CrossExtent + space.Value.Minimum;
 				if(updateBounds) {
-					bounds.Store(ref afterBounds);
+					bounds.Restore(ref afterBounds);
 				}
 			}
 		}
@@ -537,7 +537,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			object destination = state.Floats.Last.Destination;
 
 			LayoutItem floatItem = state.Floats.GetOrAddLast(state.Run, this);
-			floatItem.Constraint.Store(ref beforeBounds);
+			floatItem.Constraint.Restore(ref beforeBounds);
 
 			SpaceSpecifier space = new SpaceSpecifier(state.Current);
 
@@ -700,7 +700,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					}
 
 					LayoutItem lineItem = state.Floats.Add(state.Run, this, null);
-					lineItem.Constraint.Store(ref afterBounds);
+					lineItem.Constraint.Restore(ref afterBounds);
 
 					lineItem.ResolvedLength = offset + boxLayout.FinalArea.CrossEnd + FuzzyNumber.Combine(state.Final.Value, spacing.AfterEdge.Space, state.Final.IsConditional).Minimum + state.Final.Add;
 
@@ -859,14 +859,14 @@ namespace Dalronia.Xml.FO.IndexRanges {
 						parentArea.Element[XslFoSchema.TextAlignLastAttribute],
 						parentArea.Element[XslFoSchema.TextAlign],
 						context,
-						lineProperties.Context.IsRightToLeft
+						lineProperties.Context.IsOddPage
 					);
 				}
 				else {
 					textAlign = AlignmentParser2.MapAlignmentCode(
 						parentArea.Element[XslFoSchema.TextAlign],
 						context,
-						lineProperties.Context.IsRightToLeft
+						lineProperties.Context.IsOddPage
 					);
 				}
 			}
@@ -907,8 +907,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			double score = 0;
 
-			double depth = -parentArea.Properties.ResolveTextDepth(font.Metrics.Descender() * parentArea.FontSize) + baselineOffset;
-			double altitude = parentArea.Properties.ResolveTextAltitude(font.Metrics.Ascender() * parentArea.FontSize) - baselineOffset;
+			double depth = -parentArea.Properties.ResolveTextDepth(font.Metrics.GetDescent() * parentArea.FontSize) + baselineOffset;
+			double altitude = parentArea.Properties.ResolveTextAltitude(font.Metrics.GetAscent() * parentArea.FontSize) - baselineOffset;
 
 			double before = altitude;
 			double after = depth;
@@ -1037,7 +1037,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			LayoutState childState = state.Clone();
 			bool done = true;
 			foreach(AlignmentContext child in segments) {
-				if(!child.Arrange(
+				if(!child.Complete(
 					childState, final
 				)) {
 					done = false;
@@ -1132,7 +1132,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					// The useLimits branch compares the Extent value against float.MaxValue. The
 					// other branch tests IsBounded. The first and last items are always included
 					// in both.
-					if(current.Constraint.Extent <= float.MaxValue || i == count-1 || i == 0) {
+					if(current.Constraint.Minimum <= float.MaxValue || i == count-1 || i == 0) {
 						if(previous != null) {
 							maxGap = Math.Max(maxGap, current.ResolvedLength - previous.MaximumLength);
 						}
@@ -1185,7 +1185,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				renderer.DrawCellBorder(origin, boxLayout.BorderArea, boxLayout.PaddedArea, boxLayout.Lengths);
 			}
 
-			double fontSize = lineProperties.Context.Defaults.Font.FontSize;
+			double fontSize = lineProperties.Context.Config.Fonts.FontSize;
 			if(segments != null) {
 				foreach(SegmentList.Segment segment in segments.Items) {
 					DecorationBuilder decorations = new DecorationBuilder(segment.Overhang, fontSize);
@@ -1238,7 +1238,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							// cross position is taken against EndVector.
 							Point2D start = origin + context.StartVector * (run.Start - boxLayout.Start) - context.EndVector * position;
 							Point2D end = start + context.StartVector * (run.End - run.Start);
-							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
+							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).PaintPath(PageFlags.Left);
 						}
 					}
 					IList overlines = decorations.GetOverlineRuns();
@@ -1265,7 +1265,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							}
 							Point2D start = origin + context.StartVector * (run.Start - boxLayout.Start) - context.EndVector * position;
 							Point2D end = start + context.StartVector * (run.End - run.Start);
-							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
+							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).PaintPath(PageFlags.Left);
 						}
 					}
 					IList strikes = decorations.GetStrikeRuns();
@@ -1292,7 +1292,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							}
 							Point2D start = origin + context.StartVector * (run.Start - boxLayout.Start) - context.EndVector * position;
 							Point2D end = start + context.StartVector * (run.End - run.Start);
-							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
+							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).PaintPath(PageFlags.Left);
 						}
 					}
 				}
