@@ -9,6 +9,12 @@ namespace Dalronia.HtmlToFo
         /// Writes a br as an fo:block. previousElements must hold the tag names of earlier
         /// siblings, with the latest last.
         /// </summary>
+        // The name the block and inline converters call.
+        public static void Convert(XmlReader reader, FoXmlWriter writer, ArrayList previousElements)
+        {
+            ConvertBr(reader, writer, previousElements);
+        }
+
         public static void ConvertBr(XmlReader reader, FoXmlWriter writer, ArrayList previousElements)
         {
             // Track current element

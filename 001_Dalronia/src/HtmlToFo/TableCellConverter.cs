@@ -136,7 +136,7 @@ namespace Dalronia.HtmlToFo
             FoXmlWriter document = new FoXmlWriter(imgWriter, writer.ConversionContext, writer.RenderContext);
             document.CopyStateFrom(writer);
             /* FORMATTING */
-            document.Formatting = Formatting.Indented;
+            document.Formatting = System.Xml.Formatting.Indented;
             string tdToNextTd = "";
             ArrayList aList2 = new ArrayList();
 
@@ -159,7 +159,7 @@ namespace Dalronia.HtmlToFo
                 System.IO.StringWriter writer2 = new StringWriter();
                 FoXmlWriter document2 = new FoXmlWriter(writer2, writer.ConversionContext, writer.RenderContext);
                 /* FORMATTING */
-                document2.Formatting = Formatting.Indented;
+                document2.Formatting = System.Xml.Formatting.Indented;
                 if (XmlNodeType.CDATA == reader.NodeType || XmlNodeType.Text == reader.NodeType)
                 {
                     // ReadString moves the reader past the text, so the switch below then looks at

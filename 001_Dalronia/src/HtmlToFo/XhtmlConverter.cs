@@ -417,6 +417,12 @@ namespace Dalronia.HtmlToFo
 		/// Returns "0", "1", "2" and so on. Each call hands out the current value and then advances
 		/// the counter.
 		/// </summary>
+		// The name the block writers call.
+		public string GenerateId()
+		{
+			return NextId();
+		}
+
 		public string NextId()
 		{
 			long v;

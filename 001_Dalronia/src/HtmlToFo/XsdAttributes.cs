@@ -65,10 +65,10 @@ namespace Dalronia.HtmlToFo
 			base.Parse(value);
 
 			// A parsed length of -2 is warned about and stored as 0; zero passes unchanged.
-			if(lengthValue < 0)
+			if(NumericValue < 0)
 			{
 				context.AddWarning("NEGATIVE_ANONENEGATIVELENGTH_VALUE", value);
-				lengthValue = 0;
+				NumericValue = 0;
 			}
 		}
 	}
