@@ -91,7 +91,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             this.offsets.Arrange(span.Clone(), this);
             // Leaves the end open so ResolveSizes is not limited by the span measured so far.
             this.offsets.End = double.PositiveInfinity;
-            this.rotatedArea.ResolveSizes(true, this.startAnchored);
+            this.rotatedArea.ResolveDimensions(true, this.startAnchored);
             // The span grows in steps toward minimum, then peak, then maximum. A minimal pass
             // stops at the minimum. For example, with extent 50, minimum 60 and peak 80, a minimal
             // pass ends at 60 and a full pass ends at 80.
@@ -124,7 +124,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             // The cross end is set before ResolveSizes so that sizes are resolved against the
             // space left after the block offset, padding and border.
             this.offsets.FinalArea.CrossEnd = state.Leading.CrossEnd - this.blockOffset - this.offsets.Spacing.BlockAfter.Width - this.offsets.Lengths.After.Length;
-            this.rotatedArea.ResolveSizes(this.endAnchored, this.startAnchored);
+            this.rotatedArea.ResolveDimensions(this.endAnchored, this.startAnchored);
             // The area is laid out as an isolated float unless it is reversed with no fixed cross
             // size and is not end-anchored. That last case flows inline in the branch after this
             // block.
@@ -133,7 +133,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 state.Floats.Add(state.Run, this, null);
                 // The weight is the final space plus the minimum of that space combined with the
                 // cross-end border space.
-                state.Floats.Last.BaseWeight = state.Final.Add + FuzzyNumber.Combine(state.Final.Value, this.borders.AfterEdge.Space, state.Final.IsConditional).Minimum;
+                state.Floats.Last.ResolvedLength = state.Final.Add + FuzzyNumber.Combine(state.Final.Value, this.borders.AfterEdge.Space, state.Final.IsConditional).Minimum;
                 if (state.Floats.Stop)
                 {
                     // Returns before any inner layout runs when the float chain asks to stop.
@@ -161,8 +161,8 @@ namespace Dalronia.Xml.FO.IndexRanges
                 this.rotatedArea.Format(inner, cursor);
                 // Both paint passes run here, start and then end, because this isolated layout
                 // never returns to the outer paint sequence.
-                this.rotatedArea.OnPaintPass(new SpaceSpecifier(), true);
-                this.rotatedArea.OnPaintPass(new SpaceSpecifier(), false);
+                this.rotatedArea.ApplySpace(new SpaceSpecifier(), true);
+                this.rotatedArea.ApplySpace(new SpaceSpecifier(), false);
                 // The outer Leading is replaced with the box from before the update below, not the
                 // final size.
                 state.Leading = this.offsets.FinalArea.Clone();
@@ -186,8 +186,8 @@ namespace Dalronia.Xml.FO.IndexRanges
                 }
                 // Indents collapse so the cross start is 0 and the cross end equals the former
                 // cross extent.
-                this.offsets.Indents.CrossEnd = this.offsets.Indents.CrossExtent;
-                this.offsets.Indents.CrossStart = 0;
+                this.offsets.ResolvedOuterArea.CrossEnd = this.offsets.ResolvedOuterArea.CrossExtent;
+                this.offsets.ResolvedOuterArea.CrossStart = 0;
                 this.offsets.Arrange(this.offsets.FinalArea, this);
                 // Retained only when the cursor is empty, meaning all content fit.
                 this.isRetained = !cursor.IsFinished();
@@ -221,7 +221,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             // through the base class.
             if (this.isReversed && double.IsNaN(this.rotatedArea.blockDimension.Value))
             {
-                base.Resolve(space, ref run, applyKeeps, ref value, isStart, state);
+                base.Layout(space, ref run, applyKeeps, ref value, isStart, state);
                 return ;
             }
             space = new SpaceSpecifier(space);
@@ -230,7 +230,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // At the start, space before and after on the start side is combined and
                 // subtracted. At the end, the end side is combined and added.
-                space.Add += this.Offset - this.offsets.Indents[this.startSide] - space.Combine(this.offsets.SpacesBefore[this.startSide], this.offsets.SpacesAfter[this.startSide], this.startLength, createdByChild);
+                space.Add += this.Offset - this.offsets.ResolvedOuterArea[this.startSide] - space.Combine(this.offsets.ResolvedSpacing[this.startSide], this.offsets.ResolvedLengths[this.startSide], this.startLength, createdByChild);
                 value = space.Add - space.Value.Minimum;
                 if (applyKeeps)
                 {
@@ -238,7 +238,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     // an empty box to the next item.
                     if (this.CanBreak)
                     {
-                        this.tracker.ReleaseKeep(ref run);
+                        this.tracker.ApplyKeepWithPrevious(ref run);
                     }
                     else
                     {
@@ -248,7 +248,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             }
             else
             {
-                space.Add += this.Offset - this.offsets.Indents[this.startSide] + space.Combine(this.offsets.SpacesBefore[this.endSide], this.offsets.SpacesAfter[this.endSide], this.endLength, createdByChild);
+                space.Add += this.Offset - this.offsets.ResolvedOuterArea[this.startSide] + space.Combine(this.offsets.ResolvedSpacing[this.endSide], this.offsets.ResolvedLengths[this.endSide], this.endLength, createdByChild);
                 value = space.Add + this.offsets.FinalArea.GetExtent(this.startSide) + space.Value.Minimum;
                 if (applyKeeps)
                 {
@@ -260,7 +260,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                     }
                     else
                     {
-                        this.tracker.ReleaseKeep(ref run);
+                        this.tracker.ApplyKeepWithPrevious(ref run);
                     }
                 }
             }
