@@ -426,7 +426,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
             // The watermark must be added before the layers and links are serialized below, or it
             // would be missing from the output.
-            if (FloatBounds.ShowWatermark())
+            if (FloatBounds.IsEvaluation())
             {
                 SaveWatermark();
             }
