@@ -69,5 +69,31 @@ namespace Dalronia.Tests
             Assert.DoesNotContain("72 72 l", file);
             Assert.Equal("0 0 m 72 72 l S", new StreamReader(content.GetStream()).ReadToEnd());
         }
+
+        // With the standard security handler the writer encrypts each string with the key of
+        // the object that holds it and names the handler and the file identifier in the trailer;
+        // the handler decrypts the string read from the file back.
+        [Fact]
+        public void PdfDocumentEncryptsItsStringsForTheStandardSecurityHandler()
+        {
+            ParsedDocument document = new ParsedDocument("");
+            document.Info["Title"] = PdfFactory.CreateString("Quarterly figures");
+#pragma warning disable 618
+            StandardSecurityHandler handler = StandardSecurityHandler.Create("owner", "user", Dalronia.Xml2PDF.AccessPermissions.Print, 128, true);
+#pragma warning restore 618
+            MemoryStream output = new MemoryStream();
+            document.Write(output, "%PDF-1.4", handler);
+            string file = Encoding.GetEncoding("ISO-8859-1").GetString(output.ToArray());
+
+            Assert.DoesNotContain("Quarterly figures", file);
+            Assert.Matches(@"trailer\n<< /Size \d+ /Root 1 0 R /Info 2 0 R /Encrypt \d+ 0 R /ID \[<[0-9A-F]{32}> <[0-9A-F]{32}>\]", file);
+            Assert.Contains("/Filter /Standard", file);
+
+            string literal = Regex.Match(file, @"2 0 obj\n<</Title \(((?:\\[0-7]{3}|\\.|[^\\)])*)\)").Groups[1].Value;
+            string encrypted = Regex.Replace(literal, @"\\([0-7]{3}|.)", m => m.Groups[1].Value.Length == 3
+                ? ((char)System.Convert.ToInt32(m.Groups[1].Value, 8)).ToString() : m.Groups[1].Value);
+            byte[] plain = handler.Decrypt(PdfFactory.CreateString(encrypted), 2, 0);
+            Assert.Equal("Quarterly figures", Encoding.ASCII.GetString(plain));
+        }
     }
 }
