@@ -24,7 +24,7 @@ namespace Dalronia.Arabic
 }
 namespace Dalronia
 {
-    internal struct Vector
+    public struct Vector
     {
         private double x;
         private double y;
@@ -76,7 +76,7 @@ namespace Dalronia
 
         public double Angle()
         {
-            return Utils.Angle(x, y, 1, 0);
+            return Utils.GetAngle(x, y, 1, 0);
         }
 
         public bool HasNaN()

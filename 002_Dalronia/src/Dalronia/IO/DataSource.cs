@@ -276,6 +276,11 @@ namespace Dalronia.IO
         {
             get { return parent; }
         }
+        /// <summary>The address the source was read from; relative links in it resolve against it.</summary>
+        public Uri BaseUri
+        {
+            get { return baseUri; }
+        }
         public string Location
         {
             get
@@ -287,6 +292,12 @@ namespace Dalronia.IO
                 return baseUri.LocalPath;
             }
         }
+
+        public string BaseUri
+        {
+            get { return Location; }
+        }
+
         public string ContentType
         {
             get {

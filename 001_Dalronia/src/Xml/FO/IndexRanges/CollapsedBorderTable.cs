@@ -42,7 +42,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
         }
 
         protected override void ResetLayout() {
-            areaLayout.Spacing = grid.Padding;
+            areaLayout.Lengths = grid.Padding;
         }
 
         /// <summary>
@@ -62,18 +62,18 @@ namespace Dalronia.Xml.FO.IndexRanges {
             Point2D start = new Point2D(origin.X, origin.Y);
 
             // Background and borders.
-            foreach (RowGroup group in Rows2.RowGroupList) {
+            foreach (RowGroup group in Rows2.Groups) {
                 // Loop through break-columns.
-                Point2D groupStart = start + Direction.EndVector * (group.Offset - areaLayout.BeforeEdge);
+                Point2D groupStart = start + writingMode.EndVector * (group.Offset - areaLayout.BeforeEdge);
 
-                painter.PaintBackground(groupStart, group.Area2.Box, group.Element3);
+                painter.PaintBackground(groupStart, group.Placement.BorderArea, group.Element);
 
                 foreach (Row row in group.Rows) {
                     // Loop through rows.
-                    Point2D rowStart = groupStart + Direction.EndVector * (row.Offset - group.Area2.CrossStart);
+                    Point2D rowStart = groupStart + writingMode.EndVector * (row.Offset - group.Placement.BeforeEdge);
                     // The row area's own box is cloned so the shifts below do not move the
                     // laid-out row.
-                    FlowBox rowBox = row.Area2.Box.Clone();
+                    FlowBox rowBox = row.Placement.BorderArea.Clone();
                     bool hasHeader = (grid.HeaderRowIndex != -1);
 
                     // && binds tighter than ||. The top row (ColumnIndex 0 with a header,
@@ -92,7 +92,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     // The end was pulled in by half of the next line's width, or by nothing once
                     // ColumnIndex reaches Grid.RowCount. Example: RowHeights 4 above and 6 below
                     // give CrossStart + 2 on the top row and CrossEnd - 3.
-                    painter.PaintBackground(rowStart, rowBox, row.Element3);
+                    painter.PaintBackground(rowStart, rowBox, row.Element);
                 }
             }
         }
@@ -138,7 +138,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// neighbours already wrote.
             /// </summary>
             protected override void Resolve() {
-                this.gridBox = BoxSpacing.Create(TableArea, true, 0, 3);
+                this.gridBox = BoxSpacing.Create(table, true, 0, 3);
 
                 // An empty table returns before a BorderGrid is built, so grid keeps whatever it
                 // held before.
@@ -249,7 +249,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// passes.
             /// </summary>
             public override void OnSplitRows(int rowIndex) {
-                BoxSpacing layout = BoxSpacing.Create(TableArea, true, 0, 3);
+                BoxSpacing layout = BoxSpacing.Create(table, true, 0, 3);
                 TableLayout.TableGrid.GridRow source = this.gridRows[rowIndex];
                 BorderSpecification beforeBorder = BorderSpecification.IsEmpty(source.BoxSpan.After) ? layout.After : source.BoxSpan.After.Clone();
 
@@ -278,7 +278,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// page, optionally under the repeated header row.
             /// </summary>
             public override void OnSplit(int rowIndex) {
-                BoxSpacing layout = BoxSpacing.Create(TableArea, true, 0, 3);
+                BoxSpacing layout = BoxSpacing.Create(table, true, 0, 3);
                 TableLayout.TableGrid.GridRow _rowSource = this.gridRows[rowIndex];
                 TableLayout.TableGrid.GridRow _nextRow = rowIndex + 1 < this.RowCount ? this.gridRows[rowIndex + 1] : null;
 
@@ -394,7 +394,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// Maximum phase. NaN is returned as it is, and values within 0.01 of zero become 0.
             /// </summary>
             protected override double GetColumnWidth(FormatState state, TableLayout.LayoutPhase phase) {
-                double _height = TableArea.CellStyle.Height;
+                double _height = table.CellStyle.Height;
 
                 if (!double.IsNaN(_height) && _height > state.Leading.MainExtent && phase != TableLayout.LayoutPhase.Maximum)
                     _height = state.Leading.MainExtent;
@@ -441,8 +441,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// its lengths.
             /// </summary>
             public override void Init(Area area, byte mode) {
-                this.ownerCell = new EndSpaceArea(area, this.Element, area.CellStyle.Options);
-                this.CellBox = BoxSpacing.Create(this.ownerCell, true, mode, 3);
+                this.ownerCell = new EndSpaceArea(area, this.Element, area.Properties.Context);
+                this.BoxSpan = BoxSpacing.Create(this.ownerCell, true, mode, 3);
             }
 
             /// <summary>
@@ -451,8 +451,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// </summary>
             public override TableLayout.TableGrid.GridCell Clone() {
                 CollapsedBorderTable.BorderSegment copy = this.MemberwiseClone() as CollapsedBorderTable.BorderSegment;
-                copy.CellSpan = copy.Spacing;
-                copy.Spacing = copy.Spacing.Clone();
+                copy.CellSpan = copy.BoxSpan;
+                copy.BoxSpan = copy.BoxSpan.Clone();
                 copy.IsOrigin = false;
                 copy.hasContent = false;
                 copy.isBreakable = false;

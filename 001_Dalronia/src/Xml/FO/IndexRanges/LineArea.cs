@@ -251,17 +251,17 @@ namespace Dalronia.Xml.FO.IndexRanges {
 		public void Layout(SpaceSpecifier space, ref FloatBounds bounds, bool updateBounds, ref double value, bool before, LayoutState state) {
 			space = new SpaceSpecifier(space);
 			if(before) {
-				space.Add += offset - boxLayout.OuterArea.CrossStart - space.Combine(boxLayout.Spacing.Before, boxLayout.Lengths.Before, spaceBefore, false);
+				space.Add += offset - boxLayout.OuterArea.CrossStart - space.Combine(boxLayout.Spacing.BlockBefore, boxLayout.Lengths.Before, spaceBefore, false);
 				value = space.Add - space.Value.Minimum;
 				if(updateBounds) {
-					bounds.Store(ref beforeBounds);
+					bounds.Restore(ref beforeBounds);
 				}
 			}
 			else {
-				space.Add += offset - boxLayout.OuterArea.CrossStart + space.Combine(boxLayout.Spacing.After, boxLayout.Lengths.After, spaceAfter, false);
+				space.Add += offset - boxLayout.OuterArea.CrossStart + space.Combine(boxLayout.Spacing.BlockAfter, boxLayout.Lengths.After, spaceAfter, false);
 				value = space.Add + boxLayout.OuterArea.CrossExtent + space.Value.Minimum;
 				if(updateBounds) {
-					bounds.Store(ref afterBounds);
+					bounds.Restore(ref afterBounds);
 				}
 			}
 		}
@@ -537,7 +537,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			object destination = state.Floats.Last.Destination;
 
 			LayoutItem floatItem = state.Floats.GetOrAddLast(state.Run, this);
-			floatItem.Constraint.Store(ref beforeBounds);
+			floatItem.Constraint.Restore(ref beforeBounds);
 
 			SpaceSpecifier space = new SpaceSpecifier(state.Current);
 
@@ -700,7 +700,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					}
 
 					LayoutItem lineItem = state.Floats.Add(state.Run, this, null);
-					lineItem.Constraint.Store(ref afterBounds);
+					lineItem.Constraint.Restore(ref afterBounds);
 
 					lineItem.ResolvedLength = offset + boxLayout.FinalArea.CrossEnd + FuzzyNumber.Combine(state.Final.Value, spacing.AfterEdge.Space, state.Final.IsConditional).Minimum + state.Final.Add;
 
@@ -859,14 +859,14 @@ namespace Dalronia.Xml.FO.IndexRanges {
 						parentArea.Element[XslFoSchema.TextAlignLastAttribute],
 						parentArea.Element[XslFoSchema.TextAlign],
 						context,
-						lineProperties.Context.IsRightToLeft
+						lineProperties.Context.IsOddPage
 					);
 				}
 				else {
 					textAlign = AlignmentParser2.MapAlignmentCode(
 						parentArea.Element[XslFoSchema.TextAlign],
 						context,
-						lineProperties.Context.IsRightToLeft
+						lineProperties.Context.IsOddPage
 					);
 				}
 			}
@@ -907,8 +907,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 			double score = 0;
 
-			double depth = -parentArea.Properties.ResolveTextDepth(font.Metrics.Descender() * parentArea.Scale) + baselineOffset;
-			double altitude = parentArea.Properties.ResolveTextAltitude(font.Metrics.Ascender() * parentArea.Scale) - baselineOffset;
+			double depth = -parentArea.Properties.ResolveTextDepth(font.Metrics.GetDescent() * parentArea.FontSize) + baselineOffset;
+			double altitude = parentArea.Properties.ResolveTextAltitude(font.Metrics.GetAscent() * parentArea.FontSize) - baselineOffset;
 
 			double before = altitude;
 			double after = depth;
@@ -1037,7 +1037,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			LayoutState childState = state.Clone();
 			bool done = true;
 			foreach(AlignmentContext child in segments) {
-				if(!child.Arrange(
+				if(!child.Complete(
 					childState, final
 				)) {
 					done = false;
@@ -1132,7 +1132,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					// The useLimits branch compares the Extent value against float.MaxValue. The
 					// other branch tests IsBounded. The first and last items are always included
 					// in both.
-					if(current.Constraint.Extent <= float.MaxValue || i == count-1 || i == 0) {
+					if(current.Constraint.Minimum <= float.MaxValue || i == count-1 || i == 0) {
 						if(previous != null) {
 							maxGap = Math.Max(maxGap, current.ResolvedLength - previous.MaximumLength);
 						}
@@ -1185,7 +1185,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				renderer.DrawCellBorder(origin, boxLayout.BorderArea, boxLayout.PaddedArea, boxLayout.Lengths);
 			}
 
-			double fontSize = lineProperties.Context.Defaults.Font.FontSize;
+			double fontSize = lineProperties.Context.Config.Fonts.FontSize;
 			if(segments != null) {
 				foreach(SegmentList.Segment segment in segments.Items) {
 					DecorationBuilder decorations = new DecorationBuilder(segment.Overhang, fontSize);
@@ -1212,9 +1212,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					if(underlines.Count > 0 && parentArea.Font != null) {
 						ColorAttribute color = parentArea.Element[XslFoSchema.Color] as ColorAttribute;
 						if(color != null) {
-							renderer.Output.Canvas.SetStrokeColor(color.Create(renderer.Output.Canvas.Parent.Document.Resources));
+							renderer.Output.CurrentDocument.SetStrokeColor(color.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 						}
-						double basePosition = parentArea.Font.Metrics.GetUnderlinePosition(context.IsVertical) * parentArea.Scale + baselineOffset;
+						double basePosition = parentArea.Font.Metrics.GetUnderlinePosition(context.IsVertical) * parentArea.FontSize + baselineOffset;
 						foreach(Span run in underlines) {
 							double position = basePosition;
 							if(run.Element != null) {
@@ -1224,75 +1224,75 @@ namespace Dalronia.Xml.FO.IndexRanges {
 									// stroke width is a twentieth of the font size, so a 12 pt
 									// font gives 0.6.
 									position = run.Element.Font2.Metrics.GetUnderlinePosition(context.IsVertical) * run.Element.ComputeFontSize(fontSize) + run.Length;
-									renderer.Output.Canvas.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
+									renderer.Output.CurrentDocument.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
 								}
 								else {
-									renderer.Output.Canvas.SetLineWidth((parentArea.Scale / 20D));
+									renderer.Output.CurrentDocument.SetLineWidth((parentArea.FontSize / 20D));
 								}
 								ColorAttribute runColor = run.Element[XslFoSchema.Color] as ColorAttribute;
 								if(runColor != null) {
-									renderer.Output.Canvas.SetStrokeColor(runColor.Create(renderer.Output.Canvas.Parent.Document.Resources));
+									renderer.Output.CurrentDocument.SetStrokeColor(runColor.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 								}
 							}
 							// Decoration lines are drawn relative to the box start, and their
 							// cross position is taken against EndVector.
 							Point2D start = origin + context.StartVector * (run.Start - boxLayout.Start) - context.EndVector * position;
 							Point2D end = start + context.StartVector * (run.End - run.Start);
-							renderer.Output.Canvas.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
+							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).PaintPath(PageFlags.Left);
 						}
 					}
 					IList overlines = decorations.GetOverlineRuns();
 					if(overlines.Count > 0 && parentArea.Font != null) {
 						ColorAttribute color = parentArea.Element[XslFoSchema.Color] as ColorAttribute;
 						if(color != null) {
-							renderer.Output.Canvas.SetStrokeColor(color.Create(renderer.Output.Canvas.Parent.Document.Resources));
+							renderer.Output.CurrentDocument.SetStrokeColor(color.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 						}
-						double basePosition = parentArea.Font.Metrics.GetOverlinePosition(context.IsVertical) * parentArea.Scale + baselineOffset;
+						double basePosition = parentArea.Font.Metrics.GetOverlinePosition(context.IsVertical) * parentArea.FontSize + baselineOffset;
 						foreach(Span run in overlines) {
 							double position = basePosition;
 							if(run.Element != null) {
 								if(run.Element.Font2 != null) {
 									position = run.Element.Font2.Metrics.GetOverlinePosition(context.IsVertical) * run.Element.ComputeFontSize(fontSize) + run.Length;
-									renderer.Output.Canvas.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
+									renderer.Output.CurrentDocument.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
 								}
 								else {
-									renderer.Output.Canvas.SetLineWidth((parentArea.Scale / 20D));
+									renderer.Output.CurrentDocument.SetLineWidth((parentArea.FontSize / 20D));
 								}
 								ColorAttribute runColor = run.Element[XslFoSchema.Color] as ColorAttribute;
 								if(runColor != null) {
-									renderer.Output.Canvas.SetStrokeColor(runColor.Create(renderer.Output.Canvas.Parent.Document.Resources));
+									renderer.Output.CurrentDocument.SetStrokeColor(runColor.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 								}
 							}
 							Point2D start = origin + context.StartVector * (run.Start - boxLayout.Start) - context.EndVector * position;
 							Point2D end = start + context.StartVector * (run.End - run.Start);
-							renderer.Output.Canvas.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
+							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).PaintPath(PageFlags.Left);
 						}
 					}
 					IList strikes = decorations.GetStrikeRuns();
 					if(strikes.Count > 0 && parentArea.Font != null) {
 						ColorAttribute color = parentArea.Element[XslFoSchema.Color] as ColorAttribute;
 						if(color != null) {
-							renderer.Output.Canvas.SetStrokeColor(color.Create(renderer.Output.Canvas.Parent.Document.Resources));
+							renderer.Output.CurrentDocument.SetStrokeColor(color.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 						}
-						double basePosition = parentArea.Font.Metrics.GetStrikeoutPosition(context.IsVertical) * parentArea.Scale + baselineOffset;
+						double basePosition = parentArea.Font.Metrics.GetStrikeoutPosition(context.IsVertical) * parentArea.FontSize + baselineOffset;
 						foreach(Span run in strikes) {
 							double position = basePosition;
 							if(run.Element != null) {
 								if(run.Element.Font2 != null) {
 									position = run.Element.Font2.Metrics.GetStrikeoutPosition(context.IsVertical) * run.Element.ComputeFontSize(fontSize) + run.Length;
-									renderer.Output.Canvas.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
+									renderer.Output.CurrentDocument.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
 								}
 								else {
-									renderer.Output.Canvas.SetLineWidth((parentArea.Scale / 20D));
+									renderer.Output.CurrentDocument.SetLineWidth((parentArea.FontSize / 20D));
 								}
 								ColorAttribute runColor = run.Element[XslFoSchema.Color] as ColorAttribute;
 								if(runColor != null) {
-									renderer.Output.Canvas.SetStrokeColor(runColor.Create(renderer.Output.Canvas.Parent.Document.Resources));
+									renderer.Output.CurrentDocument.SetStrokeColor(runColor.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 								}
 							}
 							Point2D start = origin + context.StartVector * (run.Start - boxLayout.Start) - context.EndVector * position;
 							Point2D end = start + context.StartVector * (run.End - run.Start);
-							renderer.Output.Canvas.MoveTo(start).LineTo(end).Stroke(PageFlags.Left);
+							renderer.Output.CurrentDocument.MoveTo(start).LineTo(end).PaintPath(PageFlags.Left);
 						}
 					}
 				}
@@ -1301,7 +1301,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
 		public ICollection Children { get { return segments; } }
 
-		public virtual double FontSize { get { return parentArea.Scale; } }
+		public virtual double FontSize { get { return parentArea.FontSize; } }
 
 		public virtual IFont Font { get { return parentArea.Font; } }
 

@@ -133,7 +133,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     var availableWidth = remainingWidth;
 
                     double[] minimumWidths, maximumWidths;
-                    TableColumnArea table = OwnerTable as TableColumnArea;
+                    TableColumnArea table = this.table as TableColumnArea;
                     TableColumnArea.SlotGroup slots = new TableColumnArea.SlotGroup(columnCount);
 
                     System.Collections.IDictionary spanTable = table.BuildSpanTable();
@@ -161,8 +161,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     // FullSpacing 2 adds 4 to both.
                     if (writingMode == 3) {
                         for (int column = 0; column < minimumWidths.Length; column++) {
-                            minimumWidths[column] += OwnerTable.FullSpacing * 2;
-                            maximumWidths[column] += OwnerTable.FullSpacing * 2;
+                            minimumWidths[column] += table.FullSpacing * 2;
+                            maximumWidths[column] += table.FullSpacing * 2;
                         }
                     }
 
@@ -185,7 +185,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                             }
 
                             var isProportional = false;
-                            double width = cell.Owner.CellStyle.GetCellWidth(ref isProportional);
+                            double width = cell.Owner.Properties.GetCellWidth(ref isProportional);
 
                             if (!double.IsNaN(width)) {
                                 // A proportional width is stored as a share in Length and marked
@@ -344,7 +344,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                             var spec = spanRows[column] as TableLayout.TableGrid.GridColumnSpec;
                             if (spec != null && spec.SpanCount == 1) {
                                 var isProportional = false;
-                                double width = spec.Owner.CellStyle.GetColumnWidth(
+                                double width = spec.Owner.Properties.GetColumnWidth(
                                         ref isProportional);
 
                                 if (!double.IsNaN(width)) {
@@ -683,9 +683,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// </summary>
             protected override void Resolve() {
                 gridBox = BoxSpacing.Create(
-                        OwnerTable,
+                        table,
                         true,
-                        (byte)OwnerTable.CellStyle.BorderCollapse);
+                        (byte)table.CellStyle.BorderCollapse);
                 // Returns before OnResolved, so no border is doubled for a table without row
                 // groups.
                 if (rowGroups.Count == 0) {
@@ -1248,14 +1248,14 @@ namespace Dalronia.Xml.FO.IndexRanges {
                         firstCell.IsOrigin &&
                         firstCell.BoxSpan.Before.Length == 0 &&
                         firstCell.BoxSpan.Before.Style == NoneBorderStyle &&
-                        firstCell.BoxSpan.Before.Color.A == 1d) {
+                        firstCell.BoxSpan.Before.Color.Alpha == 1d) {
                         firstCell.BoxSpan.Before.Style = HiddenBorderStyle;
                     }
                     if (lastCell != null &&
                         lastCell.IsOrigin &&
                         lastCell.BoxSpan.After.Length == 0 &&
                         lastCell.BoxSpan.After.Style == NoneBorderStyle &&
-                        lastCell.BoxSpan.After.Color.A == 1d) {
+                        lastCell.BoxSpan.After.Color.Alpha == 1d) {
                         lastCell.BoxSpan.After.Style = HiddenBorderStyle;
                     }
                 }
@@ -1269,13 +1269,13 @@ namespace Dalronia.Xml.FO.IndexRanges {
                         if (firstCell != null && firstCell.IsOrigin &&
                             firstCell.BoxSpan.Start.Length == 0 &&
                             firstCell.BoxSpan.Start.Style == NoneBorderStyle &&
-                            firstCell.BoxSpan.Start.Color.A == 1d) {
+                            firstCell.BoxSpan.Start.Color.Alpha == 1d) {
                             firstCell.BoxSpan.Start.Style = HiddenBorderStyle;
                         }
                         if (lastCell != null && lastCell.IsFirstRow &&
                             lastCell.BoxSpan.End.Length == 0 &&
                             lastCell.BoxSpan.End.Style == NoneBorderStyle &&
-                            lastCell.BoxSpan.End.Color.A == 1d) {
+                            lastCell.BoxSpan.End.Color.Alpha == 1d) {
                             lastCell.BoxSpan.End.Style = HiddenBorderStyle;
                         }
                     }
@@ -1387,7 +1387,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
             public override void Init(
                 Area area, 
                 byte flags) {
-                ownerCell = new AdjustableArea(area, Element, area.CellStyle.ContentKind);
+                ownerCell = new AdjustableArea(area, Element, area.Properties.ContentKind);
                 cellBorders = BoxSpacing.Create(
                         ownerCell,
                         true,

@@ -1,3 +1,4 @@
+using BoundaryAttribute = Dalronia.Xml.FO.IAttributeValue;
 using System;
 using System.Collections;
 using Dalronia.Xml.FO.Flow.Iterators;
@@ -146,7 +147,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			{
 				// Pending content includes any cursor or list that still holds items, not only the
 				// main position.
-				return this.Position.HasContent() || (this.leadingContent != null && this.leadingContent.Count > 0) || (this.trailingContent != null && this.trailingContent.Count > 0) || (this.leadingMarker != null && this.leadingMarker.HasContent()) || (this.trailingMarker != null && this.trailingMarker.HasContent());
+				return this.Position.HasNext() || (this.leadingContent != null && this.leadingContent.Count > 0) || (this.trailingContent != null && this.trailingContent.Count > 0) || (this.leadingMarker != null && this.leadingMarker.HasNext()) || (this.trailingMarker != null && this.trailingMarker.HasNext());
 			}
 
 			/// <summary>
@@ -227,7 +228,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 					if (obj != null && (bool)obj)
 					{
 						ItemList pageMarkers = new ItemList();
-						foreach (Region region in page.RegionSet.Regions)
+						foreach (Region region in page.RegionSet.Children)
 						{
 							pageMarkers.AddRange(region.Layout.Children, true);
 						}

@@ -438,7 +438,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			n1B74Attribute orientation = element[XslFoSchema.DominantBaselineAttribute];
 			global::Dalronia.Drawing.Fonts.MetricKey style =
 				global::Dalronia.Xml.FO.Attributes.AlignmentParser.ToVerticalAlignment(orientation);
-			if(style != global::Dalronia.Drawing.Fonts.MetricKey.Undefined)
+			if(style != global::Dalronia.Drawing.Fonts.MetricKey.None)
 			{
 				global::Dalronia.Drawing.Fonts.IFont fret =
 					element.Font2;
@@ -1491,7 +1491,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					8 :
 					global::Dalronia.Xml.FO.Attributes.ConditionalityParser.ResolveConditionalityCode(CurrentNode.Element[XslFoSchema.Clear],
 						CurrentNode.BlockProgression,
-						renderer.n1C78);
+						renderer.IsOddPage);
 			}
 		}
 
@@ -1503,7 +1503,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					8 :
 					global::Dalronia.Xml.FO.Attributes.SideAttribute.ResolveKind(CurrentNode.Element[XslFoSchema.FloatAttribute],
 						CurrentNode.BlockProgression,
-						renderer.n1C78);
+						renderer.IsOddPage);
 			}
 		}
 

@@ -1,3 +1,4 @@
+using ListBlockBase = Dalronia.Xml.FO.Flow.Iterators.IColumnArea;
 using SegmentList = Dalronia.Xml.FO.IndexRanges.LineArea.SegmentList;
 using PropertyAttribute = Dalronia.Xml.FO.IAttributeValue;
 using KeywordAttribute = Dalronia.Xml.IStringAttribute;
@@ -26,7 +27,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				return;
 
 			PropertyAttribute position = element.Attributes[XslFoSchema.RelativePositionAttribute];
-			if (position != null && position.Type == ShiftType.Relative)
+			if (position != null && position.Type == (int) ShiftType.Relative)
 			{
 				FlowBox shifts;
 
@@ -87,7 +88,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Middle)));
 		}
 		public static void AddEndChildren(LayoutState context,AlignmentContext area)
 		{
@@ -114,7 +115,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Middle)));
 		}
 
 
@@ -123,14 +124,14 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Middle)));
 		}
 		public static void AddEndChildrenOnly(LayoutState context,AlignmentContext area)
 		{
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Middle)));
 		}
 
 		public static Boolean CanPlaceSegment(AlignmentContext area, IList children, Boolean runToEnd, FuzzyNumber space, Boolean forward, SideKind before, SideKind after)
@@ -303,10 +304,10 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				do
 				{
 					ImageMarker marker = element[XslFoSchema.IdAttribute] as ImageMarker;
-					if (marker != null && context.State.Index[marker.ToString(), 2] == null)
+					if (marker != null && context.State.PageInfo[marker.ToString(), 2] == null)
 					{
-						context.State.Index[marker.ToString(), 2] = ((AlignmentContext)context.State.CurrentArea).Element;
-						context.State.Index[marker.ToString(), 1] = context.State.CurrentArea.PageNumber;
+						context.State.PageInfo[marker.ToString(), 2] = ((AlignmentContext)context.State.CurrentPage).Element;
+						context.State.PageInfo[marker.ToString(), 1] = context.State.PageNumber;
 					}
 
 					element = element.Parent as FoElement;
@@ -327,7 +328,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					// the area starts and closes when the area completes.
 					if (key != null && !element.Name.Name.Equals("index-range-begin") && !element.Name.Name.Equals("index-range-end"))
 					{
-						Info.IndexGroup group = context.State.Index[key.Value];
+						Info.IndexGroup group = context.State.PageInfo[key.Value];
 						if (area.CanBreak && !group.byElement.Contains(element))
 							group.byElement.Add(element, new Info.Index(context, element));
 						if (area.CanStretch && group.byElement.Contains(element))
@@ -357,8 +358,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			FlowBox offsets = FlowBox.Create(area.BlockProgression, 0,0,0,0);
 			area.Placement.Apply(offsets, area);
 
-			BoxSpacing borders = area.Placement.BorderArea;
-			SideSet padding = area.Placement.PaddedArea;
+			BoxSpacing borders = area.Placement.Lengths;
+			SideSet padding = area.Placement.Spacing;
 
 			bounds = context.Leading.Clone();
 
@@ -389,7 +390,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				context.Leading.End -= margin.Minimum + padding.End.Width + borders.End.Length;
 			}
 
-			FuzzyNumber spaceBefore = area.Edges.Before.Space;
+			FuzzyNumber spaceBefore = area.Edges.BeforeEdge.Space;
 
 			// allocate padding.
 			SpaceSpecifier current = new SpaceSpecifier(context.Current);
@@ -432,7 +433,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				context.Floats.Last.Destination = area;
 
 			context.Final = new SpaceSpecifier(context.Final);
-			context.Final.Add += offset + context.Final.Combine(padding.BlockAfter, borders.After, area.Edges.After.Space, true);
+			context.Final.Add += offset + context.Final.Combine(padding.BlockAfter, borders.After, area.Edges.AfterEdge.Space, true);
 
 			// Set lineheight space before element
 			if (area.Behavior.IsBlock)
@@ -503,12 +504,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						ISplittableArea box = child as ISplittableArea;
 						if (!box.IsDirty)
 						{
-							table[0] += FuzzyNumber.Combine(trailing, box.Edges.Before.Space,false);
+							table[0] += FuzzyNumber.Combine(trailing, box.Edges.BeforeEdge.Space,false);
 							box.FillLevels(table);
-							trailing = box.Edges.After.Space;
+							trailing = box.Edges.AfterEdge.Space;
 						}
 						else
-							trailing = FuzzyNumber.Combine(false, trailing, box.Edges.Before.Space, box.Edges.After.Space);
+							trailing = FuzzyNumber.Combine(false, trailing, box.Edges.BeforeEdge.Space, box.Edges.AfterEdge.Space);
 					}
 				}
 
@@ -738,7 +739,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 										previous.MaximumLength = item.MaximumLength;
 										previous.Destination = item.Destination;
 										((BreakChain.ConstrainedChain.Point)previous).Forced = true;
-										previous.Constraint.Merge(ref item.Constraint);
+										previous.Constraint.MergeWith(ref item.Constraint);
 										previous.IsResolved |= item.IsResolved;
 									}
 
@@ -867,7 +868,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							if (!Double.IsNaN(item.MaximumLength))
 								lowest = Math.Min(lowest,item.MaximumLength);
 
-							bounds.Merge(ref item.Constraint);
+							bounds.MergeWith(ref item.Constraint);
 
 							//! keep parent and child each cell point element list in case the cell has anything over the cell
 							parent.AddItem(Split.Create(item));
@@ -1021,7 +1022,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 								else
 									item.MaximumLength = Math.Min(item.MaximumLength, point.MaximumLength);
 
-								item.Constraint.Merge(ref point.Constraint);
+								item.Constraint.MergeWith(ref point.Constraint);
 							}
 
 							// A column's first point is the one already folded into the opening

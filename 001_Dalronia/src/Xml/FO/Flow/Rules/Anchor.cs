@@ -237,7 +237,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             LayoutHelper.ApplyPositionOffset(ref origin, element, this);
             // Shifts the drawing origin by the recorded offset along the parent's end vector when
             // the parent is vertical, and along its start vector otherwise.
-            renderer.Draw(this, origin + this.offset * (this.parent.IsPositioned ? this.parent.BlockProgression.EndVector : this.parent.BlockProgression.StartVector));
+            renderer.Render(this, origin + this.offset * (this.parent.IsPositioned ? this.parent.BlockProgression.EndVector : this.parent.BlockProgression.StartVector));
         }
 
         void IArea.PaintBackground(BackgroundPainter painter, Point2D position) {
@@ -325,7 +325,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                             break;
                         }
                     case "float": {
-                            int kind = SideAttribute.ResolveKind(this.element[XslFoSchema.FloatAttribute], this.writingMode, this.properties.Context.IsRightToLeft);
+                            int kind = SideAttribute.ResolveKind(this.element[XslFoSchema.FloatAttribute], this.writingMode, this.properties.Context.IsOddPage);
                             switch (kind) {
                                 // Kind 8 queues nothing. Kind 9 queues a position item. Kinds 1, 2
                                 // and 7 build a relative-position box against a containing area.
@@ -356,7 +356,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                                         }
                                         if (type == 2) {
                                             while (target != null) {
-                                                if (target.IsContainer && !(target is LineArea)) {
+                                                if (target.Behavior.IsContainer && !(target is LineArea)) {
                                                     break;
                                                 }
                                                 target = target.Parent;

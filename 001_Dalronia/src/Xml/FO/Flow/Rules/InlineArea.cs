@@ -71,9 +71,9 @@ if (query != null)
 {
 font = tracker.Context.Resources.FindFont(element.Font, 97, writingMode.IsVertical, ref substituted);
 }
-else if (parent.Extent != null)
+else if (parent.Font != null)
 {
-font = parent.Extent;
+font = parent.Font;
 }
 element.Font2 = font;
 }
@@ -98,18 +98,18 @@ public void Align(Alignment parentAlignment, ref double above, ref double below,
 // The constructor may leave Font2 null, so the parent's font is used as a fallback before any
 // metrics are read.
 if (element.Font2 == null)
-element.Font2 = parent.Extent;
+element.Font2 = parent.Font;
 alignment = Alignment.ResolveAlignment(this, lineHeight, parentAlignment, Dalronia.Core.BaselineMode.Unknown);
 double minLineHeight = tracker.LineHeight.Minimum;
 // The depth is the descent scaled by the font size, measured from this area's resolved baseline.
 // It is later negated into lineBelow, so the below extent starts as a positive distance.
-double depth = Properties.TextDepth(
+double depth = Properties.ResolveTextDepth(
 element.Font2.Metrics.GetDescent() *
-element.ComputeFontSize(tracker.Defaults.Font.FontSize)
+element.ComputeFontSize(tracker.Context.Config.Fonts.FontSize)
 ) - alignment.Baseline.Length;
-double altitude = Properties.TextAltitude(
+double altitude = Properties.ResolveTextAltitude(
 element.Font2.Metrics.GetAscent() *
-element.ComputeFontSize(tracker.Defaults.Font.FontSize)
+element.ComputeFontSize(tracker.Context.Config.Fonts.FontSize)
 ) - alignment.Baseline.Length;
 double lineAbove = altitude;
 double lineBelow = -depth;
@@ -167,7 +167,7 @@ LayoutHelper.UpdateVerticalExtents(this, shift, alignment, level, mode, ref abov
 public virtual void AddBreaks(BreakChain chain)
 {
 foreach (FormattingObject child in children)
-child.RegisterChildren(chain);
+child.AddBreaks(chain);
 }
 
 public System.Collections.ArrayList GetLines(bool scaled)
@@ -298,7 +298,7 @@ set { complete = value; }
 public override void Process(Dalronia.Xml.FO.Core.Formatting.Backgrounds.AreaRenderer renderer, Dalronia.Core.Point2D origin)
 {
 LayoutHelper.ApplyPositionOffset(ref origin, element, this);
-renderer.DrawInline(this, origin + (offset - parent.ClipRange.Start) * parent.BlockProgression.StartVector - (alignment.Shift + alignment.FontSize) * writingMode.EndVector);
+renderer.Render(this, origin + (offset - parent.ClipRange.Start) * parent.BlockProgression.StartVector - (alignment.Shift + alignment.FontSize) * writingMode.EndVector);
 }
 
 public override BreakFlag Format(LayoutState state, ContentCursor cursor)
@@ -377,7 +377,7 @@ case "page-number-citation-last":
 case "index-page-citation-list":
 case "variable":
 if (source.Name.Name == "page-number-citation-last")
-valueKnown = renderer.IdRegistry["#LastPage", 1] != null;
+valueKnown = renderer.PageInfo["#LastPage", 1] != null;
 else if (source.Name.Name == "index-page-citation-list")
 valueKnown = false;
 else if (source.Name.Name == "variable")
@@ -386,7 +386,7 @@ else
 {
 ImageMarker refId = element[XslFoSchema.RefIdAttribute] as ImageMarker;
 if (refId != null)
-valueKnown = renderer.IdRegistry[refId.ToString(), 1] != null;
+valueKnown = renderer.PageInfo[refId.ToString(), 1] != null;
 }
 break;
 }
@@ -398,9 +398,9 @@ public override double GetLevelHeight(double length, LevelTable levels, int leve
 // The difference from the length recorded at that moment is added, so the line accounts for the
 // real text width.
 if (!Double.IsNaN(initialLength))
-return base.Measure(length, levels, level) +
-offsets.OuterArea.Length - initialLength;
-return base.Measure(length, levels, level);
+return base.GetLevelHeight(length, levels, level) +
+offsets.OuterArea.MainExtent - initialLength;
+return base.GetLevelHeight(length, levels, level);
 }
 
 public static AlignmentContext Create(Dalronia.Xml.FO.Formatting.Elements.FoElement source, AlignmentContext parentArea, LayoutState state)
@@ -424,18 +424,18 @@ if (element.Visit(state))
 {
 // The length is recorded before reformatting so that Measure can report the growth. After this,
 // valueKnown stops the citation from being reformatted again.
-initialLength = offsets.OuterArea.Length;
+initialLength = offsets.OuterArea.MainExtent;
 valueKnown = true;
 Dalronia.Unicode.FlowNodeList nodes = new Dalronia.Unicode.FlowNodeList();
 nodes.Add(element);
 state = state.Clone();
 Dalronia.Unicode.TextFormat format = element.Measure(
 null,
-state.State.Defaults.Font.FontSize);
+state.State.Config.Fonts.FontSize);
 state.Breaker = new Dalronia.Unicode.TextShaper(
 nodes, format, state.Resources, writingMode,
 new Dalronia.Unicode.BidiRunResolver.RunFactory(BlockIterator.CloneFlowNode),
-tracker.Defaults.Font.FontSize);
+tracker.Context.Config.Fonts.FontSize);
 
 state.Floats = new BreakChain.SingleWidthChain(Double.NaN);
 state.Floats.Add(state.Run, null, this);
@@ -524,11 +524,11 @@ nodes.Add(text);
 state = state.Clone();
 Dalronia.Unicode.TextFormat format = element.Measure(
 null,
-state.State.Defaults.Font.FontSize);
+state.State.Config.Fonts.FontSize);
 textState.Breaker = new Dalronia.Unicode.TextShaper(
 nodes, format, textState.Resources, writingMode,
 new Dalronia.Unicode.BidiRunResolver.RunFactory(BlockIterator.CloneFlowNode),
-tracker.Defaults.Font.FontSize);
+tracker.Context.Config.Fonts.FontSize);
 
 textState.Floats = new BreakChain.SingleWidthChain(Double.NaN);
 textState.Floats.Add(textState.Run, null, this);

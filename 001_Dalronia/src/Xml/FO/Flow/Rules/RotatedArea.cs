@@ -3,6 +3,7 @@ using ISplittableArea = Dalronia.Xml.FO.Flow.Iterators.AreaBase;
 using IArea = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.Flow.Rules {
     using AreaKind = Dalronia.Xml.PropertyName;
+    using LayoutItem = Dalronia.Xml.FO.Layout.Markers.LayoutItem;
     using Dalronia.Xml.FO.Formatting;
 
     using System;
@@ -213,7 +214,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                 + (offsets.FinalArea.CrossStart - this.parent.FlowRange.CrossStart) * this.parent.BlockProgression.EndVector
                 + (borders.BeforeEdge.Space.Minimum) * Orientation.Rotate(writingMode, this.rotation).EndVector;
             translation.Position = position + translation * this.writingMode;
-            renderer.Draw(this, position);
+            renderer.Render(this, position);
         }
 
         protected override FormatResult Begin2(LayoutState state) {

@@ -155,11 +155,11 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 					mat = null;
 			}
 			if( mat != null )
-				this.output.CurrentDocument.BeginGroup().SetTransform( mat );
+				this.output.CurrentDocument.SaveState().ConcatMatrix( mat );
 			// This clip group must close before borders are drawn, so borders fall outside the
 			// clip while content and children stay inside it.
 			if ((int)box.Properties.Overflow == 2)
-				this.output.CurrentDocument.BeginGroup().SetClip(box.Boundaries.Translate(parent_state)).SetFlags(PageFlags.Bordered);
+				this.output.CurrentDocument.SaveState().SetClip(box.Boundaries.Translate(parent_state)).SetFlags(PageFlags.Bordered);
 
 			this.CollectLinkTargets( box, parent_state );
 			if( debugTracer != null )
@@ -179,8 +179,8 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			}
 			// The same overflow test as the opening keeps BeginGroup and EndGroup paired.
 			if ((int)box.Properties.Overflow == 2)
-				this.output.CurrentDocument.EndGroup();
-			box.PaintBackground( this.m_sourceHelper, parent_state );
+				this.output.CurrentDocument.RestoreState();
+			box.DrawCellBorder( this.m_sourceHelper, parent_state );
 
 			if( this.debugTracer != null )
 				this.debugTracer.Apply( box, parent_state, this.output );
@@ -188,7 +188,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			// The rotation group closes last because it was opened first, so background, children,
 			// borders and debug output are all rotated.
 			if( mat != null )
-				this.output.CurrentDocument.EndGroup();
+				this.output.CurrentDocument.RestoreState();
 
 		}
 
@@ -238,7 +238,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 							break;
 						default:
 							// Other weight values count as bold when they resolve to 700 or more.
-							if( block[XslFoSchema.FontWeightAttribute].Resolve( (IContext)null, 0 ).Value >= 700.0 )
+							if( block[XslFoSchema.FontWeightAttribute].ToLength( (IContext)null, 0 ).Value >= 700.0 )
 								style |= Bookmark.Style.Bold;
 							break;
 					}
