@@ -1,13 +1,13 @@
 namespace Dalronia.Drawing.Document.PDF {
     /// <summary>
-    /// None is 0 and sits ahead of Butt, so any numeric mapping to PDF cap styles must allow for
-    /// that offset.
+    /// How the image stream writer encodes samples: DeviceRgb writes them as they are (no
+    /// filter), the others through the DCT, Flate or CCITT fax encoder.
     /// </summary>
     internal enum PdfLineCap {
-        None = 0,
-        Butt = 1,
-        Round = 2,
-        Square = 3,
+        DeviceRgb = 0,
+        DctDecode = 1,
+        FlateDecode = 2,
+        CcittFaxDecode = 3,
     }
 
     /// <summary>
