@@ -95,5 +95,25 @@ namespace Dalronia.Tests
             byte[] plain = handler.Decrypt(PdfFactory.CreateString(encrypted), 2, 0);
             Assert.Equal("Quarterly figures", Encoding.ASCII.GetString(plain));
         }
+
+        // An action dictionary is wrapped by the kind its S entry names, so UriAction.Create gives
+        // a URI action; a link annotation carries it into the page's Annots.
+        [Fact]
+        public void LinkAnnotationCarriesItsUriActionIntoThePage()
+        {
+            ParsedDocument document = new ParsedDocument("");
+            Dalronia.Pdf.Page page = document.Writer.Add();
+            LinkAnnotation link = LinkAnnotation.Create(new Dalronia.Core.Quadrilateral(new Rectangle2(10, 20, 110, 40)));
+            link.Action = UriAction.Create(false, "http://example.org/");
+            page.Annotations.Add(link);
+
+            Assert.Equal("http://example.org/", Assert.IsType<UriAction>(link.Action).Uri);
+            MemoryStream output = new MemoryStream();
+            document.Write(output, "%PDF-1.4");
+            string file = Encoding.ASCII.GetString(output.ToArray());
+            Assert.Contains("/Annots [<<", file);
+            Assert.Contains("/Subtype /Link", file);
+            Assert.Contains("/URI (http://example.org/)", file);
+        }
     }
 }

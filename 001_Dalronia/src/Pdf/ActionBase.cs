@@ -59,6 +59,23 @@ namespace Dalronia.Pdf
 		public Action(PdfDirectObject dictionary) : base(dictionary) { }
 
 		/// <summary>
+		/// The wrapper of an action dictionary by its S entry (GoTo, URI, Launch); any other kind
+		/// is a plain Action. The Create methods set S before they wrap, so this sees it.
+		/// </summary>
+		public static ActionBase Factory(PdfDirectObject obj)
+		{
+			PdfDictionary dictionary = obj as PdfDictionary;
+			PdfName kind = dictionary == null ? null : dictionary["S"] as PdfName;
+			switch (kind == null ? null : kind.Value)
+			{
+				case GoToAction.Type: return new GoToAction(obj);
+				case UriAction.Type: return new UriAction(obj);
+				case LaunchAction.Type: return new LaunchAction(obj);
+			}
+			return new Action(obj);
+		}
+
+		/// <summary>
 		/// The kind of action its S entry names (JavaScript is ThreadOptions.Action); a missing or
 		/// unknown S throws.
 		/// </summary>

@@ -15,6 +15,14 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>
+		/// Appends the annotation's dictionary.
+		/// </summary>
+		public void Add(Annotation annotation)
+		{
+			((PdfArray)Content).Add(annotation.Content);
+		}
+
+		/// <summary>
 		/// The array.
 		/// </summary>
 		public PdfDirectObject DirectObject

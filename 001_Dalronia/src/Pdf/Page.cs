@@ -8,5 +8,22 @@ namespace Dalronia.Pdf
 		public static ActionBase Factory(PdfDirectObject obj) { return new Page(obj); }
 
 		public Page(PdfDirectObject dictionary) : base(dictionary) { }
+
+		/// <summary>
+		/// The annotations of the page (its Annots array, made when the page has none).
+		/// </summary>
+		public AnnotationList Annotations
+		{
+			get
+			{
+				PdfArray annots = Dictionary["Annots"] as PdfArray;
+				if (annots == null)
+				{
+					annots = PdfFactory.CreateArray();
+					Dictionary["Annots"] = annots;
+				}
+				return Dalronia.Pdf.Resources.Get(annots, typeof(AnnotationList)) as AnnotationList;
+			}
+		}
 	}
 }
