@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Dalronia.Collections;
 using Dalronia.Drawing.Colors;
-using Dalronia.Formatting.Grid;
-using Dalronia.Formatting.Grid.Areas;
 
 namespace Dalronia.Publisher.Layout {
 	using Box = Dalronia.BoundingBox;
