@@ -3,8 +3,6 @@ namespace Dalronia.Publisher
     using Dalronia.Collections;
     using Dalronia.IO;
     using Dalronia.Publisher;
-    using Dalronia.Publisher.Chunks;
-    using Dalronia.Publisher.Data;
     using Dalronia.Xml;
     using System;
     using System.Diagnostics;
