@@ -4,6 +4,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Collections
 {
+    using Token = Dalronia.Publisher.Rendering.LayerKey;
     /// <summary>
     /// Groups recorders by stacking order; enumeration follows the sort order of Token, so output
     /// layers come out in ascending order.

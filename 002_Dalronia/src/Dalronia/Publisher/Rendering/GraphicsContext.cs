@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Publisher.Rendering
 {
+    using Token = Dalronia.Publisher.Rendering.LayerKey;
     using ProcessOptions = Dalronia.BoundingBox;
     public class GraphicsContext : Dalronia.Drawing.PathBuilder
     {

@@ -10,6 +10,7 @@ using Dalronia.Text;
 
 namespace Dalronia.Publisher.Rendering
 {
+	using Token = Dalronia.Publisher.Rendering.LayerKey;
 	using ProcessOptions = Dalronia.BoundingBox;
 	public class GraphicsRecorder : PathBuilder
 	{
