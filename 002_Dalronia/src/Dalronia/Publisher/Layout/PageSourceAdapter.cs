@@ -41,7 +41,7 @@ namespace Dalronia.Publisher.Layout {
 		/// </summary>
 		void IProcessingContext.Close(int index) {
 			if (context.CurrentPage != null) {
-				context.CurrentPage.Write(page);
+				context.CurrentPage.WritePage(page);
 				page.Dispose();
 			}
 			page = null;

@@ -14,6 +14,7 @@ using Dalronia.Drawing.Rendering;
 using Dalronia.Collections;
 
 namespace Dalronia.Publisher.Rendering {
+	using ResourceSet = Dalronia.Publisher.ElementPublisher;
 	using ProcessOptions = Dalronia.BoundingBox;
 	/// <summary>
 	/// Holds the state of one publishing job: pages, forms, colours, fonts, styles and resources.
