@@ -1,3 +1,4 @@
+using ContentMarkerState = Dalronia.Xml.FO.Core.PageMasters.MarkerState.ContentMarkerState;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using ElementType = Dalronia.Xml.PropertyName;
 using System;
@@ -294,9 +295,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					FoElement spanElement = position.Sequence.Clone( null ).Next(null).Element;
 					// The column count is clamped to at least 1, so the division below never runs
 					// with zero or a negative count.
-					int count = Math.Max( 1, (int)spanElement[ElementNames.ColumnCountAttribute].ToLength( properties, double.NaN ).GetAbsolute( properties ) );
+					int count = Math.Max( 1, (int)spanElement[ElementNames.ColumnCountAttribute].ToLength( properties, double.NaN ).ToNumber( properties ) );
 
-					double gap = spanElement[ElementNames.ColumnGapAttribute].ToLength( properties, state.Leading.MainExtent ).GetValue();
+					double gap = spanElement[ElementNames.ColumnGapAttribute].ToLength( properties, state.Leading.MainExtent ).GetPoints();
 					if( double.IsNaN(gap) )
 					{
 						properties.Diagnostics.Warnings.Add( new Warning(
@@ -355,7 +356,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				AreaBase child = items[i] as AreaBase;
 				if( child != null && child.Behavior.IsBlock )
 				{
-					child.PlaceChildren( space, true );
+					child.ApplySpace( space, true );
 					// Children that fit within the merged leading space are resolved, and their
 					// spaces are merged in. The first child that does not fit fixes the shift.
 					if( child.Adjust( space.IsConditional, space.Value, true ) )
@@ -464,7 +465,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 							if( handled == false )
 							{
 								handled = true;
-								ContentIterator.BufferedContentIterator rest = areaSplit.Content.FindNext( state, null ) as ContentIterator.BufferedContentIterator;
+								ContentIterator.BufferedContentIterator rest = areaSplit.SecondArea.CreateCursor( state, null ) as ContentIterator.BufferedContentIterator;
 
 								// The shared sequence is rewound to the split point, and a copy of
 								// the split's pending list is taken. This lets the next page
@@ -473,7 +474,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 								position.Sequence.Pending = new System.Collections.ArrayList( rest.Pending );
 								// Floats carried by the content after the split are detached from
 								// their current parents, so they are not placed twice.
-								foreach( AlignmentContext moved in (areaSplit.Content as InlineArea).Floats )
+								foreach( AlignmentContext moved in (areaSplit.SecondArea as InlineArea).Floats )
 									(moved.Parent.Children as System.Collections.ArrayList).Remove( moved );
 
 								position.Sequence.IsCompleted = rest.IsCompleted;
@@ -482,13 +483,13 @@ namespace Dalronia.Xml.FO.Layout.Columns
 									(properties.Context.CurrentFlow as ContentMarkerState).state = (parent.Parent as BalancedColumnArea).PendingSplit.SplitKind;
 							}
 
-							areaSplit.Container.ColumnSet.AfterEdge = width - areaSplit.Container.ColumnSet.BeforeEdge;
+							areaSplit.Owner.ColumnSet.AfterEdge = width - areaSplit.Owner.ColumnSet.BeforeEdge;
 							// A column is kept as a separate child only when a non-terminal split
 							// follows it. Its Shift moves it from the first column's start to the
 							// start of column i+1.
-							if( i < splits.Length-1 && splits[i+1] != Split.Terminal && areaSplit.Content != null )
+							if( i < splits.Length-1 && splits[i+1] != Split.Terminal && areaSplit.SecondArea != null )
 							{
-								InlineArea column = areaSplit.Content as InlineArea;
+								InlineArea column = areaSplit.SecondArea as InlineArea;
 								CollapseSpaceBefore( column );
 								column.Shift = columns.Columns[0].Start - columns.Columns[i+1].Start;
 								children.Add( column );
@@ -532,7 +533,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			bool result = true;
 			foreach( AlignmentContext child in children )
-				if( child.TryArrange(state, force ) == false )
+				if( child.Complete(state, force ) == false )
 					result = false;
 			return result;
 		}

@@ -727,7 +727,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			// When a header is repeated, the body starts at the first row of the second group, not
 			// at the header.
 			if (layout.HasHeader && table.Rows2.Count > 1)
-				firstRow = ((table.Rows2.Groups[1] as RowGroup).Rows[0] as Row).RowIndex;
+				firstRow = ((table.Rows2.Groups[1] as RowGroup).Rows[0] as Row).ColumnIndex;
 
 			int lastRow = table.Rows2.RowCount () + firstRow;
 			if (layout.HasHeader) 
@@ -1304,7 +1304,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			int firstRow = row.ColumnIndex;
 
 			if (layout.HasHeader && table.Rows2.Count > 1)
-				firstRow = ((table.Rows2.Groups[1] as RowGroup).Rows[0] as Row).RowIndex;
+				firstRow = ((table.Rows2.Groups[1] as RowGroup).Rows[0] as Row).ColumnIndex;
 
 			int lastRow = table.Rows2.RowCount () + firstRow;
 			if (layout.HasHeader) 
@@ -2134,7 +2134,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 					GetOuterGap(width),
 					GetInnerGap(width),
 					0.0
-				}).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width * 0.5)).Paint(PageFlags.Left).SetDash(new double[1]);
+				}).AddRectangle(InflateRect(inner.GetBoundsAt(origin), width * 0.5)).PaintPath(PageFlags.Left).SetDashPattern(new double[1]);
 				return true;
 			}
 			return false;
@@ -2160,7 +2160,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 			{
 				// This uses rectangles nested inside each other with center-flagged painting, so
 				// the alternate rings are filled.
-				Canvas.CurrentDocument.SetFillColor(color).SetLineWidth(0.0).AddRectangle(outer.GetBoundsAt(origin)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.6666666666666666)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.3333333333333333)).AddRectangle(inner.GetBoundsAt(origin)).PaintPathPath(PageFlags.Center);
+				Canvas.CurrentDocument.SetFillColor(color).SetLineWidth(0.0).AddRectangle(outer.GetBoundsAt(origin)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.6666666666666666)).AddRectangle(InterpolateBounds(origin, inner, outer, 0.3333333333333333)).AddRectangle(inner.GetBoundsAt(origin)).PaintPath(PageFlags.Center);
 			}
 			return true;
 		}
