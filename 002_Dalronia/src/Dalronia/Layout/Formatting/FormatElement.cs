@@ -5,7 +5,6 @@ using Dalronia.Collections;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Graphics;
 using Dalronia.Drawing.Destinations;
-using Dalronia.Drawing.Destinations.Actions;
 using Dalronia.Fonts;
 using Dalronia.Formatting;
 using Dalronia.Formatting.Contents;

@@ -2,7 +2,6 @@ using Dalronia.Collections;
 using Dalronia.Drawing.n23CE.n23CF;
 using Dalronia.Globalization;
 using Dalronia.Text;
-using Dalronia.Drawing.n23CE;
 using Dalronia.Publisher.n2235.n2236;
 using Dalronia.Publisher.n2259;
 using Dalronia.Publisher.Documents;

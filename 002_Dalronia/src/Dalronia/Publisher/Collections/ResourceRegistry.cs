@@ -1,7 +1,6 @@
 using System;
 using Dalronia.Collections;
 using Dalronia.Drawing.Layout;
-using Dalronia.Drawing.Layout.n237F;
 using Dalronia.Publisher.Layout;
 using Dalronia.Publisher.Rendering;
 

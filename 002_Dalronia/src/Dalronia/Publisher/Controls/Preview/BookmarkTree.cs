@@ -1,5 +1,4 @@
 namespace Dalronia.Publisher.Controls.Preview {
-  using Dalronia.Drawing.Layout.n237F;
   using System.Windows.Forms;
 	using System.ComponentModel;
 	using System.Drawing;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Dalronia.Drawing.Layout;
-using Dalronia.Drawing.Layout.Resources;
 using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Controls.Preview

@@ -1,4 +1,3 @@
-using Dalronia.Drawing.Destinations.Actions;
 using Dalronia.Publisher.Paging;
 using Dalronia.Collections;
 using Dalronia.Drawing;

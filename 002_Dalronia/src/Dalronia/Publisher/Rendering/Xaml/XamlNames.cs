@@ -4,16 +4,11 @@ using Dalronia.Xml;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Graphics;
-using Dalronia.Publisher.Drivers;
 
-using Dalronia.Publisher.Rendering.Data;
 using Dalronia.Publisher.Rendering.Graphics;
 using Dalronia.Fonts;
-using Dalronia.n2E9F;
 using Dalronia.Drawing.Text;
 using Dalronia.Text;
-using Dalronia.Text.Extended;
-using Dalronia.Pdf.Text;
 
 namespace Dalronia.Publisher.Rendering.Xaml
 {

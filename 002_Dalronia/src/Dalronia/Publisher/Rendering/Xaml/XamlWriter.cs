@@ -11,7 +11,6 @@ namespace Dalronia.Publisher.Rendering.Xaml
 	using Dalronia.Drawing.Graphics;
 	using Dalronia.Drawing.Colors;
 	using Dalronia.Drawing.Text;
-	using Dalronia.XML2PDF;
 	using Dalronia.Text;
 	using Dalronia.Publisher.Integration;
 	using Dalronia.Publisher.Configuration;
