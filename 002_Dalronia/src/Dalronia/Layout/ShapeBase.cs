@@ -1,6 +1,5 @@
 using System;
 using Dalronia.Xml;
-using Dalronia.Serialization.Xml;
 using Dalronia.Drawing;
 using Dalronia.Xml.Attributes;
 using Dalronia.Drawing.Graphics;

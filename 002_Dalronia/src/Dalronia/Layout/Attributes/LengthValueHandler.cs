@@ -2,8 +2,6 @@ using System.Xml;
 
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
-using Dalronia.Xml.Intf;
-using Dalronia.Xml.Names;
 
 namespace Dalronia.Layout.Attributes
 {

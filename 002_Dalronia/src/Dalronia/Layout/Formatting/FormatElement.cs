@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Dalronia.Annotations;
 using Dalronia.Collections;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Graphics;

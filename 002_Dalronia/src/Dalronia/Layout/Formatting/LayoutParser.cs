@@ -2,7 +2,6 @@ namespace Dalronia.Layout.Formatting
 {
     using Dalronia.Formatting.Contents;
     using Dalronia.Numbering;
-    using Dalronia.Publisher.Number;
     using Dalronia.Xml.Attributes;
     using System;
     using System.Collections.Generic;

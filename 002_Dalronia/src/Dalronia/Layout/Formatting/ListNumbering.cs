@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Dalronia.Xml;
 using Dalronia.Numbering;
-using Dalronia.Publisher.Number;
 
 namespace Dalronia.Layout.Formatting
 {

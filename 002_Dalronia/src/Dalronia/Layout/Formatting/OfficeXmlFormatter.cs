@@ -4,7 +4,6 @@ namespace Dalronia.Layout.Formatting
     using Dalronia.Charting;
     using Dalronia.Diagrams.Shapes;
     using Dalronia.PresentationExport;
-    using Dalronia.Charting.n7785;
     using Dalronia.MathConversion;
     using Dalronia.Packaging;
     using Dalronia.Publisher;

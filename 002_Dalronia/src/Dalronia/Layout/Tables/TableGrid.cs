@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Dalronia.n5619;
 using Dalronia.Rendering.Formatting;
 
 

@@ -15,7 +15,6 @@ using Dalronia.Numbering;
 using Dalronia.Packaging;
 using Dalronia.PresentationExport;
 using Dalronia.Publisher.Configuration;
-using Dalronia.Publisher.Number;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Publishing.Content.Keys2;
 using Dalronia.Text;

@@ -1,9 +1,5 @@
 using Dalronia.Collections;
-using Dalronia.Drawing.n23CE.n23CF;
-using Dalronia.Globalization;
 using Dalronia.Text;
-using Dalronia.Publisher.n2235.n2236;
-using Dalronia.Publisher.n2259;
 using Dalronia.Publisher.Documents;
 
 namespace Dalronia.Publisher.Collections

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using Dalronia.Collections;
 using Dalronia.Publisher.Collections;
 using Dalronia.Configuration;
-using Dalronia.Publisher.n2259;
 using Dalronia.Fonts;
 using Dalronia.Text;
-using Dalronia.Publisher.Documents.Graphics;
 namespace Dalronia.Publisher.Documents {
 	using FormCollection = Dalronia.Publisher.Rendering.Collections.FormCollection;
 	using StyleCollection = Dalronia.Publisher.Rendering.Collections.StyleCollection;

@@ -12,7 +12,6 @@ namespace Dalronia.Publisher.Rendering.Xaml
 	using Dalronia.Drawing.Colors;
 	using Dalronia.Drawing.Text;
 	using Dalronia.Text;
-	using Dalronia.Publisher.Integration;
 	using Dalronia.Publisher.Configuration;
 	using Dalronia.Publisher.Rendering.Graphics;
 

@@ -5,10 +5,8 @@ using System.IO;
 using System.Text;
 using System.Xml;
 
-using Dalronia.SequentialResources;
 using Dalronia.Drawing.Colors;
 using Dalronia.Publisher.Rendering;
-using Lanvomex.n2F22;
 
 namespace Dalronia.Publisher.Xml.Alt
 {
