@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Dalronia.Annotations;
 using Dalronia.Collections;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Graphics;
 using Dalronia.Drawing.Destinations;
-using Dalronia.Drawing.Destinations.Actions;
 using Dalronia.Fonts;
 using Dalronia.Formatting;
 using Dalronia.Formatting.Contents;
