@@ -410,6 +410,21 @@ namespace Dalronia.Xml
 			return map;
 		}
 		/// <summary>
+		/// CreateAttributeMap under the names the property parsers call it by.
+		/// </summary>
+		public static StringKeyDictionary<AttributeBase> CreateKeywords(params object[] pairs)
+		{
+			return CreateAttributeMap(pairs);
+		}
+		public static StringKeyDictionary<AttributeBase> CreateChoices(params object[] pairs)
+		{
+			return CreateAttributeMap(pairs);
+		}
+		public static StringKeyDictionary<AttributeBase> CreateAttributeMapFromPairs(params object[] pairs)
+		{
+			return CreateAttributeMap(pairs);
+		}
+		/// <summary>
 		/// This matches CreateAttributeMap except that false is passed to the dictionary.
 		/// </summary>
 		public static StringKeyDictionary<AttributeBase> CreateAttributesUnordered(params object[] pairs)

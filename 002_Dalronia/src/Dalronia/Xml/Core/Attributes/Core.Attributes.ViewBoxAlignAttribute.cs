@@ -7,6 +7,7 @@ using IXmlLineInfo = System.Xml.IXmlLineInfo;
 
 namespace Dalronia.Xml.Core.Attributes
 {
+	using ValueChoiceFactory = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorSink = Dalronia.Xml.XmlTree;
 	using ElementScope = Dalronia.Xml.IXmlNode;

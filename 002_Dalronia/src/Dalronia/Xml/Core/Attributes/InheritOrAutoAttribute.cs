@@ -4,6 +4,7 @@ using System.IO;
 using Dalronia.Collections;
 namespace Dalronia.Xml.Core.Attributes
 {
+	using ValueChoiceFactory = Dalronia.Xml.AttributeFactory;
 	using ErrorSink = Dalronia.Xml.XmlTree;
 	using ElementScope = Dalronia.Xml.IXmlNode;
 	using ValueAttribute = Dalronia.Xml.IAttribute;

@@ -4,6 +4,7 @@ using Dalronia.Collections;
 using System.Xml;
 namespace Dalronia.Xml.Core.Attributes
 {
+	using ValueChoiceFactory = Dalronia.Xml.AttributeFactory;
 	using ErrorSink = Dalronia.Xml.XmlTree;
 	using ElementScope = Dalronia.Xml.IXmlNode;
 	using ValueAttribute = Dalronia.Xml.IAttribute;

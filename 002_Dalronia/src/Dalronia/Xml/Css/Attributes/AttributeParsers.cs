@@ -7,6 +7,7 @@ using IXmlLineInfo = System.Xml.IXmlLineInfo;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using PropertyKey = Dalronia.Xml.AttributeFactory;
 	using ErrorCallback = Dalronia.Xml.XmlTree;
 	using StyleNode = Dalronia.Xml.IXmlNode;
 	using ValueReader = Dalronia.Xml.ParseContext;

@@ -7,6 +7,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using UrlAttribute = Dalronia.Xml.Attributes.CssUrlAttribute;
 	using CssFunctionValue = Dalronia.Xml.Css.Attributes.FunctionAttribute;
+	using AttributeType = Dalronia.Xml.Attributes.AttributeType;
     using Dalronia.Collections;
     using Dalronia.Drawing.Colors;
     using Dalronia.Xml;
@@ -1154,9 +1155,30 @@ namespace Dalronia.Xml.Css.Attributes
         {
             get
             {
-                return false;
+                return this.inherited;
+            }
+            set
+            {
+                this.inherited = value;
             }
         }
+
+        /// <summary>
+        /// Inherited under the name the property parsers set it by.
+        /// </summary>
+        protected bool IsInherited
+        {
+            get
+            {
+                return this.Inherited;
+            }
+            set
+            {
+                this.Inherited = value;
+            }
+        }
+
+        private bool inherited;
 
         /// <summary>
         /// <para>Return default value for attribute.</para>
@@ -1165,9 +1187,30 @@ namespace Dalronia.Xml.Css.Attributes
         {
             get
             {
-                return null;
+                return this.defaultValue;
+            }
+            set
+            {
+                this.defaultValue = value;
             }
         }
+
+        /// <summary>
+        /// DefaultValue under the name the property parsers set it by.
+        /// </summary>
+        public AttributeBase InitialValue
+        {
+            get
+            {
+                return this.DefaultValue;
+            }
+            set
+            {
+                this.DefaultValue = value;
+            }
+        }
+
+        private AttributeBase defaultValue;
 
         /// <summary>
         /// <para>Reads the attribute of the node, or the inherited value from an enclosing node, or the default value.</para>

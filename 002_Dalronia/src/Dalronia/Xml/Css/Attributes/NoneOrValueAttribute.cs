@@ -2,6 +2,7 @@ using System;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using PropertyKey = Dalronia.Xml.AttributeFactory;
 	using IPropertyReader = Dalronia.Xml.Css.CompoundReader;
 	using IAttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorCallback = Dalronia.Xml.XmlTree;

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using PropertyKey = Dalronia.Xml.AttributeFactory;
 	using IAttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorCallback = Dalronia.Xml.XmlTree;
 	using StyleNode = Dalronia.Xml.IXmlNode;

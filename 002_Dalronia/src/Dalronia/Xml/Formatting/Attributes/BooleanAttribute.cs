@@ -7,6 +7,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using PropertyDefinition = Dalronia.Xml.AttributeFactory;
 	using Collections = Dalronia.Collections;
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;

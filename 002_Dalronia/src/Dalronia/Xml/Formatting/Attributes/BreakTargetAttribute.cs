@@ -3,6 +3,7 @@ using System.Xml.Schema;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using PropertyDefinition = Dalronia.Xml.AttributeFactory;
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;
 	using PropertyValue = Dalronia.Xml.IAttribute;

@@ -1,19 +1,24 @@
 using System;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
-using AttributeValue = Dalronia.Xml.Attributes.n1CE3Attribute;
+using AttributeValue = Dalronia.Xml.IAttribute;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
 	using XmlContext = Dalronia.Xml.ParseContext;
+	using XmlNode2 = Dalronia.Xml.IXmlNode;
+	using AttributeValueType = Dalronia.Xml.Attributes.AttributeType;
     public class AttributeBase : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
-        public AttributeValue InitialValue;
         /// <summary>
         /// When a node has no value, decides whether the search moves on to the parent or stops at
         /// the default.
         /// </summary>
-        protected bool InheritByDefault;
+        protected bool InheritByDefault
+        {
+            get { return this.Inherited; }
+            set { this.Inherited = value; }
+        }
 
         protected AttributeBase(Tag primaryTag, Tag secondaryTag)
             : base(primaryTag, secondaryTag)
@@ -46,7 +51,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
         protected static AttributeValue ParseValue(XmlContext text, ref int position, XmlNode2 node)
         {
-            text.n22CB(ref position);
+            text.SkipWhitespace(ref position);
             int start = position;
             // Quoted and url(...) results keep their quotes and the url( and ) wrapping, so the
             // stored string is the raw source slice.
@@ -80,7 +85,7 @@ namespace Dalronia.Xml.Layout.Attributes
                             break;
                         }
                         position += 4;
-                        text.n22CB(ref position);
+                        text.SkipWhitespace(ref position);
                         if (text[position] == '"')
                         {
                             do
@@ -89,7 +94,7 @@ namespace Dalronia.Xml.Layout.Attributes
                             }
                             while (position < text.Length && text[position] != '"');
                             position++;
-                            text.n22CB(ref position);
+                            text.SkipWhitespace(ref position);
                         }
                         else if (text[position] == '\'')
                         {
@@ -99,7 +104,7 @@ namespace Dalronia.Xml.Layout.Attributes
                             }
                             while (position < text.Length && text[position] != '\'');
                             position++;
-                            text.n22CB(ref position);
+                            text.SkipWhitespace(ref position);
                         }
                         else
                         {
@@ -111,8 +116,8 @@ namespace Dalronia.Xml.Layout.Attributes
                         if (text[position] == ')')
                         {
                             position++;
-                            text.n22CB(ref position);
-                            // The slice also covers anything n22CB skipped after the closing
+                            text.SkipWhitespace(ref position);
+                            // The slice also covers the white space skipped after the closing
                             // parenthesis.
                             return new Dalronia.Xml.Attributes.StringAttribute(text.ToString(start, position - start));
                         }

@@ -4,6 +4,7 @@ using Dalronia.Xml.Formatting;
 
 namespace Dalronia.Xml.Formatting.Attributes.Conditional
 {
+	using PropertyDefinition = Dalronia.Xml.AttributeFactory;
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;
 	using PropertyValue = Dalronia.Xml.IAttribute;

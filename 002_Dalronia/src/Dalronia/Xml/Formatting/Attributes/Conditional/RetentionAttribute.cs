@@ -3,6 +3,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes.Conditional
 {
+	using PropertyDefinition = Dalronia.Xml.AttributeFactory;
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;
 	using PropertyValue = Dalronia.Xml.IAttribute;
