@@ -2,6 +2,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Attributes2
 {
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	internal class StringAttributeHandler: Dalronia.Xml.Css.Attributes.CssAttributeParser

@@ -11,6 +11,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Dom
 {
+	using ParseException = global::Parsing.Errors.ParseException;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	public class HtmlParser : System.Xml.IXmlLineInfo {
 		public HtmlParser(QualifiedName docNode, TagTable tags, IEnumerable<QualifiedName> autoOpenElements,

@@ -7,6 +7,8 @@ using Dalronia.Xml.Alignment.Attributes;
 
 namespace Dalronia.Xml.Dom
 {
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using NodeName = Dalronia.Xml.QualifiedName;

@@ -12,6 +12,8 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Elements
 {
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
 	using Rule = Dalronia.Xml.Styles.NodeDescriptor;
 	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using AttributeName = Dalronia.Xml.AttributeFactory;

@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Fo
 {
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using System;

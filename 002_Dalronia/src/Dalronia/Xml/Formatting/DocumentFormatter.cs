@@ -27,6 +27,10 @@ using Dalronia.Xml.Html;
 
 namespace Dalronia.Xml.Formatting
 {
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using HtmlNode = Dalronia.Xml.IXmlNode;
 	/// <summary>
 	///     Provides formatting algorithms that convert the structured content into the layout model.

@@ -1,5 +1,9 @@
 namespace Dalronia.Xml.Formatting
 {
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;

@@ -9,6 +9,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Layout {
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>
 	/// Draws one run of SVG character data, using per-character positions and rotation taken from

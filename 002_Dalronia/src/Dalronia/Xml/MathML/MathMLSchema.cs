@@ -1,4 +1,7 @@
 namespace Dalronia.Xml.MathML {
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
   using Dalronia.Collections;

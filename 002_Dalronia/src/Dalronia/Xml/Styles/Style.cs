@@ -8,6 +8,8 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Styles
 {
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using UriAttribute = Dalronia.Xml.Attributes.CssUrlAttribute;
 	internal class Style : IEquatable<Style>
 	{

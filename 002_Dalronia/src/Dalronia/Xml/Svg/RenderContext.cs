@@ -19,6 +19,8 @@ using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Svg
 {
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>

@@ -6,6 +6,8 @@ using Dalronia.Xml.Styles;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Svg {
+	using AttributeType = Dalronia.Xml.Attributes.AttributeType;
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using ElementHandler = Dalronia.Xml.QualifiedName;

@@ -4,6 +4,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
 	using IAttributeValue = Dalronia.Xml.IAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	/// <summary>

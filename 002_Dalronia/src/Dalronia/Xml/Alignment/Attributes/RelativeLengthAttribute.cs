@@ -5,6 +5,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	/// <summary>
 	/// Percent and star suffixes both give Percent, and any other suffix becomes a Factor. The rest

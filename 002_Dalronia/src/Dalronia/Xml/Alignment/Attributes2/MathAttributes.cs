@@ -5,6 +5,8 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Alignment.Attributes2
 {
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;

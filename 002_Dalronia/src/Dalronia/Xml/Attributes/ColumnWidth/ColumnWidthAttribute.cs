@@ -1,6 +1,7 @@
 using System;
 namespace Dalronia.Xml.Attributes.ColumnWidth
 {
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using NumericAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using FunctionAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ValueWriter = Dalronia.TextBuilder;

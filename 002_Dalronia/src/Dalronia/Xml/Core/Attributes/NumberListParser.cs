@@ -1,6 +1,7 @@
 using System.Xml;
 using Dalronia.Xml.Attributes2;
 namespace Dalronia.Xml.Core.Attributes {
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ErrorSink = Dalronia.Xml.XmlTree;
 	using ElementScope = Dalronia.Xml.IXmlNode;
     internal class NumberListParser : StyleAttributeBase {

@@ -1,6 +1,8 @@
 using System;
 using Dalronia.Xml.Attributes2;
 namespace Dalronia.Xml.Core.Attributes {
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ErrorSink = Dalronia.Xml.XmlTree;
 	using ElementScope = Dalronia.Xml.IXmlNode;
 	using ValueAttribute = Dalronia.Xml.IAttribute;

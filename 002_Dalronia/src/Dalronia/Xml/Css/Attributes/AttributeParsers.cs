@@ -7,6 +7,7 @@ using IXmlLineInfo = System.Xml.IXmlLineInfo;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using PropertyKey = Dalronia.Xml.AttributeFactory;
 	using ErrorCallback = Dalronia.Xml.XmlTree;
 	using StyleNode = Dalronia.Xml.IXmlNode;

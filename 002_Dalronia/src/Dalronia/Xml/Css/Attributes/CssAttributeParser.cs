@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeBase = Dalronia.Xml.IAttribute;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
@@ -26,7 +28,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// <para>A new attribute overrides Parse, where it defines which values are accepted, and GetEffectiveValue, where it 
     /// defines default values and how a value is inherited.</para>
     /// </summary>
-    public class CssAttributeParser : PropertyName
+    public partial class CssAttributeParser : PropertyName
     {
         public CssAttributeParser() : base(null, null)
         {
@@ -1210,7 +1212,7 @@ namespace Dalronia.Xml.Css.Attributes
             }
         }
 
-        private AttributeBase defaultValue;
+        protected AttributeBase defaultValue;
 
         /// <summary>
         /// <para>Reads the attribute of the node, or the inherited value from an enclosing node, or the default value.</para>

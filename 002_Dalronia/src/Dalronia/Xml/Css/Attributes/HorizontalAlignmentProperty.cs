@@ -5,6 +5,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;

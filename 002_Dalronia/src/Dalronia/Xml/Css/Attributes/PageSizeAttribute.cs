@@ -5,6 +5,7 @@ using Dalronia.Xml.Attributes;
 using System.Xml;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using PairsAttribute = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;

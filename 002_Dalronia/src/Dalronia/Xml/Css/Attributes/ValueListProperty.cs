@@ -9,6 +9,8 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>

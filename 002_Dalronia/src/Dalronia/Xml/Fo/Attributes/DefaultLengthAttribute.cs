@@ -2,6 +2,7 @@ using Dalronia.Xml.Attributes;
 using System.Xml;
 namespace Dalronia.Xml.Fo.Attributes
 {
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ParseContext = Dalronia.Xml.XmlTree;
 	using XmlNode = Dalronia.Xml.IXmlNode;
 	using CharCursor = Dalronia.Xml.ParseContext;

@@ -8,6 +8,7 @@ using Dalronia.Xml.Formatting;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;
 	using PropertyValue = Dalronia.Xml.IAttribute;

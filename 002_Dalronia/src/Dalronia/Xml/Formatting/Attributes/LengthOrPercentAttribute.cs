@@ -3,6 +3,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;

@@ -4,6 +4,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
 	using PropertyDefinition = Dalronia.Xml.AttributeFactory;
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;

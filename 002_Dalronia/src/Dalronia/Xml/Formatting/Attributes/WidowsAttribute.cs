@@ -4,6 +4,7 @@ using Dalronia.Xml.Formatting;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;
 	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;

@@ -18,6 +18,8 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Formatting.Layout
 {
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;

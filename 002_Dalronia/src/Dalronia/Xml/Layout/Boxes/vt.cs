@@ -8,6 +8,7 @@ using Dalronia.Xml.Layout.Attributes;
 
 namespace Dalronia.Xml.Layout.Boxes
 {
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
    class RootBox : LayoutBox
    {

@@ -1,5 +1,9 @@
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using FoElement = Dalronia.Xml.IXmlNode;
 	using AttributeValue = Dalronia.Xml.IAttribute;

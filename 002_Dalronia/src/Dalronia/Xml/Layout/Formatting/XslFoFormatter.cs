@@ -24,6 +24,9 @@ using Dalronia.Xml.PageLayout.Elements;
 
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
 	using FoElement = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeBase = Dalronia.Xml.IAttribute;

@@ -2,6 +2,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Attributes2;
 
 namespace Dalronia.Xml.Literal.Attributes {
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using ErrorSink = Dalronia.Xml.XmlTree;
 	using ElementContext = Dalronia.Xml.IXmlNode;
 	using CharCursor = Dalronia.Xml.ParseContext;

@@ -5,6 +5,7 @@ using Dalronia.Drawing.Graphics;
 
 namespace Dalronia.Xml.Svg.Attributes
 {   
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using IAttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>

@@ -11,6 +11,7 @@ using Dalronia.Xml.Svg.Attributes;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ElementContext = Dalronia.Xml.QualifiedName;
 	using XmlNode = Dalronia.Xml.IXmlNode;

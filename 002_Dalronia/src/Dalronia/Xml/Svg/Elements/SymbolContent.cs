@@ -3,6 +3,7 @@ using Dalronia.Drawing;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
