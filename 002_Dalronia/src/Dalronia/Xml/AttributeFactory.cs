@@ -425,6 +425,25 @@ namespace Dalronia.Xml
 			return CreateAttributeMap(pairs);
 		}
 		/// <summary>
+		/// The same map as CreateAttributeMap, as the ChoiceCollection the SVG parsers keep.
+		/// </summary>
+		public static ChoiceCollection<AttributeBase> Create(params object[] pairs)
+		{
+			ChoiceCollection<AttributeBase> map = new ChoiceCollection<AttributeBase>(pairs.Length / 2, true);
+			for (int index = 0; index < pairs.Length; index += 2)
+			{
+				if (pairs[index] is int)
+				{
+					map.Add((string)pairs[index + 1], new Dalronia.Xml.Attributes.AttributeValue((int)pairs[index], (string)pairs[index + 1]));
+				}
+				else
+				{
+					map.Add((string)pairs[index + 1], (AttributeBase)pairs[index]);
+				}
+			}
+			return map;
+		}
+		/// <summary>
 		/// This matches CreateAttributeMap except that false is passed to the dictionary.
 		/// </summary>
 		public static StringKeyDictionary<AttributeBase> CreateAttributesUnordered(params object[] pairs)

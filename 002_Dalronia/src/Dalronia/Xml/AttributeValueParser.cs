@@ -7,6 +7,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml
 {
+	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyValue = Dalronia.Xml.IAttribute;
 	namespace Css

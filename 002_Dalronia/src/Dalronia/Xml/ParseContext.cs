@@ -175,6 +175,37 @@ namespace Dalronia.Xml
 		}
 
 		/// <summary>
+		/// Skips white space; true when the text ends there.
+		/// </summary>
+		public bool IsAtEnd(ref int position)
+		{
+			return !SkipWhitespace(ref position);
+		}
+
+		public bool AtEnd(ref int position)
+		{
+			return IsAtEnd(ref position);
+		}
+
+		/// <summary>
+		/// SkipWhitespace and SkipSeparator under the names the clip parser calls them by.
+		/// </summary>
+		public bool TrimStart(ref int position)
+		{
+			return SkipWhitespace(ref position);
+		}
+
+		public bool TrimStart(char separator, ref int position)
+		{
+			return SkipSeparator(separator, ref position);
+		}
+
+		public string ToNormalizedString()
+		{
+			return Normalize();
+		}
+
+		/// <summary>
 		/// Reads white space and a comma if one is there, as between the numbers of a list such as
 		/// a view box. False only when the text ends.
 		/// </summary>

@@ -2,6 +2,7 @@ using Dalronia.Components;
 
 namespace Dalronia.Formatting.Presets
 {
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
     public class ContentBlock : Dalronia.Formatting.Layout.CellLayout
     {
         protected internal ContentBlock([Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.CellLayout source) : base(source)

@@ -11,6 +11,7 @@ using Dalronia.Xml.Collections;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Dom {
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
 	using NodeName = Dalronia.Xml.QualifiedName;

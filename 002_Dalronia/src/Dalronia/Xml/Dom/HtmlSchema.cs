@@ -7,6 +7,7 @@ using Dalronia.Xml.Alignment.Attributes;
 
 namespace Dalronia.Xml.Dom
 {
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;

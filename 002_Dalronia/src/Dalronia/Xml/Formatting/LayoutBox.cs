@@ -4,6 +4,7 @@ using System.ComponentModel;
 
 namespace Dalronia.Xml.Formatting
 {
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
     /// <summary>
     /// Класс блока форматирования.
     /// </summary>

@@ -6,6 +6,7 @@ using Dalronia.Xml.MathML;
 
 namespace Dalronia.Xml.Html
 {
+	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.MathML {
+	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;

@@ -7,6 +7,7 @@ using a = Dalronia.Xml.Layout.Attributes3;
 
 namespace Dalronia.Xml.MathMl
 {
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using ContentModel = Dalronia.Xml.QualifiedName;
     public class MathMlSchema

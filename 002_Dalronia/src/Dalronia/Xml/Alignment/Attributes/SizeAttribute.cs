@@ -6,6 +6,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using LineInfo = Dalronia.Xml.XmlTree;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
@@ -22,7 +23,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 			n2EEFAttribute list = new n2EEFAttribute();
 
 			int position = 0;
-			if (value.n22CB(ref position))
+			if (value.SkipWhitespace(ref position))
 			{
 				// Marker 1 means an explicit sign, 0 means none.
 				if (value[position] == '+' || value[position] == '-')

@@ -5,6 +5,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using PropertyValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts only an integer value. The value used when the attribute is absent comes from

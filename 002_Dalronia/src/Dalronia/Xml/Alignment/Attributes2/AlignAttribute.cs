@@ -4,6 +4,7 @@ using Dalronia.Xml;
 using Dalronia.Collections;
 namespace Dalronia.Xml.Alignment.Attributes2
 {
+	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using n1CC6Attribute = Dalronia.Xml.IAttribute;
@@ -57,7 +58,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 				return;
 			}
 			
-			if(!input.n3448(ref position))
+			if(!input.SkipWhitespace(ref position))
 			{
 				node.Attributes[this] = v1;
 				return;
@@ -65,7 +66,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 			
 			// A keyword with an integer is stored as a two-item sequence rather than the keyword
 			// alone.
-			var seq = new Dalronia.Xml.Attributes.n4088Attribute(2);
+			var seq = new Dalronia.Xml.Attributes.ListAttribute(2);
 			seq.Items.Add(v1);
 			
 			n1CC6Attribute v2 = ReadInteger(input, ref position, node);
@@ -79,7 +80,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 			
 			seq.Items.Add(v2);
 			
-			if(!input.n3448(ref position))
+			if(!input.SkipWhitespace(ref position))
 			{
 				node.Attributes[this] = seq;
 				return;

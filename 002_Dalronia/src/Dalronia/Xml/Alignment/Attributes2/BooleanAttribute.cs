@@ -5,6 +5,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml;
 namespace Dalronia.Xml.Alignment.Attributes2
 {
+	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using n1CC6Attribute = Dalronia.Xml.IAttribute;
@@ -35,7 +36,7 @@ namespace Dalronia.Xml.Alignment.Attributes2
 			
 			// The value is stored only when the whole input is a list of true or false keywords
 			// with nothing left over.
-			if(v1 != null && !input.n3448(ref position))
+			if(v1 != null && !input.SkipWhitespace(ref position))
 			{
 				node.Attributes[this] = v1;
 				return;

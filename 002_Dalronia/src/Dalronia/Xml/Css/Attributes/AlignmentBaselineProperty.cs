@@ -7,6 +7,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>

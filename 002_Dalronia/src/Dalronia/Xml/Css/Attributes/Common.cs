@@ -49,7 +49,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             if (!TryReadKeyword(source, owner, AttributeValues))
             {
-                Dalronia.Xml.Attributes.ValueListAttribute target = new Dalronia.Xml.Attributes.ValueListAttribute();
+                Dalronia.Xml.Attributes.ListAttribute target = new Dalronia.Xml.Attributes.ListAttribute();
                 IAttributeValue item;
                 int index = 0;
                 // Reads edge keywords from the start of the input. The loop stops at the end of
@@ -123,7 +123,7 @@ namespace Dalronia.Xml.Css.Attributes
 
                 // Item 0 holds the shape kind: 0 for rect, 1 for inset-rect. Items 1 to 4 hold the
                 // four edge values in the order read.
-                Dalronia.Xml.Attributes.ValueListAttribute target = new Dalronia.Xml.Attributes.ValueListAttribute(5, source);
+                Dalronia.Xml.Attributes.ListAttribute target = new Dalronia.Xml.Attributes.ListAttribute(5, source);
                 if (source.StartsWith("rect(", index))
                 {
                     // 5 is the length of "rect(", and 11 below is the length of "inset-rect(".
@@ -304,7 +304,7 @@ namespace Dalronia.Xml.Css.Attributes
 
                     // This is a two-item list. Item 0 is the url or string, and item 1 is the
                     // fallback keyword or colour.
-                    Dalronia.Xml.Attributes.ValueListAttribute collection = new Dalronia.Xml.Attributes.ValueListAttribute(2, source);
+                    Dalronia.Xml.Attributes.ListAttribute collection = new Dalronia.Xml.Attributes.ListAttribute(2, source);
                     collection.Items.Add(attribute);
                     collection.Items.Add(null);
                     // A keyword fallback is accepted only when nothing but whitespace follows it.

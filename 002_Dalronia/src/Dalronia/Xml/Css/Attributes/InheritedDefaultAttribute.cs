@@ -2,6 +2,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;

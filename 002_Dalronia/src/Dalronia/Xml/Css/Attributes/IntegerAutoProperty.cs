@@ -5,6 +5,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using IStyleInheritance = Dalronia.Xml.Css.CompoundReader;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;

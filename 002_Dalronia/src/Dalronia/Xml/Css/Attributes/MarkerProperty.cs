@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
 	using n1CC6Attribute = Dalronia.Xml.IAttribute;
@@ -65,7 +66,7 @@ namespace Dalronia.Xml.Css.Attributes
 
                 // The value is stored only when nothing is left after the items; trailing text
                 // sends it to n34D6.
-                if (!text.n3448(ref i))
+                if (!text.SkipWhitespace(ref i))
                 {
                     node.Attributes[(PropertyName)this] = list;
                     return;

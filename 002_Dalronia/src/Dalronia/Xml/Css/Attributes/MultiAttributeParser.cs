@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             if (!TryReadInherit(value, node))
             {
-                Dalronia.Xml.Attributes.ValueListAttribute list = new Dalronia.Xml.Attributes.ValueListAttribute();
+                Dalronia.Xml.Attributes.ListAttribute list = new Dalronia.Xml.Attributes.ListAttribute();
                 int position = 0;
                 while (position < value.Length)
                 {

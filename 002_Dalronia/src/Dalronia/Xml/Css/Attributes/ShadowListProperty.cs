@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
 	using n1CC6Attribute = Dalronia.Xml.IAttribute;
@@ -30,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes
                 int i = 0;
                 n4088Attribute shadow = new n4088Attribute();
 
-                while (!text.n3448(ref i))
+                while (!text.SkipWhitespace(ref i))
                 {
                     n4087Attribute length;
                     n1CC6Attribute color;
@@ -40,7 +41,7 @@ namespace Dalronia.Xml.Css.Attributes
                     if ((length = ReadNumberValue(text, ref i, node)) == null)
                     {
                         if ((color = ReadColorValue(text, ref i, node, null)) != null
-                            && (text.n3451(',', ref i) || !text.n3448(ref i)))
+                            && (text.SkipSeparator(',', ref i) || !text.SkipWhitespace(ref i)))
                         {
                             shadow.Items.Add(color);
                             continue;
@@ -68,7 +69,7 @@ namespace Dalronia.Xml.Css.Attributes
 
                     // After the numbers there must be a comma or the end of the text; anything
                     // else goes to n34D6.
-                    if (!text.n3451(',', ref i) && text.n3448(ref i))
+                    if (!text.SkipSeparator(',', ref i) && text.SkipWhitespace(ref i))
                     {
                         ReportInvalidValue(text, node, lineInfo, tree);
                         return;

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyName = Dalronia.Xml.AttributeFactory;
 	using n1CC6Attribute = Dalronia.Xml.IAttribute;
@@ -37,7 +38,7 @@ namespace Dalronia.Xml.Css.Attributes
                 color = ReadColorValue(text, ref i, node, null);
 
             // A colour is required and no text may remain; otherwise the value goes to n34D6.
-            if (color != null && !text.n3448(ref i))
+            if (color != null && !text.SkipWhitespace(ref i))
             {
                 // The colour is stored as the last item whichever side it was written on.
                 list.Items.Add(color);

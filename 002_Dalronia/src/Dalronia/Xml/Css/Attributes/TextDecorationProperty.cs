@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using n4088Attribute = Dalronia.Xml.Attributes.ListAttribute;
+	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     using Dalronia.Xml.Attributes;

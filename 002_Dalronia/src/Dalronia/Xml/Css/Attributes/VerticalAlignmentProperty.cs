@@ -5,6 +5,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using ValueAttribute = Dalronia.Xml.IAttribute;

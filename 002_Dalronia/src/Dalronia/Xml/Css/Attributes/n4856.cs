@@ -732,7 +732,7 @@ namespace Dalronia.Xml.Css.Attributes
             if (TryReadKeyword(source, owner, AttributeValues))
                 return;
 
-            var attributeSet = new Dalronia.Xml.Attributes.ValueListAttribute();
+            var attributeSet = new Dalronia.Xml.Attributes.ListAttribute();
             int index;
 
             index = 0;

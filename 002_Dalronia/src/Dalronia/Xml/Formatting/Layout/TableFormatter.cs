@@ -15,6 +15,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Formatting.Layout
 {
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
     public class TableFormatter : Dalronia.Formatting.Contents.ContentFormatter
     {
         internal Dalronia.Xml.Styles.DecorationNode.LayoutBuilder decorationBuilder;

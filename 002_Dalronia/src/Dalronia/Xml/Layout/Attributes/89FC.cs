@@ -4,17 +4,18 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
-	/// The default is the integer 2, and n2F66 is set. inherit is checked before an integer, and
+	/// The default is the integer 2, and Inherited is set. inherit is checked before an integer, and
 	/// n2F0C is reached only when both fail.
 	/// </summary>
 	public class HyphenationCharacterCountAttribute : AttributeBase
 	{
 		public HyphenationCharacterCountAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
 		{
-			n1DAC = new IntegerValue(2);
-			n2F66 = true;
+			InitialValue = new IntegerValue(2);
+			Inherited = true;
 		}
 
 		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
@@ -31,7 +32,7 @@ namespace Dalronia.Xml.Layout.Attributes
 	}
 
 	/// <summary>
-	/// True/false keyword attribute. Each instance chooses its own default keyword and its n2F66
+	/// True/false keyword attribute. Each instance chooses its own default keyword and its Inherited
 	/// setting through the constructor.
 	/// </summary>
 	public class FlagAttribute : AttributeBase
@@ -43,9 +44,9 @@ namespace Dalronia.Xml.Layout.Attributes
 		
 		internal FlagAttribute(Tag ownerTag, Tag tag, bool useValue, bool exchangeWithParent) : base(ownerTag, tag)
 		{
-			n2F66 = exchangeWithParent;
+			Inherited = exchangeWithParent;
 			// useValue picks the default keyword, either true or false.
-			n1DAC = keywords[useValue ? "true" : "false"];
+			InitialValue = keywords[useValue ? "true" : "false"];
 		}
 
 		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)

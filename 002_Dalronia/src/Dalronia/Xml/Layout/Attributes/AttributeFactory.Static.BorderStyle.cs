@@ -42,8 +42,8 @@ namespace Dalronia.Xml.Layout.Attributes
             : base(parent, element)
         {
             // Default is none, numbered 1.
-            n1DAC = n2F27["none"];
-            n2F66 = true;
+            InitialValue = n2F27["none"];
+            Inherited = true;
         }
 
 

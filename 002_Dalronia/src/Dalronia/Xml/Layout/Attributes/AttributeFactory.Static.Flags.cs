@@ -10,8 +10,8 @@ namespace Dalronia.Xml.Layout.Attributes
             : base(parent, element)
         {
             // Initial value is zero in absolute units.
-            n1DAC = new Dalronia.Xml.Attributes.NumberAttribute(0, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
-            n2F66 = true;
+            InitialValue = new Dalronia.Xml.Attributes.NumberAttribute(0, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
+            Inherited = true;
         }
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)

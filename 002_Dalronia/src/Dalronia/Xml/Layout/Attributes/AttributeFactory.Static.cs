@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Layout.Attributes
         {
             // The initial value is taken from the same map Parse reads, so the default and a
             // parsed "uniform" are the same entry.
-            n1DAC = n2F27["uniform"];
+            InitialValue = n2F27["uniform"];
         }
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
@@ -68,7 +68,7 @@ namespace Dalronia.Xml.Layout.Attributes
             : base(parent, element)
         {
             // Default is first-starting, the first entry of the map.
-            n1DAC = n2F27["first-starting"];
+            InitialValue = n2F27["first-starting"];
         }
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
@@ -100,7 +100,7 @@ namespace Dalronia.Xml.Layout.Attributes
             : base(parent, element)
         {
             // Default scope is page-sequence, not page.
-            n1DAC = n2F27["page-sequence"];
+            InitialValue = n2F27["page-sequence"];
         }
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
@@ -128,7 +128,7 @@ namespace Dalronia.Xml.Layout.Attributes
         internal PositionType(Tag parent, Tag element)
             : base(parent, element)
         {
-            n1DAC = n2F27["static"];
+            InitialValue = n2F27["static"];
         }
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)
@@ -173,7 +173,7 @@ namespace Dalronia.Xml.Layout.Attributes
             : base(parent, element)
         {
             // Default is all, the entry numbered 1.
-            n1DAC = n2F27["all"];
+            InitialValue = n2F27["all"];
         }
 
         public override void Parse(ParseContext baseUri, IXmlNode owner, IXmlLineInfo info, XmlTree parser)

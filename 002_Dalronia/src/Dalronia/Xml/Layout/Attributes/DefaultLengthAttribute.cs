@@ -12,7 +12,7 @@ namespace Dalronia.Xml.Layout.Attributes
 			: base(tag, owner)
 		{
 			// The default is a zero length of kind Absolute2.
-			n1DAC = new Dalronia.Xml.Attributes.NumberAttribute(0d, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
+			InitialValue = new Dalronia.Xml.Attributes.NumberAttribute(0d, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
 		}
 
 		public override void Parse(ParseContext text, IXmlNode context, IXmlLineInfo info, XmlTree source)

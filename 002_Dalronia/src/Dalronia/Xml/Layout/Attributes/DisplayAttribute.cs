@@ -2,6 +2,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseContext = Dalronia.Xml.XmlTree;
 	using XmlNode = Dalronia.Xml.IXmlNode;

@@ -14,8 +14,8 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		internal HyphenationLadderCountAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
 		{
-			n1DAC = keywords["no-limit"];
-			n2F66 = true;
+			InitialValue = keywords["no-limit"];
+			Inherited = true;
 		}
 		
 		/// <summary>

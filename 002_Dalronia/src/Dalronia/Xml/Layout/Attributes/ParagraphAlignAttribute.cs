@@ -36,8 +36,8 @@ namespace Dalronia.Xml.Layout.Attributes
     #endregion
     internal ParagraphAlignAttribute(Tag name, Tag scope): base(name, scope)
     {
-      n1DAC = values["start"];
-      n2F66 = true;
+      InitialValue = values["start"];
+      Inherited = true;
     }
 
     #region IAttribute Members

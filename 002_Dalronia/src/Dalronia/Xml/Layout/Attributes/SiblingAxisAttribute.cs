@@ -4,6 +4,8 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes {
+	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
@@ -23,7 +25,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 
 		internal SiblingAxisAttribute(Tag localName, Tag namespaceName)
 			: base(localName, namespaceName) {
-			n1DAC = keywords["xsl-any"];
+			InitialValue = keywords["xsl-any"];
 		}
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
@@ -67,8 +69,8 @@ namespace Dalronia.Xml.Layout.Attributes {
 
 		internal LineHeightAttribute(Tag localName, Tag namespaceName)
 			: base(localName, namespaceName) {
-			n1DAC = keywords["max-height"];
-			n2F66 = true;
+			InitialValue = keywords["max-height"];
+			Inherited = true;
 		}
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
@@ -95,7 +97,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 
 		public RotationAttribute(Tag localName, Tag namespaceName)
 			: base(localName, namespaceName) {
-			n1DAC = keywords["0"];
+			InitialValue = keywords["0"];
 		}
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
@@ -110,8 +112,8 @@ namespace Dalronia.Xml.Layout.Attributes {
 	public class FullPercentAttribute : AttributeBase {
 		public FullPercentAttribute(Tag localName, Tag namespaceName)
 			: base(localName, namespaceName) {
-			n1DAC = new LengthValue(100.0d, AttributeKind.Relative2);
-			n2F66 = true;
+			InitialValue = new LengthValue(100.0d, AttributeKind.Relative2);
+			Inherited = true;
 		}
 
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {

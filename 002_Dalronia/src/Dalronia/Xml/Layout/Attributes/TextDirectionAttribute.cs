@@ -55,9 +55,9 @@ namespace Dalronia.Xml.Layout.Attributes
 			: base(tag, owner)
 		{
 			// The default is "lr-tb" (code 1), not "inherit".
-			n1DAC = values["lr-tb"];
-			// n2F66 is set only for this attribute among those shown here.
-			n2F66 = true;
+			InitialValue = values["lr-tb"];
+			// Inherited is set only for this attribute among those shown here.
+			Inherited = true;
 		}
 
 		public override void Parse(ParseContext text, IXmlNode context, IXmlLineInfo info, XmlTree source)

@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		internal TextExtentAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
 		{
-			n1DAC = keywords["use-font-metrics"];
+			InitialValue = keywords["use-font-metrics"];
 		}
 
 		/// <summary>

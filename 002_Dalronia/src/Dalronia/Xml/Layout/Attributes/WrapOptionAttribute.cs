@@ -14,9 +14,9 @@ namespace Dalronia.Xml.Layout.Attributes
 		
 		internal WrapOptionAttribute(Tag ownerTag, Tag tag) : base(ownerTag, tag)
 		{
-			// The default is wrap, and n2F66 is set for this attribute.
-			n1DAC = keywords["wrap"];
-			n2F66 = true;
+			// The default is wrap, and Inherited is set for this attribute.
+			InitialValue = keywords["wrap"];
+			Inherited = true;
 		}
 		public override void Parse(ParseContext data, IXmlNode context, System.Xml.IXmlLineInfo line, XmlTree tree)
 		{

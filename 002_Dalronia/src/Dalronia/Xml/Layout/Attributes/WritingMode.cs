@@ -7,6 +7,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	public class NormalStylesheetAttribute : AttributeBase
 	{
@@ -19,7 +20,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		internal NormalStylesheetAttribute(Tag tag, Tag owner) : base(tag, owner)
 		{
-			n1DAC = values["use-normal-stylesheet"];
+			InitialValue = values["use-normal-stylesheet"];
 		}
 
 		public override void Parse(ParseContext text, IXmlNode context, IXmlLineInfo info, XmlTree source)
@@ -47,7 +48,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		internal ItemListAttribute(Tag tag, Tag owner) : base(tag, owner)
 		{
-			n1DAC = values["none"];
+			InitialValue = values["none"];
 		}
 
 		public override void Parse(ParseContext text, IXmlNode context, IXmlLineInfo info, XmlTree source)

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Layout.Attributes2 {
+	using StyleKey = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;

@@ -3,6 +3,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using StyleKey = Dalronia.Xml.AttributeFactory;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using Dalronia.Xml.Svg;

@@ -1,6 +1,7 @@
 using Dalronia.Xml.Svg;
 
 namespace Dalronia.Xml.Layout.Attributes2 {
+	using StyleKey = Dalronia.Xml.AttributeFactory;
 	using Collections = Dalronia.Collections;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;

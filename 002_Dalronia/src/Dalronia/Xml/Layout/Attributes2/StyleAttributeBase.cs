@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
@@ -20,7 +21,7 @@ CssValueParser
 
     protected static n1CE3Attribute ParseNumberList(ParseContext context,ref int position,ElementNode node)
     {
-        context.n22CB(ref position);
+        context.SkipWhitespace(ref position);
         // A failed parse rewinds to here, after n22CB has run, not to the caller's starting
         // position.
         int start = position;
@@ -43,7 +44,7 @@ CssValueParser
 
     protected static n1CE3Attribute ParseAttributeList(ParseContext context, ref int position, ElementNode node)
     {
-        context.n22CB(ref position);
+        context.SkipWhitespace(ref position);
         int start = position;
         var list = new n2EEFAttribute();
         while (context.n2B4E(',', ref position))

@@ -7,6 +7,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using StyleKey = Dalronia.Xml.AttributeFactory;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;

@@ -4,6 +4,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	#region VerticalAlignAttribute
@@ -36,7 +37,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		{
 			int position = 0;
 			n2EEFAttribute list = ReadKeyedList(context, ref position, node, values);
-			if (!context.n22CB(ref position))
+			if (!context.SkipWhitespace(ref position))
 			{
 				node.Attributes[this] = list;
 				return;

@@ -5,6 +5,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
@@ -49,7 +50,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 
 			// The list is stored only when n22CB returns false at the final offset. Otherwise the
 			// whole value goes to n2F0C.
-			if (!data.n22CB(ref offset))
+			if (!data.SkipWhitespace(ref offset))
 			{
 				context.Attributes[this] = value;
 				return;

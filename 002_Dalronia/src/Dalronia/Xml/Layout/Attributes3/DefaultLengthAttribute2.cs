@@ -3,6 +3,8 @@ using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using Collections = Dalronia.Collections;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
@@ -79,7 +81,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
 			int position = 0;
 			// Leading whitespace is skipped before checking for the opening brace.
-			value.n22CB(ref position);
+			value.SkipWhitespace(ref position);
 			if (value[position] != '{') {
 				ReportInvalidValue(value, element, lineInfo, state);
 				return;
@@ -87,7 +89,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 
 			position++;
 			n2EEFAttribute list = ReadKeyedList(value, ref position, element, keywords);
-			value.n22CB(ref position);
+			value.SkipWhitespace(ref position);
 			// After the list, whitespace is skipped and a closing brace is required.
 			if (value[position] != '}') {
 				ReportInvalidValue(value, element, lineInfo, state);
@@ -97,7 +99,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 
 			// The call returns true when non-whitespace text remains after the brace, so any
 			// trailing content rejects the value.
-			if (list != null && !value.n22CB(ref position))
+			if (list != null && !value.SkipWhitespace(ref position))
 				element.Attributes[this] = list;
 			else
 				ReportInvalidValue(value, element, lineInfo, state);
@@ -128,7 +130,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 		public override void Parse(ParseContext value, IXmlNode element, IXmlLineInfo lineInfo, XmlTree state) {
 			int position = 0;
 			n2EEFAttribute list = ReadKeyedList(value, ref position, element, keywords);
-			if (list != null && !value.n22CB(ref position))
+			if (list != null && !value.SkipWhitespace(ref position))
 				element.Attributes[this] = list;
 			else
 				ReportInvalidValue(value, element, lineInfo, state);

@@ -5,6 +5,7 @@ using Dalronia.Xml.Schema;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using ValueListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     public class RowSpacingAttributeType : CssValueParser
@@ -14,7 +15,7 @@ namespace Dalronia.Xml.Layout.Attributes3
         public override void Parse(ParseContext text, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
         {
             int position = 0;
-            ValueListAttribute values = new Dalronia.Xml.Attributes.ValueListAttribute(10);
+            ValueListAttribute values = new Dalronia.Xml.Attributes.ListAttribute(10);
             while (position < text.Length)
             {
                 LengthValue length = ParseLengthValue(text, ref position);

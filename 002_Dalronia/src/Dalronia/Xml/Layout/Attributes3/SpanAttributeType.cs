@@ -5,6 +5,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>

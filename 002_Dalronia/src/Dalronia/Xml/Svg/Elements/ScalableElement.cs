@@ -7,6 +7,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Text-bearing element that can be stretched to a target length; scales flow from parent to

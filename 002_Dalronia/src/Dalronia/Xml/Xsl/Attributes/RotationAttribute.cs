@@ -1,5 +1,6 @@
 using Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Xsl.Attributes {
+	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ParseContext = Dalronia.Xml.XmlTree;
 	using XmlNode = Dalronia.Xml.IXmlNode;
