@@ -416,9 +416,9 @@ namespace Dalronia.Xml
 		{
 			return CreateAttributeMap(pairs);
 		}
-		public static StringKeyDictionary<AttributeBase> CreateChoices(params object[] pairs)
+		public static ChoiceCollection<AttributeBase> CreateChoices(params object[] pairs)
 		{
-			return CreateAttributeMap(pairs);
+			return Create(pairs);
 		}
 		public static StringKeyDictionary<AttributeBase> CreateAttributeMapFromPairs(params object[] pairs)
 		{

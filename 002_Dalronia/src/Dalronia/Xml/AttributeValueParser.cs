@@ -16,6 +16,7 @@ namespace Dalronia.Xml
 		{
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using PropertyValue = Dalronia.Xml.IAttribute;
+	using TextAttribute = Dalronia.Xml.Attributes.CssUrlAttribute;
 			/// <summary>
 			/// Base for parsers that read one property value from ParseInput. In all Read* helpers,
 			/// position is the cursor. length holds a cached name length, or -1 when none has been
@@ -179,11 +180,11 @@ namespace Dalronia.Xml
 				}
 				protected bool ReadPlainValue(ParseInput input, ref int position, ref int length, bool embedded, out PropertyValue value)
 				{
-					return (value = ReadColorValue(input, ref position, ref length, null, ColorNames.Table)) != null;
+					return (value = ReadColorValue(input, ref position, ref length, null, Dalronia.Xml.Styles.CssColorTable.Colors)) != null;
 				}
 				protected bool ReadFunction(ParseInput input, ref int position, ref int length, bool embedded, out PropertyValue value)
 				{
-					LengthAttribute lengthValue = ReadLength(input, ref position, 0, !embedded, false, true);
+					Dalronia.Xml.Attributes.LengthAttribute lengthValue = ReadLength(input, ref position, 0, !embedded, false, true);
 					PropertyValue result = lengthValue;
 					value = lengthValue;
 					if (result != null)
@@ -208,7 +209,7 @@ namespace Dalronia.Xml
 				/// </summary>
 				protected bool ReadToken(ParseInput input, ref int position, ref int length, bool embedded, out PropertyValue value, IXmlNode node)
 				{
-					string location = String.Format("#{0}#{1}", node.Tree.LineNumber, node.Tree.LinePosition);
+					string location = String.Format("#{0}#{1}", node.Content.LineNumber, node.Content.LinePosition);
 
 					input.SkipWhitespace(ref position);
 					int start = position;
@@ -279,7 +280,7 @@ namespace Dalronia.Xml
 								{
 									position++;
 									input.SkipWhitespace(ref position);
-									value = new TextAttribute(input.ToString(index, end - index), node.Tree.Source.BaseUri, location);
+									value = new TextAttribute(input.ToString(index, end - index), node.Content.Source.BaseUri, location);
 									length = -1;
 									return true;
 								}
@@ -310,7 +311,7 @@ namespace Dalronia.Xml
 
 					if ((position > start) && (position <= input.Length))
 					{
-						value = new TextAttribute(input.ToString(start, position - start), node.Tree.Source.BaseUri, location);
+						value = new TextAttribute(input.ToString(start, position - start), node.Content.Source.BaseUri, location);
 						length = -1;
 						return true;
 					}

@@ -37,7 +37,7 @@ namespace Dalronia.Xml
 				public const int String = 9;
 				public const int Attr = 10;
 				private readonly StringKeyDictionary<CounterStyle> counterStyles;
-				private readonly StringKeyDictionary<PropertyValue> keywords = Dalronia.Xml.AttributeFactory.CreateTable(new object[] { 2, "normal", 1, "none", 3, "open-quote", 4, "close-quote", 5, "no-open-quote", 6, "no-close-quote" });
+				private readonly StringKeyDictionary<PropertyValue> keywords = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] { 2, "normal", 1, "none", 3, "open-quote", 4, "close-quote", 5, "no-open-quote", 6, "no-close-quote" });
 				private readonly StringBuilder buffer = new StringBuilder();
 				public ContentPropertyParser(Tag tag, Tag ownerTag)
 					: base(tag, ownerTag)
@@ -128,7 +128,7 @@ namespace Dalronia.Xml
 				{
 					ListAttribute list = new ListAttribute();
 
-					string location = string.Format("#{0}#{1}", node.Tree.LineNumber, node.Tree.LinePosition);
+					string location = string.Format("#{0}#{1}", node.Content.LineNumber, node.Content.LinePosition);
 
 					int i = 0;
 					while (i < input.Length)

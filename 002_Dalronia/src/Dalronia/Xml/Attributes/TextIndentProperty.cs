@@ -1,6 +1,7 @@
 using System.Xml;
 
 namespace Dalronia.Xml.Attributes {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using ErrorSink = Dalronia.Xml.XmlTree;
 	using ElementContext = Dalronia.Xml.IXmlNode;
 	using CharCursor = Dalronia.Xml.ParseContext;

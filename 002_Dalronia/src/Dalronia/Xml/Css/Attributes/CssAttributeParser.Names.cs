@@ -104,6 +104,16 @@ namespace Dalronia.Xml.Css.Attributes
             return this.ParseNumber(text, ref index);
         }
 
+        protected Dalronia.Xml.Attributes.LengthAttribute ReadNumber(ParseInput text, ref int index, IXmlNode node)
+        {
+            return this.ReadNumberValue(text, ref index, node);
+        }
+
+        protected Dalronia.Xml.Attributes.LengthAttribute ReadLength(ParseInput text, ref int index)
+        {
+            return this.ReadNumberOrLength(text, ref index);
+        }
+
         /// <summary>
         /// DefaultValue under the name the XSL parsers set it by.
         /// </summary>

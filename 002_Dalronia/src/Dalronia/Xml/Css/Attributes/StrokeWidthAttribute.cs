@@ -2,6 +2,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
     public class StrokeWidthAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser

@@ -31,7 +31,7 @@ using Dalronia.Xml.Attributes;
 				int position = 0;
 				Dalronia.Xml.Attributes.ListValueAttribute list = new ListValueAttribute();
 				while(!context.AtEnd(ref position)){
-					Dalronia.Xml.Attributes.NumberValueAttribute first = ReadNumber(context, ref position, node);
+					Dalronia.Xml.Attributes.LengthAttribute first = ReadNumber(context, ref position, node);
 					AttributeValue item = first;
 					if(first == null){
 						Dalronia.Xml.Attributes.ColorValueAttribute color = ReadColor(context, ref position, 
@@ -47,14 +47,14 @@ using Dalronia.Xml.Attributes;
 						return;
 					}else{
 						list.Items.Add(item);
-						Dalronia.Xml.Attributes.NumberValueAttribute second = ReadNumber(context, ref position, node);
+						Dalronia.Xml.Attributes.LengthAttribute second = ReadNumber(context, ref position, node);
 						item = second;
 						if(second == null){
 							ReportInvalidValue(context, node, lineInfo, errorHandler);
 							return;
 						}
 						list.Items.Add(item);
-						Dalronia.Xml.Attributes.NumberValueAttribute third = ReadNumber(context, ref position, node);
+						Dalronia.Xml.Attributes.LengthAttribute third = ReadNumber(context, ref position, node);
 						item = third;
 						if(third != null){
 							list.Items.Add(item);

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
   using System.Xml;
   using Attributes;
   using Dalronia.Xml.Attributes;

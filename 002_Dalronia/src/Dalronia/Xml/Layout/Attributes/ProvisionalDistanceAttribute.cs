@@ -2,6 +2,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using XmlParseInfo = Dalronia.Xml.XmlTree;
 	using XmlNode2 = Dalronia.Xml.IXmlNode;
 	using XmlContext = Dalronia.Xml.ParseContext;

@@ -5,6 +5,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
     public class ScaleAttribute : AttributeBase
     {
         public ScaleAttribute(Tag tag, Tag ownerTag)

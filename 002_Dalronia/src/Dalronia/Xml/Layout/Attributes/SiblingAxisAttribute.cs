@@ -4,6 +4,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;

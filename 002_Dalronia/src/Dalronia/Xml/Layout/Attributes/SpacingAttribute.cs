@@ -4,6 +4,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
     public class SpacingAttribute : AttributeBase
     {
         public SpacingAttribute(Tag tag, Tag ownerTag)

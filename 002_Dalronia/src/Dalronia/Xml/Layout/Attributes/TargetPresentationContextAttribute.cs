@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using KeywordProperty = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using System.Xml;

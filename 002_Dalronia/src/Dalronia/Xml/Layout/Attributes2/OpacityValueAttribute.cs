@@ -2,6 +2,7 @@ using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes2 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	internal class OpacityValueAttribute : StyleAttributeBase {
 		internal OpacityValueAttribute( Tag primaryTag, Tag secondaryTag ) : base( primaryTag, secondaryTag ) {}

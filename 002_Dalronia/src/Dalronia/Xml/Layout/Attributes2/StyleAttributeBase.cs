@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;

@@ -5,6 +5,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;

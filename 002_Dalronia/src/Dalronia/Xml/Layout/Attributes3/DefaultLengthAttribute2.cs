@@ -3,6 +3,7 @@ using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using Collections = Dalronia.Collections;

@@ -5,6 +5,7 @@ using System.Xml;
 using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>

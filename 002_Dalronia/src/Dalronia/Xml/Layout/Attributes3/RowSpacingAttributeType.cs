@@ -5,6 +5,7 @@ using Dalronia.Xml.Schema;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using ValueListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
