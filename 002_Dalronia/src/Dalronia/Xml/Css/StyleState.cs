@@ -16,13 +16,13 @@ namespace Dalronia.Xml.Css
         private IXmlNode spacing;
         private Edge leftEdge;
         private Edge rightEdge;
-        private Dalronia.Xml.Attributes.n4087Attribute leftAttribute;
-        private Dalronia.Xml.Attributes.n4087Attribute rightAttribute;
+        private Dalronia.Xml.Attributes.LengthAttribute leftAttribute;
+        private Dalronia.Xml.Attributes.LengthAttribute rightAttribute;
         private Alignment2 alignment;
         private ClipMode clip;
         private Region2 overflow;
-        private Dalronia.Xml.Attributes.n4087Attribute topAttribute;
-        private Dalronia.Xml.Attributes.n4087Attribute bottomAttribute;
+        private Dalronia.Xml.Attributes.LengthAttribute topAttribute;
+        private Dalronia.Xml.Attributes.LengthAttribute bottomAttribute;
         private bool isEnabled;
 
         /// <summary>
@@ -83,14 +83,14 @@ namespace Dalronia.Xml.Css
                 return rightEdge;
             } // get
         } // RightEdge
-        public Dalronia.Xml.Attributes.n4087Attribute LeftAttribute
+        public Dalronia.Xml.Attributes.LengthAttribute LeftAttribute
         { // LeftAttribute
             get
             { // get
                 return leftAttribute;
             } // get
         } // LeftAttribute
-        public Dalronia.Xml.Attributes.n4087Attribute RightAttribute
+        public Dalronia.Xml.Attributes.LengthAttribute RightAttribute
         { // RightAttribute
             get
             { // get
@@ -118,14 +118,14 @@ namespace Dalronia.Xml.Css
                 return overflow;
             } // get
         } // Overflow
-        public Dalronia.Xml.Attributes.n4087Attribute TopAttribute
+        public Dalronia.Xml.Attributes.LengthAttribute TopAttribute
         { // TopAttribute
             get
             { // get
                 return topAttribute;
             } // get
         } // TopAttribute
-        public Dalronia.Xml.Attributes.n4087Attribute BottomAttribute
+        public Dalronia.Xml.Attributes.LengthAttribute BottomAttribute
         { // BottomAttribute
             get
             { // get
@@ -294,7 +294,7 @@ namespace Dalronia.Xml.Css
                 SetLeftEdge(leftEdge, priority);
                 SetRightEdge(rightEdge, priority);
             } // SetEdges
-            public void SetLeftAttribute(Dalronia.Xml.Attributes.n4087Attribute leftAttribute, int priority)
+            public void SetLeftAttribute(Dalronia.Xml.Attributes.LengthAttribute leftAttribute, int priority)
             { // SetLeftAttribute
                 if (priority >= leftAttributePriority)
                 { // if
@@ -302,7 +302,7 @@ namespace Dalronia.Xml.Css
                     leftAttributePriority = priority;
                 } // if
             } // SetLeftAttribute
-            public void SetRightAttribute(Dalronia.Xml.Attributes.n4087Attribute rightAttribute, int priority)
+            public void SetRightAttribute(Dalronia.Xml.Attributes.LengthAttribute rightAttribute, int priority)
             { // SetRightAttribute
                 if (priority >= rightAttributePriority)
                 { // if
@@ -334,7 +334,7 @@ namespace Dalronia.Xml.Css
                     overflowPriority = priority;
                 } // if
             } // SetOverflow
-            public void SetTopAttribute(Dalronia.Xml.Attributes.n4087Attribute topAttribute, int priority)
+            public void SetTopAttribute(Dalronia.Xml.Attributes.LengthAttribute topAttribute, int priority)
             { // SetTopAttribute
                 if (priority >= topAttributePriority)
                 { // if
@@ -342,7 +342,7 @@ namespace Dalronia.Xml.Css
                     topAttributePriority = priority;
                 } // if
             } // SetTopAttribute
-            public void SetBottomAttribute(Dalronia.Xml.Attributes.n4087Attribute bottomAttribute, int priority)
+            public void SetBottomAttribute(Dalronia.Xml.Attributes.LengthAttribute bottomAttribute, int priority)
             { // SetBottomAttribute
                 if (priority >= bottomAttributePriority)
                 { // if

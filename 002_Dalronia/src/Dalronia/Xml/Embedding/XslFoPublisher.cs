@@ -9,6 +9,7 @@ using Dalronia.Xml.PageLayout.Elements;
 
 namespace Dalronia.Xml.Embedding
 {
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	internal class XslFoPublisher : IProcessor, INamedItem
 	{
 		#region Constructors

@@ -16,6 +16,7 @@ using Dalronia.Xml.MathML;
 
 namespace Dalronia.Xml.Html
 {
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using ParseInput = Dalronia.Xml.ParseContext;
     /// <summary>
     /// HTML input processor: loads the document, merges in the embedded default style sheet,

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout
 {
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	/// <summary>
 	/// Creates a layout element for a rule below the parent with the style.
 	/// </summary>

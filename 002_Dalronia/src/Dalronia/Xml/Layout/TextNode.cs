@@ -9,6 +9,8 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Layout {
+	using StyleAttribute = Dalronia.Xml.IAttribute;
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	/// <summary>

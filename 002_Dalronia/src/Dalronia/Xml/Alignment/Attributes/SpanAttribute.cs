@@ -13,9 +13,9 @@ namespace Dalronia.Xml.Alignment.Attributes
 	/// </summary>
 	public class SpanAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
-		private readonly Dalronia.Xml.Attributes.IntegerValue defaultValue;
+		private readonly Dalronia.Xml.Attributes.IntegerAttribute defaultValue;
 		
-		internal SpanAttribute(Tag attributeTag, Tag elementTag, Dalronia.Xml.Attributes.IntegerValue defaultValue)
+		internal SpanAttribute(Tag attributeTag, Tag elementTag, Dalronia.Xml.Attributes.IntegerAttribute defaultValue)
 			: base(attributeTag, elementTag)
 		{
 			this.defaultValue = defaultValue;

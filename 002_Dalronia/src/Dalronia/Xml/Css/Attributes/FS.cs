@@ -7,6 +7,7 @@ using IXmlLineInfo = System.Xml.IXmlLineInfo;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using StyleAttribute = Dalronia.Xml.IAttribute;
 	using IStyleInheritance = Dalronia.Xml.Css.CompoundReader;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;

@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Css.Attributes
     public class InheritedDefaultAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         // Default value.
-        private readonly Dalronia.Xml.Attributes.IntegerValue defaultValue = new Dalronia.Xml.Attributes.IntegerValue(2);
+        private readonly Dalronia.Xml.Attributes.IntegerAttribute defaultValue = new Dalronia.Xml.Attributes.IntegerAttribute(2);
 
         public InheritedDefaultAttribute(Tag primaryTag, Tag secondaryTag)
             : base(primaryTag, secondaryTag)

@@ -3,6 +3,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Layout.Attributes
 {
+	using KeywordValueAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Reads the whitespace handling keyword. The value is inherited and starts as
     /// ignore-if-surrounding-linefeed.

@@ -4,6 +4,7 @@ using Dalronia.Xml.Svg;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using KeywordValueAttribute = Dalronia.Xml.IAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>

@@ -5,6 +5,7 @@ using Dalronia.Xml.Svg;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using KeywordValueAttribute = Dalronia.Xml.IAttribute;
 	using StyleKey = Dalronia.Xml.AttributeFactory;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;

@@ -3,6 +3,7 @@ using Dalronia.Xml.Css.Attributes;
 using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes3 {
+	using StyleAttribute = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
     public class NamespacedAttributeParser : CssValueParser {
         public const int ArgumentCount = 1;

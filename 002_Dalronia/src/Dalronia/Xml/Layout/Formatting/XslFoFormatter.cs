@@ -24,6 +24,7 @@ using Dalronia.Xml.PageLayout.Elements;
 
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;

@@ -5,6 +5,8 @@ using Dalronia.Xml.Svg;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Markup.Core {
+	using KeywordFactory = Dalronia.Xml.AttributeFactory;
+	using StyleAttribute = Dalronia.Xml.IAttribute;
 	using ElementHandler = Dalronia.Xml.QualifiedName;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using ParseSettings = Dalronia.Xml.XmlTree;

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Svg.Elements {
+	using KeywordFactory = Dalronia.Xml.AttributeFactory;
     using System;
     using System.Xml;
     using Dalronia.Formatting;
