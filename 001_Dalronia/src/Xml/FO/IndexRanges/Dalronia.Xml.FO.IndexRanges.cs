@@ -80,7 +80,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         return;
       Point2D start = new Point2D(origin.X, origin.Y);
       // Enumerators are disposed in finally blocks, just as foreach would do.
-      IEnumerator groups = Rows2.RowGroupList.GetEnumerator();
+      IEnumerator groups = Rows2.Groups.GetEnumerator();
       try
       {
         while (groups.MoveNext())
@@ -88,15 +88,15 @@ namespace Dalronia.Xml.FO.IndexRanges
           RowGroup group = (RowGroup) groups.Current;
           // Group and row origins move along the block axis by their offset from the enclosing
           // area, so backgrounds line up with the painted cells.
-          Point2D groupOrigin = start + this.Orientation.BlockAxis * (group.BlockStart - this.areaLayout.Offset);
-          painter.PaintBackground(groupOrigin, group.Placement.BorderArea, group.Element3);
+          Point2D groupOrigin = start + writingMode.EndVector * (group.Offset - this.areaLayout.BeforeEdge);
+          painter.PaintBackground(groupOrigin, group.Placement.BorderArea, group.Element);
           IEnumerator rows = group.Rows.GetEnumerator();
           try
           {
             while (rows.MoveNext())
             {
               Row row = (Row) rows.Current;
-              Point2D rowOrigin = groupOrigin + this.Orientation.BlockAxis * (row.BlockStart - group.Placement.Offset);
+              Point2D rowOrigin = groupOrigin + writingMode.EndVector * (row.Offset - group.Placement.BeforeEdge);
               // The row box is cloned so that insetting it never changes the row's layout box.
               FlowBox box = row.Placement.BorderArea.Clone();
               bool hasHeader = this.grid.HeaderRowIndex != -1;
@@ -111,7 +111,7 @@ namespace Dalronia.Xml.FO.IndexRanges
               // The end inset is half the width of the next edge line. An index at or beyond
               // RowCount has no next line and gets no inset.
               box.CrossEnd -= row.ColumnIndex >= this.Grid.RowCount ? 0.0 : this.Grid.Grid.RowHeights[row.ColumnIndex + 1] / 2.0;
-              painter.PaintBackground(rowOrigin, box, row.Element3);
+              painter.PaintBackground(rowOrigin, box, row.Element);
             }
           }
           finally
@@ -161,11 +161,11 @@ namespace Dalronia.Xml.FO.IndexRanges
         // Type 3 uses the table's own borders as they are, and no grid is built.
         if (writingMode == 3)
         {
-          this.gridBox = this.TableArea.Area2.Borders;
+          this.gridBox = this.table.Placement.Borders;
         }
         else
         {
-          this.gridBox = BoxSpacing.Create((Area) this.TableArea, true, (byte) 0, 4);
+          this.gridBox = BoxSpacing.Create((Area) this.table, true, (byte) 0, 4);
           // With no rows or columns, no grid is built and BuiltGrid keeps its previous value.
           if (this.RowCount == 0 || this.ColumnCountValue == 0)
           {
@@ -268,7 +268,7 @@ namespace Dalronia.Xml.FO.IndexRanges
           return;
         // Borders are rebuilt from the table and its cells, because earlier resolution overwrote
         // lengths and styles on the cached copies.
-        BoxSpacing tableBorders = BoxSpacing.Create((Area) this.TableArea, true, (byte) 0, 4);
+        BoxSpacing tableBorders = BoxSpacing.Create((Area) this.table, true, (byte) 0, 4);
         TableLayout.TableGrid.GridRow row = this.gridRows[rowIndex];
         // Used for cells with no Before of their own and for empty slots. The row's After comes
         // first, then the table's.
@@ -302,7 +302,7 @@ namespace Dalronia.Xml.FO.IndexRanges
       {
         if (this.Owner.Element[XslFoSchema.BorderCollapseAttribute].Type == 3)
           return;
-        BoxSpacing tableBorders = BoxSpacing.Create((Area) this.TableArea, true, (byte) 0, 4);
+        BoxSpacing tableBorders = BoxSpacing.Create((Area) this.table, true, (byte) 0, 4);
         TableLayout.TableGrid.GridRow row = this.gridRows[rowIndex];
         TableLayout.TableGrid.GridRow header = null;
         TableLayout.TableGrid.GridRow next = rowIndex + 1 < this.RowCount ? this.gridRows[rowIndex + 1] : null;
@@ -457,8 +457,8 @@ namespace Dalronia.Xml.FO.IndexRanges
 
       public override void Init(Area area, byte mode)
       {
-        this.ownerCell = new StartSpaceArea(area, this.CellElement, area.CellStyle.Renderer);
-        this.InitialBorders = BoxSpacing.Create((Area) this.ownerCell, true, mode, (byte) 4);
+        this.ownerCell = new StartSpaceArea(area, this.Element, area.Properties.Context);
+        this.BoxSpan = BoxSpacing.Create((Area) this.ownerCell, true, mode, (byte) 4);
       }
 
       public override TableLayout.TableGrid.GridCell Clone()
@@ -466,8 +466,8 @@ namespace Dalronia.Xml.FO.IndexRanges
         // MemberwiseClone shares Borders, so CellSpan points at the source cell's borders while
         // the copy gets its own. The reset flags mark the copy as a continuation, not an origin.
         CollapsedBorderBox.BorderCell copy = this.MemberwiseClone() as CollapsedBorderBox.BorderCell;
-        copy.CellSpan = copy.Borders;
-        copy.Borders = copy.Borders.Clone();
+        copy.CellSpan = copy.BoxSpan;
+        copy.BoxSpan = copy.BoxSpan.Clone();
         copy.IsOrigin = false;
         copy.hasContent = false;
         copy.isBreakable = false;
