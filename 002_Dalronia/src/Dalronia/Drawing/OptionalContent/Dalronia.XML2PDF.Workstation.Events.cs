@@ -17,6 +17,22 @@ namespace Dalronia.Publisher.Events
 		/// Processing instruction create new page.
 		/// </summary>
 		PageBreak,
+
+		/// <summary>
+		/// The warning kinds the formatters report through Log.Warning (a saved log writes the
+		/// first three as "css-attribute", "fo-attribute" and "image not found").
+		/// </summary>
+		CssAttribute,
+
+		FoAttribute,
+
+		ImageNotFound,
+
+		ImageZeroSize,
+
+		LayoutAttribute,
+
+		Warning,
 	}
 
 	public enum LogSeverity
