@@ -292,6 +292,12 @@ namespace Dalronia.IO
                 return baseUri.LocalPath;
             }
         }
+
+        public string BaseUri
+        {
+            get { return Location; }
+        }
+
         public string ContentType
         {
             get {

@@ -42,7 +42,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
         }
 
         protected override void ResetLayout() {
-            areaLayout.Spacing = grid.Padding;
+            areaLayout.Lengths = grid.Padding;
         }
 
         /// <summary>
@@ -62,15 +62,15 @@ namespace Dalronia.Xml.FO.IndexRanges {
             Point2D start = new Point2D(origin.X, origin.Y);
 
             // Background and borders.
-            foreach (RowGroup group in Rows2.RowGroupList) {
+            foreach (RowGroup group in Rows2.Groups) {
                 // Loop through break-columns.
-                Point2D groupStart = start + Direction.EndVector * (group.Offset - areaLayout.BeforeEdge);
+                Point2D groupStart = start + writingMode.EndVector * (group.Offset - areaLayout.BeforeEdge);
 
-                painter.PaintBackground(groupStart, group.Placement.BorderArea, group.Element3);
+                painter.PaintBackground(groupStart, group.Placement.BorderArea, group.Element);
 
                 foreach (Row row in group.Rows) {
                     // Loop through rows.
-                    Point2D rowStart = groupStart + Direction.EndVector * (row.Offset - group.Placement.CrossStart);
+                    Point2D rowStart = groupStart + writingMode.EndVector * (row.Offset - group.Placement.BeforeEdge);
                     // The row area's own box is cloned so the shifts below do not move the
                     // laid-out row.
                     FlowBox rowBox = row.Placement.BorderArea.Clone();
@@ -92,7 +92,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     // The end was pulled in by half of the next line's width, or by nothing once
                     // ColumnIndex reaches Grid.RowCount. Example: RowHeights 4 above and 6 below
                     // give CrossStart + 2 on the top row and CrossEnd - 3.
-                    painter.PaintBackground(rowStart, rowBox, row.Element3);
+                    painter.PaintBackground(rowStart, rowBox, row.Element);
                 }
             }
         }
@@ -441,8 +441,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// its lengths.
             /// </summary>
             public override void Init(Area area, byte mode) {
-                this.ownerCell = new EndSpaceArea(area, this.Element, area.CellStyle.Options);
-                this.CellBox = BoxSpacing.Create(this.ownerCell, true, mode, 3);
+                this.ownerCell = new EndSpaceArea(area, this.Element, area.Properties.Context);
+                this.BoxSpan = BoxSpacing.Create(this.ownerCell, true, mode, 3);
             }
 
             /// <summary>
@@ -451,8 +451,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
             /// </summary>
             public override TableLayout.TableGrid.GridCell Clone() {
                 CollapsedBorderTable.BorderSegment copy = this.MemberwiseClone() as CollapsedBorderTable.BorderSegment;
-                copy.CellSpan = copy.Spacing;
-                copy.Spacing = copy.Spacing.Clone();
+                copy.CellSpan = copy.BoxSpan;
+                copy.BoxSpan = copy.BoxSpan.Clone();
                 copy.IsOrigin = false;
                 copy.hasContent = false;
                 copy.isBreakable = false;

@@ -25,7 +25,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 
         public void Add(Row row)
         {
-            Items.Add(row);
+            children.Add(row);
             // Each added row grows the group's after edge by the row's final cross extent, so the
             // running height is the sum over rows. Init replaces the placement and discards this
             // total, so call it before adding rows.
@@ -47,7 +47,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         protected override void CreatePlacement()
         {
             BoxSpacing spacing = BoxSpacing.Create(this, this.Element, false);
-            this.Placement = Placement.Create(this, this.Element, spacing, SideSet.None);
+            this.offsets = Placement.Create(this, this.Element, spacing, SideSet.None);
         }
 
         public void SizeToRowExtent()
@@ -56,13 +56,13 @@ namespace Dalronia.Xml.FO.IndexRanges
             // Items[0] requires at least one row; on an empty group ArrayList throws before any
             // sizing happens. The inline start and end come from the first row's border area
             // alone.
-            Row firstRow = this.Items[0] as Row;
-            foreach (Row row in this.Items)
+            Row firstRow = this.children[0] as Row;
+            foreach (Row row in this.children)
             {
                 extent += row.Placement.OuterArea.CrossExtent;
             }
             FlowBox box = FlowBox.Create(this.BlockProgression, 0.0, extent, firstRow.Placement.BorderArea.Start, firstRow.Placement.BorderArea.End);
-            this.Placement = Placement.CreateEmpty();
+            this.offsets = Placement.CreateEmpty();
             this.Placement.Arrange(box, this);
         }
 
@@ -72,7 +72,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             {
                 // This is the group's own list, not a copy, so changes through it affect the
                 // group.
-                return this.Items;
+                return this.children;
             }
         }
 
@@ -81,26 +81,26 @@ namespace Dalronia.Xml.FO.IndexRanges
             double extent = 0.0;
             // Unlike SizeToRowExtent, this sums padded areas and spans 0 to width, so an empty
             // group yields zero extent.
-            foreach (Row row in this.Items)
+            foreach (Row row in this.children)
             {
                 extent += row.Placement.PaddedArea.CrossExtent;
             }
             FlowBox box = FlowBox.Create(this.BlockProgression, 0.0, extent, 0.0, width);
-            this.Placement = Placement.CreateEmpty();
+            this.offsets = Placement.CreateEmpty();
             this.Placement.Arrange(box, this);
         }
 
         protected override FlowContainer Clone()
         {
             // Only ColumnSpan is copied; the copy starts with no rows.
-            RowGroup copy = new RowGroup(this.Element, this.Context.Renderer, this.Parent);
+            RowGroup copy = new RowGroup(this.Element, this.tracker.Context, this.Parent);
             copy.ColumnSpan = this.ColumnSpan;
             return copy;
         }
 
         public RowGroup CloneWithParent(Area parent)
         {
-            RowGroup copy = new RowGroup(parent, this.Element, this.Context.Renderer);
+            RowGroup copy = new RowGroup(parent, this.Element, this.tracker.Context);
             copy.ColumnSpan = this.ColumnSpan;
             return copy;
         }

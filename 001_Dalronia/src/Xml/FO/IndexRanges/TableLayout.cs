@@ -6,6 +6,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
 namespace Dalronia.Xml.FO.IndexRanges
 {
     using AreaKind = Dalronia.Xml.PropertyName;
+    using LayoutItem = Dalronia.Xml.FO.Flow.Iterators.LayoutItem;
 
 using System;
 using System.Collections;
@@ -547,7 +548,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							InlineArea tn = cell.parentCell;
 							if (cell.HasContentFlag)
 							{
-								fx.AddCell(tn, cell.IsTrailing);
+								fx.Add(tn, cell.IsTrailing);
 							}
 						}
 						else
@@ -823,7 +824,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						var tn = cell.parentCell;
 						if(cell.HasContentFlag)
 						{
-							trgrp1.AddCell(tn, cell.IsTrailing);
+							trgrp1.Add(tn, cell.IsTrailing);
 						}
 					}
 					else
@@ -1503,10 +1504,10 @@ using Dalronia.Xml.FO.Layout.Markers;
 				for (split = item; split != null; split = split.Next())
 				{
 					AreaSplit areaSplit = split as AreaSplit;
-					if (areaSplit != null && (object)areaSplit.FirstPart == (object)areaSplit.SecondPart &&
-						areaSplit.FirstPart is InlineArea)
+					if (areaSplit != null && (object)areaSplit.FirstArea == (object)areaSplit.SecondArea &&
+						areaSplit.FirstArea is InlineArea)
 					{
-						areaSplit.Owner = areaSplit.SecondPart;
+						areaSplit.Owner = areaSplit.SecondArea;
 					}
 					if (split.Owner is InlineArea && (object)split.Owner.Parent.Parent.Parent == (object)this)
 					{
@@ -1520,9 +1521,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 				AreaSplit cellSplit = split as AreaSplit;
 				if (cellSplit != null)
 				{
-					if (cellSplit.FirstPart != null)
+					if (cellSplit.FirstArea != null)
 					{
-						InlineArea first = cellSplit.FirstPart as InlineArea;
+						InlineArea first = cellSplit.FirstArea as InlineArea;
 						if ((object)first.Parent != (object)splitRow)
 						{
 							(first.Parent.Children as ArrayList).Remove(first);
@@ -1531,9 +1532,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 							(splitRow.Children as ArrayList).Add(first);
 						}
 					}
-					if (cellSplit.SecondPart != null)
+					if (cellSplit.SecondArea != null)
 					{
-						InlineArea second = cellSplit.SecondPart as InlineArea;
+						InlineArea second = cellSplit.SecondArea as InlineArea;
 						second.Offset -= nextRow.Offset - (second.Parent as ISplittable).Offset;
 						second.Parent = nextRow;
 						nextCells.Add(second);
@@ -1630,7 +1631,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 					if (cell != null && cell.Properties.BlockProgressionDimension.IsUndefined)
 					{
-						double extra = cell.Measure(available, levels, level);
+						double extra = cell.GetLevelHeight(available, levels, level);
 						areaLayout.AfterEdge += extra;
 						var group = _rows.Groups[0] as RowGroup;
 						group.Placement.AfterEdge += extra;

@@ -1,3 +1,4 @@
+using ListBlockBase = Dalronia.Xml.FO.Flow.Iterators.IColumnArea;
 using SegmentList = Dalronia.Xml.FO.IndexRanges.LineArea.SegmentList;
 using PropertyAttribute = Dalronia.Xml.FO.IAttributeValue;
 using KeywordAttribute = Dalronia.Xml.IStringAttribute;
@@ -26,7 +27,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				return;
 
 			PropertyAttribute position = element.Attributes[XslFoSchema.RelativePositionAttribute];
-			if (position != null && position.Type == ShiftType.Relative)
+			if (position != null && position.Type == (int) ShiftType.Relative)
 			{
 				FlowBox shifts;
 
@@ -87,7 +88,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Middle)));
 		}
 		public static void AddEndChildren(LayoutState context,AlignmentContext area)
 		{
@@ -114,7 +115,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Middle)));
 		}
 
 
@@ -123,14 +124,14 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItem(new MarkerItem(e, (area.CanBreak ? MarkerItem.MarkerKind.Start : MarkerItem.MarkerKind.Middle)));
 		}
 		public static void AddEndChildrenOnly(LayoutState context,AlignmentContext area)
 		{
 			ArrayList markers = area.Element.Get(XslFoSchema.MarkersAttribute) as ArrayList;
 			if (markers != null)
 				foreach(FoElement e in markers)
-					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Continued)));
+					context.Floats.AppendItemPositioned(new MarkerItem(e, (area.CanStretch ? MarkerItem.MarkerKind.End : MarkerItem.MarkerKind.Middle)));
 		}
 
 		public static Boolean CanPlaceSegment(AlignmentContext area, IList children, Boolean runToEnd, FuzzyNumber space, Boolean forward, SideKind before, SideKind after)
@@ -357,8 +358,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			FlowBox offsets = FlowBox.Create(area.BlockProgression, 0,0,0,0);
 			area.Placement.Apply(offsets, area);
 
-			BoxSpacing borders = area.Placement.BorderArea;
-			SideSet padding = area.Placement.PaddedArea;
+			BoxSpacing borders = area.Placement.Lengths;
+			SideSet padding = area.Placement.Spacing;
 
 			bounds = context.Leading.Clone();
 
@@ -738,7 +739,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 										previous.MaximumLength = item.MaximumLength;
 										previous.Destination = item.Destination;
 										((BreakChain.ConstrainedChain.Point)previous).Forced = true;
-										previous.Constraint.Merge(ref item.Constraint);
+										previous.Constraint.MergeWith(ref item.Constraint);
 										previous.IsResolved |= item.IsResolved;
 									}
 
@@ -867,7 +868,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							if (!Double.IsNaN(item.MaximumLength))
 								lowest = Math.Min(lowest,item.MaximumLength);
 
-							bounds.Merge(ref item.Constraint);
+							bounds.MergeWith(ref item.Constraint);
 
 							//! keep parent and child each cell point element list in case the cell has anything over the cell
 							parent.AddItem(Split.Create(item));
@@ -1021,7 +1022,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 								else
 									item.MaximumLength = Math.Min(item.MaximumLength, point.MaximumLength);
 
-								item.Constraint.Merge(ref point.Constraint);
+								item.Constraint.MergeWith(ref point.Constraint);
 							}
 
 							// A column's first point is the one already folded into the opening
