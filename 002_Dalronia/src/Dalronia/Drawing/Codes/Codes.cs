@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Collections;
 using Dalronia.Fonts;
 using Dalronia.Drawing;
+using WmfPoint = Dalronia.Vector;
+using WmfRect = Dalronia.BoundingBox;
 
 namespace Dalronia.Drawing.Codes
 {

@@ -8,6 +8,8 @@ using Dalronia.Text;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Graphics;
 using Dalronia.Publisher.Rendering;
+using WmfPoint = Dalronia.Vector;
+using WmfRect = Dalronia.BoundingBox;
 
 namespace Dalronia.Drawing.Codes
 {
