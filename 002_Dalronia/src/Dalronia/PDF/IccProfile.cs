@@ -2,6 +2,7 @@ namespace Dalronia.Pdf{
 using System;
 using System.IO;
 using System.Text;
+using FilterKind = Dalronia.PDF.RenderingIntent;
 
 	public sealed class IccProfile{
 		private readonly ProfileAttributeFlags attributes;

@@ -12,7 +12,7 @@ namespace Dalronia.PDF
 		Image,
 	}
 
-	internal enum RenderingIntent
+	public enum RenderingIntent
 	{
 		None,
 
@@ -68,27 +68,4 @@ namespace Dalronia.PDF
 
 		public const string XrefToken = "xref";
 	}
-
-	internal interface IPdfEncoder
-	{
-		/// <summary>Wraps stream for subsequentially writing encoded data.</summary>
-		/// <remarks>
-		/// Any underlying objects, used to encode data should be deallocated when stream <see cref="M:System.IO.Stream.Dispose" />.
-		/// </remarks>
-		System.IO.Stream Encode(System.IO.Stream stream);
-
-		string Name
-		{
-			get;
-		}
-
-		void Attach(PdfWriter writer);
-
-		bool IsEnabled
-		{
-			get;
-		}
-	}
-
-	internal delegate void ObjectWriteHandler(PdfWriter writer, object value);
 }
