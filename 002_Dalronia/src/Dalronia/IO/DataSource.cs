@@ -276,11 +276,6 @@ namespace Dalronia.IO
         {
             get { return parent; }
         }
-        /// <summary>The address the source was read from; relative links in it resolve against it.</summary>
-        public Uri BaseUri
-        {
-            get { return baseUri; }
-        }
         public string Location
         {
             get
