@@ -5,6 +5,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Xml.Alignment.Attributes
 {
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using PropertyValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Accepts only an integer value. The value used when the attribute is absent comes from
@@ -12,9 +13,9 @@ namespace Dalronia.Xml.Alignment.Attributes
 	/// </summary>
 	public class SpanAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
-		private readonly Dalronia.Xml.Attributes.IntegerValue defaultValue;
+		private readonly Dalronia.Xml.Attributes.IntegerAttribute defaultValue;
 		
-		internal SpanAttribute(Tag attributeTag, Tag elementTag, Dalronia.Xml.Attributes.IntegerValue defaultValue)
+		internal SpanAttribute(Tag attributeTag, Tag elementTag, Dalronia.Xml.Attributes.IntegerAttribute defaultValue)
 			: base(attributeTag, elementTag)
 		{
 			this.defaultValue = defaultValue;

@@ -2,6 +2,7 @@ using System;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using PropertyKey = Dalronia.Xml.AttributeFactory;
 	using IPropertyReader = Dalronia.Xml.Css.CompoundReader;
 	using IAttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorCallback = Dalronia.Xml.XmlTree;
@@ -731,7 +732,7 @@ namespace Dalronia.Xml.Css.Attributes
             if (TryReadKeyword(source, owner, AttributeValues))
                 return;
 
-            var attributeSet = new Dalronia.Xml.Attributes.ValueListAttribute();
+            var attributeSet = new Dalronia.Xml.Attributes.ListAttribute();
             int index;
 
             index = 0;

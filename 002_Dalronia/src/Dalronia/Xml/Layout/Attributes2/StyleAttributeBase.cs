@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
@@ -19,7 +22,7 @@ CssValueParser
 
     protected static n1CE3Attribute ParseNumberList(ParseContext context,ref int position,ElementNode node)
     {
-        context.n22CB(ref position);
+        context.SkipWhitespace(ref position);
         // A failed parse rewinds to here, after n22CB has run, not to the caller's starting
         // position.
         int start = position;
@@ -42,7 +45,7 @@ CssValueParser
 
     protected static n1CE3Attribute ParseAttributeList(ParseContext context, ref int position, ElementNode node)
     {
-        context.n22CB(ref position);
+        context.SkipWhitespace(ref position);
         int start = position;
         var list = new n2EEFAttribute();
         while (context.n2B4E(',', ref position))
