@@ -275,7 +275,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				// Floats after the split's starting column are dropped: area children after the
 				// last kept area are removed and the chain is cut and terminated there.
 				AlignmentContext lastArea =
-					Footnote.Floats[ PendingSplit.ColumnStart - 1 ].Area as AlignmentContext;
+					Footnote.Floats[ PendingSplit.ColumnStart - 1 ].Destination as AlignmentContext;
 					ArrayList footnoteChildren = ( ( AlignmentContext ) footnoteArea ).Children as ArrayList;
 
 				if ( lastArea != null )
@@ -294,7 +294,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 				double beforeFloatExtent = 0;
 
-				lastArea = BeforeFloat.Floats[ PendingSplit.ColumnEnd - 1 ].Area as AlignmentContext;
+				lastArea = BeforeFloat.Floats[ PendingSplit.ColumnEnd - 1 ].Destination as AlignmentContext;
 				ArrayList beforeFloatChildren = ( ( AlignmentContext ) beforeFloatArea ).Children as ArrayList;
 
 				if ( lastArea != null )
