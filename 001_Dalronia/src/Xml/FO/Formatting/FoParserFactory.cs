@@ -10,6 +10,7 @@ using Dalronia.Xml.FO.IndexRanges;
 
 namespace Dalronia.Xml.FO.Formatting
 {
+    using Anchor = Dalronia.Xml.FO.Flow.Rules.Anchor;
     /// <summary>
     /// Фабрика элемента float
     /// </summary>
