@@ -24,7 +24,7 @@ namespace Dalronia.Xml.FO.Borders
 				}
 				
 				// A missing conditionality counts as auto, which marks the segment as forced.
-				bool is_auto = attr.Conditionality == null || attr.Conditionality.Type == n02BB.Auto;
+				bool is_auto = attr.Conditionality == null || attr.Conditionality.Type == BorderAttribute.DiscardValue;
 
 				// Stays transparent unless the colour is a ColorAttribute.
 				IColor color = RgbColor.Transparent;
@@ -47,13 +47,13 @@ namespace Dalronia.Xml.FO.Borders
 				if (style == 3)
 				{
 					ln = new InsetBorder(0, line_type, color, attr.Width);
-					ln.Init((FoOptions)alignment.Properties.n0007, (ResolveContext)alignment.Properties);
+					ln.Init((FoOptions)alignment.Properties.Configuration, (ResolveContext)alignment.Properties);
 				}
 				else
 					if (style == 4)
 				{
 					ln = new NoneBorder(0, line_type, color, attr.Width);
-					ln.Init((FoOptions)alignment.Properties.n0007, (ResolveContext)alignment.Properties);
+					ln.Init((FoOptions)alignment.Properties.Configuration, (ResolveContext)alignment.Properties);
 				}
 				else
 				{
@@ -62,7 +62,7 @@ namespace Dalronia.Xml.FO.Borders
 					ln.IsCollapsed = mode == 2;
 					ln.Priority = transform_style;
 					ln.SetForced(is_auto);
-					ln.Init((FoOptions)alignment.Properties.n0007, (ResolveContext)alignment.Properties);
+					ln.Init((FoOptions)alignment.Properties.Configuration, (ResolveContext)alignment.Properties);
 					// This runs after Init because Init overwrites LengthValue. Every mode except
 					// 3 keeps half the resolved width, for example 2pt becomes 1pt.
 					if(mode != 3)
@@ -192,14 +192,14 @@ namespace Dalronia.Xml.FO.Borders
 				// resolving. Other width values are resolved as given.
 				switch (StyleAttribute.Type)
 				{
-					case n02BB.MediumValueKeyword:
-						StyleAttribute = new Dalronia.Xml.LengthValue(config.n247E, Dalronia.Xml.LengthValue.LengthUnit.Point);
+					case BorderAttribute.ThickWidth:
+						StyleAttribute = new Dalronia.Xml.LengthValue(config.BlockBorderThick, Dalronia.Xml.LengthValue.LengthUnit.Point);
 						break;
-					case n02BB.ThickValueKeyword:
-						StyleAttribute = new Dalronia.Xml.LengthValue(config.n247F, Dalronia.Xml.LengthValue.LengthUnit.Point);
+					case BorderAttribute.MediumWidth:
+						StyleAttribute = new Dalronia.Xml.LengthValue(config.BlockBorderMedium, Dalronia.Xml.LengthValue.LengthUnit.Point);
 						break;
-					case n02BB.ThinValueKeyword:
-						StyleAttribute = new Dalronia.Xml.LengthValue(config.n2480, Dalronia.Xml.LengthValue.LengthUnit.Point);
+					case BorderAttribute.ThinWidth:
+						StyleAttribute = new Dalronia.Xml.LengthValue(config.BlockBorderThin, Dalronia.Xml.LengthValue.LengthUnit.Point);
 						break;
 				}
 
@@ -264,7 +264,7 @@ namespace Dalronia.Xml.FO.Borders
 
 					NoneBorder ln = new NoneBorder(0, line_type, color, attr.Width);
 
-					ln.Init((FoOptions)alignment.Properties.n0007, (ResolveContext)alignment.Properties);
+					ln.Init((FoOptions)alignment.Properties.Configuration, (ResolveContext)alignment.Properties);
 
 					return ln;
 				}
@@ -412,7 +412,7 @@ namespace Dalronia.Xml.FO.Borders
 
 					InsetBorder ln = new InsetBorder(0, line_type, color, attr.Width);
 
-					ln.Init((FoOptions)alignment.Properties.n0007, (ResolveContext)alignment.Properties);
+					ln.Init((FoOptions)alignment.Properties.Configuration, (ResolveContext)alignment.Properties);
 
 					return ln;
 				}

@@ -413,17 +413,17 @@ namespace Dalronia.Xml.FO.Borders
         /// </summary>
         public void ResolveFrom(AlignmentContext alignment)
         {
-            // The default font size stays 0 when the element is neither an area container nor
-            // inline-level.
+            // The configured width of an auto margin; it stays 0 when the element is neither an
+            // area container nor inline-level.
             double defFontSize = 0;
 
             if (alignment.Behavior.IsContainer)
             {
-                defFontSize = alignment.Properties.Configuration.DefaultBlockFontSize;
+                defFontSize = alignment.Properties.Configuration.BlockMarginAuto;
             }
             else if (alignment.Element.IsInlineLevel)
             {
-                defFontSize = alignment.Properties.Configuration.DefaultInlineFontSize;
+                defFontSize = alignment.Properties.Configuration.InlineMarginAuto;
             }
 
             // The physical properties are read through Context, so this must run with the same

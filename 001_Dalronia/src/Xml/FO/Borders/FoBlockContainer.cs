@@ -144,15 +144,15 @@ namespace Dalronia.Xml.FO.Borders
 
 			this.Side =  align;
 
-			this.Leading = baseLine.n073F;
-			this.Trailing = baseLine.n0740;
+			this.Leading = baseLine.StemV;
+			this.Trailing = baseLine.StemH;
 
-			this.Before = baseLine.n073A;
-			this.After = baseLine.n0742;
-			this.Start = baseLine.n0741;
-			this.End = baseLine.n0743;
-			this.Near = baseLine.n0739;
-			this.Far = baseLine.n0744;
+			this.Before = baseLine.None;
+			this.After = baseLine.Ascender;
+			this.Start = baseLine.Descender;
+			this.End = baseLine.LineGap;
+			this.Near = baseLine.CapHeight;
+			this.Far = baseLine.XHeight;
 
 			this.Rotation = direction;
 
@@ -536,16 +536,16 @@ namespace Dalronia.Xml.FO.Borders
 					{
 						switch ( this.WidthValue.Type )
 						{
-							case 12: this.WidthValue = new LengthValue( config.n247E, LengthValue.LengthUnit.Point ); break;
-							case 11: this.WidthValue = new LengthValue( config.n247F, LengthValue.LengthUnit.Point ); break;
-							case 10: this.WidthValue = new LengthValue( config.n2480, LengthValue.LengthUnit.Point ); break;
+							case 12: this.WidthValue = new LengthValue( config.BlockBorderThick, LengthValue.LengthUnit.Point ); break;
+							case 11: this.WidthValue = new LengthValue( config.BlockBorderMedium, LengthValue.LengthUnit.Point ); break;
+							case 10: this.WidthValue = new LengthValue( config.BlockBorderThin, LengthValue.LengthUnit.Point ); break;
 						}
 
 						this.Width = this.WidthValue.ToLength( null, percent ).Value;
 					}
 					else //default border width to config
 					{
-						this.WidthValue = new LengthValue( config.n247F, LengthValue.LengthUnit.Point );
+						this.WidthValue = new LengthValue( config.BlockBorderMedium, LengthValue.LengthUnit.Point );
 						this.Width = this.WidthValue.ToLength( null, percent ).Value;
 					}
 				}
@@ -561,9 +561,9 @@ namespace Dalronia.Xml.FO.Borders
 					{
 						switch ( this.WidthValue.Type )
 						{
-							case 12: this.WidthValue = new LengthValue( config.n247E, LengthValue.LengthUnit.Point ); break;
-							case 11: this.WidthValue = new LengthValue( config.n247F, LengthValue.LengthUnit.Point ); break;
-							case 10: this.WidthValue = new LengthValue( config.n2480, LengthValue.LengthUnit.Point ); break;
+							case 12: this.WidthValue = new LengthValue( config.BlockBorderThick, LengthValue.LengthUnit.Point ); break;
+							case 11: this.WidthValue = new LengthValue( config.BlockBorderMedium, LengthValue.LengthUnit.Point ); break;
+							case 10: this.WidthValue = new LengthValue( config.BlockBorderThin, LengthValue.LengthUnit.Point ); break;
 						}
 						// Only a width that is given is resolved against the context; the default
 						// width below is resolved without one.
@@ -571,7 +571,7 @@ namespace Dalronia.Xml.FO.Borders
 					}
 					else //default border width to config
 					{
-						this.WidthValue = new LengthValue( config.n247F, LengthValue.LengthUnit.Point );
+						this.WidthValue = new LengthValue( config.BlockBorderMedium, LengthValue.LengthUnit.Point );
 						this.Width = this.WidthValue.ToLength( null, percent ).Value;
 					}
 				}

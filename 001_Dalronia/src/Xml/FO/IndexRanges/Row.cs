@@ -43,7 +43,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 			children.Add(item);
 		}
-		public void AddItem(InlineArea item, bool isFloat)
+		public void AddCell(InlineArea item, bool isFloat)
 		{
 			if (isFloat)
 			{
@@ -61,7 +61,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			deferredItems.Add(item);
 			
 		}
-		public ArrayList FloatItems
+		public ArrayList SpannedCells
 		{
 			get { return floatItems; }
 		}

@@ -249,7 +249,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 					row++;
 					left = table.Rows2.FindCell(row, column, true, ref spanned);
 
-					if (left != null && !spanned && !left.Owner.EndsInColumn)
+					if (left != null && !spanned && !left.Owner.IsFirstRow)
 						left = null;
 
 					right = table.Rows2.FindCell(row, column + 1, true, ref spanned);
@@ -318,7 +318,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 
 							if (next != null)
 							{
-								if (forward && (!spanned && !next.Owner.EndsInColumn))
+								if (forward && (!spanned && !next.Owner.IsFirstRow))
 									next = null;
 								if (!forward && spanned)
 									next = null;
@@ -405,7 +405,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						column++;
 						previous = table.Rows2.FindCell(table.Grid.HeaderRowIndex, column, false, ref spanned);
 
-						if (previous != null && !spanned && !previous.Owner.EndsInRow)
+						if (previous != null && !spanned && !previous.Owner.IsTrailing)
 							previous = null;
 
 					} while (previous == null && column < columnCount);
@@ -425,7 +425,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 						{
 							next = table.Rows2.FindCell(table.Grid.HeaderRowIndex, column + span, false, ref spanned);
 
-							if ((next != null && !spanned && !next.Owner.EndsInRow) || 
+							if ((next != null && !spanned && !next.Owner.IsTrailing) || 
 								(next != null && next.Owner.ColumnSpanValue == 0))
 								next = null;
 							
@@ -501,7 +501,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 					column++;
 					above = table.Rows2.FindCell(row, column, false, ref spanned);
 
-					if (above != null && !spanned && !above.Owner.EndsInRow)
+					if (above != null && !spanned && !above.Owner.IsTrailing)
 						above = null;
 
 					below = table.Rows2.FindCell(row + 1, column, false, ref spanned);
@@ -564,7 +564,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 
 							if (next != null)
 							{
-								if (forward && (!spanned && !next.Owner.EndsInRow))
+								if (forward && (!spanned && !next.Owner.IsTrailing))
 									next = null;
 								if (!forward && spanned)
 									next = null;
