@@ -158,7 +158,7 @@ namespace Dalronia.Drawing.Document.PDF
         Pdf.PdfObject pr  = _pdf[ n ];
         //-----
         if ( pr != null )
-          h               = pr.Resolved as Pdf.PdfDictionary;
+          h               = pr.Direct as Pdf.PdfDictionary;
         //-----
         if ( h == null )
           _pdf[ n ]       = h = Pdf.PdfFactory.CreateDictionary();
@@ -437,7 +437,7 @@ namespace Dalronia.Drawing.Document.PDF
       Pdf.PdfObject st      = _pdf[ "ExtGState" ];
       //---
       if ( st != null )
-        gs                = st.Resolved as Pdf.PdfDictionary;
+        gs                = st.Direct as Pdf.PdfDictionary;
       //---
       if ( gs == null )
         _pdf[ "ExtGState" ]  = gs = Pdf.PdfFactory.CreateDictionary();
@@ -475,7 +475,7 @@ namespace Dalronia.Drawing.Document.PDF
         Pdf.PdfObject y   = _pdf[ "XObject" ];
         //---
         if ( y != null )
-          o             = y.Resolved as Pdf.PdfDictionary;
+          o             = y.Direct as Pdf.PdfDictionary;
         //---
         if ( o == null )
           _pdf[ "XObject" ]  = o = Pdf.PdfFactory.CreateDictionary();

@@ -92,19 +92,19 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                                         // Only the left and top values replace the page box here;
                                         // the rest of pos keeps the full page bounds, so an XYZ
                                         // target still covers the whole page.
-                                        pos.Left = (dict[2, true] as PdfNumber).DoubleValue;
-                                        pos.Top = (dict[3, true] as PdfNumber).DoubleValue;
+                                        pos.Left = (dict[2, true] as PdfNumber).AsDouble;
+                                        pos.Top = (dict[3, true] as PdfNumber).AsDouble;
                                         break;
                                     case "Fit":
                                         break;
                                     case "FitH":
-                                        pos.Top = (dict[2, true] as PdfNumber).DoubleValue;
+                                        pos.Top = (dict[2, true] as PdfNumber).AsDouble;
                                         break;
                                     case "FitR":
-                                        pos.Left = (dict[2, true] as PdfNumber).DoubleValue;
-                                        pos.Bottom = (dict[3, true] as PdfNumber).DoubleValue;
-                                        pos.Right = (dict[4, true] as PdfNumber).DoubleValue;
-                                        pos.Top = (dict[5, true] as PdfNumber).DoubleValue;
+                                        pos.Left = (dict[2, true] as PdfNumber).AsDouble;
+                                        pos.Bottom = (dict[3, true] as PdfNumber).AsDouble;
+                                        pos.Right = (dict[4, true] as PdfNumber).AsDouble;
+                                        pos.Top = (dict[5, true] as PdfNumber).AsDouble;
                                         break;
                                     case "FitB":
                                         break;
@@ -158,7 +158,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                     // This expects each entry value to resolve to a stream; an entry that does not
                     // resolves to null and throws, and Load2 then turns that into a null result
                     // for the whole document.
-                    PdfStream	stream = (np.Value as PdfObject).Resolved as PdfStream;
+                    PdfStream	stream = (np.Value as PdfObject).Direct as PdfStream;
                     ArrayList	res = new ArrayList();
                     res.Add(fileName);
                     // The decoded stream is wrapped with documentSource as its parent; each
@@ -198,24 +198,24 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             {
                 // Bit 1 of the F flags means italic and bit 2 means bold; for example F = 3 sets
                 // both styles.
-                if ((F.IntValue & 1) != 0)
+                if ((F.AsInt & 1) != 0)
                     res.Style2 |= Bookmark.Style.Italic;
-                if ((F.IntValue & 2) != 0)
+                if ((F.AsInt & 2) != 0)
                     res.Style2 |= Bookmark.Style.Bold;
             }
             PdfArray	Color = Outline["Color", true] as PdfArray;
             if (Color != null && Color.Count == 3 &&
                 Color[0, true] is PdfNumber && Color[1, true] is PdfNumber && Color[2, true] is PdfNumber)
             {
-                res.Color = new RgbColor(((PdfNumber)Color[0, true]).DoubleValue,
-                    ((PdfNumber)Color[1, true]).DoubleValue,((PdfNumber)Color[2, true]).DoubleValue);
+                res.Color = new RgbColor(((PdfNumber)Color[0, true]).AsDouble,
+                    ((PdfNumber)Color[1, true]).AsDouble,((PdfNumber)Color[2, true]).AsDouble);
             }
             PdfNumber2	Count = Outline["Count", true] as PdfNumber2;
             if (Count != null)
             {
                 // Only a negative Count sets IsOpen to true, so a missing Count and a positive
                 // Count are treated the same way.
-                res.IsOpen = Count.IntValue < 0;
+                res.IsOpen = Count.AsInt < 0;
             }
             PdfDictionary	Child;
             for (Child = Outline["First", true] as PdfDictionary; Child != null;
@@ -442,8 +442,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                                 if (array != null && array.Count == 4 && array[0] is PdfNumber &&
                                     array[1] is PdfNumber && array[2] is PdfNumber &&  array[3] is PdfNumber)
                                 {
-                                    rect = new Quadrilateral(new Rectangle2(((PdfNumber)array[0]).DoubleValue,
-                                        ((PdfNumber)array[1]).DoubleValue,((PdfNumber)array[2]).DoubleValue, ((PdfNumber)array[3]).DoubleValue));
+                                    rect = new Quadrilateral(new Rectangle2(((PdfNumber)array[0]).AsDouble,
+                                        ((PdfNumber)array[1]).AsDouble,((PdfNumber)array[2]).AsDouble, ((PdfNumber)array[3]).AsDouble));
                                 }
                                 else
                                 {
@@ -452,9 +452,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                                         array[1] is PdfNumber && array[2] is PdfNumber &&  array[3] is PdfNumber &&
                                         array[4] is PdfNumber &&  array[5] is PdfNumber &&  array[6] is PdfNumber &&  array[7] is PdfNumber)
                                     {
-                                        rect = new Quadrilateral(((PdfNumber)array[0]).DoubleValue,
-                                            ((PdfNumber)array[1]).DoubleValue,((PdfNumber)array[2]).DoubleValue, ((PdfNumber)array[3]).DoubleValue,
-                                            ((PdfNumber)array[4]).DoubleValue,((PdfNumber)array[5]).DoubleValue, ((PdfNumber)array[6]).DoubleValue, ((PdfNumber)array[7]).DoubleValue);
+                                        rect = new Quadrilateral(((PdfNumber)array[0]).AsDouble,
+                                            ((PdfNumber)array[1]).AsDouble,((PdfNumber)array[2]).AsDouble, ((PdfNumber)array[3]).AsDouble,
+                                            ((PdfNumber)array[4]).AsDouble,((PdfNumber)array[5]).AsDouble, ((PdfNumber)array[6]).AsDouble, ((PdfNumber)array[7]).AsDouble);
                                     }
                                 }
                                 if (rect != null)
@@ -467,7 +467,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                                         // Every ZIndex entry has to be a PdfNumber; any other
                                         // entry throws an invalid cast.
                                         foreach (PdfNumber val in zIndex)
-                                            zLev.Add(val.DoubleValue);
+                                            zLev.Add(val.AsDouble);
                                         // The ZIndex values are appended after the page level's
                                         // own depth values into c, but the link still gets lev
                                         // unchanged.

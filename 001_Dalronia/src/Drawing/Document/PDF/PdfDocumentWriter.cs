@@ -83,7 +83,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				// Standard font names are upper-cased with hyphens turned into underscores so they
 				// match the StandardFonts identifiers.
 				Dalronia.Pdf.Font pdfFont = StandardFonts.Create(document, xobjFD.BaseName.ToUpper().Replace("-","_"));
-				((PdfIndirectObject)fontTable[xobj]).Value = pdfFont.Value;
+				((PdfIndirectObject)fontTable[xobj]).Direct = pdfFont.Value;
                 return;
 			}
 			if (xobj is FontFile)
@@ -116,7 +116,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						subsetFontName = subsetFontName + "+" + xobj.Description.Replace(" ", "");
 					}
 					pdfFont = FontWriter.WriteTrueType(this, xfc, subsetFontName);
-                    ((PdfIndirectObject)fontTable[xobj]).Value = pdfFont.Value;
+                    ((PdfIndirectObject)fontTable[xobj]).Direct = pdfFont.Value;
 					document.Resources.Add(pdfFont);
 					
 					if (xfc.IsEmbedded)
@@ -145,7 +145,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						subsetFontName = subsetFontName + "+" + xobj.Description.Replace(" ", "");
 					}
 					pdfFont = FontWriter.WriteOpenType(this, xfc, subsetFontName);
-					((PdfIndirectObject)fontTable[xobj]).Value = pdfFont.Value;
+					((PdfIndirectObject)fontTable[xobj]).Direct = pdfFont.Value;
 					document.Resources.Add(pdfFont);
 					
 					if (xfc.IsEmbedded)
@@ -465,7 +465,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					foreach (Bookmark curOline in o.Items)
 					{
 						int childCount = 0;
-						rootLevelItems.Add(this.CreateOutlineItem(outlines, curOline, ref childCount).Reference);
+						rootLevelItems.Add(this.CreateOutlineItem(outlines, curOline, ref childCount).HoldingObject);
 						// The root count sums every top-level item plus the visible descendants
 						// reported by CreateOutlineItem; with 2 top-level items, one holding 3
 						// visible children, Count is 5.
@@ -478,10 +478,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					// link each, and a single item gets none.
 					for (int i = 0; i < (rootLevelItems.Count - 1); i++)
 					{
-						((PdfDictionary)((rootLevelItems[i] as PdfIndirectObject).Value))["Next"] = (PdfObject)(rootLevelItems[i + 1] as PdfIndirectObject);
-						((PdfDictionary)((rootLevelItems[i + 1] as PdfIndirectObject).Value))["Prev"] = (PdfObject)(rootLevelItems[i] as PdfIndirectObject);
+						((PdfDictionary)((rootLevelItems[i] as PdfIndirectObject).Direct))["Next"] = (PdfObject)(rootLevelItems[i + 1] as PdfIndirectObject);
+						((PdfDictionary)((rootLevelItems[i + 1] as PdfIndirectObject).Direct))["Prev"] = (PdfObject)(rootLevelItems[i] as PdfIndirectObject);
 					}
-					document.Catalog["Outlines"] = (PdfObject)outlines.Reference;
+					document.Catalog["Outlines"] = (PdfObject)outlines.HoldingObject;
 				}
 				if (this.exporter.AllowsTransparency)
 				{
@@ -498,7 +498,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						foreach (DictionaryEntry entry3 in hashtables)
 						{
 							PdfDictionary ocmd = PdfFactory.CreateDictionary();
-							(entry3.Value as PdfIndirectObject).Value = ocmd;
+							(entry3.Value as PdfIndirectObject).Direct = ocmd;
 							ocmd["Type"] = PdfFactory.CreateName("OCMD");
 							ClipGroup var = (ClipGroup)(entry3.Key);
 							bool commit = true;
@@ -559,7 +559,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							{
 								OptionalContentGroup im = entry4.Key as OptionalContentGroup;
 								PdfDictionary prop = PdfFactory.CreateDictionary();
-								(entry4.Value as PdfIndirectObject).Value = prop;
+								(entry4.Value as PdfIndirectObject).Direct = prop;
 								prop["Type"] = PdfFactory.CreateName("OCG");
 								prop["Name"] = PdfFactory.CreateText(im.Name);
 								PdfDictionary usage = PdfFactory.CreateDictionary();
@@ -760,7 +760,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			PdfDictionary item = PdfFactory.CreateDictionary();
 			document.IndirectObjects.Add(item);
-			item["Parent"] = (PdfObject)parent.Reference;
+			item["Parent"] = (PdfObject)parent.HoldingObject;
 			item["Title"] = PdfFactory.CreateTextString(src.Title);
 			// The style flags are written only when non-zero, and the colour only when it differs
 			// from black.
@@ -796,7 +796,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				foreach (Bookmark curItem in src.Items)
 				{
 					int n = 0;
-					arr.Add(this.CreateOutlineItem(item, curItem, ref n).Reference);
+					arr.Add(this.CreateOutlineItem(item, curItem, ref n).HoldingObject);
 					// Each child contributes itself plus the visible descendants reported back
 					// through n; a collapsed child reports 0 for its own subtree.
 					childCount += 1 + n;
@@ -805,8 +805,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				item["Last"] = (PdfObject)(arr[arr.Count - 1] as PdfIndirectObject);
 				for (int i=0; i<arr.Count - 1; i++)
 				{
-					((PdfDictionary)((arr[i] as PdfIndirectObject).Value))["Next"] = (PdfObject)(arr[i + 1] as PdfIndirectObject);
-					((PdfDictionary)((arr[i + 1] as PdfIndirectObject).Value))["Prev"] = (PdfObject)(arr[i] as PdfIndirectObject);
+					((PdfDictionary)((arr[i] as PdfIndirectObject).Direct))["Next"] = (PdfObject)(arr[i + 1] as PdfIndirectObject);
+					((PdfDictionary)((arr[i + 1] as PdfIndirectObject).Direct))["Prev"] = (PdfObject)(arr[i] as PdfIndirectObject);
 				}
 				if (src.IsOpen)
 				{
