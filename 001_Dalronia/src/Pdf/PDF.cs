@@ -17,6 +17,33 @@ namespace Dalronia.Pdf
 				PdfFactory.CreateNumber( value );
 		}
 
+		/// <summary>
+		/// The PDF object for a value (PdfFactory.CreateObject): numbers, strings, arrays of them.
+		/// </summary>
+		public static PdfObject FromValue(
+			object value )
+		{
+			return
+				PdfFactory.CreateObject(
+				false,
+				value );
+		}
+
+		/// <summary>
+		/// An array of real numbers.
+		/// </summary>
+		public static PdfArray ToArray( double[] values )
+		{
+			return
+				PdfFactory.CreateArray( false, values );
+		}
+
+		public static PdfName Name( string name )
+		{
+			return
+				PdfFactory.CreateName( name );
+		}
+
 		public static PdfName CreateName( string name )
 		{
 			return

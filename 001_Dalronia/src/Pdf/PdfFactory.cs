@@ -36,6 +36,20 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>
+		/// An array of the PDF objects for the values (see CreateObject); indirect makes it an
+		/// indirect object, so that a container it is stored in refers to it.
+		/// </summary>
+		public static PdfArray CreateArray(bool indirect, System.Collections.IEnumerable values)
+		{
+			PdfArray result = CreateArray();
+			foreach (object value in values)
+				result.Add(CreateObject(false, value));
+			if (indirect)
+				MakeIndirect(result);
+			return result;
+		}
+
+		/// <summary>
 		/// An integer object.
 		/// </summary>
 		public static PdfNumber2 CreateNumber(long value)
@@ -190,7 +204,8 @@ namespace Dalronia.Pdf
 
 		/// <summary>
 		/// The PDF object for a value: a PDF object itself, null, a boolean, an integer or real
-		/// number, a string or bytes (a string object); indirect wraps it in an indirect object.
+		/// number, a string or bytes (a string object), an array of such values; indirect wraps it in
+		/// an indirect object.
 		/// </summary>
 		public static PdfObject CreateObject(bool indirect, object value)
 		{
@@ -207,6 +222,8 @@ namespace Dalronia.Pdf
 				result = CreateReal(System.Convert.ToDouble(value));
 			else if (value is byte[])
 				result = CreateString(Dalronia.Core.CodecUtils.ToByteString((byte[])value));
+			else if (value is System.Array)
+				result = CreateArray(false, (System.Array)value);
 			else if (value is string)
 				result = CreateString((string)value);
 			else

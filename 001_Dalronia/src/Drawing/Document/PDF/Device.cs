@@ -137,7 +137,7 @@ namespace Dalronia.Drawing.Document.PDF
       _pdf        = Pdf.PdfFactory.CreateDictionary();
       _document   = d;
       // The dictionary is registered as its own object so pages can refer to it by reference.
-      _document.Document.Objects.Register( _pdf );
+      _document.Document.IndirectObjects.Add( _pdf );
       // Maps an indirect object to the name it was given here, so asking again for the same object
       // returns the same name.
       _hashpdf    = new Hashtable();
@@ -198,8 +198,8 @@ namespace Dalronia.Drawing.Document.PDF
           //---
           Pdf.PdfArray cs         = Pdf.PdfFactory.CreateArray();
           cs.Add( Pdf.PdfFactory.CreateName( "ICCBased" ) );
-          cs.Add( _document.Document.Objects.Register( profile ) );
-          return _document.Document.Objects.Register( cs );
+          cs.Add( _document.Document.IndirectObjects.Add( profile ) );
+          return _document.Document.IndirectObjects.Add( cs );
         }
         return null;
       }
@@ -222,7 +222,7 @@ namespace Dalronia.Drawing.Document.PDF
       d.Dictionary[ "XStep"]        = Pdf.PdfFactory.CreateNumber( P.Document.Bounds.Width );
       d.Dictionary[ "YStep"]        = Pdf.PdfFactory.CreateNumber( P.Document.Bounds.Height );
       //---
-      return _document.Document.Objects.Register( d );
+      return _document.Document.IndirectObjects.Add( d );
     }
     //-------------------------------------
     Pdf.PdfIndirectObject GetShading( Colors.GradientFill fill, Core.Rectangle2 bounds )
@@ -299,7 +299,7 @@ namespace Dalronia.Drawing.Document.PDF
       //---
       od2[ "Function" ]           = shy;
       pattern[ "Shading" ]        = od2;
-      return _document.Document.Objects.Register( pattern );
+      return _document.Document.IndirectObjects.Add( pattern );
     }
     //-------------------------------------
     public ProcSetFlags ProcSets
@@ -399,7 +399,7 @@ namespace Dalronia.Drawing.Document.PDF
           cs[ 1 ]       = Pdf.PdfFactory.CreateName( ns );
           cs[ 2 ]       = Pdf.PdfFactory.CreateName( "DeviceCMYK" );
           cs[ 3 ]       = res;
-          o       = _document.Document.Objects.Register( cs );
+          o       = _document.Document.IndirectObjects.Add( cs );
         }
         else
         {
@@ -423,7 +423,7 @@ namespace Dalronia.Drawing.Document.PDF
           cs[ 1 ]           = Pdf.PdfFactory.CreateName( ns );
           cs[ 2 ]           = Pdf.PdfFactory.CreateName( "DeviceGray" );
           cs[ 3 ]           = res;
-          o                 = _document.Document.Objects.Register( cs );
+          o                 = _document.Document.IndirectObjects.Add( cs );
         }
         //---
         _document.SetPropertyObject( "ColorSpace", key, o );
@@ -510,7 +510,7 @@ namespace Dalronia.Drawing.Document.PDF
           Pdf.PdfDictionary d = Pdf.PdfFactory.CreateDictionary();
           d[ "Type" ]   = Pdf.PdfFactory.CreateName( "ExtGState" );
           d[ "SMask" ]  = Pdf.PdfFactory.CreateName( "None" );
-          _document.SetPropertyObject( "ExtGState", "SMask:none", _document.Document.Objects.Register( d ) );
+          _document.SetPropertyObject( "ExtGState", "SMask:none", _document.Document.IndirectObjects.Add( d ) );
         }
 
         return Get( "SMask:none", "mask", "ExtGState" );
@@ -539,11 +539,11 @@ namespace Dalronia.Drawing.Document.PDF
             Pdf.PdfDictionary gsd = Pdf.PdfFactory.CreateDictionary();
             gsd[ "Type" ]   = Pdf.PdfFactory.CreateName( "Mask" );
             gsd[ "S" ]    = Pdf.PdfFactory.CreateName( "Luminosity" );
-            gsd[ "G" ]    = _document.Document.Objects.Register( c );
+            gsd[ "G" ]    = _document.Document.IndirectObjects.Add( c );
             Pdf.PdfDictionary gs  = Pdf.PdfFactory.CreateDictionary();
             gs[ "Type" ]    = Pdf.PdfFactory.CreateName( "ExtGState" );
             gs[ "SMask" ]   = gsd;
-            _document.SetPropertyObject( "ExtGState", image, _document.Document.Objects.Register( gs ) );
+            _document.SetPropertyObject( "ExtGState", image, _document.Document.IndirectObjects.Add( gs ) );
           }
         }
         return Get( image, "mask", "ExtGState" );
