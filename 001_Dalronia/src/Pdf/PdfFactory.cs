@@ -163,6 +163,21 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>
+		/// A stream object of length bytes from offset of the data; encoded tells whether they are
+		/// already encoded by the filters the dictionary (a new one for null) names.
+		/// </summary>
+		public static PdfStream CreateStream(byte[] data, int offset, int length, bool encoded, PdfDictionary dictionary)
+		{
+			StreamNode result = new StreamNode((DictionaryNode)dictionary);
+			System.IO.MemoryStream bytes = new System.IO.MemoryStream(data, offset, length, false);
+			if (encoded)
+				result.SetEncodedStream(bytes, true);
+			else
+				result.SetStream(bytes, true);
+			return result;
+		}
+
+		/// <summary>
 		/// A stream object whose data is length bytes from offset of the data given, already
 		/// encoded by the filters the dictionary names.
 		/// </summary>

@@ -11,7 +11,7 @@ using System.Reflection;
 namespace Dalronia.Drawing.Document.PDF {
 	/// <summary>
 	/// Base for the per-level rules applied while writing a PDF. Create picks one subclass from
-	/// OutputOptions.ConformanceLevel, and the writer asks it about options, colours, encryption,
+	/// OutputOptions.Conformance, and the writer asks it about options, colours, encryption,
 	/// document info, output intents and page boxes.
 	/// </summary>
 	internal abstract class ConformanceHandler {
@@ -177,7 +177,7 @@ namespace Dalronia.Drawing.Document.PDF {
         /// ParseConformance throw on unknown values.
         /// </summary>
         public static ConformanceHandler Create(PdfDocumentWriter context) {
-            switch (context.OutputOptions.ConformanceLevel) {
+            switch (context.OutputOptions.Conformance) {
                 case PdfBlendMode.PdfX1a2003:
                     return new PdfX1aConformance(context);
                 case PdfBlendMode.PdfX32003:
@@ -216,7 +216,7 @@ namespace Dalronia.Drawing.Document.PDF {
         }
 
         /// <summary>
-        /// This overload is for use before Context.Context is available, for example in
+        /// This overload is for use before Context.Tracker is available, for example in
         /// PrepareOptions. For example, "UseType1Fonts option is ignored" becomes "UseType1Fonts
         /// option is ignored according to PDF/A-1b conformance level."
         /// </summary>
@@ -224,7 +224,7 @@ namespace Dalronia.Drawing.Document.PDF {
             tracker.Warnings.Add(new Warning(String.Format("{0} according to {1} conformance level.", message, ToString(ConformanceLevel)), "PDFP", null));
         }
         internal void AddWarning(string message, object source) {
-            Context.Context.Warnings.Add(new Warning(String.Format("{0} according to {1} conformance level.", message, ToString(ConformanceLevel)), "PDFP", source));
+            Context.Tracker.Warnings.Add(new Warning(String.Format("{0} according to {1} conformance level.", message, ToString(ConformanceLevel)), "PDFP", source));
         }
 
         public void ProcessXmlDocument(XmlDocument document) {
@@ -384,7 +384,7 @@ namespace Dalronia.Drawing.Document.PDF {
             /// </summary>
             protected override void ReadOutputProfile(IccProfile profile) {
                 if (profile.ColorSpace != "CMYK") {
-                    Context.Context.Warnings.Add(new Error("Output profile color space doesn't correspond PDF conformance level.", ""));
+                    Context.Tracker.Warnings.Add(new Error("Output profile color space doesn't correspond PDF conformance level.", ""));
                 }
             }
             public override IColor ConvertColor(IColor color) {
@@ -438,7 +438,7 @@ namespace Dalronia.Drawing.Document.PDF {
                         break;
                     default:
                         // An unsupported colour space keeps the previous value of isCmyk.
-                        Context.Context.Warnings.Add(new Error("Output profile color space doesn't correspond PDF conformance level.", ""));
+                        Context.Tracker.Warnings.Add(new Error("Output profile color space doesn't correspond PDF conformance level.", ""));
                         return;
                 }
             }
@@ -501,7 +501,7 @@ namespace Dalronia.Drawing.Document.PDF {
                             PdfStream stream = PdfFactory.CreateStream(data, 0, data.Length, false, null);
                             stream.Dictionary["Type"] = PdfFactory.CreateName("Metadata");
                             stream.Dictionary["Subtype"] = PdfFactory.CreateName("XML");
-                            Context.Document.Root["Metadata"] = Context.Document.IndirectObjects.Add(stream);
+                            Context.Document.Catalog["Metadata"] = Context.Document.IndirectObjects.Add(stream);
                         }
                     }
 
@@ -536,7 +536,7 @@ namespace Dalronia.Drawing.Document.PDF {
                             PdfStream stream = PdfFactory.CreateStream(data, 0, data.Length, false, null);
                             stream.Dictionary["Type"] = PdfFactory.CreateName("Metadata");
                             stream.Dictionary["Subtype"] = PdfFactory.CreateName("XML");
-                            Context.Document.Root["Metadata"] = Context.Document.IndirectObjects.Add(stream);
+                            Context.Document.Catalog["Metadata"] = Context.Document.IndirectObjects.Add(stream);
                         }
                     }
 
@@ -587,21 +587,21 @@ namespace Dalronia.Drawing.Document.PDF {
             /// yet.
             /// </summary>
             public override void PrepareOptions(ProgressTracker tracker) {
-                if (Context.OutputOptions.UseType1FontsOnly) {
+                if (Context.OutputOptions.OnlyType1Fonts) {
                     AddWarning("UseType1FontsOnly option is ignored", tracker);
-                    Context.OutputOptions.UseType1FontsOnly = false;
+                    Context.OutputOptions.OnlyType1Fonts = false;
                 }
-                if (Context.OutputOptions.UseType1Fonts) {
+                if (Context.OutputOptions.Type1Fonts) {
                     AddWarning("UseType1Fonts option is ignored", tracker);
-                    Context.OutputOptions.UseType1Fonts = false;
+                    Context.OutputOptions.Type1Fonts = false;
                 }
-                if (!Context.OutputOptions.MakeEmbedding) {
+                if (!Context.OutputOptions.EmbedSystemFonts) {
                     AddWarning("MakeEmbedding option is switched on", tracker);
-                    Context.OutputOptions.MakeEmbedding = true;
+                    Context.OutputOptions.EmbedSystemFonts = true;
                 }
-                if (!Context.OutputOptions.EmbeddAlways) {
+                if (!Context.OutputOptions.EmbedSystemFontsAlways) {
                     AddWarning("EmbeddAlways option is switched on", tracker);
-                    Context.OutputOptions.EmbeddAlways = true;
+                    Context.OutputOptions.EmbedSystemFontsAlways = true;
                 }
                 base.PrepareOptions(tracker);
             }
@@ -613,11 +613,11 @@ namespace Dalronia.Drawing.Document.PDF {
             public override void ApplyDocumentInfo(PdfDictionary info) {
                 if (!info.ContainsKey("Title")) {
                     info["Title"] = PdfFactory.CreateString("Document title.");
-                    Context.Context.Warnings.Add(new Warning("Title of document is not specified.", "PDFP"));
+                    Context.Tracker.Warnings.Add(new Warning("Title of document is not specified.", "PDFP"));
                 }
                 if (!info.ContainsKey("Creator")) {
                     info["Creator"] = PdfFactory.CreateString("unknown");
-                    Context.Context.Warnings.Add(new Warning("Creator of document is not specified.", "PDFP"));
+                    Context.Tracker.Warnings.Add(new Warning("Creator of document is not specified.", "PDFP"));
                 }
                 if (!info.ContainsKey("Producer")) {
                     info["Producer"] = PdfFactory.CreateString("Dalronia Xml2PDF 2007");
@@ -668,7 +668,7 @@ namespace Dalronia.Drawing.Document.PDF {
                 // This replaces any existing OutputIntents array. The intent is added before it is
                 // filled, and since it is held by reference, the later keys still appear in the
                 // output.
-                Context.Document.Root["OutputIntents"] = intents;
+                Context.Document.Catalog["OutputIntents"] = intents;
 
                 PdfDictionary intent = PdfFactory.CreateDictionary();
                 intents.Add(Context.Document.IndirectObjects.Add(intent));
@@ -690,8 +690,8 @@ namespace Dalronia.Drawing.Document.PDF {
                 } else {
                     // Named conditions copy the identifier, description and registry from the
                     // options as they are. A null there goes straight to CreateString.
-                    intent["OutputConditionIdentifier"] = PdfFactory.CreateString(Context.OutputOptions.OutputConditionIdentifier);
-                    intent["OutputCondition"] = PdfFactory.CreateString(Context.OutputOptions.OutputConditionDescription);
+                    intent["OutputConditionIdentifier"] = PdfFactory.CreateString(Context.OutputOptions.Identifier);
+                    intent["OutputCondition"] = PdfFactory.CreateString(Context.OutputOptions.ConditionDescription);
                     intent["RegistryName"] = PdfFactory.CreateString(Context.OutputOptions.RegistryName);
                 }
 
@@ -721,7 +721,7 @@ namespace Dalronia.Drawing.Document.PDF {
                 // A profile major version above 4 is recorded as an Error, but the colour space is
                 // still read and the profile is still embedded.
                 if (profile.MajorVersion > 4) {
-                    Context.Context.Warnings.Add(new Error("Output profile must have version <= 4.", ""));
+                    Context.Tracker.Warnings.Add(new Error("Output profile must have version <= 4.", ""));
                 }
 
                 switch (profile.ColorSpace) {
@@ -732,7 +732,7 @@ namespace Dalronia.Drawing.Document.PDF {
                         isCmyk = false;
                         break;
                     default:
-                        Context.Context.Warnings.Add(new Error("Output profile color space doesn't correspond PDF conformance level.", ""));
+                        Context.Tracker.Warnings.Add(new Error("Output profile color space doesn't correspond PDF conformance level.", ""));
                         return;
                 }
             }
@@ -741,21 +741,21 @@ namespace Dalronia.Drawing.Document.PDF {
             }
 
             public override void PrepareOptions(ProgressTracker tracker) {
-                if (Context.OutputOptions.UseType1FontsOnly) {
+                if (Context.OutputOptions.OnlyType1Fonts) {
                     AddWarning("UseType1FontsOnly option is ignored", tracker);
-                    Context.OutputOptions.UseType1FontsOnly = false;
+                    Context.OutputOptions.OnlyType1Fonts = false;
                 }
-                if (Context.OutputOptions.UseType1Fonts) {
+                if (Context.OutputOptions.Type1Fonts) {
                     AddWarning("UseType1Fonts option is ignored", tracker);
-                    Context.OutputOptions.UseType1Fonts = false;
+                    Context.OutputOptions.Type1Fonts = false;
                 }
-                if (!Context.OutputOptions.MakeEmbedding) {
+                if (!Context.OutputOptions.EmbedSystemFonts) {
                     AddWarning("MakeEmbedding option is switched on", tracker);
-                    Context.OutputOptions.MakeEmbedding = true;
+                    Context.OutputOptions.EmbedSystemFonts = true;
                 }
-                if (!Context.OutputOptions.EmbeddAlways) {
+                if (!Context.OutputOptions.EmbedSystemFontsAlways) {
                     AddWarning("EmbeddAlways option is switched on", tracker);
-                    Context.OutputOptions.EmbeddAlways = true;
+                    Context.OutputOptions.EmbedSystemFontsAlways = true;
                 }
                 base.PrepareOptions(tracker);
             }
@@ -823,11 +823,11 @@ namespace Dalronia.Drawing.Document.PDF {
             public override void ApplyOutputIntent(PdfDictionary catalog, ProgressTracker tracker) {
                 PdfDictionary dictionary = PdfFactory.CreateDictionary();
                 // MarkInfo is set on the catalog that was passed in, while OutputIntents goes on
-                // Context.Document.Root. These are expected to be the same dictionary.
+                // Context.Document.Catalog. These are expected to be the same dictionary.
                 catalog["MarkInfo"] = dictionary;
                 dictionary["Marked"] = PdfFactory.CreateBoolean(true);
                 PdfArray intents = PdfFactory.CreateArray();
-                Context.Document.Root["OutputIntents"] = intents;
+                Context.Document.Catalog["OutputIntents"] = intents;
 
                 dictionary = PdfFactory.CreateDictionary();
                 intents.Add(Context.Document.IndirectObjects.Add(dictionary));
@@ -847,8 +847,8 @@ namespace Dalronia.Drawing.Document.PDF {
                     dictionary["OutputConditionIdentifier"] = PdfFactory.CreateString("Custom");
                     dictionary["OutputCondition"] = PdfFactory.CreateString("Custom condition identifier");
                 } else {
-                    dictionary["OutputConditionIdentifier"] = PdfFactory.CreateString(Context.OutputOptions.OutputConditionIdentifier);
-                    dictionary["OutputCondition"] = PdfFactory.CreateString(Context.OutputOptions.OutputConditionDescription);
+                    dictionary["OutputConditionIdentifier"] = PdfFactory.CreateString(Context.OutputOptions.Identifier);
+                    dictionary["OutputCondition"] = PdfFactory.CreateString(Context.OutputOptions.ConditionDescription);
                     dictionary["RegistryName"] = PdfFactory.CreateString(Context.OutputOptions.RegistryName);
                 }
 
