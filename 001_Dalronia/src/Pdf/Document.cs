@@ -14,6 +14,11 @@ namespace Dalronia.Pdf
 
 		public bool IsModified;
 
+		/// <summary>
+		/// Set when the document is written as PDF/A (its output intent and metadata added).
+		/// </summary>
+		public bool IsPdfA;
+
 		private ThreadCollection threads;
 		private Outlines outlines;
 		public PdfFactory Factory;

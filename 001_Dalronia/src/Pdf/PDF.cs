@@ -30,9 +30,9 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>
-		/// An array of real numbers.
+		/// An array of the numbers.
 		/// </summary>
-		public static PdfArray ToArray( double[] values )
+		public static PdfArray ToArray( System.Array values )
 		{
 			return
 				PdfFactory.CreateArray( false, values );

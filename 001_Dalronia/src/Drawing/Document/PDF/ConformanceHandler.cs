@@ -9,6 +9,7 @@ using System.Xml;
 using System.Reflection;
 
 namespace Dalronia.Drawing.Document.PDF {
+	using Source = Dalronia.Core.Source;
 	/// <summary>
 	/// Base for the per-level rules applied while writing a PDF. Create picks one subclass from
 	/// OutputOptions.Conformance, and the writer asks it about options, colours, encryption,
@@ -647,7 +648,7 @@ namespace Dalronia.Drawing.Document.PDF {
             /// only if encryption was requested.
             /// </summary>
             public override DocumentEncryption FilterEncryption(DocumentEncryption encryption) {
-                if (encryption != null && encryption.IsEnabled) {
+                if (encryption != null && encryption.IsProtected) {
                     AddWarning("Document can not be encrypted");
                 }
                 return null;
@@ -784,7 +785,7 @@ namespace Dalronia.Drawing.Document.PDF {
             }
 
             public override DocumentEncryption FilterEncryption(DocumentEncryption encryption) {
-                if (encryption != null && encryption.IsEnabled) {
+                if (encryption != null && encryption.IsProtected) {
                     AddWarning("Document can not be encrypted");
                 }
                 return null;

@@ -391,7 +391,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						string colorSpaceName = Context.RegisterIccColorSpace((IccColor)color);
 						if (colorSpaceName == null)
 						{
-							Parent.Document.Context.Warnings.Add(new Warning(
+							Parent.Document.Tracker.Warnings.Add(new Warning(
 								"ICC color profile not found", "PDFP", ((IccColor.IccColorSpace)color.ColorSpace).Path));
 							return SetStrokeColor(color.ToRgb());
 						}
@@ -452,7 +452,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						string colorSpaceName = Context.RegisterIccColorSpace((IccColor)color);
 						if (colorSpaceName == null)
 						{
-							Parent.Document.Context.Warnings.Add(new Warning(
+							Parent.Document.Tracker.Warnings.Add(new Warning(
 								"ICC color profile not found", "PDFP", ((IccColor.IccColorSpace)color.ColorSpace).Path));
 							return SetFillColor(color.ToRgb());
 						}
@@ -1142,14 +1142,14 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			if (Conformance.AllowsTransparency)
 			{
-				if (ContentStack.Peek() as IVisibilityRule == rule) Write("EMC\n");
+				if (Operations.Peek() as IVisibilityRule == rule) Write("EMC\n");
 				return base.EndOptionalContent(rule);
 			}
 			base.EndOptionalContent(rule);
 			hidden = false;
 			// Hidden is worked out again from every rule still open, so a non-printing outer rule
 			// keeps hiding content after an inner rule closes.
-			foreach (IVisibilityRule visibility in ContentStack)
+			foreach (IVisibilityRule visibility in Operations)
 				if (visibility != null && !visibility.Print) hidden = true;
 			return this;
 		}

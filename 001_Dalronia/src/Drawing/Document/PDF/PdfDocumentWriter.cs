@@ -677,7 +677,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							// remaining attachments continue.
 							if (!this.exporter.CanEncryptDocument)
 							{
-								exporter.ReportSkipped("Attachment is skipped", item[0] as string);
+								exporter.AddWarning("Attachment is skipped", item[0] as string);
 							}
 							else
 							{
@@ -735,7 +735,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			// encrypt, the file is written plainly.
 			encryption = exporter.FilterEncryption(encryption);
 			this.exporter.ApplyDocumentInfo(document.Info);
-			if ((encryption == null) || !encryption.NeedsEncryption)
+			if ((encryption == null) || !encryption.IsProtected)
 			{
 				document.Write(stream, "%PDF-1.3");
 			}
