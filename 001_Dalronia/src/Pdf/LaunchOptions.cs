@@ -63,9 +63,9 @@ namespace Dalronia.Pdf
                 // "Print", reads as Print.
                 PdfString s = entries["O"] as PdfString;
                 if (s == null)
-                    return ActionOperation.Open2;
+                    return ActionOperation.Open;
                 if (s.Value == "Open")
-                    return ActionOperation.Open2;
+                    return ActionOperation.Open;
                 return ActionOperation.Print;
             }
             set

@@ -30,6 +30,14 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>
+		/// The same table, as the writer fills it.
+		/// </summary>
+		public DestinationTable NamedDestinations
+		{
+			get { return Destinations; }
+		}
+
+		/// <summary>
 		/// The page a reference points to, or null when it is no page dictionary.
 		/// </summary>
 		public Page this[PdfIndirectObject reference]
@@ -70,6 +78,16 @@ namespace Dalronia.Pdf
 					if (target is PdfDictionary)
 						target = ((PdfDictionary)target)["D"];
 					return target == null ? null : Resources.Get(target, typeof(Destination)) as Destination;
+				}
+				set
+				{
+					PdfDictionary dests = document.Catalog["Dests"] as PdfDictionary;
+					if (dests == null)
+					{
+						dests = PdfFactory.CreateDictionary();
+						document.Catalog["Dests"] = dests;
+					}
+					dests[name] = value.Content;
 				}
 			}
 		}

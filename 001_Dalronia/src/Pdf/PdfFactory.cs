@@ -4,6 +4,14 @@ namespace Dalronia.Pdf
 	using Dalronia.Dom.Nodes;
 
 	/// <summary>
+	/// How PdfFactory.CreateDocument opens a document.
+	/// </summary>
+	internal enum DocumentOpenMode
+	{
+		Create,
+	}
+
+	/// <summary>
 	/// Creates the PDF objects of the object model. The objects made are the nodes of
 	/// Dalronia.Dom.Nodes, which implement the PdfObject interfaces; a new object has no parent and
 	/// no document until it is stored in a container.
@@ -11,6 +19,15 @@ namespace Dalronia.Pdf
 	internal sealed class PdfFactory
 	{
 		private PdfFactory() { }
+
+		/// <summary>
+		/// A new, empty document (catalog, page tree, info) that Save writes to the path. Create
+		/// is the one mode: the object model reads no files.
+		/// </summary>
+		public static Document CreateDocument(string path, DocumentOpenMode mode)
+		{
+			return new ParsedDocument(path);
+		}
 
 		public static PdfName CreateName(string name)
 		{
@@ -39,10 +56,10 @@ namespace Dalronia.Pdf
 		/// An array of the PDF objects for the values (see CreateObject); indirect makes it an
 		/// indirect object, so that a container it is stored in refers to it.
 		/// </summary>
-		public static PdfArray CreateArray(bool indirect, System.Collections.IEnumerable values)
+		public static PdfArray CreateArray(bool indirect, object values)
 		{
 			PdfArray result = CreateArray();
-			foreach (object value in values)
+			foreach (object value in (System.Collections.IEnumerable)values)
 				result.Add(CreateObject(false, value));
 			if (indirect)
 				MakeIndirect(result);

@@ -244,9 +244,9 @@ namespace Dalronia.Pdf
     internal enum ActionOperation
     {
         /// <summary>
-        /// Open2 is 0, so a default ActionOperation means Open2.
+        /// Open is 0, so a default ActionOperation means Open.
         /// </summary>
-        Open2 = 0,
+        Open = 0,
         Print = 1,
     }
 

@@ -14,6 +14,10 @@ namespace Dalronia.Drawing.Document.PDF
 {
 using Rectangle2 = Dalronia.Core.Rectangle2;
 	using FontInfo = Dalronia.Drawing.Fonts2.FontInfo;
+	using Source = Dalronia.Core.Source;
+	using LaunchParameters = Dalronia.Pdf.LaunchOptions;
+	using LaunchOperation = Dalronia.Pdf.ActionOperation;
+	using StandardEncryption = Dalronia.Pdf.StandardSecurityHandler;
 	internal class PdfDocumentWriter : DocumentContext
 	{
 		internal ConformanceHandler     exporter;
@@ -340,7 +344,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public override Page2 CreatePage(Rectangle2 cfg)
 		{
 			PdfFormBuilder result = new PdfFormBuilder(this, cfg);
-			ImageObjects.Add(result);
+			pageObjects.Add(result);
 			return result;
 		}
 
@@ -360,11 +364,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 			// Physical page counts are fixed before outputs are flushed, so page numbers are known
 			// when the pages are written.
-			foreach (PageOutput curFnt in Outputs)
+			foreach (PageOutput curFnt in sources)
 			{
 				curFnt.MarkPhysicalPageCount();
 			}
-			FlushOutputs(true);
+			FlushDeferred(true);
 			
 			// Font resources, pages, links, destinations, outlines, layers, attachments, metadata
 			// and page mode are built only once; the write step below always runs.
@@ -386,10 +390,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				{
 					Dalronia.Pdf.Page curPg = document.Writer.Add();
 					page.WritePage(curPg, false);
-					this.exporter.ApplyPageBoxes(curPg.Dictionary, page.PageIndex);
+					this.exporter.ApplyPageBoxes(curPg.Dictionary, page.PageNumber);
 					if (exporter.AllowsLayers)
 					{
-						ArrayList links = page.GetLinks();
+						ArrayList links = page.CollectDestinations();
 						// Links are sorted before annotations are added, so annotation order on
 						// the page follows the link order.
 						links.Sort();
@@ -434,16 +438,16 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					}
 				}
 
-				foreach (IDocumentNode dest in Nodes)
+				foreach (IDocumentNode dest in placedDocs)
 				{
 					foreach (NamedAnchor entry in dest.Properties.Values)
 					{
-						PageLocation[] dests = Merger.MergeAnchors(entry);
+						PageLocation[] dests = Settings.MergeAnchors(entry);
 						foreach (PageLocation destination in dests)
 						{
 							// Each anchor location becomes a named destination fitting the page
 							// width, scrolled to the anchor's top.
-							ExplicitDestination ad2 = ExplicitDestination.Create(document.Writer[destination.Page.PageIndex]);
+							ExplicitDestination ad2 = ExplicitDestination.Create(document.Writer[destination.Page.PageNumber]);
 							if (ad2 != null)
 							{
 								ad2.Mode = DestinationFit.Horizontal;
@@ -454,7 +458,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					}
 				}
 
-				Bookmark o = Merger.BuildBookmarks(this);
+				Bookmark o = Settings.BuildBookmarks(this);
 				if (o.Items.Count > 0 && this.exporter.AllowsLayers)
 				{
 					PdfDictionary outlines = PdfFactory.CreateDictionary();
@@ -561,7 +565,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 								PdfDictionary prop = PdfFactory.CreateDictionary();
 								(entry4.Value as PdfIndirectObject).Direct = prop;
 								prop["Type"] = PdfFactory.CreateName("OCG");
-								prop["Name"] = PdfFactory.CreateText(im.Name);
+								prop["Name"] = PdfFactory.CreateTextString(im.Name);
 								PdfDictionary usage = PdfFactory.CreateDictionary();
 								usage["View"] = PdfFactory.CreateName(im.Show ? "ON" : "OFF");
 								prop["Usage"] = usage;
@@ -665,7 +669,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						}
 					}
 				}
-				IList a = Merger.MergeAttachments(this);
+				IList a = Settings.MergeAttachments(this);
 				if (a != null)
 				{
 					foreach (IList item in a)
@@ -683,18 +687,18 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							{
 								document.EmbedFile(
 									item[0] as string,
-									(item[1] as Source).OpenStream(Context),
+									(item[1] as Source).OpenStream(Tracker),
 									item[2] as string);
 							}
 						}
 						catch(System.Exception e)
 						{
-							Context.Warnings.Add(new Warning("Can not add attachment to PDF", "PDFP", e.Message));
+							Tracker.Warnings.Add(new Warning("Can not add attachment to PDF", "PDFP", e.Message));
 						}
 					}
 				}
 				
-				System.Collections.IDictionary info = Merger.MergeMetadata(this);
+				System.Collections.IDictionary info = Settings.MergeMetadata(this);
 				if (info != null)
 				{
 					if (info.Contains("title")) document.Info["Title"]   = PdfFactory.CreateTextString(info["title"] as string);
@@ -778,7 +782,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				}
 				else
 				{
-					item["A"] = (PdfObject)UriAction.Create(false, link.Attributes["URI"] as string).Value;
+					item["A"] = (PdfObject)UriAction.Create(false, link.Attributes["URI"] as string).Content;
 				}
 			}
 
@@ -894,7 +898,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				// element of its sub-array.
 				if (!added)
 				{
-					subDest.Add(PdfFactory.CreateText(src.Name));
+					subDest.Add(PdfFactory.CreateTextString(src.Name));
 				}
 				foreach (LayerOrder.Entry subEntry in src.SubItems)
 				{
