@@ -67,21 +67,21 @@ namespace Dalronia.Drawing.Document.PDF
                 this.outputStream = new MemoryStream();
                 switch (this.encoding)
                 {
-                    case PdfLineCap.n039D:
+                    case PdfLineCap.DctDecode:
                         this.encoder = (EncoderBaseStream)new DctEncoder((Stream)this.outputStream, (PdfDictionary)null);
                         break;
-                    case PdfLineCap.n039F:
+                    case PdfLineCap.FlateDecode:
                         this.encoder = (EncoderBaseStream)new FlateEncodeStream((Stream)this.outputStream, (PdfDictionary)null);
                         break;
-                    case PdfLineCap.n03A1:
+                    case PdfLineCap.CcittFaxDecode:
                         CcittFaxParams faxParams = new CcittFaxParams();
                         // Image height and width are passed along with the other fax settings;
                         // CreateStreamObject declares K=-1 with matching Columns and Rows.
-                        faxParams.n03A4 = true;
-                        faxParams.n03A5 = this.bitmap.Height;
-                        faxParams.n03A6 = this.bitmap.Width;
-                        faxParams.n03A7 = 0;
-                        faxParams.n03A8 = false;
+                        faxParams.BlackIs1 = true;
+                        faxParams.Rows = this.bitmap.Height;
+                        faxParams.Columns = this.bitmap.Width;
+                        faxParams.K = 0;
+                        faxParams.EncodedByteAlign = false;
                         this.encoder = (EncoderBaseStream)new CcittFaxEncoder((Stream)this.outputStream, faxParams);
                         break;
                 }
@@ -148,9 +148,9 @@ namespace Dalronia.Drawing.Document.PDF
         }
         public void FlushBits()
         {
-            // Padding of a partial byte happens only for the n039F encoding; otherwise the pending
+            // Padding of a partial byte happens only for the FlateDecode encoding; otherwise the pending
             // bits are kept.
-            if ((int)this.bitMask == 128 || this.encoding != PdfLineCap.n039F)
+            if ((int)this.bitMask == 128 || this.encoding != PdfLineCap.FlateDecode)
                 return;
             this.bitMask = (byte)128;
             // This store skips the full-buffer check, relying on a flush having left room.
@@ -192,29 +192,29 @@ namespace Dalronia.Drawing.Document.PDF
         public PdfIndirectObject CreateStreamObject(Dalronia.Pdf.Document document, PdfDictionary dictionary)
         {
             if (dictionary == null)
-                dictionary = PdfFactory.n0333();
+                dictionary = PdfFactory.CreateDictionary();
             switch (this.encoding)
             {
-                case PdfLineCap.n039D:
+                case PdfLineCap.DctDecode:
                     // Filter names must match the encoder chosen in Flush, or the PDF reader
                     // decodes the stream wrongly.
-                    dictionary["Filter"] = (PdfObject)PdfFactory.n0336("DCTDecode");
+                    dictionary["Filter"] = (PdfObject)PdfFactory.CreateName("DCTDecode");
                     break;
-                case PdfLineCap.n03A1:
-                    dictionary["Filter"] = (PdfObject)PdfFactory.n0336("CCITTFaxDecode");
-                    PdfDictionary decodeParams = PdfFactory.n0333();
-                    decodeParams["K"] = (PdfObject)PdfFactory.n033B(-1L);
-                    decodeParams["Columns"] = (PdfObject)PdfFactory.n033B((long)this.bitmap.Width);
-                    decodeParams["Rows"] = (PdfObject)PdfFactory.n033B((long)this.bitmap.Height);
+                case PdfLineCap.CcittFaxDecode:
+                    dictionary["Filter"] = (PdfObject)PdfFactory.CreateName("CCITTFaxDecode");
+                    PdfDictionary decodeParams = PdfFactory.CreateDictionary();
+                    decodeParams["K"] = (PdfObject)PdfFactory.CreateInteger(-1L);
+                    decodeParams["Columns"] = (PdfObject)PdfFactory.CreateInteger((long)this.bitmap.Width);
+                    decodeParams["Rows"] = (PdfObject)PdfFactory.CreateInteger((long)this.bitmap.Height);
                     dictionary["DecodeParms"] = (PdfObject)decodeParams;
                     break;
-                case PdfLineCap.n039F:
-                    dictionary["Filter"] = (PdfObject)PdfFactory.n0336("FlateDecode");
+                case PdfLineCap.FlateDecode:
+                    dictionary["Filter"] = (PdfObject)PdfFactory.CreateName("FlateDecode");
                     break;
             }
             // The stream object covers the whole output from position 0 to its length.
             MemoryStream stream = this.GetOutputStream();
-            return document.IndirectObjects.n0335((PdfDirectObject)PdfFactory.n03B8((Stream)stream, 0L, stream.Length, dictionary, false));
+            return document.IndirectObjects.Add((PdfDirectObject)PdfFactory.CreateStream((Stream)stream, 0L, stream.Length, dictionary, false));
         }
     }
 
