@@ -7,6 +7,8 @@ namespace Dalronia.Publisher.Rendering
 {
     using Token = Dalronia.Publisher.Rendering.LayerKey;
     using ProcessOptions = Dalronia.BoundingBox;
+    using ResourceSet = Dalronia.Publisher.ElementPublisher;
+    using IDrawingSurface = Dalronia.Drawing.IImageResource;
     public class GraphicsContext : Dalronia.Drawing.PathBuilder
     {
         private readonly PublishingContext host;
