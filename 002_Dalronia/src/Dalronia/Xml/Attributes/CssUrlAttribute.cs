@@ -22,6 +22,10 @@ namespace Dalronia.Xml.Attributes {
 			this.origin = origin;
 		}
 
+		public CssUrlAttribute(string value, Uri baseUri, string origin)
+			: this(value, ReferenceEquals(baseUri, null) ? null : baseUri.AbsoluteUri, origin) {
+		}
+
 		public string Value {
 			get {
 				return this.value;

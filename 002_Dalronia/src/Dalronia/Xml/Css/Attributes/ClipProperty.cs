@@ -37,7 +37,7 @@ namespace Dalronia.Xml.Css.Attributes {
 					return;
 				}
 				n += 5;
-				CompositeAttribute attr = new CompositeAttribute(4, source);
+				Dalronia.Xml.Attributes.ListAttribute attr = new Dalronia.Xml.Attributes.ListAttribute(4, source);
 				// Each of the four rect members is a number or the "auto" keyword; the first item
 				// needs no leading comma, later ones require one.
 				while (n < source.Length) {

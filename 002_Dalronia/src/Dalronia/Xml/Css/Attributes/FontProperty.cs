@@ -39,7 +39,7 @@ namespace Dalronia.Xml.Css.Attributes {
 
 		public override void Parse(ParseContext source, IXmlNode treeNode, IXmlLineInfo lineInfo, ErrorHandler attrErrors) {
 			if (!TryReadKeyword(source, treeNode, mappings)) {
-				CompositeAttribute attr = new CompositeAttribute(6, source);
+				Dalronia.Xml.Attributes.ListAttribute attr = new Dalronia.Xml.Attributes.ListAttribute(6, source);
 				// Six fixed slots so each part keeps its position: 0-2 leading parts, 3 size, 4
 				// line height, 5 family.
 				for (int i = 0; i < 6; i++) attr.Items.Add(null);
