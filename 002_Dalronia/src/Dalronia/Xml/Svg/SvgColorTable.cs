@@ -6,6 +6,7 @@ using Dalronia.Collections;
 using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Xml.Svg {
+	using SRgbColorSpace = Dalronia.Drawing.Colors.RgbColorSpace;
     /// <summary>
     /// Named colour table loaded once from every embedded resource whose name ends in
     /// "SvgColors.xml".

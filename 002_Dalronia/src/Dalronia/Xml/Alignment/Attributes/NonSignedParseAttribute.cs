@@ -14,8 +14,8 @@ namespace Dalronia.Xml.Alignment.Attributes
         {
             // The raw text is tried first; the normalized copy is parsed only if that fails, and
             // an error is reported only when both fail.
-            if (!TryReadColorComplete(input, node, Dalronia.Xml.Css.ColorNames.Standard)
-                && !TryReadColorComplete(ParseBuffer.Create(input.Normalize()), node, Dalronia.Xml.Css.ColorNames.Standard))
+            if (!TryReadColorComplete(input, node, Dalronia.Xml.Styles.CssColorTable.Colors)
+                && !TryReadColorComplete(ParseBuffer.Create(input.Normalize()), node, Dalronia.Xml.Styles.CssColorTable.Colors))
             {
                 base.ReportInvalidValue(input, node, lineInfo, document);
             }

@@ -1,6 +1,7 @@
 using System;
 using Dalronia.Xml.Attributes2;
 namespace Dalronia.Xml.Core.Attributes {
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ErrorSink = Dalronia.Xml.XmlTree;

@@ -1461,6 +1461,11 @@ namespace Dalronia.Xml.Css.Attributes
             return this.TryReadNumberOnly(text, node);
         }
 
+        protected bool TryParseLength(ParseInput text, IXmlNode node)
+        {
+            return this.TryReadLength(text, node);
+        }
+
         protected bool TryReadIdentifier(ParseInput text, IXmlNode node)
         {
             return this.TryReadIdentifierText(text, node);

@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Formatting.Attributes
         public override void Parse(ParseContext value, FormatState state, System.Xml.IXmlLineInfo lineInfo, ParseCallback callback)
         {
             // The color must be read completely, using the shared color-name table.
-            if (!TryReadColorComplete(value, state, Dalronia.Xml.Css.ColorNames.Keywords))
+            if (!TryReadColorComplete(value, state, Dalronia.Xml.Styles.CssColorTable.Colors))
             {
                 ReportInvalidValue(value, state, lineInfo, callback);
             }
