@@ -7,6 +7,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 {
     using AreaKind = Dalronia.Xml.PropertyName;
     using LayoutItem = Dalronia.Xml.FO.Flow.Iterators.LayoutItem;
+    using LengthAttribute = Dalronia.Xml.FO.IAttributeValue;
 
 using System;
 using System.Collections;
@@ -433,7 +434,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			iterator.Sequence = grid;
 			iterator.Slots = new ArrayList();
 			var group = _rows.Groups[0] as RowGroup;
-			iterator.Phase = group.GroupIndex;
+			iterator.Phase = group.ColumnSpan;
 			var row = group.Rows[0] as Row;
 			iterator.SequenceStep = row.ColumnIndex;
 			(row.Children as ArrayList).Sort(new CellOrderComparer());
@@ -514,7 +515,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				int j = isHeader ? 0 : grid.RowGroupList.Count - 1;
 
 				var trgrp = (grid.RowGroupList[j] as TableGrid.GridRowGroup).Owner.CloneWithParent(this);
-				trgrp.GroupIndex = j;
+				trgrp.ColumnSpan = j;
 				trgrp.Init(contentStart, contentWidth);
 				Row fx = grid.Rows3[i].Owner.CreateForParent(trgrp);
 				fx.ColumnIndex = i;
@@ -548,7 +549,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							InlineArea tn = cell.parentCell;
 							if (cell.HasContentFlag)
 							{
-								fx.Add(tn, cell.IsTrailing);
+								fx.AddCell(tn, cell.IsTrailing);
 							}
 						}
 						else
@@ -783,7 +784,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 					rowInGroup = gridGroup.Rows.IndexOf(grid.Rows3[currentColumn]);
 				}
 				trgrp = gridGroup.Owner.CloneWithParent(this);
-				trgrp.GroupIndex = span;
+				trgrp.ColumnSpan = span;
 				trgrp.Init(contentStart, contentWidth);
 				if(rowInGroup == 0 && !tf3.HasNext())
 				{
@@ -824,7 +825,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						var tn = cell.parentCell;
 						if(cell.HasContentFlag)
 						{
-							trgrp1.Add(tn, cell.IsTrailing);
+							trgrp1.AddCell(tn, cell.IsTrailing);
 						}
 					}
 					else
@@ -907,7 +908,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							gridGroup = grid.RowGroupList[span] as TableGrid.GridRowGroup;
 							trgrp = gridGroup.Owner.CloneWithParent(this);
 							trgrp.Init(contentStart, contentWidth);
-							trgrp.GroupIndex = span;
+							trgrp.ColumnSpan = span;
 							trgrp.Offset = offset;
 							trgrp.CanBreak = true;
 							LayoutHelper.AddStartChildrenOnly(context, trgrp);
@@ -1071,7 +1072,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 							if(!flag)
 							{
 								AddRowGroup(trgrp);
-								trgrp.GroupIndex = span;
+								trgrp.ColumnSpan = span;
 							}
 							pageFull = true;
 						}
@@ -1886,7 +1887,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			double cellEdge;
 			foreach(InlineArea cell in row.Items)
 			{
-				cell.OnPaintPass(space, first);
+				cell.ApplySpace(space, first);
 				if(first)
 				{
 					cellEdge = cell.Offset - cell.InnerArea.CrossStart - cell.Edges.BeforeEdge.Space.Minimum - fullSpacing;
@@ -2765,7 +2766,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 						if(remainingWidth > 0d)
 						{
 							table.columnUnit = table.columnWidths != null ?
-								table.columnWidths.Evaluate((IPropertySource)table.CellStyle, BlockProperties.BlockProgressionDimOfParentBlock).Value : 0d;
+								table.columnWidths.ToLength((IPropertySource)table.CellStyle, BlockProperties.BlockProgressionDimOfParentBlock).Value : 0d;
 
 							if(table.columnUnit > 0d)
 							{

@@ -1,3 +1,4 @@
+using DebugArea = Dalronia.Xml.FO.Debug.Painting.DebugEntry;
 using PropertyAttribute = Dalronia.Xml.FO.IAttributeValue;
 using RgbColor = Dalronia.Drawing.Colors.RgbColor;
 using ImageMarker = Dalronia.Xml.INamedAttribute;
@@ -797,18 +798,18 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				context.Floats.Add(context.Run, null, this);
 			}
 			else
-				if (context.Floats.Last.Anchor == null)
+				if (context.Floats.Last.Destination == null)
 			{
-				context.Floats.Last.Anchor = this;
+				context.Floats.Last.Destination = this;
 			}
-			context.Floats.Last.StartPosition = context.Initial.Add - context.Initial.Value.Minimum;
+			context.Floats.Last.MaximumLength = context.Initial.Add - context.Initial.Value.Minimum;
 			FlowBox box = FlowBox.Create(BlockProgressionMode, ConstraintsMinimum.Optimum, 0, 0, ConstraintsMaximum.Optimum);
 			ImageAreaHolder.Arrange(box, this);
 
 			SpaceSpecifier EndP = new SpaceSpecifier(context.Final);
 			EndP.Add += ImageOffset + ImageAreaHolder.OuterArea.End + EndP.Combine(ImageAreaHolder.Spacing.End, ImageAreaHolder.Lengths.End, endBorderWidth, false);
 			context.Floats.Add(context.Run, this, null);
-			context.Floats.Last.EndPosition = EndP.Add + EndP.Value.Minimum;
+			context.Floats.Last.ResolvedLength = EndP.Add + EndP.Value.Minimum;
 
 			// With more than two entries in a stopped float list the image does not fit and
 			// reports overflow.
@@ -896,7 +897,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				painter.Output.CurrentDocument.SaveState().AddRectangle(ImageAreaHolder.OuterArea.GetBoundsAt(origin)).Clip(Dalronia.Drawing.Document.PageFlags.Bordered);
 			}
 			painter.Output.CurrentDocument.SetFillColor(new RgbColor(0, 0, 0));
-			ImageSource[0].Paint(painter.Output.CurrentDocument.Parent, ContentArea.GetBoundsAt(origin), painter.Output.Canvas, ImageLayoutState.Diagnostics);
+			ImageSource[0].Paint(painter.Output.CurrentDocument.Parent, ContentArea.GetBoundsAt(origin), painter.Output.CurrentDocument, ImageLayoutState.Diagnostics);
 			if (ImageLayoutState.Overlap != 1)
 			{
 				painter.Output.CurrentDocument.RestoreState();
@@ -1010,7 +1011,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			item = default(DebugArea);
 			item.Box = ImageAreaHolder.OuterArea;
 			item.Y = 0;
-			item.Baseline = currentAlignment.Baseline;
+			item.Length = currentAlignment.Baseline;
 			arrayList.Add(item);
 			return arrayList;
 		}
