@@ -173,7 +173,7 @@ namespace Dalronia.Xml
 							case 'u':
 								if (input.StartsWith("url(", i))
 								{
-									value = ReadUrl(input, ref i, tree.Source.BaseUri.AbsoluteUri, location);
+									value = ReadUrl(input, ref i, tree.Source.BaseUri, location);
 								}
 								else
 								{

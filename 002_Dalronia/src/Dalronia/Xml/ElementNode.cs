@@ -33,6 +33,8 @@ namespace Dalronia.Xml
 		{
 			get { return elementName; }
 		}
+		public int Flags { get; set; }
+
 		public int Depth
 		{
 			get { return depth; }

@@ -33,6 +33,8 @@ namespace Dalronia.Xml
 			}
 		}
 
+		public int Flags { get; set; }
+
 		public int Depth
 		{
 			get

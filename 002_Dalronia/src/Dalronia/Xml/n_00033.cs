@@ -19,6 +19,11 @@ namespace Dalronia.Xml
 		/// Gets or sets the depth of the node.
 		/// </summary>
 		int Depth { get; set; }
+
+		/// <summary>
+		/// Bits the attribute parsers set on the node while it is read (white-space handling, keeps ...).
+		/// </summary>
+		int Flags { get; set; }
 		
 		/// <summary>
 		/// Gets the attributes of the node.

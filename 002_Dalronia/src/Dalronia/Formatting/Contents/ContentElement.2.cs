@@ -228,6 +228,24 @@ namespace Dalronia.Formatting.Contents
             }
         }
 
+        /// <summary>
+        /// The flags of the source node the element was made from.
+        /// </summary>
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        public Int32 Flags
+        {
+            get
+            {
+                return SourceNode == null ? 0 : SourceNode.Flags;
+            }
+
+            set
+            {
+                if (SourceNode != null)
+                    SourceNode.Flags = value;
+            }
+        }
+
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public AttributeCollection2 Attributes
         {

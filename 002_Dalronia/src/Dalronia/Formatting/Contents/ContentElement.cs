@@ -220,6 +220,8 @@ namespace Dalronia.Formatting.Contents
             }
         }
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+        public int Flags { get; set; }
+
         public int Depth
         {
             get

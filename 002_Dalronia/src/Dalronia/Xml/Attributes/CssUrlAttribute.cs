@@ -22,10 +22,6 @@ namespace Dalronia.Xml.Attributes {
 			this.origin = origin;
 		}
 
-		public CssUrlAttribute(string value, Uri baseUri, string origin)
-			: this(value, ReferenceEquals(baseUri, null) ? null : baseUri.AbsoluteUri, origin) {
-		}
-
 		public string Value {
 			get {
 				return this.value;

@@ -91,6 +91,8 @@ namespace Dalronia.Xml.Elements
         /// Depth reads and writes the raw flags word, including the counter, quote and list item
         /// bits below.
         /// </summary>
+        public int Flags { get; set; }
+
         public int Depth
         {
             get { return flags; }

@@ -186,6 +186,8 @@ namespace Dalronia.Xml.MathML {
                 return definition;
             }
         }
+        public int Flags { get; set; }
+
         public int Depth {
             get {
                 return depth;

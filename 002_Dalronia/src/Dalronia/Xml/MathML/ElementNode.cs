@@ -50,6 +50,8 @@ namespace Dalronia.Xml.MathMl
         }
         public QualifiedName Name { get { return this.name; } }
 
+        public int Flags { get; set; }
+
         public int Depth
         {
             get { return depth; }

@@ -91,6 +91,8 @@ namespace Dalronia.Xml.Styles {
 			throw new InvalidOperationException("CssXmlElement.SaveTo() function.");
 		}
 
+		public int Flags { get; set; }
+
 		public int Depth {
 			get { return depth; }
 			set { depth = value; }

@@ -58,6 +58,8 @@ namespace Dalronia.Xml.Svg
 		    get { return name; }
 		}
 
+		public int Flags { get; set; }
+
 		public int Depth
 		{
 		    get { return depth; }

@@ -80,7 +80,7 @@ namespace Dalronia.Xml.Css.Attributes {
                 else if (current == 'c' && value.StartsWith("counters(", position))
                     attr = this.ReadCounters(value, ref position);
                 else if (current == 'u' && value.StartsWith("url(", position))
-                    attr = this.ReadUrl(value, ref position, document.Source.BaseUri.AbsoluteUri, location);
+                    attr = this.ReadUrl(value, ref position, document.Source.BaseUri, location);
                 else
                     attr = Dalronia.Xml.Css.Attributes.CssAttributeParser.ReadTableValue(value, ref position, element, this.contentKeywords);
 
