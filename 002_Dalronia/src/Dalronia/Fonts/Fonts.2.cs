@@ -1,4 +1,3 @@
-using CffOperandReader = Dalronia.Fonts.CharStringDecoder;
 using System;
 
 namespace Dalronia.Fonts
@@ -49,17 +48,6 @@ namespace Dalronia.Fonts
 		public int StemV;
 		public int StemH;
 		public int ItalicAngle;
-	}
-
-	/// <summary>
-	/// Holds a font program.
-	/// </summary>
-	internal interface IFontHolder
-	{
-		/// <summary>
-		/// The font program.
-		/// </summary>
-		FontFile Program { get; }
 	}
 
 	/// <summary>
@@ -223,39 +211,6 @@ namespace Dalronia.Fonts
 	}
 
 	/// <summary>
-	/// Access to CFF charstrings and global subroutines.
-	/// </summary>
-	internal interface IGlyphMetrics
-	{
-		/// <summary>
-		/// Reads the charstring at the index in the given font of a set, using the reader passed
-		/// in.
-		/// </summary>
-		CffOperandReader GetCharString(int index, int fontIndex, CffOperandReader reader);
-
-		CffOperandReader GetCharString(int index);
-
-		CffOperandReader GetGlobalSubr(int index, CffOperandReader reader);
-
-		CffOperandReader GetGlobalSubr(int index);
-
-		/// <summary>
-		/// Horizontal stem width.
-		/// </summary>
-		double StemH { get; }
-
-		/// <summary>
-		/// Vertical stem width.
-		/// </summary>
-		double StemV { get; }
-
-		/// <summary>
-		/// Reads the charstring for a character code.
-		/// </summary>
-		CffOperandReader GetCharStringByCode(int code);
-	}
-
-	/// <summary>
 	/// Kinds of path segment.
 	/// </summary>
 	internal enum PathSegmentType
@@ -388,22 +343,6 @@ namespace Dalronia.Fonts
 	}
 
 	/// <summary>
-	/// Glyph source backed by CFF font data.
-	/// </summary>
-	internal interface ICffGlyphSource : IGlyphMetrics
-	{
-		CffFont2 FontData { get; }
-	}
-
-	/// <summary>
-	/// Type 1 font with a charstrings dictionary.
-	/// </summary>
-	internal interface IType1Source
-	{
-		PsDictionary CharStrings { get; }
-	}
-
-	/// <summary>
 	/// Parts of a CFF font; None is 12, the last value.
 	/// </summary>
 	internal enum CffMemberKind
@@ -511,8 +450,4 @@ namespace Dalronia.Fonts.Cache
 		Embedded = 1
 	}
 
-	/// <summary>
-	/// True when the font should be kept.
-	/// </summary>
-	internal delegate bool FontFilter(Font font);
 }
