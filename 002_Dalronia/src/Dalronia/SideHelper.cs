@@ -1,0 +1,48 @@
+namespace Dalronia
+{
+    /// <summary>
+    /// Relations between the four sides of a box: which is opposite, which share an axis, and
+    /// the order going round it.
+    /// </summary>
+    internal static class SideHelper
+    {
+        /// <summary>The four sides in declaration order: Left, Bottom, Right, Top.</summary>
+        public static readonly Side[] All = new Side[] { Side.Left, Side.Bottom, Side.Right, Side.Top };
+
+        public static Side Opposite(Side side)
+        {
+            switch (side)
+            {
+                case Side.Left: return Side.Right;
+                case Side.Right: return Side.Left;
+                case Side.Bottom: return Side.Top;
+                case Side.Top: return Side.Bottom;
+                default: throw new System.ArgumentException("Invalid side", "side");
+            }
+        }
+
+        public static bool IsOpposite(Side first, Side second)
+        {
+            return second == Opposite(first);
+        }
+
+        /// <summary>True when both sides lie on the same axis: Left/Right, or Bottom/Top.</summary>
+        public static bool IsSameAxis(Side first, Side second)
+        {
+            return first == second || IsOpposite(first, second);
+        }
+
+        /// <summary>The next side going clockwise round the box (y up): Left, Top, Right, Bottom.</summary>
+        public static Side NextClockwise(Side side)
+        {
+            switch (side)
+            {
+                case Side.Left: return Side.Top;
+                case Side.Top: return Side.Right;
+                case Side.Right: return Side.Bottom;
+                case Side.Bottom: return Side.Left;
+                default: throw new System.ArgumentException("Invalid side", "side");
+            }
+        }
+    }
+}
