@@ -1,4 +1,8 @@
 namespace Dalronia.Xml.MathML {
+	using DefaultValue2 = Dalronia.Xml.Attributes.IntegerAttribute;
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
   using Dalronia.Collections;

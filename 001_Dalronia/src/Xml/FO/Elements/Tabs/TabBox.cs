@@ -91,7 +91,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
 
         public void Layout(SpaceSpecifier space, ref FloatBounds bounds, bool applyKeeps, ref double value, bool before, LayoutState state)
         {
-            Orientation rotated = Orientation.Rotate(this.writingMode, Index);
+            Orientation rotated = Orientation.Rotate(this.writingMode, ChildCount);
             space = new SpaceSpecifier(space);
             bool discard = ((rotated == this.parent.BlockProgression) ^ before) ? !CanStretch : !CanBreak;
             if (before)
@@ -150,7 +150,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                                     {
                                         contentEnd = child.ContentStart + child.Margin.End + FuzzyNumber.Combine(pending, child.Edges.End.Space, true).Minimum;
                                         AlignmentContext container = this.line;
-                                        FlowBox box = FlowBox.Create(this.line.Context, 0, 0, 0, 0);
+                                        FlowBox box = FlowBox.Create(this.line.BlockProgression, 0, 0, 0, 0);
                                         box.Start = 0 - (box.End = 0 - (this.line.FlowRange.Start - contentEnd));
                                         // Walks up to the page or enclosing inline area so that
                                         // end is measured on the same axis as the stop offsets.
@@ -163,7 +163,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                                         {
                                             break;
                                         }
-                                        double end = 0 - box.Start + container.Extent.Start;
+                                        double end = 0 - box.Start + container.FlowRange.Start;
                                         switch (this.tab.Alignment)
                                         {
                                             case TabAlignment.Right:
@@ -282,7 +282,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             this.blockOffset = state.Current.Add + state.Current.Combine(this.placement.Spacing.Start, this.placement.Lengths.Start, this.borders.Start.Space, false) + state.Current.Value.ToDouble(-1);
             if (state.Floats.Last != null)
             {
-                state.Floats.Last.EndArea = this;
+                state.Floats.Last.Destination = this;
             }
             else
             {
@@ -291,7 +291,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             FlowBox box = FlowBox.Create(this.parent.BlockProgression);
             // Begins in the parent's coordinates; Accumulate in the loop converts it upward, one
             // container at a time.
-            box.Start = 0 - (box.End = 0 - (this.parent.Extent.Start - this.blockOffset));
+            box.Start = 0 - (box.End = 0 - (this.parent.FlowRange.Start - this.blockOffset));
             AlignmentContext container = this.parent;
             while (container != null && !(container is Dalronia.Xml.FO.Layout.Columns.Page) && !(container is InlineArea))
             {
@@ -317,7 +317,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
             double shift = 0;
             if (container != null)
             {
-                this.tabStart = 0 - box.Start + container.Extent.Start;
+                this.tabStart = 0 - box.Start + container.FlowRange.Start;
                 if (this.line != null)
                 {
                     this.lineExtent = this.line.FlowRange.MainExtent;
@@ -357,7 +357,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                             {
                                 // A left stop is reached right away by padding the box out to the
                                 // stop's offset.
-                                this.placement.ArrangeReversed(FlowBox.Create(this.writingMode, 0, 0, 0, stop.Offset + box.Start - container.Extent.Start), this);
+                                this.placement.ArrangeReversed(FlowBox.Create(this.writingMode, 0, 0, 0, stop.Offset + box.Start - container.FlowRange.Start), this);
                             }
                             break;
                         }
@@ -375,7 +375,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                 cursor.Skip();
             } while (cursor.IsFinished());
             state.Floats.Add(state.Run, this, null);
-            state.Floats.Last.BaseWeight = this.blockOffset + this.ContentArea.End + state.Final.Add + state.Final.Value.Minimum;
+            state.Floats.Last.ResolvedLength = this.blockOffset + this.ContentArea.End + state.Final.Add + state.Final.Value.Minimum;
             return BreakFlag.Create(true, FormatResultType.Completed);
         }
 
@@ -396,7 +396,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
 
         public void Process(AreaRenderer renderer, Point2D origin)
         {
-            Point2D position = origin + (this.blockOffset - this.parent.Extent.Start) * this.parent.BlockProgression.StartVector;
+            Point2D position = origin + (this.blockOffset - this.parent.FlowRange.Start) * this.parent.BlockProgression.StartVector;
             renderer.Render(this, position);
         }
 

@@ -1,3 +1,4 @@
+using DebugBox = Dalronia.Xml.FO.Debug.Painting.DebugEntry;
 using KeywordAttribute = Dalronia.Xml.IStringAttribute;
 using ElementNames = Dalronia.Xml.FO.Formatting.XslFoSchema;
 using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
@@ -123,9 +124,9 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		{
 			var list = new ArrayList();
 			var box = default(DebugBox);
-			box.Bounds = offsets.OuterArea;
-			box.Offset = 0;
-			box.Baseline = this._positionSpaces.Baseline;
+			box.Box = offsets.OuterArea;
+			box.Y = 0;
+			box.Length = this._positionSpaces.Baseline;
 			list.Add(box);
 			return list;
 		}
@@ -175,7 +176,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 		public override void Process(AreaRenderer renderer, Point2D origin)
         {
             LayoutHelper.ApplyPositionOffset(ref origin, element, this);
-            var layerLevel = tracker.LayerLevel;
+            var layerLevel = tracker.ZIndex;
             if (!Double.IsNaN(layerLevel))
             {
                 var doc = renderer.Output.CurrentDocument.Parent.Document;
@@ -194,7 +195,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 renderer.Output.CurrentDocument.Parent[outline].Begin();
                 #region Layers
                 OptionalContentGroup group = null;
-                var layer = Properties.Owner.FindLayer(layerLevel);
+                var layer = Properties.Context.GetLayer(layerLevel);
                 if (layer != null)
                 {
                     string layerName = (layer[ElementNames.LevelNameAttribute] as KeywordAttribute).Value;
@@ -241,10 +242,10 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 		void CreateInnerArea(LayoutState layout, ContentCursor cursor)
 		{
-			innerArea = new RotatedArea(this, this.element, tracker.Owner);
-			innerArea.Configure(false, false);
-            inlineLength = innerArea.InlineLength;
-            blockLength = innerArea.BlockLength;
+			innerArea = new RotatedArea(this, this.element, tracker.Context);
+			innerArea.ResolveDimensions(false, false);
+            inlineLength = innerArea.inlineDimension;
+            blockLength = innerArea.blockDimension;
 		}
 
 		protected override BreakFlag Begin2(LayoutState layout)
@@ -292,9 +293,9 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			layout.Initial.Add += Offset - layout.Initial.Combine(spacings[startSide], lengths[startSide], startWidth, conditional);
 			layout.Working = new SpaceSpecifier(layout.Working);
 			layout.Working.Add += Offset - layout.Working.Combine(spacings[startSide], lengths[startSide], startWidth, true);
-			layout.Floats.Last.EndOffset = layout.Initial.Add - layout.Initial.Value.Minimum;
-			if (layout.Floats.Last.Area == null)
-				layout.Floats.Last.Area = this;
+			layout.Floats.Last.MaximumLength = layout.Initial.Add - layout.Initial.Value.Minimum;
+			if (layout.Floats.Last.Destination == null)
+				layout.Floats.Last.Destination = this;
 
 			layout.Final = new SpaceSpecifier(layout.Final);
             var endSpace = layout.Final.Combine(spacings[endSide], lengths[endSide], this.borders[endSide].Space, false);
@@ -331,7 +332,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			this.shaper = layout.Breaker;
 			this.CreateInnerArea(layout, cursor);
             layout.Floats.Add(layout.Run, this, null);
-            layout.Floats.Last.StartOffset = inlineLength.Minimum + layout.Final.Add + layout.Final.Value.Minimum;
+            layout.Floats.Last.ResolvedLength = inlineLength.Minimum + layout.Final.Add + layout.Final.Value.Minimum;
             // With float stopping on and more than two chain entries, the container is deferred
             // before the cursor is consumed, so the same cursor can be retried.
             if (layout.Floats.Stop && layout.Floats.Count > 2)
@@ -399,9 +400,9 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 if (isH)
                 {
                     if (CanBreak)
-                        tracker.AlignForHbpTrap(ref size);
+                        tracker.ApplyKeepWithPrevious(ref size);
                     else
-                        tracker.AlignBefore(ref size);
+                        tracker.ApplyKeepTogether(ref size);
                 }
             }
             else
@@ -412,9 +413,9 @@ namespace Dalronia.Xml.FO.Flow.Rules
                 if (isH)
                 {
                     if (CanStretch)
-                        tracker.AlignAfter(ref size);
+                        tracker.ApplyKeepWithNext(ref size);
                     else
-                        tracker.AlignForHbpTrap(ref size);
+                        tracker.ApplyKeepWithPrevious(ref size);
                 }
             }
         }

@@ -115,7 +115,7 @@ double lineAbove = altitude;
 double lineBelow = -depth;
 double lineAltAbove = Double.NegativeInfinity, lineAltBelow = Double.NegativeInfinity;
 foreach (FormattingObject child in children)
-if (child.Behavior.IsActive)
+if (child.Behavior.IsBlock)
 child.Align(alignment, ref lineAbove, ref lineBelow, ref lineAltAbove, ref lineAltBelow,
 ref extra, minLineHeight, 0.0, mode);
 // Children that sit on an alternate dominant baseline report into lineAltAbove/lineAltBelow rather
@@ -126,8 +126,8 @@ lineBelow = Math.Max(lineBelow, Math.Max(lineAltAbove, lineAltBelow) - lineAbove
 else if (!Double.IsNegativeInfinity(altBelow))
 lineAbove = Math.Max(lineAbove, lineAltBelow - lineBelow);
 foreach (FormattingObject child in children)
-if (child.Behavior.IsActive)
-child.PositionChildren(alignment.Baseline, lineAbove, lineBelow);
+if (child.Behavior.IsBlock)
+child.SetIndents(alignment.Baseline, lineAbove, lineBelow);
 offsets.BeforeEdge = lineAbove;
 offsets.AfterEdge = lineBelow;
 offsets.ArrangeReversed(offsets.OuterArea, this);
@@ -159,7 +159,7 @@ public void Justify(Dalronia.Xml.FO.Borders.ScaledLength baseline, ref double ab
 if (children != null)
 {
 foreach (FormattingObject child in children)
-child.Adjust(alignment.Baseline, ref above, ref below, level, mode, shift);
+child.Justify(alignment.Baseline, ref above, ref below, level, mode, shift);
 }
 LayoutHelper.UpdateVerticalExtents(this, shift, alignment, level, mode, ref above, ref below);
 }
@@ -173,13 +173,13 @@ child.AddBreaks(chain);
 public System.Collections.ArrayList GetLines(bool scaled)
 {
 System.Collections.ArrayList list = new System.Collections.ArrayList();
-Dalronia.Xml.FO.Debug.Painting.DebugBox box = new Dalronia.Xml.FO.Debug.Painting.DebugBox();
-box.Area = offsets.OuterArea;
-box.Offset = 0.0;
+Dalronia.Xml.FO.Debug.Painting.DebugEntry box = new Dalronia.Xml.FO.Debug.Painting.DebugEntry();
+box.Box = offsets.OuterArea;
+box.Y = 0.0;
 if (scaled)
-box.Baseline = new Dalronia.Xml.FO.Borders.ScaledLength(new Dalronia.Xml.FO.Borders.TextDirection(0,
+box.Length = new Dalronia.Xml.FO.Borders.ScaledLength(new Dalronia.Xml.FO.Borders.TextDirection(0,
 writingMode), Font.Metrics, alignment.Baseline.Direction, FontSize);
-else box.Baseline = alignment.Baseline;
+else box.Length = alignment.Baseline;
 list.Add(box);
 return list;
 }
@@ -216,8 +216,8 @@ if (children != null)
 for (int i = 0; i < children.Count; i++)
 {
 FormattingObject child = children[i] as FormattingObject;
-if (child != null && child.Behavior.IsActive)
-child.PaintBackground(decorations, position, step, raise);
+if (child != null && child.Behavior.IsBlock)
+child.ApplyDecorations(decorations, position, step, raise);
 }
 decorations.EndElement(element);
 }

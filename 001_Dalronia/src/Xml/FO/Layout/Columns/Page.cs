@@ -388,10 +388,10 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				{
 					// Only the first page drawn onto a given target records its visit and name
 					// there; later pages on the same target add only to their own visit list.
-					if (page.n0661 == null)
+					if (page.Label == null)
 					{
-						page.n0EAC.Add (visit);
-						page.n0661 = name;
+						page.Entries.Add (visit);
+						page.Label = name;
 					}
 				}
 
@@ -426,10 +426,10 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				PageBase page = renderer.Output.CurrentDocument.Parent as PageBase;
 				if (page != null)
 				{
-					if (page.n0661 == null)
+					if (page.Label == null)
 					{
-						page.n0EAC.Add (visit);
-						page.n0661 = name;
+						page.Entries.Add (visit);
+						page.Label = name;
 					}
 				}
 
@@ -877,7 +877,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			parent = owner;
 			properties = new BlockProperties (this, renderer);
 			extent = regionExtent;
-			writingMode = parent.ClipRange;
+			writingMode = parent.BlockProgression;
 			element = regionElement;
 			borders = new BoxEdges (writingMode, regionElement);
 			placement = Placement.Create (this, (FoElement) null);
@@ -1131,7 +1131,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				state.Current = new SpaceSpecifier ();
 
 				// Elements with this name get balanced columns; all others get plain columns.
-				if (element.Name == ElementNames.n2248)
+				if (element.Name == ElementNames.RegionBodyElement)
 				{
 					layout = new BalancedColumnArea (this, properties.Context, element);
 				}

@@ -2,13 +2,14 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
     public class InheritedDefaultAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         // Default value.
-        private readonly Dalronia.Xml.Attributes.IntegerValue defaultValue = new Dalronia.Xml.Attributes.IntegerValue(2);
+        private readonly Dalronia.Xml.Attributes.IntegerAttribute defaultValue = new Dalronia.Xml.Attributes.IntegerAttribute(2);
 
         public InheritedDefaultAttribute(Tag primaryTag, Tag secondaryTag)
             : base(primaryTag, secondaryTag)
