@@ -2,6 +2,9 @@ using Dalronia.Drawing.Rendering;
 using Dalronia.Collections;
 
 namespace Dalronia.Publisher.Collections {
+	using ConstraintContext = Dalronia.Publisher.Rendering.PublishingContext;
+	using TreeSource = Dalronia.Drawing.OptionalContent.OptionalContentGroup;
+	using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
 	/// <summary>
 	/// Creates groups and filter rules, records every filter it makes, and keeps named visibility
 	/// profiles.

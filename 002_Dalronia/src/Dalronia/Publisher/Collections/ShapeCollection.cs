@@ -6,6 +6,7 @@ using Dalronia.Publisher.Layout;
 
 namespace Dalronia.Publisher.Collections
 {
+	using ConstraintContext = Dalronia.Publisher.Rendering.PublishingContext;
 	/// <summary>
 	/// Bookmark entries for the document, kept in the order they are added.
 	/// </summary>

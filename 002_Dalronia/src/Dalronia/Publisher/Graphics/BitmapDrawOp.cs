@@ -6,6 +6,7 @@ using Dalronia.Drawing;
 namespace Dalronia.Publisher.Graphics
 {
 	using ProcessOptions = Dalronia.BoundingBox;
+	using IDrawingSurface = Dalronia.Drawing.IImageResource;
 
 	public class BitmapDrawOp : GraphicsElement
 	{
