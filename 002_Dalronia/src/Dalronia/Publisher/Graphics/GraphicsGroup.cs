@@ -6,6 +6,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Graphics
 {
+	using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
 	/// <summary>
 	/// A group of graphics items sharing one transform, visibility rule, clip region and canvas.
 	/// Simplify and MergeInto flatten a lone nested group and join adjacent text runs.

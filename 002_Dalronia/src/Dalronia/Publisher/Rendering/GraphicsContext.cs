@@ -9,6 +9,7 @@ namespace Dalronia.Publisher.Rendering
     using ProcessOptions = Dalronia.BoundingBox;
     using ResourceSet = Dalronia.Publisher.ElementPublisher;
     using IDrawingSurface = Dalronia.Drawing.IImageResource;
+    using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
     public class GraphicsContext : Dalronia.Drawing.PathBuilder
     {
         private readonly PublishingContext host;
@@ -398,7 +399,7 @@ namespace Dalronia.Publisher.Rendering
         /// pops nothing. A non-null rule always pushes one level and returns its index. RestoreTo
         /// with that index undoes the rule.
         /// </summary>
-        public virtual int AddClip(Dalronia.Drawing.Rendering.IVisibilityRule rule)
+        public virtual int AddClip(IVisibilityRule rule)
         {
             if (rule != null)
             {
@@ -406,8 +407,8 @@ namespace Dalronia.Publisher.Rendering
                 dirty = GraphicsContext.DirtyFlags.None;
                 // The new rule is combined with the existing one rather than replacing it, so
                 // visibility only narrows while the level is active.
-                state.EndDecoration = host.Selections.Combine(new Dalronia.Drawing.Rendering.IVisibilityRule[] { state.EndDecoration, rule });
-                state.StartDecoration = host.Selections.Combine(new Dalronia.Drawing.Rendering.IVisibilityRule[] { state.StartDecoration, rule });
+                state.EndDecoration = host.Selections.Combine(new IVisibilityRule[] { state.EndDecoration, rule });
+                state.StartDecoration = host.Selections.Combine(new IVisibilityRule[] { state.StartDecoration, rule });
                 return savedStates.Count - 1;
             }
             return savedStates.Count;
