@@ -5,6 +5,8 @@ namespace Dalronia.Publisher.Collections {
 	using ConstraintContext = Dalronia.Publisher.Rendering.PublishingContext;
 	using TreeSource = Dalronia.Drawing.OptionalContent.OptionalContentGroup;
 	using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
+	using VisibilityFilter = Dalronia.Drawing.OptionalContent.VisibilityExpression;
+	using VisibilityProfile = Dalronia.Drawing.OptionalContent.ContentGroup;
 	/// <summary>
 	/// Creates groups and filter rules, records every filter it makes, and keeps named visibility
 	/// profiles.
@@ -69,34 +71,34 @@ namespace Dalronia.Publisher.Collections {
 		}
 
 		public IVisibilityRule AllOf(params TreeSource[] items) {
-			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.Operation.AllOf, items);
+			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.ExpressionMode.AllOn, items);
 			constraints.Add(flt);
 			return flt;
 		}
 
 		public IVisibilityRule AnyOf(params TreeSource[] items) {
-			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.Operation.AnyOf, items);
+			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.ExpressionMode.AnyOn, items);
 			constraints.Add(flt);
 			return flt;
 		}
 
 		public IVisibilityRule NoneOf(params TreeSource[] items) {
-			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.Operation.NoneOf, items);
+			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.ExpressionMode.AllOff, items);
 			constraints.Add(flt);
 			return flt;
 		}
 
 		public IVisibilityRule OneOf(params TreeSource[] items) {
-			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.Operation.OneOf, items);
+			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.ExpressionMode.AnyOff, items);
 			constraints.Add(flt);
 			return flt;
 		}
 
 		/// <summary>
 		/// One non-null rule is returned as it is and all-null input gives null; only two or more
-		/// non-null rules make a Resolve filter.
+		/// non-null rules make a new filter (all of them must be visible).
 		/// </summary>
-		public IVisibilityRule Resolve(params IVisibilityRule[] items) {
+		public IVisibilityRule Combine(params IVisibilityRule[] items) {
 			IVisibilityRule filter = SingleOrNull(items);
 			if (filter != null)
 				return filter;
@@ -111,19 +113,19 @@ namespace Dalronia.Publisher.Collections {
 			if (b)
 				return null;
 
-			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.Operation.Resolve, items);
+			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.ExpressionMode.Transient, items);
 			constraints.Add(flt);
 			return flt;
 		}
 
 		public IVisibilityRule Sequence(params IVisibilityRule[] items) {
-			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.Operation.Sequence, items);
+			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.ExpressionMode.Inverted, items);
 			constraints.Add(flt);
 			return flt;
 		}
 
 		public IVisibilityRule Alternate(params IVisibilityRule[] items) {
-			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.Operation.Alternate, items);
+			VisibilityFilter flt = new VisibilityFilter(VisibilityFilter.ExpressionMode.Composite, items);
 			constraints.Add(flt);
 			return flt;
 		}
