@@ -185,7 +185,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                             }
 
                             var isProportional = false;
-                            double width = cell.Owner.Properties.GetCellWidth(ref isProportional);
+                            double width = cell.Owner.Properties.ResolveInlineProgressionDimension(ref isProportional);
 
                             if (!double.IsNaN(width)) {
                                 // A proportional width is stored as a share in Length and marked
@@ -344,7 +344,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                             var spec = spanRows[column] as TableLayout.TableGrid.GridColumnSpec;
                             if (spec != null && spec.SpanCount == 1) {
                                 var isProportional = false;
-                                double width = spec.Owner.Properties.GetColumnWidth(
+                                double width = spec.Owner.Properties.ResolveSpaceBeforeLength(
                                         ref isProportional);
 
                                 if (!double.IsNaN(width)) {

@@ -441,10 +441,10 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 
 				// Each margin is resolved against the page dimension on its axis, with the config
 				// margin as its default.
-				oExtent.Left.Init( oDefaultContext, dWidth, config == null ? 0.0 : config.Page.MarginLeft, tracker );
-				oExtent.Right.Init( oDefaultContext, dWidth, config == null ? 0.0 : config.Page.MarginRight, tracker );
-				oExtent.Top.Init( oDefaultContext, dHeight, config == null ? 0.0 : config.Page.MarginTop, tracker );
-				oExtent.Bottom.Init( oDefaultContext, dHeight, config == null ? 0.0 : config.Page.MarginBottom, tracker );
+				oExtent.Left.Init( oDefaultContext, dWidth, config == null ? 0.0 : config.Page.CropLeft, tracker );
+				oExtent.Right.Init( oDefaultContext, dWidth, config == null ? 0.0 : config.Page.CropRight, tracker );
+				oExtent.Top.Init( oDefaultContext, dHeight, config == null ? 0.0 : config.Page.CropTop, tracker );
+				oExtent.Bottom.Init( oDefaultContext, dHeight, config == null ? 0.0 : config.Page.CropBottom, tracker );
 
 				contentArea.Left -= oExtent.Left.Length;
 				contentArea.Right -= oExtent.Right.Length;

@@ -752,8 +752,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				{
 					global::Dalronia.Xml.FO.IndexRanges.TableLayout blockArea =
 						CurrentNode as global::Dalronia.Xml.FO.IndexRanges.TableLayout;
-					double index = blockArea.Grid.n1C3F.Start.Length +
-						blockArea.Grid.n1C3F.End.Length;
+					double index = blockArea.Grid.Padding.Start.Length +
+						blockArea.Grid.Padding.End.Length;
 
 					return ip * (GetParentBlockWidth(CurrentNode, Configuration) - index);
 				}
@@ -1028,7 +1028,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			get
 			{
 				global::Dalronia.Xml.FO.Formatting.Elements.FoElement element = CurrentNode.Element;
-				double sp = Configuration.n1C52 * CurrentNode.FontSize;
+				double sp = Configuration.NormalLineHeight * CurrentNode.FontSize;
 				if(element != null)
 				{
 					n1B74Attribute attrObj = element[
