@@ -75,7 +75,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		/// Makes every cell in the row the same height and returns that height. A hidden grid row
 		/// contributes no fixed extent (NaN), so only content sets the height.
 		/// </summary>
-		public double ArrangeItems(double crossStart, double crossEnd)
+		public double Complete(double crossStart, double crossEnd)
 		{
 			TableLayout table = Parent.Parent as TableLayout;
 			TableLayout.TableGrid.GridRow gridRow = table.Grid.Rows3[ColumnIndex];

@@ -50,7 +50,7 @@ namespace Dalronia.Xml.FO.IndexRanges
             this.offsets = Placement.Create(this, this.Element, spacing, SideSet.None);
         }
 
-        public void SizeToRowExtent()
+        public void Complete()
         {
             double extent = 0.0;
             // Items[0] requires at least one row; on an empty group ArrayList throws before any
@@ -79,7 +79,7 @@ namespace Dalronia.Xml.FO.IndexRanges
         public void SizeToRowSpan(double width)
         {
             double extent = 0.0;
-            // Unlike SizeToRowExtent, this sums padded areas and spans 0 to width, so an empty
+            // Unlike Complete(), this sums padded areas and spans 0 to width, so an empty
             // group yields zero extent.
             foreach (Row row in this.children)
             {
