@@ -743,8 +743,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 					Init(previous, column, chain);
 				}
 				public void Init(Point previous, BalancedColumnArea column, BreakChain chain) {
-					LineEndIndex = column.PositionFlow.Chain.Count;
-					LineStartIndex = column.ElementFlow.Chain.Count;
+					LineEndIndex = column.BeforeFloat.Floats.Count;
+					LineStartIndex = column.Footnote.Floats.Count;
 					ApplyItems(column, (previous == null) ? 0 : previous.Index);
 				}
 				public void ApplyItems(BalancedColumnArea column, int start)
@@ -753,17 +753,17 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 					for(int i = start;i < Parent.Items.Count;i++) {
 						Dalronia.Xml.FO.Layout.Markers.LayoutItem item = Parent.Items[i];
 						if(item.Type == 1) {
-							column.ElementFlow.AddElement((item as ElementItem).Node);
+							column.Footnote.LayoutContent((item as ElementItem).Node);
 						}
 						else if(item.Type == 2) {
-							column.PositionFlow.AddPosition((item as PositionItem).Node);
+							column.BeforeFloat.LayoutContent((item as PositionItem).Node);
 						}
 					}
-					ColumnStartIndex = column.ElementFlow.Chain.Count;
-					ColumnEndIndex = column.PositionFlow.Chain.Count;
+					ColumnStartIndex = column.Footnote.Floats.Count;
+					ColumnEndIndex = column.BeforeFloat.Floats.Count;
 					// Cost of the lines and elements added since this point's start indexes,
 					// measured with no threshold limit.
-					CostDelta = (column.PositionFlow.Chain.GetCostToNext(LineEndIndex, float.NegativeInfinity, ref next) + column.ElementFlow.Chain.GetCostToNext(LineStartIndex, float.NegativeInfinity, ref next));
+					CostDelta = (column.BeforeFloat.Floats.GetCostToNext(LineEndIndex, float.NegativeInfinity, ref next) + column.Footnote.Floats.GetCostToNext(LineStartIndex, float.NegativeInfinity, ref next));
 				}
 				public override bool TryLimitExtent(float threshold, ref float next) {
 					if(Constraint.LowerExtent > threshold) {

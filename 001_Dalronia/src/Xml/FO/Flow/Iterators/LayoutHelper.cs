@@ -356,7 +356,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		public static void LayoutInline(LayoutState context,AlignmentContext area, out FlowBox bounds,Boolean forcePending)
 		{
 			FlowBox offsets = FlowBox.Create(area.BlockProgression, 0,0,0,0);
-			area.Placement.Apply(offsets, area);
+			area.Placement.Arrange(offsets, area);
 
 			BoxSpacing borders = area.Placement.Lengths;
 			SideSet padding = area.Placement.Spacing;
@@ -447,7 +447,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			FlowBox content = context.Leading.Clone();
 			content.CrossEnd = Double.NaN;
-			area.Placement.Apply(content, area);
+			area.Placement.Arrange(content, area);
 		}
 
 		public static void UpdateVerticalExtents(AlignmentContext area,Double shift,Alignment alignment,Int32 mode,Int32 baseline,ref Double ascent,ref Double descent)
