@@ -428,12 +428,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			{
 				// Once the sequence is exhausted, keep constraints on the last chain are switched
 				// off, so nothing is held back for a following column or page.
-				state.Floats.Last.Keep.Column = Single.NegativeInfinity;
-				state.Floats.Last.Keep.Page = Single.NegativeInfinity;
-				state.Floats.Last.Keep.Enabled = false;
+				state.Floats.Last.Constraint.Column = Single.NegativeInfinity;
+				state.Floats.Last.Constraint.Page = Single.NegativeInfinity;
+				state.Floats.Last.Constraint.Unbounded = false;
 			}
 
-			float breakPosition = (parent.Parent as BalancedColumnArea).BreakPosition;
+			float breakPosition = (parent.Parent as BalancedColumnArea).TargetWidth;
 			// The trailing flag is true when more content exists but belongs to a section with a
 			// different span.
 			Split[] splits = state.Floats.FindSplits( out breakPosition, position.Sequence.IsFinished() && !((ContentCursor)position).IsFinished(), flow );
@@ -509,7 +509,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
 			children.Add( flow );
 
-			(parent.Parent as BalancedColumnArea).BreakPosition = breakPosition;
+			(parent.Parent as BalancedColumnArea).TargetWidth = breakPosition;
 
 			double height = 0;
 			foreach( AlignmentContext child in children )
