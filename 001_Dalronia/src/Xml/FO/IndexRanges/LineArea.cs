@@ -1214,7 +1214,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 						if(color != null) {
 							renderer.Output.CurrentDocument.SetStrokeColor(color.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 						}
-						double basePosition = parentArea.Font.Metrics.GetUnderlinePosition(context.IsVertical) * parentArea.FontSize + baselineOffset;
+						double basePosition = parentArea.Font.Metrics.GetBottom(context.IsVertical) * parentArea.FontSize + baselineOffset;
 						foreach(Span run in underlines) {
 							double position = basePosition;
 							if(run.Element != null) {
@@ -1223,7 +1223,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 									// metrics and its computed size, plus the run's offset. The
 									// stroke width is a twentieth of the font size, so a 12 pt
 									// font gives 0.6.
-									position = run.Element.Font2.Metrics.GetUnderlinePosition(context.IsVertical) * run.Element.ComputeFontSize(fontSize) + run.Length;
+									position = run.Element.Font2.Metrics.GetBottom(context.IsVertical) * run.Element.ComputeFontSize(fontSize) + run.Length;
 									renderer.Output.CurrentDocument.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
 								}
 								else {
@@ -1247,12 +1247,12 @@ namespace Dalronia.Xml.FO.IndexRanges {
 						if(color != null) {
 							renderer.Output.CurrentDocument.SetStrokeColor(color.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 						}
-						double basePosition = parentArea.Font.Metrics.GetOverlinePosition(context.IsVertical) * parentArea.FontSize + baselineOffset;
+						double basePosition = parentArea.Font.Metrics.GetTop(context.IsVertical) * parentArea.FontSize + baselineOffset;
 						foreach(Span run in overlines) {
 							double position = basePosition;
 							if(run.Element != null) {
 								if(run.Element.Font2 != null) {
-									position = run.Element.Font2.Metrics.GetOverlinePosition(context.IsVertical) * run.Element.ComputeFontSize(fontSize) + run.Length;
+									position = run.Element.Font2.Metrics.GetTop(context.IsVertical) * run.Element.ComputeFontSize(fontSize) + run.Length;
 									renderer.Output.CurrentDocument.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
 								}
 								else {
@@ -1274,12 +1274,12 @@ namespace Dalronia.Xml.FO.IndexRanges {
 						if(color != null) {
 							renderer.Output.CurrentDocument.SetStrokeColor(color.Create(renderer.Output.CurrentDocument.Parent.Document.Resources));
 						}
-						double basePosition = parentArea.Font.Metrics.GetStrikeoutPosition(context.IsVertical) * parentArea.FontSize + baselineOffset;
+						double basePosition = parentArea.Font.Metrics.GetBaseline(context.IsVertical) * parentArea.FontSize + baselineOffset;
 						foreach(Span run in strikes) {
 							double position = basePosition;
 							if(run.Element != null) {
 								if(run.Element.Font2 != null) {
-									position = run.Element.Font2.Metrics.GetStrikeoutPosition(context.IsVertical) * run.Element.ComputeFontSize(fontSize) + run.Length;
+									position = run.Element.Font2.Metrics.GetBaseline(context.IsVertical) * run.Element.ComputeFontSize(fontSize) + run.Length;
 									renderer.Output.CurrentDocument.SetLineWidth((run.Element.ComputeFontSize(fontSize) / 20D));
 								}
 								else {
