@@ -67,7 +67,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				// Break codes are only applied to an area's first segment, and break-after codes
 				// only to its last. Codes 2 to 5 set the column, page, even page and odd page
 				// flags on the last float entry.
-				switch (area.Properties.BreakBefore)
+				switch (area.Properties.Display)
 				{
 				case 2:
 					context.Floats.Last.Constraint.ColumnBreak = true;
@@ -94,7 +94,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			if (area.CanStretch)
 			{
-				switch (area.Properties.BreakAfter)
+				switch (area.Properties.Visibility)
 				{
 				case 2:
 					context.Floats.Last.Constraint.ColumnBreak = true;
