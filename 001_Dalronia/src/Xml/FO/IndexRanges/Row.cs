@@ -293,7 +293,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			clone.splitEnd = splitEnd;
 			return clone;
 		}
-		public void ComputeCenter(Dalronia.Core.Point2D origin)
+		public void SetPosition(Dalronia.Core.Point2D origin)
 		{
 			center = origin + (Offset - parent.AreaSpan[Initial] + (parent as ISplittable).Position2) * parent.BlockProgression[Final];
 		}
