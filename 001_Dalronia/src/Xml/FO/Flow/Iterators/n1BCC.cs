@@ -454,7 +454,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
       {
         get
         {
-          return IsExhausted && SequenceModel.Rows3[SequenceIndex].IsComplete;
+          return IsExhausted && SequenceModel.Rows3[SequenceIndex].IsRowEndMarked;
         }
       }
 
