@@ -1119,7 +1119,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				
 				if(CanStretch)
 				{
-					this.properties.Context.Complete();
+					this.properties.Context.AdvanceProgress();
 				}
 
 				if(CanStretch && context.Floats.Stop == false)
