@@ -375,7 +375,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 							contains = true;
 							break;
 						}
-						areaName = areaName.Parent;
+						areaName = areaName.Left;
 					}
 					if(!contains) {
 						return false;

@@ -312,8 +312,8 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 						Dalronia.Xml.PropertyName aan = area.Display;
 						// Walks up to the nearest category that has an owner. The result may be
 						// null.
-						while (aan != null && aan.Owner == null) {
-							aan = aan.Parent;
+						while (aan != null && aan.Right == null) {
+							aan = aan.Left;
 						}
 						return aan;
 					case "id":
