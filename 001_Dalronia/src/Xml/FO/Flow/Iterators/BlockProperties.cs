@@ -2141,7 +2141,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				current = current.Parent;
 				while(current != null && (!current.n1BC9))
 				{
-					value += current.n1BB9;
+					value += current.ChildCount;
 					current = current.Parent;
 				}
 
@@ -2166,7 +2166,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				current = current.Parent;
 				while(current != null && (!current.n1BC9))
 				{
-					value += current.n1BB9;
+					value += current.ChildCount;
 					current = current.Parent;
 				}
 
@@ -2196,7 +2196,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				while(current != null && ((!current.n1BC9) ||
 					(current is global::Dalronia.Xml.FO.IndexRanges.LineArea)))
 				{
-					value += current.n1BB9;
+					value += current.ChildCount;
 					current = current.Parent;
 				}
 
@@ -2229,7 +2229,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				while(current != null && ((current.n1BE7 == null) ||
 					Double.IsNaN(current.n1BE7.n1C35)))
 				{
-					value += current.n1BB9;
+					value += current.ChildCount;
 					current = current.Parent;
 				}
 
@@ -2259,7 +2259,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				// The stop condition is n1BE3, the same test used by FindReferenceArea.
 				while(current != null && (!current.n1BE3))
 				{
-					value += current.n1BB9;
+					value += current.ChildCount;
 					current = current.Parent;
 				}
 
@@ -2287,7 +2287,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				current = current.Parent;
 				while(current != null && (!current.n1BC9))
 				{
-					value += current.n1BB9;
+					value += current.ChildCount;
 					current = current.Parent;
 				}
 
