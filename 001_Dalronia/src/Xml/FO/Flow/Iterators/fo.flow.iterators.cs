@@ -227,18 +227,18 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 					int min = Math.Min(StopCount, orphans);
 					int max = Math.Min(StopCount, widows);
 					for (int k = (hasMore ? 0 : 1); k < (hasMore ? min - 1 : min); k++)
-						state.Floats[state.Floats.Count - 1 - k].Run.IsKept = true;
+						state.Floats[state.Floats.Count - 1 - k].Constraint.Unbounded = true;
 					for (int k = 0; k < max - 1; k++)
-						state.Floats[state.Floats.Count - StopCount + k].Run.IsKept = true;
+						state.Floats[state.Floats.Count - StopCount + k].Constraint.Unbounded = true;
 					return true;
 				}
 			} else if (!hasMore) {
 				int min = Math.Min(StopCount, orphans);
 				int max = Math.Min(StopCount, widows);
 				for (int k = (hasMore ? 0 : 1); k < (hasMore ? min - 1 : min); k++)
-					state.Floats[state.Floats.Count - 1 - k].Run.IsKept = true;
+					state.Floats[state.Floats.Count - 1 - k].Constraint.Unbounded = true;
 				for (int k = hasMore ? 1 : 0; k < (hasMore ? max : max - 1); k++)
-					state.Floats[state.Floats.Count - StopCount + k].Run.IsKept = true;
+					state.Floats[state.Floats.Count - StopCount + k].Constraint.Unbounded = true;
 			}
 
 			return false;
