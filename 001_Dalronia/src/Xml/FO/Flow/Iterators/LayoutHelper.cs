@@ -67,7 +67,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				// Break codes are only applied to an area's first segment, and break-after codes
 				// only to its last. Codes 2 to 5 set the column, page, even page and odd page
 				// flags on the last float entry.
-				switch (area.Properties.BreakBefore)
+				switch (area.Properties.Display)
 				{
 				case 2:
 					context.Floats.Last.Constraint.ColumnBreak = true;
@@ -94,7 +94,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		{
 			if (area.CanStretch)
 			{
-				switch (area.Properties.BreakAfter)
+				switch (area.Properties.Visibility)
 				{
 				case 2:
 					context.Floats.Last.Constraint.ColumnBreak = true;
@@ -356,7 +356,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		public static void LayoutInline(LayoutState context,AlignmentContext area, out FlowBox bounds,Boolean forcePending)
 		{
 			FlowBox offsets = FlowBox.Create(area.BlockProgression, 0,0,0,0);
-			area.Placement.Apply(offsets, area);
+			area.Placement.Arrange(offsets, area);
 
 			BoxSpacing borders = area.Placement.Lengths;
 			SideSet padding = area.Placement.Spacing;
@@ -447,7 +447,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 			FlowBox content = context.Leading.Clone();
 			content.CrossEnd = Double.NaN;
-			area.Placement.Apply(content, area);
+			area.Placement.Arrange(content, area);
 		}
 
 		public static void UpdateVerticalExtents(AlignmentContext area,Double shift,Alignment alignment,Int32 mode,Int32 baseline,ref Double ascent,ref Double descent)
