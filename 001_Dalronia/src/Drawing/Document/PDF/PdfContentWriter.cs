@@ -7,6 +7,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 	using Dalronia.Core;
 	using Dalronia.Drawing;
+	using PenStyle = Dalronia.Drawing.Document.PenStyle;
 	using Dalronia.Drawing.Colors;
 	using Dalronia.Drawing.Document.Content;
 	using Dalronia.Drawing.Fonts;
