@@ -1,4 +1,5 @@
 using System;
+using Point2 = Dalronia.Vector;
 
 namespace Dalronia.Drawing.Colors
 {
