@@ -90,5 +90,55 @@ namespace Dalronia
             double cosine = (ux * vx + uy * vy) / (Math.Sqrt(ux * ux + uy * uy) * Math.Sqrt(vx * vx + vy * vy));
             return (ux * vy - uy * vx > 0.0 ? 1 : -1) * Math.Acos(Math.Min(1.0, Math.Max(-1.0, cosine)));
         }
+
+        public static bool Equals<T>(T[] first, T[] second) where T : IEquatable<T>
+        {
+            if (ReferenceEquals(first, null))
+            {
+                return ReferenceEquals(second, null);
+            }
+            if ((second == null) || (first.Length != second.Length))
+            {
+                return false;
+            }
+            for (int i = 0; i < first.Length; i++)
+            {
+                if (!Equals<T>(first[i], second[i]))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// XOR over element hashes, starting from 1. The order of elements does not matter, and two
+        /// equal elements cancel each other out.
+        /// </summary>
+        public static int GetHashCode<T>(T[] array)
+        {
+            if (ReferenceEquals(array, null))
+            {
+                return 0;
+            }
+            int hash = 1;
+            for (int i = 0; i < array.Length; i++)
+            {
+                hash ^= GetHashCode((object) array[i]);
+            }
+            return hash;
+        }
+
+        /// <summary>
+        /// Two nulls count as equal, while a null and a non-null value are not equal.
+        /// </summary>
+        public static bool Equals<T>(T first, T second) where T : IEquatable<T>
+        {
+            if (ReferenceEquals(first, null))
+            {
+                return ReferenceEquals(second, null);
+            }
+            return first.Equals(second);
+        }
     }
 }

@@ -356,18 +356,6 @@ namespace Dalronia
         }
 
         /// <summary>
-        /// Two nulls count as equal, while a null and a non-null value are not equal.
-        /// </summary>
-        public static bool Equals<T>(T first, T second) where T : IEquatable<T>
-        {
-            if (ReferenceEquals(first, null))
-            {
-                return ReferenceEquals(second, null);
-            }
-            return first.Equals(second);
-        }
-
-        /// <summary>
         /// Copy-on-write assignment. When source differs from target, res is replaced by its clone,
         /// the old target is released, and AddReference is called on source before it is stored.
         /// When they are equal, nothing changes, including res.
@@ -493,44 +481,6 @@ namespace Dalronia
                 }
             }
             return true;
-        }
-
-        public static bool Equals<T>(T[] first, T[] second) where T : IEquatable<T>
-        {
-            if (ReferenceEquals(first, null))
-            {
-                return ReferenceEquals(second, null);
-            }
-            if ((second == null) || (first.Length != second.Length))
-            {
-                return false;
-            }
-            for (int i = 0; i < first.Length; i++)
-            {
-                if (!Equals<T>(first[i], second[i]))
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-
-        /// <summary>
-        /// XOR over element hashes, starting from 1. The order of elements does not matter, and two
-        /// equal elements cancel each other out.
-        /// </summary>
-        public static int GetHashCode<T>(T[] array)
-        {
-            if (ReferenceEquals(array, null))
-            {
-                return 0;
-            }
-            int hash = 1;
-            for (int i = 0; i < array.Length; i++)
-            {
-                hash ^= GetHashCode((object) array[i]);
-            }
-            return hash;
         }
 
         /// <summary>

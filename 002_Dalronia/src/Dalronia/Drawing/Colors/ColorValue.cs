@@ -1,4 +1,5 @@
 using System;
+using ArrayHelper = Dalronia.Utils;
 
 namespace Dalronia.Drawing.Colors
 {
