@@ -4,6 +4,14 @@ namespace Dalronia.Pdf
 	using Dalronia.Dom.Nodes;
 
 	/// <summary>
+	/// How PdfFactory.CreateDocument opens a document.
+	/// </summary>
+	internal enum DocumentOpenMode
+	{
+		Create,
+	}
+
+	/// <summary>
 	/// Creates the PDF objects of the object model. The objects made are the nodes of
 	/// Dalronia.Dom.Nodes, which implement the PdfObject interfaces; a new object has no parent and
 	/// no document until it is stored in a container.
@@ -11,6 +19,15 @@ namespace Dalronia.Pdf
 	internal sealed class PdfFactory
 	{
 		private PdfFactory() { }
+
+		/// <summary>
+		/// A new, empty document (catalog, page tree, info) that Save writes to the path. Create
+		/// is the one mode: the object model reads no files.
+		/// </summary>
+		public static Document CreateDocument(string path, DocumentOpenMode mode)
+		{
+			return new ParsedDocument(path);
+		}
 
 		public static PdfName CreateName(string name)
 		{
@@ -33,6 +50,20 @@ namespace Dalronia.Pdf
 		public static PdfArray CreateArray(int count)
 		{
 			return new NodeArray(count);
+		}
+
+		/// <summary>
+		/// An array of the PDF objects for the values (see CreateObject); indirect makes it an
+		/// indirect object, so that a container it is stored in refers to it.
+		/// </summary>
+		public static PdfArray CreateArray(bool indirect, object values)
+		{
+			PdfArray result = CreateArray();
+			foreach (object value in (System.Collections.IEnumerable)values)
+				result.Add(CreateObject(false, value));
+			if (indirect)
+				MakeIndirect(result);
+			return result;
 		}
 
 		/// <summary>
@@ -149,6 +180,21 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>
+		/// A stream object of length bytes from offset of the data; encoded tells whether they are
+		/// already encoded by the filters the dictionary (a new one for null) names.
+		/// </summary>
+		public static PdfStream CreateStream(byte[] data, int offset, int length, bool encoded, PdfDictionary dictionary)
+		{
+			StreamNode result = new StreamNode((DictionaryNode)dictionary);
+			System.IO.MemoryStream bytes = new System.IO.MemoryStream(data, offset, length, false);
+			if (encoded)
+				result.SetEncodedStream(bytes, true);
+			else
+				result.SetStream(bytes, true);
+			return result;
+		}
+
+		/// <summary>
 		/// A stream object whose data is length bytes from offset of the data given, already
 		/// encoded by the filters the dictionary names.
 		/// </summary>
@@ -190,7 +236,8 @@ namespace Dalronia.Pdf
 
 		/// <summary>
 		/// The PDF object for a value: a PDF object itself, null, a boolean, an integer or real
-		/// number, a string or bytes (a string object); indirect wraps it in an indirect object.
+		/// number, a string or bytes (a string object), an array of such values; indirect wraps it in
+		/// an indirect object.
 		/// </summary>
 		public static PdfObject CreateObject(bool indirect, object value)
 		{
@@ -207,6 +254,8 @@ namespace Dalronia.Pdf
 				result = CreateReal(System.Convert.ToDouble(value));
 			else if (value is byte[])
 				result = CreateString(Dalronia.Core.CodecUtils.ToByteString((byte[])value));
+			else if (value is System.Array)
+				result = CreateArray(false, (System.Array)value);
 			else if (value is string)
 				result = CreateString((string)value);
 			else

@@ -14,6 +14,10 @@ namespace Dalronia.Drawing.Document.PDF
 {
 using Rectangle2 = Dalronia.Core.Rectangle2;
 	using FontInfo = Dalronia.Drawing.Fonts2.FontInfo;
+	using Source = Dalronia.Core.Source;
+	using LaunchParameters = Dalronia.Pdf.LaunchOptions;
+	using LaunchOperation = Dalronia.Pdf.ActionOperation;
+	using StandardEncryption = Dalronia.Pdf.StandardSecurityHandler;
 	internal class PdfDocumentWriter : DocumentContext
 	{
 		internal ConformanceHandler     exporter;
@@ -83,7 +87,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				// Standard font names are upper-cased with hyphens turned into underscores so they
 				// match the StandardFonts identifiers.
 				Dalronia.Pdf.Font pdfFont = StandardFonts.Create(document, xobjFD.BaseName.ToUpper().Replace("-","_"));
-				((PdfIndirectObject)fontTable[xobj]).Value = pdfFont.Value;
+				((PdfIndirectObject)fontTable[xobj]).Direct = pdfFont.Value;
                 return;
 			}
 			if (xobj is FontFile)
@@ -116,7 +120,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						subsetFontName = subsetFontName + "+" + xobj.Description.Replace(" ", "");
 					}
 					pdfFont = FontWriter.WriteTrueType(this, xfc, subsetFontName);
-                    ((PdfIndirectObject)fontTable[xobj]).Value = pdfFont.Value;
+                    ((PdfIndirectObject)fontTable[xobj]).Direct = pdfFont.Value;
 					document.Resources.Add(pdfFont);
 					
 					if (xfc.IsEmbedded)
@@ -145,7 +149,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						subsetFontName = subsetFontName + "+" + xobj.Description.Replace(" ", "");
 					}
 					pdfFont = FontWriter.WriteOpenType(this, xfc, subsetFontName);
-					((PdfIndirectObject)fontTable[xobj]).Value = pdfFont.Value;
+					((PdfIndirectObject)fontTable[xobj]).Direct = pdfFont.Value;
 					document.Resources.Add(pdfFont);
 					
 					if (xfc.IsEmbedded)
@@ -340,7 +344,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public override Page2 CreatePage(Rectangle2 cfg)
 		{
 			PdfFormBuilder result = new PdfFormBuilder(this, cfg);
-			ImageObjects.Add(result);
+			pageObjects.Add(result);
 			return result;
 		}
 
@@ -360,11 +364,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			}
 			// Physical page counts are fixed before outputs are flushed, so page numbers are known
 			// when the pages are written.
-			foreach (PageOutput curFnt in Outputs)
+			foreach (PageOutput curFnt in sources)
 			{
 				curFnt.MarkPhysicalPageCount();
 			}
-			FlushOutputs(true);
+			FlushDeferred(true);
 			
 			// Font resources, pages, links, destinations, outlines, layers, attachments, metadata
 			// and page mode are built only once; the write step below always runs.
@@ -386,10 +390,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				{
 					Dalronia.Pdf.Page curPg = document.Writer.Add();
 					page.WritePage(curPg, false);
-					this.exporter.ApplyPageBoxes(curPg.Dictionary, page.PageIndex);
+					this.exporter.ApplyPageBoxes(curPg.Dictionary, page.PageNumber);
 					if (exporter.AllowsLayers)
 					{
-						ArrayList links = page.GetLinks();
+						ArrayList links = page.CollectDestinations();
 						// Links are sorted before annotations are added, so annotation order on
 						// the page follows the link order.
 						links.Sort();
@@ -434,16 +438,16 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					}
 				}
 
-				foreach (IDocumentNode dest in Nodes)
+				foreach (IDocumentNode dest in placedDocs)
 				{
 					foreach (NamedAnchor entry in dest.Properties.Values)
 					{
-						PageLocation[] dests = Merger.MergeAnchors(entry);
+						PageLocation[] dests = Settings.MergeAnchors(entry);
 						foreach (PageLocation destination in dests)
 						{
 							// Each anchor location becomes a named destination fitting the page
 							// width, scrolled to the anchor's top.
-							ExplicitDestination ad2 = ExplicitDestination.Create(document.Writer[destination.Page.PageIndex]);
+							ExplicitDestination ad2 = ExplicitDestination.Create(document.Writer[destination.Page.PageNumber]);
 							if (ad2 != null)
 							{
 								ad2.Mode = DestinationFit.Horizontal;
@@ -454,7 +458,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					}
 				}
 
-				Bookmark o = Merger.BuildBookmarks(this);
+				Bookmark o = Settings.BuildBookmarks(this);
 				if (o.Items.Count > 0 && this.exporter.AllowsLayers)
 				{
 					PdfDictionary outlines = PdfFactory.CreateDictionary();
@@ -465,7 +469,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					foreach (Bookmark curOline in o.Items)
 					{
 						int childCount = 0;
-						rootLevelItems.Add(this.CreateOutlineItem(outlines, curOline, ref childCount).Reference);
+						rootLevelItems.Add(this.CreateOutlineItem(outlines, curOline, ref childCount).HoldingObject);
 						// The root count sums every top-level item plus the visible descendants
 						// reported by CreateOutlineItem; with 2 top-level items, one holding 3
 						// visible children, Count is 5.
@@ -478,10 +482,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					// link each, and a single item gets none.
 					for (int i = 0; i < (rootLevelItems.Count - 1); i++)
 					{
-						((PdfDictionary)((rootLevelItems[i] as PdfIndirectObject).Value))["Next"] = (PdfObject)(rootLevelItems[i + 1] as PdfIndirectObject);
-						((PdfDictionary)((rootLevelItems[i + 1] as PdfIndirectObject).Value))["Prev"] = (PdfObject)(rootLevelItems[i] as PdfIndirectObject);
+						((PdfDictionary)((rootLevelItems[i] as PdfIndirectObject).Direct))["Next"] = (PdfObject)(rootLevelItems[i + 1] as PdfIndirectObject);
+						((PdfDictionary)((rootLevelItems[i + 1] as PdfIndirectObject).Direct))["Prev"] = (PdfObject)(rootLevelItems[i] as PdfIndirectObject);
 					}
-					document.Catalog["Outlines"] = (PdfObject)outlines.Reference;
+					document.Catalog["Outlines"] = (PdfObject)outlines.HoldingObject;
 				}
 				if (this.exporter.AllowsTransparency)
 				{
@@ -498,7 +502,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						foreach (DictionaryEntry entry3 in hashtables)
 						{
 							PdfDictionary ocmd = PdfFactory.CreateDictionary();
-							(entry3.Value as PdfIndirectObject).Value = ocmd;
+							(entry3.Value as PdfIndirectObject).Direct = ocmd;
 							ocmd["Type"] = PdfFactory.CreateName("OCMD");
 							ClipGroup var = (ClipGroup)(entry3.Key);
 							bool commit = true;
@@ -559,9 +563,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							{
 								OptionalContentGroup im = entry4.Key as OptionalContentGroup;
 								PdfDictionary prop = PdfFactory.CreateDictionary();
-								(entry4.Value as PdfIndirectObject).Value = prop;
+								(entry4.Value as PdfIndirectObject).Direct = prop;
 								prop["Type"] = PdfFactory.CreateName("OCG");
-								prop["Name"] = PdfFactory.CreateText(im.Name);
+								prop["Name"] = PdfFactory.CreateTextString(im.Name);
 								PdfDictionary usage = PdfFactory.CreateDictionary();
 								usage["View"] = PdfFactory.CreateName(im.Show ? "ON" : "OFF");
 								prop["Usage"] = usage;
@@ -665,7 +669,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						}
 					}
 				}
-				IList a = Merger.MergeAttachments(this);
+				IList a = Settings.MergeAttachments(this);
 				if (a != null)
 				{
 					foreach (IList item in a)
@@ -677,24 +681,24 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 							// remaining attachments continue.
 							if (!this.exporter.CanEncryptDocument)
 							{
-								exporter.ReportSkipped("Attachment is skipped", item[0] as string);
+								exporter.AddWarning("Attachment is skipped", item[0] as string);
 							}
 							else
 							{
 								document.EmbedFile(
 									item[0] as string,
-									(item[1] as Source).OpenStream(Context),
+									(item[1] as Source).OpenStream(Tracker),
 									item[2] as string);
 							}
 						}
 						catch(System.Exception e)
 						{
-							Context.Warnings.Add(new Warning("Can not add attachment to PDF", "PDFP", e.Message));
+							Tracker.Warnings.Add(new Warning("Can not add attachment to PDF", "PDFP", e.Message));
 						}
 					}
 				}
 				
-				System.Collections.IDictionary info = Merger.MergeMetadata(this);
+				System.Collections.IDictionary info = Settings.MergeMetadata(this);
 				if (info != null)
 				{
 					if (info.Contains("title")) document.Info["Title"]   = PdfFactory.CreateTextString(info["title"] as string);
@@ -735,7 +739,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			// encrypt, the file is written plainly.
 			encryption = exporter.FilterEncryption(encryption);
 			this.exporter.ApplyDocumentInfo(document.Info);
-			if ((encryption == null) || !encryption.NeedsEncryption)
+			if ((encryption == null) || !encryption.IsProtected)
 			{
 				document.Write(stream, "%PDF-1.3");
 			}
@@ -760,7 +764,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 			PdfDictionary item = PdfFactory.CreateDictionary();
 			document.IndirectObjects.Add(item);
-			item["Parent"] = (PdfObject)parent.Reference;
+			item["Parent"] = (PdfObject)parent.HoldingObject;
 			item["Title"] = PdfFactory.CreateTextString(src.Title);
 			// The style flags are written only when non-zero, and the colour only when it differs
 			// from black.
@@ -778,7 +782,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				}
 				else
 				{
-					item["A"] = (PdfObject)UriAction.Create(false, link.Attributes["URI"] as string).Value;
+					item["A"] = (PdfObject)UriAction.Create(false, link.Attributes["URI"] as string).Content;
 				}
 			}
 
@@ -796,7 +800,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				foreach (Bookmark curItem in src.Items)
 				{
 					int n = 0;
-					arr.Add(this.CreateOutlineItem(item, curItem, ref n).Reference);
+					arr.Add(this.CreateOutlineItem(item, curItem, ref n).HoldingObject);
 					// Each child contributes itself plus the visible descendants reported back
 					// through n; a collapsed child reports 0 for its own subtree.
 					childCount += 1 + n;
@@ -805,8 +809,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				item["Last"] = (PdfObject)(arr[arr.Count - 1] as PdfIndirectObject);
 				for (int i=0; i<arr.Count - 1; i++)
 				{
-					((PdfDictionary)((arr[i] as PdfIndirectObject).Value))["Next"] = (PdfObject)(arr[i + 1] as PdfIndirectObject);
-					((PdfDictionary)((arr[i + 1] as PdfIndirectObject).Value))["Prev"] = (PdfObject)(arr[i] as PdfIndirectObject);
+					((PdfDictionary)((arr[i] as PdfIndirectObject).Direct))["Next"] = (PdfObject)(arr[i + 1] as PdfIndirectObject);
+					((PdfDictionary)((arr[i + 1] as PdfIndirectObject).Direct))["Prev"] = (PdfObject)(arr[i] as PdfIndirectObject);
 				}
 				if (src.IsOpen)
 				{
@@ -894,7 +898,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				// element of its sub-array.
 				if (!added)
 				{
-					subDest.Add(PdfFactory.CreateText(src.Name));
+					subDest.Add(PdfFactory.CreateTextString(src.Name));
 				}
 				foreach (LayerOrder.Entry subEntry in src.SubItems)
 				{
