@@ -3,7 +3,6 @@ using Dalronia.Drawing.OptionalContent;
 
 
 namespace Dalronia.Publisher.Rendering.Collections {
-    using OptionalContentGroup = Dalronia.Drawing.Document.Content.OptionalContentGroup;
     /// <summary>
     /// Holds an event kind, a group set and a usage filter. No field is initialized here, so all
     /// start at their defaults.
