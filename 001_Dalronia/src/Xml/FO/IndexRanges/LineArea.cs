@@ -489,7 +489,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					}
 					else {
 						state.IsPending = true;
-						state.Current.Add = child.Offset + area.Padding.End;
+						state.Current.Add = child.Offset + area.ContentArea.End;
 						state.Current.IsConditional = false;
 						state.Current.Value = area.Edges.End.Space;
 						state.Initial = state.Working;
@@ -808,9 +808,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
 								position += pending.Minimum;
 							}
 
-							child.Offset = position + child.Padding.Start + child.Clear;
+							child.Offset = position + child.ContentArea.Start + child.Clear;
 							available -= child.GetLevelHeight(ratio, table, level);
-							position += child.Padding.MainExtent;
+							position += child.ContentArea.MainExtent;
 							pending = child.Edges.End.Space;
 						}
 					}

@@ -127,9 +127,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				if (!double.IsNaN(d)) {
 					// Both cross edges are set from a single sum, so the box is symmetric about
 					// zero before the outset loop grows it toward the anchor.
-					bounds.CrossStart = - (bounds.CrossEnd = container.Padding.CrossEnd + clearValue + d);
+					bounds.CrossStart = - (bounds.CrossEnd = container.ContentArea.CrossEnd + clearValue + d);
 				} else {
-					bounds.CrossStart = - (bounds.CrossEnd = container.Padding.CrossEnd + clearValue);
+					bounds.CrossStart = - (bounds.CrossEnd = container.ContentArea.CrossEnd + clearValue);
 				}
 				bounds.Start = - (bounds.End = 0.0);
 				// Each ancestor up to the anchor adds its own outset, so bounds ends up expressed
@@ -255,9 +255,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			if (container != null) {				
 				double d = element[XslFoSchema.MarginTopAttribute].ToLength((IPropertySource)tracker, double.NaN).GetPoints();
 				if (!double.IsNaN(d)) {
-					bounds.CrossStart = - (bounds.CrossEnd = container.Padding.CrossEnd + d);
+					bounds.CrossStart = - (bounds.CrossEnd = container.ContentArea.CrossEnd + d);
 				} else {
-					bounds.CrossStart = - (bounds.CrossEnd = container.Padding.CrossEnd);
+					bounds.CrossStart = - (bounds.CrossEnd = container.ContentArea.CrossEnd);
 				}				
 				bounds.Start = - (bounds.End = 0.0);
 				for (; container != anchor; container = container.Parent) {
@@ -469,7 +469,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 						// Content is pulled back by the child's leading gap, and the float offset
 						// moves by the same length so the rendered position stays put.
 						if (forward) {
-							double len = child.Offset - child.Padding[startSide] - child.Edges[startSide].Space.Minimum;
+							double len = child.Offset - child.ContentArea[startSide] - child.Edges[startSide].Space.Minimum;
 							this.floatOffset.Y += len;
 							offsets[endSide] -= len;
 							if (parent.BlockProgression == orientation) {
@@ -482,7 +482,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 								}
 							}
 						} else {
-							double len = child.Offset + child.Padding[endSide] + child.Edges[endSide].Space.Minimum;
+							double len = child.Offset + child.ContentArea[endSide] + child.Edges[endSide].Space.Minimum;
 							offsets[endSide] = len - offsets[startSide];
 						}
 						expand = false;

@@ -1649,7 +1649,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			if(parent != null)
 			{
 				position += (blockOffset -
-				parent.AreaSpan.CrossStart) * parent.BlockProgression.EndVector;
+				parent.FlowRange.CrossStart) * parent.BlockProgression.EndVector;
 			}
 			renderer.Render(this, position);
 		}
@@ -1778,7 +1778,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 		FlowBox IArea.ToOuter(FlowBox box)
 		{
-			var n00 = blockOffset - parent.AreaSpan.CrossStart;
+			var n00 = blockOffset - parent.FlowRange.CrossStart;
 			box = box.Clone();
 			box.CrossStart += n00;
 			box.CrossEnd -= n00;
@@ -1787,7 +1787,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 
 		FlowBox IArea.ToInner(FlowBox box)
 		{
-			double n00 = blockOffset - parent.AreaSpan.CrossStart;
+			double n00 = blockOffset - parent.FlowRange.CrossStart;
 			box = box.Clone();
 			box.CrossStart -= n00;
 			box.CrossEnd += n00;

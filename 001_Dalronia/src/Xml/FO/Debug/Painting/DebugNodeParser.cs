@@ -398,7 +398,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 							c = area.ClipRange;
 							break;
 						case "allocation":
-							c = area.AllocationBox.Clone(area.Parent.BlockProgression, area.ChildCount);
+							c = area.FlowRange.Clone(area.Parent.BlockProgression, area.ChildCount);
 							break;
 						case "padding":
 							if (area.Placement != null) {
@@ -1038,7 +1038,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 								}
 								break;
 							case "allocation":
-								paintBox.CurrentDocument.AddRectangle(area.AllocationBox.GetBoundsAt(v));
+								paintBox.CurrentDocument.AddRectangle(area.FlowRange.GetBoundsAt(v));
 								break;
 							default:
 								return;
@@ -1098,7 +1098,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 							}
 							break;
 						case "allocation":
-							paintBox.CurrentDocument.AddRectangle(area.AllocationBox.GetBoundsAt(v));
+							paintBox.CurrentDocument.AddRectangle(area.FlowRange.GetBoundsAt(v));
 							break;
 					}
 				}
@@ -1171,7 +1171,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 			void IDebugElement.Prepare(AlignmentContext area, Point2D v, PageOutput paintBox, DebugInfo envir) {
 				AreaBase spc = area as AreaBase;
 				if (spc != null) {
-					FlowBox b = spc.AllocationBox.Clone();
+					FlowBox b = spc.FlowRange.Clone();
 					if (this.direction == "before" || this.direction == "block" || this.direction == "all") {
 						b.CrossStart += GetValue(spc.Edges.BeforeEdge);
 					}
