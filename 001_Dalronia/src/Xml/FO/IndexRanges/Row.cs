@@ -295,7 +295,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		}
 		public void SetPosition(Dalronia.Core.Point2D origin)
 		{
-			center = origin + (Offset - parent.AreaSpan[Initial] + (parent as ISplittable).Position2) * parent.BlockProgression[Final];
+			center = origin + (Offset - parent.FlowRange[startSide] + (parent as ISplittable).Offset) * parent.BlockProgression[endSide];
 		}
 		public Dalronia.Core.Point2D Center
 		{

@@ -1205,7 +1205,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			BalancedColumnArea columns = parent as BalancedColumnArea;
 			if(columns != null && columns.HasBeforeFloat)
 			{
-				origin += (columns.BeforeFloat as AlignmentContext).StartEdge.CrossExtent * writingMode.EndVector;
+				origin += (columns.BeforeFloat as AlignmentContext).ContentArea.CrossExtent * writingMode.EndVector;
 			}
 			renderer.Render(this, origin);
 		}
@@ -1270,7 +1270,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			BalancedColumnArea columns = parent as BalancedColumnArea;
 			if(columns != null && columns.HasBeforeFloat)
 			{
-				offset += (columns.BeforeFloat as AlignmentContext).StartEdge.CrossExtent;
+				offset += (columns.BeforeFloat as AlignmentContext).ContentArea.CrossExtent;
 			}
 			box = box.Clone();
 			box.CrossStart += offset;
@@ -1284,7 +1284,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			BalancedColumnArea columns = parent as BalancedColumnArea;
 			if(columns != null && columns.HasBeforeFloat)
 			{
-				offset += (columns.BeforeFloat as AlignmentContext).StartEdge.CrossExtent;
+				offset += (columns.BeforeFloat as AlignmentContext).ContentArea.CrossExtent;
 			}
 			box = box.Clone();
 			box.CrossStart -= offset;

@@ -827,7 +827,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
         {
             // The origin is offset by Shift along the inline direction and by this area's offset
             // from the parent's content start along the block direction.
-            Dalronia.Core.Point2D origin = position + Shift * writingMode.StartVector + (parent.ContentBounds.CrossStart - area.CrossStart) * writingMode.EndVector;
+            Dalronia.Core.Point2D origin = position + Shift * writingMode.StartVector + (parent.FlowRange.CrossStart - area.CrossStart) * writingMode.EndVector;
 
             transform.Position = origin + transform * writingMode;
 
@@ -887,7 +887,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
         {
             // d1 is this area's offset within the parent content. Forward moves a box into this
             // area's frame and Backward moves it back out.
-            double d1 = area.CrossStart - parent.ContentBounds.CrossStart;
+            double d1 = area.CrossStart - parent.FlowRange.CrossStart;
 
             box = box.Clone();
             box.CrossStart += d1;
@@ -900,7 +900,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
         public Dalronia.Xml.FO.Borders.FlowBox ToInner(Dalronia.Xml.FO.Borders.FlowBox box)
         {
-            double d1 = area.CrossStart - parent.ContentBounds.CrossStart;
+            double d1 = area.CrossStart - parent.FlowRange.CrossStart;
 
             box = box.Clone();
             box.CrossStart -= d1;
