@@ -156,7 +156,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                                         // end is measured on the same axis as the stop offsets.
                                         while (container != null && !(container is Dalronia.Xml.FO.Layout.Columns.Page) && !(container is InlineArea))
                                         {
-                                            box = container.Accumulate(box);
+                                            box = container.ToOuter(box);
                                             container = container.Parent;
                                         }
                                         if (container == null)
@@ -310,7 +310,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                         }
                     }
                 }
-                box = container.Accumulate(box);
+                box = container.ToOuter(box);
                 container = container.Parent;
             }
             this.placement.ArrangeReversed(FlowBox.Create(this.writingMode), this);

@@ -190,7 +190,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.HasBreakBefore;
+				return parent.CanBreak;
 			}
 		}
 
@@ -198,7 +198,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			get
 			{
-				return parent.HasBreakAfter;
+				return parent.CanStretch;
 			}
 		}
 

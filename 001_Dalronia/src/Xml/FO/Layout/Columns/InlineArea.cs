@@ -448,7 +448,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
         {
             get
             {
-                return parent.IsSuppressed;
+                return parent.CanBreak;
             }
         }
 
@@ -456,7 +456,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
         {
             get
             {
-                return parent.HasLeadingBreak;
+                return parent.CanStretch;
             }
         }
 
@@ -548,7 +548,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                         ancestor = ancestor.Parent;
                     }
 
-                    if (ancestor == null || !floatArea.IsSuppressed)
+                    if (ancestor == null || !floatArea.CanBreak)
                         iterator.Pending.Add(floatArea.CreateCursor(null, iterator));
                 }
             }
