@@ -392,7 +392,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 for (int index = path.Count - 1; index > -1; index--)
                 {
                     area = (path[index] as IArea);
-                    box = area.MapInto(box);
+                    box = area.ToInner(box);
                 }
                 return box;
             }
@@ -640,7 +640,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 for (int index = path.Count - 1; index > -1; index--)
                 {
                     area = (path[index] as IArea);
-                    box = area.MapInto(box);
+                    box = area.ToInner(box);
                 }
                 return box;
             }

@@ -619,11 +619,11 @@ internal class TableBox : ISplittable, Area {
                         // position used to place each child.
                         total += currentClear.DistanceFromMinimum(scale);
 
-                        area.Offset = sumClear + box.ContentRange.Start + area.Clear;
+                        area.Offset = sumClear + box.ContentArea.Start + area.Clear;
 
                         total += area.GetLevelHeight( scale, levels, level);
 
-                        sumClear += box.ContentRange.MainExtent;
+                        sumClear += box.ContentArea.MainExtent;
 
                         currentClear       = box.Edges.End.Space;
                     }

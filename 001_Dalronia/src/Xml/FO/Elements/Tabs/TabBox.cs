@@ -289,7 +289,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                 state.Floats.Add(state.Run, null, this);
             }
             FlowBox box = FlowBox.Create(this.parent.BlockProgression);
-            // Begins in the parent's coordinates; Accumulate in the loop converts it upward, one
+            // Begins in the parent's coordinates; ToOuter in the loop converts it upward, one
             // container at a time.
             box.Start = 0 - (box.End = 0 - (this.parent.FlowRange.Start - this.blockOffset));
             AlignmentContext container = this.parent;

@@ -252,7 +252,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							Double shift;
 							if (area.Parent == null || Object.ReferenceEquals(rotated, area.Parent.BlockProgression))
 							{
-								shift = box.Offset - box.Size[before];
+								shift = box.Offset - box.ContentArea[before];
 								area.Edges[before] = Dimension.Create(
 									FuzzyNumber.Combine(space, area.Edges[before].Space,context.Current.IsConditional));
 							}
@@ -276,7 +276,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						// From here on the space after the child starts a new non-conditional
 						// space run for the next element.
 						context.IsPending = true;
-						context.Current.Add = box.Offset + child.Size[after];
+						context.Current.Add = box.Offset + child.ContentArea[after];
 
 						// start next element
 						context.Current.IsConditional = false;
@@ -469,7 +469,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			case 3:
 				//! case margin top auto and margin bottom auto it middle align it factor become 
 				//! space before and after to be one space that is half of line height
-				Double half = (area.Properties.LineHeight.ToDouble(-1) - area.Size.CrossExtent) / 2;
+				Double half = (area.Properties.LineHeight.ToDouble(-1) - area.ContentArea.CrossExtent) / 2;
 				if (half < 0)
 					half = 0;
 
