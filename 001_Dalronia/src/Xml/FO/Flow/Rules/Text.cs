@@ -1146,7 +1146,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				{
 					position.Skip();
 				}
-				while(position.IsValid());
+				while(position.IsFinished());
 
 				return BreakFlag.Create(false, FormatResultType.Completed);
 			}
@@ -1214,7 +1214,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			{
 				position.Skip();
 			}
-			while(position.IsValid());
+			while(position.IsFinished());
 
 			return resultMask;
 		}

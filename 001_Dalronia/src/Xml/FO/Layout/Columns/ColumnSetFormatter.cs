@@ -118,7 +118,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			this.parent = parent;
 			properties = new BlockProperties( this, renderer );
 			element = this.parent.Element;
-			writingMode = this.parent.FlowRange;
+			writingMode = this.parent.BlockProgression;
 			children = new System.Collections.ArrayList();
 			borders = new BoxEdges( writingMode );
 			placement = Placement.CreateEmpty();

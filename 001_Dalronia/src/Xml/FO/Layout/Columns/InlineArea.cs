@@ -156,7 +156,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                     {
                         space.MergeLength(child.Edges.AfterEdge.Space);
                         space.MergeLength(child.Edges.BeforeEdge.Space);
-                        child.IsLaidOut = true;
+                        child.IsDirty = true;
                         empty = true;
                     }
                     else
@@ -676,7 +676,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                                     // space restarts at the child's end and becomes unconditional.
                                     if (block.Adjust(context.Current.IsConditional, context.Current.Value, true))
                                     {   // full "after" inf size
-                                        block.IsLaidOut = true;
+                                        block.IsDirty = true;
                                         context.Current.MergeLengths(new Dalronia.Core.FuzzyNumber[] { child.Edges.BeforeEdge.Space, child.Edges.AfterEdge.Space });
                                     }
                                     else
