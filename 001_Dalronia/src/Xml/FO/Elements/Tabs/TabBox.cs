@@ -148,7 +148,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                                 {
                                     if (!child.IsAbsolute)
                                     {
-                                        contentEnd = child.ContentStart + child.Margin.End + FuzzyNumber.Combine(pending, child.Edges.End.Space, true).Minimum;
+                                        contentEnd = child.Offset + child.ContentArea.End + FuzzyNumber.Combine(pending, child.Edges.End.Space, true).Minimum;
                                         AlignmentContext container = this.line;
                                         FlowBox box = FlowBox.Create(this.line.BlockProgression, 0, 0, 0, 0);
                                         box.Start = 0 - (box.End = 0 - (this.line.FlowRange.Start - contentEnd));

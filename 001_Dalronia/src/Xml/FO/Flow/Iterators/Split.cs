@@ -29,12 +29,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			}
 			SpaceSpecifier space = new SpaceSpecifier();
 			double result = 0.0;
-			IList segments = area.Segments as IList;
+			IList segments = area.Children as IList;
 			// Walks segments backwards so trailing discardable boxes are dropped and their spacing
 			// merged until the last kept box sets the measured width.
-			for(int i = area.Segments.Count - 1; i > -1; --i) {
+			for(int i = area.Children.Count - 1; i > -1; --i) {
 				AreaBase box = segments[i] as AreaBase;
-				if(box != null && box.Behavior.ON_COLUMN) {
+				if(box != null && box.Behavior.IsBlock) {
 					box.ApplySpace(space,false);
 					if (box.Adjust(space.IsConditional,space.Value,false)) {
 						space.MergeLengths(new FuzzyNumber[] { box.Edges.Start.Space, box.Edges.End.Space });
@@ -42,7 +42,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 					} else {
 						// Width is the kept box's offset plus its end padding plus the smallest
 						// combined end space; 0.0 is returned when every box was discarded.
-						result = box.Offset + box.Padding.End2 + FuzzyNumber.Combine(box.Edges.End.Space, space.Value, true).Minimum;
+						result = box.Offset + box.ContentArea.End + FuzzyNumber.Combine(box.Edges.End.Space, space.Value, true).Minimum;
 						break;
 					}
 				}
