@@ -170,7 +170,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
             // Runs only when the fit result changed relative to the last call. It grows the after
             // edge up to the parent's cross extent and then distributes height.
             if (!(parent is BidiInline) && result && lastFit ^ last) {
-                FlowBox min = parent.ClipRange.OuterArea.Clone(writingMode, rotation);
+                FlowBox min = parent.Placement.OuterArea.Clone(writingMode, rotation);
                 if (this.offsets.OuterArea.CrossExtent < min.CrossExtent) {
                     this.offsets.AfterEdge = this.offsets.AfterEdge + min.CrossExtent - this.offsets.OuterArea.CrossExtent;
                 }
