@@ -466,7 +466,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							{
 								direction = new global::Dalronia.Xml.FO.Borders.TextDirection(
 									uniData.BidiLevel * 90,
-									current.n1B6E);
+									current.BlockProgression);
 								onlyValidChar = true;
 							}
 						}
@@ -475,7 +475,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					if(!onlyValidChar)
 					{
 						direction = new global::Dalronia.Xml.FO.Borders.TextDirection(
-							0, current.n1B6E);
+							0, current.BlockProgression);
 					}
 
 					global::Dalronia.Drawing.Fonts.IFontMetrics style2 = null;
@@ -490,17 +490,17 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						style2 = current.Font.Metrics;
 					}
 
-					return new global::Dalronia.Xml.FO.Borders.ScaledLength(direction, style2, style, current.n0D47);
+					return new global::Dalronia.Xml.FO.Borders.ScaledLength(direction, style2, style, current.FontSize);
 				}
 				case 1:
 					// Type 1 rescales only when a baseline distance was actually added above.
 					if(addScale != 0)
-						return new global::Dalronia.Xml.FO.Borders.ScaledLength(font, current.n0D47);
+						return new global::Dalronia.Xml.FO.Borders.ScaledLength(font, current.FontSize);
 					return font;
 				case 18:
 					return font;
 				case 19:
-					return new global::Dalronia.Xml.FO.Borders.ScaledLength(font, current.n0D47);
+					return new global::Dalronia.Xml.FO.Borders.ScaledLength(font, current.FontSize);
 			}
 		}
 
