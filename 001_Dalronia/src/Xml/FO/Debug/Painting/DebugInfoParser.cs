@@ -383,7 +383,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 
 				if(generatedByName != null) {
-					if(context == null || context.GeneratedBy == null || context.GeneratedBy.Name.Name != generatedByName) return false;
+					if(context == null || context.Element == null || context.Element.Name.Name != generatedByName) return false;
 				}
 
 				// A negative value means no page constraint. Otherwise the nearest enclosing

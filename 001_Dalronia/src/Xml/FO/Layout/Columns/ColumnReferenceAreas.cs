@@ -403,7 +403,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			foreach(AlignmentContext node in children)
 			{
-				if(node.Behavior.IsPositioned && node is AreaBase)
+				if(node.Behavior.IsBlock && node is AreaBase)
 				{
 					(node as AreaBase).Offset -= Floats.BaseWeight;
 				}
@@ -881,7 +881,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 			placement.BeforeEdge -= Floats.BaseWeight - separatorHeight;
 			foreach(AlignmentContext node in children)
 			{
-				if(node.Behavior.IsPositioned && node is AreaBase)
+				if(node.Behavior.IsBlock && node is AreaBase)
 				{
 					(node as AreaBase).Offset -= Floats.BaseWeight - separatorHeight;
 				}
