@@ -1933,7 +1933,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 				double rest = length - dot - count * (dot + gap);
 				gap += rest / (count + 2);
 				double extra = rest / (count + 2);
-				double[] savedDash = Canvas.CurrentDocument.GraphicsState.DashPattern;
+				double[] savedDash = Canvas.CurrentDocument.State.DashArray;
 				// The zero-length dash with round caps draws each dot as a circle of diameter
 				// width. The third entry shifts the pattern so the first dot sits half a dot in
 				// from the start.
@@ -1945,7 +1945,7 @@ using SeparateTableArea = Dalronia.Xml.FO.IndexRanges.CollapsedBorderBox;
 				});
 				Canvas.CurrentDocument.SetLineWidth(width);
 				Canvas.CurrentDocument.SetStrokeColor(color);
-				LineCap savedCap = Canvas.CurrentDocument.GraphicsState.LineCap;
+				LineCap savedCap = Canvas.CurrentDocument.State.LineCap;
 				Canvas.CurrentDocument.SetLineCap(LineCap.Round);
 				Canvas.CurrentDocument.MoveTo(start);
 				// The stroke ends just past the last dot, so the pattern never starts a partial

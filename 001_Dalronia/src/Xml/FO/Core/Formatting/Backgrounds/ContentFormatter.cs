@@ -159,7 +159,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			// This clip group must close before borders are drawn, so borders fall outside the
 			// clip while content and children stay inside it.
 			if ((int)box.Properties.Overflow == 2)
-				this.output.CurrentDocument.SaveState().SetClip(box.Boundaries.Translate(parent_state)).SetFlags(PageFlags.Bordered);
+				this.output.CurrentDocument.SaveState().AddRectangle(box.Boundaries.Translate(parent_state)).PaintPath(PageFlags.Bordered);
 
 			this.CollectLinkTargets( box, parent_state );
 			if( debugTracer != null )
