@@ -581,14 +581,14 @@ namespace Dalronia.Xml.FO.IndexRanges
                         // Optional content groups are kept by level name, so layers that share a
                         // name reuse one group. When the show state is missing, the group is
                         // visible and printable.
-                        if (document.Properties.OptionalContent[levelName] == null)
+                        if (document.Layers.Entries[levelName] == null)
                         {
                             group = new OptionalContentGroup(levelName, showState == null || showState.View, showState == null || showState.Print);
-                            document.Properties.OptionalContent.Add(group);
+                            document.Layers.Entries.Add(group);
                         }
                         else
                         {
-                            group = document.Properties.OptionalContent[levelName].Group;
+                            group = document.Layers.Entries[levelName].Layer;
                         }
                         renderer.Output.CurrentDocument.BeginOptionalContent(group);
                     }

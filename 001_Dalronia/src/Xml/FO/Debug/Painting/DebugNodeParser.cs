@@ -679,7 +679,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					// New groups go into the current layer directory when a layer-dir has set one,
 					// and otherwise into the document's top-level layers. An existing group with
 					// the same name is reused, and its show and print flags are not changed.
-					LayerOrder.DocumentModel pgs = paintBox.CurrentDocument.Parent.Document.OptionalContent.Layers;
+					LayerOrder.DocumentModel pgs = paintBox.CurrentDocument.Parent.Document.Layers.Entries;
 					if (envir.Context != null) {
 						pgs = envir.Context;
 					}
@@ -701,13 +701,13 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 					}
 				}
 				if (l != null && (this.action & PathEvent.Begin) != 0) {
-					paintBox.CurrentDocument.BeginLayer(l.Group);
+					paintBox.CurrentDocument.BeginOptionalContent(l.Layer);
 				}
 				foreach (IDebugElement p in this.children) {
 					p.Apply(area, v, paintBox, envir);
 				}
 				if (paintBox != null && l != null && (this.action & PathEvent.End) != 0) {
-					paintBox.CurrentDocument.EndLayer(l.Group);
+					paintBox.CurrentDocument.EndOptionalContent(l.Layer);
 				}
 			}
 
@@ -779,7 +779,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				LayerOrder.DocumentModel t = envir.Context;
 				LayerOrder.DocumentModel t2 = null;
 				if (this.isRoot) {
-					t2 = paintBox.CurrentDocument.Parent.Document.OptionalContent.Layers;
+					t2 = paintBox.CurrentDocument.Parent.Document.Layers.Entries;
 				}
 				if (this.reference != null) {
 					string vd = this.reference.Evaluate(area, v, paintBox, envir).ToString();
@@ -787,7 +787,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 				}
 				if (t2 == null && this.name != null) {
 					string vd = this.name.Evaluate(area, v, paintBox, envir).ToString();
-					LayerOrder.DocumentModel pgs = paintBox.CurrentDocument.Parent.Document.OptionalContent.Layers;
+					LayerOrder.DocumentModel pgs = paintBox.CurrentDocument.Parent.Document.Layers.Entries;
 					if (envir.Context != null) {
 						pgs = envir.Context;
 					}

@@ -204,14 +204,14 @@ namespace Dalronia.Xml.FO.Flow.Rules
                     Boolean print = showState == null || showState.Print;
                     // A group is only created for a name not already in the catalog, so repeated
                     // containers on one layer share a single optional content group.
-                    if (doc.Catalog.Groups[layerName] == null)
+                    if (doc.Layers.Entries[layerName] == null)
                     {
                         group = new OptionalContentGroup(layerName, view, print);
-                        doc.Catalog.Groups.Add(group);
+                        doc.Layers.Entries.Add(group);
                     }
                     else
                     {
-                        group = doc.Catalog.Groups[layerName].Group;
+                        group = doc.Layers.Entries[layerName].Layer;
                     }
                     renderer.Output.CurrentDocument.BeginOptionalContent(group);
                 }
