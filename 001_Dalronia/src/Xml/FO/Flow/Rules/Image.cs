@@ -129,7 +129,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			if (source != null)
 			{
 				source.Owner = fontElement;
-				ImageSource = ImageLayoutState.Context.Resources.LoadImage(source, ImageLayoutState.Context.Document);
+				ImageSource = ImageLayoutState.Context.Resources.GetImage(source, ImageLayoutState.Context.Document);
 			}
 			else
 			{

@@ -67,7 +67,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					if(imageSource != null)
 						{
 						imageSource.Owner = element;
-						Image m = output.CurrentDocument.Parent.Document.Resources.LoadImage(imageSource,renderer.Document);
+						Image m = output.CurrentDocument.Parent.Document.Resources.GetImage(imageSource,renderer.Document);
 						if(m != null)
 							image = m[0];
 						}

@@ -102,7 +102,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 				PageReference page_ref = box.Element as PageReference;
 				string name = page_ref.ReferenceText;
 
-				output.Layout.Links.Add(
+				output.Layout.Elements.Add(
 					output.CreateIdElement( box.Boundaries.Translate(parent_state),
 					name));
 			}
@@ -115,13 +115,13 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 				// only when the internal one is empty.
 				if( internal_dest.Value.Length > 0 )
 				{
-					output.Layout.Links.Add(
+					output.Layout.Elements.Add(
 						output.CreateIdElement( box.Boundaries.Translate(parent_state),
 						internal_dest.Value));
 				}
 				else if( external_dest != null )
 				{
-					output.Layout.Links.Add(
+					output.Layout.Elements.Add(
 						output.CreateUriElement( box.Boundaries.Translate(parent_state),
 						external_dest.Value));
 				}
