@@ -172,7 +172,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					// copy is drawn.
 					if(iw < area.Width)
 						{
-						rowPattern = output.CurrentPage.Document.CreatePattern(image.Bounds);
+						rowPattern = output.CurrentPage.Document.CreatePage(image.Bounds);
 						image.Paint(rowPattern, rowPattern.Bounds, rowPattern.Writer, output.CurrentDocument.Parent.Document.Tracker);
 						// One extra tile covers the partial remainder: a 250-wide area and
 						// 100-wide image give 3 tiles.
@@ -201,7 +201,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 				case "repeat-y":
 					if(ih < area.Height)
 						{
-						pattern = output.CurrentPage.Document.CreatePattern(image.Bounds);
+						pattern = output.CurrentPage.Document.CreatePage(image.Bounds);
 						image.Paint(pattern, pattern.Bounds, pattern.Writer, output.CurrentDocument.Parent.Document.Tracker);
 						m = (int)(area.Height / ih) + 1;
 						dx = 0d;
@@ -230,7 +230,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 					ny = (int)(area.Height / ih) + 1;
 					if(iw < area.Width)
 						{
-						pattern = output.CurrentPage.Document.CreatePattern(image.Bounds);
+						pattern = output.CurrentPage.Document.CreatePage(image.Bounds);
 						image.Paint(pattern, pattern.Bounds, pattern.Writer, output.CurrentDocument.Parent.Document.Tracker);
 						dx = 0;
 						for(x3 = 0; x3 < nx; x3++)
