@@ -513,7 +513,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 						ln0 = new DebugEntry();
 						ln0.Box = area.ClipRange;
 						ln0.Y = 0;
-						ln0.Length = new ScaledLength(new TextDirection(0, area.BlockProgression), area.Font.Face, area.Font.Face.GetBaselines(BaselineMode.Alphabetic, area.BlockProgression.Orientation), area.FontSize);
+						ln0.Length = new ScaledLength(new TextDirection(0, area.BlockProgression), area.Font.Metrics, area.Font.Metrics.GetBox(BaselineMode.Latin, area.BlockProgression.IsVertical), area.FontSize);
 						lst.Add(ln0);
 					}
 				}
