@@ -622,7 +622,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 
                     rel.template = new Dalronia.Xml.FO.Layout.Markers.BoxItem(range, rel, rel.Anchor, null, rel.Alignment);
 
-                    context.Floats.AddFloat(rel.template);
+                    context.Floats.AppendItem(rel.template);
                 }
 
                 // Clearing the queue keeps the same relative boxes from being created again when
