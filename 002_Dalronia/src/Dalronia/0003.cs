@@ -95,7 +95,7 @@ namespace Dalronia
 	///<summary>
 	///Интерфейс без параметризации
 	///</summary>
-	internal interface IStateScope : IDisposable
+	public interface IStateScope : IDisposable
 	{
 		void Push();
 		void Pop();

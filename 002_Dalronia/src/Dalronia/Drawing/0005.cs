@@ -12,7 +12,7 @@ namespace Dalronia.Drawing
 		Graphic
 	}
 
-	internal interface IImageResource : IStateScope, IDisposable
+	public interface IImageResource : IStateScope, IDisposable
 	{
 		double Width { get; }
 		double Height { get; }
@@ -29,7 +29,7 @@ namespace Dalronia.Drawing
 		void Save(Stream stream);
 	}
 
-	internal enum LineCap2
+	public enum LineCap2
 	{
 		Butt,
 		Round,
@@ -48,7 +48,7 @@ namespace Dalronia.Drawing
 		StrokeAndFill = Stroke | Fill
 	}
 
-	internal enum LineJoin2
+	public enum LineJoin2
 	{
 		Miter,
 		Round,

@@ -6,7 +6,7 @@ namespace Dalronia.Drawing.Colors
 	/// Values are positions in this list, not colour codes; the list is not fully alphabetical, so
 	/// reordering changes every value after the moved entry.
 	/// </summary>
-	internal enum Colors
+	public enum Colors
 	{
 		AliceBlue,
 		AntiqueWhite,

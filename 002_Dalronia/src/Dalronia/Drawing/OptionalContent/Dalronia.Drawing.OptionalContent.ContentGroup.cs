@@ -3,7 +3,7 @@ using Dalronia.Publisher.Rendering.Collections;
 
 namespace Dalronia.Drawing.OptionalContent
 {
-	internal class ContentGroup
+	public class ContentGroup
 	{
 		private string creator;
 		

@@ -1,6 +1,6 @@
 namespace Dalronia.Drawing.OptionalContent
 {
-	internal interface IVisibilityFilter
+	public interface IVisibilityFilter
 	{
 		bool Visible(VisibilityContext context);
 	}
@@ -40,7 +40,7 @@ namespace Dalronia.Drawing.OptionalContent
 	}
 
 	[System.Flags]
-	internal enum ViewMode
+	public enum ViewMode
 	{
 		/// <summary>Opened in APEngine View Mode</summary>
 		View = 1,
@@ -52,7 +52,7 @@ namespace Dalronia.Drawing.OptionalContent
 		All = ViewMode.View | ViewMode.Design,
 	}
 
-	internal enum UsageKind
+	public enum UsageKind
 	{
 		/// <summary>APEngine will apply OC configuration while rendering in View Mode</summary>
 		View,
@@ -64,7 +64,7 @@ namespace Dalronia.Drawing.OptionalContent
 		Export,
 	}
 
-	internal enum NameKind
+	public enum NameKind
 	{
 		/// <summary>Independent</summary>
 		/// <remarks>

@@ -7,7 +7,7 @@ namespace Dalronia.Drawing.OptionalContent
 	/// export, zoom, print, view, user), and its visibility while a page is rendered. Groups of
 	/// one document are equal when their name and id are equal.
 	/// </summary>
-	internal sealed class OptionalContentGroup : IVisibilityFilter, IEquatable<OptionalContentGroup>
+	public sealed class OptionalContentGroup : IVisibilityFilter, IEquatable<OptionalContentGroup>
 	{
 		private readonly string name;
 		private readonly object id;

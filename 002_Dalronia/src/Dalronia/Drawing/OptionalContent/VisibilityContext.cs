@@ -2,7 +2,7 @@ using System.Xml.Serialization;
 using Dalronia.Collections;
 
 namespace Dalronia.Drawing.OptionalContent {
-	sealed class VisibilityContext {
+	public sealed class VisibilityContext {
 		internal ContentGroup config;
 		private UsageKind state;
 		/// <summary>

@@ -1,6 +1,7 @@
 namespace Dalronia.Xml.Css.Attributes
 {
 	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ElementNode = Dalronia.Xml.IXmlNode;
     /// <summary>
     /// Represents the alignment attribute specification.
     /// </summary>
