@@ -16,7 +16,7 @@ namespace Dalronia.Text {
         private readonly StringKeyDictionary<CharacterGroup> extendedEncodings;
         private readonly ChainedDictionary<GlyphCode, CharacterGroup> dictionaryCache;
         private readonly StringKeyDictionary<int[]> codePagesCache;
-        private Unicode.n3167.UnicodeTable table;
+        private Unicode.HyphenationRegistry.HyphenationLanguage table;
         private bool tableLoaded;
 
         internal CharacterGroup(string name, string label, GlyphCode kind, string resourcePath, StringKeyDictionary<CharacterGroup> children, ChainedDictionary<GlyphCode, CharacterGroup> childrenByKind, StringKeyDictionary<int[]> ranges)
@@ -85,7 +85,7 @@ namespace Dalronia.Text {
         /// manifest resource names, and the first match wins. The load happens once, and it is not
         /// synchronized.
         /// </summary>
-        internal Unicode.n3167.UnicodeTable Table
+        internal Unicode.HyphenationRegistry.HyphenationLanguage Table
         {
             get
             {
@@ -101,7 +101,7 @@ namespace Dalronia.Text {
                             break;
                         }
                     }
-                    this.table = Unicode.n3167.UnicodeTable.Parse(Assembly.GetExecutingAssembly(), str);
+                    this.table = Unicode.HyphenationRegistry.HyphenationLanguage.Parse(Assembly.GetExecutingAssembly(), str);
                     this.tableLoaded = true;
                 }
                 return this.table;

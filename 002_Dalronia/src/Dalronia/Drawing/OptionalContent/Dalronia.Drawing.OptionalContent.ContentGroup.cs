@@ -114,7 +114,7 @@ namespace Dalronia.Drawing.OptionalContent
 		internal Dalronia.Collections.TagMap<OptionalContentGroup, bool> lockStates = new Dalronia.Collections.TagMap<OptionalContentGroup, bool>();
 
 		private readonly Set<OptionalContentState> members = new Set<OptionalContentState>();
-		public Set<OptionalContentState> Members
+		internal Set<OptionalContentState> Members
 		{
 			get { return members; }
 		}
@@ -137,7 +137,7 @@ namespace Dalronia.Drawing.OptionalContent
 		internal Dalronia.Collections.TagMap<OptionalContentGroup, ContentUsageSet> usages = new Dalronia.Collections.TagMap<OptionalContentGroup, ContentUsageSet>();
 		
 		private Dalronia.Collections.Set<OptionalContentMembership> references = new Dalronia.Collections.Set<OptionalContentMembership>();
-		public Dalronia.Collections.Set<OptionalContentMembership> References
+		internal Dalronia.Collections.Set<OptionalContentMembership> References
 		{
 			get { return references;}
 			set { references = value; }
@@ -145,7 +145,7 @@ namespace Dalronia.Drawing.OptionalContent
 
 		private OCGroupNode order = new OCGroupNode("", null);
 
-		public OCGroupNode Order
+		internal OCGroupNode Order
 		{
 			get { return order; }
 			set { order = value; }
