@@ -4,6 +4,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	public class AlignmentBaselineAttribute : ValueListProperty

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Css.Attributes{
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 using System.Xml;
 using System.Xml.Serialization;

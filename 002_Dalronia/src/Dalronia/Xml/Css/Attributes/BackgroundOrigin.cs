@@ -3,6 +3,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     // Defines the box that a background is positioned against.
     internal class BackgroundOrigin : ValueListProperty

@@ -4,6 +4,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     // Defines how a background image is repeated.
     internal class BackgroundRepeat : ValueListProperty

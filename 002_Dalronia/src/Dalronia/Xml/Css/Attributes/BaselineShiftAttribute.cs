@@ -2,6 +2,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	public class BaselineShiftAttribute : ValueListProperty
 	{

@@ -2,6 +2,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	internal class BreakModeAttribute: ValueListProperty
 	{

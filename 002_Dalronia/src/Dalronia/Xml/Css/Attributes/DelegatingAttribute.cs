@@ -2,6 +2,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Shorthand of up to four items, each parsed with the margin-left property's rules.

@@ -5,6 +5,7 @@ using Dalronia.Xml.Styles;
 using System.Xml;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Represents a property with the discard or retain value.

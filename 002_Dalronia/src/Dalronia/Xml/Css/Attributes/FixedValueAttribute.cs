@@ -2,6 +2,7 @@ using System;
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Represents a property with a length value.

@@ -6,6 +6,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     /// <summary>
     /// Reads a horizontal/vertical pair. A single value is expanded into a pair: the other side is

@@ -2,6 +2,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Shorthand background reader. Items are comma separated, and each item holds up to eight
