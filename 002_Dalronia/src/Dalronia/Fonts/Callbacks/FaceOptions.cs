@@ -6,6 +6,7 @@ using System.Text;
 using Dalronia.IO;
 
 namespace Dalronia.Fonts.Callbacks {
+    using CacheSource = Dalronia.ContentFile;
     /// <summary>
     /// Font index: a list of folders, a map from every non-empty subset of a family name's tokens
     /// to scored fonts, and a cache of lookups per chain.
