@@ -283,7 +283,7 @@ namespace Dalronia.Drawing.Documents.PDF
     private static string[] standardFontNames = { "Times-Roman", "Times-Bold", "Times-Italic", "Times-BoldItalic" , 
 		"Helvetica", "Helvetica-Bold", "Helvetica-Oblique", "Helvetica-BoldOblique" ,
 		"Courier", "Courier-Bold", "Courier-Oblique", "Courier-BoldOblique" ,
-		"ZapfDingbats", "Symbol"};
+		"Symbol", "ZapfDingbats"};
 
     private System.Collections.ArrayList kerningPairs = new System.Collections.ArrayList();
     private System.Collections.ArrayList kerningValues = new System.Collections.ArrayList();
@@ -377,20 +377,20 @@ namespace Dalronia.Drawing.Documents.PDF
       {	FontTables.StandardCodes,FontTables.StandardCodes,FontTables.StandardCodes,FontTables.StandardCodes,
 				FontTables.StandardCodes,FontTables.StandardCodes,FontTables.StandardCodes,FontTables.StandardCodes,
 				FontTables.StandardCodes,FontTables.StandardCodes,FontTables.StandardCodes,FontTables.StandardCodes,
-        FontTables.DingbatsCodes,FontTables.SymbolCodes};
+        FontTables.SymbolCodes,FontTables.DingbatsCodes};
 
     private static FontTables.BoundingBox[][] boxTables =
 		  new FontTables.BoundingBox[][]
       { FontTables.TimesRomanBoxes, FontTables.TimesBoldBoxes, FontTables.TimesItalicBoxes, FontTables.TimesBoldItalicBoxes,
         FontTables.HelveticaBoxes, FontTables.HelveticaBoldBoxes,	FontTables.HelveticaObliqueBoxes, FontTables.HelveticaBoldObliqueBoxes,
         FontTables.CourierBoxes, FontTables.CourierBoldBoxes, FontTables.CourierObliqueBoxes, FontTables.CourierBoldObliqueBoxes,
-        FontTables.DingbatsBoxes, FontTables.SymbolBoxes};
+        FontTables.SymbolBoxes, FontTables.DingbatsBoxes};
 
     private static short[][] widthTables = new short[][]
 		    {FontTables.TimesRomanWidths, FontTables.TimesBoldWidths, FontTables.TimesItalicWidths, FontTables.TimesBoldItalicWidths,
          FontTables.HelveticaWidths, FontTables.HelveticaBoldWidths,	FontTables.HelveticaWidths, FontTables.HelveticaBoldWidths,
          FontTables.CourierWidths, FontTables.CourierWidths, FontTables.CourierWidths, FontTables.CourierWidths,
-         FontTables.DingbatsWidths, FontTables.SymbolWidths};
+         FontTables.SymbolWidths, FontTables.DingbatsWidths};
 
     /// <summary>
     /// An index with no stored metrics yields GlyphMetrics.NaN rather than null.

@@ -18,5 +18,21 @@ namespace Dalronia.Drawing.Documents.PDF {
         Plus = 11,
         Comma = 12,
         Minus = 13,
+        // The same values name the standard 14 fonts, in the order of Type1Font's font names
+        // (Comma is Symbol, Minus is ZapfDingbats).
+        TimesRoman = 0,
+        TimesBold = 1,
+        TimesItalic = 2,
+        TimesBoldItalic = 3,
+        Helvetica = 4,
+        HelveticaBold = 5,
+        HelveticaOblique = 6,
+        HelveticaBoldOblique = 7,
+        Courier = 8,
+        CourierBold = 9,
+        CourierOblique = 10,
+        CourierBoldOblique = 11,
+        Symbol = 12,
+        Standard = 13,
     }
 }
