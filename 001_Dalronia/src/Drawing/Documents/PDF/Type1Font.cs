@@ -179,6 +179,14 @@ namespace Dalronia.Drawing.Documents.PDF
 			get { return fontName; }
 		}
 
+		/// <summary>
+		/// The PDF base font name, e.g. Times-Roman.
+		/// </summary>
+		public string BaseName
+		{
+			get { return fontName; }
+		}
+
 		public string PostScriptName
 		{
 			get
