@@ -27,11 +27,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             // With several level streams, each one is wrapped in q and Q (bytes 113 and 81, each
             // followed by a newline) so that graphics state cannot leak from one level into the
             // next.
-            if (Streams.Count > 1)
+            if (levels.Count > 1)
             {
                 resultStream = new MemoryStream();
                 byte[]	buffer = new byte[2048];
-                foreach (PdfContentWriter conts in Streams.Values)
+                foreach (PdfContentWriter conts in levels.Values)
                 {
                     resultStream.WriteByte(113); resultStream.WriteByte(10);
                     Stream	stream = conts.GetContentStream();
@@ -43,10 +43,10 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
                     resultStream.WriteByte(81); resultStream.WriteByte(10);
                 }
             }
-            else if (Streams.Count == 1)
+            else if (levels.Count == 1)
             {
                 // A single stream is used as it is, without any wrapping.
-                resultStream = ((PdfContentWriter)Streams.GetValueList()[0]).GetContentStream();
+                resultStream = ((PdfContentWriter)levels.GetValueList()[0]).GetContentStream();
             }
             else
             {
@@ -58,8 +58,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             PdfDictionary	dict = PdfFactory.CreateDictionary();
             dict["Type"] = (PdfObject)PdfFactory.CreateName("XObject");
             dict["Subtype"] = (PdfObject)PdfFactory.CreateName("Form");
-            dict["BBox"] = (PdfObject)PdfFactory.CreateArray(false, new object[] {pageBounds.Left, pageBounds.Bottom, pageBounds.Right, pageBounds.Top});
-            dict["Resources"] = (PdfObject)pageResources.Dictionary.Reference;
+            dict["BBox"] = (PdfObject)PdfFactory.CreateArray(false, new object[] {bounds.Left, bounds.Bottom, bounds.Right, bounds.Top});
+            dict["Resources"] = (PdfObject)pageResources.Dictionary.HoldingObject;
             return PdfFactory.CreateStream(resultStream, 0, resultStream.Length, dict, true);
         }
 
@@ -75,7 +75,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
             if (sortedResources == null)
             {
                 sortedResources = new SortedList();
-                foreach (PdfContentWriter cnt in Streams.Values)
+                foreach (PdfContentWriter cnt in levels.Values)
                 {
                     sortedResources[cnt.Level] = cnt.ToFormXObject();
                 }
