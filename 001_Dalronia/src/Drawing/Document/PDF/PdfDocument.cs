@@ -15,6 +15,7 @@ using Dalronia.Drawing.Document.Content;
 namespace Dalronia.Drawing.Document.PDF
 {
 using Rectangle2 = Dalronia.Core.Rectangle2;
+using Matrix2 = Dalronia.Drawing.AffineMatrix;
     internal class		PdfDocument	:	IDocumentNode
     {
         private Dalronia.Pdf.Document	pdfDocument				= null;
