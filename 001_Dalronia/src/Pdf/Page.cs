@@ -10,6 +10,14 @@ namespace Dalronia.Pdf
 		public Page(PdfDirectObject dictionary) : base(dictionary) { }
 
 		/// <summary>
+		/// The content streams of the page (its Contents entry).
+		/// </summary>
+		public PageContents Contents
+		{
+			get { return new PageContents(this); }
+		}
+
+		/// <summary>
 		/// The annotations of the page (its Annots array, made when the page has none).
 		/// </summary>
 		public AnnotationList Annotations
