@@ -43,12 +43,12 @@ namespace Dalronia.Drawing.Document.PDF
       // The resource dictionary is attached by reference, so resources registered after this call
       // still reach the page.
       page.Trg    = PageTmpl;
-      page.Dictionary[ "Resources" ] = Resources.Dictionary.Reference;
+      page.Dictionary[ "Resources" ] = Resources.Dictionary.HoldingObject;
       //---
       if ( spec != null && spec.Length > 0 )
         page.Document.Root.FromStream.Add( page.PageRef, Pdf.StreamFlags.None, spec, 0 );
       //---
-      if ( Levels.Count > 1 )
+      if ( levels.Count > 1 )
       {
         // Merging concatenates every level's stream in Levels order into one stream, so the
         // stacking follows that order and no per-stream ZIndex is written.
@@ -60,7 +60,7 @@ namespace Dalronia.Drawing.Document.PDF
           byte[] buf = new byte[ 2048 ];
           int r;
           //---
-          foreach ( PdfContentWriter c in Levels.Values )
+          foreach ( PdfContentWriter c in levels.Values )
           {
             Stream cs = c.GetContentStream();
             while( (r = cs.Read( buf, 0, buf.Length )) != 0 )
@@ -70,11 +70,11 @@ namespace Dalronia.Drawing.Document.PDF
           page.Contents.Add( s );
         }
         else
-          foreach ( PdfContentWriter c in Levels.Values )
+          foreach ( PdfContentWriter c in levels.Values )
             page.Contents.Add( c.GetContentStream() ).Dictionary[ "ZIndex" ] = GetZ( c.Level );
       }
       else
-        foreach ( PdfContentWriter c in Levels.Values )
+        foreach ( PdfContentWriter c in levels.Values )
           page.Contents.Add( c.GetContentStream() ).Dictionary[ "ZIndex" ] = GetZ( c.Level );
     }
     //-------------------------------
