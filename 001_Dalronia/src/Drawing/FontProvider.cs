@@ -144,6 +144,37 @@ namespace Dalronia.Drawing
             return GetFont(query, size, exactMatch, ref substituted);
         }
 
+        // The bidi resolver asks for a font of the query's families that holds the code, in the
+        // style of the glyph's font (its third argument is that style, not a flag).
+        public Dalronia.Drawing.Fonts.IFont FindFont(IFontQuery query, int code, FontStyle style, ref bool substituted)
+        {
+            return GetFont(new StyledFontQuery(query, style), code, false, ref substituted);
+        }
+
+        // A font query that asks for another style and otherwise answers as the query it wraps.
+        private class StyledFontQuery : IFontQuery
+        {
+            private IFontQuery query;
+            private FontStyle style;
+
+            public StyledFontQuery(IFontQuery query, FontStyle style)
+            {
+                this.query = query;
+                this.style = style;
+            }
+
+            public FontFamily[] Families { get { return query.Families; } }
+            public float Size2 { get { return query.Size2; } }
+            public FontStyle Style { get { return style; } }
+            public bool IsEmbeddable { get { return query.IsEmbeddable; } }
+            public ushort UnitsPerEm { get { return query.UnitsPerEm; } }
+            public bool IsSymbolic { get { return query.IsSymbolic; } }
+            public bool HasKerning { get { return query.HasKerning; } }
+            public bool HasOutlines { get { return query.HasOutlines; } }
+            public bool HasBitmaps { get { return query.HasBitmaps; } }
+            public IList Entries { get { return query.Entries; } }
+        }
+
         public Dalronia.Drawing.Fonts.IFont GetFont(IFontQuery query, int size, bool exactMatch, ref bool substituted)
         {
 			if (metrics != null)
