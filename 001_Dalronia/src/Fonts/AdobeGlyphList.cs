@@ -870,18 +870,14 @@ namespace Dalronia.Fonts
 		}
 
 		/// <summary>
-		/// The Unicode value a glyph name stands for, or -1. A suffix after a period (e.g. "a.sc")
-		/// is dropped and a ligature name made of components ("f_i") gives no single value.
+		/// The Unicode value a glyph name stands for, or -1. A variant with a suffix (e.g. "a.sc")
+		/// and a ligature name made of components ("f_i") give no value, so they never take the
+		/// character of the plain glyph.
 		/// </summary>
 		public static int GetUnicode(string glyphName)
 		{
-			if (glyphName == null || glyphName.Length == 0)
+			if (glyphName == null || glyphName.Length == 0 || glyphName.IndexOf('.') >= 0)
 				return -1;
-			int dot = glyphName.IndexOf('.');
-			if (dot == 0)
-				return -1;
-			if (dot > 0)
-				glyphName = glyphName.Substring(0, dot);
 			EnsureLoaded();
 			object value = nameToUnicode[glyphName];
 			if (value != null)

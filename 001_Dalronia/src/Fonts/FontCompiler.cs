@@ -754,7 +754,7 @@ namespace Dalronia.Fonts
 			}
 			if (version == 1.0)
 			{
-				for (int i = 0; i < 258; i++) names.Add(StandardStrings.Names[i]);
+				for (int i = 0; i < 258; i++) names.Add(StandardStrings.MacGlyphNames[i]);
 				nameCount = 258;
 				return;
 			}
@@ -795,7 +795,7 @@ namespace Dalronia.Fonts
 						if (nameIndices[k] < 32768 && nameIndices[k] - 258 < extraNames.Length) names.Add(extraNames[nameIndices[k] - 258]);
 						else names.Add(".notdef");
 					}
-					else names.Add(StandardStrings.Names[nameIndices[k]]);
+					else names.Add(StandardStrings.MacGlyphNames[nameIndices[k]]);
 				}
 				return;
 			}
@@ -809,7 +809,7 @@ namespace Dalronia.Fonts
 					// In format 2.5 each byte is a delta added to the glyph index to give a
 					// standard name index. Example: byte 3 at glyph 10 gives standard name 13.
 					int standardIndex = buffer[i] + i;
-					if (standardIndex < 258) names.Add(StandardStrings.Names[standardIndex]);
+					if (standardIndex < 258) names.Add(StandardStrings.MacGlyphNames[standardIndex]);
 					else names.Add(".notdef");
 				}
 				return;
@@ -964,7 +964,7 @@ namespace Dalronia.Fonts
 				format = 1;
 				for (int i = 0; i < 258; i++)
 				{
-					if ((names[i] as string) != StandardStrings.Names[i])
+					if ((names[i] as string) != StandardStrings.MacGlyphNames[i])
 					{
 						format = 0;
 						break;
@@ -975,7 +975,7 @@ namespace Dalronia.Fonts
 			if (nameCount <= 256 && format == 0)
 			{
 				format = 2.5;
-				for (int i = 0; i < 258; i++) standardNames.Add(StandardStrings.Names[i]);
+				for (int i = 0; i < 258; i++) standardNames.Add(StandardStrings.MacGlyphNames[i]);
 				for (int j = 0; j < nameCount; j++)
 				{
 					// A delta of 255 or less, including -1 for a name not in the standard list,
@@ -998,7 +998,7 @@ namespace Dalronia.Fonts
 			if (format == 3 || format == 1) return;
 			// Format 2 is reached without the 2.5 test having filled the standard list, so it is
 			// filled here.
-			if (standardNames.Count == 0) for (int i = 0; i < 258; i++) standardNames.Add(StandardStrings.Names[i]);
+			if (standardNames.Count == 0) for (int i = 0; i < 258; i++) standardNames.Add(StandardStrings.MacGlyphNames[i]);
 			if (format == 2.5)
 			{
 				StreamWriter.WriteUInt16(stream, (uint)nameCount);
