@@ -1,6 +1,7 @@
 namespace Dalronia
 {
     using System;
+    using System.Text;
     using System.Collections.Generic;
 
     internal static partial class Utils
@@ -139,6 +140,109 @@ namespace Dalronia
                 return ReferenceEquals(second, null);
             }
             return first.Equals(second);
+        }
+
+        /// <summary>
+        /// Writes value with at most `decimals` fractional digits plus one more rounded digit, then
+        /// trims trailing zeros and any bare dot. It never uses exponent notation and does not
+        /// depend on culture.
+        /// </summary>
+        public static void AppendDouble(double value, StringBuilder builder, int decimals)
+        {
+            // The value is rounded to decimals + 1 places, because one digit beyond `decimals` is
+            // emitted below.
+            value = Math.Round(value, decimals + 1);
+            if (value < 0.0)
+            {
+                builder.Append('-');
+                value = -value;
+            }
+            // Integer digits are appended from least to most significant and then reversed in
+            // place in the builder. When the integer part is 0, a single "0" is written.
+            int digitCount = 0;
+            int digit = (int) value;
+            // Adding 1E-06 stops binary values such as 0.29999… from truncating one digit low. It
+            // also keeps the fraction positive for whole numbers, so whole numbers still go
+            // through the trimming step and come out without a dot.
+            value = (value - digit) + 1E-06;
+            while (digit > 0)
+            {
+                builder.Append((char) (0x30 + (digit % 10)));
+                digitCount++;
+                digit /= 10;
+            }
+            if (digitCount > 0)
+            {
+                int left = builder.Length - digitCount;
+                int right = builder.Length - 1;
+                while (left < right)
+                {
+                    char ch = builder[left];
+                    builder[left] = builder[right];
+                    builder[right] = ch;
+                    left++;
+                    right--;
+                }
+            }
+            else
+            {
+                builder.Append('0');
+            }
+            // Worked example: 3.14159 with decimals 2 is first rounded to 3.142. The loop writes 1
+            // and 4, the rounded extra digit is 2, and the result is "3.142". For 2.5 the text
+            // "2.500" is trimmed to "2.5", and 2.0 becomes "2".
+            if ((value > 0.0) && (decimals > 0))
+            {
+                builder.Append('.');
+                for (int i = 0; i < decimals; i++)
+                {
+                    value *= 10.0;
+                    digit = (int) value;
+                    builder.Append((char) (0x30 + (digit % 10)));
+                }
+                value *= 10.0;
+                digit = (int) Math.Round(value);
+                builder.Append((char) (0x30 + (digit % 10)));
+                // The loop walks back over trailing zeros. It stops at the dot, which is removed
+                // together with what follows it, or at the first non-zero digit, which is kept.
+                int position = builder.Length - 1;
+                while (position >= 0)
+                {
+                    switch (builder[position])
+                    {
+                        case '0':
+                            position--;
+                            break;
+
+                        case '.':
+                            builder.Remove(position, builder.Length - position);
+                            position = -1;
+                            break;
+
+                        default:
+                            position++;
+                            builder.Remove(position, builder.Length - position);
+                            position = -1;
+                            break;
+                    }
+                }
+            }
+        }
+
+        public static void AppendDoubleArray(double[] array, StringBuilder builder, string separator, int decimals)
+        {
+            if (array == null)
+            {
+                return;
+            }
+            for (int i = 0; i < array.Length; i++)
+            {
+                AppendDouble(array[i], builder, decimals);
+                if (i != array.Length - 1)
+                {
+                    builder.Append(separator);
+                }
+            }
         }
     }
 }

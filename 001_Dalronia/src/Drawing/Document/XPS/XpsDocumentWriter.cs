@@ -27,6 +27,7 @@ using Dalronia.Drawing.Fonts2;
 namespace Dalronia.Drawing.Document.XPS
 {
 	using Formatting = System.Xml.Formatting;
+	using Encoding = System.Text.Encoding;
 using Rectangle2 = Dalronia.Core.Rectangle2;
 	//#########################################################################
 	class XpsDocumentWriter : DocumentWriterBase
