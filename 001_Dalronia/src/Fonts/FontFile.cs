@@ -12,7 +12,7 @@ namespace Dalronia.Fonts
 	{
 		private string path;
 		private bool _useWin;
-		public CmapSubtable BitmapStrikes;
+		public Dalronia.TrueType.CmapSubtable BitmapStrikes;
 		private string familyName;
 		internal System.IO.FileStream fileStream;
 		public int FsSelection;
@@ -576,7 +576,7 @@ namespace Dalronia.Fonts
 						if (format == 4)
 						{
 							int length = (temp[2] << 8) + (temp[3]);
-							BitmapStrikes = new CmapSubtable(new SubStream(f, offset, length), PlatformId, EncodingId);
+							BitmapStrikes = new Dalronia.TrueType.CmapSubtable(new SubStream(f, offset, length), PlatformId, EncodingId);
 						}
 						else 
 						{
@@ -599,7 +599,7 @@ namespace Dalronia.Fonts
 				if (format == 4)
 				{
 					int length = (temp[2] << 8) + (temp[3]);
-					BitmapStrikes = new CmapSubtable(new SubStream(f, offset, length), PlatformId, EncodingId);
+					BitmapStrikes = new Dalronia.TrueType.CmapSubtable(new SubStream(f, offset, length), PlatformId, EncodingId);
 				}
 				else
 				{
