@@ -12,6 +12,7 @@ using Dalronia.MathML;
 using Dalronia.Fonts;
 
 using XhtmlPlugins;
+using RasterImageFormat = Dalronia.Drawing.Document.Faces.MetafileImageLoader;
 
 /// <summary>
 /// Maps one-letter action names to format registrations. Unknown names do nothing, and every path

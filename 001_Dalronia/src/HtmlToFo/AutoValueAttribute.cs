@@ -2,6 +2,7 @@ using System;
 using Dalronia.Xml;
 
 namespace Dalronia.HtmlToFo {
+	using n28B5Attribute = Dalronia.Xml.LengthAttribute;
 	class AutoValueAttribute : n28B5Attribute {
 		protected bool isAuto;
 		private bool locked;
@@ -92,8 +93,8 @@ namespace Dalronia.HtmlToFo {
 		/// Takes the source's value and always clears auto, even if the source came from "auto".
 		/// </summary>
 		public void CopyFrom( n28B5Attribute val ) {
-			n28C1=val.Value;
-			n28C2=val.n1C47;
+			NumericValue=val.Value;
+			Unit=val.UnitType;
 			isAuto=false;
 		}
 

@@ -126,7 +126,7 @@ namespace Dalronia.HtmlToFo
 					StyleAttribute cssStyle = new StyleAttribute(output, heading);
 				}
 
-				HtmlElementHelpers.ApplyCommonStyles(input, output);
+				HtmlElementHelpers.CopyCssAttributes(input, output);
 
 				// Make bold
 				output.WriteAttributeString("font-weight", "bold");
@@ -208,7 +208,7 @@ namespace Dalronia.HtmlToFo
 					StyleAttribute cssStyle = new StyleAttribute(output, heading);
 				}
 
-				HtmlElementHelpers.ApplyCommonStyles(input, output);
+				HtmlElementHelpers.CopyCssAttributes(input, output);
 
 				// Make bold
 				output.WriteAttributeString("font-weight", "bold");

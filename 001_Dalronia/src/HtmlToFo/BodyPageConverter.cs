@@ -7,6 +7,8 @@ using System.IO;
 using Dalronia.Xml;
 namespace Dalronia.HtmlToFo
 {
+    using StyleMap = System.Collections.Hashtable;
+    using LengthExpressionAttribute = Dalronia.Xml.LengthAttribute;
     /// <summary>
     /// Converts an HTML body element into the XSL-FO layout-master-set and page-sequence. Children
     /// are converted first so that their captions can narrow the page width before the layout is
@@ -391,7 +393,7 @@ namespace Dalronia.HtmlToFo
                 }
                 else
                 {
-                    writer.WriteAttributeString("margin-top", new LengthValue(writer.config.Page.MarginTop, LengthValue.LengthUnit.Point).ToString());
+                    writer.WriteAttributeString("margin-top", new LengthValue(writer.config.Page.CropTop, LengthValue.LengthUnit.Point).ToString());
                 }
 
                 if (styles.Contains("margin-left"))
@@ -400,7 +402,7 @@ namespace Dalronia.HtmlToFo
                 }
                 else
                 {
-                    writer.WriteAttributeString("margin-left", new LengthValue(writer.config.Page.MarginLeft, LengthValue.LengthUnit.Point).ToString());
+                    writer.WriteAttributeString("margin-left", new LengthValue(writer.config.Page.CropLeft, LengthValue.LengthUnit.Point).ToString());
                 }
 
                 if (styles.Contains("margin-right"))
@@ -409,7 +411,7 @@ namespace Dalronia.HtmlToFo
                 }
                 else
                 {
-                    writer.WriteAttributeString("margin-right", new LengthValue(writer.config.Page.MarginRight, LengthValue.LengthUnit.Point).ToString());
+                    writer.WriteAttributeString("margin-right", new LengthValue(writer.config.Page.CropRight, LengthValue.LengthUnit.Point).ToString());
                 }
 
                 if (styles.Contains("margin-bottom"))
@@ -418,7 +420,7 @@ namespace Dalronia.HtmlToFo
                 }
                 else
                 {
-                    writer.WriteAttributeString("margin-bottom", new LengthValue(writer.config.Page.MarginBottom, LengthValue.LengthUnit.Point).ToString());
+                    writer.WriteAttributeString("margin-bottom", new LengthValue(writer.config.Page.CropBottom, LengthValue.LengthUnit.Point).ToString());
                 }
 
                 if (styles.Contains("font"))

@@ -5,6 +5,7 @@ using Dalronia.Xml;
 using Dalronia.Css;
 namespace Dalronia.HtmlToFo
 {
+	using Conditionality = Dalronia.HtmlToFo.ConditionalityAttribute;
 	/// <summary>
 	/// Width of one border edge, plus its conditionality and a record of how the value was obtained
 	/// (one of the Source* constants).
@@ -123,7 +124,7 @@ namespace Dalronia.HtmlToFo
 		public void ApplyAttribute ( LengthAttribute value )
 		{
 			this.Amount = value.Value;
-			this.Unit = value.Unit;
+			this.Unit = value.UnitType;
 			this.IsAuto = this.IsPercent = this.IsDefault = false;
 		}
 

@@ -111,7 +111,7 @@ namespace Dalronia.HtmlToFo
 
         #region ApplyDefault
 
-        protected override void ApplyDefault()
+        protected override void InitDefaults()
         {
             // Clears thin and thick so that only one keyword flag stays set.
             MediumStyle = true; ThinStyle = false; ThickStyle = false;

@@ -44,7 +44,7 @@ namespace Dalronia.HtmlToFo
 				HtmlElementHelpers.CopyCssAttributes(reader, writer);
 				if (floatValue == null)
 				{
-					floatValue = StyleAttribute.GetInheritedAttribute(reader, writer, @"float");
+					floatValue = HtmlElementHelpers.GetAttributeValue(reader, writer, @"float");
 				}
 				currentFloat = floatValue;
 
@@ -80,7 +80,7 @@ namespace Dalronia.HtmlToFo
 					writer.WriteStartElement(@"fo:list-item");
 					writer.WriteStartElement(@"fo:list-item-label");
 					writer.WriteAttributeString(@"end-indent","label-end()");
-					string color = StyleAttribute.GetInheritedAttribute(reader, writer, @"color");
+					string color = HtmlElementHelpers.GetAttributeValue(reader, writer, @"color");
 					writer.WriteStartElement(@"fo:inline");
 					writer.WriteAttributeString(@"margin-left", @"10pt");
 

@@ -595,9 +595,9 @@ namespace Dalronia.HtmlToFo
 			AutoValueAttribute secondValue = new AutoValueAttribute((Dalronia.Xml.XmlLoader)null, second);
 			bool firstUnknown = false;
 			bool secondUnknown = false;
-			if (firstValue.IsAuto || firstValue.IsRelative)
+			if (firstValue.IsAuto || firstValue.HasRelativeUnits)
 				firstUnknown = true;
-			if (secondValue.IsAuto || secondValue.IsRelative)
+			if (secondValue.IsAuto || secondValue.HasRelativeUnits)
 				secondUnknown = true;
 			if (firstUnknown && secondUnknown)
 				return "";
@@ -605,7 +605,7 @@ namespace Dalronia.HtmlToFo
 				return second;
 			if (secondUnknown)
 				return first;
-			if (firstValue.GetAbsoluteValue() > secondValue.GetAbsoluteValue())
+			if (firstValue.ToPoints() > secondValue.ToPoints())
 				return first;
 			return second;
 		}

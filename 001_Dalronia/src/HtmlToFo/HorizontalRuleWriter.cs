@@ -86,7 +86,7 @@ namespace Dalronia.HtmlToFo
 				StyleAttribute propCSS = new StyleAttribute(output, idResult, list);
 			}
 
-			HtmlElementHelpers.ApplyCommonStyles(input, output);
+			HtmlElementHelpers.CopyCssAttributes(input, output);
 
 
 			output.WriteAttributeString("leader-pattern", "rule");

@@ -33,7 +33,7 @@ namespace Dalronia.HtmlToFo {
 				string position = StyleAttribute.GetAttribute(style, "position");
 				if (position == null) {
 					// When the style has no position, the inherited value is used.
-					position = StyleAttribute.GetInheritedValue(xmlReader, xslfoWriter, "position");
+					position = HtmlElementHelpers.GetAttributeValue(xmlReader, xslfoWriter, "position");
 				}
 
 				//start a new block or inline container
@@ -102,12 +102,12 @@ namespace Dalronia.HtmlToFo {
 
 				// Width and height may be written more than once, from attributes, style and
 				// inherited values, in that order.
-				width = StyleAttribute.GetInheritedValue(xmlReader, xslfoWriter, "width");
+				width = HtmlElementHelpers.GetAttributeValue(xmlReader, xslfoWriter, "width");
 				if (width != null) {
 					xslfoWriter.WriteAttributeString("width", width);
 				}
 
-				height = StyleAttribute.GetInheritedValue(xmlReader, xslfoWriter, "height");
+				height = HtmlElementHelpers.GetAttributeValue(xmlReader, xslfoWriter, "height");
 				if (height != null) {
 					xslfoWriter.WriteAttributeString("height", height);
 				}

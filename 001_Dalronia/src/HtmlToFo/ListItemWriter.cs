@@ -5,6 +5,7 @@ using System.Collections;
 
 namespace Dalronia.HtmlToFo
 {
+	using ListNumberFormatter = Dalronia.WordML.NumberFormatter;
 	//===========================================================
 	//  <li.>
 	//===========================================================
@@ -91,7 +92,7 @@ namespace Dalronia.HtmlToFo
 
 				if (color == null)
 				{
-					color = StyleAttribute.GetInheritedAttribute(reader, writer, "color");
+					color = HtmlElementHelpers.GetAttributeValue(reader, writer, "color");
 				}
 
 				writer.WriteStartElement("fo:list-item-label");
@@ -295,8 +296,8 @@ namespace Dalronia.HtmlToFo
 				if (needsContainer)
 				{
 					string containerStyle = reader.GetAttribute("style");
-					StyleAttribute.WriteContainerAttributes(writer, containerStyle);
-					StyleAttribute.CopyContainerAttributes(reader, writer);
+					StyleAttribute.WriteContainerStyle(writer, containerStyle);
+					StyleAttribute.WriteContainerAttributes(reader, writer);
 				}
 
 				if (needsContainer)

@@ -80,7 +80,7 @@ namespace Dalronia.HtmlToFo
 				HtmlElementHelpers.CopyCssAttributes(r , w);
 			
 				if(w.ListStylePosition == null)
-					w.ListStylePosition = StyleAttribute.GetInheritedPropertyValue(r , w , "color");
+					w.ListStylePosition = HtmlElementHelpers.GetAttributeValue(r , w , "color");
 
 				HtmlElementHelpers.WriteSpacing(w , true);
 

@@ -484,7 +484,7 @@ namespace Dalronia.HtmlToFo
 						break;
 					case "body":
 						pg++;
-						BodyConverter.WriteBody(nav, writer);
+						BodyPageConverter.ConvertBody(nav, writer);
 						break;
 				}
 			}

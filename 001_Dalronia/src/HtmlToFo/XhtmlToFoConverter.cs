@@ -4,6 +4,7 @@ namespace Dalronia.HtmlToFo
     using System.IO;
     using System.Net;
     using Dalronia.Filters.n0261.n0757;
+    using GZipDecompressStream = Dalronia.Core.Modes.Zip.GZipDecompressStream;
 
     /// <summary>
     /// XHTML.NET implementation.

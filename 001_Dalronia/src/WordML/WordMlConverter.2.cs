@@ -12,7 +12,7 @@ using Dalronia.BinaryData;
 using Dalronia.Drawing.Document.PDF;
 using Dalronia.Drawing.Document;
 using Dalronia.Xml;
-
+using FoDocumentRenderer = Dalronia.Xml.FO.Core.PageMasters.FoDocumentRenderer;
 
 namespace Dalronia.WordML
 {
