@@ -1,0 +1,43 @@
+using System.IO;
+using System.Text;
+using Dalronia.Core;
+using Dalronia.HtmlToFo;
+using Xunit;
+
+namespace Dalronia.Tests
+{
+    // The XHTML source: XhtmlDocumentHandler turns the page into XSL-FO with XhtmlToFoConverter
+    // before the FO formatter lays it out.
+    public class StartPathTests
+    {
+        private static string ToFo(string body, ProgressTracker tracker)
+        {
+            XhtmlBootstrap.Init();
+            string xhtml = "<html xmlns='http://www.w3.org/1999/xhtml'><body>" + body + "</body></html>";
+            Stream fo = new XhtmlToFoConverter().Convert(new MemoryStream(Encoding.UTF8.GetBytes(xhtml)), null,
+                new XhtmlConfig(new Dalronia.Drawing.Document.PageSetup()), tracker);
+            return new StreamReader(fo).ReadToEnd();
+        }
+
+        [Fact]
+        public void XhtmlBecomesFo()
+        {
+            string fo = ToFo("<p style='color: red; text-align: center'>H<sub>2</sub>O, <cite>Ibid.</cite></p>", new ProgressTracker());
+            Assert.Contains("<fo:flow flow-name=\"xsl-region-body\">", fo);
+            Assert.Contains("<fo:block color=\"red\" text-align=\"center\"", fo);
+            Assert.Contains("H<fo:inline baseline-shift=\"sub\">2</fo:inline>O", fo);
+            Assert.Contains("<fo:inline font-style=\"italic\">Ibid.</fo:inline>", fo);
+        }
+
+        [Fact]
+        public void AStylePropertyFoDoesNotKnowIsLeftOutWithAWarning()
+        {
+            ProgressTracker tracker = new ProgressTracker();
+            string fo = ToFo("<p style='zoom: 2'>x</p>", tracker);
+            Assert.DoesNotContain("zoom", fo);
+            StringWriter warnings = new StringWriter();
+            tracker.Warnings.WriteTo(warnings);
+            Assert.Contains("unsupported attribute is used in style", warnings.ToString());
+        }
+    }
+}
