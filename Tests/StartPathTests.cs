@@ -22,11 +22,13 @@ namespace Dalronia.Tests
         [Fact]
         public void XhtmlBecomesFo()
         {
-            string fo = ToFo("<p style='color: red; text-align: center'>H<sub>2</sub>O, <cite>Ibid.</cite></p>", new ProgressTracker());
+            string fo = ToFo("<p style='color: red; text-align: center'>H<sub>2</sub>O, <cite>Ibid.</cite></p>"
+                + "<ol style='list-style-type: lower-roman'><li>a</li><li>b</li></ol>", new ProgressTracker());
             Assert.Contains("<fo:flow flow-name=\"xsl-region-body\">", fo);
             Assert.Contains("<fo:block color=\"red\" text-align=\"center\"", fo);
             Assert.Contains("H<fo:inline baseline-shift=\"sub\">2</fo:inline>O", fo);
             Assert.Contains("<fo:inline font-style=\"italic\">Ibid.</fo:inline>", fo);
+            Assert.Contains("<fo:block margin-left=\"10pt\">ii.</fo:block></fo:list-item-label><fo:list-item-body start-indent=\"body-start()\"><fo:block>b</fo:block>", fo);
         }
 
         [Fact]

@@ -365,6 +365,10 @@ namespace Dalronia.HtmlToFo
 						}
 					}
 
+					// Reading the text can leave the reader on the closing li tag.
+					if (reader.NodeType == XmlNodeType.EndElement && reader.LocalName.ToLower().Equals("li"))
+						break;
+
 					switch (reader.LocalName.ToLower())
 					{
 						case "abbr":

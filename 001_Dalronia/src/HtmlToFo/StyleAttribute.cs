@@ -14,9 +14,10 @@ namespace Dalronia.HtmlToFo
 	{
 		/// <summary>
 		/// The properties that go on the fo:block-container or fo:inline-container which
-		/// NeedsBlockContainer and HasOverflow ask for, and not on the content inside it.
+		/// NeedsBlockContainer and HasOverflow ask for: those ListItemWriter keeps off the list item
+		/// when it wraps the item's body in a container.
 		/// </summary>
-		private static readonly string[] ContainerProperties = new string[] { "position", "top", "bottom", "left", "right", "overflow" };
+		private static readonly string[] ContainerProperties = new string[] { "position", "top", "bottom", "left", "right", "width", "height" };
 
 		public StyleAttribute(FoXmlWriter writer, string style)
 		{

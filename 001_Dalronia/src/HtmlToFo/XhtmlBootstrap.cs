@@ -24,8 +24,8 @@ namespace Dalronia.HtmlToFo
 
 		/// <summary>
 		/// The CSS properties written through to FO as attributes: those the FO formatter knows
-		/// the property names Xml/FO/Formatting/XslFoSchema.cs registers. Any other property of a
-		/// style gives an "unsupported attribute is used in css" warning.
+		/// the property names Xml/FO/Formatting/XslFoSchema.cs registers, and those FoXmlWriter takes
+		/// by name. Any other property of a style gives an "unsupported attribute is used in css" warning.
 		/// </summary>
 		public static ArrayList n2930 = new ArrayList();
 
@@ -94,7 +94,10 @@ namespace Dalronia.HtmlToFo
 				"text-transform", "top", "treat-as-word-space", "unicode-bidi", "value", "var",
 				"vertical-align", "visibility", "voice-family", "volume", "white-space", "white-space-collapse",
 				"white-space-treatment", "widows", "width", "word-spacing", "wrap-option", "writing-mode",
-				"z-index", "z-index-level"
+				"z-index", "z-index-level",
+				// FoXmlWriter.WriteAttributeString takes these by name: the list style it keeps for the list
+				// items, and display, which it drops.
+				"list-style", "list-style-image", "list-style-position", "list-style-type", "display"
 			});
 		}
 	}
