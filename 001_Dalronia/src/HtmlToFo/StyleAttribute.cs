@@ -21,38 +21,17 @@ namespace Dalronia.HtmlToFo
 
 		public StyleAttribute(FoXmlWriter writer, string style)
 		{
-			CssStyle declarations = Parse(style);
-			foreach (string property in declarations.Keys)
-			{
-				if (XhtmlBootstrap.n2930.Contains(property)) writer.WriteAttributeString(property, declarations[property]);
-				else Warn(writer, property);
-			}
+			Write(writer, style, null, null, false);
 		}
 
 		public StyleAttribute(FoXmlWriter writer, string style, ArrayList excludedProperties)
 		{
-			CssStyle declarations = Parse(style);
-			foreach (string property in declarations.Keys)
-			{
-				if (XhtmlBootstrap.n2930.Contains(property))
-				{
-					if (!excludedProperties.Contains(property)) writer.WriteAttributeString(property, declarations[property]);
-				}
-				else Warn(writer, property);
-			}
+			Write(writer, style, excludedProperties, null, false);
 		}
 
 		public StyleAttribute(FoXmlWriter writer, string style, ArrayList excludedProperties, bool important)
 		{
-			CssStyle declarations = Parse(style);
-			foreach (string property in declarations.Keys)
-			{
-				if (XhtmlBootstrap.n2930.Contains(property))
-				{
-					if (!excludedProperties.Contains(property)) writer.WriteAttributeString(property, declarations[property], true);
-				}
-				else Warn(writer, property);
-			}
+			Write(writer, style, excludedProperties, null, important);
 		}
 
 		/// <summary>
@@ -61,15 +40,7 @@ namespace Dalronia.HtmlToFo
 		/// </summary>
 		public StyleAttribute(FoXmlWriter writer, string style, Hashtable deferredProperties)
 		{
-			CssStyle declarations = Parse(style);
-			foreach (string property in declarations.Keys)
-			{
-				if (XhtmlBootstrap.n2930.Contains(property))
-				{
-					if (!deferredProperties.Contains(property)) deferredProperties.Add(property, declarations[property]);
-				}
-				else Warn(writer, property);
-			}
+			Write(writer, style, null, deferredProperties, false);
 		}
 
 		/// <summary>
@@ -132,14 +103,33 @@ namespace Dalronia.HtmlToFo
 			}
 		}
 
+		/// <summary>
+		/// A supported property is kept in deferredProperties when one is given, else written unless
+		/// excludedProperties names it (through the writer's width/height handling when important);
+		/// any other property gives a warning.
+		/// </summary>
+		private static void Write(FoXmlWriter writer, string style, ArrayList excludedProperties, Hashtable deferredProperties, bool important)
+		{
+			CssStyle declarations = Parse(style);
+			foreach (string property in declarations.Keys)
+			{
+				if (!XhtmlBootstrap.n2930.Contains(property))
+					writer.ConversionContext.Warnings.Add(new Dalronia.Core.Warning(WarningMessages.UnsupportedStyleAttribute, WarningMessages.Source, WarningLocation.Create(writer, property)));
+				else if (deferredProperties != null)
+				{
+					if (!deferredProperties.Contains(property)) deferredProperties.Add(property, declarations[property]);
+				}
+				else if (excludedProperties == null || !excludedProperties.Contains(property))
+				{
+					if (important) writer.WriteAttributeString(property, declarations[property], true);
+					else writer.WriteAttributeString(property, declarations[property]);
+				}
+			}
+		}
+
 		private static CssStyle Parse(string style)
 		{
 			return new CssStyle(style);
-		}
-
-		private static void Warn(FoXmlWriter writer, string property)
-		{
-			writer.ConversionContext.Warnings.Add(new Dalronia.Core.Warning(WarningMessages.UnsupportedStyleAttribute, WarningMessages.Source, WarningLocation.Create(writer, property)));
 		}
 	}
 }
