@@ -9,6 +9,7 @@ namespace Dalronia.WordML
     using Dalronia.Xml.FO.Layout.Columns;
     using System;
     using System.Collections;
+    using FixedArea = Dalronia.Xml.FO.IndexRanges.ContentArea.LeaderArea;
 
     /// <summary>
     /// Measures every named region of each page and records its total height in points, keyed by
@@ -47,21 +48,21 @@ namespace Dalronia.WordML
                         // axis as the region, fixed blocks can reach past the content extent, so
                         // their span is measured; otherwise only the region's own extent and
                         // spacing count.
-                        if (Orientation.Rotate(layout.Orientation, -layout.Depth).IsHorizontal == area.Orientation.IsHorizontal)
+                        if (Orientation.Rotate(layout.BlockProgression, -layout.ChildCount).IsHorizontal == area.BlockProgression.IsHorizontal)
                         {
                             if ((area != null) && (area.Children != null))
                             {
                                 foreach (AlignmentContext child in layout.Children)
                                 {
-                                    if (child.Placement.IsFixed)
+                                    if (child is FixedArea)
                                     {
                                         AreaBase block = child as AreaBase;
                                         // A block's top is its offset less its before-extent and
                                         // minimum before-spacing; the bottom mirrors this with the
                                         // after values. Example: offset 100, extents 10 and 20,
                                         // spacings 2 and 3 give the span 88 to 123.
-                                        minimum = Math.Min(minimum, ((block.Offset - block.Extent.Before) - block.Spacing.Before.Width.Minimum));
-                                        maximum = Math.Max(maximum, ((block.Offset + block.Extent.After) + block.Spacing.After.Width.Minimum));
+                                        minimum = Math.Min(minimum, ((block.Offset - block.ContentArea.CrossStart) - block.Edges.BeforeEdge.Space.Minimum));
+                                        maximum = Math.Max(maximum, ((block.Offset + block.ContentArea.CrossEnd) + block.Edges.AfterEdge.Space.Minimum));
                                     }
                                 }
                             }
@@ -77,11 +78,11 @@ namespace Dalronia.WordML
                             // region's non-content extent and its minimum spacings. Example: span
                             // 35, content 30, area extent 40, spacings 2 and 3 give 35 + 10 + 5 =
                             // 50.
-                            height = Math.Max(maximum - minimum, layout.ContentExtent.Total) + (((area.Extent.Total - layout.ContentExtent.Total) + area.Spacing.Before.Width.Minimum) + area.Spacing.After.Width.Minimum);
+                            height = Math.Max(maximum - minimum, layout.ContentArea.CrossExtent) + (((area.FlowRange.CrossExtent - layout.ContentArea.CrossExtent) + area.Edges.BeforeEdge.Space.Minimum) + area.Edges.AfterEdge.Space.Minimum);
                         }
                         else
                         {
-                            height = ((area.Extent.Total + area.Spacing.Before.Width.Minimum) + area.Spacing.After.Width.Minimum);
+                            height = ((area.FlowRange.CrossExtent + area.Edges.BeforeEdge.Space.Minimum) + area.Edges.AfterEdge.Space.Minimum);
                         }
                         // Entries are overwritten, so a region name seen on a later page replaces
                         // the earlier height.

@@ -63,12 +63,12 @@ namespace XhtmlPlugins
                             if (mimeType.StartsWith(listedType)) return true;
 					}
 
-                    // File extensions are checked only when the source has no primary system id
-                    // source; the comparison ignores case.
-                    if (s.PrimarySystemIdSource == null)
+                    // File extensions are checked only when the source has a URI of its own; the
+                    // comparison ignores case.
+                    if (s.Uri != null)
                     {
                         foreach (String extension in this.extensions)
-                        if (s.SystemId.ToLower().EndsWith(extension.ToLower())) return true;
+                        if (s.Uri.AbsolutePath.ToLower().EndsWith(extension.ToLower())) return true;
                     }
                     
 					break;
