@@ -299,6 +299,16 @@ using Dalronia.Xml.FO.Core.Formatting.Backgrounds;
         Completed = 1,
         Continued = 2,
         Fixed = 4,
+        // The break chain asked the layout to stop (state.Floats.Stop, or the block iterator's
+        // Stop): the caller applies the split it finds. BreakMask holds these, BreakFlag.IsClearing
+        // tests it.
+        Interrupted = 8,
+        Overflow = 16,
+        Stopped = 32,
+        Deferred = 64,
+        BreakMask = Interrupted | Overflow | Stopped | Deferred,
+        // The column set's content ended without a forced break: the flow is complete.
+        Last = Completed,
     }
 
     internal interface FormattingObject : AreaBase, AlignmentContext

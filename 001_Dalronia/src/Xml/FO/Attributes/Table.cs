@@ -420,13 +420,13 @@ namespace Dalronia.Xml.FO.Attributes
 					branch.WhiteSpaceCollapseValue = new XmlEnum( FalseValue );
 					branch.WrapOptionValue = new XmlEnum( NoWrapValue );
 
-					// Pre also gives conditionality 2 to the n01AB property, but only when it has
+					// Pre also gives conditionality 2 (retain) to word-spacing, but only when it has
 					// no conditionality yet.
-					LengthRangeAttribute2 np = table[ PropertyIds.n01AB ] as LengthRangeAttribute2;
+					LengthRangeAttribute2 np = table[ PropertyIds.WordSpacingAttribute ] as LengthRangeAttribute2;
 					if ( np == null)
 					{
 						np = new LengthRangeAttribute2();
-						table[ PropertyIds.n01AB ] = np;	
+						table[ PropertyIds.WordSpacingAttribute ] = np;	
 					}
 
 					if ( np.Conditionality == null) 

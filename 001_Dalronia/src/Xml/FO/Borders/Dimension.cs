@@ -375,10 +375,10 @@ namespace Dalronia.Xml.FO.Borders {
 			public override bool ReferencesLabelEnd() {
 				// Tells whether the indent expression calls label-end, letting callers resolve it
 				// after list label and body positions are known.
-				return attribute!=null&&attribute.References(labelEndCall);
+				return attribute!=null&&References(attribute, labelEndCall);
 			}
 			public override bool ReferencesBodyStart() {
-				return attribute!=null&&attribute.References(bodyStartCall);
+				return attribute!=null&&References(attribute, bodyStartCall);
 			}
 			/// <summary>
 			/// Built once and shared by all indents, and used only as reference patterns for
@@ -386,6 +386,23 @@ namespace Dalronia.Xml.FO.Borders {
 			/// </summary>
 			private static FunctionCall labelEndCall=new FunctionCall(BuiltinFunctions.FunctionNames.NameTable["label-end"], null);
 			private static FunctionCall bodyStartCall=new FunctionCall(BuiltinFunctions.FunctionNames.NameTable["body-start"], null);
+			/// <summary>
+			/// Whether the expression calls the pattern's function anywhere: in a call's arguments, or
+			/// either operand of an operation, or an item of a composite value.
+			/// </summary>
+			private static bool References(ValueAttribute value, FunctionCall pattern) {
+				FunctionCall call=value as FunctionCall;
+				if(call!=null) {
+					if(Equals(call.Name, pattern.Name)) return true;
+					if(call.Arguments!=null) foreach(ValueAttribute argument in call.Arguments) if(argument!=null&&References(argument, pattern)) return true;
+					return false;
+				}
+				BinaryExpression operation=value as BinaryExpression;
+				if(operation!=null) return (operation.Left!=null&&References(operation.Left, pattern))||(operation.Right!=null&&References(operation.Right, pattern));
+				CompositeExpression composite=value as CompositeExpression;
+				if(composite!=null&&composite.Items!=null) foreach(ValueAttribute item in composite.Items) if(item!=null&&References(item, pattern)) return true;
+				return false;
+			}
 		}
 	}
 }

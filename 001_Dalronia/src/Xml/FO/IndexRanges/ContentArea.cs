@@ -331,7 +331,7 @@ namespace Dalronia.Xml.FO.IndexRanges
                 base.FillLevels(table);
                 return ;
             }
-            table[0] = table[0] + new LengthSpec(this.offsets.Bounds.CrossExtent);
+            table[0] = table[0] + new LengthSpec(this.offsets.FinalArea.CrossExtent);
         }
         /// <summary>
         /// Absolutely positioned container. Offsets resolve against an anchor box, which is the

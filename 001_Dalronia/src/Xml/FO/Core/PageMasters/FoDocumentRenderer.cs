@@ -204,7 +204,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
           Progress.Advance(incStep);
         }
   
-        Document.ResolvePages(doLater); 
+        Document.AddDeferred(doLater); 
   
         BuildOutline();
   
@@ -650,6 +650,7 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
           // The cursor is saved before MoveNext so a later RestoreMasterCursor can step back one
           // position.
           previousMasterCursor = masterCursor;
+          isLastPage = eos;
           if (!masterCursor.MoveNext(forced, IsFirstPage, IsOddPage, eos))
           {
             defaultMasterUsed = true;
@@ -1067,6 +1068,17 @@ using Area = Dalronia.Xml.FO.Flow.Iterators.AlignmentContext;
         get
         {
           return pagesInSequence == 1;
+        }
+      }
+
+      // Whether the page being built ends its sequence (NewPage's eos, the last-page test of
+      // the page masters' MoveNext).
+      private bool isLastPage;
+      public bool IsLastPage
+      {
+        get
+        {
+          return isLastPage;
         }
       }
 

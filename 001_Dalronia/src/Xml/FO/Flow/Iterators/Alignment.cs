@@ -150,7 +150,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
         public static Alignment ResolveAlignment(AlignmentContext area, double relativeSize, Alignment parent, BaselineMode script)
         {
             Alignment result = new Alignment();
-            result.fontSize = area.Properties.ResolveFontSize(relativeSize, area.FontSize);
+            result.fontSize = area.Properties.GetBaselineShift(relativeSize, area.FontSize);
             FoAttribute dominantAttribute = area.Element[XslFoSchema.DominantBaselineAttribute];
             MetricKey dominant = parent.baseline.Direction;
             bool byKey = false;
@@ -204,7 +204,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     break;
                 case 18:
                     result.baseline = parent.baseline;
-                    result.fontSize = area.Properties.ResolveFontSize(relativeSize, parent.baseline.Factor);
+                    result.fontSize = area.Properties.GetBaselineShift(relativeSize, parent.baseline.Factor);
                     break;
                 case 19:
                     if (area.FontSize != parent.baseline.Factor)
@@ -326,7 +326,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     result.shift = parent.baseline[MetricKey.LineGap];
                     break;
                 case 13:
-                    SideKind side = area.BlockProgression.Side;
+                    SideKind side = area.BlockProgression.VerticalEdge;
                     switch (side)
                     {
                         case SideKind.Backward:
@@ -341,7 +341,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 case 14:
-                    SideKind reverseSide = area.BlockProgression.Side;
+                    SideKind reverseSide = area.BlockProgression.VerticalEdge;
                     switch (reverseSide)
                     {
                         case SideKind.Backward:
@@ -356,7 +356,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 case 15:
-                    SideKind centerSide = area.BlockProgression.Side;
+                    SideKind centerSide = area.BlockProgression.VerticalEdge;
                     switch (centerSide)
                     {
                         case SideKind.Backward:
@@ -373,7 +373,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 case 16:
-                    switch (area.BlockProgression.Side)
+                    switch (area.BlockProgression.VerticalEdge)
                     {
                         case SideKind.Backward:
                             result.dominantBaseline = MetricKey.StemH;
@@ -470,7 +470,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     alignment.shift -= alignment.baseline[MetricKey.LineGap];
                     break;
                 case 13:
-                    SideKind side = area.BlockProgression.Side;
+                    SideKind side = area.BlockProgression.VerticalEdge;
                     switch (side)
                     {
                         case SideKind.Backward:
@@ -484,7 +484,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 case 14:
-                    SideKind reverseSide = area.BlockProgression.Side;
+                    SideKind reverseSide = area.BlockProgression.VerticalEdge;
                     switch (reverseSide)
                     {
                         case SideKind.Backward:
@@ -498,7 +498,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 case 15:
-                    SideKind centerSide = area.BlockProgression.Side;
+                    SideKind centerSide = area.BlockProgression.VerticalEdge;
                     switch (centerSide)
                     {
                         case SideKind.Backward:
@@ -512,7 +512,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
                     }
                     break;
                 case 16:
-                    switch (area.BlockProgression.Side)
+                    switch (area.BlockProgression.VerticalEdge)
                     {
                         case SideKind.Backward:
                             alignment.shift -= alignment.baseline[MetricKey.StemH];

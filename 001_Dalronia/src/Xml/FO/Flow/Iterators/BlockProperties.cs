@@ -203,13 +203,13 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						case "start-indent":
 						{
 							IArea table = FindReferenceArea();
-							// The indent is measured from the nearest area with n1BE3 set, and is
-							// 0 when there is none. Note that CurrentNode.Parent.n1BE6 is
+							// The indent is measured from the nearest area with IsFloating set, and is
+							// 0 when there is none. Note that CurrentNode.Parent.Placement is
 							// dereferenced without a null check.
 							double indent =
-								(table != null && table.n1BE6 != null)
-									? (table.n1BE6.n1BBD.Start -
-										CurrentNode.Parent.n1BE6.n1BB4.Start)
+								(table != null && table.Placement != null)
+									? (table.Placement.OuterArea.Start -
+										CurrentNode.Parent.Placement.FinalArea.Start)
 									: 0;
 							return new LengthValue(
 								indent,
@@ -219,9 +219,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						{
 							IArea table = FindReferenceArea();
 							double indent =
-								(table != null && table.n1BE6 != null)
-									? (table.n1BE6.n1BBD.End -
-										CurrentNode.Parent.n1BE6.n1BB4.End)
+								(table != null && table.Placement != null)
+									? (table.Placement.OuterArea.End -
+										CurrentNode.Parent.Placement.FinalArea.End)
 									: 0;
 							return new LengthValue(
 								indent,
@@ -231,13 +231,13 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						{
 							IArea table = CurrentNode.Parent;
 							IArea grandParent = table != null ? table.Parent : null;
-							// The margin is the difference between the grandparent's n1BBD and the
-							// parent's n1B99 on the same side. It is 0 when there is no
+							// The margin is the difference between the grandparent's FlowRange and the
+							// parent's ContentArea on the same side. It is 0 when there is no
 							// grandparent.
 							double margin =
 								((grandParent != null)
-									? (grandParent.n1BBD.Bottom -
-										table.n1B99.Bottom)
+									? (grandParent.FlowRange.Bottom -
+										table.ContentArea.Bottom)
 									: 0);
 							return new LengthValue(
 								margin,
@@ -249,8 +249,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							IArea grandParent = table != null ? table.Parent : null;
 							double margin =
 								((grandParent != null)
-									? (grandParent.n1BBD.Top -
-										table.n1B99.Top)
+									? (grandParent.FlowRange.Top -
+										table.ContentArea.Top)
 									: 0);
 							return new LengthValue(
 								margin,
@@ -262,8 +262,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							IArea grandParent = table != null ? table.Parent : null;
 							double margin =
 								((grandParent != null)
-									? (grandParent.n1BBD.Left -
-										table.n1B99.Left)
+									? (grandParent.FlowRange.Left -
+										table.ContentArea.Left)
 									: 0);
 							return new LengthValue(
 								margin,
@@ -275,8 +275,8 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							IArea grandParent = table != null ? table.Parent : null;
 							double margin =
 								((grandParent != null)
-									? (grandParent.n1BBD.Right -
-										table.n1B99.Right)
+									? (grandParent.FlowRange.Right -
+										table.ContentArea.Right)
 									: 0);
 							return new LengthValue(
 								margin,
@@ -287,7 +287,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							IArea table = CurrentNode.Parent;
 							// A percent second argument is used as a count of levels to climb, not
 							// as a percentage. For example, 2% climbs two ancestors above the
-							// parent before reading n1BBD.n1C35.
+							// parent before reading FlowRange.MainExtent.
 							if(args.Length > 1 && args[1] is LengthValue)
 							{
 								LengthValue levels =
@@ -302,7 +302,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 							// Running past the root while climbing gives NaN.
 							return new LengthValue(
 								(table != null)
-									? (table.n1BBD.n1C35)
+									? (table.FlowRange.MainExtent)
 									: Double.NaN,
 								LengthValue.LengthUnit.Point);
 						}
@@ -314,14 +314,14 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				LengthValue.LengthUnit.None);
 		}
 		/// <summary>
-		/// Returns the nearest ancestor, not counting CurrentNode, whose n1BE3 is set, or null if
+		/// Returns the nearest ancestor, not counting CurrentNode, whose IsFloating is set, or null if
 		/// there is none.
 		/// </summary>
 		private IArea FindReferenceArea()
 		{
 			IArea current = CurrentNode.Parent;
 			while(current != null &&
-				(!current.n1BE3))
+				(!current.IsFloating))
 				current = current.Parent;
 
 			return current;
@@ -445,7 +445,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				if(fret != null)
 					addScale +=
 						fret.Metrics.GetDistance(style,
-							global::Dalronia.Core.BaselineMode.n0AAF,
+							global::Dalronia.Core.BaselineMode.Latin,
 							this.CurrentNode.BlockProgression.IsVertical);
 			}
 			switch(orientation.Type)
@@ -461,7 +461,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 					{
 						for(int i = element.StartIndex; i <= element.EndIndex; i++)
 						{
-							global::Dalronia.Unicode.TextShaper.Glyph uniData = current.n1C26[i];
+							global::Dalronia.Unicode.TextShaper.Glyph uniData = current.Shaper[i];
 							if(uniData.HasGlyph())
 							{
 								direction = new global::Dalronia.Xml.FO.Borders.TextDirection(
@@ -1563,9 +1563,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 						"Invalid keep-together.within-page value."));
 				}
 
-				// n0A0D is only touched on areas where n1BC9 is false. It is set exactly when the
+				// n0A0D is only touched on areas where IsFloating is false. It is set exactly when the
 				// attribute's type is 11, and is otherwise cleared, not left as it was.
-				if(!CurrentNode.n1BC9)
+				if(!CurrentNode.IsFloating)
 				{
 					n1B74Attribute breakPage = element[XslFoSchema.WrapOptionAttribute];
 
@@ -2127,9 +2127,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			return Double.NaN;
 		}
 		/// <summary>
-		/// Walks up to the first area with n1BC9 set, summing the n1BB9 rotations of the areas it
+		/// Walks up to the first area with IsFloating set, summing the ChildCount rotations of the areas it
 		/// passes. A total that is a multiple of 180 keeps the width; otherwise the axes swap, e.g.
-		/// 90 returns that area's n1BBD.Height.
+		/// 90 returns that area's FlowRange.Height.
 		/// </summary>
 		private static double GetParentBlockWidth(
 			IArea current,
@@ -2139,18 +2139,18 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				int value = 0;
 				current = current.Parent;
-				while(current != null && (!current.n1BC9))
+				while(current != null && (!current.IsFloating))
 				{
 					value += current.ChildCount;
 					current = current.Parent;
 				}
 
-				if(current != null && current.n1BBD != null)
+				if(current != null && current.FlowRange != null)
 				{
 					if(value % 180 == 0)
-						return current.n1BBD.Width;
+						return current.FlowRange.Width;
 					else
-						return current.n1BBD.Height;
+						return current.FlowRange.Height;
 				}
 			}
 			return Double.NaN;
@@ -2164,19 +2164,19 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				int value = 0;
 				current = current.Parent;
-				while(current != null && (!current.n1BC9))
+				while(current != null && (!current.IsFloating))
 				{
 					value += current.ChildCount;
 					current = current.Parent;
 				}
 
-				// This checks n1BE7 for null but then reads n1BBD.
-				if(current != null && current.n1BE7 != null)
+				// This checks ClipRange for null but then reads FlowRange.
+				if(current != null && current.ClipRange != null)
 				{
 					if(value % 180 == 0)
-						return current.n1BBD.Height;
+						return current.FlowRange.Height;
 					else
-						return current.n1BBD.Width;
+						return current.FlowRange.Width;
 				}
 			}
 			return Double.NaN;
@@ -2191,25 +2191,25 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				global::Dalronia.Core.Orientation printDocument = current.BlockProgression;
 				int value = 0;
 				current = current.Parent;
-				// Line areas are skipped even when n1BC9 is set, so the reference is never a
+				// Line areas are skipped even when IsFloating is set, so the reference is never a
 				// LineArea.
-				while(current != null && ((!current.n1BC9) ||
+				while(current != null && ((!current.IsFloating) ||
 					(current is global::Dalronia.Xml.FO.IndexRanges.LineArea)))
 				{
 					value += current.ChildCount;
 					current = current.Parent;
 				}
 
-				if(current != null && (!(current is global::Dalronia.Xml.FO.IndexRanges.LineArea)) && current.n1BE7 != null)
+				if(current != null && (!(current is global::Dalronia.Xml.FO.IndexRanges.LineArea)) && current.ClipRange != null)
 				{
 					// The axis is swapped once for a quarter-turn rotation and once more when this
 					// area's vertical flag differs from the target's. Two swaps cancel out.
 					if((value % 180 == 0) ^
 						(printDocument.IsVertical ^
 						current.BlockProgression.IsVertical))
-						return current.n1BE7.n1C35;
+						return current.ClipRange.MainExtent;
 					else
-						return current.n1BE7.n1C2B;
+						return current.ClipRange.CrossExtent;
 				}
 			}
 			return Double.NaN;
@@ -2224,24 +2224,24 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				global::Dalronia.Core.Orientation printDocument = current.BlockProgression;
 				int value = 0;
 				current = current.Parent;
-				// Climbs until it finds an area whose n1BE7.n1C35 is known, so areas that are
+				// Climbs until it finds an area whose ClipRange.MainExtent is known, so areas that are
 				// still unsized are skipped.
-				while(current != null && ((current.n1BE7 == null) ||
-					Double.IsNaN(current.n1BE7.n1C35)))
+				while(current != null && ((current.ClipRange == null) ||
+					Double.IsNaN(current.ClipRange.MainExtent)))
 				{
 					value += current.ChildCount;
 					current = current.Parent;
 				}
 
-				if(current != null && current.n1BE7 != null &&
-					!Double.IsNaN(current.n1BE7.n1C35))
+				if(current != null && current.ClipRange != null &&
+					!Double.IsNaN(current.ClipRange.MainExtent))
 				{
 					if((value % 180 == 0) ^
 						(printDocument.IsVertical ^
 						current.BlockProgression.IsVertical))
-						return current.n1BE7.n1C35;
+						return current.ClipRange.MainExtent;
 					else
-						return current.n1BE7.n1C2B;
+						return current.ClipRange.CrossExtent;
 				}
 			}
 			return Double.NaN;
@@ -2256,21 +2256,21 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				global::Dalronia.Core.Orientation printDocument = current.BlockProgression;
 				int value = 0;
 				current = current.Parent;
-				// The stop condition is n1BE3, the same test used by FindReferenceArea.
-				while(current != null && (!current.n1BE3))
+				// The stop condition is IsFloating, the same test used by FindReferenceArea.
+				while(current != null && (!current.IsFloating))
 				{
 					value += current.ChildCount;
 					current = current.Parent;
 				}
 
-				if(current != null && current.n1BE7 != null)
+				if(current != null && current.ClipRange != null)
 				{
 					if((value % 180 == 0) ^
 						(printDocument.IsVertical ^
 						current.BlockProgression.IsVertical))
-						return current.n1BE7.n1C35;
+						return current.ClipRange.MainExtent;
 					else
-						return current.n1BE7.n1C2B;
+						return current.ClipRange.CrossExtent;
 				}
 			}
 			return Double.NaN;
@@ -2285,22 +2285,22 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 				global::Dalronia.Core.Orientation printDocument = current.BlockProgression;
 				int value = 0;
 				current = current.Parent;
-				while(current != null && (!current.n1BC9))
+				while(current != null && (!current.IsFloating))
 				{
 					value += current.ChildCount;
 					current = current.Parent;
 				}
 
-				if(current != null && current.n1BE7 != null)
+				if(current != null && current.ClipRange != null)
 				{
 					// This picks the opposite members from GetReferenceDimension, giving the cross
 					// (block-progression) dimension.
 					if((value % 180 == 0) ^
 						(printDocument.IsVertical ^
 						current.BlockProgression.IsVertical))
-						return current.n1BE7.n1C2B;
+						return current.ClipRange.CrossExtent;
 					else
-						return current.n1BE7.n1C35;
+						return current.ClipRange.MainExtent;
 				}
 			}
 			return Double.NaN;

@@ -31,11 +31,11 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				FlowBox shifts;
 
-				LengthValue left = element[XslFoSchema.Left].Resolve(area.Properties, area.Placement.Size.Width);
+				LengthValue left = element[XslFoSchema.Left].Resolve(area.Properties, area.Placement.OuterArea.Width);
 				shifts = FlowBox.Create(left.GetPoints(),
-					element[XslFoSchema.Right].Resolve(area.Properties, area.Placement.Size.Width).GetPoints(),
-					element[XslFoSchema.Bottom].Resolve(area.Properties, area.Placement.Size.Height).GetPoints(),
-					element[XslFoSchema.Top].Resolve(area.Properties, area.Placement.Size.Height).GetPoints(),
+					element[XslFoSchema.Right].Resolve(area.Properties, area.Placement.OuterArea.Width).GetPoints(),
+					element[XslFoSchema.Bottom].Resolve(area.Properties, area.Placement.OuterArea.Height).GetPoints(),
+					element[XslFoSchema.Top].Resolve(area.Properties, area.Placement.OuterArea.Height).GetPoints(),
 					area.Parent.BlockProgression);
 
 				// Start offsets take priority over end offsets on each axis. An end offset moves
@@ -492,9 +492,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			if (blocked == null || !(Boolean)blocked)
 			{
 				LevelTable table = new LevelTable();
-				// Level 0 starts with the content extent minus the margin extent. It then gathers
+				// Level 0 starts with the border and padding extent (final box minus outer box). It then gathers
 				// collapsed spaces between unresolved block children.
-				table[0] += new LengthSpec(area.Placement.FinalArea.CrossExtent - area.Placement.Margin.CrossExtent);
+				table[0] += new LengthSpec(area.Placement.FinalArea.CrossExtent - area.Placement.OuterArea.CrossExtent);
 
 				FuzzyNumber trailing = FuzzyNumber.None;
 				foreach (AlignmentContext child in area.Children)

@@ -391,7 +391,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			/// number-in-document value is given this id.
 			/// </summary>
 			public Index(LayoutState state, FoElement element) {
-				Level = state.State.MappedOffset;
+				Level = state.State.AbsolutePageNumber;
 				Element = ((AlignmentContext)state.State.CurrentPage).Element;
 				Id = state.State.PageInfo.NextId();
 				if (element != null) {

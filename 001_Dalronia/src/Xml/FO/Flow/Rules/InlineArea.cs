@@ -464,9 +464,9 @@ if (variable != null)
 KeywordAttribute name = variable[XslFoSchema.VarAttribute] as KeywordAttribute;
 if (name != null)
 {
-Dalronia.Drawing.Document.Faces.Face face = state.State.Document.Faces[name.Value];
+Dalronia.Drawing.Document.Faces.PageParameter face = state.State.renderer.Output[name.Value];
 if (face != null)
-state.State.Output.SetFace(face);
+state.State.renderer.Output.RegisterParameter(face);
 }
 }
 // An unresolved citation is still passed to the base check, but it is reported as not fitting. For

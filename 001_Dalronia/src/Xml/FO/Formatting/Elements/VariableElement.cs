@@ -14,7 +14,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements {
 		public bool Evaluate(Dalronia.Xml.FO.Core.PageMasters.FoDocumentRenderer renderer) {
 			FoTextAttribute attribute = this[XslFoSchema.VarAttribute] as FoTextAttribute;
 			if (attribute != null) {
-				Dalronia.Drawing.Document.Faces.DocumentVariable variable = renderer.Document.Variables[attribute.Value];
+				Dalronia.Drawing.Document.Faces.PageParameter variable = renderer.renderer.Output[attribute.Value];
 				if (variable != null) {
 					contents = new ArrayList();
 					if (variable.IsTriggered && variable.Value != null) {

@@ -181,13 +181,13 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						for(i = 0; i < n; i++)
 							{
 							tile = new Rectangle2(area.Left + mx + df,area.Top - ih - my,area.Left + mx + df + iw,area.Top - my);
-							output.CurrentPage.DrawPattern(rowPattern,tile,output.CurrentDocument.State.Transform);
+							output.CurrentPage.AddPosition(rowPattern,tile,output.CurrentDocument.Level);
 							// When there is an offset, tiles are also drawn to the left so the
 							// area before the offset is covered.
 							if(mx != 0)
 								{
 								tile = new Rectangle2(area.Left + mx - df,area.Top - ih - my,area.Left + mx - df + iw,area.Top - my);
-								output.CurrentPage.DrawPattern(rowPattern,tile,output.CurrentDocument.State.Transform);
+								output.CurrentPage.AddPosition(rowPattern,tile,output.CurrentDocument.Level);
 								}
 							df += iw;
 							}
@@ -208,11 +208,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						for(x2 = 0; x2 < m; x2++)
 							{
 							tile = new Rectangle2(area.Left + mx,area.Top - ih - dx - my,area.Left + mx + iw,area.Top - dx - my);
-							output.CurrentPage.DrawPattern(pattern,tile,output.CurrentDocument.State.Transform);
+							output.CurrentPage.AddPosition(pattern,tile,output.CurrentDocument.Level);
 							if(my != 0)
 								{
 								tile = new Rectangle2(area.Left + mx,area.Top - ih + dx - my,area.Left + mx + iw,area.Top + dx - my);
-								output.CurrentPage.DrawPattern(pattern,tile,output.CurrentDocument.State.Transform);
+								output.CurrentPage.AddPosition(pattern,tile,output.CurrentDocument.Level);
 								}
 							dx += ih;
 							}
@@ -236,11 +236,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						for(x3 = 0; x3 < nx; x3++)
 							{
 							tile = new Rectangle2(area.Left + mx + dx,area.Top - ih - my,area.Left + mx + dx + iw,area.Top - my);
-							output.CurrentPage.DrawPattern(pattern,tile,output.CurrentDocument.State.Transform);
+							output.CurrentPage.AddPosition(pattern,tile,output.CurrentDocument.Level);
 							if(mx != 0)
 								{
 								tile = new Rectangle2(area.Left + mx - dx,area.Top - ih - my,area.Left + mx - dx + iw,area.Top - my);
-								output.CurrentPage.DrawPattern(pattern,tile,output.CurrentDocument.State.Transform);
+								output.CurrentPage.AddPosition(pattern,tile,output.CurrentDocument.Level);
 								}
 							if(ih < area.Height)
 								{
@@ -251,11 +251,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 									// and above the first row, which is drawn by the outer loop.
 									dy += ih;
 									tile = new Rectangle2(area.Left + mx + dx,area.Top - ih - dy - my,area.Left + mx + dx + iw,area.Top - dy - my);
-									output.CurrentPage.DrawPattern(pattern,tile,output.CurrentDocument.State.Transform);
+									output.CurrentPage.AddPosition(pattern,tile,output.CurrentDocument.Level);
 									if(my != 0)
 										{
 										tile = new Rectangle2(area.Left + mx + dx,area.Top - ih + dy - my,area.Left + mx + dx + iw,area.Top + dy - my);
-										output.CurrentPage.DrawPattern(pattern,tile,output.CurrentDocument.State.Transform);
+										output.CurrentPage.AddPosition(pattern,tile,output.CurrentDocument.Level);
 										}
 									}
 								dy = 0;
@@ -265,11 +265,11 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 									{
 									dy += ih;
 									tile = new Rectangle2(area.Left + mx - dx,area.Top - ih - dy - my,area.Left + mx - dx + iw,area.Top - dy - my);
-									output.CurrentPage.DrawPattern(pattern,tile,output.CurrentDocument.State.Transform);
+									output.CurrentPage.AddPosition(pattern,tile,output.CurrentDocument.Level);
 									if(my != 0)
 										{
 										tile = new Rectangle2(area.Left + mx - dx,area.Top - ih + dy - my,area.Left + mx - dx + iw,area.Top + dy - my);
-										output.CurrentPage.DrawPattern(pattern,tile,output.CurrentDocument.State.Transform);
+										output.CurrentPage.AddPosition(pattern,tile,output.CurrentDocument.Level);
 										}
 									}
 								}

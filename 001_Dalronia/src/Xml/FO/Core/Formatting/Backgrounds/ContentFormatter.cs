@@ -76,12 +76,12 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 						// " #" and the document number; key "a", class "b" and number 3 give "a b
 						// #3".
 						string id_val = id.Value + " " + ((ns == null) ? "" : ns.Value) + " #" + ((int)index_obj).ToString();
-						this.output.AddPosition( id_val, box.Boundaries.Translate(parent_state) );
+						this.output.AddPosition( id_val, box.FlowRange.GetBoundsAt(parent_state) );
 					}
 					ImageMarker id_ref = cur[XslFoSchema.IdAttribute] as ImageMarker;
 					if( id_ref != null  && id_ref.ToString().Length > 0 )
 					{
-						this.output.AddPosition( id_ref.ToString(), box.Boundaries.Translate(parent_state) );
+						this.output.AddPosition( id_ref.ToString(), box.FlowRange.GetBoundsAt(parent_state) );
 					}
 					cur = cur.Parent as FoElement;
 				}
@@ -103,7 +103,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 				string name = page_ref.ReferenceText;
 
 				output.Layout.Elements.Add(
-					output.CreateIdElement( box.Boundaries.Translate(parent_state),
+					output.CreateIdElement( box.FlowRange.GetBoundsAt(parent_state),
 					name));
 			}
 
@@ -116,13 +116,13 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 				if( internal_dest.Value.Length > 0 )
 				{
 					output.Layout.Elements.Add(
-						output.CreateIdElement( box.Boundaries.Translate(parent_state),
+						output.CreateIdElement( box.FlowRange.GetBoundsAt(parent_state),
 						internal_dest.Value));
 				}
 				else if( external_dest != null )
 				{
 					output.Layout.Elements.Add(
-						output.CreateUriElement( box.Boundaries.Translate(parent_state),
+						output.CreateUriElement( box.FlowRange.GetBoundsAt(parent_state),
 						external_dest.Value));
 				}
 			
@@ -140,15 +140,15 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			}
 
 			// Dirty inline boxes that are not positioned are not painted.
-			if( box.Placement.is_inline && !box.IsPositioned && ((AreaBase)box).IsDirty )
+			if( (box.Element != null && box.Element.IsInlineLevel) && !box.IsPositioned && ((AreaBase)box).IsDirty )
 				return;
 
 			AffineMatrix mat = null;
-			if( box.IsRotated )
+			if( box.ChildCount != 0 )
 			{
 				// The angle is negated and converted from degrees to radians, rotating about the
 				// parent origin; for example, 90 degrees becomes -π/2.
-				mat = AffineMatrix.CreateRotation( -box.AngleInDegrees * Math.PI / 180, parent_state.X, parent_state.Y );
+				mat = AffineMatrix.CreateRotation( -box.ChildCount * Math.PI / 180, parent_state.X, parent_state.Y );
 				// An identity rotation opens no group, so the matching EndGroup at the end must
 				// also be skipped.
 				if( mat.IsIdentity )
@@ -159,7 +159,7 @@ namespace Dalronia.Xml.FO.Core.Formatting.Backgrounds
 			// This clip group must close before borders are drawn, so borders fall outside the
 			// clip while content and children stay inside it.
 			if ((int)box.Properties.Overflow == 2)
-				this.output.CurrentDocument.SaveState().AddRectangle(box.Boundaries.Translate(parent_state)).PaintPath(PageFlags.Bordered);
+				this.output.CurrentDocument.SaveState().AddRectangle(box.FlowRange.GetBoundsAt(parent_state)).PaintPath(PageFlags.Bordered);
 
 			this.CollectLinkTargets( box, parent_state );
 			if( debugTracer != null )
