@@ -265,10 +265,10 @@ namespace Dalronia.Xml.FO.IndexRanges {
 					state.Working = new SpaceSpecifier(state.Working);
 					state.Working.Add += blockOffset - state.Working.Combine(spacing.BlockBefore, lengths.Before, space, true);
 			
-			state.Floats.CurrentLine.Offset = state.Initial.Add - state.Initial.Value.Minimum;
+			state.Floats.Last.MaximumLength = state.Initial.Add - state.Initial.Value.Minimum;
 			
-			if (state.Floats.CurrentLine.FirstBlock == null) {
-				state.Floats.CurrentLine.FirstBlock = this;
+			if (state.Floats.Last.Destination == null) {
+				state.Floats.Last.Destination = this;
 			}
 			
 
@@ -276,8 +276,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			LayoutHelper.AddStartChildren(state, this);
 
 
-			if (state.Floats.CurrentLine.Run.IsStarted) {
-				state.Floats.CurrentLine.Offset += state.Current.ConsumeLength(-1);
+			if (state.Floats.Last.Constraint.Flags >= Dalronia.Core.FloatBounds.StateTwo) { // a forced break (column, page, even or odd page) was set before this block
+				state.Floats.Last.MaximumLength += state.Current.ConsumeLength(-1);
 			}
 
 			// starting to TAKE CARE of start_indent and end_indent

@@ -129,19 +129,17 @@ namespace Dalronia.Xml.FO.IndexRanges
 					ContentCursor iter = parentIter.Next(area);
 
 					IArea areap = iter.CreateBox(this, area);
-					// When CreateBox yields no area, the cursor steps back so the parent sees that
-					// item again.
+					// When CreateBox yields no area, the cursor skips that item.
 					if (areap != null)
 						areap.Width(newArea, iter, is_conref) ;
 					else
-						parentIter.Back();
+						parentIter.Skip();
 				}
 			}
 			else
 			{
-				// With no children, the cursor is stepped back so the caller's position is left as
-				// it found it.
-				parentIter.Back();
+				// With no children, the cursor is moved past this item.
+				parentIter.Skip();
 			}
 			return false;
 		}

@@ -620,11 +620,11 @@ namespace Dalronia.Xml.FO.IndexRanges {
 										current = current.Next();
 									}
 									AreaSplit areaSplit = current as AreaSplit;
-									child = areaSplit.Target.GetResumeCursor(lineState, iterator);
-									iterator.SetChild(child, areaSplit.Target.Element);
+									child = areaSplit.SecondArea.CreateCursor(lineState, iterator);
+									iterator.SetChild(child, areaSplit.SecondArea.Element);
 									// If IndexOf returns -1, index becomes 0, and every in-flow
 									// child is removed from the segment.
-									int index = segment.Children.IndexOf(areaSplit.LastChild) + 1;
+									int index = segment.Children.IndexOf(areaSplit.FirstArea) + 1;
 									while(index < segment.Children.Count && !(segment.Children[index] as AlignmentContext).Behavior.IsBlock) {
 										index++;
 									}

@@ -20,7 +20,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 		{
 		}
 
-		public override AreaKindType Display { get { return AreaKind.PositionNodes; } }
+		public override AreaKindType Display { get { return AreaKind.BeforeFloat; } }
 		public override IAreaBehavior Behavior { get { return BreakKind.Medium; } }
 
 		protected override FlowContainer Clone()

@@ -224,7 +224,7 @@ namespace Dalronia.Xml.FO.IndexRanges
 			get { return AreaClasses.AnyArea; }
 		}
 		/// <summary>
-		/// Lines up baselines. Cells with both alignment flags have their break-before children
+		/// Lines up baselines. Cells with both alignment flags have their in-flow children
 		/// shifted down by the gap to the smallest leading offset. Example: offsets 4 and 10 shift
 		/// the second by 6. Cells with a NaN offset are ignored, and nothing moves when none has an
 		/// offset.
@@ -256,9 +256,9 @@ namespace Dalronia.Xml.FO.IndexRanges
                                     if (!Double.IsNaN(d))
                                     {
                                         double delta = d - minOffset;
-                                        foreach (Area child in item.Rows2)
+                                        foreach (Area child in item.Children)
                                         {
-                                            if (child.BreakBefore.IsSet)
+                                            if (child.Behavior.IsBlock)
                                             {
                                                 ((ISplittable) child).Offset += delta;												
                                             }
@@ -289,8 +289,8 @@ namespace Dalronia.Xml.FO.IndexRanges
 			clone.offsets = offsets.Clone();
 			clone.borders = borders.Clone();
 			clone.children = new ArrayList();
-			clone.splitStart = splitStart;
-			clone.splitEnd = splitEnd;
+			clone.deferredItems = deferredItems;
+			clone.floatItems = floatItems;
 			return clone;
 		}
 		public void SetPosition(Dalronia.Core.Point2D origin)

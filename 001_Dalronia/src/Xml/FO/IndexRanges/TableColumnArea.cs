@@ -959,7 +959,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                                         // and marked as a conflict for the next step.
                                                         rightSpan++;
                                                         skipped = true;
-                                                        left.SuppressedEdges.End = true;
+                                                        left.EndsHere = false;
                                                         conflict = true;
                                                     }
                                                 }
@@ -971,7 +971,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                                     else {
                                                         leftSpan++;
                                                         skipped = true;
-                                                        right.SuppressedEdges.Start = true;
+                                                        right.StartsHere = false;
                                                         conflict = true;
                                                     }
                                                 }
@@ -1136,7 +1136,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                                     lowerSpan++;
                                                     skipped = true;
                                                     if (upperCell.BoxSpan.After != BorderSpecification.None) {
-                                                        upperCell.SuppressedEdges.After = true;
+                                                        upperCell.EndAligned = false;
                                                         conflict = true;
                                                     }
                                                 }
@@ -1150,7 +1150,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                                                     upperSpan++;
                                                     skipped = true;
                                                     if (lowerCell.BoxSpan.Before != BorderSpecification.None) {
-                                                        lowerCell.SuppressedEdges.Before = true;
+                                                        lowerCell.StartAligned = false;
                                                         conflict = true;
                                                     }
                                                 }

@@ -1066,7 +1066,9 @@ using Dalronia.Xml.FO.Layout.Markers;
 								}
 							}
 						}
-						if(context.Floats.Stop && !context.Floats.Last.Constraint.IsEmpty)
+						// The last item still keeps (the constraint ColumnSetFormatter switches off:
+						// column and page keeps and the no-break flag).
+						if(context.Floats.Stop && !(float.IsNegativeInfinity(context.Floats.Last.Constraint.Column) && float.IsNegativeInfinity(context.Floats.Last.Constraint.Page) && !context.Floats.Last.Constraint.Unbounded))
 						{
 							breaks.Type = FormatResultType.Overflow;
 							if(!flag)
@@ -1880,7 +1882,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 			double edge = before ? double.PositiveInfinity : 0d;
 			RowGroup group = _rows.Groups[first ? 0 : _rows.Groups.Count - 1] as RowGroup;
 			Row row = group.Rows[first ? 0 : group.Rows.Count - 1] as Row;
-			if(edge == 0d && row.IsVisible && !double.IsNaN(row.Properties.BlockProgressionDimension.Optimum))
+			if(edge == 0d && !row.IsResolved2 && !double.IsNaN(row.Properties.BlockProgressionDimension.Optimum))
 			{
 				edge = row.Properties.BlockProgressionDimension.Optimum;
 			}

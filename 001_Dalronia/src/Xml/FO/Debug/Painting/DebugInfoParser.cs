@@ -399,7 +399,7 @@ namespace Dalronia.Xml.FO.Debug.Painting {
 
 				if(id != null) {
 					if(context == null) return false;
-					if(context.Attributes.Id != id) return false;
+					if((context.Element == null ? null : (context.Element[XslFoSchema.IdAttribute] as INamedAttribute)?.ToString()) != id) return false;
 				}
 
 				return true;

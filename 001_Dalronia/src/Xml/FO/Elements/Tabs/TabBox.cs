@@ -146,7 +146,7 @@ namespace Dalronia.Xml.FO.Elements.Tabs
                                 AreaBase child = children[childIndex] as AreaBase;
                                 if (child != null)
                                 {
-                                    if (!child.IsAbsolute)
+                                    if (child.Behavior.IsBlock)
                                     {
                                         contentEnd = child.Offset + child.ContentArea.End + FuzzyNumber.Combine(pending, child.Edges.End.Space, true).Minimum;
                                         AlignmentContext container = this.line;

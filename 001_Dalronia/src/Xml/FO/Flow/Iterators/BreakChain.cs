@@ -589,8 +589,9 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 			}
 			/// <summary>
 			/// Returns 2 for a forced break, 1 for a soft break of kind 2 that does not start the
-			/// column, and 0 otherwise; kinds 3 to 5 at position 0 force a break only when the
-			/// matching setting asks for it.
+			/// column, and 0 otherwise; kinds 3 to 5 at position 0 force a break only when the page break
+			/// may not lead the column (3), or the page has the wrong parity for an even-page (4) or
+			/// odd-page (5) break.
 			/// </summary>
 			private int ClassifyBreak(ColumnChain.Point point, int position, int offset) {
 				if(point != null) {
@@ -601,12 +602,12 @@ namespace Dalronia.Xml.FO.Flow.Iterators {
 							}
 							break;
 						case 4:
-							if(position != 0 || Column.Properties.Diagnostics.ForceColumnBreak) {
+							if(position != 0 || Column.Properties.Context.IsOddPage) {
 								return 2;
 							}
 							break;
 						case 5:
-							if(position != 0 || Column.Properties.Diagnostics.ForcePageBreak) {
+							if(position != 0 || Column.Properties.Context.IsEvenPage) {
 								return 2;
 							}
 							break;

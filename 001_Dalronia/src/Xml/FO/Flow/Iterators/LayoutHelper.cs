@@ -31,11 +31,11 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 			{
 				FlowBox shifts;
 
-				LengthValue left = element[XslFoSchema.Left].Resolve(area.Properties, area.Placement.OuterArea.Width);
+				LengthValue left = element[XslFoSchema.Left].ToLength(area.Properties, area.Placement.OuterArea.Width);
 				shifts = FlowBox.Create(left.GetPoints(),
-					element[XslFoSchema.Right].Resolve(area.Properties, area.Placement.OuterArea.Width).GetPoints(),
-					element[XslFoSchema.Bottom].Resolve(area.Properties, area.Placement.OuterArea.Height).GetPoints(),
-					element[XslFoSchema.Top].Resolve(area.Properties, area.Placement.OuterArea.Height).GetPoints(),
+					element[XslFoSchema.Right].ToLength(area.Properties, area.Placement.OuterArea.Width).GetPoints(),
+					element[XslFoSchema.Bottom].ToLength(area.Properties, area.Placement.OuterArea.Height).GetPoints(),
+					element[XslFoSchema.Top].ToLength(area.Properties, area.Placement.OuterArea.Height).GetPoints(),
 					area.Parent.BlockProgression);
 
 				// Start offsets take priority over end offsets on each axis. An end offset moves

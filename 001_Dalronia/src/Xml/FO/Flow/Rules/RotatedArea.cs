@@ -245,7 +245,7 @@ namespace Dalronia.Xml.FO.Flow.Rules {
                 }
             }
             foreach (IArea child in children) {
-                if (child.Behavior.IsOutOfFlow) {
+                if (!child.Behavior.IsBlock) {
                     (child as ISplittableArea).Offset += before;
                 }
             }

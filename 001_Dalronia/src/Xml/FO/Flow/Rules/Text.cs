@@ -457,11 +457,11 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				// Debug mode draws the full cell box. Otherwise the tighter ink box is drawn.
 				if (debug == true)
 				{
-					output.CurrentDocument.DrawRectangle(charRect.GetBoundsAt(innerAbsolute));
+					output.CurrentDocument.AddRectangle(charRect.GetBoundsAt(innerAbsolute)).PaintPath(PageFlags.Stroke);
 				}
 				else
 				{
-					output.CurrentDocument.DrawRectangle(xmlOriginal.GetBoundsAt(innerAbsolute));
+					output.CurrentDocument.AddRectangle(xmlOriginal.GetBoundsAt(innerAbsolute)).PaintPath(PageFlags.Stroke);
 				}
 			}
 		}
@@ -1259,7 +1259,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 			{
 				if(color != null)
 				{
-					output.CurrentDocument.SetColor(color.Create(output.CurrentDocument.Parent.Document.Resources));
+					output.CurrentDocument.SetFillColor(color.Create(output.CurrentDocument.Parent.Document.Resources));
 				}
 
 				absolute -= direction.StartVector * this.paddings.OuterArea.Start;

@@ -575,10 +575,10 @@ namespace Dalronia.Xml.FO.Formatting.Elements
                 return glyph.Container.n256D;
 
             // A stored value of 4 means the orientation is chosen per glyph: categories 3 and 4
-            // give 0, and all others give 1.
+            // (Lm and Lo, the general categories of kana and ideographs) give 0, and all others give 1.
             if (glyph.Container.n256F == 4)
             {
-                if (glyph.Category.n257F == 4 || glyph.Category.n257F == 3)
+                if (glyph.Category.GeneralCategory == 4 || glyph.Category.GeneralCategory == 3)
                     return 0;
                 return 1;
             }

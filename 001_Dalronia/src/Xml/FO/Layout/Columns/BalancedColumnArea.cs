@@ -287,7 +287,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					footnoteChildren.Clear();
 				}
 				footnoteArea.Floats.RemoveRange( PendingSplit.ColumnStart );
-				footnoteArea.Floats.Last.NextItem = null;
+				footnoteArea.Floats.Last.Destination = null;
 				// GetCostToNext gives the extent the kept floats need up to the split line at
 				// TargetWidth.
 				footnoteExtent = Footnote.Floats.GetCostToNext( PendingSplit.LineStart, TargetWidth, ref cost );
@@ -306,7 +306,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					beforeFloatChildren.Clear();
 				}
 				beforeFloatArea.Floats.RemoveRange( PendingSplit.ColumnEnd);
-				beforeFloatArea.Floats.Last.NextItem = null;
+				beforeFloatArea.Floats.Last.Destination = null;
 				beforeFloatExtent = BeforeFloat.Floats.GetCostToNext( PendingSplit.LineEnd, TargetWidth, ref cost );
 
 				double used = 0;
