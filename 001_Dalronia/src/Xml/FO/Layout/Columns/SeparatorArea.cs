@@ -42,9 +42,9 @@ namespace Dalronia.Xml.FO.Layout.Columns
 		{
 			BreakFlag result = base.Format (layoutState, cursor);
 
-            if (isElementTooLarge)
+            if (result.IsClearing)
 			{
-			    styleContext.Settings.Warnings.Add (new Warning ("Too large separator region.", "FO", ErrorLocation.Create (cursor.Element)));
+			    tracker.Diagnostics.Warnings.Add (new Warning ("Too large separator region.", "FO", ErrorLocation.Create (cursor.Element)));
 				
 				children.Clear ();
 				offsets.Start = -offsets.End;
@@ -54,24 +54,24 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				SpaceSpecifier followingSpace = new SpaceSpecifier ();
 				double mostRightX = 0;
 					
-				// Walk backwards: trailing children whose spaces fit in the accumulated following
-				// space are flagged and merged, and the first that does not fit fixes the right
-				// edge. If none stops the loop, mostRightX stays 0.
+				// Walk backwards: trailing in-flow children that hold no content only merge their
+				// spaces into the following space, and the first with content fixes the end edge.
+				// If none stops the loop, mostRightX stays 0.
 				for (int i = children.Count - 1; i >= 0; i--)
 				{
 					AreaBase flowObject = children[i] as AreaBase;
 
-					if (flowObject != null && flowObject.Behavior.TryToConsumeSpaceAtRightSide)
+					if (flowObject != null && flowObject.Behavior.IsBlock)
 					{
-						if (flowObject.FitsInSpace (followingSpace.IsConditional, followingSpace.Value, false))
+						if (flowObject.IsDirty)
 						{
-							flowObject.IsOutOfRectsReported = true;
-                            followingSpace.MergeLengths (new FuzzyNumber[] { flowObject.Spaces.Start.Value, flowObject.Spaces.End.Value });
+							flowObject.IsDirty = true;
+                            followingSpace.MergeLengths (new FuzzyNumber[] { flowObject.Edges.Start.Space, flowObject.Edges.End.Space });
 						}
 						else
 						{
-							flowObject.CalculateRectsForAlignment (followingSpace, false);
-							mostRightX = flowObject.ContentEnd + flowObject.Indents.Start + FuzzyNumber.Combine (followingSpace.Value, flowObject.Spaces.Start.Value, followingSpace.IsConditional).Minimum;
+							flowObject.ApplySpace (followingSpace, false);
+							mostRightX = flowObject.ContentArea.End + flowObject.Offset + FuzzyNumber.Combine (followingSpace.Value, flowObject.Edges.Start.Space, followingSpace.IsConditional).Minimum;
 							break;
 						}						
 					}
@@ -90,12 +90,12 @@ namespace Dalronia.Xml.FO.Layout.Columns
 				// Footnote separators move forward along the content direction by the end-indent
 				// difference, and before-float separators move back by the start-indent
 				// difference.
-				offset = offset + (formattingContext.ContentDirection * (offsets.ResolvedOuterArea.End - parent.ContentIndents.End));
+				offset = offset + (writingMode.StartVector * (offsets.ResolvedOuterArea.End - parent.FlowRange.End));
 			}
 			
 			if (parent is BeforeFloatArea)
 			{
-				offset = offset - (formattingContext.ContentDirection * (offsets.ResolvedOuterArea.Start - parent.ContentIndents.Start));
+				offset = offset - (writingMode.StartVector * (offsets.ResolvedOuterArea.Start - parent.FlowRange.Start));
 			}
 
 			base.Process (renderer, offset);
