@@ -165,8 +165,8 @@ namespace Dalronia.Xml.FO.IndexRanges {
 				childState.Trailing = trailing;
 			}
 
-            if (cursor.HasNext()) {
-                while (cursor.HasNext()) {
+            if (cursor.IsFinished()) {
+                while (cursor.IsFinished()) {
 					ContentCursor item = cursor.Next(state);
 					IArea child = item.CreateBox(this, state);
 					if (child != null) {

@@ -122,9 +122,9 @@ namespace Dalronia.Xml.FO.IndexRanges
 			newArea.Leading = newRange;
 			newArea.Trailing = newRange;
 
-			if (parentIter.HasNext())
+			if (parentIter.IsFinished())
 			{
-				while (parentIter.HasNext())
+				while (parentIter.IsFinished())
 				{
 					ContentCursor iter = parentIter.Next(area);
 

@@ -75,9 +75,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
 			LayoutState copy = state.Clone();
 			copy.Leading = inner;
 			copy.Trailing = outer;
-			if ( items.HasNext() ) {
+			if ( items.IsFinished() ) {
 				AreaIterator item;
-				while( items.HasNext() ) {
+				while( items.IsFinished() ) {
 					item = items.Next(state);
 					Area area = item.CreateBox(this, state);
 					if ( area != null ) {

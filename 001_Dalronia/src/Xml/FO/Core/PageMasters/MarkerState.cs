@@ -147,7 +147,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 			{
 				// Pending content includes any cursor or list that still holds items, not only the
 				// main position.
-				return this.Position.HasNext() || (this.leadingContent != null && this.leadingContent.Count > 0) || (this.trailingContent != null && this.trailingContent.Count > 0) || (this.leadingMarker != null && this.leadingMarker.HasNext()) || (this.trailingMarker != null && this.trailingMarker.HasNext());
+				return this.Position.IsFinished() || (this.leadingContent != null && this.leadingContent.Count > 0) || (this.trailingContent != null && this.trailingContent.Count > 0) || (this.leadingMarker != null && this.leadingMarker.IsFinished()) || (this.trailingMarker != null && this.trailingMarker.IsFinished());
 			}
 
 			/// <summary>

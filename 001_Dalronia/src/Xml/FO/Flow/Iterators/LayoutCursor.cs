@@ -56,18 +56,20 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 
 		public virtual bool HasNext()
 		{
-			// A cursor yields its element once; after it is consumed, HasMore and IsFinished
-			// report completion.
-			return !consumed;
+			// A cursor yields its element once. As for the other cursors (ContentIterator,
+			// Text.Position), IsFinished tells that content is left and HasNext that the cursor
+			// has moved on: once consumed, IsFinished is false and HasNext true; Skip consumes it.
+			return consumed;
 		}
 
 		void ContentCursor.Skip()
 		{
+			consumed = true;
 		}
 
 		bool ContentCursor.IsFinished()
 		{
-			return consumed;
+			return !consumed;
 		}
 
 		public virtual ContentCursor Next(LayoutState layout)
