@@ -366,7 +366,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					}
 					else
 					{
-						shift = child.Offset - child.ClipRange.CrossStart - FuzzyNumber.Combine( child.Edges.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
+						shift = child.Offset - child.ContentArea.CrossStart - FuzzyNumber.Combine( child.Edges.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
 						break;
 					}
 				}

@@ -681,7 +681,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
                                     }
                                     else
                                     {	// create "after"
-                                        context.Current.Add = block.Offset + block.ClipRange.CrossEnd;
+                                        context.Current.Add = block.Offset + block.ContentArea.CrossEnd;
                                         context.Current.Value = block.Edges.AfterEdge.Space;
                                         context.Current.IsConditional = false;
                                     }
