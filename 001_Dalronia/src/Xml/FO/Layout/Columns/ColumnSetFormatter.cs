@@ -483,7 +483,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 									(properties.Context.CurrentFlow as ContentMarkerState).state = (parent.Parent as BalancedColumnArea).PendingSplit.SplitKind;
 							}
 
-							areaSplit.Owner.Placement.AfterEdge = width - areaSplit.Owner.Placement.BeforeEdge;
+							areaSplit.FirstArea.Placement.AfterEdge = width - areaSplit.FirstArea.Placement.BeforeEdge;
 							// A column is kept as a separate child only when a non-terminal split
 							// follows it. Its Shift moves it from the first column's start to the
 							// start of column i+1.
