@@ -306,9 +306,10 @@ using Dalronia.Xml.FO.Core.Formatting.Backgrounds;
         Overflow = 16,
         Stopped = 32,
         Deferred = 64,
-        BreakMask = Interrupted | Overflow | Stopped | Deferred,
-        // The column set's content ended without a forced break: the flow is complete.
-        Last = Completed,
+        // A column set was cut at a break chosen by the chain and content is left for the next
+        // region or page (ColumnSetFormatter); the region stops there.
+        Last = 128,
+        BreakMask = Interrupted | Overflow | Stopped | Deferred | Last,
     }
 
     internal interface FormattingObject : AreaBase, AlignmentContext
