@@ -699,7 +699,7 @@ internal class BorderAttribute : Dalronia.Xml.n00D4.CompoundAttribute {
                 continue;
                     
             default:
-                if (border.Width != null) 
+                if (border.Width == null) 
                 {
                     border.Width = pn.Resolve(lengthContext);
                 }
