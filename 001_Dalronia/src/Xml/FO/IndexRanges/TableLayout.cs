@@ -642,7 +642,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				return null;
 			}
 
-			isContinuation = !tf3.IsFinished();
+			isContinuation = !tf3.HasNext();
 			if (!isContinuation)
 			{
 				grid.OnSplit(tf3.SequenceStep);
@@ -786,7 +786,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				trgrp = gridGroup.Owner.CloneWithParent(this);
 				trgrp.ColumnSpan = span;
 				trgrp.Init(contentStart, contentWidth);
-				if(rowInGroup == 0 && !tf3.HasNext())
+				if(rowInGroup == 0 && !tf3.HasChildEntries())
 				{
 					trgrp.CanBreak = true;
 				}
@@ -812,7 +812,7 @@ using Dalronia.Xml.FO.Layout.Markers;
 				}
 			}
 
-			while(tf3.HasMoreContent())
+			while(tf3.IsFinished())
 			{
 				var eo = tf3.Next(context);
 				currentColumn = tf3.SequenceStep;

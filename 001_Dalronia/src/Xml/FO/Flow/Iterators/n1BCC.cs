@@ -148,7 +148,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
       /// A row index above zero always reports pending work; only row zero inspects its slots,
       /// where an empty slot counts as pending.
       /// </summary>
-      public virtual bool IsFinished()
+      public virtual bool HasNext()
       {
         if (SequenceIndex < 0)
           return false;
@@ -169,7 +169,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
       /// <summary>
       /// Check that the breaker has at least one BreakerElement instance.
       /// </summary>
-      public virtual bool HasNext()
+      public virtual bool HasChildEntries()
       {
         foreach (ContentCursor slot in SlotList)
         {
@@ -187,7 +187,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
       /// empty slots; after the last row SequenceIndex goes past RowCount - 1. SlotIndex is
       /// incremented again at the end, so a move onto a new row starts at slot 1.
       /// </summary>
-      void ContentCursor.Reset()
+      void ContentCursor.Skip()
       {
         if (PhaseState < 0)
           PhaseState = 0;
@@ -286,7 +286,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
         set { PhaseState = value; }
       }
 
-      public virtual bool HasMoreContent()
+      public virtual bool IsFinished()
       {
         if (SequenceModel == null)
           return true;
@@ -335,7 +335,7 @@ namespace Dalronia.Xml.FO.Flow.Iterators
 		/// <summary>
 		/// Reset breaker to its initial position.
 		/// </summary>
-		void ContentCursor.Skip()
+		void ContentCursor.Reset()
 		{
 			SlotIndex = 0;
 			SequenceIndex = -1;
