@@ -299,6 +299,17 @@ using Dalronia.Xml.FO.Core.Formatting.Backgrounds;
         Completed = 1,
         Continued = 2,
         Fixed = 4,
+        // The break chain asked the layout to stop (state.Floats.Stop, or the block iterator's
+        // Stop): the caller applies the split it finds. BreakMask holds these, BreakFlag.IsClearing
+        // tests it.
+        Interrupted = 8,
+        Overflow = 16,
+        Stopped = 32,
+        Deferred = 64,
+        // A column set was cut at a break chosen by the chain and content is left for the next
+        // region or page (ColumnSetFormatter); the region stops there.
+        Last = 128,
+        BreakMask = Interrupted | Overflow | Stopped | Deferred | Last,
     }
 
     internal interface FormattingObject : AreaBase, AlignmentContext

@@ -366,7 +366,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 					}
 					else
 					{
-						shift = child.Offset - child.ClipRange.CrossStart - FuzzyNumber.Combine( child.Edges.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
+						shift = child.Offset - child.ContentArea.CrossStart - FuzzyNumber.Combine( child.Edges.BeforeEdge.Space, space.Value, space.IsConditional ).Minimum;
 						break;
 					}
 				}
@@ -483,7 +483,7 @@ namespace Dalronia.Xml.FO.Layout.Columns
 									(properties.Context.CurrentFlow as ContentMarkerState).state = (parent.Parent as BalancedColumnArea).PendingSplit.SplitKind;
 							}
 
-							areaSplit.Owner.Placement.AfterEdge = width - areaSplit.Owner.Placement.BeforeEdge;
+							areaSplit.FirstArea.Placement.AfterEdge = width - areaSplit.FirstArea.Placement.BeforeEdge;
 							// A column is kept as a separate child only when a non-terminal split
 							// follows it. Its Shift moves it from the first column's start to the
 							// start of column i+1.
