@@ -166,6 +166,10 @@ namespace Dalronia.Pdf
 		public ThreadCollection Threads => threads;
         private PageTree pages;
 		public PageTree Pages => pages;
+		/// <summary>
+		/// The page labels (the catalog's PageLabels number tree).
+		/// </summary>
+		public PageLabels PageLabels => new PageLabels(this);
         public delegate PdfObject ObjectMapper(Document document, PdfObject source);
 
 		/// <summary>

@@ -4,7 +4,7 @@ namespace Dalronia.Pdf
 	/// The page tree of a document: the catalog's Pages dictionary (Kids and Count), made when the
 	/// catalog has none.
 	/// </summary>
-	internal class PageTree
+	internal partial class PageTree
 	{
 		private Document document;
 
@@ -55,7 +55,7 @@ namespace Dalronia.Pdf
 		/// Looks named destinations up in the catalog's Dests dictionary; an entry is the
 		/// destination array itself or a dictionary whose D entry holds it.
 		/// </summary>
-		internal class DestinationTable
+		internal partial class DestinationTable
 		{
 			private Document document;
 

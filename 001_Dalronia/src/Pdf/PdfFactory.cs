@@ -16,7 +16,7 @@ namespace Dalronia.Pdf
 	/// Dalronia.Dom.Nodes, which implement the PdfObject interfaces; a new object has no parent and
 	/// no document until it is stored in a container.
 	/// </summary>
-	internal sealed class PdfFactory
+	internal sealed partial class PdfFactory
 	{
 		private PdfFactory() { }
 

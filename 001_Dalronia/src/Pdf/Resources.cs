@@ -8,7 +8,7 @@ namespace Dalronia.Pdf
 	/// a static Factory method that takes the object; the wrapper made is kept in the object's
 	/// Metadata, so the same object gives the same wrapper again.
 	/// </summary>
-	internal class Resources : System.Collections.IEnumerable
+	internal partial class Resources : System.Collections.IEnumerable
 	{
 		private PdfDictionary dictionary;
 

@@ -78,7 +78,7 @@ namespace Dalronia.Dom.Nodes
 
 		public Stream Decode()
 		{
-			return Decode(new MemoryStream(this.data, false), this.dictionary["Filter"]);
+			return Decode(new MemoryStream(this.data, false), this.dictionary["Filter"], this.dictionary["DecodeParms"]);
 		}
 
 		/// <summary>
@@ -212,12 +212,25 @@ namespace Dalronia.Dom.Nodes
 			return result;
 		}
 
-		private static Stream Decode(Stream encoded, PdfObject filter)
+		/// <summary>
+		/// Decodes by the filters in the order named, each with its DecodeParms (one dictionary, or
+		/// an array of one per filter): Flate without parameters here, any other through the
+		/// decoders NodeRegistry.Init registers.
+		/// </summary>
+		private static Stream Decode(Stream encoded, PdfObject filter, PdfObject decodeParameters)
 		{
-			foreach (string name in FilterNames(filter))
+			string[] names = FilterNames(filter);
+			for (int i = 0; i < names.Length; i++)
 			{
-				if (name == "FlateDecode" || name == "Fl")
+				string name = names[i];
+				PdfDictionary parameters = decodeParameters as PdfDictionary;
+				if (decodeParameters is PdfArray)
+					parameters = i < ((PdfArray)decodeParameters).Count ? ((PdfArray)decodeParameters)[i] as PdfDictionary : null;
+				NodeRegistry.DecoderFactory decoder = NodeRegistry.GetDecoder(name);
+				if ((name == "FlateDecode" || name == "Fl") && parameters == null)
 					encoded = new DeflateDecompressStream(encoded);
+				else if (decoder != null)
+					encoded = decoder(encoded, parameters);
 				else
 					throw new NotSupportedException("The " + name + " filter is not decoded by the stream object.");
 			}

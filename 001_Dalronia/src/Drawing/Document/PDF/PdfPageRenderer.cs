@@ -42,11 +42,11 @@ namespace Dalronia.Drawing.Document.PDF
     {
       // The resource dictionary is attached by reference, so resources registered after this call
       // still reach the page.
-      page.Trg    = PageTmpl;
+      page.Dictionary[ "MediaBox" ] = Pdf.PdfFactory.CreateArray( false, new object[] { bounds.Left, bounds.Bottom, bounds.Right, bounds.Top } );
       page.Dictionary[ "Resources" ] = Resources.Dictionary.HoldingObject;
       //---
-      if ( spec != null && spec.Length > 0 )
-        page.Document.Root.FromStream.Add( page.PageRef, Pdf.StreamFlags.None, spec, 0 );
+      if ( label != null && label.Length > 0 )
+        ((PdfDocumentWriter)Document).Document.PageLabels.Add( pageNumber, Pdf.PageLabelStyle.None, label, 0 );
       //---
       if ( levels.Count > 1 )
       {

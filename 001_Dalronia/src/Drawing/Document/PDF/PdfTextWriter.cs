@@ -15,6 +15,7 @@ using PdfGlyphCode = Dalronia.Drawing.Documents.PDF.PdfGlyphCode;
 
 namespace Dalronia.Drawing.Document.PDF
 {
+    using Encoding = System.Text.Encoding;
     internal class PdfTextWriter
     {
         /// <summary>

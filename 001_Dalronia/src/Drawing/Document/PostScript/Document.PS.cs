@@ -15,6 +15,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
     using FontInfo = Dalronia.Drawing.Fonts2.FontInfo;
     using String = System.String;
     using StreamWriter = System.IO.StreamWriter;
+    using NameTable = Dalronia.Xml.NameTable;
     class PostScriptDocument : DocumentContext
     {
         PdfExportOptions options;

@@ -83,7 +83,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			TrueTypeFont s = new TrueTypeFont();
 			StreamWriter writer = new StreamWriter(stream);
 			FontFile fontFile = (FontFile)font;
-			s = (font.Metrics as FontFile2).n0217();
+			s = (font.Metrics as FontFile2).GetTrueTypeFont();
 			bool isInverse = fontFile.IsSubset;
 			string fontName = font.FamilyName.Replace(" ", "");
 
@@ -150,7 +150,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 			// A subset font gets one CID per mapped glyph plus one, presumably for glyph 0.
 			if (isInverse)
 				numGlyphs = fontFile.GlyphIndexMap.Count + 1;
-			else numGlyphs = s.n081E;
+			else numGlyphs = s.GlyphCount;
 
 
 			writer.Write(numGlyphs);
