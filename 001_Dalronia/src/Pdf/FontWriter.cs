@@ -6,7 +6,6 @@ namespace Dalronia.Pdf
 	using System.Text;
 	using Dalronia.Fonts;
 	using IFontMetrics = Dalronia.Drawing.Fonts.IFontMetrics;
-	using PdfDocumentWriter = Dalronia.Drawing.Document.PDF.PdfDocumentWriter;
 
 	/// <summary>
 	/// Writes the font dictionaries of a TrueType or OpenType font file. The page content shows
@@ -23,7 +22,7 @@ namespace Dalronia.Pdf
 		/// <summary>
 		/// A Type0 font over a CIDFontType2 (TrueType outlines, CIDToGIDMap Identity).
 		/// </summary>
-		public static Font WriteTrueType(PdfDocumentWriter writer, FontFile font, string name)
+		public static Font WriteTrueType(Dalronia.Drawing.Document.PDF.PdfDocumentWriter writer, FontFile font, string name)
 		{
 			return Write(writer, font, name, "CIDFontType2");
 		}
@@ -31,12 +30,12 @@ namespace Dalronia.Pdf
 		/// <summary>
 		/// A Type0 font over a CIDFontType0 (the CFF outlines of an OpenType font).
 		/// </summary>
-		public static Font WriteOpenType(PdfDocumentWriter writer, FontFile font, string name)
+		public static Font WriteOpenType(Dalronia.Drawing.Document.PDF.PdfDocumentWriter writer, FontFile font, string name)
 		{
 			return Write(writer, font, name, "CIDFontType0");
 		}
 
-		private static Font Write(PdfDocumentWriter writer, FontFile font, string name, string subtype)
+		private static Font Write(Dalronia.Drawing.Document.PDF.PdfDocumentWriter writer, FontFile font, string name, string subtype)
 		{
 			Document document = writer.Document;
 			// The font program of this path is subset now; a later font of the same path keeps it.
