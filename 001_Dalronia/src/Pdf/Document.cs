@@ -223,11 +223,13 @@ namespace Dalronia.Pdf
 					break;
 				case PdfType.Stream:
 					// Only the stream dictionary goes through document.Copy, and so through the
-					// copier. The data is passed on as the stream returned by GetStream.
+					// copier. The data is copied as stored, still encoded by the filters (and
+					// DecodeParms) the copied dictionary names, so no filter has to encode it again.
 					var stream = (PdfStream)(directObject);
-						duplicate = Dalronia.Pdf.PdfFactory.CreateStream(stream.GetStream(),
+					Stream encoded = stream.GetEncodedStream();
+						duplicate = Dalronia.Pdf.PdfFactory.CreateStream(encoded, 0, encoded.Length,
 							(PdfDictionary)document.Copy((PdfObject)stream.Dictionary),
-							false);
+							true);
 					break;
 				// Other types, such as arrays and dictionaries, get an empty object of the same
 				// type. Their contents are not copied here.

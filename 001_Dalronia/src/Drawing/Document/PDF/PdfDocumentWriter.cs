@@ -399,6 +399,9 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 						links.Sort();
 						foreach (ResolvedDestination link in links)
 						{
+							// A link with neither a named destination nor a URI (e.g. a GoTo link of a
+							// placed PDF) has no target the annotation can name, so it is left out.
+							if (link.Attributes["ID"] == null && link.Attributes["URI"] == null) continue;
 							LinkAnnotation annot = LinkAnnotation.Create(link.Position);
 							annot.Flags = Annotation.AnnotationFlags.Print;
 							// An ID attribute means an internal named destination; otherwise the
