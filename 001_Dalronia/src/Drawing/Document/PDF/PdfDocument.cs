@@ -16,6 +16,8 @@ namespace Dalronia.Drawing.Document.PDF
 {
 using Rectangle2 = Dalronia.Core.Rectangle2;
 using Matrix2 = Dalronia.Drawing.AffineMatrix;
+using Quadrilateral = Dalronia.Core.Quadrilateral;
+using Link = Dalronia.Drawing.Document.Destination;
     internal class		PdfDocument	:	IDocumentNode
     {
         private Dalronia.Pdf.Document	pdfDocument				= null;
@@ -30,7 +32,7 @@ using Matrix2 = Dalronia.Drawing.AffineMatrix;
 
         public	PdfDocument(Dalronia.Core.Source source, PdfDocumentWriter document, PageOutput context)
         {
-            pdfDocument = PdfFactory.Load(source.GetStream(document.Context));
+            pdfDocument = PdfFactory.Load(source.GetStream(document.Tracker));
             writer = document;
             documentSource = source;
             pages = new ArrayList();
@@ -43,11 +45,11 @@ using Matrix2 = Dalronia.Drawing.AffineMatrix;
                 object	font = context.BeginPage(pdfDocument.Writer[i].MediaBox);
                 PdfDocument.Page	page = new PdfDocument.Page(this, context.CurrentPage, pdfDocument.Writer[i], context.PageStyle,
                     context.Canvas, context.Context, context.Bounds);
-                context.CurrentPage.BeginView(page);
+                context.CurrentPage.PushState(page);
                 // Process draws the source page as a form object into the current output page, so
                 // BeginView and EndView have to wrap it.
                 page.Process(context.CurrentPage, context.CurrentDocument.Level);
-                context.CurrentPage.EndView(page);
+                context.CurrentPage.PopState(page);
                 pages.Add(page);
                 context.EndPage(font);
             }
@@ -388,14 +390,14 @@ using Matrix2 = Dalronia.Drawing.AffineMatrix;
                 ParseAnnotations();
                 if (destination != null)
                 {
-                    PdfFormBuilder	page = destination.Document.CreateImageObject(pdfPage.BoundingBox) as PdfFormBuilder;
+                    PdfFormBuilder	page = destination.Document.CreatePage(pdfPage.BoundingBox) as PdfFormBuilder;
                     // The source page's resources are copied into the output document so that the
                     // copied content stream can resolve its resource names there.
                     page.pageResources.Dictionary = (page.Document as PdfDocumentWriter).Document.Copy(pdfPage.Resources.Dictionary) as PdfDictionary;
                     page[this.style].Begin();
                     // The save and restore pair around the content streams keeps any unbalanced
                     // graphics state in the source from spilling into the merged form.
-                    page.Current.SaveState();
+                    page.CurrentLevel.SaveState();
                     for (int i = 0; i < pdfPage.Contents.Count; i++)
                     {
                         PdfStream	conts = pdfPage.Contents.GetStream(i);
@@ -407,19 +409,19 @@ using Matrix2 = Dalronia.Drawing.AffineMatrix;
                         Stream	str = conts.GetDecodedStream();
                         while((readed = str.Read(buffer, 0, buffer.Length)) != 0)
                         {
-                            ((PdfContentWriter)page.Current).Output.Write(buffer, 0, readed);
+                            ((PdfContentWriter)page.CurrentLevel).Output.Write(buffer, 0, readed);
                         }
-                        ((PdfContentWriter)page.Current).Output.WriteByte(10);
+                        ((PdfContentWriter)page.CurrentLevel).Output.WriteByte(10);
 
                     }
-                    page.Current.RestoreState();
-                    page.Current.End();
-                    destination.Current.SaveState();
+                    page.CurrentLevel.RestoreState();
+                    page.CurrentLevel.End();
+                    destination.CurrentLevel.SaveState();
                     // The current matrix is cancelled out and replaced by layout, so the form is
                     // placed by layout alone and not by any transform already in effect.
-                    destination.Current.ConcatMatrix(destination.Current.State.Matrix.Invert().Multiply(layout));
-                    destination.MergeInto(page, page.Bounds, level);
-                    destination.Current.RestoreState();
+                    destination.CurrentLevel.ConcatMatrix(destination.CurrentLevel.State.Transform.Invert().Multiply(layout));
+                    destination.AddPosition(page, page.Bounds, level);
+                    destination.CurrentLevel.RestoreState();
                 }
             }
             private void ParseAnnotations()
