@@ -119,6 +119,9 @@ using Link = Dalronia.Drawing.Document.Destination;
                             // pages[page.Index] relies on pages having been filled in source order
                             // by the loop above.
                             destination.Positions.Add((Page)pages[page.Index], ((Page)pages[page.Index]).Layout.Transform(pos));
+                            // The writers take the named destinations from Properties.
+                            if (destName != null)
+                                properties[destName] = destination;
                         }
                     }
                 }
