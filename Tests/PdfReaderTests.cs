@@ -112,6 +112,24 @@ namespace Dalronia.Tests
             Assert.Equal("0 0 r", Text(page.Contents.GetStream(0).GetDecodedStream()));
         }
 
+        // A file whose offsets are all wrong (bytes were put in after the header) is read by a
+        // scan for its objects.
+        [Fact]
+        public void FileWithShiftedOffsetsIsReadByItsObjects()
+        {
+            Document written = PdfFactory.CreateDocument("", DocumentOpenMode.Create);
+            written.Writer.Add().Dictionary["MediaBox"] = PdfFactory.CreateArray(false, new int[] { 0, 0, 100, 50 });
+            MemoryStream file = new MemoryStream();
+            written.Write(file, "%PDF-1.4");
+            string text = Encoding.GetEncoding("ISO-8859-1").GetString(file.ToArray());
+            text = text.Insert(text.IndexOf('\n') + 1, "% a comment line that moves every object\n");
+
+            Document read = PdfFactory.Load(new MemoryStream(Encoding.GetEncoding("ISO-8859-1").GetBytes(text)));
+
+            Assert.Equal(1, read.Writer.Count);
+            Assert.Equal(50, read.Writer[0].MediaBox.Top);
+        }
+
         private static byte[] Row(long offset)
         {
             return new byte[] { 1, (byte)(offset >> 8), (byte)offset, 0 };

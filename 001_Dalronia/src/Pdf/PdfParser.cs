@@ -70,6 +70,7 @@ namespace Dalronia.Pdf
 			int header = IndexOf(data, "%PDF-", 0, Math.Min(data.Length, 1024));
 			if (header < 0)
 				throw new PdfException("The data is no PDF file (it has no %PDF- header).");
+			bool reconstructed = false;
 			try
 			{
 				ReadCrossReferences();
@@ -77,12 +78,39 @@ namespace Dalronia.Pdf
 			catch (PdfException)
 			{
 				Reconstruct();
+				reconstructed = true;
 			}
 			if (trailer == null || !(trailer["Root"] is Reference))
+			{
 				Reconstruct();
+				reconstructed = true;
+			}
 			if (trailer.ContainsKey("Encrypt"))
 				throw new NotSupportedException("Encrypted PDF files are not read.");
+			try
+			{
+				return Read(header);
+			}
+			catch (PdfException)
+			{
+				// An offset of the cross-reference data that points at no object: read the file
+				// again by a scan for its objects.
+				if (reconstructed)
+					throw;
+			}
+			Reconstruct();
+			if (trailer.ContainsKey("Encrypt"))
+				throw new NotSupportedException("Encrypted PDF files are not read.");
+			return Read(header);
+		}
 
+		/// <summary>
+		/// Reads the objects the cross-reference data gives into a new document.
+		/// </summary>
+		private Document Read(int header)
+		{
+			holders.Clear();
+			pending.Clear();
 			document = PdfFactory.CreateDocument(null, DocumentOpenMode.Create);
 			string version = ReadKeyword(header + 5);
 			if (version.Length > 0)
