@@ -237,8 +237,20 @@ namespace Dalronia.Pdf
 		/// </summary>
 		private PdfObject Build(object value)
 		{
+			return Build(value, false);
+		}
+
+		/// <summary>
+		/// As Build; with direct, a reference stands for the value it points to instead (for the
+		/// Filter and DecodeParms of the cross-reference and object streams, which are read before
+		/// the document is made).
+		/// </summary>
+		private PdfObject Build(object value, bool direct)
+		{
 			Reference reference = value as Reference;
-			if (reference != null)
+			if (reference != null && direct)
+				value = ReadObject(reference.Number);
+			else if (reference != null)
 			{
 				PdfIndirectObject holder;
 				if (!holders.TryGetValue(reference.Number, out holder))
@@ -264,51 +276,21 @@ namespace Dalronia.Pdf
 			{
 				PdfArray array = PdfFactory.CreateArray();
 				foreach (object item in list)
-					array.Add(Build(item));
+					array.Add(Build(item, direct));
 				return array;
 			}
-			if (value is RawDictionary)
-				return BuildDictionary((RawDictionary)value);
 			RawStream stream = value as RawStream;
-			if (stream != null)
-				return PdfFactory.CreateStream(stream.Data, 0, stream.Data.Length, true, BuildDictionary(stream.Dictionary));
-			return PdfFactory.CreateNull();
-		}
-
-		private PdfDictionary BuildDictionary(RawDictionary value)
-		{
-			PdfDictionary dictionary = PdfFactory.CreateDictionary();
-			foreach (KeyValuePair<string, object> entry in value)
-				dictionary[entry.Key] = Build(entry.Value);
-			return dictionary;
-		}
-
-		/// <summary>
-		/// A value of a cross-reference or object stream's dictionary (Filter, DecodeParms) as a
-		/// free object of the model, for the stream filters; such values are direct.
-		/// </summary>
-		private PdfObject BuildDirect(object value)
-		{
-			value = Resolve(value);
-			List<object> list = value as List<object>;
-			if (list != null)
-			{
-				PdfArray array = PdfFactory.CreateArray();
-				foreach (object item in list)
-					array.Add(BuildDirect(item));
-				return array;
-			}
-			RawDictionary raw = value as RawDictionary;
+			RawDictionary raw = stream == null ? value as RawDictionary : stream.Dictionary;
 			if (raw != null)
 			{
 				PdfDictionary dictionary = PdfFactory.CreateDictionary();
 				foreach (KeyValuePair<string, object> entry in raw)
-					dictionary[entry.Key] = BuildDirect(entry.Value);
+					dictionary[entry.Key] = Build(entry.Value, direct);
+				if (stream != null)
+					return PdfFactory.CreateStream(stream.Data, 0, stream.Data.Length, true, dictionary);
 				return dictionary;
 			}
-			if (value == Null || value is RawStream)
-				return null;
-			return Build(value);
+			return PdfFactory.CreateNull();
 		}
 
 		#endregion
@@ -476,7 +458,7 @@ namespace Dalronia.Pdf
 		private byte[] Decode(RawStream stream)
 		{
 			Stream decoded = StreamDecoding.Decode(new MemoryStream(stream.Data, false),
-				BuildDirect(stream.Dictionary["Filter"]), BuildDirect(stream.Dictionary["DecodeParms"]));
+				Build(stream.Dictionary["Filter"], true), Build(stream.Dictionary["DecodeParms"], true));
 			MemoryStream result = new MemoryStream();
 			byte[] buffer = new byte[4096];
 			int count;
