@@ -39,6 +39,7 @@ namespace Dalronia.Tests
             dests["intro"] = target;
             written.Catalog["Dests"] = dests;
             written.Info["Title"] = PdfFactory.CreateString("Read (back)");
+            written.EmbedFile("notes.txt", new MemoryStream(Encoding.ASCII.GetBytes("attached")), "");
             MemoryStream file = new MemoryStream();
             written.Write(file, "%PDF-1.4");
 
@@ -60,6 +61,9 @@ namespace Dalronia.Tests
                 Assert.Equal(1, page.Index);
             }
             Assert.Equal(new[] { "intro" }, names);
+            DictionaryEntry attached = (DictionaryEntry)Assert.Single(read.Pages.EmbeddedFiles);
+            Assert.Equal("notes.txt", ((PdfString)attached.Key).Value);
+            Assert.Equal("attached", Text(((PdfStream)((PdfObject)attached.Value).Direct).GetDecodedStream()));
         }
 
         // A PDF 1.5 file: the objects stand in an object stream, the cross-reference stream is
