@@ -47,7 +47,7 @@ using Link = Dalronia.Drawing.Document.Destination;
                     context.Canvas, context.Context, context.Bounds);
                 context.CurrentPage.PushState(page);
                 // Process draws the source page as a form object into the current output page, so
-                // BeginView and EndView have to wrap it.
+                // PushState and PopState have to wrap it.
                 page.Process(context.CurrentPage, context.CurrentDocument.Level);
                 context.CurrentPage.PopState(page);
                 pages.Add(page);
