@@ -41,16 +41,16 @@ internal class VmlImage : Image {
 					bounds.Top = bounds.Bottom + 100;
 				}
 
-				destination = Document.CreateCanvas(bounds);
-				destination.BeginPage(page);
+				destination = Document.CreatePage(bounds);
+				destination.PushState(page);
 
 				root.Bounds = bounds;
 				root.Resources = Document.Resources;
-				root.Render(destination.Graphics);
+				root.Render(destination.Writer);
 
 				// Reset follows Render so the shape tree can be drawn again for another page.
 				root.Reset();
-				destination.EndPage(page);
+				destination.PopState(page);
 			}
 		}
 	}

@@ -103,7 +103,7 @@ internal class VmlImageFormat : Dalronia.Drawing.Document.Faces.IDocumentFormat 
 		public Image CreateThumbnail(Dalronia.Core.Source source, DocumentBase context)
 		 {
 			try {
-				ElementInfo root = parser.Parse(source.OpenReader(context.Settings));
+				ElementInfo root = parser.Parse(source.OpenStream(context.Tracker));
 				// The style resolver is shared, so it is reset before each parse.
 				styleResolver.Reset(new Dalronia.XML.Css.RuleCollection(), Dalronia.XML.Shapes.VmlSchema.Style);
 				styleResolver.Apply(root);
