@@ -575,9 +575,7 @@ namespace Dalronia.Drawing.Fonts2
 						break;
 					}
 				}
-				string systemPath = Directory.GetParent(
-					Environment.GetFolderPath( Environment.SpecialFolder.System ) )
-					.FullName + "\\Fonts";
+				string systemPath = GetSystemFontsPath();
 
 				// save folder settings
 				ConfigElement section = parent.GetOrAddSection( "fonts" );
@@ -689,6 +687,18 @@ namespace Dalronia.Drawing.Fonts2
 				return added;
 			}
 
+			// The Windows font folder beside the system folder. Mono on Unix reports no system folder
+			// (an empty path), so there the font folder Mono names stands in for it.
+			private static string GetSystemFontsPath()
+			{
+				string system = Environment.GetFolderPath( Environment.SpecialFolder.System );
+				if ( system.Length == 0 )
+				{
+					return Environment.GetFolderPath( Environment.SpecialFolder.Fonts );
+				}
+				return Directory.GetParent( system ).FullName + "\\Fonts";
+			}
+
 			public FontDirectory AddSystemFolder()
 			{
 				string systemKey = null;
@@ -705,9 +715,7 @@ namespace Dalronia.Drawing.Fonts2
 						break;
 					}
 				}
-				string systemPath = Directory.GetParent(
-					Environment.GetFolderPath( Environment.SpecialFolder.System ) )
-					.FullName + "\\Fonts";
+				string systemPath = GetSystemFontsPath();
 				return AddFolder( systemPath, systemKey );
 			}
 

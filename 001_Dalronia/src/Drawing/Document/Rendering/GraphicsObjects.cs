@@ -207,6 +207,7 @@ namespace Dalronia.Drawing.Document.Rendering
     {
         private System.Drawing.Pen pen;
         private Paint brush;
+        private Brush penBrush;
 
         #region StrokeStyle(Pen pen, Paint brush)
 
@@ -225,12 +226,14 @@ namespace Dalronia.Drawing.Document.Rendering
         public System.Drawing.Pen CreatePen(Graphics graphics, AffineMatrix matrix)
         {
             Pen result = pen.Clone() as Pen;
-            // Pen.Brush copies the brush into the pen, so disposing the temporary brush after
-            // assignment leaves the pen usable.
-            using (Brush fill = brush.CreateBrush(graphics, matrix))
+            // GDI+ on Windows copies the brush into the pen, but libgdiplus (Mono) keeps the brush
+            // itself, so it must outlive the pen: it is kept until the next pen or Dispose.
+            if (penBrush != null)
             {
-                result.Brush = fill;
+                penBrush.Dispose();
             }
+            penBrush = brush.CreateBrush(graphics, matrix);
+            result.Brush = penBrush;
 
             return result;
         }
@@ -241,6 +244,10 @@ namespace Dalronia.Drawing.Document.Rendering
         {
             brush.Dispose();
             pen.Dispose();
+            if (penBrush != null)
+            {
+                penBrush.Dispose();
+            }
         }
         #endregion
     }

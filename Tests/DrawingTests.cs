@@ -1,0 +1,86 @@
+using System.Drawing;
+using System.IO;
+using System.Text;
+using Dalronia.Core;
+using Dalronia.Drawing;
+using Dalronia.Drawing.Document;
+using Dalronia.Drawing.Document.Faces;
+using Dalronia.Drawing.Document.Rendering;
+using Dalronia.Drawing.Fonts;
+using Dalronia.SVG;
+using Xunit;
+using Rectangle2 = Dalronia.Core.Rectangle2;
+
+namespace Dalronia.Tests
+{
+    // An SVG drawing as a graphic inside a document: the importer registry finds the SVG format for
+    // the source, the drawing becomes a one-page image, and that page is placed on a page of the
+    // GDI+ writer, which turns SVG's top-down y axis into the page's bottom-up space and back. The
+    // stroke is drawn with a pen whose brush must outlive it under libgdiplus.
+    public class DrawingTests
+    {
+        // The settings root the writers read: the font, svg and page sections.
+        private class Settings : ConfigNode
+        {
+            private readonly FontConfig fonts = new FontConfig();
+            private readonly SvgOptions svg;
+            private readonly PageSetup page = new PageSetup();
+
+            public Settings()
+            {
+                svg = new SvgOptions(fonts);
+            }
+
+            public override ConfigNode GetChild(string name)
+            {
+                switch (name)
+                {
+                    case "font": return fonts;
+                    case "svg": return svg;
+                    case "page": return page;
+                }
+                return null;
+            }
+
+            protected override void Load(ConfigElement element) { }
+
+            protected override void Save(ConfigElement element) { }
+        }
+
+        [Fact]
+        public void SvgGraphicIsFilledAndStrokedOnATiffPageTopDown()
+        {
+            ProgressTracker tracker = new ProgressTracker();
+            TiffDocument document = new TiffDocument(new FontProvider(null, tracker, new Settings()), new DocumentMerger(), "TIFF");
+            ImageImporterRegistry registry = new ImageImporterRegistry();
+            registry.Register(new SvgFormat());
+            string svg = "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'>"
+                + "<rect x='10' y='10' width='80' height='30' fill='#ff0000' stroke='#0000ff' stroke-width='6'/></svg>";
+            Source source = Source.Create(new MemoryStream(Encoding.UTF8.GetBytes(svg)), "file:///drawing.svg");
+
+            Dalronia.Drawing.Document.Image image = registry.Import(source, document);
+            Assert.IsType<SvgImage>(image);
+
+            PageBase page = document.AddPage(new Rectangle2(0, 0, 100, 100));
+            ContentWriter writer = page[new OutlineLevel()];
+            writer.Begin();
+            image[0].Paint(page, page.Bounds, writer, tracker);
+            writer.End();
+
+            // Replayed as the writer replays a page (behind the licence check, without the badge).
+            using (Bitmap bitmap = new Bitmap(100, 100))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            {
+                graphics.Clear(Color.White);
+                foreach (ContentRecorder level in page.LevelValues)
+                    level.Render(graphics, new AffineMatrix(), new VisibilityOptions());
+                graphics.Flush();
+
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(50, 25).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(50, 40).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(10, 25).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(50, 80).ToArgb());
+            }
+        }
+    }
+}
