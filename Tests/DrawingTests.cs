@@ -16,7 +16,8 @@ namespace Dalronia.Tests
     // An SVG drawing as a graphic inside a document: the importer registry finds the SVG format for
     // the source, the drawing becomes a one-page image, and that page is placed on a page of the
     // GDI+ writer, which turns SVG's top-down y axis into the page's bottom-up space and back. The
-    // stroke is drawn with a pen whose brush must outlive it under libgdiplus.
+    // stroke is drawn with a pen whose brush must outlive it under libgdiplus; a shape without a
+    // stroke attribute gets no outline.
     public class DrawingTests
     {
         // The settings root the writers read: the font, svg and page sections.
@@ -55,7 +56,8 @@ namespace Dalronia.Tests
             ImageImporterRegistry registry = new ImageImporterRegistry();
             registry.Register(new SvgFormat());
             string svg = "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'>"
-                + "<rect x='10' y='10' width='80' height='30' fill='#ff0000' stroke='#0000ff' stroke-width='6'/></svg>";
+                + "<rect x='10' y='10' width='80' height='30' fill='#ff0000' stroke='#0000ff' stroke-width='6'/>"
+                + "<rect x='10' y='60' width='80' height='30' fill='#00ff00'/></svg>";
             Source source = Source.Create(new MemoryStream(Encoding.UTF8.GetBytes(svg)), "file:///drawing.svg");
 
             Dalronia.Drawing.Document.Image image = registry.Import(source, document);
@@ -79,7 +81,10 @@ namespace Dalronia.Tests
                 Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(50, 25).ToArgb());
                 Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(50, 40).ToArgb());
                 Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(10, 25).ToArgb());
-                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(50, 80).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(50, 50).ToArgb());
+                // No stroke attribute: SVG's initial stroke is none, so no outline runs along the edge.
+                Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(10, 75).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(9, 75).ToArgb());
             }
         }
     }

@@ -52,7 +52,8 @@ using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 			}
 
 			// An absent attribute takes its value from the presentation attributes under the same
-			// name and is marked not enabled. Only a fallback to black sets IsDefaulted.
+			// name and is marked not enabled. Only a fallback to the initial value (black for fill,
+			// none for stroke) sets IsDefaulted.
 			if (value == null)
 			{
 				this.enabled = false;
@@ -60,7 +61,7 @@ using ColorAttribute = Dalronia.Xml.XmlColorAttribute;
 				value = parser.Get(this.attributeName);
 				if (value == null || value.Length == 0)
 				{
-					value = "black";
+					value = this.attributeName == "stroke" ? "none" : "black";
 					this.isDefaulted = true;
 				}
 			}
