@@ -6,6 +6,7 @@ using Dalronia.Drawing;
 using Dalronia.Drawing.Document;
 using Dalronia.Drawing.Document.Faces;
 using Dalronia.Drawing.Document.Rendering;
+using Dalronia.Drawing.Document.Vml;
 using Dalronia.Drawing.Fonts;
 using Dalronia.SVG;
 using Xunit;
@@ -48,6 +49,27 @@ namespace Dalronia.Tests
             protected override void Save(ConfigElement element) { }
         }
 
+        // Places the image's page on a 100 by 100 TIFF page and replays that page as the writer
+        // does (behind the licence check, without the badge).
+        private static Bitmap PaintOnTiffPage(TiffDocument document, Dalronia.Drawing.Document.Image image, ProgressTracker tracker)
+        {
+            PageBase page = document.AddPage(new Rectangle2(0, 0, 100, 100));
+            ContentWriter writer = page[new OutlineLevel()];
+            writer.Begin();
+            image[0].Paint(page, page.Bounds, writer, tracker);
+            writer.End();
+
+            Bitmap bitmap = new Bitmap(100, 100);
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            {
+                graphics.Clear(Color.White);
+                foreach (ContentRecorder level in page.LevelValues)
+                    level.Render(graphics, new AffineMatrix(), new VisibilityOptions());
+                graphics.Flush();
+            }
+            return bitmap;
+        }
+
         [Fact]
         public void SvgGraphicIsFilledAndStrokedOnATiffPageTopDown()
         {
@@ -63,21 +85,8 @@ namespace Dalronia.Tests
             Dalronia.Drawing.Document.Image image = registry.Import(source, document);
             Assert.IsType<SvgImage>(image);
 
-            PageBase page = document.AddPage(new Rectangle2(0, 0, 100, 100));
-            ContentWriter writer = page[new OutlineLevel()];
-            writer.Begin();
-            image[0].Paint(page, page.Bounds, writer, tracker);
-            writer.End();
-
-            // Replayed as the writer replays a page (behind the licence check, without the badge).
-            using (Bitmap bitmap = new Bitmap(100, 100))
-            using (Graphics graphics = Graphics.FromImage(bitmap))
+            using (Bitmap bitmap = PaintOnTiffPage(document, image, tracker))
             {
-                graphics.Clear(Color.White);
-                foreach (ContentRecorder level in page.LevelValues)
-                    level.Render(graphics, new AffineMatrix(), new VisibilityOptions());
-                graphics.Flush();
-
                 Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(50, 25).ToArgb());
                 Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(50, 40).ToArgb());
                 Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(10, 25).ToArgb());
@@ -85,6 +94,30 @@ namespace Dalronia.Tests
                 // No stroke attribute: SVG's initial stroke is none, so no outline runs along the edge.
                 Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(10, 75).ToArgb());
                 Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(9, 75).ToArgb());
+            }
+        }
+
+        // A VML group (the drawings of Word documents) read by the VML format: the shapes are
+        // placed by their style's left/top/width/height in the group's coordinate space, top down.
+        [Fact]
+        public void VmlGroupIsDrawnOnATiffPageTopDown()
+        {
+            ProgressTracker tracker = new ProgressTracker();
+            TiffDocument document = new TiffDocument(new FontProvider(null, tracker, new Settings()), new DocumentMerger(), "TIFF");
+            string vml = "<v:group xmlns:v='urn:schemas-microsoft-com:vml' style='width:100;height:100' coordsize='100,100'>"
+                + "<v:rect style='position:absolute;left:10;top:10;width:80;height:30' fillcolor='red' stroked='f'/>"
+                + "<v:rect style='position:absolute;left:10;top:60;width:80;height:30' fillcolor='blue' stroked='f'/></v:group>";
+            Source source = Source.Create(new MemoryStream(Encoding.UTF8.GetBytes(vml)), "file:///drawing.vml");
+
+            Dalronia.Drawing.Document.Image image = new VmlImageFormat().CreateThumbnail(source, document);
+            Assert.IsType<VmlImage>(image);
+
+            // The image's page is the group's box (its 100 by 100 coordinate space), scaled onto the TIFF page.
+            using (Bitmap bitmap = PaintOnTiffPage(document, image, tracker))
+            {
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(50, 20).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(50, 50).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(50, 75).ToArgb());
             }
         }
     }
