@@ -6,6 +6,7 @@ using Dalronia.Drawing;
 using Dalronia.Drawing.Document;
 using Dalronia.Drawing.Document.Faces;
 using Dalronia.Drawing.Document.Rendering;
+using Dalronia.Drawing.Document.Rendering.Images;
 using Dalronia.Drawing.Document.Vml;
 using Dalronia.Drawing.Fonts;
 using Dalronia.SVG;
@@ -118,6 +119,35 @@ namespace Dalronia.Tests
                 Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(50, 20).ToArgb());
                 Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(50, 50).ToArgb());
                 Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(50, 75).ToArgb());
+            }
+        }
+
+        // A bitmap (PNG) as a graphic: the GDI+ importer that the importer registry holds from the
+        // start reads it, and the TIFF page draws it upright (its top row at the top of the box).
+        [Fact]
+        public void BitmapGraphicIsDrawnUprightOnATiffPage()
+        {
+            ProgressTracker tracker = new ProgressTracker();
+            TiffDocument document = new TiffDocument(new FontProvider(null, tracker, new Settings()), new DocumentMerger(), "TIFF");
+            MemoryStream png = new MemoryStream();
+            using (Bitmap picture = new Bitmap(4, 4))
+            {
+                using (Graphics graphics = Graphics.FromImage(picture))
+                {
+                    graphics.Clear(Color.Red);
+                    graphics.FillRectangle(Brushes.Blue, 0, 2, 4, 2);
+                }
+                picture.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            }
+            png.Position = 0;
+
+            Dalronia.Drawing.Document.Image image = ImageImporterRegistry.Instance.Import(Source.Create(png, "file:///picture.png"), document);
+            Assert.IsType<StreamImage>(image);
+
+            using (Bitmap bitmap = PaintOnTiffPage(document, image, tracker))
+            {
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(50, 20).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(50, 80).ToArgb());
             }
         }
     }

@@ -301,7 +301,7 @@ namespace Dalronia.Drawing.Document.Rendering {
 		public override ContentWriter DrawImage(System.Drawing.Image image, Core.Rectangle2 bounds) {
 			// The image bounds are flipped, and the current clip owner is captured at this moment,
 			// so later clip changes do not affect it.
-			Commands.Add(new ImageElement(image, new Core.Rectangle2(bounds.Left, PageHeight-bounds.Bottom, bounds.Right, PageHeight-bounds.Top), State.Owner));
+			Commands.Add(new ImageElement(image, new Core.Rectangle2(bounds.Left, PageHeight-bounds.Top, bounds.Right, PageHeight-bounds.Bottom), State.Owner));
 			return this;
 		}
 		//--------------------------------------------------------------------------
