@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Text;
@@ -148,6 +149,28 @@ namespace Dalronia.Tests
             {
                 Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(50, 20).ToArgb());
                 Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(50, 80).ToArgb());
+            }
+        }
+
+        // An SVG linear gradient on the GDI+ page: the stops at 0 and 1 become a GDI+ blend that
+        // ends exactly at 1, and the colour runs from the first stop to the last across the shape.
+        [Fact]
+        public void SvgLinearGradientRunsAcrossTheShape()
+        {
+            ProgressTracker tracker = new ProgressTracker();
+            TiffDocument document = new TiffDocument(new FontProvider(null, tracker, new Settings()), new DocumentMerger(), "TIFF");
+            string svg = "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'><defs><linearGradient id='g'>"
+                + "<stop offset='0' stop-color='#ff0000'/><stop offset='1' stop-color='#0000ff'/></linearGradient></defs>"
+                + "<rect x='0' y='0' width='100' height='50' fill='url(#g)'/></svg>";
+            Source source = Source.Create(new MemoryStream(Encoding.UTF8.GetBytes(svg)), "file:///gradient.svg");
+
+            using (Bitmap bitmap = PaintOnTiffPage(document, new SvgFormat().CreateThumbnail(source, document), tracker))
+            {
+                Color left = bitmap.GetPixel(1, 25), middle = bitmap.GetPixel(50, 25), right = bitmap.GetPixel(98, 25);
+                Assert.True(left.R > 240 && left.B < 15, left.ToString());
+                Assert.True(right.B > 240 && right.R < 15, right.ToString());
+                Assert.True(Math.Abs(middle.R - 128) < 20 && Math.Abs(middle.B - 128) < 20, middle.ToString());
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(50, 75).ToArgb());
             }
         }
     }

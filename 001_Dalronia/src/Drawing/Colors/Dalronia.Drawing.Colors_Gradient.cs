@@ -862,6 +862,15 @@ using AffineTransform = Dalronia.Drawing.AffineMatrix;
                 }
                 lastValue = value;
             }
+            // GDI+ takes a Blend only when its last position is exactly 1, so entries the pass above
+            // pushed past 1 (stops at 0 and 1 repeat the pad entries) move back below it instead,
+            // again 0.0001 apart.
+            float upper = 1f;
+            for (int i = positions.Count - 1; i >= 0 && (float)positions[i] > upper; i--) {
+                positions[i] = upper;
+                factors[i] = Math.Min((float)factors[i], 1f);
+                upper -= 0.0001f;
+            }
             blend = new Blend(factors.Count);
             positions.CopyTo(blend.Positions);
             factors.CopyTo(blend.Factors);
