@@ -20,7 +20,7 @@ namespace Dalronia.Tests
     // the source, the drawing becomes a one-page image, and that page is placed on a page of the
     // GDI+ writer, which turns SVG's top-down y axis into the page's bottom-up space and back. The
     // stroke is drawn with a pen whose brush must outlive it under libgdiplus; a shape without a
-    // stroke attribute gets no outline.
+    // stroke attribute gets no outline; dashes keep their length in page units.
     public class DrawingTests
     {
         // The settings root the writers read: the font, svg and page sections.
@@ -81,7 +81,8 @@ namespace Dalronia.Tests
             registry.Register(new SvgFormat());
             string svg = "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'>"
                 + "<rect x='10' y='10' width='80' height='30' fill='#ff0000' stroke='#0000ff' stroke-width='6'/>"
-                + "<rect x='10' y='60' width='80' height='30' fill='#00ff00'/></svg>";
+                + "<rect x='10' y='60' width='80' height='30' fill='#00ff00'/>"
+                + "<line x1='0' y1='97' x2='100' y2='97' stroke='#0000ff' stroke-width='4' stroke-dasharray='10,10'/></svg>";
             Source source = Source.Create(new MemoryStream(Encoding.UTF8.GetBytes(svg)), "file:///drawing.svg");
 
             Dalronia.Drawing.Document.Image image = registry.Import(source, document);
@@ -96,6 +97,10 @@ namespace Dalronia.Tests
                 // No stroke attribute: SVG's initial stroke is none, so no outline runs along the edge.
                 Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(10, 75).ToArgb());
                 Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(9, 75).ToArgb());
+                // Dashes are 10 long whatever the pen's width (GDI+ counts them in pen widths).
+                Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(5, 97).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(15, 97).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(25, 97).ToArgb());
             }
         }
 

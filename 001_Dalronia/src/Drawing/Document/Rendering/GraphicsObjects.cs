@@ -226,6 +226,18 @@ namespace Dalronia.Drawing.Document.Rendering
         public System.Drawing.Pen CreatePen(Graphics graphics, AffineMatrix matrix)
         {
             Pen result = pen.Clone() as Pen;
+            // The style keeps dashes in page units, as they are set; GDI+ measures them in pen
+            // widths, so a pen 8 wide would draw the dashes 8 times too long.
+            if (result.DashStyle == DashStyle.Custom && result.Width > 0)
+            {
+                float[] dashes = result.DashPattern;
+                for (int i = 0; i < dashes.Length; i++)
+                {
+                    dashes[i] /= result.Width;
+                }
+                result.DashPattern = dashes;
+                result.DashOffset /= result.Width;
+            }
             // GDI+ on Windows copies the brush into the pen, but libgdiplus (Mono) keeps the brush
             // itself, so it must outlive the pen: it is kept until the next pen or Dispose.
             if (penBrush != null)
