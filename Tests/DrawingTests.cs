@@ -29,6 +29,7 @@ namespace Dalronia.Tests
             private readonly FontConfig fonts = new FontConfig();
             private readonly SvgOptions svg;
             private readonly PageSetup page = new PageSetup();
+            private readonly Dalronia.Drawing.Document.AltXml.AltOutputSettings alt = new Dalronia.Drawing.Document.AltXml.AltOutputSettings();
 
             public Settings()
             {
@@ -42,6 +43,7 @@ namespace Dalronia.Tests
                     case "font": return fonts;
                     case "svg": return svg;
                     case "page": return page;
+                    case "alt-output": return alt;
                 }
                 return null;
             }
@@ -177,6 +179,30 @@ namespace Dalronia.Tests
                 Assert.True(Math.Abs(middle.R - 128) < 20 && Math.Abs(middle.B - 128) < 20, middle.ToString());
                 Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(50, 75).ToArgb());
             }
+        }
+
+        // The ALT output (the XML page description): a path is written with the fill and stroke
+        // colours set on the page's writer.
+        [Fact]
+        public void AltOutputWritesAPathWithItsFillAndStroke()
+        {
+            Dalronia.Drawing.Document.AltXml.AltDocument document = new Dalronia.Drawing.Document.AltXml.AltDocument(
+                new FontProvider(null, new ProgressTracker(), new Settings()), new DocumentMerger());
+            document.SetOutput("alt");
+            PageBase page = document.AddPage(new Rectangle2(0, 0, 100, 100));
+            ContentWriter writer = page[new OutlineLevel()];
+            writer.Begin();
+            writer.SetFillColor(new Dalronia.Drawing.Colors.RgbColor(1, 0, 0));
+            writer.SetStrokeColor(new Dalronia.Drawing.Colors.RgbColor(0, 0, 1));
+            writer.AddRectangle(10, 20, 30, 40);
+            writer.PaintPath(PageFlags.Fill | PageFlags.Stroke);
+            writer.End();
+
+            MemoryStream output = new MemoryStream();
+            document.Save(output, "page.alt", null, false);
+            string xml = Encoding.UTF8.GetString(output.ToArray());
+            Assert.Contains("<page id=\"page_0\" media-box=\"0 0 100 100\">", xml);
+            Assert.Contains("<path fill=\"RGB(FF,00,00)\" stroke=\"RGB(00,00,FF)\" path=\"r 10 20 30 40\" />", xml);
         }
     }
 }

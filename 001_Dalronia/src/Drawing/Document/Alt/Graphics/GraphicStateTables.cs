@@ -11,7 +11,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 	using Dalronia.Drawing.Document.AltXml;
 	
 	/// <summary>
-	/// Holds a reference on the stroke color-space entry while it is in use; Dispose releases it
+	/// Holds a reference on the fill color-space entry while it is in use; Dispose releases it
 	/// once and clears the field, so calling Dispose again does nothing.
 	/// </summary>
 	internal class ColorSpaceScope : IDisposable
@@ -23,7 +23,8 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		{
 
 			ColorSpaceScope result = new ColorSpaceScope();
-			result.colorSpace = resources[style.Stroke];
+			// The ALT recorder keeps ContentWriter's slots: SetFillColor fills State.Fill.
+			result.colorSpace = resources[style.Fill];
 
 			// The reference is taken before the resource is swapped for its clipped gradient, so
 			// the entry stays counted whichever resource it holds.

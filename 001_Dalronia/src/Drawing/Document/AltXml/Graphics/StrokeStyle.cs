@@ -16,7 +16,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 		public static StrokeStyle Create(PenStyle pen, ResourceCache cache, Rectangle2 bounds)
 		{
 			StrokeStyle @this = new StrokeStyle();
-			(@this.Paint = cache[pen.Fill]).AddRef();
+			(@this.Paint = cache[pen.Stroke]).AddRef();
 			// Gradient paints are replaced by a copy fitted to the given bounds. Text passes null
 			// bounds here.
 			if ((@this.Paint.Resource as IColor).ColorSpace.Name == "GradientCS")
