@@ -204,5 +204,26 @@ namespace Dalronia.Tests
             Assert.Contains("<page id=\"page_0\" media-box=\"0 0 100 100\">", xml);
             Assert.Contains("<path fill=\"RGB(FF,00,00)\" stroke=\"RGB(00,00,FF)\" path=\"r 10 20 30 40\" />", xml);
         }
+
+        // An SVG marker is drawn as a page of its own, placed at the end of the line and scaled by
+        // the stroke width (a 10 by 10 marker on a line 2 wide covers 20 by 20).
+        [Fact]
+        public void SvgMarkerIsPlacedAtTheLineEnd()
+        {
+            ProgressTracker tracker = new ProgressTracker();
+            TiffDocument document = new TiffDocument(new FontProvider(null, tracker, new Settings()), new DocumentMerger(), "TIFF");
+            string svg = "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'><defs>"
+                + "<marker id='m' markerWidth='10' markerHeight='10' refX='5' refY='5'><rect width='10' height='10' fill='#ff0000'/></marker></defs>"
+                + "<line x1='10' y1='50' x2='70' y2='50' stroke='#0000ff' stroke-width='2' marker-end='url(#m)'/></svg>";
+            Source source = Source.Create(new MemoryStream(Encoding.UTF8.GetBytes(svg)), "file:///marker.svg");
+
+            using (Bitmap bitmap = PaintOnTiffPage(document, new SvgFormat().CreateThumbnail(source, document), tracker))
+            {
+                Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(30, 50).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(75, 43).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(62, 57).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(85, 50).ToArgb());
+            }
+        }
     }
 }

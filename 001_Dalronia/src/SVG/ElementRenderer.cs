@@ -86,6 +86,9 @@ namespace Dalronia.SVG
 				currentPage = page;
 				currentBounds = position;
 				layout = page.DefaultLayer;
+				// As PageWriter does, the page's writer becomes its current level while the page is
+				// drawn: placing a marker or symbol page (AddPosition) draws through that level.
+				page.Writer.Begin();
 				return null;
 			}
 
@@ -95,6 +98,7 @@ namespace Dalronia.SVG
 
 			public override void EndPage(object state)
 			{
+				page.Writer.End();
 			}
 		}
 	}
