@@ -7,7 +7,7 @@ using Dalronia.Fonts;
 namespace Dalronia.Text
 {
   /// <summary>
-  /// Break and bidi tables are built once in the static constructor and only read afterwards, so
+  /// Break and bidi tables are built once, by the static initialiser (BuildTables), and only read afterwards, so
   /// every method here can be called from any thread without locking.
   /// </summary>
   internal partial class Unicode
@@ -19,10 +19,12 @@ namespace Dalronia.Text
     private static byte[][] LineBreaks;
 
     /// <summary>
-    /// Order matters throughout this constructor: later loops overwrite cells set earlier, so
+    /// Order matters throughout this method: later loops overwrite cells set earlier, so
     /// moving a block changes the final tables.
     /// </summary>
-    static Unicode()
+    private static readonly bool tablesBuilt = BuildTables();
+
+    private static bool BuildTables()
     {
       WordBreaks = new bool[10][];
       for (int i = 0; i < 10; ++i)
@@ -230,6 +232,7 @@ namespace Dalronia.Text
       // Written last: nothing breaks before the end of the text (37), and nothing breaks right at
       // the start (36).
       for (int j = 0; j < 38; ++j) { LineBreaks[j][37] = 2; LineBreaks[36][j] = 1; }
+      return true;
     }
 
 

@@ -397,4 +397,23 @@ namespace Dalronia.Xml.Css.Attributes
             throw new InvalidOperationException();
         }
     }
+    /// <summary>
+    /// The kind of value a list property reads. Parse ORs it into the node's Depth flags when a
+    /// value (or inherit) is read. The bits stand above the ones the layout tests on Depth (up to
+    /// 0x10000), so they mark the reader kind without setting any of those.
+    /// </summary>
+    [Flags]
+    public enum KeywordMode
+    {
+        Default = 0,
+        Keywords = 0x20000,
+        Length = 0x40000,
+        KeywordOrLength = Keywords | Length,
+        KeywordsOrNumber = Keywords | 0x80000,
+        Delegating = 0x100000,
+        Shorthand = 0x200000,
+        Enumerated = 0x400000,
+        AlignmentBaseline = 0x800000,
+        BaselineShift = 0x1000000
+    }
 }
