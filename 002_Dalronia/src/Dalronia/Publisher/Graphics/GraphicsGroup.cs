@@ -7,6 +7,7 @@ using Dalronia.Publisher.Rendering;
 namespace Dalronia.Publisher.Graphics
 {
 	using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
+	using Canvas = Dalronia.Publisher.Rendering.GraphicsContext;
 	/// <summary>
 	/// A group of graphics items sharing one transform, visibility rule, clip region and canvas.
 	/// Simplify and MergeInto flatten a lone nested group and join adjacent text runs.

@@ -3,8 +3,8 @@ using Dalronia.Drawing.Rendering;
 using Color = Dalronia.Drawing.Colors.ColorValue;
 
 namespace Dalronia.Publisher.Graphics {
-	using FillOptions = Dalronia.Publisher.Rendering.Graphics.FillOptions;
 	using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
+	using Canvas = Dalronia.Publisher.Rendering.GraphicsContext;
 	/// <summary>
 	/// Represented abstraction using as stroking/filling brush/pen state into graphics state stack.
 	/// Also allows access to stroking/filling color objects.

@@ -4,7 +4,6 @@ using Dalronia.Text;
 
 namespace Dalronia.Publisher.Graphics
 {
-	using FillOptions = Dalronia.Publisher.Rendering.Graphics.FillOptions;
 	public abstract class GraphicsElement : IGraphicsItem, IDisposable
 	{
 		protected bool disposed;

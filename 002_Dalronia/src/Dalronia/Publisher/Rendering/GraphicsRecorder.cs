@@ -12,6 +12,7 @@ namespace Dalronia.Publisher.Rendering
 {
 	using Token = Dalronia.Publisher.Rendering.LayerKey;
 	using ProcessOptions = Dalronia.BoundingBox;
+	using IDrawingSurface = Dalronia.Drawing.IImageResource;
 	public class GraphicsRecorder : PathBuilder
 	{
 		//#####################################################################
