@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Xml;
@@ -120,10 +121,28 @@ namespace Dalronia.Fonts.Callbacks
 			get { return size; }
 		}
 
+		/// <summary>
+		/// The generic-family weights. A face read back from the cache file has none: its file is
+		/// read again for them; a face without a readable file gets empty weights.
+		/// </summary>
 		internal FontMatchWeights Generic
 		{
 			get
 			{
+				if (generic == null && source != null)
+				{
+					FontKey read = null;
+					if (sourceKind == 1)
+					{
+						List<FontKey> faces = Font.ReadCollection(source, options);
+						if (faces != null)
+							read = faces.Find(delegate(FontKey face) { return face.faceIndex == faceIndex; });
+					}
+					else
+						read = Font.TryReadFace(source, options);
+					if (read != null)
+						generic = read.generic;
+				}
 				if (generic == null)
 					generic = new FontMatchWeights();
 				return generic;
@@ -181,8 +200,9 @@ namespace Dalronia.Fonts.Callbacks
 		}
 
 		/// <summary>
-		/// Reads a "font" element that Save wrote. Returns null when its file is gone. The reader
-		/// is left on the element.
+		/// Reads a "font" element that Save wrote (the names GenericFontFamilies lists for the cache
+		/// file: path, name, style, stretch, weight, embed, subset; index for a face of a collection).
+		/// Returns null when its file is gone. The reader is left on the element.
 		/// </summary>
 		public static FontKey Create(XmlReader reader, FileProvider fileProvider, FaceOptions options)
 		{
@@ -192,24 +212,20 @@ namespace Dalronia.Fonts.Callbacks
 			FontKey face = new FontKey(options);
 			face.source = fileProvider.Create(path);
 			face.name = reader.GetAttribute("name");
-			face.faceName = reader.GetAttribute("face-name");
 			string value = reader.GetAttribute("style");
 			if (value != null)
 				face.style = (FontStyle)Enum.Parse(typeof(FontStyle), value);
 			value = reader.GetAttribute("weight");
 			if (value != null)
 				face.weight = int.Parse(value, CultureInfo.InvariantCulture);
-			value = reader.GetAttribute("width");
+			value = reader.GetAttribute("stretch");
 			if (value != null)
 				face.size = double.Parse(value, CultureInfo.InvariantCulture);
 			value = reader.GetAttribute("index");
 			if (value != null)
 				face.FaceIndex = int.Parse(value, CultureInfo.InvariantCulture);
-			face.embeddingAllowed = reader.GetAttribute("embedding") != "false";
-			face.noSubsetting = reader.GetAttribute("no-subsetting") == "true";
-			value = reader.GetAttribute("preference");
-			if (value != null)
-				face.preference = double.Parse(value, CultureInfo.InvariantCulture);
+			face.embeddingAllowed = reader.GetAttribute("embed") != "false";
+			face.noSubsetting = reader.GetAttribute("subset") == "false";
 			reader.MoveToElement();
 			return face;
 		}
@@ -220,21 +236,15 @@ namespace Dalronia.Fonts.Callbacks
 			writer.WriteStartElement("font");
 			if (source != null)
 				writer.WriteAttributeString("path", source.Path);
-			if (name != null)
-				writer.WriteAttributeString("name", name);
-			if (faceName != null)
-				writer.WriteAttributeString("face-name", faceName);
+			if (Name != null)
+				writer.WriteAttributeString("name", Name);
 			writer.WriteAttributeString("style", style.ToString());
+			writer.WriteAttributeString("stretch", size.ToString(CultureInfo.InvariantCulture));
 			writer.WriteAttributeString("weight", weight.ToString(CultureInfo.InvariantCulture));
-			writer.WriteAttributeString("width", size.ToString(CultureInfo.InvariantCulture));
 			if (sourceKind == 1)
 				writer.WriteAttributeString("index", faceIndex.ToString(CultureInfo.InvariantCulture));
-			if (!embeddingAllowed)
-				writer.WriteAttributeString("embedding", "false");
-			if (noSubsetting)
-				writer.WriteAttributeString("no-subsetting", "true");
-			if (preference != 0)
-				writer.WriteAttributeString("preference", preference.ToString(CultureInfo.InvariantCulture));
+			writer.WriteAttributeString("embed", embeddingAllowed ? "true" : "false");
+			writer.WriteAttributeString("subset", noSubsetting ? "false" : "true");
 			writer.WriteEndElement();
 		}
 
