@@ -18,6 +18,7 @@ using Dalronia.Layout.Attributes;
 
 namespace Dalronia.Layout
 {
+	using PathBuilder = Dalronia.Drawing.PathBuilder;
 	internal class SvgRenderer : UnitResolverBase
 	{
 		private class RenderState

@@ -46,6 +46,17 @@ namespace Dalronia.Publisher.Graphics
 		#region Properties ***************************************************
 
 		private ColorValue color;
+		/// <summary>The fill color, as StrokeOptions.Color gives the stroke's (the writers read both names).</summary>
+		public ColorValue Color
+		{
+			get
+			{
+				if (refCount == DisposedCounter) throw new ObjectDisposedException("FillOptions");
+				return color;
+			}
+		}
+
+		/// <summary>The fill color; the graphics state sets it (after cloning a shared fill).</summary>
 		public ColorValue FillColor
 		{
 			get

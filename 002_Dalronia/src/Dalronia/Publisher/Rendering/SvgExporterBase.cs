@@ -23,7 +23,9 @@ using Dalronia.Drawing;
 namespace Dalronia.Publisher.Rendering
 {
 	using ProcessOptions = Dalronia.BoundingBox;
-	using FillOptions = Dalronia.Publisher.Rendering.Graphics.FillOptions;
+	using FillOptions = Dalronia.Publisher.Graphics.FillOptions;
+	using IDrawingSurface = Dalronia.Drawing.IImageResource;
+	using PathBuilder = Dalronia.Drawing.PathBuilder;
 	/// <summary>
 	/// Base for XML vector exporters. It turns path segments into path-data text through the
 	/// PathBuilder overrides, writes groups, text, forms and images, and hands out resource ids.

@@ -16,6 +16,7 @@ using Dalronia.IO;
 
 namespace Dalronia.Publisher.Import.Alt
 {
+	using IDrawingSurface = Dalronia.Drawing.IImageResource;
 	class ResourceImporter
 	{
 		SchemaDefinition schema;
@@ -35,7 +36,7 @@ namespace Dalronia.Publisher.Import.Alt
 			return attribute.ToString();
 		}
 		
-		Dictionary<string, Dalronia.Drawing.IDrawingSurface> bitmaps = new Dictionary<string, Dalronia.Drawing.IDrawingSurface>();
+		Dictionary<string, IDrawingSurface> bitmaps = new Dictionary<string, IDrawingSurface>();
 		Dictionary<string, Dalronia.Fonts.Font> fonts = new Dictionary<string, Dalronia.Fonts.Font>();
 		Dictionary<string, Dalronia.Publisher.Rendering.GraphicsContext> forms = new Dictionary<string, Dalronia.Publisher.Rendering.GraphicsContext>();
 		Dictionary<string, Dalronia.Drawing.Colors.ColorSpace> colors = new Dictionary<string, Dalronia.Drawing.Colors.ColorSpace>();

@@ -17,7 +17,8 @@ using System.Xml;
 
 namespace Dalronia.Publisher.Rendering.Svg
 {
-	using FillOptions = Dalronia.Publisher.Rendering.Graphics.FillOptions;
+	using FillOptions = Dalronia.Publisher.Graphics.FillOptions;
+	using IDrawingSurface = Dalronia.Drawing.IImageResource;
 	using PageBounds = Dalronia.BoundingBox;
 	/// <summary>
 	///     Экспортер страниц в SVG формат.

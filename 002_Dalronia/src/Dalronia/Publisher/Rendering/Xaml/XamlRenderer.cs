@@ -18,6 +18,8 @@ using Dalronia.Xml;
 namespace Dalronia.Publisher.Rendering.Xaml
 {
 	using ProcessOptions = Dalronia.BoundingBox;
+	using IDrawingSurface = Dalronia.Drawing.IImageResource;
+	using Graphics = Dalronia.Publisher.Graphics;
 	/// <summary>
 	/// Writes pages as XAML: the page size goes on the root element, shared brushes and forms go
 	/// into a resource dictionary, and drawing becomes Path, TextBlock and Canvas elements.
@@ -178,7 +180,7 @@ namespace Dalronia.Publisher.Rendering.Xaml
 			return filter.FontFamily;
 		}
 
-		protected override String GetBaseUri(Dalronia.Drawing.IDrawingSurface disable)
+		protected override String GetBaseUri(IDrawingSurface disable)
 		{
 			return disable.BaseURI;
 		}

@@ -17,7 +17,7 @@ using Dalronia.Text;
 namespace Dalronia.Publisher.Xml.Alt
 {
     using ProcessOptions = Dalronia.BoundingBox;
-    using FillOptions = Dalronia.Publisher.Rendering.Graphics.FillOptions;
+    using FillOptions = Dalronia.Publisher.Graphics.FillOptions;
     /// <summary>
     ///   Переносит изображения страниц в формат ALT.
     /// </summary>

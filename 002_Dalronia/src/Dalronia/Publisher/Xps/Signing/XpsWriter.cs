@@ -13,6 +13,7 @@ using Dalronia.Publisher.Rendering.Xaml;
 namespace Dalronia.Publisher.Xps.Signing
 {
     using PageBounds = Dalronia.BoundingBox;
+    using IDrawingSurface = Dalronia.Drawing.IImageResource;
     public class XpsWriter : XamlRenderer
     {
         /// <summary>
