@@ -7,6 +7,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Formatting
 {
+	using LayoutContext = Dalronia.Formatting.Layout.Direction;
     /// <summary>
     /// Catalogue of border styles. Each style is a shared singleton, compared by exact runtime type
     /// and hashed by its ID constant.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 
 namespace Dalronia.Formatting.Contents {
+	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	/// <exclude/>
 	public abstract partial class ContentFormatter : Dalronia.Publisher.Layout.PageBuilder {
 		/// <exclude/>

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 namespace Dalronia.Formatting.Layout {
+	using Edge = Dalronia.Side;
     public partial class CellLayout : Track.ITrackOwner {
         [Dalronia.n35D0.Tracked]
         internal BorderLayout<bool> Dirty = new BorderLayout<bool>();

@@ -11,6 +11,7 @@ using Dalronia.Fonts;
 using ChildrenOption = Dalronia.n35D0.Untracked;
 namespace Dalronia.Formatting.Layout
 {
+	using Edge = Dalronia.Side;
 	public partial class CellLayout : Track.ITrackOwner
 	{
 		/// <summary>

@@ -7,6 +7,7 @@ using Dalronia.Formatting.Contents.Positions;
 
 namespace Dalronia.Formatting.Layout
 {
+	using Edge = Dalronia.Side;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
     public partial class CellLayout : Track.ITrackOwner
     {

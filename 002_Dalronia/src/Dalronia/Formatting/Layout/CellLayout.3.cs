@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting.Layout
 {
+	using Edge = Dalronia.Side;
 	using System;
 	using System.Collections.Generic;
 

@@ -2,6 +2,7 @@ using System;
 using Dalronia.Formatting.Contents;
 
 namespace Dalronia.Formatting.Layout {
+	using Edge = Dalronia.Side;
 	public partial class CellLayout: Track.ITrackOwner {
 		/// <summary>
 		/// Remplissage un bordure sans fond d'une cellule partiellement sautée.

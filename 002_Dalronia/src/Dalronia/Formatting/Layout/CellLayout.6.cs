@@ -11,6 +11,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Formatting.Layout
 {
+	using Edge = Dalronia.Side;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
     public partial class CellLayout : Track.ITrackOwner

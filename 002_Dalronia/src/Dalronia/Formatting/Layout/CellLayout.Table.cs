@@ -1,4 +1,5 @@
 namespace Dalronia.Formatting.Layout {
+	using Edge = Dalronia.Side;
     #region Using directives
 
     using System;

@@ -8,6 +8,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting.Layout
 {
+	using Edge = Dalronia.Side;
     public partial class CellLayout : Track.ITrackOwner
     {
         public const Edge Unset = (Edge)(-1);

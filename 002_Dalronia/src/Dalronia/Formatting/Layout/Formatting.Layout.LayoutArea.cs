@@ -7,6 +7,7 @@ using Dalronia.Formatting.Contents.Positions;
 using Dalronia.Text;
 
 namespace Dalronia.Formatting.Layout {
+	using Edge = Dalronia.Side;
 	internal partial class LayoutArea : LayoutNode.ElementBase {
 
 		void DrawSegment(bool draw) {

@@ -10,6 +10,7 @@ using Dalronia.Drawing.Fonts;
 
 namespace Dalronia.Formatting.Layout
 { 
+	using Edge = Dalronia.Side;
     using System.Diagnostics; 
     internal partial class LayoutArea : LayoutNode.ElementBase
     {

@@ -13,6 +13,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Formatting.Layout
 {
+	using ArrangeContext = Dalronia.Formatting.ContextState;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         private const TextOptions LabelResetMask = (TextOptions)0x78;

@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting.Layout
 {
+	using ArrangeContext = Dalronia.Formatting.ContextState;
     using System;
     using System.Collections.Generic;
     using Dalronia.Formatting.Contents;

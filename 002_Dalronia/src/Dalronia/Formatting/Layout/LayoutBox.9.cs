@@ -3,6 +3,7 @@ using Dalronia.Formatting.Contents;
 using Dalronia.Formatting.Contents.Positions;
 namespace Dalronia.Formatting.Layout
 {
+	using ArrangeContext = Dalronia.Formatting.ContextState;
 	using Math = System.Math;
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{

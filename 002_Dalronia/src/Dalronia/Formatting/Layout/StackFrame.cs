@@ -6,6 +6,7 @@ using Dalronia.Geometry;
 
 namespace Dalronia.Formatting.Layout
 {
+	using Edge = Dalronia.Side;
   /// <summary>
   /// Stack of nested layout stages.
   /// </summary>

@@ -5,6 +5,7 @@ using Dalronia.Core.Codes;
 
 namespace Dalronia.Formatting.Layout
 {
+	using Edge = Dalronia.Side;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	/// <summary>
 	/// Node in a tree of layout tracks; each track measures its owner's content plus the margins on

@@ -27,6 +27,7 @@ using Dalronia.Xml.Html;
 
 namespace Dalronia.Xml.Formatting
 {
+	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;

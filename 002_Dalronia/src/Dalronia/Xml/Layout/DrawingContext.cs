@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Layout {
+	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
     using System;

@@ -9,6 +9,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Layout {
+	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using StyleAttribute = Dalronia.Xml.IAttribute;
 	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;

@@ -2,6 +2,7 @@ using System;
 
 
 namespace Dalronia.Formatting.Contents.Positions {
+	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 
     /// <summary>
     /// Position within a leaf element, which has no children: it is either at the start or at the

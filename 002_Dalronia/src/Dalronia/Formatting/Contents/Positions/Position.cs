@@ -7,6 +7,7 @@ using ChildEntry = System.Collections.Generic.KeyValuePair<Dalronia.Tag, Dalroni
 
 namespace Dalronia.Formatting.Contents.Positions
 {
+	using LayoutContext = Dalronia.Formatting.Layout.Direction;
   /// <summary>
   /// Представляет положение в множественном потоке контента.
   /// </summary>

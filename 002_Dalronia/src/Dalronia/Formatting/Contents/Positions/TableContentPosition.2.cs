@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Formatting.Contents.Positions
 {
+	using LayoutContext = Dalronia.Formatting.Layout.Direction;
     /// <summary>
     /// Таблица.
     /// </summary>

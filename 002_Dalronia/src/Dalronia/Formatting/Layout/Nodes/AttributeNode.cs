@@ -5,6 +5,7 @@ using CssAttributeKind = Dalronia.Xml.Css.AttributeKind;
 
 namespace Dalronia.Formatting.Layout.Nodes
 {
+	using ArrangeContext = Dalronia.Formatting.ContextState;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     internal class AttributeNode : LayoutBox, IAttributeEvaluator

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;

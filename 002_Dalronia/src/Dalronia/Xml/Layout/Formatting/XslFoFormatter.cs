@@ -24,6 +24,7 @@ using Dalronia.Xml.PageLayout.Elements;
 
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
