@@ -4,6 +4,7 @@ using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Formatting
 {
+	using BorderSides = Dalronia.SideHelper;
     /// <summary>
     /// Collects top, right and bottom border segments for a cell grid and draws them together.
     /// Adjacent segments can be merged so one continuous line is drawn instead of pieces.

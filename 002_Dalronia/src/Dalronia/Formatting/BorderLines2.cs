@@ -5,6 +5,8 @@ using Dalronia.Publisher;
 using Dalronia.Publisher.Rendering;
 namespace Dalronia.Formatting
 {
+	using CellOffset = Dalronia.Vector;
+	using CellRange = Dalronia.Formatting.Layout.Direction;
     /// <summary>
     /// Collects border segments along a box edge and merges neighbouring ones before drawing. Start
     /// and end run along the End direction, and the offset runs along Before.

@@ -8,6 +8,8 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Formatting
 {
+	using CellOffset = Dalronia.Vector;
+	using CellRange = Dalronia.Formatting.Layout.Direction;
 	/// <summary>
 	/// A distance measured along one side; reading it along the opposite side gives the negated
 	/// amount, so a value keeps one sign convention per axis.

@@ -8,6 +8,8 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Formatting
 {
+	using CellOffset = Dalronia.Vector;
+	using CellRange = Dalronia.Formatting.Layout.Direction;
 	/// <summary>
 	/// Holds the borders meeting at one grid point: borders keeps all four sides as given, resolved
 	/// keeps only the ones that win the join.

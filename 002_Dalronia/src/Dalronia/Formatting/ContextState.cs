@@ -5,6 +5,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Formatting
 {
+	using CellRange = Dalronia.Formatting.Layout.Direction;
 	class ContextState
 	{
 		public Solver document;

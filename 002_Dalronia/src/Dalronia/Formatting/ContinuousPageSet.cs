@@ -10,6 +10,8 @@ using Dalronia.Collections;
 
 namespace Dalronia.Formatting
 {
+	using BorderSides = Dalronia.SideHelper;
+	using BorderSide = Dalronia.Side;
 #region class BorderCell
 /// <summary>
 /// Paints framing of the table.

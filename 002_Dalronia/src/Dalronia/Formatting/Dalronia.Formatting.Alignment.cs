@@ -10,6 +10,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Formatting
 {
+	using CellRange = Dalronia.Formatting.Layout.Direction;
 	using KeywordAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Holds one inline box's vertical alignment: its baseline anchor, its shift from the parent's

@@ -1,6 +1,7 @@
 using System.Xml;
 
 namespace Dalronia.Formatting {
+	using CellRange = Dalronia.Formatting.Layout.Direction;
     using Dalronia.Formatting.Layout;
 
     /// <summary>

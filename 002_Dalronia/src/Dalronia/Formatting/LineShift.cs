@@ -5,6 +5,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting
 {
+	using CellRange = Dalronia.Formatting.Layout.Direction;
 	class LineShift
 	{
 		Double shift;

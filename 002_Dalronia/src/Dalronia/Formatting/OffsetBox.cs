@@ -2,6 +2,8 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Formatting
 {
+	using CellOffset = Dalronia.Vector;
+	using CellRange = Dalronia.Formatting.Layout.Direction;
 	/// <summary>
 	/// A base box with an added offset on each side. The base box is read on every call, so later
 	/// changes to it show through.

@@ -3,6 +3,8 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Formatting
 {
+	using BorderSides = Dalronia.SideHelper;
+	using BorderSide = Dalronia.Side;
     /// <summary>
     /// Keeps a cell's margins, borders and paddings per side, with optional alternate borders and
     /// paddings for sides where the cell is not split across pages. BaseValues reports the edge

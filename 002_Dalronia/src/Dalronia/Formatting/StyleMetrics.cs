@@ -3,6 +3,7 @@ using Dalronia.Fonts;
 using Dalronia.Formatting.Layout;
 namespace Dalronia.Formatting
 {
+	using CellRange = Dalronia.Formatting.Layout.Direction;
     /// <summary>
     /// Font metrics scaled for one font, writing mode and metric kind; equality covers every field,
     /// including the scale.

@@ -5,6 +5,7 @@ using Dalronia.Drawing;
 using Dalronia.Xml.Attributes;
 namespace Dalronia.Formatting
 {
+	using CellRange = Dalronia.Formatting.Layout.Direction;
     internal struct LengthSpec
     {
         public const byte Fixed = 0x00;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Xml;
 
 namespace Dalronia.Formatting.Contents {
+	using BorderSides = Dalronia.SideHelper;
+	using BorderSide = Dalronia.Side;
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	/// <exclude/>
 	public abstract partial class ContentFormatter : Dalronia.Publisher.Layout.PageBuilder {

@@ -12,6 +12,8 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Formatting.Contents
 {
+	using Dimension = Dalronia.Formatting.Layout.Direction;
+	using CellOffset = Dalronia.Vector;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;

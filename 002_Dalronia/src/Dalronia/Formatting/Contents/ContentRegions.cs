@@ -5,6 +5,8 @@ using System.Collections.Generic;
 
 namespace Dalronia.Formatting.Contents
 {
+	using BorderSides = Dalronia.SideHelper;
+	using BorderSide = Dalronia.Side;
   /// <summary>
   /// Content regions and their order.
   /// </summary>

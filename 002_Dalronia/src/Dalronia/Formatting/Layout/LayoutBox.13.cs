@@ -13,6 +13,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Formatting.Layout
 {
+	using CellOffset = Dalronia.Vector;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
     internal partial class LayoutBox : FormatNode.AreaBase
     {

@@ -1,6 +1,7 @@
 using System;
 
 namespace Dalronia.Formatting.Layout {
+	using CellOffset = Dalronia.Vector;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
     internal partial class LayoutBox : FormatNode.AreaBase {
 

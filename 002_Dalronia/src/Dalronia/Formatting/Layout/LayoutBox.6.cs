@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting.Layout
 {
+	using CellOffset = Dalronia.Vector;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
     using System;
     using System.Collections.Generic;

@@ -4,6 +4,7 @@ using Dalronia.Formatting.Contents;
 
 namespace Dalronia.Formatting.Layout
 {
+	using CellOffset = Dalronia.Vector;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         #region Private Methods
