@@ -11,6 +11,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Dom
 {
+	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	using ParseException = global::Parsing.Errors.ParseException;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	public class HtmlParser : System.Xml.IXmlLineInfo {
@@ -242,7 +243,7 @@ namespace Dalronia.Xml.Dom
 
 			// Constructing the reader consumes the first four bytes to pick an encoding. A source
 			// shorter than four bytes throws here.
-			m_HtmlStreamParserHandle = new HtmlStreamReader(source.OpenStream());
+			m_HtmlStreamParserHandle = new HtmlStreamReader(source.GetStream());
 			m_LineInfo = this;
 			m_Log = log;
 			m_Reader = new XmlTree(source, log, m_LineInfo);
@@ -669,7 +670,7 @@ namespace Dalronia.Xml.Dom
 						href = href + ".css";
 					}
 					else {
-						m_Reader.Log.Warning(ElementEventKind.General, ex.Message, href);
+						m_Reader.Log.Warning(ElementEventKind.Warning, ex.Message, href);
 					}
 				}
 				if(isAmbiguousResponse) {
@@ -678,7 +679,7 @@ namespace Dalronia.Xml.Dom
 							m_Reader.Source, string.Empty, m_Reader.Source.Options);
 					}
 					catch(Exception ex) {
-						m_Reader.Log.Warning(ElementEventKind.General, ex.Message, href);
+						m_Reader.Log.Warning(ElementEventKind.Warning, ex.Message, href);
 					}
 				}
 
@@ -1162,7 +1163,7 @@ namespace Dalronia.Xml.Dom
 						_cAttrRef.PrefixStart, _cAttrRef.PrefixLength), out resA)) return resA;
 					throw new ParseException("Unknown namespace uri.");
 				}
-				return m_CurrentElement.NamespaceUri;
+				return m_CurrentElement.Namespace;
 			}
 		}
 
@@ -1282,7 +1283,7 @@ namespace Dalronia.Xml.Dom
 					// References are compared by identity, which relies on names being interned
 					// through m_Tags.
 					if((object) m_Ref != (object) pTop.Name.LocalName
-						|| (object) m_currXmlTagRef != (object) pTop.Name.NamespaceUri) {
+						|| (object) m_currXmlTagRef != (object) pTop.Name.Namespace) {
 						if(optionalEndTagElementAndOpt(false)) {
 							m_iOptionalCase = 2;
 						} else {
@@ -1538,7 +1539,7 @@ namespace Dalronia.Xml.Dom
 						// tag is ignored.
 						if((object) m_Ref != (object) pTop.Name.LocalName	// LocalName
 							|| (object) m_currXmlTagRef != (object)
-							pTop.Name.NamespaceUri)	// NamespaceURI
+							pTop.Name.Namespace)	// NamespaceURI
 						{
 							if(optionalEndTagElementAndOpt(false)) {
 								m_iOptionalCase = 2;

@@ -1,4 +1,7 @@
 namespace Dalronia.Xml.Svg {
+	using ParseSettings = Dalronia.Xml.XmlTree;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using ElementHandler = Dalronia.Xml.QualifiedName;
     internal class ElementDefinition : ElementHandler {
 
         private readonly NodeHandler nodeFactory;
@@ -17,7 +20,7 @@ namespace Dalronia.Xml.Svg {
             return new XmlElementNode(handler, parent, settings);
         }
 
-        public override ElementNode CreateElement(ElementNode parent, System.Xml.IXmlLineInfo lineInfo,
+        public override ElementNode CreateNode(ElementNode parent, System.Xml.IXmlLineInfo lineInfo,
             ParseSettings settings) {
             ElementNode node = nodeFactory(this, parent, settings);
             // With no parent, the node is returned unattached, as for a root element.
@@ -26,7 +29,7 @@ namespace Dalronia.Xml.Svg {
             return node;
         }
 
-        public override void AddAttribute(string text, bool isWhitespace,
+        public override void AddText(string text, bool isWhitespace,
             ElementNode parent, System.Xml.IXmlLineInfo lineInfo, ParseSettings settings) {
             // The text becomes a TextElement child of parent; with no parent it is built but kept
             // nowhere.

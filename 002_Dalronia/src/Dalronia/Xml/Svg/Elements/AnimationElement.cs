@@ -6,6 +6,8 @@ using System;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ISvgVisitor = Dalronia.Xml.Svg.RenderContext;
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
@@ -33,7 +35,7 @@ namespace Dalronia.Xml.Svg.Elements
 		internal AnimationElement(SvgElementContext context, SvgNode node, SvgDocumentContext document) : base(context, node, document)
 		{
 		}
-		internal static ISvgElement Create(SvgElementContext context, SvgNode node, SvgDocumentContext document)
+		internal static ISvgElement CreateElement(SvgElementContext context, SvgNode node, SvgDocumentContext document)
 		{
 			return new Dalronia.Xml.Svg.Elements.AnimationElement(context, node, document);
 		}

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
@@ -10,7 +11,7 @@ namespace Dalronia.Xml.Svg.Elements
         {
 
         }
-        internal static ISvgElement GetElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document)
+        internal static ISvgElement CreateElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document)
         {
             return new CircleContent(context, parent, document);
         }
@@ -18,7 +19,7 @@ namespace Dalronia.Xml.Svg.Elements
         {
             // There is no early return, so the circle is always requested, whatever cx, cy and r
             // hold.
-            LayoutHelper.Circle(this.Get(ISvgElement.AttributeNames.Cx), this.Get(ISvgElement.AttributeNames.Cy), this.Get(ISvgElement.AttributeNames.R));
+            LayoutHelper.Circle(this.Get(ISvgElement.Schema.Cx), this.Get(ISvgElement.Schema.Cy), this.Get(ISvgElement.Schema.R));
         }
     }
 }

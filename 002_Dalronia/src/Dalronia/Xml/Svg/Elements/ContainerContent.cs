@@ -3,6 +3,8 @@ using Dalronia.Xml;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ISvgVisitor = Dalronia.Xml.Svg.RenderContext;
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
@@ -11,7 +13,7 @@ namespace Dalronia.Xml.Svg.Elements
 		private ContainerContent(SvgElementContext context, SvgNode node, SvgDocumentContext document) : base(context, node, document)
 		{
 		}
-		internal static ISvgElement Create(SvgElementContext context, SvgNode node, SvgDocumentContext document)
+		internal static ISvgElement CreateElement(SvgElementContext context, SvgNode node, SvgDocumentContext document)
 		{
 			return new Dalronia.Xml.Svg.Elements.ContainerContent(context, node, document);
 		}
@@ -19,7 +21,7 @@ namespace Dalronia.Xml.Svg.Elements
 		/// The transform is applied first, so fill, stroke, marker and clip all work in the group's
 		/// coordinates. AfterDraw runs only after End has closed the group.
 		/// </summary>
-		public override void Draw(ISvgVisitor visitor)
+		public override void Accept(ISvgVisitor visitor)
 		{
 			visitor.Begin(this);
 			visitor.ApplyTransform();

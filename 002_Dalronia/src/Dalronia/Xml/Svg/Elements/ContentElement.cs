@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Svg.Elements {
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using KeywordFactory = Dalronia.Xml.AttributeFactory;
     using System;
     using System.Xml;
@@ -14,7 +15,7 @@ namespace Dalronia.Xml.Svg.Elements {
         private ContentElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document) : 
             base(context, parent, document) {
         }
-        internal static ISvgElement Create(SvgElementContext context, SvgNode parent, SvgDocumentContext document) {
+        internal static ISvgElement CreateElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document) {
             return new ContentElement(context, parent, document);
         }
 
@@ -25,9 +26,9 @@ namespace Dalronia.Xml.Svg.Elements {
         public static AttributeEntry ResolveAttribute(SvgNode node, KeywordFactory tag) {
             switch (tag.LocalName.Length) {
                 case 0x2A6:
-                    return node.Attributes.Get((KeywordFactory)ISvgElement.names.Ry);
+                    return node.Attributes.Get((KeywordFactory)ISvgElement.Schema.Ry);
                 case 0x2A7:
-                    return node.Attributes.Get((KeywordFactory)ISvgElement.names.Rx);
+                    return node.Attributes.Get((KeywordFactory)ISvgElement.Schema.Rx);
                 default:
                     throw new ArgumentException("Unknown tag", "tagA");
             }
@@ -39,12 +40,12 @@ namespace Dalronia.Xml.Svg.Elements {
         /// </summary>
         public override void DefineAttributes() {
             styleList.AddRoundedRect(
-                Get(ISvgElement.names.X),
-                Get(ISvgElement.names.Y),
-                Get(ISvgElement.names.X)+Get(ISvgElement.names.Width),
-                Get(ISvgElement.names.Y)+Get(ISvgElement.names.Height),
-                Get(ISvgElement.names.Rx),
-                Get(ISvgElement.names.Ry)
+                Get(ISvgElement.Schema.X),
+                Get(ISvgElement.Schema.Y),
+                Get(ISvgElement.Schema.X)+Get(ISvgElement.Schema.Width),
+                Get(ISvgElement.Schema.Y)+Get(ISvgElement.Schema.Height),
+                Get(ISvgElement.Schema.Rx),
+                Get(ISvgElement.Schema.Ry)
             );
         }
 

@@ -2,6 +2,7 @@ using Dalronia.Xml.Markup.Core;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
@@ -12,16 +13,16 @@ namespace Dalronia.Xml.Svg.Elements
 		{
 		}
 
-		internal static ISvgElement Create(SvgElementContext element, SvgNode node, SvgDocumentContext document)
+		internal static ISvgElement CreateElement(SvgElementContext element, SvgNode node, SvgDocumentContext document)
 		{
 			return new EllipseContent(element, node, document);
 		}
 
 		public override void DefineAttributes()
 		{
-			// Passes the SHOW, ACTUAL, COLOR and THICKNESS attributes together to
+			// Passes the cx, cy, rx and ry attributes together to
 			// LayoutHelper.SetLine, in that argument order.
-			LayoutHelper.SetLine(Get(ISvgElement.names.SHOW), Get(ISvgElement.names.ACTUAL), Get(ISvgElement.names.COLOR), Get(ISvgElement.names.THICKNESS));
+			LayoutHelper.SetLine(Get(ISvgElement.Schema.Cx), Get(ISvgElement.Schema.Cy), Get(ISvgElement.Schema.Rx), Get(ISvgElement.Schema.Ry));
 		}
 	}
 }

@@ -3,6 +3,8 @@
 #endregion 
 
 namespace Dalronia.Xml.Svg.Elements {
+	using ISvgVisitor = Dalronia.Xml.Svg.RenderContext;
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
@@ -13,7 +15,7 @@ namespace Dalronia.Xml.Svg.Elements {
             : base(context, node, document) {
         }
 
-        internal static ISvgElement Create(SvgElementContext context, SvgNode node, SvgDocumentContext document) {
+        internal static ISvgElement CreateElement(SvgElementContext context, SvgNode node, SvgDocumentContext document) {
             return new ImageContent(context, node, document);
         }
 

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Svg.Elements {
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
     using System.Xml;
     using Dalronia.Formatting;
     using Dalronia.Formatting.Layout;
@@ -13,7 +14,7 @@ namespace Dalronia.Xml.Svg.Elements {
             base(context, parent, document) {
         }
 
-        internal static ISvgElement Create(SvgElementContext context, SvgNode parent, SvgDocumentContext document) {
+        internal static ISvgElement CreateElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document) {
             return new LineContent(context, parent, document);
         }
 
@@ -21,8 +22,8 @@ namespace Dalronia.Xml.Svg.Elements {
         /// Defines a single segment from (x1, y1) to (x2, y2).
         /// </summary>
         public override void DefineAttributes() {
-            styleList.SetOrigin(Get(ISvgElement.names.X1), Get(ISvgElement.names.Y1));
-            styleList.MoveTo(Get(ISvgElement.names.X2), Get(ISvgElement.names.Y2));
+            styleList.SetOrigin(Get(ISvgElement.Schema.X1), Get(ISvgElement.Schema.Y1));
+            styleList.MoveTo(Get(ISvgElement.Schema.X2), Get(ISvgElement.Schema.Y2));
             // A two-point path encloses no area, so the default is stroke.
             defaultAlignment = PenStyle.Stroke;
 

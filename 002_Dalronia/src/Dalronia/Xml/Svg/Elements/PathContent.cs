@@ -3,6 +3,7 @@ using Dalronia.Xml.Markup.Core;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
@@ -12,7 +13,7 @@ namespace Dalronia.Xml.Svg.Elements
 		{
 		}
 
-		internal static ISvgElement Create(SvgElementContext parentNode, SvgNode xslElement, SvgDocumentContext xslInstruction)
+		internal static ISvgElement CreateElement(SvgElementContext parentNode, SvgNode xslElement, SvgDocumentContext xslInstruction)
 		{
 			return new PathContent(parentNode, xslElement, xslInstruction);
 		}
@@ -22,7 +23,7 @@ namespace Dalronia.Xml.Svg.Elements
 			// With no path attribute, styleList keeps its current value; otherwise the attribute's
 			// path replaces it. The direct cast throws InvalidCastException for an attribute of
 			// another type.
-			PathDataAttribute2 path = (PathDataAttribute2) this.Attributes[ISvgElement.ecFOAttributesID.path];
+			PathDataAttribute2 path = (PathDataAttribute2) this.Attributes[ISvgElement.Schema.D];
 			if (path == null)
 			{
 				return;

@@ -6,6 +6,7 @@ using Dalronia.Xml.Markup.Core;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
@@ -15,17 +16,17 @@ namespace Dalronia.Xml.Svg.Elements
 		{
 		}
 
-		internal static ISvgElement Create(SvgElementContext parentNode, SvgNode xslElement, SvgDocumentContext xslInstruction)
+		internal static ISvgElement CreateElement(SvgElementContext parentNode, SvgNode xslElement, SvgDocumentContext xslInstruction)
 		{
 			return new PolygonContent(parentNode, xslElement, xslInstruction);
 		}
 
 		public override void DefineAttributes()
 		{
-			// The width attribute holds a flat list read as pairs. An absent attribute, an odd
+			// The points attribute holds a flat list read as pairs. An absent attribute, an odd
 			// count or no items leaves the size undefined. Example: six items give Begin on items
 			// 0 and 1, then Add on 2 and 3, and on 4 and 5.
-			FopAttribute widths = (FopAttribute) this.Attributes[ISvgElement.ecFOAttributesID.width];
+			FopAttribute widths = (FopAttribute) this.Attributes[ISvgElement.Schema.Points];
 			if (widths == null)
 			{
 				return;

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
@@ -10,13 +11,13 @@ namespace Dalronia.Xml.Svg.Elements
         {
 
         }
-        internal static ISvgElement GetElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document)
+        internal static ISvgElement CreateElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document)
         {
             return new PolylineContent(context, parent, document);
         }
         public override void DefineAttributes()
         {
-            Dalronia.Xml.Attributes.ComputedAttribute area = (Dalronia.Xml.Attributes.ComputedAttribute)(this.Attributes[ISvgElement.AttributeNames.Points]);
+            Dalronia.Xml.Attributes.ComputedAttribute area = (Dalronia.Xml.Attributes.ComputedAttribute)(this.Attributes[ISvgElement.Schema.Points]);
             if (area == null)
                 return;
             // Points is a flat x,y list. An odd count or no pair leaves no geometry; six items

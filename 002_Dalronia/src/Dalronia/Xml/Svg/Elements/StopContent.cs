@@ -5,6 +5,7 @@ using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
@@ -15,7 +16,7 @@ namespace Dalronia.Xml.Svg.Elements
         public StopContent(SvgElementContext context, SvgNode node, SvgDocumentContext document)
 			: base(context, node, document) { }
 
-        internal static ISvgElement Create(SvgElementContext context, SvgNode node, SvgDocumentContext document)
+        internal static ISvgElement CreateElement(SvgElementContext context, SvgNode node, SvgDocumentContext document)
 		{
 			return new StopContent(context, node, document);
 		}
@@ -24,20 +25,20 @@ namespace Dalronia.Xml.Svg.Elements
 
 		public double GetOffset()
 		{
-			return ((LengthAttribute)Attributes[ISvgElement.AttributeName.Offset]).GetLength(AttributeKind.None, null, 1d);
+			return ((LengthAttribute)Attributes[ISvgElement.Schema.Offset]).GetLength(AttributeKind.None, null, 1d);
 		}
 		
 		public ColorValue GetColor()
 		{
-			double opacity = ((LengthAttribute)Attributes[ISvgElement.AttributeName.StopOpacity]).GetLength(AttributeKind.None, null, 1d);
+			double opacity = ((LengthAttribute)Attributes[ISvgElement.Schema.StopOpacity]).GetLength(AttributeKind.None, null, 1d);
 
 			// A stop opacity of exactly 1 counts as unset, whether written or defaulted, so the
 			// general opacity applies instead; an explicit stop-opacity of 1 cannot override it.
 			if (opacity == 1)
-                opacity = ((LengthAttribute)Attributes[ISvgElement.AttributeName.Opacity]).GetLength(AttributeKind.None, null, 1d);
+                opacity = ((LengthAttribute)Attributes[ISvgElement.Schema.Opacity]).GetLength(AttributeKind.None, null, 1d);
 
 			// Only one opacity reaches the colour, never the product of both.
-			return ((ColorAttribute)Attributes[ISvgElement.AttributeName.StopColor]).Color.WithScale(opacity);
+			return ((ColorAttribute)Attributes[ISvgElement.Schema.StopColor]).Color.WithScale(opacity);
 		}
 
 		#endregion

@@ -8,6 +8,8 @@ using Dalronia.Publisher.Configuration;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ISvgVisitor = Dalronia.Xml.Svg.RenderContext;
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;

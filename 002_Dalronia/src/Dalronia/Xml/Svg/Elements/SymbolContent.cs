@@ -3,6 +3,8 @@ using Dalronia.Drawing;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ISvgVisitor = Dalronia.Xml.Svg.RenderContext;
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
@@ -14,12 +16,12 @@ namespace Dalronia.Xml.Svg.Elements
 		{
 		}
 
-		internal static ISvgElement Create(SvgElementContext element, SvgNode node, SvgDocumentContext document)
+		internal static ISvgElement CreateElement(SvgElementContext element, SvgNode node, SvgDocumentContext document)
 		{
 			return new SymbolContent(element, node, document);
 		}
 
-		public override void Render(ISvgVisitor context)
+		public override void Accept(ISvgVisitor context)
 		{
 			// A symbol draws only when reached through a use element; reached any other way, it
 			// draws nothing.

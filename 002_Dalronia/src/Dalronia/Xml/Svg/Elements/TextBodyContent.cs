@@ -2,6 +2,8 @@ using System;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ISvgVisitor = Dalronia.Xml.Svg.RenderContext;
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
@@ -13,7 +15,7 @@ namespace Dalronia.Xml.Svg.Elements
 		{
 		}
 
-		internal static ISvgElement Create(SvgElementContext context, SvgNode parent, SvgDocumentContext document)
+		internal static ISvgElement CreateElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document)
 		{
 			return new TextBodyContent(context, parent, document);
 		}

@@ -1,4 +1,5 @@
 namespace Dalronia.Xml.Svg.Elements {
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
@@ -20,7 +21,7 @@ namespace Dalronia.Xml.Svg.Elements {
 
         public TextPathContent(SvgElementContext context, SvgNode parent, SvgDocumentContext document) : base(context, parent, document) { }
 
-        internal static ISvgElement Create(SvgElementContext context, SvgNode parent, SvgDocumentContext document) {
+        internal static ISvgElement CreateElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document) {
             return new TextPathContent(context, parent, document);
         }
 
@@ -40,7 +41,7 @@ namespace Dalronia.Xml.Svg.Elements {
                 }
 
                 ISvgElement element;
-                owner.ElementsById.TryGetValue(Attributes[ISvgElement.names.Href].ToString(),
+                owner.ElementsById.TryGetValue(Attributes[ISvgElement.Schema.Href].ToString(),
                                       out element);
                 referencedPath = element as PathContent;
                 return referencedPath;

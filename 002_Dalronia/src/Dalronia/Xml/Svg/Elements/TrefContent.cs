@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ISvgVisitor = Dalronia.Xml.Svg.RenderContext;
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
@@ -11,7 +13,7 @@ namespace Dalronia.Xml.Svg.Elements
 
 		private TrefContent(SvgElementContext context, SvgNode parent, SvgDocumentContext document) : base(context, parent, document) { }
 
-		internal static ISvgElement Create(SvgElementContext context, SvgNode parent, SvgDocumentContext document)
+		internal static ISvgElement CreateElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document)
 		{
 			return new TrefContent(context, parent, document);
 		}
@@ -28,7 +30,7 @@ namespace Dalronia.Xml.Svg.Elements
                 SvgTextElement iblock = SvgTextElement.GetOwnerElement(Parent);
                 if (iblock == null) return null;
                 ISvgElement elem;
-                iblock.ElementsById.TryGetValue((this.Attributes[ISvgElement.Names.Href]).ToString(), out elem);
+                iblock.ElementsById.TryGetValue((this.Attributes[ISvgElement.Schema.Href]).ToString(), out elem);
                 referenced = elem as LayoutNode;
                 if (referenced != null)
                 {
