@@ -116,6 +116,12 @@ namespace Dalronia.Xml
             get { return attributesByName; }
         }
 
+        /// <summary>The nodes of the tree by their id (the id attribute parsers fill it).</summary>
+        public Dictionary<string, IXmlNode> Ids
+        {
+            get { return attributesByName; }
+        }
+
         #region IXmlLineInfo Members
 
         /// <summary>

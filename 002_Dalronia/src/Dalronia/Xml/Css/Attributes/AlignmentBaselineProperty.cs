@@ -202,7 +202,7 @@ namespace Dalronia.Xml.Css.Attributes
 		            {
 		                value = node.Attributes.Get(this);
 		                if (value != null && value.Type != 0) return value;
-		                node = node.Document;
+		                node = node.NextSibling;
 		            }
 		            return DefaultValue2;
 		        }

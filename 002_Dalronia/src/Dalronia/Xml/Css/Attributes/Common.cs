@@ -267,7 +267,7 @@ namespace Dalronia.Xml.Css.Attributes
                     flag = Inherited;
                 }
                 if (!flag) break;
-                node = node.Document;
+                node = node.NextSibling;
             } while (node != null);
             return DefaultValue;
         }

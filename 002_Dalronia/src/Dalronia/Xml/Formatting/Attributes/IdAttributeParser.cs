@@ -21,14 +21,14 @@ namespace Dalronia.Xml.Formatting.Attributes
 
                 // On a duplicate, the first element keeps the id. This node gets no id attribute
                 // and is not registered.
-                if (callback.NodesById.ContainsKey(text))
+                if (callback.Ids.ContainsKey(text))
                 {
-                    callback.Log.Warning(state.CurrentAttribute, "Element with given id already exists.", state, lineInfo, value, this);
+                    callback.Log.Warning(state.EventKind, "Element with given id already exists.", state, lineInfo, value, this);
                     return;
                 }
 
                 state.Attributes[this] = new Dalronia.Xml.Attributes.StringAttribute(text);
-                callback.NodesById.Add(text, state);                
+                callback.Ids.Add(text, state);                
             }
         }
     }

@@ -28,15 +28,15 @@ namespace Dalronia.Xml.Xsl.Attributes
             {
                 String name = value.ToString();
 
-                if (context.n51D6.ContainsKey(name))
+                if (context.Ids.ContainsKey(name))
                 {
-                    context.Log.Warning(node.n01C3Attribute, "Element with given id already exists.", node, lineInfo, value, this);
+                    context.Log.Warning(node.EventKind, "Element with given id already exists.", node, lineInfo, value, this);
                     return;
                 }
                 // Set only after the duplicate check, so a rejected node never carries the id
                 // attribute.
-                node.Attributes[this] = new Dalronia.Xml.Attributes2.StringAttribute(name);
-                context.n51D6.Add(name, node);
+                node.Attributes[this] = new Dalronia.Xml.Attributes.StringAttribute(name);
+                context.Ids.Add(name, node);
             }
 
         }
