@@ -4,6 +4,8 @@ using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Formatting
 {
+	using Offset = Dalronia.Vector;
+	using GridContext = Dalronia.Formatting.Layout.Direction;
 	using BorderSides = Dalronia.SideHelper;
     /// <summary>
     /// Collects top, right and bottom border segments for a cell grid and draws them together.

@@ -2,6 +2,7 @@ using Dalronia.Xml;
 using Dalronia.Fonts;
 
 namespace Dalronia.Formatting {
+	using GridContext = Dalronia.Formatting.Layout.Direction;
 	using StyleAttribute = Dalronia.Xml.IAttribute;
     // we remembering attributes only, since attribute values depend on current position.
     // we do not want expiring positions

@@ -6,6 +6,7 @@ using Dalronia.Publisher;
 
 namespace Dalronia.Formatting
 {
+	using SideNames = Dalronia.Formatting.Layout.Direction;
 	/// <summary>
 	/// Base edge values of a cell together with the per-side margins used to compute margin-area
 	/// coordinates.

@@ -10,6 +10,8 @@ using Dalronia.Collections;
 
 namespace Dalronia.Formatting
 {
+	using Offset = Dalronia.Vector;
+	using GridContext = Dalronia.Formatting.Layout.Direction;
 	using BorderSides = Dalronia.SideHelper;
 	using BorderSide = Dalronia.Side;
 #region class BorderCell

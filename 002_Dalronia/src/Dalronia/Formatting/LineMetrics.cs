@@ -2,6 +2,7 @@ using System;
 
 namespace Dalronia.Formatting
 {
+	using GridContext = Dalronia.Formatting.Layout.Direction;
     /// <summary>
     /// Line metrics for one font, edge and grid context. The base indexer scales the font hints by
     /// scale.

@@ -3,6 +3,8 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Formatting
 {
+	using LayoutContent = Dalronia.Formatting.EdgeValues;
+	using GridContext = Dalronia.Formatting.Layout.Direction;
 	using BorderSides = Dalronia.SideHelper;
 	using BorderSide = Dalronia.Side;
     /// <summary>

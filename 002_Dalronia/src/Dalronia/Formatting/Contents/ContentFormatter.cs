@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Xml;
 
 namespace Dalronia.Formatting.Contents {
+	using LayoutContent = Dalronia.Formatting.EdgeValues;
+	using Offset = Dalronia.Vector;
+	using GridContext = Dalronia.Formatting.Layout.Direction;
 	using BorderSides = Dalronia.SideHelper;
 	using BorderSide = Dalronia.Side;
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;

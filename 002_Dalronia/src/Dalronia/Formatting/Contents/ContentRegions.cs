@@ -5,6 +5,8 @@ using System.Collections.Generic;
 
 namespace Dalronia.Formatting.Contents
 {
+	using LayoutContent = Dalronia.Formatting.EdgeValues;
+	using GridContext = Dalronia.Formatting.Layout.Direction;
 	using BorderSides = Dalronia.SideHelper;
 	using BorderSide = Dalronia.Side;
   /// <summary>

@@ -2,6 +2,8 @@ using Dalronia.Collections;
 using Dalronia.Core.Codes;
 
 namespace Dalronia.Formatting.Contents {
+	using LayoutContent = Dalronia.Formatting.EdgeValues;
+	using GridContext = Dalronia.Formatting.Layout.Direction;
 	using BorderSides = Dalronia.SideHelper;
 	using BorderSide = Dalronia.Side;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;

@@ -32,6 +32,7 @@ using Dalronia.Xml.Styles;
 
 
 namespace Dalronia.Formatting.Presets {
+	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using BorderSide = Dalronia.Edges;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     public class ReportFormatter : ContentFormatter {

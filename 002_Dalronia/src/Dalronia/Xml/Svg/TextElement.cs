@@ -6,6 +6,8 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Svg.Elements;
 namespace Dalronia.Xml.Svg
 {
+	using SideNames = Dalronia.Formatting.Layout.Direction;
+	using LayoutNode = Dalronia.Xml.Svg.Elements.ScalableElement;
   /// <summary>
   /// For internal use only.
   /// </summary>

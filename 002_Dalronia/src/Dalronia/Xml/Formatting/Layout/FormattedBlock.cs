@@ -18,6 +18,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Formatting.Layout
 {
+	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;

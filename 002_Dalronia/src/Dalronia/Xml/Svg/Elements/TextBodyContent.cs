@@ -2,6 +2,7 @@ using System;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using LayoutNode = Dalronia.Xml.Svg.Elements.ScalableElement;
 	using ISvgVisitor = Dalronia.Xml.Svg.RenderContext;
 	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;

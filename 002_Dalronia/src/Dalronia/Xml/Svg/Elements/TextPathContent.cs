@@ -1,4 +1,6 @@
 namespace Dalronia.Xml.Svg.Elements {
+	using SideNames = Dalronia.Formatting.Layout.Direction;
+	using LayoutNode = Dalronia.Xml.Svg.Elements.ScalableElement;
 	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
