@@ -40,9 +40,9 @@ namespace Dalronia.Formatting
             {
                 foreach (BorderLineSegment info in topLines)
                 {
-                    vLineLeft = Left + BorderSides.ToOffset(boxInfo.End, info.Start)
-                        + BorderSides.ToOffset(boxInfo.Across, info.Offset);
-                    vLineRight = vLineLeft + BorderSides.ToOffset(boxInfo.End,
+                    vLineLeft = Left + BorderSides.ToPoint(boxInfo.End, info.Start)
+                        + BorderSides.ToPoint(boxInfo.Across, info.Offset);
+                    vLineRight = vLineLeft + BorderSides.ToPoint(boxInfo.End,
                         info.End - info.Start);
 
                     BorderDrawing.DrawLine(paper, info.Width, info.Color, info.Style,
@@ -55,9 +55,9 @@ namespace Dalronia.Formatting
             {
                 foreach (BorderLineSegment info in rightLines)
                 {
-                    hLineTop = Left + BorderSides.ToOffset(boxInfo.End, info.Start)
-                        + BorderSides.ToOffset(boxInfo.Across, info.Offset);
-                    hLineBottom = hLineTop + BorderSides.ToOffset(boxInfo.End,
+                    hLineTop = Left + BorderSides.ToPoint(boxInfo.End, info.Start)
+                        + BorderSides.ToPoint(boxInfo.Across, info.Offset);
+                    hLineBottom = hLineTop + BorderSides.ToPoint(boxInfo.End,
                         info.End - info.Start);
 
                     BorderDrawing.DrawLine(paper, info.Width, info.Color, info.Style,
@@ -70,9 +70,9 @@ namespace Dalronia.Formatting
             {
                 foreach (BorderLineSegment info in bottomLines)
                 {
-                    hTableLineTop = Left + BorderSides.ToOffset(boxInfo.End, info.Start)
-                        + BorderSides.ToOffset(boxInfo.Across, info.Offset);
-                    hTableLineBottom = hTableLineTop + BorderSides.ToOffset(boxInfo.End,
+                    hTableLineTop = Left + BorderSides.ToPoint(boxInfo.End, info.Start)
+                        + BorderSides.ToPoint(boxInfo.Across, info.Offset);
+                    hTableLineBottom = hTableLineTop + BorderSides.ToPoint(boxInfo.End,
                         info.End - info.Start);
 
                     BorderDrawing.DrawLine(paper, info.Width, info.Color, info.Style,

@@ -10,9 +10,9 @@ namespace Dalronia.Formatting
 	/// Box edges for a layout box. Border and padding boxes both equal the content box here;
 	/// subclasses add borders and padding.
 	/// </summary>
-	internal class BoxModel : ColumnValues<double>, ISideValues<double>
+	internal class BoxModel : IMutableSideValues<double>, ISideValues<double>
 	{
-		public BoxModel (LayoutBox owner, ContentBuilder content, ColumnValues<Margin> margins)
+		public BoxModel (LayoutBox owner, ContentBuilder content, IMutableSideValues<Margin> margins)
 		{
 			this.owner = owner;
 			this.content = content;
@@ -22,7 +22,7 @@ namespace Dalronia.Formatting
 		internal readonly ContentBuilder content;
 		internal readonly LayoutBox owner;
 
-		internal ColumnValues<Margin> margins;
+		internal IMutableSideValues<Margin> margins;
 
 		public ContentBuilder ContentBox
 		{
@@ -101,10 +101,10 @@ namespace Dalronia.Formatting
 			return Border.Empty;
 		}
 
-		public static readonly ColumnValues<Padding> EmptyPaddings = new Spacing<Padding> (Padding.Empty);
-		public static readonly ColumnValues<Border> EmptyBorders = new Spacing<Border> (Border.Empty);
+		public static readonly IMutableSideValues<Padding> EmptyPaddings = new Spacing<Padding> (Padding.Empty);
+		public static readonly IMutableSideValues<Border> EmptyBorders = new Spacing<Border> (Border.Empty);
 
-		public ColumnValues<Margin> Margins { get { return margins; } }
+		public IMutableSideValues<Margin> Margins { get { return margins; } }
 
 		public virtual BoxModel Clone (LayoutBox newOwner)
 		{
@@ -140,12 +140,12 @@ namespace Dalronia.Formatting
 			return result;
 		}
 
-		#region ColumnValues<double> Members
+		#region IMutableSideValues<double> Members
 
 		/// <summary>
 		/// A BoxModel cannot be copied as plain side values; use Clone(LayoutBox) instead.
 		/// </summary>
-		ColumnValues<double> ColumnValues<double>.Clone (bool deep)
+		IMutableSideValues<double> IMutableSideValues<double>.Clone (bool deep)
 		{
 			throw new System.InvalidOperationException ();
 		}

@@ -17,10 +17,10 @@ namespace Dalronia.Formatting
 	class CellBorders
 	{
 		CellOffset origin;
-		ColumnValues<BorderLines.BorderSegment> resolved;
-		ColumnValues<BorderLines.BorderSegment> borders;
+		IMutableSideValues<BorderLines.BorderSegment> resolved;
+		IMutableSideValues<BorderLines.BorderSegment> borders;
 
-		public CellBorders(CellOffset position, ColumnValues<BorderLines.BorderSegment> sideBorders)
+		public CellBorders(CellOffset position, IMutableSideValues<BorderLines.BorderSegment> sideBorders)
 		{
 			origin = position;
 			borders = sideBorders;

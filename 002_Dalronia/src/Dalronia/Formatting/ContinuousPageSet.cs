@@ -57,9 +57,9 @@ BorderSide side = BorderSide.Left;
 SideFlags present = SideFlags.None;
 
 int i;
-// Walks the four sides from Left in BorderSides.Next order, comparing each non-null edge with the
+// Walks the four sides from Left in BorderSides.NextClockwise order, comparing each non-null edge with the
 // current leader.
-for (i = 0; i < 4; side = BorderSides.Next(side), i++)
+for (i = 0; i < 4; side = BorderSides.NextClockwise(side), i++)
 {
 if (winners[0] != side && resolvedBorders[side] != null)
 {
@@ -76,7 +76,7 @@ case -1:
 // A stronger side clears every earlier tied winner only if it is the first challenger or it ties
 // with the side after it; otherwise it is itself dropped.
 if (winners.Count < 2
-|| resolvedBorders[side].CompareTo(resolvedBorders[BorderSides.Next(side)]) == 0)
+|| resolvedBorders[side].CompareTo(resolvedBorders[BorderSides.NextClockwise(side)]) == 0)
 {
 for (int j = 0; j < winners.Count; j++)
 { resolvedBorders[winners[j]] = null; }
@@ -164,7 +164,7 @@ foreach (BorderSide edgeSide in
 BorderSides.All)
 {
 BorderSide opposite = BorderSides.Opposite(edgeSide);
-BorderSide next = BorderSides.Next(edgeSide);
+BorderSide next = BorderSides.NextClockwise(edgeSide);
 BorderSide nextOpposite = BorderSides.Opposite(next);
 BorderDrawing.BorderEdge border = borders[edgeSide];
 if (border != null && resolvedBorders[edgeSide] == null && border.style.Weight != 0.0)
@@ -204,7 +204,7 @@ in border.nodes)
 void ResolveSingle(BorderSide side)
 {
 BorderSide opposite = BorderSides.Opposite(side);
-BorderSide next = BorderSides.Next(side);
+BorderSide next = BorderSides.NextClockwise(side);
 BorderSide previous = BorderSides.Opposite(next);
 
 if (borders[opposite] == null
@@ -249,7 +249,7 @@ node.links[opposite] = new BorderDrawing.BorderLink(new SideOffset(limit, side))
 }
 void LinkOpposite(BorderSide side)
 {
-BorderSide next = BorderSides.Next(side);
+BorderSide next = BorderSides.NextClockwise(side);
 BorderSide opposite = BorderSides.Opposite(side);
 // Both edges must hold the same number of nodes, because node i on one side is paired with node i
 // on the other.
@@ -261,7 +261,7 @@ resolvedBorders[opposite].nodes[i, next], side, opposite);
 }
 void LinkCorner(BorderSide side)
 {
-BorderSide next = BorderSides.Next(side);
+BorderSide next = BorderSides.NextClockwise(side);
 int count = resolvedBorders[side].nodes.Count;
 
 for (int i = 0; i < count; i++)
@@ -275,7 +275,7 @@ resolvedBorders[next].nodes[i, side], side, next);
 /// </summary>
 void ResolveThree(BorderSide side)
 {
-BorderSide next = BorderSides.Next(side);
+BorderSide next = BorderSides.NextClockwise(side);
 BorderSide opposite = BorderSides.Opposite(side);
 BorderSide previous = BorderSides.Opposite(next);
 BorderSide crossSide = next;
@@ -302,7 +302,7 @@ Link(resolvedBorders[next].nodes.First(mainSide), resolvedBorders[opposite].node
 /// </summary>
 void ResolveAll(BorderSide side)
 {
-BorderSide next = BorderSides.Next(side);
+BorderSide next = BorderSides.NextClockwise(side);
 BorderSide opposite = BorderSides.Opposite(side);
 BorderSide previous = BorderSides.Opposite(next);
 BorderSide current = next;
@@ -322,7 +322,7 @@ if (count > 1)
 {
 for (int i = 0; i < 4; i++)
 {
-current = BorderSides.Next(from);
+current = BorderSides.NextClockwise(from);
 Link(resolvedBorders[from].nodes.Last(current), resolvedBorders[current].nodes.Last(from), from, current);
 from = current;
 }
@@ -532,7 +532,7 @@ this.width = width;
 this.position = position;
 this.visited = false;
 this.links =
-new Dalronia.Geometry.SidePairStruct<BorderLink>(null, null, BorderSides.Next(position.side));
+new Dalronia.Geometry.SidePairStruct<BorderLink>(null, null, BorderSides.NextClockwise(position.side));
 }
 internal SideOffset position;
 internal double width;
@@ -568,16 +568,16 @@ BorderSide direction, BorderSide crossSide,
 bool mirror)
 {
 Offset result =
-BorderSides.ToOffset(direction, node.position[direction] + factor * node.width);
+BorderSides.ToPoint(direction, node.position[direction] + factor * node.width);
 if (target == null)
-result += BorderSides.ToOffset(crossSide, offset[crossSide]);
+result += BorderSides.ToPoint(crossSide, offset[crossSide]);
 else
 {
 if (targetSide == direction)
-result += BorderSides.ToOffset(crossSide, target.position[crossSide] + targetFactor * target.width);
+result += BorderSides.ToPoint(crossSide, target.position[crossSide] + targetFactor * target.width);
 else
-if (BorderSides.AreOpposite(direction, targetSide))
-result += BorderSides.ToOffset(crossSide, target.position[crossSide] + (mirror ? -targetFactor * target.width : targetFactor * target.width));
+if (BorderSides.IsOpposite(direction, targetSide))
+result += BorderSides.ToPoint(crossSide, target.position[crossSide] + (mirror ? -targetFactor * target.width : targetFactor * target.width));
 else
 throw new InvalidOperationException();
 }
@@ -616,7 +616,7 @@ get
 {
 if (direction == side)
 return amount;
-if (BorderSides.AreOpposite(direction, side))
+if (BorderSides.IsOpposite(direction, side))
 return -amount;
 else
 throw new InvalidOperationException();
@@ -626,7 +626,7 @@ set
 if (direction == side)
 amount = value;
 else
-if (BorderSides.AreOpposite(direction, side))
+if (BorderSides.IsOpposite(direction, side))
 amount = -value;
 else
 throw new InvalidOperationException();
@@ -640,7 +640,7 @@ public static SideOffset operator +(SideOffset left, SideOffset right)
 {
 if (left.side == right.side)
 return new SideOffset(left.amount + right.amount, left.side);
-if (BorderSides.AreOpposite(left.side, right.side))
+if (BorderSides.IsOpposite(left.side, right.side))
 return new SideOffset(left.amount - right.amount, left.side);
 else
 throw new InvalidOperationException();

@@ -10,8 +10,8 @@ namespace Dalronia.Formatting {
     /// </summary>
     internal class FramedCellLayout : BoxModel {
 
-        private readonly ColumnValues<Border> borders;
-        private readonly ColumnValues<Padding> paddings;
+        private readonly IMutableSideValues<Border> borders;
+        private readonly IMutableSideValues<Padding> paddings;
         private readonly IPositionTrack paddingBox;
         private readonly IPositionTrack borderBox;
 
@@ -19,10 +19,10 @@ namespace Dalronia.Formatting {
         /// Replacement border and padding sets for the next fragment; both stay null when the
         /// shorter constructor is used.
         /// </summary>
-        private readonly ColumnValues<Border> nextBorders;
-        private readonly ColumnValues<Padding> nextPaddings;
+        private readonly IMutableSideValues<Border> nextBorders;
+        private readonly IMutableSideValues<Padding> nextPaddings;
 
-        public FramedCellLayout(LayoutBox owner, ContentBuilder content, ColumnValues<Margin> margins, ColumnValues<Border> borders, ColumnValues<Padding> paddings)
+        public FramedCellLayout(LayoutBox owner, ContentBuilder content, IMutableSideValues<Margin> margins, IMutableSideValues<Border> borders, IMutableSideValues<Padding> paddings)
             : base(owner, content, margins) {
 
             this.borders = borders;
@@ -43,7 +43,7 @@ namespace Dalronia.Formatting {
             borderBox = new OffsetBox(paddingBox, borderOffsets);
         }
 
-        public FramedCellLayout(LayoutBox owner, ContentBuilder content, ColumnValues<Margin> margins, ColumnValues<Border> borders, ColumnValues<Padding> paddings, ColumnValues<Border> nextBorders, ColumnValues<Padding> nextPaddings)
+        public FramedCellLayout(LayoutBox owner, ContentBuilder content, IMutableSideValues<Margin> margins, IMutableSideValues<Border> borders, IMutableSideValues<Padding> paddings, IMutableSideValues<Border> nextBorders, IMutableSideValues<Padding> nextPaddings)
             : this(owner, content, margins, borders, paddings) {
 
             this.nextBorders = nextBorders;
@@ -71,7 +71,7 @@ namespace Dalronia.Formatting {
             }
         }
 
-        public ColumnValues<Padding> Paddings {
+        public IMutableSideValues<Padding> Paddings {
             get { return paddings; }
         }
 

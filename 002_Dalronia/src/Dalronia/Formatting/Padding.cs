@@ -132,7 +132,7 @@ namespace Dalronia.Formatting
             /// clear, it returns the shared empty paddings unless force is set; with force it
             /// builds from whatever the builders hold.
             /// </summary>
-            public ColumnValues<Padding> Read(IXmlNode source, AttributeNode owner, bool force)
+            public IMutableSideValues<Padding> Read(IXmlNode source, AttributeNode owner, bool force)
             {
                 if (source == null || source.Attributes == null || (source.Depth & 16) == 0)
                 {

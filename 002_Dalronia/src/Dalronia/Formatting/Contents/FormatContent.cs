@@ -65,12 +65,12 @@ namespace Dalronia.Formatting.Contents {
             // Starts from a copy so parentAvailable is never changed.
             LayoutContent result = parentAvailable.Clone();
 
-            foreach (BorderSide each in BorderSides.Lefts) {
+            foreach (BorderSide each in BorderSides.All) {
                 // A side whose value XOR 15 equals flags is measured from the opposite edge: with
                 // margin 2 and opposite 10 it becomes -12; other sides just lose their margin, so
                 // 10 becomes 8.
                 if (((int) each ^ 15) == (int) flags) {
-                    result[each] = -margins[each]-parentAvailable[BorderSides.GetOpposite(each)];
+                    result[each] = -margins[each]-parentAvailable[BorderSides.Opposite(each)];
                 } else {
                     result[each] = result[each] - margins[each];
                 }

@@ -125,13 +125,13 @@ namespace Dalronia.Formatting.Contents
     /// </summary>
     public class CellBorder
     {
-      readonly BorderResult<Border> style;
+      readonly IMutableSideValues<Border> style;
 
-      public CellBorder(BorderResult<Border> style)
+      public CellBorder(IMutableSideValues<Border> style)
       {
         this.style = style;
       }
-      public BorderResult<Border> Style
+      public IMutableSideValues<Border> Style
       {
         get { return style; }
       }
@@ -158,7 +158,7 @@ namespace Dalronia.Formatting.Contents
       readonly int span;
       readonly IXmlNode element;
       LengthAttribute width;
-      BorderResult<Border> style;
+      IMutableSideValues<Border> style;
 
       public Column(int index, int span, IXmlNode element)
       {
@@ -168,7 +168,7 @@ namespace Dalronia.Formatting.Contents
       }
 
       public Column(int index, int span,
-        LengthAttribute width, BorderResult<Border> style, IXmlNode element)
+        LengthAttribute width, IMutableSideValues<Border> style, IXmlNode element)
         : this(index, span, element)
       {
         this.width = width;
@@ -182,7 +182,7 @@ namespace Dalronia.Formatting.Contents
       public IXmlNode Element { get { return element; } }
 
       public LengthAttribute Width { get { return width; } set { width = value; } }
-      public BorderResult<Border> Style
+      public IMutableSideValues<Border> Style
       {
         get { return style; }
         set { style = value; }
@@ -194,7 +194,7 @@ namespace Dalronia.Formatting.Contents
       readonly int index;
       readonly int span;
       readonly IXmlNode element;
-      BorderResult<Border> style;
+      IMutableSideValues<Border> style;
 
       public RowInfo(int index, int span, IXmlNode element)
       {
@@ -203,7 +203,7 @@ namespace Dalronia.Formatting.Contents
         this.element = element;
       }
 
-      public RowInfo(int index, int span, BorderResult<Border> style, IXmlNode element)
+      public RowInfo(int index, int span, IMutableSideValues<Border> style, IXmlNode element)
         : this(index, span, element)
       {
         this.style = style;
@@ -215,7 +215,7 @@ namespace Dalronia.Formatting.Contents
 
       public IXmlNode Element { get { return element; } }
 
-      public BorderResult<Border> Style
+      public IMutableSideValues<Border> Style
       {
         get { return style; }
         set { style = value; }
@@ -224,7 +224,7 @@ namespace Dalronia.Formatting.Contents
 
     public class RowLayout
     {
-      BorderResult<Border> style;
+      IMutableSideValues<Border> style;
       double height;
       double width;
       SizeRule textAlign = SizeRule.Auto;
@@ -235,14 +235,14 @@ namespace Dalronia.Formatting.Contents
       {
       }
 
-      public RowLayout(BorderResult<Border> style, double height, double width)
+      public RowLayout(IMutableSideValues<Border> style, double height, double width)
       {
         this.style = style;
         this.height = height;
         this.width = width;
       }
 
-      public BorderResult<Border> Style
+      public IMutableSideValues<Border> Style
       {
         get { return style; }
         set { style = value; }
@@ -288,9 +288,9 @@ namespace Dalronia.Formatting.Contents
     {
       readonly int span;
       readonly int index;
-      readonly BorderResult<Border> style;
+      readonly IMutableSideValues<Border> style;
 
-      public SpanInfo(int index, int span, BorderResult<Border> style)
+      public SpanInfo(int index, int span, IMutableSideValues<Border> style)
       {
         this.span = span;
         this.index = index;
@@ -300,7 +300,7 @@ namespace Dalronia.Formatting.Contents
       public int Span { get { return span; } }
       public int Index { get { return index; } }
 
-      public BorderResult<Border> Style { get { return style; } }
+      public IMutableSideValues<Border> Style { get { return style; } }
     }
     #endregion
 
@@ -696,12 +696,12 @@ namespace Dalronia.Formatting.Contents
     /// <summary>
     /// For internal use only.
     /// </summary>
-    public BorderResult<Border> DefaultStyle
+    public IMutableSideValues<Border> DefaultStyle
     {
       get { return defaultStyle; }
       set { defaultStyle = value; }
     }
-    private BorderResult<Border> defaultStyle;
+    private IMutableSideValues<Border> defaultStyle;
 
     /// <summary>
     /// For internal use only.
