@@ -5,6 +5,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Formatting
 {
+	using PageBounds = Dalronia.BoundingBox;
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	/// <summary>
 	/// Read-only view that adds per-side offsets to base coordinates without copying them.

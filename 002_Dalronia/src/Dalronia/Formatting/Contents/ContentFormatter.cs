@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 
 namespace Dalronia.Formatting.Contents {
+	using PageBounds = Dalronia.BoundingBox;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using Offset = Dalronia.Vector;
 	using GridContext = Dalronia.Formatting.Layout.Direction;

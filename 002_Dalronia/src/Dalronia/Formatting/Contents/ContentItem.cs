@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting.Contents
 {
+	using PageBounds = Dalronia.BoundingBox;
     using Dalronia.Formatting.Layout;
     using Dalronia.Publisher.Layout;
     public class ContentItem : PropertyBinding

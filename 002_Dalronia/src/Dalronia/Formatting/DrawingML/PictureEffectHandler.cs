@@ -19,6 +19,7 @@ using Dalronia.IO;
 
 namespace Dalronia.Formatting.DrawingML
 {
+	using PageBounds = Dalronia.BoundingBox;
 	/// <summary>
 	/// Transform step for drawing elements: it finds the picture inside an inline or anchor
 	/// placement, loads the embedded image, applies the listed colour effects and draws it scaled

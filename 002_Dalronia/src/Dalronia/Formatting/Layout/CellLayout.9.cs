@@ -12,6 +12,7 @@ using Dalronia.Text;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Styles;
 namespace Dalronia.Formatting.Layout {
+	using PageBounds = Dalronia.BoundingBox;
 	using Edge = Dalronia.Side;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;

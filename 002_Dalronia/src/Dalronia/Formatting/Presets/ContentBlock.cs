@@ -2,6 +2,7 @@ using Dalronia.Components;
 
 namespace Dalronia.Formatting.Presets
 {
+	using PageBounds = Dalronia.BoundingBox;
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using BorderSide = Dalronia.Edges;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;

@@ -32,6 +32,7 @@ using Dalronia.Xml.Styles;
 
 
 namespace Dalronia.Formatting.Presets {
+	using PageBounds = Dalronia.BoundingBox;
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using BorderSide = Dalronia.Edges;
 	using AttributeValue = Dalronia.Xml.IAttribute;

@@ -11,6 +11,7 @@ using App.Drawing.Shapes;
 
 namespace Dalronia.Formatting.Presets
 {
+	using PageBounds = Dalronia.BoundingBox;
     public class Word2003DocHandler : IDataStep, INamed
     {
         private readonly DocumentSettings generator;

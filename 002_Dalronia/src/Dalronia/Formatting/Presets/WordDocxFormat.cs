@@ -8,6 +8,7 @@ using Dalronia.Packaging;
 
 namespace Dalronia.Formatting.Presets
 {
+	using PageBounds = Dalronia.BoundingBox;
     /// <summary>
     /// Import step for .docx files only; CanExport is always false.
     /// </summary>

@@ -17,6 +17,7 @@ using Dalronia.IO;
 
 namespace Dalronia.Xml.Dom
 {
+	using PageBounds = Dalronia.BoundingBox;
 	/// <summary>
 	/// Entry point for HTML input: parses the source, loads the embedded default stylesheet,
 	/// applies styles and lays out pages.

@@ -11,6 +11,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Fo
 {
+	using PageBounds = Dalronia.BoundingBox;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
     /// <summary>
     /// Transform step for XSL-FO input. It handles documents whose root is the schema's root

@@ -4,6 +4,7 @@ using System.ComponentModel;
 
 namespace Dalronia.Xml.Formatting
 {
+	using PageBounds = Dalronia.BoundingBox;
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
     /// <summary>

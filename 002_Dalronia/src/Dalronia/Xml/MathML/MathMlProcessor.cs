@@ -6,6 +6,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.MathMl
 {
+	using PageBounds = Dalronia.BoundingBox;
 	/// <summary>
 	/// Registers the MathML namespace and root element, but renders every formula as a not-found
 	/// placeholder.

@@ -19,6 +19,7 @@ using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Svg
 {
+	using PageBounds = Dalronia.BoundingBox;
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using KeywordFactory = Dalronia.Xml.AttributeFactory;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;

@@ -7,6 +7,7 @@ using Dalronia.Xml.Styles;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Svg {
+	using PageBounds = Dalronia.BoundingBox;
   public class SvgProcessor : ITransformStep, INamed {
     private readonly SvgSchema schema;
     private readonly TagTable tags;

@@ -5,6 +5,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Xml.Svg
 {
+	using PageBounds = Dalronia.BoundingBox;
 	/// <summary>
 	/// Unpacks gzip-compressed SVG and passes it on as an ordinary SVG source.
 	/// </summary>

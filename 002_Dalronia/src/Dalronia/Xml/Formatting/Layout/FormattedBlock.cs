@@ -18,6 +18,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Formatting.Layout
 {
+	using PageBounds = Dalronia.BoundingBox;
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
