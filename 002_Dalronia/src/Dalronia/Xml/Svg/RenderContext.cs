@@ -1094,17 +1094,17 @@ namespace Dalronia.Xml.Svg
             {
                 if (!segment.InLength.HasValue && segment.OutLength.HasValue && start != null)
                 {
-                    start.Segment = segment;
+                    start.segment = segment;
                     start.Accept(this, AnimationElement.Type.Start);
                 }
                 if (segment.InLength.HasValue && segment.OutLength.HasValue && middle != null)
                 {
-                    middle.Segment = segment;
+                    middle.segment = segment;
                     middle.Accept(this, AnimationElement.Type.Middle);
                 }
                 if (segment.InLength.HasValue && !segment.OutLength.HasValue && end != null)
                 {
-                    end.Segment = segment;
+                    end.segment = segment;
                     end.Accept(this, AnimationElement.Type.End);
                 }
             }

@@ -12,8 +12,8 @@ namespace Dalronia.Xml.Svg.Elements
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
 	/// <summary>
-	/// Draws one marker at a path vertex. Initialize must run before Draw, and segment must be set
-	/// before Draw, which reads its point and its OutLength and InLength angles.
+	/// Draws one marker at a path vertex. Initialize must run before Accept, and segment must be set
+	/// before Accept, which reads its point and its OutLength and InLength angles.
 	/// </summary>
 	internal class AnimationElement : ISvgElement
 	{
@@ -137,7 +137,7 @@ namespace Dalronia.Xml.Svg.Elements
 			}
 			this.orient = double.NaN;
 		}
-		public void Draw(ISvgVisitor visitor, Dalronia.Xml.Svg.Elements.AnimationElement.Type type)
+		public void Accept(ISvgVisitor visitor, Dalronia.Xml.Svg.Elements.AnimationElement.Type type)
 		{
 			visitor.Begin(this);
 			// Negating NaN keeps NaN, so the automatic case is still detected here.
