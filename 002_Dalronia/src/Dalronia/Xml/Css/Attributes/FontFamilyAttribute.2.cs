@@ -154,7 +154,7 @@ namespace Dalronia.Xml.Css.Attributes
             int index = this.keywords.FindEntry(builder, 0, builder.Length, hashCode);
             if (index != -1)
             {
-                return this.keywords.entries[index].value;
+                return this.keywords.Entries[index].value;
             }
             return new StringAttribute(builder.ToString());
         }

@@ -21,7 +21,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		{
 			// Falls back to "true" when unset, and the value passes down to child elements.
 			defaultValue = values["true"];
-			inherited = true;
+			Inherited = true;
 		}
 
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
