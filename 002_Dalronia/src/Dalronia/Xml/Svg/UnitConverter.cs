@@ -1,6 +1,6 @@
 namespace Dalronia.Xml.Svg
 {
-	partial class UnitConverter: Attributes.IAttributeEvaluator
+	partial class UnitConverter: Dalronia.Xml.Attributes.IAttributeEvaluator
 	{
 		/// <summary>
 		/// Builds a 13x13 table of unit-to-unit factors; any pair left unfilled stays NaN, meaning
@@ -55,19 +55,19 @@ namespace Dalronia.Xml.Svg
 		/// A Relative2 source is resolved against percentBase as an Absolute2 length first; for
 		/// example 50 with a base of 200 gives 100 in Absolute2 before conversion to the target.
 		/// </summary>
-		public double GetLength3(Attributes.AttributeKind source, Attributes.AttributeKind target, object percentBase)
+		public double GetLength3(Dalronia.Xml.Attributes.AttributeKind source, Dalronia.Xml.Attributes.AttributeKind target, object percentBase)
 		{
-			if (source == Attributes.AttributeKind.Relative2)
+			if (source == Dalronia.Xml.Attributes.AttributeKind.Relative2)
 			{
 				if (target == source)
 					return 1.0;
 				// percentBase must be a boxed double here; a null or any other type throws on
 				// unboxing.
 				double d = (double) percentBase;
-				return .01*d*GetLength3(Attributes.AttributeKind.Absolute2, target, null);
+				return .01*d*GetLength3(Dalronia.Xml.Attributes.AttributeKind.Absolute2, target, null);
 			}
 			// A Relative2 target has no fixed factor without a base, so NaN is returned.
-			if (target == Attributes.AttributeKind.Relative2)
+			if (target == Dalronia.Xml.Attributes.AttributeKind.Relative2)
 				return double.NaN;
 			return ConversionTable[(int) source][(int) target];
 		}
