@@ -11,6 +11,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Fo
 {
+	using FoLayoutBuilder = Dalronia.Xml.Layout.Formatting.XslFoFormatter;
 	using PageBounds = Dalronia.BoundingBox;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
     /// <summary>
@@ -51,7 +52,7 @@ namespace Dalronia.Xml.Fo
         public ChainedDictionary<Tag, Tag> TagMap2 { get { return this.namespaces; } }
 
         /// <summary>
-        /// The root must be an FoElement, or the cast throws. Prepare has to run before Layout. The
+        /// The root must be an FoElement, or the cast throws. Prepare has to run before LayoutPages. The
         /// builder itself is returned as the resulting pages.
         /// </summary>
         public PageBuilder Process(IXmlNode root, StyleSheet styles, IProcessingContext context, Log log, PageBounds bounds) 
@@ -65,7 +66,7 @@ namespace Dalronia.Xml.Fo
                 bounds
                 );
             pageSequenceImporter.Prepare();
-            pageSequenceImporter.Layout();
+            pageSequenceImporter.LayoutPages();
             return pageSequenceImporter;
         }
     }
