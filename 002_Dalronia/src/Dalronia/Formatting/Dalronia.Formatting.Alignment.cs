@@ -10,6 +10,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Formatting
 {
+	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using CellRange = Dalronia.Formatting.Layout.Direction;
 	using KeywordAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>

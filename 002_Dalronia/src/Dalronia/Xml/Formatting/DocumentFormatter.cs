@@ -27,6 +27,7 @@ using Dalronia.Xml.Html;
 
 namespace Dalronia.Xml.Formatting
 {
+	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;

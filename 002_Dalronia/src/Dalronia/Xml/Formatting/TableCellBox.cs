@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Formatting
 {
+	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;

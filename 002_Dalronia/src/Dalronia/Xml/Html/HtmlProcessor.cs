@@ -16,6 +16,7 @@ using Dalronia.Xml.MathML;
 
 namespace Dalronia.Xml.Html
 {
+	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using ParseInput = Dalronia.Xml.ParseContext;
     /// <summary>

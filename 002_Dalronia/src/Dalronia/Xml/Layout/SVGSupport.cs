@@ -8,6 +8,7 @@ using Dalronia.Xml.Css;
 using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Layout {
+	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using ElementDefinition = Dalronia.Xml.QualifiedName;
     /// <summary>
     /// Registers under the "image/svg+xml" alias and maps the "svg" tag to the SVG namespace tag,

@@ -274,7 +274,7 @@ namespace Dalronia.Xml.MathML {
     internal class MathMLProcessor : Dalronia.Publisher.Paging.IProcessor, Dalronia.Publisher.Paging.INamedItem {
         private readonly MathMLTags tags;
         private readonly Dalronia.Collections.TagTable tagTable;
-        private Dalronia.Xml.Css.AttributeNameTable attributeNames;
+        private Dalronia.Xml.Styles.PropertyRegistry attributeNames;
         private readonly Dalronia.Collections.TagMap<Tag, Tag> mappings;
         private readonly ElementDefinition[] attachments;
         private string[] aliases = new string[0];

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using n1CC6Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
