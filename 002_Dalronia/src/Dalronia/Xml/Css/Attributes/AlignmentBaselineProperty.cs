@@ -13,7 +13,7 @@ namespace Dalronia.Xml.Css.Attributes
 	/// <summary>
 	/// Alignment baseline: a keyword from the table or a function value. The default is auto.
 	/// </summary>
-	public class AlignmentBaselineProperty : AttributeValueParser
+	public class AlignmentBaselineProperty : ValueListProperty
 	{
 		public const int Inherit = 0;
 		public const int Auto = 1;
@@ -33,14 +33,14 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int TextTop = 15;
 		public const int TextBottom = 16;
 
-		private readonly NamedAttributeTable keywords = new NamedAttributeTable();
+		private readonly KeywordValueCollection keywords = new KeywordValueCollection();
 
 		internal AlignmentBaselineProperty(Tag ownerTag, Tag valueTag)
-				: base(ownerTag, valueTag, false, AttributeFlags.Baseline)
+				: base(ownerTag, valueTag, false, KeywordMode.AlignmentBaseline)
 		{
 			// Add returns the stored entry, so the default is the same object that the "auto"
 			// keyword yields.
-			DefaultValue2 = keywords.Add("auto", Auto);
+			fallback = keywords.Add("auto", Auto);
 			keywords.Add("baseline", Baseline);
 			keywords.Add("before-edge", BeforeEdge);
 			keywords.Add("text-before-edge", TextBeforeEdge);
@@ -64,8 +64,8 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		protected internal override bool Read(ParseInput input, ref int position, ref int tokenStart, bool strict, IXmlNode node, out ValueAttribute value)
 		{
-			return ReadFromTable(input, ref position, ref tokenStart, strict, out value, keywords) 
-					|| ReadFunction(input, ref position, ref tokenStart, strict, out value);
+			return ReadKeyword(input, ref position, ref tokenStart, strict, out value, keywords) 
+					|| ReadLengthValue(input, ref position, ref tokenStart, strict, out value);
 		}
 
 		/// <summary>
@@ -75,14 +75,14 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public override ValueAttribute GetEffectiveValue(IXmlNode node)
 		{
-			if (node == null || (node.Depth & 0x80) == 0) return DefaultValue2;
+			if (node == null || (node.Depth & 0x80) == 0) return fallback;
 			ValueAttribute value = node.Attributes.Get(this);
 			if (value != null) return value;
 			ValueAttribute reference = node.Attributes.Get(5908);
-			if (reference == null) return DefaultValue2;
+			if (reference == null) return fallback;
 
 			if (reference.Type == -1) return reference;
-			return DefaultValue2;
+			return fallback;
 		}
 	}
 
@@ -90,7 +90,7 @@ namespace Dalronia.Xml.Css.Attributes
 	/// Dominant baseline, read from keywords only. Its effective value can come from attribute
 	/// 5908.
 	/// </summary>
-	internal class DominantBaselineProperty : AttributeValueParser
+	internal class DominantBaselineProperty : ValueListProperty
 	{
 		public const int Inherit = 0;
 		public const int Auto = 1;
@@ -110,12 +110,12 @@ namespace Dalronia.Xml.Css.Attributes
 		public const int TextTop = 15;
 		public const int TextBottom = 16;
 
-		private readonly NamedAttributeTable keywords = new NamedAttributeTable();
+		private readonly KeywordValueCollection keywords = new KeywordValueCollection();
 
 		internal DominantBaselineProperty(Tag ownerTag, Tag valueTag)
-				: base(ownerTag, valueTag, false, AttributeFlags.Baseline)
+				: base(ownerTag, valueTag, false, KeywordMode.AlignmentBaseline)
 		{
-			DefaultValue2 = keywords.Add("auto", Auto);
+			fallback = keywords.Add("auto", Auto);
 			keywords.Add("baseline", Baseline);
 			keywords.Add("before-edge", BeforeEdge);
 			keywords.Add("text-before-edge", TextBeforeEdge);
@@ -135,7 +135,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		protected internal override bool Read(ParseInput input, ref int position, ref int tokenStart, bool strict, IXmlNode node, out ValueAttribute value)
 		{
-			return ReadFromTable(input, ref position, ref tokenStart, strict, out value, keywords);
+			return ReadKeyword(input, ref position, ref tokenStart, strict, out value, keywords);
 		}
 
 		/// <summary>
@@ -144,11 +144,11 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		public override ValueAttribute GetEffectiveValue(IXmlNode node)
 		{
-			if (node == null || (node.Depth & 0x80) == 0) return DefaultValue2;
+			if (node == null || (node.Depth & 0x80) == 0) return fallback;
 			ValueAttribute value = node.Attributes.Get(this);
 			if (value != null) return value;
 			ValueAttribute reference = node.Attributes.Get(5908);
-			if (reference == null) return DefaultValue2;
+			if (reference == null) return fallback;
 			
 			switch(reference.Type)
 			{
@@ -169,30 +169,30 @@ namespace Dalronia.Xml.Css.Attributes
 	/// Baseline shift: a keyword or a function value. An inherit value is resolved by walking up
 	/// the ancestors.
 	/// </summary>
-	public class BaselineShiftProperty : AttributeValueParser
+	public class BaselineShiftProperty : ValueListProperty
 	{
 		public const int Inherit = 0;
 		public const int Baseline = 1;
 		public const int Sub = 2;
 		public const int Super = 3;
 		
-		private readonly NamedAttributeTable keywords = new NamedAttributeTable();
+		private readonly KeywordValueCollection keywords = new KeywordValueCollection();
 
 		public BaselineShiftProperty(Tag ownerTag, Tag valueTag)
-				: base(ownerTag, valueTag, false, AttributeFlags.Baseline)
+				: base(ownerTag, valueTag, false, KeywordMode.BaselineShift)
 		{
-			DefaultValue2 = keywords.Add("baseline", Baseline);
+			fallback = keywords.Add("baseline", Baseline);
 			keywords.Add("sub", Sub);
 			keywords.Add("super", Super);
 		}
 
 		/// <summary>
-		/// Type 0 means inherit. The loop climbs through node.Document until it finds a non-inherit
+		/// Type 0 means inherit. The loop climbs through node.NextSibling until it finds a non-inherit
 		/// value, or returns the default once the chain ends.
 		/// </summary>
 		public override ValueAttribute GetEffectiveValue(IXmlNode node)
 		{
-		    if (node == null || (node.Depth & 0x80) == 0) return DefaultValue2;
+		    if (node == null || (node.Depth & 0x80) == 0) return fallback;
 		    ValueAttribute value = node.Attributes.Get(this);
 		    if (value != null)
 		    {
@@ -204,14 +204,14 @@ namespace Dalronia.Xml.Css.Attributes
 		                if (value != null && value.Type != 0) return value;
 		                node = node.NextSibling;
 		            }
-		            return DefaultValue2;
+		            return fallback;
 		        }
 		        return value;
 		    }
 		    // If there is no explicit value, a 5908 Type of 3 maps to sub and a Type of 4 maps to
 		    // super. Other types give baseline.
 		    ValueAttribute reference = node.Attributes.Get(5908);
-		    if (reference == null) return DefaultValue2;
+		    if (reference == null) return fallback;
 
 		    switch (reference.Type)
 		    {
@@ -228,22 +228,22 @@ namespace Dalronia.Xml.Css.Attributes
 		/// </summary>
 		protected internal override bool Read(ParseInput input, ref int position, ref int tokenStart, bool strict, IXmlNode node, out ValueAttribute value)
 		{
-			return ReadFromTable(input, ref position, ref tokenStart, strict, out value, keywords)
-					|| ReadFunction(input, ref position, ref tokenStart, strict, out value);
+			return ReadKeyword(input, ref position, ref tokenStart, strict, out value, keywords)
+					|| ReadLengthValue(input, ref position, ref tokenStart, strict, out value);
 		}
 	}
 
 	/// <summary>
 	/// Discard or retain keyword. The required flag and the attribute flags come from the caller.
 	/// </summary>
-	internal class RetentionProperty : AttributeValueParser
+	internal class RetentionProperty : ValueListProperty
 	{
 		public const int Discard = 1;
 		public const int Retain = 2;
 
-		private readonly NamedAttributeTable keywords = new NamedAttributeTable();
+		private readonly KeywordValueCollection keywords = new KeywordValueCollection();
 
-		public RetentionProperty(Tag ownerTag, Tag valueTag, bool isRequired, AttributeFlags flags)
+		public RetentionProperty(Tag ownerTag, Tag valueTag, bool isRequired, KeywordMode flags)
 				: base(ownerTag, valueTag, isRequired, flags)
 		{
 			keywords.Add("discard", Discard);
@@ -252,7 +252,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		protected internal override bool Read(ParseInput input, ref int position, ref int tokenStart, bool strict, IXmlNode node, out ValueAttribute value)
 		{
-			return ReadFromTable(input, ref position, ref tokenStart, strict, out value, keywords);
+			return ReadKeyword(input, ref position, ref tokenStart, strict, out value, keywords);
 		}
 	}
 }
