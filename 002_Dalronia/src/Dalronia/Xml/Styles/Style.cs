@@ -8,6 +8,9 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Styles
 {
+	using XmlAttribute = Dalronia.Xml.IAttribute;
+	using AttributeKey = Dalronia.Xml.AttributeFactory;
+	using XmlNode = Dalronia.Xml.IXmlNode;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using UriAttribute = Dalronia.Xml.Attributes.CssUrlAttribute;
@@ -295,9 +298,9 @@ namespace Dalronia.Xml.Styles
 
 			public bool Apply(XmlNode node)
 			{
-				// Nodes without state bit 1 set, or without attributes, leave the builder
+				// Nodes without Depth bit 1 set, or without attributes, leave the builder
 				// unchanged and return false.
-				if (node == null || node.Attributes == null || (node.State & 1) == 0)
+				if (node == null || node.Attributes == null || (node.Depth & 1) == 0)
 				{
 					return false;
 				}
