@@ -3,6 +3,8 @@ using System.Xml;
 
 namespace Dalronia.Xml.Document.Elements
 {
+	using ValueBuilder = Dalronia.TextBuilder;
+	using FoNode = Dalronia.Xml.ElementNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	public class FoElement : FoNode
@@ -12,7 +14,7 @@ namespace Dalronia.Xml.Document.Elements
 		{
 		}
 
-		public override void WriteXml(XmlWriter writer, IDictionary<string, string> prefixes)
+		public override void WriteTo(XmlWriter writer, IDictionary<string, string> prefixes)
 		{
 			string name;
 			// Without a registered prefix, the element is written with the "fo" prefix.
