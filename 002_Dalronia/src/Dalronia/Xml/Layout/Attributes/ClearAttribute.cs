@@ -41,7 +41,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		internal ClearAttribute(Tag tag, Tag parentTag)
 			: base(tag, parentTag)
 		{
-			this.value = attributes["none"];
+			this.DefaultValue = attributes["none"];
 		}
 
 		#region Parsing

@@ -32,8 +32,8 @@ namespace Dalronia.Xml.Layout.Attributes
 		internal HyphenationKeepAttribute(Tag tag, Tag parentTag)
 			: base(tag, parentTag)
 		{
-			this.value = attributes["auto"];
-			this.isInherited = true;
+			this.DefaultValue = attributes["auto"];
+			this.Inherited = true;
 		}
 
 		#region Parsing

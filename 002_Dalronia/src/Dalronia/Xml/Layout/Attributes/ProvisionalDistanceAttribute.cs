@@ -14,8 +14,8 @@ namespace Dalronia.Xml.Layout.Attributes
 		public ProvisionalDistanceAttribute(Tag tag, Tag parentTag)
 			: base(tag, parentTag)
 		{
-			this.value = new LengthValue(24d, AttributeKind.Absolute2);
-			this.isInherited = true;
+			this.DefaultValue = new LengthValue(24d, AttributeKind.Absolute2);
+			this.Inherited = true;
 		}
 
 		#region Parsing

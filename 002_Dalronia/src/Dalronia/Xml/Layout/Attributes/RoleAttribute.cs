@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		internal RoleAttribute(Tag tag, Tag parentTag)
 			: base(tag, parentTag)
 		{
-			this.value = attributes["none"];
+			this.DefaultValue = attributes["none"];
 		}
 
 		#region Parsing

@@ -14,8 +14,8 @@ namespace Dalronia.Xml.Layout.Attributes
 		public RuleThicknessAttribute(Tag tag, Tag parentTag)
 			: base(tag, parentTag)
 		{
-			this.value = new LengthValue(1d, AttributeKind.Absolute2);
-			this.isInherited = true;
+			this.DefaultValue = new LengthValue(1d, AttributeKind.Absolute2);
+			this.Inherited = true;
 		}
 
 		#region Parsing

@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Layout.Attributes
 				// and no id attribute.
 				if (parser.Ids.ContainsKey(id))
 				{
-					parser.Log.Warning(element.FileInfo,
+					parser.Log.Warning(element.EventKind,
 						"Element with given id already exists.",
 						element, lineInfo, value, this);
 				}
