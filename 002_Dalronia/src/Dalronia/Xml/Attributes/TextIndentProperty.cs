@@ -12,8 +12,8 @@ namespace Dalronia.Xml.Attributes {
         }
 
         public override void Parse(CharCursor cursor, ElementContext element, IXmlLineInfo lineInfo, ErrorSink errors) {
-            // Common value is tried first; length parsing runs only when that fails.
-            if (TryParseCommonValue(cursor, element) || TryParseLengthValue(cursor, element))
+            // Inherit is tried first; length parsing runs only when that fails.
+            if (TryReadInherit(cursor, element) || TryReadLength(cursor, element))
                 return;
             // Reached only when neither form matched.
             ReportInvalidValue(cursor, element, lineInfo, errors);

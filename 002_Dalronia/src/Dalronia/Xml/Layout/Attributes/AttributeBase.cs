@@ -26,6 +26,25 @@ namespace Dalronia.Xml.Layout.Attributes
         }
 
         /// <summary>
+        /// A length written without a sign (so never negative) that takes up the whole text; it is
+        /// stored on the node. Other text leaves the node unchanged and gives false.
+        /// </summary>
+        protected bool ParsePositiveLength(XmlContext text, XmlNode2 node)
+        {
+            int index = 0;
+            if (text.SkipWhitespace(ref index))
+            {
+                AttributeValue length = this.ReadLength(text, ref index, 0, false, false, false);
+                if (length != null && !text.SkipWhitespace(ref index))
+                {
+                    node.Attributes[this] = length;
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
         /// Returns false and leaves the node untouched when ParseValue rejects the text; any other
         /// text is stored whole as one string attribute.
         /// </summary>

@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		{
 			// A length is tried before a percentage, so input either parser accepts is taken as a
 			// length.
-			if (!ParseLength(reader, param) && !ParsePercentage(reader, param))
+			if (!TryReadLength(reader, param) && !TryReadPercentage(reader, param))
 			{
 				ParseWarning(reader, param, info, source);
 			}

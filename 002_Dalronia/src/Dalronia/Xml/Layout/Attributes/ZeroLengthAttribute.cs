@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Layout.Attributes
             IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
             // Falls back to an expression when the text is not a length value.
-            if (!TryParseLengthValue(context, node))
+            if (!TryReadLength(context, node))
             {
                 ParseExpression(context, node, lineInfo, tree);
             }
