@@ -15,14 +15,14 @@ namespace Dalronia.Xml.Fo.Attributes
 		public DefaultLengthAttribute(Tag attributeTag, Tag elementTag)
 			: base(attributeTag, elementTag)
 		{
-			InitialValue = new NumberAttribute(12d, LengthUnit.Point);
+			InitialValue = new NumberAttribute(12d, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
 		}
 
 		public override void Parse(CharCursor input, XmlNode element, IXmlLineInfo lineInfo, XmlTree errors)
 		{
 			// A length is tried first, then a percentage; anything else is reported as invalid.
 			if (!TryParseLength(input, element)
-				&& !TryParsePercentage(input, element))
+				&& !TryReadPercentage(input, element))
 			{
 				ReportInvalidValue(input, element, lineInfo, errors);
 			}

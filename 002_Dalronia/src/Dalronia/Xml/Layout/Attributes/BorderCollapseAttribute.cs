@@ -29,7 +29,7 @@ namespace Dalronia.Xml.Layout.Attributes
 			// The default is fetched by its keyword text, so this string must stay a key of the
 			// map above.
 			DefaultConstantAttribute = _attrConstants["collapse"];
-			IsOptional = true;
+			Inherited = true;
 		}
 
 		public override void Parse(XmlContext value, XmlNode2 xsltContext, IXmlLineInfo lineInfo, XmlParseInfo results)

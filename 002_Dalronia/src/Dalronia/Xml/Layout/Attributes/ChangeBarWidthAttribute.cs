@@ -26,14 +26,14 @@ namespace Dalronia.Xml.Layout.Attributes
 		internal ChangeBarWidthAttribute(Tag tag, Tag baseTag) : base(tag, baseTag)
 		{
 			DefaultConstantAttribute = _attrConstants["medium"];
-			IsOptional = true;
+			Inherited = true;
 		}
 
 		public override void Parse(XmlContext value, XmlNode2 xsltContext, IXmlLineInfo lineInfo, XmlParseInfo results)
 		{
 			// The length check runs first. The keyword map is consulted only when the value is not
 			// a length.
-			if (!IsLengthAttribute(value, xsltContext) && !IsConstantAttribute(value, xsltContext, _attrConstants))
+			if (!TryReadLength(value, xsltContext) && !IsConstantAttribute(value, xsltContext, _attrConstants))
             {
                 Error(value, xsltContext, lineInfo, results);
             }
