@@ -28,12 +28,12 @@ namespace Dalronia.Xml.Layout.Attributes
 		}
 
 		/// <summary>
-		/// A value passes if it is a keyword or if IsProportionalColDimension accepts it. It is
+		/// A value passes if it is a keyword or an integer (the page number). It is
 		/// reported only when both checks fail.
 		/// </summary>
 		public override void Parse(XmlContext value, XmlNode2 xsltContext, IXmlLineInfo lineInfo, XmlParseInfo results)
 		{
-			if (!IsConstantAttribute(value, xsltContext, _attrConstants) && !IsProportionalColDimension(value, xsltContext))
+			if (!IsConstantAttribute(value, xsltContext, _attrConstants) && !TryReadInteger(value, xsltContext))
             {
                 Error(value, xsltContext, lineInfo, results);
             }
