@@ -49,7 +49,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public override void Parse(XmlContext reader, XmlNode2 param, System.Xml.IXmlLineInfo info, XmlParseInfo source)
 		{
 			// Any spelling missing from the map raises a warning.
-			if (!ParseKeyValues(reader, param, attributes))
+			if (!TryReadKeyword(reader, param, attributes))
 			{
 				ParseWarning(reader, param, info, source);
 			}

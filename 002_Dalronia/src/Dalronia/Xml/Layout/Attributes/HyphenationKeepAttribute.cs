@@ -41,7 +41,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public override void Parse(XmlContext reader, XmlNode2 param, System.Xml.IXmlLineInfo info, XmlParseInfo source)
 		{
 			// Only the four keywords are accepted; lengths and expressions go to ParseWarning.
-			if (!ParseKeyValues(reader, param, attributes))
+			if (!TryReadKeyword(reader, param, attributes))
 			{
 				ParseWarning(reader, param, info, source);
 			}

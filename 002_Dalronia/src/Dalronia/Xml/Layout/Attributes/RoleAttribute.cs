@@ -38,7 +38,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 		public override void Parse(XmlContext reader, XmlNode2 param, System.Xml.IXmlLineInfo info, XmlParseInfo source)
 		{
-			if (!ParseKeyValues(reader, param, attributes) &&
+			if (!TryReadKeyword(reader, param, attributes) &&
 				!ParseGeneric(reader, param) && !ParseExp(reader, param))
 			{
 				ParseWarning(reader, param, info,  source);
