@@ -17,9 +17,9 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 
         public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // Only whole numbers are accepted; anything else goes to the invalid value handler.
+            // Only whole numbers are accepted; anything else is reported as an invalid value.
             if (TryReadInteger(context, node) == false)
-                HandleInvalidValue(context, node, lineInfo, tree);
+                ReportInvalidValue(context, node, lineInfo, tree);
         }
 
         protected override StyleAttribute DefaultValue {

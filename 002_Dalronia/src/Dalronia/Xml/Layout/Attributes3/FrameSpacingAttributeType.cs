@@ -35,7 +35,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
             // A single value is not enough: a missing second entry fails the whole attribute and
             // nothing is stored.
             for (var i = 0; i < 2; i++) {
-                var measure = ParseMeasure(position, ref index);
+                var measure = ReadLength(position, ref index);
 
                 AttributeValue each = measure;
 
@@ -52,7 +52,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
             }
 
             // Text left after the two values is an error, so three values are refused.
-            if (position.IsCanceled(ref index)) {
+            if (position.SkipWhitespace(ref index)) {
                 ParseError(position, styleMap, xmlLineInfo, warnings);
             } else {
                 styleMap.Attributes[this] = newValue;

@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
         {
             // A number is tried first; the named value is tried only if that fails.
             if (TryReadNumber(context, node) == false && TryReadKeyword(context, node, namedValues) == false)
-                HandleInvalidValue(context, node, lineInfo, tree);
+                ReportInvalidValue(context, node, lineInfo, tree);
         }
     }
 }
