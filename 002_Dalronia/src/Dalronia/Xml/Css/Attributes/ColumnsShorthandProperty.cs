@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using CssValue = Dalronia.Xml.IAttribute;
 	using IAttributeReader = Dalronia.Xml.Css.CompoundReader;
    /// <summary>
    /// Parses a two-part shorthand; readers[0] and readers[1] read the parts, so at least two
@@ -26,8 +27,8 @@ namespace Dalronia.Xml.Css.Attributes
 
          int index = 0;
          int lastIndex = -1;
-         Dalronia.Xml.Attributes.CssValueList values =
-            new Dalronia.Xml.Attributes.CssValueList(2, context);
+         Dalronia.Xml.Attributes.ListAttribute values =
+            new Dalronia.Xml.Attributes.ListAttribute(2, context);
          CssValue first =
             readers[0].Read(context, ref index, ref lastIndex, node);
          CssValue second =

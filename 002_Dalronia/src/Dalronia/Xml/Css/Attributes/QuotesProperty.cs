@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Css.Attributes {
         public override void Parse(ParseContext value, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
             int position = 0;
-            var quotes = new ValueListAttribute(4);
+            var quotes = new ListAttribute(4);
             // Collects quoted strings until the value ends or a token doesn't start with a quote.
             while (position < value.Length)
             {
@@ -22,7 +22,7 @@ namespace Dalronia.Xml.Css.Attributes {
                 {
                     break;
                 }
-                quotes.Items.Add((StringValueAttribute)ReadString(value, ref position));
+                quotes.Items.Add((StringAttribute)ReadString(value, ref position));
             }
 
             // Only two or four strings (one or two open/close pairs) are kept. Any other count,

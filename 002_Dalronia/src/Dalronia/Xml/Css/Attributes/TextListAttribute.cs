@@ -29,12 +29,12 @@ using Dalronia.Xml.Attributes;
 		public override void Parse(ParseContext context, ElementNode node, IXmlLineInfo lineInfo, ErrorHandler errorHandler){
 			if(!TryReadKeyword(context, node, keywords)){
 				int position = 0;
-				Dalronia.Xml.Attributes.ListValueAttribute list = new ListValueAttribute();
+				Dalronia.Xml.Attributes.ListAttribute list = new Dalronia.Xml.Attributes.ListAttribute();
 				while(!context.AtEnd(ref position)){
 					Dalronia.Xml.Attributes.LengthAttribute first = ReadNumber(context, ref position, node);
 					AttributeValue item = first;
 					if(first == null){
-						Dalronia.Xml.Attributes.ColorValueAttribute color = ReadColor(context, ref position, 
+						AttributeValue color = ReadColorValue(context, ref position, 
 							node, null);
 						item = color;
 						if(color != null){

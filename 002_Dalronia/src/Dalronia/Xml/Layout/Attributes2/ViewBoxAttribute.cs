@@ -16,7 +16,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 		public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ParseSettings settings)
 		{
             int index = 0;
-            Dalronia.Xml.Attributes.ValueListAttribute attr = ReadNumericList(context, ref index, node);
+            Dalronia.Xml.Attributes.ListAttribute attr = ReadNumericList(context, ref index, node);
 
             // Stores the list only when it has exactly four values and nothing follows them; a
             // missing list, any other count or trailing content is reported as invalid.

@@ -22,7 +22,7 @@ namespace Dalronia.Xml.Schema.Attributes
 		{
             // Only the text is kept, with no position; a repeat parse replaces this attribute's
             // earlier entry.
-            state.Attributes[this] = new Dalronia.Xml.Attributes.TextValueAttribute(context.ToString());
+            state.Attributes[this] = new Dalronia.Xml.Attributes.StringAttribute(context.ToString());
 		}
 	}
 }
