@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes
         public const int X = 1;
         public const int XY = 2;
         public const int Y = 3;
-        private readonly global::Dalronia.Collections.StringKeyDictionary<ValueAttribute> values = global::Dalronia.Xml.Styles.AttributeFactory.CreateAttributeMap(
+        private readonly global::Dalronia.Collections.StringKeyDictionary<ValueAttribute> values = global::Dalronia.Xml.AttributeFactory.CreateAttributeMap(
             0, 
             "none", 
             1, 

@@ -23,7 +23,7 @@ namespace Dalronia.Xml.Layout.Attributes
 			// The "treat-as-space" value is the default, and the property is inheritable, so
 			// children take a parent's setting.
 			this.DefaultValue=keywords["treat-as-space"];
-			this.Inheritable=true;
+			this.Inherited=true;
 		}
 		
 		public override void Parse(ParseContext attribute,

@@ -28,7 +28,7 @@ namespace Dalronia.Xml.Layout.Attributes2
         {
             // "inherit" is tried only when no color reads; the value is reported only if both
             // reads fail.
-            if (!TryReadColorComplete(context, node, NamedColors.Colors) && !TryReadInherit(context, node))
+            if (!TryReadColorComplete(context, node, Dalronia.Xml.Styles.CssColorTable.Colors) && !TryReadInherit(context, node))
             {
                 ReportInvalidValue(context,node,lineInfo,settings);
             }
