@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Css.Attributes
         }
         protected override AttributeValue DefaultValue
         {
-            get { return new ColorAttributeValue(CssColorTable.Colors["black"], "black"); }
+            get { return new Dalronia.Xml.Attributes.ColorAttribute(CssColorTable.Colors["black"], "black"); }
         }
         /// <summary>
         /// Walks forward through NextSibling while the value is "inherit", or is absent and the

@@ -69,7 +69,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			int position = 0;
-			ListValue value = ReadKeyedList(context, ref position, node, values);
+			Dalronia.Xml.Attributes.ListAttribute value = ReadKeyedList(context, ref position, node, values);
 			// Any content after the list makes the whole value invalid.
 			if ((value != null) && (!context.SkipWhitespace(ref position)))
 			{
