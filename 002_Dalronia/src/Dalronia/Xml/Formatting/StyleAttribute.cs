@@ -3,6 +3,7 @@ using Dalronia.Xml.Attributes2;
 
 namespace Dalronia.Xml.Formatting
 {
+	using PositionedAttribute = Dalronia.Xml.Attributes.PositionedValueAttribute;
 	using ReadSettings = Dalronia.Xml.IXmlNode;
 	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	internal class StyleAttribute : AttributeDefinition
