@@ -50,7 +50,7 @@ namespace Dalronia.Xml.Css.Attributes {
 
 			// Reads numbers until the input ends or one fails to parse.
 			while (end < value.Length) {
-				LengthAttribute tmp = ReadNumber(value, ref end, node);
+				Dalronia.Xml.Attributes.LengthAttribute tmp = ReadNumber(value, ref end, node);
 				if (tmp == null)
 					break;
 

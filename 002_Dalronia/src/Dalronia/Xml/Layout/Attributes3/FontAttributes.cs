@@ -30,7 +30,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 			// A complete length is stored on the node, yet the unitless and named tries below
 			// still run. A length that reads as neither is reported invalid even though it was
 			// stored.
-			LengthAttribute length = ReadLength(value, ref pos);
+			Dalronia.Xml.Attributes.LengthAttribute length = ReadLength(value, ref pos);
 			if ((length != null) && !value.SkipWhitespace(ref pos)) {
 				result = length;
 				node.Attributes[this] = result;

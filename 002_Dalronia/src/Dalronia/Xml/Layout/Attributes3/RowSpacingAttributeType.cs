@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Layout.Attributes3
             ValueListAttribute values = new Dalronia.Xml.Attributes.ListAttribute(10);
             while (position < text.Length)
             {
-                LengthAttribute length = ReadLength(text, ref position);
+                Dalronia.Xml.Attributes.LengthAttribute length = ReadLength(text, ref position);
                 AttributeValue value = length;
                 // A null stops the loop, leaving the remaining text for the check below.
                 if (length == null)
