@@ -5,7 +5,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 	using System.Xml;
 	using Dalronia.Xml.Svg.Elements;
 
-	using Tag = Dalronia.Xml.AttributeFactory;
+	using Tag = global::Dalronia.Tag;
 
 	public class ColorProfileNameAttribute : AttributeBase {
 

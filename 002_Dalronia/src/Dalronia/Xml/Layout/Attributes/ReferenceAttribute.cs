@@ -5,7 +5,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 	using Dalronia.Xml.Svg.Elements;
 	using System.Xml;
 
-	using Tag = Dalronia.Xml.AttributeFactory;
+	using Tag = global::Dalronia.Tag;
 
 	public class ReferenceAttribute : AttributeBase {
 
