@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Attributes2
 {
+	using PathDataAttribute2 = Dalronia.Xml.Svg.Attributes.PathDataAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using Dalronia.Xml.Svg;

@@ -3,6 +3,7 @@ using Dalronia.Xml.Markup.Core;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using PathDataAttribute2 = Dalronia.Xml.Svg.Attributes.PathDataAttribute;
 	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
