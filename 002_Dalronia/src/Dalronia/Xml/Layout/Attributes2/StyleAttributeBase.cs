@@ -27,10 +27,10 @@ CssValueParser
         // position.
         int start = position;
         var list = new n2EEFAttribute();
-        while (context.n2B4E(',',ref position))
+        while (context.SkipOptionalSeparator(',',ref position))
         {
             double value;
-            context.n22CA(ref position,out value);
+            context.TryReadDouble(ref position,out value);
             // NaN ends the list, and the values already added are kept.
             if (double.IsNaN(value))
                 break;
@@ -48,7 +48,7 @@ CssValueParser
         context.SkipWhitespace(ref position);
         int start = position;
         var list = new n2EEFAttribute();
-        while (context.n2B4E(',', ref position))
+        while (context.SkipOptionalSeparator(',', ref position))
         {
             var value = ReadIdentifier(context, ref position, node);
             if (value == null)

@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Xsl.Attributes
         {
             // Inherited or defaulted values are only flagged as resolved, so ParseValue sees
             // explicit values only.
-            if (IsInherited(element, info) || IsDefaulted(element, info))
+            if (TryReadInherit(element, info) || IsDefaulted(element, info))
                 ApplyFlags(info);
             else
             {
