@@ -14,12 +14,12 @@ namespace Dalronia.Xml.Css.Attributes
 				// Reads numbers until the first token that is not one.
 				while (position < context.Length)
 				{
-					Dalronia.Xml.Attributes.NumberAttribute number = Dalronia.Xml.Css.Attributes.CssAttributeParser.ReadNumber(context, ref position, node);
+					Dalronia.Xml.Attributes.LengthAttribute number = ReadNumber(context, ref position, node);
 					if (number == null)
 					{
 						break;
 					}
-					Dalronia.Components.PropertyAttribute item = number;
+					Dalronia.Xml.IAttribute item = number;
 					list.Items.Add(item);
 				}
 				// Valid only when every token was a number and there are one or two of them. Three

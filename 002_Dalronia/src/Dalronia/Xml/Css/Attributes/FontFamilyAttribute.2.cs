@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ValueGroup = Dalronia.Xml.Attributes.ListAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using IStyleInheritance = Dalronia.Xml.Css.CompoundReader;
 	using AttributeValue = Dalronia.Xml.IAttribute;
