@@ -59,10 +59,10 @@ namespace Dalronia.Xml.Css.Attributes
 				|| ReadLengthValue(source, ref position, ref end, important, out value);
 		}
 
-		public override n1CE3Attribute GetAttribute(ElementNode element)
+		public override n1CE3Attribute GetEffectiveValue(ElementNode element)
 		{
 			// Without flag bit 128 on the element, the property is ignored and falls back to auto.
-			if (element == null || (element.n2F3E & 128) == 0)
+			if (element == null || (element.Depth & 128) == 0)
 				return this.fallback;
 
 			n1CE3Attribute value = element.Attributes.Get((AttributeName)this);

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ReaderContext = Dalronia.Xml.Styles.PropertyRegistry;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     using Dalronia.Collections;

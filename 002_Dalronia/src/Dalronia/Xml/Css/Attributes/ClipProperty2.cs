@@ -139,5 +139,43 @@ namespace Dalronia.Xml.Css.Attributes
             // Fixed type code that tells this value apart from other attribute kinds.
             get { return -5; }
         }
+
+		/// <summary>
+		/// 	Writes the function back as name(a, b, ...).
+		/// </summary>
+		public void ToString(TextBuilder builder)
+        {
+            name.ToString(builder);
+            builder.Append('(');
+            for (int i = 0; i < values.Count; i++)
+            {
+                if (i > 0)
+                {
+                    builder.Append(", ");
+                }
+                builder.Append(values[i]);
+            }
+            builder.Append(')');
+        }
+
+		/// <summary>
+		/// 	Two shape functions are equal when their names and argument values are.
+		/// </summary>
+		public bool Equals(ValueAttribute other)
+        {
+            ShapeFunction shape = other as ShapeFunction;
+            if (ReferenceEquals(shape, null) || !name.Equals(shape.name) || values.Count != shape.values.Count)
+            {
+                return false;
+            }
+            for (int i = 0; i < values.Count; i++)
+            {
+                if (values[i] != shape.values[i])
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
     }
 }
