@@ -4,6 +4,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     internal class BackgroundPositionHorizontalProperty : ValueListProperty
     {

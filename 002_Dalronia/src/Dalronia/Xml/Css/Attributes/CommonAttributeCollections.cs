@@ -115,7 +115,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// Walks up the parents while a value is missing or has Type 0 (treated as inherit). If
 		/// inheritance is off, an absent value stops the walk at once.
 		/// </summary>
-		public override n1CC6Attribute GetAttribute(XmlNode node)
+		public override n1CC6Attribute GetEffectiveValue(XmlNode node)
 		{
 			do
 			{
@@ -145,7 +145,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Same as above, but starts from a value the caller already has for this node.
 		/// </summary>
-		public override n1CC6Attribute GetAttribute(XmlNode node, n1CC6Attribute value)
+		public override n1CC6Attribute GetEffectiveValue(XmlNode node, n1CC6Attribute value)
 		{
 			while (true)
 			{

@@ -32,7 +32,7 @@ namespace Dalronia.Xml.Layout.Attributes
             owner.Depth |= 8;
         }
 
-        public override n1CE3Attribute GetAttribute(IXmlNode owner, n1CE3Attribute baseAttribute)
+        public override n1CE3Attribute GetEffectiveValue(IXmlNode owner, n1CE3Attribute baseAttribute)
         {
             // A value of type 0 normalises to null; every other value is returned unchanged.
             if (baseAttribute.Type == 0)

@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
             }
 		}
 
-		public override n1CE3Attribute GetAttribute(ElementNode element) {
+		public override n1CE3Attribute GetEffectiveValue(ElementNode element) {
 			n1CE3Attribute attribute = element.Attributes.Get(this);
 
 			if (attribute == null) {

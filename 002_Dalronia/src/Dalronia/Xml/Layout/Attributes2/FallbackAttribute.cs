@@ -15,7 +15,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
             this.defaultProvider = defaultProvider;
 		}
 
-		public override n1CE3Attribute GetAttribute(ElementNode element) {
+		public override n1CE3Attribute GetEffectiveValue(ElementNode element) {
 			n1CE3Attribute attribute = element.Attributes.Get(this);
 
 			// The provider is consulted only for content elements; others fall straight to the
