@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ValueGroup = Dalronia.Xml.Attributes.ListAttribute;
 	using ReaderContext = Dalronia.Xml.Styles.PropertyRegistry;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
@@ -44,7 +45,7 @@ namespace Dalronia.Xml.Css.Attributes
             }
             int num = position;
             List<AttributeValue> items = new List<AttributeValue>();
-            if (this.ReadUrlOrString(text, ref position, ref itemIndex, true, out value, node))
+            if (this.ReadRawValue(text, ref position, ref itemIndex, true, out value, node))
             {
                 items.Add(value);
                 List<AttributeValue> list2 = new List<AttributeValue>();

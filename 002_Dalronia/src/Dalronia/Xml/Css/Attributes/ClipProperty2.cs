@@ -45,7 +45,7 @@ namespace Dalronia.Xml.Css.Attributes
                 {
                     // Five slots: the shape kind marker plus four edge values, checked again after
                     // the loop.
-                    ValueListAttribute value = new ValueListAttribute(5, source);
+                    Dalronia.Xml.Attributes.ListAttribute value = new Dalronia.Xml.Attributes.ListAttribute(5, source);
                     if (source.StartsWith("rect(", m_Index))
                     {
                         // Skips the five characters of "rect(" so reading starts at the first

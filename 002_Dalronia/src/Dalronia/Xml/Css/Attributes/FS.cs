@@ -473,7 +473,7 @@ namespace Dalronia.Xml.Css.Attributes
 			{
 				return ReadItem(context, ref position, ref mark, isItem, element, out value);
 			}
-			return ReadAttributeList(context, ref position, ref mark, isItem, element, out value, ',');
+			return ReadList(context, ref position, ref mark, isItem, element, out value, ',');
 		}
 
 		/// <summary>
@@ -525,15 +525,15 @@ namespace Dalronia.Xml.Css.Attributes
 			if (isItem)
 			{
 				return ReadKeyword(context, ref position, ref mark, isItem, out value, keywords) ||
-					ReadUrlOrString(context, ref position, ref mark, true, out value, element);
+					ReadRawValue(context, ref position, ref mark, true, out value, element);
 			}
 			return ReadKeyword(context, ref position, ref mark, isItem, out value, keywords) ||
-				ReadAttributeList(context, ref position, ref mark, isItem, element, out value, ',');
+				ReadList(context, ref position, ref mark, isItem, element, out value, ',');
 		}
 
 		protected override Boolean ReadItem(ParseContext context, ref Int32 position, ref Int32 mark, Boolean isItem, ElementNode element, out StyleAttribute value)
 		{
-			return ReadUrlOrString(context, ref position, ref mark, true, out value, element);
+			return ReadRawValue(context, ref position, ref mark, true, out value, element);
 		}
 	}
 

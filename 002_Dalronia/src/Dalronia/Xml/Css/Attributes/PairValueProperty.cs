@@ -31,7 +31,7 @@ namespace Dalronia.Xml.Css.Attributes
             // A top-level read takes one pair; otherwise a comma-separated list of pairs is read.
             if (isTopLevelRead)
                 return ReadItem(l, ref startIndex, ref length, isTopLevelRead, theState, out value);
-            return ReadAttributeList(l, ref startIndex, ref length, isTopLevelRead, theState, out value, ',');
+            return ReadList(l, ref startIndex, ref length, isTopLevelRead, theState, out value, ',');
         }
 
         protected override bool ReadItem(ParseContext l, ref int startIndex, ref int length, bool isTopLevelRead, ElementNode theState, out IAttribute value)

@@ -23,9 +23,9 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // Order matters: index i of a multi-value item is read by readers[i]. The array length
             // must stay at least the 8 passed to ReadMultiValue.
-            readers = new ValueListProperty[] {registry.BackgroundColor, registry.BackgroundImage,
-                registry.BackgroundRepeat, registry.BackgroundPosition, registry.BackgroundSize,
-                registry.BackgroundAttachment, registry.BackgroundClip, registry.BackgroundOrigin};
+            readers = new ValueListProperty[] {(ValueListProperty)registry.BackgroundColor, (ValueListProperty)registry.BackgroundImage,
+                (ValueListProperty)registry.BackgroundRepeat, (ValueListProperty)registry.BackgroundPosition, (ValueListProperty)registry.BackgroundSize,
+                (ValueListProperty)registry.BackgroundAttachment, (ValueListProperty)registry.BackgroundClip, (ValueListProperty)registry.BackgroundOrigin};
         }
 
         #endregion
@@ -36,7 +36,7 @@ namespace Dalronia.Xml.Css.Attributes
             bool strict, ElementNode node, out AttributeValue value)
         {
             // A comma separates layers; each layer is read by ReadItem.
-            return ReadAttributeList(context, ref position, ref end, strict, node, out value, ',');
+            return ReadList(context, ref position, ref end, strict, node, out value, ',');
         }
 
         protected override bool ReadItem (ParseContext context, ref int position, ref int end,
