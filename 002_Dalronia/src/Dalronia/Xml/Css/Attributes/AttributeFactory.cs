@@ -56,7 +56,7 @@ namespace Dalronia.Xml.Css.Attributes
 				return;
 			}
 
-			// The layout flag is set only after a keyword parses; invalid values leave node.n40C3
+			// The layout flag is set only after a keyword parses; invalid values leave node.Flags
 			// unchanged.
 			ApplyFlags(node);
 		}
@@ -64,7 +64,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void ApplyFlags(XmlNode node)
 		{
 			// Bit 32 marks the node for break handling. It is ORed, so other flags stay set.
-			node.n40C3 |= 32;
+			node.Flags |= 32;
 		}
 	}
 
@@ -159,7 +159,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			// Tries a length first, then a keyword, so "medium" and "2pt" are both accepted.
-			if (!n4FB8(value, node) && !TryReadKeyword(value, node, values))
+			if (!TryReadLength(value, node) && !TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
@@ -194,7 +194,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			if (!n4FB8(value, node))
+			if (!TryReadLength(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
@@ -207,7 +207,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			if (!n506A(value, node))
+			if (!TryReadNumber(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
@@ -242,7 +242,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			// Tries a string first, then a number.
-			if (!n4094(value, node) && !n506A(value, node))
+			if (!n4094(value, node) && !TryReadNumber(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
@@ -273,8 +273,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			// Tries n4093 first, then the string parser n4094, in that order.
-			if (!n4093(value, node) && !n4094(value, node))
+			// Tries an integer first, then the string parser n4094, in that order.
+			if (!TryReadInteger(value, node) && !n4094(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
@@ -300,7 +300,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			if (!n4093(value, node))
+			if (!TryReadInteger(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}

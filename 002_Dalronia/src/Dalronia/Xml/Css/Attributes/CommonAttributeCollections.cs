@@ -341,7 +341,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			if (n4FB8(value, node) || n4094(value, node))
+			if (TryReadLength(value, node) || n4094(value, node))
 				ApplyFlags(node);
 			else
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -349,8 +349,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void ApplyFlags(XmlNode node)
 		{
-			// Bit 2 of node.n40C3 is set for any value that parses, length or string.
-			node.n40C3 |= 2;
+			// Bit 2 of node.Flags is set for any value that parses, length or string.
+			node.Flags |= 2;
 		}
 	}
 
@@ -369,8 +369,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			// Tries n4093 first, then a keyword.
-			if (!n4093(value, node) && !TryReadKeyword(value, node, values))
+			// Tries an integer first, then a keyword.
+			if (!TryReadInteger(value, node) && !TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
