@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using KeywordValue = Dalronia.Xml.Attributes.StringAttribute;
 	using ParseContext = Dalronia.Xml.XmlTree;
 	using XmlNode = Dalronia.Xml.IXmlNode;
 	using TextCursor = Dalronia.Xml.ParseContext;
@@ -45,7 +46,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		protected static n1CC6Attribute ParseValue(TextCursor value, ref int position, XmlNode node)
 		{
-			value.n3433(ref position);
+			value.SkipWhitespace(ref position);
 			int start = position;
 			char first = value[position];
 			switch (first)
@@ -61,12 +62,12 @@ namespace Dalronia.Xml.Css.Attributes
 						break;
 
 					position += 4;
-					value.n3433(ref position);
+					value.SkipWhitespace(ref position);
 					char quote = value[position];
 					if (quote == '"' || quote == '\'')
 					{
 						SkipQuoted(value, ref position, quote);
-						value.n3433(ref position);
+						value.SkipWhitespace(ref position);
 					}
 					else
 					{
@@ -79,7 +80,7 @@ namespace Dalronia.Xml.Css.Attributes
 					if (value[position] == ')')
 					{
 						position++;
-						value.n3433(ref position);
+						value.SkipWhitespace(ref position);
 						// The value keeps the url( prefix and any spaces after the ')'.
 						return new KeywordValue(value.ToString(start, position - start));
 					}
