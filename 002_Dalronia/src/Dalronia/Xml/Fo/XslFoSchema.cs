@@ -10,6 +10,12 @@ using Dalronia.Xml.Fo.Attributes.Wrappers;
 using Dalronia.Xml.Document.Elements;
 namespace Dalronia.Xml.Fo
 {
+	using BorderStyle2 = Dalronia.Xml.Layout.Attributes.BorderStyle2;
+	using WhiteSpaceProperty = Dalronia.Xml.Layout.Attributes.WhiteSpaceProperty;
+	using SideAttribute = Dalronia.Xml.Layout.Attributes.SideAttribute;
+	using BorderCollapseAttribute = Dalronia.Xml.Layout.Attributes.BorderCollapseAttribute;
+	using ClearAttribute = Dalronia.Xml.Layout.Attributes.ClearAttribute;
+	using FlagAttribute = Dalronia.Xml.Layout.Attributes.FlagAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
