@@ -36,12 +36,12 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 		}
 
 		/// <summary>
-		/// This delegates entirely to source, so whatever source.ApplyTo changes on the node also
+		/// This delegates entirely to source, so whatever source.ApplyFlags changes on the node also
 		/// happens when this attribute applies.
 		/// </summary>
 		public override void ApplyFlags(IXmlNode context)
 		{
-			source.ApplyTo(context);
+			source.ApplyFlags(context);
 		}
 	}
 }

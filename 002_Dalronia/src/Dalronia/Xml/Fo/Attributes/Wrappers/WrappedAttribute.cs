@@ -20,7 +20,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 
         public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // Only a single number is accepted. On success the wrapped parser's ApplyTo runs, not
+            // Only a single number is accepted. On success the wrapped parser's ApplyFlags runs, not
             // this attribute's own.
             if (!this.TryReadLength(context, node)) this.ReportInvalidValue(context, node, lineInfo, tree);
             else this.ApplyFlags(node);
@@ -28,7 +28,7 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 
         public override void ApplyFlags(IXmlNode node)
         {
-            this.inner.ApplyTo(node);
+            this.inner.ApplyFlags(node);
         }
     }
 }
@@ -36,7 +36,6 @@ namespace Dalronia.Xml.Fo.Attributes.Wrappers
 namespace Dalronia.Xml.Layout.Attributes
 {
 	using AttributeValue = Dalronia.Xml.IAttribute;
-	using AttributeBase = Dalronia.Xml.Layout.Attributes.AttributeBase;
     public class ForceAttribute : AttributeBase
     {
         public const int Inherit = 0;
