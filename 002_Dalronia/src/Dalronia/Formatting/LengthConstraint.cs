@@ -1,6 +1,7 @@
 using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Formatting {
+	using StageStack = Dalronia.Formatting.Layout.StageStack;
   /// <summary>
   /// Three lengths plus a mode byte and a suppression flag; the getters derive effective values
   /// from the mode, while the Raw and Column accessors return stored values unchanged.

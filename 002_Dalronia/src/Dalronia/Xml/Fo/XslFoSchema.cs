@@ -10,6 +10,7 @@ using Dalronia.Xml.Fo.Attributes.Wrappers;
 using Dalronia.Xml.Document.Elements;
 namespace Dalronia.Xml.Fo
 {
+	using ContentModel = Dalronia.Xml.QualifiedName;
 	using BorderStyle2 = Dalronia.Xml.Layout.Attributes.BorderStyle2;
 	using WhiteSpaceProperty = Dalronia.Xml.Layout.Attributes.WhiteSpaceProperty;
 	using SideAttribute = Dalronia.Xml.Layout.Attributes.SideAttribute;
