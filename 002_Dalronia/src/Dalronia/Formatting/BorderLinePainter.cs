@@ -4,6 +4,9 @@ using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Formatting
 {
+	using Offset = Dalronia.Vector;
+	using GridContext = Dalronia.Formatting.Layout.Direction;
+	using BorderSides = Dalronia.SideHelper;
     /// <summary>
     /// Collects top, right and bottom border segments for a cell grid and draws them together.
     /// Adjacent segments can be merged so one continuous line is drawn instead of pieces.
@@ -37,9 +40,9 @@ namespace Dalronia.Formatting
             {
                 foreach (BorderLineSegment info in topLines)
                 {
-                    vLineLeft = Left + BorderSides.ToOffset(boxInfo.End, info.Start)
-                        + BorderSides.ToOffset(boxInfo.Across, info.Offset);
-                    vLineRight = vLineLeft + BorderSides.ToOffset(boxInfo.End,
+                    vLineLeft = Left + BorderSides.ToPoint(boxInfo.End, info.Start)
+                        + BorderSides.ToPoint(boxInfo.Across, info.Offset);
+                    vLineRight = vLineLeft + BorderSides.ToPoint(boxInfo.End,
                         info.End - info.Start);
 
                     BorderDrawing.DrawLine(paper, info.Width, info.Color, info.Style,
@@ -52,9 +55,9 @@ namespace Dalronia.Formatting
             {
                 foreach (BorderLineSegment info in rightLines)
                 {
-                    hLineTop = Left + BorderSides.ToOffset(boxInfo.End, info.Start)
-                        + BorderSides.ToOffset(boxInfo.Across, info.Offset);
-                    hLineBottom = hLineTop + BorderSides.ToOffset(boxInfo.End,
+                    hLineTop = Left + BorderSides.ToPoint(boxInfo.End, info.Start)
+                        + BorderSides.ToPoint(boxInfo.Across, info.Offset);
+                    hLineBottom = hLineTop + BorderSides.ToPoint(boxInfo.End,
                         info.End - info.Start);
 
                     BorderDrawing.DrawLine(paper, info.Width, info.Color, info.Style,
@@ -67,9 +70,9 @@ namespace Dalronia.Formatting
             {
                 foreach (BorderLineSegment info in bottomLines)
                 {
-                    hTableLineTop = Left + BorderSides.ToOffset(boxInfo.End, info.Start)
-                        + BorderSides.ToOffset(boxInfo.Across, info.Offset);
-                    hTableLineBottom = hTableLineTop + BorderSides.ToOffset(boxInfo.End,
+                    hTableLineTop = Left + BorderSides.ToPoint(boxInfo.End, info.Start)
+                        + BorderSides.ToPoint(boxInfo.Across, info.Offset);
+                    hTableLineBottom = hTableLineTop + BorderSides.ToPoint(boxInfo.End,
                         info.End - info.Start);
 
                     BorderDrawing.DrawLine(paper, info.Width, info.Color, info.Style,

@@ -8,6 +8,8 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Formatting
 {
+	using CellOffset = Dalronia.Vector;
+	using CellRange = Dalronia.Formatting.Layout.Direction;
 	/// <summary>
 	/// Holds the borders meeting at one grid point: borders keeps all four sides as given, resolved
 	/// keeps only the ones that win the join.
@@ -15,10 +17,10 @@ namespace Dalronia.Formatting
 	class CellBorders
 	{
 		CellOffset origin;
-		ColumnValues<BorderLines.BorderSegment> resolved;
-		ColumnValues<BorderLines.BorderSegment> borders;
+		IMutableSideValues<BorderLines.BorderSegment> resolved;
+		IMutableSideValues<BorderLines.BorderSegment> borders;
 
-		public CellBorders(CellOffset position, ColumnValues<BorderLines.BorderSegment> sideBorders)
+		public CellBorders(CellOffset position, IMutableSideValues<BorderLines.BorderSegment> sideBorders)
 		{
 			origin = position;
 			borders = sideBorders;

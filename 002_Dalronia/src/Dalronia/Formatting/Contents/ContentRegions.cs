@@ -5,6 +5,10 @@ using System.Collections.Generic;
 
 namespace Dalronia.Formatting.Contents
 {
+	using LayoutContent = Dalronia.Formatting.EdgeValues;
+	using GridContext = Dalronia.Formatting.Layout.Direction;
+	using BorderSides = Dalronia.SideHelper;
+	using BorderSide = Dalronia.Side;
   /// <summary>
   /// Content regions and their order.
   /// </summary>

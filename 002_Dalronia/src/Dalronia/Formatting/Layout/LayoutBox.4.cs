@@ -1,6 +1,8 @@
 using System;
 
 namespace Dalronia.Formatting.Layout {
+	using CellOffset = Dalronia.Vector;
+	using ArrangeContext = Dalronia.Formatting.ContextState;
     internal partial class LayoutBox : FormatNode.AreaBase {
 
         #region Tree 

@@ -32,6 +32,9 @@ using Dalronia.Xml.Styles;
 
 
 namespace Dalronia.Formatting.Presets {
+	using PageBounds = Dalronia.BoundingBox;
+	using SideNames = Dalronia.Formatting.Layout.Direction;
+	using BorderSide = Dalronia.Edges;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     public class ReportFormatter : ContentFormatter {
         private readonly ComponentGroup formatNames;

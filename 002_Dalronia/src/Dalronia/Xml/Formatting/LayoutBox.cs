@@ -4,6 +4,8 @@ using System.ComponentModel;
 
 namespace Dalronia.Xml.Formatting
 {
+	using PageBounds = Dalronia.BoundingBox;
+	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
     /// <summary>
     /// Класс блока форматирования.

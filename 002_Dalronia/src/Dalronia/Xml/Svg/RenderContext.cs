@@ -19,6 +19,8 @@ using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Svg
 {
+	using PageBounds = Dalronia.BoundingBox;
+	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using KeywordFactory = Dalronia.Xml.AttributeFactory;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
@@ -1092,17 +1094,17 @@ namespace Dalronia.Xml.Svg
             {
                 if (!segment.InLength.HasValue && segment.OutLength.HasValue && start != null)
                 {
-                    start.Segment = segment;
+                    start.segment = segment;
                     start.Accept(this, AnimationElement.Type.Start);
                 }
                 if (segment.InLength.HasValue && segment.OutLength.HasValue && middle != null)
                 {
-                    middle.Segment = segment;
+                    middle.segment = segment;
                     middle.Accept(this, AnimationElement.Type.Middle);
                 }
                 if (segment.InLength.HasValue && !segment.OutLength.HasValue && end != null)
                 {
-                    end.Segment = segment;
+                    end.segment = segment;
                     end.Accept(this, AnimationElement.Type.End);
                 }
             }

@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using KeywordValue = Dalronia.Xml.Attributes.StringAttribute;
 	using ParseContext = Dalronia.Xml.XmlTree;
 	using XmlNode = Dalronia.Xml.IXmlNode;
 	using TextCursor = Dalronia.Xml.ParseContext;
@@ -45,7 +46,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		protected static n1CC6Attribute ParseValue(TextCursor value, ref int position, XmlNode node)
 		{
-			value.n3433(ref position);
+			value.SkipWhitespace(ref position);
 			int start = position;
 			char first = value[position];
 			switch (first)
@@ -61,12 +62,12 @@ namespace Dalronia.Xml.Css.Attributes
 						break;
 
 					position += 4;
-					value.n3433(ref position);
+					value.SkipWhitespace(ref position);
 					char quote = value[position];
 					if (quote == '"' || quote == '\'')
 					{
 						SkipQuoted(value, ref position, quote);
-						value.n3433(ref position);
+						value.SkipWhitespace(ref position);
 					}
 					else
 					{
@@ -79,7 +80,7 @@ namespace Dalronia.Xml.Css.Attributes
 					if (value[position] == ')')
 					{
 						position++;
-						value.n3433(ref position);
+						value.SkipWhitespace(ref position);
 						// The value keeps the url( prefix and any spaces after the ')'.
 						return new KeywordValue(value.ToString(start, position - start));
 					}
@@ -115,7 +116,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// Walks up the parents while a value is missing or has Type 0 (treated as inherit). If
 		/// inheritance is off, an absent value stops the walk at once.
 		/// </summary>
-		public override n1CC6Attribute GetAttribute(XmlNode node)
+		public override n1CC6Attribute GetEffectiveValue(XmlNode node)
 		{
 			do
 			{
@@ -145,7 +146,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// Same as above, but starts from a value the caller already has for this node.
 		/// </summary>
-		public override n1CC6Attribute GetAttribute(XmlNode node, n1CC6Attribute value)
+		public override n1CC6Attribute GetEffectiveValue(XmlNode node, n1CC6Attribute value)
 		{
 			while (true)
 			{
@@ -341,7 +342,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			if (n4FB8(value, node) || n4094(value, node))
+			if (TryReadLength(value, node) || n4094(value, node))
 				ApplyFlags(node);
 			else
 				ReportInvalidValue(value, node, lineInfo, context);
@@ -349,8 +350,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void ApplyFlags(XmlNode node)
 		{
-			// Bit 2 of node.n40C3 is set for any value that parses, length or string.
-			node.n40C3 |= 2;
+			// Bit 2 of node.Flags is set for any value that parses, length or string.
+			node.Flags |= 2;
 		}
 	}
 
@@ -369,8 +370,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			// Tries n4093 first, then a keyword.
-			if (!n4093(value, node) && !TryReadKeyword(value, node, values))
+			// Tries an integer first, then a keyword.
+			if (!TryReadInteger(value, node) && !TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}

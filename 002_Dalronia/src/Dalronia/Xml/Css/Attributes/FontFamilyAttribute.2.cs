@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ValueGroup = Dalronia.Xml.Attributes.ListAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using IStyleInheritance = Dalronia.Xml.Css.CompoundReader;
 	using AttributeValue = Dalronia.Xml.IAttribute;
@@ -154,7 +155,7 @@ namespace Dalronia.Xml.Css.Attributes
             int index = this.keywords.FindEntry(builder, 0, builder.Length, hashCode);
             if (index != -1)
             {
-                return this.keywords.entries[index].value;
+                return this.keywords.Entries[index].value;
             }
             return new StringAttribute(builder.ToString());
         }

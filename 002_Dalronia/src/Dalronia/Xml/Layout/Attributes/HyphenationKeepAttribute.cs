@@ -32,8 +32,8 @@ namespace Dalronia.Xml.Layout.Attributes
 		internal HyphenationKeepAttribute(Tag tag, Tag parentTag)
 			: base(tag, parentTag)
 		{
-			this.value = attributes["auto"];
-			this.isInherited = true;
+			this.DefaultValue = attributes["auto"];
+			this.Inherited = true;
 		}
 
 		#region Parsing
@@ -41,7 +41,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public override void Parse(XmlContext reader, XmlNode2 param, System.Xml.IXmlLineInfo info, XmlParseInfo source)
 		{
 			// Only the four keywords are accepted; lengths and expressions go to ParseWarning.
-			if (!ParseKeyValues(reader, param, attributes))
+			if (!TryReadKeyword(reader, param, attributes))
 			{
 				ParseWarning(reader, param, info, source);
 			}

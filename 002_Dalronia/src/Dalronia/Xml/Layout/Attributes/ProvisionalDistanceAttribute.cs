@@ -14,8 +14,8 @@ namespace Dalronia.Xml.Layout.Attributes
 		public ProvisionalDistanceAttribute(Tag tag, Tag parentTag)
 			: base(tag, parentTag)
 		{
-			this.value = new LengthValue(24d, AttributeKind.Absolute2);
-			this.isInherited = true;
+			this.DefaultValue = new LengthValue(24d, AttributeKind.Absolute2);
+			this.Inherited = true;
 		}
 
 		#region Parsing
@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		{
 			// A length is tried before a percentage, so input either parser accepts is taken as a
 			// length.
-			if (!ParseLength(reader, param) && !ParsePercentage(reader, param))
+			if (!TryReadLength(reader, param) && !TryReadPercentage(reader, param))
 			{
 				ParseWarning(reader, param, info, source);
 			}

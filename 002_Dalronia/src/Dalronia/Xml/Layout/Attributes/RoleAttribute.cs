@@ -31,14 +31,14 @@ namespace Dalronia.Xml.Layout.Attributes
 		internal RoleAttribute(Tag tag, Tag parentTag)
 			: base(tag, parentTag)
 		{
-			this.value = attributes["none"];
+			this.DefaultValue = attributes["none"];
 		}
 
 		#region Parsing
 
 		public override void Parse(XmlContext reader, XmlNode2 param, System.Xml.IXmlLineInfo info, XmlParseInfo source)
 		{
-			if (!ParseKeyValues(reader, param, attributes) &&
+			if (!TryReadKeyword(reader, param, attributes) &&
 				!ParseGeneric(reader, param) && !ParseExp(reader, param))
 			{
 				ParseWarning(reader, param, info,  source);

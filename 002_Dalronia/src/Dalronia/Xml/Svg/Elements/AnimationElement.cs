@@ -6,12 +6,14 @@ using System;
 
 namespace Dalronia.Xml.Svg.Elements
 {
+	using ISvgVisitor = Dalronia.Xml.Svg.RenderContext;
+	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
 	/// <summary>
-	/// Draws one marker at a path vertex. Initialize must run before Draw, and segment must be set
-	/// before Draw, which reads its point and its OutLength and InLength angles.
+	/// Draws one marker at a path vertex. Initialize must run before Accept, and segment must be set
+	/// before Accept, which reads its point and its OutLength and InLength angles.
 	/// </summary>
 	internal class AnimationElement : ISvgElement
 	{
@@ -33,7 +35,7 @@ namespace Dalronia.Xml.Svg.Elements
 		internal AnimationElement(SvgElementContext context, SvgNode node, SvgDocumentContext document) : base(context, node, document)
 		{
 		}
-		internal static ISvgElement Create(SvgElementContext context, SvgNode node, SvgDocumentContext document)
+		internal static ISvgElement CreateElement(SvgElementContext context, SvgNode node, SvgDocumentContext document)
 		{
 			return new Dalronia.Xml.Svg.Elements.AnimationElement(context, node, document);
 		}
@@ -135,7 +137,7 @@ namespace Dalronia.Xml.Svg.Elements
 			}
 			this.orient = double.NaN;
 		}
-		public void Draw(ISvgVisitor visitor, Dalronia.Xml.Svg.Elements.AnimationElement.Type type)
+		public void Accept(ISvgVisitor visitor, Dalronia.Xml.Svg.Elements.AnimationElement.Type type)
 		{
 			visitor.Begin(this);
 			// Negating NaN keeps NaN, so the automatic case is still detected here.
