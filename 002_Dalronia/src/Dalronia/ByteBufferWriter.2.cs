@@ -1,5 +1,7 @@
 namespace Dalronia
 {
+	using FormatTemplate = Dalronia.Xml.ParseContext;
+
 	/// <summary>
 	/// Byte-per-character output buffer for numbers, hex and templates; characters are truncated to
 	/// one byte.
@@ -179,6 +181,12 @@ namespace Dalronia
 			buffer[count++] = HexDigits[(value >> 0) & 15];
 		}
 		
+		/// <summary>A two-byte code as four hex digits (the glyph codes of a CID font's text).</summary>
+		public void AppendHex(int value)
+		{
+			AppendHexWord(value);
+		}
+		
 		public void Append(int value)
 		{
 			// Sign plus up to 10 digits fits in 13; int.MinValue stays negative after negation and
@@ -265,7 +273,7 @@ namespace Dalronia
 			// Reserves for the whole remaining template since each character adds at most one
 			// byte.
 			EnsureCapacity(format.Length);
-			var parser = new FormatTemplate.FormatParser(format);
+			var parser = new FormatTemplate.CssReader(format);
 			
 			while (position < format.Length)
 			{

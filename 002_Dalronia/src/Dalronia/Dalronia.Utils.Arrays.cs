@@ -244,5 +244,19 @@ namespace Dalronia
                 }
             }
         }
+
+        /// <summary>
+        /// Each char is truncated to its low 8 bits, so chars above 0xFF do not survive a round
+        /// trip through BytesToString.
+        /// </summary>
+        public static byte[] StringToBytes(string text)
+        {
+            byte[] buffer = new byte[text.Length];
+            for (int i = 0; i < text.Length; i++)
+            {
+                buffer[i] = (byte) text[i];
+            }
+            return buffer;
+        }
     }
 }

@@ -600,20 +600,6 @@ namespace Dalronia
         }
 
         /// <summary>
-        /// Each char is truncated to its low 8 bits, so chars above 0xFF do not survive a round
-        /// trip through BytesToString.
-        /// </summary>
-        public static byte[] StringToBytes(string text)
-        {
-            byte[] buffer = new byte[text.Length];
-            for (int i = 0; i < text.Length; i++)
-            {
-                buffer[i] = (byte) text[i];
-            }
-            return buffer;
-        }
-
-        /// <summary>
         /// Input must start with a digit, so a leading sign or whitespace returns the default.
         /// </summary>
         public static int ParseIntOrDefault(string data, int defaultValue)

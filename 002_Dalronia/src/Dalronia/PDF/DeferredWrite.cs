@@ -1,6 +1,7 @@
 using System;
 
 namespace Dalronia.Pdf {
+	using ObjectCallback = Dalronia.PDF.ObjectWriteHandler;
 	
 	// A marker for Writer
 	internal class DeferredWrite {

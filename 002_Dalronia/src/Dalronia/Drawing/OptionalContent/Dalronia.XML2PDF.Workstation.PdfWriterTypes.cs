@@ -1,5 +1,7 @@
 namespace Dalronia.PDF
 {
+	using PdfWriter = Dalronia.Pdf.PdfWriter;
+
 	internal interface IPdfEncoder
 	{
 		/// <summary>Wraps stream for subsequentially writing encoded data.</summary>
