@@ -1,4 +1,7 @@
 using IFontInfo = Dalronia.Fonts.IFontStamp;
+using IStreamEncoder = Dalronia.PDF.IPdfEncoder;
+using StreamKind = Dalronia.PDF.ObjectKind;
+using ResourceDictionary = Dalronia.Pdf.PdfResources;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -972,7 +975,7 @@ namespace Dalronia.Pdf
             }
 
             if (!resources.IsEmpty())
-                resources.WriteResources();
+                resources.WriteResourceDictionary();
         }
 
         private void WritePageObject(Page page,
@@ -997,7 +1000,7 @@ namespace Dalronia.Pdf
                 writer.CurrentDictionary.BeginDictionary("/Group");
                 writer.CurrentDictionary.AddName("/S", "/Transparency");
                 writer.CurrentDictionary.AddReference("/CS", writer.CalibratedRgb);
-                writer.GetDeferred(writer.CalibratedRgb).OnWrite += ResourceDictionary.OnColorSpaceWritten;
+                writer.GetDeferred(writer.CalibratedRgb).OnWrite += ResourceDictionary.WriteDefaultRgbColorSpace;
                 writer.CurrentDictionary.Close();
             }
 
