@@ -69,7 +69,7 @@ namespace Dalronia.Controls.Configuration
         /// </summary>
         private event EventHandler configChanged = (sender, e) => { };
 
-        public event EventHandler ConfigChanged
+        public event EventHandler Changed
         {
             add { configChanged += value; }
             remove { configChanged -= value; }
@@ -128,7 +128,7 @@ namespace Dalronia.Controls.Configuration
 
             // Collection: kind -> config
             configsByKind[ExportKind.Application] = appConfig;
-            // Every ExportKind used by the maps and GetConfigValue needs an entry here, or the
+            // Every ExportKind used by the maps and GetSettings needs an entry here, or the
             // dictionary lookups throw.
             configsByKind[ExportKind.Formatter] = formatterConfig;
 
@@ -273,7 +273,7 @@ namespace Dalronia.Controls.Configuration
             // The save dialog options always come from the application config, whichever kind is
             // current, so that value must be a FormatOptions.
             DialogHelper.SaveDialogResult result = DialogHelper.ShowSaveDialog(saveKinds[current.Key],
-                ((FormatOptions)GetConfigValue(ExportKind.Application)).SaveOptions);
+                ((FormatOptions)GetSettings(ExportKind.Application)).SaveOptions);
 
             if (result.DialogResult != DialogResult.OK || string.IsNullOrEmpty(result.FileName))
             {
@@ -321,7 +321,7 @@ namespace Dalronia.Controls.Configuration
         /// <summary>
         /// Throws KeyNotFoundException for a kind without a provider.
         /// </summary>
-        public object GetConfigValue(ExportKind kind)
+        public object GetSettings(ExportKind kind)
         {
             return configsByKind[kind].Value;
         }
@@ -329,7 +329,7 @@ namespace Dalronia.Controls.Configuration
         /// <summary>
         /// Updates property grid. Call it after you update config state.
         /// </summary>
-        public void RefreshGrid()
+        public void ReloadSettings()
         {
             propertyGridConfiguration.SelectedObject = current.Value;
         }
