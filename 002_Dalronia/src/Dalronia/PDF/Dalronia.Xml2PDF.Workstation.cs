@@ -2031,7 +2031,7 @@ namespace Dalronia.Pdf
                     };
             }
 
-            output = new PdfStream(target, 1024, signer);
+            output = new PdfOutputStream(target, 1024, signer);
             log = logger;
             progressScale = weight;
 
@@ -2187,7 +2187,7 @@ namespace Dalronia.Pdf
 
         private PdfOutputOptions options;
 
-        private PdfStream output;
+        private PdfOutputStream output;
 
         private double progressScale;
 

@@ -94,7 +94,7 @@ namespace Dalronia.Pdf {
             return deferred;
         }
 
-        public void FillSignatureContents(PdfStream stream) {
+        public void FillSignatureContents(PdfOutputStream stream) {
             // AutoFlush ensures each Write reaches the stream before the next Seek moves its
             // position.
             StreamWriter writer = new StreamWriter(stream);
@@ -291,7 +291,7 @@ namespace Dalronia.Pdf {
                     writer.n5263.Close();
                 }
 
-                PdfStream W = (PdfStream)writer.n0AF9;
+                PdfOutputStream W = (PdfOutputStream)writer.n0AF9;
                 writer.n52F5();
                 W.n52AF();
                 // The offset is the stream position plus text still pending in n1596. Both must be

@@ -21,7 +21,7 @@ namespace Dalronia.Pdf
 	/// Text goes through Buffer (one byte a character); it is drained to the output when full and
 	/// before every stream body, so output.Position + Buffer.Length is the current file offset.
 	/// </summary>
-	internal class PdfWriter
+	internal partial class PdfWriter
 	{
 		private const int BufferSize = 64 * 1024;
 
@@ -568,7 +568,7 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>Writes the entries of an open dictionary: each value follows its key.</summary>
-		internal class DictionaryWriter
+		internal partial class DictionaryWriter
 		{
 			private readonly PdfWriter writer;
 
@@ -707,7 +707,7 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>Writes the items of an open array, separated by spaces.</summary>
-		internal class ArrayWriter
+		internal partial class ArrayWriter
 		{
 			private readonly PdfWriter writer;
 			private bool empty = true;
