@@ -11,6 +11,7 @@ namespace Dalronia.Drawing.Navigation {
         }
 
         public PlacementSet Destination { get { return payload; } }
+        PlacementSet DrawingFactory.Payload { get { return payload; } }
         public Dalronia.Publisher.Paging.PageSet Owner { get { return owner; } }
 
         public bool Equals(GoToAction other) {
