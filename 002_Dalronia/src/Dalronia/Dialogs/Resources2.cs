@@ -312,7 +312,7 @@ namespace Dalronia.Dialogs
             get { return AppSettings.Default.FileMergerAddFilesDialogLastPath; }
             set { AppSettings.Default.FileMergerAddFilesDialogLastPath = value; AppSettings.Default.Save(); }
         }
-        public static string LastAssociateStylesheetDialogPath
+        public static string LastStylesheetDirectory
         {
             get { return AppSettings.Default.FileMergerAssociateStylesheetDialogLastPath; }
             set
@@ -321,7 +321,7 @@ namespace Dalronia.Dialogs
                 AppSettings.Default.Save();
             }
         }
-        public static string LastMergeDialogPath
+        public static string LastMergeFile
         {
             get { return AppSettings.Default.FileMergerMergeDialogLastPath; }
             set { AppSettings.Default.FileMergerMergeDialogLastPath = value; AppSettings.Default.Save(); }
