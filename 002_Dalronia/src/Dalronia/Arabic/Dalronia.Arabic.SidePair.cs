@@ -3,6 +3,8 @@ using System;
 
 namespace Dalronia.Arabic
 {
+    using Sides = Dalronia.SideHelper;
+
     /// <summary>
     /// A reference type, so every holder of one instance sees writes made through the indexer.
     /// </summary>

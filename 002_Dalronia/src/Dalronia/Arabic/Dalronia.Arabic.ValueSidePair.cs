@@ -3,6 +3,8 @@ using System;
 
 namespace Dalronia.Arabic
 {
+    using Sides = Dalronia.SideHelper;
+
     /// <summary>
     /// Being a struct, writes through the indexer change only this copy, so a pair read from a
     /// property or readonly field loses them.
