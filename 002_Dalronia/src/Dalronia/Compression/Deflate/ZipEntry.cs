@@ -2,6 +2,8 @@ using System;
 using System.IO;
 
 namespace Dalronia.Compression.Deflate {
+    using CompressionLevel = Dalronia.Filters.Zip.CompressionMethod;
+
     /// <summary>
     /// Represents an entry in a ZipFile.  The name of the file must conform to
     /// portable pathname syntax.
