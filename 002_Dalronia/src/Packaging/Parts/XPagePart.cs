@@ -5,6 +5,8 @@ using Docx.Packaging;
 
 namespace Packaging.Parts
 {
+	using PackagePart = Docx.Packaging.PackagePart;
+
 	internal class XPagePart : PackagePart
 	{
         public static Dictionary<string, int[]> PartOrder = new Dictionary<string, int[]>();
