@@ -78,5 +78,31 @@ namespace Dalronia.Tests
             Assert.Single(pages);
             Assert.Contains("/HF0 12 Tf\n(Hello world)Tj", pages[0]);
         }
+
+        // A line feed is a mandatory-break character: under the default linefeed-treatment it
+        // becomes a space. Explicit embedding marks (LRE, PDF) are bidi controls and draw nothing.
+        [Fact]
+        public void LineFeedsAndBidiControlsAreNotDrawn()
+        {
+            string[] pages = FormatToPdfPages(
+                "<fo:block font-family='Helvetica' font-size='12pt'>one\ntwo</fo:block>" +
+                "<fo:block font-family='Helvetica' font-size='12pt'>x\u202Ay\u202Cz</fo:block>");
+
+            Assert.Single(pages);
+            Assert.Contains("(one two)Tj", pages[0]);
+            Assert.Contains("(xyz)Tj", pages[0]);
+        }
+
+        // A right-to-left override shows its characters in reverse order, and the opening
+        // parenthesis in it is drawn as its mirror image, the closing one.
+        [Fact]
+        public void RightToLeftOverrideReversesAndMirrors()
+        {
+            string[] pages = FormatToPdfPages("<fo:block font-family='Helvetica' font-size='12pt'>x\u202Ey(z\u202Cw</fo:block>");
+
+            Assert.Single(pages);
+            Assert.Contains("(x)Tj\n15.996 0 Td\n(y)Tj\n-3.996 0 Td\n(\\))Tj\n-6 0 Td\n(z)Tj\n15.996 0 Td\n(w)Tj", pages[0]);
+            Assert.DoesNotContain("(\\()Tj", pages[0]);
+        }
     }
 }

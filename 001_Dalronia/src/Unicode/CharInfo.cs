@@ -5,6 +5,11 @@ namespace Dalronia.Unicode {
 	internal class CharInfo {
 		public CharInfo ( ) {
 		}
+		// What the readers take each field for (Data/Unicode.dat is written so): Category the script
+		// (ScriptTags order), Block the bidi class, GeneralCategory the line-break class (the
+		// LineBreakTables numbers; 0 to 4 are the mandatory breaks IsLetter tests), BidiClass the
+		// word-break class, CombiningClass the grapheme-break class, Digit and DecimalDigit the
+		// offset to the ASCII digit of the same value, Flags the mirror offset.
 		public ScriptCode Block;
 		public short DecimalDigit;
 		public short Digit;
