@@ -3,7 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
+using Dalronia.Core;
 using Dalronia.Pdf;
+using Dalronia.Drawing.Document;
+using Dalronia.Drawing.Document.Faces;
+using Dalronia.Drawing.Document.PDF;
+using Dalronia.Drawing.Fonts;
+using Rectangle2 = Dalronia.Core.Rectangle2;
 using Xunit;
 
 namespace Dalronia.Tests
@@ -12,6 +18,22 @@ namespace Dalronia.Tests
     // the object model, its page tree flattened into the document's pages.
     public class PdfReaderTests
     {
+        // The settings root the PDF writer reads (Xml2PdfOptions' font and pdf-output sections).
+        private class Settings : ConfigNode
+        {
+            private readonly FontConfig fonts = new FontConfig();
+            private readonly PdfExportOptions pdf = new PdfExportOptions(new Dalronia.Drawing.Images.ImageSettings());
+
+            public override ConfigNode GetChild(string name)
+            {
+                return name == "font" ? fonts : name == "pdf-output" ? (ConfigNode)pdf : null;
+            }
+
+            protected override void Load(ConfigElement element) { }
+
+            protected override void Save(ConfigElement element) { }
+        }
+
         private static string Text(Stream stream)
         {
             return new StreamReader(stream, Encoding.GetEncoding("ISO-8859-1")).ReadToEnd();
@@ -132,6 +154,40 @@ namespace Dalronia.Tests
 
             Assert.Equal(1, read.Writer.Count);
             Assert.Equal(50, read.Writer[0].MediaBox.Top);
+        }
+
+        // The PDF input format: a PDF source placed into the PDF output gives one output page per
+        // source page, sized to its MediaBox, that draws the source page as a form XObject; the
+        // source's named destinations are output destinations on the same pages.
+        [Fact]
+        public void PdfSourceIsPlacedIntoThePdfOutput()
+        {
+            Document written = PdfFactory.CreateDocument("", DocumentOpenMode.Create);
+            Page first = written.Writer.Add();
+            first.Dictionary["MediaBox"] = PdfFactory.CreateArray(false, new int[] { 0, 0, 300, 400 });
+            first.Dictionary["Contents"] = written.IndirectObjects.Add(PdfFactory.CreateStream(new MemoryStream(Encoding.ASCII.GetBytes("0 0 m 72 72 l S"))));
+            Page second = written.Writer.Add();
+            ((PdfDictionary)written.Catalog["Pages", true])["Resources"] = PdfFactory.CreateDictionary();
+            PdfDictionary dests = PdfFactory.CreateDictionary();
+            dests["intro"] = PdfFactory.CreateArray(false, new object[] { second.Dictionary.HoldingObject, PdfFactory.CreateName("Fit") });
+            written.Catalog["Dests"] = dests;
+            string path = Path.Combine(Path.GetTempPath(), "placed-source.pdf");
+            using (FileStream source = File.Create(path))
+                written.Write(source, "%PDF-1.4");
+
+            PdfDocumentWriter writer = new PdfDocumentWriter(new ProgressTracker(), new Settings(), new DocumentMerger());
+            Assert.IsType<PdfDocument>(writer.Place(new Dalronia.Core.Source.FileSource(path, null), new PageWriter(writer, new Rectangle2(0, 0, 600, 800))));
+            MemoryStream output = new MemoryStream();
+            writer.Save(output, null, null, false);
+            Document read = PdfFactory.Load(new MemoryStream(output.ToArray()));
+
+            Assert.Equal(2, read.Writer.Count);
+            Assert.Equal(300, read.Writer[0].MediaBox.Right);
+            PdfDictionary forms = (PdfDictionary)read.Writer[0].Resources.Dictionary["XObject", true];
+            PdfStream form = (PdfStream)((PdfObject)((DictionaryEntry)Assert.Single(forms)).Value).Direct;
+            Assert.Contains("0 0 m 72 72 l S", Text(form.GetDecodedStream()));
+            DictionaryEntry intro = (DictionaryEntry)Assert.Single(read.Pages.Destinations);
+            Assert.Equal(1, read.Writer[(PdfIndirectObject)((PdfArray)intro.Value)[0, false]].Index);
         }
 
         private static byte[] Row(long offset)

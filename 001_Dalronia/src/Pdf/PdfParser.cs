@@ -453,12 +453,18 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>
-		/// The decoded data of a stream of the file, decoded by the built filters.
+		/// The decoded data of a stream of the file (a cross-reference or object stream), by its
+		/// Filter and DecodeParms.
 		/// </summary>
 		private byte[] Decode(RawStream stream)
 		{
-			Stream decoded = StreamDecoding.Decode(new MemoryStream(stream.Data, false),
-				Build(stream.Dictionary["Filter"], true), Build(stream.Dictionary["DecodeParms"], true));
+			PdfDictionary filters = PdfFactory.CreateDictionary();
+			foreach (string key in new string[] { "Filter", "DecodeParms" })
+			{
+				if (stream.Dictionary.ContainsKey(key))
+					filters[key] = Build(stream.Dictionary[key], true);
+			}
+			Stream decoded = PdfFactory.CreateStream(stream.Data, 0, stream.Data.Length, true, filters).GetDecodedStream();
 			MemoryStream result = new MemoryStream();
 			byte[] buffer = new byte[4096];
 			int count;
