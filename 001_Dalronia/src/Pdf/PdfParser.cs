@@ -760,10 +760,7 @@ namespace Dalronia.Pdf
 		{
 			for (int i = start; i + text.Length <= end; i++)
 			{
-				int j = 0;
-				while (j < text.Length && data[i + j] == text[j])
-					j++;
-				if (j == text.Length)
+				if (StandsAt(data, text, i))
 					return i;
 			}
 			return -1;
@@ -773,13 +770,18 @@ namespace Dalronia.Pdf
 		{
 			for (int i = data.Length - text.Length; i >= 0; i--)
 			{
-				int j = 0;
-				while (j < text.Length && data[i + j] == text[j])
-					j++;
-				if (j == text.Length)
+				if (StandsAt(data, text, i))
 					return i;
 			}
 			return -1;
+		}
+
+		private static bool StandsAt(byte[] data, string text, int position)
+		{
+			int j = 0;
+			while (j < text.Length && data[position + j] == text[j])
+				j++;
+			return j == text.Length;
 		}
 
 		#endregion
