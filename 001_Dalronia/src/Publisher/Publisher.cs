@@ -357,7 +357,7 @@ namespace Dalronia.Publisher {
                 // Page numbers are zero-based and range up to PageCount - 1.
                 if (pageNr < 0 || pageNr >= document.Pages.Count) throw new ArgumentOutOfRangeException("pageNr");
 
-                using (Graphics g = Graphics.FromImage(image)) {
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image)) {
                     // Every item of the document is expected to be a PoweredByBadge. Any other
                     // item type throws InvalidCastException.
                     PoweredByBadge page = (PoweredByBadge) document.Pages[pageNr];
