@@ -453,12 +453,18 @@ namespace Dalronia.Pdf
 		}
 
 		/// <summary>
-		/// The decoded data of a stream of the file, decoded by the built filters.
+		/// The decoded data of a stream of the file (a cross-reference or object stream), by its
+		/// Filter and DecodeParms.
 		/// </summary>
 		private byte[] Decode(RawStream stream)
 		{
-			Stream decoded = StreamDecoding.Decode(new MemoryStream(stream.Data, false),
-				Build(stream.Dictionary["Filter"], true), Build(stream.Dictionary["DecodeParms"], true));
+			PdfDictionary filters = PdfFactory.CreateDictionary();
+			foreach (string key in new string[] { "Filter", "DecodeParms" })
+			{
+				if (stream.Dictionary.ContainsKey(key))
+					filters[key] = Build(stream.Dictionary[key], true);
+			}
+			Stream decoded = PdfFactory.CreateStream(stream.Data, 0, stream.Data.Length, true, filters).GetDecodedStream();
 			MemoryStream result = new MemoryStream();
 			byte[] buffer = new byte[4096];
 			int count;
@@ -754,10 +760,7 @@ namespace Dalronia.Pdf
 		{
 			for (int i = start; i + text.Length <= end; i++)
 			{
-				int j = 0;
-				while (j < text.Length && data[i + j] == text[j])
-					j++;
-				if (j == text.Length)
+				if (StandsAt(data, text, i))
 					return i;
 			}
 			return -1;
@@ -767,13 +770,18 @@ namespace Dalronia.Pdf
 		{
 			for (int i = data.Length - text.Length; i >= 0; i--)
 			{
-				int j = 0;
-				while (j < text.Length && data[i + j] == text[j])
-					j++;
-				if (j == text.Length)
+				if (StandsAt(data, text, i))
 					return i;
 			}
 			return -1;
+		}
+
+		private static bool StandsAt(byte[] data, string text, int position)
+		{
+			int j = 0;
+			while (j < text.Length && data[position + j] == text[j])
+				j++;
+			return j == text.Length;
 		}
 
 		#endregion
