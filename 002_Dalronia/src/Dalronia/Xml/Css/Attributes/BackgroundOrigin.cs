@@ -27,7 +27,7 @@ namespace Dalronia.Xml.Css.Attributes
                 return ReadKeyword(context, ref position, ref limit, true, out value, values);
 
             // Read multiple value.
-            return ReadAttributeList(context, ref position, ref limit, singleValue, node, out value, ',');
+            return ReadList(context, ref position, ref limit, singleValue, node, out value, ',');
         }
 
         // Get an attribute value.

@@ -22,7 +22,7 @@ namespace Dalronia.Xml.Css.Attributes
             keywords.Add("center", Center);
             keywords.Add("right", Right);
             // This is used when nothing is given: a zero length of kind Relative2.
-            fallback = new LengthValue(0, AttributeKind.Relative2);
+            fallback = new LengthValue(0, Dalronia.Xml.Attributes.AttributeKind.Relative2);
         }
         protected internal override bool Read(ParseContext context, ref int position, ref int end, bool strict, IXmlNode node, out AttributeValue value)
         {

@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Css.Attributes
             keywords.Add("center", Center);
             keywords.Add("bottom", Bottom);
             // The initial value, as for the horizontal position: a zero length of kind Relative2.
-            fallback = new LengthValue(0, AttributeKind.Relative2);
+            fallback = new LengthValue(0, Dalronia.Xml.Attributes.AttributeKind.Relative2);
         }
         protected internal override bool Read(ParseContext context, ref int position, ref int end, bool strict, IXmlNode node, out AttributeValue value)
         {

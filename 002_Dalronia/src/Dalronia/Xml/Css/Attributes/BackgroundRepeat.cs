@@ -44,7 +44,7 @@ namespace Dalronia.Xml.Css.Attributes
                 return ReadItem(context, ref position, ref limit, singleValue, node, out value);
 
             // Read multiple value.
-            return ReadAttributeList(context, ref position, ref limit, singleValue, node, out value, ',');
+            return ReadList(context, ref position, ref limit, singleValue, node, out value, ',');
         }
 
         // Read the BackgroundRepeat attribute.

@@ -22,7 +22,7 @@ namespace Dalronia.Xml.Css.Attributes {
 			// read by ReadItem.
 			if (omitCheck) 
 				return ReadKeyword(source, ref n, ref n1, true, out value, mappings);
-			return ReadAttributeList(source, ref n, ref n1, omitCheck, treeNode, out value, ',');
+			return ReadList(source, ref n, ref n1, omitCheck, treeNode, out value, ',');
 		}
 
 		protected override bool ReadItem(ParseContext source, ref int n, ref int n1, 

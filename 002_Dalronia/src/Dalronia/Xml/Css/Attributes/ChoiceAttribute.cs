@@ -1,6 +1,7 @@
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ReaderKind = Dalronia.Xml.Css.Attributes.KeywordMode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Reads a list of up to three values. The item at each index is parsed as the left border

@@ -4,6 +4,7 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes
 {
+	using ReaderKind = Dalronia.Xml.Css.Attributes.KeywordMode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Up to four values, each read as a border style using the left border-style parser from the

@@ -1,6 +1,7 @@
 using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Css.Attributes {
+	using ReaderKind = Dalronia.Xml.Css.Attributes.KeywordMode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Reads up to four values, each parsed with the same rule as padding-left.

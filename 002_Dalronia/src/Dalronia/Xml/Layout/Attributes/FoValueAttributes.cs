@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		internal HyphenationCharacterAttribute(Tag tag, Tag ownerTag)
 			: base(tag, ownerTag)
 		{
-			this.DefaultValue = new StringAttribute("\u2010");
+			this.DefaultValue = new Dalronia.Xml.Attributes.StringAttribute("\u2010");
 			this.Inherited = true;
 		}
 
@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Layout.Attributes
 			{
 				if (value.Length == 1)
 				{
-					node.Attributes[this] = new StringAttribute(value);
+					node.Attributes[this] = new Dalronia.Xml.Attributes.StringAttribute(value);
 				}
 				else
 				{
@@ -44,7 +44,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		internal BorderSeparationAttribute(Tag tag, Tag ownerTag)
 			: base(tag, ownerTag)
 		{
-			this.DefaultValue = new LengthValue(0d, AttributeKind.Absolute2);
+			this.DefaultValue = new LengthValue(0d, Dalronia.Xml.Attributes.AttributeKind.Absolute2);
 			this.Inherited = true;
 		}
 
