@@ -169,7 +169,7 @@ namespace Dalronia.Xml.Css.Attributes
 				ReportInvalidValue(context, element, lineInfo, errorHandler);
 				return;
 			}
-			StyleAttribute rawValue = ReadUrlOrString(context, ref position, null, element);
+			StyleAttribute rawValue = ReadUrlOrString(context, ref position, true, null, element);
 			if (rawValue != null)
 			{
 				if (!context.SkipWhitespace(ref position))
@@ -242,7 +242,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 			if (value == null)
 			{
-				value = ReadUrlOrString(context, ref position, null, element);
+				value = ReadUrlOrString(context, ref position, true, null, element);
 			}
 
 			return (value);
