@@ -51,13 +51,13 @@ namespace Dalronia.Xml.Layout.Attributes
                 return;
             }
 
-            SetContext(context);
+            ApplyFlags(context);
         }
 
         /// <summary>
         /// Sets bit 4 of Depth and keeps the other bits, so calling it again changes nothing.
         /// </summary>
-        public override void SetContext(IXmlNode context)
+        public override void ApplyFlags(IXmlNode context)
         {
             context.Depth |= 4;
         }
