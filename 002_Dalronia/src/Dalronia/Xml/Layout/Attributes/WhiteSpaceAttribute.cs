@@ -40,7 +40,7 @@ namespace Dalronia.Xml.Layout.Attributes
         }
 
         /// <summary>
-        /// A valid value also marks the context through SetContext; an invalid one leaves the
+        /// A valid value also marks the context through ApplyFlags; an invalid one leaves the
         /// context untouched.
         /// </summary>
         public override void Parse(ParseContext parseContext, IXmlNode context, IXmlLineInfo lineInfo, XmlTree tree)
