@@ -40,7 +40,7 @@ namespace Dalronia.Xml.Layout.Attributes
         }
 
         /// <summary>
-        /// A valid value also marks the context through SetContext; an invalid one leaves the
+        /// A valid value also marks the context through ApplyFlags; an invalid one leaves the
         /// context untouched.
         /// </summary>
         public override void Parse(ParseContext parseContext, IXmlNode context, IXmlLineInfo lineInfo, XmlTree tree)
@@ -51,13 +51,13 @@ namespace Dalronia.Xml.Layout.Attributes
                 return;
             }
 
-            SetContext(context);
+            ApplyFlags(context);
         }
 
         /// <summary>
         /// Sets bit 4 of Depth and keeps the other bits, so calling it again changes nothing.
         /// </summary>
-        public override void SetContext(IXmlNode context)
+        public override void ApplyFlags(IXmlNode context)
         {
             context.Depth |= 4;
         }
