@@ -206,15 +206,18 @@ namespace Dalronia.Tests
         }
 
         // An SVG marker is drawn as a page of its own, placed at the end of the line and scaled by
-        // the stroke width (a 10 by 10 marker on a line 2 wide covers 20 by 20).
+        // the stroke width (a 10 by 10 marker on a line 2 wide covers 20 by 20); a symbol is a page
+        // of its own too, its viewBox scaled onto the box of the use that draws it.
         [Fact]
-        public void SvgMarkerIsPlacedAtTheLineEnd()
+        public void SvgMarkerAndSymbolArePlacedAsPagesOfTheirOwn()
         {
             ProgressTracker tracker = new ProgressTracker();
             TiffDocument document = new TiffDocument(new FontProvider(null, tracker, new Settings()), new DocumentMerger(), "TIFF");
-            string svg = "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'><defs>"
+            string svg = "<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='100' height='100'><defs>"
                 + "<marker id='m' markerWidth='10' markerHeight='10' refX='5' refY='5'><rect width='10' height='10' fill='#ff0000'/></marker></defs>"
-                + "<line x1='10' y1='50' x2='70' y2='50' stroke='#0000ff' stroke-width='2' marker-end='url(#m)'/></svg>";
+                + "<symbol id='s' viewBox='0 0 10 10'><rect width='10' height='5' fill='#ff0000'/></symbol>"
+                + "<line x1='10' y1='50' x2='70' y2='50' stroke='#0000ff' stroke-width='2' marker-end='url(#m)'/>"
+                + "<use xlink:href='#s' x='10' y='70' width='20' height='20'/></svg>";
             Source source = Source.Create(new MemoryStream(Encoding.UTF8.GetBytes(svg)), "file:///marker.svg");
 
             using (Bitmap bitmap = PaintOnTiffPage(document, new SvgFormat().CreateThumbnail(source, document), tracker))
@@ -223,6 +226,8 @@ namespace Dalronia.Tests
                 Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(75, 43).ToArgb());
                 Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(62, 57).ToArgb());
                 Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(85, 50).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(20, 75).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(20, 85).ToArgb());
             }
         }
     }

@@ -350,7 +350,7 @@ namespace Dalronia.SVG {
                     top = rect.Top;
                 }
             }
-            return new Dalronia.Core.Rectangle2(left, top, right, bottom);
+            return new Dalronia.Core.Rectangle2(left, bottom, right, top);
         }
 
         private string FindColorProfile(string id, IEnumerator elements) {
