@@ -348,9 +348,9 @@ namespace Dalronia.XML.Shapes
         private static object syncRoot = new object();
 
         /// <summary>
-        /// Fills the static fields and the lookup table on the first call. Later calls register
-        /// the same names under the same codes in their nameTable, and leave the existing table and
-        /// fields unchanged.
+        /// Fills the static fields and the lookup table on the first call. Later calls still
+        /// register the shared tags below in nameTable, but leave the existing table and fields
+        /// unchanged.
         /// </summary>
         public static void BuildSchema(Dalronia.Collections.NameTable nameTable)
         {
@@ -742,16 +742,6 @@ namespace Dalronia.XML.Shapes
                     schemaTable.Add(694, YRange = new QualifiedName(nameTable.Add("yrange", 694), null));
 
                     schemaTable.Add(696, ZIndex = new QualifiedName(nameTable.Add("z-index", 696), null));
-                }
-                else
-                {
-                    // A later parser reads with a name table of its own: the schema's names go into
-                    // it under the same codes, or its reader would know no VML element or attribute.
-                    nameTable.Add(TextContent.LocalName.Name, TextContent.LocalName.NumericId);
-                    foreach (QualifiedName name in schemaTable.Values)
-                    {
-                        nameTable.Add(name.LocalName.Name, name.LocalName.NumericId);
-                    }
                 }
             }
         }
