@@ -41,5 +41,24 @@ namespace Dalronia.Tests
             tracker.Warnings.WriteTo(warnings);
             Assert.Contains("unsupported attribute is used in style", warnings.ToString());
         }
+
+        // The Word 2003 XML source: Word2003XmlHandler turns the document into XSL-FO with
+        // WordMLConverter (its region heights measured by formatting the FO once) before the FO
+        // formatter lays it out.
+        [Fact]
+        public void WordMlBecomesFo()
+        {
+            Dalronia.WordML.WordBootstrap.Init();
+            string xml = "<?xml version='1.0'?><w:wordDocument xmlns:w='http://schemas.microsoft.com/office/word/2003/wordml'"
+                + " xmlns:v='urn:schemas-microsoft-com:vml' xmlns:wx='http://schemas.microsoft.com/office/word/2003/auxHint'><w:body>"
+                + "<w:p><w:pPr><w:jc w:val='center'/></w:pPr><w:r><w:rPr><w:b/></w:rPr><w:t>Hello</w:t></w:r></w:p>"
+                + "<w:sectPr><w:pgSz w:w='11906' w:h='16838'/></w:sectPr></w:body></w:wordDocument>";
+            Dalronia.WordML.WordOptions options = new Dalronia.Xml2PDF.Xml2PdfOptions().GetChild("word") as Dalronia.WordML.WordOptions;
+            Stream fo = new Dalronia.WordML.WordMLConverter().ConvertToStream(new MemoryStream(Encoding.UTF8.GetBytes(xml)), options, new ProgressTracker());
+            string text = new StreamReader(fo).ReadToEnd();
+            Assert.Contains("<!ENTITY width-page_0 \"11906*0.05pt\">", text);
+            Assert.Contains("<fo:block text-align=\"center\"", text);
+            Assert.Contains("<fo:inline font-weight=\"bold\">Hello</fo:inline>", text);
+        }
     }
 }
