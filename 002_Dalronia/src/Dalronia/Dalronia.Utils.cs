@@ -14,6 +14,8 @@ namespace Dalronia
     using System.Text;
     using System.Text.RegularExpressions;
     using System.Xml;
+    using FormatTemplate = Dalronia.Xml.ParseContext;
+    using FontStyle = Dalronia.Drawing.FontDefaults.FontStyle;
 
     internal static partial class Utils
     {
@@ -642,7 +644,7 @@ namespace Dalronia
             FormatTemplate parser = (FormatTemplate) text;
             int result;
             int position = 0;
-            if (!parser.TryReadInt(ref position, out result))
+            if (!parser.TryReadInteger(ref position, out result))
             {
                 throw new Exception("incorrect number format");
             }
@@ -669,6 +671,20 @@ namespace Dalronia
             }
             while (parser.TrySkipChar(',', ref position));
             return values.ToArray();
+        }
+
+        /// <summary>
+        /// Skips white space, then the character if it is there; true only when it was, so a list
+        /// that ends in a separator still asks for another item.
+        /// </summary>
+        public static bool TrySkipChar(this FormatTemplate text, char separator, ref int position)
+        {
+            if (!text.SkipWhitespace(ref position) || text.CharAt(position) != separator)
+            {
+                return false;
+            }
+            position++;
+            return true;
         }
 
         public static string FormatDoubleArray(double[] array, string separator, int decimals)
@@ -1097,74 +1113,6 @@ namespace Dalronia
                 default:
                     return "Backslant";
             }
-        }
-
-        public static string TileModeToString(TileBrushColor.TileMode mode)
-        {
-            switch (mode)
-            {
-                case TileBrushColor.TileMode.TileX:
-                    return "TileX";
-                case TileBrushColor.TileMode.TileXY:
-                    return "TileXY";
-                case TileBrushColor.TileMode.TileY:
-                    return "TileY";
-                default:
-                    return "Tile";
-            }
-        }
-
-        /// <summary>
-        /// Matching is case-sensitive, and null or any unknown text becomes Tile.
-        /// </summary>
-        public static TileBrushColor.TileMode ParseTileMode(string mode)
-        {
-            if (mode != null)
-            {
-                switch (mode)
-                {
-                    case "TileX":
-                        return TileBrushColor.TileMode.TileX;
-                    case "TileY":
-                        return TileBrushColor.TileMode.TileY;
-                    case "TileXY":
-                        return TileBrushColor.TileMode.TileXY;
-                }
-            }
-            return TileBrushColor.TileMode.Tile;
-        }
-
-        public static string SpreadMethodToString(ColorGradient.WrapMode2 spread)
-        {
-            switch (spread)
-            {
-                case ColorGradient.WrapMode2.Repeat:
-                    return "Repeat";
-                case ColorGradient.WrapMode2.Mirror:
-                    // Mirror is written as "Reflect", and ParseSpreadMethod reads it back the same
-                    // way.
-                    return "Reflect";
-                default:
-                    return "Pad";
-            }
-        }
-
-        /// <summary>
-        /// Null or any unknown text becomes Clamp, which is written out as "Pad".
-        /// </summary>
-        public static ColorGradient.WrapMode2 ParseSpreadMethod(string spread)
-        {
-            if (spread != null)
-            {
-                switch (spread)
-                {
-                    case "Repeat":
-                        return ColorGradient.WrapMode2.Repeat;
-                    case "Reflect":
-                        return ColorGradient.WrapMode2.Mirror;
-                }
-            }
-            return ColorGradient.WrapMode2.Clamp;
         }
     }
 }
