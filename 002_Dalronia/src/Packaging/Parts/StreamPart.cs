@@ -10,6 +10,8 @@ using Docx.Packaging;
 
 namespace Packaging.Parts
 {
+	using PackagePart = Docx.Packaging.PackagePart;
+
 	public class StreamPart : PackagePart
 	{
 		protected Stream contentStream;
