@@ -17,6 +17,7 @@ namespace Dalronia
 	{
 		namespace Callbacks
 		{
+			using Font = Dalronia.Fonts.Layout.Font;
 			#region === FontsFolder ===
 
 			/// <summary>

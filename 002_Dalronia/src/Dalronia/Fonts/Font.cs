@@ -14,12 +14,12 @@ using System.Drawing;
 using Dalronia.Text;
 using Dalronia.Publisher.Rendering;
 
-namespace Dalronia.Fonts {
+namespace Dalronia.Fonts.Layout {
 	/// <summary>
 	/// Base for every loaded face. Style, weight and stretch are resolved lazily from FullName on
 	/// first use, and synthetic variants are cached per instance.
 	/// </summary>
-	public abstract class Font : IFontDescriptor, IComparable<Font>, ICloneable<Font>, ICloneable {
+	internal abstract class Font : IFontDescriptor, IComparable<Font>, ICloneable<Font>, ICloneable {
 		private Dalronia.Fonts.FontKey glyphSelector;
 		/// <summary>
 		/// Retrieves character maps

@@ -1,5 +1,6 @@
 using System;
 using Dalronia.Fonts;
+using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Formatting.Layout;
 namespace Dalronia.Formatting
 {

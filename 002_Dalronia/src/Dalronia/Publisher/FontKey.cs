@@ -33,6 +33,7 @@ namespace Dalronia.Fonts
 namespace Dalronia.Fonts.Callbacks
 {
 	using FileItem = Dalronia.ContentFile;
+	using Font = Dalronia.Fonts.Layout.Font;
 
 	/// <summary>
 	/// The profile of the font-matching penalties (PageLayout): Default and Portrait take the

@@ -1,4 +1,5 @@
 using Dalronia.Fonts;
+using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Publisher.Documents.Graphics;
 using Dalronia.Text;
 using System;

@@ -8,6 +8,7 @@ using Dalronia.Publisher.Configuration;
 
 namespace Dalronia.Fonts.Callbacks
 {
+	using Font = Dalronia.Fonts.Layout.Font;
 
     public class FontResolver
     {
