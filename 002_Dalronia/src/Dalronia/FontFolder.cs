@@ -17,7 +17,6 @@ namespace Dalronia
 	{
 		namespace Callbacks
 		{
-			using Font = Dalronia.Fonts.Layout.Font;
 			#region === FontsFolder ===
 
 			/// <summary>

@@ -14,12 +14,12 @@ using System.Drawing;
 using Dalronia.Text;
 using Dalronia.Publisher.Rendering;
 
-namespace Dalronia.Fonts.Layout {
+namespace Dalronia.Fonts {
 	/// <summary>
 	/// Base for every loaded face. Style, weight and stretch are resolved lazily from FullName on
 	/// first use, and synthetic variants are cached per instance.
 	/// </summary>
-	internal abstract class Font : IFontDescriptor, IComparable<Font>, ICloneable<Font>, ICloneable {
+	public abstract class Font : IFontDescriptor, IComparable<Font>, ICloneable<Font>, ICloneable {
 		private Dalronia.Fonts.FontKey glyphSelector;
 		/// <summary>
 		/// Retrieves character maps
@@ -316,7 +316,7 @@ namespace Dalronia.Fonts.Layout {
 			}
 		}
 
-		double IFontDescriptor.ItalicAngle {
+		double IFontDescriptor.Size {
 			get {
 				return Size;
 			}

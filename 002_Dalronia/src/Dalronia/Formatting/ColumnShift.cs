@@ -1,6 +1,5 @@
 using Dalronia.Xml;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 
 namespace Dalronia.Formatting {
 	using GridContext = Dalronia.Formatting.Layout.Direction;

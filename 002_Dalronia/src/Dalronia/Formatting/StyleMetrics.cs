@@ -1,6 +1,5 @@
 using System;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Formatting.Layout;
 namespace Dalronia.Formatting
 {

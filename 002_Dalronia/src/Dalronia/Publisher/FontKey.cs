@@ -33,7 +33,6 @@ namespace Dalronia.Fonts
 namespace Dalronia.Fonts.Callbacks
 {
 	using FileItem = Dalronia.ContentFile;
-	using Font = Dalronia.Fonts.Layout.Font;
 
 	/// <summary>
 	/// The profile of the font-matching penalties (PageLayout): Default and Portrait take the

@@ -3,7 +3,6 @@ using System.Text;
 using Dalronia.Collections;
 using Dalronia.Arabic;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Fonts.Cache;
 
 namespace Dalronia.Text

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Dalronia.Collections;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Fonts.Callbacks;
 
 namespace Dalronia.Text {

@@ -1,5 +1,4 @@
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Publisher.Documents.Graphics;
 using Dalronia.Text;
 using System;

@@ -5,7 +5,6 @@ using Dalronia.Drawing;
 using Dalronia.Publisher.Graphics;
 using Dalronia.Text;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 
 using System.Collections.Generic;
 using System.Text;

@@ -8,7 +8,6 @@ using Dalronia.Publisher.Configuration;
 
 namespace Dalronia.Fonts.Callbacks
 {
-	using Font = Dalronia.Fonts.Layout.Font;
 
     public class FontResolver
     {

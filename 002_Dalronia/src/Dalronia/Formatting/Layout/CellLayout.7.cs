@@ -2,7 +2,6 @@ using System;
 using Dalronia.Formatting;
 using Dalronia.Formatting.Contents.Positions;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Publisher;
 using Dalronia.Text;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Formatting.Contents;
 using Dalronia.n35D0;
 using Dalronia.Text;

@@ -4,7 +4,6 @@ using Dalronia.Collections;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Graphics;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Formatting.Contents;
 using Dalronia.Formatting.Contents.Positions;
 using Dalronia.Publisher.Paging;

@@ -5,7 +5,6 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Graphics;
 using Dalronia.Drawing.Destinations;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Formatting;
 using Dalronia.Formatting.Contents;
 using Dalronia.Formatting.Contents.Positions;

@@ -4,7 +4,6 @@ using Dalronia.Collections;
 using Dalronia.Publisher.Collections;
 using Dalronia.Configuration;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Text;
 namespace Dalronia.Publisher.Documents {
 	using FormCollection = Dalronia.Publisher.Rendering.Collections.FormCollection;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Dalronia.Configuration;
 using Dalronia.IO;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Publisher.Collections;
 using Dalronia.Publisher.Graphics;
 using GraphicsState = Dalronia.Publisher.Graphics.GraphicsState;

@@ -10,7 +10,6 @@ using System.Xml;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Rendering;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Configuration;
 using Dalronia.Publisher.Configuration;
 using Dalronia.Publisher.Graphics;

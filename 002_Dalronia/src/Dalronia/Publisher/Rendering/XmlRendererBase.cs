@@ -11,7 +11,6 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Graphics;
 using Dalronia.Drawing.Text;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Publisher.Configuration;
 using Dalronia.Publisher.Rendering.Collections;
 using Dalronia.Publisher.Rendering.Graphics;

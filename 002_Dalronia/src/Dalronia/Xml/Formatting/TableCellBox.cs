@@ -16,7 +16,6 @@ namespace Dalronia.Xml.Formatting
     using Dalronia.Drawing.Destinations;
     using Dalronia.Drawing.Graphics;
     using Dalronia.Fonts;
-    using Font = Dalronia.Fonts.Layout.Font;
     using Dalronia.Formatting;
     using Dalronia.Formatting.Contents;
     using Dalronia.Formatting.Layout;

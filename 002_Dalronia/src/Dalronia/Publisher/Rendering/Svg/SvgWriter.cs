@@ -8,7 +8,6 @@ using Dalronia.Drawing.Text;
 using Dalronia.Publisher.Graphics;
 using Dalronia.Text;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 
 using System.Collections.Generic;
 using System.Drawing.Imaging;

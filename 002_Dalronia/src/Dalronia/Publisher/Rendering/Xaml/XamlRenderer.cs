@@ -11,7 +11,6 @@ using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Text;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Publisher.Graphics;
 using Dalronia.Text;
 using Dalronia.Xml;

@@ -8,7 +8,6 @@ namespace Dalronia.Publisher.Rendering.Xaml
 	using System.Drawing.Imaging;
 	using Dalronia.Drawing;
 	using Dalronia.Fonts;
-	using Font = Dalronia.Fonts.Layout.Font;
 	using Dalronia.Drawing.Graphics;
 	using Dalronia.Drawing.Colors;
 	using Dalronia.Drawing.Text;

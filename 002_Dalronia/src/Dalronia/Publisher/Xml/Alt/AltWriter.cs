@@ -9,7 +9,6 @@ using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Text;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Publisher.Configuration;
 using Dalronia.Publisher.Graphics;
 using Dalronia.Publisher.Rendering;

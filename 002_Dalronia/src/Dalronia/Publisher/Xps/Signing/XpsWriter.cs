@@ -4,7 +4,6 @@ using System.Text;
 using System.Xml;
 
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Text;
 using Dalronia.Drawing.Layout;

@@ -10,7 +10,6 @@ using Dalronia.Formatting.Layout;
 using Dalronia.Drawing.Colors;
 
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Text;
 
 using Dalronia.Xml.Attributes;

@@ -16,7 +16,6 @@ namespace Dalronia.Xml.Layout.Formatting
 	using Dalronia.Drawing.Graphics;
 	using Dalronia.Drawing.OptionalContent;
 	using Dalronia.Fonts;
-	using Font = Dalronia.Fonts.Layout.Font;
 	using Dalronia.Formatting;
 	using Dalronia.Formatting.Contents;
 	using Dalronia.Formatting.Contents.Positions;

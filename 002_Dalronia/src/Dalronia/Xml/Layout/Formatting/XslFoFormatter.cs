@@ -4,7 +4,6 @@ using Dalronia.Collections;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Destinations;
 using Dalronia.Fonts;
-using Font = Dalronia.Fonts.Layout.Font;
 using Dalronia.Formatting;
 using Dalronia.Formatting.Contents;
 using Dalronia.Formatting.Contents.Positions;
