@@ -5,7 +5,7 @@ namespace Dalronia.Fonts
 	/// TrueType outlines (its twin in Publisher/Xps/Constants tests FontKind.TrueType at the same
 	/// place); Proxy and FontProxy both name the face that FontConverter.Convert builds.
 	/// </summary>
-	internal enum FontTableTag
+	public enum FontTableTag
 	{
 		TrueType,
 		OpenType = TrueType,
