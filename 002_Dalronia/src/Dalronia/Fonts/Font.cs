@@ -316,7 +316,7 @@ namespace Dalronia.Fonts {
 			}
 		}
 
-		double IFontDescriptor.ItalicAngle {
+		double IFontDescriptor.Size {
 			get {
 				return Size;
 			}
