@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Drawing;
 using System.IO;
 using System.Text;
@@ -7,9 +8,14 @@ using Dalronia.Pdf;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
 using Dalronia.Drawing.Document;
+using Dalronia.Drawing.Document.PDF;
 using Dalronia.Drawing.Document.Rendering;
 using Xunit;
 using Rectangle2 = Dalronia.Core.Rectangle2;
+using FontFile = Dalronia.Fonts.FontFile;
+using FontFile2 = Dalronia.Fonts.FontFile2;
+using Type1Font = Dalronia.Drawing.Documents.PDF.Type1Font;
+using PdfGlyphCode = Dalronia.Drawing.Documents.PDF.PdfGlyphCode;
 
 namespace Dalronia.Tests
 {
@@ -114,6 +120,107 @@ namespace Dalronia.Tests
             Assert.Contains("/Annots [<<", file);
             Assert.Contains("/Subtype /Link", file);
             Assert.Contains("/URI (http://example.org/)", file);
+        }
+
+        // The two sections of the engine's configuration the PDF writer reads (the API's
+        // Xml2PdfOptions holds them beside the formatters' sections).
+        private class WriterConfig : Dalronia.Core.ConfigNode
+        {
+            private Dalronia.Drawing.Fonts.FontConfig font = new Dalronia.Drawing.Fonts.FontConfig();
+            private PdfExportOptions pdf = new PdfExportOptions(new Dalronia.Drawing.Images.ImageSettings());
+
+            public override Dalronia.Core.ConfigNode GetChild(string name)
+            {
+                return name == "font" ? (Dalronia.Core.ConfigNode)font : name == "pdf-output" ? pdf : null;
+            }
+
+            protected override void Load(ConfigElement element) { }
+
+            protected override void Save(ConfigElement element) { }
+        }
+
+        // The PDF writer (what APDestination makes for PDF): text in an embedded TrueType font is
+        // shown as two-byte glyph codes of a Type0 font, which carries the subset font program,
+        // the widths of the glyphs used and a ToUnicode map back to the characters; a standard
+        // font is only named. The file is read back through the PDF reader.
+        [Fact]
+        public void PdfWriterEmbedsATrueTypeSubsetWithWidthsAndUnicodeMap()
+        {
+            PdfDocumentWriter writer = new PdfDocumentWriter(new Dalronia.Core.ProgressTracker(), new WriterConfig(), new DocumentMerger());
+            ContentWriter content = writer.AddPage(new Rectangle2(0, 0, 200, 100))[new OutlineLevel()];
+            FontFile font = FontFile.Load("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf");
+            font.IsEmbedded = font.IsSubset = true;
+            font.IsFixedPitch = false;
+            font.Metrics = new FontFile2(font);
+            ArrayList glyphs = new ArrayList(), codes = new ArrayList();
+            foreach (char c in "Snow\u2603")
+            {
+                Assert.True(font.HasGlyph(c, true));
+                glyphs.Add(font.GetGlyphWidth((int)font.Glyphs[(int)c]));
+                codes.Add((int)c);
+            }
+            content.SetFont(font, 14);
+            content.MoveTextPosition(20, 70);
+            content.ShowText(glyphs, codes);
+            content.SetFont(new Type1Font(PdfGlyphCode.Helvetica, false), 12);
+            content.ShowText("Hi");
+            MemoryStream output = new MemoryStream();
+            writer.Save(output, "", null, false);
+
+            Dalronia.Pdf.Page page = PdfFactory.Load(new MemoryStream(output.ToArray())).Writer[0];
+            Assert.Equal(200, page.MediaBox.Right);
+            Assert.Contains("<00010002000300040005>Tj", new StreamReader(page.Contents.GetStream(0).GetDecodedStream()).ReadToEnd());
+            PdfDictionary type0 = null, type1 = null;
+            foreach (DictionaryEntry entry in (PdfDictionary)page.Resources.Dictionary["Font", true])
+            {
+                PdfDictionary dictionary = (PdfDictionary)((PdfObject)entry.Value).Direct;
+                if (((PdfName)dictionary["Subtype", true]).Value == "Type0") type0 = dictionary; else type1 = dictionary;
+            }
+            Assert.Equal("Helvetica", ((PdfName)type1["BaseFont", true]).Value);
+            Assert.Equal("Identity-H", ((PdfName)type0["Encoding", true]).Value);
+            PdfDictionary cidFont = (PdfDictionary)((PdfArray)type0["DescendantFonts", true])[0, true];
+            PdfArray widths = (PdfArray)cidFont["W", true];
+            Assert.Equal(1, ((PdfNumber)widths[0, true]).AsInt);
+            Assert.Equal(5, ((PdfArray)widths[1, true]).Count);
+            PdfStream program = (PdfStream)((PdfDictionary)cidFont["FontDescriptor", true])["FontFile2", true];
+            byte[] subset = new BinaryReader(program.GetDecodedStream()).ReadBytes(1 << 20);
+            Assert.Equal(new byte[] { 0, 1, 0, 0 }, new[] { subset[0], subset[1], subset[2], subset[3] });
+            Assert.True(subset.Length < new FileInfo(font.Path).Length / 10);
+            string unicode = new StreamReader(((PdfStream)type0["ToUnicode", true]).GetDecodedStream()).ReadToEnd();
+            Assert.Contains("<0001> <0053>", unicode);
+            Assert.Contains("<0005> <2603>", unicode);
+        }
+
+        // A placed PDF page is written as a form whose resources are copied with their data as
+        // stored: a JPEG image keeps its DCTDecode bytes, which no filter here could encode again.
+        [Fact]
+        public void PlacedPdfPageKeepsItsImageDataAsStored()
+        {
+            Document source = PdfFactory.CreateDocument("", DocumentOpenMode.Create);
+            Dalronia.Pdf.Page page = source.Writer.Add();
+            page.Dictionary["MediaBox"] = PdfFactory.CreateArray(false, new int[] { 0, 0, 100, 100 });
+            PdfDictionary image = PdfFactory.CreateDictionary();
+            image["Subtype"] = PdfFactory.CreateName("Image");
+            image["Filter"] = PdfFactory.CreateName("DCTDecode");
+            byte[] jpeg = { 0xFF, 0xD8, 0x4A, 0x50, 0x45, 0x47, 0xFF, 0xD9 };
+            PdfDictionary images = PdfFactory.CreateDictionary();
+            images["Im0"] = source.IndirectObjects.Add(PdfFactory.CreateStream(jpeg, 0, jpeg.Length, true, image));
+            PdfDictionary resources = PdfFactory.CreateDictionary();
+            resources["XObject"] = images;
+            page.Dictionary["Resources"] = resources;
+            page.Dictionary["Contents"] = source.IndirectObjects.Add(PdfFactory.CreateStream(new MemoryStream(Encoding.ASCII.GetBytes("q 100 0 0 100 0 0 cm /Im0 Do Q"))));
+            MemoryStream input = new MemoryStream();
+            source.Write(input, "%PDF-1.4");
+
+            PdfDocumentWriter writer = new PdfDocumentWriter(new Dalronia.Core.ProgressTracker(), new WriterConfig(), new DocumentMerger());
+            Assert.NotNull(writer.Place(new Dalronia.Core.Source.StreamSource(new MemoryStream(input.ToArray()), true, null, "file:///placed.pdf"),
+                new Dalronia.Drawing.Document.Faces.PageWriter(writer, new Rectangle2(0, 0, 600, 800))));
+            MemoryStream output = new MemoryStream();
+            writer.Save(output, "", null, false);
+
+            string file = Encoding.GetEncoding("ISO-8859-1").GetString(output.ToArray());
+            Assert.Contains("/DCTDecode", file);
+            Assert.Contains(Encoding.GetEncoding("ISO-8859-1").GetString(jpeg), file);
         }
     }
 }
