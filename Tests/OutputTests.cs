@@ -17,6 +17,11 @@ using FontFile2 = Dalronia.Fonts.FontFile2;
 using Type1Font = Dalronia.Drawing.Documents.PDF.Type1Font;
 using PdfGlyphCode = Dalronia.Drawing.Documents.PDF.PdfGlyphCode;
 
+// The tests share the engine's global registries (the formats of ImageImporterRegistry that
+// DocumentContext.Place walks, the licence state), which one test must not change while another
+// reads them: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Dalronia.Tests
 {
     // The GDI+ writer (TiffDocument, the TIFF and preview output): a page records what is drawn on
@@ -209,14 +214,16 @@ namespace Dalronia.Tests
             resources["XObject"] = images;
             page.Dictionary["Resources"] = resources;
             page.Dictionary["Contents"] = source.IndirectObjects.Add(PdfFactory.CreateStream(new MemoryStream(Encoding.ASCII.GetBytes("q 100 0 0 100 0 0 cm /Im0 Do Q"))));
-            MemoryStream input = new MemoryStream();
-            source.Write(input, "%PDF-1.4");
+            string path = Path.Combine(Path.GetTempPath(), "placed-" + System.Guid.NewGuid().ToString("N") + ".pdf");
+            using (FileStream input = new FileStream(path, FileMode.Create))
+                source.Write(input, "%PDF-1.4");
 
             PdfDocumentWriter writer = new PdfDocumentWriter(new Dalronia.Core.ProgressTracker(), new WriterConfig(), new DocumentMerger());
-            Assert.NotNull(writer.Place(new Dalronia.Core.Source.StreamSource(new MemoryStream(input.ToArray()), true, null, "file:///placed.pdf"),
+            Assert.NotNull(writer.Place(new Dalronia.Core.Source.FileSource(path, null),
                 new Dalronia.Drawing.Document.Faces.PageWriter(writer, new Rectangle2(0, 0, 600, 800))));
             MemoryStream output = new MemoryStream();
             writer.Save(output, "", null, false);
+            File.Delete(path);
 
             string file = Encoding.GetEncoding("ISO-8859-1").GetString(output.ToArray());
             Assert.Contains("/DCTDecode", file);
