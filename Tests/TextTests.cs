@@ -1,0 +1,108 @@
+using System.IO;
+using System.Text;
+using Dalronia.Core;
+using Dalronia.Drawing.Document.Faces;
+using Dalronia.Drawing.Document.PDF;
+using Dalronia.Pdf;
+using Dalronia.Drawing.Fonts;
+using Dalronia.Drawing.Images;
+using Dalronia.Xml.FO.Formatting;
+using Xunit;
+
+namespace Dalronia.Tests
+{
+    // Text in an FO document: the characters go through the character table (the embedded
+    // Unicode.dat), the shaper and the line breaker, and their glyphs are shown on the PDF page.
+    public class TextTests
+    {
+        private class Settings : ConfigNode
+        {
+            private readonly Dalronia.Drawing.Document.PageSetup page = new Dalronia.Drawing.Document.PageSetup();
+            private readonly FontConfig fonts = new FontConfig();
+            private readonly ImageSettings image = new ImageSettings();
+            private readonly FoOptions fo;
+            private readonly PdfExportOptions pdf;
+
+            public Settings()
+            {
+                fo = new FoOptions(page, fonts);
+                pdf = new PdfExportOptions(image);
+            }
+
+            public override ConfigNode GetChild(string name)
+            {
+                switch (name)
+                {
+                    case "page": return page;
+                    case "font": return fonts;
+                    case "image": return image;
+                    case "fo": return fo;
+                    case "pdf-output": return pdf;
+                }
+                return null;
+            }
+
+            protected override void Load(ConfigElement element) { }
+
+            protected override void Save(ConfigElement element) { }
+        }
+
+        private static string[] FormatToPdfPages(string flow)
+        {
+            ImageImporterRegistry.Instance.Register(new FoDocumentType());
+            PdfDocumentWriter writer = new PdfDocumentWriter(new ProgressTracker(), new Settings(), new Dalronia.Drawing.Document.DocumentMerger());
+            string fo =
+                "<fo:root xmlns:fo='http://www.w3.org/1999/XSL/Format'><fo:layout-master-set>" +
+                "<fo:simple-page-master master-name='A' page-width='200pt' page-height='300pt'>" +
+                "<fo:region-body margin='20pt'/></fo:simple-page-master></fo:layout-master-set>" +
+                "<fo:page-sequence master-reference='A'><fo:flow flow-name='xsl-region-body'>" + flow +
+                "</fo:flow></fo:page-sequence></fo:root>";
+            writer.Place(new Dalronia.Core.Source.StreamSource(new MemoryStream(Encoding.UTF8.GetBytes(fo)), true, null, "test.fo"),
+                new PageWriter(writer, new Dalronia.Core.Rectangle2(0, 0, 600, 800)));
+            MemoryStream file = new MemoryStream();
+            writer.Save(file, "", null, false);
+
+            Document read = PdfFactory.Load(new MemoryStream(file.ToArray()));
+            string[] pages = new string[read.Writer.Count];
+            for (int i = 0; i < pages.Length; i++)
+                pages[i] = new StreamReader(read.Writer[i].Contents.GetStream(0).GetDecodedStream(), Encoding.GetEncoding(28591)).ReadToEnd();
+            return pages;
+        }
+
+        // A line of text in a standard font: its characters are shown on the page.
+        [Fact]
+        public void ALineOfTextIsShownOnThePage()
+        {
+            string[] pages = FormatToPdfPages("<fo:block font-family='Helvetica' font-size='12pt'>Hello world</fo:block>");
+
+            Assert.Single(pages);
+            Assert.Contains("/HF0 12 Tf\n(Hello world)Tj", pages[0]);
+        }
+
+        // A line feed is a mandatory-break character: under the default linefeed-treatment it
+        // becomes a space. Explicit embedding marks (LRE, PDF) are bidi controls and draw nothing.
+        [Fact]
+        public void LineFeedsAndBidiControlsAreNotDrawn()
+        {
+            string[] pages = FormatToPdfPages(
+                "<fo:block font-family='Helvetica' font-size='12pt'>one\ntwo</fo:block>" +
+                "<fo:block font-family='Helvetica' font-size='12pt'>x\u202Ay\u202Cz</fo:block>");
+
+            Assert.Single(pages);
+            Assert.Contains("(one two)Tj", pages[0]);
+            Assert.Contains("(xyz)Tj", pages[0]);
+        }
+
+        // A right-to-left override shows its characters in reverse order, and the opening
+        // parenthesis in it is drawn as its mirror image, the closing one.
+        [Fact]
+        public void RightToLeftOverrideReversesAndMirrors()
+        {
+            string[] pages = FormatToPdfPages("<fo:block font-family='Helvetica' font-size='12pt'>x\u202Ey(z\u202Cw</fo:block>");
+
+            Assert.Single(pages);
+            Assert.Contains("(x)Tj\n15.996 0 Td\n(y)Tj\n-3.996 0 Td\n(\\))Tj\n-6 0 Td\n(z)Tj\n15.996 0 Td\n(w)Tj", pages[0]);
+            Assert.DoesNotContain("(\\()Tj", pages[0]);
+        }
+    }
+}
