@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using Dalronia.Core;
 using Dalronia.HtmlToFo;
@@ -6,10 +8,81 @@ using Xunit;
 
 namespace Dalronia.Tests
 {
-    // The XHTML source: XhtmlDocumentHandler turns the page into XSL-FO with XhtmlToFoConverter
-    // before the FO formatter lays it out.
+    // The start path: the two command lines up to the licence check, and the sources that become
+    // XSL-FO before the FO formatter lays them out.
     public class StartPathTests
     {
+        // Runs a command line's Main in this process and returns what it printed; an exception it
+        // lets out is rethrown as it is. The solution builds each command line into its own
+        // folder's bin/<configuration>/<framework>, beside Tests' own.
+        private static string Run(string project, string assembly, string program, params string[] args)
+        {
+            DirectoryInfo framework = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            DirectoryInfo configuration = framework.Parent;
+            string root = configuration.Parent.Parent.Parent.FullName;
+            string path = Path.Combine(root, project, "bin", configuration.Name, framework.Name, assembly);
+            MethodInfo main = Assembly.LoadFrom(path).GetType(program).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                main.Invoke(null, new object[] { args });
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
+        private static string Source()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "StartPathTests.fo");
+            File.WriteAllText(path, "<fo:root xmlns:fo='http://www.w3.org/1999/XSL/Format'><fo:layout-master-set>"
+                + "<fo:simple-page-master master-name='p'><fo:region-body/></fo:simple-page-master></fo:layout-master-set>"
+                + "<fo:page-sequence master-reference='p'><fo:flow flow-name='xsl-region-body'><fo:block>x</fo:block></fo:flow>"
+                + "</fo:page-sequence></fo:root>");
+            return path;
+        }
+
+        [Fact]
+        public void Xml2PdfWithoutArgumentsPrintsItsErrorAndUsage()
+        {
+            string output = Run("003_DalroniaCliConvert", "xml2pdf.exe", "Dalronia.Cli.Convert.ConverterProgram");
+            Assert.StartsWith("<source> parameter is not specified", output);
+            Assert.Contains("Usage: xml2pdf", output);
+        }
+
+        [Fact]
+        public void Xml2PdfStopsAtTheLicenceCheck()
+        {
+            string output = Path.Combine(Path.GetTempPath(), "StartPathTests.pdf");
+            Exception error = Assert.Throws<Exception>(() => Run("003_DalroniaCliConvert", "xml2pdf.exe", "Dalronia.Cli.Convert.ConverterProgram", "-fo", Source(), "-output", output));
+            Assert.Equal("Invalid or expired licence.", error.Message);
+        }
+
+        [Fact]
+        public void MergeCommandWithoutArgumentsPrintsItsErrorAndUsage()
+        {
+            string output = Run("004_DalroniaCommandLine", "DalroniaCommandLine.exe", "Dalronia.CommandLine.MergeCommand");
+            Assert.StartsWith("<source> parameter is not specified", output);
+            Assert.Contains("Usage: DalroniaCommandLine", output);
+        }
+
+        [Fact]
+        public void MergeCommandStopsAtTheLicenceCheck()
+        {
+            string output = Path.Combine(Path.GetTempPath(), "StartPathTests.pdf");
+            Exception error = Assert.Throws<Exception>(() => Run("004_DalroniaCommandLine", "DalroniaCommandLine.exe", "Dalronia.CommandLine.MergeCommand", Source(), Source(), "-output", output));
+            Assert.Equal("Invalid or expired licence.", error.Message);
+        }
+
+        // The XHTML source: XhtmlDocumentHandler turns the page into XSL-FO with XhtmlToFoConverter.
         private static string ToFo(string body, ProgressTracker tracker)
         {
             XhtmlBootstrap.Init();
