@@ -466,6 +466,9 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 					// by its own extent.
 					foreach( FoElement region in master.Contents )
 					{
+						// Without the filters.xml table (FilterMatrix) the whitespace between the
+						// regions is kept as text children; only the regions are measured.
+						if( region is Dalronia.Xml.FO.Formatting.Elements.TextElement ) continue;
 						// Throws if a child has no region-name attribute of type ImageMarker.
 						PropertyName name = ( region[XslFoSchema.RegionNameAttribute] as ImageMarker ).Name;
 						FlowBox oNewExtent = contentArea.Clone();
@@ -578,6 +581,7 @@ namespace Dalronia.Xml.FO.Core.PageMasters
 					// depend on before and after and vice versa.
 					foreach( FoElement region in master.Contents )
 					{
+						if( region is Dalronia.Xml.FO.Formatting.Elements.TextElement ) continue;
 						PropertyName name = ( region[XslFoSchema.RegionNameAttribute] as ImageMarker ).Name;
 						FlowBox value = ohElements[name] as FlowBox;
 

@@ -1,0 +1,163 @@
+using System;
+using System.IO;
+using System.Text;
+using Dalronia.Core;
+using Dalronia.Drawing;
+using Dalronia.Drawing.Document;
+using Dalronia.Drawing.Document.Faces;
+using Dalronia.Drawing.Document.PDF;
+using Dalronia.Drawing.Document.PostScript;
+using Dalronia.Drawing.Document.Rendering;
+using Dalronia.Drawing.Document.XPS;
+using Dalronia.Drawing.Fonts;
+using Dalronia.Pdf;
+using Xunit;
+using Rectangle2 = Dalronia.Core.Rectangle2;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Dalronia.Tests
+{
+    // The jobs of the engine as APEngine.Append and APDestination.Save run them: the format
+    // registered the way the licence module registers it (ActionDispatcher), the source placed
+    // into the writer for the output with a PageWriter and no configuration, and saved.
+    public class JobTests
+    {
+        // The settings root the writers and formats read (Xml2PdfOptions' sections).
+        private class Settings : ConfigNode
+        {
+            private readonly PageSetup page = new PageSetup();
+            private readonly FontConfig fonts = new FontConfig();
+            private readonly Dalronia.Drawing.Images.ImageSettings image = new Dalronia.Drawing.Images.ImageSettings();
+            private readonly Dalronia.SVG.SvgOptions svg;
+            private readonly Dalronia.Xml.FO.Formatting.FoOptions fo;
+            private readonly PdfExportOptions pdf;
+            private readonly Dalronia.Drawing.Document.AltXml.AltOutputSettings alt = new Dalronia.Drawing.Document.AltXml.AltOutputSettings();
+            private readonly Dalronia.WordML.WordOptions word;
+            private readonly Dalronia.HtmlToFo.XhtmlConfig xhtml;
+            private readonly Dalronia.MathML.MathMLFontSettings mathMl = new Dalronia.MathML.MathMLFontSettings();
+
+            public Settings()
+            {
+                svg = new Dalronia.SVG.SvgOptions(fonts);
+                xhtml = new Dalronia.HtmlToFo.XhtmlConfig(page);
+                word = new Dalronia.WordML.WordOptions(this);
+                fo = new Dalronia.Xml.FO.Formatting.FoOptions(page, fonts);
+                pdf = new PdfExportOptions(image);
+            }
+
+            public override ConfigNode GetChild(string name)
+            {
+                switch (name)
+                {
+                    case "page": return page;
+                    case "font": return fonts;
+                    case "image": return image;
+                    case "svg": return svg;
+                    case "fo": return fo;
+                    case "pdf-output": return pdf;
+                    case "alt-output": return alt;
+                    case "word": return word;
+                    case "xhtml": return xhtml;
+                    case "mathml": return mathMl;
+                }
+                return null;
+            }
+
+            protected override void Load(ConfigElement element) { }
+
+            protected override void Save(ConfigElement element) { }
+        }
+
+        private static DocumentContext Writer(string format)
+        {
+            Settings config = new Settings();
+            switch (format)
+            {
+                case "PDF": return new PdfDocumentWriter(new ProgressTracker(), config, new DocumentMerger());
+                case "XPS": return new XpsDocumentWriter(new FontProvider(null, new ProgressTracker(), config), new DocumentMerger());
+                case "PS": return new PostScriptDocument(new ProgressTracker(), config, new DocumentMerger());
+                case "TIFF": return new TiffDocument(new FontProvider(null, new ProgressTracker(), config), new DocumentMerger(), "TIFF - Tag Image File Format");
+            }
+            throw new ArgumentException(format);
+        }
+
+        // APEngine.Append: the source (a file, as the command lines give it) placed into the
+        // destination's writer through a PageWriter, with no configuration.
+        private static DocumentContext Place(string action, string format, string input, string name)
+        {
+            ActionDispatcher.Invoke(action);
+            DocumentContext document = Writer(format);
+            string path = Path.Combine(Path.GetTempPath(), "p6j-" + Guid.NewGuid().ToString("N") + "-" + name);
+            File.WriteAllText(path, input);
+            try
+            {
+                document.Place(Dalronia.Core.Source.Create(path), new PageWriter(document, new Rectangle2(0, 0, 600, 800)));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+            return document;
+        }
+
+        // APDestination.Save for PDF; the pages' content streams read back.
+        private static string[] SaveAsPdf(DocumentContext document)
+        {
+            MemoryStream file = new MemoryStream();
+            document.Save(file, "", null, false);
+            Dalronia.Pdf.Document read = Dalronia.Pdf.PdfFactory.Load(new MemoryStream(file.ToArray()));
+            string[] pages = new string[read.Writer.Count];
+            for (int i = 0; i < pages.Length; i++)
+                pages[i] = new StreamReader(read.Writer[i].Contents.GetStream(0).GetDecodedStream(), Encoding.ASCII).ReadToEnd();
+            return pages;
+        }
+
+        private const string Svg = "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'>"
+            + "<rect x='10' y='10' width='80' height='30' fill='#ff0000'/></svg>";
+
+        // An SVG file is its own document: SvgFormat loads it onto one page of the PDF output.
+        [Fact]
+        public void SvgFileBecomesAPdfPage()
+        {
+            DocumentContext document = Place("c", "PDF", Svg, "drawing.svg");
+            MemoryStream file = new MemoryStream();
+            document.Save(file, "", null, false);
+            Dalronia.Pdf.Document read = PdfFactory.Load(new MemoryStream(file.ToArray()));
+
+            // The drawing is a form XObject that the page draws.
+            Assert.Equal(1, read.Writer.Count);
+            Assert.Contains("/form0 Do", new StreamReader(read.Writer[0].Contents.GetStream(0).GetDecodedStream(), Encoding.ASCII).ReadToEnd());
+            PdfDictionary forms = (PdfDictionary)read.Writer[0].Resources.Dictionary["XObject", true];
+            PdfStream form = (PdfStream)((PdfObject)forms["form0", true]).Direct;
+            Assert.Contains("1 0 0 rg", new StreamReader(form.GetDecodedStream(), Encoding.ASCII).ReadToEnd());
+        }
+
+        // An XHTML file goes through XhtmlDocumentHandler: converted to FO (indented, so the
+        // page master holds whitespace between its regions) and laid out into the PDF output.
+        [Fact]
+        public void XhtmlFileIsLaidOutIntoPdfPages()
+        {
+            string[] pages = SaveAsPdf(Place("e", "PDF", "<html xmlns='http://www.w3.org/1999/xhtml'><body>"
+                + "<div style='background-color: red; height: 20pt'></div></body></html>", "page.html"));
+            Assert.Single(pages);
+            Assert.Contains("1 0 0 rg", pages[0]);
+        }
+
+        // The XPS, PostScript and TIFF writers take the placed pages, and their Save stops at the
+        // licence check (the evaluation mark), which refuses without the licence module.
+        [Theory]
+        [InlineData("XPS")]
+        [InlineData("PS")]
+        [InlineData("TIFF")]
+        public void OtherOutputsTakeThePagesAndSaveStopsAtTheLicenceCheck(string format)
+        {
+            DocumentContext document = Place("c", format, Svg, "drawing.svg");
+            Assert.Equal(1, document.Pages.Count);
+            Security.Load(null);
+            Exception error = Assert.Throws<Exception>(() => document.Save(new MemoryStream(), "", null, false));
+            Assert.Equal("Invalid or expired licence.", error.Message);
+        }
+    }
+}
+
