@@ -86,10 +86,15 @@ namespace Dalronia.Tests
         // destination's writer through a PageWriter, with no configuration.
         private static DocumentContext Place(string action, string format, string input, string name)
         {
+            return Place(action, format, Encoding.UTF8.GetBytes(input), name);
+        }
+
+        private static DocumentContext Place(string action, string format, byte[] input, string name)
+        {
             ActionDispatcher.Invoke(action);
             DocumentContext document = Writer(format);
             string path = Path.Combine(Path.GetTempPath(), "p6j-" + Guid.NewGuid().ToString("N") + "-" + name);
-            File.WriteAllText(path, input);
+            File.WriteAllBytes(path, input);
             try
             {
                 document.Place(Dalronia.Core.Source.Create(path), new PageWriter(document, new Rectangle2(0, 0, 600, 800)));
@@ -142,6 +147,48 @@ namespace Dalronia.Tests
                 + "<div style='background-color: red; height: 20pt'></div></body></html>", "page.html"));
             Assert.Single(pages);
             Assert.Contains("1 0 0 rg", pages[0]);
+        }
+
+        // A Word 2003 XML file goes through Word2003XmlHandler: the WordML converter writes FO
+        // (a run's text in an fo:inline) that is laid out into the PDF output.
+        [Fact]
+        public void WordMlFileIsLaidOutIntoPdfPages()
+        {
+            string[] pages = SaveAsPdf(Place("d", "PDF", "<?xml version='1.0'?><w:wordDocument xmlns:w='http://schemas.microsoft.com/office/word/2003/wordml'"
+                + " xmlns:v='urn:schemas-microsoft-com:vml'><w:body><w:p><w:r><w:rPr><w:color w:val='FF0000'/></w:rPr><w:t>Hello</w:t></w:r></w:p></w:body></w:wordDocument>", "letter.xml"));
+            Assert.Single(pages);
+            Assert.Contains("1 0 0 rg\nBT\n", pages[0]);
+            Assert.Contains("(Hello)Tj", pages[0]);
+        }
+
+        // A DOCX package goes through Word2007DocXFormat: the package is flattened and converted
+        // like WordML.
+        [Fact]
+        public void DocxFileIsLaidOutIntoPdfPages()
+        {
+            MemoryStream zip = new MemoryStream();
+            Dalronia.Filters.Zip.ZipOutputStream package = new Dalronia.Filters.Zip.ZipOutputStream(zip);
+            Part(package, "[Content_Types].xml", "<Types xmlns='http://schemas.openxmlformats.org/package/2006/content-types'>"
+                + "<Default Extension='rels' ContentType='application/vnd.openxmlformats-package.relationships+xml'/>"
+                + "<Override PartName='/word/document.xml' ContentType='application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml'/></Types>");
+            Part(package, "_rels/.rels", "<Relationships xmlns='http://schemas.openxmlformats.org/package/2006/relationships'><Relationship Id='rId1'"
+                + " Type='http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument' Target='word/document.xml'/></Relationships>");
+            Part(package, "word/document.xml", "<w:document xmlns:w='http://schemas.openxmlformats.org/wordprocessingml/2006/main'><w:body>"
+                + "<w:p><w:r><w:rPr><w:color w:val='FF0000'/></w:rPr><w:t>Hello</w:t></w:r></w:p></w:body></w:document>");
+            package.Close();
+
+            string[] pages = SaveAsPdf(Place("i", "PDF", zip.ToArray(), "letter.docx"));
+            Assert.Single(pages);
+            Assert.Contains("1 0 0 rg\nBT\n", pages[0]);
+            Assert.Contains("(Hello)Tj", pages[0]);
+        }
+
+        private static void Part(Dalronia.Filters.Zip.ZipOutputStream package, string name, string xml)
+        {
+            package.PutNextEntry(new Dalronia.Filters.Zip.ZipEntry(name));
+            byte[] bytes = Encoding.UTF8.GetBytes(xml);
+            package.Write(bytes, 0, bytes.Length);
+            package.CloseEntry();
         }
 
         // The XPS, PostScript and TIFF writers take the placed pages, and their Save stops at the
