@@ -191,6 +191,32 @@ namespace Dalronia.Tests
             package.CloseEntry();
         }
 
+        // MathML is no document of its own (MathMlFormat does not stream); it is a graphic:
+        // an instream-foreign-object of an FO document drawn by MathMlFormat into the PDF output.
+        [Fact]
+        public void MathMlGraphicIsDrawnIntoAnFoPage()
+        {
+            ActionDispatcher.Invoke("b");
+            DocumentContext document = Place("f", "PDF", "<fo:root xmlns:fo='http://www.w3.org/1999/XSL/Format'><fo:layout-master-set>"
+                + "<fo:simple-page-master master-name='A' page-width='200pt' page-height='300pt'><fo:region-body/></fo:simple-page-master>"
+                + "</fo:layout-master-set><fo:page-sequence master-reference='A'><fo:flow flow-name='xsl-region-body'><fo:block>"
+                + "<fo:instream-foreign-object><math xmlns='http://www.w3.org/1998/Math/MathML'><mfrac><mi>a</mi><mn>2</mn></mfrac></math>"
+                + "</fo:instream-foreign-object></fo:block></fo:flow></fo:page-sequence></fo:root>", "formula.fo");
+            MemoryStream file = new MemoryStream();
+            document.Save(file, "", null, false);
+            Dalronia.Pdf.Document read = PdfFactory.Load(new MemoryStream(file.ToArray()));
+            PdfDictionary forms = (PdfDictionary)read.Writer[0].Resources.Dictionary["XObject", true];
+            PdfStream form = (PdfStream)((PdfObject)forms["form0", true]).Direct;
+            string formula = new StreamReader(form.GetDecodedStream(), Encoding.ASCII).ReadToEnd();
+
+            Assert.Contains("(a)Tj", formula);
+            Assert.Contains("(2)Tj", formula);
+            // The fraction bar is stroked in the token colour; the transparent background is
+            // not filled.
+            Assert.Matches(@"0 0 0 RG\n(.*\n)*[-\d.]+ [-\d.]+ m\n[-\d.]+ [-\d.]+ l\nS\n", formula);
+            Assert.DoesNotContain("re\nf\n", formula);
+        }
+
         // The XPS, PostScript and TIFF writers take the placed pages, and their Save stops at the
         // licence check (the evaluation mark), which refuses without the licence module.
         [Theory]

@@ -168,7 +168,7 @@ namespace Dalronia.MathML
 
 			output.CurrentDocument.SetLineWidth(lineWidth);
 			Dalronia.Drawing.Colors.IColor color = this.Node.Size.ToColor(output.Resources);
-			output.CurrentDocument.SetFillColor(color);
+			output.CurrentDocument.SetStrokeColor(color);
 
 			if (enclose.Notation.LongDivision)
 			{

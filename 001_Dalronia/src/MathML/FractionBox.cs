@@ -149,7 +149,7 @@ namespace Dalronia.MathML
 			{
 				output.CurrentDocument.SetLineWidth(lineWidth);
 				Dalronia.Drawing.Colors.IColor colorR= this.Node.Size.ToColor(output.Resources);
-				output.CurrentDocument.SetFillColor(colorR);
+				output.CurrentDocument.SetStrokeColor(colorR);
 				if(!((this.Node as Fraction).Bevelled).Value)
 				{
 					output.CurrentDocument.MoveTo(AbsoluteX, y-AbsoluteShift);
@@ -171,7 +171,7 @@ namespace Dalronia.MathML
 				return;
 			}
 			Dalronia.Drawing.Colors.IColor color = this.Node.ScriptSize.ToColor(output.Resources);
-			output.CurrentDocument.SetStrokeColor(color);
+			output.CurrentDocument.SetFillColor(color);
 			// The rectangle uses the same axis-shifted bounds as the bevelled slash.
 			output.CurrentDocument.AddRectangle(new Dalronia.Core.Rectangle2(AbsoluteX, y - AbsoluteShift - Ascent-axisOffset, AbsoluteX + End - sidePadding, y - AbsoluteShift + Descent-axisOffset));
 			output.CurrentDocument.PaintPath(PageFlags.Right);
