@@ -150,15 +150,20 @@ namespace Dalronia.Tests
         }
 
         // A Word 2003 XML file goes through Word2003XmlHandler: the WordML converter writes FO
-        // (a run's text in an fo:inline) that is laid out into the PDF output.
+        // (a run's text in an fo:inline, a table with collapsed borders) that is laid out into
+        // the PDF output.
         [Fact]
         public void WordMlFileIsLaidOutIntoPdfPages()
         {
             string[] pages = SaveAsPdf(Place("d", "PDF", "<?xml version='1.0'?><w:wordDocument xmlns:w='http://schemas.microsoft.com/office/word/2003/wordml'"
-                + " xmlns:v='urn:schemas-microsoft-com:vml'><w:body><w:p><w:r><w:rPr><w:color w:val='FF0000'/></w:rPr><w:t>Hello</w:t></w:r></w:p></w:body></w:wordDocument>", "letter.xml"));
+                + " xmlns:v='urn:schemas-microsoft-com:vml'><w:body><w:p><w:r><w:rPr><w:color w:val='FF0000'/></w:rPr><w:t>Hello</w:t></w:r></w:p>"
+                + "<w:tbl><w:tblGrid><w:gridCol w:w='2000'/><w:gridCol w:w='2000'/></w:tblGrid><w:tr><w:tc><w:p><w:r><w:t>left</w:t></w:r></w:p></w:tc>"
+                + "<w:tc><w:p><w:r><w:t>right</w:t></w:r></w:p></w:tc></w:tr></w:tbl></w:body></w:wordDocument>", "letter.xml"));
             Assert.Single(pages);
             Assert.Contains("1 0 0 rg\nBT\n", pages[0]);
             Assert.Contains("(Hello)Tj", pages[0]);
+            Assert.Contains("(left)Tj", pages[0]);
+            Assert.Contains("(right)Tj", pages[0]);
         }
 
         // A DOCX package goes through Word2007DocXFormat: the package is flattened and converted

@@ -197,7 +197,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                             // If both slots are empty the edge stays null and adds nothing to the
                             // line width.
                             if (_cell != null || _prevCell != null) {
-                                if (this.grid.EndEdges[i, j] == null)
+                                if ((object)this.grid.EndEdges[i, j] == null)
                                     this.grid.EndEdges[i, j] = layout.ExtraBefore;
                                 this.grid.CollectEdge(_prevCell, _cell, false);
                             }
@@ -215,7 +215,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                             if (_prevCell1 != null && _prevCell1.IsFirstRow && !InsetBorder.IsEmpty(_prevCell1.BoxSpan.End) && _prevCell1.BoxSpan.End.IsAtLeast(this.grid.StartEdges[i, j]))
                                 this.grid.StartEdges[i, j] = _prevCell1.BoxSpan.End.Clone();
                             if (_cell != null || _prevCell1 != null) {
-                                if (this.grid.StartEdges[i, j] == null)
+                                if ((object)this.grid.StartEdges[i, j] == null)
                                     this.grid.StartEdges[i, j] = layout.ExtraAfter;
                                 // Both neighbours take half of the edge width, one on Start and
                                 // one on End.
@@ -339,7 +339,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                     if (_headerCell != null && !BorderSpecification.IsEmpty(_headerCell.BoxSpan.After) && _headerCell.BoxSpan.After.IsAtLeast(this.grid.EndEdges[rowIndex, j]))
                         this.grid.EndEdges[rowIndex, j] = _headerCell.BoxSpan.After.Clone();
 
-                    if (this.grid.EndEdges[rowIndex, j] == null) {
+                    if ((object)this.grid.EndEdges[rowIndex, j] == null) {
                         // Under a header, the fallback applies only where the row cell or the
                         // header cell exists, so edges with no cell on either side stay null.
                         if (headerSource == null || _cell != null || _headerCell != null)
@@ -360,7 +360,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
                             if (_cell != null && _cell.IsTrailing && !BorderSpecification.IsEmpty(_cell.BoxSpan.After) && _cell.BoxSpan.After.IsAtLeast(this.grid.EndEdges[rowIndex + 1, j]))
                                 this.grid.EndEdges[rowIndex + 1, j] = _cell.BoxSpan.After.Clone();
                             if (_cell != null || _nextCell != null) {
-                                if (this.grid.EndEdges[rowIndex + 1, j] == null)
+                                if ((object)this.grid.EndEdges[rowIndex + 1, j] == null)
                                     this.grid.EndEdges[rowIndex + 1, j] = afterBorder;
                                 // These edges go into their own list so they are sized by line
                                 // rowIndex + 1 and not together with the pending edges of line
@@ -604,9 +604,9 @@ namespace Dalronia.Xml.FO.IndexRanges {
                 double toStart = 0, toEnd = 0;
 
                 for (int i = 0; i < this.rowCount; i++) {
-                    if (this.startEdges[i, 0] != null)
+                    if ((object)this.startEdges[i, 0] != null)
                         toStart = Math.Max(toStart, this.startEdges[i, 0].Length);
-                    if (this.startEdges[i, this.columnCount] != null)
+                    if ((object)this.startEdges[i, this.columnCount] != null)
                         toEnd = Math.Max(toEnd, this.startEdges[i, this.columnCount].Length);
                 }
 
@@ -665,7 +665,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 
                 int i;
                 for (i = 0; i < this.columnCount; i++) {
-                    if (this.endEdges[rowIndex + 1, i] != null)
+                    if ((object)this.endEdges[rowIndex + 1, i] != null)
                         _maxWidth = Math.Max(_maxWidth, this.endEdges[rowIndex + 1, i].Length);
                 }
 
