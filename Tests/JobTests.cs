@@ -188,6 +188,22 @@ namespace Dalronia.Tests
             Assert.Contains("(Hello)Tj", pages[0]);
         }
 
+        // A Word 2007 XML file (the package flattened into one XML document) goes through
+        // Word2007XmlFormat.
+        [Fact]
+        public void Word2007XmlFileIsLaidOutIntoPdfPages()
+        {
+            string[] pages = SaveAsPdf(Place("k", "PDF", "<pkg:package xmlns:pkg='http://schemas.microsoft.com/office/2006/xmlPackage'>"
+                + "<pkg:part pkg:name='/_rels/.rels' pkg:contentType='application/vnd.openxmlformats-package.relationships+xml'><pkg:xmlData><Relationships xmlns='http://schemas.openxmlformats.org/package/2006/relationships'>"
+                + "<Relationship Id='rId1' Type='http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument' Target='word/document.xml'/>"
+                + "</Relationships></pkg:xmlData></pkg:part><pkg:part pkg:name='/word/document.xml'"
+                + " pkg:contentType='application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml'><pkg:xmlData>"
+                + "<w:document xmlns:w='http://schemas.openxmlformats.org/wordprocessingml/2006/main'><w:body><w:p><w:r><w:t>Flat</w:t></w:r></w:p>"
+                + "</w:body></w:document></pkg:xmlData></pkg:part></pkg:package>", "flat.xml"));
+            Assert.Single(pages);
+            Assert.Contains("(Flat)Tj", pages[0]);
+        }
+
         private static void Part(Dalronia.Filters.Zip.ZipOutputStream package, string name, string xml)
         {
             package.PutNextEntry(new Dalronia.Filters.Zip.ZipEntry(name));
