@@ -106,16 +106,28 @@ namespace Dalronia.Tests
             return document;
         }
 
-        // APDestination.Save for PDF; the pages' content streams read back.
-        private static string[] SaveAsPdf(DocumentContext document)
+        // APDestination.Save for PDF, read back: the first page's content and the first form
+        // XObject it draws (null when it draws none).
+        private static string SaveAsPdf(DocumentContext document, out string form)
         {
             MemoryStream file = new MemoryStream();
             document.Save(file, "", null, false);
-            Dalronia.Pdf.Document read = Dalronia.Pdf.PdfFactory.Load(new MemoryStream(file.ToArray()));
-            string[] pages = new string[read.Writer.Count];
-            for (int i = 0; i < pages.Length; i++)
-                pages[i] = new StreamReader(read.Writer[i].Contents.GetStream(0).GetDecodedStream(), Encoding.ASCII).ReadToEnd();
-            return pages;
+            Dalronia.Pdf.Document read = PdfFactory.Load(new MemoryStream(file.ToArray()));
+            Assert.Equal(1, read.Writer.Count);
+            PdfDictionary forms = (PdfDictionary)read.Writer[0].Resources.Dictionary["XObject", true];
+            form = forms == null ? null : Text(((PdfStream)((PdfObject)forms["form0", true]).Direct).GetDecodedStream());
+            return Text(read.Writer[0].Contents.GetStream(0).GetDecodedStream());
+        }
+
+        private static string SaveAsPdf(DocumentContext document)
+        {
+            string form;
+            return SaveAsPdf(document, out form);
+        }
+
+        private static string Text(Stream stream)
+        {
+            return new StreamReader(stream, Encoding.ASCII).ReadToEnd();
         }
 
         private const string Svg = "<svg xmlns='http://www.w3.org/2000/svg' width='100' height='100'>"
@@ -125,17 +137,10 @@ namespace Dalronia.Tests
         [Fact]
         public void SvgFileBecomesAPdfPage()
         {
-            DocumentContext document = Place("c", "PDF", Svg, "drawing.svg");
-            MemoryStream file = new MemoryStream();
-            document.Save(file, "", null, false);
-            Dalronia.Pdf.Document read = PdfFactory.Load(new MemoryStream(file.ToArray()));
-
+            string form, page = SaveAsPdf(Place("c", "PDF", Svg, "drawing.svg"), out form);
             // The drawing is a form XObject that the page draws.
-            Assert.Equal(1, read.Writer.Count);
-            Assert.Contains("/form0 Do", new StreamReader(read.Writer[0].Contents.GetStream(0).GetDecodedStream(), Encoding.ASCII).ReadToEnd());
-            PdfDictionary forms = (PdfDictionary)read.Writer[0].Resources.Dictionary["XObject", true];
-            PdfStream form = (PdfStream)((PdfObject)forms["form0", true]).Direct;
-            Assert.Contains("1 0 0 rg", new StreamReader(form.GetDecodedStream(), Encoding.ASCII).ReadToEnd());
+            Assert.Contains("/form0 Do", page);
+            Assert.Contains("1 0 0 rg", form);
         }
 
         // An XHTML file goes through XhtmlDocumentHandler: converted to FO (indented, so the
@@ -143,10 +148,9 @@ namespace Dalronia.Tests
         [Fact]
         public void XhtmlFileIsLaidOutIntoPdfPages()
         {
-            string[] pages = SaveAsPdf(Place("e", "PDF", "<html xmlns='http://www.w3.org/1999/xhtml'><body>"
+            string page = SaveAsPdf(Place("e", "PDF", "<html xmlns='http://www.w3.org/1999/xhtml'><body>"
                 + "<div style='background-color: red; height: 20pt'></div></body></html>", "page.html"));
-            Assert.Single(pages);
-            Assert.Contains("1 0 0 rg", pages[0]);
+            Assert.Contains("1 0 0 rg", page);
         }
 
         // A Word 2003 XML file goes through Word2003XmlHandler: the WordML converter writes FO
@@ -155,15 +159,14 @@ namespace Dalronia.Tests
         [Fact]
         public void WordMlFileIsLaidOutIntoPdfPages()
         {
-            string[] pages = SaveAsPdf(Place("d", "PDF", "<?xml version='1.0'?><w:wordDocument xmlns:w='http://schemas.microsoft.com/office/word/2003/wordml'"
+            string page = SaveAsPdf(Place("d", "PDF", "<?xml version='1.0'?><w:wordDocument xmlns:w='http://schemas.microsoft.com/office/word/2003/wordml'"
                 + " xmlns:v='urn:schemas-microsoft-com:vml'><w:body><w:p><w:r><w:rPr><w:color w:val='FF0000'/></w:rPr><w:t>Hello</w:t></w:r></w:p>"
                 + "<w:tbl><w:tblGrid><w:gridCol w:w='2000'/><w:gridCol w:w='2000'/></w:tblGrid><w:tr><w:tc><w:p><w:r><w:t>left</w:t></w:r></w:p></w:tc>"
                 + "<w:tc><w:p><w:r><w:t>right</w:t></w:r></w:p></w:tc></w:tr></w:tbl></w:body></w:wordDocument>", "letter.xml"));
-            Assert.Single(pages);
-            Assert.Contains("1 0 0 rg\nBT\n", pages[0]);
-            Assert.Contains("(Hello)Tj", pages[0]);
-            Assert.Contains("(left)Tj", pages[0]);
-            Assert.Contains("(right)Tj", pages[0]);
+            Assert.Contains("1 0 0 rg\nBT\n", page);
+            Assert.Contains("(Hello)Tj", page);
+            Assert.Contains("(left)Tj", page);
+            Assert.Contains("(right)Tj", page);
         }
 
         // A DOCX package goes through Word2007DocXFormat: the package is flattened and converted
@@ -182,10 +185,9 @@ namespace Dalronia.Tests
                 + "<w:p><w:r><w:rPr><w:color w:val='FF0000'/></w:rPr><w:t>Hello</w:t></w:r></w:p></w:body></w:document>");
             package.Close();
 
-            string[] pages = SaveAsPdf(Place("i", "PDF", zip.ToArray(), "letter.docx"));
-            Assert.Single(pages);
-            Assert.Contains("1 0 0 rg\nBT\n", pages[0]);
-            Assert.Contains("(Hello)Tj", pages[0]);
+            string page = SaveAsPdf(Place("i", "PDF", zip.ToArray(), "letter.docx"));
+            Assert.Contains("1 0 0 rg\nBT\n", page);
+            Assert.Contains("(Hello)Tj", page);
         }
 
         // A Word 2007 XML file (the package flattened into one XML document) goes through
@@ -193,15 +195,14 @@ namespace Dalronia.Tests
         [Fact]
         public void Word2007XmlFileIsLaidOutIntoPdfPages()
         {
-            string[] pages = SaveAsPdf(Place("k", "PDF", "<pkg:package xmlns:pkg='http://schemas.microsoft.com/office/2006/xmlPackage'>"
+            string page = SaveAsPdf(Place("k", "PDF", "<pkg:package xmlns:pkg='http://schemas.microsoft.com/office/2006/xmlPackage'>"
                 + "<pkg:part pkg:name='/_rels/.rels' pkg:contentType='application/vnd.openxmlformats-package.relationships+xml'><pkg:xmlData><Relationships xmlns='http://schemas.openxmlformats.org/package/2006/relationships'>"
                 + "<Relationship Id='rId1' Type='http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument' Target='word/document.xml'/>"
                 + "</Relationships></pkg:xmlData></pkg:part><pkg:part pkg:name='/word/document.xml'"
                 + " pkg:contentType='application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml'><pkg:xmlData>"
                 + "<w:document xmlns:w='http://schemas.openxmlformats.org/wordprocessingml/2006/main'><w:body><w:p><w:r><w:t>Flat</w:t></w:r></w:p>"
                 + "</w:body></w:document></pkg:xmlData></pkg:part></pkg:package>", "flat.xml"));
-            Assert.Single(pages);
-            Assert.Contains("(Flat)Tj", pages[0]);
+            Assert.Contains("(Flat)Tj", page);
         }
 
         private static void Part(Dalronia.Filters.Zip.ZipOutputStream package, string name, string xml)
@@ -223,12 +224,8 @@ namespace Dalronia.Tests
                 + "</fo:layout-master-set><fo:page-sequence master-reference='A'><fo:flow flow-name='xsl-region-body'><fo:block>"
                 + "<fo:instream-foreign-object><math xmlns='http://www.w3.org/1998/Math/MathML'><mfrac><mi>a</mi><mn>2</mn></mfrac></math>"
                 + "</fo:instream-foreign-object></fo:block></fo:flow></fo:page-sequence></fo:root>", "formula.fo");
-            MemoryStream file = new MemoryStream();
-            document.Save(file, "", null, false);
-            Dalronia.Pdf.Document read = PdfFactory.Load(new MemoryStream(file.ToArray()));
-            PdfDictionary forms = (PdfDictionary)read.Writer[0].Resources.Dictionary["XObject", true];
-            PdfStream form = (PdfStream)((PdfObject)forms["form0", true]).Direct;
-            string formula = new StreamReader(form.GetDecodedStream(), Encoding.ASCII).ReadToEnd();
+            string formula;
+            SaveAsPdf(document, out formula);
 
             Assert.Contains("(a)Tj", formula);
             Assert.Contains("(2)Tj", formula);
