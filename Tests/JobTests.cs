@@ -14,8 +14,6 @@ using Dalronia.Pdf;
 using Xunit;
 using Rectangle2 = Dalronia.Core.Rectangle2;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Dalronia.Tests
 {
     // The jobs of the engine as APEngine.Append and APDestination.Save run them: the format
