@@ -93,16 +93,32 @@ namespace Dalronia.Tests
             Assert.Contains("(xyz)Tj", pages[0]);
         }
 
-        // A right-to-left override shows its characters in reverse order, and the opening
-        // parenthesis in it is drawn as its mirror image, the closing one.
+        // A paragraph wider than the region (160pt) breaks after its spaces into lines that all
+        // start at the left margin, one under the other; a kept line feed forces a break.
+        [Fact]
+        public void ALongParagraphWrapsInsideTheMargins()
+        {
+            string[] pages = FormatToPdfPages("<fo:block font-family='Helvetica' font-size='12pt'>" +
+                "The quick brown fox jumps over the lazy dog and runs far away</fo:block>" +
+                "<fo:block font-family='Helvetica' font-size='12pt' linefeed-treatment='preserve'>one\ntwo</fo:block>");
+
+            Assert.Single(pages);
+            Assert.Matches(@"BT\n20 -[\d.]+ Td\n/HF0 12 Tf\n\(The quick brown fox jumps \)Tj\n0 -[\d.]+ Td\n" +
+                @"\(over the lazy dog and runs far \)Tj\n0 -[\d.]+ Td\n\(away\)Tj\n0 -[\d.]+ Td\n\(one\)Tj\n0 -[\d.]+ Td\n\(two\)Tj", pages[0]);
+        }
+
+        // A right-to-left override (a mark, or an fo:bidi-override inline) shows its characters
+        // in reverse order, and the opening parenthesis in it is drawn as its mirror image.
         [Fact]
         public void RightToLeftOverrideReversesAndMirrors()
         {
-            string[] pages = FormatToPdfPages("<fo:block font-family='Helvetica' font-size='12pt'>x\u202Ey(z\u202Cw</fo:block>");
+            string[] pages = FormatToPdfPages("<fo:block font-family='Helvetica' font-size='12pt'>x\u202Ey(z\u202Cw</fo:block>" +
+                "<fo:block font-family='Helvetica' font-size='12pt'>a<fo:bidi-override unicode-bidi='bidi-override' direction='rtl'>bc</fo:bidi-override>d</fo:block>");
 
             Assert.Single(pages);
             Assert.Contains("(x)Tj\n15.996 0 Td\n(y)Tj\n-3.996 0 Td\n(\\))Tj\n-6 0 Td\n(z)Tj\n15.996 0 Td\n(w)Tj", pages[0]);
             Assert.DoesNotContain("(\\()Tj", pages[0]);
+            Assert.Contains("(a)Tj\n12.671 0 Td\n(b)Tj\n-5.999 0 Td\n(c)Tj", pages[0]);
         }
     }
 }

@@ -604,7 +604,7 @@ namespace Dalronia.Xml.FO.IndexRanges {
 							if(result.Enabled) {
 								PlaceArea(segment, area, lineState, item, bounds);
 							}
-							if(result.Type == FormatResultType.Fixed) {
+							if((result.Type & FormatResultType.Fixed) != 0) {
 								isLastLine = true;
 							}
 							// A clearing result cuts the line at the single split found. The

@@ -1133,10 +1133,10 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				// run.
 				if (item.Metrics.Flags == 3)
 				{
-					return BreakFlag.Create(true, FormatResultType.Fixed);
+					return BreakFlag.Create(true, FormatResultType.Fixed | FormatResultType.Interrupted);
 				}
 
-				return BreakFlag.Create(!this.characters.IsEmpty, FormatResultType.Continued);
+				return BreakFlag.Create(!this.characters.IsEmpty, FormatResultType.Interrupted);
 			}
 			else
 			{
@@ -1221,7 +1221,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 		public void Process(AreaRenderer depth, Point2D absolute)
 		{
-			absolute += (length - this.parent.ClipRange.Start) * this.parent.BlockProgression.StartVector;
+			absolute += (length - this.parent.FlowRange.Start) * this.parent.BlockProgression.StartVector;
 
 			depth.Render(this, absolute);
 		}
@@ -1402,7 +1402,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 
 			// Shifts by the run's offset within the parent content box, with Start and End moving
 			// in opposite directions. A reversed run is then re-oriented to its own direction.
-			double flag = length - parent.ClipRange.Start;
+			double flag = length - parent.FlowRange.Start;
 
 			box.Start	+= flag;
 			box.End	-= flag;
@@ -1424,7 +1424,7 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				inter = inter.Clone(parent.BlockProgression);
 			}
 
-			double value = length - parent.ClipRange.Start;
+			double value = length - parent.FlowRange.Start;
 
 			inter.Start -= value;
 			inter.End	+= value;
