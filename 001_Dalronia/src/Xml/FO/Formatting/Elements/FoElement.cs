@@ -575,7 +575,7 @@ namespace Dalronia.Xml.FO.Formatting.Elements
                 return glyph.Container.n256D;
 
             // A stored value of 4 means the orientation is chosen per glyph: categories 3 and 4
-            // (Lm and Lo, the general categories of kana and ideographs) give 0, and all others give 1.
+            // give 0, and all others give 1.
             if (glyph.Container.n256F == 4)
             {
                 if (glyph.Category.GeneralCategory == 4 || glyph.Category.GeneralCategory == 3)
