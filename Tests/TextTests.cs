@@ -108,17 +108,19 @@ namespace Dalronia.Tests
         }
 
         // A right-to-left override (a mark, or an fo:bidi-override inline) shows its characters
-        // in reverse order, and the opening parenthesis in it is drawn as its mirror image.
+        // in reverse order, and the opening parenthesis in it is drawn as its mirror image. Text in
+        // inlines (nested too) is placed after the text before it.
         [Fact]
         public void RightToLeftOverrideReversesAndMirrors()
         {
             string[] pages = FormatToPdfPages("<fo:block font-family='Helvetica' font-size='12pt'>x\u202Ey(z\u202Cw</fo:block>" +
-                "<fo:block font-family='Helvetica' font-size='12pt'>a<fo:bidi-override unicode-bidi='bidi-override' direction='rtl'>bc</fo:bidi-override>d</fo:block>");
+                "<fo:block font-family='Helvetica' font-size='12pt'>a<fo:bidi-override unicode-bidi='bidi-override' direction='rtl'>bc</fo:bidi-override>d" +
+                "<fo:inline>e<fo:inline>f</fo:inline></fo:inline></fo:block>");
 
             Assert.Single(pages);
             Assert.Contains("(x)Tj\n15.996 0 Td\n(y)Tj\n-3.996 0 Td\n(\\))Tj\n-6 0 Td\n(z)Tj\n15.996 0 Td\n(w)Tj", pages[0]);
             Assert.DoesNotContain("(\\()Tj", pages[0]);
-            Assert.Contains("(a)Tj\n12.671 0 Td\n(b)Tj\n-5.999 0 Td\n(c)Tj", pages[0]);
+            Assert.Contains("(a)Tj\n12.671 0 Td\n(b)Tj\n-5.999 0 Td\n(c)Tj\n12.672 0 Td\n(d)Tj\n6.672 0 Td\n(e)Tj\n6.671 0 Td\n(f)Tj", pages[0]);
         }
     }
 }

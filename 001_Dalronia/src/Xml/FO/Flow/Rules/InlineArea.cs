@@ -298,7 +298,7 @@ set { complete = value; }
 public override void Process(Dalronia.Xml.FO.Core.Formatting.Backgrounds.AreaRenderer renderer, Dalronia.Core.Point2D origin)
 {
 LayoutHelper.ApplyPositionOffset(ref origin, element, this);
-renderer.Render(this, origin + (offset - parent.ClipRange.Start) * parent.BlockProgression.StartVector - (alignment.Shift + alignment.FontSize) * writingMode.EndVector);
+renderer.Render(this, origin + (offset - parent.FlowRange.Start) * parent.BlockProgression.StartVector - (alignment.Shift + alignment.FontSize) * writingMode.EndVector);
 }
 
 public override BreakFlag Format(LayoutState state, ContentCursor cursor)
