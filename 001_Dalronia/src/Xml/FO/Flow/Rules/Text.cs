@@ -1133,10 +1133,10 @@ namespace Dalronia.Xml.FO.Flow.Rules
 				// run.
 				if (item.Metrics.Flags == 3)
 				{
-					return BreakFlag.Create(true, FormatResultType.Fixed);
+					return BreakFlag.Create(true, FormatResultType.Fixed | FormatResultType.Interrupted);
 				}
 
-				return BreakFlag.Create(!this.characters.IsEmpty, FormatResultType.Continued);
+				return BreakFlag.Create(!this.characters.IsEmpty, FormatResultType.Interrupted);
 			}
 			else
 			{
