@@ -469,18 +469,18 @@ namespace Dalronia.Drawing.Documents.PDF
 		}
 
     public Dalronia.Core.Rectangle2 Bounds { get { return boundingBox; } }
-    public double GetAscent() { return xHeight; }
-    public double GetDescent() { return capHeight; }
-    public double GetLineGap() { return ascent; }
-    public double GetCapHeight() { return descent; }
-    public double GetXHeight() { return slantOffset; }
+    public double GetAscent() { return ascent; }
+    public double GetDescent() { return descent; }
+    public double GetLineGap() { return slantOffset; }
+    public double GetCapHeight() { return capHeight; }
+    public double GetXHeight() { return xHeight; }
     public double GetStemV() { return stemThickness; }
     public double GetStemH() { return shearOffset; }
     public double GetItalicAngle() { return averageWidth; }
     public double GetTop(bool vertical)
     {
       // For Helvetica this gives 0.523 × 1.8 ≈ 0.941 em.
-      return GetAscent() * 1.8;
+      return GetXHeight() * 1.8;
     }
 
     public double GetBottom(bool vertical)
@@ -490,7 +490,7 @@ namespace Dalronia.Drawing.Documents.PDF
 
     public double GetBaseline(bool vertical)
     {
-      return GetAscent() / 2;
+      return GetXHeight() / 2;
     }
 	}
 }
