@@ -17,6 +17,7 @@ namespace Dalronia
 	{
 		namespace Callbacks
 		{
+			using FontSource = Dalronia.ContentFile;
 			#region === FontsFolder ===
 
 			/// <summary>
@@ -102,7 +103,7 @@ namespace Dalronia
 					{
 						var file = fileProvider.Create(path);
 
-						if (!FontSource.n2178(file)) continue;
+						if (!FontSource.IsReadable(file)) continue;
 
 						if (Font.IsFontFile(file))
 						{
@@ -198,7 +199,7 @@ namespace Dalronia
 
 					foreach (var file in fileProvider.GetFiles(folder))
 					{
-						if (!FontSource.n2178(file)) continue;
+						if (!FontSource.IsReadable(file)) continue;
 
 						if (Font.IsFontFile(file))
 						{

@@ -21,6 +21,19 @@ namespace Dalronia
             }
         }
 
+        /// <summary>The vector of the given length pointing out of a side (Left is -x, Bottom is -y).</summary>
+        public static Vector ToPoint(Side side, double length)
+        {
+            switch (side)
+            {
+                case Side.Left: return new Vector(-length, 0d);
+                case Side.Right: return new Vector(length, 0d);
+                case Side.Bottom: return new Vector(0d, -length);
+                case Side.Top: return new Vector(0d, length);
+                default: throw new System.ArgumentException("Invalid side", "side");
+            }
+        }
+
         public static bool IsOpposite(Side first, Side second)
         {
             return second == Opposite(first);

@@ -293,6 +293,11 @@ namespace Dalronia.IO
             get { return Location; }
         }
 
+        internal FileProvider Options
+        {
+            get { return cache; }
+        }
+
         public string ContentType
         {
             get {

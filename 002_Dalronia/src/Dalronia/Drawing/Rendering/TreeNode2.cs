@@ -5,6 +5,7 @@ using Dalronia.Fonts;
 
 namespace Dalronia.Drawing.Rendering
 {
+	using TreeSource = Dalronia.Drawing.OptionalContent.OptionalContentGroup;
 	/// <summary>
 	///     Представляет элемент объектно деления изображения
 	/// </summary>
