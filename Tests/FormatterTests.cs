@@ -72,19 +72,20 @@ namespace Dalronia.Tests
             return pages;
         }
 
-        // Blocks stack down the region body (20pt margins, space-after between them); the block
-        // that no longer fits on the first page starts the second page at the top of its body.
+        // Blocks stack down the region body (20pt margins, space-after between them; a border
+        // comes after the space); the block that no longer fits on the first page starts the
+        // second page at the top of its body.
         [Fact]
         public void BlocksStackDownThePageAndBreakToTheNext()
         {
             string[] pages = FormatToPdfPages(
                 "<fo:block-container background-color='#FF0000' height='50pt' width='100pt' space-after='10pt'><fo:block/></fo:block-container>" +
-                "<fo:block-container background-color='#0000FF' height='30pt'><fo:block/></fo:block-container>" +
+                "<fo:block-container background-color='#0000FF' height='30pt' border='2pt solid black'><fo:block/></fo:block-container>" +
                 "<fo:block-container background-color='#00FF00' height='200pt'><fo:block/></fo:block-container>");
 
             Assert.Equal(2, pages.Length);
             Assert.Contains("1 0 0 rg\n20 -70 100 50 re\nf", pages[0]);
-            Assert.Contains("0 0 1 rg\n20 -110 160 30 re\nf", pages[0]);
+            Assert.Contains("0 0 1 rg\n20 -112 156 30 re\nf\n2 w\n19 -113 158 32 re", pages[0]);
             Assert.DoesNotContain("0 1 0 rg", pages[0]);
             Assert.Contains("0 1 0 rg\n20 -220 160 200 re\nf", pages[1]);
         }

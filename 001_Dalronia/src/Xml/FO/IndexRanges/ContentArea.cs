@@ -186,8 +186,8 @@ namespace Dalronia.Xml.FO.IndexRanges
                 }
                 // Indents collapse so the cross start is 0 and the cross end equals the former
                 // cross extent.
-                this.offsets.ResolvedOuterArea.CrossEnd = this.offsets.ResolvedOuterArea.CrossExtent;
-                this.offsets.ResolvedOuterArea.CrossStart = 0;
+                this.offsets.FinalArea.CrossEnd = this.offsets.FinalArea.CrossExtent;
+                this.offsets.FinalArea.CrossStart = 0;
                 this.offsets.Arrange(this.offsets.FinalArea, this);
                 // Retained only when the cursor is empty, meaning all content fit.
                 this.isRetained = !cursor.IsFinished();
