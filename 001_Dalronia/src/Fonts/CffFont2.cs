@@ -7,7 +7,7 @@ namespace Dalronia.Fonts
 {
 	using GlyphRefType = Dalronia.Fonts.CffGlyphRef.GlyphReferenceKind;
 
-internal class CffFont2 : Font
+internal class CffFont2 : Programs.Font
 {
   public LazyIntList glyphMap;
   private int    fontCount;

@@ -9,7 +9,7 @@ namespace Dalronia.Fonts
 	/// The class represents the structure containing all the information about one font.
 	/// All parts of the font can be gotten from the structure.
 	/// </summary>
-	internal class CffFontFile : Font
+	internal class CffFontFile : Programs.Font
 	{
 		private ArrayValue charStrings;
 		private bool widthsLoaded;

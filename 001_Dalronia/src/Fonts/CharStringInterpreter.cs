@@ -18,7 +18,7 @@ namespace Dalronia.Fonts
         /// </summary>
         private System.Collections.Hashtable m_Operators;
 
-        private Font m_Font;
+        private Programs.Font m_Font;
 
         /// <summary>
         /// State flags of the charstring being executed.
@@ -60,7 +60,7 @@ namespace Dalronia.Fonts
 
         #region Constructor
 
-        public CharStringInterpreter(CharStringSink iengine, Dalronia.Core.GlyphPathBuffer stack, Font ifont, byte[] flags)
+        public CharStringInterpreter(CharStringSink iengine, Dalronia.Core.GlyphPathBuffer stack, Programs.Font ifont, byte[] flags)
         {
             m_Flags = flags;
             m_Font = ifont;

@@ -586,7 +586,7 @@ namespace Dalronia.Fonts {
 
 	internal class GlyphRenderer {
 		private double scale;
-		private Font font;
+		private Programs.Font font;
 		private RenderOptions options;
 		private int[] cachedBounds;
 		private string cachedText;
@@ -596,7 +596,7 @@ namespace Dalronia.Fonts {
 
 		private bool drawBounds = false;
 
-		public GlyphRenderer(Font renderFont, RenderOptions renderOptions) {
+		public GlyphRenderer(Programs.Font renderFont, RenderOptions renderOptions) {
 			font = renderFont;
 			options = renderOptions;
 			SetFontSize(renderOptions.FontSize);
@@ -647,7 +647,7 @@ namespace Dalronia.Fonts {
 					CffGlyphRef pos = new CffGlyphRef();
 					pos.Kind = CffGlyphRef.GlyphReferenceKind.ByIndex;
 					pos.Value = c;
-					return ((Font)font).MeasureGlyph(pos);
+					return ((Programs.Font)font).MeasureGlyph(pos);
 				case FontKind.Cff:
 					return ((CffFontFile)font).GetWidthByCode((int)c);
 				case FontKind.TrueTypeWithPost:
@@ -846,7 +846,7 @@ namespace Dalronia.Fonts {
 	internal class TextImageRenderer {
 		private GlyphRenderer glyphRenderer;
 		private RenderOptions options;
-		private Font font;
+		private Programs.Font font;
 		private float scale;
 		private int[] textBounds;
 		private PaintEventArgs paintArgs;
@@ -885,7 +885,7 @@ namespace Dalronia.Fonts {
 		/// <param name="config">A configuration used for rendering the text.</param>
 		/// <param name="bitmap"></param>
 		/// <returns></returns>
-		public int RenderText(Font renderFont, RenderOptions config, ref Bitmap bitmap) {
+		public int RenderText(Programs.Font renderFont, RenderOptions config, ref Bitmap bitmap) {
 			bitmap = null;
 
 			options = config;

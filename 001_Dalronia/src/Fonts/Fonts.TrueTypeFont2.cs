@@ -21,7 +21,7 @@ namespace Dalronia.Fonts {
 		//|                             TTFFont
 		//|-------------------------------------------------------------------
 
-		internal class TrueTypeFont2 : Font {
+		internal class TrueTypeFont2 : Programs.Font {
 
 			internal TrueTypeFont3 Tables;
 			private int numGlyphs;

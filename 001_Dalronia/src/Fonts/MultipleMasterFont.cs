@@ -6,7 +6,7 @@ using Dalronia.Core;
 
 namespace Dalronia.Fonts
 {
-    internal class MultipleMasterFont : Font
+    internal class MultipleMasterFont : Programs.Font
     {
         internal double[,] BlendMatrix;
         internal double[] DesignCoordinates;

@@ -7,7 +7,7 @@ namespace Dalronia.Fonts
 	/// <summary>
 	/// Multiple master Type 1 font.
 	/// </summary>
-	internal class MultipleMasterFont2 : Font
+	internal class MultipleMasterFont2 : Programs.Font
 	{
 		internal Double[] WeightVector;
 		private JsonTokenReplayer replayer;

@@ -7,7 +7,7 @@ namespace Dalronia.Fonts {
 	/// This class represents OpenType font type.
 	/// Extends <see cref="Dalronia.Fonts.Font"/> class.
 	/// </summary>
-	internal class OpenTypeFont:Font {
+	internal class OpenTypeFont:Programs.Font {
 		private bool cmapListChanged=false;
 		private TrueTypeFont3 fontFile;
 		private CffFontFile cffFont=null;
@@ -1303,7 +1303,7 @@ namespace Dalronia.Fonts {
 
 			NameValue pair;
 
-			Font source=Font.Load(GetTableStream("CFF "));
+			Programs.Font source=Programs.Font.Load(GetTableStream("CFF "));
 			CffFontFile cffFile=source as CffFontFile;
 			GlyphEncodingTable charset=cffFile!=null?cffFile.Charset:null;
 			for(int i=0;i<256;i++) {
@@ -1491,7 +1491,7 @@ namespace Dalronia.Fonts {
 			if(cmap==null)
 				cmap=cmapSubtables[0] as CmapTable;
 
-			Font source=Font.Load(GetTableStream("CFF "));
+			Programs.Font source=Programs.Font.Load(GetTableStream("CFF "));
 			if(source.Kind == FontKind.Cff) {
 				// Reorder glyphs of the embedded CFF font by the charmap
 				cff=source as CffFontFile;
@@ -1822,7 +1822,7 @@ namespace Dalronia.Fonts {
 			multipleMasterFont=null;
 			if(fontFile.LoadTable("CFF ") == null)
 				throw new FontErrorException("Bad file for an OpenType font!");
-			var font=Font.Load(fontFile.LoadTable("CFF "));
+			var font=Programs.Font.Load(fontFile.LoadTable("CFF "));
 			if(font.GetType().Equals(typeof(CffFont2)))
 				cidFont=(CffFont2)font;
 			else if(font.GetType().Equals(typeof(CffFontFile)))

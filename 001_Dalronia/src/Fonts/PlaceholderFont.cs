@@ -6,7 +6,7 @@ namespace Dalronia.Fonts
 	/// Font with no outline data: queries on glyphs return -1, SaveTable writes nothing, and values
 	/// come from Metrics and Names.
 	/// </summary>
-	internal class PlaceholderFont : Font
+	internal class PlaceholderFont : Programs.Font
 	{
 		public FontSummary Metrics = new FontSummary(); 
 		public FontNames Names = new FontNames();

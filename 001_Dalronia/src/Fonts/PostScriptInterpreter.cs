@@ -18,7 +18,7 @@ namespace Dalronia.Fonts
 
 		protected DictionaryValue GlobalDict;
 
-		protected Font DefaultFont;
+		protected Programs.Font DefaultFont;
 
 		protected System.Collections.Hashtable OperatorTable;
 
@@ -42,7 +42,7 @@ namespace Dalronia.Fonts
 			DictionaryStack.Push(userDict);
 			InitOperators();
 		}
-		public PostScriptInterpreter(DictionaryValue globalDict, System.IO.Stream stream, Font font)
+		public PostScriptInterpreter(DictionaryValue globalDict, System.IO.Stream stream, Programs.Font font)
 		{
 			DictionaryStack = new Dalronia.Core.GlyphPathBuffer();
 			OperandStack = new Dalronia.Core.GlyphPathBuffer();
@@ -60,7 +60,7 @@ namespace Dalronia.Fonts
 			DictionaryStack.Push(userDict);
 			InitOperators();
 		}
-		public PostScriptInterpreter(DictionaryValue globalDict, Font font)
+		public PostScriptInterpreter(DictionaryValue globalDict, Programs.Font font)
 		{
 			DictionaryStack = new Dalronia.Core.GlyphPathBuffer();
 			OperandStack = new Dalronia.Core.GlyphPathBuffer();
@@ -99,7 +99,7 @@ namespace Dalronia.Fonts
 			InitOperators();
 		}
 
-		public void Reset(DictionaryValue globalDict, Font font)
+		public void Reset(DictionaryValue globalDict, Programs.Font font)
 		{
 			GlobalDict = globalDict;
 			BraceDepth = 0;

@@ -7,7 +7,7 @@ namespace Dalronia.Fonts
     /// <summary>
     ///     Type 1 font.
     /// </summary>
-    internal class Type1Font : Font
+    internal class Type1Font : Programs.Font
     {
         /// <summary>
         ///     Encoding maintained at font object.

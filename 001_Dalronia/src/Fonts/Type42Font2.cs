@@ -1,6 +1,6 @@
 namespace Dalronia.Fonts
 {
-	internal class Type42Font2: Font
+	internal class Type42Font2: Programs.Font
 	{
 		private TrueTypeFont2 fontProgram;
 		private PostScriptEncoding encoding;

@@ -475,7 +475,7 @@ namespace Dalronia.Fonts
 		/// <summary>
 		/// Runs the whole program from a fresh state: open and active, with no stems counted yet.
 		/// </summary>
-		internal void Execute(CharStringSink sink, GlyphPathBuffer stack, Font font)
+		internal void Execute(CharStringSink sink, GlyphPathBuffer stack, Programs.Font font)
 		{
 			byte[] flags = new byte[2];
 			flags[1] = 0;
@@ -545,7 +545,7 @@ namespace Dalronia.Fonts
 		/// Runs with flags the caller owns, so state such as the stem count carries across calls
 		/// that share the same array.
 		/// </summary>
-		internal void Execute(CharStringSink sink, GlyphPathBuffer stack, Font font, byte[] flags)
+		internal void Execute(CharStringSink sink, GlyphPathBuffer stack, Programs.Font font, byte[] flags)
 		{
 			CharStringInterpreter interpreter = new CharStringInterpreter(sink, stack, font, flags);
 
@@ -595,7 +595,7 @@ namespace Dalronia.Fonts
 				sink.EndChar();
 		}
 
-		internal void GetMetrics(int[] bounds, ref int width, Font font)
+		internal void GetMetrics(int[] bounds, ref int width, Programs.Font font)
 		{
 			PathBoundsCalculator buffer = new PathBoundsCalculator();
 			GlyphPathBuffer stack = new GlyphPathBuffer();
@@ -607,7 +607,7 @@ namespace Dalronia.Fonts
 			width = buffer.Width;
 		}
 
-		internal int GetWidth(Font font)
+		internal int GetWidth(Programs.Font font)
 		{
 			PathWidthMeter buffer = new PathWidthMeter();
 			GlyphPathBuffer stack = new GlyphPathBuffer();
@@ -683,7 +683,7 @@ namespace Dalronia.Fonts
 		/// Runs every operator except 0xE00 (ENDCHAR) and has no sink and no flags, so only the
 		/// stack effects of the program remain.
 		/// </summary>
-		internal void ExecuteOperators(GlyphPathBuffer stack, Font font)
+		internal void ExecuteOperators(GlyphPathBuffer stack, Programs.Font font)
 		{
 			CharStringInterpreter interpreter = new CharStringInterpreter(null, stack, font, null);
 			int m  =  0;

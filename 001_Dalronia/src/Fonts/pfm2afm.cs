@@ -861,7 +861,7 @@ namespace Dalronia.Fonts {
     /// Detects the font format from the stream and writes its AFM data.
     /// </summary>
     public static bool Create(Stream input, Stream output) {
-      Font font = Font.Load(input);
+      Programs.Font font = Programs.Font.Load(input);
 
       switch (font.Kind) {
         // Note that CompactFontFormat is handled by the Type 1 writer, and Cff by the CFF writer.
