@@ -1,3 +1,4 @@
+using FontSource = Dalronia.ContentFile;
 using System;
 using System.Xml;
 using Dalronia.Binary;

@@ -1,3 +1,4 @@
+using FontSource = Dalronia.ContentFile;
 using IFontInfo = Dalronia.Fonts.IFontStamp;
 using System.IO;
 

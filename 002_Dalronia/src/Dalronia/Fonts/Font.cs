@@ -1,3 +1,4 @@
+using FontSource = Dalronia.ContentFile;
 using IFontInfo = Dalronia.Fonts.IFontStamp;
 using System;
 using System.Collections.Generic;
@@ -24,7 +25,7 @@ namespace Dalronia.Fonts {
 		/// <summary>
 		/// Retrieves character maps
 		/// </summary>
-		protected FontMetrics charMap;
+		protected ScriptMetrics charMap;
 		/// <summary>
 		/// Retrieves max bytes for character
 		/// </summary>
@@ -75,7 +76,7 @@ namespace Dalronia.Fonts {
 		/// Retrieves font descriptors list for this font
 		/// </summary>
 		public abstract CodeMap GlyphNames { get; }
-		public abstract PenDefaults Outlines { get; }
+		public virtual PenDefaults Outlines { get { throw new NotSupportedException(); } }
 		/// <summary>
 		/// Retrieves PDF widths list for this font
 		/// </summary>
@@ -531,7 +532,7 @@ namespace Dalronia.Fonts {
 		/// <summary>
 		/// Retrieves character maps
 		/// </summary>
-		public virtual FontMetrics CharMap {
+		public virtual ScriptMetrics CharMap {
 			get {
 				return charMap;
 			}

@@ -27,7 +27,7 @@ namespace Dalronia.Fonts
 		private int underlinePosition;
 		private int underlineThickness;
 		private List<int> glyphOffsets;
-		private FontMetrics metrics;
+		private ScriptMetrics metrics;
 		private FontEmbeddingPermissions permissions;
 		private CodeMap kerning;
 		private Stream stream;
@@ -821,7 +821,7 @@ namespace Dalronia.Fonts
 		{
 			get { return stretch; }
 		}
-		internal FontMetrics Hinting
+		internal ScriptMetrics Hinting
 		{
 			get { return metrics; }
 		}

@@ -1,7 +1,7 @@
 namespace Dalronia.Fonts
 {
     /// <summary>
-    /// A default instance has HasValue false and all other values zero.
+    /// A default instance has SynthesizeStyles false and all other values zero.
     /// </summary>
     public struct FontInfo
     {
@@ -18,7 +18,7 @@ namespace Dalronia.Fonts
             _obliqueAngle = obliqueAngle;
         }
 
-        public bool HasValue
+        public bool SynthesizeStyles
         {
             get { return _fSet; }
         }

@@ -11,7 +11,7 @@ namespace Dalronia.Fonts
 		/// <summary>
 		/// The font program.
 		/// </summary>
-		FontFile Program { get; }
+		FontFile Kind { get; }
 	}
 
 	/// <summary>
@@ -23,9 +23,9 @@ namespace Dalronia.Fonts
 		/// Reads the charstring at the index in the given font of a set, using the reader passed
 		/// in.
 		/// </summary>
-		CffOperandReader GetCharString(int index, int fontIndex, CffOperandReader reader);
+		CffOperandReader GetLocalSubr(int index, int fontIndex, CffOperandReader reader);
 
-		CffOperandReader GetCharString(int index);
+		CffOperandReader GetLocalSubr(int index);
 
 		CffOperandReader GetGlobalSubr(int index, CffOperandReader reader);
 
@@ -34,12 +34,12 @@ namespace Dalronia.Fonts
 		/// <summary>
 		/// Horizontal stem width.
 		/// </summary>
-		double StemH { get; }
+		double Ascent { get; }
 
 		/// <summary>
 		/// Vertical stem width.
 		/// </summary>
-		double StemV { get; }
+		double Descent { get; }
 
 		/// <summary>
 		/// Reads the charstring for a character code.

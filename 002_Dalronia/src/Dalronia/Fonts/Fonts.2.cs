@@ -6,12 +6,14 @@ namespace Dalronia.Fonts
 	/// Font style bits; BoldItalic is Italic | Bold.
 	/// </summary>
 	[Flags]
-	internal enum FontStyle
+	public enum FontStyle
 	{
 		Normal = 0,
 		Italic = 1,
 		Bold = 2,
-		BoldItalic = 3
+		BoldItalic = 3,
+		Oblique = 4,
+		BackSlanted = 5
 	}
 
 	/// <summary>
@@ -192,7 +194,7 @@ namespace Dalronia.Fonts
 	/// <summary>
 	/// Label and creation time stamped into a saved font.
 	/// </summary>
-	internal interface IFontStamp
+	public interface IFontStamp
 	{
 		string GetLabel();
 

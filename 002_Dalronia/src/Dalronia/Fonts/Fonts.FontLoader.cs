@@ -1,3 +1,4 @@
+using FontSource = Dalronia.ContentFile;
 using System.Collections.Generic;
 using System.IO;
 namespace Dalronia.Fonts

@@ -23,7 +23,7 @@ namespace Dalronia.Fonts
 
          embeddingType = new FontEmbeddingPermissions(BigEndianReader.ReadInt16(data, 8));
 
-         // Subscript, superscript and strikeout values are kept in FontMetrics, and the named
+         // Subscript, superscript and strikeout values are kept in ScriptMetrics, and the named
          // properties below map onto its fields in read order.
          metrics.Left = (int)BigEndianReader.ReadInt16(data, 10);
          metrics.n2030 = (int)BigEndianReader.ReadInt16(data, 12);
@@ -90,7 +90,7 @@ namespace Dalronia.Fonts
       {
       }
       
-      public FontMetrics Metrics
+      public ScriptMetrics Metrics
       {
          get
          {
@@ -656,7 +656,7 @@ namespace Dalronia.Fonts
       private int defaultChar;
       private int breakChar;
       private int maxContext;
-      private FontMetrics metrics = default(FontMetrics);
+      private ScriptMetrics metrics = default(ScriptMetrics);
       private uint[] unicodeRanges = new uint[4];
       private uint[] codePageRanges = new uint[2];
 

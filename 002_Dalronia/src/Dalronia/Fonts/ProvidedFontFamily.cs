@@ -1,3 +1,4 @@
+using FontSource = Dalronia.ContentFile;
 namespace Dalronia.Fonts
 {
     /// <summary>

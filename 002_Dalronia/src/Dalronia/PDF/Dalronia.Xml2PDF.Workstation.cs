@@ -2,6 +2,7 @@ using IFontInfo = Dalronia.Fonts.IFontStamp;
 using IStreamEncoder = Dalronia.PDF.IPdfEncoder;
 using StreamKind = Dalronia.PDF.ObjectKind;
 using ResourceDictionary = Dalronia.Pdf.PdfResources;
+using PathBuilder = Dalronia.Drawing.PathBuilder;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -978,7 +979,7 @@ namespace Dalronia.Pdf
                 resources.WriteResourceDictionary();
         }
 
-        private void WritePageObject(Page page,
+        private void WritePageObject(Dalronia.Publisher.Rendering.Page page,
             object parent)
         {
             writer.BeginObject(page);
@@ -1117,7 +1118,7 @@ namespace Dalronia.Pdf
                     writer.CurrentArray.AddString(locator.Destination.Name);
                     writer.CurrentArray.BeginArray();
 
-                    Page page;
+                    Dalronia.Publisher.Rendering.Page page;
                     Rectangle2 bounds;
                     locator.GetLocation(out page, out bounds);
                     
@@ -1340,11 +1341,11 @@ namespace Dalronia.Pdf
             int count = 0;
             for (int i = 0; i < kids.Length; i++)
             {
-                if (kids[i] is Page)
+                if (kids[i] is Dalronia.Publisher.Rendering.Page)
                 {
                     ++count;
 
-                    WritePageObject(kids[i] as Page, kids);
+                    WritePageObject(kids[i] as Dalronia.Publisher.Rendering.Page, kids);
                 }
                 else
                 {
@@ -1951,7 +1952,7 @@ namespace Dalronia.Pdf
             logger.EndTask(taskId);
         }
 
-        public void WritePage(Page page)
+        public void WritePage(Dalronia.Publisher.Rendering.Page page)
         {
             if (SubsetFonts)
                 page.Layout();
@@ -1964,7 +1965,7 @@ namespace Dalronia.Pdf
             pageResources.Add(page, resources);
         }
 
-        private static void PrepareFonts(Page page)
+        private static void PrepareFonts(Dalronia.Publisher.Rendering.Page page)
         {
             foreach (var recorder in page.Elements)
             {
@@ -2200,8 +2201,8 @@ namespace Dalronia.Pdf
 
         #region Dictionaries
 
-        private readonly Dictionary<Page, ResourceDictionary> pageResources =
-            new Dictionary<Page, ResourceDictionary>();
+        private readonly Dictionary<Dalronia.Publisher.Rendering.Page, ResourceDictionary> pageResources =
+            new Dictionary<Dalronia.Publisher.Rendering.Page, ResourceDictionary>();
 
         #endregion
 

@@ -1,0 +1,55 @@
+namespace Dalronia.Fonts
+{
+	/// <summary>
+	/// The subscript, superscript and strikeout values of the OS/2 table, in font units and in the
+	/// table's order (Os2Table2 reads them; a font keeps them as its CharMap). The fields carry the
+	/// names Os2Table2 and the layout read them by.
+	/// </summary>
+	public struct ScriptMetrics
+	{
+		/// <summary>ySubscriptXSize</summary>
+		public int Left;
+		/// <summary>ySubscriptYSize</summary>
+		public int n2030;
+		/// <summary>ySubscriptXOffset</summary>
+		public int n2031;
+		/// <summary>ySubscriptYOffset</summary>
+		public int n2032;
+		/// <summary>ySuperscriptXSize</summary>
+		public int n2033;
+		/// <summary>ySuperscriptYSize</summary>
+		public int n2034;
+		/// <summary>ySuperscriptXOffset</summary>
+		public int n2035;
+		/// <summary>ySuperscriptYOffset</summary>
+		public int n2036;
+		/// <summary>yStrikeoutSize</summary>
+		public int n2037;
+		/// <summary>yStrikeoutPosition</summary>
+		public int n2038;
+
+		public int SubscriptXOffset
+		{
+			get { return n2031; }
+			set { n2031 = value; }
+		}
+
+		public int SubscriptYOffset
+		{
+			get { return n2032; }
+			set { n2032 = value; }
+		}
+
+		public int SuperscriptXOffset
+		{
+			get { return n2035; }
+			set { n2035 = value; }
+		}
+
+		public int SuperscriptYOffset
+		{
+			get { return n2036; }
+			set { n2036 = value; }
+		}
+	}
+}
