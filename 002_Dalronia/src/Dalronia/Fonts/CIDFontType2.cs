@@ -6,16 +6,16 @@ using System.Drawing;
 namespace Dalronia.Fonts {
 	internal class CIDFontType2 : Font, IFontHolder {
 		private Encoding encoding;
-		private FontFile fontFile;
+		private SfntFile fontFile;
 		private ArrayMetrics metrics;
 
 		public CIDFontType2(Stream stream, URI uri)
 			: base(uri) {
-			fontFile = new FontFile(stream);
+			fontFile = new SfntFile(stream);
 			Initialize();
 		}
 
-		public CIDFontType2(FontFile fontFile, URI uri)
+		public CIDFontType2(SfntFile fontFile, URI uri)
 			: base(uri) {
 			this.fontFile = fontFile;
 			Initialize();
@@ -92,7 +92,7 @@ namespace Dalronia.Fonts {
 				return metrics;
 			}
 		}
-		public FontFile Program {
+		public SfntFile Program {
 			get {
 				return fontFile;
 			}

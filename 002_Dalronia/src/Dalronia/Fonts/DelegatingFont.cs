@@ -14,14 +14,14 @@ namespace Dalronia.Fonts
     internal class DelegatingFont : Font, IFontHolder
     {
         Encoding encoding;
-        FontFile fontFile;
+        SfntFile fontFile;
         MetricsOverride metrics;
         public DelegatingFont(Stream stream, FontSource source) : base(source)
         {
-            fontFile = new FontFile(stream);
+            fontFile = new SfntFile(stream);
             Initialize();
         }
-        public DelegatingFont(FontFile fontFile, FontSource source) : base(source)
+        public DelegatingFont(SfntFile fontFile, FontSource source) : base(source)
         {
             this.fontFile = fontFile;
             Initialize();
@@ -103,7 +103,7 @@ namespace Dalronia.Fonts
                 return metrics;
             }
         }
-        public FontFile Kind
+        public SfntFile Kind
         {
             get
             {

@@ -11,18 +11,18 @@ namespace Dalronia.Fonts
     /// </summary>
     internal class EmbeddedFont : Font, IFontHolder, IGlyphTable, IGlyphMetrics
     {
-        private FontFile fontFile;
+        private SfntFile fontFile;
         private CffFontReader cffReader;
         private MetricsOverride metricsOverride;
         private CompositeEncoding encoding;
 
         public EmbeddedFont(Stream stream, FontSource source) : base(source)
         {
-            fontFile = new FontFile(stream);
+            fontFile = new SfntFile(stream);
             Initialize();
         }
 
-        public EmbeddedFont(FontFile file, FontSource source) : base(source)
+        public EmbeddedFont(SfntFile file, FontSource source) : base(source)
         {
             fontFile = file;
             Initialize();
@@ -201,7 +201,7 @@ namespace Dalronia.Fonts
             return cffReader.GetGlobalSubr(index);
         }
 
-        public FontFile Kind
+        public SfntFile Kind
         {
             get { return fontFile; }
         }

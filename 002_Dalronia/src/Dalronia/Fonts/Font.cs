@@ -711,7 +711,7 @@ namespace Dalronia.Fonts {
 				return new EmbeddedFont(stream, source);
 			}
 			if (isApple || isTrueType) {
-				FontFile file = new FontFile(stream);
+				SfntFile file = new SfntFile(stream);
 				if (file.GetTable(GlyphOperator.Cff) != null) {
 					return new FontProxy(file, source);
 				} else {

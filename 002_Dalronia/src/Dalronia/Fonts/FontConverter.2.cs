@@ -352,7 +352,7 @@ namespace Dalronia.Fonts
 			return table;
 		}
 
-		private static void RemoveTables(FontFile file, params GlyphOperator[] tags)
+		private static void RemoveTables(SfntFile file, params GlyphOperator[] tags)
 		{
 			for (int i = 0; i < tags.Length; i++)
 			{
@@ -360,7 +360,7 @@ namespace Dalronia.Fonts
 			}
 		}
 
-		private static void AddTables(FontFile file, Font font, params GlyphOperator[] tags)
+		private static void AddTables(SfntFile file, Font font, params GlyphOperator[] tags)
 		{
 			int maxContours = 0;
 			int maxPoints = 0;
@@ -439,7 +439,7 @@ namespace Dalronia.Fonts
 		/// </summary>
 		public static FontProxy Convert(Font font)
 		{
-			FontFile file = null;
+			SfntFile file = null;
 			switch (font.Kind2)
 			{
 			case FontTableTag.Proxy:
@@ -464,7 +464,7 @@ namespace Dalronia.Fonts
 			case FontTableTag.Type1:
 			case FontTableTag.Cff:
 			{
-				file = new FontFile();
+				file = new SfntFile();
 				AddTables(file, font, GlyphOperator.Cmap, GlyphOperator.Head, GlyphOperator.Hhea, GlyphOperator.Hmtx, GlyphOperator.Maxp, GlyphOperator.Name, GlyphOperator.Os2, GlyphOperator.Post, GlyphOperator.Glyf, GlyphOperator.Loca);
 				break;
 			}

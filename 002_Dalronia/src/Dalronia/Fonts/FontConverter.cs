@@ -386,7 +386,7 @@ namespace Dalronia.Fonts
             return table;
         }
 
-        private static void RemoveTables(FontFile program, params TableTag[] tags)
+        private static void RemoveTables(SfntFile program, params TableTag[] tags)
         {
             foreach (TableTag tag in tags)
             {
@@ -394,7 +394,7 @@ namespace Dalronia.Fonts
             }
         }
 
-        private static void AddTables(FontFile program, Dalronia.Fonts.Font font, params TableTag[] tags)
+        private static void AddTables(SfntFile program, Dalronia.Fonts.Font font, params TableTag[] tags)
         {
             int maxContours = 0;
             int maxPoints = 0;
@@ -472,13 +472,13 @@ namespace Dalronia.Fonts
 		/// </summary>
 		public static CidFontType0 Convert(Dalronia.Fonts.Font font) 
         {
-			FontFile program = null;
+			SfntFile program = null;
 
 			switch (font.Kind) 
             {
 				case FontKind.Type1:
 				case FontKind.MultipleMaster:
-					program = new FontFile();
+					program = new SfntFile();
 					AddTables(program, font, new TableTag[] {
 						TableTag.Cmap,
 						TableTag.Head,

@@ -13,7 +13,7 @@ namespace Dalronia.Fonts
 	/// <summary>
 	/// Класс, представляющий из себя поток открытого типа.
 	/// </summary>
-	public class FontFile
+	internal class SfntFile
 	{
 		bool isChanged = false;
 		private CompositeEncoding compositeEncoding;
@@ -34,7 +34,7 @@ namespace Dalronia.Fonts
 		private int numTables;
 		#region Table type selector
 		static private Dictionary<string, GlyphOperator> typeSelector = new Dictionary<string, GlyphOperator>();
-		static FontFile()
+		static SfntFile()
 		{
 			typeSelector["acnt"] = GlyphOperator.acnt;
 			typeSelector["avar"] = GlyphOperator.avar;
@@ -114,7 +114,7 @@ namespace Dalronia.Fonts
 		private Dictionary<GlyphOperator, IFontWriter> tableDictionary = new Dictionary<GlyphOperator, IFontWriter>();
 		private Cache<Rectangle> boundsCache = new Cache<Rectangle>();
 		private Cache<int> advanceWidthCache = new Cache<int>();
-		public FontFile(Stream stream)
+		public SfntFile(Stream stream)
 		{
 			this.stream = stream;
 			this.stream.Read(sfntVersion, 0, 4);
@@ -177,7 +177,7 @@ namespace Dalronia.Fonts
 				weightClass *= 100;
 			}
 		}
-		public FontFile()
+		public SfntFile()
 		{
 			isChanged = true;
 		}

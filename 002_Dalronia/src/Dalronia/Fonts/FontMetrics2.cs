@@ -62,7 +62,7 @@ namespace Dalronia.Fonts {
 			set { leading = value; }
 		}
 
-		public string FontFile {
+		public string SfntFile {
 			get { return fontFile; }
 			set { fontFile = value; }
 		}

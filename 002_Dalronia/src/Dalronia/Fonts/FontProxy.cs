@@ -8,17 +8,17 @@ using System.Drawing;
 namespace Dalronia.Fonts {
 
     /// <summary>
-    /// Font backed by a parsed FontFile; most metrics are copied once in Initialize, while glyph
+    /// Font backed by a parsed SfntFile; most metrics are copied once in Initialize, while glyph
     /// widths, bounds, encoding and saving go straight to the file.
     /// </summary>
     internal class FontProxy : Font, IFontHolder {
         public FontProxy(Stream stream, FontSource source)
             : base(source) {
-            fontFile = new FontFile(stream);
+            fontFile = new SfntFile(stream);
             Initialize();
         }
 
-        public FontProxy(FontFile fontFile, FontSource source)
+        public FontProxy(SfntFile fontFile, FontSource source)
             : base(source) {
             this.fontFile = fontFile;
             Initialize();
@@ -108,7 +108,7 @@ namespace Dalronia.Fonts {
         }
 
 
-        public FontFile Kind {
+        public SfntFile Kind {
             get { return fontFile; }
         }
 
@@ -141,7 +141,7 @@ namespace Dalronia.Fonts {
             fontFile.Close();
         }
 
-        private FontFile fontFile;
+        private SfntFile fontFile;
 
         private MetricsOverride metricsOverride;
     }

@@ -11,7 +11,7 @@ namespace Dalronia.Fonts
 		/// <summary>
 		/// The font program.
 		/// </summary>
-		FontFile Kind { get; }
+		SfntFile Kind { get; }
 	}
 
 	/// <summary>

@@ -87,7 +87,7 @@ namespace Dalronia.Fonts
 		private static Font GetFont(Stream stream, int index)
 		{
 			stream.Seek((long)offsets[index], SeekOrigin.Begin);
-			FontFile fontFile = new FontFile(stream);
+			SfntFile fontFile = new SfntFile(stream);
 			bool flag = true;
 			for (int i = 0; i < CffTables.EmbeddedSignature.Length; i++)
 			{

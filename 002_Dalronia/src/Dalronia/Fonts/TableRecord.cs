@@ -45,7 +45,7 @@ namespace Dalronia.Fonts
 				return 0;
 			}
 			TableRecord other = (TableRecord)arg;
-			return FontFile.GetTagString(type).CompareTo(FontFile.GetTagString(other.Tag));
+			return SfntFile.GetTagString(type).CompareTo(SfntFile.GetTagString(other.Tag));
 		}
 	}
 }

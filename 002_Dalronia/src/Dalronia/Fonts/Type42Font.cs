@@ -21,7 +21,7 @@ namespace Dalronia.Fonts {
 /// </summary>
 class Type42Font : Font, IGlyphSource, IFontHolder {
 		private readonly Type1Font2 psFont;
-		private readonly FontFile trueType; //embedded TT font
+		private readonly SfntFile trueType; //embedded TT font
 		private readonly GlyphEncoding encoding;
 		private MemoryStream sfntsStream;
 		private bool subsetPending;
@@ -47,7 +47,7 @@ class Type42Font : Font, IGlyphSource, IFontHolder {
 			sfntsStream.Flush();
 			sfntsStream.Seek(0, SeekOrigin.Begin);
 
-			trueType = new FontFile(sfntsStream);
+			trueType = new SfntFile(sfntsStream);
 
 			PsArray bbox = (PsArray)psFont.GetFontEntry("FontBBox");
 			int left = ((INumericObject)bbox[0]).IntValue;
@@ -223,7 +223,7 @@ class Type42Font : Font, IGlyphSource, IFontHolder {
 			}
 		}
 
-		public FontFile Kind {
+		public SfntFile Kind {
 			get {
 				return trueType;
 			}
