@@ -153,6 +153,11 @@ namespace Dalronia.Fonts
 			get { return size; }
 		}
 
+		double IFontDescriptor.Size
+		{
+			get { return size; }
+		}
+
 		/// <summary>Gets the font stretch value.</summary>
 		/// <returns><see cref="FontWidth"/> instance.</returns>
 		public FontWidth Stretch
