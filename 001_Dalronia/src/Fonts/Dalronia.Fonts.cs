@@ -11,7 +11,7 @@ namespace Dalronia.Fonts {
 	/// Constructor used when font is read from PDF document.
 	/// In this case, we know nothing about this encoding.
 	/// </remarks>
-	internal sealed class PostScriptEncoding : Encoding {
+	internal sealed class PostScriptEncoding : EncodingBase {
 		private CffValue source;
 		private string[] names;
 		/// <summary>
@@ -109,7 +109,7 @@ namespace Dalronia.Fonts {
 		}
 	}
 
-	internal class CharCodeEncoding : Encoding {
+	internal class CharCodeEncoding : EncodingBase {
 		/// <summary>
 		/// Constructor. Results in the creation of empty encoding.
 		/// </summary>

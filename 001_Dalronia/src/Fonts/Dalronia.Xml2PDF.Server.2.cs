@@ -186,7 +186,7 @@ namespace Dalronia.Fonts
     /// defaults: empty strings, zero numbers, a zero bounding box, and width 0 for every code from
     /// 0 to 255.
     /// </summary>
-    internal class FontMetrics
+    internal class AfmMetrics
     {
         #region fields
         double capHeight;
@@ -203,8 +203,8 @@ namespace Dalronia.Fonts
         int[] charWidths = new int[256];
         #endregion
 
-        #region FontMetrics(Stream)
-        public FontMetrics(Stream stream)
+        #region AfmMetrics(Stream)
+        public AfmMetrics(Stream stream)
         {
             // A null stream leaves every field at its default instead of throwing.
             if (stream == null)
@@ -213,8 +213,8 @@ namespace Dalronia.Fonts
         }
         #endregion
 
-        #region FontMetrics(string)
-        public FontMetrics(string path)
+        #region AfmMetrics(string)
+        public AfmMetrics(string path)
         {
             // File.Open throws on a missing or locked file instead of returning null. The file is
             // closed only if Parse returns normally.

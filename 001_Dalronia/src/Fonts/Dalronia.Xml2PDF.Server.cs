@@ -420,12 +420,12 @@ namespace Dalronia.Fonts
 	}
 
 	//Table contents are read only on demand, so public members call EnsureLoaded() before using them.
-	internal abstract class Encoding
+	internal abstract class EncodingBase
 	{
 
 		protected bool loaded = false;
 
-		public Encoding() {
+		public EncodingBase() {
 		}
 
 		protected abstract bool Load();
@@ -444,7 +444,7 @@ namespace Dalronia.Fonts
 	/// <summary>
 	/// Provides access to CMAP table.
 	/// </summary>
-	internal class CmapTable : Encoding
+	internal class CmapTable : EncodingBase
 	{
 		#region Private Fields
 

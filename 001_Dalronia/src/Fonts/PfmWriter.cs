@@ -10,15 +10,15 @@ namespace Dalronia.Fonts
   /// </summary>
   internal class PfmWriter
   {
-    private FontMetrics metrics;
+    private AfmMetrics metrics;
     private string menuName = "";
 
-    public PfmWriter( FontMetrics fontMetrics )
+    public PfmWriter( AfmMetrics fontMetrics )
     {
       metrics = fontMetrics;
     }	
 
-    public PfmWriter( FontMetrics fontMetrics, Stream afmStream )
+    public PfmWriter( AfmMetrics fontMetrics, Stream afmStream )
     {
       metrics = fontMetrics;
       Dalronia.Core.AfmReader reader = new Dalronia.Core.AfmReader( afmStream );

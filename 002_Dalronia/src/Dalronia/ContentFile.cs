@@ -80,6 +80,11 @@ namespace Dalronia
 		}
 		public Dalronia.IO.FileProvider Provider { get { return provider; } }
 		public bool IsExternal { get { return isExternal; } }
+		public bool CloseAfterRead { get { return isExternal; } }
+		public bool OwnsStream { get { return isExternal; } }
+		/// <summary>The stream the file wraps (null for a file read by path); with Path it tells two sources apart.</summary>
+		public object Id { get { return stream; } }
+		public static bool IsValid(ContentFile file) { return IsReadable(file); }
 		public string Path { get { return path; } }
 		public System.DateTime LastWriteTime { get { return provider.GetLastWriteTime(path, stream); } }
 	}
