@@ -1,3 +1,4 @@
+using Rectangle2 = Dalronia.BoundingBox;
 using IFontInfo = Dalronia.Fonts.IFontStamp;
 using IStreamEncoder = Dalronia.PDF.IPdfEncoder;
 using StreamKind = Dalronia.PDF.ObjectKind;

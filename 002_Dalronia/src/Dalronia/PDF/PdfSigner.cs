@@ -1,3 +1,4 @@
+using Rectangle2 = Dalronia.BoundingBox;
 namespace Dalronia.Pdf {
     using System;
     using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using Rectangle2 = Dalronia.BoundingBox;
 using System;
 using System.IO;
 
