@@ -1,3 +1,4 @@
+using GlyphIdMap = Dalronia.Fonts.PairTable;
 using System.Collections.Generic;
 
 namespace Dalronia.Fonts
@@ -10,7 +11,7 @@ namespace Dalronia.Fonts
         /// </summary>
         public void RemoveEmptyGroups(List<int> goods)
         {
-            _default.RemapKeys(goods);
+            _default.Remap(goods);
 
             // --
             // Get every subset and remove keys for those not in the goods list.
@@ -21,7 +22,7 @@ namespace Dalronia.Fonts
             foreach (KeyValuePair<int, GlyphIdMap> kvp in _subsets)
             {
                 GlyphIdMap tr = kvp.Value;
-                tr.RemapKeys(goods);
+                tr.Remap(goods);
 
                 if (tr.Count != 0)
                 {
@@ -64,13 +65,13 @@ namespace Dalronia.Fonts
         {
             GlyphIdMap map;
             if (_subsets.TryGetValue(value, out map))
-                return map.GetValue(key);
+                return map.FindValue(key);
             return 0;
         }
 
         public int LookupCode(int hi, int lo)
         {
-            return _default.GetValue((hi << 16) + lo);
+            return _default.FindValue((hi << 16) + lo);
         }
 
         public int Count

@@ -46,9 +46,9 @@ namespace Dalronia.Fonts
 			else if( classification.WeightClass==FontClassification.FontWeightClass.SemiBold || classification.WeightClass==FontClassification.FontWeightClass.ExtraBold || classification.WeightClass==FontClassification.FontWeightClass.Black )
 				weights.Add( FontCharset.Weight, 50 );
 
-			if( classification.WeightClass==FontClassification.FontWeightClass.Condensed )
+			if( classification.WidthClass==FontClassification.FontWidthClass.Condensed )
 				weights.Add( FontCharset.Width2 );
-			else if( classification.WeightClass==FontClassification.FontWeightClass.SemiCondensed || classification.WeightClass==FontClassification.FontWeightClass.ExtraCondensed || classification.WeightClass==FontClassification.FontWeightClass.UltraCondensed )
+			else if( classification.WidthClass==FontClassification.FontWidthClass.SemiCondensed || classification.WidthClass==FontClassification.FontWidthClass.ExtraCondensed || classification.WidthClass==FontClassification.FontWidthClass.UltraCondensed )
 				weights.Add( FontCharset.Width2, 50 );
 
 			// A negative italic angle or "italic" in the name marks the font as italic; script

@@ -1,3 +1,4 @@
+using GlyphIdMap = Dalronia.Fonts.PairTable;
 using IFontInfo = Dalronia.Fonts.IFontStamp;
 using System;
 using System.Collections.Generic;
@@ -88,7 +89,7 @@ namespace Dalronia.Fonts
                 BigEndianWriter.WriteUInt16(s, (uint)searchRange);
                 BigEndianWriter.WriteUInt16(s, (uint)entrySelector);
                 BigEndianWriter.WriteUInt16(s, (uint)rangeShift);
-                SortedList<int, int> map = group.GetMap();
+                SortedList<int, int> map = group.GetPairs();
                 foreach (KeyValuePair<int, int> entry in map)
                 {
                     BigEndianWriter.WriteUInt32(s, (uint)entry.Key);
