@@ -71,7 +71,7 @@ namespace Dalronia.Layout {
 			layout.AppendText(text, format);
 			Dalronia.Text.TextCursor end = layout.Cursor;
 			layout.Layout(0, false, renderer.Canvas.n1F73.Resources.n1F74);
-			PathCommandKind kind = PathCommandKind.n22F9;
+			PathCommandKind kind = PathCommandKind.Horizontal;
 			Dalronia.Drawing.PenStyle paintFlags = renderer.PaintFlags;
 			Dalronia.Text.FilteredCursor cursor = new Dalronia.Text.FilteredCursor(start);
 			Dalronia.Text.FilteredCursor runStart = new Dalronia.Text.FilteredCursor(start);

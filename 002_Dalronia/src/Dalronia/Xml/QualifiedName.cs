@@ -10,7 +10,7 @@ namespace Dalronia.Xml
 	/// <summary>
 	/// <![CDATA[Класс описывает XML-элемент шаблона.]]>
 	/// </summary>
-	public class QualifiedName : IEquatable<QualifiedName>
+	public partial class QualifiedName : IEquatable<QualifiedName>
 	{
 		/// <summary>
 		/// <![CDATA[Префикс пространства имён XML документа.]]>
@@ -181,23 +181,6 @@ namespace Dalronia.Xml
 		/// </summary>
 		public virtual void AddText(string text, bool isWhiteSpace, IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
 		{
-		}
-
-		/// <summary>
-		/// <![CDATA[Добавляет разрешенные дочерние элементы.]]>
-		/// </summary>
-		/// <param name="publisher"><![CDATA[Публикатор, индекс которого задаёт разрешённые дочерние элементы.]]></param>
-		/// <exception cref="System.InvalidOperationException">Invalid operation.</exception>
-		public void AttachPublisher(DocumentPublisher publisher)
-		{
-			// Replacement is allowed only while no child has been added; an empty cache may still
-			// be replaced.
-			if (this.children != null && this.children.Count > 0)
-				throw new InvalidOperationException();
-			this.children = publisher.rootIndex;
-			// From here on, AddChild and both AddChildren overloads throw, so the allowed children
-			// come only from the publisher's index.
-			this.childrenFixed = true;
 		}
 
 		/// <summary>

@@ -7,6 +7,7 @@ using Dalronia.Publisher.Layout;
 namespace Dalronia.Publisher.Collections
 {
 	using ConstraintContext = Dalronia.Publisher.Rendering.PublishingContext;
+	using FontStyle2 = Dalronia.Drawing.Destinations.FontStyle2;
 	/// <summary>
 	/// Bookmark entries for the document, kept in the order they are added.
 	/// </summary>

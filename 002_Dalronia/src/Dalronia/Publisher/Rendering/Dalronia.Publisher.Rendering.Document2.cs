@@ -11,6 +11,7 @@ using Dalronia.Publisher.Rendering.Graphics;
 using Dalronia.IO;
 
 namespace Dalronia.Publisher.Rendering {
+	using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
 	/// <summary>
 	/// Holds the model of one document being laid out: pages, forms, colours, styles, links and
 	/// resources. Dispose releases pages, forms and resources once; later calls do nothing.
@@ -62,8 +63,8 @@ namespace Dalronia.Publisher.Rendering {
 				stroke = { color = colors.Black, width = 1.0d, miterLimit = 10.0d },
 				matrix = AffineMatrix.Identity,
 				inverseMatrix = AffineMatrix.Identity,
-				fillPattern = Brush2.CreateDefault(),
-				strokePattern = Brush2.CreateDefault()
+				fillPattern = Brush2.NullRegion(),
+				strokePattern = Brush2.NullRegion()
 			};
 			return state;
 		}

@@ -407,9 +407,9 @@ namespace Dalronia.Publisher.Rendering
 			// A three-element array with no initialiser is all zeros, so "Produced by " is drawn
 			// in black.
 			SetFillColor(new ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[3]));
-			DrawText(new Dalronia.Text.TextRange(cursor, cursor2), x, y, PathCommandKind.Baseline);
+			DrawText(new Dalronia.Text.TextRange(cursor, cursor2), x, y, PathCommandKind.Horizontal);
 			SetFillColor(new ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[3] { 0.3984375, 0.0, 0.0 }));
-			DrawText(new Dalronia.Text.TextRange(cursor2, cursor3), num13, y, PathCommandKind.Baseline);
+			DrawText(new Dalronia.Text.TextRange(cursor2, cursor3), num13, y, PathCommandKind.Horizontal);
 			SetStrokeColor(new ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[3] { 0.3984375, 0.0, 0.0 }));
 			SetLineWidth(0.25);
 			SetOrigin(num13, y2);

@@ -16,6 +16,7 @@ using GraphicsState = Dalronia.Publisher.Rendering.Graphics.GraphicsState;
 
 namespace Dalronia.Publisher.Rendering
 {
+    using DashArray = Dalronia.Drawing.DashPattern;
 	/// <summary>
 	/// Canvas used for drawing to the page description. It keeps the current
 	/// graphics state with a save stack and passes path operations to the current layer.
@@ -673,8 +674,8 @@ namespace Dalronia.Publisher.Rendering
 					CurrentFlags |= StateFlags.Clip;
 				// The clip is applied to the stroke and fill patterns by reference, so the state
 				// may end up holding new pattern objects.
-				Dalronia.Drawing.Graphics.Brush2.Intersect(ref state.strokePattern, clipPath);
-				Dalronia.Drawing.Graphics.Brush2.Intersect(ref state.fillPattern, clipPath);
+				Dalronia.Drawing.Graphics.ClipRegion.Intersect(ref state.strokePattern, clipPath);
+				Dalronia.Drawing.Graphics.ClipRegion.Intersect(ref state.fillPattern, clipPath);
 			}
 		}
 

@@ -20,6 +20,7 @@ using Dalronia.Configuration;
 
 namespace Dalronia.Publisher.Rendering
 {
+	using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
 	abstract partial class XmlRendererBase : PathBuilder, IRenderer
 	{
 		protected Dalronia.Drawing.AffineMatrix PageTransform = new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, 0, 0);

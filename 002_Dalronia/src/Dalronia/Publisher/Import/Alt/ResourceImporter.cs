@@ -458,7 +458,7 @@ namespace Dalronia.Publisher.Import.Alt
 			{
 				Dalronia.Drawing.Matrix2.TryParse((FormatTemplate)str, out transform);
 			}
-			PathCommandKind writingMode = PathCommandKind.n22F9;
+			PathCommandKind writingMode = PathCommandKind.Horizontal;
 			str = GetAttribute(textElement, schema.WritingMode);
 			if (str != null)
 			{

@@ -794,7 +794,7 @@ namespace Dalronia.Publisher.Reading.Alt
 
             if ( value != null )
             {
-                result.Clip = new Dalronia.Drawing.Graphics.Brush2();
+                result.Clip = new Dalronia.Drawing.Graphics.ClipRegion();
                 // The clip is a ';'-separated list of path strings, each added as its own clip
                 // item.
                 string[] coords = value.Split( ';' );

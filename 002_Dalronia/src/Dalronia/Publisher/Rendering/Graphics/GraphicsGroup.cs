@@ -8,6 +8,7 @@ using Dalronia.Text;
 
 
 namespace Dalronia.Publisher.Rendering.Graphics {
+    using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     /// <summary>
     /// Группа элементов.
     /// </summary>

@@ -6,6 +6,8 @@ using Dalronia.Drawing.OptionalContent;
 
 namespace Dalronia.Publisher.Rendering.Graphics
 {
+    using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
+    using DashArray = Dalronia.Drawing.DashPattern;
     /// <summary>
     /// Current drawing state. Fill and stroke are copy-on-write: a setter clones them before
     /// writing whenever any element holds a reference.
@@ -254,7 +256,7 @@ namespace Dalronia.Publisher.Rendering.Graphics
 
         /// <summary>
         /// The copy does not reproduce every field. The matrix becomes identity, the fill pattern
-        /// becomes a default brush, fill content becomes null, and the mask is not copied.
+        /// becomes the null region, fill content becomes null, and the mask is not copied.
         /// </summary>
         public GraphicsState Clone()
         {
@@ -264,7 +266,7 @@ namespace Dalronia.Publisher.Rendering.Graphics
                 stroke = Utils.Clone<StrokeOptions>(stroke),
                 matrix = AffineMatrix.Identity,
                 inverseMatrix = inverseMatrix,
-                fillPattern = Brush2.CreateDefault(),
+                fillPattern = Brush2.NullRegion(),
                 strokePattern = Utils.Clone<Brush2>(strokePattern),
                 fillContent = null,
                 strokeContent = strokeContent

@@ -5,6 +5,7 @@ using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Publisher.Rendering.Graphics
 {
+    using DashArray = Dalronia.Drawing.DashPattern;
     /// <summary>
     /// Stroke settings shared between the state and drawn elements, using the same reference
     /// counting as FillOptions, where -1 means disposed.

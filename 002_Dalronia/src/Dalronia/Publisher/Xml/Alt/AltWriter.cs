@@ -855,31 +855,31 @@ namespace Dalronia.Publisher.Xml.Alt
 
         static void InitializeElementNames()
         {
-            ElementNames[DrawingCommand.n223E] = "clip-region";
-            ElementNames[DrawingCommand.n23EC] = "bbox";
-            ElementNames[DrawingCommand.n2278] = "form-link";
+            ElementNames[DrawingCommand.Clip] = "clip-region";
+            ElementNames[DrawingCommand.FormPosition] = "bbox";
+            ElementNames[DrawingCommand.FormName] = "form-link";
             ElementNames[DrawingCommand.Form] = "form";
-            // Both n23ED and n23EE are written as "group" elements.
-            ElementNames[DrawingCommand.n23ED] = "group";
-            ElementNames[DrawingCommand.n23EE] = "group";
+            // Both Group and TransformedGroup are written as "group" elements.
+            ElementNames[DrawingCommand.Group] = "group";
+            ElementNames[DrawingCommand.TransformedGroup] = "group";
             ElementNames[DrawingCommand.Path] = "path";
             ElementNames[DrawingCommand.Text] = "text";
-            ElementNames[DrawingCommand.n2220] = "layer";
-            ElementNames[DrawingCommand.n221D] = "layers";
-            ElementNames[DrawingCommand.n223D] = "ocg";
-            ElementNames[DrawingCommand.n221B] = "page";
+            ElementNames[DrawingCommand.Layer] = "layer";
+            ElementNames[DrawingCommand.GroupId] = "layers";
+            ElementNames[DrawingCommand.OptionalContentGroup] = "ocg";
+            ElementNames[DrawingCommand.Page] = "page";
             ElementNames[DrawingCommand.PathData] = "path-data";
             ElementNames[DrawingCommand.Transform] = "transform";
-            ElementNames[DrawingCommand.n223A] = "z-index";
-            ElementNames[DrawingCommand.n2241] = "mask";
-            ElementNames[DrawingCommand.n2249] = "stroke";
-            ElementNames[DrawingCommand.n224B] = "stroke-opacity";
-            ElementNames[DrawingCommand.n23EF] = "stroke-cap-style";
-            ElementNames[DrawingCommand.n2251] = "stroke-line-join";
-            ElementNames[DrawingCommand.n2254] = "stroke-miter-limit";
-            ElementNames[DrawingCommand.n23F0] = "stroke-line-width";
-            ElementNames[DrawingCommand.n225A] = "stroke-dash-array";
-            ElementNames[DrawingCommand.n225D] = "stroke-dash-offset";
+            ElementNames[DrawingCommand.ZIndex] = "z-index";
+            ElementNames[DrawingCommand.Mask] = "mask";
+            ElementNames[DrawingCommand.Stroke] = "stroke";
+            ElementNames[DrawingCommand.StrokeOpacity] = "stroke-opacity";
+            ElementNames[DrawingCommand.StrokeLineCap] = "stroke-cap-style";
+            ElementNames[DrawingCommand.StrokeLineJoin] = "stroke-line-join";
+            ElementNames[DrawingCommand.StrokeMiterLimit] = "stroke-miter-limit";
+            ElementNames[DrawingCommand.StrokeWidth] = "stroke-line-width";
+            ElementNames[DrawingCommand.StrokeDashArray] = "stroke-dash-array";
+            ElementNames[DrawingCommand.StrokeDashOffset] = "stroke-dash-offset";
         }
     }
 }

@@ -13,6 +13,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
+	using StringListAttribute = Dalronia.Xml.Attributes.ListAttribute;
     /// <summary>
     /// Base class for properties whose values are lists or combinations of items. Subclasses supply
     /// Read and override ReadItem or ReadMultiItem.
@@ -66,7 +67,7 @@ namespace Dalronia.Xml.Css.Attributes
         {
             if (separator == 0)
                 return l.SkipOptionalSeparator(',', ref startIndex);
-            return l.SkipDelimitersOrWhiteSpace(separator, ref startIndex);
+            return l.SkipSeparator(separator, ref startIndex);
         }
 
         /// <summary>Reads "a   b" or "a , b"</summary>
@@ -161,14 +162,14 @@ namespace Dalronia.Xml.Css.Attributes
             // A negative length means the word has not been measured yet; it is measured here from
             // startIndex.
             if (length < 0)
-                length = l.GetWord(startIndex);
+                length = l.GetIdentifierLength(startIndex);
 
             if (length <= 0)
                 return false;
 
             int key = l.GetHashCode<IAttribute>((StringKeyDictionary<IAttribute>)keywords, startIndex, length);
 
-            int mapIndex = l.IndexOf<IAttribute>(keywords, startIndex, length, key);
+            int mapIndex = l.FindKeyword<IAttribute>(keywords, startIndex, length, key);
             if (mapIndex != -1)
             {
                 // The keyword is consumed by moving past its length.
@@ -182,7 +183,7 @@ namespace Dalronia.Xml.Css.Attributes
 
         protected bool ReadNamedValue(ParseContext l, ref int startIndex, ref int length, bool isTopLevelRead, out IAttribute value)
         {
-            ColorAttribute color = ReadColor(l, ref startIndex, ref length, null, CssColorTable.Colors);
+            ColorAttribute color = ReadColorValue(l, ref startIndex, ref length, null, CssColorTable.Colors) as ColorAttribute;
             value = color;
             return value != null;
         }
