@@ -255,12 +255,12 @@ namespace Dalronia.Publisher.Rendering
             xmlWriter.WriteAttributeString("SpotID",
                 this.signatureContext.SignatureId);
             xmlWriter.WriteAttributeString("SignerName",
-                this.signatureContext.Credentials.Contact);
+                this.signatureContext.Credentials.Role);
             xmlWriter.WriteStartElement("Intent");
-            xmlWriter.WriteString(this.signatureContext.Credentials.Role);
+            xmlWriter.WriteString(this.signatureContext.Credentials.Reason);
             xmlWriter.WriteEndElement();
             xmlWriter.WriteStartElement("SigningLocation");
-            xmlWriter.WriteString(this.signatureContext.Credentials.Reason);
+            xmlWriter.WriteString(this.signatureContext.Credentials.Location);
             xmlWriter.WriteEndElement();
             xmlWriter.WriteEndElement();
             xmlWriter.WriteEndElement();

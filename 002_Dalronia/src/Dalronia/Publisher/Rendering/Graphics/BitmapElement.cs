@@ -13,8 +13,8 @@ namespace Dalronia.Publisher.Rendering.Graphics
         internal BitmapElement(IImageResource image, BoundingBox position)
         {
             this.image = image;
-            // Dereferences the image, so a null image throws here.
-            image.AddRef();
+            // Takes a reference when the image is reference counted; Dispose releases it.
+            Utils.AddRef(image);
             this.position = position;
         }
 

@@ -474,12 +474,12 @@ namespace Dalronia.Publisher.Xps.Signing
 
             public SigningCredentials(Dalronia.Publisher.Configuration.PdfSecurity security)
             {
-                certificateFile = security.CertificateFile;
-                password =new Dalronia.Geometry.PasswordHolder( security.Password);
-                location = security.Location;
-                reason = security.Reason;
-                contact = security.Contact;
-                role = security.Role;
+                certificateFile = security.CertificatePath;
+                password =new Dalronia.Geometry.PasswordHolder( security.CertificatePassword);
+                location = security.SignerLocation;
+                reason = security.SigningReason;
+                contact = security.SignerContactInfo;
+                role = security.SignerName;
                 // A missing file or a bad password is swallowed, and the object is then left
                 // without a certificate; use HasCertificate to check. A certificate without a
                 // private key still throws ApplicationException.
