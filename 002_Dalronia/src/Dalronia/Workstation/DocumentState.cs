@@ -43,9 +43,9 @@ namespace Dalronia.Workstation
 					else if(Uri.IsWellFormedUriString(documentPath, UriKind.Absolute)) documentSource = TransformSourceKind.Url;
 					else documentSource = TransformSourceKind.Unknown;
 
-					// Only a non-empty path moves the resource base location; clearing the
-					// document leaves the previous base in place.
-					Resources2.BaseLocation = documentPath;
+					// Only a non-empty path becomes the document dialog's last path; clearing the
+					// document leaves the previous one in place.
+					Resources2.LastDocumentDialogPath = documentPath;
 				}
 				// Raised even when the path is empty or unchanged.
 				changed();

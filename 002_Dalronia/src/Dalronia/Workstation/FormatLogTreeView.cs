@@ -85,8 +85,8 @@ namespace Dalronia.Workstation {
                 return;
             }
 
-            node = new TreeNode(job.Log.Log.RootGroup.ToString());
-            AddLogItems(node, job.Log.Log.RootGroup);
+            node = new TreeNode(job.Log.Log.Root.ToString());
+            AddLogItems(node, job.Log.Log.Root);
             Nodes.Add(node);
             if (!append) {
                 node.Expand();

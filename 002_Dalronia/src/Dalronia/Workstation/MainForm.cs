@@ -18,6 +18,8 @@ namespace Dalronia.Workstation
 	using Dalronia.Workstation.Forms;
 	using Ui.Controls;
 	using Ui.Rendering;
+	using ImageLoader = Dalronia.Publisher.Controls.ImageLoader;
+	using BatchFormatDialog = Dalronia.Workstation.MultipleFileFormatDialog;
 
 	public class MainForm : Form
 	{
@@ -563,7 +565,7 @@ namespace Dalronia.Workstation
 			// The item's tool tip holds the full path. The box shows the text converted for its
 			// current focus state.
 			comboBox.ThemeStyle.Text = item.ToolTipText;
-			comboBox.Text = comboBox.ThemeStyle.GetText(comboBox.Focused ? ThemeStyle.StateKind.Focused : ThemeStyle.StateKind.Normal);
+			comboBox.Text = comboBox.ThemeStyle.GetText(comboBox.Focused ? ThemeStyle.StateKind.Focused : ThemeStyle.StateKind.Unfocused);
 			this.ApplyPath(comboBox);
 		}
 
@@ -643,7 +645,7 @@ namespace Dalronia.Workstation
 
 			// In PDF mode the save dialog offers only PDF and the output format is forced to PDF.
 			// Otherwise the format chosen in the dialog is used.
-			DialogHelper.SaveDialogResult saveResult = DialogHelper.ShowSaveDialog(Resources2.PDFMode ? DialogHelper.SaveFileKind.Pdf : DialogHelper.SaveFileKind.Document, Path.GetFileNameWithoutExtension(DocumentState.Document), ((FormatOptions)this.configurationControl.GetSettings(ExportKind.Preferences)).SaveOptions);
+			DialogHelper.SaveDialogResult saveResult = DialogHelper.ShowSaveDialog(Resources2.PDFMode ? DialogHelper.SaveFileKind.FormattedOutput : DialogHelper.SaveFileKind.Format, Path.GetFileNameWithoutExtension(DocumentState.Document), ((FormatOptions)this.configurationControl.GetSettings(ExportKind.Preferences)).SaveOptions);
 			if (saveResult.DialogResult != DialogResult.OK)
 				return;
 

@@ -78,12 +78,12 @@ namespace Dalronia.Workstation {
                     }
                 } catch (Exception e) {
                     // A failed input is logged and skipped, and the rest are still merged.
-                    logger.AddError(e, 0);
+                    logger.LogException(e, 0);
                 }
             }
 
             if (!string.IsNullOrEmpty(sourcePath)) {
-                Document2 background = DocumentState.Reader.Load(sourcePath);
+                Document2 background = DocumentState.Reader.Load(sourcePath, APEngine.DetectInputFormat(sourcePath));
                 // Applies the background across all pages, from 0 to PageCount − 1, after every
                 // input has been merged.
                 Context result = document.AppendWithBackground(background, 0, document.PageCount - 1, false, -1d);
@@ -101,7 +101,7 @@ namespace Dalronia.Workstation {
                     document.SaveToFile(outputFormat, outputPath, logger, 0.3);
                 }
             } catch (Exception e) {
-                logger.AddError(e, 0);
+                logger.LogException(e, 0);
             }
         }
 
@@ -129,7 +129,7 @@ namespace Dalronia.Workstation {
 
         public override TimeSpan Duration {
             get {
-                return logger.ElapsedTime;
+                return logger.Elapsed;
             }
         }
 

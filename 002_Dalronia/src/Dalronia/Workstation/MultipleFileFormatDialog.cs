@@ -525,7 +525,7 @@ namespace Dalronia.Workstation
         {
             // The suggested name is "Merged_" plus the current local time as yyyyMMdd-HHmmss, in a
             // 24-hour clock with zero padding.
-            DialogHelper.SaveDialogResult result = DialogHelper.ShowSaveDialog(DialogHelper.SaveFileKind.MergeResults, "Merged_" + String.Format("{0:yyyy}{0:MM}{0:dd}-{0:HH}{0:mm}{0:ss}", DateTime.Now), formatOptions.OutputFormat);
+            DialogHelper.SaveDialogResult result = DialogHelper.ShowSaveDialog(DialogHelper.SaveFileKind.MergeResults, "Merged_" + String.Format("{0:yyyy}{0:MM}{0:dd}-{0:HH}{0:mm}{0:ss}", DateTime.Now), formatOptions.SaveOptions);
             // Cancelling or returning an empty file name leaves everything untouched and starts no
             // merge.
             if (result.DialogResult != DialogResult.OK ||

@@ -48,7 +48,7 @@ namespace Dalronia.Workstation {
         protected Document2 LoadInput(JobInput input) {
             Document2 TaggedPdfPackage = DocumentState.Reader.Load(input.Path, input.Options);
             if (!string.IsNullOrEmpty(input.StylesheetPath)) {
-                TaggedPdfPackage.ApplyStylesheet(input.StylesheetPath, logger);
+                TaggedPdfPackage.Transform(input.StylesheetPath, logger);
             }
             return TaggedPdfPackage;
         }

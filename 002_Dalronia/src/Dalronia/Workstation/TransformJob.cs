@@ -37,11 +37,11 @@ namespace Dalronia.Workstation {
                     messageQueue.Enqueue(new LogMessage(currentMessage = "Saving transformation output", LogMessage.MessageType.Information));
                     // FileMode.Create truncates an existing file at outputPath.
                     using (FileStream stream = new FileStream(outputPath, FileMode.Create)) {
-                        Utils.WriteTo(document.TransformResult.GetStream(), stream);
+                        Utils.WriteTo(document.Output.GetStream(), stream);
                     }
                 }
             } catch (Exception e) {
-                logger.AddError(e, 0);
+                logger.LogException(e, 0);
             }
             duration = DateTime.Now - start;
         }

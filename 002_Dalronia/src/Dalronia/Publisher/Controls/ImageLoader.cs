@@ -11,7 +11,7 @@ namespace Dalronia.Publisher.Controls
         /// The name must be the full manifest resource name in this assembly; the stream is handed
         /// straight to the Bitmap.
         /// </summary>
-        public static Bitmap LoadBitmap(string name)
+        public static Bitmap Load(string name)
         {
             System.IO.Stream m_imgStream =
                 System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
