@@ -11,6 +11,8 @@ using Dalronia.Xml.Attributes;
 using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 
 namespace Dalronia.Publisher.Configuration {
+	using TextScanner = Dalronia.Xml.ParseContext;
+	using NumberHelper = Dalronia.Utils;
 	/// <summary>
 	/// The provider makes a property grid see the entries of AllProperties instead of the reflected
 	/// members of the derived class.
@@ -521,7 +523,7 @@ namespace Dalronia.Publisher.Configuration {
 				TextScanner b = (TextScanner) s;
 				int i = 0;
 				double d;
-				if( b.SkipWhitespace( ref i ) && b.ReadDouble( ref i, out d ) ) {
+				if( b.SkipWhitespace( ref i ) && b.TryReadDouble( ref i, out d ) ) {
 					AttributeKind u = AttributeKind.None;
 					char ch;
 					switch( ch = char.ToLower( s[i] ) ) {
@@ -545,7 +547,7 @@ namespace Dalronia.Publisher.Configuration {
 						break;
 					case 'c':
 						if( char.ToLower( s[i + 1] ) == 'm' ) {
-							u = AttributeKind.Relative;
+							u = AttributeKind.Centimeter;
 							i += 2;
 						}
 						break;
@@ -596,7 +598,7 @@ namespace Dalronia.Publisher.Configuration {
 				int i = 0;
 				// Whitespace may come before the number but must not remain after it; for example,
 				// "12.5" gives 12.5.
-				if( b.SkipWhitespace( ref i ) && b.ReadDouble( ref i, out value ) && !b.SkipWhitespace( ref i ) )
+				if( b.SkipWhitespace( ref i ) && b.TryReadDouble( ref i, out value ) && !b.SkipWhitespace( ref i ) )
 					return null;
 				value = double.NaN;
 				return new FormatException( "data" );

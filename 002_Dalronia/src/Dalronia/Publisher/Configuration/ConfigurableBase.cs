@@ -81,6 +81,27 @@ namespace Dalronia.Publisher.Configuration {
 			public bool IsEditable {
 				set { StandardValuesExclusive = !value; }
 			}
+
+			// The names other sections give the same two settings.
+			public string[] PossibleValues {
+				set { StandardValues = value; }
+			}
+
+			public string[] ValidValues {
+				set { StandardValues = value; }
+			}
+
+			public bool ChoicesOnly {
+				set { StandardValuesExclusive = value; }
+			}
+
+			public bool IsStrict {
+				set { StandardValuesExclusive = value; }
+			}
+
+			public bool HasTypeConverter {
+				set { StandardValuesExclusive = value; }
+			}
 		}
 
 		/// <summary>
@@ -97,6 +118,15 @@ namespace Dalronia.Publisher.Configuration {
 
 			public void SetLength( ConfigSection section, double value ) {
 				SetValue( section, new LengthValue( value, AttributeKind.Scale ) );
+			}
+
+			// The bounds under the names the sections use.
+			public double MinValue {
+				set { Minimum = value; }
+			}
+
+			public double MaxValue {
+				set { Maximum = value; }
 			}
 		}
 

@@ -3,6 +3,7 @@ using Dalronia.Configuration;
 
 namespace Dalronia.Publisher.Configuration
 {
+    using Xml = Dalronia.Xml;
     /// <summary>
     /// HTML input options: the CSS media type, default border widths and which heading levels
     /// become bookmarks.

@@ -103,16 +103,16 @@ namespace Dalronia.Publisher.Configuration
         public FormattingContext ImageSettings { get { return formatting; } }
 
         /// <summary>
-        /// Clamps both resolutions to MaxImageResolution when limiting is enabled and returns true
+        /// Clamps both resolutions to the Dpi setting when downsampling is enabled and returns true
         /// only if either value was lowered; for example, a maximum of 150 with 300 x 72 becomes
         /// 150 x 72 and returns true.
         /// </summary>
         public bool TryLimitImageResolution(System.Drawing.Image image, ref double resolutionX, ref double resolutionY)
         {
-            if (formatting.LimitImageResolution)
+            if (formatting.DownsampleImages)
             {
-                double resx = System.Math.Min(formatting.MaxImageResolution, resolutionX);
-                double resy = System.Math.Min(formatting.MaxImageResolution, resolutionY);
+                double resx = System.Math.Min(formatting.Dpi, resolutionX);
+                double resy = System.Math.Min(formatting.Dpi, resolutionY);
 
                 var retval = resx != resolutionX || resy != resolutionY;
                 resolutionX = resx;

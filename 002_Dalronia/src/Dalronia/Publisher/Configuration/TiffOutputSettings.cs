@@ -27,7 +27,7 @@ namespace Dalronia.Publisher.Configuration
       DisplayName = "Compression",
       Description = "Compression",
       Category = "TIFF output options",
-      n1EF7 = new String [ ]
+      Choices = new String [ ]
       {
         ToCompressionName(EncoderValue.CompressionNone),
         ToCompressionName(EncoderValue.CompressionLZW),

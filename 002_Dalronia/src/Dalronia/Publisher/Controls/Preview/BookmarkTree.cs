@@ -8,6 +8,7 @@ namespace Dalronia.Publisher.Controls.Preview {
 	using Dalronia.Drawing.Colors;
 
   using Ui.Controls;
+	using ImageResource = Dalronia.Drawing.Markup.Fragments.ImageResource;
 
 	/// <summary>
 	/// Preview tree of the document outline. Clicking a node raises NodeInvoked with the bookmark's
@@ -110,8 +111,8 @@ namespace Dalronia.Publisher.Controls.Preview {
 
       // Only the children of the first outline item become top-level nodes. That first item never
       // gets a node of its own.
-      if(document.Source.Outline.Items.Count != 0) {
-        var mobjBookmarkItem = document.Source.Outline.Items[0];
+      if(document.Source.Sections.Items.Count != 0) {
+        var mobjBookmarkItem = document.Source.Sections.Items[0];
 
         for(int i = 0; i < mobjBookmarkItem.Items.Items.Count; i++) {
           var myBookmarkItem = mobjBookmarkItem.Items.Items[i];
@@ -171,7 +172,7 @@ namespace Dalronia.Publisher.Controls.Preview {
       // Handlers are called only for bookmark nodes. The target passes as null when it is not an
       // ImageResource.
       if(myItem != null && nodeInvoked != null) {
-        nodeInvoked(this, myItem.Bookmark.Target as ImageResource);
+        nodeInvoked(this, myItem.Bookmark.Group as ImageResource);
       }
     }
    

@@ -18,4 +18,10 @@ namespace Dalronia.Publisher.Controls.Preview
 	/// Raised with the number of the page chosen in the page list.
 	/// </summary>
 	internal delegate void ControlIndexHandler(object sender, int pageNumber);
+
+	/// <summary>
+	/// Raised with the target of the outline entry that was clicked; null when the target is no
+	/// image resource.
+	/// </summary>
+	internal delegate void ControlEventHandler(object sender, Dalronia.Drawing.Markup.Fragments.ImageResource resource);
 }

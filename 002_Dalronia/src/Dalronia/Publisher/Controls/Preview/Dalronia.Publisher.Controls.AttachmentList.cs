@@ -14,6 +14,8 @@ using Dalronia.Publisher.Collections;
 /// </summary>
 
 namespace Dalronia.Publisher.Controls.Preview {
+	using AttachmentSource = Dalronia.Publisher.Rendering.AttachedFile;
+	using ImageResources = Dalronia.Publisher.Controls.EmbeddedImages;
 
 	/// <summary>
 	/// Displays the attachments of a document as tiles.
@@ -150,9 +152,9 @@ namespace Dalronia.Publisher.Controls.Preview {
 			// Layout is suspended so adding many tiles triggers a single layout pass at
 			// ResumeLayout.
 			SuspendLayout();
-			if (document.Source.Attachments != null) {
-				for (int i = 0; i < document.Source.Attachments.Items.Count; i++) {
-					AttachmentItem item = new AttachmentItem(document.Source.Attachments.Items[i]);
+			if (document.Source.Elements != null) {
+				for (int i = 0; i < document.Source.Elements.Items.Count; i++) {
+					AttachmentItem item = new AttachmentItem(document.Source.Elements.Items[i]);
 					item.Owner = this;
 					// The bitmap is created from the item's icon, so an item whose Icon is null
 					// throws here.

@@ -11,6 +11,7 @@ using Ui.Controls;
 
 namespace Dalronia.Publisher.Controls.Preview
 {
+	using ImageResources = Dalronia.Publisher.Controls.EmbeddedImages;
   /// <summary>
   /// control which represents document information tree node
   /// <example>

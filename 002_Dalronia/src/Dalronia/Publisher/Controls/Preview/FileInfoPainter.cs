@@ -120,8 +120,8 @@ namespace Dalronia.Publisher.Controls.Preview
         {
             using (LinearGradientBrush brush = new LinearGradientBrush(bounds, Color.FromArgb(8, SystemColors.Highlight), Color.FromArgb(96, SystemColors.Highlight), System.Drawing.Drawing2D.LinearGradientMode.ForwardDiagonal))
             {
-                Renderer.DrawPath(SystemPens.Highlight, RoundedRectangles.CreateRoundedRectanglePath(bounds, 6f));
-                Renderer.FillPath(brush, RoundedRectangles.CreateRoundedRectanglePath(bounds, 6f));
+                Renderer.DrawPath(SystemPens.Highlight, RoundedRectangles.GetRoundedPath(bounds, 6f));
+                Renderer.FillPath(brush, RoundedRectangles.GetRoundedPath(bounds, 6f));
             }
         }
 

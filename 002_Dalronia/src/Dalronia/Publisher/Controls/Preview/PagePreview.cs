@@ -3,6 +3,7 @@ using System.Windows.Forms;
 
 namespace Dalronia.Publisher.Controls.Preview
 {
+	using Graphics = System.Drawing.Graphics;
 	/// <summary>
 	/// Shows one page of the document at its page size and keeps a thumbnail at one sixth of that
 	/// size, made once in the constructor.
@@ -20,8 +21,8 @@ namespace Dalronia.Publisher.Controls.Preview
 		{
 			this.BackColor = Color.White;
 			this.BorderStyle = BorderStyle.FixedSingle;
-			this.Size = new Size((int) document.Source.Document.Pages[index].PageSize.Width,
-								 (int) document.Source.Document.Pages[index].PageSize.Height);
+			this.Size = new Size((int) document.Source.Document.Pages[index].Bounds.Width,
+								 (int) document.Source.Document.Pages[index].Bounds.Height);
 		}
         private void _TEST_InitControlEvents()
 		{
@@ -46,7 +47,7 @@ namespace Dalronia.Publisher.Controls.Preview
 			// pixel outside the image and are not drawn.
 			gr.DrawRectangle(Pens.DarkGray, 0, 0, _TEST_thumbnail.Width, _TEST_thumbnail.Height);
 			
-			document.Source.PreRender(index, gr, new RectangleF(0, 0, _TEST_thumbnail.Width, _TEST_thumbnail.Height));
+			document.Source.DrawPage(index, gr, new RectangleF(0, 0, _TEST_thumbnail.Width, _TEST_thumbnail.Height));
             
 			gr.Dispose();
 		}
@@ -55,7 +56,7 @@ namespace Dalronia.Publisher.Controls.Preview
 		{
 			// The page is rendered again on every paint, scaled to the control's current width and
 			// height.
-			document.Source.PreRender(index, e.Graphics, new RectangleF(0, 0, Width, Height));
+			document.Source.DrawPage(index, e.Graphics, new RectangleF(0, 0, Width, Height));
 		}
 		
         void RulerPanel__TEST_MouseClick(object sender, MouseEventArgs e)

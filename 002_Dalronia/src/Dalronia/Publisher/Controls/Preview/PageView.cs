@@ -123,10 +123,10 @@ namespace Dalronia.Publisher.Controls.Preview
 		
 		public void AttachSource (PageFlowNavigator navigator)
 		{
-			navigator.AttachSource (this);
-			navigator.ZoomChanged += HandleZoomChanged;
-			navigator.PageRequested += HandlePageRequested;
-			navigator.LayoutChanged += HandleLayoutChanged;
+			navigator.setFlowDocumentView (this);
+			navigator.EventPageZoomChanged += HandleZoomChanged;
+			navigator.EventPageNumberChanged += HandlePageRequested;
+			navigator.EventPageModeChanged += HandleLayoutChanged;
 		}
 
 		public void AttachNavigator (PageListView listView)
