@@ -1,25 +1,23 @@
 namespace Dalronia.Publisher
 {
-    using System.IO;
     using System.Xml;
-    using Dalronia.IO;
 
     /// <summary>
-    /// The Workstation's engine instance: the document publisher that opens and formats the
-    /// inputs, and the formatter configuration the engine was loaded with. The input formats are
-    /// registered on the publisher by the licence module, as for the static half.
+    /// The Workstation's engine instance, its configuration half: the formatter configuration the
+    /// engine was loaded with. The documents half (APEngine.Documents.cs) opens and formats the
+    /// inputs with a document publisher made on first use.
     /// </summary>
     public sealed partial class APEngine
     {
         private static APEngine instance;
-        private readonly DocumentPublisher processor;
+        private readonly bool concurrent;
         private PublisherSection configuration = new PublisherSection();
 
         /// <param name="concurrent">Passed to the document publisher: true when the engine may be
         /// used from several threads at once.</param>
         public APEngine(bool concurrent)
         {
-            processor = new DocumentPublisher(concurrent, null, null);
+            this.concurrent = concurrent;
             // The first engine the program creates is the one Instance gives.
             if (instance == null)
                 instance = this;
@@ -36,11 +34,6 @@ namespace Dalronia.Publisher
                     new APEngine(false);
                 return instance;
             }
-        }
-
-        internal DocumentPublisher Processor
-        {
-            get { return processor; }
         }
 
         /// <summary>
@@ -73,32 +66,6 @@ namespace Dalronia.Publisher
                 section.Load(reader);
             }
             return section;
-        }
-
-        /// <summary>
-        /// A new output document formatted with the given configuration.
-        /// </summary>
-        public PublishDocument CreateDocument(PublisherSection sections)
-        {
-            return new PublishDocument(this, sections);
-        }
-
-        /// <summary>
-        /// Opens an input that is read as the given format.
-        /// </summary>
-        public Document2 Load(string path, TransformSourceKind format)
-        {
-            return new Document2(this, OpenSource(path), format);
-        }
-
-        internal DataSource OpenSource(string uri)
-        {
-            return DataSource.Create(uri, null, null, null, processor.InputOptions);
-        }
-
-        internal DataSource OpenSource(Stream stream, string baseUri, bool ownsStream)
-        {
-            return DataSource.Create(stream, baseUri, null, null, null, ownsStream, processor.InputOptions);
         }
     }
 }
