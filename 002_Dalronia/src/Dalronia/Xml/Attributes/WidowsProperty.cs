@@ -24,7 +24,7 @@ namespace Dalronia.Xml.Attributes
 		{
 			// Inherit is tried before keyword, and each later step runs only when the earlier ones
 			// return false, so standard parsing sees only leftover values.
-			if (TryReadInherit(convertParams, attribute) == false && TryReadKeyword(convertParams, attribute) == false)
+			if (TryReadInherit(convertParams, attribute) == false && TryReadInteger(convertParams, attribute) == false)
 				ParseValue(convertParams, attribute, info, attributes);
 		}
 	}

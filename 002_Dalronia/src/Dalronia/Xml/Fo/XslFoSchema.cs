@@ -22,6 +22,9 @@ namespace Dalronia.Xml.Fo
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
+	using WhiteSpaceAttribute = Dalronia.Xml.Layout.Attributes.WhiteSpaceAttribute;
+	using TextAlignAttribute = Dalronia.Xml.Layout.Attributes.TextAlignAttribute;
+	using RenderingIntentAttribute = Dalronia.Xml.Layout.Attributes.RenderingIntentAttribute;
 	/// <summary>
 	/// The XSL-FO vocabulary: every property handler, every element builder, and which elements may
 	/// contain which.

@@ -11,6 +11,9 @@ namespace Dalronia.Xml.Css.Attributes
 	using XmlNode = Dalronia.Xml.IXmlNode;
 	using TextCursor = Dalronia.Xml.ParseContext;
 	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using LengthUnit = Dalronia.Xml.Attributes.AttributeKind;
+	using PropertyGroup = Dalronia.Xml.Styles.CssColorTable;
 	/// <summary>
 	/// For each keyword class here, a value is either one of the listed keywords or it is reported
 	/// through n34C3.
@@ -176,8 +179,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			// Accepts a value of the PropertyGroup.n40D2 kind; anything else is reported.
-			if (!n4FAA(value, node, PropertyGroup.n40D2))
+			// Accepts a colour of the CSS colour table; anything else is reported.
+			if (!TryReadColorComplete(value, node, PropertyGroup.Colors))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
@@ -187,8 +190,8 @@ namespace Dalronia.Xml.Css.Attributes
 		public DefaultWidthAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
 		{
-			// Defaults to 6 in unit n3CAB and is inherited when unset.
-			DefaultValue = new LengthValue(6d, LengthUnit.n3CAB);
+			// Defaults to 6 points and is inherited when unset.
+			DefaultValue = new LengthValue(6d, LengthUnit.Absolute2);
 			inheritsFromParent = true;
 		}
 
@@ -242,7 +245,7 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			// Tries a string first, then a number.
-			if (!n4094(value, node) && !TryReadNumber(value, node))
+			if (!TryReadInherit(value, node) && !TryReadNumber(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
@@ -258,7 +261,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			if (!n3448(value, node) && !n4094(value, node))
+			if (!TryReadNumberOnly(value, node) && !TryReadInherit(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
@@ -268,13 +271,13 @@ namespace Dalronia.Xml.Css.Attributes
 		public FontSizeAttribute(Tag tag, Tag aliasTag)
 			: base(tag, aliasTag)
 		{
-			DefaultValue = new LengthValue(12d, LengthUnit.n3CAB);
+			DefaultValue = new LengthValue(12d, LengthUnit.Absolute2);
 		}
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			// Tries an integer first, then the string parser n4094, in that order.
-			if (!TryReadInteger(value, node) && !n4094(value, node))
+			// Tries an integer first, then inherit, in that order.
+			if (!TryReadInteger(value, node) && !TryReadInherit(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
@@ -287,7 +290,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			if (!n5058(value, node))
+			if (!TryParseValue(value, node))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}

@@ -197,19 +197,19 @@ namespace Dalronia.Xml.Css.Attributes
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
 			// A single string replaces the whole list.
-			if (n4094(value, node))
+			if (TryReadInherit(value, node))
 				return;
 
-			Dalronia.Xml.Attributes.n4079Attribute attr = new Dalronia.Xml.Attributes.n4079Attribute();
+			Dalronia.Xml.Attributes.ListAttribute attr = new Dalronia.Xml.Attributes.ListAttribute();
 
 			int index = 0;
 			while (index < value.Length)
 			{
 				n1CC6Attribute item;
-				// Each item is read by n4FDB first, then as a keyword; if neither matches, the
+				// Each item is read as a percentage first, then as a keyword; if neither matches, the
 				// loop stops.
-				if ((item = n4FDB(value, ref index, node)) == null)
-					if ((item = n40B3(value, ref index, node, values)) == null)
+				if ((item = ReadPercentage(value, ref index, node)) == null)
+					if ((item = ReadKeyedValue(value, ref index, node, values)) == null)
 						break;
 				attr.Items.Add(item);
 			}
@@ -328,8 +328,8 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			// Tries n3448 first, then a keyword.
-			if (!n3448(value, node) && !TryReadKeyword(value, node, values))
+			// Tries a plain number first, then a keyword.
+			if (!TryReadNumberOnly(value, node) && !TryReadKeyword(value, node, values))
 				ReportInvalidValue(value, node, lineInfo, context);
 		}
 	}
@@ -342,7 +342,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		public override void Parse(TextCursor value, XmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree context)
 		{
-			if (TryReadLength(value, node) || n4094(value, node))
+			if (TryReadLength(value, node) || TryReadInherit(value, node))
 				ApplyFlags(node);
 			else
 				ReportInvalidValue(value, node, lineInfo, context);

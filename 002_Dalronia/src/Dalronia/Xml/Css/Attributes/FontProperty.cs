@@ -61,7 +61,7 @@ namespace Dalronia.Xml.Css.Attributes {
 						}
 						if (source.TrimStart(ref n) && source[n] == '/') {
 							n++;
-							attr.Items[4] = ReadLineHeight(source, ref n);
+							attr.Items[4] = ReadNumberOrLength(source, ref n);
 						}
 					} else {
 						// Once a size is set, every further token is read as the family; a

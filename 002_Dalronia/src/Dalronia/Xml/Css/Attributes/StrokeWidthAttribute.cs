@@ -22,7 +22,7 @@ namespace Dalronia.Xml.Css.Attributes
         public override void Parse(ParseContext context, ElementNode node, System.Xml.IXmlLineInfo lineInfo, ErrorHandler errorHandler)
         {
             if (!TryReadNumber(context, node) && !TryReadInherit(context, node))
-                ProcessValue(context, node, lineInfo, errorHandler);
+                ReportInvalidValue(context, node, lineInfo, errorHandler);
         }
     }
 }
