@@ -434,6 +434,31 @@ namespace Dalronia.Xml
 		}
 
 		/// <summary>
+		/// FindKeyword under the name the value-list readers call it.
+		/// </summary>
+		public int IndexOf<T>(StringKeyDictionary<T> map, int start, int length, int hashCode)
+		{
+			return FindKeyword(map, start, length, hashCode);
+		}
+
+		/// <summary>
+		/// GetIdentifierLength under the name the value-list readers call it.
+		/// </summary>
+		public int GetWord(int position)
+		{
+			return GetIdentifierLength(position);
+		}
+
+		/// <summary>
+		/// SkipSeparator under the name the value-list readers call it: the given character, with
+		/// white space around it, separates two items.
+		/// </summary>
+		public bool SkipDelimitersOrWhiteSpace(char separator, ref int position)
+		{
+			return SkipSeparator(separator, ref position);
+		}
+
+		/// <summary>
 		/// The tag that the table holds for the text from start on, length characters long (the
 		/// table adds one when it has none).
 		/// </summary>

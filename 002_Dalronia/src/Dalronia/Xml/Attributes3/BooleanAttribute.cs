@@ -33,8 +33,8 @@ namespace Dalronia.Xml.Attributes3
 
         public override void Parse(CompositeFormat context, Dalronia.Xml.IXmlNode node, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree)
         {
-            // When n34D5 returns false for BooleanLiterals, n34D6 takes the node instead.
-            if (!this.n34D5(context, node, BooleanLiterals))
+            // When no literal of BooleanLiterals matches, the value is reported.
+            if (!this.TryReadKeyword(context, node, BooleanLiterals))
             {
                 this.ReportInvalidValue(context, node, lineInfo, tree);
             }
@@ -45,7 +45,7 @@ namespace Dalronia.Xml.Attributes3
         /// true ones, matching False and TrueValue, so keep these numbers in step with those
         /// constants.
         /// </summary>
-        public static readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> BooleanLiterals = Dalronia.Xml.AttributeName.n40CE(new object[] { 2, "false", 2, "off", 2, "f", 2, "0", 2, "no", 1, "true", 1, "t", 1, "on", 1, "1", 1, "yes" });
+        public static readonly Dalronia.Collections.StringKeyDictionary<Dalronia.Xml.IAttribute> BooleanLiterals = Dalronia.Xml.AttributeFactory.CreateAttributeMap(new object[] { 2, "false", 2, "off", 2, "f", 2, "0", 2, "no", 1, "true", 1, "t", 1, "on", 1, "1", 1, "yes" });
         public const int TrueValue = 1;
         private readonly Dalronia.Xml.IAttribute defaultValue;
     }

@@ -18,6 +18,7 @@ using Dalronia.IO;
 namespace Dalronia.Xml.Dom
 {
 	using PageBounds = Dalronia.BoundingBox;
+	using Logging = Dalronia;
 	/// <summary>
 	/// Entry point for HTML input: parses the source, loads the embedded default stylesheet,
 	/// applies styles and lays out pages.

@@ -25,6 +25,7 @@ namespace Dalronia.Xml.Fo
 	using WhiteSpaceAttribute = Dalronia.Xml.Layout.Attributes.WhiteSpaceAttribute;
 	using TextAlignAttribute = Dalronia.Xml.Layout.Attributes.TextAlignAttribute;
 	using RenderingIntentAttribute = Dalronia.Xml.Layout.Attributes.RenderingIntentAttribute;
+	using Side = Dalronia.Xml.Layout.Attributes.Side;
 	/// <summary>
 	/// The XSL-FO vocabulary: every property handler, every element builder, and which elements may
 	/// contain which.
@@ -64,7 +65,7 @@ namespace Dalronia.Xml.Fo
 		internal readonly CssValueParser Volume;
 		internal readonly FontFamilyAttribute FontFamily;
 		internal readonly LineBreakAttribute FontSelectionStrategy;
-		internal readonly Dalronia.Xml.Css.Attributes.FontSizeAttribute FontSize;
+		internal readonly Dalronia.Xml.Css.Attributes.FontSizeProperty FontSize;
 		internal readonly FontStretch FontStretch;
 		internal readonly FontSizeAdjustAttribute FontSizeAdjust;
 		internal readonly FontStyleAttribute FontStyle;
@@ -550,7 +551,7 @@ namespace Dalronia.Xml.Fo
 			this.Add(this.FontFamily);
 			this.FontSelectionStrategy = new LineBreakAttribute(tag, tags.Register("font-selection-strategy", 297));
 			this.Add(this.FontSelectionStrategy);
-			this.FontSize = new Dalronia.Xml.Css.Attributes.FontSizeAttribute(tag, tags.Register("font-size", 298));
+			this.FontSize = new Dalronia.Xml.Css.Attributes.FontSizeProperty(tag, tags.Register("font-size", 298));
 			this.Add(this.FontSize);
 			this.FontStretch = new FontStretch(tag, tags.Register("font-stretch", 300));
 			this.Add(this.FontStretch);
@@ -1052,7 +1053,7 @@ namespace Dalronia.Xml.Fo
 			this.InstreamForeignObject = new ElementBuilder(foNamespace, tags.Register("instream-foreign-object", 385), this.AttributesByName);
 			// Only instream-foreign-object is given the publisher. It is the one element here set
 			// up for handing embedded foreign content to the publisher.
-			this.InstreamForeignObject.SetPublisher(publisher);
+			this.InstreamForeignObject.AttachPublisher(publisher);
 			this.Inline = new ElementBuilder(foNamespace, tags.Register("inline", 377), this.AttributesByName);
 			this.InlineContainer = new ElementBuilder(foNamespace, tags.Register("inline-container", 378), this.AttributesByName);
 			this.Leader = new ElementBuilder(foNamespace, tags.Register("leader", 421), this.AttributesByName);

@@ -7,6 +7,7 @@ using Dalronia.Xml.Styles;
 namespace Dalronia.Xml.MathMl
 {
 	using PageBounds = Dalronia.BoundingBox;
+	using ParseNode = Dalronia.Xml.QualifiedName;
 	/// <summary>
 	/// Registers the MathML namespace and root element, but renders every formula as a not-found
 	/// placeholder.

@@ -287,7 +287,7 @@ namespace Dalronia.Xml.Styles
 									cssData[i].AddAttributes(this.attributeStorage.Attributes, true);
 									this.attributeStorage.UseSecondary = false;
 									cssData[i].AddAttributes(this.attributeStorage.Attributes, false);
-									cssData[i].Index = this.attributeStorage.Depth;
+									cssData[i].Depth = this.attributeStorage.Depth;
 								}
 								// Committed rules are closed off so the next selector list starts
 								// a fresh span.
@@ -460,7 +460,7 @@ namespace Dalronia.Xml.Styles
 										rules[i].AddAttributes(this.attributeStorage.Attributes, true);
 										this.attributeStorage.UseSecondary = false;
 										rules[i].AddAttributes(this.attributeStorage.Attributes, false);
-										rules[i].Index = this.attributeStorage.Depth;
+										rules[i].Depth = this.attributeStorage.Depth;
 									}
 									firstNewItem = screenedNewItem;
 								}
@@ -499,7 +499,7 @@ namespace Dalronia.Xml.Styles
 				this.attributeStorage.UseSecondary = false;
 				rules[0].AddAttributes(this.attributeStorage.Attributes, this.attributeStorage.UseSecondary);
 
-				rules[0].Index = this.attributeStorage.Depth;
+				rules[0].Depth = this.attributeStorage.Depth;
 			}
 
 			tree.LineInfo = xmlLineInfo;

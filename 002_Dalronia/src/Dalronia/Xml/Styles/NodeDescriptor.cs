@@ -17,6 +17,8 @@ namespace Dalronia.Xml.Styles
 
 		private int index;
 
+		private int depth;
+
 		public NodeDescriptor(Selector selector)
 		{
 			this.selector = selector;
@@ -42,6 +44,46 @@ namespace Dalronia.Xml.Styles
 			set
 			{
 				index = value;
+			}
+		}
+
+		/// <summary>
+		/// The flags the declarations of the rule set on the parser's node (its Depth bits), which
+		/// the style resolver ORs into the element's style flags.
+		/// </summary>
+		public int Depth
+		{
+			get
+			{
+				return depth;
+			}
+			set
+			{
+				depth = value;
+			}
+		}
+
+		public int StyleFlags
+		{
+			get
+			{
+				return depth;
+			}
+		}
+
+		public AttributeCollection2 Declarations
+		{
+			get
+			{
+				return properties;
+			}
+		}
+
+		public AttributeCollection2 ImportantDeclarations
+		{
+			get
+			{
+				return importantProperties;
 			}
 		}
 

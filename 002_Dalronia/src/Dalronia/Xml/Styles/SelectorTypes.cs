@@ -97,7 +97,11 @@ namespace Dalronia.Xml.Styles
 		Dynamic = 0x2,
 		Before = 0x4,
 		After = 0x8,
-		FirstLetter = 0x10
+		FirstLetter = 0x10,
+		// The names the style resolver and the declarations give them: rules with a dynamic
+		// pseudo-class are ignored in print, and the fourth pseudo-element set is the marker's.
+		Ignored = Dynamic,
+		Marker = FirstLetter
 	}
 
 	/// <summary>

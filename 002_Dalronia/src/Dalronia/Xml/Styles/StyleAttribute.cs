@@ -6,6 +6,7 @@ namespace Dalronia.Xml.Styles
 {
 	using ErrorHandler = Dalronia.Xml.XmlTree;
 	using SourceReader = Dalronia.Xml.ParseContext;
+	using LineInfoRecord = Dalronia.Xml.Attributes.PositionedValueAttribute;
     public class StyleAttribute : Dalronia.Xml.Css.Attributes.CssAttributeParser
     {
         public StyleAttribute(Tag tag, Tag parentTag)
@@ -18,7 +19,7 @@ namespace Dalronia.Xml.Styles
             node.Attributes[this] = new LineInfoRecord(source.ToString(), handler.LineNumber, handler.LinePosition);
         }
 
-        public override void SetLineInfoFlag(IXmlNode node)
+        public override void ApplyFlags(IXmlNode node)
         {
             // ORs in the 512 bit, leaving other Depth bits unchanged.
             node.Depth |= 512;

@@ -5,6 +5,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Styles
 {
 	using AttributeValue = Dalronia.Xml.IAttribute;
+	using SelectorOrigin = Dalronia.Xml.Styles.BorderFlags;
 	/// <summary>
 	/// Contains CSS property attribute values for an element.
 	/// </summary>

@@ -6,6 +6,10 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Xml.Styles
 {
 	using StringAttributeValue = Dalronia.Xml.Attributes.PositionedValueAttribute;
+	using MediaType = Dalronia.Xml.Styles.PrintFlags;
+	using StyleRule = Dalronia.Xml.Styles.NodeDescriptor;
+	using SelectorOrigin = Dalronia.Xml.Styles.BorderFlags;
+	using BitArray = Dalronia.Core.RuleMask;
 	/// <summary>
 	/// Represents a generator of CSS property values.
 	/// </summary>
@@ -97,7 +101,7 @@ namespace Dalronia.Xml.Styles
 		public void ApplyStyles(IXmlNode element, MediaType media)
 		{
 			// Elements with this tag and all of their descendants are skipped.
-			if (element.Name.TagId == 5004)
+			if (element.Name.LocalNameId == 5004)
 				return;
 
 			this.ApplyElementStyles(element, media);

@@ -15,6 +15,20 @@ namespace Dalronia.Xml.Svg {
         public ElementDefinition(Tag tag, Tag altTag)
             : this(tag, altTag, (NodeHandler)null) { }
 
+        /// <summary>
+        /// The attributes the element accepts (AddAnnotations under the name the schema calls).
+        /// </summary>
+        internal void DefineAttributes(params object[] items) {
+            AddAnnotations(items);
+        }
+
+        /// <summary>
+        /// The child elements the element accepts (AddChildren under the name the schema calls).
+        /// </summary>
+        internal void DefineContent(params object[] items) {
+            AddChildren(items);
+        }
+
         private static XmlElementNode CreateXmlElementNode(ElementHandler handler,
             ElementNode parent, ParseSettings settings) {
             return new XmlElementNode(handler, parent, settings);

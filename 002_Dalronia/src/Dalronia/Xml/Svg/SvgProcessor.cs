@@ -8,6 +8,8 @@ using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Svg {
 	using PageBounds = Dalronia.BoundingBox;
+	using ElementHandler = Dalronia.Xml.QualifiedName;
+	using ElementNode = Dalronia.Xml.IXmlNode;
   public class SvgProcessor : ITransformStep, INamed {
     private readonly SvgSchema schema;
     private readonly TagTable tags;
@@ -49,7 +51,7 @@ namespace Dalronia.Xml.Svg {
     /// </summary>
     public PageBuilder Process(ElementNode node, StyleSheet styleSheet, IProcessingContext context, Log log, PageBounds bounds) {
       CssParser parser = new CssParser(properties.Names, tags, properties.Entries);
-      StyleResolver resolver = new StyleResolver(node.Content.Styles, schema.Style, parser);
+      StyleResolver resolver = new StyleResolver(node.Content.Owner, schema.Style, parser);
       resolver.ApplyStyles(node, PrintFlags.All);
 
       SvgTextElement root = (SvgTextElement)node;
@@ -58,27 +60,27 @@ namespace Dalronia.Xml.Svg {
       if(bounds == null)
         bounds = new PageBounds(0d, 0d, 600d, 800d);
 
-      PageBuilder page = new PageBuilder(node.Content.Document);
+      PageBuilder page = new PageBuilder(node.Content.Source);
       // A single block without bounds; its default value is filled in after rendering.
       PropertyBinding binding = new PropertyBinding(page, (PageBounds)null);
       page.Blocks.Add(binding);
 
       // The scope is closed even when there is no source, keeping begin and end balanced.
-      int scope = context.BeginScope(null, binding);
+      int scope = context.Open(null, binding);
       if(context.Source != null) {
         // Source state is saved around rendering so changes made by the SVG tree do not leak to
         // the caller.
-        int state = context.Source.Save();
-        RenderContext renderContext = new RenderContext(context.Source, bounds, log, fileProvider, node.Content.Document, 0, schema);
+        int state = context.Source.SaveState();
+        RenderContext renderContext = new RenderContext(context.Source, bounds, log, fileProvider, node.Content.Source, 0, schema);
         root.TextCategoryBuilder.Context = renderContext;
         root.Accept(renderContext);
-        context.Source.Restore(state);
+        context.Source.RestoreDepth(state);
 
         // Inherits the source default only when rendering left none.
         if(page.Blocks[0].DefaultValue == null)
-          binding.DefaultValue = context.Source.DefaultValue;
+          binding.DefaultValue = context.Source.Bounds;
       }
-      context.EndScope(scope);
+      context.Close(scope);
 
       return page;
     }

@@ -11,6 +11,9 @@ namespace Dalronia.Xml.Svg {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using ElementHandler = Dalronia.Xml.QualifiedName;
+	using ContextualAttribute = Dalronia.Xml.Layout.Attributes2.ContextualAttribute;
+	using ListAttribute = Dalronia.Xml.Layout.Attributes2.ListAttribute;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
     internal class SvgSchema {
         private readonly Tag _svgPrefix;
         internal readonly CssValueParser AccentHeight;

@@ -1,6 +1,7 @@
 using System.IO;
 using Dalronia.IO;
 using Dalronia.Publisher.Layout;
+using Dalronia.Publisher;
 using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Xml.Svg
@@ -58,9 +59,9 @@ namespace Dalronia.Xml.Svg
 			Stream stream = null;
 			try
 			{
-				stream = Decompress(source.OpenStream());
+				stream = Decompress(source.GetStream());
 				// The "+z" suffix keeps the unpacked source's key apart from the compressed one.
-				dataSource = DataSource.Create(stream, source.Location, "image/xml+svg", source.Parent, source.Key + "+z", true, source.Settings);
+				dataSource = DataSource.Create(stream, source.Location, "image/xml+svg", source.Parent, source.Id + "+z", true, source.Cache);
 				dataSource.Extension = ".svg";
 				return context.Factory.Resources.Append(dataSource, context, log, bounds);
 			}

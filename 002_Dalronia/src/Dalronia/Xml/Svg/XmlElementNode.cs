@@ -93,7 +93,7 @@ namespace Dalronia.Xml.Svg
 		{
 			foreach(var node in children)
 			{
-				if(node.Name.Id == childName.Id)
+				if(node.Name.LocalNameId == childName.LocalNameId)
 				{
 					return node as XmlElementNode;
 				}

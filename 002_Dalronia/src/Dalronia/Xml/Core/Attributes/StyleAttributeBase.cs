@@ -26,7 +26,7 @@ protected static ValueAttribute ParseNumberList(ParseContext context, ref int po
 		if(Double.IsNaN(x)) {
 			break;
 		}
-		list.Items.Add(new NumberAttribute(x, Dalronia.Xml.Attributes2.LengthUnit.None));
+		list.Items.Add(new NumberAttribute(x, Dalronia.Xml.Attributes.AttributeKind.None));
 	}
 	if(list.Items.Count>0) {
 		return list;
@@ -47,7 +47,7 @@ protected static ValueAttribute ParseAttributeList(ParseContext context, ref int
 // iterate x-es
 	while(context.SkipSeparator(',', ref pos)) {
 // x
-		ValueAttribute x=Dalronia.Xml.Css.Attributes.CssAttributeParser.ParseValue(context, ref pos, scope);
+		ValueAttribute x=Dalronia.Xml.Css.Attributes.CssAttribute.ParseValue(context, ref pos, scope);
 		// Same stop rule: a null value ends the list early.
 		if(x==null) {
 			break;

@@ -44,7 +44,7 @@ namespace Dalronia.Xml.Css.Attributes
 			return true;
 		}
 
-		protected static n1CC6Attribute ParseValue(TextCursor value, ref int position, XmlNode node)
+		protected internal static n1CC6Attribute ParseValue(TextCursor value, ref int position, XmlNode node)
 		{
 			value.SkipWhitespace(ref position);
 			int start = position;

@@ -7,7 +7,7 @@ namespace Dalronia.Xml.Css.Attributes
     /// Reads font-size as a length or a size keyword; also used as one part of a compound value
     /// through Read.
     /// </summary>
-    internal class FontSizeProperty : CssAttributeParser, CompoundReader
+    public class FontSizeProperty : CssAttributeParser, CompoundReader
     {
         private readonly Dalronia.Collections.StringKeyDictionary<n1CC6Attribute>
             keywords = AttributeFactory.CreateAttributeMap(
@@ -68,7 +68,7 @@ namespace Dalronia.Xml.Css.Attributes
         /// </summary>
         public n1CC6Attribute Read(ParseInput text, ref int position, ref int index, IXmlNode node)
         {
-            n1CC6Attribute lv = n4FFB(text, ref position);
+            n1CC6Attribute lv = ReadNumberOrLength(text, ref position);
             if (lv == null)
                 return CssAttributeParser.ReadKeyedValue(text, ref position, ref index, node, keywords);
 

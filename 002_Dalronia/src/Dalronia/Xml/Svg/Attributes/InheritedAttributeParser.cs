@@ -33,10 +33,10 @@ namespace Dalronia.Xml.Svg.Attributes
         }
 
         /// <summary>
-        /// Walks from the node up through each Document; the first value whose Type is not 1 wins,
+        /// Walks from the node up through each parent; the first value whose Type is not 1 wins,
         /// otherwise the default of 1.
         /// </summary>
-        public override Attribute ResolveAttribute(Node node)
+        public override Attribute GetEffectiveValue(Node node)
         {
             do
             {
@@ -56,7 +56,7 @@ namespace Dalronia.Xml.Svg.Attributes
                     break;
 
                 // Next.
-                node = node.Document;
+                node = node.Parent;
             }
             while (node != null);
 
