@@ -6,6 +6,7 @@ namespace Dalronia.Xml.Attributes
 {
 	using ReadSettings = Dalronia.Xml.IXmlNode;
 	using AttributeDefinition = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using n1CBEAttribute = Dalronia.Xml.IAttribute;
     internal class StrokeDashoffsetProperty : AttributeDefinition
     {
         public StrokeDashoffsetProperty(Tag tag, Tag inheritedTag)

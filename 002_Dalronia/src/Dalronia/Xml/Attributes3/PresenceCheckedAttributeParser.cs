@@ -3,6 +3,7 @@ using Dalronia.Charting;
 namespace Dalronia.Xml.Attributes3
 {
 	using XmlAttributeNode = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using CompositeFormat = Dalronia.Xml.ParseContext;
     internal class PresenceCheckedAttributeParser : XmlAttributeNode
     {
         public PresenceCheckedAttributeParser()

@@ -3,6 +3,7 @@ namespace Dalronia.Xml.Core.Attributes
 	using ErrorSink = Dalronia.Xml.XmlTree;
 	using ElementContext = Dalronia.Xml.IXmlNode;
 	using CharCursor = Dalronia.Xml.ParseContext;
+	using CSSAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Provides interpretation of attributes taking <c>inherit</c> or <c>none</c>.
     /// </summary>
