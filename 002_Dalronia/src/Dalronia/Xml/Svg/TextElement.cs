@@ -8,6 +8,9 @@ namespace Dalronia.Xml.Svg
 {
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using LayoutNode = Dalronia.Xml.Svg.Elements.ScalableElement;
+	using ElementHandler = Dalronia.Xml.QualifiedName;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using ParseSettings = Dalronia.Xml.XmlTree;
   /// <summary>
   /// For internal use only.
   /// </summary>
@@ -31,12 +34,12 @@ namespace Dalronia.Xml.Svg
       this.Text = text;
     }
 
-    public override void WriteXml(System.Xml.XmlWriter writer, System.Collections.Generic.IDictionary<string, string> namespaces)
+    public override void WriteTo(System.Xml.XmlWriter writer, System.Collections.Generic.IDictionary<string, string> namespaces)
     {
       writer.WriteString(Text);
     }
 
-    public override void Render(RenderContext context)
+    public override void Accept(RenderContext context)
     {
       if (context.Mode == RenderContext.RenderMode2.Measure)
       {
@@ -44,7 +47,7 @@ namespace Dalronia.Xml.Svg
       }
       else
       {
-        base.Render(context);
+        base.Accept(context);
       }
       CompleteRender(context);
     }

@@ -11,6 +11,7 @@ namespace Dalronia.Xml.Svg.Elements
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
+	using BoxSize = Dalronia.BoundingBox;
 	/// <summary>
 	/// Draws one marker at a path vertex. Initialize must run before Accept, and segment must be set
 	/// before Accept, which reads its point and its OutLength and InLength angles.

@@ -1,5 +1,9 @@
 namespace Dalronia.Xml.Svg.Elements {
 	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
+	using SvgElementContext = Dalronia.Xml.QualifiedName;
+	using SvgNode = Dalronia.Xml.IXmlNode;
+	using SvgDocumentContext = Dalronia.Xml.XmlTree;
+	using AttributeEntry = Dalronia.Xml.IAttribute;
 	using KeywordFactory = Dalronia.Xml.AttributeFactory;
     using System;
     using System.Xml;

@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Svg.Elements {
 	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
+	using SvgElementContext = Dalronia.Xml.QualifiedName;
+	using SvgNode = Dalronia.Xml.IXmlNode;
+	using SvgDocumentContext = Dalronia.Xml.XmlTree;
     using System.Xml;
     using Dalronia.Formatting;
     using Dalronia.Formatting.Layout;

@@ -9,6 +9,7 @@ namespace Dalronia.Xml.Svg.Elements
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
+	using BoxSize = Dalronia.BoundingBox;
 	class SymbolContent : ContainerElement
 	{
 		private SymbolContent(SvgElementContext element, SvgNode node, SvgDocumentContext document)
