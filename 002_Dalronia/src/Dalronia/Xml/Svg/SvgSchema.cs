@@ -14,6 +14,11 @@ namespace Dalronia.Xml.Svg {
 	using ContextualAttribute = Dalronia.Xml.Layout.Attributes2.ContextualAttribute;
 	using ListAttribute = Dalronia.Xml.Layout.Attributes2.ListAttribute;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using TransformAttribute = Dalronia.Xml.Layout.Attributes2.TransformAttribute;
+	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
+	using IdAttribute = Dalronia.Xml.Layout.Attributes.IdAttribute;
+	using OpacityAttribute = Dalronia.Xml.Layout.Attributes2.OpacityValueAttribute;
+	using NamedColorValue = Dalronia.Xml.Attributes.ColorAttribute;
     internal class SvgSchema {
         private readonly Tag _svgPrefix;
         internal readonly CssValueParser AccentHeight;
