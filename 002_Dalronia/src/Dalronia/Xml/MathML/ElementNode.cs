@@ -14,6 +14,7 @@ namespace Dalronia.Xml.MathMl
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
     /// <summary>
     /// MathML element node that keeps its attributes and children and writes itself back out as XML
     /// through WriteTo.
@@ -126,6 +127,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 {
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
     public class AffixAttribute : CssValueParser
     {
         public const int Prefix = 1;

@@ -17,6 +17,22 @@ namespace Dalronia.Xml.MathMl
 		}
 		public ElementNode2(Tag name, Tag namespaceName, Cache<AttributeFactory> attributes) : this(name, namespaceName, attributes, null) { }
 
+		/// <summary>
+		/// The attributes the element accepts (AddAnnotations under the name the schema calls).
+		/// </summary>
+		internal void SetAttributes(params object[] items)
+		{
+			AddAnnotations(items);
+		}
+
+		/// <summary>
+		/// The child elements the element accepts (AddChildren under the name the schema calls).
+		/// </summary>
+		internal void SetChildren(params object[] items)
+		{
+			AddChildren(items);
+		}
+
 		private static ElementNode CreateDefaultNode(ParseNode model, IXmlNode parent, XmlTree tree)
 		{
 			return new ElementNode(model, parent, tree);

@@ -10,6 +10,8 @@ namespace Dalronia.Xml.MathMl
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using ContentModel = Dalronia.Xml.QualifiedName;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using AttributeKey = Dalronia.Xml.AttributeFactory;
     public class MathMlSchema
     {
         #region Fields
