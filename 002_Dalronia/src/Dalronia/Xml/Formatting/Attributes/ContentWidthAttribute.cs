@@ -42,7 +42,7 @@ namespace Dalronia.Xml.Formatting.Attributes
 			state.Flags |= 8;
 		}
 
-		public override PropertyValue ResolveAttribute(FormatState state, PropertyValue value)
+		public override PropertyValue GetEffectiveValue(FormatState state, PropertyValue value)
 		{
 			// Type 0 is the inherit keyword code here; returning null leaves the value unresolved
 			// instead of passing the keyword on.

@@ -3,6 +3,7 @@ namespace Dalronia.Xml.Layout.Attributes
 	using ErrorSink = Dalronia.Xml.XmlTree;
 	using ElementContext = Dalronia.Xml.IXmlNode;
 	using CharCursor = Dalronia.Xml.ParseContext;
+	using CSSAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Attribute whose default value is a given number attribute.
     /// </summary>

@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Layout.Attributes
 			}
 		}
 		
-		protected override PropertyValue GetEffectiveValue(IXmlNode node)
+		public override PropertyValue GetEffectiveValue(IXmlNode node)
 		{
 			// Derives the value from the element's local-name id rather than from any attribute
 			// text. Ids not listed give null.

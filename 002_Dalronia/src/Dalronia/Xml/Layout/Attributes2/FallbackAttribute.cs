@@ -3,6 +3,8 @@ using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Layout.Attributes2 {
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using DefaultAttribute = Dalronia.Xml.Svg.Attributes.DefaultAttribute;
 	/// <summary>
 	/// Resolution order: explicit attribute, then the provider for content elements only, then the
 	/// fixed default.

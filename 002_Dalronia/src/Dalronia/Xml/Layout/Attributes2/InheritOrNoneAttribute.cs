@@ -6,6 +6,7 @@ namespace Dalronia.Xml.Layout.Attributes2
 	using StyleKey = Dalronia.Xml.AttributeFactory;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
+	using XmlAttributeValue = Dalronia.Xml.IAttribute;
 	using Dalronia.Xml.Svg;
 
 	/// <summary>

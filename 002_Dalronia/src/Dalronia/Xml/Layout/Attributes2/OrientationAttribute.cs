@@ -1,7 +1,7 @@
 using System.Xml;
 using Dalronia.Collections;
 using Dalronia.Xml.Svg;
-using Tag = Dalronia.Formatting.Layout.Tag;
+using Tag = Dalronia.Tag;
 
 namespace Dalronia.Xml.Layout.Attributes2 {
 	using KeywordValue = Dalronia.Xml.IAttribute;

@@ -7,6 +7,8 @@ namespace Dalronia.Xml.Layout.Attributes2
 {
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using IAttributeValue = Dalronia.Xml.IAttribute;
+	using AttributeValueList = Dalronia.Xml.Attributes.ListAttribute;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using Dalronia.Xml.Css.Attributes;

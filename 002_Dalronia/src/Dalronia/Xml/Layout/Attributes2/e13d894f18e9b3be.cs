@@ -11,6 +11,8 @@ namespace Dalronia.Xml.Layout.Attributes2
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using ParseSettings = Dalronia.Xml.XmlTree;
 	using ElementNode = Dalronia.Xml.IXmlNode;
+	using AttributeValueList = Dalronia.Xml.Attributes.ListAttribute;
+	using AttributeValueBase = Dalronia.Xml.IAttribute;
 	internal class AspectRatioProperty : StyleAttributeBase
 	{
 		public const int None = 1,

@@ -1,6 +1,6 @@
 using Dalronia.Collections;
 using Dalronia.Formatting;
-using Tag = Dalronia.Formatting.Layout.Tag;
+using Tag = Dalronia.Tag;
 using System.Xml;
 using Dalronia.Xml.Svg;
 using Dalronia.Xml.Css.Attributes;
