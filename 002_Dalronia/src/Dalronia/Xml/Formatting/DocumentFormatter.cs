@@ -34,6 +34,9 @@ namespace Dalronia.Xml.Formatting
 	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using HtmlNode = Dalronia.Xml.IXmlNode;
+	using Border2 = Dalronia.Xml.Styles.Style;
+	using Document2 = Dalronia.Publisher.Rendering.Document2;
+	using ContentKind = Dalronia.Formatting.Layout.ElementKind;
 	/// <summary>
 	///     Provides formatting algorithms that convert the structured content into the layout model.
 	/// </summary>

@@ -8,6 +8,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Formatting
 {
+    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     internal class ElementLayoutPolicy : ElementDescriptor
     {
         protected internal ElementLayoutPolicy(bool acceptsChildren, bool positioned, ContentKind kind)

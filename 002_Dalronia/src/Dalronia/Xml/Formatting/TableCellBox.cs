@@ -8,6 +8,7 @@ namespace Dalronia.Xml.Formatting
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
+	using Border2 = Dalronia.Xml.Styles.Style;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
     using System;

@@ -2,6 +2,9 @@ namespace Dalronia.Xml.Layout {
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
+	using Element2 = Dalronia.Xml.Svg.XmlElementNode;
+	using AttributeNames = Dalronia.Xml.Svg.SvgSchema;
+	using Resource = Dalronia.IO.Resource;
     using System;
     using System.Collections.Generic;
     using Dalronia.Configuration;
@@ -465,7 +468,7 @@ namespace Dalronia.Xml.Layout {
 
         public void RenderDefinitions(TextScope scope) {
             foreach (Element2 child in scope.Children) {
-                if (child.Name.Equals(attributeNames.Defs)) {
+                if (child.Name.Equals(attributeNames.DefsElement)) {
                     foreach (Element2 definition in child.Children) {
                         var renderable = definition as RenderableDefinition;
                         if (renderable != null)
@@ -626,9 +629,9 @@ namespace Dalronia.Xml.Layout {
             this.canvas.SetLineWidth(lineWidth);
             
             // The miter limit is capped at 20.
-            this.canvas.SetMiterLimit(System.Math.Min(this.GetNumber(attributeNames.StrokeMiterLimit, double.NaN), 20));
+            this.canvas.SetMiterLimit(System.Math.Min(this.GetNumber(attributeNames.StrokeMiterlimit, double.NaN), 20));
             
-            ValueAttribute dashes = this[attributeNames.StrokeDashArray];
+            ValueAttribute dashes = this[attributeNames.StrokeDasharray];
             if (dashes.Type != 1) {
                 ValueAttribute[] items = (dashes as ListAttribute).Items.ToArray();
                 // The dash pattern array holds one slot more than the dash list. The last slot
@@ -637,13 +640,13 @@ namespace Dalronia.Xml.Layout {
                 int i = 0;
                 for(; i < items.Length; i++)
                     pattern[i] = this.MapQuadTo(items[i] as NumberAttribute);
-                pattern[i] = this.GetStrokeWidth(this.attributeNames.StrokeDashOffset);
+                pattern[i] = this.GetStrokeWidth(this.attributeNames.StrokeDashoffset);
                 this.canvas.SetDashArray(new DashArray(pattern));
             } else {
                 this.canvas.SetDashArray(new DashArray((double[])null));
             }
             
-            switch (this[attributeNames.StrokeLineCap].Type) {
+            switch (this[attributeNames.StrokeLinecap].Type) {
                 case 1:
                     this.canvas.SetLineJoin(LineCap2.Butt);
                     break;
@@ -655,7 +658,7 @@ namespace Dalronia.Xml.Layout {
                     break;
             }
             
-            switch (this[attributeNames.StrokeLineJoin].Type) {
+            switch (this[attributeNames.StrokeLinejoin].Type) {
                 case 1:
                     this.canvas.SetLineCap(LineJoin2.Miter);
                     break;
@@ -784,7 +787,7 @@ namespace Dalronia.Xml.Layout {
                                 if((object)attribute.Key != (object)attributeNames.Id && element.Attributes.Get(attribute.Key) == null)
                                     element.Attributes[attribute.Key] = attribute.Value;
                             }
-                            if (element.FindChild(attributeNames.Stop) == null) {
+                            if (element.FindChild(attributeNames.StopElement) == null) {
                                 foreach (var child in referenced.Children)
                                     element.Children.Add(child);
                             }

@@ -5,6 +5,8 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.Layout
 {
+	using ConversionMode = Dalronia.Xml.Attributes.FillRule;
+	using PropertyAttribute = Dalronia.Xml.IAttribute;
 	/// <summary>
 	/// Conversion table between the units named by AttributeKind, indexed by the enum's integer
 	/// value, so the enum order must match the rows and columns of Factors.

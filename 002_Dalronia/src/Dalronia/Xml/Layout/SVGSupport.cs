@@ -10,6 +10,7 @@ using Dalronia.Xml.Svg.Elements;
 namespace Dalronia.Xml.Layout {
 	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using ElementDefinition = Dalronia.Xml.QualifiedName;
+	using AttributeNames = Dalronia.Xml.Svg.SvgSchema;
     /// <summary>
     /// Registers under the "image/svg+xml" alias and maps the "svg" tag to the SVG namespace tag,
     /// so SVG content is routed to this processor.
@@ -125,9 +126,9 @@ namespace Dalronia.Publisher.Configuration {
 		/// <inheritdoc/>
 		protected override ConfigurableProperty[] Properties { get { return declaredProperties; } }
         /// <summary>
-        /// Properties and DeclaredProperties return the same array, so this class adds exactly one
+        /// Properties and PropertyList return the same array, so this class adds exactly one
         /// option.
         /// </summary>
-        protected override ConfigurableProperty[] DeclaredProperties { get { return declaredProperties; } }
+        protected override ConfigurableProperty[] PropertyList { get { return declaredProperties; } }
     }
 }

@@ -6,6 +6,8 @@ using Dalronia.IO;
 
 namespace Dalronia.Xml.Layout
 {
+	using Rect2 = Dalronia.BoundingBox;
+	using Resource = Dalronia.IO.Resource;
 	/// <summary>
 	/// Unpacks compressed SVG resources.
 	/// </summary>

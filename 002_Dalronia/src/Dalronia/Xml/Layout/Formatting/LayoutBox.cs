@@ -1679,7 +1679,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			}
 		}
 
-		protected override Dalronia.Xml.Css.Border2 CreateXmlContent()
+		protected override Dalronia.Xml.Styles.Style CreateXmlContent()
 		{
 			if (this.Content2 == null)
 			{

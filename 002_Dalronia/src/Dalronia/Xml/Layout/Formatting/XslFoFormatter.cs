@@ -33,6 +33,9 @@ namespace Dalronia.Xml.Layout.Formatting
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeBase = Dalronia.Xml.IAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
+	using Border2 = Dalronia.Xml.Styles.Style;
+	using Document2 = Dalronia.Publisher.Rendering.Document2;
+	using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     internal partial class XslFoFormatter : ContentLayoutBase
     {
         private const int LengthType = -1;
