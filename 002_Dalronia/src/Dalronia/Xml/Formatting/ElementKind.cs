@@ -7,7 +7,7 @@ namespace Dalronia.Formatting.Layout
 	/// the default kind, whose areas take their margins from the current line
 	/// (CellLayout.PrepareBorders); the others are the kinds the formatters name besides those.
 	/// </summary>
-	internal enum ElementKind
+	public enum ElementKind
 	{
 		Text,
 		Image,

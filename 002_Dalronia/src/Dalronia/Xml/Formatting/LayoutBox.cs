@@ -7,10 +7,11 @@ namespace Dalronia.Xml.Formatting
 	using PageBounds = Dalronia.BoundingBox;
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
+	using AxisLength = Dalronia.Interval;
     /// <summary>
     /// Класс блока форматирования.
     /// </summary>
-    internal class LayoutBox : Dalronia.Formatting.Layout.Styling.StyleContext
+    internal class LayoutBox : Dalronia.Formatting.Layout.CellLayout
     {
         #region Переменные
         const int AllSides = 15;
@@ -170,7 +171,7 @@ namespace Dalronia.Xml.Formatting
                 }
                 // The default leader length runs from 0 to the page extent along the end side,
                 // with an optimum of 12.
-                AxisLength.Builder length = new AxisLength.Builder(0d);
+                AxisLength.PrioritizedInterval length = new AxisLength.PrioritizedInterval(0d);
                 length.Minimum=0.0;
                 length.Optimum=12.0;
                 length.Maximum=GetParent(Dalronia.Formatting.Layout.ElementKind.Page).Extents.baseValues.ValueAt(Span.End);
@@ -1325,7 +1326,7 @@ namespace Dalronia.Xml.Formatting
         {
             LayoutBox ancestor;
             Dalronia.Formatting.Layout.CellLayout parent;
-            Dalronia.Formatting.Layout.Styling.StyleContext container, reference;
+            Dalronia.Formatting.Layout.CellLayout container, reference;
             switch(kind){
                 case Dalronia.Xml.Styles.SpacingFlags.Indent:
                     ancestor=FindFlaggedAncestor();
@@ -1642,7 +1643,7 @@ namespace Dalronia.Xml.Formatting
                     // Side names come from the parent when there is one, so left and top map
                     // through the parent's writing mode.
                     SideNames names = (Parent ?? this).Span;                       
-                    IMutableSideValues<AxisLength.Builder> offset=new SideMap<AxisLength.Builder>(new AxisLength.Builder(Double.NaN), new AxisLength.Builder(Double.NaN));
+                    IMutableSideValues<AxisLength.PrioritizedInterval> offset=new SideMap<AxisLength.PrioritizedInterval>(new AxisLength.PrioritizedInterval(Double.NaN), new AxisLength.PrioritizedInterval(Double.NaN));
                     foreach(KeyValuePair<AttributeFactory, CssAttribute> att in element.Attributes){  
                         // Each attribute feeds the minimum, optimum or maximum of one axis with a
                         // priority, so a later, more specific entry can override an earlier,
@@ -1700,7 +1701,7 @@ namespace Dalronia.Xml.Formatting
             return new SideMap<AxisLength>(new AxisLength(Double.NaN), new AxisLength(Double.NaN));
         }
 
-        public void ApplyLengthAttribute(KeyValuePair<AttributeFactory, CssAttribute> entry, Dalronia.Xml.Document.Elements.FoElement element, AxisLength.Builder builder, 
+        public void ApplyLengthAttribute(KeyValuePair<AttributeFactory, CssAttribute> entry, Dalronia.Xml.Document.Elements.FoElement element, AxisLength.PrioritizedInterval builder, 
             bool setMinimum, bool setOptimum, bool setMaximum, int priority, Side side
         )
         {

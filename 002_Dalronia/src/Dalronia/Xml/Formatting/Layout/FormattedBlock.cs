@@ -21,6 +21,7 @@ namespace Dalronia.Xml.Formatting.Layout
 	using PageBounds = Dalronia.BoundingBox;
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
+	using AxisLength = Dalronia.Interval;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
@@ -30,7 +31,7 @@ namespace Dalronia.Xml.Formatting.Layout
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	using Alignment = Dalronia.Formatting.Alignment;
 
-	public class FormattedBlock : Dalronia.Formatting.Layout.Styling.StyleContext
+	internal class FormattedBlock : Dalronia.Formatting.Layout.CellLayout
 	{
 		/// <summary>
 		/// Separated-model spacing used when neither a border-spacing nor a cellspacing value gives
@@ -1516,7 +1517,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			// both axes.
 			if( node != null && ( node.Flags & 4096 ) != 0 )
 			{
-				IMutableSideValues<AxisLength.Builder> builders = new SideMap<AxisLength.Builder>( new AxisLength.Builder( double.NaN ), new AxisLength.Builder( double.NaN ) );
+				IMutableSideValues<AxisLength.PrioritizedInterval> builders = new SideMap<AxisLength.PrioritizedInterval>( new AxisLength.PrioritizedInterval( double.NaN ), new AxisLength.PrioritizedInterval( double.NaN ) );
 
 				if( node.Name.Code == 5004 )
 				{
@@ -1557,7 +1558,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			return new SideMap<AxisLength>( new AxisLength( double.NaN ), new AxisLength( double.NaN ) );
 		}
 
-		public void ReadDimension( KeyValuePair<AttributeName, AttributeValue> attribute, TreeNode2 node, AxisLength.Builder builder, bool optimum, bool minimum, bool maximum, int precedence, Side side )
+		public void ReadDimension( KeyValuePair<AttributeName, AttributeValue> attribute, TreeNode2 node, AxisLength.PrioritizedInterval builder, bool optimum, bool minimum, bool maximum, int precedence, Side side )
 		{
 			AttributeValue value = attribute.Key.Evaluate( node, attribute.Value );
 #region if #1
