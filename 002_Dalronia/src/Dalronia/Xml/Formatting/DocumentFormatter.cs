@@ -37,6 +37,8 @@ namespace Dalronia.Xml.Formatting
 	using Border2 = Dalronia.Xml.Styles.Style;
 	using Document2 = Dalronia.Publisher.Rendering.Document2;
 	using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+	using NodeBase = Dalronia.Formatting.EdgeValues;
+	using ElementNode2 = Dalronia.Xml.Elements.ElementNode2;
 	/// <summary>
 	///     Provides formatting algorithms that convert the structured content into the layout model.
 	/// </summary>

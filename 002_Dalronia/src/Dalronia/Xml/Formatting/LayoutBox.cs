@@ -8,6 +8,7 @@ namespace Dalronia.Xml.Formatting
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using AxisLength = Dalronia.Interval;
+	using CssAttribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Класс блока форматирования.
     /// </summary>

@@ -8,6 +8,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using FoElement = Dalronia.Xml.IXmlNode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
+	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
 	using System.Collections.Generic;
 	using Dalronia;
 	using Dalronia.Collections;

@@ -36,6 +36,8 @@ namespace Dalronia.Xml.Layout.Formatting
 	using Border2 = Dalronia.Xml.Styles.Style;
 	using Document2 = Dalronia.Publisher.Rendering.Document2;
 	using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
+	using PageInstance = Dalronia.Formatting.Contents.FlowDirection2;
     internal partial class XslFoFormatter : ContentLayoutBase
     {
         private const int LengthType = -1;
