@@ -2020,7 +2020,7 @@ namespace Dalronia.Xml.Layout.Formatting
             }
         }
 
-        private Dalronia.Publisher.Number.NumberGenerator CreateNumberGenerator(IXmlNode sequence)
+        private Dalronia.Publisher.PageNumber.NumberStyle CreateNumberGenerator(IXmlNode sequence)
         {
             string format = "1";
 
@@ -2095,7 +2095,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     // through to the plain decimal default.
                     if (format.TrimStart(new char[] { '0' }) == "1")
                     {
-                        return new Dalronia.Publisher.Number.DecimalGenerator(1, prefix, suffix, groupingSize, groupingSeparator, format.Length);
+                        return new Dalronia.Publisher.PageNumber.DecimalStyle(1, prefix, suffix, groupingSize, groupingSeparator, format.Length);
                     }
                     break;
                 case 'I':
@@ -2103,20 +2103,20 @@ namespace Dalronia.Xml.Layout.Formatting
                     // falls back to decimal.
                     if (format.Length == 1)
                     {
-                        return new Dalronia.Publisher.Number.RomanGenerator(1, prefix, suffix, true);
+                        return new Dalronia.Publisher.PageNumber.RomanStyle(1, prefix, suffix, true);
                     }
                     break;
                 case 'i':
                     if (format.Length == 1)
                     {
-                        return new Dalronia.Publisher.Number.RomanGenerator(1, prefix, suffix, false);
+                        return new Dalronia.Publisher.PageNumber.RomanStyle(1, prefix, suffix, false);
                     }
                     break;
             }
 
             // Any unrecognised token, for example "a", falls back to plain decimal starting at 1,
             // with no grouping.
-            return new Dalronia.Publisher.Number.DecimalGenerator(1, prefix, suffix);
+            return new Dalronia.Publisher.PageNumber.DecimalStyle(1, prefix, suffix);
         }
 
         protected void FormatPageSequence(FoElement sequence, ContentElement parent, TagMap<Tag, ReferenceList<ContentPage.Reference>> masters, TagMap<Tag, List<KeyValuePair<List<Tag>, List<Tag>>>> flowMaps)
