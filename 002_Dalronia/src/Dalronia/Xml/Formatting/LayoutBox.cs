@@ -1188,7 +1188,7 @@ namespace Dalronia.Xml.Formatting
             } 
         }
 
-        protected override Dalronia.Xml.Styles.DecorationNode BuildStyleBox()
+        protected override Dalronia.Xml.Styles.Style BuildStyleBox()
         {
             if (Content2==null){
                 return null;

@@ -9,6 +9,7 @@ namespace Dalronia.Xml.Formatting
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	using Border2 = Dalronia.Xml.Styles.Style;
+	using TextSpan = Dalronia.Text.TextSpan;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
     using System;

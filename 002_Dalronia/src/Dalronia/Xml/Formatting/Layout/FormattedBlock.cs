@@ -22,6 +22,7 @@ namespace Dalronia.Xml.Formatting.Layout
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using AxisLength = Dalronia.Interval;
+	using DecorationNode = Dalronia.Xml.Styles.Style;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;

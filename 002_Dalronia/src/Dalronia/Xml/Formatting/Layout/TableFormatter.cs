@@ -21,7 +21,7 @@ namespace Dalronia.Xml.Formatting.Layout
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
     public class TableFormatter : Dalronia.Formatting.Contents.ContentFormatter
     {
-        internal Dalronia.Xml.Styles.DecorationNode.LayoutBuilder decorationBuilder;
+        internal Dalronia.Xml.Styles.Style.ElementStyleBuilder decorationBuilder;
         internal Dalronia.Formatting.Border.BorderCollection borders;
         private Dalronia.Formatting.Padding.PaddingCollection paddings;
         private Dalronia.Formatting.Margin.MarginCollection margins;
@@ -101,7 +101,7 @@ namespace Dalronia.Xml.Formatting.Layout
             double mediumWidth = settings.BorderMedium;
             SideMap<Dalronia.Formatting.Border.BorderBuilder> borderSides = new SideMap<Dalronia.Formatting.Border.BorderBuilder>(new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth), new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth), new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth), new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth));
             borders = new Dalronia.Formatting.Border.BorderCollection(borderSides);
-            decorationBuilder = new Dalronia.Xml.Styles.DecorationNode.LayoutBuilder(null, null, null, null);
+            decorationBuilder = new Dalronia.Xml.Styles.Style.ElementStyleBuilder(null, null, null, null);
             decorationBuilder.SetDefault(decorationBuilder.Create());
         }
 

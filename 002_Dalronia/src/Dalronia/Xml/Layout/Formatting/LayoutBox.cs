@@ -9,6 +9,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using FoElement = Dalronia.Xml.IXmlNode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
+	using TextSpan = Dalronia.Text.TextSpan;
 	using System.Collections.Generic;
 	using Dalronia;
 	using Dalronia.Collections;
