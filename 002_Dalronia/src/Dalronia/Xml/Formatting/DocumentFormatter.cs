@@ -36,7 +36,7 @@ namespace Dalronia.Xml.Formatting
 	using HtmlNode = Dalronia.Xml.IXmlNode;
 	using Border2 = Dalronia.Xml.Styles.Style;
 	using Document2 = Dalronia.Publisher.Rendering.Document2;
-	using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+	using ContentKind = Dalronia.Formatting.Layout.ContentKind;
 	using NodeBase = Dalronia.Formatting.EdgeValues;
 	using ElementNode2 = Dalronia.Xml.Elements.ElementNode2;
 	/// <summary>

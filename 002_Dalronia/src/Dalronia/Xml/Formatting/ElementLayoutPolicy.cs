@@ -8,7 +8,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Formatting
 {
-    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     internal class ElementLayoutPolicy : ElementDescriptor
     {
         protected internal ElementLayoutPolicy(bool acceptsChildren, bool positioned, ContentKind kind)

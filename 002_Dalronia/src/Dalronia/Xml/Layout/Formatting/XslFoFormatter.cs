@@ -35,7 +35,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using Border2 = Dalronia.Xml.Styles.Style;
 	using Document2 = Dalronia.Publisher.Rendering.Document2;
-	using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+	using ContentKind = Dalronia.Formatting.Layout.ContentKind;
 	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
 	using PageInstance = Dalronia.Formatting.Contents.FlowDirection2;
     internal partial class XslFoFormatter : ContentLayoutBase
