@@ -543,7 +543,7 @@ namespace Dalronia.Xml.Formatting
 		/// <summary>
 		///     Returns the edges of the element, turned by the rotation given in its transform.
 		/// </summary>
-		private LayoutContext GetRotatedEdges(ContentElement element, LayoutBox parent, ContextState state)
+		private LayoutContext GetRotatedEdges(ContentElement element, Dalronia.Formatting.Layout.LayoutBox parent, ContextState state)
 		{
 			if (element != null && element.Attributes != null)
 			{
@@ -637,7 +637,7 @@ namespace Dalronia.Xml.Formatting
 		/// <summary>
 		///     Creates the layout box for the specified content element.
 		/// </summary>
-		public override LayoutBox LayoutBox(ContentElement element, LayoutBox parent, ContextState state, ContentPosition position, ContentKind kind)
+		public override Dalronia.Formatting.Layout.LayoutBox LayoutBox(ContentElement element, Dalronia.Formatting.Layout.LayoutBox parent, ContextState state, ContentPosition position, ContentKind kind)
 		{
 			// A null element is allowed only for a line position, which gets an overlay box. Any
 			// other unmatched combination throws InvalidOperationException.
@@ -1951,7 +1951,7 @@ namespace Dalronia.Xml.Formatting
 		/// </summary>
 		/// <param name="groups">Исходное представление.</param>
 		/// <param name="page">Целевое представление.</param>
-		protected override LayoutBox CreateBox(ContentGroups groups, ContentPage page)
+		protected override Dalronia.Formatting.Layout.LayoutBox CreateBox(ContentGroups groups, ContentPage page)
 		{
 			return new TableCellBox(
 				this,
@@ -1969,7 +1969,7 @@ namespace Dalronia.Xml.Formatting
 		/// <param name="container">Контейнер.</param>
 		/// <param name="source">Исходное представление.</param>
 		/// <returns>Целевое представление.</returns>
-		protected override LayoutBox CreateBoxFor(LayoutBox container, ContentSource source)
+		protected override Dalronia.Formatting.Layout.LayoutBox CreateBoxFor(Dalronia.Formatting.Layout.LayoutBox container, ContentSource source)
 		{
 			return new TableCellBox(this, ElementLayoutPolicy.Detached, container, container.Content2, source.Root, source.Layout, null);
 		}

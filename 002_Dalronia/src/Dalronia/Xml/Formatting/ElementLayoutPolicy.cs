@@ -14,7 +14,7 @@ namespace Dalronia.Xml.Formatting
         protected internal ElementLayoutPolicy(bool acceptsChildren, bool positioned, ContentKind kind)
             : base(acceptsChildren, positioned, kind) { }
 
-        protected internal override BoxModel BuildFormatting(LayoutBox box, ContextState state)
+        protected internal override BoxModel BuildFormatting(Dalronia.Formatting.Layout.LayoutBox box, ContextState state)
         {
             IXmlNode content = box.Source;
             // Options must be a DocumentFormatter, or the cast throws.

@@ -10,6 +10,7 @@ namespace Dalronia.Xml.Formatting
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	using Border2 = Dalronia.Xml.Styles.Style;
 	using TextSpan = Dalronia.Text.TextSpan;
+	using Measurement = Dalronia.Publisher.Rendering.LayerKey;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
     using System;
@@ -60,18 +61,18 @@ namespace Dalronia.Xml.Formatting
 
         #region constructors
 
-        protected internal TableCellBox([Buffer] LayoutBox source) :
+        protected internal TableCellBox([Buffer] Dalronia.Formatting.Layout.LayoutBox source) :
             base(source)
         {
         }
 
-        protected internal TableCellBox([Buffer] DocumentFormatter formatter, [Buffer] ElementDescriptor descriptor, [Include] LayoutBox parent, [Buffer] ContentElement content,
+        protected internal TableCellBox([Buffer] DocumentFormatter formatter, [Buffer] ElementDescriptor descriptor, [Include] Dalronia.Formatting.Layout.LayoutBox parent, [Buffer] ContentElement content,
                                        [Buffer] LayoutContext edges, [Buffer] ContextState state)
             : base(formatter, descriptor, parent, content, content, edges, state)
         {
         }
 
-        protected internal TableCellBox([Buffer] DocumentFormatter formatter, [Buffer] ElementDescriptor descriptor, [Include] LayoutBox parent, [Buffer] ContentElement content, IXmlNode source,
+        protected internal TableCellBox([Buffer] DocumentFormatter formatter, [Buffer] ElementDescriptor descriptor, [Include] Dalronia.Formatting.Layout.LayoutBox parent, [Buffer] ContentElement content, IXmlNode source,
                                        [Buffer] LayoutContext edges, [Buffer] ContextState state)
             : base(formatter, descriptor, parent, content, source, edges, state)
         {
@@ -79,7 +80,7 @@ namespace Dalronia.Xml.Formatting
 
         #endregion constructors
 
-        protected override LayoutBox Clone()
+        protected override Dalronia.Formatting.Layout.LayoutBox Clone()
         {
             return new TableCellBox(this);
         }
@@ -371,12 +372,12 @@ namespace Dalronia.Xml.Formatting
                     this.Align = align = Alignment.CreateFromContent(this, parent, Names, line);
                     // Group children are aligned first, extents are merged, then the children are
                     // shifted. The group's own offset depends on the merged extents.
-                    foreach (LayoutBox item in Children)
+                    foreach (Dalronia.Formatting.Layout.LayoutBox item in Children)
                     {
                         item.OnEndRender(align, line);
                     }
                     align.MergeExtents();
-                    foreach (LayoutBox item in Children)
+                    foreach (Dalronia.Formatting.Layout.LayoutBox item in Children)
                     {
                         item.OnBeginRender(align, line);
                     }
@@ -486,7 +487,7 @@ namespace Dalronia.Xml.Formatting
             //if different sides has different with -- take max
             double maxShift = 0;
 
-            LayoutBox tc = state.document.CurrentBox.owner as LayoutBox;
+            Dalronia.Formatting.Layout.LayoutBox tc = state.document.CurrentBox.owner as Dalronia.Formatting.Layout.LayoutBox;
             // Returns the largest overlap of terminal sibling boxes on the accepted side, measured
             // against the current fragment length, and never less than 0.
             if (tc.Boxes != null)
@@ -495,7 +496,7 @@ namespace Dalronia.Xml.Formatting
                 s.Add(GetExtent(tc.Edges.Inline, false), true);
                 int align = Names.TextAlign.Resolve(Content2).Type;
                 bool accept;
-                foreach (LayoutBox child in tc.Boxes)
+                foreach (Dalronia.Formatting.Layout.LayoutBox child in tc.Boxes)
                 {
                     if (child.Style.IsTerminal)
                     {
@@ -525,10 +526,10 @@ namespace Dalronia.Xml.Formatting
             return maxShift;
         }
 
-        protected override LayoutBox.BoxConstraint CreateOptions(ContextState state)
+        protected override Dalronia.Formatting.Layout.LayoutBox.BoxConstraint CreateOptions(ContextState state)
         {
-            LayoutBox.BoxConstraint sides = new LayoutBox.BoxConstraint();
-            LayoutBox tn = Parent;
+            Dalronia.Formatting.Layout.LayoutBox.BoxConstraint sides = new Dalronia.Formatting.Layout.LayoutBox.BoxConstraint();
+            Dalronia.Formatting.Layout.LayoutBox tn = Parent;
             // Walks up to the nearest container, ancestor, terminal or deferred box; throws if
             // none exists.
             while (tn != null)
@@ -578,7 +579,7 @@ namespace Dalronia.Xml.Formatting
         {
             EdgeValues parentSize;
             IXmlNode element = OwningContent;
-            LayoutBox box = null;
+            Dalronia.Formatting.Layout.LayoutBox box = null;
             int spanKind = ((DocumentFormatter) this.Options).GetSpanKind(element);
             switch (spanKind)
             {
@@ -1510,20 +1511,20 @@ namespace Dalronia.Xml.Formatting
         #endregion table and cell layout
 
         #region Image
-        protected override LayoutBox.LayoutState CreateLayoutState(IMutableSideValues<Interval> segments)
+        protected override Dalronia.Formatting.Layout.LayoutBox.LayoutState CreateLayoutState(IMutableSideValues<Interval> segments)
         {
             // The layout state is cached on the box; later calls return the first result and never
             // recompute it.
-            LayoutBox.LayoutState state = this.GetData<LayoutBox.LayoutState>(DataKeys.LayoutStateKey, null);
+            Dalronia.Formatting.Layout.LayoutBox.LayoutState state = this.GetData<Dalronia.Formatting.Layout.LayoutBox.LayoutState>(DataKeys.LayoutStateKey, null);
             if (state != null)
             {
                 return state;
             }
-            state = new LayoutBox.LayoutState();
+            state = new Dalronia.Formatting.Layout.LayoutBox.LayoutState();
             state.IsLocked = false;
             // The state is stored before the image lookup, so if the lookup throws, the cached
             // state has no outline.
-            this.SetData<LayoutBox.LayoutState>(DataKeys.LayoutStateKey, state);
+            this.SetData<Dalronia.Formatting.Layout.LayoutBox.LayoutState>(DataKeys.LayoutStateKey, state);
             IXmlNode ics = Content2.SourceNode;
             if ((ics.Name.Code == ImageElementId) ||
                 (ics.Name.Code == 3708) ||
@@ -1547,7 +1548,7 @@ namespace Dalronia.Xml.Formatting
             }
             // RowPlan entries hold the natural width (Left) and height (Top) of the image's
             // bounding box, with a proportional length rule.
-            state.Segments = new EdgeValues2<LayoutBox.LayoutState.RowPlan>((new LayoutBox.LayoutState.RowPlan()), (new LayoutBox.LayoutState.RowPlan()));
+            state.Segments = new EdgeValues2<Dalronia.Formatting.Layout.LayoutBox.LayoutState.RowPlan>((new Dalronia.Formatting.Layout.LayoutBox.LayoutState.RowPlan()), (new Dalronia.Formatting.Layout.LayoutBox.LayoutState.RowPlan()));
             BoundingBox bounds = state.Outline.BBox;
             state.Segments[Edges.Left].MinHeight = bounds.Width;
             state.Segments[Edges.Left].LengthRule = new NumberAttribute(0, AttributeKind.Proportional);

@@ -10,6 +10,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
 	using TextSpan = Dalronia.Text.TextSpan;
+	using Measurement = Dalronia.Publisher.Rendering.LayerKey;
 	using System.Collections.Generic;
 	using Dalronia;
 	using Dalronia.Collections;
