@@ -35,6 +35,7 @@ namespace Dalronia.Xml.Formatting
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using HtmlNode = Dalronia.Xml.IXmlNode;
 	using Border2 = Dalronia.Xml.Styles.Style;
+	using Geometry = Dalronia.TextData;
 	using Document2 = Dalronia.Publisher.Rendering.Document2;
 	using ContentKind = Dalronia.Formatting.Layout.ContentKind;
 	using NodeBase = Dalronia.Formatting.EdgeValues;

@@ -9,6 +9,7 @@ namespace Dalronia.Xml.Formatting
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	using Border2 = Dalronia.Xml.Styles.Style;
+	using Geometry = Dalronia.TextData;
 	using TextSpan = Dalronia.Text.TextSpan;
 	using Measurement = Dalronia.Publisher.Rendering.LayerKey;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;

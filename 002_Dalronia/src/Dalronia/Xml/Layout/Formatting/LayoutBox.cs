@@ -9,6 +9,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using FoElement = Dalronia.Xml.IXmlNode;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
+	using Geometry = Dalronia.TextData;
 	using TextSpan = Dalronia.Text.TextSpan;
 	using Measurement = Dalronia.Publisher.Rendering.LayerKey;
 	using System.Collections.Generic;

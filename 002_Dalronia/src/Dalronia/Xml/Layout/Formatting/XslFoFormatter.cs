@@ -34,6 +34,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using AttributeBase = Dalronia.Xml.IAttribute;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using Border2 = Dalronia.Xml.Styles.Style;
+	using Geometry = Dalronia.TextData;
 	using Document2 = Dalronia.Publisher.Rendering.Document2;
 	using ContentKind = Dalronia.Formatting.Layout.ContentKind;
 	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
