@@ -91,18 +91,18 @@ namespace Dalronia.Xml.Formatting
 			{
 				return;
 			}
-			Set<Geometry.BoxFrame> border = new Set<Geometry.BoxFrame> { Geometry.Empty };
+			Set<Geometry.SimpleFuzzy> border = new Set<Geometry.SimpleFuzzy> { Geometry.Empty };
 			Set<Geometry.Data> dash = new Set<Geometry.Data> { Geometry.DefaultBoxData };
 			Set<FontFamilyList> fontFamilies = new Set<FontFamilyList>();
 			Set<FontDescriptor> namedFonts = new Set<FontDescriptor>();
 			Set<TextStyle> patterns = new Set<TextStyle>();
 			// Border and dash sets start with the empty geometry and the default box data, so the
 			// builders have a value to fall back on.
-			Style = new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(dash, Geometry.DefaultBoxData), border, Geometry.Empty);
+			Style = new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, Geometry.DefaultBoxData), border, Geometry.Empty);
 			FontDescriptor.FontDescriptorBuilder fontDescriptor = new FontDescriptor.FontDescriptorBuilder(namedFonts, new FontFamilyList.FontFamilyBuilder(fontFamilies));
 			// NaN and Int32.MaxValue mark the text box data as unset until attributes supply it.
-			Geometry.Data.BoxDataBuilder _data = new Geometry.Data.BoxDataBuilder(dash, new Geometry.Data(double.NaN, Int32.MaxValue));
-			Geometry.BoxFrame.BoxFrameBuilder _style = new Geometry.BoxFrame.BoxFrameBuilder(_data, border, new Geometry.BoxFrame(_data.Value, false));
+			Geometry.Data.TriangularBuilder _data = new Geometry.Data.TriangularBuilder(dash, new Geometry.Data(double.NaN, Int32.MaxValue));
+			Geometry.SimpleFuzzy.SimpleBuilder _style = new Geometry.SimpleFuzzy.SimpleBuilder(_data, border, new Geometry.SimpleFuzzy(_data.Initial, false));
 			textBuilder = new TextStyle.StyleBuilder(
 				patterns,
 				null,
@@ -134,15 +134,15 @@ namespace Dalronia.Xml.Formatting
 			textBuilder.BaseStyle = textSource;
 			textBuilder.Reset();
 			Geometry.Data _data2 = Geometry.DefaultBoxData;
-			Geometry.BoxFrame style = Geometry.Empty;
+			Geometry.SimpleFuzzy style = Geometry.Empty;
 			// Only the second side's accumulator is marked explicit; the other three start as
 			// implicit.
 			marginParser = new Margin.MarginParser(
 				new SideTable<Margin.MarginAccumulator>(
-					new Margin.MarginAccumulator(new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(dash, _data2), border, style)),
-					new Margin.MarginAccumulator(new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(dash, _data2), border, style)) { IsExplicit = true },
-					new Margin.MarginAccumulator(new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(dash, _data2), border, style)),
-					new Margin.MarginAccumulator(new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(dash, _data2), border, style))
+					new Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, _data2), border, style)),
+					new Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, _data2), border, style)) { IsExplicit = true },
+					new Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, _data2), border, style)),
+					new Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, _data2), border, style))
 					)
 				);
 			// All four padding builders share one set, seeded with the empty padding.

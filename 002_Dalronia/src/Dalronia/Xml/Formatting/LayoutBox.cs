@@ -9,6 +9,7 @@ namespace Dalronia.Xml.Formatting
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using AxisLength = Dalronia.Interval;
 	using CssAttribute = Dalronia.Xml.IAttribute;
+	using Layout2 = Dalronia.TextData;
     /// <summary>
     /// Класс блока форматирования.
     /// </summary>
@@ -396,29 +397,29 @@ namespace Dalronia.Xml.Formatting
             }
         }
         
-        protected override Layout2.LayoutElement ScaleCentered(Layout2.LayoutElement spacing, double used)
+        protected override Layout2.SimpleFuzzy ScaleCentered(Layout2.SimpleFuzzy spacing, double used)
         {
-            Layout2.LayoutElement.FormatOptions builder=style.Options;
+            Layout2.SimpleFuzzy.SimpleBuilder builder=style.Options;
             // Each bound of the spacing is reduced by the used length and halved, and never goes
             // below zero. For example, optimum 14 with 10 used gives 2.
-            builder.Data.SetMinimum(Math.Max((spacing.Data.Min-used)/2.0, 0.0), 1);
-            builder.Data.SetOptimum(Math.Max((spacing.Data.Optimum-used)/2.0, 0.0), 1);
-            builder.Data.SetMaximum(Math.Max((spacing.Data.Max-used)/2.0, 0.0), 1);
-            builder.Data.SetPrecedence(spacing.Data.Precedence, 1);
-            builder.SetConditionality(spacing.Conditionality, 1);
+            builder.Data.UpdateLow(Math.Max((spacing.Data.Min-used)/2.0, 0.0), 1);
+            builder.Data.UpdateMode(Math.Max((spacing.Data.Mode-used)/2.0, 0.0), 1);
+            builder.Data.UpdateHigh(Math.Max((spacing.Data.Max-used)/2.0, 0.0), 1);
+            builder.Data.UpdateRank(spacing.Data.Rank, 1);
+            builder.UpdateNegated(spacing.IsNegated, 1);
             return builder.Create();
         }
         
-        protected override Layout2.LayoutElement ScaleFull(Layout2.LayoutElement spacing, double used)
+        protected override Layout2.SimpleFuzzy ScaleFull(Layout2.SimpleFuzzy spacing, double used)
         {
-            Layout2.LayoutElement.FormatOptions builder=style.Options;
+            Layout2.SimpleFuzzy.SimpleBuilder builder=style.Options;
             // This is the same as the centered case but without halving, so all of the leftover
             // goes to one side.
-            builder.Data.SetMinimum(Math.Max((spacing.Data.Min-used), 0.0), 1);
-            builder.Data.SetOptimum(Math.Max((spacing.Data.Optimum-used), 0.0), 1);
-            builder.Data.SetMaximum(Math.Max((spacing.Data.Max-used), 0.0), 1);
-            builder.Data.SetPrecedence(spacing.Data.Precedence, 1);
-            builder.SetConditionality(spacing.Conditionality, 1);
+            builder.Data.UpdateLow(Math.Max((spacing.Data.Min-used), 0.0), 1);
+            builder.Data.UpdateMode(Math.Max((spacing.Data.Mode-used), 0.0), 1);
+            builder.Data.UpdateHigh(Math.Max((spacing.Data.Max-used), 0.0), 1);
+            builder.Data.UpdateRank(spacing.Data.Rank, 1);
+            builder.UpdateNegated(spacing.IsNegated, 1);
             return builder.Create();
         }        
         
@@ -536,7 +537,7 @@ namespace Dalronia.Xml.Formatting
                             if (lineHeight>AxisValues[Span.After].Maximum){
                                 lineHeight=AxisValues[Span.After].Maximum;
                             }
-                            output.LineSpacing = (Layout2.LayoutElement)Layout2.Create(lineHeight, int.MaxValue, false);
+                            output.LineSpacing = (Layout2.SimpleFuzzy)Layout2.Create(lineHeight, int.MaxValue, false);
                         }
                     }
                     // Children are aligned first, the row is then completed, and only after that
@@ -636,7 +637,7 @@ namespace Dalronia.Xml.Formatting
                             // Under LineHeight stacking, half of the unused line spacing is added
                             // on each side. For example, spacing 14 and content 10 give a shift of
                             // 2.
-                            shift=ScaleCentered(output.LineSpacing, output.MaxBelow+output.MaxAbove).Data.Optimum;
+                            shift=ScaleCentered(output.LineSpacing, output.MaxBelow+output.MaxAbove).Data.Mode;
                             outer.Place(output, output.MaxBelow+shift, output.MaxAbove+shift);
                             break;
                     }

@@ -291,29 +291,29 @@ namespace Dalronia.Xml.Formatting
             }
         }
 
-        protected override Geometry.BoxFrame OffsetBorder(Geometry.BoxFrame source, double extent)
+        protected override Geometry.SimpleFuzzy OffsetBorder(Geometry.SimpleFuzzy source, double extent)
         {
-            Geometry.BoxFrame.BoxFrameBuilder builder = Options.Style;
+            Geometry.SimpleFuzzy.SimpleBuilder builder = Options.Style;
             // Half of the remaining border width, floored at 0. Example: a value of 6 with extent
             // 2 gives 2. OffsetBorderFull keeps the whole difference.
-            builder.Data.SetMin(Math.Max((source.Data.Min - extent) / 2, 0), 1);
-            builder.Data.SetValue(Math.Max((source.Data.Value - extent) / 2, 0), 1);
-            builder.Data.SetMax(Math.Max((source.Data.Max - extent) / 2, 0), 1);
-            builder.Data.SetStyle(source.Data.Style, 1);
+            builder.Data.UpdateLow(Math.Max((source.Data.Min - extent) / 2, 0), 1);
+            builder.Data.UpdateMode(Math.Max((source.Data.Mode - extent) / 2, 0), 1);
+            builder.Data.UpdateHigh(Math.Max((source.Data.Max - extent) / 2, 0), 1);
+            builder.Data.UpdateRank(source.Data.Rank, 1);
 
-            builder.SetDefined(source.IsDefined, 1);
+            builder.UpdateNegated(source.IsNegated, 1);
             return builder.Create();
         }
 
-        protected override Geometry.BoxFrame OffsetBorderFull(Geometry.BoxFrame source, double extent)
+        protected override Geometry.SimpleFuzzy OffsetBorderFull(Geometry.SimpleFuzzy source, double extent)
         {
-            Geometry.BoxFrame.BoxFrameBuilder builder = Options.Style;
-            builder.Data.SetMin(Math.Max(source.Data.Min - extent, 0), 1);
-            builder.Data.SetValue(Math.Max(source.Data.Value - extent, 0), 1);
-            builder.Data.SetMax(Math.Max(source.Data.Max - extent, 0), 1);
-            builder.Data.SetStyle(source.Data.Style, 1);
+            Geometry.SimpleFuzzy.SimpleBuilder builder = Options.Style;
+            builder.Data.UpdateLow(Math.Max(source.Data.Min - extent, 0), 1);
+            builder.Data.UpdateMode(Math.Max(source.Data.Mode - extent, 0), 1);
+            builder.Data.UpdateHigh(Math.Max(source.Data.Max - extent, 0), 1);
+            builder.Data.UpdateRank(source.Data.Rank, 1);
 
-            builder.SetDefined(source.IsDefined, 1);
+            builder.UpdateNegated(source.IsNegated, 1);
             return builder.Create();
         }
 
@@ -471,7 +471,7 @@ namespace Dalronia.Xml.Formatting
                 case AlignMode.Bordered:
                     // In bordered placement both extents grow by half of the source border beyond
                     // the combined extent.
-                    double left = OffsetBorder(align.Source, align.StartExtent + align.EndExtent).Data.Value;
+                    double left = OffsetBorder(align.Source, align.StartExtent + align.EndExtent).Data.Mode;
                     parent.ExtendStart(align, align.StartExtent + left, align.EndExtent + left);
                     break;
             }

@@ -23,6 +23,7 @@ namespace Dalronia.Xml.Formatting.Layout
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using AxisLength = Dalronia.Interval;
 	using DecorationNode = Dalronia.Xml.Styles.Style;
+	using Layout2 = Dalronia.TextData;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
@@ -185,28 +186,28 @@ namespace Dalronia.Xml.Formatting.Layout
 			}
 		}
 
-		protected override Layout2.LayoutElement ScaleCentered( Layout2.LayoutElement spacing, double used )
+		protected override Layout2.SimpleFuzzy ScaleCentered( Layout2.SimpleFuzzy spacing, double used )
 		{
-			Layout2.LayoutElement.FormatOptions options = style.Options;
+			Layout2.SimpleFuzzy.SimpleBuilder options = style.Options;
 			// Centring splits the space left after `used` between both sides, clamped at 0.
 			// Example: optimum 10 with 4 used gives 3 per side.
-			options.Data.SetMin( System.Math.Max( ( spacing.Data.Min      - used ) / 2, 0 ), 1 );
-			options.Data.SetOptimum( System.Math.Max( ( spacing.Data.Optimum - used ) / 2, 0 ), 1 );
-			options.Data.SetMax( System.Math.Max( ( spacing.Data.Max      - used ) / 2, 0 ), 1 );
-			options.Data.SetPrecedence( spacing.Data.Precedence, 1 );
-			options.SetConditionality( spacing.Conditionality, 1 );
+			options.Data.UpdateLow( System.Math.Max( ( spacing.Data.Min      - used ) / 2, 0 ), 1 );
+			options.Data.UpdateMode( System.Math.Max( ( spacing.Data.Mode - used ) / 2, 0 ), 1 );
+			options.Data.UpdateHigh( System.Math.Max( ( spacing.Data.Max      - used ) / 2, 0 ), 1 );
+			options.Data.UpdateRank( spacing.Data.Rank, 1 );
+			options.UpdateNegated( spacing.IsNegated, 1 );
 			return options.Create();
 		}
 
-		protected override Layout2.LayoutElement ScaleFull( Layout2.LayoutElement spacing, double used )
+		protected override Layout2.SimpleFuzzy ScaleFull( Layout2.SimpleFuzzy spacing, double used )
 		{
-			Layout2.LayoutElement.FormatOptions options = style.Options;
+			Layout2.SimpleFuzzy.SimpleBuilder options = style.Options;
 			// Full placement gives all the remaining space to one side, clamped at 0.
-			options.Data.SetMin( System.Math.Max( ( spacing.Data.Min      - used ), 0 ), 1 );
-			options.Data.SetOptimum( System.Math.Max( ( spacing.Data.Optimum - used ), 0 ), 1 );
-			options.Data.SetMax( System.Math.Max( ( spacing.Data.Max      - used ), 0 ), 1 );
-			options.Data.SetPrecedence( spacing.Data.Precedence, 1 );
-			options.SetConditionality( spacing.Conditionality, 1 );
+			options.Data.UpdateLow( System.Math.Max( ( spacing.Data.Min      - used ), 0 ), 1 );
+			options.Data.UpdateMode( System.Math.Max( ( spacing.Data.Mode - used ), 0 ), 1 );
+			options.Data.UpdateHigh( System.Math.Max( ( spacing.Data.Max      - used ), 0 ), 1 );
+			options.Data.UpdateRank( spacing.Data.Rank, 1 );
+			options.UpdateNegated( spacing.IsNegated, 1 );
 			return options.Create();
 		}
 
@@ -375,7 +376,7 @@ namespace Dalronia.Xml.Formatting.Layout
 							break;
 						case ContentAlignment2.Central:
 
-							offset = ScaleCentered( align.LineSpacing, align.Ascent + align.Descent ).Data.Optimum;
+							offset = ScaleCentered( align.LineSpacing, align.Ascent + align.Descent ).Data.Mode;
 							parent.Place( align, align.Ascent + offset, align.Descent + offset );
 							break;
 					}
@@ -411,7 +412,7 @@ namespace Dalronia.Xml.Formatting.Layout
 							break;
 						case ContentAlignment2.Central:
 
-							offset = ScaleCentered( align.LineSpacing, align.Ascent + align.Descent ).Data.Optimum;
+							offset = ScaleCentered( align.LineSpacing, align.Ascent + align.Descent ).Data.Mode;
 							parent.Place( align, align.Ascent + offset, align.Descent + offset );
 							break;
 					}

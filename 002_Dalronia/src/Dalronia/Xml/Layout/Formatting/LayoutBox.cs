@@ -534,33 +534,33 @@ namespace Dalronia.Xml.Layout.Formatting
 			}
 		}
 
-		protected override Geometry.BoxFrame OffsetBorder(Geometry.BoxFrame frame, double extent)
+		protected override Geometry.SimpleFuzzy OffsetBorder(Geometry.SimpleFuzzy frame, double extent)
 		{
-			Geometry.BoxFrame.BoxFrameBuilder builder = this.Options.Style;
+			Geometry.SimpleFuzzy.SimpleBuilder builder = this.Options.Style;
 
 			// Half of the leftover after removing the content extent is taken per side, never
 			// below zero. For example, a frame of 20 and an extent of 12 give 4.
-			builder.Data.SetMin(System.Math.Max((frame.Data.Min - extent) / 2, 0), 1);
-			builder.Data.SetOptimum(System.Math.Max((frame.Data.Optimum - extent) / 2, 0), 1);
-			builder.Data.SetMax(System.Math.Max((frame.Data.Max - extent) / 2, 0), 1);
-			builder.Data.SetConditionality(frame.Data.Conditionality, 1);
+			builder.Data.UpdateLow(System.Math.Max((frame.Data.Min - extent) / 2, 0), 1);
+			builder.Data.UpdateMode(System.Math.Max((frame.Data.Mode - extent) / 2, 0), 1);
+			builder.Data.UpdateHigh(System.Math.Max((frame.Data.Max - extent) / 2, 0), 1);
+			builder.Data.UpdateRank(frame.Data.Rank, 1);
 
-			builder.SetDefined(frame.IsSet, 1);
+			builder.UpdateNegated(frame.IsNegated, 1);
 
 			return builder.Create();
 		}
 
-		protected override Geometry.BoxFrame OffsetBorderFull(Geometry.BoxFrame frame, double extent)
+		protected override Geometry.SimpleFuzzy OffsetBorderFull(Geometry.SimpleFuzzy frame, double extent)
 		{
-			Geometry.BoxFrame.BoxFrameBuilder builder = this.Options.Style;
+			Geometry.SimpleFuzzy.SimpleBuilder builder = this.Options.Style;
 
 			// Unlike OffsetBorder, the whole leftover is kept here rather than halved.
-			builder.Data.SetMin(System.Math.Max(frame.Data.Min - extent, 0), 1);
-			builder.Data.SetOptimum(System.Math.Max(frame.Data.Optimum - extent, 0), 1);
-			builder.Data.SetMax(System.Math.Max(frame.Data.Max - extent, 0), 1);
-			builder.Data.SetConditionality(frame.Data.Conditionality, 1);
+			builder.Data.UpdateLow(System.Math.Max(frame.Data.Min - extent, 0), 1);
+			builder.Data.UpdateMode(System.Math.Max(frame.Data.Mode - extent, 0), 1);
+			builder.Data.UpdateHigh(System.Math.Max(frame.Data.Max - extent, 0), 1);
+			builder.Data.UpdateRank(frame.Data.Rank, 1);
 
-			builder.SetDefined(frame.IsSet, 1);
+			builder.UpdateNegated(frame.IsNegated, 1);
 
 			return builder.Create();
 		}
@@ -715,7 +715,7 @@ namespace Dalronia.Xml.Layout.Formatting
 								length = this.Constraints[this.Edges.Before].max;
 							}
 
-							alignment.Source = (Geometry.BoxFrame)Geometry.Create(length, System.Int32.MaxValue, false);
+							alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(length, System.Int32.MaxValue, false);
 						}
 					}
 
@@ -850,7 +850,7 @@ namespace Dalronia.Xml.Layout.Formatting
 							// In line-height mode, the half-leading from the frame, after
 							// subtracting the content extent, is added on both sides of the image
 							// or container.
-							double shift = this.OffsetBorder(alignment.Source, alignment.StartExtent + alignment.EndExtent).Data.Optimum;
+							double shift = this.OffsetBorder(alignment.Source, alignment.StartExtent + alignment.EndExtent).Data.Mode;
 
 							parentAlignment.ExtendStart(alignment, alignment.StartExtent + shift, alignment.EndExtent + shift);
 							break;

@@ -512,10 +512,10 @@ namespace Dalronia.Xml.Layout.Formatting
                 switch (value.Type)
                 {
                     case 1:
-                        builder.LayoutData.SetConditional(true, 1);
+                        builder.LayoutData.UpdateNegated(true, 1);
                         break;
                     case 2:
-                        builder.LayoutData.SetConditional(false, 1);
+                        builder.LayoutData.UpdateNegated(false, 1);
                         break;
                 }
             }
@@ -530,10 +530,10 @@ namespace Dalronia.Xml.Layout.Formatting
                 {
                     case 1:
                         // Auto precedence uses int.MaxValue as the strongest value.
-                        builder.LayoutData.Data.SetPrecedence(int.MaxValue, 1);
+                        builder.LayoutData.Data.UpdateRank(int.MaxValue, 1);
                         break;
                     case IntegerType:
-                        builder.LayoutData.Data.SetPrecedence(((IntegerAttribute)value).Value, 1);
+                        builder.LayoutData.Data.UpdateRank(((IntegerAttribute)value).Value, 1);
                         break;
                 }
             }
@@ -855,33 +855,33 @@ namespace Dalronia.Xml.Layout.Formatting
             return new FramedCellLayout(box, new EdgeValues(), (IMutableSideValues<Dalronia.Formatting.Margin>)margins, borders, paddings);
         }
 
-        internal void ApplyBreakFlag(Geometry.BoxFrame.BoxFrameBuilder builder, KeyValuePair<AttributeName, AttributeValue> attribute)
+        internal void ApplyBreakFlag(Geometry.SimpleFuzzy.SimpleBuilder builder, KeyValuePair<AttributeName, AttributeValue> attribute)
         {
             switch (attribute.Value.Type)
             {
                 case 2:
-                    builder.SetConditional(false, 2);
+                    builder.UpdateNegated(false, 2);
                     break;
                 case 1:
-                    builder.SetConditional(true, 2);
+                    builder.UpdateNegated(true, 2);
                     break;
             }
         }
 
-        internal void ApplyLineLimit(Geometry.BoxFrame.BoxFrameBuilder builder, KeyValuePair<AttributeName, AttributeValue> attribute)
+        internal void ApplyLineLimit(Geometry.SimpleFuzzy.SimpleBuilder builder, KeyValuePair<AttributeName, AttributeValue> attribute)
         {
             switch (attribute.Value.Type)
             {
                 case 1:
-                    builder.Data.SetPrecedence(int.MaxValue, 2);
+                    builder.Data.UpdateRank(int.MaxValue, 2);
                     break;
                 case IntegerType:
-                    builder.Data.SetPrecedence(((IntegerAttribute)attribute.Value).Value, 2);
+                    builder.Data.UpdateRank(((IntegerAttribute)attribute.Value).Value, 2);
                     break;
             }
         }
 
-        internal void ApplyLengthConstraint(Geometry.BoxFrame.BoxFrameBuilder builder, KeyValuePair<AttributeName, AttributeValue> attribute, ContentElement element, LayoutBox box, bool min, bool optimum, bool max, int priority, double defaultLength, double referenceLength)
+        internal void ApplyLengthConstraint(Geometry.SimpleFuzzy.SimpleBuilder builder, KeyValuePair<AttributeName, AttributeValue> attribute, ContentElement element, LayoutBox box, bool min, bool optimum, bool max, int priority, double defaultLength, double referenceLength)
         {
             switch (attribute.Value.Type)
             {
@@ -909,14 +909,14 @@ namespace Dalronia.Xml.Layout.Formatting
             var inherit = true;
             // When fit-text is on, the minimum is reduced by the content length, so the content
             // can be compressed to fit.
-            Style.Data.SetMinimum(needsResolve ? length - box.Content2.Length : length, 0);
-            Style.Data.SetOptimum(length, 0);
+            Style.Data.UpdateLow(needsResolve ? length - box.Content2.Length : length, 0);
+            Style.Data.UpdateMode(length, 0);
             // If neither the flag nor the outline is set, the maximum stays at the given length.
             // Otherwise it may stretch to the container's end edge.
             var isFixed = !box.Content2.Layout.IsFlagged && !box.Content2.Layout.HasOutline;
-            Style.Data.SetMaximum(isFixed ? length : box.Container.Offsets.ContentBox.Get(box.Edges.End), 0);
-            Style.Data.SetPrecedence(int.MaxValue, 0);
-            Style.SetConditional(true, 0);
+            Style.Data.UpdateHigh(isFixed ? length : box.Container.Offsets.ContentBox.Get(box.Edges.End), 0);
+            Style.Data.UpdateRank(int.MaxValue, 0);
+            Style.UpdateNegated(true, 0);
             var min = element.Length;
             // The walk climbs ancestors until the first one that defines any of these attributes.
             // All attributes of that element are applied, and anything further up is ignored.
@@ -969,8 +969,8 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 Style.Data.Set(-box.Content2.Length, true, false, false, 0);
             }
-            Style.Data.SetPrecedence(int.MaxValue, 0);
-            Style.SetConditional(true, 0);
+            Style.Data.UpdateRank(int.MaxValue, 0);
+            Style.UpdateNegated(true, 0);
             for (; inherit && element != null; element = element.Parent3)
             {
                 if ((element.Depth & 256) != 0)
@@ -2926,7 +2926,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 return;
             }
 
-            var frames = new Set<Geometry.BoxFrame>
+            var frames = new Set<Geometry.SimpleFuzzy>
                         {
                             Geometry.Empty
                         };
@@ -2938,15 +2938,15 @@ namespace Dalronia.Xml.Layout.Formatting
             var descriptors = new Set<FontDescriptor>();
             var styles = new Set<TextStyle>();
 
-            Style = new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(data, Geometry.DefaultBoxData),
+            Style = new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(data, Geometry.DefaultBoxData),
                               frames,
                               Geometry.Empty);
 
             var fontBuilder = new FontDescriptor.FontDescriptorBuilder(descriptors, new FontFamilyList.FontFamilyBuilder(families));
 
-            var layoutDataBuilder = new Geometry.Data.BoxDataBuilder(data, new Geometry.Data(double.NaN, int.MaxValue));
+            var layoutDataBuilder = new Geometry.Data.TriangularBuilder(data, new Geometry.Data(double.NaN, int.MaxValue));
 
-            var layoutBuilder = new Geometry.BoxFrame.BoxFrameBuilder(layoutDataBuilder, frames, new Geometry.BoxFrame(layoutDataBuilder.BaseValue, false));
+            var layoutBuilder = new Geometry.SimpleFuzzy.SimpleBuilder(layoutDataBuilder, frames, new Geometry.SimpleFuzzy(layoutDataBuilder.Initial, false));
 
             // The scale converts device resolution units to points. For example, 72/96 = 0.75 at
             // 96 dpi.
@@ -2995,13 +2995,13 @@ namespace Dalronia.Xml.Layout.Formatting
             textBuilder.Reset();
 
             Geometry.Data defaultData = Geometry.DefaultBoxData;
-            Geometry.BoxFrame defaultFrame = Geometry.Empty;
+            Geometry.SimpleFuzzy defaultFrame = Geometry.Empty;
 
             // Margin
-            marginParser = new Dalronia.Formatting.Margin.MarginParser(new SideTable<Dalronia.Formatting.Margin.MarginAccumulator>(new Dalronia.Formatting.Margin.MarginAccumulator(new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(data, defaultData), frames, defaultFrame)),
-                                                                        new Dalronia.Formatting.Margin.MarginAccumulator(new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(data, defaultData), frames, defaultFrame)),
-                                                                        new Dalronia.Formatting.Margin.MarginAccumulator(new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(data, defaultData), frames, defaultFrame)),
-                                                                        new Dalronia.Formatting.Margin.MarginAccumulator(new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(data, defaultData), frames, defaultFrame))));
+            marginParser = new Dalronia.Formatting.Margin.MarginParser(new SideTable<Dalronia.Formatting.Margin.MarginAccumulator>(new Dalronia.Formatting.Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(data, defaultData), frames, defaultFrame)),
+                                                                        new Dalronia.Formatting.Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(data, defaultData), frames, defaultFrame)),
+                                                                        new Dalronia.Formatting.Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(data, defaultData), frames, defaultFrame)),
+                                                                        new Dalronia.Formatting.Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(data, defaultData), frames, defaultFrame))));
 
             var paddingSet = new Set<Dalronia.Formatting.Padding>();
             paddingSet.Add(Dalronia.Formatting.Padding.Empty);
