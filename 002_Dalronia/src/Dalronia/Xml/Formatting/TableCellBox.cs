@@ -12,6 +12,7 @@ namespace Dalronia.Xml.Formatting
 	using Geometry = Dalronia.TextData;
 	using TextSpan = Dalronia.Text.TextSpan;
 	using Measurement = Dalronia.Publisher.Rendering.LayerKey;
+	using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
     using System;

@@ -12,6 +12,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using Geometry = Dalronia.TextData;
 	using TextSpan = Dalronia.Text.TextSpan;
 	using Measurement = Dalronia.Publisher.Rendering.LayerKey;
+	using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
 	using System.Collections.Generic;
 	using Dalronia;
 	using Dalronia.Collections;
