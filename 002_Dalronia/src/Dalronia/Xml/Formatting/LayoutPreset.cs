@@ -102,7 +102,7 @@ namespace Dalronia.Xml.Formatting {
         }
 
         protected internal override Dalronia.Formatting.ContentMargins
-          CreateLayout(
+          CreateMargins(
           Dalronia.Formatting.Layout.CellLayout cell, Dalronia.Formatting.LayoutState state) {
             IXmlNode node = cell.xmlSource;
             FoLayoutBuilder builder = (FoLayoutBuilder)cell.style;

@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Formatting.Layout
 		{
 		}
 
-		protected internal override Dalronia.Formatting.ContentMargins Format(Dalronia.Formatting.Layout.CellLayout schema, Dalronia.Formatting.LayoutState position)
+		protected internal override Dalronia.Formatting.ContentMargins CreateMargins(Dalronia.Formatting.Layout.CellLayout schema, Dalronia.Formatting.LayoutState position)
 		{
 			// A ContentElement with no SourceNode counts as having no source. Page and Field kinds
 			// then get no per-side treatment from the source.
