@@ -1,6 +1,7 @@
 namespace Dalronia.Formatting.Attributes
 {
 	using AttributeParserBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using ParseContext = Dalronia.Xml.ParseContext;
 	public class ReferenceAttribute : AttributeParserBase
 	{
 		internal ReferenceAttribute(Tag tag, Tag baseTag):base(tag, baseTag)

@@ -1,6 +1,6 @@
 namespace Dalronia.Formatting.Attributes {
 	using ParseContext = Dalronia.Xml.ParseContext;
-	using EnumAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using EnumAttributeBase = Dalronia.Components.AttributeNode;
 	public class WildcardAttribute : EnumAttributeBase {
 		internal WildcardAttribute(Tag tag, Tag alternateTag) :base(tag, alternateTag) {
 		}
