@@ -1,0 +1,46 @@
+namespace Dalronia.Formatting.Layout
+{
+    /// <summary>
+    /// The kind of a content element and of the layout its formatter builds for it. Undefined (the
+    /// default value) marks the anonymous elements a formatter makes around loose content.
+    /// </summary>
+    public enum ElementKind
+    {
+        Undefined,
+        None,
+        Unknown,
+        Unsupported,
+        Root,
+        Page,
+        PageGroup,
+        Region,
+        Margin,
+        Container,
+        Wrapper,
+        Frame,
+        Fixed,
+        Table,
+        Row,
+        Cell,
+        Block,
+        Block2,
+        Group,
+        Ancestor,
+        Line,
+        Inline,
+        Span,
+        Run,
+        Text,
+        Space,
+        Tab,
+        TabStop,
+        LineBreak,
+        Field,
+        Image,
+        Placeholder,
+        Comment,
+        n0B59,
+        n221B,
+        n5803
+    }
+}
