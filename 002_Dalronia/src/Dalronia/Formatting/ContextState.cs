@@ -6,6 +6,7 @@ using Dalronia.Formatting.Layout;
 namespace Dalronia.Formatting
 {
 	using CellRange = Dalronia.Formatting.Layout.Direction;
+	using ContentBuilder = Dalronia.Formatting.EdgeValues;
 	class ContextState
 	{
 		public Solver document;

@@ -74,6 +74,59 @@ namespace Dalronia.Formatting
 			return new EdgeValues(left, bottom, right, top);
 		}
 
+		/// <summary>
+		/// The lengths of a box laid out along a direction: before and after along the flow, start
+		/// and end across it (e.g. an area that starts pathLength into the flow is before
+		/// -pathLength). The layout code also names it FromStartEnd and n2474.
+		/// </summary>
+		public static EdgeValues Create(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
+		{
+			EdgeValues result = new EdgeValues();
+			result[edges.Before] = before;
+			result[edges.After] = after;
+			result[edges.Start] = start;
+			result[edges.End] = end;
+			return result;
+		}
+
+		public static EdgeValues FromStartEnd(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
+		{
+			return Create(edges, before, after, start, end);
+		}
+
+		public static EdgeValues n2474(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
+		{
+			return Create(edges, before, after, start, end);
+		}
+
+		/// <summary>The length of one side (the layout code's name for the indexer).</summary>
+		public double GetSide(Side side)
+		{
+			return this[side];
+		}
+
+		/// <summary>The extent across the axis of a side, as GetSize: the width for Start/End.</summary>
+		public double GetExtent(Side side)
+		{
+			return GetSize(side);
+		}
+
+		/// <summary>A copy of the current lengths.</summary>
+		public EdgeValues ToSides()
+		{
+			return Clone();
+		}
+
+		/// <summary>
+		/// The rectangle of the box whose origin is at the given point: left and bottom are taken
+		/// away from the origin, right and top added (the sides named through the direction).
+		/// </summary>
+		public BoundingBox ToRectangle(Vector origin, Dalronia.Formatting.Layout.Direction edges)
+		{
+			return new BoundingBox(origin.X - this[edges.Left], origin.Y - this[edges.Bottom],
+			                       origin.X + this[edges.Right], origin.Y + this[edges.Top]);
+		}
+
 		IMutableSideValues<double> IMutableSideValues<double>.Clone(bool deep)
 		{
 			return Clone();

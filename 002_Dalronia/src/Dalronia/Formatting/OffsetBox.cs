@@ -4,6 +4,7 @@ namespace Dalronia.Formatting
 {
 	using CellOffset = Dalronia.Vector;
 	using CellRange = Dalronia.Formatting.Layout.Direction;
+	using ContentBuilder = Dalronia.Formatting.EdgeValues;
 	/// <summary>
 	/// A base box with an added offset on each side. The base box is read on every call, so later
 	/// changes to it show through.

@@ -4,6 +4,7 @@ namespace Dalronia.Formatting {
     using EdgeKind = Dalronia.Fonts.EdgeKind;
     using IFontGlyphs = Dalronia.Fonts.IFontGlyphs;
     using Dalronia.Formatting.Layout;
+    using LayoutFrame = Dalronia.Formatting.Layout.Direction;
 
     /// <summary>
     /// Font metrics data scaled by a size.

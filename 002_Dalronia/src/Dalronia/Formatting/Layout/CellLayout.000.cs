@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Formatting.Layout {
 	using Edge = Dalronia.Side;
+	using LayoutContent = Dalronia.Formatting.EdgeValues;
     public partial class CellLayout : Track.ITrackOwner {
         [Dalronia.n35D0.Tracked]
         internal BorderLayout<bool> Dirty = new BorderLayout<bool>();

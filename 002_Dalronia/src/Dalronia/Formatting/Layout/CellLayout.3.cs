@@ -1,6 +1,7 @@
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using System;
 	using System.Collections.Generic;
 

@@ -1,4 +1,5 @@
 namespace Dalronia.Formatting.Layout {
+	using LayoutContent = Dalronia.Formatting.EdgeValues;
     using System;
     using System.Collections.Generic;
     using Dalronia.Publisher;

@@ -1,0 +1,19 @@
+using System;
+
+namespace Dalronia.n35BD
+{
+    /// <summary>
+    /// Marker attributes that ColumnLayoutElement puts on its cached-data properties (n375B) and on
+    /// its render steps and their context parameters (n35C4). They carry no data; only their
+    /// presence on a target matters, like the markers of Dalronia.n35D0.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
+    internal class n375BAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter, AllowMultiple = false)]
+    internal class n35C4Attribute : Attribute
+    {
+    }
+}
