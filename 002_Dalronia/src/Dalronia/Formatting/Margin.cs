@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting 
 {
+	using MarginStack = Dalronia.TextData;
     using System;
 
     /// <summary>

@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Formatting
 {
 	using CellRange = Dalronia.Formatting.Layout.Direction;
+	using Sentinels = Dalronia.TextData;
     internal struct LengthSpec
     {
         public const byte Fixed = 0x00;

@@ -7,6 +7,7 @@ using Dalronia.Text;
 
 namespace Dalronia.Formatting.Layout
 {
+	using RangeUtil = Dalronia.TextData;
 	public partial class CellLayout : Track.ITrackOwner
 	{
 		/// <summary>
@@ -192,7 +193,7 @@ namespace Dalronia.Formatting.Layout
 						context.Outline = this.SpaceSpacing;
 						if (context.Outline == null)
 							this.SpaceSpacing = context.Outline = this.CreateSpacing(this.lastWidth = context.Position.FontSize * context.Zoom * context.Style.Style.Width(context.SpanInfo));
-						context.Anchor = RangeUtil.Concat(context.Fill2, RangeUtil.Concat(context.Outline, context.Fill2));
+						context.Anchor = RangeUtil.Combine(context.Fill2, RangeUtil.Combine(context.Outline, context.Fill2));
 					}
 					// With nonzero character spacing the cached Anchor is bypassed, because the
 					// extra spacing must follow the space's own elasticity.
@@ -610,8 +611,8 @@ namespace Dalronia.Formatting.Layout
 			double width = this.Extents.baseValues.GetSize(this.Span.End);
 			if (this.style.Host.Graphics.TextDrawn)
 			{
-				point += Axes.ToPoint(this.Span.Start, (content.Extent[false, false].OppositeInner ?? RangeUtil.Zero).GetLength(this.offset));
-				width += (content.Extent[false, false].OppositeInner ?? RangeUtil.Zero).GetLength(this.offset);
+				point += Axes.ToPoint(this.Span.Start, (content.Extent[false, false].OppositeInner ?? RangeUtil.EmptyData).GetLength(this.offset));
+				width += (content.Extent[false, false].OppositeInner ?? RangeUtil.EmptyData).GetLength(this.offset);
 			}
 			else
 			{
@@ -628,11 +629,11 @@ namespace Dalronia.Formatting.Layout
 						break;
 					}
 					compensationType = compensationType ?? this.GetData<RangeUtil>(DataKey.SpaceSpacing, null);
-					if (compensationType != null && !ReferenceEquals(compensationType[true, false], RangeUtil.Zero))
+					if (compensationType != null && !ReferenceEquals(compensationType[true, false], RangeUtil.EmptyData))
 					{
 						position.MovePrevious(null, 65535);
-						point += Axes.ToPoint(this.Span.Start, (content.Extent[false, false].OppositeInner ?? RangeUtil.Zero).GetLength(this.offset));
-						width += (content.Extent[false, false].OppositeInner ?? RangeUtil.Zero).GetLength(this.offset);
+						point += Axes.ToPoint(this.Span.Start, (content.Extent[false, false].OppositeInner ?? RangeUtil.EmptyData).GetLength(this.offset));
+						width += (content.Extent[false, false].OppositeInner ?? RangeUtil.EmptyData).GetLength(this.offset);
 						break;
 					}
 				}
@@ -660,7 +661,7 @@ namespace Dalronia.Formatting.Layout
 			}
 			else
 			{
-				width += (content.Extent[false, false].OwnInner ?? RangeUtil.Zero).GetLength(this.offset);
+				width += (content.Extent[false, false].OwnInner ?? RangeUtil.EmptyData).GetLength(this.offset);
 			}
 			bool allHidden = true;
 			var index = position.Index;
@@ -724,7 +725,7 @@ namespace Dalronia.Formatting.Layout
 						start = position;
 					}
 					spacing = true;
-					spacing2 = spacing2 ?? RangeUtil.Concat(spacing1, RangeUtil.Concat(this.SpaceSpacing, spacing1));
+					spacing2 = spacing2 ?? RangeUtil.Combine(spacing1, RangeUtil.Combine(this.SpaceSpacing, spacing1));
 					line.Append(spacing2, false);
 				}
 				else

@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting.Layout {
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
+	using RangeUtil = Dalronia.TextData;
     using System;
     using System.Collections.Generic;
     using Dalronia.Publisher;

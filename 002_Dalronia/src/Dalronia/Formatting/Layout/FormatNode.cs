@@ -1,6 +1,7 @@
 namespace Dalronia.Formatting.Layout
 {
 	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using Sentinels = Dalronia.TextData;
     using Dalronia.Arabic;
     using Dalronia.n35D0;
     using System;
@@ -164,7 +165,7 @@ namespace Dalronia.Formatting.Layout
                 MetricNode.Data data4 = this.Get(this.Parent.FlowSide, false)[(edges[Measure.n37AB(this.Parent.FlowSide)] && before.n35FF) && (n.n35FF && this.Content.n35FF), edges[this.Parent.FlowSide]];
                 // Recorded before the merges below, so an edge that only becomes fixed during them
                 // can be detected.
-                bool flag = ((this.FlowSide == this.Parent.FlowSide) ? data3.n13CC : data3.n116E) != Sentinels.n1D06;
+                bool flag = ((this.FlowSide == this.Parent.FlowSide) ? data3.n13CC : data3.n116E) != Sentinels.EmptyData;
                 if (data.n35F1 != null)
                 {
                     data.n116E = data.n35F1;
@@ -174,7 +175,7 @@ namespace Dalronia.Formatting.Layout
                 {
                     data2.n13CC = data2.n35F1;
                     data2.n116E = null;
-                    Sentinels.Data.n3C32(ref data.n116E, ref data2.n13CC);
+                    Sentinels.Data.Normalize(ref data.n116E, ref data2.n13CC);
                 }
                 if (data4.n35F1 != null)
                 {
@@ -183,27 +184,27 @@ namespace Dalronia.Formatting.Layout
                 }
                 if (this.FlowSide == this.Parent.FlowSide)
                 {
-                    if ((data2.n13CC == Sentinels.n1D06) && (data2.n116E == null))
+                    if ((data2.n13CC == Sentinels.EmptyData) && (data2.n116E == null))
                     {
-                        Sentinels.Data.n3C32(ref data3.n13CC, ref data.n116E);
+                        Sentinels.Data.Normalize(ref data3.n13CC, ref data.n116E);
                     }
                     else
                     {
-                        Sentinels.Data.n3C32(ref data3.n13CC, ref data2.n13CC);
+                        Sentinels.Data.Normalize(ref data3.n13CC, ref data2.n13CC);
                     }
-                    Sentinels.Data.n3C32(ref data3.n116E, ref data4.n13CC);
+                    Sentinels.Data.Normalize(ref data3.n116E, ref data4.n13CC);
                 }
                 else
                 {
-                    if ((data2.n13CC == Sentinels.n1D06) && (data2.n116E == null))
+                    if ((data2.n13CC == Sentinels.EmptyData) && (data2.n116E == null))
                     {
-                        Sentinels.Data.n3C32(ref data3.n116E, ref data.n116E);
+                        Sentinels.Data.Normalize(ref data3.n116E, ref data.n116E);
                     }
                     else
                     {
-                        Sentinels.Data.n3C32(ref data3.n116E, ref data2.n13CC);
+                        Sentinels.Data.Normalize(ref data3.n116E, ref data2.n13CC);
                     }
-                    Sentinels.Data.n3C32(ref data3.n13CC, ref data4.n13CC);
+                    Sentinels.Data.Normalize(ref data3.n13CC, ref data4.n13CC);
                 }
                 LayoutBox box = this.Area as LayoutBox;
                 data.n35F2(data2, true);
@@ -212,8 +213,8 @@ namespace Dalronia.Formatting.Layout
                     if (box.Style.n011B == LayoutBox.n011B.Single)
                     {
                         data.n35F2(data3.n13CC);
-                        data3.n13CC = Sentinels.n1D06;
-                        data3.n116E = Sentinels.n1D06;
+                        data3.n13CC = Sentinels.EmptyData;
+                        data3.n116E = Sentinels.EmptyData;
                     }
                     box.Place(data.GetLength(scale), 0.0, data3.GetLength(scale), this.Parent.FlowSide, scale);
                 }
@@ -229,7 +230,7 @@ namespace Dalronia.Formatting.Layout
                 // Children start with fresh preceding metrics; if this node's edge was closed by
                 // the merges, a large fixed value is added to block further collapsing.
                 before = new MetricNode();
-                if (flag && (((this.FlowSide == this.Parent.FlowSide) ? data3.n13CC : data3.n116E) == Sentinels.n1D06))
+                if (flag && (((this.FlowSide == this.Parent.FlowSide) ? data3.n13CC : data3.n116E) == Sentinels.EmptyData))
                 {
                     before.n35F2(Sentinels.Create(0.0, 0x7fffffff, false), false);
                 }

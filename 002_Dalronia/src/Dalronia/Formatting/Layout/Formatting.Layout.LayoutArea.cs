@@ -8,6 +8,7 @@ using Dalronia.Text;
 
 namespace Dalronia.Formatting.Layout {
 	using Edge = Dalronia.Side;
+	using MarginStack = Dalronia.TextData;
 	using LayoutFrame = Dalronia.Formatting.Layout.Direction;
 	internal partial class LayoutArea : LayoutNode.ElementBase {
 
@@ -33,8 +34,8 @@ namespace Dalronia.Formatting.Layout {
 					Location position = Origin + EdgeHelper.n2B60(Bounds.Start, Edges[Bounds.Start]);
 					double width = Edges.n618B.n24B1(Bounds.End);
 					if (Options.n60F5.Dest.n3C88) {
-						position += EdgeHelper.n2B60(Bounds.Start, (frames.n24E2[false, false].n13C4 ?? MarginStack.n1CF8).GetLength(Scale));
-						width += (frames.n24E2[false, false].n13C4 ?? MarginStack.n1CF8).GetLength(Scale);
+						position += EdgeHelper.n2B60(Bounds.Start, (frames.n24E2[false, false].n13C4 ?? MarginStack.EmptyData).GetLength(Scale));
+						width += (frames.n24E2[false, false].n13C4 ?? MarginStack.EmptyData).GetLength(Scale);
 					} else {
 						MarginStack leading = null;
 						// Skip leading space glyphs. If a non-space glyph comes first, step back
@@ -47,10 +48,10 @@ namespace Dalronia.Formatting.Layout {
 								break;
 							}
 							leading = leading ?? GetData<MarginStack>(AreaPropertyKeys.n846A, null);
-							if (leading != null && !ReferenceEquals(leading[true, false], MarginStack.n1CF8)) {
+							if (leading != null && !ReferenceEquals(leading[true, false], MarginStack.EmptyData)) {
 								first.n3D5B(null, 65535);
-								position += EdgeHelper.n2B60(LayoutFrame.Create(0, Bounds.n241D).Start, (frames.n24E2[false, false].n13C4 ?? MarginStack.n1CF8).GetLength(Scale));
-								width += (frames.n24E2[false, false].n13C4 ?? MarginStack.n1CF8).GetLength(Scale);
+								position += EdgeHelper.n2B60(LayoutFrame.Create(0, Bounds.n241D).Start, (frames.n24E2[false, false].n13C4 ?? MarginStack.EmptyData).GetLength(Scale));
+								width += (frames.n24E2[false, false].n13C4 ?? MarginStack.EmptyData).GetLength(Scale);
 								break;
 							}
 						}
@@ -71,7 +72,7 @@ namespace Dalronia.Formatting.Layout {
                             entry.n0ACD = entry.n0ACD | n2377.n2CFD;
                         }
 					} else
-						width += (frames.n24E2[false, false].n1166 ?? MarginStack.n1CF8).GetLength(Scale);
+						width += (frames.n24E2[false, false].n1166 ?? MarginStack.EmptyData).GetLength(Scale);
 					bool allSpaces = true;
 					int index = first.n2D01;
 					// Runs that hold only space glyphs are never drawn, so no empty text object or
@@ -133,7 +134,7 @@ namespace Dalronia.Formatting.Layout {
 					}
 					inSpace = true;
 					if (spaceExtent == null)
-						spaceExtent = MarginStack.n0249(spacing, MarginStack.n0249(LeadingExtent, spacing));
+						spaceExtent = MarginStack.Combine(spacing, MarginStack.Combine(LeadingExtent, spacing));
 					segments.n24D1(spaceExtent, false);
 				} else {
 					if (inSpace.GetValueOrDefault(false)) {

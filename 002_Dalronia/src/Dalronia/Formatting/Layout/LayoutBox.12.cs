@@ -8,6 +8,7 @@ using Dalronia.Text;
 namespace Dalronia.Formatting.Layout
 {
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Sentinels = Dalronia.TextData;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
     internal partial class LayoutBox : FormatNode.AreaBase
     {

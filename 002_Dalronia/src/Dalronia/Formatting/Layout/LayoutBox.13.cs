@@ -14,6 +14,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Formatting.Layout
 {
 	using CellOffset = Dalronia.Vector;
+	using Sentinels = Dalronia.TextData;
 	using ArrangeRequest = Dalronia.Formatting.EdgeValues;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
     internal partial class LayoutBox : FormatNode.AreaBase
@@ -411,8 +412,8 @@ namespace Dalronia.Formatting.Layout
             // set.
             if (Options.Renderer.Dest.HasText)
             {
-                position += Measure.FromSide(side, (segment.Extent[false, false].Leading ?? Sentinels.Default).GetLength(Scale));
-                width += (segment.Extent[false, false].Leading ?? Sentinels.Default).GetLength(Scale);
+                position += Measure.FromSide(side, (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale));
+                width += (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale);
             }
             else
             {
@@ -426,11 +427,11 @@ namespace Dalronia.Formatting.Layout
                         break;
                     }
                     spaceBorder = spaceBorder ?? this.GetData<Sentinels>(DataKeys.SpaceBorder, null);
-                    if (spaceBorder != null && !object.ReferenceEquals(spaceBorder[true, false], Sentinels.Default))
+                    if (spaceBorder != null && !object.ReferenceEquals(spaceBorder[true, false], Sentinels.EmptyData))
                     {
                         first.MovePrevious(null, 65535);
-                        position += Measure.FromSide(Direction.Create(0, Edges.Orientation).Start, (segment.Extent[false, false].Leading ?? Sentinels.Default).GetLength(Scale));
-                        width += (segment.Extent[false, false].Leading ?? Sentinels.Default).GetLength(Scale);
+                        position += Measure.FromSide(Direction.Create(0, Edges.Orientation).Start, (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale));
+                        width += (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale);
                         break;
                     }
                 }
@@ -458,7 +459,7 @@ namespace Dalronia.Formatting.Layout
             }
             else
             {
-                width += (segment.Extent[false, false].Trailing ?? Sentinels.Default).GetLength(Scale);
+                width += (segment.Extent[false, false].Trailing ?? Sentinels.EmptyData).GetLength(Scale);
             }
             // A segment made only of spaces draws nothing, not even borders.
             bool blank = true;

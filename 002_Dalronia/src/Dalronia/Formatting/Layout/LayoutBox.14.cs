@@ -11,6 +11,7 @@ using Dalronia.n35D0;
 namespace Dalronia.Formatting.Layout
 {
 	using CellOffset = Dalronia.Vector;
+	using Sentinels = Dalronia.TextData;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;

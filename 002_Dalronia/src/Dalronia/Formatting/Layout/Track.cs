@@ -6,6 +6,7 @@ using Dalronia.Core.Codes;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using RangeUtil = Dalronia.TextData;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	/// <summary>
 	/// Node in a tree of layout tracks; each track measures its owner's content plus the margins on
@@ -222,7 +223,7 @@ namespace Dalronia.Formatting.Layout
 				// Records before merging whether the content side toward the parent's side was
 				// bounded, to decide later whether following siblings get an open-ended preceding
 				// range.
-				bool flag = ((this.OwnSide != this.Parent.OwnSide) ? data3.Leading : data3.Trailing) != RangeUtil.Unbounded;
+				bool flag = ((this.OwnSide != this.Parent.OwnSide) ? data3.Leading : data3.Trailing) != RangeUtil.EmptyData;
 				// An exact value means the range has no separate leading and trailing parts, so it
 				// is treated as a single bound on the side facing its neighbour.
 				if (data.Exact != null)
@@ -234,7 +235,7 @@ namespace Dalronia.Formatting.Layout
 				{
 					data2.Trailing = data2.Exact;
 					data2.Leading = null;
-					RangeUtil.Data.Merge(ref data.Leading, ref data2.Trailing);
+					RangeUtil.Data.Normalize(ref data.Leading, ref data2.Trailing);
 				}
 				if (data4.Exact != null)
 				{
@@ -243,27 +244,27 @@ namespace Dalronia.Formatting.Layout
 				}
 				if (this.OwnSide == this.Parent.OwnSide)
 				{
-					if (data2.Trailing == RangeUtil.Unbounded && data2.Leading == null)
+					if (data2.Trailing == RangeUtil.EmptyData && data2.Leading == null)
 					{
-						RangeUtil.Data.Merge(ref data3.Trailing, ref data.Leading);
+						RangeUtil.Data.Normalize(ref data3.Trailing, ref data.Leading);
 					}
 					else
 					{
-						RangeUtil.Data.Merge(ref data3.Trailing, ref data2.Trailing);
+						RangeUtil.Data.Normalize(ref data3.Trailing, ref data2.Trailing);
 					}
-					RangeUtil.Data.Merge(ref data3.Leading, ref data4.Trailing);
+					RangeUtil.Data.Normalize(ref data3.Leading, ref data4.Trailing);
 				}
 				else
 				{
-					if (data2.Trailing == RangeUtil.Unbounded && data2.Leading == null)
+					if (data2.Trailing == RangeUtil.EmptyData && data2.Leading == null)
 					{
-						RangeUtil.Data.Merge(ref data3.Leading, ref data.Leading);
+						RangeUtil.Data.Normalize(ref data3.Leading, ref data.Leading);
 					}
 					else
 					{
-						RangeUtil.Data.Merge(ref data3.Leading, ref data2.Trailing);
+						RangeUtil.Data.Normalize(ref data3.Leading, ref data2.Trailing);
 					}
-					RangeUtil.Data.Merge(ref data3.Trailing, ref data4.Trailing);
+					RangeUtil.Data.Normalize(ref data3.Trailing, ref data4.Trailing);
 				}
 				CellLayout cellLayout = this.Owner as CellLayout;
 				data.Append(data2, true);
@@ -272,8 +273,8 @@ namespace Dalronia.Formatting.Layout
 					if (cellLayout.Definition.Kind == CellSplitMode.Split)
 					{
 						data.Append(data3.Trailing);
-						data3.Trailing = RangeUtil.Unbounded;
-						data3.Leading = RangeUtil.Unbounded;
+						data3.Trailing = RangeUtil.EmptyData;
+						data3.Leading = RangeUtil.EmptyData;
 					}
 					cellLayout.Arrange(data.GetLength(scale), 0.0, data3.GetLength(scale), this.Parent.OwnSide, scale);
 				}
@@ -291,7 +292,7 @@ namespace Dalronia.Formatting.Layout
 				preceding = new Range();
 				if (flag)
 				{
-					if ((this.OwnSide != this.Parent.OwnSide) ? (data3.Leading == RangeUtil.Unbounded) : (data3.Trailing == RangeUtil.Unbounded))
+					if ((this.OwnSide != this.Parent.OwnSide) ? (data3.Leading == RangeUtil.EmptyData) : (data3.Trailing == RangeUtil.EmptyData))
 					{
 						preceding.Append(RangeUtil.Create(0.0, 2147483647, false), false);
 					}
