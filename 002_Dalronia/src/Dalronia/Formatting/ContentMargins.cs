@@ -55,7 +55,7 @@ namespace Dalronia.Formatting
 						result[side] = BaseValues[side] + ((LengthMargin)margin).Length;
 					else if (margin is StackedMargin)
 						result[side] = BaseValues[side] + 
-							margin.Stack.GetLength(false, false, -1);
+							margin.Content.GetLength(false, false, -1);
 					else
 						result[side] = BaseValues[side];
 				}
@@ -156,8 +156,8 @@ namespace Dalronia.Formatting
 			StackedMargin stacked = marginValues[side] as StackedMargin;
 			Extent extent = new Extent();
 			// The extent stays empty unless the side holds a non-empty stacked margin.
-			if (stacked != null && ! stacked.Stack.IsEmpty)
-				extent.Append(stacked.Stack, false);
+			if (stacked != null && ! stacked.Content.IsEmpty)
+				extent.Append(stacked.Content, false);
 			return extent;
 		}
 

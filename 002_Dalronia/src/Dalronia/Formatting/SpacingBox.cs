@@ -210,7 +210,7 @@ namespace Dalronia.Formatting
             // Only stacked margins add to the extent, and their stack never counts as effective.
             var margin = marginValues[side];
             if (margin is StackedMargin)
-                info.Add(margin.Stack, false);
+                info.Add(margin.Content, false);
             return info;
         }
 

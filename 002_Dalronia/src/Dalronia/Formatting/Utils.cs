@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Formatting
 {
 	using CellRange = Dalronia.Formatting.Layout.Direction;
+	using Geometry = Dalronia.TextData;
 	using Sentinels = Dalronia.TextData;
     internal struct LengthSpec
     {

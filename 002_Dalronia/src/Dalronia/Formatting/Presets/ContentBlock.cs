@@ -44,8 +44,8 @@ namespace Dalronia.Formatting.Presets
                 // Page clips are widened by the margin stacks on both n2476 and n249C sides,
                 // measured along the parent's direction. The page's default direction is used when
                 // there is no parent.
-                values[direction.n2476] += Extents.MarginItems[direction.n2476].Stack.GetLength(false, false, -1d);
-                values[direction.n249C] += Extents.MarginItems[direction.n249C].Stack.GetLength(false, false, -1d);
+                values[direction.n2476] += Extents.MarginItems[direction.n2476].Content.GetLength(false, false, -1d);
+                values[direction.n249C] += Extents.MarginItems[direction.n249C].Content.GetLength(false, false, -1d);
 
                 var clip = new Dalronia.Drawing.Graphics.ClipPath<double>();
 
@@ -172,8 +172,8 @@ namespace Dalronia.Formatting.Presets
 
                     if (next != null)
                     {
-                        ((Dalronia.Formatting.OffsetCoordinates)Extents.EmptyValues).Offset[Span.Bottom] += Extents.MarginItems[Span.Bottom].Stack.GetLength(false, false, -1d);
-                        ((Dalronia.Formatting.OffsetCoordinates)next.Extents.EmptyValues).Offset[Span.Top] += System.Math.Max(0d, next.Extents.MarginItems[Span.Top].Stack.GetLength(false, false, -1d) - Extents.MarginItems[Span.Bottom].Stack.GetLength(false, false, -1d));
+                        ((Dalronia.Formatting.OffsetCoordinates)Extents.EmptyValues).Offset[Span.Bottom] += Extents.MarginItems[Span.Bottom].Content.GetLength(false, false, -1d);
+                        ((Dalronia.Formatting.OffsetCoordinates)next.Extents.EmptyValues).Offset[Span.Top] += System.Math.Max(0d, next.Extents.MarginItems[Span.Top].Content.GetLength(false, false, -1d) - Extents.MarginItems[Span.Bottom].Content.GetLength(false, false, -1d));
                     }
                 }
             }
