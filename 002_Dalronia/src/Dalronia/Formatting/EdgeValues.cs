@@ -24,6 +24,12 @@ namespace Dalronia.Formatting
 		{
 		}
 
+		/// <summary>Left and right take the horizontal length, bottom and top the vertical one.</summary>
+		public EdgeValues(double horizontal, double vertical)
+			: this(horizontal, vertical, horizontal, vertical)
+		{
+		}
+
 		public EdgeValues(double left, double bottom, double right, double top)
 		{
 			this.left = left;
@@ -89,6 +95,25 @@ namespace Dalronia.Formatting
 			return result;
 		}
 
+		/// <summary>
+		/// The lengths named through a direction's physical sides: its left and right, its top and
+		/// bottom (as Dalronia.SideMap.FromLeftTop).
+		/// </summary>
+		public static EdgeValues FromLeftTop(Dalronia.Formatting.Layout.Direction edges, double left, double bottom, double right, double top)
+		{
+			EdgeValues result = new EdgeValues();
+			result.SetSides(edges.Left, left, right);
+			result.SetSides(edges.Top, top, bottom);
+			return result;
+		}
+
+		/// <summary>Sets a side and its opposite together.</summary>
+		public void SetSides(Side side, double value, double opposite)
+		{
+			this[side] = value;
+			this[SideHelper.Opposite(side)] = opposite;
+		}
+
 		public static EdgeValues FromStartEnd(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
 		{
 			return Create(edges, before, after, start, end);
@@ -111,6 +136,15 @@ namespace Dalronia.Formatting
 			return GetSize(side);
 		}
 
+		/// <summary>
+		/// Sets a side to the reference's length on that side moved by the offset (trimming a margin
+		/// measured against the reference box passes the margin's negative length).
+		/// </summary>
+		public void OffsetSide(EdgeValues reference, double offset, Side side)
+		{
+			this[side] = reference[side] + offset;
+		}
+
 		/// <summary>A copy of the current lengths.</summary>
 		public EdgeValues ToSides()
 		{
@@ -121,6 +155,11 @@ namespace Dalronia.Formatting
 		/// The rectangle of the box whose origin is at the given point: left and bottom are taken
 		/// away from the origin, right and top added (the sides named through the direction).
 		/// </summary>
+		public BoundingBox ToBounds(Vector origin, Dalronia.Formatting.Layout.Direction edges)
+		{
+			return ToRectangle(origin, edges);
+		}
+
 		public BoundingBox ToRectangle(Vector origin, Dalronia.Formatting.Layout.Direction edges)
 		{
 			return new BoundingBox(origin.X - this[edges.Left], origin.Y - this[edges.Bottom],

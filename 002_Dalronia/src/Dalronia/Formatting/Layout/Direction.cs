@@ -169,6 +169,27 @@ namespace Dalronia.Formatting.Layout
 			get { return after; }
 		}
 
+		/// <summary>Before and after under the names the box model's trimming uses for the cross sides.</summary>
+		public Side CrossStart
+		{
+			get { return before; }
+		}
+
+		public Side CrossEnd
+		{
+			get { return after; }
+		}
+
+		public Side Leading
+		{
+			get { return before; }
+		}
+
+		public Side Trailing
+		{
+			get { return after; }
+		}
+
 		/// <summary>The side the content's left faces in the parent.</summary>
 		public Side Left
 		{
