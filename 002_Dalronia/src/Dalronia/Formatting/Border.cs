@@ -10,6 +10,7 @@ using Dalronia.Formatting.Layout.Nodes;
 namespace Dalronia.Formatting
 {
 	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using Sides = Dalronia.SideHelper;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	internal class Border : IComparable<Border>, IEquatable<Border>
 	{

@@ -9,6 +9,7 @@ using Dalronia.Publisher.Rendering;
 namespace Dalronia.Formatting
 {
 	using CellOffset = Dalronia.Vector;
+	using Measure = Dalronia.SideHelper;
 	using CellRange = Dalronia.Formatting.Layout.Direction;
 	/// <summary>
 	/// A distance measured along one side; reading it along the opposite side gives the negated

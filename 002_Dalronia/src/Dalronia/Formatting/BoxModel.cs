@@ -6,6 +6,7 @@ using Dalronia.Drawing;
 namespace Dalronia.Formatting
 {
 	using CellRange = Dalronia.Formatting.Layout.Direction;
+	using Measure = Dalronia.SideHelper;
 	using ContentBuilder = Dalronia.Formatting.EdgeValues;
 	/// <summary>
 	/// Box edges for a layout box. Border and padding boxes both equal the content box here;

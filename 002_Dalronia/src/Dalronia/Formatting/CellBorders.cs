@@ -9,6 +9,7 @@ using Dalronia.Publisher.Rendering;
 namespace Dalronia.Formatting
 {
 	using CellOffset = Dalronia.Vector;
+	using Measure = Dalronia.SideHelper;
 	using CellRange = Dalronia.Formatting.Layout.Direction;
 	/// <summary>
 	/// Holds the borders meeting at one grid point: borders keeps all four sides as given, resolved

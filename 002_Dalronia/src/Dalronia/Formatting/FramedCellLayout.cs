@@ -2,6 +2,7 @@ using System.Xml;
 
 namespace Dalronia.Formatting {
 	using CellRange = Dalronia.Formatting.Layout.Direction;
+	using Measure = Dalronia.SideHelper;
 	using ContentBuilder = Dalronia.Formatting.EdgeValues;
     using Dalronia.Formatting.Layout;
 

@@ -3,6 +3,7 @@ using Dalronia.Xml.Css;
 namespace Dalronia.Formatting
 {
 	using CellOffset = Dalronia.Vector;
+	using Measure = Dalronia.SideHelper;
 	using CellRange = Dalronia.Formatting.Layout.Direction;
 	using ContentBuilder = Dalronia.Formatting.EdgeValues;
 	/// <summary>

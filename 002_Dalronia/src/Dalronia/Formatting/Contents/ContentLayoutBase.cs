@@ -13,6 +13,7 @@ using Dalronia.Xml.Collections;
 namespace Dalronia.Formatting.Contents
 {
 	using Dimension = Dalronia.Formatting.Layout.Direction;
+	using Measure = Dalronia.SideHelper;
 	using CellOffset = Dalronia.Vector;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;

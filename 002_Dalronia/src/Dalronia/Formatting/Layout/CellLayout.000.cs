@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Formatting.Layout {
 	using Edge = Dalronia.Side;
+	using Axes = Dalronia.SideHelper;
 	using RangeUtil = Dalronia.TextData;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
     public partial class CellLayout : Track.ITrackOwner {

@@ -8,6 +8,7 @@ using Dalronia.Text;
 namespace Dalronia.Formatting.Layout
 {
 	using PageBounds = Dalronia.BoundingBox;
+	using Axes = Dalronia.SideHelper;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using Edge = Dalronia.Side;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;

@@ -13,6 +13,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Styles;
 namespace Dalronia.Formatting.Layout {
 	using PageBounds = Dalronia.BoundingBox;
+	using Axes = Dalronia.SideHelper;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using Edge = Dalronia.Side;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;

@@ -1,6 +1,7 @@
 namespace Dalronia.Formatting.Layout
 {
 	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using Measure = Dalronia.SideHelper;
 	using Sentinels = Dalronia.TextData;
     using Dalronia.Arabic;
     using Dalronia.n35D0;

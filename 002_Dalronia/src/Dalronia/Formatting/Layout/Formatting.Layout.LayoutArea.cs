@@ -8,6 +8,7 @@ using Dalronia.Text;
 
 namespace Dalronia.Formatting.Layout {
 	using Edge = Dalronia.Side;
+	using EdgeHelper = Dalronia.SideHelper;
 	using MarginStack = Dalronia.TextData;
 	using LayoutFrame = Dalronia.Formatting.Layout.Direction;
 	internal partial class LayoutArea : LayoutNode.ElementBase {

@@ -11,6 +11,7 @@ using Dalronia.Drawing.Fonts;
 namespace Dalronia.Formatting.Layout
 { 
 	using Edge = Dalronia.Side;
+	using EdgeHelper = Dalronia.SideHelper;
 	using MarginStack = Dalronia.TextData;
 	using LayoutFrame = Dalronia.Formatting.Layout.Direction;
     using System.Diagnostics; 

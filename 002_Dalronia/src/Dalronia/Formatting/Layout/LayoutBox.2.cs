@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting.Layout
 {
+	using Sides = Dalronia.SideHelper;
 	using System;
 	using System.Collections.Generic;
 

@@ -15,6 +15,7 @@ using Dalronia.Formatting.Contents.Positions;
 namespace Dalronia.Formatting.Layout
 {
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Sides = Dalronia.SideHelper;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{

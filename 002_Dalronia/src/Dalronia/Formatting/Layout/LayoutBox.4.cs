@@ -2,6 +2,7 @@ using System;
 
 namespace Dalronia.Formatting.Layout {
 	using CellOffset = Dalronia.Vector;
+	using Measure = Dalronia.SideHelper;
 	using ArrangeRequest = Dalronia.Formatting.EdgeValues;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
     internal partial class LayoutBox : FormatNode.AreaBase {

@@ -10,6 +10,7 @@ using Dalronia.Text;
 namespace Dalronia.Formatting.Layout
 {
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Measure = Dalronia.SideHelper;
 	using ArrangeRequest = Dalronia.Formatting.EdgeValues;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	internal partial class LayoutBox : FormatNode.AreaBase

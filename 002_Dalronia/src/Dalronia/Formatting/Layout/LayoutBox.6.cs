@@ -1,6 +1,7 @@
 namespace Dalronia.Formatting.Layout
 {
 	using CellOffset = Dalronia.Vector;
+	using Measure = Dalronia.SideHelper;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
     using System;
     using System.Collections.Generic;

@@ -7,6 +7,7 @@ using Dalronia.Geometry;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using Axes = Dalronia.SideHelper;
   /// <summary>
   /// Stack of nested layout stages.
   /// </summary>
