@@ -7,11 +7,12 @@ using Dalronia.Publisher;
 namespace Dalronia.Formatting
 {
 	using SideNames = Dalronia.Formatting.Layout.Direction;
+	using Vector = Dalronia.Formatting.EdgeValues;
 	/// <summary>
 	/// Base edge values of a cell together with the per-side margins used to compute margin-area
 	/// coordinates.
 	/// </summary>
-	public class ContentMargins : IMutableSideValues<double>, IIndexedReadOnly<double>
+	public class ContentMargins : IMutableSideValues<double>, ISideValues<double>
 	{
 		internal readonly Vector baseValues;
 		internal readonly Layout.CellLayout owner;

@@ -7,7 +7,7 @@ namespace Dalronia.Formatting
 	/// origin: a page of width w and height h anchored at its top-left corner is
 	/// (left 0, bottom h, right w, top 0). The layout code also names it LayoutContent.
 	/// </summary>
-	public class EdgeValues : IMutableSideValues<double>
+	public class EdgeValues : IMutableSideValues<double>, IColorSource
 	{
 		private double left;
 		private double bottom;
@@ -145,6 +145,12 @@ namespace Dalronia.Formatting
 			this[side] = reference[side] + offset;
 		}
 
+		/// <summary>OffsetSide under the name the cell layout's box model (ContentMargins) calls it by.</summary>
+		public void ShiftValue(EdgeValues reference, double amount, Side side)
+		{
+			OffsetSide(reference, amount, side);
+		}
+
 		/// <summary>A copy of the current lengths.</summary>
 		public EdgeValues ToSides()
 		{
@@ -155,6 +161,12 @@ namespace Dalronia.Formatting
 		/// The rectangle of the box whose origin is at the given point: left and bottom are taken
 		/// away from the origin, right and top added (the sides named through the direction).
 		/// </summary>
+		public BoundingBox GetBoundingBox(PointD origin, Dalronia.Formatting.Layout.Direction direction)
+		{
+			return new BoundingBox(origin.X - this[direction.Left], origin.Y - this[direction.Bottom],
+			                       origin.X + this[direction.Right], origin.Y + this[direction.Top]);
+		}
+
 		public BoundingBox ToBounds(Vector origin, Dalronia.Formatting.Layout.Direction edges)
 		{
 			return ToRectangle(origin, edges);

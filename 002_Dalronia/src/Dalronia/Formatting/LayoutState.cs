@@ -4,6 +4,7 @@ using Dalronia.Publisher;
 
 namespace Dalronia.Formatting
 {
+	using Vector = Dalronia.Formatting.EdgeValues;
 	/// <summary>
 	/// Mutable run vectors carried through layout; Clone decides which vectors are shared and which
 	/// are copied.

@@ -7,10 +7,11 @@ namespace Dalronia.Formatting
 {
 	using PageBounds = Dalronia.BoundingBox;
 	using SideNames = Dalronia.Formatting.Layout.Direction;
+	using Vector = Dalronia.Formatting.EdgeValues;
 	/// <summary>
 	/// Read-only view that adds per-side offsets to base coordinates without copying them.
 	/// </summary>
-	public class OffsetCoordinates : IColorSource, IIndexedReadOnly<double>
+	public class OffsetCoordinates : IColorSource, ISideValues<double>
 	{
 		internal IColorSource	baseCoordinates;
 		internal Vector	offsets;

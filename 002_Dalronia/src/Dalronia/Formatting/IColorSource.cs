@@ -1,0 +1,20 @@
+namespace Dalronia.Formatting
+{
+    using SideNames = Dalronia.Formatting.Layout.Direction;
+
+    /// <summary>
+    /// A box edge as a length per side measured outward from the box's origin, read through (the
+    /// content edge itself, or an edge offset from another one by paddings or borders, as
+    /// OffsetCoordinates does). What the cell layout's box model hands out as its content, padded
+    /// and bordered edges.
+    /// </summary>
+    public interface IColorSource
+    {
+        double this[Side side] { get; }
+
+        double GetValue(Side side);
+
+        /// <summary>The rectangle of the edge around the origin, its sides named through the direction.</summary>
+        BoundingBox GetBoundingBox(PointD origin, SideNames direction);
+    }
+}
