@@ -7,6 +7,7 @@ using Math = System.Math;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using Coordinate = Dalronia.Formatting.LengthConstraint;
 	using RangeUtil = Dalronia.TextData;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;

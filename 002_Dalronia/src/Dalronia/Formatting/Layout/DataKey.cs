@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting.Layout {
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
+	using Coordinate = Dalronia.Formatting.LengthConstraint;
 	using RangeUtil = Dalronia.TextData;
     using System;
     using System.Collections.Generic;

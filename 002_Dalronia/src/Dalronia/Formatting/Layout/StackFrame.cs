@@ -7,6 +7,7 @@ using Dalronia.Geometry;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using Coordinate = Dalronia.Formatting.LengthConstraint;
 	using Axes = Dalronia.SideHelper;
   /// <summary>
   /// Stack of nested layout stages.

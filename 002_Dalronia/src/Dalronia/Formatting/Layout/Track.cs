@@ -6,6 +6,7 @@ using Dalronia.Core.Codes;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using Coordinate = Dalronia.Formatting.LengthConstraint;
 	using Axes = Dalronia.SideHelper;
 	using RangeUtil = Dalronia.TextData;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
