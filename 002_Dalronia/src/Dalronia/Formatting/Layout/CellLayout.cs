@@ -9,6 +9,7 @@ using Dalronia.Xml;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using Span = Dalronia.Formatting.Layout.Direction;
     public partial class CellLayout : Track.ITrackOwner
     {
         public const Edge Unset = (Edge)(-1);

@@ -169,6 +169,39 @@ namespace Dalronia.Formatting.Layout
 			get { return after; }
 		}
 
+		/// <summary>The writing mode under the name the cell layout reads it by (Span.n23D4).</summary>
+		internal Justification n23D4
+		{
+			get { return mode; }
+		}
+
+		/// <summary>Before and after as the cell layout names them (its Span is a Direction).</summary>
+		public Side n2476
+		{
+			get { return before; }
+		}
+
+		public Side n249C
+		{
+			get { return after; }
+		}
+
+		public Side BlockStart
+		{
+			get { return before; }
+		}
+
+		public Side BlockEnd
+		{
+			get { return after; }
+		}
+
+		/// <summary>The side the blocks progress toward: a box's block size is measured across it.</summary>
+		public Side Block
+		{
+			get { return after; }
+		}
+
 		/// <summary>Before and after under the names the box model's trimming uses for the cross sides.</summary>
 		public Side CrossStart
 		{
