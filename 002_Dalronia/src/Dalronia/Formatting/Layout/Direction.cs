@@ -196,6 +196,20 @@ namespace Dalronia.Formatting.Layout
 			get { return after; }
 		}
 
+		/// <summary>
+		/// The sides a line's ascent and descent lie toward (the line metrics index the text layout
+		/// by them): before and after.
+		/// </summary>
+		public Side Ascent
+		{
+			get { return before; }
+		}
+
+		public Side Descent
+		{
+			get { return after; }
+		}
+
 		/// <summary>The side the blocks progress toward: a box's block size is measured across it.</summary>
 		public Side Block
 		{
