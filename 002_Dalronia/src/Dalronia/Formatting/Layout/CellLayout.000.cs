@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Formatting.Layout {
 	using Edge = Dalronia.Side;
+	using Position = Dalronia.Vector;
 	using Span = Dalronia.Formatting.Layout.Direction;
 	using Axes = Dalronia.SideHelper;
 	using RangeUtil = Dalronia.TextData;

@@ -3,6 +3,7 @@ using Dalronia.Formatting.Contents;
 
 namespace Dalronia.Formatting.Layout {
 	using Edge = Dalronia.Side;
+	using Position = Dalronia.Vector;
 	public partial class CellLayout: Track.ITrackOwner {
 		/// <summary>
 		/// Remplissage un bordure sans fond d'une cellule partiellement sautée.

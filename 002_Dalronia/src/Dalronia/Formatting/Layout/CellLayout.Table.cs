@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting.Layout {
 	using Edge = Dalronia.Side;
+	using Position = Dalronia.Vector;
 	using Span = Dalronia.Formatting.Layout.Direction;
 	using Axes = Dalronia.SideHelper;
     #region Using directives
