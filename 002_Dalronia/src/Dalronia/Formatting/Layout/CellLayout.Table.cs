@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting.Layout {
 	using Edge = Dalronia.Side;
+	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using Position = Dalronia.Vector;
 	using Span = Dalronia.Formatting.Layout.Direction;
 	using Axes = Dalronia.SideHelper;
