@@ -9,6 +9,7 @@ using Dalronia.Publisher.Rendering;
 namespace Dalronia.Formatting
 {
 	using CellOffset = Dalronia.Vector;
+	using SideFlags = Dalronia.Alignment2;
 	using Measure = Dalronia.SideHelper;
 	using CellRange = Dalronia.Formatting.Layout.Direction;
 	/// <summary>

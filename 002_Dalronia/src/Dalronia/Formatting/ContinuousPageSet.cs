@@ -11,6 +11,7 @@ using Dalronia.Collections;
 namespace Dalronia.Formatting
 {
 	using Offset = Dalronia.Vector;
+	using SideFlags = Dalronia.Alignment2;
 	using GridContext = Dalronia.Formatting.Layout.Direction;
 	using BorderSides = Dalronia.SideHelper;
 	using BorderSide = Dalronia.Side;

@@ -14,6 +14,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Formatting.Layout
 {
 	using CellOffset = Dalronia.Vector;
+	using SideFlags = Dalronia.Alignment2;
 	using Measure = Dalronia.SideHelper;
 	using Sentinels = Dalronia.TextData;
 	using ArrangeRequest = Dalronia.Formatting.EdgeValues;

@@ -6,6 +6,7 @@ using CssAttributeKind = Dalronia.Xml.Css.AttributeKind;
 namespace Dalronia.Formatting.Layout.Nodes
 {
 	using ArrangeContext = Dalronia.Formatting.ContextState;
+	using SideFlags = Dalronia.Alignment2;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
     internal class AttributeNode : LayoutBox, IAttributeEvaluator
