@@ -151,6 +151,12 @@ namespace Dalronia.Formatting
 			OffsetSide(reference, amount, side);
 		}
 
+		/// <summary>GetSize under the name the cell layout calls it by (the run's width across Start/End).</summary>
+		public double n2466(Side side)
+		{
+			return GetSize(side);
+		}
+
 		/// <summary>A copy of the current lengths.</summary>
 		public EdgeValues ToSides()
 		{
