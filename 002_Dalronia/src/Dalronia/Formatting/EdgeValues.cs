@@ -130,6 +130,16 @@ namespace Dalronia.Formatting
 			return this[side];
 		}
 
+		public double Get(Side side)
+		{
+			return this[side];
+		}
+
+		public double ValueAt(Side side)
+		{
+			return this[side];
+		}
+
 		/// <summary>The extent across the axis of a side, as GetSize: the width for Start/End.</summary>
 		public double GetExtent(Side side)
 		{
