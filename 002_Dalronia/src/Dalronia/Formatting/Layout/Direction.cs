@@ -169,6 +169,18 @@ namespace Dalronia.Formatting.Layout
 			get { return after; }
 		}
 
+		/// <summary>The writing mode under the name the box layout reads it by (Edges.Axis).</summary>
+		internal Justification Axis
+		{
+			get { return mode; }
+		}
+
+		/// <summary>True when the inline progression runs up or down the page.</summary>
+		public bool IsVertical
+		{
+			get { return !IsHorizontal; }
+		}
+
 		/// <summary>The writing mode under the name the cell layout reads it by (Span.n23D4).</summary>
 		internal Justification n23D4
 		{
