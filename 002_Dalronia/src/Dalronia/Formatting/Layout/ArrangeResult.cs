@@ -9,9 +9,13 @@ namespace Dalronia.Formatting.Layout
 	/// area; Retry: the pass must run again with the same context; Interrupt: a forced break ends the
 	/// pass; NoRoom: a table row group did not fit. Break is the mask of the bits that end a loop over
 	/// consecutive children (a Stop only ends the child that reports it).
+	/// The cell layout (CellLayout, which calls this LayoutResult) names the same bits otherwise, as the
+	/// parallel code of the two generations shows (LayoutBox.5 and CellLayout.6 end a pass alike, LayoutBox.6
+	/// and CellLayout.000 loop over root segments alike): Stopped = Overflow, Done = Stop, Continue =
+	/// Completed, BreakLoop = Retry, Propagate = Break.
 	/// </summary>
 	[Flags]
-	internal enum ArrangeResult
+	public enum ArrangeResult
 	{
 		None = 0,
 		Stop = 1 << 0,
@@ -21,6 +25,11 @@ namespace Dalronia.Formatting.Layout
 		Interrupt = 1 << 4,
 		NoRoom = 1 << 5,
 		Handled = 1 << 6,
-		Break = Overflow | Retry | Interrupt | NoRoom
+		Break = Overflow | Retry | Interrupt | NoRoom,
+		Stopped = Overflow,
+		Done = Stop,
+		Continue = Completed,
+		BreakLoop = Retry,
+		Propagate = Break
 	}
 }

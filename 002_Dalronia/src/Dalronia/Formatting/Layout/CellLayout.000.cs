@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Formatting.Layout {
 	using Edge = Dalronia.Side;
+	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using Position = Dalronia.Vector;
 	using Span = Dalronia.Formatting.Layout.Direction;

@@ -8,6 +8,7 @@ using Dalronia.Formatting.Contents.Positions;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using Axes = Dalronia.SideHelper;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
     public partial class CellLayout : Track.ITrackOwner

@@ -1,6 +1,7 @@
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using System;

@@ -12,6 +12,7 @@ using Dalronia.Publisher.Rendering;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using Span = Dalronia.Formatting.Layout.Direction;
 	using Axes = Dalronia.SideHelper;

@@ -8,6 +8,7 @@ using Dalronia.Text;
 namespace Dalronia.Formatting.Layout
 {
 	using RangeUtil = Dalronia.TextData;
+	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using SideFlags = Dalronia.Alignment2;
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using Axes = Dalronia.SideHelper;

@@ -9,6 +9,7 @@ using Dalronia.Xml;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using Span = Dalronia.Formatting.Layout.Direction;
     public partial class CellLayout : Track.ITrackOwner
