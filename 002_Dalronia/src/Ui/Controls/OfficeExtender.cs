@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 
 using Ui.Rendering;
+using OfficeColorScheme = Ui.Rendering.ColorScheme2;
 
 #endregion
 

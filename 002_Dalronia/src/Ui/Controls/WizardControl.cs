@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Resources;
+using OfficeColorScheme = Ui.Rendering.ColorScheme2;
 
 namespace Ui.Controls
 {
@@ -463,11 +464,11 @@ namespace Ui.Controls
 							}
 							// Install and Configure hide the tab strip and navigate with the
 							// buttons. Controller shows the strip and hides the header.
-							_tabControl.HeaderVisibility = TabAlignment.HideAlways;
+							_tabControl.HeaderVisibility = TabHeaderVisibility.HideAlways;
 							break;
 						case ButtonMode.Controller:
 							HideHeader();
-							_tabControl.HeaderVisibility = TabAlignment.ShowAlways;
+							_tabControl.HeaderVisibility = TabHeaderVisibility.ShowAlways;
 							break;
 					}
 

@@ -89,6 +89,28 @@ namespace Ui.Rendering
             return GetColor(style, StyleColor.Dark);
         }
 
+        // The back colours an OfficeExtender gives a control: the palette's border, dark and back
+        // entries.
+        public static Color GetControlBorder(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.Border);
+        }
+
+        public static Color GetBorderColor(VisualStyle style)
+        {
+            return BorderColor(style);
+        }
+
+        public static Color GetSeparatorLight(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.BackEnd);
+        }
+
+        public static Color GetSeparatorDark(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.Light);
+        }
+
         // The tab colour schemes: Dark draws light text on the style's dark background, every other
         // scheme the style's text colour.
         private static bool IsDark(Ui.Controls.TabColorScheme scheme)
