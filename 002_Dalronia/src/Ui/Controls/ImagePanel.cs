@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Ui.Rendering;
+using BorderStyleKind = Ui.Controls.BorderStyle2;
 
 namespace Ui.Controls
 {

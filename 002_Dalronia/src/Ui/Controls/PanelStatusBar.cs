@@ -4,6 +4,8 @@ using System.Drawing;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
+using BorderStyleKind = Ui.Controls.BorderStyle2;
+using ImagePanelCollection = Ui.Controls.FieldCollection;
 
 namespace Ui.Controls
 {

@@ -29,7 +29,8 @@ namespace Ui.Rendering {
         Anchor,
         Dock,
         Opacity,
-        Tooltip
+        Tooltip,
+        Length
     }
 
     public enum ColorScheme2

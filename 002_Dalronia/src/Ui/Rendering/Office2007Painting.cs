@@ -111,6 +111,28 @@ namespace Ui.Rendering
             return GetColor(style, StyleColor.Light);
         }
 
+        // Text on a styled panel, and the two tones of a status bar's sizing grip.
+        public static Color TextColor(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.Light);
+        }
+
+        public static Color GetGripDark(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.Dark);
+        }
+
+        public static Color GetGripLight(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.BackBegin);
+        }
+
+        // Background of a splitter bar.
+        public static Color GetBackColor(VisualStyle style)
+        {
+            return MediumBackground(style);
+        }
+
         // The tab colour schemes: Dark draws light text on the style's dark background, every other
         // scheme the style's text colour.
         private static bool IsDark(Ui.Controls.TabColorScheme scheme)
