@@ -1,6 +1,8 @@
 using System;
 using Dalronia.LineInfo;
 using Dalronia.Publisher.Helpers;
+using TokenReader = Dalronia.Xml.ParseContext;
+using Formatter = Dalronia.StringFormatter;
 
 namespace Dalronia
 {

@@ -1,4 +1,5 @@
 using System;
+using SideNames = Dalronia.Formatting.Layout.Direction;
 
 namespace Dalronia {
     /// <summary>
