@@ -26,22 +26,22 @@ namespace Dalronia.Drawing.Colors
             get { return NamedColor.ColorBlendWrapper; }
         }
 
-        public override int StopCount
+        public override int ComponentCount
         {
             get { return 1; }
         }
 
-        public override bool IsCyclic
+        public override bool IsAdditive
         {
             get { return false; }
         }
 
-        public override ColorValue Interpolate(ColorValue value)
+        public override ColorValue Darken(ColorValue value)
         {
             throw new NotSupportedException();
         }
 
-        public override ColorValue Extrapolate(ColorValue value)
+        public override ColorValue Lighten(ColorValue value)
         {
             throw new NotSupportedException();
         }
@@ -96,7 +96,7 @@ namespace Dalronia.Drawing.Colors
             get { return mode; }
         }
 
-        public override int StopCount
+        public override int ComponentCount
         {
             get { return 0; }
         }
@@ -106,17 +106,17 @@ namespace Dalronia.Drawing.Colors
             get { return NamedColor.Pattern; }
         }
 
-        public override bool IsCyclic
+        public override bool IsAdditive
         {
             get { throw new NotSupportedException(); }
         }
 
-        public override ColorValue Interpolate(ColorValue value)
+        public override ColorValue Darken(ColorValue value)
         {
             throw new NotSupportedException();
         }
 
-        public override ColorValue Extrapolate(ColorValue value)
+        public override ColorValue Lighten(ColorValue value)
         {
             throw new NotSupportedException();
         }

@@ -4,13 +4,13 @@ namespace Dalronia.Drawing.Colors
 
     public abstract class ColorSpace : IEquatable<ColorSpace>
     {
-        protected double[] components;
+        protected internal double[] Range;
 
         protected ColorSpace(params double[] components)
         {
             // The array is kept by reference, so later changes by a caller passing one are seen
             // here.
-            this.components = components;
+            this.Range = components;
         }
 
         public virtual ColorSpace Alternate
@@ -21,7 +21,7 @@ namespace Dalronia.Drawing.Colors
             }
         }
 
-        public virtual ColorSpace Underlying
+        public virtual ColorSpace BaseColorSpace
         {
             get
             {
@@ -31,7 +31,7 @@ namespace Dalronia.Drawing.Colors
 
         public abstract NamedColor Type { get; }
         public abstract int ComponentCount { get; }
-        public abstract bool IsValid { get; }
+        public abstract bool IsAdditive { get; }
 
         /// <summary>
         /// Sealed so every comparison goes through Equals(ColorSpace); null or a non-ColorSpace
@@ -44,7 +44,18 @@ namespace Dalronia.Drawing.Colors
 
         public abstract bool Equals(ColorSpace other);
         public abstract override int GetHashCode();
-        public abstract ColorValue ToXyz(ColorValue color);
-        public abstract ColorValue FromXyz(ColorValue color);
+        /// <summary>
+        /// Darker and lighter shades of a colour. Only sRGB works them out (through HSL); the
+        /// other spaces do not support them, as their own overrides say.
+        /// </summary>
+        public virtual ColorValue Darken(ColorValue color)
+        {
+            throw new NotSupportedException();
+        }
+
+        public virtual ColorValue Lighten(ColorValue color)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -24,9 +24,9 @@ namespace Dalronia.Drawing.Colors
         }
 
         /// <summary>
-        /// Scale takes part in Equals and GetHashCode, so setting it changes both.
+        /// Alpha (the scale the constructors take) takes part in Equals and GetHashCode, so setting it changes both.
         /// </summary>
-        public double Scale
+        public double Alpha
         {
             get { return scale; }
             set { scale = value; }
@@ -36,12 +36,12 @@ namespace Dalronia.Drawing.Colors
 
         public ColorValue Forward
         {
-            get { return colorSpace.FromXyz(this); }
+            get { return colorSpace.Lighten(this); }
         }
 
         public ColorValue Reverse
         {
-            get { return colorSpace.ToXyz(this); }
+            get { return colorSpace.Darken(this); }
         }
 
         #endregion

@@ -5,7 +5,7 @@ namespace Dalronia.Drawing.Colors
     /// <summary>
     /// Represents the device-dependent grayscale color space.
     /// </summary>
-    internal class DeviceGray : ColorSpace2
+    internal class DeviceGray : ColorSpace
     {
         private static DeviceGray instance;
 
@@ -25,13 +25,13 @@ namespace Dalronia.Drawing.Colors
             }
         }
 
-        public override ColorSpace3 Type { get { return ColorSpace3.DeviceGray; } }
+        public override NamedColor Type { get { return NamedColor.DeviceGray; } }
 
-        public override bool IsDeviceDependent{ get { return true; } }
+        public override bool IsAdditive{ get { return true; } }
 
         public override int ComponentCount { get { return 1; } }
 
-        public override bool Equals(ColorSpace2 color)
+        public override bool Equals(ColorSpace color)
         {
             DeviceGray deviceGray = color as DeviceGray;
             if (ReferenceEquals(deviceGray, null))

@@ -92,17 +92,17 @@ namespace Dalronia.Drawing.Colors
             get { throw new NotSupportedException("IsAdditive"); }
         }
 
-        public override int Dimensions
+        public override int ComponentCount
         {
             get { return 0; }
         }
 
-        public override ColorValue Combine(ColorValue color)
+        public override ColorValue Darken(ColorValue color)
         {
             throw new NotSupportedException();
         }
 
-        public override ColorValue Subtract(ColorValue color)
+        public override ColorValue Lighten(ColorValue color)
         {
             throw new NotSupportedException();
         }

@@ -5,12 +5,12 @@ namespace Dalronia.Drawing.Colors
     /// <summary>
     /// Palette-based color space whose entries are expressed in a base color space.
     /// </summary>
-    internal class IndexedColorSpace : ColorSpace2
+    internal class IndexedColorSpace : ColorSpace
     {
-        private readonly ColorSpace2 baseColorSpace;
+        private readonly ColorSpace baseColorSpace;
         private readonly double[] palette;
 
-        public IndexedColorSpace(double[] palette, ColorSpace2 baseColorSpace)
+        public IndexedColorSpace(double[] palette, ColorSpace baseColorSpace)
             : base(new double[palette.Length * 2])
         {
             this.palette = palette;
@@ -22,9 +22,9 @@ namespace Dalronia.Drawing.Colors
             }
         }
 
-        public override ColorSpace3 Type
+        public override NamedColor Type
         {
-            get { return ColorSpace3.Shading; }
+            get { return NamedColor.Indexed; }
         }
 
         public override int ComponentCount
@@ -33,7 +33,7 @@ namespace Dalronia.Drawing.Colors
             get { return palette.Length / baseColorSpace.ComponentCount; }
         }
 
-        public override ColorSpace2 BaseColorSpace
+        public override ColorSpace BaseColorSpace
         {
             get { return baseColorSpace; }
         }
@@ -58,7 +58,7 @@ namespace Dalronia.Drawing.Colors
             throw new NotImplementedException();
         }
 
-        public override bool Equals(ColorSpace2 other)
+        public override bool Equals(ColorSpace other)
         {
             var space = other as IndexedColorSpace;
             if (ReferenceEquals(space, null))

@@ -5,7 +5,7 @@ namespace Dalronia.Drawing.Colors
     /// <summary>
     /// Shared sRGB space; every instance compares equal, so the hash is a constant.
     /// </summary>
-    internal class SRgbColorSpace : ColorSpace2
+    internal class SRgbColorSpace : ColorSpace
     {
         private static readonly SRgbColorSpace instance = new SRgbColorSpace();
 
@@ -19,9 +19,9 @@ namespace Dalronia.Drawing.Colors
             get { return instance; }
         }
 
-        public override ColorSpace3 Type
+        public override NamedColor Type
         {
-            get { return ColorSpace3.Gradient; }
+            get { return NamedColor.Srgb; }
         }
 
         public override int ComponentCount
@@ -170,7 +170,7 @@ namespace Dalronia.Drawing.Colors
             return "sRGB";
         }
 
-        public override bool Equals(ColorSpace2 other)
+        public override bool Equals(ColorSpace other)
         {
             return !ReferenceEquals(other as SRgbColorSpace, null);
         }

@@ -6,13 +6,13 @@ namespace Dalronia.Drawing.Colors
     /// A named single-tint colorant with an alternate space and a tint transform; one component in
     /// 0..1.
     /// </summary>
-    internal class Separation : ColorSpace2
+    internal class Separation : ColorSpace
     {
         private readonly string name;
-        private readonly ColorSpace2 alternateSpace;
+        private readonly ColorSpace alternateSpace;
         private readonly object tint;
 
-        public Separation(string name, ColorSpace2 alternateSpace, object tint)
+        public Separation(string name, ColorSpace alternateSpace, object tint)
             : base(new double[] { 0.0, 1.0 })
         {
             this.name = name;
@@ -20,9 +20,9 @@ namespace Dalronia.Drawing.Colors
             this.tint = tint;
         }
 
-        public override ColorSpace3 Type
+        public override NamedColor Type
         {
-            get { return ColorSpace3.Separation; }
+            get { return NamedColor.Separation; }
         }
 
         public override int ComponentCount
@@ -45,7 +45,7 @@ namespace Dalronia.Drawing.Colors
             throw new NotImplementedException();
         }
 
-        public override bool Equals(ColorSpace2 other)
+        public override bool Equals(ColorSpace other)
         {
             var space = other as Separation;
             if (ReferenceEquals(space, null))
