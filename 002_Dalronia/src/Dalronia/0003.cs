@@ -78,7 +78,7 @@ namespace Dalronia
 		IMutableSideValues<T> Clone(bool deep);
 	}
 
-	internal interface IBoxGeometry
+	public interface IBoxGeometry
 	{
 		double InnerLeft { get; }
 		double InnerTop { get; }

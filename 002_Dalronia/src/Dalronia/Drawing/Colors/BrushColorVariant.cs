@@ -1,5 +1,6 @@
 using System;
 using Dalronia.Publisher.Rendering;
+using Point2D = Dalronia.BoundingBox;
 
 namespace Dalronia.Drawing.Colors
 {

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using Dalronia.Drawing;
 using Dalronia.Drawing.Colors;
+using IPoint = Dalronia.IBoxGeometry;
+using Point2D = Dalronia.BoundingBox;
 
 namespace Dalronia.Drawing.Colors
 {
@@ -219,7 +221,7 @@ namespace Dalronia.Drawing.Colors
     {
       // Colours already in RGB, grayscale or device CMYK pass through unchanged, and null is
       // returned as null; every other colour space is converted.
-      if (drawingColor == null || (drawingColor.ColorSpace is RgbColor || drawingColor.ColorSpace is GrayscaleColorSpace || drawingColor.ColorSpace is DeviceCmykColorSpace)) {
+      if (drawingColor == null || (drawingColor.ColorSpace is RgbColorSpace || drawingColor.ColorSpace is DeviceGray || drawingColor.ColorSpace is DeviceCmykColorSpace)) {
         return drawingColor;
       }
       return new global::Dalronia.Drawing.Colors.ColorMapper().Convert(drawingColor);
@@ -283,8 +285,8 @@ namespace Dalronia.Drawing.Colors
 
       if (!end.IsRadial) {
         // A linear gradient covers the area once no corner of the area lies beyond the end point.
-        return !IsBehind(start, end, area.X1, area.Y1) && !IsBehind(start, end, area.X2, area.Y2)
-          && !IsBehind(start, end, area.X3, area.Y3) && !IsBehind(start, end, area.X4, area.Y4);
+        return !IsBehind(start, end, area.InnerLeft, area.InnerTop) && !IsBehind(start, end, area.InnerRight, area.InnerBottom)
+          && !IsBehind(start, end, area.OuterLeft, area.OuterTop) && !IsBehind(start, end, area.OuterRight, area.OuterBottom);
       }
 
       // A radius that does not grow from start to end never covers more, so only a collapsed (zero
@@ -293,8 +295,8 @@ namespace Dalronia.Drawing.Colors
         return end.R <= 0d;
       }
 
-      if (Contains(end, area.X1, area.Y1) && Contains(end, area.X2, area.Y2)
-        && Contains(end, area.X3, area.Y3) && Contains(end, area.X4, area.Y4)) {
+      if (Contains(end, area.InnerLeft, area.InnerTop) && Contains(end, area.InnerRight, area.InnerBottom)
+        && Contains(end, area.OuterLeft, area.OuterTop) && Contains(end, area.OuterRight, area.OuterBottom)) {
         return true;
       }
       // Each of these four checks covers the case where the circle has moved wholly past one side
@@ -393,7 +395,7 @@ namespace Dalronia.Drawing.Colors
         // The area is moved into the brush's own coordinate space so that covering is tested
         // against untransformed gradient points.
         _area = _brush.Transform.Invert().Transform(area);
-        _bounds = _area.Bounds;
+        _bounds = _area.BBox;
         ComputeOffsetRange();
         // All stops at one offset leave no range to scale by, so the 0..1 geometry is used
         // instead.
@@ -412,7 +414,7 @@ namespace Dalronia.Drawing.Colors
         _positions.Clear();
         _mapper = mapper;
         _area = _brush.Transform.Invert().Transform((IPoint) bounds);
-        _bounds = _area.Bounds;
+        _bounds = _area.BBox;
         ComputeOffsetRange();
         if (0d < _offsetRange) {
           BuildBlend();

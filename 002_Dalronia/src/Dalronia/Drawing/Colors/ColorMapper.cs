@@ -1,12 +1,13 @@
 using System;
 using System.Drawing;
+using ColorConverter2 = Dalronia.Drawing.Colors.ColorConverter;
 namespace Dalronia.Drawing.Colors
 {
-    public class ColorMapper : ColorConverter2
+    internal class ColorMapper : ColorConverter2
     {
         public override ColorValue Convert(ColorValue color)
         {
-            NamedColor spaceType = color.Space.Type;
+            NamedColor spaceType = color.ColorSpace.Type;
             switch (spaceType)
             {
                 case NamedColor.Rgb:
