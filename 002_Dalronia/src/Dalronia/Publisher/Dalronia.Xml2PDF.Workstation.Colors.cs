@@ -1,3 +1,4 @@
+using ArrayHelper = Dalronia.Utils;
 namespace Dalronia.Drawing.Colors {
   public class DeviceCmykColorSpace : ColorSpace {
     private static DeviceCmykColorSpace instance;
@@ -19,7 +20,7 @@ namespace Dalronia.Drawing.Colors {
     }
 
     public override int ComponentCount { get { return 4; } }
-    public override bool IsCalibrated { get { return false; } }
+    public override bool IsAdditive { get { return false; } }
     public override NamedColor Type { get { return NamedColor.DeviceCmyk; } }
 
     /// <summary>
@@ -61,7 +62,7 @@ namespace Dalronia.Drawing.Colors {
     public double[] Gamma { get { return gamma; } }
     public double[] Matrix { get { return matrix; } }
     public override int ComponentCount { get { return 3; } }
-    public override bool IsCalibrated { get { return true; } }
+    public override bool IsAdditive { get { return true; } }
     public override NamedColor Type { get { return NamedColor.CalRgb; } }
 
     public override bool Equals(ColorSpace other) {

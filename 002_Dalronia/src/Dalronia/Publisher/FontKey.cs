@@ -35,18 +35,6 @@ namespace Dalronia.Fonts.Callbacks
 	using FileItem = Dalronia.ContentFile;
 
 	/// <summary>
-	/// The profile of the font-matching penalties (PageLayout): Default and Portrait take the
-	/// usual weights, Landscape makes a width other than normal far costlier and a style mismatch
-	/// cheaper.
-	/// </summary>
-	public enum FontSourceKind2
-	{
-		Default = 0,
-		Portrait = 1,
-		Landscape = 2
-	}
-
-	/// <summary>
 	/// One face of the font cache: the file (and index in a collection file) it comes from, the
 	/// names and style that the matching scores, and the font itself, loaded on first use. A face
 	/// is written to the cache file as a "font" element and read back from it.

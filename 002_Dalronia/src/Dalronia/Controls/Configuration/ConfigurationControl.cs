@@ -23,7 +23,7 @@ namespace Dalronia.Controls.Configuration
         #region Private members
 
         /// <summary>
-        /// Holds both providers; CurrentKind searches this list to switch the current one.
+        /// Holds both providers; Mode searches this list to switch the current one.
         /// </summary>
         private List<SettingsProvider> configs = new List<SettingsProvider>();
         private SettingsProvider current;
@@ -56,7 +56,7 @@ namespace Dalronia.Controls.Configuration
             InitializeComponent();
             AttachHandlers();
 
-            // The maps must be filled before InitializeConfigs, because setting CurrentKind reads
+            // The maps must be filled before InitializeConfigs, because setting Mode reads
             // titles and pathKinds through UpdateComboBox and FillComboBox.
             InitializeMaps();
             InitializeConfigs();
@@ -134,8 +134,8 @@ namespace Dalronia.Controls.Configuration
 
             // Set default configuration.
 
-            CurrentKind = ExportKind.Formatter;
-            // Called again after CurrentKind already updated the combo box, which resets its text
+            Mode = ExportKind.Formatter;
+            // Called again after Mode already updated the combo box, which resets its text
             // to the configured formatter path.
             UpdateComboBox();
         }
@@ -344,7 +344,7 @@ namespace Dalronia.Controls.Configuration
         /// <summary>
         /// Gets or sets current configuration type.
         /// </summary>
-        public ExportKind CurrentKind
+        public ExportKind Mode
         {
             get { return current.Key; }
             // A value matching no provider leaves the current provider and the control unchanged.

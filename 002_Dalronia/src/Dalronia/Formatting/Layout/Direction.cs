@@ -95,6 +95,17 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
+		internal static Direction Create(int orientation, PathCommandKind mode)
+		{
+			return Create(orientation, (Justification)mode);
+		}
+
+		/// <summary>The writing mode as the text graphics carry it.</summary>
+		internal PathCommandKind Progression
+		{
+			get { return (PathCommandKind)mode; }
+		}
+
 		/// <summary>Orientation 0, lr-tb.</summary>
 		public static Direction Default
 		{

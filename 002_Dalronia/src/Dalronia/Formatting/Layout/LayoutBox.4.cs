@@ -306,7 +306,7 @@ namespace Dalronia.Formatting.Layout {
             int clipState = -1;
             if (Options.IsPreliminary == false) {
                 // Обрезка областей.
-                Dalronia.Drawing.Graphics.Brush2 clip = CreateGraphic(Origin);
+                Dalronia.Drawing.Graphics.ClipRegion clip = CreateGraphic(Origin);
                 if (clip != null) {
                     if (clipState == -1)
                         clipState = Options.Renderer.Dest.Save();

@@ -48,6 +48,7 @@ namespace Dalronia.Xml.Attributes
 		// 11 em, 12 ex (Percent and the kinds past 12 have no fixed factor).
 		Millimeter = 1,
 		Centimeter = 2,
+		Relative = Centimeter,
 		Inch = 5,
 		Pica = 6,
 		Radian = 8,

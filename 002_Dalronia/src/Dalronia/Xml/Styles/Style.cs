@@ -145,9 +145,9 @@ namespace Dalronia.Xml.Styles
 
 		#endregion
 
-		#region //Class Style.StyleBuilder
+		#region //Class Style.ElementStyleBuilder
 
-		public class StyleBuilder : Style
+		public class ElementStyleBuilder : Style
 		{
 			private readonly Set<Style> set;
 			private Style baseStyle = null;
@@ -165,7 +165,7 @@ namespace Dalronia.Xml.Styles
 			/// A null set, default layer or layer set is replaced with a new private instance.
 			/// Sharing then only happens among styles made by this builder.
 			/// </summary>
-			public StyleBuilder(Style baseStyle, Set<Style> set, StyleLayer defaultLayer, Set<StyleLayer> layerSet) : base(baseStyle)
+			public ElementStyleBuilder(Style baseStyle, Set<Style> set, StyleLayer defaultLayer, Set<StyleLayer> layerSet) : base(baseStyle)
 			{
 				this.baseStyle = baseStyle;
 				this.set = set ?? new Set<Style>();

@@ -4,5 +4,5 @@ namespace Dalronia.Xml.Svg.Attributes
     /// <summary>
     /// Supplies the default value of an attribute for a node when none is set.
     /// </summary>
-    internal delegate AttributeValue DefaultAttribute(Dalronia.Xml.Layout.Node node, Dalronia.Xml.Layout.AttributeKey key);
+    internal delegate AttributeValue DefaultAttribute(Dalronia.Xml.IXmlNode node, Dalronia.Xml.AttributeFactory key);
 }
