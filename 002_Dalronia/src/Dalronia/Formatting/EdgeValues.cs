@@ -7,7 +7,7 @@ namespace Dalronia.Formatting
 	/// origin: a page of width w and height h anchored at its top-left corner is
 	/// (left 0, bottom h, right w, top 0). The layout code also names it LayoutContent.
 	/// </summary>
-	public class EdgeValues : IMutableSideValues<double>
+	public class EdgeValues : IMutableSideValues<double>, IColorSource
 	{
 		private double left;
 		private double bottom;
@@ -21,6 +21,12 @@ namespace Dalronia.Formatting
 		/// <summary>The same length on every side (e.g. NaN for "not set yet").</summary>
 		public EdgeValues(double value)
 			: this(value, value, value, value)
+		{
+		}
+
+		/// <summary>Left and right take the horizontal length, bottom and top the vertical one.</summary>
+		public EdgeValues(double horizontal, double vertical)
+			: this(horizontal, vertical, horizontal, vertical)
 		{
 		}
 
@@ -72,6 +78,120 @@ namespace Dalronia.Formatting
 		public EdgeValues Clone()
 		{
 			return new EdgeValues(left, bottom, right, top);
+		}
+
+		/// <summary>
+		/// The lengths of a box laid out along a direction: before and after along the flow, start
+		/// and end across it (e.g. an area that starts pathLength into the flow is before
+		/// -pathLength). The layout code also names it FromStartEnd and n2474.
+		/// </summary>
+		public static EdgeValues Create(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
+		{
+			EdgeValues result = new EdgeValues();
+			result[edges.Before] = before;
+			result[edges.After] = after;
+			result[edges.Start] = start;
+			result[edges.End] = end;
+			return result;
+		}
+
+		/// <summary>
+		/// The lengths named through a direction's physical sides: its left and right, its top and
+		/// bottom (as Dalronia.SideMap.FromLeftTop).
+		/// </summary>
+		public static EdgeValues FromLeftTop(Dalronia.Formatting.Layout.Direction edges, double left, double bottom, double right, double top)
+		{
+			EdgeValues result = new EdgeValues();
+			result.SetSides(edges.Left, left, right);
+			result.SetSides(edges.Top, top, bottom);
+			return result;
+		}
+
+		/// <summary>Sets a side and its opposite together.</summary>
+		public void SetSides(Side side, double value, double opposite)
+		{
+			this[side] = value;
+			this[SideHelper.Opposite(side)] = opposite;
+		}
+
+		public static EdgeValues FromStartEnd(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
+		{
+			return Create(edges, before, after, start, end);
+		}
+
+		public static EdgeValues n2474(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
+		{
+			return Create(edges, before, after, start, end);
+		}
+
+		/// <summary>The length of one side (the layout code's name for the indexer).</summary>
+		public double GetSide(Side side)
+		{
+			return this[side];
+		}
+
+		public double Get(Side side)
+		{
+			return this[side];
+		}
+
+		public double ValueAt(Side side)
+		{
+			return this[side];
+		}
+
+		/// <summary>The extent across the axis of a side, as GetSize: the width for Start/End.</summary>
+		public double GetExtent(Side side)
+		{
+			return GetSize(side);
+		}
+
+		/// <summary>
+		/// Sets a side to the reference's length on that side moved by the offset (trimming a margin
+		/// measured against the reference box passes the margin's negative length).
+		/// </summary>
+		public void OffsetSide(EdgeValues reference, double offset, Side side)
+		{
+			this[side] = reference[side] + offset;
+		}
+
+		/// <summary>OffsetSide under the name the cell layout's box model (ContentMargins) calls it by.</summary>
+		public void ShiftValue(EdgeValues reference, double amount, Side side)
+		{
+			OffsetSide(reference, amount, side);
+		}
+
+		/// <summary>GetSize under the name the cell layout calls it by (the run's width across Start/End).</summary>
+		public double n2466(Side side)
+		{
+			return GetSize(side);
+		}
+
+		/// <summary>A copy of the current lengths.</summary>
+		public EdgeValues ToSides()
+		{
+			return Clone();
+		}
+
+		/// <summary>
+		/// The rectangle of the box whose origin is at the given point: left and bottom are taken
+		/// away from the origin, right and top added (the sides named through the direction).
+		/// </summary>
+		public BoundingBox GetBoundingBox(PointD origin, Dalronia.Formatting.Layout.Direction direction)
+		{
+			return new BoundingBox(origin.X - this[direction.Left], origin.Y - this[direction.Bottom],
+			                       origin.X + this[direction.Right], origin.Y + this[direction.Top]);
+		}
+
+		public BoundingBox ToBounds(Vector origin, Dalronia.Formatting.Layout.Direction edges)
+		{
+			return ToRectangle(origin, edges);
+		}
+
+		public BoundingBox ToRectangle(Vector origin, Dalronia.Formatting.Layout.Direction edges)
+		{
+			return new BoundingBox(origin.X - this[edges.Left], origin.Y - this[edges.Bottom],
+			                       origin.X + this[edges.Right], origin.Y + this[edges.Top]);
 		}
 
 		IMutableSideValues<double> IMutableSideValues<double>.Clone(bool deep)

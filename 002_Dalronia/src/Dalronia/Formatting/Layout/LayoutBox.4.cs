@@ -2,6 +2,8 @@ using System;
 
 namespace Dalronia.Formatting.Layout {
 	using CellOffset = Dalronia.Vector;
+	using Measure = Dalronia.SideHelper;
+	using ArrangeRequest = Dalronia.Formatting.EdgeValues;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
     internal partial class LayoutBox : FormatNode.AreaBase {
 
@@ -304,7 +306,7 @@ namespace Dalronia.Formatting.Layout {
             int clipState = -1;
             if (Options.IsPreliminary == false) {
                 // Обрезка областей.
-                Dalronia.Drawing.Graphics.Brush2 clip = CreateGraphic(Origin);
+                Dalronia.Drawing.Graphics.ClipRegion clip = CreateGraphic(Origin);
                 if (clip != null) {
                     if (clipState == -1)
                         clipState = Options.Renderer.Dest.Save();

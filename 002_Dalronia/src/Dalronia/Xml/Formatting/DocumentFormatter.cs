@@ -34,6 +34,12 @@ namespace Dalronia.Xml.Formatting
 	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using HtmlNode = Dalronia.Xml.IXmlNode;
+	using Border2 = Dalronia.Xml.Styles.Style;
+	using Geometry = Dalronia.TextData;
+	using Document2 = Dalronia.Publisher.Rendering.Document2;
+	using ContentKind = Dalronia.Formatting.Layout.ContentKind;
+	using NodeBase = Dalronia.Formatting.EdgeValues;
+	using ElementNode2 = Dalronia.Xml.Elements.ElementNode2;
 	/// <summary>
 	///     Provides formatting algorithms that convert the structured content into the layout model.
 	/// </summary>
@@ -85,18 +91,18 @@ namespace Dalronia.Xml.Formatting
 			{
 				return;
 			}
-			Set<Geometry.BoxFrame> border = new Set<Geometry.BoxFrame> { Geometry.Empty };
+			Set<Geometry.SimpleFuzzy> border = new Set<Geometry.SimpleFuzzy> { Geometry.Empty };
 			Set<Geometry.Data> dash = new Set<Geometry.Data> { Geometry.DefaultBoxData };
 			Set<FontFamilyList> fontFamilies = new Set<FontFamilyList>();
 			Set<FontDescriptor> namedFonts = new Set<FontDescriptor>();
 			Set<TextStyle> patterns = new Set<TextStyle>();
 			// Border and dash sets start with the empty geometry and the default box data, so the
 			// builders have a value to fall back on.
-			Style = new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(dash, Geometry.DefaultBoxData), border, Geometry.Empty);
+			Style = new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, Geometry.DefaultBoxData), border, Geometry.Empty);
 			FontDescriptor.FontDescriptorBuilder fontDescriptor = new FontDescriptor.FontDescriptorBuilder(namedFonts, new FontFamilyList.FontFamilyBuilder(fontFamilies));
 			// NaN and Int32.MaxValue mark the text box data as unset until attributes supply it.
-			Geometry.Data.BoxDataBuilder _data = new Geometry.Data.BoxDataBuilder(dash, new Geometry.Data(double.NaN, Int32.MaxValue));
-			Geometry.BoxFrame.BoxFrameBuilder _style = new Geometry.BoxFrame.BoxFrameBuilder(_data, border, new Geometry.BoxFrame(_data.Value, false));
+			Geometry.Data.TriangularBuilder _data = new Geometry.Data.TriangularBuilder(dash, new Geometry.Data(double.NaN, Int32.MaxValue));
+			Geometry.SimpleFuzzy.SimpleBuilder _style = new Geometry.SimpleFuzzy.SimpleBuilder(_data, border, new Geometry.SimpleFuzzy(_data.Initial, false));
 			textBuilder = new TextStyle.StyleBuilder(
 				patterns,
 				null,
@@ -128,15 +134,15 @@ namespace Dalronia.Xml.Formatting
 			textBuilder.BaseStyle = textSource;
 			textBuilder.Reset();
 			Geometry.Data _data2 = Geometry.DefaultBoxData;
-			Geometry.BoxFrame style = Geometry.Empty;
+			Geometry.SimpleFuzzy style = Geometry.Empty;
 			// Only the second side's accumulator is marked explicit; the other three start as
 			// implicit.
 			marginParser = new Margin.MarginParser(
 				new SideTable<Margin.MarginAccumulator>(
-					new Margin.MarginAccumulator(new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(dash, _data2), border, style)),
-					new Margin.MarginAccumulator(new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(dash, _data2), border, style)) { IsExplicit = true },
-					new Margin.MarginAccumulator(new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(dash, _data2), border, style)),
-					new Margin.MarginAccumulator(new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(dash, _data2), border, style))
+					new Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, _data2), border, style)),
+					new Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, _data2), border, style)) { IsExplicit = true },
+					new Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, _data2), border, style)),
+					new Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, _data2), border, style))
 					)
 				);
 			// All four padding builders share one set, seeded with the empty padding.
@@ -538,7 +544,7 @@ namespace Dalronia.Xml.Formatting
 		/// <summary>
 		///     Returns the edges of the element, turned by the rotation given in its transform.
 		/// </summary>
-		private LayoutContext GetRotatedEdges(ContentElement element, LayoutBox parent, ContextState state)
+		private LayoutContext GetRotatedEdges(ContentElement element, Dalronia.Formatting.Layout.LayoutBox parent, ContextState state)
 		{
 			if (element != null && element.Attributes != null)
 			{
@@ -632,7 +638,7 @@ namespace Dalronia.Xml.Formatting
 		/// <summary>
 		///     Creates the layout box for the specified content element.
 		/// </summary>
-		public override LayoutBox LayoutBox(ContentElement element, LayoutBox parent, ContextState state, ContentPosition position, ContentKind kind)
+		public override Dalronia.Formatting.Layout.LayoutBox LayoutBox(ContentElement element, Dalronia.Formatting.Layout.LayoutBox parent, ContextState state, ContentPosition position, ContentKind kind)
 		{
 			// A null element is allowed only for a line position, which gets an overlay box. Any
 			// other unmatched combination throws InvalidOperationException.
@@ -1946,7 +1952,7 @@ namespace Dalronia.Xml.Formatting
 		/// </summary>
 		/// <param name="groups">Исходное представление.</param>
 		/// <param name="page">Целевое представление.</param>
-		protected override LayoutBox CreateBox(ContentGroups groups, ContentPage page)
+		protected override Dalronia.Formatting.Layout.LayoutBox CreateBox(ContentGroups groups, ContentPage page)
 		{
 			return new TableCellBox(
 				this,
@@ -1964,7 +1970,7 @@ namespace Dalronia.Xml.Formatting
 		/// <param name="container">Контейнер.</param>
 		/// <param name="source">Исходное представление.</param>
 		/// <returns>Целевое представление.</returns>
-		protected override LayoutBox CreateBoxFor(LayoutBox container, ContentSource source)
+		protected override Dalronia.Formatting.Layout.LayoutBox CreateBoxFor(Dalronia.Formatting.Layout.LayoutBox container, ContentSource source)
 		{
 			return new TableCellBox(this, ElementLayoutPolicy.Detached, container, container.Content2, source.Root, source.Layout, null);
 		}
