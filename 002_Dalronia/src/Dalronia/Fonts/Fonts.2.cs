@@ -449,7 +449,7 @@ namespace Dalronia.Fonts.Cache
 	internal enum FontProfile
 	{
 		Default = 0,
-		Embedded = 1
+		Alternative = 1
 	}
 
 }

@@ -6,7 +6,6 @@ using Dalronia.Drawing;
 using System.IO;
 using Dalronia.Publisher.Configuration;
 using Dalronia.Publisher.Rendering.Metadata;
-using Dalronia.Publisher.Drawing;
 using Dalronia.Publisher.Rendering;
 using EmbeddingLicense = Dalronia.Fonts.FontEmbeddingPermissions;
 
