@@ -69,5 +69,5 @@ namespace Dalronia.Fonts.Cache
 	/// <summary>
 	/// True when the font should be kept.
 	/// </summary>
-	internal delegate bool FontFilter(Font font);
+	public delegate bool FontFilter(Font font);
 }

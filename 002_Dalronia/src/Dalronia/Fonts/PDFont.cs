@@ -153,7 +153,7 @@ namespace Dalronia.Fonts
 			get { return size; }
 		}
 
-		double IFontDescriptor.Size
+		public double Size
 		{
 			get { return size; }
 		}

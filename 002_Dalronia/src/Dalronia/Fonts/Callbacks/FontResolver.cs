@@ -1,3 +1,5 @@
+using FontRequest = Dalronia.Fonts.FontSpec;
+using FontFilter = Dalronia.Fonts.Cache.FontFilter;
 #region using
 
 using System.Collections.Generic;
