@@ -1,3 +1,4 @@
+using AsciiHelper = Dalronia.Utils;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -16,13 +17,13 @@ namespace Dalronia.Fonts
         /// Text goes through this writer while binary charstrings go straight to the stream, so the
         /// writer must be flushed before any direct stream write or the bytes come out of order.
         /// </summary>
-        private StreamWriter writer;
+        private System.IO.StreamWriter writer;
         private NumberFormatInfo numberFormat = new NumberFormatInfo();
         private Stream stream;
         public Type1FontWriter(Stream stream)
         {
             this.stream = stream;
-            writer = new StreamWriter(stream);
+            writer = new System.IO.StreamWriter(stream);
             // Forces "." as the decimal separator so reals stay valid PostScript whatever the
             // thread culture is.
             numberFormat.NumberDecimalSeparator = ".";
@@ -181,7 +182,7 @@ namespace Dalronia.Fonts
                     // hold at least 255 names or the index throws.
                     for (int i = 0; i < 255; i++)
                     {
-                        if ((names[i] as PsName).Value != CffTables.StandardEncoding[i])
+                        if ((names[i] as PsName).Value != CffTables.n3411[i])
                         {
                             same = false;
                             break;
