@@ -1,3 +1,4 @@
+using AsciiHelper = Dalronia.Core.CodecUtils;
 using FontWeightKind = Dalronia.Fonts.CharStringType;
 using IFontInfo = Dalronia.Fonts.IFontStamp;
 namespace Dalronia.Fonts {

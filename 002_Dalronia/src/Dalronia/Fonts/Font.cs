@@ -1,3 +1,4 @@
+using AsciiHelper = Dalronia.Core.CodecUtils;
 using FontSource = Dalronia.ContentFile;
 using IFontInfo = Dalronia.Fonts.IFontStamp;
 using System;

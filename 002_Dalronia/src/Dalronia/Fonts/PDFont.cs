@@ -1,3 +1,4 @@
+using AsciiHelper = Dalronia.Utils;
 using System;
 using System.Collections.Generic;
 using Dalronia.Collections;

@@ -1,3 +1,4 @@
+using AsciiHelper = Dalronia.Utils;
 using System.IO;
 
 namespace Dalronia.Fonts
