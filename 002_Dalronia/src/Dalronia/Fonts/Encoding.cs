@@ -1,3 +1,4 @@
+using GlyphList = Dalronia.Fonts.AdobeGlyphList;
 using System.Collections.Generic;
 using System.Text;
 

@@ -76,7 +76,7 @@ namespace Dalronia.Fonts
                 int nScriptCount = (int)BigEndianReader.ReadUInt16(data, list1offset);
                 for (int i = 0; i < nScriptCount; i++)
                 {
-                    string scriptTag = Encoding.ASCII.GetString(data, list1offset + 2 + 6 * i, 4);
+                    string scriptTag = System.Text.Encoding.ASCII.GetString(data, list1offset + 2 + 6 * i, 4);
                     List<int> alts = new List<int>();
                     int nScriptOffset = (int)BigEndianReader.ReadUInt16(data, list1offset + 6 * (i + 1)) + list1offset;
                     int defLangSys = (int)BigEndianReader.ReadUInt16(data, nScriptOffset);
@@ -93,7 +93,7 @@ namespace Dalronia.Fonts
                     int langSysCount = (int)BigEndianReader.ReadUInt16(data, nScriptOffset + 2);
                     for (int j = 0; j < langSysCount; j++)
                     {
-                        Encoding.ASCII.GetString(data, nScriptOffset + 4 + 6 * j, 4);
+                        System.Text.Encoding.ASCII.GetString(data, nScriptOffset + 4 + 6 * j, 4);
                         int langSysOffset = (int)BigEndianReader.ReadUInt16(data, nScriptOffset + 2 + 6 * (j + 1)) + nScriptOffset;
                         int langReqFeature = (int)BigEndianReader.ReadUInt16(data, langSysOffset + 2);
                         int langFeatureCount = (int)BigEndianReader.ReadUInt16(data, langSysOffset + 4);
@@ -112,7 +112,7 @@ namespace Dalronia.Fonts
                 featureTags = new string[nFeatureCount];
                 for (int i = 0; i < nFeatureCount; i++)
                 {
-                    featureTags[i] = Encoding.ASCII.GetString(data, list2offset + 2 + 6 * i, 4);
+                    featureTags[i] = System.Text.Encoding.ASCII.GetString(data, list2offset + 2 + 6 * i, 4);
                     List<int> list = new List<int>();
                     int featureOffset = (int)BigEndianReader.ReadUInt16(data, list2offset + 6 * (i + 1)) + list2offset;
 
