@@ -5,6 +5,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Attributes
 {
+    using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     /// <summary>
     /// Two lengths used either as a position (X, Y) or as a size (width, height).
     /// </summary>
