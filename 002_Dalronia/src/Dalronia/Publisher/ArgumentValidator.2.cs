@@ -3,6 +3,7 @@ using System.IO;
 using System.Xml;
 
 namespace Dalronia.Publisher {
+  using Logger = Dalronia.Publisher.Context;
   /// <summary>
   /// Argument checks shared by the public API. Each method throws on bad input and returns nothing
   /// otherwise.

@@ -71,7 +71,7 @@ namespace Dalronia.Publisher.Paging
       }
     }
 
-    public Document2 Target
+    public Dalronia.Publisher.Rendering.Document2 Target
     {
       get
       {

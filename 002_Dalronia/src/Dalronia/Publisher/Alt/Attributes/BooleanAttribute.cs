@@ -7,6 +7,7 @@ using Dalronia.Publisher.Reading.Alt;
 
 namespace Dalronia.Publisher.Alt.Attributes
 {
+	using CompositeFormat = Dalronia.Xml.ParseContext;
 	internal class BooleanAttribute : CssAttributeParser
 	{
 		public const int True = 1;
