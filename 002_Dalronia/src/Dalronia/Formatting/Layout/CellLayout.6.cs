@@ -12,6 +12,12 @@ using Dalronia.Publisher.Rendering;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
+	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
+	using Span = Dalronia.Formatting.Layout.Direction;
+	using Axes = Dalronia.SideHelper;
+	using RangeUtil = Dalronia.TextData;
+	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
     public partial class CellLayout : Track.ITrackOwner

@@ -14,6 +14,10 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Formatting.Layout
 {
 	using CellOffset = Dalronia.Vector;
+	using SideFlags = Dalronia.Alignment2;
+	using Measure = Dalronia.SideHelper;
+	using Sentinels = Dalronia.TextData;
+	using ArrangeRequest = Dalronia.Formatting.EdgeValues;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
@@ -410,8 +414,8 @@ namespace Dalronia.Formatting.Layout
             // set.
             if (Options.Renderer.Dest.HasText)
             {
-                position += Measure.FromSide(side, (segment.Extent[false, false].Leading ?? Sentinels.Default).GetLength(Scale));
-                width += (segment.Extent[false, false].Leading ?? Sentinels.Default).GetLength(Scale);
+                position += Measure.FromSide(side, (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale));
+                width += (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale);
             }
             else
             {
@@ -425,11 +429,11 @@ namespace Dalronia.Formatting.Layout
                         break;
                     }
                     spaceBorder = spaceBorder ?? this.GetData<Sentinels>(DataKeys.SpaceBorder, null);
-                    if (spaceBorder != null && !object.ReferenceEquals(spaceBorder[true, false], Sentinels.Default))
+                    if (spaceBorder != null && !object.ReferenceEquals(spaceBorder[true, false], Sentinels.EmptyData))
                     {
                         first.MovePrevious(null, 65535);
-                        position += Measure.FromSide(Direction.Create(0, Edges.Orientation).Start, (segment.Extent[false, false].Leading ?? Sentinels.Default).GetLength(Scale));
-                        width += (segment.Extent[false, false].Leading ?? Sentinels.Default).GetLength(Scale);
+                        position += Measure.FromSide(Direction.Create(0, Edges.Orientation).Start, (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale));
+                        width += (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale);
                         break;
                     }
                 }
@@ -457,7 +461,7 @@ namespace Dalronia.Formatting.Layout
             }
             else
             {
-                width += (segment.Extent[false, false].Trailing ?? Sentinels.Default).GetLength(Scale);
+                width += (segment.Extent[false, false].Trailing ?? Sentinels.EmptyData).GetLength(Scale);
             }
             // A segment made only of spaces draws nothing, not even borders.
             bool blank = true;

@@ -21,6 +21,9 @@ namespace Dalronia.Xml.Formatting.Layout
 	using PageBounds = Dalronia.BoundingBox;
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
+	using AxisLength = Dalronia.Interval;
+	using DecorationNode = Dalronia.Xml.Styles.Style;
+	using Layout2 = Dalronia.TextData;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
@@ -30,7 +33,7 @@ namespace Dalronia.Xml.Formatting.Layout
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	using Alignment = Dalronia.Formatting.Alignment;
 
-	public class FormattedBlock : Dalronia.Formatting.Layout.Styling.StyleContext
+	internal class FormattedBlock : Dalronia.Formatting.Layout.CellLayout
 	{
 		/// <summary>
 		/// Separated-model spacing used when neither a border-spacing nor a cellspacing value gives
@@ -183,28 +186,28 @@ namespace Dalronia.Xml.Formatting.Layout
 			}
 		}
 
-		protected override Layout2.LayoutElement ScaleCentered( Layout2.LayoutElement spacing, double used )
+		protected override Layout2.SimpleFuzzy ScaleCentered( Layout2.SimpleFuzzy spacing, double used )
 		{
-			Layout2.LayoutElement.FormatOptions options = style.Options;
+			Layout2.SimpleFuzzy.SimpleBuilder options = style.Options;
 			// Centring splits the space left after `used` between both sides, clamped at 0.
 			// Example: optimum 10 with 4 used gives 3 per side.
-			options.Data.SetMin( System.Math.Max( ( spacing.Data.Min      - used ) / 2, 0 ), 1 );
-			options.Data.SetOptimum( System.Math.Max( ( spacing.Data.Optimum - used ) / 2, 0 ), 1 );
-			options.Data.SetMax( System.Math.Max( ( spacing.Data.Max      - used ) / 2, 0 ), 1 );
-			options.Data.SetPrecedence( spacing.Data.Precedence, 1 );
-			options.SetConditionality( spacing.Conditionality, 1 );
+			options.Data.UpdateLow( System.Math.Max( ( spacing.Data.Min      - used ) / 2, 0 ), 1 );
+			options.Data.UpdateMode( System.Math.Max( ( spacing.Data.Mode - used ) / 2, 0 ), 1 );
+			options.Data.UpdateHigh( System.Math.Max( ( spacing.Data.Max      - used ) / 2, 0 ), 1 );
+			options.Data.UpdateRank( spacing.Data.Rank, 1 );
+			options.UpdateNegated( spacing.IsNegated, 1 );
 			return options.Create();
 		}
 
-		protected override Layout2.LayoutElement ScaleFull( Layout2.LayoutElement spacing, double used )
+		protected override Layout2.SimpleFuzzy ScaleFull( Layout2.SimpleFuzzy spacing, double used )
 		{
-			Layout2.LayoutElement.FormatOptions options = style.Options;
+			Layout2.SimpleFuzzy.SimpleBuilder options = style.Options;
 			// Full placement gives all the remaining space to one side, clamped at 0.
-			options.Data.SetMin( System.Math.Max( ( spacing.Data.Min      - used ), 0 ), 1 );
-			options.Data.SetOptimum( System.Math.Max( ( spacing.Data.Optimum - used ), 0 ), 1 );
-			options.Data.SetMax( System.Math.Max( ( spacing.Data.Max      - used ), 0 ), 1 );
-			options.Data.SetPrecedence( spacing.Data.Precedence, 1 );
-			options.SetConditionality( spacing.Conditionality, 1 );
+			options.Data.UpdateLow( System.Math.Max( ( spacing.Data.Min      - used ), 0 ), 1 );
+			options.Data.UpdateMode( System.Math.Max( ( spacing.Data.Mode - used ), 0 ), 1 );
+			options.Data.UpdateHigh( System.Math.Max( ( spacing.Data.Max      - used ), 0 ), 1 );
+			options.Data.UpdateRank( spacing.Data.Rank, 1 );
+			options.UpdateNegated( spacing.IsNegated, 1 );
 			return options.Create();
 		}
 
@@ -373,7 +376,7 @@ namespace Dalronia.Xml.Formatting.Layout
 							break;
 						case ContentAlignment2.Central:
 
-							offset = ScaleCentered( align.LineSpacing, align.Ascent + align.Descent ).Data.Optimum;
+							offset = ScaleCentered( align.LineSpacing, align.Ascent + align.Descent ).Data.Mode;
 							parent.Place( align, align.Ascent + offset, align.Descent + offset );
 							break;
 					}
@@ -409,7 +412,7 @@ namespace Dalronia.Xml.Formatting.Layout
 							break;
 						case ContentAlignment2.Central:
 
-							offset = ScaleCentered( align.LineSpacing, align.Ascent + align.Descent ).Data.Optimum;
+							offset = ScaleCentered( align.LineSpacing, align.Ascent + align.Descent ).Data.Mode;
 							parent.Place( align, align.Ascent + offset, align.Descent + offset );
 							break;
 					}
@@ -1516,7 +1519,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			// both axes.
 			if( node != null && ( node.Flags & 4096 ) != 0 )
 			{
-				IMutableSideValues<AxisLength.Builder> builders = new SideMap<AxisLength.Builder>( new AxisLength.Builder( double.NaN ), new AxisLength.Builder( double.NaN ) );
+				IMutableSideValues<AxisLength.PrioritizedInterval> builders = new SideMap<AxisLength.PrioritizedInterval>( new AxisLength.PrioritizedInterval( double.NaN ), new AxisLength.PrioritizedInterval( double.NaN ) );
 
 				if( node.Name.Code == 5004 )
 				{
@@ -1557,7 +1560,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			return new SideMap<AxisLength>( new AxisLength( double.NaN ), new AxisLength( double.NaN ) );
 		}
 
-		public void ReadDimension( KeyValuePair<AttributeName, AttributeValue> attribute, TreeNode2 node, AxisLength.Builder builder, bool optimum, bool minimum, bool maximum, int precedence, Side side )
+		public void ReadDimension( KeyValuePair<AttributeName, AttributeValue> attribute, TreeNode2 node, AxisLength.PrioritizedInterval builder, bool optimum, bool minimum, bool maximum, int precedence, Side side )
 		{
 			AttributeValue value = attribute.Key.Evaluate( node, attribute.Value );
 #region if #1
