@@ -7,6 +7,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Publisher.Collections
 {
+    using PathSegment = Dalronia.Drawing.Layout.ExplicitDestination;
     /// <summary>
     /// Represents collection of path segments and <see cref="Dalronia.Drawing.Layout.PageLocator"/> objects.
     /// </summary>
@@ -24,42 +25,42 @@ namespace Dalronia.Publisher.Collections
             get { return shapes.Keys; }
         }
 
-        public ICollection<PageLocator> Texts {
+        public ICollection<PageLocator> Locators {
             get { return texts.Keys; }
         }
 
         public PathSegment AddCubicCurve(Page page, double x, double y, double control) {
             // Unused coordinates are NaN. Since NaN never equals NaN under ==, whether two such
             // segments dedupe depends on how PathSegment compares them.
-            return Add(new PathSegment(PathSegment.SegmentKind.CubicCurve, page, x, double.NaN, double.NaN, y, control));
+            return Add(new PathSegment(PathSegment.FitType.Xyz, page, x, double.NaN, double.NaN, y, control));
         }
 
         public PathSegment AddClosePath(Page page) {
-            return Add(new PathSegment(PathSegment.SegmentKind.ClosePath, page, double.NaN, double.NaN, double.NaN, double.NaN, double.NaN));
+            return Add(new PathSegment(PathSegment.FitType.Fit, page, double.NaN, double.NaN, double.NaN, double.NaN, double.NaN));
         }
 
         public PathSegment AddVerticalLineTo(Page page, double y) {
-            return Add(new PathSegment(PathSegment.SegmentKind.VerticalLine, page, double.NaN, double.NaN, double.NaN, y, double.NaN));
+            return Add(new PathSegment(PathSegment.FitType.FitH, page, double.NaN, double.NaN, double.NaN, y, double.NaN));
         }
 
         public PathSegment AddHorizontalLineTo(Page page, double x) {
-            return Add(new PathSegment(PathSegment.SegmentKind.HorizontalLine, page, x, double.NaN, double.NaN, double.NaN, double.NaN));
+            return Add(new PathSegment(PathSegment.FitType.FitV, page, x, double.NaN, double.NaN, double.NaN, double.NaN));
         }
 
         public PathSegment AddArcTo(Page page, double x, double radiusX, double radiusY, double y) {
-            return Add(new PathSegment(PathSegment.SegmentKind.Arc, page, x, radiusX, radiusY, y, double.NaN));
+            return Add(new PathSegment(PathSegment.FitType.FitR, page, x, radiusX, radiusY, y, double.NaN));
         }
 
         public PathSegment AddNewPath(Page page) {
-            return Add(new PathSegment(PathSegment.SegmentKind.NewPath, page, double.NaN, double.NaN, double.NaN, double.NaN, double.NaN));
+            return Add(new PathSegment(PathSegment.FitType.FitB, page, double.NaN, double.NaN, double.NaN, double.NaN, double.NaN));
         }
 
         public PathSegment AddVerticalMove(Page page, double y) {
-            return Add(new PathSegment(PathSegment.SegmentKind.VerticalMove, page, double.NaN, double.NaN, double.NaN, y, double.NaN));
+            return Add(new PathSegment(PathSegment.FitType.FitBH, page, double.NaN, double.NaN, double.NaN, y, double.NaN));
         }
 
         public PathSegment AddHorizontalMove(Page page, double x) {
-            return Add(new PathSegment(PathSegment.SegmentKind.HorizontalMove, page, x, double.NaN, double.NaN, double.NaN, double.NaN));
+            return Add(new PathSegment(PathSegment.FitType.FitBV, page, x, double.NaN, double.NaN, double.NaN, double.NaN));
         }
 
         private PathSegment Add(PathSegment element) {

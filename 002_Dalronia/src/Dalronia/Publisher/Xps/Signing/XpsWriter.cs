@@ -506,7 +506,7 @@ namespace Dalronia.Publisher.Xps.Signing
             Page page; PageBounds pos; List<PageLocator> pageTargets;
             // Targets are grouped by page first so that each PageContent can list its LinkTargets.
             // Targets with no resolved location are skipped.
-            foreach (PageLocator target in context.Styles.Targets)
+            foreach (PageLocator target in context.Styles.Locators)
             {
                 if (target.TryGetLocation(out page, out pos))
                 {
