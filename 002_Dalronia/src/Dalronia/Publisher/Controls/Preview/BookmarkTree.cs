@@ -9,6 +9,7 @@ namespace Dalronia.Publisher.Controls.Preview {
 
   using Ui.Controls;
 	using ImageResource = Dalronia.Drawing.Markup.Fragments.ImageResource;
+	using FontStyle2 = Dalronia.Drawing.Destinations.FontStyle2;
 
 	/// <summary>
 	/// Preview tree of the document outline. Clicking a node raises NodeInvoked with the bookmark's
