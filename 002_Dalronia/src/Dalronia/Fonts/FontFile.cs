@@ -13,7 +13,7 @@ namespace Dalronia.Fonts
 	/// <summary>
 	/// Класс, представляющий из себя поток открытого типа.
 	/// </summary>
-	public class FontFile
+	internal class SfntFile
 	{
 		bool isChanged = false;
 		private CompositeEncoding compositeEncoding;
@@ -27,14 +27,14 @@ namespace Dalronia.Fonts
 		private int underlinePosition;
 		private int underlineThickness;
 		private List<int> glyphOffsets;
-		private FontMetrics metrics;
+		private ScriptMetrics metrics;
 		private FontEmbeddingPermissions permissions;
 		private CodeMap kerning;
 		private Stream stream;
 		private int numTables;
 		#region Table type selector
 		static private Dictionary<string, GlyphOperator> typeSelector = new Dictionary<string, GlyphOperator>();
-		static FontFile()
+		static SfntFile()
 		{
 			typeSelector["acnt"] = GlyphOperator.acnt;
 			typeSelector["avar"] = GlyphOperator.avar;
@@ -114,7 +114,7 @@ namespace Dalronia.Fonts
 		private Dictionary<GlyphOperator, IFontWriter> tableDictionary = new Dictionary<GlyphOperator, IFontWriter>();
 		private Cache<Rectangle> boundsCache = new Cache<Rectangle>();
 		private Cache<int> advanceWidthCache = new Cache<int>();
-		public FontFile(Stream stream)
+		public SfntFile(Stream stream)
 		{
 			this.stream = stream;
 			this.stream.Read(sfntVersion, 0, 4);
@@ -177,7 +177,7 @@ namespace Dalronia.Fonts
 				weightClass *= 100;
 			}
 		}
-		public FontFile()
+		public SfntFile()
 		{
 			isChanged = true;
 		}
@@ -821,7 +821,7 @@ namespace Dalronia.Fonts
 		{
 			get { return stretch; }
 		}
-		internal FontMetrics Hinting
+		internal ScriptMetrics Hinting
 		{
 			get { return metrics; }
 		}

@@ -1,3 +1,4 @@
+using FontSource = Dalronia.ContentFile;
 using System.Collections.Generic;
 using System.IO;
 namespace Dalronia.Fonts
@@ -86,7 +87,7 @@ namespace Dalronia.Fonts
 		private static Font GetFont(Stream stream, int index)
 		{
 			stream.Seek((long)offsets[index], SeekOrigin.Begin);
-			FontFile fontFile = new FontFile(stream);
+			SfntFile fontFile = new SfntFile(stream);
 			bool flag = true;
 			for (int i = 0; i < CffTables.EmbeddedSignature.Length; i++)
 			{
