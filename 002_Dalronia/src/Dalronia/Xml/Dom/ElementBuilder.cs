@@ -12,6 +12,27 @@ namespace Dalronia.Xml.Dom {
 		}
 
 		/// <summary>
+		/// The attributes the element accepts (AddAnnotations under the name the HTML schema calls).
+		/// </summary>
+		internal void AddAttributes(params object[] items) {
+			AddAnnotations(items);
+		}
+
+		/// <summary>
+		/// One more attribute the element accepts (AddAnnotation under the name the HTML schema calls).
+		/// </summary>
+		internal void RegisterAttribute(AttributeFactory attribute) {
+			AddAnnotation(attribute);
+		}
+
+		/// <summary>
+		/// The child elements the element accepts (AddChildren under the name the HTML schema calls).
+		/// </summary>
+		internal void AddContent(params object[] items) {
+			AddChildren(items);
+		}
+
+		/// <summary>
 		/// A null parent makes a detached node, as for a root.
 		/// </summary>
 		public override IXmlNode CreateNode(IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {

@@ -18,6 +18,9 @@ namespace Dalronia.Xml.Dom {
 	using LineInfo = Dalronia.Xml.XmlTree;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
+	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
+	using ColumnType = Dalronia.Xml.Css.Attributes.CounterStyle;
+	using NumberStyle = Dalronia.Publisher.PageNumber.NumberStyle;
 
 	public class ElementNode : TreeNode2, IStyleContainer {
 
@@ -83,6 +86,29 @@ namespace Dalronia.Xml.Dom {
 			}
 		}
 
+		// The tree node's members under the interface's names: the element's tree, its flag bits
+		// (the Depth bits the attribute parsers set) and, as the core element answers it, the parent.
+		XmlTree Dalronia.Xml.IXmlNode.Content {
+			get {
+				return lineInfo;
+			}
+		}
+
+		int Dalronia.Xml.IXmlNode.Depth {
+			get {
+				return flags;
+			}
+			set {
+				flags = value;
+			}
+		}
+
+		TreeNode2 Dalronia.Xml.IXmlNode.NextSibling {
+			get {
+				return parent;
+			}
+		}
+
 		public int LineNumber {
 			get {
 				return lineNumber;
@@ -128,7 +154,7 @@ namespace Dalronia.Xml.Dom {
 
 		public ElementEventKind EventKind {
 			get {
-				return ElementEventKind.Element;
+				return ElementEventKind.Element2;
 			}
 		}
 

@@ -86,6 +86,10 @@ namespace Dalronia.Xml.Css.Attributes
 		LowerAlpha = 13,
 		UpperLatin = 14,
 		UpperAlpha = 15,
-		LowerGreek = 16
+		LowerGreek = 16,
+		// Two more names the list-item code switches on; the basic list-style-type table above has
+		// no ids for them, so these are the ids of the extended table (ListStyleTypeAttribute).
+		Thai = 48,
+		UpperGreek = 91
 	}
 }
