@@ -3,7 +3,9 @@ using Dalronia.Xml.Css;
 namespace Dalronia.Formatting
 {
 	using CellOffset = Dalronia.Vector;
+	using Measure = Dalronia.SideHelper;
 	using CellRange = Dalronia.Formatting.Layout.Direction;
+	using ContentBuilder = Dalronia.Formatting.EdgeValues;
 	/// <summary>
 	/// A base box with an added offset on each side. The base box is read on every call, so later
 	/// changes to it show through.

@@ -8,6 +8,11 @@ using Dalronia.Text;
 namespace Dalronia.Formatting.Layout
 {
 	using PageBounds = Dalronia.BoundingBox;
+	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
+	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
+	using Span = Dalronia.Formatting.Layout.Direction;
+	using Axes = Dalronia.SideHelper;
+	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using Edge = Dalronia.Side;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
