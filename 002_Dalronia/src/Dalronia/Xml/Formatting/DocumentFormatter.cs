@@ -92,13 +92,13 @@ namespace Dalronia.Xml.Formatting
 				return;
 			}
 			Set<Geometry.SimpleFuzzy> border = new Set<Geometry.SimpleFuzzy> { Geometry.Empty };
-			Set<Geometry.Data> dash = new Set<Geometry.Data> { Geometry.DefaultBoxData };
+			Set<Geometry.Data> dash = new Set<Geometry.Data> { Geometry.EmptyData };
 			Set<FontFamilyList> fontFamilies = new Set<FontFamilyList>();
 			Set<FontDescriptor> namedFonts = new Set<FontDescriptor>();
 			Set<TextStyle> patterns = new Set<TextStyle>();
 			// Border and dash sets start with the empty geometry and the default box data, so the
 			// builders have a value to fall back on.
-			Style = new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, Geometry.DefaultBoxData), border, Geometry.Empty);
+			Style = new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, Geometry.EmptyData), border, Geometry.Empty);
 			FontDescriptor.FontDescriptorBuilder fontDescriptor = new FontDescriptor.FontDescriptorBuilder(namedFonts, new FontFamilyList.FontFamilyBuilder(fontFamilies));
 			// NaN and Int32.MaxValue mark the text box data as unset until attributes supply it.
 			Geometry.Data.TriangularBuilder _data = new Geometry.Data.TriangularBuilder(dash, new Geometry.Data(double.NaN, Int32.MaxValue));
@@ -133,7 +133,7 @@ namespace Dalronia.Xml.Formatting
 			textSource = textBuilder.Create();
 			textBuilder.BaseStyle = textSource;
 			textBuilder.Reset();
-			Geometry.Data _data2 = Geometry.DefaultBoxData;
+			Geometry.Data _data2 = Geometry.EmptyData;
 			Geometry.SimpleFuzzy style = Geometry.Empty;
 			// Only the second side's accumulator is marked explicit; the other three start as
 			// implicit.

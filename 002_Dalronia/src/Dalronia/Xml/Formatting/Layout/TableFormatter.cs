@@ -19,6 +19,7 @@ namespace Dalronia.Xml.Formatting.Layout
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using BorderSide = Dalronia.Edges;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
+	using Layout2 = Dalronia.TextData;
     public class TableFormatter : Dalronia.Formatting.Contents.ContentFormatter
     {
         internal Dalronia.Xml.Styles.Style.ElementStyleBuilder decorationBuilder;
@@ -53,15 +54,15 @@ namespace Dalronia.Xml.Formatting.Layout
             {
                 return;
             }
-            Dalronia.Collections.Set<Layout2.LayoutElement> elements = new Dalronia.Collections.Set<Layout2.LayoutElement>() { (Layout2.LayoutElement)(object)Layout2.Empty };
-            Dalronia.Collections.Set<Layout2.Data> data = new Dalronia.Collections.Set<Layout2.Data>() { Layout2.DefaultData };
+            Dalronia.Collections.Set<Layout2.SimpleFuzzy> elements = new Dalronia.Collections.Set<Layout2.SimpleFuzzy>() { (Layout2.SimpleFuzzy)(object)Layout2.Empty };
+            Dalronia.Collections.Set<Layout2.Data> data = new Dalronia.Collections.Set<Layout2.Data>() { Layout2.EmptyData };
             Dalronia.Collections.Set<Dalronia.Fonts.FontStack> fontStacks = new Dalronia.Collections.Set<Dalronia.Fonts.FontStack>();
             Dalronia.Collections.Set<Dalronia.Fonts.FontSpec> fonts = new Dalronia.Collections.Set<Dalronia.Fonts.FontSpec>();
             Dalronia.Collections.Set<Dalronia.Text.TextFormat> formats = new Dalronia.Collections.Set<Dalronia.Text.TextFormat>();
-            Options = new Layout2.LayoutElement.FormatOptions(new Layout2.Data.LayoutMetrics(data, Layout2.DefaultData), elements, (Layout2.LayoutElement)(object)Layout2.Empty);
+            Options = new Layout2.SimpleFuzzy.SimpleBuilder(new Layout2.Data.TriangularBuilder(data, Layout2.EmptyData), elements, (Layout2.SimpleFuzzy)(object)Layout2.Empty);
             Dalronia.Fonts.FontSpec.FontBuilder fontBuilder = new Dalronia.Fonts.FontSpec.FontBuilder(fonts, new Dalronia.Fonts.FontStack.Builder(fontStacks));
-            Layout2.Data.LayoutMetrics metrics = new Layout2.Data.LayoutMetrics(data, new Layout2.Data(double.NaN, int.MaxValue));
-            Layout2.LayoutElement.FormatOptions formatOptions = new Layout2.LayoutElement.FormatOptions(metrics, elements, new Layout2.LayoutElement(metrics.DefaultValue, false));
+            Layout2.Data.TriangularBuilder metrics = new Layout2.Data.TriangularBuilder(data, new Layout2.Data(double.NaN, int.MaxValue));
+            Layout2.SimpleFuzzy.SimpleBuilder formatOptions = new Layout2.SimpleFuzzy.SimpleBuilder(metrics, elements, new Layout2.SimpleFuzzy(metrics.Initial, false));
             Builder = new Dalronia.Text.TextFormat.StyleBuilder(formats, null, formatOptions, fontBuilder, (Dalronia.Publisher.Configuration.FontSettings) (object) Host.Factory.Settings[Dalronia.Configuration.PageSetting.FontSettings], 72d / Configuration.Resolution);
 
             // Sets the base text format. The format created from these settings becomes the
@@ -85,13 +86,13 @@ namespace Dalronia.Xml.Formatting.Layout
             Builder.DefaultFormat = Output;
             Builder.Reset();
 
-            Layout2.Data defaultData = Layout2.DefaultData;
-            Layout2.LayoutElement emptyElement = (Layout2.LayoutElement)(object)Layout2.Empty;
+            Layout2.Data defaultData = Layout2.EmptyData;
+            Layout2.SimpleFuzzy emptyElement = (Layout2.SimpleFuzzy)(object)Layout2.Empty;
             margins = new Dalronia.Formatting.Margin.MarginCollection(new SideMap<Dalronia.Formatting.Margin.MarginFactory>(
-                new Dalronia.Formatting.Margin.MarginFactory(new Layout2.LayoutElement.FormatOptions(new Layout2.Data.LayoutMetrics(data, defaultData), elements, emptyElement)),
-                new Dalronia.Formatting.Margin.MarginFactory(new Layout2.LayoutElement.FormatOptions(new Layout2.Data.LayoutMetrics(data, defaultData), elements, emptyElement)) { IsCollapsing = true },
-                new Dalronia.Formatting.Margin.MarginFactory(new Layout2.LayoutElement.FormatOptions(new Layout2.Data.LayoutMetrics(data, defaultData), elements, emptyElement)),
-                new Dalronia.Formatting.Margin.MarginFactory(new Layout2.LayoutElement.FormatOptions(new Layout2.Data.LayoutMetrics(data, defaultData), elements, emptyElement))));
+                new Dalronia.Formatting.Margin.MarginFactory(new Layout2.SimpleFuzzy.SimpleBuilder(new Layout2.Data.TriangularBuilder(data, defaultData), elements, emptyElement)),
+                new Dalronia.Formatting.Margin.MarginFactory(new Layout2.SimpleFuzzy.SimpleBuilder(new Layout2.Data.TriangularBuilder(data, defaultData), elements, emptyElement)) { IsCollapsing = true },
+                new Dalronia.Formatting.Margin.MarginFactory(new Layout2.SimpleFuzzy.SimpleBuilder(new Layout2.Data.TriangularBuilder(data, defaultData), elements, emptyElement)),
+                new Dalronia.Formatting.Margin.MarginFactory(new Layout2.SimpleFuzzy.SimpleBuilder(new Layout2.Data.TriangularBuilder(data, defaultData), elements, emptyElement))));
             Dalronia.Collections.Set<Dalronia.Formatting.Padding> paddingSet = new Dalronia.Collections.Set<Dalronia.Formatting.Padding>() { Dalronia.Formatting.Padding.Empty };
             SideMap<Dalronia.Formatting.Padding.PaddingFactory> paddingSides = new SideMap<Dalronia.Formatting.Padding.PaddingFactory>(new Dalronia.Formatting.Padding.PaddingFactory(paddingSet), new Dalronia.Formatting.Padding.PaddingFactory(paddingSet), new Dalronia.Formatting.Padding.PaddingFactory(paddingSet), new Dalronia.Formatting.Padding.PaddingFactory(paddingSet));
             paddings = new Dalronia.Formatting.Padding.PaddingCollection(paddingSides);

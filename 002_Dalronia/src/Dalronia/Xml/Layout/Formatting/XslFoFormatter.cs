@@ -2932,13 +2932,13 @@ namespace Dalronia.Xml.Layout.Formatting
                         };
             var data = new Set<Geometry.Data>
                         {
-                            Geometry.DefaultBoxData
+                            Geometry.EmptyData
                         };
             var families = new Set<FontFamilyList>();
             var descriptors = new Set<FontDescriptor>();
             var styles = new Set<TextStyle>();
 
-            Style = new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(data, Geometry.DefaultBoxData),
+            Style = new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(data, Geometry.EmptyData),
                               frames,
                               Geometry.Empty);
 
@@ -2994,7 +2994,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
             textBuilder.Reset();
 
-            Geometry.Data defaultData = Geometry.DefaultBoxData;
+            Geometry.Data defaultData = Geometry.EmptyData;
             Geometry.SimpleFuzzy defaultFrame = Geometry.Empty;
 
             // Margin
