@@ -2,8 +2,8 @@ namespace Dalronia.Drawing
 {
 	/// <summary>
 	/// Base of the drawing contexts that evaluate lengths while they draw (Xml/Layout's
-	/// DrawingContext, the chart ShapeRenderer). Written from its callers; so far only the part
-	/// that the unit functions use stands here.
+	/// DrawingContext, the chart ShapeRenderer). Written from its callers: the part the unit
+	/// functions use stands here, the drawing part in ViewportBase.Drawing.cs.
 	/// </summary>
 	public abstract partial class ViewportBase
 	{
