@@ -5,6 +5,7 @@ namespace Dalronia.Xml.Layout {
 	using Element2 = Dalronia.Xml.Svg.XmlElementNode;
 	using AttributeNames = Dalronia.Xml.Svg.SvgSchema;
 	using Resource = Dalronia.IO.Resource;
+	using ColorTriple = Dalronia.Drawing.Colors.GradientPoint;
     using System;
     using System.Collections.Generic;
     using Dalronia.Configuration;
