@@ -7,7 +7,7 @@ namespace Dalronia.Formatting
 	/// origin: a page of width w and height h anchored at its top-left corner is
 	/// (left 0, bottom h, right w, top 0). The layout code also names it LayoutContent.
 	/// </summary>
-	public class EdgeValues : IMutableSideValues<double>, IColorSource
+	public class EdgeValues : IMutableSideValues<double>, IColorSource, IPositionTrack
 	{
 		private double left;
 		private double bottom;
