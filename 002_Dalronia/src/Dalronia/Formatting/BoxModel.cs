@@ -103,8 +103,8 @@ namespace Dalronia.Formatting
 			return Border.Empty;
 		}
 
-		public static readonly IMutableSideValues<Padding> EmptyPaddings = new Spacing<Padding> (Padding.Empty);
-		public static readonly IMutableSideValues<Border> EmptyBorders = new Spacing<Border> (Border.Empty);
+		public static readonly IMutableSideValues<Padding> EmptyPaddings = new SingleValue<Padding> (Padding.Empty);
+		public static readonly IMutableSideValues<Border> EmptyBorders = new SingleValue<Border> (Border.Empty);
 
 		public IMutableSideValues<Margin> Margins { get { return margins; } }
 
