@@ -5,7 +5,7 @@ using Dalronia.Core.Codes;
 namespace Dalronia.Formatting.Layout
 {
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
-    public class BaseMarginFormatter
+    public abstract class BaseMarginFormatter
     {
         protected internal bool AllowsText;
         protected internal bool AllowsChildren;
@@ -22,7 +22,7 @@ namespace Dalronia.Formatting.Layout
         }
 
         [FieldMarker]
-        protected internal virtual EmptyEnumerable ResolveElement([FieldMarker]CellLayout element)
+        protected internal virtual EmptyEnumerable CreateChildGrid([FieldMarker]CellLayout element)
         {
             switch (Kind)
             {
@@ -49,6 +49,25 @@ namespace Dalronia.Formatting.Layout
                 default:
                     throw new InvalidOperationException("Invalid type.");
             }
+        }
+
+        /// <summary>
+        /// The margins, borders and paddings of a layout cell of this kind (CellLayout's Extents); each
+        /// preset builds them from the cell's source.
+        /// </summary>
+        [FieldMarker]
+        protected internal abstract ContentMargins CreateMargins([FieldMarker]CellLayout owner, [FieldMarker]LayoutState state);
+
+        /// <summary>The first constructor flag as the presets and the cell layout read it (block-level).</summary>
+        public bool IsBlock
+        {
+            get { return AllowsText; }
+        }
+
+        /// <summary>The second constructor flag as the presets and the cell layout read it (inline).</summary>
+        public bool IsInline
+        {
+            get { return AllowsChildren; }
         }
 
         public bool HasTextContent

@@ -7,10 +7,11 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Formatting.Presets
 {
+    using Vector = Dalronia.Formatting.EdgeValues;
     /// <summary>
     /// Shared margin presets for the layout kinds of a page. Each preset fixes whether the element
     /// acts as a container and whether it is inline, and names the element kind that picks its
-    /// branch in CreateFormatter.
+    /// branch in CreateMargins.
     /// </summary>
     public class MarginPreset : BaseMarginFormatter
     {
@@ -43,7 +44,7 @@ namespace Dalronia.Formatting.Presets
         public static MarginPreset Tab = new MarginPreset(false, true, ElementKind.Tab);
         /// <summary>
         /// Unlike Image, this preset is a block container with withMargins and clipped both set, so
-        /// CreateFormatter receives container=true and inline=false for it.
+        /// CreateMargins sees IsBlock=true and IsInline=false for it.
         /// </summary>
         public static MarginPreset ImageWithMargins = new MarginPreset(true, false, ElementKind.Image) { withMargins = true, clipped = true };
         /// <summary>
@@ -57,7 +58,7 @@ namespace Dalronia.Formatting.Presets
         /// except for Row cells. Every other cell is routed by kind, and the unnamed kinds fall
         /// back on the container and inline flags.
         /// </summary>
-        protected internal override ContentMargins CreateFormatter(CellLayout cell,
+        protected internal override ContentMargins CreateMargins(CellLayout cell,
              LayoutState state)
         {
             // The double cast through object lets the cell style be treated as a ReportFormatter
@@ -68,13 +69,13 @@ namespace Dalronia.Formatting.Presets
 
             // Row is the only kind that goes on to the switch with a null source, so the Row,
             // Image and Frame branch can receive a null source.
-            if (source == null && kind != ElementKind.Row)
+            if (source == null && Kind != ElementKind.Row)
             {
                 // Without a source the preset's own flags are ignored, and the box is always
                 // created as a container that is not inline.
                 return formatter.CreateBox(source, (ContentBlock)(object)cell, true, false, false, false, false, state);
             }
-            switch (kind)
+            switch (Kind)
             {
                 // A wrapper gets a single zero-length margin on every side.
                 case ElementKind.Wrapper:
@@ -95,29 +96,29 @@ namespace Dalronia.Formatting.Presets
                         new LengthMargin(0d, false, true)));
 
                 case ElementKind.Fixed:
-                    return formatter.CreateBox(source, (ContentBlock)(object)cell, container, inline, true, false, false, state);
+                    return formatter.CreateBox(source, (ContentBlock)(object)cell, IsBlock, IsInline, true, false, false, state);
 
                 case ElementKind.Container:
                     // A Container placed directly inside a Fixed cell gets false in the third box
                     // flag, where every other container gets true. This assumes cell.Parent is not
                     // null.
                     if (cell.Parent.Definition.Type == ElementKind.Fixed)
-                        return formatter.CreateBox(source, (ContentBlock)(object)cell, container, inline, false, true, true, state);
-                    return formatter.CreateBox(source, (ContentBlock)(object)cell, container, inline, true, true, true, state);
+                        return formatter.CreateBox(source, (ContentBlock)(object)cell, IsBlock, IsInline, false, true, true, state);
+                    return formatter.CreateBox(source, (ContentBlock)(object)cell, IsBlock, IsInline, true, true, true, state);
 
                 case ElementKind.Image:
                 case ElementKind.Row:
                 case ElementKind.Frame:
-                    return formatter.CreateBox(source, (ContentBlock)(object)cell, container, inline, true, true, true, state);
+                    return formatter.CreateBox(source, (ContentBlock)(object)cell, IsBlock, IsInline, true, true, true, state);
 
                 default:
                     // Kinds without their own case, such as Text, Tab, Field and Page, are
                     // resolved only by the preset's container and inline flags.
-                    if (container)
+                    if (IsBlock)
                     {
                         return formatter.CreateBox(source, (ContentBlock)(object)cell, true, false, true, true, true, state);
                     }
-                    if (inline)
+                    if (IsInline)
                     {
                         // For inline cells the sides are taken from the parent's span rather than
                         // the cell's own, and the zero and stacked margins are in the opposite
