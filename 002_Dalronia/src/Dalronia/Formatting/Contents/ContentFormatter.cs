@@ -9,7 +9,7 @@ namespace Dalronia.Formatting.Contents {
 	using GridContext = Dalronia.Formatting.Layout.Direction;
 	using BorderSides = Dalronia.SideHelper;
 	using BorderSide = Dalronia.Side;
-	using LayoutContext = Dalronia.Formatting.Layout.Direction;
+	using LayoutContext = Dalronia.Formatting.LayoutState;
 	/// <exclude/>
 	public abstract partial class ContentFormatter : Dalronia.Publisher.Layout.PageBuilder {
 		/// <exclude/>

@@ -4,6 +4,8 @@ namespace Dalronia.Formatting.Presets
 {
 	using PageBounds = Dalronia.BoundingBox;
 	using SideNames = Dalronia.Formatting.Layout.Direction;
+	using PointD = Dalronia.Vector;
+	using Vector = Dalronia.Formatting.EdgeValues;
 	using BorderSide = Dalronia.Edges;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
     public class ContentBlock : Dalronia.Formatting.Layout.CellLayout

@@ -1,7 +1,7 @@
 using System;
 
 namespace Dalronia.Formatting.Contents.Positions {
-	using LayoutContext = Dalronia.Formatting.Layout.Direction;
+	using LayoutContext = Dalronia.Formatting.LayoutState;
     /// <summary>
     /// Walks a list of child elements by index, holding a nested position inside the current item.
     /// </summary>

@@ -2,7 +2,7 @@ using System;
 
 
 namespace Dalronia.Formatting.Contents.Positions {
-	using LayoutContext = Dalronia.Formatting.Layout.Direction;
+	using LayoutContext = Dalronia.Formatting.LayoutState;
 
     /// <summary>
     /// Position within a leaf element, which has no children: it is either at the start or at the

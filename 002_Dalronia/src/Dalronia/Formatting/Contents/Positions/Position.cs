@@ -7,7 +7,7 @@ using ChildEntry = System.Collections.Generic.KeyValuePair<Dalronia.Tag, Dalroni
 
 namespace Dalronia.Formatting.Contents.Positions
 {
-	using LayoutContext = Dalronia.Formatting.Layout.Direction;
+	using LayoutContext = Dalronia.Formatting.LayoutState;
   /// <summary>
   /// Представляет положение в множественном потоке контента.
   /// </summary>

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Formatting.Contents.Positions
 {
-	using LayoutContext = Dalronia.Formatting.Layout.Direction;
+	using LayoutContext = Dalronia.Formatting.LayoutState;
     /// <summary>
     /// Таблица.
     /// </summary>
