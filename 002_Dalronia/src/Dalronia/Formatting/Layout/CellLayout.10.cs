@@ -12,6 +12,7 @@ using ChildrenOption = Dalronia.n35D0.Untracked;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using Position = Dalronia.Vector;
 	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using SideFlags = Dalronia.Alignment2;
 	using Span = Dalronia.Formatting.Layout.Direction;

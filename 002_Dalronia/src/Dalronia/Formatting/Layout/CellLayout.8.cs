@@ -8,6 +8,7 @@ using Dalronia.Text;
 namespace Dalronia.Formatting.Layout
 {
 	using PageBounds = Dalronia.BoundingBox;
+	using Position = Dalronia.Vector;
 	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using Span = Dalronia.Formatting.Layout.Direction;

@@ -13,6 +13,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Styles;
 namespace Dalronia.Formatting.Layout {
 	using PageBounds = Dalronia.BoundingBox;
+	using Position = Dalronia.Vector;
 	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using Span = Dalronia.Formatting.Layout.Direction;
 	using Axes = Dalronia.SideHelper;
