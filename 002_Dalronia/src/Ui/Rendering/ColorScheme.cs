@@ -566,6 +566,17 @@ namespace Ui.Rendering
                     return System.Windows.Forms.ControlPaint.DarkDark(baseColor);
             }
         }
+
+        // The two edges of a docking border: its shadow and its dark shadow.
+        public Color ToolStripContentPanelGradientBegin
+        {
+            get { return StyledDarkColor; }
+        }
+
+        public Color ToolStripContentPanelGradientEnd
+        {
+            get { return DarkDarkBase; }
+        }
         #endregion
     }
 }

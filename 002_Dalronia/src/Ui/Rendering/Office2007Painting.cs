@@ -127,6 +127,17 @@ namespace Ui.Rendering
             return GetColor(style, StyleColor.BackBegin);
         }
 
+        // The two edges of a docking border in the Office 2007 styles.
+        public static Color StripeGradientEnd(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.Border);
+        }
+
+        public static Color ControlLightStripeGradientEnd(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.Dark);
+        }
+
         // Background of a splitter bar.
         public static Color GetBackColor(VisualStyle style)
         {
