@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Windows.Forms;
-using n006D.n006E.Win32;
 
 namespace Ui.Rendering {
 	/// <summary>
@@ -8,10 +7,7 @@ namespace Ui.Rendering {
 	/// dragged: it covers the rectangle (or rectangles) where the tab would land, filled in the
 	/// style's highlight colour and edged in a darker shade. An empty rectangle hides it.
 	/// </summary>
-	public class DropOverlayForm : Form {
-		const int SW_SHOWNOACTIVATE = 4;
-		const int SW_HIDE = 0;
-
+	public class DropOverlayForm : NoActivateForm {
 		private Color fillColor;
 		private Color borderColor;
 		private Rectangle[] dropRegions;
@@ -46,7 +42,8 @@ namespace Ui.Rendering {
 		/// and the drag goes on.
 		/// </summary>
 		public new void ShowWithoutActivation() {
-			NativeMethods.ShowWindow(Handle, SW_SHOWNOACTIVATE);
+			if (!Visible)
+				Show();
 		}
 
 		/// <summary>
@@ -63,7 +60,7 @@ namespace Ui.Rendering {
 			set {
 				dropRegions = value;
 				if (value == null || value.Length == 0) {
-					NativeMethods.ShowWindow(Handle, SW_HIDE);
+					Hide();
 					return;
 				}
 
@@ -97,6 +94,15 @@ namespace Ui.Rendering {
 					e.Graphics.DrawRectangle(pen, local);
 				}
 			}
+		}
+	}
+
+	/// <summary>
+	/// A form that never takes the focus when it is shown.
+	/// </summary>
+	public class NoActivateForm : Form {
+		protected override bool ShowWithoutActivation {
+			get { return true; }
 		}
 	}
 }
