@@ -144,20 +144,20 @@ namespace Dalronia
 
             // A null source becomes empty text, so null and empty sources count as the same entry.
             var entry = new MessageEntry(type, message, (source == null ? string.Empty : source.ToString()));
-            // Entries equal in type, message and source are stored once; n3583 gives -1 when none
+            // Entries equal in type, message and source are stored once; FindEntry gives -1 when none
             // is stored yet.
             var hash = messages.GetHashCode(entry);
-            var index = messages.n3583(entry, hash);
+            var index = messages.FindEntry(entry, hash);
             if (index == -1)
             {
-                messages.n1CB5(hash, entry, 1);
+                messages.AddEntry(hash, entry, 1);
             }
             else
             {
                 // Take the entry held at index instead of the new one, so occurrences accumulates
                 // on a single instance.
-                entry = messages.n1CB4[index].n0D82;
-                ++messages.n1CB4[index].value;
+                entry = messages.Entries[index].Key;
+                ++messages.Entries[index].value;
             }
 
             // A new entry goes from 0 to 1 here. The stage gets a reference on every repeat, so
@@ -236,15 +236,15 @@ namespace Dalronia
 
                 var warning = new LogWarning(level, message, (source == null ? string.Empty : source.ToString()));
                 var hash = warnings.GetHashCode(warning);
-                var index = warnings.n3583(warning, hash);
+                var index = warnings.FindEntry(warning, hash);
                 if (index == -1)
                 {
-                    warnings.n1CB5(hash, warning, 1);
+                    warnings.AddEntry(hash, warning, 1);
                 }
                 else
                 {
-                    warning = warnings.n1CB4[index].n0D82;
-                    ++warnings.n1CB4[index].value;
+                    warning = warnings.Entries[index].Key;
+                    ++warnings.Entries[index].value;
                 }
               
                 ++warning.Count;

@@ -152,27 +152,27 @@ namespace Dalronia.IO
             }
             catch (FileNotFoundException fileNotFound)
             {
-                log.Warning(Publishing.ElementEventKind.ResourceNotFound, fileNotFound.Message, location);
+                log.Warning(Publisher.Events.LogLevel.ImageNotFound, fileNotFound.Message, location);
             }
             catch (DirectoryNotFoundException directoryNotFound)
             {
-                log.Warning(Publishing.ElementEventKind.ResourceNotFound, directoryNotFound.Message, location);
+                log.Warning(Publisher.Events.LogLevel.ImageNotFound, directoryNotFound.Message, location);
             }
             catch (NotSupportedException notSupported)
             {
-                log.Warning(Publishing.ElementEventKind.ResourceNotFound, notSupported.Message, location);
+                log.Warning(Publisher.Events.LogLevel.ImageNotFound, notSupported.Message, location);
             }
             catch (UnauthorizedAccessException unauthorized)
             {
-                log.Warning(Publishing.ElementEventKind.ResourceNotFound, unauthorized.Message, location);
+                log.Warning(Publisher.Events.LogLevel.ImageNotFound, unauthorized.Message, location);
             }
             catch (WebException webError)
             {
-                log.Warning(Publishing.ElementEventKind.ResourceNotFound, webError.Message, location);
+                log.Warning(Publisher.Events.LogLevel.ImageNotFound, webError.Message, location);
             }
             catch (ArgumentException argumentError)
             {
-                log.Warning(Publishing.ElementEventKind.ResourceNotFound, argumentError.Message, location);
+                log.Warning(Publisher.Events.LogLevel.ImageNotFound, argumentError.Message, location);
             }
             return result;
         }

@@ -1,13 +1,12 @@
 using System;
-using Dalronia.Drawing.n1DBA.n1DBC;
 
 namespace Dalronia.Drawing.Colors
 {
     /// <summary>
     /// Spot colour record: a name, its colour components and an alias string, reported as the
-    /// Bitmap type.
+    /// Named type.
     /// </summary>
-    internal class ColorDefinition : ColorSpace2
+    internal class ColorDefinition : ColorSpace
     {
         #region constructors
         public ColorDefinition()
@@ -16,12 +15,26 @@ namespace Dalronia.Drawing.Colors
         #endregion
 
         #region properties
-        public override ColorSpace3 Type
+        public override NamedColor Type
         {
             get
             {
-                return ColorSpace3.Bitmap;
+                return NamedColor.Named;
             }
+        }
+
+        /// <summary>
+        /// A colour in this space carries the RGB fallback of the spot colour (CssAttributeParser
+        /// builds rgb-icc colours so), hence three additive components.
+        /// </summary>
+        public override int ComponentCount
+        {
+            get { return 3; }
+        }
+
+        public override bool IsAdditive
+        {
+            get { return true; }
         }
 
         private string m_name;
@@ -47,7 +60,7 @@ namespace Dalronia.Drawing.Colors
         #endregion
 
         #region Equals&GetHashCode
-        public override bool Equals(ColorSpace2 obj)
+        public override bool Equals(ColorSpace obj)
         {
             ColorDefinition other = obj as ColorDefinition;
             // Name, Components and Alias must all be set, or Equals throws on the first null. The

@@ -1197,7 +1197,7 @@ namespace Dalronia.Drawing.Commands
             iText.AppendText(System.Text.Encoding.ASCII.GetString(iBytes), iFont);
             TextCursor iCursorEnd = iText.Cursor;
             iText.Layout(0, false, this.Canvas.Host.Resources.Fonts);
-            Canvas.DrawText(new Dalronia.Text.TextRange(iCursorBegin, iCursorEnd), ToPoints(x), ToPoints(y) - Font.Size, PathCommandKind.Fill);
+            Canvas.DrawText(new Dalronia.Text.TextRange(iCursorBegin, iCursorEnd), ToPoints(x), ToPoints(y) - Font.Size, PathCommandKind.Horizontal);
             Canvas.RestoreDepth(iState);
         }
 

@@ -56,7 +56,7 @@ namespace Dalronia.Publisher.Paging
 		}
 
 		[Dalronia.n35D0.Tracked]
-		Dalronia.Xml.ElementDefinition[] Attachments
+		Dalronia.Xml.QualifiedName[] Attachments
 		{
 			get;
 		}
