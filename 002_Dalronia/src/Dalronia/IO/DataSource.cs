@@ -152,27 +152,27 @@ namespace Dalronia.IO
             }
             catch (FileNotFoundException fileNotFound)
             {
-                log.Warning(Publisher.Events.LogLevel.ImageNotFound, fileNotFound.Message, location);
+                log.Warning(Dalronia.Publisher.Events.LogLevel.ImageNotFound, fileNotFound.Message, location);
             }
             catch (DirectoryNotFoundException directoryNotFound)
             {
-                log.Warning(Publisher.Events.LogLevel.ImageNotFound, directoryNotFound.Message, location);
+                log.Warning(Dalronia.Publisher.Events.LogLevel.ImageNotFound, directoryNotFound.Message, location);
             }
             catch (NotSupportedException notSupported)
             {
-                log.Warning(Publisher.Events.LogLevel.ImageNotFound, notSupported.Message, location);
+                log.Warning(Dalronia.Publisher.Events.LogLevel.ImageNotFound, notSupported.Message, location);
             }
             catch (UnauthorizedAccessException unauthorized)
             {
-                log.Warning(Publisher.Events.LogLevel.ImageNotFound, unauthorized.Message, location);
+                log.Warning(Dalronia.Publisher.Events.LogLevel.ImageNotFound, unauthorized.Message, location);
             }
             catch (WebException webError)
             {
-                log.Warning(Publisher.Events.LogLevel.ImageNotFound, webError.Message, location);
+                log.Warning(Dalronia.Publisher.Events.LogLevel.ImageNotFound, webError.Message, location);
             }
             catch (ArgumentException argumentError)
             {
-                log.Warning(Publisher.Events.LogLevel.ImageNotFound, argumentError.Message, location);
+                log.Warning(Dalronia.Publisher.Events.LogLevel.ImageNotFound, argumentError.Message, location);
             }
             return result;
         }

@@ -95,6 +95,17 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
+		internal static Direction Create(int orientation, PathCommandKind mode)
+		{
+			return Create(orientation, (Justification)mode);
+		}
+
+		/// <summary>The writing mode as the text graphics carry it.</summary>
+		internal PathCommandKind Progression
+		{
+			get { return (PathCommandKind)mode; }
+		}
+
 		/// <summary>Orientation 0, lr-tb.</summary>
 		public static Direction Default
 		{
@@ -165,6 +176,86 @@ namespace Dalronia.Formatting.Layout
 		}
 
 		public Side n360C
+		{
+			get { return after; }
+		}
+
+		/// <summary>The writing mode under the name the box layout reads it by (Edges.Axis).</summary>
+		internal Justification Axis
+		{
+			get { return mode; }
+		}
+
+		/// <summary>True when the inline progression runs up or down the page.</summary>
+		public bool IsVertical
+		{
+			get { return !IsHorizontal; }
+		}
+
+		/// <summary>The writing mode under the name the cell layout reads it by (Span.n23D4).</summary>
+		internal Justification n23D4
+		{
+			get { return mode; }
+		}
+
+		/// <summary>Before and after as the cell layout names them (its Span is a Direction).</summary>
+		public Side n2476
+		{
+			get { return before; }
+		}
+
+		public Side n249C
+		{
+			get { return after; }
+		}
+
+		public Side BlockStart
+		{
+			get { return before; }
+		}
+
+		public Side BlockEnd
+		{
+			get { return after; }
+		}
+
+		/// <summary>
+		/// The sides a line's ascent and descent lie toward (the line metrics index the text layout
+		/// by them): before and after.
+		/// </summary>
+		public Side Ascent
+		{
+			get { return before; }
+		}
+
+		public Side Descent
+		{
+			get { return after; }
+		}
+
+		/// <summary>The side the blocks progress toward: a box's block size is measured across it.</summary>
+		public Side Block
+		{
+			get { return after; }
+		}
+
+		/// <summary>Before and after under the names the box model's trimming uses for the cross sides.</summary>
+		public Side CrossStart
+		{
+			get { return before; }
+		}
+
+		public Side CrossEnd
+		{
+			get { return after; }
+		}
+
+		public Side Leading
+		{
+			get { return before; }
+		}
+
+		public Side Trailing
 		{
 			get { return after; }
 		}

@@ -7,10 +7,13 @@ namespace Dalronia.Xml.Formatting
 	using PageBounds = Dalronia.BoundingBox;
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
+	using AxisLength = Dalronia.Interval;
+	using CssAttribute = Dalronia.Xml.IAttribute;
+	using Layout2 = Dalronia.TextData;
     /// <summary>
     /// Класс блока форматирования.
     /// </summary>
-    internal class LayoutBox : Dalronia.Formatting.Layout.Styling.StyleContext
+    internal class LayoutBox : Dalronia.Formatting.Layout.CellLayout
     {
         #region Переменные
         const int AllSides = 15;
@@ -170,7 +173,7 @@ namespace Dalronia.Xml.Formatting
                 }
                 // The default leader length runs from 0 to the page extent along the end side,
                 // with an optimum of 12.
-                AxisLength.Builder length = new AxisLength.Builder(0d);
+                AxisLength.PrioritizedInterval length = new AxisLength.PrioritizedInterval(0d);
                 length.Minimum=0.0;
                 length.Optimum=12.0;
                 length.Maximum=GetParent(Dalronia.Formatting.Layout.ElementKind.Page).Extents.baseValues.ValueAt(Span.End);
@@ -394,29 +397,29 @@ namespace Dalronia.Xml.Formatting
             }
         }
         
-        protected override Layout2.LayoutElement ScaleCentered(Layout2.LayoutElement spacing, double used)
+        protected override Layout2.SimpleFuzzy ScaleCentered(Layout2.SimpleFuzzy spacing, double used)
         {
-            Layout2.LayoutElement.FormatOptions builder=style.Options;
+            Layout2.SimpleFuzzy.SimpleBuilder builder=style.Options;
             // Each bound of the spacing is reduced by the used length and halved, and never goes
             // below zero. For example, optimum 14 with 10 used gives 2.
-            builder.Data.SetMinimum(Math.Max((spacing.Data.Min-used)/2.0, 0.0), 1);
-            builder.Data.SetOptimum(Math.Max((spacing.Data.Optimum-used)/2.0, 0.0), 1);
-            builder.Data.SetMaximum(Math.Max((spacing.Data.Max-used)/2.0, 0.0), 1);
-            builder.Data.SetPrecedence(spacing.Data.Precedence, 1);
-            builder.SetConditionality(spacing.Conditionality, 1);
+            builder.Data.UpdateLow(Math.Max((spacing.Data.Min-used)/2.0, 0.0), 1);
+            builder.Data.UpdateMode(Math.Max((spacing.Data.Mode-used)/2.0, 0.0), 1);
+            builder.Data.UpdateHigh(Math.Max((spacing.Data.Max-used)/2.0, 0.0), 1);
+            builder.Data.UpdateRank(spacing.Data.Rank, 1);
+            builder.UpdateNegated(spacing.IsNegated, 1);
             return builder.Create();
         }
         
-        protected override Layout2.LayoutElement ScaleFull(Layout2.LayoutElement spacing, double used)
+        protected override Layout2.SimpleFuzzy ScaleFull(Layout2.SimpleFuzzy spacing, double used)
         {
-            Layout2.LayoutElement.FormatOptions builder=style.Options;
+            Layout2.SimpleFuzzy.SimpleBuilder builder=style.Options;
             // This is the same as the centered case but without halving, so all of the leftover
             // goes to one side.
-            builder.Data.SetMinimum(Math.Max((spacing.Data.Min-used), 0.0), 1);
-            builder.Data.SetOptimum(Math.Max((spacing.Data.Optimum-used), 0.0), 1);
-            builder.Data.SetMaximum(Math.Max((spacing.Data.Max-used), 0.0), 1);
-            builder.Data.SetPrecedence(spacing.Data.Precedence, 1);
-            builder.SetConditionality(spacing.Conditionality, 1);
+            builder.Data.UpdateLow(Math.Max((spacing.Data.Min-used), 0.0), 1);
+            builder.Data.UpdateMode(Math.Max((spacing.Data.Mode-used), 0.0), 1);
+            builder.Data.UpdateHigh(Math.Max((spacing.Data.Max-used), 0.0), 1);
+            builder.Data.UpdateRank(spacing.Data.Rank, 1);
+            builder.UpdateNegated(spacing.IsNegated, 1);
             return builder.Create();
         }        
         
@@ -534,7 +537,7 @@ namespace Dalronia.Xml.Formatting
                             if (lineHeight>AxisValues[Span.After].Maximum){
                                 lineHeight=AxisValues[Span.After].Maximum;
                             }
-                            output.LineSpacing = (Layout2.LayoutElement)Layout2.Create(lineHeight, int.MaxValue, false);
+                            output.LineSpacing = (Layout2.SimpleFuzzy)Layout2.Create(lineHeight, int.MaxValue, false);
                         }
                     }
                     // Children are aligned first, the row is then completed, and only after that
@@ -634,7 +637,7 @@ namespace Dalronia.Xml.Formatting
                             // Under LineHeight stacking, half of the unused line spacing is added
                             // on each side. For example, spacing 14 and content 10 give a shift of
                             // 2.
-                            shift=ScaleCentered(output.LineSpacing, output.MaxBelow+output.MaxAbove).Data.Optimum;
+                            shift=ScaleCentered(output.LineSpacing, output.MaxBelow+output.MaxAbove).Data.Mode;
                             outer.Place(output, output.MaxBelow+shift, output.MaxAbove+shift);
                             break;
                     }
@@ -1186,7 +1189,7 @@ namespace Dalronia.Xml.Formatting
             } 
         }
 
-        protected override Dalronia.Xml.Styles.DecorationNode BuildStyleBox()
+        protected override Dalronia.Xml.Styles.Style BuildStyleBox()
         {
             if (Content2==null){
                 return null;
@@ -1325,7 +1328,7 @@ namespace Dalronia.Xml.Formatting
         {
             LayoutBox ancestor;
             Dalronia.Formatting.Layout.CellLayout parent;
-            Dalronia.Formatting.Layout.Styling.StyleContext container, reference;
+            Dalronia.Formatting.Layout.CellLayout container, reference;
             switch(kind){
                 case Dalronia.Xml.Styles.SpacingFlags.Indent:
                     ancestor=FindFlaggedAncestor();
@@ -1642,7 +1645,7 @@ namespace Dalronia.Xml.Formatting
                     // Side names come from the parent when there is one, so left and top map
                     // through the parent's writing mode.
                     SideNames names = (Parent ?? this).Span;                       
-                    IMutableSideValues<AxisLength.Builder> offset=new SideMap<AxisLength.Builder>(new AxisLength.Builder(Double.NaN), new AxisLength.Builder(Double.NaN));
+                    IMutableSideValues<AxisLength.PrioritizedInterval> offset=new SideMap<AxisLength.PrioritizedInterval>(new AxisLength.PrioritizedInterval(Double.NaN), new AxisLength.PrioritizedInterval(Double.NaN));
                     foreach(KeyValuePair<AttributeFactory, CssAttribute> att in element.Attributes){  
                         // Each attribute feeds the minimum, optimum or maximum of one axis with a
                         // priority, so a later, more specific entry can override an earlier,
@@ -1700,7 +1703,7 @@ namespace Dalronia.Xml.Formatting
             return new SideMap<AxisLength>(new AxisLength(Double.NaN), new AxisLength(Double.NaN));
         }
 
-        public void ApplyLengthAttribute(KeyValuePair<AttributeFactory, CssAttribute> entry, Dalronia.Xml.Document.Elements.FoElement element, AxisLength.Builder builder, 
+        public void ApplyLengthAttribute(KeyValuePair<AttributeFactory, CssAttribute> entry, Dalronia.Xml.Document.Elements.FoElement element, AxisLength.PrioritizedInterval builder, 
             bool setMinimum, bool setOptimum, bool setMaximum, int priority, Side side
         )
         {
