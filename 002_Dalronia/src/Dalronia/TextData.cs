@@ -5,7 +5,7 @@ namespace Dalronia {
 		/// Rank int.MinValue makes this lose to any other value in Merge.
 		/// </summary>
 		public static readonly Data EmptyData = new Data(0, 0, 0, int.MinValue);
-		public static readonly TextData Empty = new SimpleFuzzy(EmptyData, true);
+		public static readonly SimpleFuzzy Empty = new SimpleFuzzy(EmptyData, true);
 		public abstract bool IsEmpty { get; }
 		public class Data : System.IEquatable<Data> {
 			internal double Low;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
+using LengthExpression = Dalronia.Xml.Attributes.LengthAttribute;
 
 namespace Dalronia.Drawing
 {
@@ -137,7 +138,7 @@ namespace Dalronia.Drawing
 
         /// <summary>
         /// Returns the factor that turns sourceKind into targetKind, or NaN if it is unknown. With
-        /// a null context the CssFunctions table is used.
+        /// a null context the UnitMath table is used.
         /// </summary>
         public virtual double GetLength3(AttributeKind sourceKind, AttributeKind targetKind, object context)
         {
@@ -176,7 +177,30 @@ namespace Dalronia.Drawing
                 }
                 return result;
             }
-            return CssFunctions.GetConversionFactor(sourceKind, targetKind);
+            return UnitMath.GetFactor(sourceKind, targetKind);
+        }
+
+        /// <summary>
+        /// The length an Em refers to (the parent's font size); each renderer supplies it.
+        /// </summary>
+        protected abstract double GetParentLength();
+
+        // IAttributeEvaluator under the names the expression attributes call: the scale factor is
+        // GetLength3, the operand conversion GetLength2, and a function call is evaluated the way
+        // the layout box does it.
+        public double GetScaledValue(AttributeKind sourceKind, AttributeKind targetKind, object context)
+        {
+            return GetLength3(sourceKind, targetKind, context);
+        }
+
+        public double GetOperandValue(AttributeKind sourceKind, AttributeKind targetKind, FillRule fillRule, out AttributeKind resultKind, object context)
+        {
+            return GetLength2(sourceKind, targetKind, fillRule, out resultKind, context);
+        }
+
+        public virtual IAttribute SelectAttribute(IAttribute[] arguments, Tag tag, object context)
+        {
+            return UnitMath.EvaluateFunction(arguments, tag, this, context);
         }
 
         protected virtual double GetPercentageBase(UnitResolverBase.LengthProperty property)
@@ -189,7 +213,7 @@ namespace Dalronia.Drawing
         public double GetLength2(AttributeKind sourceKind, AttributeKind targetKind,
             FillRule fillRule, out AttributeKind resultKind, object context)
         {
-            return CssFunctions.Evaluate(sourceKind, targetKind, fillRule, out resultKind, 
+            return UnitMath.Convert(sourceKind, targetKind, fillRule, out resultKind, 
                               null, context);
         }
 
