@@ -16,7 +16,7 @@ namespace Dalronia.Charting2 {
         
         private readonly Dalronia.Publisher.PublisherContext publisherContext;
         
-        private readonly Dalronia.Xml.ElementDefinition[] attachments;
+        private readonly Dalronia.Xml.QualifiedName[] attachments;
         
         private readonly Dalronia.IO.ResourceResolver resolver;
         
@@ -48,7 +48,7 @@ namespace Dalronia.Charting2 {
             }
         }
         
-        public Dalronia.Xml.ElementDefinition[] Attachments {
+        public Dalronia.Xml.QualifiedName[] Attachments {
             get {
                 return this.attachments;
             }

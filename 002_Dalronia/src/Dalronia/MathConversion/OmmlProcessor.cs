@@ -13,6 +13,7 @@ using Dalronia.Xml;
 using Dalronia.Xml.Css;
 
 using XmlElement = Dalronia.Charting.XmlElement;
+using ElementDefinition = Dalronia.Xml.QualifiedName;
 
 namespace Dalronia.MathConversion {
 	/// <summary>

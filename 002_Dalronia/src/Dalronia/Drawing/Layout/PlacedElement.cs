@@ -10,13 +10,13 @@ namespace Dalronia.Drawing.Layout
 		/// </summary>
 		readonly IStyled anchor;
 		readonly PagePosition position;
-		readonly Dalronia.Drawing.Rendering.IVisibilityRule visibility;
+		readonly Dalronia.Drawing.OptionalContent.IVisibilityFilter visibility;
 		readonly Dalronia.Publisher.Layout.IOwnable owner;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="PlacedElement"/> class.
 		/// </summary>
-		public PlacedElement(PagePosition position, Dalronia.Publisher.Layout.IOwnable owner, IStyled anchor, Dalronia.Drawing.Rendering.IVisibilityRule visibility)
+		public PlacedElement(PagePosition position, Dalronia.Publisher.Layout.IOwnable owner, IStyled anchor, Dalronia.Drawing.OptionalContent.IVisibilityFilter visibility)
 		{
 			this.position = position;
 			this.owner = owner;
@@ -46,7 +46,7 @@ namespace Dalronia.Drawing.Layout
 		/// <summary>
 		/// Gets the visibility rule.
 		/// </summary>
-		public Dalronia.Drawing.Rendering.IVisibilityRule Visibility
+		public Dalronia.Drawing.OptionalContent.IVisibilityFilter Visibility
 		{
 			get
 			{
