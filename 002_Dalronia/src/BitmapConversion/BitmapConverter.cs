@@ -141,7 +141,7 @@ namespace BitmapConversion {
                     aOutputImage.UnlockBits(bmDataOut);
                 }
             } else {
-                Process(aSourceImage, aOutputImage, new Dalronia.Drawing.n1DBA.n1DE4.FormatConvertStage());
+                Process(aSourceImage, aOutputImage, new Dalronia.Drawing.Pixels.Processing.FormatConvertStage());
             }
         }
 

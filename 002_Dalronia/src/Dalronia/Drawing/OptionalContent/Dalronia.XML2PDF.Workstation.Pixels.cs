@@ -20,5 +20,15 @@ namespace Dalronia.Drawing.Pixels
 		Rgba,
 
 		Cmyk,
+
+		// The kinds the converters give their base (PixelConverter's descriptor), read from
+		// their constructors.
+		GrayScale,
+
+		Argb,
+
+		Hsl,
+
+		Hsv,
 	}
 }

@@ -12,15 +12,27 @@ namespace Dalronia.Drawing.Pixels {
             this.descriptor = descriptor;
         }
 
-        public abstract void Decode(Pixel[] source, int sourceIndex, PixelFormatBase sourceFormat, Pixel[] target, int targetIndex, PixelFormatBase targetFormat, int length);
+        /// <summary>
+        /// A converter implements the pairs its format needs (Decode/Encode between two layouts of
+        /// its own kind, DecodeToArgb/FromArgb through 32bpp ARGB); the others are not supported.
+        /// </summary>
+        public virtual void Decode(Pixel[] source, int sourceIndex, PixelFormatBase sourceFormat, Pixel[] target, int targetIndex, PixelFormatBase targetFormat, int length) {
+            throw new System.NotSupportedException();
+        }
 
-        public abstract void Encode(Pixel[] target, int targetIndex, PixelFormatBase sourceFormat, Pixel[] source, int sourceIndex, PixelFormatBase targetFormat, int length);
+        public virtual void Encode(Pixel[] target, int targetIndex, PixelFormatBase sourceFormat, Pixel[] source, int sourceIndex, PixelFormatBase targetFormat, int length) {
+            throw new System.NotSupportedException();
+        }
 
         /// <summary>
         /// Converts to 32bpp ARGB pixels, and FromArgb converts back to this format.
         /// </summary>
-        public abstract void DecodeToArgb(Pixel[] source, int sourceIndex, PixelFormatBase sourceFormat, Pixel[] argb, int argbIndex, PixelFormatBase argbFormat, int length);
+        public virtual void DecodeToArgb(Pixel[] source, int sourceIndex, PixelFormatBase sourceFormat, Pixel[] argb, int argbIndex, PixelFormatBase argbFormat, int length) {
+            throw new System.NotSupportedException();
+        }
 
-        public abstract void FromArgb(Pixel[] argb, int argbIndex, PixelFormatBase argbFormat, Pixel[] source, int sourceIndex, PixelFormatBase sourceFormat, int length);
+        public virtual void FromArgb(Pixel[] argb, int argbIndex, PixelFormatBase argbFormat, Pixel[] source, int sourceIndex, PixelFormatBase sourceFormat, int length) {
+            throw new System.NotSupportedException();
+        }
     }
 }

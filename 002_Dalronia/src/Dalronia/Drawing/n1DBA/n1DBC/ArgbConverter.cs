@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using Dalronia.Drawing.Pixels;
+using ConverterKind = Dalronia.Drawing.Pixels.PixelFormat2;
 
 namespace Dalronia.Drawing.n1DBA.n1DBC
 {

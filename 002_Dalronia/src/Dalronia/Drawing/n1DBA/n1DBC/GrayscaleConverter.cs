@@ -1,4 +1,5 @@
 using Dalronia.Drawing.Pixels;
+using ConverterKind = Dalronia.Drawing.Pixels.PixelFormat2;
 
 namespace Dalronia.Drawing.n1DBA.n1DBC
 {
