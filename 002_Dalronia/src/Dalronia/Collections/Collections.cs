@@ -1340,9 +1340,9 @@ namespace Dalronia.Collections
 	}
 
 	/// <summary>
-	/// ChainedDictionary keyed by int, as its callers name it.
+	/// Cache (a ChainedDictionary keyed by int) under the name its callers give it.
 	/// </summary>
-	public class BoundsMap<TValue> : ChainedDictionary<int, TValue>
+	public class BoundsMap<TValue> : Cache<TValue>
 	{
 		public BoundsMap()
 		{
