@@ -61,7 +61,7 @@ namespace Dalronia
         private bool warningsEnabled = true;
 
         /// <summary>
-        /// Holds the parents of current; its count is the depth that BeginStage returns.
+        /// Holds the parents of current; its count is the depth that BeginTask returns.
         /// </summary>
         private readonly Stack<LogStage> stages = new Stack<LogStage>();
         private readonly List<LogStage> rootStages = new List<LogStage>();
@@ -73,7 +73,7 @@ namespace Dalronia
 
         public Log()
         {
-            // The root is current from the start, so items logged before any BeginStage go to it.
+            // The root is current from the start, so items logged before any BeginTask go to it.
             root = current = new LogStage(null, 1, "root");
             root.start = DateTime.Now;
             root.Mode = BlendMode.Transparent;
@@ -333,10 +333,10 @@ namespace Dalronia
         }
        
         /// <summary>
-        /// Closes stages until fewer than depth parents remain. With BeginStage A returning 1 and B
-        /// returning 2, UnwindStages(1) closes B and A and leaves root current.
+        /// Closes stages until fewer than depth parents remain. With BeginTask A returning 1 and B
+        /// returning 2, EndTask(1) closes B and A and leaves root current.
         /// </summary>
-        public void UnwindStages(int depth)
+        public void EndTask(int depth)
         {
             while (stages.Count >= depth)
             {
@@ -409,10 +409,10 @@ namespace Dalronia
 
       
         /// <summary>
-        /// Starts a child of the current stage and returns the new depth; pass it to UnwindStages
-        /// or RecordException to close this stage and everything nested in it.
+        /// Starts a child of the current stage and returns the new depth; pass it to EndTask
+        /// or FailTask to close this stage and everything nested in it.
         /// </summary>
-        public int BeginStage(string description, double weight)
+        public int BeginTask(string description, double weight)
         {
             var stage = new LogStage(current, weight, description);
             stage.start = DateTime.Now;
@@ -511,10 +511,10 @@ namespace Dalronia
         /// The exception is attached to the current stage before the stages down to depth are
         /// closed.
         /// </summary>
-        public void RecordException(Exception exception, int depth)
+        public void FailTask(Exception exception, int depth)
         {
             current.Items.Add(new ExceptionEntry(exception));
-            UnwindStages(depth);
+            EndTask(depth);
         }
        
         #endregion

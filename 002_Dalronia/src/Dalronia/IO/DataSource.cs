@@ -267,6 +267,18 @@ namespace Dalronia.IO
             }
         }
 
+        /// <summary>Whether the source can be read again from its start (ResetPosition).</summary>
+        public bool CanReset
+        {
+            get { Stream s = GetStream(); return s != null && s.CanSeek; }
+        }
+        public void ResetPosition()
+        {
+            Stream s = GetStream();
+            if (s != null && s.CanSeek)
+                s.Position = 0;
+        }
+
         public FileProvider Cache
         {
             get { return cache; }
