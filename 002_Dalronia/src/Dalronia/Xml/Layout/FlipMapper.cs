@@ -1,6 +1,4 @@
-using Dalronia.Drawing;
-
-namespace Dalronia.Xml.Layout
+namespace Dalronia.Drawing
 {
 	/// <summary>
 	/// Turns SVG coordinates (y down) into the target's (y up) by reflecting y about the line y =
