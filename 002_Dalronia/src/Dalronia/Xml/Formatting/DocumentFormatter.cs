@@ -48,7 +48,7 @@ namespace Dalronia.Xml.Formatting
 		: ContentLayoutBase
 	{
 		private readonly List<int> columnGroups = new List<int>();
-		private readonly List<TableContent.TableCell> spanningCells = new List<TableContent.TableCell>();
+		private readonly List<TableContent.Cell> spanningCells = new List<TableContent.Cell>();
 		internal Border2.ElementStyleBuilder StyleBuilder;
 		internal Border.BorderParser Borders;
 		private readonly TagTable tags = new TagTable(7, true);
@@ -2101,7 +2101,7 @@ namespace Dalronia.Xml.Formatting
 				{
 					content.BeginRow(row);
 					// Обеспечение корректности расчета кратных строк.
-					foreach (TableContent.TableCell item in spanningCells)
+					foreach (TableContent.Cell item in spanningCells)
 					{
 						content[item.Column] = item;
 					}
@@ -2132,7 +2132,7 @@ namespace Dalronia.Xml.Formatting
 			// columns it covers.
 			if (spanningCells.Count > 0)
 			{
-				foreach (TableContent.TableCell item in spanningCells)
+				foreach (TableContent.Cell item in spanningCells)
 				{
 					item.RowSpan += 1;
 					for (Int32 i = item.Column; i < item.EndColumn; i++)
@@ -2171,7 +2171,7 @@ namespace Dalronia.Xml.Formatting
 					{
 						ContentElement a2 = buffer[buffer.Count - 1];
 						buffer.RemoveAt(buffer.Count - 1);
-						TableContent.TableCell tableCell = content.AddCell(a2, colspan, rowspan);
+						TableContent.Cell tableCell = content.AddCell(a2, colspan, rowspan);
 						// A cell with colspan 0 is tracked as spanning and restarts at one row; it
 						// grows with each following row of the group.
 						if (colspan == 0)
