@@ -1342,7 +1342,7 @@ namespace Dalronia.Collections
 	/// <summary>
 	/// ChainedDictionary keyed by int, as its callers name it.
 	/// </summary>
-	public class BoundsMap<TValue> : ChainedDictionary<int, TValue>
+	public class BoundsMap<TValue> : Cache<TValue>
 	{
 		public BoundsMap()
 		{
