@@ -1,3 +1,5 @@
+using ElementDefinition = Dalronia.Xml.QualifiedName;
+using AttributeName = Dalronia.Xml.AttributeFactory;
 namespace Dalronia.Xml
 {
 	internal delegate IXmlNode NodeTransformer(ElementDefinition definition, IXmlNode node, XmlTree tree, string name, bool deep);
