@@ -1340,7 +1340,7 @@ namespace Dalronia.Collections
 	}
 
 	/// <summary>
-	/// ChainedDictionary keyed by int, as its callers name it.
+	/// Cache (a ChainedDictionary keyed by int) under the name its callers give it.
 	/// </summary>
 	public class BoundsMap<TValue> : Cache<TValue>
 	{
