@@ -2,6 +2,7 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Publisher.Collections;
 using Dalronia.Publisher.Layout;
 using Dalronia.Publisher.Rendering;
+using FontStyle2 = Dalronia.Drawing.Destinations.FontStyle2;
 
 namespace Dalronia.Drawing.Layout
 {
