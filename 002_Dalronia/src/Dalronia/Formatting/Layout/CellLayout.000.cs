@@ -4,6 +4,13 @@ using System.Collections.Generic;
 
 namespace Dalronia.Formatting.Layout {
 	using Edge = Dalronia.Side;
+	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
+	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
+	using Position = Dalronia.Vector;
+	using Span = Dalronia.Formatting.Layout.Direction;
+	using Axes = Dalronia.SideHelper;
+	using RangeUtil = Dalronia.TextData;
+	using LayoutContent = Dalronia.Formatting.EdgeValues;
     public partial class CellLayout : Track.ITrackOwner {
         [Dalronia.n35D0.Tracked]
         internal BorderLayout<bool> Dirty = new BorderLayout<bool>();

@@ -13,6 +13,10 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Styles;
 namespace Dalronia.Formatting.Layout {
 	using PageBounds = Dalronia.BoundingBox;
+	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
+	using Span = Dalronia.Formatting.Layout.Direction;
+	using Axes = Dalronia.SideHelper;
+	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using Edge = Dalronia.Side;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;

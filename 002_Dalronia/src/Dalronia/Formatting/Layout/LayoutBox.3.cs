@@ -14,7 +14,9 @@ using Dalronia.Formatting.Contents.Positions;
 
 namespace Dalronia.Formatting.Layout
 {
+	using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
+	using Sides = Dalronia.SideHelper;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{

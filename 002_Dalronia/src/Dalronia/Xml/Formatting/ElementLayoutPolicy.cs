@@ -8,12 +8,13 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Formatting
 {
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     internal class ElementLayoutPolicy : ElementDescriptor
     {
         protected internal ElementLayoutPolicy(bool acceptsChildren, bool positioned, ContentKind kind)
             : base(acceptsChildren, positioned, kind) { }
 
-        protected internal override BoxModel BuildFormatting(LayoutBox box, ContextState state)
+        protected internal override BoxModel BuildFormatting(Dalronia.Formatting.Layout.LayoutBox box, ContextState state)
         {
             IXmlNode content = box.Source;
             // Options must be a DocumentFormatter, or the cast throws.
