@@ -85,5 +85,11 @@ namespace Dalronia.Formatting.Layout
             get { return Kind; }
         }
 
+        /// <summary>The kind under the name the cell layout reads it by.</summary>
+        public ElementKind n015D
+        {
+            get { return Kind; }
+        }
+
     }
 }
