@@ -1,3 +1,6 @@
+using Margins = Dalronia.Formatting.EdgeValues;
+using BoxSide = Dalronia.Formatting.Layout.Direction;
+using Edge = Dalronia.Side;
 using System;
 using System.Drawing;
 namespace Dalronia.Fonts
