@@ -8,7 +8,7 @@ namespace Dalronia
     internal class FlowNode : NodeBase
     {
         private readonly FlowNode parent;
-        public readonly SideTable<Link2> sides;
+        public readonly SideMap<Link2> sides;
         private readonly int depth;
 
         public FlowNode(FlowNode parent, Side side, FlowNode firstTarget, double firstCapacity,
@@ -17,7 +17,7 @@ namespace Dalronia
             this.parent = parent;
             // Root nodes have depth 0 and each child is one deeper; CompareDepth relies on this.
             depth = parent == null ? 0 : parent.depth + 1;
-            sides = new SideTable<Link2>();
+            sides = new SideMap<Link2>();
             sides.Set(side, new Link2(firstTarget, firstCapacity), new Link2(secondTarget, secondCapacity));
         }
 

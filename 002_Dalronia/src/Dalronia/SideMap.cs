@@ -49,6 +49,22 @@ namespace Dalronia {
 			return bounds;
 		}
 
+		/// <summary>
+		/// The four physical sides named through the direction's mapping, bottom and left first
+		/// (the caller's order), each with its opposite.
+		/// </summary>
+		public static SideMap<T> n35E0(SideNames direction, T bottom, T left, T top, T right) {
+			SideMap<T> bounds = new SideMap<T>();
+			bounds.SetSides(direction.Left, left, right);
+			bounds.SetSides(direction.Top, top, bottom);
+			return bounds;
+		}
+
+		/// <summary>The layout code's other name for FromStartEnd.</summary>
+		public static SideMap<T> CreateForEdges(SideNames direction, T before, T after, T start, T end) {
+			return FromStartEnd(direction, before, after, start, end);
+		}
+
         public T this[Side side] {
             get {
 				switch (side) {
@@ -109,6 +125,11 @@ namespace Dalronia {
 			default:
 				throw new ArgumentException("Unknown side", "side");
 			}
+        }
+
+        /// <summary>The layout code's other name for SetSides.</summary>
+        public void Set(Side side, T value, T opposite) {
+            SetSides(side, value, opposite);
         }
 
         /// <summary>

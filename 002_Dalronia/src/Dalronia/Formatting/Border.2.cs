@@ -371,12 +371,12 @@ namespace Dalronia.Formatting
 		{
 			private IXmlNode node;
 			private StyleContext context;
-			private readonly BorderLayout<Border.BorderBuilder> builders;
+			private readonly SideMap<Border.BorderBuilder> builders;
 			public double ThickWidth = 10.0;
 			public double MediumWidth = 5.0;
 			public double ThinWidth = 1.0;
-			public BorderLayout<Border.BorderBuilder> Builders => builders;
-			public BorderCollection(BorderLayout<Border.BorderBuilder> builders)
+			public SideMap<Border.BorderBuilder> Builders => builders;
+			public BorderCollection(SideMap<Border.BorderBuilder> builders)
 			{
 				this.builders = builders;
 			}
@@ -557,7 +557,7 @@ namespace Dalronia.Formatting
 				this.context = null;
 				// Create resets each builder, so the collection can be reused for the next
 				// element.
-				return new BorderLayout<Border>(builders[BorderSide.Left].Create(), builders[BorderSide.Bottom].Create(), builders[BorderSide.Right].Create(), builders[BorderSide.Top].Create());
+				return new SideMap<Border>(builders[BorderSide.Left].Create(), builders[BorderSide.Bottom].Create(), builders[BorderSide.Right].Create(), builders[BorderSide.Top].Create());
 			}
 			private void ApplyWidth(KeyValuePair<AttributeFactory, XmlAttributeValue> attribute, BorderSide side, int priority)
 			{

@@ -160,18 +160,18 @@ namespace Dalronia.Formatting
 
         public class BorderParser
         {
-            private readonly SideTable<BorderBuilder> boders;
+            private readonly SideMap<BorderBuilder> boders;
 
             public double thinLength = 1d;
             public double mediumLength = 5d;
             public double thickLength = 10d;
 
-            public BorderParser(SideTable<BorderBuilder> borders)
+            public BorderParser(SideMap<BorderBuilder> borders)
             {
                 this.boders = borders;
             }
 
-            public SideTable<BorderBuilder> Builders
+            public SideMap<BorderBuilder> Builders
             {
                 get { return this.boders; }
             }
@@ -360,7 +360,7 @@ namespace Dalronia.Formatting
                 // Only the four physical sides are produced. The before, after, start and end
                 // attributes reach them because Edges maps each relative edge onto a physical
                 // Side.
-                return new SideTable<Border>(boders[Side.Left].Create(),
+                return new SideMap<Border>(boders[Side.Left].Create(),
                                              boders[Side.Bottom].Create(),
                                              boders[Side.Right].Create(),
                                              boders[Side.Top].Create());

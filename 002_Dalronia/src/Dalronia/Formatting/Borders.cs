@@ -165,8 +165,8 @@ namespace Dalronia.Formatting
 		{
 			var cells = new CellBorders[1, 2];
 			var segment = new BorderSegment(new Border(lineWidth, color, style, false), 0, range.Middle, range, range.Middle);
-			cells[0, 0] = new CellBorders(start, BorderFactory<BorderSegment>.Create(range, null, null, null, segment));
-			cells[0, 1] = new CellBorders(end, BorderFactory<BorderSegment>.Create(range, null, null, segment, null));
+			cells[0, 0] = new CellBorders(start, SideMap<BorderSegment>.FromStartEnd(range, null, null, null, segment));
+			cells[0, 1] = new CellBorders(end, SideMap<BorderSegment>.FromStartEnd(range, null, null, segment, null));
 			CellBorders.Paint(cells, range, canvas);
 		}
 	}

@@ -66,7 +66,7 @@ namespace Dalronia.Formatting
 
 		public virtual IPositionTrack PaddingBox { get { return content; } }
 
-		public virtual void ApplyMask (BorderFactory<bool> mask) { }
+		public virtual void ApplyMask (SideMap<bool> mask) { }
 
 		public virtual bool CanSplit { get { return true; } }
 

@@ -202,7 +202,7 @@ namespace Dalronia.Formatting {
         /// For each side that cannot expand, either swaps in the next border and padding or clears
         /// them, shrinking the box offsets to match.
         /// </summary>
-        public override void ApplyMask(BorderFactory<bool> mask) {
+        public override void ApplyMask(SideMap<bool> mask) {
             foreach (var side in Measure.All) {
                 bool applies = owner.CanExpand(side);
 

@@ -117,12 +117,12 @@ namespace Dalronia.Formatting
         {
             IXmlNode currentNode;
             AttributeNode currentOwner;
-            readonly BorderFactory<PaddingBuilder> builders;
-            public PaddingReader(BorderFactory<PaddingBuilder> builders)
+            readonly SideMap<PaddingBuilder> builders;
+            public PaddingReader(SideMap<PaddingBuilder> builders)
             {
                 this.builders = builders;
             }
-            public BorderFactory<PaddingBuilder> Builders
+            public SideMap<PaddingBuilder> Builders
             {
                 get { return builders; }
             }
@@ -137,7 +137,7 @@ namespace Dalronia.Formatting
                 if (source == null || source.Attributes == null || (source.Depth & 16) == 0)
                 {
                     if (force)
-                        return new BorderFactory<Padding>(builders[Side.Left].Create(), builders[Side.Bottom].Create(), builders[Side.Right].Create(), builders[Side.Top].Create());
+                        return new SideMap<Padding>(builders[Side.Left].Create(), builders[Side.Bottom].Create(), builders[Side.Right].Create(), builders[Side.Top].Create());
                     return BoxModel.EmptyPaddings;
                 }
                 // Kept in fields so the helpers can resolve values and report unhandled ones; they
@@ -208,7 +208,7 @@ namespace Dalronia.Formatting
                 currentNode = null;
                 currentOwner = null;
                 // Create also resets each builder, so the builders are ready for the next element.
-                return new BorderFactory<Padding>(builders[Side.Left].Create(), builders[Side.Bottom].Create(), builders[Side.Right].Create(), builders[Side.Top].Create());
+                return new SideMap<Padding>(builders[Side.Left].Create(), builders[Side.Bottom].Create(), builders[Side.Right].Create(), builders[Side.Top].Create());
             }
             /// <summary>
             /// Writes a resolved length into the side's builder. A value of type -1 that gives NaN

@@ -406,21 +406,21 @@ namespace Dalronia.Formatting
         }
         public class MarginParser
         {
-            private readonly SideTable<MarginAccumulator> sides;
+            private readonly SideMap<MarginAccumulator> sides;
             private Dalronia.Formatting.Layout.Nodes.AttributeNode m_evaluator;
             private Dalronia.Xml.IXmlNode m_o;
             /// <summary>
             /// Constructor.
             /// </summary>
             /// <param name="sides">Margin values for each side. These store values being collected, so shouldn't be shared.</param>
-            public MarginParser(SideTable<MarginAccumulator> sides)
+            public MarginParser(SideMap<MarginAccumulator> sides)
             {
                 this.sides = sides;
             }
             /// <summary>
             /// All margins being collected.
             /// </summary>
-            public SideTable<MarginAccumulator> Accumulators
+            public SideMap<MarginAccumulator> Accumulators
             {
                 get
                 {
@@ -430,14 +430,14 @@ namespace Dalronia.Formatting
             /// <summary>
             /// Create a set of margins (stackable or not).
             /// </summary>
-            public SideTable<Margin> Parse(Dalronia.Xml.IXmlNode o, Dalronia.Formatting.Layout.Nodes.AttributeNode node, CellRange which, bool stackable, bool vertical, bool primary)
+            public SideMap<Margin> Parse(Dalronia.Xml.IXmlNode o, Dalronia.Formatting.Layout.Nodes.AttributeNode node, CellRange which, bool stackable, bool vertical, bool primary)
             {
                 // Elements without attributes, or whose Depth lacks bit 8, take no attribute pass;
                 // a primary parse still builds from what the accumulators already hold, any other
                 // parse gets the zero defaults.
                 if (o == null || o.Attributes == null || (o.Depth & 8) == 0)
                     return primary
-                        ? SideTable<Margin>.Create(which, sides[which.Before].Create(stackable), sides[which.After].Create(stackable), sides[which.Start].Create(vertical), sides[which.End].Create(vertical))
+                        ? SideMap<Margin>.FromStartEnd(which, sides[which.Before].Create(stackable), sides[which.After].Create(stackable), sides[which.Start].Create(vertical), sides[which.End].Create(vertical))
                         : CreateDefault(stackable, which, vertical);
                 m_o = o;
                 m_evaluator = node;
@@ -553,7 +553,7 @@ namespace Dalronia.Formatting
                 m_evaluator = null;
                 // Start and End are created with the vertical flag as their stackable argument,
                 // while Before and After use stackable, so the two axes can differ in kind.
-                return SideTable<Margin>.Create(which, sides[which.Before].Create(stackable), sides[which.After].Create(stackable), sides[which.Start].Create(vertical), sides[which.End].Create(vertical));
+                return SideMap<Margin>.FromStartEnd(which, sides[which.Before].Create(stackable), sides[which.After].Create(stackable), sides[which.Start].Create(vertical), sides[which.End].Create(vertical));
             }
             private void ApplyIndent(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool vertical, int scLi)
             {
@@ -792,7 +792,7 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            public SideTable<Margin> CreateDefault(bool stackable, CellRange which, bool vertical)
+            public SideMap<Margin> CreateDefault(bool stackable, CellRange which, bool vertical)
             {
                 CellRange w = which;
                 // Before/After defaults follow stackable and Start/End defaults follow vertical,
@@ -801,7 +801,7 @@ namespace Dalronia.Formatting
                 Margin start2 = stackable ? ((Margin)new StackedMargin(Sentinels.Empty)) : (Margin)new LengthMargin(0, false, true);
                 Margin end = !vertical ? ((Margin)new LengthMargin(0, false, true)) : (Margin)new StackedMargin(Sentinels.Empty);
                 Margin end2 = !vertical ? ((Margin)new LengthMargin(0, false, true)) : (Margin)new StackedMargin(Sentinels.Empty);
-                return SideTable<Margin>.Create(w, start, start2, end, end2);
+                return SideMap<Margin>.FromStartEnd(w, start, start2, end, end2);
             }
         }
     }

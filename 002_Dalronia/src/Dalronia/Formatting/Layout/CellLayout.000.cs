@@ -13,13 +13,13 @@ namespace Dalronia.Formatting.Layout {
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
     public partial class CellLayout : Track.ITrackOwner {
         [Dalronia.n35D0.Tracked]
-        internal BorderLayout<bool> Dirty = new BorderLayout<bool>();
+        internal SideMap<bool> Dirty = new SideMap<bool>();
 
         protected internal Position Origin = Position.NaN;
 
         private readonly SpanOrderComparer spanComparer = new SpanOrderComparer();
         private readonly EndOrderComparer endComparer = new EndOrderComparer();
-        private readonly BorderLayout<BorderDrawing.BorderEdge> emptyLines = new BorderLayout<BorderDrawing.BorderEdge>();
+        private readonly SideMap<BorderDrawing.BorderEdge> emptyLines = new SideMap<BorderDrawing.BorderEdge>();
 
         protected double offset = -1;
 
@@ -651,7 +651,7 @@ namespace Dalronia.Formatting.Layout {
         }
 
         public virtual ValueMap<Interval> GetAnchorOffsets() {
-            return new BorderLayout<Interval>(new Interval(double.NaN), new Interval(double.NaN));
+            return new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
         }
 
         public virtual Position? Anchor {

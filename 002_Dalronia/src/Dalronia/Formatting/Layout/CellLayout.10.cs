@@ -1230,7 +1230,7 @@ public class PendingEntry
 
 		#endregion
 
-		delegate BorderLayout<BorderDrawing.BorderEdge> MergePairHandler(
+		delegate SideMap<BorderDrawing.BorderEdge> MergePairHandler(
 			BorderDrawing.BorderEdge first, BorderDrawing.BorderEdge second, CellLayout.CellBorder firstBorder,
 			CellLayout.CellBorder secondBorder, int index);
 

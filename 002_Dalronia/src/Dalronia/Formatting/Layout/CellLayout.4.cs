@@ -93,12 +93,12 @@ namespace Dalronia.Formatting.Layout {
 					pr3 = new BorderDrawing.BorderEdge (b2, 0, Edge.Right, Span, Edge.Right);
 				}
 				// The four crossings form a 2×2 grid: row 0 is the top line and row 1 the bottom,
-				// column 0 the left and column 1 the right. A null slot in a BorderLayout means no
+				// column 0 the left and column 1 the right. A null slot in a SideMap means no
 				// line leaves the crossing that way.
-				cells[0, 0] = new BorderCell(new Position(w, h), new BorderLayout<BorderDrawing.BorderEdge>(null, pl, pr, null));
-				cells[0, 1] = new BorderCell (new Position(wf, h), new BorderLayout<BorderDrawing.BorderEdge>(pr, pr3, null, null));
-				cells[1, 0] = new BorderCell (new Position(w, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, pr2, pl));
-				cells[1, 1] = new BorderCell (new Position(wf, pos2), new BorderLayout<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
+				cells[0, 0] = new BorderCell(new Position(w, h), new SideMap<BorderDrawing.BorderEdge>(null, pl, pr, null));
+				cells[0, 1] = new BorderCell (new Position(wf, h), new SideMap<BorderDrawing.BorderEdge>(pr, pr3, null, null));
+				cells[1, 0] = new BorderCell (new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, pr2, pl));
+				cells[1, 1] = new BorderCell (new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
 				// Estampille
 				BorderCell.Paint(cells, Span, Canvas.EmptyDrawingStyle);
 				// The return keeps the single-row case from also running the multi-row code below.
@@ -153,12 +153,12 @@ namespace Dalronia.Formatting.Layout {
 					wf -= b2.Length / 2;
 					pr3 = new BorderDrawing.BorderEdge (b2, 0, Edge.Right, Span, Edge.Right);
 				}
-				rectsFirst[0, 0] = new BorderCell(new Position(w, h), new BorderLayout<BorderDrawing.BorderEdge>(null, pl, pr, null));
-				rectsFirst[0, 1] = new BorderCell (new Position(wf, h), new BorderLayout<BorderDrawing.BorderEdge>(pr, pr3, null, null));
+				rectsFirst[0, 0] = new BorderCell(new Position(w, h), new SideMap<BorderDrawing.BorderEdge>(null, pl, pr, null));
+				rectsFirst[0, 1] = new BorderCell (new Position(wf, h), new SideMap<BorderDrawing.BorderEdge>(pr, pr3, null, null));
 				// The lower corners carry only the vertical lines, leaving the first row open at
 				// the bottom so the line runs on into the next row.
-				rectsFirst[1, 0] = new BorderCell (new Position(w, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, null, pl));
-				rectsFirst[1, 1] = new BorderCell (new Position(wf, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, null, pr3));
+				rectsFirst[1, 0] = new BorderCell (new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pl));
+				rectsFirst[1, 1] = new BorderCell (new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pr3));
 				BorderCell.Paint(rectsFirst, Span, Canvas.EmptyDrawingStyle);
 			}
 			// The last row's flag is read at Elem.Top + k + Elem.Height - 1, but the borders below
@@ -214,10 +214,10 @@ namespace Dalronia.Formatting.Layout {
 				}
 				// The upper corners carry only the verticals, so the last row joins the piece
 				// above and closes only at its bottom.
-				rectsLast[0, 0] = new BorderCell(new Position(w, h), new BorderLayout<BorderDrawing.BorderEdge>(null, pl, null, null));
-				rectsLast[0, 1] = new BorderCell(new Position(wf, h), new BorderLayout<BorderDrawing.BorderEdge>(null, pr3, null, null));
-				rectsLast[1, 0] = new BorderCell(new Position(w, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, pr2, pl));
-				rectsLast[1, 1] = new BorderCell(new Position(wf, pos2), new BorderLayout<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
+				rectsLast[0, 0] = new BorderCell(new Position(w, h), new SideMap<BorderDrawing.BorderEdge>(null, pl, null, null));
+				rectsLast[0, 1] = new BorderCell(new Position(wf, h), new SideMap<BorderDrawing.BorderEdge>(null, pr3, null, null));
+				rectsLast[1, 0] = new BorderCell(new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, pr2, pl));
+				rectsLast[1, 1] = new BorderCell(new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
 				BorderCell.Paint(rectsLast, Span, Canvas.EmptyDrawingStyle);
 			}
 			// Remplissage lignes intermédiaires
@@ -255,14 +255,14 @@ namespace Dalronia.Formatting.Layout {
 						wf -= b2.Length / 2;
 						pr3 = new BorderDrawing.BorderEdge(b2, 0, Edge.Right, Span, Edge.Right);
 					}
-					rectsMiddle[0, 0] = new BorderCell(new Position(w, posh), new BorderLayout<BorderDrawing.BorderEdge>(null, pl, null, null));
-					rectsMiddle[1, 0] = new BorderCell(new Position(w, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, null, pl));
+					rectsMiddle[0, 0] = new BorderCell(new Position(w, posh), new SideMap<BorderDrawing.BorderEdge>(null, pl, null, null));
+					rectsMiddle[1, 0] = new BorderCell(new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pl));
 					// rectsMiddle is a 2×1 grid that is filled and painted once for the left line
 					// and then overwritten for the right line, so each Paint call must come before
 					// the array is refilled.
 					BorderCell.Paint(rectsMiddle, Span, Canvas.EmptyDrawingStyle);
-					rectsMiddle[0, 0] = new BorderCell(new Position(wf, posh), new BorderLayout<BorderDrawing.BorderEdge>(null, pr3, null, null));
-					rectsMiddle[1, 0] = new BorderCell(new Position(wf, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, null, pr3));
+					rectsMiddle[0, 0] = new BorderCell(new Position(wf, posh), new SideMap<BorderDrawing.BorderEdge>(null, pr3, null, null));
+					rectsMiddle[1, 0] = new BorderCell(new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pr3));
 					BorderCell.Paint(rectsMiddle, Span, Canvas.EmptyDrawingStyle);
 				}
 				hf = pos2;
@@ -336,10 +336,10 @@ namespace Dalronia.Formatting.Layout {
 				wf -= b2.Length / 2;
 				pr3 = new BorderDrawing.BorderEdge(b2, 0, Edge.Right, Span, Edge.Right);
 			}
-			cells[0, 0] = new BorderCell(new Position(w, h), new BorderLayout<BorderDrawing.BorderEdge>(null, pl, pr, null));
-			cells[0, 1] = new BorderCell(new Position(wf, h), new BorderLayout<BorderDrawing.BorderEdge>(pr, pr3, null, null));
-			cells[1, 0] = new BorderCell(new Position(w, pos2), new BorderLayout<BorderDrawing.BorderEdge>(null, null, pr2, pl));
-			cells[1, 1] = new BorderCell(new Position(wf, pos2), new BorderLayout<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
+			cells[0, 0] = new BorderCell(new Position(w, h), new SideMap<BorderDrawing.BorderEdge>(null, pl, pr, null));
+			cells[0, 1] = new BorderCell(new Position(wf, h), new SideMap<BorderDrawing.BorderEdge>(pr, pr3, null, null));
+			cells[1, 0] = new BorderCell(new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, pr2, pl));
+			cells[1, 1] = new BorderCell(new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
 			// Estampille
 			BorderCell.Paint(cells, Span, Canvas.EmptyDrawingStyle);
 		}
@@ -348,7 +348,7 @@ namespace Dalronia.Formatting.Layout {
 		/// The row crossing is taken from spec: 0 reads First, 1 Second, -1 Third; any other value
 		/// leaves it null. It is shifted by half its length, negatively when its Index is Edge.Top.
 		/// </summary>
-		private BorderLayout<BorderDrawing.BorderEdge> BuildOffsetBorderLines(BorderDrawing.BorderEdge P1, BorderDrawing.BorderEdge P2, CellBorder SuperiorBorderColumn, CellBorder SuperiorBorderRow, int spec) {
+		private SideMap<BorderDrawing.BorderEdge> BuildOffsetBorderLines(BorderDrawing.BorderEdge P1, BorderDrawing.BorderEdge P2, CellBorder SuperiorBorderColumn, CellBorder SuperiorBorderRow, int spec) {
 			// Sélection bords de ligne supérieure
 			BorderDrawing.BorderEdge CrossUp = null;
 			if (SuperiorBorderRow != null) {
@@ -384,12 +384,12 @@ namespace Dalronia.Formatting.Layout {
 			if (P1 == null && CrossDown == null && CrossUp == null && P2 == null)
 				return emptyLines;
 			else
-				return new BorderLayout<BorderDrawing.BorderEdge>(P1, CrossDown, CrossUp, P2);
+				return new SideMap<BorderDrawing.BorderEdge>(P1, CrossDown, CrossUp, P2);
 		}
 		/// <summary>
 		/// This matches BuildOffsetBorderLines except that the row crossing always uses offset 0.
 		/// </summary>
-		private BorderLayout<BorderDrawing.BorderEdge> BuildBorderLines(BorderDrawing.BorderEdge P1, BorderDrawing.BorderEdge P2, CellBorder SuperiorBorderColumn, CellBorder SuperiorBorderRow, int spec) {
+		private SideMap<BorderDrawing.BorderEdge> BuildBorderLines(BorderDrawing.BorderEdge P1, BorderDrawing.BorderEdge P2, CellBorder SuperiorBorderColumn, CellBorder SuperiorBorderRow, int spec) {
 			// Sélection bords de ligne supérieure
 			BorderDrawing.BorderEdge CrossUp = null;
 			if (SuperiorBorderRow != null) {
@@ -422,7 +422,7 @@ namespace Dalronia.Formatting.Layout {
 			if (P1 == null && CrossDown == null && CrossUp == null && P2 == null)
 				return emptyLines;
 			else
-				return new BorderLayout<BorderDrawing.BorderEdge>(P1, CrossDown, CrossUp, P2);
+				return new SideMap<BorderDrawing.BorderEdge>(P1, CrossDown, CrossUp, P2);
 		}
 	}
 }

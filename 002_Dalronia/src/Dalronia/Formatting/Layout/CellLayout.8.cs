@@ -286,7 +286,7 @@ namespace Dalronia.Formatting.Layout
         {
             if (Definition.n6124)
             {
-                ValueMap<Interval> bounds = new BorderLayout<Interval>(new Interval(double.NaN), new Interval(double.NaN));
+                ValueMap<Interval> bounds = new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
                 AxisLayout layout = CreateAxisLayout(bounds);
                 ResolveAxes(layout, bounds);
                 if (double.IsNaN(values[Span.Left].n1D19))

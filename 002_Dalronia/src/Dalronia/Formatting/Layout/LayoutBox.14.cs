@@ -213,7 +213,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		private delegate BorderFactory<BorderLines.BorderSegment> CellBorderResolver(BorderLines.BorderSegment first,BorderLines.BorderSegment second,BorderCell firstCell,BorderCell secondCell,int index);
+		private delegate SideMap<BorderLines.BorderSegment> CellBorderResolver(BorderLines.BorderSegment first,BorderLines.BorderSegment second,BorderCell firstCell,BorderCell secondCell,int index);
 		private delegate void CellRenderer(TableContent.TableCell cell,int column,TableLayoutState state,CellOffset offset);
 
 		private class BorderPainter

@@ -21,10 +21,10 @@ namespace Dalronia.Formatting.Layout
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{
 		[Buffer]
-		internal SideTable<bool> Flags = new SideTable<bool>();
+		internal SideMap<bool> Flags = new SideMap<bool>();
 		protected double Scale = -1;
 		protected internal Vector Origin = Vector.NaN;
-		private readonly SideTable<BorderLines.BorderSegment> cache = new SideTable<BorderLines.BorderSegment>();
+		private readonly SideMap<BorderLines.BorderSegment> cache = new SideMap<BorderLines.BorderSegment>();
 
 		/// <summary>
 		/// Lays out this box's children between cursor and limit. A box that sets up its own
@@ -503,7 +503,7 @@ namespace Dalronia.Formatting.Layout
 		public virtual IMutableSideValues<Interval> CreateMeasures()
 		{
 			// NaN marks a constraint as unset. Arrange relies on this when it checks IsNaN.
-			return new SideTable<Interval>(new Interval(double.NaN), new Interval(double.NaN));
+			return new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
 		}
 
 		public virtual Vector? ExplicitOrigin

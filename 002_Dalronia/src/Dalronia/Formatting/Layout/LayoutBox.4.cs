@@ -506,7 +506,7 @@ namespace Dalronia.Formatting.Layout {
         /// Отрисовать границы.
         /// </summary>
         protected void PaintBorders(CellOffset location) {
-            var borders = new BorderFactory<BorderLines.BorderSegment>();
+            var borders = new SideMap<BorderLines.BorderSegment>();
             foreach (Side side in Measure.AllSides) {
                 if (!Border.IsNullOrEmpty(Offsets.GetBorder(side))) {
                     // End and After borders may be drawn from the opposite edge when a subclass
@@ -531,7 +531,7 @@ namespace Dalronia.Formatting.Layout {
                 var corner = location + Measure.Along(side, borderBox.baseBox[side] + .5 * borderBox.offset[side]) +
                     Measure.Along(ortho, borderBox.baseBox[ortho] + .5 * borderBox.offset[ortho]);
 
-                var cornerBorders = new BorderFactory<BorderLines.BorderSegment>();
+                var cornerBorders = new SideMap<BorderLines.BorderSegment>();
                 cornerBorders[Measure.Opposite(side)] = borders[ortho];
                 cornerBorders[Measure.Opposite(ortho)] = borders[side];
                 if (side == Edges.End) {
@@ -847,7 +847,7 @@ namespace Dalronia.Formatting.Layout {
             // For deferred boxes, only the NaN (auto) constraints are filled from a layout done
             // without bounds. Explicit values are kept.
             if (Style.IsDeferred) {
-                var unbounded = new BorderFactory<RangeItem>(new RangeItem(Double.NaN), new RangeItem(Double.NaN));
+                var unbounded = new SideMap<RangeItem>(new RangeItem(Double.NaN), new RangeItem(Double.NaN));
                 LayoutState state = CreateLayoutState(unbounded);
                 ApplyConstraints(state, unbounded);
                 if (Double.IsNaN(constraints[Edges.Left].Value)) {

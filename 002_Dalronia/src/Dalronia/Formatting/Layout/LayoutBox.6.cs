@@ -581,10 +581,10 @@ namespace Dalronia.Formatting.Layout
                                                                           info.EdgeStyle, false),
                                                                0, this.Edges.Before, this.Edges, this.Edges.Before);
                         CellOffset tp = this.Origin + Measure.Along(this.Edges.Start, this.Offsets[this.Edges.Start]);
-                        fld[0, 0] = new CellBorders(tp, SideTable<BorderLines.BorderSegment>.Create(
+                        fld[0, 0] = new CellBorders(tp, SideMap<BorderLines.BorderSegment>.FromStartEnd(
                                                             this.Edges, null, null, null, segment));
                         CellOffset tp1 = this.Origin + Measure.Along(this.Edges.End, this.Offsets[this.Edges.End]);
-                        fld[0, 1] = new CellBorders(tp1, SideTable<BorderLines.BorderSegment>.Create(
+                        fld[0, 1] = new CellBorders(tp1, SideMap<BorderLines.BorderSegment>.FromStartEnd(
                                                              this.Edges, null, null, segment, null));
                         CellBorders.Paint(fld, this.Edges, this.Publisher.Dest);
                         break;

@@ -148,15 +148,15 @@ namespace Dalronia.Formatting.Layout
 
                 // Create areas to paint border.
                 areas[0, 0] = new CellBorders(startCorner,
-                    SideTable<BorderLines.BorderSegment>.Create(this.Edges, null, startSegment, null, beforeSegment));
+                    SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, null, startSegment, null, beforeSegment));
                 // Combine builds the end-before corner from the start corner's before coordinate
                 // and the end corner's end coordinate; [1,0] does the same for start-after.
                 areas[0, 1] = new CellBorders(CellOffset.Combine(startCorner, this.Edges.Before, endCorner, this.Edges.End),
-                    SideTable<BorderLines.BorderSegment>.Create(this.Edges, null, endSegment, beforeSegment, null));
+                    SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, null, endSegment, beforeSegment, null));
                 areas[1, 0] = new CellBorders(CellOffset.Combine(startCorner, this.Edges.Start, endCorner, this.Edges.After),
-                    SideTable<BorderLines.BorderSegment>.Create(this.Edges, startSegment, null, null, afterSegment));
+                    SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, null, null, afterSegment));
                 areas[1, 1] = new CellBorders(endCorner,
-                    SideTable<BorderLines.BorderSegment>.Create(this.Edges, endSegment, null, afterSegment, null));
+                    SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, endSegment, null, afterSegment, null));
                 CellBorders.Paint(areas, this.Edges, this.Publisher.Dest);
             }
             else
@@ -223,15 +223,15 @@ namespace Dalronia.Formatting.Layout
 
                     // Create areas to paint border.
                     areas[0, 0] = new CellBorders(startCorner,
-                        SideTable<BorderLines.BorderSegment>.Create(this.Edges, null, startSegment, null, beforeSegment));
+                        SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, null, startSegment, null, beforeSegment));
                     areas[0, 1] = new CellBorders(CellOffset.Combine(startCorner, this.Edges.Before, endCorner, this.Edges.End),
-                        SideTable<BorderLines.BorderSegment>.Create(this.Edges, null, endSegment, beforeSegment, null));
+                        SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, null, endSegment, beforeSegment, null));
                     // In the first-row pass the after corners get no after segment, so no
                     // horizontal line crosses the span under its first row.
                     areas[1, 0] = new CellBorders(CellOffset.Combine(startCorner, this.Edges.Start, endCorner, this.Edges.After),
-                        SideTable<BorderLines.BorderSegment>.Create(this.Edges, startSegment, null, null, null));
+                        SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, null, null, null));
                     areas[1, 1] = new CellBorders(endCorner,
-                        SideTable<BorderLines.BorderSegment>.Create(this.Edges, endSegment, null, null, null));
+                        SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, endSegment, null, null, null));
                     CellBorders.Paint(areas, this.Edges, this.Publisher.Dest);
                 }
                 // The last row is found as cell.Row + rowOffset + RowSpan - 1, so that index must
@@ -310,13 +310,13 @@ namespace Dalronia.Formatting.Layout
 
                     // Create areas to paint border.
                     areas[0, 0] = new CellBorders(startCorner,
-                        SideTable<BorderLines.BorderSegment>.Create(this.Edges, null, startSegment, null, null));
+                        SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, null, startSegment, null, null));
                     areas[0, 1] = new CellBorders(CellOffset.Combine(startCorner, this.Edges.Before, endCorner, this.Edges.End),
-                        SideTable<BorderLines.BorderSegment>.Create(this.Edges, null, endSegment, null, null));
+                        SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, null, endSegment, null, null));
                     areas[1, 0] = new CellBorders(CellOffset.Combine(startCorner, this.Edges.Start, endCorner, this.Edges.After),
-                        SideTable<BorderLines.BorderSegment>.Create(this.Edges, startSegment, null, null, afterSegment));
+                        SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, null, null, afterSegment));
                     areas[1, 1] = new CellBorders(endCorner,
-                        SideTable<BorderLines.BorderSegment>.Create(this.Edges, endSegment, null, afterSegment, null));
+                        SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, endSegment, null, afterSegment, null));
                     CellBorders.Paint(areas, this.Edges, this.Publisher.Dest);
                 }
             }
@@ -402,13 +402,13 @@ namespace Dalronia.Formatting.Layout
 
             // Create areas to paint border.
             areas[0, 0] = new CellBorders(startCorner,
-                SideTable<BorderLines.BorderSegment>.Create(this.Edges, null, startSegment, null, beforeSegment));
+                SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, null, startSegment, null, beforeSegment));
             areas[0, 1] = new CellBorders(CellOffset.Combine(startCorner, this.Edges.Before, endCorner, this.Edges.End),
-                SideTable<BorderLines.BorderSegment>.Create(this.Edges, null, endSegment, beforeSegment, null));
+                SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, null, endSegment, beforeSegment, null));
             areas[1, 0] = new CellBorders(CellOffset.Combine(startCorner, this.Edges.Start, endCorner, this.Edges.After),
-                SideTable<BorderLines.BorderSegment>.Create(this.Edges, startSegment, null, null, afterSegment));
+                SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, null, null, afterSegment));
             areas[1, 1] = new CellBorders(endCorner,
-                SideTable<BorderLines.BorderSegment>.Create(this.Edges, endSegment, null, afterSegment, null));
+                SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, endSegment, null, afterSegment, null));
             CellBorders.Paint(areas, this.Edges, this.Publisher.Dest);
         }
 
@@ -417,7 +417,7 @@ namespace Dalronia.Formatting.Layout
         /// Border, 1 its InnerBorder, -1 its OuterBorder; any other value leaves the neighbour
         /// without a segment.
         /// </summary>
-        private SideTable<BorderLines.BorderSegment> ResolveCornerBorders(BorderLines.BorderSegment beforeSegment, BorderLines.BorderSegment startSegment, BorderCell sideCell, BorderCell neighbourCell, int mode)
+        private SideMap<BorderLines.BorderSegment> ResolveCornerBorders(BorderLines.BorderSegment beforeSegment, BorderLines.BorderSegment startSegment, BorderCell sideCell, BorderCell neighbourCell, int mode)
         {
             BorderLines.BorderSegment neighbourSegment = null;
             if (neighbourCell != null)
@@ -461,7 +461,7 @@ namespace Dalronia.Formatting.Layout
             // one, so callers must not change what they get back.
             if (beforeSegment != null || sideSegment != null || neighbourSegment != null || startSegment != null)
             {
-                return SideTable<BorderLines.BorderSegment>.Create(this.Edges, startSegment, sideSegment, beforeSegment, neighbourSegment);
+                return SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, sideSegment, beforeSegment, neighbourSegment);
             }
             return cache;
         }
@@ -470,7 +470,7 @@ namespace Dalronia.Formatting.Layout
         /// Same as ResolveCornerBorders, except that the neighbour segment is not shifted: along a
         /// side the line runs straight through, so its offset stays 0.
         /// </summary>
-        private SideTable<BorderLines.BorderSegment> ResolveSideBorders(BorderLines.BorderSegment beforeSegment, BorderLines.BorderSegment startSegment, BorderCell sideCell, BorderCell neighbourCell, int mode)
+        private SideMap<BorderLines.BorderSegment> ResolveSideBorders(BorderLines.BorderSegment beforeSegment, BorderLines.BorderSegment startSegment, BorderCell sideCell, BorderCell neighbourCell, int mode)
         {
             BorderLines.BorderSegment neighbourSegment = null;
             if (neighbourCell != null)
@@ -509,7 +509,7 @@ namespace Dalronia.Formatting.Layout
             // With every segment null the shared cache table is returned here as well.
             if (beforeSegment != null || sideSegment != null || neighbourSegment != null || startSegment != null)
             {
-                return SideTable<BorderLines.BorderSegment>.Create(this.Edges, startSegment, sideSegment, beforeSegment, neighbourSegment);
+                return SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, sideSegment, beforeSegment, neighbourSegment);
             }
             return cache;
         }

@@ -36,7 +36,7 @@ namespace Dalronia.Layout.Formatting
 					case ContentKind.Cell:
 						// The two stacked margins and two zero-length margins are laid out against
 						// the box's own edges, so their placement follows the writing orientation.
-						return new BoxModel(box, new NodeBase(), SideTable<Dalronia.Formatting.Margin>.FromEdges(box.Edges, new StackedMargin(FlowEmpty.Empty),
+						return new BoxModel(box, new NodeBase(), SideMap<Dalronia.Formatting.Margin>.FromStartEnd(box.Edges, new StackedMargin(FlowEmpty.Empty),
 							new StackedMargin(FlowEmpty.Empty), new LengthMargin(0, false, true), new LengthMargin(0, false, true)));
 
 					case ContentKind.Placeholder:
@@ -56,7 +56,7 @@ namespace Dalronia.Layout.Formatting
 						if (this.AcceptsChildren)
 							return formatter.BuildFormatResult(node, (FormatElement)box, true, false, true, true, true, context);
 						else if (this.Positioned)
-							return new BoxModel(box, new NodeBase(), SideTable<Dalronia.Formatting.Margin>.FromEdges(box.Parent.Edges,
+							return new BoxModel(box, new NodeBase(), SideMap<Dalronia.Formatting.Margin>.FromStartEnd(box.Parent.Edges,
 								new LengthMargin(0, false, true), new LengthMargin(0, false, true), new StackedMargin(FlowEmpty.Empty), new StackedMargin(FlowEmpty.Empty)));
 						else return new BoxModel(box, new NodeBase(), new UniformBorderSet<Dalronia.Formatting.Margin>(new LengthMargin(0, false, true)));
 				}

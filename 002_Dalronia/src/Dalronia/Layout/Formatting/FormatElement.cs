@@ -625,9 +625,9 @@ namespace Dalronia.Layout.Formatting
                 // is the start corner of a boundary and column 1 the end corner.
                 int count = Children.Count;
                 var corners = new Vector[count + 1, 2];
-                var borders = new SideTable<BorderLines.BorderSegment>[count + 1, 2];
-                borders[0, 0] = new SideTable<BorderLines.BorderSegment>();
-                borders[0, 1] = new SideTable<BorderLines.BorderSegment>();
+                var borders = new SideMap<BorderLines.BorderSegment>[count + 1, 2];
+                borders[0, 0] = new SideMap<BorderLines.BorderSegment>();
+                borders[0, 1] = new SideMap<BorderLines.BorderSegment>();
                 for (int i = 0; i < count; i++)
                 {
                     LayoutBox child = Children[i];
@@ -638,7 +638,7 @@ namespace Dalronia.Layout.Formatting
                         // base.FinishProcessing is skipped too.
                         return;
                     }
-                    var segments = new SideTable<BorderLines.BorderSegment>();
+                    var segments = new SideMap<BorderLines.BorderSegment>();
                     foreach (Side side in SideHelper.All)
                     {
                         if (!Border.IsNullOrEmpty(child.Offsets.GetBorder(side)))
@@ -646,8 +646,8 @@ namespace Dalronia.Layout.Formatting
                             segments[side] = new BorderLines.BorderSegment(child.Offsets.GetBorder(side), 0d, side, Edges, side);
                         }
                     }
-                    borders[i + 1, 0] = new SideTable<BorderLines.BorderSegment>();
-                    borders[i + 1, 1] = new SideTable<BorderLines.BorderSegment>();
+                    borders[i + 1, 0] = new SideMap<BorderLines.BorderSegment>();
+                    borders[i + 1, 1] = new SideMap<BorderLines.BorderSegment>();
                     Vector location = child.ComputeLocation(origin, LayoutContext.Create(0, Edges.Direction), Edges);
                     foreach (Side side in SideHelper.All)
                     {
@@ -2009,7 +2009,7 @@ namespace Dalronia.Layout.Formatting
         private LayoutState CreateLayoutStateFor(IXmlNode node)
         {
             var state = new LayoutState();
-            state.Segments = new SideTable<LayoutState.RowPlan>(new LayoutState.RowPlan(), new LayoutState.RowPlan());
+            state.Segments = new SideMap<LayoutState.RowPlan>(new LayoutState.RowPlan(), new LayoutState.RowPlan());
             if (node != null && node.Name.LocalName.Code != 3724)
             {
                 if (node.Name.LocalName.Code == 4305)
@@ -3231,7 +3231,7 @@ namespace Dalronia.Layout.Formatting
             table.WidthMode = TableContent.ColumnWidthMode.Shrinkable;
             table.HeightMode = TableContent.ColumnWidthMode.Shrinkable;
             var style = MarkupNode.Style;
-            var noBorders = new SideTable<Border>((Border)null, (Border)null);
+            var noBorders = new SideMap<Border>((Border)null, (Border)null);
             for (int i = 0; i < table.Columns.Length; i++)
             {
                 var columnStyle = ((ElementNode)table.ColumnNodes[i]).Style;
@@ -3260,7 +3260,7 @@ namespace Dalronia.Layout.Formatting
                         if (((ElementNode)cell.Element.SourceNode).Attributes[6032] != null)
                         {
                             var none = new Border(0d, new ColorValue(SRgbColorSpace.Instance, new double[] { 1d, 1d, 1d }), BorderStyle.Nil, false);
-                            table.Cells[row, column] = new TableContent.CellBorder(new SideTable<Border>(none, none));
+                            table.Cells[row, column] = new TableContent.CellBorder(new SideMap<Border>(none, none));
                             cell.Width = cellStyle.Get<LengthAttribute>(Keys.ImageAttribute);
                         }
                         else
@@ -3342,7 +3342,7 @@ namespace Dalronia.Layout.Formatting
                             {
                                 IsBorderMissing(cellStyle, out afterBorder, row == table.Cells.GetLength(0) - 1 ? Keys.BorderLeft : Keys.BorderEnd);
                             }
-                            SideTable<Border> borders = SideTable<Border>.Create(Edges, beforeBorder ?? Border.Empty, afterBorder ?? Border.Empty, startBorder ?? Border.Empty, endBorder ?? Border.Empty);
+                            SideMap<Border> borders = SideMap<Border>.FromStartEnd(Edges, beforeBorder ?? Border.Empty, afterBorder ?? Border.Empty, startBorder ?? Border.Empty, endBorder ?? Border.Empty);
                             table.Cells[row, column] = new TableContent.CellBorder(borders);
                             cell.Width = cellStyle.Get<LengthAttribute>(Keys.ImageAttribute) as NumberAttribute;
                             cell.VerticalAlign = Context.MapAlignment(cellStyle.Get<Underline2>(Keys.VerticalDock));
@@ -3371,7 +3371,7 @@ namespace Dalronia.Layout.Formatting
             BorderLine leftLine = style.Get<BorderLine>(Keys.BorderLeft);
             BorderLine bottomLine = style.Get<BorderLine>(Keys.BorderBottom);
             BorderLine rightLine = style.Get<BorderLine>(Keys.BorderRight);
-            table.Borders = SideTable<Border>.Create(Edges,
+            table.Borders = SideMap<Border>.FromStartEnd(Edges,
                 topLine == null ? Border.Empty : (Border)topLine,
                 leftLine == null ? Border.Empty : (Border)leftLine,
                 bottomLine == null ? Border.Empty : (Border)bottomLine,

@@ -15,7 +15,7 @@ namespace Dalronia.Layout.Formatting
         {
             // The same node is passed to every helper, cast once per call. Each helper returns the
             // shared empty instance when its flag is off, and the check below relies on that.
-            SideTable<Margin> margins = ComputeMargin((Dalronia.Formatting.Contents.ContentElement)node, format, isFirst, isLast,
+            SideMap<Margin> margins = ComputeMargin((Dalronia.Formatting.Contents.ContentElement)node, format, isFirst, isLast,
                                          withMargins, state);
             IMutableSideValues<Padding> paddings = ComputePadding((Dalronia.Formatting.Contents.ContentElement)node, format, withPaddings);
             IMutableSideValues<Border> borders = GetBorders((Dalronia.Formatting.Contents.ContentElement)node, format, withBorders, state);
@@ -43,7 +43,7 @@ namespace Dalronia.Layout.Formatting
         /// on all sides when absolute, stacked before/after on the first element, stacked end sides
         /// on the last element, and zero lengths in between.
         /// </summary>
-        internal SideTable<Dalronia.Formatting.Margin> ComputeMargin(Dalronia.Formatting.Contents.ContentElement element, FormatElement format, bool isFirst, bool isLast, bool withMargins, ContextState state)
+        internal SideMap<Dalronia.Formatting.Margin> ComputeMargin(Dalronia.Formatting.Contents.ContentElement element, FormatElement format, bool isFirst, bool isLast, bool withMargins, ContextState state)
         {
             if (withMargins && format.Style.Type != Dalronia.Formatting.Layout.ContentKind.Inline && element.SourceNode != null)
             {
@@ -73,7 +73,7 @@ namespace Dalronia.Layout.Formatting
 
             if (format.Style.IsAbsolute)
             {
-                return SideTable<Dalronia.Formatting.Margin>.FromSides(
+                return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(
                     edges,
                     (Dalronia.Formatting.Margin)new Dalronia.Formatting.LengthMargin(0d, false, true),
                     new Dalronia.Formatting.LengthMargin(0d, false, true),
@@ -83,7 +83,7 @@ namespace Dalronia.Layout.Formatting
             }
             else if (isFirst)
             {
-                return SideTable<Dalronia.Formatting.Margin>.FromSides(
+                return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(
                     edges,
                     new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty),
                     new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty),
@@ -93,7 +93,7 @@ namespace Dalronia.Layout.Formatting
             }
             else if (isLast)
             {
-                return SideTable<Dalronia.Formatting.Margin>.FromSides(
+                return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(
                     edges,
                     new Dalronia.Formatting.LengthMargin(0d, false, true),
                     new Dalronia.Formatting.LengthMargin(0d, false, true),
@@ -103,7 +103,7 @@ namespace Dalronia.Layout.Formatting
             }
             else
             {
-                return SideTable<Dalronia.Formatting.Margin>.FromSides(
+                return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(
                     edges,
                     new Dalronia.Formatting.LengthMargin(0d, false, true),
                     new Dalronia.Formatting.LengthMargin(0d, false, true),
@@ -113,13 +113,13 @@ namespace Dalronia.Layout.Formatting
             }
         }
 
-        private SideTable<Dalronia.Formatting.Margin> ComputeSpacerMargin(Dalronia.Formatting.Contents.ContentElement element, FormatElement format, ContextState state)
+        private SideMap<Dalronia.Formatting.Margin> ComputeSpacerMargin(Dalronia.Formatting.Contents.ContentElement element, FormatElement format, ContextState state)
         {
             // The collapse flag applies only when there is no state or the state is in Flags mode.
             // In any other mode the spacer's side lengths never collapse.
             bool collapsed = (state == null || state.mode == FormatOption.Flags) &&
                 (((ElementNode)element.SourceNode).ElementStyle.Get<bool>(Dalronia.Numbering.Keys.Collapsed));
-            return SideTable<Dalronia.Formatting.Margin>.FromSides(
+            return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(
                 format.Parent.Edges,
                 new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty),
                 new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty),
@@ -128,9 +128,9 @@ namespace Dalronia.Layout.Formatting
                 );
         }
 
-        private SideTable<Dalronia.Formatting.Margin> ComputeZeroMargin(Dalronia.Formatting.Contents.ContentElement element, FormatElement format)
+        private SideMap<Dalronia.Formatting.Margin> ComputeZeroMargin(Dalronia.Formatting.Contents.ContentElement element, FormatElement format)
         {
-            return SideTable<Dalronia.Formatting.Margin>.FromSides(
+            return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(
                 format.Parent.Edges,
                 (Dalronia.Formatting.Margin)new Dalronia.Formatting.LengthMargin(0d, false, true),
                 new Dalronia.Formatting.LengthMargin(0d, false, true),
@@ -163,7 +163,7 @@ namespace Dalronia.Layout.Formatting
             return null;
         }
 
-        private SideTable<Dalronia.Formatting.Margin> ComputeLeftMargin(Dalronia.Formatting.Contents.ContentElement element, FormatElement format)
+        private SideMap<Dalronia.Formatting.Margin> ComputeLeftMargin(Dalronia.Formatting.Contents.ContentElement element, FormatElement format)
         {
             double top = 0;
             double right = 0;
@@ -274,7 +274,7 @@ namespace Dalronia.Layout.Formatting
             // sides become zero lengths with the collapse flag set instead of stacked margins.
             if (format.Style.IsVertical)
             {
-                return SideTable<Dalronia.Formatting.Margin>.FromSides(
+                return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(
                     format.Parent.Edges,
                     (Dalronia.Formatting.Margin)new Dalronia.Formatting.LengthMargin(0d, true, true),
                     new Dalronia.Formatting.LengthMargin(0d, true, true),
@@ -283,7 +283,7 @@ namespace Dalronia.Layout.Formatting
             }
             else
             {
-                return SideTable<Dalronia.Formatting.Margin>.FromSides(
+                return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(
                     format.Parent.Edges,
                     new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty),
                     new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty),
@@ -371,7 +371,7 @@ namespace Dalronia.Layout.Formatting
         /// Walks two fixed child levels down to find the margin attributes. If either child is
         /// missing, or the source node is null, the fallback margins are used.
         /// </summary>
-        private SideTable<Dalronia.Formatting.Margin> ComputeMarginFromAttributes(Dalronia.Formatting.Contents.ContentElement element, FormatElement format)
+        private SideMap<Dalronia.Formatting.Margin> ComputeMarginFromAttributes(Dalronia.Formatting.Contents.ContentElement element, FormatElement format)
         {
             double first = 0;
             double second = 0;
@@ -445,7 +445,7 @@ namespace Dalronia.Layout.Formatting
                     // Absolute elements take all four values as plain lengths. Otherwise the two
                     // values on the flow axis become stacked margins with a priority of
                     // Int32.MaxValue, and the other two stay plain lengths.
-                    return SideTable<Dalronia.Formatting.Margin>.FromSides(edges,
+                    return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(edges,
                         (Dalronia.Formatting.Margin)new Dalronia.Formatting.LengthMargin(third, false, true),
                         new Dalronia.Formatting.LengthMargin(fourth, false, true),
                         new Dalronia.Formatting.LengthMargin(first, false, true),
@@ -453,7 +453,7 @@ namespace Dalronia.Layout.Formatting
                 }
                 else if (format.Style.IsVertical)
                 {
-                    return SideTable<Dalronia.Formatting.Margin>.FromSides(edges,
+                    return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(edges,
                         (Dalronia.Formatting.Margin)new Dalronia.Formatting.StackedMargin(FlowEmpty.Create(third, Int32.MaxValue, false)),
                         new Dalronia.Formatting.StackedMargin(FlowEmpty.Create(fourth, Int32.MaxValue, false)),
                         (Dalronia.Formatting.Margin)new Dalronia.Formatting.LengthMargin(first, false, true),
@@ -461,7 +461,7 @@ namespace Dalronia.Layout.Formatting
                 }
                 else
                 {
-                    return SideTable<Dalronia.Formatting.Margin>.FromSides(edges,
+                    return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(edges,
                         (Dalronia.Formatting.Margin)new Dalronia.Formatting.LengthMargin(third, false, true),
                         new Dalronia.Formatting.LengthMargin(fourth, false, true),
                         (Dalronia.Formatting.Margin)new Dalronia.Formatting.StackedMargin(FlowEmpty.Create(first, Int32.MaxValue, false)),
@@ -475,20 +475,20 @@ namespace Dalronia.Layout.Formatting
         /// Zero margins matching the three cases in ComputeMarginFromAttributes: all lengths when
         /// absolute, otherwise stacked margins on the sides that lie along the flow.
         /// </summary>
-        private SideTable<Dalronia.Formatting.Margin> ComputeFallbackMargin(bool isAbsolute, bool isVertical, LayoutContext edges)
+        private SideMap<Dalronia.Formatting.Margin> ComputeFallbackMargin(bool isAbsolute, bool isVertical, LayoutContext edges)
         {
             if (isAbsolute)
             {
-                return SideTable<Dalronia.Formatting.Margin>.FromSides(edges, (Dalronia.Formatting.Margin)new Dalronia.Formatting.LengthMargin(0d, false, true), new Dalronia.Formatting.LengthMargin(0d, false, true), new Dalronia.Formatting.LengthMargin(0d, false, true), new Dalronia.Formatting.LengthMargin(0d, false, true));
+                return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(edges, (Dalronia.Formatting.Margin)new Dalronia.Formatting.LengthMargin(0d, false, true), new Dalronia.Formatting.LengthMargin(0d, false, true), new Dalronia.Formatting.LengthMargin(0d, false, true), new Dalronia.Formatting.LengthMargin(0d, false, true));
             }
             else if (isVertical)
             {
-                return SideTable<Dalronia.Formatting.Margin>.FromSides(edges, (Dalronia.Formatting.Margin)new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty), new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty), (Dalronia.Formatting.Margin)new Dalronia.Formatting.LengthMargin(0d, false, true), new Dalronia.Formatting.LengthMargin(0d, false, true));
+                return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(edges, (Dalronia.Formatting.Margin)new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty), new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty), (Dalronia.Formatting.Margin)new Dalronia.Formatting.LengthMargin(0d, false, true), new Dalronia.Formatting.LengthMargin(0d, false, true));
 
             }
             else
             {
-                return SideTable<Dalronia.Formatting.Margin>.FromSides(edges, (Dalronia.Formatting.Margin)new Dalronia.Formatting.LengthMargin(0d, false, true), new Dalronia.Formatting.LengthMargin(0d, false, true), (Dalronia.Formatting.Margin)new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty), new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty));
+                return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(edges, (Dalronia.Formatting.Margin)new Dalronia.Formatting.LengthMargin(0d, false, true), new Dalronia.Formatting.LengthMargin(0d, false, true), (Dalronia.Formatting.Margin)new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty), new Dalronia.Formatting.StackedMargin(FlowEmpty.Empty));
             }
         }
 
@@ -505,7 +505,7 @@ namespace Dalronia.Layout.Formatting
             return true;
         }
 
-        private SideTable<Dalronia.Formatting.Margin> ComputeSideMargins(Dalronia.Formatting.Contents.ContentElement element, FormatElement format, ContextState state)
+        private SideMap<Dalronia.Formatting.Margin> ComputeSideMargins(Dalronia.Formatting.Contents.ContentElement element, FormatElement format, ContextState state)
         {
             Dalronia.Numbering.Style style = ((ElementNode)element.SourceNode).ElementStyle;
             bool isOnlyChild = false;
@@ -516,7 +516,7 @@ namespace Dalronia.Layout.Formatting
             if (((ElementNode)element.SourceNode).FindChild(486543518) == null &&
                 ((ElementNode)element.SourceNode).SelectSingleNode(new int[] { 486543359, 486543918 }) != null)
             {
-                return SideTable<Dalronia.Formatting.Margin>.FromSides(format.Edges,
+                return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(format.Edges,
                                 new Dalronia.Formatting.StackedMargin(FlowEmpty.Create(0d, 1, false)),
                                 new Dalronia.Formatting.StackedMargin(FlowEmpty.Create(0d, 1, false)),
                                 new Dalronia.Formatting.LengthMargin(0d, true, false),
@@ -661,7 +661,7 @@ namespace Dalronia.Layout.Formatting
                 after = FlowEmpty.Create(0d, 1, fill);
             }
 
-            return SideTable<Dalronia.Formatting.Margin>.FromSides(format.Edges, (Dalronia.Formatting.Margin)new Dalronia.Formatting.StackedMargin(before), new Dalronia.Formatting.StackedMargin(after), startMargin, endMargin);	
+            return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(format.Edges, (Dalronia.Formatting.Margin)new Dalronia.Formatting.StackedMargin(before), new Dalronia.Formatting.StackedMargin(after), startMargin, endMargin);	
         }
 
         private bool IsLastChild(IXmlNode node)
@@ -816,7 +816,7 @@ namespace Dalronia.Layout.Formatting
             // One padding of 2.5 is shared by both flow-axis sides, and the other two sides stay
             // empty.
             Dalronia.Formatting.Padding padding = new Dalronia.Formatting.Padding(2.5, false);
-            return SideTable<Dalronia.Formatting.Padding>.FromSides(format.Edges, padding, padding,
+            return SideMap<Dalronia.Formatting.Padding>.FromStartEnd(format.Edges, padding, padding,
                 Dalronia.Formatting.Padding.Empty,
                 Dalronia.Formatting.Padding.Empty);
         }
@@ -837,7 +837,7 @@ namespace Dalronia.Layout.Formatting
             double left = cell.ElementStyle.Get<double>(Dalronia.Numbering.Keys.LeftOffset);
             double top = Double.IsNaN(cell.ElementStyle.Get<double>(Dalronia.Numbering.Keys.TopOffset)) ?  (cell.ElementStyle.Get<double>(Dalronia.Numbering.Keys.PaddingTop)) : (cell.ElementStyle.Get<double>(Dalronia.Numbering.Keys.TopOffset));
 
-            return SideTable<Dalronia.Formatting.Padding>.FromSides(format.Parent.Edges, new Dalronia.Formatting.Padding(bottom, false),
+            return SideMap<Dalronia.Formatting.Padding>.FromStartEnd(format.Parent.Edges, new Dalronia.Formatting.Padding(bottom, false),
                     new Dalronia.Formatting.Padding(left, false),
                     new Dalronia.Formatting.Padding(top, false),
                     new Dalronia.Formatting.Padding(right, false));

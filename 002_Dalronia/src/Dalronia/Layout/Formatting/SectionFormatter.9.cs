@@ -98,7 +98,7 @@ namespace Dalronia.Layout.Formatting {
 					}
 					// The constructor takes sides in the order right, top, bottom, left, matching
 					// the other SideTable calls in this file that start with right.
-					return new SideTable<Padding>(new Padding(marginRight, false),
+					return new SideMap<Padding>(new Padding(marginRight, false),
 											  new Padding(marginTop, false),
 											  new Padding(marginBottom, false),
 											  new Padding(marginLeft, false));
@@ -160,8 +160,8 @@ namespace Dalronia.Layout.Formatting {
 					state.previousElement[cellIndex.TopSide] -
 						state.currentElement[cellIndex.TopSide] :
 				0d, defaultColor, BorderStyle.Dotted, false);
-				return SideTable<Border>.
-					Create(cellIndex, left, top, Border.Empty, Border.Empty);
+				return SideMap<Border>.
+					FromStartEnd(cellIndex, left, top, Border.Empty, Border.Empty);
 			}
 			if (refresh && box.Style.Type != ContentKind.Inline && context.SourceNode != null) {
 				switch (((IXmlNode) context).Name.LocalName.Id) {
@@ -187,7 +187,7 @@ namespace Dalronia.Layout.Formatting {
 				new Border(0d, new ColorValue(SRgbColorSpace.Instance,
 				new double[] { 1, 1, 1 }),
 				BorderStyle.Single, false);
-			return new SideTable<Border>(border, border, border, leftBorder);
+			return new SideMap<Border>(border, border, border, leftBorder);
 		}
 
 		private IMutableSideValues<Border> GetImageBorders(ContentElement context, FormatElement box) {
@@ -243,7 +243,7 @@ namespace Dalronia.Layout.Formatting {
 				}
 			}
 
-			return new SideTable<Border>(rightBorder, topBorder, bottomBorder, leftBorder);
+			return new SideMap<Border>(rightBorder, topBorder, bottomBorder, leftBorder);
 		}
 
 		private Border ReadBorder(ElementNode context) {
@@ -381,7 +381,7 @@ namespace Dalronia.Layout.Formatting {
 					}
 
 					// Missing sides default to Border.Empty, so the table never holds null here.
-					return new SideTable<Border>
+					return new SideMap<Border>
 					(bottomBorder ?? Border.Empty,
 					topBorder ?? Border.Empty,
 					leftBorder ?? Border.Empty,
@@ -417,7 +417,7 @@ namespace Dalronia.Layout.Formatting {
 			Border left = (Border)style.Get<Box>(O.Padding).Left;
 
 			return
-				new SideTable<Border>(left, bottom, right, top);
+				new SideMap<Border>(left, bottom, right, top);
 		}
 
 		internal IMutableSideValues<Border> GetFirstGroupBorders(ContentElement context, FormatElement box, bool refresh) {
@@ -462,7 +462,7 @@ namespace Dalronia.Layout.Formatting {
 			Padding paddingLeft =
 				new Padding(style.Get<Box>(O.Margin).Left == null ? 0 : style.Get<Box>(O.Margin).Left.Space, false);
 			return
-				new SideTable<Padding>(paddingLeft, paddingBottom, paddingRight, paddingTop);
+				new SideMap<Padding>(paddingLeft, paddingBottom, paddingRight, paddingTop);
 		}
 
 		internal IMutableSideValues<Padding> GetContainerPadding(ContentElement context, FormatElement box) {
@@ -474,7 +474,7 @@ namespace Dalronia.Layout.Formatting {
 			Padding paddingRight = new Padding(style.Get<Box>(O.Margin).Inside.Space, false);
 			// Only the second slot carries the Inside spacing. The first and third slots are null,
 			// and the last is Padding.Empty.
-			return new SideTable<Padding>(null, paddingRight, null, Padding.Empty);
+			return new SideMap<Padding>(null, paddingRight, null, Padding.Empty);
 		}
 
 		internal IMutableSideValues<Border> GetStyleBorders(ContentElement context, FormatElement box) {
@@ -494,7 +494,7 @@ namespace Dalronia.Layout.Formatting {
 			Border left = (object)leftLine == null ? Border.Empty : (Border)leftLine;
 
 			return
-				new SideTable<Border>(left, bottom, right, top);
+				new SideMap<Border>(left, bottom, right, top);
 		}
 
 		internal IMutableSideValues<Border> GetGroupEdgeBorders(ContentElement context, FormatElement box) {
@@ -506,8 +506,8 @@ namespace Dalronia.Layout.Formatting {
 				// Without an Inside border, the first child keeps a null first edge and the last
 				// child a null second edge. Every other position is forced to Border.Empty.
 				int tableChildIndex = context.Parent3.Children3.IndexOf(context);
-				return SideTable<Border>.
-						Create(box.Edges, tableChildIndex == 0 ? null : Border.Empty,
+				return SideMap<Border>.
+						FromStartEnd(box.Edges, tableChildIndex == 0 ? null : Border.Empty,
 									   tableChildIndex == context.Parent3.Children3.Count - 1 ?
 											null : Border.Empty, null, null);
 			}
@@ -516,7 +516,7 @@ namespace Dalronia.Layout.Formatting {
 					BorderStyle.Single, false);
 			// Inside borders are drawn single-style with the style's width and colour. The last
 			// slot is emptied once the parent already has kids.
-			return SideTable<Border>.
+			return SideMap<Border>.
 					CreateForEdges(box.Edges, null, border, null,
 						 box.Parent.Kids.Count == 0 ? null : Border.Empty);
 		}
@@ -543,7 +543,7 @@ namespace Dalronia.Layout.Formatting {
 			Border right = (Border)style.Get<Box>(O.Padding).Left;
 
 			return
-				new SideTable<Border>(right, top, left, bottom);
+				new SideMap<Border>(right, top, left, bottom);
 
 		}
 

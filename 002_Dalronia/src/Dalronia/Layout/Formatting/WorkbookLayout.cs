@@ -537,7 +537,7 @@ namespace Dalronia.Layout.Formatting
 
 		private IMutableSideValues<Interval> GetImageSize(ImageItem image)
 		{
-			SideTable<Interval> size = new SideTable<Interval>(new Interval(double.NaN), new Interval(double.NaN));
+			SideMap<Interval> size = new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
 			size[Side.Right].Value = image.Width;
 			size[Side.Bottom].Value = image.Height;
 			return size;
@@ -574,7 +574,7 @@ namespace Dalronia.Layout.Formatting
 					{
 						// Positions without a cell get an empty border on every side, so the table
 						// has no gaps in its border grid.
-						table.Borders[i, j] = new TableContent.CellBorder(new SideTable<Border>(borderEmpty, borderEmpty));
+						table.Borders[i, j] = new TableContent.CellBorder(new SideMap<Border>(borderEmpty, borderEmpty));
 					}
 					else
 					{
@@ -590,7 +590,7 @@ namespace Dalronia.Layout.Formatting
 						borderR = borderR ?? borderEmpty;
 						borderL = borderL ?? borderEmpty;
 
-						SideTable<Border> border = new SideTable<Border>(borderT, borderB, borderR, borderL);
+						SideMap<Border> border = new SideMap<Border>(borderT, borderB, borderR, borderL);
 
 						table.Borders[i, j] = new TableContent.CellBorder(border);
 					}
@@ -619,7 +619,7 @@ namespace Dalronia.Layout.Formatting
 			double width = 0d;
 			SRgbColorSpace colorSpace = SRgbColorSpace.Instance;
 			Border borderEmpty = new Border(width, new ColorValue(colorSpace, new double[3]), BorderStyle.Empty, false);
-			IMutableSideValues<Border> borders = new SideTable<Border>(borderEmpty, borderEmpty);
+			IMutableSideValues<Border> borders = new SideMap<Border>(borderEmpty, borderEmpty);
 			for (int i = 0; i < table.RowCount; i++)
 			{
 				for (int j = 0; j < table.Columns; j++)
@@ -714,12 +714,12 @@ namespace Dalronia.Layout.Formatting
 			{
 				return GetCellSpacing(content);
 			}
-			return new SideTable<Interval>(new Interval(double.NaN), new Interval(double.NaN));
+			return new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
 		}
 
 		private IMutableSideValues<Interval> GetCellSpacing(ContentElement content)
 		{
-			SideTable<Interval> spacing = new SideTable<Interval>(new Interval(double.NaN), new Interval(double.NaN));
+			SideMap<Interval> spacing = new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
 			Style style = ((ElementNode)content.SourceNode).ElementStyle;
 			double ratio = style.Get<double>(Keys.Ratio);
 			spacing[Side.Bottom].Value = ratio;
@@ -1328,7 +1328,7 @@ namespace Dalronia.Layout.Formatting
 		private BoxModel BuildImageBox(IXmlNode schemaNode, FormatElement box, bool DisableWordLevelBreaks, bool CreateNewPage, bool JustItFitNotSplit, bool KeepContentTogether, bool BreakAvoid, ContextState state)
 		{
 			Margin zeroMarginTopBottom = new LengthMargin(0d, false, false);
-			IMutableSideValues<Margin> margin = new SideTable<Margin>(zeroMarginTopBottom, zeroMarginTopBottom);
+			IMutableSideValues<Margin> margin = new SideMap<Margin>(zeroMarginTopBottom, zeroMarginTopBottom);
 			IMutableSideValues<Border> border = BoxModel.EmptyBorders;
 			IMutableSideValues<Padding> padding = null;
 			double height = MeasureHeight((ContentElement)schemaNode);
@@ -1336,7 +1336,7 @@ namespace Dalronia.Layout.Formatting
 			// The left and right padding is the measured height divided by 5.8; a height of 29
 			// gives a padding of 5.
 			Padding paddingLR = new Padding(height / ratio, false);
-			padding = new SideTable<Padding>(paddingLR, paddingLR);
+			padding = new SideMap<Padding>(paddingLR, paddingLR);
 
 			BoxModel result = new FramedCellLayout(box, new EdgeValues(), margin, border, padding);
 			return result;

@@ -281,7 +281,7 @@ namespace Dalronia.PageLayout.Formatting
 		{
 			Margin start = new LengthMargin(0, false, false);
 			Margin end = new StackedMargin(Sentinels.Create(0, 1, false));
-			IMutableSideValues<Margin> margins = new SideTable<Margin>(start, end);
+			IMutableSideValues<Margin> margins = new SideMap<Margin>(start, end);
 
 			return new BoxModel(formatElement, new NodeBase(), margins);
 		}
@@ -290,7 +290,7 @@ namespace Dalronia.PageLayout.Formatting
 		{
 			Margin start = new LengthMargin(0, false, false);
 			Margin end = new StackedMargin(Sentinels.Create(0, 1, false));
-			IMutableSideValues<Margin> margins = new SideTable<Margin>(start, end);
+			IMutableSideValues<Margin> margins = new SideMap<Margin>(start, end);
 
 			return new FramedCellLayout(formatElement, new NodeBase(), margins, BoxModel.EmptyBorders, GetLayerPaddings(element, formatElement));
 		}
@@ -312,7 +312,7 @@ namespace Dalronia.PageLayout.Formatting
 			right = double.IsNaN(right) ? 0 : right;
 			top = double.IsNaN(top) ? 0 : top;
 
-			return SideTable<Padding>.n35E0(formatElement.Parent.Edges, new Padding(bottom, true), new Padding(left, false), new Padding(top, true), new Padding(right, false));
+			return SideMap<Padding>.n35E0(formatElement.Parent.Edges, new Padding(bottom, true), new Padding(left, false), new Padding(top, true), new Padding(right, false));
 		}
 
 		private BoxModel BuildPositionedBox(ContentElement element, FormatElement formatElement, bool isFirst, bool isLast, bool keepStart, bool keepEnd, bool isBreak, ContextState state)
@@ -324,7 +324,7 @@ namespace Dalronia.PageLayout.Formatting
 
 		private IMutableSideValues<Margin> GetPositionMargins(ContentElement element, FormatElement formatElement, bool isFirst, bool isLast, bool keepStart, bool keepEnd, bool isBreak, ContextState state)
 		{
-			var margins = new SideTable<Margin>();
+			var margins = new SideMap<Margin>();
 
 			var style = ((XmlElement)element.SourceNode).n77A3;
 
@@ -577,7 +577,7 @@ namespace Dalronia.PageLayout.Formatting
 
 		private IMutableSideValues<Interval> GetCellExtents(ContentElement element)
 		{
-			var extents = new SideTable<Interval>(new Interval(double.NaN), new Interval(double.NaN));
+			var extents = new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
 
 			var source = (XmlElement)element.SourceNode;
 			if (source != null && source.n41FC == 5436)
@@ -944,7 +944,7 @@ namespace Dalronia.PageLayout.Formatting
 
 		private IMutableSideValues<Interval> GetBoundsExtents(BoundingBox bounds)
 		{
-			var extents = new SideTable<Interval>(new Interval(double.NaN), new Interval(double.NaN));
+			var extents = new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
 
 			extents[Side.Left].Value = bounds.Width;
 			// The width is a fixed value, while the height is only a minimum, so the content can

@@ -138,7 +138,7 @@ namespace Dalronia.Xml.Formatting
 			// Only the second side's accumulator is marked explicit; the other three start as
 			// implicit.
 			marginParser = new Margin.MarginParser(
-				new SideTable<Margin.MarginAccumulator>(
+				new SideMap<Margin.MarginAccumulator>(
 					new Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, _data2), border, style)),
 					new Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, _data2), border, style)) { IsExplicit = true },
 					new Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, _data2), border, style)),
@@ -148,7 +148,7 @@ namespace Dalronia.Xml.Formatting
 			// All four padding builders share one set, seeded with the empty padding.
 			Set<Padding> paddings = new Set<Padding> { Padding.Empty };
 			paddingReader = new Padding.PaddingReader(
-				new SideTable<Padding.PaddingBuilder>(
+				new SideMap<Padding.PaddingBuilder>(
 					new Padding.PaddingBuilder(paddings),
 					new Padding.PaddingBuilder(paddings),
 					new Padding.PaddingBuilder(paddings),
@@ -160,7 +160,7 @@ namespace Dalronia.Xml.Formatting
 			// The default border width for all four sides comes from the BorderMedium input
 			// setting.
 			double lineWidth = htmlSettings.BorderMedium;
-			SideTable<Border.BorderBuilder> border3 = new SideTable<Border.BorderBuilder>(
+			SideMap<Border.BorderBuilder> border3 = new SideMap<Border.BorderBuilder>(
 				new Border.BorderBuilder(border2, lineWidth),
 				new Border.BorderBuilder(border2, lineWidth),
 				new Border.BorderBuilder(border2, lineWidth),
@@ -185,7 +185,7 @@ namespace Dalronia.Xml.Formatting
 			// Pixel-to-point factor; every HTML pixel value below is multiplied by it. With a
 			// DefaultDpi of 96 it would be 0.75, so a 4 px cellspacing would become 3 pt.
 			double px2pt_coef = 72d / Configuration.DefaultDpi;
-			SideTable<Margin> border1;
+			SideMap<Margin> border1;
 			if (withMargins)
 			{
 				bool hasTableBorder2 = false;

@@ -414,7 +414,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 // The margin parser is given a page-sized parent box so that percentage margins
                 // resolve against the page size.
                 AttributeNode node = new LayoutBox(this, ElementFormatter.Page, parent, null, null, LayoutContext.Default, null);
-                SideTable<Dalronia.Formatting.Margin> parsed = marginParser.Parse(element, node, LayoutContext.Default, false, false, false);
+                SideMap<Dalronia.Formatting.Margin> parsed = marginParser.Parse(element, node, LayoutContext.Default, false, false, false);
 
                 margins = new EdgeValues();
                 foreach (Side side in Sides.All)
@@ -709,7 +709,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 marginParser.Accumulators[box.Parent.Edges.End].SetIfPriority(-paddings[box.Parent.Edges.End].Length - borders[box.Parent.Edges.End].Length, 0);
             }
 
-            SideTable<Dalronia.Formatting.Margin> margins = marginParser.Parse(element, box, box.Parent.Edges, isFirst, isLast, adjust);
+            SideMap<Dalronia.Formatting.Margin> margins = marginParser.Parse(element, box, box.Parent.Edges, isFirst, isLast, adjust);
 
             // The base box model is used only when both border and padding are the shared empty
             // instances. This is a reference check, so an equal copy that is not the shared
@@ -2998,14 +2998,14 @@ namespace Dalronia.Xml.Layout.Formatting
             Geometry.SimpleFuzzy defaultFrame = Geometry.Empty;
 
             // Margin
-            marginParser = new Dalronia.Formatting.Margin.MarginParser(new SideTable<Dalronia.Formatting.Margin.MarginAccumulator>(new Dalronia.Formatting.Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(data, defaultData), frames, defaultFrame)),
+            marginParser = new Dalronia.Formatting.Margin.MarginParser(new SideMap<Dalronia.Formatting.Margin.MarginAccumulator>(new Dalronia.Formatting.Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(data, defaultData), frames, defaultFrame)),
                                                                         new Dalronia.Formatting.Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(data, defaultData), frames, defaultFrame)),
                                                                         new Dalronia.Formatting.Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(data, defaultData), frames, defaultFrame)),
                                                                         new Dalronia.Formatting.Margin.MarginAccumulator(new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(data, defaultData), frames, defaultFrame))));
 
             var paddingSet = new Set<Dalronia.Formatting.Padding>();
             paddingSet.Add(Dalronia.Formatting.Padding.Empty);
-            SideTable<Dalronia.Formatting.Padding.PaddingBuilder> paddingBuilders = new SideTable<Dalronia.Formatting.Padding.PaddingBuilder>(
+            SideMap<Dalronia.Formatting.Padding.PaddingBuilder> paddingBuilders = new SideMap<Dalronia.Formatting.Padding.PaddingBuilder>(
                 new Dalronia.Formatting.Padding.PaddingBuilder(paddingSet),
                 new Dalronia.Formatting.Padding.PaddingBuilder(paddingSet),
                 new Dalronia.Formatting.Padding.PaddingBuilder(paddingSet),
@@ -3016,7 +3016,7 @@ namespace Dalronia.Xml.Layout.Formatting
             var borderSet = new Set<Dalronia.Formatting.Border>();
             borderSet.Add(Dalronia.Formatting.Border.Empty);
             var mediumWidth = Configuration2.MediumBorderWidth;
-            var borderBuilders = new SideTable<Dalronia.Formatting.Border.BorderBuilder>(
+            var borderBuilders = new SideMap<Dalronia.Formatting.Border.BorderBuilder>(
                 new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth),
                 new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth),
                 new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth),
