@@ -12,6 +12,9 @@ namespace Dalronia.Formatting
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using Sides = Dalronia.SideHelper;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	internal class Border : IComparable<Border>, IEquatable<Border>
 	{
 		/// <summary>

@@ -13,6 +13,7 @@ namespace Dalronia.Formatting
 	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using CellRange = Dalronia.Formatting.Layout.Direction;
 	using KeywordAttribute = Dalronia.Xml.IAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	/// <summary>
 	/// Holds one inline box's vertical alignment: its baseline anchor, its shift from the parent's
 	/// baseline, and the extents gathered from its children. The extents begin at negative

@@ -8,6 +8,8 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Formatting
 {
 	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     /// <summary>
     /// Immutable pair of padding length and whether it is enabled; equal values compare and hash
     /// alike, so instances can be shared through a Set.

@@ -10,6 +10,7 @@ using Dalronia.Collections;
 
 namespace Dalronia.Formatting.Contents
 {
+  using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
   /// <summary>
   /// Defined table.
   /// <para>To use table with complex（multi-columned, multi-rowed）headers,

@@ -1,6 +1,8 @@
 namespace Dalronia.Formatting.CustomXml
 {
 	using n1CC6Attribute = Dalronia.Xml.IAttribute;
+	using NameTable = System.Xml.NameTable;
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using Dalronia.Charting;
     using Dalronia.Layout.Formatting;
     using Dalronia.Xml;

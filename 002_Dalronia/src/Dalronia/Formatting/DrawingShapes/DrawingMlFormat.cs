@@ -17,6 +17,7 @@ using Dalronia.Xml.Formatting;
 
 namespace Dalronia.Formatting.DrawingShapes
 {
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	/// <summary>
 	/// Renders a single DrawingML drawing or picture as a one-page output. The preset shape
 	/// definitions are parsed once per instance and shared with every ShapeRecord.

@@ -9,6 +9,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Formatting.Fields
 {
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	internal class Field
 	{
 		string name;

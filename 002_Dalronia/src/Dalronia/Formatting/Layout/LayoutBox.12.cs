@@ -10,6 +10,7 @@ namespace Dalronia.Formatting.Layout
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Sentinels = Dalronia.TextData;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using TextSpan = Dalronia.Text.TextSpan;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         protected void DistributeWidth(TableContent table, List<TableContent.TableCell> cellParameterList,

@@ -36,6 +36,12 @@ namespace Dalronia.Formatting.Presets {
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using BorderSide = Dalronia.Edges;
 	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ElementNode = Dalronia.Components.ElementNode;
+	using ContentKind = Dalronia.Formatting.Contents.ContentKind;
+	using Style = Dalronia.Document.Styling.Style;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+	using ColorAttribute = Dalronia.Formatting.Attributes.ColorAttribute;
     public class ReportFormatter : ContentFormatter {
         private readonly ComponentGroup formatNames;
         internal DecorationNode.LayoutBuilder styleSheet;

@@ -8,6 +8,9 @@ namespace Dalronia.Formatting.XmlImages
     using Dalronia.Components;
     using Dalronia.Xml;
     using Dalronia.Xml.Attributes;
+    using ElementNode = Dalronia.Components.ElementNode;
+    using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+    using NameTable = System.Xml.NameTable;
     
     /// <summary>
     /// Fills data-bound content controls. Their bound value replaces the control's text, or is
