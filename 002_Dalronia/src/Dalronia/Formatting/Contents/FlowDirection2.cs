@@ -6,6 +6,7 @@ using Dalronia.Publisher.Paging;
 
 namespace Dalronia.Formatting.Contents
 {
+    using Number = Dalronia.Publisher.PageNumber;
     internal class FlowDirection2 : PageContext
     {
         private Number number;
