@@ -9,8 +9,8 @@ namespace Dalronia.Formatting.Layout
     {
         protected internal bool AllowsText;
         protected internal bool AllowsChildren;
-        protected internal bool Repeatable;
-        protected internal bool Optional;
+        protected internal bool clipped;
+        protected internal bool withMargins;
 
         protected internal ElementKind Kind;
 
