@@ -93,11 +93,11 @@ namespace Dalronia.Formatting
                 if (set != null)
                 {
                     int hash = set.GetHashCode(this);
-                    int index = set.Find(this, hash);
+                    int index = set.FindEntry(this, hash);
                     if (index == -1)
                     {
                         result = new Padding(length, enabled);
-                        set.Insert(hash, result, 1);
+                        set.AddEntry(hash, result, 1);
                     }
                     else
                     {
