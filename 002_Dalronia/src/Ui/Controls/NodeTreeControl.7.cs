@@ -8,6 +8,7 @@ namespace Ui.Controls
 	using Ui;
 	using Ui.Rendering;
 	using Ui.Win32;
+	using CheckBoxState = System.Windows.Forms.VisualStyles.CheckBoxState;
 
 	/// <summary>
 	/// Custom tree view derived from Control class.

@@ -11,7 +11,7 @@ namespace Ui.Controls
 	/// <summary>
 	/// Defines the check state of an item.
 	/// </summary>
-	internal enum CheckState
+	public enum CheckState
 	{
 		/// <summary>
 		/// No item is checked
