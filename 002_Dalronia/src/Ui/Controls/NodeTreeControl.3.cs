@@ -23,9 +23,9 @@ namespace Ui.Controls
 		[Category("Nodes")]
 		public event EventHandler LayoutChanged2;
 		[Category("Nodes")]
-		public event DragEventHandler NodeDragEnter;
+		public event NodeDragEventHandler NodeDragEnter;
 		[Category("Nodes")]
-		public event DragEventHandler NodeDragOver;
+		public event NodeDragEventHandler NodeDragOver;
 		[Category("Nodes")]
 		public event ButtonRenderer NodeSelected;
 		[Category("Nodes")]
@@ -856,6 +856,33 @@ namespace Ui.Controls
 			}
 			RequestRepaint();
 		}
+		/// <summary>
+		/// A node changed in a way that moves or resizes it: lay the tree out again.
+		/// </summary>
+		internal void InvalidateLayout()
+		{
+			RecalculateLayout();
+		}
+
+		private void DoLayoutRequired()
+		{
+			RecalculateLayout();
+		}
+
+		private void RecalculateNodePositions()
+		{
+			RecalculateLayout();
+		}
+
+		/// <summary>
+		/// Every node is measured again on the next layout (a font or spacing changed).
+		/// </summary>
+		private void RecalculateNodeSizes()
+		{
+			indexDirty = true;
+			RecalculateLayout();
+		}
+
 		public void InvalidateNode(TreeNode2 node)
 		{
 			InvalidateNode(node, false);

@@ -14,6 +14,34 @@ namespace Ui.Controls
     /// </summary>
     public partial class NodeTreeControl : Control
     {
+        #region Raised events
+        public event NodeCancelEventHandler NodeSelecting;
+        public event DragEventHandler ControlDragEnter;
+        public event DragEventHandler ControlDragOver;
+        public event DragEventHandler ControlDragDrop;
+        public event EventHandler LayoutUpdated;
+        public event NodeEventHandler NodeDragLeave;
+        public event NodeDragEventHandler NodeDragDrop;
+        public event NodeActionEventHandler NodeMouseAction;
+        public event NodeDragEventHandler GroupDragEnter;
+        public event NodeEventHandler GroupDragLeave;
+        public event NodeDragEventHandler GroupDragOver;
+        public event NodeDragEventHandler GroupDragDrop;
+        public event NodeCancelEventHandler NodeExpanding;
+        public event NodeEventHandler NodeExpanded;
+        public event NodeEventHandler NodeCollapsed;
+        public event NodeCancelEventHandler NodeCollapsing;
+        public event NodeEventHandler NodeActivated;
+        public event NodeCancelEventHandler NodeBeforeEdit;
+        public event NodeEventHandler NodeAfterEdit;
+        public event NodeCancelEventHandler BeforeNodeSelect;
+        public event NodeEventHandler AfterNodeSelect;
+        public event NodeLabelEventHandler BeforeLabelEdit;
+        public event NodeLabelEventHandler AfterLabelEdit;
+        public event EventHandler SettingsChanged;
+        public event CancelEventHandler TreeValidating;
+        #endregion
+
         #region Nodes
         /// <summary>
         /// Gets and sets if group nodes expand when dragging hovers over them.

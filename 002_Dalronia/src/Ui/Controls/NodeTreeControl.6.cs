@@ -3129,7 +3129,7 @@ namespace Ui.Controls
 					{
 
 						editBox  =  new TextBox(  );
-						editBox.BorderStyle  =  BorderStyle.FixedSingle;
+						editBox.BorderStyle  =  System.Windows.Forms.BorderStyle.FixedSingle;
 
 						editBox.Font  =  node.Observer.GetFont( this  , node  );
 						editBox.Text  =  text;

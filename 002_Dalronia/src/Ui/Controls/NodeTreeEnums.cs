@@ -44,7 +44,8 @@ namespace Ui.Controls
 		Single,
 		Multiple,
 		Standard,
-		HotTrack
+		HotTrack,
+		Browse
 	}
 
 	/// <summary>

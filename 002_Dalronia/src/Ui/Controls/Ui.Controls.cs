@@ -134,6 +134,26 @@ namespace Ui.Controls
 	public delegate void NodeEventHandler(NodeTreeControl tree, NodeEventArgs e);
 
 	/// <summary>
+	/// Handles an event that may cancel what is about to happen to a node.
+	/// </summary>
+	public delegate void NodeCancelEventHandler(NodeTreeControl tree, NodeCancelEventArgs e);
+
+	/// <summary>
+	/// Handles the start or end of a node's label edit.
+	/// </summary>
+	public delegate void NodeLabelEventHandler(NodeTreeControl tree, NodeLabelEventArgs e);
+
+	/// <summary>
+	/// Handles a mouse action (a drag start) on a node.
+	/// </summary>
+	public delegate void NodeActionEventHandler(NodeTreeControl tree, NodeActionEventArgs e);
+
+	/// <summary>
+	/// Handles a drag over one node or group.
+	/// </summary>
+	public delegate void NodeDragEventHandler(NodeTreeControl tree, TreeNode2 node, DragEventArgs e);
+
+	/// <summary>
 	/// Where a node or a node collection lies in the tree and the sizes the layout measured for it.
 	/// </summary>
 	public class NodeContext
