@@ -224,7 +224,7 @@ namespace Ui.Controls
 		/// </summary>
 		public TreeNode2 GetNodeAt(int yPos)
 		{
-			return NodeAtOffset(yPos);
+			return GetNodeAtY(yPos);
 		}
 
 		public TreeNode2 GetNodeAt(int x, int y)

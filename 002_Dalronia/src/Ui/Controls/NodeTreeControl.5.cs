@@ -36,6 +36,11 @@ namespace Ui.Controls
         public event NodeEventHandler NodeAfterEdit;
         public event NodeCancelEventHandler BeforeNodeSelect;
         public event NodeEventHandler AfterNodeSelect;
+        public event NodeEventHandler AfterSelect
+        {
+            add { AfterNodeSelect += value; }
+            remove { AfterNodeSelect -= value; }
+        }
         public event NodeLabelEventHandler BeforeLabelEdit;
         public event NodeLabelEventHandler AfterLabelEdit;
         public event EventHandler SettingsChanged;

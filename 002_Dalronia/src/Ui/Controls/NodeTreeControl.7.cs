@@ -221,7 +221,7 @@ namespace Ui.Controls
 			return arrowHoverBrush;
 		}
 
-		public System.Drawing.Brush GetSelectedInactiveBackBrush() {
+		public System.Drawing.Brush GetInactiveSelectedBackBrush() {
 			if (arrowPressedBrush == null) arrowPressedBrush = new SolidBrush(SelectedInactiveBackColor);
 			return arrowPressedBrush;
 		}
@@ -354,7 +354,7 @@ namespace Ui.Controls
 			return rect;
 		}
 
-		internal TreeNode2 GetNodeAt(System.Drawing.Point location) {
+		internal TreeNode2 HitTestNode(System.Drawing.Point location) {
 			TreeNode2 result = GetNodeAtY(location.Y);
 			if (result != null) {
 				Point contentPoint = ToContent(location);
@@ -394,6 +394,30 @@ namespace Ui.Controls
 
 		internal int GetVisibleIndex(TreeNode2 node) {
 			return visibleNodes.IndexOf(node);
+		}
+
+		internal int GetNodeIndex(TreeNode2 node) {
+			return GetVisibleIndex(node);
+		}
+
+		internal System.Drawing.Point ViewToClient(System.Drawing.Point point) {
+			return ToClient(point);
+		}
+
+		internal System.Drawing.Rectangle ViewToClient(System.Drawing.Rectangle rect) {
+			return ToClient(rect);
+		}
+
+		internal System.Drawing.Rectangle ToDisplayRectangle(System.Drawing.Rectangle rect) {
+			return ToClient(rect);
+		}
+
+		internal System.Drawing.Point ClientToView(System.Drawing.Point point) {
+			return ToContent(point);
+		}
+
+		internal System.Drawing.Rectangle ClientToView(System.Drawing.Rectangle rect) {
+			return ToContent(rect);
 		}
 
 		internal TreeNode2 GetNodeAtY(int Y) {

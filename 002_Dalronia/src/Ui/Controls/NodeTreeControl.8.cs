@@ -525,6 +525,24 @@ namespace Ui.Controls
             this.RequestRepaint();
         }
 
+        /// <summary>
+        /// The nodes of the collection (and below) changed their content: measure them again and
+        /// lay the tree out on the next paint.
+        /// </summary>
+        public void RequestNodeLayout(BookmarkNodeCollection collection)
+        {
+            this.ResetNodeLayouts(collection);
+            this.RecalculateLayout();
+        }
+
+        /// <summary>
+        /// Ends a run of changes to the nodes and shows them: the tree is laid out again.
+        /// </summary>
+        public void EndUpdate()
+        {
+            this.RecalculateLayout();
+        }
+
         private void ResetNodeLayouts(BookmarkNodeCollection collection)
         {
             foreach (TreeNode2 n in collection)
