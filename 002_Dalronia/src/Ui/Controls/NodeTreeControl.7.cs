@@ -1083,7 +1083,7 @@ namespace Ui.Controls
 					TreeNode2 target = focusedNode.Parent;
 					if (target != null) {
 						// In Browse mode focus moves without changing the selection.
-						if (this.SelectionBehavior == SelectionBehavior.Browse)
+						if (this.SelectionBehavior == SelectionMode.Browse)
 							SetFocusedNode(target);
 						else
 							SelectSingleNode(target);
@@ -1102,7 +1102,7 @@ namespace Ui.Controls
 				} else {
 					TreeNode2 target = focusedNode.Nodes.FirstNode();
 					if (target != null) {
-						if (this.SelectionBehavior == SelectionBehavior.Browse)
+						if (this.SelectionBehavior == SelectionMode.Browse)
 							SetFocusedNode(target);
 						else
 							SelectSingleNode(target);
@@ -1118,7 +1118,7 @@ namespace Ui.Controls
 				TreeNode2 target = Nodes.FirstNode();
 				if(target != null){
 					// Ctrl or Browse mode moves only the focus to the first root node.
-					if (control || this.SelectionBehavior == SelectionBehavior.Browse)
+					if (control || this.SelectionBehavior == SelectionMode.Browse)
 						SetFocusedNode(target);
 					else
 						ApplySelectionWithModifiers(target, shift, control);
@@ -1131,7 +1131,7 @@ namespace Ui.Controls
 			{
 				TreeNode2 target = Nodes.LastNode();
 				if(target != null){
-					if (control || this.SelectionBehavior == SelectionBehavior.Browse)
+					if (control || this.SelectionBehavior == SelectionMode.Browse)
 						SetFocusedNode(target);
 					else
 						ApplySelectionWithModifiers(target, shift, control);
