@@ -136,7 +136,7 @@ namespace Ui.Controls
 			return lightPen;
 		}
 
-		internal System.Drawing.Pen GetBoxSignPen() {
+		internal System.Drawing.Pen GetGlyphPen() {
 			if (darkPen == null) darkPen = new Pen(BoxSignColor, 1);
 			return darkPen;
 		}
@@ -196,17 +196,17 @@ namespace Ui.Controls
 			return highlightBrush;
 		}
 
-		internal System.Drawing.Pen GetGroupLinePen() {
+		internal System.Drawing.Pen GetBorderPen() {
 			if (guidePen == null) guidePen = new Pen(GroupLineColor);
 			return guidePen;
 		}
 
-		internal System.Drawing.Pen GetImageBoxLinePen() {
+		internal System.Drawing.Pen GetImageBoxPen() {
 			if (linePen == null) linePen = new Pen(ImageBoxLineColor);
 			return linePen;
 		}
 
-		internal System.Drawing.Brush GetImageBoxColumnBrush() {
+		internal System.Drawing.Brush GetImageBoxBrush() {
 			if (guideBrush == null) guideBrush = new SolidBrush(ImageBoxColumnBackColor);
 			return guideBrush;
 		}
@@ -410,6 +410,33 @@ namespace Ui.Controls
 
 		internal System.Drawing.Rectangle ToDisplayRectangle(System.Drawing.Rectangle rect) {
 			return ToClient(rect);
+		}
+
+		internal System.Drawing.Rectangle ToClientRectangle(System.Drawing.Rectangle rect) {
+			return ToClient(rect);
+		}
+
+		internal System.Drawing.Point OffsetPoint(System.Drawing.Point point) {
+			return ToContent(point);
+		}
+
+		internal System.Drawing.Brush GetCheckBoxBrush() {
+			return GetCheckFillBrush();
+		}
+
+		internal void RemoveFromSelection(TreeNode2 node, bool recursive) {
+			DeselectNode(node, recursive);
+		}
+
+		internal void RedrawNode(TreeNode2 node, bool itemOnly) {
+			InvalidateNode(node, itemOnly);
+		}
+
+		/// <summary>
+		/// The size of one indicator image.
+		/// </summary>
+		internal Size IndicatorSize {
+			get { return indicatorImages.ImageSize; }
 		}
 
 		internal System.Drawing.Point ClientToView(System.Drawing.Point point) {
