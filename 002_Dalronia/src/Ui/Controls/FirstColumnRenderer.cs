@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Ui.Rendering;
+using BorderStyle = Ui.Controls.TreeBorderStyle;
 
 namespace Ui.Controls {
 	public class FirstColumnRenderer : NodeRenderer	{

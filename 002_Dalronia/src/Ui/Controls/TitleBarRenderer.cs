@@ -30,8 +30,8 @@ namespace Ui.Controls {
 		static TitleBarRenderer()
 		{
 			// Load resources for the arrow buttons
-			imageUp = ResourceLoader.LoadImage(typeof(TitleBarRenderer), "Crownwood.DotNetMagic.Controls.TitleBar.ImageUp.bmp", Point.Empty);
-			imageDown = ResourceLoader.LoadImage(typeof(TitleBarRenderer), "Crownwood.DotNetMagic.Controls.TitleBar.ImageDown.bmp", Point.Empty);
+			imageUp = ResourceLoader.LoadBitmap(typeof(TitleBarRenderer), "Crownwood.DotNetMagic.Controls.TitleBar.ImageUp.bmp", Point.Empty);
+			imageDown = ResourceLoader.LoadBitmap(typeof(TitleBarRenderer), "Crownwood.DotNetMagic.Controls.TitleBar.ImageDown.bmp", Point.Empty);
 
 			// Cache size of image
 			imageWidth = imageUp.Width;
