@@ -173,7 +173,7 @@ namespace Ui.Controls
 		private bool useBorder3D;
 		private Size borderSize;
 		private Color borderColor;
-		private TreeBorderStyle borderKind;
+		private TreeBorderStyle borderStyle;
 		private Border3DStyle border3DStyle;
 		private EdgePadding padding;
 		private ButtonBorderStyle buttonBorderStyle;
@@ -233,7 +233,7 @@ namespace Ui.Controls
 		private int verticalExtent;
 		private ScrollBarVisibility verticalScrollBarVisibility;
 		private ScrollBarVisibility horizontalScrollBarVisibility;
-		private ScrollUnit scrollUnit;
+		private ScrollUnit scrollGranularity;
 
 		// Images
 		private ImageList imageList;
@@ -275,7 +275,7 @@ namespace Ui.Controls
 		private Rotation groupRotation;
 		private NodeExpandAction groupClickAction;
 		private NodeExpandAction groupDoubleClickAction;
-		private TextRenderingHint groupTextHint;
+		private TextRenderingHint groupTextRendering;
 		private Pen guidePen;
 		private int groupMinimumHeight;
 		private int groupMaximumHeight;
@@ -311,7 +311,7 @@ namespace Ui.Controls
 		private int extraIndent;
 		private int checkSpacing;
 		private int iconSpacing;
-		private string pathSeparator;
+		private string pathDelimiter;
 		private Color tooltipBackColor;
 		private Color tooltipForeColor;
 		private Color tooltipBorderColor;
@@ -334,8 +334,8 @@ namespace Ui.Controls
 		// Label editing
 		private bool editPending;
 		private bool editCancelled;
-		private TreeNode2 editNode;
-		private TreeNode2 clickNode;
+		private TreeNode2 editingNode;
+		private TreeNode2 clickedNode;
 		private TextBox editBox;
 		private Timer editTimer;
 
@@ -345,13 +345,13 @@ namespace Ui.Controls
 		private Hashtable selectedNodes;
 
 		// Drag and drop
-		private TreeNode2 dragNode;
+		private TreeNode2 dragCandidateNode;
 		private bool dragging;
 		private Timer dragScrollTimer;
 		private Timer dragExpandTimer;
 		private Hashtable dragNodes;
-		private DragDropEffects dragEffects;
-		private TreeNode2 dropNode;
+		private DragDropEffects dragEffect;
+		private TreeNode2 dragTargetNode;
 		private Point dragStartPoint;
 		private int dropIndex;
 		private int dropLevel;
@@ -378,13 +378,13 @@ namespace Ui.Controls
 		private ThemeRenderer buttonThemeRenderer;
 		private Ui.Rendering.ColorScheme colorScheme;
 		private BookmarkNodeCollection nodes;
-		private IViewController viewController;
+		private IViewController primaryController;
 		private IViewController defaultViewController;
 		private IViewController titleBarViewController;
-		private IControlLayout controlLayout;
+		private IControlLayout secondaryController;
 		private IControlLayout defaultLayout;
 		private IControlLayout firstColumnLayout;
-		private ViewControllerStyle viewControllerStyle;
+		private ViewControllerStyle viewControllerMode;
 
 		/// <summary>
 		/// Construction runs in this order: rendering bootstrap, paint styles, theme renderers,
