@@ -8,6 +8,7 @@ namespace Ui.Controls
 	using Ui;
 	using Ui.Rendering;
 	using Ui.Win32;
+	using CheckBoxState = System.Windows.Forms.VisualStyles.CheckBoxState;
 
 	/// <summary>
 	/// Custom tree view derived from Control class.
@@ -135,7 +136,7 @@ namespace Ui.Controls
 			return lightPen;
 		}
 
-		internal System.Drawing.Pen GetBoxSignPen() {
+		internal System.Drawing.Pen GetGlyphPen() {
 			if (darkPen == null) darkPen = new Pen(BoxSignColor, 1);
 			return darkPen;
 		}
@@ -195,17 +196,17 @@ namespace Ui.Controls
 			return highlightBrush;
 		}
 
-		internal System.Drawing.Pen GetGroupLinePen() {
+		internal System.Drawing.Pen GetBorderPen() {
 			if (guidePen == null) guidePen = new Pen(GroupLineColor);
 			return guidePen;
 		}
 
-		internal System.Drawing.Pen GetImageBoxLinePen() {
+		internal System.Drawing.Pen GetImageBoxPen() {
 			if (linePen == null) linePen = new Pen(ImageBoxLineColor);
 			return linePen;
 		}
 
-		internal System.Drawing.Brush GetImageBoxColumnBrush() {
+		internal System.Drawing.Brush GetImageBoxBrush() {
 			if (guideBrush == null) guideBrush = new SolidBrush(ImageBoxColumnBackColor);
 			return guideBrush;
 		}
@@ -220,7 +221,7 @@ namespace Ui.Controls
 			return arrowHoverBrush;
 		}
 
-		public System.Drawing.Brush GetSelectedInactiveBackBrush() {
+		public System.Drawing.Brush GetInactiveSelectedBackBrush() {
 			if (arrowPressedBrush == null) arrowPressedBrush = new SolidBrush(SelectedInactiveBackColor);
 			return arrowPressedBrush;
 		}
@@ -353,7 +354,7 @@ namespace Ui.Controls
 			return rect;
 		}
 
-		internal TreeNode2 GetNodeAt(System.Drawing.Point location) {
+		internal TreeNode2 HitTestNode(System.Drawing.Point location) {
 			TreeNode2 result = GetNodeAtY(location.Y);
 			if (result != null) {
 				Point contentPoint = ToContent(location);
@@ -393,6 +394,57 @@ namespace Ui.Controls
 
 		internal int GetVisibleIndex(TreeNode2 node) {
 			return visibleNodes.IndexOf(node);
+		}
+
+		internal int GetNodeIndex(TreeNode2 node) {
+			return GetVisibleIndex(node);
+		}
+
+		internal System.Drawing.Point ViewToClient(System.Drawing.Point point) {
+			return ToClient(point);
+		}
+
+		internal System.Drawing.Rectangle ViewToClient(System.Drawing.Rectangle rect) {
+			return ToClient(rect);
+		}
+
+		internal System.Drawing.Rectangle ToDisplayRectangle(System.Drawing.Rectangle rect) {
+			return ToClient(rect);
+		}
+
+		internal System.Drawing.Rectangle ToClientRectangle(System.Drawing.Rectangle rect) {
+			return ToClient(rect);
+		}
+
+		internal System.Drawing.Point OffsetPoint(System.Drawing.Point point) {
+			return ToContent(point);
+		}
+
+		internal System.Drawing.Brush GetCheckBoxBrush() {
+			return GetCheckFillBrush();
+		}
+
+		internal void RemoveFromSelection(TreeNode2 node, bool recursive) {
+			DeselectNode(node, recursive);
+		}
+
+		internal void RedrawNode(TreeNode2 node, bool itemOnly) {
+			InvalidateNode(node, itemOnly);
+		}
+
+		/// <summary>
+		/// The size of one indicator image.
+		/// </summary>
+		internal Size IndicatorSize {
+			get { return indicatorImages.ImageSize; }
+		}
+
+		internal System.Drawing.Point ClientToView(System.Drawing.Point point) {
+			return ToContent(point);
+		}
+
+		internal System.Drawing.Rectangle ClientToView(System.Drawing.Rectangle rect) {
+			return ToContent(rect);
 		}
 
 		internal TreeNode2 GetNodeAtY(int Y) {
@@ -1058,7 +1110,7 @@ namespace Ui.Controls
 					TreeNode2 target = focusedNode.Parent;
 					if (target != null) {
 						// In Browse mode focus moves without changing the selection.
-						if (this.SelectionBehavior == SelectionBehavior.Browse)
+						if (this.SelectionBehavior == SelectionMode.Browse)
 							SetFocusedNode(target);
 						else
 							SelectSingleNode(target);
@@ -1077,7 +1129,7 @@ namespace Ui.Controls
 				} else {
 					TreeNode2 target = focusedNode.Nodes.FirstNode();
 					if (target != null) {
-						if (this.SelectionBehavior == SelectionBehavior.Browse)
+						if (this.SelectionBehavior == SelectionMode.Browse)
 							SetFocusedNode(target);
 						else
 							SelectSingleNode(target);
@@ -1093,7 +1145,7 @@ namespace Ui.Controls
 				TreeNode2 target = Nodes.FirstNode();
 				if(target != null){
 					// Ctrl or Browse mode moves only the focus to the first root node.
-					if (control || this.SelectionBehavior == SelectionBehavior.Browse)
+					if (control || this.SelectionBehavior == SelectionMode.Browse)
 						SetFocusedNode(target);
 					else
 						ApplySelectionWithModifiers(target, shift, control);
@@ -1106,7 +1158,7 @@ namespace Ui.Controls
 			{
 				TreeNode2 target = Nodes.LastNode();
 				if(target != null){
-					if (control || this.SelectionBehavior == SelectionBehavior.Browse)
+					if (control || this.SelectionBehavior == SelectionMode.Browse)
 						SetFocusedNode(target);
 					else
 						ApplySelectionWithModifiers(target, shift, control);
