@@ -6,6 +6,7 @@ namespace Dalronia.Xml.Styles
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
 	using Collections = Dalronia.Collections;
+	using ReaderKind = Dalronia.Xml.Css.Attributes.KeywordMode;
     /// <summary>
     /// This class represent global list of attribute definition.
     /// </summary>
@@ -471,7 +472,7 @@ namespace Dalronia.Xml.Styles
             Add(DisplayRole = new DisplayProperty(null, tagTable.Register("display-role", 916)));
             Add(Elevation = new CssValueParser(null, tagTable.Register("elevation", 228)));
             Add(EmptyCells = new Visibility(null, tagTable.Register("empty-cells", 231)));
-            Add(Fill = new ColorProperty(null, tagTable.Register("fill", 269), new Dalronia.Xml.Attributes.NamedColorAttribute(CssColorTable.Colors["black"], "black"), Color));
+            Add(Fill = new ColorProperty(null, tagTable.Register("fill", 269), new Dalronia.Xml.Attributes.ColorAttribute(CssColorTable.Colors["black"], "black"), Color));
             Add(FillOpacity = new NumberProperty(null, tagTable.Register("fill-opacity", 270)));
             Add(FillRule = new FillRuleAttribute(null, tagTable.Register("fill-rule", 271)));
             Add(Filter = new CssValueParser(null, tagTable.Register("filter", 272)));
@@ -567,7 +568,7 @@ namespace Dalronia.Xml.Styles
             Add(StopColor = new ColorValueAttribute(null, tagTable.Register("stop-color", 754), Color));
             Add(StopOpacity = new NumberProperty(null, tagTable.Register("stop-opacity", 755)));
             Add(Stress = new CssValueParser(null, tagTable.Register("stress", 756)));
-            Add(Stroke = new ColorProperty(null, tagTable.Register("stroke", 760), new Dalronia.Xml.Attributes.NamedColorAttribute(CssColorTable.Colors["black"], "black"), Color));
+            Add(Stroke = new ColorProperty(null, tagTable.Register("stroke", 760), new Dalronia.Xml.Attributes.ColorAttribute(CssColorTable.Colors["black"], "black"), Color));
             Add(StrokeDasharray = new StrokeDasharrayAttribute(null, tagTable.Register("stroke-dasharray", 761)));
             Add(StrokeDashoffset = new StrokeDashoffsetAttribute(null, tagTable.Register("stroke-dashoffset", 762)));
             Add(StrokeLinecap = new LineCap2(null, tagTable.Register("stroke-linecap", 763)));

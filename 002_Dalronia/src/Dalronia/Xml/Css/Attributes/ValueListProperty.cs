@@ -415,6 +415,7 @@ namespace Dalronia.Xml.Css.Attributes
         Shorthand = 0x200000,
         Enumerated = 0x400000,
         AlignmentBaseline = 0x800000,
-        BaselineShift = 0x1000000
+        BaselineShift = 0x1000000,
+        Space = 0x2000000
     }
 }
