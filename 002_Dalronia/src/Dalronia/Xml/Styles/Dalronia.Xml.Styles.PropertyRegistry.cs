@@ -7,7 +7,6 @@ namespace Dalronia.Xml.Styles
 	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
 	using Collections = Dalronia.Collections;
 	using ReaderKind = Dalronia.Xml.Css.Attributes.KeywordMode;
-	using TextDecorationAttribute = Dalronia.Xml.Css.Attributes.TextDecorationProperty;
     /// <summary>
     /// This class represent global list of attribute definition.
     /// </summary>
