@@ -8,8 +8,11 @@ using Dalronia.Xml.Alignment.Attributes;
 namespace Dalronia.Xml.Dom
 {
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
-	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
-	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
+	using LengthAttribute = Dalronia.Xml.Alignment.Attributes.LengthAttribute;
+	using IntegerAttribute = Dalronia.Xml.Dom.HtmlIntegerAttribute;
+	using TextAlignAttribute = Dalronia.Xml.Alignment.Attributes.TextAlignAttribute;
+	using VerticalAlignAttribute = Dalronia.Xml.Alignment.Attributes.VerticalAlignAttribute;
+	using RuleSetAttribute = Dalronia.Xml.Alignment.Attributes.TableRulesAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using NodeName = Dalronia.Xml.QualifiedName;
