@@ -48,7 +48,7 @@ namespace Dalronia.Xml.Formatting
 		: ContentLayoutBase
 	{
 		private readonly List<int> columnGroups = new List<int>();
-		private readonly List<TableContent.TableCell> spanningCells = new List<TableContent.TableCell>();
+		private readonly List<TableContent.Cell> spanningCells = new List<TableContent.Cell>();
 		internal Border2.ElementStyleBuilder StyleBuilder;
 		internal Border.BorderParser Borders;
 		private readonly TagTable tags = new TagTable(7, true);
@@ -92,13 +92,13 @@ namespace Dalronia.Xml.Formatting
 				return;
 			}
 			Set<Geometry.SimpleFuzzy> border = new Set<Geometry.SimpleFuzzy> { Geometry.Empty };
-			Set<Geometry.Data> dash = new Set<Geometry.Data> { Geometry.DefaultBoxData };
+			Set<Geometry.Data> dash = new Set<Geometry.Data> { Geometry.EmptyData };
 			Set<FontFamilyList> fontFamilies = new Set<FontFamilyList>();
 			Set<FontDescriptor> namedFonts = new Set<FontDescriptor>();
 			Set<TextStyle> patterns = new Set<TextStyle>();
 			// Border and dash sets start with the empty geometry and the default box data, so the
 			// builders have a value to fall back on.
-			Style = new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, Geometry.DefaultBoxData), border, Geometry.Empty);
+			Style = new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(dash, Geometry.EmptyData), border, Geometry.Empty);
 			FontDescriptor.FontDescriptorBuilder fontDescriptor = new FontDescriptor.FontDescriptorBuilder(namedFonts, new FontFamilyList.FontFamilyBuilder(fontFamilies));
 			// NaN and Int32.MaxValue mark the text box data as unset until attributes supply it.
 			Geometry.Data.TriangularBuilder _data = new Geometry.Data.TriangularBuilder(dash, new Geometry.Data(double.NaN, Int32.MaxValue));
@@ -133,7 +133,7 @@ namespace Dalronia.Xml.Formatting
 			textSource = textBuilder.Create();
 			textBuilder.BaseStyle = textSource;
 			textBuilder.Reset();
-			Geometry.Data _data2 = Geometry.DefaultBoxData;
+			Geometry.Data _data2 = Geometry.EmptyData;
 			Geometry.SimpleFuzzy style = Geometry.Empty;
 			// Only the second side's accumulator is marked explicit; the other three start as
 			// implicit.
@@ -2101,7 +2101,7 @@ namespace Dalronia.Xml.Formatting
 				{
 					content.BeginRow(row);
 					// Обеспечение корректности расчета кратных строк.
-					foreach (TableContent.TableCell item in spanningCells)
+					foreach (TableContent.Cell item in spanningCells)
 					{
 						content[item.Column] = item;
 					}
@@ -2132,7 +2132,7 @@ namespace Dalronia.Xml.Formatting
 			// columns it covers.
 			if (spanningCells.Count > 0)
 			{
-				foreach (TableContent.TableCell item in spanningCells)
+				foreach (TableContent.Cell item in spanningCells)
 				{
 					item.RowSpan += 1;
 					for (Int32 i = item.Column; i < item.EndColumn; i++)
@@ -2171,7 +2171,7 @@ namespace Dalronia.Xml.Formatting
 					{
 						ContentElement a2 = buffer[buffer.Count - 1];
 						buffer.RemoveAt(buffer.Count - 1);
-						TableContent.TableCell tableCell = content.AddCell(a2, colspan, rowspan);
+						TableContent.Cell tableCell = content.AddCell(a2, colspan, rowspan);
 						// A cell with colspan 0 is tracked as spanning and restarts at one row; it
 						// grows with each following row of the group.
 						if (colspan == 0)
