@@ -1,0 +1,128 @@
+using Dalronia.Drawing;
+
+namespace Dalronia.Xml.Svg
+{
+	/// <summary>
+	/// Turns SVG coordinates (y down) into the target's (y up) by reflecting y about the line
+	/// y = PageHeight / 2: a point's y becomes PageHeight - y, a vertical extent and an angle change
+	/// sign, and so does the sweep flag of an arc. RenderContext sets PageHeight to the sum of the
+	/// target's bottom and top (UpdatePageHeight). The same reflection as the importer's FlipMapper,
+	/// for this renderer's Matrix2.
+	/// </summary>
+	internal class MatrixMapping : IPathConverter<double, double>
+	{
+		public double PageHeight;
+
+		public double MapX(double value)
+		{
+			return value;
+		}
+
+		public double MapY(double value)
+		{
+			return PageHeight - value;
+		}
+
+		public double MapDeltaX(double value)
+		{
+			return value;
+		}
+
+		public double MapDeltaY(double value)
+		{
+			return -value;
+		}
+
+		public double MapSize(double value)
+		{
+			return value;
+		}
+
+		public double MapNegate(double value)
+		{
+			return -value;
+		}
+
+		public bool MapFlag(bool value)
+		{
+			return !value;
+		}
+
+		/// <summary>
+		/// The box with both corners mapped.
+		/// </summary>
+		public BoundingBox TransformPoint(BoundingBox box)
+		{
+			return new BoundingBox(MapX(box.Left), MapY(box.Bottom), MapX(box.Right), MapY(box.Top));
+		}
+
+		/// <summary>
+		/// A transform given in SVG coordinates, as it acts on target coordinates: unflip, apply,
+		/// flip again.
+		/// </summary>
+		public Matrix2 Conjugate(Matrix2 matrix)
+		{
+			return ConjugateFlipped(matrix, PageHeight);
+		}
+
+		/// <summary>
+		/// As Conjugate, for a transform whose input space is flipped about y = height / 2 instead
+		/// (the unit square of an objectBoundingBox gradient is flipped with height 1).
+		/// </summary>
+		public Matrix2 ConjugateFlipped(Matrix2 matrix, double height)
+		{
+			Matrix2 unflip = new Matrix2(1d, 0d, 0d, -1d, 0d, height);
+			Matrix2 flip = new Matrix2(1d, 0d, 0d, -1d, 0d, PageHeight);
+			return Matrix2.Multiply(Matrix2.Multiply(unflip, matrix), flip);
+		}
+	}
+
+	/// <summary>
+	/// The reflection about y = 0 that the geometry pass uses (RenderShape in Geometry mode, the
+	/// marker segments): y, vertical extents and angles change sign and the sweep flag flips, x is
+	/// kept; no page height is involved.
+	/// </summary>
+	internal sealed class NegatingMapping : IPathConverter<double, double>
+	{
+		public static readonly NegatingMapping Instance = new NegatingMapping();
+
+		private NegatingMapping()
+		{
+		}
+
+		public double MapX(double value)
+		{
+			return value;
+		}
+
+		public double MapY(double value)
+		{
+			return -value;
+		}
+
+		public double MapDeltaX(double value)
+		{
+			return value;
+		}
+
+		public double MapDeltaY(double value)
+		{
+			return -value;
+		}
+
+		public double MapSize(double value)
+		{
+			return value;
+		}
+
+		public double MapNegate(double value)
+		{
+			return -value;
+		}
+
+		public bool MapFlag(bool value)
+		{
+			return !value;
+		}
+	}
+}
