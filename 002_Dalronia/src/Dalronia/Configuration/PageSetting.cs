@@ -19,6 +19,21 @@ namespace Dalronia.Configuration
 		Zoom,
 		Quality,
 		Resolution,
-		Duplex
+		Duplex,
+		// The section keys under the names PublisherSection and the engine use (one value per section).
+		RenderSettingKey = Resolution,
+		DocumentConfiguration = Spacing,
+		Document = Spacing,
+		FontSettings = Margins,
+		FontSettingsKey = Margins,
+		PdfSecurity = Orientation,
+		PdfOutputOptions = Padding,
+		FoInput = Paper,
+		SvgInputOptions = Header,
+		SvgInput = Header,
+		HtmlInputSettings = Footer,
+		WordInput = Columns,
+		WordInputKey = Columns,
+		AltOutput = Background
 	}
 }

@@ -40,6 +40,11 @@ namespace Dalronia.Publisher
             }
         }
 
+        internal DataSource XMLSource
+        {
+            get { return this.output; }
+        }
+
         public TransformSourceKind Format
         {
             get
@@ -148,22 +153,22 @@ namespace Dalronia.Publisher
         {
             ArgumentValidator.ValidateStage(stage);
             ArgumentValidator.ValidateWeight(weight);
-            return this.log.AppendEntry(stage, weight);
+            return this.log.BeginTask(stage, weight);
         }
 
         public void EndEntry(int entry)
         {
-            this.log.EndEntry(entry);
+            this.log.EndTask(entry);
         }
 
         public void LogException(Exception exception, int entry)
         {
-            this.log.LogException(exception, entry);
+            this.log.FailTask(exception, entry);
         }
 
         public void Message(string message)
         {
-            this.log.Message(Formatting.ContainerEventKind.Unknown, message, null);
+            this.log.Message(Dalronia.Publisher.Events.LogSeverity.Unknown, message, null);
         }
 
         public void Add(Context other)
@@ -171,7 +176,7 @@ namespace Dalronia.Publisher
             ArgumentValidator.ValidateLog(other);
             // Items from other are appended after this log's own items. This root's end is then
             // overwritten with other's end.
-            foreach (LogItem item in other.log.Root.Items)
+            foreach (IXmlPersistable item in other.log.Root.Items)
             {
                 this.log.Root.Items.Add(item);
             }
@@ -210,6 +215,11 @@ namespace Dalronia.Publisher
             }
         }
 
+        internal Log OutputLog
+        {
+            get { return this.log; }
+        }
+
         public void Save(string path)
         {
             // Creates or overwrites the file, and always closes it after writing.
@@ -244,65 +254,65 @@ namespace Dalronia.Publisher
             }
         }
 
-        public event Formatting.PositionEventHandler Progress
+        public event PairedValueHandler Progress
         {
             add
             {
                 // The handler is wrapped as value.Invoke. Removal still matches because delegates
                 // with the same target and method compare equal.
-                this.log.Progress += value.Invoke;
+                this.log.ProgressChanged += value.Invoke;
             }
             remove
             {
-                this.log.Progress -= value.Invoke;
+                this.log.ProgressChanged -= value.Invoke;
             }
         }
 
-        public event Formatting.ContainerEventHandler Error
+        public event PublisherCallback Error
         {
             add
             {
-                this.log.Error += value.Invoke;
+                this.log.MessageRaised += value.Invoke;
             }
             remove
             {
-                this.log.Error -= value.Invoke;
+                this.log.MessageRaised -= value.Invoke;
             }
         }
 
-        public event Formatting.ElementEventHandler Warning
+        public event PublisherEventHandler Warning
         {
             add
             {
-                this.log.Warning += value.Invoke;
+                this.log.WarningRaised += value.Invoke;
             }
             remove
             {
-                this.log.Warning -= value.Invoke;
+                this.log.WarningRaised -= value.Invoke;
             }
         }
 
-        public event Formatting.TextEventHandler Completed
+        public event StyleSetHandler Completed
         {
             add
             {
-                this.log.Completed += value.Invoke;
+                this.log.StageCompleted += value.Invoke;
             }
             remove
             {
-                this.log.Completed -= value.Invoke;
+                this.log.StageCompleted -= value.Invoke;
             }
         }
 
-        public event Formatting.TextEventHandler Finished
+        public event StyleSetHandler Finished
         {
             add
             {
-                this.log.Finished += value.Invoke;
+                this.log.StageStarted += value.Invoke;
             }
             remove
             {
-                this.log.Finished -= value.Invoke;
+                this.log.StageStarted -= value.Invoke;
             }
         }
     }

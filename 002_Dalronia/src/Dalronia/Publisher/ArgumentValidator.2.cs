@@ -51,7 +51,7 @@ namespace Dalronia.Publisher {
       }
 
       // A disposed source is rejected even though it is not null.
-      if(source.IsDisposed) {
+      if(source.disposed) {
         throw new ObjectDisposedException("source", "APSource instance is disposed.");
       }
     }

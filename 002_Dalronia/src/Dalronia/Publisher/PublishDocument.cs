@@ -296,7 +296,7 @@ namespace Dalronia.Publisher
             }
 
             Context result = new Context();
-            int workId = result.StartWork("Print to GDI+", 1);
+            int workId = result.AppendEntry("Print to GDI+", 1);
             try
             {
                 // PrintJob attaches to the PrintDocument events. Print() returns when the job
@@ -304,11 +304,11 @@ namespace Dalronia.Publisher
                 PrintJob helper = new PrintJob(this, printDocument);
                 helper.Attach();
                 printDocument.Print();
-                result.FinishWork(workId);
+                result.EndEntry(workId);
             }
             catch (Exception ex)
             {
-                result.FailWork(ex, workId);
+                result.LogException(ex, workId);
             }
             return result;
         }
