@@ -19,6 +19,7 @@ using Dalronia.Publisher.Xps.Signing;
 namespace Dalronia.Publisher
 {
     using PageBounds = Dalronia.BoundingBox;
+    using FontFilter = Dalronia.Fonts.Cache.FontFilter;
     /// <summary>
     /// Exposed to COM with a dual interface. The fixed Guid keeps the class identity stable for COM
     /// clients.
@@ -97,7 +98,7 @@ namespace Dalronia.Publisher
                         throw new InvalidOperationException("XPS output is not available for the current product edition.");
                     altDocument.CurrentPage = new XpsWriter(altDocument)
                     {
-                        SubsetFonts = xml2Pdf.SupportsCompression(),
+                        FlattenPages = xml2Pdf.SupportsCompression(),
                         SignDocument = xml2Pdf.IsFeatureEnabled(EditionChecker.GetFeatures(xml2Pdf.License.Key), 11)
                     };
                     break;
@@ -106,7 +107,7 @@ namespace Dalronia.Publisher
                         throw new InvalidOperationException("ALT output is not available for the current product edition.");
                     altDocument.CurrentPage = new AltWriter(altDocument)
                     {
-                        SubsetFonts = xml2Pdf.SupportsCompression()
+                        EmitLabels = xml2Pdf.SupportsCompression()
                     };
                     break;
                 default:
@@ -129,9 +130,9 @@ namespace Dalronia.Publisher
                     if (profileSet.Pdf.EmbedFonts)
                     {
                         if (profileSet.Pdf.EmbedAllFonts)
-                            altDocument.Resources.FontResolver.Filter = new FontFilter(FontResolver.AcceptEmbedded);
+                            altDocument.Resources.Resolver.Filter = new FontFilter(FontResolver.AcceptEmbedded);
                         else
-                            altDocument.Resources.FontResolver.Filter = new FontFilter(FontResolver.AcceptEmbeddedOrPreferred);
+                            altDocument.Resources.Resolver.Filter = new FontFilter(FontResolver.AcceptEmbeddedOrPreferred);
                     }
                     break;
             }
@@ -282,7 +283,7 @@ namespace Dalronia.Publisher
                 if (profileSet.Pdf.EmbedFonts || profileSet.Pdf.EmbedAllFonts)
                 {
                     bool type1FontFound = false;
-                    foreach (Dalronia.Fonts.Font font in altDocument.Resources.FontResolver.CachedFonts)
+                    foreach (Dalronia.Fonts.Font font in altDocument.Resources.Resolver.CachedFonts)
                     {
                         if (font is Dalronia.Fonts.Type1StandardFont)
                         {
@@ -329,7 +330,7 @@ namespace Dalronia.Publisher
             if (pageNr < 0 || pageNr >= altDocument.Pages.Count)
                 throw new ArgumentOutOfRangeException("pageNr");
 
-            PageBounds bounds = altDocument.Pages[pageNr].PageBox;
+            PageBounds bounds = altDocument.Pages[pageNr].Bounds;
             return new RectangleF((float)bounds.Left, (float)bounds.Bottom, (float)bounds.Width, (float)bounds.Height);
         }
 
@@ -349,7 +350,7 @@ namespace Dalronia.Publisher
                 if (profileSet.Pdf.EmbedFonts || profileSet.Pdf.EmbedAllFonts)
                 {
                     bool type1FontFound = false;
-                    foreach (Dalronia.Fonts.Font font in altDocument.Resources.FontResolver.CachedFonts)
+                    foreach (Dalronia.Fonts.Font font in altDocument.Resources.Resolver.CachedFonts)
                     {
                         if (font is Dalronia.Fonts.Type1StandardFont)
                         {
@@ -488,7 +489,7 @@ namespace Dalronia.Publisher
                 if (profileSet.Pdf.EmbedFonts || profileSet.Pdf.EmbedAllFonts)
                 {
                     bool type1FontFound = false;
-                    foreach (Dalronia.Fonts.Font font in altDocument.Resources.FontResolver.CachedFonts)
+                    foreach (Dalronia.Fonts.Font font in altDocument.Resources.Resolver.CachedFonts)
                     {
                         if (font is Dalronia.Fonts.Type1StandardFont)
                         {
@@ -502,7 +503,7 @@ namespace Dalronia.Publisher
             }
             if (drawingAdvanced == null)
                 drawingAdvanced = new GdiPageRenderer(altDocument);
-            drawingAdvanced.Render(graphics, pageBounds, pageIndex);
+            drawingAdvanced.RenderPage(graphics, pageBounds, pageIndex);
         }
 
         public ShapeCollection Sections
