@@ -371,14 +371,14 @@ namespace Dalronia.Publisher
             if (xml2Pdf.SupportsCompression())
             {
                 altDocument.Recalculate();
-                // For PDF output the security flags on the shared profileSet are cleared and a new
-                // UniqueKey is set; these changes persist for later saves.
+                // For PDF output every permission on the shared profileSet is switched off and a new
+                // owner password is set; these changes persist for later saves.
                 if (format == OutputFormatFlag.PDF)
                 {
-                    profileSet.Security.Encrypted = false;
-                    profileSet.Security.DocumentModificationDetection = false;
-                    profileSet.Security.FormFillIn = false;
-                    profileSet.Security.ChangingAnnotationsAndFormFillIn = false;
+                    profileSet.Security.CanModifyContent = false;
+                    profileSet.Security.CanPrint = false;
+                    profileSet.Security.CanPrintHighQuality = false;
+                    profileSet.Security.CanExtractContent = false;
                     byte[] randomBytes = new byte[4];
                     using (RandomNumberGenerator generator = RandomNumberGenerator.Create())
                     {
@@ -386,7 +386,7 @@ namespace Dalronia.Publisher
                     }
                     // The sign bit is masked off so the value is non-negative. "X8" pads it to 8
                     // hex digits, so 0x0A2B3C4D becomes "0A2B3C4D".
-                    profileSet.Security.UniqueKey = (BitConverter.ToInt32(randomBytes, 0) & int.MaxValue).ToString("X8");
+                    profileSet.Security.OwnerPassword = (BitConverter.ToInt32(randomBytes, 0) & int.MaxValue).ToString("X8");
                 }
             }
 
@@ -642,6 +642,135 @@ namespace Dalronia.Publisher
                     printDocument.QueryPageSettings += printDocument_QueryPageSettings;
                 }
                 printDocument.EndPrint += printDocument_EndPrint;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The processing context of PublishDocument.AppendWithBackground: renders content into forms
+    /// and stamps each form onto a range of the pages already present, one shared form or one form
+    /// per page (the built generation of Rendering/PageRangeLayout).
+    /// </summary>
+    class AppendOperation : IProcessingContext
+    {
+        private PageBounds pageContentBBox;
+        private PublishingContext publisherDoc;
+        private System.Collections.Generic.List<GraphicsContext> dests;
+        private int formCount;
+        private int firstPageNo;
+        private int lastPageNo;
+        private Log log;
+        private Dalronia.Publisher.Layout.PageBuilder parent;
+        private int currentPageNo = -1;
+        private double resolution;
+
+        public AppendOperation(PageBounds pageContentBBox, PublishingContext publisherDoc, Log log, int firstPageNo, int lastPageNo, bool shareForm, double resolution)
+        {
+            if (shareForm)
+            {
+                formCount = 1;
+            }
+            else
+            {
+                // One form per page; pages 3 to 5 give three forms.
+                formCount = lastPageNo - firstPageNo + 1;
+            }
+            this.firstPageNo = firstPageNo;
+            this.resolution = resolution;
+            this.lastPageNo = lastPageNo;
+            this.pageContentBBox = pageContentBBox;
+            this.publisherDoc = publisherDoc;
+            this.log = log;
+            dests = new System.Collections.Generic.List<GraphicsContext>();
+        }
+
+        int IProcessingContext.Open(PageBounds bbox, Dalronia.Publisher.Layout.IOwnable owner)
+        {
+            // New forms are made only until formCount is reached; later items get a null Source
+            // and draw nothing.
+            if (currentPageNo < formCount - 1)
+            {
+                if (bbox == null)
+                {
+                    bbox = pageContentBBox;
+                }
+                GraphicsContext form = publisherDoc.Forms.Add(bbox);
+                form.SwapCurrent(resolution);
+                dests.Add(form);
+                if (owner != null)
+                {
+                    owner.Source = form;
+                }
+            }
+            currentPageNo++;
+            return currentPageNo;
+        }
+
+        void IProcessingContext.Restore(int level, Dalronia.Publisher.Layout.IOwnable owner)
+        {
+            currentPageNo = level;
+        }
+
+        void IProcessingContext.Close(int level)
+        {
+            if (currentPageNo < formCount && currentPageNo == level)
+            {
+                // Form k goes on page firstPageNo + k and then every formCount pages; with a
+                // shared form every page in the range gets form 0.
+                int i = firstPageNo + currentPageNo;
+                while (i <= lastPageNo)
+                {
+                    publisherDoc.Pages[i].DrawSubContext(dests[currentPageNo], publisherDoc.Pages[i].Bounds);
+                    i += formCount;
+                }
+            }
+        }
+
+        GraphicsContext IProcessingContext.Source
+        {
+            get
+            {
+                if (currentPageNo < formCount)
+                {
+                    return dests[currentPageNo];
+                }
+                return null;
+            }
+        }
+
+        public bool IsSingle
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public PublishingContext Factory
+        {
+            get
+            {
+                return publisherDoc;
+            }
+        }
+
+        public Log Log
+        {
+            get
+            {
+                return log;
+            }
+        }
+
+        public Dalronia.Publisher.Layout.PageBuilder Parent
+        {
+            get
+            {
+                return parent;
+            }
+            set
+            {
+                parent = value;
             }
         }
     }
