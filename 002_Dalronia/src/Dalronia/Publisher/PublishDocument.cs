@@ -19,6 +19,7 @@ using Dalronia.Publisher.Xps.Signing;
 namespace Dalronia.Publisher
 {
     using PageBounds = Dalronia.BoundingBox;
+    using FontFilter = Dalronia.Fonts.Cache.FontFilter;
     /// <summary>
     /// Exposed to COM with a dual interface. The fixed Guid keeps the class identity stable for COM
     /// clients.
@@ -97,7 +98,7 @@ namespace Dalronia.Publisher
                         throw new InvalidOperationException("XPS output is not available for the current product edition.");
                     altDocument.CurrentPage = new XpsWriter(altDocument)
                     {
-                        SubsetFonts = xml2Pdf.SupportsCompression(),
+                        FlattenPages = xml2Pdf.SupportsCompression(),
                         SignDocument = xml2Pdf.IsFeatureEnabled(EditionChecker.GetFeatures(xml2Pdf.License.Key), 11)
                     };
                     break;
@@ -106,7 +107,7 @@ namespace Dalronia.Publisher
                         throw new InvalidOperationException("ALT output is not available for the current product edition.");
                     altDocument.CurrentPage = new AltWriter(altDocument)
                     {
-                        SubsetFonts = xml2Pdf.SupportsCompression()
+                        EmitLabels = xml2Pdf.SupportsCompression()
                     };
                     break;
                 default:
@@ -129,9 +130,9 @@ namespace Dalronia.Publisher
                     if (profileSet.Pdf.EmbedFonts)
                     {
                         if (profileSet.Pdf.EmbedAllFonts)
-                            altDocument.Resources.FontResolver.Filter = new FontFilter(FontResolver.AcceptEmbedded);
+                            altDocument.Resources.Resolver.Filter = new FontFilter(FontResolver.AcceptEmbedded);
                         else
-                            altDocument.Resources.FontResolver.Filter = new FontFilter(FontResolver.AcceptEmbeddedOrPreferred);
+                            altDocument.Resources.Resolver.Filter = new FontFilter(FontResolver.AcceptEmbeddedOrPreferred);
                     }
                     break;
             }
@@ -282,7 +283,7 @@ namespace Dalronia.Publisher
                 if (profileSet.Pdf.EmbedFonts || profileSet.Pdf.EmbedAllFonts)
                 {
                     bool type1FontFound = false;
-                    foreach (Dalronia.Fonts.Font font in altDocument.Resources.FontResolver.CachedFonts)
+                    foreach (Dalronia.Fonts.Font font in altDocument.Resources.Resolver.CachedFonts)
                     {
                         if (font is Dalronia.Fonts.Type1StandardFont)
                         {
@@ -296,7 +297,7 @@ namespace Dalronia.Publisher
             }
 
             Context result = new Context();
-            int workId = result.StartWork("Print to GDI+", 1);
+            int workId = result.AppendEntry("Print to GDI+", 1);
             try
             {
                 // PrintJob attaches to the PrintDocument events. Print() returns when the job
@@ -304,11 +305,11 @@ namespace Dalronia.Publisher
                 PrintJob helper = new PrintJob(this, printDocument);
                 helper.Attach();
                 printDocument.Print();
-                result.FinishWork(workId);
+                result.EndEntry(workId);
             }
             catch (Exception ex)
             {
-                result.FailWork(ex, workId);
+                result.LogException(ex, workId);
             }
             return result;
         }
@@ -329,7 +330,7 @@ namespace Dalronia.Publisher
             if (pageNr < 0 || pageNr >= altDocument.Pages.Count)
                 throw new ArgumentOutOfRangeException("pageNr");
 
-            PageBounds bounds = altDocument.Pages[pageNr].PageBox;
+            PageBounds bounds = altDocument.Pages[pageNr].Bounds;
             return new RectangleF((float)bounds.Left, (float)bounds.Bottom, (float)bounds.Width, (float)bounds.Height);
         }
 
@@ -349,7 +350,7 @@ namespace Dalronia.Publisher
                 if (profileSet.Pdf.EmbedFonts || profileSet.Pdf.EmbedAllFonts)
                 {
                     bool type1FontFound = false;
-                    foreach (Dalronia.Fonts.Font font in altDocument.Resources.FontResolver.CachedFonts)
+                    foreach (Dalronia.Fonts.Font font in altDocument.Resources.Resolver.CachedFonts)
                     {
                         if (font is Dalronia.Fonts.Type1StandardFont)
                         {
@@ -370,14 +371,14 @@ namespace Dalronia.Publisher
             if (xml2Pdf.SupportsCompression())
             {
                 altDocument.Recalculate();
-                // For PDF output the security flags on the shared profileSet are cleared and a new
-                // UniqueKey is set; these changes persist for later saves.
+                // For PDF output every permission on the shared profileSet is switched off and a new
+                // owner password is set; these changes persist for later saves.
                 if (format == OutputFormatFlag.PDF)
                 {
-                    profileSet.Security.Encrypted = false;
-                    profileSet.Security.DocumentModificationDetection = false;
-                    profileSet.Security.FormFillIn = false;
-                    profileSet.Security.ChangingAnnotationsAndFormFillIn = false;
+                    profileSet.Security.CanModifyContent = false;
+                    profileSet.Security.CanPrint = false;
+                    profileSet.Security.CanPrintHighQuality = false;
+                    profileSet.Security.CanExtractContent = false;
                     byte[] randomBytes = new byte[4];
                     using (RandomNumberGenerator generator = RandomNumberGenerator.Create())
                     {
@@ -385,7 +386,7 @@ namespace Dalronia.Publisher
                     }
                     // The sign bit is masked off so the value is non-negative. "X8" pads it to 8
                     // hex digits, so 0x0A2B3C4D becomes "0A2B3C4D".
-                    profileSet.Security.UniqueKey = (BitConverter.ToInt32(randomBytes, 0) & int.MaxValue).ToString("X8");
+                    profileSet.Security.OwnerPassword = (BitConverter.ToInt32(randomBytes, 0) & int.MaxValue).ToString("X8");
                 }
             }
 
@@ -488,7 +489,7 @@ namespace Dalronia.Publisher
                 if (profileSet.Pdf.EmbedFonts || profileSet.Pdf.EmbedAllFonts)
                 {
                     bool type1FontFound = false;
-                    foreach (Dalronia.Fonts.Font font in altDocument.Resources.FontResolver.CachedFonts)
+                    foreach (Dalronia.Fonts.Font font in altDocument.Resources.Resolver.CachedFonts)
                     {
                         if (font is Dalronia.Fonts.Type1StandardFont)
                         {
@@ -502,7 +503,7 @@ namespace Dalronia.Publisher
             }
             if (drawingAdvanced == null)
                 drawingAdvanced = new GdiPageRenderer(altDocument);
-            drawingAdvanced.Render(graphics, pageBounds, pageIndex);
+            drawingAdvanced.RenderPage(graphics, pageBounds, pageIndex);
         }
 
         public ShapeCollection Sections
@@ -641,6 +642,135 @@ namespace Dalronia.Publisher
                     printDocument.QueryPageSettings += printDocument_QueryPageSettings;
                 }
                 printDocument.EndPrint += printDocument_EndPrint;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The processing context of PublishDocument.AppendWithBackground: renders content into forms
+    /// and stamps each form onto a range of the pages already present, one shared form or one form
+    /// per page (the built generation of Rendering/PageRangeLayout).
+    /// </summary>
+    class AppendOperation : IProcessingContext
+    {
+        private PageBounds pageContentBBox;
+        private PublishingContext publisherDoc;
+        private System.Collections.Generic.List<GraphicsContext> dests;
+        private int formCount;
+        private int firstPageNo;
+        private int lastPageNo;
+        private Log log;
+        private Dalronia.Publisher.Layout.PageBuilder parent;
+        private int currentPageNo = -1;
+        private double resolution;
+
+        public AppendOperation(PageBounds pageContentBBox, PublishingContext publisherDoc, Log log, int firstPageNo, int lastPageNo, bool shareForm, double resolution)
+        {
+            if (shareForm)
+            {
+                formCount = 1;
+            }
+            else
+            {
+                // One form per page; pages 3 to 5 give three forms.
+                formCount = lastPageNo - firstPageNo + 1;
+            }
+            this.firstPageNo = firstPageNo;
+            this.resolution = resolution;
+            this.lastPageNo = lastPageNo;
+            this.pageContentBBox = pageContentBBox;
+            this.publisherDoc = publisherDoc;
+            this.log = log;
+            dests = new System.Collections.Generic.List<GraphicsContext>();
+        }
+
+        int IProcessingContext.Open(PageBounds bbox, Dalronia.Publisher.Layout.IOwnable owner)
+        {
+            // New forms are made only until formCount is reached; later items get a null Source
+            // and draw nothing.
+            if (currentPageNo < formCount - 1)
+            {
+                if (bbox == null)
+                {
+                    bbox = pageContentBBox;
+                }
+                GraphicsContext form = publisherDoc.Forms.Add(bbox);
+                form.SwapCurrent(resolution);
+                dests.Add(form);
+                if (owner != null)
+                {
+                    owner.Source = form;
+                }
+            }
+            currentPageNo++;
+            return currentPageNo;
+        }
+
+        void IProcessingContext.Restore(int level, Dalronia.Publisher.Layout.IOwnable owner)
+        {
+            currentPageNo = level;
+        }
+
+        void IProcessingContext.Close(int level)
+        {
+            if (currentPageNo < formCount && currentPageNo == level)
+            {
+                // Form k goes on page firstPageNo + k and then every formCount pages; with a
+                // shared form every page in the range gets form 0.
+                int i = firstPageNo + currentPageNo;
+                while (i <= lastPageNo)
+                {
+                    publisherDoc.Pages[i].DrawSubContext(dests[currentPageNo], publisherDoc.Pages[i].Bounds);
+                    i += formCount;
+                }
+            }
+        }
+
+        GraphicsContext IProcessingContext.Source
+        {
+            get
+            {
+                if (currentPageNo < formCount)
+                {
+                    return dests[currentPageNo];
+                }
+                return null;
+            }
+        }
+
+        public bool IsSingle
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public PublishingContext Factory
+        {
+            get
+            {
+                return publisherDoc;
+            }
+        }
+
+        public Log Log
+        {
+            get
+            {
+                return log;
+            }
+        }
+
+        public Dalronia.Publisher.Layout.PageBuilder Parent
+        {
+            get
+            {
+                return parent;
+            }
+            set
+            {
+                parent = value;
             }
         }
     }
