@@ -27,6 +27,7 @@ using Dalronia.Xml.Html;
 
 namespace Dalronia.Xml.Formatting
 {
+	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
 	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
@@ -560,7 +561,7 @@ namespace Dalronia.Xml.Formatting
 						{
 							switch (number.Kind)
 							{
-								case AttributeKind.Degrees:
+								case AttributeKind.Degree:
 									// The integer remainder keeps the sign of the angle, so both
 									// the positive and the negative form of each quarter turn are
 									// checked. For example, 450 degrees gives 90 and then -90, and
@@ -574,7 +575,7 @@ namespace Dalronia.Xml.Formatting
 									else if (degrees == 270 || degrees == -90)
 										rotation = -270;
 									break;
-								case AttributeKind.Gradians:
+								case AttributeKind.Grad:
 									int gradians = (int)number.Number % 400;
 									// Same scheme with 400 gradians per turn: 500 gradians gives
 									// 100 and then -90.
@@ -585,7 +586,7 @@ namespace Dalronia.Xml.Formatting
 									else if (gradians == 300 || gradians == -100)
 										rotation = -270;
 									break;
-								case AttributeKind.Turns:
+								case AttributeKind.Turn:
 									double turns = number.Number;
 									// Only the fractional part of the turn count is kept, with its
 									// sign, so 1.25 turns gives 0.25 and then -90. The comparisons
@@ -598,7 +599,7 @@ namespace Dalronia.Xml.Formatting
 									else if (turns == 0.75 || turns == -0.25)
 										rotation = -270;
 									break;
-								case AttributeKind.Radians:
+								case AttributeKind.Radian:
 									double tolerance = 0.1;
 									double radians = number.Number;
 									// The angle is reduced to the range (-2π, 2π) keeping its

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Formatting
 {
+	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
 	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;

@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Layout {
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
+	using LineCap2 = Dalronia.Drawing.LineCap2;
+	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	using Element2 = Dalronia.Xml.Svg.XmlElementNode;

@@ -6,6 +6,7 @@ using System.Xml;
 
 namespace Dalronia.Xml.Formatting.Attributes
 {
+	using LengthValueAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using PropertyDefinition = Dalronia.Xml.AttributeFactory;
 	using ParseCallback = Dalronia.Xml.XmlTree;
 	using FormatState = Dalronia.Xml.IXmlNode;

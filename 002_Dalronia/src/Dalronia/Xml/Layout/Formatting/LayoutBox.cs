@@ -1,5 +1,7 @@
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using Sides = Dalronia.SideHelper;
+	using KeepTogetherAttribute = Dalronia.Xml.Formatting.Attributes.KeepTogetherAttribute;
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;

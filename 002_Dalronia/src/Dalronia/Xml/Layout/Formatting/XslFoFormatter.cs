@@ -24,6 +24,8 @@ using Dalronia.Xml.PageLayout.Elements;
 
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using Sides = Dalronia.SideHelper;
+	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using ElementDefinition = Dalronia.Xml.QualifiedName;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
