@@ -345,16 +345,16 @@ namespace Dalronia.Xml.Formatting
             {
                 return;
             }
-            ContentKind kind = Style.Type;
+            Dalronia.Formatting.Layout.ContentKind kind = Style.Type;
             // A container whose source is an image element is aligned as an image.
-            if (kind == ContentKind.Container && Content2 != null && Content2.SourceNode.Name.Code == ImageElementId)
+            if (kind == Dalronia.Formatting.Layout.ContentKind.Container && Content2 != null && Content2.SourceNode.Name.Code == ImageElementId)
             {
-                kind = ContentKind.Image;
+                kind = Dalronia.Formatting.Layout.ContentKind.Image;
             }
             EdgeValues size;
             switch (kind)
             {
-                case ContentKind.Container:
+                case Dalronia.Formatting.Layout.ContentKind.Container:
                     this.Align = align = Alignment.CreateStacked(this, parent, Names, line);
                     size = Offsets.MarginBox;
                     align.AboveMax = align.StartExtent = size[Edges.Inline];
@@ -362,7 +362,7 @@ namespace Dalronia.Xml.Formatting
                     Alignment.ApplyAttributeOffset(this, Content2, align, parent, align.AboveMax, align.BelowMax, Double.NaN, true, Names);
                     parent.ExtendFromAnchor(align, align.AboveMax, align.BelowMax);
                     break;
-                case ContentKind.Image:
+                case Dalronia.Formatting.Layout.ContentKind.Image:
                     this.Align = align = Alignment.CreateAligned(this, parent, Names, line);
                     double w = Double.NaN;
                     size = Offsets.MarginBox;
@@ -371,7 +371,7 @@ namespace Dalronia.Xml.Formatting
                     Alignment.ApplyAttributeOffset(this, Content2, align, parent, align.AboveMax, align.BelowMax, w, true, Names);
                     parent.ExtendFromAnchor(align, align.AboveMax, align.BelowMax);
                     break;
-                case ContentKind.Group:
+                case Dalronia.Formatting.Layout.ContentKind.Group:
                     this.Align = align = Alignment.CreateFromContent(this, parent, Names, line);
                     // Group children are aligned first, extents are merged, then the children are
                     // shifted. The group's own offset depends on the merged extents.
@@ -387,7 +387,7 @@ namespace Dalronia.Xml.Formatting
                     Alignment.ApplyAttributeOffset(this, Content2, align, parent, align.AboveMax, align.BelowMax, Double.NaN, false, Names);
                     parent.ExtendFromAnchor(align, align.AboveMax, align.BelowMax);
                     break;
-                case ContentKind.Text:
+                case Dalronia.Formatting.Layout.ContentKind.Text:
                     {
                         double maxNextLine = double.NegativeInfinity;
                         double maxWidth = double.NegativeInfinity;
@@ -435,12 +435,12 @@ namespace Dalronia.Xml.Formatting
             }
             switch (this.Style.Type)
             {
-                case ContentKind.Image:
-                case ContentKind.Container:
+                case Dalronia.Formatting.Layout.ContentKind.Image:
+                case Dalronia.Formatting.Layout.ContentKind.Container:
                     align.ApplyAnchorShift(parent);
                     ExtendParent(parent, align);
                     break;
-                case ContentKind.Group:
+                case Dalronia.Formatting.Layout.ContentKind.Group:
                     // The cast assumes every child of a group is a TableCellBox.
                     foreach (TableCellBox item in this.Children)
                     {
@@ -457,7 +457,7 @@ namespace Dalronia.Xml.Formatting
                     Offsets[Edges.Block] = align.BelowMax;
                     ExtendParent(parent, align);
                     break;
-                case ContentKind.LineBreak:
+                case Dalronia.Formatting.Layout.ContentKind.LineBreak:
                     align.ApplyAnchorShift(parent);
                     break;
             }
@@ -483,7 +483,7 @@ namespace Dalronia.Xml.Formatting
 
         protected override double GetLeadingSpace(ContextState state)
         {
-            if (Content2 == null || state.document.CurrentBox == null || Style.Kind == ContentKind.Inline)
+            if (Content2 == null || state.document.CurrentBox == null || Style.Kind == Dalronia.Formatting.Layout.ContentKind.Inline)
             {
                 return 0;
             }
@@ -537,8 +537,8 @@ namespace Dalronia.Xml.Formatting
             // none exists.
             while (tn != null)
             {
-                if (tn.Style.Kind == ContentKind.Container
-                    || tn.Style.Kind == ContentKind.Ancestor
+                if (tn.Style.Kind == Dalronia.Formatting.Layout.ContentKind.Container
+                    || tn.Style.Kind == Dalronia.Formatting.Layout.ContentKind.Ancestor
                     || tn.Style.IsTerminal
                     || tn.Style.IsDeferred)
                 {
@@ -602,7 +602,7 @@ namespace Dalronia.Xml.Formatting
                                     break;
                             }
 
-                        if (positioned || (box.Style.Kind == ContentKind.Frame) || (box.Style.Kind == ContentKind.Container))
+                        if (positioned || (box.Style.Kind == Dalronia.Formatting.Layout.ContentKind.Frame) || (box.Style.Kind == Dalronia.Formatting.Layout.ContentKind.Container))
                         {
                             break;
                         }
@@ -1631,7 +1631,7 @@ namespace Dalronia.Xml.Formatting
 
         protected override Brush2 CreateGraphic(Vector origin)
         {
-            if (Style.Type == ContentKind.Container &&
+            if (Style.Type == Dalronia.Formatting.Layout.ContentKind.Container &&
                 Content2 != null &&
                 Content2.SourceNode.Name.Code == ImageElementId)
             {

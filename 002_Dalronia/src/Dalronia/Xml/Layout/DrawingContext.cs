@@ -1,5 +1,8 @@
 namespace Dalronia.Xml.Layout {
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using LineCap2 = Dalronia.Drawing.LineCap2;
 	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;

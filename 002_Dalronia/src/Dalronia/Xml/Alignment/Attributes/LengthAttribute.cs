@@ -2,6 +2,7 @@ namespace Dalronia.Xml.Alignment.Attributes
 {
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using ValueAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using LengthValue = Dalronia.Xml.Attributes.LengthAttribute;
 	using System;
 	using System.Xml;
 	using Dalronia.Collections;

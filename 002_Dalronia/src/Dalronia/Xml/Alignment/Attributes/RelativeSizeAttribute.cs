@@ -6,6 +6,7 @@ namespace Dalronia.Xml.Alignment.Attributes {
 	using LineInfo = Dalronia.Xml.XmlTree;
 	using TreeNode2 = Dalronia.Xml.IXmlNode;
 	using ValueAttributeBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using LengthValue = Dalronia.Xml.Attributes.LengthAttribute;
 	/// <summary>
 	/// Length that also sets a style flag on the element whenever a value is stored.
 	/// </summary>
@@ -19,7 +20,7 @@ namespace Dalronia.Xml.Alignment.Attributes {
 
 		public override void Parse(ParseContext value, TreeNode2 element, IXmlLineInfo lineInfo, LineInfo state) {
 			int position = 0;
-			LengthValue length = n3E28(value, ref position);
+			LengthValue length = ReadLength(value, ref position);
 			if (length != null) {
 				element.Attributes[this] = length;
 				ApplyFlags(element);

@@ -6,6 +6,8 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Formatting.Layout
 {
+	using TreeNode2 = Dalronia.Xml.IXmlNode;
+	using Vector = Dalronia.Formatting.EdgeValues;
 	/// <summary>
 	/// This picks the margin and border treatment from the element kind given at construction. The
 	/// static instances at the bottom are the only preset combinations.
@@ -24,12 +26,12 @@ namespace Dalronia.Xml.Formatting.Layout
 			TreeNode2 node = schema.xmlSource;
 			TableFormatter formatter = (TableFormatter)schema.style;
 			bool hasSource = node != null && (!(node is Dalronia.Formatting.Contents.ContentElement) || ((Dalronia.Formatting.Contents.ContentElement)node).SourceNode != null);
-			bool first = n609D;
-			bool second = n6122;
+			bool first = IsBlock;
+			bool second = IsInline;
 			// When n6124 is set, both first and second are cleared, whatever the flags say.
 			if (n6124)
 				first = second = false;
-			switch (n015D)
+			switch (Kind)
 			{
 				case Dalronia.Formatting.Layout.ElementKind.n221B:
 					// For kind n221B no box is built. It gets a zero-length margin on every side.

@@ -65,7 +65,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 		/// </summary>
 		internal BorderStyle3(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag) {
 			defaultValue = keywords["solid"];
-			inheritable = true;
+			InheritByDefault = true;
 		}
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
 			if(!TryReadKeyword(context, node, keywords)) {
@@ -190,7 +190,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 		);
 		internal BreakPosition(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag) {
 			defaultValue = keywords["auto"];
-			inheritable = true;
+			InheritByDefault = true;
 		}
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
 			if(!TryReadKeyword(context, node, keywords)) {
@@ -221,7 +221,7 @@ namespace Dalronia.Xml.Layout.Attributes {
 		);
 		internal Side(Tag primaryTag, Tag secondaryTag) : base(primaryTag, secondaryTag) {
 			defaultValue = keywords["start"];
-			inheritable = true;
+			InheritByDefault = true;
 		}
 		public override void Parse(ParseContext context, IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree) {
 			if(!TryReadKeyword(context, node, keywords)) {

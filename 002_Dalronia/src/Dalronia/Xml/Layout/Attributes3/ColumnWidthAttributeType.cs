@@ -5,7 +5,7 @@ using Dalronia.Xml.Css.Attributes;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
-	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using LengthValue = Dalronia.Xml.Attributes.LengthAttribute;
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
@@ -32,7 +32,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 			n2EEFAttribute value = new n2EEFAttribute(10);
 			while (offset < data.Length)
 			{
-				LengthValue lengthValue = n3E28 (data, ref offset);
+				LengthValue lengthValue = ReadLength (data, ref offset);
 				n1CE3Attribute item = lengthValue;
 				// A length is tried first, and a keyword only when no length is found. When
 				// neither matches, the loop ends with offset at the unmatched input.
