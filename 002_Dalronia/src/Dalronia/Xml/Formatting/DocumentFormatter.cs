@@ -27,6 +27,7 @@ using Dalronia.Xml.Html;
 
 namespace Dalronia.Xml.Formatting
 {
+	using Resource = Dalronia.IO.Resource;
 	using CssAttribute = Dalronia.Xml.IAttribute;
 	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
 	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;

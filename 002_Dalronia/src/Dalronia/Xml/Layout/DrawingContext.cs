@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout {
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
+	using DashArray = Dalronia.Drawing.DashPattern;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
@@ -26,6 +27,7 @@ namespace Dalronia.Xml.Layout {
     using Dalronia.Xml.Css.Attributes;
     using Dalronia.Xml.Svg.Elements;
     using Collections;
+    using Dalronia.Collections;
     using Attributes;
 
     
