@@ -35,7 +35,7 @@ namespace Dalronia.Xml.Formatting
                 // one uniform LengthMargin.
                 case ContentKind.Page:
                     return new BoxModel(box, new EdgeValues(),
-                        new UniformBorderSet<Margin>(new LengthMargin(0, false, true)));
+                        new SingleValue<Margin>(new LengthMargin(0, false, true)));
                 case ContentKind.Frame:
                     // Every formatter branch casts the box to TableCellBox, so any other box type
                     // throws here.

@@ -355,24 +355,24 @@ namespace Dalronia.Xml.Formatting
             switch (kind)
             {
                 case Dalronia.Formatting.Layout.ContentKind.Container:
-                    this.Align = align = Alignment.CreateStacked(this, parent, Names, line);
+                    this.Align = align = Dalronia.Formatting.Alignment.CreateStacked(this, parent, Names, line);
                     size = Offsets.MarginBox;
                     align.AboveMax = align.StartExtent = size[Edges.Inline];
                     align.BelowMax = align.EndExtent = size[Edges.Block];
-                    Alignment.ApplyAttributeOffset(this, Content2, align, parent, align.AboveMax, align.BelowMax, Double.NaN, true, Names);
+                    Dalronia.Formatting.Alignment.ApplyAttributeOffset(this, Content2, align, parent, align.AboveMax, align.BelowMax, Double.NaN, true, Names);
                     parent.ExtendFromAnchor(align, align.AboveMax, align.BelowMax);
                     break;
                 case Dalronia.Formatting.Layout.ContentKind.Image:
-                    this.Align = align = Alignment.CreateAligned(this, parent, Names, line);
+                    this.Align = align = Dalronia.Formatting.Alignment.CreateAligned(this, parent, Names, line);
                     double w = Double.NaN;
                     size = Offsets.MarginBox;
                     align.AboveMax = align.StartExtent = size[Edges.Inline];
                     align.BelowMax = align.EndExtent = size[Edges.Block];
-                    Alignment.ApplyAttributeOffset(this, Content2, align, parent, align.AboveMax, align.BelowMax, w, true, Names);
+                    Dalronia.Formatting.Alignment.ApplyAttributeOffset(this, Content2, align, parent, align.AboveMax, align.BelowMax, w, true, Names);
                     parent.ExtendFromAnchor(align, align.AboveMax, align.BelowMax);
                     break;
                 case Dalronia.Formatting.Layout.ContentKind.Group:
-                    this.Align = align = Alignment.CreateFromContent(this, parent, Names, line);
+                    this.Align = align = Dalronia.Formatting.Alignment.CreateFromContent(this, parent, Names, line);
                     // Group children are aligned first, extents are merged, then the children are
                     // shifted. The group's own offset depends on the merged extents.
                     foreach (Dalronia.Formatting.Layout.LayoutBox item in Children)
@@ -384,7 +384,7 @@ namespace Dalronia.Xml.Formatting
                     {
                         item.OnBeginRender(align, line);
                     }
-                    Alignment.ApplyAttributeOffset(this, Content2, align, parent, align.AboveMax, align.BelowMax, Double.NaN, false, Names);
+                    Dalronia.Formatting.Alignment.ApplyAttributeOffset(this, Content2, align, parent, align.AboveMax, align.BelowMax, Double.NaN, false, Names);
                     parent.ExtendFromAnchor(align, align.AboveMax, align.BelowMax);
                     break;
                 case Dalronia.Formatting.Layout.ContentKind.Text:
@@ -559,10 +559,10 @@ namespace Dalronia.Xml.Formatting
                     case 1:
                         // XOR with 15 selects every side except the owner's start, or its end for
                         // Type 2.
-                        sides.ActiveLayer = (Alignment2) (SideMask ^ (int) tn.Edges.Start);
+                        sides.ActiveLayer = (Dalronia.Alignment2) (SideMask ^ (int) tn.Edges.Start);
                         break;
                     case 2:
-                        sides.ActiveLayer = (Alignment2) (SideMask ^ (int) tn.Edges.End);
+                        sides.ActiveLayer = (Dalronia.Alignment2) (SideMask ^ (int) tn.Edges.End);
                         break;
                     // A float or align value other than Type 1 or 2 throws, as does a missing one.
                     default:
@@ -1237,7 +1237,7 @@ namespace Dalronia.Xml.Formatting
                 // Without a frame attribute, all four sides get the synthesized border.
                 if (border == null)
                 {
-                    rt = new EdgeValues2<Border>(overrideBorder, overrideBorder);
+                    rt = new SideMap<Border>(overrideBorder, overrideBorder);
                 }
                 else
                 {
@@ -1246,45 +1246,45 @@ namespace Dalronia.Xml.Formatting
                     switch (border.Type)
                     {
                         case 2:
-                            rt = new EdgeValues2<Border>(Border.Empty,
+                            rt = new SideMap<Border>(Border.Empty,
                                                  Border.Empty,
                                                  Border.Empty,
                                                  overrideBorder);
                             break;
                         case 3:
-                            rt = new EdgeValues2<Border>(Border.Empty,
+                            rt = new SideMap<Border>(Border.Empty,
                                                  overrideBorder,
                                                  Border.Empty,
                                                  Border.Empty);
                             break;
                         case 8:
                         case 9:
-                            rt = new EdgeValues2<Border>(overrideBorder,
+                            rt = new SideMap<Border>(overrideBorder,
                                                  overrideBorder);
                             break;
                         case 4:
-                            rt = new EdgeValues2<Border>(Border.Empty,
+                            rt = new SideMap<Border>(Border.Empty,
                                                  overrideBorder,
                                                  Border.Empty,
                                                  overrideBorder);
                             break;
                         case 6:
-                            rt = new EdgeValues2<Border>(overrideBorder,
+                            rt = new SideMap<Border>(overrideBorder,
                                                  Border.Empty,
                                                  Border.Empty,
                                                  Border.Empty);
                             break;
                         case 7:
-                            rt = new EdgeValues2<Border>(Border.Empty,
+                            rt = new SideMap<Border>(Border.Empty,
                                                  Border.Empty,
                                                  overrideBorder,
                                                  Border.Empty);
                             break;
                         case 1:
-                            rt = new UniformBorderSet<Border>(Border.Empty);
+                            rt = new SingleValue<Border>(Border.Empty);
                             break;
                         case 5:
-                            rt = new EdgeValues2<Border>(overrideBorder,
+                            rt = new SideMap<Border>(overrideBorder,
                                                  Border.Empty,
                                                  overrideBorder,
                                                  Border.Empty);
@@ -1307,23 +1307,23 @@ namespace Dalronia.Xml.Formatting
             switch (this.collapseMode)
             {
                 case -1:
-                    this.tableBorders = new UniformBorderSet<Border>(Border.Empty);
+                    this.tableBorders = new SingleValue<Border>(Border.Empty);
                     break;
 
                 case 0:
                 case 3:
                     // Row rules are on the top and bottom sides, column rules on left and right.
-                    // This follows the argument order used by EdgeValues2 elsewhere in this class.
-                    this.rowBorders = new EdgeValues2<Border>(Border.Empty, cellBorder, Border.Empty, cellBorder);
-                    this.columnBorders = new EdgeValues2<Border>(cellBorder, Border.Empty, cellBorder, Border.Empty);
+                    // This follows the argument order used by SideMap elsewhere in this class.
+                    this.rowBorders = new SideMap<Border>(Border.Empty, cellBorder, Border.Empty, cellBorder);
+                    this.columnBorders = new SideMap<Border>(cellBorder, Border.Empty, cellBorder, Border.Empty);
                     break;
 
                 case 1:
-                    this.columnBorders = new EdgeValues2<Border>(cellBorder, Border.Empty, cellBorder, Border.Empty);
+                    this.columnBorders = new SideMap<Border>(cellBorder, Border.Empty, cellBorder, Border.Empty);
                     break;
 
                 case 2:
-                    this.rowBorders = new EdgeValues2<Border>(Border.Empty, cellBorder, Border.Empty, cellBorder);
+                    this.rowBorders = new SideMap<Border>(Border.Empty, cellBorder, Border.Empty, cellBorder);
                     break;
 
                 default:
@@ -1331,11 +1331,11 @@ namespace Dalronia.Xml.Formatting
                     // width was given.
                     if ((width != null) && (splittedWidth > 0))
                     {
-                        this.tableBorders = new EdgeValues2<Border>(cellBorder, cellBorder);
+                        this.tableBorders = new SideMap<Border>(cellBorder, cellBorder);
                     }
                     else
                     {
-                        this.tableBorders = new UniformBorderSet<Border>(Border.Empty);
+                        this.tableBorders = new SingleValue<Border>(Border.Empty);
                     }
                     break;
             }
@@ -1551,7 +1551,7 @@ namespace Dalronia.Xml.Formatting
             }
             // RowPlan entries hold the natural width (Left) and height (Top) of the image's
             // bounding box, with a proportional length rule.
-            state.Segments = new EdgeValues2<Dalronia.Formatting.Layout.LayoutBox.LayoutState.RowPlan>((new Dalronia.Formatting.Layout.LayoutBox.LayoutState.RowPlan()), (new Dalronia.Formatting.Layout.LayoutBox.LayoutState.RowPlan()));
+            state.Segments = new SideMap<Dalronia.Formatting.Layout.LayoutBox.LayoutState.RowPlan>((new Dalronia.Formatting.Layout.LayoutBox.LayoutState.RowPlan()), (new Dalronia.Formatting.Layout.LayoutBox.LayoutState.RowPlan()));
             BoundingBox bounds = state.Outline.BBox;
             state.Segments[Edges.Left].MinHeight = bounds.Width;
             state.Segments[Edges.Left].LengthRule = new NumberAttribute(0, AttributeKind.Proportional);
@@ -1656,13 +1656,13 @@ namespace Dalronia.Xml.Formatting
             // unconstrained.
             if (node != null && (node.Depth & 0x1000) != 0)
             {
-                IMutableSideValues<Interval.PrioritizedInterval> ru = new EdgeValues2<Interval.PrioritizedInterval>(new Interval.PrioritizedInterval(double.NaN),
+                IMutableSideValues<Interval.PrioritizedInterval> ru = new SideMap<Interval.PrioritizedInterval>(new Interval.PrioritizedInterval(double.NaN),
                                                               new Interval.PrioritizedInterval(double.NaN));
                 if (node.Name.Code == 2328)
                 {
                     ru[Edges.Left].Set(0, 3, true, true, true);
 
-                    return new EdgeValues2<Interval>(ru[Side.Left].Create(),
+                    return new SideMap<Interval>(ru[Side.Left].Create(),
                                             ru[Side.Top].Create());
                 }
                 foreach (KeyValuePair<AttributeKey, ValueAttribute> kvp in node.Attributes)
@@ -1704,10 +1704,10 @@ namespace Dalronia.Xml.Formatting
                             break;
                     }
                 }
-                return new EdgeValues2<Interval>(ru[Side.Left].Create(), ru[Side.Top].Create());
+                return new SideMap<Interval>(ru[Side.Left].Create(), ru[Side.Top].Create());
             }
 
-            return new EdgeValues2<Interval>(new Interval(double.NaN), new Interval(double.NaN));
+            return new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
         }
 
         public void SetLengthFromAttribute(KeyValuePair<AttributeKey, ValueAttribute> kvp,

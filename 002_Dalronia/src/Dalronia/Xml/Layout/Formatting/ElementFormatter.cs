@@ -33,7 +33,7 @@ namespace Dalronia.Xml.Layout.Formatting {
                 case Dalronia.Formatting.Layout.ContentKind.Page:
                     // Page never goes through CreateInlineBox. It gets a fresh NodeBase and the
                     // same zero-length margin on every side.
-                    return new BoxModel(job, new NodeBase(), new UniformBorderSet<Margin>(new LengthMargin(0.0, false, true)));
+                    return new BoxModel(job, new NodeBase(), new SingleValue<Margin>(new LengthMargin(0.0, false, true)));
                     
                 case Dalronia.Formatting.Layout.ContentKind.Frame:
                     // Frame passes a hard-coded false for the first two flags, so the instance's

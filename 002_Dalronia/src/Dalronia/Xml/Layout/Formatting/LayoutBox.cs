@@ -2053,7 +2053,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 			// The minimum extents start as the intrinsic size of the loaded outline; ComputeScale
 			// divides the requested lengths by them to get scale factors.
-			state.Segments = new EdgeValues2<LayoutState.RowPlan>(new LayoutState.RowPlan(), new LayoutState.RowPlan());
+			state.Segments = new SideMap<LayoutState.RowPlan>(new LayoutState.RowPlan(), new LayoutState.RowPlan());
 			state.Segments[this.Edges.Left].MinHeight = state.Outline.BBox.Width;
 			this.ComputeScale(state, element, extents, this.Vocabulary.ContentWidth, this.Edges.Left);
 			this.CollectScaleSteps(state, element, this.Vocabulary.AllowedWidthScale, this.Edges.Left);
@@ -2370,7 +2370,7 @@ namespace Dalronia.Xml.Layout.Formatting
 		{
 			FoElement element = this.Content2 == null ? null : (FoElement)this.Content2.SourceNode;
 
-			IMutableSideValues<Interval.PrioritizedInterval> measures = new EdgeValues2<Interval.PrioritizedInterval>(
+			IMutableSideValues<Interval.PrioritizedInterval> measures = new SideMap<Interval.PrioritizedInterval>(
 				new Interval.PrioritizedInterval(double.NaN),
 				new Interval.PrioritizedInterval(double.NaN));
 
@@ -2518,12 +2518,12 @@ namespace Dalronia.Xml.Layout.Formatting
 			// Without any sizing attribute, both axes are returned as unset NaN intervals.
 			if (!changed)
 			{
-				return new EdgeValues2<Interval>(new Interval(double.NaN), new Interval(double.NaN));
+				return new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
 			}
 
 			Interval x = measures[Side.Left].Create();
 			Interval y = measures[Side.Top].Create();
-			return new EdgeValues2<Interval>(x, y);
+			return new SideMap<Interval>(x, y);
 		}
 
 		public void ApplyExtent(KeyValuePair<AttributeKey, AttributeValue> entry, FoElement element, Interval.PrioritizedInterval interval, bool min, bool value, bool max, int priority, Side side)
@@ -2714,6 +2714,6 @@ namespace Dalronia.Xml.Layout.Formatting
 			return base.CreateLayoutInfo(start, end);
 		}
 
-		private static readonly TableContent.CellBorder EmptyCellBorder = new TableContent.CellBorder(new UniformBorderSet<Dalronia.Formatting.Border>(Dalronia.Formatting.Border.Empty));
+		private static readonly TableContent.CellBorder EmptyCellBorder = new TableContent.CellBorder(new SingleValue<Dalronia.Formatting.Border>(Dalronia.Formatting.Border.Empty));
 	}
 }
