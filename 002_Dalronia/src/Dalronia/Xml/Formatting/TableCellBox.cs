@@ -247,8 +247,8 @@ namespace Dalronia.Xml.Formatting
                     {
                         case 2:
                             // none
-                            spec.ComputedColumn = double.PositiveInfinity;
-                            spec.ComputedPage = double.PositiveInfinity;
+                            spec.ComputedColumn = float.PositiveInfinity;
+                            spec.ComputedPage = float.PositiveInfinity;
                             break;
                     }
                 }
@@ -282,7 +282,7 @@ namespace Dalronia.Xml.Formatting
                     spec.IsRelative = true;
                     break;
                 case 3:
-                    spec.ComputedPage = double.PositiveInfinity;
+                    spec.ComputedPage = float.PositiveInfinity;
                     break;
                 case 4:
                     spec.IsOuter = true;
