@@ -1,5 +1,11 @@
 namespace Dalronia.Xml.Layout {
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
+	using DashArray = Dalronia.Drawing.DashPattern;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+	using LineCap2 = Dalronia.Drawing.LineCap2;
+	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
 	using Element2 = Dalronia.Xml.Svg.XmlElementNode;
@@ -21,6 +27,7 @@ namespace Dalronia.Xml.Layout {
     using Dalronia.Xml.Css.Attributes;
     using Dalronia.Xml.Svg.Elements;
     using Collections;
+    using Dalronia.Collections;
     using Attributes;
 
     
