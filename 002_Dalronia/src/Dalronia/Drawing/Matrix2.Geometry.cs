@@ -22,5 +22,17 @@ namespace Dalronia.Drawing
 			matrix.Transform(ref x4, ref y4);
 			return new Quadrilateral(x1, y1, x2, y2, x3, y3, x4, y4);
 		}
+
+		/// <summary>The point mapped through the matrix (the GDI renderers' form of Transform(ref x, ref y)).</summary>
+		public static Vector Transform(this Matrix2 matrix, Vector point)
+		{
+			return matrix.Transform(point.X, point.Y);
+		}
+
+		public static Vector Transform(this Matrix2 matrix, double x, double y)
+		{
+			matrix.Transform(ref x, ref y);
+			return new Vector(x, y);
+		}
 	}
 }

@@ -34,6 +34,12 @@ namespace Dalronia.Drawing
 			get { return new Matrix2(); }
 		}
 
+		/// <summary>The GDI+ matrix of the same transform (single precision).</summary>
+		public static explicit operator System.Drawing.Drawing2D.Matrix(Matrix2 matrix)
+		{
+			return new System.Drawing.Drawing2D.Matrix((float) matrix.m11, (float) matrix.m12, (float) matrix.m21, (float) matrix.m22, (float) matrix.offsetX, (float) matrix.offsetY);
+		}
+
 		public double M11
 		{
 			get { return m11; }

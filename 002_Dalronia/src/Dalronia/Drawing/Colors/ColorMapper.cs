@@ -32,6 +32,12 @@ namespace Dalronia.Drawing.Colors
             }
         }
 
+        /// <summary>The GDI+ colour of <paramref name="color"/> (the renderers' name of ToColor).</summary>
+        public Color GetColor(ColorValue color)
+        {
+            return ToColor(color);
+        }
+
         public Color ToColor(ColorValue color)
         {
             ColorValue rgb = Convert(color);

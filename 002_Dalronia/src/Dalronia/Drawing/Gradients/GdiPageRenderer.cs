@@ -16,6 +16,14 @@ using Dalronia.Text;
 
 namespace Dalronia.Drawing.Gradients
 {
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
+    using DrawingOptions = Dalronia.Drawing.OptionalContent.VisibilityContext;
+    using LineCapStyle = Dalronia.Drawing.LineCap2;
+    using PageSettings = System.Drawing.Printing.PageSettings;
+    using Point2D = Dalronia.Vector;
+    using PositionVector = Dalronia.IBoxGeometry;
+    using Rect2D = Dalronia.BoundingBox;
+    using StringFormat = System.Drawing.StringFormat;
     /// <summary>
     /// Renders recorded page graphics through GDI+; as a PathBuilder it receives path segments and
     /// appends them to the GraphicsPath currently held in the path field.
@@ -187,7 +195,7 @@ namespace Dalronia.Drawing.Gradients
 			}
 			switch (stroke.Cap2)
 			{
-				case LineCapStyle.Flat2:
+				case LineCapStyle.Butt:
 					pen.EndCap = pen.StartCap = System.Drawing.Drawing2D.LineCap.Custom;
 					break;
 				case LineCapStyle.Round:
@@ -205,7 +213,7 @@ namespace Dalronia.Drawing.Gradients
             pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
 			switch (stroke.Cap2)
 			{
-				case LineCapStyle.Flat2:
+				case LineCapStyle.Butt:
 					pen.DashCap = System.Drawing.Drawing2D.DashCap.Flat;
 					break;
 				case LineCapStyle.Round:
@@ -253,7 +261,7 @@ namespace Dalronia.Drawing.Gradients
                 this.path.FillMode = FillMode.Winding;
                 foreach (PathSegment<double> path1 in path.Path.Segments)
                     path1.Accept(this);
-                rect = Rect2D.CreateEmpty();
+                rect = Rect2D.Empty();
                 // Bounds are only collected for gradients, the one kind of fill that uses them;
                 // other fills get an empty rectangle.
                 if((fill != null && fill.FillColor is ColorGradient) || (stroke != null && stroke.color is ColorGradient))
@@ -494,17 +502,17 @@ namespace Dalronia.Drawing.Gradients
 		public void Save(Stream storage, ImageFormat format, Log log, double stepWeight)
 		{
             this.OutputStream = storage;
-            int stepIndex = log.BeginStep("Saving GDI", stepWeight);
+            int stepIndex = log.BeginTask("Saving GDI", stepWeight);
             try
             {
                 SaveBitmap(format);
             }
             catch (Exception ex)
             {
-                log.ErrorStep(ex, stepIndex);
+                log.FailTask(ex, stepIndex);
                 throw;
             }
-            log.EndStep(stepIndex);
+            log.EndTask(stepIndex);
 		}
 
 		public void RenderPage(System.Drawing.Graphics grap, System.Drawing.RectangleF clip, int pageIndex)

@@ -8,6 +8,11 @@ using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Drawing.Gradients
 {
+  using AffineMatrix = Dalronia.Drawing.Matrix2;
+  using Graphics = System.Drawing.Graphics;
+  using Point2D = Dalronia.Vector;
+  using PositionVector = Dalronia.IBoxGeometry;
+  using Rect2D = Dalronia.BoundingBox;
   /// <summary>
   /// Builds a GDI+ brush from a gradient paint, either a linear brush or an elliptical path brush
   /// depending on whether the end point is radial.
@@ -19,15 +24,15 @@ namespace Dalronia.Drawing.Gradients
       // With a first rectangle the gradient is fitted to it; radial paints take it as a position
       // vector, linear ones also yield the blend used later by CreateBrush.
       if (first != null) {
-        if (((GradientBrush)p.Brush).EndPoint.IsRadial) {
+        if (((GradientBrush)p.ColorSpace).EndPoint.IsRadial) {
           p = p.Apply ((PositionVector)first, ColorGradient.DefaultMapper);
         } else {
           p = p.Apply (first, ColorGradient.DefaultMapper, out _blend);
         }
       }
 
-      _paint = (GradientBrush)p.Brush;
-      _opacity = p.Opacity;
+      _paint = (GradientBrush)p.ColorSpace;
+      _opacity = p.Alpha;
       _matrix = transform;
     }
   

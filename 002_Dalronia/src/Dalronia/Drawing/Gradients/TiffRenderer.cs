@@ -73,7 +73,7 @@ namespace Dalronia.Drawing.Gradients {
 
 		public void	Save(Stream stream, Log log, double weight) {
 			OutputStream = stream;
-			int taskId = log.n1EAF("Saving", weight);
+			int taskId = log.BeginTask("Saving", weight);
 			
 			try {
 				Initialize(stream, log, weight);
@@ -84,18 +84,18 @@ namespace Dalronia.Drawing.Gradients {
 				
 				foreach (Page page in Document.Pages) {
 					WritePage(page);
-					log.n1EB2(step);
+					log.AdvanceProgress(step);
 				}
 
 				Finish();
 			}
 			catch (Exception e) {
-				log.n1EB3(e, taskId);
+				log.FailTask(e, taskId);
 				// The failure is recorded against this task and then rethrown to the caller.
 				throw;
 			}
 
-			log.n1EB4(taskId);
+			log.EndTask(taskId);
 		}
 
 		public	bool	IsBusy {
