@@ -579,7 +579,7 @@ namespace Dalronia.Drawing.Codes
             }
 
             int brush = Canvas.Save();
-            Canvas.SetFillColor(new ColorValue((ColorSpace2)SRgbColorSpace.Instance, new[] { 0.0, 0, 0 }));
+            Canvas.SetFillColor(new ColorValue((ColorSpace)SRgbColorSpace.Instance, new[] { 0.0, 0, 0 }));
             TextStyle font = TextFont;
             TextLayoutBuilder tt = new TextLayoutBuilder();
 

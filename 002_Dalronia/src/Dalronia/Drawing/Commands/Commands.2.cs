@@ -3,6 +3,8 @@ using System.Collections.Generic;
 
 namespace Dalronia.Drawing.Commands
 {
+	using Point2 = Dalronia.PointD;
+	using Point2D = Dalronia.BoundingBox;
 	/// <summary>
 	/// IList over a fixed array where null marks a free slot. RemoveAt never shifts items, so the
 	/// indices of other entries stay valid.

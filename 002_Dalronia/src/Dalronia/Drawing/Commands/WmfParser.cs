@@ -11,6 +11,9 @@ using Dalronia.Text;
 
 namespace Dalronia.Drawing.Commands
 {
+    using MetafileUnits = Dalronia.Drawing.n1F14.Utils.DrawingHelpers;
+    using Point2 = Dalronia.PointD;
+    using Point2D = Dalronia.BoundingBox;
     public class WmfParser
     {
         /// <summary>

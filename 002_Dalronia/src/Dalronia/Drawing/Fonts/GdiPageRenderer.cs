@@ -16,6 +16,10 @@ using Dalronia.Publisher.Configuration;
 
 namespace Dalronia.Drawing.Fonts
 {
+	using AffineMatrix = Dalronia.Drawing.Matrix2;
+	using Bounds = Dalronia.BoundingBox;
+	using PageSettings = System.Drawing.Printing.PageSettings;
+	using Point2D = Dalronia.Vector;
 	internal class GdiPageRenderer : PathBuilder, IDisposable
 	{
 		private readonly ColorSpaceConverter colorSpace = new ColorSpaceConverter();
@@ -266,7 +270,7 @@ namespace Dalronia.Drawing.Fonts
 			FillOptions fill = element.Fill;
 			if (fill != null || stroke != null)
 			{
-				var bounds = Bounds.CreateEmpty();
+				var bounds = Bounds.Empty();
 				using (gp = new GraphicsPath())
 				{
 					gp.StartFigure();

@@ -6,6 +6,10 @@ using Dalronia.Drawing;
 using Dalronia.Collections;
 
 namespace Dalronia.Drawing.Fonts {
+	using AffineMatrix = Dalronia.Drawing.Matrix2;
+	using Bounds = Dalronia.BoundingBox;
+	using ColorTriple = Dalronia.Drawing.Colors.GradientPoint;
+	using Point2D = Dalronia.Vector;
 	internal class GradientBrushBuilder {
 		private readonly System.Drawing.Drawing2D.Blend blend;
 		private readonly StitchingFunction function;

@@ -171,7 +171,7 @@ namespace Dalronia.Drawing.Fonts
 		{
 			OutputStream = outputStream;
 			
-			int laststatus = log.Enter("Saving", progress);
+			int laststatus = log.BeginTask("Saving", progress);
 			try
 			{
 				RenderToStream(outputStream, log, progress);
@@ -182,7 +182,7 @@ namespace Dalronia.Drawing.Fonts
 				foreach (PublishedPage page in Document.Pages)
 				{
 					ApplySource(page);
-					log.Notify(increase);
+					log.AdvanceProgress(increase);
 				}
 				
 				Reset();
@@ -194,11 +194,11 @@ namespace Dalronia.Drawing.Fonts
 			}
 			catch (System.Exception e)
 			{
-				log.Exception(e, laststatus);
+				log.FailTask(e, laststatus);
 				throw;
 			}
 			// Exit is reached only on success; both catch blocks rethrow.
-			log.Exit(laststatus);
+			log.EndTask(laststatus);
 		}
 
 		/// <summary>
