@@ -15,6 +15,8 @@ using Ui.Rendering;
 
 namespace Dalronia.Core.Ui.Controls
 {
+    using BorderStyle = System.Windows.Forms.BorderStyle;
+    using Point = System.Drawing.Point;
     public class MergeListControl : UserControl
     {
         private IContainer components;
