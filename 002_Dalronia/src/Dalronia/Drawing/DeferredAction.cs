@@ -108,7 +108,7 @@ namespace Dalronia.Drawing
 			public override int GetHashCode()
 			{
 				return
-					Dalronia.Publisher.Utils.GetHashCode(this.owner)
+					Dalronia.Utils.GetHashCode(this.owner)
 					^ this.tag.GetHashCode()
 					;
 			}

@@ -82,9 +82,9 @@ namespace Dalronia.Drawing
 			{
 				return
 
-					Dalronia.Publisher.Utils.GetHashCode(this.owner)
+					Dalronia.Utils.GetHashCode(this.owner)
 					^ this.path.GetHashCode()
-					^ Dalronia.Publisher.Utils.GetHashCode(this.location)
+					^ Dalronia.Utils.GetHashCode(this.location)
 					^ this.newWindow.GetHashCode()
 					;
 			}

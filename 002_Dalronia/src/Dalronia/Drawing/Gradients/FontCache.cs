@@ -1,3 +1,4 @@
+using FontConverter = Dalronia.Fonts.FontConverter;
 using FontFamily = System.Drawing.FontFamily;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using FontStyle2 = Dalronia.Drawing.Destinations.FontStyle2;
 using Dalronia.Drawing.Colors;
 using Dalronia.Publisher.Collections;
 using Dalronia.Publisher.Layout;
