@@ -1,4 +1,5 @@
 using System;
+using RangeColorSpace = Dalronia.Drawing.Colors.ColorSpace;
 
 namespace Dalronia.Drawing.Colors
 {
@@ -18,9 +19,9 @@ namespace Dalronia.Drawing.Colors
             this.componentCount = componentCount;
         }
 
-        public override ColorSpace3 Type
+        public override NamedColor Type
         {
-            get { return ColorSpace3.ICCBased; }
+            get { return NamedColor.IccBased; }
         }
 
         public override int ComponentCount
@@ -38,7 +39,7 @@ namespace Dalronia.Drawing.Colors
             get { throw new NotImplementedException(); }
         }
 
-        public override bool Equals(ColorSpace2 other)
+        public override bool Equals(ColorSpace other)
         {
             var space = other as ICCBased;
             if (ReferenceEquals(space, null))
