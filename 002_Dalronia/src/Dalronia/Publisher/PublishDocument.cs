@@ -118,7 +118,7 @@ namespace Dalronia.Publisher
         #region Load Methodes
 
         /// <summary>
-        /// For PDF with font embedding, restricts the resolver: EmbedAllFonts accepts only
+        /// For PDF with standard Type1 fonts, restricts the resolver: UseStandardType1OnlyFonts accepts only
         /// embeddable fonts, otherwise embeddable or preferred fonts. The filter must be set before
         /// any Append to affect font choice.
         /// </summary>
@@ -127,9 +127,9 @@ namespace Dalronia.Publisher
             switch (outputFormat)
             {
                 case OutputFormatFlag.PDF:
-                    if (profileSet.Pdf.EmbedFonts)
+                    if (profileSet.Pdf.UseStandardType1Fonts)
                     {
-                        if (profileSet.Pdf.EmbedAllFonts)
+                        if (profileSet.Pdf.UseStandardType1OnlyFonts)
                             altDocument.Resources.Resolver.Filter = new FontFilter(FontResolver.AcceptEmbedded);
                         else
                             altDocument.Resources.Resolver.Filter = new FontFilter(FontResolver.AcceptEmbeddedOrPreferred);
@@ -276,11 +276,11 @@ namespace Dalronia.Publisher
             if (!xml2Pdf.IsFeatureEnabled(EditionChecker.GetFeatures(xml2Pdf.License.Key), 10))
                 throw new InvalidOperationException("GDI+ Draw & Print are not available for the current product edition.");
 
-            // Only a document created for PDF with font embedding is scanned for standard Type1
+            // Only a document created for PDF with standard Type1 fonts is scanned for standard Type1
             // fonts, which this path refuses.
             if (outputFormat == OutputFormatFlag.PDF)
             {
-                if (profileSet.Pdf.EmbedFonts || profileSet.Pdf.EmbedAllFonts)
+                if (profileSet.Pdf.UseStandardType1Fonts || profileSet.Pdf.UseStandardType1OnlyFonts)
                 {
                     bool type1FontFound = false;
                     foreach (Dalronia.Fonts.Font font in altDocument.Resources.Resolver.CachedFonts)
@@ -347,7 +347,7 @@ namespace Dalronia.Publisher
 
             if (outputFormat == OutputFormatFlag.PDF && format != OutputFormatFlag.PDF)
             {
-                if (profileSet.Pdf.EmbedFonts || profileSet.Pdf.EmbedAllFonts)
+                if (profileSet.Pdf.UseStandardType1Fonts || profileSet.Pdf.UseStandardType1OnlyFonts)
                 {
                     bool type1FontFound = false;
                     foreach (Dalronia.Fonts.Font font in altDocument.Resources.Resolver.CachedFonts)
@@ -486,7 +486,7 @@ namespace Dalronia.Publisher
 
             if (outputFormat == OutputFormatFlag.PDF)
             {
-                if (profileSet.Pdf.EmbedFonts || profileSet.Pdf.EmbedAllFonts)
+                if (profileSet.Pdf.UseStandardType1Fonts || profileSet.Pdf.UseStandardType1OnlyFonts)
                 {
                     bool type1FontFound = false;
                     foreach (Dalronia.Fonts.Font font in altDocument.Resources.Resolver.CachedFonts)
