@@ -26,7 +26,8 @@ namespace Dalronia.Publisher
         }
 
         /// <summary>
-        /// Asks the licence module whether the engine runs as an evaluation.
+        /// Asks the licence module whether the engine runs as an evaluation: the writers then lay
+        /// out each page with its logo (Page.Layout), and a saved PDF gets every permission off.
         /// </summary>
         internal bool SupportsCompression()
         {
