@@ -1,3 +1,4 @@
+using AsciiHelper = Dalronia.Utils;
 using System;
 using System.Collections.Generic;
 using Dalronia.Collections;
@@ -153,7 +154,7 @@ namespace Dalronia.Fonts
 			get { return size; }
 		}
 
-		double IFontDescriptor.Size
+		public double Size
 		{
 			get { return size; }
 		}

@@ -12,6 +12,9 @@ namespace Dalronia.Formatting
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using Sides = Dalronia.SideHelper;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	internal class Border : IComparable<Border>, IEquatable<Border>
 	{
 		/// <summary>
@@ -160,18 +163,18 @@ namespace Dalronia.Formatting
 
         public class BorderParser
         {
-            private readonly SideTable<BorderBuilder> boders;
+            private readonly SideMap<BorderBuilder> boders;
 
             public double thinLength = 1d;
             public double mediumLength = 5d;
             public double thickLength = 10d;
 
-            public BorderParser(SideTable<BorderBuilder> borders)
+            public BorderParser(SideMap<BorderBuilder> borders)
             {
                 this.boders = borders;
             }
 
-            public SideTable<BorderBuilder> Builders
+            public SideMap<BorderBuilder> Builders
             {
                 get { return this.boders; }
             }
@@ -360,7 +363,7 @@ namespace Dalronia.Formatting
                 // Only the four physical sides are produced. The before, after, start and end
                 // attributes reach them because Edges maps each relative edge onto a physical
                 // Side.
-                return new SideTable<Border>(boders[Side.Left].Create(),
+                return new SideMap<Border>(boders[Side.Left].Create(),
                                              boders[Side.Bottom].Create(),
                                              boders[Side.Right].Create(),
                                              boders[Side.Top].Create());

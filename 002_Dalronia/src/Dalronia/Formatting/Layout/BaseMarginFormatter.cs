@@ -9,8 +9,8 @@ namespace Dalronia.Formatting.Layout
     {
         protected internal bool AllowsText;
         protected internal bool AllowsChildren;
-        protected internal bool Repeatable;
-        protected internal bool Optional;
+        protected internal bool clipped;
+        protected internal bool withMargins;
 
         protected internal ElementKind Kind;
 
@@ -81,6 +81,12 @@ namespace Dalronia.Formatting.Layout
         }
 
         public ElementKind Type
+        {
+            get { return Kind; }
+        }
+
+        /// <summary>The kind under the name the cell layout reads it by.</summary>
+        public ElementKind n015D
         {
             get { return Kind; }
         }
