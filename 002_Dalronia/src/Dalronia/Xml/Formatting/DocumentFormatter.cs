@@ -27,6 +27,7 @@ using Dalronia.Xml.Html;
 
 namespace Dalronia.Xml.Formatting
 {
+	using XmlParseException = Dalronia.XML.XmlParseException;
 	using Resource = Dalronia.IO.Resource;
 	using CssAttribute = Dalronia.Xml.IAttribute;
 	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
