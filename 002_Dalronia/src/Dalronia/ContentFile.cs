@@ -36,7 +36,7 @@ namespace Dalronia
 		{
 			// Output is UTF-8, indented three spaces per level.
 			XmlTextWriter xml = new XmlTextWriter(OpenWrite(), System.Text.Encoding.UTF8);
-			xml.Formatting = Formatting.Indented;
+			xml.Formatting = System.Xml.Formatting.Indented;
 			xml.IndentChar = ' ';
 			xml.Indentation = 3;
 			return xml;

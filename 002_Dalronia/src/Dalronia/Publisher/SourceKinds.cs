@@ -20,6 +20,16 @@ namespace Dalronia.Publisher
         Rtf,
         Text,
         Wml,
+        // The names PublishDocument's Append uses; the last five are kinds of their own.
+        XSLFO = XslFo,
+        SVG = Svg,
+        HTML = Html,
+        Office2003Xml = Wml,
+        SVGZ = Wml + 1,
+        Word2003Doc,
+        Word2007DocX,
+        Office2007Xml,
+        ALT,
     }
 
     /// <summary>
@@ -45,5 +55,17 @@ namespace Dalronia.Publisher
         XSLFO4,
         XSLFO5,
         XSLFO6,
+        // The names PublishDocument uses; EMF is the GDI+ metafile output, XAML a kind of its own.
+        PDF = Pdf,
+        XPS = Xps,
+        TIFF = Tiff,
+        PNG = Png,
+        BMP = Bmp,
+        JPG = Jpeg,
+        GIF = Gif,
+        EMF = Gdi,
+        SVG = Svg,
+        ALT = Alt,
+        XAML = XSLFO6 + 1,
     }
 }

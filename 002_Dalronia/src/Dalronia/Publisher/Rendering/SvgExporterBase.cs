@@ -24,6 +24,7 @@ namespace Dalronia.Publisher.Rendering
 {
 	using ProcessOptions = Dalronia.BoundingBox;
 	using FillOptions = Dalronia.Publisher.Graphics.FillOptions;
+	using DrawingOptions = Dalronia.Drawing.OptionalContent.VisibilityContext;
 	using IDrawingSurface = Dalronia.Drawing.IImageResource;
 	using PathBuilder = Dalronia.Drawing.PathBuilder;
 	/// <summary>
