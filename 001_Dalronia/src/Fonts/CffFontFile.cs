@@ -1704,7 +1704,7 @@ namespace Dalronia.Fonts
 			int[] glyphBox = new int[ 4 ];
 			int[] fontBox = new int[ 4 ];
 
-			LocaTable metrics = new LocaTable();
+			Programs.LocaTable metrics = new Programs.LocaTable();
 			bool first = true;
 
 			int advanceWidth = 0; //advance width
@@ -1810,7 +1810,7 @@ namespace Dalronia.Fonts
 
 			StreamWriter.WriteUInt16( hhea, ( uint )metricsCount );
 
-			MaxpTable maxp = new MaxpTable();
+			Programs.MaxpTable maxp = new Programs.MaxpTable();
 			MemoryStream maxpStream = new MemoryStream();
 			maxp.Version = 0.5;
 			maxp.NumGlyphs = glyphTotal;
@@ -1887,7 +1887,7 @@ namespace Dalronia.Fonts
 			TrueTypeFont trueType = new TrueTypeFont( trueTypeStream );
 
 			int count = this.GlyphCount;
-			PostTable post = new PostTable( trueType.GetTableStream( "post" ) );
+			Programs.PostTable post = new Programs.PostTable( trueType.GetTableStream( "post" ) );
 			GlyphEncodingTable glyphCharset = this.Charset;
 
 			for ( int glyphIndex = 0; glyphIndex < count; ++glyphIndex )

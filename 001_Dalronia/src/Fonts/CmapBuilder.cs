@@ -17,20 +17,20 @@ namespace Dalronia.Fonts
 		{
 			public int Compare(object x, object y)
 			{
-				CmapTable a = (CmapTable)x;
-				CmapTable b = (CmapTable)y;
+				Programs.CmapTable a = (Programs.CmapTable)x;
+				Programs.CmapTable b = (Programs.CmapTable)y;
 				if (a.PlatformId != b.PlatformId)
 					return a.PlatformId.CompareTo(b.PlatformId);
 				return a.SpecificId.CompareTo(b.SpecificId);
 			}
 		}
 
-		public void AddCmap(CmapTable table)
+		public void AddCmap(Programs.CmapTable table)
 		{
 			subtables.Add(table);
 		}
 
-		public void AddSubtable(CmapTable table)
+		public void AddSubtable(Programs.CmapTable table)
 		{
 			AddCmap(table);
 		}
@@ -63,7 +63,7 @@ namespace Dalronia.Fonts
 			for (int i = 0; i < sorted.Count; i++)
 			{
 				data[i] = new MemoryStream();
-				((CmapTable)sorted[i]).Save(data[i]);
+				((Programs.CmapTable)sorted[i]).Save(data[i]);
 			}
 
 			WriteUInt16(output, 0);
@@ -71,7 +71,7 @@ namespace Dalronia.Fonts
 			long offset = 4 + 8 * sorted.Count;
 			for (int i = 0; i < sorted.Count; i++)
 			{
-				CmapTable table = (CmapTable)sorted[i];
+				Programs.CmapTable table = (Programs.CmapTable)sorted[i];
 				WriteUInt16(output, table.PlatformId);
 				WriteUInt16(output, table.SpecificId);
 				WriteUInt32(output, offset);

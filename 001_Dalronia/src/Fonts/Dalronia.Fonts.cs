@@ -714,7 +714,7 @@ namespace Dalronia.Fonts {
 				return false;
 			}
 
-			foreach (CmapTable cmap in f.Subtables) {
+			foreach (Programs.CmapTable cmap in f.Subtables) {
 				if (cmap == null) continue;
 				if (cmap.PlatformId == 3 && cmap.SpecificId == 1) { // Microsoft Unicode cmap.
 					platform = 3;

@@ -441,6 +441,7 @@ namespace Dalronia.Fonts
 
 	}
 
+	namespace Programs {
 	/// <summary>
 	/// Provides access to CMAP table.
 	/// </summary>
@@ -1131,5 +1132,6 @@ namespace Dalronia.Fonts
 			public int IdRangeOffset;
 		}
 		#endregion
+	}
 	}
 }

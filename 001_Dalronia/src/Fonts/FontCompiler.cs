@@ -505,6 +505,7 @@ namespace Dalronia.Fonts
 		}
 	}
 
+	namespace Programs {
 	/// <summary>
 	/// Класс инкапсулирует таблицу head шрифта
 	/// </summary>
@@ -1264,5 +1265,6 @@ namespace Dalronia.Fonts
 			}
 			return entryCount - count;
 		}
+	}
 	}
 }

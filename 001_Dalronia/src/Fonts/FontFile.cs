@@ -109,10 +109,10 @@ namespace Dalronia.Fonts
 					}
 
 					int fontFlags = 4;
-					Os2Table os2Table = null;
+					Programs.Os2Table os2Table = null;
 					if (offsets.ContainsKey("OS/2"))
 					{
-						os2Table = new Os2Table();
+						os2Table = new Programs.Os2Table();
 						f.Position = 4 + (int)offsets["OS/2"];
 						f.Read(tablesDir, 0, 38);
 						os2Table.usWeightClass = tablesDir[0] << 8 | tablesDir[1];

@@ -55,10 +55,10 @@ namespace Dalronia.Fonts
 		/// </summary>
 		internal static Stream BuildCmapFromNames(string[] glyphNames, ref int firstChar, ref int lastChar, UnicodeRangeTable unicodeRanges)
 		{
-			CmapTable unicode = new CmapTable();
+			Programs.CmapTable unicode = new Programs.CmapTable();
 			unicode.PlatformId = 3;
 			unicode.SpecificId = 1;
-			CmapTable mac = new CmapTable();
+			Programs.CmapTable mac = new Programs.CmapTable();
 			mac.PlatformId = 1;
 			mac.SpecificId = 0;
 
@@ -165,7 +165,7 @@ namespace Dalronia.Fonts
 		/// </summary>
 		public static Stream BuildPostTable(CffFontFile font, bool shortVersion)
 		{
-			PostTable post = new PostTable();
+			Programs.PostTable post = new Programs.PostTable();
 			post.ItalicAngle = GetDictNumber(font, PostScriptKeywords.ItalicAngle, 0);
 			post.UnderlinePosition = (int)GetDictNumber(font, PostScriptKeywords.UnderlinePosition, -100);
 			post.UnderlineThickness = (int)GetDictNumber(font, PostScriptKeywords.UnderlineThickness, 50);
@@ -194,7 +194,7 @@ namespace Dalronia.Fonts
 		/// </summary>
 		internal static Stream BuildOs2(int[] widths, string weight, double italicAngle, int firstChar, int lastChar, UnicodeRangeTable unicodeRanges, int[] fontBox)
 		{
-			Os2Table os2 = new Os2Table();
+			Programs.Os2Table os2 = new Programs.Os2Table();
 			long sum = 0;
 			int count = 0;
 			foreach (int width in widths)
@@ -269,7 +269,7 @@ namespace Dalronia.Fonts
 		/// when there is nothing to merge (no subtable given, or it was not changed), so the
 		/// caller copies the table unchanged.
 		/// </summary>
-		public static Stream MergeCmapTable(Stream cmap, CmapTable macTable)
+		public static Stream MergeCmapTable(Stream cmap, Programs.CmapTable macTable)
 		{
 			if (cmap == null || macTable == null || !macTable.Modified)
 				return null;
@@ -291,7 +291,7 @@ namespace Dalronia.Fonts
 			{
 				if (platforms[i] == macTable.PlatformId && encodings[i] == macTable.SpecificId)
 					continue;
-				CmapTable table = new CmapTable(cmap, offsets[i]);
+				Programs.CmapTable table = new Programs.CmapTable(cmap, offsets[i]);
 				table.PlatformId = platforms[i];
 				table.SpecificId = encodings[i];
 				builder.AddCmap(table);

@@ -25,9 +25,9 @@ namespace Dalronia.Fonts {
 
 			internal TrueTypeFont3 Tables;
 			private int numGlyphs;
-			private LocaTable metrics;
+			private Programs.LocaTable metrics;
 			private TableSet glyphs;
-			private PostTable postTable;
+			private Programs.PostTable postTable;
 			private bool metricsLoaded;
 			private bool glyphsLoaded;
 			private bool postLoaded;
@@ -122,7 +122,7 @@ namespace Dalronia.Fonts {
 				Tables.SetTable(s, "loca");
 
 				s = new System.IO.MemoryStream();
-				PostTable post = new PostTable();
+				Programs.PostTable post = new Programs.PostTable();
 
 				post.Add(".notdef");
 				post.Add(".null");
@@ -134,7 +134,7 @@ namespace Dalronia.Fonts {
 				Tables.SetTable(s, "post");
 
 				s = new System.IO.MemoryStream();
-				Os2Table os2 = new Os2Table();
+				Programs.Os2Table os2 = new Programs.Os2Table();
 				os2.vendorId = CodecUtils.TagFromString(vendor);
 				os2.usFirstCharIndex = 32;
 				os2.usLastCharIndex = 32;
@@ -150,7 +150,7 @@ namespace Dalronia.Fonts {
 
 				// Create hmtx table.
 				s = new System.IO.MemoryStream();
-				LocaTable hmtx = new LocaTable();
+				Programs.LocaTable hmtx = new Programs.LocaTable();
 				hmtx.Add(1536, 256);
 				hmtx.Add(0, 0);
 				hmtx.Add(0, 0);
@@ -160,7 +160,7 @@ namespace Dalronia.Fonts {
 
 				// Create hhea table.
 				s = new System.IO.MemoryStream();
-				HeadTable hhea = new HeadTable();
+				Programs.HeadTable hhea = new Programs.HeadTable();
 				hhea.GlyphDataFormat = metricCount;
 				hhea.ChecksumAdjustment = 1536;
 				hhea.VersionMajor = 1536;
@@ -181,7 +181,7 @@ namespace Dalronia.Fonts {
 
 				// Create maxp table.
 				s = new System.IO.MemoryStream();
-				MaxpTable maxp = new MaxpTable();
+				Programs.MaxpTable maxp = new Programs.MaxpTable();
 				maxp.NumGlyphs = 4;
 				maxp.Save(s);
 				Tables.SetTable(s, "maxp");
@@ -244,7 +244,7 @@ namespace Dalronia.Fonts {
 						return;
 					}
 
-					Os2Table os2 = new Os2Table(table);
+					Programs.Os2Table os2 = new Programs.Os2Table(table);
 					os2.fsType = value;
 					System.IO.Stream data = new System.IO.MemoryStream();
 					os2.Save(data);
@@ -750,7 +750,7 @@ namespace Dalronia.Fonts {
 					postLoaded = LoadPostTable();
 				}
 				postTable.Clear();
-				metrics = new LocaTable();
+				metrics = new Programs.LocaTable();
 				metricsLoaded = true;
 				numGlyphs = 0;
 				return true;
@@ -792,7 +792,7 @@ namespace Dalronia.Fonts {
 				}
 			}
 
-			public LocaTable Metrics {
+			public Programs.LocaTable Metrics {
 				get {
 					if(!metricsLoaded) {
 						metricsLoaded = LoadMetrics();
@@ -810,7 +810,7 @@ namespace Dalronia.Fonts {
 				}
 			}
 
-			public PostTable GlyphNames {
+			public Programs.PostTable GlyphNames {
 				get {
 					if(!postLoaded) {
 						postLoaded = LoadPostTable();
@@ -819,7 +819,7 @@ namespace Dalronia.Fonts {
 				}
 			}
 
-			public PostTable UnnamedGlyphNames {
+			public Programs.PostTable UnnamedGlyphNames {
 				get {
 					if(!postLoaded) {
 						postLoaded = LoadUnnamedPostTable();
@@ -1051,7 +1051,7 @@ namespace Dalronia.Fonts {
 					throw new System.Exception("Required table 'hmtx' is missing in TrueType font.");
 				}
 
-				metrics = new LocaTable(hmtx, MetricCount);
+				metrics = new Programs.LocaTable(hmtx, MetricCount);
 				return true;
 			}
 
@@ -1062,10 +1062,10 @@ namespace Dalronia.Fonts {
 					WarningHandler.Instance().RaiseWarning(264, "Required table 'post' is missing in TrueType font.", false);
 				}
 				if(post == null) {
-					postTable = PostTable.CreateNumbered(numGlyphs);
+					postTable = Programs.PostTable.CreateNumbered(numGlyphs);
 				}
 				else {
-					postTable = new PostTable(post);
+					postTable = new Programs.PostTable(post);
 				}
 				if(postTable.GlyphCount == 0) {
 					postTable.ResetGlyphNames(numGlyphs);
@@ -1080,10 +1080,10 @@ namespace Dalronia.Fonts {
 					WarningHandler.Instance().RaiseWarning(264, "Required table 'post' is missing in TrueType font.", false);
 				}
 				if(post == null) {
-					postTable = new PostTable();
+					postTable = new Programs.PostTable();
 				}
 				else {
-					postTable = new PostTable(post, true);
+					postTable = new Programs.PostTable(post, true);
 				}
 				return true;
 			}
@@ -1103,7 +1103,7 @@ namespace Dalronia.Fonts {
 						System.IO.Stream loca = new System.IO.MemoryStream();
 						System.IO.Stream maxpData = new System.IO.MemoryStream();
 						System.IO.Stream headData = new System.IO.MemoryStream();
-						MaxpTable maxp = new MaxpTable(GetTable("maxp"));
+						Programs.MaxpTable maxp = new Programs.MaxpTable(GetTable("maxp"));
 						maxp.NumGlyphs = numGlyphs;
 						HeadTable2 head = new HeadTable2(GetTable("head"));
 						glyphs.WriteTo(glyf);
@@ -1127,7 +1127,7 @@ namespace Dalronia.Fonts {
 				if(metricsLoaded) {
 					System.IO.Stream hheaData = new System.IO.MemoryStream();
 					System.IO.Stream hmtxData = new System.IO.MemoryStream();
-					HeadTable hhea = new HeadTable(GetTable("hhea"));
+					Programs.HeadTable hhea = new Programs.HeadTable(GetTable("hhea"));
 					hhea.GlyphDataFormat = metrics.Save(hmtxData);
 					hhea.Save(hheaData);
 

@@ -699,6 +699,7 @@ namespace Dalronia.Fonts
 		#endregion Methods 
 	}
 
+	namespace Programs {
 	internal class DeviceMetricsTable
 	{
 		private int recordCount;
@@ -789,6 +790,7 @@ namespace Dalronia.Fonts
 				}
 			}
 		}
+	}
 	}
 
 	internal class IntPairTable
@@ -883,6 +885,7 @@ namespace Dalronia.Fonts
 		}
 	}
 
+	namespace Programs {
 	internal class Os2Table
 	{
 		#region Fields (33) 
@@ -1041,5 +1044,6 @@ namespace Dalronia.Fonts
 		}
 
 		#endregion Methods 
+	}
 	}
 }

@@ -14,8 +14,8 @@ namespace Dalronia.Fonts {
 		private CffFont2 cidFont=null;
 		private MultipleMasterFont multipleMasterFont=null;
 		private int glyphCount=0;
-		private PostTable postTable=null;
-		private LocaTable horizontalMetrics=null;
+		private Programs.PostTable postTable=null;
+		private Programs.LocaTable horizontalMetrics=null;
 		private int numberOfHMetrics=0;
 		private bool cffModified=false;
 		private bool metricsLoaded=false;
@@ -272,9 +272,9 @@ namespace Dalronia.Fonts {
 		/// <returns>Glyph Width.</returns>
 		public int GetAdvanceWidth(int code, int platformId, int encodingId) {
 			int count=cmapSubtables.Count;
-			CmapTable cmap;
+			Programs.CmapTable cmap;
 			for(int i=0;i<count;i++) {
-				cmap=(CmapTable)cmapSubtables[i];
+				cmap=(Programs.CmapTable)cmapSubtables[i];
 				if(cmap.PlatformId==platformId && cmap.SpecificId==encodingId)
 					return GetAdvanceWidth(cmap.GetGlyphIndex(code));
 			}
@@ -312,9 +312,9 @@ namespace Dalronia.Fonts {
 		/// <returns>Glyph BBox points</returns>
 		public int GetGlyphBounds(int code, int platformId, int encodingId, int[] bounds) {
 			int count=cmapSubtables.Count;
-			CmapTable cmap;
+			Programs.CmapTable cmap;
 			for(int i=0;i<count;i++) {
-				cmap=(CmapTable)cmapSubtables[i];
+				cmap=(Programs.CmapTable)cmapSubtables[i];
 				if(cmap.PlatformId==platformId && cmap.SpecificId==encodingId)
 					return GetGlyphBounds(cmap.GetGlyphIndex(code), bounds);
 			}
@@ -355,9 +355,9 @@ namespace Dalronia.Fonts {
 		/// <returns>Success</returns>
 		public int DrawGlyph( int code, int platformId, int encodingId, CharStringSink sink ) {
 			int count=cmapSubtables.Count;
-			CmapTable cmap;
+			Programs.CmapTable cmap;
 			for(int i=0;i<count;i++) {
-				cmap=(CmapTable)cmapSubtables[i];
+				cmap=(Programs.CmapTable)cmapSubtables[i];
 				if(cmap.PlatformId==platformId && cmap.SpecificId==encodingId)
 					return DrawGlyph(cmap.GetGlyphIndex(code), sink);
 			}
@@ -459,7 +459,7 @@ namespace Dalronia.Fonts {
 			}
 		}
 
-		public PostTable Post {
+		public Programs.PostTable Post {
 			get {
 				Stream table=null;
 				if(!postLoaded) {
@@ -468,7 +468,7 @@ namespace Dalronia.Fonts {
 					if(table==null)
 						WarningHandler.Instance().RaiseWarning(264, "Required table 'post' is missing.", false);
 					else
-						postTable=new PostTable(table);
+						postTable=new Programs.PostTable(table);
 				}
 				return postTable;
 			}
@@ -558,8 +558,8 @@ namespace Dalronia.Fonts {
 			if( (Version & 256) !=0 ) return false;
 
 			byte[] results=new byte[GlyphCount];
-			CmapTable source=null;
-			foreach(CmapTable cmap in CmapSubtables)
+			Programs.CmapTable source=null;
+			foreach(Programs.CmapTable cmap in CmapSubtables)
 				if(cmap.PlatformId==platformId && cmap.SpecificId==encodingId)
 					source=cmap;
 
@@ -676,18 +676,18 @@ namespace Dalronia.Fonts {
 		/// Adds a new CMap table with specified platformID, encodingID and based CMap table mapping
 		/// </summary>
 		/// <returns>Returns new CMAP table</returns>
-		public CmapTable CreateCmapSubtable(int platformId,int encodingId,int newPlatformId,int newEncodingId) {
+		public Programs.CmapTable CreateCmapSubtable(int platformId,int encodingId,int newPlatformId,int newEncodingId) {
 			// First of all, cmap
-			CmapTable source=null;
+			Programs.CmapTable source=null;
 			for( int i = 0; i<cmapSubtables.Count; i++ ) {
-				if((cmapSubtables[i] as CmapTable).PlatformId==platformId && (cmapSubtables[i] as CmapTable).SpecificId==encodingId)
-					source=cmapSubtables[i] as CmapTable;
-				if((cmapSubtables[i] as CmapTable).PlatformId==newPlatformId && (cmapSubtables[i] as CmapTable).SpecificId==newEncodingId)
+				if((cmapSubtables[i] as Programs.CmapTable).PlatformId==platformId && (cmapSubtables[i] as Programs.CmapTable).SpecificId==encodingId)
+					source=cmapSubtables[i] as Programs.CmapTable;
+				if((cmapSubtables[i] as Programs.CmapTable).PlatformId==newPlatformId && (cmapSubtables[i] as Programs.CmapTable).SpecificId==newEncodingId)
 					throw new System.Exception("This encoding already exist.");
 			}
 
 			// Create CMAP Subtable
-			CmapTable subtable=new CmapTable();
+			Programs.CmapTable subtable=new Programs.CmapTable();
 			subtable.PlatformId=newPlatformId;
 			subtable.SpecificId=newEncodingId;
 
@@ -1008,7 +1008,7 @@ namespace Dalronia.Fonts {
 			}
 			if(removed) {
 				for(int i=0;i<cmapSubtables.Count;i++)
-					(cmapSubtables[i] as CmapTable).RemoveValue(glyphIndex);
+					(cmapSubtables[i] as Programs.CmapTable).RemoveValue(glyphIndex);
 				glyphCount--;
 				cffModified=true;
 				return true;
@@ -1022,7 +1022,7 @@ namespace Dalronia.Fonts {
 			int sourcePlatform=int.MinValue;
 			int sourceEncoding=int.MinValue;
 			bool hasMicrosoftCmap=false;
-			foreach(CmapTable cmap in CmapSubtables) {
+			foreach(Programs.CmapTable cmap in CmapSubtables) {
 				if(cmap != null) {
 					if(cmap.PlatformId==3 && cmap.SpecificId==1) {
 						hasMicrosoftCmap=true;
@@ -1049,7 +1049,7 @@ namespace Dalronia.Fonts {
 				}
 			}
 			if(!hasMicrosoftCmap) {
-				CmapTable unicodeCmap = CreateCmapSubtable(sourcePlatform,sourceEncoding,3,1);
+				Programs.CmapTable unicodeCmap = CreateCmapSubtable(sourcePlatform,sourceEncoding,3,1);
 				CmapSubtables.Add(unicodeCmap);
 			}
 
@@ -1175,34 +1175,34 @@ namespace Dalronia.Fonts {
 			}
 
 			int count=GlyphCount;
-			CmapTable unicodeCmap=null;
+			Programs.CmapTable unicodeCmap=null;
 			System.Collections.IEnumerator cmaps=cmapSubtables.GetEnumerator();
 			cmaps.Reset();
 			while(cmaps.MoveNext()) {
-				if((cmaps.Current as CmapTable).PlatformId==3) {
-					if((cmaps.Current as CmapTable).SpecificId==1 || (cmaps.Current as CmapTable).SpecificId==0) {
-						unicodeCmap=cmaps.Current as CmapTable;
+				if((cmaps.Current as Programs.CmapTable).PlatformId==3) {
+					if((cmaps.Current as Programs.CmapTable).SpecificId==1 || (cmaps.Current as Programs.CmapTable).SpecificId==0) {
+						unicodeCmap=cmaps.Current as Programs.CmapTable;
 					}
 				}
 			}
 			if(unicodeCmap==null) {
 				cmaps.Reset();
 				while(cmaps.MoveNext()) {
-					if((cmaps.Current as CmapTable).PlatformId==0) {
-						unicodeCmap=cmaps.Current as CmapTable;
+					if((cmaps.Current as Programs.CmapTable).PlatformId==0) {
+						unicodeCmap=cmaps.Current as Programs.CmapTable;
 					}
 				}
 			}
 
 			Stream postStream=null;
-			PostTable post=new PostTable(postStream=GetTableStream("post"));
+			Programs.PostTable post=new Programs.PostTable(postStream=GetTableStream("post"));
 
 			if(postStream!=null) {
-				post=new PostTable(postStream);
+				post=new Programs.PostTable(postStream);
 				PostTableWriter.FillGlyphNames(post,(uint)count,null,unicodeCmap);
 			}
 			else {
-				post=new PostTable();
+				post=new Programs.PostTable();
 				CffFont cff = new CffFont(GetTableStream("CFF "));
 				DictionaryValue topDict=(DictionaryValue)cff.TopDicts[0];
 				CffValue value=topDict[PostScriptKeywords.ItalicAngle];
@@ -1226,7 +1226,7 @@ namespace Dalronia.Fonts {
 					PostTableWriter.FillGlyphNames(post,(uint)count,null,unicodeCmap);
 			}
 
-			MaxpTable maxp=new MaxpTable(new MemoryStream());
+			Programs.MaxpTable maxp=new Programs.MaxpTable(new MemoryStream());
 			maxp.NumGlyphs=count;maxp.MaxStorage=512;maxp.MaxZones=2;maxp.Version=1;
 			postStream=new MemoryStream();
 			post.Save(postStream);
@@ -1281,25 +1281,25 @@ namespace Dalronia.Fonts {
 			DictionaryValue fontDict=new DictionaryValue();
 			DictionaryValue fontInfo=new DictionaryValue();
 			ArrayValue encoding=new ArrayValue();
-			CmapTable cmap=null;
+			Programs.CmapTable cmap=null;
 
 			System.Collections.IEnumerator m_Enum=cmapSubtables.GetEnumerator();
 			while (m_Enum.MoveNext()) {
-				cmap=m_Enum.Current as CmapTable;
+				cmap=m_Enum.Current as Programs.CmapTable;
 				if(cmap.PlatformId==1 && cmap.SpecificId==0) break;
 				cmap=null;
 			}
 			if(cmap==null) {
 				m_Enum.Reset();
 				while (m_Enum.MoveNext()) {
-					cmap=m_Enum.Current as CmapTable;
+					cmap=m_Enum.Current as Programs.CmapTable;
 					if(cmap.PlatformId==3 && (cmap.SpecificId==0 || cmap.SpecificId==1)) break;
 					cmap=null;
 				}
 			}
-			if(cmap==null && cmapSubtables.Count!=0) cmap=cmapSubtables[0] as CmapTable;
+			if(cmap==null && cmapSubtables.Count!=0) cmap=cmapSubtables[0] as Programs.CmapTable;
 
-			PostTable post=new PostTable(GetTableStream("post"));
+			Programs.PostTable post=new Programs.PostTable(GetTableStream("post"));
 
 			NameValue pair;
 
@@ -1467,7 +1467,7 @@ namespace Dalronia.Fonts {
 		/// <param name="allGlyphs">Copy all glyphs(TRUE) or glyphs from charmap only(FALSE)</param>
 		public int SaveAsCidCff(System.IO.Stream output,bool allGlyphs) {
 			FlushChanges();
-			CmapTable cmap=null;
+			Programs.CmapTable cmap=null;
 
 			byte[] buffer;
 			int codeCount,differenceCount,glyph,sid;
@@ -1476,20 +1476,20 @@ namespace Dalronia.Fonts {
 			CffFontFile cff;
 			System.Collections.IEnumerator m_Enum=cmapSubtables.GetEnumerator();
 			while (m_Enum.MoveNext()) {
-				cmap=m_Enum.Current as CmapTable;
+				cmap=m_Enum.Current as Programs.CmapTable;
 				if(cmap.PlatformId==1 && cmap.SpecificId==0) break;
 				cmap=null;
 			}
 			if(cmap==null) {
 				m_Enum.Reset();
 				while (m_Enum.MoveNext()) {
-					cmap=m_Enum.Current as CmapTable;
+					cmap=m_Enum.Current as Programs.CmapTable;
 					if(cmap.PlatformId==3 && (cmap.SpecificId==0 || cmap.SpecificId==1)) break;
 					cmap=null;
 				}
 			}
 			if(cmap==null)
-				cmap=cmapSubtables[0] as CmapTable;
+				cmap=cmapSubtables[0] as Programs.CmapTable;
 
 			Programs.Font source=Programs.Font.Load(GetTableStream("CFF "));
 			if(source.Kind == FontKind.Cff) {
@@ -1612,7 +1612,7 @@ namespace Dalronia.Fonts {
 			}
 			stream=GetTableStream("post");
 			if(stream!=null) {
-				PostTable post=new PostTable(stream);
+				Programs.PostTable post=new Programs.PostTable(stream);
 				value=new ArrayValue();
 				value.Add(new IntegerValue(post.UnderlinePosition));
 				topDict[PostScriptKeywords.UnderlinePosition]=value;
@@ -1811,7 +1811,7 @@ namespace Dalronia.Fonts {
 			}
 			hhea.Seek(34,SeekOrigin.Begin);
 			hhea.Read(buffer,0,2);
-			horizontalMetrics=new LocaTable(hmtx,buffer[0] << 8 | buffer[1]);
+			horizontalMetrics=new Programs.LocaTable(hmtx,buffer[0] << 8 | buffer[1]);
 			return true;
 		}
 
@@ -1882,7 +1882,7 @@ namespace Dalronia.Fonts {
 				// Get Offset to subtable
 				cmapStream.Read(buffer,0,4);
 				int subtableOffset=(int)StreamReader.ReadUInt32(buffer);
-				CmapTable subtable=new CmapTable(cmapStream,subtableOffset);
+				Programs.CmapTable subtable=new Programs.CmapTable(cmapStream,subtableOffset);
 				subtable.PlatformId=platformId;
 				subtable.SpecificId=encodingId;
 				cmapSubtables.Add(subtable);
@@ -1899,14 +1899,14 @@ namespace Dalronia.Fonts {
 				if(horizontalMetrics!=null) {
 					MemoryStream hheaData=new MemoryStream();
 					MemoryStream hmtxData=new MemoryStream();
-					HeadTable hhea=new HeadTable(GetTableStream("hhea"));
+					Programs.HeadTable hhea=new Programs.HeadTable(GetTableStream("hhea"));
 					hhea.GlyphDataFormat=horizontalMetrics.Save(hmtxData);
 					hhea.Save(hheaData);
 					ReplaceTable(hheaData,"hhea");
 					ReplaceTable(hmtxData,"hmtx");
 				}
 				// Save new maxp table
-				MaxpTable maxp=new MaxpTable(GetTableStream("maxp"));
+				Programs.MaxpTable maxp=new Programs.MaxpTable(GetTableStream("maxp"));
 				if(maxp!=null) {
 					Stream maxpData=new MemoryStream();
 					maxp.NumGlyphs=glyphCount;
@@ -1926,17 +1926,17 @@ namespace Dalronia.Fonts {
 			System.Collections.IEnumerator m_Enum=cmapSubtables.GetEnumerator();
 			m_Enum.Reset();
 			while (m_Enum.MoveNext() && !cmapChanged)
-				if((m_Enum.Current as CmapTable).Modified)
+				if((m_Enum.Current as Programs.CmapTable).Modified)
 					cmapChanged=true;
 			if (cmapChanged) {
 				CmapBuilder builder=new CmapBuilder();
 				m_Enum.Reset();
 				while(m_Enum.MoveNext()) {
 					var tempStream=new MemoryStream();
-					(m_Enum.Current as CmapTable).Save(tempStream);
-					var newSubtable=new CmapTable(tempStream);
-					newSubtable.PlatformId=(m_Enum.Current as CmapTable).PlatformId;
-					newSubtable.SpecificId=(m_Enum.Current as CmapTable).SpecificId;
+					(m_Enum.Current as Programs.CmapTable).Save(tempStream);
+					var newSubtable=new Programs.CmapTable(tempStream);
+					newSubtable.PlatformId=(m_Enum.Current as Programs.CmapTable).PlatformId;
+					newSubtable.SpecificId=(m_Enum.Current as Programs.CmapTable).SpecificId;
 					builder.AddSubtable(newSubtable);
 				}
 				var cmapData=new MemoryStream();

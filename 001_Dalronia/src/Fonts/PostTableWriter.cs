@@ -20,7 +20,7 @@ namespace Dalronia.Fonts
 		/// from the Unicode value the cmap maps to the glyph (Adobe Glyph List name or "uniXXXX"),
 		/// else "glyph" and the index. Glyph 0 is ".notdef".
 		/// </summary>
-		public static void FillGlyphNames(PostTable post, uint count, CffFontFile cffFile, CmapTable unicodeCmap)
+		public static void FillGlyphNames(Programs.PostTable post, uint count, CffFontFile cffFile, Programs.CmapTable unicodeCmap)
 		{
 			string[] names = new string[count];
 			if (cffFile != null)

@@ -17,7 +17,7 @@ namespace Dalronia.Fonts
         private bool cmapsChanged = false;
         private bool hasVerticalMetrics = false;
         private bool verticalMetricsLoaded = false;
-        private LocaTable verticalMetrics;
+        private Programs.LocaTable verticalMetrics;
         private string fileName = "";
         #region Constructors
 
@@ -69,7 +69,7 @@ namespace Dalronia.Fonts
 
             CmapBuilder hashCmaps = new CmapBuilder();
 
-            CmapTable c = new CmapTable();
+            Programs.CmapTable c = new Programs.CmapTable();
             c.Format = 4;
             c.PlatformId = 0;
             c.SpecificId = 3;
@@ -77,7 +77,7 @@ namespace Dalronia.Fonts
 
             hashCmaps.AddCmap(c);
 
-            c = new CmapTable();
+            c = new Programs.CmapTable();
             c.Format = 1;
             c.PlatformId = 1;
             c.SpecificId = 0;
@@ -85,7 +85,7 @@ namespace Dalronia.Fonts
 
             hashCmaps.AddCmap(c);
 
-            c = new CmapTable();
+            c = new Programs.CmapTable();
 
             c.Format = 4;
             c.PlatformId = 3;
@@ -161,7 +161,7 @@ namespace Dalronia.Fonts
             base.RemoveGlyph(startIndex);
             for (int i = 0; i < this.cmaps.Count; i++)
             {
-                (this.cmaps[i] as CmapTable).RemoveValue(startIndex);
+                (this.cmaps[i] as Programs.CmapTable).RemoveValue(startIndex);
             }
             return true;
         }
@@ -177,7 +177,7 @@ namespace Dalronia.Fonts
             {
                 for (int i = 0; i < this.cmaps.Count; i++)
                 {
-                    (this.cmaps[i] as CmapTable).Clear();
+                    (this.cmaps[i] as Programs.CmapTable).Clear();
                 }
             }
             return true;
@@ -195,10 +195,10 @@ namespace Dalronia.Fonts
             // The first map whose platform and encoding both match is used. The result is -1 when
             // no map matches.
             int index, tableCount = this.cmaps.Count;
-            CmapTable m;
+            Programs.CmapTable m;
             for (index = 0; index < tableCount; index++)
             {
-                m = (CmapTable)cmaps[index];
+                m = (Programs.CmapTable)cmaps[index];
                 if ((platformID == m.PlatformId) && (encodingID == m.SpecificId))
                     return this.GetAdvanceWidth(m.GetGlyphIndex(charCode));
             }
@@ -227,10 +227,10 @@ namespace Dalronia.Fonts
         public int GetBounds(int charCode, int platformID, int encodingID, int[] rect)
         {
             int index, tableCount = this.cmaps.Count;
-            CmapTable m;
+            Programs.CmapTable m;
             for (index = 0; index < tableCount; index++)
             {
-                m = (CmapTable)cmaps[index];
+                m = (Programs.CmapTable)cmaps[index];
                 if ((platformID == m.PlatformId) && (encodingID == m.SpecificId))
                     return this.GetBounds(m.GetGlyphIndex(charCode), rect);
             }
@@ -239,10 +239,10 @@ namespace Dalronia.Fonts
         public int DrawGlyph(int charCode, int platformID, int encodingID, CharStringSink iFunct)
         {
             int index, tableCount = this.cmaps.Count;
-            CmapTable m;
+            Programs.CmapTable m;
             for (index = 0; index < tableCount; index++)
             {
-                m = (CmapTable)cmaps[index];
+                m = (Programs.CmapTable)cmaps[index];
                 if ((platformID == m.PlatformId) && (encodingID == m.SpecificId))
                     return this.DrawGlyph(m.GetGlyphIndex(charCode), iFunct);
             }
@@ -257,11 +257,11 @@ namespace Dalronia.Fonts
             get
             {
                 int index, tableCount = this.cmaps.Count;
-                CmapTable m;
+                Programs.CmapTable m;
                 int charCode = -1;
                 for (index = 0; index < tableCount; index++)
                 {
-                    m = (CmapTable)cmaps[index];
+                    m = (Programs.CmapTable)cmaps[index];
                     if (m.PlatformId == 3 && m.SpecificId == 1)
                     {
                         charCode = m.GetGlyphIndex(120);
@@ -289,11 +289,11 @@ namespace Dalronia.Fonts
         public int GetGlyphDataSize(int platformID, int encodingID)
         {
             int index, tableCount = this.cmaps.Count;
-            CmapTable m;
+            Programs.CmapTable m;
             int charCode = -1;
             for (index = 0; index < tableCount; index++)
             {
-                m = (CmapTable)cmaps[index];
+                m = (Programs.CmapTable)cmaps[index];
                 if ((platformID == m.PlatformId) && (encodingID == m.SpecificId))
                 {
                     charCode = m.GetGlyphIndex(120);
@@ -539,7 +539,7 @@ namespace Dalronia.Fonts
 
             // Glyph names no longer match the new order after subsetting, so the post name list is
             // emptied.
-            PostTable post = this.UnnamedGlyphNames;
+            Programs.PostTable post = this.UnnamedGlyphNames;
             post.Clear();
             // Clear2 also empties every character map. Callers must rebuild the maps against the
             // new glyph indexes.
@@ -563,24 +563,24 @@ namespace Dalronia.Fonts
         /// <summary>
         /// Creates a character map for the new platform and encoding from the map of the given platform and encoding.
         /// </summary>
-        public CmapTable AddSubtable(int platformId, int specificId, int newPlatformId, int newSpecificId)
+        public Programs.CmapTable AddSubtable(int platformId, int specificId, int newPlatformId, int newSpecificId)
         {
             // If several maps match the source, the last one is used. Asking for a platform and
             // encoding that already exist throws before anything is built.
-            CmapTable source = null;
+            Programs.CmapTable source = null;
             for (int index = 0; index < this.cmaps.Count; index++)
             {
-                if ((this.cmaps[index] as CmapTable).PlatformId == platformId && (this.cmaps[index] as CmapTable).SpecificId == specificId)
+                if ((this.cmaps[index] as Programs.CmapTable).PlatformId == platformId && (this.cmaps[index] as Programs.CmapTable).SpecificId == specificId)
                 {
-                    source = this.cmaps[index] as CmapTable;
+                    source = this.cmaps[index] as Programs.CmapTable;
                 }
-                if ((this.cmaps[index] as CmapTable).PlatformId == newPlatformId && (this.cmaps[index] as CmapTable).SpecificId == newSpecificId)
+                if ((this.cmaps[index] as Programs.CmapTable).PlatformId == newPlatformId && (this.cmaps[index] as Programs.CmapTable).SpecificId == newSpecificId)
                 {
                     throw new Exception("This encoding already exist.");
                 }
             }
 
-            CmapTable target = new CmapTable();
+            Programs.CmapTable target = new Programs.CmapTable();
             target.PlatformId = newPlatformId;
             target.SpecificId = newSpecificId;
 
@@ -946,7 +946,7 @@ namespace Dalronia.Fonts
 
             // A 3,1 or 3,0 map means nothing has to be added. Otherwise the source for the new 3,1
             // map is chosen in this order: 0,3, then 1,0, then the first map seen.
-            foreach (CmapTable cmap in this.Subtables)
+            foreach (Programs.CmapTable cmap in this.Subtables)
             {
                 if (cmap != null)
                 {
@@ -985,7 +985,7 @@ namespace Dalronia.Fonts
             {
                 // The new map is added through the observable list, which marks the maps as
                 // changed so the save below rebuilds the cmap table.
-                CmapTable newCMap = this.AddSubtable(platformID, encodingID, 3, 1);
+                Programs.CmapTable newCMap = this.AddSubtable(platformID, encodingID, 3, 1);
                 this.Subtables.Add(newCMap);
             }
 
@@ -1117,11 +1117,11 @@ namespace Dalronia.Fonts
 
             // Map preference: Macintosh Roman (1,0), then Windows symbol or Unicode (3,0 or 3,1),
             // then the first map in the list.
-            CmapTable cmap = null;
+            Programs.CmapTable cmap = null;
             IEnumerator enm = this.cmaps.GetEnumerator();
             while (enm.MoveNext())
             {
-                cmap = enm.Current as CmapTable;
+                cmap = enm.Current as Programs.CmapTable;
                 if (cmap.PlatformId == 1 && cmap.SpecificId == 0)
                 {
                     break;
@@ -1133,7 +1133,7 @@ namespace Dalronia.Fonts
                 enm.Reset();
                 while (enm.MoveNext())
                 {
-                    cmap = enm.Current as CmapTable;
+                    cmap = enm.Current as Programs.CmapTable;
                     if (cmap.PlatformId == 3 && (cmap.SpecificId == 0 || cmap.SpecificId == 1))
                     {
                         break;
@@ -1143,10 +1143,10 @@ namespace Dalronia.Fonts
             }
             if (cmap == null)
             {
-                cmap = this.cmaps[0] as CmapTable;
+                cmap = this.cmaps[0] as Programs.CmapTable;
             }
 
-            PostTable post = new PostTable(this.GetTable("post"));
+            Programs.PostTable post = new Programs.PostTable(this.GetTable("post"));
             // Encoding slot 0 is always .notdef. Slots 1 to 255 take the post name of the glyph
             // mapped to that code.
             encoding.Add(new NameValue(".notdef"));
@@ -1382,11 +1382,11 @@ namespace Dalronia.Fonts
             DictionaryValue fontDict = new DictionaryValue();
             ArrayValue array = new ArrayValue();
 
-            CmapTable cmap = null;
+            Programs.CmapTable cmap = null;
             IEnumerator enm = this.cmaps.GetEnumerator();
             while (enm.MoveNext())
             {
-                cmap = enm.Current as CmapTable;
+                cmap = enm.Current as Programs.CmapTable;
                 if (cmap.PlatformId == 1 && cmap.SpecificId == 0)
                 {
                     break;
@@ -1398,7 +1398,7 @@ namespace Dalronia.Fonts
                 enm.Reset();
                 while (enm.MoveNext())
                 {
-                    cmap = enm.Current as CmapTable;
+                    cmap = enm.Current as Programs.CmapTable;
                     if (cmap.PlatformId == 3 && (cmap.SpecificId == 0 || cmap.SpecificId == 1))
                     {
                         break;
@@ -1408,7 +1408,7 @@ namespace Dalronia.Fonts
             }
             if (cmap == null)
             {
-                cmap = this.cmaps[0] as CmapTable;
+                cmap = this.cmaps[0] as Programs.CmapTable;
             }
 
             Stream nameStream = this.GetTable("name");
@@ -1453,7 +1453,7 @@ namespace Dalronia.Fonts
 
             // odd is always 1 here, so all divisions by it leave values unchanged.
             double odd = 1d;
-            PostTable vcc = this.GlyphNames;
+            Programs.PostTable vcc = this.GlyphNames;
             array = new ArrayValue();
             array.Add(new IntegerValue((long)(vcc.UnderlinePosition / odd)));
             fontDict[PostScriptKeywords.UnderlinePosition] = array;
@@ -1693,12 +1693,12 @@ namespace Dalronia.Fonts
             array.Add(new IntegerValue(rect[3]));
             fontDict[PostScriptKeywords.FontBBox] = array;
 
-            CmapTable cmap = null;
+            Programs.CmapTable cmap = null;
             IEnumerator enm = this.cmaps.GetEnumerator();
             enm.Reset();
             while (enm.MoveNext())
             {
-                cmap = enm.Current as CmapTable;
+                cmap = enm.Current as Programs.CmapTable;
                 if (cmap.PlatformId == 1 && cmap.SpecificId == 0)
                 {
                     break;
@@ -1710,7 +1710,7 @@ namespace Dalronia.Fonts
                 enm.Reset();
                 while (enm.MoveNext())
                 {
-                    cmap = enm.Current as CmapTable;
+                    cmap = enm.Current as Programs.CmapTable;
                     if (cmap.PlatformId == 3 && (cmap.SpecificId == 0 || cmap.SpecificId == 1))
                     {
                         break;
@@ -1720,7 +1720,7 @@ namespace Dalronia.Fonts
             }
             if (cmap == null)
             {
-                cmap = this.cmaps[0] as CmapTable;
+                cmap = this.cmaps[0] as Programs.CmapTable;
             }
 
             Stream table = this.GetTable("name");
@@ -1754,7 +1754,7 @@ namespace Dalronia.Fonts
             SortedList glyphNames = new SortedList();
             if (table != null)
             {
-                PostTable post = new PostTable(table);
+                Programs.PostTable post = new Programs.PostTable(table);
                 fontInfo[PostScriptKeywords.IsFixedPitch] = new BooleanValue(post.FixedPitch != 0);
                 fontInfo[PostScriptKeywords.ItalicAngle] = new RealValue(post.ItalicAngle);
                 fontInfo[PostScriptKeywords.UnderlinePosition] = new IntegerValue(post.UnderlinePosition);
@@ -1832,11 +1832,11 @@ namespace Dalronia.Fonts
             }
 
             // c becomes the first Windows (platform 3) map, or null when there is none.
-            CmapTable c = null;
+            Programs.CmapTable c = null;
             System.Collections.IEnumerator registry = this.cmaps.GetEnumerator();
             while (registry.MoveNext())
             {
-                c = registry.Current as CmapTable;
+                c = registry.Current as Programs.CmapTable;
                 if (c.PlatformId == 3)
                 {
                     break;
@@ -1893,7 +1893,7 @@ namespace Dalronia.Fonts
                 registry = cmaps.GetEnumerator();
                 while (registry.MoveNext())
                 {
-                    c = registry.Current as CmapTable;
+                    c = registry.Current as Programs.CmapTable;
                     if (c.PlatformId == 1)
                     {
                         break;
@@ -1902,7 +1902,7 @@ namespace Dalronia.Fonts
                 }
                 if (c == null && this.cmaps.Count != 0)
                 {
-                    c = this.cmaps[0] as CmapTable;
+                    c = this.cmaps[0] as Programs.CmapTable;
                 }
             }
             else if (c.SpecificId == 0)
@@ -1974,7 +1974,7 @@ namespace Dalronia.Fonts
                 unitsPerEm = 1000;
                 odd = this.DefaultUnits / 1000d;
             }
-            PostTable vrd;
+            Programs.PostTable vrd;
             vrd = GlyphNames;
 
             array = new ArrayValue();
@@ -2099,11 +2099,11 @@ namespace Dalronia.Fonts
 
             if (this.GetTable("cmap") != null)
             {
-                CmapTable cmap = null;
+                Programs.CmapTable cmap = null;
                 System.Collections.IEnumerator enm = this.cmaps.GetEnumerator();
                 while (enm.MoveNext())
                 {
-                    cmap = enm.Current as CmapTable;
+                    cmap = enm.Current as Programs.CmapTable;
                     if (cmap.PlatformId == 1)
                     {
                         break;
@@ -2129,9 +2129,9 @@ namespace Dalronia.Fonts
             if (odd != 1)
             {
                 // Processing hmtx
-                LocaTable hmtxWorker = new LocaTable(this.GetTable("hmtx"),
+                Programs.LocaTable hmtxWorker = new Programs.LocaTable(this.GetTable("hmtx"),
                     this.MetricCount);
-                HeadTable hheaWorker = new HeadTable(this.GetTable("hhea"));
+                Programs.HeadTable hheaWorker = new Programs.HeadTable(this.GetTable("hhea"));
                 int tableCount;
                 tableCount = hmtxWorker.EntryCount;
                 for (index = 0; index < tableCount; index++)
@@ -2159,7 +2159,7 @@ namespace Dalronia.Fonts
             }
 
             // Processing maxp
-            MaxpTable maxpWorker = new MaxpTable(new MemoryStream());
+            Programs.MaxpTable maxpWorker = new Programs.MaxpTable(new MemoryStream());
 
             // maxp version 0.5 is the short form used for CFF outlines. It holds only the glyph
             // count.
@@ -2171,7 +2171,7 @@ namespace Dalronia.Fonts
             wr.ReplaceTable(writeMemoryStream, "maxp");
 
             // Processing post
-            PostTable postWorker = new PostTable(this.GetTable("post"));
+            Programs.PostTable postWorker = new Programs.PostTable(this.GetTable("post"));
             postWorker.UnderlinePosition = (int)(postWorker.UnderlinePosition / odd);
             postWorker.UnderlineThickness = (int)(postWorker.UnderlineThickness / odd);
             // The glyph names are cleared because the charset now carries them.
@@ -2196,7 +2196,7 @@ namespace Dalronia.Fonts
             wr.ReplaceTable(writeMemoryStream, "head");
 
             // Processing OS/2
-            Os2Table os2Worker = new Os2Table(this.GetTable("OS/2"));
+            Programs.Os2Table os2Worker = new Programs.Os2Table(this.GetTable("OS/2"));
             MemoryStream os2Stream = new MemoryStream();
             int glyphIndex = 0;
             // Fonts whose OS/2 table is not version 2 are raised to version 2. sxHeight and
@@ -2347,7 +2347,7 @@ namespace Dalronia.Fonts
             index.Reset();
             while (index.MoveNext() && !isVirgin)
             {
-                if ((index.Current as CmapTable).Modified)
+                if ((index.Current as Programs.CmapTable).Modified)
                 {
                     isVirgin = true;
                 }
@@ -2361,23 +2361,23 @@ namespace Dalronia.Fonts
                 {
                     // Empty maps are dropped, except Windows 3,0 and 3,1. Those receive a 0 to 0
                     // entry so that they are still written.
-                    if ((index.Current as CmapTable).IsEmpty())
+                    if ((index.Current as Programs.CmapTable).IsEmpty())
                     {
-                        if (!((index.Current as CmapTable).PlatformId == 3 & ((index.Current as CmapTable).SpecificId == 0 || (index.Current as CmapTable).SpecificId == 1)))
+                        if (!((index.Current as Programs.CmapTable).PlatformId == 3 & ((index.Current as Programs.CmapTable).SpecificId == 0 || (index.Current as Programs.CmapTable).SpecificId == 1)))
                         {
                             continue;
                         }
-                        (index.Current as CmapTable).SetGlyph(0, 0);
+                        (index.Current as Programs.CmapTable).SetGlyph(0, 0);
                     }
                     // Each map is round-tripped through a stream, so the builder gets a freshly
                     // parsed copy with the same platform and encoding.
                     MemoryStream ms = new MemoryStream();
-                    (index.Current as CmapTable).Save(ms);
+                    (index.Current as Programs.CmapTable).Save(ms);
 
-                    CmapTable c;
-                    c = new CmapTable(ms);
-                    c.PlatformId = (index.Current as CmapTable).PlatformId;
-                    c.SpecificId = (index.Current as CmapTable).SpecificId;
+                    Programs.CmapTable c;
+                    c = new Programs.CmapTable(ms);
+                    c.PlatformId = (index.Current as Programs.CmapTable).PlatformId;
+                    c.SpecificId = (index.Current as Programs.CmapTable).SpecificId;
                     st.AddCmap(c);
                 }
 
@@ -2432,7 +2432,7 @@ namespace Dalronia.Fonts
                 int Offset = (int)StreamReader.ReadUInt32(Stream);
 
                 Stream.Position = Offset;
-                CmapTable newCMap = new CmapTable(Stream, Offset);
+                Programs.CmapTable newCMap = new Programs.CmapTable(Stream, Offset);
                 newCMap.PlatformId = PlatformID;
                 newCMap.SpecificId = EngodingID;
 
@@ -2475,7 +2475,7 @@ namespace Dalronia.Fonts
                 int Offset = (int)StreamReader.ReadUInt32(Stream);
 
                 Stream.Position = Offset;
-                CmapTable newCMap = new CmapTable(Stream, Offset);
+                Programs.CmapTable newCMap = new Programs.CmapTable(Stream, Offset);
                 newCMap.PlatformId = PlatformID;
                 newCMap.SpecificId = EngodingID;
 
@@ -2497,9 +2497,9 @@ namespace Dalronia.Fonts
             if (null != vmtxStream && null != vheaStream)
             {
                 hasVerticalMetrics = true;
-                HeadTable vheaWorker = new HeadTable(vheaStream);
+                Programs.HeadTable vheaWorker = new Programs.HeadTable(vheaStream);
                 // The vhea value passed to LocaTable is the count of vertical metric entries.
-                this.verticalMetrics = new LocaTable(vmtxStream, vheaWorker.GlyphDataFormat);
+                this.verticalMetrics = new Programs.LocaTable(vmtxStream, vheaWorker.GlyphDataFormat);
             }
         }
         /// <summary>

@@ -759,7 +759,7 @@ namespace Dalronia.Fonts
 			#endregion
 
 			#region post
-			PostTable postTable = new PostTable(newFont.GetTable("post"));
+			Programs.PostTable postTable = new Programs.PostTable(newFont.GetTable("post"));
 			if(fontInfo != null)
 			{
 				CffValue infoValue = fontInfo[PostScriptKeywords.ItalicAngle];
@@ -1015,7 +1015,7 @@ namespace Dalronia.Fonts
 				topDict[PostScriptKeywords.Weight] = nam;
 			}
 
-			PostTable postTable = fontProgram.GlyphNames;
+			Programs.PostTable postTable = fontProgram.GlyphNames;
 			nam = new ArrayValue();
 			if((entry = fontInfo[PostScriptKeywords.UnderlinePosition]) != null)
 			{

@@ -138,7 +138,7 @@ namespace Dalronia.Fonts {
       // is font bold or light
       if (font.GetTable("OS/2") != null) {
         string weight = "Medium";
-        Os2Table os2 = new Os2Table(font.GetTable("OS/2"));
+        Programs.Os2Table os2 = new Programs.Os2Table(font.GetTable("OS/2"));
 
         int weightClass = os2.usWeightClass;
         if (weightClass > 90) {
@@ -230,7 +230,7 @@ namespace Dalronia.Fonts {
       }
 
       // post
-      PostTable post = new PostTable(font.GetTable("post"));
+      Programs.PostTable post = new Programs.PostTable(font.GetTable("post"));
       // This check never fails, because the result of a constructor is never null. post is also
       // used later for glyph names whether or not this branch runs.
       if (post != null) {
