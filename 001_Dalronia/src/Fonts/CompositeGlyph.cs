@@ -4,6 +4,7 @@ namespace Dalronia.Fonts
 	using System.Collections;
 	using System.IO;
 
+	namespace Programs {
 	/// <summary>
 	/// Glyph composed of other glyphs.
 	/// </summary>
@@ -624,5 +625,6 @@ namespace Dalronia.Fonts
 			return contours;
 		}
 
+	}
 	}
 }

@@ -110,10 +110,10 @@ namespace Dalronia.Fonts {
 				System.IO.MemoryStream outlineData = new System.IO.MemoryStream();
 				outline.ReplayFlattened(outlineData);
 
-				glyphSet.Add(Glyph.Create(outlineData));
-				glyphSet.Add(Glyph.Create());
-				glyphSet.Add(Glyph.Create());
-				glyphSet.Add(Glyph.Create());
+				glyphSet.Add(Programs.Glyph.Create(outlineData));
+				glyphSet.Add(Programs.Glyph.Create());
+				glyphSet.Add(Programs.Glyph.Create());
+				glyphSet.Add(Programs.Glyph.Create());
 				glyphSet.WriteTo(s);
 				Tables.SetTable(s, "glyf");
 
@@ -374,7 +374,7 @@ namespace Dalronia.Fonts {
 			}
 
 			public int DrawGlyph(int glyphIndex, CharStringSink sink) {
-				Glyph ced = GetGlyph(glyphIndex);
+				Programs.Glyph ced = GetGlyph(glyphIndex);
 				if(ced == null) {
 					return -1;
 				}
@@ -387,7 +387,7 @@ namespace Dalronia.Fonts {
 			}
 
 			public int GetBounds(int glyphIndex, int[] bounds) {
-				Glyph csd = GetGlyph(glyphIndex);
+				Programs.Glyph csd = GetGlyph(glyphIndex);
 				if(csd == null) {
 					bounds[0] = bounds[1] = bounds[2] = bounds[3] = 0;
 					return -1;
@@ -446,8 +446,8 @@ namespace Dalronia.Fonts {
 			}
 
 			public int GetKerning(int leftGlyph, int rightGlyph) {
-				Glyph csd1 = GetGlyph(leftGlyph);
-				Glyph csd2 = GetGlyph(rightGlyph);
+				Programs.Glyph csd1 = GetGlyph(leftGlyph);
+				Programs.Glyph csd2 = GetGlyph(rightGlyph);
 				PathRecorder ss = new PathRecorder();
 				csd1.Draw(ss, glyphs, leftGlyph);
 				System.Collections.ArrayList seg1 = ss.Figures;
@@ -523,7 +523,7 @@ namespace Dalronia.Fonts {
 				WriteTable(s, "kern");
 			}
 
-			public Glyph GetGlyph(int glyphIndex) {
+			public Programs.Glyph GetGlyph(int glyphIndex) {
 				if(glyphIndex >= numGlyphs) {
 					return null;
 				}
@@ -535,7 +535,7 @@ namespace Dalronia.Fonts {
 				return glyphs.Get(glyphIndex);
 			}
 
-			public Glyph ReadGlyph(int glyphIndex, int locaFormat) {
+			public Programs.Glyph ReadGlyph(int glyphIndex, int locaFormat) {
 				if(glyphIndex >= numGlyphs) {
 					return null;
 				}
@@ -567,7 +567,7 @@ namespace Dalronia.Fonts {
 					start = ((b[0] << 8) | b[1]) * 2;
 					end = ((b[2] << 8) | b[3]) * 2;
 				}
-				return Glyph.Create(new SubStream(glyf, start, end - start));
+				return Programs.Glyph.Create(new SubStream(glyf, start, end - start));
 			}
 
 			public bool SetGlyphOutline(int glyphIndex, PathCommandList outline) {
@@ -581,7 +581,7 @@ namespace Dalronia.Fonts {
 				}
 				System.IO.Stream data = new System.IO.MemoryStream();
 				outline.ReplayFlattened(data);
-				glyphs.SetAt(Glyph.Create(data), glyphIndex);
+				glyphs.SetAt(Programs.Glyph.Create(data), glyphIndex);
 				if(metricsLoaded || (metricsLoaded = LoadMetrics())) {
 					HorizontalMetric metric = new HorizontalMetric();
 					metric.LeftSideBearing = outline.Bounds[0];
@@ -591,7 +591,7 @@ namespace Dalronia.Fonts {
 				return true;
 			}
 
-			public bool InsertGlyph(int glyphIndex, Glyph glyph, string glyphName, int advanceWidth, int leftSideBearing) {
+			public bool InsertGlyph(int glyphIndex, Programs.Glyph glyph, string glyphName, int advanceWidth, int leftSideBearing) {
 				if(glyphIndex >= numGlyphs) {
 					return false;
 				}
@@ -629,7 +629,7 @@ namespace Dalronia.Fonts {
 				}
 				System.IO.Stream data = new System.IO.MemoryStream();
 				outline.ReplayFlattened(data);
-				glyphs.Insert(Glyph.Create(data), glyphIndex);
+				glyphs.Insert(Programs.Glyph.Create(data), glyphIndex);
 				postTable.InsertName(glyphIndex, glyphName);
 				if(metricsLoaded || (metricsLoaded = LoadMetrics())) {
 					HorizontalMetric metric = new HorizontalMetric();
@@ -641,7 +641,7 @@ namespace Dalronia.Fonts {
 				return true;
 			}
 
-			public bool AddGlyph(Glyph glyph, string glyphName, int advanceWidth, int leftSideBearing) {
+			public bool AddGlyph(Programs.Glyph glyph, string glyphName, int advanceWidth, int leftSideBearing) {
 				if(!glyphsLoaded) {
 					if(!(glyphsLoaded = LoadGlyphs())) {
 						return false;
@@ -676,7 +676,7 @@ namespace Dalronia.Fonts {
 				}
 				System.IO.MemoryStream data = new System.IO.MemoryStream();
 				outline.ReplayFlattened(data);
-				glyphs.Add(Glyph.Create(data));
+				glyphs.Add(Programs.Glyph.Create(data));
 				postTable.Add(glyphName);
 				if(metricsLoaded || (metricsLoaded = LoadMetrics())) {
 					HorizontalMetric metric = new HorizontalMetric();
@@ -688,7 +688,7 @@ namespace Dalronia.Fonts {
 				return true;
 			}
 
-			public bool AppendGlyph(Glyph glyph, int advanceWidth, int leftSideBearing) {
+			public bool AppendGlyph(Programs.Glyph glyph, int advanceWidth, int leftSideBearing) {
 				if(!glyphsLoaded) {
 					if(!(glyphsLoaded = LoadGlyphs())) {
 						return false;
@@ -705,7 +705,7 @@ namespace Dalronia.Fonts {
 				return true;
 			}
 
-			public bool SetGlyph(int glyphIndex, Glyph glyph, int advanceWidth, int leftSideBearing) {
+			public bool SetGlyph(int glyphIndex, Programs.Glyph glyph, int advanceWidth, int leftSideBearing) {
 				if(!glyphsLoaded) {
 					if(!(glyphsLoaded = LoadGlyphs())) {
 						return false;
@@ -896,7 +896,7 @@ namespace Dalronia.Fonts {
 				int glyphOffset, glyphSize;
 				for(int j = 0; j < count; j++) {
 					if(used[j] == 0) {
-						subset.Add(Glyph.Create(new System.IO.MemoryStream()));
+						subset.Add(Programs.Glyph.Create(new System.IO.MemoryStream()));
 					}
 					else {
 						if(LongLocaFormat != 0) {
@@ -909,7 +909,7 @@ namespace Dalronia.Fonts {
 							glyphOffset = (int)StreamReader.ReadUInt16(loc) * 2;
 							glyphSize = (int)StreamReader.ReadUInt16(loc) * 2;
 						}
-						subset.Add(Glyph.Create(new SubStream(glyf, glyphOffset, glyphSize - glyphOffset)));
+						subset.Add(Programs.Glyph.Create(new SubStream(glyf, glyphOffset, glyphSize - glyphOffset)));
 					}
 				}
 

@@ -3,6 +3,7 @@ namespace Dalronia.Fonts
 	using System;
 	using System.IO;
 
+	namespace Programs {
 	/// <summary>
 	/// TrueType glyph outline (an entry of the 'glyf' table): the base of SimpleGlyph and
 	/// CompositeGlyph. The outline data is kept as the stream it was read from.
@@ -110,5 +111,6 @@ namespace Dalronia.Fonts
 		internal abstract void DrawTransformed(CharStringSink sink, TrueTypeFont2 font, int width, int height);
 
 		public abstract System.Collections.ArrayList BuildContours(TableSet glyphs, double[] transform);
+	}
 	}
 }

@@ -14,7 +14,7 @@ namespace Dalronia.Fonts
 		public ArrayList OnCurveFlags;
 		public ArrayList EndPoints;
 
-		public GlyphReader(SimpleGlyph glyph, TrueTypeFont2 font)
+		public GlyphReader(Programs.SimpleGlyph glyph, TrueTypeFont2 font)
 		{
 			this.stream = glyph.Stream;
 			this.Font = font;
@@ -133,7 +133,7 @@ namespace Dalronia.Fonts
 			}
 		}
 
-		public GlyphReader(SimpleGlyph glyph)
+		public GlyphReader(Programs.SimpleGlyph glyph)
 		{
 			this.stream = glyph.Stream;
 			XCoords = new ArrayList();

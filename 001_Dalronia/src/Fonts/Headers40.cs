@@ -39,7 +39,7 @@ namespace Dalronia.Fonts
 				{
 					for (int i = 0; i < this.glyphs.Count; ++i)
 					{
-						if (((Glyph)this.glyphs[i]).IsDirty)
+						if (((Programs.Glyph)this.glyphs[i]).IsDirty)
 						{
 							return true;
 						}
@@ -91,7 +91,7 @@ namespace Dalronia.Fonts
 			this.glyphs = new System.Collections.ArrayList();
 			for (int i = 1; i < this.glyphCount; ++i)
 			{
-				this.glyphs.Add(Dalronia.Fonts.Glyph.Create(new Dalronia.Core.SubStream(macstream, list[i - 1], System.Math.Max(0, list[i] - list[i - 1]))));
+				this.glyphs.Add(Dalronia.Fonts.Programs.Glyph.Create(new Dalronia.Core.SubStream(macstream, list[i - 1], System.Math.Max(0, list[i] - list[i - 1]))));
 			}
 			--this.glyphCount;
 		}
@@ -113,19 +113,19 @@ namespace Dalronia.Fonts
 		{
 			for (int i = 0; i < glyphs.Count; ++i)
 			{
-				if (((Glyph)glyphs[i]).IsDirty)
+				if (((Programs.Glyph)glyphs[i]).IsDirty)
 				{
-					((Glyph)glyphs[i]).Save();
+					((Programs.Glyph)glyphs[i]).Save();
 				}
 			}
 			long size = 0;
 			int wistype = 0;
 			for (int i = 0; i < this.glyphCount; ++i)
 			{
-				size += (this.glyphs[i] as Glyph).Stream.Length;
-				if ((this.glyphs[i] as Glyph).Stream.Length % 4 != 0)
+				size += (this.glyphs[i] as Programs.Glyph).Stream.Length;
+				if ((this.glyphs[i] as Programs.Glyph).Stream.Length % 4 != 0)
 				{
-					size += 4 - (this.glyphs[i] as Glyph).Stream.Length % 4;
+					size += 4 - (this.glyphs[i] as Programs.Glyph).Stream.Length % 4;
 				}
 			}
 			if (size < 32 * 4096) 
@@ -135,11 +135,11 @@ namespace Dalronia.Fonts
 				StreamWriter.WriteInt16(uistream, 0);
 				for (int i = 0; i < this.glyphCount; ++i)
 				{
-					(this.glyphs[i] as Glyph).Stream.Seek(0, System.IO.SeekOrigin.Begin);
-					length = (int)(this.glyphs[i] as Glyph).Stream.Length;
-					if ((this.glyphs[i] as Glyph).Stream.Length % 4 != 0)
+					(this.glyphs[i] as Programs.Glyph).Stream.Seek(0, System.IO.SeekOrigin.Begin);
+					length = (int)(this.glyphs[i] as Programs.Glyph).Stream.Length;
+					if ((this.glyphs[i] as Programs.Glyph).Stream.Length % 4 != 0)
 					{
-						length += (int)(4 - (this.glyphs[i] as Glyph).Stream.Length % 4);
+						length += (int)(4 - (this.glyphs[i] as Programs.Glyph).Stream.Length % 4);
 					}
 					position += length / 2;
 					StreamWriter.WriteInt16(uistream, position);
@@ -153,11 +153,11 @@ namespace Dalronia.Fonts
 				StreamWriter.WriteInt32(uistream, 0);
 				for (int i = 0; i < this.glyphCount; ++i)
 				{
-					(this.glyphs[i] as Glyph).Stream.Seek(0, System.IO.SeekOrigin.Begin);
-					tlength = (int)(this.glyphs[i] as Glyph).Stream.Length;
-					if ((this.glyphs[i] as Glyph).Stream.Length % 4 != 0)
+					(this.glyphs[i] as Programs.Glyph).Stream.Seek(0, System.IO.SeekOrigin.Begin);
+					tlength = (int)(this.glyphs[i] as Programs.Glyph).Stream.Length;
+					if ((this.glyphs[i] as Programs.Glyph).Stream.Length % 4 != 0)
 					{
-						tlength += 4 - (this.glyphs[i] as Glyph).Stream.Length % 4;
+						tlength += 4 - (this.glyphs[i] as Programs.Glyph).Stream.Length % 4;
 					}
 					toffs  += tlength;
 					StreamWriter.WriteInt32(uistream, (int)toffs);
@@ -171,16 +171,16 @@ namespace Dalronia.Fonts
 		{
 			for (int i = 0; i < glyphs.Count; ++i)
 			{
-				if (((Glyph)glyphs[i]).IsDirty)
+				if (((Programs.Glyph)glyphs[i]).IsDirty)
 				{
-					((Glyph)glyphs[i]).Save();
+					((Programs.Glyph)glyphs[i]).Save();
 				}
 			}
 			byte[] buffer = new byte[4096];
 			int len = 0;
 			for (int i = 0; i < this.glyphCount; ++i)
 			{
-				System.IO.Stream si = (this.glyphs[i] as Glyph).Stream;
+				System.IO.Stream si = (this.glyphs[i] as Programs.Glyph).Stream;
 				si.Position = 0;
 				do
 				{
@@ -194,16 +194,16 @@ namespace Dalronia.Fonts
 			}
 		}
 
-		public Glyph Get(int pos)
+		public Programs.Glyph Get(int pos)
 		{
 			if (pos < this.glyphCount)
 			{
-				return this.glyphs[pos] as Glyph;
+				return this.glyphs[pos] as Programs.Glyph;
 			}
 			return null;
 		}
 
-		public bool SetAt(Glyph val, int pos)
+		public bool SetAt(Programs.Glyph val, int pos)
 		{
 			if (pos >= this.glyphCount)
 				return false;
@@ -212,21 +212,21 @@ namespace Dalronia.Fonts
 			return true;
 		}
 
-		public bool Insert(Glyph val, int pos)
+		public bool Insert(Programs.Glyph val, int pos)
 		{
 			return Insert(val, pos, true);
 		}
 
-		public bool Insert(Glyph val, int pos, bool after)
+		public bool Insert(Programs.Glyph val, int pos, bool after)
 		{
 			if (pos >= this.glyphCount)
 				return false;
 
 			for (int i = 0; i < this.glyphCount; ++i)
 			{
-				if (((Glyph)this.glyphs[i]).IsComposite)
+				if (((Programs.Glyph)this.glyphs[i]).IsComposite)
 				{
-					CompositeGlyph slist = (CompositeGlyph)this.glyphs[i];
+					Programs.CompositeGlyph slist = (Programs.CompositeGlyph)this.glyphs[i];
 					if (after == true)
 					{
 						foreach (GlyphComponent item in slist.Components)
@@ -255,7 +255,7 @@ namespace Dalronia.Fonts
 			return true;
 		}
 
-		public void Add(Glyph val)
+		public void Add(Programs.Glyph val)
 		{
 			this.glyphs.Add(val);
 			++(this.glyphCount);
@@ -314,7 +314,7 @@ namespace Dalronia.Fonts
 				{
 					int start = LimitOffset((long)skos[(i + 1) % 2], macstream.Length);
 					int end = LimitOffset((long)skos[i % 2], macstream.Length);
-					this.glyphs.Add(Glyph.Create(new Dalronia.Core.SubStream(macstream, start, System.Math.Max(0, end - start))));
+					this.glyphs.Add(Programs.Glyph.Create(new Dalronia.Core.SubStream(macstream, start, System.Math.Max(0, end - start))));
 				}
 			}
 			--this.glyphCount;
@@ -327,7 +327,7 @@ namespace Dalronia.Fonts
 
 			int pos = pos1 < pos2 ? pos1 : pos2;
 			int pos3 = pos1 > pos2 ? pos1 : pos2;
-			Glyph val = this.glyphs[pos3] as Glyph;
+			Programs.Glyph val = this.glyphs[pos3] as Programs.Glyph;
 			this.glyphs.Insert(pos3, this.glyphs[pos]);
 			this.glyphs.RemoveAt(pos3 + 1);
 			this.glyphs.Insert(pos, val);
@@ -340,7 +340,7 @@ namespace Dalronia.Fonts
 		{
 			if (pos >= this.glyphCount)
 				return false;
-			Glyph sr = (Glyph)this.glyphs[pos];
+			Programs.Glyph sr = (Programs.Glyph)this.glyphs[pos];
 			if (sr.IsComposite == false)
 			{
 				return false;
@@ -348,7 +348,7 @@ namespace Dalronia.Fonts
 			System.IO.Stream nstream = new System.IO.MemoryStream();
 			PathEncoder o = new PathEncoder(nstream, 1, false);
 			sr.Draw(o, this, pos);
-			this.glyphs[pos] = new SimpleGlyph(nstream);
+			this.glyphs[pos] = new Programs.SimpleGlyph(nstream);
 			this.modified = true;
 			return true;
 		}

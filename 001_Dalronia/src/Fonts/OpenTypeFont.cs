@@ -1245,7 +1245,7 @@ namespace Dalronia.Fonts {
 					glyphStream.WriteByte(0);
 				maxp.MaxContours=(maxp.MaxContours < encoder.ContourCount)?encoder.ContourCount:maxp.MaxContours;
 				maxp.MaxPoints=(maxp.MaxPoints < encoder.PointCount)?encoder.PointCount:maxp.MaxPoints;
-				glyphs.Add(Glyph.Create(glyphStream));
+				glyphs.Add(Programs.Glyph.Create(glyphStream));
 			}
 
 			MemoryStream maxpData=new MemoryStream();

@@ -4,6 +4,7 @@ namespace Dalronia.Fonts
 	using System;
 	using System.IO;
 
+	namespace Programs {
 	/// <summary>
 	/// Simple (non-composite) glyph outline.
 	/// </summary>
@@ -908,5 +909,6 @@ namespace Dalronia.Fonts
 
 			return contours;
 		}
+	}
 	}
 }

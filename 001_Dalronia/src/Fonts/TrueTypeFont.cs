@@ -519,9 +519,9 @@ namespace Dalronia.Fonts
             // glyphs are appended again. Any reference outside the old index range becomes 0.
             for (int i = 0; i < glyphs.Count; i++)
             {
-                if ((glyphs[i] as Glyph).IsComposite)
+                if ((glyphs[i] as Programs.Glyph).IsComposite)
                 {
-                    CompositeGlyph composite = glyphs[i] as CompositeGlyph;
+                    Programs.CompositeGlyph composite = glyphs[i] as Programs.CompositeGlyph;
                     for (int j = 0; j < composite.Components.Count; j++)
                     {
                         GlyphComponent component = composite.Components[j] as GlyphComponent;
@@ -546,7 +546,7 @@ namespace Dalronia.Fonts
             this.Clear2();
             for (int i = 0; i < glyphs.Count; i++)
             {
-                this.AppendGlyph((Glyph)glyphs[i], ((HorizontalMetric)metrics[i]).Advance, ((HorizontalMetric)metrics[i]).SideBearing);
+                this.AppendGlyph((Programs.Glyph)glyphs[i], ((HorizontalMetric)metrics[i]).Advance, ((HorizontalMetric)metrics[i]).SideBearing);
             }
 
             // The tag is six uppercase letters built from 'A' plus a random offset. A new Random

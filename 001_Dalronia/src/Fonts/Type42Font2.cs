@@ -511,12 +511,12 @@ namespace Dalronia.Fonts
 			return fontProgram.DrawGlyph(glyphId, sink);
 		}
 
-		public Glyph GetGlyphData(int glyphId)
+		public Programs.Glyph GetGlyphData(int glyphId)
 		{
 			return fontProgram.GetGlyph(glyphId);
 		}
 
-		public Glyph GetGlyphData(string name)
+		public Programs.Glyph GetGlyphData(string name)
 		{
 			if(charStrings.ContainsKey(name))
 			{
@@ -539,7 +539,7 @@ namespace Dalronia.Fonts
 				// The new glyph gets id GlyphCount as counted before AddGlyph, which is the same
 				// as GlyphCount-1 afterwards.
 				charStrings[name] = new IntegerValue(this.GlyphCount);
-				fontProgram.AddGlyph(Glyph.Create(new System.IO.MemoryStream()),
+				fontProgram.AddGlyph(Programs.Glyph.Create(new System.IO.MemoryStream()),
 							name, outline.Width, outline.Bounds[0]);
 				return fontProgram.SetGlyphOutline(this.GlyphCount-1, outline);
 			}

@@ -305,7 +305,7 @@ namespace Dalronia.Fonts {
         if (glyphs.Get(index).IsComposite) {
           compositeCount++;
 
-          CompositeGlyph composite = (CompositeGlyph)glyphs.Get(index);
+          Programs.CompositeGlyph composite = (Programs.CompositeGlyph)glyphs.Get(index);
           Write(composites, "CC ");
           Write(composites, post.GetName(index));
           composites.WriteByte(0x20);
