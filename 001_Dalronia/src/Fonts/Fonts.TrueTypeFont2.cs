@@ -25,9 +25,9 @@ namespace Dalronia.Fonts {
 
 			internal TrueTypeFont3 Tables;
 			private int numGlyphs;
-			private LocaTable metrics;
+			private Programs.LocaTable metrics;
 			private TableSet glyphs;
-			private PostTable postTable;
+			private Programs.PostTable postTable;
 			private bool metricsLoaded;
 			private bool glyphsLoaded;
 			private bool postLoaded;
@@ -110,10 +110,10 @@ namespace Dalronia.Fonts {
 				System.IO.MemoryStream outlineData = new System.IO.MemoryStream();
 				outline.ReplayFlattened(outlineData);
 
-				glyphSet.Add(Glyph.Create(outlineData));
-				glyphSet.Add(Glyph.Create());
-				glyphSet.Add(Glyph.Create());
-				glyphSet.Add(Glyph.Create());
+				glyphSet.Add(Programs.Glyph.Create(outlineData));
+				glyphSet.Add(Programs.Glyph.Create());
+				glyphSet.Add(Programs.Glyph.Create());
+				glyphSet.Add(Programs.Glyph.Create());
 				glyphSet.WriteTo(s);
 				Tables.SetTable(s, "glyf");
 
@@ -122,7 +122,7 @@ namespace Dalronia.Fonts {
 				Tables.SetTable(s, "loca");
 
 				s = new System.IO.MemoryStream();
-				PostTable post = new PostTable();
+				Programs.PostTable post = new Programs.PostTable();
 
 				post.Add(".notdef");
 				post.Add(".null");
@@ -134,7 +134,7 @@ namespace Dalronia.Fonts {
 				Tables.SetTable(s, "post");
 
 				s = new System.IO.MemoryStream();
-				Os2Table os2 = new Os2Table();
+				Programs.Os2Table os2 = new Programs.Os2Table();
 				os2.vendorId = CodecUtils.TagFromString(vendor);
 				os2.usFirstCharIndex = 32;
 				os2.usLastCharIndex = 32;
@@ -150,7 +150,7 @@ namespace Dalronia.Fonts {
 
 				// Create hmtx table.
 				s = new System.IO.MemoryStream();
-				LocaTable hmtx = new LocaTable();
+				Programs.LocaTable hmtx = new Programs.LocaTable();
 				hmtx.Add(1536, 256);
 				hmtx.Add(0, 0);
 				hmtx.Add(0, 0);
@@ -160,7 +160,7 @@ namespace Dalronia.Fonts {
 
 				// Create hhea table.
 				s = new System.IO.MemoryStream();
-				HeadTable hhea = new HeadTable();
+				Programs.HeadTable hhea = new Programs.HeadTable();
 				hhea.GlyphDataFormat = metricCount;
 				hhea.ChecksumAdjustment = 1536;
 				hhea.VersionMajor = 1536;
@@ -181,7 +181,7 @@ namespace Dalronia.Fonts {
 
 				// Create maxp table.
 				s = new System.IO.MemoryStream();
-				MaxpTable maxp = new MaxpTable();
+				Programs.MaxpTable maxp = new Programs.MaxpTable();
 				maxp.NumGlyphs = 4;
 				maxp.Save(s);
 				Tables.SetTable(s, "maxp");
@@ -244,7 +244,7 @@ namespace Dalronia.Fonts {
 						return;
 					}
 
-					Os2Table os2 = new Os2Table(table);
+					Programs.Os2Table os2 = new Programs.Os2Table(table);
 					os2.fsType = value;
 					System.IO.Stream data = new System.IO.MemoryStream();
 					os2.Save(data);
@@ -374,7 +374,7 @@ namespace Dalronia.Fonts {
 			}
 
 			public int DrawGlyph(int glyphIndex, CharStringSink sink) {
-				Glyph ced = GetGlyph(glyphIndex);
+				Programs.Glyph ced = GetGlyph(glyphIndex);
 				if(ced == null) {
 					return -1;
 				}
@@ -387,7 +387,7 @@ namespace Dalronia.Fonts {
 			}
 
 			public int GetBounds(int glyphIndex, int[] bounds) {
-				Glyph csd = GetGlyph(glyphIndex);
+				Programs.Glyph csd = GetGlyph(glyphIndex);
 				if(csd == null) {
 					bounds[0] = bounds[1] = bounds[2] = bounds[3] = 0;
 					return -1;
@@ -446,8 +446,8 @@ namespace Dalronia.Fonts {
 			}
 
 			public int GetKerning(int leftGlyph, int rightGlyph) {
-				Glyph csd1 = GetGlyph(leftGlyph);
-				Glyph csd2 = GetGlyph(rightGlyph);
+				Programs.Glyph csd1 = GetGlyph(leftGlyph);
+				Programs.Glyph csd2 = GetGlyph(rightGlyph);
 				PathRecorder ss = new PathRecorder();
 				csd1.Draw(ss, glyphs, leftGlyph);
 				System.Collections.ArrayList seg1 = ss.Figures;
@@ -523,7 +523,7 @@ namespace Dalronia.Fonts {
 				WriteTable(s, "kern");
 			}
 
-			public Glyph GetGlyph(int glyphIndex) {
+			public Programs.Glyph GetGlyph(int glyphIndex) {
 				if(glyphIndex >= numGlyphs) {
 					return null;
 				}
@@ -535,7 +535,7 @@ namespace Dalronia.Fonts {
 				return glyphs.Get(glyphIndex);
 			}
 
-			public Glyph ReadGlyph(int glyphIndex, int locaFormat) {
+			public Programs.Glyph ReadGlyph(int glyphIndex, int locaFormat) {
 				if(glyphIndex >= numGlyphs) {
 					return null;
 				}
@@ -567,7 +567,7 @@ namespace Dalronia.Fonts {
 					start = ((b[0] << 8) | b[1]) * 2;
 					end = ((b[2] << 8) | b[3]) * 2;
 				}
-				return Glyph.Create(new SubStream(glyf, start, end - start));
+				return Programs.Glyph.Create(new SubStream(glyf, start, end - start));
 			}
 
 			public bool SetGlyphOutline(int glyphIndex, PathCommandList outline) {
@@ -581,7 +581,7 @@ namespace Dalronia.Fonts {
 				}
 				System.IO.Stream data = new System.IO.MemoryStream();
 				outline.ReplayFlattened(data);
-				glyphs.SetAt(Glyph.Create(data), glyphIndex);
+				glyphs.SetAt(Programs.Glyph.Create(data), glyphIndex);
 				if(metricsLoaded || (metricsLoaded = LoadMetrics())) {
 					HorizontalMetric metric = new HorizontalMetric();
 					metric.LeftSideBearing = outline.Bounds[0];
@@ -591,7 +591,7 @@ namespace Dalronia.Fonts {
 				return true;
 			}
 
-			public bool InsertGlyph(int glyphIndex, Glyph glyph, string glyphName, int advanceWidth, int leftSideBearing) {
+			public bool InsertGlyph(int glyphIndex, Programs.Glyph glyph, string glyphName, int advanceWidth, int leftSideBearing) {
 				if(glyphIndex >= numGlyphs) {
 					return false;
 				}
@@ -629,7 +629,7 @@ namespace Dalronia.Fonts {
 				}
 				System.IO.Stream data = new System.IO.MemoryStream();
 				outline.ReplayFlattened(data);
-				glyphs.Insert(Glyph.Create(data), glyphIndex);
+				glyphs.Insert(Programs.Glyph.Create(data), glyphIndex);
 				postTable.InsertName(glyphIndex, glyphName);
 				if(metricsLoaded || (metricsLoaded = LoadMetrics())) {
 					HorizontalMetric metric = new HorizontalMetric();
@@ -641,7 +641,7 @@ namespace Dalronia.Fonts {
 				return true;
 			}
 
-			public bool AddGlyph(Glyph glyph, string glyphName, int advanceWidth, int leftSideBearing) {
+			public bool AddGlyph(Programs.Glyph glyph, string glyphName, int advanceWidth, int leftSideBearing) {
 				if(!glyphsLoaded) {
 					if(!(glyphsLoaded = LoadGlyphs())) {
 						return false;
@@ -676,7 +676,7 @@ namespace Dalronia.Fonts {
 				}
 				System.IO.MemoryStream data = new System.IO.MemoryStream();
 				outline.ReplayFlattened(data);
-				glyphs.Add(Glyph.Create(data));
+				glyphs.Add(Programs.Glyph.Create(data));
 				postTable.Add(glyphName);
 				if(metricsLoaded || (metricsLoaded = LoadMetrics())) {
 					HorizontalMetric metric = new HorizontalMetric();
@@ -688,7 +688,7 @@ namespace Dalronia.Fonts {
 				return true;
 			}
 
-			public bool AppendGlyph(Glyph glyph, int advanceWidth, int leftSideBearing) {
+			public bool AppendGlyph(Programs.Glyph glyph, int advanceWidth, int leftSideBearing) {
 				if(!glyphsLoaded) {
 					if(!(glyphsLoaded = LoadGlyphs())) {
 						return false;
@@ -705,7 +705,7 @@ namespace Dalronia.Fonts {
 				return true;
 			}
 
-			public bool SetGlyph(int glyphIndex, Glyph glyph, int advanceWidth, int leftSideBearing) {
+			public bool SetGlyph(int glyphIndex, Programs.Glyph glyph, int advanceWidth, int leftSideBearing) {
 				if(!glyphsLoaded) {
 					if(!(glyphsLoaded = LoadGlyphs())) {
 						return false;
@@ -750,7 +750,7 @@ namespace Dalronia.Fonts {
 					postLoaded = LoadPostTable();
 				}
 				postTable.Clear();
-				metrics = new LocaTable();
+				metrics = new Programs.LocaTable();
 				metricsLoaded = true;
 				numGlyphs = 0;
 				return true;
@@ -792,7 +792,7 @@ namespace Dalronia.Fonts {
 				}
 			}
 
-			public LocaTable Metrics {
+			public Programs.LocaTable Metrics {
 				get {
 					if(!metricsLoaded) {
 						metricsLoaded = LoadMetrics();
@@ -810,7 +810,7 @@ namespace Dalronia.Fonts {
 				}
 			}
 
-			public PostTable GlyphNames {
+			public Programs.PostTable GlyphNames {
 				get {
 					if(!postLoaded) {
 						postLoaded = LoadPostTable();
@@ -819,7 +819,7 @@ namespace Dalronia.Fonts {
 				}
 			}
 
-			public PostTable UnnamedGlyphNames {
+			public Programs.PostTable UnnamedGlyphNames {
 				get {
 					if(!postLoaded) {
 						postLoaded = LoadUnnamedPostTable();
@@ -896,7 +896,7 @@ namespace Dalronia.Fonts {
 				int glyphOffset, glyphSize;
 				for(int j = 0; j < count; j++) {
 					if(used[j] == 0) {
-						subset.Add(Glyph.Create(new System.IO.MemoryStream()));
+						subset.Add(Programs.Glyph.Create(new System.IO.MemoryStream()));
 					}
 					else {
 						if(LongLocaFormat != 0) {
@@ -909,7 +909,7 @@ namespace Dalronia.Fonts {
 							glyphOffset = (int)StreamReader.ReadUInt16(loc) * 2;
 							glyphSize = (int)StreamReader.ReadUInt16(loc) * 2;
 						}
-						subset.Add(Glyph.Create(new SubStream(glyf, glyphOffset, glyphSize - glyphOffset)));
+						subset.Add(Programs.Glyph.Create(new SubStream(glyf, glyphOffset, glyphSize - glyphOffset)));
 					}
 				}
 
@@ -1051,7 +1051,7 @@ namespace Dalronia.Fonts {
 					throw new System.Exception("Required table 'hmtx' is missing in TrueType font.");
 				}
 
-				metrics = new LocaTable(hmtx, MetricCount);
+				metrics = new Programs.LocaTable(hmtx, MetricCount);
 				return true;
 			}
 
@@ -1062,10 +1062,10 @@ namespace Dalronia.Fonts {
 					WarningHandler.Instance().RaiseWarning(264, "Required table 'post' is missing in TrueType font.", false);
 				}
 				if(post == null) {
-					postTable = PostTable.CreateNumbered(numGlyphs);
+					postTable = Programs.PostTable.CreateNumbered(numGlyphs);
 				}
 				else {
-					postTable = new PostTable(post);
+					postTable = new Programs.PostTable(post);
 				}
 				if(postTable.GlyphCount == 0) {
 					postTable.ResetGlyphNames(numGlyphs);
@@ -1080,10 +1080,10 @@ namespace Dalronia.Fonts {
 					WarningHandler.Instance().RaiseWarning(264, "Required table 'post' is missing in TrueType font.", false);
 				}
 				if(post == null) {
-					postTable = new PostTable();
+					postTable = new Programs.PostTable();
 				}
 				else {
-					postTable = new PostTable(post, true);
+					postTable = new Programs.PostTable(post, true);
 				}
 				return true;
 			}
@@ -1103,7 +1103,7 @@ namespace Dalronia.Fonts {
 						System.IO.Stream loca = new System.IO.MemoryStream();
 						System.IO.Stream maxpData = new System.IO.MemoryStream();
 						System.IO.Stream headData = new System.IO.MemoryStream();
-						MaxpTable maxp = new MaxpTable(GetTable("maxp"));
+						Programs.MaxpTable maxp = new Programs.MaxpTable(GetTable("maxp"));
 						maxp.NumGlyphs = numGlyphs;
 						HeadTable2 head = new HeadTable2(GetTable("head"));
 						glyphs.WriteTo(glyf);
@@ -1127,7 +1127,7 @@ namespace Dalronia.Fonts {
 				if(metricsLoaded) {
 					System.IO.Stream hheaData = new System.IO.MemoryStream();
 					System.IO.Stream hmtxData = new System.IO.MemoryStream();
-					HeadTable hhea = new HeadTable(GetTable("hhea"));
+					Programs.HeadTable hhea = new Programs.HeadTable(GetTable("hhea"));
 					hhea.GlyphDataFormat = metrics.Save(hmtxData);
 					hhea.Save(hheaData);
 

@@ -511,12 +511,12 @@ namespace Dalronia.Fonts
 			return fontProgram.DrawGlyph(glyphId, sink);
 		}
 
-		public Glyph GetGlyphData(int glyphId)
+		public Programs.Glyph GetGlyphData(int glyphId)
 		{
 			return fontProgram.GetGlyph(glyphId);
 		}
 
-		public Glyph GetGlyphData(string name)
+		public Programs.Glyph GetGlyphData(string name)
 		{
 			if(charStrings.ContainsKey(name))
 			{
@@ -539,7 +539,7 @@ namespace Dalronia.Fonts
 				// The new glyph gets id GlyphCount as counted before AddGlyph, which is the same
 				// as GlyphCount-1 afterwards.
 				charStrings[name] = new IntegerValue(this.GlyphCount);
-				fontProgram.AddGlyph(Glyph.Create(new System.IO.MemoryStream()),
+				fontProgram.AddGlyph(Programs.Glyph.Create(new System.IO.MemoryStream()),
 							name, outline.Width, outline.Bounds[0]);
 				return fontProgram.SetGlyphOutline(this.GlyphCount-1, outline);
 			}
@@ -759,7 +759,7 @@ namespace Dalronia.Fonts
 			#endregion
 
 			#region post
-			PostTable postTable = new PostTable(newFont.GetTable("post"));
+			Programs.PostTable postTable = new Programs.PostTable(newFont.GetTable("post"));
 			if(fontInfo != null)
 			{
 				CffValue infoValue = fontInfo[PostScriptKeywords.ItalicAngle];
@@ -1015,7 +1015,7 @@ namespace Dalronia.Fonts
 				topDict[PostScriptKeywords.Weight] = nam;
 			}
 
-			PostTable postTable = fontProgram.GlyphNames;
+			Programs.PostTable postTable = fontProgram.GlyphNames;
 			nam = new ArrayValue();
 			if((entry = fontInfo[PostScriptKeywords.UnderlinePosition]) != null)
 			{
