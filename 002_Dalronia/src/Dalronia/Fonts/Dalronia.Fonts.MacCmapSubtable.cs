@@ -20,12 +20,12 @@ namespace Dalronia.Fonts
 				return;
 			}
 			DataStream.Seek(TableOffset + 2, System.IO.SeekOrigin.Begin);
-			int length = BigEndianReader.ReadUInt16(DataStream);
+			int length = (int)BigEndianReader.ReadUInt16(DataStream);
 			if (length != 262)
 			{
 				throw new Exception("Incorrect CMAP Subtable format");
 			}
-			LanguageId = BigEndianReader.ReadUInt16(DataStream);
+			LanguageId = (int)BigEndianReader.ReadUInt16(DataStream);
 			byte[] glyphs = new byte[256];
 			DataStream.Read(glyphs, 0, 256);
 			for (int code = 0; code < 256; code++)

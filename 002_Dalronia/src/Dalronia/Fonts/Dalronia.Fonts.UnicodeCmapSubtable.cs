@@ -21,9 +21,9 @@ namespace Dalronia.Fonts
 				return;
 			}
 			DataStream.Seek(TableOffset + 2, System.IO.SeekOrigin.Begin);
-			int length = BigEndianReader.ReadUInt16(DataStream);
+			int length = (int)BigEndianReader.ReadUInt16(DataStream);
 			DataStream.Seek(2L, System.IO.SeekOrigin.Current);
-			int segCount = BigEndianReader.ReadUInt16(DataStream) / 2;
+			int segCount = (int)BigEndianReader.ReadUInt16(DataStream) / 2;
 			int[] endCodes = new int[segCount];
 			int[] startCodes = new int[segCount];
 			int[] idDeltas = new int[segCount];
@@ -39,7 +39,7 @@ namespace Dalronia.Fonts
 			DataStream.Read(buffer, 0, segCount * 2);
 			for (int i = 0; i < segCount; i++)
 			{
-				startCodes[i] = BigEndianReader.ReadUInt16(buffer, i * 2);
+				startCodes[i] = (int)BigEndianReader.ReadUInt16(buffer, i * 2);
 			}
 			DataStream.Read(buffer, 0, segCount * 2);
 			for (int i = 0; i < segCount; i++)
@@ -49,7 +49,7 @@ namespace Dalronia.Fonts
 			DataStream.Read(buffer, 0, segCount * 2);
 			for (int i = 0; i < segCount; i++)
 			{
-				idRangeOffsets[i] = BigEndianReader.ReadUInt16(buffer, i * 2) / 2;
+				idRangeOffsets[i] = (int)BigEndianReader.ReadUInt16(buffer, i * 2) / 2;
 			}
 			int glyphIdCount = Math.Max(0, (length - 16 - 8 * segCount) / 2);
 			int[] glyphIdArray = new int[glyphIdCount];
@@ -57,7 +57,7 @@ namespace Dalronia.Fonts
 			DataStream.Read(buffer, 0, glyphIdCount * 2);
 			for (int i = 0; i < glyphIdCount; i++)
 			{
-				glyphIdArray[i] = BigEndianReader.ReadUInt16(buffer, 2 * i);
+				glyphIdArray[i] = (int)BigEndianReader.ReadUInt16(buffer, 2 * i);
 			}
 			segCount--;
 			for (int i = 0; i < segCount; i++)

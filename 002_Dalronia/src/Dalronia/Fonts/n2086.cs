@@ -1,4 +1,3 @@
-#if Client
 
 using System;
 using System.IO;
@@ -8,6 +7,8 @@ using Dalronia.Collections;
 
 namespace Dalronia.Fonts
 {
+    using CMapFormat0Subtable = Dalronia.Fonts.MacCmapSubtable;
+    using CMapFormat4Subtable = Dalronia.Fonts.UnicodeCmapSubtable;
 
     /// <summary>
     /// The base class for all the 'cmap' Subtables class.
@@ -652,4 +653,4 @@ namespace Dalronia.Fonts
 }
 
 
-#endif
+
