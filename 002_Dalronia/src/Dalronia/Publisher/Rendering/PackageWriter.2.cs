@@ -8,8 +8,11 @@ using System.Xml;
 using Dalronia.Compression.Deflate;
 using Dalronia.Publisher.Configuration;
 using Dalronia.Publisher.Xps.Signing;
+using ZipOutputStream = Dalronia.Filters.Zip.ZipOutputStream;
+using ZipEntry = Dalronia.Filters.Zip.ZipEntry;
 namespace Dalronia.Publisher.Rendering
 {
+    using Formatting = System.Xml.Formatting;
     /// <summary>
     /// Класс позволяет сохранять в пакет Open XML Paper Specification, 
     /// сжатый с использованием алгоритма Zip.
@@ -67,7 +70,7 @@ namespace Dalronia.Publisher.Rendering
             this.zipStream.IsStreamOwner = true;
             // Credentials are set only when signing is requested and a certificate is configured.
             // WriteDigitalSignature depends on this.
-            if (sign && security != null && !string.IsNullOrEmpty(security.SignatureCertificate))
+            if (sign && security != null && !string.IsNullOrEmpty(security.CertificatePath))
             {
                 this.signatureContext.Credentials = new XpsSigner.SigningCredentials(security);
             }
@@ -89,7 +92,7 @@ namespace Dalronia.Publisher.Rendering
             // The root pkg:package element stays open until Close writes its end.
             this.writer.WriteStartElement(PackagePrefix,
                 "package", PackageNamespace);
-            if (sign && security != null && !string.IsNullOrEmpty(security.SignatureCertificate))
+            if (sign && security != null && !string.IsNullOrEmpty(security.CertificatePath))
             {
                 this.signatureContext.Credentials = new XpsSigner.SigningCredentials(security);
             }
@@ -113,7 +116,7 @@ namespace Dalronia.Publisher.Rendering
             if (this.zipStream != null)
             {
                 ZipEntry entry = new ZipEntry(partName);
-                entry.CompressionLevel = CompressionLevel.Best;
+                entry.CompressionMethod = Dalronia.Filters.Zip.CompressionMethod.Deflated;
                 this.zipStream.PutNextEntry(entry);
             } else
             {

@@ -1,4 +1,5 @@
 using System.IO;
+using StreamOffset = Dalronia.BoundingBox;
 
 namespace Dalronia.Publisher.Rendering.Graphics {
     /// <summary>
