@@ -16,6 +16,12 @@ using Quadrilateral = Dalronia.Core.Quadrilateral;
 			this.elements = new double[6] {1, 0, 0, 1, 0, 0};
 		}
 		
+		/// <summary>A new identity matrix (a fresh instance: the matrix is mutable).</summary>
+		public static AffineMatrix Identity
+		{
+			get { return new AffineMatrix(); }
+		}
+
 		/// <summary>Constructor with explicit element values.</summary>
 		public AffineMatrix(double m11, double m12, double m21, double m22, double offsetX, double offsetY)
 		{

@@ -22,5 +22,8 @@ namespace Dalronia.Publisher.Rendering.Graphics
 		Shading,
 
 		Form,
+
+		/// <summary>Content drawn from an external stream (StreamGraphicsElement).</summary>
+		External,
 	}
 }
