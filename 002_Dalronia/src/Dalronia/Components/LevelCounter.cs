@@ -4,13 +4,10 @@ using System.Linq;
 using System.Xml.XPath;
 
 using Dalronia.Collections;
-using Dalronia.Web;
-using Dalronia.Utils;
+using static Dalronia.Utils;
 using Dalronia.Xml;
 using Dalronia.IO;
 using Dalronia.Xml.Xsl;
-using Dalronia.Publisher.Data;
-using Dalronia.Colour;
 
 namespace Dalronia.Components
 {

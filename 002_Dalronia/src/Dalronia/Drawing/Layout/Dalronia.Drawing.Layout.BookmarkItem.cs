@@ -1,4 +1,3 @@
-using FontStyle2 = Dalronia.Drawing.Destinations.FontStyle2;
 using Dalronia.Drawing.Colors;
 using Dalronia.Publisher.Collections;
 using Dalronia.Publisher.Layout;

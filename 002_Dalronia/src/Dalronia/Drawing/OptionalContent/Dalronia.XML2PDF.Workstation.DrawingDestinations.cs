@@ -10,7 +10,7 @@ namespace Dalronia.Drawing.Destinations
 	}
 
 	[System.Flags]
-	internal enum FontStyle2
+	public enum FontStyle2
 	{
 		Normal = 0,
 
