@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using Bounds = Dalronia.BoundingBox;
 
 namespace Dalronia.Drawing
 {
