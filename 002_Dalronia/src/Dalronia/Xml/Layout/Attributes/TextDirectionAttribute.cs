@@ -1,6 +1,5 @@
 using System.Xml;
 using Dalronia.Collections;
-using Dalronia.Xml.Schema;
 using Dalronia.Xml.Attributes;
 using Dalronia.Formatting.Layout;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using Dalronia.Collections;
-using Dalronia.Xml.Schema;
 using Dalronia.Xml.Attributes;
 using Dalronia.Formatting.Layout;
 
@@ -28,8 +27,8 @@ namespace Dalronia.Xml.Layout.Attributes
 			if (TryReadKeyword(text, context, values))
 				return;
 
-			// After the keyword fails, n8A10 is tried before reporting an error.
-			if (n8A10(text, context))
+			// After the keyword fails, a quoted or url(...) value (or any other text as a string) is tried before reporting an error.
+			if (TryParseAttribute(text, context))
 				return;
 
 			ReportInvalidValue(text, context, info, source);
@@ -58,11 +57,11 @@ namespace Dalronia.Xml.Layout.Attributes
 
 			// Otherwise the text is read as a list of items, each parsed in turn from the current
 			// index.
-			Dalronia.Xml.Attributes.n2EEFAttribute value = new Dalronia.Xml.Attributes.n2EEFAttribute();
+			n2EEFAttribute value = new n2EEFAttribute();
 			int index = 0;
 			n1CE3Attribute attribute;
 			// The loop stops at the end of the text or at the first item that cannot be read.
-			while (index < text.Length && (attribute = AttributeBase.n8A11(text, ref index, context)) != null)
+			while (index < text.Length && (attribute = AttributeBase.ParseValue(text, ref index, context)) != null)
 				value.Items.Add(attribute);
 
 			// The list is stored only if the whole text was used and at least one item was read. A

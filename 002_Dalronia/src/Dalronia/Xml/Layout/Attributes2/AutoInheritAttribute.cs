@@ -1,6 +1,5 @@
 using System.Xml;
 using Dalronia.Collections;
-using Dalronia.Xml.Schema;
 
 namespace Dalronia.Xml.Layout.Attributes2
 {

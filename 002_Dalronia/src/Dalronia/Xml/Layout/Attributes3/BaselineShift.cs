@@ -1,5 +1,4 @@
 using System.Xml;
-using Dalronia.Xml.Schema;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
 using Dalronia.Collections;

@@ -1,7 +1,6 @@
 using Dalronia.Xml.Css.Attributes;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Layout.Attributes3;
-using Dalronia.Xml.Schema;
 
 namespace Dalronia.Xml.Layout.Attributes3
 {
