@@ -1,7 +1,6 @@
 using Dalronia.Collections;
 using System.Xml;
 using Dalronia.Xml;
-using Dalronia.Components;
 
 namespace Dalronia.Formatting.Attributes
 {

@@ -4,7 +4,6 @@ using System.Drawing.Design;
 
 using Dalronia.Xml;
 using Dalronia.Collections;
-using Dalronia.Components;
 using System.Windows.Forms.Design;
 
 

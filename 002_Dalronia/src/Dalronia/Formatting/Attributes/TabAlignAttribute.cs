@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using Dalronia.Collections;
-using Dalronia.Components;
 using Dalronia.Xml;
 
 

@@ -1,7 +1,6 @@
 using System.Xml;
 using Dalronia.Xml;
 using Dalronia.Collections;
-using Dalronia.Components;
 
 namespace Dalronia.Formatting.Attributes
 {

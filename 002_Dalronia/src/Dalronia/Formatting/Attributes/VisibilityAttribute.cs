@@ -1,6 +1,5 @@
 using System.Xml;
 using Dalronia.Collections;
-using Dalronia.Components;
 using Dalronia.Xml;
 
 
