@@ -2,6 +2,8 @@ using System;
 
 namespace Dalronia.Xml.Attributes2
 {
+	using n1CBEAttribute = Dalronia.Xml.IAttribute;
+	using n1CB7 = Dalronia.TextBuilder;
     internal class BorderStyleAttribute : n1CBEAttribute, IEquatable<n1CBEAttribute>, IEquatable<BorderStyleAttribute>
     {
         private readonly int type;
