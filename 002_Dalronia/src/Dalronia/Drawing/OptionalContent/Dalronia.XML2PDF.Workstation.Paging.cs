@@ -62,7 +62,7 @@ namespace Dalronia.Publisher.Paging
 		}
 
 		[Dalronia.n35D0.Untracked]
-		PageSet Process([Dalronia.n35D0.Tracked] Dalronia.Xml.IXmlNode node, [Dalronia.n35D0.Untracked] Dalronia.Xml.Css.StyleSheet styleSheet, [Dalronia.n35D0.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.n35D0.Tracked] Log log, [Dalronia.n35D0.Untracked] FormatterScope bounds);
+		PageSet Process([Dalronia.n35D0.Tracked] Dalronia.Xml.IXmlNode node, [Dalronia.n35D0.Untracked] Dalronia.Xml.Styles.StyleSheet styleSheet, [Dalronia.n35D0.Tracked] Dalronia.Publisher.Rendering.IRenderContext context, [Dalronia.n35D0.Tracked] Log log, [Dalronia.n35D0.Untracked] FormatterScope bounds);
 	}
 
 	internal interface IStreamProcessor : INamedItem
