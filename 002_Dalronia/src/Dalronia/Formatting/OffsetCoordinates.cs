@@ -31,8 +31,9 @@ namespace Dalronia.Formatting
 
 				// The factors scale the offsets separately: 0 takes the bare base coordinate, 1
 				// the full offset. With base 10, offset 4 and factor 0.5 the side is at 12.
-				return SideHelper.ToPoint(side, baseCoordinates[side] + startFactor * offsets[side]) +
+				Dalronia.Vector point = SideHelper.ToPoint(side, baseCoordinates[side] + startFactor * offsets[side]) +
 					SideHelper.ToPoint(opposite, baseCoordinates[opposite] + endFactor * offsets[opposite]);
+				return new PointD(point.X, point.Y);
 			}
 		}
 

@@ -26,6 +26,14 @@ namespace Dalronia.Xml.Layout.Attributes
         }
 
         /// <summary>
+        /// The whole text as a length expression, stored on the node; false leaves the node unchanged.
+        /// </summary>
+        protected bool TryReadExpression(XmlContext text, XmlNode2 node)
+        {
+            return this.TryReadLength(text, node);
+        }
+
+        /// <summary>
         /// A length written without a sign (so never negative) that takes up the whole text; it is
         /// stored on the node. Other text leaves the node unchanged and gives false.
         /// </summary>
