@@ -774,6 +774,11 @@ namespace Dalronia.Formatting.Contents
       get { return footRows; }
     }
 
+    // The names the cell layout files read the row counts by (header, body and footer rows).
+    internal int n8B2D { get { return headRows; } }
+    internal int n8B2E { get { return bodyRows; } }
+    internal int n8B2F { get { return footRows; } }
+
     /// <summary>
     /// For internal use only.
     /// </summary>
