@@ -7,6 +7,11 @@ namespace Dalronia.Xml.Styles
 	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
 	using Collections = Dalronia.Collections;
 	using ReaderKind = Dalronia.Xml.Css.Attributes.KeywordMode;
+	using FontSizeAttribute = Dalronia.Xml.Css.Attributes.FontSizeProperty;
+	using ClearAfterProperty = Dalronia.Xml.Css.Attributes.ClearAttribute;
+	using CounterProperty = Dalronia.Xml.Css.Attributes.IdentifierListAttribute;
+	using LayoutFlowProperty = Dalronia.Xml.Css.Attributes.TextOrientationProperty;
+	using StrokeDasharrayAttribute = Dalronia.Xml.Css.Attributes.CommaListAttribute;
     /// <summary>
     /// This class represent global list of attribute definition.
     /// </summary>
