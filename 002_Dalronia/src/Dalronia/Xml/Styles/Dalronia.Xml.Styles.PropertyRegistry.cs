@@ -589,7 +589,7 @@ namespace Dalronia.Xml.Styles
             Add(TextEmphasis = new ListMarkerAttribute(null, tagTable.Register("text-emphasis", 942)));
             Add(TextIndent = new IndentAttribute(null, tagTable.Register("text-indent", 808)));
             Add(TextJustify = new TextJustifyAttribute(null, tagTable.Register("text-justify", 943)));
-            Add(TextOutline = new BorderColorAttribute(null, tagTable.Register("text-outline", 944)));
+            Add(TextOutline = new TextOutlineProperty(null, tagTable.Register("text-outline", 944)));
             Add(TextRendering = new CssValueParser(null, tagTable.Register("text-rendering", 809)));
             Add(TextShadow = new TextListAttribute(null, tagTable.Register("text-shadow", 810)));
             Add(TextTransform = new TextTransformAttribute(null, tagTable.Register("text-transform", 811)));

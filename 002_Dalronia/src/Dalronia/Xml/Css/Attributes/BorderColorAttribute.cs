@@ -9,7 +9,7 @@ namespace Dalronia.Xml.Css.Attributes
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using ValueAttribute = Dalronia.Xml.IAttribute;
-	public class BorderColorAttribute: Dalronia.Xml.Css.Attributes.CssAttributeParser
+	public class TextOutlineProperty: Dalronia.Xml.Css.Attributes.CssAttributeParser
 	{
 		public const int Inherit = 0,
 						 None = 1
@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Css.Attributes
 
 		private readonly StringKeyDictionary<ValueAttribute> keywords = AttributeFactory.CreateAttributeMap(0, "inherit", 1, "none");
 
-		internal BorderColorAttribute(Tag ownerTag, Tag attributeTag): base(ownerTag, attributeTag)
+		internal TextOutlineProperty(Tag ownerTag, Tag attributeTag): base(ownerTag, attributeTag)
 		{}
 
 		#region Override IAttribute
@@ -32,9 +32,9 @@ namespace Dalronia.Xml.Css.Attributes
 			
 			// The colour may come before or after the comma list; if it is not found before the
 			// list, a second try is made after it.
-			ValueAttribute color = ReadColor(context, ref position, node, null);
-			ValueListAttribute value = ReadNumericList(context, ref position, node);
-			if (color == null) color = ReadColor(context, ref position, node, null);
+			ValueAttribute color = ReadColorValue(context, ref position, node, null);
+			Dalronia.Xml.Attributes.ListAttribute value = ReadNumericList(context, ref position, node);
+			if (color == null) color = ReadColorValue(context, ref position, node, null);
 
 			// The value is rejected when no colour is found or when text remains after the parse.
 			if (color == null || context.SkipWhitespace(ref position))
@@ -44,7 +44,7 @@ namespace Dalronia.Xml.Css.Attributes
 				// The colour is added after the list items, so it is always the last item,
 				// wherever it appeared in the source.
 				value.Items.Add(color);
-				value.SourceText = context.ToString();
+				value.Text = context.ToString();
 				node.Attributes[this] = value;
 			}
 		}

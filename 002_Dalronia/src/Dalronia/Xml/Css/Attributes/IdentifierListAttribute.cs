@@ -62,7 +62,7 @@ namespace Dalronia.Xml.Css.Attributes {
             // Trailing text, or a token that is not an identifier, is reported as an error.
             if (ff.Items.Count > 0 && !input.SkipWhitespace(ref i)) {
                 node.Attributes[this] = ff;
-                node.Depth |= AttributeFlags.HasValueList;
+                node.Depth |= 8192;
             }
             else {
                 ReportInvalidValue(input, node, lineInfo, log);
