@@ -12,6 +12,7 @@ namespace Dalronia.Xml.Styles
 	using CounterProperty = Dalronia.Xml.Css.Attributes.IdentifierListAttribute;
 	using LayoutFlowProperty = Dalronia.Xml.Css.Attributes.TextOrientationProperty;
 	using StrokeDasharrayAttribute = Dalronia.Xml.Css.Attributes.CommaListAttribute;
+	using TextDecorationAttribute = Dalronia.Xml.Css.Attributes.TextDecorationProperty;
     /// <summary>
     /// This class represent global list of attribute definition.
     /// </summary>

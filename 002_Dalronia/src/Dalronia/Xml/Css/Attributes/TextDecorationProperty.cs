@@ -7,18 +7,18 @@ namespace Dalronia.Xml.Css.Attributes
     using Dalronia.Xml.Attributes;
 
     // none | [ underline || overline || line-through || blink ]
-    internal class TextDecorationProperty : AttributeValueParser
+    internal class TextDecorationProperty : ValueListProperty
     {
         private n4088Attribute defaultValue;
 
-        private readonly Xml.Collections.NamedAttributeTable keywords = new Xml.Collections.NamedAttributeTable();
+        private readonly Xml.Collections.KeywordValueCollection keywords = new Xml.Collections.KeywordValueCollection();
 
         public TextDecorationProperty(Tag tag, Tag alternateTag)
-            : base(tag, alternateTag, false, AttributeFlags.n4105)
+            : base(tag, alternateTag, false, KeywordMode.Keywords)
         {
-            // The table entry for none becomes DefaultValue2, so none is the default both on the
+            // The table entry for none becomes the fallback, so none is the default both on the
             // table side and through defaultValue.
-            DefaultValue2 = keywords.Add("none", TextDecorationProperty.None);
+            fallback = keywords.Add("none", TextDecorationProperty.None);
             keywords.Add("underline", TextDecorationProperty.Underline);
             keywords.Add("no-underline", TextDecorationProperty.NoUnderline);
             keywords.Add("overline", TextDecorationProperty.Overline);
@@ -56,14 +56,14 @@ namespace Dalronia.Xml.Css.Attributes
         {
             // Each item of the sequence is read by ReadItem below; the sequence is read with a
             // null character as its separator argument.
-            return ReadSequence(text, ref position, ref index, isNew, node, out value, '\0');
+            return ReadList(text, ref position, ref index, isNew, node, out value, '\0');
         }
 
         protected override bool ReadItem(ParseInput text, ref int position, ref int index, bool isNew, IXmlNode node, out n1CC6Attribute value)
         {
             // Each item must be one of the table keywords; there are no numeric or colour items in
             // this property.
-            return ReadFromTable(text, ref position, ref index, isNew, out value, keywords);
+            return ReadKeyword(text, ref position, ref index, isNew, out value, keywords);
         }
 
         /// <summary>
