@@ -7,6 +7,12 @@ namespace Dalronia.Xml.Styles
 	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
 	using Collections = Dalronia.Collections;
 	using ReaderKind = Dalronia.Xml.Css.Attributes.KeywordMode;
+	using FontSizeAttribute = Dalronia.Xml.Css.Attributes.FontSizeProperty;
+	using ClearAfterProperty = Dalronia.Xml.Css.Attributes.ClearAttribute;
+	using CounterProperty = Dalronia.Xml.Css.Attributes.IdentifierListAttribute;
+	using LayoutFlowProperty = Dalronia.Xml.Css.Attributes.TextOrientationProperty;
+	using StrokeDasharrayAttribute = Dalronia.Xml.Css.Attributes.CommaListAttribute;
+	using TextDecorationAttribute = Dalronia.Xml.Css.Attributes.TextDecorationProperty;
     /// <summary>
     /// This class represent global list of attribute definition.
     /// </summary>
@@ -584,7 +590,7 @@ namespace Dalronia.Xml.Styles
             Add(TextEmphasis = new ListMarkerAttribute(null, tagTable.Register("text-emphasis", 942)));
             Add(TextIndent = new IndentAttribute(null, tagTable.Register("text-indent", 808)));
             Add(TextJustify = new TextJustifyAttribute(null, tagTable.Register("text-justify", 943)));
-            Add(TextOutline = new BorderColorAttribute(null, tagTable.Register("text-outline", 944)));
+            Add(TextOutline = new TextOutlineProperty(null, tagTable.Register("text-outline", 944)));
             Add(TextRendering = new CssValueParser(null, tagTable.Register("text-rendering", 809)));
             Add(TextShadow = new TextListAttribute(null, tagTable.Register("text-shadow", 810)));
             Add(TextTransform = new TextTransformAttribute(null, tagTable.Register("text-transform", 811)));
