@@ -8,7 +8,7 @@ namespace Dalronia.Office.Formatting.Fields.FieldKinds
 			: base( name, instruction )
 		{ }
 
-		protected override string BuildCode( PackageItem[] items )
+		protected override string Render( PackageItem[] items )
 		{
 			StringBuilder builder = new StringBuilder( "DYNAMICPAGENUM" );
 			// Each item adds a space, its name, a space and its content type; with no items the
