@@ -56,8 +56,8 @@ namespace Dalronia.Numbering
 	}
 
 	/// <summary>
-	/// The border lines of a box (w:pBdr, w:tblBorders ...): its four sides and the two inner
-	/// lines. A box made from one line (w:bdr) has that line on all four sides.
+	/// The border lines of a box (w:pBdr, w:tblBorders ...): its four sides, the start and end
+	/// lines and the inside line. A box made from one line (w:bdr) has that line on all four sides.
 	/// </summary>
 	internal class Box
 	{
@@ -67,6 +67,7 @@ namespace Dalronia.Numbering
 		public BorderLine Right;
 		public BorderLine Start;
 		public BorderLine End;
+		public BorderLine Inside;
 
 		public Box()
 		{

@@ -274,7 +274,7 @@ namespace Dalronia.Numbering
 				}
 			}
 			// Elements with these four name ids do not pull in their parent element's style chain.
-			if (elementNode != null && elementNode.Name.LocalName.NmId != 1626 && elementNode.Name.LocalName.NmId != 5683 && elementNode.Name.LocalName.NmId != 2465 && elementNode.Name.LocalName.NmId != 2296 && elementNode.Parent != null)
+			if (elementNode != null && elementNode.Name.LocalName.Id != 1626 && elementNode.Name.LocalName.Id != 5683 && elementNode.Name.LocalName.Id != 2465 && elementNode.Name.LocalName.Id != 2296 && elementNode.Parent != null)
 			{
 				((StyledElement)elementNode.Parent).MainStyle.Resolve();
 				foreach (Style s in ((StyledElement)elementNode.Parent).MainStyle.defaultStyleList)
@@ -304,7 +304,7 @@ namespace Dalronia.Numbering
 				// after a local Set wins.
 				foreach (KeyValuePair<int, object> de in mergeSource.values)
 				{
-					values.AddReplace(de.Key, de.Value);
+					values.Set(de.Key, de.Value);
 				}
 			}
 			{
@@ -389,7 +389,7 @@ namespace Dalronia.Numbering
 			{
 				// Once a style for element 5407 is met, Importance values from that style and
 				// later ones are ignored; the mask is still read from every style.
-				if (style.Element != null && style.Element.Name.ExpandedName == 5407) skip = true;
+				if (style.Element != null && style.Element.Name.LocalNameId == 5407) skip = true;
 				if (! skip && style.values.TryGetValue(Keys.Importance.number, out v)) fw = (int)v;
 				if (style.values.TryGetValue(Keys.SpecificityMask.number, out v)) aw = (int)v;
 			}
@@ -414,7 +414,7 @@ namespace Dalronia.Numbering
 					// For keys bound to an element code, values count until a second style with
 					// that element is reached; after that u is false and only layers can supply
 					// the value.
-					if (key.ElementCode != 0 && style.elementNode != null && style.elementNode.Name.ExpandedName == key.ElementCode)
+					if (key.ElementCode != 0 && style.elementNode != null && style.elementNode.Name.LocalNameId == key.ElementCode)
 					{
 						if (u == null) u = true; else u = false;
 					}
@@ -535,7 +535,7 @@ namespace Dalronia.Numbering
 			}
 			foreach (Style style in resolvedStyles)
 			{
-				if (key.ElementCode != 0 && style.elementNode != null && style.elementNode.Name.ExpandedName == key.ElementCode)
+				if (key.ElementCode != 0 && style.elementNode != null && style.elementNode.Name.LocalNameId == key.ElementCode)
 				{
 					if (u == null) u = true; else u = false;
 				}
@@ -700,7 +700,7 @@ namespace Dalronia.Numbering
 		public override TabStopCollection Get(Style style)
 		{
 			// Tab stops are merged from the front of the chain; a later stop at a position already
-			// held is skipped unless its linetype is set.
+			// held is skipped unless it is a default (numbering) stop.
 			TabStopCollection pl = new TabStopCollection(0);
 			object o;
 			int i;
@@ -710,7 +710,7 @@ namespace Dalronia.Numbering
 				{
 					for (i = 0; i < ((TabStopCollection)o).Count; i++)
 					{
-						if (! pl.Contains(((TabStopCollection)o)[i].Position) || ((TabStopCollection)o)[i].linetype)
+						if (! pl.Contains(((TabStopCollection)o)[i].Position) || ((TabStopCollection)o)[i].IsDefault)
 						{
 							pl.Add(((TabStopCollection)o)[i]);
 						}

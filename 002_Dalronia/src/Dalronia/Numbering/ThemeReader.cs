@@ -105,7 +105,7 @@ namespace Dalronia.Numbering
             {
                 foreach (StyledElement element in tmp.Children)
                 {
-                    switch (element.NameId)
+                    switch (element.TokenId)
                     {
                         // Only these element ids are read as scheme colours; others are skipped.
                         case 21:
@@ -128,7 +128,7 @@ namespace Dalronia.Numbering
                             {
                                 var tmp3 = (StyledElement)element.Children[i];
 
-                                switch (tmp3.NameId)
+                                switch (tmp3.TokenId)
                                 {
                                     case 5075: // a:srgbClr
                                         var attrRGB = tmp3.Attributes[ValAttribute];
@@ -178,7 +178,7 @@ namespace Dalronia.Numbering
             tmp = input.SelectSingleNode(new int[] { 620762541, 620759142 });
             if (tmp != null)
             {
-                StyledElement scheme = tmp.SelectChild(620759046);
+                StyledElement scheme = tmp.FindChild(620759046);
                 if (scheme != null)
                 {
                     // Only the first three children of each style list are taken; extra children
@@ -190,7 +190,7 @@ namespace Dalronia.Numbering
                     }
                 }
 
-                scheme = tmp.SelectChild(620760133);
+                scheme = tmp.FindChild(620760133);
                 if (scheme != null)
                 {
                     for (int i = 0; i < 3; ++i)
@@ -200,7 +200,7 @@ namespace Dalronia.Numbering
                     }
                 }
 
-                scheme = tmp.SelectChild(620758762);
+                scheme = tmp.FindChild(620758762);
                 if (scheme != null)
                 {
                     for (int i = 0; i < 3; ++i)
@@ -210,7 +210,7 @@ namespace Dalronia.Numbering
                     }
                 }
 
-                scheme = tmp.SelectChild(620757439);
+                scheme = tmp.FindChild(620757439);
                 if (scheme != null)
                 {
                     for (int i = 0; i < 3; ++i)

@@ -104,8 +104,8 @@ namespace Dalronia.Document.Styling
             }
             // Elements with these local name codes, and root elements, do not inherit from the
             // enclosing element's style.
-            if (element != null && element.Name.LocalName.n22AB != 1067 && element.Name.LocalName.n22AB != 1431
-                && element.Name.LocalName.n22AB != 1156 && element.Name.LocalName.n22AB != 1144
+            if (element != null && element.Name.LocalName.Id != 1067 && element.Name.LocalName.Id != 1431
+                && element.Name.LocalName.Id != 1156 && element.Name.LocalName.Id != 1144
                 && element.Parent != null)
             {
                 ((ElementNode)element.Parent).style.Resolve();
@@ -120,7 +120,7 @@ namespace Dalronia.Document.Styling
                 overrideStyle.Resolve();
 
                 foreach (KeyValuePair<int, object> kvp in overrideStyle.Values)
-                    Values.n1CD2(kvp.Key, kvp.Value);
+                    Values.Set(kvp.Key, kvp.Value);
             }
 
             // The ancestor list is rebuilt without duplicates. Document-kind styles are moved to

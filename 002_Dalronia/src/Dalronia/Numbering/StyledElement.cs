@@ -1,0 +1,120 @@
+using Dalronia.Xml;
+
+namespace Dalronia.Numbering
+{
+	/// <summary>
+	/// An element of a WordprocessingML tree that carries its own style (the element's direct
+	/// formatting; Style.Resolve chains it to the parent element's style). Children and
+	/// attributes are found by the hash key of their qualified name (namespace ^ local name),
+	/// the numbers the readers write (e.g. SelectSingleNode(486543543, 486543557)).
+	/// </summary>
+	internal class StyledElement : ElementNode
+	{
+		private Style style;
+
+		public StyledElement(QualifiedName name, IXmlNode parent, XmlTree tree)
+			: base(name, parent, tree)
+		{
+			style = new Style(this);
+		}
+
+		public Style Style
+		{
+			get { return style; }
+			set { style = value; }
+		}
+
+		public Style ElementStyle
+		{
+			get { return style; }
+			set { style = value; }
+		}
+
+		public Style MainStyle
+		{
+			get { return style; }
+			set { style = value; }
+		}
+
+		public Style Properties
+		{
+			get { return style; }
+			set { style = value; }
+		}
+
+		public XmlTree Tree
+		{
+			get { return Content; }
+		}
+
+		/// <summary>
+		/// The length value of a length attribute; NaN when the element does not have it.
+		/// </summary>
+		public double GetLength(AttributeFactory key)
+		{
+			return GetLength(Attributes[key]);
+		}
+
+		public double GetLength(int key)
+		{
+			return GetLength(Attributes.Get(key));
+		}
+
+		private static double GetLength(IAttribute value)
+		{
+			Dalronia.Xml.Attributes.LengthAttribute length = value as Dalronia.Xml.Attributes.LengthAttribute;
+			if (length == null)
+			{
+				return double.NaN;
+			}
+			return length.GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
+		}
+
+		/// <summary>
+		/// The first child with the given name key, or null.
+		/// </summary>
+		public StyledElement FindChild(int nameKey)
+		{
+			foreach (IXmlNode child in Children)
+			{
+				if (child.Name.HashKey == nameKey)
+				{
+					return child as StyledElement;
+				}
+			}
+			return null;
+		}
+
+		public StyledElement GetChild(int nameKey)
+		{
+			return FindChild(nameKey);
+		}
+
+		public StyledElement n60B2(int nameKey)
+		{
+			return FindChild(nameKey);
+		}
+
+		/// <summary>
+		/// The id of the element's local name in the name table.
+		/// </summary>
+		public int TokenId
+		{
+			get { return Name.LocalName.Id; }
+		}
+
+		/// <summary>
+		/// Follows the path of name keys down the tree, one child per step; null when a step
+		/// has no such child.
+		/// </summary>
+		public StyledElement SelectSingleNode(params int[] path)
+		{
+			StyledElement node = this;
+			for (int i = 0; i < path.Length && node != null; i++)
+			{
+				node = node.FindChild(path[i]);
+			}
+			return node;
+		}
+	}
+}
