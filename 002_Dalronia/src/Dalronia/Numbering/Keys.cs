@@ -1,6 +1,7 @@
 using Dalronia.Drawing.Colors;
 using Dalronia.Xml.Attributes;
 using System;
+using UriAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 
 namespace Dalronia.Numbering
 {

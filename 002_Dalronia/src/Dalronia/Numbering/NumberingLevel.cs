@@ -1,5 +1,9 @@
 using System;
 using Dalronia.Publisher.Number;
+using NumberGenerator = Dalronia.Publisher.PageNumber.NumberStyle;
+using DecimalGenerator = Dalronia.Publisher.PageNumber.DecimalStyle;
+using RomanGenerator = Dalronia.Publisher.PageNumber.RomanStyle;
+using LetterGenerator = Dalronia.Publisher.PageNumber.RepeatedLetterStyle;
 
 namespace Dalronia.Numbering
 {
@@ -52,6 +56,11 @@ namespace Dalronia.Numbering
         public Style Style { get; set; }
 
         public int Index { get; set; }
+
+        /// <summary>
+        /// The picture bullet of the level (an id of the reader's PictureBullets); -1 for none.
+        /// </summary>
+        public int BulletId { get; set; } = -1;
 
         /// <summary>
         /// Every generator is seeded with Start - 1. For example, Start 1 gives seed 0, and the

@@ -4,6 +4,7 @@ using System.Text;
 using Dalronia.Xml;
 using Dalronia.Packaging;
 using Collection=Dalronia.Collections;
+using OpcPackage = Dalronia.Packaging.Package;
 
 namespace Dalronia.Numbering
 {

@@ -6,6 +6,7 @@ using Dalronia.Packaging;
 using Dalronia.Layout.Formatting;
 using Dalronia.Formatting.Contents;
 using Dalronia.Drawing.Colors;
+using OpcPackage = Dalronia.Packaging.Package;
 using LayoutKind = Dalronia.Formatting.Layout.ContentKind;
 
 namespace Dalronia.Numbering
@@ -1261,7 +1262,7 @@ namespace Dalronia.Numbering
             if (container == null) return;
 
             Style style = ((StyledElement)paragraph).ElementStyle;
-            Dictionary<int, NumberingDefinition> definitions = formatter.Blocks.Numberings;
+            Dictionary<int, NumberingDefinition> definitions = formatter.Blocks.NumberingDefinitions;
 
             int numberingId = style.Get<int>(Keys.Level);
 
@@ -1383,7 +1384,7 @@ namespace Dalronia.Numbering
                 string text = formatter.GetElementText(groupElement.SourceNode);
                 for (int k = 0; k < text.Length; k++)
                 {
-                    IXmlNode bullet = formatter.Blocks.Bullets[definitions[numberingId][level].BulletId];
+                    IXmlNode bullet = formatter.Blocks.PictureBullets[definitions[numberingId][level].BulletId];
                     formatter.BuildTree(bullet, groupElement, (List<ContentElement>)groupElement.Children3, true);
                 }
             }
@@ -1411,11 +1412,11 @@ namespace Dalronia.Numbering
             // The number's style has to be resolved before the check below, which reads the
             // group's first child as text.
             number.ResolveStyle();
-            // This lookup indexes stylesByName directly, so a StyleName that was never read would
+            // This lookup indexes stylesByName directly, so a level style name (Label) that was never read would
             // throw KeyNotFoundException.
-            if (definitions[numberingId][level] != null && definitions[numberingId][level].StyleName != null && !string.IsNullOrEmpty(group.Children[0].ToString()))
+            if (definitions[numberingId][level] != null && definitions[numberingId][level].Label != null && !string.IsNullOrEmpty(group.Children[0].ToString()))
             {
-                ((StyledElement)group).ElementStyle.ParentStyle = stylesByName[definitions[numberingId][level].StyleName];
+                ((StyledElement)group).ElementStyle.ParentStyle = stylesByName[definitions[numberingId][level].Label];
             }
 
             ((StyledElement)group).ElementStyle.Resolve();
@@ -1450,7 +1451,7 @@ namespace Dalronia.Numbering
                 else
                 {
                     pos = definitions[numberingId][level].Style.Get<double>(Keys.OffsetX) * 20;
-                    kind = definitions[numberingId][level].TabKind;
+                    kind = definitions[numberingId][level].Alignment;
                 }
                 // With Rotation present on the paragraph, the first tab moves to the indent minus
                 // that value, and both stops end up at the same position.

@@ -2,7 +2,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Numbering
 {
-    class Tab
+    partial class Tab
     {
         public bool IsDefault { get; set; }
         LeaderKind leader = LeaderKind.None;
@@ -16,25 +16,5 @@ namespace Dalronia.Numbering
         TabStopKind alignment = TabStopKind.Left;
         public TabStopKind Alignment { get { return alignment; } set { alignment = value; } } //выравнивание    
 
-        /// <summary>
-        /// Right maps to End and left to Start. Any other kind also gives Start.
-        /// </summary>
-        public LayoutBox.Alignment2 LayoutAlignment
-        {
-            get
-            {
-                switch (alignment)
-                {
-                    case TabStopKind.Center:
-                        return LayoutBox.Alignment2.Center;
-                    case TabStopKind.Right:
-                        return LayoutBox.Alignment2.End;
-                    case TabStopKind.Left:
-                        return LayoutBox.Alignment2.Start;
-                    default:
-                        return LayoutBox.Alignment2.Start;
-                }
-            }
-        } //выравнивание  
     }
 }

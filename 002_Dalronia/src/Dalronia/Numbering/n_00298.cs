@@ -72,7 +72,9 @@ namespace Dalronia.Numbering
 		Separate = 3,
 		Inherit = 4,
 		Initial = 5,
-		Hidden = 6
+		Hidden = 6,
+		// The value of a style that sets no mode.
+		Default = 0
 	}
 
 	/// <summary>
@@ -211,7 +213,12 @@ namespace Dalronia.Numbering
 	{
 		Auto = 0x2,
 		Absolute = 0x1,
-		Relative = 0x3
+		Relative = 0x3,
+		// The keyword codes of a height or line rule: atLeast 1, auto 2, exact 3; a style that
+		// sets no rule has auto.
+		AtLeast = Absolute,
+		Exact = Relative,
+		Default = Auto
 	}
 
 	/// <summary>
