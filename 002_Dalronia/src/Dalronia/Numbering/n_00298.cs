@@ -271,11 +271,20 @@ namespace Dalronia.Numbering
 	/// <summary>
 	/// A piece of text content.
 	/// </summary>
-	internal struct TextRun
+	public struct TextRun
 	{
 		/// <summary>
 		/// The text of the run.
 		/// </summary>
 		public string Content;
+
+		/// <summary>
+		/// The text read as a typeface name (the theme's major and minor fonts).
+		/// </summary>
+		public string Typeface
+		{
+			get { return Content; }
+			set { Content = value; }
+		}
 	}
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Dalronia.Drawing.Colors;
+using TextRun = Dalronia.Numbering.TextRun;
 
 namespace Dalronia.Document.Styling
 {
