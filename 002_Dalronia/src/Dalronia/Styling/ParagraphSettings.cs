@@ -1,5 +1,6 @@
 namespace Dalronia.Styling
 {
+    using Alignment = Dalronia.Spreadsheet.Layout.Formatting.Alignment;
     /// <summary>
     /// Paragraph options. The flags start true, and the counts start at -1, which reads as not set
     /// rather than a real count.
