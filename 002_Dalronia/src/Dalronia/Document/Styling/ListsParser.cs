@@ -5,9 +5,10 @@ using Dalronia.Components;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 using ElementNode = Dalronia.Components.ElementNode;
+using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 
 namespace Dalronia.Document.Styling {
-	public class ListStyleReader {
+	internal class ListStyleReader {
 		#region Fields
 		#region Private
 		private StyleSheetLoader formattingContext;

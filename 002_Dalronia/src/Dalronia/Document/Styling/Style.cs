@@ -10,6 +10,8 @@ using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 using Dalronia.Drawing.Colors;
 using ElementNode = Dalronia.Components.ElementNode;
+using Measure = Dalronia.Numbering.BorderLine;
+using n2EEEAttribute = Dalronia.Xml.LengthValue;
 #endregion
 
 namespace Dalronia.Document.Styling

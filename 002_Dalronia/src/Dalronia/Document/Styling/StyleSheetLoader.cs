@@ -7,6 +7,12 @@ using Dalronia.Formatting.Presets;
 using Dalronia.Packaging;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
+using Border = Dalronia.Numbering.BorderLine;
+using MeasureAttribute = Dalronia.Xml.LengthValue;
+using ElementNode = Dalronia.Components.ElementNode;
+using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+using ContentKind = Dalronia.Formatting.Contents.ContentKind;
 
 namespace Dalronia.Document.Styling
 {
@@ -15,7 +21,7 @@ namespace Dalronia.Document.Styling
 	/// its parent, its override and the defaults. InsertSectionContent uses the result afterwards
 	/// to put list labels in front of paragraphs.
 	/// </summary>
-	public class StyleSheetLoader
+	internal class StyleSheetLoader
 	{
 		private Dictionary<string, Style> m_StyleIds;
 		private ReportFormatter m_Formatter;
