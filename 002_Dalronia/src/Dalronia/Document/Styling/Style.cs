@@ -11,7 +11,8 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Drawing.Colors;
 using ElementNode = Dalronia.Components.ElementNode;
 using Measure = Dalronia.Numbering.BorderLine;
-using n2EEEAttribute = Dalronia.Xml.LengthValue;
+using n2EEEAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 #endregion
 
 namespace Dalronia.Document.Styling
