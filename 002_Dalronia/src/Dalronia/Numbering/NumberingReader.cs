@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
+using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 
 namespace Dalronia.Numbering
 {

@@ -643,6 +643,14 @@ namespace Dalronia.Numbering
 
 		internal int number = counter++;
 
+		/// <summary>
+		/// The key's number, under which a style stores its value.
+		/// </summary>
+		public int Id
+		{
+			get { return number; }
+		}
+
 		public KeyBase() { }
 	}
 

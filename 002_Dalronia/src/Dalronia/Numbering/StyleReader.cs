@@ -8,6 +8,10 @@ using Dalronia.Formatting.Contents;
 using Dalronia.Drawing.Colors;
 using OpcPackage = Dalronia.Packaging.Package;
 using LayoutKind = Dalronia.Formatting.Layout.ContentKind;
+using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 
 namespace Dalronia.Numbering
 {
