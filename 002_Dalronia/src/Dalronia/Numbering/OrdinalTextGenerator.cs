@@ -18,6 +18,11 @@ namespace Dalronia.Publisher.Number
 
 		internal override string FormatNumber(int number)
 		{
+			// Like the roman style, there is no word for zero or a negative number.
+			if (number < 1)
+			{
+				throw new System.InvalidOperationException();
+			}
 			string words = ToOrdinal(Cardinal(number));
 			return char.ToUpperInvariant(words[0]) + words.Substring(1);
 		}
