@@ -27,10 +27,10 @@ namespace Dalronia.Formatting
 		{
 			get
 			{
-				Side crossSide = Measure.Orthogonal (side);
+				Side crossSide = Measure.Opposite (side);
 
-				// The offsets are scaled separately along the side and across it. For example,
-				// scale 0 gives the bare base edge.
+				// The offsets of the side and of its opposite are scaled separately (as in
+				// OffsetCoordinates). For example, scale 0 gives the bare base edge.
 				return Measure.ToVector (side, baseBox[side] + scale * offset[side]) +
 				       Measure.ToVector (crossSide, baseBox[crossSide] + crossScale * offset[crossSide]);
 			}

@@ -1,0 +1,209 @@
+namespace Dalronia.Formatting.Layout
+{
+	using Sentinels = Dalronia.TextData;
+
+	/// <summary>
+	/// The box layout's length of a format node part (its content, its total, a margin, the metrics
+	/// before it): the SpaceSequence that the cell layout names Range. n35F2, Merge and Add join at
+	/// the end, Append at the start (the solver's walk from the innermost node outward); the flag of
+	/// a joined node tells that it runs reversed, the flag of a joined length that it drops out at
+	/// an edge.
+	/// </summary>
+	public class MetricNode : SpaceSequence
+	{
+		/// <summary>The shared empty node; FormatNode.GetWritable replaces it before any write.</summary>
+		public static readonly MetricNode Empty = new MetricNode();
+
+		public MetricNode()
+		{
+		}
+
+		public MetricNode(MetricNode source, bool reversed)
+		{
+			CopyFrom(source, reversed);
+		}
+
+		/// <summary>True when the node holds only spaces (Range.IsFixed).</summary>
+		public bool n35FF
+		{
+			get { return HoldsSpacesOnly; }
+		}
+
+		public Data this[bool atStart, bool atEnd]
+		{
+			get { return new Data(this, atStart, atEnd); }
+		}
+
+		public void n35F2(MetricNode node, bool reversed)
+		{
+			AppendSequence(node, reversed);
+		}
+
+		public void n35F2(Sentinels space, bool reversed)
+		{
+			AppendSequence(Of(space), reversed);
+		}
+
+		public void Merge(MetricNode node, bool reversed)
+		{
+			AppendSequence(node, reversed);
+		}
+
+		public void Add(Sentinels space, bool reversed)
+		{
+			AppendSequence(Of(space), reversed);
+		}
+
+		public void Add(double length, bool conditional)
+		{
+			AppendLength(length, conditional);
+		}
+
+		public void Add(MetricNode node, bool reversed)
+		{
+			AppendSequence(node, reversed);
+		}
+
+		public void Extend(MetricNode node, bool reversed)
+		{
+			AppendSequence(node, reversed);
+		}
+
+		public void ExtendEnd(double length, bool conditional)
+		{
+			AppendLength(length, conditional);
+		}
+
+		/// <summary>Moves the end by a length (Range.MoveEnd).</summary>
+		public void Advance(double length, bool conditional)
+		{
+			AppendLength(length, conditional);
+		}
+
+		public void Append(MetricNode node, bool reversed)
+		{
+			PrependSequence(node, reversed);
+		}
+
+		public void Expand(MetricNode node, bool reversed)
+		{
+			PrependSequence(node, reversed);
+		}
+
+		public void ExtendStart(double length, bool conditional)
+		{
+			PrependLength(length, conditional);
+		}
+
+		/// <summary>No later change is accepted (Range.Seal).</summary>
+		public void Close()
+		{
+			MakeReadOnly();
+		}
+
+		public void Set(MetricNode source, bool reversed)
+		{
+			CopyFrom(source, reversed);
+		}
+
+		public void Reset()
+		{
+			Clear();
+		}
+
+		/// <summary>The length between two fixed neighbours (Range.GetLength).</summary>
+		public double GetLength(double position)
+		{
+			return this[false, false].GetLength(position);
+		}
+
+		public double GetLength()
+		{
+			return GetLength(0.0);
+		}
+
+		private static SpaceSequence Of(Sentinels space)
+		{
+			SpaceSequence piece = new SpaceSequence();
+			piece.AppendSpace(space);
+			return piece;
+		}
+
+		/// <summary>
+		/// A node resolved for its two edge flags (Range.Data): n35F1 holds the spaces of a node
+		/// without fixed length (n116E and n13CC are null then); else n116E and n13CC hold the spaces
+		/// before and after the fixed length.
+		/// </summary>
+		public class Data
+		{
+			public Sentinels.Data n116E;
+			public Sentinels.Data n35F1;
+			public Sentinels.Data n13CC;
+			private double low;
+			private double mid;
+			private double high;
+
+			internal Data(SpaceSequence node, bool atStart, bool atEnd)
+			{
+				node.Resolve(atStart, atEnd, out n116E, out n35F1, out n13CC, out low, out mid, out high);
+			}
+
+			/// <summary>The parts under the names of the text layout (Range.Data's).</summary>
+			public Sentinels.Data Leading
+			{
+				get { return n116E; }
+			}
+
+			public Sentinels.Data Exact
+			{
+				get { return n35F1; }
+			}
+
+			public Sentinels.Data Trailing
+			{
+				get { return n13CC; }
+			}
+
+			/// <summary>The whole length at the minimum, the optimum and the maximum.</summary>
+			public double min
+			{
+				get { return GetLength(-1); }
+			}
+
+			public double Value
+			{
+				get { return GetLength(0); }
+			}
+
+			public double max
+			{
+				get { return GetLength(1); }
+			}
+
+			/// <summary>Adds another resolved node's parts to the fixed length; the flag changes nothing
+			/// once the parts are resolved.</summary>
+			public void n35F2(Data other, bool reversed)
+			{
+				low += other.GetLength(-1);
+				mid += other.GetLength(0);
+				high += other.GetLength(1);
+			}
+
+			public void n35F2(Sentinels.Data space)
+			{
+				if (space == null)
+				{
+					return;
+				}
+				low += space.Min;
+				mid += space.Mode;
+				high += space.Max;
+			}
+
+			public double GetLength(double position)
+			{
+				return SpaceSequence.LengthAt(low, mid, high, position) + SpaceSequence.LengthAt(n116E, position) + SpaceSequence.LengthAt(n35F1, position) + SpaceSequence.LengthAt(n13CC, position);
+			}
+		}
+	}
+}

@@ -1,0 +1,247 @@
+namespace Dalronia.Formatting.Layout
+{
+	using RangeUtil = Dalronia.TextData;
+
+	/// <summary>
+	/// The cell layout's length of a track part (its content, its extent, a margin, the offset
+	/// before it): a SpaceSequence. Append and Extend join a range, space or length at the end, Add
+	/// and n2483 at the start; the flag of a joined range tells that it runs reversed, the flag of
+	/// a joined length that it drops out at an edge.
+	/// </summary>
+	public class Range : SpaceSequence
+	{
+		/// <summary>The shared empty range; Track.GetWritable replaces it before any write.</summary>
+		public static readonly Range Empty = new Range();
+
+		public Range()
+		{
+		}
+
+		public Range(Range source, bool reversed)
+		{
+			CopyFrom(source, reversed);
+		}
+
+		/// <summary>True when the range holds only spaces, so an edge beyond it still reaches the
+		/// spaces on its other side.</summary>
+		public bool IsFixed
+		{
+			get { return HoldsSpacesOnly; }
+		}
+
+		public Data this[bool atStart, bool atEnd]
+		{
+			get { return new Data(this, atStart, atEnd); }
+		}
+
+		public void Append(Range range, bool reversed)
+		{
+			AppendSequence(range, reversed);
+		}
+
+		public void Append(RangeUtil space, bool reversed)
+		{
+			AppendSequence(Of(space), reversed);
+		}
+
+		public void Append(double length, bool conditional)
+		{
+			AppendLength(length, conditional);
+		}
+
+		public void Extend(Range range, bool reversed)
+		{
+			AppendSequence(range, reversed);
+		}
+
+		public void Extend(double length, bool conditional)
+		{
+			AppendLength(length, conditional);
+		}
+
+		public void n2487(Range range, bool reversed)
+		{
+			AppendSequence(range, reversed);
+		}
+
+		public void n2487(RangeUtil space, bool reversed)
+		{
+			AppendSequence(Of(space), reversed);
+		}
+
+		public void n2487(double length, bool conditional)
+		{
+			AppendLength(length, conditional);
+		}
+
+		public void n2487(double length)
+		{
+			AppendLength(length, false);
+		}
+
+		/// <summary>Moves the end by a fixed distance.</summary>
+		public void MoveEnd(double distance, bool conditional)
+		{
+			AppendLength(distance, conditional);
+		}
+
+		public void Add(Range range, bool reversed)
+		{
+			PrependSequence(range, reversed);
+		}
+
+		public void Add(RangeUtil space, bool reversed)
+		{
+			PrependSequence(Of(space), reversed);
+		}
+
+		public void Add(double length, bool conditional)
+		{
+			PrependLength(length, conditional);
+		}
+
+		public void n2483(Range range, bool reversed)
+		{
+			PrependSequence(range, reversed);
+		}
+
+		public void n2483(double length)
+		{
+			PrependLength(length, false);
+		}
+
+		public void Set(Range source, bool reversed)
+		{
+			CopyFrom(source, reversed);
+		}
+
+		public void Reset()
+		{
+			Clear();
+		}
+
+		public void Seal()
+		{
+			MakeReadOnly();
+		}
+
+		/// <summary>Fixes the range at a stretch position (CellLayout.Scale keeps the same offset).</summary>
+		public void Scale(double position)
+		{
+			Fix(position);
+		}
+
+		/// <summary>The length between two fixed neighbours (no edge on either side).</summary>
+		public double GetLength(double position)
+		{
+			return this[false, false].GetLength(position);
+		}
+
+		public double GetLength()
+		{
+			return GetLength(0.0);
+		}
+
+		private static SpaceSequence Of(RangeUtil space)
+		{
+			SpaceSequence piece = new SpaceSequence();
+			piece.AppendSpace(space);
+			return piece;
+		}
+
+		/// <summary>
+		/// A range resolved for its two edge flags: Exact holds the spaces of a range without fixed
+		/// length (Leading and Trailing are null then); else Leading and Trailing hold the spaces
+		/// before and after the fixed length. Callers resolve the spaces against their neighbours
+		/// (TextData.Data.Normalize) and then add the parts up.
+		/// </summary>
+		public class Data
+		{
+			public RangeUtil.Data Leading;
+			public RangeUtil.Data Exact;
+			public RangeUtil.Data Trailing;
+			private double low;
+			private double mid;
+			private double high;
+
+			internal Data(SpaceSequence range, bool atStart, bool atEnd)
+			{
+				range.Resolve(atStart, atEnd, out Leading, out Exact, out Trailing, out low, out mid, out high);
+			}
+
+			/// <summary>The spaces before the fixed length, by the cell layout's margin name.</summary>
+			public RangeUtil.Data OppositeInner
+			{
+				get { return Leading; }
+			}
+
+			/// <summary>The spaces after the fixed length.</summary>
+			public RangeUtil.Data OwnInner
+			{
+				get { return Trailing; }
+			}
+
+			public double Min
+			{
+				get { return GetLength(-1); }
+			}
+
+			public double Mode
+			{
+				get { return GetLength(0); }
+			}
+
+			public double Max
+			{
+				get { return GetLength(1); }
+			}
+
+			public double n1804
+			{
+				get { return Min; }
+			}
+
+			public double n1D19
+			{
+				get { return Mode; }
+			}
+
+			public double n09DA
+			{
+				get { return Max; }
+			}
+
+			/// <summary>
+			/// Adds another resolved range's parts to the fixed length. Resolved parts no longer
+			/// depend on their order, so the reversed flag changes nothing here.
+			/// </summary>
+			public void Append(Data other, bool reversed)
+			{
+				low += other.GetLength(-1);
+				mid += other.GetLength(0);
+				high += other.GetLength(1);
+			}
+
+			public void Append(RangeUtil.Data space)
+			{
+				if (space == null)
+				{
+					return;
+				}
+				low += space.Min;
+				mid += space.Mode;
+				high += space.Max;
+			}
+
+			public double GetLength(double position)
+			{
+				return SpaceSequence.LengthAt(low, mid, high, position) + SpaceSequence.LengthAt(Leading, position) + SpaceSequence.LengthAt(Exact, position) + SpaceSequence.LengthAt(Trailing, position);
+			}
+
+			public double GetLength()
+			{
+				return GetLength(0.0);
+			}
+		}
+	}
+}
