@@ -75,7 +75,7 @@ namespace Dalronia.Formatting
 			return this[side] + this[SideHelper.Opposite(side)];
 		}
 
-		public EdgeValues Clone()
+		public virtual EdgeValues Clone()
 		{
 			return new EdgeValues(left, bottom, right, top);
 		}

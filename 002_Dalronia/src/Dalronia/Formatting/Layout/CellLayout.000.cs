@@ -11,6 +11,7 @@ namespace Dalronia.Formatting.Layout {
 	using Axes = Dalronia.SideHelper;
 	using RangeUtil = Dalronia.TextData;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
+	using ExpandableRange = Dalronia.FlowNode;
     public partial class CellLayout : Track.ITrackOwner {
         [Dalronia.n35D0.Tracked]
         internal SideMap<bool> Dirty = new SideMap<bool>();
@@ -532,7 +533,7 @@ namespace Dalronia.Formatting.Layout {
                 }
 
                 LayoutContent offsets;
-                ValueMap<Interval> axes = AxisValues;
+                SideMap<Interval> axes = AxisValues;
                 switch (Definition.Kind) {
                     case ElementKind.Container:
                         ClampExtent(axes);
@@ -638,19 +639,19 @@ namespace Dalronia.Formatting.Layout {
         }
 
         [Dalronia.n35D0.Tracked]
-        public virtual ValueMap<Interval> AxisValues {
+        public virtual SideMap<Interval> AxisValues {
             get {
-                ValueMap<Interval> values = this.GetData<ValueMap<Interval>>(DataKey.AxisValues, null);
+                SideMap<Interval> values = this.GetData<SideMap<Interval>>(DataKey.AxisValues, null);
                 if (values == null) {
                     // Anchor offsets are built on first read and cached in the keyed store.
-                    this.SetData<ValueMap<Interval>>(DataKey.AxisValues, (values = GetAnchorOffsets()));
+                    this.SetData<SideMap<Interval>>(DataKey.AxisValues, (values = GetAnchorOffsets()));
                 }
                 return values;
             }
-            set { this.SetData<ValueMap<Interval>>(DataKey.AxisValues, value); }
+            set { this.SetData<SideMap<Interval>>(DataKey.AxisValues, value); }
         }
 
-        public virtual ValueMap<Interval> GetAnchorOffsets() {
+        public virtual SideMap<Interval> GetAnchorOffsets() {
             return new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
         }
 

@@ -1065,7 +1065,7 @@ public class PendingEntry
 
 	        public LayoutContent Offsets;
 
-	        public ValueMap<TrackExtent> Extents;
+	        public SideMap<TrackExtent> Extents;
 
 	        public bool IsStretched;
 	        public bool IsCollapsed;

@@ -4,6 +4,7 @@ namespace Dalronia.Formatting.Layout
 	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
+	using ExpandableRange = Dalronia.FlowNode;
 	using System;
 	using System.Collections.Generic;
 
@@ -143,7 +144,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		private void ResolveEndPosition(ValueMap<Interval> container4Measure,
+		private void ResolveEndPosition(SideMap<Interval> container4Measure,
 			LayoutState execArgs)
 		{
 			TableContent content = (TableContent)Content2.Children2;

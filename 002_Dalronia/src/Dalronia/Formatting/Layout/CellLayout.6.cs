@@ -20,6 +20,7 @@ namespace Dalronia.Formatting.Layout
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using ExpandableRange = Dalronia.FlowNode;
     public partial class CellLayout : Track.ITrackOwner
     {
         [FieldMarker]
@@ -642,10 +643,10 @@ namespace Dalronia.Formatting.Layout
                         return LayoutResult.Done | LayoutResult.Handled;
                     }
 
-                    ValueMap<Interval> extents = AxisValues;
+                    SideMap<Interval> extents = AxisValues;
                     if (!Double.IsNaN(extents[Parent.Span.End].n1D19))
                     {
-                        if (((ExpandableRange)state.currentRun).n0A46[Span.End] != null)
+                        if (((ExpandableRange)state.currentRun).sides[Span.End] != null)
                         {
                             if (extents[Span.End].n1D19 > state.currentRun.n2466(Span.End))
                             {
@@ -662,7 +663,7 @@ namespace Dalronia.Formatting.Layout
                     }
                     // Segments are processed here only when the run has a start expansion entry.
                     // Otherwise the content is skipped and the position moves to the limit.
-                    if (((ExpandableRange)state.currentRun).n0A46[Span.Start] != null)
+                    if (((ExpandableRange)state.currentRun).sides[Span.Start] != null)
                     {
                         return ProcessSegments(state, position, limit, false);
                     }
@@ -674,7 +675,7 @@ namespace Dalronia.Formatting.Layout
 
             if (Definition.n6122 || Span.n249C != Parent.Span.n249C || Definition.n6124)
             {
-                ValueMap<Interval> extents = AxisValues;
+                SideMap<Interval> extents = AxisValues;
                 foreach (Edge side in Axes.n2B09)
                 {
                     Extents[side] = state.currentRun[side];
@@ -774,7 +775,7 @@ namespace Dalronia.Formatting.Layout
         /// Narrows the end interval to the measured minimum and the arranged maximum. A NaN bound
         /// is replaced outright. The maximum is never set below an existing minimum.
         /// </summary>
-        private void ClampExtent(ValueMap<Interval> extents)
+        private void ClampExtent(SideMap<Interval> extents)
         {
             if (Definition.n6122 || Span.n249C != Parent.Span.n249C || Definition.n6124)
             {

@@ -179,7 +179,7 @@ namespace Dalronia.Formatting.Layout
         /// Converts the allowed interval on each axis into a scale factor by dividing by the axis
         /// minimum. For example, an interval of 50..200 with a minimum of 100 gives limits 0.5..2.
         /// </summary>
-        protected virtual void ResolveAxes(AxisLayout layout, ValueMap<Interval> values)
+        protected virtual void ResolveAxes(AxisLayout layout, SideMap<Interval> values)
         {
             layout.Extents[Span.Left].Limits.Combine(values[Span.Left].n1804 / layout.Extents[Span.Left].Minimum, values[Span.Left].n09DA / layout.Extents[Span.Left].Minimum);
             layout.Extents[Span.Top].Limits.Combine(values[Span.Top].n1804 / layout.Extents[Span.Top].Minimum, values[Span.Top].n09DA / layout.Extents[Span.Top].Minimum);
@@ -206,7 +206,7 @@ namespace Dalronia.Formatting.Layout
             // flag.
             if (start.Overlaps(end))
             {
-                ValueMap<Interval> values = AxisValues;
+                SideMap<Interval> values = AxisValues;
                 AxisLayout layout = CreateAxisLayout(values);
                 ResolveAxes(layout, values);
 
@@ -282,11 +282,11 @@ namespace Dalronia.Formatting.Layout
         /// Fills only the axis values that are still NaN, using an image size resolved from
         /// unbounded intervals. Values that are already set win.
         /// </summary>
-        private void ResolveImageAxes(ValueMap<Interval> values, LayoutState state)
+        private void ResolveImageAxes(SideMap<Interval> values, LayoutState state)
         {
             if (Definition.n6124)
             {
-                ValueMap<Interval> bounds = new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
+                SideMap<Interval> bounds = new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
                 AxisLayout layout = CreateAxisLayout(bounds);
                 ResolveAxes(layout, bounds);
                 if (double.IsNaN(values[Span.Left].n1D19))
@@ -383,7 +383,7 @@ namespace Dalronia.Formatting.Layout
             Track track = state.Kind.Begin(this, Span.End != side && !Axes.n1CD9(Span.End, side) ? side : Span.End);
             PrepareContainer(state);
             bool locked = state.Kind.Locked;
-            ValueMap<Interval> values = AxisValues;
+            SideMap<Interval> values = AxisValues;
             int displayAlign = GetDisplayAlign();
 
             // Alignment applies only when the interval on this side is not NaN, the axes agree and
@@ -590,7 +590,7 @@ namespace Dalronia.Formatting.Layout
             }
 
             Span span = Parent.Span;
-            ValueMap<Interval> values = AxisValues;
+            SideMap<Interval> values = AxisValues;
             Extents.ShiftMargin(state, span.Start);
             Extents.ShiftMargin(state, span.End);
 
@@ -731,7 +731,7 @@ namespace Dalronia.Formatting.Layout
         /// saved state. Only Image, Container and Fixed kinds, or cells with the n608C flag, apply
         /// the leading space.
         /// </summary>
-        protected virtual void ApplyLeadingSpace(LayoutState state, ValueMap<Interval> values)
+        protected virtual void ApplyLeadingSpace(LayoutState state, SideMap<Interval> values)
         {
             LayoutState source = state;
             if (state.Kind.RootStage == null)
@@ -793,7 +793,7 @@ namespace Dalronia.Formatting.Layout
 
             Offset2 = start.Length;
             isDirty = !start.HasContent;
-            ValueMap<Interval> values = null;
+            SideMap<Interval> values = null;
             int pointCount = -1;
             bool locked = state.Kind.Locked;
             Edge side = default(Edge);

@@ -12,6 +12,7 @@ namespace Dalronia.Formatting.Layout
 	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using Span = Dalronia.Formatting.Layout.Direction;
+	using ExpandableRange = Dalronia.FlowNode;
     public partial class CellLayout : Track.ITrackOwner
     {
         public const Edge Unset = (Edge)(-1);
@@ -197,7 +198,7 @@ namespace Dalronia.Formatting.Layout
                 }
                 else
                 {
-                    ValueMap<Interval> originalProcessContents = AxisValues;
+                    SideMap<Interval> originalProcessContents = AxisValues;
                     // A NaN stored extent means nothing was recorded, so the run is left
                     // unchanged.
                     if (!Double.IsNaN(originalProcessContents[Parent.Span.End].n1D19) && originalProcessContents[Parent.Span.End].n1D19 > processContext.currentRun.n2466(Parent.Span.End))

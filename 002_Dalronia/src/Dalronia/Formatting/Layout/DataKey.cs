@@ -51,7 +51,7 @@ namespace Dalronia.Formatting.Layout {
         /// Shares the TextAlignment token with the TextAlignment key below. The differing T keeps
         /// the two distinct.
         /// </summary>
-        public static readonly Key<ValueMap<Interval>> ChildNodes = new Key<ValueMap<Interval>>(ElementProperty.
+        public static readonly Key<SideMap<Interval>> ChildNodes = new Key<SideMap<Interval>>(ElementProperty.
             TextAlignment, true, false);
         public static readonly Key<FillMode2> Mode = new Key<FillMode2>(ElementProperty.Mode,
             false, false);

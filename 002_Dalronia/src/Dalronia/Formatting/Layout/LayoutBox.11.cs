@@ -6,6 +6,7 @@ namespace Dalronia.Formatting.Layout
     using Dalronia.Formatting.Contents;
     using Dalronia.Xml.Attributes;
     using StorageInfo = Dalronia.Formatting.Contents.Positions.ContentPosition;
+    using NodeBase = Dalronia.Formatting.EdgeValues;
 
     internal partial class LayoutBox : FormatNode.AreaBase
     {

@@ -774,4 +774,34 @@ namespace Dalronia.Formatting.Layout
 		#endregion
 	}
 
+	/// <summary>
+	/// A place where the solver may break a line or a block: between the node Before and the node
+	/// After, inside the box Stage that would split there; Extent is the size the break leaves, which
+	/// the enclosing boxes narrow (AreaBase.ApplyFixedSize) and the solver compares against its
+	/// target. The box layout's twin of the cell layout's StageRecord.
+	/// </summary>
+	public class SplitRequest
+	{
+		internal FormatNode.AreaBase Stage;
+		internal FormatNode Before;
+		internal FormatNode After;
+		internal LengthSpec Extent;
+
+		internal SplitRequest(FormatNode.AreaBase stage, FormatNode before, FormatNode after, LengthSpec extent)
+		{
+			this.Stage = stage;
+			this.Before = before;
+			this.After = after;
+			this.Extent = extent;
+		}
+
+		public override string ToString()
+		{
+			if (Before == null)
+			{
+				return string.Format("x[{0}]", After);
+			}
+			return string.Format("[{0}]x[{1}]", Before, After);
+		}
+	}
 }
