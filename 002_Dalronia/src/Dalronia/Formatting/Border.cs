@@ -15,7 +15,7 @@ namespace Dalronia.Formatting
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
-	internal class Border : IComparable<Border>, IEquatable<Border>
+	public class Border : IComparable<Border>, IEquatable<Border>
 	{
 		/// <summary>
 		/// Collects one side's border from several attributes. Each setter keeps a value only when

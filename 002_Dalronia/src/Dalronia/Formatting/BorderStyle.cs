@@ -12,7 +12,7 @@ namespace Dalronia.Formatting
     /// Catalogue of border styles. Each style is a shared singleton, compared by exact runtime type
     /// and hashed by its ID constant.
     /// </summary>
-    internal abstract class BorderStyle
+    public abstract class BorderStyle
 	{
 		public static readonly BorderStyle None = new NoneStyle();
 		public static readonly BorderStyle Hidden = new HiddenStyle();

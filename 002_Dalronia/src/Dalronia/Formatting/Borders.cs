@@ -119,7 +119,7 @@ namespace Dalronia.Formatting
 				painted = false;
 				// Neighbours are kept on the axis across the offset side, one link at each end of
 				// the joint.
-				neighbors = new ValueSidePair<JointLink>(null, null, Measure.Next(offset.side));
+				neighbors = new ValueSidePair<JointLink>(null, null, Measure.NextClockwise(offset.side));
 			}
 		}
 		

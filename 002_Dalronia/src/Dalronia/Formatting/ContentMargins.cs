@@ -8,6 +8,7 @@ namespace Dalronia.Formatting
 {
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using Vector = Dalronia.Formatting.EdgeValues;
+	using Extent = Dalronia.Formatting.Layout.Range;
 	/// <summary>
 	/// Base edge values of a cell together with the per-side margins used to compute margin-area
 	/// coordinates.

@@ -533,12 +533,12 @@ this.width = width;
 this.position = position;
 this.visited = false;
 this.links =
-new Dalronia.Geometry.SidePairStruct<BorderLink>(null, null, BorderSides.NextClockwise(position.side));
+new Dalronia.Arabic.ValueSidePair<BorderLink>(null, null, BorderSides.NextClockwise(position.side));
 }
 internal SideOffset position;
 internal double width;
 internal Dalronia.Drawing.Colors.ColorValue color;
-internal Dalronia.Geometry.SidePairStruct<BorderLink> links;
+internal Dalronia.Arabic.ValueSidePair<BorderLink> links;
 internal bool visited;
 }
 #endregion

@@ -14,7 +14,7 @@ namespace Dalronia.Formatting
     /// Immutable pair of padding length and whether it is enabled; equal values compare and hash
     /// alike, so instances can be shared through a Set.
     /// </summary>
-    internal class Padding : IEquatable<Padding>
+    public class Padding : IEquatable<Padding>
     {
         private double length;
         private bool enabled;

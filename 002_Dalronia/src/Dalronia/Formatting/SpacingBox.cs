@@ -7,6 +7,7 @@ namespace Dalronia.Formatting
 	using GridContext = Dalronia.Formatting.Layout.Direction;
 	using BorderSides = Dalronia.SideHelper;
 	using BorderSide = Dalronia.Side;
+	using Extent = Dalronia.Formatting.Layout.Range;
     /// <summary>
     /// Keeps a cell's margins, borders and paddings per side, with optional alternate borders and
     /// paddings for sides where the cell is not split across pages. BaseValues reports the edge

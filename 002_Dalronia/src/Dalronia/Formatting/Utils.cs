@@ -283,7 +283,7 @@ namespace Dalronia.Formatting
     /// <summary>
     /// Shared superclass for margin and padding.
     /// </summary>
-    internal abstract class Margin : ICloneable<Margin>, System.ICloneable
+    public abstract class Margin : ICloneable<Margin>, System.ICloneable
     {
         public abstract Margin Clone();
         public abstract Geometry Content

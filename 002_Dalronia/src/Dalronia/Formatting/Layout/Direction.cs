@@ -239,6 +239,27 @@ namespace Dalronia.Formatting.Layout
 			get { return after; }
 		}
 
+		/// <summary>
+		/// The stage stack's names for the block axis: a measured length runs along toward after and
+		/// is laid from before (StageStack.AssignPositions: the extent along is the measured length
+		/// less the extent across); a border line is offset across it (BorderLinePainter).
+		/// </summary>
+		public Side Along
+		{
+			get { return after; }
+		}
+
+		public Side Across
+		{
+			get { return before; }
+		}
+
+		/// <summary>The before side under the name the table cell box reads its above-baseline extent by.</summary>
+		public Side Inline
+		{
+			get { return before; }
+		}
+
 		/// <summary>Before and after under the names the box model's trimming uses for the cross sides.</summary>
 		public Side CrossStart
 		{

@@ -4,9 +4,10 @@ namespace Dalronia.Formatting.Layout
 
 	/// <summary>
 	/// The cell layout's length of a track part (its content, its extent, a margin, the offset
-	/// before it): a SpaceSequence. Append and Extend join a range, space or length at the end, Add
-	/// and n2483 at the start; the flag of a joined range tells that it runs reversed, the flag of
-	/// a joined length that it drops out at an edge.
+	/// before it): a SpaceSequence. Append and Extend join a range, space or length at the end;
+	/// Add joins a range at the start (the stage stack walks from the innermost track outward) but
+	/// a space or length at the end, and n2483 joins at the start. The flag of a joined range tells
+	/// that it runs reversed, the flag of a joined length that it drops out at an edge.
 	/// </summary>
 	public class Range : SpaceSequence
 	{
@@ -90,14 +91,18 @@ namespace Dalronia.Formatting.Layout
 			PrependSequence(range, reversed);
 		}
 
+		/// <summary>
+		/// A side's spacing is built with Add from the content outward (padding, border, margin,
+		/// as BoxModel.GetSpacing builds the box layout's): a space or length joins at the end.
+		/// </summary>
 		public void Add(RangeUtil space, bool reversed)
 		{
-			PrependSequence(Of(space), reversed);
+			AppendSequence(Of(space), reversed);
 		}
 
 		public void Add(double length, bool conditional)
 		{
-			PrependLength(length, conditional);
+			AppendLength(length, conditional);
 		}
 
 		public void n2483(Range range, bool reversed)
@@ -194,6 +199,11 @@ namespace Dalronia.Formatting.Layout
 			public double Max
 			{
 				get { return GetLength(1); }
+			}
+
+			public double Value
+			{
+				get { return Mode; }
 			}
 
 			public double n1804

@@ -789,7 +789,7 @@ namespace Dalronia.Formatting.Layout
     {
       if (RootStage != null)
       {
-        RootStage.Propagate(RootStage.OwnSide, new SidePairStruct<bool>(true, true, RootStage.OwnSide), new Range(), offset);
+        RootStage.Propagate(RootStage.OwnSide, new Dalronia.Arabic.ValueSidePair<bool>(true, true, RootStage.OwnSide), new Range(), offset);
       }
     }
   }

@@ -210,7 +210,7 @@ namespace Dalronia.Formatting.Layout
 		/// space before it and its left margin are merged, and its content is merged with its
 		/// neighbouring margins.
 		/// </summary>
-		public void Propagate(Edge side, SidePairStruct<bool> flags, Range preceding, double scale)
+		internal void Propagate(Edge side, Dalronia.Arabic.ValueSidePair<bool> flags, Range preceding, double scale)
 		{
 			if (this.Parent != null)
 			{
@@ -322,7 +322,7 @@ namespace Dalronia.Formatting.Layout
 						}
 					}
 				}
-				SidePairStruct<bool> childFlags = new SidePairStruct<bool>(false, flags[Axes.Opposite(this.OwnSide)], this.OwnSide);
+				Dalronia.Arabic.ValueSidePair<bool> childFlags = new Dalronia.Arabic.ValueSidePair<bool>(false, flags[Axes.Opposite(this.OwnSide)], this.OwnSide);
 				for (int j = 0; j < this.Children.Count; j++)
 				{
 					if (j == num)
