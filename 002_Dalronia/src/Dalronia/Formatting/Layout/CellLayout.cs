@@ -220,7 +220,7 @@ namespace Dalronia.Formatting.Layout
             // Head rows are formatted once per table. A later call reuses the stored extent,
             // because FormatPart throws if StartAnchor is already set.
             if (context.Table.n8B2D > 0 && context.Table.n9009.StartAnchor == null)
-                context.Table.n9009.Extent = FormatPart(ContentLayout.n8BB3, context, processContext);
+                context.Table.n9009.Extent = FormatPart(ContentLayout.Head, context, processContext);
 
             if (context.Table.n8B2D > 0)
             {
@@ -234,7 +234,7 @@ namespace Dalronia.Formatting.Layout
             // Foot rows are formatted once, like the head, and their height is then reserved at
             // the end edge.
             if (context.Table.n8B2F > 0 && context.Table.n9009.EndAnchor == null)
-                context.Table.n9009.Pivot = FormatPart(ContentLayout.n8BB5, context, processContext);
+                context.Table.n9009.Pivot = FormatPart(ContentLayout.Foot, context, processContext);
 
             if (context.Table.n8B2F > 0)
             {
@@ -329,7 +329,7 @@ namespace Dalronia.Formatting.Layout
             CellGrid partSizes;
             switch (partType)
             {
-                case ContentLayout.n8BB3:
+                case ContentLayout.Head:
                     if (context.Table.n9009.StartAnchor != null)
                         throw new InvalidOperationException("Head have already formatted.");
                     partStart = 0;
@@ -338,7 +338,7 @@ namespace Dalronia.Formatting.Layout
                     context.Table.n9009.StartAnchor = new CellGrid(context.Table.n8B2D, context.Table.Columns);
                     partSizes = context.Table.n9009.StartAnchor;
                     break;
-                case ContentLayout.n8BB5:
+                case ContentLayout.Foot:
                         if (context.Table.n9009.EndAnchor != null)
                             throw new InvalidOperationException("Foot have already formatted.");
                         // Foot rows follow the head and body rows, so partStart offsets the
@@ -551,7 +551,7 @@ namespace Dalronia.Formatting.Layout
             double tableHeight = 0;
             switch (partType)
             {
-            case ContentLayout.n8BB3:
+            case ContentLayout.Head:
                 if (context.Table.n60E0[0].n90BD)
                 {                    
                     tableHeight += context.Table.n60E0[0].n90BF/2;
@@ -561,7 +561,7 @@ namespace Dalronia.Formatting.Layout
                     }
                 }
                 break;
-            case ContentLayout.n8BB5:
+            case ContentLayout.Foot:
                 if (context.Table.n60E0[context.Table.n9009.SelectedIndex - 1].n90BD)
                 {
                     tableHeight += context.Table.n60E0[context.Table.n9009.SelectedIndex - 1].n90BF/2;

@@ -8,6 +8,7 @@ using Dalronia.Text;
 
 namespace Dalronia.Formatting.Layout {
 	using Edge = Dalronia.Side;
+	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using EdgeHelper = Dalronia.SideHelper;
 	using MarginStack = Dalronia.TextData;
 	using LayoutFrame = Dalronia.Formatting.Layout.Direction;

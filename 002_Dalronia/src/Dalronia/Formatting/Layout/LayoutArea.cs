@@ -6,6 +6,7 @@ using System;
 
 namespace Dalronia.Formatting.Layout
 {
+	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	partial class LayoutArea : LayoutNode.ElementBase
 	{
 		/// <summary>

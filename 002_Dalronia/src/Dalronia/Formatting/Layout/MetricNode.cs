@@ -164,20 +164,31 @@ namespace Dalronia.Formatting.Layout
 				get { return n13CC; }
 			}
 
-			/// <summary>The whole length at the minimum, the optimum and the maximum.</summary>
+			/// <summary>The spaces before and after under Interval.AddExtended's names.</summary>
+			public Sentinels.Data SpaceBefore
+			{
+				get { return n116E; }
+			}
+
+			public Sentinels.Data SpaceAfter
+			{
+				get { return n13CC; }
+			}
+
+			/// <summary>The fixed length alone at the minimum, the optimum and the maximum (Range.Data's).</summary>
 			public double min
 			{
-				get { return GetLength(-1); }
+				get { return low; }
 			}
 
 			public double Value
 			{
-				get { return GetLength(0); }
+				get { return mid; }
 			}
 
 			public double max
 			{
-				get { return GetLength(1); }
+				get { return high; }
 			}
 
 			/// <summary>Adds another resolved node's parts to the fixed length; the flag changes nothing

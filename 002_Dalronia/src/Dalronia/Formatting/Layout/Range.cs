@@ -186,39 +186,28 @@ namespace Dalronia.Formatting.Layout
 				get { return Trailing; }
 			}
 
-			public double Min
-			{
-				get { return GetLength(-1); }
-			}
-
-			public double Mode
-			{
-				get { return GetLength(0); }
-			}
-
-			public double Max
-			{
-				get { return GetLength(1); }
-			}
-
+			/// <summary>
+			/// The fixed length alone at the minimum, the optimum and the maximum (the spaces before
+			/// and after stay apart, as Interval.AddExtended adds them separately).
+			/// </summary>
 			public double Value
 			{
-				get { return Mode; }
+				get { return mid; }
 			}
 
 			public double n1804
 			{
-				get { return Min; }
+				get { return low; }
 			}
 
 			public double n1D19
 			{
-				get { return Mode; }
+				get { return mid; }
 			}
 
 			public double n09DA
 			{
-				get { return Max; }
+				get { return high; }
 			}
 
 			/// <summary>
