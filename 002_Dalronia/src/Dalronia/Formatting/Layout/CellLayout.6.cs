@@ -193,17 +193,17 @@ namespace Dalronia.Formatting.Layout
 
         /// <summary>
         /// Splits the leftover of each border bound, after subtracting width, evenly between both
-        /// sides. For example, Min 20 and width 8 gives 6. The n2B1D and n2495 values are carried
+        /// sides. For example, Min 20 and width 8 gives 6. The rank and the negation are carried
         /// over unchanged.
         /// </summary>
-        protected virtual RangeUtil.ScaleState ScaleCentered(RangeUtil.ScaleState border, double width)
+        protected virtual RangeUtil.SimpleFuzzy ScaleCentered(RangeUtil.SimpleFuzzy border, double width)
         {
-            RangeUtil.ScaleState.ScaleStateBuilder result = style.Options;
-            result.Data.n2B21((border.Data.Min - width) / 2, 1);
-            result.Data.n2B22((border.Data.n1D1E - width) / 2, 1);
-            result.Data.n2B23((border.Data.Max - width) / 2, 1);
-            result.Data.n2B24(border.Data.n2B1D, 1);
-            result.n2B27(border.n2495, 1);
+            RangeUtil.SimpleFuzzy.SimpleBuilder result = style.Options;
+            result.Data.UpdateLow((border.Data.Min - width) / 2, 1);
+            result.Data.UpdateMode((border.Data.Mode - width) / 2, 1);
+            result.Data.UpdateHigh((border.Data.Max - width) / 2, 1);
+            result.Data.UpdateRank(border.Data.Rank, 1);
+            result.UpdateNegated(border.IsNegated, 1);
             return result.Create();
         }
 
@@ -211,14 +211,14 @@ namespace Dalronia.Formatting.Layout
         /// Same as ScaleCentered, but the whole leftover goes to one side. For example, Min 20 and
         /// width 8 gives 12.
         /// </summary>
-        protected virtual RangeUtil.ScaleState ScaleFull(RangeUtil.ScaleState border, double width)
+        protected virtual RangeUtil.SimpleFuzzy ScaleFull(RangeUtil.SimpleFuzzy border, double width)
         {
-            RangeUtil.ScaleState.ScaleStateBuilder result = style.Options;
-            result.Data.n2B21((border.Data.Min - width), 1);
-            result.Data.n2B22((border.Data.n1D1E - width), 1);
-            result.Data.n2B23((border.Data.Max - width), 1);
-            result.Data.n2B24(border.Data.n2B1D, 1);
-            result.n2B27(border.n2495, 1);
+            RangeUtil.SimpleFuzzy.SimpleBuilder result = style.Options;
+            result.Data.UpdateLow((border.Data.Min - width), 1);
+            result.Data.UpdateMode((border.Data.Mode - width), 1);
+            result.Data.UpdateHigh((border.Data.Max - width), 1);
+            result.Data.UpdateRank(border.Data.Rank, 1);
+            result.UpdateNegated(border.IsNegated, 1);
             return result.Create();
         }
 
@@ -269,9 +269,9 @@ namespace Dalronia.Formatting.Layout
                 case PlacementMode.After:
                     // With After placement, the middle value of the centered scale is added to
                     // each margin. Both margins therefore grow by the same amount.
-                    RangeUtil.ScaleState pre = ScaleCentered(result.n3C8D, result.n5FF9 + result.n5FFA);
-                    pos += Extents[Span.n2476] = result.n5FF9 + pre.Data.n1D1E;
-                    pos += Extents[Span.n249C] = result.n5FFA + pre.Data.n1D1E;
+                    RangeUtil.SimpleFuzzy pre = ScaleCentered(result.n3C8D, result.n5FF9 + result.n5FFA);
+                    pos += Extents[Span.n2476] = result.n5FF9 + pre.Data.Mode;
+                    pos += Extents[Span.n249C] = result.n5FFA + pre.Data.Mode;
                     break;
                 default:
                     // When both margins are negative infinity, they are unset. They are taken from
@@ -300,59 +300,59 @@ namespace Dalronia.Formatting.Layout
             switch (result.n5FD6)
             {
                 case ScaleMode.NoLabels:
-                    Extents.marginValues[Span.n2476].n0B59 = RangeUtil.Empty;
-                    Extents.marginValues[Span.n249C].n0B59 = RangeUtil.Empty;
+                    Extents.marginValues[Span.n2476].Content = RangeUtil.Empty;
+                    Extents.marginValues[Span.n249C].Content = RangeUtil.Empty;
                     break;
                 case ScaleMode.CenteredLabels:
-                    RangeUtil.ScaleState result0 = ScaleCentered(result.n3C8D, pos);
-                    Extents.marginValues[Span.n2476].n0B59 = result0;
-                    Extents.marginValues[Span.n249C].n0B59 = result0;
+                    RangeUtil.SimpleFuzzy result0 = ScaleCentered(result.n3C8D, pos);
+                    Extents.marginValues[Span.n2476].Content = result0;
+                    Extents.marginValues[Span.n249C].Content = result0;
                     break;
                 case ScaleMode.StartLabels:
-                    RangeUtil.ScaleState result1 = ScaleFull(result.n3C8D, pos);
-                    Extents.marginValues[Span.n2476].n0B59 = result1;
-                    Extents.marginValues[Span.n249C].n0B59 = RangeUtil.Empty;
+                    RangeUtil.SimpleFuzzy result1 = ScaleFull(result.n3C8D, pos);
+                    Extents.marginValues[Span.n2476].Content = result1;
+                    Extents.marginValues[Span.n249C].Content = RangeUtil.Empty;
                     break;
                 case ScaleMode.EndLabels:
-                    RangeUtil.ScaleState result2 = ScaleFull(result.n3C8D, pos);
-                    Extents.marginValues[Span.n2476].n0B59 = RangeUtil.Empty;
-                    Extents.marginValues[Span.n249C].n0B59 = result2;
+                    RangeUtil.SimpleFuzzy result2 = ScaleFull(result.n3C8D, pos);
+                    Extents.marginValues[Span.n2476].Content = RangeUtil.Empty;
+                    Extents.marginValues[Span.n249C].Content = result2;
                     break;
                 case ScaleMode.ClipLabels:
-                    RangeUtil.ScaleState.ScaleStateBuilder borderResult = style.Options;
+                    RangeUtil.SimpleFuzzy.SimpleBuilder borderResult = style.Options;
                     // If the border middle value is larger than the total margin, the whole scale
                     // shifts to the n249C side. Otherwise each side gets a share of the scale in
                     // proportion to its margin. For example, margins of 3 and 1 give factors 0.75
                     // and 0.25. The check on pos greater than zero avoids dividing by zero; with
                     // zero total margin, no scale is assigned.
-                    if (result.n3C8D.Data.n1D1E > pos)
+                    if (result.n3C8D.Data.Mode > pos)
                     {
-                        borderResult.n2B28(result.n3C8D, 1, -pos, 1);
-                        Extents.marginValues[Span.n2476].n0B59 = RangeUtil.Empty;
-                        Extents.marginValues[Span.n249C].n0B59 = borderResult.Create();
+                        borderResult.UpdateFrom(result.n3C8D, 1, -pos, 1);
+                        Extents.marginValues[Span.n2476].Content = RangeUtil.Empty;
+                        Extents.marginValues[Span.n249C].Content = borderResult.Create();
                     }
                     else if (pos > 0)
                     {
                         double px = Extents[Span.n2476] / pos;
-                        borderResult.n2B28(result.n3C8D, 1, -pos * px, px);
-                        Extents.marginValues[Span.n2476].n0B59 = borderResult.Create();
+                        borderResult.UpdateFrom(result.n3C8D, 1, -pos * px, px);
+                        Extents.marginValues[Span.n2476].Content = borderResult.Create();
 
                         double p = Extents[Span.n249C] / pos;
-                        borderResult.n2B28(result.n3C8D, 1, -pos * p, p);
-                        Extents.marginValues[Span.n249C].n0B59 = borderResult.Create();
+                        borderResult.UpdateFrom(result.n3C8D, 1, -pos * p, p);
+                        Extents.marginValues[Span.n249C].Content = borderResult.Create();
                     }
                     break;
                 case ScaleMode.ClampLabels:
-                    RangeUtil.ScaleState.ScaleStateBuilder resultEmpty = style.Options;
+                    RangeUtil.SimpleFuzzy.SimpleBuilder resultEmpty = style.Options;
                     // The bounds are floored at zero, so a margin larger than the border never
                     // produces a negative scale value.
-                    resultEmpty.Data.n2B21(Math.Max(0, result.n3C8D.Data.Min - pos), 1);
-                    resultEmpty.Data.n2B22(Math.Max(0, result.n3C8D.Data.n1D1E - pos), 1);
-                    resultEmpty.Data.n2B23(Math.Max(0, result.n3C8D.Data.Max - pos), 1);
-                    resultEmpty.Data.n2B24(result.n3C8D.Data.n2B1D, 1);
-                    resultEmpty.n2B27(result.n3C8D.n2495, 1);
-                    Extents.marginValues[Span.n2476].n0B59 = RangeUtil.Empty;
-                    Extents.marginValues[Span.n249C].n0B59 = resultEmpty.Create();
+                    resultEmpty.Data.UpdateLow(Math.Max(0, result.n3C8D.Data.Min - pos), 1);
+                    resultEmpty.Data.UpdateMode(Math.Max(0, result.n3C8D.Data.Mode - pos), 1);
+                    resultEmpty.Data.UpdateHigh(Math.Max(0, result.n3C8D.Data.Max - pos), 1);
+                    resultEmpty.Data.UpdateRank(result.n3C8D.Data.Rank, 1);
+                    resultEmpty.UpdateNegated(result.n3C8D.IsNegated, 1);
+                    Extents.marginValues[Span.n2476].Content = RangeUtil.Empty;
+                    Extents.marginValues[Span.n249C].Content = resultEmpty.Create();
                     break;
             }
             Align = result;
@@ -534,7 +534,7 @@ namespace Dalronia.Formatting.Layout
             if (bufferFrom.HasValue)
                 state.Kind.Points[state.Kind.Points.Count - 1].n601A.Merge(bufferFrom.Value);
             state.Kind.TopStage.OppositeInner = state.Kind.TopStage.OppositeOuter = new Range();
-            state.Kind.TopStage.OppositeInner.n2487(Extents.marginValues[Span.n2476].n0B59, true);
+            state.Kind.TopStage.OppositeInner.n2487(Extents.marginValues[Span.n2476].Content, true);
             state.Kind.TopStage.Extent = new Range(state.Kind.TopStage.OppositeInner, false);
             state.Kind.TopStage.Content.n2487(Extents.baseValues.n2466(Span.n249C), false);
             // When no position items are left, the position jumps to the limit so that callers see
