@@ -18,6 +18,7 @@ namespace Dalronia.Formatting.Layout
 	using Span = Dalronia.Formatting.Layout.Direction;
 	using RangeUtil = Dalronia.TextData;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
+	using CellProperty = Dalronia.Formatting.Layout.DataKey;
 	public partial class CellLayout : Track.ITrackOwner
 	{
 		/// <summary>

@@ -12,6 +12,7 @@ namespace Dalronia.Formatting.Layout
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using CellProperty = Dalronia.Formatting.Layout.DataKey;
     public partial class CellLayout : Track.ITrackOwner
     {
         /// <summary>

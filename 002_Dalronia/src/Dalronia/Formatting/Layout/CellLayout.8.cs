@@ -17,6 +17,7 @@ namespace Dalronia.Formatting.Layout
 	using Edge = Dalronia.Side;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using CellProperty = Dalronia.Formatting.Layout.DataKey;
     public partial class CellLayout : Track.ITrackOwner
     {
         #region Properties and methods

@@ -13,6 +13,7 @@ namespace Dalronia.Formatting.Layout
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using Span = Dalronia.Formatting.Layout.Direction;
 	using ExpandableRange = Dalronia.FlowNode;
+	using CellProperty = Dalronia.Formatting.Layout.DataKey;
     public partial class CellLayout : Track.ITrackOwner
     {
         public const Edge Unset = (Edge)(-1);

@@ -111,6 +111,29 @@ namespace Dalronia.Formatting.Layout {
             new Key<double>(ElementProperty.Leading, false, false);
 
         /// <summary>
+        /// The names the layout reads some keys by (CellProperty is this table under another name):
+        /// each is the one key above of the same value type, so data stored under one name is read
+        /// under the other.
+        /// </summary>
+        internal static readonly Key<SideMap<Interval>> AxisValues = ChildNodes;
+        public static readonly Key<StageStack> Constraint = Margin;
+        internal static readonly Key<CellLayout.AxisLayout> AxisLayoutKey = Direction;
+        internal static readonly Key<CellLayout.AxisLayout> Axes = Direction;
+        internal static readonly Key<CellLayout.AxisLayout> n5FE6 = Direction;
+        public static readonly Key<CellLayout.CellPlacement> CellSpec = Fill;
+        internal static readonly Key<CellLayout.TextSpan> CurrentLine = Justification;
+        public static readonly Key<Dalronia.Text.TextSpan> HyphenCache = Font;
+        internal static readonly Key<CellLayout.Behavior2> n907F = Clip;
+        public static readonly Key<Dalronia.Text.TextBuffer> n2327 = TextStyle;
+        public static readonly Key<Highlight2> n9051 = Spacing;
+        internal static readonly Key<CellLayout> n9056 = Owner;
+        public static readonly Key<Dictionary<int, LayoutContent>> LineOffsets = Overrides;
+        public static readonly Key<ChainedDictionary<int, List<CellLayout.ContentSlot>>> PendingSlots = LinesByRow;
+        public static readonly Key<ChainedDictionary<int, List<CellLayout.ContentSlot>>> ContentSlots = LinesByRow;
+        internal static readonly Key<Coordinate> n9037 = Extent;
+        internal static readonly Key<Alignment> AlignmentKey = TextAlignment;
+
+        /// <summary>
         /// T gives the value type, and the closed generic type is part of the key's identity.
         /// </summary>
         public class Key<T> : DataKey {
