@@ -407,6 +407,33 @@ namespace Dalronia.Formatting.Layout
             return string.Format("SplitStage: '{0}'; depth: {1}", this.Area, this.Depth);
         }
 
+        /// <summary>
+        /// The members under the names the solver and the box layout call them by; their twins in
+        /// the cell layout's Track/StageStack show the pairs (Total = Extent, Content, Preceding =
+        /// Offset, Closed = IsResolved).
+        /// </summary>
+        internal Side Dir { get { return this.FlowSide; } }
+        internal Side Side { get { return this.FlowSide; } }
+        internal Side Axis { get { return this.FlowSide; } }
+        internal List<FormatNode> Keys { get { return this.Children; } }
+        internal List<FormatNode> Nodes { get { return this.Children; } }
+        internal MetricNode EndPoint { get { return this.Total; } set { this.Total = value; } }
+        internal MetricNode Size { get { return this.Total; } set { this.Total = value; } }
+        internal MetricNode Current { get { return this.Content; } set { this.Content = value; } }
+        internal MetricNode Bounds { get { return this.Content; } set { this.Content = value; } }
+        internal MetricNode Tail { get { return this.Preceding; } set { this.Preceding = value; } }
+        internal MetricNode Position { get { return this.Preceding; } set { this.Preceding = value; } }
+        internal MetricNode Offset { get { return this.Preceding; } set { this.Preceding = value; } }
+        internal AreaBase Stage { get { return this.Area; } }
+        internal AreaBase Owner { get { return this.Area; } }
+        internal int Level { get { return this.Depth; } }
+        internal bool IsFlexible { get { return this.Closed; } }
+
+        internal void Close()
+        {
+            this.Complete();
+        }
+
         public interface AreaBase
         {
             void SetScaleHint(double scale);
