@@ -536,7 +536,7 @@ namespace Dalronia.Formatting.Layout
                   {
                     childPosition = next.GetPosition(null);
                     c.Dirty[c.Span.Along] = true;
-                    c.Invalidate();
+                    c.PrepareBorders();
                     // The new length along the span is the root extent's end value, less the
                     // across extent, adjusted by the leading and trailing across edges.
                     c.Extents[c.Span.Along] = placement.Measure.RootStage.Extent[false, true].Value - c.Extents[c.Span.Across] + c.Extents.Leading.Get(c.Span.Across) - c.Extents.Trailing.Get(c.Span.Across);

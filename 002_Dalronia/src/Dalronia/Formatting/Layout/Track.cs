@@ -278,7 +278,7 @@ namespace Dalronia.Formatting.Layout
 						data3.Trailing = RangeUtil.EmptyData;
 						data3.Leading = RangeUtil.EmptyData;
 					}
-					cellLayout.Arrange(data.GetLength(scale), 0.0, data3.GetLength(scale), this.Parent.OwnSide, scale);
+					cellLayout.ApplyPlacement(data.GetLength(scale), 0.0, data3.GetLength(scale), this.Parent.OwnSide, scale);
 				}
 				// Flags are narrowed in steps: the preceding range first, before the cell's dirty
 				// state is set, then the margins, before children see them.
@@ -287,7 +287,7 @@ namespace Dalronia.Formatting.Layout
 				{
 					cellLayout.Dirty[this.OwnSide] = (flags[this.OwnSide] & cellLayout.Extents.Items[this.OwnSide].Bounds.IsStretchable);
 					cellLayout.Dirty[Axes.Opposite(this.OwnSide)] = (flags[Axes.Opposite(this.OwnSide)] & cellLayout.Extents.Items[Axes.Opposite(this.OwnSide)].Bounds.IsStretchable);
-					cellLayout.Invalidate();
+					cellLayout.PrepareBorders();
 				}
 				flags[Axes.Opposite(this.Parent.OwnSide)] &= leftMargin.IsFixed;
 				flags[this.Parent.OwnSide] &= rightMargin.IsFixed;
