@@ -161,7 +161,7 @@ namespace Dalronia.Formatting
 			}
 		}
 
-        public class BorderParser
+        internal class BorderParser
         {
             private readonly SideMap<BorderBuilder> boders;
 

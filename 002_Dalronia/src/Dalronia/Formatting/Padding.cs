@@ -115,7 +115,7 @@ namespace Dalronia.Formatting
         }
         #endregion
         #region PaddingReader
-        public class PaddingReader
+        internal class PaddingReader
         {
             IXmlNode currentNode;
             AttributeNode currentOwner;

@@ -404,7 +404,7 @@ namespace Dalronia.Formatting
                 return ret;
             }
         }
-        public class MarginParser
+        internal class MarginParser
         {
             private readonly SideMap<MarginAccumulator> sides;
             private Dalronia.Formatting.Layout.Nodes.AttributeNode m_evaluator;

@@ -51,7 +51,7 @@ namespace Dalronia.Formatting.Layout {
         /// Shares the TextAlignment token with the TextAlignment key below. The differing T keeps
         /// the two distinct.
         /// </summary>
-        public static readonly Key<SideMap<Interval>> ChildNodes = new Key<SideMap<Interval>>(ElementProperty.
+        internal static readonly Key<SideMap<Interval>> ChildNodes = new Key<SideMap<Interval>>(ElementProperty.
             TextAlignment, true, false);
         public static readonly Key<FillMode2> Mode = new Key<FillMode2>(ElementProperty.Mode,
             false, false);
@@ -81,7 +81,7 @@ namespace Dalronia.Formatting.Layout {
             false);
         public static readonly Key<Dalronia.Formatting.Contents.Positions.Position> Anchor = new Key<Dalronia.Formatting.Contents.Positions.Position>(ElementProperty.Anchor, false,
             false);
-        public static readonly Key<Alignment> TextAlignment = new Key<Alignment>(ElementProperty.
+        internal static readonly Key<Alignment> TextAlignment = new Key<Alignment>(ElementProperty.
             TextAlignment, false, false);
         internal static readonly Key<CellLayout.AxisLayout> Direction = new Key<CellLayout.AxisLayout>(
             ElementProperty.Direction, true, false);
