@@ -54,7 +54,7 @@ namespace Dalronia.Formatting.Layout
 				// With no earlier bounds for this content, a change is flagged for ancestor-kind
 				// owners, or when the document path is already longer than the negated top bound.
 				if(previous==null) {
-					if(constraint.Owner.Style.Kind==Layout.ContentKind.Ancestor) {
+					if(constraint.Owner.Style.Kind==Dalronia.Formatting.Layout.ContentKind.Ancestor) {
 						changed = true;
 					}
 					if(context.document.GetPathLength(-1d) > -constraint.Bounds[constraint.Owner.Edges.n35E2]) {
@@ -73,7 +73,7 @@ namespace Dalronia.Formatting.Layout
 				// Special content also records its bounds on the ancestor box. If the ancestor has
 				// no cell data yet, the container is flagged so layout runs again.
 				if(Options.IsSpecial(Content2)) {
-					LayoutBox ancestor = GetParent(Layout.ContentKind.Ancestor);
+					LayoutBox ancestor = GetParent(Dalronia.Formatting.Layout.ContentKind.Ancestor);
 					BoundsMap<EdgeValues> cells = ancestor.GetData<BoundsMap<EdgeValues>>(DataKeys.n8031, null);
 					BoundsMap<EdgeValues> placed = ancestor.GetData<BoundsMap<EdgeValues>>(DataKeys.n7BD2, null);
 					if(placed==null) {
@@ -183,7 +183,7 @@ namespace Dalronia.Formatting.Layout
 			}
 
 			switch(Style.Kind) {
-				case Layout.ContentKind.Container:
+				case Dalronia.Formatting.Layout.ContentKind.Container:
 					ApplyWidthLimits(Constraints);
 					break;
 			}
@@ -291,15 +291,15 @@ namespace Dalronia.Formatting.Layout
 			}
 
 			switch(Style.Kind) {
-			case Layout.ContentKind.Container:
+			case Dalronia.Formatting.Layout.ContentKind.Container:
 				return Arrange(context, (ContainerPosition)start, (ContainerPosition)end);
-			case Layout.ContentKind.Image:
+			case Dalronia.Formatting.Layout.ContentKind.Image:
 				return LayoutBlock(context, (LeafContentPosition)start, (LeafContentPosition)end);
-			case Layout.ContentKind.Text:
+			case Dalronia.Formatting.Layout.ContentKind.Text:
 				return Dispatch(context, (TextContentPosition)start, (TextContentPosition)end);
-			case Layout.ContentKind.Tab:
+			case Dalronia.Formatting.Layout.ContentKind.Tab:
 				return ArrangeAligned(context, (LeafContentPosition)start, (LeafContentPosition)end);
-			case Layout.ContentKind.Group:
+			case Dalronia.Formatting.Layout.ContentKind.Group:
 				return LayoutChildren(context, (ContainerPosition)start, (ContainerPosition)end, true);
 			default:
 				throw new InvalidOperationException();
@@ -308,16 +308,16 @@ namespace Dalronia.Formatting.Layout
 
 		[Dalronia.n35D0.Tracked]
 		protected internal virtual LayoutBox CreateSegmentFor([Dalronia.n35D0.Tracked] SplitRequest request) {
-			if(Style.Kind==Layout.ContentKind.Inline) return SplitAt(request);
+			if(Style.Kind==Dalronia.Formatting.Layout.ContentKind.Inline) return SplitAt(request);
 			if(Style.Positioned==false) {
 				throw new InvalidOperationException();
 			}
 			LayoutBox result;
 			switch(Style.Kind) {
-			case Layout.ContentKind.Text:
+			case Dalronia.Formatting.Layout.ContentKind.Text:
 				result = Fork(request);
 				break;
-			case Layout.ContentKind.Group:
+			case Dalronia.Formatting.Layout.ContentKind.Group:
 				result=SplitAt(request);
 				break;
 			default:
@@ -340,8 +340,8 @@ namespace Dalronia.Formatting.Layout
 
 		protected void CollectContentBoxes(List<LayoutBox> boxes) {
 			switch(Style.Kind) {
-			case Layout.ContentKind.Inline:
-			case Layout.ContentKind.Group:
+			case Dalronia.Formatting.Layout.ContentKind.Inline:
+			case Dalronia.Formatting.Layout.ContentKind.Group:
 				foreach(LayoutBox child in children) child.CollectContentBoxes(boxes);
 				break;
 			}
@@ -370,7 +370,7 @@ namespace Dalronia.Formatting.Layout
 
 			LayoutBox childBox = areas.n78D8(this, context);
 			childBox.Format(context, areas, null);
-			LayoutBox pc = Options.IsSpecial(header) ? GetParent(Layout.ContentKind.Ancestor) : this;
+			LayoutBox pc = Options.IsSpecial(header) ? GetParent(Dalronia.Formatting.Layout.ContentKind.Ancestor) : this;
 
 			if(Options.IsSpecial(header)) {
 				// The id list on the grandparent is created on first use, so later special headers
@@ -390,7 +390,7 @@ namespace Dalronia.Formatting.Layout
 			return CreateLayoutInfo(start, end, null); 
 		}
 		protected virtual ArrangeResult CreateLayoutInfo([Dalronia.n35D0.Tracked] PositionInfo start, [Dalronia.n35D0.Untracked] PositionInfo end, Solver solver) {
-			if(Style.Kind!=Layout.ContentKind.Cell) {
+			if(Style.Kind!=Dalronia.Formatting.Layout.ContentKind.Cell) {
 				throw new InvalidOperationException();
 			}
 			PositionInfo restart = (PositionInfo)start.Clone();
@@ -446,7 +446,7 @@ namespace Dalronia.Formatting.Layout
 					
 					data.Columns[j].Stream = columnContext.document;
 
-					LayoutBox childBox = Options.LayoutBox(Content2, this, columnContext, start, Layout.ContentKind.Ancestor);
+					LayoutBox childBox = Options.LayoutBox(Content2, this, columnContext, start, Dalronia.Formatting.Layout.ContentKind.Ancestor);
 					if(l>0 && data.Columns[j].Extents!=null) childBox.SetData(DataKeys.n9AB1, data.Columns[j].Extents);
 					if(l>0 && data.Columns[j].Cells!=null) childBox.SetData(DataKeys.n8031, data.Columns[j].Cells);
 					childBox.SetData(DataKeys.n9A8E, start.n9A8F);
@@ -628,12 +628,12 @@ namespace Dalronia.Formatting.Layout
 					// The frame's alignment is swapped to the restart position's value for the
 					// trial layout and put back right after, so a trial pass leaves the frame as
 					// it found it.
-					ContentGroups g = GetParent(Layout.ContentKind.Frame).RenderContextOwner.Alignment;
-					GetParent(Layout.ContentKind.Frame).RenderContextOwner.Alignment = position.n627D;
+					ContentGroups g = GetParent(Dalronia.Formatting.Layout.ContentKind.Frame).RenderContextOwner.Alignment;
+					GetParent(Dalronia.Formatting.Layout.ContentKind.Frame).RenderContextOwner.Alignment = position.n627D;
 
 					ArrangeResult layoutResult = CreateLayoutInfo(position, null);
 
-					GetParent(Layout.ContentKind.Frame).RenderContextOwner.Alignment = g;
+					GetParent(Dalronia.Formatting.Layout.ContentKind.Frame).RenderContextOwner.Alignment = g;
 					
 					if((layoutResult&ArrangeResult.Overflow)==0) break;
 					ar+=al;//increase a bit when too large

@@ -35,14 +35,14 @@ namespace Dalronia.Formatting.Layout
 		{
 			// Fragments saved on the ancestor under this content's id by an earlier pass come back
 			// as this box's pieces. The end of this method stores them.
-			LayoutBox ancestor = GetParent(Layout.ContentKind.Ancestor);
+			LayoutBox ancestor = GetParent(Dalronia.Formatting.Layout.ContentKind.Ancestor);
 			BoundsMap<BoundsMap<EdgeValues>> fragmentsById = ancestor.GetData<BoundsMap<BoundsMap<EdgeValues>>>(DataKeys.FragmentsById, null);
 			if (fragmentsById != null && fragmentsById.ContainsKey(Content2.Id))
 				SetData<BoundsMap<EdgeValues>>(DataKeys.Pieces, fragmentsById[Content2.Id]);
 
 			// In mode 0 under a Placeholder parent, the end constraint is pinned to the current
 			// element's end side.
-			if (context.mode == 0 && Parent.Style.Kind == Layout.ContentKind.Placeholder)
+			if (context.mode == 0 && Parent.Style.Kind == Dalronia.Formatting.Layout.ContentKind.Placeholder)
 				Constraints[Parent.Edges.End].Value = context.currentElement.GetSide(Parent.Edges.End);
 
 			// A nonzero mode never reaches the normal flow path for a box that is not positioned,
@@ -51,7 +51,7 @@ namespace Dalronia.Formatting.Layout
 			{
 				if (Style.Positioned)
 				{
-					if (context.document.RootStage != null && ((LayoutBox)context.document.RootStage.owner).Style.Kind == Layout.ContentKind.Inline)
+					if (context.document.RootStage != null && ((LayoutBox)context.document.RootStage.owner).Style.Kind == Dalronia.Formatting.Layout.ContentKind.Inline)
 					{
 						if (!double.IsNaN(Constraints[context.document.RootStage.Side].Value))
 							context.document.currentStage.Offset.Advance(Constraints[context.document.RootStage.Side].Value, false);
@@ -330,7 +330,7 @@ namespace Dalronia.Formatting.Layout
 		[Buffer]
 		public LayoutBox Container
 		{
-			get { return GetParent(Layout.ContentKind.Page); }
+			get { return GetParent(Dalronia.Formatting.Layout.ContentKind.Page); }
 		}
 
 		public ContentPosition CreatePosition(ContextState context)
@@ -338,29 +338,29 @@ namespace Dalronia.Formatting.Layout
 			ContainerPosition a;
 			switch (Style.Kind)
 			{
-				case Layout.ContentKind.Image: case Layout.ContentKind.Tab:
+				case Dalronia.Formatting.Layout.ContentKind.Image: case Dalronia.Formatting.Layout.ContentKind.Tab:
 					ContentPosition r = new LeafContentPosition(Content2);
 					r.Offset = BaseOffset;
 					return r;
-				case Layout.ContentKind.Text:
+				case Dalronia.Formatting.Layout.ContentKind.Text:
 					CellStyle s = CurrentSegment;
 					ContentPosition v = new TextContentPosition(Content2, Content2.GetStart(s.Start3.Line), Content2.GetEnd(s.Start3.Line), s.Start3);
 					v.Offset = BaseOffset;
 					return v;
-				case Layout.ContentKind.Block2:
+				case Dalronia.Formatting.Layout.ContentKind.Block2:
 					// An empty Block2 takes its position from its content. Otherwise it starts at
 					// its first child.
 					ContentPosition z = Children.Count == 0 ? 
 						Content2.GetPosition(null, context) : Children.Items[0].CreatePosition(context);
 					z.Offset = BaseOffset;
 					return z;
-				case Layout.ContentKind.Inline:
+				case Dalronia.Formatting.Layout.ContentKind.Inline:
 					a = new LineContentPosition(Parent.Content2, (List<ContentElement>)Parent.Content2.Children3, 0, Parent.GetData<TextLine>(DataKeys.Line, null));
 					break;
-				case Layout.ContentKind.Container: case Layout.ContentKind.Group: case Layout.ContentKind.Ancestor: case Layout.ContentKind.Cell: case Layout.ContentKind.Section:
+				case Dalronia.Formatting.Layout.ContentKind.Container: case Dalronia.Formatting.Layout.ContentKind.Group: case Dalronia.Formatting.Layout.ContentKind.Ancestor: case Dalronia.Formatting.Layout.ContentKind.Cell: case Dalronia.Formatting.Layout.ContentKind.Section:
 					a = new ContainerPosition(Content2, (List<ContentElement>)Content2.Children3);
 					break;
-				case Layout.ContentKind.Placeholder:
+				case Dalronia.Formatting.Layout.ContentKind.Placeholder:
 					if (IsDeferred)
 					{
 						return new TableContentPosition(Content2);
@@ -384,7 +384,7 @@ namespace Dalronia.Formatting.Layout
 
 			// An empty box in a Block2 parent borrows the first child of the first non-empty
 			// sibling, so the position is not lost.
-			if (Children.Count == 0 && Parent != null && Parent.Style.Kind == Layout.ContentKind.Block2)
+			if (Children.Count == 0 && Parent != null && Parent.Style.Kind == Dalronia.Formatting.Layout.ContentKind.Block2)
 			{
 				a.Index = -1;
 				for (int i = 0; i < Parent.Children.Count; i++)
@@ -524,12 +524,12 @@ namespace Dalronia.Formatting.Layout
 			Extents result;
 			switch (Style.Kind)
 			{
-				case Layout.ContentKind.Block2:
+				case Dalronia.Formatting.Layout.ContentKind.Block2:
 					result = Offsets.GetSpacing(side, inner, true);
 					// Block2 clears the first component of its spacing extent.
 					result.Set(0, true);
 					break;
-				case Layout.ContentKind.Placeholder:
+				case Dalronia.Formatting.Layout.ContentKind.Placeholder:
 					result = Offsets.GetSpacing(side, inner, true);
 					break;
 				default:
@@ -547,7 +547,7 @@ namespace Dalronia.Formatting.Layout
 		{
 			switch (Style.Kind)
 			{
-				case Layout.ContentKind.Inline:
+				case Dalronia.Formatting.Layout.ContentKind.Inline:
 					LengthSpec? a = FixedSize;
 					if (a.HasValue)
 						p.Merge(a.Value);
@@ -566,7 +566,7 @@ namespace Dalronia.Formatting.Layout
 
 		public void ResolveSpans()
 		{
-			if (Style.Kind == Layout.ContentKind.Text)
+			if (Style.Kind == Dalronia.Formatting.Layout.ContentKind.Text)
 			{
 				Extents.Data m = CurrentSegment.Extent[Flags[Parent.Edges.Start], Flags[Parent.Edges.End]];
 				if (m.Leading != null)
@@ -583,10 +583,10 @@ namespace Dalronia.Formatting.Layout
 			Scale = scale == -1 ? Scale : scale;
 			switch (Style.Kind)
 			{
-				case Layout.ContentKind.Inline:
+				case Dalronia.Formatting.Layout.ContentKind.Inline:
 					ExtraSpacing = position + Offsets[Edges.Before];
 					break;
-				case Layout.ContentKind.Placeholder:
+				case Dalronia.Formatting.Layout.ContentKind.Placeholder:
 					ExtraSpacing = position;
 					Offsets[Sides.Opposite(side)] = before;
 					Offsets[side] = after;
@@ -641,9 +641,9 @@ namespace Dalronia.Formatting.Layout
 						}
 					}
 					break;
-				case  Layout.ContentKind.Container:
+				case  Dalronia.Formatting.Layout.ContentKind.Container:
 					ExtraSpacing = position;
-					if (Edges.After == side || Parent.Style.Kind == Layout.ContentKind.Placeholder)
+					if (Edges.After == side || Parent.Style.Kind == Dalronia.Formatting.Layout.ContentKind.Placeholder)
 						{
 							Offsets[Sides.Opposite(side)] = before;
 							Offsets[side] = after;
@@ -651,7 +651,7 @@ namespace Dalronia.Formatting.Layout
 					if (Edges.After != side)
 						ExtraSpacing += Offsets[Sides.Opposite(side)];
 					break;
-				case Layout.ContentKind.Cell:
+				case Dalronia.Formatting.Layout.ContentKind.Cell:
 					ExtraSpacing = position;
 					Offsets[Sides.Opposite(side)] = before;
 					Offsets[side] = after;
@@ -828,7 +828,7 @@ namespace Dalronia.Formatting.Layout
 				PaintBackground(origin, a);
 			// Only Placeholder boxes position and paint their table cells after their own
 			// background.
-			if (Style.Type == Layout.ContentKind.Placeholder)
+			if (Style.Type == Dalronia.Formatting.Layout.ContentKind.Placeholder)
 				ApplyGridPositions(origin, offset);
 		}
 	}
