@@ -167,6 +167,12 @@ namespace Dalronia.Formatting
 			return GetSize(side);
 		}
 
+		/// <summary>GetSize as CellLayout.MeasureSize reads the measured run (LayoutBox.MeasureExtent's GetSize).</summary>
+		public double SizeAt(Side side)
+		{
+			return GetSize(side);
+		}
+
 		/// <summary>A copy of the current lengths.</summary>
 		public EdgeValues ToSides()
 		{
