@@ -85,6 +85,31 @@ namespace Dalronia.Formatting.Layout
             get { return Kind; }
         }
 
+        /// <summary>
+        /// The four flags under the names the cell layout reads them by. Its child dispatch
+        /// (CellLayout.6) is LayoutBox.4's, where ElementDescriptor's AcceptsChildren, Positioned,
+        /// IsTerminal and IsDeferred stand in the same places.
+        /// </summary>
+        public bool n609D
+        {
+            get { return AllowsText; }
+        }
+
+        public bool n6122
+        {
+            get { return AllowsChildren; }
+        }
+
+        public bool n608C
+        {
+            get { return withMargins; }
+        }
+
+        public bool n6124
+        {
+            get { return clipped; }
+        }
+
         /// <summary>The kind under the name the cell layout reads it by.</summary>
         public ElementKind n015D
         {
