@@ -254,6 +254,17 @@ namespace Dalronia.Formatting.Layout
 			get { return before; }
 		}
 
+		/// <summary>Along and Across under the names the solver's twin of AssignPositions uses (Center, Middle).</summary>
+		public Side Center
+		{
+			get { return after; }
+		}
+
+		public Side Middle
+		{
+			get { return before; }
+		}
+
 		/// <summary>The before side under the name the table cell box reads its above-baseline extent by.</summary>
 		public Side Inline
 		{

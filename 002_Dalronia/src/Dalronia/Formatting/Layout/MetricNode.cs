@@ -191,6 +191,12 @@ namespace Dalronia.Formatting.Layout
 				get { return high; }
 			}
 
+			/// <summary>Value under the name the solver reads the root extent by (StageStack reads Range.Data.Value there).</summary>
+			public double End
+			{
+				get { return mid; }
+			}
+
 			/// <summary>Adds another resolved node's parts to the fixed length; the flag changes nothing
 			/// once the parts are resolved.</summary>
 			public void n35F2(Data other, bool reversed)
