@@ -20,6 +20,15 @@ namespace Dalronia.Formatting.Layout
     public Track TopStage;
 
     /// <summary>
+    /// The innermost open stage under the name the text layout reads it by (the line's owner track,
+    /// whose content FinishSegment rebuilds through Begin/End).
+    /// </summary>
+    public Track ActiveTrack
+    {
+      get { return TopStage; }
+    }
+
+    /// <summary>
     /// Outermost stage.
     /// </summary>
     public Track RootStage;
