@@ -62,6 +62,15 @@ namespace Dalronia.Formatting {
       set { suppressed = value; }
     }
 
+    /// <summary>
+    /// IsSuppressed under the name the cell layout sets it by when the content overflows the
+    /// target (every point added then is laid out again: ShouldApply).
+    /// </summary>
+    public bool n8B13 {
+      get { return suppressed; }
+      set { suppressed = value; }
+    }
+
     public bool IsFill {
       get { return this.mode == LengthConstraint.Fill; }
       set {

@@ -419,6 +419,7 @@ namespace Dalronia.Formatting.Layout
         internal List<FormatNode> Nodes { get { return this.Children; } }
         internal MetricNode EndPoint { get { return this.Total; } set { this.Total = value; } }
         internal MetricNode Size { get { return this.Total; } set { this.Total = value; } }
+        internal MetricNode Extent { get { return this.Total; } set { this.Total = value; } }
         internal MetricNode Current { get { return this.Content; } set { this.Content = value; } }
         internal MetricNode Bounds { get { return this.Content; } set { this.Content = value; } }
         internal MetricNode Tail { get { return this.Preceding; } set { this.Preceding = value; } }
