@@ -283,7 +283,7 @@ namespace Dalronia.Formatting
     /// <summary>
     /// Shared superclass for margin and padding.
     /// </summary>
-    internal abstract class Margin : ICloneable<Margin>, System.ICloneable
+    public abstract class Margin : ICloneable<Margin>, System.ICloneable
     {
         public abstract Margin Clone();
         public abstract Geometry Content
@@ -404,7 +404,7 @@ namespace Dalronia.Formatting
                 return ret;
             }
         }
-        public class MarginParser
+        internal class MarginParser
         {
             private readonly SideMap<MarginAccumulator> sides;
             private Dalronia.Formatting.Layout.Nodes.AttributeNode m_evaluator;

@@ -20,6 +20,15 @@ namespace Dalronia.Formatting.Layout
     public Track TopStage;
 
     /// <summary>
+    /// The innermost open stage under the name the text layout reads it by (the line's owner track,
+    /// whose content FinishSegment rebuilds through Begin/End).
+    /// </summary>
+    public Track ActiveTrack
+    {
+      get { return TopStage; }
+    }
+
+    /// <summary>
     /// Outermost stage.
     /// </summary>
     public Track RootStage;
@@ -536,7 +545,7 @@ namespace Dalronia.Formatting.Layout
                   {
                     childPosition = next.GetPosition(null);
                     c.Dirty[c.Span.Along] = true;
-                    c.Invalidate();
+                    c.PrepareBorders();
                     // The new length along the span is the root extent's end value, less the
                     // across extent, adjusted by the leading and trailing across edges.
                     c.Extents[c.Span.Along] = placement.Measure.RootStage.Extent[false, true].Value - c.Extents[c.Span.Across] + c.Extents.Leading.Get(c.Span.Across) - c.Extents.Trailing.Get(c.Span.Across);
@@ -789,7 +798,7 @@ namespace Dalronia.Formatting.Layout
     {
       if (RootStage != null)
       {
-        RootStage.Propagate(RootStage.OwnSide, new SidePairStruct<bool>(true, true, RootStage.OwnSide), new Range(), offset);
+        RootStage.Propagate(RootStage.OwnSide, new Dalronia.Arabic.ValueSidePair<bool>(true, true, RootStage.OwnSide), new Range(), offset);
       }
     }
   }
