@@ -17,7 +17,7 @@ namespace Dalronia.Formatting.Contents {
 		/// <exclude/>
 		protected internal Dalronia.Text.TextFormat Output;
 		/// <exclude/>
-		public global::Layout2.LayoutElement.FormatOptions Options;
+		public Dalronia.TextData.SimpleFuzzy.SimpleBuilder Options;
 		internal bool IsLayoutDirty;
 		internal int columnIndex;
 		internal int pageNumber;

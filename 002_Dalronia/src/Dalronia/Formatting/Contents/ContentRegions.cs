@@ -9,6 +9,7 @@ namespace Dalronia.Formatting.Contents
 	using GridContext = Dalronia.Formatting.Layout.Direction;
 	using BorderSides = Dalronia.SideHelper;
 	using BorderSide = Dalronia.Side;
+	using ValueComparer = Dalronia.Utils;
   /// <summary>
   /// Content regions and their order.
   /// </summary>

@@ -2,6 +2,7 @@ using Dalronia.Collections;
 using Dalronia.Core.Codes;
 
 namespace Dalronia.Formatting.Contents {
+	using FillMode2 = Dalronia.Edges;
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using GridContext = Dalronia.Formatting.Layout.Direction;
 	using BorderSides = Dalronia.SideHelper;
@@ -37,7 +38,7 @@ namespace Dalronia.Formatting.Contents {
 
         #region .Ctor
 
-        public FormatContent([FieldMarker] Tag tag, [FieldMarker] LayoutContent margins, FillMode2 flags) {
+        internal FormatContent([FieldMarker] Tag tag, [FieldMarker] LayoutContent margins, FillMode2 flags) {
             this.tag = tag;
             this.margins = margins;
             this.flags = flags;
@@ -94,7 +95,7 @@ namespace Dalronia.Formatting.Contents {
         [FieldMarker] 
         public LayoutContent Coefficients => margins;
 
-        public FillMode2 Kind => flags;
+        internal FillMode2 Kind => flags;
 
         //-------------------------
         //  Другие методы и свойства

@@ -42,6 +42,9 @@ namespace Dalronia.Formatting.Presets {
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using ColorAttribute = Dalronia.Formatting.Attributes.ColorAttribute;
+	using Layout2 = Dalronia.TextData;
+	using FontStyleFlags = Dalronia.Formatting.Uris.FontStyleKind;
+	using FontFace = Dalronia.Formatting.Uris.FontAttribute;
     public class ReportFormatter : ContentFormatter {
         private readonly ComponentGroup formatNames;
         internal DecorationNode.LayoutBuilder styleSheet;
@@ -128,7 +131,7 @@ namespace Dalronia.Formatting.Presets {
             }
         }
 
-        public Dictionary<KeyValuePair<string, FontStyleFlags>, FontFace> FontFaces {
+        internal Dictionary<KeyValuePair<string, FontStyleFlags>, FontFace> FontFaces {
             get {
                 return fontFaces;
             }
@@ -1913,23 +1916,23 @@ namespace Dalronia.Formatting.Presets {
                 return;
             }
 
-            Set<Layout2.LayoutElement> elements = new Set<Layout2.LayoutElement>();
-            elements.Add((Layout2.LayoutElement)Layout2.Empty);
+            Set<Layout2.SimpleFuzzy> elements = new Set<Layout2.SimpleFuzzy>();
+            elements.Add((Layout2.SimpleFuzzy)Layout2.Empty);
             Set<Layout2.Data> data = new Set<Layout2.Data>();
-            data.Add(Layout2.Zero);
+            data.Add(Layout2.EmptyData);
             Set<FontStack> stacks = new Set<FontStack>();
             Set<FontSpec> fonts = new Set<FontSpec>();
             Set<TextFormat> formats = new Set<TextFormat>();
 
-            Options = new Layout2.LayoutElement.FormatOptions(
-                new Layout2.Data.LayoutMetrics(data, new Layout2.Data(0d, int.MaxValue)), elements,
-                (Layout2.LayoutElement)Layout2.Create(0d, int.MaxValue, false));
+            Options = new Layout2.SimpleFuzzy.SimpleBuilder(
+                new Layout2.Data.TriangularBuilder(data, new Layout2.Data(0d, int.MaxValue)), elements,
+                (Layout2.SimpleFuzzy)Layout2.Create(0d, int.MaxValue, false));
 
             styleSheet = new DecorationNode.LayoutBuilder(null, new Set<DecorationNode>(), null, new Set<DecorationItem>());
 
             FontSpec.FontBuilder fontBuilder = new FontSpec.FontBuilder(fonts, new FontStack.Builder(stacks));
-            Layout2.Data.LayoutMetrics metrics = new Layout2.Data.LayoutMetrics(data, new Layout2.Data(Double.NaN, int.MaxValue));
-            Layout2.LayoutElement.FormatOptions formatOptions = new Layout2.LayoutElement.FormatOptions(metrics, elements, new Layout2.LayoutElement(metrics.Default, false));
+            Layout2.Data.TriangularBuilder metrics = new Layout2.Data.TriangularBuilder(data, new Layout2.Data(Double.NaN, int.MaxValue));
+            Layout2.SimpleFuzzy.SimpleBuilder formatOptions = new Layout2.SimpleFuzzy.SimpleBuilder(metrics, elements, new Layout2.SimpleFuzzy(metrics.Initial, false));
 
             Builder = new TextFormat.StyleBuilder(formats, null, formatOptions, fontBuilder, ((FontSettings)Host.Factory.Settings[PageSetting.FontSettingsKey]), 0.7443);
             Builder.LineHeight = 1.147;

@@ -11,7 +11,7 @@ namespace Dalronia.Formatting.Uris
 	/// Describes the style of the font.
 	/// </summary>
 	[Flags]
-	internal enum FontStyleKind
+	public enum FontStyleKind
 	{
 		/// <summary>
 		/// Regular font.

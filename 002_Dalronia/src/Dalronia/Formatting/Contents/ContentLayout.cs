@@ -1,0 +1,14 @@
+namespace Dalronia.Formatting.Contents
+{
+	/// <summary>
+	/// Part of a table that rows are added to (see TableContent.SwitchPart).
+	/// </summary>
+	public enum ContentLayout
+	{
+		Head,
+
+		Body,
+
+		Foot,
+	}
+}
