@@ -621,7 +621,7 @@ namespace Dalronia.Formatting.Contents {
 					}
 					// Shared position info is cloned before use, and the previous info is dropped,
 					// so this region does not advance the shared state.
-					if (info.IsShared) {
+					if (info.Wrap) {
 						info = (Positions.PositionInfo)info.Clone();
 						previousInfo = null;
 					}

@@ -86,6 +86,7 @@ namespace Dalronia.Formatting.Contents
         get { return content; }
       }
       readonly ContentElement content;
+      internal ContentElement ContentElement { get { return content; } }
       /// <summary>
       /// Width.
       /// </summary>
@@ -778,6 +779,15 @@ namespace Dalronia.Formatting.Contents
     internal int n8B2D { get { return headRows; } }
     internal int n8B2E { get { return bodyRows; } }
     internal int n8B2F { get { return footRows; } }
+
+    // The names the table position reads the parts by (Positions/TableContentPosition.2.cs).
+    internal int RowCount { get { return bodyRows; } }
+    internal Dalronia.Collections.DynamicArray2D<Cell> Cells { get { return bodyCells; } }
+    internal List<TextSpan> RowGroups { get { return rowRanges; } }
+    internal int HeaderRowCount { get { return headRows; } }
+    internal Dalronia.Collections.DynamicArray2D<Cell> HeaderCells { get { return headCells; } }
+    internal int FooterRowCount { get { return footRows; } }
+    internal Dalronia.Collections.DynamicArray2D<Cell> FooterCells { get { return footCells; } }
 
     /// <summary>
     /// For internal use only.

@@ -8,6 +8,7 @@ using ChildEntry = System.Collections.Generic.KeyValuePair<Dalronia.Tag, Dalroni
 namespace Dalronia.Formatting.Contents.Positions
 {
 	using LayoutContext = Dalronia.Formatting.LayoutState;
+	using ValueComparer = Dalronia.Utils;
   /// <summary>
   /// Представляет положение в множественном потоке контента.
   /// </summary>
@@ -92,7 +93,7 @@ namespace Dalronia.Formatting.Contents.Positions
     public virtual CellLayout Resolve( CellLayout parent, LayoutContext context )
     {
       // Layout is resolved by the element's tree, which gets this position and the element kind.
-      return element.Tree.Resolve( element, parent, context, this, element.Kind );
+      return element.Tree.BuildLayout( element, parent, context, this, element.Kind );
     }
 
     object ICloneable.Clone()
@@ -128,7 +129,7 @@ namespace Dalronia.Formatting.Contents.Positions
       children = new ChildMap( builder.tagMap.Count );
       foreach( ContentEntry entry in builder.tagMap )
       {
-        children.Add( entry.Key, builder.context.CreateChildPosition( entry.Value ) );
+        children.Add( entry.Key, builder.context.CreatePosition( entry.Value ) );
       }
     }
 
@@ -175,7 +176,7 @@ namespace Dalronia.Formatting.Contents.Positions
         {
           // Ignored children never block completion; even with all children complete, an open end
           // still keeps the position incomplete.
-          if( !child.IsIgnored && !child.IsComplete )
+          if( !child.Wrap && !child.IsComplete )
           {
             return false;
           }
@@ -234,7 +235,7 @@ namespace Dalronia.Formatting.Contents.Positions
         foreach( ChildEntry pair in children )
         {
           // Ignored children are skipped so they cannot push the position past the limit.
-          if( !pair.Value.IsIgnored && pair.Value.Overlaps( composite.children[pair.Key] ) )
+          if( !pair.Value.Wrap && pair.Value.Overlaps( composite.children[pair.Key] ) )
           {
             return true;
           }
@@ -248,7 +249,7 @@ namespace Dalronia.Formatting.Contents.Positions
       // A non-composite limit is treated as no limit, so each child is checked against null.
       foreach( PositionInfo child in children.Values )
       {
-        if( !child.IsIgnored && child.Overlaps( null ) )
+        if( !child.Wrap && child.Overlaps( null ) )
         {
           return true;
         }

@@ -97,7 +97,7 @@ namespace Dalronia.Formatting.Contents.Positions
 			{
 				// The first group whose end (Start + Length) lies past the row wins. For groups at
 				// rows 0..4 and 5..9, row 6 selects group 1.
-				if (rowIndex < table.RowGroups[i].Start + table.RowGroups[i].Length)
+				if (rowIndex < table.RowGroups[i].Offset + table.RowGroups[i].Length)
 				{
 					rowGroupIndex = i;
 					break;
@@ -337,12 +337,12 @@ namespace Dalronia.Formatting.Contents.Positions
 			rowGroupIndex++;
 			// When the next group starts after the limit's row, the group index has already
 			// advanced but the row does not move.
-			if (position != null && table.RowGroups[rowGroupIndex].Start > position.rowIndex)
+			if (position != null && table.RowGroups[rowGroupIndex].Offset > position.rowIndex)
 				return false;
 
 			// Cells starting at the group's first row get fresh positions. Covered columns are
 			// cleared.
-			rowIndex = table.RowGroups[rowGroupIndex].Start;
+			rowIndex = table.RowGroups[rowGroupIndex].Offset;
 			for (int column = 0; column < table.Columns; column++)
 			{
 				if (table[rowIndex, column] != null && table[rowIndex, column].Column == column)
@@ -413,7 +413,7 @@ namespace Dalronia.Formatting.Contents.Positions
 				}
 
 				// The end of the group stops the segment even when there is no page break.
-				if (rowIndex >= rowGroup.Start + rowGroup.Length)
+				if (rowIndex >= rowGroup.Offset + rowGroup.Length)
 					break;
 
 				// Cells starting on the new row get fresh positions, while spanning cells keep the
@@ -485,7 +485,7 @@ namespace Dalronia.Formatting.Contents.Positions
 		/// <summary>
 		/// Возвращает текущую краску группы.
 		/// </summary>
-		public TextSpan CurrentRowGroup
+		internal TextSpan CurrentRowGroup
 		{
 			get
 			{
