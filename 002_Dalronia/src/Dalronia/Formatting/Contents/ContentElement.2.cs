@@ -14,6 +14,7 @@ using Dalronia.Xml.Collections;
 
 namespace Dalronia.Formatting.Contents
 {
+    using NodeFlags = Dalronia.Formatting.Contents.ContentKind;
     /// <summary>Represents element of content tree.</summary>
     /// <preliminary/>
     public sealed class ContentElement : Dalronia.Xml.IXmlNode
@@ -132,12 +133,12 @@ namespace Dalronia.Formatting.Contents
 
         #region Rhyme methods
 
-        public Dalronia.Xml.XmlAttributeValue this[
+        public Dalronia.Xml.IAttribute this[
             Dalronia.Xml.AttributeFactory factory]
         {
             get
             {
-                return factory.GetValue(this);
+                return factory.GetEffectiveValue(this);
             }
         }
 
@@ -314,7 +315,7 @@ namespace Dalronia.Formatting.Contents
         }
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        Dalronia.Publisher.Formatting.ElementEventKind IXmlNode.EventKind
+        Dalronia.Publisher.Events.LogLevel IXmlNode.EventKind
         {
             get
             {
