@@ -10,6 +10,7 @@ namespace Dalronia.Formatting.Contents {
 	using BorderSides = Dalronia.SideHelper;
 	using BorderSide = Dalronia.Side;
 	using LayoutContext = Dalronia.Formatting.LayoutState;
+	using LayoutPage = Dalronia.Formatting.Contents.ContentItem;
 	/// <exclude/>
 	public abstract partial class ContentFormatter : Dalronia.Publisher.Layout.PageBuilder {
 		/// <exclude/>
@@ -143,7 +144,7 @@ namespace Dalronia.Formatting.Contents {
 				ContentElement tableElement = new ContentElement(source, this, parent, table, kind, options);
 				LayoutTable(tableElement, table);
 				// A table with no header, body or footer rows is left out of the tree entirely.
-				if (table.HeaderRows + table.BodyRows + table.FooterRows == 0) {
+				if (table.HeadEnd + table.BodyEnd + table.FootEnd == 0) {
 					return;
 				}
 				nodes.Add(tableElement);
@@ -391,36 +392,36 @@ namespace Dalronia.Formatting.Contents {
 				if (table == null) {
 					return;
 				}
-				for (int k = 0; k < table.HeaderRows; k++) {
+				for (int k = 0; k < table.HeadEnd; k++) {
 					writer.WriteStartElement("table-row");
 					writer.WriteAttributeString("row-type", "head");
 					for (int e = 0; e < table.Columns; e++) {
-						TableContent.Cell cell = table.HeaderCell(k, e);
+						TableContent.Cell cell = table.GetHeadCell(k, e);
 						// Only the cell that starts a span is written, so spanned cells appear
 						// once.
-						if (cell.StartColumn == e && cell.Column == k) {
-							SaveAsXml(table[k, e].Element, writer, nameAttribute, null, null);
+						if (cell.Column == e && cell.Row == k) {
+							SaveAsXml(cell.Content, writer, nameAttribute, null, null);
 						}
 					}
 					writer.WriteEndElement();
 				}
-				for (int j = 0; j < table.BodyRows; j++) {
+				for (int j = 0; j < table.BodyEnd; j++) {
 					writer.WriteStartElement("table-row");
 					writer.WriteAttributeString("row-type", "body");
 					for (int f = 0; f < table.Columns; f++) {
-						if (table[j, f].StartColumn == f && table[j, f].Column == j) {
-							SaveAsXml(table[j, f].Element, writer, nameAttribute, null, null);
+						if (table[j, f].Column == f && table[j, f].Row == j) {
+							SaveAsXml(table[j, f].Content, writer, nameAttribute, null, null);
 						}
 					}
 					writer.WriteEndElement();
 				}
-				for (int row = 0; row < table.FooterRows; row++) {
+				for (int row = 0; row < table.FootEnd; row++) {
 					writer.WriteStartElement("table-row");
 					writer.WriteAttributeString("row-type", "foot");
 					for (int l = 0; l < table.Columns; l++) {
-						TableContent.Cell cell = table.FooterCell(row, l);
-						if (cell.StartColumn == l && cell.Column == row) {
-							SaveAsXml(table[row, l].Element, writer, nameAttribute, null, null);
+						TableContent.Cell cell = table.GetFootCell(row, l);
+						if (cell.Column == l && cell.Row == row) {
+							SaveAsXml(cell.Content, writer, nameAttribute, null, null);
 						}
 					}
 					writer.WriteEndElement();

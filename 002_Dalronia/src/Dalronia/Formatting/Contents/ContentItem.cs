@@ -69,5 +69,13 @@ namespace Dalronia.Formatting.Contents
         public void Reset()
         {
         }
+
+        // The names the formatter reads the page by (ContentFormatter, where it is LayoutPage).
+        internal ContentRegions Regions { get { return layout; } }
+        internal CellLayout Root { get { return styleSheet; } set { styleSheet = value; } }
+        internal ContentFit State { get { return options; } set { options = value; } }
+        /// <summary>An open page stays current and takes more content; closing it lets it be numbered and printed.</summary>
+        internal bool IsOpen;
+        internal void Release() { ClearStyleSheet(); }
     }
 }
