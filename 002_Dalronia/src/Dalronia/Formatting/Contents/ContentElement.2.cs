@@ -687,7 +687,7 @@ namespace Dalronia.Formatting.Contents
                             // Empty text still appends one placeholder character and flags it.
                             // This keeps the element's start and end cursors distinct and gives it
                             // a position in the layout.
-                            ref var v = ref layout.Buffer.Elements.Items[layout.Buffer.Elements.GetLastIndex()];
+                            ref var v = ref layout.Buffer.Elements.Items[layout.Buffer.Elements.LastIndex()];
                             v.Flags |= TextFlags.Placeholder;
                         }
                         else if (Tree.Ranges.TryGetValue(ElementId, out var offsets))
