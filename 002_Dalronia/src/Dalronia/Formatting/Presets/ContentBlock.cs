@@ -446,7 +446,7 @@ namespace Dalronia.Formatting.Presets
             result.n5FD4 = -font.Descent2 * parentContent.Width / font.UnitsPerEm;
             result.n5FD5 = font.Ascent2 * parentContent.Width / font.UnitsPerEm;
             result.n5FD6 = Dalronia.Formatting.ContentKind.n5FD8;
-            result.n3C8D = (TextData.LayoutElement)TextData.Create(parentContent.Width, int.MaxValue, false);
+            result.n3C8D = (TextData.SimpleFuzzy)TextData.Create(parentContent.Width, int.MaxValue, false);
 
             if (Parent.Content2 != null && ((ElementNode)Parent.Content2.SourceNode).CurrentStyle != null)
             {
@@ -457,14 +457,14 @@ namespace Dalronia.Formatting.Presets
                     case Dalronia.Document.Styling.LineSpacingKind.n592D:
 
                         result.n5FD6 = Dalronia.Formatting.ContentKind.n5FDB;
-                        result.n3C8D = (TextData.LayoutElement)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
+                        result.n3C8D = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
 
                         break;
 
                     case Dalronia.Document.Styling.LineSpacingKind.n4074:
 
                         result.n5FD6 = Dalronia.Formatting.ContentKind.n5FD8;
-                        result.n3C8D = (TextData.LayoutElement)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
+                        result.n3C8D = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
 
                         break;
                 }
@@ -604,7 +604,7 @@ namespace Dalronia.Formatting.Presets
 
                         // Auto line spacing scales the height by LineHeight / 240. A LineHeight of
                         // 360 gives 1.5 times the height.
-                        alignment.n3C8D = (TextData.LayoutElement)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) * height / 240, int.MaxValue, false);
+                        alignment.n3C8D = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) * height / 240, int.MaxValue, false);
 
                         break;
 
@@ -614,10 +614,10 @@ namespace Dalronia.Formatting.Presets
                         // the plain height, so a line is never set to zero spacing.
                         if (double.IsNaN(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight)) || lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) < 0.1)
                         {
-                            alignment.n3C8D = (TextData.LayoutElement)TextData.Create(height, int.MaxValue, false);
+                            alignment.n3C8D = (TextData.SimpleFuzzy)TextData.Create(height, int.MaxValue, false);
                             break;
                         }
-                        alignment.n3C8D = (TextData.LayoutElement)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) * height / 240, int.MaxValue, false);
+                        alignment.n3C8D = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) * height / 240, int.MaxValue, false);
 
                         break;
                 }
