@@ -788,6 +788,10 @@ namespace Dalronia.Formatting.Contents
     internal Dalronia.Collections.DynamicArray2D<Cell> HeaderCells { get { return headCells; } }
     internal int FooterRowCount { get { return footRows; } }
     internal Dalronia.Collections.DynamicArray2D<Cell> FooterCells { get { return footCells; } }
+    // The row counts of the three parts under the names the table layouts read (CellLayout, LayoutBox, FormattedBlock).
+    internal int HeaderRows { get { return headRows; } }
+    internal int BodyRows { get { return bodyRows; } }
+    internal int FooterRows { get { return footRows; } }
 
     /// <summary>
     /// For internal use only.
