@@ -68,6 +68,7 @@ namespace Dalronia.Formatting.Contents
         set { colSpan = value; }
       }
       private int colSpan;
+      internal int ColumnSpan { get { return colSpan; } set { colSpan = value; } }
 
       /// <summary>
       /// Rows spaned.
