@@ -529,7 +529,7 @@ namespace Dalronia.Formatting.Presets {
                         // is 0 is treated as hidden, and no page builder is made for it.
                         NodeAttribute stroke = node.Attributes[this.FormatNames.StrokedAttribute];
                         if (stroke != null && stroke.Type == 2) {
-                            NodeAttribute width = Document3.DocumentReader.Width.Lookup(node);
+                            NodeAttribute width = Document3.DocumentReader.Width.GetEffectiveValue(node);
                             if (((LengthAttribute)width).GetLength(AttributeKind.None, null, null) == 0d) {
                                 isHiddenImage = true;
                             }
@@ -569,7 +569,7 @@ namespace Dalronia.Formatting.Presets {
                     }
                     // Images three levels inside the 1144 or 1156 content that IsStaticContent
                     // reports as static are never anchored.
-                    if (node.Parent.Parent.Parent.Name.Code == 1144 || node.Parent.Parent.Parent.Name.Code == 1156) {
+                    if (node.Parent.Parent.Parent.Name.LocalName.Id == 1144 || node.Parent.Parent.Parent.Name.LocalName.Id == 1156) {
                         isAnchored = false;
                     }
 
@@ -605,7 +605,7 @@ namespace Dalronia.Formatting.Presets {
                     ElementNode shape = ((ElementNode)node).SelectSingleNode(new QualifiedName[] { this.FormatNames.ShapeTextboxName });
                     if (shape != null) {
                         foreach (ElementNode child in shape.Children) {
-                            switch (child.Name.Code) {
+                            switch (child.Name.LocalName.Id) {
                                 case 4028:
                                 case 4029:
                                 case 4030:
@@ -615,7 +615,7 @@ namespace Dalronia.Formatting.Presets {
                             }
                         }
                     }
-                    if (node.Parent.Parent.Parent.Name.Code == 1144 || node.Parent.Parent.Parent.Name.Code == 1156) {
+                    if (node.Parent.Parent.Parent.Name.LocalName.Id == 1144 || node.Parent.Parent.Parent.Name.LocalName.Id == 1156) {
                         hasTextbox = false;
                     }
 
@@ -791,7 +791,7 @@ namespace Dalronia.Formatting.Presets {
                     PropertyRegistry registry = this.Document3.DocumentReader;
                     // Images whose Position property has type 3 count as invisible. Id 1901 is
                     // visible only when it has image data.
-                    if (registry.Position.Lookup(element.SourceNode) != null && registry.Position.Lookup(element.SourceNode).Type == 3)
+                    if (registry.Position.GetEffectiveValue(element.SourceNode) != null && registry.Position.GetEffectiveValue(element.SourceNode).Type == 3)
                         return false;
                     return true;
                 case 1901:
@@ -810,7 +810,7 @@ namespace Dalronia.Formatting.Presets {
                 // Children of an element anchored to a shape with id 1901 are always laid out with
                 // image margins.
                 if ((element.ParentElement != null) && (element.ParentElement.Options.Anchor != null)) {
-                    Int32 anchorCode = ((ContentElement)element.ParentElement.Options.Anchor).SourceNode.Name.Code;
+                    Int32 anchorCode = ((ContentElement)element.ParentElement.Options.Anchor).SourceNode.Name.LocalName.Id;
 
                     if (anchorCode == 1901)
                         return new ContentBlock(this, MarginPreset.ImageWithMargins, parentLayout, element, element, GetElementSides(parentLayout.Span, element, state), state);
@@ -848,8 +848,8 @@ namespace Dalronia.Formatting.Presets {
                                         return new ContentBlock(this, MarginPreset.ImageWithMargins, parentLayout, element, GetElementSides(parentLayout.Span, element, state), state);
                                 }
 
-                                if (registry.Position.Lookup(element.SourceNode) != null &&
-                                    registry.Position.Lookup(element.SourceNode).Type == 3) {
+                                if (registry.Position.GetEffectiveValue(element.SourceNode) != null &&
+                                    registry.Position.GetEffectiveValue(element.SourceNode).Type == 3) {
                                     return new ContentBlock(this, MarginPreset.ImageClipped, parentLayout, element, GetElementSides(parentLayout.Span, element, state), state);
                                 }
 
@@ -858,8 +858,8 @@ namespace Dalronia.Formatting.Presets {
                             case 1901:
                                 if (((ElementNode)element.SourceNode).SelectSingleNode(new QualifiedName[] { formatNames.ShapeTextboxName }) != null) {
                                     if (((ElementNode)element.SourceNode).SelectSingleNode(new QualifiedName[] { formatNames.ShapeTextboxName, formatNames.TextboxContentName }) != null &&
-                                        element.SourceNode.Parent.Parent.Parent.Name.Code != 1144 &&
-                                        element.SourceNode.Parent.Parent.Parent.Name.Code != 1156) {
+                                        element.SourceNode.Parent.Parent.Parent.Name.LocalName.Id != 1144 &&
+                                        element.SourceNode.Parent.Parent.Parent.Name.LocalName.Id != 1156) {
                                         return new ContentBlock(this, MarginPreset.ImageWithMargins, parentLayout, element, GetElementSides(parentLayout.Span, element, state), state);
                                     }
                                     return new ContentBlock(this, MarginPreset.ImageClipped, parentLayout, element, GetElementSides(parentLayout.Span, element, state), state);
@@ -925,10 +925,10 @@ namespace Dalronia.Formatting.Presets {
                         // by 90 degrees. It turns forward when the alternate flow has type 2, and
                         // backward otherwise.
                         if (parentNode.Name.LocalName.Id == 2885 &&
-                            registry.LayoutFlow.Lookup(parentNode) != null &&
-                            registry.LayoutFlow.Lookup(parentNode).Type == 1) {
-                            if (registry.MsoLayoutFlowAlt.Lookup(parentNode) != null &&
-                                registry.MsoLayoutFlowAlt.Lookup(parentNode).Type == 2)
+                            registry.LayoutFlow.GetEffectiveValue(parentNode) != null &&
+                            registry.LayoutFlow.GetEffectiveValue(parentNode).Type == 1) {
+                            if (registry.MsoLayoutFlowAlt.GetEffectiveValue(parentNode) != null &&
+                                registry.MsoLayoutFlowAlt.GetEffectiveValue(parentNode).Type == 2)
                                 return SideNames.Create(sides.Orientation + 90, progression);
                             else
                                 return SideNames.Create(sides.Orientation - 90, progression);
@@ -1582,7 +1582,7 @@ namespace Dalronia.Formatting.Presets {
                         openRanges.Add(rangeId);
                     }
 
-                    if (child.SourceNode.Name.Code == 1172) {
+                    if (child.SourceNode.Name.LocalName.Id == 1172) {
                         fieldElements.Add(child);
                     }
 
@@ -1591,7 +1591,7 @@ namespace Dalronia.Formatting.Presets {
                         openRanges.Remove(rangeId);
                     }
 
-                    if (child.SourceNode.Name.Code == 628) {
+                    if (child.SourceNode.Name.LocalName.Id == 628) {
                         foreach (Int32 rangeId in openRanges) {
                             if (!rangeRows.ContainsKey(rangeNames[rangeId])) {
                                 rangeRows.Add(rangeNames[rangeId], new List<ContentElement>());
@@ -1605,7 +1605,7 @@ namespace Dalronia.Formatting.Presets {
 
         private Boolean HasColumnBreak(IXmlNode node) {
             foreach (IXmlNode item in node.Children) {
-                if (item.Name.Code == 128 && item.Attributes[this.FormatNames.BreakTypeAttribute] != null && item.Attributes[this.FormatNames.BreakTypeAttribute].Type == 1) {
+                if (item.Name.LocalName.Id == 128 && item.Attributes[this.FormatNames.BreakTypeAttribute] != null && item.Attributes[this.FormatNames.BreakTypeAttribute].Type == 1) {
                     return true;
                 }
             }
@@ -2246,7 +2246,7 @@ namespace Dalronia.Formatting.Presets {
                     if (node.Name is ForwardingElement) {
                         foreach (IXmlNode child in node.Children) {
                             // Forwarding wrappers are searched only one level down for cells.
-                            if (child.Name.Code == 2880) {
+                            if (child.Name.LocalName.Id == 2880) {
                                 if (LayoutCell(element, child, table)) {
                                     completeRow = true;
                                 }
@@ -3049,7 +3049,7 @@ namespace Dalronia.Formatting.Presets {
         }
 
         private IMutableSideValues<Border> GetImageBorders(ContentElement element, ContentBlock block) {
-            Int32 name = element.SourceNode.Name.Code;
+            Int32 name = element.SourceNode.Name.LocalName.Id;
             if (name == 696) {
                 return GetPictureBorders(element.SourceNode, block);
             }
@@ -3421,7 +3421,7 @@ namespace Dalronia.Formatting.Presets {
                 NodeAttribute attribute;
                 switch (modifier.NameId) {
                     case 3417:
-                        attribute = formatNames.ModifierValue.Lookup(modifier);
+                        attribute = formatNames.ModifierValue.GetEffectiveValue(modifier);
                         if (attribute != null && attribute.Type == -1) {
                             // Modifier values are in hundred-thousandths: 50000 means 0.5. Values
                             // outside 0..1, or NaN, leave the alpha unchanged.
@@ -3432,7 +3432,7 @@ namespace Dalronia.Formatting.Presets {
                         }
                         break;
                     case 2907:
-                        attribute = formatNames.ModifierValue.Lookup(modifier);
+                        attribute = formatNames.ModifierValue.GetEffectiveValue(modifier);
                         if (attribute != null && attribute.Type == -1) {
                             Double factor = ((LengthAttribute)attribute).GetLength(AttributeKind.None, null, null) / 100000d;
                             if (!Double.IsNaN(factor) && factor >= 0d && factor <= 1d) {
@@ -3471,7 +3471,7 @@ namespace Dalronia.Formatting.Presets {
                         }
                         break;
                     case 3909:
-                        attribute = formatNames.ModifierValue.Lookup(modifier);
+                        attribute = formatNames.ModifierValue.GetEffectiveValue(modifier);
                         if (attribute != null && attribute.Type == -1) {
                             Double factor = ((LengthAttribute)attribute).GetLength(AttributeKind.None, null, null) / 100000d;
                             if (!Double.IsNaN(factor) && factor >= 0d && factor <= 1d) {
@@ -3506,7 +3506,7 @@ namespace Dalronia.Formatting.Presets {
                         }
                         break;
                     case 3890:
-                        attribute = formatNames.ModifierValue.Lookup(modifier);
+                        attribute = formatNames.ModifierValue.GetEffectiveValue(modifier);
                         // This modifier applies only to sRGB colours. The factor has no upper
                         // limit, so the saturation is multiplied by (1 + factor) and clamped to
                         // the maximum.
@@ -3551,13 +3551,13 @@ namespace Dalronia.Formatting.Presets {
             NodeAttribute attribute;
             switch (colorNode.NameId) {
                 case 3847:
-                    attribute = formatNames.PresetColorValue.Lookup(colorNode);
+                    attribute = formatNames.PresetColorValue.GetEffectiveValue(colorNode);
                     if (attribute != null) {
                         color = ColorAttribute.FromIndex(attribute.Type);
                     }
                     break;
                 case 3895:
-                    attribute = formatNames.SchemeColorValue.Lookup(colorNode);
+                    attribute = formatNames.SchemeColorValue.GetEffectiveValue(colorNode);
                     if (attribute != null) {
                         // A scheme colour name missing from the theme leaves color null, so null
                         // is returned.
@@ -3565,7 +3565,7 @@ namespace Dalronia.Formatting.Presets {
                     }
                     break;
                 case 3944:
-                    attribute = formatNames.RgbColorValue.Lookup(colorNode);
+                    attribute = formatNames.RgbColorValue.GetEffectiveValue(colorNode);
                     if (attribute != null && attribute.Type == -4) {
                         color = ((ColorValueAttribute)attribute).Color;
                     }
