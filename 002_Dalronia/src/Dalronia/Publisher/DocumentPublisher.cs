@@ -71,8 +71,8 @@ namespace Dalronia.Publisher {
                     faceOptions = new FaceOptions();
                     // Without caller options, system fonts are loaded first, then the standard
                     // fonts.
-                    faceOptions.Add(FontFolder.LoadSystemFonts(fileProvider, faceOptions));
-                    faceOptions.Add(FontFolder.CreateStandardFonts(faceOptions));
+                    faceOptions.AddFolder(FontFolder.LoadSystemFonts(fileProvider, faceOptions));
+                    faceOptions.AddFolder(FontFolder.CreateStandardFonts(faceOptions));
                 }
 
                 this.faceOptions = faceOptions;
@@ -177,7 +177,7 @@ namespace Dalronia.Publisher {
                 // this method does not check for duplicate roots itself.
                 xmlFormatsByRoot.Add(root, format);
                 rootNames.Add(root);
-                rootIndex.Set(root.LocalName, root);
+                rootIndex.Set(root.LocalNameId, root);
             }
 
             // Tag mappings from all XML formats go into one shared table used by every parser.
@@ -384,6 +384,25 @@ namespace Dalronia.Publisher {
                 return input.Process(root, styleSheet, context, log, bounds);
 
             return this.notFoundFormat.Process(root, styleSheet, context, log, bounds);
+        }
+
+        /// <summary>
+        /// Whether the source reads as the input format registered under the kind's name; for an
+        /// XML format the parsed root element must belong to that format as well.
+        /// </summary>
+        public bool Process(DataSource source, TransformKind kind, Log log) {
+            INamed format;
+
+            if (source == null || !this.formatsByName.TryGetValue(kind.ToString(), out format))
+                return false;
+
+            if (!(format is ITransformStep))
+                return true;
+
+            source.ResetPosition();
+            XmlTree xmlDocument = CreateParser().Parse(source, log);
+
+            return xmlDocument != null && this.xmlFormatsByRoot[xmlDocument.Element.Name] == format;
         }
 
     }

@@ -8,6 +8,7 @@ namespace Dalronia.Layout.Attributes
 
   using Dalronia.Xml;
   using Dalronia.Xml.Attributes;
+  using AttributeValue = Dalronia.Xml.IAttribute;
 
   internal class TextSpacingAttribute : AttributeParserBase
   {
@@ -29,7 +30,7 @@ namespace Dalronia.Layout.Attributes
 
     public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
     {
-      if (!TryReadNamedValue(context, node, keywords))
+      if (!TryReadKeyword(context, node, keywords))
       {
         ReportInvalidValue(context, node, lineInfo, tree);
       }

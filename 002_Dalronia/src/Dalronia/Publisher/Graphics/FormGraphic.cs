@@ -9,6 +9,7 @@ using Dalronia.Publisher.Rendering;
 namespace Dalronia.Publisher.Graphics
 {
 	using PageBounds = Dalronia.BoundingBox;
+	using Canvas = Dalronia.Publisher.Rendering.GraphicsContext;
 	#region GrForm
 	/// <summary>
 	/// Represents information about custom form.

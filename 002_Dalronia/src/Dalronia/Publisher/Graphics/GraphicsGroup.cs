@@ -8,6 +8,7 @@ namespace Dalronia.Publisher.Graphics
 {
 	using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
 	using Canvas = Dalronia.Publisher.Rendering.GraphicsContext;
+	using SideNames = Dalronia.Formatting.Layout.Direction;
 	/// <summary>
 	/// A group of graphics items sharing one transform, visibility rule, clip region and canvas.
 	/// Simplify and MergeInto flatten a lone nested group and join adjacent text runs.
@@ -245,7 +246,7 @@ namespace Dalronia.Publisher.Graphics
 
 			// Положение элементов
 			Side	side	= SideNames.Create( 0, first.Layout ).End;
-			PointD	offset	= SideHelper.Offset( side, first.Width );
+			Vector	offset	= SideHelper.ToPoint( side, first.Width );
 			Matrix2	expected	= first.Transform.Multiply( 1.0, 0.0, 0.0, 1.0, offset.X, offset.Y );
 			return expected.Equals( second.Transform, 0.001 );
 		}

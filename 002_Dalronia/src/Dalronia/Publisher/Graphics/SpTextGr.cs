@@ -4,6 +4,8 @@ using Dalronia.Text;
 
 namespace Dalronia.Publisher.Graphics
 {
+	using ResourceTracker = Dalronia.Utils;
+	using TextLayout = Dalronia.PathCommandKind;
 	public abstract class GraphicsElement : IGraphicsItem, IDisposable
 	{
 		protected bool disposed;

@@ -51,9 +51,9 @@ namespace Dalronia.Publisher.Layout
                 imageLocation = new Box(0.0, 0.0, 100, 100);
 
             PropertyBinding jpegLayoutItem = new PropertyBinding(image, imageLocation);
-            int begin = layout.BeginItem(imageLocation, jpegLayoutItem);
+            int begin = layout.Open(imageLocation, jpegLayoutItem);
 
-            if (layout.Canvas != null)
+            if (layout.Source != null)
             {
                 // The red cross is inset 1.2 fifths of the box from each side, and its stroke is a
                 // tenth of the box wide. For example, a 100 by 100 box gives an inset of 24 and a
@@ -63,28 +63,28 @@ namespace Dalronia.Publisher.Layout
 
                 // Saving and restoring the state keeps the colour and line width from leaking into
                 // later drawing.
-                int save2 = layout.Canvas.SaveState();
-                layout.Canvas.SetStrokeColor(Colors.Black);
-                layout.Canvas.SetLineWidth(1.0);
-                layout.Canvas.AddRectangle(imageLocation);
-                layout.Canvas.Stroke();
-                layout.Canvas.SetStrokeColor(Colors.Red);
-                layout.Canvas.SetLineWidth(w / 2.0);
+                int save2 = layout.Source.SaveState();
+                layout.Source.SetStrokeColor(Colors.Black);
+                layout.Source.SetLineWidth(1.0);
+                layout.Source.AddRectangle(imageLocation);
+                layout.Source.StrokePath();
+                layout.Source.SetStrokeColor(Colors.Red);
+                layout.Source.SetLineWidth(w / 2.0);
                 // Top minus and Bottom plus place the cross inside the box when Top is greater
                 // than Bottom.
-                layout.Canvas.MoveTo(imageLocation.Left + 1.2 * w, imageLocation.Top - 1.2 * h);
-                layout.Canvas.LineTo(imageLocation.Right - 1.2 * w, imageLocation.Bottom + 1.2 * h);
-                layout.Canvas.Stroke();
-                layout.Canvas.MoveTo(imageLocation.Left + 1.2 * w, imageLocation.Bottom + 1.2 * h);
-                layout.Canvas.LineTo(imageLocation.Right - 1.2 * w, imageLocation.Top - 1.2 * h);
-                layout.Canvas.Stroke();
-                layout.Canvas.RestoreState(save2);
+                layout.Source.MoveTo(imageLocation.Left + 1.2 * w, imageLocation.Top - 1.2 * h);
+                layout.Source.LineTo(imageLocation.Right - 1.2 * w, imageLocation.Bottom + 1.2 * h);
+                layout.Source.StrokePath();
+                layout.Source.MoveTo(imageLocation.Left + 1.2 * w, imageLocation.Bottom + 1.2 * h);
+                layout.Source.LineTo(imageLocation.Right - 1.2 * w, imageLocation.Top - 1.2 * h);
+                layout.Source.StrokePath();
+                layout.Source.RestoreDepth(save2);
             }
 
             image.Blocks.Add(jpegLayoutItem);
             image.IsCompact = true;
 
-            layout.EndItem(begin);
+            layout.Close(begin);
 
             return image; 
         }
@@ -107,7 +107,7 @@ namespace Dalronia.Publisher.Layout
             if (!(layout is ImageLayout))
                 throw new Exception("File has invalid or unsupported format.");
             
-            return Process(reader.Content.Data, layout, log, imageLocation);
+            return Process(reader.Content.Source, layout, log, imageLocation);
         }
     }
 

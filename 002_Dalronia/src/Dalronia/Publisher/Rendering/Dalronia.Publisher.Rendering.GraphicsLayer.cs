@@ -69,11 +69,11 @@ namespace Dalronia.Publisher.Rendering {
 		public void PushGroup() {
 			page.CurrentFlags |= StateTrackingCanvas.StateFlags.Pending;
 			if (activeGroup == null) {
-				Utils.Touch<GraphicsGroup>(currentGroup = activeGroup = new GraphicsGroup(page.GetStateAt(0)));
+				Utils.ReleaseReference<GraphicsGroup>(currentGroup = activeGroup = new GraphicsGroup(page.GetStateAt(0)));
 			}
 			while (groupStack.Count < page.SavedStates.Count) {
 				groupStack.Push(activeGroup);
-                Utils.Touch<GraphicsGroup>(activeGroup = new GraphicsGroup(page.GetStateAt(groupStack.Count)));
+                Utils.ReleaseReference<GraphicsGroup>(activeGroup = new GraphicsGroup(page.GetStateAt(groupStack.Count)));
 			}
 		}
 		public override void RoundedRect(double x, double y, double width, double height, double rx, double ry) {

@@ -14,6 +14,8 @@ namespace Dalronia.Publisher.Xps.Signing
 {
     using PageBounds = Dalronia.BoundingBox;
     using IDrawingSurface = Dalronia.Drawing.IImageResource;
+    using Formatting = System.Xml.Formatting;
+    using SideNames = Dalronia.Formatting.Layout.Direction;
     public class XpsWriter : XamlRenderer
     {
         /// <summary>
@@ -47,7 +49,9 @@ namespace Dalronia.Publisher.Xps.Signing
 
         public bool FlattenPages=false;
 
-        override protected bool SupportsFontEmbedding
+        public bool SignDocument = true;
+
+        override protected bool SkipEmptyText
         {
             get
             {
@@ -71,7 +75,7 @@ namespace Dalronia.Publisher.Xps.Signing
             }
         }
 
-        override protected bool DiscardFontData
+        protected bool DiscardFontData
         {
             get
             {
@@ -118,7 +122,7 @@ namespace Dalronia.Publisher.Xps.Signing
             // The number is the count of URIs so far plus one, so the first image becomes "1."
             // plus its extension.
             return "/Resources/Images/" +
-                (ImageUris.Count + 1).ToString() +
+                (ImageIdMap.Count + 1).ToString() +
                 '.' + GetImageExtension(surface as Dalronia.Drawing.Graphics.ImageSource);
         }
 
@@ -157,7 +161,7 @@ namespace Dalronia.Publisher.Xps.Signing
         {
             System.IO.Stream s;
 
-            foreach (KeyValuePair<Font, string> fs in FontUris)
+            foreach (KeyValuePair<Font, string> fs in FontIdMap)
             {
                 // Part names are passed without the leading '/' that the URIs carry.
                 s = package.StartBinaryPart(fs.Value.Substring(1), "application/vnd.ms-package.obfuscated-opentype");
@@ -168,7 +172,7 @@ namespace Dalronia.Publisher.Xps.Signing
             System.IO.Stream ovs;
             System.IO.MemoryStream ms;
 
-            foreach (KeyValuePair<IDrawingSurface, string> ims in ImageUris)
+            foreach (KeyValuePair<IDrawingSurface, string> ims in ImageIdMap)
             {
                 ovs = package.StartBinaryPart(ims.Value.Substring(1), null);
                 ms = new System.IO.MemoryStream();
@@ -190,7 +194,7 @@ namespace Dalronia.Publisher.Xps.Signing
 
         override protected void DrawText(Matrix2 transform, TextRunRenderer.RunState runState)
         {
-            Output.WriteStartElement("Glyphs");
+            OutputWriter.WriteStartElement("Glyphs");
 
             PointD p0 = new PointD(transform.OffsetX, transform.OffsetY);
             p0 = CurrentMatrix.Transform(p0);
@@ -207,19 +211,19 @@ namespace Dalronia.Publisher.Xps.Signing
             // No RenderTransform attribute is written for the identity matrix.
             if (!Matrix2.IsIdentity(majors))
             {
-                Output.WriteAttributeString("RenderTransform", FormatTransform(majors));
+                OutputWriter.WriteAttributeString("RenderTransform", FormatTransform(majors));
             }
 
-            Output.WriteAttributeString("OriginX", Utils.FormatDouble(p1.X, Precision));
-            Output.WriteAttributeString("OriginY", Utils.FormatDouble(p1.Y, Precision));
+            OutputWriter.WriteAttributeString("OriginX", Utils.FormatDouble(p1.X, Precision));
+            OutputWriter.WriteAttributeString("OriginY", Utils.FormatDouble(p1.Y, Precision));
 
-            Output.WriteAttributeString("FontRenderingEmSize",
+            OutputWriter.WriteAttributeString("FontRenderingEmSize",
                 Utils.FormatDouble(runState.Sizes[0], Precision));
 
-            WritePaintFill(Output, CurrentFill);
+            WritePaintFill(OutputWriter, CurrentFill);
 
             Font f = runState.CurrentFont;
-            Output.WriteAttributeString("FontUri", this[f]);
+            OutputWriter.WriteAttributeString("FontUri", this[f]);
 
             if (f.Kind2 == FontTableTag.Derived)
             {
@@ -228,16 +232,16 @@ namespace Dalronia.Publisher.Xps.Signing
                 {
                     if (f1.SimulateItalic)
                     {
-                        Output.WriteAttributeString("StyleSimulations", "BoldItalicSimulation");
+                        OutputWriter.WriteAttributeString("StyleSimulations", "BoldItalicSimulation");
                     }
                     else
                     {
-                        Output.WriteAttributeString("StyleSimulations", "BoldSimulation");
+                        OutputWriter.WriteAttributeString("StyleSimulations", "BoldSimulation");
                     }
                 }
                 else if (f1.SimulateItalic)
                 {
-                    Output.WriteAttributeString("StyleSimulations", "ItalicSimulation");
+                    OutputWriter.WriteAttributeString("StyleSimulations", "ItalicSimulation");
                 }
             }
 
@@ -372,10 +376,10 @@ namespace Dalronia.Publisher.Xps.Signing
                 si.Remove(si.Length - 1, 1);
             }
 
-            Output.WriteAttributeString("UnicodeString", sb.ToString());
-            Output.WriteAttributeString("Indices", si.ToString());
+            OutputWriter.WriteAttributeString("UnicodeString", sb.ToString());
+            OutputWriter.WriteAttributeString("Indices", si.ToString());
 
-            Output.WriteEndElement();
+            OutputWriter.WriteEndElement();
         }
 
         override protected void WriteDocumentPrologue(XmlWriter writer, Page page)
@@ -444,9 +448,9 @@ namespace Dalronia.Publisher.Xps.Signing
 
             // The signature-origin relationship is written only when signing is enabled. This is
             // the same condition Finish uses to call WriteDigitalSignature.
-            if (package.signatureContext.Configuration != null)
+            if (package.signatureContext.Credentials != null)
             {
-                if (package.signatureContext.Configuration.IsSigningEnabled())
+                if (package.signatureContext.Credentials.HasCertificate())
                 {
                     w.WriteStartElement("Relationship"); // Start 'Relationship'
 
@@ -506,7 +510,7 @@ namespace Dalronia.Publisher.Xps.Signing
             Page page; PageBounds pos; List<PageLocator> pageTargets;
             // Targets are grouped by page first so that each PageContent can list its LinkTargets.
             // Targets with no resolved location are skipped.
-            foreach (PageLocator target in context.Styles.Locators)
+            foreach (PageLocator target in Context.Styles.Locators)
             {
                 if (target.TryGetLocation(out page, out pos))
                 {
@@ -519,7 +523,7 @@ namespace Dalronia.Publisher.Xps.Signing
                 }
             }
 
-            foreach (Page s1 in context.Pages)
+            foreach (Page s1 in Context.Pages)
             {
                 w.WriteStartElement("PageContent");
 
@@ -553,9 +557,9 @@ namespace Dalronia.Publisher.Xps.Signing
 
             // These relationships are added while the FixedDocument part is still open, before
             // EndPart.
-            if (package.signatureContext.Configuration != null)
+            if (package.signatureContext.Credentials != null)
             {
-                if (package.signatureContext.Configuration.IsSigningEnabled())
+                if (package.signatureContext.Credentials.HasCertificate())
                 {
                     package.AddRelationship("/xmls/xml_1.xaml"); 
                 }
@@ -564,7 +568,7 @@ namespace Dalronia.Publisher.Xps.Signing
             package.EndPart();
         }
 
-        public override bool IsDocumentBundled
+        public bool IsDocumentBundled
         {
             get
             {
@@ -581,9 +585,9 @@ namespace Dalronia.Publisher.Xps.Signing
 
 
             // The signature is written after all other parts and before the package is closed.
-            if (package.signatureContext.Configuration != null)
+            if (package.signatureContext.Credentials != null)
             {
-                if (package.signatureContext.Configuration.IsSigningEnabled())
+                if (package.signatureContext.Credentials.HasCertificate())
                 {
                     package.WriteDigitalSignature();
                 }
@@ -614,13 +618,13 @@ namespace Dalronia.Publisher.Xps.Signing
 
             // Every font and image URI known so far is related to this page, not just the ones the
             // page uses.
-            foreach (String s in FontUris.Values)
+            foreach (String s in FontIdMap.Values)
             {
                 package.AddRelationship(s);
             }
 
 
-            foreach (String s in ImageUris.Values)
+            foreach (String s in ImageIdMap.Values)
             {
                 package.AddRelationship(s);
             }
@@ -629,7 +633,7 @@ namespace Dalronia.Publisher.Xps.Signing
             package.EndPart();
         }
 
-        public override void WritePageVisuals(XmlWriter writer, Page page)
+        public override void WriteDocumentEpilogue(XmlWriter writer, Page page)
         {
             XpsWriter.PathWriter drawlinks = new XpsWriter.PathWriter(writer, GetDocumentMatrix(page));
 
@@ -640,7 +644,7 @@ namespace Dalronia.Publisher.Xps.Signing
         {
             base.Initialize(stream, log, scale);
 
-            package = new PackageWriter(stream, (Publisher.Configuration.PdfSecurity)context.configuration[Dalronia.Configuration.PageSetting.PdfSecurity], CompressParts);
+            package = new PackageWriter(stream, (Dalronia.Publisher.Configuration.PdfSecurity)Context.Configuration[Dalronia.Configuration.PageSetting.PdfSecurity], SignDocument);
 
             // The sequence, content types, package relationships and structure parts are written
             // before any page.
