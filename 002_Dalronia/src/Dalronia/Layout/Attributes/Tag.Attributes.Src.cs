@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Layout.Attributes
 {
 	using FormatTemplate = Dalronia.Xml.ParseContext;
+	using CompositeStringAttribute = Dalronia.Xml.IAttribute;
 	using NamedAttributeParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	internal class LookupAttribute : NamedAttributeParser
 	{
@@ -26,7 +27,7 @@ namespace Dalronia.Layout.Attributes
 				return;
 			}
 
-			ReportUnknownValue(value, element, lineInfo, parser);
+			ReportInvalidValue(value, element, lineInfo, parser);
 		}
 	}
 }

@@ -82,7 +82,7 @@ namespace Dalronia.Publisher.Collections
             // The name is resolved through the resource cache on every read, and the locator is
             // then pooled like the segments, so repeated reads raise the count and return the
             // shared instance.
-            get { return Add(new PageLocator(builder, context.resourceCache.Resolve(name))); }
+            get { return Add(new PageLocator(builder, context.resourceCache.Intern(name))); }
         }
 
         private PageLocator Add(PageLocator element) {

@@ -48,7 +48,7 @@ namespace Dalronia.Publisher.Collections
 		/// </summary>
 		public BookmarkItem AddByName( string name, FontStyle2 style, ColorValue defaultColor, PageBuilder source, string link )
 		{
-			return Add( name, style, defaultColor, source, (IStyled)doc.Fonts.Get( link, source ), false );
+			return Add( name, style, defaultColor, source, (IStyled)doc.Fonts.CreateImage( link, source ), false );
 		}
 
 		IEnumerator<BookmarkItem> IEnumerable<BookmarkItem>.GetEnumerator()

@@ -16,6 +16,7 @@ using Dalronia.Collections;
 namespace Dalronia.Publisher.Rendering {
 	using ResourceSet = Dalronia.Publisher.ElementPublisher;
 	using ProcessOptions = Dalronia.BoundingBox;
+	using TreeSource = Dalronia.Drawing.OptionalContent.OptionalContentGroup;
 	/// <summary>
 	/// Holds the state of one publishing job: pages, forms, colours, fonts, styles and resources.
 	/// Dispose releases its pages and forms.

@@ -554,14 +554,14 @@ namespace Dalronia.Publisher.Rendering
 			return "png";
 		}
 
-		protected string GetImageExtension(ImageSource source)
+		protected string GetImageExtension(IDrawingSurface source)
 		{
-			return GetImageExtension(source.Format, source.CurrentImage, null, false);
+			return GetImageExtension(source.Format, source.ToImage(), null, false);
 		}
 
-		protected string GetImageExtension(ImageSource source, Stream output)
+		protected string GetImageExtension(IDrawingSurface source, Stream output)
 		{
-			return GetImageExtension(source.Format, source.CurrentImage, output, true);
+			return GetImageExtension(source.Format, source.ToImage(), output, true);
 		}
 
 		/// <summary>

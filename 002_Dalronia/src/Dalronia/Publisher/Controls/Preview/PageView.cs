@@ -243,7 +243,7 @@ namespace Dalronia.Publisher.Controls.Preview
 		{
             // Only resources whose context is a PageLocator can be navigated to; others are
             // ignored.
-            PageLocator locator = resource.Context as PageLocator;
+            PageLocator locator = resource.Fragment as PageLocator;
 			
             if (locator == null)
 				return;

@@ -95,14 +95,14 @@ namespace Dalronia.Publisher.Rendering.Collections
             int r = explicitDestinations.FindEntry(destination, a);
             if (r == -1)
             {
-                explicitDestinations.Insert(a, destination, 1);
+                explicitDestinations.AddEntry(a, destination, 1);
                 return destination;
             }
 
             // Duplicate: only the use count grows, and the first instance is returned instead of
             // the new argument.
-            explicitDestinations.entries[r].value = explicitDestinations.entries[r].value + 1;
-            return explicitDestinations.entries[r].key;
+            explicitDestinations.Entries[r].value = explicitDestinations.Entries[r].value + 1;
+            return explicitDestinations.Entries[r].Key;
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace Dalronia.Publisher.Rendering.Collections
         {
             get
             {
-                return Add(new DeferredAction(pages, document.resourceMap.Lookup(name)));
+                return Add(new DeferredAction(pages, document.resourceMap.Intern(name)));
             }
         }
 
@@ -127,12 +127,12 @@ namespace Dalronia.Publisher.Rendering.Collections
             int r = namedDestinations.FindEntry(destination, a);
             if (r == -1)
             {
-                namedDestinations.Insert(a, destination, 1);
+                namedDestinations.AddEntry(a, destination, 1);
                 return destination;
             }
 
-            namedDestinations.entries[r].value = namedDestinations.entries[r].value + 1;
-            return namedDestinations.entries[r].key;
+            namedDestinations.Entries[r].value = namedDestinations.Entries[r].value + 1;
+            return namedDestinations.Entries[r].Key;
         }
     }
 }

@@ -20,6 +20,8 @@ namespace Dalronia.Publisher.Rendering.Svg
 	using FillOptions = Dalronia.Publisher.Graphics.FillOptions;
 	using IDrawingSurface = Dalronia.Drawing.IImageResource;
 	using PageBounds = Dalronia.BoundingBox;
+	using StreamWriter = System.IO.StreamWriter;
+	using Formatting = System.Xml.Formatting;
 	/// <summary>
 	///     Экспортер страниц в SVG формат.
 	/// </summary>
@@ -296,7 +298,7 @@ namespace Dalronia.Publisher.Rendering.Svg
 					// GetImageExtension fills the stream with encoded image bytes and returns the
 					// subtype, which is then used in the data: URI.
 					var memoryStream = new MemoryStream();
-					var str = GetImageExtension(element.Key as ImageSource, memoryStream);
+					var str = GetImageExtension(element.Key, memoryStream);
 					writer.WriteString("data:image/" + str + ";base64,");
 					var bytes = memoryStream.ToArray();
 					writer.WriteBase64(bytes, 0, bytes.Length);

@@ -20,6 +20,7 @@ namespace Dalronia.Publisher.Rendering.Xaml
 	using ProcessOptions = Dalronia.BoundingBox;
 	using IDrawingSurface = Dalronia.Drawing.IImageResource;
 	using Graphics = Dalronia.Publisher.Graphics;
+	using StreamWriter = System.IO.StreamWriter;
 	/// <summary>
 	/// Writes pages as XAML: the page size goes on the root element, shared brushes and forms go
 	/// into a resource dictionary, and drawing becomes Path, TextBlock and Canvas elements.

@@ -123,7 +123,7 @@ namespace Dalronia.Publisher.Xps.Signing
             // plus its extension.
             return "/Resources/Images/" +
                 (ImageIdMap.Count + 1).ToString() +
-                '.' + GetImageExtension(surface as Dalronia.Drawing.Graphics.ImageSource);
+                '.' + GetImageExtension(surface);
         }
 
         private void WriteFont(System.IO.Stream stream, Font font)
@@ -178,7 +178,7 @@ namespace Dalronia.Publisher.Xps.Signing
                 ms = new System.IO.MemoryStream();
                 try
                 {
-                    GetImageExtension(ims.Key as Dalronia.Drawing.Graphics.ImageSource, ms);
+                    GetImageExtension(ims.Key, ms);
                     ms.WriteTo(ovs);
                 }
                 finally
@@ -690,18 +690,18 @@ namespace Dalronia.Publisher.Xps.Signing
 
                 // A FontResource anchor carries an external URI. Any other anchor is cast to
                 // ImageResource, so an anchor of a third type throws InvalidCastException.
-                Dalronia.Drawing.Layout.Resources.FontResource lu1 = element.Anchor as Dalronia.Drawing.Layout.Resources.FontResource;
+                Dalronia.Drawing.Markup.Fragments.FontResource lu1 = element.Anchor as Dalronia.Drawing.Markup.Fragments.FontResource;
 
                 if (lu1 != null)
                 {
-                    if (lu1.Uri != null)
+                    if (lu1.Name != null)
                     {
-                        writer.WriteAttributeString("FixedPage.NavigateUri", lu1.Uri);
+                        writer.WriteAttributeString("FixedPage.NavigateUri", lu1.Name);
                     }
                 }
                 else
                 {
-                    PageLocator target = ((Dalronia.Drawing.Layout.Resources.ImageResource)element.Anchor).Target as PageLocator;
+                    PageLocator target = ((Dalronia.Drawing.Markup.Fragments.ImageResource)element.Anchor).Fragment as PageLocator;
 
                     if (target != null)
                     {
