@@ -388,7 +388,7 @@ namespace Dalronia.Xml.Fo
 			this.Add(this.SourceDocument);
 			this.Role = new RoleAttribute(tag, tags.Register("role", 670));
 			this.Add(this.Role);
-			this.AbsolutePosition = new Dalronia.Xml.Layout.Attributes.PositionAttribute(tag, tags.Register("absolute-position", 4));
+			this.AbsolutePosition = new Dalronia.Xml.Layout.Attributes.AbsolutePositionAttribute(tag, tags.Register("absolute-position", 4));
 			this.Add(this.AbsolutePosition);
 			this.RelativePosition = new PositionType(tag, tags.Register("relative-position", 650));
 			this.Add(this.RelativePosition);

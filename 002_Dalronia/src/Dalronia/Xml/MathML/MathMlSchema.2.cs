@@ -12,6 +12,10 @@ namespace Dalronia.Xml.MathMl
 	using ContentModel = Dalronia.Xml.QualifiedName;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
+	using ClosureAttributeType = Dalronia.Xml.Layout.Attributes.PageBoundaryAttribute;
+	using AlignAttribute = Dalronia.Xml.Alignment.Attributes.EdgeAttribute;
+	using MinLabelSpacingAttributeType = Dalronia.Xml.Alignment.Attributes2.SpaceWidthAttribute;
+	using XlinkTypeAttributeType = Dalronia.Xml.Attributes2.LinkTypeParser;
     public class MathMlSchema
     {
         #region Fields
@@ -515,7 +519,7 @@ namespace Dalronia.Xml.MathMl
             BevelledAttribute = new a.ChoiceAttributeType(null, tagTable.Register("bevelled", 4520));
             ClassAttribute = new d.CssAttributeParser(null, tagTable.Register("class", 157));
             CloseAttribute = new d.CssAttributeParser(null, tagTable.Register("close", 3512));
-            ClosureAttribute = new a.ClosureAttributeType(null, tagTable.Register("closure", 4577));
+            ClosureAttribute = new ClosureAttributeType(null, tagTable.Register("closure", 4577));
             ColorAttribute = new d.NoneInheritAttribute(null, tagTable.Register("color", 170));
             ColumnAlignAttribute = new a.AlignmentAttribute(null, columnalign_tag);
             ColumnAlignListAttribute = new a.HorizontalAlignmentAttribute(null, columnalign_tag);
@@ -528,7 +532,7 @@ namespace Dalronia.Xml.MathMl
             DepthAttribute = new a.DefaultLengthAttribute2(null, tagTable.Register("depth", 4527), null);
             DisplayAttribute = new a.DisplayAttribute(null, tagTable.Register("display", 217));
             DisplayStyleAttribute = new a.BooleanAttribute(null, tagTable.Register("displaystyle", 4528));
-            EdgeAttribute = new a.AlignAttribute(null, tagTable.Register("edge", 1914));
+            EdgeAttribute = new AlignAttribute(null, tagTable.Register("edge", 1914));
             EncodingAttribute = new d.CssAttributeParser(null, tagTable.Register("encoding", 1117));
             EqualColumnsAttribute = new a.ChoiceAttributeType(null, tagTable.Register("equalcolumns", 4529));
             EqualRowsAttribute = new a.ChoiceAttributeType(null, tagTable.Register("equalrows", 4530));
@@ -558,7 +562,7 @@ namespace Dalronia.Xml.MathMl
             MathVariantAttribute = new a.FontStyleAttribute(null, tagTable.Register("mathvariant", 4546));
             MaxSizeAttribute = new a.SpaceAttribute(null, tagTable.Register("maxsize", 4547));
             MediumMathSpaceAttribute = new a.DefaultLengthAttribute2(null, tagTable.Register("mediummathspace", 4548), new LengthValue(0.222222, AttributeKind.Em));
-            MinLabelSpacingAttribute = new a.MinLabelSpacingAttributeType(null, tagTable.Register("minlabelspacing", 4549));
+            MinLabelSpacingAttribute = new MinLabelSpacingAttributeType(null, tagTable.Register("minlabelspacing", 4549));
             MinSizeAttribute = new a.NamespacedAttributeParser(null, tagTable.Register("minsize", 4550));
             ModeAttribute = new a.DisplayAttribute(null, tagTable.Register("mode", 500));
             MovableLimitsAttribute = new a.ChoiceAttributeType(null, tagTable.Register("movablelimits", 4551));

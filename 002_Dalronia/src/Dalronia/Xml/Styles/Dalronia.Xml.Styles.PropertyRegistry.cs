@@ -13,6 +13,9 @@ namespace Dalronia.Xml.Styles
 	using LayoutFlowProperty = Dalronia.Xml.Css.Attributes.TextOrientationProperty;
 	using StrokeDasharrayAttribute = Dalronia.Xml.Css.Attributes.CommaListAttribute;
 	using TextDecorationAttribute = Dalronia.Xml.Css.Attributes.TextDecorationProperty;
+	using FontEmphasizeStyleProperty = Dalronia.Xml.Css.Attributes.MarkerStyleAttribute;
+	using MsoPositionProperty = Dalronia.Xml.Css.Attributes.ReferenceAreaProperty;
+	using RotationProperty = Dalronia.Xml.Xsl.Attributes.RotationAttribute;
     /// <summary>
     /// This class represent global list of attribute definition.
     /// </summary>

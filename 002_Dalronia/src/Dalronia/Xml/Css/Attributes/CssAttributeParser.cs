@@ -1443,6 +1443,11 @@ namespace Dalronia.Xml.Css.Attributes
             this.ReportInvalidValue(text, node, lineInfo, tree);
         }
 
+        protected void ParseReference(ParseInput text, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
+        {
+            this.ReportInvalidValue(text, node, lineInfo, tree);
+        }
+
         /// <summary>
         /// The text as a length expression; reported when it is none.
         /// </summary>

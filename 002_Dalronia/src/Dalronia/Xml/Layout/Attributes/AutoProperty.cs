@@ -21,10 +21,10 @@ namespace Dalronia.Xml.Layout.Attributes
 			IXmlLineInfo lineInfo,
 			XmlTree tree)
 		{
-			// A keyword is tried first, then a plain value. An error is reported only if both
+			// A keyword is tried first, then any text as a string. An error is reported only if both
 			// attempts fail.
 			if (!TryReadKeyword(attribute,node,keywords) && 
-				!TryReadKeyword(attribute,node))
+				!TryReadRawText(attribute,node))
 				ReportInvalidValue(attribute,node,lineInfo,tree);
 		}
 	}

@@ -22,8 +22,8 @@ namespace Dalronia.Xml.Layout.Attributes
             XmlNode element, System.Xml.IXmlLineInfo lineInfo,
             XmlTree errors)
         {
-            // Only a keyword is accepted; when absent, DefaultValue gives a fixed default.
-            if (!TryReadKeyword(text, element))
+            // Only an integer is accepted; when absent, DefaultValue gives a fixed default.
+            if (!TryReadInteger(text, element))
                 ReportInvalidValue(text, element, lineInfo, errors);
         }
 

@@ -3,11 +3,11 @@ using System.Xml;
 
 namespace Dalronia.Xml.Layout.Attributes {
   /// <summary>
-  /// Marked Forced in the constructor, and its value is parsed as a CSS color name or value.
+  /// Marked inherited in the constructor, and its value is parsed as a CSS color name or value.
   /// </summary>
   public class ForcedAttribute : AttributeBase {
     public ForcedAttribute(Tag namespaceName, Tag localName) : base(namespaceName, localName) {
-      Forced = true;
+      Inherited = true;
     }
 
     public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree) {

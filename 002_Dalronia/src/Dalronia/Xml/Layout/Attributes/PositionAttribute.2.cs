@@ -6,7 +6,7 @@ namespace Dalronia.Xml.Layout.Attributes
   using Dalronia.Collections;
   using System.Xml;
 
-  public class PositionAttribute : AttributeBase
+  public class AbsolutePositionAttribute : AttributeBase
   {
     public const int Inherit = 0;
     public const int Auto = 1;
@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Layout.Attributes
       2, "absolute",
       3, "fixed");
 
-    internal PositionAttribute(Tag tag, Tag ownerTag)
+    internal AbsolutePositionAttribute(Tag tag, Tag ownerTag)
       : base(tag, ownerTag)
     {
       DefaultValue = keywords["auto"];
@@ -34,10 +34,10 @@ namespace Dalronia.Xml.Layout.Attributes
       }
       // Flags are applied only after a keyword was read; an invalid value leaves the node's flags
       // untouched.
-      ApplyNodeFlags(node);
+      ApplyFlags(node);
     }
 
-    public override void ApplyNodeFlags(IXmlNode node)
+    public override void ApplyFlags(IXmlNode node)
     {
       // Bit 0x40 is ORed in, so repeated parsing never clears or duplicates other bits of Depth.
       node.Depth |= 0x40;

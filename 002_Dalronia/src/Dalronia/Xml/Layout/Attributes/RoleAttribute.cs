@@ -39,7 +39,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public override void Parse(XmlContext reader, XmlNode2 param, System.Xml.IXmlLineInfo info, XmlParseInfo source)
 		{
 			if (!TryReadKeyword(reader, param, attributes) &&
-				!ParseGeneric(reader, param) && !ParseExp(reader, param))
+				!TryParseAttribute(reader, param) && !TryReadExpression(reader, param))
 			{
 				ParseWarning(reader, param, info,  source);
 			}

@@ -18,8 +18,8 @@ namespace Dalronia.Xml.Layout.Attributes
         public override void Parse(ParseContext context, IXmlNode node, 
                 IXmlLineInfo lineInfo, XmlTree tree)
         {
-            // A length is tried before a space value, and an expression is the last resort.
-            if (!TryParseLength(context, node) && !TryParseSpace(context, node))
+            // A length is tried before a percentage, and an expression is the last resort.
+            if (!TryParseLength(context, node) && !TryReadPercentage(context, node))
             {
                 ParseExpression(context, node, lineInfo, tree);
             }

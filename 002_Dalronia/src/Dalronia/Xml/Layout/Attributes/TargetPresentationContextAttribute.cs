@@ -12,7 +12,7 @@ namespace Dalronia.Xml.Layout.Attributes
 
 	/// <summary>
 	/// Single keyword, which is also the initial value. Any other text is passed to
-	/// TryReadCustomValue.
+	/// TryReadUriOrData (a uri-specification).
 	/// </summary>
 	public class TargetPresentationContextAttribute : KeywordProperty
 	{
@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Layout.Attributes
 		public override void Parse(ParseContext context, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
 		{
 			// The keyword is tried first, so the exact keyword never reaches the custom path.
-			if (TryReadKeyword(context, node, values) || TryReadCustomValue(context, node))
+			if (TryReadKeyword(context, node, values) || TryReadUriOrData(context, node))
 			{
 				return;
 			}

@@ -9,6 +9,7 @@ namespace Dalronia.Xml.Layout.Attributes3
 {
 	using KeywordValueAttribute = Dalronia.Xml.IAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
+	using ParsedValueAttribute = Dalronia.Xml.Attributes.ListAttribute;
     /// <summary>
     /// Parses a horizontal alignment of center, left or right, defaulting to center.
     /// </summary>

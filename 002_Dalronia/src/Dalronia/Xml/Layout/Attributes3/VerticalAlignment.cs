@@ -33,7 +33,7 @@ namespace Dalronia.Xml.Layout.Attributes3 {
 				if(!context.SkipWhitespace(ref nOffset)) {
 					node.Attributes[this] = keyword;
 				} else {
-					Dalronia.Xml.Attributes.CompoundAttribute list = new Dalronia.Xml.Attributes.CompoundAttribute(2);
+					Dalronia.Xml.Attributes.ListAttribute list = new Dalronia.Xml.Attributes.ListAttribute(2);
 					list.Items.Add(keyword);
 					PropertyValue number = this.ReadInteger(context, ref nOffset, node);
 					if(number == null) {
