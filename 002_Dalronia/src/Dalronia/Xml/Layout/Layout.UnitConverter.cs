@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Layout
 		{
 			// Entries never assigned stay NaN, so a pair with no defined conversion yields NaN
 			// instead of a wrong number.
-			Factors = Utils.CreateMatrix<double>(13, 13, double.NaN);
+			Factors = Utils.CreateJaggedArray<double>(13, 13, double.NaN);
 
 			Factors[0][0] = 1;
 			Factors[1][0] = 3.8084719458435297;

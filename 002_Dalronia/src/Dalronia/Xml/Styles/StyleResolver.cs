@@ -160,7 +160,7 @@ namespace Dalronia.Xml.Styles
 						}
 					}
 					if (!container.IsEmpty)
-						this.cache.Add(this.matchedRules.Clone(), container);
+						this.cache.Add(this.matchedRules, container);
 				}
 			}
 			else container = new StyleDeclarations();

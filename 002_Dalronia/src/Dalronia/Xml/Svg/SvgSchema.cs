@@ -7,7 +7,7 @@ using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Svg {
 	using AttributeType = Dalronia.Xml.Attributes.AttributeType;
-	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using ColorAttribute = Dalronia.Xml.Layout.Attributes2.ColorAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using ElementHandler = Dalronia.Xml.QualifiedName;
@@ -19,6 +19,12 @@ namespace Dalronia.Xml.Svg {
 	using IdAttribute = Dalronia.Xml.Layout.Attributes.IdAttribute;
 	using OpacityAttribute = Dalronia.Xml.Layout.Attributes2.OpacityValueAttribute;
 	using NamedColorValue = Dalronia.Xml.Attributes.ColorAttribute;
+	using ArabicFormAttribute = Dalronia.Xml.Svg.Attributes.ArabicFormAttribute;
+	using MarkerReferenceAttribute = Dalronia.Xml.Svg.Attributes.InheritedNoneAttribute;
+	using DefaultAttribute = Dalronia.Xml.Svg.Attributes.DefaultAttribute;
+	using SpreadAttribute = Dalronia.Xml.Svg.Attributes.SpreadMethodAttribute;
+	using StrokeDasharrayAttribute = Dalronia.Xml.Css.Attributes.CommaListAttribute;
+	using TextDecorationAttribute = Dalronia.Xml.Css.Attributes.TextDecorationProperty;
     internal class SvgSchema {
         private readonly Tag _svgPrefix;
         internal readonly CssValueParser AccentHeight;
@@ -659,8 +665,8 @@ namespace Dalronia.Xml.Svg {
             Result = new CssValueParser(null, _NameTable.Register("result", 659));
             Role = new CssValueParser(_xlinkPrefix, _NameTable.Register("role", 670));
             Rotate = new ListAttribute(null, _NameTable.Register("rotate", 672), null);
-            Rx = new FallbackAttribute(null, _NameTable.Register("rx", 678), new LengthValue(0d), new DefaultAttribute(ContentElement.DefaultRectRadius));
-            Ry = new FallbackAttribute(null, _NameTable.Register("ry", 679), new LengthValue(0d), new DefaultAttribute(ContentElement.DefaultRectRadius));
+            Rx = new FallbackAttribute(null, _NameTable.Register("rx", 678), new LengthValue(0d), new DefaultAttribute(ContentElement.ResolveAttribute));
+            Ry = new FallbackAttribute(null, _NameTable.Register("ry", 679), new LengthValue(0d), new DefaultAttribute(ContentElement.ResolveAttribute));
             Scale = new CssValueParser(null, _NameTable.Register("scale", 682));
             Seed = new CssValueParser(null, _NameTable.Register("seed", 692));
             ShapeRendering = new ShapeRenderingAttribute(null, _NameTable.Register("shape-rendering", 697));

@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Layout.Attributes2 {
 		/// The first reader is tried; only when it rejects the text does the second handler run.
 		/// </summary>
 		public override void Parse(ParseContext value, ElementNode element, IXmlLineInfo lineInfo, ParseSettings state) {
-            if (!n2F0A(value, element)) {
+            if (!TryReadLength(value, element)) {
                 ReportInvalidValue(value, element, lineInfo, state);
             }
 		}
@@ -30,8 +30,8 @@ namespace Dalronia.Xml.Layout.Attributes2 {
 			if (attribute == null) {
                 // For these two attribute names on these two element names, the fallback is a
                 // relative length of 100 or 120 instead of the shared default.
-                if (LocalName.n22AB == 868 || LocalName.n22AB == 339) {
-                    switch ((int)element.Name.LocalName.n22AB) {
+                if (LocalName.Code == 868 || LocalName.Code == 339) {
+                    switch ((int)element.Name.LocalName.Code) {
                         case 775:
                             return new Dalronia.Xml.Attributes.NumberAttribute(100d, Dalronia.Xml.Attributes.AttributeKind.Relative2);
                         case 476:
