@@ -172,6 +172,8 @@ namespace Dalronia.Xml.Collections
 			}
 		}
 
+		public IAttribute this[int owner] { get { return Get( owner ); } }
+
 		public void Remove( AttributeFactory tag )
 		{
 			if ( dic != null && dic.ContainsKey( tag ) )

@@ -9,6 +9,7 @@ using Dalronia.Publisher.Configuration;
 namespace Dalronia.Xml.Svg.Elements
 {
 	using ISvgVisitor = Dalronia.Xml.Svg.RenderContext;
+	using Layout2 = Dalronia.TextData;
 	using ISvgElement = Dalronia.Xml.Svg.XmlElementNode;
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
@@ -53,11 +54,11 @@ namespace Dalronia.Xml.Svg.Elements
 
         public void CreateTextCategoryBuilder(SettingsCollection settings)
         {
-            var layoutElements = new Set<Layout2.LayoutElement>();
-            layoutElements.Add((Layout2.LayoutElement)Layout2.Empty);
+            var layoutElements = new Set<Layout2.SimpleFuzzy>();
+            layoutElements.Add((Layout2.SimpleFuzzy)Layout2.Empty);
 
             var layoutData = new Set<Layout2.Data>();
-            layoutData.Add(Layout2.n1D1D);
+            layoutData.Add(Layout2.EmptyData);
 
             var fontStacks = new Set<FontStack>();
             var fontSpecs = new Set<FontSpec>();
@@ -65,9 +66,9 @@ namespace Dalronia.Xml.Svg.Elements
 
             var fontBuilder = new FontSpec.FontBuilder(fontSpecs, new FontStack.Builder(fontStacks));
             // NaN and int.MaxValue fill the fallback layout data here.
-            var metrics = new Layout2.Data.LayoutMetrics(layoutData, new Layout2.Data(double.NaN, int.MaxValue));
+            var metrics = new Layout2.Data.TriangularBuilder(layoutData, new Layout2.Data(double.NaN, int.MaxValue));
             var formatOptions =
-                new Layout2.LayoutElement.FormatOptions(metrics, layoutElements, new Layout2.LayoutElement(metrics.n2B25, false));
+                new Layout2.SimpleFuzzy.SimpleBuilder(metrics, layoutElements, new Layout2.SimpleFuzzy(metrics.Initial, false));
 
             textCategoryBuilder = new TextFormat.StyleBuilder(textFormats, null, formatOptions, fontBuilder,
                 (FontSettings)settings[PageSetting.n2B7D],

@@ -5,6 +5,8 @@ namespace Dalronia.Xml.Svg.Elements {
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
+	using SegmentPath = Dalronia.CurvePath;
+	using Vertex = Dalronia.Vector;
     using System;
     using System.Xml;
     using Dalronia.Formatting.Layout;
@@ -133,7 +135,7 @@ namespace Dalronia.Xml.Svg.Elements {
                         // Samples the path at the glyph's midpoint, then steps back half an
                         // advance along the tangent. For example, advance 10 at angle 0 puts x 5
                         // before the sampled point, with y unchanged.
-                        point = path.PointAt(offset + advance / 2d, out angle);
+                        point = path.GetPointAtDistance(offset + advance / 2d, out angle);
                         transforms[cursor.Index].X = point.X - Math.Cos(angle) * advance / 2d;
                         transforms[cursor.Index].Y = point.Y + Math.Sin(angle) * advance / 2d;
                         // dy accumulates into shift and carries on to later glyphs. It is then
