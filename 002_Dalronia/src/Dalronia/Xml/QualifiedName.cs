@@ -184,6 +184,23 @@ namespace Dalronia.Xml
 		}
 
 		/// <summary>
+		/// AddText under the name the generated-content builders call it by.
+		/// </summary>
+		public void AppendText(string text, bool isWhiteSpace, IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			AddText(text, isWhiteSpace, parent, lineInfo, tree);
+		}
+
+		/// <summary>
+		/// Puts a node that was made outside the parser (a generated child) under its parent.
+		/// </summary>
+		public void AppendNode(IXmlNode node, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+		{
+			if (node.Parent != null)
+				node.Parent.Children.Add(node);
+		}
+
+		/// <summary>
 		/// <![CDATA[Добавляет разрешенный дочерний элемент.]]>
 		/// </summary>
 		/// <param name="child"><![CDATA[Дочерний элемент.]]></param>

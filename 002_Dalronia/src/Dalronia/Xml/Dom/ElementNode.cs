@@ -21,6 +21,7 @@ namespace Dalronia.Xml.Dom {
 	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	using ColumnType = Dalronia.Xml.Css.Attributes.CounterStyle;
 	using NumberStyle = Dalronia.Publisher.PageNumber.NumberStyle;
+	using TextBuffer = Dalronia.TextBuilder;
 
 	public class ElementNode : TreeNode2, IStyleContainer {
 
@@ -168,7 +169,7 @@ namespace Dalronia.Xml.Dom {
 		/// </summary>
 		public void ApplyStyles(List<NodeDescriptor> descriptors) {
         	foreach (NodeDescriptor node in descriptors) {
-				switch (node.Selector.PseudoElement) {
+				switch (node.Selector.Origin) {
 				case BorderFlags.After:
                     TreeNode2 after = CreatePseudoElement(node);
 					if (after != null) {
@@ -264,7 +265,7 @@ namespace Dalronia.Xml.Dom {
 		/// content list, if any item has type 1 or 2, or if the content produces no children.
 		/// </summary>
 		private TreeNode2 CreatePseudoElement(NodeDescriptor node) {
-			ElementNode child = new ElementNode(((HtmlSchema)lineInfo.UserData).GeneratedElement, this, lineInfo) { Flags = node.Flags & ~0x1000 };
+			ElementNode child = new ElementNode(((HtmlSchema)lineInfo.UserData).GeneratedElement, this, lineInfo) { Flags = node.Depth & ~0x1000 };
 			if (node.Properties != null) {
 				foreach (KeyValuePair<AttributeName, ValueAttribute> kvp in node.Properties) {
 					child.Attributes[kvp.Key] = kvp.Value;

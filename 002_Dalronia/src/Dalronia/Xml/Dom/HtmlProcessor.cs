@@ -59,7 +59,7 @@ namespace Dalronia.Xml.Dom
 
 		public PageBuilder Process(DataSource source, IProcessingContext context, Logging.Log log, PageBounds bounds)
 		{
-			XmlTree tree = parser.n30AF(source, log);
+			XmlTree tree = parser.CreateTree(source, log);
 			if (tree == null)
 				return null;
 
@@ -75,7 +75,7 @@ namespace Dalronia.Xml.Dom
 						if (stream == null)
 							continue;
 						System.IO.StreamReader sr = new System.IO.StreamReader(stream);
-						parser.n30B1(sr.ReadToEnd());
+						parser.ParseCss(sr.ReadToEnd());
 					}
 					break;
 				}
@@ -120,7 +120,7 @@ namespace Dalronia.Xml.Dom
 			CssParser cssParser = new CssParser(registry.Names, tags, registry.Entries);
 			StyleResolver resolver = new StyleResolver(node.Content.Owner, schema.StyleSheetAttribute, cssParser);
 			// Media types from the HTML input settings decide which stylesheet rules apply.
-			HtmlInputSettings settings = (HtmlInputSettings)context.Factory.n026C[Dalronia.Configuration.PageSetting.n2B80];
+			HtmlInputSettings settings = (HtmlInputSettings)context.Factory.Settings[Dalronia.Configuration.PageSetting.HtmlInputSettings];
 			PrintFlags flags = cssParser.ParseMediaTypes(ParseContext.Create(settings.Media));
 			resolver.ApplyStyles(node, flags);
 
