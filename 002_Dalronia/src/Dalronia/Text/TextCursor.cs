@@ -1,0 +1,141 @@
+namespace Dalronia.Text
+{
+    /// <summary>
+    /// A position in a <see cref="TextLine"/>: the index of a run, or -2 before the first run. The
+    /// value of each of the line's change lists at the position is the entry selected by counting
+    /// the runs, up to the position, whose ChangeMask carries that list's bit.
+    /// </summary>
+    public class TextCursor
+    {
+        internal TextLine line;
+        internal int index;
+
+        public TextCursor(int index, TextLine line)
+        {
+            this.index = index;
+            this.line = line;
+        }
+
+        public TextCursor(TextCursor source)
+        {
+            Set(source);
+        }
+
+        public int Index
+        {
+            get { return index; }
+        }
+
+        public TextLine Line
+        {
+            get { return line; }
+        }
+
+        public TextCursor Clone()
+        {
+            return new TextCursor(index, line);
+        }
+
+        public void Set(TextCursor source)
+        {
+            line = source.line;
+            index = source.index;
+        }
+
+        /// <summary>
+        /// Stores value in target (the slot of a cursor that layout keeps).
+        /// </summary>
+        public static void Set(ref TextCursor target, TextCursor value)
+        {
+            target = value;
+        }
+
+        public double FontSize
+        {
+            get { return line.ValueAt(line.FontSizes, TextLine.FontSizeChanged, index, 0d); }
+        }
+
+        public double Kerning
+        {
+            get { return line.ValueAt(line.Kernings, TextLine.KerningChanged, index, 0d); }
+        }
+
+        public double CharSpacing
+        {
+            get { return line.ValueAt(line.CharSpacings, TextLine.CharSpacingChanged, index, 0d); }
+        }
+
+        public double LetterSpacing
+        {
+            get { return CharSpacing; }
+        }
+
+        public double BaselineShift
+        {
+            get { return line.ValueAt(line.BaselineShifts, TextLine.BaselineShiftChanged, index, 0d); }
+        }
+
+        public double WordSpacing
+        {
+            get { return line.ValueAt(line.WordSpacings, TextLine.WordSpacingChanged, index, 0d); }
+        }
+
+        public double HorizontalScale
+        {
+            get { return line.ValueAt(line.HorizontalScales, TextLine.HorizontalScaleChanged, index, 1d); }
+        }
+
+        public int Level
+        {
+            get { return line.ValueAt(line.LevelChanges, TextLine.LevelChanged, index, 0); }
+        }
+
+        /// <summary>
+        /// The word spacing of the runs after start up to and including end.
+        /// </summary>
+        public static void SetWordSpacing(double value, TextCursor start, TextCursor end)
+        {
+            start.line.SetValues(ref start.line.WordSpacings, TextLine.WordSpacingChanged, value, start.index, end.index, 0d);
+        }
+
+        public static void ResetWordSpacing(TextCursor start, TextCursor end)
+        {
+            SetWordSpacing(0d, start, end);
+        }
+
+        public static void ClearWordSpacing(TextCursor start, TextCursor end)
+        {
+            SetWordSpacing(0d, start, end);
+        }
+
+        public static void SetCharSpacing(double value, TextCursor start, TextCursor end)
+        {
+            start.line.SetValues(ref start.line.CharSpacings, TextLine.CharSpacingChanged, value, start.index, end.index, 0d);
+        }
+
+        public static void SetLetterSpacing(double value, TextCursor start, TextCursor end)
+        {
+            SetCharSpacing(value, start, end);
+        }
+
+        public static void SetCharacterSpacing(double value, TextCursor start, TextCursor end)
+        {
+            SetCharSpacing(value, start, end);
+        }
+
+        public static void ResetCharSpacing(TextCursor start, TextCursor end)
+        {
+            SetCharSpacing(0d, start, end);
+        }
+
+        public static void ClearCharSpacing(TextCursor start, TextCursor end)
+        {
+            SetCharSpacing(0d, start, end);
+        }
+
+        public static void SetHorizontalScale(double value, TextCursor start, TextCursor end)
+        {
+            start.line.SetValues(ref start.line.HorizontalScales, TextLine.HorizontalScaleChanged, value, start.index, end.index, 1d);
+        }
+    }
+}

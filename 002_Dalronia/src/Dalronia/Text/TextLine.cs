@@ -1,0 +1,171 @@
+using System.Collections.Generic;
+using Dalronia.Collections;
+
+namespace Dalronia.Text
+{
+    /// <summary>
+    /// A laid-out line: its runs (one per character) and the change lists (font sizes, kerning,
+    /// spacings, scales, bidi levels). A list holds one entry per change; the run where an entry
+    /// starts carries the list's bit in its ChangeMask.
+    /// </summary>
+    public class TextLine
+    {
+        internal const int LevelChanged = 1;
+        internal const int FontSizeChanged = 2;
+        internal const int KerningChanged = 4;
+        internal const int CharSpacingChanged = 8;
+        internal const int BaselineShiftChanged = 16;
+        internal const int WordSpacingChanged = 32;
+        internal const int JustifyModeChanged = 64;
+        internal const int HorizontalScaleChanged = 128;
+
+        public ItemList<TextRun> Runs;
+        public ItemList<double> FontSizes;
+        public ItemList<double> Kernings;
+        public ItemList<double> CharSpacings;
+        public ItemList<double> BaselineShifts;
+        public ItemList<double> WordSpacings;
+        public ItemList<double> HorizontalScales;
+        internal ItemList<JustifyMode> JustifyModes;
+        public ItemList<int> LevelChanges;
+
+        public TextLine(ItemList<TextRun> runs)
+        {
+            Runs = runs;
+        }
+
+        public ItemList<TextRun> Infos
+        {
+            get { return Runs; }
+        }
+
+        /// <summary>The position before the first run.</summary>
+        public TextCursor GetStart()
+        {
+            return new TextCursor(-2, this);
+        }
+
+        public TextCursor GetFirstCursor()
+        {
+            return GetStart();
+        }
+
+        public TextCursor GetLastCursor()
+        {
+            return new TextCursor(Runs.LastIndex(), this);
+        }
+
+        /// <summary>
+        /// The characters after start up to and including end, without the removed runs.
+        /// </summary>
+        public string ToString(int start, int end)
+        {
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
+            int index = start;
+            while (index != end && (index = Runs.NextIndex(index)) != -1)
+            {
+                if (!Runs.Items[index].IsRemoved)
+                {
+                    builder.Append(char.ConvertFromUtf32(Runs.Items[index].CodePoint));
+                }
+            }
+            return builder.ToString();
+        }
+
+        public override string ToString()
+        {
+            return ToString(-2, Runs.LastIndex());
+        }
+
+        /// <summary>
+        /// The entry of list in force at run index (before the first run: the first entry).
+        /// </summary>
+        internal T ValueAt<T>(ItemList<T> list, int bit, int index, T fallback)
+        {
+            if (list == null || list.Count == 0)
+                return fallback;
+            int entry = -1;
+            int last = index < 0 ? Runs.FirstIndex() : index;
+            for (int i = Runs.FirstIndex(); i != -1 && i <= last; i = Runs.NextIndex(i))
+            {
+                if ((Runs.Items[i].ChangeMask & bit) != 0)
+                    entry++;
+            }
+            if (entry < 0)
+                entry = 0;
+            return list.Items[System.Math.Min(entry, list.Count - 1)];
+        }
+
+        /// <summary>
+        /// Gives the runs after start up to and including end the value, then rebuilds the list
+        /// and the runs' change bits so that the list holds one entry per change again.
+        /// </summary>
+        internal void SetValues<T>(ref ItemList<T> list, int bit, T value, int start, int end, T initial)
+        {
+            int count = Runs.Count;
+            if (count == 0)
+                return;
+            T[] values = new T[count];
+            T current = initial;
+            int entry = -1;
+            for (int i = 0; i < count; i++)
+            {
+                if (list != null && (Runs.Items[i].ChangeMask & bit) != 0 && entry + 1 < list.Count)
+                    current = list.Items[++entry];
+                values[i] = current;
+            }
+            int index = start;
+            while (index != end && (index = Runs.NextIndex(index)) != -1)
+            {
+                values[index] = value;
+            }
+            EqualityComparer<T> comparer = EqualityComparer<T>.Default;
+            ItemList<T> rebuilt = new ItemList<T>();
+            for (int i = 0; i < count; i++)
+            {
+                if (i == 0 || !comparer.Equals(values[i], values[i - 1]))
+                {
+                    rebuilt.Add(values[i]);
+                    Runs.Items[i].ChangeMask |= bit;
+                }
+                else
+                {
+                    Runs.Items[i].ChangeMask &= ~bit;
+                }
+            }
+            list = rebuilt;
+        }
+
+        /// <summary>
+        /// One character of the line.
+        /// </summary>
+        public struct TextRun
+        {
+            public int CodePoint;
+
+            /// <summary>The bits of the change lists whose next entry starts at this run.</summary>
+            public int ChangeMask;
+
+            public int ResolvedType;
+
+            public bool IsRemoved;
+
+            public bool IsBreak;
+
+            public TextRun(int codePoint)
+            {
+                CodePoint = codePoint;
+                ChangeMask = 0;
+                ResolvedType = 0;
+                IsRemoved = false;
+                IsBreak = false;
+            }
+        }
+    }
+
+    /// <summary>How the runs of a line are justified.</summary>
+    internal enum JustifyMode
+    {
+        Default
+    }
+}
