@@ -166,7 +166,7 @@ namespace Dalronia.Fonts
 			
 			// When the text is a number, that number is returned as is, with no clamp to 100 to
 			// 900.
-			int weight = Utils.n3ACA( normalized, -1 );
+			int weight = Utils.ParseIntOrDefault( normalized, -1 );
 			if (weight != -1)
 				return weight;
 			switch (normalized)

@@ -873,7 +873,7 @@ namespace Dalronia.Fonts {
 				buffer = new byte[32];
 				stream.Read(buffer, 0, 32);
 				face.Weight = (int)BigEndianReader.ReadUInt16(buffer, 4);
-				face.Size = FontStretch.ToPercentage((int)BigEndianReader.ReadUInt16(buffer, 6));
+				face.Size = FontStretch.GetStretchValue((int)BigEndianReader.ReadUInt16(buffer, 6));
 				FontEmbeddingPermissions permissions = new FontEmbeddingPermissions(BigEndianReader.ReadInt16(buffer, 8));
 				face.IsItalic = permissions.EmbeddingAllowed;
 				face.IsBold = permissions.NoSubsetting;

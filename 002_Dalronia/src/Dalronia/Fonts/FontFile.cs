@@ -161,7 +161,7 @@ namespace Dalronia.Fonts
 			if (os2 != null)
 			{
 				weightClass = os2.WeightClass;
-				stretch = FontStretch.ToPercentage(os2.WidthClass);
+				stretch = FontStretch.GetStretchValue(os2.WidthClass);
 				permissions = os2.EmbeddingType;
 				metrics = os2.Metrics;
 			}
@@ -454,7 +454,7 @@ namespace Dalronia.Fonts
 			LinearThresholdTable LTSH = GetTable(GlyphOperator.LTSH) as LinearThresholdTable;
 			if (LTSH != null)
 			{
-				LTSH.RemapGlyphs(glyphPosition);
+				LTSH.Reorder(glyphPosition);
 			}
 			HdmxTable hdmx = GetTable(GlyphOperator.hdmx) as HdmxTable;
 			if (hdmx != null)
@@ -774,7 +774,7 @@ namespace Dalronia.Fonts
 			}
 			else
 			{
-				result = ((EncodingTable)GetTable(GlyphOperator.NameTable2)).Map.GetBounds(glyphIndex);
+				result = ((EncodingTable)GetTable(GlyphOperator.NameTable2)).Map.GetGlyphBounds(glyphIndex);
 			}
 			boundsCache.Set(glyphIndex, result);
 			return result;

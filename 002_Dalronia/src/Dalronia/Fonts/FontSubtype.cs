@@ -18,6 +18,7 @@ namespace Dalronia.Fonts
 		DeviceN,
 		Indexed,
 		Pattern,
+		Unknown,
 
 		Gray = DeviceGray,
 		Rgb = DeviceRgb,

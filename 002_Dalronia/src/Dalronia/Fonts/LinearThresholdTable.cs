@@ -1,3 +1,5 @@
+using FontReader = Dalronia.Fonts.BigEndianReader;
+using FontWriter = Dalronia.Fonts.BigEndianWriter;
 using System.IO;
 
 namespace Dalronia.Fonts

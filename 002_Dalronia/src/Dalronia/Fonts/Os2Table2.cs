@@ -21,7 +21,7 @@ namespace Dalronia.Fonts
          weightClass = (int)BigEndianReader.ReadUInt16(data, 4);
          widthClass = (int)BigEndianReader.ReadUInt16(data, 6);
 
-         embeddingType = new FontEmbeddingPermissions(BigEndianReader.ReadInt16(data, 8));
+         embeddingType = new FontEmbeddingPermissions((short)BigEndianReader.ReadInt16(data, 8));
 
          // Subscript, superscript and strikeout values are kept in ScriptMetrics, and the named
          // properties below map onto its fields in read order.

@@ -166,7 +166,7 @@ namespace Dalronia.Fonts
                 for (i = 0; i < nSups; i++)
                 {
                     int sid = code[i * 3];
-                    int emap = BigEndianReader.ReadUInt16(code, i * 3 + 1);
+                    int emap = (int)BigEndianReader.ReadUInt16(code, i * 3 + 1);
                     int Nedx = charset.GetIndex(emap);
                     Add(Nedx, sid);
                 }
