@@ -152,6 +152,8 @@ namespace Dalronia.Text
 
             public bool IsBreak;
 
+            internal TextOptions Flags;
+
             public TextRun(int codePoint)
             {
                 CodePoint = codePoint;
@@ -159,6 +161,40 @@ namespace Dalronia.Text
                 ResolvedType = 0;
                 IsRemoved = false;
                 IsBreak = false;
+                Flags = TextOptions.None;
+            }
+
+            /// <summary>The run's option flags (the names other generations of the callers use).</summary>
+            internal TextOptions Options
+            {
+                get { return Flags; }
+                set { Flags = value; }
+            }
+
+            internal TextOptions BreakFlags
+            {
+                get { return Flags; }
+                set { Flags = value; }
+            }
+
+            public int CharCode
+            {
+                get { return CodePoint; }
+            }
+
+            public int Code
+            {
+                get { return CodePoint; }
+            }
+
+            public int Char
+            {
+                get { return CodePoint; }
+            }
+
+            public bool IsHidden
+            {
+                get { return IsRemoved; }
             }
         }
     }
