@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Dalronia.Text;
 using Dalronia.Binary;
+using TextSpan = Dalronia.Text.StringSlice;
 
 namespace Dalronia.Fonts
 {
