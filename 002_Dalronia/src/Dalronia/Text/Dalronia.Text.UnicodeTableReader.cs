@@ -342,7 +342,7 @@ namespace Dalronia.Text {
         UnicodeTableReader.ReadLine(out first, out last, stream, out tag, tags, builder) == true; ) {
             for (System.Int32 i = first; i <= last; i++) {
             // The word break class is stored in Combining.
-            table[i].Combining = ((System.Byte)((System.Int32)tag.n22AB));
+            table[i].Combining = ((System.Byte)((System.Int32)tag.Code));
             }
         }
         stream.Close();
@@ -415,8 +415,8 @@ namespace Dalronia.Text {
     private static int ParseHex(string text, int count) {
         System.Int32 result = 0;
         
-        for (System.Int32 i = 0; (i < count); result = ((result 
-                        + Utils.HexDigitValue(((System.Int32)(text[i])))), i++)) {
+        for (System.Int32 i = 0; (i < count); result = (result 
+                        + Utils.HexDigitValue(((System.Int32)(text[i])))), i++) {
             result = (result * 16);
         }
         return result;
@@ -443,7 +443,7 @@ namespace Dalronia.Text {
         UnicodeTableReader.ReadLine(out first, out last, stream, out tag, tags, builder) == true; ) {
             for (System.Int32 i = first; i <= last; i++) {
             // The grapheme break class is stored in Mirrored.
-            table[i].Mirrored = ((System.Byte)((System.Int32)tag.n22AB));
+            table[i].Mirrored = ((System.Byte)((System.Int32)tag.Code));
             }
         }
         stream.Close();
@@ -496,7 +496,7 @@ namespace Dalronia.Text {
         UnicodeTableReader.ReadLine(out first, out last, stream, out tag, tags, builder) == true; ) {
             for (System.Int32 i = first; i <= last; i++) {
             // The line break class is stored in GeneralCategory.
-            table[i].GeneralCategory = ((System.Byte)((System.Int32)tag.n22AB));
+            table[i].GeneralCategory = ((System.Byte)((System.Int32)tag.Code));
             }
         }
         stream.Close();
@@ -581,7 +581,7 @@ namespace Dalronia.Text {
             for (System.Int32 i = first; i <= last; i++) {
             // Script codes run up to 999, so they are stored through the GlyphCode cast rather
             // than in a byte.
-            table[i].Group = ((GlyphCode)((System.Int32)tag.n22AB));
+            table[i].Group = ((GlyphCode)((System.Int32)tag.Code));
             }
         }
         stream.Close();
@@ -604,7 +604,7 @@ namespace Dalronia.Text {
         UnicodeTableReader.ReadLine(out first, out last, stream, out tag, tags, builder) == true; ) {
             for (System.Int32 i = first; i <= last; i++) {
             // The East Asian width is stored in Decomposition.
-            table[i].Decomposition = ((System.Byte)((System.Int32)tag.n22AB));
+            table[i].Decomposition = ((System.Byte)((System.Int32)tag.Code));
             }
         }
         stream.Close();
@@ -639,7 +639,7 @@ namespace Dalronia.Text {
         for (; 
         UnicodeTableReader.ReadLine(out first, out last, stream, out tag, tags, builder) == true; ) {
             for (System.Int32 i = first; i <= last; i++) {
-            table[i].Direction = ((System.Byte)((System.Int32)tag.n22AB));
+            table[i].Direction = ((System.Byte)((System.Int32)tag.Code));
             }
         }
         stream.Close();
