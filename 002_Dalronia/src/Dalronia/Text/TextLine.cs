@@ -8,7 +8,7 @@ namespace Dalronia.Text
     /// spacings, scales, bidi levels). A list holds one entry per change; the run where an entry
     /// starts carries the list's bit in its ChangeMask.
     /// </summary>
-    public class TextLine
+    public class TextLine : IReferenceCounted
     {
         internal const int LevelChanged = 1;
         internal const int FontSizeChanged = 2;
@@ -29,9 +29,35 @@ namespace Dalronia.Text
         internal ItemList<JustifyMode> JustifyModes;
         public ItemList<int> LevelChanges;
 
+        /// <summary>
+        /// The holders of the line (text elements of a page keep it); -1 once released by the last.
+        /// </summary>
+        private int refCount;
+
         public TextLine(ItemList<TextRun> runs)
         {
             Runs = runs;
+        }
+
+        public void AddRef()
+        {
+            if (refCount == -1) throw new System.ObjectDisposedException("TextLine");
+            refCount++;
+        }
+
+        public void Release()
+        {
+            if (refCount != -1)
+            {
+                if (refCount == 0) throw new System.InvalidOperationException();
+                refCount--;
+                if (refCount == 0) refCount = -1;
+            }
+        }
+
+        public int RefCount
+        {
+            get { return refCount; }
         }
 
         public ItemList<TextRun> Infos
