@@ -1794,8 +1794,8 @@ namespace Ui.Controls
                 // The handlers are detached from the scroll bars, theme objects and padding before
                 // those objects are disposed. This stops any late notification from reaching this
                 // control.
-                verticalScrollBar.ValueChanged -= new EventHandler(OnVerticalScrollChanged);
-                horizontalScrollBar.ValueChanged -= new EventHandler(OnHorizontalScrollChanged);
+                verticalScrollBar.ValueChanged -= new EventHandler(OnVerticalScroll);
+                horizontalScrollBar.ValueChanged -= new EventHandler(OnHorizontalScroll);
                 themeRenderer.ThemeChanged -= new EventHandler(OnThemeChanged);
                 themeRenderer.ThemeClosed -= new EventHandler(OnThemeChanged);
                 imeFilter.ThemeChanged -= new EventHandler(OnThemeChanged);

@@ -2175,10 +2175,10 @@ namespace Ui.Controls
 				(
 				null
 				!=
-				Event062
+				Event063
 				)
 			{
-				Event062(
+				Event063(
 					this,
 					EventArgs.Empty);
 			}
@@ -3166,7 +3166,7 @@ namespace Ui.Controls
 						}
 
 						editBox.KeyDown  +=  new KeyEventHandler( OnEditBoxKeyDown );
-						editBox.LostFocus  +=  new EventHandler( OnEditBoxLostFocus );
+						editBox.LostFocus  +=  new EventHandler( OnEditBoxLeave );
 						editBox.TextChanged  +=  new EventHandler( OnEditBoxTextChanged );
 
 						Controls.Add( editBox );
@@ -3197,7 +3197,7 @@ namespace Ui.Controls
 				// Handlers are detached before removal, so removing the box and the focus change
 				// that follows do not call back into the edit logic.
 				editBox.TextChanged  -=  new EventHandler( OnEditBoxTextChanged );
-				editBox.LostFocus  -=  new EventHandler( OnEditBoxLostFocus );
+				editBox.LostFocus  -=  new EventHandler( OnEditBoxLeave );
 				editBox.KeyDown  -=  new KeyEventHandler( OnEditBoxKeyDown );
 
 				Controls.Remove( editBox );

@@ -663,7 +663,7 @@ namespace Ui.Controls
 #endregion
 
 #region	Theme handling
-		private void ResetThemeProperties() {
+		private void ResetStyle() {
 			ResetPrimaryViewController();
 			ResetSetting001();
 			ResetSetting002();
@@ -1064,7 +1064,7 @@ namespace Ui.Controls
 			}
 			return visibleNodes[idx] as TreeNode2;
 		}
-		private bool ProcessUpKey(bool shift, bool control) {
+		private bool MoveFocusUp(bool shift, bool control) {
 			//	Move selection by one item up
 			TreeNode2 target = null;
 			if (focusedNode != null) {
@@ -1084,7 +1084,7 @@ namespace Ui.Controls
 			return true;
 		}
 		
-		private bool ProcessDownKey(bool shift, bool control) {
+		private bool MoveFocusDown(bool shift, bool control) {
 			//	Move selection by one item down
 			TreeNode2 target = null;
 			if (focusedNode != null) {
@@ -1099,7 +1099,7 @@ namespace Ui.Controls
 			}
 			return true;
 		}
-		private bool ProcessLeftKey(bool shift, bool control) {
+		private bool MoveFocusLeft(bool shift, bool control) {
 			// Collapse current item or go to parent.
 			if (!shift && !control && focusedNode != null) {
 				if (focusedNode.Expanded) {
@@ -1120,7 +1120,7 @@ namespace Ui.Controls
 			}
 			return true;
 		}
-		private bool ProcessRightKey(bool shift, bool control) {
+		private bool MoveFocusRight(bool shift, bool control) {
 			//	Expand current node or select the first child.
 			if (!shift && !control && focusedNode != null) {
 				if (!focusedNode.Expanded) {
@@ -1139,7 +1139,7 @@ namespace Ui.Controls
 			}
 			return true;
 		}
-		private bool ProcessHomeKey(bool shift, bool control) {
+		private bool MoveFocusHome(bool shift, bool control) {
 			// Select first item.
 			{
 				TreeNode2 target = Nodes.FirstNode();
@@ -1153,7 +1153,7 @@ namespace Ui.Controls
 			}
 			return true;
 		}
-		private bool ProcessEndKey(bool shift, bool control) {
+		private bool MoveFocusEnd(bool shift, bool control) {
 			// Select last item.
 			{
 				TreeNode2 target = Nodes.LastNode();

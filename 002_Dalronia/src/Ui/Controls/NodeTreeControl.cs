@@ -166,6 +166,259 @@ namespace Ui.Controls
 		private ButtonRenderer buttonRenderer5;
 		private ButtonRenderer buttonRenderer6;
 
+		// RaiseEvent001..114 (NodeTreeControl.6.cs) raise the handler fields above in declaration order
+		// (changedEvent42 is Event042 ...); dragLeaveHandler is the DragLeave relay, not one of them.
+		private EventHandler Event001 { get { return activeViewChanged; } }
+		private EventHandler Event002 { get { return titleChanged; } }
+		private EventHandler Event003 { get { return subtitleChanged; } }
+		private EventHandler Event004 { get { return selectionChanged; } }
+		private EventHandler Event005 { get { return viewAdded; } }
+		private EventHandler Event006 { get { return viewRemoved; } }
+		private EventHandler Event007 { get { return viewMoved; } }
+		private EventHandler Event008 { get { return tabStyleChanged; } }
+		private EventHandler Event009 { get { return tabPositionChanged; } }
+		private EventHandler Event010 { get { return tabFontChanged; } }
+		private EventHandler Event011 { get { return tabColorChanged; } }
+		private EventHandler Event012 { get { return tabBorderChanged; } }
+		private EventHandler Event013 { get { return tabWidthChanged; } }
+		private EventHandler Event014 { get { return tabHeightChanged; } }
+		private EventHandler Event015 { get { return tabSpacingChanged; } }
+		private EventHandler Event016 { get { return themeChanged; } }
+		private EventHandler Event017 { get { return iconChanged; } }
+		private EventHandler Event018 { get { return closeButtonVisibleChanged; } }
+		private EventHandler Event019 { get { return scrollBarsChanged; } }
+		private EventHandler Event020 { get { return dragStarted; } }
+		private EventHandler Event021 { get { return dragCompleted; } }
+		private EventHandler Event022 { get { return dragOver; } }
+		private EventHandler Event023 { get { return dropChanged; } }
+		private EventHandler Event024 { get { return hoverChanged; } }
+		private EventHandler Event025 { get { return focusChanged; } }
+		private EventHandler Event026 { get { return contextMenuOpened; } }
+		private EventHandler Event027 { get { return contextMenuClosed; } }
+		private EventHandler Event028 { get { return layoutChanged; } }
+		private EventHandler Event029 { get { return sizeChanged; } }
+		private EventHandler Event030 { get { return paddingChanged; } }
+		private EventHandler Event031 { get { return marginChanged; } }
+		private EventHandler Event032 { get { return borderChanged; } }
+		private EventHandler Event033 { get { return shadowChanged; } }
+		private EventHandler Event034 { get { return gradientChanged; } }
+		private EventHandler Event035 { get { return imageChanged; } }
+		private EventHandler Event036 { get { return textChanged; } }
+		private EventHandler Event037 { get { return alignmentChanged; } }
+		private EventHandler Event038 { get { return enabledChanged; } }
+		private EventHandler Event039 { get { return visibilityChanged; } }
+		private EventHandler Event040 { get { return scrollChanged; } }
+		private EventHandler Event041 { get { return selectionModeChanged; } }
+		private EventHandler Event042 { get { return changedEvent42; } }
+		private EventHandler Event043 { get { return changedEvent43; } }
+		private EventHandler Event044 { get { return changedEvent44; } }
+		private EventHandler Event045 { get { return changedEvent45; } }
+		private EventHandler Event046 { get { return changedEvent46; } }
+		private EventHandler Event047 { get { return changedEvent47; } }
+		private EventHandler Event048 { get { return changedEvent48; } }
+		private EventHandler Event049 { get { return changedEvent49; } }
+		private EventHandler Event050 { get { return changedEvent50; } }
+		private EventHandler Event051 { get { return changedEvent51; } }
+		private EventHandler Event052 { get { return changedEvent52; } }
+		private EventHandler Event053 { get { return changedEvent53; } }
+		private EventHandler Event054 { get { return changedEvent54; } }
+		private EventHandler Event055 { get { return changedEvent55; } }
+		private EventHandler Event056 { get { return changedEvent56; } }
+		private EventHandler Event057 { get { return changedEvent57; } }
+		private EventHandler Event058 { get { return changedEvent58; } }
+		private EventHandler Event059 { get { return changedEvent59; } }
+		private EventHandler Event060 { get { return changedEvent60; } }
+		private EventHandler Event061 { get { return changedEvent61; } }
+		private EventHandler Event062 { get { return changedEvent62; } }
+		private EventHandler Event063 { get { return changedEvent63; } }
+		private EventHandler Event064 { get { return changedEvent64; } }
+		private EventHandler Event065 { get { return changedEvent65; } }
+		private EventHandler Event066 { get { return changedEvent66; } }
+		private EventHandler Event067 { get { return changedEvent67; } }
+		private EventHandler Event068 { get { return changedEvent68; } }
+		private EventHandler Event069 { get { return changedEvent69; } }
+		private EventHandler Event070 { get { return changedEvent70; } }
+		private EventHandler Event071 { get { return changedEvent71; } }
+		private EventHandler Event072 { get { return changedEvent72; } }
+		private EventHandler Event073 { get { return changedEvent73; } }
+		private EventHandler Event074 { get { return changedEvent74; } }
+		private EventHandler Event075 { get { return changedEvent75; } }
+		private EventHandler Event076 { get { return changedEvent76; } }
+		private EventHandler Event077 { get { return changedEvent77; } }
+		private EventHandler Event078 { get { return changedEvent78; } }
+		private EventHandler Event079 { get { return changedEvent79; } }
+		private EventHandler Event080 { get { return changedEvent80; } }
+		private EventHandler Event081 { get { return changedEvent81; } }
+		private EventHandler Event082 { get { return changedEvent82; } }
+		private EventHandler Event083 { get { return changedEvent83; } }
+		private EventHandler Event084 { get { return changedEvent84; } }
+		private EventHandler Event085 { get { return changedEvent85; } }
+		private EventHandler Event086 { get { return changedEvent86; } }
+		private EventHandler Event087 { get { return changedEvent87; } }
+		private EventHandler Event088 { get { return changedEvent88; } }
+		private EventHandler Event089 { get { return changedEvent89; } }
+		private EventHandler Event090 { get { return changedEvent90; } }
+		private EventHandler Event091 { get { return changedEvent91; } }
+		private EventHandler Event092 { get { return changedEvent92; } }
+		private EventHandler Event093 { get { return changedEvent93; } }
+		private EventHandler Event094 { get { return changedEvent94; } }
+		private EventHandler Event095 { get { return changedEvent95; } }
+		private EventHandler Event096 { get { return changedEvent96; } }
+		private EventHandler Event097 { get { return changedEvent97; } }
+		private EventHandler Event098 { get { return changedEvent98; } }
+		private EventHandler Event099 { get { return changedEvent99; } }
+		private EventHandler Event100 { get { return changedEvent100; } }
+		private EventHandler Event101 { get { return changedEvent101; } }
+		private EventHandler Event102 { get { return changedEvent102; } }
+		private EventHandler Event103 { get { return changedEvent103; } }
+		private EventHandler Event104 { get { return changedEvent104; } }
+		private EventHandler Event105 { get { return changedEvent105; } }
+		private EventHandler Event106 { get { return changedEvent106; } }
+		private EventHandler Event107 { get { return changedEvent107; } }
+		private EventHandler Event108 { get { return changedEvent108; } }
+		private EventHandler Event109 { get { return changedEvent109; } }
+		private EventHandler Event110 { get { return changedEvent110; } }
+		private EventHandler Event111 { get { return changedEvent111; } }
+		private EventHandler Event112 { get { return changedEvent112; } }
+		private EventHandler Event113 { get { return changedEvent113; } }
+		private EventHandler Event114 { get { return changedEvent114; } }
+		// The padding's Changed event is relayed as the tree's fifth property event.
+		private void RaiseEvent005(object sender, EventArgs e) { RaiseEvent005(); }
+
+		// Backing fields of the properties in NodeTreeControl.4.cs and .5.cs, under the names those files read
+		// (the declarations above that would match them are used nowhere).
+		private bool allowGroupSelection;
+		private ContextMenuStrip backgroundContextMenu;
+		private Color boxBorderColor;
+		private Color boxFillColor;
+		private ScrollKind boxRenderStyle;
+		private Color boxSignColor;
+		private int boxSize;
+		private ButtonKind boxVisibility;
+		private Color checkBorderColor;
+		private int checkBorderWidth;
+		private Color checkFillColor;
+		private Color checkHotFillColor;
+		private Color checkHotMixedColor;
+		private Color checkHotTickColor;
+		private int checkIndent;
+		private Color checkMixedColor;
+		private ScrollKind checkRenderStyle;
+		private int checkSize;
+		private Color checkTickColor;
+		private bool editGroupOnDelayedClick;
+		private int groupBottomPadding;
+		private int groupLeftPadding;
+		private int groupTopPadding;
+		private Color groupUnfocusedSelectedBackColor;
+		private int imageGap;
+		private ButtonKind lineVisibility;
+		private int lineWidth;
+		private int linesColumnWidth;
+		private bool mouseWheelScrolling;
+		private bool preserveHorizontalScroll;
+		private bool preserveVerticalScroll;
+		private int scrollButtonAmount;
+		private bool showBoxWithoutChildren;
+		private bool showGroupArrows;
+		private int wheelScrollAmount;
+		private bool _alwaysCollapseGroupOtherNodesAtSameLevel;
+		private bool _alwaysCollapseNormalOtherNodesAtSameLevel;
+		private bool _autoShowToolTips;
+		private bool _expandCollapseUser;
+		private bool _expandDropHilight;
+		private bool _expandGroupToAvailableSpace;
+		private GroupBorderStyle _groupBorderEdges;
+		private bool _groupDropHilight;
+		private NodeExpandAction _groupExpandActionClick;
+		private NodeExpandAction _groupExpandActionDoubleClick;
+		private int _groupExtraHeightPadding;
+		private int _groupExtraLeftPadding;
+		private bool _groupGradientBackground;
+		private Rotation _groupGradientOrientation;
+		private BevelStyle _groupGradientStyle;
+		private FontStyle _groupHotFontStyle;
+		private int _groupImageBoxAreaWidth;
+		private Color _groupImageBoxBackColor;
+		private bool _groupImageBoxBorder;
+		private Color _groupImageBoxColumnColor;
+		private bool _groupImageBoxGradientBackground;
+		private Rotation _groupImageBoxGradientOrientation;
+		private BevelStyle _groupImageBoxGradientStyle;
+		private Color _groupImageBoxLineColor;
+		private Color _groupImageBoxSelectedBackColor;
+		private int _groupImageBoxTextGap;
+		private FontStyle _groupSelectedFontStyle;
+		private int _imageIndex;
+		private ImageList _imageList;
+		private int _imageToLeftGap;
+		private int _imageToTextGap;
+		private bool _immediatelyShowChanges;
+		private ControlFlags _indicators;
+		private bool _labelEditOnSlowDoubleClick;
+		private NodeExpandAction _nodeExpandActionClick;
+		private NodeExpandAction _nodeExpandActionDoubleClick;
+		private int _nodeGap;
+		private int _nodeHeightMaximum;
+		private int _nodeHeightMinimum;
+		private Color _nodeHotBackColor;
+		private Color _nodeHotColor;
+		private FontStyle _nodeHotFontStyle;
+		private bool _nodeLabelsEditable;
+		private Color _nodeSelectedBackColor;
+		private Color _nodeSelectedColor;
+		private FontStyle _nodeSelectedFontStyle;
+		private Color _nodeSelectedNoFocusBackColor;
+		private bool _nodesSelectable;
+		private SelectionMode _selectByMouse;
+		private bool _selectSameLevelOnly;
+		private int _selectedImageIndex;
+		private bool _showFullNode;
+		private bool _showImageBoxNodeArea;
+		private bool _showImageBoxNodeColumn;
+		private TextRenderingHint _textRenderingHint;
+		private bool _useGroupHotFontStyle;
+		private bool _useGroupHotTracking;
+		private bool _useGroupSelectedFontStyle;
+		private bool _useNodeHotFontStyle;
+		private bool _useNodeSelectedFontStyle;
+		private bool _useNodeSpecificToolTips;
+
+		// Names the other parts give to the collaborators declared above.
+		private BookmarkNodeCollection rootNodes { get { return nodes; } }
+		private IControlLayout defaultLayoutController { get { return defaultLayout; } }
+		private IControlLayout outlookLayoutController { get { return firstColumnLayout; } }
+		private IViewController outlookViewController { get { return titleBarViewController; } }
+		private TextBox inlineEditor { get { return editBox; } }
+		// One table keyed by the nodes' keys (RegisterNodeKey in .6 fills it; FindNodeByTag in .4 reads it).
+		private Hashtable nodesByKey { get { return nodeLookup; } }
+		private Hashtable tagTable { get { return nodeLookup; } }
+		private Hashtable savedSelection { get { return dragNodes; } set { dragNodes = value; } }
+		// The button theme renderer also draws the check boxes (ThemesEnabled, DrawCheckBox in .7).
+		private ThemeRenderer imeFilter { get { return buttonThemeRenderer; } }
+		private ThemeRenderer checkBoxRenderer { get { return buttonThemeRenderer; } }
+		// Dispose (.5) stops four timers: edit, hover, scroll and tooltip.
+		private Timer hoverTimer { get { return dragExpandTimer; } }
+		private Timer dragHoverTimer { get { return dragExpandTimer; } }
+		private Timer scrollTimer { get { return dragScrollTimer; } }
+		private Timer autoScrollTimer { get { return dragScrollTimer; } }
+		private Timer clickTimer { get { return editTimer; } }
+		private TreeNode2 mouseOverNode { get { return hoverNode; } }
+		private bool dragScrollUp;
+		private bool autoScrollUp { get { return dragScrollUp; } }
+		// Width of the bands at the top and bottom of the viewport that scroll while dragging (OnDragOver's example).
+		private int dragScrollMargin = 20;
+		// One notch of the mouse wheel.
+		private const int wheelDeltaUnit = 120;
+		private int mouseOverArea;
+		private Point mouseLocation;
+		private Size themePartSize;
+		// Cached font metrics (.7: GetFontHeight, GetGroupFontHeight, GetEmphasisFont ...); -1 = not measured yet.
+		private int fontHeight = -1;
+		private int groupFontHeight = -1;
+		private Font emphasisFont;
+		private Font groupEmphasisFont;
+
 		// Class resources
 		private static ImageList indicatorImages = ResourceLoader.LoadImageList(typeof(NodeTreeControl), "Crownwood.DotNetMagic.Resources.Indicators.bmp", new Size(13,13), new Point(0,0));
 
@@ -417,10 +670,10 @@ namespace Ui.Controls
 			padding.Changed+=new EventHandler(RaiseEvent005);
 
 			// Attach to theme changes
-			themeRenderer.ThemeOpened+=new EventHandler(HandleThemeChanged);
-			themeRenderer.ThemeClosed+=new EventHandler(HandleThemeChanged);
-			buttonThemeRenderer.ThemeOpened+=new EventHandler(HandleThemeChanged);
-			buttonThemeRenderer.ThemeClosed+=new EventHandler(HandleThemeChanged);
+			themeRenderer.ThemeOpened+=new EventHandler(OnThemeChanged);
+			themeRenderer.ThemeClosed+=new EventHandler(OnThemeChanged);
+			buttonThemeRenderer.ThemeOpened+=new EventHandler(OnThemeChanged);
+			buttonThemeRenderer.ThemeClosed+=new EventHandler(OnThemeChanged);
 
 			defaultViewController = new NodeRenderer2();
 			defaultLayout = new NodeRenderer();
@@ -430,21 +683,21 @@ namespace Ui.Controls
 			// Create timers
 			dragExpandTimer = new Timer();
 			dragExpandTimer.Interval = 1000;
-			dragExpandTimer.Tick+=new EventHandler(OnDragExpandTick);
+			dragExpandTimer.Tick+=new EventHandler(OnHoverTimerTick);
 
 			// At 250 ms, drag scrolling gets four ticks per second once started.
 			dragScrollTimer = new Timer();
 			dragScrollTimer.Interval = 250;
-			dragScrollTimer.Tick+=new EventHandler(OnDragScrollTick);
+			dragScrollTimer.Tick+=new EventHandler(OnAutoScrollTimerTick);
 
 			// Half a second, the same interval the tooltip timer below uses.
 			editTimer = new Timer();
 			editTimer.Interval = 500;
-			editTimer.Tick+=new EventHandler(OnEditTick);
+			editTimer.Tick+=new EventHandler(OnClickTimerTick);
 
 			tooltipTimer = new Timer();
 			tooltipTimer.Interval = 500;
-			tooltipTimer.Tick+=new EventHandler(OnTooltipTick);
+			tooltipTimer.Tick+=new EventHandler(OnTooltipTimerTick);
 
 			InitializeScrollBars();
 
