@@ -29,7 +29,7 @@ namespace Ui.Controls
 
 			// Context.Bounds is in content coordinates. It is moved to client coordinates so it
 			// can be compared with the viewport.
-			Rectangle bounds = TransformRectToClient(node.Context.Bounds);
+			Rectangle bounds = ToClientRectangle(node.Context.Bounds);
 
 			bool scroll = false;
 
@@ -105,7 +105,7 @@ namespace Ui.Controls
 						if (ScrollGranularity == ScrollUnit.Pixel)
 							scrollOffset.Y += bounds.Bottom - viewport.Bottom;
 						else
-							scrollOffset.Y = GetBottomNodeIndex(GetNodeIndex(node), viewport);
+							scrollOffset.Y = GetPageUpIndex(GetNodeIndex(node), viewport);
 
 						scroll = true;
 					}
@@ -146,7 +146,7 @@ namespace Ui.Controls
 					PaintContent(g);
 			}
 
-			Rectangle bounds = TransformRectToClient(node.Context.Bounds);
+			Rectangle bounds = ToClientRectangle(node.Context.Bounds);
 
 			bool scroll = false;
 

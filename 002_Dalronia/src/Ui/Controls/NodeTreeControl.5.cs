@@ -1383,7 +1383,7 @@ namespace Ui.Controls
                         // None mode clears every selected node.
                         case SelectionMode.None:
                             foreach (TreeNode2 n in SelectedNodes)
-                                ClearNodeSelected(n, false);
+                                DeselectNode(n, false);
                             break;
                         // Single mode keeps SelectedNodes[0] and clears the rest. With three
                         // selected nodes, indexes 1 and 2 are cleared.
@@ -1392,7 +1392,7 @@ namespace Ui.Controls
                             {
                                 GroupNodeCollection nodes = SelectedNodes;
                                 for (int i = 1; i < nodes.Count; i++)
-                                    ClearNodeSelected(nodes[i], false);
+                                    DeselectNode(nodes[i], false);
                             }
                             break;
                     }

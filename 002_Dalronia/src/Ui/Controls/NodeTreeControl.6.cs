@@ -647,7 +647,7 @@ namespace Ui.Controls
 					EventArgs
 					e)
 		{
-			ResetMouseTracking( );
+			ResetMouseLocation( );
 
 			SetHoverNode( null );
 

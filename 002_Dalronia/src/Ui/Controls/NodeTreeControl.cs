@@ -419,6 +419,18 @@ namespace Ui.Controls
 		private Font emphasisFont;
 		private Font groupEmphasisFont;
 
+		// Raised by RaiseEditorOpened (.6) when the inline label editor is shown.
+		public event EditorEventHandler EditorOpened;
+
+		// After the scroll offset or the layout changed: the scroll bars and the viewport are settled again on the next paint.
+		private void UpdateView() { InvalidateScrollBars(); }
+		private void RefreshView() { InvalidateScrollBars(); }
+
+		// OnFontChanged (.6): the cached font metrics go, node sizes and the scroll range are measured again.
+		private void UpdateFontMetrics() { ResetFontHeight(); DisposeEmphasisFont(); }
+		private void UpdateItemHeight() { RecalculateNodeSizes(); }
+		private void UpdateScrollRange() { ResetLayout(); }
+
 		// Class resources
 		private static ImageList indicatorImages = ResourceLoader.LoadImageList(typeof(NodeTreeControl), "Crownwood.DotNetMagic.Resources.Indicators.bmp", new Size(13,13), new Point(0,0));
 

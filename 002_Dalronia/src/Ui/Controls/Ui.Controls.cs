@@ -154,6 +154,11 @@ namespace Ui.Controls
 	public delegate void NodeDragEventHandler(NodeTreeControl tree, TreeNode2 node, DragEventArgs e);
 
 	/// <summary>
+	/// Handles NodeTreeControl.EditorOpened: the text box of the inline label editor.
+	/// </summary>
+	public delegate void EditorEventHandler(NodeTreeControl tree, EditorEventArgs e);
+
+	/// <summary>
 	/// Where a node or a node collection lies in the tree and the sizes the layout measured for it.
 	/// </summary>
 	public class NodeContext
