@@ -683,7 +683,7 @@ namespace Ui.Controls
 			ResetSetting015();
 			ResetSetting016();
 			ResetSetting017();
-			ResetCheckStyle();
+			ResetScrollBars();
 			ResetSetting018();
 			ResetSetting019();
 			ResetSetting020();

@@ -431,6 +431,9 @@ namespace Ui.Controls
 		private void UpdateItemHeight() { RecalculateNodeSizes(); }
 		private void UpdateScrollRange() { ResetLayout(); }
 
+		// Brings the node into view, scrolling in both directions as needed (IsNodeVisible in .3 passes both fixed flags).
+		public bool ScrollNodeIntoView(TreeNode2 node) { return ScrollNodeIntoView(node, false, false); }
+
 		// Class resources
 		private static ImageList indicatorImages = ResourceLoader.LoadImageList(typeof(NodeTreeControl), "Crownwood.DotNetMagic.Resources.Indicators.bmp", new Size(13,13), new Point(0,0));
 

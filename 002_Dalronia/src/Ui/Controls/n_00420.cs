@@ -336,7 +336,7 @@ namespace Ui.Controls
 	/// <summary>
 	/// Defines what style a Treeview should use when drawing the expanding +/- buttons.
 	/// </summary>
-	internal enum LineStyle
+	public enum LineStyle
 	{
 		/// <summary>
 		/// Use a solid line when drawing buttons. This is the default.
