@@ -1165,6 +1165,37 @@ namespace Ui.Controls
 
 		#endregion Public Methods 
 
+		#region IViewController
+		// The tree calls its controller by the interface's names; each goes to the virtual member above
+		// that does the work, so the renderers deriving from this one (TitleBarRenderer ...) take part.
+		void IViewController.Uninitialize(NodeTreeControl tree) { OnAttached(tree); }
+		void IViewController.OnOwnerResized(NodeTreeControl tree) { OnLayoutChanged(tree); }
+		TreeNode2 IViewController.HitTest(NodeTreeControl tree, Point point) { return GetNodeAt(tree, point); }
+		void IViewController.FillItems(NodeTreeControl tree, ArrayList items) { RefreshVisibleNodes(tree, items); }
+		void IViewController.Paint(NodeTreeControl tree, Graphics graphics, ArrayList items) { DrawVisibleNodes(tree, graphics, items); }
+		void IViewController.Paint(NodeTreeControl tree, TreeNode2 node, Graphics graphics, Rectangle clipRect, int leftIndent, int rightIndent) { DrawNode(tree, node, graphics, clipRect, leftIndent, rightIndent); }
+		Size IViewController.MeasureNode(NodeTreeControl tree, TreeNode2 node, Graphics graphics) { return GetNodeSize(tree, node, graphics); }
+		Rectangle IViewController.ArrangeNode(NodeTreeControl tree, TreeNode2 node, Point location) { return ComputeBounds(tree, node, location); }
+		void IViewController.SetNodeBounds(NodeTreeControl tree, TreeNode2 node, Rectangle bounds) { SetCachedBounds(tree, node, bounds); }
+		Rectangle IViewController.GetTextBounds(NodeTreeControl tree, TreeNode2 node) { return GetTextRectangle(tree, node); }
+		Font IViewController.GetFont(NodeTreeControl tree, TreeNode2 node) { return GetNodeFont(tree, node); }
+		bool IViewController.CanSelect(NodeTreeControl tree, TreeNode2 node) { return CanSelectNode(tree, node); }
+		bool IViewController.IsSelectable(NodeTreeControl tree, TreeNode2 node) { return CanSelectNode(tree, node); }
+		bool IViewController.OnBeforeExpand(NodeTreeControl tree, TreeNode2 node, bool processing, bool byUser) { return CanExpand(tree, node, processing, byUser); }
+		bool IViewController.OnBeforeCollapse(NodeTreeControl tree, TreeNode2 node, bool processing, bool byUser) { return CanCollapse(tree, node, processing, byUser); }
+		bool IViewController.CanShowTooltip(NodeTreeControl tree, TreeNode2 node) { return IsEnabled(tree, node); }
+		bool IViewController.MouseUp(NodeTreeControl tree, TreeNode2 node, MouseButtons button, Point point) { return HandleMouseUp(tree, node, button, point); }
+		bool IViewController.DoubleClick(NodeTreeControl tree, TreeNode2 node, Point point) { return HandleMouseDoubleClick(tree, node, point); }
+		// The hover timer fires over a node while something is dragged across it.
+		void IViewController.OnNodeHover(NodeTreeControl tree, TreeNode2 node) { ExpandIfNeeded(tree, node); }
+		// A delayed second click on the selected node (OnClickTimerTick) starts editing its label.
+		void IViewController.NodeClicked(NodeTreeControl tree, TreeNode2 node) { AutoSizeNode(tree, node); }
+		void IViewController.NodeCheckStateChanged(NodeTreeControl tree, TreeNode2 node) { OnCheckStateChanged(tree, node); }
+		void IViewController.NodeVisibleChanged(NodeTreeControl tree, TreeNode2 node) { OnVisibilityChanged(tree, node); }
+		void IViewController.NodeExpandedChanged(NodeTreeControl tree, TreeNode2 node) { OnCollapseChanged(tree, node); }
+		void IViewController.NodeSelectableChanged(NodeTreeControl tree, TreeNode2 node) { OnSelectableChanged(tree, node); }
+		#endregion IViewController
+
 		#endregion Methods 
 	}
 }

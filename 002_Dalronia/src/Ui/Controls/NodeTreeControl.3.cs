@@ -11,6 +11,14 @@ using System.Drawing.Text;
 using System.ComponentModel.Design;
 using System.Security.Permissions;
 using Ui.Rendering;
+// The node and group events of NodeTreeControl.3.cs (and their fields in NodeTreeControl.cs) name their handler
+// types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
+using ButtonRenderer = Ui.Controls.NodeEventHandler;
+using ImageRenderer = Ui.Controls.NodeEventHandler;
+using BorderStyleInfo = Ui.Controls.NodeEventHandler;
+using NodeMouseEventHandler = Ui.Controls.NodeEventHandler;
+using NodeBeforeEventHandler = Ui.Controls.NodeCancelEventHandler;
+using LayoutEngine = System.EventHandler;
 namespace Ui.Controls
 {
 	public partial class NodeTreeControl: Control

@@ -6,6 +6,14 @@ using System.Windows.Forms;
 using System.Collections;
 using Microsoft.Win32;
 using Ui.Rendering;
+// The node and group events of NodeTreeControl.3.cs (and their fields in NodeTreeControl.cs) name their handler
+// types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
+using ButtonRenderer = Ui.Controls.NodeEventHandler;
+using ImageRenderer = Ui.Controls.NodeEventHandler;
+using BorderStyleInfo = Ui.Controls.NodeEventHandler;
+using NodeMouseEventHandler = Ui.Controls.NodeEventHandler;
+using NodeBeforeEventHandler = Ui.Controls.NodeCancelEventHandler;
+using LayoutEngine = System.EventHandler;
 
 namespace Ui.Controls
 {
@@ -433,6 +441,149 @@ namespace Ui.Controls
 
 		// Brings the node into view, scrolling in both directions as needed (IsNodeVisible in .3 passes both fixed flags).
 		public bool ScrollNodeIntoView(TreeNode2 node) { return ScrollNodeIntoView(node, false, false); }
+
+		// Defaults the constructor applies, one group each, in the order NodeTreeControl.3.cs declares the resets.
+		private void ResetBorderSettings()
+		{
+			// padding and border
+			ResetBackColor();
+			ResetLayoutParts();
+			ResetBorderStyle();
+			ResetForeColor();
+		}
+		private void ResetLineSettings()
+		{
+			// lines, expand boxes and check boxes
+			ResetIndent();
+			ResetLineColor();
+			ResetLineStyle();
+			ResetItemSpacing();
+			ResetAlignment();
+			ResetAllowDrag();
+			ResetSelectionColor();
+			ResetDisabledColor();
+			ResetHotAlignment();
+			ResetGridBackColor();
+			ResetDropBackColor();
+			ResetHoverAlignment();
+			ResetScrollBars();
+			ResetTextPadding();
+			ResetCornerRadius();
+			ResetMaxLines();
+			ResetRowCount();
+			ResetButtonAlignment();
+			ResetButtonStyle();
+			ResetHeaderBackColor();
+			ResetFooterBackColor();
+			ResetTitleForeColor();
+			ResetSubtitleForeColor();
+			ResetCaptionForeColor();
+			ResetBadgeForeColor();
+		}
+		private void ResetScrollSettings()
+		{
+			// scrolling
+			ResetTopMargin();
+			ResetBottomMargin();
+			ResetUnitKind();
+			ResetAutoSize();
+			ResetWordWrap();
+			ResetStartMode();
+			ResetEndMode();
+			ResetDoubleBuffered();
+		}
+		private void ResetGroupSettings()
+		{
+			// groups and the image box
+			ResetShowLines();
+			ResetTextQuality();
+			ResetMenuFont();
+			ResetShowIcons();
+			ResetShowMarkers();
+			ResetColumnSpacing();
+			ResetRowSpacing();
+			ResetPaddingWidth();
+			ResetLayoutKind();
+			ResetSeparatorColor();
+			ResetSeparatorTextColor();
+			ResetSecondaryTextColor();
+			ResetHotTrackColor();
+			ResetSelectedBackColor();
+			ResetFocusRectangle();
+			ResetSelectedBorderColor();
+			ResetSelectedTextColor();
+			ResetSelectedHoverTextColor();
+			ResetAnimated();
+			ResetInfoTextColor();
+			ResetInfoBackColor();
+			ResetTipBackColor();
+			ResetControlBackColor();
+			ResetSelectable();
+			ResetDefaultAlignment();
+			ResetDefaultMode();
+			ResetImageLayout();
+			ResetHeaderFontStyle();
+			ResetHeaderVisible();
+			ResetFooterFontStyle();
+			ResetFooterVisible();
+			ResetTitleAlignment();
+			ResetTitleMode();
+			ResetTitleVisible();
+			ResetGutterWidth();
+			ResetGutterHeight();
+			ResetWrapContent();
+			ResetPrimaryAction();
+			ResetSecondaryAction();
+			ResetBorderVisible();
+			ResetEnabledState();
+			ResetExpandable();
+			ResetCollapsible();
+			ResetSortable();
+			ResetFilterable();
+			ResetItemHeight();
+			ResetMaxItems();
+		}
+		private void ResetColors()
+		{
+			// node behaviour, images and colours
+			ResetSelectionMode();
+			ResetDefaultSelection();
+			ResetMultiSelect();
+			ResetAutoExpand();
+			ResetHorizontalScroll();
+			ResetVerticalScroll();
+			ResetSmoothScroll();
+			ResetLoop();
+			ResetAutoRepeat();
+			ResetTabStop();
+			ResetHotKey();
+			ResetReadOnly();
+			ResetGroupMode();
+			ResetDelay();
+			ResetRowHeight();
+			ResetMaxWidth();
+			ResetImageList();
+			ResetImageIndex();
+			ResetSelectedIndex();
+			ResetLeftOffset();
+			ResetRightOffset();
+			ResetTextRenderingHint();
+			ResetHoverBackColor();
+			ResetHoverForeColor();
+			ResetPressedBackColor();
+			ResetFaceColor();
+			ResetShadowColor();
+		}
+		private void ResetNodeFonts()
+		{
+			// font styles and selection
+			ResetCaptionStyle();
+			ResetCaptionVisible();
+			ResetRenderMode();
+			ResetFontStyle();
+			ResetTooltip();
+			ResetViewMode();
+		}
 
 		// Class resources
 		private static ImageList indicatorImages = ResourceLoader.LoadImageList(typeof(NodeTreeControl), "Crownwood.DotNetMagic.Resources.Indicators.bmp", new Size(13,13), new Point(0,0));

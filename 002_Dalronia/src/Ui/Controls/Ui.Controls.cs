@@ -475,6 +475,48 @@ namespace Ui.Controls
 	/// <summary>
 	/// Places the nodes of a collection and paints what connects them (NodeRenderer, FirstColumnRenderer).
 	/// </summary>
+	/// <summary>
+	/// Measures, places, paints and answers for the nodes of a NodeTreeControl (node.Observer, LayoutStyle):
+	/// the members its callers use (TreeNode2.2.cs, NodeTreeControl .4 to .8); NodeRenderer2 implements it.
+	/// </summary>
+	public interface IViewController
+	{
+		void Initialize(NodeTreeControl tree);
+		void Uninitialize(NodeTreeControl tree);
+		void OnOwnerResized(NodeTreeControl tree);
+		TreeNode2 HitTest(NodeTreeControl tree, Point point);
+		void FillItems(NodeTreeControl tree, ArrayList items);
+		void Paint(NodeTreeControl tree, Graphics graphics, ArrayList items);
+		void Paint(NodeTreeControl tree, TreeNode2 node, Graphics graphics, Rectangle clipRect, int leftIndent, int rightIndent);
+		Size MeasureNode(NodeTreeControl tree, TreeNode2 node, Graphics graphics);
+		Rectangle ArrangeNode(NodeTreeControl tree, TreeNode2 node, Point location);
+		void SetNodeBounds(NodeTreeControl tree, TreeNode2 node, Rectangle bounds);
+		bool IntersectsWith(NodeTreeControl tree, TreeNode2 node, Rectangle rect, bool useClientRect);
+		Rectangle GetTextBounds(NodeTreeControl tree, TreeNode2 node);
+		Font GetFont(NodeTreeControl tree, TreeNode2 node);
+		bool CanSelectNode(NodeTreeControl tree, TreeNode2 node);
+		bool CanSelect(NodeTreeControl tree, TreeNode2 node);
+		bool IsSelectable(NodeTreeControl tree, TreeNode2 node);
+		bool CanExpand(NodeTreeControl tree, TreeNode2 node, bool processing, bool byUser);
+		bool CanCollapse(NodeTreeControl tree, TreeNode2 node, bool processing, bool byUser);
+		bool OnBeforeExpand(NodeTreeControl tree, TreeNode2 node, bool processing, bool byUser);
+		bool OnBeforeCollapse(NodeTreeControl tree, TreeNode2 node, bool processing, bool byUser);
+		bool CanShowTooltip(NodeTreeControl tree, TreeNode2 node);
+		bool MouseDown(NodeTreeControl tree, TreeNode2 node, MouseButtons button, Point point);
+		bool MouseUp(NodeTreeControl tree, TreeNode2 node, MouseButtons button, Point point);
+		bool DoubleClick(NodeTreeControl tree, TreeNode2 node, Point point);
+		void OnNodeHover(NodeTreeControl tree, TreeNode2 node);
+		void DragEnter(NodeTreeControl tree, TreeNode2 node, DragEventArgs e);
+		void DragOver(NodeTreeControl tree, TreeNode2 node, DragEventArgs e);
+		void DragLeave(NodeTreeControl tree, TreeNode2 node);
+		void DragDrop(NodeTreeControl tree, TreeNode2 node, DragEventArgs e);
+		void NodeClicked(NodeTreeControl tree, TreeNode2 node);
+		void NodeCheckStateChanged(NodeTreeControl tree, TreeNode2 node);
+		void NodeVisibleChanged(NodeTreeControl tree, TreeNode2 node);
+		void NodeExpandedChanged(NodeTreeControl tree, TreeNode2 node);
+		void NodeSelectableChanged(NodeTreeControl tree, TreeNode2 node);
+	}
+
 	public interface IControlLayout
 	{
 		void Initialize(NodeTreeControl tree);
