@@ -15,6 +15,7 @@ namespace Ui.Controls
 
 		private readonly VisualStyle style;
 		private string toolTipText = string.Empty;
+		private int itemHeight;
 
 		public ContextPopup(VisualStyle style)
 		{
@@ -27,6 +28,40 @@ namespace Ui.Controls
 			Font = SystemInformation.MenuFont;
 			BackColor = SystemColors.Info;
 			ForeColor = SystemColors.InfoText;
+		}
+
+		/// <summary>
+		/// A tip drawn in the given font (the tree shows a node's whole text in the node's font).
+		/// </summary>
+		public ContextPopup(VisualStyle style, Font font) : this(style)
+		{
+			Font = font;
+		}
+
+		/// <summary>
+		/// The text of the tip (the tree's names for ToolTipText: TipText for a node's tooltip, Caption for
+		/// its whole text).
+		/// </summary>
+		public string TipText
+		{
+			get { return ToolTipText; }
+			set { ToolTipText = value; }
+		}
+
+		public string Caption
+		{
+			get { return ToolTipText; }
+			set { ToolTipText = value; }
+		}
+
+		/// <summary>
+		/// When above zero, the window takes this height (the row height of the node it covers) instead
+		/// of the text's.
+		/// </summary>
+		public int ItemHeight
+		{
+			get { return itemHeight; }
+			set { itemHeight = value; }
 		}
 
 		public string ToolTipText
@@ -50,8 +85,14 @@ namespace Ui.Controls
 		public void ShowWithoutFocus(Point screenPos)
 		{
 			Size textSize = TextRenderer.MeasureText(toolTipText, Font);
-			Bounds = new Rectangle(screenPos, new Size(textSize.Width + TextPadding * 2, textSize.Height + TextPadding * 2));
+			int height = itemHeight > 0 ? itemHeight : textSize.Height + TextPadding * 2;
+			Bounds = new Rectangle(screenPos, new Size(textSize.Width + TextPadding * 2, height));
 			Show();
+		}
+
+		public void ShowAt(Point screenPos)
+		{
+			ShowWithoutFocus(screenPos);
 		}
 
 		protected override void OnPaint(PaintEventArgs e)

@@ -108,7 +108,7 @@ namespace Ui.Controls {
 		/// </summary>
 		public override void BeginPaint(NodeTreeControl tree) {
 			if ( tree.ExpandGroupToFillSpace ) {
-				tree.UpdateGroupFill();
+				tree.RecalculateLayout();
 			}
 		}
 
@@ -140,7 +140,7 @@ namespace Ui.Controls {
 			if ( tree.ExpandGroupToFillSpace ) {
 				int ownsHeight	= tree.Nodes.Context.Bounds.Height;
 				int drawHeight	= tree.DrawRectangle.Height;
-				if ( tree.ScrollGranularity == StateScrollable.FILL && ownsHeight < drawHeight ) {
+				if ( tree.ScrollGranularity == ScrollUnit.Pixel && ownsHeight < drawHeight ) {
 					int diff					= drawHeight - ownsHeight;
 					TreeNode2 last				= null;
 					for ( int i = tree.Nodes.Count - 1; i >= 0; i-- ){

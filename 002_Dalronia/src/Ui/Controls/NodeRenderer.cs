@@ -221,7 +221,7 @@ namespace Ui.Controls
 					symbolRect.Y -= halfHeight;
 					symbolRect.X -= halfWidth;
 					symbolRect.Size = tree.ThemePartSize;
-					tree.DrawThemedGlyph(graphics, symbolRect, node.IsExpanded);
+					tree.DrawExpander(graphics, symbolRect, node.IsExpanded);
 				}
 				return;
 			}
@@ -259,8 +259,8 @@ namespace Ui.Controls
 			} 
 			else 
 			{
-				graphics.FillRectangle(tree.GetBoxBrush(), symbolRect);
-				graphics.DrawRectangle(tree.GetBoxPen(), symbolRect);
+				graphics.FillRectangle(tree.GetBoxFillBrush(), symbolRect);
+				graphics.DrawRectangle(tree.GetBoxBorderPen(), symbolRect);
 			}
 			
 			if (isBranch)
@@ -400,9 +400,9 @@ namespace Ui.Controls
 		{
 			foreach (TreeNode2 node in nodes)
 			{
-				tree.ResetNodeSelection(node, true);
+				tree.RemoveFromSelection(node, true);
 			}
-			tree.UpdateSelection(false);
+			tree.NodesHidden(false);
 		}
 		
 		public virtual void BeginPaint(NodeTreeControl tree)
@@ -415,6 +415,23 @@ namespace Ui.Controls
 		
 		public virtual void FillItems(NodeTreeControl tree, ArrayList items)
 		{
+		}
+
+		// The tree calls these by the interface's names: a double click bubbling up to the collection,
+		// the owner's resize (the group fill follows the view size) and the overlay painted after the nodes.
+		bool IControlLayout.DoubleClick(NodeTreeControl tree, BookmarkNodeCollection nodes, TreeNode2 node, Point point)
+		{
+			return MouseMove(tree, nodes, node, point);
+		}
+
+		void IControlLayout.OnOwnerResized(NodeTreeControl tree)
+		{
+			BeginPaint(tree);
+		}
+
+		void IControlLayout.Paint(NodeTreeControl tree, Graphics graphics, ArrayList items)
+		{
+			PaintOverlay(tree, graphics, items);
 		}
 	}
 }

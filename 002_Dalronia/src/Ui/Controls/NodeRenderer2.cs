@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Collections;
 using System.Windows.Forms;
 using System.ComponentModel.Design;
+using TreeToggleFocusMode = Ui.Controls.SelectionMode;
 
 namespace Ui.Controls
 {
@@ -157,7 +158,7 @@ namespace Ui.Controls
 			// drawing area, converted to drawing coordinates. It is never shrunk.
 			if(tree.DrawNodesToRightExtent)
 			{
-				Point p = tree.ClientPointToDrawPoint(new Point(tree.DrawRectangle.Right, 0));
+				Point p = tree.ClientToView(new Point(tree.DrawRectangle.Right, 0));
 				if(p.X > r.Right)
 				{
 					r.Width += p.X - r.Right;
@@ -271,13 +272,13 @@ namespace Ui.Controls
                 if(!bCircle)
 				{
 					r.Inflate(-2, -2);
-					gfx.FillRectangle(is_over ? tree.GetIndeterminateHotBrush() : tree.GetIndeterminateBrush(), r);
+					gfx.FillRectangle(is_over ? tree.GetCheckHotMixedBrush() : tree.GetCheckMixedBrush(), r);
 				}
 				break;
 			case CheckState.Checked:
 				if(bCircle)
 				{
-					Brush b = is_over ? tree.GetCheckCircleHotBrush() : tree.GetCheckCircleBrush();
+					Brush b = is_over ? tree.GetCheckHotTickBrush() : tree.GetCheckTickBrush();
 					r.Inflate(-2, -2);
 					gfx.FillEllipse(b, r);
 					break;
@@ -291,7 +292,7 @@ namespace Ui.Controls
 				int y1 =  r.Top + (int)((r.Height/11.0)*6.0);
 				int y2 =  r.Top + (int)((r.Height/11.0)*8.0);
 				int y3 =  r.Top + (int)((r.Height/11.0)*4.0);
-				Pen p = is_over ? tree.GetCheckMarkHotPen() : tree.GetCheckMarkPen();
+				Pen p = is_over ? tree.GetCheckHotTickPen() : tree.GetCheckTickPen();
 				gfx.DrawLine(p, x1, y1, x2, y2);
 				gfx.DrawLine(p, x2, y2, x3, y3);
 
@@ -818,7 +819,7 @@ namespace Ui.Controls
 						ContextMenuStrip ctx_menu = tree.NodeContextMenu;
 						if(ctx_menu != null)
 						{
-							ctx_menu.Show(tree, tree.LocationClientToPopup(location));
+							ctx_menu.Show(tree, tree.TranslatePointFromView(location));
 						}
 					}
 
@@ -920,7 +921,7 @@ namespace Ui.Controls
 				}
 			}
 
-			tree.OnCollapseChanged(node);
+			tree.NodeExpansionChanged(node);
 		}
 
 		public virtual void OnVisibilityChanged(NodeTreeControl tree, TreeNode2 node)
@@ -932,7 +933,7 @@ namespace Ui.Controls
 				bool wasSingleSelected = tree.CachedNodeCount == 1 && node.IsSelected;
 				if(tree.CachedNodeCount > 0)
 					tree.RemoveFromSelection(node, true);
-				tree.OnVisibilityChanged(node, wasSingleSelected);
+				tree.NodeVisibilityChanged(node, wasSingleSelected);
 			}
 		}
 
@@ -968,7 +969,7 @@ namespace Ui.Controls
 			bool wasSingleSelected = tree.CachedNodeCount == 1 && node.IsSelected;
 			tree.RemoveFromSelection(node, true);
 			if(tree.FocusNode == node)
-				tree.OnFocusNodeChanged(wasSingleSelected);
+				tree.NodesHidden(wasSingleSelected);
 		}
 
 		/// <summary>
@@ -1021,7 +1022,7 @@ namespace Ui.Controls
 		/// </summary>
 		public virtual void AutoSizeNode(NodeTreeControl tree, TreeNode2 node)
 		{
-			if(tree.NodeLabelsEditable && tree.CanEditNode(node) && tree.ScrollNodeIntoView(node))
+			if(tree.NodeLabelsEditable && tree.RaiseNodeBeforeEdit(node) && tree.ScrollNodeIntoView(node))
 			{
 				Rectangle r1 = GetTextRectangle(tree, node);
 				Font font = GetNodeFont(tree, node);
@@ -1092,11 +1093,11 @@ namespace Ui.Controls
 			// ContainsPoint.
 			if(tree.DrawNodesToRightExtent)
 			{
-				return tree.GetChildNodeByYCoord(client_pt.Y);
+				return tree.GetNodeAtY(client_pt.Y);
 			}
 			else
 			{
-				return tree.GetChildNodeByXCoord(client_pt);
+				return tree.HitTestNode(client_pt);
 			}
 		}
 

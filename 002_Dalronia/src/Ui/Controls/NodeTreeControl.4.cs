@@ -249,12 +249,12 @@ namespace Ui.Controls
 		
 		public TreeNode2 GetNextVisibleNode() 
 		{
-			return Nodes.GetNextVisibleNode();
+			return Nodes.GetFirstVisibleNode();
 		}
 		
 		public TreeNode2 GetPreviousVisibleNode() 
 		{
-			return Nodes.GetPreviousVisibleNode();
+			return Nodes.GetLastVisibleNode();
 		}
 		
 		/// <summary>

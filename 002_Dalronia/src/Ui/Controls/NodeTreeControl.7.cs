@@ -944,7 +944,7 @@ namespace Ui.Controls
 			}
 		}
 
-		private bool MakeNodeReachable(TreeNode2 node, bool expandParents, bool makeVisible) {
+		private bool CheckEnsureVisiblePreConditions(TreeNode2 node, bool expandParents, bool makeVisible) {
 			if (expandParents || makeVisible) {
 				TreeNode2 current = node;
 				bool changed = false;

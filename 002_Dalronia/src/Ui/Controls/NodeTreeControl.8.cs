@@ -181,7 +181,7 @@ namespace Ui.Controls
             {
                 // If the anchor is no longer in the tree, it is dropped and the code falls through
                 // to a plain toggle at the end.
-                if (!this.ContainsNode(this.anchorNode))
+                if (!this.IsNodeTracked(this.anchorNode))
                 {
                     this.anchorNode = null;
                 }

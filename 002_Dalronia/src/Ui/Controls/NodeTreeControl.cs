@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Collections;
 using Microsoft.Win32;
 using Ui.Rendering;
+using Ui.Win32;
 // The node and group events of NodeTreeControl.3.cs (and their fields in NodeTreeControl.cs) name their handler
 // types under names nothing declares as delegates; nothing raises them, so they carry the tree's node arguments.
 using ButtonRenderer = Ui.Controls.NodeEventHandler;
@@ -412,6 +413,8 @@ namespace Ui.Controls
 		private Timer autoScrollTimer { get { return dragScrollTimer; } }
 		private Timer clickTimer { get { return editTimer; } }
 		private TreeNode2 mouseOverNode { get { return hoverNode; } }
+		// Dispose (.5) releases the colour table last, with the theme renderers.
+		private Ui.Rendering.ColorScheme renderCache { get { return colorScheme; } }
 		private bool dragScrollUp;
 		private bool autoScrollUp { get { return dragScrollUp; } }
 		// Width of the bands at the top and bottom of the viewport that scroll while dragging (OnDragOver's example).
@@ -435,7 +438,57 @@ namespace Ui.Controls
 		private void RefreshView() { InvalidateScrollBars(); }
 
 		// OnFontChanged (.6): the cached font metrics go, node sizes and the scroll range are measured again.
-		private void UpdateFontMetrics() { ResetFontHeight(); DisposeEmphasisFont(); }
+		private void UpdateFontMetrics()
+		{
+			ResetFontHeight();
+			DisposeEmphasisFont();
+			if (boldNodeFont != null)
+			{
+				boldNodeFont.Dispose();
+				boldNodeFont = null;
+			}
+		}
+
+		// After a change of controller or of a setting that changes what they reserve: every node is measured
+		// and placed again by the controllers.
+		private void LayoutViewControllers()
+		{
+			RequestNodeLayout(Nodes);
+		}
+
+		// GroupFont changed (NodeTreeControl.4.cs): the group font's cached metrics go; then the nodes are measured
+		// again and the scroll range follows.
+		private void DoSoftFontChanged()
+		{
+			ResetGroupFontHeight();
+			DisposeGroupEmphasisFont();
+			if (boldGroupFont != null)
+			{
+				boldGroupFont.Dispose();
+				boldGroupFont = null;
+			}
+		}
+
+		private void DoNormalFontChanged()
+		{
+			UpdateItemHeight();
+			UpdateScrollRange();
+		}
+
+		// The bold group font TitleBarRenderer measures group text with; owned here.
+		private Font boldGroupFont;
+		internal Font GetDefaultBoldGroupFont()
+		{
+			if (boldGroupFont == null) boldGroupFont = new Font(GroupFont, FontStyle.Bold);
+			return boldGroupFont;
+		}
+
+		// The bold node font NodeRenderer2 measures emphasized text with (hot or selected font style); owned here.
+		internal Font GetNodeFont()
+		{
+			if (boldNodeFont == null) boldNodeFont = new Font(Font, FontStyle.Bold);
+			return boldNodeFont;
+		}
 		private void UpdateItemHeight() { RecalculateNodeSizes(); }
 		private void UpdateScrollRange() { ResetLayout(); }
 

@@ -310,7 +310,7 @@ namespace Ui.Controls {
 							// Create a gradient from back color to calculated color
 							Color startColor = Color.Empty;
 							Color endColor = Color.Empty;	
-							tree.GetGradientColors(tree.GroupGradientColorMode, backColor, ref startColor, ref endColor);
+							tree.GetBevelColors(tree.GroupGradientColorMode, backColor, ref startColor, ref endColor);
 
 							// Draw using a gradient color
 							backBrush = new LinearGradientBrush(blendRect, startColor, endColor, (float)tree.GroupGradientDirection);
@@ -533,7 +533,7 @@ namespace Ui.Controls {
 				if (tree.GroupBorders != GroupBorderStyle.DarkNoTop)
 				{
 					// If fixed height or the tab is visible then draw else we hide
-					bool drawTop = (tree.ShowsTopBorder(node) && ((tree.BorderIndentation.Top > 0) ? true : noThemeBorder));
+					bool drawTop = (tree.IsFirstVisibleNode(node) && ((tree.BorderIndentation.Top > 0) ? true : noThemeBorder));
 
 					if (drawTop == false)
 					{
@@ -631,7 +631,7 @@ namespace Ui.Controls {
 				}
 
 				// If we are drawing bottom borders then
-				bool drawBottomBorders = (tree.ShowsBottomBorder(node) && 
+				bool drawBottomBorders = (tree.IsLastVisibleNode(node) && 
 											(tree.BorderIndentation.Bottom == 0) &&
 											(noThemeBorder == false) &&
 											((rect.Bottom - groupPos.Y) == (tree.DrawRectangle.Bottom - 1)));
@@ -738,7 +738,7 @@ namespace Ui.Controls {
 				// Create a gradient from back color to calculated color
 				Color startColor = Color.Empty;
 				Color endColor = Color.Empty;	
-				tree.GetGradientColors(tree.ImageBoxGradientColorMode, backColor, ref startColor, ref endColor);
+				tree.GetBevelColors(tree.ImageBoxGradientColorMode, backColor, ref startColor, ref endColor);
 
 				// Draw using a gradient color
 				backBrush = new LinearGradientBrush(blendRect, startColor, endColor, (float)tree.ImageBoxGradientDirection);
@@ -755,7 +755,7 @@ namespace Ui.Controls {
 			// Draw tab border sides?
 			if (tree.DrawImageBoxBorder)
 			{
-				Pen borderPen = tree.GetImageBoxBorderPen();
+				Pen borderPen = tree.GetImageBoxPen();
 
 				// Find group position we offset from so we can draw border rectangle
 				Point groupPos = tree.OffsetPoint(new Point(tree.DrawRectangle.Right, tree.DrawRectangle.Top));
@@ -763,10 +763,10 @@ namespace Ui.Controls {
 				bool noThemeBorder = (tree.BorderStyle == TreeBorderStyle.None);
 
 				// If fixed height or the tab is visible then draw left, top and right
-				bool drawTop = (tree.ShowsTopBorder(node) && ((tree.BorderIndentation.Top > 0) ? true : noThemeBorder));
+				bool drawTop = (tree.IsFirstVisibleNode(node) && ((tree.BorderIndentation.Top > 0) ? true : noThemeBorder));
 
 				// If we are drawing bottom borders then we are not drawing the bottom border
-				bool drawBottomBorders = (tree.ShowsBottomBorder(node) && 
+				bool drawBottomBorders = (tree.IsLastVisibleNode(node) && 
 											(tree.BorderIndentation.Bottom == 0) &&
 											(noThemeBorder == false) &&
 											((rect.Bottom - groupPos.Y) == (tree.VisibleBounds.Bottom - 1)));
@@ -1133,7 +1133,7 @@ namespace Ui.Controls {
 					}
 
 					// Update the currently expanded groups
-					tree.RefreshExpandedGroups();
+					tree.RecalculateLayout();
 				}
 
 				// When a group closes and there are cached nodes, its visible children are
@@ -1144,7 +1144,7 @@ namespace Ui.Controls {
 					foreach(TreeNode2 element in node.Nodes)
 					{
 						if (element.Visible)
-							tree.CollapseChildNode(element, true);
+							tree.RemoveFromSelection(element, true);
 					}
 				}
 			}
@@ -1158,7 +1158,7 @@ namespace Ui.Controls {
 		/// <returns>Reference to node.</returns>
 		public override TreeNode2 GetNodeAt(NodeTreeControl tree, Point point)
 		{
-			TreeNode2 element = tree.GetGroupAtY(point.Y);
+			TreeNode2 element = tree.GetNodeAtY(point.Y);
 
 			// If despatched to the correct renderer then return reference
 			if (BelongsToTree(tree, element))

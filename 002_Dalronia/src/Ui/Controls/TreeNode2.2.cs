@@ -1147,7 +1147,7 @@ namespace Ui.Controls {
 			// Without its own font the height comes from the owner tree, which must be set here.
 			// Otherwise font.Height is cached, and -1 marks it as not yet computed.
 			if (font == null)
-				return Context.OwnerTree.GetItemHeight();
+				return Context.OwnerTree.GetFontHeight();
 
 			if (fontHeight == -1)
 				fontHeight = font.Height;
@@ -1157,7 +1157,7 @@ namespace Ui.Controls {
 
 		internal int GetMinimumHeight() {
 			if (font == null)
-				return Context.OwnerTree.GetMinimumItemHeight();
+				return Context.OwnerTree.CustomFontHeight;
 			
 			if (fontHeight == -1)
 				fontHeight = font.Height;

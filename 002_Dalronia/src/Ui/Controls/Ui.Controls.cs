@@ -473,9 +473,6 @@ namespace Ui.Controls
 	}
 
 	/// <summary>
-	/// Places the nodes of a collection and paints what connects them (NodeRenderer, FirstColumnRenderer).
-	/// </summary>
-	/// <summary>
 	/// Measures, places, paints and answers for the nodes of a NodeTreeControl (node.Observer, LayoutStyle):
 	/// the members its callers use (TreeNode2.2.cs, NodeTreeControl .4 to .8); NodeRenderer2 implements it.
 	/// </summary>
@@ -517,6 +514,9 @@ namespace Ui.Controls
 		void NodeSelectableChanged(NodeTreeControl tree, TreeNode2 node);
 	}
 
+	/// <summary>
+	/// Places the nodes of a collection and paints what connects them (NodeRenderer, FirstColumnRenderer).
+	/// </summary>
 	public interface IControlLayout
 	{
 		void Initialize(NodeTreeControl tree);
@@ -526,10 +526,10 @@ namespace Ui.Controls
 		bool IntersectsWith(NodeTreeControl tree, BookmarkNodeCollection nodes, Rectangle rect);
 		void PaintConnectors(NodeTreeControl tree, BookmarkNodeCollection nodes, Graphics graphics, Rectangle clipRect, bool showLines);
 		bool MouseDown(NodeTreeControl tree, BookmarkNodeCollection nodes, TreeNode2 node, MouseButtons button, Point point);
-		bool MouseMove(NodeTreeControl tree, BookmarkNodeCollection nodes, TreeNode2 node, Point point);
+		bool DoubleClick(NodeTreeControl tree, BookmarkNodeCollection nodes, TreeNode2 node, Point point);
 		void ResetSelection(NodeTreeControl tree, BookmarkNodeCollection nodes);
-		void BeginPaint(NodeTreeControl tree);
-		void PaintOverlay(NodeTreeControl tree, Graphics graphics, ArrayList items);
+		void OnOwnerResized(NodeTreeControl tree);
+		void Paint(NodeTreeControl tree, Graphics graphics, ArrayList items);
 		void FillItems(NodeTreeControl tree, ArrayList items);
 	}
 }

@@ -568,6 +568,53 @@ namespace Ui.Rendering
         }
 
         // The two edges of a docking border: its shadow and its dark shadow.
+        // The gradients of the tree's group headers (TitleBarRenderer.GetNodeColors): the base tones for
+        // a plain header, the pale menu tones, the accent tones for a selected and for a hot header.
+        public Color BackLightColor
+        {
+            get { return StyledLightColor; }
+        }
+
+        public Color BackDarkColor
+        {
+            get { return StyledDarkColor; }
+        }
+
+        public Color MenuLightColor
+        {
+            get { return StyledPaleColor; }
+        }
+
+        public Color MenuDarkColor
+        {
+            get { return StyledMidColor; }
+        }
+
+        public Color SelectedLightColor
+        {
+            get { return StyledAccentLight; }
+        }
+
+        public Color SelectedDarkColor
+        {
+            get { return StyledAccentDark; }
+        }
+
+        public Color HotLightColor
+        {
+            get { return StyledAccentBright; }
+        }
+
+        public Color HotDarkColor
+        {
+            get { return StyledAccentDeep; }
+        }
+
+        public Color BorderDarkColor
+        {
+            get { return StyledShadowColor; }
+        }
+
         public Color ToolStripContentPanelGradientBegin
         {
             get { return StyledDarkColor; }

@@ -138,6 +138,58 @@ namespace Ui.Rendering
             return GetColor(style, StyleColor.Dark);
         }
 
+        // The tree's group headers (TitleBarRenderer) and its Office 2007 presets: text, the header
+        // gradient (vertical bars, horizontal side bars), the selected header and the two border tones.
+        public static Color GetTextColor(VisualStyle style)
+        {
+            return TextColor(style);
+        }
+
+        public static Color GetBarTextColor(VisualStyle style)
+        {
+            return TextColor(style);
+        }
+
+        public static Color GetVerticalStartColor(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.BackBegin);
+        }
+
+        public static Color GetVerticalEndColor(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.BackEnd);
+        }
+
+        public static Color GetHorizontalStartColor(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.BackBegin);
+        }
+
+        public static Color GetHorizontalEndColor(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.BackEnd);
+        }
+
+        public static Color GetActiveStartColor(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.PressedBegin);
+        }
+
+        public static Color GetActiveEndColor(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.PressedEnd);
+        }
+
+        public static Color GetLightBorderColor(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.Border);
+        }
+
+        public static Color GetDarkBorderColor(VisualStyle style)
+        {
+            return GetColor(style, StyleColor.Dark);
+        }
+
         // Background of a splitter bar.
         public static Color GetBackColor(VisualStyle style)
         {
