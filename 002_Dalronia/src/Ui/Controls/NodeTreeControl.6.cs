@@ -529,6 +529,8 @@ namespace Ui.Controls
 					node,
 					e.Button,
 					MouseLocation);
+				if ( e.Button == MouseButtons.Left )
+					RaiseNodeClick( node );
 			}
 
 			base.OnMouseUp(

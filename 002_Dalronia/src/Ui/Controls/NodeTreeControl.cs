@@ -430,6 +430,16 @@ namespace Ui.Controls
 		private Font emphasisFont;
 		private Font groupEmphasisFont;
 
+		// A node was clicked: the left button went up over it (OnMouseUp in .6). The preview's bookmark tree
+		// follows the clicked bookmark.
+		public event NodeEventHandler NodeClick;
+
+		protected virtual void RaiseNodeClick(TreeNode2 node)
+		{
+			if (NodeClick != null)
+				NodeClick(this, new NodeEventArgs(node));
+		}
+
 		// Raised by RaiseEditorOpened (.6) when the inline label editor is shown.
 		public event EditorEventHandler EditorOpened;
 
