@@ -529,6 +529,8 @@ namespace Ui.Controls
 					node,
 					e.Button,
 					MouseLocation);
+				if ( e.Button == MouseButtons.Left )
+					RaiseNodeClick( node );
 			}
 
 			base.OnMouseUp(
@@ -647,7 +649,7 @@ namespace Ui.Controls
 					EventArgs
 					e)
 		{
-			ResetMouseTracking( );
+			ResetMouseLocation( );
 
 			SetHoverNode( null );
 
@@ -2175,10 +2177,10 @@ namespace Ui.Controls
 				(
 				null
 				!=
-				Event062
+				Event063
 				)
 			{
-				Event062(
+				Event063(
 					this,
 					EventArgs.Empty);
 			}
@@ -3166,7 +3168,7 @@ namespace Ui.Controls
 						}
 
 						editBox.KeyDown  +=  new KeyEventHandler( OnEditBoxKeyDown );
-						editBox.LostFocus  +=  new EventHandler( OnEditBoxLostFocus );
+						editBox.LostFocus  +=  new EventHandler( OnEditBoxLeave );
 						editBox.TextChanged  +=  new EventHandler( OnEditBoxTextChanged );
 
 						Controls.Add( editBox );
@@ -3197,7 +3199,7 @@ namespace Ui.Controls
 				// Handlers are detached before removal, so removing the box and the focus change
 				// that follows do not call back into the edit logic.
 				editBox.TextChanged  -=  new EventHandler( OnEditBoxTextChanged );
-				editBox.LostFocus  -=  new EventHandler( OnEditBoxLostFocus );
+				editBox.LostFocus  -=  new EventHandler( OnEditBoxLeave );
 				editBox.KeyDown  -=  new KeyEventHandler( OnEditBoxKeyDown );
 
 				Controls.Remove( editBox );
