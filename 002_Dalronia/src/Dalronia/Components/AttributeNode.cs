@@ -4,6 +4,11 @@ using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 using FormatTemplate = Dalronia.Xml.ParseContext;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css.Attributes;
+using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+using n1CE3Attribute = Dalronia.Xml.IAttribute;
+using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+using n2F4BAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 
 namespace Dalronia.Components
 {
@@ -111,7 +116,7 @@ namespace Dalronia.Components
         {
             int position = 0;
 
-            n2EEFAttribute list = ReadTableList(text, ref position, node, table);
+            n2EEFAttribute list = ReadKeyedList(text, ref position, node, table);
 
             // The value counts only if the reader consumed the entire text. A trailing remainder
             // rejects it.
@@ -127,7 +132,7 @@ namespace Dalronia.Components
         {
             int position = 0;
 
-            n2EEFAttribute list = ReadCommaList(text, ref position, node);
+            n2EEFAttribute list = ReadNumericList(text, ref position, node);
 
             // As above, the whole text must be consumed.
             if (position == text.Length && list != null)
@@ -139,7 +144,7 @@ namespace Dalronia.Components
             return false;
         }
 
-        protected override n2F4BAttribute ReadColor(FormatTemplate text,
+        protected override n1CE3Attribute ReadColorValue(FormatTemplate text,
                                       ref int position,
                                       ref int endPosition,
                                       IXmlNode node,
@@ -148,15 +153,15 @@ namespace Dalronia.Components
             // Remembered so that a failed read leaves position where the caller had it.
             int start = position;
 
-            if (text.n22CB(ref position) == false)
+            if (text.SkipWhitespace(ref position) == false)
                 return null;
 
-            text.n22D6('#', ref position);
+            text.SkipOptionalSeparator('#', ref position);
 
             int Red1, Green1, Blue1;
-            if ((Red1 = text.n2B51(ref position)) == -1 ||
-                (Green1 = text.n2B51(ref position)) == -1 ||
-                (Blue1 = text.n2B51(ref position)) == -1)
+            if ((Red1 = text.ReadHexDigit(ref position)) == -1 ||
+                (Green1 = text.ReadHexDigit(ref position)) == -1 ||
+                (Blue1 = text.ReadHexDigit(ref position)) == -1)
             {
                 position = start;
                 return null;
@@ -165,9 +170,9 @@ namespace Dalronia.Components
             start = position;
 
             int Red2, Green2, Blue2;
-            if ((Red2 = text.n2B51(ref position)) == -1 ||
-                (Green2 = text.n2B51(ref position)) == -1 ||
-                (Blue2 = text.n2B51(ref position)) == -1)
+            if ((Red2 = text.ReadHexDigit(ref position)) == -1 ||
+                (Green2 = text.ReadHexDigit(ref position)) == -1 ||
+                (Blue2 = text.ReadHexDigit(ref position)) == -1)
             {
                 // Fewer than six digits means the short form, and only three digits count as
                 // consumed. Each digit scales by 1/15, so "f80" gives 1.0, 0.533, 0.0. The kept
@@ -189,7 +194,7 @@ namespace Dalronia.Components
         /// Returns the unit at position and moves past it. On no match it returns None with
         /// position unchanged.
         /// </summary>
-        protected override AttributeKind ReadUnit(FormatTemplate text, ref int position)
+        protected override AttributeKind ParseUnitSuffix(FormatTemplate text, ref int position)
         {
             char first = text[position];
             switch (first)
@@ -206,7 +211,7 @@ namespace Dalronia.Components
                             return AttributeKind.Absolute3;
                         case 'c':
                             position += 2;
-                            return AttributeKind.n332A;
+                            return AttributeKind.Pica;
                         default:
                             break;
                     }
@@ -215,7 +220,7 @@ namespace Dalronia.Components
                     if (text[position + 1] == 'm')
                     {
                         position += 2;
-                        return AttributeKind.n2BB1;
+                        return AttributeKind.Millimeter;
                     }
 
                     break;
@@ -231,7 +236,7 @@ namespace Dalronia.Components
                     if (text[position + 1] == 'n')
                     {
                         position += 2;
-                        return AttributeKind.n2BB2;
+                        return AttributeKind.Inch;
                     }
                     break;
                 case '%':
@@ -246,13 +251,13 @@ namespace Dalronia.Components
                             if (text[position + 2] == 'u')
                             {
                                 position += 3;
-                                return AttributeKind.n3DB8;
+                                return AttributeKind.Original;
                             }
                             position += 2;
                             return AttributeKind.Em;
                         case 'x':
                             position += 2;
-                            return AttributeKind.n3DB7;
+                            return AttributeKind.Ex;
                         default:
                             break;
                     }
@@ -262,7 +267,7 @@ namespace Dalronia.Components
                     position += 1;
                     if (text[position] == 'd')
                         ++position;
-                    return AttributeKind.n2F11;
+                    return AttributeKind.F;
                 case 'd':
                     if (text[position + 1] == 'e' &&
                          text[position + 2] == 'g')

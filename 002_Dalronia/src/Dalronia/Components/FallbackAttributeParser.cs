@@ -13,8 +13,8 @@ namespace Dalronia.Components
         public override void Parse(FormatTemplate text, IXmlNode node, IXmlLineInfo lineInfo, XmlTree tree)
         {
             // Used when the value is not a single number.
-            if (!TryReadSingleNumber(text, node))
-                n2F0C(text, node, lineInfo, tree);
+            if (!TryReadNumber(text, node))
+                ReportInvalidValue(text, node, lineInfo, tree);
         }
     }
 }

@@ -5,6 +5,7 @@ using Dalronia.Layout.Attributes;
 using Dalronia.Xml;
 using FormatTemplate = Dalronia.Xml.ParseContext;
 using Dalronia.Xml.Attributes;
+using LengthValue = Dalronia.Xml.Attributes.LengthAttribute;
 
 namespace Dalronia.Components
 {
@@ -14,12 +15,12 @@ namespace Dalronia.Components
             : base(primaryTag, secondaryTag) { }
 
         /// <summary>
-        /// Reads two lengths, with an optional comma handled by n2B4E between them.
+        /// Reads two lengths, with an optional comma between them.
         /// </summary>
         private LengthPair ReadPair(FormatTemplate text, ref int position)
         {
             int start = position;
-            LengthValue first = n3E28(text, ref position);
+            LengthValue first = ReadNumberOrLength(text, ref position);
 
             if (first == null)
             {
@@ -29,9 +30,9 @@ namespace Dalronia.Components
                 return null;
             }
 
-            text.n2B4E(',', ref position);
+            text.SkipOptionalSeparator(',', ref position);
 
-            LengthValue second = n3E28(text, ref position);
+            LengthValue second = ReadNumberOrLength(text, ref position);
 
             if (second == null)
             {
@@ -50,7 +51,7 @@ namespace Dalronia.Components
             // Text that does not form a pair goes to the standard handling.
             if (pair == null)
             {
-                n2F0C(text, node, lineInfo, tree);
+                ReportInvalidValue(text, node, lineInfo, tree);
                 return;
             }
 
