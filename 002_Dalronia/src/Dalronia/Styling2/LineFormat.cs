@@ -1,4 +1,5 @@
 using Dalronia.Xml.Attributes;
+using BorderStyleAttribute = Dalronia.Xml.Attributes2.BorderStyleAttribute;
 
 namespace Dalronia.Styling2
 {

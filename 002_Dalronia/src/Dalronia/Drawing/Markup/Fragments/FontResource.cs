@@ -1,6 +1,8 @@
 namespace Dalronia.Drawing.Markup.Fragments {
     using Dalronia.Drawing.Layout;
     using Dalronia.Publisher.Layout;
+    using ReferenceBase = Dalronia.Drawing.Layout.IStyled;
+    using Fragment = Dalronia.Drawing.Layout.ShapeBase;
 
     public class FontResource : ReferenceBase
     {

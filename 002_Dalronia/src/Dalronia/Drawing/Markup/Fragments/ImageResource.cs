@@ -1,5 +1,7 @@
 using System;
 using Dalronia.Publisher.Layout;
+using ReferenceBase = Dalronia.Drawing.Layout.IStyled;
+using Fragment = Dalronia.Drawing.Layout.ShapeBase;
 
 namespace Dalronia.Drawing.Markup.Fragments
 {
