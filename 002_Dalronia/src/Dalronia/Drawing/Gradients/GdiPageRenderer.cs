@@ -24,6 +24,7 @@ namespace Dalronia.Drawing.Gradients
     using PositionVector = Dalronia.IBoxGeometry;
     using Rect2D = Dalronia.BoundingBox;
     using StringFormat = System.Drawing.StringFormat;
+    using ImageSource = Dalronia.Drawing.IImageResource;
     /// <summary>
     /// Renders recorded page graphics through GDI+; as a PathBuilder it receives path segments and
     /// appends them to the GraphicsPath currently held in the path field.
@@ -259,8 +260,8 @@ namespace Dalronia.Drawing.Gradients
             {
                 this.path.StartFigure();
                 this.path.FillMode = FillMode.Winding;
-                foreach (PathSegment<double> path1 in path.Path.Segments)
-                    path1.Accept(this);
+                foreach (IPathVisitor<double> path1 in path.Path.Segments)
+                    path1.Apply(this);
                 rect = Rect2D.Empty();
                 // Bounds are only collected for gradients, the one kind of fill that uses them;
                 // other fills get an empty rectangle.
@@ -288,22 +289,22 @@ namespace Dalronia.Drawing.Gradients
 
 		private void DrawImage(BitmapDrawOp image)
 		{
-            Rect2D target = this.CurrentMatrix.Transform((PositionVector)image.Position).Bounds;
+            Rect2D target = this.CurrentMatrix.Transform((PositionVector)image.Position).BBox;
 			ImageSource bitmap = image.Bitmap as ImageSource;
 			if (bitmap != null)
 			{
-                System.Drawing.Image drawImage = image.Bitmap.GetImage();
+                System.Drawing.Image drawImage = image.Bitmap.ToImage();
                 double resolutionXinDots = 0;
                 double resolutionYinDots = 0;
                 bool flag = false;
                 // With resolution limiting on, the image's effective dpi is its pixels times 72
                 // over its size in points, for example 600 pixels over 144 pt is 300 dpi.
-                if (drawImage is System.Drawing.Bitmap && ImageSettings.LimitImageResolution)
+                if (drawImage is System.Drawing.Bitmap && ImageSettings.DownsampleImages)
 				{
-                    resolutionXinDots = image.Bitmap.PixelWidth * 72 / image.Position.Width;
-                    resolutionYinDots = image.Bitmap.PixelHeight * 72 / image.Position.Height;
-                    double acceptResolutionX = Math.Min((double)ImageSettings.Resolution, resolutionXinDots);
-                    double acceptResolutionY = Math.Min((double)ImageSettings.Resolution, resolutionYinDots);
+                    resolutionXinDots = image.Bitmap.Width * 72 / image.Position.Width;
+                    resolutionYinDots = image.Bitmap.Height * 72 / image.Position.Height;
+                    double acceptResolutionX = Math.Min((double)ImageSettings.Dpi, resolutionXinDots);
+                    double acceptResolutionY = Math.Min((double)ImageSettings.Dpi, resolutionYinDots);
                     flag = acceptResolutionX != resolutionXinDots ||
                         acceptResolutionY != resolutionYinDots;
                     resolutionXinDots = acceptResolutionX;
@@ -343,8 +344,8 @@ namespace Dalronia.Drawing.Gradients
                     {
                         this.path.StartFigure();
 				        this.path.FillMode = FillMode.Winding;
-                        foreach (PathSegment<double> path1 in clip.Segments)
-                            path1.Accept(this);
+                        foreach (IPathVisitor<double> path1 in clip.Segments)
+                            path1.Apply(this);
                         Region region = new Region(this.path);
                         try
                         {
@@ -430,7 +431,7 @@ namespace Dalronia.Drawing.Gradients
             System.Drawing.Bitmap bm = null;
 			try
 			{
-                double resolution = (double)this.ImageSettings.Resolution;
+                double resolution = (double)this.ImageSettings.Dpi;
 				// GIF output is always rendered at 72 dpi whatever the configured resolution.
 				if (format == ImageFormat.Gif)
                     resolution = 72;
@@ -471,8 +472,8 @@ namespace Dalronia.Drawing.Gradients
                 pageSettings.PrinterResolution = new PrinterResolution
                 {
                     Kind = PrinterResolutionKind.Custom,
-                    X = (int)ImageSettings.Resolution,
-                    Y = (int)ImageSettings.Resolution
+                    X = (int)ImageSettings.Dpi,
+                    Y = (int)ImageSettings.Dpi
                 };
                 using (System.Drawing.Graphics reference = printerSettings.CreateMeasurementGraphics(pageSettings))
                 {
