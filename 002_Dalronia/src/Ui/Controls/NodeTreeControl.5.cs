@@ -1383,7 +1383,7 @@ namespace Ui.Controls
                         // None mode clears every selected node.
                         case SelectionMode.None:
                             foreach (TreeNode2 n in SelectedNodes)
-                                ClearNodeSelected(n, false);
+                                DeselectNode(n, false);
                             break;
                         // Single mode keeps SelectedNodes[0] and clears the rest. With three
                         // selected nodes, indexes 1 and 2 are cleared.
@@ -1392,7 +1392,7 @@ namespace Ui.Controls
                             {
                                 GroupNodeCollection nodes = SelectedNodes;
                                 for (int i = 1; i < nodes.Count; i++)
-                                    ClearNodeSelected(nodes[i], false);
+                                    DeselectNode(nodes[i], false);
                             }
                             break;
                     }
@@ -1794,8 +1794,8 @@ namespace Ui.Controls
                 // The handlers are detached from the scroll bars, theme objects and padding before
                 // those objects are disposed. This stops any late notification from reaching this
                 // control.
-                verticalScrollBar.ValueChanged -= new EventHandler(OnVerticalScrollChanged);
-                horizontalScrollBar.ValueChanged -= new EventHandler(OnHorizontalScrollChanged);
+                verticalScrollBar.ValueChanged -= new EventHandler(OnVerticalScroll);
+                horizontalScrollBar.ValueChanged -= new EventHandler(OnHorizontalScroll);
                 themeRenderer.ThemeChanged -= new EventHandler(OnThemeChanged);
                 themeRenderer.ThemeClosed -= new EventHandler(OnThemeChanged);
                 imeFilter.ThemeChanged -= new EventHandler(OnThemeChanged);
