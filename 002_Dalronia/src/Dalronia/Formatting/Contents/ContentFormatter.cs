@@ -58,6 +58,12 @@ namespace Dalronia.Formatting.Contents {
 		/// <exclude/>
 		[Dalronia.n35D0.Tracked]
 		public abstract Dalronia.Formatting.Layout.CellLayout BuildLayout(ContentElement element, Dalronia.Formatting.Layout.CellLayout parent, LayoutContext context, Positions.Position position, Dalronia.Formatting.Layout.ElementKind kind);
+		/// <exclude/>
+		protected abstract Dalronia.Formatting.Layout.CellLayout CreateContext(ContentBuilder builder, ContentRegions regions);
+		/// <exclude/>
+		protected abstract Dalronia.Formatting.Layout.CellLayout CreateLayoutBox(Dalronia.Formatting.Layout.CellLayout page, FormatContent region);
+		/// <exclude/>
+		protected abstract void LayoutTable(ContentElement element, TableContent table);
 
 		internal Dalronia.Collections.Cache<object> Objects = new Dalronia.Collections.Cache<object>();
 		internal Dalronia.Collections.Cache<bool> FlagStack = new Dalronia.Collections.Cache<bool>();

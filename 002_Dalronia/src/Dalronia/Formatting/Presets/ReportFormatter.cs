@@ -103,7 +103,7 @@ namespace Dalronia.Formatting.Presets {
         /// </summary>
         private readonly ColorValue frameBorderColor = new ColorValue(SRgbColorSpace.Instance, new double[3]);
 
-        public ReportFormatter(DataSource source, DocumentPublisher publisher, IProcessingContext context, PackagePart sourceContent, PageBounds bounds) :
+        internal ReportFormatter(DataSource source, DocumentPublisher publisher, IProcessingContext context, PackagePart sourceContent, PageBounds bounds) :
             base(source, context, bounds, publisher) {
             this.sourceContent = sourceContent;
             wordInput = ((WordInput)context.Factory.Settings[PageSetting.WordInputKey]);
