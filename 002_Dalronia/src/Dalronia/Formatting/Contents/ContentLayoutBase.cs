@@ -19,6 +19,7 @@ namespace Dalronia.Formatting.Contents
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using HyphenationWork = Dalronia.Text.Unicode.HyphenationWork;
 	/// <summary>
 	/// The source of areas for formatting contents.
 	/// </summary>
