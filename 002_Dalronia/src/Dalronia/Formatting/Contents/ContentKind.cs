@@ -39,5 +39,20 @@ namespace Dalronia.Formatting.Contents
         /// Neither root nor leaf. Create never returns it.
         /// </summary>
         public static readonly ContentKind Placeholder = new ContentKind( null, false, false, true );
+
+        // The names the formatters read the kind by (ContentFormatter, ReportFormatter, TableFormatter): a root is a
+        // block, a leaf runs inline (Flow in the Word formatter), a placeholder stands for a float; the node is the
+        // label or float source it carries, and IsResolved the flag they call Transparent.
+        public static readonly ContentKind Block = Root;
+        public static readonly ContentKind Inline = Leaf;
+        public static readonly ContentKind Flow = Leaf;
+        internal bool IsBlock { get { return IsRoot; } }
+        internal bool IsBlockBreak { get { return IsRoot; } }
+        internal bool IsInline { get { return IsLeaf; } }
+        internal bool IsFloating { get { return IsPlaceholder; } }
+        internal bool Transparent { get { return IsResolved; } set { IsResolved = value; } }
+        internal IXmlNode Label { get { return Node; } set { Node = value; } }
+        internal IXmlNode FloatSource { get { return Node; } }
+        internal IXmlNode Anchor { get { return Node; } }
     }
 }
