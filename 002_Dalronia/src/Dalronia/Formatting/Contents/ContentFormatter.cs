@@ -348,7 +348,7 @@ namespace Dalronia.Formatting.Contents {
 			if (attrs != null && element.Kind != Dalronia.Formatting.Layout.ElementKind.Text) {
 				foreach (KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attr in attrs) {
 					Dalronia.Xml.IAttribute value = attr.Key.ResolveAttribute(element, attr.Value);
-					FormatBuilder sw = new FormatBuilder();
+					TextBuilder sw = new TextBuilder();
 					// Attributes that resolve to null are left out.
 					if (value != null) {
 						value.ToString(sw);
