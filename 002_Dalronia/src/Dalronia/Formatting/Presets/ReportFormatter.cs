@@ -45,6 +45,7 @@ namespace Dalronia.Formatting.Presets {
 	using Layout2 = Dalronia.TextData;
 	using FontStyleFlags = Dalronia.Formatting.Uris.FontStyleKind;
 	using FontFace = Dalronia.Formatting.Uris.FontAttribute;
+	using Vector = Dalronia.Formatting.EdgeValues;
     public class ReportFormatter : ContentFormatter {
         private readonly ComponentGroup formatNames;
         internal DecorationNode.LayoutBuilder styleSheet;
