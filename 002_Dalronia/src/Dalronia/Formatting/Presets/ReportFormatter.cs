@@ -1006,15 +1006,15 @@ namespace Dalronia.Formatting.Presets {
             styleRegistry.Load(sourceContent);
 
             foreach (KeyValuePair<string, PackageRelationship> i in sourceContent.Relationships) {
-                ContentType type = (i.Value.GetTarget() == null)
-                    ? default(ContentType) : i.Value.GetTarget().Type;
+                ContentType type = (i.Value.GetTargetPart() == null)
+                    ? default(ContentType) : i.Value.GetTargetPart().Type;
 
                 if (type == ContentType.Styles) {
-                    mainStyle = i.Value.GetTarget();
+                    mainStyle = i.Value.GetTargetPart();
                 }
 
                 if (type == ContentType.Numbering) {
-                    numbering = i.Value.GetTarget();
+                    numbering = i.Value.GetTargetPart();
                 }
             }
 
@@ -1776,7 +1776,7 @@ namespace Dalronia.Formatting.Presets {
                 String type = ((StringAttribute)reference.Attributes[names.TypeAttribute]).Value;
                 tag = tags.Intern(type + "-header");
 
-                PackagePart part = sourceContent.Relationships[relationshipId].GetTarget();
+                PackagePart part = sourceContent.Relationships[relationshipId].GetTargetPart();
 
                 List<ContentElement> children
                     = new List<ContentElement>();
@@ -1807,7 +1807,7 @@ namespace Dalronia.Formatting.Presets {
                 String type = ((StringAttribute)reference.Attributes[names.TypeAttribute]).Value;
                 tag = tags.Intern(type + "-footer");
 
-                PackagePart part = sourceContent.Relationships[relationshipId].GetTarget();
+                PackagePart part = sourceContent.Relationships[relationshipId].GetTargetPart();
 
                 List<ContentElement> children
                     = new List<ContentElement>();
@@ -2544,7 +2544,7 @@ namespace Dalronia.Formatting.Presets {
                     break;
             }
 
-            if (block.Definition.IsStacked) {
+            if (block.Definition.IsBlock) {
                 return SideMap<Margin>.FromStartEnd(
                     block.Parent.Span,
                     new LengthMargin(0d, false, true),
@@ -2621,7 +2621,7 @@ namespace Dalronia.Formatting.Presets {
             IXmlNode found = null;
 
             if (current == null) {
-                return GetZeroMargin(block.Definition.IsInline, block.Definition.IsStacked, sides);
+                return GetZeroMargin(block.Definition.IsInline, block.Definition.IsBlock, sides);
             }
 
             // The distances are read from the first child with id 377, then from its first child
@@ -2633,7 +2633,7 @@ namespace Dalronia.Formatting.Presets {
                 }
             }
             if (found == null) {
-                return GetZeroMargin(block.Definition.IsInline, block.Definition.IsStacked, sides);
+                return GetZeroMargin(block.Definition.IsInline, block.Definition.IsBlock, sides);
             }
 
             current = found;
@@ -2646,7 +2646,7 @@ namespace Dalronia.Formatting.Presets {
                 }
             }
             if (found == null) {
-                return GetZeroMargin(block.Definition.IsInline, block.Definition.IsStacked, sides);
+                return GetZeroMargin(block.Definition.IsInline, block.Definition.IsBlock, sides);
             }
 
             current = found;
@@ -2679,7 +2679,7 @@ namespace Dalronia.Formatting.Presets {
                     new LengthMargin(bottom, false, true),
                     new LengthMargin(left, false, true),
                     new LengthMargin(top, false, true));
-            } else if (block.Definition.IsStacked) {
+            } else if (block.Definition.IsBlock) {
                 return SideMap<Margin>.FromStartEnd(
                     sides,
                     new StackedMargin(Layout2.Create(right, int.MaxValue, false)),
@@ -2882,11 +2882,11 @@ namespace Dalronia.Formatting.Presets {
             foreach (ElementNode cell in row.Children) {
                 Int32 name = cell.NameId;
                 if (name == 2880) {
-                    if (cell.style.Values.ContainsKey(Keys.ClipLeft.Key) && (Double)cell.style.Values.Get(Keys.ClipLeft.Key) > start) {
-                        start = (Double)cell.style.Values.Get(Keys.ClipLeft.Key);
+                    if (cell.style.Values.ContainsKey(Keys.ClipLeft.Id) && (Double)cell.style.Values.Get(Keys.ClipLeft.Id) > start) {
+                        start = (Double)cell.style.Values.Get(Keys.ClipLeft.Id);
                     }
-                    if (cell.style.Values.ContainsKey(Keys.ClipRight.Key) && (Double)cell.style.Values.Get(Keys.ClipRight.Key) > end) {
-                        end = (Double)cell.style.Values.Get(Keys.ClipRight.Key);
+                    if (cell.style.Values.ContainsKey(Keys.ClipRight.Id) && (Double)cell.style.Values.Get(Keys.ClipRight.Id) > end) {
+                        end = (Double)cell.style.Values.Get(Keys.ClipRight.Id);
                     }
                 }
             }
