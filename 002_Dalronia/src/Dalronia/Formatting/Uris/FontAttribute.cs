@@ -4,6 +4,7 @@ namespace Dalronia.Formatting.Uris
     using Dalronia.Packaging;
     using System;
     using System.IO;
+    using URI = Dalronia.IO.URI;
     /// <summary>
     /// Font family whose URI points to a font part re-encoded with the key from the font GUID.
     /// </summary>
