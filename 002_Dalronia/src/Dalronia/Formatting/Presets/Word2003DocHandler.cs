@@ -103,10 +103,10 @@ namespace Dalronia.Formatting.Presets
             var dst = new ReportFormatter(source, this.parameters,
                 detailSearch,bodyEntry, abortHandle);
 
-            // Prepare runs before CreatePartsData, and the formatter itself is returned as the
+            // Prepare runs before Layout, and the formatter itself is returned as the
             // PageBuilder.
             dst.Prepare();
-            dst.CreatePartsData();
+            dst.Layout();
 
             return dst;
         }

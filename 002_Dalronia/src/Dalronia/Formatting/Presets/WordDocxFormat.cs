@@ -62,7 +62,7 @@ namespace Dalronia.Formatting.Presets
 
             var formatter = new ReportFormatter(source, publisher, context, mainPart, bounds);
             formatter.Prepare();
-            formatter.Format();
+            formatter.Layout();
             // The formatter itself is the returned PageBuilder, already prepared and formatted.
             return formatter;
         }

@@ -90,9 +90,9 @@ namespace Dalronia.Formatting.Presets
 
             _job.BuildBody((XmlReaderSource)sourceDocument);
 
-			_job.Execute();
+			_job.Layout();
 
-			// The formatter itself is returned as the PageBuilder, after Execute has already run.
+			// The formatter itself is returned as the PageBuilder, after Layout has already run.
 			return _job;
 		}
 
