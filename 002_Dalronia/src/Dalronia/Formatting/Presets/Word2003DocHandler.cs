@@ -48,7 +48,7 @@ namespace Dalronia.Formatting.Presets
                 List<KeyValuePair<string, Stream>> content=new List<KeyValuePair<string, Stream>>();
                 // The converter fills the list, passed by reference, with named streams that
                 // PackageModel.Create then assembles into a package.
-                ConvertHelper.Convert(source.OpenStream(),ref content);
+                ConvertHelper.Convert(source.GetStream(),ref content);
 
                 generatedDocument=PackageModel.Create(content, 
                     generator, parameters.NodeCache, source.BaseUri, this.parameters);
