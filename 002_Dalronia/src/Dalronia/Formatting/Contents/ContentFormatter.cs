@@ -58,6 +58,12 @@ namespace Dalronia.Formatting.Contents {
 		/// <exclude/>
 		[Dalronia.n35D0.Tracked]
 		public abstract Dalronia.Formatting.Layout.CellLayout BuildLayout(ContentElement element, Dalronia.Formatting.Layout.CellLayout parent, LayoutContext context, Positions.Position position, Dalronia.Formatting.Layout.ElementKind kind);
+		/// <exclude/>
+		protected abstract Dalronia.Formatting.Layout.CellLayout CreateContext(ContentBuilder builder, ContentRegions regions);
+		/// <exclude/>
+		protected abstract Dalronia.Formatting.Layout.CellLayout CreateLayoutBox(Dalronia.Formatting.Layout.CellLayout page, FormatContent region);
+		/// <exclude/>
+		protected abstract void LayoutTable(ContentElement element, TableContent table);
 
 		internal Dalronia.Collections.Cache<object> Objects = new Dalronia.Collections.Cache<object>();
 		internal Dalronia.Collections.Cache<bool> FlagStack = new Dalronia.Collections.Cache<bool>();
@@ -342,7 +348,7 @@ namespace Dalronia.Formatting.Contents {
 			if (attrs != null && element.Kind != Dalronia.Formatting.Layout.ElementKind.Text) {
 				foreach (KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attr in attrs) {
 					Dalronia.Xml.IAttribute value = attr.Key.ResolveAttribute(element, attr.Value);
-					FormatBuilder sw = new FormatBuilder();
+					TextBuilder sw = new TextBuilder();
 					// Attributes that resolve to null are left out.
 					if (value != null) {
 						value.ToString(sw);

@@ -48,7 +48,7 @@ namespace Dalronia.Formatting.Presets
                 List<KeyValuePair<string, Stream>> content=new List<KeyValuePair<string, Stream>>();
                 // The converter fills the list, passed by reference, with named streams that
                 // PackageModel.Create then assembles into a package.
-                ConvertHelper.Convert(source.OpenStream(),ref content);
+                ConvertHelper.Convert(source.GetStream(),ref content);
 
                 generatedDocument=PackageModel.Create(content, 
                     generator, parameters.NodeCache, source.BaseUri, this.parameters);
@@ -103,10 +103,10 @@ namespace Dalronia.Formatting.Presets
             var dst = new ReportFormatter(source, this.parameters,
                 detailSearch,bodyEntry, abortHandle);
 
-            // Prepare runs before CreatePartsData, and the formatter itself is returned as the
+            // Prepare runs before Layout, and the formatter itself is returned as the
             // PageBuilder.
             dst.Prepare();
-            dst.CreatePartsData();
+            dst.Layout();
 
             return dst;
         }
