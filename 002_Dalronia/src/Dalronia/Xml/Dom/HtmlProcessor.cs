@@ -120,7 +120,7 @@ namespace Dalronia.Xml.Dom
 			CssParser cssParser = new CssParser(registry.Names, tags, registry.Entries);
 			StyleResolver resolver = new StyleResolver(node.Content.Owner, schema.StyleSheetAttribute, cssParser);
 			// Media types from the HTML input settings decide which stylesheet rules apply.
-			HtmlInputSettings settings = (HtmlInputSettings)context.Factory.Settings[Dalronia.Configuration.PageSetting.HtmlInputSettings];
+			HtmlInputSettings settings = (HtmlInputSettings)context.Factory.Configuration[Dalronia.Configuration.PageSetting.HtmlInputSettings];
 			PrintFlags flags = cssParser.ParseMediaTypes(ParseContext.Create(settings.Media));
 			resolver.ApplyStyles(node, flags);
 

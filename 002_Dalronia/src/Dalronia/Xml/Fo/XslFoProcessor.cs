@@ -60,7 +60,7 @@ namespace Dalronia.Xml.Fo
             var pageSequenceImporter = new FoLayoutBuilder(
                 (FoElement)root, 
                 this.schema, 
-                (Publisher.Configuration.FoInput) context.Factory.Settings[Dalronia.Configuration.PageSetting.FoInput], 
+                (Publisher.Configuration.FoInput) context.Factory.Configuration[Dalronia.Configuration.PageSetting.FoInput], 
                 this.publisher, 
                 context, 
                 bounds

@@ -67,10 +67,10 @@ namespace Dalronia.Xml.Svg
             // The root state has no element, and CalculateBounds uses that null element to tell
             // the outermost drawing apart from a nested one.
             state = new RenderState(null, bounds, Matrix2.Identity);
-            options = (SvgInputOptions)target.Host.Settings[PageSetting.SvgInput];
+            options = (SvgInputOptions)target.Host.Configuration[PageSetting.SvgInput];
             // One device pixel in points: 72 points per inch divided by the configured DPI. At 96
             // DPI a pixel is 0.75 points.
-            double pixel = 72d / ((DocumentConfiguration)target.Host.Settings[PageSetting.Document]).Dpi;
+            double pixel = 72d / ((DocumentConfiguration)target.Host.Configuration[PageSetting.Document]).PixelsPerInch;
             unitFactors = new Dictionary<AttributeKind, double>();
             // Length factors convert to points. 72 / 25.4 is about 2.8346 points per millimeter,
             // and the Relative entry is ten times that.

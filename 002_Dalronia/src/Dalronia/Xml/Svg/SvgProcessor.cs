@@ -55,7 +55,7 @@ namespace Dalronia.Xml.Svg {
       resolver.ApplyStyles(node, PrintFlags.All);
 
       SvgTextElement root = (SvgTextElement)node;
-      root.CreateTextCategoryBuilder(context.Factory.Fonts);
+      root.CreateTextCategoryBuilder(context.Factory.Configuration);
 
       if(bounds == null)
         bounds = new PageBounds(0d, 0d, 600d, 800d);

@@ -41,7 +41,7 @@ namespace Dalronia.Xml.Formatting.Layout
             this.document = document;
             this.schema = schema;
             this.registry = registry;
-            settings = (Dalronia.Publisher.Configuration.HtmlInputSettings)(object)host.Factory.Settings[Dalronia.Configuration.PageSetting.HtmlInputSettings];
+            settings = (Dalronia.Publisher.Configuration.HtmlInputSettings)(object)host.Factory.Configuration[Dalronia.Configuration.PageSetting.HtmlInputSettings];
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace Dalronia.Xml.Formatting.Layout
             Dalronia.Fonts.FontSpec.FontBuilder fontBuilder = new Dalronia.Fonts.FontSpec.FontBuilder(fonts, new Dalronia.Fonts.FontStack.Builder(fontStacks));
             Layout2.Data.TriangularBuilder metrics = new Layout2.Data.TriangularBuilder(data, new Layout2.Data(double.NaN, int.MaxValue));
             Layout2.SimpleFuzzy.SimpleBuilder formatOptions = new Layout2.SimpleFuzzy.SimpleBuilder(metrics, elements, new Layout2.SimpleFuzzy(metrics.Initial, false));
-            Builder = new Dalronia.Text.TextFormat.StyleBuilder(formats, null, formatOptions, fontBuilder, (Dalronia.Publisher.Configuration.FontSettings) (object) Host.Factory.Settings[Dalronia.Configuration.PageSetting.FontSettings], 72d / Configuration.Resolution);
+            Builder = new Dalronia.Text.TextFormat.StyleBuilder(formats, null, formatOptions, fontBuilder, (Dalronia.Publisher.Configuration.FontSettings) (object) Host.Factory.Configuration[Dalronia.Configuration.PageSetting.FontSettings], 72d / Configuration.Resolution);
 
             // Sets the base text format. The format created from these settings becomes the
             // DefaultFormat, and the builder is reset before any element styles are applied.

@@ -71,8 +71,8 @@ namespace Dalronia.Xml.Svg.Elements
                 new Layout2.SimpleFuzzy.SimpleBuilder(metrics, layoutElements, new Layout2.SimpleFuzzy(metrics.Initial, false));
 
             textCategoryBuilder = new TextFormat.StyleBuilder(textFormats, null, formatOptions, fontBuilder,
-                (FontSettings)settings[PageSetting.n2B7D],
-                72d / ((DocumentConfiguration)settings[PageSetting.n1EB6]).n1EB9);
+                (FontSettings)settings[PageSetting.FontSettings],
+                72d / ((DocumentConfiguration)settings[PageSetting.Document]).PixelsPerInch);
             textCategoryBuilder.Font.Families.Add("Arial");
             textCategoryBuilder.Size = 10d;
             textCategoryBuilder.Spacing = double.NaN;
