@@ -31,6 +31,15 @@ namespace Dalronia.Xml.Attributes {
 				return number;
 			}
 		}
+
+		/// <summary>
+		/// Number under the name the SVG renderer reads it by.
+		/// </summary>
+		public double Value {
+			get {
+				return number;
+			}
+		}
 		
 		public AttributeKind Unit {
 			get {

@@ -26,6 +26,9 @@ namespace Dalronia.Xml.Svg
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using TransformAttribute = Dalronia.Xml.Layout.Attributes2.TransformAttribute;
+	using LineCap2 = Dalronia.Drawing.LineCap2;
     /// <summary>
     /// Walks an element tree in one of four modes: Paint draws to the target, Measure grows
     /// measureBounds, Geometry feeds a PathBuilder, Clip feeds clipPath. Every Begin must be

@@ -12,6 +12,11 @@ namespace Dalronia.Xml.Layout.Attributes2
 		/// </summary>
 		public partial class TransformStep
 		{
+			/// <summary>The argument list and the transform's type under the names the SVG renderer reads.</summary>
+			public Dalronia.Xml.Attributes.ListAttribute Arguments { get { return arguments; } }
+
+			public int Kind { get { return transform.Type; } }
+
 			public void ToString(TextBuilder builder)
 			{
 				transform.ToString(builder);
