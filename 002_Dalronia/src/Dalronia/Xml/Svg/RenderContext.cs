@@ -29,6 +29,9 @@ namespace Dalronia.Xml.Svg
 	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using TransformAttribute = Dalronia.Xml.Layout.Attributes2.TransformAttribute;
 	using LineCap2 = Dalronia.Drawing.LineCap2;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
     /// <summary>
     /// Walks an element tree in one of four modes: Paint draws to the target, Measure grows
     /// measureBounds, Geometry feeds a PathBuilder, Clip feeds clipPath. Every Begin must be
@@ -357,16 +360,16 @@ namespace Dalronia.Xml.Svg
                 catch
                 {
                     source = null;
-                    log.Warning(ElementEventKind.ImageLoadFailed, string.Format("Can not open image file {0}.", path), state.Element);
+                    log.Warning(ElementEventKind.ImageNotFound, string.Format("Can not open image file {0}.", path), state.Element);
                 }
                 try
                 {
-                    image = target.Host.Resources.LoadImage(source, log, null);
+                    image = target.Host.Resources.GetOrAppend(source, log, null);
                 }
                 catch
                 {
-                    log.Warning(ElementEventKind.ImageLoadFailed, string.Format("Can not open image file {0} - Invalid or Unsupported image format.", path), state.Element);
-                    image = target.Host.Resources.LoadImage(null, log, null);
+                    log.Warning(ElementEventKind.ImageNotFound, string.Format("Can not open image file {0} - Invalid or Unsupported image format.", path), state.Element);
+                    image = target.Host.Resources.GetOrAppend(null, log, null);
                 }
                 if (image.IsCompact && !options.PrintNotFound)
                 {
