@@ -48,10 +48,10 @@ namespace Dalronia.Xml.Svg.Elements
 			double scale = 1.0;
 			if (Attributes[visitor.names.MarkerUnits].Type == 1)
 			{
-				scale = ((Dalronia.Xml.Attributes.ExpressionAttribute)visitor.CurrentElement.Attributes[visitor.names.StrokeWidth]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Radius) / visitor.GetLength3(Dalronia.Xml.Attributes.AttributeKind.None, Dalronia.Xml.Attributes.AttributeKind.Absolute2, Dalronia.Drawing.UnitResolverBase.LengthProperty.Radius);
+				scale = ((Dalronia.Xml.Attributes.LengthAttribute)visitor.CurrentElement.Attributes[visitor.names.StrokeWidth]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Radius) / visitor.GetLength3(Dalronia.Xml.Attributes.AttributeKind.None, Dalronia.Xml.Attributes.AttributeKind.Absolute2, Dalronia.Drawing.UnitResolverBase.LengthProperty.Radius);
 			}
-			double width = ((Dalronia.Xml.Attributes.ExpressionAttribute)Attributes[visitor.names.MarkerWidth]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Width);
-			double height = ((Dalronia.Xml.Attributes.ExpressionAttribute)Attributes[visitor.names.MarkerHeight]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Height);
+			double width = ((Dalronia.Xml.Attributes.LengthAttribute)Attributes[visitor.names.MarkerWidth]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Width);
+			double height = ((Dalronia.Xml.Attributes.LengthAttribute)Attributes[visitor.names.MarkerHeight]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Height);
 			this.bounds = new BoxSize(0.0, 0.0, width * scale, height * scale);
 			double viewX;
 			double viewY;
@@ -125,12 +125,12 @@ namespace Dalronia.Xml.Svg.Elements
 			}
 			// refX and refY are given in view box units. They are mapped into marker box units
 			// here, so this step needs the final transform above.
-			this.refX = ((Dalronia.Xml.Attributes.ExpressionAttribute)Attributes[visitor.names.RefX]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.X);
-			this.refY = ((Dalronia.Xml.Attributes.ExpressionAttribute)Attributes[visitor.names.RefY]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Y);
+			this.refX = ((Dalronia.Xml.Attributes.LengthAttribute)Attributes[visitor.names.RefX]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.X);
+			this.refY = ((Dalronia.Xml.Attributes.LengthAttribute)Attributes[visitor.names.RefY]).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Y);
 			this.transform.Transform(ref this.refX, ref this.refY);
 			// A value that is not an expression gives NaN, which Draw treats as automatic
 			// orientation.
-			Dalronia.Xml.Attributes.ExpressionAttribute orientAttribute = Attributes[visitor.names.Orient] as Dalronia.Xml.Attributes.ExpressionAttribute;
+			Dalronia.Xml.Attributes.LengthAttribute orientAttribute = Attributes[visitor.names.Orient] as Dalronia.Xml.Attributes.LengthAttribute;
 			if (orientAttribute != null)
 			{
 				this.orient = orientAttribute.GetLength(Dalronia.Xml.Attributes.AttributeKind.Radian, visitor, Dalronia.Drawing.UnitResolverBase.LengthProperty.Auto);
