@@ -26,6 +26,12 @@ namespace Dalronia.Xml.Svg
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using CssValueParser = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ListAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using TransformAttribute = Dalronia.Xml.Layout.Attributes2.TransformAttribute;
+	using LineCap2 = Dalronia.Drawing.LineCap2;
+	using ElementNode = Dalronia.Xml.IXmlNode;
+	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
     /// <summary>
     /// Walks an element tree in one of four modes: Paint draws to the target, Measure grows
     /// measureBounds, Geometry feeds a PathBuilder, Clip feeds clipPath. Every Begin must be
@@ -67,10 +73,10 @@ namespace Dalronia.Xml.Svg
             // The root state has no element, and CalculateBounds uses that null element to tell
             // the outermost drawing apart from a nested one.
             state = new RenderState(null, bounds, Matrix2.Identity);
-            options = (SvgInputOptions)target.Host.Settings[PageSetting.SvgInput];
+            options = (SvgInputOptions)target.Host.Configuration[PageSetting.SvgInput];
             // One device pixel in points: 72 points per inch divided by the configured DPI. At 96
             // DPI a pixel is 0.75 points.
-            double pixel = 72d / ((DocumentConfiguration)target.Host.Settings[PageSetting.Document]).Dpi;
+            double pixel = 72d / ((DocumentConfiguration)target.Host.Configuration[PageSetting.Document]).PixelsPerInch;
             unitFactors = new Dictionary<AttributeKind, double>();
             // Length factors convert to points. 72 / 25.4 is about 2.8346 points per millimeter,
             // and the Relative entry is ten times that.
@@ -354,16 +360,16 @@ namespace Dalronia.Xml.Svg
                 catch
                 {
                     source = null;
-                    log.Warning(ElementEventKind.ImageLoadFailed, string.Format("Can not open image file {0}.", path), state.Element);
+                    log.Warning(ElementEventKind.ImageNotFound, string.Format("Can not open image file {0}.", path), state.Element);
                 }
                 try
                 {
-                    image = target.Host.Resources.LoadImage(source, log, null);
+                    image = target.Host.Resources.GetOrAppend(source, log, null);
                 }
                 catch
                 {
-                    log.Warning(ElementEventKind.ImageLoadFailed, string.Format("Can not open image file {0} - Invalid or Unsupported image format.", path), state.Element);
-                    image = target.Host.Resources.LoadImage(null, log, null);
+                    log.Warning(ElementEventKind.ImageNotFound, string.Format("Can not open image file {0} - Invalid or Unsupported image format.", path), state.Element);
+                    image = target.Host.Resources.GetOrAppend(null, log, null);
                 }
                 if (image.IsCompact && !options.PrintNotFound)
                 {
