@@ -508,7 +508,11 @@ namespace Ui.Controls
 		// Defaults the constructor applies, one group each, in the order NodeTreeControl.3.cs declares the resets.
 		private void ResetBorderSettings()
 		{
+			// the built-in view controllers of the current mode first (resizing and layout go through them), then
 			// padding and border
+			ResetViewMode();
+			ResetPrimaryViewController();
+			ResetTooltip();
 			ResetBackColor();
 			ResetLayoutParts();
 			ResetBorderStyle();
@@ -644,8 +648,6 @@ namespace Ui.Controls
 			ResetCaptionVisible();
 			ResetRenderMode();
 			ResetFontStyle();
-			ResetTooltip();
-			ResetViewMode();
 		}
 
 		// Class resources
