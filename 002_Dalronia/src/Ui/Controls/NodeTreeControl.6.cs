@@ -3073,28 +3073,29 @@ namespace Ui.Controls
 		}
 
 		/// <summary>
-		/// The timer is restarted, so the hover delay counts from the most recent node and not the
-		/// first one.
+		/// NodeRenderer2 calls this on a second plain click on the only selected node: when the click
+		/// timer runs out, OnClickTimerTick (.7) lets the node's controller start editing its label. The
+		/// timer is restarted, so the delay counts from the most recent node and not the first one.
 		/// </summary>
 		internal void
 			BeginHoverNode(
 				TreeNode2
 				node)
 		{
-			hoverTimer.Stop( );
+			clickTimer.Stop( );
 
-			hoverNode  =  node;
+			clickedNode  =  node;
 
-			hoverTimer.Start( );
+			clickTimer.Start( );
 		}
 
 		internal void
 			ClearHoverNode(
 				)
 		{
-			hoverTimer.Stop( );
+			clickTimer.Stop( );
 
-			hoverNode  =  null;
+			clickedNode  =  null;
 		}
 
 		internal void

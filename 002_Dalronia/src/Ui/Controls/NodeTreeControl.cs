@@ -412,7 +412,8 @@ namespace Ui.Controls
 		private Timer scrollTimer { get { return dragScrollTimer; } }
 		private Timer autoScrollTimer { get { return dragScrollTimer; } }
 		private Timer clickTimer { get { return editTimer; } }
-		private TreeNode2 mouseOverNode { get { return hoverNode; } }
+		// The hover timer runs while something is dragged over a node (OnDragOver in .6); its tick expands that node.
+		private TreeNode2 mouseOverNode { get { return dragTargetNode; } }
 		// Dispose (.5) releases the colour table last, with the theme renderers.
 		private Ui.Rendering.ColorScheme renderCache { get { return colorScheme; } }
 		private bool dragScrollUp;
