@@ -43,8 +43,10 @@ namespace Ui.Controls
 		None,
 		Single,
 		Multiple,
-		Standard,
-		HotTrack,
+		// The default (ResetRenderMode): a click selects one node. ApplySelectionWithModifiers (.6) knows
+		// only None, Single and Multiple, so the default is single selection under another name.
+		Standard = Single,
+		HotTrack = 4,
 		Browse
 	}
 
