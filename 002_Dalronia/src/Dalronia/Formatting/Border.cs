@@ -15,7 +15,7 @@ namespace Dalronia.Formatting
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
-	internal class Border : IComparable<Border>, IEquatable<Border>
+	public class Border : IComparable<Border>, IEquatable<Border>
 	{
 		/// <summary>
 		/// Collects one side's border from several attributes. Each setter keeps a value only when
@@ -161,7 +161,7 @@ namespace Dalronia.Formatting
 			}
 		}
 
-        public class BorderParser
+        internal class BorderParser
         {
             private readonly SideMap<BorderBuilder> boders;
 

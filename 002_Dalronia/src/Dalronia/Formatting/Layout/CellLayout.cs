@@ -12,6 +12,8 @@ namespace Dalronia.Formatting.Layout
 	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using Span = Dalronia.Formatting.Layout.Direction;
+	using ExpandableRange = Dalronia.FlowNode;
+	using CellProperty = Dalronia.Formatting.Layout.DataKey;
     public partial class CellLayout : Track.ITrackOwner
     {
         public const Edge Unset = (Edge)(-1);
@@ -197,7 +199,7 @@ namespace Dalronia.Formatting.Layout
                 }
                 else
                 {
-                    ValueMap<Interval> originalProcessContents = AxisValues;
+                    SideMap<Interval> originalProcessContents = AxisValues;
                     // A NaN stored extent means nothing was recorded, so the run is left
                     // unchanged.
                     if (!Double.IsNaN(originalProcessContents[Parent.Span.End].n1D19) && originalProcessContents[Parent.Span.End].n1D19 > processContext.currentRun.n2466(Parent.Span.End))
@@ -219,7 +221,7 @@ namespace Dalronia.Formatting.Layout
             // Head rows are formatted once per table. A later call reuses the stored extent,
             // because FormatPart throws if StartAnchor is already set.
             if (context.Table.n8B2D > 0 && context.Table.n9009.StartAnchor == null)
-                context.Table.n9009.Extent = FormatPart(ContentLayout.n8BB3, context, processContext);
+                context.Table.n9009.Extent = FormatPart(ContentLayout.Head, context, processContext);
 
             if (context.Table.n8B2D > 0)
             {
@@ -233,7 +235,7 @@ namespace Dalronia.Formatting.Layout
             // Foot rows are formatted once, like the head, and their height is then reserved at
             // the end edge.
             if (context.Table.n8B2F > 0 && context.Table.n9009.EndAnchor == null)
-                context.Table.n9009.Pivot = FormatPart(ContentLayout.n8BB5, context, processContext);
+                context.Table.n9009.Pivot = FormatPart(ContentLayout.Foot, context, processContext);
 
             if (context.Table.n8B2F > 0)
             {
@@ -328,7 +330,7 @@ namespace Dalronia.Formatting.Layout
             CellGrid partSizes;
             switch (partType)
             {
-                case ContentLayout.n8BB3:
+                case ContentLayout.Head:
                     if (context.Table.n9009.StartAnchor != null)
                         throw new InvalidOperationException("Head have already formatted.");
                     partStart = 0;
@@ -337,7 +339,7 @@ namespace Dalronia.Formatting.Layout
                     context.Table.n9009.StartAnchor = new CellGrid(context.Table.n8B2D, context.Table.Columns);
                     partSizes = context.Table.n9009.StartAnchor;
                     break;
-                case ContentLayout.n8BB5:
+                case ContentLayout.Foot:
                         if (context.Table.n9009.EndAnchor != null)
                             throw new InvalidOperationException("Foot have already formatted.");
                         // Foot rows follow the head and body rows, so partStart offsets the
@@ -550,7 +552,7 @@ namespace Dalronia.Formatting.Layout
             double tableHeight = 0;
             switch (partType)
             {
-            case ContentLayout.n8BB3:
+            case ContentLayout.Head:
                 if (context.Table.n60E0[0].n90BD)
                 {                    
                     tableHeight += context.Table.n60E0[0].n90BF/2;
@@ -560,7 +562,7 @@ namespace Dalronia.Formatting.Layout
                     }
                 }
                 break;
-            case ContentLayout.n8BB5:
+            case ContentLayout.Foot:
                 if (context.Table.n60E0[context.Table.n9009.SelectedIndex - 1].n90BD)
                 {
                     tableHeight += context.Table.n60E0[context.Table.n9009.SelectedIndex - 1].n90BF/2;
