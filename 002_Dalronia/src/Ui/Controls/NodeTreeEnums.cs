@@ -119,7 +119,9 @@ namespace Ui.Controls
 	{
 		Default,
 		Groups,
-		Outlook
+		// The presets (ApplyStyle) choose Groups; the controller switches (LayoutStyle, RenderBehavior,
+		// ViewControllerMode) know Default and Outlook: the group look under its other name.
+		Outlook = Groups
 	}
 
 	/// <summary>
