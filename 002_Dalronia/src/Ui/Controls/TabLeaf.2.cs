@@ -40,6 +40,9 @@ namespace Ui.Controls
 		private TabDragHandlerBase dragHandler;
 		private TabControl tabControl;
 
+		// The owning control (TabNode.Context), under the name this file reads.
+		private TabbedGroupsControl TabbedGroups { get { return Context; } }
+
 		static TabLeaf()
 		{
 			images = Ui.Rendering.ResourceLoader.LoadBitmapStrip(typeof(TabbedGroupsControl), "Crownwood.DotNetMagic.Resources.ImagesTabbedGroups.bmp", 
