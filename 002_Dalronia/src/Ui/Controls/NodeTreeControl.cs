@@ -412,7 +412,8 @@ namespace Ui.Controls
 		private Timer scrollTimer { get { return dragScrollTimer; } }
 		private Timer autoScrollTimer { get { return dragScrollTimer; } }
 		private Timer clickTimer { get { return editTimer; } }
-		private TreeNode2 mouseOverNode { get { return hoverNode; } }
+		// The hover timer runs while something is dragged over a node (OnDragOver in .6); its tick expands that node.
+		private TreeNode2 mouseOverNode { get { return dragTargetNode; } }
 		// Dispose (.5) releases the colour table last, with the theme renderers.
 		private Ui.Rendering.ColorScheme renderCache { get { return colorScheme; } }
 		private bool dragScrollUp;
@@ -508,7 +509,11 @@ namespace Ui.Controls
 		// Defaults the constructor applies, one group each, in the order NodeTreeControl.3.cs declares the resets.
 		private void ResetBorderSettings()
 		{
+			// the built-in view controllers of the current mode first (resizing and layout go through them), then
 			// padding and border
+			ResetViewMode();
+			ResetPrimaryViewController();
+			ResetTooltip();
 			ResetBackColor();
 			ResetLayoutParts();
 			ResetBorderStyle();
@@ -644,8 +649,6 @@ namespace Ui.Controls
 			ResetCaptionVisible();
 			ResetRenderMode();
 			ResetFontStyle();
-			ResetTooltip();
-			ResetViewMode();
 		}
 
 		// Class resources

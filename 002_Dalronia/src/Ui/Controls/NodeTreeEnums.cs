@@ -43,8 +43,10 @@ namespace Ui.Controls
 		None,
 		Single,
 		Multiple,
-		Standard,
-		HotTrack,
+		// The default (ResetRenderMode): a click selects one node. ApplySelectionWithModifiers (.6) knows
+		// only None, Single and Multiple, so the default is single selection under another name.
+		Standard = Single,
+		HotTrack = 4,
 		Browse
 	}
 
@@ -117,7 +119,9 @@ namespace Ui.Controls
 	{
 		Default,
 		Groups,
-		Outlook
+		// The presets (ApplyStyle) choose Groups; the controller switches (LayoutStyle, RenderBehavior,
+		// ViewControllerMode) know Default and Outlook: the group look under its other name.
+		Outlook = Groups
 	}
 
 	/// <summary>
