@@ -1459,7 +1459,7 @@ namespace Dalronia.Fonts
 			cff.Save( output );
 		}
 
-		public int SaveAsType1( Stream output, Type1Font.SaveFormat format )
+		public int SaveAsType1( Stream output, Programs.Type1Font.SaveFormat format )
 		{
 			DictionaryValue type1Dict = new DictionaryValue();
 			DictionaryValue fontInfo = new DictionaryValue();
@@ -1692,7 +1692,7 @@ namespace Dalronia.Fonts
 
 			type1Dict[ PostScriptKeywords.CharStrings ] = charStringDict;
 
-			Type1Font type1Font = new Type1Font( type1Dict );
+			Programs.Type1Font type1Font = new Programs.Type1Font( type1Dict );
 			return type1Font.Save( output, format );
 		}
 
@@ -1959,7 +1959,7 @@ namespace Dalronia.Fonts
 					result = SaveAsTrueType( stream );
 					break;
 				case FontKind.CompactFontFormat:
-					result = SaveAsType1( stream, Type1Font.SaveFormat.Binary );
+					result = SaveAsType1( stream, Programs.Type1Font.SaveFormat.Binary );
 					break;
 				case FontKind.TrueTypeWithPost:
 					result = SaveAsWoff( stream );

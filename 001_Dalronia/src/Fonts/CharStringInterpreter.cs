@@ -1164,7 +1164,7 @@ namespace Dalronia.Fonts
             CharStringBase charstring = null;
             if (m_Font.Kind == 0)
             {
-                charstring = ((Type1Font)m_Font).GetSubr((int)index);
+                charstring = ((Programs.Type1Font)m_Font).GetSubr((int)index);
             }
             else if (m_Font.Kind == FontKind.Cff)
             {
@@ -1347,8 +1347,8 @@ namespace Dalronia.Fonts
             switch (m_Font.Kind)
             {
                 case FontKind.CompactFontFormat:
-                    cs1 = ((Type1Font)m_Font).GetCharString((int)baseChar);
-                    cs2 = ((Type1Font)m_Font).GetCharString((int)accentChar);
+                    cs1 = ((Programs.Type1Font)m_Font).GetCharString((int)baseChar);
+                    cs2 = ((Programs.Type1Font)m_Font).GetCharString((int)accentChar);
                     break;
                 case FontKind.Cff:
                     charStrings = (ArrayValue)((CffFontFile)m_Font)[PostScriptKeywords.CharStrings];

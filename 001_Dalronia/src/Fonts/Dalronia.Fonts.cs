@@ -611,7 +611,7 @@ namespace Dalronia.Fonts {
 			ctr.Commands = new PathCommandList();
 			switch (font.Kind) {
 				case FontKind.CompactFontFormat:
-					((Type1Font)font).Render((int)c,ctr);
+					((Programs.Type1Font)font).Render((int)c,ctr);
 					break;
 				case FontKind.Type0:
 					((MultipleMasterFont)font).DrawGlyph((int)c,ctr,null);
@@ -642,7 +642,7 @@ namespace Dalronia.Fonts {
 		public int GetAdvance(char c) {
 			switch (font.Kind) {
 				case FontKind.CompactFontFormat:
-					return ((Type1Font)font).GetWidth((int)c);
+					return ((Programs.Type1Font)font).GetWidth((int)c);
 				case FontKind.Type0:
 					CffGlyphRef pos = new CffGlyphRef();
 					pos.Kind = CffGlyphRef.GlyphReferenceKind.ByIndex;

@@ -289,7 +289,7 @@ namespace Dalronia.Fonts
 		  return weights;
 		}
 
-		public Type1Font CreateInstance(int[] designVector)
+		public Programs.Type1Font CreateInstance(int[] designVector)
 		{
 		  DictionaryValue privateDict = (DictionaryValue)this[PostScriptKeywords.FontInfo];
 		  int numAxis = ((ArrayValue)privateDict[PostScriptKeywords.BlendAxisTypes]).Count;
@@ -410,7 +410,7 @@ namespace Dalronia.Fonts
 			}
 
 		  WeightVector = oldWeightVector;
-		  Type1Font font = new Type1Font(outfont);
+		  Programs.Type1Font font = new Programs.Type1Font(outfont);
 		  return font;
 		}
 		public string[] AxisNames

@@ -1270,13 +1270,13 @@ namespace Dalronia.Fonts {
 		/// <summary>
 		/// Converts OTF to CFF (PostScript Type 1 or Type 0 Font)
 		/// </summary>
-		public int SaveAsCff(System.IO.Stream output, Type1Font.SaveFormat format) {
+		public int SaveAsCff(System.IO.Stream output, Programs.Type1Font.SaveFormat format) {
 			return SaveAsCff(output,format,true);
 		}
 		/// <summary>
 		/// Converts OTF to CFF (PostScript Type 1 or Type 0 Font)
 		/// </summary>
-		public int SaveAsCff(System.IO.Stream output, Type1Font.SaveFormat format, bool allGlyphs) {
+		public int SaveAsCff(System.IO.Stream output, Programs.Type1Font.SaveFormat format, bool allGlyphs) {
 			FlushChanges();
 			DictionaryValue fontDict=new DictionaryValue();
 			DictionaryValue fontInfo=new DictionaryValue();
@@ -1455,7 +1455,7 @@ namespace Dalronia.Fonts {
 
 			fontDict[PostScriptKeywords.CharStrings]=charStrings;
 			
-			Type1Font type1=new Type1Font(fontDict);
+			Programs.Type1Font type1=new Programs.Type1Font(fontDict);
 			int result=type1.Save(output,format);
 			return result;
 		}
@@ -1780,7 +1780,7 @@ namespace Dalronia.Fonts {
 					result=SaveAsTrueType(output);
 					break;
 				case FontKind.CompactFontFormat:
-					result=SaveAsCff(output,Type1Font.SaveFormat.Binary);
+					result=SaveAsCff(output,Programs.Type1Font.SaveFormat.Binary);
 					break;
 				case FontKind.Cff:
 					result=SaveAsCidCff(output,true);

@@ -1105,7 +1105,7 @@ namespace Dalronia.Fonts
         /// <param name="stream">Stream where font should be writed.</param>
         /// <param name="format">Output format.</param>
         /// <param name="allGlyphs">Whether all glyphs or only the encoded ones are written.</param>
-        public int WriteCffFont(Stream stream, Type1Font.SaveFormat format, bool allGlyphs)
+        public int WriteCffFont(Stream stream, Programs.Type1Font.SaveFormat format, bool allGlyphs)
         {
             // Builds a Type 1 font from the TrueType outlines. Pending table changes are flushed
             // first so the tables read below are current.
@@ -1364,7 +1364,7 @@ namespace Dalronia.Fonts
             }
             fontDict[PostScriptKeywords.CharStrings] = charStrings;
 
-            Type1Font font = new Type1Font(fontDict);
+            Programs.Type1Font font = new Programs.Type1Font(fontDict);
             int returns = font.Save(stream, format);
             return returns;
         }
@@ -2316,7 +2316,7 @@ namespace Dalronia.Fonts
             switch (type)
             {
                 case FontKind.CompactFontFormat:
-                    returns = this.WriteCffFont(Stream, Type1Font.SaveFormat.Binary, true);
+                    returns = this.WriteCffFont(Stream, Programs.Type1Font.SaveFormat.Binary, true);
                     break;
                 case FontKind.Cff:
                     returns = this.WriteTrueTypeFont(Stream, true);

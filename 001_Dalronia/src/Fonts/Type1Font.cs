@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Dalronia.Core;
 
-namespace Dalronia.Fonts
+namespace Dalronia.Fonts.Programs
 {
     /// <summary>
     ///     Type 1 font.

@@ -863,7 +863,7 @@ namespace Dalronia.Fonts
 
 		public int SaveAsCff(
 			System.IO.Stream output,
-			Type1Font.SaveFormat format)
+			Programs.Type1Font.SaveFormat format)
 		{
 			// Backup
 			DictionaryValue original = this.fontDictionary;
@@ -964,7 +964,7 @@ namespace Dalronia.Fonts
 			}
 
 			newDict[PostScriptKeywords.CharStrings] = charList;
-			Type1Font type1Font = new Type1Font(newDict);
+			Programs.Type1Font type1Font = new Programs.Type1Font(newDict);
 			int res = type1Font.Save(output, format);
 			return res;
 		}
@@ -1253,7 +1253,7 @@ namespace Dalronia.Fonts
 					result = SaveAsType1(output);
 					break;
 				case FontKind.CompactFontFormat:
-					result = SaveAsCff(output, Type1Font.SaveFormat.Binary);
+					result = SaveAsCff(output, Programs.Type1Font.SaveFormat.Binary);
 					break;
 				case FontKind.OpenType:
 					result = SaveAsOpenType(output);

@@ -412,7 +412,7 @@ namespace Dalronia.Fonts {
     /// <summary>
     /// Creates AFM font from Type 1 representation.
     /// </summary>
-    public static bool Create(Type1Font font, Stream output) {
+    public static bool Create(Programs.Type1Font font, Stream output) {
       CffValue value;
 
 
@@ -868,7 +868,7 @@ namespace Dalronia.Fonts {
         case FontKind.TrueType2:
           return Create((TrueTypeFont)font, output);
         case FontKind.CompactFontFormat:
-          return Create((Type1Font)font, output);
+          return Create((Programs.Type1Font)font, output);
         case FontKind.Cff:
           return Create((CffFontFile)font, output);
       }
