@@ -8,7 +8,7 @@ using Dalronia.Xml.Collections;
 using System;
 using System.Collections.Generic;
 using System.Xml;
-namespace Dalronia.Formatting.Contents
+namespace Dalronia.Formatting.Contents.Fo
 {
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
