@@ -95,6 +95,16 @@ namespace Dalronia.Numbering
 			return FindChild(nameKey);
 		}
 
+		public StyledElement n759C(int nameKey)
+		{
+			return FindChild(nameKey);
+		}
+
+		public StyledElement GetElement(int nameKey)
+		{
+			return FindChild(nameKey);
+		}
+
 		/// <summary>
 		/// The id of the element's local name in the name table.
 		/// </summary>
