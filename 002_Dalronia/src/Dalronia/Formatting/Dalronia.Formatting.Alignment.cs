@@ -148,6 +148,18 @@ namespace Dalronia.Formatting
 	    public Geometry.BoxFrame Source;
 
 		/// <summary>
+		/// The fields under the names the cell layout's twin of LayoutBox.5's line placement reads
+		/// them by (CellLayout.6: the same cases in the same order).
+		/// </summary>
+		public double n5FD5 { get { return ScaledAscent; } set { ScaledAscent = value; } }
+		public double n5FD4 { get { return ScaledDescent; } set { ScaledDescent = value; } }
+		public double n5FF9 { get { return StartExtent; } set { StartExtent = value; } }
+		public double n5FFA { get { return EndExtent; } set { EndExtent = value; } }
+		public double n6001 { get { return AboveMax; } set { AboveMax = value; } }
+		public double n6002 { get { return BelowMax; } set { BelowMax = value; } }
+		public Geometry.BoxFrame n3C8D { get { return Source; } set { Source = value; } }
+
+		/// <summary>
 		/// Both factories build from CreateFromContent and then replace Metrics with a box-based
 		/// variant. The anchor metric chosen for the content is kept.
 		/// </summary>
