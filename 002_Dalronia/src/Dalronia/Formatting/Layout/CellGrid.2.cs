@@ -137,6 +137,11 @@ namespace Dalronia.Formatting.Layout {
             return heights[row - firstRow];
         }
 
+        /// <summary>GetHeight under the name the cell layout reads it by (the left-out CellGrid.cs's).</summary>
+        public double GetRowHeight(int row) {
+            return GetHeight(row);
+        }
+
         public void AddHeight(double height) {
             heights.Add(height);
         }
