@@ -814,6 +814,12 @@ namespace Dalronia.Formatting.Layout
     internal Coordinate sizing;
     public List<StageRecord> Children;
 
+    /// <summary>The sizing under the name the cell layout reads it by (the solver's twin reads Spec there).</summary>
+    internal Coordinate n601A
+    {
+      get { return sizing; }
+    }
+
     public StageRecord(Track.ITrackOwner key, Track fromStage, Track toStage, Coordinate sizing)
     {
       this.Key = key;
