@@ -173,6 +173,12 @@ namespace Dalronia.Formatting
 			return GetSize(side);
 		}
 
+		/// <summary>GetSize as the cell layout's two-pass width measurement reads the run (LayoutBox.MeasureExtent, its twin, returns GetSize).</summary>
+		public double Shift(Side side)
+		{
+			return GetSize(side);
+		}
+
 		/// <summary>A copy of the current lengths.</summary>
 		public EdgeValues ToSides()
 		{
