@@ -20,6 +20,15 @@ namespace Dalronia.Formatting
 		public CellRange range;
 		public Double offset;
 
+		/// <summary>
+		/// The fields under the names the table cell layout (LayoutBox.9) uses; its twin in
+		/// CellLayout.2 sets LayoutState's leftRun, rightRun, currentRun and Kind in the same places
+		/// (the copy constructors pair previousElement with leftRun and currentElement with currentRun).
+		/// </summary>
+		public ContentBuilder Available { get { return previousElement; } set { previousElement = value; } }
+		public ContentBuilder ContentArea { get { return currentElement; } set { currentElement = value; } }
+		public Solver Solver { get { return document; } set { document = value; } }
+
 		public ContextState() { }
 		
 		/// <summary>
