@@ -11,6 +11,17 @@ namespace Dalronia.Formatting.Layout
 	{
 		internal readonly List<LayoutBox> items = new List<LayoutBox> ();
 
+		/// <summary>The list itself, under the names the box layout reads it by.</summary>
+		internal List<LayoutBox> Items
+		{
+			get { return items; }
+		}
+
+		internal List<LayoutBox> n0206
+		{
+			get { return items; }
+		}
+
 		public void Add (LayoutBox item)
 		{
 			items.Add (item);
