@@ -4,6 +4,7 @@ using Dalronia.Formatting.Contents.Positions;
 
 namespace Dalronia.Formatting.Layout
 {
+	using Axes = Dalronia.SideHelper;
 	/// <summary>
 	/// Стек-фрейм, содержит внутри себя несколько линий (FormatNode) - стек-трасс.
 	/// </summary>
@@ -103,7 +104,7 @@ namespace Dalronia.Formatting.Layout
 						for (int i = a1.Parent.Keys.IndexOf(a1) + 1; i < a1.Parent.Keys.Count; i++)
 							first.Append(a1.Parent.Keys[i].EndPoint, !(a1.Parent.Keys[i].Dir == RootStage.Dir));
 					}
-					first.Append(a1.Parent.Get(Formatting.Measure.GetMajor(RootStage.Dir), true), true);
+					first.Append(a1.Parent.Get(Axes.Normal(RootStage.Dir), true), true);
 					first.Merge(a1.Parent.Get(RootStage.Dir, false), false);
 					a1 = a1.Parent;
 				}
@@ -113,7 +114,7 @@ namespace Dalronia.Formatting.Layout
 				if (a2.Level >= a1.Level + 1)
 				{
 					second.Append(a2.Tail, !(a2.Parent.Dir == RootStage.Dir));
-					second.Append(a2.Parent.Get(Formatting.Measure.GetMajor(RootStage.Dir), false), true);
+					second.Append(a2.Parent.Get(Axes.Normal(RootStage.Dir), false), true);
 					second.Merge(a2.Parent.Get(RootStage.Dir, false), false);
 					a2 = a2.Parent;
 				}
@@ -156,7 +157,7 @@ namespace Dalronia.Formatting.Layout
 					result.Append(second, false);
 				}
 
-				result.Append(a1.Parent.Get(Formatting.Measure.GetMajor(RootStage.Dir), true), true);
+				result.Append(a1.Parent.Get(Axes.Normal(RootStage.Dir), true), true);
 				result.Merge(a1.Parent.Get(RootStage.Dir, true), false);
 	
 				node = a1.Parent;
@@ -165,7 +166,7 @@ namespace Dalronia.Formatting.Layout
 			while (node.Parent != null)
 			{
 				node = node.Parent;
-				result.Append(node.Get(Formatting.Measure.GetMajor(RootStage.Dir), true), true);
+				result.Append(node.Get(Axes.Normal(RootStage.Dir), true), true);
 				result.Merge(node.Get(RootStage.Dir, true), false);
 			}
 
@@ -219,7 +220,7 @@ namespace Dalronia.Formatting.Layout
 					else
 					{
 						scratch.Merge(node.Current, true);
-						scratch.Append(node.Get(Formatting.Measure.GetMajor(dir), true), true);
+						scratch.Append(node.Get(Axes.Normal(dir), true), true);
 					}
 					node = node.Parent;
 				}
@@ -259,7 +260,7 @@ namespace Dalronia.Formatting.Layout
 					else
 					{
 						if (node.Stage != box) scratch.Merge(node.Current, true);
-						scratch.Append(node.Get(Formatting.Measure.GetMajor(dir), true), true);
+						scratch.Append(node.Get(Axes.Normal(dir), true), true);
 					}
 					node = node.Parent;
 				}
@@ -290,7 +291,7 @@ namespace Dalronia.Formatting.Layout
 					else
 					{
 						profile.Merge(node.Current, true);
-						profile.Append(node.Get(Formatting.Measure.GetMajor(dir), true), true);
+						profile.Append(node.Get(Axes.Normal(dir), true), true);
 					}
 					node = node.Parent;
 				}
@@ -330,7 +331,7 @@ namespace Dalronia.Formatting.Layout
 					{
 						scratch.Merge(node.Current, true);
 						scratch.Merge(node.EndPoint, true);
-						scratch.Append(node.Get(Formatting.Measure.GetMajor(dir), true), true);
+						scratch.Append(node.Get(Axes.Normal(dir), true), true);
 					}
 					node = node.Parent;
 				}
@@ -365,7 +366,7 @@ namespace Dalronia.Formatting.Layout
 					{
 						scratch.Merge(node.Current, true);
 						scratch.Merge(node.EndPoint, true);
-						scratch.Append(node.Get(Formatting.Measure.GetMajor(dir), true), true);
+						scratch.Append(node.Get(Axes.Normal(dir), true), true);
 					}
 					node = node.Parent;
 				}
@@ -394,7 +395,7 @@ namespace Dalronia.Formatting.Layout
 			{
 				// Nested stages must run along the root direction or parallel to it; a crossing
 				// direction throws.
-				if ((dir != RootStage.Dir) && !(Formatting.Measure.IsParallel(dir, RootStage.Dir)))
+				if ((dir != RootStage.Dir) && !(Axes.IsParallel(dir, RootStage.Dir)))
 					throw new InvalidOperationException("Invalid stage direction");
 
 				FormatNode previous = currentStage;
@@ -742,7 +743,7 @@ namespace Dalronia.Formatting.Layout
 				else
 				{
 					scratch.Merge(node.Tail, true);
-					scratch.Append(node.Parent.Get(Formatting.Measure.GetMajor(RootStage.Dir), true), true);
+					scratch.Append(node.Parent.Get(Axes.Normal(RootStage.Dir), true), true);
 				}
 			}
 
@@ -756,7 +757,7 @@ namespace Dalronia.Formatting.Layout
 		{
 			if(side == RootStage.Dir)
 				return points[points.Count - 1].Extent;
-			if(Formatting.Measure.IsParallel(side, RootStage.Dir))
+			if(Axes.IsParallel(side, RootStage.Dir))
 				return points[points.Count - 1].Extent;
 			// Only the root direction, or one parallel to it, has an extent; any other side
 			// throws.
