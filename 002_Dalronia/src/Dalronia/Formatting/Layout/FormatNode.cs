@@ -429,6 +429,16 @@ namespace Dalronia.Formatting.Layout
         internal AreaBase Owner { get { return this.Area; } }
         internal int Level { get { return this.Depth; } }
         internal bool IsFlexible { get { return this.Closed; } }
+        /// <summary>
+        /// StageStack.Begin/End/ExpandSegment pair these with Track's LastChild, EffectiveMode,
+        /// OwnInner/OwnOuter and ResolvedMode in the same places.
+        /// </summary>
+        internal FormatNode Wrapper { get { return this.LastChild; } }
+        internal FormatNode Enclosing { get { return this.LastChild; } }
+        internal LengthSpec Intermediates { get { return this.Spec; } }
+        internal MetricNode Mode { get { return this.flowInner; } set { this.flowInner = value; } }
+        internal MetricNode InitialMode { get { return this.flowOuter; } }
+        internal LengthSpec? Attributes { get { return this.spec; } set { this.spec = value; } }
 
         internal void Close()
         {

@@ -221,6 +221,11 @@ namespace Dalronia.Formatting.Layout
 			{
 				return SpaceSequence.LengthAt(low, mid, high, position) + SpaceSequence.LengthAt(n116E, position) + SpaceSequence.LengthAt(n35F1, position) + SpaceSequence.LengthAt(n13CC, position);
 			}
+
+			public double GetLength()
+			{
+				return GetLength(0.0);
+			}
 		}
 	}
 }
