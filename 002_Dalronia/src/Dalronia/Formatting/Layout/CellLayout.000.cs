@@ -16,7 +16,7 @@ namespace Dalronia.Formatting.Layout {
         [Dalronia.n35D0.Tracked]
         internal SideMap<bool> Dirty = new SideMap<bool>();
 
-        protected internal Position Origin = Position.NaN;
+        protected internal Position Origin = Dalronia.Vector.NaN;
 
         private readonly SpanOrderComparer spanComparer = new SpanOrderComparer();
         private readonly EndOrderComparer endComparer = new EndOrderComparer();
