@@ -110,6 +110,20 @@ namespace Dalronia.Formatting.Layout
             get { return clipped; }
         }
 
+        /// <summary>
+        /// The fourth and third flags as CellLayout.000 reads them: its inline-content placement
+        /// and SkipContent are LayoutBox's with Style.IsTerminal and ArrangeFixed's Style.IsDeferred.
+        /// </summary>
+        public bool HasInlineContent
+        {
+            get { return withMargins; }
+        }
+
+        public bool IsSkippable
+        {
+            get { return clipped; }
+        }
+
         /// <summary>The kind under the name the cell layout reads it by.</summary>
         public ElementKind n015D
         {
