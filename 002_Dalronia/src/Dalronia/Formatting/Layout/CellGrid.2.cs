@@ -146,6 +146,11 @@ namespace Dalronia.Formatting.Layout {
             heights.Add(height);
         }
 
+        /// <summary>AddHeight under the name the cell layout calls it by after each row (LayoutBox.10's twin: AddRowHeight).</summary>
+        public void AppendRow(double height) {
+            AddHeight(height);
+        }
+
         public void SetHeight(int row, double height) {
             heights[row - firstRow] = height;
         }
