@@ -205,7 +205,7 @@ namespace Dalronia.Formatting.Layout
 					{
 						context.Left.Append(context.Fill2, false);
 						context.Left.Append(context.Outline, false);
-						context.Left.Append(context.Position.FontSize * context.Position.CharSpacing, context.Outline.IsElastic);
+						context.Left.Append(context.Position.FontSize * context.Position.CharSpacing, context.Outline.IsNegated);
 						context.Left.Append(context.Fill2, false);
 					}
 					else
