@@ -141,19 +141,80 @@ namespace Dalronia.Formatting.Layout
 
 		/// <summary>
 		/// A length that drops out at an edge like a conditional space (conditional true), or a
-		/// plain fixed length. A conditional length is a forced space, so it adds to the spaces
-		/// beside it instead of competing with them.
+		/// plain fixed length. A conditional length goes with the spaces pending before it: it is
+		/// added to each of their values, so it drops out exactly when they do (the letter spacing
+		/// after a word space); with no space pending it is a forced conditional space of its own.
 		/// </summary>
 		internal void AppendLength(double length, bool conditional)
 		{
-			if (conditional)
+			if (!conditional)
+			{
+				AppendLength(length, length, length);
+				return;
+			}
+			CheckWritable();
+			Sentinels pending = hasLength ? trailing : leading;
+			if (pending == null || ReferenceEquals(pending, Sentinels.Empty))
 			{
 				AppendSpace(Sentinels.Create(length, Sentinels.ForcedPriority, true));
 			}
+			else if (hasLength)
+			{
+				trailing = Widen(trailing, length);
+			}
 			else
 			{
-				AppendLength(length, length, length);
+				leading = Widen(leading, length);
 			}
+		}
+
+		private static Sentinels.Data Widen(Sentinels.Data data, double length)
+		{
+			if (data == null || ReferenceEquals(data, Sentinels.EmptyData))
+			{
+				return data;
+			}
+			return new Sentinels.Data(data.Min + length, data.Mode + length, data.Max + length, data.Rank);
+		}
+
+		private static Sentinels Widen(Sentinels space, double length)
+		{
+			Sentinels.SimpleFuzzy simple = space as Sentinels.SimpleFuzzy;
+			if (simple != null)
+			{
+				return new Sentinels.SimpleFuzzy(Widen(simple.Data, length), simple.IsNegated);
+			}
+			return MapSlots((Sentinels.CompositeFuzzy)space, delegate(Sentinels.Data data) { return Widen(data, length); });
+		}
+
+		/// <summary>
+		/// A composite with each slot mapped; slots that shared one value keep sharing the mapped
+		/// one (the unions tell shared slots apart by reference).
+		/// </summary>
+		private static Sentinels.CompositeFuzzy MapSlots(Sentinels.CompositeFuzzy composite, System.Converter<Sentinels.Data, Sentinels.Data> map)
+		{
+			System.Collections.Generic.List<Sentinels.Data> from = new System.Collections.Generic.List<Sentinels.Data>(4);
+			System.Collections.Generic.List<Sentinels.Data> to = new System.Collections.Generic.List<Sentinels.Data>(4);
+			System.Converter<Sentinels.Data, Sentinels.Data> once = delegate(Sentinels.Data data)
+			{
+				for (int i = 0; i < from.Count; i++)
+				{
+					if (ReferenceEquals(from[i], data))
+					{
+						return to[i];
+					}
+				}
+				Sentinels.Data mapped = map(data);
+				from.Add(data);
+				to.Add(mapped);
+				return mapped;
+			};
+			Sentinels.CompositeFuzzy result = new Sentinels.CompositeFuzzy(composite);
+			result.TrueTrue = once(composite.TrueTrue);
+			result.TrueFalse = once(composite.TrueFalse);
+			result.FalseTrue = once(composite.FalseTrue);
+			result.FalseFalse = once(composite.FalseFalse);
+			return result;
 		}
 
 		internal void PrependLength(double length, bool conditional)
@@ -231,13 +292,7 @@ namespace Dalronia.Formatting.Layout
 			{
 				return new Sentinels.SimpleFuzzy(Fix(simple.Data, position), simple.IsNegated);
 			}
-			Sentinels.CompositeFuzzy composite = (Sentinels.CompositeFuzzy)space;
-			Sentinels.CompositeFuzzy result = new Sentinels.CompositeFuzzy(composite);
-			result.TrueTrue = Fix(composite.TrueTrue, position);
-			result.TrueFalse = Fix(composite.TrueFalse, position);
-			result.FalseTrue = Fix(composite.FalseTrue, position);
-			result.FalseFalse = Fix(composite.FalseFalse, position);
-			return result;
+			return MapSlots((Sentinels.CompositeFuzzy)space, delegate(Sentinels.Data data) { return Fix(data, position); });
 		}
 
 		/// <summary>A space group read the other way: its start and end conditions change places.</summary>
