@@ -663,112 +663,112 @@ namespace Ui.Controls
 #endregion
 
 #region	Theme handling
-		private void ResetThemeProperties() {
+		private void ResetStyle() {
 			ResetPrimaryViewController();
-			ResetSetting001();
-			ResetSetting002();
+			ResetCurrentNode();
+			ResetPathSeparator();
 			this.ResetBackColor();
-			ResetSetting003();
-			ResetSetting004();
-			ResetSetting005();
-			ResetSetting006();
-			ResetSetting007();
-			ResetSetting008();
-			ResetSetting009();
-			ResetSetting010();
-			ResetSetting011();
-			ResetSetting012();
-			ResetSetting013();
-			ResetSetting014();
-			ResetSetting015();
-			ResetSetting016();
-			ResetSetting017();
-			ResetCheckStyle();
-			ResetSetting018();
-			ResetSetting019();
-			ResetSetting020();
-			ResetSetting021();
-			ResetSetting022();
-			ResetSetting023();
-			ResetSetting024();
-			ResetSetting025();
-			ResetSetting026();
-			ResetSetting027();
-			ResetSetting028();
-			ResetSetting029();
-			ResetSetting030();
-			ResetSetting031();
-			ResetSetting032();
-			ResetSetting033();
-			ResetSetting034();
-			ResetSetting035();
-			ResetSetting036();
-			ResetSetting037();
-			ResetSetting038();
-			ResetSetting039();
-			ResetSetting040();
-			ResetSetting041();
-			ResetSetting042();
-			ResetSetting043();
-			ResetSetting044();
-			ResetSetting045();
-			ResetSetting046();
-			ResetSetting047();
-			ResetSetting048();
-			ResetSetting049();
-			ResetSetting050();
-			ResetSetting051();
-			ResetSetting052();
-			ResetSetting053();
-			ResetSetting054();
-			ResetSetting055();
-			ResetSetting056();
-			ResetSetting057();
-			ResetSetting058();
-			ResetSetting059();
-			ResetSetting060();
-			ResetSetting061();
-			ResetSetting062();
-			ResetSetting063();
-			ResetSetting064();
-			ResetSetting065();
-			ResetSetting066();
-			ResetSetting067();
-			ResetSetting068();
-			ResetSetting069();
-			ResetSetting070();
-			ResetSetting071();
-			ResetSetting072();
-			ResetSetting073();
-			ResetSetting074();
-			ResetSetting075();
-			ResetSetting076();
-			ResetSetting077();
-			ResetSetting078();
-			ResetSetting079();
-			ResetSetting080();
-			ResetSetting081();
-			ResetSetting082();
-			ResetSetting083();
-			ResetSetting084();
-			ResetSetting085();
-			ResetSetting086();
-			ResetSetting087();
-			ResetSetting088();
-			ResetSetting089();
-			ResetSetting090();
-			ResetSetting091();
-			ResetSetting092();
-			ResetSetting093();
-			ResetSetting094();
-			ResetSetting095();
-			ResetSetting096();
-			ResetSetting097();
-			ResetSetting098();
-			ResetSetting099();
-			ResetSetting100();
-			ResetSetting101();
-			ResetSetting102();
+			ResetLayoutParts();
+			ResetBorderStyle();
+			ResetForeColor();
+			ResetIndent();
+			ResetLineColor();
+			ResetLineStyle();
+			ResetItemSpacing();
+			ResetAlignment();
+			ResetAllowDrag();
+			ResetSelectionColor();
+			ResetDisabledColor();
+			ResetHotAlignment();
+			ResetGridBackColor();
+			ResetDropBackColor();
+			ResetHoverAlignment();
+			ResetScrollBars();
+			ResetTextPadding();
+			ResetCornerRadius();
+			ResetMaxLines();
+			ResetRowCount();
+			ResetButtonAlignment();
+			ResetButtonStyle();
+			ResetHeaderBackColor();
+			ResetFooterBackColor();
+			ResetTitleForeColor();
+			ResetSubtitleForeColor();
+			ResetCaptionForeColor();
+			ResetBadgeForeColor();
+			ResetTopMargin();
+			ResetBottomMargin();
+			ResetUnitKind();
+			ResetAutoSize();
+			ResetWordWrap();
+			ResetStartMode();
+			ResetEndMode();
+			ResetDoubleBuffered();
+			ResetShowLines();
+			ResetTextQuality();
+			ResetMenuFont();
+			ResetShowIcons();
+			ResetShowMarkers();
+			ResetColumnSpacing();
+			ResetRowSpacing();
+			ResetPaddingWidth();
+			ResetLayoutKind();
+			ResetSeparatorColor();
+			ResetSeparatorTextColor();
+			ResetSecondaryTextColor();
+			ResetHotTrackColor();
+			ResetSelectedBackColor();
+			ResetFocusRectangle();
+			ResetSelectedBorderColor();
+			ResetSelectedTextColor();
+			ResetSelectedHoverTextColor();
+			ResetAnimated();
+			ResetInfoTextColor();
+			ResetInfoBackColor();
+			ResetTipBackColor();
+			ResetControlBackColor();
+			ResetSelectable();
+			ResetDefaultAlignment();
+			ResetDefaultMode();
+			ResetImageLayout();
+			ResetHeaderFontStyle();
+			ResetHeaderVisible();
+			ResetFooterFontStyle();
+			ResetFooterVisible();
+			ResetTitleAlignment();
+			ResetTitleMode();
+			ResetTitleVisible();
+			ResetGutterWidth();
+			ResetGutterHeight();
+			ResetWrapContent();
+			ResetPrimaryAction();
+			ResetSecondaryAction();
+			ResetBorderVisible();
+			ResetEnabledState();
+			ResetExpandable();
+			ResetCollapsible();
+			ResetSortable();
+			ResetFilterable();
+			ResetItemHeight();
+			ResetMaxItems();
+			ResetSelectionMode();
+			ResetDefaultSelection();
+			ResetMultiSelect();
+			ResetAutoExpand();
+			ResetHorizontalScroll();
+			ResetVerticalScroll();
+			ResetSmoothScroll();
+			ResetLoop();
+			ResetAutoRepeat();
+			ResetTabStop();
+			ResetHotKey();
+			ResetReadOnly();
+			ResetGroupMode();
+			ResetDelay();
+			ResetRowHeight();
+			ResetMaxWidth();
+			ResetImageList();
+			ResetImageIndex();
 			this.ResetFont();
 		}
 
@@ -944,7 +944,7 @@ namespace Ui.Controls
 			}
 		}
 
-		private bool MakeNodeReachable(TreeNode2 node, bool expandParents, bool makeVisible) {
+		private bool CheckEnsureVisiblePreConditions(TreeNode2 node, bool expandParents, bool makeVisible) {
 			if (expandParents || makeVisible) {
 				TreeNode2 current = node;
 				bool changed = false;
@@ -1064,7 +1064,7 @@ namespace Ui.Controls
 			}
 			return visibleNodes[idx] as TreeNode2;
 		}
-		private bool ProcessUpKey(bool shift, bool control) {
+		private bool MoveFocusUp(bool shift, bool control) {
 			//	Move selection by one item up
 			TreeNode2 target = null;
 			if (focusedNode != null) {
@@ -1084,7 +1084,7 @@ namespace Ui.Controls
 			return true;
 		}
 		
-		private bool ProcessDownKey(bool shift, bool control) {
+		private bool MoveFocusDown(bool shift, bool control) {
 			//	Move selection by one item down
 			TreeNode2 target = null;
 			if (focusedNode != null) {
@@ -1099,7 +1099,7 @@ namespace Ui.Controls
 			}
 			return true;
 		}
-		private bool ProcessLeftKey(bool shift, bool control) {
+		private bool MoveFocusLeft(bool shift, bool control) {
 			// Collapse current item or go to parent.
 			if (!shift && !control && focusedNode != null) {
 				if (focusedNode.Expanded) {
@@ -1120,7 +1120,7 @@ namespace Ui.Controls
 			}
 			return true;
 		}
-		private bool ProcessRightKey(bool shift, bool control) {
+		private bool MoveFocusRight(bool shift, bool control) {
 			//	Expand current node or select the first child.
 			if (!shift && !control && focusedNode != null) {
 				if (!focusedNode.Expanded) {
@@ -1139,7 +1139,7 @@ namespace Ui.Controls
 			}
 			return true;
 		}
-		private bool ProcessHomeKey(bool shift, bool control) {
+		private bool MoveFocusHome(bool shift, bool control) {
 			// Select first item.
 			{
 				TreeNode2 target = Nodes.FirstNode();
@@ -1153,7 +1153,7 @@ namespace Ui.Controls
 			}
 			return true;
 		}
-		private bool ProcessEndKey(bool shift, bool control) {
+		private bool MoveFocusEnd(bool shift, bool control) {
 			// Select last item.
 			{
 				TreeNode2 target = Nodes.LastNode();
