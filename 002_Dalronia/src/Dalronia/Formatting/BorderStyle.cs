@@ -156,7 +156,7 @@ namespace Dalronia.Formatting
         /// <summary>
         /// Only pattern styles override this. Any other style that reaches Paint throws.
         /// </summary>
-        public virtual void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderLines.BorderSegment brd, StateTrackingCanvas gen)
+        internal virtual void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderLines.BorderSegment brd, StateTrackingCanvas gen)
 		{
 			throw new InvalidOperationException();
 		}
@@ -334,7 +334,7 @@ namespace Dalronia.Formatting
             /// fit between start and end. The firstRow and lastRow flags decide whether the pattern
             /// is extended past either end.
             /// </summary>
-            public override void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderLines.BorderSegment brd, StateTrackingCanvas gen)
+            internal override void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderLines.BorderSegment brd, StateTrackingCanvas gen)
 			{
                 double length = (end - start).Length();
                 double size = brd.width;
