@@ -19,7 +19,7 @@ namespace Dalronia.Formatting
 	/// baseline, and the extents gathered from its children. The extents begin at negative
 	/// infinity, so the first Math.Max with any real value replaces them.
 	/// </summary>
-	internal class Alignment
+	public class Alignment
 	{
 		public StyleMetrics Metrics;
 		public Fonts.MetricKind Anchor;

@@ -1043,7 +1043,7 @@ public class PendingEntry
 
         public class CellPlacement
         {
-            public SideFlags Lines;
+            internal SideFlags Lines;
             public CellLayout Cell;
             public LayoutContent Offset;
 
