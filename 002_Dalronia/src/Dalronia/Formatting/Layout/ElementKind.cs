@@ -41,6 +41,8 @@ namespace Dalronia.Formatting.Layout
         Comment,
         n0B59,
         n221B,
-        n5803
+        n5803,
+        /// <summary>A word run (the Word layout reads its text and direction: WorkbookLayout).</summary>
+        Word
     }
 }
