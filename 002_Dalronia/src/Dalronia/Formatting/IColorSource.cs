@@ -14,6 +14,16 @@ namespace Dalronia.Formatting
 
         double GetValue(Side side);
 
+        /// <summary>
+        /// The extent across the axis of a side: the side's length plus its opposite's (EdgeValues'
+        /// GetSize; the cell layout calls it by all three names).
+        /// </summary>
+        double GetSize(Side side);
+
+        double SizeAt(Side side);
+
+        double n2466(Side side);
+
         /// <summary>The rectangle of the edge around the origin, its sides named through the direction.</summary>
         BoundingBox GetBoundingBox(PointD origin, SideNames direction);
     }

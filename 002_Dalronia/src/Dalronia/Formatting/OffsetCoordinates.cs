@@ -55,6 +55,22 @@ namespace Dalronia.Formatting
 			get { return baseCoordinates[side] + offsets[side]; }
 		}
 
+		/// <summary>The side's length plus its opposite's, as EdgeValues.GetSize.</summary>
+		public double GetSize(Side side)
+		{
+			return this[side] + this[SideHelper.Opposite(side)];
+		}
+
+		public double SizeAt(Side side)
+		{
+			return GetSize(side);
+		}
+
+		public double n2466(Side side)
+		{
+			return GetSize(side);
+		}
+
 		public double GetValue(Side side)
 		{
 			return baseCoordinates.GetValue(side) + offsets.GetValue(side);
