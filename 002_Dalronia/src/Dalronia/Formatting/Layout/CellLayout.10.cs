@@ -8,7 +8,7 @@ using Dalronia.Drawing.Graphics;
 using Dalronia.Publisher;
 using Dalronia.Text;
 using Dalronia.Fonts;
-using ChildrenOption = Dalronia.n35D0.Untracked;
+using ChildrenOption = Dalronia.n35D0.UntrackedAttribute;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
