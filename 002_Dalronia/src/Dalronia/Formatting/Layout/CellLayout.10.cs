@@ -845,7 +845,7 @@ public class PendingEntry
 
 				this.Fill2 = spacing;
 
-				this.SpanInfo = Span.Create(0, layout.Span.Direction);
+				this.SpanInfo = Span.Create(0, layout.Span.WritingMode);
 
 				// Defaults to 1 when no zoom factor is stored.
 				this.Zoom = layout.GetData(CellProperty.ZoomFactor, 1d);
