@@ -137,8 +137,18 @@ namespace Dalronia.Formatting.Layout {
             return heights[row - firstRow];
         }
 
+        /// <summary>GetHeight under the name the cell layout reads it by (the left-out CellGrid.cs's).</summary>
+        public double GetRowHeight(int row) {
+            return GetHeight(row);
+        }
+
         public void AddHeight(double height) {
             heights.Add(height);
+        }
+
+        /// <summary>AddHeight under the name the cell layout calls it by after each row (LayoutBox.10's twin: AddRowHeight).</summary>
+        public void AppendRow(double height) {
+            AddHeight(height);
         }
 
         public void SetHeight(int row, double height) {

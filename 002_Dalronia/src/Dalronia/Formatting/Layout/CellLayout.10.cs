@@ -8,7 +8,7 @@ using Dalronia.Drawing.Graphics;
 using Dalronia.Publisher;
 using Dalronia.Text;
 using Dalronia.Fonts;
-using ChildrenOption = Dalronia.n35D0.Untracked;
+using ChildrenOption = Dalronia.n35D0.UntrackedAttribute;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
@@ -845,7 +845,7 @@ public class PendingEntry
 
 				this.Fill2 = spacing;
 
-				this.SpanInfo = Span.Create(0, layout.Span.Direction);
+				this.SpanInfo = Span.Create(0, layout.Span.WritingMode);
 
 				// Defaults to 1 when no zoom factor is stored.
 				this.Zoom = layout.GetData(CellProperty.ZoomFactor, 1d);
@@ -1043,7 +1043,7 @@ public class PendingEntry
 
         public class CellPlacement
         {
-            public SideFlags Lines;
+            internal SideFlags Lines;
             public CellLayout Cell;
             public LayoutContent Offset;
 
