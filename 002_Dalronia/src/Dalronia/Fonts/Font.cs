@@ -137,7 +137,7 @@ namespace Dalronia.Fonts {
 			}
 			nativeHandle = new Dalronia.Fonts.Callbacks.FontFamilyChain(FullName);
 			FontStyle style = FontStyle.Normal;
-			Dalronia.Fonts.Callbacks.FontFamilyChain.Resolve(nativeHandle, ref weight, ref style, ref size);
+			Dalronia.Fonts.Callbacks.FontFamilyChain.ApplyTokens(nativeHandle, ref weight, ref style, ref size);
 			// The sign of italicAngle is what Style reads back. Negative means Italic, positive
 			// means BackSlanted, and an upright style leaves the loaded angle as it is.
 			if (style == FontStyle.Italic || style == FontStyle.Oblique) {
@@ -765,7 +765,7 @@ namespace Dalronia.Fonts {
 		/// </summary>
 		private static Callbacks.FontKey ReadFace(Stream stream, FontSource source, FaceOptions options) {
 			Callbacks.FontKey face = new Callbacks.FontKey(options);
-			face.Source = source;
+			face.source = source;
 			bool isApple = true;
 			bool isTrueType = true;
 			bool isOpenType = true;
@@ -819,11 +819,11 @@ namespace Dalronia.Fonts {
 					angle = BigEndianReader.ReadFixed(stream);
 				}
 				if (angle == 0) {
-					face.Style = FontStyle.Normal;
+					face.style = FontStyle.Normal;
 				} else if (angle < 0) {
-					face.Style = FontStyle.Italic;
+					face.style = FontStyle.Italic;
 				} else {
-					face.Style = FontStyle.BackSlanted;
+					face.style = FontStyle.BackSlanted;
 				}
 
 				stream.Seek(nameOffset + 2, SeekOrigin.Begin);
@@ -872,16 +872,16 @@ namespace Dalronia.Fonts {
 				stream.Seek(os2Offset, SeekOrigin.Begin);
 				buffer = new byte[32];
 				stream.Read(buffer, 0, 32);
-				face.Weight = (int)BigEndianReader.ReadUInt16(buffer, 4);
-				face.Size = FontStretch.GetStretchValue((int)BigEndianReader.ReadUInt16(buffer, 6));
-				FontEmbeddingPermissions permissions = new FontEmbeddingPermissions(BigEndianReader.ReadInt16(buffer, 8));
-				face.IsItalic = permissions.EmbeddingAllowed;
-				face.IsBold = permissions.NoSubsetting;
+				face.weight = (int)BigEndianReader.ReadUInt16(buffer, 4);
+				face.size = FontStretch.GetStretchValue((int)BigEndianReader.ReadUInt16(buffer, 6));
+				FontEmbeddingPermissions permissions = new FontEmbeddingPermissions((short)BigEndianReader.ReadInt16(buffer, 8));
+				face.embeddingAllowed = permissions.EmbeddingAllowed;
+				face.noSubsetting = permissions.NoSubsetting;
 				buffer = new byte[10];
 				stream.Read(buffer, 0, 10);
 				FontClassification panose = new FontClassification(buffer);
-				face.Generic = FontMatchWeights.Create(panose, face.Name, angle);
-				Dalronia.Fonts.Callbacks.FontFamilyChain.Resolve(new Dalronia.Fonts.Callbacks.FontFamilyChain(face.FaceName), ref face.Weight, ref face.Style, ref face.Size);
+				face.generic = FontMatchWeights.Create(panose, face.Name, angle);
+				Dalronia.Fonts.Callbacks.FontFamilyChain.ApplyTokens(new Dalronia.Fonts.Callbacks.FontFamilyChain(face.FaceName), ref face.weight, ref face.style, ref face.size);
 			} else {
 				face.Load();
 			}
