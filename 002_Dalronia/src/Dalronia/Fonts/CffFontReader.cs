@@ -1,3 +1,4 @@
+using FontWeightParser = Dalronia.Fonts.FontWeight;
 using AsciiHelper = Dalronia.Core.CodecUtils;
 using FontWeightKind = Dalronia.Fonts.CharStringType;
 using IFontInfo = Dalronia.Fonts.IFontStamp;
@@ -1027,7 +1028,7 @@ namespace Dalronia.Fonts {
 
         public Rectangle GetGlyphBounds(int glyphIndex) {
             GlyphData handler = GetGlyphInfo(glyphIndex);
-            return handler.Bounds;
+            return handler.BBox;
         }
 
         public double FontScale {

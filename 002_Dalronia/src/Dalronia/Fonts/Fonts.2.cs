@@ -13,7 +13,10 @@ namespace Dalronia.Fonts
 		Bold = 2,
 		BoldItalic = 3,
 		Oblique = 4,
-		BackSlanted = 5
+		BackSlanted = 5,
+
+		BackslantOblique = BackSlanted,
+		Backslant = BackSlanted
 	}
 
 	/// <summary>

@@ -1,4 +1,5 @@
 using AsciiHelper = Dalronia.Utils;
+using SizeComparer = Dalronia.Fonts.DescendingDoubleComparer;
 using System;
 using System.Collections.Generic;
 using Dalronia.Collections;
@@ -115,7 +116,7 @@ namespace Dalronia.Fonts
 				if (families.Count == 0)
 					return "";
 				if (!families[0].IsGeneric)
-					return families[0].Name;
+					return families[0].FamilyName;
 				return families[0].Generic.ToString();
 			}
 		}

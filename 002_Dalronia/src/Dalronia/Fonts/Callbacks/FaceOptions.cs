@@ -286,7 +286,7 @@ namespace Dalronia.Fonts.Callbacks {
         }
 
         public void Save(string fileName) {
-            Save(new XmlTextWriter(fileName, Encoding.UTF8));
+            Save(new XmlTextWriter(fileName, System.Text.Encoding.UTF8));
         }
 
         public void Save(XmlTextWriter writer) {
