@@ -1,4 +1,6 @@
+using AsciiHelper = Dalronia.Utils;
 using System;
+using System.Collections.Generic;
 
 namespace Dalronia.Fonts
 {
@@ -19,7 +21,7 @@ namespace Dalronia.Fonts
 			GlyphLocationTable table = new GlyphLocationTable();
 			for (int i = 0; i < font.Flags; i++)
 			{
-				table.AddGlyph(font.GetGlyph(i).GetOutline(ref maxContours, ref maxPoints));
+				table.AddGlyph(new PathBuilder(font.GetGlyph(i)).BuildImage(ref maxContours, ref maxPoints));
 			}
 			return table;
 		}
@@ -208,7 +210,7 @@ namespace Dalronia.Fonts
 			}
 			table.AvgCharWidth = averageWidth;
 			table.WeightClass = font.Weight;
-			table.WidthClass = FontStretch.ToStretchIndex(font.Size);
+			table.WidthClass = FontStretch.GetStretchIndex(font.Size);
 			table.EmbeddingType = font.Selection;
 			table.Metrics = font.CharMap;
 			table.FamilyClass = 0;
@@ -226,14 +228,14 @@ namespace Dalronia.Fonts
 			}
 			// Regular bit 64 is set only when neither bold nor italic is set and the font is plain
 			// weight 400.
-			if (selection == 0 && font.Style == FontStyle.Regular && font.Weight == 400)
+			if (selection == 0 && font.Style == FontStyle.Normal && font.Weight == 400)
 			{
 				selection = 64;
 			}
 			table.SelectionFlags = selection;
 			int firstChar = int.MaxValue;
 			int lastChar = 0;
-			int[] unicodeValues = font.Encoding.UnicodeValues;
+			List<int> unicodeValues = font.Encoding.UnicodeValues;
 			foreach (int unicode in unicodeValues)
 			{
 				// Zero values are skipped for the first character but still count toward the last;

@@ -132,7 +132,7 @@ namespace Dalronia.Fonts
             {
                if ((flags[i] & 1) != 0)
                {
-                  path.RLineTo(TransformX(xCoords[i], yCoords[i]), TransformY(xCoords[i], yCoords[i]));
+                  path.LineRelative(TransformX(xCoords[i], yCoords[i]), TransformY(xCoords[i], yCoords[i]));
                   i++;
                }else{
                   int controlX,controlY,closeX,closeY,firstX,firstY;
@@ -148,10 +148,10 @@ namespace Dalronia.Fonts
                      }
                      closeX = x - path.CurrentPoint.X - TransformX(controlX, controlY);
                      closeY = y - path.CurrentPoint.Y - TransformY(controlX, controlY);
-                     path.RQuadTo(TransformX(controlX, controlY), TransformY(controlX, controlY), closeX, closeY);
+                     path.AddQuadCurve(TransformX(controlX, controlY), TransformY(controlX, controlY), closeX, closeY);
                      path.ClosePath();
                      inpath = false;
-                     path.RMoveTo(-closeX, -closeY);
+                     path.MoveRelative(-closeX, -closeY);
                      i++;
                   }else{
                      if ((flags[i - 1] & 1) == 0)
@@ -172,7 +172,7 @@ namespace Dalronia.Fonts
                         secondX = xCoords[i + 1];
                         secondY = yCoords[i + 1];
                      }
-                     path.RQuadTo(
+                     path.AddQuadCurve(
                         TransformX(firstX, firstY),
                         TransformY(firstX, firstY),
                         TransformX(secondX, secondY),
@@ -189,7 +189,7 @@ namespace Dalronia.Fonts
                   path.ClosePath();
                   inpath = false;
                }
-               path.RMoveTo(TransformX(xCoords[i], yCoords[i]), TransformY(xCoords[i], yCoords[i]));
+               path.MoveRelative(TransformX(xCoords[i], yCoords[i]), TransformY(xCoords[i], yCoords[i]));
                i++;
                contour++;
                inpath = true;

@@ -1,4 +1,6 @@
 using FontRequest = Dalronia.Fonts.FontSpec;
+using FontSourceKind = Dalronia.Fonts.FontTableTag;
+using GenericFamilyKind = Dalronia.Fonts.FontCharset;
 using FontFilter = Dalronia.Fonts.Cache.FontFilter;
 #region using
 
@@ -85,20 +87,20 @@ namespace Dalronia.Fonts.Callbacks
             bool singleFamily = request.Families.Count == 1;
             if (!family.IsGeneric)
             {
-                FontFamilyChain chain = new FontFamilyChain(family.Name);
-                FontFamilyChain.Adjust(chain, ref weight, ref style, ref size);
+                FontFamilyChain chain = new FontFamilyChain(family.FamilyName);
+                FontFamilyChain.ApplyTokens(chain, ref weight, ref style, ref size);
                 // Each extra link in the family chain doubles the divisor, so a match score of
                 // 1000 on a two-link chain is scaled to 500 (1000 * 1000 / 2000).
                 double scale = 100 * (float)Math.Pow(2d, chain.Count - 1);
                 int index = 0;
-                List<FontRunScore> matches = options.Match(chain);
+                List<FontRunScore> matches = options.GetScores(chain);
                 FontRunScore best = null;
                 List<FontRunScore> candidates = new List<FontRunScore>();
                 Dictionary<FontKey, double> positions = new Dictionary<FontKey, double>();
                 foreach (FontRunScore match in matches)
                 {
                     positions[match.Run] = match.Position;
-                    FontRunScore candidate = new FontRunScore(1000 * match.Score / scale - penalty, match.Run, layout, weight, style, size, family.Name.ToLower() == match.Font.FontFamily.ToLower());
+                    FontRunScore candidate = new FontRunScore(1000 * match.Score / scale - penalty, match.Run, layout, weight, style, size, family.FamilyName.ToLower() == match.Font.FontFamily.ToLower());
                     if (best == null || candidate.Score > best.Score)
                     {
                         best = candidate;
@@ -144,7 +146,7 @@ namespace Dalronia.Fonts.Callbacks
                 {
                     bestScore = Math.Max(bestScore, best.Score);
                 }
-                foreach (FontKey key in options.AllFonts)
+                foreach (FontKey key in options.Faces)
                 {
                     double position;
                     // Fonts the chain did not match keep position 0 before the penalty, so they
@@ -181,7 +183,7 @@ namespace Dalronia.Fonts.Callbacks
             } else
             {
                 int index = 0;
-                foreach (FontKey key in options.AllFonts)
+                foreach (FontKey key in options.Faces)
                 {
                     // Generic families score on a 0 to 100 scale times 10, so only a generic
                     // weight of 99 or more on the first family reaches the 990 early exit.
