@@ -36,7 +36,7 @@ namespace Dalronia.Fonts
             fullName = fontFile.FullName;
             familyName = fontFile.FontFamily;
             kind = FontTableTag.TrueType;
-            glyphCount = fontFile.GlyphCount;
+            charCount = fontFile.GlyphCount;
             selection = fontFile.Panose;
             underlinePosition = fontFile.UnderlinePosition;
             underlineThickness = fontFile.UnderlineThickness;
@@ -55,7 +55,7 @@ namespace Dalronia.Fonts
             // refreshed here.
             boundingBox = fontFile.Bounds;
             fullName = fontFile.FullName;
-            glyphCount = fontFile.GlyphCount;
+            charCount = fontFile.GlyphCount;
         }
         public override Rectangle GetBounds(int glyph)
         {

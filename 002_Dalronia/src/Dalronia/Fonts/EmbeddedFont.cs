@@ -82,7 +82,7 @@ namespace Dalronia.Fonts
             }
 
             kind = FontTableTag.Embedded;
-            glyphCount = cffReader.GlyphCount;
+            charCount = cffReader.GlyphCount;
             selection = fontFile.Panose;
             underlinePosition = cffReader.UnderlinePosition;
             underlineThickness = cffReader.UnderlineThickness;
@@ -133,7 +133,7 @@ namespace Dalronia.Fonts
             cffReader = (fontFile.GetTable(GlyphOperator.NameTable2) as EncodingTable).Map;
             boundingBox = fontFile.Bounds;
             fullName = fontFile.FullName;
-            glyphCount = fontFile.GlyphCount;
+            charCount = fontFile.GlyphCount;
         }
 
         public override System.Drawing.Rectangle GetBounds(int glyph)

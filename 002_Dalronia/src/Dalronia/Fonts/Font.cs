@@ -47,7 +47,7 @@ namespace Dalronia.Fonts {
 		/// Retrieves font type
 		/// </summary>
 		protected FontTableTag kind;
-		protected int glyphCount;
+		protected int charCount;
 		protected FontEmbeddingPermissions selection;
 		protected FontMatchWeights generic;
 		protected string fullName = "";
@@ -385,7 +385,7 @@ namespace Dalronia.Fonts {
 		[FontMetadata(FontEncodingKind.Family, 9)]
 		public int Flags {
 			get {
-				return glyphCount;
+				return charCount;
 			}
 		}
 
@@ -493,7 +493,7 @@ namespace Dalronia.Fonts {
 			get {
 				if (capHeight == -1) {
 					int code = Encoding.GetCodeByUnicode('X');
-					if (code < glyphCount && code > 0) {
+					if (code < charCount && code > 0) {
 						capHeight = GetBounds(code).Height;
 					}
 					if (faceIndex == -1) {
@@ -517,7 +517,7 @@ namespace Dalronia.Fonts {
 			get {
 				if (xHeight == -1) {
 					int code = Encoding.GetCodeByUnicode('x');
-					if (code < glyphCount && code > 0) {
+					if (code < charCount && code > 0) {
 						xHeight = GetBounds(code).Height;
 					}
 					if (faceIndex == -1) {

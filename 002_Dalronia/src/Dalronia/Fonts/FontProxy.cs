@@ -36,7 +36,7 @@ namespace Dalronia.Fonts {
             fullName = fontFile.FullName;
             familyName = fontFile.FontFamily;
             kind = FontTableTag.FontProxy;
-            glyphCount = fontFile.GlyphCount;
+            charCount = fontFile.GlyphCount;
 
             selection = fontFile.Panose;
             underlinePosition = fontFile.UnderlinePosition;
@@ -65,7 +65,7 @@ namespace Dalronia.Fonts {
             boundingBox = fontFile.Bounds;
 
             fullName = fontFile.FullName;
-            glyphCount = fontFile.GlyphCount;
+            charCount = fontFile.GlyphCount;
         }
 
 

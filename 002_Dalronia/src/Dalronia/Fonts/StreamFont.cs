@@ -25,7 +25,7 @@ namespace Dalronia.Fonts {
 			fullName = reader.FullNameText;
 			familyName = reader.FontFamily;
 			kind = FontTableTag.StreamFont;
-			glyphCount = reader.GlyphCount;
+			charCount = reader.GlyphCount;
 			selection = new FontEmbeddingPermissions();
 			underlinePosition = reader.UnderlinePosition;
 			underlineThickness = reader.UnderlineThickness;
@@ -52,7 +52,7 @@ namespace Dalronia.Fonts {
 			// Subsetting renames the font and shrinks its glyph set, so both cached values are
 			// read again here.
 			fullName = reader.FullNameText;
-			glyphCount = reader.GlyphCount;
+			charCount = reader.GlyphCount;
 		}
 
 		public override Rectangle GetBounds(int glyph) {
