@@ -92,6 +92,27 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
+		/// <summary>
+		/// Extent under the names the table layout reads it by: the head's height reserved at the
+		/// start of the open stage, the root's measured length (LayoutBox.8 and the solver read
+		/// FormatNode's Extent/EndPoint in the same places).
+		/// </summary>
+		internal Range n2494
+		{
+			get { return this.Extent; }
+		}
+
+		internal Range n03C4
+		{
+			get { return this.Extent; }
+		}
+
+		/// <summary>GetWritable under the name the cell layout calls it by (Get is called by its own name there).</summary>
+		internal Range n8F91(Edge side, bool outer)
+		{
+			return this.GetWritable(side, outer);
+		}
+
 		internal Range Get(Edge side, bool outer)
 		{
 			if (side == this.OwnSide)
@@ -210,7 +231,7 @@ namespace Dalronia.Formatting.Layout
 		/// space before it and its left margin are merged, and its content is merged with its
 		/// neighbouring margins.
 		/// </summary>
-		public void Propagate(Edge side, SidePairStruct<bool> flags, Range preceding, double scale)
+		internal void Propagate(Edge side, Dalronia.Arabic.ValueSidePair<bool> flags, Range preceding, double scale)
 		{
 			if (this.Parent != null)
 			{
@@ -278,7 +299,7 @@ namespace Dalronia.Formatting.Layout
 						data3.Trailing = RangeUtil.EmptyData;
 						data3.Leading = RangeUtil.EmptyData;
 					}
-					cellLayout.Arrange(data.GetLength(scale), 0.0, data3.GetLength(scale), this.Parent.OwnSide, scale);
+					cellLayout.ApplyPlacement(data.GetLength(scale), 0.0, data3.GetLength(scale), this.Parent.OwnSide, scale);
 				}
 				// Flags are narrowed in steps: the preceding range first, before the cell's dirty
 				// state is set, then the margins, before children see them.
@@ -287,7 +308,7 @@ namespace Dalronia.Formatting.Layout
 				{
 					cellLayout.Dirty[this.OwnSide] = (flags[this.OwnSide] & cellLayout.Extents.Items[this.OwnSide].Bounds.IsStretchable);
 					cellLayout.Dirty[Axes.Opposite(this.OwnSide)] = (flags[Axes.Opposite(this.OwnSide)] & cellLayout.Extents.Items[Axes.Opposite(this.OwnSide)].Bounds.IsStretchable);
-					cellLayout.Invalidate();
+					cellLayout.PrepareBorders();
 				}
 				flags[Axes.Opposite(this.Parent.OwnSide)] &= leftMargin.IsFixed;
 				flags[this.Parent.OwnSide] &= rightMargin.IsFixed;
@@ -322,7 +343,7 @@ namespace Dalronia.Formatting.Layout
 						}
 					}
 				}
-				SidePairStruct<bool> childFlags = new SidePairStruct<bool>(false, flags[Axes.Opposite(this.OwnSide)], this.OwnSide);
+				Dalronia.Arabic.ValueSidePair<bool> childFlags = new Dalronia.Arabic.ValueSidePair<bool>(false, flags[Axes.Opposite(this.OwnSide)], this.OwnSide);
 				for (int j = 0; j < this.Children.Count; j++)
 				{
 					if (j == num)
