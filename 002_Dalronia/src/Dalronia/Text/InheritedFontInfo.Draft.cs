@@ -8,8 +8,9 @@ namespace Dalronia.Text
 	using Dalronia.Publisher.Configuration;
 	using Dalronia.Xml;
 	using Dalronia.Xml.Attributes;
-	using Geometry;
-	using Geometry.Data;
+	using BoxFrame = Dalronia.TextData.SimpleFuzzy;
+	using BoxDataBuilder = Dalronia.TextData.Data.TriangularBuilder;
+	using Bounds = Dalronia.Text.CharacterGroup;
 
 	partial class TextStyle
 	{
@@ -30,7 +31,7 @@ namespace Dalronia.Text
 			private readonly PublisherFontSettings fontSettings;
 			double lineHeightFactor = 1.2;
 
-			public StyleBuilder(Set<TextStyle> set, TextStyle baseStyle, BoxFrame.BoxFrameBuilder layoutData, FontDescriptor.FontDescriptorBuilder fontDescriptor, PublisherFontSettings fontSettings, double size) : base(layoutData, fontDescriptor)
+			public StyleBuilder(Set<TextStyle> set, TextStyle baseStyle, BoxFrame.SimpleBuilder layoutData, FontDescriptor.FontDescriptorBuilder fontDescriptor, PublisherFontSettings fontSettings, double size) : base(layoutData, fontDescriptor)
 			{
 				this.set = set;
 				this.fontSettings = fontSettings;
@@ -135,9 +136,9 @@ namespace Dalronia.Text
 				set { flags = value; }
 			}
 
-			public new BoxFrame.BoxFrameBuilder LayoutData
+			public new BoxFrame.SimpleBuilder LayoutData
 			{
-				get { return (BoxFrame.BoxFrameBuilder) layoutData; }
+				get { return (BoxFrame.SimpleBuilder) layoutData; }
 			}
 
 			public void Set(TextStyle newValue, int clearPreventFlag)

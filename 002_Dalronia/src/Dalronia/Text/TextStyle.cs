@@ -2,7 +2,8 @@ namespace Dalronia.Text
 {
 	using System;
 	using Dalronia.Fonts;
-	using Geometry;
+	using BoxFrame = Dalronia.TextData.SimpleFuzzy;
+	using Bounds = Dalronia.Text.CharacterGroup;
 
 	/// <summary>
 	/// این کلاس اطلاعات مورد نیاز برای ایجاد و مدیریت فونت ها و ویژگی های آن ها
