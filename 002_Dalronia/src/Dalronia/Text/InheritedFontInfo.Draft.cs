@@ -633,7 +633,7 @@ namespace Dalronia.Text
 							inherited = true;
 							break;
 						case 1:
-							data.SetMinimum(lineHeightFactor * FontSize, 1);
+							data.UpdateLow(lineHeightFactor * FontSize, 1);
 							break;
 						case -1:
 						{
@@ -643,7 +643,7 @@ namespace Dalronia.Text
 							double length = ((LengthAttribute) minimum).GetLength(AttributeKind.Scale, this, LengthContext.Style);
 							if (!double.IsNaN(length))
 							{
-								data.SetMinimum(length, 1);
+								data.UpdateLow(length, 1);
 							}
 							break;
 						}
@@ -658,14 +658,14 @@ namespace Dalronia.Text
 							inherited = true;
 							break;
 						case 1:
-							data.SetOptimum(lineHeightFactor * FontSize, 1);
+							data.UpdateMode(lineHeightFactor * FontSize, 1);
 							break;
 						case -1:
 						{
 							double length = ((LengthAttribute) optimum).GetLength(AttributeKind.Scale, this, LengthContext.Style);
 							if (!double.IsNaN(length))
 							{
-								data.SetOptimum(length, 1);
+								data.UpdateMode(length, 1);
 							}
 							break;
 						}
@@ -680,14 +680,14 @@ namespace Dalronia.Text
 							inherited = true;
 							break;
 						case 1:
-							data.SetMaximum(lineHeightFactor * FontSize, 1);
+							data.UpdateHigh(lineHeightFactor * FontSize, 1);
 							break;
 						case -1:
 						{
 							double length = ((LengthAttribute) maximum).GetLength(AttributeKind.Scale, this, LengthContext.Style);
 							if (!double.IsNaN(length))
 							{
-								data.SetMaximum(length, 1);
+								data.UpdateHigh(length, 1);
 							}
 							break;
 						}

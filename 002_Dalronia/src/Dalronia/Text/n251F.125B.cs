@@ -1,4 +1,5 @@
 namespace Dalronia.Text {
+	using Layout2 = Dalronia.TextData;
 	/// <summary>
 	/// Defines the current text state.
 	/// </summary>
@@ -11,13 +12,13 @@ namespace Dalronia.Text {
 		private readonly Dalronia.Fonts.FontSpec font;
 		private double size;
 		private bool isDecorationActive;
-		private readonly Layout2.LayoutElement element;
+		private readonly Layout2.SimpleFuzzy element;
 		private CharacterGroup pen;
 		private TextMarkers flags;
 		private double spacing = double.NaN;
 		private bool isAutoLeading = true;
 	
-		private TextFormat(Layout2.LayoutElement element, Dalronia.Fonts.FontSpec font) {
+		private TextFormat(Layout2.SimpleFuzzy element, Dalronia.Fonts.FontSpec font) {
 			this.element = element;
 			this.font = font;
 		}
@@ -32,7 +33,7 @@ namespace Dalronia.Text {
 			this.size = size;
 		}
 	
-		private TextFormat(TextFormat val, Layout2.LayoutElement element, Dalronia.Fonts.FontSpec font) {
+		private TextFormat(TextFormat val, Layout2.SimpleFuzzy element, Dalronia.Fonts.FontSpec font) {
 			decoration = val.decoration;
 			script = val.script;
 			isScriptActive = val.isScriptActive;
@@ -150,7 +151,7 @@ namespace Dalronia.Text {
 		/// <summary>
 		/// Gets the layout element.
 		/// </summary>
-		public Layout2.LayoutElement Element {
+		public Layout2.SimpleFuzzy Element {
 			get {
 				return element;
 			}
@@ -243,7 +244,7 @@ namespace Dalronia.Text {
 			/// The constructor resets from the template straight away, so the builder starts in the
 			/// default state. A null item set turns off caching in Create.
 			/// </summary>
-			public StyleBuilder(Dalronia.Collections.Set<TextFormat> items, TextFormat templ, Layout2.LayoutElement.FormatOptions element, Dalronia.Fonts.FontSpec.FontBuilder font, Dalronia.Publisher.Configuration.FontSettings fontSettings, double rootFontSize)
+			public StyleBuilder(Dalronia.Collections.Set<TextFormat> items, TextFormat templ, Layout2.SimpleFuzzy.SimpleBuilder element, Dalronia.Fonts.FontSpec.FontBuilder font, Dalronia.Publisher.Configuration.FontSettings fontSettings, double rootFontSize)
 			: base(element, font) {
 				this.items = items;
 				this.fontSettings = fontSettings;
@@ -428,9 +429,9 @@ namespace Dalronia.Text {
 			/// <summary>
 			/// Gets the layout element.
 			/// </summary>
-			public new Layout2.LayoutElement.FormatOptions Element {
+			public new Layout2.SimpleFuzzy.SimpleBuilder Element {
 				get {
-					return (Layout2.LayoutElement.FormatOptions)element;
+					return (Layout2.SimpleFuzzy.SimpleBuilder)element;
 				}
 			}
 	
@@ -874,7 +875,7 @@ namespace Dalronia.Text {
 			}
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			private void ApplyLineMetrics(Dalronia.Xml.AttributeValue top, Dalronia.Xml.AttributeValue middle, Dalronia.Xml.AttributeValue bottom, Dalronia.Xml.IXmlNode node, Dalronia.Xml.AttributeFactory factory) {
-				Layout2.Data.LayoutMetrics metrics = Element.Data;
+				Layout2.Data.TriangularBuilder metrics = Element.Data;
 				if (top == null && middle == null && bottom == null) {
 					// With no line metric given, all three parts get lineHeight times Size, for
 					// example 1.2 × 10 = 12 for a 10-unit font.
@@ -894,7 +895,7 @@ namespace Dalronia.Text {
 							replan = true;
 							break;
 						case 1:
-							metrics.SetTopSpacing(lineHeight * Size, 1);
+							metrics.UpdateLow(lineHeight * Size, 1);
 							break;
 						case -1:
 							// Lengths are resolved through this builder with the relative mode, so
@@ -902,7 +903,7 @@ namespace Dalronia.Text {
 							// that part unchanged.
 							topLength = ((Dalronia.Xml.Attributes.LengthValue)top).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, LengthMode.Relative);
 							if (!double.IsNaN(topLength)) {
-								metrics.SetTopSpacing(topLength, 1);
+								metrics.UpdateLow(topLength, 1);
 							}
 							break;
 					}
@@ -914,12 +915,12 @@ namespace Dalronia.Text {
 							replan = true;
 							break;
 						case 1:
-							metrics.SetMiddleSpacing(lineHeight * Size, 1);
+							metrics.UpdateMode(lineHeight * Size, 1);
 							break;
 						case -1:
 							middleLength = ((Dalronia.Xml.Attributes.LengthValue)middle).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, LengthMode.Relative);
 							if (!double.IsNaN(middleLength)) {
-								metrics.SetMiddleSpacing(middleLength, 1);
+								metrics.UpdateMode(middleLength, 1);
 							}
 							break;
 					}
@@ -931,12 +932,12 @@ namespace Dalronia.Text {
 							replan = true;
 							break;
 						case 1:
-							metrics.SetBottomSpacing(lineHeight * Size, 1);
+							metrics.UpdateHigh(lineHeight * Size, 1);
 							break;
 						case -1:
 							bottomLength = ((Dalronia.Xml.Attributes.LengthValue)bottom).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, LengthMode.Relative);
 							if (!double.IsNaN(bottomLength)) {
-								metrics.SetBottomSpacing(bottomLength, 1);
+								metrics.UpdateHigh(bottomLength, 1);
 							}
 							break;
 					}
