@@ -69,6 +69,14 @@ namespace Dalronia.Fonts
         }
 
         /// <summary>
+        /// Detects if the font data of the family comes from a URI (UriFontFamily) rather than from the system.
+        /// </summary>
+        public virtual bool IsUriBased
+        {
+            get { return false; }
+        }
+
+        /// <summary>
         /// Test equality.
         /// </summary>
         public bool Equals(FontFamily other)

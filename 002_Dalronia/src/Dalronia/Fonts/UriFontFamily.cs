@@ -9,7 +9,7 @@ namespace Dalronia.Fonts
     {
         private Dalronia.Fonts.Font font;
 
-        public abstract Dalronia.Fonts.URI GetUri();
+        public abstract Dalronia.IO.URI GetUri();
 
         public UriFontFamily(string name)
             : base(name)
