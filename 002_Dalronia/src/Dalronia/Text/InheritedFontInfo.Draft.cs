@@ -8,8 +8,9 @@ namespace Dalronia.Text
 	using Dalronia.Publisher.Configuration;
 	using Dalronia.Xml;
 	using Dalronia.Xml.Attributes;
-	using Geometry;
-	using Geometry.Data;
+	using BoxFrame = Dalronia.TextData.SimpleFuzzy;
+	using BoxDataBuilder = Dalronia.TextData.Data.TriangularBuilder;
+	using Bounds = Dalronia.Text.CharacterGroup;
 
 	partial class TextStyle
 	{
@@ -30,7 +31,7 @@ namespace Dalronia.Text
 			private readonly PublisherFontSettings fontSettings;
 			double lineHeightFactor = 1.2;
 
-			public StyleBuilder(Set<TextStyle> set, TextStyle baseStyle, BoxFrame.BoxFrameBuilder layoutData, FontDescriptor.FontDescriptorBuilder fontDescriptor, PublisherFontSettings fontSettings, double size) : base(layoutData, fontDescriptor)
+			public StyleBuilder(Set<TextStyle> set, TextStyle baseStyle, BoxFrame.SimpleBuilder layoutData, FontDescriptor.FontDescriptorBuilder fontDescriptor, PublisherFontSettings fontSettings, double size) : base(layoutData, fontDescriptor)
 			{
 				this.set = set;
 				this.fontSettings = fontSettings;
@@ -135,9 +136,9 @@ namespace Dalronia.Text
 				set { flags = value; }
 			}
 
-			public new BoxFrame.BoxFrameBuilder LayoutData
+			public new BoxFrame.SimpleBuilder LayoutData
 			{
-				get { return (BoxFrame.BoxFrameBuilder) layoutData; }
+				get { return (BoxFrame.SimpleBuilder) layoutData; }
 			}
 
 			public void Set(TextStyle newValue, int clearPreventFlag)
@@ -632,7 +633,7 @@ namespace Dalronia.Text
 							inherited = true;
 							break;
 						case 1:
-							data.SetMinimum(lineHeightFactor * FontSize, 1);
+							data.UpdateLow(lineHeightFactor * FontSize, 1);
 							break;
 						case -1:
 						{
@@ -642,7 +643,7 @@ namespace Dalronia.Text
 							double length = ((LengthAttribute) minimum).GetLength(AttributeKind.Scale, this, LengthContext.Style);
 							if (!double.IsNaN(length))
 							{
-								data.SetMinimum(length, 1);
+								data.UpdateLow(length, 1);
 							}
 							break;
 						}
@@ -657,14 +658,14 @@ namespace Dalronia.Text
 							inherited = true;
 							break;
 						case 1:
-							data.SetOptimum(lineHeightFactor * FontSize, 1);
+							data.UpdateMode(lineHeightFactor * FontSize, 1);
 							break;
 						case -1:
 						{
 							double length = ((LengthAttribute) optimum).GetLength(AttributeKind.Scale, this, LengthContext.Style);
 							if (!double.IsNaN(length))
 							{
-								data.SetOptimum(length, 1);
+								data.UpdateMode(length, 1);
 							}
 							break;
 						}
@@ -679,14 +680,14 @@ namespace Dalronia.Text
 							inherited = true;
 							break;
 						case 1:
-							data.SetMaximum(lineHeightFactor * FontSize, 1);
+							data.UpdateHigh(lineHeightFactor * FontSize, 1);
 							break;
 						case -1:
 						{
 							double length = ((LengthAttribute) maximum).GetLength(AttributeKind.Scale, this, LengthContext.Style);
 							if (!double.IsNaN(length))
 							{
-								data.SetMaximum(length, 1);
+								data.UpdateHigh(length, 1);
 							}
 							break;
 						}
