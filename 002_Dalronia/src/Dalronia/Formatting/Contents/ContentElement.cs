@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Xml;
 namespace Dalronia.Formatting.Contents.Fo
 {
+	using ContentKind = Dalronia.Formatting.Layout.ContentKind;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;

@@ -117,11 +117,11 @@ namespace Dalronia.Formatting.Contents
 
 #region .Abstract Members..................................................................................................
 
-		protected abstract bool IsStaticContent(ContentElement element);
+		protected abstract bool IsStaticContent(Fo.ContentElement element);
 
 		public abstract void Prepare();
 
-		protected abstract bool TryAbsorb(ContentElement element, bool fromEnd);
+		protected abstract bool TryAbsorb(Fo.ContentElement element, bool fromEnd);
 
 		protected internal abstract void PrepareText();
 
@@ -160,19 +160,19 @@ namespace Dalronia.Formatting.Contents
 #region .Content Members...................................................................................................
 
 		[Buffer]
-		public abstract Dalronia.Formatting.Layout.LayoutBox LayoutBox(ContentElement node, Dalronia.Formatting.Layout.LayoutBox parentBox, LayoutState state, ContentPosition position, ContentKind kind);
+		public abstract Dalronia.Formatting.Layout.LayoutBox LayoutBox(Fo.ContentElement node, Dalronia.Formatting.Layout.LayoutBox parentBox, LayoutState state, ContentPosition position, Dalronia.Formatting.Layout.ContentKind kind);
 
 		/// <summary>
 		/// PrepareText must set textBuilder before it is used.
 		/// </summary>
-		protected internal virtual TextStyle CreateText(ContentElement node, TextStyle parentStyle)
+		protected internal virtual TextStyle CreateText(Fo.ContentElement node, TextStyle parentStyle)
 		{
 			PrepareText();
 			textBuilder.InheritedStyle = parentStyle;
 			return textBuilder.Create();
 		}
 
-		protected internal virtual string GetSourceText(ContentElement source)
+		protected internal virtual string GetSourceText(Fo.ContentElement source)
 		{
 			if (source == null)
 			{
@@ -186,20 +186,20 @@ namespace Dalronia.Formatting.Contents
 
 #region .Public Methods....................................................................................................
 
-		public virtual ContentElement CreateRoot(ContentElement parent)
+		public virtual Fo.ContentElement CreateRoot(Fo.ContentElement parent)
 		{
-			return new ContentElement(null, this, parent, new System.Collections.Generic.List<ContentElement>(), ContentKind.Group, ContentState.Closed);
+			return new Fo.ContentElement(null, this, parent, new System.Collections.Generic.List<Fo.ContentElement>(), Dalronia.Formatting.Layout.ContentKind.Group, ContentState.Closed);
 		}
 
 		[Buffer]
-		protected internal virtual ContentElement CloneNode(ContentElement original)
+		protected internal virtual Fo.ContentElement CloneNode(Fo.ContentElement original)
 		{
-			return new ContentElement(original);
+			return new Fo.ContentElement(original);
 		}
 
-		protected internal PositionInfo CreatePosition(ContentElement element, ContentGroups section)
+		protected internal PositionInfo CreatePosition(Fo.ContentElement element, ContentGroups section)
 		{
-		    return new PositionInfo(element, section, (System.Collections.Generic.List<ContentElement>) element.Children3, IsStaticContent(element));
+		    return new PositionInfo(element, section, (System.Collections.Generic.List<Fo.ContentElement>) element.Children3, IsStaticContent(element));
 		}
 
 		public virtual void BeginRender(Publisher.Rendering.Document2 document, Publisher.Rendering.Collections.StyleCollection styles)
@@ -211,11 +211,11 @@ namespace Dalronia.Formatting.Contents
 		{
 		}
 
-		protected virtual void Flags(IXmlNode node, ContentElement parent, bool inline, out bool childInline, out ContentState state, out ContentKind kind, out bool transparent, out bool isLeaf, out bool extraFlag)
+		protected virtual void Flags(IXmlNode node, Fo.ContentElement parent, bool inline, out bool childInline, out ContentState state, out Dalronia.Formatting.Layout.ContentKind kind, out bool transparent, out bool isLeaf, out bool extraFlag)
 		{
 			childInline = true;
 			state = ContentState.Closed;
-			kind = ContentKind.Unknown;
+			kind = Dalronia.Formatting.Layout.ContentKind.Unknown;
 			transparent = false;
 			isLeaf = false;
 			extraFlag = false;
@@ -226,11 +226,11 @@ namespace Dalronia.Formatting.Contents
 		/// parent's list, and leaf transparent nodes vanish. Tables are added only when they have
 		/// at least one entry.
 		/// </summary>
-		public virtual void BuildTree(IXmlNode source, ContentElement parent, System.Collections.Generic.List<ContentElement> target, bool inline)
+		public virtual void BuildTree(IXmlNode source, Fo.ContentElement parent, System.Collections.Generic.List<Fo.ContentElement> target, bool inline)
 		{
 			bool childInline;
 			ContentState state;
-			ContentKind kind;
+			Dalronia.Formatting.Layout.ContentKind kind;
 			bool transparent, isLeaf, extraFlag;
 
 			Flags(source, parent, inline, out childInline, out state, out kind, out transparent, out isLeaf, out extraFlag);
@@ -248,12 +248,12 @@ namespace Dalronia.Formatting.Contents
 			}
 
 			TableContent table;
-			ContentElement tableElement;
+			Fo.ContentElement tableElement;
 
-			if (kind == ContentKind.Placeholder)
+			if (kind == Dalronia.Formatting.Layout.ContentKind.Placeholder)
 			{
 				table = new TableContent();
-				tableElement = new ContentElement(source, this, parent, table, kind, state);
+				tableElement = new Fo.ContentElement(source, this, parent, table, kind, state);
 				BuildTable(tableElement, table);
 				if (table.Count > 0)
 				{
@@ -263,20 +263,20 @@ namespace Dalronia.Formatting.Contents
 				return;
 			}
 
-			ContentElement element;
+			Fo.ContentElement element;
 
 			if (isLeaf)
 			{
-				element = new ContentElement(source, this, parent, null, kind, state);
+				element = new Fo.ContentElement(source, this, parent, null, kind, state);
 				target.Add(element);
 			}
 			else
 			{
-				element = new ContentElement(source, this, parent, new System.Collections.Generic.List<ContentElement>(), kind, state);
+				element = new Fo.ContentElement(source, this, parent, new System.Collections.Generic.List<Fo.ContentElement>(), kind, state);
 
-				System.Collections.Generic.List<ContentElement> children;
+				System.Collections.Generic.List<Fo.ContentElement> children;
 
-				children = new System.Collections.Generic.List<ContentElement>();
+				children = new System.Collections.Generic.List<Fo.ContentElement>();
 
 				for (int i = 0; i < source.Children.Count; i++)
 				{
@@ -291,13 +291,13 @@ namespace Dalronia.Formatting.Contents
 			// the first element built from it is kept.
 			if (state.Node != null)
 			{
-				System.Collections.Generic.List<ContentElement> built = new System.Collections.Generic.List<ContentElement>();
+				System.Collections.Generic.List<Fo.ContentElement> built = new System.Collections.Generic.List<Fo.ContentElement>();
 				BuildTree(state.Node, element, built, false);
 				state.Node = built[0];
 			}
 		}
 
-		protected virtual void OnResolveGroup(ContentElement node, System.Collections.Generic.List<ContentElement> children, ref bool inline)
+		protected virtual void OnResolveGroup(Fo.ContentElement node, System.Collections.Generic.List<Fo.ContentElement> children, ref bool inline)
 		{
 		}
 
@@ -305,9 +305,9 @@ namespace Dalronia.Formatting.Contents
 		/// Rebuilds the element from its source markup. Elements with no source are returned
 		/// unchanged.
 		/// </summary>
-		public virtual ContentElement ResolveNode(ContentElement node)
+		public virtual Fo.ContentElement ResolveNode(Fo.ContentElement node)
 		{
-			System.Collections.Generic.List<ContentElement> built = new System.Collections.Generic.List<ContentElement>();
+			System.Collections.Generic.List<Fo.ContentElement> built = new System.Collections.Generic.List<Fo.ContentElement>();
 
 			if (node.SourceNode != null)
 			{
@@ -318,11 +318,11 @@ namespace Dalronia.Formatting.Contents
 			return node;
 		}
 
-		protected void MergeChildren(System.Collections.Generic.List<ContentElement> target, ContentElement node, System.Collections.Generic.List<ContentElement> children, bool inline)
+		protected void MergeChildren(System.Collections.Generic.List<Fo.ContentElement> target, Fo.ContentElement node, System.Collections.Generic.List<Fo.ContentElement> children, bool inline)
 		{
 			if (node.Style.IsSkipped)
 			{
-				foreach (ContentElement child in children)
+				foreach (Fo.ContentElement child in children)
 				{
 					node.Children3.Add(child);
 				}
@@ -336,7 +336,7 @@ namespace Dalronia.Formatting.Contents
 			// trimming, because it acts as a boundary on its side.
 			if (children.Count != 0)
 			{
-				System.Collections.Generic.List<ContentElement> reversed = new System.Collections.Generic.List<ContentElement>();
+				System.Collections.Generic.List<Fo.ContentElement> reversed = new System.Collections.Generic.List<Fo.ContentElement>();
 				// In inline context nothing is trimmed, because leading and trailing closed items
 				// are kept as part of the run.
 				bool trimEnd = !inline;
@@ -394,8 +394,8 @@ namespace Dalronia.Formatting.Contents
 
 						if (reversed[j].Children3 != null && reversed[j].Children3.Count > 0)
 						{
-							System.Collections.Generic.List<ContentElement> nested =
-								new System.Collections.Generic.List<ContentElement>(reversed[j].Children3);
+							System.Collections.Generic.List<Fo.ContentElement> nested =
+								new System.Collections.Generic.List<Fo.ContentElement>(reversed[j].Children3);
 							// The nested list is copied before Clear, because MergeChildren fills
 							// Children3 again from it.
 							reversed[j].Children3.Clear();
@@ -413,11 +413,11 @@ namespace Dalronia.Formatting.Contents
 			// into generated paragraphs under the node.
 			if (inline)
 			{
-				System.Collections.Generic.List<ContentElement> pending = new System.Collections.Generic.List<ContentElement>();
-				ContentElement last = null;
-				ContentElement current = node;
+				System.Collections.Generic.List<Fo.ContentElement> pending = new System.Collections.Generic.List<Fo.ContentElement>();
+				Fo.ContentElement last = null;
+				Fo.ContentElement current = node;
 
-				foreach (ContentElement child in children)
+				foreach (Fo.ContentElement child in children)
 				{
 					if (child.Style.IsClosed)
 					{
@@ -434,9 +434,9 @@ namespace Dalronia.Formatting.Contents
 			}
 			else
 			{
-				System.Collections.Generic.List<ContentElement> inlines = new System.Collections.Generic.List<ContentElement>();
+				System.Collections.Generic.List<Fo.ContentElement> inlines = new System.Collections.Generic.List<Fo.ContentElement>();
 
-				foreach (ContentElement child in children)
+				foreach (Fo.ContentElement child in children)
 				{
 					if (child.Style.IsClosed)
 					{
@@ -454,15 +454,15 @@ namespace Dalronia.Formatting.Contents
 			}
 		}
 
-		private void WrapInlines(ContentElement node, System.Collections.Generic.List<ContentElement> inlines)
+		private void WrapInlines(Fo.ContentElement node, System.Collections.Generic.List<Fo.ContentElement> inlines)
 		{
 			if (inlines.Count > 0)
 			{
-				ContentElement paragraph = new ContentElement(null, this, node, new System.Collections.Generic.List<ContentElement>(inlines), ContentKind.Block2,
+				Fo.ContentElement paragraph = new Fo.ContentElement(null, this, node, new System.Collections.Generic.List<Fo.ContentElement>(inlines), Dalronia.Formatting.Layout.ContentKind.Block2,
 					ContentState.Open);
 				paragraph.SetParent(node);
 
-				foreach (ContentElement inlineElement in inlines)
+				foreach (Fo.ContentElement inlineElement in inlines)
 				{
 					inlineElement.Parent3 = paragraph;
 				}
@@ -471,18 +471,18 @@ namespace Dalronia.Formatting.Contents
 			}
 		}
 
-		private void FlushGroup(ContentElement node, System.Collections.Generic.List<ContentElement> target, System.Collections.Generic.List<ContentElement> pending,
-			ref ContentElement last, ref ContentElement current)
+		private void FlushGroup(Fo.ContentElement node, System.Collections.Generic.List<Fo.ContentElement> target, System.Collections.Generic.List<Fo.ContentElement> pending,
+			ref Fo.ContentElement last, ref Fo.ContentElement current)
 		{
 			// A group is emitted even with nothing pending if none was emitted yet, so the node
 			// always appears at least once. The first group reuses the node itself, and later
 			// groups are fresh copies with the same source, kind and state.
 			if (pending.Count != 0 || last == null)
 			{
-				current = current ?? new ContentElement(node.SourceNode, this, node.Parent3, new System.Collections.Generic.List<ContentElement>(),
+				current = current ?? new Fo.ContentElement(node.SourceNode, this, node.Parent3, new System.Collections.Generic.List<Fo.ContentElement>(),
 					        node.Kind, node.Style);
 
-				foreach (ContentElement child in pending)
+				foreach (Fo.ContentElement child in pending)
 				{
 					child.SetParent(current);
 				}
@@ -519,7 +519,7 @@ namespace Dalronia.Formatting.Contents
 
 				if (section.Section.Children3 != null)
 				{
-					foreach (System.Collections.Generic.KeyValuePair<Tag, ContentElement> flow in section.Flows)
+					foreach (System.Collections.Generic.KeyValuePair<Tag, Fo.ContentElement> flow in section.Flows)
 					{
 						WriteElement(flow.Value, writer, nameAttribute, IsStaticContent(flow.Value) ? Names.StaticContentTag : Names.FlowTag, flow.Key.ToString());
 					}
@@ -535,25 +535,25 @@ namespace Dalronia.Formatting.Contents
 		/// The flow name attribute is written only when it is non-empty. Attributes whose evaluated
 		/// value is null are skipped.
 		/// </summary>
-		void WriteAttributes(ContentElement node, XmlWriter writer, string nameAttribute, string flowName)
+		void WriteAttributes(Fo.ContentElement node, XmlWriter writer, string nameAttribute, string flowName)
 		{
 			if (!String.IsNullOrEmpty(flowName))
 			{
 				writer.WriteAttributeString("flow-name", flowName);
 			}
 
-			if (node.SourceNode != null && node.Kind != ContentKind.Text)
+			if (node.SourceNode != null && node.Kind != Dalronia.Formatting.Layout.ContentKind.Text)
 			{
 				writer.WriteAttributeString(nameAttribute, node.SourceNode.Name.LocalName.ToString());
 			}
 
-			if (node.SourceNode == null || node.Kind != ContentKind.Text)
+			if (node.SourceNode == null || node.Kind != Dalronia.Formatting.Layout.ContentKind.Text)
 			{
 				writer.WriteAttributeString("area-layout", node.Style.ToString());
 			}
 
 			AttributeSet attributes = node.Attributes;
-			if (attributes != null && node.Kind != ContentKind.Text)
+			if (attributes != null && node.Kind != Dalronia.Formatting.Layout.ContentKind.Text)
 			{
 				foreach (System.Collections.Generic.KeyValuePair<AttributeName, AttributeValue> attribute in attributes)
 				{
@@ -569,37 +569,37 @@ namespace Dalronia.Formatting.Contents
 			}
 		}
 
-		void WriteElement(ContentElement node, XmlWriter writer, string nameAttribute, string elementName, string flowName)
+		void WriteElement(Fo.ContentElement node, XmlWriter writer, string nameAttribute, string elementName, string flowName)
 		{
 			if (elementName == null)
 			{
 				switch (node.Kind)
 				{
-					case ContentKind.Container:
+					case Dalronia.Formatting.Layout.ContentKind.Container:
 						elementName = Names.Container;
 						break;
-					case ContentKind.Group:
+					case Dalronia.Formatting.Layout.ContentKind.Group:
 						elementName = Names.Group;
 						break;
-					case ContentKind.Image:
+					case Dalronia.Formatting.Layout.ContentKind.Image:
 						elementName = Names.Image;
 						break;
-					case ContentKind.Block2:
+					case Dalronia.Formatting.Layout.ContentKind.Block2:
 						elementName = Names.ParagraphTag;
 						break;
-					case ContentKind.LineBreak:
+					case Dalronia.Formatting.Layout.ContentKind.LineBreak:
 						elementName = Names.SpaceTag;
 						break;
-					case ContentKind.Placeholder:
+					case Dalronia.Formatting.Layout.ContentKind.Placeholder:
 						elementName = Names.TableTag;
 						break;
-					case ContentKind.Block:
+					case Dalronia.Formatting.Layout.ContentKind.Block:
 						elementName = Names.SpanTag;
 						break;
-					case ContentKind.Tab:
+					case Dalronia.Formatting.Layout.ContentKind.Tab:
 						elementName = Names.Tab;
 						break;
-					case ContentKind.Unknown:
+					case Dalronia.Formatting.Layout.ContentKind.Unknown:
 						elementName = "unknown";
 						break;
 				}
@@ -609,13 +609,13 @@ namespace Dalronia.Formatting.Contents
 				writer.WriteStartElement(elementName);
 			}
 
-			if (node.Kind != ContentKind.Text)
+			if (node.Kind != Dalronia.Formatting.Layout.ContentKind.Text)
 			{
 				writer.WriteAttributeString("id", node.Id.ToString());
 				WriteAttributes(node, writer, nameAttribute, flowName);
 			}
 
-			if (node.Kind == ContentKind.Placeholder)
+			if (node.Kind == Dalronia.Formatting.Layout.ContentKind.Placeholder)
 			{
 				TableContent table = node.Children3 as TableContent;
 				if (table == null)
@@ -680,14 +680,14 @@ namespace Dalronia.Formatting.Contents
 
 			if (node.Children3 != null)
 			{
-				foreach (ContentElement child in node.Children3)
+				foreach (Fo.ContentElement child in node.Children3)
 				{
 					WriteElement(child, writer, nameAttribute, null, null);
 				}
 			}
 
 			// Text nodes write only their source text, with no element attributes.
-			if (node.SourceNode != null && node.Kind == ContentKind.Text)
+			if (node.SourceNode != null && node.Kind == Dalronia.Formatting.Layout.ContentKind.Text)
 			{
 				writer.WriteValue(GetSourceText(node));
 			}
@@ -1035,18 +1035,18 @@ namespace Dalronia.Formatting.Contents
 			CurrentPage = null;
 		}
 
-		public virtual bool IsWhiteSpace(ContentElement element)
+		public virtual bool IsWhiteSpace(Fo.ContentElement element)
 		{
 			return false;
 		}
 
-		public virtual bool TryIsEmpty(ContentElement element, out bool isEmpty)
+		public virtual bool TryIsEmpty(Fo.ContentElement element, out bool isEmpty)
 		{
 			isEmpty = false;
 			return false;
 		}
 
-		public virtual string GetDisplayName(ContentElement element)
+		public virtual string GetDisplayName(Fo.ContentElement element)
 		{
 			return null;
 		}
@@ -1061,22 +1061,22 @@ namespace Dalronia.Formatting.Contents
 			return null;
 		}
 
-		public virtual string GetLabel(ContentElement element)
+		public virtual string GetLabel(Fo.ContentElement element)
 		{
 			return "A";
 		}
 
-		public virtual int GetLevel(ContentElement node)
+		public virtual int GetLevel(Fo.ContentElement node)
 		{
 			return 0;
 		}
 
-		public virtual bool CanBreakBefore(ContentElement element)
+		public virtual bool CanBreakBefore(Fo.ContentElement element)
 		{
 			return true;
 		}
 
-		public virtual bool CanBreakAfter(ContentElement element)
+		public virtual bool CanBreakAfter(Fo.ContentElement element)
 		{
 			return false;
 		}
@@ -1089,7 +1089,7 @@ namespace Dalronia.Formatting.Contents
 			}
 		}
 
-		public virtual bool IsSpecial(ContentElement node)
+		public virtual bool IsSpecial(Fo.ContentElement node)
 		{
 			return false;
 		}

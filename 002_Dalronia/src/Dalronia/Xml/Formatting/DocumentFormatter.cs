@@ -27,6 +27,7 @@ using Dalronia.Xml.Html;
 
 namespace Dalronia.Xml.Formatting
 {
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	using XmlParseException = Dalronia.XML.XmlParseException;
 	using Resource = Dalronia.IO.Resource;
 	using CssAttribute = Dalronia.Xml.IAttribute;

@@ -8,6 +8,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Formatting
 {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     internal class ElementLayoutPolicy : ElementDescriptor
     {

@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Formatting
 {
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
 	using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;

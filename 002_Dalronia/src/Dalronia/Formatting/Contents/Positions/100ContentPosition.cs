@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using Dalronia.Formatting;
 namespace Dalronia.Formatting.Contents.Positions
 {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     /// <summary>
     /// Position inside a node without children. It has just two states, before and after the node.
     /// </summary>

@@ -5,6 +5,7 @@ using Dalronia.Text;
 
 namespace Dalronia.Formatting.Contents.Positions
 {
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	using BufferAttribute = Dalronia.n35D0.TrackedAttribute;
 	using IncludeAttribute = Dalronia.n35D0.UntrackedAttribute;
     [SuppressMessage("ReSharper", "MemberCanBePrivate.Global")]

@@ -10,9 +10,9 @@ namespace Dalronia.Formatting.Contents
 	/// </summary>
 	internal class ContentGroups
 	{
-		private readonly ContentElement element;
+		private readonly Fo.ContentElement element;
 		private readonly ReferenceList<ContentPage.Reference> pageMasters;
-		private readonly TagMap<Tag, ContentElement> flows = new TagMap<Tag, ContentElement>();
+		private readonly TagMap<Tag, Fo.ContentElement> flows = new TagMap<Tag, Fo.ContentElement>();
 		private PageNumber.NumberStyle numbering = PageNumber.Decimal;
 		private bool startsNewPage = true;
 
@@ -21,7 +21,7 @@ namespace Dalronia.Formatting.Contents
 		/// </summary>
 		public int PageCounter;
 
-		public ContentGroups(ContentLayoutBase owner, ContentElement element, ReferenceList<ContentPage.Reference> pageMasters)
+		public ContentGroups(ContentLayoutBase owner, Fo.ContentElement element, ReferenceList<ContentPage.Reference> pageMasters)
 		{
 			this.element = element;
 			this.pageMasters = pageMasters;
@@ -30,7 +30,7 @@ namespace Dalronia.Formatting.Contents
 		/// <summary>
 		/// The sequence's content element.
 		/// </summary>
-		public ContentElement Element
+		public Fo.ContentElement Element
 		{
 			get { return element; }
 		}
@@ -38,17 +38,17 @@ namespace Dalronia.Formatting.Contents
 		/// <summary>
 		/// Element under the names the other formatters give it.
 		/// </summary>
-		public ContentElement Root
+		public Fo.ContentElement Root
 		{
 			get { return element; }
 		}
 
-		public ContentElement Owner
+		public Fo.ContentElement Owner
 		{
 			get { return element; }
 		}
 
-		public ContentElement Section
+		public Fo.ContentElement Section
 		{
 			get { return element; }
 		}
@@ -61,7 +61,7 @@ namespace Dalronia.Formatting.Contents
 		/// <summary>
 		/// The flows by flow name, in the order they were added.
 		/// </summary>
-		public TagMap<Tag, ContentElement> Flows
+		public TagMap<Tag, Fo.ContentElement> Flows
 		{
 			get { return flows; }
 		}
@@ -69,17 +69,17 @@ namespace Dalronia.Formatting.Contents
 		/// <summary>
 		/// Flows under the names the sheet and Word section formatters give them.
 		/// </summary>
-		public TagMap<Tag, ContentElement> Areas
+		public TagMap<Tag, Fo.ContentElement> Areas
 		{
 			get { return flows; }
 		}
 
-		public TagMap<Tag, ContentElement> Groups
+		public TagMap<Tag, Fo.ContentElement> Groups
 		{
 			get { return flows; }
 		}
 
-		public void AddFlow(ContentElement flow, Tag flowName)
+		public void AddFlow(Fo.ContentElement flow, Tag flowName)
 		{
 			flows.Add(flowName, flow);
 		}
@@ -87,7 +87,7 @@ namespace Dalronia.Formatting.Contents
 		/// <summary>
 		/// AddFlow under the name the HTML formatter gives it.
 		/// </summary>
-		public void Attach(ContentElement flow, Tag flowName)
+		public void Attach(Fo.ContentElement flow, Tag flowName)
 		{
 			flows.Add(flowName, flow);
 		}

@@ -10,6 +10,7 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	using ContentKind = Dalronia.Formatting.Layout.ContentKind;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using FoElement = Dalronia.Xml.IXmlNode;

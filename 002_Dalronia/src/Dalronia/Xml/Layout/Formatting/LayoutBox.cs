@@ -1,5 +1,6 @@
 namespace Dalronia.Xml.Layout.Formatting
 {
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	using Sides = Dalronia.SideHelper;
 	using KeepTogetherAttribute = Dalronia.Xml.Formatting.Attributes.KeepTogetherAttribute;
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
