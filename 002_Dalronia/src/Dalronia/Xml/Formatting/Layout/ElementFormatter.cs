@@ -25,7 +25,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			// then get no per-side treatment from the source.
 			TreeNode2 node = schema.xmlSource;
 			TableFormatter formatter = (TableFormatter)schema.style;
-			bool hasSource = node != null && (!(node is Dalronia.Formatting.Contents.Fo.ContentElement) || ((Dalronia.Formatting.Contents.Fo.ContentElement)node).SourceNode != null);
+			bool hasSource = node != null && (!(node is Dalronia.Formatting.Contents.ContentElement) || ((Dalronia.Formatting.Contents.ContentElement)node).SourceNode != null);
 			bool first = IsBlock;
 			bool second = IsInline;
 			// When n6124 is set, both first and second are cleared, whatever the flags say.

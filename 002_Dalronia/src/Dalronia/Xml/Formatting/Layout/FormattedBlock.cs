@@ -18,7 +18,6 @@ using Dalronia.Xml.Styles;
 
 namespace Dalronia.Xml.Formatting.Layout
 {
-	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	using PageBounds = Dalronia.BoundingBox;
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
