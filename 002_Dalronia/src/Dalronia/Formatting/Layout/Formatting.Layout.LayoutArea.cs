@@ -7,6 +7,7 @@ using Dalronia.Formatting.Contents.Positions;
 using Dalronia.Text;
 
 namespace Dalronia.Formatting.Layout {
+	using ContentNode = Dalronia.Formatting.Contents.Fo.ContentElement;
 	using Edge = Dalronia.Side;
 	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using EdgeHelper = Dalronia.SideHelper;

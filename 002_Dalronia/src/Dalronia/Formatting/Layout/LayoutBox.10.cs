@@ -4,6 +4,7 @@ using Dalronia.Formatting.Contents.Positions;
 using Dalronia.Collections;
 using Dalronia.Formatting.Contents;
 namespace Dalronia.Formatting.Layout {
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
  internal partial class LayoutBox:FormatNode.AreaBase {
   /// <summary>
   /// Lays out the row group from start to end: sizes every cell box, aligns baselines per row,

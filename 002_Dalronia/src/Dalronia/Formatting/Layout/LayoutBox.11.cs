@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting.Layout
 {
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using System;
     using System.Collections.Generic;
     using Dalronia.Formatting;

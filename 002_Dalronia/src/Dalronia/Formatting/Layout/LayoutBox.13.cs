@@ -13,6 +13,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Formatting.Layout
 {
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	using CellOffset = Dalronia.Vector;
 	using SideFlags = Dalronia.Alignment2;
 	using Measure = Dalronia.SideHelper;

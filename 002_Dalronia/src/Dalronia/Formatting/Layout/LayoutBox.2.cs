@@ -360,7 +360,7 @@ namespace Dalronia.Formatting.Layout
 		}
 
 		private void AddPendingContent(ContextState context) {
-			Contents.ContentElement header = (Contents.ContentElement)Content2.Style.n7C73;
+			Contents.Fo.ContentElement header = (Contents.Fo.ContentElement)Content2.Style.n7C73;
 			if(header==null) return;
 
 			ContentPosition areas = GetData<ContentPosition>(DataKeys.n9A94, null);

@@ -1,5 +1,6 @@
 namespace Dalronia.Formatting.Layout
 {
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	using CellOffset = Dalronia.Vector;
 	using Measure = Dalronia.SideHelper;
 	using ArrangeContext = Dalronia.Formatting.ContextState;

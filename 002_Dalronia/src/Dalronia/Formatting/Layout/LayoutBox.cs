@@ -9,6 +9,7 @@ using Dalronia.n35D0;
 
 namespace Dalronia.Formatting.Layout
 {
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	using CellOffset = Dalronia.Vector;
 	using SideFlags = Dalronia.Alignment2;
 	using Measure = Dalronia.SideHelper;
