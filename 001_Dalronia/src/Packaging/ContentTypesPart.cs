@@ -4,7 +4,7 @@ using System.Xml;
 using System.Collections;
 using Dalronia.n34E0.n34E1.n00F9;
 
-namespace Dalronia.Packaging {
+namespace Dalronia.Packaging.Flat {
 	class ContentTypesPart : PackagePart {
 		private Hashtable defaults;
 		private Hashtable overrides;

@@ -1,4 +1,4 @@
-namespace Dalronia.Packaging {
+namespace Dalronia.Packaging.Flat {
     using System;
     using System.Collections;
 
@@ -196,7 +196,7 @@ namespace Dalronia.Packaging {
 }
 
 
-namespace Dalronia.Packaging {
+namespace Dalronia.Packaging.Flat {
     using System;
     using System.IO;
     using System.Xml;
@@ -313,7 +313,7 @@ namespace Dalronia.Packaging {
 
 
 
-namespace Dalronia.Packaging {
+namespace Dalronia.Packaging.Flat {
     using System.Collections;
     using System.IO;
     using System.Xml;
@@ -479,7 +479,7 @@ namespace Dalronia.Packaging {
 }
 
 
-namespace Dalronia.Packaging {
+namespace Dalronia.Packaging.Flat {
     using System;
     using System.Collections;
     using System.IO;

@@ -3,7 +3,7 @@ using System.IO;
 using System.Xml;
 using Dalronia.n34E0.n34E1.n00F9;
 
-namespace Dalronia.Packaging
+namespace Dalronia.Packaging.Flat
 {
 	/// <summary>
 	/// Summary description for Part.

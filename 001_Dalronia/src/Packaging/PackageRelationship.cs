@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 
-namespace Dalronia.Packaging
+namespace Dalronia.Packaging.Flat
 {
 	/// <summary>
 	/// One entry of a relationships part: a type, a target, and whether the target lies outside the

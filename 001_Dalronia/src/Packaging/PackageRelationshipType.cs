@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-namespace Dalronia.Packaging
+namespace Dalronia.Packaging.Flat
 {
 	/// <summary>
 	/// A relationship type URI paired with a numeric id. Equality, hashing and the int conversions

@@ -3,7 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Xml;
 
-namespace Dalronia.Packaging
+namespace Dalronia.Packaging.Flat
 {
 	/// <summary>
 	/// Relationships of one source part, or of the package itself. Enumerating yields its

@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalronia.Packaging
+namespace Dalronia.Packaging.Flat
 {
 	/// <summary>
 	/// Local names of elements, attributes and TargetMode values in package relationship and

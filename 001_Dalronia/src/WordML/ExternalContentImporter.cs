@@ -12,7 +12,7 @@ namespace Dalronia.WordML
 		/// Replaces a reference element with the body children of the part its r:id relationship
 		/// points to; any other target type leaves the element untouched.
 		/// </summary>
-		public static void InsertExternalContent(XmlNode node, Packaging.PackagePart part)
+		public static void InsertExternalContent(XmlNode node, Packaging.Flat.PackagePart part)
 		{
 			// GetAttribute returns an empty string, not null, when the attribute is absent, so the
 			// relationship lookup receives an empty id.
@@ -69,9 +69,9 @@ namespace Dalronia.WordML
 		/// Returns a rewound in-memory copy of the target entry and sets contentType from the
 		/// target's file ending, 0 when neither ending matches.
 		/// </summary>
-		private static Stream OpenRelatedContent(string relationshipId, Packaging.PackagePart part, out int contentType)
+		private static Stream OpenRelatedContent(string relationshipId, Packaging.Flat.PackagePart part, out int contentType)
 		{
-			Packaging.PackageRelationship relationship = part.Relationships[relationshipId];
+			Packaging.Flat.PackageRelationship relationship = part.Relationships[relationshipId];
 			string target = relationship.Target;
 
 			// Package-relative targets start with a separator; it is dropped so the entry name

@@ -1,6 +1,6 @@
 namespace Dalronia.WordML {
 	using System.Xml;
-	using Dalronia.Packaging;
+	using Dalronia.Packaging.Flat;
 
 	/// <summary>
 	/// Xml document that also reads the item id from the parts related to a package part.

@@ -6,7 +6,7 @@ using System.Collections;
 using System.Diagnostics;
 
 using Dalronia.Core;
-using Dalronia.Packaging;
+using Dalronia.Packaging.Flat;
 
 namespace Dalronia.WordML
 {

@@ -6,7 +6,7 @@ using Dalronia.Packaging;
 using Dalronia.Layout.Formatting;
 using Dalronia.Formatting.Contents;
 using Dalronia.Drawing.Colors;
-using OpcPackage = Dalronia.Packaging.Package;
+using OpcPackage = Dalronia.Packaging.Flat.Package;
 using LayoutKind = Dalronia.Formatting.Layout.ContentKind;
 
 namespace Dalronia.Numbering
