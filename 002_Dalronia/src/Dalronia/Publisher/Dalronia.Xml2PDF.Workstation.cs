@@ -19,7 +19,7 @@ namespace Dalronia.Publisher {
     public Dalronia.Publisher.Layout.PageBuilder GetOrAppend(Dalronia.IO.DataSource source, Log log, PageBounds bounds) {
       Dalronia.Publisher.Layout.PageBuilder cached;
       // A null source skips the cache lookup and always builds a new page.
-      if (source != null && cache.TryGetValue(source.Key, out cached)) {
+      if (source != null && cache.TryGetValue(source.Location, out cached)) {
         return cached;
       }
       Dalronia.Publisher.Rendering.ImageLayout layout = new Dalronia.Publisher.Rendering.ImageLayout(bounds, context, log);
@@ -30,7 +30,7 @@ namespace Dalronia.Publisher {
       // The key is the node's source URI, line and position joined by '#', so a node at line 12,
       // column 5 of "a.xml" maps to "a.xml#12#5". Two nodes at the same place in the same source
       // share one cached page.
-      string key = string.Format("{0}#{1}#{2}", node.Content.Source.Uri, node.LineNumber, node.LinePosition);
+      string key = string.Format("{0}#{1}#{2}", node.Content.Source.Location, node.LineNumber, node.LinePosition);
       Dalronia.Publisher.Layout.PageBuilder cached;
       if (cache.TryGetValue(key, out cached)) {
         return cached;

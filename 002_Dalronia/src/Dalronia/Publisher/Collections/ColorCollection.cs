@@ -14,5 +14,28 @@ namespace Dalronia.Publisher.Collections
         {
             get { return black; }
         }
+
+        private readonly System.Collections.Generic.Dictionary<Colors, ColorValue> named = new System.Collections.Generic.Dictionary<Colors, ColorValue>();
+
+        /// <summary>
+        /// The sRGB value of a named colour (the CSS/SVG colour names, whose values System.Drawing
+        /// knows under the same names); each is made once and then shared.
+        /// </summary>
+        public ColorValue this[Colors color]
+        {
+            get
+            {
+                if (color == Colors.Black)
+                    return black;
+                ColorValue value;
+                if (!named.TryGetValue(color, out value))
+                {
+                    System.Drawing.Color known = System.Drawing.Color.FromName(color.ToString());
+                    value = new ColorValue(SRgbColorSpace.Instance, new double[] { known.R / 255.0, known.G / 255.0, known.B / 255.0 });
+                    named.Add(color, value);
+                }
+                return value;
+            }
+        }
     }
 }

@@ -18,6 +18,14 @@ namespace Dalronia.Publisher.Rendering
         }
 
         /// <summary>
+        /// The key of a layer with one z-index (the same as Create(value)).
+        /// </summary>
+        public LayerKey(double value)
+            : this(new double[] { value })
+        {
+        }
+
+        /// <summary>
         /// The key of the page's own content.
         /// </summary>
         public static readonly LayerKey Empty = new LayerKey(new double[0]);

@@ -9,6 +9,7 @@ using Dalronia.Text;
 namespace Dalronia.Publisher.Rendering
 {
 	using ProcessOptions = Dalronia.BoundingBox;
+	using Token = Dalronia.Publisher.Rendering.LayerKey;
 	public class Page : GraphicsContext
 	{
 		public interface IPageVisitor
