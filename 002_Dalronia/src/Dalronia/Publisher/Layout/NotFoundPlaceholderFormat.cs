@@ -73,10 +73,10 @@ namespace Dalronia.Publisher.Layout
                 // Top minus and Bottom plus place the cross inside the box when Top is greater
                 // than Bottom.
                 layout.Source.MoveTo(imageLocation.Left + 1.2 * w, imageLocation.Top - 1.2 * h);
-                layout.Source.LineTo(imageLocation.Right - 1.2 * w, imageLocation.Bottom + 1.2 * h);
+                layout.Source.LineTo(new PointD(imageLocation.Right - 1.2 * w, imageLocation.Bottom + 1.2 * h));
                 layout.Source.StrokePath();
                 layout.Source.MoveTo(imageLocation.Left + 1.2 * w, imageLocation.Bottom + 1.2 * h);
-                layout.Source.LineTo(imageLocation.Right - 1.2 * w, imageLocation.Top - 1.2 * h);
+                layout.Source.LineTo(new PointD(imageLocation.Right - 1.2 * w, imageLocation.Top - 1.2 * h));
                 layout.Source.StrokePath();
                 layout.Source.RestoreDepth(save2);
             }
