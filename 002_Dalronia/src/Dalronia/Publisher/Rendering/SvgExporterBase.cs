@@ -95,7 +95,7 @@ namespace Dalronia.Publisher.Rendering
 
 			FormattingContext settings = (FormattingContext)context.Configuration[PageSetting.RenderSettingKey];
 			ScaleImages = settings.DownsampleImages;
-			MaxResolution = settings.MaxImageResolution;
+			MaxResolution = settings.Dpi;
 		}
 
 		protected virtual bool SkipEmptyText
@@ -351,16 +351,16 @@ namespace Dalronia.Publisher.Rendering
 
 		void CollectResources(ColorValue color)
 		{
-			switch (color.Space.Type)
+			switch (color.ColorSpace.Type)
 			{
 				// A tiling pattern also carries a recorded resource, so its contents are collected
 				// recursively.
 				case NamedColor.TilingPattern:
-					var name = this[color.Space];
-					CollectResources((color.Space as TileBrushColor).Resource);
+					var name = this[color.ColorSpace];
+					CollectResources((color.ColorSpace as TileBrushColor).Resource);
 					break;
 				case NamedColor.Pattern:
-					name = this[color.Space];
+					name = this[color.ColorSpace];
 					break;
 			}
 		}
@@ -1096,7 +1096,7 @@ namespace Dalronia.Publisher.Rendering
 				foreach (Page page in Context.Pages)
 				{
 					WritePage(page);
-					log.Step(step);
+					log.AdvanceProgress(step);
 				}
 
 				Finish();
@@ -1105,7 +1105,7 @@ namespace Dalronia.Publisher.Rendering
 			{
 				// The failure is logged against this task and rethrown. EndTask is reached only on
 				// success.
-				log.Fail(e, index);
+				log.FailTask(e, index);
 				throw;
 			}
 			log.EndTask(index);

@@ -196,7 +196,7 @@ namespace Dalronia.Publisher.Rendering.Xaml
 		protected override String ColorName(ColorValue color)
 		{
 			StringBuilder builder = new StringBuilder();
-			switch (color.Space.Type)
+			switch (color.ColorSpace.Type)
 			{
 			case NamedColor.Icc:
 			case NamedColor.DeviceN:
@@ -228,7 +228,7 @@ namespace Dalronia.Publisher.Rendering.Xaml
 				break;
 			case NamedColor.Gradient:
 			case NamedColor.Tile:
-				builder.Append("{StaticResource " + this[color.Space] + "}");
+				builder.Append("{StaticResource " + this[color.ColorSpace] + "}");
 				break;
 			case NamedColor.Separation:
 				break;
