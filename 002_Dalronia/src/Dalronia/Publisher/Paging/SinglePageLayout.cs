@@ -49,7 +49,7 @@ namespace Dalronia.Publisher.Paging
       // drops its reference.
       if (publisherDoc.Owner != null)
       {
-        publisherDoc.Owner.AddDocumentPageContents(page);
+        publisherDoc.Owner.ApplySource(page);
         page.Dispose();
       }
       page = null;

@@ -2,7 +2,6 @@ using Dalronia.Collections;
 using Dalronia.Drawing.OptionalContent;
 
 namespace Dalronia.Publisher.Rendering.Collections {
-    using OptionalContentGroup = Dalronia.Drawing.Document.Content.OptionalContentGroup;
     /// <summary>
     /// Менеджер ОК слоев.
     /// </summary>
