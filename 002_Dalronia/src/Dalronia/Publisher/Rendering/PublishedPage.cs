@@ -6,13 +6,14 @@ using Dalronia.Drawing.Destinations;
 using Dalronia.Publisher.Rendering.Graphics;
 
 namespace Dalronia.Publisher.Rendering {
+    using Number = Dalronia.Publisher.PageNumber;
 
     class PublishedPage: StateTrackingCanvas {
 
         internal PublishedPage(Document2 document, BoundingBox bounds, Dalronia.Publisher.Rendering.Graphics.GraphicsState state, int pageNumber)
             : base(document, bounds, state)
         {
-            this.number = new Number.NumberFormat(1, null, null)[pageNumber];
+            this.number = new Number.DecimalStyle(1, null, null)[pageNumber];
             this.id = document.counter++;
             annotations = new List<Dalronia.Drawing.Shape>();
         }
@@ -369,7 +370,7 @@ namespace Dalronia.Publisher.Rendering {
             PathElements.Add(new Link(
                 logoTransform.Transform(logoBox),
                 null,
-                Context.ContentCache.CreateUriAction("http://www.xml2pdf.example/", null, true, null),
+                Context.ContentCache.AddText("http://www.xml2pdf.example/", null, true, null),
                 null
             ));
 
@@ -428,7 +429,7 @@ namespace Dalronia.Publisher.Rendering {
             PathElements.Add(new Link(
                 linkBox,
                 null,
-                Context.ContentCache.CreateUriAction("http://www.xml2pdf.example/", null, true, null),
+                Context.ContentCache.AddText("http://www.xml2pdf.example/", null, true, null),
                 null
             ));
             RestoreTo(footerState);
@@ -452,11 +453,11 @@ namespace Dalronia.Publisher.Rendering {
 
         #region NumberSequence, Number
 
-        public Number.NumberSequence NumberSequence
+        public Number.NumberStyle NumberSequence
         {
             get
             {
-                return number.NumberSequence;
+                return number.Style;
             }
             set
             {
