@@ -6,7 +6,6 @@ using Dalronia.Drawing.Graphics;
 using Dalronia.Text;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Rendering.Graphics;
-using Utils = Dalronia.Drawing.Utils;
 
 namespace Dalronia.Publisher.Rendering {
 	/// <summary>

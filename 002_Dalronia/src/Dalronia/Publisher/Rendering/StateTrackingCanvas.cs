@@ -11,7 +11,6 @@ using Dalronia.Text;
 using Dalronia.Drawing.Colors;
 using Dalronia.Publisher.Rendering.Collections;
 using Dalronia.Drawing.Graphics;
-using Utils=Dalronia.Publisher.Rendering.Utils;
 using GraphicsState = Dalronia.Publisher.Rendering.Graphics.GraphicsState;
 
 namespace Dalronia.Publisher.Rendering
@@ -743,8 +742,8 @@ namespace Dalronia.Publisher.Rendering
 		/// </summary>
 		public void PopState()
         {
-            Utils.Release(state.fill);
-            Utils.Release(state.stroke);
+            Utils.Release(ref state.fill);
+            Utils.Release(ref state.stroke);
             SavedState saved = SavedStates[SavedStates.Count - 1];
             SavedStates.RemoveAt(SavedStates.Count - 1);
             state = saved.State;

@@ -4,7 +4,8 @@ using Dalronia.Drawing;
 using Dalronia.Drawing.Destinations;
 
 namespace Dalronia.Publisher.Rendering.Collections {
-	using NamedDestinationAction = Dalronia.Drawing.NamedDestinationAction;
+	using NamedDestinationAction = Dalronia.Drawing.Navigation.NamedDestinationAction;
+	using GoToAction = Dalronia.Drawing.Navigation.GoToAction;
 	/// <summary>
 	/// Removes duplicate navigation actions: an equal action returns the first stored instance and
 	/// raises its use count.
@@ -28,16 +29,16 @@ namespace Dalronia.Publisher.Rendering.Collections {
 		/// </summary>
 		private GoToAction Add(GoToAction action) {
 			int hash = goToActions.GetHashCode(action);
-            int index = goToActions.FindIndex(action, hash);
+            int index = goToActions.FindEntry(action, hash);
             if (index == -1) {
-				goToActions.Insert(hash, action, 1);
+				goToActions.AddEntry(hash, action, 1);
 				return action;
 			}
 			else {
 				// Taken by ref so the count is raised in place in the slot array.
-				ref TagMap<GoToAction, int>.Slot counter = ref goToActions.slots[index];
+				ref TagMap<GoToAction, int>.Entry counter = ref goToActions.Entries[index];
 				counter.value = counter.value + 1;
-                return goToActions.slots[index].key;
+                return goToActions.Entries[index].Key;
 			}
 		}
 		public NamedDestinationAction AddText(string name, PlacementSet placement, bool option, PageSet pageSet) {
@@ -45,15 +46,15 @@ namespace Dalronia.Publisher.Rendering.Collections {
 		}
 		private NamedDestinationAction Add(NamedDestinationAction action) {
 			int hash = namedActions.GetHashCode(action);
-            int index = namedActions.FindIndex(action, hash);
+            int index = namedActions.FindEntry(action, hash);
             if (index == -1) {
-				namedActions.Insert(hash, action, 1);
+				namedActions.AddEntry(hash, action, 1);
 				return action;
 			}
 			else {
-				ref TagMap<NamedDestinationAction, int>.Slot counter = ref namedActions.slots[index];
+				ref TagMap<NamedDestinationAction, int>.Entry counter = ref namedActions.Entries[index];
 				counter.value = counter.value + 1;
-                return namedActions.slots[index].key;
+                return namedActions.Entries[index].Key;
 			}
 		}
 	}
