@@ -72,10 +72,10 @@ namespace Dalronia.Publisher.Layout
                 layout.Source.SetLineWidth(w / 2.0);
                 // Top minus and Bottom plus place the cross inside the box when Top is greater
                 // than Bottom.
-                layout.Source.MoveTo(imageLocation.Left + 1.2 * w, imageLocation.Top - 1.2 * h);
+                layout.Source.MoveTo(new PointD(imageLocation.Left + 1.2 * w, imageLocation.Top - 1.2 * h));
                 layout.Source.LineTo(new PointD(imageLocation.Right - 1.2 * w, imageLocation.Bottom + 1.2 * h));
                 layout.Source.StrokePath();
-                layout.Source.MoveTo(imageLocation.Left + 1.2 * w, imageLocation.Bottom + 1.2 * h);
+                layout.Source.MoveTo(new PointD(imageLocation.Left + 1.2 * w, imageLocation.Bottom + 1.2 * h));
                 layout.Source.LineTo(new PointD(imageLocation.Right - 1.2 * w, imageLocation.Top - 1.2 * h));
                 layout.Source.StrokePath();
                 layout.Source.RestoreDepth(save2);
