@@ -5,6 +5,8 @@ namespace Dalronia.Document
     using System.Collections.Generic;
     using Dalronia.IO;
     using Dalronia.Xml;
+    using TabStopKind = Dalronia.Numbering.TabStopKind;
+    using UnderlineStyle = Dalronia.Numbering.LeaderKind;
 
     namespace Styling
     {
