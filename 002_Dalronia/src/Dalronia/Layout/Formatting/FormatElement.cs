@@ -31,6 +31,11 @@ namespace Dalronia.Layout.Formatting
 {
     using AlignmentInfo = Dalronia.Formatting.Layout.AlignmentInfo;
     using BoxConstraint = Dalronia.Formatting.Layout.BoxConstraint;
+    using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
+    using LayoutContext = Dalronia.Formatting.Layout.Direction;
+    using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
+    using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     internal class FormatElement : LayoutBox
     {
         private ElementNode markupNode;
