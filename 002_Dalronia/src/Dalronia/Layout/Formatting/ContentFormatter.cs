@@ -29,6 +29,9 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Layout.Formatting
 {
+    using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+    using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
+    using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using StyledElement = Dalronia.Xml.Elements.StyledElement;
 	internal abstract class ContentFormatter : ContentLayoutBase
 	{

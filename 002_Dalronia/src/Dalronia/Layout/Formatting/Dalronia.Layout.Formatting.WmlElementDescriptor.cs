@@ -5,6 +5,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Layout.Formatting
 {
+    using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
 	internal class WmlElementDescriptor : ElementDescriptor
 	{
 		protected internal WmlElementDescriptor(bool getPossiblySplitted, bool composeContainers, ContentKind type)

@@ -1,5 +1,7 @@
 namespace Dalronia.Layout.Formatting
 {
+    using LayoutContext = Dalronia.Formatting.Layout.Direction;
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using Dalronia.Charting;
     using Dalronia.Formatting;
     using Dalronia.Formatting.Contents;

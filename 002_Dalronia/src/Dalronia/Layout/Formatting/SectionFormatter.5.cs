@@ -11,6 +11,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Layout.Formatting
 {
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     internal partial class SectionFormatter : ContentFormatter
     {
         private bool CanJoinRuns(ElementNode first, ElementNode second)

@@ -1,5 +1,6 @@
 namespace Dalronia.Layout.Formatting
 {
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using Dalronia;
     using Dalronia.Charting;
     using Dalronia.Collections;

@@ -19,6 +19,7 @@ using FontFamily = Dalronia.Fonts.FontFamily;
 
 namespace Dalronia.Layout.Formatting
 {
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     internal partial class SectionFormatter : ContentFormatter
     {
         private const int RowElement = 5633;

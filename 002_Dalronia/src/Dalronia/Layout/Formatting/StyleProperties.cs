@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Formatting
 {
+    using LayoutContext = Dalronia.Formatting.Layout.Direction;
     /// <summary>
     /// Per-element layout settings kept in the element's property bag, each under its own integer
     /// key. Getters tolerate a null element and return a default when the key is absent; most

@@ -34,6 +34,9 @@ using ValueType = Dalronia.Spreadsheet.Formulas.ValueType;
 
 namespace Dalronia.Layout.Formatting
 {
+    using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
+    using LayoutContext = Dalronia.Formatting.Layout.Direction;
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using Cell = Dalronia.Formatting.Contents.Cell;
 	/// <summary>
 	/// Lays out an Xlsx workbook.

@@ -24,6 +24,8 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.PageLayout.Formatting
 {
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	internal class PageFormatter : ContentFormatter
 	{
 		#region Fields
