@@ -11,6 +11,8 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Layout.Formatting
 {
+    using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     internal partial class SectionFormatter : ContentFormatter
     {

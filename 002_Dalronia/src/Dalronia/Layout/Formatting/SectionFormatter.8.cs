@@ -1,5 +1,6 @@
 namespace Dalronia.Layout.Formatting
 {
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using Dalronia.Xml.Attributes;
     using Dalronia.Xml;
