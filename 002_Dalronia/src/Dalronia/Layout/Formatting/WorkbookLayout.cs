@@ -34,6 +34,7 @@ using ValueType = Dalronia.Spreadsheet.Formulas.ValueType;
 
 namespace Dalronia.Layout.Formatting
 {
+    using XmlText = Dalronia.Components.TextNode;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
