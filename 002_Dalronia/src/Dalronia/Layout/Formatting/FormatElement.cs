@@ -29,7 +29,6 @@ using TextAlignment = Dalronia.Numbering.Alignment2;
 
 namespace Dalronia.Layout.Formatting
 {
-    using XmlText = Dalronia.Components.TextNode;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using AlignmentInfo = Dalronia.Formatting.Layout.AlignmentInfo;
     using BoxConstraint = Dalronia.Formatting.Layout.BoxConstraint;

@@ -10,7 +10,6 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Formatting
 {
-    using XmlText = Dalronia.Components.TextNode;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
 	internal partial class SectionFormatter : ContentFormatter
 	{

@@ -1,6 +1,5 @@
 namespace Dalronia.Layout.Formatting
 {
-    using XmlText = Dalronia.Components.TextNode;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;

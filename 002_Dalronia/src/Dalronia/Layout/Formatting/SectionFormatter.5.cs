@@ -11,7 +11,6 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Layout.Formatting
 {
-    using XmlText = Dalronia.Components.TextNode;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;

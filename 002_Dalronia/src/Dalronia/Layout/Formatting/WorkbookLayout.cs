@@ -34,7 +34,6 @@ using ValueType = Dalronia.Spreadsheet.Formulas.ValueType;
 
 namespace Dalronia.Layout.Formatting
 {
-    using XmlText = Dalronia.Components.TextNode;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;

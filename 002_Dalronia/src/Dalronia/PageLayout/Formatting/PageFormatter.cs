@@ -24,7 +24,6 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.PageLayout.Formatting
 {
-    using XmlText = Dalronia.Components.TextNode;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
