@@ -127,7 +127,7 @@ namespace Dalronia.Layout
 			// fresh bounds from PageBounds.Create.
 			bounds = PageBounds.Create();
 			PropertyBinding binding = new PropertyBinding(result, bounds);
-			int areaId = context.BeginArea(bounds, binding);
+			int areaId = context.Open(bounds, binding);
 			// Without a source canvas nothing is drawn, but the area is still opened and closed
 			// and the empty binding is still added to the result.
 			if (context.Source != null)
@@ -136,9 +136,9 @@ namespace Dalronia.Layout
 				renderer.SetPage(binding);
 				((LayoutBox)node).Render(renderer);
 			}
-			// EndArea takes the id that BeginArea returned, so the two calls must stay paired
+			// Close takes the id that Open returned, so the two calls must stay paired
 			// around the drawing.
-			context.EndArea(areaId);
+			context.Close(areaId);
 			result.Blocks.Add(binding);
 			return result;
 		}
