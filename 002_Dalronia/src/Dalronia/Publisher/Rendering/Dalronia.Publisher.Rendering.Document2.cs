@@ -11,6 +11,7 @@ using Dalronia.Publisher.Rendering.Graphics;
 using Dalronia.IO;
 
 namespace Dalronia.Publisher.Rendering {
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
 	using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
 	/// <summary>
 	/// Holds the model of one document being laid out: pages, forms, colours, styles, links and

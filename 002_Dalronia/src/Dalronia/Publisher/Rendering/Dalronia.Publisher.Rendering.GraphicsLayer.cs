@@ -8,6 +8,8 @@ using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Rendering.Graphics;
 
 namespace Dalronia.Publisher.Rendering {
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
+    using TextStyle = Dalronia.PathCommandKind;
 	/// <summary>
 	/// Collects drawing elements for one z-order layer of a canvas, with nesting of groups that
 	/// follows the canvas's saved states.

@@ -15,6 +15,8 @@ using GraphicsState = Dalronia.Publisher.Rendering.Graphics.GraphicsState;
 
 namespace Dalronia.Publisher.Rendering
 {
+    using TextStyle = Dalronia.PathCommandKind;
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
     using DashArray = Dalronia.Drawing.DashPattern;
 	/// <summary>
 	/// Canvas used for drawing to the page description. It keeps the current

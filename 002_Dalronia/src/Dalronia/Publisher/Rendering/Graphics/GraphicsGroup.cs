@@ -8,6 +8,9 @@ using Dalronia.Text;
 
 
 namespace Dalronia.Publisher.Rendering.Graphics {
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
+    using TextLayoutFactory = Dalronia.Formatting.Layout.Direction;
+    using Sides = Dalronia.SideHelper;
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     /// <summary>
     /// Группа элементов.

@@ -6,6 +6,7 @@ using Dalronia.Drawing.OptionalContent;
 
 namespace Dalronia.Publisher.Rendering.Graphics
 {
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     using DashArray = Dalronia.Drawing.DashPattern;
     /// <summary>

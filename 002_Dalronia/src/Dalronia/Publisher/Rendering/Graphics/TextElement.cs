@@ -5,7 +5,8 @@ using Text = Dalronia.Text;
 
 namespace Dalronia.Publisher.Rendering.Graphics
 {
-    using TextStyle = Dalronia.Text.TextStyle;
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
+    using TextStyle = Dalronia.PathCommandKind;
     /// <summary>
     /// A run of text with the paint settings and transform in effect when it was placed.
     /// </summary>
