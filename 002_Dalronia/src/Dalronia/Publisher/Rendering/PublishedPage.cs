@@ -6,6 +6,7 @@ using Dalronia.Drawing.Destinations;
 using Dalronia.Publisher.Rendering.Graphics;
 
 namespace Dalronia.Publisher.Rendering {
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
     using Number = Dalronia.Publisher.PageNumber;
 
     class PublishedPage: StateTrackingCanvas {
@@ -38,15 +39,15 @@ namespace Dalronia.Publisher.Rendering {
 
         public interface ILinkVisitor
         {
-            void Visit(Link link, Dalronia.Drawing.AffineMatrix matrix);
+            void Visit(Link link, AffineMatrix matrix);
         }
 
         public void VisitLinks(ILinkVisitor visitor)
         {
-            VisitLinks(visitor, Dalronia.Drawing.AffineMatrix.Identity);
+            VisitLinks(visitor, AffineMatrix.Identity);
         }
 
-        public void VisitLinks(ILinkVisitor visitor, Dalronia.Drawing.AffineMatrix matrix)
+        public void VisitLinks(ILinkVisitor visitor, AffineMatrix matrix)
         {
             // Only each layer's current group is walked, and its own transform is used as the
             // starting matrix rather than the matrix passed in.
@@ -64,7 +65,7 @@ namespace Dalronia.Publisher.Rendering {
         /// coordinates to page space. Elements that are neither forms nor groups contribute
         /// nothing.
         /// </summary>
-        public void VisitLinks(GraphicsElement element, Dalronia.Drawing.AffineMatrix matrix, ILinkVisitor visitor)
+        public void VisitLinks(GraphicsElement element, AffineMatrix matrix, ILinkVisitor visitor)
         {
             FormElement formElement;
             switch (element.Kind)
@@ -74,7 +75,7 @@ namespace Dalronia.Publisher.Rendering {
                     // A form's content lives in its parent's box, so the matrix maps that box onto
                     // the position where the form is placed before its links are reported.
                     matrix = matrix.Multiply(
-                        Dalronia.Drawing.AffineMatrix.FromBoxes(formElement.Form.Parent.BBox, formElement.Position)
+                        AffineMatrix.FromBoxes(formElement.Form.Parent.BBox, formElement.Position)
                     );
                     foreach (Link link in formElement.Form.Parent.PathElements)
                         visitor.Visit(link, matrix);
@@ -122,7 +123,7 @@ namespace Dalronia.Publisher.Rendering {
             // This colour is overridden three lines below before anything is painted, so it has no
             // visible effect.
             SetFillColor(new ColorValue(SRgbColorSpace.Instance, new double[] { 102d, 0, 0 }));
-            Dalronia.Drawing.AffineMatrix logoTransform = new Dalronia.Drawing.AffineMatrix(scaleX, 0, 0, scaleY, offsetX, offsetY);
+            AffineMatrix logoTransform = new AffineMatrix(scaleX, 0, 0, scaleY, offsetX, offsetY);
             // The transform must be concatenated before the path is built, because path
             // coordinates are interpreted in the current transform at the time they are added.
             ConcatTransform(logoTransform);
