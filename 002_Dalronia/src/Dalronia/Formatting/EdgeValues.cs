@@ -75,7 +75,7 @@ namespace Dalronia.Formatting
 			return this[side] + this[SideHelper.Opposite(side)];
 		}
 
-		public EdgeValues Clone()
+		public virtual EdgeValues Clone()
 		{
 			return new EdgeValues(left, bottom, right, top);
 		}
@@ -163,6 +163,12 @@ namespace Dalronia.Formatting
 
 		/// <summary>GetSize under the name the cell layout calls it by (the run's width across Start/End).</summary>
 		public double n2466(Side side)
+		{
+			return GetSize(side);
+		}
+
+		/// <summary>GetSize as CellLayout.MeasureSize reads the measured run (LayoutBox.MeasureExtent's GetSize).</summary>
+		public double SizeAt(Side side)
 		{
 			return GetSize(side);
 		}
