@@ -10,7 +10,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Formatting
 {
-    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
+    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
 	internal partial class SectionFormatter : ContentFormatter
 	{
 		/// <summary>

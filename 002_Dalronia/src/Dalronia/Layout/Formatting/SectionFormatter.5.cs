@@ -12,7 +12,7 @@ using Dalronia.Xml.Css;
 namespace Dalronia.Layout.Formatting
 {
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
-    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
+    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     internal partial class SectionFormatter : ContentFormatter
     {

@@ -1,7 +1,7 @@
 namespace Dalronia.Layout.Formatting
 {
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
-    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
+    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using Dalronia;
     using Dalronia.Charting;

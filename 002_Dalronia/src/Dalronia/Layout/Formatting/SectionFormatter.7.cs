@@ -19,7 +19,7 @@ using FontFamily = Dalronia.Fonts.FontFamily;
 
 namespace Dalronia.Layout.Formatting
 {
-    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
+    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     internal partial class SectionFormatter : ContentFormatter
     {

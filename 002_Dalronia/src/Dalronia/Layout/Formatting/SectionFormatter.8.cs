@@ -1,6 +1,6 @@
 namespace Dalronia.Layout.Formatting
 {
-    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
+    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using Dalronia.Xml.Attributes;
     using Dalronia.Xml;

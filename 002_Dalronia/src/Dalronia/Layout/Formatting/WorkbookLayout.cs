@@ -34,7 +34,7 @@ using ValueType = Dalronia.Spreadsheet.Formulas.ValueType;
 
 namespace Dalronia.Layout.Formatting
 {
-    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
+    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;

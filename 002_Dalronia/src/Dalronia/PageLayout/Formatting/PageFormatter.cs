@@ -24,7 +24,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.PageLayout.Formatting
 {
-    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
+    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	internal class PageFormatter : ContentFormatter
