@@ -29,6 +29,7 @@ using TextAlignment = Dalronia.Numbering.Alignment2;
 
 namespace Dalronia.Layout.Formatting
 {
+    using ElementNode = Dalronia.Numbering.StyledElement;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using AlignmentInfo = Dalronia.Formatting.Layout.AlignmentInfo;
     using BoxConstraint = Dalronia.Formatting.Layout.BoxConstraint;

@@ -10,6 +10,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Formatting
 {
+    using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ElementKind;
 	internal partial class SectionFormatter : ContentFormatter
 	{

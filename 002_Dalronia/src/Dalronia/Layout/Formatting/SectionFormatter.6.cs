@@ -1,5 +1,6 @@
 namespace Dalronia.Layout.Formatting
 {
+    using ElementNode = Dalronia.Numbering.StyledElement;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;

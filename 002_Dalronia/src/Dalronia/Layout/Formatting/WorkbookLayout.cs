@@ -34,6 +34,7 @@ using ValueType = Dalronia.Spreadsheet.Formulas.ValueType;
 
 namespace Dalronia.Layout.Formatting
 {
+    using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
