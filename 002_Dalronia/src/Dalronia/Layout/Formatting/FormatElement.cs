@@ -29,6 +29,8 @@ using TextAlignment = Dalronia.Numbering.Alignment2;
 
 namespace Dalronia.Layout.Formatting
 {
+    using Buffer = Dalronia.n35D0.TrackedAttribute;
+    using Include = Dalronia.n35D0.UntrackedAttribute;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using AlignmentInfo = Dalronia.Formatting.Layout.AlignmentInfo;

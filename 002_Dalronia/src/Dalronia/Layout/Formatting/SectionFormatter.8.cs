@@ -1,5 +1,6 @@
 namespace Dalronia.Layout.Formatting
 {
+    using FlowEmpty = Dalronia.TextData;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
