@@ -79,12 +79,12 @@ namespace Dalronia.Publisher.Layout {
         {
             PageBuilder result = new PageBuilder(source);
             // The source is rewound so the decoder reads from the start.
-            source.Rewind();
+            source.ResetPosition();
             ImageSource image = null;
             DataSource.DataSourceCallback gdiDoubleBufferInvoker;
             try
             {
-                image = new ImageSource(source.OpenStream(), source.StreamName);
+                image = new ImageSource(source.GetStream(), source.StreamName);
                 // Returns null when the format is unrecognized or the load fails, which lets other
                 // filters try the source.
                 if (image.Format == null)
@@ -108,13 +108,13 @@ namespace Dalronia.Publisher.Layout {
             {
                 Target = new Box(0.0, 0.0, image.PixelWidth, image.PixelHeight)
             };
-            // Push and pop must stay paired around the drawing.
-            int depth = context.PushElement(bounds, binding);
+            // Open and Close must stay paired around the drawing.
+            int depth = context.Open(bounds, binding);
             if (context.Source != null)
             {
                 context.Source.DrawImage(image, bounds);
             }
-            context.PopElement(depth);
+            context.Close(depth);
             result.Blocks.Add(binding);
             return result;
         }

@@ -22,23 +22,23 @@ namespace Dalronia.Publisher.Wmf {
         public string[] MimeTypes { get { return mimeTypes; } }
 
         public PageBuilder Process(Dalronia.IO.DataSource source, IProcessingContext context, Log log, Box bounds) {
-            // When the document configuration asks for vector conversion, the wrapped GDI filter
+            // When the document configuration asks for WMF rasterization, the wrapped GDI filter
             // does all the work. None of the code below runs.
-            if (((Dalronia.Publisher.Configuration.DocumentConfiguration)context.Factory.Settings[Dalronia.Configuration.PageSetting.Document]).ConvertVector != false) {
+            if (((Dalronia.Publisher.Configuration.DocumentConfiguration)context.Factory.Configuration[Dalronia.Configuration.PageSetting.Document]).RasterizeWmf != false) {
                 return base_DocumentNodeType.Process(source, context, log, bounds);
             }
 
             PageBuilder result = new PageBuilder(source);
             PropertyBinding binding = new PropertyBinding(result, new Box(0, 0, 0, 0));
 
-            // The depth returned here must go back to EndBox so the box nesting stays balanced.
-            int depth = context.BeginBox(bounds, binding);
+            // The depth returned here must go back to Close so the box nesting stays balanced.
+            int depth = context.Open(bounds, binding);
             // With no canvas, nothing is parsed or drawn, but the box is still opened and closed.
-            if (context.Canvas != null) {
+            if (context.Source != null) {
                 Dalronia.Drawing.Commands.WmfParser parser = new Dalronia.Drawing.Commands.WmfParser();
-                parser.Parse(source.OpenRead(), context.Canvas);
+                parser.Parse(source.GetStream(), context.Source);
             }
-            context.EndBox(depth);
+            context.Close(depth);
 
             return result;
         }
