@@ -98,17 +98,17 @@ namespace Dalronia.Publisher.Rendering {
 		public PageSet Append(IO.Resource source, Log log, BoundingBox bounds) {
 			// The subphase is closed only on success. On failure the exception is handed to the
 			// log with the phase id and then rethrown unchanged.
-			int phase = log.OpenSubphase("Formatting", 1.0d);
+			int phase = log.BeginTask("Formatting", 1.0d);
 			PageSet result;
 			try {
 				SinglePageLayout layout = new SinglePageLayout(bounds, this, log);
 				result = resourceManager.Append(source, (IRenderContext)layout, log, bounds);
 			}
 			catch (Exception e) {
-				log.HandlePhaseCriticalException(e, phase);
+				log.FailTask(e, phase);
 				throw;
 			}
-			log.CloseSubphase(phase);
+			log.EndTask(phase);
 			return result;
 		}
 		/// <summary>
@@ -118,7 +118,7 @@ namespace Dalronia.Publisher.Rendering {
 		public PageSet Append(IO.Resource source, string fileName, Log log, double duration, BoundingBox bounds) {
 			SinglePageLayout layout = new SinglePageLayout(bounds, this, log);
 			PageSet result;
-			int phase = log.OpenSubphase("Formatting " + fileName, duration);
+			int phase = log.BeginTask("Formatting " + fileName, duration);
 			try {
 				result = resourceManager.Append(source, fileName, layout, log, bounds);
 			}
@@ -126,10 +126,10 @@ namespace Dalronia.Publisher.Rendering {
 				throw;
 			}
 			catch (Exception e) {
-				log.HandlePhaseCriticalException(e, phase);
+				log.FailTask(e, phase);
 				throw;
 			}
-			log.CloseSubphase(phase);
+			log.EndTask(phase);
 			return result;
 		}
 		public ContentCache ContentCache {
