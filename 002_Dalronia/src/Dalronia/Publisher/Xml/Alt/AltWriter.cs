@@ -105,7 +105,7 @@ namespace Dalronia.Publisher.Xml.Alt
             // Two output shapes: the first group of types becomes "{name(c1,c2) }" with components
             // optional, and the second becomes "name(c1,c2)". Any other type throws and aborts the
             // export.
-            switch (color.n1E16.Type)
+            switch (color.ColorSpace.Type)
             {
                 case NamedColor.n238B:
                 case NamedColor.n238C:
@@ -120,13 +120,13 @@ namespace Dalronia.Publisher.Xml.Alt
                 case NamedColor.n238F:
                 case NamedColor.n2389:
                     builder.Append('{');
-                    builder.Append(this[color.n1E16]);
-                    // Components are left out when n2390 is null; the closing parenthesis carries
+                    builder.Append(this[color.ColorSpace]);
+                    // Components are left out when Components is null; the closing parenthesis carries
                     // a trailing space before the brace.
-                    if (color.n2390 != null)
+                    if (color.Components != null)
                     {
                         builder.Append('(');
-                        Utils.AppendDoubleArray(color.n2390, builder, ",", Precision);
+                        Utils.AppendDoubleArray(color.Components, builder, ",", Precision);
                         builder.Append(") ");
                     }
                     builder.Append("}");
@@ -136,10 +136,10 @@ namespace Dalronia.Publisher.Xml.Alt
                 case NamedColor.n22D4:
                 case NamedColor.n22D2:
                 case NamedColor.n2006:
-                    builder.Append(this[color.n1E16]);
+                    builder.Append(this[color.ColorSpace]);
                     builder.Append('(');
-                    // Unlike the braced group, n2390 is appended unconditionally here.
-                    Utils.AppendDoubleArray(color.n2390, builder, ",", Precision);
+                    // Unlike the braced group, Components is appended unconditionally here.
+                    Utils.AppendDoubleArray(color.Components, builder, ",", Precision);
                     builder.Append(')');
                     break;
 
@@ -453,7 +453,7 @@ namespace Dalronia.Publisher.Xml.Alt
 
         protected string FormatMatrix(Matrix2 matrix)
         {
-            return FormatMatrix(new[] { matrix.n23B5, matrix.n23B6, matrix.n23B7, matrix.n23B8, matrix.n1D03, matrix.n1D04 });
+            return FormatMatrix(new[] { matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.OffsetX, matrix.OffsetY });
         }
 
         protected override void WritePaintFill(XmlWriter writer, FillOptions fill)
@@ -745,7 +745,7 @@ namespace Dalronia.Publisher.Xml.Alt
                 // The graphic's transform is conjugated by the current matrix (M·T·M⁻¹). The order
                 // of the products matters, since matrix multiplication is not commutative.
                 Matrix2 reverseMatrix = CurrentMatrix.Multiply(graphic.Transform).Multiply(CurrentMatrix.Invert());
-                double[] matrix = new[] { reverseMatrix.n23B5, reverseMatrix.n23B6, reverseMatrix.n23B7, reverseMatrix.n23B8, reverseMatrix.n1D03, reverseMatrix.n1D04 };
+                double[] matrix = new[] { reverseMatrix.M11, reverseMatrix.M12, reverseMatrix.M21, reverseMatrix.M22, reverseMatrix.OffsetX, reverseMatrix.OffsetY };
                 writer.WriteAttributeString("transform", FormatMatrix(matrix));
             }
             // Layout 0 is left implicit; other values are written as their integer.
