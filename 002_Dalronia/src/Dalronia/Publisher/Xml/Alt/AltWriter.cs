@@ -110,13 +110,13 @@ namespace Dalronia.Publisher.Xml.Alt
                 case NamedColor.n238B:
                 case NamedColor.n238C:
                 case NamedColor.n238A:
-                case NamedColor.n222B:
-                case NamedColor.n2347:
-                case NamedColor.n0F42:
-                case NamedColor.n2231:
+                case NamedColor.CalGray:
+                case NamedColor.CalRgb:
+                case NamedColor.Gradient:
+                case NamedColor.Lab:
                 case NamedColor.n238D:
                 case NamedColor.n238E:
-                case NamedColor.n2234:
+                case NamedColor.Tiling:
                 case NamedColor.n238F:
                 case NamedColor.n2389:
                     builder.Append('{');
@@ -305,7 +305,7 @@ namespace Dalronia.Publisher.Xml.Alt
                 // the whole resource section, and with it Finish.
                 switch (pair.Key.Type)
                 {
-                    case NamedColor.n222B:
+                    case NamedColor.CalGray:
                         writer.WriteStartElement("cal-gray");
                         writer.WriteAttributeString("id", pair.Value);
                         var calGray = (RgbColor)(pair.Key);
@@ -321,7 +321,7 @@ namespace Dalronia.Publisher.Xml.Alt
                         writer.WriteEndElement();
                         break;
 
-                    case NamedColor.n2347:
+                    case NamedColor.CalRgb:
                         writer.WriteStartElement("cal-rgb");
                         writer.WriteAttributeString("id", pair.Value);
                         var calRgb = (CalRgbColorSpace)(pair.Key);
@@ -345,7 +345,7 @@ namespace Dalronia.Publisher.Xml.Alt
                     case NamedColor.n2389:
                         throw new NotSupportedException();
 
-                    case NamedColor.n2231:
+                    case NamedColor.Lab:
                         writer.WriteStartElement("lab");
                         writer.WriteAttributeString("id", pair.Value);
                         GrayColor lab = (GrayColor) pair.Key;
@@ -361,7 +361,7 @@ namespace Dalronia.Publisher.Xml.Alt
                         writer.WriteEndElement();
                         break;
 
-                    case NamedColor.n2234:
+                    case NamedColor.Tiling:
                         writer.WriteStartElement("pattern");
                         writer.WriteAttributeString("id", pair.Value);
                         var pattern = (TileBrushColor) pair.Key;
@@ -374,7 +374,7 @@ namespace Dalronia.Publisher.Xml.Alt
                         writer.WriteEndElement();
                         break;
 
-                    case NamedColor.n0F42:
+                    case NamedColor.Gradient:
                         writer.WriteStartElement("gradient");
                         writer.WriteAttributeString("id", pair.Value);
                         var gradient = (GradientBrush) pair.Key;
