@@ -16,6 +16,7 @@ using Dalronia.Text;
 
 namespace Dalronia.Publisher.Xml.Alt
 {
+    using Formatting = System.Xml.Formatting;
     using StreamWriter = System.IO.StreamWriter;
     using ProcessOptions = Dalronia.BoundingBox;
     using FillOptions = Dalronia.Publisher.Graphics.FillOptions;
