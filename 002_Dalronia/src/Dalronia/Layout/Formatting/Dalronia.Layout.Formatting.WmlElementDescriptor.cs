@@ -5,6 +5,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Layout.Formatting
 {
+    using NodeBase = Dalronia.Formatting.EdgeValues;
     using FlowEmpty = Dalronia.TextData;
     using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
 	internal class WmlElementDescriptor : ElementDescriptor

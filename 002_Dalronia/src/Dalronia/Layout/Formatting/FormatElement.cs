@@ -29,6 +29,7 @@ using TextAlignment = Dalronia.Numbering.Alignment2;
 
 namespace Dalronia.Layout.Formatting
 {
+    using AttributeName = Dalronia.Xml.AttributeFactory;
     using Buffer = Dalronia.n35D0.TrackedAttribute;
     using Include = Dalronia.n35D0.UntrackedAttribute;
     using ElementNode = Dalronia.Numbering.StyledElement;

@@ -11,6 +11,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Layout.Formatting
 {
+    using AttributeName = Dalronia.Xml.AttributeFactory;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using ContentKind = Dalronia.Formatting.Layout.ElementKind;

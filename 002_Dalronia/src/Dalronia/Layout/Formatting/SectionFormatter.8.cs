@@ -1,5 +1,6 @@
 namespace Dalronia.Layout.Formatting
 {
+    using NodeBase = Dalronia.Formatting.EdgeValues;
     using FlowEmpty = Dalronia.TextData;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ElementKind;

@@ -13,6 +13,7 @@ using Dalronia.Xml.Css;
 using O = Dalronia.Numbering.Keys;
 
 namespace Dalronia.Layout.Formatting {
+    using AttributeName = Dalronia.Xml.AttributeFactory;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
