@@ -200,7 +200,7 @@ namespace Dalronia.Layout.Formatting
             // can rely on the style already being present.
             if (node.SourceNode != null)
             {
-                StyleProperties.SetStyle(node, ((ElementNode)node.SourceNode).n77A3);
+                StyleProperties.SetStyle(node, ((ElementNode)node.SourceNode).Style);
             }
 
             StyleProperties.SetLayout(node, GetDrawing(node));
@@ -294,7 +294,7 @@ namespace Dalronia.Layout.Formatting
                                 if (element != null)
                                 {
                                     Style style;
-                                    style = element.n77A3;
+                                    style = element.Style;
                                     if (style.ContainsKey<double>(Keys.Ratio))
                                     {
                                         ratio = style.Get<double>(Keys.Ratio);
@@ -314,7 +314,7 @@ namespace Dalronia.Layout.Formatting
                                     {
                                         case PositionMode.n7005:
                                             margins[Side.Top].min = double.IsNaN(ratio) ? 0 : ratio;
-                                            if (((ElementNode)node.SourceNode).n77A3.Get<CollapseMode>(Keys.ListStyle) == CollapseMode.n509D && !double.IsNaN(ratio))
+                                            if (((ElementNode)node.SourceNode).Style.Get<CollapseMode>(Keys.ListStyle) == CollapseMode.n509D && !double.IsNaN(ratio))
                                             {
                                                 margins[Side.Top].Value = ratio;
                                             }
@@ -338,7 +338,7 @@ namespace Dalronia.Layout.Formatting
                                 // ratio NaN (taken as 0) with spans 6 and 4 gives 10.
                                 margins[Side.Bottom] = new Interval(double.NaN);
 
-                                if (hasMinimum && ((ElementNode)node.SourceNode).n77A3.Get<CollapseMode>(Keys.ListStyle) != CollapseMode.n509D)
+                                if (hasMinimum && ((ElementNode)node.SourceNode).Style.Get<CollapseMode>(Keys.ListStyle) != CollapseMode.n509D)
                                 {
                                     margins[Side.Bottom].min = ratio + extra;
                                 }
@@ -423,7 +423,7 @@ namespace Dalronia.Layout.Formatting
         }
         private Interval ToSpan(ElementNode sectionNode)
         {
-            Style style = sectionNode.n77A3;
+            Style style = sectionNode.Style;
 
             Interval span = null;
             double ratio = double.NaN;
@@ -534,7 +534,7 @@ namespace Dalronia.Layout.Formatting
 
             if (owner != null && owner.SourceNode != null)
             {
-                return ((ElementNode)owner.SourceNode).n77A3;
+                return ((ElementNode)owner.SourceNode).Style;
             }
             return null;
         }
@@ -561,7 +561,7 @@ namespace Dalronia.Layout.Formatting
 
         private Border2 CreateColorDrawing(ContentElement node)
         {
-            Style style = ((ElementNode)node.SourceNode).n77A3;
+            Style style = ((ElementNode)node.SourceNode).Style;
 
             if (style.Get<ColorValue>(Keys.OutlineColor) != null)
             {
@@ -574,7 +574,7 @@ namespace Dalronia.Layout.Formatting
 
         private Border2 CreateHighlightDrawing(ContentElement element)
         {
-            Layout.n413F(((ElementNode)element.SourceNode).n77A3.Get<ColorValue>(Keys.ForeColor), 1);
+            Layout.n413F(((ElementNode)element.SourceNode).Style.Get<ColorValue>(Keys.ForeColor), 1);
             return Layout.Create();
         }
 

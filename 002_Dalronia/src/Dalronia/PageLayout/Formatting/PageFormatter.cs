@@ -106,7 +106,7 @@ namespace Dalronia.PageLayout.Formatting
 			var columns = ((XmlElement)element.SourceNode).n759C(620762412);
 			if (columns != null)
 			{
-				tableBuilder.n7A89(columns, ((XmlElement)element.SourceNode).n77A3);
+				tableBuilder.n7A89(columns, ((XmlElement)element.SourceNode).Style);
 			}
 
 			List<double> columnWidths = new List<double>();
@@ -176,10 +176,10 @@ namespace Dalronia.PageLayout.Formatting
 			BuildTree(cellNode, cell, (List<ContentElement>)cell.Children3, false);
 
 			var cellSource = (XmlElement)cellNode;
-			cellSource.n77A3.Resolve();
+			cellSource.Style.Resolve();
 			// Position flags are computed from the table's current row and column before the cell
 			// is added. They must be set here because adding the cell moves the table cursor.
-			cellSource.n77A3.Set<int>(Keys.Importance, GetCellFlags(table.n310F, table.n7A91, rowCount, columnWidths.Count));
+			cellSource.Style.Set<int>(Keys.Importance, GetCellFlags(table.n310F, table.n7A91, rowCount, columnWidths.Count));
 
 			int columnSpan = 1, rowSpan = 1;
 			if (cellNode.Attributes[2383] != null)
@@ -198,7 +198,7 @@ namespace Dalronia.PageLayout.Formatting
 			{
 				width += columnWidths[table.n7A91 + i];
 			}
-			cellSource.n77A3.Set<n4087Attribute>(Keys.ImageAttribute, new NumberAttribute(width, AttributeKind.Scale));
+			cellSource.Style.Set<n4087Attribute>(Keys.ImageAttribute, new NumberAttribute(width, AttributeKind.Scale));
 			table.n783F(cell, rowSpan, columnSpan);
 		}
 
@@ -309,7 +309,7 @@ namespace Dalronia.PageLayout.Formatting
 			}
 
 			var source = (XmlElement)element.SourceNode;
-			double bottom = source.n77A3.Get<double>(Keys.BottomOffset), right = source.n77A3.Get<double>(Keys.RightOffset), left = source.n77A3.Get<double>(Keys.LeftOffset), top = source.n77A3.Get<double>(Keys.TopOffset);
+			double bottom = source.Style.Get<double>(Keys.BottomOffset), right = source.Style.Get<double>(Keys.RightOffset), left = source.Style.Get<double>(Keys.LeftOffset), top = source.Style.Get<double>(Keys.TopOffset);
 
 			// Missing offsets come back as NaN and are treated as zero padding.
 			bottom = double.IsNaN(bottom) ? 0 : bottom;
@@ -331,7 +331,7 @@ namespace Dalronia.PageLayout.Formatting
 		{
 			var margins = new SideMap<Margin>();
 
-			var style = ((XmlElement)element.SourceNode).n77A3;
+			var style = ((XmlElement)element.SourceNode).Style;
 
 			margins[Side.Left] = new LengthMargin(style.Get<double>(Keys.OffsetX), true, false);
 			margins[Side.Right] = new LengthMargin(style.Get<double>(Keys.OffsetY), true, false);
@@ -404,13 +404,13 @@ namespace Dalronia.PageLayout.Formatting
 						// These table-definition nodes produce no content. They are only passed to
 						// the table builder together with their parent's style.
 						isLeaf = false; state = ContentState.Skipped; kind = (ContentKind)(-1); isSkipped = true; isIgnored = true;
-						tableBuilder.n7AA5((XmlElement)node, ((XmlElement)node.Parent).n77A3); return;
+						tableBuilder.n7AA5((XmlElement)node, ((XmlElement)node.Parent).Style); return;
 					case 5441:
 						isLeaf = false; state = ContentState.Skipped; kind = (ContentKind)(-1); isSkipped = true; isIgnored = true;
-						tableBuilder.n7AA6((XmlElement)node, ((XmlElement)node.Parent).n77A3); return;
+						tableBuilder.n7AA6((XmlElement)node, ((XmlElement)node.Parent).Style); return;
 					case 4510:
 						isLeaf = false; state = ContentState.Skipped; kind = (ContentKind)(-1); isSkipped = true; isIgnored = true;
-						tableBuilder.n78BB((XmlElement)node, ((XmlElement)node.Parent).n77A3); return;
+						tableBuilder.n78BB((XmlElement)node, ((XmlElement)node.Parent).Style); return;
 					default:
 						isLeaf = true; state = ContentState.Skipped; kind = (ContentKind)(-1); isSkipped = true; isIgnored = false; return;
 				}
@@ -438,7 +438,7 @@ namespace Dalronia.PageLayout.Formatting
 				if (nameId == 5302 || nameId == 627)
 				{
 					var source = (XmlElement)element.SourceNode;
-					var style = source.n77A3;
+					var style = source.Style;
 
 					if (style.ContainsKey<double>(Keys.Spacing))
 					{
@@ -484,9 +484,9 @@ namespace Dalronia.PageLayout.Formatting
 
 					string fontName = string.Empty;
 
-					if (source.n77A3.ContainsKey<string>(Keys.Hyperlink))
+					if (source.Style.ContainsKey<string>(Keys.Hyperlink))
 					{
-						fontName = source.n77A3.Get<string>(Keys.Hyperlink);
+						fontName = source.Style.Get<string>(Keys.Hyperlink);
 					}
 
 					if (!string.IsNullOrEmpty(fontName))
@@ -536,7 +536,7 @@ namespace Dalronia.PageLayout.Formatting
 
 			if (element.SourceNode != null)
 			{
-				var style = ((XmlElement)element.SourceNode).n77A3;
+				var style = ((XmlElement)element.SourceNode).Style;
 				StyleProperties.SetStyle(element, style);
 
 				// Styles from this shape and every shape it inherits from are attached as children
@@ -568,7 +568,7 @@ namespace Dalronia.PageLayout.Formatting
 		{
 			if (element.Parent3.Kind == ContentKind.Placeholder)
 			{
-				var color = ((XmlElement)element.SourceNode).n77A3.Get<ColorValue>(Keys.OutlineColor);
+				var color = ((XmlElement)element.SourceNode).Style.Get<ColorValue>(Keys.OutlineColor);
 				if (color != null)
 				{
 					Layout.n413F(color, 1);
@@ -587,20 +587,20 @@ namespace Dalronia.PageLayout.Formatting
 			var source = (XmlElement)element.SourceNode;
 			if (source != null && source.n41FC == 5436)
 			{
-				if (source.n77A3.ContainsKey<n4087Attribute>(Keys.ImageAttribute))
+				if (source.Style.ContainsKey<n4087Attribute>(Keys.ImageAttribute))
 				{
-					extents[Side.Left].Value = (source.n77A3.Get<n4087Attribute>(Keys.ImageAttribute) as NumberAttribute).Number;
+					extents[Side.Left].Value = (source.Style.Get<n4087Attribute>(Keys.ImageAttribute) as NumberAttribute).Number;
 				}
 
 				while (source != null && source.Name.LocalName.n342A != 5633)
 				{
 					source = (XmlElement)source.Parent;
 				}
-				if (source != null && source.n77A3.ContainsKey<double>(Keys.Ratio))
+				if (source != null && source.Style.ContainsKey<double>(Keys.Ratio))
 				{
 					// The cell's vertical extent is taken from the ratio stored on the enclosing
 					// row.
-					extents[Side.Top].Value = source.n77A3.Get<double>(Keys.Ratio);
+					extents[Side.Top].Value = source.Style.Get<double>(Keys.Ratio);
 				}
 			}
 
@@ -717,7 +717,7 @@ namespace Dalronia.PageLayout.Formatting
 			group.Children.Add(text);
 			groupElement.Children3.Add(textElement);
 			paragraph.Children3.Add(groupElement);
-			((XmlElement)paragraph.SourceNode).n77A3.Set<bool>(CustomKeys.IsPrinted, true);
+			((XmlElement)paragraph.SourceNode).Style.Set<bool>(CustomKeys.IsPrinted, true);
 		}
 
 		private bool HasNoClosedChildren(ContentElement paragraph)
@@ -752,11 +752,11 @@ namespace Dalronia.PageLayout.Formatting
 			}
 			// This covers paragraphs already given an empty label by ExpandBulletLists, and stops
 			// a second label from being generated.
-			if (((XmlElement)paragraph.SourceNode).n77A3.Get<bool>(CustomKeys.IsPrinted))
+			if (((XmlElement)paragraph.SourceNode).Style.Get<bool>(CustomKeys.IsPrinted))
 			{
 				return;
 			}
-			var style = ((XmlElement)paragraph.SourceNode).n77A3;
+			var style = ((XmlElement)paragraph.SourceNode).Style;
 			var children = (List<ContentElement>)paragraph.Children3;
 			var firstStyle = GetFirstStyle(children) ?? style;
 
@@ -790,46 +790,46 @@ namespace Dalronia.PageLayout.Formatting
 			// gives 12.
 			if (style.ContainsKey<double>(CustomKeys.MinWidth))
 			{
-				group.n77A3.Set<double>(Keys.Spacing, style.Get<double>(CustomKeys.MinWidth) * firstStyle.Get<double>(Keys.Spacing));
+				group.Style.Set<double>(Keys.Spacing, style.Get<double>(CustomKeys.MinWidth) * firstStyle.Get<double>(Keys.Spacing));
 			}
 			else if (style.ContainsKey<double>(CustomKeys.MinHeight))
 			{
-				group.n77A3.Set<double>(Keys.Spacing, style.Get<double>(CustomKeys.MinHeight));
+				group.Style.Set<double>(Keys.Spacing, style.Get<double>(CustomKeys.MinHeight));
 			}
 			else if (firstStyle != null)
 			{
-				group.n77A3.Set<double>(Keys.Spacing, firstStyle.Get<double>(Keys.Spacing));
+				group.Style.Set<double>(Keys.Spacing, firstStyle.Get<double>(Keys.Spacing));
 			}
 			if (style.Get<bool>(CustomKeys.IsClipped) && firstStyle != null)
 			{
-				group.n77A3.Set<double>(Keys.Spacing, firstStyle.Get<double>(Keys.Spacing));
+				group.Style.Set<double>(Keys.Spacing, firstStyle.Get<double>(Keys.Spacing));
 			}
 			if (style.ContainsKey<string>(CustomKeys.Caption))
 			{
-				group.n77A3.Set<string>(Keys.Hyperlink, style.Get<string>(CustomKeys.Caption));
+				group.Style.Set<string>(Keys.Hyperlink, style.Get<string>(CustomKeys.Caption));
 			}
 			if (style.ContainsKey<bool>(CustomKeys.IsLocked) && firstStyle != null)
 			{
-				group.n77A3.Set<string>(Keys.Hyperlink, firstStyle.Get<string>(Keys.Hyperlink));
+				group.Style.Set<string>(Keys.Hyperlink, firstStyle.Get<string>(Keys.Hyperlink));
 			}
 			// For the back colour, a fill colour on the paragraph overrides the first run's
 			// colour, and the hidden flag restores the first run's colour after that. The later
 			// assignment always wins.
 			if (firstStyle != null && firstStyle.ContainsKey<ColorValue>(Keys.BackColor))
 			{
-				group.n77A3.Set<ColorValue>(Keys.BackColor, firstStyle.Get<ColorValue>(Keys.BackColor));
+				group.Style.Set<ColorValue>(Keys.BackColor, firstStyle.Get<ColorValue>(Keys.BackColor));
 			}
 			if (style.ContainsKey<ColorValue>(CustomKeys.FillColor))
 			{
-				group.n77A3.Set<ColorValue>(Keys.BackColor, style.Get<ColorValue>(CustomKeys.FillColor));
+				group.Style.Set<ColorValue>(Keys.BackColor, style.Get<ColorValue>(CustomKeys.FillColor));
 			}
 			if (style.ContainsKey<bool>(CustomKeys.IsHidden) && firstStyle != null)
 			{
-				group.n77A3.Set<ColorValue>(Keys.BackColor, firstStyle.Get<ColorValue>(Keys.BackColor));
+				group.Style.Set<ColorValue>(Keys.BackColor, firstStyle.Get<ColorValue>(Keys.BackColor));
 			}
 			// Marks the group as a list label, which GetLineSpacing uses to leave it out of the
 			// line-height measurement.
-			group.n77A3.Set<bool>(CustomKeys.IsSelected, true);
+			group.Style.Set<bool>(CustomKeys.IsSelected, true);
 			group.Children.Add(text);
 			group.Children.Add(tab);
 
@@ -884,7 +884,7 @@ namespace Dalronia.PageLayout.Formatting
 
 		public override double GetLineSpacing(ContentElement element, ChildCollection children)
 		{
-			var style = ((XmlElement)element.SourceNode).n77A3;
+			var style = ((XmlElement)element.SourceNode).Style;
 
 			if (style.ContainsKey<double>(Keys.Tolerance))
 			{
@@ -898,7 +898,7 @@ namespace Dalronia.PageLayout.Formatting
 				{
 					if (box.Style.Type == ContentKind.Group || box.Style.Type == ContentKind.Text)
 					{
-						if ((box.Content2 != null) && (box.Content2.SourceNode != null) && !((XmlElement)box.Content2.SourceNode).n77A3.Get<bool>(CustomKeys.IsSelected))
+						if ((box.Content2 != null) && (box.Content2.SourceNode != null) && !((XmlElement)box.Content2.SourceNode).Style.Get<bool>(CustomKeys.IsSelected))
 						{
 							maxHeight = Math.Max(maxHeight, MeasureHeight(box.Content2));
 						}
@@ -940,7 +940,7 @@ namespace Dalronia.PageLayout.Formatting
 			{
 				if (child != null && child.SourceNode != null)
 				{
-					return ((XmlElement)child.SourceNode).n77A3;
+					return ((XmlElement)child.SourceNode).Style;
 				}
 			}
 
@@ -964,8 +964,8 @@ namespace Dalronia.PageLayout.Formatting
 			var child = element.SelectSingleNode(new int[] { 620757506 });
 			if (child != null)
 			{
-				element.n77A3.Resolve();
-				tableBuilder.n7ADD(child, element.n77A3);
+				element.Style.Resolve();
+				tableBuilder.n7ADD(child, element.Style);
 			}
 		}
 
