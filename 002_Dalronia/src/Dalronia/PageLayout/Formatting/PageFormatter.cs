@@ -24,6 +24,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.PageLayout.Formatting
 {
+    using Sentinels = Dalronia.TextData;
     using XmlElement = Dalronia.Numbering.StyledElement;
     using NodeBase = Dalronia.Formatting.EdgeValues;
     using ContentKind = Dalronia.Formatting.Layout.ElementKind;
