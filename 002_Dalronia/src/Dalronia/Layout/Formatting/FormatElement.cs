@@ -543,7 +543,7 @@ namespace Dalronia.Layout.Formatting
                             }
                         }
 
-                        if (MarkupNode != null && MarkupNode.Name.Code == 528)
+                        if (MarkupNode != null && MarkupNode.Name.HashKey == 528)
                         {
                             var nameAttribute = MarkupNode.Attributes[486542801];
                             if (nameAttribute != null)
@@ -1132,11 +1132,11 @@ namespace Dalronia.Layout.Formatting
             bool result = false;
             // A field paragraph needs a child with code 5302, or a code-4025 child that is neither
             // a field node nor has a value attribute.
-            if (node != null && node.Name.Code == 4254)
+            if (node != null && node.Name.HashKey == 4254)
             {
                 foreach (ElementNode child in node.Children)
                 {
-                    switch (child.Name.Code)
+                    switch (child.Name.HashKey)
                     {
                         case 4025:
                             if (!formatter.IsFieldNode(child) && !formatter.HasValueAttribute(child))
@@ -1408,7 +1408,7 @@ namespace Dalronia.Layout.Formatting
                                         break;
                                 }
                             }
-                            else if (anchor.Parent.Name.Code == 4649 || anchor.Parent.Parent == null || anchor.Parent.Parent.Name.Code != 512)
+                            else if (anchor.Parent.Name.HashKey == 4649 || anchor.Parent.Parent == null || anchor.Parent.Parent.Name.HashKey != 512)
                             {
                                 spec.IsRelative = true;
                             }
@@ -1654,7 +1654,7 @@ namespace Dalronia.Layout.Formatting
 
         protected override AlignmentInfo CreateAlignmentInfo(ContextState state)
         {
-            if (MarkupNode != null && MarkupNode.Name.Code == 4213)
+            if (MarkupNode != null && MarkupNode.Name.HashKey == 4213)
             {
                 return CreatePositionalTab(state);
             }
@@ -2174,7 +2174,7 @@ namespace Dalronia.Layout.Formatting
                             horizontal = GetParent(ElementKind.Ancestor);
                             if (GetParent(ElementKind.Container) != null)
                             {
-                                if (GetParent(ElementKind.Container).Content2.SourceNode.Name.Code == 6036 || GetParent(ElementKind.Container).Content2.SourceNode.Name.Code == 5436)
+                                if (GetParent(ElementKind.Container).Content2.SourceNode.Name.HashKey == 6036 || GetParent(ElementKind.Container).Content2.SourceNode.Name.HashKey == 5436)
                                 {
                                     // A container is used as the horizontal reference only when it
                                     // reaches further left than the ancestor.
@@ -2297,7 +2297,7 @@ namespace Dalronia.Layout.Formatting
                                     break;
                             }
                         }
-                        else if (GetParent(ElementKind.Container) != null && GetParent(ElementKind.Container).Content2.SourceNode != null && GetParent(ElementKind.Container).Content2.SourceNode.Name.Code == 6036)
+                        else if (GetParent(ElementKind.Container) != null && GetParent(ElementKind.Container).Content2.SourceNode != null && GetParent(ElementKind.Container).Content2.SourceNode.Name.HashKey == 6036)
                         {
                             vertical = GetParent(ElementKind.Container);
                             area[Side.Top] = vertical.Offsets.MarginBox[Side.Top];
@@ -2351,7 +2351,7 @@ namespace Dalronia.Layout.Formatting
                         }
                         if (GetParent(ElementKind.Container) != null)
                         {
-                            if (GetParent(ElementKind.Container).Content2.SourceNode == null || GetParent(ElementKind.Container).Content2.SourceNode.Name.Code != 6036)
+                            if (GetParent(ElementKind.Container).Content2.SourceNode == null || GetParent(ElementKind.Container).Content2.SourceNode.Name.HashKey != 6036)
                             {
                                 if (Style.IsTerminal)
                                 {
@@ -2537,7 +2537,7 @@ namespace Dalronia.Layout.Formatting
                                 offset[Side.Top] = frame.GetLength(486544690) / 20d;
                             }
                             // Inside code 5436 parents, negative top offsets are clamped to zero.
-                            if (Content2.SourceNode.Parent.Name.Code == 5436 && offset[Side.Top] < 0d)
+                            if (Content2.SourceNode.Parent.Name.HashKey == 5436 && offset[Side.Top] < 0d)
                             {
                                 offset[Side.Top] = 0d;
                             }
@@ -2850,7 +2850,7 @@ namespace Dalronia.Layout.Formatting
                     break;
                 case 4877:
                     {
-                        switch (ParentMarkupNode.Name.Code)
+                        switch (ParentMarkupNode.Name.HashKey)
                         {
                             case 1896:
                             case 2082:
@@ -3120,7 +3120,7 @@ namespace Dalronia.Layout.Formatting
         {
             if (MarkupNode != null)
             {
-                if (MarkupNode.Name.Code == 1700)
+                if (MarkupNode.Name.HashKey == 1700)
                 {
                     ArrangeContent(state);
                     LayoutBox frame = GetParent(ElementKind.Frame);
@@ -3160,7 +3160,7 @@ namespace Dalronia.Layout.Formatting
                     ElementNode anchor = MarkupNode.SelectSingleNode(new int[] { 268435618 });
                     foreach (ElementNode child in anchor.Children)
                     {
-                        switch (child.Name.Code)
+                        switch (child.Name.HashKey)
                         {
                             case 6041:
                             case 6044:
@@ -3497,7 +3497,7 @@ namespace Dalronia.Layout.Formatting
                 {
                     foreach (ElementNode grandChild in child.Children)
                     {
-                        if (grandChild.Name.Code == 627)
+                        if (grandChild.Name.HashKey == 627)
                         {
                             wrap = grandChild;
                             break;

@@ -38,7 +38,7 @@ namespace Dalronia.Layout.Formatting
             ElementNode source = null;
             if (node.Parent != null)
             {
-                if (((source = (ElementNode) node.Parent.Parent) != null) && (node.Parent.Parent.Name.Code == 3874))
+                if (((source = (ElementNode) node.Parent.Parent) != null) && (node.Parent.Parent.Name.HashKey == 3874))
                 {
                     if ((source = source.FindChild(486543359)) != null)
                     {
@@ -60,7 +60,7 @@ namespace Dalronia.Layout.Formatting
         /// and its parent is not code 5436.
         /// </summary>
         private static bool IsTrailingFieldContainer(IXmlNode node) => 
-            ((((ElementNode) node).SelectSingleNode(new int[] { 486543359, 486541553 }) != null) && (((ElementNode) node).SelectSingleNode(new int[] { 486543359, 486543918 }) == null)) && (node.Parent.Name.Code != 5436);
+            ((((ElementNode) node).SelectSingleNode(new int[] { 486543359, 486541553 }) != null) && (((ElementNode) node).SelectSingleNode(new int[] { 486543359, 486543918 }) == null)) && (node.Parent.Name.HashKey != 5436);
 
         public bool HasFieldAnchor(ElementNode node) => 
             node.SelectSingleNode(new int[] { 486544684, 486544683 }) != null;
@@ -227,13 +227,13 @@ namespace Dalronia.Layout.Formatting
             List<IXmlNode> list = new List<IXmlNode>();
             foreach (IXmlNode node in root.Children)
             {
-                if (node.Name.Code != 512)
+                if (node.Name.HashKey != 512)
                 {
                     continue;
                 }
                 foreach (IXmlNode child in node.Children)
                 {
-                    if (child.Name.Code != 4654)
+                    if (child.Name.HashKey != 4654)
                     {
                         list.Add(child);
                     }
@@ -253,7 +253,7 @@ namespace Dalronia.Layout.Formatting
             IXmlNode body = null;
             foreach (IXmlNode child in source.Children)
             {
-                if (child.Name.Code == 512)
+                if (child.Name.HashKey == 512)
                 {
                     body = child;
                 }
@@ -285,7 +285,7 @@ namespace Dalronia.Layout.Formatting
             ElementNode textNode = null;
             foreach (IXmlNode node in source.Children)
             {
-                switch (node.Name.Code)
+                switch (node.Name.HashKey)
                 {
                     case 1:
                         // Whitespace-only HTML text nodes are dropped so they do not create empty
@@ -338,7 +338,7 @@ namespace Dalronia.Layout.Formatting
             ElementNode result = null;
             ElementNode container = null;
             XmlTree document = parent.Tree;
-            switch (source.Name.Code)
+            switch (source.Name.HashKey)
             {
                 case 1:
                     if (!(source is HtmlElementNode) || !((FlaggedElement) source).IsWhitespace)
@@ -398,7 +398,7 @@ namespace Dalronia.Layout.Formatting
         {
             if (element.SourceNode != null)
             {
-                int code = element.SourceNode.Name.Code;
+                int code = element.SourceNode.Name.HashKey;
                 if (code == 1700)
                 {
                     return new string('ʚ', 1);
@@ -614,7 +614,7 @@ namespace Dalronia.Layout.Formatting
                             // Line feeds are removed so a field result stays on one line.
                             return ((XmlText) element.SourceNode.Children[(int) (element.Data ?? 0)]).Text.Replace("\n", "");
                         }
-                        if (element.SourceNode.Children[(int) (element.Data ?? 0)].Name.Code == 627)
+                        if (element.SourceNode.Children[(int) (element.Data ?? 0)].Name.HashKey == 627)
                         {
                             return " \n";
                         }
@@ -693,7 +693,7 @@ namespace Dalronia.Layout.Formatting
                 FormatElement box;
                 if ((element.Parent3 != null) && (element.Parent3.Style.Anchor != null))
                 {
-                    switch (((ContentElement) element.Parent3.Style.Anchor).SourceNode.Name.Code)
+                    switch (((ContentElement) element.Parent3.Style.Anchor).SourceNode.Name.HashKey)
                     {
                         case 1700:
                             return new FormatElement(this, WmlElementDescriptor.FixedImage, parent, element, element, this.ResolveOrientation(parent.Edges, element, state), state);
@@ -882,7 +882,7 @@ namespace Dalronia.Layout.Formatting
             }
             foreach (IXmlNode child in node.Children)
             {
-                switch (child.Name.Code)
+                switch (child.Name.HashKey)
                 {
                     case 4010:
                         hasBegin = true;

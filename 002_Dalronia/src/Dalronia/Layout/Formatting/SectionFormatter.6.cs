@@ -90,7 +90,7 @@ namespace Dalronia.Layout.Formatting
                             int breakCount = 0;
                             foreach (ElementNode sibling in item.Parent.Children)
                             {
-                                if (sibling.Name.Code == 486543138)
+                                if (sibling.Name.HashKey == 486543138)
                                 {
                                     breakCount++;
                                 }
@@ -166,7 +166,7 @@ namespace Dalronia.Layout.Formatting
                         }
                     }
 
-                    if (child.SourceNode != null && child.SourceNode.Name.Id == 2588)
+                    if (child.SourceNode != null && child.SourceNode.Name.LocalNameId == 2588)
                     {
                         this.contentList.Add(child);
                     }
@@ -176,7 +176,7 @@ namespace Dalronia.Layout.Formatting
                         this.openPageIds.Remove((int)((NumberAttribute)child.SourceNode.Attributes[486541879]).Number);
                     }
 
-                    if ((child.SourceNode != null) && (child.SourceNode.Name.Id == 4254))
+                    if ((child.SourceNode != null) && (child.SourceNode.Name.LocalNameId == 4254))
                     {
                         foreach (int openId in this.openPageIds)
                         {
@@ -194,7 +194,7 @@ namespace Dalronia.Layout.Formatting
                         }
                     }
 
-                    if (((child.SourceNode != null) && (child.SourceNode.Name.Id == 4254)) && (((ElementNode)child.SourceNode).FindChild(486544569) != null))
+                    if (((child.SourceNode != null) && (child.SourceNode.Name.LocalNameId == 4254)) && (((ElementNode)child.SourceNode).FindChild(486544569) != null))
                     {
                         imageBodies++;
                         if (firstImageBody == null)
@@ -252,7 +252,7 @@ namespace Dalronia.Layout.Formatting
             }
 
             // For element 145, only content inside its cells counts, searched two levels down.
-            if ((element.SourceNode != null) && (element.SourceNode.Name.Id == 145))
+            if ((element.SourceNode != null) && (element.SourceNode.Name.LocalNameId == 145))
             {
                 foreach (ContentElement cell in element.Children3)
                 {
@@ -271,7 +271,7 @@ namespace Dalronia.Layout.Formatting
             {
                 // Elements 627 and 5305 count only when attribute 486544959 is an expression.
                 // Other closed elements with no style node always count.
-                if ((element.SourceNode.Name.Id == 627) || (element.SourceNode.Name.Id == 5305))
+                if ((element.SourceNode.Name.LocalNameId == 627) || (element.SourceNode.Name.LocalNameId == 5305))
                 {
                     if ((element.SourceNode.Attributes[486544959] != null) && (element.SourceNode.Attributes[486544959].Type == AttributeType.Expression))
                     {
@@ -288,15 +288,15 @@ namespace Dalronia.Layout.Formatting
 
         private bool HasNestedRow(IXmlNode node)
         {
-            if (node.Name.Id == 3874)
+            if (node.Name.LocalNameId == 3874)
             {
                 foreach (IXmlNode child in node.Children)
                 {
-                    if (child.Name.Id == 4095)
+                    if (child.Name.LocalNameId == 4095)
                     {
                         foreach (IXmlNode grandChild in child.Children)
                         {
-                            if (grandChild.Name.Id == 4654)
+                            if (grandChild.Name.LocalNameId == 4654)
                             {
                                 return true;
                             }
@@ -313,7 +313,7 @@ namespace Dalronia.Layout.Formatting
             {
                 // SourceNode is read here before any null check, so a child with no source node
                 // throws.
-                if (child.SourceNode.Name.Id == 2588)
+                if (child.SourceNode.Name.LocalNameId == 2588)
                 {
                     this.FlattenChildren(child, result);
                 }
@@ -325,7 +325,7 @@ namespace Dalronia.Layout.Formatting
                         List<ContentElement> cells = new List<ContentElement>();
                         foreach (ContentElement cell in child.Children3)
                         {
-                            if ((cell.SourceNode != null) && (cell.SourceNode.Name.Id == 4254))
+                            if ((cell.SourceNode != null) && (cell.SourceNode.Name.LocalNameId == 4254))
                             {
                                 // The recursion passes child, not cell, so the parent's children
                                 // are flattened again into cells.
@@ -372,7 +372,7 @@ namespace Dalronia.Layout.Formatting
         {
             // Element 627 is a field only when attribute 486544959 is a string.
             // HasRenderableContent takes the expression form.
-            if ((node.Name.Id == 627) &&
+            if ((node.Name.LocalNameId == 627) &&
                 ((node.Attributes[486544959] != null)
                 && (node.Attributes[486544959].Type == AttributeType.String)))
             {
@@ -614,7 +614,7 @@ namespace Dalronia.Layout.Formatting
             }
 
             IXmlNode section = this.FindNextSection(node);
-            string id = this.FindTemplateName(section, layout, node.Name.Id);
+            string id = this.FindTemplateName(section, layout, node.Name.LocalNameId);
             if (id != null)
             {
                 return Document2.Relationships[id].GetTarget();
@@ -626,7 +626,7 @@ namespace Dalronia.Layout.Formatting
         {
             foreach (IXmlNode node in section.Children)
             {
-                if (node.Name.Id == nameId)
+                if (node.Name.LocalNameId == nameId)
                 {
                     StringAttribute attr = node.Attributes[486544959] as StringAttribute;
                     if (attr != null && attr.Value == layout)
@@ -649,7 +649,7 @@ namespace Dalronia.Layout.Formatting
             // Only 486543918 nodes can be boundaries. A missing attribute, or the value 16777215
             // or 16777214, always makes one. Other values make one only as the last child of a
             // 486539776 parent.
-            if (node.Name.Code != 486543918)
+            if (node.Name.HashKey != 486543918)
             {
                 return false;
             }
@@ -662,7 +662,7 @@ namespace Dalronia.Layout.Formatting
             {
                 IXmlNode parent = node.Parent;
                 // parent is assumed non-null here.
-                if ((parent.Name.Code == 486539776) && (parent.Children.IndexOf(node) == (parent.Children.Count - 1)))
+                if ((parent.Name.HashKey == 486539776) && (parent.Children.IndexOf(node) == (parent.Children.Count - 1)))
                 {
                     return true;
                 }
@@ -883,7 +883,7 @@ namespace Dalronia.Layout.Formatting
         private IXmlNode FindAncestor(IXmlNode node, int code)
         {
             // Returns null when no ancestor, including node itself, has the code.
-            while ((node != null) && (node.Name.Code != code))
+            while ((node != null) && (node.Name.HashKey != code))
             {
                 node = node.Parent;
             }

@@ -473,7 +473,7 @@ namespace Dalronia.Layout.Formatting
 
             foreach(ElementNode rowNode in content.SourceNode.Children)
             {
-                if (rowNode.Name.Id == RowElement)
+                if (rowNode.Name.LocalNameId == RowElement)
                 {
                     child = null;
 
@@ -509,7 +509,7 @@ namespace Dalronia.Layout.Formatting
             {
                 foreach (ElementNode rowNode in content.SourceNode.Children)
                 {
-                    if (rowNode.Name.Id == RowElement)
+                    if (rowNode.Name.LocalNameId == RowElement)
                     {
                         // With corner 1 both branches set the same values. Rows with or without
                         // the nested marker element get SpacingBottom 1.
@@ -571,7 +571,7 @@ namespace Dalronia.Layout.Formatting
                     {
                         foreach (IXmlNode child in node.Children)
                         {
-                            if (child.Name.Id == CellElement)
+                            if (child.Name.LocalNameId == CellElement)
                                 if (ProcessCell(content, child, updater))
                                     cellMerged = true;
                         }
@@ -711,11 +711,11 @@ namespace Dalronia.Layout.Formatting
 
                 foreach (ContentElement node in pendingItems[0].Children3)
                 {
-                    if (node.SourceNode.Name.Id == MarkerElement)
+                    if (node.SourceNode.Name.LocalNameId == MarkerElement)
                     {
                         PageNumbers.Add(node);
                     }
-                    if (node.SourceNode.Name.Id == BlockElement)
+                    if (node.SourceNode.Name.LocalNameId == BlockElement)
                     {
                         normalNodes.Add(node);
                     }

@@ -235,7 +235,7 @@ namespace Dalronia.Layout.Formatting
 		{
 			if (content.SourceNode != null)
 			{
-				switch (content.SourceNode.Name.Id)
+				switch (content.SourceNode.Name.LocalNameId)
 				{
 					case 1895:
 					case 1896:
@@ -265,7 +265,7 @@ namespace Dalronia.Layout.Formatting
 			{
 				return "";
 			}
-			int id = info.SourceNode.Name.Id;
+			int id = info.SourceNode.Name.LocalNameId;
 			if (id == 5302 || id == 5854)
 			{
 				if (info.SourceNode.Children.Count > 0 && info.SourceNode.Children[0] is XmlText)
@@ -679,7 +679,7 @@ namespace Dalronia.Layout.Formatting
 						ApplyCellStyle(node.ElementStyle, (ParagraphSettings)styleSheet.CellFormats[(int)styleIndex], styleSheet, columnSpan, rowSpan);
 					}
 				}
-				if (content.SourceNode.Name.Id == 4877 && content.Kind == ContentKind.Container)
+				if (content.SourceNode.Name.LocalNameId == 4877 && content.Kind == ContentKind.Container)
 				{
 					switch (content.SourceNode.Attributes[2540].Type)
 					{
@@ -750,7 +750,7 @@ namespace Dalronia.Layout.Formatting
 			// This assumes the element has at least three ancestors. Text inside a cell-type
 			// container three levels up is always reported as empty.
 			ContentElement ancestor = element.Parent3.Parent3.Parent3;
-			if (ancestor.SourceNode != null && ancestor.SourceNode.Name.Id == 4877 && ancestor.Kind == ContentKind.Container)
+			if (ancestor.SourceNode != null && ancestor.SourceNode.Name.LocalNameId == 4877 && ancestor.Kind == ContentKind.Container)
 			{
 				isEmpty = true;
 				return true;
@@ -1128,7 +1128,7 @@ namespace Dalronia.Layout.Formatting
 			out bool isBreakAvoid)
 		{
 			isBreakAvoid = false;
-			switch (schemaNode.Name.Id)
+			switch (schemaNode.Name.LocalNameId)
 			{
 				case 1895:
 				case 1896:
@@ -1164,7 +1164,7 @@ namespace Dalronia.Layout.Formatting
 					isOut_write = false;
 					break;
 				case 4877:
-					switch (schemaNode.Parent.Name.Id)
+					switch (schemaNode.Parent.Name.LocalNameId)
 					{
 						case 1895:
 						case 1896:
@@ -1321,7 +1321,7 @@ namespace Dalronia.Layout.Formatting
 		{
 			if (schemaNode != null && schemaNode.Name != null)
 			{
-				var id = schemaNode.Name.Id;
+				var id = schemaNode.Name.LocalNameId;
 				if (id == 677)
 				{
 					return BuildImageBox(schemaNode, box, DisableWordLevelBreaks, CreateNewPage, JustItFitNotSplit, KeepContentTogether, BreakAvoid, state);
@@ -1374,7 +1374,7 @@ namespace Dalronia.Layout.Formatting
 					case ContentKind.Placeholder:
 						return new FormatElement(this, WmlElementDescriptor.NoContent, parent, content, GetLayoutContext(parent.Edges, content, state), state);
 					case ContentKind.Container:
-						if (content.SourceNode.Name.Id == 4877)
+						if (content.SourceNode.Name.LocalNameId == 4877)
 						{
 							return new FormatElement(this, WmlElementDescriptor.DeferredFrame, parent, content, GetLayoutContext(parent.Edges, content, state), state);
 						}
@@ -1422,7 +1422,7 @@ namespace Dalronia.Layout.Formatting
 
 			if (content.Kind == ContentKind.Container)
 			{
-				var id = content.SourceNode.Name.Id;
+				var id = content.SourceNode.Name.LocalNameId;
 				if (id == 677)
 				{
 					Style styleTXT = StyleProperties.GetStyle(content);
