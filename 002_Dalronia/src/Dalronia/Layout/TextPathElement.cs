@@ -6,6 +6,7 @@ using Dalronia.Drawing;
 using Dalronia.Xml;
 
 namespace Dalronia.Layout {
+    using SegmentPath = Dalronia.CurvePath;
 	/// <summary>
 	/// Lays text along a vector path, scaling it to the path's length or to the gap between two
 	/// paths.

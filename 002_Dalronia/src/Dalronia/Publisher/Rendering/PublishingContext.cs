@@ -187,6 +187,12 @@ namespace Dalronia.Publisher.Rendering {
 		public SettingsCollection Configuration {
 			get { return configuration; }
 		}
+		/// <summary>
+		/// The same settings as Configuration; the input formats read their sections under this name.
+		/// </summary>
+		public SettingsCollection Settings {
+			get { return configuration; }
+		}
 
 		/// <summary>
 		/// Repeated calls do nothing. The flag is set before the pages and forms are released, so a

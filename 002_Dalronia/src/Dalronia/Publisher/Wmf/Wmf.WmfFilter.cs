@@ -24,7 +24,7 @@ namespace Dalronia.Publisher.Wmf {
         public PageBuilder Process(Dalronia.IO.DataSource source, IProcessingContext context, Log log, Box bounds) {
             // When the document configuration asks for WMF rasterization, the wrapped GDI filter
             // does all the work. None of the code below runs.
-            if (((Dalronia.Publisher.Configuration.DocumentConfiguration)context.Factory.Configuration[Dalronia.Configuration.PageSetting.Document]).RasterizeWmf != false) {
+            if (((Dalronia.Publisher.Configuration.DocumentConfiguration)context.Factory.Settings[Dalronia.Configuration.PageSetting.Document]).RasterizeWmf != false) {
                 return base_DocumentNodeType.Process(source, context, log, bounds);
             }
 
