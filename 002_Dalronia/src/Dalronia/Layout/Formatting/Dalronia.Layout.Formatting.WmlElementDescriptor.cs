@@ -5,6 +5,9 @@ using Dalronia.Xml;
 
 namespace Dalronia.Layout.Formatting
 {
+    using NodeBase = Dalronia.Formatting.EdgeValues;
+    using FlowEmpty = Dalronia.TextData;
+    using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
 	internal class WmlElementDescriptor : ElementDescriptor
 	{
 		protected internal WmlElementDescriptor(bool getPossiblySplitted, bool composeContainers, ContentKind type)

@@ -19,6 +19,9 @@ using FontFamily = Dalronia.Fonts.FontFamily;
 
 namespace Dalronia.Layout.Formatting
 {
+    using ElementNode = Dalronia.Numbering.StyledElement;
+    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     internal partial class SectionFormatter : ContentFormatter
     {
         private const int RowElement = 5633;
@@ -470,7 +473,7 @@ namespace Dalronia.Layout.Formatting
 
             foreach(ElementNode rowNode in content.SourceNode.Children)
             {
-                if (rowNode.Name.Id == RowElement)
+                if (rowNode.Name.LocalNameId == RowElement)
                 {
                     child = null;
 
@@ -506,7 +509,7 @@ namespace Dalronia.Layout.Formatting
             {
                 foreach (ElementNode rowNode in content.SourceNode.Children)
                 {
-                    if (rowNode.Name.Id == RowElement)
+                    if (rowNode.Name.LocalNameId == RowElement)
                     {
                         // With corner 1 both branches set the same values. Rows with or without
                         // the nested marker element get SpacingBottom 1.
@@ -568,7 +571,7 @@ namespace Dalronia.Layout.Formatting
                     {
                         foreach (IXmlNode child in node.Children)
                         {
-                            if (child.Name.Id == CellElement)
+                            if (child.Name.LocalNameId == CellElement)
                                 if (ProcessCell(content, child, updater))
                                     cellMerged = true;
                         }
@@ -708,11 +711,11 @@ namespace Dalronia.Layout.Formatting
 
                 foreach (ContentElement node in pendingItems[0].Children3)
                 {
-                    if (node.SourceNode.Name.Id == MarkerElement)
+                    if (node.SourceNode.Name.LocalNameId == MarkerElement)
                     {
                         PageNumbers.Add(node);
                     }
-                    if (node.SourceNode.Name.Id == BlockElement)
+                    if (node.SourceNode.Name.LocalNameId == BlockElement)
                     {
                         normalNodes.Add(node);
                     }

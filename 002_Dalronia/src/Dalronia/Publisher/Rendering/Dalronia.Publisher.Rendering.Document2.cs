@@ -11,6 +11,7 @@ using Dalronia.Publisher.Rendering.Graphics;
 using Dalronia.IO;
 
 namespace Dalronia.Publisher.Rendering {
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
 	using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
 	/// <summary>
 	/// Holds the model of one document being laid out: pages, forms, colours, styles, links and
@@ -97,17 +98,17 @@ namespace Dalronia.Publisher.Rendering {
 		public PageSet Append(IO.Resource source, Log log, BoundingBox bounds) {
 			// The subphase is closed only on success. On failure the exception is handed to the
 			// log with the phase id and then rethrown unchanged.
-			int phase = log.OpenSubphase("Formatting", 1.0d);
+			int phase = log.BeginTask("Formatting", 1.0d);
 			PageSet result;
 			try {
 				SinglePageLayout layout = new SinglePageLayout(bounds, this, log);
 				result = resourceManager.Append(source, (IRenderContext)layout, log, bounds);
 			}
 			catch (Exception e) {
-				log.HandlePhaseCriticalException(e, phase);
+				log.FailTask(e, phase);
 				throw;
 			}
-			log.CloseSubphase(phase);
+			log.EndTask(phase);
 			return result;
 		}
 		/// <summary>
@@ -117,7 +118,7 @@ namespace Dalronia.Publisher.Rendering {
 		public PageSet Append(IO.Resource source, string fileName, Log log, double duration, BoundingBox bounds) {
 			SinglePageLayout layout = new SinglePageLayout(bounds, this, log);
 			PageSet result;
-			int phase = log.OpenSubphase("Formatting " + fileName, duration);
+			int phase = log.BeginTask("Formatting " + fileName, duration);
 			try {
 				result = resourceManager.Append(source, fileName, layout, log, bounds);
 			}
@@ -125,10 +126,10 @@ namespace Dalronia.Publisher.Rendering {
 				throw;
 			}
 			catch (Exception e) {
-				log.HandlePhaseCriticalException(e, phase);
+				log.FailTask(e, phase);
 				throw;
 			}
-			log.CloseSubphase(phase);
+			log.EndTask(phase);
 			return result;
 		}
 		public ContentCache ContentCache {

@@ -6,13 +6,15 @@ using Dalronia.Drawing.Destinations;
 using Dalronia.Publisher.Rendering.Graphics;
 
 namespace Dalronia.Publisher.Rendering {
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
+    using Number = Dalronia.Publisher.PageNumber;
 
     class PublishedPage: StateTrackingCanvas {
 
         internal PublishedPage(Document2 document, BoundingBox bounds, Dalronia.Publisher.Rendering.Graphics.GraphicsState state, int pageNumber)
             : base(document, bounds, state)
         {
-            this.number = new Number.NumberFormat(1, null, null)[pageNumber];
+            this.number = new Number.DecimalStyle(1, null, null)[pageNumber];
             this.id = document.counter++;
             annotations = new List<Dalronia.Drawing.Shape>();
         }
@@ -37,15 +39,15 @@ namespace Dalronia.Publisher.Rendering {
 
         public interface ILinkVisitor
         {
-            void Visit(Link link, Dalronia.Drawing.AffineMatrix matrix);
+            void Visit(Link link, AffineMatrix matrix);
         }
 
         public void VisitLinks(ILinkVisitor visitor)
         {
-            VisitLinks(visitor, Dalronia.Drawing.AffineMatrix.Identity);
+            VisitLinks(visitor, AffineMatrix.Identity);
         }
 
-        public void VisitLinks(ILinkVisitor visitor, Dalronia.Drawing.AffineMatrix matrix)
+        public void VisitLinks(ILinkVisitor visitor, AffineMatrix matrix)
         {
             // Only each layer's current group is walked, and its own transform is used as the
             // starting matrix rather than the matrix passed in.
@@ -63,7 +65,7 @@ namespace Dalronia.Publisher.Rendering {
         /// coordinates to page space. Elements that are neither forms nor groups contribute
         /// nothing.
         /// </summary>
-        public void VisitLinks(GraphicsElement element, Dalronia.Drawing.AffineMatrix matrix, ILinkVisitor visitor)
+        public void VisitLinks(GraphicsElement element, AffineMatrix matrix, ILinkVisitor visitor)
         {
             FormElement formElement;
             switch (element.Kind)
@@ -73,7 +75,7 @@ namespace Dalronia.Publisher.Rendering {
                     // A form's content lives in its parent's box, so the matrix maps that box onto
                     // the position where the form is placed before its links are reported.
                     matrix = matrix.Multiply(
-                        Dalronia.Drawing.AffineMatrix.FromBoxes(formElement.Form.Parent.BBox, formElement.Position)
+                        AffineMatrix.FromBoxes(formElement.Form.Parent.BBox, formElement.Position)
                     );
                     foreach (Link link in formElement.Form.Parent.PathElements)
                         visitor.Visit(link, matrix);
@@ -121,7 +123,7 @@ namespace Dalronia.Publisher.Rendering {
             // This colour is overridden three lines below before anything is painted, so it has no
             // visible effect.
             SetFillColor(new ColorValue(SRgbColorSpace.Instance, new double[] { 102d, 0, 0 }));
-            Dalronia.Drawing.AffineMatrix logoTransform = new Dalronia.Drawing.AffineMatrix(scaleX, 0, 0, scaleY, offsetX, offsetY);
+            AffineMatrix logoTransform = new AffineMatrix(scaleX, 0, 0, scaleY, offsetX, offsetY);
             // The transform must be concatenated before the path is built, because path
             // coordinates are interpreted in the current transform at the time they are added.
             ConcatTransform(logoTransform);
@@ -369,7 +371,7 @@ namespace Dalronia.Publisher.Rendering {
             PathElements.Add(new Link(
                 logoTransform.Transform(logoBox),
                 null,
-                Context.ContentCache.CreateUriAction("http://www.xml2pdf.example/", null, true, null),
+                Context.ContentCache.AddText("http://www.xml2pdf.example/", null, true, null),
                 null
             ));
 
@@ -428,7 +430,7 @@ namespace Dalronia.Publisher.Rendering {
             PathElements.Add(new Link(
                 linkBox,
                 null,
-                Context.ContentCache.CreateUriAction("http://www.xml2pdf.example/", null, true, null),
+                Context.ContentCache.AddText("http://www.xml2pdf.example/", null, true, null),
                 null
             ));
             RestoreTo(footerState);
@@ -452,11 +454,11 @@ namespace Dalronia.Publisher.Rendering {
 
         #region NumberSequence, Number
 
-        public Number.NumberSequence NumberSequence
+        public Number.NumberStyle NumberSequence
         {
             get
             {
-                return number.NumberSequence;
+                return number.Style;
             }
             set
             {

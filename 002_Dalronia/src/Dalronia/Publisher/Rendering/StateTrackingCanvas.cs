@@ -11,11 +11,12 @@ using Dalronia.Text;
 using Dalronia.Drawing.Colors;
 using Dalronia.Publisher.Rendering.Collections;
 using Dalronia.Drawing.Graphics;
-using Utils=Dalronia.Publisher.Rendering.Utils;
 using GraphicsState = Dalronia.Publisher.Rendering.Graphics.GraphicsState;
 
 namespace Dalronia.Publisher.Rendering
 {
+    using TextStyle = Dalronia.PathCommandKind;
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
     using DashArray = Dalronia.Drawing.DashPattern;
 	/// <summary>
 	/// Canvas used for drawing to the page description. It keeps the current
@@ -743,8 +744,8 @@ namespace Dalronia.Publisher.Rendering
 		/// </summary>
 		public void PopState()
         {
-            Utils.Release(state.fill);
-            Utils.Release(state.stroke);
+            Utils.Release(ref state.fill);
+            Utils.Release(ref state.stroke);
             SavedState saved = SavedStates[SavedStates.Count - 1];
             SavedStates.RemoveAt(SavedStates.Count - 1);
             state = saved.State;

@@ -16,6 +16,8 @@ using Dalronia.Text;
 
 namespace Dalronia.Publisher.Xml.Alt
 {
+    using Formatting = System.Xml.Formatting;
+    using StreamWriter = System.IO.StreamWriter;
     using ProcessOptions = Dalronia.BoundingBox;
     using FillOptions = Dalronia.Publisher.Graphics.FillOptions;
     /// <summary>
@@ -105,28 +107,28 @@ namespace Dalronia.Publisher.Xml.Alt
             // Two output shapes: the first group of types becomes "{name(c1,c2) }" with components
             // optional, and the second becomes "name(c1,c2)". Any other type throws and aborts the
             // export.
-            switch (color.n1E16.Type)
+            switch (color.ColorSpace.Type)
             {
                 case NamedColor.n238B:
                 case NamedColor.n238C:
                 case NamedColor.n238A:
-                case NamedColor.n222B:
-                case NamedColor.n2347:
-                case NamedColor.n0F42:
-                case NamedColor.n2231:
+                case NamedColor.CalGray:
+                case NamedColor.CalRgb:
+                case NamedColor.Gradient:
+                case NamedColor.Lab:
                 case NamedColor.n238D:
                 case NamedColor.n238E:
-                case NamedColor.n2234:
+                case NamedColor.Tiling:
                 case NamedColor.n238F:
                 case NamedColor.n2389:
                     builder.Append('{');
-                    builder.Append(this[color.n1E16]);
-                    // Components are left out when n2390 is null; the closing parenthesis carries
+                    builder.Append(this[color.ColorSpace]);
+                    // Components are left out when Components is null; the closing parenthesis carries
                     // a trailing space before the brace.
-                    if (color.n2390 != null)
+                    if (color.Components != null)
                     {
                         builder.Append('(');
-                        Utils.AppendDoubleArray(color.n2390, builder, ",", Precision);
+                        Utils.AppendDoubleArray(color.Components, builder, ",", Precision);
                         builder.Append(") ");
                     }
                     builder.Append("}");
@@ -136,10 +138,10 @@ namespace Dalronia.Publisher.Xml.Alt
                 case NamedColor.n22D4:
                 case NamedColor.n22D2:
                 case NamedColor.n2006:
-                    builder.Append(this[color.n1E16]);
+                    builder.Append(this[color.ColorSpace]);
                     builder.Append('(');
-                    // Unlike the braced group, n2390 is appended unconditionally here.
-                    Utils.AppendDoubleArray(color.n2390, builder, ",", Precision);
+                    // Unlike the braced group, Components is appended unconditionally here.
+                    Utils.AppendDoubleArray(color.Components, builder, ",", Precision);
                     builder.Append(')');
                     break;
 
@@ -305,7 +307,7 @@ namespace Dalronia.Publisher.Xml.Alt
                 // the whole resource section, and with it Finish.
                 switch (pair.Key.Type)
                 {
-                    case NamedColor.n222B:
+                    case NamedColor.CalGray:
                         writer.WriteStartElement("cal-gray");
                         writer.WriteAttributeString("id", pair.Value);
                         var calGray = (RgbColor)(pair.Key);
@@ -321,7 +323,7 @@ namespace Dalronia.Publisher.Xml.Alt
                         writer.WriteEndElement();
                         break;
 
-                    case NamedColor.n2347:
+                    case NamedColor.CalRgb:
                         writer.WriteStartElement("cal-rgb");
                         writer.WriteAttributeString("id", pair.Value);
                         var calRgb = (CalRgbColorSpace)(pair.Key);
@@ -345,7 +347,7 @@ namespace Dalronia.Publisher.Xml.Alt
                     case NamedColor.n2389:
                         throw new NotSupportedException();
 
-                    case NamedColor.n2231:
+                    case NamedColor.Lab:
                         writer.WriteStartElement("lab");
                         writer.WriteAttributeString("id", pair.Value);
                         GrayColor lab = (GrayColor) pair.Key;
@@ -361,7 +363,7 @@ namespace Dalronia.Publisher.Xml.Alt
                         writer.WriteEndElement();
                         break;
 
-                    case NamedColor.n2234:
+                    case NamedColor.Tiling:
                         writer.WriteStartElement("pattern");
                         writer.WriteAttributeString("id", pair.Value);
                         var pattern = (TileBrushColor) pair.Key;
@@ -374,7 +376,7 @@ namespace Dalronia.Publisher.Xml.Alt
                         writer.WriteEndElement();
                         break;
 
-                    case NamedColor.n0F42:
+                    case NamedColor.Gradient:
                         writer.WriteStartElement("gradient");
                         writer.WriteAttributeString("id", pair.Value);
                         var gradient = (GradientBrush) pair.Key;
@@ -453,7 +455,7 @@ namespace Dalronia.Publisher.Xml.Alt
 
         protected string FormatMatrix(Matrix2 matrix)
         {
-            return FormatMatrix(new[] { matrix.n23B5, matrix.n23B6, matrix.n23B7, matrix.n23B8, matrix.n1D03, matrix.n1D04 });
+            return FormatMatrix(new[] { matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.OffsetX, matrix.OffsetY });
         }
 
         protected override void WritePaintFill(XmlWriter writer, FillOptions fill)
@@ -745,7 +747,7 @@ namespace Dalronia.Publisher.Xml.Alt
                 // The graphic's transform is conjugated by the current matrix (M·T·M⁻¹). The order
                 // of the products matters, since matrix multiplication is not commutative.
                 Matrix2 reverseMatrix = CurrentMatrix.Multiply(graphic.Transform).Multiply(CurrentMatrix.Invert());
-                double[] matrix = new[] { reverseMatrix.n23B5, reverseMatrix.n23B6, reverseMatrix.n23B7, reverseMatrix.n23B8, reverseMatrix.n1D03, reverseMatrix.n1D04 };
+                double[] matrix = new[] { reverseMatrix.M11, reverseMatrix.M12, reverseMatrix.M21, reverseMatrix.M22, reverseMatrix.OffsetX, reverseMatrix.OffsetY };
                 writer.WriteAttributeString("transform", FormatMatrix(matrix));
             }
             // Layout 0 is left implicit; other values are written as their integer.
