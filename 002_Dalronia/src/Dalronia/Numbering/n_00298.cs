@@ -224,7 +224,7 @@ namespace Dalronia.Numbering
 	/// <summary>
 	/// Tab stop kinds; starts at 1.
 	/// </summary>
-	internal enum TabStopKind
+	public enum TabStopKind
 	{
 		Bar = 1,
 		Center = 2,
@@ -238,7 +238,7 @@ namespace Dalronia.Numbering
 	/// <summary>
 	/// Leader characters that fill tab space; starts at 1.
 	/// </summary>
-	internal enum LeaderKind
+	public enum LeaderKind
 	{
 		Dot = 1,
 		Hyphen = 2,
