@@ -5,6 +5,8 @@ using System.Xml.XPath;
 
 namespace Dalronia
 {
+    using NodeBase = Dalronia.Formatting.EdgeValues;
+    using Sides = Dalronia.SideHelper;
     internal class FlowNode : NodeBase
     {
         private readonly FlowNode parent;

@@ -2,6 +2,7 @@ using System;
 
 namespace Dalronia
 {
+	using NodeBase = Dalronia.Formatting.EdgeValues;
 	internal interface IBoxMetrics : ISideValues<double>
 	{
 		double GetValue(Side side);

@@ -1,4 +1,6 @@
 namespace Dalronia {
+	using Extents = Dalronia.Formatting.Layout.MetricNode;
+	using Sentinels = Dalronia.TextData;
 	/// <summary>
 	/// A layout length with a minimum, a preferred Value and a maximum; NaN in a field means that
 	/// bound is not set.
@@ -8,6 +10,15 @@ namespace Dalronia {
 			min,
 			Value,
 			max;
+
+		// The names the cell layout (n1804/n1D19/n09DA) and the XSL-FO box (Minimum/Optimum/Maximum)
+		// read the three bounds by.
+		public double n1804 { get { return min; } set { min = value; } }
+		public double n1D19 { get { return Value; } set { Value = value; } }
+		public double n09DA { get { return max; } set { max = value; } }
+		public double Minimum { get { return min; } set { min = value; } }
+		public double Optimum { get { return Value; } set { Value = value; } }
+		public double Maximum { get { return max; } set { max = value; } }
 
 		public Interval(double value) {
 			min = Value = max = value;
@@ -34,6 +45,10 @@ namespace Dalronia {
 				return (x - value) / (max - value);
 			}
 			return 1;
+		}
+
+		public static double n1D1A(double x, double min, double value, double max) {
+			return ToSignedRatio(x, min, value, max);
 		}
 
 		public void Add(Extents.Data data) {

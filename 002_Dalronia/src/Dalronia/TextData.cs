@@ -6,6 +6,10 @@ namespace Dalronia {
 		/// </summary>
 		public static readonly Data EmptyData = new Data(0, 0, 0, int.MinValue);
 		public static readonly SimpleFuzzy Empty = new SimpleFuzzy(EmptyData, true);
+		/// <summary>
+		/// The shared default spacing (EmptyData) under the name the box layout compares with.
+		/// </summary>
+		public static readonly Data DefaultBoxData = EmptyData;
 		public abstract bool IsEmpty { get; }
 		public class Data : System.IEquatable<Data> {
 			internal double Low;
@@ -118,8 +122,10 @@ namespace Dalronia {
 			}
 			public double Min { get { return Low; } }
 			public double Mode { get { return Mid; } }
+			public double Optimum { get { return Mid; } }
 			public double Max { get { return High; } }
 			public int Rank { get { return rank; } }
+			public int Unit { get { return rank; } }
 
 			/// <summary>
 			/// Position runs from -1 (Low) through 0 (Mid) to 1 (High), is linear in between and

@@ -1,6 +1,7 @@
 using System;
 using Dalronia.Drawing.Colors;
 using Dalronia.Styling;
+using Dalronia.Numbering;
 
 namespace Dalronia.Styling2
 {
