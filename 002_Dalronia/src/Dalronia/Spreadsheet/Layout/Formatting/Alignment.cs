@@ -1,6 +1,8 @@
 namespace Dalronia.Spreadsheet.Layout.Formatting
 {
     using Dalronia.Styling;
+    using TextAlignment = Dalronia.Numbering.Alignment2;
+    using VerticalAlignment = Dalronia.Numbering.Underline2;
 
     /// <summary>
     /// Cell text placement. Values are stored as given, with no clamping or validation here.
