@@ -3,6 +3,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Charting
 {
+	using XmlElement = Dalronia.Numbering.StyledElement;
 	class LayoutReader
 	{
         public int ColumnSpan
@@ -50,13 +51,13 @@ namespace Dalronia.Charting
 		{
 			foreach (IXmlNode e in definition.Children)
 			{
-				switch (e.Name.LocalName.UniqueIndex)
+				switch (e.Name.LocalName.Id)
 				{
 					case 5441:
 						{
 							foreach (XmlElement le in e.Children)
 							{
-								switch (le.Name.LocalName.UniqueIndex)
+								switch (le.Name.LocalName.Id)
 								{
 									case 2533:
 										// The flag is true only when the attribute exists and has
