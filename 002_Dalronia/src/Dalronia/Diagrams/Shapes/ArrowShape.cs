@@ -7,6 +7,7 @@ using Dalronia.Diagrams.Shapes.Attributes;
 
 namespace Dalronia.Diagrams.Shapes
 {
+	using DocNode = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Draws an arrow head between two points by filling derived values for the inner geometry and
     /// then rendering it under a matrix that maps shape space onto the segment.

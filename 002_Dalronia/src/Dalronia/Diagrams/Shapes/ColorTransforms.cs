@@ -7,6 +7,7 @@ using Dalronia.Drawing.n1DBA.n1DBC;
 using Dalronia.Drawing.Imaging.HueModels;
 
 namespace Dalronia.Diagrams.Shapes {
+	using DocNode = Dalronia.Numbering.StyledElement;
 	internal class ColorTransforms {
 		public static ColorValue ApplyColorEffects(DocNode node, ColorValue baseColor) {
 			// A null base colour yields null, whatever effects the node lists.

@@ -18,6 +18,7 @@ using Dalronia.Collections;
 using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Diagrams.Shapes {
+	using StyledElement = Dalronia.Numbering.StyledElement;
 	/// <summary>
 	/// Turns a drawing or picture element into a one-page PageSet, looking up shape geometry in the
 	/// bundled preset definitions.

@@ -10,6 +10,7 @@ using Dalronia.Charting.Radial;
 using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Diagrams.Shapes {
+	using DocNode = Dalronia.Numbering.StyledElement;
 	internal class PresentationHelpers {
 		public static SizeF MeasureText(string text, string fontName, float fontSize) {
 			// Measuring needs a Graphics object, so a 1x1 bitmap provides one.

@@ -3,6 +3,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Diagrams.Shapes {
+	using StyledElement = Dalronia.Numbering.StyledElement;
 	/// <summary>
 	/// Holds the guides and paths of one shape, keyed by their number attribute, plus the values
 	/// computed while rendering it.

@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Diagrams.Shapes.Attributes;
 
 namespace Dalronia.Diagrams.Shapes {
+	using StyledElement = Dalronia.Numbering.StyledElement;
 	/// <summary>
 	/// One guide of a shape, drawn with its own preset geometry scaled to the given layout box.
 	/// </summary>

@@ -8,6 +8,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Diagrams.Shapes
 {
+	using DocNode = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// This class performes processing special DrawingML tags.
     /// </summary>
