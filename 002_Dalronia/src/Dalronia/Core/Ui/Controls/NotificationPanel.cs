@@ -17,7 +17,7 @@ namespace Dalronia.Core.Ui.Controls {
 
         private  Label redIcon = new System.Windows.Forms.Label()
         {
-            Image = (Image)ImageResources.GetImage(Resources2.error16),
+            Image = (Image)ImageResources.GetImage("Dalronia.Xml2PDF.Workstation2009.Resources.error_16.png"),
             Width = 18
         };
        
