@@ -12,6 +12,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.PresentationExport
 {
+    using XmlElement = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Group shape that collects its child shapes, connectors, links and frames, and draws them
     /// together inside one optional content layer.

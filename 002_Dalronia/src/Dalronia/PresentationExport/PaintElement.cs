@@ -17,6 +17,7 @@ using System.Diagnostics;
 
 namespace Dalronia.PresentationExport
 {
+    using XmlElement = Dalronia.Numbering.StyledElement;
     internal class PaintElement : ShapeElement
     {
         public PaintElement(Dalronia.Xml.IXmlNode node, Dalronia.PresentationExport.ElementProcessor processor, Stack<GraphicsState> states, Dalronia.Collections.TagMap<ShapeKey, Dalronia.PresentationExport.ShapeElement> shapes, Dalronia.Collections.TagMap<ShapeKey, Dalronia.PresentationExport.ShapeElement> linkedShapes)

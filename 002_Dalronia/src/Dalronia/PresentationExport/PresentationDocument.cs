@@ -20,6 +20,7 @@ using Dalronia.Drawing;
 using System.Reflection;
 
 namespace Dalronia.PresentationExport{
+    using XmlElement = Dalronia.Numbering.StyledElement;
     internal class PresentationDocument : PageSet {
         private PublisherContext publisher;
         private ThemeProcessor rootSlide;

@@ -11,6 +11,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.PresentationExport
 {
+    using XmlElement = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Base for every shape read from a slide. It captures the style, text and property nodes,
     /// registers itself under its shape key, and computes its bounds and transform against the

@@ -18,6 +18,7 @@ using System.Diagnostics;
 
 namespace Dalronia.PresentationExport
 {
+    using XmlElement = Dalronia.Numbering.StyledElement;
     internal class StrokedShape : ShapeElement
     {
         public static Dalronia.Collections.TagMap<string, double[]> DashPatterns;

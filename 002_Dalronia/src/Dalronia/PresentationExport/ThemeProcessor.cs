@@ -7,6 +7,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.PresentationExport
 {
+    using XmlElement = Dalronia.Numbering.StyledElement;
     using Dalronia.Charting;
     using Dalronia.Drawing.Colors;
 
