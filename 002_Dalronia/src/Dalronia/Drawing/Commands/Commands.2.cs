@@ -232,12 +232,12 @@ namespace Dalronia.Drawing.Commands
 		{
 			count = reader.Reader.ReadInt16();
 			Points = new List<Point2>(count / 2);
-			top = reader.Transform(reader.Reader.ReadInt16());
-			bottom = reader.Transform(reader.Reader.ReadInt16());
+			top = reader.ToPoints(reader.Reader.ReadInt16());
+			bottom = reader.ToPoints(reader.Reader.ReadInt16());
 
 			for (int i = 0; i < count / 2; ++i)
 			{
-				Points.Add(new Point2(reader.Transform(reader.Reader.ReadInt16()), reader.Transform(reader.Reader.ReadInt16())));
+				Points.Add(new Point2(reader.ToPoints(reader.Reader.ReadInt16()), reader.ToPoints(reader.Reader.ReadInt16())));
 			}
 
 			trailingCount = reader.Reader.ReadInt16();

@@ -111,9 +111,9 @@ namespace Dalronia.Drawing.Commands
 			new Dalronia.Fonts.FontStack(this.faceName);
 			// The italic flag maps to FontStyle.Bold, and underline, strike-out, escapement and
 			// charset are not passed on.
-			Dalronia.Fonts.FontSpec font = new Dalronia.Fonts.FontSpec(new Dalronia.Fonts.FontStack(this.faceName), (float)this.weight, this.italic ? Dalronia.Fonts.FontStyle.Bold : Dalronia.Fonts.FontStyle.Regular, this.parser.Scale(this.width), Dalronia.Fonts.FontWidth.Normal, Dalronia.Fonts.FontQuality.Normal, false);
+			Dalronia.Fonts.FontSpec font = new Dalronia.Fonts.FontSpec(new Dalronia.Fonts.FontStack(this.faceName), (float)this.weight, this.italic ? Dalronia.Fonts.FontStyle.Bold : Dalronia.Fonts.FontStyle.Regular, this.parser.ToPoints(this.width), Dalronia.Fonts.FontWidth.Normal, Dalronia.Fonts.FontQuality.Normal, false);
 			// The height is reduced by 40 metafile units before scaling.
-			this.parser.Font = new Dalronia.Text.TextFormat(font, this.parser.Scale(this.height - 40));
+			this.parser.Font = new Dalronia.Text.TextFormat(font, this.parser.ToPoints(this.height - 40));
 		}
 	}
 }

@@ -4,7 +4,8 @@ using System.Text;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Drawing;
-using Dalronia.Drawing.Metafiles;
+using RecordList = Dalronia.Drawing.Commands.FixedSizeList;
+using ObjectRegion = Dalronia.Drawing.Commands.PolyPolygonRecord;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Text;
 
@@ -626,7 +627,7 @@ namespace Dalronia.Drawing.Commands
         {
             int regionIndex = Reader.ReadInt16();
             int brushIndex = Reader.ReadInt16();
-            (objects[regionIndex] as ObjectRegion).Fill(objects[brushIndex] as SelectCommand, this.Canvas);
+            (objects[regionIndex] as ObjectRegion).Play(objects[brushIndex] as SelectCommand, this.Canvas);
         }
 
 
@@ -1192,7 +1193,7 @@ namespace Dalronia.Drawing.Commands
             int y = Reader.ReadInt16();
             int x = Reader.ReadInt16();
             int iState = Canvas.SaveState();
-            Canvas.SetFillColor(MetafileUnits.ToColor(textColor));
+            Canvas.SetFillColor(MetafileUnits.CreateColor(textColor));
             Dalronia.Text.TextFormat iFont = Font;
             Dalronia.Text.TextLayout iText = new Dalronia.Text.TextLayout();
 
