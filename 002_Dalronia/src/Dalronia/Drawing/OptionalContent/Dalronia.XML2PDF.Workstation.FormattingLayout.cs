@@ -2,6 +2,8 @@ namespace Dalronia.Formatting.Layout
 {
 	internal enum ContentKind
 	{
+		Unknown = -1,
+
 		Text,
 
 		Image,
