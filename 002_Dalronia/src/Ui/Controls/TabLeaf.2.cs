@@ -5,6 +5,7 @@ using System.Xml;
 using System.Diagnostics;
 
 using Ui.Rendering;
+using PageCollection = Ui.Controls.TabPageCollection;
 
 namespace Ui.Controls
 {
@@ -45,7 +46,7 @@ namespace Ui.Controls
 
 		static TabLeaf()
 		{
-			images = Ui.Rendering.ResourceLoader.LoadBitmapStrip(typeof(TabbedGroupsControl), "Crownwood.DotNetMagic.Resources.ImagesTabbedGroups.bmp", 
+			images = Ui.Rendering.ResourceLoader.LoadImageList(typeof(TabbedGroupsControl), "Crownwood.DotNetMagic.Resources.ImagesTabbedGroups.bmp", 
 																	new System.Drawing.Size(ImageWidth, ImageHeight), 
 																	new Point(0, 0));
 		}
@@ -373,24 +374,24 @@ namespace Ui.Controls
 					switch(TabbedGroups.DisplayMode)
 					{
 						case TabDisplayMode.ShowTabs:
-							tabControl.HeaderVisibility = TabAlignment.ShowAlways;
+							tabControl.HeaderVisibility = TabHeaderVisibility.ShowAlways;
 							break;
 						case TabDisplayMode.HideTabs:
-							tabControl.HeaderVisibility = TabAlignment.HideAlways;
+							tabControl.HeaderVisibility = TabHeaderVisibility.HideAlways;
 							break;
 						case TabDisplayMode.ShowSelectedTabs:
 							// Headers show only on the selected leaf, so a change of SelectedLeaf
 							// needs a fresh DisplayMode update to take effect.
-							tabControl.HeaderVisibility = (TabbedGroups.SelectedLeaf == this ? TabAlignment.ShowAlways : TabAlignment.HideAlways);
+							tabControl.HeaderVisibility = (TabbedGroups.SelectedLeaf == this ? TabHeaderVisibility.ShowAlways : TabHeaderVisibility.HideAlways);
 							break;
 						case TabDisplayMode.ShowTabsOnHover:
-							tabControl.HeaderVisibility = TabAlignment.ShowOnHover;
+							tabControl.HeaderVisibility = TabHeaderVisibility.ShowOnHover;
 							break;
 						case TabDisplayMode.ShowSelectedTabsOnHover:
-							tabControl.HeaderVisibility = (TabbedGroups.SelectedLeaf == this ? TabAlignment.ShowAlways : TabAlignment.ShowOnHover);
+							tabControl.HeaderVisibility = (TabbedGroups.SelectedLeaf == this ? TabHeaderVisibility.ShowAlways : TabHeaderVisibility.ShowOnHover);
 							break;
 						case TabDisplayMode.HideSingleTab:
-							tabControl.HeaderVisibility = TabAlignment.HideWhenSingle;
+							tabControl.HeaderVisibility = TabHeaderVisibility.HideWhenSingle;
 							break;
 					}
 					break;

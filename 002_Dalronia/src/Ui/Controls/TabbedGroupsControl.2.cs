@@ -13,6 +13,7 @@ using System.ComponentModel.Design;
 using System.Windows.Forms;
 using System.Windows.Forms.Design; 
 using Ui.Rendering;
+using ColorScheme = Ui.Controls.TabColorScheme;
 
 #endregion
 
@@ -2231,13 +2232,13 @@ namespace Ui.Controls
 			switch(_displayMode)
 			{
 				case TabDisplayMode.ShowAll:
-					tabControl.HeaderVisibility = TabAlignment.ShowAlways;
+					tabControl.HeaderVisibility = TabHeaderVisibility.ShowAlways;
 					break;
 				case TabDisplayMode.HideAll:
-					tabControl.HeaderVisibility = TabAlignment.HideAlways;
+					tabControl.HeaderVisibility = TabHeaderVisibility.HideAlways;
 					break;
 				case TabDisplayMode.ShowMultiple:
-					tabControl.HeaderVisibility = TabAlignment.HideWhenSingle;
+					tabControl.HeaderVisibility = TabHeaderVisibility.HideWhenSingle;
 					break;
 			}
 
