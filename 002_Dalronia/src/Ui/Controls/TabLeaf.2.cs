@@ -373,13 +373,13 @@ namespace Ui.Controls
 				case TabNodeChange.DisplayMode:
 					switch(TabbedGroups.DisplayMode)
 					{
-						case TabDisplayMode.ShowTabs:
+						case TabDisplayMode.ShowAll:
 							tabControl.HeaderVisibility = TabHeaderVisibility.ShowAlways;
 							break;
-						case TabDisplayMode.HideTabs:
+						case TabDisplayMode.HideAll:
 							tabControl.HeaderVisibility = TabHeaderVisibility.HideAlways;
 							break;
-						case TabDisplayMode.ShowSelectedTabs:
+						case TabDisplayMode.ShowSelected:
 							// Headers show only on the selected leaf, so a change of SelectedLeaf
 							// needs a fresh DisplayMode update to take effect.
 							tabControl.HeaderVisibility = (TabbedGroups.SelectedLeaf == this ? TabHeaderVisibility.ShowAlways : TabHeaderVisibility.HideAlways);
@@ -390,7 +390,7 @@ namespace Ui.Controls
 						case TabDisplayMode.ShowSelectedTabsOnHover:
 							tabControl.HeaderVisibility = (TabbedGroups.SelectedLeaf == this ? TabHeaderVisibility.ShowAlways : TabHeaderVisibility.ShowOnHover);
 							break;
-						case TabDisplayMode.HideSingleTab:
+						case TabDisplayMode.ShowMultiple:
 							tabControl.HeaderVisibility = TabHeaderVisibility.HideWhenSingle;
 							break;
 					}
@@ -435,8 +435,8 @@ namespace Ui.Controls
 		{
 			writer.WriteStartElement("Leaf");
 			writer.WriteAttributeString("Count", Count.ToString());
-			writer.WriteAttributeString("Unique", Unique.ToString());
-			writer.WriteAttributeString("Space", Ui.Rendering.TypeConversions.DecimalToString(Space));
+			writer.WriteAttributeString("Unique", Id.ToString());
+			writer.WriteAttributeString("Space", Ui.Rendering.TypeConversions.DecimalToString(PercentDecimal));
 
 			foreach(TabPage page in tabControl.Pages)
 			{
@@ -487,8 +487,8 @@ namespace Ui.Controls
 			decimal											spaceValue = Ui.Rendering.TypeConversions.StringToDecimal(spaceText);
 
 			// Restore values
-			Unique = uniqueValue;
-			Space = spaceValue;
+			Id = uniqueValue;
+			PercentDecimal = spaceValue;
 
 			// Expects exactly Count page elements. A file with fewer raises ArgumentException.
 			for(int index = 0; index < pageCount; index++)

@@ -52,6 +52,7 @@ namespace Ui.Controls
 		private Color inactiveTextBackColor = Color.Empty;
 		private Control startFocus;
 		private bool hasBeenShown;
+		private string uniqueName = string.Empty;
 
 		public TabPage()
 			: this(string.Empty, null)
@@ -269,6 +270,16 @@ namespace Ui.Controls
 		{
 			get { return hasBeenShown; }
 			set { hasBeenShown = value; }
+		}
+
+		/// <summary>
+		/// Name that identifies the page when a TabbedGroupsControl layout is saved and loaded.
+		/// </summary>
+		[DefaultValue("")]
+		public string UniqueName
+		{
+			get { return uniqueName; }
+			set { uniqueName = value; }
 		}
 	}
 }

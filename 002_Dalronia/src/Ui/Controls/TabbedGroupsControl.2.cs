@@ -1953,7 +1953,7 @@ namespace Ui.Controls
 
 				// Record the selected tab group
 				if (_selectedLeaf != null)
-					xmlOut.WriteAttributeString("ActiveLeaf", _selectedLeaf.LeafId.ToString());
+					xmlOut.WriteAttributeString("ActiveLeaf", _selectedLeaf.Id.ToString());
 				else
 					xmlOut.WriteAttributeString("ActiveLeaf", "-1");  // -1 indicates null 
 
@@ -2157,7 +2157,7 @@ namespace Ui.Controls
 							selected = leaf;
 
 						// Is this the recorded selection
-						if (leaf.LeafId == activeLeafId)
+						if (leaf.Id == activeLeafId)
 						{
 							// Cause chosen tab group to be selected
 							selected = leaf;

@@ -11,7 +11,8 @@ namespace Ui.Controls
 	/// <summary>
 	/// When the tab headers of the groups in a TabbedGroupsControl are shown (DisplayMode):
 	/// ShowAll and HideAll for every group, ShowMultiple only where a group holds more than one page,
-	/// ShowSelected and ShowSelectedMultiple follow the selected group.
+	/// ShowSelected and ShowSelectedMultiple follow the selected group; ShowTabsOnHover and
+	/// ShowSelectedTabsOnHover show the headers of (the other) groups when the mouse is over them.
 	/// </summary>
 	public enum TabDisplayMode
 	{
@@ -20,6 +21,8 @@ namespace Ui.Controls
 		ShowMultiple,
 		ShowSelected,
 		ShowSelectedMultiple,
+		ShowTabsOnHover,
+		ShowSelectedTabsOnHover,
 	}
 }
 
