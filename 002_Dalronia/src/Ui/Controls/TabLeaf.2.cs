@@ -1210,7 +1210,7 @@ namespace Ui.Controls
 			{
 				// Exit runs inside the overlay scope, so whatever the handler paints or changes
 				// during the drop is tied to that scope's lifetime.
-				using(new Ui.Rendering.BoundsOverlay(TabbedGroups))
+				using(new Crownwood.DotNetMagic.Painting.ScreenOverlay(TabbedGroups))
 				{
 					dragHandler.Exit();
 				}
