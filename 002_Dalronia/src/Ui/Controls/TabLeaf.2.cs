@@ -635,7 +635,7 @@ namespace Ui.Controls
 				TabbedGroups.ActiveLeaf = null;
 
 			// Grow ourselves to fill parent
-			TabbedGroups.Rebalance();
+			TabbedGroups.RecoverAllVisible();
 		}
 
 		internal void OnMovePrevious(object sender, EventArgs e)
@@ -769,7 +769,7 @@ namespace Ui.Controls
 			// Restore numbering preference
 			TabbedGroups.RestoreSelection = restore;
 			if (TabbedGroups.RestoreSelection)
-				TabbedGroups.UpdateSelection();
+				TabbedGroups.RecoverAllVisible();
 
 			TabbedGroups.EndSelectionUpdate();
 		}
@@ -808,7 +808,7 @@ namespace Ui.Controls
 		private void OnPagesCleared()
 		{
 			if (TabbedGroups.RestoreSelection)
-				TabbedGroups.UpdateSelection();
+				TabbedGroups.RecoverAllVisible();
 
 			// If we have a container then notify it of change
 			if (TabbedGroups.TrackChanges)
@@ -844,7 +844,7 @@ namespace Ui.Controls
 				tabControl.TabStyle = TabbedGroups.StandardStyle;
 
 				if (TabbedGroups.RestoreSelection)
-					TabbedGroups.UpdateSelection();
+					TabbedGroups.RecoverAllVisible();
 			}
 
 			// If we have a container then notify it of change
@@ -984,7 +984,7 @@ namespace Ui.Controls
 			// Restore numbering preference
 			TabbedGroups.RestoreSelection = restore;
 			if (TabbedGroups.RestoreSelection)
-				TabbedGroups.UpdateSelection();
+				TabbedGroups.RecoverAllVisible();
 
 			TabbedGroups.EndSelectionUpdate();
 		}
@@ -1020,7 +1020,7 @@ namespace Ui.Controls
 			// Restore numbering preference
 			TabbedGroups.RestoreSelection = restore;
 			if (TabbedGroups.RestoreSelection)
-				TabbedGroups.UpdateSelection();
+				TabbedGroups.RecoverAllVisible();
 
 			TabbedGroups.EndSelectionUpdate();
 		}
@@ -1081,7 +1081,7 @@ namespace Ui.Controls
 			// Restore numbering preference
 			TabbedGroups.RestoreSelection = restore;
 			if (TabbedGroups.RestoreSelection)
-				TabbedGroups.UpdateSelection();
+				TabbedGroups.RecoverAllVisible();
 
 			TabbedGroups.EndSelectionUpdate();
 		}
@@ -1144,7 +1144,7 @@ namespace Ui.Controls
 			// Restore numbering preference
 			TabbedGroups.RestoreSelection = restore;
 			if (TabbedGroups.RestoreSelection)
-				TabbedGroups.UpdateSelection();
+				TabbedGroups.RecoverAllVisible();
 
 			TabbedGroups.EndSelectionUpdate();
 
