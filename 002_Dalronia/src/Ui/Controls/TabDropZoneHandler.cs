@@ -85,4 +85,30 @@ namespace Ui.Controls
 			}
 		}
 	}
+
+	/// <summary>
+	/// The drop zones of a TabDropZoneHandler in priority order: each NodeHitInfo's NodeBounds is where it
+	/// triggers, its GlyphBounds what it shows.
+	/// </summary>
+	public class ZoneCollection : Crownwood.DotNetMagic.Painting.ItemListBase
+	{
+		public NodeHitInfo Add(NodeHitInfo value)
+		{
+			base.List.Add(value);
+			return value;
+		}
+
+		/// <summary>
+		/// The first zone whose trigger area holds the screen point, or null.
+		/// </summary>
+		public NodeHitInfo Contains(Point screenPos)
+		{
+			foreach (NodeHitInfo zone in base.List)
+			{
+				if (zone.NodeBounds.Contains(screenPos))
+					return zone;
+			}
+			return null;
+		}
+	}
 }

@@ -34,7 +34,7 @@ namespace Ui.Controls
 			// The overlay is flushed before each item ends its own feedback.
 			renderer.Flush();
 			foreach (TabItem item in items)
-				item.EndFeedback();
+				item.Reset();
 		}
 
 		protected override void Initialize()
@@ -70,5 +70,22 @@ namespace Ui.Controls
 				renderer.UpdateDirtyRegion(Rectangle.Empty);
 		}
 		#endregion
+	}
+
+	/// <summary>
+	/// The drop-zone items of a TabStrip, in hit-test order.
+	/// </summary>
+	public class TabItemCollection : Crownwood.DotNetMagic.Painting.ItemListBase
+	{
+		public TabItem Add(TabItem value)
+		{
+			base.List.Add(value);
+			return value;
+		}
+
+		public TabItem this[int index]
+		{
+			get { return (TabItem)base.List[index]; }
+		}
 	}
 }
