@@ -5,6 +5,7 @@ using System.Xml;
 using System.Diagnostics;
 
 using Ui.Rendering;
+using PageCollection = Ui.Controls.TabPageCollection;
 
 namespace Ui.Controls
 {
@@ -45,7 +46,7 @@ namespace Ui.Controls
 
 		static TabLeaf()
 		{
-			images = Ui.Rendering.ResourceLoader.LoadBitmapStrip(typeof(TabbedGroupsControl), "Crownwood.DotNetMagic.Resources.ImagesTabbedGroups.bmp", 
+			images = Ui.Rendering.ResourceLoader.LoadImageList(typeof(TabbedGroupsControl), "Crownwood.DotNetMagic.Resources.ImagesTabbedGroups.bmp", 
 																	new System.Drawing.Size(ImageWidth, ImageHeight), 
 																	new Point(0, 0));
 		}
@@ -372,25 +373,25 @@ namespace Ui.Controls
 				case TabNodeChange.DisplayMode:
 					switch(TabbedGroups.DisplayMode)
 					{
-						case TabDisplayMode.ShowTabs:
-							tabControl.HeaderVisibility = TabAlignment.ShowAlways;
+						case TabDisplayMode.ShowAll:
+							tabControl.HeaderVisibility = TabHeaderVisibility.ShowAlways;
 							break;
-						case TabDisplayMode.HideTabs:
-							tabControl.HeaderVisibility = TabAlignment.HideAlways;
+						case TabDisplayMode.HideAll:
+							tabControl.HeaderVisibility = TabHeaderVisibility.HideAlways;
 							break;
-						case TabDisplayMode.ShowSelectedTabs:
+						case TabDisplayMode.ShowSelected:
 							// Headers show only on the selected leaf, so a change of SelectedLeaf
 							// needs a fresh DisplayMode update to take effect.
-							tabControl.HeaderVisibility = (TabbedGroups.SelectedLeaf == this ? TabAlignment.ShowAlways : TabAlignment.HideAlways);
+							tabControl.HeaderVisibility = (TabbedGroups.SelectedLeaf == this ? TabHeaderVisibility.ShowAlways : TabHeaderVisibility.HideAlways);
 							break;
 						case TabDisplayMode.ShowTabsOnHover:
-							tabControl.HeaderVisibility = TabAlignment.ShowOnHover;
+							tabControl.HeaderVisibility = TabHeaderVisibility.ShowOnHover;
 							break;
 						case TabDisplayMode.ShowSelectedTabsOnHover:
-							tabControl.HeaderVisibility = (TabbedGroups.SelectedLeaf == this ? TabAlignment.ShowAlways : TabAlignment.ShowOnHover);
+							tabControl.HeaderVisibility = (TabbedGroups.SelectedLeaf == this ? TabHeaderVisibility.ShowAlways : TabHeaderVisibility.ShowOnHover);
 							break;
-						case TabDisplayMode.HideSingleTab:
-							tabControl.HeaderVisibility = TabAlignment.HideWhenSingle;
+						case TabDisplayMode.ShowMultiple:
+							tabControl.HeaderVisibility = TabHeaderVisibility.HideWhenSingle;
 							break;
 					}
 					break;
@@ -434,8 +435,8 @@ namespace Ui.Controls
 		{
 			writer.WriteStartElement("Leaf");
 			writer.WriteAttributeString("Count", Count.ToString());
-			writer.WriteAttributeString("Unique", Unique.ToString());
-			writer.WriteAttributeString("Space", Ui.Rendering.TypeConversions.DecimalToString(Space));
+			writer.WriteAttributeString("Unique", Id.ToString());
+			writer.WriteAttributeString("Space", Ui.Rendering.TypeConversions.DecimalToString(PercentDecimal));
 
 			foreach(TabPage page in tabControl.Pages)
 			{
@@ -486,8 +487,8 @@ namespace Ui.Controls
 			decimal											spaceValue = Ui.Rendering.TypeConversions.StringToDecimal(spaceText);
 
 			// Restore values
-			Unique = uniqueValue;
-			Space = spaceValue;
+			Id = uniqueValue;
+			PercentDecimal = spaceValue;
 
 			// Expects exactly Count page elements. A file with fewer raises ArgumentException.
 			for(int index = 0; index < pageCount; index++)
@@ -634,7 +635,7 @@ namespace Ui.Controls
 				TabbedGroups.ActiveLeaf = null;
 
 			// Grow ourselves to fill parent
-			TabbedGroups.Rebalance();
+			TabbedGroups.RecoverAllVisible();
 		}
 
 		internal void OnMovePrevious(object sender, EventArgs e)
@@ -768,7 +769,7 @@ namespace Ui.Controls
 			// Restore numbering preference
 			TabbedGroups.RestoreSelection = restore;
 			if (TabbedGroups.RestoreSelection)
-				TabbedGroups.UpdateSelection();
+				TabbedGroups.RecoverAllVisible();
 
 			TabbedGroups.EndSelectionUpdate();
 		}
@@ -807,7 +808,7 @@ namespace Ui.Controls
 		private void OnPagesCleared()
 		{
 			if (TabbedGroups.RestoreSelection)
-				TabbedGroups.UpdateSelection();
+				TabbedGroups.RecoverAllVisible();
 
 			// If we have a container then notify it of change
 			if (TabbedGroups.TrackChanges)
@@ -843,7 +844,7 @@ namespace Ui.Controls
 				tabControl.TabStyle = TabbedGroups.StandardStyle;
 
 				if (TabbedGroups.RestoreSelection)
-					TabbedGroups.UpdateSelection();
+					TabbedGroups.RecoverAllVisible();
 			}
 
 			// If we have a container then notify it of change
@@ -983,7 +984,7 @@ namespace Ui.Controls
 			// Restore numbering preference
 			TabbedGroups.RestoreSelection = restore;
 			if (TabbedGroups.RestoreSelection)
-				TabbedGroups.UpdateSelection();
+				TabbedGroups.RecoverAllVisible();
 
 			TabbedGroups.EndSelectionUpdate();
 		}
@@ -1019,7 +1020,7 @@ namespace Ui.Controls
 			// Restore numbering preference
 			TabbedGroups.RestoreSelection = restore;
 			if (TabbedGroups.RestoreSelection)
-				TabbedGroups.UpdateSelection();
+				TabbedGroups.RecoverAllVisible();
 
 			TabbedGroups.EndSelectionUpdate();
 		}
@@ -1080,7 +1081,7 @@ namespace Ui.Controls
 			// Restore numbering preference
 			TabbedGroups.RestoreSelection = restore;
 			if (TabbedGroups.RestoreSelection)
-				TabbedGroups.UpdateSelection();
+				TabbedGroups.RecoverAllVisible();
 
 			TabbedGroups.EndSelectionUpdate();
 		}
@@ -1143,7 +1144,7 @@ namespace Ui.Controls
 			// Restore numbering preference
 			TabbedGroups.RestoreSelection = restore;
 			if (TabbedGroups.RestoreSelection)
-				TabbedGroups.UpdateSelection();
+				TabbedGroups.RecoverAllVisible();
 
 			TabbedGroups.EndSelectionUpdate();
 
@@ -1209,7 +1210,7 @@ namespace Ui.Controls
 			{
 				// Exit runs inside the overlay scope, so whatever the handler paints or changes
 				// during the drop is tied to that scope's lifetime.
-				using(new Ui.Rendering.BoundsOverlay(TabbedGroups))
+				using(new Crownwood.DotNetMagic.Painting.ScreenOverlay(TabbedGroups))
 				{
 					dragHandler.Exit();
 				}

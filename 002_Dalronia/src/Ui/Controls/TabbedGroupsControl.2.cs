@@ -13,6 +13,7 @@ using System.ComponentModel.Design;
 using System.Windows.Forms;
 using System.Windows.Forms.Design; 
 using Ui.Rendering;
+using ColorScheme = Ui.Controls.TabColorScheme;
 
 #endregion
 
@@ -1952,7 +1953,7 @@ namespace Ui.Controls
 
 				// Record the selected tab group
 				if (_selectedLeaf != null)
-					xmlOut.WriteAttributeString("ActiveLeaf", _selectedLeaf.LeafId.ToString());
+					xmlOut.WriteAttributeString("ActiveLeaf", _selectedLeaf.Id.ToString());
 				else
 					xmlOut.WriteAttributeString("ActiveLeaf", "-1");  // -1 indicates null 
 
@@ -2156,7 +2157,7 @@ namespace Ui.Controls
 							selected = leaf;
 
 						// Is this the recorded selection
-						if (leaf.LeafId == activeLeafId)
+						if (leaf.Id == activeLeafId)
 						{
 							// Cause chosen tab group to be selected
 							selected = leaf;
@@ -2231,13 +2232,13 @@ namespace Ui.Controls
 			switch(_displayMode)
 			{
 				case TabDisplayMode.ShowAll:
-					tabControl.HeaderVisibility = TabAlignment.ShowAlways;
+					tabControl.HeaderVisibility = TabHeaderVisibility.ShowAlways;
 					break;
 				case TabDisplayMode.HideAll:
-					tabControl.HeaderVisibility = TabAlignment.HideAlways;
+					tabControl.HeaderVisibility = TabHeaderVisibility.HideAlways;
 					break;
 				case TabDisplayMode.ShowMultiple:
-					tabControl.HeaderVisibility = TabAlignment.HideWhenSingle;
+					tabControl.HeaderVisibility = TabHeaderVisibility.HideWhenSingle;
 					break;
 			}
 
