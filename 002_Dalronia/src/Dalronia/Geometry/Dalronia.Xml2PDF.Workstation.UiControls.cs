@@ -80,7 +80,7 @@ namespace Ui.Controls
 				{
 					if (parent.Parent == null)
 					{
-						if (Resize(true))
+						if (IsActive(true))
 						{
 							return new decimal(100);
 						}
@@ -91,9 +91,9 @@ namespace Ui.Controls
 					}
 					else
 					{
-						if (parent.Resize(true))
+						if (parent.IsActive(true))
 						{
-							if (Resize(true))
+							if (IsActive(true))
 							{
 								return new decimal(100);
 							}
@@ -152,7 +152,7 @@ namespace Ui.Controls
 					minimumSize = value;
 					if (parent != null)
 					{
-						parent.Relayout(TabNode.TabNodeChange.Resized);
+						parent.OnNodeChanged(TabNode.TabNodeChange.Resized);
 					}
 				}
 			}
@@ -337,7 +337,7 @@ namespace Ui.Controls
 		/// <summary>
 		/// Abstract property. Gets value indicating if the size of this element request should be ignored by its parent.
 		/// </summary>
-		public abstract bool IsEmpty
+		public abstract bool IsGroup
 		{
 			get;
 		}
@@ -346,12 +346,12 @@ namespace Ui.Controls
 		/// Abstract method that indicates if the element can be scalable within the parent.
 		/// </summary>
 		/// <param name="recursive">The flag passed to the element.</param>
-		public abstract bool Resize(bool recursive);
+		public abstract bool IsActive(bool recursive);
 
 		/// <summary>
 		/// Gets value indicating if the immediate child container is a leaf(not scalable by the user).
 		/// </summary>
-		public abstract bool IsFixed
+		public abstract bool IsLeaf
 		{
 			get;
 		}
@@ -368,7 +368,7 @@ namespace Ui.Controls
 		/// A method to tell non-container element that there is incoming action on the specified edge of the target.
 		/// </summary>
 		/// <param name="change">The change.</param>
-		public abstract void Relayout(TabNode.TabNodeChange change);
+		public abstract void OnNodeChanged(TabNode.TabNodeChange change);
 
 		#endregion
 
@@ -377,13 +377,13 @@ namespace Ui.Controls
 		/// Writes the current element into medium.
 		/// </summary>
 		/// <param name="writer">The writer.</param>
-		public abstract void SaveXml(System.Xml.XmlTextWriter writer);
+		public abstract void WriteXml(System.Xml.XmlTextWriter writer);
 
 		/// <summary>
 		/// Reads the current element from medium.
 		/// </summary>
 		/// <param name="reader">The reader.</param>
-		public abstract void LoadXml(System.Xml.XmlTextReader reader);
+		public abstract void ReadXml(System.Xml.XmlTextReader reader);
 		#endregion
 
 		#region Nested type
@@ -405,6 +405,8 @@ namespace Ui.Controls
 			Shown,
 			Reset,
 			Closed,
+			Style, ColorScheme, TabLook, NewTabIndex, TabBackColor, TabDarkColor, TabLightColor, ActiveLeaf, Margins,
+			ImageList, ImageListChanging, ImageListChanged, ImageListRemoving, DisplayMode, HotkeyPrefix,
 		}
 		#endregion
 	}
