@@ -9,19 +9,19 @@ namespace Dalronia.Fonts
   /// </summary>
   internal class JsonTokenReplayer
   {
-    private PostScriptInterpreter interpreter;
+    private Programs.PostScriptInterpreter interpreter;
     private Stream input;
 
     public JsonTokenReplayer(DictionaryValue dictionary, string path)
     {
       input = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read);
-      interpreter = new PostScriptInterpreter(dictionary, input);
+      interpreter = new Programs.PostScriptInterpreter(dictionary, input);
     }
     
     public JsonTokenReplayer(DictionaryValue dictionary, Stream stream)
     {
       input = stream;
-      interpreter = new PostScriptInterpreter(dictionary, stream);
+      interpreter = new Programs.PostScriptInterpreter(dictionary, stream);
     }
     
     public Dalronia.Core.GlyphPathBuffer Settings

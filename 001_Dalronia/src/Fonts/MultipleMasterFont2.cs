@@ -225,7 +225,7 @@ namespace Dalronia.Fonts
 		  }
 
 		  DictionaryValue dict = new DictionaryValue();
-		  PostScriptInterpreter pscf = new PostScriptInterpreter( dict );
+		  Programs.PostScriptInterpreter pscf = new Programs.PostScriptInterpreter( dict );
 
 		  pscf.Dictionaries = replayer.Formatting;
 		  pscf.Operands = opstack;
@@ -302,7 +302,7 @@ namespace Dalronia.Fonts
 		  }
 
 		  DictionaryValue dict = new DictionaryValue();
-		  PostScriptInterpreter pscf = new PostScriptInterpreter( dict );
+		  Programs.PostScriptInterpreter pscf = new Programs.PostScriptInterpreter( dict );
 
 		  pscf.Dictionaries = replayer.Formatting;
 		  pscf.Operands = opstack;

@@ -1,4 +1,4 @@
-namespace Dalronia.Fonts
+namespace Dalronia.Fonts.Programs
 {
     using OpcodeHandler = Dalronia.Fonts.NotifyHandler;
 	class PostScriptInterpreter
