@@ -102,6 +102,45 @@ namespace Dalronia.Fonts
 
         internal void AddCurveRelative(int dx1, int dy1, int dx2, int dy2, int dx3, int dy3, int dx4, int dy4, int dx5, int dy5, int dx6, int dy6, int flex)
         {
+            this.AddCurve(dx1, dy1, dx2, dy2, dx3, dy3);
+            this.AddCurve(dx4, dy4, dx5, dy5, dx6, dy6);
+        }
+
+        /// <summary>
+        /// The names the charstring decoder calls: a flex is two relative curves (the flex depth
+        /// only matters to a rasterizer), FlexFromPoints takes the absolute points of AddTwoCurves.
+        /// </summary>
+        internal void Flex(int dx1, int dy1, int dx2, int dy2, int dx3, int dy3, int dx4, int dy4, int dx5, int dy5, int dx6, int dy6, int flex)
+        {
+            this.AddCurveRelative(dx1, dy1, dx2, dy2, dx3, dy3, dx4, dy4, dx5, dy5, dx6, dy6, flex);
+        }
+
+        internal void FlexFromPoints(int x0, int y0, int x1, int y1, int x2, int y2, int x3, int y3, int x4, int y4, int x5, int y5, int x6, int y6, int flex)
+        {
+            this.AddTwoCurves(x0, y0, x1, y1, x2, y2, x3, y3, x4, y4, x5, y5, x6, y6, flex);
+        }
+
+        internal void RelativeMoveTo(int dx, int dy)
+        {
+            this.MoveRelative(dx, dy);
+        }
+
+        internal void RelativeLineTo(int dx, int dy)
+        {
+            this.LineRelative(dx, dy);
+        }
+
+        internal void RelativeCurveTo(int dx1, int dy1, int dx2, int dy2, int dx3, int dy3)
+        {
+            this.AddCurve(dx1, dy1, dx2, dy2, dx3, dy3);
+        }
+
+        /// <summary>
+        /// The side bearing (Type 1 hsbw/sbw) is where the outline starts: the pen's x.
+        /// </summary>
+        internal void SetSideBearing(int x)
+        {
+            this.CurrentPoint = new Point(x, this.CurrentPoint.Y);
         }
 
         /// <summary>
@@ -584,6 +623,72 @@ namespace Dalronia.Fonts
         public void Render(IPathSink<double> sink)
         {
             this.Process(sink, false, false);
+        }
+
+        /// <summary>
+        /// Replays the segments into a builder: SetOrigin starts a subpath where a segment does not
+        /// begin at the current point, MoveTo draws the lines, SetLastPoint the cubics (quadratics
+        /// and arcs as their cubic form) and ResetToOrigin closes.
+        /// </summary>
+        public void Draw(IPathBuilder<double> path)
+        {
+            Point current = new Point(0x7fffffff, 0x7fffffff);
+            foreach (PointShape segment in this.Segments)
+            {
+                switch (segment.Type)
+                {
+                    case PathSegmentType.Arc:
+                    {
+                        double startAngle = (segment.Scale * Math.PI) / 180.0;
+                        double sweep = (segment.Offset * Math.PI) / 180.0;
+                        int r = segment.Index;
+                        Point center = segment[0];
+                        double x0 = center.X + (r * Math.Cos(startAngle));
+                        double y0 = center.Y + (r * Math.Sin(startAngle));
+                        if (current != new Point((int) x0, (int) y0))
+                        {
+                            path.SetOrigin(x0, y0);
+                        }
+                        int parts = Math.Max(1, (int) Math.Ceiling(Math.Abs(sweep) / (Math.PI / 2)));
+                        double step = sweep / parts;
+                        double k = (4.0 / 3.0) * Math.Tan(step / 4);
+                        for (int i = 0; i < parts; i++)
+                        {
+                            double a0 = startAngle + (i * step);
+                            double a1 = a0 + step;
+                            double cos0 = Math.Cos(a0), sin0 = Math.Sin(a0), cos1 = Math.Cos(a1), sin1 = Math.Sin(a1);
+                            path.SetLastPoint(center.X + (r * (cos0 - (k * sin0))), center.Y + (r * (sin0 + (k * cos0))),
+                                center.X + (r * (cos1 + (k * sin1))), center.Y + (r * (sin1 - (k * cos1))),
+                                center.X + (r * cos1), center.Y + (r * sin1));
+                        }
+                        current = new Point((int) (center.X + (r * Math.Cos(startAngle + sweep))), (int) (center.Y + (r * Math.Sin(startAngle + sweep))));
+                        break;
+                    }
+                    case PathSegmentType.Close:
+                        path.ResetToOrigin();
+                        current = new Point(0x7fffffff, 0x7fffffff);
+                        break;
+
+                    case PathSegmentType.Bezier:
+                    case PathSegmentType.Quadratic:
+                        if (current != segment[0])
+                        {
+                            path.SetOrigin(segment[0].X, segment[0].Y);
+                        }
+                        path.SetLastPoint(segment[1].X, segment[1].Y, segment[2].X, segment[2].Y, segment[3].X, segment[3].Y);
+                        current = segment[3];
+                        break;
+
+                    case PathSegmentType.Line:
+                        if (current != segment[0])
+                        {
+                            path.SetOrigin(segment[0].X, segment[0].Y);
+                        }
+                        path.MoveTo(segment[1].X, segment[1].Y);
+                        current = segment[1];
+                        break;
+                }
+            }
         }
 
         public bool HasOwner

@@ -565,7 +565,7 @@ namespace Dalronia.Fonts {
 			GetGlyph(glyph).Draw(path);
 		}
 
-		public virtual void RenderGlyphRun(Publisher.Rendering.GraphicsContext graphics, double x, double y, double fontSize, TextRange text) {
+		internal virtual void RenderGlyphRun(Publisher.Rendering.GraphicsContext graphics, double x, double y, double fontSize, TextRange text) {
 		}
 
 		/// <summary>

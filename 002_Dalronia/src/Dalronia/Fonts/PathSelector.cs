@@ -19,7 +19,7 @@ namespace Dalronia.Fonts
         private static Color pointColor = Color.Black;
         private static Color selectionColor = Color.Red;
 
-        private PathBuilder path;
+        private GlyphData path;
         private float pointRadius;
         private double tolerance;
         private Point clickPoint = Point.Empty;
@@ -41,7 +41,7 @@ namespace Dalronia.Fonts
         private static Brush handleBrush;
         private Color backColor = Color.White;
 
-        public PathSelector(PathBuilder path)
+        public PathSelector(GlyphData path)
         {
             this.path = path;
             segments = path.Segments;

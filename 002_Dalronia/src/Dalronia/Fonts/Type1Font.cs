@@ -1,7 +1,10 @@
 using IFontInfo = Dalronia.Fonts.IFontStamp;
+using FontSource = Dalronia.ContentFile;
+using FontWeightParser = Dalronia.Fonts.FontWeight;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using System.Drawing;
 
 namespace Dalronia.Fonts
@@ -68,8 +71,8 @@ namespace Dalronia.Fonts
             kind = FontTableTag.Type1; // PostScript Type 1 Font
 
             // The encoding covers 256 codes, one glyph slot per single-byte code.
-            glyphCount = 256;
-            _Encoding = new GlyphEncoding(_pfaFont.GetFontEntry("Encoding"), null, glyphCount);
+            charCount = 256;
+            _Encoding = new GlyphEncoding(_pfaFont.GetFontEntry("Encoding"), null, charCount);
             selection = new FontEmbeddingPermissions(false, false);
             copyright = _pfaFont.Copyright;
             version = _pfaFont.Version;
@@ -78,7 +81,7 @@ namespace Dalronia.Fonts
 
         public override Rectangle GetBounds(int nGlyph)
         {
-            return GetGlyph(nGlyph).Bounds;
+            return GetGlyph(nGlyph).BBox;
         }
 
         public override int Width(int nGlyph)
@@ -154,4 +157,87 @@ namespace Dalronia.Fonts
         private Dictionary<int, GlyphData> charTable = new Dictionary<int, GlyphData>();
     }
 
+    /// <summary>
+    /// A Type 1 font stored as a PostScript font file: a PFB (segments marked 0x80 0x01 for
+    /// ASCII and 0x80 0x02 for binary, 0x80 0x03 ends) or a PFA ("%!PS-AdobeFont",
+    /// "%!FontType1"). A PFB is turned into its PFA form (binary segments as hexadecimal text)
+    /// before the PostScript reader of Type1Font parses it.
+    /// </summary>
+    internal class PostScriptFont : Type1Font
+    {
+        public PostScriptFont(Stream stream, FontSource source)
+            : base(ToPfa(stream), source)
+        {
+        }
+
+        private static Stream ToPfa(Stream stream)
+        {
+            int first = stream.ReadByte();
+            if (first < 0)
+            {
+                return stream;
+            }
+            stream.Seek(-1, SeekOrigin.Current);
+            if (first != 0x80)
+            {
+                return stream;
+            }
+            MemoryStream pfa = new MemoryStream();
+            while (true)
+            {
+                int marker = stream.ReadByte();
+                int type = stream.ReadByte();
+                if (marker != 0x80 || type < 1 || type > 2)
+                {
+                    break;
+                }
+                byte[] size = new byte[4];
+                if (stream.Read(size, 0, 4) != 4)
+                {
+                    break;
+                }
+                int length = size[0] | (size[1] << 8) | (size[2] << 16) | (size[3] << 24);
+                byte[] data = new byte[length];
+                int read = 0;
+                while (read < length)
+                {
+                    int n = stream.Read(data, read, length - read);
+                    if (n <= 0)
+                    {
+                        break;
+                    }
+                    read += n;
+                }
+                if (type == 1)
+                {
+                    pfa.Write(data, 0, read);
+                }
+                else
+                {
+                    byte[] hex = System.Text.Encoding.ASCII.GetBytes(ToHex(data, read));
+                    pfa.Write(hex, 0, hex.Length);
+                }
+            }
+            pfa.Position = 0;
+            return pfa;
+        }
+
+        /// <summary>
+        /// Hexadecimal text of a binary segment, 64 digits a line.
+        /// </summary>
+        private static string ToHex(byte[] data, int count)
+        {
+            StringBuilder text = new StringBuilder((count * 2) + (count / 32) + 2);
+            for (int i = 0; i < count; i++)
+            {
+                text.Append(data[i].ToString("x2"));
+                if ((i % 32) == 31)
+                {
+                    text.Append('\n');
+                }
+            }
+            text.Append('\n');
+            return text.ToString();
+        }
+    }
 }
