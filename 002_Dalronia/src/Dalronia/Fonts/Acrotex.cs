@@ -103,20 +103,20 @@ namespace Dalronia.Fonts {
             // Embedding rights are overwritten in order: top-level fsType, top-level FSType, then
             // the FontInfo entries, so the last one present wins.
             if (fontDictionary.ContainsKey("fsType")) {
-                embeddingRights = new FontEmbeddingPermissions((fontDictionary["fsType"] as INumericObject).IntValue);
+                embeddingRights = new FontEmbeddingPermissions((short)(fontDictionary["fsType"] as INumericObject).IntValue);
             }
             if (fontDictionary.ContainsKey("FSType")) {
-                embeddingRights = new FontEmbeddingPermissions((fontDictionary["FSType"] as INumericObject).IntValue);
+                embeddingRights = new FontEmbeddingPermissions((short)(fontDictionary["FSType"] as INumericObject).IntValue);
             }
             privateDictionary = fontDictionary["Private"] as PsDictionary;
             IFontObject fontInfo = fontDictionary["FontInfo"];
             if (fontInfo != null) {
                 fontInfoDictionary = fontInfo as PsDictionary;
                 if (fontInfoDictionary.ContainsKey("fsType")) {
-                    embeddingRights = new FontEmbeddingPermissions((fontInfoDictionary["fsType"] as INumericObject).IntValue);
+                    embeddingRights = new FontEmbeddingPermissions((short)(fontInfoDictionary["fsType"] as INumericObject).IntValue);
                 }
                 if (fontInfoDictionary.ContainsKey("FSType")) {
-                    embeddingRights = new FontEmbeddingPermissions((fontInfoDictionary["FSType"] as INumericObject).IntValue);
+                    embeddingRights = new FontEmbeddingPermissions((short)(fontInfoDictionary["FSType"] as INumericObject).IntValue);
                 }
                 if (fontInfoDictionary.ContainsKey("version")) {
                     version = "Version " + fontInfoDictionary["version"].ToString();
