@@ -6,12 +6,14 @@ using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Collections;
 using Dalronia.Publisher;
-using Dalronia.Publisher.Formatting;
 using Dalronia.IO;
 
 
 namespace Dalronia.Components
 {
+	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
+	using FormatBuilder = Dalronia.TextBuilder;
+	using AttributeParserBase = Dalronia.Xml.Css.Attributes.CssAttributeParser;
 	/// <summary>
 	/// Specifies an element
 	/// </summary>
@@ -65,6 +67,8 @@ namespace Dalronia.Components
 			get { return name; }
 		}
 		
+		public int Flags { get; set; }
+
 		public int Depth
 		{
 			get { return depth; }
@@ -136,7 +140,7 @@ namespace Dalronia.Components
 			writer.WriteStartElement(prefix,name.LocalName.Name,
 				name.Namespace==null?null:name.Namespace.Name);
 			
-			foreach(KeyValuePair<Dalronia.Xml.AttributeFactory,AttributeValue> pair in attributes)
+			foreach(KeyValuePair<Dalronia.Xml.AttributeFactory,IAttribute> pair in attributes)
 			{
 				FormatBuilder builder=new FormatBuilder();
 				pair.Value.ToString(builder);
@@ -170,7 +174,7 @@ namespace Dalronia.Components
 		
 		public ElementEventKind EventKind
 		{
-			get{return Dalronia.Publisher.Formatting.ElementEventKind.Element;}
+			get{return ElementEventKind.Element2;}
 		}
 		
 		public int NameId
@@ -224,7 +228,7 @@ namespace Dalronia.Components
 			return null;
 		}
 		
-		public Dalronia.Packaging.PackagePart ResolveStylesheet(Dalronia.Packaging.PackageModel layout)
+		internal Dalronia.Packaging.PackagePart ResolveStylesheet(Dalronia.Packaging.OpcPackage layout)
 		{
 			// A context set on the tree takes precedence over the master lookup.
 			if (Content.Context!=null)

@@ -5,6 +5,7 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Components
 {
+    using PackageModel = Dalronia.Packaging.OpcPackage;
     /// <summary>
     /// Page settings of a section.
     /// </summary>
@@ -23,7 +24,7 @@ namespace Dalronia.Components
         /// </summary>
         private double width = 720d;
 
-        public SectionProperties(PackageModel package)
+        internal SectionProperties(PackageModel package)
         {
             IXmlNode root = null;
             ContentType type;

@@ -14,6 +14,7 @@ using System.Xml;
 
 namespace Dalronia.Packaging
 {
+	using DocumentFormat = Dalronia.Components.ComponentGroup;
 	internal class OpcPackage:IEnumerable
 	{
 		private Dalronia.Xml.IXmlNode rootXml;

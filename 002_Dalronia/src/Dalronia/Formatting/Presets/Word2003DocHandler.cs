@@ -12,6 +12,8 @@ using App.Drawing.Shapes;
 namespace Dalronia.Formatting.Presets
 {
 	using PageBounds = Dalronia.BoundingBox;
+	using DocumentSettings = Dalronia.Components.ComponentGroup;
+	using PackageModel = Dalronia.Packaging.OpcPackage;
     public class Word2003DocHandler : IDataStep, INamed
     {
         private readonly DocumentSettings generator;
@@ -75,7 +77,7 @@ namespace Dalronia.Formatting.Presets
             }
         }
 
-        public PageBuilder Process(PackageModel container, DataSource source, 
+        internal PageBuilder Process(PackageModel container, DataSource source, 
             IProcessingContext detailSearch, Log log, PageBounds abortHandle)
         {
             PackagePart bodyEntry=null;

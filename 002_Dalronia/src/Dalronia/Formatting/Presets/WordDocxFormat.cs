@@ -9,6 +9,7 @@ using Dalronia.Packaging;
 namespace Dalronia.Formatting.Presets
 {
 	using PageBounds = Dalronia.BoundingBox;
+	using DocumentSettings = Dalronia.Components.ComponentGroup;
     /// <summary>
     /// Import step for .docx files only; CanExport is always false.
     /// </summary>
@@ -34,7 +35,7 @@ namespace Dalronia.Formatting.Presets
             // into null. Callers must treat null as "could not read".
             try
             {
-                return this.Process(Dalronia.Packaging.PackageModel.Open(source.GetStream(), false, settings, publisher.NodeCache, source.BaseUri, publisher), source, context, log, bounds);
+                return this.Process(Dalronia.Packaging.OpcPackage.Open(source.GetStream(), false, settings, publisher.NodeCache, source.BaseUri, publisher), source, context, log, bounds);
             }
             catch
             {
@@ -42,7 +43,7 @@ namespace Dalronia.Formatting.Presets
             }
         }
 
-        public PageBuilder Process(Dalronia.Packaging.PackageModel package, DataSource source, IProcessingContext context, Log log, PageBounds bounds)
+        internal PageBuilder Process(Dalronia.Packaging.OpcPackage package, DataSource source, IProcessingContext context, Log log, PageBounds bounds)
         {
             Dalronia.Packaging.PackagePart mainPart = null;
 

@@ -11,6 +11,7 @@ using Tag = Dalronia.Tag;
 
 namespace Dalronia.Formatting.Presets
 {
+	using DocumentSettings = Dalronia.Components.ComponentGroup;
 	using PageBounds = Dalronia.BoundingBox;
 	/// <summary>
 	/// Transform step for Word 2003 XML input. It applies styles, routes embedded-image references,
