@@ -160,7 +160,7 @@ namespace Dalronia.Formatting.Presets {
             PackagePart fontTable = null;
             // Only the first font-table part in the package is used.
             foreach (DictionaryEntry entry in sourceContent.Package) {
-                if (((PackagePart)entry.Value).Type == ContentType.FontTable) {
+                if (((PackagePart)entry.Value).Type == ContentType.WordprocessingContentTypes.FontTable) {
                     fontTable = (PackagePart)entry.Value;
                     break;
                 }
@@ -1009,11 +1009,11 @@ namespace Dalronia.Formatting.Presets {
                 ContentType type = (i.Value.GetTargetPart() == null)
                     ? default(ContentType) : i.Value.GetTargetPart().Type;
 
-                if (type == ContentType.Styles) {
+                if (type == ContentType.WordprocessingContentTypes.Styles) {
                     mainStyle = i.Value.GetTargetPart();
                 }
 
-                if (type == ContentType.Numbering) {
+                if (type == ContentType.WordprocessingContentTypes.Numbering) {
                     numbering = i.Value.GetTargetPart();
                 }
             }

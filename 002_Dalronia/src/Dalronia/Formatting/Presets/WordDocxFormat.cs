@@ -52,7 +52,7 @@ namespace Dalronia.Formatting.Presets
             foreach (DictionaryEntry entries in package)
             {
                 var type = ((PackagePart)entries.Value).Type;
-                if (type == Dalronia.Packaging.ContentType.Word2007Document)
+                if (type == Dalronia.Packaging.ContentType.WordprocessingContentTypes.DocumentMain)
                 {
                     mainPart = (Dalronia.Packaging.PackagePart)entries.Value;
                     break;
