@@ -11,7 +11,7 @@ namespace Dalronia.Components {
 		static private ElementNode CreateElementNode(Dalronia.Xml.QualifiedName name, Dalronia.Xml.IXmlNode parent, Dalronia.Xml.XmlTree tree) {
 			return new ElementNode(name, parent, tree);
 		}
-		public override Dalronia.Xml.IXmlNode CreateElement(Dalronia.Xml.IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree) {
+		public override Dalronia.Xml.IXmlNode CreateNode(Dalronia.Xml.IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree) {
 			// The element is attached to the parent only when one is given; with a null parent it
 			// is returned unattached.
 			Dalronia.Xml.IXmlNode element = nodeFactory(this, parent, tree);
@@ -19,7 +19,7 @@ namespace Dalronia.Components {
 				parent.Children.Add(element);
 			return element;
 		}
-		public override void SplitText(string text, bool preserve, Dalronia.Xml.IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree) {
+		public override void AddText(string text, bool preserve, Dalronia.Xml.IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, Dalronia.Xml.XmlTree tree) {
 			// Empty text throws here, because text[0] is read before any length check; callers
 			// must pass at least one character.
 			CharClass currentClass = Classify(text[0]);
@@ -64,11 +64,11 @@ namespace Dalronia.Components {
 			Mixed,
 			Other,
 		}
-		public override Dalronia.Xml.QualifiedName GetOrAddChild(Tag namespaceTag, Tag nameTag) {
-			Dalronia.Xml.QualifiedName child = base.GetOrAddChild(namespaceTag, nameTag);
+		public override Dalronia.Xml.QualifiedName FindChild(Tag namespaceTag, Tag nameTag) {
+			Dalronia.Xml.QualifiedName child = base.FindChild(namespaceTag, nameTag);
 			// Only when the base lookup finds nothing and the namespace tag's NodeType is not 1 is
 			// a forwarding child made; otherwise null is returned.
-			if (child == null && namespaceTag.NodeType != 1)
+			if (child == null && namespaceTag.Id != 1)
 				child = new ForwardingElement(nameTag, namespaceTag, this, null);
 			return child;
 		}
@@ -84,10 +84,10 @@ namespace Dalronia.Components {
 		public ForwardingElement(Tag nameTag, Tag namespaceTag, Dalronia.Xml.QualifiedName parent, Dalronia.Collections.Cache<Dalronia.Xml.AttributeFactory> attributeCache) : base(nameTag, namespaceTag, attributeCache) {
 			this.parent = parent;
 		}
-		public override Dalronia.Xml.QualifiedName GetOrAddChild(Tag namespaceTag, Tag nameTag) {
+		public override Dalronia.Xml.QualifiedName FindChild(Tag namespaceTag, Tag nameTag) {
 			// Child lookups always go to the parent given at construction, so a chain of
 			// forwarding elements resolves at the first non-forwarding ancestor.
-			return parent.GetOrAddChild(namespaceTag, nameTag);
+			return parent.FindChild(namespaceTag, nameTag);
 		}
 	}
 }

@@ -4,6 +4,7 @@ using Dalronia.Xml;
 
 namespace Dalronia.Components2
 {
+    using ElementNode = Dalronia.Components.ElementNode;
     public class ElementHandle : QualifiedName
     {
         public ElementHandle(Tag tag, Tag parentTag, Cache<AttributeFactory> attributeCache) : base(tag, parentTag, attributeCache) { }
@@ -12,16 +13,16 @@ namespace Dalronia.Components2
         /// The new element is added to the parent's children here, so callers receive a node that
         /// is already in the tree.
         /// </summary>
-        public override IXmlNode CreateElement(IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        public override IXmlNode CreateNode(IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
         {
             IXmlNode element = new ElementNode(this, parent, tree);
             parent.Children.Add(element);
             return element;
         }
 
-        public override void ProcessText(string text, bool preserveWhitespace, IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
+        public override void AddText(string text, bool preserveWhitespace, IXmlNode parent, System.Xml.IXmlLineInfo lineInfo, XmlTree tree)
         {
-            base.ProcessText(text, preserveWhitespace, parent, lineInfo, tree);
+            base.AddText(text, preserveWhitespace, parent, lineInfo, tree);
         }
     }
 }
