@@ -8,6 +8,7 @@ using ElementNode = Dalronia.Components.ElementNode;
 using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 
 namespace Dalronia.Document.Styling {
+	using NameIds = Dalronia.Components.ComponentGroup;
 	internal class ListStyleReader {
 		#region Fields
 		#region Private

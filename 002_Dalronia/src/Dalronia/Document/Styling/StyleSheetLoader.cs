@@ -17,6 +17,7 @@ using ContentKind = Dalronia.Formatting.Contents.ContentKind;
 
 namespace Dalronia.Document.Styling
 {
+	using NameIds = Dalronia.Components.ComponentGroup;
 	/// <summary>
 	/// Turns a style-sheet node tree into Style objects, keyed by style id, and links each style to
 	/// its parent, its override and the defaults. InsertSectionContent uses the result afterwards

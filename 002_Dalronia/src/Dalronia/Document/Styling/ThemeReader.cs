@@ -4,6 +4,10 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Document.Styling
 {
+    using StyleNode = Dalronia.Components.ElementNode;
+    using NameIds = Dalronia.Components.ComponentGroup;
+    using TypedAttribute = Dalronia.Xml.IAttribute;
+    using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
     /// <summary>
     /// Builds ThemeData from a theme element, reading the Latin major and minor typefaces and the
     /// scheme's named colors.
