@@ -242,7 +242,7 @@ namespace Dalronia.Components
 				node=node.Parent;
 			}
 			
-			string masterName=node.Attributes[layout.Keys.MasterName].ToString();
+			string masterName=node.Attributes[layout.Names.MasterName].ToString();
 			
 			return layout[masterName];
 		}

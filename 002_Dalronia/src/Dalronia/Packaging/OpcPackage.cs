@@ -329,6 +329,17 @@ namespace Dalronia.Packaging
 			}
 		}
 
+		/// <summary>
+		/// The name table the package was opened with (the format's element and attribute names).
+		/// </summary>
+		public DocumentFormat Names
+		{
+			get
+			{
+				return this.docFormat;
+			}
+		}
+
 		public XmlTreeParser XmlParser
 		{
 			get

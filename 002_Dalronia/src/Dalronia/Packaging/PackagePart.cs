@@ -286,6 +286,14 @@ namespace Dalronia.Packaging
 
 		}
 
+		/// <summary>
+		/// The part's parsed XML (the name the Word formatters read XmlContent by).
+		/// </summary>
+		public Dalronia.Xml.IXmlNode XmlDocument
+		{
+			get { return XmlContent; }
+		}
+
 		public Stream PartStream
 		{
 			get
