@@ -11,7 +11,7 @@ namespace Dalronia.Packaging
         /// <summary>
         /// Id of undefined content type
         /// </summary>
-        public const int Unspecified = 0;
+        public const int Unknown = 0;
         /// <summary>
         /// Id of Plain text
         /// </summary>
