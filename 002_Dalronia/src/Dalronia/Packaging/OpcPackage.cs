@@ -14,6 +14,7 @@ using System.Xml;
 
 namespace Dalronia.Packaging
 {
+	using DocumentFormat = Dalronia.Components.ComponentGroup;
 	internal class OpcPackage:IEnumerable
 	{
 		private Dalronia.Xml.IXmlNode rootXml;
@@ -325,6 +326,17 @@ namespace Dalronia.Packaging
 			get
 			{
 				return this.sourceKind;
+			}
+		}
+
+		/// <summary>
+		/// The name table the package was opened with (the format's element and attribute names).
+		/// </summary>
+		public DocumentFormat Names
+		{
+			get
+			{
+				return this.docFormat;
 			}
 		}
 
