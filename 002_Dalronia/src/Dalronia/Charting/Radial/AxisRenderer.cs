@@ -9,6 +9,8 @@ using Dalronia.Text;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Charting.Radial {
+    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
 
     /// <summary>
     /// Represents axis for chart with vertical ruler.

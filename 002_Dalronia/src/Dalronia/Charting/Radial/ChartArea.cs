@@ -1,5 +1,10 @@
 namespace Dalronia.Charting.Radial
 {
+    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using PlotPoint = Dalronia.Vector;
+    using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
+    using CategoryAxisRenderer = ConnectionAdapter;
+    using SeriesAxisRenderer = ConnectionWrapper;
     using Dalronia.Charting;
     using Dalronia.Diagrams.Shapes;
     using Dalronia.Publisher.Rendering;

@@ -1,4 +1,6 @@
 namespace Dalronia.Charting.Radial {
+    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using PlotPoint = Dalronia.Vector;
     using System;
     using System.Collections.Generic;
     using Dalronia.Publisher;

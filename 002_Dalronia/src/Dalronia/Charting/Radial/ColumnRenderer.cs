@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Charting.Radial
 {
+    using ConfigNode = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Column chart form that handles a simple column chart.
     /// </summary>

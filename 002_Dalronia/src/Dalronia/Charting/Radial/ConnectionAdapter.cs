@@ -1,5 +1,6 @@
 namespace Dalronia.Charting.Radial
 {
+	using ConfigNode = Dalronia.Numbering.StyledElement;
 	/// <summary>
 	/// Adds nothing to ChartPart, so only its type distinguishes it from ConnectionWrapper.
 	/// </summary>

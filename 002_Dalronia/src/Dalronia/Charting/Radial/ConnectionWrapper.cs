@@ -1,5 +1,6 @@
 namespace Dalronia.Charting.Radial
 {
+	using ConfigNode = Dalronia.Numbering.StyledElement;
 	/// <summary>
 	/// Adds no members, so only its type sets it apart from ConnectionAdapter.
 	/// </summary>

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Charting.Radial
 {
+    using ConfigNode = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Abstract form class that serves as base class for charts
     /// </summary>

@@ -7,6 +7,7 @@ using System;
 
 namespace Dalronia.Charting.Radial
 {
+    using ConfigNode = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// ElementStyle class that provides the settings used when creating a chart.
     /// </summary>

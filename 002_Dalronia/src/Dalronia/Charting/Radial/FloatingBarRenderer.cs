@@ -4,6 +4,7 @@ using Dalronia.Drawing.Colors;
 using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Charting.Radial {
+    using ConfigNode = Dalronia.Numbering.StyledElement;
 	/// <summary>
 	/// Настройки для Higher-Lower графика.
 	/// </summary>

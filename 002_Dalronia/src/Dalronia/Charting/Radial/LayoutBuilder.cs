@@ -9,6 +9,7 @@ using System.Collections.Generic;
 
 namespace Dalronia.Charting.Radial
 {
+    using ConfigNode = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Provides methods to process chart metamarks from the 'setting' XML.
     /// </summary>

@@ -1,4 +1,6 @@
 namespace Dalronia.Charting.Radial {
+    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
     using System;
     using System.Collections.Generic;
     using System.Linq;

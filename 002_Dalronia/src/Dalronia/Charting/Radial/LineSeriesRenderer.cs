@@ -1,5 +1,7 @@
 namespace Dalronia.Charting.Radial
 {
+    using ConfigNode = Dalronia.Numbering.StyledElement;
+    using PlotPoint = Dalronia.Vector;
     using Dalronia.Drawing.Colors;
     using Dalronia.Publisher.Rendering;
     using Dalronia.Xml;

@@ -2,6 +2,7 @@ using System.Globalization;
 using Dalronia.Xml;
 
 namespace Dalronia.Charting.Radial {
+    using ConfigNode = Dalronia.Numbering.StyledElement;
 	internal class OffsetCalculator {
 		private static EdgeMode ReadEdgeMode(IXmlNode node) {
 			EdgeMode mode = EdgeMode.Standard;

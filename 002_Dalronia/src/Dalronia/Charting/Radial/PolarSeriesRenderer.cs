@@ -1,5 +1,6 @@
 namespace Dalronia.Charting.Radial
 {
+    using ConfigNode = Dalronia.Numbering.StyledElement;
     using Dalronia.Drawing.Colors;
     using Dalronia.Publisher.Rendering;
     using Dalronia.Xml;
