@@ -659,6 +659,13 @@ namespace Dalronia.Charting.Radial {
         }
 
         /// <summary>
+        /// The name the area renderers use for ValueToY.
+        /// </summary>
+        public double ToCoordinate(double value) {
+            return ValueToY(value);
+        }
+
+        /// <summary>
         /// Gets width of pixels a bit similar y ruler data.
         /// </summary>
         /// <param name="value">Value of y ruler.</param>

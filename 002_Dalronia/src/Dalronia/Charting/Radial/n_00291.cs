@@ -11,7 +11,9 @@ namespace Dalronia.Charting.Radial
 		Clustered,
 		PercentArea,
 		StackedArea,
-		Lines
+		Lines,
+		// grouping "standard", drawn as clustered.
+		Standard
 	}
 
 	/// <summary>
@@ -36,7 +38,9 @@ namespace Dalronia.Charting.Radial
 	{
 		Default,
 		Horizontal,
-		Vertical
+		Vertical,
+		// A horizontal bar chart is the column chart turned by 90 degrees.
+		Rotated = Horizontal
 	}
 
 	/// <summary>
@@ -47,7 +51,15 @@ namespace Dalronia.Charting.Radial
 		Default,
 		Near,
 		Center,
-		Far
+		Far,
+		Doughnut,
+		PieOfPie,
+		BarOfPie,
+		// A doughnut chart stretches over the whole area.
+		Stretch = Doughnut,
+		// The ofPieType values PresentationHelpers.ReadThirdEnum parses by name.
+		Pie = PieOfPie,
+		Bar = BarOfPie
 	}
 
 	/// <summary>
@@ -56,7 +68,9 @@ namespace Dalronia.Charting.Radial
 	internal enum FillMode2
 	{
 		Default,
-		Stacked
+		Stacked,
+		// Unstacked: lines without fill.
+		None = Default
 	}
 
 	/// <summary>
