@@ -7,6 +7,8 @@ using Dalronia.Charting;
 
 namespace Dalronia.Diagrams.Shapes.Attributes
 {
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using TagTable = Dalronia.Collections.KeywordMap<int>;
 	class MathFunctionAttribute : LengthAttribute
 	{
 		/// <summary>
@@ -184,6 +186,25 @@ namespace Dalronia.Diagrams.Shapes.Attributes
 					}
 			}
 			return Double.NaN;
+		}
+
+		/// <summary>
+		/// Writes the guide formula: the function name, then its operands, each after a space.
+		/// </summary>
+		public override void ToString(TextBuilder builder)
+		{
+			foreach (System.Collections.Generic.KeyValuePair<string, int> name in FunctionNames)
+				if (name.Value == function)
+				{
+					builder.Append(name.Key);
+					break;
+				}
+			foreach (LengthAttribute operand in new LengthAttribute[] { length0, length1, length2 })
+				if (operand != null)
+				{
+					builder.Append(" ");
+					operand.ToString(builder);
+				}
 		}
 
 		public override double GetLengthWithUnit(
