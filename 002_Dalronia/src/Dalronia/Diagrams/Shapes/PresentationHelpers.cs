@@ -12,6 +12,7 @@ using Dalronia.Drawing.Colors;
 namespace Dalronia.Diagrams.Shapes {
 	using DocNode = Dalronia.Numbering.StyledElement;
 	using Alignment2 = Dalronia.Charting.Radial.Alignment2;
+	using NodeAttribute = Dalronia.Xml.IAttribute;
 	internal class PresentationHelpers {
 		public static SizeF MeasureText(string text, string fontName, float fontSize) {
 			// Measuring needs a Graphics object, so a 1x1 bitmap provides one.
