@@ -291,7 +291,7 @@ namespace Dalronia.Charting.Radial {
             mutStep = tmp * Math.Pow(10, exp);
 
             if (mutAxisNode != null) {
-                ConfigNode majorNode = mutAxisNode.SelectChild(318770329);
+                ConfigNode majorNode = mutAxisNode.FindChild(318770329);
 
                 // An explicit step overrides the computed one. Percent charts treat it as a
                 // fraction and scale it by 100.
@@ -342,13 +342,13 @@ namespace Dalronia.Charting.Radial {
 
             ConfigNode minMaxNode = null;
             if (mutAxisNode != null) {
-                minMaxNode = mutAxisNode.SelectChild(318771691);
+                minMaxNode = mutAxisNode.FindChild(318771691);
             }
 
             // Explicit min and max are applied after all rounding, so they are used exactly as
             // given. In percent mode they are scaled by 100.
             if (minMaxNode != null) {
-                ConfigNode minNode = minMaxNode.SelectChild(318770496);
+                ConfigNode minNode = minMaxNode.FindChild(318770496);
                 if (minNode != null && minNode.Attributes[5856] != null) {
                     mutMinRange = ((LengthAttribute)minNode.Attributes[5856]).GetLength(AttributeKind.None, null, null);
                     if (settings.Shading == DefaultMode.PercentArea) {
@@ -358,7 +358,7 @@ namespace Dalronia.Charting.Radial {
             }
 
             if (minMaxNode != null) {
-                ConfigNode maxNode = minMaxNode.SelectChild(318770407);
+                ConfigNode maxNode = minMaxNode.FindChild(318770407);
                 if (maxNode != null && maxNode.Attributes[5856] != null) {
                     mutMaxRange = ((LengthAttribute)maxNode.Attributes[5856]).GetLength(AttributeKind.None, null, null);
                     if (settings.Shading == DefaultMode.PercentArea) {
@@ -466,7 +466,7 @@ namespace Dalronia.Charting.Radial {
         private void DrawGrid(StateTrackingCanvas output, bool direction) {
             int state = output.Save();
             output.SetLineWidth(0.7);
-            if (mutAxisNode.SelectChild(318770326) != null) {
+            if (mutAxisNode.FindChild(318770326) != null) {
                 output.SetStrokeColor(mutGridColor ?? this.mutGridDefColor);
 
                 //Поперек...

@@ -3,6 +3,7 @@ namespace Dalronia.Charting.Radial
     using ConfigNode = Dalronia.Numbering.StyledElement;
     using PlotPoint = Dalronia.Vector;
     using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
+    using Bounds = Dalronia.BoundingBox;
     using CategoryAxisRenderer = ConnectionAdapter;
     using SeriesAxisRenderer = ConnectionWrapper;
     using Dalronia.Charting;

@@ -132,7 +132,7 @@ namespace Dalronia.Charting.Radial
             fontSize = DefaultFontSize;
 
             // The theme's minor font is used when a host exists; otherwise Times New Roman.
-            FontFamily = ( host != null ) ? host.Theme.MinorFont.FamilyName : DefaultFontFamily;
+            FontFamily = ( host != null ) ? host.Theme.MinorFont.Content : DefaultFontFamily;
             Color = new ColorValue( Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 0, 0, 0 } );
             FontDescriptor = new FontDescriptor( FontFamily );
             Formatter = new TextStyle( FontDescriptor, fontSize );

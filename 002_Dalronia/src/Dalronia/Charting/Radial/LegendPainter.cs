@@ -1,6 +1,7 @@
 namespace Dalronia.Charting.Radial {
     using ConfigNode = Dalronia.Numbering.StyledElement;
     using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
+    using Bounds = Dalronia.BoundingBox;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -179,7 +180,7 @@ namespace Dalronia.Charting.Radial {
                 ConfigNode entry;
                 entry = (child as ConfigNode);
                 if (((entry != null) 
-                            && (entry.TypeId == 3002))) {
+                            && (entry.Name.LocalName.Id == 3002))) {
                     ConfigNode setting;
                     setting = entry.FindChild(318769731);
                     if (((setting != null) 
