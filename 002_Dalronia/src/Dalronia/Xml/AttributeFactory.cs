@@ -36,6 +36,23 @@ namespace Dalronia.Xml
 				return this.localName;
 			}
 		}
+		/// <summary>
+		/// The numeric code the local name was registered with; attribute switches read it.
+		/// </summary>
+		public int Id
+		{
+			get
+			{
+				return this.localName.Code;
+			}
+		}
+		/// <summary>
+		/// The value to use for this attribute on the node; the base takes the value as read.
+		/// </summary>
+		public virtual AttributeValue GetValue(IXmlNode node, AttributeValue value)
+		{
+			return value;
+		}
 		public int LocalNameLength
 		{
 			get

@@ -14,6 +14,16 @@ namespace Dalronia.Xml.Styles
 	using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using UriAttribute = Dalronia.Xml.Attributes.CssUrlAttribute;
+	using Color2 = Dalronia.Drawing.Colors.ColorValue;
+	using DeviceCMYK = Dalronia.Drawing.Colors.DeviceCmykColorSpace;
+	using BackgroundRepeat = Dalronia.Xml.Styles.BackgroundRepeatMode;
+	using BackgroundOrigin = Dalronia.Xml.Css.Region2;
+	using BackgroundClip = Dalronia.Xml.Css.Region2;
+	using GroupAttribute = Dalronia.Xml.Attributes.ListValue;
+	using NamedValue = Dalronia.Xml.Css.Attributes.FunctionAttribute;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using LengthUnit = Dalronia.Xml.Attributes.AttributeKind;
+	using InputSource = Dalronia.IO.Resource;
 	internal class Style : IEquatable<Style>
 	{
 		private List<StyleLayer> layers;
@@ -265,7 +275,7 @@ namespace Dalronia.Xml.Styles
 				// equality compare its current color, repeat, origin and layers against the
 				// finished styles already stored.
 				int hashCode = set.GetHashCode(this);
-				int index = set.IndexOf(this, hashCode);
+				int index = set.FindEntry(this, hashCode);
 				if (index == -1)
 				{
 					Style created;
@@ -282,7 +292,7 @@ namespace Dalronia.Xml.Styles
 					// new Style(this) must run before Reset, because Reset overwrites this
 					// builder's fields with the base style. A new entry is stored with a use count
 					// of 1.
-					set.Add(hashCode, created = new Style(this), 1);
+					set.AddEntry(hashCode, created = new Style(this), 1);
 					this.Reset();
 					return created;
 				}
@@ -511,11 +521,11 @@ namespace Dalronia.Xml.Styles
 						NamedValue value = (object)list.Items[1] as NamedValue;
 						if (value.Name.Value == "CMYK")
 						{
-							this.SetColor(new Color2(DeviceCMYK.Instance, value.Values.ToArray()), priority);
+							this.SetColor(new Color2(DeviceCMYK.Instance, value.Arguments.ToArray()), priority);
 						}
 						else if (value.Name.Value == "Grayscale")
 						{
-							this.SetColor(new Color2(DeviceGray.Instance, value.Values.ToArray()), priority);
+							this.SetColor(new Color2(DeviceGray.Instance, value.Arguments.ToArray()), priority);
 						}
 						break;
 					default:
