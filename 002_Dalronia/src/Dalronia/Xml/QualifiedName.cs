@@ -129,6 +129,24 @@ namespace Dalronia.Xml
 		}
 
 		/// <summary>
+		/// The numeric code of the local name (as LocalNameId), under the names the layout code uses.
+		/// </summary>
+		public int Code
+		{
+			get { return this.localName.Code; }
+		}
+
+		public int Id
+		{
+			get { return this.localName.Code; }
+		}
+
+		public int Key
+		{
+			get { return this.localName.Code; }
+		}
+
+		/// <summary>
 		/// Определяет, равны ли между собой указанные объекты.
 		/// </summary>
 		/// <param name="left"><![CDATA[Первый элемент для сравнения.]]></param>
