@@ -10,6 +10,7 @@ namespace Dalronia.Xml.Svg.Elements
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
 	using BoxSize = Dalronia.BoundingBox;
+	using KeywordFactory = Dalronia.Xml.AttributeFactory;
 	class SymbolContent : ContainerElement
 	{
 		private SymbolContent(SvgElementContext element, SvgNode node, SvgDocumentContext document)
@@ -30,8 +31,8 @@ namespace Dalronia.Xml.Svg.Elements
 			if (use == null)
 				return;
 
-			LengthAttribute width = use.Attributes.Get((KeywordFactory)context.names.WIDTH) as LengthAttribute;
-			LengthAttribute height = use.Attributes.Get((KeywordFactory)context.names.HEIGHT) as LengthAttribute;
+			LengthAttribute width = use.Attributes.Get((KeywordFactory)context.names.Width) as LengthAttribute;
+			LengthAttribute height = use.Attributes.Get((KeywordFactory)context.names.Height) as LengthAttribute;
 			// A width or height missing on the use element falls back to the current bounds, so
 			// the symbol fills the area it is placed in.
 			BoxSize size = new BoxSize(0, 0, (width == null) ? context.CurrentBounds.Width : width.GetLength(AttributeKind.Absolute2, context, UnitResolverBase.LengthProperty.Width),
