@@ -32,6 +32,7 @@ namespace Dalronia.Xml.Svg
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using PathBuilder = Dalronia.CurvePath;
     /// <summary>
     /// Walks an element tree in one of four modes: Paint draws to the target, Measure grows
     /// measureBounds, Geometry feeds a PathBuilder, Clip feeds clipPath. Every Begin must be
@@ -1422,7 +1423,7 @@ namespace Dalronia.Xml.Svg
                     state.Transform.Transform(ref x, ref y);
                     // In Geometry mode each segment is recorded from the previous point, lastX and
                     // lastY, which the base call then updates. The base call has to stay last.
-                    PointD last = state.Transform.Transform(lastX, lastY);
+                    Vector last = state.Transform.Transform(lastX, lastY);
                     geometry.AddLine(last.X, last.Y, x, y);
                     break;
             }
@@ -1475,8 +1476,8 @@ namespace Dalronia.Xml.Svg
                     state.Transform.Transform(ref x1, ref y1);
                     state.Transform.Transform(ref x2, ref y2);
                     state.Transform.Transform(ref x3, ref y3);
-                    PointD last = state.Transform.Transform(lastX, lastY);
-                    geometry.AddBezier(last.X, last.Y, x1, y1, x2, y2, x3, y3);
+                    Vector last = state.Transform.Transform(lastX, lastY);
+                    geometry.AddCurve(last.X, last.Y, x1, y1, x2, y2, x3, y3);
                     break;
             }
             base.SetLastPoint(x1, y1, x2, y2, x3, y3);
@@ -1490,8 +1491,8 @@ namespace Dalronia.Xml.Svg
                     clipPath.ResetToOrigin();
                     break;
                 case RenderMode2.Geometry:
-                    PointD last = state.Transform.Transform(lastX, lastY);
-                    PointD origin = state.Transform.Transform(originX, originY);
+                    Vector last = state.Transform.Transform(lastX, lastY);
+                    Vector origin = state.Transform.Transform(originX, originY);
                     geometry.AddLine(last.X, last.Y, origin.X, origin.Y);
                     break;
             }

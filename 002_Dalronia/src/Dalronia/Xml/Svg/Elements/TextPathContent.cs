@@ -7,6 +7,8 @@ namespace Dalronia.Xml.Svg.Elements {
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
 	using SegmentPath = Dalronia.CurvePath;
 	using Vertex = Dalronia.Vector;
+	using AType = Dalronia.Xml.Css.Attributes.TextAnchorAttribute;
+	using RenderPass = Dalronia.PathCommandKind;
     using System;
     using System.Xml;
     using Dalronia.Formatting.Layout;

@@ -17,6 +17,14 @@ namespace Dalronia.Xml.Svg.Elements {
 			private double rotate;
 			public bool IsDefined;
 
+			// The names the text-path layout gives the same fields: absolute x/y, relative dx/dy
+			// and the chunk-start flag.
+			public double X { get { return OffsetX; } set { OffsetX = value; } }
+			public double Y { get { return OffsetY; } set { OffsetY = value; } }
+			public double Dx { get { return ScaleX; } set { ScaleX = value; } }
+			public double Dy { get { return ScaleY; } set { ScaleY = value; } }
+			public bool StartsChunk { get { return IsDefined; } set { IsDefined = value; } }
+
 			/// <summary>
 			/// True only when no field is set and IsDefined is false.
 			/// </summary>

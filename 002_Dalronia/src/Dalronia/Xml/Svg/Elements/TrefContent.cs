@@ -6,6 +6,7 @@ namespace Dalronia.Xml.Svg.Elements
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
+	using RenderPass = Dalronia.PathCommandKind;
 	internal class TrefContent : TextBodyContent
 	{
 		#region Svg Members
