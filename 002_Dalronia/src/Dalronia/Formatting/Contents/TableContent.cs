@@ -69,6 +69,10 @@ namespace Dalronia.Formatting.Contents
       }
       private int colSpan;
       internal int ColumnSpan { get { return colSpan; } set { colSpan = value; } }
+      // Row (part-relative), RowSpan and ColSpan under the names the cell layout reads.
+      internal int n4C81 { get { return row; } }
+      internal int n610F { get { return rowSpan; } }
+      internal int n6110 { get { return colSpan; } }
 
       /// <summary>
       /// Rows spaned.
@@ -138,6 +142,8 @@ namespace Dalronia.Formatting.Contents
       {
         get { return style; }
       }
+      internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal IMutableSideValues<Border> Sides { get { return style; } }
       private Border top;
       internal Border Top
       {
@@ -190,6 +196,9 @@ namespace Dalronia.Formatting.Contents
         get { return style; }
         set { style = value; }
       }
+      internal int n8C28 { get { return index; } }
+      internal int n5803 { get { return span; } }
+      internal IMutableSideValues<Border> n2FEC { get { return style; } }
     }
 
     public class RowInfo
@@ -223,6 +232,9 @@ namespace Dalronia.Formatting.Contents
         get { return style; }
         set { style = value; }
       }
+      internal int n8C2B { get { return index; } }
+      internal int n5803 { get { return span; } }
+      internal IMutableSideValues<Border> n2FEC { get { return style; } }
     }
 
     public class RowLayout
@@ -268,6 +280,18 @@ namespace Dalronia.Formatting.Contents
         get { return !double.IsNaN(width); }
       }
 
+      // The row's separated-border spacing under the names the cell layout reads: a row with a
+      // width keeps its own borders apart (Height is the vertical, Width2 the horizontal gap).
+      internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal bool n90BD { get { return HasWidth; } }
+      internal bool IsDividerRow { get { return HasWidth; } }
+      internal bool DrawBorder { get { return HasWidth; } }
+      internal double n90BF { get { return height; } }
+      internal double DividerHeight { get { return height; } }
+      internal double n90C9 { get { return width; } }
+      internal double DividerWidth { get { return width; } }
+      internal double Width { get { return width; } }
+
       public SizeRule TextAlign
       {
         get { return textAlign; }
@@ -304,6 +328,9 @@ namespace Dalronia.Formatting.Contents
       public int Index { get { return index; } }
 
       public IMutableSideValues<Border> Style { get { return style; } }
+      internal int n8C28 { get { return index; } }
+      internal int n5803 { get { return span; } }
+      internal IMutableSideValues<Border> n2FEC { get { return style; } }
     }
     #endregion
 
@@ -732,6 +759,38 @@ namespace Dalronia.Formatting.Contents
     internal CellLayout.RouteData TableLayoutContentData { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData Metrics { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData Geometry { get { return layoutEngine; } set { layoutEngine = value; } }
+
+    // The border sources of the cell layout's grid pass, in its order of precedence: column groups
+    // (n8C2A), columns (n60E4), row groups (n8B38), rows (n60E0), cells (n60E5).
+    internal SpanInfo[] n8C2A { get { return spanDefs; } }
+    internal Column[] n60E4 { get { return columnDefs; } }
+    internal RowInfo[] n8B38 { get { return rowDefs; } }
+    internal RowLayout[] n60E0 { get { return rowLayouts; } }
+    internal RowLayout[] Rows { get { return rowLayouts; } }
+    internal RowLayout[] BorderWidths { get { return rowLayouts; } }
+    internal CellBorder[,] n60E5 { get { return cellStyles; } }
+    internal CellBorder[,] CellBorders { get { return cellStyles; } }
+
+    /// <summary>
+    /// The cell at a row of the whole grid (head rows, then body rows, then foot rows); partStart
+    /// is the first row of the cell's part, since a cell's Row counts from its part's start.
+    /// </summary>
+    internal Cell n8B31(int row, int column, out int partStart)
+    {
+      if (row < headRows)
+      {
+        partStart = 0;
+        return headCells == null ? null : headCells[row, column];
+      }
+      if (row < headRows + bodyRows)
+      {
+        partStart = headRows;
+        return bodyCells[row - partStart, column];
+      }
+      partStart = headRows + bodyRows;
+      return footCells == null ? null : footCells[row - partStart, column];
+    }
+    internal Cell GetCellByCellNumber(int row, int column, out int partStart) { return n8B31(row, column, out partStart); }
 
     /// <summary>
     /// For internal use only.
