@@ -92,6 +92,17 @@ namespace Dalronia.Formatting.Contents
       }
       readonly ContentElement content;
       internal ContentElement ContentElement { get { return content; } }
+      internal ContentElement ChildContentFlow { get { return content; } }
+      /// <summary>
+      /// The narrowest and the widest width of the cell's content (the cell layout measures them
+      /// once per table, with the row spacing and borders the cell carries).
+      /// </summary>
+      internal double ContentMinimumWidth;
+      internal double ContentMaximumWidth;
+      internal double MinWidth { get { return ContentMinimumWidth; } set { ContentMinimumWidth = value; } }
+      internal double MaxWidth { get { return ContentMaximumWidth; } set { ContentMaximumWidth = value; } }
+      internal double n8B33 { get { return ContentMinimumWidth; } }
+      internal double n8B32 { get { return ContentMaximumWidth; } }
       /// <summary>
       /// Width.
       /// </summary>
@@ -732,6 +743,10 @@ namespace Dalronia.Formatting.Contents
       set { defaultStyle = value; }
     }
     private IMutableSideValues<Border> defaultStyle;
+    // The table's own (frame) borders under the names the layouts and table builders use.
+    internal IMutableSideValues<Border> n6111 { get { return defaultStyle; } set { defaultStyle = value; } }
+    internal IMutableSideValues<Border> FrameBorders { get { return defaultStyle; } set { defaultStyle = value; } }
+    internal IMutableSideValues<Border> TableBorders { get { return defaultStyle; } set { defaultStyle = value; } }
 
     /// <summary>
     /// For internal use only.
