@@ -210,6 +210,7 @@ namespace Dalronia.Formatting.Contents
       internal int n8C28 { get { return index; } }
       internal int n5803 { get { return span; } }
       internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal IMutableSideValues<Border> Border { get { return style; } }
     }
 
     public class RowInfo
@@ -302,6 +303,10 @@ namespace Dalronia.Formatting.Contents
       internal double n90C9 { get { return width; } }
       internal double DividerWidth { get { return width; } }
       internal double Width { get { return width; } }
+      internal bool IsSpacer { get { return HasWidth; } }
+      internal bool HasBorder { get { return HasWidth; } }
+      internal double BorderBefore { get { return height; } }
+      internal double BorderAfter { get { return width; } }
 
       public SizeRule TextAlign
       {
@@ -342,6 +347,7 @@ namespace Dalronia.Formatting.Contents
       internal int n8C28 { get { return index; } }
       internal int n5803 { get { return span; } }
       internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal IMutableSideValues<Border> Border { get { return style; } }
     }
     #endregion
 
@@ -747,6 +753,7 @@ namespace Dalronia.Formatting.Contents
     internal IMutableSideValues<Border> n6111 { get { return defaultStyle; } set { defaultStyle = value; } }
     internal IMutableSideValues<Border> FrameBorders { get { return defaultStyle; } set { defaultStyle = value; } }
     internal IMutableSideValues<Border> TableBorders { get { return defaultStyle; } set { defaultStyle = value; } }
+    internal IMutableSideValues<Border> EdgeBorders { get { return defaultStyle; } set { defaultStyle = value; } }
 
     /// <summary>
     /// For internal use only.
@@ -774,6 +781,9 @@ namespace Dalronia.Formatting.Contents
     internal CellLayout.RouteData TableLayoutContentData { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData Metrics { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData Geometry { get { return layoutEngine; } set { layoutEngine = value; } }
+    // The box layout's (LayoutBox) own grid state of this table, under both names it reads it by.
+    internal Dalronia.Formatting.Layout.LayoutBox.ColumnLayoutState ColumnLayout;
+    internal Dalronia.Formatting.Layout.LayoutBox.ColumnLayoutState GridState { get { return ColumnLayout; } set { ColumnLayout = value; } }
 
     // The border sources of the cell layout's grid pass, in its order of precedence: column groups
     // (n8C2A), columns (n60E4), row groups (n8B38), rows (n60E0), cells (n60E5).
@@ -785,6 +795,7 @@ namespace Dalronia.Formatting.Contents
     internal RowLayout[] BorderWidths { get { return rowLayouts; } }
     internal CellBorder[,] n60E5 { get { return cellStyles; } }
     internal CellBorder[,] CellBorders { get { return cellStyles; } }
+    internal SpanInfo[] ColumnGroups { get { return spanDefs; } }
 
     /// <summary>
     /// The cell at a row of the whole grid (head rows, then body rows, then foot rows); partStart
@@ -806,6 +817,7 @@ namespace Dalronia.Formatting.Contents
       return footCells == null ? null : footCells[row - partStart, column];
     }
     internal Cell GetCellByCellNumber(int row, int column, out int partStart) { return n8B31(row, column, out partStart); }
+    internal Cell GetCell(int row, int column, out int partStart) { return n8B31(row, column, out partStart); }
 
     /// <summary>
     /// For internal use only.
