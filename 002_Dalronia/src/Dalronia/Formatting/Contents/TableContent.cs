@@ -797,25 +797,9 @@ namespace Dalronia.Formatting.Contents
     internal CellBorder[,] CellBorders { get { return cellStyles; } }
     internal SpanInfo[] ColumnGroups { get { return spanDefs; } }
 
-    /// <summary>
-    /// The cell at a row of the whole grid (head rows, then body rows, then foot rows); partStart
-    /// is the first row of the cell's part, since a cell's Row counts from its part's start.
-    /// </summary>
-    internal Cell n8B31(int row, int column, out int partStart)
-    {
-      if (row < headRows)
-      {
-        partStart = 0;
-        return headCells == null ? null : headCells[row, column];
-      }
-      if (row < headRows + bodyRows)
-      {
-        partStart = headRows;
-        return bodyCells[row - partStart, column];
-      }
-      partStart = headRows + bodyRows;
-      return footCells == null ? null : footCells[row - partStart, column];
-    }
+    // FindCell (the cell at a row of the whole grid, with the first row of its part) under the
+    // names the layouts call it by.
+    internal Cell n8B31(int row, int column, out int partStart) { return FindCell(row, column, out partStart); }
     internal Cell GetCellByCellNumber(int row, int column, out int partStart) { return n8B31(row, column, out partStart); }
     internal Cell GetCell(int row, int column, out int partStart) { return n8B31(row, column, out partStart); }
 
