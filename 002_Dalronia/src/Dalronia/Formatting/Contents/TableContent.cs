@@ -71,7 +71,7 @@ namespace Dalronia.Formatting.Contents
       internal int ColumnSpan { get { return colSpan; } set { colSpan = value; } }
       // Row (part-relative), RowSpan and ColSpan under the names the cell layout reads.
       internal int n4C81 { get { return row; } }
-      internal int n610F { get { return rowSpan; } }
+      internal int n610F { get { return rowSpan; } set { rowSpan = value; } }
       internal int n6110 { get { return colSpan; } }
 
       /// <summary>
@@ -132,6 +132,7 @@ namespace Dalronia.Formatting.Contents
         set { verticalAlign = value; }
       }
       private ContentEdge verticalAlign;
+      internal ContentEdge VerticalAlignment { get { return verticalAlign; } set { verticalAlign = value; } }
       public override string ToString()
       {
         return string.Format("({0}:{1}, {2}:{3})", row, rowSpan, column, colSpan);
