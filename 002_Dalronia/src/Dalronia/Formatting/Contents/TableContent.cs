@@ -73,6 +73,7 @@ namespace Dalronia.Formatting.Contents
       internal int n4C81 { get { return row; } }
       internal int n610F { get { return rowSpan; } set { rowSpan = value; } }
       internal int n6110 { get { return colSpan; } }
+      internal int Span { get { return colSpan; } }
 
       /// <summary>
       /// Rows spaned.
@@ -687,6 +688,10 @@ namespace Dalronia.Formatting.Contents
       set { defaultAlign = value; }
     }
     private AutoMode defaultAlign = (AutoMode) (-1);
+    // The table's layout mode (auto or fixed; unset is -1) under the names the layouts and table builders use.
+    internal AutoMode TableLayout { get { return defaultAlign; } set { defaultAlign = value; } }
+    internal AutoMode AutoLayout { get { return defaultAlign; } set { defaultAlign = value; } }
+    internal AutoMode SizingMode { get { return defaultAlign; } set { defaultAlign = value; } }
 
     /// <summary>
     /// For internal use only.
@@ -697,6 +702,9 @@ namespace Dalronia.Formatting.Contents
       set { defaultWidth = value; }
     }
     private LengthAttribute defaultWidth;
+    // The table's specified width under the names the layouts and table builders use.
+    internal LengthAttribute Width { get { return defaultWidth; } set { defaultWidth = value; } }
+    internal LengthAttribute TableWidth { get { return defaultWidth; } set { defaultWidth = value; } }
 
     /// <summary>
     /// For internal use only.
@@ -774,6 +782,7 @@ namespace Dalronia.Formatting.Contents
       set { formatted = value; }
     }
     private bool formatted;
+    internal bool IsPrepared { get { return formatted; } set { formatted = value; } }
 
     internal bool autoLayout;
     internal CellLayout.RouteData layoutEngine;
@@ -782,6 +791,7 @@ namespace Dalronia.Formatting.Contents
     internal CellLayout.RouteData TableLayoutContentData { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData Metrics { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData Geometry { get { return layoutEngine; } set { layoutEngine = value; } }
+    internal CellLayout.RouteData Route { get { return layoutEngine; } set { layoutEngine = value; } }
     // The box layout's (LayoutBox) own grid state of this table, under both names it reads it by.
     internal Dalronia.Formatting.Layout.LayoutBox.ColumnLayoutState ColumnLayout;
     internal Dalronia.Formatting.Layout.LayoutBox.ColumnLayoutState GridState { get { return ColumnLayout; } set { ColumnLayout = value; } }
