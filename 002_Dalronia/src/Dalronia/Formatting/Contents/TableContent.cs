@@ -246,9 +246,10 @@ namespace Dalronia.Formatting.Contents
         get { return style; }
         set { style = value; }
       }
-      internal int n8C2B { get { return index; } }
+      internal int n8C28 { get { return index; } }
       internal int n5803 { get { return span; } }
       internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal IMutableSideValues<Border> Border { get { return style; } }
     }
 
     public class RowLayout
@@ -346,10 +347,9 @@ namespace Dalronia.Formatting.Contents
       public int Index { get { return index; } }
 
       public IMutableSideValues<Border> Style { get { return style; } }
-      internal int n8C28 { get { return index; } }
+      internal int n8C2B { get { return index; } }
       internal int n5803 { get { return span; } }
       internal IMutableSideValues<Border> n2FEC { get { return style; } }
-      internal IMutableSideValues<Border> Border { get { return style; } }
     }
     #endregion
 
@@ -713,6 +713,10 @@ namespace Dalronia.Formatting.Contents
     {
       get { return elements; }
     }
+    // The rows' XML nodes (one per closed row) under the names the table builders read them by.
+    internal List<IXmlNode> RowNodes { get { return elements; } }
+    internal List<IXmlNode> RowElements { get { return elements; } }
+    internal List<IXmlNode> ColumnElements { get { return elements; } }
     /// <summary>
     /// For internal use only.
     /// </summary>
@@ -763,6 +767,7 @@ namespace Dalronia.Formatting.Contents
     internal IMutableSideValues<Border> FrameBorders { get { return defaultStyle; } set { defaultStyle = value; } }
     internal IMutableSideValues<Border> TableBorders { get { return defaultStyle; } set { defaultStyle = value; } }
     internal IMutableSideValues<Border> EdgeBorders { get { return defaultStyle; } set { defaultStyle = value; } }
+    internal IMutableSideValues<Border> Borders { get { return defaultStyle; } set { defaultStyle = value; } }
 
     /// <summary>
     /// For internal use only.
@@ -797,16 +802,19 @@ namespace Dalronia.Formatting.Contents
     internal Dalronia.Formatting.Layout.LayoutBox.ColumnLayoutState GridState { get { return ColumnLayout; } set { ColumnLayout = value; } }
 
     // The border sources of the cell layout's grid pass, in its order of precedence: column groups
-    // (n8C2A), columns (n60E4), row groups (n8B38), rows (n60E0), cells (n60E5).
-    internal SpanInfo[] n8C2A { get { return spanDefs; } }
+    // (n8C2A), columns (n60E4), row groups (n8B38), rows (n60E0), cells (n60E5). InitFormatting
+    // sizes columnDefs and rowDefs by the columns, rowLayouts, spanDefs and cellStyles by the rows.
+    internal RowInfo[] n8C2A { get { return rowDefs; } }
     internal Column[] n60E4 { get { return columnDefs; } }
-    internal RowInfo[] n8B38 { get { return rowDefs; } }
+    internal SpanInfo[] n8B38 { get { return spanDefs; } }
     internal RowLayout[] n60E0 { get { return rowLayouts; } }
     internal RowLayout[] Rows { get { return rowLayouts; } }
     internal RowLayout[] BorderWidths { get { return rowLayouts; } }
     internal CellBorder[,] n60E5 { get { return cellStyles; } }
     internal CellBorder[,] CellBorders { get { return cellStyles; } }
-    internal SpanInfo[] ColumnGroups { get { return spanDefs; } }
+    internal RowInfo[] ColumnGroups { get { return rowDefs; } }
+    internal Column[] ColumnSlots { get { return columnDefs; } }
+    internal Column[] ColumnArray { get { return columnDefs; } }
 
     // FindCell (the cell at a row of the whole grid, with the first row of its part) under the
     // names the layouts call it by.
@@ -878,6 +886,7 @@ namespace Dalronia.Formatting.Contents
     // The row counts of the three parts under the names the table layouts read (CellLayout, LayoutBox, FormattedBlock).
     internal int HeaderRows { get { return headRows; } }
     internal int BodyRows { get { return bodyRows; } }
+    internal int BodyRowCount { get { return bodyRows; } }
     internal int FooterRows { get { return footRows; } }
 
     /// <summary>
