@@ -936,6 +936,11 @@ namespace Dalronia.Formatting.Contents
       set { heightMode = value; }
     }
     private LayoutMode heightMode = LayoutMode.Default;
+    // The column (width) and row (height) modes under the names the cell layout reads them by.
+    internal LayoutMode n60DE { get { return widthMode; } set { widthMode = value; } }
+    internal LayoutMode n60DB { get { return heightMode; } set { heightMode = value; } }
+    internal LayoutMode ColumnMode { get { return widthMode; } set { widthMode = value; } }
+    internal LayoutMode RowMode { get { return heightMode; } set { heightMode = value; } }
 
     /// <summary>
     /// For internal use only.
@@ -943,7 +948,8 @@ namespace Dalronia.Formatting.Contents
     public enum LayoutMode
     {
       Default,
-      Fixed2
+      Fixed2,
+      Fixed = Fixed2
     }
     #endregion
 
