@@ -557,6 +557,11 @@ namespace Dalronia.Formatting.Contents
       pendingRows = 1;
     }
 
+    // The driving calls under the names the table formatters use: a row node starts the next row
+    // (CloseNode), a row group enters its part (SwitchPart).
+    internal void BeginRow(IXmlNode node) { CloseNode(node); }
+    internal void BeginGroup(ContentLayout part) { SwitchPart(part); }
+
     /// <summary>
     /// Complete driving. No any table commands must be executed.
     /// </summary>
