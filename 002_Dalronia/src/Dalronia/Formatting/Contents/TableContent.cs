@@ -310,6 +310,13 @@ namespace Dalronia.Formatting.Contents
       internal bool HasBorder { get { return HasWidth; } }
       internal double BorderBefore { get { return height; } }
       internal double BorderAfter { get { return width; } }
+      internal IMutableSideValues<Border> Border { get { return style; } }
+      internal bool SeparateBorders { get { return HasWidth; } }
+      internal double VerticalSpacing { get { return height; } }
+      internal double BlockSpacing { get { return height; } }
+      internal double HorizontalSpacing { get { return width; } }
+      internal double InlineSpacing { get { return width; } }
+      internal double BorderSpacing { get { return width; } }
 
       public SizeRule TextAlign
       {
