@@ -74,6 +74,7 @@ namespace Dalronia.Formatting.Contents
       internal int n610F { get { return rowSpan; } set { rowSpan = value; } }
       internal int n6110 { get { return colSpan; } }
       internal int Span { get { return colSpan; } }
+      internal int Height { get { return rowSpan; } }
 
       /// <summary>
       /// Rows spaned.
