@@ -16,7 +16,7 @@ namespace Dalronia.Formatting.Contents
   /// <para>To use table with complex（multi-columned, multi-rowed）headers,
   /// use the <see cref="AddCell"/> method.</para>
   /// </summary>
-  public class TableContent :
+  public partial class TableContent :
     System.Collections.Generic.ICollection<ContentElement>
   {
     /// <summary>
@@ -810,9 +810,6 @@ namespace Dalronia.Formatting.Contents
     internal CellLayout.RouteData Metrics { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData Geometry { get { return layoutEngine; } set { layoutEngine = value; } }
     internal CellLayout.RouteData Route { get { return layoutEngine; } set { layoutEngine = value; } }
-    // The box layout's (LayoutBox) own grid state of this table, under both names it reads it by.
-    internal Dalronia.Formatting.Layout.LayoutBox.ColumnLayoutState ColumnLayout;
-    internal Dalronia.Formatting.Layout.LayoutBox.ColumnLayoutState GridState { get { return ColumnLayout; } set { ColumnLayout = value; } }
 
     // The border sources of the cell layout's grid pass, in its order of precedence: column groups
     // (n8C2A), columns (n60E4), row groups (n8B38), rows (n60E0), cells (n60E5). InitFormatting

@@ -1086,3 +1086,14 @@ namespace Dalronia.Formatting.Layout
         }
     }
 }
+
+namespace Dalronia.Formatting.Contents
+{
+    public partial class TableContent
+    {
+        // The box layout's own grid state of a table, under both names it reads it by; it stands
+        // here so the table content does not wait on the box layout.
+        internal Dalronia.Formatting.Layout.LayoutBox.ColumnLayoutState ColumnLayout;
+        internal Dalronia.Formatting.Layout.LayoutBox.ColumnLayoutState GridState { get { return ColumnLayout; } set { ColumnLayout = value; } }
+    }
+}
