@@ -16,7 +16,7 @@ namespace Dalronia.Formatting.Contents
   /// <para>To use table with complex（multi-columned, multi-rowed）headers,
   /// use the <see cref="AddCell"/> method.</para>
   /// </summary>
-  public class TableContent :
+  public partial class TableContent :
     System.Collections.Generic.ICollection<ContentElement>
   {
     /// <summary>
@@ -69,6 +69,12 @@ namespace Dalronia.Formatting.Contents
       }
       private int colSpan;
       internal int ColumnSpan { get { return colSpan; } set { colSpan = value; } }
+      // Row (part-relative), RowSpan and ColSpan under the names the cell layout reads.
+      internal int n4C81 { get { return row; } }
+      internal int n610F { get { return rowSpan; } set { rowSpan = value; } }
+      internal int n6110 { get { return colSpan; } }
+      internal int Span { get { return colSpan; } }
+      internal int Height { get { return rowSpan; } }
 
       /// <summary>
       /// Rows spaned.
@@ -88,6 +94,17 @@ namespace Dalronia.Formatting.Contents
       }
       readonly ContentElement content;
       internal ContentElement ContentElement { get { return content; } }
+      internal ContentElement ChildContentFlow { get { return content; } }
+      /// <summary>
+      /// The narrowest and the widest width of the cell's content (the cell layout measures them
+      /// once per table, with the row spacing and borders the cell carries).
+      /// </summary>
+      internal double ContentMinimumWidth;
+      internal double ContentMaximumWidth;
+      internal double MinWidth { get { return ContentMinimumWidth; } set { ContentMinimumWidth = value; } }
+      internal double MaxWidth { get { return ContentMaximumWidth; } set { ContentMaximumWidth = value; } }
+      internal double n8B33 { get { return ContentMinimumWidth; } }
+      internal double n8B32 { get { return ContentMaximumWidth; } }
       /// <summary>
       /// Width.
       /// </summary>
@@ -117,6 +134,7 @@ namespace Dalronia.Formatting.Contents
         set { verticalAlign = value; }
       }
       private ContentEdge verticalAlign;
+      internal ContentEdge VerticalAlignment { get { return verticalAlign; } set { verticalAlign = value; } }
       public override string ToString()
       {
         return string.Format("({0}:{1}, {2}:{3})", row, rowSpan, column, colSpan);
@@ -138,6 +156,8 @@ namespace Dalronia.Formatting.Contents
       {
         get { return style; }
       }
+      internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal IMutableSideValues<Border> Sides { get { return style; } }
       private Border top;
       internal Border Top
       {
@@ -190,6 +210,10 @@ namespace Dalronia.Formatting.Contents
         get { return style; }
         set { style = value; }
       }
+      internal int n8C28 { get { return index; } }
+      internal int n5803 { get { return span; } }
+      internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal IMutableSideValues<Border> Border { get { return style; } }
     }
 
     public class RowInfo
@@ -223,6 +247,10 @@ namespace Dalronia.Formatting.Contents
         get { return style; }
         set { style = value; }
       }
+      internal int n8C28 { get { return index; } }
+      internal int n5803 { get { return span; } }
+      internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal IMutableSideValues<Border> Border { get { return style; } }
     }
 
     public class RowLayout
@@ -268,6 +296,29 @@ namespace Dalronia.Formatting.Contents
         get { return !double.IsNaN(width); }
       }
 
+      // The row's separated-border spacing under the names the cell layout reads: a row with a
+      // width keeps its own borders apart (Height is the vertical, Width2 the horizontal gap).
+      internal IMutableSideValues<Border> n2FEC { get { return style; } }
+      internal bool n90BD { get { return HasWidth; } }
+      internal bool IsDividerRow { get { return HasWidth; } }
+      internal bool DrawBorder { get { return HasWidth; } }
+      internal double n90BF { get { return height; } }
+      internal double DividerHeight { get { return height; } }
+      internal double n90C9 { get { return width; } }
+      internal double DividerWidth { get { return width; } }
+      internal double Width { get { return width; } }
+      internal bool IsSpacer { get { return HasWidth; } }
+      internal bool HasBorder { get { return HasWidth; } }
+      internal double BorderBefore { get { return height; } }
+      internal double BorderAfter { get { return width; } }
+      internal IMutableSideValues<Border> Border { get { return style; } }
+      internal bool SeparateBorders { get { return HasWidth; } }
+      internal double VerticalSpacing { get { return height; } }
+      internal double BlockSpacing { get { return height; } }
+      internal double HorizontalSpacing { get { return width; } }
+      internal double InlineSpacing { get { return width; } }
+      internal double BorderSpacing { get { return width; } }
+
       public SizeRule TextAlign
       {
         get { return textAlign; }
@@ -304,6 +355,9 @@ namespace Dalronia.Formatting.Contents
       public int Index { get { return index; } }
 
       public IMutableSideValues<Border> Style { get { return style; } }
+      internal int n8C2B { get { return index; } }
+      internal int n5803 { get { return span; } }
+      internal IMutableSideValues<Border> n2FEC { get { return style; } }
     }
     #endregion
 
@@ -511,6 +565,11 @@ namespace Dalronia.Formatting.Contents
       pendingRows = 1;
     }
 
+    // The driving calls under the names the table formatters use: a row node starts the next row
+    // (CloseNode), a row group enters its part (SwitchPart).
+    internal void BeginRow(IXmlNode node) { CloseNode(node); }
+    internal void BeginGroup(ContentLayout part) { SwitchPart(part); }
+
     /// <summary>
     /// Complete driving. No any table commands must be executed.
     /// </summary>
@@ -642,6 +701,10 @@ namespace Dalronia.Formatting.Contents
       set { defaultAlign = value; }
     }
     private AutoMode defaultAlign = (AutoMode) (-1);
+    // The table's layout mode (auto or fixed; unset is -1) under the names the layouts and table builders use.
+    internal AutoMode TableLayout { get { return defaultAlign; } set { defaultAlign = value; } }
+    internal AutoMode AutoLayout { get { return defaultAlign; } set { defaultAlign = value; } }
+    internal AutoMode SizingMode { get { return defaultAlign; } set { defaultAlign = value; } }
 
     /// <summary>
     /// For internal use only.
@@ -652,6 +715,9 @@ namespace Dalronia.Formatting.Contents
       set { defaultWidth = value; }
     }
     private LengthAttribute defaultWidth;
+    // The table's specified width under the names the layouts and table builders use.
+    internal LengthAttribute Width { get { return defaultWidth; } set { defaultWidth = value; } }
+    internal LengthAttribute TableWidth { get { return defaultWidth; } set { defaultWidth = value; } }
 
     /// <summary>
     /// For internal use only.
@@ -660,6 +726,10 @@ namespace Dalronia.Formatting.Contents
     {
       get { return elements; }
     }
+    // The rows' XML nodes (one per closed row) under the names the table builders read them by.
+    internal List<IXmlNode> RowNodes { get { return elements; } }
+    internal List<IXmlNode> RowElements { get { return elements; } }
+    internal List<IXmlNode> ColumnElements { get { return elements; } }
     /// <summary>
     /// For internal use only.
     /// </summary>
@@ -705,6 +775,12 @@ namespace Dalronia.Formatting.Contents
       set { defaultStyle = value; }
     }
     private IMutableSideValues<Border> defaultStyle;
+    // The table's own (frame) borders under the names the layouts and table builders use.
+    internal IMutableSideValues<Border> n6111 { get { return defaultStyle; } set { defaultStyle = value; } }
+    internal IMutableSideValues<Border> FrameBorders { get { return defaultStyle; } set { defaultStyle = value; } }
+    internal IMutableSideValues<Border> TableBorders { get { return defaultStyle; } set { defaultStyle = value; } }
+    internal IMutableSideValues<Border> EdgeBorders { get { return defaultStyle; } set { defaultStyle = value; } }
+    internal IMutableSideValues<Border> Borders { get { return defaultStyle; } set { defaultStyle = value; } }
 
     /// <summary>
     /// For internal use only.
@@ -724,9 +800,37 @@ namespace Dalronia.Formatting.Contents
       set { formatted = value; }
     }
     private bool formatted;
+    internal bool IsPrepared { get { return formatted; } set { formatted = value; } }
 
     internal bool autoLayout;
     internal CellLayout.RouteData layoutEngine;
+    // The cell layout's grid state under the names the layout files read it by.
+    internal CellLayout.RouteData n9009 { get { return layoutEngine; } set { layoutEngine = value; } }
+    internal CellLayout.RouteData TableLayoutContentData { get { return layoutEngine; } set { layoutEngine = value; } }
+    internal CellLayout.RouteData Metrics { get { return layoutEngine; } set { layoutEngine = value; } }
+    internal CellLayout.RouteData Geometry { get { return layoutEngine; } set { layoutEngine = value; } }
+    internal CellLayout.RouteData Route { get { return layoutEngine; } set { layoutEngine = value; } }
+
+    // The border sources of the cell layout's grid pass, in its order of precedence: column groups
+    // (n8C2A), columns (n60E4), row groups (n8B38), rows (n60E0), cells (n60E5). InitFormatting
+    // sizes columnDefs and rowDefs by the columns, rowLayouts, spanDefs and cellStyles by the rows.
+    internal RowInfo[] n8C2A { get { return rowDefs; } }
+    internal Column[] n60E4 { get { return columnDefs; } }
+    internal SpanInfo[] n8B38 { get { return spanDefs; } }
+    internal RowLayout[] n60E0 { get { return rowLayouts; } }
+    internal RowLayout[] Rows { get { return rowLayouts; } }
+    internal RowLayout[] BorderWidths { get { return rowLayouts; } }
+    internal CellBorder[,] n60E5 { get { return cellStyles; } }
+    internal CellBorder[,] CellBorders { get { return cellStyles; } }
+    internal RowInfo[] ColumnGroups { get { return rowDefs; } }
+    internal Column[] ColumnSlots { get { return columnDefs; } }
+    internal Column[] ColumnArray { get { return columnDefs; } }
+
+    // FindCell (the cell at a row of the whole grid, with the first row of its part) under the
+    // names the layouts call it by.
+    internal Cell n8B31(int row, int column, out int partStart) { return FindCell(row, column, out partStart); }
+    internal Cell GetCellByCellNumber(int row, int column, out int partStart) { return n8B31(row, column, out partStart); }
+    internal Cell GetCell(int row, int column, out int partStart) { return n8B31(row, column, out partStart); }
 
     /// <summary>
     /// For internal use only.
@@ -792,6 +896,7 @@ namespace Dalronia.Formatting.Contents
     // The row counts of the three parts under the names the table layouts read (CellLayout, LayoutBox, FormattedBlock).
     internal int HeaderRows { get { return headRows; } }
     internal int BodyRows { get { return bodyRows; } }
+    internal int BodyRowCount { get { return bodyRows; } }
     internal int FooterRows { get { return footRows; } }
 
     /// <summary>
@@ -841,6 +946,11 @@ namespace Dalronia.Formatting.Contents
       set { heightMode = value; }
     }
     private LayoutMode heightMode = LayoutMode.Default;
+    // The column (width) and row (height) modes under the names the cell layout reads them by.
+    internal LayoutMode n60DE { get { return widthMode; } set { widthMode = value; } }
+    internal LayoutMode n60DB { get { return heightMode; } set { heightMode = value; } }
+    internal LayoutMode ColumnMode { get { return widthMode; } set { widthMode = value; } }
+    internal LayoutMode RowMode { get { return heightMode; } set { heightMode = value; } }
 
     /// <summary>
     /// For internal use only.
@@ -848,7 +958,8 @@ namespace Dalronia.Formatting.Contents
     public enum LayoutMode
     {
       Default,
-      Fixed2
+      Fixed2,
+      Fixed = Fixed2
     }
     #endregion
 
