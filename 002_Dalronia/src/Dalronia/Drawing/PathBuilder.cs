@@ -1,5 +1,7 @@
-namespace Dalronia.Drawing
+namespace Dalronia.Drawing.Sinks
 {
+	using Utils = Dalronia.Drawing.Sinks.PathSinkShapes;
+
 	/// <summary>
 	/// Builds no geometry: it only tracks the start point of the current subpath and the current
 	/// point, so the shape helpers it hands off to just move those two points.

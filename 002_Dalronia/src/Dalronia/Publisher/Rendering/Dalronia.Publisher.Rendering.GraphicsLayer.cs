@@ -10,6 +10,7 @@ using Dalronia.Publisher.Rendering.Graphics;
 namespace Dalronia.Publisher.Rendering {
     using AffineMatrix = Dalronia.Drawing.Matrix2;
     using TextStyle = Dalronia.PathCommandKind;
+    using PathBuilder = Dalronia.Drawing.Sinks.PathBuilder;
 	/// <summary>
 	/// Collects drawing elements for one z-order layer of a canvas, with nesting of groups that
 	/// follows the canvas's saved states.

@@ -18,6 +18,7 @@ namespace Dalronia.Publisher.Rendering
     using TextStyle = Dalronia.PathCommandKind;
     using AffineMatrix = Dalronia.Drawing.Matrix2;
     using DashArray = Dalronia.Drawing.DashPattern;
+    using PathBuilder = Dalronia.Drawing.Sinks.PathBuilder;
 	/// <summary>
 	/// Canvas used for drawing to the page description. It keeps the current
 	/// graphics state with a save stack and passes path operations to the current layer.
