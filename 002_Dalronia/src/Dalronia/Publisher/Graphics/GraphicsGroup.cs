@@ -256,13 +256,13 @@ namespace Dalronia.Publisher.Graphics
 		private bool IsContiguousText( TextGraphic first, TextGraphic second )
 		{
 			Dalronia.Text.TextRange	range	= first.Text;
-			return range.End.Equals( second.Text.Start );
+			return range.EndCursor.Equals( second.Text.StartCursor );
 		}
 		private void MergeText( TextGraphic first, TextGraphic second )
 		{
 			// The first run keeps its transform and grows to cover both. Widths add, e.g. 12.5 +
 			// 7.5 = 20.
-			Dalronia.Text.TextRange	range	= new Dalronia.Text.TextRange( first.Text.start, second.Text.end );
+			Dalronia.Text.TextRange	range	= new Dalronia.Text.TextRange( first.Text.StartCursor, second.Text.EndCursor );
 			first.Text	= range;
 			first.Width	+= second.Width;
 		}

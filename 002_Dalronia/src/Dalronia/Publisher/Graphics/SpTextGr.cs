@@ -40,13 +40,13 @@ namespace Dalronia.Publisher.Graphics
 		private PenStyle surface;
 		private double width;
 
-		public TextGraphic( TextRange text, PenStyle surface, GraphicsState state, TextLayout layout, Matrix2 transform )
+		internal TextGraphic( TextRange text, PenStyle surface, GraphicsState state, TextLayout layout, Matrix2 transform )
 		{
 			// Each AddRef here is matched by a release in Dispose.
 			ResourceTracker.AddRef<FillOptions>( fill = FillOptions.Create( surface, state ) );
 			ResourceTracker.AddRef<StrokeOptions>( stroke = StrokeOptions.Create( surface, state ) );
 			// The reference is taken on the buffer of the text argument, before the field is set.
-			ResourceTracker.AddRef<TextBuffer>( text.start.Buffer );
+			ResourceTracker.AddRef<TextBuffer>( text.StartCursor.Buffer );
 
 			this.text = text;
 			this.layout = layout;
@@ -89,7 +89,7 @@ namespace Dalronia.Publisher.Graphics
 			}
 		}
 
-		public TextRange Text
+		internal TextRange Text
 		{
 			get
 			{
@@ -150,7 +150,7 @@ namespace Dalronia.Publisher.Graphics
 				// disposed, so a second Dispose does nothing.
 				ResourceTracker.Release<FillOptions>( ref fill );
 				ResourceTracker.Release<StrokeOptions>( ref stroke );
-				text.start.Buffer.Release();
+				text.StartCursor.Buffer.Release();
 			}
 
 			base.Dispose( dispose );

@@ -268,11 +268,11 @@ namespace Dalronia.Publisher.Rendering
             }
             this.SwapCurrent(saved);
         }
-        public virtual void DrawText(Dalronia.Text.TextRange text, Dalronia.Drawing.Matrix2 matrix, PathCommandKind kind, Dalronia.Drawing.PenStyle style)
+        internal virtual void DrawText(Dalronia.Text.TextRange text, Dalronia.Drawing.Matrix2 matrix, PathCommandKind kind, Dalronia.Drawing.PenStyle style)
         {
             current.DrawText(text, matrix, kind, style);
         }
-        public virtual Dalronia.Publisher.Graphics.TextGraphic DrawText(Dalronia.Text.TextRange text, double x, double y, PathCommandKind kind)
+        internal virtual Dalronia.Publisher.Graphics.TextGraphic DrawText(Dalronia.Text.TextRange text, double x, double y, PathCommandKind kind)
         {
             return current.DrawText(text, x, y, kind);
         }

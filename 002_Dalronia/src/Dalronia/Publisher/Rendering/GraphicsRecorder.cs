@@ -258,12 +258,12 @@ namespace Dalronia.Publisher.Rendering
 			activePage.Items.Add(new FormGraphic(child, position));
 		}
 		
-		public void DrawText(TextRange text, Matrix2 transform, PathCommandKind kind, PenStyle style)
+		internal void DrawText(TextRange text, Matrix2 transform, PathCommandKind kind, PenStyle style)
 		{
 			EnsureCurrentPage ();
 			activePage.Items.Add(new TextGraphic(text, style, parent.State, kind, transform));
 		}
-		public TextGraphic DrawText(TextRange text, double x, double y, PathCommandKind kind)
+		internal TextGraphic DrawText(TextRange text, double x, double y, PathCommandKind kind)
 		{
 			EnsureCurrentPage ();
 			TextGraphic result = new TextGraphic(text, PenStyle.Fill, parent.State, kind, Matrix2.Translation (x, y));

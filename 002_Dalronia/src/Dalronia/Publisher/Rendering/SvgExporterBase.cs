@@ -417,11 +417,11 @@ namespace Dalronia.Publisher.Rendering
 				return;
 			}
 			TextRange range = text.Text;
-			var cursor = new FilteredCursor(range.Start);
+			var cursor = new FilteredCursor(range.StartCursor);
 
 			const int limit = 65535;
 			Dalronia.Fonts.Font lastFont = null;
-			while (cursor.MoveNext(text.Text.End, limit))
+			while (cursor.MoveNext(text.Text.EndCursor, limit))
 			{
 				// Only visible characters register a font. Comparing with lastFont skips repeat
 				// lookups while consecutive characters share a font.
@@ -864,7 +864,7 @@ namespace Dalronia.Publisher.Rendering
 			// DrawText callbacks write through OutputWriter, so it must point at this writer
 			// before rendering starts.
 			OutputWriter = writer;
-			TextRenderer.DrawText(text, GetTextStyleIndex(text.Text.Start.Buffer));
+			TextRenderer.DrawText(text, GetTextStyleIndex(text.Text.StartCursor.Buffer));
 			WriteEndElement(writer, DrawingCommand.Text);
 		}
 
