@@ -21,6 +21,12 @@ namespace Dalronia
 
         public static readonly PointD Zero = new PointD(0d, 0d);
 
+        /// <summary>A point reached by the offset v from the origin (the matrices map points as Vector).</summary>
+        public static implicit operator PointD(Vector v)
+        {
+            return new PointD(v.X, v.Y);
+        }
+
         public override string ToString()
         {
             return "(" + x + ", " + y + ")";
