@@ -503,7 +503,7 @@ namespace Dalronia.Publisher.Xml.Alt
             // Counts only characters that pass the n2328.n23CA check, the same ones appended to
             // unicodes.
             int total = 0;
-            FilteredCursor cursor = new FilteredCursor(text.start);
+            FilteredCursor cursor = new FilteredCursor(text.StartCursor);
             GlyphLayout previous = null;
             bool defaultRise = true;
             bool defaultCharSpacing = true;
@@ -514,7 +514,7 @@ namespace Dalronia.Publisher.Xml.Alt
             bool defaultBidiLevel = true;
             bool isFirst = true;
 
-            while (cursor.MoveNext(text.end, 0xffff))
+            while (cursor.MoveNext(text.EndCursor, 0xffff))
             {
                 // Characters failing this check contribute to no attribute and are not counted in
                 // total.
@@ -733,10 +733,10 @@ namespace Dalronia.Publisher.Xml.Alt
                 return;
 
             bool hasNoVisibleText = true;
-            FilteredCursor cursor = new FilteredCursor(graphic.Text.start);
+            FilteredCursor cursor = new FilteredCursor(graphic.Text.StartCursor);
             // Stops at the first character that passes the same n2328.n23CA filter WriteTextRuns
             // applies.
-            while (hasNoVisibleText && cursor.MoveNext(graphic.Text.end, 0xffff))
+            while (hasNoVisibleText && cursor.MoveNext(graphic.Text.EndCursor, 0xffff))
                 hasNoVisibleText = !cursor.n2328.n23CA;
             if (hasNoVisibleText)
                 return;
