@@ -14,6 +14,8 @@ using ElementNode = Dalronia.Components.ElementNode;
 
 namespace Dalronia.Layout
 {
+	using LineCap2 = Dalronia.Drawing.LineCap2;
+
 	/// <summary>
 	/// VML границы фигуры.
 	/// </summary>
@@ -205,7 +207,7 @@ namespace Dalronia.Layout
 					pen.SetLineJoin(LineCap2.Square);
 					break;
 				case 0:
-					pen.SetLineJoin(LineCap2.Flat);
+					pen.SetLineJoin(LineCap2.Butt);
 					break;
 			}
 			if (this.dashes != null && this.dashes.Items.Count > 0)
