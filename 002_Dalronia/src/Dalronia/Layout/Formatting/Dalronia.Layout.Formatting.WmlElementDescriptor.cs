@@ -33,7 +33,7 @@ namespace Dalronia.Layout.Formatting
 					case ContentKind.Frame:
 						// Frames and spacers build fixed zero margins instead of calling the
 						// formatter.
-						return new BoxModel(box, new NodeBase(), new UniformBorderSet<Dalronia.Formatting.Margin>(new LengthMargin(0, false, true)));
+						return new BoxModel(box, new NodeBase(), new SingleValue<Dalronia.Formatting.Margin>(new LengthMargin(0, false, true)));
 
 					case ContentKind.Ancestor:
 					case ContentKind.Cell:
@@ -61,7 +61,7 @@ namespace Dalronia.Layout.Formatting
 						else if (this.Positioned)
 							return new BoxModel(box, new NodeBase(), SideMap<Dalronia.Formatting.Margin>.FromStartEnd(box.Parent.Edges,
 								new LengthMargin(0, false, true), new LengthMargin(0, false, true), new StackedMargin(FlowEmpty.Empty), new StackedMargin(FlowEmpty.Empty)));
-						else return new BoxModel(box, new NodeBase(), new UniformBorderSet<Dalronia.Formatting.Margin>(new LengthMargin(0, false, true)));
+						else return new BoxModel(box, new NodeBase(), new SingleValue<Dalronia.Formatting.Margin>(new LengthMargin(0, false, true)));
 				}
 			}
 		}
