@@ -15,7 +15,7 @@ namespace Dalronia
     using System.Text.RegularExpressions;
     using System.Xml;
     using FormatTemplate = Dalronia.Xml.ParseContext;
-    using FontStyle = Dalronia.Drawing.FontDefaults.FontStyle;
+    using FontStyle = Dalronia.Fonts.FontStyle;
 
     internal static partial class Utils
     {
@@ -384,13 +384,24 @@ namespace Dalronia
         }
 
         /// <summary>
-        /// Disposes res only when its reference count is exactly 0.
+        /// Disposes res only when its reference count is exactly 0 (ReferenceCount of an
+        /// IResettable, RefCount of an IReferenceCounted drawing object).
         /// </summary>
-        public static void ReleaseIfUnshared<T>(T res) where T: class, IResettable
+        public static void ReleaseIfUnshared<T>(T res) where T: class
         {
-            if (!ReferenceEquals(res, null) && (res.ReferenceCount == 0))
+            IResettable resettable = res as IResettable;
+            if (!ReferenceEquals(resettable, null) && (resettable.ReferenceCount == 0))
             {
-                res.Dispose();
+                resettable.Dispose();
+            }
+            IReferenceCounted counted = res as IReferenceCounted;
+            if (ReferenceEquals(resettable, null) && !ReferenceEquals(counted, null) && (counted.RefCount == 0))
+            {
+                IDisposable disposable = res as IDisposable;
+                if (disposable != null)
+                {
+                    disposable.Dispose();
+                }
             }
         }
 

@@ -16,6 +16,9 @@ namespace Dalronia.Drawing
 	{
 		double Width { get; }
 		double Height { get; }
+		/// <summary>The bitmap's size in pixels (the writers' downsampling resolution is pixels * 72 / size in points).</summary>
+		int PixelWidth { get; }
+		int PixelHeight { get; }
 		double DpiX { get; }
 		double DpiY { get; }
 		void Resize(int width, int height);

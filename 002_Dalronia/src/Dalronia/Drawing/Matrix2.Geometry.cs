@@ -29,6 +29,14 @@ namespace Dalronia.Drawing
 			return matrix.Transform(point.X, point.Y);
 		}
 
+		/// <summary>The point mapped through the matrix (the page writers' form).</summary>
+		public static PointD Transform(this Matrix2 matrix, PointD point)
+		{
+			double x = point.X, y = point.Y;
+			matrix.Transform(ref x, ref y);
+			return new PointD(x, y);
+		}
+
 		public static Vector Transform(this Matrix2 matrix, double x, double y)
 		{
 			matrix.Transform(ref x, ref y);

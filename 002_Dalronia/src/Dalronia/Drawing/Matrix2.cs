@@ -144,6 +144,28 @@ namespace Dalronia.Drawing
 			dx = newX;
 		}
 
+		/// <summary>A length mapped through the matrix: the length of (length, 0) mapped without the offsets.</summary>
+		public double TransformDistance(double length)
+		{
+			double dx = length, dy = 0d;
+			TransformDistance(ref dx, ref dy);
+			return Math.Sqrt(dx * dx + dy * dy);
+		}
+
+		/// <summary>A matrix is not changed once made, so the copy is the matrix itself.</summary>
+		public Matrix2 Clone()
+		{
+			return this;
+		}
+
+		/// <summary>True when every component of the two matrices differs by no more than tolerance.</summary>
+		public bool Equals(Matrix2 other, double tolerance)
+		{
+			return other != null && Math.Abs(other.m11 - m11) <= tolerance && Math.Abs(other.m12 - m12) <= tolerance
+				&& Math.Abs(other.m21 - m21) <= tolerance && Math.Abs(other.m22 - m22) <= tolerance
+				&& Math.Abs(other.offsetX - offsetX) <= tolerance && Math.Abs(other.offsetY - offsetY) <= tolerance;
+		}
+
 		public static Matrix2 Translation(double dx, double dy)
 		{
 			return new Matrix2(1d, 0d, 0d, 1d, dx, dy);

@@ -579,7 +579,7 @@ namespace Dalronia.Layout.Formatting
 					{
 						// Positions without a cell get an empty border on every side, so the table
 						// has no gaps in its border grid.
-						table.Borders[i, j] = new TableContent.CellBorder(new SideMap<Border>(borderEmpty, borderEmpty));
+						table.CellBorders[i, j] = new TableContent.CellBorder(new SideMap<Border>(borderEmpty, borderEmpty));
 					}
 					else
 					{
@@ -597,7 +597,7 @@ namespace Dalronia.Layout.Formatting
 
 						SideMap<Border> border = new SideMap<Border>(borderT, borderB, borderR, borderL);
 
-						table.Borders[i, j] = new TableContent.CellBorder(border);
+						table.CellBorders[i, j] = new TableContent.CellBorder(border);
 					}
 				}
 			}
@@ -636,7 +636,7 @@ namespace Dalronia.Layout.Formatting
 						// The row height is stored under Ratio, and GetCellSpacing later reads it
 						// back as the cell's bottom spacing.
 						vel.Set<double>(Keys.Ratio, sheet.RowHeights[range.FirstRow + i]);
-						table.Borders[i, j] = new TableContent.CellBorder(borders);
+						table.CellBorders[i, j] = new TableContent.CellBorder(borders);
 					}
 				}
 			}
