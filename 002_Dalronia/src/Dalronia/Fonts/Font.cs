@@ -330,6 +330,13 @@ namespace Dalronia.Fonts {
 			}
 		}
 
+		/// <summary>The font's name (the full name) that a face read from its file takes when the file gives none.</summary>
+		public string FontName {
+			get {
+				return FullName;
+			}
+		}
+
 		public Dalronia.Fonts.FontKey Glyphs2 {
 			get {
 				if (glyphSelector == null) {
@@ -679,6 +686,13 @@ namespace Dalronia.Fonts {
 				}
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// Creates a new font from an open stream (a face's font file, FontKey.Load).
+		/// </summary>
+		public static Font Load(Stream stream) {
+			return Create(new Dalronia.IO.FileProvider(false).Create(stream));
 		}
 
 		/// <summary>
