@@ -144,7 +144,7 @@ namespace Dalronia.Text
 
 			if (fileStream != null)
 			{
-				UnicodeTableReader reader = new UnicodeTableReader();
+				CharacterInfoReader reader = new CharacterInfoReader();
 				reader.ReadTable(fileStream, ref Table);
 			}
 		}
@@ -163,7 +163,7 @@ namespace Dalronia.Text
 				dataCopy[i] = new CharacterInfo();
 			}
    
-			UnicodeTableReader.LoadResources(dataCopy);
+			CharacterInfoReader.LoadResources(dataCopy);
    
 			Dictionary<string, List<Range>> rangesInfo = new Dictionary<string, List<Range>>();
    

@@ -5,7 +5,7 @@ namespace Dalronia.Text {
     using System.Text;
     using Dalronia.Collections;
 
-    internal class UnicodeTableReader {
+    internal class CharacterInfoReader {
         
         private const int BufferSize   = 4096;
 
@@ -15,10 +15,10 @@ namespace Dalronia.Text {
         protected int    Position;
         protected Stream Input;
 
-        public UnicodeTableReader(): this(null) {
+        public CharacterInfoReader(): this(null) {
         }
 
-        public UnicodeTableReader(Stream stream) {
+        public CharacterInfoReader(Stream stream) {
             this.Input   = stream;
             this.ChunkSize = BufferSize;
             this.Position  = BufferSize;
@@ -296,7 +296,7 @@ namespace Dalronia.Text {
             hashtable.Add("Numeric"     , 5);
             while (ReadLine(out startCode, out endCode, stream, out breakType, hashtable, stringBuilder)) {
                 for(int i = startCode; i <= endCode; i++) {
-                    table[i].script  = (byte)breakType.code;
+                    table[i].script  = (byte)breakType.Code;
                 }
             }
             stream.Close();
@@ -391,7 +391,7 @@ namespace Dalronia.Text {
             hashtable.Add("T"        , 6);
             while (ReadLine(out startCode, out endCode, stream, out breakType, hashtable, stringBuilder)) {
                 for (int i = startCode; i <= endCode; i++) {
-                    table[i].block = (byte)breakType.code;
+                    table[i].block = (byte)breakType.Code;
                 }
             }
             stream.Close();
@@ -441,7 +441,7 @@ namespace Dalronia.Text {
             hashtable.Add("ZW" , 8);
             while (ReadLine(out startCode, out endCode, stream, out breakType, hashtable, stringBuilder)) {
                 for (int i = startCode; i <= endCode; i++) {
-                    table[i].bidiClass = (byte)breakType.code;
+                    table[i].bidiClass = (byte)breakType.Code;
                 }
             }
             stream.Close();
@@ -522,7 +522,7 @@ namespace Dalronia.Text {
             hashtable.Add("Zzzz"               , 999);
             while (ReadLine(out startCode, out endCode, stream, out breakType, hashtable, stringBuilder)) {
                 for (int i = startCode; i <= endCode; i++) {
-                    table[i].Category = (CharacterCode)breakType.code;
+                    table[i].Category = (CharacterCode)breakType.Code;
                 }
             }
             stream.Close();
@@ -542,7 +542,7 @@ namespace Dalronia.Text {
             hashtable.Add("W"           , 3);
             while (ReadLine(out startCode, out endCode, stream, out breakType, hashtable, stringBuilder)) {
                 for (int i = startCode; i <= endCode; i++) {
-                    table[i].plane  = (byte)breakType.code;
+                    table[i].plane  = (byte)breakType.Code;
                 }
             }
             stream.Close();
@@ -575,7 +575,7 @@ namespace Dalronia.Text {
             hashtable.Add("WS"   , 17);
             while (ReadLine(out startCode, out endCode, stream, out breakType, hashtable, stringBuilder)) {
                 for (int i = startCode; i <= endCode; i++) {
-                    table[i].flags  = (byte)breakType.code;
+                    table[i].flags  = (byte)breakType.Code;
                 }
             }
             stream.Close();
@@ -675,6 +675,20 @@ namespace Dalronia.Text {
                 SkipLine(stream, tmp);
             }
             return false;
+        }
+    }
+
+    /// <summary>
+    /// The names this reader gives the tag table: Add(name, code) registers a tag, Lookup(name)
+    /// gives the tag of a name (Register and Intern of Dalronia.Collections.TagTable).
+    /// </summary>
+    internal static class CharacterInfoTags {
+        public static Tag Add(this TagTable tags, string key, int code) {
+            return tags.Register(key, code);
+        }
+
+        public static Tag Lookup(this TagTable tags, string key) {
+            return tags.Intern(key);
         }
     }
 }
