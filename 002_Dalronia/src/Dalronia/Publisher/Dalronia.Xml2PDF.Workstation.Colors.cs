@@ -84,4 +84,41 @@ namespace Dalronia.Drawing.Colors {
       return ArrayHelper.GetHashCode<double>(whitePoint) ^ ArrayHelper.GetHashCode<double>(blackPoint) ^ ArrayHelper.GetHashCode<double>(gamma) ^ ArrayHelper.GetHashCode<double>(matrix);
     }
   }
+  /// <summary>
+  /// The one-component calibrated space (PDF CalGray): the writers read its white point, black point
+  /// and gamma (PdfResources, AltWriter).
+  /// </summary>
+  public class CalGrayColorSpace : IndexedMapping {
+    private readonly double[] whitePoint;
+    private readonly double[] blackPoint;
+    private readonly double gamma;
+
+    public CalGrayColorSpace(double[] whitePoint, double[] blackPoint, double gamma) : base(new double[] { 0d, 1d }) {
+      this.whitePoint = whitePoint;
+      this.blackPoint = blackPoint;
+      this.gamma = gamma;
+    }
+
+    public double[] WhitePoint { get { return whitePoint; } }
+    public double[] BlackPoint { get { return blackPoint; } }
+    public double Gamma { get { return gamma; } }
+    public override int ComponentCount { get { return 1; } }
+    public override bool IsAdditive { get { return true; } }
+    public override NamedColor Type { get { return NamedColor.CalGray; } }
+
+    public override bool Equals(ColorSpace other) {
+      CalGrayColorSpace calGray = other as CalGrayColorSpace;
+      if (object.ReferenceEquals(calGray, null)) {
+        return false;
+      }
+      if (object.ReferenceEquals(calGray, this)) {
+        return true;
+      }
+      return gamma == calGray.gamma && ArrayHelper.Equals<double>(whitePoint, calGray.whitePoint) && ArrayHelper.Equals<double>(blackPoint, calGray.blackPoint);
+    }
+
+    public override int GetHashCode() {
+      return ArrayHelper.GetHashCode<double>(whitePoint) ^ ArrayHelper.GetHashCode<double>(blackPoint) ^ gamma.GetHashCode();
+    }
+  }
 }

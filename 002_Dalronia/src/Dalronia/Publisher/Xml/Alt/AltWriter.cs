@@ -20,6 +20,9 @@ namespace Dalronia.Publisher.Xml.Alt
     using StreamWriter = System.IO.StreamWriter;
     using ProcessOptions = Dalronia.BoundingBox;
     using FillOptions = Dalronia.Publisher.Graphics.FillOptions;
+    using IDrawingSurface = Dalronia.Drawing.IImageResource;
+    using RgbColor = Dalronia.Drawing.Colors.CalGrayColorSpace;
+    using GrayColor = Dalronia.Drawing.Colors.LabColorSpace;
     /// <summary>
     ///   Переносит изображения страниц в формат ALT.
     /// </summary>
@@ -55,7 +58,7 @@ namespace Dalronia.Publisher.Xml.Alt
         public AltWriter(PublishingContext context)
             : base(context, ElementNames)
         {
-            Configuration = context.configuration[PageSetting.n2376];
+            Configuration = context.configuration[PageSetting.AltOutput];
         }
 
         protected override bool AlwaysWriteFill
@@ -68,9 +71,9 @@ namespace Dalronia.Publisher.Xml.Alt
         /// </summary>
         protected override bool SkipEmptyText
         {
-            // Comes from the n2378 setting. WriteTextRuns uses it to add the glyphs attribute, and
+            // Comes from the EmbedFonts setting. WriteTextRuns uses it to add the glyphs attribute, and
             // WriteFonts uses it to embed italic fonts.
-            get { return ((AltOutput)Configuration).n2378; }
+            get { return ((AltOutput)Configuration).EmbedFonts; }
         }
 
         /// <summary>
@@ -80,7 +83,7 @@ namespace Dalronia.Publisher.Xml.Alt
         {
             // When true, WriteImages embeds each image as base64 JPEG data instead of writing its
             // BaseURI.
-            get { return ((AltOutput)Configuration).n237A; }
+            get { return ((AltOutput)Configuration).EmbedImages; }
         }
 
         /// <summary>
@@ -109,18 +112,18 @@ namespace Dalronia.Publisher.Xml.Alt
             // export.
             switch (color.ColorSpace.Type)
             {
-                case NamedColor.n238B:
-                case NamedColor.n238C:
-                case NamedColor.n238A:
+                case NamedColor.DeviceGray:
+                case NamedColor.DeviceRgb:
+                case NamedColor.DeviceCmyk:
                 case NamedColor.CalGray:
                 case NamedColor.CalRgb:
                 case NamedColor.Gradient:
                 case NamedColor.Lab:
-                case NamedColor.n238D:
-                case NamedColor.n238E:
+                case NamedColor.IccBased:
+                case NamedColor.Shading:
                 case NamedColor.Tiling:
-                case NamedColor.n238F:
-                case NamedColor.n2389:
+                case NamedColor.Separation:
+                case NamedColor.DeviceN:
                     builder.Append('{');
                     builder.Append(this[color.ColorSpace]);
                     // Components are left out when Components is null; the closing parenthesis carries
@@ -134,10 +137,10 @@ namespace Dalronia.Publisher.Xml.Alt
                     builder.Append("}");
                     break;
 
-                case NamedColor.n22D3:
-                case NamedColor.n22D4:
-                case NamedColor.n22D2:
-                case NamedColor.n2006:
+                case NamedColor.Gray:
+                case NamedColor.Rgb:
+                case NamedColor.Cmyk:
+                case NamedColor.Named:
                     builder.Append(this[color.ColorSpace]);
                     builder.Append('(');
                     // Unlike the braced group, Components is appended unconditionally here.
@@ -250,7 +253,7 @@ namespace Dalronia.Publisher.Xml.Alt
                     writer.WriteAttributeString("type", "jpg");
 
                     MemoryStream stream = new MemoryStream();
-                    pair.Key.n23A0().Save(stream, ImageFormat.Jpeg);
+                    pair.Key.ToImage().Save(stream, ImageFormat.Jpeg);
                     stream.Seek(0, SeekOrigin.Begin);
 
                     int count = 0;
@@ -312,13 +315,13 @@ namespace Dalronia.Publisher.Xml.Alt
                         writer.WriteAttributeString("id", pair.Value);
                         var calGray = (RgbColor)(pair.Key);
                         builder.Length = 0;
-                        Utils.AppendDoubleArray(calGray.n227D, builder, " ", Precision);
+                        Utils.AppendDoubleArray(calGray.WhitePoint, builder, " ", Precision);
                         writer.WriteAttributeString("white-point", builder.ToString());
                         builder.Length = 0;
-                        Utils.AppendDoubleArray(calGray.n2280, builder, " ", Precision);
+                        Utils.AppendDoubleArray(calGray.BlackPoint, builder, " ", Precision);
                         writer.WriteAttributeString("black-point", builder.ToString());
                         builder.Length = 0;
-                        Utils.AppendDouble(calGray.n2283, builder, Precision);
+                        Utils.AppendDouble(calGray.Gamma, builder, Precision);
                         writer.WriteAttributeString("gamma", builder.ToString());
                         writer.WriteEndElement();
                         break;
@@ -342,9 +345,9 @@ namespace Dalronia.Publisher.Xml.Alt
                         writer.WriteEndElement();
                         break;
 
-                    case NamedColor.n238D:
-                    case NamedColor.n238E:
-                    case NamedColor.n2389:
+                    case NamedColor.IccBased:
+                    case NamedColor.Shading:
+                    case NamedColor.DeviceN:
                         throw new NotSupportedException();
 
                     case NamedColor.Lab:
@@ -352,13 +355,13 @@ namespace Dalronia.Publisher.Xml.Alt
                         writer.WriteAttributeString("id", pair.Value);
                         GrayColor lab = (GrayColor) pair.Key;
                         builder.Length = 0;
-                        Utils.AppendDoubleArray(lab.n227D, builder, " ", Precision);
+                        Utils.AppendDoubleArray(lab.ChannelA, builder, " ", Precision);
                         writer.WriteAttributeString("white-point", builder.ToString());
                         builder.Length = 0;
-                        Utils.AppendDoubleArray(lab.n2280, builder, " ", Precision);
+                        Utils.AppendDoubleArray(lab.ChannelB, builder, " ", Precision);
                         writer.WriteAttributeString("black-point", builder.ToString());
                         builder.Length = 0;
-                        Utils.AppendDoubleArray(lab.n2286, builder, " ", Precision);
+                        Utils.AppendDoubleArray(lab.ChannelC, builder, " ", Precision);
                         writer.WriteAttributeString("range", builder.ToString());
                         writer.WriteEndElement();
                         break;
@@ -400,7 +403,7 @@ namespace Dalronia.Publisher.Xml.Alt
                         writer.WriteEndElement();
                         break;
 
-                    case NamedColor.n238F:
+                    case NamedColor.Separation:
                         throw new NotSupportedException();
 
                     default:
@@ -465,7 +468,7 @@ namespace Dalronia.Publisher.Xml.Alt
                 return;
 
             writer.WriteAttributeString("fill", this[fill.Color]);
-            double opacity = fill.FillColor.n23BA;
+            double opacity = fill.FillColor.Alpha;
             // Opaque fills omit fill-opacity; lower values are written with two decimal digits.
             if (opacity < 1)
                 writer.WriteAttributeString("fill-opacity", Utils.FormatDouble(opacity, 2));
@@ -500,7 +503,7 @@ namespace Dalronia.Publisher.Xml.Alt
             int hScalingCount = 0;
             int bidiLevelCount = 0;
             int glyphModeCount = 0;
-            // Counts only characters that pass the n2328.n23CA check, the same ones appended to
+            // Counts only characters that pass the Character.IsVisible check, the same ones appended to
             // unicodes.
             int total = 0;
             FilteredCursor cursor = new FilteredCursor(text.StartCursor);
@@ -518,7 +521,7 @@ namespace Dalronia.Publisher.Xml.Alt
             {
                 // Characters failing this check contribute to no attribute and are not counted in
                 // total.
-                if (!cursor.n2328.n23CA)
+                if (!cursor.Character.IsVisible)
                     continue;
                 int changes = cursor.Categories;
                 if (isFirst)
@@ -526,9 +529,9 @@ namespace Dalronia.Publisher.Xml.Alt
                 total += 1;
                 // The subset index is stored in Selection, so the glyphs list below uses it
                 // instead of GlyphIndex.
-                if (SplitTextRuns && cursor.n142F.Font.IsBold)
-                    cursor.n142F.Selection = cursor.n142F.Font.GetSubsetIndex(cursor.n142F.GlyphIndex);
-                GlyphLayout layout = cursor.n142F;
+                if (SplitTextRuns && cursor.Style.Font.IsBold)
+                    cursor.Style.Selection = cursor.Style.Font.GetSubsetIndex(cursor.Style.GlyphIndex);
+                GlyphLayout layout = cursor.Style;
                 if (isFirst)
                 {
                     // The first glyph and font are written here because the change checks below
@@ -576,7 +579,7 @@ namespace Dalronia.Publisher.Xml.Alt
                     else if (emCount == 1)
                         ems.Append(';');
                     emCount = 1;
-                    ems.Append(Utils.FormatDouble(cursor.n1F76, Precision));
+                    ems.Append(Utils.FormatDouble(cursor.FontSize, Precision));
                 }
                 else
                 {
@@ -590,9 +593,9 @@ namespace Dalronia.Publisher.Xml.Alt
                         hScalings.Append(';');
                     hScalingCount = 1;
                     // Horizontal scaling defaults to 1; the other numeric properties default to 0.
-                    if (cursor.n2272 != 1)
+                    if (cursor.HorizontalScale != 1)
                         defaultHScaling = false;
-                    hScalings.Append(Utils.FormatDouble(cursor.n2272, Precision));
+                    hScalings.Append(Utils.FormatDouble(cursor.HorizontalScale, Precision));
                 }
                 else
                 {
@@ -605,9 +608,9 @@ namespace Dalronia.Publisher.Xml.Alt
                     else if (bidiLevelCount == 1)
                         bidiLevels.Append(';');
                     bidiLevelCount = 1;
-                    if (cursor.n226F != 0)
+                    if (cursor.Level != 0)
                         defaultBidiLevel = false;
-                    bidiLevels.Append(cursor.n226F);
+                    bidiLevels.Append(cursor.Level);
                 }
                 else
                 {
@@ -637,9 +640,9 @@ namespace Dalronia.Publisher.Xml.Alt
                     else if (riseCount == 1)
                         rises.Append(';');
                     riseCount = 1;
-                    if (cursor.n23D6 != 0)
+                    if (cursor.BaselineShift != 0)
                         defaultRise = false;
-                    rises.Append(Utils.FormatDouble(cursor.n23D6, Precision));
+                    rises.Append(Utils.FormatDouble(cursor.BaselineShift, Precision));
                 }
                 else
                 {
@@ -652,9 +655,9 @@ namespace Dalronia.Publisher.Xml.Alt
                     else if (kerningCount == 1)
                         kernings.Append(';');
                     kerningCount = 1;
-                    if (cursor.n2153 != 0)
+                    if (cursor.Kerning != 0)
                         defaultKerning = false;
-                    kernings.Append(Utils.FormatDouble(cursor.n2153, Precision));
+                    kernings.Append(Utils.FormatDouble(cursor.Kerning, Precision));
                 }
                 else
                 {
@@ -667,9 +670,9 @@ namespace Dalronia.Publisher.Xml.Alt
                     else if (wordSpacingCount == 1)
                         wordSpacings.Append(';');
                     wordSpacingCount = 1;
-                    if (cursor.n2269 != 0)
+                    if (cursor.WordSpacing != 0)
                         defaultWordSpacing = false;
-                    wordSpacings.Append(Utils.FormatDouble(cursor.n2269, Precision));
+                    wordSpacings.Append(Utils.FormatDouble(cursor.WordSpacing, Precision));
                 }
                 else
                 {
@@ -682,9 +685,9 @@ namespace Dalronia.Publisher.Xml.Alt
                     else if (charSpacingCount == 1)
                         charSpacings.Append(';');
                     charSpacingCount = 1;
-                    if (cursor.n226C != 0)
+                    if (cursor.CharSpacing != 0)
                         defaultCharSpacing = false;
-                    charSpacings.Append(Utils.FormatDouble(cursor.n226C, Precision));
+                    charSpacings.Append(Utils.FormatDouble(cursor.CharSpacing, Precision));
                 }
                 else
                 {
@@ -734,15 +737,15 @@ namespace Dalronia.Publisher.Xml.Alt
 
             bool hasNoVisibleText = true;
             FilteredCursor cursor = new FilteredCursor(graphic.Text.StartCursor);
-            // Stops at the first character that passes the same n2328.n23CA filter WriteTextRuns
+            // Stops at the first character that passes the same Character.IsVisible filter WriteTextRuns
             // applies.
             while (hasNoVisibleText && cursor.MoveNext(graphic.Text.EndCursor, 0xffff))
-                hasNoVisibleText = !cursor.n2328.n23CA;
+                hasNoVisibleText = !cursor.Character.IsVisible;
             if (hasNoVisibleText)
                 return;
 
             writer.WriteStartElement("text");
-            if (!Matrix2.n23E0(graphic.Transform))
+            if (!Matrix2.IsIdentity(graphic.Transform))
             {
                 // The graphic's transform is conjugated by the current matrix (M·T·M⁻¹). The order
                 // of the products matters, since matrix multiplication is not commutative.
@@ -794,7 +797,7 @@ namespace Dalronia.Publisher.Xml.Alt
 
         protected override void WriteDocumentPrologue(XmlWriter writer, Page page)
         {
-            writer.WriteAttributeString("bbox", page.n1EDD.ToString());
+            writer.WriteAttributeString("bbox", page.Bounds.ToString());
             writer.WriteAttributeString("label", page.Position.ToString());
         }
 
@@ -826,7 +829,7 @@ namespace Dalronia.Publisher.Xml.Alt
             // With EmitLabels set, the page is laid out before it is written.
             if (EmitLabels)
                 page.Layout();
-            n1EAA(xmlWriter, page);
+            WritePage(xmlWriter, page);
         }
 
         public override bool IsBusy
