@@ -374,7 +374,7 @@ namespace Dalronia.Publisher.Rendering
 			// The box corners are the extremes of the logo outline, x from 213.04785 to 453.6001
 			// and y from 324.50391 to 417.52783.
 			ProcessOptions logoBox = new ProcessOptions(213.04785, 417.52783, 453.6001, 324.50391);
-			PendingOps.Add(new PlacedElement(coordinateTransformation.Transform(logoBox), null, Host.Fonts.CreateFont("http://www.vendor.example/", null, true, null), null));
+			PendingOps.Add(new PlacedElement(coordinateTransformation.Transform(logoBox).BBox, null, Host.Fonts.CreateFont("http://www.vendor.example/", null, true, null), null));
 			_ = Bounds.Height;
 			double width = Bounds.Width;
 			// The footer uses 9 pt text, and its link box is 9 + 4 = 13 pt tall.
@@ -416,8 +416,8 @@ namespace Dalronia.Publisher.Rendering
 			SetOrigin(num13, y2);
 			MoveTo(x2, y2);
 			StrokePath();
-			// Layout runs after both DrawText calls and uses the link resource for its final step.
-			textLayout.Layout(0, false, Resources.Link);
+			// Layout runs after both DrawText calls and resolves fonts through the resources' resolver.
+			textLayout.Layout(0, false, Resources.Resolver);
 			// The link box starts at the bottom edge and the product name's x, and measures 66 by
 			// 13 pt, so it covers the name and its underline.
 			ProcessOptions linkBox = new ProcessOptions(x3, y3, x3 + num12, y3 + num9);
