@@ -14,6 +14,7 @@ namespace Dalronia.Publisher.Xps.Signing
 {
     using PageBounds = Dalronia.BoundingBox;
     using IDrawingSurface = Dalronia.Drawing.IImageResource;
+    using IRectangleGeometry = Dalronia.IBoxGeometry;
     using Formatting = System.Xml.Formatting;
     using SideNames = Dalronia.Formatting.Layout.Direction;
     public class XpsWriter : XamlRenderer
@@ -686,7 +687,7 @@ namespace Dalronia.Publisher.Xps.Signing
 
                 matrix.Multiply(transform);
 
-                writer.WriteAttributeString("Data", FormatRectangle(matrix.Transform(element.Position)));
+                writer.WriteAttributeString("Data", FormatRectangle(matrix.Transform(element.Position.Bounds)));
 
                 // A FontResource anchor carries an external URI. Any other anchor is cast to
                 // ImageResource, so an anchor of a third type throws InvalidCastException.
@@ -722,21 +723,21 @@ namespace Dalronia.Publisher.Xps.Signing
                 StringBuilder sb = new StringBuilder();
 
                 sb.Append("M ");
-                Utils.AppendDouble(rect.X1, sb, 4);
+                Utils.AppendDouble(rect.InnerLeft, sb, 4);
                 sb.Append(',');
-                Utils.AppendDouble(rect.Y1, sb, 4);
+                Utils.AppendDouble(rect.InnerTop, sb, 4);
                 sb.Append(" L ");
-                Utils.AppendDouble(rect.X2, sb, 4);
+                Utils.AppendDouble(rect.InnerRight, sb, 4);
                 sb.Append(',');
-                Utils.AppendDouble(rect.Y2, sb, 4);
+                Utils.AppendDouble(rect.InnerBottom, sb, 4);
                 sb.Append(" L ");
-                Utils.AppendDouble(rect.X3, sb, 4);
+                Utils.AppendDouble(rect.OuterLeft, sb, 4);
                 sb.Append(',');
-                Utils.AppendDouble(rect.Y3, sb, 4);
+                Utils.AppendDouble(rect.OuterTop, sb, 4);
                 sb.Append(" L ");
-                Utils.AppendDouble(rect.X4, sb, 4);
+                Utils.AppendDouble(rect.OuterRight, sb, 4);
                 sb.Append(',');
-                Utils.AppendDouble(rect.Y4, sb, 4);
+                Utils.AppendDouble(rect.OuterBottom, sb, 4);
                 sb.Append(" Z ");
 
                 return sb.ToString();
