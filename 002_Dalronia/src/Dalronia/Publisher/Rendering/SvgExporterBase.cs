@@ -709,9 +709,9 @@ namespace Dalronia.Publisher.Rendering
 				return;
 			}
 
-			// The stroke color is written when it is not the default, or always when
+			// The stroke color is written when it is not the default (all components zero), or always when
 			// AlwaysWriteFill is true.
-			if (!stroke.Color.IsDefault || AlwaysWriteFill)
+			if (!stroke.Color.IsZero || AlwaysWriteFill)
 			{
 				WriteAttribute(writer, DrawingCommand.Stroke, this[stroke.Color]);
 			}
