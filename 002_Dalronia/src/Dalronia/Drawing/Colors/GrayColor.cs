@@ -1,11 +1,12 @@
 namespace Dalronia.Drawing.Colors
 {
     using System;
+    using ArrayHelper = Dalronia.Utils;
 
     /// <summary>
-    /// Three-channel colour space; its three arrays alone decide equality and hashing.
+    /// Three-channel colour space (Lab: white point, black point, range); its three arrays alone decide equality and hashing.
     /// </summary>
-    public class GrayColor : IndexedMapping
+    public class LabColorSpace : IndexedMapping
     {
         private readonly double[] min;
         private readonly double[] max;
@@ -14,7 +15,7 @@ namespace Dalronia.Drawing.Colors
         /// <summary>
         /// The arrays are stored, not copied; the base gets the same six values for every instance.
         /// </summary>
-        public GrayColor(double[] min, double[] max, double[] ranges)
+        public LabColorSpace(double[] min, double[] max, double[] ranges)
             : base(new[] { 0.0, 100.0, -100.0, 100.0, -100.0, 100.0 })
         {
             this.min = min;
@@ -27,19 +28,19 @@ namespace Dalronia.Drawing.Colors
             get { return NamedColor.Triple; }
         }
 
-        public override int Dimensions
+        public override int ComponentCount
         {
             get { return 3; }
         }
 
-        public override bool IsNormalized
+        public override bool IsAdditive
         {
             get { throw new Exception(); }
         }
 
         public override bool Equals(ColorSpace colorSpace)
         {
-            GrayColor atl = colorSpace as GrayColor;
+            LabColorSpace atl = colorSpace as LabColorSpace;
 
             if (ReferenceEquals(atl, null))
                 return false;
