@@ -3,6 +3,8 @@ using IFontInfo = Dalronia.Fonts.IFontStamp;
 using IStreamEncoder = Dalronia.PDF.IPdfEncoder;
 using StreamKind = Dalronia.PDF.ObjectKind;
 using ResourceDictionary = Dalronia.Pdf.PdfResources;
+using Encoding = System.Text.Encoding;
+using GrayscaleColorSpace = Dalronia.Drawing.Colors.DeviceGray;
 using PathBuilder = Dalronia.Drawing.PathBuilder;
 using System;
 using System.Collections;
@@ -564,8 +566,8 @@ namespace Dalronia.Pdf
             var closed = Write(item.Path);
 
             var clipPath = item.Path as ClipPath<double>;
-            if (clipPath != null && !string.IsNullOrEmpty(clipPath.Description))
-                writer.Content.Comment(clipPath.Description);
+            if (clipPath != null && !string.IsNullOrEmpty(clipPath.Label))
+                writer.Content.Comment(clipPath.Label);
 
             var hasFill = item.Fill != null && !IsInvisible(item.Fill.FillColor);
             var hasStroke = item.Stroke != null && !IsInvisible(item.Stroke.color);
@@ -1165,7 +1167,7 @@ namespace Dalronia.Pdf
                         {
                             var destination =
                                 ((Dalronia.Drawing.Layout.Actions.ImageResource) element.Anchor).Target as
-                                    ExplicitDestination;
+                                    Dalronia.Drawing.Layout.ExplicitDestination;
 
                             writer.CurrentDictionary.BeginArray("/Dest");
                             if (destination != null)
@@ -1174,30 +1176,30 @@ namespace Dalronia.Pdf
 
                                 switch (destination.Fit)
                                 {
-                                    case ExplicitDestination.FitType.Fit:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.Fit:
                                         writer.CurrentArray.AddName("/Fit");
                                         break;
 
-                                    case ExplicitDestination.FitType.FitB:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.FitB:
                                         writer.CurrentArray.AddName("/FitB");
                                         break;
 
-                                    case ExplicitDestination.FitType.FitBH:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.FitBH:
                                         writer.CurrentArray.AddName("/FitBH");
                                         writer.CurrentArray.AddNumber(destination.Top);
                                         break;
 
-                                    case ExplicitDestination.FitType.FitBV:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.FitBV:
                                         writer.CurrentArray.AddName("/FitBV");
                                         writer.CurrentArray.AddNumber(destination.Left);
                                         break;
 
-                                    case ExplicitDestination.FitType.FitH:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.FitH:
                                         writer.CurrentArray.AddName("/FitH");
                                         writer.CurrentArray.AddNumber(destination.Top);
                                         break;
 
-                                    case ExplicitDestination.FitType.FitR:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.FitR:
                                         writer.CurrentArray.AddName("/FitR");
                                         writer.CurrentArray.AddNumber(destination.Left);
                                         writer.CurrentArray.AddNumber(destination.Bottom);
@@ -1205,12 +1207,12 @@ namespace Dalronia.Pdf
                                         writer.CurrentArray.AddNumber(destination.Top);
                                         break;
 
-                                    case ExplicitDestination.FitType.FitV:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.FitV:
                                         writer.CurrentArray.AddName("/FitV");
                                         writer.CurrentArray.AddNumber(destination.Left);
                                         break;
 
-                                    case ExplicitDestination.FitType.Xyz:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.Xyz:
                                         writer.CurrentArray.AddName("/XYZ");
                                         writer.CurrentArray.AddNumber(destination.Left);
                                         writer.CurrentArray.AddNumber(destination.Top);
@@ -1316,15 +1318,15 @@ namespace Dalronia.Pdf
 
                 switch (bookmark.Style)
                 {
-                    case FontStyle2.Italic:
+                    case Dalronia.Drawing.Destinations.FontStyle2.Italic:
                         writer.CurrentDictionary.AddNumber("/F", 1);
                         break;
 
-                    case FontStyle2.Bold:
+                    case Dalronia.Drawing.Destinations.FontStyle2.Bold:
                         writer.CurrentDictionary.AddNumber("/F", 2);
                         break;
 
-                    case FontStyle2.BoldItalic:
+                    case Dalronia.Drawing.Destinations.FontStyle2.BoldItalic:
                         writer.CurrentDictionary.AddNumber("/F", 3);
                         break;
                 }
@@ -1939,14 +1941,14 @@ namespace Dalronia.Pdf
                 foreach (var page in context.Pages)
                 {
                     WritePage(page);
-                    logger.Progress(step);
+                    logger.AdvanceProgress(step);
                 }
 
                 Finish();
             }
             catch (Exception ex)
             {
-                logger.Error(ex, taskId);
+                logger.FailTask(ex, taskId);
                 throw;
             }
 
@@ -2019,12 +2021,12 @@ namespace Dalronia.Pdf
             var settings = new PdfSigner.SignerSettings();
 
             if (SignDocument && !string.IsNullOrEmpty(options.Security.CertificatePath) &&
-                !string.IsNullOrEmpty(options.Security.Password) && settings.LoadCertificate(options.Security.CertificatePath, options.Security.Password))
+                !string.IsNullOrEmpty(options.Security.CertificatePassword) && settings.LoadCertificate(options.Security.CertificatePath, options.Security.CertificatePassword))
             {
-                settings.ContactInfo = options.Security.ContactInfo;
-                settings.Location = options.Security.Location;
+                settings.ContactInfo = options.Security.SignerContactInfo;
+                settings.Location = options.Security.SignerLocation;
                 settings.SignerName = options.Security.SignerName;
-                settings.Reason = options.Security.Reason;
+                settings.Reason = options.Security.SigningReason;
 
                 signer =
                     new PdfSigner
@@ -2075,7 +2077,7 @@ namespace Dalronia.Pdf
                 string ownerPassword;
                 uint permissions;
                 bool encrypt;
-                options.Security.GetEncryption(out userPassword, out ownerPassword, out permissions, out encrypt);
+                options.Security.ResolveEncryption(out userPassword, out ownerPassword, out permissions, out encrypt);
                 if (encrypt)
                 {
                     if (conformance is DefaultIntent)

@@ -17,6 +17,7 @@ using Dalronia.Publisher.Graphics;
 using TreeSource = Dalronia.Drawing.OptionalContent.OptionalContentGroup;
 using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
 using VisibilityExpression = Dalronia.Drawing.OptionalContent.VisibilityExpression;
+using GrayscaleColorSpace = Dalronia.Drawing.Colors.DeviceGray;
 
 namespace Dalronia.Pdf
 {
@@ -192,7 +193,7 @@ namespace Dalronia.Pdf
 			writer.EndObject();
 		}
 
-		internal void RegisterProperty(IVisibilityRule ocg)
+		internal void AddOptionalContent(IVisibilityRule ocg)
 		{
 			DeferredWrite oc = writer.GetReference(ocg);
 			if (ocg is TreeSource)

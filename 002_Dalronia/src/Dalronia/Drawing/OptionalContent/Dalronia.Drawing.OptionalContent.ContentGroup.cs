@@ -143,9 +143,9 @@ namespace Dalronia.Drawing.OptionalContent
 			set { references = value; }
 		}
 
-		private OCGroupNode order = new OCGroupNode("", null);
+		private Dalronia.Drawing.Rendering.TreeNode2 order = new Dalronia.Drawing.Rendering.TreeNode2("", null);
 
-		internal OCGroupNode Order
+		internal Dalronia.Drawing.Rendering.TreeNode2 Order
 		{
 			get { return order; }
 			set { order = value; }
