@@ -5,6 +5,7 @@ using StreamKind = Dalronia.PDF.ObjectKind;
 using ResourceDictionary = Dalronia.Pdf.PdfResources;
 using Encoding = System.Text.Encoding;
 using GrayscaleColorSpace = Dalronia.Drawing.Colors.DeviceGray;
+using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 using PathBuilder = Dalronia.Drawing.PathBuilder;
 using System;
 using System.Collections;
@@ -25,7 +26,6 @@ using Dalronia.Drawing.Layout;
 using Dalronia.Fonts;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Configuration;
-using Dalronia.Publisher.Formatting;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Collections;
 using Dalronia.Publisher.Graphics;
@@ -1981,7 +1981,7 @@ namespace Dalronia.Pdf
             switch (element.Kind)
             {
                 case GraphicsItemKind.Group:
-                    foreach (var child in ((GraphicsGroup) element).Items)
+                    foreach (GraphicsElement child in ((GraphicsGroup) element).Items)
                         PrepareFonts(child);
                     break;
 
@@ -2064,7 +2064,7 @@ namespace Dalronia.Pdf
                 var idSource = new StringBuilder();
                 idSource.Append("");
 
-                var created = ((FormattingContext) context.configuration[PageSetting.RenderSettingKey]).Created;
+                var created = ((FormattingContext) context.configuration[PageSetting.RenderSettingKey]).CreationTime;
                 if (string.IsNullOrEmpty(created) || !DateTime.TryParse(created, out creationDate))
                     creationDate = DateTime.Now;
                 idSource.Append(creationDate.ToString());

@@ -33,6 +33,9 @@ namespace Dalronia.Publisher.Events
 		LayoutAttribute,
 
 		Warning,
+
+		/// <summary>A setting of the output that cannot be applied (the PDF writer's conformance settings).</summary>
+		InvalidSetting,
 	}
 
 	public enum LogSeverity
