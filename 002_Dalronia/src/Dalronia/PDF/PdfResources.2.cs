@@ -721,7 +721,7 @@ namespace Dalronia.Pdf
 
                 // For a CMYK conformance other than the default intent, pixels are converted to
                 // four components and JPEG is not used.
-                bool color2gs = !(writer.DocumentWriter.conformance is DefaultIntent) && writer.DocumentWriter.conformance.ColorSpace == "CMYK";
+                bool color2gs = !(writer.DocumentWriter.conformance is DefaultIntent) && writer.DocumentWriter.conformance.ColorModel == "CMYK";
                 if (hasColorSpace || color2gs)
                 {
                     // A source flagged as gray is written with one byte per pixel, the plain mean
@@ -755,7 +755,7 @@ namespace Dalronia.Pdf
                                 }
                                 else if (color2gs)
                                 {
-                                    ColorValue color = writer.DocumentWriter.conformance.ConvertColor(new ColorValue(RgbColorSpace.Instance,
+                                    ColorValue color = writer.DocumentWriter.conformance.ConvertForConformance(new ColorValue(RgbColorSpace.Instance,
                                         new double[] { c.R, c.G, c.B }));
                                     buffer1.WriteByte((byte)color.Components[0]);
                                     buffer1.WriteByte((byte)color.Components[1]);

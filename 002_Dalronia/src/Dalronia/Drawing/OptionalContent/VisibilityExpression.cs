@@ -29,6 +29,14 @@ namespace Dalronia.Drawing.OptionalContent {
 		}
 
 		/// <summary>
+		/// The mode under the name of its PDF operator (/P policy or /VE operator): Transient is
+		/// And, Inverted is Or, Composite is Not.
+		/// </summary>
+		public VisibilityOperation Operation {
+			get { return (VisibilityOperation)mode; }
+		}
+
+		/// <summary>
 		/// Rewrites the four Any/All modes in place into Transient, Inverted or Composite; calling
 		/// it again changes nothing.
 		/// </summary>
@@ -95,6 +103,16 @@ namespace Dalronia.Drawing.OptionalContent {
 			Transient = 4,
 			Inverted = 5,
 			Composite = 6
+		}
+
+		public enum VisibilityOperation {
+			AnyOn = ExpressionMode.AnyOn,
+			AnyOff = ExpressionMode.AnyOff,
+			AllOn = ExpressionMode.AllOn,
+			AllOff = ExpressionMode.AllOff,
+			And = ExpressionMode.Transient,
+			Or = ExpressionMode.Inverted,
+			Not = ExpressionMode.Composite
 		}
 	}
 }
