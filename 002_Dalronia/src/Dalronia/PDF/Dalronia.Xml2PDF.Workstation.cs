@@ -6,6 +6,7 @@ using ResourceDictionary = Dalronia.Pdf.PdfResources;
 using Encoding = System.Text.Encoding;
 using GrayscaleColorSpace = Dalronia.Drawing.Colors.DeviceGray;
 using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
+using ViewPrintFlags = Dalronia.Drawing.OptionalContent.ContentUsage;
 using PathBuilder = Dalronia.Drawing.PathBuilder;
 using System;
 using System.Collections;

@@ -98,7 +98,7 @@ namespace Dalronia.Drawing.OptionalContent
 		/// group to be displayed. A value of false should cause the content controlled
 		/// by this group to be hidden.
 		/// </summary>
-		public bool? IsVisible
+		public bool? BaseState
 		{
 			get
 			{
@@ -111,7 +111,7 @@ namespace Dalronia.Drawing.OptionalContent
 			}
 
 		}
-		internal Dalronia.Collections.TagMap<OptionalContentGroup, bool> lockStates = new Dalronia.Collections.TagMap<OptionalContentGroup, bool>();
+		internal Dalronia.Collections.TagMap<OptionalContentGroup, bool> States = new Dalronia.Collections.TagMap<OptionalContentGroup, bool>();
 
 		private readonly Set<OptionalContentState> members = new Set<OptionalContentState>();
 		internal Set<OptionalContentState> Members
@@ -137,7 +137,7 @@ namespace Dalronia.Drawing.OptionalContent
 		internal Dalronia.Collections.TagMap<OptionalContentGroup, ContentUsageSet> usages = new Dalronia.Collections.TagMap<OptionalContentGroup, ContentUsageSet>();
 		
 		private Dalronia.Collections.Set<OptionalContentMembership> references = new Dalronia.Collections.Set<OptionalContentMembership>();
-		internal Dalronia.Collections.Set<OptionalContentMembership> References
+		internal Dalronia.Collections.Set<OptionalContentMembership> RadioGroups
 		{
 			get { return references;}
 			set { references = value; }

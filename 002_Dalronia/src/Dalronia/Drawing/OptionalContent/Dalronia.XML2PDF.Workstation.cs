@@ -6,7 +6,7 @@ namespace Dalronia.Drawing.OptionalContent
 	}
 
 	[System.Flags]
-	internal enum ContentUsage
+	public enum ContentUsage
 	{
 		None = 0,
 

@@ -146,9 +146,9 @@ namespace Dalronia.Drawing.OptionalContent
 				return result;
 			}
 			ContentGroup config = context.config;
-			if (config == null || config.lockStates == null || !config.lockStates.TryGetValue(this, out result))
+			if (config == null || config.States == null || !config.States.TryGetValue(this, out result))
 			{
-				result = config != null && config.IsVisible.HasValue ? config.IsVisible.Value : visible;
+				result = config != null && config.BaseState.HasValue ? config.BaseState.Value : visible;
 			}
 			if (result && context.State == UsageKind.Print && !printable)
 			{
