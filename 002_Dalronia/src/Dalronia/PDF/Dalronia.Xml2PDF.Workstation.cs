@@ -843,9 +843,9 @@ namespace Dalronia.Pdf
                 {
                     writer.CurrentArray.BeginDictionary();
 
-                    writer.CurrentDictionary.AddName("/Event", "/" + constraint.Target);
+                    writer.CurrentDictionary.AddName("/Event", "/" + constraint.Event);
                     writer.CurrentDictionary.BeginArray("/OCGs");
-                    foreach (var layer in constraint.Members)
+                    foreach (var layer in constraint.Groups)
                         writer.CurrentArray.AddReference(layer);
                     writer.CurrentArray.Close();
 

@@ -114,7 +114,7 @@ namespace Dalronia.Drawing.OptionalContent
 		internal Dalronia.Collections.TagMap<OptionalContentGroup, bool> States = new Dalronia.Collections.TagMap<OptionalContentGroup, bool>();
 
 		private readonly Set<OptionalContentState> members = new Set<OptionalContentState>();
-		internal Set<OptionalContentState> Members
+		internal Set<OptionalContentState> AutoStates
 		{
 			get { return members; }
 		}
