@@ -1144,7 +1144,7 @@ namespace Dalronia.Pdf
 
         private void WriteAnnotations(GraphicsContext page)
         {
-            foreach (var element in page.PendingOps)
+            foreach (PlacedElement element in page.PendingOps)
             {
                 writer.BeginObject(element);
                 writer.BeginDictionary();
