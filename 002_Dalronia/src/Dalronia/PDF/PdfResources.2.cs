@@ -126,7 +126,7 @@ namespace Dalronia.Pdf
 			writer.Dictionary.AddRectangle("/BBox", graphics.Bounds);
 			writer.Dictionary.BeginDictionary("/Group");
 			writer.Dictionary.AddName("/S", "/Transparency");
-			DeferredWrite objectInfo = writer.GetReference(writer.DefaultColorSpace);
+			DeferredWrite objectInfo = writer.GetReference(writer.CalibratedRgb);
 			if (objectInfo.IsUnresolved)
 				objectInfo.OnWrite += WriteColorSpace;
 			writer.Dictionary.AddName("/CS", "/DeviceGray");
@@ -1067,7 +1067,7 @@ namespace Dalronia.Pdf
 				string resourceName;
 				// The writer's default color space is always named /sRGB. Others get /C plus the
 				// count, which also counts the /sRGB entry.
-				if (!colorSpace.Equals(writer.DefaultColorSpace))
+				if (!colorSpace.Equals(writer.CalibratedRgb))
 				{
 					 resourceName = "/C" + colorSpaces.Count;
 				}

@@ -46,6 +46,9 @@ namespace Dalronia.Pdf
 		private int currentObject;
 
 		private DeferredWrite signatureWrite;
+		private readonly Dalronia.Drawing.Colors.ColorSpace calibratedRgb = new Dalronia.Drawing.Colors.CalRgbColorSpace(
+			new double[] { 0.95045, 1.0, 1.08905 }, new double[] { 0, 0, 0 }, new double[] { 2.2, 2.2, 2.2 },
+			new double[] { 0.4124, 0.2126, 0.0193, 0.3576, 0.7152, 0.1192, 0.1805, 0.0722, 0.9505 });
 
 		public PdfWriter(PdfDocumentWriter documentWriter, Stream output, PdfOutputOptions options)
 		{
@@ -68,6 +71,15 @@ namespace Dalronia.Pdf
 		public PdfOutputOptions Options
 		{
 			get { return options; }
+		}
+
+		/// <summary>
+		/// The document's calibrated RGB space: every resource dictionary names it /sRGB, and its
+		/// object is written once, by PdfResources.WriteDefaultRgbColorSpace (these same values).
+		/// </summary>
+		public Dalronia.Drawing.Colors.ColorSpace CalibratedRgb
+		{
+			get { return calibratedRgb; }
 		}
 
 		public ByteBufferWriter Buffer
