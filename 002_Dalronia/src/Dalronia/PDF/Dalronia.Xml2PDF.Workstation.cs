@@ -3,6 +3,10 @@ using IFontInfo = Dalronia.Fonts.IFontStamp;
 using IStreamEncoder = Dalronia.PDF.IPdfEncoder;
 using StreamKind = Dalronia.PDF.ObjectKind;
 using ResourceDictionary = Dalronia.Pdf.PdfResources;
+using Encoding = System.Text.Encoding;
+using GrayscaleColorSpace = Dalronia.Drawing.Colors.DeviceGray;
+using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
+using ViewPrintFlags = Dalronia.Drawing.OptionalContent.ContentUsage;
 using PathBuilder = Dalronia.Drawing.PathBuilder;
 using System;
 using System.Collections;
@@ -23,7 +27,6 @@ using Dalronia.Drawing.Layout;
 using Dalronia.Fonts;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Configuration;
-using Dalronia.Publisher.Formatting;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Publisher.Collections;
 using Dalronia.Publisher.Graphics;
@@ -564,8 +567,8 @@ namespace Dalronia.Pdf
             var closed = Write(item.Path);
 
             var clipPath = item.Path as ClipPath<double>;
-            if (clipPath != null && !string.IsNullOrEmpty(clipPath.Description))
-                writer.Content.Comment(clipPath.Description);
+            if (clipPath != null && !string.IsNullOrEmpty(clipPath.Label))
+                writer.Content.Comment(clipPath.Label);
 
             var hasFill = item.Fill != null && !IsInvisible(item.Fill.FillColor);
             var hasStroke = item.Stroke != null && !IsInvisible(item.Stroke.color);
@@ -840,9 +843,9 @@ namespace Dalronia.Pdf
                 {
                     writer.CurrentArray.BeginDictionary();
 
-                    writer.CurrentDictionary.AddName("/Event", "/" + constraint.Target);
+                    writer.CurrentDictionary.AddName("/Event", "/" + constraint.Event);
                     writer.CurrentDictionary.BeginArray("/OCGs");
-                    foreach (var layer in constraint.Members)
+                    foreach (var layer in constraint.Groups)
                         writer.CurrentArray.AddReference(layer);
                     writer.CurrentArray.Close();
 
@@ -1141,7 +1144,7 @@ namespace Dalronia.Pdf
 
         private void WriteAnnotations(GraphicsContext page)
         {
-            foreach (var element in page.PendingOps)
+            foreach (PlacedElement element in page.PendingOps)
             {
                 writer.BeginObject(element);
                 writer.BeginDictionary();
@@ -1165,7 +1168,7 @@ namespace Dalronia.Pdf
                         {
                             var destination =
                                 ((Dalronia.Drawing.Layout.Actions.ImageResource) element.Anchor).Target as
-                                    ExplicitDestination;
+                                    Dalronia.Drawing.Layout.ExplicitDestination;
 
                             writer.CurrentDictionary.BeginArray("/Dest");
                             if (destination != null)
@@ -1174,30 +1177,30 @@ namespace Dalronia.Pdf
 
                                 switch (destination.Fit)
                                 {
-                                    case ExplicitDestination.FitType.Fit:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.Fit:
                                         writer.CurrentArray.AddName("/Fit");
                                         break;
 
-                                    case ExplicitDestination.FitType.FitB:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.FitB:
                                         writer.CurrentArray.AddName("/FitB");
                                         break;
 
-                                    case ExplicitDestination.FitType.FitBH:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.FitBH:
                                         writer.CurrentArray.AddName("/FitBH");
                                         writer.CurrentArray.AddNumber(destination.Top);
                                         break;
 
-                                    case ExplicitDestination.FitType.FitBV:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.FitBV:
                                         writer.CurrentArray.AddName("/FitBV");
                                         writer.CurrentArray.AddNumber(destination.Left);
                                         break;
 
-                                    case ExplicitDestination.FitType.FitH:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.FitH:
                                         writer.CurrentArray.AddName("/FitH");
                                         writer.CurrentArray.AddNumber(destination.Top);
                                         break;
 
-                                    case ExplicitDestination.FitType.FitR:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.FitR:
                                         writer.CurrentArray.AddName("/FitR");
                                         writer.CurrentArray.AddNumber(destination.Left);
                                         writer.CurrentArray.AddNumber(destination.Bottom);
@@ -1205,12 +1208,12 @@ namespace Dalronia.Pdf
                                         writer.CurrentArray.AddNumber(destination.Top);
                                         break;
 
-                                    case ExplicitDestination.FitType.FitV:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.FitV:
                                         writer.CurrentArray.AddName("/FitV");
                                         writer.CurrentArray.AddNumber(destination.Left);
                                         break;
 
-                                    case ExplicitDestination.FitType.Xyz:
+                                    case Dalronia.Drawing.Layout.ExplicitDestination.FitType.Xyz:
                                         writer.CurrentArray.AddName("/XYZ");
                                         writer.CurrentArray.AddNumber(destination.Left);
                                         writer.CurrentArray.AddNumber(destination.Top);
@@ -1316,15 +1319,15 @@ namespace Dalronia.Pdf
 
                 switch (bookmark.Style)
                 {
-                    case FontStyle2.Italic:
+                    case Dalronia.Drawing.Destinations.FontStyle2.Italic:
                         writer.CurrentDictionary.AddNumber("/F", 1);
                         break;
 
-                    case FontStyle2.Bold:
+                    case Dalronia.Drawing.Destinations.FontStyle2.Bold:
                         writer.CurrentDictionary.AddNumber("/F", 2);
                         break;
 
-                    case FontStyle2.BoldItalic:
+                    case Dalronia.Drawing.Destinations.FontStyle2.BoldItalic:
                         writer.CurrentDictionary.AddNumber("/F", 3);
                         break;
                 }
@@ -1939,14 +1942,14 @@ namespace Dalronia.Pdf
                 foreach (var page in context.Pages)
                 {
                     WritePage(page);
-                    logger.Progress(step);
+                    logger.AdvanceProgress(step);
                 }
 
                 Finish();
             }
             catch (Exception ex)
             {
-                logger.Error(ex, taskId);
+                logger.FailTask(ex, taskId);
                 throw;
             }
 
@@ -1979,7 +1982,7 @@ namespace Dalronia.Pdf
             switch (element.Kind)
             {
                 case GraphicsItemKind.Group:
-                    foreach (var child in ((GraphicsGroup) element).Items)
+                    foreach (GraphicsElement child in ((GraphicsGroup) element).Items)
                         PrepareFonts(child);
                     break;
 
@@ -2019,12 +2022,12 @@ namespace Dalronia.Pdf
             var settings = new PdfSigner.SignerSettings();
 
             if (SignDocument && !string.IsNullOrEmpty(options.Security.CertificatePath) &&
-                !string.IsNullOrEmpty(options.Security.Password) && settings.LoadCertificate(options.Security.CertificatePath, options.Security.Password))
+                !string.IsNullOrEmpty(options.Security.CertificatePassword) && settings.LoadCertificate(options.Security.CertificatePath, options.Security.CertificatePassword))
             {
-                settings.ContactInfo = options.Security.ContactInfo;
-                settings.Location = options.Security.Location;
+                settings.ContactInfo = options.Security.SignerContactInfo;
+                settings.Location = options.Security.SignerLocation;
                 settings.SignerName = options.Security.SignerName;
-                settings.Reason = options.Security.Reason;
+                settings.Reason = options.Security.SigningReason;
 
                 signer =
                     new PdfSigner
@@ -2062,7 +2065,7 @@ namespace Dalronia.Pdf
                 var idSource = new StringBuilder();
                 idSource.Append("");
 
-                var created = ((FormattingContext) context.configuration[PageSetting.RenderSettingKey]).Created;
+                var created = ((FormattingContext) context.configuration[PageSetting.RenderSettingKey]).CreationTime;
                 if (string.IsNullOrEmpty(created) || !DateTime.TryParse(created, out creationDate))
                     creationDate = DateTime.Now;
                 idSource.Append(creationDate.ToString());
@@ -2075,7 +2078,7 @@ namespace Dalronia.Pdf
                 string ownerPassword;
                 uint permissions;
                 bool encrypt;
-                options.Security.GetEncryption(out userPassword, out ownerPassword, out permissions, out encrypt);
+                options.Security.ResolveEncryption(out userPassword, out ownerPassword, out permissions, out encrypt);
                 if (encrypt)
                 {
                     if (conformance is DefaultIntent)

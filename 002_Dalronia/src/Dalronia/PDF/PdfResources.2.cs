@@ -17,6 +17,7 @@ using Dalronia.Publisher.Graphics;
 using TreeSource = Dalronia.Drawing.OptionalContent.OptionalContentGroup;
 using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
 using VisibilityExpression = Dalronia.Drawing.OptionalContent.VisibilityExpression;
+using GrayscaleColorSpace = Dalronia.Drawing.Colors.DeviceGray;
 
 namespace Dalronia.Pdf
 {
@@ -125,7 +126,7 @@ namespace Dalronia.Pdf
 			writer.Dictionary.AddRectangle("/BBox", graphics.Bounds);
 			writer.Dictionary.BeginDictionary("/Group");
 			writer.Dictionary.AddName("/S", "/Transparency");
-			DeferredWrite objectInfo = writer.GetReference(writer.DefaultColorSpace);
+			DeferredWrite objectInfo = writer.GetReference(writer.CalibratedRgb);
 			if (objectInfo.IsUnresolved)
 				objectInfo.OnWrite += WriteColorSpace;
 			writer.Dictionary.AddName("/CS", "/DeviceGray");
@@ -192,7 +193,7 @@ namespace Dalronia.Pdf
 			writer.EndObject();
 		}
 
-		internal void RegisterProperty(IVisibilityRule ocg)
+		internal void AddOptionalContent(IVisibilityRule ocg)
 		{
 			DeferredWrite oc = writer.GetReference(ocg);
 			if (ocg is TreeSource)
@@ -720,7 +721,7 @@ namespace Dalronia.Pdf
 
                 // For a CMYK conformance other than the default intent, pixels are converted to
                 // four components and JPEG is not used.
-                bool color2gs = !(writer.DocumentWriter.conformance is DefaultIntent) && writer.DocumentWriter.conformance.ColorSpace == "CMYK";
+                bool color2gs = !(writer.DocumentWriter.conformance is DefaultIntent) && writer.DocumentWriter.conformance.ColorModel == "CMYK";
                 if (hasColorSpace || color2gs)
                 {
                     // A source flagged as gray is written with one byte per pixel, the plain mean
@@ -754,7 +755,7 @@ namespace Dalronia.Pdf
                                 }
                                 else if (color2gs)
                                 {
-                                    ColorValue color = writer.DocumentWriter.conformance.ConvertColor(new ColorValue(RgbColorSpace.Instance,
+                                    ColorValue color = writer.DocumentWriter.conformance.ConvertForConformance(new ColorValue(RgbColorSpace.Instance,
                                         new double[] { c.R, c.G, c.B }));
                                     buffer1.WriteByte((byte)color.Components[0]);
                                     buffer1.WriteByte((byte)color.Components[1]);
@@ -1066,7 +1067,7 @@ namespace Dalronia.Pdf
 				string resourceName;
 				// The writer's default color space is always named /sRGB. Others get /C plus the
 				// count, which also counts the /sRGB entry.
-				if (!colorSpace.Equals(writer.DefaultColorSpace))
+				if (!colorSpace.Equals(writer.CalibratedRgb))
 				{
 					 resourceName = "/C" + colorSpaces.Count;
 				}
