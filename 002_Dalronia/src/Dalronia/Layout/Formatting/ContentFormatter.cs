@@ -29,6 +29,11 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Layout.Formatting
 {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using Border2 = Dalronia.Xml.Styles.Style;
+    using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
+    using NodeAttribute = Dalronia.Xml.IAttribute;
+    using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;

@@ -29,6 +29,13 @@ using TextAlignment = Dalronia.Numbering.Alignment2;
 
 namespace Dalronia.Layout.Formatting
 {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using Border2 = Dalronia.Xml.Styles.Style;
+    using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
+    using NodeAttribute = Dalronia.Xml.IAttribute;
+    using TextSpan = Dalronia.Text.TextSpan;
+    using GraphicsState = Dalronia.Publisher.Rendering.Graphics.GraphicsState;
+    using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
     using AttributeName = Dalronia.Xml.AttributeFactory;
     using Buffer = Dalronia.n35D0.TrackedAttribute;
     using Include = Dalronia.n35D0.UntrackedAttribute;

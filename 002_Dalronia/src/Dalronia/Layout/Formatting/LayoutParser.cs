@@ -1,5 +1,6 @@
 namespace Dalronia.Layout.Formatting
 {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using Dalronia.Formatting.Contents;
     using Dalronia.Numbering;
     using Dalronia.Xml.Attributes;

@@ -6,6 +6,7 @@ using Dalronia.Numbering;
 
 namespace Dalronia.Layout.Formatting
 {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     internal class ListNumbering
     {
 

@@ -10,6 +10,10 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Formatting
 {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using NodeAttribute = Dalronia.Xml.IAttribute;
+    using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ElementKind;
 	internal partial class SectionFormatter : ContentFormatter

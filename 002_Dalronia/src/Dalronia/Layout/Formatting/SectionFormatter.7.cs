@@ -19,6 +19,7 @@ using FontFamily = Dalronia.Fonts.FontFamily;
 
 namespace Dalronia.Layout.Formatting
 {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;

@@ -13,6 +13,10 @@ using Dalronia.Xml.Css;
 using O = Dalronia.Numbering.Keys;
 
 namespace Dalronia.Layout.Formatting {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using Border2 = Dalronia.Xml.Styles.Style;
+    using NodeAttribute = Dalronia.Xml.IAttribute;
+    using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
     using AttributeName = Dalronia.Xml.AttributeFactory;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ElementKind;

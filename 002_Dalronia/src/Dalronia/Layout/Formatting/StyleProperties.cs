@@ -6,6 +6,8 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Formatting
 {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using Border2 = Dalronia.Xml.Styles.Style;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     /// <summary>
     /// Per-element layout settings kept in the element's property bag, each under its own integer

@@ -34,6 +34,9 @@ using ValueType = Dalronia.Spreadsheet.Formulas.ValueType;
 
 namespace Dalronia.Layout.Formatting
 {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using Border2 = Dalronia.Xml.Styles.Style;
+    using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ElementKind;
     using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;

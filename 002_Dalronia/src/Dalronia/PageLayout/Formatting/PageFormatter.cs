@@ -24,6 +24,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.PageLayout.Formatting
 {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using Sentinels = Dalronia.TextData;
     using XmlElement = Dalronia.Numbering.StyledElement;
     using NodeBase = Dalronia.Formatting.EdgeValues;
