@@ -15,7 +15,7 @@ namespace Dalronia.Layout.Formatting
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using ElementNode = Dalronia.Numbering.StyledElement;
-    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
 	internal partial class SectionFormatter : ContentFormatter
 	{
 		/// <summary>

@@ -4,7 +4,7 @@ namespace Dalronia.Layout.Formatting
     using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
-    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using Dalronia.Charting;

@@ -16,7 +16,7 @@ namespace Dalronia.Layout.Formatting
     using AttributeName = Dalronia.Xml.AttributeFactory;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
-    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     internal partial class SectionFormatter : ContentFormatter
     {

@@ -4,7 +4,7 @@ namespace Dalronia.Layout.Formatting
     using AttributeType = Dalronia.Xml.Attributes.AttributeType;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
-    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using Dalronia;
     using Dalronia.Charting;

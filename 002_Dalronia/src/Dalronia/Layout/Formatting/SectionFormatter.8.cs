@@ -5,7 +5,7 @@ namespace Dalronia.Layout.Formatting
     using NodeBase = Dalronia.Formatting.EdgeValues;
     using FlowEmpty = Dalronia.TextData;
     using ElementNode = Dalronia.Numbering.StyledElement;
-    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using Dalronia.Xml.Attributes;
     using Dalronia.Xml;

@@ -19,7 +19,7 @@ namespace Dalronia.Layout.Formatting {
     using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
     using AttributeName = Dalronia.Xml.AttributeFactory;
     using ElementNode = Dalronia.Numbering.StyledElement;
-    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	internal partial class SectionFormatter : ContentFormatter {
 

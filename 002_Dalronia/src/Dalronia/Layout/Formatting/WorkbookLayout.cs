@@ -38,7 +38,7 @@ namespace Dalronia.Layout.Formatting
     using Border2 = Dalronia.Xml.Styles.Style;
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     using ElementNode = Dalronia.Numbering.StyledElement;
-    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;

@@ -28,7 +28,7 @@ namespace Dalronia.PageLayout.Formatting
     using Sentinels = Dalronia.TextData;
     using XmlElement = Dalronia.Numbering.StyledElement;
     using NodeBase = Dalronia.Formatting.EdgeValues;
-    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	internal class PageFormatter : ContentFormatter
