@@ -24,6 +24,11 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.PageLayout.Formatting
 {
+    using n1CC6Attribute = Dalronia.Xml.IAttribute;
+    using Border2 = Dalronia.Xml.Styles.Style;
+    using n7AE6 = Dalronia.Formatting.Contents.FlowDirection2;
+    using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
+    using ContentFormatter = Dalronia.Layout.Formatting.ContentFormatter;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using Sentinels = Dalronia.TextData;
     using XmlElement = Dalronia.Numbering.StyledElement;
