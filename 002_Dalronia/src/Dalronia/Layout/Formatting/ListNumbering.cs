@@ -65,7 +65,7 @@ namespace Dalronia.Layout.Formatting
                         // and given the next free index (0, 1, 2...). These indexes share the
                         // labels dictionary with explicit numbers, so an auto index of 2 and an
                         // explicit number 2 get the same label.
-                        int id = ((Dalronia.Formatting.Contents.ContentElement)o).Id;
+                        int id = ((Dalronia.Formatting.Contents.Fo.ContentElement)o).Id;
                         if (!autoNumbers.ContainsKey(id))
                             autoNumbers.Add(id, autoNumbers.Count);
                         number = autoNumbers[id];

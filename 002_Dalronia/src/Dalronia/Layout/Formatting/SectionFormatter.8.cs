@@ -22,12 +22,12 @@ namespace Dalronia.Layout.Formatting
         {
             // The same node is passed to every helper, cast once per call. Each helper returns the
             // shared empty instance when its flag is off, and the check below relies on that.
-            SideMap<Margin> margins = ComputeMargin((Dalronia.Formatting.Contents.ContentElement)node, format, isFirst, isLast,
+            SideMap<Margin> margins = ComputeMargin((Dalronia.Formatting.Contents.Fo.ContentElement)node, format, isFirst, isLast,
                                          withMargins, state);
-            IMutableSideValues<Padding> paddings = ComputePadding((Dalronia.Formatting.Contents.ContentElement)node, format, withPaddings);
-            IMutableSideValues<Border> borders = GetBorders((Dalronia.Formatting.Contents.ContentElement)node, format, withBorders, state);
-            IMutableSideValues<Border> firstGroupBorders = GetFirstGroupBorders((Dalronia.Formatting.Contents.ContentElement)node, format, withBorders);
-            IMutableSideValues<Padding> inlinePaddings = GetInlinePadding((Dalronia.Formatting.Contents.ContentElement)node, format, withPaddings);
+            IMutableSideValues<Padding> paddings = ComputePadding((Dalronia.Formatting.Contents.Fo.ContentElement)node, format, withPaddings);
+            IMutableSideValues<Border> borders = GetBorders((Dalronia.Formatting.Contents.Fo.ContentElement)node, format, withBorders, state);
+            IMutableSideValues<Border> firstGroupBorders = GetFirstGroupBorders((Dalronia.Formatting.Contents.Fo.ContentElement)node, format, withBorders);
+            IMutableSideValues<Padding> inlinePaddings = GetInlinePadding((Dalronia.Formatting.Contents.Fo.ContentElement)node, format, withPaddings);
             // Only the shared empty instances are checked, by reference. A border or padding table
             // whose values are all zero but is a different object still produces the framed
             // layout. Placeholders are always framed.
@@ -50,7 +50,7 @@ namespace Dalronia.Layout.Formatting
         /// on all sides when absolute, stacked before/after on the first element, stacked end sides
         /// on the last element, and zero lengths in between.
         /// </summary>
-        internal SideMap<Dalronia.Formatting.Margin> ComputeMargin(Dalronia.Formatting.Contents.ContentElement element, FormatElement format, bool isFirst, bool isLast, bool withMargins, ContextState state)
+        internal SideMap<Dalronia.Formatting.Margin> ComputeMargin(Dalronia.Formatting.Contents.Fo.ContentElement element, FormatElement format, bool isFirst, bool isLast, bool withMargins, ContextState state)
         {
             if (withMargins && format.Style.Type != Dalronia.Formatting.Layout.ContentKind.Inline && element.SourceNode != null)
             {
@@ -120,7 +120,7 @@ namespace Dalronia.Layout.Formatting
             }
         }
 
-        private SideMap<Dalronia.Formatting.Margin> ComputeSpacerMargin(Dalronia.Formatting.Contents.ContentElement element, FormatElement format, ContextState state)
+        private SideMap<Dalronia.Formatting.Margin> ComputeSpacerMargin(Dalronia.Formatting.Contents.Fo.ContentElement element, FormatElement format, ContextState state)
         {
             // The collapse flag applies only when there is no state or the state is in Flags mode.
             // In any other mode the spacer's side lengths never collapse.
@@ -135,7 +135,7 @@ namespace Dalronia.Layout.Formatting
                 );
         }
 
-        private SideMap<Dalronia.Formatting.Margin> ComputeZeroMargin(Dalronia.Formatting.Contents.ContentElement element, FormatElement format)
+        private SideMap<Dalronia.Formatting.Margin> ComputeZeroMargin(Dalronia.Formatting.Contents.Fo.ContentElement element, FormatElement format)
         {
             return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(
                 format.Parent.Edges,
@@ -170,7 +170,7 @@ namespace Dalronia.Layout.Formatting
             return null;
         }
 
-        private SideMap<Dalronia.Formatting.Margin> ComputeLeftMargin(Dalronia.Formatting.Contents.ContentElement element, FormatElement format)
+        private SideMap<Dalronia.Formatting.Margin> ComputeLeftMargin(Dalronia.Formatting.Contents.Fo.ContentElement element, FormatElement format)
         {
             double top = 0;
             double right = 0;
@@ -378,7 +378,7 @@ namespace Dalronia.Layout.Formatting
         /// Walks two fixed child levels down to find the margin attributes. If either child is
         /// missing, or the source node is null, the fallback margins are used.
         /// </summary>
-        private SideMap<Dalronia.Formatting.Margin> ComputeMarginFromAttributes(Dalronia.Formatting.Contents.ContentElement element, FormatElement format)
+        private SideMap<Dalronia.Formatting.Margin> ComputeMarginFromAttributes(Dalronia.Formatting.Contents.Fo.ContentElement element, FormatElement format)
         {
             double first = 0;
             double second = 0;
@@ -512,7 +512,7 @@ namespace Dalronia.Layout.Formatting
             return true;
         }
 
-        private SideMap<Dalronia.Formatting.Margin> ComputeSideMargins(Dalronia.Formatting.Contents.ContentElement element, FormatElement format, ContextState state)
+        private SideMap<Dalronia.Formatting.Margin> ComputeSideMargins(Dalronia.Formatting.Contents.Fo.ContentElement element, FormatElement format, ContextState state)
         {
             Dalronia.Numbering.Style style = ((ElementNode)element.SourceNode).ElementStyle;
             bool isOnlyChild = false;
@@ -676,14 +676,14 @@ namespace Dalronia.Layout.Formatting
             return node.Parent != null && node.Parent.Children.IndexOf(node) == node.Parent.Children.Count - 1;
         }
 
-        private bool HasChildOfKind(Dalronia.Formatting.Contents.ContentElement element, ContentKind kind)
+        private bool HasChildOfKind(Dalronia.Formatting.Contents.Fo.ContentElement element, ContentKind kind)
         {
             if (element == null || element.Children3 == null)
             {
                 return false;
             }
 
-            foreach (Dalronia.Formatting.Contents.ContentElement child in element.Children3)
+            foreach (Dalronia.Formatting.Contents.Fo.ContentElement child in element.Children3)
             {
                 if (child.Kind == kind)
                 {
@@ -756,10 +756,10 @@ namespace Dalronia.Layout.Formatting
             return true;
         }
 
-        private double GetMaxRowHeight(Dalronia.Formatting.Contents.ContentElement element)
+        private double GetMaxRowHeight(Dalronia.Formatting.Contents.Fo.ContentElement element)
         {
             double maxSpacing = 0;
-            foreach (Dalronia.Formatting.Contents.ContentElement child in element.Children3)
+            foreach (Dalronia.Formatting.Contents.Fo.ContentElement child in element.Children3)
             {
                 if (child.SourceNode != null && ShouldCountHeight(child.SourceNode) &&
                     ((ElementNode)child.SourceNode).ElementStyle.Get<double>(Dalronia.Numbering.Keys.Spacing) > maxSpacing)
@@ -784,7 +784,7 @@ namespace Dalronia.Layout.Formatting
             return HalfValue(maxSpacing == 0 ? (double)22 : maxSpacing);
         }
 
-        internal IMutableSideValues<Dalronia.Formatting.Padding> ComputePadding(Dalronia.Formatting.Contents.ContentElement element, FormatElement format, bool withPaddings)
+        internal IMutableSideValues<Dalronia.Formatting.Padding> ComputePadding(Dalronia.Formatting.Contents.Fo.ContentElement element, FormatElement format, bool withPaddings)
         {
             // Page styles always get cell padding when paddings are on, before the name-based
             // choices below.
@@ -818,7 +818,7 @@ namespace Dalronia.Layout.Formatting
             return Dalronia.Formatting.BoxModel.EmptyPaddings;
         }
 
-        private IMutableSideValues<Dalronia.Formatting.Padding> ComputeInnerPadding(Dalronia.Formatting.Contents.ContentElement element, FormatElement format)
+        private IMutableSideValues<Dalronia.Formatting.Padding> ComputeInnerPadding(Dalronia.Formatting.Contents.Fo.ContentElement element, FormatElement format)
         {
             // One padding of 2.5 is shared by both flow-axis sides, and the other two sides stay
             // empty.
@@ -828,7 +828,7 @@ namespace Dalronia.Layout.Formatting
                 Dalronia.Formatting.Padding.Empty);
         }
 
-        private IMutableSideValues<Dalronia.Formatting.Padding> ComputeCellPadding(Dalronia.Formatting.Contents.ContentElement element, FormatElement format)
+        private IMutableSideValues<Dalronia.Formatting.Padding> ComputeCellPadding(Dalronia.Formatting.Contents.Fo.ContentElement element, FormatElement format)
         {
             // With this attribute set, the cell gets no padding at all.
             if (((ElementNode)element.SourceNode).Attributes[6032] != null)
@@ -850,7 +850,7 @@ namespace Dalronia.Layout.Formatting
                     new Dalronia.Formatting.Padding(right, false));
         }
 
-        private void PropagateMaxPadding(Dalronia.Formatting.Contents.ContentElement element)
+        private void PropagateMaxPadding(Dalronia.Formatting.Contents.Fo.ContentElement element)
         {
             ElementNode row = (ElementNode)element.SourceNode.Parent;
 

@@ -45,7 +45,7 @@ namespace Dalronia.Layout.Formatting
         private readonly Dalronia.Collections.TagTable tagNames = new Dalronia.Collections.TagTable(7, true) { n35B9 = true };
         private ElementNode pendingRun;
         private Style currentStyle;
-        readonly List<Dalronia.Formatting.Contents.ContentElement> pendingItems = new List<Dalronia.Formatting.Contents.ContentElement>();
+        readonly List<Dalronia.Formatting.Contents.Fo.ContentElement> pendingItems = new List<Dalronia.Formatting.Contents.Fo.ContentElement>();
 
         public System.Collections.Generic.Dictionary<int, n7B6A> pageEntries = new System.Collections.Generic.Dictionary<int, n7B6A>();
 
@@ -67,10 +67,10 @@ namespace Dalronia.Layout.Formatting
         #region Eo
         private System.Collections.Generic.Dictionary<int, string> labelsById = new System.Collections.Generic.Dictionary<int, string>();
         private System.Collections.Generic.Dictionary<int, string> pageNamesById = new System.Collections.Generic.Dictionary<int, string>();
-        private System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Dalronia.Formatting.Contents.ContentElement>> contentsByPageName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Dalronia.Formatting.Contents.ContentElement>>();
+        private System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Dalronia.Formatting.Contents.Fo.ContentElement>> contentsByPageName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Dalronia.Formatting.Contents.Fo.ContentElement>>();
         private System.Collections.Generic.List<int> openPageIds = new System.Collections.Generic.List<int>();
-        private System.Collections.Generic.List<Dalronia.Formatting.Contents.ContentElement> contentList = new System.Collections.Generic.List<Dalronia.Formatting.Contents.ContentElement>();
-        private System.Collections.Generic.Dictionary<Dalronia.Formatting.Contents.ContentElement, string> contentTexts = new System.Collections.Generic.Dictionary<Dalronia.Formatting.Contents.ContentElement, string>();
+        private System.Collections.Generic.List<Dalronia.Formatting.Contents.Fo.ContentElement> contentList = new System.Collections.Generic.List<Dalronia.Formatting.Contents.Fo.ContentElement>();
+        private System.Collections.Generic.Dictionary<Dalronia.Formatting.Contents.Fo.ContentElement, string> contentTexts = new System.Collections.Generic.Dictionary<Dalronia.Formatting.Contents.Fo.ContentElement, string>();
         #endregion
         #endregion
 
