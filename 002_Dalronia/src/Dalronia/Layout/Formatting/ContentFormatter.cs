@@ -29,6 +29,7 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Layout.Formatting
 {
+    using Geometry = Dalronia.TextData;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using Border2 = Dalronia.Xml.Styles.Style;
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
