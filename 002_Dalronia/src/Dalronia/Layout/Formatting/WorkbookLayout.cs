@@ -34,6 +34,7 @@ using ValueType = Dalronia.Spreadsheet.Formulas.ValueType;
 
 namespace Dalronia.Layout.Formatting
 {
+    using CellGrid = Dalronia.Charting.Xlsx.Formatting.CellGrid;
     using Geometry = Dalronia.TextData;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using Border2 = Dalronia.Xml.Styles.Style;
