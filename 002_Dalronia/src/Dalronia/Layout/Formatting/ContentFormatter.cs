@@ -38,7 +38,7 @@ namespace Dalronia.Layout.Formatting
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
-	using StyledElement = Dalronia.Xml.Elements.StyledElement;
+	using StyledElement = Dalronia.Numbering.StyledElement;
 	internal abstract class ContentFormatter : ContentLayoutBase
 	{
         protected readonly ConverterContext Context3;
