@@ -36,6 +36,7 @@ namespace Dalronia.Layout.Formatting
 {
     using CellGrid = Dalronia.Charting.Xlsx.Formatting.CellGrid;
     using Geometry = Dalronia.TextData;
+    using Alignment2 = Dalronia.Numbering.Alignment2;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using Border2 = Dalronia.Xml.Styles.Style;
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
