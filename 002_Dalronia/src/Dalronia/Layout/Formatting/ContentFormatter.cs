@@ -29,10 +29,16 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.Layout.Formatting
 {
+    using Geometry = Dalronia.TextData;
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using Border2 = Dalronia.Xml.Styles.Style;
+    using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
+    using NodeAttribute = Dalronia.Xml.IAttribute;
+    using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
-	using StyledElement = Dalronia.Xml.Elements.StyledElement;
+	using StyledElement = Dalronia.Numbering.StyledElement;
 	internal abstract class ContentFormatter : ContentLayoutBase
 	{
         protected readonly ConverterContext Context3;

@@ -1,8 +1,10 @@
 namespace Dalronia.Layout.Formatting
 {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
-    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using Dalronia.Charting;

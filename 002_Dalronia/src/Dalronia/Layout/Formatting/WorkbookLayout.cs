@@ -34,8 +34,14 @@ using ValueType = Dalronia.Spreadsheet.Formulas.ValueType;
 
 namespace Dalronia.Layout.Formatting
 {
+    using CellGrid = Dalronia.Charting.Xlsx.Formatting.CellGrid;
+    using Geometry = Dalronia.TextData;
+    using Alignment2 = Dalronia.Numbering.Alignment2;
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using Border2 = Dalronia.Xml.Styles.Style;
+    using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     using ElementNode = Dalronia.Numbering.StyledElement;
-    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;

@@ -24,10 +24,16 @@ using Dalronia.Xml.Css;
 
 namespace Dalronia.PageLayout.Formatting
 {
+    using n1CC6Attribute = Dalronia.Xml.IAttribute;
+    using Border2 = Dalronia.Xml.Styles.Style;
+    using n7AE6 = Dalronia.Formatting.Contents.FlowDirection2;
+    using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
+    using ContentFormatter = Dalronia.Layout.Formatting.ContentFormatter;
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using Sentinels = Dalronia.TextData;
     using XmlElement = Dalronia.Numbering.StyledElement;
     using NodeBase = Dalronia.Formatting.EdgeValues;
-    using ContentKind = Dalronia.Formatting.Layout.ElementKind;
+    using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	internal class PageFormatter : ContentFormatter
