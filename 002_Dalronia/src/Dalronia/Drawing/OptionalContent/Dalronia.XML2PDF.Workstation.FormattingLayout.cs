@@ -33,6 +33,14 @@ namespace Dalronia.Formatting.Layout
 		Tab,
 
 		Section,
+
+		None,
+
+		Word,
+
+		Run,
+
+		Root,
 	}
 
 	internal enum TextAlignmentKind

@@ -1056,7 +1056,7 @@ namespace Dalronia.Formatting.Contents
 			return new TextLayoutBuilder();
 		}
 
-		public virtual Dalronia.Xml.Css.Border2.ElementStyleBuilder CreateSchema()
+		public virtual Dalronia.Xml.Styles.Style.ElementStyleBuilder CreateSchema()
 		{
 			return null;
 		}

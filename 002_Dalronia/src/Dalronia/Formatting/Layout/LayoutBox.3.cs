@@ -14,6 +14,7 @@ using Dalronia.Formatting.Contents.Positions;
 
 namespace Dalronia.Formatting.Layout
 {
+	using Border2 = Dalronia.Xml.Styles.Style;
 	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
