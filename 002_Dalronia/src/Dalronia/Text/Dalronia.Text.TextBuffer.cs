@@ -6,6 +6,9 @@ using Dalronia.Fonts;
 
 namespace Dalronia.Text
 {
+    using Extent2 = Dalronia.Formatting.Layout.Direction;
+    using LayoutResult = Dalronia.Text.CharacterRun;
+
     public partial class TextBuffer : IResettable, IDisposable
     {
         /// <summary>
@@ -58,8 +61,8 @@ namespace Dalronia.Text
         {
             // The element is taken by ref so the flag change is written into the list's slot
             // itself rather than into a copy of the struct.
-            ref TextElement element = ref Elements.n0230[index];
-            element.Flags = element.Flags | TextFlags.n2CB7;
+            ref TextElement element = ref Elements.Items[index];
+            element.Flags = element.Flags | TextFlags.Hidden;
         }
 
         /// <summary>
@@ -96,9 +99,9 @@ namespace Dalronia.Text
             Markers = markers;
             Styles = styles;
             Spacings = spacings;
-            // A value of 255 sets all eight Grow bits at once, so the element at index n2437
+            // A value of 255 sets all eight Grow bits at once, so the first element
             // reports ":grow ALL;" in TextElement.ToString.
-            this.Elements.n0230[this.Elements.n2437()].GrowFlags = 255;
+            this.Elements.Items[this.Elements.FirstIndex()].GrowFlags = 255;
         }
 
         /// <summary>
@@ -134,7 +137,7 @@ namespace Dalronia.Text
             }
             Advances = new Dalronia.Collections.GrowableList<double>();
             Advances.Add(advance);
-            ref TextElement element = ref this.Elements.n0230[this.Elements.n2437()];
+            ref TextElement element = ref this.Elements.Items[this.Elements.FirstIndex()];
             // Bit 2 is GrowEmphasis by the constants above, even though the method adds an
             // advance.
             element.GrowFlags = element.GrowFlags | 2;
@@ -159,16 +162,16 @@ namespace Dalronia.Text
         /// </summary>
         public TextCursor CreateStartCursor()
         {
-            return new TextCursor(-2, this)
+            return new TextCursor(this, -2)
             {
-                n3CF7 = -2,
-                n3CF4 = -2,
-                n3CF6 = -2,
-                n3CF3 = -2,
-                n3CF8 = -2,
-                n3CF9 = -2,
-                n2CC7 = -2,
-                n3CF5 = -2
+                markerIndex = -2,
+                baselineIndex = -2,
+                leadingIndex = -2,
+                advanceIndex = -2,
+                styleIndex = -2,
+                spacingIndex = -2,
+                heightIndex = -2,
+                descentIndex = -2
             };
         }
 
@@ -178,38 +181,38 @@ namespace Dalronia.Text
         /// </summary>
         public TextCursor CreateEndCursor()
         {
-            TextCursor cursor = new TextCursor(Elements.n2438(), this);
+            TextCursor cursor = new TextCursor(this, Elements.LastIndex());
             if (Markers != null)
             {
-                cursor.n3CF7 = Markers.n2438();
+                cursor.markerIndex = Markers.LastIndex();
             }
             if (Baselines != null)
             {
-                cursor.n3CF4 = Baselines.n2438();
+                cursor.baselineIndex = Baselines.LastIndex();
             }
             if (Leadings != null)
             {
-                cursor.n3CF6 = Leadings.n2438();
+                cursor.leadingIndex = Leadings.LastIndex();
             }
             if (Advances != null)
             {
-                cursor.n3CF3 = Advances.n2438();
+                cursor.advanceIndex = Advances.LastIndex();
             }
             if (Styles != null)
             {
-                cursor.n3CF8 = Styles.n2438();
+                cursor.styleIndex = Styles.LastIndex();
             }
             if (Spacings != null)
             {
-                cursor.n3CF9 = Spacings.n2438();
+                cursor.spacingIndex = Spacings.LastIndex();
             }
             if (Heights != null)
             {
-                cursor.n2CC7 = Heights.n2438();
+                cursor.heightIndex = Heights.LastIndex();
             }
             if (Descents != null)
             {
-                cursor.n3CF5 = Descents.n2438();
+                cursor.descentIndex = Descents.LastIndex();
             }
             return cursor;
         }
@@ -217,7 +220,7 @@ namespace Dalronia.Text
         /// <summary>
         /// This walks from start through end, with the start element itself excluded and the end
         /// element included. If end is never reached, the loop does not stop by itself. An empty
-        /// range should be passed as the same position twice only if n243A can return to it.
+        /// range should be passed as the same position twice only if NextIndex can return to it.
         /// </summary>
         public string ToString(int start, int end)
         {
@@ -225,10 +228,10 @@ namespace Dalronia.Text
             int position = start;
             do
             {
-                position = Elements.n243A(position);
-                // Elements flagged hidden (n2CB7) add nothing to the string, but the walk still
+                position = Elements.NextIndex(position);
+                // Elements flagged Hidden add nothing to the string, but the walk still
                 // moves past them.
-                if (!Elements.n0230[position].IsHidden)
+                if (!Elements.Items[position].IsHidden)
                 {
                     Utils.AppendCodePoint(builder, Elements[position].Character);
                 }
@@ -238,7 +241,7 @@ namespace Dalronia.Text
 
         public override string ToString()
         {
-            return ToString(-2, Elements.n2438());
+            return ToString(-2, Elements.LastIndex());
         }
 
         /// <summary>
@@ -252,28 +255,28 @@ namespace Dalronia.Text
             int position = -2;
             while (true)
             {
-                position = Elements.n243A(position);
-                // A value of -1 from n243A ends the walk here, after the closing tag is written.
+                position = Elements.NextIndex(position);
+                // A value of -1 from NextIndex ends the walk here, after the closing tag is written.
                 if (position == -1)
                 {
                     builder.Append("</b>");
                     return builder.ToString();
                 }
-                if ((Elements[position].Flags & (TextFlags.n3C7E | TextFlags.n2CB7)) == 0)
+                if ((Elements[position].Flags & (TextFlags.Skipped | TextFlags.Hidden)) == 0)
                 {
                     // Casting to char keeps only the low 16 bits, so a code point above U+FFFF
                     // comes out as a different character. ToString uses AppendCodePoint instead.
                     builder.Append((char)Elements[position].Character);
                 }
-                if ((Elements[position].Flags & TextFlags.n3C80) != 0)
+                if ((Elements[position].Flags & TextFlags.BreakAllowed) != 0)
                 {
                     builder.Append("</b><sup>÷</sup><b>");
                 }
-                if ((Elements[position].Flags & TextFlags.n3C84) != 0)
+                if ((Elements[position].Flags & TextFlags.SoftHyphen) != 0)
                 {
                     builder.Append("</b><sup>-</sup><b>");
                 }
-                if ((Elements[position].Flags & TextFlags.n3C7F) != 0)
+                if ((Elements[position].Flags & TextFlags.ForcedBreak) != 0)
                 {
                     builder.Append("</b><sup>!</sup><b>");
                 }
@@ -372,19 +375,19 @@ namespace Dalronia.Text
             {
                 get
                 {
-                    return (Flags & TextFlags.n3C7E) != TextFlags.None;
+                    return (Flags & TextFlags.Skipped) != TextFlags.None;
                 }
                 set
                 {
                     if (value)
                     {
-                        Flags |= TextFlags.n3C7E;
+                        Flags |= TextFlags.Skipped;
                         return;
                     }
                     if (IsSkipped)
                     {
                         // Subtracting 4 clears the bit only because IsSkipped was just checked to
-                        // be set; this assumes n3C7E has the value 4.
+                        // be set; this assumes Skipped has the value 4.
                         Flags = (Flags - 4);
                     }
                 }
@@ -396,7 +399,7 @@ namespace Dalronia.Text
                 {
                     // Character is compared with GrowCharSpacing (32), which is also the space
                     // code point, so spaces count as not visible here.
-                    return (Flags & (TextFlags.n3C7E | TextFlags.n2CB7)) == TextFlags.None && !(Character == GrowCharSpacing);
+                    return (Flags & (TextFlags.Skipped | TextFlags.Hidden)) == TextFlags.None && !(Character == GrowCharSpacing);
                 }
             }
 
@@ -404,7 +407,7 @@ namespace Dalronia.Text
             {
                 get
                 {
-                    return (Flags & (TextFlags.n3C7E | TextFlags.n2CB7)) == TextFlags.None;
+                    return (Flags & (TextFlags.Skipped | TextFlags.Hidden)) == TextFlags.None;
                 }
             }
 
@@ -412,18 +415,18 @@ namespace Dalronia.Text
             {
                 get
                 {
-                    return (Flags & TextFlags.n2CB7) != TextFlags.None;
+                    return (Flags & TextFlags.Hidden) != TextFlags.None;
                 }
                 set
                 {
                     if (value)
                     {
-                        Flags |= TextFlags.n2CB7;
+                        Flags |= TextFlags.Hidden;
                         return;
                     }
                     if (IsHidden)
                     {
-                        // Subtracting 1024 relies on n2CB7 being bit 1024 and on the check above
+                        // Subtracting 1024 relies on Hidden being bit 1024 and on the check above
                         // that it is set; otherwise it would borrow from the other bits.
                         Flags = (TextFlags)((int)Flags - 1024);
                     }

@@ -23,13 +23,13 @@ namespace Dalronia.Text
         /// <param name="mask">modifications</param>
         public bool MoveNext(TextCursor end, int mask) {
             // The end cursor is exclusive. Reaching its position stops the move without advancing.
-            if (!ReferenceEquals(end, null) && position == end.position)
+            if (!ReferenceEquals(end, null) && index == end.index)
                 return false;
 
-            position = data.Positions.GetNext(position);
+            index = buffer.Elements.NextIndex(index);
             // Running off the data when an end was given means the cursor had already passed that
             // end, which is treated as an error rather than a normal stop.
-            if (position == -1) {
+            if (index == -1) {
                 if (!ReferenceEquals(end, null))
                     throw new InvalidOperationException("Cursor is after end position.");
                 else
@@ -38,37 +38,37 @@ namespace Dalronia.Text
 
             // The flags on the new position mark which property lists change there. Only those
             // selected by the mask advance their own index; the others stay where they are.
-            int modi = mask & data.Positions.Items[position].Flags;
+            int modi = mask & buffer.Elements.Items[index].GrowFlags;
             if (modi != 0) {
                 // Each bit is cleared once handled, so the later checks are skipped as soon as no
-                // bits remain. The flags are 4 run, 2 font, 16 color, 32 background, 8 link, 1
-                // paragraph, 64 language and 128 anchor.
+                // bits remain. The flags are 4 Heights, 2 Advances, 16 Descents, 32 Leadings, 8
+                // Baselines, 1 Markers, 64 Styles and 128 Spacings.
                 if ((modi & 4) != 0) {
-                    runIndex = data.Runs.GetNext(runIndex);
+                    heightIndex = buffer.Heights.NextIndex(heightIndex);
                     modi = modi ^ 4;
                 }
                 if (modi != 0) {
                     if ((modi & 2) != 0) {
-                        fontIndex = data.Fonts.GetNext(fontIndex);
+                        advanceIndex = buffer.Advances.NextIndex(advanceIndex);
                         modi = modi ^ 2;
                     }
                     if ((modi & 16) != 0) {
-                        colorIndex = data.Colors.GetNext(colorIndex);
+                        descentIndex = buffer.Descents.NextIndex(descentIndex);
                         modi = modi ^ 16;
                     }
                     if ((modi & 32) != 0) {
-                        backgroundIndex = data.Backgrounds.GetNext(backgroundIndex);
+                        leadingIndex = buffer.Leadings.NextIndex(leadingIndex);
                         modi = modi ^ 32;
                     }
                     if (modi != 0) {
                         if ((modi & 8) != 0)
-                            linkIndex = data.Links.GetNext(linkIndex);
+                            baselineIndex = buffer.Baselines.NextIndex(baselineIndex);
                         if ((modi & 1) != 0)
-                            paragraphIndex = data.Paragraphs.GetNext(paragraphIndex);
+                            markerIndex = buffer.Markers.NextIndex(markerIndex);
                         if ((modi & 64) != 0)
-                            languageIndex = data.Languages.GetNext(languageIndex);
+                            styleIndex = buffer.Styles.NextIndex(styleIndex);
                         if ((modi & 128) != 0)
-                            anchorIndex = data.Anchors.GetNext(anchorIndex);
+                            spacingIndex = buffer.Spacings.NextIndex(spacingIndex);
                     }
                 }
             }
@@ -82,20 +82,20 @@ namespace Dalronia.Text
         /// <param name="start">exclusive boundary cursor, determines end of move operation</param>
         /// <param name="mask">modifications</param>
         public bool MovePrevious(TextCursor start, int mask) {
-            if (!ReferenceEquals(start, null) && position == start.position)
+            if (!ReferenceEquals(start, null) && index == start.index)
                 return false;
 
             // The flags are taken from the position being left, not the one arrived at, since a
             // change that begins at a position has to be undone when stepping back over it. With
             // no current position, every masked list steps back.
             int modi = mask;
-            if (position != -1)
-                modi = data.Positions.Items[position].Flags & mask;
+            if (index != -1)
+                modi = buffer.Elements.Items[index].GrowFlags & mask;
 
-            position = data.Positions.GetPreviousPosition(position);
+            index = buffer.Elements.PreviousIndex(index);
             // Running off the data when a start was given means the cursor was already before that
             // start.
-            if (position == -1) {
+            if (index == -1) {
                 if (!ReferenceEquals(start, null))
                     throw new InvalidOperationException("Cursor is before start position.");
                 else
@@ -104,31 +104,31 @@ namespace Dalronia.Text
 
             if (modi != 0) {
                 if ((modi & 4) != 0) {
-                    runIndex = data.Runs.GetPrevious(runIndex);
+                    heightIndex = buffer.Heights.PreviousIndex(heightIndex);
                     modi = modi ^ 4;
                 }
                 if (modi != 0) {
                     if ((modi & 2) != 0) {
-                        fontIndex = data.Fonts.GetPrevious(fontIndex);
+                        advanceIndex = buffer.Advances.PreviousIndex(advanceIndex);
                         modi = modi ^ 2;
                     }
                     if ((modi & 16) != 0) {
-                        colorIndex = data.Colors.GetPrevious(colorIndex);
+                        descentIndex = buffer.Descents.PreviousIndex(descentIndex);
                         modi = modi ^ 16;
                     }
                     if ((modi & 32) != 0) {
-                        backgroundIndex = data.Backgrounds.GetPrevious(backgroundIndex);
+                        leadingIndex = buffer.Leadings.PreviousIndex(leadingIndex);
                         modi = modi ^ 32;
                     }
                     if (modi != 0) {
                         if ((modi & 8) != 0)
-                            linkIndex = data.Links.GetPrevious(linkIndex);
+                            baselineIndex = buffer.Baselines.PreviousIndex(baselineIndex);
                         if ((modi & 1) != 0)
-                            paragraphIndex = data.Paragraphs.GetPrevious(paragraphIndex);
+                            markerIndex = buffer.Markers.PreviousIndex(markerIndex);
                         if ((modi & 64) != 0)
-                            languageIndex = data.Languages.GetPrevious(languageIndex);
+                            styleIndex = buffer.Styles.PreviousIndex(styleIndex);
                         if ((modi & 128) != 0)
-                            anchorIndex = data.Anchors.GetPrevious(anchorIndex);
+                            spacingIndex = buffer.Spacings.PreviousIndex(spacingIndex);
                     }
                 }
             }
@@ -144,7 +144,7 @@ namespace Dalronia.Text
                 throw new ArgumentNullException("cursor");
             // Indexes are only meaningful within a single text data, so copying a cursor from
             // other data is refused.
-            if (!ReferenceEquals(data, cursor.data))
+            if (!ReferenceEquals(buffer, cursor.buffer))
                 throw new InvalidOperationException("Target cursor belongs to different text data.");
 
             base.Set(cursor);
@@ -153,6 +153,6 @@ namespace Dalronia.Text
         /// <summary>
         /// Gets modification flags of the current position.
         /// </summary>
-        public int Categories { get { return data.Positions.Items[position].Flags; } }
+        public int Categories { get { return buffer.Elements.Items[index].GrowFlags; } }
     }
 }

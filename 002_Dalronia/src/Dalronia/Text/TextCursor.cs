@@ -4,8 +4,10 @@ namespace Dalronia.Text
     /// A position in a <see cref="TextLine"/>: the index of a run, or -2 before the first run. The
     /// value of each of the line's change lists at the position is the entry selected by counting
     /// the runs, up to the position, whose ChangeMask carries that list's bit.
+    /// A cursor of a TextBuffer (line null) reads its values from the buffer's run lists
+    /// (TextCursor.Buffer.cs).
     /// </summary>
-    public class TextCursor
+    public partial class TextCursor
     {
         internal TextLine line;
         internal int index;
@@ -33,13 +35,31 @@ namespace Dalronia.Text
 
         public TextCursor Clone()
         {
-            return new TextCursor(index, line);
+            return new TextCursor(this);
         }
 
         public void Set(TextCursor source)
         {
             line = source.line;
             index = source.index;
+            SetBufferPosition(source);
+        }
+
+        partial void SetBufferPosition(TextCursor source);
+
+        /// <summary>
+        /// The value of the buffer's run list with the given GrowFlags bit at a buffer cursor; value
+        /// keeps the default it comes with when there is none.
+        /// </summary>
+        partial void ReadBufferValue(int bit, ref double value);
+
+        partial void ReadBufferLevel(ref int level);
+
+        private double BufferValue(int bit, double defaultValue)
+        {
+            double value = defaultValue;
+            ReadBufferValue(bit, ref value);
+            return value;
         }
 
         /// <summary>
@@ -52,17 +72,17 @@ namespace Dalronia.Text
 
         public double FontSize
         {
-            get { return line.ValueAt(line.FontSizes, TextLine.FontSizeChanged, index, 0d); }
+            get { return line == null ? BufferValue(2, 0d) : line.ValueAt(line.FontSizes, TextLine.FontSizeChanged, index, 0d); }
         }
 
         public double Kerning
         {
-            get { return line.ValueAt(line.Kernings, TextLine.KerningChanged, index, 0d); }
+            get { return line == null ? BufferValue(4, 0d) : line.ValueAt(line.Kernings, TextLine.KerningChanged, index, 0d); }
         }
 
         public double CharSpacing
         {
-            get { return line.ValueAt(line.CharSpacings, TextLine.CharSpacingChanged, index, 0d); }
+            get { return line == null ? BufferValue(32, 0d) : line.ValueAt(line.CharSpacings, TextLine.CharSpacingChanged, index, 0d); }
         }
 
         public double LetterSpacing
@@ -72,22 +92,31 @@ namespace Dalronia.Text
 
         public double BaselineShift
         {
-            get { return line.ValueAt(line.BaselineShifts, TextLine.BaselineShiftChanged, index, 0d); }
+            get { return line == null ? BufferValue(8, 0d) : line.ValueAt(line.BaselineShifts, TextLine.BaselineShiftChanged, index, 0d); }
         }
 
         public double WordSpacing
         {
-            get { return line.ValueAt(line.WordSpacings, TextLine.WordSpacingChanged, index, 0d); }
+            get { return line == null ? BufferValue(16, 0d) : line.ValueAt(line.WordSpacings, TextLine.WordSpacingChanged, index, 0d); }
         }
 
         public double HorizontalScale
         {
-            get { return line.ValueAt(line.HorizontalScales, TextLine.HorizontalScaleChanged, index, 1d); }
+            get { return line == null ? BufferValue(128, 1d) : line.ValueAt(line.HorizontalScales, TextLine.HorizontalScaleChanged, index, 1d); }
         }
 
         public int Level
         {
-            get { return line.ValueAt(line.LevelChanges, TextLine.LevelChanged, index, 0); }
+            get
+            {
+                if (line == null)
+                {
+                    int level = 0;
+                    ReadBufferLevel(ref level);
+                    return level;
+                }
+                return line.ValueAt(line.LevelChanges, TextLine.LevelChanged, index, 0);
+            }
         }
 
         /// <summary>
