@@ -129,13 +129,30 @@ namespace Dalronia.Text
         }
 
         /// <summary>
-        /// The bidi level is kept in the element's flags (TextElement.Level).
+        /// The bidi level: the Markers list's entry (bit 1) where the buffer has that list, else the
+        /// level kept in the element's flags (TextElement.Level).
         /// </summary>
         partial void ReadBufferLevel(ref int level)
         {
-            if (buffer != null && index >= 0)
+            if (buffer == null)
+            {
+                return;
+            }
+            if (buffer.Markers != null && markerIndex >= 0)
+            {
+                level = buffer.Markers.Items[markerIndex];
+            }
+            else if (index >= 0)
             {
                 level = Element.Level;
+            }
+        }
+
+        partial void WriteBufferLevel(int level)
+        {
+            if (buffer != null && index >= 0)
+            {
+                buffer.Elements.Items[index].Level = level;
             }
         }
 

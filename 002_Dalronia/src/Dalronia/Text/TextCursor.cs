@@ -55,6 +55,8 @@ namespace Dalronia.Text
 
         partial void ReadBufferLevel(ref int level);
 
+        partial void WriteBufferLevel(int level);
+
         private double BufferValue(int bit, double defaultValue)
         {
             double value = defaultValue;
@@ -116,6 +118,17 @@ namespace Dalronia.Text
                     return level;
                 }
                 return line.ValueAt(line.LevelChanges, TextLine.LevelChanged, index, 0);
+            }
+            set
+            {
+                // The bidi level of the one position (the bidi resolution of Unicode.cs marks each
+                // position it resolves).
+                if (line == null)
+                {
+                    WriteBufferLevel(value);
+                    return;
+                }
+                line.SetValues(ref line.LevelChanges, TextLine.LevelChanged, value, index <= 0 ? -2 : index - 1, index, 0);
             }
         }
 

@@ -6,6 +6,8 @@ using Dalronia.Fonts;
 using Dalronia.Fonts.Callbacks;
 
 namespace Dalronia.Text {
+	using SideNames = Dalronia.Formatting.Layout.Direction;
+
 	public class TextLayout {
 		private const char HighSurrogateStart = '\uD800';
 		private const char PrivateHighSurrogateStart = '\uDB80';
