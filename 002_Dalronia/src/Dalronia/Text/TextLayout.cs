@@ -260,10 +260,10 @@ namespace Dalronia.Text {
 					}
 					switch (propertyList[index].Font.Kind) {
 						case FontQuality.Superscript:
-							size *= (double) font.CharMap.SuperscriptScale * 1d / (double) font.UnitsPerEm;
+							size *= (double) font.CharMap.SuperscriptSize * 1d / (double) font.UnitsPerEm;
 							break;
 						case FontQuality.Subscript:
-							size *= (double) font.CharMap.SubscriptScale * 1d / (double) font.UnitsPerEm;
+							size *= (double) font.CharMap.SubscriptSize * 1d / (double) font.UnitsPerEm;
 							break;
 					}
 				}
@@ -300,12 +300,12 @@ namespace Dalronia.Text {
 					continue;
 				}
 				if (previousIndex != -2) {
-					// Kerning is applied only between visible neighbours from the same source with
+					// Kerning is applied only between visible neighbours of the same font with
 					// a resolved font. Otherwise an open non-zero run is closed by a 0 entry.
-					if (element.Style.Source == previous.Style.Source && element.Style.Font != null && propertyList[previousIndex].IsAutoLeading) {
+					if (element.Style.Font == previous.Style.Font && element.Style.Font != null && propertyList[previousIndex].IsAutoLeading) {
 						font = previous.Style.Font;
 						// Kerning is converted from font units to a fraction of the em.
-						kerning = (double) font.GlyphNames.GetKerning(previous.Style.GlyphIndex, element.Style.GlyphIndex) / (double) font.UnitsPerEm;
+						kerning = (double) font.GlyphNames.LookupCode(previous.Style.GlyphIndex, element.Style.GlyphIndex) / (double) font.UnitsPerEm;
 						if (currentKerning != kerning) {
 							// A change at the first element overwrites the initial 0 rather than
 							// opening a second run at the same position.
@@ -387,11 +387,11 @@ namespace Dalronia.Text {
 					}
 					FontSpec spec = propertyList[index].Font;
 					int character = glyphs.Items[index].Character;
-					// A fixed family always wins. Otherwise the lookup goes through the
+					// A URI-based family (its own font) always wins. Otherwise the lookup goes through the
 					// per-character cache, then the cached candidates for the character set, then
 					// the resolver, and each success is stored for reuse.
-					if (spec.Families[0].IsFixed) {
-						font = ((FixedFontFamily) spec.Families[0]).Font;
+					if (spec.Families[0].IsUriBased) {
+						font = ((UriFontFamily) spec.Families[0]).Font;
 					}else if (!spec.fontList.TryGetValue(character, out font)) {
 						SortedList<double, Font> candidates;
 						if (spec.sizeCache.TryGetValue((int) glyphs.Items[index].Category.CharSet, out candidates)) {
@@ -419,7 +419,7 @@ namespace Dalronia.Text {
 						glyphs.Items[index].Style =
 							resolver.ChooseFont(new FontSpec(resolver.Config.DefaultFont), 0, out defaultSize).GetGlyphCell(0);
 					} else {
-						glyphs.Items[index].Style = font.GetGlyphCell(font.Encoding.GetGlyphIndex(character));
+						glyphs.Items[index].Style = font.GetGlyphCell(font.Encoding.GetCodeByUnicode(character));
 					}
 				}
 			}
