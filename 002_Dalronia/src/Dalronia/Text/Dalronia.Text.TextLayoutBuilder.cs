@@ -359,7 +359,7 @@ namespace Dalronia.Text
 						// Kerning applies only between runs sharing a face, and only when the
 						// style of the earlier run allows it; otherwise kerning drops back to 0
 						// once.
-						if ((object)cur.Glyph.Face == (object)prev.Glyph.Face && cur.Glyph.Font != null && Styles[j].IsSynthetic)
+						if ((object)cur.Glyph.Font == (object)prev.Glyph.Font && cur.Glyph.Font != null && Styles[j].IsSynthetic)
 						{
 							font = prev.Glyph.Font;
 							// The kerning pair is read from the earlier run's font and expressed
@@ -517,7 +517,7 @@ namespace Dalronia.Text
 							new FontDescriptor(options.settings.DefaultFont),
 							0,
 							out metricresolution
-						).GetGlyph(0);
+						).GetGlyphCell(0);
 					}
 					else
 					{
@@ -530,7 +530,7 @@ namespace Dalronia.Text
 						// Keeps the plain code point when there is no presentation form or when
 						// neither this nor the previous character joins.
 						if (icpGlyph == 0 || i > 0 && ArabicShaping.GetJoiningType(Infos.Items[i].CodePoint) < 1 && ArabicShaping.GetJoiningType(Infos.Items[i - 1].CodePoint) < 1) icpGlyph = value;
-						Infos.Items[i].Glyph = font.GetGlyph(font.Encoding.Encode(icpGlyph));
+						Infos.Items[i].Glyph = font.GetGlyphCell(font.Encoding.GetCodeByUnicode(icpGlyph));
 						if (font.Encoding.IsSymbolic())
 						{
 							Infos.Items[i].Flags |= TextOptions.SymbolEncoding;

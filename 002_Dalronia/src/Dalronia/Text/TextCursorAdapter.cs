@@ -1,6 +1,7 @@
 namespace Dalronia.Text {
     using Dalronia.Fonts;
     using System;
+    using GlyphMetrics = Dalronia.Fonts.GlyphLayout;
 
     /// <summary>
     /// Exposes a TextEnumerator bounded by source, so callers can step through it and read layout
@@ -25,7 +26,7 @@ namespace Dalronia.Text {
 
         public bool MoveNextLine() {
             // Unlike MoveNext, this passes startCursor as the bound.
-            return this.enumerator.MoveNextLine(this.source.startCursor, 0x0FFFFFFF);
+            return this.enumerator.MovePrevious(this.source.startCursor, 0x0FFFFFFF);
         }
 
         /// <summary>
@@ -45,55 +46,57 @@ namespace Dalronia.Text {
 
         public GlyphMetrics Style { 
             get {
-                return enumerator.Style;
+                return enumerator.Current.Glyph;
             }
         }
 
         public TextOptions Flags { 
             get {
-                return enumerator.Flags;
+                return enumerator.Current.Flags;
             }
         }
 
+        // Width .. Scale are the line's seven change lists at the cursor, in TextLine's order: font size, kerning,
+        // char spacing, baseline shift, word spacing, justify mode, horizontal scale.
         public double Width { 
             get {
-                return enumerator.Width;
+                return enumerator.FontSize;
             }
         }
 
         public double Height { 
             get {
-                return enumerator.Height;
+                return enumerator.Kerning;
             }
         }
 
         public double X { 
             get {
-                return enumerator.X;
+                return enumerator.CharSpacing;
             }
         }
 
         public double Y { 
             get {
-                return enumerator.Y;
+                return enumerator.BaselineShift;
             }
         }
 
         public double Baseline { 
             get {
-                return enumerator.Baseline;
+                return enumerator.WordSpacing;
             }
         }
 
         public JustifyMode Bounds { 
             get {
-                return enumerator.Bounds;
+                return enumerator.Line.ValueAt(enumerator.Line.JustifyModes, TextLine.JustifyModeChanged, enumerator.Index, JustifyMode.Default);
             }
         }
 
         public double Scale {
             get { 
-                return enumerator.Scale;
+                return enumerator.HorizontalScale;
             }
         }
 

@@ -8,7 +8,7 @@ namespace Dalronia.Text
     /// spacings, scales, bidi levels). A list holds one entry per change; the run where an entry
     /// starts carries the list's bit in its ChangeMask.
     /// </summary>
-    public class TextLine : IReferenceCounted
+    public partial class TextLine : IReferenceCounted
     {
         internal const int LevelChanged = 1;
         internal const int FontSizeChanged = 2;
@@ -165,7 +165,7 @@ namespace Dalronia.Text
         /// <summary>
         /// One character of the line.
         /// </summary>
-        public struct TextRun
+        public partial struct TextRun
         {
             public int CodePoint;
 
@@ -180,13 +180,14 @@ namespace Dalronia.Text
 
             internal TextOptions Flags;
 
-            public TextRun(int codePoint)
+            public TextRun(int codePoint) : this()
             {
                 CodePoint = codePoint;
                 ChangeMask = 0;
                 ResolvedType = 0;
                 IsRemoved = false;
                 IsBreak = false;
+                IsRetained = false;
                 Flags = TextOptions.None;
             }
 
@@ -206,6 +207,30 @@ namespace Dalronia.Text
             public int CharCode
             {
                 get { return CodePoint; }
+                set { CodePoint = value; }
+            }
+
+            /// <summary>The character table's entry of the run's code point (line-break, word and bidi classes,
+            /// case and mirror deltas).</summary>
+            internal CharacterInfo Category
+            {
+                get { return CharacterInfo.GetInfo(CodePoint); }
+            }
+
+            /// <summary>The bidi class of the code point (the table's flags: L = 0, LRE, LRO, R, AL, RLE, RLO, PDF,
+            /// EN, ES, ET, AN, CS, NSM, BN, B, S, WS, ON = 18).</summary>
+            internal int BidiType
+            {
+                get { return Category.flags; }
+            }
+
+            /// <summary>Whether a bidi control run stays in the line instead of being removed.</summary>
+            public bool IsRetained;
+
+            /// <summary>A run that takes part in the bidi resolution: one not removed.</summary>
+            public bool IsCharacter
+            {
+                get { return !IsRemoved; }
             }
 
             public int Code

@@ -6,6 +6,8 @@ using Dalronia.Fonts;
 
 namespace Dalronia.Text
 {
+  using GlyphMetrics = Dalronia.Fonts.GlyphLayout;
+
   /// <summary>
   /// Break and bidi tables are built once, by the static initialiser (BuildTables), and only read afterwards, so
   /// every method here can be called from any thread without locking.
@@ -509,7 +511,7 @@ namespace Dalronia.Text
     {
       ItemList<int> levels = line.LevelChanges = new ItemList<int>();
       levels.Add(baseLevel);
-      line.Runs.Items[line.Runs.GetCount()].Flags |= 1;
+      line.Runs.Items[line.Runs.GetCount()].ChangeMask |= 1;
       int currentLevel = 0;
       ResolveExplicitLevels(line, baseLevel, levels, ref currentLevel);
       ResolveWeakTypes(line, baseLevel, levels, ref currentLevel);
@@ -929,8 +931,8 @@ namespace Dalronia.Text
         { 
           line.Runs.Items[index].CharCode -= mirrorDelta;
           GlyphMetrics glyph = line.Runs.Items[index].Glyph;
-          int glyphId = glyph.font.Encoding.GetGlyph(line.Runs.Items[index].CharCode);
-          if (glyphId > 0) glyph.glyphId = glyphId;
+          int glyphId = glyph.font.Encoding.GetCodeByUnicode(line.Runs.Items[index].CharCode);
+          if (glyphId > 0) line.Runs.Items[index].Glyph = glyph.font.GetGlyphCell(glyphId);
         }
       }
 
@@ -941,12 +943,12 @@ namespace Dalronia.Text
         if (index == 0) line.LevelChanges.Items[0] = level;
         else
         { levels.Add(level);
-          line.Runs.Items[index].Flags |= 1;
+          line.Runs.Items[index].ChangeMask |= 1;
         }
         currentLevel = level;
       }
       else
-        line.Runs.Items[index].Flags &= 1;
+        line.Runs.Items[index].ChangeMask &= 1;
     }
 
     /// <summary>
@@ -1027,7 +1029,7 @@ namespace Dalronia.Text
           // Words with soft hyphens skip the pattern pass. Words too short for the Start and End
           // minimums are also skipped.
           if (work.HyphenPositions.Count == 0 && (span.End + span.Start <= work.Word.Length))
-            HyphenationRegistry.ProcessWithLanguage(work, span.Owner, span.Start, span.End);
+            HyphenationRegistry.ProcessWithLanguage(work, span.Source, span.Start, span.End);
 
           i = 0;
           foreach (int position in work.HyphenPositions)
