@@ -364,7 +364,7 @@ namespace Dalronia.Text
 							font = prev.Glyph.Font;
 							// The kerning pair is read from the earlier run's font and expressed
 							// as a fraction of the em.
-							c = (double)font.Kerning.GetKerning(prev.Glyph.GlyphIndex, cur.Glyph.GlyphIndex) / (double)font.UnitsPerEm;
+							c = (double)font.GlyphNames.LookupCode(prev.Glyph.GlyphIndex, cur.Glyph.GlyphIndex) / (double)font.UnitsPerEm;
 							if (ls != c)
 							{
 								if (j == Infos.FirstIndex())
@@ -531,7 +531,7 @@ namespace Dalronia.Text
 						// neither this nor the previous character joins.
 						if (icpGlyph == 0 || i > 0 && ArabicShaping.GetJoiningType(Infos.Items[i].CodePoint) < 1 && ArabicShaping.GetJoiningType(Infos.Items[i - 1].CodePoint) < 1) icpGlyph = value;
 						Infos.Items[i].Glyph = font.GetGlyphCell(font.Encoding.GetCodeByUnicode(icpGlyph));
-						if (font.Encoding.IsSymbolic())
+						if (font.Encoding.HasSymbolTable())
 						{
 							Infos.Items[i].Flags |= TextOptions.SymbolEncoding;
 						}
