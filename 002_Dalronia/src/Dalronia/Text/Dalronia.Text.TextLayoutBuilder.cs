@@ -469,11 +469,10 @@ namespace Dalronia.Text
 
 					if (descriptor.Families[0].IsUriBased)
 					{
-						font = ((UriFontFamily)(descriptor.Families[0])).Font.Resolve(
-							descriptor.Weight,
-							descriptor.Style,
-							descriptor.Size,
-							options.settings
+						font = ((UriFontFamily)(descriptor.Families[0])).Font.Derive(
+							new FontSpec(descriptor.Families, descriptor.Weight, descriptor.Style,
+							descriptor.Size, FontWidth.Normal, FontQuality.Normal, false),
+							new Dalronia.Publisher.Configuration.FontSettings()
 						);
 					}
 					else
