@@ -1,5 +1,6 @@
 namespace Dalronia.Text {
 	using Layout2 = Dalronia.TextData;
+	using FillRule = Dalronia.Xml.Attributes.FillRule;
 	/// <summary>
 	/// Defines the current text state.
 	/// </summary>
@@ -522,9 +523,9 @@ namespace Dalronia.Text {
 					// applied once at the end, so a later specific attribute overrides the part
 					// set by an earlier shared one or by the font shorthand, and attribute order
 					// matters.
-					Dalronia.Xml.AttributeValue top = null;
-					Dalronia.Xml.AttributeValue middle = null;
-					Dalronia.Xml.AttributeValue bottom = null;
+					Dalronia.Xml.IAttribute top = null;
+					Dalronia.Xml.IAttribute middle = null;
+					Dalronia.Xml.IAttribute bottom = null;
 					Dalronia.Xml.AttributeFactory factory = null;
 					foreach (var value in node.Attributes) {
 						switch (value.Key.Id) {
@@ -555,7 +556,7 @@ namespace Dalronia.Text {
 							case 443:
 								// This attribute sets all three parts at once; the matching
 								// factory is kept so inherited values can be resolved later.
-								Dalronia.Xml.AttributeValue shared = value.Value;
+								Dalronia.Xml.IAttribute shared = value.Value;
 								bottom = shared;
 								middle = shared;
 								top = shared;
@@ -629,7 +630,7 @@ namespace Dalronia.Text {
 				}
 			}
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private void ApplyFontShorthand(Dalronia.Xml.AttributeValue value, ref Dalronia.Xml.AttributeValue top, ref Dalronia.Xml.AttributeValue middle, ref Dalronia.Xml.AttributeValue bottom) {
+			private void ApplyFontShorthand(Dalronia.Xml.IAttribute value, ref Dalronia.Xml.IAttribute top, ref Dalronia.Xml.IAttribute middle, ref Dalronia.Xml.IAttribute bottom) {
 				if (value != null) {
 					switch (value.Type) {
 						case 0:
@@ -664,12 +665,12 @@ namespace Dalronia.Text {
 					}
 				}
 			}
-			public void ApplyDecorations(Dalronia.Xml.AttributeValue value) {
+			public void ApplyDecorations(Dalronia.Xml.IAttribute value) {
 				if (value != null) {
 					switch (value.Type) {
 						case -5: {
 								Dalronia.Xml.Attributes.ListValue list = (Dalronia.Xml.Attributes.ListValue)value;
-								foreach (Dalronia.Xml.AttributeValue item in list.Items) {
+								foreach (Dalronia.Xml.IAttribute item in list.Items) {
 									switch (item.Type) {
 										case 1:
 											flags &= ~(TextMarkers.Underline | TextMarkers.Overline | TextMarkers.LineThrough | TextMarkers.Blink);
@@ -707,7 +708,7 @@ namespace Dalronia.Text {
 	
 			}
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			public void ApplySize(Dalronia.Xml.AttributeValue value) {
+			public void ApplySize(Dalronia.Xml.IAttribute value) {
 				if (value != null) {
 					switch (value.Type) {
 						case 1:
@@ -749,7 +750,7 @@ namespace Dalronia.Text {
 							// Explicit lengths are resolved against the parent format, so em and
 							// percent refer to the parent's size; zero and negative results are
 							// ignored and the size is kept.
-							double length = ((Dalronia.Xml.Attributes.LengthValue)value).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, new ScaledResolver(rootFontSize, resolver), ParentFormat);
+							double length = ((Dalronia.Xml.Attributes.LengthAttribute)value).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, new ScaledResolver(rootFontSize, resolver), ParentFormat);
 							if (length > 0) {
 								Size = length;
 							}
@@ -758,7 +759,7 @@ namespace Dalronia.Text {
 				}
 			}
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private void ApplyFontStyle(Dalronia.Xml.AttributeValue value) {
+			private void ApplyFontStyle(Dalronia.Xml.IAttribute value) {
 				if (value != null) {
 					switch (value.Type) {
 						case 1:
@@ -771,7 +772,7 @@ namespace Dalronia.Text {
 							Font.Style = Dalronia.Fonts.FontStyle.Oblique;
 							break;
 						case 4:
-							Font.Style = Dalronia.Fonts.FontStyle.LightItalic;
+							Font.Style = Dalronia.Fonts.FontStyle.BackSlanted;
 							break;
 						case 0:
 							Font.Style = ParentFormat.Font.Style;
@@ -780,7 +781,7 @@ namespace Dalronia.Text {
 				}
 			}
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private void ApplyFontVariant(Dalronia.Xml.AttributeValue value) {
+			private void ApplyFontVariant(Dalronia.Xml.IAttribute value) {
 				if (value != null) {
 					switch (value.Type) {
 						case 1:
@@ -796,7 +797,7 @@ namespace Dalronia.Text {
 				}
 			}
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private void ApplyFontWeight(Dalronia.Xml.AttributeValue value) {
+			private void ApplyFontWeight(Dalronia.Xml.IAttribute value) {
 				if (value != null) {
 					switch (value.Type) {
 						case 2:
@@ -806,16 +807,16 @@ namespace Dalronia.Text {
 							Font.Weight = 400;
 							break;
 						case 4:
-							Font.Weight = Dalronia.Fonts.FontWeightParser.Lighter(ParentFormat.Font.Weight);
+							Font.Weight = Dalronia.Fonts.FontWeight.GetLighter(ParentFormat.Font.Weight);
 							break;
 						case 3:
-							Font.Weight = Dalronia.Fonts.FontWeightParser.Bolder(ParentFormat.Font.Weight);
+							Font.Weight = Dalronia.Fonts.FontWeight.GetBolder(ParentFormat.Font.Weight);
 							break;
 						case 0:
 							Font.Weight = ParentFormat.Font.Weight;
 							break;
 						case -3:
-							int weight = ((Dalronia.Xml.Attributes.IntegerValue)value).Value;
+							int weight = ((Dalronia.Xml.Attributes.IntegerAttribute)value).Value;
 							// Only multiples of 100 from 100 to 900 are taken; any other number
 							// leaves the weight unchanged.
 							if ((weight % 100) == 0 && weight >= 100 && weight <= 900) {
@@ -826,7 +827,7 @@ namespace Dalronia.Text {
 				}
 			}
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private void ApplyFontFamily(Dalronia.Xml.AttributeValue value) {
+			private void ApplyFontFamily(Dalronia.Xml.IAttribute value) {
 				if (value != null) {
 					switch (value.Type) {
 						case -5: {
@@ -874,7 +875,7 @@ namespace Dalronia.Text {
 				}
 			}
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private void ApplyLineMetrics(Dalronia.Xml.AttributeValue top, Dalronia.Xml.AttributeValue middle, Dalronia.Xml.AttributeValue bottom, Dalronia.Xml.IXmlNode node, Dalronia.Xml.AttributeFactory factory) {
+			private void ApplyLineMetrics(Dalronia.Xml.IAttribute top, Dalronia.Xml.IAttribute middle, Dalronia.Xml.IAttribute bottom, Dalronia.Xml.IXmlNode node, Dalronia.Xml.AttributeFactory factory) {
 				Layout2.Data.TriangularBuilder metrics = Element.Data;
 				if (top == null && middle == null && bottom == null) {
 					// With no line metric given, all three parts get lineHeight times Size, for
@@ -891,7 +892,7 @@ namespace Dalronia.Text {
 							// runs again once all parts are seen, so the resolved value is
 							// applied. If resolving returns another inherited value, the recursion
 							// does not stop.
-							top = factory.ResolveInherited(node, top);
+							top = factory.GetEffectiveValue(node, top);
 							replan = true;
 							break;
 						case 1:
@@ -901,7 +902,7 @@ namespace Dalronia.Text {
 							// Lengths are resolved through this builder with the relative mode, so
 							// em and percent units scale by the current Size; a NaN result leaves
 							// that part unchanged.
-							topLength = ((Dalronia.Xml.Attributes.LengthValue)top).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, LengthMode.Relative);
+							topLength = ((Dalronia.Xml.Attributes.LengthAttribute)top).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, LengthMode.Relative);
 							if (!double.IsNaN(topLength)) {
 								metrics.UpdateLow(topLength, 1);
 							}
@@ -911,14 +912,14 @@ namespace Dalronia.Text {
 				if (middle != null) {
 					switch (middle.Type) {
 						case 0:
-							middle = factory.ResolveInherited(node, middle);
+							middle = factory.GetEffectiveValue(node, middle);
 							replan = true;
 							break;
 						case 1:
 							metrics.UpdateMode(lineHeight * Size, 1);
 							break;
 						case -1:
-							middleLength = ((Dalronia.Xml.Attributes.LengthValue)middle).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, LengthMode.Relative);
+							middleLength = ((Dalronia.Xml.Attributes.LengthAttribute)middle).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, LengthMode.Relative);
 							if (!double.IsNaN(middleLength)) {
 								metrics.UpdateMode(middleLength, 1);
 							}
@@ -928,14 +929,14 @@ namespace Dalronia.Text {
 				if (bottom != null) {
 					switch (bottom.Type) {
 						case 0:
-							bottom = factory.ResolveInherited(node, bottom);
+							bottom = factory.GetEffectiveValue(node, bottom);
 							replan = true;
 							break;
 						case 1:
 							metrics.UpdateHigh(lineHeight * Size, 1);
 							break;
 						case -1:
-							bottomLength = ((Dalronia.Xml.Attributes.LengthValue)bottom).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, LengthMode.Relative);
+							bottomLength = ((Dalronia.Xml.Attributes.LengthAttribute)bottom).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, this, LengthMode.Relative);
 							if (!double.IsNaN(bottomLength)) {
 								metrics.UpdateHigh(bottomLength, 1);
 							}
@@ -949,7 +950,7 @@ namespace Dalronia.Text {
 				}
 			}
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private void ApplyLineHeight(Dalronia.Xml.AttributeValue value) {
+			private void ApplyLineHeight(Dalronia.Xml.IAttribute value) {
 				if (value != null) {
 					switch (value.Type) {
 						case 1:
@@ -961,13 +962,13 @@ namespace Dalronia.Text {
 						case -1:
 							// A line height length is read without units or context and kept as a
 							// relative coefficient; the "normal" keyword clears it back to NaN.
-							Spacing = ((Dalronia.Xml.Attributes.LengthValue)value).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
+							Spacing = ((Dalronia.Xml.Attributes.LengthAttribute)value).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
 							break;
 					}
 				}
 			}
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private void ApplyWhiteSpace(Dalronia.Xml.AttributeValue value) {
+			private void ApplyWhiteSpace(Dalronia.Xml.IAttribute value) {
 				if (value != null) {
 					switch (value.Type) {
 						case 0:
@@ -997,7 +998,7 @@ namespace Dalronia.Text {
 				}
 			}
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private void ApplyTextJustify(Dalronia.Xml.AttributeValue value) {
+			private void ApplyTextJustify(Dalronia.Xml.IAttribute value) {
 				if (value != null) {
 					switch (value.Type) {
 						case 1:
@@ -1044,7 +1045,7 @@ namespace Dalronia.Text {
 				}
 			}
 	
-			double Dalronia.Xml.Attributes.IAttributeEvaluator.GetLength3(Dalronia.Xml.Attributes.AttributeKind from, Dalronia.Xml.Attributes.AttributeKind to, object context) {
+			double Dalronia.Xml.Attributes.IAttributeEvaluator.GetScaledValue(Dalronia.Xml.Attributes.AttributeKind from, Dalronia.Xml.Attributes.AttributeKind to, object context) {
 				double val = 1;
 	
 				LengthMode mode = (LengthMode)context;
@@ -1053,14 +1054,14 @@ namespace Dalronia.Text {
 					// example em into root units as size divided by rootFontSize.
 					val = GetUnitFactor(ref from) / GetUnitFactor(ref to);
 				}
-				return val * Dalronia.Xml.CssFunctions.GetConversionFactor(from, to);
+				return val * Dalronia.Xml.UnitMath.GetFactor(from, to);
 			}
 	
-			double Dalronia.Xml.Attributes.IAttributeEvaluator.GetLength2(Dalronia.Xml.Attributes.AttributeKind from, Dalronia.Xml.Attributes.AttributeKind to, FillRule rule, out Dalronia.Xml.Attributes.AttributeKind resultKind, object context) {
-				return Dalronia.Xml.CssFunctions.EvaluateFallback(from, to, rule, out resultKind, this, context);
+			double Dalronia.Xml.Attributes.IAttributeEvaluator.GetOperandValue(Dalronia.Xml.Attributes.AttributeKind from, Dalronia.Xml.Attributes.AttributeKind to, FillRule rule, out Dalronia.Xml.Attributes.AttributeKind resultKind, object context) {
+				return Dalronia.Xml.UnitMath.ConvertFallback(from, to, rule, out resultKind, this, context);
 			}
 	
-			Dalronia.Xml.AttributeValue Dalronia.Xml.Attributes.IAttributeEvaluator.ResolveAttribute(Dalronia.Xml.AttributeValue[] values, Tag tag, object context) {
+			Dalronia.Xml.IAttribute Dalronia.Xml.Attributes.IAttributeEvaluator.SelectAttribute(Dalronia.Xml.IAttribute[] values, Tag tag, object context) {
 				return null;
 			}
 	
@@ -1077,35 +1078,93 @@ namespace Dalronia.Text {
 					this.resolver = resolver;
 				}
 	
-				public double GetLength3(Dalronia.Xml.Attributes.AttributeKind from, Dalronia.Xml.Attributes.AttributeKind to, object context) {
+				public double GetScaledValue(Dalronia.Xml.Attributes.AttributeKind from, Dalronia.Xml.Attributes.AttributeKind to, object context) {
 					switch (from) {
 						case Dalronia.Xml.Attributes.AttributeKind.Em:
 							// The context is expected to be the TextFormat passed as context by
 							// the length call, here the parent format.
-							return ((TextFormat)context).size * Dalronia.Xml.CssFunctions.Evaluate(Dalronia.Xml.Attributes.AttributeKind.Absolute2, to, null, null);
+							return ((TextFormat)context).size * Dalronia.Xml.UnitMath.Convert(Dalronia.Xml.Attributes.AttributeKind.Absolute2, to, null, null);
 						case Dalronia.Xml.Attributes.AttributeKind.Relative2:
-							return ((TextFormat)context).size * Dalronia.Xml.CssFunctions.Evaluate(Dalronia.Xml.Attributes.AttributeKind.Absolute2, to, null, null) / 100;
+							return ((TextFormat)context).size * Dalronia.Xml.UnitMath.Convert(Dalronia.Xml.Attributes.AttributeKind.Absolute2, to, null, null) / 100;
 						case Dalronia.Xml.Attributes.AttributeKind.None:
 						case Dalronia.Xml.Attributes.AttributeKind.Absolute3:
-							return rootFontSize * Dalronia.Xml.CssFunctions.Evaluate(Dalronia.Xml.Attributes.AttributeKind.Absolute2, to, null, null);
+							return rootFontSize * Dalronia.Xml.UnitMath.Convert(Dalronia.Xml.Attributes.AttributeKind.Absolute2, to, null, null);
 					}
-					return Dalronia.Xml.CssFunctions.Evaluate(from, to, resolver, null);
+					return Dalronia.Xml.UnitMath.Convert(from, to, resolver, null);
 				}
 	
-				public double GetLength2(Dalronia.Xml.Attributes.AttributeKind from, Dalronia.Xml.Attributes.AttributeKind to, FillRule rule, out Dalronia.Xml.Attributes.AttributeKind resultKind, object context) {
-					return Dalronia.Xml.CssFunctions.Evaluate(from, to, rule, out resultKind, resolver, null);
+				public double GetOperandValue(Dalronia.Xml.Attributes.AttributeKind from, Dalronia.Xml.Attributes.AttributeKind to, FillRule rule, out Dalronia.Xml.Attributes.AttributeKind resultKind, object context) {
+					return Dalronia.Xml.UnitMath.Convert(from, to, rule, out resultKind, resolver, null);
 				}
 	
-				public Dalronia.Xml.AttributeValue ResolveAttribute(Dalronia.Xml.AttributeValue[] values, Tag tag, object context) {
-					return Dalronia.Xml.CssFunctions.EvaluateMathFunction(values, tag, this, context);
+				public Dalronia.Xml.IAttribute SelectAttribute(Dalronia.Xml.IAttribute[] values, Tag tag, object context) {
+					return Dalronia.Xml.UnitMath.EvaluateFunction(values, tag, this, context);
 				}
 			}
 	
-			public delegate void AttributeHandler(StyleBuilder builder, System.Collections.Generic.KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.AttributeValue> attribute, Dalronia.Xml.IXmlNode node);
+			public delegate void AttributeHandler(StyleBuilder builder, System.Collections.Generic.KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attribute, Dalronia.Xml.IXmlNode node);
 	
 			private enum LengthMode : int {
 				Relative = 0,
 			}
 		}
+	}
+
+	/// <summary>
+	/// How white space around line feeds is treated (TextFormat.Decoration); the values follow the
+	/// white-space-treatment keyword codes. TextLayout hides white space after a line feed for
+	/// IgnoreAfterSeparator, before one for IgnoreBeforeSeparator, and on both sides for
+	/// IgnoreAroundSeparator; None leaves white space as it is.
+	/// </summary>
+	public enum LineBreakKind : byte {
+		None = 0,
+		Ignore = 1,
+		Preserve = 2,
+		IgnoreBeforeSeparator = 3,
+		IgnoreAfterSeparator = 4,
+		IgnoreAroundSeparator = 5,
+		// The name StyleBuilder gives the treatment of white-space "normal" and "nowrap".
+		Wrap = IgnoreAroundSeparator,
+	}
+
+	/// <summary>
+	/// How line feeds are treated (TextFormat.Script); the values follow the linefeed-treatment
+	/// keyword codes.
+	/// </summary>
+	public enum HyphenKind : byte {
+		None = 0,
+		Ignore = 1,
+		Preserve = 2,
+		TreatAsSpace = 3,
+		TreatAsZeroWidthSpace = 4,
+		// The name StyleBuilder gives the treatment of white-space "normal" and "nowrap".
+		Collapse = TreatAsSpace,
+	}
+
+	/// <summary>
+	/// The text-transform of a format (TextFormat.Capitalization); the values follow the
+	/// text-transform keyword codes, with None at 0.
+	/// </summary>
+	public enum JustifyKind : byte {
+		None = 0,
+		Capitalize = 1,
+		Uppercase = 2,
+		Lowercase = 3,
+		// The names StyleBuilder reads the keywords 1, 2 and 3 by.
+		Auto = Capitalize,
+		InterWord = Uppercase,
+		Distribute = Lowercase,
+	}
+
+	/// <summary>
+	/// The text-decoration lines of a format (TextFormat.Flags).
+	/// </summary>
+	[System.Flags]
+	public enum TextMarkers {
+		None = 0,
+		Underline = 1,
+		Overline = 2,
+		LineThrough = 4,
+		Blink = 8,
 	}
 }
