@@ -11,6 +11,11 @@ namespace Dalronia.Text
 	using BoxFrame = Dalronia.TextData.SimpleFuzzy;
 	using BoxDataBuilder = Dalronia.TextData.Data.TriangularBuilder;
 	using Bounds = Dalronia.Text.CharacterGroup;
+	using StyleAttribute = Dalronia.Xml.IAttribute;
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
+	using CollectionAction = Dalronia.Xml.Attributes.FillRule;
 
 	partial class TextStyle
 	{
@@ -176,19 +181,19 @@ namespace Dalronia.Text
 				TextStyle result;
 				if (set != null)
 				{
-					int hashCode = set.GetHashCode(this), index = set.IndexOf(this, hashCode);
+					int hashCode = set.GetHashCode(this), index = set.FindEntry(this, hashCode);
 					if (index == -1)
 					{
 						// The new style takes LayoutData.Create() and FontDescriptor.Create()
 						// rather than the builders. The builders keep changing after Reset, and
 						// the stored style must not change with them.
 						result = new TextStyle(this, LayoutData.Create(), FontDescriptor.Create());
-						set.Insert(hashCode, result, 1);
+						set.AddEntry(hashCode, result, 1);
 					}
 					else
 					{
-						result = set.UniqueItems[index].key;
-						set.UniqueItems[index].value++;
+						result = set.Entries[index].Key;
+						set.Entries[index].value++;
 					}
 				}
 				else
@@ -493,7 +498,7 @@ namespace Dalronia.Text
 							FontDescriptor.Style = FontStyle.Oblique;
 							return;
 						case 4:
-							FontDescriptor.Style = FontStyle.Backslanted;
+							FontDescriptor.Style = FontStyle.BackSlanted;
 							return;
 						case 0:
 							FontDescriptor.Style = InheritedStyle.FontDescriptor.Style;
@@ -629,7 +634,7 @@ namespace Dalronia.Text
 							// An inherit value is swapped for the value resolved from the node.
 							// The method then runs again so that the resolved value is applied by
 							// its own type.
-							minimum = lineHeightName.ResolveInherited(node, minimum);
+							minimum = lineHeightName.GetEffectiveValue(node, minimum);
 							inherited = true;
 							break;
 						case 1:
@@ -654,7 +659,7 @@ namespace Dalronia.Text
 					switch (optimum.Type)
 					{
 						case 0:
-							optimum = lineHeightName.ResolveInherited(node, optimum);
+							optimum = lineHeightName.GetEffectiveValue(node, optimum);
 							inherited = true;
 							break;
 						case 1:
@@ -676,7 +681,7 @@ namespace Dalronia.Text
 					switch (maximum.Type)
 					{
 						case 0:
-							maximum = lineHeightName.ResolveInherited(node, maximum);
+							maximum = lineHeightName.GetEffectiveValue(node, maximum);
 							inherited = true;
 							break;
 						case 1:
@@ -782,19 +787,19 @@ namespace Dalronia.Text
 						case 1:
 							// Types 1 and 3 differ only in HasOutline. Type 2 sets the opposite
 							// value for all four fields.
-							this.Width = TextDirection.Reversed;
+							this.Width = TextDirection.Space;
 							IsFlagged = true;
 							this.Variant = TextAlignment2.End2;
 							HasOutline = true;
 							return;
 						case 2:
-							this.Width = TextDirection.Natural;
+							this.Width = TextDirection.Break;
 							IsFlagged = false;
 							this.Variant = TextAlignment2.Start2;
 							HasOutline = false;
 							return;
 						case 3:
-							this.Width = TextDirection.Reversed;
+							this.Width = TextDirection.Space;
 							IsFlagged = true;
 							this.Variant = TextAlignment2.End2;
 							HasOutline = false;
@@ -811,16 +816,16 @@ namespace Dalronia.Text
 					switch (attributeValue.Type)
 					{
 						case 1:
-							this.Decoration = TextDecoration.Underline;
+							this.Decoration = TextDecoration.Capitalize;
 							return;
 						case 3:
-							this.Decoration = TextDecoration.LineThrough;
+							this.Decoration = TextDecoration.Lowercase;
 							return;
 						case 4:
 							this.Decoration = TextDecoration.None;
 							return;
 						case 2:
-							this.Decoration = TextDecoration.Overline;
+							this.Decoration = TextDecoration.Uppercase;
 							return;
 						case 0:
 							this.Decoration = InheritedStyle.Decoration;
