@@ -72,7 +72,7 @@ namespace Dalronia.Xml.Svg {
         // the caller.
         int state = context.Source.SaveState();
         RenderContext renderContext = new RenderContext(context.Source, bounds, log, fileProvider, node.Content.Source, 0, schema);
-        root.TextCategoryBuilder.Context = renderContext;
+        root.TextCategoryBuilder.Resolver = renderContext;
         root.Accept(renderContext);
         context.Source.RestoreDepth(state);
 
