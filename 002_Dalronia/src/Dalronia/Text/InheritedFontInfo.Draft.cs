@@ -518,7 +518,7 @@ namespace Dalronia.Text
 							FontDescriptor.Smoothing = FontSmoothing.Normal;
 							return;
 						case 2:
-							FontDescriptor.Smoothing = FontSmoothing.Smooth;
+							FontDescriptor.Smoothing = FontSmoothing.SmallCaps;
 							return;
 						case 0:
 							FontDescriptor.Smoothing = InheritedStyle.FontDescriptor.Smoothing;
