@@ -6,6 +6,8 @@ using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Xml.PathFlattening
 {
+	using Vector2D = Dalronia.Vector;
+	using PathDataAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	internal class PathSegment
 	{
 		private Vector2D point;
@@ -58,7 +60,7 @@ namespace Dalronia.Xml.PathFlattening
 			{
 				this.context = context;
 				segments = new List<PathSegment>();
-				foreach (IPathVisitor<PathDataAttribute> command in source.Commands) command.Apply<double>(this, context);
+				foreach (IPathVisitor<PathDataAttribute> command in source.Segments) command.Apply<double>(this, context);
 				if (!closed) segments.Add(current);
 			}
 
@@ -86,7 +88,7 @@ namespace Dalronia.Xml.PathFlattening
 				Vector2D delta = point - current.point;
 				// Moves shorter than about 0.0003 units are dropped, so no segment gets a zero
 				// tangent length and the current point stays put.
-				if (delta.LengthSquared() < 1e-7) return;
+				if (delta.X * delta.X + delta.Y * delta.Y < 1e-7) return;
 
 				length = (point - current.point).Length();
 				current.outLength = length;

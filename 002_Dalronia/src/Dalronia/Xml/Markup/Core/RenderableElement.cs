@@ -6,7 +6,7 @@ using Dalronia.Xml.Svg.Elements;
 
 namespace Dalronia.Xml.Markup.Core {
 	using KeywordFactory = Dalronia.Xml.AttributeFactory;
-	using StyleAttribute = Dalronia.Xml.IAttribute;
+	using StyleAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using ElementHandler = Dalronia.Xml.QualifiedName;
 	using ElementNode = Dalronia.Xml.IXmlNode;
 	using ParseSettings = Dalronia.Xml.XmlTree;

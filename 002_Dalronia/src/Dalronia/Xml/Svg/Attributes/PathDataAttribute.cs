@@ -8,6 +8,7 @@ namespace Dalronia.Xml.Svg.Attributes
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using ParseInput = Dalronia.Xml.ParseContext;
 	using IAttributeValue = Dalronia.Xml.IAttribute;
+	using MeasureAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     /// <summary>
     /// Holds a parsed path outline as a ClipPath of measures. Only parsing and Path are supported;
     /// ToString and Equals throw.
@@ -83,7 +84,7 @@ namespace Dalronia.Xml.Svg.Attributes
                             startX = currentX;
                             currentY = values[1];
                             startY = currentY;
-                            path.MoveTo(new NumberAttribute(values[0]), new NumberAttribute(values[1]));
+                            path.SetOrigin(new NumberAttribute(values[0]), new NumberAttribute(values[1]));
                             // Extra coordinate pairs after a moveto are treated as linetos,
                             // following the SVG rule for implicit commands.
                             while (TryReadNumbers(input, ref pos, 2, values, ref first, ref error))
@@ -99,7 +100,7 @@ namespace Dalronia.Xml.Svg.Attributes
                             startX = currentX;
                             currentY += values[1];
                             startY = currentY;
-                            path.MoveTo(new NumberAttribute(currentX), new NumberAttribute(currentY));
+                            path.SetOrigin(new NumberAttribute(currentX), new NumberAttribute(currentY));
                             while (TryReadNumbers(input, ref pos, 2, values, ref first, ref error))
                                 path.LineTo(new NumberAttribute(currentX += values[0]), new NumberAttribute(currentY += values[1]));
                         }
@@ -213,14 +214,14 @@ namespace Dalronia.Xml.Svg.Attributes
                         while (TryReadNumbers(input, ref pos, 7, values, ref first, ref error))
                         {
                             path.ArcTo(new NumberAttribute(currentX), new NumberAttribute(currentY), new NumberAttribute(currentX += values[5]), new NumberAttribute(currentY += values[6]),
-                                new NumberAttribute(values[0]), new NumberAttribute(values[1]), new NumberAttribute(values[2] * Math.PI / 180.0, AttributeKind.RadianAngle), values[3] != 0, values[4] != 0);
+                                new NumberAttribute(values[0]), new NumberAttribute(values[1]), new NumberAttribute(values[2] * Math.PI / 180.0, AttributeKind.Radian), values[3] != 0, values[4] != 0);
                         }
                         break;
                     case 'A':
                         while (TryReadNumbers(input, ref pos, 7, values, ref first, ref error))
                         {
                             path.ArcTo(new NumberAttribute(currentX), new NumberAttribute(currentY), new NumberAttribute(currentX = values[5]), new NumberAttribute(currentY = values[6]),
-                                new NumberAttribute(values[0]), new NumberAttribute(values[1]), new NumberAttribute(values[2] * Math.PI / 180.0, AttributeKind.RadianAngle), values[3] != 0, values[4] != 0);
+                                new NumberAttribute(values[0]), new NumberAttribute(values[1]), new NumberAttribute(values[2] * Math.PI / 180.0, AttributeKind.Radian), values[3] != 0, values[4] != 0);
                         }
                         break;
                     case 'z':
@@ -229,7 +230,7 @@ namespace Dalronia.Xml.Svg.Attributes
                         // which any following relative command builds on.
                         currentX = startX;
                         currentY = startY;
-                        path.ClosePath();
+                        path.ResetToOrigin();
                         break;
                     default:
                         // An unknown command letter, a missing number after a command letter, or

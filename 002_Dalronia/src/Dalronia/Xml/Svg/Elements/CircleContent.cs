@@ -19,7 +19,7 @@ namespace Dalronia.Xml.Svg.Elements
         {
             // There is no early return, so the circle is always requested, whatever cx, cy and r
             // hold.
-            LayoutHelper.Circle(this.Get(ISvgElement.Schema.Cx), this.Get(ISvgElement.Schema.Cy), this.Get(ISvgElement.Schema.R));
+            styleList.AddCircle(this.Get(ISvgElement.Schema.Cx), this.Get(ISvgElement.Schema.Cy), this.Get(ISvgElement.Schema.R));
         }
     }
 }

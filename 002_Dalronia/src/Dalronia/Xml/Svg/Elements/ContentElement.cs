@@ -43,7 +43,7 @@ namespace Dalronia.Xml.Svg.Elements {
         /// and ry are passed through as given.
         /// </summary>
         public override void DefineAttributes() {
-            styleList.AddRoundedRect(
+            styleList.CubicCurveTo(
                 Get(ISvgElement.Schema.X),
                 Get(ISvgElement.Schema.Y),
                 Get(ISvgElement.Schema.X)+Get(ISvgElement.Schema.Width),

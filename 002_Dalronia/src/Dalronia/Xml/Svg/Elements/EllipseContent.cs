@@ -20,9 +20,9 @@ namespace Dalronia.Xml.Svg.Elements
 
 		public override void DefineAttributes()
 		{
-			// Passes the cx, cy, rx and ry attributes together to
-			// LayoutHelper.SetLine, in that argument order.
-			LayoutHelper.SetLine(Get(ISvgElement.Schema.Cx), Get(ISvgElement.Schema.Cy), Get(ISvgElement.Schema.Rx), Get(ISvgElement.Schema.Ry));
+			// Passes the cx, cy, rx and ry attributes together to the
+			// path's ellipse command (AddRectangle, which PathBuilder draws as Utils.AddEllipse), in that argument order.
+			styleList.AddRectangle(Get(ISvgElement.Schema.Cx), Get(ISvgElement.Schema.Cy), Get(ISvgElement.Schema.Rx), Get(ISvgElement.Schema.Ry));
 		}
 	}
 }

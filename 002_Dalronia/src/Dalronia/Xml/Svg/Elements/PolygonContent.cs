@@ -10,6 +10,8 @@ namespace Dalronia.Xml.Svg.Elements
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
+	using FopAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using FopItemAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	internal class PolygonContent : RenderableElement
 	{
 		private PolygonContent(SvgElementContext parentNode, SvgNode xslElement, SvgDocumentContext xslInstruction) : base (parentNode, xslElement, xslInstruction)
@@ -36,12 +38,12 @@ namespace Dalronia.Xml.Svg.Elements
 			{
 				return;
 			}
-			styleList.BeginSpecialPageMediaSize((FopItemAttribute) widths.Items[0], (FopItemAttribute) widths.Items[1]);
+			styleList.SetOrigin((FopItemAttribute) widths.Items[0], (FopItemAttribute) widths.Items[1]);
 			for (int i = 1; i < count; i++)
 			{
-				styleList.AddSpecialPageMediaSize((FopItemAttribute) widths.Items[2 * i], (FopItemAttribute) widths.Items[2 * i + 1]);
+				styleList.MoveTo((FopItemAttribute) widths.Items[2 * i], (FopItemAttribute) widths.Items[2 * i + 1]);
 			}
-			styleList.EndSpecialPageMediaSize();
+			styleList.ResetToOrigin();
 		}
 	}
 }

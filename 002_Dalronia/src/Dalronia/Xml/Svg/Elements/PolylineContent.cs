@@ -17,7 +17,7 @@ namespace Dalronia.Xml.Svg.Elements
         }
         public override void DefineAttributes()
         {
-            Dalronia.Xml.Attributes.ComputedAttribute area = (Dalronia.Xml.Attributes.ComputedAttribute)(this.Attributes[ISvgElement.Schema.Points]);
+            Dalronia.Xml.Attributes.ListAttribute area = (Dalronia.Xml.Attributes.ListAttribute)(this.Attributes[ISvgElement.Schema.Points]);
             if (area == null)
                 return;
             // Points is a flat x,y list. An odd count or no pair leaves no geometry; six items
@@ -25,9 +25,9 @@ namespace Dalronia.Xml.Svg.Elements
             int c1c2count = area.Items.Count / 2;
             if (c1c2count * 2 != area.Items.Count || c1c2count < 1)
                 return;
-            LayoutHelper.MoveTo(area.Items[0], area.Items[1]);
+            styleList.SetOrigin((Dalronia.Xml.Attributes.LengthAttribute)area.Items[0], (Dalronia.Xml.Attributes.LengthAttribute)area.Items[1]);
             for (int n = 1; n < c1c2count; n++)
-                LayoutHelper.LineTo(area.Items[2 * n], area.Items[2 * n + 1]);
+                styleList.MoveTo((Dalronia.Xml.Attributes.LengthAttribute)area.Items[2 * n], (Dalronia.Xml.Attributes.LengthAttribute)area.Items[2 * n + 1]);
             // Reached only when a path was built.
             defaultAlignment = Dalronia.Drawing.PenStyle.Default2;
         }
