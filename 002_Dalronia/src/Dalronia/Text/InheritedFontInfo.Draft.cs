@@ -579,26 +579,27 @@ namespace Dalronia.Text
 						return;
 					}
 					// A list replaces the families; it does not append to them. Items of any other
-					// type are skipped.
+					// type are skipped. The generic keywords (1 serif, 2 sans-serif, 3 cursive, 4 fantasy, 5 monospace)
+					// go in as the FontCharset values TextFormat.StyleBuilder gives them.
 					FontDescriptor.Families.Reset();
 					foreach (StyleAttribute family in ((ListAttribute) attributeValue).Items)
 					{
 						switch (family.Type)
 						{
 							case 3:
-								FontDescriptor.Families.Add(GenericFamily.Cursive);
+								FontDescriptor.Families.Add(FontCharset.Italic2);
 								break;
 							case 4:
-								FontDescriptor.Families.Add(GenericFamily.Fantasy);
+								FontDescriptor.Families.Add(FontCharset.Serif);
 								break;
 							case 5:
-								FontDescriptor.Families.Add(GenericFamily.Monospace);
+								FontDescriptor.Families.Add(FontCharset.Monospace);
 								break;
 							case 2:
-								FontDescriptor.Families.Add(GenericFamily.SansSerif);
+								FontDescriptor.Families.Add(FontCharset.Width2);
 								break;
 							case 1:
-								FontDescriptor.Families.Add(GenericFamily.Serif);
+								FontDescriptor.Families.Add(FontCharset.Weight);
 								break;
 							case -2:
 								FontDescriptor.Families.Add(((object) family).ToString());
