@@ -14,6 +14,7 @@ namespace Dalronia.Xml.Svg.Elements
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
+	using TagComparer = Dalronia.Utils;
     internal class SvgTextElement : ContainerElement
     {
         private SvgTextElement(SvgElementContext context, SvgNode parent, SvgDocumentContext document)
@@ -21,7 +22,7 @@ namespace Dalronia.Xml.Svg.Elements
         {
             // A parent whose tag matches this element's tag marks a nested drawing, which reuses
             // the ID table of its owning element so IDs resolve across the whole tree.
-            if (parent != null && TagComparer.Equals<Tag>(parent.Name.n30D0, context.n30D0))
+            if (parent != null && TagComparer.Equals<Tag>(parent.Name.LocalName, context.LocalName))
             {
                 // GetOwnerElement starts at the parent, so the table comes from the nearest
                 // enclosing SvgTextElement.
@@ -81,11 +82,13 @@ namespace Dalronia.Xml.Svg.Elements
             textCategoryBuilder.Font.Stretch = FontWidth.Normal;
             textCategoryBuilder.Font.Weight = 400;
 
-            textCategoryBuilder.Script = HyphenKind.n0B59;
+            // SVG's default white space (xml:space="default"): line feeds are removed, tabs become spaces
+            // (the Preserve treatment) and runs of spaces collapse.
+            textCategoryBuilder.Script = HyphenKind.Ignore;
             textCategoryBuilder.Capitalization = JustifyKind.None;
             textCategoryBuilder.IsDecorationActive = true;
             textCategoryBuilder.IsScriptActive = true;
-            textCategoryBuilder.Decoration = LineBreakKind.n3CEB;
+            textCategoryBuilder.Decoration = LineBreakKind.Preserve;
 
             // The first style built becomes the default format, and Reset then clears the builder
             // so later styles start fresh on top of that default.
