@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Dalronia.Collections;
 
 namespace Dalronia.Fonts {
+    using FontFamilyList = Dalronia.Fonts.FontStack;
 
     internal class FontDescriptor: IFontDescriptor, ICloneable<FontDescriptor>, ICloneable, IEquatable<FontDescriptor> {
 
@@ -56,7 +57,7 @@ namespace Dalronia.Fonts {
 
         /// <summary> Имя шрифта </summary>
         public string FontName {
-            get { return families.Count > 0 ? (families[0].IsGeneric ? families[0].Generic.ToString() : families[0].Family) : ""; }
+            get { return families.Count > 0 ? (families[0].IsGeneric ? families[0].Generic.ToString() : families[0].FamilyName) : ""; }
         }
 
         /// <summary> Список имён шрифтов </summary>
@@ -123,7 +124,7 @@ namespace Dalronia.Fonts {
         public class FontDescriptorBuilder: FontDescriptor {
             private Set<FontDescriptor> set;
 
-            public FontDescriptorBuilder(Set<FontDescriptor> set, FontFamilyList.FontFamilyBuilder families)
+            public FontDescriptorBuilder(Set<FontDescriptor> set, FontFamilyList.Builder families)
                 : base(families, 400, FontStyle.Normal, 100, FontSmoothing.Normal, FontFamilyKind.Normal, false) {
                 this.set = set;
             }
@@ -137,7 +138,7 @@ namespace Dalronia.Fonts {
                 type = FontFamilyKind.Normal;
             }
 
-            public FontFamilyList.FontFamilyBuilder Families { get { return (FontFamilyList.FontFamilyBuilder)families; } set { families = value; } }
+            public FontFamilyList.Builder Families { get { return (FontFamilyList.Builder)families; } set { families = value; } }
             public int Weight { get { return weight; } set { weight = value; } }
             public bool IsSymbolic { get { return italic; } set { italic = value; } }
             public FontStyle Style { get { return style; } set { style = value; } }
@@ -149,13 +150,13 @@ namespace Dalronia.Fonts {
                 FontDescriptor result;
                 if (set != null) {
                     int hash = set.GetHashCode(this);
-                    int index = set.IndexOf(this, hash);
+                    int index = set.FindEntry(this, hash);
                     if (index == -1) {
                         result = new FontDescriptor(Families.Create(), weight, style, size, synthesis, type, italic);
-                        set.Add(hash, result, 1);
+                        set.AddEntry(hash, result, 1);
                     } else {
-                        result = set.entries[index].key;
-                        set.entries[index].value++;
+                        result = set.Entries[index].Key;
+                        set.Entries[index].value++;
                     }
                 } else {
                     result = new FontDescriptor(Families.Create(), weight, style, size, synthesis, type, italic);

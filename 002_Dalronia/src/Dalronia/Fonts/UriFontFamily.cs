@@ -23,7 +23,7 @@ namespace Dalronia.Fonts
                 // Not synchronized: concurrent first reads may each call Font.Create.
                 if (font == null)
                 {
-                    font = Dalronia.Fonts.Font.Create(GetUri());
+                    font = Dalronia.Fonts.Font.Create(Dalronia.Fonts.Cache.FontFace.GetSource(GetUri()));
                 }
                 return font;
             }

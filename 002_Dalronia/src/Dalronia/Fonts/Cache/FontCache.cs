@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using Dalronia.IO;
 using System.Text;
 using System.Xml;
-using n0190;
-using n01A3;
-using n01AB;
-using n0242;
-using n04FB;
 
 #pragma warning disable 1591
 
 namespace Dalronia.Fonts.Cache {
+  using NameKey = Dalronia.Fonts.StyleKey;
+  using Encoding = System.Text.Encoding;
   internal class FontCache : ICloneable<FontCache>, ICloneable {
 
     #region Fields
@@ -95,19 +92,19 @@ namespace Dalronia.Fonts.Cache {
         return;
       }
       NameKey nameKey = new NameKey(face.Name, false);
-      NameKey.KeyNormalizer normalizer = new NameKey.KeyNormalizer(nameKey);
-      if (!object.ReferenceEquals(nameKey.n3DF6, normalizer.n3E21)) {
-        nameKey.Set(normalizer.n3E21);
+      NameKey.StyleResolver normalizer = new NameKey.StyleResolver(nameKey);
+      if (!object.ReferenceEquals(nameKey.Parts, normalizer.Parts)) {
+        nameKey.Set(normalizer.Parts);
       }
       int totalLength = 0;
       int[] lengths = new int[nameKey.Count];
       for (int i = 0; i < lengths.Length; i++) {
-        lengths[i] = NameKey.GetLength(nameKey.n3DF6[i]);
+        lengths[i] = NameKey.GetLength(nameKey.Parts[i]);
         totalLength += lengths[i];
       }
       // Part values 1 and 2 also index the face under the other value's key, with a low score of
       // 80 divided by the total part length.
-      foreach (int part in nameKey.n3DF6) {
+      foreach (int part in nameKey.Parts) {
         switch (part) {
           case 1:
             AddEntry(new NameKey(2), 80 / totalLength, face);
@@ -195,11 +192,11 @@ namespace Dalronia.Fonts.Cache {
     #region Methods
 
     public static FontCache Create(URI uri) {
-      XmlReader reader = uri.n226B();
+      XmlReader reader = uri.CreateReader();
       try {
-        return Create(reader, uri.n2263);
+        return Create(reader, uri.Resolver);
       } finally {
-        if (uri.n226C) {
+        if (uri.ShouldClose) {
           reader.Close();
         }
       }

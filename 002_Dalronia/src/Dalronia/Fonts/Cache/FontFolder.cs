@@ -3,12 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 
 using Dalronia.IO;
-using Dalronia.Publisher.Diagnostics;
 
 using System.Xml;
 
 namespace Dalronia.Fonts.Cache
 {
+    using FontRegistry = Dalronia.Fonts.InstalledFontFinder;
+
     /// <summary>
     /// Represents physical font folder and store all fonts in that folder
     /// </summary>
@@ -93,9 +94,9 @@ namespace Dalronia.Fonts.Cache
             foreach (string path in FontRegistry.GetInstalledFontFiles().Keys)
             {
                 URI uri = resolver.Create(path);
-                if (URI.IsFile(uri))
+                if (uri.IsFile)
                 {
-                    if (Font.IsFontFile(uri))
+                    if (FontFace.IsFontFile(uri))
                     {
                         FontFace font = FontFace.Create(uri, cache);
                         if (font != null)
@@ -103,9 +104,9 @@ namespace Dalronia.Fonts.Cache
                             holder.AddFont(font);
                         }
                     }
-                    else if (Font.IsFontCollection(uri))
+                    else if (FontFace.IsFontCollection(uri))
                     {
-                        List<FontFace> collection = Font.LoadCollection(uri, cache);
+                        List<FontFace> collection = FontFace.LoadCollection(uri, cache);
                         if (collection != null && collection.Count != 0)
                         {
                             holder.AddCollection(collection);
@@ -213,9 +214,9 @@ namespace Dalronia.Fonts.Cache
             FontFace face;
             foreach (URI path in resolver.GetFiles(directory))
             {
-                if (URI.IsFile(path))
+                if (path.IsFile)
                 {
-                    if (Font.IsFontFile(path))
+                    if (FontFace.IsFontFile(path))
                     {
                         face = FontFace.Create(path, cache);
                         if (face != null)
@@ -223,9 +224,9 @@ namespace Dalronia.Fonts.Cache
                             holder.AddFont(face);
                         }
                     }
-                    else if (Font.IsFontCollection(path))
+                    else if (FontFace.IsFontCollection(path))
                     {
-                        List<FontFace> collection = Font.LoadCollection(path, cache);
+                        List<FontFace> collection = FontFace.LoadCollection(path, cache);
                         if (collection != null && collection.Count != 0)
                         {
                             holder.AddCollection(collection);

@@ -5,6 +5,9 @@ using Dalronia.Publisher.Configuration;
 
 namespace Dalronia.Fonts.Cache
 {
+    using FontKind = Dalronia.Fonts.FontTableTag;
+    using NameKey = Dalronia.Fonts.StyleKey;
+
 	internal class FontResolver
     {
         private readonly FontCache cache;
@@ -63,7 +66,7 @@ namespace Dalronia.Fonts.Cache
                 Font font;
                 if (!resolvedFonts.TryGetValue(candidate.Record, out font))
                 {
-                    if (candidate.Font.FontKind == FontKind.OpenType)
+                    if (candidate.Font.Kind2 == FontKind.OpenType)
                     {
                         font = candidate.Font;
                     }
@@ -73,7 +76,7 @@ namespace Dalronia.Fonts.Cache
                     }
                     resolvedFonts.Add(candidate.Record, font);
                 }
-                return font.Derive(weight, style, stretch, settings);
+                return font.Derive(new FontSpec(new FontStack(font.FontFamily), weight, style, stretch, FontWidth.Normal, FontQuality.Normal, false), new FontSettings());
             }
         }
 
@@ -100,15 +103,15 @@ namespace Dalronia.Fonts.Cache
                 foreach (FontFace face in cache.AllFaces)
                 {
                     if (settings.UsePostScriptFonts ||
-                        ((face.Font.FontKind != FontKind.Type1) &&
-                        (face.Font.FontKind != FontKind.Type3) &&
-                        (face.Font.FontKind != FontKind.OpenType)))
+                        ((face.Font.Kind2 != FontKind.Type1) &&
+                        (face.Font.Kind2 != FontKind.Type3) &&
+                        (face.Font.Kind2 != FontKind.OpenType)))
                     {
                         FontCandidate candidate;
                         double score = 10 * face.Generic[lowerCasedFamily.Generic] - dr;
                         // For cursive, an italic or oblique face is scored against its own style,
                         // so its slant is not penalized.
-                        if (lowerCasedFamily.Generic == GenericFamily.Cursive &&
+                        if ((GenericFamily)lowerCasedFamily.Generic == GenericFamily.Cursive &&
                             (face.Style == FontStyle.Italic || face.Style == FontStyle.Oblique))
                         {
 
@@ -152,7 +155,7 @@ namespace Dalronia.Fonts.Cache
             }
             else
             {
-                NameKey key = new NameKey(lowerCasedFamily.Name);
+                NameKey key = new NameKey(lowerCasedFamily.FamilyName);
                 NameKey.ExtractStyle(key, ref weight,
                     ref style, ref stretch);
 
@@ -173,15 +176,15 @@ namespace Dalronia.Fonts.Cache
                     if (font != null)
                     {
                         if (settings.UsePostScriptFonts ||
-                            (((font.FontKind != FontKind.Type1) &&
-                            (font.FontKind != FontKind.Type3)) &&
-                            (font.FontKind != FontKind.OpenType)))
+                            (((font.Kind2 != FontKind.Type1) &&
+                            (font.Kind2 != FontKind.Type3)) &&
+                            (font.Kind2 != FontKind.OpenType)))
                         {
                             FontCandidate candidate = new FontCandidate(1000 * entry.Rank
                                 / f - dr,
                                 entry.Record,
                                 weights, weight, style, stretch,
-                                lowerCasedFamily.Name.ToLower() ==
+                                lowerCasedFamily.FamilyName.ToLower() ==
                                 font.FontFamily.ToLower());
 
                             if (best == null ||
@@ -240,9 +243,9 @@ namespace Dalronia.Fonts.Cache
                 foreach (FontFace face in cache.AllFaces)
                 {
                     if (settings.UsePostScriptFonts ||
-                        (((face.Font.FontKind != FontKind.Type1) &&
-                        (face.Font.FontKind != FontKind.Cff)) &&
-                        (face.Font.FontKind != FontKind.OpenType)))
+                        (((face.Font.Kind2 != FontKind.Type1) &&
+                        (face.Font.Kind2 != FontKind.Cff)) &&
+                        (face.Font.Kind2 != FontKind.OpenType)))
                     {
                         double score;
                         if (baseScores.TryGetValue(face, out score))
@@ -287,7 +290,7 @@ namespace Dalronia.Fonts.Cache
 
         private static bool DefaultFilter(Font font)
         {
-            return font.IsEmbeddable;
+            return font.Selection.EmbeddingAllowed;
         }
 
         public static bool AcceptAnyFont(Font font)
@@ -302,12 +305,11 @@ namespace Dalronia.Fonts.Cache
 
         public static bool IsUsableOutlineFont(Font font)
         {
-            switch (font.FontKind)
+            switch (font.Kind2)
             {
                 case FontKind.Type1:
                 case FontKind.TrueType:
-                case FontKind.OpenType:
-                    return font.IsEmbeddable;
+                    return font.Selection.EmbeddingAllowed;
                 default:
                     return false;
             }
@@ -315,17 +317,17 @@ namespace Dalronia.Fonts.Cache
 
         public static bool IsPreferredFont(Font font)
         {
-            return (font.FontKind == FontKind.OpenType) || font.IsEmbeddable;
+            return (font.Kind2 == FontKind.OpenType) || font.Selection.EmbeddingAllowed;
         }
 
         public static bool IsPreferredOrUsable(Font font)
         {
-            return (font.FontKind == FontKind.OpenType) || font.IsEmbeddable;
+            return (font.Kind2 == FontKind.OpenType) || font.Selection.EmbeddingAllowed;
         }
 
         public static bool IsOpenTypeFont(Font font)
         {
-            return font.FontKind == FontKind.OpenType;
+            return font.Kind2 == FontKind.OpenType;
         }
 
         /// <summary>
