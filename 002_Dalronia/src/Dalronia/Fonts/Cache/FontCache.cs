@@ -67,7 +67,7 @@ namespace Dalronia.Fonts.Cache {
           // entry AddFaceEntries adds for each subset.
           int found = -1;
           for (int i = 0; i < list.Count; i++) {
-            if (list[i].Equals(face)) {
+            if (list[i].Record.Equals(face)) {
               found = i;
             }
           }

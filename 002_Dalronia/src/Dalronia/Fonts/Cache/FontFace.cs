@@ -21,7 +21,6 @@ namespace Dalronia.Fonts.Cache
 
         private const string IndexAttribute = "index";
 
-        private readonly FontCache cache;
         private string name;
         private FontStyle style = FontStyle.Normal;
         private double stretch = 100;
@@ -35,9 +34,8 @@ namespace Dalronia.Fonts.Cache
         private bool subset = true;
         private int quality;
 
-        private FontFace(FontCache cache)
+        private FontFace()
         {
-            this.cache = cache;
         }
 
         /// <summary>
@@ -50,7 +48,7 @@ namespace Dalronia.Fonts.Cache
             {
                 return null;
             }
-            return Create(key, uri, -1, cache);
+            return Create(key, uri, -1);
         }
 
         /// <summary>
@@ -60,7 +58,7 @@ namespace Dalronia.Fonts.Cache
         public static FontFace Create(GlyphFormat fontId, FontCache cache)
         {
             Type1StandardFont standardFont = new Type1StandardFont((FontNameId)fontId);
-            FontFace face = new FontFace(cache);
+            FontFace face = new FontFace();
             face.name = standardFont.FullName;
             face.style = standardFont.Style;
             face.stretch = standardFont.Size;
@@ -80,7 +78,7 @@ namespace Dalronia.Fonts.Cache
         /// </summary>
         public static FontFace Create(XmlReader reader, ResourceResolver resolver, FontCache cache)
         {
-            FontFace face = new FontFace(cache);
+            FontFace face = new FontFace();
             if (!reader.MoveToFirstAttribute())
             {
                 return null;
@@ -132,9 +130,9 @@ namespace Dalronia.Fonts.Cache
             return face;
         }
 
-        private static FontFace Create(Callbacks.FontKey key, URI uri, int faceIndex, FontCache cache)
+        private static FontFace Create(Callbacks.FontKey key, URI uri, int faceIndex)
         {
-            FontFace face = new FontFace(cache);
+            FontFace face = new FontFace();
             face.location = uri;
             face.faceIndex = faceIndex;
             face.name = key.Name;
@@ -185,7 +183,7 @@ namespace Dalronia.Fonts.Cache
             List<FontFace> faces = new List<FontFace>(keys.Count);
             foreach (Callbacks.FontKey key in keys)
             {
-                faces.Add(Create(key, uri, key.FaceIndex, cache));
+                faces.Add(Create(key, uri, key.FaceIndex));
             }
             return faces;
         }
