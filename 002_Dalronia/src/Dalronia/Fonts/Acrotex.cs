@@ -309,7 +309,7 @@ namespace Dalronia.Fonts {
                 hasBuildGlyph = true;
             }
             GlyphData glyphData = new GlyphData(Rectangle.Empty);
-            interpreter.SetGlyphOutput(glyphData);
+            interpreter.SetGlyph(glyphData);
             interpreter.Execute(fontDictionary);
             string procedureName = "BuildChar";
             if (hasBuildGlyph) {

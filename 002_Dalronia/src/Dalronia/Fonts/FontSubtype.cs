@@ -22,6 +22,14 @@ namespace Dalronia.Fonts
 
 		Gray = DeviceGray,
 		Rgb = DeviceRgb,
-		Cmyk = DeviceCmyk
+		Cmyk = DeviceCmyk,
+
+		// The spellings of the interpreter's SETCOLOR switch.
+		DeviceRGB = DeviceRgb,
+		DeviceCMYK = DeviceCmyk,
+		CIEBasedA = CieBasedA,
+		CIEBasedABC = CieBasedAbc,
+		CIEBasedDEF = CieBasedDef,
+		CIEBasedDEFG = CieBasedDefg
 	}
 }

@@ -32,7 +32,7 @@ namespace Dalronia.Fonts
     /// <summary>
     /// A PostScript number (PdfInteger, PdfReal), readable as a real, an int or a long.
     /// </summary>
-    internal interface INumericObject
+    internal interface INumericObject : IFontObject
     {
         double RealValue { get; }
 

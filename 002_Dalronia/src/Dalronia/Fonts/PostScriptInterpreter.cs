@@ -155,7 +155,7 @@ namespace Dalronia.Fonts
 			standardEncoding = new PsArray(CffTables.StandardEncoding.Length, false);
 			for (int i = 0; i < CffTables.StandardEncoding.Length; i++)
 			{
-				standardEncoding[i] = new PsName(CffTables.StandardEncoding[i], true);
+				standardEncoding[i] = new PsName(CffTables.StandardStrings[CffTables.StandardEncoding[i]], true);
 			}
 
 			initialized = true;
@@ -1636,7 +1636,7 @@ namespace Dalronia.Fonts
 			int dy = ((INumericObject)operandStack.Pop()).IntValue - glyph.CurrentPoint.Y;
 			int dx = ((INumericObject)operandStack.Pop()).IntValue - glyph.CurrentPoint.X;
 
-			glyph.RLineTo(dx, dy);
+			glyph.LineRelative(dx, dy);
 		}
 
 		/// <summary>
@@ -1673,7 +1673,7 @@ namespace Dalronia.Fonts
 		/// </summary>
 		private void OpNewPath()
 		{
-			glyph.NewPath();
+			glyph.ResetPending();
 		}
 
 		/// <summary>
@@ -1733,7 +1733,7 @@ namespace Dalronia.Fonts
 
 			if (glyph != null)
 			{
-				glyph.SetAdvanceWidth(width);
+				glyph.SetWidth(width);
 			}
 		}
 
@@ -1795,7 +1795,7 @@ namespace Dalronia.Fonts
 			INumericObject dy = (INumericObject)operandStack.Pop();
 			INumericObject dx = (INumericObject)operandStack.Pop();
 
-			glyph.RMoveTo(dx.IntValue, dy.IntValue);
+			glyph.MoveRelative(dx.IntValue, dy.IntValue);
 		}
 
 		/// <summary>
@@ -1811,7 +1811,7 @@ namespace Dalronia.Fonts
 			INumericObject dy = (INumericObject)operandStack.Pop();
 			INumericObject dx = (INumericObject)operandStack.Pop();
 
-			glyph.RLineTo(dx.IntValue, dy.IntValue);
+			glyph.LineRelative(dx.IntValue, dy.IntValue);
 		}
 
 		/// <summary>
@@ -1843,7 +1843,7 @@ namespace Dalronia.Fonts
 			INumericObject y1 = (INumericObject)operandStack.Pop();
 			INumericObject x1 = (INumericObject)operandStack.Pop();
 
-			glyph.RCurveTo(	x1.IntValue - glyph.CurrentPoint.X,	y1.IntValue - glyph.CurrentPoint.Y,
+			glyph.AddCurve(	x1.IntValue - glyph.CurrentPoint.X,	y1.IntValue - glyph.CurrentPoint.Y,
 							x2.IntValue - x1.IntValue,			y2.IntValue - y1.IntValue,
 							x3.IntValue - x2.IntValue,			y3.IntValue - y2.IntValue);
 		}
@@ -1862,7 +1862,7 @@ namespace Dalronia.Fonts
 			INumericObject y1 = (INumericObject)operandStack.Pop();
 			INumericObject x1 = (INumericObject)operandStack.Pop();
 
-			glyph.RCurveTo(
+			glyph.AddCurve(
 				x1.IntValue,				y1.IntValue,
 				x2.IntValue - x1.IntValue,	y2.IntValue - y1.IntValue,
 				x3.IntValue - x2.IntValue,	y3.IntValue - y2.IntValue);
@@ -1891,7 +1891,7 @@ namespace Dalronia.Fonts
 			INumericObject y = (INumericObject)operandStack.Pop();
 			INumericObject x = (INumericObject)operandStack.Pop();
 
-			glyph.Arc(x.IntValue, y.IntValue, radius.IntValue,
+			glyph.AddArc(x.IntValue, y.IntValue, radius.IntValue,
 						angle1.RealValue, angle2.RealValue, false);
 		}
 
@@ -1908,7 +1908,7 @@ namespace Dalronia.Fonts
 			INumericObject y = (INumericObject)operandStack.Pop();
 			INumericObject x = (INumericObject)operandStack.Pop();
 
-			glyph.Arc(x.IntValue, y.IntValue, radius.IntValue,
+			glyph.AddArc(x.IntValue, y.IntValue, radius.IntValue,
 						angle1.RealValue, angle2.RealValue, true);
 		}
 
@@ -1926,7 +1926,7 @@ namespace Dalronia.Fonts
 			int x1 = ((INumericObject)operandStack.Pop()).IntValue;
 
 			int unused;
-			glyph.ArcTo(x1, y1, x2, y2, radius,
+			glyph.AddArcTo(x1, y1, x2, y2, radius,
 						out unused, out unused, out unused, out unused);
 		}
 
@@ -1944,7 +1944,7 @@ namespace Dalronia.Fonts
 			int x1 = ((INumericObject)operandStack.Pop()).IntValue;
 
 			int tangentX1, tangentY1, tangentX2, tangentY2;
-			glyph.ArcTo(x1, y1, x2, y2, radius,
+			glyph.AddArcTo(x1, y1, x2, y2, radius,
 						out tangentX1, out tangentY1, out tangentX2, out tangentY2);
 
 			operandStack.Push(new PdfInteger(tangentX1));
