@@ -984,6 +984,26 @@ namespace Dalronia.Fonts
 			return rt;
 		}
 			
+		/// <summary>
+		/// The charstring as text, one line an operator after its operands (DecodeOperators); the
+		/// read position is kept, so a glyph still to be drawn is not cut short.
+		/// </summary>
+		public List<string> Operands
+		{
+			get
+			{
+				int saved = position;
+				try
+				{
+					return DecodeOperators();
+				}
+				finally
+				{
+					position = saved;
+				}
+			}
+		}
+
 		public void Execute(GlyphData path)
 		{
 			if (path != null)

@@ -410,6 +410,83 @@ namespace Dalronia.Fonts
         }
 
         /// <summary>
+        /// Replays the segments into an outline builder of the SetOrigin generation (the TrueType
+        /// glyph builder): each subpath starts with SetOrigin, lines come as MoveTo, cubics as
+        /// SetLastPoint and quadratics as QuadraticCurveTo, in the order Process gives them.
+        /// </summary>
+        internal void Process(Dalronia.Drawing.PathBuilder builder, bool closeWithLine, bool quadAsCubic)
+        {
+            this.Process(new BuilderSink(builder), closeWithLine, quadAsCubic);
+        }
+
+        /// <summary>
+        /// The point the next replayed point is measured from: the pen before the segment the sink
+        /// is given, (0, 0) before the first one (the int.MaxValue sentinel of Process).
+        /// </summary>
+        internal Point first
+        {
+            get
+            {
+                return (this.currentPoint.X == 0x7fffffff) ? Point.Empty : this.currentPoint;
+            }
+        }
+
+        /// <summary>
+        /// The start of the subpath being replayed, where a closed contour ends.
+        /// </summary>
+        internal Point pos
+        {
+            get
+            {
+                return this.pendingPoint;
+            }
+        }
+
+        /// <summary>
+        /// Hands the sink calls of Process on to a SetOrigin/MoveTo builder.
+        /// </summary>
+        private sealed class BuilderSink : Dalronia.Drawing.Sinks.PathBuilder
+        {
+            private readonly Dalronia.Drawing.PathBuilder builder;
+
+            public BuilderSink(Dalronia.Drawing.PathBuilder builder)
+            {
+                this.builder = builder;
+            }
+
+            public override void MoveTo(double x, double y)
+            {
+                base.MoveTo(x, y);
+                this.builder.SetOrigin(x, y);
+            }
+
+            public override void LineTo(double x, double y)
+            {
+                base.LineTo(x, y);
+                this.builder.MoveTo(x, y);
+            }
+
+            public override void CurveTo(double x1, double y1, double x2, double y2, double x3, double y3)
+            {
+                base.CurveTo(x1, y1, x2, y2, x3, y3);
+                this.builder.SetLastPoint(x1, y1, x2, y2, x3, y3);
+            }
+
+            public override void QuadTo(double x1, double y1, double x2, double y2)
+            {
+                this.currentX = x2;
+                this.currentY = y2;
+                this.builder.QuadraticCurveTo(x1, y1, x2, y2);
+            }
+
+            public override void ClosePath()
+            {
+                base.ClosePath();
+                this.builder.ClosePath();
+            }
+        }
+
+        /// <summary>
         /// Records each MoveTo target as the pending subpath start, so a later ClosePath joins back
         /// to it.
         /// </summary>
@@ -772,6 +849,242 @@ namespace Dalronia.Fonts
             {
                 return this.currentIndex;
             }
+        }
+    }
+
+    /// <summary>
+    /// The segments of a glyph outline that one node of the glyph inspector's tree stands for (the
+    /// segments a charstring operator drew), or a single segment or point the selector hit.
+    /// </summary>
+    internal class PathNode : IEnumerable<PointShape>
+    {
+        private readonly List<PointShape> shapes;
+
+        public PathNode(IEnumerable<PointShape> shapes)
+        {
+            this.shapes = new List<PointShape>(shapes);
+        }
+
+        /// <summary>
+        /// A hit segment (or point) as a node of its own; the empty shape gives the empty node.
+        /// </summary>
+        public static explicit operator PathNode(PointShape shape)
+        {
+            if (shape == null || shape.IsEmpty)
+            {
+                return new PathNode(new PointShape[0]);
+            }
+            return new PathNode(new PointShape[] { shape });
+        }
+
+        public PointShape this[int index]
+        {
+            get { return this.shapes[index]; }
+        }
+
+        public int Count
+        {
+            get { return this.shapes.Count; }
+        }
+
+        public bool IsEmpty
+        {
+            get { return this.shapes.Count == 0; }
+        }
+
+        /// <summary>
+        /// A node that stands for one point of the outline (its location is this[0][0]).
+        /// </summary>
+        public bool IsPoint
+        {
+            get { return this.shapes.Count == 1 && this.shapes[0].Type == PathSegmentType.Point; }
+        }
+
+        public bool Contains(PointShape shape)
+        {
+            return this.shapes.Contains(shape);
+        }
+
+        public IEnumerator<PointShape> GetEnumerator()
+        {
+            return this.shapes.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return this.GetEnumerator();
+        }
+    }
+
+    /// <summary>
+    /// The glyph inspector's tree of a glyph outline. With a charstring, its nodes are the
+    /// charstring's operators (a subroutine call holds the operators of the subroutine), each
+    /// standing for the segments it drew; without one, a node per segment. Tree indexes count the
+    /// nodes in document order.
+    /// </summary>
+    internal class PathTree : TreeNode
+    {
+        private readonly GlyphData glyph;
+        private readonly Dictionary<TreeNode, Point> ranges;
+        private readonly List<TreeNode> order = new List<TreeNode>();
+
+        public PathTree(GlyphData glyph)
+        {
+            this.glyph = glyph;
+            this.ranges = new Dictionary<TreeNode, Point>();
+            for (int i = 0; i < glyph.Segments.Count; i++)
+            {
+                TreeNode node = this.Nodes.Add(glyph.Segments[i].Type.ToString());
+                this.ranges[node] = new Point(i, i);
+            }
+            this.Text = "Outline";
+            this.CollectNodes(this.Nodes);
+        }
+
+        /// <summary>
+        /// The charstring's analysis gives the nodes and the segment range of each (first and last
+        /// index); the operator lines are the charstring as it is written.
+        /// </summary>
+        public PathTree(GlyphData glyph, CharStringDecoder reader, List<string> operands)
+        {
+            this.glyph = glyph;
+            this.ranges = reader.DecodeOperators(this.Nodes);
+            this.Text = "Charstring";
+            this.ToolTipText = string.Join(Environment.NewLine, operands.ToArray());
+            this.CollectNodes(this.Nodes);
+        }
+
+        private void CollectNodes(TreeNodeCollection nodes)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                this.order.Add(node);
+                this.CollectNodes(node.Nodes);
+            }
+        }
+
+        /// <summary>
+        /// A point matches the segment that starts there (the nodes the selector shows).
+        /// </summary>
+        private bool Covers(TreeNode node, PointShape shape)
+        {
+            Point range;
+            if (shape == null || shape.IsEmpty || !this.ranges.TryGetValue(node, out range))
+            {
+                return false;
+            }
+            for (int i = Math.Max(range.X, 0); i <= range.Y && i < this.glyph.Segments.Count; i++)
+            {
+                PointShape segment = this.glyph.Segments[i];
+                if (shape.Type == PathSegmentType.Point ? (segment.Count != 0 && segment[0] == shape[0]) : segment.Equals(shape))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The tree index of the innermost node that drew the shape, -1 if none did.
+        /// </summary>
+        public int IndexOf(PointShape shape)
+        {
+            int found = -1;
+            for (int i = 0; i < this.order.Count; i++)
+            {
+                if (this.Covers(this.order[i], shape))
+                {
+                    found = i;
+                }
+            }
+            return found;
+        }
+
+        public TreeNode FindNode(PointShape shape)
+        {
+            int index = this.IndexOf(shape);
+            return (index < 0) ? null : this.order[index];
+        }
+
+        public PathNode GetNode(int index)
+        {
+            if (index < 0 || index >= this.order.Count)
+            {
+                return (PathNode) PointShape.Empty;
+            }
+            return this.GetNode(this.order[index]);
+        }
+
+        /// <summary>
+        /// The segments the node drew; a node that drew none gives the empty node.
+        /// </summary>
+        public PathNode GetNode(TreeNode node)
+        {
+            List<PointShape> shapes = new List<PointShape>();
+            Point range;
+            if (node != null && this.ranges.TryGetValue(node, out range))
+            {
+                for (int i = Math.Max(range.X, 0); i <= range.Y && i < this.glyph.Segments.Count; i++)
+                {
+                    shapes.Add(this.glyph.Segments[i]);
+                }
+            }
+            return new PathNode(shapes);
+        }
+    }
+
+    /// <summary>
+    /// Finds the whole contours a range of outline segments lies in and gives them as a TrueType
+    /// glyph of their own.
+    /// </summary>
+    internal class PathNavigator
+    {
+        private readonly GlyphData glyph;
+
+        public PathNavigator(GlyphData glyph)
+        {
+            this.glyph = glyph;
+        }
+
+        /// <summary>
+        /// Widens start back to the first segment of its contour and end on to the Close of its
+        /// contour, and builds the glyph of the segments between them (bounds from their points).
+        /// </summary>
+        public Glyph Locate(ref int start, ref int end)
+        {
+            int count = this.glyph.Segments.Count;
+            if (count == 0)
+            {
+                start = end = -1;
+                return new SimpleGlyph();
+            }
+            start = Math.Min(Math.Max(start, 0), count - 1);
+            end = Math.Min(Math.Max(end, start), count - 1);
+            while (start > 0 && this.glyph.Segments[start - 1].Type != PathSegmentType.Close)
+            {
+                start--;
+            }
+            while (end < count - 1 && this.glyph.Segments[end].Type != PathSegmentType.Close)
+            {
+                end++;
+            }
+            Rectangle bounds = Rectangle.Empty;
+            bool first = true;
+            for (int i = start; i <= end; i++)
+            {
+                PointShape segment = this.glyph.Segments[i];
+                for (int j = 0; j < segment.Count; j++)
+                {
+                    Rectangle point = new Rectangle(segment[j], Size.Empty);
+                    bounds = first ? point : Rectangle.Union(bounds, point);
+                    first = false;
+                }
+            }
+            GlyphData part = new GlyphData(bounds);
+            part.Segments.AddRange(this.glyph.Segments.GetRange(start, (end - start) + 1));
+            int maxContours = 0;
+            int maxPoints = 0;
+            return new PathBuilder(part).BuildImage(ref maxContours, ref maxPoints);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Dalronia.Fonts {
 
 		public PathBuilder(GlyphData glyphData) {
 			this.glyphData = glyphData;
-			bounds = glyphData.Bounds;
+			bounds = glyphData.BBox;
 			// The outline is walked here, so the lists are complete once construction returns.
 			glyphData.Process(this, false, false);
 		}

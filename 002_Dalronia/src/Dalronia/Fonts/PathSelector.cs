@@ -12,7 +12,7 @@ namespace Dalronia.Fonts
     /// after SetTransform, so every hit test runs on points mapped back through the inverse
     /// transform.
     /// </summary>
-    internal class PathSelector : Dalronia.Drawing.PathBuilder
+    internal class PathSelector : Dalronia.Drawing.Sinks.PathBuilder
     {
         private static Color fillColor = Color.FromArgb(150, Color.Green);
         private static Color lineColor = Color.Black;
@@ -195,7 +195,7 @@ namespace Dalronia.Fonts
 
                         for (int i = 0; i < 4; i++) pts.Add(shape[i]);
 
-                        PointF res = BezierMath.NearestPoint(clickPoint, pts);
+                        PointF res = BezierMath.FindClosestPoint(clickPoint, pts);
                         if (Math.Pow(res.X - clickPoint.X, 2) + Math.Pow(res.Y - clickPoint.Y, 2) < Math.Pow(tolerance, 2)) return shape;
 
                         break;
