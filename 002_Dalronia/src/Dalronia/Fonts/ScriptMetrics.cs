@@ -28,6 +28,30 @@ namespace Dalronia.Fonts
 		/// <summary>yStrikeoutPosition</summary>
 		public int n2038;
 
+		public int SubscriptXSize
+		{
+			get { return Left; }
+			set { Left = value; }
+		}
+
+		public int SubscriptYSize
+		{
+			get { return n2030; }
+			set { n2030 = value; }
+		}
+
+		public int SuperscriptXSize
+		{
+			get { return n2033; }
+			set { n2033 = value; }
+		}
+
+		public int SuperscriptYSize
+		{
+			get { return n2034; }
+			set { n2034 = value; }
+		}
+
 		public int SubscriptXOffset
 		{
 			get { return n2031; }

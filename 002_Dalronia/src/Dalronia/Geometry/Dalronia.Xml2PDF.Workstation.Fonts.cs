@@ -43,7 +43,7 @@ namespace Dalronia.Fonts
             italicAngle = 0;
             size = 100;
             // The default is 315 glyphs. Symbol and ZapfDingbats replace it with their own counts.
-            glyphCount = 0x013B;
+            charCount = 0x013B;
             selection = new FontEmbeddingPermissions(false, false);
             collectionIndex = 150;
             generic = new FontMatchWeights();
@@ -124,7 +124,7 @@ namespace Dalronia.Fonts
                     ascender = 0x03F2;
                     descender = -293;
                     familyName = SymbolFamily;
-                    glyphCount = 0x00BF;
+                    charCount = 0x00BF;
                     break;
                 case FontNameId.TimesBold:
                     fullName = "Times-Bold";
@@ -186,7 +186,7 @@ namespace Dalronia.Fonts
                     ascender = 820;
                     descender = -143;
                     familyName = ZapfDingbatsFamily;
-                    glyphCount = 0x00CB;
+                    charCount = 0x00CB;
                     break;
             }
 
@@ -286,6 +286,25 @@ namespace Dalronia.Fonts
         {
         }
 
+        /// <summary>
+        /// A standard font is named in the PDF, never embedded: there is no font program to save.
+        /// </summary>
+        public override void Save(System.IO.Stream stream, IFontInfo info)
+        {
+            throw new System.NotSupportedException("The standard Type1 font " + fullName + " has no font program to save.");
+        }
+
+        /// <summary>
+        /// The glyph of a code with its metrics (bounds and advance); the outlines of the standard
+        /// fonts are not part of the program.
+        /// </summary>
+        internal override GlyphData GetGlyph(int glyph)
+        {
+            GlyphData data = new GlyphData(GetBounds(glyph));
+            data.SetWidth(Width(glyph));
+            return data;
+        }
+
         internal override void SubsetGlyphs(System.Collections.Generic.List<int> glyphs, IFontInfo info)
         {
         }
@@ -356,6 +375,185 @@ namespace Dalronia.Fonts
             // Only fontId is carried over, so every metric is recomputed and the cached encoding
             // and hints are rebuilt on demand.
             return new Type1StandardFont(this.fontId);
+        }
+    }
+
+    /// <summary>
+    /// The encoding of a standard font: the one-byte codes its metrics are indexed by and the PDF
+    /// strings are written in (WinAnsiEncoding for the Times, Helvetica and Courier faces, the
+    /// built-in encodings of Symbol and ZapfDingbats), with the Unicode value of each
+    /// (Drawing.Documents.PDF.FontTables) and the glyph names of the Adobe glyph list.
+    /// </summary>
+    internal class StandardFontEncoding : Encoding
+    {
+        private static readonly ushort[][] codeTables = new ushort[][] {
+            Dalronia.Drawing.Documents.PDF.FontTables.StandardCodes, Dalronia.Drawing.Documents.PDF.FontTables.StandardCodes,
+            Dalronia.Drawing.Documents.PDF.FontTables.StandardCodes, Dalronia.Drawing.Documents.PDF.FontTables.StandardCodes,
+            Dalronia.Drawing.Documents.PDF.FontTables.StandardCodes, Dalronia.Drawing.Documents.PDF.FontTables.StandardCodes,
+            Dalronia.Drawing.Documents.PDF.FontTables.StandardCodes, Dalronia.Drawing.Documents.PDF.FontTables.StandardCodes,
+            Dalronia.Drawing.Documents.PDF.FontTables.StandardCodes, Dalronia.Drawing.Documents.PDF.FontTables.StandardCodes,
+            Dalronia.Drawing.Documents.PDF.FontTables.StandardCodes, Dalronia.Drawing.Documents.PDF.FontTables.StandardCodes,
+            Dalronia.Drawing.Documents.PDF.FontTables.SymbolCodes, Dalronia.Drawing.Documents.PDF.FontTables.DingbatsCodes };
+
+        private readonly ushort[] codes;
+        private System.Collections.Generic.Dictionary<int, int> codeByUnicode;
+
+        public StandardFontEncoding(FontNameId fontId)
+        {
+            this.codes = codeTables[(int)fontId];
+        }
+
+        public override string GetName(int code)
+        {
+            int unicode = GetUnicodeByCode(code);
+            return (unicode == 0) ? ".notdef" : AdobeGlyphList.GetName(unicode);
+        }
+
+        public override int GetCodeByName(string name)
+        {
+            int unicode = AdobeGlyphList.GetUnicode(name);
+            return (unicode <= 0) ? 0 : GetCodeByUnicode(unicode);
+        }
+
+        /// <summary>
+        /// Unknown characters give code 0; where two codes carry one character, the lower is used.
+        /// </summary>
+        public override int GetCodeByUnicode(int unicode)
+        {
+            if (codeByUnicode == null)
+            {
+                System.Collections.Generic.Dictionary<int, int> map = new System.Collections.Generic.Dictionary<int, int>();
+                for (int code = codes.Length - 1; code > 0; code--)
+                {
+                    if (codes[code] != 0)
+                    {
+                        map[codes[code]] = code;
+                    }
+                }
+                codeByUnicode = map;
+            }
+            int result;
+            return codeByUnicode.TryGetValue(unicode, out result) ? result : 0;
+        }
+
+        public override int GetUnicodeByCode(int code)
+        {
+            return (code >= 0 && code < codes.Length) ? codes[code] : 0;
+        }
+
+        public override int CharacterCount
+        {
+            get { return codes.Length; }
+        }
+    }
+
+    /// <summary>
+    /// The advance widths of the standard fonts by code, in units of 1000 per em (the oblique
+    /// faces have the widths of their upright ones).
+    /// </summary>
+    internal static class StandardFontWidths
+    {
+        private static readonly short[][] widthTables = new short[][] {
+            Dalronia.Drawing.Documents.PDF.FontTables.TimesRomanWidths, Dalronia.Drawing.Documents.PDF.FontTables.TimesBoldWidths,
+            Dalronia.Drawing.Documents.PDF.FontTables.TimesItalicWidths, Dalronia.Drawing.Documents.PDF.FontTables.TimesBoldItalicWidths,
+            Dalronia.Drawing.Documents.PDF.FontTables.HelveticaWidths, Dalronia.Drawing.Documents.PDF.FontTables.HelveticaBoldWidths,
+            Dalronia.Drawing.Documents.PDF.FontTables.HelveticaWidths, Dalronia.Drawing.Documents.PDF.FontTables.HelveticaBoldWidths,
+            Dalronia.Drawing.Documents.PDF.FontTables.CourierWidths, Dalronia.Drawing.Documents.PDF.FontTables.CourierWidths,
+            Dalronia.Drawing.Documents.PDF.FontTables.CourierWidths, Dalronia.Drawing.Documents.PDF.FontTables.CourierWidths,
+            Dalronia.Drawing.Documents.PDF.FontTables.SymbolWidths, Dalronia.Drawing.Documents.PDF.FontTables.DingbatsWidths };
+
+        public static int GetWidth(FontNameId fontId, int code)
+        {
+            short[] widths = widthTables[(int)fontId];
+            return (code >= 0 && code < widths.Length) ? widths[code] : 0;
+        }
+    }
+
+    /// <summary>
+    /// The glyph boxes of the standard fonts by code: x and y are the left and bottom edges.
+    /// </summary>
+    internal static class StandardFontBounds
+    {
+        private static readonly Dalronia.Drawing.Documents.PDF.FontTables.BoundingBox[][] boxTables = new Dalronia.Drawing.Documents.PDF.FontTables.BoundingBox[][] {
+            Dalronia.Drawing.Documents.PDF.FontTables.TimesRomanBoxes, Dalronia.Drawing.Documents.PDF.FontTables.TimesBoldBoxes,
+            Dalronia.Drawing.Documents.PDF.FontTables.TimesItalicBoxes, Dalronia.Drawing.Documents.PDF.FontTables.TimesBoldItalicBoxes,
+            Dalronia.Drawing.Documents.PDF.FontTables.HelveticaBoxes, Dalronia.Drawing.Documents.PDF.FontTables.HelveticaBoldBoxes,
+            Dalronia.Drawing.Documents.PDF.FontTables.HelveticaObliqueBoxes, Dalronia.Drawing.Documents.PDF.FontTables.HelveticaBoldObliqueBoxes,
+            Dalronia.Drawing.Documents.PDF.FontTables.CourierBoxes, Dalronia.Drawing.Documents.PDF.FontTables.CourierBoldBoxes,
+            Dalronia.Drawing.Documents.PDF.FontTables.CourierObliqueBoxes, Dalronia.Drawing.Documents.PDF.FontTables.CourierBoldObliqueBoxes,
+            Dalronia.Drawing.Documents.PDF.FontTables.SymbolBoxes, Dalronia.Drawing.Documents.PDF.FontTables.DingbatsBoxes };
+
+        public static System.Drawing.Rectangle GetBounds(FontNameId fontId, int code)
+        {
+            Dalronia.Drawing.Documents.PDF.FontTables.BoundingBox[] boxes = boxTables[(int)fontId];
+            if (code < 0 || code >= boxes.Length || boxes[code] == null)
+            {
+                return System.Drawing.Rectangle.Empty;
+            }
+            Dalronia.Drawing.Documents.PDF.FontTables.BoundingBox box = boxes[code];
+            return new System.Drawing.Rectangle(box.Left, box.Bottom, box.Right - box.Left, box.Top - box.Bottom);
+        }
+    }
+
+    /// <summary>
+    /// The kerning pairs of the standard fonts (first code, second code, value in units of 1000 per
+    /// em), read once per font from the assembly's "KerningData" resource as the PDF layer's
+    /// standard fonts read them (an entry per font named by its base font name plus "KerningData",
+    /// 4 big-endian bytes a pair). Without that resource a font has no pairs.
+    /// </summary>
+    internal static class StandardCodeMaps
+    {
+        private static readonly string[] fontNames = new string[] {
+            "Times-Roman", "Times-Bold", "Times-Italic", "Times-BoldItalic",
+            "Helvetica", "Helvetica-Bold", "Helvetica-Oblique", "Helvetica-BoldOblique",
+            "Courier", "Courier-Bold", "Courier-Oblique", "Courier-BoldOblique",
+            "Symbol", "ZapfDingbats" };
+
+        private static readonly CodeMap[] maps = new CodeMap[fontNames.Length];
+
+        public static CodeMap GetCodeMap(FontNameId fontId)
+        {
+            lock (maps)
+            {
+                if (maps[(int)fontId] == null)
+                {
+                    maps[(int)fontId] = Load(fontNames[(int)fontId] + "KerningData");
+                }
+                return maps[(int)fontId];
+            }
+        }
+
+        private static CodeMap Load(string key)
+        {
+            CodeMap map = new CodeMap();
+            System.Reflection.Assembly assembly = typeof(StandardCodeMaps).Assembly;
+            foreach (string name in assembly.GetManifestResourceNames())
+            {
+                if (!name.EndsWith("KerningData"))
+                {
+                    continue;
+                }
+                using (System.IO.Stream stream = assembly.GetManifestResourceStream(name))
+                using (System.Resources.ResourceReader reader = new System.Resources.ResourceReader(stream))
+                {
+                    System.Collections.IDictionaryEnumerator entries = reader.GetEnumerator();
+                    while (entries.MoveNext())
+                    {
+                        byte[] data = (entries.Key as string) == key ? entries.Value as byte[] : null;
+                        if (data == null)
+                        {
+                            continue;
+                        }
+                        for (int i = 0; i + 3 < data.Length; i += 4)
+                        {
+                            map.Add(data[i], data[i + 1], (short)((data[i + 2] << 8) | data[i + 3]), 1);
+                        }
+                        return map;
+                    }
+                }
+                break;
+            }
+            return map;
         }
     }
 }
