@@ -16,6 +16,12 @@ namespace Dalronia.Fonts
         public abstract int GetCodeByUnicode(int unicode);
         public abstract int GetUnicodeByCode(int code);
 
+        /// <summary>True when the encoding maps codes through a symbol table (a (3,0) cmap).</summary>
+        public virtual bool HasSymbolTable()
+        {
+            return false;
+        }
+
         public virtual List<int> UnicodeValues
         {
             get

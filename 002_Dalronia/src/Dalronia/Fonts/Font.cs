@@ -546,6 +546,13 @@ namespace Dalronia.Fonts {
 			}
 		}
 
+		/// <summary>The font's subscript and superscript metrics (its CharMap).</summary>
+		public ScriptMetrics ScriptMetrics {
+			get {
+				return CharMap;
+			}
+		}
+
 		/// <summary>
 		/// Font name with space removed
 		/// </summary>

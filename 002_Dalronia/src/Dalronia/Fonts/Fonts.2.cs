@@ -25,7 +25,9 @@ namespace Dalronia.Fonts
 	internal enum FontSmoothing
 	{
 		Normal = 0,
-		Antialiased = 1
+		Antialiased = 1,
+		/// <summary>font-variant: small-caps (the text layout sets lowercase letters as smaller capitals).</summary>
+		SmallCaps = 2
 	}
 
 	/// <summary>
@@ -35,7 +37,10 @@ namespace Dalronia.Fonts
 	{
 		Normal = 0,
 		Symbolic = 1,
-		Fixed = 2
+		Fixed = 2,
+		// The vertical-align of the older text style: the text layout scales sub/superscript text by it.
+		Subscript = 3,
+		Superscript = 4
 	}
 
 	/// <summary>

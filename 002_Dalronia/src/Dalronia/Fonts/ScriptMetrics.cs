@@ -52,6 +52,18 @@ namespace Dalronia.Fonts
 			set { n2034 = value; }
 		}
 
+		public int SubscriptSize
+		{
+			get { return n2030; }
+			set { n2030 = value; }
+		}
+
+		public int SuperscriptSize
+		{
+			get { return n2034; }
+			set { n2034 = value; }
+		}
+
 		public int SubscriptXOffset
 		{
 			get { return n2031; }
