@@ -1155,19 +1155,19 @@ namespace Dalronia.Pdf
 
                 if (element.Anchor != null)
                 {
-                    if (element.Anchor is Dalronia.Drawing.Layout.Actions.ImageResource)
+                    if (element.Anchor is Dalronia.Drawing.Markup.Fragments.ImageResource)
                     {
-                        if (((Dalronia.Drawing.Layout.Actions.ImageResource) element.Anchor)
-                                .Target is PageLocator)
+                        if (((Dalronia.Drawing.Markup.Fragments.ImageResource) element.Anchor)
+                                .Fragment is PageLocator)
                         {
                             writer.CurrentDictionary.AddString("/Dest",
-                                ((PageLocator) ((Dalronia.Drawing.Layout.Actions.ImageResource) element.Anchor)
-                                    .Target).Destination.Name);
+                                ((PageLocator) ((Dalronia.Drawing.Markup.Fragments.ImageResource) element.Anchor)
+                                    .Fragment).Destination.Name);
                         }
                         else
                         {
                             var destination =
-                                ((Dalronia.Drawing.Layout.Actions.ImageResource) element.Anchor).Target as
+                                ((Dalronia.Drawing.Markup.Fragments.ImageResource) element.Anchor).Fragment as
                                     Dalronia.Drawing.Layout.ExplicitDestination;
 
                             writer.CurrentDictionary.BeginArray("/Dest");
@@ -1231,7 +1231,7 @@ namespace Dalronia.Pdf
                     {
                         writer.CurrentDictionary.BeginDictionary("/A");
                         writer.CurrentDictionary.AddName("/S", "/URI");
-                        writer.CurrentDictionary.AddString("/URI", ((Dalronia.Drawing.Layout.Actions.FontResource) element.Anchor).Uri);
+                        writer.CurrentDictionary.AddString("/URI", ((Dalronia.Drawing.Markup.Fragments.FontResource) element.Anchor).Name);
                         writer.CurrentDictionary.Close();
                     }
                 }
@@ -1283,17 +1283,17 @@ namespace Dalronia.Pdf
                 writer.BeginDictionary();
 
                 writer.CurrentDictionary.AddString("/Title", bookmark.Title);
-                if (bookmark.Anchor is Dalronia.Drawing.Layout.Actions.ImageResource)
+                if (bookmark.Group is Dalronia.Drawing.Markup.Fragments.ImageResource)
                 {
                     writer.CurrentDictionary.AddString("/Dest",
-                        ((PageLocator) ((Dalronia.Drawing.Layout.Actions.ImageResource) bookmark.Anchor).
-                            Target).Destination.Name);
+                        ((PageLocator) ((Dalronia.Drawing.Markup.Fragments.ImageResource) bookmark.Group).
+                            Fragment).Destination.Name);
                 }
                 else
                 {
                     writer.CurrentDictionary.BeginDictionary("/A");
                     writer.CurrentDictionary.AddName("/S", "/URI");
-                    writer.CurrentDictionary.AddString("/URI", ((Dalronia.Drawing.Layout.Actions.FontResource) bookmark.Anchor).Uri);
+                    writer.CurrentDictionary.AddString("/URI", ((Dalronia.Drawing.Markup.Fragments.FontResource) bookmark.Group).Name);
                     writer.CurrentDictionary.Close();
                 }
 
@@ -1833,7 +1833,7 @@ namespace Dalronia.Pdf
             }
             catch (Exception)
             {
-                log.Error(new InvalidOperationException("Invalid ICC Profile"), taskId);
+                log.FailTask(new InvalidOperationException("Invalid ICC Profile"), taskId);
             }
 
             if (options.RegistryName == "custom" && options.IccProfile == "" && conformance is DefaultIntent)

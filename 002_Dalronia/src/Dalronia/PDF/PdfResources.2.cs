@@ -164,7 +164,7 @@ namespace Dalronia.Pdf
 			writer.BeginDictionary();
 			writer.Dictionary.AddName("/Type", "/XObject");
 			writer.Dictionary.AddName("/Subtype", "/Form");
-			writer.Dictionary.AddRectangle("/BBox", formXObject.Form.Context.Bounds);
+			writer.Dictionary.AddRectangle("/BBox", formXObject.Form.Parent.Bounds);
 			writer.Dictionary.AddReference("/Resources", resources);
 			object length = new object();
 			writer.Dictionary.AddReference("/Length", length);
@@ -380,22 +380,22 @@ namespace Dalronia.Pdf
                 double resolutionY = image.Bitmap.PixelHeight * 72.0 / image.Position.Height;
                 // NeedsResampling may change the resolutions passed by reference; the new pixel
                 // size is computed from them.
-                bool needResampling = writer.Settings.NeedsResampling(
-                    image.Bitmap.GetImage(),
+                bool needResampling = writer.Options.TryLimitImageResolution(
+                    image.Bitmap.ToImage(),
                     ref resolutionX,
                     ref resolutionY);
                 Bitmap bitmap;
-                if (needResampling || !(image.Bitmap.GetImage() is Bitmap))
+                if (needResampling || !(image.Bitmap.ToImage() is Bitmap))
                 {
                     // Also turns a non-Bitmap image into a Bitmap. At 150 dpi over 144 points the
                     // copy is 300 pixels wide.
-                    bitmap = new Bitmap(image.Bitmap.GetImage(),
+                    bitmap = new Bitmap(image.Bitmap.ToImage(),
                         (int)(resolutionX * image.Position.Width / 72.0),
                         (int)(resolutionY * image.Position.Height / 72.0));
                 }
                 else
                 {
-                    bitmap = (Bitmap)image.Bitmap.GetImage();
+                    bitmap = (Bitmap)image.Bitmap.ToImage();
                 }
 
                 writer.BeginDictionary();
@@ -416,11 +416,11 @@ namespace Dalronia.Pdf
                 // Paletted images: palette alpha decides between no mask, a 1-bit mask and a soft
                 // mask, and UseIndexedColor decides whether an indexed color space is built from
                 // the palette. IgnoreTransparency skips this branch and the alpha-format branch.
-                if (bitmap.Palette.Entries.Length > 0 && !writer.Settings.IgnoreTransparency)
+                if (bitmap.Palette.Entries.Length > 0 && !writer.Options.IgnoreImageOpacity)
                 {
                     FlateStream buffer2 = null;
                     Hashtable paletHash = null;
-                    bool compress = writer.Settings.UseIndexedColor(bitmap);
+                    bool compress = writer.Options.ShouldSkipBitmap(bitmap);
                     if (compress)
                     {
                         buffer2 = new FlateStream(ConfigurationLevel.Flate, bitmap, 2048);
@@ -469,13 +469,13 @@ namespace Dalronia.Pdf
                         // added and partial alpha is dropped.
                         if (writer.DocumentWriter.conformance.SupportsTransparency)
                         {
-                            FlateStream buffer0 = new FlateStream(writer.Settings.GetCompression(bitmap), bitmap, 2048);
+                            FlateStream buffer0 = new FlateStream(writer.Options.GetColorSpace(bitmap), bitmap, 2048);
 
                             if (compress)
                             {
                                 if (hasColorSpace)
                                 {
-                                    buffer1 = new FlateStream(writer.Settings.GetCompression(bitmap), bitmap, 2048);
+                                    buffer1 = new FlateStream(writer.Options.GetColorSpace(bitmap), bitmap, 2048);
                                 }
                             }
 
@@ -526,7 +526,7 @@ namespace Dalronia.Pdf
                         {
                             if (hasColorSpace)
                             {
-                                buffer1 = new FlateStream(writer.Settings.GetCompression(bitmap), bitmap, 2048);
+                                buffer1 = new FlateStream(writer.Options.GetColorSpace(bitmap), bitmap, 2048);
                             }
                         }
 
@@ -574,7 +574,7 @@ namespace Dalronia.Pdf
                     {
                         if (hasColorSpace)
                         {
-                            buffer1 = new FlateStream(writer.Settings.GetCompression(bitmap), bitmap, 2048);
+                            buffer1 = new FlateStream(writer.Options.GetColorSpace(bitmap), bitmap, 2048);
 
                             for (int j = 0; j < height; j++)
                             {
@@ -612,7 +612,7 @@ namespace Dalronia.Pdf
                         }
                     }
                 }
-                else if (Image.IsAlphaPixelFormat(bitmap.PixelFormat) && !writer.Settings.IgnoreTransparency)
+                else if (Image.IsAlphaPixelFormat(bitmap.PixelFormat) && !writer.Options.IgnoreImageOpacity)
                 {
                     PixelReader reader = pixelReaders[bitmap.PixelFormat] as PixelReader;
                     FlateStream maskBuffer = new FlateStream(ConfigurationLevel.Flate, bitmap, 2048);
@@ -726,8 +726,8 @@ namespace Dalronia.Pdf
                 {
                     // A source flagged as gray is written with one byte per pixel, the plain mean
                     // of R, G and B; (255, 0, 0) gives 85.
-                    bool aggressive = (image.Bitmap.GetImage().Flags & (int)ImageFlags.ColorSpaceGray) != 0;
-                    bool jpeg = writer.Settings.UseJpeg(image.Bitmap);
+                    bool aggressive = (image.Bitmap.ToImage().Flags & (int)ImageFlags.ColorSpaceGray) != 0;
+                    bool jpeg = writer.Options.IsJpegImage(image.Bitmap);
                     // JPEG is skipped for gray-flagged, CMYK-converted and GIF sources. The JPEG
                     // bytes go out unchanged under DCTDecode.
                     if (jpeg && !color2gs && !aggressive && image.Bitmap.Format != ImageFormat.Gif)
@@ -790,7 +790,7 @@ namespace Dalronia.Pdf
                 writer.EndObject();
 
                 // Only a bitmap created here is disposed; the source image stays with its owner.
-                if (!ReferenceEquals(image.Bitmap.GetImage(), bitmap))
+                if (!ReferenceEquals(image.Bitmap.ToImage(), bitmap))
                     bitmap.Dispose();
             }
 		}
@@ -969,13 +969,13 @@ namespace Dalronia.Pdf
 		{
 			writer.BeginArrayObject();
 
-			GrayColor cspace = (GrayColor)colorSpace;
+			LabColorSpace cspace = (LabColorSpace)colorSpace;
 			writer.Array.AddName("/Lab");
 			writer.Array.BeginDictionary();
 		
-			writer.Dictionary.AddNumbers("/WhitePoint", cspace.WhitePoint);
-			writer.Dictionary.AddNumbers("/BlackPoint", cspace.BlackPoint);
-			writer.Dictionary.AddNumbers("/Range", cspace.Range);
+			writer.Dictionary.AddNumbers("/WhitePoint", cspace.ChannelA);
+			writer.Dictionary.AddNumbers("/BlackPoint", cspace.ChannelB);
+			writer.Dictionary.AddNumbers("/Range", cspace.ChannelC);
 			writer.Dictionary.Close();
 		
 			writer.Array.Close();
@@ -986,7 +986,7 @@ namespace Dalronia.Pdf
 		{
 			writer.BeginArrayObject();
 
-			RgbColor cspace = (RgbColor)colorSpace;
+			CalGrayColorSpace cspace = (CalGrayColorSpace)colorSpace;
 			writer.Array.AddName("/CalGray");
 			writer.Array.BeginDictionary();
 

@@ -11,6 +11,8 @@ using System.Text;
 
 namespace Dalronia.Drawing.Text
 {
+	using SideNames = Dalronia.Formatting.Layout.Direction;
+
 	/// <summary>
 	///     Средство отрисовки строк.
 	/// </summary>
@@ -242,7 +244,7 @@ namespace Dalronia.Drawing.Text
 			// after the run, which moves the following runs.
 			if (alignment == Side.Left)
 			{
-				var point = SideHelper.GetOffset(alignment, state.width);
+				var point = SideHelper.ToPoint(alignment, state.width);
 				matrix = matrix.Multiply(1, 0, 0, 1, point.X, point.Y);
 			}
 			if (runDrawn != null)
@@ -250,7 +252,7 @@ namespace Dalronia.Drawing.Text
 			
 			if (alignment == Side.Right)
 			{
-				var point = SideHelper.GetOffset(alignment, state.width);
+				var point = SideHelper.ToPoint(alignment, state.width);
 				matrix = matrix.Multiply(1, 0, 0, 1, point.X, point.Y);
 			}
 

@@ -625,9 +625,9 @@ namespace Dalronia.Publisher.Xml.Alt
                     glyphModeCount = 1;
                     // Glyph mode is written as "{orientation,n23D4}" and counts as default only
                     // when both are 0.
-                    if ((int)cursor.n2275.n23D4 != 0 || cursor.n2275.Orientation != 0)
+                    if ((int)cursor.Offset.Progression != 0 || cursor.Offset.Orientation != 0)
                         defaultGlyphMode = false;
-                    glyphModes.Append("{" + cursor.n2275.Orientation + "," + (int)cursor.n2275.n23D4 + "}");
+                    glyphModes.Append("{" + cursor.Offset.Orientation + "," + (int)cursor.Offset.Progression + "}");
                 }
                 else
                 {
