@@ -178,7 +178,7 @@ namespace Dalronia.Drawing.Text
 				if ((element.Flags & TextFlags.SoftHyphen) != 0)
 				{
 					text.Append('-');
-					var index = element.Style.font.Encoding.GetGlyphIndex(0x2d);
+					var index = element.Style.font.Encoding.GetCodeByUnicode(0x2d);
 					var glyph = element.Style.font.GetGlyphCell(index);
 					if (useFullLatinWidth && glyph.Selection == -1 && glyph.Font.IsBold)
 						glyph.Selection = element.Style.font.GetSubsetIndex(index);
@@ -328,7 +328,7 @@ namespace Dalronia.Drawing.Text
 				{
 					double previousValue;
 					if (state.Advances.Count == 0)
-						previousValue = cursor.Buffer.Heights[cursor.Buffer.Heights.IndexOf(cursor.Position)];
+						previousValue = cursor.Advance;
 					else
 						previousValue = state.Advances[state.Advances.Count - 1];
 
