@@ -18,7 +18,6 @@ using TreeSource = Dalronia.Drawing.OptionalContent.OptionalContentGroup;
 using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
 using VisibilityExpression = Dalronia.Drawing.OptionalContent.VisibilityExpression;
 using GrayscaleColorSpace = Dalronia.Drawing.Colors.DeviceGray;
-using FontEmbedder = Dalronia.Fonts.FontWriter;
 
 namespace Dalronia.Pdf
 {
@@ -102,7 +101,7 @@ namespace Dalronia.Pdf
 			// currentFont is set before subsetting, and subsetting runs before embedding.
 			writer.DocumentWriter.currentFont = f;
 			f.SubsetGlyphs(writer.DocumentWriter);
-			FontEmbedder.Write(f, writer);
+			FontEmbedder.Embed(f, writer);
 		}
 
 		/// <summary>
