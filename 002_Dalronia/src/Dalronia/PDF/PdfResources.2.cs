@@ -88,7 +88,7 @@ namespace Dalronia.Pdf
 			// font program is written.
 			if (f.Kind2 == FontTableTag.Named)
 			{
-				writer.BeginObject(f);
+				// The object is begun by the deferred write that calls this handler.
 				writer.BeginDictionary();
 				writer.Dictionary.AddEntry("/Type", "/Font");
 				writer.Dictionary.AddEntry("/Subtype", "/Type1");
