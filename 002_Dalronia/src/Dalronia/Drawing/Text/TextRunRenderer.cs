@@ -11,6 +11,8 @@ using System.Text;
 
 namespace Dalronia.Drawing.Text
 {
+	using SideNames = Dalronia.Formatting.Layout.Direction;
+
 	/// <summary>
 	///     Средство отрисовки строк.
 	/// </summary>
@@ -176,7 +178,7 @@ namespace Dalronia.Drawing.Text
 				if ((element.Flags & TextFlags.SoftHyphen) != 0)
 				{
 					text.Append('-');
-					var index = element.Style.font.Encoding.GetGlyphIndex(0x2d);
+					var index = element.Style.font.Encoding.GetCodeByUnicode(0x2d);
 					var glyph = element.Style.font.GetGlyphCell(index);
 					if (useFullLatinWidth && glyph.Selection == -1 && glyph.Font.IsBold)
 						glyph.Selection = element.Style.font.GetSubsetIndex(index);
@@ -242,7 +244,7 @@ namespace Dalronia.Drawing.Text
 			// after the run, which moves the following runs.
 			if (alignment == Side.Left)
 			{
-				var point = SideHelper.GetOffset(alignment, state.width);
+				var point = SideHelper.ToPoint(alignment, state.width);
 				matrix = matrix.Multiply(1, 0, 0, 1, point.X, point.Y);
 			}
 			if (runDrawn != null)
@@ -250,7 +252,7 @@ namespace Dalronia.Drawing.Text
 			
 			if (alignment == Side.Right)
 			{
-				var point = SideHelper.GetOffset(alignment, state.width);
+				var point = SideHelper.ToPoint(alignment, state.width);
 				matrix = matrix.Multiply(1, 0, 0, 1, point.X, point.Y);
 			}
 
@@ -326,7 +328,7 @@ namespace Dalronia.Drawing.Text
 				{
 					double previousValue;
 					if (state.Advances.Count == 0)
-						previousValue = cursor.Buffer.Heights[cursor.Buffer.Heights.IndexOf(cursor.Position)];
+						previousValue = cursor.Advance;
 					else
 						previousValue = state.Advances[state.Advances.Count - 1];
 
