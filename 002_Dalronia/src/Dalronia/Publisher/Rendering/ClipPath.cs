@@ -68,9 +68,11 @@ namespace Dalronia.Drawing.Graphics
 	/// the subpath, ClosePath marks the even-odd fill rule; the shape commands (AddCircle,
 	/// AddRectangle ...) are kept as shapes. Replayed into a PathBuilder, each command calls the
 	/// method of the same name, so a writer that overrides a shape writes it as that shape;
-	/// replayed into another ClipPath, it is recorded again.
+	/// replayed into another ClipPath, it is recorded again. The path also takes the IPathSink
+	/// names and gives its commands as path effects (IEffectHost), as the page description
+	/// (StateTrackingCanvas, GraphicsLayer, PathElement) draws and reads it.
 	/// </summary>
-	public class ClipPath<T> : IPathBuilder<T>, IPathVisitable<T>
+	public class ClipPath<T> : IPathBuilder<T>, IPathVisitable<T>, IPathSink<T>, IEffectHost<T>
 	{
 		private readonly List<IPathVisitor<T>> segments = new List<IPathVisitor<T>>();
 		private T lastX, lastY, originX, originY;
@@ -192,6 +194,158 @@ namespace Dalronia.Drawing.Graphics
 		public void ClosePath()
 		{
 			segments.Add(new Segment(Kind.ClosePath, new T[0]));
+		}
+
+		// The IPathSink names, each recorded as the command of PathBuilder's names that does the
+		// same: MoveTo = SetOrigin, LineTo = MoveTo, Rect = LineTo(x1, y1, x2, y2), RoundedRect =
+		// CubicCurveTo, Ellipse = AddRectangle, EllipticArc = AddRoundedRectangle, ArcTo =
+		// AddSvgArc, CurveTo = SetLastPoint, QuadTo = QuadraticCurveTo, ClosePath = ResetToOrigin,
+		// EndPath = ClosePath; MaxX/MaxY are the current point, MinX/MinY the subpath start.
+		void IPathSink<T>.MoveTo(T x, T y)
+		{
+			SetOrigin(x, y);
+		}
+
+		public void LineTo(T x, T y)
+		{
+			MoveTo(x, y);
+		}
+
+		public void Rect(T x1, T y1, T x2, T y2)
+		{
+			LineTo(x1, y1, x2, y2);
+		}
+
+		public void RoundedRect(T x1, T y1, T x2, T y2, T rx, T ry)
+		{
+			CubicCurveTo(x1, y1, x2, y2, rx, ry);
+		}
+
+		public void Circle(T x, T y, T r)
+		{
+			AddCircle(x, y, r);
+		}
+
+		public void Arc(T x, T y, T r, T startAngle, T endAngle, bool anticlockwise)
+		{
+			AddArc(x, y, r, startAngle, endAngle, anticlockwise);
+		}
+
+		public void Ellipse(T x, T y, T rx, T ry)
+		{
+			AddRectangle(x, y, rx, ry);
+		}
+
+		public void EllipticArc(T x, T y, T rx, T ry, T startAngle, T endAngle, bool anticlockwise)
+		{
+			AddRoundedRectangle(x, y, rx, ry, startAngle, endAngle, anticlockwise);
+		}
+
+		public void ArcTo(T x1, T y1, T x2, T y2, T rx, T ry, T rotation, bool largeArc, bool sweep)
+		{
+			AddSvgArc(x1, y1, x2, y2, rx, ry, rotation, largeArc, sweep);
+		}
+
+		public void CurveTo(T x1, T y1, T x2, T y2, T x3, T y3)
+		{
+			SetLastPoint(x1, y1, x2, y2, x3, y3);
+		}
+
+		public void QuadTo(T x1, T y1, T x2, T y2)
+		{
+			QuadraticCurveTo(x1, y1, x2, y2);
+		}
+
+		void IPathSink<T>.ClosePath()
+		{
+			ResetToOrigin();
+		}
+
+		public void EndPath()
+		{
+			ClosePath();
+		}
+
+		T IPathSink<T>.MaxX { get { return lastX; } set { lastX = value; } }
+		T IPathSink<T>.MaxY { get { return lastY; } set { lastY = value; } }
+		T IPathSink<T>.MinX { get { return originX; } set { originX = value; } }
+		T IPathSink<T>.MinY { get { return originY; } set { originY = value; } }
+
+		/// <summary>Adds a path effect; it is replayed in its place among the commands.</summary>
+		internal void AppendPath(IPathEffect<T> effect)
+		{
+			segments.Add(new EffectSegment(effect));
+		}
+
+		/// <summary>The commands as path effects: an added effect as it is, a recorded command
+		/// replayed into the sink under the sink's names.</summary>
+		IEnumerable<IPathEffect<T>> IEffectHost<T>.Effects
+		{
+			get
+			{
+				foreach (IPathVisitor<T> segment in segments)
+				{
+					EffectSegment added = segment as EffectSegment;
+					yield return added != null ? added.Effect : new VisitorEffect(segment);
+				}
+			}
+		}
+
+		void IEffectHost<T>.Apply(IPathSink<T> builder)
+		{
+			Accept(new PathSinkBuilder<T>(builder));
+		}
+
+		void IEffectHost<T>.Apply<U>(IPathSink<U> builder, IValueMapper<T, U> converter)
+		{
+			Accept<U>(new PathSinkBuilder<U>(builder), new PathValueMapping<T, U>(converter));
+		}
+
+		/// <summary>A recorded command given as a path effect.</summary>
+		private sealed class VisitorEffect : IPathEffect<T>
+		{
+			private readonly IPathVisitor<T> segment;
+
+			public VisitorEffect(IPathVisitor<T> segment)
+			{
+				this.segment = segment;
+			}
+
+			public void Apply(IPathSink<T> builder)
+			{
+				segment.Apply(new PathSinkBuilder<T>(builder));
+			}
+
+			public void Apply<U>(IPathSink<U> builder, IValueMapper<T, U> converter)
+			{
+				segment.Apply<U>(new PathSinkBuilder<U>(builder), new PathValueMapping<T, U>(converter));
+			}
+		}
+
+		/// <summary>A path effect added with AppendPath, replayed into a builder that is a sink.</summary>
+		private sealed class EffectSegment : IPathVisitor<T>
+		{
+			private readonly IPathEffect<T> effect;
+
+			public EffectSegment(IPathEffect<T> effect)
+			{
+				this.effect = effect;
+			}
+
+			public IPathEffect<T> Effect
+			{
+				get { return effect; }
+			}
+
+			public void Apply(IPathBuilder<T> builder)
+			{
+				effect.Apply(PathSinkBuilder<T>.SinkOf(builder));
+			}
+
+			public void Apply<U>(IPathBuilder<U> builder, IPathConverter<T, U> converter)
+			{
+				effect.Apply<U>(PathSinkBuilder<U>.SinkOf(builder), new PathValueMapping<T, U>(converter));
+			}
 		}
 
 		private enum Kind
@@ -379,6 +533,23 @@ namespace Dalronia.Drawing.Graphics
 					}
 					return;
 				}
+				PathSinkBuilder<U> sinkBuilder = builder as PathSinkBuilder<U>;
+				if (sinkBuilder != null)
+				{
+					IPathSink<U> sink = sinkBuilder.Sink;
+					switch (kind)
+					{
+						case Kind.CubicCurveTo: sink.RoundedRect(v[0], v[1], v[2], v[3], v[4], v[5]); break;
+						case Kind.Circle: sink.Circle(v[0], v[1], v[2]); break;
+						case Kind.Arc: sink.Arc(v[0], v[1], v[2], v[3], v[4], f1); break;
+						case Kind.Rectangle: sink.Ellipse(v[0], v[1], v[2], v[3]); break;
+						case Kind.RoundedRectangle: sink.EllipticArc(v[0], v[1], v[2], v[3], v[4], v[5], f1); break;
+						case Kind.SvgArc: sink.ArcTo(v[0], v[1], v[2], v[3], v[4], v[5], v[6], f1, f2); break;
+						case Kind.QuadraticCurveTo: sink.QuadTo(v[0], v[1], v[2], v[3]); break;
+						case Kind.ClosePath: sink.EndPath(); break;
+					}
+					return;
+				}
 				PathBuilder target = builder as PathBuilder;
 				if (target == null)
 					throw new NotSupportedException("The builder cannot take the command " + kind + ".");
@@ -398,5 +569,80 @@ namespace Dalronia.Drawing.Graphics
 				}
 			}
 		}
+	}
+
+	/// <summary>
+	/// Passes PathBuilder's commands on to a sink under the sink's names (SetOrigin = MoveTo,
+	/// MoveTo = LineTo, LineTo(x1, y1, x2, y2) = Rect, SetLastPoint = CurveTo, ResetToOrigin =
+	/// ClosePath); ClipPath hands its shape commands to the Sink itself.
+	/// </summary>
+	internal sealed class PathSinkBuilder<T> : IPathBuilder<T>
+	{
+		private readonly IPathSink<T> sink;
+
+		public PathSinkBuilder(IPathSink<T> sink)
+		{
+			this.sink = sink;
+		}
+
+		public IPathSink<T> Sink
+		{
+			get { return sink; }
+		}
+
+		/// <summary>The sink a builder draws into: the adapter's sink, or the builder itself.</summary>
+		public static IPathSink<T> SinkOf(IPathBuilder<T> builder)
+		{
+			PathSinkBuilder<T> adapter = builder as PathSinkBuilder<T>;
+			IPathSink<T> sink = adapter != null ? adapter.sink : builder as IPathSink<T>;
+			if (sink == null)
+				throw new NotSupportedException("The builder cannot take a path effect.");
+			return sink;
+		}
+
+		public void SetOrigin(T x, T y) { sink.MoveTo(x, y); }
+		public void MoveTo(T x, T y) { sink.LineTo(x, y); }
+		public void LineTo(T x1, T y1, T x2, T y2) { sink.Rect(x1, y1, x2, y2); }
+		public void SetLastPoint(T controlX1, T controlY1, T controlX2, T controlY2, T x, T y) { sink.CurveTo(controlX1, controlY1, controlX2, controlY2, x, y); }
+		public void ResetToOrigin() { sink.ClosePath(); }
+		public T LastX { get { return sink.MaxX; } set { sink.MaxX = value; } }
+		public T LastY { get { return sink.MaxY; } set { sink.MaxY = value; } }
+		public T OriginX { get { return sink.MinX; } set { sink.MinX = value; } }
+		public T OriginY { get { return sink.MinY; } set { sink.MinY = value; } }
+	}
+
+	/// <summary>
+	/// One mapping under both names: IValueMapper names by path command what IPathConverter
+	/// names by role (MapMoveTo = MapX, MapLineTo = MapY, MapCurveTo = MapDeltaX, MapArcTo =
+	/// MapDeltaY, MapQuadTo = MapSize, MapClose = MapNegate), as FlipMapper does.
+	/// </summary>
+	internal sealed class PathValueMapping<Ti, To> : IValueMapper<Ti, To>, IPathConverter<Ti, To>
+	{
+		private readonly IValueMapper<Ti, To> mapper;
+		private readonly IPathConverter<Ti, To> converter;
+
+		public PathValueMapping(IValueMapper<Ti, To> mapper)
+		{
+			this.mapper = mapper;
+		}
+
+		public PathValueMapping(IPathConverter<Ti, To> converter)
+		{
+			this.converter = converter;
+		}
+
+		public To MapX(Ti value) { return mapper != null ? mapper.MapMoveTo(value) : converter.MapX(value); }
+		public To MapY(Ti value) { return mapper != null ? mapper.MapLineTo(value) : converter.MapY(value); }
+		public To MapDeltaX(Ti value) { return mapper != null ? mapper.MapCurveTo(value) : converter.MapDeltaX(value); }
+		public To MapDeltaY(Ti value) { return mapper != null ? mapper.MapArcTo(value) : converter.MapDeltaY(value); }
+		public To MapSize(Ti value) { return mapper != null ? mapper.MapQuadTo(value) : converter.MapSize(value); }
+		public To MapNegate(Ti value) { return mapper != null ? mapper.MapClose(value) : converter.MapNegate(value); }
+		public bool MapFlag(bool value) { return mapper != null ? mapper.MapFlag(value) : converter.MapFlag(value); }
+		public To MapMoveTo(Ti value) { return MapX(value); }
+		public To MapLineTo(Ti value) { return MapY(value); }
+		public To MapCurveTo(Ti value) { return MapDeltaX(value); }
+		public To MapArcTo(Ti value) { return MapDeltaY(value); }
+		public To MapQuadTo(Ti value) { return MapSize(value); }
+		public To MapClose(Ti value) { return MapNegate(value); }
 	}
 }

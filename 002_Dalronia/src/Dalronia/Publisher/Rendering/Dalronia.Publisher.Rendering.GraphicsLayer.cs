@@ -88,7 +88,7 @@ namespace Dalronia.Publisher.Rendering {
 			originX = currentX = originY = currentY = double.NaN;
 		}
 		public override void MoveTo(double x, double y) {
-			currentPath.MoveTo(x, y);
+			currentPath.SetOrigin(x, y);
 			base.MoveTo(x, y);
 		}
 		public override void LineTo(double x, double y) {
@@ -137,7 +137,7 @@ namespace Dalronia.Publisher.Rendering {
 			currentY = y2;
 		}
 		public override void ClosePath() {
-			currentPath.ClosePath();
+			currentPath.ResetToOrigin();
 			// After closing, the current point goes back to the subpath start, as in PDF path
 			// semantics.
 			currentX = originX;
@@ -172,7 +172,7 @@ namespace Dalronia.Publisher.Rendering {
 				PushGroup();
 				activeGroup.Items.Add(new PathElement(currentPath, mode, page.State));
 				// Set after the element is created, on the same path object the element now holds.
-				currentPath.AlternativeContent = alternativeContent;
+				currentPath.Label = alternativeContent;
 				currentPath = new ClipPath<double>();
 			}
 		}
