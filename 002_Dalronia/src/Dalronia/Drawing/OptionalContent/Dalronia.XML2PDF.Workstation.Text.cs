@@ -41,6 +41,33 @@ namespace Dalronia.Text
 		Underline = 1 << 12,
 
 		Strikeout = 1 << 13,
+
+		// The per-character run flags of the older text layout (TextLine.TextRun.Flags). The four line-break
+		// states are single values under LineBreakMask (= Layout = 120).
+		MandatoryBreak = 8,
+		IndirectBreak = MandatoryBreak,
+		BreakOpportunity = 16,
+		DirectBreak = BreakOpportunity,
+		BreakAllowed = BreakOpportunity,
+		NoBreak = 32,
+		BreakProhibited = NoBreak,
+		HyphenBreak = 64,
+		SoftHyphen = HyphenBreak,
+		FixedBreak = HyphenBreak,
+		LineBreakMask = Layout,
+		Break = 256,
+		Hidden = 1 << 14,
+		WordStart = 1 << 15,
+		WordBoundary = 1 << 16,
+		TrailingBreak = 1 << 17,
+		SymbolEncoding = 1 << 18,
+		Space = 1 << 19,
+		Preset = 1 << 20,
+		Generated = 1 << 21,
+		Collapsed = 1 << 22,
+		ShowHyphen = 1 << 23,
+		LineStart = 1 << 24,
+		Hyphenate = 1 << 25,
 	}
 
 	/// <summary>
@@ -311,7 +338,7 @@ namespace Dalronia.Text
 	}
 
 	[System.Flags]
-	internal enum TextFlags
+	public enum TextFlags
 	{
 		Plain = 1,
 
@@ -327,6 +354,29 @@ namespace Dalronia.Text
 		/// Rendered is 2 | 4 | 8 | 16 = 30, so it covers every flag except Plain.
 		/// </summary>
 		Rendered = TextFlags.Stroke | TextFlags.Clip | TextFlags.Fill | TextFlags.Outline,
+
+		// The run flags of TextBuffer.TextElement (bits 27..31 hold the bidi level, see TextElement.Level).
+		None = 0,
+		Condensed = 1,
+		WordStart = 2,
+		Skipped = 4,
+		ForcedBreak = 8,
+		BreakAllowed = 16,
+		NoBreak = 32,
+		SoftHyphen = 64,
+		BreakMask = ForcedBreak | BreakAllowed | NoBreak | SoftHyphen,
+		BreakAfter = BreakAllowed,
+		NoBreakAfter = NoBreak,
+		SpaceBreak = BreakAllowed | 128,
+		BreakFixed = 256,
+		Replaced = 512,
+		Hidden = 1024,
+		HyphenShown = 2048,
+		Space = 0x1000,
+		EnDash = 0x2000,
+		EmDash = 0x3000,
+		Choice = 0x4000,
+		TypeMask = 0x7000,
 	}
 
 	/// <summary>
@@ -345,6 +395,11 @@ namespace Dalronia.Text
 		End2,
 
 		Distribute,
+
+		Auto2,
+		Remove = Auto2,
+		Default2,
+		Both = Default2,
 	}
 
 	internal enum TextDirection : byte
@@ -356,6 +411,16 @@ namespace Dalronia.Text
 		LineBreak,
 
 		Auto,
+
+		Remove = Auto,
+		Reverse,
+		Reversed = Reverse,
+		Break = Reverse,
+		Normal,
+		Natural = Normal,
+		Space = Normal,
+		Vertical,
+		ZeroWidthSpace = Vertical,
 	}
 
 	internal enum TextDecoration : byte
@@ -370,5 +435,9 @@ namespace Dalronia.Text
 		Overline,
 
 		Strikeout,
+
+		Uppercase,
+		Lowercase,
+		Capitalize,
 	}
 }

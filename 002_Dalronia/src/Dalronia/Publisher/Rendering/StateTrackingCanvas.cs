@@ -19,6 +19,8 @@ namespace Dalronia.Publisher.Rendering
     using AffineMatrix = Dalronia.Drawing.Matrix2;
     using DashArray = Dalronia.Drawing.DashPattern;
     using PathBuilder = Dalronia.Drawing.Sinks.PathBuilder;
+    using ColorPalette2 = Dalronia.Publisher.Collections.ColorCollection;
+    using ResourceManager = Dalronia.Publisher.Rendering.DocumentResources;
 	/// <summary>
 	/// Canvas used for drawing to the page description. It keeps the current
 	/// graphics state with a save stack and passes path operations to the current layer.
@@ -138,8 +140,8 @@ namespace Dalronia.Publisher.Rendering
             // The point is mapped with the inverse matrix, and the flatness is scaled as a length
             // by that same matrix.
             var transformed = state.InverseMatrix.Transform(point);
-            var r = state.inverseMatrix.TransformLength(flatness);
-            bbox.Extend(transformed, Vector.Undefined, r);
+            var r = state.inverseMatrix.TransformDistance(flatness);
+            bbox.DrawLine(transformed, Vector.Undefined, r);
         }
 
         /// <summary>
@@ -151,8 +153,8 @@ namespace Dalronia.Publisher.Rendering
         public void Extend(double x, double y, double flatness)
         {
             var transformed = state.InverseMatrix.Transform(x, y);
-            var r = state.inverseMatrix.TransformLength(flatness);
-            bbox.Extend(transformed, Vector.Undefined, r);
+            var r = state.inverseMatrix.TransformDistance(flatness);
+            bbox.DrawLine(transformed, Vector.Undefined, r);
         }
 
         /// <summary>
@@ -418,7 +420,7 @@ namespace Dalronia.Publisher.Rendering
             {
                 // On some devices when line width equals to 0, it not draws, and on some devices it draws line with in width 1.
                 // Don't draw anything in hair mode.
-                mode &= ~PaintMode.Outline;
+                mode &= ~PaintMode.Stroke;
             }
             currentLayer.FlushPath(mode);
         }
@@ -693,8 +695,8 @@ namespace Dalronia.Publisher.Rendering
 			{
 				PushState();
 				CurrentFlags = StateFlags.None;
-				state.strokeContent = document.OptionalContent.Combine(state.strokeContent, filter);
-				state.fillContent = document.OptionalContent.Combine(state.fillContent, filter);
+				state.strokeContent = document.OptionalContent.CombineOr(state.strokeContent, filter);
+				state.fillContent = document.OptionalContent.CombineOr(state.fillContent, filter);
 				return SavedStates.Count - 1;
 			}
 			return SavedStates.Count;
