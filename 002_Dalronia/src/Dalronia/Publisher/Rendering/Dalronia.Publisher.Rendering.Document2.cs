@@ -13,12 +13,15 @@ using Dalronia.IO;
 namespace Dalronia.Publisher.Rendering {
     using AffineMatrix = Dalronia.Drawing.Matrix2;
 	using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
+	using ColorPalette2 = Dalronia.Publisher.Collections.ColorCollection;
+	using ConfigurationItems = Dalronia.Configuration.SettingsCollection;
+	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
 	/// <summary>
 	/// Holds the model of one document being laid out: pages, forms, colours, styles, links and
 	/// resources. Dispose releases pages, forms and resources once; later calls do nothing.
 	/// </summary>
 	class Document2 : IDisposable {
-		private Dalronia.Publisher.Rendering.Collections.ColorPalette2 colors;
+		private ColorPalette2 colors;
 		private Dalronia.Publisher.Rendering.Collections.PageCollection pages;
 		internal int counter;
         private Dalronia.Publisher.Rendering.Collections.EmbeddedFileCollection verificationErrors = new Dalronia.Publisher.Rendering.Collections.EmbeddedFileCollection();
@@ -31,7 +34,7 @@ namespace Dalronia.Publisher.Rendering {
 		internal TagTable resourceMap;
 		internal PageSet workingContext;
 		internal DocumentResources resourceManager;
-		internal Configuration.ConfigurationItems settings;
+		internal ConfigurationItems settings;
 		private DocumentInfo metadata;
 		private IRenderer owner;
 		private bool disposed;
@@ -39,16 +42,15 @@ namespace Dalronia.Publisher.Rendering {
 		/// The palette is built before any page or form is added, because CreateGraphicsState reads
 		/// its Black colour for every new canvas.
 		/// </summary>
-		public Document2(PublisherContext context, Configuration.ConfigurationItems config) {
+		public Document2(PublisherContext context, ConfigurationItems config) {
 			this.settings = config;
 			pages = new Dalronia.Publisher.Rendering.Collections.PageCollection(this);
 			forms = new Dalronia.Publisher.Rendering.Collections.FormCollection(this);
-			colors = new Dalronia.Publisher.Rendering.Collections.ColorPalette2();
+			colors = new ColorPalette2();
 			styles = new Dalronia.Publisher.Rendering.Collections.StyleCollection(this);
 			linkCollection = new Dalronia.Publisher.Rendering.Collections.DestinationBuilder(this);
-			// The resource map starts with a capacity of 100 and is marked read-only from the
-			// start.
-			resourceMap = new TagTable(100, true) { isReadonly = true };
+			// The resource map starts with a capacity of 100 and gives each new name its own code.
+			resourceMap = new TagTable(100, true) { AssignCodes = true };
 			contentCache = new Dalronia.Publisher.Rendering.Collections.ContentCache(this);
 			resourceManager = new DocumentResources(this, context);
 			optionalContent = new Dalronia.Publisher.Rendering.Collections.OptionalContentRegistry(this, new Set<OptionalContentGroup>());
@@ -157,7 +159,7 @@ namespace Dalronia.Publisher.Rendering {
 				return styles;
 			}
 		}
-		public Configuration.ConfigurationItems Configuration {
+		public ConfigurationItems Configuration {
 			get {
 				return settings;
 			}

@@ -75,7 +75,7 @@ namespace Dalronia.Publisher.Rendering {
                     // A form's content lives in its parent's box, so the matrix maps that box onto
                     // the position where the form is placed before its links are reported.
                     matrix = matrix.Multiply(
-                        AffineMatrix.FromBoxes(formElement.Form.Parent.BBox, formElement.Position)
+                        AffineMatrix.FromRectangles(formElement.Form.Parent.BBox, formElement.Position)
                     );
                     foreach (Link link in formElement.Form.Parent.PathElements)
                         visitor.Visit(link, matrix);
@@ -392,7 +392,7 @@ namespace Dalronia.Publisher.Rendering {
 
             int footerState = Save();
             Dalronia.Text.TextStyle footerStyle = new Dalronia.Text.TextStyle(new Dalronia.Fonts.FontDescriptor(
-                    new Dalronia.Fonts.FontFamilyList("Times New Roman"),
+                    new Dalronia.Fonts.FontStack("Times New Roman"),
                     400,
                     Dalronia.Fonts.FontStyle.Normal,
                     100d,
@@ -411,19 +411,19 @@ namespace Dalronia.Publisher.Rendering {
             SetFillColor(new ColorValue(SRgbColorSpace.Instance, new double[] { 0, 0, 0 }));
             DrawText(
                 new Dalronia.Text.TextRange(producedStart, productStart),
-                footerLeft, baseline, Justification.Unspecified
+                footerLeft, baseline, PathCommandKind.Horizontal
             );
             SetFillColor(new ColorValue(SRgbColorSpace.Instance, new double[] { 0.3984375, 0, 0 }));
             DrawText(
                 new Dalronia.Text.TextRange(productStart, productEnd),
-                productLeft, baseline, Justification.Unspecified
+                productLeft, baseline, PathCommandKind.Horizontal
             );
             SetStrokeColor(new ColorValue(SRgbColorSpace.Instance, new double[] { 0.3984375, 0, 0 }));
             SetLineWidth(.25);
             MoveTo(productLeft, underlineY);
             LineTo(underlineRight, underlineY);
             StrokePath();
-            builder.Build(0, false, Resources.DefaultBuildOptions);
+            builder.Build(0, false, Resources.Fonts);
             // The link covers the underlined width and fontSize + 4 points of height from the page
             // bottom, enough to include the text above its 3-point baseline.
             BoundingBox linkBox = new BoundingBox(linkLeft, linkBottom, linkLeft + underlineWidth, linkBottom + linkHeight);
@@ -507,8 +507,8 @@ namespace Dalronia.Publisher.Rendering {
             // after the first reuses them.
             if (Context.workingContext == null)
                 using (System.IO.Stream stream = typeof(Dalronia.Publisher.Rendering.PublishedPage).Assembly.GetManifestResourceStream("Aliases.dat"))
-                    using (Dalronia.IO.Resource resource = new Dalronia.IO.Resource(stream, new Uri("http://www.xml2pdf.example"), null, null, "wtm", true, false, Context.resourceManager.Settings.Permissions))
-                        Context.workingContext = Context.Resources.LoadPages(resource, new Log(), null);
+                    using (Dalronia.IO.Resource resource = new Dalronia.IO.Resource(stream, new Uri("http://www.xml2pdf.example"), null, null, "wtm", true, false, Context.resourceManager.Resolver))
+                        Context.workingContext = Context.Append(resource, new Log(), null);
             GraphicsLayer targetLayer = null;
             foreach (GraphicsLayer layer in Layers)
                 targetLayer = layer;
