@@ -9,7 +9,7 @@ namespace Dalronia.Drawing.Layout
 	/// left). The coordinates a view does not use are NaN. DrawingElementCollection pools equal
 	/// destinations, so two are equal when page, view and every coordinate are.
 	/// </summary>
-	public class ExplicitDestination : IEquatable<ExplicitDestination>
+	public class ExplicitDestination : ShapeBase, IEquatable<ExplicitDestination>
 	{
 		private readonly FitType fit;
 		private readonly Page page;

@@ -1,11 +1,13 @@
 namespace Dalronia.Publisher.Configuration
 {
     /// <summary>
-    /// The colour space the PDF output gives a bitmap (PdfOutputOptions.GetColorSpace and its
+    /// The filter the PDF output gives a bitmap's samples (PdfOutputOptions.GetColorSpace and its
     /// fallback); Default leaves the choice to the writer.
     /// </summary>
     public enum ConfigurationLevel
     {
-        Default
+        Default,
+        Flate,
+        Dct
     }
 }
