@@ -48,16 +48,12 @@ namespace Dalronia.Publisher.Rendering {
 		}
 
 		/// <summary>
-		/// Formats a source into pages with the stream format that takes it: the one named by the
-		/// source's content type, else the one that lists the source's extension.
+		/// Formats a source into pages with the stream format of the publisher that lists the
+		/// source's extension.
 		/// </summary>
 		/// <exception cref="InvalidOperationException">No format of the publisher takes the source.</exception>
 		public PageSet Append(Dalronia.IO.Resource source, IRenderContext context, Log log, BoundingBox bounds) {
-			IStreamProcessor processor = null;
-			if (source.ContentType != null)
-				processor = FindByName(source.ContentType);
-			if (processor == null && source.HasExtension)
-				processor = FindByExtension(source.Extension);
+			IStreamProcessor processor = source.HasExtension ? FindByExtension(source.Extension) : null;
 			if (processor == null)
 				throw new InvalidOperationException("Unknown input format.");
 			return processor.Process(source, context, log, bounds);
@@ -74,13 +70,6 @@ namespace Dalronia.Publisher.Rendering {
 			return processor.Process(source, context, log, bounds);
 		}
 
-		private IStreamProcessor FindByName(string name) {
-			INamed format;
-			if (publisher.formatsByName.TryGetValue(name, out format))
-				return format as IStreamProcessor;
-			return null;
-		}
-
 		/// <summary>The extension is compared without its dot and without case.</summary>
 		private IStreamProcessor FindByExtension(string extension) {
 			extension = extension.TrimStart('.');
@@ -95,7 +84,7 @@ namespace Dalronia.Publisher.Rendering {
 			return null;
 		}
 
-		/// <summary>Releases the fonts the document's text resolved.</summary>
+		/// <summary>Drops the font resolver and its cache; a later use of Fonts builds them again.</summary>
 		public void Dispose() {
 			fonts = null;
 			fontCache = null;
