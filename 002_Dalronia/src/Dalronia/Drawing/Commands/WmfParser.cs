@@ -1200,7 +1200,7 @@ namespace Dalronia.Drawing.Commands
             TextCursor iCursorBegin = iText.Cursor;
             iText.AppendText(System.Text.Encoding.ASCII.GetString(iBytes), iFont);
             TextCursor iCursorEnd = iText.Cursor;
-            iText.Layout(0, false, this.Canvas.Host.Resources.Fonts);
+            iText.Layout(0, false, this.Canvas.Host.Resources.Resolver);
             Canvas.DrawText(new Dalronia.Text.TextRange(iCursorBegin, iCursorEnd), ToPoints(x), ToPoints(y) - Font.Size, PathCommandKind.Horizontal);
             Canvas.RestoreDepth(iState);
         }
