@@ -61,6 +61,7 @@ namespace Dalronia.Publisher {
                         throw new NotImplementedException("Resources don't contain locales.xml");
 
                     XmlReader xmlReader = XmlReader.Create(stream);
+                    xmlReader.MoveToContent();
                     this.locales = HyphenationDictionary.Create(xmlReader);
                 }
 

@@ -377,6 +377,13 @@ namespace Dalronia.Text
 		EmDash = 0x3000,
 		Choice = 0x4000,
 		TypeMask = 0x7000,
+
+		// The text-decoration bits of TextStyle.Flags (TextStyle.StyleBuilder.ApplyFlags): underline,
+		// line-through, overline, blink.
+		Option1 = 1 << 15,
+		Option2 = 1 << 16,
+		Option3 = 1 << 17,
+		Option4 = 1 << 18,
 	}
 
 	/// <summary>
