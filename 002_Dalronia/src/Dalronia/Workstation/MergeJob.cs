@@ -78,7 +78,7 @@ namespace Dalronia.Workstation {
                     }
                 } catch (Exception e) {
                     // A failed input is logged and skipped, and the rest are still merged.
-                    logger.LogException(e, 0);
+                    logger.LogException(e, 1);
                 }
             }
 
@@ -101,7 +101,7 @@ namespace Dalronia.Workstation {
                     document.SaveToFile(outputFormat, outputPath, logger, 0.3);
                 }
             } catch (Exception e) {
-                logger.LogException(e, 0);
+                logger.LogException(e, 1);
             }
         }
 
