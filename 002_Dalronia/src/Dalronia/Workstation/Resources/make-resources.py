@@ -96,6 +96,8 @@ def draw(name, w=None, h=None):
         c.triangle(GREEN, 'left')
     elif 'forward' in n:
         c.triangle(GREEN, 'right')
+    elif 'duplicate' in n:
+        c.rect(GREY, 0.1, 0.1, 0.6, 0.6); c.rect(GREY, 0.4, 0.4, 0.9, 0.9); c.rect(WHITE, 0.45, 0.45, 0.85, 0.85)
     elif 'up' in n and 'sync' not in n:
         c.triangle(BLUE, 'up')
     elif 'down' in n:
