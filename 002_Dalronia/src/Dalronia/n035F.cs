@@ -1046,6 +1046,14 @@ namespace Dalronia
             Include(new Vector(to.X + width / 2 * sin, to.Y - width/2*cos));
             Include(new Vector(to.X - width / 2 * sin, to.Y + width/2*cos));
         }
+        /// <summary>
+        /// Grows the box to hold the circle of the given radius about center + offset.
+        /// </summary>
+        public void DrawCircle(PointD center, PointD offset, double radius)
+        {
+            Include(new Vector(center.X + offset.X - radius, center.Y + offset.Y - radius));
+            Include(new Vector(center.X + offset.X + radius, center.Y + offset.Y + radius));
+        }
         #endregion
     }
 

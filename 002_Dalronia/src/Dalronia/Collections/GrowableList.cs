@@ -91,7 +91,50 @@ namespace Dalronia.Collections
 	/// <summary>
 	/// The name the text-line code gives the growable list.
 	/// </summary>
-	public class ItemList<T> : GrowableList<T>
+	public class ItemList<T> : GrowableList<T>, IIndexedCollection
 	{
+		/// <summary>IIndexedCollection: the first index (-1 when empty), where a walk starts.</summary>
+		public int GetCount()
+		{
+			return FirstIndex();
+		}
+
+		public int GetCapacity()
+		{
+			return Items.Length;
+		}
+
+		/// <summary>The next index, or -1 past the end.</summary>
+		public int GetOffset(int index)
+		{
+			return NextIndex(index);
+		}
+
+		public int GetStart(int index)
+		{
+			return NextIndex(index);
+		}
+
+		public int Advance(int index)
+		{
+			return NextIndex(index);
+		}
+
+		/// <summary>The previous index, or -1 before the first.</summary>
+		public int GetEnd(int index)
+		{
+			return index > 0 ? index - 1 : -1;
+		}
+
+		public int GetSpan(int index)
+		{
+			return GetEnd(index);
+		}
+
+		object IIndexedCollection.this[int index]
+		{
+			get { return this[index]; }
+			set { this[index] = (T)value; }
+		}
 	}
 }

@@ -12,6 +12,11 @@ namespace Dalronia.Configuration2
     {
         private static readonly AppSettings defaultInstance = (AppSettings)Synchronized(new AppSettings());
 
+        /// <summary>
+        /// The stored form of an empty recent list, so a first start has empty lists, not null.
+        /// </summary>
+        private const string EmptyList = "<?xml version=\"1.0\" encoding=\"utf-16\"?>\r\n<ArrayOfString xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" />";
+
         public static AppSettings Default
         {
             get { return defaultInstance; }
@@ -314,6 +319,7 @@ namespace Dalronia.Configuration2
         }
 
         [UserScopedSetting]
+        [DefaultSettingValue(EmptyList)]
         public StringCollection RecentApplicationConfigs
         {
             get { return ((StringCollection)(this["RecentApplicationConfigs"])); }
@@ -321,6 +327,7 @@ namespace Dalronia.Configuration2
         }
 
         [UserScopedSetting]
+        [DefaultSettingValue(EmptyList)]
         public StringCollection RecentBackgrounds
         {
             get { return ((StringCollection)(this["RecentBackgrounds"])); }
@@ -328,6 +335,7 @@ namespace Dalronia.Configuration2
         }
 
         [UserScopedSetting]
+        [DefaultSettingValue(EmptyList)]
         public StringCollection RecentCustomICCProfiles
         {
             get { return ((StringCollection)(this["RecentCustomICCProfiles"])); }
@@ -335,6 +343,7 @@ namespace Dalronia.Configuration2
         }
 
         [UserScopedSetting]
+        [DefaultSettingValue(EmptyList)]
         public StringCollection RecentDigitalCertificates
         {
             get { return ((StringCollection)(this["RecentDigitalCertificates"])); }
@@ -342,6 +351,7 @@ namespace Dalronia.Configuration2
         }
 
         [UserScopedSetting]
+        [DefaultSettingValue(EmptyList)]
         public StringCollection RecentDocuments
         {
             get { return ((StringCollection)(this["RecentDocuments"])); }
@@ -349,6 +359,7 @@ namespace Dalronia.Configuration2
         }
 
         [UserScopedSetting]
+        [DefaultSettingValue(EmptyList)]
         public StringCollection RecentFormatterConfigs
         {
             get { return ((StringCollection)(this["RecentFormatterConfigs"])); }
@@ -356,6 +367,7 @@ namespace Dalronia.Configuration2
         }
 
         [UserScopedSetting]
+        [DefaultSettingValue(EmptyList)]
         public StringCollection RecentStylesheets
         {
             get { return ((StringCollection)(this["RecentStylesheets"])); }

@@ -36,5 +36,19 @@ namespace Dalronia.IO
 		public Stream OpenRead() { return _resolver.OpenRead(_path, _stream); }
 
 		public Stream OpenWrite() { return _resolver.OpenWrite(_path, _stream); }
+
+		/// <summary>The resolver that handed out this file; files named in what it holds are made by it too.</summary>
+		internal ResourceResolver Resolver { get { return _resolver; } }
+
+		/// <summary>True when what is opened on this file is closed after reading: a file made from a path (a stream handed in stays open).</summary>
+		public bool ShouldClose { get { return _isFile; } }
+
+		/// <summary>An XML reader over the content; it fetches no external DTDs or entities (as ContentFile.CreateXmlReader).</summary>
+		public System.Xml.XmlReader CreateReader()
+		{
+			System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(OpenRead());
+			reader.XmlResolver = null;
+			return reader;
+		}
 	}
 }

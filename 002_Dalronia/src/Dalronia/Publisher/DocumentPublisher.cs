@@ -65,14 +65,12 @@ namespace Dalronia.Publisher {
                     this.locales = HyphenationDictionary.Create(xmlReader);
                 }
 
-                // The fallback uses the fileProvider parameter, not this.fileProvider, so when
-                // null was passed, LoadSystemFonts below receives null.
                 this.fileProvider = fileProvider ?? new FileProvider(concurrent);
                 if (faceOptions == null) {
                     faceOptions = new FaceOptions();
                     // Without caller options, system fonts are loaded first, then the standard
                     // fonts.
-                    faceOptions.AddFolder(FontFolder.LoadSystemFonts(fileProvider, faceOptions));
+                    faceOptions.AddFolder(FontFolder.LoadSystemFonts(this.fileProvider, faceOptions));
                     faceOptions.AddFolder(FontFolder.CreateStandardFonts(faceOptions));
                 }
 

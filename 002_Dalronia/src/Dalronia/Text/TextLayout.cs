@@ -338,7 +338,7 @@ namespace Dalronia.Text {
 			Unicode.ApplyRules(glyphs, fallbackFonts);
 		}
 
-		public ChainedDictionary<int, Unicode.FallbackEntry> FallbackFonts{
+		internal ChainedDictionary<int, Unicode.FallbackEntry> FallbackFonts{
 			set{
 				fallbackFonts = value;
 			}

@@ -18,6 +18,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 	using LaunchParameters = Dalronia.Pdf.LaunchOptions;
 	using LaunchOperation = Dalronia.Pdf.ActionOperation;
 	using StandardEncryption = Dalronia.Pdf.StandardSecurityHandler;
+	using EmbeddedFont = Dalronia.Pdf.EmbeddedFont;
 	internal class PdfDocumentWriter : DocumentContext
 	{
 		internal ConformanceHandler     exporter;
