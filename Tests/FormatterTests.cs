@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Dalronia.Tests
 {
+    using PdfDocumentWriter = Dalronia.Drawing.Document.PDF.PdfDocumentWriter;
     using Document = Dalronia.Pdf.Document;
     // The XSL-FO formatter: an FO document placed into the PDF writer (as APEngine.Append does,
     // with the FO format registered the way the licence module registers it) is laid out into

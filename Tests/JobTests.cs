@@ -16,6 +16,7 @@ using Rectangle2 = Dalronia.Core.Rectangle2;
 
 namespace Dalronia.Tests
 {
+    using PdfDocumentWriter = Dalronia.Drawing.Document.PDF.PdfDocumentWriter;
     // The jobs of the engine as APEngine.Append and APDestination.Save run them: the format
     // registered the way the licence module registers it (ActionDispatcher), the source placed
     // into the writer for the output with a PageWriter and no configuration, and saved.

@@ -24,6 +24,7 @@ using PdfGlyphCode = Dalronia.Drawing.Documents.PDF.PdfGlyphCode;
 
 namespace Dalronia.Tests
 {
+    using PdfDocumentWriter = Dalronia.Drawing.Document.PDF.PdfDocumentWriter;
     using Document = Dalronia.Pdf.Document;
     // The GDI+ writer (TiffDocument, the TIFF and preview output): a page records what is drawn on
     // it and replays it onto a Graphics, turning the bottom-up page space into top-down pixels.

@@ -14,6 +14,7 @@ using Xunit;
 
 namespace Dalronia.Tests
 {
+    using PdfDocumentWriter = Dalronia.Drawing.Document.PDF.PdfDocumentWriter;
     using Document = Dalronia.Pdf.Document;
     // The PDF reader (PdfFactory.Load, which the PDF input format calls): a file is read back into
     // the object model, its page tree flattened into the document's pages.

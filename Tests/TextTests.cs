@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Dalronia.Tests
 {
+    using PdfDocumentWriter = Dalronia.Drawing.Document.PDF.PdfDocumentWriter;
     using Document = Dalronia.Pdf.Document;
     // Text in an FO document: the characters go through the character table (the embedded
     // Unicode.dat), the shaper and the line breaker, and their glyphs are shown on the PDF page.
