@@ -124,5 +124,49 @@ namespace Dalronia.Tests
             Assert.DoesNotContain("(\\()Tj", pages[0]);
             Assert.Contains("(a)Tj\n12.671 0 Td\n(b)Tj\n-5.999 0 Td\n(c)Tj\n12.672 0 Td\n(d)Tj\n6.672 0 Td\n(e)Tj\n6.671 0 Td\n(f)Tj", pages[0]);
         }
+
+        // A text buffer keeps its per-character values (font size, kerning, ...) as run lists; an
+        // element whose GrowFlags carry a list's bit starts that list's next entry. The writers'
+        // cursor steps only the lists its mask names, forward and back.
+        [Fact]
+        public void BufferCursorFollowsTheRunListsItsMaskNames()
+        {
+            var elements = new Dalronia.Collections.GrowableList<Dalronia.Text.TextBuffer.TextElement>();
+            elements.Add(new Dalronia.Text.TextBuffer.TextElement('a'));
+            elements.Add(new Dalronia.Text.TextBuffer.TextElement('b'));
+            elements.Add(new Dalronia.Text.TextBuffer.TextElement('c', null, Dalronia.Text.TextFlags.None, 2 | 4));
+            System.Func<double[], Dalronia.Collections.GrowableList<double>> list = values =>
+            {
+                var result = new Dalronia.Collections.GrowableList<double>();
+                foreach (double value in values) result.Add(value);
+                return result;
+            };
+            var markers = new Dalronia.Collections.GrowableList<int>();
+            markers.Add(0);
+            var styles = new Dalronia.Collections.GrowableList<Dalronia.Formatting.Layout.Direction>();
+            styles.Add(Dalronia.Formatting.Layout.Direction.Default);
+            var buffer = new Dalronia.Text.TextBuffer(elements, list(new[] { 10d, 12d }), list(new[] { 0d }), list(new[] { 0d, 0.5 }),
+                list(new[] { 0d }), list(new[] { 0d }), markers, styles, list(new[] { 1d }));
+            Dalronia.Text.TextCursor start = buffer.CreateStartCursor(), end = buffer.CreateEndCursor();
+
+            var all = new Dalronia.Text.FilteredCursor(start);
+            var sizesOnly = new Dalronia.Text.FilteredCursor(start);
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(all.MoveNext(end, 65535));
+                Assert.True(sizesOnly.MoveNext(end, 2));
+            }
+            Assert.Equal(12d, all.FontSize);
+            Assert.Equal(0.5, all.Kerning);
+            Assert.Equal(12d, sizesOnly.FontSize);
+            Assert.Equal(0d, sizesOnly.Kerning);
+            Assert.False(all.MoveNext(end, 65535));
+            Assert.Equal("abc", buffer.ToString());
+
+            Assert.True(all.MovePrevious(start, 65535));
+            Assert.Equal('b', all.Unicode);
+            Assert.Equal(10d, all.FontSize);
+            Assert.Equal(0d, all.Kerning);
+        }
     }
 }
