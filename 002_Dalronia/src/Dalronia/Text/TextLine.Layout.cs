@@ -27,6 +27,17 @@ namespace Dalronia.Text
         {
             /// <summary>The glyph the run is drawn with (its font and glyph index), set when fonts are chosen.</summary>
             internal GlyphMetrics Glyph;
+
+            /// <summary>The run's glyph under the names the layout boxes read its font by (Format.Font, FontInfo.Font).</summary>
+            internal GlyphMetrics Format
+            {
+                get { return Glyph; }
+            }
+
+            internal GlyphMetrics FontInfo
+            {
+                get { return Glyph; }
+            }
         }
     }
 }

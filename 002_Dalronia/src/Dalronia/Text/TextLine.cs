@@ -29,6 +29,13 @@ namespace Dalronia.Text
         internal ItemList<JustifyMode> JustifyModes;
         public ItemList<int> LevelChanges;
 
+        /// <summary>The cursors where the content elements laid out in this line start and end, by element id.</summary>
+        internal BoundsMap<TextCursor> StartCursors = new BoundsMap<TextCursor>();
+        internal BoundsMap<TextCursor> EndCursors = new BoundsMap<TextCursor>();
+
+        /// <summary>Content elements waiting for the line to be built (created on first use).</summary>
+        internal List<object> PendingElements;
+
         /// <summary>
         /// The holders of the line (text elements of a page keep it); -1 once released by the last.
         /// </summary>
@@ -174,10 +181,6 @@ namespace Dalronia.Text
 
             public int ResolvedType;
 
-            public bool IsRemoved;
-
-            public bool IsBreak;
-
             internal TextOptions Flags;
 
             public TextRun(int codePoint) : this()
@@ -185,8 +188,6 @@ namespace Dalronia.Text
                 CodePoint = codePoint;
                 ChangeMask = 0;
                 ResolvedType = 0;
-                IsRemoved = false;
-                IsBreak = false;
                 IsRetained = false;
                 Flags = TextOptions.None;
             }
@@ -246,6 +247,38 @@ namespace Dalronia.Text
             public bool IsHidden
             {
                 get { return IsRemoved; }
+            }
+
+            /// <summary>A run taken out of the line (collapsed white space, an ignored line feed, a bidi control): the Hidden flag.</summary>
+            public bool IsRemoved
+            {
+                get { return (Flags & TextOptions.Hidden) != 0; }
+                set { Flags = value ? Flags | TextOptions.Hidden : Flags & ~TextOptions.Hidden; }
+            }
+
+            /// <summary>A control run (a preserved line feed): the Break flag.</summary>
+            public bool IsControl
+            {
+                get { return IsBreak; }
+            }
+
+            /// <summary>A run the line-break rules take as a space (the Space flag).</summary>
+            public bool IsSpace
+            {
+                get { return (Flags & TextOptions.Space) != 0; }
+            }
+
+            /// <summary>A run the line layout collapsed (the Collapsed flag).</summary>
+            public bool IsCollapsed
+            {
+                get { return (Flags & TextOptions.Collapsed) != 0; }
+            }
+
+            /// <summary>A preserved line feed: the Break flag (drawn as no glyph, it ends the line).</summary>
+            public bool IsBreak
+            {
+                get { return (Flags & TextOptions.Break) != 0; }
+                set { Flags = value ? Flags | TextOptions.Break : Flags & ~TextOptions.Break; }
             }
         }
     }
