@@ -471,12 +471,12 @@ namespace Dalronia.Dialogs
         public static string HelpFilePath
         {
             // BaseDirectory is concatenated without adding a separator, so these paths rely on it
-            // ending in a backslash.
+            // ending in one.
             get { return AppDomain.CurrentDomain.BaseDirectory + "Help\\Dalronia Xml2PDF Workstation 2009 User's Guide.chm"; }
         }
         public static string ConfigDirectory
         {
-            get { return AppDomain.CurrentDomain.BaseDirectory + "Conf\\"; }
+            get { return AppDomain.CurrentDomain.BaseDirectory + "Conf" + System.IO.Path.DirectorySeparatorChar; }
         }
         public static string DefaultConfigFileName
         {

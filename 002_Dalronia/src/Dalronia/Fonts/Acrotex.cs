@@ -8,7 +8,7 @@ using System.Drawing;
 namespace Dalronia.Fonts {
     /// <summary>
     /// Builds a map from font file path to display name using the system font registry keys.
-    /// Returns null on platforms other than the two Windows families checked.
+    /// On platforms other than the two Windows families checked there is no such registry: the map is empty.
     /// </summary>
     public static class InstalledFontFinder {
         public static Dictionary<string, string> GetInstalledFontFiles() {
@@ -23,7 +23,7 @@ namespace Dalronia.Fonts {
                 fontsKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Fonts");
                 type1FontsKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Type 1 Installer\Type 1 Fonts");
             } else {
-                return null;
+                return fontFiles;
             }
             string systemFolder = Environment.GetFolderPath(Environment.SpecialFolder.System);
             // The Fonts folder is taken as a sibling of the system folder, so it follows the
