@@ -1,6 +1,11 @@
 namespace Dalronia.Layout.Formatting
 {
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using ElementNode = Dalronia.Numbering.StyledElement;
+    using NumberGenerator = Dalronia.Publisher.PageNumber.NumberStyle;
+    using DecimalGenerator = Dalronia.Publisher.PageNumber.DecimalStyle;
+    using RomanGenerator = Dalronia.Publisher.PageNumber.RomanStyle;
+    using LetterGenerator = Dalronia.Publisher.PageNumber.RepeatedLetterStyle;
     using Dalronia.Formatting.Contents;
     using Dalronia.Numbering;
     using Dalronia.Xml.Attributes;
@@ -15,7 +20,7 @@ namespace Dalronia.Layout.Formatting
         private SectionFormatter formatter;
         private Dictionary<int, ContentElement> contents = new Dictionary<int, ContentElement>();
         public NumberFormat Format = NumberFormat.NumberFormatDefault;
-        public ModeKind Mode = ModeKind.n4193;
+        public ModeKind Mode = ModeKind.Continuous;
         private int start;
         private int counter;
         private NumberGenerator generator;
@@ -75,26 +80,26 @@ namespace Dalronia.Layout.Formatting
                     this.generator = new RomanGenerator(-this.Start + 1, "", "", false);
                     break;
 
-                case NumberFormat.n40B0:
+                case NumberFormat.UpperRoman:
                     this.generator = new RomanGenerator(-this.Start + 1, "", "", true);
                     break;
 
-                case NumberFormat.n7171:
+                case NumberFormat.LowerLetter:
                     this.generator = new LetterGenerator(-this.Start + 1, "", "", "abcdefghijklmnopqrstuvwxyz");
                     break;
 
-                case NumberFormat.n717C:
+                case NumberFormat.UpperLetter:
                     this.generator = new LetterGenerator(-this.Start + 1, "", "", "ABCDEFGHIJKLMNOPQRSTUVWXYZ");
                     break;
 
-                case NumberFormat.n714C:
+                case NumberFormat.Bullet:
                 case NumberFormat.None:
                     // These formats get no generator, so NextNumber throws until the format is
                     // changed.
                     this.generator = null;
                     break;
 
-                case NumberFormat.n715A:
+                case NumberFormat.DecimalZero:
                     this.generator = new DecimalGenerator(-this.Start + 1, "", "");
                     break;
 
@@ -114,7 +119,7 @@ namespace Dalronia.Layout.Formatting
             }
             foreach (ElementNode n in settings.Children)
             {
-                switch (n.Name.n52FE)
+                switch (n.Name.Key)
                 {
                     case 3680:
                         this.Format = (NumberFormat) n.Attributes[486545120].Type;

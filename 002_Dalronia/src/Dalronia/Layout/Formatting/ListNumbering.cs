@@ -7,11 +7,16 @@ using Dalronia.Numbering;
 namespace Dalronia.Layout.Formatting
 {
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using ElementNode = Dalronia.Numbering.StyledElement;
+    using NumberGenerator = Dalronia.Publisher.PageNumber.NumberStyle;
+    using DecimalGenerator = Dalronia.Publisher.PageNumber.DecimalStyle;
+    using RomanGenerator = Dalronia.Publisher.PageNumber.RomanStyle;
+    using LetterGenerator = Dalronia.Publisher.PageNumber.RepeatedLetterStyle;
     internal class ListNumbering
     {
 
         public Dalronia.Numbering.NumberFormat Format = Dalronia.Numbering.NumberFormat.Decimal;
-        public ModeKind Suffix = ModeKind.Bullet;
+        public ModeKind Suffix = ModeKind.Continuous;
         private int start;
         private int counter;
         private NumberGenerator generator;
@@ -49,13 +54,13 @@ namespace Dalronia.Layout.Formatting
         public string FormatNumber(IXmlNode node)
         {
             int number=0; 
-            switch (node.Name.LocalName.Key)
+            switch (node.Name.LocalName.Id)
             {
                 case 2235:
                     IXmlNode o=node;
                     // Walks up the parents until a node with key 2230 is found. If no ancestor has
                     // that key, the loop reaches a null parent and throws.
-                    while (o.Name.LocalName.Key != 2230)
+                    while (o.Name.LocalName.Id != 2230)
                         o = o.Parent;
                     if(o.Attributes.Get(486541879)==null)
                     {
@@ -96,32 +101,32 @@ namespace Dalronia.Layout.Formatting
                 {
                     // The generator is given -Start + 1, so a Start of 1 passes 0 and a Start of 5
                     // passes -4.
-                    generator = new Dalronia.Publisher.Number.DecimalGenerator(-Start + 1, "", "");
+                    generator = new DecimalGenerator(-Start + 1, "", "");
                 }
                 break;
-                case NumberFormat.DecimalLeadingZero:
+                case NumberFormat.DecimalZero:
                 {
-                    generator = new Dalronia.Publisher.Number.DecimalGenerator(-Start + 1, "", "");
+                    generator = new DecimalGenerator(-Start + 1, "", "");
                 }
                 break;
                 case NumberFormat.UpperRoman:
                 {
-                    generator = new Dalronia.Publisher.Number.RomanGenerator(-Start + 1, "", "", true);
+                    generator = new RomanGenerator(-Start + 1, "", "", true);
                 }
                 break;
                 case NumberFormat.NumberFormatDefault:
                 {
-                    generator = new Dalronia.Publisher.Number.RomanGenerator(-Start + 1, "", "", false);
+                    generator = new RomanGenerator(-Start + 1, "", "", false);
                 }
                 break;
-                case NumberFormat.LowerAlpha:
+                case NumberFormat.LowerLetter:
                 {
-                    generator = new Dalronia.Publisher.Number.LetterGenerator(-Start + 1, "", "", "abcdefghijklmnopqrstuvwxyz");
+                    generator = new LetterGenerator(-Start + 1, "", "", "abcdefghijklmnopqrstuvwxyz");
                 }
                 break;
-                case NumberFormat.UpperAlpha:
+                case NumberFormat.UpperLetter:
                 {
-                    generator = new Dalronia.Publisher.Number.LetterGenerator(-Start + 1, "", "", "ABCDEFGHIJKLMNOPQRSTUVWXYZ");
+                    generator = new LetterGenerator(-Start + 1, "", "", "ABCDEFGHIJKLMNOPQRSTUVWXYZ");
                 }
                 break;
                 case NumberFormat.Bullet:

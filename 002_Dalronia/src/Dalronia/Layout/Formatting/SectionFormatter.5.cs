@@ -939,11 +939,11 @@ namespace Dalronia.Layout.Formatting
 
             foreach (ContentGroups group in Sections)
             {
-                // In n7334 mode, n7CC4 is called once per section before that section's note ids
+                // In EachSect mode, Reset is called once per section before that section's note ids
                 // are gathered.
-                if (Layout2.n5F4F == ModeKind.n7334)
+                if (Layout2.Mode == ModeKind.EachSect)
                 {
-                    Layout2.n7CC4();
+                    Layout2.Reset();
                 }
 
                 List<int> groupIds = CollectNoteIds(group.n7822[tagNames.n3384("body")]);
@@ -973,14 +973,14 @@ namespace Dalronia.Layout.Formatting
             foreach (int i in ids)
             {
                 // Ids without a stored note block are skipped silently.
-                if (Layout2.n7BD3.ContainsKey(i))
+                if (Layout2.Contents.ContainsKey(i))
                 {
-                    body.Children3.Add(Layout2.n7BD3[i]);
+                    body.Children3.Add(Layout2.Contents[i]);
                     // The block's parent is reset to the new body so that upward walks from its
                     // content reach this section.
-                    Layout2.n7BD3[i].Parent3 = body;
+                    Layout2.Contents[i].Parent3 = body;
 
-                    foreach (ContentElement block in Layout2.n7BD3[i].Children3)
+                    foreach (ContentElement block in Layout2.Contents[i].Children3)
                     {
                         if (block.Children3 != null)
                         {
@@ -1021,12 +1021,12 @@ namespace Dalronia.Layout.Formatting
 
             foreach (int i in ids)
             {
-                if (Layout2.n7BD3.ContainsKey(i))
+                if (Layout2.Contents.ContainsKey(i))
                 {
-                    body.Children3.Add(Layout2.n7BD3[i]);
-                    Layout2.n7BD3[i].Parent3 = body;
+                    body.Children3.Add(Layout2.Contents[i]);
+                    Layout2.Contents[i].Parent3 = body;
 
-                    foreach (ContentElement block in Layout2.n7BD3[i].Children3)
+                    foreach (ContentElement block in Layout2.Contents[i].Children3)
                     {
                         foreach (ContentElement line in block.Children3)
                         {
@@ -1063,7 +1063,7 @@ namespace Dalronia.Layout.Formatting
                                     // Each note reference gets a fresh label under its id. Adding
                                     // the same id twice to labelsById would throw, since the ids
                                     // are not de-duplicated here.
-                                    labelsById.Add(ids[ids.Count - 1], Layout2.n7D26());
+                                    labelsById.Add(ids[ids.Count - 1], Layout2.NextNumber());
 
                                     contentTexts.Add(item, labelsById[ids[ids.Count - 1]]);
                                 }

@@ -18,6 +18,10 @@ namespace Dalronia.Layout.Formatting
 	{
 		Static = 3,
 		Inline = 1,
-		Block = 2
+		Block = 2,
+		// The restart of note numbers, as FootnoteNumbering reads it (3694): continuous, eachPage, eachSect.
+		Continuous = 0,
+		EachPage = 1,
+		EachSect = 2
 	}
 }
