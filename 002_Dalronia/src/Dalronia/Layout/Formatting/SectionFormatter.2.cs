@@ -100,7 +100,7 @@ namespace Dalronia.Layout.Formatting
 					if ( ( (ElementNode)element ).SelectSingleNode( new int[] { 486543359, 486543774, 486545141 } ) != null )
 					{
 						int index = element.Parent.Children.IndexOf( element );
-						if ( index < element.Parent.Children.Count - 1 && element.Parent.Children[index + 1].Name.LocalId == 5407 )
+						if ( index < element.Parent.Children.Count - 1 && element.Parent.Children[index + 1].Name.LocalNameId == 5407 )
 							break;
 
 						notSkippable = true;
@@ -348,7 +348,7 @@ namespace Dalronia.Layout.Formatting
 
 					// Under a great-grandparent of 2296 or 2465 grouping is always turned off.
 					// This assumes three ancestors exist.
-					if ( element.Parent.Parent.Parent.Name.LocalId == 2296 || element.Parent.Parent.Parent.Name.LocalId == 2465 )
+					if ( element.Parent.Parent.Parent.Name.LocalNameId == 2296 || element.Parent.Parent.Parent.Name.LocalNameId == 2465 )
 						grouped = false;
 
 					if ( grouped )
@@ -398,7 +398,7 @@ namespace Dalronia.Layout.Formatting
 					{
 						foreach ( ElementNode option in options.Children )
 						{
-							switch ( option.Name.LocalId )
+							switch ( option.Name.LocalNameId )
 							{
 								case 6041:
 								case 6044:
@@ -410,7 +410,7 @@ namespace Dalronia.Layout.Formatting
 						}
 					}
 
-					if ( element.Parent.Parent.Parent.Name.LocalId == 2296 || element.Parent.Parent.Parent.Name.LocalId == 2465 )
+					if ( element.Parent.Parent.Parent.Name.LocalNameId == 2296 || element.Parent.Parent.Parent.Name.LocalNameId == 2465 )
 					{
 						if ( options != null )
 						{

@@ -384,7 +384,7 @@ namespace Dalronia.Layout.Formatting
         /// </summary>
         public override bool TryIsEmpty(ContentElement element, out bool isEmpty)
         {
-            if ((element.SourceNode.Name.LocalName.Index == 5302) && (element.SourceNode.Children.Count != 0))
+            if ((element.SourceNode.Name.LocalName.Id == 5302) && (element.SourceNode.Children.Count != 0))
             {
                 XmlText text = element.SourceNode.Children[0] as XmlText;
                 if ((text != null) && text.IsFieldCode(string.Empty))
@@ -414,7 +414,7 @@ namespace Dalronia.Layout.Formatting
 
         public override string GetDisplayName(ContentElement element)
         {
-            if ((element.SourceNode.Name.LocalName.Index == 5302) && (element.SourceNode.Children.Count != 0))
+            if ((element.SourceNode.Name.LocalName.Id == 5302) && (element.SourceNode.Children.Count != 0))
             {
                 // Data picks which child text holds the field code; null means the first child.
                 XmlText field = element.SourceNode.Children[(int) (element.Data ?? 0)] as XmlText;
@@ -592,7 +592,7 @@ namespace Dalronia.Layout.Formatting
             {
                 return ((TextElement) element.SourceNode).Text;
             }
-            switch (element.SourceNode.Name.LocalName.Index)
+            switch (element.SourceNode.Name.LocalName.Id)
             {
                 case 1:
                     return ((XmlText) element.SourceNode).Text;
@@ -655,7 +655,7 @@ namespace Dalronia.Layout.Formatting
             {
                 return false;
             }
-            switch (element.SourceNode.Name.LocalName.Index)
+            switch (element.SourceNode.Name.LocalName.Id)
             {
                 case 1213:
                 case 2384:
@@ -726,7 +726,7 @@ namespace Dalronia.Layout.Formatting
                         return new FormatElement(this, WmlElementDescriptor.InlineShape, parent, element, this.ResolveOrientation(parent.Edges, element, state), state);
 
                     case ContentKind.Image:
-                        switch (element.SourceNode.Name.LocalName.Index)
+                        switch (element.SourceNode.Name.LocalName.Id)
                         {
                             case 1213:
                             case 2384:
@@ -804,7 +804,7 @@ namespace Dalronia.Layout.Formatting
             }
             if ((element != null) && (element.SourceNode != null))
             {
-                switch (element.SourceNode.Name.LocalName.Index)
+                switch (element.SourceNode.Name.LocalName.Id)
                 {
                     case 5436:
                     {
@@ -825,7 +825,7 @@ namespace Dalronia.Layout.Formatting
                         AttributeNameTable table = this.Options.NameTable;
                         // Vertical writing mode rotates one way, or the other when text direction
                         // type is 2.
-                        if (((node.Name.LocalName.Index == 5468) && (table.WritingMode.GetValue(node) != null)) && (table.WritingMode.GetValue(node).Type == 1))
+                        if (((node.Name.LocalName.Id == 5468) && (table.WritingMode.GetValue(node) != null)) && (table.WritingMode.GetValue(node).Type == 1))
                         {
                             if ((table.TextDirection.GetValue(node) != null) && (table.TextDirection.GetValue(node).Type == 2))
                             {
@@ -910,7 +910,7 @@ namespace Dalronia.Layout.Formatting
         private ContentElement TrimTrailingFieldRuns(ContentElement element)
         {
             ContentElement holder = null;
-            if ((((IXmlNode) element).Name != null) && (((IXmlNode) element).Name.LocalName.Index == 4654))
+            if ((((IXmlNode) element).Name != null) && (((IXmlNode) element).Name.LocalName.Id == 4654))
             {
                 return this.GetTrailingFieldRun(element);
             }
@@ -925,7 +925,7 @@ namespace Dalronia.Layout.Formatting
                 {
                     holder = this.TrimTrailingFieldRuns(child);
                 }
-                if ((child.SourceNode == null) || (((IXmlNode) child).Name.LocalName.Index != 4654))
+                if ((child.SourceNode == null) || (((IXmlNode) child).Name.LocalName.Id != 4654))
                 {
                     list.Add(child);
                 }

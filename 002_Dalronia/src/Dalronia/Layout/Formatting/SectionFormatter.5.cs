@@ -103,7 +103,7 @@ namespace Dalronia.Layout.Formatting
         /// </summary>
         private bool NodesDiffer(IXmlNode left, IXmlNode right)
         {
-            if (left.Name.n41FC != right.Name.n41FC)
+            if (left.Name.FullId != right.Name.FullId)
             {
                 return true;
             }
@@ -158,7 +158,7 @@ namespace Dalronia.Layout.Formatting
             {
                 // Only the child kinds 2928, 4510 and 5302 count as plain. Any other kind stops
                 // the check.
-                switch (child.Name.n52FE)
+                switch (child.Name.Key)
                 {
                     case 2928: continue;
                     case 4510: continue;
@@ -171,14 +171,14 @@ namespace Dalronia.Layout.Formatting
 
         private bool HasOnlyChildNamed(IXmlNode node)
         {
-            return node.Children.Count == 1 && node.Children[0].Name.n52FE == 4095;
+            return node.Children.Count == 1 && node.Children[0].Name.Key == 4095;
         }
         /// <summary>
         /// True when the only child is a 3874 node whose own only child is a 4095 node.
         /// </summary>
         private bool IsEmptyWrapper(ElementNode element)
         {
-            if (element.Children.Count == 1 && element.Children[0].Name.n52FE == 3874)
+            if (element.Children.Count == 1 && element.Children[0].Name.Key == 3874)
             {
                 ElementNode child = (ElementNode)(element.Children[0]);
                 if (HasOnlyChildNamed(child))
@@ -230,7 +230,7 @@ namespace Dalronia.Layout.Formatting
         {
             // Only 627 elements that carry the 486544959 attribute give an image attribute. All
             // others get null.
-            if (node.SourceNode != null && node.SourceNode.Name.n52FE == 627 && node.SourceNode.Attributes[486544959] != null)
+            if (node.SourceNode != null && node.SourceNode.Name.Key == 627 && node.SourceNode.Attributes[486544959] != null)
             {
                 return (AttributeValue)(object)node.SourceNode.Attributes[486544959];
             }
@@ -288,7 +288,7 @@ namespace Dalronia.Layout.Formatting
                             }
                             else
                             {
-                                while (element != null && element.Name.LocalName.n342A != 5633)
+                                while (element != null && element.Name.LocalName.Id != 5633)
                                 {
                                     element = (ElementNode)element.Parent;
                                 }
@@ -460,7 +460,7 @@ namespace Dalronia.Layout.Formatting
             {
                 // The first top-level 365 child is the background. Within it, the last 365 child
                 // wins when several exist.
-                if (node.Name.LocalName.n342A == 365)
+                if (node.Name.LocalName.Id == 365)
                 {
                     background = node;
                     break;
@@ -475,7 +475,7 @@ namespace Dalronia.Layout.Formatting
             IXmlNode content = null;
             foreach (IXmlNode child in background.Children)
             {
-                if (child.Name.LocalName.n342A == 365)
+                if (child.Name.LocalName.Id == 365)
                 {
                     content = child;
                 }
@@ -514,7 +514,7 @@ namespace Dalronia.Layout.Formatting
             }
             else if (node.SourceNode != null)
             {
-                switch (node.SourceNode.Name.n52FE)
+                switch (node.SourceNode.Name.Key)
                 {
                     case 3874:
                         return CreateHighlightDrawing(node);
@@ -529,7 +529,7 @@ namespace Dalronia.Layout.Formatting
             ContentElement owner = element;
             // Walks up to the nearest ancestor whose source is a 4254 node. Returns null when none
             // exists.
-            while (owner != null && (owner.SourceNode == null || owner.SourceNode.Name.n52FE != 4254))
+            while (owner != null && (owner.SourceNode == null || owner.SourceNode.Name.Key != 4254))
             {
                 owner = owner.Parent3;
             }
@@ -608,15 +608,15 @@ namespace Dalronia.Layout.Formatting
             {
                 note = null;
 
-                if (child.Name.n52FE == 3874)
+                if (child.Name.Key == 3874)
                 {
                     foreach (ElementNode inner in child.Children)
                     {
-                        if (inner.Name.n52FE == 4095)
+                        if (inner.Name.Key == 4095)
                         {
                             foreach (ElementNode candidate in inner.Children)
                             {
-                                if (candidate.Name.n52FE == 4654)
+                                if (candidate.Name.Key == 4654)
                                 {
                                     note = candidate;
                                 }
@@ -628,7 +628,7 @@ namespace Dalronia.Layout.Formatting
                 // Children that neither are a 4654 node nor wrap one are kept in place. The
                 // position counter tracks how many have been kept so far, which is the slot
                 // deferred entries refer to.
-                if (child.Name.n52FE != 4654 && note == null)
+                if (child.Name.Key != 4654 && note == null)
                 {
                     ordered.Add(child);
                     position++;
@@ -735,7 +735,7 @@ namespace Dalronia.Layout.Formatting
 
             foreach (IXmlNode child in node.Children)
             {
-                switch (child.Name.n52FE)
+                switch (child.Name.Key)
                 {
                     case 2225: return true;
                     case 2228: return true;
@@ -752,13 +752,13 @@ namespace Dalronia.Layout.Formatting
             {
                 // Only a 4654 child with exactly one child is inspected. The last matching 4010
                 // grandchild found becomes the separator.
-                if (child.Name.n52FE == 4654)
+                if (child.Name.Key == 4654)
                 {
                     if (child.Children.Count == 1)
                     {
                         foreach (IXmlNode grandChild in child.Children)
                         {
-                            if (grandChild.Name.n52FE == 4010)
+                            if (grandChild.Name.Key == 4010)
                             {
                                 separatorNote = grandChild;
                             }
@@ -792,7 +792,7 @@ namespace Dalronia.Layout.Formatting
             // Three cases apply. A trailing note block absorbs missing parts, a trailing field run
             // is appended, or default section properties are appended when the body does not
             // already end in a 4654 node or "sect" element.
-            if (body.Children.Count > 0 && body.Children[body.Children.Count - 1].Name.n52FE == 4654)
+            if (body.Children.Count > 0 && body.Children[body.Children.Count - 1].Name.Key == 4654)
             {
                 MergeNoteContent(body.Children[body.Children.Count - 1]);
             }
@@ -800,7 +800,7 @@ namespace Dalronia.Layout.Formatting
             {
                 body.Children.Add(pendingRun);
             }
-            else if (body.Children.Count > 0 && body.Children[body.Children.Count - 1].Name.n52FE != 4654 && body.Children[body.Children.Count - 1].Name.LocalName.ToString() != "sect")
+            else if (body.Children.Count > 0 && body.Children[body.Children.Count - 1].Name.Key != 4654 && body.Children[body.Children.Count - 1].Name.LocalName.ToString() != "sect")
             {
                 ElementNode sectionProperties = new ElementNode(StructureNames.n7D0B, body, body.Tree);
                 ElementNode pageSize = new ElementNode(StructureNames.n7D0C, sectionProperties, body.Tree);
@@ -879,7 +879,7 @@ namespace Dalronia.Layout.Formatting
                     foreach (IXmlNode reference in nextSection.Children)
                     {
                         bool found = false;
-                        if (reference.Name.n41FC == 486541738 || reference.Name.n41FC == 486541738)
+                        if (reference.Name.FullId == 486541738 || reference.Name.FullId == 486541738)
                         {
                             StringAttribute attribute = reference.Attributes[486544959] as StringAttribute;
                             // A reference with no type attribute counts as "default". It is only
@@ -933,7 +933,7 @@ namespace Dalronia.Layout.Formatting
             ContentGroups lastGroup = Sections[Sections.Count - 1];
 
             // All collected note blocks are attached to the last section's body only.
-            ContentElement body = lastGroup.n7822[tagNames.n3384("body")];
+            ContentElement body = lastGroup.n7822[tagNames.Intern("body")];
 
             List<int> ids = new List<int>();
 
@@ -946,7 +946,7 @@ namespace Dalronia.Layout.Formatting
                     Layout2.Reset();
                 }
 
-                List<int> groupIds = CollectNoteIds(group.n7822[tagNames.n3384("body")]);
+                List<int> groupIds = CollectNoteIds(group.n7822[tagNames.Intern("body")]);
 
                 // Ids are de-duplicated across sections, then 0 is added and the list sorted. Note
                 // blocks are therefore attached in ascending id order, with block 0 first.
@@ -990,7 +990,7 @@ namespace Dalronia.Layout.Formatting
                                 {
                                     foreach (ContentElement item in line.Children3)
                                     {
-                                        if (item.SourceNode.Name.n52FE == 1829)
+                                        if (item.SourceNode.Name.Key == 1829)
                                         {
                                             contentTexts.Add(item, labelsById[i]);
                                         }
@@ -1004,7 +1004,7 @@ namespace Dalronia.Layout.Formatting
         }
         private void LinkBodies(ContentGroups groups)
         {
-            ContentElement body = groups.n7822[tagNames.n3384("body")];
+            ContentElement body = groups.n7822[tagNames.Intern("body")];
             List<int> ids = CollectNoteIds(body);
 
             if (ids.Count == 0)
@@ -1032,7 +1032,7 @@ namespace Dalronia.Layout.Formatting
                         {
                             foreach (ContentElement item in line.Children3)
                             {
-                                if (item.SourceNode.Name.n52FE == 1829)
+                                if (item.SourceNode.Name.Key == 1829)
                                 {
                                     contentTexts.Add(item, labelsById[i]);
                                 }
@@ -1057,7 +1057,7 @@ namespace Dalronia.Layout.Formatting
                         {
                             foreach (ContentElement item in line.Children3)
                             {
-                                if (item.SourceNode != null && item.SourceNode.Name.n52FE == 1830)
+                                if (item.SourceNode != null && item.SourceNode.Name.Key == 1830)
                                 {
                                     ids.Add((int)((NumberAttribute)(object)item.SourceNode.Attributes[486541879]).Number);
                                     // Each note reference gets a fresh label under its id. Adding
@@ -1081,7 +1081,7 @@ namespace Dalronia.Layout.Formatting
             {
                 // A missing type defaults to "default", giving tags such as "default-footer".
                 string type = reference.Attributes[486544959] == null ? "default" : ((StringAttribute)(object)reference.Attributes[486544959]).Value;
-                tag = tagNames.n3384(type + "-footer");
+                tag = tagNames.Intern(type + "-footer");
 
                 List<ContentElement> children = new List<ContentElement>();
                 ContentElement footer = new ContentElement(reference, this, null, children, (ContentKind)(-1), ContentState.Closed);
@@ -1112,7 +1112,7 @@ namespace Dalronia.Layout.Formatting
             {
                 // A missing type defaults to "default", giving tags such as "default-header".
                 string type = reference.Attributes[486544959] == null ? "default" : ((StringAttribute)(object)reference.Attributes[486544959]).Value;
-                tag = tagNames.n3384(type + "-header");
+                tag = tagNames.Intern(type + "-header");
 
                 List<ContentElement> children = new List<ContentElement>();
                 ContentElement header = new ContentElement(reference, this, null, children, (ContentKind)(-1), ContentState.Closed);

@@ -574,7 +574,7 @@ namespace Dalronia.Layout.Formatting
                     // "default-header".
                     layout = "default";
                 }
-                headerTag = this.tagNames.GetTag(layout + "-header");
+                headerTag = this.tagNames.Intern(layout + "-header");
 
                 PackagePart part = Document2.Relationships[id].GetTarget();
                 PackagePart template = this.FindTemplate(headerNode, layout);
@@ -725,7 +725,7 @@ namespace Dalronia.Layout.Formatting
                 {
                     layout = "default";
                 }
-                footerTag = this.tagNames.GetTag(layout + "-footer");
+                footerTag = this.tagNames.Intern(layout + "-footer");
 
                 PackagePart part = Document2.Relationships[id].GetTarget();
                 List<ContentElement> contents = new List<ContentElement>();
@@ -817,8 +817,8 @@ namespace Dalronia.Layout.Formatting
             }
 
             TagMap<Tag, ContentSource> sources = new TagMap<Tag, ContentSource>();
-            ContentSource body = new ContentSource(this.tagNames.GetTag("body"), new EdgeValues(0.0, 0.0, 0.0, 0.0), Edges.Fill);
-            sources.Add(this.tagNames.GetTag("body"), body);
+            ContentSource body = new ContentSource(this.tagNames.Intern("body"), new EdgeValues(0.0, 0.0, 0.0, 0.0), Edges.Fill);
+            sources.Add(this.tagNames.Intern("body"), body);
             List<FlowMarker> flow = new List<FlowMarker>();
             if (headerTag != null)
             {
@@ -857,7 +857,7 @@ namespace Dalronia.Layout.Formatting
             }
             // Body is added last, after header and footer, so those regions are placed before the
             // body fills what remains.
-            flow.Add(new FlowMarker(this.tagNames.GetTag("body"), body));
+            flow.Add(new FlowMarker(this.tagNames.Intern("body"), body));
             return new ContentPage(pageBox, margins, sources, flow) { PageElement = page };
         }
 

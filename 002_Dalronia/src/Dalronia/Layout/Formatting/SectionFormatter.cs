@@ -170,7 +170,7 @@ namespace Dalronia.Layout.Formatting
         {
             // Only the two local-name codes below count as static content. Every other code
             // returns false, including the one listed explicitly.
-            switch (element.SourceNode.Name.LocalName.n342A)
+            switch (element.SourceNode.Name.LocalName.Id)
             {
                 case 512:
                     return false;
@@ -192,7 +192,7 @@ namespace Dalronia.Layout.Formatting
             // For nodes with this local-name code, the element that Columns maps the node to is
             // expanded in place as if it appeared here. A null result adds nothing. The call is
             // recursive, so a referenced element with the same code is expanded in turn.
-            if (node.Name.LocalName.n342A == 2236)
+            if (node.Name.LocalName.Id == 2236)
             {
                 IXmlNode element = Columns.GetElement(node);
                 if (element != null)

@@ -55,7 +55,7 @@ namespace Dalronia.Layout.Formatting
 		internal Dictionary<int, ElementNode> NodesById;
 		private ContentFactory contentFactory;
 		private FontResolver fontResolver;
-		private readonly TagTable tags = new TagTable(1, true) { AutoCreate = true };
+		private readonly TagTable tags = new TagTable(1, true) { AssignCodes = true };
 		private StyleSheet styleSheet = new StyleSheet();
 		private readonly List<CellGrid> sheets = new List<CellGrid>();
 
@@ -332,10 +332,10 @@ namespace Dalronia.Layout.Formatting
 					double bottom = sheet.Layout.Margins[Side.Bottom] + sheet.Layout.Page.Get(Side.Bottom) - sheet.Layout.Page.Get(Side.Bottom) * 100d / sheet.Layout.Scale;
 					rect = new EdgeValues(sheet.Layout.Margins[Side.Left], bottom, right, sheet.Layout.Margins[Side.Top]);
 				}
-				ContentSource body = new ContentSource(tags.Register("body"), rect, Edges.Fill);
+				ContentSource body = new ContentSource(tags.Intern("body"), rect, Edges.Fill);
 				TagMap<Tag, ContentElement> areaContents = new TagMap<Tag, ContentElement>(7);
-				markers.Add(new FlowMarker(tags.Register("body"), body));
-				areas.Add(tags.Register("body"), body);
+				markers.Add(new FlowMarker(tags.Intern("body"), body));
+				areas.Add(tags.Intern("body"), body);
 
 				// The pages get zero margins here because the body rectangle already includes the
 				// sheet margins.
@@ -348,7 +348,7 @@ namespace Dalronia.Layout.Formatting
 				}
 				// The body area is bound to zeroContent, which collects every page table built in
 				// the loop below.
-				sheetData.Areas.Add(tags.Register("body"), zeroContent);
+				sheetData.Areas.Add(tags.Intern("body"), zeroContent);
 
 				Sections.Add(sheetData);
 
@@ -460,22 +460,22 @@ namespace Dalronia.Layout.Formatting
 			if (firstHeader != null || firstFooter != null)
 			{
 				ContentPage firstPage = new ContentPage(sheet.Layout.Page, margins, areas, markers) { Root = contentSheet };
-				Tag headerTag = tags.Register("first-header");
-				Tag footerTag = tags.Register("first-footer");
+				Tag headerTag = tags.Intern("first-header");
+				Tag footerTag = tags.Intern("first-footer");
 				AddHeaderFooter(markers, areaContents, areas, firstHeader, firstFooter, headerTag, footerTag);
 				// The third argument set to true chooses this layout for the first page only.
 				reference.Add(null, null, true, null, null, null, firstPage);
 			}
 
-			Tag oddHeaderTag = tags.Register("odd-header");
-			Tag oddFooterTag = tags.Register("odd-footer");
+			Tag oddHeaderTag = tags.Intern("odd-header");
+			Tag oddFooterTag = tags.Intern("odd-footer");
 			AddHeaderFooter(markers, areaContents, areas, oddHeader, oddFooter, oddHeaderTag, oddFooterTag);
 
 			if (evenHeader != null || evenFooter != null)
 			{
 				ContentPage evenPage = new ContentPage(sheet.Layout.Page, margins, areas, markers) { Root = contentSheet };
-				Tag headerTag = tags.Register("first-header");
-				Tag footerTag = tags.Register("first-footer");
+				Tag headerTag = tags.Intern("first-header");
+				Tag footerTag = tags.Intern("first-footer");
 				AddHeaderFooter(markers, areaContents, areas, evenHeader, evenFooter, headerTag, footerTag);
 				// When even headers exist, even pages (true) get evenPage and the other pages
 				// (false) get the default layout.
