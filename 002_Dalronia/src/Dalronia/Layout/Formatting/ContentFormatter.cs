@@ -33,6 +33,7 @@ namespace Dalronia.Layout.Formatting
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using Border2 = Dalronia.Xml.Styles.Style;
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
+    using FontFamilyList = Dalronia.Fonts.FontStack;
     using NodeAttribute = Dalronia.Xml.IAttribute;
     using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
@@ -321,7 +322,7 @@ namespace Dalronia.Layout.Formatting
             // Base geometry uses a zero value with int.MaxValue as the limit.
             Style = new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(boxData, new Geometry.Data(0d, int.MaxValue)), frames, (Geometry.BoxFrame)Geometry.Create(0d, int.MaxValue, false));
             Layout = new Border2.ElementStyleBuilder(null, new Set<Border2>(), null, new Set<BorderRule>());
-            var fontBuilder = new FontDescriptor.FontDescriptorBuilder(descriptors, new FontFamilyList.FontFamilyBuilder(families));
+            var fontBuilder = new FontDescriptor.FontDescriptorBuilder(descriptors, new FontFamilyList.Builder(families));
             // NaN in the data builder leaves that value unset until a style supplies it.
             var dataBuilder = new Geometry.Data.BoxDataBuilder(boxData, new Geometry.Data(double.NaN, int.MaxValue));
             var frameBuilder = new Geometry.BoxFrame.BoxFrameBuilder(dataBuilder, frames, new Geometry.BoxFrame(dataBuilder.BaseStyle, false));

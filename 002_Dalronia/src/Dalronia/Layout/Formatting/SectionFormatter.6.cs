@@ -6,6 +6,7 @@ namespace Dalronia.Layout.Formatting
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using EdgeValues = Dalronia.Formatting.EdgeValues;
     using Dalronia;
     using Dalronia.Charting;
     using Dalronia.Collections;

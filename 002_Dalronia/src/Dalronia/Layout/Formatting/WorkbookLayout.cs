@@ -27,6 +27,7 @@ using Alignment2 = Dalronia.Numbering.Alignment2;
 using Border = Dalronia.Formatting.Border;
 using BorderStyle = Dalronia.Formatting.BorderStyle;
 using Style = Dalronia.Numbering.Style;
+using FontFamilyList = Dalronia.Fonts.FontStack;
 using StyleBorder = Dalronia.Styling.Border;
 using StyleFont = Dalronia.Styling.Font;
 using ValueType = Dalronia.Spreadsheet.Formulas.ValueType;
@@ -1233,7 +1234,7 @@ namespace Dalronia.Layout.Formatting
 			Style = new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(setData, new Geometry.Data(0d, int.MaxValue)), frames, (Geometry.BoxFrame)Geometry.Create(0d, int.MaxValue, false));
 			Layout = new Border2.ElementStyleBuilder(null, new Set<Border2>(), null, new Set<BorderRule>());
 
-			FontDescriptor.FontDescriptorBuilder descriptorBuilder = new FontDescriptor.FontDescriptorBuilder(descriptorBlock, new FontFamilyList.FontFamilyBuilder(familyBlock));
+			FontDescriptor.FontDescriptorBuilder descriptorBuilder = new FontDescriptor.FontDescriptorBuilder(descriptorBlock, new FontFamilyList.Builder(familyBlock));
 			Geometry.Data.BoxDataBuilder dataBuilder = new Geometry.Data.BoxDataBuilder(setData, new Geometry.Data(double.NaN, int.MaxValue));
 			Geometry.BoxFrame.BoxFrameBuilder frameBuilder = new Geometry.BoxFrame.BoxFrameBuilder(dataBuilder, frames, new Geometry.BoxFrame(dataBuilder.BaseStyle, false));
 
