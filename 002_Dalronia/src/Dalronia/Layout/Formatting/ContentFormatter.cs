@@ -94,7 +94,7 @@ namespace Dalronia.Layout.Formatting
             if (PageConfig.UseDocumentMetadata)
                 foreach (StyledElement value in properties.Children)
                 {
-                    switch (value.Name.Token)
+                    switch (value.Name.FullId)
                     {
                         case 452990424:
                             PageConfig.TitleMetadata = GetText(value);
@@ -205,15 +205,15 @@ namespace Dalronia.Layout.Formatting
             var builder = new StringBuilder();
             foreach (StyledElement child in element.Children)
             {
-                if ((child.Token) == 4254)
+                if ((child.TokenId) == 4254)
                 {
                     foreach (StyledElement part in child.Children)
                     {
-                        if (part.Token == 5302)
+                        if (part.TokenId == 5302)
                             builder.Append(part.ToString());
                     }
                 }
-                else if (child.Token == 0)
+                else if (child.TokenId == 0)
                 {
                     builder.Append(ExtractText(child));
                 }
@@ -549,7 +549,7 @@ namespace Dalronia.Layout.Formatting
         {
             ColorValue color = null;
             double red, green, blue;
-            switch (node.Token)
+            switch (node.TokenId)
             {
                 case 4204:
                     NodeAttribute attribute = node.Attributes[5856];

@@ -8,6 +8,7 @@ using Dalronia.Numbering;
 using Dalronia.Packaging;
 
 namespace Dalronia.Layout.Formatting {
+	using ElementNode = Dalronia.Numbering.StyledElement;
 	internal partial class SectionFormatter: ContentFormatter {
 
         public override void Prepare() {
@@ -48,7 +49,7 @@ namespace Dalronia.Layout.Formatting {
                     corePropertiesPart = relationship.Value.GetTargetPart();
                 }
 
-                if (contentType == Dalronia.Packaging.ContentType.Settings)
+                if (contentType == Dalronia.Packaging.ContentType.WordprocessingContentTypes.Settings)
                 {
                     settingsPart = relationship.Value.GetTargetPart();
                 }
@@ -63,11 +64,11 @@ namespace Dalronia.Layout.Formatting {
                 foreach (KeyValuePair<string, Dalronia.Packaging.PackageRelationship> partRelationship in Document2.Relationships)
                 {
                     Dalronia.Packaging.ContentType partContentType = (partRelationship.Value.GetTargetPart() != null ? partRelationship.Value.GetTargetPart().Type : default(Dalronia.Packaging.ContentType));
-                    if (partContentType == Dalronia.Packaging.ContentType.Styles)
+                    if (partContentType == Dalronia.Packaging.ContentType.WordprocessingContentTypes.Styles)
                     {
                         stylesPart = partRelationship.Value.GetTargetPart();
                     }
-                    if (partContentType == Dalronia.Packaging.ContentType.Numbering)
+                    if (partContentType == Dalronia.Packaging.ContentType.WordprocessingContentTypes.Numbering)
                     {
                         numberingPart = partRelationship.Value.GetTargetPart();
                     }
@@ -153,7 +154,7 @@ namespace Dalronia.Layout.Formatting {
                 // A parsed tree wraps the body in an extra root; when the root carries this token,
                 // descend two levels to its first grandchild, which assumes both levels have at
                 // least one child.
-                if (root.Token == 3957)//skip root of parsed tree
+                if (root.TokenId == 3957)//skip root of parsed tree
                 {
                     root = root.Children[0].Children[0];
                 }
@@ -194,7 +195,7 @@ namespace Dalronia.Layout.Formatting {
                 // Only the first document relationship is used; any later ones are ignored.
                 foreach (KeyValuePair<string, PackageRelationship> relationship in package.RootRelationships)
                 {
-                    if (relationship.Value.Type == RelationshipType.Document)
+                    if (relationship.Value.Type == RelationshipType.OfficeDocument)
                     {
                         documentPart = relationship.Value.GetTargetPart();
                         break;

@@ -78,7 +78,7 @@ namespace Dalronia.Layout.Formatting
             // flow direction.
             LayoutContext edges = (format.Parent ?? format).Edges;
 
-            if (format.Style.IsAbsolute)
+            if (format.Style.IsPositioned)
             {
                 return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(
                     edges,
@@ -191,7 +191,7 @@ namespace Dalronia.Layout.Formatting
                 alignment = ((ElementNode)element.SourceNode).ElementStyle.Get<Dalronia.Numbering.Alignment2>(Dalronia.Numbering.Keys.HorizontalAlignment);
             }
 
-            if (!format.Style.IsAbsolute)
+            if (!format.Style.IsPositioned)
             {
                 switch (alignment)
                 {
@@ -391,7 +391,7 @@ namespace Dalronia.Layout.Formatting
 
             if (current == null)
             {
-                return ComputeFallbackMargin(format.Style.IsAbsolute, format.Style.IsVertical, edges);
+                return ComputeFallbackMargin(format.Style.IsPositioned, format.Style.IsVertical, edges);
             }
             else
             {
@@ -406,7 +406,7 @@ namespace Dalronia.Layout.Formatting
             }
             if (found == null)
             {
-                return ComputeFallbackMargin(format.Style.IsAbsolute, format.Style.IsVertical, edges);
+                return ComputeFallbackMargin(format.Style.IsPositioned, format.Style.IsVertical, edges);
             }
             else
             {
@@ -423,7 +423,7 @@ namespace Dalronia.Layout.Formatting
             }
             if (found == null)
             {
-                return ComputeFallbackMargin(format.Style.IsAbsolute, format.Style.IsVertical, edges);
+                return ComputeFallbackMargin(format.Style.IsPositioned, format.Style.IsVertical, edges);
             }
             else
             {
@@ -447,7 +447,7 @@ namespace Dalronia.Layout.Formatting
                 {
                     fourth = (((Dalronia.Xml.Attributes.LengthAttribute)current.Attributes[361]).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) / (double)12700);
                 }
-                if (format.Style.IsAbsolute)
+                if (format.Style.IsPositioned)
                 {
                     // Absolute elements take all four values as plain lengths. Otherwise the two
                     // values on the flow axis become stacked margins with a priority of
@@ -788,7 +788,7 @@ namespace Dalronia.Layout.Formatting
         {
             // Page styles always get cell padding when paddings are on, before the name-based
             // choices below.
-            if (withPaddings && format.Style.styleType == Dalronia.Formatting.Layout.ContentKind.Page)
+            if (withPaddings && format.Style.Type == Dalronia.Formatting.Layout.ContentKind.Page)
             {
                 return GetCellPadding(element, format);
             }

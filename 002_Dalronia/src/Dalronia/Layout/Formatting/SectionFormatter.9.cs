@@ -153,20 +153,20 @@ namespace Dalronia.Layout.Formatting {
 			}
 			// Containers inside a placeholder get dotted borders on their left and top only. The
 			// width is the difference between the previous and current element's edge positions.
-			if (box.Style.styleType == ContentKind.Container &&
-				box.Parent.Style.styleType == ContentKind.Placeholder &&
+			if (box.Style.Type == ContentKind.Container &&
+				box.Parent.Style.Type == ContentKind.Placeholder &&
 				state.currentElement != null) {
 
 				LayoutContext cellIndex = box.Parent.Edges;
-				Border left = new Border(state.previousElement[cellIndex.LeftSide] -
-					state.currentElement[cellIndex.LeftSide], defaultColor, BorderStyle.Dotted, false);
+				Border left = new Border(state.previousElement[cellIndex.Before] -
+					state.currentElement[cellIndex.Before], defaultColor, BorderStyle.Dotted, false);
 				// A NaN difference, where either side is undefined, falls back to a zero-width top
 				// border. The left border has no such guard.
 				Border top = new Border(
-					!double.IsNaN(state.previousElement[cellIndex.TopSide] -
-						state.currentElement[cellIndex.TopSide]) ?
-					state.previousElement[cellIndex.TopSide] -
-						state.currentElement[cellIndex.TopSide] :
+					!double.IsNaN(state.previousElement[cellIndex.After] -
+						state.currentElement[cellIndex.After]) ?
+					state.previousElement[cellIndex.After] -
+						state.currentElement[cellIndex.After] :
 				0d, defaultColor, BorderStyle.Dotted, false);
 				return SideMap<Border>.
 					FromStartEnd(cellIndex, left, top, Border.Empty, Border.Empty);
