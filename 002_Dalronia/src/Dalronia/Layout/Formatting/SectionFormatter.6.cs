@@ -577,7 +577,7 @@ namespace Dalronia.Layout.Formatting
                 }
                 headerTag = this.tagNames.Intern(layout + "-header");
 
-                PackagePart part = Document2.Relationships[id].GetTarget();
+                PackagePart part = Document2.Relationships[id].GetTargetPart();
                 PackagePart template = this.FindTemplate(headerNode, layout);
 
                 List<ContentElement> contents = new List<ContentElement>();
@@ -620,7 +620,7 @@ namespace Dalronia.Layout.Formatting
             string id = this.FindTemplateName(section, layout, node.Name.LocalNameId);
             if (id != null)
             {
-                return Document2.Relationships[id].GetTarget();
+                return Document2.Relationships[id].GetTargetPart();
             }
             return null;
         }
@@ -728,7 +728,7 @@ namespace Dalronia.Layout.Formatting
                 }
                 footerTag = this.tagNames.Intern(layout + "-footer");
 
-                PackagePart part = Document2.Relationships[id].GetTarget();
+                PackagePart part = Document2.Relationships[id].GetTargetPart();
                 List<ContentElement> contents = new List<ContentElement>();
                 ContentElement footer = new ContentElement(part.XmlContent, this, null, contents, ContentKind.Root, ContentState.Closed);
                 foreach (IXmlNode body in part.XmlContent.Children)

@@ -533,7 +533,7 @@ namespace Dalronia.Layout.Formatting
 
             // The parent's name id is read here without a null check, so a source node at the root
             // would fail.
-            if (HasOnlyChildNamed(element.SourceNode) && element.SourceNode.Parent.Name.NameId == 486544700)
+            if (HasOnlyChildNamed(element.SourceNode) && element.SourceNode.Parent.Name.FullId == 486544700)
             {
                 isOnlyChild = true;
             }
@@ -636,7 +636,7 @@ namespace Dalronia.Layout.Formatting
                 fill = false;
             }
             IXmlNode secondNext = GetSiblingAt(((ElementNode)element.SourceNode), 2);
-            if (secondNext != null && secondNext.Name.TypeId == 512)
+            if (secondNext != null && secondNext.Name.Key == 512)
             {
                 fill = false;
             }
@@ -705,7 +705,7 @@ namespace Dalronia.Layout.Formatting
                 return true;
             }
 
-            switch (node.Name.TypeId)
+            switch (node.Name.Key)
             {
                 case 0:
                 case 3874:
@@ -743,7 +743,7 @@ namespace Dalronia.Layout.Formatting
 
         private bool ShouldCountHeight(IXmlNode node)
         {
-            switch (node.Name.TypeId)
+            switch (node.Name.Key)
             {
                 case 524:
                 case 528:
@@ -866,17 +866,17 @@ namespace Dalronia.Layout.Formatting
             double maxLeft = row.ElementStyle.Get<double>(Dalronia.Numbering.Keys.MarginRight);
             foreach (ElementNode cell in row.Children)
             {
-                int nameId = cell.NameId;
+                int nameId = cell.TokenId;
                 switch (nameId)
                 {
                     case 5436:
-                        if (cell.ElementStyle.values.ContainsKey(Dalronia.Numbering.Keys.BottomOffset.Index) && ((double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.BottomOffset.Index) > maxBottom))
+                        if (cell.ElementStyle.values.ContainsKey(Dalronia.Numbering.Keys.BottomOffset.Id) && ((double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.BottomOffset.Id) > maxBottom))
                         {
-                            maxBottom = (double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.BottomOffset.Index);
+                            maxBottom = (double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.BottomOffset.Id);
                         }
-                        if (cell.ElementStyle.values.ContainsKey(Dalronia.Numbering.Keys.LeftOffset.Index) && ((double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.LeftOffset.Index) > maxLeft))
+                        if (cell.ElementStyle.values.ContainsKey(Dalronia.Numbering.Keys.LeftOffset.Id) && ((double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.LeftOffset.Id) > maxLeft))
                         {
-                            maxLeft = (double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.LeftOffset.Index);
+                            maxLeft = (double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.LeftOffset.Id);
                         }
                         break;
                     default:

@@ -199,7 +199,7 @@ namespace Dalronia.Layout.Formatting {
 		}
 
 		private IMutableSideValues<Border> GetImageBorders(ContentElement context, FormatElement box) {
-			switch (context.SourceNode.Name.NameId) {
+			switch (context.SourceNode.Name.Key) {
 				case 4737:
 					return ReadBorderElements(context.SourceNode, box);
 			}
@@ -216,7 +216,7 @@ namespace Dalronia.Layout.Formatting {
 			Border bottomBorder = new Border(0, new ColorValue(SRgbColorSpace.Instance, new double[3]), BorderStyle.None, false);
 
 			foreach (ElementNode term in context.Children) {
-				switch (term.LocalNameId) {
+				switch (term.TokenId) {
 					case 611:
 						leftBorder = ReadBorder(term);
 						break;
@@ -235,7 +235,7 @@ namespace Dalronia.Layout.Formatting {
 			// Colour attributes are applied after the child elements are read, so they override
 			// the colour that ReadBorder sets on a side.
 			foreach (KeyValuePair<AttributeName, NodeAttribute> entry in context.Attributes) {
-				switch (entry.Key.NameId) {
+				switch (entry.Key.Id) {
 					case 613:
 						leftBorder.Color = ((ColorAttribute) entry.Value).Color;
 						break;

@@ -78,7 +78,7 @@ namespace Dalronia.Layout.Formatting
 			{
 				if (pair.Value.Type == RelationshipType.OfficeDocument)
 				{
-					workbookPart = pair.Value.GetPart();
+					workbookPart = pair.Value.GetTargetPart();
 					break;
 				}
 			}
@@ -148,7 +148,7 @@ namespace Dalronia.Layout.Formatting
 			{
 				if (pair.Value.Type == RelationshipType.SharedStrings)
 				{
-					sharedStrings = (ElementNode)pair.Value.GetPart().XmlContent;
+					sharedStrings = (ElementNode)pair.Value.GetTargetPart().XmlContent;
 				}
 			}
 
@@ -174,7 +174,7 @@ namespace Dalronia.Layout.Formatting
 						{
 							if (pair.Key == relationId && pair.Value.Type == RelationshipType.Worksheet)
 							{
-								sheetPart = pair.Value.GetPart();
+								sheetPart = pair.Value.GetTargetPart();
 							}
 						}
 						// A sheet entry with no matching worksheet relationship is dropped without
@@ -989,11 +989,11 @@ namespace Dalronia.Layout.Formatting
 			{
 				if (pair.Value.Type == RelationshipType.Styles)
 				{
-					stylesNode = (ElementNode)pair.Value.GetPart().XmlContent;
+					stylesNode = (ElementNode)pair.Value.GetTargetPart().XmlContent;
 				}
 				if (pair.Value.Type == RelationshipType.Theme)
 				{
-					themeNode = (ElementNode)pair.Value.GetPart().XmlContent;
+					themeNode = (ElementNode)pair.Value.GetTargetPart().XmlContent;
 				}
 			}
 
