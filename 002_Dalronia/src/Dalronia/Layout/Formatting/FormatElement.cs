@@ -108,7 +108,7 @@ namespace Dalronia.Layout.Formatting
                 r1.Items.Add(gl);
             }
 
-            if (Style.Type == ElementKind.Container && MarkupNode != null && MarkupNode.TypeCode != 5680)
+            if (Style.Type == ElementKind.Container && MarkupNode != null && MarkupNode.TokenId != 5680)
             {
                 if (r1 == null)
                 {
@@ -284,7 +284,7 @@ namespace Dalronia.Layout.Formatting
             {
                 foreach (ElementNode child in MarkupNode.Children)
                 {
-                    if (child.TypeCode == 528)
+                    if (child.TokenId == 528)
                     {
                         var attr = child.Attributes[486542801];
                         if (attr != null && !Options.IsPreliminary)
@@ -583,7 +583,7 @@ namespace Dalronia.Layout.Formatting
             {
                 foreach (ElementNode child in MarkupNode.Children)
                 {
-                    if (child.TypeCode == 528)
+                    if (child.TokenId == 528)
                     {
                         var attr = child.Attributes[486542801];
                         if (attr != null && !Options.IsPreliminary)
@@ -3457,7 +3457,7 @@ namespace Dalronia.Layout.Formatting
             }
             if (MarkupNode != null)
             {
-                switch (MarkupNode.TypeCode)
+                switch (MarkupNode.TokenId)
                 {
                     case 677:
                     case 5436:
@@ -3578,7 +3578,7 @@ namespace Dalronia.Layout.Formatting
             LayoutContext context = Parent.Edges;
             if (MarkupNode != null)
             {
-                if (MarkupNode.TypeCode == 5407)
+                if (MarkupNode.TokenId == 5407)
                 {
                     TextAlignment alignment = MarkupNode.Style.Get<TextAlignment>(Keys.HorizontalAlignment);
                     // Repeat swaps left and right alignment before positioning.

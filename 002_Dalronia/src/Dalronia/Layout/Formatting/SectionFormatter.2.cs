@@ -187,12 +187,12 @@ namespace Dalronia.Layout.Formatting
 					renderMethod = ContentKind.None;
 
 					// Reads properties into the parent's style, then marks that style explicit and
-					// ties it to the parent. Update runs last so it sees the new values.
+					// ties it to the parent. Resolve runs last so it sees the new values.
 					fieldManager.ReadParagraphProperties( element , ( (ElementNode)element.Parent ).Style );
 					( (ElementNode)element.Parent ).Style.Type = ContentScope.Run;
 					( (ElementNode)element.Parent ).Style.IsExplicit = true;
 					( (ElementNode)element.Parent ).Style.Element = (ElementNode)element.Parent;
-					( (ElementNode)element.Parent ).Style.Update();
+					( (ElementNode)element.Parent ).Style.Resolve();
 
 					break;
 				}
@@ -241,7 +241,7 @@ namespace Dalronia.Layout.Formatting
 					fieldManager.ReadRunProperties( element , parentContent , ( (ElementNode)element.Parent ).Style );
 					( (ElementNode)element.Parent ).Style.Element = (ElementNode)element.Parent;
 					( (ElementNode)element.Parent ).Style.IsExplicit = true;
-					( (ElementNode)element.Parent ).Style.Update();
+					( (ElementNode)element.Parent ).Style.Resolve();
 
 					break;
 				}
@@ -708,7 +708,7 @@ namespace Dalronia.Layout.Formatting
 					fieldManager.ReadStyleElement( ( (ElementNode)element.Parent ).Style , element , false );
 					( (ElementNode)element.Parent ).Style.Element = (ElementNode)element.Parent;
 					( (ElementNode)element.Parent ).Style.IsExplicit = true;
-					( (ElementNode)element.Parent ).Style.Update();
+					( (ElementNode)element.Parent ).Style.Resolve();
 
 					break;
 				}
@@ -717,7 +717,7 @@ namespace Dalronia.Layout.Formatting
 				{
 					fieldManager.ReadFormatting( element , ( (ElementNode)element.Parent ).Style );
 					( (ElementNode)element.Parent ).Style.Element = (ElementNode)element.Parent;
-					( (ElementNode)element.Parent ).Style.Update();
+					( (ElementNode)element.Parent ).Style.Resolve();
 					( (ElementNode)element.Parent ).Style.IsExplicit = true;
 
 					notSkippable = true;
@@ -776,7 +776,7 @@ namespace Dalronia.Layout.Formatting
 				{
 					fieldManager.ReadPageProperties( element , ( (ElementNode)element.Parent ).Style );
 					( (ElementNode)element.Parent ).Style.Element = (ElementNode)element.Parent;
-					( (ElementNode)element.Parent ).Style.Update();
+					( (ElementNode)element.Parent ).Style.Resolve();
 					( (ElementNode)element.Parent ).Style.IsExplicit = true;
 
 					notSkippable = true;

@@ -490,7 +490,7 @@ namespace Dalronia.Layout.Formatting
             // and clip are reset.
             if (background.Attributes[486540204] != null)
             {
-                Layout.n413F(((n40E7Attribute)(object)(background.Attributes[486540204])).Color, 1);
+                Layout.SetColor(((n40E7Attribute)(object)(background.Attributes[486540204])).Color, 1);
             }
 
             Layout.n4145(Region2.Margin, 0);
@@ -550,7 +550,7 @@ namespace Dalronia.Layout.Formatting
             Layout.Reset();
             if (style.Get<ColorValue>(Keys.BorderColor) != null)
             {
-                Layout.n413F(style.Get<ColorValue>(Keys.BorderColor), 1);
+                Layout.SetColor(style.Get<ColorValue>(Keys.BorderColor), 1);
             }
             else
             {
@@ -568,7 +568,7 @@ namespace Dalronia.Layout.Formatting
             if (style.Get<ColorValue>(Keys.OutlineColor) != null)
             {
                 ColorValue color = style.Get<ColorValue>(Keys.OutlineColor);
-                Layout.n413F(color, 1);
+                Layout.SetColor(color, 1);
                 return Layout.Create();
             }
             return null;
@@ -576,7 +576,7 @@ namespace Dalronia.Layout.Formatting
 
         private Border2 CreateHighlightDrawing(ContentElement element)
         {
-            Layout.n413F(((ElementNode)element.SourceNode).Style.Get<ColorValue>(Keys.ForeColor), 1);
+            Layout.SetColor(((ElementNode)element.SourceNode).Style.Get<ColorValue>(Keys.ForeColor), 1);
             return Layout.Create();
         }
 
