@@ -42,7 +42,7 @@ namespace Dalronia.Layout.Formatting
         private Dalronia.Xml.IXmlNode separatorNote;
         private Dalronia.Xml.IXmlNode continuationNote;        
        
-        private readonly Dalronia.Collections.TagTable tagNames = new Dalronia.Collections.TagTable(7, true) { n35B9 = true };
+        private readonly Dalronia.Collections.TagTable tagNames = new Dalronia.Collections.TagTable(7, true) { AssignCodes = true };
         private ElementNode pendingRun;
         private Style currentStyle;
         readonly List<Dalronia.Formatting.Contents.Fo.ContentElement> pendingItems = new List<Dalronia.Formatting.Contents.Fo.ContentElement>();
@@ -78,7 +78,7 @@ namespace Dalronia.Layout.Formatting
         /// <summary>
         /// The array has three components, matching sRGB, and all of them start at zero.
         /// </summary>
-        readonly ColorValue defaultColor = new ColorValue((ColorSpace2)SRgbColorSpace.Instance, new double[3]);
+        readonly ColorValue defaultColor = new ColorValue(SRgbColorSpace.Instance, new double[3]);
 
         #endregion
 
