@@ -109,7 +109,7 @@ namespace Dalronia.Layout.Formatting
             {
                 // UserState is cast to PackagePart, so the tree must come from a package part, and
                 // the relationship id must exist in its relationships.
-                PackagePart part = ((PackagePart) node.Tree.UserState).Relationships[attribute.ToString()].ResolvePart();
+                PackagePart part = ((PackagePart) node.Tree.UserState).Relationships[attribute.ToString()].GetTargetPart();
                 switch (part.Type)
                 {
                     case RelationshipType.HtmlChunk:
@@ -177,9 +177,9 @@ namespace Dalronia.Layout.Formatting
                         PackagePart mainPart = null;
                         foreach (KeyValuePair<string, PackageRelationship> pair in package.RootRelationships)
                         {
-                            if (pair.Value.Type == RelationshipType.MainDocument)
+                            if (pair.Value.Type == RelationshipType.OfficeDocument)
                             {
-                                mainPart = pair.Value.ResolvePart();
+                                mainPart = pair.Value.GetTargetPart();
                                 break;
                             }
                         }
@@ -874,9 +874,9 @@ namespace Dalronia.Layout.Formatting
         {
             bool hasBegin = false;
             bool hasEnd = false;
-            if (node.Parent.Name.FullCode == 738202153)
+            if (node.Parent.Name.FullId == 738202153)
             {
-                if (((node.Parent.Parent != null) && (node.Parent.Parent.Name.FullCode == 486539776)) && (node.Parent.Children.IndexOf(node) == (node.Parent.Children.Count - 1)))
+                if (((node.Parent.Parent != null) && (node.Parent.Parent.Name.FullId == 486539776)) && (node.Parent.Children.IndexOf(node) == (node.Parent.Children.Count - 1)))
                 {
                     return true;
                 }
