@@ -34,6 +34,7 @@ namespace Dalronia.Layout.Formatting
     using Border2 = Dalronia.Xml.Styles.Style;
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     using FontFamilyList = Dalronia.Fonts.FontStack;
+    using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
     using NodeAttribute = Dalronia.Xml.IAttribute;
     using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
@@ -133,7 +134,7 @@ namespace Dalronia.Layout.Formatting
             PackagePart fontTable = null;
             foreach (System.Collections.DictionaryEntry entry in this.Document2.Package)
             {
-                if (((PackagePart)entry.Value).Type == ContentType.FontTable)
+                if (((PackagePart)entry.Value).Type == ContentType.WordprocessingContentTypes.FontTable)
                 {
                     fontTable = (PackagePart)entry.Value;
                     break;
