@@ -54,8 +54,8 @@ namespace Dalronia.Layout.Formatting
 
 				case 3874:
 				{
-					if ( fieldManager.HasStyle( ContentScope.Block, element ) )
-						( (ElementNode)element ).Style.BaseStyle = fieldManager.GetStyle( ContentScope.Block, element );
+					if ( fieldManager.HasStyle( ContentScope.Paragraph, element ) )
+						( (ElementNode)element ).Style.BaseStyle = fieldManager.GetStyle( ContentScope.Paragraph, element );
 
 					// Second visit: the parent content was created for this same node, so it now
 					// lays out as a block. The marker is cleared so a later visit of the node does
@@ -865,7 +865,7 @@ namespace Dalronia.Layout.Formatting
 			ElementNode grandGrandParent = (ElementNode)grandParent.Parent;
 			if (grandGrandParent == null)
 				return false;
-			if (grandGrandParent.FullId == 5436)
+			if (grandGrandParent.TokenId == 5436)
 				return true;
 			return false;
 		}

@@ -191,7 +191,7 @@ namespace Dalronia.Layout.Formatting
 
         private void StyleSection(ContentGroups groups)
         {
-            foreach (ContentElement element in groups.n7822.Values)
+            foreach (ContentElement element in groups.Flows.Values)
             {
                 ApplyNodeStyle(element);
             }
@@ -243,7 +243,7 @@ namespace Dalronia.Layout.Formatting
             ElementNode element = (ElementNode)node.SourceNode;
             if (element != null)
             {
-                switch (element.n41FC)
+                switch (element.TokenId)
                 {
                     case 5436:
                         {
@@ -933,7 +933,7 @@ namespace Dalronia.Layout.Formatting
             ContentGroups lastGroup = Sections[Sections.Count - 1];
 
             // All collected note blocks are attached to the last section's body only.
-            ContentElement body = lastGroup.n7822[tagNames.Intern("body")];
+            ContentElement body = lastGroup.Flows[tagNames.Intern("body")];
 
             List<int> ids = new List<int>();
 
@@ -946,7 +946,7 @@ namespace Dalronia.Layout.Formatting
                     Layout2.Reset();
                 }
 
-                List<int> groupIds = CollectNoteIds(group.n7822[tagNames.Intern("body")]);
+                List<int> groupIds = CollectNoteIds(group.Flows[tagNames.Intern("body")]);
 
                 // Ids are de-duplicated across sections, then 0 is added and the list sorted. Note
                 // blocks are therefore attached in ascending id order, with block 0 first.
@@ -1004,7 +1004,7 @@ namespace Dalronia.Layout.Formatting
         }
         private void LinkBodies(ContentGroups groups)
         {
-            ContentElement body = groups.n7822[tagNames.Intern("body")];
+            ContentElement body = groups.Flows[tagNames.Intern("body")];
             List<int> ids = CollectNoteIds(body);
 
             if (ids.Count == 0)

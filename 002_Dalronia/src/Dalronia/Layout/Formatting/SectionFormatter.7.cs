@@ -112,7 +112,7 @@ namespace Dalronia.Layout.Formatting
                         if (style.Get<double>(Keys.LineHeight) > 0)
                             textBuilder.FontSize = HalfValue(style.Get<double>(Keys.LineHeight));
 
-                        textBuilder.FontDescriptor.Style = style.Get<bool>(Keys.Subscript) ? FontStyle.Italic : FontStyle.Regular;
+                        textBuilder.FontDescriptor.Style = style.Get<bool>(Keys.Subscript) ? FontStyle.Italic : FontStyle.Normal;
                         if (textBuilder.FontDescriptor.Style == FontStyle.Italic)
                             key |= FontStyleKind.Italic;
 
@@ -154,7 +154,7 @@ namespace Dalronia.Layout.Formatting
                         if (type.HasValue)
                             textBuilder.FontDescriptor.Type = type.Value ? FontFamilyKind.Primary : FontFamilyKind.Secondary;
 
-                        textBuilder.FontDescriptor.Style = style.Get<bool>(Keys.Italic) ? FontStyle.Italic : FontStyle.Regular;
+                        textBuilder.FontDescriptor.Style = style.Get<bool>(Keys.Italic) ? FontStyle.Italic : FontStyle.Normal;
                         if (textBuilder.FontDescriptor.Style == FontStyle.Italic)
                             key |= FontStyleKind.Italic;
 
