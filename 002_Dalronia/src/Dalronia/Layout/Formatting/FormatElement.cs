@@ -666,7 +666,7 @@ namespace Dalronia.Layout.Formatting
                     }
                     borders[i + 1, 0] = new SideMap<BorderLines.BorderSegment>();
                     borders[i + 1, 1] = new SideMap<BorderLines.BorderSegment>();
-                    Vector location = child.ComputeLocation(origin, LayoutContext.Create(0, Edges.Direction), Edges);
+                    Vector location = child.ComputeLocation(origin, LayoutContext.Create(0, Edges.Axis), Edges);
                     foreach (Side side in SideHelper.All)
                     {
                         Side opposite = SideHelper.Opposite(side);
@@ -796,7 +796,7 @@ namespace Dalronia.Layout.Formatting
             Alignment alignment = new ExtendedAlignment();
             Font font = parentContent.FindFont(text);
             alignment.Fill(font, LayoutContext.Default, CharacterCode.Default, parentContent.Length);
-            LayoutContext context = LayoutContext.Create(0, Edges.Direction);
+            LayoutContext context = LayoutContext.Create(0, Edges.Axis);
             alignment.Anchor = font.Metrics.GetBaseline(CharacterCode.Default, context.Orientation);
             alignment.Metrics = new StyleMetrics(alignment.Anchor, parentContent.Length, context, font);
             // Font units are converted to the run's size. Example: descent -200 in a 1000-unit em
@@ -1283,7 +1283,7 @@ namespace Dalronia.Layout.Formatting
         {
             var style = ((FormatElement)GetParent(ElementKind.Block2)).ElementStyle ?? ((FormatElement)GetParent(ElementKind.Container)).ElementStyle;
             bool rightToLeft = false;
-            if (GetParent(ElementKind.Placeholder) != null && GetParent(ElementKind.Placeholder).Edges.Direction == Justification.Centered && Context is WorkbookLayout)
+            if (GetParent(ElementKind.Placeholder) != null && GetParent(ElementKind.Placeholder).Edges.Axis == Justification.Centered && Context is WorkbookLayout)
             {
                 rightToLeft = true;
             }

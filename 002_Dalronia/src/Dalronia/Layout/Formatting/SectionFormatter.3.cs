@@ -797,10 +797,10 @@ namespace Dalronia.Layout.Formatting
         /// </summary>
         private LayoutContext ResolveOrientation(LayoutContext context, ContentElement element, ContextState state)
         {
-            Justification alignment = context.Alignment;
+            Justification alignment = context.Axis;
             if ((((element != null) && (state != null)) && (state.text != null)) && !this.Items.TryGetValue(element.Id, out alignment))
             {
-                alignment = context.Alignment;
+                alignment = context.Axis;
             }
             if ((element != null) && (element.SourceNode != null))
             {

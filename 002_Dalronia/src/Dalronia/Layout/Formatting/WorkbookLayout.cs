@@ -1438,11 +1438,11 @@ namespace Dalronia.Layout.Formatting
 						switch (styleTXT.Get<CollapseMode>(Keys.ListStyle))
 						{
 							case CollapseMode.Horizontal:
-								return LayoutContext.Create(format.Orientation, format.Justification);
+								return LayoutContext.Create(format.Orientation, format.Axis);
 							case CollapseMode.DownRotated:
-								return LayoutContext.Create(format.Orientation + 90, format.Justification);
+								return LayoutContext.Create(format.Orientation + 90, format.Axis);
 							case CollapseMode.UpRotated:
-								return LayoutContext.Create(format.Orientation - 90, format.Justification);
+								return LayoutContext.Create(format.Orientation - 90, format.Axis);
 						}
 					}
 				}
