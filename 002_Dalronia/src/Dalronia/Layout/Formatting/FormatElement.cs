@@ -3271,7 +3271,7 @@ namespace Dalronia.Layout.Formatting
             {
                 for (int column = 0; column < table.Cells.GetLength(1); column++)
                 {
-                    TableContent.TableCell cell = table.GetCell(row, column, out span);
+                    TableContent.Cell cell = table.GetCell(row, column, out span);
                     if (cell != null)
                     {
                         var cellStyle = ((ElementNode)cell.Element.SourceNode).Style;
@@ -3370,7 +3370,7 @@ namespace Dalronia.Layout.Formatting
                             // above, growing its row span and covering every column it spans.
                             if (!visible.GetValueOrDefault() && visible.HasValue && row != table.HeaderRows)
                             {
-                                TableContent.TableCell above = table.GetCell(row - 1, column, out span);
+                                TableContent.Cell above = table.GetCell(row - 1, column, out span);
                                 if (above != null)
                                 {
                                     above.RowSpan += 1;

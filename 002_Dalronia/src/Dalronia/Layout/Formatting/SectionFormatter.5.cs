@@ -399,15 +399,15 @@ namespace Dalronia.Layout.Formatting
         }
         private List<ElementNode> GetSectionNodes(ContentElement node)
         {
-            TableContent.TableCell cell;
-            cell = (TableContent.TableCell)node.Data;
+            TableContent.Cell cell;
+            cell = (TableContent.Cell)node.Data;
 
             TableContent table;
             table = (TableContent)node.Parent3.Children3;
 
             // A cell spanning one row returns null. The caller then walks up to the ancestor named
             // 5633 for its ratio instead.
-            if (cell.n778F == 1)
+            if (cell.RowSpan == 1)
             {
                 return null;
             }
@@ -416,8 +416,8 @@ namespace Dalronia.Layout.Formatting
             // n7CF0.
             int offset = (cell.n7CEE == Alignment2.n7235) ? table.n7CEF : 0;
 
-            List<ElementNode> nodes = new List<ElementNode>(cell.n778F);
-            for (int i = cell.n61E8; i < cell.n61E8 + cell.n778F; i++)
+            List<ElementNode> nodes = new List<ElementNode>(cell.RowSpan);
+            for (int i = cell.Row; i < cell.Row + cell.RowSpan; i++)
             {
                 nodes.Add((ElementNode)table.n7CF0[i + offset]);
             }

@@ -349,7 +349,7 @@ namespace Dalronia.Layout.Formatting
             {
                 for (int i = 0; i < updater.PendingRows; i++)
                 {
-                    TableContent.TableCell mark = updater.GetCell(i, j, Alignment2.Merged);
+                    TableContent.Cell mark = updater.GetCell(i, j, Alignment2.Merged);
                     if (mark != null && mark.Content != null)
                         ApplyNodeStyle(mark.Content);
                 }
@@ -359,7 +359,7 @@ namespace Dalronia.Layout.Formatting
         private void ApplyCellBorders(ContentElement content)
         {
             TableContent updater = content.Children3 as TableContent;
-            List<TableContent.TableCell> handledMarks = new List<TableContent.TableCell>();
+            List<TableContent.Cell> handledMarks = new List<TableContent.Cell>();
             if (updater == null)
                 return;
             // Rows already closed and rows still pending are both counted, so that the last-row
@@ -382,7 +382,7 @@ namespace Dalronia.Layout.Formatting
             {
                 for (int j = 0; j < columns; j++)
                 {
-                    TableContent.TableCell map = updater.FindCell(i, j, out offset);
+                    TableContent.Cell map = updater.FindCell(i, j, out offset);
 
                     if (map != null)
                     {
@@ -684,7 +684,7 @@ namespace Dalronia.Layout.Formatting
                 int currRow = updater.CurrentRow;
                 int currColumn = updater.CurrentColumn;
 
-                TableContent.TableCell info = updater[currRow, currColumn - 1];
+                TableContent.Cell info = updater[currRow, currColumn - 1];
                 int count = Math.Min(handler.ColumnSpan, updater.Columns - currColumn);
                 info.Span += count;
                 for (int i = 0; i < count; i++)
