@@ -385,7 +385,7 @@ namespace Dalronia.Layout.Formatting
 					table.SetAlignment(Dalronia.Formatting.Contents.Alignment2.Start);
 					// The first row is opened before any cell so that AddCell always has a row to
 					// add to.
-					table.AddRow(null);
+					table.BeginRow(null);
 
 					int lastRow = -1;
 					foreach (Cell cell in range)
@@ -394,7 +394,7 @@ namespace Dalronia.Layout.Formatting
 						// cell, which keeps later cells on their sheet rows.
 						for (int i = 0; i < range.RowsSkipped; i++)
 						{
-							table.AddRow(null);
+							table.BeginRow(null);
 						}
 						if (cell == null)
 						{
@@ -415,7 +415,7 @@ namespace Dalronia.Layout.Formatting
 					}
 					while (table.CurrentRow < lastRow)
 					{
-						table.AddRow(null);
+						table.BeginRow(null);
 					}
 					table.Flush();
 
