@@ -33,6 +33,8 @@ namespace Dalronia.Layout.Formatting
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using Border2 = Dalronia.Xml.Styles.Style;
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
+    using FontFamilyList = Dalronia.Fonts.FontStack;
+    using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
     using NodeAttribute = Dalronia.Xml.IAttribute;
     using ColorAttribute = Dalronia.Xml.Attributes.ColorAttribute;
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
@@ -93,7 +95,7 @@ namespace Dalronia.Layout.Formatting
             if (PageConfig.UseDocumentMetadata)
                 foreach (StyledElement value in properties.Children)
                 {
-                    switch (value.Name.Token)
+                    switch (value.Name.FullId)
                     {
                         case 452990424:
                             PageConfig.TitleMetadata = GetText(value);
@@ -132,7 +134,7 @@ namespace Dalronia.Layout.Formatting
             PackagePart fontTable = null;
             foreach (System.Collections.DictionaryEntry entry in this.Document2.Package)
             {
-                if (((PackagePart)entry.Value).Type == ContentType.FontTable)
+                if (((PackagePart)entry.Value).Type == ContentType.WordprocessingContentTypes.FontTable)
                 {
                     fontTable = (PackagePart)entry.Value;
                     break;
@@ -204,15 +206,15 @@ namespace Dalronia.Layout.Formatting
             var builder = new StringBuilder();
             foreach (StyledElement child in element.Children)
             {
-                if ((child.Token) == 4254)
+                if ((child.TokenId) == 4254)
                 {
                     foreach (StyledElement part in child.Children)
                     {
-                        if (part.Token == 5302)
+                        if (part.TokenId == 5302)
                             builder.Append(part.ToString());
                     }
                 }
-                else if (child.Token == 0)
+                else if (child.TokenId == 0)
                 {
                     builder.Append(ExtractText(child));
                 }
@@ -321,7 +323,7 @@ namespace Dalronia.Layout.Formatting
             // Base geometry uses a zero value with int.MaxValue as the limit.
             Style = new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(boxData, new Geometry.Data(0d, int.MaxValue)), frames, (Geometry.BoxFrame)Geometry.Create(0d, int.MaxValue, false));
             Layout = new Border2.ElementStyleBuilder(null, new Set<Border2>(), null, new Set<BorderRule>());
-            var fontBuilder = new FontDescriptor.FontDescriptorBuilder(descriptors, new FontFamilyList.FontFamilyBuilder(families));
+            var fontBuilder = new FontDescriptor.FontDescriptorBuilder(descriptors, new FontFamilyList.Builder(families));
             // NaN in the data builder leaves that value unset until a style supplies it.
             var dataBuilder = new Geometry.Data.BoxDataBuilder(boxData, new Geometry.Data(double.NaN, int.MaxValue));
             var frameBuilder = new Geometry.BoxFrame.BoxFrameBuilder(dataBuilder, frames, new Geometry.BoxFrame(dataBuilder.BaseStyle, false));
@@ -548,7 +550,7 @@ namespace Dalronia.Layout.Formatting
         {
             ColorValue color = null;
             double red, green, blue;
-            switch (node.Token)
+            switch (node.TokenId)
             {
                 case 4204:
                     NodeAttribute attribute = node.Attributes[5856];

@@ -108,7 +108,7 @@ namespace Dalronia.Layout.Formatting
                 r1.Items.Add(gl);
             }
 
-            if (Style.Type == ElementKind.Container && MarkupNode != null && MarkupNode.TypeCode != 5680)
+            if (Style.Type == ElementKind.Container && MarkupNode != null && MarkupNode.TokenId != 5680)
             {
                 if (r1 == null)
                 {
@@ -284,7 +284,7 @@ namespace Dalronia.Layout.Formatting
             {
                 foreach (ElementNode child in MarkupNode.Children)
                 {
-                    if (child.TypeCode == 528)
+                    if (child.TokenId == 528)
                     {
                         var attr = child.Attributes[486542801];
                         if (attr != null && !Options.IsPreliminary)
@@ -583,7 +583,7 @@ namespace Dalronia.Layout.Formatting
             {
                 foreach (ElementNode child in MarkupNode.Children)
                 {
-                    if (child.TypeCode == 528)
+                    if (child.TokenId == 528)
                     {
                         var attr = child.Attributes[486542801];
                         if (attr != null && !Options.IsPreliminary)
@@ -666,7 +666,7 @@ namespace Dalronia.Layout.Formatting
                     }
                     borders[i + 1, 0] = new SideMap<BorderLines.BorderSegment>();
                     borders[i + 1, 1] = new SideMap<BorderLines.BorderSegment>();
-                    Vector location = child.ComputeLocation(origin, LayoutContext.Create(0, Edges.Direction), Edges);
+                    Vector location = child.ComputeLocation(origin, LayoutContext.Create(0, Edges.Axis), Edges);
                     foreach (Side side in SideHelper.All)
                     {
                         Side opposite = SideHelper.Opposite(side);
@@ -796,7 +796,7 @@ namespace Dalronia.Layout.Formatting
             Alignment alignment = new ExtendedAlignment();
             Font font = parentContent.FindFont(text);
             alignment.Fill(font, LayoutContext.Default, CharacterCode.Default, parentContent.Length);
-            LayoutContext context = LayoutContext.Create(0, Edges.Direction);
+            LayoutContext context = LayoutContext.Create(0, Edges.Axis);
             alignment.Anchor = font.Metrics.GetBaseline(CharacterCode.Default, context.Orientation);
             alignment.Metrics = new StyleMetrics(alignment.Anchor, parentContent.Length, context, font);
             // Font units are converted to the run's size. Example: descent -200 in a 1000-unit em
@@ -1283,7 +1283,7 @@ namespace Dalronia.Layout.Formatting
         {
             var style = ((FormatElement)GetParent(ElementKind.Block2)).ElementStyle ?? ((FormatElement)GetParent(ElementKind.Container)).ElementStyle;
             bool rightToLeft = false;
-            if (GetParent(ElementKind.Placeholder) != null && GetParent(ElementKind.Placeholder).Edges.Direction == Justification.Centered && Context is WorkbookLayout)
+            if (GetParent(ElementKind.Placeholder) != null && GetParent(ElementKind.Placeholder).Edges.Axis == Justification.Centered && Context is WorkbookLayout)
             {
                 rightToLeft = true;
             }
@@ -3267,11 +3267,11 @@ namespace Dalronia.Layout.Formatting
                 table.RowHeights[i] = null;
             }
             int span;
-            for (int row = 0; row < table.Cells.GetLength(0); row++)
+            for (int row = 0; row < table.Cells.RowCount; row++)
             {
-                for (int column = 0; column < table.Cells.GetLength(1); column++)
+                for (int column = 0; column < table.Cells.Columns; column++)
                 {
-                    TableContent.TableCell cell = table.GetCell(row, column, out span);
+                    TableContent.Cell cell = table.GetCell(row, column, out span);
                     if (cell != null)
                     {
                         var cellStyle = ((ElementNode)cell.Element.SourceNode).Style;
@@ -3308,7 +3308,7 @@ namespace Dalronia.Layout.Formatting
                             }
                             if (IsBorderMissing(cellStyle, out endBorder, Keys.BorderRightStyle))
                             {
-                                if (column == table.Cells.GetLength(1) - 1)
+                                if (column == table.Cells.Columns - 1)
                                 {
                                     if (IsBorderMissing(cellStyle, out endBorder, Keys.CornerRadius) && IsBorderMissing(cellStyle, out endBorder, Keys.EdgeRight) && IsBorderMissing(cellStyle, out endBorder, Keys.FrameRight))
                                     {
@@ -3322,7 +3322,7 @@ namespace Dalronia.Layout.Formatting
                             }
                             if (endBorder == null || endBorder.Style == BorderStyle.Empty)
                             {
-                                IsBorderMissing(cellStyle, out endBorder, column == table.Cells.GetLength(1) - 1 ? Keys.BorderRight : Keys.BorderStart);
+                                IsBorderMissing(cellStyle, out endBorder, column == table.Cells.Columns - 1 ? Keys.BorderRight : Keys.BorderStart);
                             }
                             if (IsBorderMissing(cellStyle, out beforeBorder, Keys.BorderLeftStyle))
                             {
@@ -3344,7 +3344,7 @@ namespace Dalronia.Layout.Formatting
                             }
                             if (IsBorderMissing(cellStyle, out afterBorder, Keys.BorderBottomStyle))
                             {
-                                if (row == table.Cells.GetLength(0) - 1)
+                                if (row == table.Cells.RowCount - 1)
                                 {
                                     if (IsBorderMissing(cellStyle, out afterBorder, Keys.Frame) && IsBorderMissing(cellStyle, out afterBorder, Keys.EdgeLeft) && IsBorderMissing(cellStyle, out afterBorder, Keys.FrameLeft))
                                     {
@@ -3358,7 +3358,7 @@ namespace Dalronia.Layout.Formatting
                             }
                             if (afterBorder == null || afterBorder.Style == BorderStyle.Empty)
                             {
-                                IsBorderMissing(cellStyle, out afterBorder, row == table.Cells.GetLength(0) - 1 ? Keys.BorderLeft : Keys.BorderEnd);
+                                IsBorderMissing(cellStyle, out afterBorder, row == table.Cells.RowCount - 1 ? Keys.BorderLeft : Keys.BorderEnd);
                             }
                             SideMap<Border> borders = SideMap<Border>.FromStartEnd(Edges, beforeBorder ?? Border.Empty, afterBorder ?? Border.Empty, startBorder ?? Border.Empty, endBorder ?? Border.Empty);
                             table.Cells[row, column] = new TableContent.CellBorder(borders);
@@ -3370,7 +3370,7 @@ namespace Dalronia.Layout.Formatting
                             // above, growing its row span and covering every column it spans.
                             if (!visible.GetValueOrDefault() && visible.HasValue && row != table.HeaderRows)
                             {
-                                TableContent.TableCell above = table.GetCell(row - 1, column, out span);
+                                TableContent.Cell above = table.GetCell(row - 1, column, out span);
                                 if (above != null)
                                 {
                                     above.RowSpan += 1;
@@ -3457,7 +3457,7 @@ namespace Dalronia.Layout.Formatting
             }
             if (MarkupNode != null)
             {
-                switch (MarkupNode.TypeCode)
+                switch (MarkupNode.TokenId)
                 {
                     case 677:
                     case 5436:
@@ -3578,7 +3578,7 @@ namespace Dalronia.Layout.Formatting
             LayoutContext context = Parent.Edges;
             if (MarkupNode != null)
             {
-                if (MarkupNode.TypeCode == 5407)
+                if (MarkupNode.TokenId == 5407)
                 {
                     TextAlignment alignment = MarkupNode.Style.Get<TextAlignment>(Keys.HorizontalAlignment);
                     // Repeat swaps left and right alignment before positioning.

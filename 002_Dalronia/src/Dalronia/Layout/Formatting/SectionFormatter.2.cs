@@ -54,8 +54,8 @@ namespace Dalronia.Layout.Formatting
 
 				case 3874:
 				{
-					if ( fieldManager.HasStyle( ContentScope.Block, element ) )
-						( (ElementNode)element ).Style.BaseStyle = fieldManager.GetStyle( ContentScope.Block, element );
+					if ( fieldManager.HasStyle( ContentScope.Paragraph, element ) )
+						( (ElementNode)element ).Style.BaseStyle = fieldManager.GetStyle( ContentScope.Paragraph, element );
 
 					// Second visit: the parent content was created for this same node, so it now
 					// lays out as a block. The marker is cleared so a later visit of the node does
@@ -100,7 +100,7 @@ namespace Dalronia.Layout.Formatting
 					if ( ( (ElementNode)element ).SelectSingleNode( new int[] { 486543359, 486543774, 486545141 } ) != null )
 					{
 						int index = element.Parent.Children.IndexOf( element );
-						if ( index < element.Parent.Children.Count - 1 && element.Parent.Children[index + 1].Name.LocalId == 5407 )
+						if ( index < element.Parent.Children.Count - 1 && element.Parent.Children[index + 1].Name.LocalNameId == 5407 )
 							break;
 
 						notSkippable = true;
@@ -187,12 +187,12 @@ namespace Dalronia.Layout.Formatting
 					renderMethod = ContentKind.None;
 
 					// Reads properties into the parent's style, then marks that style explicit and
-					// ties it to the parent. Update runs last so it sees the new values.
+					// ties it to the parent. Resolve runs last so it sees the new values.
 					fieldManager.ReadParagraphProperties( element , ( (ElementNode)element.Parent ).Style );
 					( (ElementNode)element.Parent ).Style.Type = ContentScope.Run;
 					( (ElementNode)element.Parent ).Style.IsExplicit = true;
 					( (ElementNode)element.Parent ).Style.Element = (ElementNode)element.Parent;
-					( (ElementNode)element.Parent ).Style.Update();
+					( (ElementNode)element.Parent ).Style.Resolve();
 
 					break;
 				}
@@ -241,7 +241,7 @@ namespace Dalronia.Layout.Formatting
 					fieldManager.ReadRunProperties( element , parentContent , ( (ElementNode)element.Parent ).Style );
 					( (ElementNode)element.Parent ).Style.Element = (ElementNode)element.Parent;
 					( (ElementNode)element.Parent ).Style.IsExplicit = true;
-					( (ElementNode)element.Parent ).Style.Update();
+					( (ElementNode)element.Parent ).Style.Resolve();
 
 					break;
 				}
@@ -348,7 +348,7 @@ namespace Dalronia.Layout.Formatting
 
 					// Under a great-grandparent of 2296 or 2465 grouping is always turned off.
 					// This assumes three ancestors exist.
-					if ( element.Parent.Parent.Parent.Name.LocalId == 2296 || element.Parent.Parent.Parent.Name.LocalId == 2465 )
+					if ( element.Parent.Parent.Parent.Name.LocalNameId == 2296 || element.Parent.Parent.Parent.Name.LocalNameId == 2465 )
 						grouped = false;
 
 					if ( grouped )
@@ -398,7 +398,7 @@ namespace Dalronia.Layout.Formatting
 					{
 						foreach ( ElementNode option in options.Children )
 						{
-							switch ( option.Name.LocalId )
+							switch ( option.Name.LocalNameId )
 							{
 								case 6041:
 								case 6044:
@@ -410,7 +410,7 @@ namespace Dalronia.Layout.Formatting
 						}
 					}
 
-					if ( element.Parent.Parent.Parent.Name.LocalId == 2296 || element.Parent.Parent.Parent.Name.LocalId == 2465 )
+					if ( element.Parent.Parent.Parent.Name.LocalNameId == 2296 || element.Parent.Parent.Parent.Name.LocalNameId == 2465 )
 					{
 						if ( options != null )
 						{
@@ -708,7 +708,7 @@ namespace Dalronia.Layout.Formatting
 					fieldManager.ReadStyleElement( ( (ElementNode)element.Parent ).Style , element , false );
 					( (ElementNode)element.Parent ).Style.Element = (ElementNode)element.Parent;
 					( (ElementNode)element.Parent ).Style.IsExplicit = true;
-					( (ElementNode)element.Parent ).Style.Update();
+					( (ElementNode)element.Parent ).Style.Resolve();
 
 					break;
 				}
@@ -717,7 +717,7 @@ namespace Dalronia.Layout.Formatting
 				{
 					fieldManager.ReadFormatting( element , ( (ElementNode)element.Parent ).Style );
 					( (ElementNode)element.Parent ).Style.Element = (ElementNode)element.Parent;
-					( (ElementNode)element.Parent ).Style.Update();
+					( (ElementNode)element.Parent ).Style.Resolve();
 					( (ElementNode)element.Parent ).Style.IsExplicit = true;
 
 					notSkippable = true;
@@ -776,7 +776,7 @@ namespace Dalronia.Layout.Formatting
 				{
 					fieldManager.ReadPageProperties( element , ( (ElementNode)element.Parent ).Style );
 					( (ElementNode)element.Parent ).Style.Element = (ElementNode)element.Parent;
-					( (ElementNode)element.Parent ).Style.Update();
+					( (ElementNode)element.Parent ).Style.Resolve();
 					( (ElementNode)element.Parent ).Style.IsExplicit = true;
 
 					notSkippable = true;
@@ -865,7 +865,7 @@ namespace Dalronia.Layout.Formatting
 			ElementNode grandGrandParent = (ElementNode)grandParent.Parent;
 			if (grandGrandParent == null)
 				return false;
-			if (grandGrandParent.FullId == 5436)
+			if (grandGrandParent.TokenId == 5436)
 				return true;
 			return false;
 		}

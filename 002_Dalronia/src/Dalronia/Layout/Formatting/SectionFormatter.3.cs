@@ -109,7 +109,7 @@ namespace Dalronia.Layout.Formatting
             {
                 // UserState is cast to PackagePart, so the tree must come from a package part, and
                 // the relationship id must exist in its relationships.
-                PackagePart part = ((PackagePart) node.Tree.UserState).Relationships[attribute.ToString()].ResolvePart();
+                PackagePart part = ((PackagePart) node.Tree.UserState).Relationships[attribute.ToString()].GetTargetPart();
                 switch (part.Type)
                 {
                     case RelationshipType.HtmlChunk:
@@ -177,9 +177,9 @@ namespace Dalronia.Layout.Formatting
                         PackagePart mainPart = null;
                         foreach (KeyValuePair<string, PackageRelationship> pair in package.RootRelationships)
                         {
-                            if (pair.Value.Type == RelationshipType.MainDocument)
+                            if (pair.Value.Type == RelationshipType.OfficeDocument)
                             {
-                                mainPart = pair.Value.ResolvePart();
+                                mainPart = pair.Value.GetTargetPart();
                                 break;
                             }
                         }
@@ -384,7 +384,7 @@ namespace Dalronia.Layout.Formatting
         /// </summary>
         public override bool TryIsEmpty(ContentElement element, out bool isEmpty)
         {
-            if ((element.SourceNode.Name.LocalName.Index == 5302) && (element.SourceNode.Children.Count != 0))
+            if ((element.SourceNode.Name.LocalName.Id == 5302) && (element.SourceNode.Children.Count != 0))
             {
                 XmlText text = element.SourceNode.Children[0] as XmlText;
                 if ((text != null) && text.IsFieldCode(string.Empty))
@@ -414,7 +414,7 @@ namespace Dalronia.Layout.Formatting
 
         public override string GetDisplayName(ContentElement element)
         {
-            if ((element.SourceNode.Name.LocalName.Index == 5302) && (element.SourceNode.Children.Count != 0))
+            if ((element.SourceNode.Name.LocalName.Id == 5302) && (element.SourceNode.Children.Count != 0))
             {
                 // Data picks which child text holds the field code; null means the first child.
                 XmlText field = element.SourceNode.Children[(int) (element.Data ?? 0)] as XmlText;
@@ -592,7 +592,7 @@ namespace Dalronia.Layout.Formatting
             {
                 return ((TextElement) element.SourceNode).Text;
             }
-            switch (element.SourceNode.Name.LocalName.Index)
+            switch (element.SourceNode.Name.LocalName.Id)
             {
                 case 1:
                     return ((XmlText) element.SourceNode).Text;
@@ -655,7 +655,7 @@ namespace Dalronia.Layout.Formatting
             {
                 return false;
             }
-            switch (element.SourceNode.Name.LocalName.Index)
+            switch (element.SourceNode.Name.LocalName.Id)
             {
                 case 1213:
                 case 2384:
@@ -726,7 +726,7 @@ namespace Dalronia.Layout.Formatting
                         return new FormatElement(this, WmlElementDescriptor.InlineShape, parent, element, this.ResolveOrientation(parent.Edges, element, state), state);
 
                     case ContentKind.Image:
-                        switch (element.SourceNode.Name.LocalName.Index)
+                        switch (element.SourceNode.Name.LocalName.Id)
                         {
                             case 1213:
                             case 2384:
@@ -797,14 +797,14 @@ namespace Dalronia.Layout.Formatting
         /// </summary>
         private LayoutContext ResolveOrientation(LayoutContext context, ContentElement element, ContextState state)
         {
-            Justification alignment = context.Alignment;
+            Justification alignment = context.Axis;
             if ((((element != null) && (state != null)) && (state.text != null)) && !this.Items.TryGetValue(element.Id, out alignment))
             {
-                alignment = context.Alignment;
+                alignment = context.Axis;
             }
             if ((element != null) && (element.SourceNode != null))
             {
-                switch (element.SourceNode.Name.LocalName.Index)
+                switch (element.SourceNode.Name.LocalName.Id)
                 {
                     case 5436:
                     {
@@ -825,7 +825,7 @@ namespace Dalronia.Layout.Formatting
                         AttributeNameTable table = this.Options.NameTable;
                         // Vertical writing mode rotates one way, or the other when text direction
                         // type is 2.
-                        if (((node.Name.LocalName.Index == 5468) && (table.WritingMode.GetValue(node) != null)) && (table.WritingMode.GetValue(node).Type == 1))
+                        if (((node.Name.LocalName.Id == 5468) && (table.WritingMode.GetValue(node) != null)) && (table.WritingMode.GetValue(node).Type == 1))
                         {
                             if ((table.TextDirection.GetValue(node) != null) && (table.TextDirection.GetValue(node).Type == 2))
                             {
@@ -874,9 +874,9 @@ namespace Dalronia.Layout.Formatting
         {
             bool hasBegin = false;
             bool hasEnd = false;
-            if (node.Parent.Name.FullCode == 738202153)
+            if (node.Parent.Name.FullId == 738202153)
             {
-                if (((node.Parent.Parent != null) && (node.Parent.Parent.Name.FullCode == 486539776)) && (node.Parent.Children.IndexOf(node) == (node.Parent.Children.Count - 1)))
+                if (((node.Parent.Parent != null) && (node.Parent.Parent.Name.FullId == 486539776)) && (node.Parent.Children.IndexOf(node) == (node.Parent.Children.Count - 1)))
                 {
                     return true;
                 }
@@ -910,7 +910,7 @@ namespace Dalronia.Layout.Formatting
         private ContentElement TrimTrailingFieldRuns(ContentElement element)
         {
             ContentElement holder = null;
-            if ((((IXmlNode) element).Name != null) && (((IXmlNode) element).Name.LocalName.Index == 4654))
+            if ((((IXmlNode) element).Name != null) && (((IXmlNode) element).Name.LocalName.Id == 4654))
             {
                 return this.GetTrailingFieldRun(element);
             }
@@ -925,7 +925,7 @@ namespace Dalronia.Layout.Formatting
                 {
                     holder = this.TrimTrailingFieldRuns(child);
                 }
-                if ((child.SourceNode == null) || (((IXmlNode) child).Name.LocalName.Index != 4654))
+                if ((child.SourceNode == null) || (((IXmlNode) child).Name.LocalName.Id != 4654))
                 {
                     list.Add(child);
                 }

@@ -6,6 +6,7 @@ namespace Dalronia.Layout.Formatting
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using EdgeValues = Dalronia.Formatting.EdgeValues;
     using Dalronia;
     using Dalronia.Charting;
     using Dalronia.Collections;
@@ -574,9 +575,9 @@ namespace Dalronia.Layout.Formatting
                     // "default-header".
                     layout = "default";
                 }
-                headerTag = this.tagNames.GetTag(layout + "-header");
+                headerTag = this.tagNames.Intern(layout + "-header");
 
-                PackagePart part = Document2.Relationships[id].GetTarget();
+                PackagePart part = Document2.Relationships[id].GetTargetPart();
                 PackagePart template = this.FindTemplate(headerNode, layout);
 
                 List<ContentElement> contents = new List<ContentElement>();
@@ -619,7 +620,7 @@ namespace Dalronia.Layout.Formatting
             string id = this.FindTemplateName(section, layout, node.Name.LocalNameId);
             if (id != null)
             {
-                return Document2.Relationships[id].GetTarget();
+                return Document2.Relationships[id].GetTargetPart();
             }
             return null;
         }
@@ -725,9 +726,9 @@ namespace Dalronia.Layout.Formatting
                 {
                     layout = "default";
                 }
-                footerTag = this.tagNames.GetTag(layout + "-footer");
+                footerTag = this.tagNames.Intern(layout + "-footer");
 
-                PackagePart part = Document2.Relationships[id].GetTarget();
+                PackagePart part = Document2.Relationships[id].GetTargetPart();
                 List<ContentElement> contents = new List<ContentElement>();
                 ContentElement footer = new ContentElement(part.XmlContent, this, null, contents, ContentKind.Root, ContentState.Closed);
                 foreach (IXmlNode body in part.XmlContent.Children)
@@ -817,8 +818,8 @@ namespace Dalronia.Layout.Formatting
             }
 
             TagMap<Tag, ContentSource> sources = new TagMap<Tag, ContentSource>();
-            ContentSource body = new ContentSource(this.tagNames.GetTag("body"), new EdgeValues(0.0, 0.0, 0.0, 0.0), Edges.Fill);
-            sources.Add(this.tagNames.GetTag("body"), body);
+            ContentSource body = new ContentSource(this.tagNames.Intern("body"), new EdgeValues(0.0, 0.0, 0.0, 0.0), Edges.Fill);
+            sources.Add(this.tagNames.Intern("body"), body);
             List<FlowMarker> flow = new List<FlowMarker>();
             if (headerTag != null)
             {
@@ -857,7 +858,7 @@ namespace Dalronia.Layout.Formatting
             }
             // Body is added last, after header and footer, so those regions are placed before the
             // body fills what remains.
-            flow.Add(new FlowMarker(this.tagNames.GetTag("body"), body));
+            flow.Add(new FlowMarker(this.tagNames.Intern("body"), body));
             return new ContentPage(pageBox, margins, sources, flow) { PageElement = page };
         }
 

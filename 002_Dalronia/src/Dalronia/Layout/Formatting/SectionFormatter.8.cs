@@ -78,7 +78,7 @@ namespace Dalronia.Layout.Formatting
             // flow direction.
             LayoutContext edges = (format.Parent ?? format).Edges;
 
-            if (format.Style.IsAbsolute)
+            if (format.Style.IsPositioned)
             {
                 return SideMap<Dalronia.Formatting.Margin>.FromStartEnd(
                     edges,
@@ -191,7 +191,7 @@ namespace Dalronia.Layout.Formatting
                 alignment = ((ElementNode)element.SourceNode).ElementStyle.Get<Dalronia.Numbering.Alignment2>(Dalronia.Numbering.Keys.HorizontalAlignment);
             }
 
-            if (!format.Style.IsAbsolute)
+            if (!format.Style.IsPositioned)
             {
                 switch (alignment)
                 {
@@ -391,7 +391,7 @@ namespace Dalronia.Layout.Formatting
 
             if (current == null)
             {
-                return ComputeFallbackMargin(format.Style.IsAbsolute, format.Style.IsVertical, edges);
+                return ComputeFallbackMargin(format.Style.IsPositioned, format.Style.IsVertical, edges);
             }
             else
             {
@@ -406,7 +406,7 @@ namespace Dalronia.Layout.Formatting
             }
             if (found == null)
             {
-                return ComputeFallbackMargin(format.Style.IsAbsolute, format.Style.IsVertical, edges);
+                return ComputeFallbackMargin(format.Style.IsPositioned, format.Style.IsVertical, edges);
             }
             else
             {
@@ -423,7 +423,7 @@ namespace Dalronia.Layout.Formatting
             }
             if (found == null)
             {
-                return ComputeFallbackMargin(format.Style.IsAbsolute, format.Style.IsVertical, edges);
+                return ComputeFallbackMargin(format.Style.IsPositioned, format.Style.IsVertical, edges);
             }
             else
             {
@@ -447,7 +447,7 @@ namespace Dalronia.Layout.Formatting
                 {
                     fourth = (((Dalronia.Xml.Attributes.LengthAttribute)current.Attributes[361]).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) / (double)12700);
                 }
-                if (format.Style.IsAbsolute)
+                if (format.Style.IsPositioned)
                 {
                     // Absolute elements take all four values as plain lengths. Otherwise the two
                     // values on the flow axis become stacked margins with a priority of
@@ -533,7 +533,7 @@ namespace Dalronia.Layout.Formatting
 
             // The parent's name id is read here without a null check, so a source node at the root
             // would fail.
-            if (HasOnlyChildNamed(element.SourceNode) && element.SourceNode.Parent.Name.NameId == 486544700)
+            if (HasOnlyChildNamed(element.SourceNode) && element.SourceNode.Parent.Name.FullId == 486544700)
             {
                 isOnlyChild = true;
             }
@@ -636,7 +636,7 @@ namespace Dalronia.Layout.Formatting
                 fill = false;
             }
             IXmlNode secondNext = GetSiblingAt(((ElementNode)element.SourceNode), 2);
-            if (secondNext != null && secondNext.Name.TypeId == 512)
+            if (secondNext != null && secondNext.Name.Key == 512)
             {
                 fill = false;
             }
@@ -705,7 +705,7 @@ namespace Dalronia.Layout.Formatting
                 return true;
             }
 
-            switch (node.Name.TypeId)
+            switch (node.Name.Key)
             {
                 case 0:
                 case 3874:
@@ -743,7 +743,7 @@ namespace Dalronia.Layout.Formatting
 
         private bool ShouldCountHeight(IXmlNode node)
         {
-            switch (node.Name.TypeId)
+            switch (node.Name.Key)
             {
                 case 524:
                 case 528:
@@ -788,7 +788,7 @@ namespace Dalronia.Layout.Formatting
         {
             // Page styles always get cell padding when paddings are on, before the name-based
             // choices below.
-            if (withPaddings && format.Style.styleType == Dalronia.Formatting.Layout.ContentKind.Page)
+            if (withPaddings && format.Style.Type == Dalronia.Formatting.Layout.ContentKind.Page)
             {
                 return GetCellPadding(element, format);
             }
@@ -866,17 +866,17 @@ namespace Dalronia.Layout.Formatting
             double maxLeft = row.ElementStyle.Get<double>(Dalronia.Numbering.Keys.MarginRight);
             foreach (ElementNode cell in row.Children)
             {
-                int nameId = cell.NameId;
+                int nameId = cell.TokenId;
                 switch (nameId)
                 {
                     case 5436:
-                        if (cell.ElementStyle.values.ContainsKey(Dalronia.Numbering.Keys.BottomOffset.Index) && ((double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.BottomOffset.Index) > maxBottom))
+                        if (cell.ElementStyle.values.ContainsKey(Dalronia.Numbering.Keys.BottomOffset.Id) && ((double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.BottomOffset.Id) > maxBottom))
                         {
-                            maxBottom = (double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.BottomOffset.Index);
+                            maxBottom = (double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.BottomOffset.Id);
                         }
-                        if (cell.ElementStyle.values.ContainsKey(Dalronia.Numbering.Keys.LeftOffset.Index) && ((double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.LeftOffset.Index) > maxLeft))
+                        if (cell.ElementStyle.values.ContainsKey(Dalronia.Numbering.Keys.LeftOffset.Id) && ((double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.LeftOffset.Id) > maxLeft))
                         {
-                            maxLeft = (double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.LeftOffset.Index);
+                            maxLeft = (double)cell.ElementStyle.values.Get(Dalronia.Numbering.Keys.LeftOffset.Id);
                         }
                         break;
                     default:

@@ -42,7 +42,7 @@ namespace Dalronia.Layout.Formatting
         private Dalronia.Xml.IXmlNode separatorNote;
         private Dalronia.Xml.IXmlNode continuationNote;        
        
-        private readonly Dalronia.Collections.TagTable tagNames = new Dalronia.Collections.TagTable(7, true) { n35B9 = true };
+        private readonly Dalronia.Collections.TagTable tagNames = new Dalronia.Collections.TagTable(7, true) { AssignCodes = true };
         private ElementNode pendingRun;
         private Style currentStyle;
         readonly List<Dalronia.Formatting.Contents.Fo.ContentElement> pendingItems = new List<Dalronia.Formatting.Contents.Fo.ContentElement>();
@@ -78,7 +78,7 @@ namespace Dalronia.Layout.Formatting
         /// <summary>
         /// The array has three components, matching sRGB, and all of them start at zero.
         /// </summary>
-        readonly ColorValue defaultColor = new ColorValue((ColorSpace2)SRgbColorSpace.Instance, new double[3]);
+        readonly ColorValue defaultColor = new ColorValue(SRgbColorSpace.Instance, new double[3]);
 
         #endregion
 
@@ -170,7 +170,7 @@ namespace Dalronia.Layout.Formatting
         {
             // Only the two local-name codes below count as static content. Every other code
             // returns false, including the one listed explicitly.
-            switch (element.SourceNode.Name.LocalName.n342A)
+            switch (element.SourceNode.Name.LocalName.Id)
             {
                 case 512:
                     return false;
@@ -192,7 +192,7 @@ namespace Dalronia.Layout.Formatting
             // For nodes with this local-name code, the element that Columns maps the node to is
             // expanded in place as if it appeared here. A null result adds nothing. The call is
             // recursive, so a referenced element with the same code is expanded in turn.
-            if (node.Name.LocalName.n342A == 2236)
+            if (node.Name.LocalName.Id == 2236)
             {
                 IXmlNode element = Columns.GetElement(node);
                 if (element != null)

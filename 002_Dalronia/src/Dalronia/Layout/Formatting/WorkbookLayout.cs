@@ -27,6 +27,7 @@ using Alignment2 = Dalronia.Numbering.Alignment2;
 using Border = Dalronia.Formatting.Border;
 using BorderStyle = Dalronia.Formatting.BorderStyle;
 using Style = Dalronia.Numbering.Style;
+using FontFamilyList = Dalronia.Fonts.FontStack;
 using StyleBorder = Dalronia.Styling.Border;
 using StyleFont = Dalronia.Styling.Font;
 using ValueType = Dalronia.Spreadsheet.Formulas.ValueType;
@@ -55,7 +56,7 @@ namespace Dalronia.Layout.Formatting
 		internal Dictionary<int, ElementNode> NodesById;
 		private ContentFactory contentFactory;
 		private FontResolver fontResolver;
-		private readonly TagTable tags = new TagTable(1, true) { AutoCreate = true };
+		private readonly TagTable tags = new TagTable(1, true) { AssignCodes = true };
 		private StyleSheet styleSheet = new StyleSheet();
 		private readonly List<CellGrid> sheets = new List<CellGrid>();
 
@@ -77,7 +78,7 @@ namespace Dalronia.Layout.Formatting
 			{
 				if (pair.Value.Type == RelationshipType.OfficeDocument)
 				{
-					workbookPart = pair.Value.GetPart();
+					workbookPart = pair.Value.GetTargetPart();
 					break;
 				}
 			}
@@ -147,7 +148,7 @@ namespace Dalronia.Layout.Formatting
 			{
 				if (pair.Value.Type == RelationshipType.SharedStrings)
 				{
-					sharedStrings = (ElementNode)pair.Value.GetPart().XmlContent;
+					sharedStrings = (ElementNode)pair.Value.GetTargetPart().XmlContent;
 				}
 			}
 
@@ -173,7 +174,7 @@ namespace Dalronia.Layout.Formatting
 						{
 							if (pair.Key == relationId && pair.Value.Type == RelationshipType.Worksheet)
 							{
-								sheetPart = pair.Value.GetPart();
+								sheetPart = pair.Value.GetTargetPart();
 							}
 						}
 						// A sheet entry with no matching worksheet relationship is dropped without
@@ -332,10 +333,10 @@ namespace Dalronia.Layout.Formatting
 					double bottom = sheet.Layout.Margins[Side.Bottom] + sheet.Layout.Page.Get(Side.Bottom) - sheet.Layout.Page.Get(Side.Bottom) * 100d / sheet.Layout.Scale;
 					rect = new EdgeValues(sheet.Layout.Margins[Side.Left], bottom, right, sheet.Layout.Margins[Side.Top]);
 				}
-				ContentSource body = new ContentSource(tags.Register("body"), rect, Edges.Fill);
+				ContentSource body = new ContentSource(tags.Intern("body"), rect, Edges.Fill);
 				TagMap<Tag, ContentElement> areaContents = new TagMap<Tag, ContentElement>(7);
-				markers.Add(new FlowMarker(tags.Register("body"), body));
-				areas.Add(tags.Register("body"), body);
+				markers.Add(new FlowMarker(tags.Intern("body"), body));
+				areas.Add(tags.Intern("body"), body);
 
 				// The pages get zero margins here because the body rectangle already includes the
 				// sheet margins.
@@ -348,7 +349,7 @@ namespace Dalronia.Layout.Formatting
 				}
 				// The body area is bound to zeroContent, which collects every page table built in
 				// the loop below.
-				sheetData.Areas.Add(tags.Register("body"), zeroContent);
+				sheetData.Areas.Add(tags.Intern("body"), zeroContent);
 
 				Sections.Add(sheetData);
 
@@ -384,7 +385,7 @@ namespace Dalronia.Layout.Formatting
 					table.SetAlignment(Dalronia.Formatting.Contents.Alignment2.Start);
 					// The first row is opened before any cell so that AddCell always has a row to
 					// add to.
-					table.AddRow(null);
+					table.BeginRow(null);
 
 					int lastRow = -1;
 					foreach (Cell cell in range)
@@ -393,7 +394,7 @@ namespace Dalronia.Layout.Formatting
 						// cell, which keeps later cells on their sheet rows.
 						for (int i = 0; i < range.RowsSkipped; i++)
 						{
-							table.AddRow(null);
+							table.BeginRow(null);
 						}
 						if (cell == null)
 						{
@@ -414,7 +415,7 @@ namespace Dalronia.Layout.Formatting
 					}
 					while (table.CurrentRow < lastRow)
 					{
-						table.AddRow(null);
+						table.BeginRow(null);
 					}
 					table.Flush();
 
@@ -460,22 +461,22 @@ namespace Dalronia.Layout.Formatting
 			if (firstHeader != null || firstFooter != null)
 			{
 				ContentPage firstPage = new ContentPage(sheet.Layout.Page, margins, areas, markers) { Root = contentSheet };
-				Tag headerTag = tags.Register("first-header");
-				Tag footerTag = tags.Register("first-footer");
+				Tag headerTag = tags.Intern("first-header");
+				Tag footerTag = tags.Intern("first-footer");
 				AddHeaderFooter(markers, areaContents, areas, firstHeader, firstFooter, headerTag, footerTag);
 				// The third argument set to true chooses this layout for the first page only.
 				reference.Add(null, null, true, null, null, null, firstPage);
 			}
 
-			Tag oddHeaderTag = tags.Register("odd-header");
-			Tag oddFooterTag = tags.Register("odd-footer");
+			Tag oddHeaderTag = tags.Intern("odd-header");
+			Tag oddFooterTag = tags.Intern("odd-footer");
 			AddHeaderFooter(markers, areaContents, areas, oddHeader, oddFooter, oddHeaderTag, oddFooterTag);
 
 			if (evenHeader != null || evenFooter != null)
 			{
 				ContentPage evenPage = new ContentPage(sheet.Layout.Page, margins, areas, markers) { Root = contentSheet };
-				Tag headerTag = tags.Register("first-header");
-				Tag footerTag = tags.Register("first-footer");
+				Tag headerTag = tags.Intern("first-header");
+				Tag footerTag = tags.Intern("first-footer");
 				AddHeaderFooter(markers, areaContents, areas, evenHeader, evenFooter, headerTag, footerTag);
 				// When even headers exist, even pages (true) get evenPage and the other pages
 				// (false) get the default layout.
@@ -988,11 +989,11 @@ namespace Dalronia.Layout.Formatting
 			{
 				if (pair.Value.Type == RelationshipType.Styles)
 				{
-					stylesNode = (ElementNode)pair.Value.GetPart().XmlContent;
+					stylesNode = (ElementNode)pair.Value.GetTargetPart().XmlContent;
 				}
 				if (pair.Value.Type == RelationshipType.Theme)
 				{
-					themeNode = (ElementNode)pair.Value.GetPart().XmlContent;
+					themeNode = (ElementNode)pair.Value.GetTargetPart().XmlContent;
 				}
 			}
 
@@ -1233,7 +1234,7 @@ namespace Dalronia.Layout.Formatting
 			Style = new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(setData, new Geometry.Data(0d, int.MaxValue)), frames, (Geometry.BoxFrame)Geometry.Create(0d, int.MaxValue, false));
 			Layout = new Border2.ElementStyleBuilder(null, new Set<Border2>(), null, new Set<BorderRule>());
 
-			FontDescriptor.FontDescriptorBuilder descriptorBuilder = new FontDescriptor.FontDescriptorBuilder(descriptorBlock, new FontFamilyList.FontFamilyBuilder(familyBlock));
+			FontDescriptor.FontDescriptorBuilder descriptorBuilder = new FontDescriptor.FontDescriptorBuilder(descriptorBlock, new FontFamilyList.Builder(familyBlock));
 			Geometry.Data.BoxDataBuilder dataBuilder = new Geometry.Data.BoxDataBuilder(setData, new Geometry.Data(double.NaN, int.MaxValue));
 			Geometry.BoxFrame.BoxFrameBuilder frameBuilder = new Geometry.BoxFrame.BoxFrameBuilder(dataBuilder, frames, new Geometry.BoxFrame(dataBuilder.BaseStyle, false));
 
@@ -1437,11 +1438,11 @@ namespace Dalronia.Layout.Formatting
 						switch (styleTXT.Get<CollapseMode>(Keys.ListStyle))
 						{
 							case CollapseMode.Horizontal:
-								return LayoutContext.Create(format.Orientation, format.Justification);
+								return LayoutContext.Create(format.Orientation, format.Axis);
 							case CollapseMode.DownRotated:
-								return LayoutContext.Create(format.Orientation + 90, format.Justification);
+								return LayoutContext.Create(format.Orientation + 90, format.Axis);
 							case CollapseMode.UpRotated:
-								return LayoutContext.Create(format.Orientation - 90, format.Justification);
+								return LayoutContext.Create(format.Orientation - 90, format.Axis);
 						}
 					}
 				}
