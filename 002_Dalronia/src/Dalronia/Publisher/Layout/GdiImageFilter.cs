@@ -84,14 +84,14 @@ namespace Dalronia.Publisher.Layout {
             DataSource.DataSourceCallback gdiDoubleBufferInvoker;
             try
             {
-                image = new ImageSource(source.GetStream(), source.StreamName);
+                image = new ImageSource(source.GetStream(), source.Location);
                 // Returns null when the format is unrecognized or the load fails, which lets other
                 // filters try the source.
                 if (image.Format == null)
                 {
                     return null;
                 }
-                gdiDoubleBufferInvoker = source.GdiDoubleBufferInvoker as DataSource.DataSourceCallback;
+                gdiDoubleBufferInvoker = source.Tag as DataSource.DataSourceCallback;
                 if (gdiDoubleBufferInvoker != null)
                 {
                     gdiDoubleBufferInvoker(ref image.CurrentImage);
@@ -112,7 +112,7 @@ namespace Dalronia.Publisher.Layout {
             int depth = context.Open(bounds, binding);
             if (context.Source != null)
             {
-                context.Source.DrawImage(image, bounds);
+                context.Source.DrawShape(image, bounds);
             }
             context.Close(depth);
             result.Blocks.Add(binding);
