@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Layout.Attributes
 {
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+    using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
     /// <summary>
     /// Two lengths used either as a position (X, Y) or as a size (width, height).
     /// </summary>
@@ -14,13 +15,13 @@ namespace Dalronia.Layout.Attributes
         public readonly LengthAttribute X;
         public readonly LengthAttribute Y;
 
-        public LengthPair(LengthAttribute x, LengthAttribute y)
+        public LengthPair(LengthAttribute x, LengthAttribute y) : base(-5, null)
         {
             X = x;
             Y = y;
         }
 
-        public LengthPair(double x, double y)
+        public LengthPair(double x, double y) : base(-5, null)
         {
             X = new LengthValue(x);
             Y = new LengthValue(y);
