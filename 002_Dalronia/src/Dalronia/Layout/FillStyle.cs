@@ -17,6 +17,9 @@ using ElementNode = Dalronia.Components.ElementNode;
 
 namespace Dalronia.Layout
 {
+	using NumericAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using ColorValueAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using PageBounds = Dalronia.BoundingBox;
 	/// <summary>
 	/// Эффект для VML фигуры.
@@ -49,7 +52,7 @@ namespace Dalronia.Layout
 				if ((v = fillElement.Attributes.Get(renderer.AttributeNames.AngleAttribute) as NumericAttribute) != null)
 				{
 					angle = v.GetLength(
-							Dalronia.Xml.Attributes.AttributeKind.Angle,
+							Dalronia.Xml.Attributes.AttributeKind.Degree,
 							renderer,
 						UnitResolverBase.LengthProperty.Auto);
 				}
@@ -70,7 +73,7 @@ namespace Dalronia.Layout
 				return false;
 			}
 
-			ColorValue cColor = this.FillColor.WithOpacity(this.Opacity);
+			ColorValue cColor = this.FillColor.WithScale(this.Opacity);
 			// Type 1 replaces the flat colour with a gradient; any other type uses the solid fill
 			// colour with its opacity.
 			if (this.gradientType == 1)
@@ -87,10 +90,10 @@ namespace Dalronia.Layout
 			GradientPoint end;
 			PageBounds bounds = renderer.TransformRect(renderer.Viewport);
 			//Всегда относительно всего тэга.
-			Matrix2 matrix = Matrix2.FromRects(
+			Matrix2 matrix = Matrix2.FromRectangles(
 					new PageBounds(-0.5, -0.5, 0.5, 0.5), bounds);
 			//Смещение в (0,5; 0,5) и угол фокуса так чтобы градиент был перпендикулярен диагоналям под углом 45 градусов.
-			Matrix2 rotation = Matrix2.Rotation(
+			Matrix2 rotation = Matrix2.CreateRotation(
 					-this.Angle, 0, 0);
 			matrix = matrix.Multiply(rotation);
 			double cos = Math.Cos(Angle);

@@ -15,6 +15,8 @@ using ElementNode = Dalronia.Components.ElementNode;
 
 namespace Dalronia.Layout
 {
+	using NumericAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using ColorValueAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	/// <summary>
 	/// Внутренний класс указаний на заливку фигуры, инициализируемый на основании VML атрибутов,
 	/// а также дин инкапсуляции цвета.
@@ -233,7 +235,7 @@ namespace Dalronia.Layout
 				return null;
 			}
 			// Only a colour-valued attribute is accepted; any other kind reads as null.
-			ColorValueAttribute value = element[attribute] as ColorValueAttribute;
+			ColorValueAttribute value = element.Attributes.Get(attribute) as ColorValueAttribute;
 			if (value != null)
 			{
 				return value.Color;

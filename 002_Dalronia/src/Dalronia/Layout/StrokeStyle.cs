@@ -14,6 +14,8 @@ using ElementNode = Dalronia.Components.ElementNode;
 
 namespace Dalronia.Layout
 {
+	using NumericAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using ColorValueAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LineCap2 = Dalronia.Drawing.LineCap2;
 
 	/// <summary>
@@ -142,7 +144,7 @@ namespace Dalronia.Layout
 				if ((v = strokeElement.Attributes.Get(renderer.AttributeNames.AngleAttribute) as NumericAttribute) != null)
 				{
 					this.angle = v.GetLength(
-							AttributeKind.Angle,
+							AttributeKind.Degree,
 							renderer,
 						UnitResolverBase.LengthProperty.Auto);
 				}
@@ -243,7 +245,7 @@ namespace Dalronia.Layout
 			{
 				return true;
 			}
-			pen.SetStrokeColor(this.FillColor.WithOpacity(this.Opacity));
+			pen.SetStrokeColor(this.FillColor.WithScale(this.Opacity));
 			return true;
 		}
 	}
