@@ -10,6 +10,10 @@ using ElementNode = Dalronia.Components.ElementNode;
 
 namespace Dalronia.Layout
 {
+	using NumericAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using ColorOffsetAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using ValueListAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	/// <summary>
 	/// Shadow settings read from a shape's shadow child, drawn by redrawing the shape underneath
 	/// with an offset or transform.
@@ -21,7 +25,7 @@ namespace Dalronia.Layout
 			if (node == null)
 			return null;
 			
-			var value = node[attribute] as ColorOffsetAttribute;
+			var value = node.Attributes.Get((AttributeFactory)attribute) as ColorOffsetAttribute;
 			if (value != null)
 			return value.Color;
 			return null;
@@ -158,8 +162,8 @@ namespace Dalronia.Layout
 			if (!IsActive)
 			return false;
 			
-			var mainColor = FillColor.WithOpacity(Opacity);
-			var secondColor = ShadowColor.WithOpacity(Opacity);
+			var mainColor = FillColor.WithScale(Opacity);
+			var secondColor = ShadowColor.WithScale(Opacity);
 			int depth;
 			switch (Type)
 			{
