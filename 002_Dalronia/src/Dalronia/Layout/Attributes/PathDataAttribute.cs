@@ -5,6 +5,10 @@ namespace Dalronia.Layout.Attributes
   using Dalronia.Drawing.Graphics;
   using Dalronia.Xml;
   using Dalronia.Xml.Attributes;
+  using NumericValue = Dalronia.Xml.Attributes.LengthAttribute;
+  using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+  using ValueList = Dalronia.Xml.Attributes.ListAttribute;
+  using CssFunctions = Dalronia.Xml.UnitMath;
 
   /// <summary>
   /// Holds one finished subpath with the paint mode chosen for it; Parse returns a list of these.
@@ -14,7 +18,7 @@ namespace Dalronia.Layout.Attributes
     readonly ClipPath<NumericValue> path;
     readonly PenStyle paintMode;
 
-    internal PathDataAttribute(ClipPath<NumericValue> path, PenStyle paintMode)
+    internal PathDataAttribute(ClipPath<NumericValue> path, PenStyle paintMode) : base(1, null)
     {
       this.path = path;
       this.paintMode = paintMode;
@@ -51,7 +55,7 @@ namespace Dalronia.Layout.Attributes
         // A null result means no coordinate at this position.
         if ((args[index] = PathValueReader.ReadCoordinate(context, ref position)) == null)
         {
-          if (!context.IsChar(',', ref position) && (!char.IsLetter(context[position]) || index != count - 1))
+          if (!context.SkipSeparator(',', ref position) && (!char.IsLetter(context[position]) || index != count - 1))
           {
             break;
           }
@@ -61,7 +65,7 @@ namespace Dalronia.Layout.Attributes
         }
         else
         {
-          context.SkipChar(',', ref position);
+          context.SkipOptionalSeparator(',', ref position);
         }
       }
 
@@ -156,7 +160,7 @@ namespace Dalronia.Layout.Attributes
             // from there.
             x = startX;
             y = startY;
-            currentPath.Close();
+            currentPath.ClosePath();
             closed = true;
             break;
           case 'e':
@@ -401,8 +405,8 @@ namespace Dalronia.Layout.Attributes
       NumericValue startDy = 2.0 * (startY - centerY) / height;
       NumericValue endDx = 2.0 * (endX - centerX) / width;
       NumericValue endDy = 2.0 * (endY - centerY) / height;
-      NumericValue startLength = CssFunctions.CreateLength(startDx, startDy);
-      NumericValue endLength = CssFunctions.CreateLength(endDx, endDy);
+      NumericValue startLength = CssFunctions.Magnitude(startDx, startDy);
+      NumericValue endLength = CssFunctions.Magnitude(endDx, endDy);
       if (connect)
       {
         // Dividing by the length puts the point on the unit circle; scaling back gives the point
@@ -418,7 +422,7 @@ namespace Dalronia.Layout.Attributes
         path.LineTo(0.5 * (startDx / startLength) * width + centerX, 0.5 * (startDy / startLength) * height + centerY);
       }
 
-      path.ArcTo(centerX, centerY, 0.5 * width, 0.5 * height, CssFunctions.CreateAngle(startDx, startDy), CssFunctions.CreateAngle(endDx, endDy), clockwise);
+      path.EllipticArc(centerX, centerY, 0.5 * width, 0.5 * height, CssFunctions.Angle(startDx, startDy), CssFunctions.Angle(endDx, endDy), clockwise);
 
       x = 0.5 * (endDx / endLength) * width + centerX;
       y = 0.5 * (endDy / endLength) * height + centerY;
@@ -458,7 +462,7 @@ namespace Dalronia.Layout.Attributes
         path.LineTo(centerX + 0.5 * CssFunctions.Cos(startAngle) * width, 0.5 * CssFunctions.Sin(startAngle) * height + centerY);
       }
 
-      path.ArcTo(centerX, centerY, 0.5 * width, 0.5 * height, startAngle, endAngle, false);
+      path.EllipticArc(centerX, centerY, 0.5 * width, 0.5 * height, startAngle, endAngle, false);
       x = 0.5 * CssFunctions.Cos(endAngle) * width + centerX;
       y = 0.5 * CssFunctions.Sin(endAngle) * height + centerY;
 
