@@ -20,6 +20,7 @@ namespace Dalronia.Layout
 	using NumericAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using ColorValueAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using IRectangleGeometry = Dalronia.IBoxGeometry;
 	using PageBounds = Dalronia.BoundingBox;
 	/// <summary>
 	/// Эффект для VML фигуры.
@@ -104,8 +105,8 @@ namespace Dalronia.Layout
 			PointD startPoint = rotation.Invert().Transform(new PointD(radius * Math.Cos(-Math.PI / 4 + Angle), radius * Math.Sin(-Math.PI / 4 + Angle)));
 			PointD endPoint = rotation.Invert().Transform(new PointD(radius * Math.Cos(Math.PI / 4 + Angle), radius * Math.Sin(Math.PI / 4 + Angle)));
 			//Определение левого-верхнего и правого-нижнего углов градиента.
-			start = new GradientPoint(startPoint);
-			end = new GradientPoint(endPoint);
+			start = new GradientPoint(startPoint.X, startPoint.Y);
+			end = new GradientPoint(endPoint.X, endPoint.Y);
 			//Исходные данные для градиента.
 			GradientBrush brush =
 					new GradientBrush(
