@@ -15,6 +15,7 @@ namespace Dalronia.Drawing.Graphics
         private readonly Stream stream;
         private readonly string baseUri;
         private int depth;
+        private ImageFormat format;
 
         public ImageSource(string baseUri) : this(null, baseUri)
         {
@@ -41,6 +42,8 @@ namespace Dalronia.Drawing.Graphics
             {
                 CurrentImage = Image.FromFile(baseUri);
             }
+            // The decoded format is kept: a resized bitmap reports MemoryBmp, which has no encoder.
+            format = CurrentImage.RawFormat;
         }
 
         private Image Loaded
@@ -114,7 +117,7 @@ namespace Dalronia.Drawing.Graphics
 
         public ImageFormat Format
         {
-            get { return CurrentImage == null ? null : CurrentImage.RawFormat; }
+            get { return format; }
         }
 
         public string BaseURI
@@ -124,8 +127,7 @@ namespace Dalronia.Drawing.Graphics
 
         public void Save(Stream output)
         {
-            Image image = Loaded;
-            image.Save(output, image.RawFormat);
+            Loaded.Save(output, format);
         }
 
         public void Push()
