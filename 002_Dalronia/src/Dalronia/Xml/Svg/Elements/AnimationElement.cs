@@ -168,7 +168,7 @@ namespace Dalronia.Xml.Svg.Elements
 			Dalronia.Drawing.Matrix2 placement = Dalronia.Drawing.Matrix2.CreateRotation(angle, this.segment.Point.X, this.segment.Point.Y).Multiply(new Dalronia.Drawing.Matrix2(1.0, 0.0, 0.0, 1.0, this.segment.Point.X - this.refX, this.segment.Point.Y - this.refY));
 			// The clip is the placed marker box, taken before the view box transform is appended,
 			// so children are cut at the marker's edges.
-			visitor.IntersectClip(placement.Transform(this.bounds).Bounds);
+			visitor.IntersectClip(placement.Transform(this.bounds).BBox);
 			visitor.AppendTransform(placement.Multiply(this.transform));
 			visitor.RenderChildren();
 			visitor.End(this);
