@@ -92,14 +92,14 @@ namespace Dalronia.Xml.Svg.Elements {
             SideNames sides = SideNames.Default;
 
             while (cursor.MoveNext(Terminator, 65535)) {
-                if (cursor.Current.Glyph != null && !cursor.Current.IsHidden) {
-                    if (cursor.Current.Code == Dalronia.Text.CharCode.Space) {
+                if (cursor.Current.Style != null && !cursor.Current.IsHidden) {
+                    if (cursor.Current.Character == ' ') {
                         // Spaces take word spacing but no kerning. For example, width 0.5, font
                         // size 10, word and letter spacing 1 and scale 1 give 0.5*10+1+1 = 7.
-                        advance = (cursor.Current.Glyph.Width(sides) * cursor.FontSize + cursor.WordSpacing + cursor.LetterSpacing) * cursor.HorizontalScale;
+                        advance = (cursor.Current.Style.Width(sides) * cursor.FontSize + cursor.WordSpacing + cursor.LetterSpacing) * cursor.HorizontalScale;
                     }
                     else {
-                        advance = ((cursor.Current.Glyph.Width(sides) + cursor.Kerning) * cursor.FontSize + cursor.LetterSpacing) * cursor.HorizontalScale;
+                        advance = ((cursor.Current.Style.Width(sides) + cursor.Kerning) * cursor.FontSize + cursor.LetterSpacing) * cursor.HorizontalScale;
                     }
                     // A glyph whose midpoint would fall past the path end stops the loop, so it
                     // and every later glyph stay unplaced.
