@@ -155,16 +155,16 @@ namespace Dalronia.Xml.Svg
             if (cursor.Element.Character == ' ')
             {
               x +=
-                (cursor.Element.Style.Width(direction) * cursor.FontScale
+                (cursor.Element.Style.Width(direction) * cursor.FontSize
                   + cursor.WordSpacing + cursor.LetterSpacing);
             }
             else
             {
-              // For example, width 0.5, Kerning -0.02, FontScale 12, VerticalScale 1 and
+              // For example, width 0.5, Kerning -0.02, FontSize 12, VerticalScale 1 and
               // LetterSpacing 0.5 advance x by 0.48 × 12 + 0.5 = 6.26.
               x +=
                 ((cursor.Element.Style.Width(direction) + cursor.Kerning)
-                  * cursor.FontScale / VerticalScale + cursor.LetterSpacing);
+                  * cursor.FontSize / VerticalScale + cursor.LetterSpacing);
             }
           }
           // After the last glyph is drawn singly, no run remains.
@@ -200,14 +200,14 @@ namespace Dalronia.Xml.Svg
             if (cursor.Element.Character == ' ')
             {
               x +=
-                (cursor.Element.Style.Width(direction) * cursor.FontScale
+                (cursor.Element.Style.Width(direction) * cursor.FontSize
                   + cursor.WordSpacing + cursor.LetterSpacing);
             }
             else
             {
               x +=
                 ((cursor.Element.Style.Width(direction) + cursor.Kerning)
-                  * cursor.FontScale / VerticalScale + cursor.LetterSpacing);
+                  * cursor.FontSize / VerticalScale + cursor.LetterSpacing);
             }
           }
         }
@@ -255,14 +255,14 @@ namespace Dalronia.Xml.Svg
           if (cursor.Element.Character == ' ')
           {
             width +=
-              (cursor.Element.Style.Width(direction) * cursor.FontScale
-                + cursor.WordSpacing + cursor.LetterSpacing) * cursor.HorizontalScaling;
+              (cursor.Element.Style.Width(direction) * cursor.FontSize
+                + cursor.WordSpacing + cursor.LetterSpacing) * cursor.HorizontalScale;
           }
           else
           {
             width +=
               ((cursor.Element.Style.Width(direction) + cursor.Kerning)
-                * cursor.FontScale + cursor.LetterSpacing) * cursor.HorizontalScaling;
+                * cursor.FontSize + cursor.LetterSpacing) * cursor.HorizontalScale;
           }
         }
 
@@ -309,12 +309,12 @@ namespace Dalronia.Xml.Svg
             spacing +=
               (spaceWidth + letterSpace);
             width +=
-              cursor.FontScale * cursor.Element.Style.Width(direction);
+              cursor.FontSize * cursor.Element.Style.Width(direction);
           }
           else
           {
             width +=
-              cursor.FontScale
+              cursor.FontSize
               * (cursor.Element.Style.Width(direction) + cursor.Kerning);
 
             spacing += letterSpace;
@@ -331,7 +331,7 @@ namespace Dalronia.Xml.Svg
       HorizontalScale = horizontalScale;
 
       TextCursor.SetCharacterSpacing(GetTrailingSpace(context) * VerticalScale / HorizontalScale, SourceText, Terminator);
-      TextCursor.SetScaling(1d / VerticalScale, SourceText, Terminator);
+      TextCursor.SetHorizontalScale(1d / VerticalScale, SourceText, Terminator);
       TextCursor.SetWordSpacing(GetLeadingSpace(context) * VerticalScale / HorizontalScale, SourceText, Terminator);
     }
   }
