@@ -65,7 +65,7 @@ namespace Dalronia.Xml.Svg
 
       FilteredCursor cursor = new FilteredCursor(SourceText);
 
-      TextAnchorAttribute anchor = Attributes[context.names.TextAnchor];
+      IAttribute anchor = Attributes[context.names.TextAnchor];
 
       SideNames direction = SideNames.Default;
 
@@ -107,14 +107,14 @@ namespace Dalronia.Xml.Svg
             if (transform.IsDefined)
             {
               // The anchor shift uses the width up to the next glyph with its own x. For example,
-              // x 100 with a measured width of 40 gives 80 for Center and 60 for Right.
+              // x 100 with a measured width of 40 gives 80 for middle and 60 for end.
               switch (anchor.Type)
               {
-                case Align.Center:
+                case Dalronia.Xml.Css.Attributes.TextAnchorAttribute.Middle:
                   x =
                     x - MeasureWidth(cursor, table, direction) / 2;
                   break;
-                case Align.Right:
+                case Dalronia.Xml.Css.Attributes.TextAnchorAttribute.End:
                   x =
                     x - MeasureWidth(cursor, table, direction);
                   break;
