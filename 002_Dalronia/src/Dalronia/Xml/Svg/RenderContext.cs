@@ -356,7 +356,7 @@ namespace Dalronia.Xml.Svg
                 {
                     // imageCounter gives each embedded image a distinct name under the image
                     // source.
-                    source = DataSource.Create(path, null, imageSource, string.Format("{0}#{1}", imageSource.Name, imageCounter++), resourceResolver);
+                    source = DataSource.Create(path, null, imageSource, string.Format("{0}#{1}", imageSource.Id, imageCounter++), resourceResolver);
                 }
                 catch
                 {
