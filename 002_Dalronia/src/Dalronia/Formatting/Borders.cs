@@ -65,13 +65,13 @@ namespace Dalronia.Formatting
 		public class BorderSegment : IComparable<BorderSegment>
 		{
 			internal double width;
-			internal SegmentList<SegmentJoint> joints;
+			internal NodeGrid<SegmentJoint> joints;
 			internal ColorValue color;
 			internal BorderStyle style;
 			
 			public BorderSegment(Border border, double offset, Side direction, CellRange range, Side side)
 			{
-				joints = new SegmentList<SegmentJoint>(border.Style.GetSegments(border, offset, direction, range, side), direction);
+				joints = new NodeGrid<SegmentJoint>(border.Style.GetSegments(border, offset, direction, range, side), direction);
 				width = border.Length;
 				style = border.Style;
 				color = border.Color;
