@@ -137,7 +137,7 @@ namespace Dalronia.Formatting
 							// opposite border's own end link.
 							if (double.IsNegativeInfinity(limit))
 								limit = resolved[opposite].joints.Last(nextOpposite).neighbors[side].offset[axis];
-							foreach (var joint in border.joints)
+							foreach (BorderLines.SegmentJoint joint in border.joints)
 								joint.neighbors[opposite] = new BorderLines.JointLink(new BorderOffset(limit, axis));
 						}
 					}
@@ -184,7 +184,7 @@ namespace Dalronia.Formatting
 				if (neighbor != null)
 					limit = Math.Min(limit, neighbor.joints.First(axis).offset[axis] - neighbor.joints.First(axis).width / 2);
 			}
-			foreach (var joint in resolved[side].joints)
+			foreach (BorderLines.SegmentJoint joint in resolved[side].joints)
 				joint.neighbors[opposite] = new BorderLines.JointLink(new BorderOffset(limit, side));
 		}
 

@@ -16,11 +16,11 @@ namespace Dalronia.Formatting.CustomXml {
 
 			//Load custom xml parts associated with part main
 			foreach (var operation in mainPart.Relationships) {
-				if (operation.Value.Type == RelationshipType.CustomPropertiesXml) {
+				if (operation.Value.Type == RelationshipType.WordTypes.CustomXml) {
 					CustomXmlPart doc = new CustomXmlPart();
 					doc.PreserveWhitespace = true;
 					
-					doc.Load(operation.Value.n77FE());
+					doc.Load(operation.Value.GetTargetPart());
 					parts.Add(doc);
 				}
 			}

@@ -30,8 +30,8 @@ namespace Dalronia.Formatting.Uris
         public override URI GetUri()
         {
             Stream stream = new MemoryStream();
-            FontFileEncoder.EncryptFull(this.part.Relationships[this.partId].n77FE().CompressedStream, stream, new Guid(this.fontKey));
-            return new URI(this.part.Package.n0EFB, null, false, stream);
+            FontFileEncoder.EncryptFull(this.part.Relationships[this.partId].GetTargetPart().CompressedStream, stream, new Guid(this.fontKey));
+            return new URI(this.part.Package.Options, null, false, stream);
         }
     }
 }
