@@ -6,6 +6,7 @@ using Dalronia.Xml;
 namespace Dalronia.Formatting
 {
 	using CellRange = Dalronia.Formatting.Layout.Direction;
+	using NodeAttribute = Dalronia.Xml.IAttribute;
 	class LineShift
 	{
 		Double shift;

@@ -142,6 +142,11 @@ namespace Dalronia.Formatting.Layout {
             return GetHeight(row);
         }
 
+        /// <summary>GetHeight under the name the table border painter (LayoutBox.7) reads it by.</summary>
+        public double RowHeight(int row) {
+            return GetHeight(row);
+        }
+
         public void AddHeight(double height) {
             heights.Add(height);
         }

@@ -36,6 +36,7 @@ namespace Dalronia.Formatting.Presets {
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using BorderSide = Dalronia.Edges;
 	using AttributeValue = Dalronia.Xml.IAttribute;
+	using NodeAttribute = Dalronia.Xml.IAttribute;
 	using ElementNode = Dalronia.Components.ElementNode;
 	using ContentKind = Dalronia.Formatting.Contents.ContentKind;
 	using Style = Dalronia.Document.Styling.Style;
