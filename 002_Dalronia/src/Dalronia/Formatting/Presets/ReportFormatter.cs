@@ -37,6 +37,7 @@ namespace Dalronia.Formatting.Presets {
 	using BorderSide = Dalronia.Edges;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using NodeAttribute = Dalronia.Xml.IAttribute;
+	using Padding2 = Dalronia.Document.Styling.EdgeInsets;
 	using ElementNode = Dalronia.Components.ElementNode;
 	using ContentKind = Dalronia.Formatting.Contents.ContentKind;
 	using Style = Dalronia.Document.Styling.Style;
