@@ -5,7 +5,10 @@ namespace App.Shapes.Presets
     using System.Drawing;
     using System.Drawing.Design;
     using System.Reflection;
-    using n68EF.n68F0.n68F1;
+    using Serialization.Writers;
+    using StructBase = Serialization.Writers.RecordBase;
+    using n699EAttribute = Office.Binary.Parts.ShapeTypeAttribute;
+    using n69A1 = System.Collections.Generic.List<int>;
     using Office.Binary.Parts;
 
     /// <summary>
@@ -137,7 +140,7 @@ namespace App.Shapes.Presets
         // Methods
         public void Convert<T>(T target)
         {
-            ((n68F6<ShapePreset>)(object)target).n66C5(this);
+            ((IRecordVisitor<ShapePreset>)(object)target).Process(this);
         }
 
         /// <summary>
@@ -162,7 +165,7 @@ namespace App.Shapes.Presets
                 }
                 catch (TargetInvocationException ex)
                 {
-                    n68EF.n68F0.n6937.n69C5.n69C6(ex.InnerException.ToString());
+                    System.Diagnostics.Trace.WriteLine(ex.InnerException.ToString());
                     throw ex.InnerException;
                 }
             }
