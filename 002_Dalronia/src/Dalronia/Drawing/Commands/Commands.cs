@@ -29,7 +29,7 @@ namespace Dalronia.Drawing.Commands
 		public override void Execute()
 		{
 			// Only Index reaches the canvas; Channel and Flags are stored and not used here.
-			parser.Canvas.SelectObject(Dalronia.Drawing.n1ECF.n0003.MetafileUnits.FromIndex(Index));
+			parser.Canvas.SetFillColor(Dalronia.Drawing.n1F14.Utils.DrawingHelpers.CreateColor(Index));
 		}
 	}
 	public class PositionCommand : Selectable
@@ -47,10 +47,10 @@ namespace Dalronia.Drawing.Commands
 		}
 		public override void Execute()
 		{
-			// The font size is converted from metafile units to device units before the object
-			// becomes current.
-			parser.Canvas.SetFontSize(Dalronia.Drawing.n1ECF.n0003.MetafileUnits.ToDevice(FontSize, parser.UnitsPerInch));
-			parser.Canvas.SetCurrentObject(Dalronia.Drawing.n1ECF.n0003.MetafileUnits.FromIndex(Index));
+			// The pen width is converted from metafile units to points before the colour
+			// becomes the stroke colour.
+			parser.Canvas.SetLineWidth(Dalronia.Drawing.n1F14.Utils.DrawingHelpers.ToPoints(FontSize, parser.UnitsPerInch));
+			parser.Canvas.SetStrokeColor(Dalronia.Drawing.n1F14.Utils.DrawingHelpers.CreateColor(Index));
 		}
 	}
 	public class DrawTextCommand : Selectable
@@ -109,9 +109,8 @@ namespace Dalronia.Drawing.Commands
 		public override void Execute()
 		{
 			new Dalronia.Fonts.FontStack(this.faceName);
-			// The italic flag maps to FontStyle.Bold, and underline, strike-out, escapement and
-			// charset are not passed on.
-			Dalronia.Fonts.FontSpec font = new Dalronia.Fonts.FontSpec(new Dalronia.Fonts.FontStack(this.faceName), (float)this.weight, this.italic ? Dalronia.Fonts.FontStyle.Bold : Dalronia.Fonts.FontStyle.Regular, this.parser.ToPoints(this.width), Dalronia.Fonts.FontWidth.Normal, Dalronia.Fonts.FontQuality.Normal, false);
+			// Underline, strike-out, escapement and charset are not passed on.
+			Dalronia.Fonts.FontSpec font = new Dalronia.Fonts.FontSpec(new Dalronia.Fonts.FontStack(this.faceName), this.weight, this.italic ? Dalronia.Fonts.FontStyle.Italic : Dalronia.Fonts.FontStyle.Normal, this.parser.ToPoints(this.width), Dalronia.Fonts.FontWidth.Normal, Dalronia.Fonts.FontQuality.Normal, false);
 			// The height is reduced by 40 metafile units before scaling.
 			this.parser.Font = new Dalronia.Text.TextFormat(font, this.parser.ToPoints(this.height - 40));
 		}
