@@ -34,7 +34,7 @@ namespace Dalronia.PresentationExport
                 int saved = context.Dest.Save();
                 BoundingBox previousBox = new BoundingBox(context.Dest.BBox.Left, context.Dest.BBox.Bottom, context.Dest.BBox.Right, context.Dest.BBox.Top);
                 context.Dest.BBox = new BoundingBox(0, 0, Bounds.Width, Bounds.Height);
-                context.Dest.ConcatTransform(Dalronia.Drawing.AffineMatrix.Translation(Bounds.Left, Bounds.Bottom));
+                context.Dest.ConcatTransform(Dalronia.Drawing.Matrix2.Translation(Bounds.Left, Bounds.Bottom));
                 XmlTree tree = lineNode.Tree;
                 string relationId = lineNode.Attributes.Get(285215287).ToString();
                 if (relationId != null)

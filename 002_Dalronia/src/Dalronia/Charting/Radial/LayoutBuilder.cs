@@ -93,18 +93,18 @@ namespace Dalronia.Charting.Radial
                         if ( style.Flow == AxisOrientation.Rotated )
                         {
                             // rotate by 90 degrees
-                            canvas.ConcatTransform( Dalronia.Drawing.AffineMatrix.Rotation( Math.PI / 2, 0, 0 ) );
+                            canvas.ConcatTransform( Dalronia.Drawing.Matrix2.CreateRotation( Math.PI / 2, 0, 0 ) );
 
                             // center chart content
-                            canvas.ConcatTransform( Dalronia.Drawing.AffineMatrix.Fit( new BoundingBox( 0, 0, area.Width, area.Height ),
+                            canvas.ConcatTransform( Dalronia.Drawing.Matrix2.FromRectangles( new BoundingBox( 0, 0, area.Width, area.Height ),
                                                                                new BoundingBox( 0, 0, area.Height, area.Width ) ) );
 
                             // flip chart content horizontally
                             canvas.ConcatTransform(
-                                new Dalronia.Drawing.AffineMatrix( -1, 0, 0, 1, canvas.BBox.Left + canvas.BBox.Right, 0 ) );
+                                new Dalronia.Drawing.Matrix2( -1, 0, 0, 1, canvas.BBox.Left + canvas.BBox.Right, 0 ) );
 
                             // move chart content by the chart width
-                            canvas.ConcatTransform( Dalronia.Drawing.AffineMatrix.Translation( canvas.BBox.Width, 0 ) );
+                            canvas.ConcatTransform( Dalronia.Drawing.Matrix2.Translation( canvas.BBox.Width, 0 ) );
                         }
 
                         ElementRenderer renderer = ElementRenderer.Create( style, rows, area, canvas, item as ConfigNode );
