@@ -9,6 +9,7 @@ using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 
 namespace Dalronia.Numbering
 {
+    using Context = Dalronia.Components.ComponentGroup;
     /// <summary>
     /// Builds the numbering model from a numbering part: shared level tables, numbering definitions
     /// that point at them, and picture bullets. Level tables must be read before the definitions

@@ -15,6 +15,7 @@ using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 
 namespace Dalronia.Numbering
 {
+    using Context = Dalronia.Components.ComponentGroup;
     // Style dictionary holder
     internal class StyleReader
     {
