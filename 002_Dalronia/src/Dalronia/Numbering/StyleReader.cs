@@ -16,6 +16,7 @@ using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 namespace Dalronia.Numbering
 {
     using Context = Dalronia.Components.ComponentGroup;
+    using NodeAttribute = Dalronia.Xml.IAttribute;
     // Style dictionary holder
     internal class StyleReader
     {

@@ -32,6 +32,8 @@ namespace Dalronia.Numbering
 		Numbering,
 		Section,
 		Document,
+		// the table style type: StyleType.Table is 4, the value Section takes.
+		StyledTable = 4,
 	}
 
 	/// <summary>
