@@ -48,7 +48,7 @@ namespace Dalronia.Numbering
             if (formatter.Document2 != null)
             {
                 ThemeReader themeReader;
-                foreach (KeyValuePair<string, PackageRelationship> item in formatter.Document2.RootRelationships)
+                foreach (KeyValuePair<string, PackageRelationship> item in formatter.Document2.Relationships)
                 {
                     if (item.Value.GetTargetPart() != null && item.Value.GetTargetPart().Type == ContentType.Theme)
                     {
