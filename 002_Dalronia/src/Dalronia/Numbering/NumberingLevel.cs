@@ -7,6 +7,7 @@ using LetterGenerator = Dalronia.Publisher.PageNumber.RepeatedLetterStyle;
 
 namespace Dalronia.Numbering
 {
+    using SuffixKind = Dalronia.Document.Styling.TabKind;
     class NumberingLevel
     {
         public string Label { get; set; }
@@ -107,8 +108,8 @@ namespace Dalronia.Numbering
         /// <summary>
         /// Defaults to a tab after the number when no suffix element is read.
         /// </summary>
-        ContentKind suffix = ContentKind.Tab;
-        public ContentKind Suffix
+        SuffixKind suffix = SuffixKind.Tab;
+        public SuffixKind Suffix
         {
             get
             {

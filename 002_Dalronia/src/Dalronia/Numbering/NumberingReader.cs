@@ -9,6 +9,7 @@ using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 
 namespace Dalronia.Numbering
 {
+    using SuffixKind = Dalronia.Document.Styling.TabKind;
     using Context = Dalronia.Components.ComponentGroup;
     /// <summary>
     /// Builds the numbering model from a numbering part: shared level tables, numbering definitions
@@ -202,9 +203,9 @@ namespace Dalronia.Numbering
                         break;
                     case 5242:
                         {
-                            // Same direct cast: the attribute Type code must match the ContentKind
+                            // Same direct cast: the attribute Type code must match the SuffixKind
                             // values.
-                            level.Suffix = (ContentKind)child.Attributes[486545120].Type;
+                            level.Suffix = (SuffixKind)child.Attributes[486545120].Type;
                         }
                         break;
                 }

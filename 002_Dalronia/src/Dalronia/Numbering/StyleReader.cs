@@ -17,6 +17,7 @@ namespace Dalronia.Numbering
 {
     using Context = Dalronia.Components.ComponentGroup;
     using NodeAttribute = Dalronia.Xml.IAttribute;
+    using SuffixKind = Dalronia.Document.Styling.TabKind;
     // Style dictionary holder
     internal class StyleReader
     {
@@ -1320,16 +1321,16 @@ namespace Dalronia.Numbering
 
             // The suffix kind picks what follows the number: a space, empty preserved text, or a
             // tab. Tab is also the choice for any kind that is not handled.
-            ContentKind suffixKind = definitions[numberingId][level].Suffix;
+            SuffixKind suffixKind = definitions[numberingId][level].Suffix;
             switch (suffixKind)
             {
-                case ContentKind.Space:
+                case SuffixKind.Space:
                     suffix = new SpacedContent(context.TextName, group, paragraph.Tree, " ", ContentOptions.Whitespace.Preserve);
                     break;
-                case ContentKind.Nothing:
+                case SuffixKind.Nothing:
                     suffix = new SpacedContent(context.TextName, group, paragraph.Tree, "", ContentOptions.Whitespace.Preserve);
                     break;
-                case ContentKind.Tab:
+                case SuffixKind.Tab:
                 default:
                     suffix = new StyledElement(context.TabName, group, paragraph.Tree);
                     break;
