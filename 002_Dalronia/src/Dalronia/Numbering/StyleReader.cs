@@ -958,7 +958,7 @@ namespace Dalronia.Numbering
             Tab tab;
             foreach (StyledElement item in tabsNode.Children)
             {
-                if (item.TypeId == 5305)
+                if (item.Name.LocalName.Id == 5305)
                 {
                     tab = new Tab();
                     if (item.Attributes[486543349] != null)
@@ -1498,7 +1498,7 @@ namespace Dalronia.Numbering
             // first child outside that namespace, and every child after it, goes after the group.
             foreach (ContentElement item in container.Children3)
             {
-                if (bflag && item.SourceNode != null && item.SourceNode.Name.NamespaceId == 528)
+                if (bflag && item.SourceNode != null && item.SourceNode.Name.Namespace.Id == 528)
                 {
                     leading.Add(item);
                 }
