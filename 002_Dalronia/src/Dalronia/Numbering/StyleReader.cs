@@ -18,6 +18,7 @@ namespace Dalronia.Numbering
     using Context = Dalronia.Components.ComponentGroup;
     using NodeAttribute = Dalronia.Xml.IAttribute;
     using SuffixKind = Dalronia.Document.Styling.TabKind;
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     // Style dictionary holder
     internal class StyleReader
     {
