@@ -19,6 +19,7 @@ namespace Dalronia.Numbering
     using NodeAttribute = Dalronia.Xml.IAttribute;
     using SuffixKind = Dalronia.Document.Styling.TabKind;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using LevelCounter = Dalronia.Components.LevelCounter;
     // Style dictionary holder
     internal class StyleReader
     {
