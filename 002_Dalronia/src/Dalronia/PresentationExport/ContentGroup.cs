@@ -13,6 +13,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.PresentationExport
 {
     using XmlElement = Dalronia.Numbering.StyledElement;
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
     /// <summary>
     /// Group shape that collects its child shapes, connectors, links and frames, and draws them
     /// together inside one optional content layer.
@@ -185,7 +186,7 @@ namespace Dalronia.PresentationExport
         public override void Process(IRenderContext context, int pageNumber)
         {
             string name = GetName();
-            int savedState = context.Dest.SaveGraphicsState();
+            int savedState = context.Dest.Save();
 
             // Each group becomes a named layer that is visible by default and listed in the
             // default order.
@@ -196,7 +197,7 @@ namespace Dalronia.PresentationExport
             int shapevis = context.Dest.BeginOptionalContent(group);
             // The transform is concatenated inside the saved graphics state, so it does not leak
             // to later siblings after the restore.
-            context.Dest.ConcatMatrix(Transform);
+            context.Dest.ConcatTransform(Transform);
 
             foreach (ShapeElement child in children)
             {
@@ -206,7 +207,7 @@ namespace Dalronia.PresentationExport
             context.Dest.EndOptionalContent(shapevis);
             // Must restore the state saved at the start so the caller's matrix and layers are
             // unchanged.
-            context.Dest.RestoreGraphicsState(savedState);
+            context.Dest.RestoreTo(savedState);
 
         }
     }

@@ -8,6 +8,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.PresentationExport
 {
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
     /// <summary>
     /// Slide document that builds one page processor per slide layout relationship, then
     /// initialises its own shapes against the shapes those layouts collected.

@@ -12,6 +12,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.PresentationExport
 {
     using XmlElement = Dalronia.Numbering.StyledElement;
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
     using Dalronia.Charting;
     using Dalronia.Drawing.Colors;
     using Dalronia.Diagrams.Shapes;
@@ -92,7 +93,7 @@ namespace Dalronia.PresentationExport
                 {
                     // The fill colour and path are set inside a saved graphics state, so they do
                     // not leak into the child content drawn afterwards.
-                    Int32 state = context.Dest.SaveState();
+                    Int32 state = context.Dest.Save();
                     // An embedded image takes priority over a solid or gradient fill.
                     Resource image = LoadImage(properties);
                     if (image != null)
@@ -115,7 +116,7 @@ namespace Dalronia.PresentationExport
                             context.Dest.FillPath();
                         }
                     }
-                    context.Dest.RestoreState(state);
+                    context.Dest.RestoreTo(state);
                 }
             }
             if (processChildren)
@@ -185,9 +186,9 @@ namespace Dalronia.PresentationExport
             }
             // Maps the unit square, widened to ±0.7 to cover the diagonal, onto the bounds, and
             // flips y so shading space matches the page.
-            AffineMatrix transform = AffineMatrix.MapRect(new BoundingBox(-0.7, -0.7, 0.7, 0.7), bounds)
+            AffineMatrix transform = AffineMatrix.FromRectangles(new BoundingBox(-0.7, -0.7, 0.7, 0.7), bounds)
                 .Multiply(new AffineMatrix(1, 0, 0, -1, bounds.Width, 0));
-            AffineMatrix rotation = AffineMatrix.Rotate(-angle, 0, 0);
+            AffineMatrix rotation = AffineMatrix.CreateRotation(-angle, 0, 0);
             transform = transform.Multiply(rotation);
 
             double cos = Math.Cos(angle);

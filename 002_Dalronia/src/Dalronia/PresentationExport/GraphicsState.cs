@@ -7,6 +7,7 @@ using Dalronia.Drawing;
 namespace Dalronia.PresentationExport
 {
     using XmlElement = Dalronia.Numbering.StyledElement;
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
     /// <summary>
     /// Immutable pair of the parent bounds and the accumulated transform. It is pushed per group
     /// nesting level and read by shapes at construction.

@@ -12,6 +12,7 @@ using Dalronia.Xml;
 namespace Dalronia.PresentationExport
 {
     using XmlElement = Dalronia.Numbering.StyledElement;
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
     /// <summary>
     /// Base for every shape read from a slide. It captures the style, text and property nodes,
     /// registers itself under its shape key, and computes its bounds and transform against the
@@ -237,7 +238,7 @@ namespace Dalronia.PresentationExport
                 }
                 // Rotation is about the box centre. When no angle attribute exists, the rotation
                 // field keeps its prior value, which is zero on first use.
-                transform = transform.Multiply(AffineMatrix.Rotation(rotation, result.Width / 2 + result.Left, result.Height / 2 + result.Bottom));
+                transform = transform.Multiply(AffineMatrix.CreateRotation(rotation, result.Width / 2 + result.Left, result.Height / 2 + result.Bottom));
                 if (xfrm.Attributes[2118] != null)
                 {
                     // A horizontal mirror about the box's vertical centre line, x' = Left + Right
@@ -290,11 +291,11 @@ namespace Dalronia.PresentationExport
             PageSet pages = renderContext.Target.Resources.LoadPages(document.LoadImage(Element), renderContext.Log, null);
 
             int oldv = renderContext.Dest.Save(); // save
-            renderContext.Dest.Concat(Transform);
+            renderContext.Dest.ConcatTransform(Transform);
 
             renderContext.Dest.DrawForm(pages.Pages[0].Dest, bounds);
 
-            renderContext.Dest.Restore(oldv);
+            renderContext.Dest.RestoreTo(oldv);
         }
 
     }

@@ -84,7 +84,7 @@ namespace Dalronia.PresentationExport
             }
 
             int saved = canvas.Save();
-            canvas.ConcatTransform(new Dalronia.Drawing.AffineMatrix(w, 0, 0, h, 0, 0));
+            canvas.ConcatTransform(new Dalronia.Drawing.Matrix2(w, 0, 0, h, 0, 0));
             // The pen width is divided by the diagonal of the scale so the stroke keeps roughly
             // its page width after the non-uniform scale above; with w = h = 1 it shrinks by
             // sqrt(2).
@@ -291,7 +291,7 @@ namespace Dalronia.PresentationExport
                     canvas.StrokePath();
                     break;
                 case "diamond":
-                    canvas.ConcatTransform(Dalronia.Drawing.AffineMatrix.RotateAt(-angle, x, y));
+                    canvas.ConcatTransform(Dalronia.Drawing.Matrix2.CreateRotation(-angle, x, y));
                     canvas.MoveTo(x - tw / 1.5, y);
                     canvas.LineTo(x, th / 1.2 + y);
                     canvas.LineTo(x + tw / 1.5, y);
@@ -299,7 +299,7 @@ namespace Dalronia.PresentationExport
                     canvas.FillPath();
                     break;
                 case "oval":
-                    canvas.ConcatTransform(Dalronia.Drawing.AffineMatrix.RotateAt(-angle, x, y));
+                    canvas.ConcatTransform(Dalronia.Drawing.Matrix2.CreateRotation(-angle, x, y));
                     canvas.Ellipse(x, y, tw / 1.7, th / 1.2);
                     canvas.FillPath();
                     break;
@@ -468,7 +468,7 @@ namespace Dalronia.PresentationExport
             if (textNode != null)
             {
                 // Establish a +Y-up coordinate system (xfrm offset/extent define the top-left of the shape)
-                context.Dest.ConcatTransform(Dalronia.Drawing.AffineMatrix.FromRects(new BoundingBox(0, 0, bounds.Width, bounds.Height), bounds).Multiply(new Dalronia.Drawing.AffineMatrix(1, 0, 0, -1, 0, bounds.Height)));
+                context.Dest.ConcatTransform(Dalronia.Drawing.Matrix2.FromRectangles(new BoundingBox(0, 0, bounds.Width, bounds.Height), bounds).Multiply(new Dalronia.Drawing.Matrix2(1, 0, 0, -1, 0, bounds.Height)));
 
                 XmlElement style = Element.FindChild(536876115);
                 if (style != null)
