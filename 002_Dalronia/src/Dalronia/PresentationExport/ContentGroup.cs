@@ -13,6 +13,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.PresentationExport
 {
     using XmlElement = Dalronia.Numbering.StyledElement;
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using AffineMatrix = Dalronia.Drawing.Matrix2;
     /// <summary>
     /// Group shape that collects its child shapes, connectors, links and frames, and draws them

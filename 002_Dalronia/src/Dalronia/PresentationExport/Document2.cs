@@ -53,7 +53,7 @@ namespace Dalronia.PresentationExport
 
             foreach (KeyValuePair<String, PackageRelationship> relationship in ResourceContainer.Relationships)
             {
-                if (relationship.Value.Type == RelationshipType.SlideLayout)
+                if (relationship.Value.Type == RelationshipType.SlideTypes.SlideLayout)
                 {
                     ImageGroupProcessor page = new ImageGroupProcessor(relationship.Value.GetTargetPart(), RenderContext);
                     // Each layout gets fresh master shapes, used as the fallback set for that

@@ -12,6 +12,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.PresentationExport
 {
     using XmlElement = Dalronia.Numbering.StyledElement;
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using AffineMatrix = Dalronia.Drawing.Matrix2;
     using Dalronia.Charting;
     using Dalronia.Drawing.Colors;

@@ -22,7 +22,7 @@ namespace Dalronia.PresentationExport
         {
             foreach (KeyValuePair<string, PackageRelationship> relationship in part.Relationships)
             {
-                if (relationship.Value.Type == RelationshipType.SlideLayout)
+                if (relationship.Value.Type == RelationshipType.SlideTypes.SlideLayout)
                 {
                     // Adds the document's root slide once for each layout relationship, not the
                     // layout part itself.

@@ -21,6 +21,8 @@ using System.Reflection;
 
 namespace Dalronia.PresentationExport{
     using XmlElement = Dalronia.Numbering.StyledElement;
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     internal class PresentationDocument : PageSet {
         private PublisherContext publisher;
         private ThemeProcessor rootSlide;

@@ -12,6 +12,7 @@ using Dalronia.Xml;
 namespace Dalronia.PresentationExport
 {
     using XmlElement = Dalronia.Numbering.StyledElement;
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using AffineMatrix = Dalronia.Drawing.Matrix2;
     /// <summary>
     /// Base for every shape read from a slide. It captures the style, text and property nodes,

@@ -19,6 +19,7 @@ using System.Diagnostics;
 namespace Dalronia.PresentationExport
 {
     using XmlElement = Dalronia.Numbering.StyledElement;
+    using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     internal class StrokedShape : ShapeElement
     {
         public static Dalronia.Collections.TagMap<string, double[]> DashPatterns;
