@@ -205,7 +205,7 @@ namespace Dalronia.PresentationExport
                 child.Process(context, pageNumber);
             }
 
-            context.Dest.EndOptionalContent(shapevis);
+            context.Dest.RestoreDepth(shapevis);
             // Must restore the state saved at the start so the caller's matrix and layers are
             // unchanged.
             context.Dest.RestoreTo(savedState);

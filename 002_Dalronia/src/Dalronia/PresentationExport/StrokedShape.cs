@@ -89,7 +89,7 @@ namespace Dalronia.PresentationExport
             // The pen width is divided by the diagonal of the scale so the stroke keeps roughly
             // its page width after the non-uniform scale above; with w = h = 1 it shrinks by
             // sqrt(2).
-            canvas.SetLineWidth(canvas.State.LineWidth / Math.Sqrt(w * w + h * h));
+            canvas.SetLineWidth(canvas.State.StrokeWidth / Math.Sqrt(w * w + h * h));
             // From here w and h hold the current pen position, which arcTo needs as its start
             // point, so every segment case must update them.
             w = 0;
@@ -239,13 +239,13 @@ namespace Dalronia.PresentationExport
             int saved = canvas.Save();
             // Arrowheads are drawn without the path scale, so the width is reduced by the same
             // sqrt(2) factor a unit-square path would get.
-            canvas.SetLineWidth(canvas.State.LineWidth / Math.Sqrt(2.0));
+            canvas.SetLineWidth(canvas.State.StrokeWidth / Math.Sqrt(2.0));
             string t = PresentationHelpers.ReadAttributeText(end, 5695) ?? "none";
             string l = PresentationHelpers.ReadAttributeText(end, 5970) ?? "med";
             string w = PresentationHelpers.ReadAttributeText(end, 3007) ?? "med";
             // Head size is based on at least a width of 2, so hairlines still get visible
             // arrowheads; for width 2 and "med" length th is 4.
-            double th = Math.Max(canvas.State.LineWidth, 2);
+            double th = Math.Max(canvas.State.StrokeWidth, 2);
             if (l == "lg")
             {
                 th *= 3.0;
@@ -258,7 +258,7 @@ namespace Dalronia.PresentationExport
             {
                 th *= 2.0;
             }
-            double tw = Math.Max(canvas.State.LineWidth, 2) * 2;
+            double tw = Math.Max(canvas.State.StrokeWidth, 2) * 2;
             if (w == "lg")
             {
                 tw *= 2.0;
