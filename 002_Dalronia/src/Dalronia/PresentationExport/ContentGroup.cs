@@ -63,25 +63,25 @@ namespace Dalronia.PresentationExport
 
             foreach (XmlElement child in Element.Children)
             {
-                if (child.Name.LocalId == ShapeTag || child.Name.LocalId == ConnectorTag)
+                if (child.Name.Code == ShapeTag || child.Name.Code == ConnectorTag)
                 {
                     StrokedShape shape = new StrokedShape(child, document, states, shapes, sharedShapes);
                     children.Add(shape);
                 } 
                 
-                if (child.Name.LocalId == GroupTag)
+                if (child.Name.Code == GroupTag)
                 {
                     ContentGroup group = new ContentGroup(child, document, states, shapes, sharedShapes);
                     children.Add(group);
                 }
 
-                if (child.Name.LocalId == LinkTag)
+                if (child.Name.Code == LinkTag)
                 {
                     PageLinkShape link = new PageLinkShape(child, document, states, shapes, sharedShapes);
                     children.Add(link);
                 }
 
-                if (child.Name.LocalId == FrameTag)
+                if (child.Name.Code == FrameTag)
                 {
                     PaintElement frame = new PaintElement(child, document, states, shapes, sharedShapes);
                     children.Add(frame);
@@ -98,7 +98,7 @@ namespace Dalronia.PresentationExport
                         string relationshipId = frame.Source.Attributes.Get(RelationshipIdAttribute).ToString();
                         if (relationshipId != null)
                         {
-                            XmlElement dataModel = (XmlElement)((PackagePart)tree.UserState).Relationships[relationshipId].GetTargetPart().XmlContent;
+                            XmlElement dataModel = (XmlElement)((PackagePart)tree.UserData).Relationships[relationshipId].GetTargetPart().XmlContent;
                             XmlElement relationshipList = null;
                             if (dataModel != null)
                             {
@@ -110,7 +110,7 @@ namespace Dalronia.PresentationExport
                             string drawingId = PresentationHelpers.ReadFontFace(relationshipList);
                             if (drawingId != null)
                             {
-                                XmlElement drawing = (XmlElement)((PackagePart)tree.UserState).Relationships[drawingId].GetTargetPart().XmlContent;
+                                XmlElement drawing = (XmlElement)((PackagePart)tree.UserData).Relationships[drawingId].GetTargetPart().XmlContent;
                                 XmlElement drawingTree = null;
                                 if (drawing != null)
                                 {
@@ -132,7 +132,7 @@ namespace Dalronia.PresentationExport
                                     {
                                         // Only plain shapes are taken from a diagram drawing;
                                         // groups, connectors and frames in it are ignored.
-                                        if (drawingNode.Name.LocalId == ShapeTag)
+                                        if (drawingNode.Name.Code == ShapeTag)
                                         {
                                             StrokedShape shape = new StrokedShape(drawingNode, document, states, shapes, sharedShapes);
                                             children.Add(shape);
@@ -173,11 +173,11 @@ namespace Dalronia.PresentationExport
                     XmlElement extent = transform.FindChild(ExtentTag);
                     // Once a transform element exists, its extent and offset children and their
                     // attributes are read without null checks.
-                    width = ((NumberAttribute)extent.Attributes[WidthAttribute]).Number / PresentationDocument.UnitsPerPoint;
-                    height = ((NumberAttribute)extent.Attributes[HeightAttribute]).Number / PresentationDocument.UnitsPerPoint;
+                    width = ((NumberAttribute)extent.Attributes[WidthAttribute]).Number / PresentationDocument.EmuPerPoint;
+                    height = ((NumberAttribute)extent.Attributes[HeightAttribute]).Number / PresentationDocument.EmuPerPoint;
                     XmlElement offset = transform.FindChild(OffsetTag);
-                    x = ((NumberAttribute)offset.Attributes[XAttribute]).Number / PresentationDocument.UnitsPerPoint;
-                    y = ((NumberAttribute)offset.Attributes[YAttribute]).Number / PresentationDocument.UnitsPerPoint;
+                    x = ((NumberAttribute)offset.Attributes[XAttribute]).Number / PresentationDocument.EmuPerPoint;
+                    y = ((NumberAttribute)offset.Attributes[YAttribute]).Number / PresentationDocument.EmuPerPoint;
                 }
             }
             // Page y grows upward, so the offset and height are subtracted from the outer top.

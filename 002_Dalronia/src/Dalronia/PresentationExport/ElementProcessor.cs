@@ -171,7 +171,7 @@ namespace Dalronia.PresentationExport
                 color = null;
                 return;
             }
-            XmlElement gradient = fill.Name.TagId == 2351 ? fill : fill.GetChild(620759343);
+            XmlElement gradient = fill.Name.Code == 2351 ? fill : fill.GetChild(620759343);
             if (gradient == null)
             {
                 return;

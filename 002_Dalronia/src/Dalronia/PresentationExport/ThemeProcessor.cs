@@ -73,7 +73,7 @@ namespace Dalronia.PresentationExport
                 Dictionary<int, Style> styles = RenderContext.Formatter.StyleReader.ReadStyles(child);
                 // Children with other tags are read but discarded; a repeated tag overwrites the
                 // earlier set.
-                switch (child.Name.TagId)
+                switch (child.Name.Code)
                 {
                     case 515:
 
