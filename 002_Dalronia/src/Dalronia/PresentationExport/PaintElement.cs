@@ -42,7 +42,7 @@ namespace Dalronia.PresentationExport
                     // The relationship id names the diagram part related to the package part
                     // holding this shape's XML.
                     XmlElement content = (XmlElement)((PackagePart)tree.UserData).Relationships[relationId].GetTargetPart().XmlContent;
-                    System.Collections.Generic.Dictionary<string, Dalronia.Drawing.Colors.ColorValue> colors = document.RenderContext.RootSlide.ColorMap;
+                    System.Collections.Generic.Dictionary<string, Dalronia.Drawing.Colors.ColorValue> colors = document.RenderContext.RootSlide.Colors;
                     Dalronia.Layout.Formatting.ContentFormatter formatter = document.RenderContext.Formatter;
                     if (content != null && formatter != null)
                     {

@@ -347,7 +347,7 @@ namespace Dalronia.PresentationExport
             XmlElement effectStyle = theme.EffectStyles[index - 1];
             // The placeholder colour phClr is set before resolving the style, so the theme entry
             // picks up this reference's colour.
-            document.RenderContext.RootSlide.ColorMap["phClr"] = color.Clone();
+            document.RenderContext.RootSlide.Colors["phClr"] = color.Clone();
             Dalronia.Drawing.Colors.ColorValue result = null;
             if (effectStyle.Name.Code == 2351)
             {
@@ -378,7 +378,7 @@ namespace Dalronia.PresentationExport
 
             Dalronia.Numbering.ThemeColors theme = document.RenderContext.theme;
             XmlElement lineStyle = theme.BackgroundFillStyles[index - 1];
-            document.RenderContext.RootSlide.ColorMap["phClr"] = color.Clone();
+            document.RenderContext.RootSlide.Colors["phClr"] = color.Clone();
 
             ApplyLineStyle(lineStyle, context.Dest);
 

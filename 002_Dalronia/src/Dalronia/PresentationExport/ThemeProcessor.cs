@@ -8,6 +8,8 @@ using Dalronia.Xml;
 namespace Dalronia.PresentationExport
 {
     using XmlElement = Dalronia.Numbering.StyledElement;
+    using AttributeName = Dalronia.Xml.AttributeFactory;
+    using NodeAttribute = Dalronia.Xml.IAttribute;
     using Dalronia.Charting;
     using Dalronia.Drawing.Colors;
 
@@ -50,7 +52,7 @@ namespace Dalronia.PresentationExport
             XmlElement colorMap = content.GetChild(536871801);
             // Starts from every theme colour, then lets the local map rename entries to theme
             // keys; a mapping to an unknown key throws.
-            foreach (KeyValuePair<string, ColorValue> entry in RenderContext.theme.ColorMap)
+            foreach (KeyValuePair<string, ColorValue> entry in RenderContext.theme.colors)
             {
                 Colors[entry.Key] = entry.Value;
             }
@@ -58,7 +60,7 @@ namespace Dalronia.PresentationExport
             {
                 foreach (KeyValuePair<AttributeName, NodeAttribute> attribute in colorMap.Attributes)
                 {
-                    Colors[attribute.Key.ToString()] = RenderContext.theme.ColorMap[attribute.Value.ToString()];
+                    Colors[attribute.Key.ToString()] = RenderContext.theme.colors[attribute.Value.ToString()];
                 }
             }
         }
