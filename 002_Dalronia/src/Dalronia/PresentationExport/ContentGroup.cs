@@ -191,9 +191,9 @@ namespace Dalronia.PresentationExport
 
             // Each group becomes a named layer that is visible by default and listed in the
             // default order.
-            OptionalContentGroup group = context.Target.OC.Add(name, name);
-            context.Target.OC.Default.Visible = true;
-            context.Target.OC.Default.Order.Add(group, name);
+            OptionalContentGroup group = context.Target.OptionalContent.Add(name, name);
+            context.Target.OptionalContent.Default.BaseState = true;
+            context.Target.OptionalContent.Default.Order.Add(group, name);
 
             int shapevis = context.Dest.BeginOptionalContent(group);
             // The transform is concatenated inside the saved graphics state, so it does not leak

@@ -459,9 +459,9 @@ namespace Dalronia.PresentationExport
 
             // Each shape gets its own named, default-visible layer, and all its drawing is wrapped
             // in it.
-            OptionalContentGroup group = context.Target.OC.Add(name, name);
-            context.Target.OC.Default.Visible = (new System.Nullable<bool>(true));
-            context.Target.OC.Default.Order.Add(group, name);
+            OptionalContentGroup group = context.Target.OptionalContent.Add(name, name);
+            context.Target.OptionalContent.Default.BaseState = (new System.Nullable<bool>(true));
+            context.Target.OptionalContent.Default.Order.Add(group, name);
 
             int depth = context.Dest.BeginOptionalContent(group);
             context.Dest.ConcatTransform(Transform);
