@@ -100,7 +100,7 @@ namespace Dalronia.PresentationExport
                     if (image != null)
                     {
                         PageSet pages = context.Target.Resources.LoadDocument(image, context.Log, null);
-                        context.Dest.DrawForm(pages.Pages[0].Dest, RenderContext.SlideBounds);
+                        context.Dest.DrawCanvasLayers(pages.Pages[0].Dest, RenderContext.SlideBounds);
                     }
                     else
                     {

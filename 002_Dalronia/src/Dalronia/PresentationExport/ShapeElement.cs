@@ -294,7 +294,7 @@ namespace Dalronia.PresentationExport
             int oldv = renderContext.Dest.Save(); // save
             renderContext.Dest.ConcatTransform(Transform);
 
-            renderContext.Dest.DrawForm(pages.Pages[0].Dest, bounds);
+            renderContext.Dest.DrawCanvasLayers(pages.Pages[0].Dest, bounds);
 
             renderContext.Dest.RestoreTo(oldv);
         }
