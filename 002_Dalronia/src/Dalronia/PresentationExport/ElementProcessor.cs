@@ -14,6 +14,7 @@ namespace Dalronia.PresentationExport
     using XmlElement = Dalronia.Numbering.StyledElement;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using AffineMatrix = Dalronia.Drawing.Matrix2;
+    using ColorTriple = Dalronia.Drawing.Colors.GradientPoint;
     using Dalronia.Charting;
     using Dalronia.Drawing.Colors;
     using Dalronia.Diagrams.Shapes;

@@ -249,7 +249,7 @@ namespace Dalronia.PresentationExport{
             foreach (var node in mainPart.Relationships) {
                 if (node.Value.Type == RelationshipType.Theme) {
                     var reader = new Dalronia.Numbering.ThemeReader();
-                    theme = reader.ReadThemeColors(node.Value.OpenTarget().XmlContent as XmlElement);
+                    theme = reader.ReadThemeColors(node.Value.GetTargetPart().XmlContent as XmlElement);
                 }
             }
         }
@@ -260,7 +260,7 @@ namespace Dalronia.PresentationExport{
             if (masterList == null) return;
             // Only the first master in the list is loaded; every slide renders against that one.
             var relationId = masterList.GetChild(536875825).Attributes[285215287].ToString();
-            rootSlide = new ThemeProcessor(mainPart.Relationships[relationId].OpenTarget(), this);
+            rootSlide = new ThemeProcessor(mainPart.Relationships[relationId].GetTargetPart(), this);
             formatter.ApplyNamedColors(rootSlide);
         }
         private void LoadSlides() //Slides
@@ -271,7 +271,7 @@ namespace Dalronia.PresentationExport{
             // root page, so shapes land on the page of their own slide.
             foreach (XmlElement slideNode in slideList.Children) {
                 var relationId = slideNode.Attributes[285215287].ToString();
-                var slide = new Document2(mainPart.Relationships[relationId].OpenTarget(), this);
+                var slide = new Document2(mainPart.Relationships[relationId].GetTargetPart(), this);
                 var page = new PageItem(this, slideBounds, slide);
                 slidePages.Add(page);
                 this.Pages.Add(page);
