@@ -23,6 +23,8 @@ namespace Dalronia.PresentationExport{
     using XmlElement = Dalronia.Numbering.StyledElement;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+    using PublisherContext = Dalronia.Publisher.DocumentPublisher;
+    using DocumentFormat = Dalronia.Components.ComponentGroup;
     internal class PresentationDocument : PageSet {
         private PublisherContext publisher;
         private ThemeProcessor rootSlide;
