@@ -15,6 +15,7 @@ namespace Dalronia.PresentationExport
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using AffineMatrix = Dalronia.Drawing.Matrix2;
     using ColorTriple = Dalronia.Drawing.Colors.GradientPoint;
+    using Resource = Dalronia.IO.Resource;
     using Dalronia.Charting;
     using Dalronia.Drawing.Colors;
     using Dalronia.Diagrams.Shapes;
@@ -251,7 +252,7 @@ namespace Dalronia.PresentationExport
                 RenderContext.logger.Warning(LogLevel.Element2, "Wrong image link", this);
                 return null;
             }
-            return Resource.Create(imagePart.CompressedStream, relationship.TargetPath, imagePart.Type.MimeType, RenderContext.Source, relationship.TargetPath, true, RenderContext.Source.Owner);
+            return Resource.Create(imagePart.CompressedStream, relationship.TargetPath, imagePart.Type.Name, RenderContext.Source, relationship.TargetPath, true, RenderContext.Source.Owner);
         }
     }
 }

@@ -25,6 +25,7 @@ namespace Dalronia.PresentationExport{
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using PublisherContext = Dalronia.Publisher.DocumentPublisher;
     using DocumentFormat = Dalronia.Components.ComponentGroup;
+    using Resource = Dalronia.IO.Resource;
     internal class PresentationDocument : PageSet {
         private PublisherContext publisher;
         private ThemeProcessor rootSlide;
