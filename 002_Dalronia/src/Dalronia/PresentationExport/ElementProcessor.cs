@@ -156,7 +156,7 @@ namespace Dalronia.PresentationExport
             }
             if (fill != null)
             {
-                return ContentFormatter.CreatePaint(fill, RenderContext.RootSlide.Colors);
+                return ContentFormatter.GetColor(fill, RenderContext.RootSlide.Colors);
             }
             return null;
         }
