@@ -8,6 +8,7 @@ using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.PresentationExport
 {
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
     /// <summary>
     /// Slide document that builds one page processor per slide layout relationship, then
     /// initialises its own shapes against the shapes those layouts collected.
@@ -52,7 +53,7 @@ namespace Dalronia.PresentationExport
 
             foreach (KeyValuePair<String, PackageRelationship> relationship in ResourceContainer.Relationships)
             {
-                if (relationship.Value.Type == RelationshipType.SlideLayout)
+                if (relationship.Value.Type == RelationshipType.SlideTypes.SlideLayout)
                 {
                     ImageGroupProcessor page = new ImageGroupProcessor(relationship.Value.GetTargetPart(), RenderContext);
                     // Each layout gets fresh master shapes, used as the fallback set for that

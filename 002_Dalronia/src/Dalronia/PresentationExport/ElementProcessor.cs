@@ -12,6 +12,10 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.PresentationExport
 {
     using XmlElement = Dalronia.Numbering.StyledElement;
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using AffineMatrix = Dalronia.Drawing.Matrix2;
+    using ColorTriple = Dalronia.Drawing.Colors.GradientPoint;
+    using Resource = Dalronia.IO.Resource;
     using Dalronia.Charting;
     using Dalronia.Drawing.Colors;
     using Dalronia.Diagrams.Shapes;
@@ -92,13 +96,13 @@ namespace Dalronia.PresentationExport
                 {
                     // The fill colour and path are set inside a saved graphics state, so they do
                     // not leak into the child content drawn afterwards.
-                    Int32 state = context.Dest.SaveState();
+                    Int32 state = context.Dest.Save();
                     // An embedded image takes priority over a solid or gradient fill.
                     Resource image = LoadImage(properties);
                     if (image != null)
                     {
                         PageSet pages = context.Target.Resources.LoadDocument(image, context.Log, null);
-                        context.Dest.DrawForm(pages.Pages[0].Dest, RenderContext.SlideBounds);
+                        context.Dest.DrawCanvasLayers(pages.Pages[0].Dest, RenderContext.SlideBounds);
                     }
                     else
                     {
@@ -115,7 +119,7 @@ namespace Dalronia.PresentationExport
                             context.Dest.FillPath();
                         }
                     }
-                    context.Dest.RestoreState(state);
+                    context.Dest.RestoreTo(state);
                 }
             }
             if (processChildren)
@@ -152,7 +156,7 @@ namespace Dalronia.PresentationExport
             }
             if (fill != null)
             {
-                return ContentFormatter.CreatePaint(fill, RenderContext.RootSlide.Colors);
+                return ContentFormatter.GetColor(fill, RenderContext.RootSlide.Colors);
             }
             return null;
         }
@@ -169,7 +173,7 @@ namespace Dalronia.PresentationExport
                 color = null;
                 return;
             }
-            XmlElement gradient = fill.Name.TagId == 2351 ? fill : fill.GetChild(620759343);
+            XmlElement gradient = fill.Name.Code == 2351 ? fill : fill.GetChild(620759343);
             if (gradient == null)
             {
                 return;
@@ -185,9 +189,9 @@ namespace Dalronia.PresentationExport
             }
             // Maps the unit square, widened to ±0.7 to cover the diagonal, onto the bounds, and
             // flips y so shading space matches the page.
-            AffineMatrix transform = AffineMatrix.MapRect(new BoundingBox(-0.7, -0.7, 0.7, 0.7), bounds)
+            AffineMatrix transform = AffineMatrix.FromRectangles(new BoundingBox(-0.7, -0.7, 0.7, 0.7), bounds)
                 .Multiply(new AffineMatrix(1, 0, 0, -1, bounds.Width, 0));
-            AffineMatrix rotation = AffineMatrix.Rotate(-angle, 0, 0);
+            AffineMatrix rotation = AffineMatrix.CreateRotation(-angle, 0, 0);
             transform = transform.Multiply(rotation);
 
             double cos = Math.Cos(angle);
@@ -248,7 +252,7 @@ namespace Dalronia.PresentationExport
                 RenderContext.logger.Warning(LogLevel.Element2, "Wrong image link", this);
                 return null;
             }
-            return Resource.Create(imagePart.CompressedStream, relationship.TargetPath, imagePart.Type.MimeType, RenderContext.Source, relationship.TargetPath, true, RenderContext.Source.Owner);
+            return Resource.Create(imagePart.CompressedStream, relationship.TargetPath, imagePart.Type.Name, RenderContext.Source, relationship.TargetPath, true, RenderContext.Source.Owner);
         }
     }
 }

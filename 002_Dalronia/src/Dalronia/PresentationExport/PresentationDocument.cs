@@ -21,6 +21,11 @@ using System.Reflection;
 
 namespace Dalronia.PresentationExport{
     using XmlElement = Dalronia.Numbering.StyledElement;
+    using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+    using PublisherContext = Dalronia.Publisher.DocumentPublisher;
+    using DocumentFormat = Dalronia.Components.ComponentGroup;
+    using Resource = Dalronia.IO.Resource;
     internal class PresentationDocument : PageSet {
         private PublisherContext publisher;
         private ThemeProcessor rootSlide;
@@ -247,7 +252,7 @@ namespace Dalronia.PresentationExport{
             foreach (var node in mainPart.Relationships) {
                 if (node.Value.Type == RelationshipType.Theme) {
                     var reader = new Dalronia.Numbering.ThemeReader();
-                    theme = reader.ReadThemeColors(node.Value.OpenTarget().XmlContent as XmlElement);
+                    theme = reader.ReadThemeColors(node.Value.GetTargetPart().XmlContent as XmlElement);
                 }
             }
         }
@@ -258,7 +263,7 @@ namespace Dalronia.PresentationExport{
             if (masterList == null) return;
             // Only the first master in the list is loaded; every slide renders against that one.
             var relationId = masterList.GetChild(536875825).Attributes[285215287].ToString();
-            rootSlide = new ThemeProcessor(mainPart.Relationships[relationId].OpenTarget(), this);
+            rootSlide = new ThemeProcessor(mainPart.Relationships[relationId].GetTargetPart(), this);
             formatter.ApplyNamedColors(rootSlide);
         }
         private void LoadSlides() //Slides
@@ -269,7 +274,7 @@ namespace Dalronia.PresentationExport{
             // root page, so shapes land on the page of their own slide.
             foreach (XmlElement slideNode in slideList.Children) {
                 var relationId = slideNode.Attributes[285215287].ToString();
-                var slide = new Document2(mainPart.Relationships[relationId].OpenTarget(), this);
+                var slide = new Document2(mainPart.Relationships[relationId].GetTargetPart(), this);
                 var page = new PageItem(this, slideBounds, slide);
                 slidePages.Add(page);
                 this.Pages.Add(page);

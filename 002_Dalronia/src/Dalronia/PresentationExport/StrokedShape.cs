@@ -19,6 +19,7 @@ using System.Diagnostics;
 namespace Dalronia.PresentationExport
 {
     using XmlElement = Dalronia.Numbering.StyledElement;
+    using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     internal class StrokedShape : ShapeElement
     {
         public static Dalronia.Collections.TagMap<string, double[]> DashPatterns;
@@ -84,11 +85,11 @@ namespace Dalronia.PresentationExport
             }
 
             int saved = canvas.Save();
-            canvas.ConcatTransform(new Dalronia.Drawing.AffineMatrix(w, 0, 0, h, 0, 0));
+            canvas.ConcatTransform(new Dalronia.Drawing.Matrix2(w, 0, 0, h, 0, 0));
             // The pen width is divided by the diagonal of the scale so the stroke keeps roughly
             // its page width after the non-uniform scale above; with w = h = 1 it shrinks by
             // sqrt(2).
-            canvas.SetLineWidth(canvas.State.LineWidth / Math.Sqrt(w * w + h * h));
+            canvas.SetLineWidth(canvas.State.StrokeWidth / Math.Sqrt(w * w + h * h));
             // From here w and h hold the current pen position, which arcTo needs as its start
             // point, so every segment case must update them.
             w = 0;
@@ -238,13 +239,13 @@ namespace Dalronia.PresentationExport
             int saved = canvas.Save();
             // Arrowheads are drawn without the path scale, so the width is reduced by the same
             // sqrt(2) factor a unit-square path would get.
-            canvas.SetLineWidth(canvas.State.LineWidth / Math.Sqrt(2.0));
+            canvas.SetLineWidth(canvas.State.StrokeWidth / Math.Sqrt(2.0));
             string t = PresentationHelpers.ReadAttributeText(end, 5695) ?? "none";
             string l = PresentationHelpers.ReadAttributeText(end, 5970) ?? "med";
             string w = PresentationHelpers.ReadAttributeText(end, 3007) ?? "med";
             // Head size is based on at least a width of 2, so hairlines still get visible
             // arrowheads; for width 2 and "med" length th is 4.
-            double th = Math.Max(canvas.State.LineWidth, 2);
+            double th = Math.Max(canvas.State.StrokeWidth, 2);
             if (l == "lg")
             {
                 th *= 3.0;
@@ -257,7 +258,7 @@ namespace Dalronia.PresentationExport
             {
                 th *= 2.0;
             }
-            double tw = Math.Max(canvas.State.LineWidth, 2) * 2;
+            double tw = Math.Max(canvas.State.StrokeWidth, 2) * 2;
             if (w == "lg")
             {
                 tw *= 2.0;
@@ -291,7 +292,7 @@ namespace Dalronia.PresentationExport
                     canvas.StrokePath();
                     break;
                 case "diamond":
-                    canvas.ConcatTransform(Dalronia.Drawing.AffineMatrix.RotateAt(-angle, x, y));
+                    canvas.ConcatTransform(Dalronia.Drawing.Matrix2.CreateRotation(-angle, x, y));
                     canvas.MoveTo(x - tw / 1.5, y);
                     canvas.LineTo(x, th / 1.2 + y);
                     canvas.LineTo(x + tw / 1.5, y);
@@ -299,7 +300,7 @@ namespace Dalronia.PresentationExport
                     canvas.FillPath();
                     break;
                 case "oval":
-                    canvas.ConcatTransform(Dalronia.Drawing.AffineMatrix.RotateAt(-angle, x, y));
+                    canvas.ConcatTransform(Dalronia.Drawing.Matrix2.CreateRotation(-angle, x, y));
                     canvas.Ellipse(x, y, tw / 1.7, th / 1.2);
                     canvas.FillPath();
                     break;
@@ -346,7 +347,7 @@ namespace Dalronia.PresentationExport
             XmlElement effectStyle = theme.EffectStyles[index - 1];
             // The placeholder colour phClr is set before resolving the style, so the theme entry
             // picks up this reference's colour.
-            document.RenderContext.RootSlide.ColorMap["phClr"] = color.Clone();
+            document.RenderContext.RootSlide.Colors["phClr"] = color.Clone();
             Dalronia.Drawing.Colors.ColorValue result = null;
             if (effectStyle.Name.Code == 2351)
             {
@@ -377,7 +378,7 @@ namespace Dalronia.PresentationExport
 
             Dalronia.Numbering.ThemeColors theme = document.RenderContext.theme;
             XmlElement lineStyle = theme.BackgroundFillStyles[index - 1];
-            document.RenderContext.RootSlide.ColorMap["phClr"] = color.Clone();
+            document.RenderContext.RootSlide.Colors["phClr"] = color.Clone();
 
             ApplyLineStyle(lineStyle, context.Dest);
 
@@ -458,9 +459,9 @@ namespace Dalronia.PresentationExport
 
             // Each shape gets its own named, default-visible layer, and all its drawing is wrapped
             // in it.
-            OptionalContentGroup group = context.Target.OC.Add(name, name);
-            context.Target.OC.Default.Visible = (new System.Nullable<bool>(true));
-            context.Target.OC.Default.Order.Add(group, name);
+            OptionalContentGroup group = context.Target.OptionalContent.Add(name, name);
+            context.Target.OptionalContent.Default.BaseState = (new System.Nullable<bool>(true));
+            context.Target.OptionalContent.Default.Order.Add(group, name);
 
             int depth = context.Dest.BeginOptionalContent(group);
             context.Dest.ConcatTransform(Transform);
@@ -468,7 +469,7 @@ namespace Dalronia.PresentationExport
             if (textNode != null)
             {
                 // Establish a +Y-up coordinate system (xfrm offset/extent define the top-left of the shape)
-                context.Dest.ConcatTransform(Dalronia.Drawing.AffineMatrix.FromRects(new BoundingBox(0, 0, bounds.Width, bounds.Height), bounds).Multiply(new Dalronia.Drawing.AffineMatrix(1, 0, 0, -1, 0, bounds.Height)));
+                context.Dest.ConcatTransform(Dalronia.Drawing.Matrix2.FromRectangles(new BoundingBox(0, 0, bounds.Width, bounds.Height), bounds).Multiply(new Dalronia.Drawing.Matrix2(1, 0, 0, -1, 0, bounds.Height)));
 
                 XmlElement style = Element.FindChild(536876115);
                 if (style != null)
