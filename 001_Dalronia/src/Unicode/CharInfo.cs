@@ -36,7 +36,7 @@ namespace Dalronia.Unicode {
 			infoIndices = new ushort[1114110];
 			System.IO.Stream stream = null;
 			foreach(string resourceName in System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceNames()) 
-				if(resourceName.EndsWith("Unicode.dat")) {
+				if(resourceName.EndsWith("Unicode.Unicode.dat")) {
 					stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
 					break;
 				}
@@ -50,7 +50,7 @@ namespace Dalronia.Unicode {
 		public static CharInfo GetInfo ( int codePoint ) {
 			// Two-step lookup: the code point selects an index, and many code points share one
 			// record. Code points outside 0 to 1114109 throw, and so does any call when no
-			// resource ended in "Unicode.dat", because infos then stays null.
+			// resource ended in "Unicode.Unicode.dat", because infos then stays null.
 			return infos[infoIndices[codePoint]];
 		}
 		public static Dalronia.Core.BaselineMode GetCategory ( int codePoint ) {

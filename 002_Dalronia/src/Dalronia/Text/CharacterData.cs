@@ -33,8 +33,8 @@ namespace Dalronia.Text {
 
           for (int i = 0; i < names.Length; ++i) {
               string name = names[i];
-              // The first resource whose name ends with Unicode.dat is used.
-              if (name.EndsWith("Unicode.dat")) {
+              // The first resource whose name ends with Text.Unicode.dat is used.
+              if (name.EndsWith("Text.Unicode.dat")) {
                   stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
                   break;
               }

@@ -125,7 +125,7 @@ namespace Dalronia.Text
 		public static CharacterInfo[] Table;
 
 		/// <summary>
-		/// Loads the first embedded resource whose name ends in "Unicode.dat". Without one, every
+		/// Loads the first embedded resource whose name ends in "Text.Unicode.dat". Without one, every
 		/// entry stays null and GetInfo returns null.
 		/// </summary>
 		static CharacterInfo()
@@ -135,7 +135,7 @@ namespace Dalronia.Text
 			Stream fileStream = null;
 			foreach (string resName in Assembly.GetExecutingAssembly().GetManifestResourceNames())
 			{
-					if(resName.EndsWith("Unicode.dat")==true)
+					if(resName.EndsWith("Text.Unicode.dat")==true)
 					{
 						fileStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resName);
 						break;
