@@ -29,6 +29,12 @@ namespace Dalronia.Drawing
 			this.offsetY = offsetY;
 		}
 
+		/// <summary>The linear part m11..m22 with the point as its offset (the SVG text renderer's glyph transforms).</summary>
+		public Matrix2(double m11, double m12, double m21, double m22, Dalronia.PointD offset)
+			: this(m11, m12, m21, m22, offset.X, offset.Y)
+		{
+		}
+
 		public static Matrix2 Identity
 		{
 			get { return new Matrix2(); }

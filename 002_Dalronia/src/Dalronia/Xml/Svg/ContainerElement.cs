@@ -22,5 +22,42 @@ namespace Dalronia.Xml.Svg
 		public virtual void Accept(RenderContext visitor)
 		{
 		}
+
+		/// <summary>
+		/// The step each drawing element takes after its Begin/End pair: Begin (in Paint mode) points
+		/// the element's inheritance link (NextSibling) at the element that was current then, e.g. the
+		/// use element that draws it; once drawn, the element inherits from its own parent again.
+		/// </summary>
+		protected void FinishRender(RenderContext context)
+		{
+			if (context.Mode == RenderContext.RenderMode2.Paint)
+			{
+				NextSibling = null;
+			}
+		}
+
+		private Dalronia.Text.TextFormat textStyle;
+
+		/// <summary>
+		/// The element's text format: the parent element's format (the builder's default at the root)
+		/// with this element's text attributes applied, made once through the text style builder of
+		/// the enclosing svg element.
+		/// </summary>
+		public Dalronia.Text.TextFormat TextStyle
+		{
+			get
+			{
+				if (textStyle == null)
+				{
+					Dalronia.Text.TextFormat.StyleBuilder builder = Dalronia.Xml.Svg.Elements.SvgTextElement.GetOwnerElement(this).TextCategoryBuilder;
+					ContainerElement parent = Parent as ContainerElement;
+					builder.ParentFormat = parent != null ? parent.TextStyle : null;
+					builder.ApplyFormat(this);
+					builder.ApplyAttributes(this);
+					textStyle = builder.Create();
+				}
+				return textStyle;
+			}
+		}
 	}
 }

@@ -33,6 +33,7 @@ namespace Dalronia.Xml.Svg
 	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using PathBuilder = Dalronia.CurvePath;
+	using IRectangleGeometry = Dalronia.IBoxGeometry;
     /// <summary>
     /// Walks an element tree in one of four modes: Paint draws to the target, Measure grows
     /// measureBounds, Geometry feeds a PathBuilder, Clip feeds clipPath. Every Begin must be
@@ -381,7 +382,7 @@ namespace Dalronia.Xml.Svg
             double y = GetAbsoluteLength(this[names.Y]);
             double width = GetAbsoluteLength(this[names.Width]);
             double height = GetAbsoluteLength(this[names.Height]);
-            PageBounds imageBounds = image.Blocks[0].Bounds;
+            PageBounds imageBounds = image.Blocks[0].DefaultValue;
             // A missing width or height reads as NaN and falls back to the image's natural size.
             if (double.IsNaN(width))
             {
@@ -416,7 +417,7 @@ namespace Dalronia.Xml.Svg
             target.IntersectClip(clip);
             AppendTransform(fit);
             imageBounds = viewport.TransformPoint(imageBounds);
-            target.DrawSubContext(image.Blocks[0].Content, imageBounds);
+            target.DrawSubContext(image.Blocks[0].Source, imageBounds);
         }
 
         /// <summary>
@@ -569,7 +570,7 @@ namespace Dalronia.Xml.Svg
             {
                 return double.NaN;
             }
-            return container.TextStyle.FontSize;
+            return container.TextStyle.Size;
         }
 
         /// <summary>
@@ -609,7 +610,7 @@ namespace Dalronia.Xml.Svg
                 {
                     double dx = 1d;
                     double dy = 1d;
-                    target.State.DeviceTransform.TransformDistance(ref dx, ref dy);
+                    target.State.EndArrow2.TransformDistance(ref dx, ref dy);
                     scale = 1d / Math.Sqrt(dx * dx / 2d + dy * dy / 2d);
                 }
             }
@@ -710,7 +711,7 @@ namespace Dalronia.Xml.Svg
                 }
                 return null;
             }
-            return ((ColorAttribute)value).Color.WithOpacity(GetNumber(names.Opacity, 1d) * GetNumber(opacityKey, 1d));
+            return ((ColorAttribute)value).Color.WithScale(GetNumber(names.Opacity, 1d) * GetNumber(opacityKey, 1d));
         }
 
         /// <summary>
@@ -740,7 +741,7 @@ namespace Dalronia.Xml.Svg
             {
                 state.clipId = savedTarget.SaveState();
             }
-            var tile = new TileBrushColor(target, target.Bounds, TileBrushColor.TileMode.Tile, patternTransform.Multiply(savedTarget.State.Transform));
+            var tile = new TileBrushColor(target, target.Bounds, TileBrushColor.TileMode.Tile, patternTransform.Multiply(savedTarget.State.StartArrow2));
             var result = new ColorValue(GetNumber(opacityKey, 1d), tile, null);
             target = savedTarget;
             return result;
@@ -800,12 +801,12 @@ namespace Dalronia.Xml.Svg
             Matrix2 transform = radial ? GetRadialGradientGeometry(out start, out end, out box) : GetLinearGradientGeometry(out start, out end, out box);
             // A degenerate transform, such as a zero-size bounding box, draws nothing, so the
             // paint becomes none.
-            if (transform.ScaleX == 0d || transform.ScaleY == 0d)
+            if (transform.M11 == 0d || transform.M22 == 0d)
             {
                 End(element);
                 return null;
             }
-            var brush = new GradientBrush(start, end, spread, (IEnumerable<ColorStop>)null, target.State.Transform.Multiply(transform));
+            var brush = new GradientBrush(start, end, spread, (IEnumerable<ColorStop>)null, target.State.StartArrow2.Multiply(transform));
             double minOffset = double.PositiveInfinity;
             ColorValue firstColor = null;
             double maxOffset = double.NegativeInfinity;
@@ -850,7 +851,7 @@ namespace Dalronia.Xml.Svg
             }
             var gradient = new ColorGradient(brush, GetNumber(opacityKey, 1d));
             End(element);
-            return gradient.Apply(target.State.Transform.Transform((IRectangleGeometry)viewport.TransformPoint(state.Bounds)), new ColorGradient.ColorMapper(IdentityColor));
+            return gradient.Apply(target.State.StartArrow2.Transform((IRectangleGeometry)viewport.TransformPoint(state.Bounds)), new ColorGradient.ColorMapper(IdentityColor));
         }
 
         private static ColorValue IdentityColor(ColorValue color)
@@ -970,7 +971,7 @@ namespace Dalronia.Xml.Svg
             mode = previous;
             if (!clipPath.IsEmpty)
             {
-                clipPath.Finish();
+                clipPath.EndPath();
                 if (state.clipId == -1)
                 {
                     state.clipId = target.SaveState();
@@ -1008,7 +1009,7 @@ namespace Dalronia.Xml.Svg
             {
                 state.clipId = savedTarget.SaveState();
             }
-            savedTarget.State.Mask = target;
+            savedTarget.State.Pattern = target;
             target = savedTarget;
         }
 
@@ -1342,8 +1343,8 @@ namespace Dalronia.Xml.Svg
                         width += cursor.WordSpacing * cursor.HorizontalScale;
                     }
                     width += (cursor.LetterSpacing + (element.Style.Width(side) + cursor.Kerning) * cursor.FontSize) * cursor.HorizontalScale;
-                    descent = Math.Min(descent, element.Style.Descent(side) * cursor.FontSize);
-                    ascent = Math.Max(ascent, element.Style.Ascent(side) * cursor.FontSize);
+                    descent = Math.Min(descent, element.Style.GetEndValue(side) * cursor.FontSize);
+                    ascent = Math.Max(ascent, element.Style.GetStartValue(side) * cursor.FontSize);
                 }
             }
             // No measured glyphs leaves ascent at negative infinity, and in that case nothing is
@@ -1352,13 +1353,13 @@ namespace Dalronia.Xml.Svg
             {
                 return;
             }
-            IRectangleGeometry rectangle = Vector.Create(side, ascent, descent, 0d, width).ToRectangle(default(PointD), side);
+            IRectangleGeometry rectangle = Dalronia.Formatting.EdgeValues.Create(side, ascent, descent, 0d, width).GetBoundingBox(default(PointD), side);
             rectangle = transform.Transform(rectangle);
             // All four corners are included, so the bounds stay right when the text is rotated.
-            measureBounds.Include(state.Transform.Transform(rectangle.X1, rectangle.Y1));
-            measureBounds.Include(state.Transform.Transform(rectangle.X2, rectangle.Y2));
-            measureBounds.Include(state.Transform.Transform(rectangle.X3, rectangle.Y3));
-            measureBounds.Include(state.Transform.Transform(rectangle.X4, rectangle.Y4));
+            measureBounds.Include(state.Transform.Transform(rectangle.InnerLeft, rectangle.InnerTop));
+            measureBounds.Include(state.Transform.Transform(rectangle.InnerRight, rectangle.InnerBottom));
+            measureBounds.Include(state.Transform.Transform(rectangle.OuterLeft, rectangle.OuterTop));
+            measureBounds.Include(state.Transform.Transform(rectangle.OuterRight, rectangle.OuterBottom));
         }
 
         public void DrawText(TextRange text, double x, double y, PathCommandKind kind)

@@ -49,7 +49,7 @@ namespace Dalronia.Xml.Svg
       {
         base.Accept(context);
       }
-      CompleteRender(context);
+      FinishRender(context);
     }
 
     public override void ComputeBounds(RenderContext context, PathCommandKind kind, ref double x,
@@ -276,7 +276,7 @@ namespace Dalronia.Xml.Svg
       // SourceText taken before the append and Terminator after it bracket this element's text.
       // Every walk uses that range, so this must run before measuring or drawing.
       SourceText = layout.Cursor;
-      layout.AppendText(Text, Run);
+      layout.AppendText(Text, TextStyle);
       Terminator = layout.Cursor;
     }
 

@@ -42,8 +42,8 @@ namespace Dalronia.Xml.Markup.Core {
             if (styleList == null) {
                 styleList = new ClipPath<StyleAttribute>();
                 DefineAttributes();
-                // A content attribute of type 2 closes the path after the attributes are defined.
-                if (Attributes[visitor.names.contentProp].Type == 2) {
+                // fill-rule evenodd (type 2) closes the path once more after the attributes are defined.
+                if (Attributes[visitor.names.FillRule].Type == 2) {
                     styleList.ClosePath();
                 }
             }
@@ -66,8 +66,8 @@ namespace Dalronia.Xml.Markup.Core {
             visitor.RenderUses();
             visitor.End(this);
 
-            // Children are processed after End, outside this element's begin/end bracket.
-            Process(visitor);
+            // After End the element inherits from its own parent again (ContainerElement.FinishRender).
+            FinishRender(visitor);
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Dalronia.Xml.Svg.Elements
 			visitor.RenderClipPath();
 			visitor.RenderChildren();
 			visitor.End(this);
-			this.AfterDraw(visitor);
+			FinishRender(visitor);
 		}
 	}
 }

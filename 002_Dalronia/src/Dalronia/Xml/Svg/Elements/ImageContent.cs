@@ -24,9 +24,8 @@ namespace Dalronia.Xml.Svg.Elements {
             // Passed by ref, so the visitor can replace the stored content.
             visitor.DrawImage(ref content);
             visitor.End(this);
-            // Children are visited only after End, so they fall outside this element's Begin/End
-            // pair.
-            AcceptChildren(visitor);
+            // After End the element inherits from its own parent again (ContainerElement.FinishRender).
+            FinishRender(visitor);
         }
     }
 }

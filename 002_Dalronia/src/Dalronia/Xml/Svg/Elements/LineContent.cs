@@ -9,7 +9,6 @@ namespace Dalronia.Xml.Svg.Elements {
     using Dalronia.Drawing;
     using Dalronia.Xml.Svg.Elements;
     using Dalronia.Xml.Markup.Core;
-    using Dalronia.Formatting.Contents.Positions;
 
     internal class LineContent : RenderableElement {
 

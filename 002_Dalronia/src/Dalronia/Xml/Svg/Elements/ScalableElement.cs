@@ -9,6 +9,7 @@ namespace Dalronia.Xml.Svg.Elements
 {
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using n2EEEAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	/// <summary>
 	/// Text-bearing element that can be stretched to a target length; scales flow from parent to
 	/// children.
@@ -41,78 +42,78 @@ namespace Dalronia.Xml.Svg.Elements
 		{
 			FilteredCursor dr = new FilteredCursor(SourceText);
 
-			n2EEFAttribute values = Attributes[XmlElementNode.n2207.n8E8B] as n2EEFAttribute;
+			n2EEFAttribute values = Attributes[Schema.XList] as n2EEFAttribute;
 			int n;
 			// Values are consumed only by renderable characters; extra characters or extra values
 			// are ignored.
 			if (values != null)
-				for (n = 0; dr.MoveNext(Terminator) && (n < values.Items.Count);)
+				for (n = 0; dr.MoveNext(Terminator, 65535) && (n < values.Items.Count);)
 				{
-					TextBuffer.TextElement r = dr.n2328;
+					TextBuffer.TextElement r = dr.Element;
 					if (r.IsRenderable)
 					{
-						table[dr.n2CC4].n01D1 = Get(values.Items[n], context, Drawing.UnitResolverBase.LengthProperty.X);
-						table[dr.n2CC4].n8E88 = true;
+						table[dr.Index].OffsetX = Get(values.Items[n], context, Drawing.UnitResolverBase.LengthProperty.X);
+						table[dr.Index].IsDefined = true;
 						++n;
 					}
 				}
 
-			values = Attributes[XmlElementNode.n2207.n8E8C] as n2EEFAttribute;
+			values = Attributes[Schema.YList] as n2EEFAttribute;
 			if (values != null)
 			{
 				n = 0;
 				// The cursor must be rewound before each attribute pass, or later passes would
 				// start at Terminator.
 				dr.SetTo(SourceText);
-				while (dr.MoveNext(Terminator) && (n < values.Items.Count))
+				while (dr.MoveNext(Terminator, 65535) && (n < values.Items.Count))
 				{
-					TextBuffer.TextElement r = dr.n2328;
+					TextBuffer.TextElement r = dr.Element;
 					if (r.IsRenderable)
 					{
-						table[dr.n2CC4].n01D2 = Get(values.Items[n], context, Drawing.UnitResolverBase.LengthProperty.Y);
+						table[dr.Index].OffsetY = Get(values.Items[n], context, Drawing.UnitResolverBase.LengthProperty.Y);
 						++n;
 					}
 				}
 			}
 
-			if ((values = Attributes[XmlElementNode.n2207.n1EEE] as n2EEFAttribute) != null)
+			if ((values = Attributes[Schema.Dx] as n2EEFAttribute) != null)
 			{
 				n = 0;
 				dr.SetTo(SourceText);
-				while (dr.MoveNext(Terminator) && (n < values.Items.Count))
+				while (dr.MoveNext(Terminator, 65535) && (n < values.Items.Count))
 				{
-					TextBuffer.TextElement r = dr.n2328;
+					TextBuffer.TextElement r = dr.Element;
 					if (r.IsRenderable)
 					{
-						table[dr.n2CC4].n1EEE = Get(values.Items[n], context, Drawing.UnitResolverBase.LengthProperty.Width);
+						table[dr.Index].ScaleX = Get(values.Items[n], context, Drawing.UnitResolverBase.LengthProperty.Width);
 						++n;
 					}
 				}
 			}
-			if ((values = Attributes[XmlElementNode.n2207.n1EED] as n2EEFAttribute) != null)
+			if ((values = Attributes[Schema.Dy] as n2EEFAttribute) != null)
 			{
 				n = 0;
 				dr.SetTo(SourceText);
-				while (dr.MoveNext(Terminator) && (n < values.Items.Count))
+				while (dr.MoveNext(Terminator, 65535) && (n < values.Items.Count))
 				{
-					TextBuffer.TextElement r = dr.n2328;
+					TextBuffer.TextElement r = dr.Element;
 					if (r.IsRenderable)
 					{
-						table[dr.n2CC4].n1EED = Get(values.Items[n], context, Drawing.UnitResolverBase.LengthProperty.Height);
+						table[dr.Index].ScaleY = Get(values.Items[n], context, Drawing.UnitResolverBase.LengthProperty.Height);
 						++n;
 					}
 				}
 			}
-			if ((values = Attributes[XmlElementNode.n2207.n4C78] as n2EEFAttribute) != null)
+			if ((values = Attributes[Schema.Rotate] as n2EEFAttribute) != null)
 			{
 				n = 0;
 				dr.SetTo(SourceText);
-				while (dr.MoveNext(Terminator) && (n < values.Items.Count))
+				while (dr.MoveNext(Terminator, 65535) && (n < values.Items.Count))
 				{
-					TextBuffer.TextElement r = dr.n2328;
+					TextBuffer.TextElement r = dr.Element;
 					if (r.IsRenderable)
 					{
-						table[dr.n2CC4].Rotate = ((n2EEEAttribute) values.Items[n]).GetLength(AttributeKind.n2F10, context, Drawing.UnitResolverBase.LengthProperty.Auto);
+						table[dr.Index].Rotate = ((n2EEEAttribute) values.Items[n]).GetLength(AttributeKind.Radian, context, Drawing.UnitResolverBase.LengthProperty.Auto);
 						// A single rotate value applies to every character; with several, each
 						// character takes the next one and any characters left over keep no value.
 						if (values.Items.Count > 1)
@@ -134,14 +135,14 @@ namespace Dalronia.Xml.Svg.Elements
 		/// </summary>
 		protected double GetLeadingSpace(RenderContext context)
 		{
-			n1CE3Attribute attribute = Attributes[XmlElementNode.n2207.n226A];
+			n1CE3Attribute attribute = Attributes[Schema.WordSpacing];
 			if (attribute == null || attribute.Type == 1)
 				return 0;
 			return ((n2EEEAttribute) attribute).GetLength(AttributeKind.Absolute2, context, Drawing.UnitResolverBase.LengthProperty.Width);
 		}
 		protected double GetTrailingSpace(RenderContext context)
 		{
-			n1CE3Attribute attribute = Attributes[XmlElementNode.n2207.n3F99];
+			n1CE3Attribute attribute = Attributes[Schema.LetterSpacing];
 			if (attribute == null || attribute.Type == 1)
 				return 0;
 			return ((n2EEEAttribute) attribute).GetLength(AttributeKind.Absolute2, context, Drawing.UnitResolverBase.LengthProperty.Width);
@@ -152,7 +153,7 @@ namespace Dalronia.Xml.Svg.Elements
 		/// </summary>
 		protected virtual void MeasureSpacing(ref double spacing, ref double textWidth, ref double fixedWidth, RenderContext context)
 		{
-			n2EEFAttribute widths = Attributes[XmlElementNode.n2207.n1EEE] as n2EEFAttribute;
+			n2EEFAttribute widths = Attributes[Schema.Dx] as n2EEFAttribute;
 			if (widths != null)
 				for (int i = 0; i < widths.Items.Count; ++i)
 				{
@@ -165,7 +166,7 @@ namespace Dalronia.Xml.Svg.Elements
 					ScalableElement element = child as ScalableElement;
 					if (element != null)
 					{
-						n2EEEAttribute length = element.Attributes[XmlElementNode.n2207.n4F0F] as n2EEEAttribute;
+						n2EEEAttribute length = element.Attributes[Schema.TextLength] as n2EEEAttribute;
 						if (length == null)
 							element.MeasureSpacing(ref spacing, ref textWidth, ref fixedWidth, context);
 						else
@@ -179,7 +180,7 @@ namespace Dalronia.Xml.Svg.Elements
 		protected void ComputeScale(double spacing, double textWidth, double fixedWidth, double targetLength, RenderContext context)
 		{
 			// Type 1 stretches only horizontally; otherwise both axes use one uniform factor.
-			if (Attributes[XmlElementNode.n2207.n4894].Type == 1)
+			if (Attributes[Schema.LengthAdjust].Type == 1)
 			{
 				VerticalScale = 1;
 				if (textWidth == 0)
@@ -203,7 +204,7 @@ namespace Dalronia.Xml.Svg.Elements
 		/// </summary>
 		protected virtual void PropagateScale(double verticalScale, double horizontalScale, RenderContext context)
 		{
-			n2EEEAttribute lengthAttribute = Attributes[XmlElementNode.n2207.n4F0F] as n2EEEAttribute;
+			n2EEEAttribute lengthAttribute = Attributes[Schema.TextLength] as n2EEEAttribute;
 			if (lengthAttribute == null)
 			{
 				VerticalScale = verticalScale;

@@ -130,10 +130,9 @@ namespace Dalronia.Xml.Svg.Elements
 
             visitor.RenderChildren();
 
-            // End is called before VisitChildren, so the visitor finishes this element before it
-            // walks the children itself.
+            // After End the element inherits from its own parent again (ContainerElement.FinishRender).
             visitor.End(this);
-            VisitChildren(visitor);
+            FinishRender(visitor);
         }
 
         internal int NestingLevel;

@@ -41,7 +41,7 @@ namespace Dalronia.Xml.Svg.Elements
 			context.ApplyViewport(size);
 			context.RenderChildren();
 			context.End(this);
-			ProcessChildren(context);
+			FinishRender(context);
 		}
 	}
 }

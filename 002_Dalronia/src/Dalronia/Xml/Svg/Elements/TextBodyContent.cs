@@ -8,6 +8,7 @@ namespace Dalronia.Xml.Svg.Elements
 	using SvgElementContext = Dalronia.Xml.QualifiedName;
 	using SvgNode = Dalronia.Xml.IXmlNode;
 	using SvgDocumentContext = Dalronia.Xml.XmlTree;
+	using RenderPass = Dalronia.PathCommandKind;
 	internal class TextBodyContent : LayoutNode
 	{
 		bool arranging;
@@ -24,7 +25,7 @@ namespace Dalronia.Xml.Svg.Elements
 		public override void ComputeBounds(ISvgVisitor visitor,
 			RenderPass pass, ref double x, ref double y, TransformTable transforms)
 		{
-			// Arrange calls visitor.Begin itself before setting arranging, so skipping Begin and
+			// Accept calls visitor.Begin itself before setting arranging, so skipping Begin and
 			// End here keeps them to one pair per element.
 			if (!arranging)
 			{
@@ -52,7 +53,7 @@ namespace Dalronia.Xml.Svg.Elements
 
 		public override void AppendTo(Dalronia.Text.TextLayout layout)
 		{
-			// SourceText and Terminator bracket the cursor range filled by the children; Arrange
+			// SourceText and Terminator bracket the cursor range filled by the children; Accept
 			// reads this range back.
 			SourceText = layout.Cursor;
 			if (Children != null)
@@ -71,7 +72,7 @@ namespace Dalronia.Xml.Svg.Elements
 		}
 
 		#endregion
-		public override void Arrange(ISvgVisitor visitor)
+		public override void Accept(ISvgVisitor visitor)
 		{
 			Dalronia.Text.TextLayout buf;
 			// With no range yet, a private layout is built to fill it; if Layout returns null,
@@ -80,7 +81,7 @@ namespace Dalronia.Xml.Svg.Elements
 			{
 				buf = new Dalronia.Text.TextLayout();
 				AppendTo(buf);
-				if (buf.Layout(0, false, visitor.Target.Document.Resources.FontCache) == null)
+				if (buf.Layout(0, false, visitor.Target.Host.Resources.Resolver) == null)
 				{
 					return;
 				}
@@ -119,14 +120,14 @@ namespace Dalronia.Xml.Svg.Elements
 					}
 				}
 			}
-			list[enm.Position].IsEnd = true;
+			list[enm.Index].StartsChunk = true;
 
 			visitor.Begin(this);
 			arranging = true;
 			ApplyStyles(list, visitor);
 			double pos1 = 0, pos2 = 0;
-			ComputeBounds(visitor, RenderPass.Text, ref pos1, ref pos2, list);
-			RenderContent(visitor);
+			ComputeBounds(visitor, RenderPass.LeftToRight, ref pos1, ref pos2, list);
+			FinishRender(visitor);
 			visitor.End(this);
 		}
 

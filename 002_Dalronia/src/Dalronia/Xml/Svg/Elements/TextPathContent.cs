@@ -14,7 +14,6 @@ namespace Dalronia.Xml.Svg.Elements {
     using Dalronia.Formatting.Layout;
     using Dalronia.Drawing;
     using Dalronia.Collections;
-    using Dalronia.Formatting.Contents.Positions;
     using Dalronia.Text;
 
     /// <summary>
