@@ -16,7 +16,7 @@ namespace Dalronia.Xml.Svg {
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using TransformAttribute = Dalronia.Xml.Layout.Attributes2.TransformAttribute;
 	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
-	using IdAttribute = Dalronia.Xml.Layout.Attributes.IdAttribute;
+	using IdAttribute = Dalronia.Xml.Svg.Attributes.IdAttribute;
 	using OpacityAttribute = Dalronia.Xml.Layout.Attributes2.OpacityValueAttribute;
 	using NamedColorValue = Dalronia.Xml.Attributes.ColorAttribute;
 	using ArabicFormAttribute = Dalronia.Xml.Svg.Attributes.ArabicFormAttribute;
@@ -992,4 +992,38 @@ namespace Dalronia.Xml.Svg {
             }
         }
     }
+}
+
+namespace Dalronia.Xml.Svg.Attributes
+{
+	using System.Xml;
+	using Dalronia.Xml.Svg.Elements;
+	using NodeStyle = Dalronia.Xml.XmlTree;
+	using Node = Dalronia.Xml.IXmlNode;
+	using ParseInput = Dalronia.Xml.ParseContext;
+	/// <summary>
+	/// The SVG id: stored and registered in the tree as every id is, and also entered in the id table
+	/// of the drawing the element belongs to (SvgTextElement.ElementsById), keyed "#id" as the
+	/// references (xlink:href, url(#id)) read it, so use, tref, textPath, gradients, patterns, clip
+	/// paths, masks and markers find the element. A blank or repeated id is registered nowhere.
+	/// </summary>
+	internal class IdAttribute : Dalronia.Xml.Layout.Attributes.IdAttribute
+	{
+		internal IdAttribute(Tag tag, Tag parent) : base(tag, parent)
+		{
+		}
+
+		public override void Parse(ParseInput value, Node element, IXmlLineInfo lineInfo, NodeStyle parser)
+		{
+			base.Parse(value, element, lineInfo, parser);
+			string id = value.Trim().ToString();
+			Node registered;
+			XmlElementNode node = element as XmlElementNode;
+			SvgTextElement owner = SvgTextElement.GetOwnerElement(element);
+			if (id.Length > 0 && node != null && owner != null && parser.Ids.TryGetValue(id, out registered) && ReferenceEquals(registered, element))
+			{
+				owner.ElementsById["#" + id] = node;
+			}
+		}
+	}
 }
