@@ -78,9 +78,11 @@ namespace Dalronia.Xml.Svg
 	}
 
 	/// <summary>
-	/// The reflection about y = 0 that the geometry pass uses (RenderShape in Geometry mode, the
-	/// marker segments): y, vertical extents and angles change sign and the sweep flag flips, x is
-	/// kept; no page height is involved.
+	/// The mapping of the geometry pass (RenderShape in Geometry mode, the marker segments): the
+	/// geometry stays in SVG user space, as in the Clip and Measure passes (IdentityMapping), because
+	/// what is built from it (a marker's placement and clip, a text path's glyph positions) goes
+	/// through AppendTransform, IntersectClip and ToDevicePoint, which flip SVG space themselves; a
+	/// reflected copy put the markers off the page.
 	/// </summary>
 	internal sealed class NegatingMapping : IPathConverter<double, double>
 	{
@@ -97,7 +99,7 @@ namespace Dalronia.Xml.Svg
 
 		public double MapY(double value)
 		{
-			return -value;
+			return value;
 		}
 
 		public double MapDeltaX(double value)
@@ -107,7 +109,7 @@ namespace Dalronia.Xml.Svg
 
 		public double MapDeltaY(double value)
 		{
-			return -value;
+			return value;
 		}
 
 		public double MapSize(double value)
@@ -117,12 +119,12 @@ namespace Dalronia.Xml.Svg
 
 		public double MapNegate(double value)
 		{
-			return -value;
+			return value;
 		}
 
 		public bool MapFlag(bool value)
 		{
-			return !value;
+			return value;
 		}
 	}
 }
