@@ -172,15 +172,16 @@ namespace Dalronia.Xml.Svg
 
         /// <summary>
         /// For the outermost element (its parent state has no element) x and y are 0 and the height
-        /// is read through ReadY instead of ReadHeight. The first bounds computed become the
-        /// target's bounds if it has none yet.
+        /// is read through ReadY instead of ReadHeight. The box is in SVG user space (y down, the
+        /// flipped readings turned back), as the aspect-ratio transform and the viewport clip take it.
+        /// The first bounds computed become the target's bounds if it has none yet.
         /// </summary>
         public PageBounds CalculateBounds()
         {
             double x = stateStack.Peek().Element == null ? 0d : ReadX(names.X);
-            double y = stateStack.Peek().Element == null ? 0d : ReadHeight(names.Y);
+            double y = stateStack.Peek().Element == null ? 0d : -ReadHeight(names.Y);
             double width = ReadWidth(names.Width);
-            double height = stateStack.Peek().Element == null ? ReadY(names.Height) : ReadHeight(names.Height);
+            double height = stateStack.Peek().Element == null ? -ReadY(names.Height) : -ReadHeight(names.Height);
             var bounds = new PageBounds(x, y, x + width, y + height);
             if (target.Bounds == null)
             {
