@@ -5,9 +5,10 @@ namespace Dalronia.Xml.Svg
 	/// <summary>
 	/// Turns SVG coordinates (y down) into the target's (y up) by reflecting y about the line
 	/// y = PageHeight / 2: a point's y becomes PageHeight - y, a vertical extent and an angle change
-	/// sign, and so does the sweep flag of an arc. RenderContext sets PageHeight to the sum of the
-	/// target's bottom and top (UpdatePageHeight). The same reflection as the importer's FlipMapper,
-	/// for this renderer's Matrix2.
+	/// sign. The arc flags are kept: the arc is drawn by Utils.AddSvgArc, which takes them in SVG's
+	/// sense and turns them for the flipped frame itself (turned here as well, every arc came out as
+	/// the other arc of the ellipse, mirrored). RenderContext sets PageHeight to the sum of the
+	/// target's bottom and top (UpdatePageHeight).
 	/// </summary>
 	internal class MatrixMapping : IPathConverter<double, double>
 	{
@@ -45,7 +46,7 @@ namespace Dalronia.Xml.Svg
 
 		public bool MapFlag(bool value)
 		{
-			return !value;
+			return value;
 		}
 
 		/// <summary>
