@@ -16,6 +16,7 @@ namespace Dalronia.Xml.Svg {
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using TransformAttribute = Dalronia.Xml.Layout.Attributes2.TransformAttribute;
 	using FontVariantAttribute = Dalronia.Xml.Css.Attributes.FontVariantProperty;
+	using FontSizeAttribute = Dalronia.Xml.Css.Attributes.FontSizeProperty;
 	using IdAttribute = Dalronia.Xml.Svg.Attributes.IdAttribute;
 	using OpacityAttribute = Dalronia.Xml.Layout.Attributes2.OpacityValueAttribute;
 	using NamedColorValue = Dalronia.Xml.Attributes.ColorAttribute;
