@@ -81,7 +81,7 @@ namespace Dalronia.Layout {
 			SegmentPath path = paths[0];
 			double offset = 0.0;
 			double textWidth, angle;
-			Matrix2 transform = Matrix2.n2C2C;
+			Matrix2 transform = Matrix2.Identity;
 			PointD firstStart, firstEnd, secondStart;
 			double scaleX, scaleY, scale;
 			PointD point;
@@ -89,10 +89,10 @@ namespace Dalronia.Layout {
 			// Fitting between paths needs two paths and is ignored with fewer.
 			if(fitBetweenPaths.GetValueOrDefault() && fitBetweenPaths!=null && paths.Count >=2) {
 				textWidth = MeasureText(cursor, direction);
-				firstStart= path.PointAt(0, out angle);
-				firstEnd = path.PointAt(path.Length, out angle);
-				secondStart= paths[1].PointAt(0, out angle);
-				paths[1].PointAt(paths[1].Length, out angle);
+				firstStart= path.GetPointAtDistance(0, out angle);
+				firstEnd = path.GetPointAtDistance(path.Length, out angle);
+				secondStart= paths[1].GetPointAtDistance(0, out angle);
+				paths[1].GetPointAtDistance(paths[1].Length, out angle);
 				angle= -Utils.GetAngle(firstEnd.X - firstStart.X, firstEnd.Y - firstStart.Y, secondStart.X - firstStart.X, secondStart.Y - firstStart.Y);
 				runStart.SetTo(cursor);
 				runStart.MoveNext(end, 65535);
@@ -101,7 +101,7 @@ namespace Dalronia.Layout {
 				scaleX = path.Length / textWidth;
 				// Distance between the two path starts times the sine of the angle gives the gap
 				// across the first path, which sets the vertical stretch.
-				scaleY = (secondStart - firstStart).n268C() * System.Math.Sin(angle) / runStart.n1F76;
+				scaleY = (secondStart - firstStart).n268C() * System.Math.Sin(angle) / runStart.FontSize;
 				transform = new Matrix2(scaleX, 0, 0, scaleY, 0, 0);
 				// Text is then drawn along the second path.
 				path= paths[1];
@@ -114,51 +114,51 @@ namespace Dalronia.Layout {
 				transform = new Matrix2(scale, 0, 0, scale, 0, 0);
 			}
 			while(cursor.MoveNext(end, 65535)) {
-				if(cursor.n2328.Style != null && !cursor.n2328.IsHidden) {
-					if(cursor.n2328.Character == 32) {
+				if(cursor.Element.Style != null && !cursor.Element.IsHidden) {
+					if(cursor.Element.Character == 32) {
 						// This advance formula must match MeasureText, or the fitted scale won't
 						// match the space the glyphs use.
-						advance = (cursor.n2328.Style.Width(direction) * cursor.n1F76 + cursor.n2269 + cursor.n226C) * cursor.n2272;
+						advance = (cursor.Element.Style.Width(direction) * cursor.FontSize + cursor.WordSpacing + cursor.LetterSpacing) * cursor.HorizontalScale;
 					} else {
-						advance = ((cursor.n2328.Style.Width(direction) + cursor.n2153) * cursor.n1F76 + cursor.n226C) * cursor.n2272;
+						advance = ((cursor.Element.Style.Width(direction) + cursor.Kerning) * cursor.FontSize + cursor.LetterSpacing) * cursor.HorizontalScale;
 					}
 					// Stops at the first glyph whose centre would fall past the path's end and
 					// drops the rest.
-					if(offset + transform.n23B5 * advance / 2 > path.Length) {
+					if(offset + transform.M11 * advance / 2 > path.Length) {
 						return;
 					}
 					if(offset <0) {
-						offset += transform.n23B5 * advance;
+						offset += transform.M11 * advance;
 					} else {
 						if(offset == 0.0) {
 							offset += 0.05;
 						}
 						// The glyph is centred on the path at half its scaled advance past the
 						// current offset.
-						point= path.PointAt(offset + transform.n23B5 * advance / 2, out tangent);
+						point= path.GetPointAtDistance(offset + transform.M11 * advance / 2, out tangent);
 						// Steps back half an advance along the tangent to the glyph's start; the
 						// tangent is negated after this.
-						x = point.X - (System.Math.Cos(tangent) * transform.n23B5 * advance / 2);
-						y = point.Y + (System.Math.Sin(tangent) * transform.n23B8 * advance / 2);
+						x = point.X - (System.Math.Cos(tangent) * transform.M11 * advance / 2);
+						y = point.Y + (System.Math.Sin(tangent) * transform.M22 * advance / 2);
 						tangent = -tangent;
 						if(fitBetweenPaths.GetValueOrDefault() && fitBetweenPaths!=null) {
-							x += System.Math.Sin(tangent) * transform.n23B5 * (-cursor.n2328.Style.Font.n2060 / 2 + System.Math.Abs(cursor.n2328.Style.Font.n206E.Top)) * cursor.n1F76 / cursor.n2328.Style.Font.n2069;
-							y += System.Math.Cos(tangent) * transform.n23B8 * (-cursor.n2328.Style.Font.n2060 / 2 + System.Math.Abs(cursor.n2328.Style.Font.n206E.Top)) * cursor.n1F76 / cursor.n2328.Style.Font.n2069;
+							x += System.Math.Sin(tangent) * transform.M11 * (-cursor.Element.Style.Font.n2060 / 2 + System.Math.Abs(cursor.Element.Style.Font.n206E.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
+							y += System.Math.Cos(tangent) * transform.M22 * (-cursor.Element.Style.Font.n2060 / 2 + System.Math.Abs(cursor.Element.Style.Font.n206E.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
 						} else {
-							x += System.Math.Sin(tangent) * transform.n23B5 * cursor.n2328.Style.Font.n20BC * cursor.n1F76 / cursor.n2328.Style.Font.n2069 / 2;
-							y += -System.Math.Cos(tangent) * transform.n23B8 * cursor.n2328.Style.Font.n20BC * cursor.n1F76 / cursor.n2328.Style.Font.n2069 / 2;
+							x += System.Math.Sin(tangent) * transform.M11 * cursor.Element.Style.Font.n20BC * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
+							y += -System.Math.Cos(tangent) * transform.M22 * cursor.Element.Style.Font.n20BC * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
 						}
-						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Sin(tangent) * cursor.n1F76 * cursor.n2328.Style.n3781(direction), -System.Math.Cos(tangent) * cursor.n1F76 * cursor.n2328.Style.n3781(direction)) + new PointD(x, y));
-						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Cos(tangent) * advance - cursor.n1F76 * System.Math.Sin(tangent) * cursor.n2328.Style.n3782(direction), System.Math.Sin(tangent) * advance + cursor.n1F76 * System.Math.Cos(tangent) * cursor.n2328.Style.n3782(direction)) + new PointD(x, y));
-						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Sin(-tangent) * cursor.n1F76 * cursor.n2328.Style.n3782(direction), System.Math.Cos(tangent) * cursor.n1F76 * cursor.n2328.Style.n3782(direction)) + new PointD(x, y));
-						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Cos(tangent) * advance + cursor.n1F76 * System.Math.Sin(tangent) * cursor.n2328.Style.n3781(direction), System.Math.Sin(tangent) * advance - cursor.n1F76 * System.Math.Cos(tangent) * cursor.n2328.Style.n3781(direction)) + new PointD(x, y));
+						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Sin(tangent) * cursor.FontSize * cursor.Element.Style.GetStartValue(direction), -System.Math.Cos(tangent) * cursor.FontSize * cursor.Element.Style.GetStartValue(direction)) + new PointD(x, y));
+						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Cos(tangent) * advance - cursor.FontSize * System.Math.Sin(tangent) * cursor.Element.Style.GetEndValue(direction), System.Math.Sin(tangent) * advance + cursor.FontSize * System.Math.Cos(tangent) * cursor.Element.Style.GetEndValue(direction)) + new PointD(x, y));
+						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Sin(-tangent) * cursor.FontSize * cursor.Element.Style.GetEndValue(direction), System.Math.Cos(tangent) * cursor.FontSize * cursor.Element.Style.GetEndValue(direction)) + new PointD(x, y));
+						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Cos(tangent) * advance + cursor.FontSize * System.Math.Sin(tangent) * cursor.Element.Style.GetStartValue(direction), System.Math.Sin(tangent) * advance - cursor.FontSize * System.Math.Cos(tangent) * cursor.Element.Style.GetStartValue(direction)) + new PointD(x, y));
 						runStart.SetTo(cursor);
 						// Moves back one element so the drawn range covers only the current glyph.
 						runStart.MovePrevious(start, 65535);
 						renderer.Canvas.DrawText(new Dalronia.Text.TextRange(runStart.Clone(), cursor.Clone()), new Matrix2(System.Math.Cos(tangent), System.Math.Sin(tangent), -System.Math.Sin(tangent), System.Math.Cos(tangent), x, y).Multiply(transform), kind, paintFlags);
 						// Consumes the scaled advance so that spacing along the path follows the
 						// fitted scale.
-						offset += transform.n23B5 * advance;
+						offset += transform.M11 * advance;
 					}
 				}
 			}
@@ -173,12 +173,12 @@ namespace Dalronia.Layout {
 			double width = 0;
 			Dalronia.Text.FilteredCursor measureCursor = new Dalronia.Text.FilteredCursor(cursor.Clone());
 			while(measureCursor.MoveNext(null, 65535)) {
-				Dalronia.Text.TextBuffer.TextElement element = measureCursor.n2328;
+				Dalronia.Text.TextBuffer.TextElement element = measureCursor.Element;
 				if(!element.IsHidden && !element.IsSkipped) {
 					if(element.Character == 32) {
-						width += (element.Style.Width(direction) * measureCursor.n1F76 + measureCursor.n2269 + measureCursor.n226C) * measureCursor.n2272;
+						width += (element.Style.Width(direction) * measureCursor.FontSize + measureCursor.WordSpacing + measureCursor.LetterSpacing) * measureCursor.HorizontalScale;
 					} else {
-						width += ((element.Style.Width(direction) + measureCursor.n2153) * measureCursor.n1F76 + measureCursor.n226C) * measureCursor.n2272;
+						width += ((element.Style.Width(direction) + measureCursor.Kerning) * measureCursor.FontSize + measureCursor.LetterSpacing) * measureCursor.HorizontalScale;
 					}
 				}
 			}
