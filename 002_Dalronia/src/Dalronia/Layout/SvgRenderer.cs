@@ -19,6 +19,13 @@ using Dalronia.Layout.Attributes;
 namespace Dalronia.Layout
 {
 	using PathBuilder = Dalronia.Drawing.PathBuilder;
+	using ElementNode = Dalronia.Components.ElementNode;
+	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+	using Layout2 = Dalronia.TextData;
+	using IRectangleGeometry = Dalronia.IBoxGeometry;
+	using n2EEEAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using n1CE3Attribute = Dalronia.Xml.IAttribute;
 	internal class SvgRenderer : UnitResolverBase
 	{
 		private class RenderState
@@ -95,7 +102,7 @@ namespace Dalronia.Layout
 
 			// graphics state
 
-			state = new RenderState(null, viewport, Matrix2.n2C2C);
+			state = new RenderState(null, viewport, Matrix2.Identity);
 			ViewBox = (PropertyRegistry)tree.UserData;
 			this.AttributeNames = attributeNames;
 			this.log = log;
@@ -104,11 +111,11 @@ namespace Dalronia.Layout
 
 			// font
 
-			Set<Layout2.LayoutElement> emptyElements = new Set<Layout2.LayoutElement>();
-			emptyElements.Add((Layout2.LayoutElement)Layout2.Empty);
+			Set<Layout2.SimpleFuzzy> emptyElements = new Set<Layout2.SimpleFuzzy>();
+			emptyElements.Add((Layout2.SimpleFuzzy)Layout2.Empty);
 
 			Set<Layout2.Data> dataSet = new Set<Layout2.Data>();
-			dataSet.Add(Layout2.n1D1D);
+			dataSet.Add(Layout2.EmptyData);
 
 			Set<FontStack> fontStacks = new Set<FontStack>();
 
@@ -117,9 +124,9 @@ namespace Dalronia.Layout
 			Set<TextFormat> formats = new Set<TextFormat>();
 
 			FontSpec.FontBuilder fontBuilder = new FontSpec.FontBuilder(fontSpecs, new FontStack.Builder(fontStacks));
-			Layout2.Data.LayoutMetrics metrics = new Layout2.Data.LayoutMetrics(dataSet, new Layout2.Data(Double.NaN, Int32.MaxValue));
-			Layout2.LayoutElement.FormatOptions options = new Layout2.LayoutElement.FormatOptions(metrics, emptyElements, new Layout2.LayoutElement(metrics.n2B25, false));
-			TextBuilder = new TextFormat.StyleBuilder(formats, null, options, fontBuilder, (Dalronia.Publisher.Configuration.FontSettings)settings[PageSetting.n2B7D], 0.7443);
+			Layout2.Data.TriangularBuilder metrics = new Layout2.Data.TriangularBuilder(dataSet, new Layout2.Data(Double.NaN, Int32.MaxValue));
+			Layout2.SimpleFuzzy.SimpleBuilder options = new Layout2.SimpleFuzzy.SimpleBuilder(metrics, emptyElements, new Layout2.SimpleFuzzy(metrics.Initial, false));
+			TextBuilder = new TextFormat.StyleBuilder(formats, null, options, fontBuilder, (Dalronia.Publisher.Configuration.FontSettings)settings[PageSetting.FontSettings], 0.7443);
 			TextBuilder.Font.Families.Add("Arial");
 			TextBuilder.Size = 10;
 			TextBuilder.Spacing = Double.NaN;
@@ -127,11 +134,11 @@ namespace Dalronia.Layout
 			TextBuilder.Font.Style = FontStyle.Normal;
 			TextBuilder.Font.Stretch = FontWidth.Normal;
 			TextBuilder.Font.Weight = 400;
-			TextBuilder.Script = HyphenKind.n0B59;
+			TextBuilder.Script = HyphenKind.Ignore;
 			TextBuilder.Capitalization = JustifyKind.None;
 			TextBuilder.IsDecorationActive = true;
 			TextBuilder.IsScriptActive = true;
-			TextBuilder.Decoration = LineBreakKind.n3CEB;
+			TextBuilder.Decoration = LineBreakKind.Preserve;
 			TextFormat defaultFormat = TextBuilder.Create();
 			TextBuilder.DefaultFormat = defaultFormat;
 			TextBuilder.Reset();
@@ -189,7 +196,7 @@ namespace Dalronia.Layout
 		{
 			// A new state inherits the viewport, matrix and transform of its parent, so changes
 			// made by a child are dropped by End.
-			RenderState current = new RenderState(element, state == null ? null : state.Viewport, state == null ? Matrix2.n2C2C : state.Matrix);
+			RenderState current = new RenderState(element, state == null ? null : state.Viewport, state == null ? Matrix2.Identity : state.Matrix);
 			current.Transform = state == null ? null : state.Transform;
 			states.Push(state);
 			state = current;
@@ -218,14 +225,14 @@ namespace Dalronia.Layout
 		{
 			// Divides by the canvas's current scale factor evaluated at 1, giving a length in
 			// untransformed units.
-			return value / canvas.State.n3BE4.n32F9(1);
+			return value / canvas.State.EndArrow2.TransformDistance(1);
 		}
 
 		public void ApplyTransform(Matrix2 matrix)
 		{
 			// Matrices that n2DB1... n23E0 accepts are skipped entirely, so they neither save
 			// canvas state nor change the accumulated matrix.
-			if (Matrix2.n23E0(matrix))
+			if (Matrix2.IsNullOrIdentity(matrix))
 				return;
 
 			switch (mode)
