@@ -5,9 +5,10 @@ namespace Dalronia.Xml.Svg
 	/// <summary>
 	/// Turns SVG coordinates (y down) into the target's (y up) by reflecting y about the line
 	/// y = PageHeight / 2: a point's y becomes PageHeight - y, a vertical extent and an angle change
-	/// sign, and so does the sweep flag of an arc. RenderContext sets PageHeight to the sum of the
-	/// target's bottom and top (UpdatePageHeight). The same reflection as the importer's FlipMapper,
-	/// for this renderer's Matrix2.
+	/// sign. The arc flags are kept: the arc is drawn by Utils.AddSvgArc, which takes them in SVG's
+	/// sense and turns them for the flipped frame itself (turned here as well, every arc came out as
+	/// the other arc of the ellipse, mirrored). RenderContext sets PageHeight to the sum of the
+	/// target's bottom and top (UpdatePageHeight).
 	/// </summary>
 	internal class MatrixMapping : IPathConverter<double, double>
 	{
@@ -45,7 +46,7 @@ namespace Dalronia.Xml.Svg
 
 		public bool MapFlag(bool value)
 		{
-			return !value;
+			return value;
 		}
 
 		/// <summary>
@@ -78,9 +79,11 @@ namespace Dalronia.Xml.Svg
 	}
 
 	/// <summary>
-	/// The reflection about y = 0 that the geometry pass uses (RenderShape in Geometry mode, the
-	/// marker segments): y, vertical extents and angles change sign and the sweep flag flips, x is
-	/// kept; no page height is involved.
+	/// The mapping of the geometry pass (RenderShape in Geometry mode, the marker segments): the
+	/// geometry stays in SVG user space, as in the Clip and Measure passes (IdentityMapping), because
+	/// what is built from it (a marker's placement and clip, a text path's glyph positions) goes
+	/// through AppendTransform, IntersectClip and ToDevicePoint, which flip SVG space themselves; a
+	/// reflected copy put the markers off the page.
 	/// </summary>
 	internal sealed class NegatingMapping : IPathConverter<double, double>
 	{
@@ -97,7 +100,7 @@ namespace Dalronia.Xml.Svg
 
 		public double MapY(double value)
 		{
-			return -value;
+			return value;
 		}
 
 		public double MapDeltaX(double value)
@@ -107,7 +110,7 @@ namespace Dalronia.Xml.Svg
 
 		public double MapDeltaY(double value)
 		{
-			return -value;
+			return value;
 		}
 
 		public double MapSize(double value)
@@ -117,12 +120,12 @@ namespace Dalronia.Xml.Svg
 
 		public double MapNegate(double value)
 		{
-			return -value;
+			return value;
 		}
 
 		public bool MapFlag(bool value)
 		{
-			return !value;
+			return value;
 		}
 	}
 }
