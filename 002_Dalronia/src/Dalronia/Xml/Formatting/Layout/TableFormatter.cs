@@ -20,6 +20,7 @@ namespace Dalronia.Xml.Formatting.Layout
 	using BorderSide = Dalronia.Edges;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using Layout2 = Dalronia.TextData;
+	using Vector = Dalronia.Formatting.EdgeValues;
     public class TableFormatter : Dalronia.Formatting.Contents.ContentFormatter
     {
         internal Dalronia.Xml.Styles.Style.ElementStyleBuilder decorationBuilder;
@@ -292,7 +293,7 @@ namespace Dalronia.Xml.Formatting.Layout
                         Dalronia.Xml.Attributes.ListAttribute faces = element.SourceNode.Attributes[this.Options2.FontFaceAttribute] as Dalronia.Xml.Attributes.ListAttribute;
                         if (faces != null)
                         {
-                            foreach (Dalronia.Xml.Attributes.ValueAttribute face in faces.Items)
+                            foreach (Dalronia.Xml.IAttribute face in faces.Items)
                             {
                                 switch (face.Type)
                                 {
@@ -346,7 +347,7 @@ namespace Dalronia.Xml.Formatting.Layout
                         }
                         // Item 1 holds the size number. When item 0 has type 1 the number is
                         // relative to 3, so +2 gives 5 and −1 gives 2.
-                        Dalronia.Xml.Attributes.IntegerValue sizeNumber = (Dalronia.Xml.Attributes.IntegerValue)(object)sizeValue.Items[1];
+                        Dalronia.Xml.Attributes.IntegerAttribute sizeNumber = (Dalronia.Xml.Attributes.IntegerAttribute)(object)sizeValue.Items[1];
                         int fontSize;
                         if (sizeNumber.Value == 0)
                         {
@@ -649,11 +650,11 @@ namespace Dalronia.Xml.Formatting.Layout
             {
                 element.Attributes.Remove(registry.DefaultMarginTop);
             }
-            Dalronia.Xml.Attributes.ValueAttribute display = null;
-            Dalronia.Xml.Attributes.ValueAttribute marker = null;
+            Dalronia.Xml.IAttribute display = null;
+            Dalronia.Xml.IAttribute marker = null;
             if (element != null && element.Attributes != null)
             {
-                display = registry.Display.Evaluate(element);
+                display = registry.Display.GetEffectiveValue(element);
                 marker = element.Attributes.Get(457);
             }
             if (display != null && display.Type == 3 && marker != null)
@@ -771,7 +772,7 @@ namespace Dalronia.Xml.Formatting.Layout
             bool hasNamedPage = false;
             if (element.SourceNode != null)
             {
-                Dalronia.Xml.Attributes.ValueAttribute pageValue = element.SourceNode.Attributes[registry.Page];
+                Dalronia.Xml.IAttribute pageValue = element.SourceNode.Attributes[registry.Page];
                 if (pageValue.Type != 1)
                 {
                     hasNamedPage = true;
@@ -863,9 +864,9 @@ namespace Dalronia.Xml.Formatting.Layout
         {
             TextNode text = element.SourceNode as TextNode;
             if (text != null && text.IsWhiteSpace &&
-                registry.WhiteSpace.Evaluate(element).Type == 1 &&
-                registry.WhiteSpaceCollapse.Evaluate(element).Type == 1 &&
-                registry.TextWrap.Evaluate(element).Type == 1)
+                registry.WhiteSpace.GetEffectiveValue(element).Type == 1 &&
+                registry.WhiteSpaceCollapse.GetEffectiveValue(element).Type == 1 &&
+                registry.TextWrap.GetEffectiveValue(element).Type == 1)
             {
                 return true;
             }
@@ -906,7 +907,7 @@ namespace Dalronia.Xml.Formatting.Layout
             contentKind = null;
             elementKind = Dalronia.Formatting.Layout.ElementKind.Undefined;
             inline = false;
-            Dalronia.Xml.Attributes.ValueAttribute display = registry.Display.Evaluate(node);
+            Dalronia.Xml.IAttribute display = registry.Display.GetEffectiveValue(node);
             if (display != null)
             {
                 bool handled = true;
@@ -948,8 +949,8 @@ namespace Dalronia.Xml.Formatting.Layout
                     return;
                 }
             }
-            Dalronia.Xml.Attributes.ValueAttribute position = registry.Position.Evaluate(node);
-            Dalronia.Xml.Attributes.ValueAttribute floating = registry.Float.Evaluate(node);
+            Dalronia.Xml.IAttribute position = registry.Position.GetEffectiveValue(node);
+            Dalronia.Xml.IAttribute floating = registry.Float.GetEffectiveValue(node);
             int floatSide = 0;
             bool positioned = false;
             if (position != null)
@@ -979,8 +980,8 @@ namespace Dalronia.Xml.Formatting.Layout
                 }
             }
 
-            Dalronia.Xml.Attributes.ValueAttribute align;
-            Dalronia.Xml.Alignment.Attributes.ImageAttribute image;
+            Dalronia.Xml.IAttribute align;
+            Dalronia.Xml.Alignment.Attributes.ContentSourceAttribute image;
             Dalronia.Xml.Attributes.CssUrlAttribute url;
             Dalronia.Publisher.Layout.PageBuilder resource;
             string location;
@@ -1173,7 +1174,7 @@ namespace Dalronia.Xml.Formatting.Layout
                                 break;
                         }
                     }
-                    image = node.Attributes.Get(741) as Dalronia.Xml.Alignment.Attributes.ImageAttribute;
+                    image = node.Attributes.Get(741) as Dalronia.Xml.Alignment.Attributes.ContentSourceAttribute;
                     if (image != null)
                     {
                         if (image.IsImage)
@@ -1211,12 +1212,12 @@ namespace Dalronia.Xml.Formatting.Layout
                     {
                         elementKind = Dalronia.Formatting.Layout.ElementKind.Container;
                         contentKind = Dalronia.Formatting.Contents.ContentKind.Inline;
-                        Dalronia.Xml.Attributes.ValueAttribute altText = node.Attributes.Get(23);
+                        Dalronia.Xml.IAttribute altText = node.Attributes.Get(23);
                         if (altText != null)
                         {
                             node.Children.Clear();
                             node.Children.Add(new TextNode(this.Options2.TextContent, node, node.Content, altText.ToString(), false));
-                            image = new Dalronia.Xml.Alignment.Attributes.ImageAttribute(null, "#alt", false);
+                            image = new Dalronia.Xml.Alignment.Attributes.ContentSourceAttribute(null, "#alt", false);
                         }
                         else
                         {
@@ -1229,7 +1230,7 @@ namespace Dalronia.Xml.Formatting.Layout
                     else
                     {
                         // Only the first block of the loaded resource is used.
-                        image = new Dalronia.Xml.Alignment.Attributes.ImageAttribute(resource.Blocks[0], location, true);
+                        image = new Dalronia.Xml.Alignment.Attributes.ContentSourceAttribute(resource.Blocks[0], location, true);
                     }
                     node.Attributes[this.Options2.SourceAttribute] = image;
                     if (floatSide != 0)
@@ -1264,7 +1265,7 @@ namespace Dalronia.Xml.Formatting.Layout
                                 break;
                         }
                     }
-                    image = node.Attributes.Get(741) as Dalronia.Xml.Alignment.Attributes.ImageAttribute;
+                    image = node.Attributes.Get(741) as Dalronia.Xml.Alignment.Attributes.ContentSourceAttribute;
                     if (image != null)
                     {
                         elementKind = Dalronia.Formatting.Layout.ElementKind.Image;
@@ -1291,7 +1292,7 @@ namespace Dalronia.Xml.Formatting.Layout
                     {
                         location = Dalronia.IO.DataSource.ResolveUri(url.Value, url.BaseUri).OriginalString;
                         string mimeType = string.Empty;
-                        Dalronia.Xml.Attributes.ValueAttribute typeValue = isData ? node.Attributes.Get(827) : node.Attributes.Get(167);
+                        Dalronia.Xml.IAttribute typeValue = isData ? node.Attributes.Get(827) : node.Attributes.Get(167);
                         if (typeValue != null)
                         {
                             mimeType = typeValue.ToString();
@@ -1312,7 +1313,7 @@ namespace Dalronia.Xml.Formatting.Layout
                         floatSide = 0;
                         break;
                     }
-                    node.Attributes[this.Options2.SourceAttribute] = new Dalronia.Xml.Alignment.Attributes.ImageAttribute(resource.Blocks[0], location, true);
+                    node.Attributes[this.Options2.SourceAttribute] = new Dalronia.Xml.Alignment.Attributes.ContentSourceAttribute(resource.Blocks[0], location, true);
                     if (floatSide != 0)
                     {
                         break;
@@ -1379,7 +1380,7 @@ namespace Dalronia.Xml.Formatting.Layout
                 return 1;
             }
 
-            switch (registry.Position.Evaluate(node).Type)
+            switch (registry.Position.GetEffectiveValue(node).Type)
             {
                 case 4:
                     return 4;
@@ -1445,7 +1446,7 @@ namespace Dalronia.Xml.Formatting.Layout
                     // Only spans of 1 or more are recorded. A zero or negative span attribute adds
                     // no column entry.
                     case 169:/* col */
-                        int span = ((Dalronia.Xml.Attributes.IntegerValue)(object)child.Attributes[schema.SpanCountAttribute]).Value;
+                        int span = ((Dalronia.Xml.Attributes.IntegerAttribute)(object)child.Attributes[schema.SpanCountAttribute]).Value;
                         if (span >= 1)
                         {
                             columnSpans.Add(span);
@@ -1535,8 +1536,8 @@ namespace Dalronia.Xml.Formatting.Layout
                     continue;
                 }
 
-                colSpan = ((Dalronia.Xml.Attributes.IntegerValue)(object)cellNode.Attributes[schema.ColumnSpanAttribute]).Value;
-                rowSpan = ((Dalronia.Xml.Attributes.IntegerValue)(object)cellNode.Attributes[schema.RowSpanAttribute]).Value;
+                colSpan = ((Dalronia.Xml.Attributes.IntegerAttribute)(object)cellNode.Attributes[schema.ColumnSpanAttribute]).Value;
+                rowSpan = ((Dalronia.Xml.Attributes.IntegerAttribute)(object)cellNode.Attributes[schema.RowSpanAttribute]).Value;
 
                 // When both spans are 0 the cell becomes 1×1. When only the column span is 0 or
                 // negative, it becomes 1. A row span of 0 is kept when the column span is set, and

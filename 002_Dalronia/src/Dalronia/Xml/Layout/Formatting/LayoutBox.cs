@@ -118,7 +118,7 @@ namespace Dalronia.Xml.Layout.Formatting
 		protected override AlignmentInfo CreateAlignmentInfo(ContextState state)
 		{
 			FoElement element = this.ContentElement;
-			if (element != null && element.TypeCode == 2974)
+			if (element != null && element.Name.Id == 2974)
 			{
 				XslFoFormatter formatter = (XslFoFormatter)this.Options;
 				AlignmentInfo info = new AlignmentInfo()
@@ -2036,7 +2036,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			{
 				if (element.Children.Count == 1)
 				{
-					PageSet pages = this.Publisher.Context.Resources.Load(element.Children[0], element.Tree.BaseUri, this.Publisher.Log, null, (PageSet)this.Options);
+					PageSet pages = this.Publisher.Context.Resources.Load(element.Children[0], element.Content.BaseUri, this.Publisher.Log, null, (PageSet)this.Options);
 
 					if (pages != null && pages.Pages.Count > 0)
 					{
@@ -2275,7 +2275,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				element = this.Content2 == null ? null : (FoElement)this.Content2.SourceNode;
 				if (element != null)
 				{
-					switch (element.TypeCode)
+					switch (element.Name.Id)
 					{
 						case 497:
 						case 498:
@@ -2352,7 +2352,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				return -1;
 			}
 
-			switch (element.TypeCode)
+			switch (element.Name.Id)
 			{
 				case 416:
 				case 462:
@@ -2379,10 +2379,10 @@ namespace Dalronia.Xml.Layout.Formatting
 
 			bool changed = false;
 
-			if (element != null && element.TypeCode == 5316)
+			if (element != null && element.Name.Id == 5316)
 			{
 				FoElement parent = (FoElement)element.Parent;
-				if (parent.TypeCode == 5356)
+				if (parent.Name.Id == 5356)
 				{
 					// Flag 4096 on the parent row decides whether its height attributes size this
 					// cell.
@@ -2426,7 +2426,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				}
 			}
 
-			if (element != null && element.TypeCode == 3103)
+			if (element != null && element.Name.Id == 3103)
 			{
 				foreach (KeyValuePair<AttributeKey, AttributeValue> entry in element.Attributes)
 				{
@@ -2443,7 +2443,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			if (element != null && (element.Depth & 4096) != 0)
 			{
 				bool sized = false;
-				int typeCode = element.TypeCode;
+				int typeCode = element.Name.Id;
 				switch (typeCode)
 				{
 					case 497:

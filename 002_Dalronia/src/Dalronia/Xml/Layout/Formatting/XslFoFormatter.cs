@@ -73,7 +73,7 @@ namespace Dalronia.Xml.Layout.Formatting
         internal CrossReferenceIndex Resolver = new CrossReferenceIndex();
 
         public XslFoFormatter(FoElement rootElement, AttributeNames2 names, FoInputElement configuration, PublisherContext context, IRenderContext renderer, BoundingBox bounds)
-            : base(rootElement.Tree.Document, renderer, bounds, context)
+            : base(rootElement.Content.Document, renderer, bounds, context)
         {
             this.rootElement = rootElement;
             this.Names2 = names;
@@ -109,7 +109,7 @@ namespace Dalronia.Xml.Layout.Formatting
         /// </summary>
         private bool TryGetMasterName(FoElement element, TagMap<Tag, ReferenceList<ContentPage.Reference>> masters, out Tag masterName)
         {
-            StringAttribute a = Names2.MasterName.Get(element) as StringAttribute;
+            StringAttribute a = Names2.MasterName.GetEffectiveValue(element) as StringAttribute;
             if (a == null)
             {
                 ReportIgnoredAttribute(element, Names2.MasterName, "Ignore master element");
@@ -128,10 +128,10 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private bool TryGetMasterReference(FoElement element, out Tag masterName)
         {
-            StringAttribute a = Names2.MasterReference.Get(element) as StringAttribute;
+            StringAttribute a = Names2.MasterReference.GetEffectiveValue(element) as StringAttribute;
             if (a == null)
             {
-                a = Names2.MasterName.Get(element) as StringAttribute;
+                a = Names2.MasterName.GetEffectiveValue(element) as StringAttribute;
                 if (a != null)
                 {
                     Renderer.Log.Warning(LogLevel.LayoutAttribute, "Attribute 'master-reference' must be specified. Use value of 'master-name' attribute instead.", element);
@@ -165,7 +165,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private int GetMaximumRepeats(FoElement element)
         {
-            IntegerAttribute a = Names2.MaximumRepeats.Get(element) as IntegerAttribute;
+            IntegerAttribute a = Names2.MaximumRepeats.GetEffectiveValue(element) as IntegerAttribute;
             if (a != null)
             {
                 if (a.Value <= 0)
@@ -187,7 +187,7 @@ namespace Dalronia.Xml.Layout.Formatting
             // Conditions left null mean "any". The type-1 odd-or-even value sets both odd and even
             // to true, while type 4 sets both to false.
             isBlank = isOdd = isEven = isFirst = null;
-            switch (Names2.BlankOrNotBlank.Get(element).Type)
+            switch (Names2.BlankOrNotBlank.GetEffectiveValue(element).Type)
             {
                 case 2:
                     isBlank = false;
@@ -196,7 +196,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     isBlank = true;
                     break;
             }
-            switch (Names2.OddOrEven.Get(element).Type)
+            switch (Names2.OddOrEven.GetEffectiveValue(element).Type)
             {
                 case 2:
                     isOdd = true;
@@ -211,7 +211,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     isEven = isOdd = false;
                     break;
             }
-            switch (Names2.PagePosition.Get(element).Type)
+            switch (Names2.PagePosition.GetEffectiveValue(element).Type)
             {
                 case 2:
                     isFirst = true;
@@ -224,7 +224,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private int GetMediaUsage(FoElement element)
         {
-            AttributeValue a = Names2.MediaUsage.Get(element);
+            AttributeValue a = Names2.MediaUsage.GetEffectiveValue(element);
             if (a == null || a.Type == 1)
             {
                 // A missing value and type 1 both map to 2, the paginated mode, so GetPageSize
@@ -273,7 +273,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private double GetPageDimension(FoElement element, AttributeName key, bool noIndefinite, bool noLength)
         {
-            AttributeValue a = key.Get(element);
+            AttributeValue a = key.GetEffectiveValue(element);
             switch (a.Type)
             {
                 case 1:
@@ -356,7 +356,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 AttributeValue writingModeAttribute = node.Attributes.Get(Names2.WritingMode);
                 if (writingModeAttribute != null)
                 {
-                    switch (Names2.WritingMode.Get(node).Type)
+                    switch (Names2.WritingMode.GetEffectiveValue(node).Type)
                     {
                         case 5:
                             writingMode = Justification.Stretched;
@@ -434,7 +434,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private double GetRegionExtent(FoElement region, EdgeValues margins, Edges edge)
         {
-            var extent = Names2.Extent.Get(region) as LengthAttribute;
+            var extent = Names2.Extent.GetEffectiveValue(region) as LengthAttribute;
             if (extent == null)
             {
                 return 0;
@@ -463,7 +463,7 @@ namespace Dalronia.Xml.Layout.Formatting
             }
 
             Tag regionTag;
-            var regionName = Names2.RegionName.Get(region) as StringAttribute;
+            var regionName = Names2.RegionName.GetEffectiveValue(region) as StringAttribute;
             // A name that is blank after trimming counts as absent, and the default region name is
             // used instead.
             if (regionName != null && !string.IsNullOrEmpty(regionName.Value.Trim()))
@@ -492,7 +492,7 @@ namespace Dalronia.Xml.Layout.Formatting
         private bool TryGetFlowName(IXmlNode flow, Set<Tag> flowNames, out Tag flowName)
         {
             flowName = null;
-            StringAttribute name = Names2.FlowName.Get(flow) as StringAttribute;
+            StringAttribute name = Names2.FlowName.GetEffectiveValue(flow) as StringAttribute;
             if (name == null)
             {
                 ReportIgnoredAttribute(flow, Names2.FlowName, "Ignore element");
@@ -796,7 +796,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 {
                     // The extra flag combined with the end edge selects how this length is
                     // resolved, so changing the edge value also changes the result.
-                    var separation = ((LengthAttribute)Names2.ProvisionalLabelSeparation.Get(node)).GetLength(AttributeKind.Scale, box, 2304 | (int)box.Edges.End);
+                    var separation = ((LengthAttribute)Names2.ProvisionalLabelSeparation.GetEffectiveValue(node)).GetLength(AttributeKind.Scale, box, 2304 | (int)box.Edges.End);
                     paddings[box.Edges.End] = new Dalronia.Formatting.Padding(separation, false);
                     paddings[box.Edges.Start] = parentPaddings[box.Edges.Start];
                 }
@@ -1056,14 +1056,14 @@ namespace Dalronia.Xml.Layout.Formatting
             }
             // Absolute and fixed position take priority over float. For example, a position type
             // of 2 gives 3 whatever the float value.
-            switch (Names2.Position.Get(node).Type)
+            switch (Names2.Position.GetEffectiveValue(node).Type)
             {
                 case 3:
                     return 4;
                 case 2:
                     return 3;
                 default:
-                    switch (Names2.Float.Get(node).Type)
+                    switch (Names2.Float.GetEffectiveValue(node).Type)
                     {
                         case 3:
                             return 3;
@@ -1207,7 +1207,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 }
             }
 
-            AttributeValue destinationAttribute = Names2.ExternalDestination.Get(bookmark);
+            AttributeValue destinationAttribute = Names2.ExternalDestination.GetEffectiveValue(bookmark);
             // Bookmarks without an external destination are dropped together with their children.
             if (destinationAttribute == null)
             {
@@ -1251,7 +1251,7 @@ namespace Dalronia.Xml.Layout.Formatting
             FoElement masterSet = null;
             foreach (FoElement element in rootElement.Children)
             {
-                if (element.ElementId == 2962)
+                if (element.Name.Id == 2962)
                 {
                     // Only the first layout-master-set is used; later ones are reported and
                     // skipped.
@@ -1265,7 +1265,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     }
                 }
 
-                if (element.ElementId == 1412)
+                if (element.Name.Id == 1412)
                 {
                     ProcessDeclarations(element);
                 }
@@ -1283,11 +1283,11 @@ namespace Dalronia.Xml.Layout.Formatting
             var flowMaps = new TagMap<Tag, List<KeyValuePair<List<Tag>, List<Tag>>>>();
             foreach (FoElement master in masterSet.Children)
             {
-                switch (master.ElementId)
+                switch (master.Name.Id)
                 {
                     case 2130:
                         {
-                            var flowMapName = Names2.FlowMapName.Get(master);
+                            var flowMapName = Names2.FlowMapName.GetEffectiveValue(master);
                             if (flowMapName == null)
                             {
                                 ReportIgnoredAttribute(master, Names2.FlowMapName, "Ignore flow map");
@@ -1299,7 +1299,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             flowMaps[flowMapTag] = entries;
                             foreach (FoElement entry in master.Children)
                             {
-                                if (entry.ElementId != 2129)
+                                if (entry.Name.Id != 2129)
                                 {
                                     continue;
                                 }
@@ -1308,14 +1308,14 @@ namespace Dalronia.Xml.Layout.Formatting
                                 var targets = new List<Tag>();
                                 foreach (FoElement part in entry.Children)
                                 {
-                                    switch (part.ElementId)
+                                    switch (part.Name.Id)
                                     {
                                         case 2136:
                                             foreach (FoElement item in part.Children)
                                             {
-                                                if (item.ElementId == 2135)
+                                                if (item.Name.Id == 2135)
                                                 {
-                                                    var flowName = Names2.FlowNameReference.Get(item);
+                                                    var flowName = Names2.FlowNameReference.GetEffectiveValue(item);
                                                     if (flowName != null)
                                                     {
                                                         sources.Add(Tags.GetTag(flowName.ToString()));
@@ -1327,9 +1327,9 @@ namespace Dalronia.Xml.Layout.Formatting
                                         case 2137:
                                             foreach (FoElement item in part.Children)
                                             {
-                                                if (item.ElementId == 4349)
+                                                if (item.Name.Id == 4349)
                                                 {
-                                                    var regionName = Names2.RegionNameReference.Get(item);
+                                                    var regionName = Names2.RegionNameReference.GetEffectiveValue(item);
                                                     if (regionName != null)
                                                     {
                                                         targets.Add(Tags.GetTag(regionName.ToString()));
@@ -1362,7 +1362,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
                             foreach (FoElement region in master.Children)
                             {
-                                switch (region.ElementId)
+                                switch (region.Name.Id)
                                 {
                                     case 4343:
                                         AddRegion(page, region, Edges.Fill, "xsl-region-body");
@@ -1405,7 +1405,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 Tag sequenceName;
                 // Sequence masters are read in a second pass, after all simple page masters are
                 // known. This lets them refer to masters declared later in the set.
-                if (master.ElementId != 3922 || !TryGetMasterName(master, masters, out sequenceName))
+                if (master.Name.Id != 3922 || !TryGetMasterName(master, masters, out sequenceName))
                 {
                     continue;
                 }
@@ -1415,7 +1415,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 foreach (FoElement reference in master.Children)
                 {
                     ContentPage page;
-                    switch (reference.ElementId)
+                    switch (reference.Name.Id)
                     {
                         case 4892:
                             if (TryGetMasterReference(reference, pageMasters, out page))
@@ -1436,7 +1436,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             var count = 0;
                             foreach (FoElement alternative in reference.Children)
                             {
-                                if (alternative.ElementId == 1035 && TryGetMasterReference(alternative, pageMasters, out page))
+                                if (alternative.Name.Id == 1035 && TryGetMasterReference(alternative, pageMasters, out page))
                                 {
                                     bool? isBlank, isOdd, isEven, isFirst;
                                     GetPageConditions(alternative, out isBlank, out isOdd, out isEven, out isFirst);
@@ -1464,7 +1464,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
             foreach (FoElement element in rootElement.Children)
             {
-                switch (element.ElementId)
+                switch (element.Name.Id)
                 {
                     // A wrapper element's page sequences share one wrapper content element. Other
                     // children of the wrapper are ignored.
@@ -1472,7 +1472,7 @@ namespace Dalronia.Xml.Layout.Formatting
                         var wrapper = new ContentElement(element, this, root, new List<ContentElement>(), (ContentKind)(-1), ContentState.Open);
                         foreach (FoElement sequence in element.Children)
                         {
-                            if (sequence.ElementId == 3921)
+                            if (sequence.Name.Id == 3921)
                             {
                                 FormatPageSequence(sequence, wrapper, masters, flowMaps);
                             }
@@ -1528,7 +1528,7 @@ namespace Dalronia.Xml.Layout.Formatting
             // With precedence type 2, the top or bottom region takes the corners and the side
             // regions are shortened by its extent. Otherwise the top or bottom region is shortened
             // by the side regions' extents.
-            if (Names2.Precedence.Get(region.Element).Type == 2)
+            if (Names2.Precedence.GetEffectiveValue(region.Element).Type == 2)
             {
                 if (first != null)
                 {
@@ -1987,7 +1987,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 return;
             }
 
-            var initialPageNumber = Names2.InitialPageNumber.Get(groups.Element);
+            var initialPageNumber = Names2.InitialPageNumber.GetEffectiveValue(groups.Element);
             switch (initialPageNumber.Type)
             {
                 case IntegerType:
@@ -2037,18 +2037,18 @@ namespace Dalronia.Xml.Layout.Formatting
                 switch (attribute.Key.Id)
                 {
                     case 2253:
-                        format = attribute.Key.Get(sequence, attribute.Value).ToString();
+                        format = attribute.Key.GetEffectiveValue(sequence, attribute.Value).ToString();
                         break;
                     case 2394:
-                        groupingSeparator = attribute.Key.Get(sequence, attribute.Value).ToString();
+                        groupingSeparator = attribute.Key.GetEffectiveValue(sequence, attribute.Value).ToString();
                         break;
                     case 2395:
-                        groupingSize = ((IntegerAttribute)attribute.Key.Get(sequence, attribute.Value)).Value;
+                        groupingSize = ((IntegerAttribute)attribute.Key.GetEffectiveValue(sequence, attribute.Value)).Value;
                         break;
                     case 3019:
                         // The value is read only so that it gets evaluated. It does not affect the
                         // generator.
-                        _ = attribute.Key.Get(sequence, attribute.Value).Type;
+                        _ = attribute.Key.GetEffectiveValue(sequence, attribute.Value).Type;
                         break;
                 }
             }
@@ -2139,7 +2139,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 return;
             }
 
-            var flowMapName = Names2.FlowMapReference.Get(sequence);
+            var flowMapName = Names2.FlowMapReference.GetEffectiveValue(sequence);
             if (flowMapName != null)
             {
                 var flowMapTag = Tags.GetTag(flowMapName.ToString());
@@ -2212,7 +2212,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
             foreach (FoElement child in sequence.Children)
             {
-                switch (child.ElementId)
+                switch (child.Name.Id)
                 {
                     case 2128:
                         BuildTree(child, sequenceElement, children, false);
@@ -2237,7 +2237,7 @@ namespace Dalronia.Xml.Layout.Formatting
                                 }
                                 else
                                 {
-                                    switch (Names2.Span.Get(blocks[index]).Type)
+                                    switch (Names2.Span.GetEffectiveValue(blocks[index]).Type)
                                     {
                                         case 2:
                                             // A group is closed only when the span value changes
@@ -2296,11 +2296,11 @@ namespace Dalronia.Xml.Layout.Formatting
                 {
                     // A grouping element created above has no source node. Its span is therefore
                     // read from its first child, which decides whether the columns apply.
-                    if (Names2.Span.Get(element.SourceNode == null ? ((List<ContentElement>)element.Children3)[0] : element).Type != 2)
+                    if (Names2.Span.GetEffectiveValue(element.SourceNode == null ? ((List<ContentElement>)element.Children3)[0] : element).Type != 2)
                     {
                         var region = box.Parent.RenderContextOwner.Source.Element;
                         var columnCount = 1;
-                        var attribute = Names2.ColumnCount.Get(region);
+                        var attribute = Names2.ColumnCount.GetEffectiveValue(region);
                         if (attribute != null && attribute.Type == IntegerType)
                         {
                             // A column count below 1 is clamped to 1, which then takes the
@@ -2309,7 +2309,7 @@ namespace Dalronia.Xml.Layout.Formatting
                         }
                         if (columnCount > 1)
                         {
-                            attribute = Names2.ColumnGap.Get(region);
+                            attribute = Names2.ColumnGap.GetEffectiveValue(region);
 
                             var width = box.Parent.Offsets.content.Get(box.Edges.End);
                             var gap = ((LengthAttribute)attribute).GetLength(AttributeKind.Scale, null, width);
@@ -2395,7 +2395,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     return;
                 case 810:
                     {
-                        var character = Names2.Character.Get(node);
+                        var character = Names2.Character.GetEffectiveValue(node);
                         if (character != null)
                         {
                             var text = character.ToString();
@@ -2407,7 +2407,7 @@ namespace Dalronia.Xml.Layout.Formatting
                                 isLeaf = true;
                                 state = ContentState.Closed;
                                 node.Children.Clear();
-                                node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Tree, text, false));
+                                node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Content, text, false));
                                 return;
                             }
                         }
@@ -2418,7 +2418,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     kind = ContentKind.Tab;
                     isLeaf = true;
                     state = ContentState.Closed;
-                    switch (Names2.LeaderPattern.Get(node).Type)
+                    switch (Names2.LeaderPattern.GetEffectiveValue(node).Type)
                     {
                         case 1:
                             node.Children.Clear();
@@ -2428,7 +2428,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             break;
                         case 3:
                             node.Children.Clear();
-                            node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Tree, ".", false));
+                            node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Content, ".", false));
                             break;
                         case 4:
                             // A use-content leader keeps its children unless they are empty or a
@@ -2724,11 +2724,11 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private IXmlNode FindReferencedElement(IXmlNode node)
         {
-            var refId = Names2.RefId.Get(node);
+            var refId = Names2.RefId.GetEffectiveValue(node);
             if (refId != null)
             {
                 IXmlNode target;
-                if (node.Tree.Ids.TryGetValue(refId.ToString(), out target))
+                if (node.Content.Ids.TryGetValue(refId.ToString(), out target))
                 {
                     return target;
                 }
@@ -2775,7 +2775,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 }
                 // "?" is a placeholder text. GetDisplayName supplies the real number at render
                 // time.
-                node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Tree, "?", false));
+                node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Content, "?", false));
                 if (suffix != null)
                 {
                     node.Children.Add(suffix);
@@ -2783,7 +2783,7 @@ namespace Dalronia.Xml.Layout.Formatting
             }
             else
             {
-                node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Tree, "?", false));
+                node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Content, "?", false));
             }
         }
 
@@ -2805,7 +2805,7 @@ namespace Dalronia.Xml.Layout.Formatting
                         {
                             if (!IsPreliminary)
                             {
-                                var refId = Names2.RefId.Get(element.Parent3.SourceNode);
+                                var refId = Names2.RefId.GetEffectiveValue(element.Parent3.SourceNode);
                                 if (refId != null)
                                 {
                                     PageInstance page;
@@ -2823,7 +2823,7 @@ namespace Dalronia.Xml.Layout.Formatting
                         {
                             if (!IsPreliminary)
                             {
-                                var refId = Names2.RefId.Get(element.Parent3.SourceNode);
+                                var refId = Names2.RefId.GetEffectiveValue(element.Parent3.SourceNode);
                                 if (refId != null)
                                 {
                                     PageInstance page;
@@ -2831,8 +2831,8 @@ namespace Dalronia.Xml.Layout.Formatting
                                     // An id that belongs to the last node of the tree falls back
                                     // to the final page when it is not in namedPages.
                                     if (!namedPages.TryGetValue(refId.ToString(), out page)
-                                        && element.Parent3.SourceNode.Tree.Ids.TryGetValue(refId.ToString(), out target)
-                                        && ReferenceEquals(target, element.Parent3.SourceNode.Tree.LastNode))
+                                        && element.Parent3.SourceNode.Content.Ids.TryGetValue(refId.ToString(), out target)
+                                        && ReferenceEquals(target, element.Parent3.SourceNode.Content.LastNode))
                                     {
                                         page = (PageInstance)Pages[Pages.Count - 1];
                                     }
@@ -2907,7 +2907,7 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 return;
             }
-            var language = Names2.Language.Get(element.SourceNode);
+            var language = Names2.Language.GetEffectiveValue(element.SourceNode);
             if (language == null)
             {
                 return;
