@@ -126,7 +126,7 @@ namespace Dalronia.Xml.Dom
 
 			// Prepare has to run before Layout; the formatter itself is returned as the page
 			// builder.
-			TableFormatter formatter = new TableFormatter((Dalronia.Xml.ElementNode)node, schema, registry, publisher, context, bounds);
+			TableFormatter formatter = new TableFormatter((ElementNode)node, schema, registry, publisher, context, bounds);
 			formatter.Prepare();
 			formatter.Layout();
 			return formatter;

@@ -21,6 +21,7 @@ namespace Dalronia.Xml.Formatting.Layout
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using Layout2 = Dalronia.TextData;
 	using Vector = Dalronia.Formatting.EdgeValues;
+	using ElementNode = Dalronia.Xml.Dom.ElementNode;
     public class TableFormatter : Dalronia.Formatting.Contents.ContentFormatter
     {
         internal Dalronia.Xml.Styles.Style.ElementStyleBuilder decorationBuilder;
@@ -37,7 +38,7 @@ namespace Dalronia.Xml.Formatting.Layout
         private readonly Dalronia.Publisher.Configuration.HtmlInputSettings settings;
 
         public TableFormatter(ElementNode document, HtmlSchema schema, Dalronia.Xml.Styles.PropertyRegistry registry, Dalronia.Publisher.DocumentPublisher publisher, Dalronia.Publisher.Rendering.IProcessingContext host, PageBounds context)
-            : base(document.LineInfo.BaseUri, host, context, publisher)
+            : base(document.LineInfo.Source, host, context, publisher)
         {
             this.document = document;
             this.schema = schema;
@@ -64,23 +65,23 @@ namespace Dalronia.Xml.Formatting.Layout
             Dalronia.Fonts.FontSpec.FontBuilder fontBuilder = new Dalronia.Fonts.FontSpec.FontBuilder(fonts, new Dalronia.Fonts.FontStack.Builder(fontStacks));
             Layout2.Data.TriangularBuilder metrics = new Layout2.Data.TriangularBuilder(data, new Layout2.Data(double.NaN, int.MaxValue));
             Layout2.SimpleFuzzy.SimpleBuilder formatOptions = new Layout2.SimpleFuzzy.SimpleBuilder(metrics, elements, new Layout2.SimpleFuzzy(metrics.Initial, false));
-            Builder = new Dalronia.Text.TextFormat.StyleBuilder(formats, null, formatOptions, fontBuilder, (Dalronia.Publisher.Configuration.FontSettings) (object) Host.Factory.Configuration[Dalronia.Configuration.PageSetting.FontSettings], 72d / Configuration.Resolution);
+            Builder = new Dalronia.Text.TextFormat.StyleBuilder(formats, null, formatOptions, fontBuilder, (Dalronia.Publisher.Configuration.FontSettings) (object) Host.Factory.Configuration[Dalronia.Configuration.PageSetting.FontSettings], 72d / Configuration.PixelsPerInch);
 
             // Sets the base text format. The format created from these settings becomes the
             // DefaultFormat, and the builder is reset before any element styles are applied.
             Builder.Font.Families.Add("Times" );
-            Builder.Paint = Locales.GetLocale("en", Dalronia.Text.GlyphCode.Latin, "US");
+            Builder.Paint = Locales.Find("en", Dalronia.Text.GlyphCode.Latin, "US");
             Builder.Size = 10.0;
             Builder.Spacing = double.NaN;
             Builder.Font.ItalicAngle = 100.0;
             Builder.Font.Style = Dalronia.Fonts.FontStyle.Normal;
             Builder.Font.Stretch = Dalronia.Fonts.FontWidth.Normal;
             Builder.Font.Weight = 400;
-            Builder.Script = Dalronia.Text.HyphenKind.Auto;
+            Builder.Script = Dalronia.Text.HyphenKind.Collapse;
             Builder.Capitalization = Dalronia.Text.JustifyKind.None;
             Builder.IsDecorationActive = true;
             Builder.IsScriptActive = true;
-            Builder.Decoration = Dalronia.Text.LineBreakKind.Normal;
+            Builder.Decoration = Dalronia.Text.LineBreakKind.Wrap;
             Builder.Element.Data.Set(11.47, true, true, true, 1);
 
             Output = Builder.Create();
@@ -104,7 +105,7 @@ namespace Dalronia.Xml.Formatting.Layout
             SideMap<Dalronia.Formatting.Border.BorderBuilder> borderSides = new SideMap<Dalronia.Formatting.Border.BorderBuilder>(new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth), new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth), new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth), new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth));
             borders = new Dalronia.Formatting.Border.BorderCollection(borderSides);
             decorationBuilder = new Dalronia.Xml.Styles.Style.ElementStyleBuilder(null, null, null, null);
-            decorationBuilder.SetDefault(decorationBuilder.Create());
+            decorationBuilder.SetBaseStyle(decorationBuilder.Create());
         }
 
         /// <summary>
@@ -118,7 +119,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
             // Attribute lengths are in device units and are converted to points. For example, at a
             // resolution of 96 a length of 12 gives 12 × 72 / 96 = 9.
-            double scale = 72d / Configuration.Resolution;
+            double scale = 72d / Configuration.PixelsPerInch;
             SideMap<Dalronia.Formatting.Margin> margin;
             if (hasMargins)
             {
@@ -133,16 +134,16 @@ namespace Dalronia.Xml.Formatting.Layout
                             Dalronia.Xml.Attributes.NumberAttribute horizontal = node.Attributes.Get(347) as Dalronia.Xml.Attributes.NumberAttribute;
                             // The horizontal spacing applies only when it is positive. Vertical
                             // spacing is applied whenever it is present, including when it is 0.
-                            if (horizontal != null && horizontal.Length > 0)
+                            if (horizontal != null && horizontal.Number > 0)
                             {
-                                margins.Sides[block.Span.Left].SetValue(horizontal.Length * scale, 0);
-                                margins.Sides[block.Span.Right].SetValue(horizontal.Length * scale, 0);
+                                margins.Sides[block.Span.Left].SetValue(horizontal.Number * scale, 0);
+                                margins.Sides[block.Span.Right].SetValue(horizontal.Number * scale, 0);
                                 hasSpacing = true;
                             }
                             if (vertical != null)
                             {
-                                margins.Sides[block.Span.Top].SetValue(vertical.Length * scale, 0);
-                                margins.Sides[block.Span.Bottom].SetValue(vertical.Length * scale, 0);
+                                margins.Sides[block.Span.Top].SetValue(vertical.Number * scale, 0);
+                                margins.Sides[block.Span.Bottom].SetValue(vertical.Number * scale, 0);
                                 hasSpacing = true;
                             }
                             break;
@@ -178,10 +179,10 @@ namespace Dalronia.Xml.Formatting.Layout
                                 Dalronia.Xml.Attributes.NumberAttribute cellPadding = table.Attributes.Get(139) as Dalronia.Xml.Attributes.NumberAttribute;
                                 if (cellPadding != null)
                                 {
-                                    paddings.Sides[block.Span.Left].SetLength(cellPadding.Length * scale, 0);
-                                    paddings.Sides[block.Span.Right].SetLength(cellPadding.Length * scale, 0);
-                                    paddings.Sides[block.Span.Top].SetLength(cellPadding.Length * scale, 0);
-                                    paddings.Sides[block.Span.Bottom].SetLength(cellPadding.Length * scale, 0);
+                                    paddings.Sides[block.Span.Left].SetLength(cellPadding.Number * scale, 0);
+                                    paddings.Sides[block.Span.Right].SetLength(cellPadding.Number * scale, 0);
+                                    paddings.Sides[block.Span.Top].SetLength(cellPadding.Number * scale, 0);
+                                    paddings.Sides[block.Span.Bottom].SetLength(cellPadding.Number * scale, 0);
                                     hasPadding = true;
                                 }
                             }
@@ -225,9 +226,9 @@ namespace Dalronia.Xml.Formatting.Layout
                             // A positive border attribute gives a solid black border of that
                             // width. Without it, a container gets a one-unit light grey border,
                             // where the width is the scale factor, so one device unit in points.
-                            if (borderValue != null && borderValue.Length > 0)
+                            if (borderValue != null && borderValue.Number > 0)
                             {
-                                borderWidth = borderValue.Length * scale;
+                                borderWidth = borderValue.Number * scale;
                                 borderColor = new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 0, 0, 0 });
                             }
                             else if (block.Definition.Type == Dalronia.Formatting.Layout.ElementKind.Container)
@@ -421,18 +422,18 @@ namespace Dalronia.Xml.Formatting.Layout
         /// </summary>
         private ChainedDictionary<Tag, SegmentList<Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector>> CreatePageRegions(IXmlNode body)
         {
-            if (document.LineInfo.StyleSheet.Blocks.Count == 0)
+            if (document.LineInfo.Owner.Directives.Count == 0)
             {
                 return null;
             }
             Vector pageBox = new Vector(0d, 0d, settings.Page.Width, settings.Page.Height);
-            Vector pageMargins = settings.Page.Margins;
+            Vector pageMargins = new Vector(settings.Page.LeftMargin, settings.Page.BottomMargin, settings.Page.RightMargin, settings.Page.TopMargin);
             Tag bodyTag = tags.Intern("body");
             Dalronia.Formatting.Contents.FormatContent content = new Dalronia.Formatting.Contents.FormatContent(bodyTag, new Vector(), BorderSide.Fill) { UserData = body };
             List<Dalronia.Formatting.Contents.TaggedRegion> tagged = new List<Dalronia.Formatting.Contents.TaggedRegion>() { new Dalronia.Formatting.Contents.TaggedRegion(bodyTag, content) };
             ChainedDictionary<Tag, Dalronia.Formatting.Contents.FormatContent> contents = new ChainedDictionary<Tag, Dalronia.Formatting.Contents.FormatContent>() { { content.Name, content } };
             ChainedDictionary<Tag, SegmentList<Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector>> regions = new ChainedDictionary<Tag, SegmentList<Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector>>();
-            foreach (Dalronia.Xml.Styles.StyleTable rule in document.LineInfo.StyleSheet.Blocks)
+            foreach (Dalronia.Xml.Styles.StyleTable rule in document.LineInfo.Owner.Directives)
             {
                 if (rule.Name != null)
                 {
@@ -447,12 +448,12 @@ namespace Dalronia.Xml.Formatting.Layout
         {
             Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector alternatives = new Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector();
             Vector pageBox = new Vector(0d, 0d, settings.Page.Width, settings.Page.Height);
-            Vector pageMargins = settings.Page.Margins;
+            Vector pageMargins = new Vector(settings.Page.LeftMargin, settings.Page.BottomMargin, settings.Page.RightMargin, settings.Page.TopMargin);
             Tag bodyTag = tags.Intern("body");
             Dalronia.Formatting.Contents.FormatContent content = new Dalronia.Formatting.Contents.FormatContent(bodyTag, new Vector(), BorderSide.Fill) { UserData = body };
             List<Dalronia.Formatting.Contents.TaggedRegion> tagged = new List<Dalronia.Formatting.Contents.TaggedRegion>() { new Dalronia.Formatting.Contents.TaggedRegion(bodyTag, content) };
             ChainedDictionary<Tag, Dalronia.Formatting.Contents.FormatContent> contents = new ChainedDictionary<Tag, Dalronia.Formatting.Contents.FormatContent>() { { content.Name, content } };
-            if (document.LineInfo.StyleSheet.Blocks.Count == 0)
+            if (document.LineInfo.Owner.Directives.Count == 0)
             {
                 alternatives.Add(new Dalronia.Formatting.Contents.ContentRegions(pageBox.Clone(), pageMargins.Clone(), contents, tagged));
             }
@@ -472,7 +473,7 @@ namespace Dalronia.Xml.Formatting.Layout
         {
             Dalronia.Xml.Styles.StyleTable[] rules = new Dalronia.Xml.Styles.StyleTable[4];
             Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector alternatives = new Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector();
-            foreach (Dalronia.Xml.Styles.StyleTable rule in document.LineInfo.StyleSheet.Blocks)
+            foreach (Dalronia.Xml.Styles.StyleTable rule in document.LineInfo.Owner.Directives)
             {
                 if (object.ReferenceEquals(rule.Name, pageName))
                 {
@@ -518,13 +519,13 @@ namespace Dalronia.Xml.Formatting.Layout
             {
                 if (element.ParentElement.Options.FloatSource != null)
                 {
-                    return new FormattedBlock(this, new ElementFormatter(true, false, element.Kind) { IsFloated = true }, parent, element, element, parent.Span, state);
+                    return new FormattedBlock(this, new ElementFormatter(true, false, element.Kind) { withMargins = true }, parent, element, element, parent.Span, state);
                 }
 
                 int cellKind = this.GetCellKind(element);
                 if (cellKind != 1 && cellKind != 2)
                 {
-                    return new FormattedBlock(this, new ElementFormatter(element.Options.IsBlock, element.Options.IsInline, element.Kind) { IsPositioned = true }, parent, element, element, parent.Span, state);
+                    return new FormattedBlock(this, new ElementFormatter(element.Options.IsBlock, element.Options.IsInline, element.Kind) { clipped = true }, parent, element, element, parent.Span, state);
                 }
 
                 switch (kind)
@@ -885,7 +886,7 @@ namespace Dalronia.Xml.Formatting.Layout
             {
                 foreach (Dalronia.Formatting.Contents.ContentElement child in children)
                 {
-                    if (child.Options.IsOutOfFlow == false)
+                    if (child.Options.IsFloating == false)
                     {
                         return;
                     }
@@ -981,7 +982,7 @@ namespace Dalronia.Xml.Formatting.Layout
             }
 
             Dalronia.Xml.IAttribute align;
-            Dalronia.Xml.Alignment.Attributes.ContentSourceAttribute image;
+            Dalronia.Xml.Alignment.Attributes.ImageAttribute image;
             Dalronia.Xml.Attributes.CssUrlAttribute url;
             Dalronia.Publisher.Layout.PageBuilder resource;
             string location;
@@ -1174,7 +1175,7 @@ namespace Dalronia.Xml.Formatting.Layout
                                 break;
                         }
                     }
-                    image = node.Attributes.Get(741) as Dalronia.Xml.Alignment.Attributes.ContentSourceAttribute;
+                    image = node.Attributes.Get(741) as Dalronia.Xml.Alignment.Attributes.ImageAttribute;
                     if (image != null)
                     {
                         if (image.IsImage)
@@ -1201,9 +1202,9 @@ namespace Dalronia.Xml.Formatting.Layout
                         // attribute keeps the raw value, and location is reset to that value
                         // afterwards.
                         location = Dalronia.IO.DataSource.ResolveUri(url.Value, url.BaseUri).OriginalString;
-                        source = Dalronia.IO.DataSource.Open(location, string.Empty, DocumentSource, url.Origin, Document3.InputOptions, Host.Log);
+                        source = Dalronia.IO.DataSource.TryCreate(location, string.Empty, Stream, url.Origin, Document3.InputOptions, Host.Log);
                         location = url.Value;
-                        resource = source != null ? Host.Factory.Resources.LoadResource(source, Host.Log, null) : null;
+                        resource = source != null ? Host.Factory.Resources.GetOrAppend(source, Host.Log, null) : null;
                     }
                     // When an image fails to load, its alt text becomes the element's content.
                     // Without alt text, the element becomes an atomic box with no children and no
@@ -1217,7 +1218,7 @@ namespace Dalronia.Xml.Formatting.Layout
                         {
                             node.Children.Clear();
                             node.Children.Add(new TextNode(this.Options2.TextContent, node, node.Content, altText.ToString(), false));
-                            image = new Dalronia.Xml.Alignment.Attributes.ContentSourceAttribute(null, "#alt", false);
+                            image = new Dalronia.Xml.Alignment.Attributes.ImageAttribute(null, "#alt", false);
                         }
                         else
                         {
@@ -1230,7 +1231,7 @@ namespace Dalronia.Xml.Formatting.Layout
                     else
                     {
                         // Only the first block of the loaded resource is used.
-                        image = new Dalronia.Xml.Alignment.Attributes.ContentSourceAttribute(resource.Blocks[0], location, true);
+                        image = new Dalronia.Xml.Alignment.Attributes.ImageAttribute(resource.Blocks[0], location, true);
                     }
                     node.Attributes[this.Options2.SourceAttribute] = image;
                     if (floatSide != 0)
@@ -1265,7 +1266,7 @@ namespace Dalronia.Xml.Formatting.Layout
                                 break;
                         }
                     }
-                    image = node.Attributes.Get(741) as Dalronia.Xml.Alignment.Attributes.ContentSourceAttribute;
+                    image = node.Attributes.Get(741) as Dalronia.Xml.Alignment.Attributes.ImageAttribute;
                     if (image != null)
                     {
                         elementKind = Dalronia.Formatting.Layout.ElementKind.Image;
@@ -1300,10 +1301,10 @@ namespace Dalronia.Xml.Formatting.Layout
                         // The resource is opened only when its MIME type is known, and an empty
                         // type counts as well. Otherwise resource stays null and the element is
                         // skipped.
-                        if (Host.Factory.Resources.HasMimeFormat(mimeType))
+                        if (Host.Factory.Resources.IsCached(mimeType))
                         {
-                            source = Dalronia.IO.DataSource.Open(location, mimeType, DocumentSource, url.Origin, Document3.InputOptions, Host.Log);
-                            resource = source != null ? Host.Factory.Resources.LoadResource(source, Host.Log, null) : null;
+                            source = Dalronia.IO.DataSource.TryCreate(location, mimeType, Stream, url.Origin, Document3.InputOptions, Host.Log);
+                            resource = source != null ? Host.Factory.Resources.GetOrAppend(source, Host.Log, null) : null;
                             location = url.Value;
                         }
                     }
@@ -1313,7 +1314,7 @@ namespace Dalronia.Xml.Formatting.Layout
                         floatSide = 0;
                         break;
                     }
-                    node.Attributes[this.Options2.SourceAttribute] = new Dalronia.Xml.Alignment.Attributes.ContentSourceAttribute(resource.Blocks[0], location, true);
+                    node.Attributes[this.Options2.SourceAttribute] = new Dalronia.Xml.Alignment.Attributes.ImageAttribute(resource.Blocks[0], location, true);
                     if (floatSide != 0)
                     {
                         break;
@@ -1399,7 +1400,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
         protected override Dalronia.Formatting.Layout.CellLayout CreateLayoutBox(Dalronia.Formatting.Layout.CellLayout page, Dalronia.Formatting.Contents.FormatContent content)
         {
-            return new FormattedBlock(this, ElementFormatter.Plain, page, page.Content2, content.UserData, content.Mode, null);
+            return new FormattedBlock(this, ElementFormatter.Plain, page, page.Content2, (IXmlNode)content.UserData, content.Mode, null);
         }
 
         /// <summary>
@@ -1520,9 +1521,9 @@ namespace Dalronia.Xml.Formatting.Layout
                 {
                     // A cell that spans to the end of the group gets one more row for each row it
                     // covers. For example, a cell with rowspan 0 that begins in row 1 has a
-                    // RowCount of 3 after rows 2 and 3.
-                    spanning.RowCount += 1;
-                    for (colSpan = spanning.Column; colSpan < spanning.EndColumn; colSpan++)
+                    // RowSpan of 3 after rows 2 and 3.
+                    spanning.RowSpan += 1;
+                    for (colSpan = spanning.Column; colSpan < spanning.Column + spanning.ColSpan; colSpan++)
                     {
                         content[colSpan] = spanning;
                     }
@@ -1572,7 +1573,7 @@ namespace Dalronia.Xml.Formatting.Layout
                 if (rowSpan == 0)
                 {
                     spanningCells.Add(cell);
-                    cell.RowCount = 1;
+                    cell.RowSpan = 1;
                 }
             }
         }

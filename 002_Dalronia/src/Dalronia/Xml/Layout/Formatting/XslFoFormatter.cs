@@ -3034,7 +3034,7 @@ namespace Dalronia.Xml.Layout.Formatting
             // 0.
             StyleBuilder = new Border2.ElementStyleBuilder(null, null, null, null);
             StyleBuilder.Enable(Region2.Padding, 0);
-            StyleBuilder.SetDefault(StyleBuilder.Create());
+            StyleBuilder.SetBaseStyle(StyleBuilder.Create());
         }
 
         public override TextLayoutBuilder CreateMetrics()
