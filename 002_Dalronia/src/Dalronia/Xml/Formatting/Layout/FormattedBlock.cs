@@ -107,7 +107,7 @@ namespace Dalronia.Xml.Formatting.Layout
 		{
 			if( Content2 != null )
 			{
-				AttributeValue zIndex = Schema.ZIndex.Evaluate( StyleNode );
+				AttributeValue zIndex = Schema.ZIndex.GetEffectiveValue( StyleNode );
 				switch( zIndex.Type )
 				{
 					case -3:
@@ -444,7 +444,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				Extent extent = state.Kind.CreateExtent();
 				extent.Include( ProvideRange( data.Span.BlockStart, false ), true );
 
-				int clear = Schema.Clear.Evaluate( (TreeNode2) Content2 ).Type;
+				int clear = Schema.Clear.GetEffectiveValue( (TreeNode2) Content2 ).Type;
 
 				foreach( CellLayout child in data.Children )
 				{
@@ -495,7 +495,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 			data.Cell = container;
 
-			AttributeValue floatValue = Schema.Float.Evaluate( (TreeNode2) Content2 ) ?? Content2.Attributes.Get( 16 );
+			AttributeValue floatValue = Schema.Float.GetEffectiveValue( (TreeNode2) Content2 ) ?? Content2.Attributes.Get( 16 );
 #region Switch #1
 			if( floatValue != null )
 			{
@@ -538,7 +538,7 @@ namespace Dalronia.Xml.Formatting.Layout
 						positioned = false;
 						if( container.Content2 != null && container.Content2.SourceNode != null )
 						{
-							switch( Schema.Position.Evaluate( (TreeNode2) container.Content2 ).Type )
+							switch( Schema.Position.GetEffectiveValue( (TreeNode2) container.Content2 ).Type )
 							{
 								case 2:
 								case 3:
@@ -596,7 +596,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 		private void ReadIndent( TreeNode2 node, Vector margins, KeyValuePair<AttributeName, AttributeValue> attribute, Vector offsets, Side side )
 		{
-			AttributeValue data = attribute.Key.Evaluate( node, attribute.Value );
+			AttributeValue data = attribute.Key.GetEffectiveValue( node, attribute.Value );
 			if( data.Type == -1 )
 			{
 				// Relative lengths resolve against the container margin on the same side.
@@ -613,7 +613,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			double gap = double.NaN;
 			double width = double.NaN;
 
-			AttributeValue collapse = Schema.BorderCollapse.Evaluate( node );
+			AttributeValue collapse = Schema.BorderCollapse.GetEffectiveValue( node );
 			// Spacing is read only in the separated border model (collapse type 2). The first
 			// spacing length is the width and the second the gap; a missing or negative gap copies
 			// the width, for example "2pt" alone gives width = gap = 2pt.
@@ -1562,7 +1562,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 		public void ReadDimension( KeyValuePair<AttributeName, AttributeValue> attribute, TreeNode2 node, AxisLength.PrioritizedInterval builder, bool optimum, bool minimum, bool maximum, int precedence, Side side )
 		{
-			AttributeValue value = attribute.Key.Evaluate( node, attribute.Value );
+			AttributeValue value = attribute.Key.GetEffectiveValue( node, attribute.Value );
 #region if #1
 			if( value != null )
 			{
@@ -1603,7 +1603,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			{
 				case 800:// fo:table-body
 				case 816:// fo:table-row
-					alignValue = Schema.VerticalAlign.Evaluate( Content2.SourceNode ) ?? Content2.SourceNode.Attributes.Get( 845 );
+					alignValue = Schema.VerticalAlign.GetEffectiveValue( Content2.SourceNode ) ?? Content2.SourceNode.Attributes.Get( 845 );
 					if( alignValue != null )
 					{
 						switch( alignValue.Type )
@@ -1625,7 +1625,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 		protected override double GetLeadingSpace()
 		{
-			AttributeValue indent = Schema.TextIndent.Evaluate( StyleNode );
+			AttributeValue indent = Schema.TextIndent.GetEffectiveValue( StyleNode );
 			if( indent != null )
 			{
 				double length = ( (LengthAttribute) indent ).GetLength( AttributeKind.Absolute2, this, 2048 );
@@ -1641,7 +1641,7 @@ namespace Dalronia.Xml.Formatting.Layout
 		{
 			TreeNode2 node = StyleNode;
 
-			AttributeValue alignValue = Schema.TextAlign.Evaluate( node );
+			AttributeValue alignValue = Schema.TextAlign.GetEffectiveValue( node );
 
 			if( alignValue == null )
 			{
@@ -1728,9 +1728,9 @@ namespace Dalronia.Xml.Formatting.Layout
 				return;
 			}
 
-			AttributeValue textAlign = Schema.TextAlign.Evaluate( node.Parent );
+			AttributeValue textAlign = Schema.TextAlign.GetEffectiveValue( node.Parent );
 			AttributeValue align = node.Attributes.Get( 16 ); // "align"
-			AttributeValue floatValue = Schema.Float.Evaluate( node );
+			AttributeValue floatValue = Schema.Float.GetEffectiveValue( node );
 			int mode = -1;
 
 			if( floatValue != null )
