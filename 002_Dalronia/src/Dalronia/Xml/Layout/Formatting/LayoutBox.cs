@@ -164,7 +164,7 @@ namespace Dalronia.Xml.Layout.Formatting
 						double thickness = ((LengthAttribute)attribute).GetLength(AttributeKind.Scale, null, null);
 						// A negative rule thickness falls back to 1.
 						info.Offset = thickness >= 0 ? thickness : 1;
-						ColorValue color = this.ResolveColor(formatter.Names2.color.GetEffectiveValue(this.Content2));
+						ColorValue color = this.ResolveColor(formatter.Names2.Color.GetEffectiveValue(this.Content2));
 						// With no resolvable colour, the rule is drawn in sRGB with all three
 						// components at zero.
 						info.Tint = color ?? new ColorValue(SRgbColorSpace.Instance, new double[3]);
@@ -1335,7 +1335,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				}
 				else
 				{
-					spacing = node.Attributes[names.BorderSeparationBlock] as LengthAttribute;
+					spacing = node.Attributes[names.BorderSeparationBlockProgressionDirection] as LengthAttribute;
 					if (spacing != null)
 					{
 						verticalSpacing = spacing.GetLength(AttributeKind.Scale, null, null);
@@ -1346,7 +1346,7 @@ namespace Dalronia.Xml.Layout.Formatting
 						}
 					}
 
-					spacing = node.Attributes[names.BorderSeparationInline] as LengthAttribute;
+					spacing = node.Attributes[names.BorderSeparationInlineProgressionDirection] as LengthAttribute;
 					if (spacing != null)
 					{
 						horizontalSpacing = spacing.GetLength(AttributeKind.Scale, null, null);
@@ -1374,7 +1374,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 			table.LayoutMode = names.TableLayout.GetEffectiveValue(node).Type == 2 ? TableLayoutMode.Fixed : TableLayoutMode.Auto;
 
-			table.Spacing = node.Attributes[names.BorderSpacing] as LengthAttribute;
+			table.Spacing = node.Attributes[names.BorderSeparation] as LengthAttribute;
 			if (table.Spacing != null)
 			{
 				table.Spacing = table.Spacing.DistributeLength(this, null, false);
@@ -1773,25 +1773,25 @@ namespace Dalronia.Xml.Layout.Formatting
 					if (relative)
 					{
 						EdgeValues offsets = new EdgeValues(double.NaN, double.NaN, double.NaN, double.NaN);
-						AttributeValue offset = this.Vocabulary.LeftOffset.GetEffectiveValue(this.Content2);
+						AttributeValue offset = this.Vocabulary.Left.GetEffectiveValue(this.Content2);
 						if (offset.Type == -1)
 						{
 							offsets[context.Left] = ((LengthAttribute)offset).GetLength(AttributeKind.Scale, this, 1793);
 						}
 
-						offset = this.Vocabulary.BottomOffset.GetEffectiveValue(this.Content2);
+						offset = this.Vocabulary.Bottom.GetEffectiveValue(this.Content2);
 						if (offset.Type == -1)
 						{
 							offsets[context.Bottom] = ((LengthAttribute)offset).GetLength(AttributeKind.Scale, this, 1794);
 						}
 
-						offset = this.Vocabulary.RightOffset.GetEffectiveValue(this.Content2);
+						offset = this.Vocabulary.Right.GetEffectiveValue(this.Content2);
 						if (offset.Type == -1)
 						{
 							offsets[context.Right] = ((LengthAttribute)offset).GetLength(AttributeKind.Scale, this, 1796);
 						}
 
-						offset = this.Vocabulary.TopOffset.GetEffectiveValue(this.Content2);
+						offset = this.Vocabulary.Top.GetEffectiveValue(this.Content2);
 						if (offset.Type == -1)
 						{
 							offsets[context.Top] = ((LengthAttribute)offset).GetLength(AttributeKind.Scale, this, 1800);
@@ -1831,7 +1831,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				return;
 			}
 
-			ColorValue color = this.ResolveColor(content.SourceNode.Attributes[this.Vocabulary.color]);
+			ColorValue color = this.ResolveColor(content.SourceNode.Attributes[this.Vocabulary.Color]);
 			if (color == null)
 			{
 				base.ApplyColorStyle();
@@ -1849,7 +1849,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				return base.GetColorComponents();
 			}
 
-			ColorValue color = this.ResolveColor(content.SourceNode.Attributes[this.Vocabulary.color]);
+			ColorValue color = this.ResolveColor(content.SourceNode.Attributes[this.Vocabulary.Color]);
 			if (color == null)
 			{
 				return base.GetColorComponents();
@@ -2019,7 +2019,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 			if (element.Name == (ElementHandler)this.Vocabulary.ExternalGraphic)
 			{
-				AttributeValue source = element.Attributes[this.Vocabulary.Src];
+				AttributeValue source = element.Attributes[this.Vocabulary.Source];
 				if (source != null)
 				{
 					AttributeValue contentType = element.Attributes[this.Vocabulary.ContentType];
@@ -2322,8 +2322,8 @@ namespace Dalronia.Xml.Layout.Formatting
 				if (this.Vocabulary.Hyphenate.GetEffectiveValue(this.Content2).Type == 2)
 				{
 					owner = this.Content2.Layout.Extents;
-					remainCount = ((IntegerAttribute)this.Vocabulary.HyphenationRemainCount.GetEffectiveValue(this.Content2)).Value;
-					pushCount = ((IntegerAttribute)this.Vocabulary.HyphenationPushCount.GetEffectiveValue(this.Content2)).Value;
+					remainCount = ((IntegerAttribute)this.Vocabulary.HyphenationRemainCharacterCount.GetEffectiveValue(this.Content2)).Value;
+					pushCount = ((IntegerAttribute)this.Vocabulary.HyphenationPushCharacterCount.GetEffectiveValue(this.Content2)).Value;
 					AttributeValue character = this.Vocabulary.HyphenationCharacter.GetEffectiveValue(this.Content2);
 					if (character != null && character.Type == -2)
 					{

@@ -43,6 +43,8 @@ namespace Dalronia.Xml.Layout.Formatting
 	using ContentKind = Dalronia.Formatting.Layout.ContentKind;
 	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
 	using PageInstance = Dalronia.Formatting.Contents.FlowDirection2;
+	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
+	using FoInputElement = Dalronia.Publisher.Configuration.FoInput;
     internal partial class XslFoFormatter : ContentLayoutBase
     {
         private const int LengthType = -1;
@@ -67,7 +69,7 @@ namespace Dalronia.Xml.Layout.Formatting
         internal double DepthFactor, AltitudeFactor;
         internal bool UseFontMetrics, RequiresLayoutPass;
 
-        internal TagTable Tags = new TagTable(10, true) { AutoCreate = true };
+        internal TagTable Tags = new TagTable(10, true) { AssignCodes = true };
         internal Dictionary<int, string> PageSequenceNames = new Dictionary<int, string>();
         internal Dictionary<int, bool> PageSequenceFlags = new Dictionary<int, bool>();
         internal CrossReferenceIndex Resolver = new CrossReferenceIndex();
@@ -116,7 +118,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 masterName = null;
                 return false;
             }
-            masterName = Tags.GetTag(a.Value);
+            masterName = Tags.Intern(a.Value);
             if (masters.ContainsKey(masterName))
             {
                 ReportInvalidAttribute(element, Names2.MasterName, "Master with given name already declared", "Ignore master element");
@@ -143,7 +145,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     return false;
                 }
             }
-            masterName = Tags.GetTag(a.Value);
+            masterName = Tags.Intern(a.Value);
             return true;
         }
 
@@ -407,7 +409,7 @@ namespace Dalronia.Xml.Layout.Formatting
         {
             // Without attributes, the configured default margins are cloned, so later edits do not
             // alter the configuration.
-            var margins = Configuration2.Page.Margins.Clone();
+            var margins = new EdgeValues(Configuration2.Page.LeftMargin, Configuration2.Page.BottomMargin, Configuration2.Page.RightMargin, Configuration2.Page.TopMargin);
 
             if (element.HasAttributes)
             {
@@ -468,11 +470,11 @@ namespace Dalronia.Xml.Layout.Formatting
             // used instead.
             if (regionName != null && !string.IsNullOrEmpty(regionName.Value.Trim()))
             {
-                regionTag = Tags.GetTag(regionName.Value.Trim());
+                regionTag = Tags.Intern(regionName.Value.Trim());
             }
             else
             {
-                regionTag = Tags.GetTag(defaultName);
+                regionTag = Tags.Intern(defaultName);
             }
 
             // A duplicate region name on one page is ignored, so the first region keeps the name.
@@ -498,7 +500,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 ReportIgnoredAttribute(flow, Names2.FlowName, "Ignore element");
                 return false;
             }
-            flowName = Tags.GetTag(name.Value);
+            flowName = Tags.Intern(name.Value);
             if (flowNames.ContainsKey(flowName))
             {
                 flowName = null;
@@ -1163,7 +1165,7 @@ namespace Dalronia.Xml.Layout.Formatting
         protected override bool IsStaticContent(ContentElement element)
         {
             // Static content is recognised by reference to the element name, not by name text.
-            return element.SourceNode != null && ReferenceEquals(element.SourceNode.Name, Names2.StaticContentElement);
+            return element.SourceNode != null && ReferenceEquals(element.SourceNode.Name, Names2.StaticContent);
         }
 
         protected override void OnBeginRender(Document2 document, StyleCollection styles)
@@ -1293,7 +1295,7 @@ namespace Dalronia.Xml.Layout.Formatting
                                 ReportIgnoredAttribute(master, Names2.FlowMapName, "Ignore flow map");
                                 break;
                             }
-                            var flowMapTag = Tags.GetTag(flowMapName.ToString());
+                            var flowMapTag = Tags.Intern(flowMapName.ToString());
 
                             var entries = new List<KeyValuePair<List<Tag>, List<Tag>>>();
                             flowMaps[flowMapTag] = entries;
@@ -1318,7 +1320,7 @@ namespace Dalronia.Xml.Layout.Formatting
                                                     var flowName = Names2.FlowNameReference.GetEffectiveValue(item);
                                                     if (flowName != null)
                                                     {
-                                                        sources.Add(Tags.GetTag(flowName.ToString()));
+                                                        sources.Add(Tags.Intern(flowName.ToString()));
                                                     }
                                                 }
                                             }
@@ -1332,7 +1334,7 @@ namespace Dalronia.Xml.Layout.Formatting
                                                     var regionName = Names2.RegionNameReference.GetEffectiveValue(item);
                                                     if (regionName != null)
                                                     {
-                                                        targets.Add(Tags.GetTag(regionName.ToString()));
+                                                        targets.Add(Tags.Intern(regionName.ToString()));
                                                     }
                                                 }
                                             }
@@ -1449,7 +1451,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             // reference is dropped rather than added empty.
                             if (count == 0)
                             {
-                                ReportIgnoredReference(reference, Names2.ConditionalReferenceElement, "Ignore master-reference element");
+                                ReportIgnoredReference(reference, Names2.ConditionalPageMasterReference, "Ignore master-reference element");
                             }
                             else
                             {
@@ -1722,8 +1724,8 @@ namespace Dalronia.Xml.Layout.Formatting
 
             IXmlNode footer = null;
 
-            var omitHeader = element.SourceNode.Attributes[Names2.OmitHeaderAtBreak];
-            var omitFooter = element.SourceNode.Attributes[Names2.OmitFooterAtBreak];
+            var omitHeader = element.SourceNode.Attributes[Names2.TableOmitHeaderAtBreak];
+            var omitFooter = element.SourceNode.Attributes[Names2.TableOmitFooterAtBreak];
 
             var headerAlignment = Alignment2.Header;
 
@@ -2142,7 +2144,7 @@ namespace Dalronia.Xml.Layout.Formatting
             var flowMapName = Names2.FlowMapReference.GetEffectiveValue(sequence);
             if (flowMapName != null)
             {
-                var flowMapTag = Tags.GetTag(flowMapName.ToString());
+                var flowMapTag = Tags.Intern(flowMapName.ToString());
                 List<KeyValuePair<List<Tag>, List<Tag>>> flowMap;
                 if (flowMaps.TryGetValue(flowMapTag, out flowMap))
                 {
@@ -2343,10 +2345,10 @@ namespace Dalronia.Xml.Layout.Formatting
             if (element.Kind == ContentKind.Text)
             {
                 var text = element.SourceNode as FoText;
-                var direction = Names2.DirectionMode.Get(element);
+                var direction = Names2.DirectionMode.GetEffectiveValue(element);
                 // A text element counts for absorption when it is whitespace with these alignment
                 // and direction values, or when the direction type is 1.
-                if ((text != null && text.IsWhiteSpace && Names2.AlignmentVariant.Get(element).Type == 5 && direction.Type == 3) || direction.Type == 1)
+                if ((text != null && text.IsWhiteSpace && Names2.AlignmentVariant.GetEffectiveValue(element).Type == 5 && direction.Type == 3) || direction.Type == 1)
                 {
                     return true;
                 }
@@ -2407,7 +2409,7 @@ namespace Dalronia.Xml.Layout.Formatting
                                 isLeaf = true;
                                 state = ContentState.Closed;
                                 node.Children.Clear();
-                                node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Content, text, false));
+                                node.Children.Add(new FoText(Names2.PcData, node, node.Content, text, false));
                                 return;
                             }
                         }
@@ -2428,7 +2430,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             break;
                         case 3:
                             node.Children.Clear();
-                            node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Content, ".", false));
+                            node.Children.Add(new FoText(Names2.PcData, node, node.Content, ".", false));
                             break;
                         case 4:
                             // A use-content leader keeps its children unless they are empty or a
@@ -2525,7 +2527,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             parent.SourceNode = null;
                             return;
                         }
-                        var treatment = Names2.Treatment.Get(node).Type;
+                        var treatment = Names2.Treatment.GetEffectiveValue(node).Type;
                         // Treatment types 1 and 8 inline the content at once. Every other
                         // treatment defers it.
                         if (treatment == 1 || treatment == 8)
@@ -2775,7 +2777,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 }
                 // "?" is a placeholder text. GetDisplayName supplies the real number at render
                 // time.
-                node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Content, "?", false));
+                node.Children.Add(new FoText(Names2.PcData, node, node.Content, "?", false));
                 if (suffix != null)
                 {
                     node.Children.Add(suffix);
@@ -2783,7 +2785,7 @@ namespace Dalronia.Xml.Layout.Formatting
             }
             else
             {
-                node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Content, "?", false));
+                node.Children.Add(new FoText(Names2.PcData, node, node.Content, "?", false));
             }
         }
 
@@ -2960,7 +2962,7 @@ namespace Dalronia.Xml.Layout.Formatting
             textBuilder.RegisterAttribute(Names2.LayoutPrecedence.Code, ApplyLayoutPrecedence);
             textBuilder.RegisterAttribute(Names2.FlaggedMode.Code, ApplyFlagged);
             textBuilder.RegisterAttribute(Names2.AlignmentVariant.Code, ApplyVariant);
-            textBuilder.RegisterAttribute(Names2.HyphenationMode.Code, ApplyHyphenation);
+            textBuilder.RegisterAttribute(Names2.Hyphenate.Code, ApplyHyphenation);
             textBuilder.RegisterAttribute(Names2.DirectionMode.Code, ApplyDirection);
             textBuilder.RegisterAttribute(Names2.OutlineMode.Code, ApplyOutline);
 
