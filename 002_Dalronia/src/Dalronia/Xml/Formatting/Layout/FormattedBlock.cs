@@ -32,6 +32,8 @@ namespace Dalronia.Xml.Formatting.Layout
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	using Alignment = Dalronia.Formatting.Alignment;
+	using Vector = Dalronia.Formatting.EdgeValues;
+	using PointD = Dalronia.Vector;
 
 	internal class FormattedBlock : Dalronia.Formatting.Layout.CellLayout
 	{
@@ -83,9 +85,9 @@ namespace Dalronia.Xml.Formatting.Layout
 		protected override DecorationNode BuildStyleBox()
 		{
 			TableFormatter formatter = (TableFormatter) this.style;
-			if( formatter.DecorationFactory.Accepts( xmlSource ) )
+			if( formatter.decorationBuilder.Apply( xmlSource ) )
 			{
-				return formatter.DecorationFactory.Create();
+				return formatter.decorationBuilder.Create();
 			}
 			return null;
 		}
