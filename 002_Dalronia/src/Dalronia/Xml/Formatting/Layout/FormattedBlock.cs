@@ -94,7 +94,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 		protected internal override void ResetColor()
 		{
-			TreeNode2 node = StyleNode;
+			TreeNode2 node = xmlSource;
 
 			ColorAttribute colorAttribute = node.Attributes[ Schema.Color ] as ColorAttribute;
 			if( colorAttribute != null )
@@ -109,7 +109,7 @@ namespace Dalronia.Xml.Formatting.Layout
 		{
 			if( Content2 != null )
 			{
-				AttributeValue zIndex = Schema.ZIndex.GetEffectiveValue( StyleNode );
+				AttributeValue zIndex = Schema.ZIndex.GetEffectiveValue( xmlSource );
 				switch( zIndex.Type )
 				{
 					case -3:
@@ -217,7 +217,7 @@ namespace Dalronia.Xml.Formatting.Layout
 		{
 			Alignment  alignment = new Alignment();
 
-			ContentElement content  = ContentNode;
+			ContentElement content  = OwningContent;
 			Font           font     = content.FindFont( buffer );
 			double         fontSize = content.Style.FontSize;
 			SideNames sides = SideNames.Create( 0, Span.WritingMode );
@@ -432,7 +432,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			
 			// Only floats already present in the containing area can push this block. Page-level
 			// blocks and blocks without content never get an indent.
-			if( Content2 == null || state.Kind.Area == null || Definition.Category == ElementKind.Page )
+			if( Content2 == null || state.Kind.Area == null || Definition.Type == ElementKind.Page )
 			{
 				return 0;
 			}
@@ -451,7 +451,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				foreach( CellLayout child in data.Children )
 				{
 					bool cleared;
-					if( child.Definition.IsFloat )
+					if( child.Definition.withMargins )
 					{
 						switch( clear )
 						{
@@ -487,7 +487,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 			CellLayout container = Parent;
 
-			while( container != null && ( container.Definition.Category != ElementKind.Container && container.Definition.Category != ElementKind.Block && !container.Definition.IsFloat && !container.Definition.IsAbsolute ) )
+			while( container != null && ( container.Definition.Type != ElementKind.Container && container.Definition.Type != ElementKind.Block && !container.Definition.withMargins && !container.Definition.clipped ) )
 				container = container.Parent;
 
 			// Reaching the root without a block, container, float or absolute ancestor is treated
@@ -527,7 +527,7 @@ namespace Dalronia.Xml.Formatting.Layout
 		protected override Vector ResolvePosition( out Vector offsets, out PointD origin, LayoutState placement )
 		{
 			Vector margins = null;
-			TreeNode2 node = ContentNode;
+			TreeNode2 node = OwningContent;
 			CellLayout container = null;
 
 			switch( ( (TableFormatter) style ).GetCellKind( node ) )
@@ -549,7 +549,7 @@ namespace Dalronia.Xml.Formatting.Layout
 									break;
 							}
 						}
-						if( positioned || container.Definition.Category == ElementKind.Wrapper || container.Definition.Category == ElementKind.Container )
+						if( positioned || container.Definition.Type == ElementKind.Wrapper || container.Definition.Type == ElementKind.Container )
 							break;
 						container = container.Parent;
 					}
@@ -1627,7 +1627,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 		protected override double GetLeadingSpace()
 		{
-			AttributeValue indent = Schema.TextIndent.GetEffectiveValue( StyleNode );
+			AttributeValue indent = Schema.TextIndent.GetEffectiveValue( xmlSource );
 			if( indent != null )
 			{
 				double length = ( (LengthAttribute) indent ).GetLength( AttributeKind.Absolute2, this, 2048 );
@@ -1641,7 +1641,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 		protected override int GetSpanOffset( bool isFirst, bool isMiddle, bool isLast )
 		{
-			TreeNode2 node = StyleNode;
+			TreeNode2 node = xmlSource;
 
 			AttributeValue alignValue = Schema.TextAlign.GetEffectiveValue( node );
 
