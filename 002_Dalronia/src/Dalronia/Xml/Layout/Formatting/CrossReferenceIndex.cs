@@ -3,7 +3,6 @@ using Dalronia.Collections;
 using Dalronia.Xml.PageLayout.Elements;
 using Dalronia.Xml.Attributes;
 using Dalronia.Xml.Css;
-using Dalronia.Xml.Embedding;
 using Dalronia.Formatting.Contents;
 using Dalronia.Formatting;
 using Dalronia.Formatting.Layout;
@@ -33,13 +32,13 @@ namespace Dalronia.Xml.Layout.Formatting
         /// <summary>
         /// Registers the element's ID for the current page and for every enclosing placeholder content.
         /// </summary>
-        public void RegisterReference(FoElement element, XslFoFormatter formatter, ElementFormatter names, LayoutBox box, bool skipPrimary, bool skipFallback)
+        public void RegisterReference(FoElement element, XslFoFormatter formatter, Dalronia.Xml.Fo.XslFoSchema names, LayoutBox box, bool skipPrimary, bool skipFallback)
         {
             // Elements without an effective ID are never registered.
-            IAttributeValue id = names.IdTag.GetEffectiveValue(element);
+            IAttributeValue id = names.Id.GetEffectiveValue(element);
             if (id != null)
             {
-                Publisher.Number pageNumber = formatter.CurrentPage.PageNumber;
+                Publisher.PageNumber pageNumber = formatter.CurrentPage.PageNumber;
                 int pageIndex= pageNumber.Value;
                 Dalronia.Collections.BoundsMap<CrossReference> pageReferences;
                 if (!referencesByPage.TryGetValue(pageIndex, out pageReferences)) {
@@ -81,7 +80,7 @@ namespace Dalronia.Xml.Layout.Formatting
         /// <param name="names">attribute definitions of the element</param>
         /// <param name="pageIndex">index of the current page</param>
         /// <param name="contentIndex">index of the current content</param>
-		public CrossReference Resolve(IXmlNode node, ElementFormatter names, int pageIndex, int contentIndex)
+		public CrossReference Resolve(IXmlNode node, Dalronia.Xml.Fo.XslFoSchema names, int pageIndex, int contentIndex)
         {
             // Node name codes pick the lookup: 4427 searches by page and 4430 searches by content;
             // any other node yields null.
@@ -96,16 +95,16 @@ namespace Dalronia.Xml.Layout.Formatting
         }
 
         // Finds a reference by ID among the registered pages
-		private CrossReference GetIDBackLink(IXmlNode node, ElementFormatter names, int pageIndex)
+		private CrossReference GetIDBackLink(IXmlNode node, Dalronia.Xml.Fo.XslFoSchema names, int pageIndex)
 		{
-            IAttributeValue id = names.RefIdTag.GetEffectiveValue(node);
+            IAttributeValue id = names.RefId.GetEffectiveValue(node);
             if (id == null)
             {
                 return null;
             }
             string name = id.ToString();
 
-            IAttributeValue match = names.RefPageScopeTag.GetEffectiveValue(node);
+            IAttributeValue match = names.RetrieveBoundary.GetEffectiveValue(node);
 
             List<CrossReference> candidates = new List<CrossReference>();
 
@@ -145,7 +144,7 @@ namespace Dalronia.Xml.Layout.Formatting
             CrossReference relative = null;
             // Position types: 1 takes the first primary, 3 the last primary, 2 the first candidate
             // of any kind, and 4 the last fallback. Unknown types give null.
-            switch (names.RefPagePositionTag.GetEffectiveValue(node).Type)
+            switch (names.RetrievePosition.GetEffectiveValue(node).Type)
             {
                 case 1:
                     foreach (CrossReference candidate in candidates)
@@ -187,9 +186,9 @@ namespace Dalronia.Xml.Layout.Formatting
 		}
 
         // Finds a reference by ID among the registered contents
-        private CrossReference GetGoogleBackLink(IXmlNode node, ElementFormatter names, int pageIndex, int contentIndex)
+        private CrossReference GetGoogleBackLink(IXmlNode node, Dalronia.Xml.Fo.XslFoSchema names, int pageIndex, int contentIndex)
         {
-            IAttributeValue id = names.RefIdTag.GetEffectiveValue(node);
+            IAttributeValue id = names.RefId.GetEffectiveValue(node);
             // Only plain string IDs are matched; other value kinds return null.
             if (id == null || !(id is StringAttribute))
             {
@@ -199,8 +198,8 @@ namespace Dalronia.Xml.Layout.Formatting
             StringAttribute idText = id as StringAttribute;
             string name = idText.Value;
 
-            IAttributeValue scopeAttribute = names.RefContentScopeTag.GetEffectiveValue(node);
-            IAttributeValue positionAttribute = names.RefContentPositionTag.GetEffectiveValue(node);
+            IAttributeValue scopeAttribute = names.RetrieveBoundaryWithinTable.GetEffectiveValue(node);
+            IAttributeValue positionAttribute = names.RetrievePositionWithinTable.GetEffectiveValue(node);
 
             // A missing scope or position attribute defaults to 1.
             int scope = scopeAttribute != null ? scopeAttribute.Type : 1;
