@@ -212,7 +212,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				{
 					AttributeValue value;
 					double length;
-					switch (item.Key.Code)
+					switch (item.Key.Id)
 					{
 						case 2978:
 							value = item.Key.GetEffectiveValue(this.Content2, item.Value);
@@ -594,7 +594,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					break;
 				default:
 					alignment.Placement = AlignMode.FontHeight;
-					switch (((XslFoFormatter)this.Options).Configuration2.LeadingPlacement)
+					switch (((XslFoFormatter)this.Options).Configuration2.LineSpace)
 					{
 						case "before":
 							alignment.Sizing = BorderMode.Before;
@@ -610,7 +610,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					break;
 				case 3:
 					alignment.Placement = AlignMode.MaxHeight;
-					switch (((XslFoFormatter)this.Options).Configuration2.LeadingPlacement)
+					switch (((XslFoFormatter)this.Options).Configuration2.LineSpace)
 					{
 						case "before":
 							alignment.Sizing = BorderMode.Before;
@@ -1294,7 +1294,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 		protected override void OnArrangeContent(EdgeValues bounds)
 		{
-			if (this.Content2.SourceNode.Name.LocalName.Token == 3091)
+			if (this.Content2.SourceNode.Name.LocalName.Code == 3091)
 			{
 				this.ArrangeListItem();
 				return;
@@ -1388,7 +1388,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			IXmlNode trailingGroup = null;
 			foreach (IXmlNode child in node.Children)
 			{
-				switch (child.Name.LocalName.Token)
+				switch (child.Name.LocalName.Code)
 				{
 					case 5319:
 						IMutableSideValues<Dalronia.Formatting.Border> columnBorders = borders.Parse(child, this, false);
@@ -2390,7 +2390,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					{
 						foreach (KeyValuePair<AttributeKey, AttributeValue> entry in parent.Attributes)
 						{
-							switch (entry.Key.Token)
+							switch (entry.Key.Id)
 							{
 								case 2486:
 									this.ApplyExtent(entry, element, measures[edges.Top], true, true, true, 3, edges.Top);
@@ -2430,7 +2430,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			{
 				foreach (KeyValuePair<AttributeKey, AttributeValue> entry in element.Attributes)
 				{
-					switch (entry.Key.Token)
+					switch (entry.Key.Id)
 					{
 						case 1822:
 							this.ApplyExtent(entry, element, measures[edges.Left], true, true, true, 3, edges.Left);
@@ -2467,7 +2467,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 					foreach (KeyValuePair<AttributeKey, AttributeValue> entry in element.Attributes)
 					{
-						switch (entry.Key.Token)
+						switch (entry.Key.Id)
 						{
 							case 5996:
 								this.ApplyExtent(entry, element, measures[edges.Left], true, true, true, 3, edges.Left);
@@ -2641,7 +2641,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			{
 				foreach (KeyValuePair<AttributeKey, AttributeValue> entry in element.Attributes)
 				{
-					switch (entry.Key.Token)
+					switch (entry.Key.Id)
 					{
 						case 2990:
 							ApplyPosition(element, content, entry, offsets, edges.Left);

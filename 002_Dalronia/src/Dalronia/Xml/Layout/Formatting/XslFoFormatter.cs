@@ -97,7 +97,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     break;
             }
 
-            UseFontMetrics = configuration.AdjustStdType1Fonts;
+            UseFontMetrics = configuration.AdjustStdType1;
 
             // Fit-text turns on the extra resolve pass, which lets lengths shrink to fit their
             // content.
@@ -934,7 +934,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 {
                     foreach (KeyValuePair<AttributeName, AttributeValue> attribute in element.Attributes)
                     {
-                        switch (attribute.Key.Code)
+                        switch (attribute.Key.Id)
                         {
                             case 6009:
                                 ApplyLengthConstraint(Style, attribute, element, box, true, true, true, 1, length, min);
@@ -983,7 +983,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 {
                     foreach (KeyValuePair<AttributeName, AttributeValue> attribute in element.Attributes)
                     {
-                        switch (attribute.Key.Code)
+                        switch (attribute.Key.Id)
                         {
                             case 3013:
                                 ApplyLengthConstraint(Style, attribute, element, box, true, true, true, 1, 0, double.NaN);
@@ -2956,8 +2956,8 @@ namespace Dalronia.Xml.Layout.Formatting
 
             // The scale converts device resolution units to points. For example, 72/96 = 0.75 at
             // 96 dpi.
-            textBuilder = new TextStyle.StyleBuilder(styles, null, layoutBuilder, fontBuilder, Configuration2.Context, 72d / Configuration.Resolution);
-            textBuilder.LineHeightFactor = Configuration2.NormalLineHeight;
+            textBuilder = new TextStyle.StyleBuilder(styles, null, layoutBuilder, fontBuilder, Configuration2.OwnerInput, 72d / Configuration.Resolution);
+            textBuilder.LineHeightFactor = Configuration2.LineHeight;
             textBuilder.RegisterAttribute(Names2.LayoutConditionality.Code, ApplyLayoutConditionality);
             textBuilder.RegisterAttribute(Names2.LayoutPrecedence.Code, ApplyLayoutPrecedence);
             textBuilder.RegisterAttribute(Names2.FlaggedMode.Code, ApplyFlagged);
@@ -2966,18 +2966,18 @@ namespace Dalronia.Xml.Layout.Formatting
             textBuilder.RegisterAttribute(Names2.DirectionMode.Code, ApplyDirection);
             textBuilder.RegisterAttribute(Names2.OutlineMode.Code, ApplyOutline);
 
-            if (string.IsNullOrEmpty(Configuration2.Context.DefaultFont))
+            if (string.IsNullOrEmpty(Configuration2.OwnerInput.DefaultFont))
             {
                 // Without a configured default font, Times is the base family.
                 textBuilder.FontDescriptor.Families.Add("Times");
             }
             else
             {
-                textBuilder.FontDescriptor.Families.Add(Configuration2.Context.DefaultFont);
+                textBuilder.FontDescriptor.Families.Add(Configuration2.OwnerInput.DefaultFont);
             }
 
             textBuilder.Paint = Names2.Publisher.Cultures.GetCulture("en", CharacterCode.Latin, "US");
-            textBuilder.FontSize = Configuration2.Context.DefaultFontSize;
+            textBuilder.FontSize = Configuration2.OwnerInput.DefaultFontSize;
             textBuilder.ExplicitLength = double.NaN;
             textBuilder.FontDescriptor.Size = 100;
             textBuilder.FontDescriptor.Style = Dalronia.Fonts.FontStyle.Normal;
@@ -2990,7 +2990,7 @@ namespace Dalronia.Xml.Layout.Formatting
             textBuilder.Variant = TextAlignment2.Default2;
             // The default line height is the normal-line-height factor times the default font
             // size. For example, 1.2 × 12 = 14.4.
-            textBuilder.LayoutData.Data.Set(Configuration2.NormalLineHeight * Configuration2.Context.DefaultFontSize, true, true, true, 1);
+            textBuilder.LayoutData.Data.Set(Configuration2.LineHeight * Configuration2.OwnerInput.DefaultFontSize, true, true, true, 1);
 
             textSource = textBuilder.Create();
 
@@ -3021,16 +3021,16 @@ namespace Dalronia.Xml.Layout.Formatting
             // Border
             var borderSet = new Set<Dalronia.Formatting.Border>();
             borderSet.Add(Dalronia.Formatting.Border.Empty);
-            var mediumWidth = Configuration2.MediumBorderWidth;
+            var mediumWidth = Configuration2.BorderMedium;
             var borderBuilders = new SideMap<Dalronia.Formatting.Border.BorderBuilder>(
                 new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth),
                 new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth),
                 new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth),
                 new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth));
             Borders = new Dalronia.Formatting.Border.BorderParser(borderBuilders);
-            Borders.thinLength = Configuration2.ThinBorderWidth;
-            Borders.mediumLength = Configuration2.MediumBorderWidth;
-            Borders.thickLength = Configuration2.ThickBorderWidth;
+            Borders.thinLength = Configuration2.BorderThin;
+            Borders.mediumLength = Configuration2.BorderMedium;
+            Borders.thickLength = Configuration2.BorderThick;
 
             // The style builder's default is its own first creation, with padding enabled at level
             // 0.
@@ -3043,8 +3043,8 @@ namespace Dalronia.Xml.Layout.Formatting
         {
             var metrics = base.CreateMetrics();
 
-            var cantBreakBefore = Configuration2.UnicodeCantBreakBefore;
-            var cantBreakAfter = Configuration2.UnicodeCantBreakAfter;
+            var cantBreakBefore = Configuration2.CantBreakBefore;
+            var cantBreakAfter = Configuration2.CantBreakAfter;
 
             // The mapping table is created only if at least one list is non-empty.
             if (!string.IsNullOrEmpty(cantBreakBefore) || !string.IsNullOrEmpty(cantBreakAfter))
