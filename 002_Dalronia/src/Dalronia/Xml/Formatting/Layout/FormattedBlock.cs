@@ -34,6 +34,7 @@ namespace Dalronia.Xml.Formatting.Layout
 	using Alignment = Dalronia.Formatting.Alignment;
 	using Vector = Dalronia.Formatting.EdgeValues;
 	using PointD = Dalronia.Vector;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 
 	internal class FormattedBlock : Dalronia.Formatting.Layout.CellLayout
 	{
@@ -1124,7 +1125,7 @@ namespace Dalronia.Xml.Formatting.Layout
 		private double GetBorderWidth( LengthValue border )
 		{
 			double result = border.GetLength( border.Unit, null, null );
-			return result * ConvertUnit( AttributeKind.Absolute3, AttributeKind.Absolute2, null );
+			return result * GetScaledValue( AttributeKind.Absolute3, AttributeKind.Absolute2, null );
 		}
 
 		private IMutableSideValues<Border> BuildTableBorders( TreeNode2 node, bool separated )
@@ -1136,7 +1137,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			AttributeValue frame = node.Attributes.Get( 312 );// border
 			double borderWidth = double.NaN;
 
-			double unit = ConvertUnit( AttributeKind.Absolute3, AttributeKind.Absolute2, null );
+			double unit = GetScaledValue( AttributeKind.Absolute3, AttributeKind.Absolute2, null );
 
 			if( borderAttribute != null )
 			{
