@@ -45,6 +45,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using PageInstance = Dalronia.Formatting.Contents.FlowDirection2;
 	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
 	using FoInputElement = Dalronia.Publisher.Configuration.FoInput;
+	using Bounds = Dalronia.Text.CharacterGroup;
     internal partial class XslFoFormatter : ContentLayoutBase
     {
         private const int LengthType = -1;
@@ -2916,7 +2917,7 @@ namespace Dalronia.Xml.Layout.Formatting
             }
 
             // An unknown language leaves the inherited culture in place.
-            Bounds culture = Names2.Publisher.Cultures.GetCulture(((StringAttribute)language).Value);
+            Bounds culture = Names2.Publisher.Locales.Find(((StringAttribute)language).Value);
             if (culture != null)
             {
                 builder.Paint = culture;
@@ -2956,13 +2957,13 @@ namespace Dalronia.Xml.Layout.Formatting
 
             // The scale converts device resolution units to points. For example, 72/96 = 0.75 at
             // 96 dpi.
-            textBuilder = new TextStyle.StyleBuilder(styles, null, layoutBuilder, fontBuilder, Configuration2.OwnerInput, 72d / Configuration.Resolution);
+            textBuilder = new TextStyle.StyleBuilder(styles, null, layoutBuilder, fontBuilder, Configuration2.OwnerInput, 72d / Configuration.PixelsPerInch);
             textBuilder.LineHeightFactor = Configuration2.LineHeight;
             textBuilder.RegisterAttribute(Names2.LayoutConditionality.Code, ApplyLayoutConditionality);
             textBuilder.RegisterAttribute(Names2.LayoutPrecedence.Code, ApplyLayoutPrecedence);
             textBuilder.RegisterAttribute(Names2.FlaggedMode.Code, ApplyFlagged);
             textBuilder.RegisterAttribute(Names2.AlignmentVariant.Code, ApplyVariant);
-            textBuilder.RegisterAttribute(Names2.Hyphenate.Code, ApplyHyphenation);
+            textBuilder.RegisterAttribute(Names2.Hyphenate.Id, ApplyHyphenation);
             textBuilder.RegisterAttribute(Names2.DirectionMode.Code, ApplyDirection);
             textBuilder.RegisterAttribute(Names2.OutlineMode.Code, ApplyOutline);
 
@@ -2976,7 +2977,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 textBuilder.FontDescriptor.Families.Add(Configuration2.OwnerInput.DefaultFont);
             }
 
-            textBuilder.Paint = Names2.Publisher.Cultures.GetCulture("en", CharacterCode.Latin, "US");
+            textBuilder.Paint = Names2.Publisher.Locales.Find("en", GlyphCode.Latin, "US");
             textBuilder.FontSize = Configuration2.OwnerInput.DefaultFontSize;
             textBuilder.ExplicitLength = double.NaN;
             textBuilder.FontDescriptor.Size = 100;
