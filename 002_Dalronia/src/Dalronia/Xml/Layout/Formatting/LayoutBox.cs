@@ -10,6 +10,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using FoElement = Dalronia.Xml.IXmlNode;
+	using ElementHandler = Dalronia.Xml.QualifiedName;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
 	using Geometry = Dalronia.TextData;
@@ -1637,7 +1638,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			formatter.PrepareText();
 
 			table.Borders = formatter.Borders.Parse(this.Content2, this, false);
-			IMutableSideValues<Padding> paddings = ((XslFoFormatter)this.Options).Paddings.Parse(this.Content2, this, false);
+			IMutableSideValues<Padding> paddings = ((XslFoFormatter)this.Options).Paddings.Read(this.Content2, this, false);
 			// The label column width is the provisional distance between starts plus the start
 			// padding.
 			double labelWidth = ((LengthAttribute)formatter.Names2.ProvisionalDistanceBetweenStarts.GetEffectiveValue(this.Content2)).GetLength(AttributeKind.Scale, this, 2560 | (int)this.Edges.End) + paddings[this.Edges.Start].Length;
@@ -1710,7 +1711,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			}
 
 			XslFoFormatter formatter = (XslFoFormatter)this.Options;
-			if (formatter.StyleBuilder.Parse(node))
+			if (formatter.StyleBuilder.Apply(node))
 			{
 				return formatter.StyleBuilder.Create();
 			}
