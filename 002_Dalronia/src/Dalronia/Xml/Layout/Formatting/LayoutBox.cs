@@ -326,7 +326,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					EdgeValues box = this.Offsets.ContentBox;
 					Side side = Side.Top;
 					// Clip lengths are applied side by side, starting at the top and advancing
-					// with Sides.Next; auto entries and negative lengths leave that side
+					// with Sides.NextClockwise; auto entries and negative lengths leave that side
 					// unchanged.
 					foreach (AttributeValue item in ((ListAttribute)attribute).Items)
 					{
@@ -344,7 +344,7 @@ namespace Dalronia.Xml.Layout.Formatting
 								break;
 						}
 
-						side = Sides.Next(side);
+						side = Sides.NextClockwise(side);
 					}
 
 					ClipPath<double> clipPath = new ClipPath<double>();
