@@ -2959,13 +2959,13 @@ namespace Dalronia.Xml.Layout.Formatting
             // 96 dpi.
             textBuilder = new TextStyle.StyleBuilder(styles, null, layoutBuilder, fontBuilder, Configuration2.OwnerInput, 72d / Configuration.PixelsPerInch);
             textBuilder.LineHeightFactor = Configuration2.LineHeight;
-            textBuilder.RegisterAttribute(Names2.LayoutConditionality.Code, ApplyLayoutConditionality);
-            textBuilder.RegisterAttribute(Names2.LayoutPrecedence.Code, ApplyLayoutPrecedence);
-            textBuilder.RegisterAttribute(Names2.FlaggedMode.Code, ApplyFlagged);
-            textBuilder.RegisterAttribute(Names2.AlignmentVariant.Code, ApplyVariant);
-            textBuilder.RegisterAttribute(Names2.Hyphenate.Id, ApplyHyphenation);
-            textBuilder.RegisterAttribute(Names2.DirectionMode.Code, ApplyDirection);
-            textBuilder.RegisterAttribute(Names2.OutlineMode.Code, ApplyOutline);
+            textBuilder.SetAttributeActivation(Names2.LineHeightConditionality.Id, ApplyLayoutConditionality);
+            textBuilder.SetAttributeActivation(Names2.LineHeightPrecedence.Id, ApplyLayoutPrecedence);
+            textBuilder.SetAttributeActivation(Names2.FlaggedMode.Code, ApplyFlagged);
+            textBuilder.SetAttributeActivation(Names2.AlignmentVariant.Code, ApplyVariant);
+            textBuilder.SetAttributeActivation(Names2.Hyphenate.Id, ApplyHyphenation);
+            textBuilder.SetAttributeActivation(Names2.DirectionMode.Code, ApplyDirection);
+            textBuilder.SetAttributeActivation(Names2.OutlineMode.Code, ApplyOutline);
 
             if (string.IsNullOrEmpty(Configuration2.OwnerInput.DefaultFont))
             {
