@@ -46,6 +46,8 @@ namespace Dalronia.Xml.Layout.Formatting
 	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
 	using FoInputElement = Dalronia.Publisher.Configuration.FoInput;
 	using Bounds = Dalronia.Text.CharacterGroup;
+	using FontFamilyList = Dalronia.Fonts.FontStack;
+	using BreakOverride = Dalronia.Text.Unicode.BreakOverride;
     internal partial class XslFoFormatter : ContentLayoutBase
     {
         private const int LengthType = -1;
@@ -2949,7 +2951,7 @@ namespace Dalronia.Xml.Layout.Formatting
                               frames,
                               Geometry.Empty);
 
-            var fontBuilder = new FontDescriptor.FontDescriptorBuilder(descriptors, new FontFamilyList.FontFamilyBuilder(families));
+            var fontBuilder = new FontDescriptor.FontDescriptorBuilder(descriptors, new FontFamilyList.Builder(families));
 
             var layoutDataBuilder = new Geometry.Data.TriangularBuilder(data, new Geometry.Data(double.NaN, int.MaxValue));
 
@@ -3036,7 +3038,7 @@ namespace Dalronia.Xml.Layout.Formatting
             // The style builder's default is its own first creation, with padding enabled at level
             // 0.
             StyleBuilder = new Border2.ElementStyleBuilder(null, null, null, null);
-            StyleBuilder.Enable(Region2.Padding, 0);
+            StyleBuilder.SetOrigin(Region2.Padding, 0);
             StyleBuilder.SetBaseStyle(StyleBuilder.Create());
         }
 
