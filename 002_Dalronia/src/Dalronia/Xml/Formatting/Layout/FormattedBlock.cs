@@ -1057,7 +1057,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			var found = false;
 			foreach( KeyValuePair<AttributeName, AttributeValue> attribute in node.Attributes )
 			{
-				switch( attribute.Key.PropertyId )
+				switch( attribute.Key.Id )
 				{
 					case 845:
 						found = true;
