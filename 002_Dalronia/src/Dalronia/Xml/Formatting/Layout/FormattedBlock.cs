@@ -35,6 +35,7 @@ namespace Dalronia.Xml.Formatting.Layout
 	using Vector = Dalronia.Formatting.EdgeValues;
 	using PointD = Dalronia.Vector;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using Extent = Dalronia.Formatting.Layout.Range;
 
 	internal class FormattedBlock : Dalronia.Formatting.Layout.CellLayout
 	{
@@ -106,7 +107,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 			base.ResetColor();
 		}
-		protected override CellLayout.StackLevel CreateTransform()
+		protected override Dalronia.Publisher.Rendering.LayerKey CreateTransform()
 		{
 			if( Content2 != null )
 			{
@@ -114,7 +115,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				switch( zIndex.Type )
 				{
 					case -3:
-						return CellLayout.StackLevel.Create( ( (IntegerValue) zIndex ).Value );
+						return Dalronia.Publisher.Rendering.LayerKey.Create( ( (IntegerValue) zIndex ).Value );
 					case 1:
 						return null;
 				}
@@ -433,18 +434,18 @@ namespace Dalronia.Xml.Formatting.Layout
 			
 			// Only floats already present in the containing area can push this block. Page-level
 			// blocks and blocks without content never get an indent.
-			if( Content2 == null || state.Kind.Area == null || Definition.Type == ElementKind.Page )
+			if( Content2 == null || state.Kind.RootStage == null || Definition.Type == ElementKind.Page )
 			{
 				return 0;
 			}
 
 			double indent = 0;
 
-			CellLayout data = state.Kind.Area.Owner as CellLayout;
+			CellLayout data = state.Kind.RootStage.Owner as CellLayout;
 
 			if( data.Children != null )
 			{
-				Extent extent = state.Kind.CreateExtent();
+				Extent extent = state.Kind.ComputeFootprint();
 				extent.Include( ProvideRange( data.Span.BlockStart, false ), true );
 
 				int clear = Schema.Clear.GetEffectiveValue( (TreeNode2) Content2 ).Type;
