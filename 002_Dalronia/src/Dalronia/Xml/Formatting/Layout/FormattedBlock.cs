@@ -36,6 +36,7 @@ namespace Dalronia.Xml.Formatting.Layout
 	using PointD = Dalronia.Vector;
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using Extent = Dalronia.Formatting.Layout.Range;
+	using ElementNode = Dalronia.Xml.Dom.ElementNode;
 
 	internal class FormattedBlock : Dalronia.Formatting.Layout.CellLayout
 	{
@@ -798,7 +799,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				// element, so column rules reach every column.
 				if( rulesMode == 0 || rulesMode == 1 )
 				{
-					TreeNode2 colNode = new ElementNode( NameTable.ColElement, node, node.LineInfo );
+					TreeNode2 colNode = new ElementNode( NameTable.ColElement, node, node.Content );
 					for( int i = 0; i < table.ColumnArray.Length; i++ )
 					{
 						if( table.ColumnArray[ i ] == null )
