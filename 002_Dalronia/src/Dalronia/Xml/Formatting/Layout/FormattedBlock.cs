@@ -700,7 +700,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			table.Width = node.Attributes[ Schema.Width ] as LengthAttribute;
 			if( table.Width != null )
 			{
-				table.Width = table.Width.Resolve( this, null, false );
+				table.Width = table.Width.ToLinearForm( this, null, false );
 			}
 
 			AttributeValue layout = node.Attributes[ Schema.TableLayout ];
@@ -891,7 +891,7 @@ namespace Dalronia.Xml.Formatting.Layout
 								LengthAttribute cellWidth = cellContent.SourceNode.Attributes.Get( 868 ) as LengthAttribute;
 								if( ( cellWidth != null ) )
 								{
-									data.Width = cellWidth.Resolve( this, null, false );
+									data.Width = cellWidth.ToLinearForm( this, null, false );
 								}
 
 								// Свойства выравнивания по вертикали
@@ -974,7 +974,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			LengthAttribute columnWidth = column.Attributes.Get( 868 ) as LengthAttribute;
 			if( columnWidth != null )
 			{
-				width = columnWidth.Resolve( this, null, true );
+				width = columnWidth.ToLinearForm( this, null, true );
 			}
 
 			if( columnIndex + i > table.Columns )
@@ -1016,7 +1016,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			LengthAttribute groupWidth = group.Attributes.Get( 868 ) as LengthAttribute;
 			if( groupWidth != null )
 			{
-				groupWidth = groupWidth.Resolve( this, null, true );
+				groupWidth = groupWidth.ToLinearForm( this, null, true );
 			}
 
 			int first = columnIndex;
