@@ -1433,7 +1433,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			}
 
 			data.Extents = new SideMap<CellLayout.AxisLayout.TrackExtent>( new CellLayout.AxisLayout.TrackExtent(), new CellLayout.AxisLayout.TrackExtent() );
-			PageBounds bounds = data.Font.Bounds;
+			PageBounds bounds = data.Font.Value;
 
 			data.Extents[ Span.Left ].Minimum = bounds.Width;
 			data.Extents[ Span.Left ].Width = new LengthValue( 0, AttributeKind.Relative2 );
