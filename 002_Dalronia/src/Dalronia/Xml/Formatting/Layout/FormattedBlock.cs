@@ -37,6 +37,7 @@ namespace Dalronia.Xml.Formatting.Layout
 	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	using Extent = Dalronia.Formatting.Layout.Range;
 	using ElementNode = Dalronia.Xml.Dom.ElementNode;
+	using LengthListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 
 	internal class FormattedBlock : Dalronia.Formatting.Layout.CellLayout
 	{
