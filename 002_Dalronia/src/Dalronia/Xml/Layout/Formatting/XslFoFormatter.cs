@@ -2445,7 +2445,7 @@ namespace Dalronia.Xml.Layout.Formatting
                                 return;
                             }
                             node.Children.Clear();
-                            node.Attributes[Names2.LeaderPattern] = ((AttributeBase)(object)Names2.LeaderPattern).DefaultValue;
+                            node.Attributes[Names2.LeaderPattern] = Names2.LeaderPattern.InitialValue;
                             node.Children.Clear();
                             break;
                     }
