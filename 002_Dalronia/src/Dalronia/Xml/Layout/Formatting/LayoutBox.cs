@@ -11,6 +11,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using FoElement = Dalronia.Xml.IXmlNode;
 	using ElementHandler = Dalronia.Xml.QualifiedName;
+	using DeviceCMYK = Dalronia.Drawing.Colors.DeviceCmykColorSpace;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
 	using Geometry = Dalronia.TextData;
