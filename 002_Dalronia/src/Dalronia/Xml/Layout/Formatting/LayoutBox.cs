@@ -12,6 +12,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using FoElement = Dalronia.Xml.IXmlNode;
 	using ElementHandler = Dalronia.Xml.QualifiedName;
 	using DeviceCMYK = Dalronia.Drawing.Colors.DeviceCmykColorSpace;
+	using Bounds = Dalronia.Text.CharacterGroup;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
 	using Geometry = Dalronia.TextData;
