@@ -32,6 +32,12 @@ namespace Dalronia.Xml.Formatting.Layout
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	using Alignment = Dalronia.Formatting.Alignment;
+	using Vector = Dalronia.Formatting.EdgeValues;
+	using PointD = Dalronia.Vector;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using Extent = Dalronia.Formatting.Layout.Range;
+	using ElementNode = Dalronia.Xml.Dom.ElementNode;
+	using LengthListAttribute = Dalronia.Xml.Attributes.ListAttribute;
 
 	internal class FormattedBlock : Dalronia.Formatting.Layout.CellLayout
 	{
@@ -83,16 +89,16 @@ namespace Dalronia.Xml.Formatting.Layout
 		protected override DecorationNode BuildStyleBox()
 		{
 			TableFormatter formatter = (TableFormatter) this.style;
-			if( formatter.DecorationFactory.Accepts( xmlSource ) )
+			if( formatter.decorationBuilder.Apply( xmlSource ) )
 			{
-				return formatter.DecorationFactory.Create();
+				return formatter.decorationBuilder.Create();
 			}
 			return null;
 		}
 
 		protected internal override void ResetColor()
 		{
-			TreeNode2 node = StyleNode;
+			TreeNode2 node = xmlSource;
 
 			ColorAttribute colorAttribute = node.Attributes[ Schema.Color ] as ColorAttribute;
 			if( colorAttribute != null )
@@ -103,15 +109,15 @@ namespace Dalronia.Xml.Formatting.Layout
 
 			base.ResetColor();
 		}
-		protected override CellLayout.StackLevel CreateTransform()
+		protected override Dalronia.Publisher.Rendering.LayerKey CreateTransform()
 		{
 			if( Content2 != null )
 			{
-				AttributeValue zIndex = Schema.ZIndex.Evaluate( StyleNode );
+				AttributeValue zIndex = Schema.ZIndex.GetEffectiveValue( xmlSource );
 				switch( zIndex.Type )
 				{
 					case -3:
-						return CellLayout.StackLevel.Create( ( (IntegerValue) zIndex ).Value );
+						return Dalronia.Publisher.Rendering.LayerKey.Create( ( (IntegerValue) zIndex ).Value );
 					case 1:
 						return null;
 				}
@@ -215,7 +221,7 @@ namespace Dalronia.Xml.Formatting.Layout
 		{
 			Alignment  alignment = new Alignment();
 
-			ContentElement content  = ContentNode;
+			ContentElement content  = OwningContent;
 			Font           font     = content.FindFont( buffer );
 			double         fontSize = content.Style.FontSize;
 			SideNames sides = SideNames.Create( 0, Span.WritingMode );
@@ -430,26 +436,26 @@ namespace Dalronia.Xml.Formatting.Layout
 			
 			// Only floats already present in the containing area can push this block. Page-level
 			// blocks and blocks without content never get an indent.
-			if( Content2 == null || state.Kind.Area == null || Definition.Category == ElementKind.Page )
+			if( Content2 == null || state.Kind.RootStage == null || Definition.Type == ElementKind.Page )
 			{
 				return 0;
 			}
 
 			double indent = 0;
 
-			CellLayout data = state.Kind.Area.Owner as CellLayout;
+			CellLayout data = state.Kind.RootStage.Owner as CellLayout;
 
 			if( data.Children != null )
 			{
-				Extent extent = state.Kind.CreateExtent();
+				Extent extent = state.Kind.ComputeFootprint();
 				extent.Include( ProvideRange( data.Span.BlockStart, false ), true );
 
-				int clear = Schema.Clear.Evaluate( (TreeNode2) Content2 ).Type;
+				int clear = Schema.Clear.GetEffectiveValue( (TreeNode2) Content2 ).Type;
 
 				foreach( CellLayout child in data.Children )
 				{
 					bool cleared;
-					if( child.Definition.IsFloat )
+					if( child.Definition.withMargins )
 					{
 						switch( clear )
 						{
@@ -485,7 +491,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 			CellLayout container = Parent;
 
-			while( container != null && ( container.Definition.Category != ElementKind.Container && container.Definition.Category != ElementKind.Block && !container.Definition.IsFloat && !container.Definition.IsAbsolute ) )
+			while( container != null && ( container.Definition.Type != ElementKind.Container && container.Definition.Type != ElementKind.Block && !container.Definition.withMargins && !container.Definition.clipped ) )
 				container = container.Parent;
 
 			// Reaching the root without a block, container, float or absolute ancestor is treated
@@ -495,7 +501,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 			data.Cell = container;
 
-			AttributeValue floatValue = Schema.Float.Evaluate( (TreeNode2) Content2 ) ?? Content2.Attributes.Get( 16 );
+			AttributeValue floatValue = Schema.Float.GetEffectiveValue( (TreeNode2) Content2 ) ?? Content2.Attributes.Get( 16 );
 #region Switch #1
 			if( floatValue != null )
 			{
@@ -525,7 +531,7 @@ namespace Dalronia.Xml.Formatting.Layout
 		protected override Vector ResolvePosition( out Vector offsets, out PointD origin, LayoutState placement )
 		{
 			Vector margins = null;
-			TreeNode2 node = ContentNode;
+			TreeNode2 node = OwningContent;
 			CellLayout container = null;
 
 			switch( ( (TableFormatter) style ).GetCellKind( node ) )
@@ -538,7 +544,7 @@ namespace Dalronia.Xml.Formatting.Layout
 						positioned = false;
 						if( container.Content2 != null && container.Content2.SourceNode != null )
 						{
-							switch( Schema.Position.Evaluate( (TreeNode2) container.Content2 ).Type )
+							switch( Schema.Position.GetEffectiveValue( (TreeNode2) container.Content2 ).Type )
 							{
 								case 2:
 								case 3:
@@ -547,7 +553,7 @@ namespace Dalronia.Xml.Formatting.Layout
 									break;
 							}
 						}
-						if( positioned || container.Definition.Category == ElementKind.Wrapper || container.Definition.Category == ElementKind.Container )
+						if( positioned || container.Definition.Type == ElementKind.Wrapper || container.Definition.Type == ElementKind.Container )
 							break;
 						container = container.Parent;
 					}
@@ -596,7 +602,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 		private void ReadIndent( TreeNode2 node, Vector margins, KeyValuePair<AttributeName, AttributeValue> attribute, Vector offsets, Side side )
 		{
-			AttributeValue data = attribute.Key.Evaluate( node, attribute.Value );
+			AttributeValue data = attribute.Key.GetEffectiveValue( node, attribute.Value );
 			if( data.Type == -1 )
 			{
 				// Relative lengths resolve against the container margin on the same side.
@@ -613,7 +619,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			double gap = double.NaN;
 			double width = double.NaN;
 
-			AttributeValue collapse = Schema.BorderCollapse.Evaluate( node );
+			AttributeValue collapse = Schema.BorderCollapse.GetEffectiveValue( node );
 			// Spacing is read only in the separated border model (collapse type 2). The first
 			// spacing length is the width and the second the gap; a missing or negative gap copies
 			// the width, for example "2pt" alone gives width = gap = 2pt.
@@ -695,7 +701,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			table.Width = node.Attributes[ Schema.Width ] as LengthAttribute;
 			if( table.Width != null )
 			{
-				table.Width = table.Width.Resolve( this, null, false );
+				table.Width = table.Width.ToLinearForm( this, null, false );
 			}
 
 			AttributeValue layout = node.Attributes[ Schema.TableLayout ];
@@ -794,7 +800,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				// element, so column rules reach every column.
 				if( rulesMode == 0 || rulesMode == 1 )
 				{
-					TreeNode2 colNode = new ElementNode( NameTable.ColElement, node, node.LineInfo );
+					TreeNode2 colNode = new ElementNode( NameTable.ColElement, node, node.Content );
 					for( int i = 0; i < table.ColumnArray.Length; i++ )
 					{
 						if( table.ColumnArray[ i ] == null )
@@ -886,7 +892,7 @@ namespace Dalronia.Xml.Formatting.Layout
 								LengthAttribute cellWidth = cellContent.SourceNode.Attributes.Get( 868 ) as LengthAttribute;
 								if( ( cellWidth != null ) )
 								{
-									data.Width = cellWidth.Resolve( this, null, false );
+									data.Width = cellWidth.ToLinearForm( this, null, false );
 								}
 
 								// Свойства выравнивания по вертикали
@@ -969,7 +975,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			LengthAttribute columnWidth = column.Attributes.Get( 868 ) as LengthAttribute;
 			if( columnWidth != null )
 			{
-				width = columnWidth.Resolve( this, null, true );
+				width = columnWidth.ToLinearForm( this, null, true );
 			}
 
 			if( columnIndex + i > table.Columns )
@@ -1011,7 +1017,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			LengthAttribute groupWidth = group.Attributes.Get( 868 ) as LengthAttribute;
 			if( groupWidth != null )
 			{
-				groupWidth = groupWidth.Resolve( this, null, true );
+				groupWidth = groupWidth.ToLinearForm( this, null, true );
 			}
 
 			int first = columnIndex;
@@ -1054,7 +1060,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			var found = false;
 			foreach( KeyValuePair<AttributeName, AttributeValue> attribute in node.Attributes )
 			{
-				switch( attribute.Key.PropertyId )
+				switch( attribute.Key.Id )
 				{
 					case 845:
 						found = true;
@@ -1122,7 +1128,7 @@ namespace Dalronia.Xml.Formatting.Layout
 		private double GetBorderWidth( LengthValue border )
 		{
 			double result = border.GetLength( border.Unit, null, null );
-			return result * ConvertUnit( AttributeKind.Absolute3, AttributeKind.Absolute2, null );
+			return result * GetScaledValue( AttributeKind.Absolute3, AttributeKind.Absolute2, null );
 		}
 
 		private IMutableSideValues<Border> BuildTableBorders( TreeNode2 node, bool separated )
@@ -1134,7 +1140,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			AttributeValue frame = node.Attributes.Get( 312 );// border
 			double borderWidth = double.NaN;
 
-			double unit = ConvertUnit( AttributeKind.Absolute3, AttributeKind.Absolute2, null );
+			double unit = GetScaledValue( AttributeKind.Absolute3, AttributeKind.Absolute2, null );
 
 			if( borderAttribute != null )
 			{
@@ -1428,7 +1434,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			}
 
 			data.Extents = new SideMap<CellLayout.AxisLayout.TrackExtent>( new CellLayout.AxisLayout.TrackExtent(), new CellLayout.AxisLayout.TrackExtent() );
-			PageBounds bounds = data.Font.Bounds;
+			PageBounds bounds = data.Font.Value;
 
 			data.Extents[ Span.Left ].Minimum = bounds.Width;
 			data.Extents[ Span.Left ].Width = new LengthValue( 0, AttributeKind.Relative2 );
@@ -1562,7 +1568,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 		public void ReadDimension( KeyValuePair<AttributeName, AttributeValue> attribute, TreeNode2 node, AxisLength.PrioritizedInterval builder, bool optimum, bool minimum, bool maximum, int precedence, Side side )
 		{
-			AttributeValue value = attribute.Key.Evaluate( node, attribute.Value );
+			AttributeValue value = attribute.Key.GetEffectiveValue( node, attribute.Value );
 #region if #1
 			if( value != null )
 			{
@@ -1603,7 +1609,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			{
 				case 800:// fo:table-body
 				case 816:// fo:table-row
-					alignValue = Schema.VerticalAlign.Evaluate( Content2.SourceNode ) ?? Content2.SourceNode.Attributes.Get( 845 );
+					alignValue = Schema.VerticalAlign.GetEffectiveValue( Content2.SourceNode ) ?? Content2.SourceNode.Attributes.Get( 845 );
 					if( alignValue != null )
 					{
 						switch( alignValue.Type )
@@ -1625,7 +1631,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 		protected override double GetLeadingSpace()
 		{
-			AttributeValue indent = Schema.TextIndent.Evaluate( StyleNode );
+			AttributeValue indent = Schema.TextIndent.GetEffectiveValue( xmlSource );
 			if( indent != null )
 			{
 				double length = ( (LengthAttribute) indent ).GetLength( AttributeKind.Absolute2, this, 2048 );
@@ -1639,9 +1645,9 @@ namespace Dalronia.Xml.Formatting.Layout
 
 		protected override int GetSpanOffset( bool isFirst, bool isMiddle, bool isLast )
 		{
-			TreeNode2 node = StyleNode;
+			TreeNode2 node = xmlSource;
 
-			AttributeValue alignValue = Schema.TextAlign.Evaluate( node );
+			AttributeValue alignValue = Schema.TextAlign.GetEffectiveValue( node );
 
 			if( alignValue == null )
 			{
@@ -1728,9 +1734,9 @@ namespace Dalronia.Xml.Formatting.Layout
 				return;
 			}
 
-			AttributeValue textAlign = Schema.TextAlign.Evaluate( node.Parent );
+			AttributeValue textAlign = Schema.TextAlign.GetEffectiveValue( node.Parent );
 			AttributeValue align = node.Attributes.Get( 16 ); // "align"
-			AttributeValue floatValue = Schema.Float.Evaluate( node );
+			AttributeValue floatValue = Schema.Float.GetEffectiveValue( node );
 			int mode = -1;
 
 			if( floatValue != null )

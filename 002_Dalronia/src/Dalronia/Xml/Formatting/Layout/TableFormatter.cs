@@ -20,6 +20,8 @@ namespace Dalronia.Xml.Formatting.Layout
 	using BorderSide = Dalronia.Edges;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
 	using Layout2 = Dalronia.TextData;
+	using Vector = Dalronia.Formatting.EdgeValues;
+	using ElementNode = Dalronia.Xml.Dom.ElementNode;
     public class TableFormatter : Dalronia.Formatting.Contents.ContentFormatter
     {
         internal Dalronia.Xml.Styles.Style.ElementStyleBuilder decorationBuilder;
@@ -36,7 +38,7 @@ namespace Dalronia.Xml.Formatting.Layout
         private readonly Dalronia.Publisher.Configuration.HtmlInputSettings settings;
 
         public TableFormatter(ElementNode document, HtmlSchema schema, Dalronia.Xml.Styles.PropertyRegistry registry, Dalronia.Publisher.DocumentPublisher publisher, Dalronia.Publisher.Rendering.IProcessingContext host, PageBounds context)
-            : base(document.LineInfo.BaseUri, host, context, publisher)
+            : base(document.LineInfo.Source, host, context, publisher)
         {
             this.document = document;
             this.schema = schema;
@@ -63,23 +65,23 @@ namespace Dalronia.Xml.Formatting.Layout
             Dalronia.Fonts.FontSpec.FontBuilder fontBuilder = new Dalronia.Fonts.FontSpec.FontBuilder(fonts, new Dalronia.Fonts.FontStack.Builder(fontStacks));
             Layout2.Data.TriangularBuilder metrics = new Layout2.Data.TriangularBuilder(data, new Layout2.Data(double.NaN, int.MaxValue));
             Layout2.SimpleFuzzy.SimpleBuilder formatOptions = new Layout2.SimpleFuzzy.SimpleBuilder(metrics, elements, new Layout2.SimpleFuzzy(metrics.Initial, false));
-            Builder = new Dalronia.Text.TextFormat.StyleBuilder(formats, null, formatOptions, fontBuilder, (Dalronia.Publisher.Configuration.FontSettings) (object) Host.Factory.Configuration[Dalronia.Configuration.PageSetting.FontSettings], 72d / Configuration.Resolution);
+            Builder = new Dalronia.Text.TextFormat.StyleBuilder(formats, null, formatOptions, fontBuilder, (Dalronia.Publisher.Configuration.FontSettings) (object) Host.Factory.Configuration[Dalronia.Configuration.PageSetting.FontSettings], 72d / Configuration.PixelsPerInch);
 
             // Sets the base text format. The format created from these settings becomes the
             // DefaultFormat, and the builder is reset before any element styles are applied.
             Builder.Font.Families.Add("Times" );
-            Builder.Paint = Locales.GetLocale("en", Dalronia.Text.GlyphCode.Latin, "US");
+            Builder.Paint = Locales.Find("en", Dalronia.Text.GlyphCode.Latin, "US");
             Builder.Size = 10.0;
             Builder.Spacing = double.NaN;
             Builder.Font.ItalicAngle = 100.0;
             Builder.Font.Style = Dalronia.Fonts.FontStyle.Normal;
             Builder.Font.Stretch = Dalronia.Fonts.FontWidth.Normal;
             Builder.Font.Weight = 400;
-            Builder.Script = Dalronia.Text.HyphenKind.Auto;
+            Builder.Script = Dalronia.Text.HyphenKind.Collapse;
             Builder.Capitalization = Dalronia.Text.JustifyKind.None;
             Builder.IsDecorationActive = true;
             Builder.IsScriptActive = true;
-            Builder.Decoration = Dalronia.Text.LineBreakKind.Normal;
+            Builder.Decoration = Dalronia.Text.LineBreakKind.Wrap;
             Builder.Element.Data.Set(11.47, true, true, true, 1);
 
             Output = Builder.Create();
@@ -103,7 +105,7 @@ namespace Dalronia.Xml.Formatting.Layout
             SideMap<Dalronia.Formatting.Border.BorderBuilder> borderSides = new SideMap<Dalronia.Formatting.Border.BorderBuilder>(new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth), new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth), new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth), new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth));
             borders = new Dalronia.Formatting.Border.BorderCollection(borderSides);
             decorationBuilder = new Dalronia.Xml.Styles.Style.ElementStyleBuilder(null, null, null, null);
-            decorationBuilder.SetDefault(decorationBuilder.Create());
+            decorationBuilder.SetBaseStyle(decorationBuilder.Create());
         }
 
         /// <summary>
@@ -117,7 +119,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
             // Attribute lengths are in device units and are converted to points. For example, at a
             // resolution of 96 a length of 12 gives 12 × 72 / 96 = 9.
-            double scale = 72d / Configuration.Resolution;
+            double scale = 72d / Configuration.PixelsPerInch;
             SideMap<Dalronia.Formatting.Margin> margin;
             if (hasMargins)
             {
@@ -132,16 +134,16 @@ namespace Dalronia.Xml.Formatting.Layout
                             Dalronia.Xml.Attributes.NumberAttribute horizontal = node.Attributes.Get(347) as Dalronia.Xml.Attributes.NumberAttribute;
                             // The horizontal spacing applies only when it is positive. Vertical
                             // spacing is applied whenever it is present, including when it is 0.
-                            if (horizontal != null && horizontal.Length > 0)
+                            if (horizontal != null && horizontal.Number > 0)
                             {
-                                margins.Sides[block.Span.Left].SetValue(horizontal.Length * scale, 0);
-                                margins.Sides[block.Span.Right].SetValue(horizontal.Length * scale, 0);
+                                margins.Sides[block.Span.Left].SetValue(horizontal.Number * scale, 0);
+                                margins.Sides[block.Span.Right].SetValue(horizontal.Number * scale, 0);
                                 hasSpacing = true;
                             }
                             if (vertical != null)
                             {
-                                margins.Sides[block.Span.Top].SetValue(vertical.Length * scale, 0);
-                                margins.Sides[block.Span.Bottom].SetValue(vertical.Length * scale, 0);
+                                margins.Sides[block.Span.Top].SetValue(vertical.Number * scale, 0);
+                                margins.Sides[block.Span.Bottom].SetValue(vertical.Number * scale, 0);
                                 hasSpacing = true;
                             }
                             break;
@@ -177,10 +179,10 @@ namespace Dalronia.Xml.Formatting.Layout
                                 Dalronia.Xml.Attributes.NumberAttribute cellPadding = table.Attributes.Get(139) as Dalronia.Xml.Attributes.NumberAttribute;
                                 if (cellPadding != null)
                                 {
-                                    paddings.Sides[block.Span.Left].SetLength(cellPadding.Length * scale, 0);
-                                    paddings.Sides[block.Span.Right].SetLength(cellPadding.Length * scale, 0);
-                                    paddings.Sides[block.Span.Top].SetLength(cellPadding.Length * scale, 0);
-                                    paddings.Sides[block.Span.Bottom].SetLength(cellPadding.Length * scale, 0);
+                                    paddings.Sides[block.Span.Left].SetLength(cellPadding.Number * scale, 0);
+                                    paddings.Sides[block.Span.Right].SetLength(cellPadding.Number * scale, 0);
+                                    paddings.Sides[block.Span.Top].SetLength(cellPadding.Number * scale, 0);
+                                    paddings.Sides[block.Span.Bottom].SetLength(cellPadding.Number * scale, 0);
                                     hasPadding = true;
                                 }
                             }
@@ -224,9 +226,9 @@ namespace Dalronia.Xml.Formatting.Layout
                             // A positive border attribute gives a solid black border of that
                             // width. Without it, a container gets a one-unit light grey border,
                             // where the width is the scale factor, so one device unit in points.
-                            if (borderValue != null && borderValue.Length > 0)
+                            if (borderValue != null && borderValue.Number > 0)
                             {
-                                borderWidth = borderValue.Length * scale;
+                                borderWidth = borderValue.Number * scale;
                                 borderColor = new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 0, 0, 0 });
                             }
                             else if (block.Definition.Type == Dalronia.Formatting.Layout.ElementKind.Container)
@@ -292,7 +294,7 @@ namespace Dalronia.Xml.Formatting.Layout
                         Dalronia.Xml.Attributes.ListAttribute faces = element.SourceNode.Attributes[this.Options2.FontFaceAttribute] as Dalronia.Xml.Attributes.ListAttribute;
                         if (faces != null)
                         {
-                            foreach (Dalronia.Xml.Attributes.ValueAttribute face in faces.Items)
+                            foreach (Dalronia.Xml.IAttribute face in faces.Items)
                             {
                                 switch (face.Type)
                                 {
@@ -346,7 +348,7 @@ namespace Dalronia.Xml.Formatting.Layout
                         }
                         // Item 1 holds the size number. When item 0 has type 1 the number is
                         // relative to 3, so +2 gives 5 and −1 gives 2.
-                        Dalronia.Xml.Attributes.IntegerValue sizeNumber = (Dalronia.Xml.Attributes.IntegerValue)(object)sizeValue.Items[1];
+                        Dalronia.Xml.Attributes.IntegerAttribute sizeNumber = (Dalronia.Xml.Attributes.IntegerAttribute)(object)sizeValue.Items[1];
                         int fontSize;
                         if (sizeNumber.Value == 0)
                         {
@@ -420,18 +422,18 @@ namespace Dalronia.Xml.Formatting.Layout
         /// </summary>
         private ChainedDictionary<Tag, SegmentList<Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector>> CreatePageRegions(IXmlNode body)
         {
-            if (document.LineInfo.StyleSheet.Blocks.Count == 0)
+            if (document.LineInfo.Owner.Directives.Count == 0)
             {
                 return null;
             }
             Vector pageBox = new Vector(0d, 0d, settings.Page.Width, settings.Page.Height);
-            Vector pageMargins = settings.Page.Margins;
+            Vector pageMargins = new Vector(settings.Page.LeftMargin, settings.Page.BottomMargin, settings.Page.RightMargin, settings.Page.TopMargin);
             Tag bodyTag = tags.Intern("body");
             Dalronia.Formatting.Contents.FormatContent content = new Dalronia.Formatting.Contents.FormatContent(bodyTag, new Vector(), BorderSide.Fill) { UserData = body };
             List<Dalronia.Formatting.Contents.TaggedRegion> tagged = new List<Dalronia.Formatting.Contents.TaggedRegion>() { new Dalronia.Formatting.Contents.TaggedRegion(bodyTag, content) };
             ChainedDictionary<Tag, Dalronia.Formatting.Contents.FormatContent> contents = new ChainedDictionary<Tag, Dalronia.Formatting.Contents.FormatContent>() { { content.Name, content } };
             ChainedDictionary<Tag, SegmentList<Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector>> regions = new ChainedDictionary<Tag, SegmentList<Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector>>();
-            foreach (Dalronia.Xml.Styles.StyleTable rule in document.LineInfo.StyleSheet.Blocks)
+            foreach (Dalronia.Xml.Styles.StyleTable rule in document.LineInfo.Owner.Directives)
             {
                 if (rule.Name != null)
                 {
@@ -446,12 +448,12 @@ namespace Dalronia.Xml.Formatting.Layout
         {
             Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector alternatives = new Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector();
             Vector pageBox = new Vector(0d, 0d, settings.Page.Width, settings.Page.Height);
-            Vector pageMargins = settings.Page.Margins;
+            Vector pageMargins = new Vector(settings.Page.LeftMargin, settings.Page.BottomMargin, settings.Page.RightMargin, settings.Page.TopMargin);
             Tag bodyTag = tags.Intern("body");
             Dalronia.Formatting.Contents.FormatContent content = new Dalronia.Formatting.Contents.FormatContent(bodyTag, new Vector(), BorderSide.Fill) { UserData = body };
             List<Dalronia.Formatting.Contents.TaggedRegion> tagged = new List<Dalronia.Formatting.Contents.TaggedRegion>() { new Dalronia.Formatting.Contents.TaggedRegion(bodyTag, content) };
             ChainedDictionary<Tag, Dalronia.Formatting.Contents.FormatContent> contents = new ChainedDictionary<Tag, Dalronia.Formatting.Contents.FormatContent>() { { content.Name, content } };
-            if (document.LineInfo.StyleSheet.Blocks.Count == 0)
+            if (document.LineInfo.Owner.Directives.Count == 0)
             {
                 alternatives.Add(new Dalronia.Formatting.Contents.ContentRegions(pageBox.Clone(), pageMargins.Clone(), contents, tagged));
             }
@@ -471,7 +473,7 @@ namespace Dalronia.Xml.Formatting.Layout
         {
             Dalronia.Xml.Styles.StyleTable[] rules = new Dalronia.Xml.Styles.StyleTable[4];
             Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector alternatives = new Dalronia.Formatting.Contents.ContentRegions.AlternativeSelector();
-            foreach (Dalronia.Xml.Styles.StyleTable rule in document.LineInfo.StyleSheet.Blocks)
+            foreach (Dalronia.Xml.Styles.StyleTable rule in document.LineInfo.Owner.Directives)
             {
                 if (object.ReferenceEquals(rule.Name, pageName))
                 {
@@ -517,13 +519,13 @@ namespace Dalronia.Xml.Formatting.Layout
             {
                 if (element.ParentElement.Options.FloatSource != null)
                 {
-                    return new FormattedBlock(this, new ElementFormatter(true, false, element.Kind) { IsFloated = true }, parent, element, element, parent.Span, state);
+                    return new FormattedBlock(this, new ElementFormatter(true, false, element.Kind) { withMargins = true }, parent, element, element, parent.Span, state);
                 }
 
                 int cellKind = this.GetCellKind(element);
                 if (cellKind != 1 && cellKind != 2)
                 {
-                    return new FormattedBlock(this, new ElementFormatter(element.Options.IsBlock, element.Options.IsInline, element.Kind) { IsPositioned = true }, parent, element, element, parent.Span, state);
+                    return new FormattedBlock(this, new ElementFormatter(element.Options.IsBlock, element.Options.IsInline, element.Kind) { clipped = true }, parent, element, element, parent.Span, state);
                 }
 
                 switch (kind)
@@ -649,11 +651,11 @@ namespace Dalronia.Xml.Formatting.Layout
             {
                 element.Attributes.Remove(registry.DefaultMarginTop);
             }
-            Dalronia.Xml.Attributes.ValueAttribute display = null;
-            Dalronia.Xml.Attributes.ValueAttribute marker = null;
+            Dalronia.Xml.IAttribute display = null;
+            Dalronia.Xml.IAttribute marker = null;
             if (element != null && element.Attributes != null)
             {
-                display = registry.Display.Evaluate(element);
+                display = registry.Display.GetEffectiveValue(element);
                 marker = element.Attributes.Get(457);
             }
             if (display != null && display.Type == 3 && marker != null)
@@ -771,7 +773,7 @@ namespace Dalronia.Xml.Formatting.Layout
             bool hasNamedPage = false;
             if (element.SourceNode != null)
             {
-                Dalronia.Xml.Attributes.ValueAttribute pageValue = element.SourceNode.Attributes[registry.Page];
+                Dalronia.Xml.IAttribute pageValue = element.SourceNode.Attributes[registry.Page];
                 if (pageValue.Type != 1)
                 {
                     hasNamedPage = true;
@@ -863,9 +865,9 @@ namespace Dalronia.Xml.Formatting.Layout
         {
             TextNode text = element.SourceNode as TextNode;
             if (text != null && text.IsWhiteSpace &&
-                registry.WhiteSpace.Evaluate(element).Type == 1 &&
-                registry.WhiteSpaceCollapse.Evaluate(element).Type == 1 &&
-                registry.TextWrap.Evaluate(element).Type == 1)
+                registry.WhiteSpace.GetEffectiveValue(element).Type == 1 &&
+                registry.WhiteSpaceCollapse.GetEffectiveValue(element).Type == 1 &&
+                registry.TextWrap.GetEffectiveValue(element).Type == 1)
             {
                 return true;
             }
@@ -884,7 +886,7 @@ namespace Dalronia.Xml.Formatting.Layout
             {
                 foreach (Dalronia.Formatting.Contents.ContentElement child in children)
                 {
-                    if (child.Options.IsOutOfFlow == false)
+                    if (child.Options.IsFloating == false)
                     {
                         return;
                     }
@@ -906,7 +908,7 @@ namespace Dalronia.Xml.Formatting.Layout
             contentKind = null;
             elementKind = Dalronia.Formatting.Layout.ElementKind.Undefined;
             inline = false;
-            Dalronia.Xml.Attributes.ValueAttribute display = registry.Display.Evaluate(node);
+            Dalronia.Xml.IAttribute display = registry.Display.GetEffectiveValue(node);
             if (display != null)
             {
                 bool handled = true;
@@ -948,8 +950,8 @@ namespace Dalronia.Xml.Formatting.Layout
                     return;
                 }
             }
-            Dalronia.Xml.Attributes.ValueAttribute position = registry.Position.Evaluate(node);
-            Dalronia.Xml.Attributes.ValueAttribute floating = registry.Float.Evaluate(node);
+            Dalronia.Xml.IAttribute position = registry.Position.GetEffectiveValue(node);
+            Dalronia.Xml.IAttribute floating = registry.Float.GetEffectiveValue(node);
             int floatSide = 0;
             bool positioned = false;
             if (position != null)
@@ -979,7 +981,7 @@ namespace Dalronia.Xml.Formatting.Layout
                 }
             }
 
-            Dalronia.Xml.Attributes.ValueAttribute align;
+            Dalronia.Xml.IAttribute align;
             Dalronia.Xml.Alignment.Attributes.ImageAttribute image;
             Dalronia.Xml.Attributes.CssUrlAttribute url;
             Dalronia.Publisher.Layout.PageBuilder resource;
@@ -1200,9 +1202,9 @@ namespace Dalronia.Xml.Formatting.Layout
                         // attribute keeps the raw value, and location is reset to that value
                         // afterwards.
                         location = Dalronia.IO.DataSource.ResolveUri(url.Value, url.BaseUri).OriginalString;
-                        source = Dalronia.IO.DataSource.Open(location, string.Empty, DocumentSource, url.Origin, Document3.InputOptions, Host.Log);
+                        source = Dalronia.IO.DataSource.TryCreate(location, string.Empty, Stream, url.Origin, Document3.InputOptions, Host.Log);
                         location = url.Value;
-                        resource = source != null ? Host.Factory.Resources.LoadResource(source, Host.Log, null) : null;
+                        resource = source != null ? Host.Factory.Resources.GetOrAppend(source, Host.Log, null) : null;
                     }
                     // When an image fails to load, its alt text becomes the element's content.
                     // Without alt text, the element becomes an atomic box with no children and no
@@ -1211,7 +1213,7 @@ namespace Dalronia.Xml.Formatting.Layout
                     {
                         elementKind = Dalronia.Formatting.Layout.ElementKind.Container;
                         contentKind = Dalronia.Formatting.Contents.ContentKind.Inline;
-                        Dalronia.Xml.Attributes.ValueAttribute altText = node.Attributes.Get(23);
+                        Dalronia.Xml.IAttribute altText = node.Attributes.Get(23);
                         if (altText != null)
                         {
                             node.Children.Clear();
@@ -1291,7 +1293,7 @@ namespace Dalronia.Xml.Formatting.Layout
                     {
                         location = Dalronia.IO.DataSource.ResolveUri(url.Value, url.BaseUri).OriginalString;
                         string mimeType = string.Empty;
-                        Dalronia.Xml.Attributes.ValueAttribute typeValue = isData ? node.Attributes.Get(827) : node.Attributes.Get(167);
+                        Dalronia.Xml.IAttribute typeValue = isData ? node.Attributes.Get(827) : node.Attributes.Get(167);
                         if (typeValue != null)
                         {
                             mimeType = typeValue.ToString();
@@ -1299,10 +1301,10 @@ namespace Dalronia.Xml.Formatting.Layout
                         // The resource is opened only when its MIME type is known, and an empty
                         // type counts as well. Otherwise resource stays null and the element is
                         // skipped.
-                        if (Host.Factory.Resources.HasMimeFormat(mimeType))
+                        if (Host.Factory.Resources.IsCached(mimeType))
                         {
-                            source = Dalronia.IO.DataSource.Open(location, mimeType, DocumentSource, url.Origin, Document3.InputOptions, Host.Log);
-                            resource = source != null ? Host.Factory.Resources.LoadResource(source, Host.Log, null) : null;
+                            source = Dalronia.IO.DataSource.TryCreate(location, mimeType, Stream, url.Origin, Document3.InputOptions, Host.Log);
+                            resource = source != null ? Host.Factory.Resources.GetOrAppend(source, Host.Log, null) : null;
                             location = url.Value;
                         }
                     }
@@ -1379,7 +1381,7 @@ namespace Dalronia.Xml.Formatting.Layout
                 return 1;
             }
 
-            switch (registry.Position.Evaluate(node).Type)
+            switch (registry.Position.GetEffectiveValue(node).Type)
             {
                 case 4:
                     return 4;
@@ -1398,7 +1400,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
         protected override Dalronia.Formatting.Layout.CellLayout CreateLayoutBox(Dalronia.Formatting.Layout.CellLayout page, Dalronia.Formatting.Contents.FormatContent content)
         {
-            return new FormattedBlock(this, ElementFormatter.Plain, page, page.Content2, content.UserData, content.Mode, null);
+            return new FormattedBlock(this, ElementFormatter.Plain, page, page.Content2, (IXmlNode)content.UserData, content.Mode, null);
         }
 
         /// <summary>
@@ -1445,7 +1447,7 @@ namespace Dalronia.Xml.Formatting.Layout
                     // Only spans of 1 or more are recorded. A zero or negative span attribute adds
                     // no column entry.
                     case 169:/* col */
-                        int span = ((Dalronia.Xml.Attributes.IntegerValue)(object)child.Attributes[schema.SpanCountAttribute]).Value;
+                        int span = ((Dalronia.Xml.Attributes.IntegerAttribute)(object)child.Attributes[schema.SpanCountAttribute]).Value;
                         if (span >= 1)
                         {
                             columnSpans.Add(span);
@@ -1519,9 +1521,9 @@ namespace Dalronia.Xml.Formatting.Layout
                 {
                     // A cell that spans to the end of the group gets one more row for each row it
                     // covers. For example, a cell with rowspan 0 that begins in row 1 has a
-                    // RowCount of 3 after rows 2 and 3.
-                    spanning.RowCount += 1;
-                    for (colSpan = spanning.Column; colSpan < spanning.EndColumn; colSpan++)
+                    // RowSpan of 3 after rows 2 and 3.
+                    spanning.RowSpan += 1;
+                    for (colSpan = spanning.Column; colSpan < spanning.Column + spanning.ColSpan; colSpan++)
                     {
                         content[colSpan] = spanning;
                     }
@@ -1535,8 +1537,8 @@ namespace Dalronia.Xml.Formatting.Layout
                     continue;
                 }
 
-                colSpan = ((Dalronia.Xml.Attributes.IntegerValue)(object)cellNode.Attributes[schema.ColumnSpanAttribute]).Value;
-                rowSpan = ((Dalronia.Xml.Attributes.IntegerValue)(object)cellNode.Attributes[schema.RowSpanAttribute]).Value;
+                colSpan = ((Dalronia.Xml.Attributes.IntegerAttribute)(object)cellNode.Attributes[schema.ColumnSpanAttribute]).Value;
+                rowSpan = ((Dalronia.Xml.Attributes.IntegerAttribute)(object)cellNode.Attributes[schema.RowSpanAttribute]).Value;
 
                 // When both spans are 0 the cell becomes 1×1. When only the column span is 0 or
                 // negative, it becomes 1. A row span of 0 is kept when the column span is set, and
@@ -1571,7 +1573,7 @@ namespace Dalronia.Xml.Formatting.Layout
                 if (rowSpan == 0)
                 {
                     spanningCells.Add(cell);
-                    cell.RowCount = 1;
+                    cell.RowSpan = 1;
                 }
             }
         }

@@ -10,6 +10,9 @@ namespace Dalronia.Xml.Layout.Formatting
 	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	using AttributeKey = Dalronia.Xml.AttributeFactory;
 	using FoElement = Dalronia.Xml.IXmlNode;
+	using ElementHandler = Dalronia.Xml.QualifiedName;
+	using DeviceCMYK = Dalronia.Drawing.Colors.DeviceCmykColorSpace;
+	using Bounds = Dalronia.Text.CharacterGroup;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
 	using Geometry = Dalronia.TextData;
@@ -118,7 +121,7 @@ namespace Dalronia.Xml.Layout.Formatting
 		protected override AlignmentInfo CreateAlignmentInfo(ContextState state)
 		{
 			FoElement element = this.ContentElement;
-			if (element != null && element.TypeCode == 2974)
+			if (element != null && element.Name.Id == 2974)
 			{
 				XslFoFormatter formatter = (XslFoFormatter)this.Options;
 				AlignmentInfo info = new AlignmentInfo()
@@ -164,7 +167,7 @@ namespace Dalronia.Xml.Layout.Formatting
 						double thickness = ((LengthAttribute)attribute).GetLength(AttributeKind.Scale, null, null);
 						// A negative rule thickness falls back to 1.
 						info.Offset = thickness >= 0 ? thickness : 1;
-						ColorValue color = this.ResolveColor(formatter.Names2.color.GetEffectiveValue(this.Content2));
+						ColorValue color = this.ResolveColor(formatter.Names2.Color.GetEffectiveValue(this.Content2));
 						// With no resolvable colour, the rule is drawn in sRGB with all three
 						// components at zero.
 						info.Tint = color ?? new ColorValue(SRgbColorSpace.Instance, new double[3]);
@@ -212,7 +215,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				{
 					AttributeValue value;
 					double length;
-					switch (item.Key.Code)
+					switch (item.Key.Id)
 					{
 						case 2978:
 							value = item.Key.GetEffectiveValue(this.Content2, item.Value);
@@ -325,7 +328,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					EdgeValues box = this.Offsets.ContentBox;
 					Side side = Side.Top;
 					// Clip lengths are applied side by side, starting at the top and advancing
-					// with Sides.Next; auto entries and negative lengths leave that side
+					// with Sides.NextClockwise; auto entries and negative lengths leave that side
 					// unchanged.
 					foreach (AttributeValue item in ((ListAttribute)attribute).Items)
 					{
@@ -343,7 +346,7 @@ namespace Dalronia.Xml.Layout.Formatting
 								break;
 						}
 
-						side = Sides.Next(side);
+						side = Sides.NextClockwise(side);
 					}
 
 					ClipPath<double> clipPath = new ClipPath<double>();
@@ -594,7 +597,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					break;
 				default:
 					alignment.Placement = AlignMode.FontHeight;
-					switch (((XslFoFormatter)this.Options).Configuration2.LeadingPlacement)
+					switch (((XslFoFormatter)this.Options).Configuration2.LineSpace)
 					{
 						case "before":
 							alignment.Sizing = BorderMode.Before;
@@ -610,7 +613,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					break;
 				case 3:
 					alignment.Placement = AlignMode.MaxHeight;
-					switch (((XslFoFormatter)this.Options).Configuration2.LeadingPlacement)
+					switch (((XslFoFormatter)this.Options).Configuration2.LineSpace)
 					{
 						case "before":
 							alignment.Sizing = BorderMode.Before;
@@ -1294,7 +1297,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 		protected override void OnArrangeContent(EdgeValues bounds)
 		{
-			if (this.Content2.SourceNode.Name.LocalName.Token == 3091)
+			if (this.Content2.SourceNode.Name.LocalName.Code == 3091)
 			{
 				this.ArrangeListItem();
 				return;
@@ -1335,7 +1338,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				}
 				else
 				{
-					spacing = node.Attributes[names.BorderSeparationBlock] as LengthAttribute;
+					spacing = node.Attributes[names.BorderSeparationBlockProgressionDirection] as LengthAttribute;
 					if (spacing != null)
 					{
 						verticalSpacing = spacing.GetLength(AttributeKind.Scale, null, null);
@@ -1346,7 +1349,7 @@ namespace Dalronia.Xml.Layout.Formatting
 						}
 					}
 
-					spacing = node.Attributes[names.BorderSeparationInline] as LengthAttribute;
+					spacing = node.Attributes[names.BorderSeparationInlineProgressionDirection] as LengthAttribute;
 					if (spacing != null)
 					{
 						horizontalSpacing = spacing.GetLength(AttributeKind.Scale, null, null);
@@ -1374,7 +1377,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 			table.LayoutMode = names.TableLayout.GetEffectiveValue(node).Type == 2 ? TableLayoutMode.Fixed : TableLayoutMode.Auto;
 
-			table.Spacing = node.Attributes[names.BorderSpacing] as LengthAttribute;
+			table.Spacing = node.Attributes[names.BorderSeparation] as LengthAttribute;
 			if (table.Spacing != null)
 			{
 				table.Spacing = table.Spacing.DistributeLength(this, null, false);
@@ -1388,7 +1391,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			IXmlNode trailingGroup = null;
 			foreach (IXmlNode child in node.Children)
 			{
-				switch (child.Name.LocalName.Token)
+				switch (child.Name.LocalName.Code)
 				{
 					case 5319:
 						IMutableSideValues<Dalronia.Formatting.Border> columnBorders = borders.Parse(child, this, false);
@@ -1637,7 +1640,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			formatter.PrepareText();
 
 			table.Borders = formatter.Borders.Parse(this.Content2, this, false);
-			IMutableSideValues<Padding> paddings = ((XslFoFormatter)this.Options).Paddings.Parse(this.Content2, this, false);
+			IMutableSideValues<Padding> paddings = ((XslFoFormatter)this.Options).Paddings.Read(this.Content2, this, false);
 			// The label column width is the provisional distance between starts plus the start
 			// padding.
 			double labelWidth = ((LengthAttribute)formatter.Names2.ProvisionalDistanceBetweenStarts.GetEffectiveValue(this.Content2)).GetLength(AttributeKind.Scale, this, 2560 | (int)this.Edges.End) + paddings[this.Edges.Start].Length;
@@ -1710,7 +1713,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			}
 
 			XslFoFormatter formatter = (XslFoFormatter)this.Options;
-			if (formatter.StyleBuilder.Parse(node))
+			if (formatter.StyleBuilder.Apply(node))
 			{
 				return formatter.StyleBuilder.Create();
 			}
@@ -1773,25 +1776,25 @@ namespace Dalronia.Xml.Layout.Formatting
 					if (relative)
 					{
 						EdgeValues offsets = new EdgeValues(double.NaN, double.NaN, double.NaN, double.NaN);
-						AttributeValue offset = this.Vocabulary.LeftOffset.GetEffectiveValue(this.Content2);
+						AttributeValue offset = this.Vocabulary.Left.GetEffectiveValue(this.Content2);
 						if (offset.Type == -1)
 						{
 							offsets[context.Left] = ((LengthAttribute)offset).GetLength(AttributeKind.Scale, this, 1793);
 						}
 
-						offset = this.Vocabulary.BottomOffset.GetEffectiveValue(this.Content2);
+						offset = this.Vocabulary.Bottom.GetEffectiveValue(this.Content2);
 						if (offset.Type == -1)
 						{
 							offsets[context.Bottom] = ((LengthAttribute)offset).GetLength(AttributeKind.Scale, this, 1794);
 						}
 
-						offset = this.Vocabulary.RightOffset.GetEffectiveValue(this.Content2);
+						offset = this.Vocabulary.Right.GetEffectiveValue(this.Content2);
 						if (offset.Type == -1)
 						{
 							offsets[context.Right] = ((LengthAttribute)offset).GetLength(AttributeKind.Scale, this, 1796);
 						}
 
-						offset = this.Vocabulary.TopOffset.GetEffectiveValue(this.Content2);
+						offset = this.Vocabulary.Top.GetEffectiveValue(this.Content2);
 						if (offset.Type == -1)
 						{
 							offsets[context.Top] = ((LengthAttribute)offset).GetLength(AttributeKind.Scale, this, 1800);
@@ -1831,7 +1834,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				return;
 			}
 
-			ColorValue color = this.ResolveColor(content.SourceNode.Attributes[this.Vocabulary.color]);
+			ColorValue color = this.ResolveColor(content.SourceNode.Attributes[this.Vocabulary.Color]);
 			if (color == null)
 			{
 				base.ApplyColorStyle();
@@ -1849,7 +1852,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				return base.GetColorComponents();
 			}
 
-			ColorValue color = this.ResolveColor(content.SourceNode.Attributes[this.Vocabulary.color]);
+			ColorValue color = this.ResolveColor(content.SourceNode.Attributes[this.Vocabulary.Color]);
 			if (color == null)
 			{
 				return base.GetColorComponents();
@@ -2019,7 +2022,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 			if (element.Name == (ElementHandler)this.Vocabulary.ExternalGraphic)
 			{
-				AttributeValue source = element.Attributes[this.Vocabulary.Src];
+				AttributeValue source = element.Attributes[this.Vocabulary.Source];
 				if (source != null)
 				{
 					AttributeValue contentType = element.Attributes[this.Vocabulary.ContentType];
@@ -2036,7 +2039,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			{
 				if (element.Children.Count == 1)
 				{
-					PageSet pages = this.Publisher.Context.Resources.Load(element.Children[0], element.Tree.BaseUri, this.Publisher.Log, null, (PageSet)this.Options);
+					PageSet pages = this.Publisher.Context.Resources.Load(element.Children[0], element.Content.BaseUri, this.Publisher.Log, null, (PageSet)this.Options);
 
 					if (pages != null && pages.Pages.Count > 0)
 					{
@@ -2275,7 +2278,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				element = this.Content2 == null ? null : (FoElement)this.Content2.SourceNode;
 				if (element != null)
 				{
-					switch (element.TypeCode)
+					switch (element.Name.Id)
 					{
 						case 497:
 						case 498:
@@ -2322,8 +2325,8 @@ namespace Dalronia.Xml.Layout.Formatting
 				if (this.Vocabulary.Hyphenate.GetEffectiveValue(this.Content2).Type == 2)
 				{
 					owner = this.Content2.Layout.Extents;
-					remainCount = ((IntegerAttribute)this.Vocabulary.HyphenationRemainCount.GetEffectiveValue(this.Content2)).Value;
-					pushCount = ((IntegerAttribute)this.Vocabulary.HyphenationPushCount.GetEffectiveValue(this.Content2)).Value;
+					remainCount = ((IntegerAttribute)this.Vocabulary.HyphenationRemainCharacterCount.GetEffectiveValue(this.Content2)).Value;
+					pushCount = ((IntegerAttribute)this.Vocabulary.HyphenationPushCharacterCount.GetEffectiveValue(this.Content2)).Value;
 					AttributeValue character = this.Vocabulary.HyphenationCharacter.GetEffectiveValue(this.Content2);
 					if (character != null && character.Type == -2)
 					{
@@ -2352,7 +2355,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				return -1;
 			}
 
-			switch (element.TypeCode)
+			switch (element.Name.Id)
 			{
 				case 416:
 				case 462:
@@ -2379,10 +2382,10 @@ namespace Dalronia.Xml.Layout.Formatting
 
 			bool changed = false;
 
-			if (element != null && element.TypeCode == 5316)
+			if (element != null && element.Name.Id == 5316)
 			{
 				FoElement parent = (FoElement)element.Parent;
-				if (parent.TypeCode == 5356)
+				if (parent.Name.Id == 5356)
 				{
 					// Flag 4096 on the parent row decides whether its height attributes size this
 					// cell.
@@ -2390,7 +2393,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					{
 						foreach (KeyValuePair<AttributeKey, AttributeValue> entry in parent.Attributes)
 						{
-							switch (entry.Key.Token)
+							switch (entry.Key.Id)
 							{
 								case 2486:
 									this.ApplyExtent(entry, element, measures[edges.Top], true, true, true, 3, edges.Top);
@@ -2426,11 +2429,11 @@ namespace Dalronia.Xml.Layout.Formatting
 				}
 			}
 
-			if (element != null && element.TypeCode == 3103)
+			if (element != null && element.Name.Id == 3103)
 			{
 				foreach (KeyValuePair<AttributeKey, AttributeValue> entry in element.Attributes)
 				{
-					switch (entry.Key.Token)
+					switch (entry.Key.Id)
 					{
 						case 1822:
 							this.ApplyExtent(entry, element, measures[edges.Left], true, true, true, 3, edges.Left);
@@ -2443,7 +2446,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			if (element != null && (element.Depth & 4096) != 0)
 			{
 				bool sized = false;
-				int typeCode = element.TypeCode;
+				int typeCode = element.Name.Id;
 				switch (typeCode)
 				{
 					case 497:
@@ -2467,7 +2470,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 					foreach (KeyValuePair<AttributeKey, AttributeValue> entry in element.Attributes)
 					{
-						switch (entry.Key.Token)
+						switch (entry.Key.Id)
 						{
 							case 5996:
 								this.ApplyExtent(entry, element, measures[edges.Left], true, true, true, 3, edges.Left);
@@ -2641,7 +2644,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			{
 				foreach (KeyValuePair<AttributeKey, AttributeValue> entry in element.Attributes)
 				{
-					switch (entry.Key.Token)
+					switch (entry.Key.Id)
 					{
 						case 2990:
 							ApplyPosition(element, content, entry, offsets, edges.Left);

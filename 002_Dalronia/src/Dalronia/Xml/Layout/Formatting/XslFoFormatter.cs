@@ -43,6 +43,11 @@ namespace Dalronia.Xml.Layout.Formatting
 	using ContentKind = Dalronia.Formatting.Layout.ContentKind;
 	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
 	using PageInstance = Dalronia.Formatting.Contents.FlowDirection2;
+	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
+	using FoInputElement = Dalronia.Publisher.Configuration.FoInput;
+	using Bounds = Dalronia.Text.CharacterGroup;
+	using FontFamilyList = Dalronia.Fonts.FontStack;
+	using BreakOverride = Dalronia.Text.Unicode.BreakOverride;
     internal partial class XslFoFormatter : ContentLayoutBase
     {
         private const int LengthType = -1;
@@ -67,13 +72,13 @@ namespace Dalronia.Xml.Layout.Formatting
         internal double DepthFactor, AltitudeFactor;
         internal bool UseFontMetrics, RequiresLayoutPass;
 
-        internal TagTable Tags = new TagTable(10, true) { AutoCreate = true };
+        internal TagTable Tags = new TagTable(10, true) { AssignCodes = true };
         internal Dictionary<int, string> PageSequenceNames = new Dictionary<int, string>();
         internal Dictionary<int, bool> PageSequenceFlags = new Dictionary<int, bool>();
         internal CrossReferenceIndex Resolver = new CrossReferenceIndex();
 
         public XslFoFormatter(FoElement rootElement, AttributeNames2 names, FoInputElement configuration, PublisherContext context, IRenderContext renderer, BoundingBox bounds)
-            : base(rootElement.Tree.Document, renderer, bounds, context)
+            : base(rootElement.Content.Document, renderer, bounds, context)
         {
             this.rootElement = rootElement;
             this.Names2 = names;
@@ -95,7 +100,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     break;
             }
 
-            UseFontMetrics = configuration.AdjustStdType1Fonts;
+            UseFontMetrics = configuration.AdjustStdType1;
 
             // Fit-text turns on the extra resolve pass, which lets lengths shrink to fit their
             // content.
@@ -109,14 +114,14 @@ namespace Dalronia.Xml.Layout.Formatting
         /// </summary>
         private bool TryGetMasterName(FoElement element, TagMap<Tag, ReferenceList<ContentPage.Reference>> masters, out Tag masterName)
         {
-            StringAttribute a = Names2.MasterName.Get(element) as StringAttribute;
+            StringAttribute a = Names2.MasterName.GetEffectiveValue(element) as StringAttribute;
             if (a == null)
             {
                 ReportIgnoredAttribute(element, Names2.MasterName, "Ignore master element");
                 masterName = null;
                 return false;
             }
-            masterName = Tags.GetTag(a.Value);
+            masterName = Tags.Intern(a.Value);
             if (masters.ContainsKey(masterName))
             {
                 ReportInvalidAttribute(element, Names2.MasterName, "Master with given name already declared", "Ignore master element");
@@ -128,10 +133,10 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private bool TryGetMasterReference(FoElement element, out Tag masterName)
         {
-            StringAttribute a = Names2.MasterReference.Get(element) as StringAttribute;
+            StringAttribute a = Names2.MasterReference.GetEffectiveValue(element) as StringAttribute;
             if (a == null)
             {
-                a = Names2.MasterName.Get(element) as StringAttribute;
+                a = Names2.MasterName.GetEffectiveValue(element) as StringAttribute;
                 if (a != null)
                 {
                     Renderer.Log.Warning(LogLevel.LayoutAttribute, "Attribute 'master-reference' must be specified. Use value of 'master-name' attribute instead.", element);
@@ -143,7 +148,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     return false;
                 }
             }
-            masterName = Tags.GetTag(a.Value);
+            masterName = Tags.Intern(a.Value);
             return true;
         }
 
@@ -165,7 +170,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private int GetMaximumRepeats(FoElement element)
         {
-            IntegerAttribute a = Names2.MaximumRepeats.Get(element) as IntegerAttribute;
+            IntegerAttribute a = Names2.MaximumRepeats.GetEffectiveValue(element) as IntegerAttribute;
             if (a != null)
             {
                 if (a.Value <= 0)
@@ -187,7 +192,7 @@ namespace Dalronia.Xml.Layout.Formatting
             // Conditions left null mean "any". The type-1 odd-or-even value sets both odd and even
             // to true, while type 4 sets both to false.
             isBlank = isOdd = isEven = isFirst = null;
-            switch (Names2.BlankOrNotBlank.Get(element).Type)
+            switch (Names2.BlankOrNotBlank.GetEffectiveValue(element).Type)
             {
                 case 2:
                     isBlank = false;
@@ -196,7 +201,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     isBlank = true;
                     break;
             }
-            switch (Names2.OddOrEven.Get(element).Type)
+            switch (Names2.OddOrEven.GetEffectiveValue(element).Type)
             {
                 case 2:
                     isOdd = true;
@@ -211,7 +216,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     isEven = isOdd = false;
                     break;
             }
-            switch (Names2.PagePosition.Get(element).Type)
+            switch (Names2.PagePosition.GetEffectiveValue(element).Type)
             {
                 case 2:
                     isFirst = true;
@@ -224,7 +229,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private int GetMediaUsage(FoElement element)
         {
-            AttributeValue a = Names2.MediaUsage.Get(element);
+            AttributeValue a = Names2.MediaUsage.GetEffectiveValue(element);
             if (a == null || a.Type == 1)
             {
                 // A missing value and type 1 both map to 2, the paginated mode, so GetPageSize
@@ -273,7 +278,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private double GetPageDimension(FoElement element, AttributeName key, bool noIndefinite, bool noLength)
         {
-            AttributeValue a = key.Get(element);
+            AttributeValue a = key.GetEffectiveValue(element);
             switch (a.Type)
             {
                 case 1:
@@ -356,7 +361,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 AttributeValue writingModeAttribute = node.Attributes.Get(Names2.WritingMode);
                 if (writingModeAttribute != null)
                 {
-                    switch (Names2.WritingMode.Get(node).Type)
+                    switch (Names2.WritingMode.GetEffectiveValue(node).Type)
                     {
                         case 5:
                             writingMode = Justification.Stretched;
@@ -407,7 +412,7 @@ namespace Dalronia.Xml.Layout.Formatting
         {
             // Without attributes, the configured default margins are cloned, so later edits do not
             // alter the configuration.
-            var margins = Configuration2.Page.Margins.Clone();
+            var margins = new EdgeValues(Configuration2.Page.LeftMargin, Configuration2.Page.BottomMargin, Configuration2.Page.RightMargin, Configuration2.Page.TopMargin);
 
             if (element.HasAttributes)
             {
@@ -434,7 +439,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private double GetRegionExtent(FoElement region, EdgeValues margins, Edges edge)
         {
-            var extent = Names2.Extent.Get(region) as LengthAttribute;
+            var extent = Names2.Extent.GetEffectiveValue(region) as LengthAttribute;
             if (extent == null)
             {
                 return 0;
@@ -463,16 +468,16 @@ namespace Dalronia.Xml.Layout.Formatting
             }
 
             Tag regionTag;
-            var regionName = Names2.RegionName.Get(region) as StringAttribute;
+            var regionName = Names2.RegionName.GetEffectiveValue(region) as StringAttribute;
             // A name that is blank after trimming counts as absent, and the default region name is
             // used instead.
             if (regionName != null && !string.IsNullOrEmpty(regionName.Value.Trim()))
             {
-                regionTag = Tags.GetTag(regionName.Value.Trim());
+                regionTag = Tags.Intern(regionName.Value.Trim());
             }
             else
             {
-                regionTag = Tags.GetTag(defaultName);
+                regionTag = Tags.Intern(defaultName);
             }
 
             // A duplicate region name on one page is ignored, so the first region keeps the name.
@@ -492,13 +497,13 @@ namespace Dalronia.Xml.Layout.Formatting
         private bool TryGetFlowName(IXmlNode flow, Set<Tag> flowNames, out Tag flowName)
         {
             flowName = null;
-            StringAttribute name = Names2.FlowName.Get(flow) as StringAttribute;
+            StringAttribute name = Names2.FlowName.GetEffectiveValue(flow) as StringAttribute;
             if (name == null)
             {
                 ReportIgnoredAttribute(flow, Names2.FlowName, "Ignore element");
                 return false;
             }
-            flowName = Tags.GetTag(name.Value);
+            flowName = Tags.Intern(name.Value);
             if (flowNames.ContainsKey(flowName))
             {
                 flowName = null;
@@ -796,7 +801,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 {
                     // The extra flag combined with the end edge selects how this length is
                     // resolved, so changing the edge value also changes the result.
-                    var separation = ((LengthAttribute)Names2.ProvisionalLabelSeparation.Get(node)).GetLength(AttributeKind.Scale, box, 2304 | (int)box.Edges.End);
+                    var separation = ((LengthAttribute)Names2.ProvisionalLabelSeparation.GetEffectiveValue(node)).GetLength(AttributeKind.Scale, box, 2304 | (int)box.Edges.End);
                     paddings[box.Edges.End] = new Dalronia.Formatting.Padding(separation, false);
                     paddings[box.Edges.Start] = parentPaddings[box.Edges.Start];
                 }
@@ -932,7 +937,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 {
                     foreach (KeyValuePair<AttributeName, AttributeValue> attribute in element.Attributes)
                     {
-                        switch (attribute.Key.Code)
+                        switch (attribute.Key.Id)
                         {
                             case 6009:
                                 ApplyLengthConstraint(Style, attribute, element, box, true, true, true, 1, length, min);
@@ -981,7 +986,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 {
                     foreach (KeyValuePair<AttributeName, AttributeValue> attribute in element.Attributes)
                     {
-                        switch (attribute.Key.Code)
+                        switch (attribute.Key.Id)
                         {
                             case 3013:
                                 ApplyLengthConstraint(Style, attribute, element, box, true, true, true, 1, 0, double.NaN);
@@ -1056,14 +1061,14 @@ namespace Dalronia.Xml.Layout.Formatting
             }
             // Absolute and fixed position take priority over float. For example, a position type
             // of 2 gives 3 whatever the float value.
-            switch (Names2.Position.Get(node).Type)
+            switch (Names2.Position.GetEffectiveValue(node).Type)
             {
                 case 3:
                     return 4;
                 case 2:
                     return 3;
                 default:
-                    switch (Names2.Float.Get(node).Type)
+                    switch (Names2.Float.GetEffectiveValue(node).Type)
                     {
                         case 3:
                             return 3;
@@ -1163,7 +1168,7 @@ namespace Dalronia.Xml.Layout.Formatting
         protected override bool IsStaticContent(ContentElement element)
         {
             // Static content is recognised by reference to the element name, not by name text.
-            return element.SourceNode != null && ReferenceEquals(element.SourceNode.Name, Names2.StaticContentElement);
+            return element.SourceNode != null && ReferenceEquals(element.SourceNode.Name, Names2.StaticContent);
         }
 
         protected override void OnBeginRender(Document2 document, StyleCollection styles)
@@ -1207,7 +1212,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 }
             }
 
-            AttributeValue destinationAttribute = Names2.ExternalDestination.Get(bookmark);
+            AttributeValue destinationAttribute = Names2.ExternalDestination.GetEffectiveValue(bookmark);
             // Bookmarks without an external destination are dropped together with their children.
             if (destinationAttribute == null)
             {
@@ -1251,7 +1256,7 @@ namespace Dalronia.Xml.Layout.Formatting
             FoElement masterSet = null;
             foreach (FoElement element in rootElement.Children)
             {
-                if (element.ElementId == 2962)
+                if (element.Name.Id == 2962)
                 {
                     // Only the first layout-master-set is used; later ones are reported and
                     // skipped.
@@ -1265,7 +1270,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     }
                 }
 
-                if (element.ElementId == 1412)
+                if (element.Name.Id == 1412)
                 {
                     ProcessDeclarations(element);
                 }
@@ -1283,23 +1288,23 @@ namespace Dalronia.Xml.Layout.Formatting
             var flowMaps = new TagMap<Tag, List<KeyValuePair<List<Tag>, List<Tag>>>>();
             foreach (FoElement master in masterSet.Children)
             {
-                switch (master.ElementId)
+                switch (master.Name.Id)
                 {
                     case 2130:
                         {
-                            var flowMapName = Names2.FlowMapName.Get(master);
+                            var flowMapName = Names2.FlowMapName.GetEffectiveValue(master);
                             if (flowMapName == null)
                             {
                                 ReportIgnoredAttribute(master, Names2.FlowMapName, "Ignore flow map");
                                 break;
                             }
-                            var flowMapTag = Tags.GetTag(flowMapName.ToString());
+                            var flowMapTag = Tags.Intern(flowMapName.ToString());
 
                             var entries = new List<KeyValuePair<List<Tag>, List<Tag>>>();
                             flowMaps[flowMapTag] = entries;
                             foreach (FoElement entry in master.Children)
                             {
-                                if (entry.ElementId != 2129)
+                                if (entry.Name.Id != 2129)
                                 {
                                     continue;
                                 }
@@ -1308,17 +1313,17 @@ namespace Dalronia.Xml.Layout.Formatting
                                 var targets = new List<Tag>();
                                 foreach (FoElement part in entry.Children)
                                 {
-                                    switch (part.ElementId)
+                                    switch (part.Name.Id)
                                     {
                                         case 2136:
                                             foreach (FoElement item in part.Children)
                                             {
-                                                if (item.ElementId == 2135)
+                                                if (item.Name.Id == 2135)
                                                 {
-                                                    var flowName = Names2.FlowNameReference.Get(item);
+                                                    var flowName = Names2.FlowNameReference.GetEffectiveValue(item);
                                                     if (flowName != null)
                                                     {
-                                                        sources.Add(Tags.GetTag(flowName.ToString()));
+                                                        sources.Add(Tags.Intern(flowName.ToString()));
                                                     }
                                                 }
                                             }
@@ -1327,12 +1332,12 @@ namespace Dalronia.Xml.Layout.Formatting
                                         case 2137:
                                             foreach (FoElement item in part.Children)
                                             {
-                                                if (item.ElementId == 4349)
+                                                if (item.Name.Id == 4349)
                                                 {
-                                                    var regionName = Names2.RegionNameReference.Get(item);
+                                                    var regionName = Names2.RegionNameReference.GetEffectiveValue(item);
                                                     if (regionName != null)
                                                     {
-                                                        targets.Add(Tags.GetTag(regionName.ToString()));
+                                                        targets.Add(Tags.Intern(regionName.ToString()));
                                                     }
                                                 }
                                             }
@@ -1362,7 +1367,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
                             foreach (FoElement region in master.Children)
                             {
-                                switch (region.ElementId)
+                                switch (region.Name.Id)
                                 {
                                     case 4343:
                                         AddRegion(page, region, Edges.Fill, "xsl-region-body");
@@ -1405,7 +1410,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 Tag sequenceName;
                 // Sequence masters are read in a second pass, after all simple page masters are
                 // known. This lets them refer to masters declared later in the set.
-                if (master.ElementId != 3922 || !TryGetMasterName(master, masters, out sequenceName))
+                if (master.Name.Id != 3922 || !TryGetMasterName(master, masters, out sequenceName))
                 {
                     continue;
                 }
@@ -1415,7 +1420,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 foreach (FoElement reference in master.Children)
                 {
                     ContentPage page;
-                    switch (reference.ElementId)
+                    switch (reference.Name.Id)
                     {
                         case 4892:
                             if (TryGetMasterReference(reference, pageMasters, out page))
@@ -1436,7 +1441,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             var count = 0;
                             foreach (FoElement alternative in reference.Children)
                             {
-                                if (alternative.ElementId == 1035 && TryGetMasterReference(alternative, pageMasters, out page))
+                                if (alternative.Name.Id == 1035 && TryGetMasterReference(alternative, pageMasters, out page))
                                 {
                                     bool? isBlank, isOdd, isEven, isFirst;
                                     GetPageConditions(alternative, out isBlank, out isOdd, out isEven, out isFirst);
@@ -1449,7 +1454,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             // reference is dropped rather than added empty.
                             if (count == 0)
                             {
-                                ReportIgnoredReference(reference, Names2.ConditionalReferenceElement, "Ignore master-reference element");
+                                ReportIgnoredReference(reference, Names2.ConditionalPageMasterReference, "Ignore master-reference element");
                             }
                             else
                             {
@@ -1464,7 +1469,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
             foreach (FoElement element in rootElement.Children)
             {
-                switch (element.ElementId)
+                switch (element.Name.Id)
                 {
                     // A wrapper element's page sequences share one wrapper content element. Other
                     // children of the wrapper are ignored.
@@ -1472,7 +1477,7 @@ namespace Dalronia.Xml.Layout.Formatting
                         var wrapper = new ContentElement(element, this, root, new List<ContentElement>(), (ContentKind)(-1), ContentState.Open);
                         foreach (FoElement sequence in element.Children)
                         {
-                            if (sequence.ElementId == 3921)
+                            if (sequence.Name.Id == 3921)
                             {
                                 FormatPageSequence(sequence, wrapper, masters, flowMaps);
                             }
@@ -1528,7 +1533,7 @@ namespace Dalronia.Xml.Layout.Formatting
             // With precedence type 2, the top or bottom region takes the corners and the side
             // regions are shortened by its extent. Otherwise the top or bottom region is shortened
             // by the side regions' extents.
-            if (Names2.Precedence.Get(region.Element).Type == 2)
+            if (Names2.Precedence.GetEffectiveValue(region.Element).Type == 2)
             {
                 if (first != null)
                 {
@@ -1722,8 +1727,8 @@ namespace Dalronia.Xml.Layout.Formatting
 
             IXmlNode footer = null;
 
-            var omitHeader = element.SourceNode.Attributes[Names2.OmitHeaderAtBreak];
-            var omitFooter = element.SourceNode.Attributes[Names2.OmitFooterAtBreak];
+            var omitHeader = element.SourceNode.Attributes[Names2.TableOmitHeaderAtBreak];
+            var omitFooter = element.SourceNode.Attributes[Names2.TableOmitFooterAtBreak];
 
             var headerAlignment = Alignment2.Header;
 
@@ -1987,7 +1992,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 return;
             }
 
-            var initialPageNumber = Names2.InitialPageNumber.Get(groups.Element);
+            var initialPageNumber = Names2.InitialPageNumber.GetEffectiveValue(groups.Element);
             switch (initialPageNumber.Type)
             {
                 case IntegerType:
@@ -2037,18 +2042,18 @@ namespace Dalronia.Xml.Layout.Formatting
                 switch (attribute.Key.Id)
                 {
                     case 2253:
-                        format = attribute.Key.Get(sequence, attribute.Value).ToString();
+                        format = attribute.Key.GetEffectiveValue(sequence, attribute.Value).ToString();
                         break;
                     case 2394:
-                        groupingSeparator = attribute.Key.Get(sequence, attribute.Value).ToString();
+                        groupingSeparator = attribute.Key.GetEffectiveValue(sequence, attribute.Value).ToString();
                         break;
                     case 2395:
-                        groupingSize = ((IntegerAttribute)attribute.Key.Get(sequence, attribute.Value)).Value;
+                        groupingSize = ((IntegerAttribute)attribute.Key.GetEffectiveValue(sequence, attribute.Value)).Value;
                         break;
                     case 3019:
                         // The value is read only so that it gets evaluated. It does not affect the
                         // generator.
-                        _ = attribute.Key.Get(sequence, attribute.Value).Type;
+                        _ = attribute.Key.GetEffectiveValue(sequence, attribute.Value).Type;
                         break;
                 }
             }
@@ -2139,10 +2144,10 @@ namespace Dalronia.Xml.Layout.Formatting
                 return;
             }
 
-            var flowMapName = Names2.FlowMapReference.Get(sequence);
+            var flowMapName = Names2.FlowMapReference.GetEffectiveValue(sequence);
             if (flowMapName != null)
             {
-                var flowMapTag = Tags.GetTag(flowMapName.ToString());
+                var flowMapTag = Tags.Intern(flowMapName.ToString());
                 List<KeyValuePair<List<Tag>, List<Tag>>> flowMap;
                 if (flowMaps.TryGetValue(flowMapTag, out flowMap))
                 {
@@ -2212,7 +2217,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
             foreach (FoElement child in sequence.Children)
             {
-                switch (child.ElementId)
+                switch (child.Name.Id)
                 {
                     case 2128:
                         BuildTree(child, sequenceElement, children, false);
@@ -2237,7 +2242,7 @@ namespace Dalronia.Xml.Layout.Formatting
                                 }
                                 else
                                 {
-                                    switch (Names2.Span.Get(blocks[index]).Type)
+                                    switch (Names2.Span.GetEffectiveValue(blocks[index]).Type)
                                     {
                                         case 2:
                                             // A group is closed only when the span value changes
@@ -2296,11 +2301,11 @@ namespace Dalronia.Xml.Layout.Formatting
                 {
                     // A grouping element created above has no source node. Its span is therefore
                     // read from its first child, which decides whether the columns apply.
-                    if (Names2.Span.Get(element.SourceNode == null ? ((List<ContentElement>)element.Children3)[0] : element).Type != 2)
+                    if (Names2.Span.GetEffectiveValue(element.SourceNode == null ? ((List<ContentElement>)element.Children3)[0] : element).Type != 2)
                     {
                         var region = box.Parent.RenderContextOwner.Source.Element;
                         var columnCount = 1;
-                        var attribute = Names2.ColumnCount.Get(region);
+                        var attribute = Names2.ColumnCount.GetEffectiveValue(region);
                         if (attribute != null && attribute.Type == IntegerType)
                         {
                             // A column count below 1 is clamped to 1, which then takes the
@@ -2309,7 +2314,7 @@ namespace Dalronia.Xml.Layout.Formatting
                         }
                         if (columnCount > 1)
                         {
-                            attribute = Names2.ColumnGap.Get(region);
+                            attribute = Names2.ColumnGap.GetEffectiveValue(region);
 
                             var width = box.Parent.Offsets.content.Get(box.Edges.End);
                             var gap = ((LengthAttribute)attribute).GetLength(AttributeKind.Scale, null, width);
@@ -2343,10 +2348,10 @@ namespace Dalronia.Xml.Layout.Formatting
             if (element.Kind == ContentKind.Text)
             {
                 var text = element.SourceNode as FoText;
-                var direction = Names2.DirectionMode.Get(element);
+                var direction = Names2.DirectionMode.GetEffectiveValue(element);
                 // A text element counts for absorption when it is whitespace with these alignment
                 // and direction values, or when the direction type is 1.
-                if ((text != null && text.IsWhiteSpace && Names2.AlignmentVariant.Get(element).Type == 5 && direction.Type == 3) || direction.Type == 1)
+                if ((text != null && text.IsWhiteSpace && Names2.AlignmentVariant.GetEffectiveValue(element).Type == 5 && direction.Type == 3) || direction.Type == 1)
                 {
                     return true;
                 }
@@ -2395,7 +2400,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     return;
                 case 810:
                     {
-                        var character = Names2.Character.Get(node);
+                        var character = Names2.Character.GetEffectiveValue(node);
                         if (character != null)
                         {
                             var text = character.ToString();
@@ -2407,7 +2412,7 @@ namespace Dalronia.Xml.Layout.Formatting
                                 isLeaf = true;
                                 state = ContentState.Closed;
                                 node.Children.Clear();
-                                node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Tree, text, false));
+                                node.Children.Add(new FoText(Names2.PcData, node, node.Content, text, false));
                                 return;
                             }
                         }
@@ -2418,7 +2423,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     kind = ContentKind.Tab;
                     isLeaf = true;
                     state = ContentState.Closed;
-                    switch (Names2.LeaderPattern.Get(node).Type)
+                    switch (Names2.LeaderPattern.GetEffectiveValue(node).Type)
                     {
                         case 1:
                             node.Children.Clear();
@@ -2428,7 +2433,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             break;
                         case 3:
                             node.Children.Clear();
-                            node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Tree, ".", false));
+                            node.Children.Add(new FoText(Names2.PcData, node, node.Content, ".", false));
                             break;
                         case 4:
                             // A use-content leader keeps its children unless they are empty or a
@@ -2440,7 +2445,7 @@ namespace Dalronia.Xml.Layout.Formatting
                                 return;
                             }
                             node.Children.Clear();
-                            node.Attributes[Names2.LeaderPattern] = ((AttributeBase)(object)Names2.LeaderPattern).DefaultValue;
+                            node.Attributes[Names2.LeaderPattern] = Names2.LeaderPattern.InitialValue;
                             node.Children.Clear();
                             break;
                     }
@@ -2525,7 +2530,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             parent.SourceNode = null;
                             return;
                         }
-                        var treatment = Names2.Treatment.Get(node).Type;
+                        var treatment = Names2.Treatment.GetEffectiveValue(node).Type;
                         // Treatment types 1 and 8 inline the content at once. Every other
                         // treatment defers it.
                         if (treatment == 1 || treatment == 8)
@@ -2724,11 +2729,11 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private IXmlNode FindReferencedElement(IXmlNode node)
         {
-            var refId = Names2.RefId.Get(node);
+            var refId = Names2.RefId.GetEffectiveValue(node);
             if (refId != null)
             {
                 IXmlNode target;
-                if (node.Tree.Ids.TryGetValue(refId.ToString(), out target))
+                if (node.Content.Ids.TryGetValue(refId.ToString(), out target))
                 {
                     return target;
                 }
@@ -2775,7 +2780,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 }
                 // "?" is a placeholder text. GetDisplayName supplies the real number at render
                 // time.
-                node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Tree, "?", false));
+                node.Children.Add(new FoText(Names2.PcData, node, node.Content, "?", false));
                 if (suffix != null)
                 {
                     node.Children.Add(suffix);
@@ -2783,7 +2788,7 @@ namespace Dalronia.Xml.Layout.Formatting
             }
             else
             {
-                node.Children.Add(new FoText(Names2.TextElementDefinition, node, node.Tree, "?", false));
+                node.Children.Add(new FoText(Names2.PcData, node, node.Content, "?", false));
             }
         }
 
@@ -2805,7 +2810,7 @@ namespace Dalronia.Xml.Layout.Formatting
                         {
                             if (!IsPreliminary)
                             {
-                                var refId = Names2.RefId.Get(element.Parent3.SourceNode);
+                                var refId = Names2.RefId.GetEffectiveValue(element.Parent3.SourceNode);
                                 if (refId != null)
                                 {
                                     PageInstance page;
@@ -2823,7 +2828,7 @@ namespace Dalronia.Xml.Layout.Formatting
                         {
                             if (!IsPreliminary)
                             {
-                                var refId = Names2.RefId.Get(element.Parent3.SourceNode);
+                                var refId = Names2.RefId.GetEffectiveValue(element.Parent3.SourceNode);
                                 if (refId != null)
                                 {
                                     PageInstance page;
@@ -2831,8 +2836,8 @@ namespace Dalronia.Xml.Layout.Formatting
                                     // An id that belongs to the last node of the tree falls back
                                     // to the final page when it is not in namedPages.
                                     if (!namedPages.TryGetValue(refId.ToString(), out page)
-                                        && element.Parent3.SourceNode.Tree.Ids.TryGetValue(refId.ToString(), out target)
-                                        && ReferenceEquals(target, element.Parent3.SourceNode.Tree.LastNode))
+                                        && element.Parent3.SourceNode.Content.Ids.TryGetValue(refId.ToString(), out target)
+                                        && ReferenceEquals(target, element.Parent3.SourceNode.Content.LastNode))
                                     {
                                         page = (PageInstance)Pages[Pages.Count - 1];
                                     }
@@ -2907,14 +2912,14 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 return;
             }
-            var language = Names2.Language.Get(element.SourceNode);
+            var language = Names2.Language.GetEffectiveValue(element.SourceNode);
             if (language == null)
             {
                 return;
             }
 
             // An unknown language leaves the inherited culture in place.
-            Bounds culture = Names2.Publisher.Cultures.GetCulture(((StringAttribute)language).Value);
+            Bounds culture = Names2.Publisher.Locales.Find(((StringAttribute)language).Value);
             if (culture != null)
             {
                 builder.Paint = culture;
@@ -2946,7 +2951,7 @@ namespace Dalronia.Xml.Layout.Formatting
                               frames,
                               Geometry.Empty);
 
-            var fontBuilder = new FontDescriptor.FontDescriptorBuilder(descriptors, new FontFamilyList.FontFamilyBuilder(families));
+            var fontBuilder = new FontDescriptor.FontDescriptorBuilder(descriptors, new FontFamilyList.Builder(families));
 
             var layoutDataBuilder = new Geometry.Data.TriangularBuilder(data, new Geometry.Data(double.NaN, int.MaxValue));
 
@@ -2954,28 +2959,28 @@ namespace Dalronia.Xml.Layout.Formatting
 
             // The scale converts device resolution units to points. For example, 72/96 = 0.75 at
             // 96 dpi.
-            textBuilder = new TextStyle.StyleBuilder(styles, null, layoutBuilder, fontBuilder, Configuration2.Context, 72d / Configuration.Resolution);
-            textBuilder.LineHeightFactor = Configuration2.NormalLineHeight;
-            textBuilder.RegisterAttribute(Names2.LayoutConditionality.Code, ApplyLayoutConditionality);
-            textBuilder.RegisterAttribute(Names2.LayoutPrecedence.Code, ApplyLayoutPrecedence);
-            textBuilder.RegisterAttribute(Names2.FlaggedMode.Code, ApplyFlagged);
-            textBuilder.RegisterAttribute(Names2.AlignmentVariant.Code, ApplyVariant);
-            textBuilder.RegisterAttribute(Names2.HyphenationMode.Code, ApplyHyphenation);
-            textBuilder.RegisterAttribute(Names2.DirectionMode.Code, ApplyDirection);
-            textBuilder.RegisterAttribute(Names2.OutlineMode.Code, ApplyOutline);
+            textBuilder = new TextStyle.StyleBuilder(styles, null, layoutBuilder, fontBuilder, Configuration2.OwnerInput, 72d / Configuration.PixelsPerInch);
+            textBuilder.LineHeightFactor = Configuration2.LineHeight;
+            textBuilder.SetAttributeActivation(Names2.LineHeightConditionality.Id, ApplyLayoutConditionality);
+            textBuilder.SetAttributeActivation(Names2.LineHeightPrecedence.Id, ApplyLayoutPrecedence);
+            textBuilder.SetAttributeActivation(Names2.FlaggedMode.Code, ApplyFlagged);
+            textBuilder.SetAttributeActivation(Names2.AlignmentVariant.Code, ApplyVariant);
+            textBuilder.SetAttributeActivation(Names2.Hyphenate.Id, ApplyHyphenation);
+            textBuilder.SetAttributeActivation(Names2.DirectionMode.Code, ApplyDirection);
+            textBuilder.SetAttributeActivation(Names2.OutlineMode.Code, ApplyOutline);
 
-            if (string.IsNullOrEmpty(Configuration2.Context.DefaultFont))
+            if (string.IsNullOrEmpty(Configuration2.OwnerInput.DefaultFont))
             {
                 // Without a configured default font, Times is the base family.
                 textBuilder.FontDescriptor.Families.Add("Times");
             }
             else
             {
-                textBuilder.FontDescriptor.Families.Add(Configuration2.Context.DefaultFont);
+                textBuilder.FontDescriptor.Families.Add(Configuration2.OwnerInput.DefaultFont);
             }
 
-            textBuilder.Paint = Names2.Publisher.Cultures.GetCulture("en", CharacterCode.Latin, "US");
-            textBuilder.FontSize = Configuration2.Context.DefaultFontSize;
+            textBuilder.Paint = Names2.Publisher.Locales.Find("en", GlyphCode.Latin, "US");
+            textBuilder.FontSize = Configuration2.OwnerInput.DefaultFontSize;
             textBuilder.ExplicitLength = double.NaN;
             textBuilder.FontDescriptor.Size = 100;
             textBuilder.FontDescriptor.Style = Dalronia.Fonts.FontStyle.Normal;
@@ -2988,7 +2993,7 @@ namespace Dalronia.Xml.Layout.Formatting
             textBuilder.Variant = TextAlignment2.Default2;
             // The default line height is the normal-line-height factor times the default font
             // size. For example, 1.2 × 12 = 14.4.
-            textBuilder.LayoutData.Data.Set(Configuration2.NormalLineHeight * Configuration2.Context.DefaultFontSize, true, true, true, 1);
+            textBuilder.LayoutData.Data.Set(Configuration2.LineHeight * Configuration2.OwnerInput.DefaultFontSize, true, true, true, 1);
 
             textSource = textBuilder.Create();
 
@@ -3019,30 +3024,30 @@ namespace Dalronia.Xml.Layout.Formatting
             // Border
             var borderSet = new Set<Dalronia.Formatting.Border>();
             borderSet.Add(Dalronia.Formatting.Border.Empty);
-            var mediumWidth = Configuration2.MediumBorderWidth;
+            var mediumWidth = Configuration2.BorderMedium;
             var borderBuilders = new SideMap<Dalronia.Formatting.Border.BorderBuilder>(
                 new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth),
                 new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth),
                 new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth),
                 new Dalronia.Formatting.Border.BorderBuilder(borderSet, mediumWidth));
             Borders = new Dalronia.Formatting.Border.BorderParser(borderBuilders);
-            Borders.thinLength = Configuration2.ThinBorderWidth;
-            Borders.mediumLength = Configuration2.MediumBorderWidth;
-            Borders.thickLength = Configuration2.ThickBorderWidth;
+            Borders.thinLength = Configuration2.BorderThin;
+            Borders.mediumLength = Configuration2.BorderMedium;
+            Borders.thickLength = Configuration2.BorderThick;
 
             // The style builder's default is its own first creation, with padding enabled at level
             // 0.
             StyleBuilder = new Border2.ElementStyleBuilder(null, null, null, null);
-            StyleBuilder.Enable(Region2.Padding, 0);
-            StyleBuilder.SetDefault(StyleBuilder.Create());
+            StyleBuilder.SetOrigin(Region2.Padding, 0);
+            StyleBuilder.SetBaseStyle(StyleBuilder.Create());
         }
 
         public override TextLayoutBuilder CreateMetrics()
         {
             var metrics = base.CreateMetrics();
 
-            var cantBreakBefore = Configuration2.UnicodeCantBreakBefore;
-            var cantBreakAfter = Configuration2.UnicodeCantBreakAfter;
+            var cantBreakBefore = Configuration2.CantBreakBefore;
+            var cantBreakAfter = Configuration2.CantBreakAfter;
 
             // The mapping table is created only if at least one list is non-empty.
             if (!string.IsNullOrEmpty(cantBreakBefore) || !string.IsNullOrEmpty(cantBreakAfter))
