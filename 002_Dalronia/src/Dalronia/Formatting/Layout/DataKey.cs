@@ -29,6 +29,13 @@ namespace Dalronia.Formatting.Layout {
         }
 
         /// <summary>
+        /// A copy of a layout element (CellLayout's copy constructor) takes the data of the
+        /// inheritable keys; the value of the transient key is cloned, not shared.
+        /// </summary>
+        internal bool IsCopied { get { return Inheritable; } }
+        internal bool IsCloneable { get { return Transient; } }
+
+        /// <summary>
         /// ReferenceEquals on the types demands an exact match. Keys that share a token but differ
         /// in T never compare equal.
         /// </summary>
@@ -102,13 +109,23 @@ namespace Dalronia.Formatting.Layout {
         internal static readonly Key<Alignment> LineAlignment = new Key<Alignment>(ElementProperty.LineAlignment, false, false);
         internal static readonly Key<RangeUtil> Tabs = new Key<RangeUtil>(ElementProperty.Tabs, false, false);
         internal static readonly Key<int> Columns = new Key<int>(ElementProperty.Columns, false, false);
-        internal static readonly Key<PageNumber> Scale = new Key<PageNumber>(ElementProperty.Scale, true, false);
+        internal static readonly Key<Dalronia.Publisher.PageNumber> Scale = new Key<Dalronia.Publisher.PageNumber>(ElementProperty.Scale, true, false);
         internal static readonly Key<CellLayout.Behavior2> Clip = new Key<CellLayout.Behavior2>(ElementProperty.Clip, false, false);
         internal static readonly Key<CellLayout> Owner = new Key<CellLayout>(ElementProperty.Owner, false, false);
         public static readonly Key<double> Height =
             new Key<double>(ElementProperty.Height, true, false);
         public static readonly Key<double> Leading =
             new Key<double>(ElementProperty.Leading, false, false);
+        public static readonly Key<Dalronia.Formatting.Contents.Positions.Position> StartPosition =
+            new Key<Dalronia.Formatting.Contents.Positions.Position>(ElementProperty.StartPosition, false, false);
+        public static readonly Key<double> MaxExtentKey = new Key<double>(ElementProperty.MaxExtent, false, false);
+        public static readonly Key<bool> Measured = new Key<bool>(ElementProperty.Measured, false, false);
+        public static readonly Key<bool> OverflowFlag = new Key<bool>(ElementProperty.Overflow, false, false);
+        public static readonly Key<double> ZoomFactor = new Key<double>(ElementProperty.Zoom, true, false);
+        internal static readonly Key<RangeUtil> n3C9C = new Key<RangeUtil>(ElementProperty.LineSpacing, false, false);
+        internal static readonly Key<RangeUtil> SpaceSpacing = new Key<RangeUtil>(ElementProperty.SpaceSpacing, true, false);
+        internal static readonly Key<RangeUtil> HyphenSpacing = new Key<RangeUtil>(ElementProperty.HyphenSpacing, true, false);
+        internal static readonly Key<double> HorizontalScale = new Key<double>(ElementProperty.HorizontalScale, true, false);
 
         /// <summary>
         /// The names the layout reads some keys by (CellProperty is this table under another name):
@@ -132,6 +149,8 @@ namespace Dalronia.Formatting.Layout {
         public static readonly Key<ChainedDictionary<int, List<CellLayout.ContentSlot>>> ContentSlots = LinesByRow;
         internal static readonly Key<Coordinate> n9037 = Extent;
         internal static readonly Key<Alignment> AlignmentKey = TextAlignment;
+        public static readonly Key<Dalronia.Text.TextBuffer> Buffer = TextStyle;
+        internal static readonly Key<Dalronia.Publisher.PageNumber> PageNumber = Scale;
 
         /// <summary>
         /// T gives the value type, and the closed generic type is part of the key's identity.

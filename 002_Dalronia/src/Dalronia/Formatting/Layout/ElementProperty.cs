@@ -34,6 +34,15 @@ namespace Dalronia.Formatting.Layout
         Clip,
         Owner,
         Height,
-        Leading
+        Leading,
+        StartPosition,
+        MaxExtent,
+        Measured,
+        Overflow,
+        Zoom,
+        LineSpacing,
+        SpaceSpacing,
+        HyphenSpacing,
+        HorizontalScale
     }
 }

@@ -11,6 +11,7 @@ namespace Dalronia.Formatting.Layout
 	using Sentinels = Dalronia.TextData;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	using TextSpan = Dalronia.Text.TextSpan;
+	using WidthMode = Dalronia.Formatting.FormatOption;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         protected void DistributeWidth(TableContent table, List<TableContent.TableCell> cellParameterList,

@@ -20,6 +20,7 @@ namespace Dalronia.Formatting.Layout
 	using Sentinels = Dalronia.TextData;
 	using ArrangeRequest = Dalronia.Formatting.EdgeValues;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
+	using WidthMode = Dalronia.Formatting.FormatOption;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         private const TextOptions LabelResetMask = (TextOptions)0x78;

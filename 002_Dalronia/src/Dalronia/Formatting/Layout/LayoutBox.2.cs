@@ -12,6 +12,7 @@ namespace Dalronia.Formatting.Layout
 	using Dalronia.Formatting;
 
 
+	using WidthMode = Dalronia.Formatting.FormatOption;
 	internal partial class LayoutBox: FormatNode.AreaBase
 	{
 		public ArrangeResult Arrange2(ContextState context, ContentPosition start, ContentPosition end) {

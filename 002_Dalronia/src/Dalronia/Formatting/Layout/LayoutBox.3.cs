@@ -20,6 +20,7 @@ namespace Dalronia.Formatting.Layout
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Sides = Dalronia.SideHelper;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using Geometry = Dalronia.TextData;
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{
 		[Buffer]
@@ -247,13 +248,13 @@ namespace Dalronia.Formatting.Layout
 
 			// Entries with a negative hash are skipped. Only copyable keys are copied, and
 			// cloneable values are cloned, so edits to the copy do not reach the original.
-			foreach (TagMap<DataKeys, object>.Slot rec in other.attachedData.Entries)
-				if (rec.Hash >= 0 && rec.Key.IsCopyable)
+			foreach (TagMap<DataKeys, object>.Entry rec in other.attachedData.Entries)
+				if (rec.HashCode >= 0 && rec.Key.IsCopyable)
 				{
 					if (rec.Key.IsCloneable)
-						attachedData.Add(rec.Hash, rec.Key, rec.value == null ? null : ((ICloneable)rec.value).Clone());
+						attachedData.AddEntry(rec.HashCode, rec.Key, rec.value == null ? null : ((ICloneable)rec.value).Clone());
 					else
-						attachedData.Add(rec.Hash, rec.Key, rec.value);
+						attachedData.AddEntry(rec.HashCode, rec.Key, rec.value);
 				}
 		}
 
@@ -413,7 +414,7 @@ namespace Dalronia.Formatting.Layout
 		protected void ClearData([Buffer] DataKeys key)
 		{
 			int r = attachedData.GetHashCode(key);
-			int v = attachedData.Find(key, r);
+			int v = attachedData.FindEntry(key, r);
 			if (v != -1)
 				attachedData.Entries[v].value = null;
 		}
@@ -425,7 +426,7 @@ namespace Dalronia.Formatting.Layout
 		public T GetData<T>([Buffer] DataKeys.Key<T> key, [Include] T defaultValue)
 		{
 			int r = attachedData.GetHashCode(key);
-			int v = attachedData.Find(key, r);
+			int v = attachedData.FindEntry(key, r);
 			if (v == -1)
 				return defaultValue;
 			else
@@ -436,7 +437,7 @@ namespace Dalronia.Formatting.Layout
 		protected T? GetNullableData<T>([Buffer] DataKeys.Key<T> key) where T : struct
 		{
 			int r = attachedData.GetHashCode(key);
-			int v = attachedData.Find(key, r);
+			int v = attachedData.FindEntry(key, r);
 			// A stored null gives a null result rather than an exception.
 			if (v == -1)
 				return null;
@@ -447,9 +448,9 @@ namespace Dalronia.Formatting.Layout
 		public void SetData<T>([Buffer] DataKeys.Key<T> key, [Include] T value)
 		{
 			int r = attachedData.GetHashCode(key);
-			int v = attachedData.Find(key, r);
+			int v = attachedData.FindEntry(key, r);
 			if (v == -1)
-				attachedData.Add(r, key, value);
+				attachedData.AddEntry(r, key, value);
 			else
 				attachedData.Entries[v].value = value;
 		}
@@ -457,10 +458,10 @@ namespace Dalronia.Formatting.Layout
 		protected void SetNullableData<T>([Buffer] DataKeys.Key<T> key, [Include] T? value) where T : struct
 		{
 			int r = attachedData.GetHashCode(key);
-			int v = attachedData.Find(key, r);
+			int v = attachedData.FindEntry(key, r);
 			// A null value is stored as a null object, so the slot stays present.
 			if (v == -1)
-				attachedData.Add(r, key, value.HasValue? value.Value : (object)null);
+				attachedData.AddEntry(r, key, value.HasValue? value.Value : (object)null);
 			else
 				attachedData.Entries[v].value = value.HasValue? value.Value : (object)null;
 		}

@@ -5,6 +5,7 @@ namespace Dalronia.Formatting.Layout {
 	using Measure = Dalronia.SideHelper;
 	using ArrangeRequest = Dalronia.Formatting.EdgeValues;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
+	using WidthMode = Dalronia.Formatting.FormatOption;
     internal partial class LayoutBox : FormatNode.AreaBase {
 
         #region Tree 

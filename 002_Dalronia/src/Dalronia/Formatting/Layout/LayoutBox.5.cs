@@ -13,6 +13,8 @@ namespace Dalronia.Formatting.Layout
 	using Measure = Dalronia.SideHelper;
 	using ArrangeRequest = Dalronia.Formatting.EdgeValues;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using WidthMode = Dalronia.Formatting.FormatOption;
+	using Geometry = Dalronia.TextData;
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{
 		protected virtual void ArrangeImage()

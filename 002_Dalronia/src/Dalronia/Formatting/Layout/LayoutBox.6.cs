@@ -12,19 +12,20 @@ namespace Dalronia.Formatting.Layout
     using NodeKind = Dalronia.Formatting.Layout.ContentKind;
     using CellSection = Dalronia.Formatting.Contents.Alignment2;
 
+	using WidthMode = Dalronia.Formatting.FormatOption;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         #region Properties
 
-        public System.Nullable<Dalronia.Publisher.Number> ItemNumber
+        public System.Nullable<Dalronia.Publisher.PageNumber> ItemNumber
         {
             get
             {
-                return this.GetNullableData<Dalronia.Publisher.Number>(DataKeys.ItemNumber);
+                return this.GetNullableData<Dalronia.Publisher.PageNumber>(DataKeys.ItemNumber);
             }
             set
             {
-                this.SetNullableData<Dalronia.Publisher.Number>(DataKeys.ItemNumber, value);
+                this.SetNullableData<Dalronia.Publisher.PageNumber>(DataKeys.ItemNumber, value);
             }
         }
 

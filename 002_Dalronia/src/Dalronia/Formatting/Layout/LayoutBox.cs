@@ -17,6 +17,7 @@ namespace Dalronia.Formatting.Layout
 	using ArrangeContext = Dalronia.Formatting.ContextState;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using WidthMode = Dalronia.Formatting.FormatOption;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         public const Side NoPosition = (Side)(-1);
