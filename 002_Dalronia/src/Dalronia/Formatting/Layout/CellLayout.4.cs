@@ -13,14 +13,14 @@ namespace Dalronia.Formatting.Layout {
 		/// <param name="yf">Calculateur de position pour les lignes.</param>
 		/// <param name="p">Abscisse et ordonnée calculée de la position d'origine du tableau.</param>
 		private void PaintSpanBorders(TableContent.Cell Elem, int k, CellGrid yf, Position p) {
-			// Every access below reads row Elem.Top + k, so Elem.Top + k must lie inside RowDefs,
-			// Cells and Metrics.Stops, and Elem.Column + Elem.Width must lie inside
+			// Every access below reads row Elem.Row + k, so Elem.Row + k must lie inside RowDefs,
+			// Cells and Metrics.Stops, and Elem.Column + Elem.ColSpan must lie inside
 			// Metrics.Samples.
 			TableContent grid = (TableContent)Content2.Children2;
 			if (Elem.Height == 1) {
 				// A row whose Stamp flag is false gets no border lines at all; the method returns
 				// before allocating anything.
-				if (!grid.RowDefs[Elem.Top + k].Stamp) return; // Ligne sans estampille
+				if (!grid.RowDefs[Elem.Row + k].Stamp) return; // Ligne sans estampille
 				// Une seule ligne dans la hauteur
 				BorderCell[,] cells = new BorderCell[2, 2]; // Cellules de stockage
 				double h;	// Ordonnées des lignes
@@ -30,35 +30,35 @@ namespace Dalronia.Formatting.Layout {
 				// width and the row's first stop, then back by half the border's own length, so a
 				// 2-wide border sits centred on its edge.
 				h = p.Y;
-				Border b = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Top];
+				Border b = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Top];
 				if (!object.ReferenceEquals(b, Border.Empty)) {
-					h -= grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
-					h -= grid.Metrics.Stops[Elem.Top + k].First;
+					h -= grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
+					h -= grid.Metrics.Stops[Elem.Row + k].First;
 					h += b.Length / 2;
 					pr = new BorderDrawing.BorderEdge(b, 0, Edge.Top, Span, Edge.Top);
-				} else if (Elem.Top + k == 0) {
-					h += grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
+				} else if (Elem.Row + k == 0) {
+					h += grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
 					if (grid.FrameBorders[Edge.Top] != null)
 						h += grid.FrameBorders[Edge.Top].Length / 2;
 				}
-				// Only the height of Elem.Top is subtracted here, which suffices because this
+				// Only the height of Elem.Row is subtracted here, which suffices because this
 				// branch is reached only when Elem.Height is 1.
-				double pos2 = p.Y - yf.GetHeight(Elem.Top); // Ordonnée suivante
-				b0 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Bottom];
+				double pos2 = p.Y - yf.GetHeight(Elem.Row); // Ordonnée suivante
+				b0 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Bottom];
 				BorderDrawing.BorderEdge pr2 = null;
 				if (!object.ReferenceEquals(b0, Border.Empty)) {
 					// The row just before SelectedIndex adds the full stamp border width instead
 					// of half, since no neighbour row shares that border.
-					if (Elem.Top + k == grid.Metrics.SelectedIndex - 1) {
-						pos2 += grid.RowDefs[Elem.Top + k].StampBorderWidth;
+					if (Elem.Row + k == grid.Metrics.SelectedIndex - 1) {
+						pos2 += grid.RowDefs[Elem.Row + k].StampBorderWidth;
 					} else {
-						pos2 += grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
+						pos2 += grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
 					}
-					pos2 += grid.Metrics.Stops[Elem.Top + k].Second;
+					pos2 += grid.Metrics.Stops[Elem.Row + k].Second;
 					pos2 -= b0.Length / 2;
 					pr2 = new BorderDrawing.BorderEdge(b0, 0, Edge.Bottom, Span, Edge.Bottom);
-				} else if (Elem.Top + k + Elem.Height == grid.Metrics.SelectedIndex) {
-					pos2 -= grid.RowDefs[Elem.Top + k + Elem.Height - 1].StampBorderWidth / 2;
+				} else if (Elem.Row + k + Elem.Height == grid.Metrics.SelectedIndex) {
+					pos2 -= grid.RowDefs[Elem.Row + k + Elem.Height - 1].StampBorderWidth / 2;
 					if (grid.FrameBorders[Edge.Bottom] != null)
 						pos2 -= grid.FrameBorders[Edge.Bottom].Length / 2;
 				}
@@ -66,27 +66,27 @@ namespace Dalronia.Formatting.Layout {
 				// The first column takes the full stamp column width and inner columns take half,
 				// because an inner column shares its separating width with its neighbour.
 				if (Elem.Column == 0) {
-					w += grid.RowDefs[Elem.Top + k].StampColumnWidth;
+					w += grid.RowDefs[Elem.Row + k].StampColumnWidth;
 				} else {
-					w += grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+					w += grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
 				}
 				BorderDrawing.BorderEdge pl = null;
-				Border b1 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Left];
+				Border b1 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Left];
 				if (!object.ReferenceEquals(b1, Border.Empty)) {
 					w += b1.Length / 2;
 					pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
 				}
 				// Samples holds cumulative column abscissas, so Samples[Column + Width] is the
 				// right edge of the span; for Column 1 and Width 2 it reads Samples[3].
-				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.Width]; // 2e abscisse
+				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
 				// This test looks at the span's last column, while the matching tests in the
 				// multi-row branches look only at Elem.Column == grid.Columns - 1.
-				if (Elem.Column + Elem.Width == grid.Columns) {
-					wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth;
+				if (Elem.Column + Elem.ColSpan == grid.Columns) {
+					wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth;
 				} else {
-					wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+					wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
 				}
-				Border b2 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Right];
+				Border b2 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Right];
 				BorderDrawing.BorderEdge pr3 = null;
 				if (!object.ReferenceEquals(b2, Border.Empty)) {
 					wf -= b2.Length / 2;
@@ -109,45 +109,45 @@ namespace Dalronia.Formatting.Layout {
 			BorderCell[,] rectsLast = new BorderCell[2, 2];
 			BorderCell[,] rectsMiddle = new BorderCell[2, 1];
 			// Remplissage première ligne
-			if (grid.RowDefs[Elem.Top + k].Stamp) {
+			if (grid.RowDefs[Elem.Row + k].Stamp) {
 				// Ligne avec estampille
 				double h;	// Ordonnée des lignes
 				h = p.Y;
-				Border b = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Top];
+				Border b = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Top];
 				BorderDrawing.BorderEdge pr = null;
 				if (!object.ReferenceEquals(b, Border.Empty)) {
-					h -= grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
-					h -= grid.Metrics.Stops[Elem.Top + k].First;
+					h -= grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
+					h -= grid.Metrics.Stops[Elem.Row + k].First;
 					h += b.Length / 2;
 					pr = new BorderDrawing.BorderEdge (b, 0, Edge.Top, Span, Edge.Top);
-				} else if (Elem.Top + k == 0) {
-					h += grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
+				} else if (Elem.Row + k == 0) {
+					h += grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
 					if (grid.FrameBorders[Edge.Top] != null)
 						h += grid.FrameBorders[Edge.Top].Length / 2;
 				}
 				double pos2 = p.Y;
 				// This adds the row height where the single-row branch subtracts it, so the first
 				// row's lower ordinate moves the opposite way.
-				pos2 += yf.GetHeight(Elem.Top);
+				pos2 += yf.GetHeight(Elem.Row);
 				double w = p.X;			// Abscisses des colonnes
 				if (Elem.Column == 0) {
-					w += grid.RowDefs[Elem.Top + k].StampColumnWidth;
+					w += grid.RowDefs[Elem.Row + k].StampColumnWidth;
 				} else {
-					w += grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+					w += grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
 				}
 				BorderDrawing.BorderEdge pl = null;
-				Border b1 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Left];
+				Border b1 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Left];
 				if (!object.ReferenceEquals(b1, Border.Empty)) {
 					w += b1.Length / 2;
 					pl = new BorderDrawing.BorderEdge (b1, 0, Edge.Left, Span, Edge.Left);
 				}
-				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.Width]; // 2e abscisse
+				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
 				if (Elem.Column == grid.Columns - 1) {
-					wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth;
+					wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth;
 				} else {
-					wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+					wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
 				}
-				Border b2 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Right];
+				Border b2 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Right];
 				BorderDrawing.BorderEdge pr3 = null;
 				if (!object.ReferenceEquals(b2, Border.Empty)) {
 					wf -= b2.Length / 2;
@@ -161,52 +161,52 @@ namespace Dalronia.Formatting.Layout {
 				rectsFirst[1, 1] = new BorderCell (new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pr3));
 				BorderCell.Paint(rectsFirst, Span, Canvas.EmptyDrawingStyle);
 			}
-			// The last row's flag is read at Elem.Top + k + Elem.Height - 1, but the borders below
-			// are still read from row Elem.Top + k.
-			if (grid.RowDefs[Elem.Top + k + Elem.Height - 1].Stamp) {
+			// The last row's flag is read at Elem.Row + k + Elem.Height - 1, but the borders below
+			// are still read from row Elem.Row + k.
+			if (grid.RowDefs[Elem.Row + k + Elem.Height - 1].Stamp) {
 				// Remplissage dernière ligne
 				double pos2 = p.Y;				// Ordonnée de la position de fin
-				// Heights are summed from Elem.Top up to the row before the last; for Height 3
+				// Heights are summed from Elem.Row up to the row before the last; for Height 3
 				// that takes rows Top and Top + 1.
-				for (int i = Elem.Top; i < Elem.Top + Elem.Height - 1; i++) {
+				for (int i = Elem.Row; i < Elem.Row + Elem.Height - 1; i++) {
 					pos2 -= yf.GetHeight(i);
 				}
-				double h = p.Y - yf.GetHeight(Elem.Top); // Ordonnée des lignes
-				Border b0 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Bottom];
+				double h = p.Y - yf.GetHeight(Elem.Row); // Ordonnée des lignes
+				Border b0 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Bottom];
 				BorderDrawing.BorderEdge pr2 = null;
 				if (!object.ReferenceEquals(b0, Border.Empty)) {
-					if (Elem.Top + k == grid.Metrics.SelectedIndex - 1) {
-						h += grid.RowDefs[Elem.Top + k].StampBorderWidth;
+					if (Elem.Row + k == grid.Metrics.SelectedIndex - 1) {
+						h += grid.RowDefs[Elem.Row + k].StampBorderWidth;
 					} else {
-						h += grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
+						h += grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
 					}
-					h += grid.Metrics.Stops[Elem.Top + k].Second;
+					h += grid.Metrics.Stops[Elem.Row + k].Second;
 					h -= b0.Length / 2;
 					pr2 = new BorderDrawing.BorderEdge (b0, 0, Edge.Bottom, Span, Edge.Bottom);
-				} else if (Elem.Top + k + Elem.Height == grid.Metrics.SelectedIndex) {
-					h -= grid.RowDefs[Elem.Top + k + Elem.Height - 1].StampBorderWidth / 2;
+				} else if (Elem.Row + k + Elem.Height == grid.Metrics.SelectedIndex) {
+					h -= grid.RowDefs[Elem.Row + k + Elem.Height - 1].StampBorderWidth / 2;
 					if (grid.FrameBorders[Edge.Bottom] != null)
 						h -= grid.FrameBorders[Edge.Bottom].Length / 2;
 				}
 				double w = p.X;			// Abscisses des colonnes
 				if (Elem.Column == 0) {
-					w += grid.RowDefs[Elem.Top + k].StampColumnWidth;
+					w += grid.RowDefs[Elem.Row + k].StampColumnWidth;
 				} else {
-					w += grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+					w += grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
 				}
-				Border b1 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Left];
+				Border b1 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Left];
 				BorderDrawing.BorderEdge pl = null;
 				if (!object.ReferenceEquals(b1, Border.Empty)) {
 					w += b1.Length / 2;
 					pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
 				}
-				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.Width]; // 2e abscisse
+				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
 				if (Elem.Column == grid.Columns - 1) {
-					wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth;
+					wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth;
 				} else {
-					wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+					wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
 				}
-				Border b2 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Right];
+				Border b2 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Right];
 				BorderDrawing.BorderEdge pr3 = null;
 				if (!object.ReferenceEquals(b2, Border.Empty)) {
 					wf -= b2.Length / 2;
@@ -222,10 +222,10 @@ namespace Dalronia.Formatting.Layout {
 			}
 			// Remplissage lignes intermédiaires
 			double hf = p.Y;	// Ordonnée des lignes
-			hf += yf.GetHeight(Elem.Top);
+			hf += yf.GetHeight(Elem.Row);
 			// The loop skips both end rows, so it does nothing when Elem.Height is 2; hf gathers
 			// heights row by row, ending one row's range where the next begins.
-			for (int i = Elem.Top + 1; i < Elem.Top + Elem.Height - 1; i++) {
+			for (int i = Elem.Row + 1; i < Elem.Row + Elem.Height - 1; i++) {
 				double posh = hf;	// Valeur haute de la hauteur traitée
 				double pos2 = hf + yf.GetHeight(i);  // Valeur basse de la hauteur traitée
 				// Each middle row is tested for its own Stamp flag, so a run of rows can show gaps
@@ -243,7 +243,7 @@ namespace Dalronia.Formatting.Layout {
 						w += b1.Length / 2;
 						pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
 					}
-					double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.Width]; // 2e abscisse
+					double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
 					if (Elem.Column == grid.Columns - 1) {
 						wf -= grid.RowDefs[i + k].StampColumnWidth;
 					} else {
@@ -280,8 +280,8 @@ namespace Dalronia.Formatting.Layout {
 			TableContent grid = (TableContent)Content2.Children2;
 			// A null cell at that position is skipped as well, because every later line reads its
 			// Borders.
-			if (!grid.RowDefs[Elem.Top + k].Stamp
-			 || grid.Cells[Elem.Top + k, Elem.Column] == null) {
+			if (!grid.RowDefs[Elem.Row + k].Stamp
+			 || grid.Cells[Elem.Row + k, Elem.Column] == null) {
 				return;	// Ligne sans estampille
 			}
 			// Remplissage cellule
@@ -290,8 +290,8 @@ namespace Dalronia.Formatting.Layout {
 			h = p.Y;
 			// Unlike the spanned case, the half stamp width is always taken off here, whether or
 			// not a top border is present.
-			h -= grid.RowDefs[Elem.Top + k].StampBorderWidth / 2;
-			Border b = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Top];
+			h -= grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
+			Border b = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Top];
 			BorderDrawing.BorderEdge pr = null;
 			if (!object.ReferenceEquals(b, Border.Empty)) {
 				h -= b.Length / 2;
@@ -300,11 +300,11 @@ namespace Dalronia.Formatting.Layout {
 			double pos2 = p.Y;	// Ordonnée suivante
 			// Summing all Elem.Height rows gives the cell's full vertical extent; for row heights
 			// 10 and 12 pos2 is p.Y - 22.
-			for (int i = Elem.Top; i < Elem.Top + Elem.Height; i++) {
+			for (int i = Elem.Row; i < Elem.Row + Elem.Height; i++) {
 				pos2 -= yf.GetHeight(i);
 			}
-			pos2 += grid.RowDefs[Elem.Top + k + Elem.Height - 1].StampBorderWidth / 2;
-			b = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Bottom];
+			pos2 += grid.RowDefs[Elem.Row + k + Elem.Height - 1].StampBorderWidth / 2;
+			b = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Bottom];
 			BorderDrawing.BorderEdge pr2 = null;
 			if (!object.ReferenceEquals(b, Border.Empty)) {
 				pos2 += b.Length / 2;
@@ -314,23 +314,23 @@ namespace Dalronia.Formatting.Layout {
 			// the spanned case.
 			double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
 			if (Elem.Column == 0) {
-				w += grid.RowDefs[Elem.Top + k].StampColumnWidth;
+				w += grid.RowDefs[Elem.Row + k].StampColumnWidth;
 				// The first column also clears the whole width of the frame's left border, not
 				// just half of it.
 				if (grid.FrameBorders[Edge.Left] != null)
 					w += grid.FrameBorders[Edge.Left].Length;
 			} else {
-				w += grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
+				w += grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
 			}
 			BorderDrawing.BorderEdge pl = null;
-			Border b1 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Left];
+			Border b1 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Left];
 			if (!object.ReferenceEquals(b1, Border.Empty)) {
 				w += b1.Length / 2;
 				pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
 			}
-			double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.Width]; // 2e abscisse
-			wf -= grid.RowDefs[Elem.Top + k].StampColumnWidth / 2;
-			Border b2 = grid.Cells[Elem.Top + k, Elem.Column].Borders[Edge.Right];
+			double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
+			wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
+			Border b2 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Right];
 			BorderDrawing.BorderEdge pr3 = null;
 			if (!object.ReferenceEquals(b2, Border.Empty)) {
 				wf -= b2.Length / 2;

@@ -21,6 +21,7 @@ namespace Dalronia.Formatting.Layout
 	using ArrangeRequest = Dalronia.Formatting.EdgeValues;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
 	using WidthMode = Dalronia.Formatting.FormatOption;
+	using RangeItem = Dalronia.Interval;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         private const TextOptions LabelResetMask = (TextOptions)0x78;
@@ -695,7 +696,7 @@ namespace Dalronia.Formatting.Layout
         {
             public PageContext Outline;
             public ArrangeRequest Reference;
-            public RangeList<LayoutState.RowPlan> Segments;
+            public IMutableSideValues<LayoutState.RowPlan> Segments;
             public bool IsLocked;
             public bool IsCollapsed;
 

@@ -6,6 +6,7 @@ namespace Dalronia.Formatting.Layout {
 	using ArrangeRequest = Dalronia.Formatting.EdgeValues;
 	using ArrangeContext = Dalronia.Formatting.ContextState;
 	using WidthMode = Dalronia.Formatting.FormatOption;
+	using RangeItem = Dalronia.Interval;
     internal partial class LayoutBox : FormatNode.AreaBase {
 
         #region Tree 
@@ -749,7 +750,7 @@ namespace Dalronia.Formatting.Layout {
             return clone;
         }
 
-        protected virtual void ApplyConstraints(LayoutState state, RangeList<RangeItem> constraints) {
+        protected virtual void ApplyConstraints(LayoutState state, IMutableSideValues<RangeItem> constraints) {
 
             // Min/max constraints are divided by the segment's MinHeight to get scale factors.
             // Locked states share one factor on both axes, using the smaller candidate, so the
@@ -844,7 +845,7 @@ namespace Dalronia.Formatting.Layout {
                     Measure.Along(current.Edges.Start, current.Offsets[current.Edges.Start])
                     + Measure.Along(blockParent.Edges.Before, blockParent.Offsets[blockParent.Edges.Before]);
         }
-        private void ResolveAutoSize(RangeList<RangeItem> constraints, ArrangeContext context) {
+        private void ResolveAutoSize(IMutableSideValues<RangeItem> constraints, ArrangeContext context) {
             // For deferred boxes, only the NaN (auto) constraints are filled from a layout done
             // without bounds. Explicit values are kept.
             if (Style.IsDeferred) {

@@ -18,6 +18,7 @@ namespace Dalronia.Formatting.Layout
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	using WidthMode = Dalronia.Formatting.FormatOption;
+	using RangeItem = Dalronia.Interval;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         public const Side NoPosition = (Side)(-1);
@@ -63,7 +64,7 @@ namespace Dalronia.Formatting.Layout
                 throw new InvalidOperationException();
             }
             Direction direction = Parent.Edges;
-            RangeList<RangeItem> constraints = Constraints;
+            IMutableSideValues<RangeItem> constraints = Constraints;
             // Borders on both inline sides are trimmed before the constraints are read, so the
             // extent below is measured without them.
             Offsets.TrimBorder(context, direction.Start);
@@ -192,7 +193,7 @@ namespace Dalronia.Formatting.Layout
             return 0d;
         }
 
-        protected virtual void ApplyParentAlignment(ArrangeContext context, RangeList<RangeItem> constraints)
+        protected virtual void ApplyParentAlignment(ArrangeContext context, IMutableSideValues<RangeItem> constraints)
         {
             // With no root stage, only terminal boxes align, and they do so against their
             // constraint's context.
@@ -253,7 +254,7 @@ namespace Dalronia.Formatting.Layout
             // subtracted from the size limits.
             BaseOffset = position.Offset;
             IsDeferred = !position.IsAtStart;
-            RangeList<RangeItem> constraints = null;
+            IMutableSideValues<RangeItem> constraints = null;
             int firstPoint = -1;
             bool wasSuspended = context.document.Suspended;
             Side side = NoPosition;
@@ -678,7 +679,7 @@ namespace Dalronia.Formatting.Layout
             {
                 local.currentElement = context.currentElement.Clone();
             }
-            RangeList<RangeItem> constraints = Constraints;
+            IMutableSideValues<RangeItem> constraints = Constraints;
             if (Style.Kind == Dalronia.Formatting.Layout.ContentKind.Container)
             {
                 ApplyWidthLimits(constraints);
