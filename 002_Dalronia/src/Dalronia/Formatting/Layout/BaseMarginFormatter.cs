@@ -130,5 +130,20 @@ namespace Dalronia.Formatting.Layout
             get { return Kind; }
         }
 
+        /// <summary>The kind under the name the block formatters read it by.</summary>
+        public ElementKind Category
+        {
+            get { return Kind; }
+        }
+
+        /// <summary>
+        /// An anonymous element (kind Undefined, made around loose content) is passed over when
+        /// the layout looks for the container that holds a position.
+        /// </summary>
+        public bool IsTransparent
+        {
+            get { return Kind == ElementKind.Undefined; }
+        }
+
     }
 }

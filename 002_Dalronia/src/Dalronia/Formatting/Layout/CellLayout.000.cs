@@ -589,11 +589,11 @@ namespace Dalronia.Formatting.Layout {
                     // so Max wins when Min is greater than Max.
                     if (double.IsNaN(axes[side].Value) && (!double.IsNaN(offsets.SizeAt(side)))) {
                         double size = Extents.baseValues.SizeAt(side);
-                        if (size < axes[side].Min) {
-                            size = axes[side].Min;
+                        if (size < axes[side].Minimum) {
+                            size = axes[side].Minimum;
                         }
-                        if (size > axes[side].Max) {
-                            size = axes[side].Max;
+                        if (size > axes[side].Maximum) {
+                            size = axes[side].Maximum;
                         }
                         axes[side].Value = size;
                     }
@@ -604,12 +604,12 @@ namespace Dalronia.Formatting.Layout {
                 if (!double.IsNaN(axes[Span.End].Value)) {
                     Extents[sizeSide] = axes[Span.End].Value - Extents[Axes.Opposite(sizeSide)];
                     state.currentRun[sizeSide] = axes[Span.End].Value - state.currentRun[Axes.Opposite(sizeSide)];
-                } else if (Extents.baseValues.SizeAt(sizeSide) > axes[Span.End].Max) {
-                    Extents[sizeSide] = axes[Span.End].Max - Extents[Axes.Opposite(sizeSide)];
-                    state.currentRun[sizeSide] = axes[Span.End].Max - state.currentRun[Axes.Opposite(sizeSide)];
-                } else if (Extents.baseValues.SizeAt(sizeSide) < axes[Span.End].Min) {
-                    Extents[sizeSide] = axes[Span.End].Min - Extents[Axes.Opposite(sizeSide)];
-                    state.currentRun[sizeSide] = axes[Span.End].Min - state.currentRun[Axes.Opposite(sizeSide)];
+                } else if (Extents.baseValues.SizeAt(sizeSide) > axes[Span.End].Maximum) {
+                    Extents[sizeSide] = axes[Span.End].Maximum - Extents[Axes.Opposite(sizeSide)];
+                    state.currentRun[sizeSide] = axes[Span.End].Maximum - state.currentRun[Axes.Opposite(sizeSide)];
+                } else if (Extents.baseValues.SizeAt(sizeSide) < axes[Span.End].Minimum) {
+                    Extents[sizeSide] = axes[Span.End].Minimum - Extents[Axes.Opposite(sizeSide)];
+                    state.currentRun[sizeSide] = axes[Span.End].Minimum - state.currentRun[Axes.Opposite(sizeSide)];
                 }
 
                 state.Kind.Begin(this, Span.After);
@@ -657,18 +657,18 @@ namespace Dalronia.Formatting.Layout {
                 SideMap<Interval> values = this.GetData<SideMap<Interval>>(DataKey.AxisValues, null);
                 if (values == null) {
                     // Anchor offsets are built on first read and cached in the keyed store.
-                    this.SetData<SideMap<Interval>>(DataKey.AxisValues, (values = GetAnchorOffsets()));
+                    this.SetData<SideMap<Interval>>(DataKey.AxisValues, (values = (SideMap<Interval>)GetAnchorOffsets()));
                 }
                 return values;
             }
             set { this.SetData<SideMap<Interval>>(DataKey.AxisValues, value); }
         }
 
-        public virtual SideMap<Interval> GetAnchorOffsets() {
+        public virtual IMutableSideValues<Interval> GetAnchorOffsets() {
             return new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
         }
 
-        public virtual Position? Anchor {
+        public virtual Position? ExplicitOrigin {
             get { return this.GetNullableData<Position>(DataKey.Anchor); }
             set { this.SetNullableData<Position>(DataKey.Anchor, value); }
         }

@@ -137,7 +137,7 @@ namespace Dalronia.Formatting.Layout
                     this.ChildSegments.Add(section);
                     
                     state.Kind.Begin(section, this.Span.Block);
-                    section.BeginLayout(state);
+                    section.ProcessPendingSlots(state);
                     
                     var cut2 = section.ProcessSegments(state, position, limit, false);
                     
@@ -166,7 +166,7 @@ namespace Dalronia.Formatting.Layout
                             // The next layout call resumes from the first child of the chosen
                             // segment. If that child is dirty the resume is cleared again below,
                             // and only the child index is kept.
-                            position.Resume = finish.ChildSegments.items[0].GetResumePosition(state);
+                            position.Resume = finish.ChildSegments.items[0].GetPosition(state);
                             
                             position.ChildIndex = position.Children.IndexOf(position.Resume.Element);
                             
@@ -1119,7 +1119,7 @@ public class PendingEntry
 
 	                if (double.IsNaN(tmp))
 	                {
-	                    tmp = Limits.Lower;
+	                    tmp = Limits.Minimum;
 	                }
 
 	                return tmp;

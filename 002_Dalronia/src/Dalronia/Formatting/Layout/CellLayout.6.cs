@@ -495,7 +495,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         CellLayout r1 = inner.Kind.SelectSegment();
                         if (r1 != null)
-                            position.Apply(r1.n8FE6(state));
+                            position.Apply(r1.GetPosition(state));
                     }
 
 

@@ -52,11 +52,11 @@ namespace Dalronia.Formatting.Layout
 		{
 			get
 			{
-				return this.GetValue<PageNumber>(DataKey.PageNumber);
+				return this.GetNullableData<PageNumber>(DataKey.PageNumber);
 			}
 			set
 			{
-				this.SetValue<PageNumber>(DataKey.PageNumber, value);
+				this.SetNullableData<PageNumber>(DataKey.PageNumber, value);
 			}
 		}
 

@@ -561,7 +561,7 @@ namespace Dalronia.Formatting.Layout
 
         /// <summary>
         /// Collects depth first, children before their parent, for Page and Row kinds. Only cells
-        /// with the n60D1 option set are added.
+        /// with a linked target (Options.Target) are added.
         /// </summary>
         protected void CollectRenderable(List<CellLayout> result)
         {
@@ -573,7 +573,7 @@ namespace Dalronia.Formatting.Layout
                     child.CollectRenderable(result);
                 }
             }
-            if (Content2 != null && Content2.Options.n60D1 != null)
+            if (Content2 != null && Content2.Options.Target != null)
             {
                 result.Add(this);
             }
@@ -966,13 +966,13 @@ namespace Dalronia.Formatting.Layout
                     }
                     foreach (CellLayout item in renderables)
                     {
-                        item.n8F9D(state);
+                        item.ArrangeLinkedContent(state);
                     }
                 }
 
-                if (Content2 != null && Content2.Options.n60D1 != null)
+                if (Content2 != null && Content2.Options.Target != null)
                 {
-                    n8F9D(state);
+                    ArrangeLinkedContent(state);
                 }
             }
 

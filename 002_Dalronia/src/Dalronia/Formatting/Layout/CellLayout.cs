@@ -9,6 +9,7 @@ using Dalronia.Xml;
 namespace Dalronia.Formatting.Layout
 {
 	using Edge = Dalronia.Side;
+	using Axes = Dalronia.SideHelper;
 	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using Span = Dalronia.Formatting.Layout.Direction;
@@ -521,8 +522,8 @@ namespace Dalronia.Formatting.Layout
                 }
 
                 double partHeight;
-                // partHeight is -1 when no child edge is available or the cell's n610B is not 0.
-                if (element.Cell.n610B == 0)
+                // partHeight is -1 when no child edge is available or the cell's VerticalAlign is not 0.
+                if (element.Cell.VerticalAlign == 0)
                 {
                     partHeight = element2.GetChildEdge(Span.n2476);
                     if (Double.IsNaN(partHeight))

@@ -86,7 +86,7 @@ namespace Dalronia.Formatting.Layout {
             false);
         public static readonly Key<Highlight2> Spacing = new Key<Highlight2>(ElementProperty.Spacing, false,
             false);
-        public static readonly Key<Dalronia.Formatting.Contents.Positions.Position> Anchor = new Key<Dalronia.Formatting.Contents.Positions.Position>(ElementProperty.Anchor, false,
+        public static readonly Key<Dalronia.Vector> Anchor = new Key<Dalronia.Vector>(ElementProperty.Anchor, false,
             false);
         internal static readonly Key<Alignment> TextAlignment = new Key<Alignment>(ElementProperty.
             TextAlignment, false, false);

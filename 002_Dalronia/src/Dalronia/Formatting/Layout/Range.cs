@@ -115,6 +115,11 @@ namespace Dalronia.Formatting.Layout
 			PrependLength(length, false);
 		}
 
+		public void n2483(double length, bool conditional)
+		{
+			PrependLength(length, conditional);
+		}
+
 		public void Set(Range source, bool reversed)
 		{
 			CopyFrom(source, reversed);

@@ -677,7 +677,7 @@ namespace Dalronia.Formatting.Layout
       CellLayout cell = null;
       while (r.Key != null)
       {
-        cell = horizontal ? ((CellLayout)r.Key).CreateChild(r) : ((CellLayout)r.Key).SplitChild(r);
+        cell = horizontal ? ((CellLayout)r.Key).CreateChild(r) : ((CellLayout)r.Key).CreateContinuation(r);
 
         // The parent is cut at the start of the stage being entered.
         Track parent = (r.FromStage ?? r.ToStage).Parent;
@@ -801,6 +801,19 @@ namespace Dalronia.Formatting.Layout
         RootStage.Propagate(RootStage.OwnSide, new Dalronia.Arabic.ValueSidePair<bool>(true, true, RootStage.OwnSide), new Range(), offset);
       }
     }
+
+    /// <summary>
+    /// The names the cell layout and the block formatters read these members by (the box
+    /// layout's Solver has them as RootStage, Locked, Complete, GetPathLength, ResolveLane and
+    /// GetProfile): the outermost stage is the area the content is placed in.
+    /// </summary>
+    internal Track n0BBF { get { return RootStage; } }
+    internal Track Area { get { return RootStage; } }
+    internal bool CanBreak { get { return Flagged; } }
+    internal bool ForcedBreak { get { return StopRequested; } set { StopRequested = value; } }
+    public double n608D(double offset) { return MeasureLength(offset); }
+    public CellLayout n8FE5(StageRecord r) { return ExpandSegment(r); }
+    public Range CreateExtent() { return ComputeFootprint(); }
   }
 
   /// <summary>

@@ -17,6 +17,9 @@ namespace Dalronia.Formatting.Layout
 	public class Track
 	{
 		internal Track.ITrackOwner Owner;
+		/// <summary>The owner under the names the cell layout reads it by.</summary>
+		internal Track.ITrackOwner Key { get { return Owner; } }
+		internal Track.ITrackOwner n0769 { get { return Owner; } }
 
 		internal Track Parent;
 
