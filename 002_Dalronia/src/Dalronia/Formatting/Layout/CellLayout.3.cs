@@ -20,6 +20,15 @@ namespace Dalronia.Formatting.Layout
 			throw new InvalidOperationException("Override this method in format specific area class.");
 		}
 
+		/// <summary>
+		/// The axis layout of an image or other sized content (its natural extents and how they
+		/// stretch); each format's area class builds it from its own source node and caches it.
+		/// </summary>
+		protected virtual AxisLayout CreateAxisLayout(IMutableSideValues<Interval> lengths)
+		{
+			throw new InvalidOperationException("Override this method in format specific area class.");
+		}
+
 
 		protected void ArrangeTable(TableContent data4Preparation)
 		{

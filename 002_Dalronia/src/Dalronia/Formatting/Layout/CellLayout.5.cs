@@ -71,7 +71,7 @@ namespace Dalronia.Formatting.Layout
                 // A horizontally merged cell shares the edge already computed for its first
                 // column. This depends on columns being visited left to right, so the source
                 // column is filled before it is copied.
-                if (cell != null && table.n60DE == n61EF.Horizontal && column != cell.Column)
+                if (cell != null && table.n60DE == TableContent.LayoutMode.Fixed && column != cell.Column)
                 {
                     table.n9009.Backward[0, column] = table.n9009.Backward[0, cell.Column];
                     topEdges[column] = topEdges[cell.Column];
@@ -112,7 +112,7 @@ namespace Dalronia.Formatting.Layout
 
                 int rowIndex;
                 var cell = table.n8B31(0, column, out rowIndex);
-                if (cell != null && table.n60DE == n61EF.Horizontal && column != cell.Column)
+                if (cell != null && table.n60DE == TableContent.LayoutMode.Fixed && column != cell.Column)
                 {
                     table.n9009.Backward[table.n9009.SelectedIndex, column] = table.n9009.Backward[table.n9009.SelectedIndex, cell.Column];
                     bottomEdges[column] = bottomEdges[cell.Column];
@@ -149,7 +149,7 @@ namespace Dalronia.Formatting.Layout
                 var cell = table.n8B31(row, 0, out columnIndex);
                 // A cell merged in the n60DB direction copies the edge of its starting row,
                 // cell.n4C81 + columnIndex. That row has a smaller index, so it is already filled.
-                if (cell != null && table.n60DB == n61EF.Horizontal && row != (cell.n4C81 + columnIndex))
+                if (cell != null && table.n60DB == TableContent.LayoutMode.Fixed && row != (cell.n4C81 + columnIndex))
                 {
                     table.n9009.Forward[row, 0] = table.n9009.Forward[(cell.n4C81 + columnIndex), 0];
                     continue;
@@ -187,7 +187,7 @@ namespace Dalronia.Formatting.Layout
 
                 int columnIndex;
                 var cell = table.n8B31(row, (columnsCount - 1), out columnIndex);
-                if (cell != null && table.n60DB == n61EF.Horizontal && row != (cell.n4C81 + columnIndex))
+                if (cell != null && table.n60DB == TableContent.LayoutMode.Fixed && row != (cell.n4C81 + columnIndex))
                 {
                     table.n9009.Forward[row, columnsCount] = table.n9009.Forward[(cell.n4C81 + columnIndex), columnsCount];
                     continue;
@@ -478,7 +478,7 @@ namespace Dalronia.Formatting.Layout
                 // size.
                 if (table.n60E0[row].n90BD)
                 {
-                    if (table.n60DE == n61EF.Horizontal)
+                    if (table.n60DE == TableContent.LayoutMode.Fixed)
                     {
                         tableFrameTopSize = tableTopSize;
                         tableFrameBottomSize = tableBottomSize;
@@ -964,7 +964,7 @@ namespace Dalronia.Formatting.Layout
                         double offset = state.Kind.n608D(0d);
                         // Start-side coordinates are stored negated. That is why the overlap tests
                         // below compare a value against the negated opposite side.
-                        var fullBorder = LayoutContent.n2474(owner.Span, -offset, offset + length, margins[owner.Span.Start],
+                        var fullBorder = EdgeValues.n2474(owner.Span, -offset, offset + length, margins[owner.Span.Start],
                                                 margins[owner.Span.End]);
                         borders.Add(fullBorder);
                         var processBoxes = new List<LayoutContent>();
@@ -1072,7 +1072,7 @@ namespace Dalronia.Formatting.Layout
             }
 
             // Without any boxes to cut, one zero-length segment is returned between the margins.
-            borders.Add(LayoutContent.n2474(owner.Span, 0, 0, margins[owner.Span.Start], margins[owner.Span.End]));
+            borders.Add(EdgeValues.n2474(owner.Span, 0, 0, margins[owner.Span.Start], margins[owner.Span.End]));
             isDefault = true;
             return borders;
         }

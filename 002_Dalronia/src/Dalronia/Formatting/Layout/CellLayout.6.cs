@@ -779,8 +779,8 @@ namespace Dalronia.Formatting.Layout
         {
             if (Definition.n6122 || Span.n249C != Parent.Span.n249C || Definition.n6124)
             {
-                double minus = n8FAC(LayoutAction.Measure, true, Double.PositiveInfinity);
-                double plus = n8FAC(LayoutAction.Arrange, true, Double.PositiveInfinity);
+                double minus = MeasureExtent(LayoutAction.Measure, true, Double.PositiveInfinity);
+                double plus = MeasureExtent(LayoutAction.Arrange, true, Double.PositiveInfinity);
                 if (!Double.IsNaN(extents[Span.End].n1804))
                     plus = Math.Max(extents[Span.End].n1804, plus);
                 if (Double.IsNaN(extents[Span.End].n1804) || extents[Span.End].n1804 < minus)

@@ -44,7 +44,7 @@ namespace Dalronia.Formatting.Layout
             // later pass can tell whether placement moved.
             if (Definition.n6124)
             {
-                n8FB6(state);
+                MeasureLayout(state);
                 ResetPassState(placement);
 
                 Dictionary<int, LayoutContent> offsets;
@@ -106,7 +106,7 @@ namespace Dalronia.Formatting.Layout
                 // computed margin. A value that is already set is left alone.
                 if (double.IsNaN(AxisValues[Span.End].n1D19))
                 {
-                    AxisValues[Span.End].n1D19 = n8FAC(LayoutAction.Arrange, false, state.leftRun.n2466(Span.End)) + Extents.baseValues.n2466(Span.End) - Extents.ComputedMargins.n2466(Span.End);
+                    AxisValues[Span.End].n1D19 = MeasureExtent(LayoutAction.Arrange, false, state.leftRun.n2466(Span.End)) + Extents.baseValues.n2466(Span.End) - Extents.ComputedMargins.n2466(Span.End);
                 }
 
                 // Works on a cloned state with a stack of unlimited length, so measuring this
@@ -148,7 +148,7 @@ namespace Dalronia.Formatting.Layout
                 placement.Weight += stack.MeasureLength(0d) + leading;
 
                 double extent = placement.Weight + Extents.ContentValues[placement.Cell.Span.n2476] + Extents.ComputedMargins[placement.Cell.Span.n249C];
-                placement.Offset = LayoutContent.FromStartEnd(placement.Cell.Span, -placement.Weight + leading, extent, Extents.ComputedMargins[placement.Cell.Span.Start], Extents.ComputedMargins[placement.Cell.Span.End]);
+                placement.Offset = EdgeValues.FromStartEnd(placement.Cell.Span, -placement.Weight + leading, extent, Extents.ComputedMargins[placement.Cell.Span.Start], Extents.ComputedMargins[placement.Cell.Span.End]);
 
                 // Climbs past ancestors with the n6122 flag or the n8FCE option, so MaxExtent is
                 // recorded on the first ancestor that has neither.
@@ -173,7 +173,7 @@ namespace Dalronia.Formatting.Layout
             CellLayout cell = placement.Cell;
             // Resets the placement offset from this cell's margins and the owning cell's leading
             // extent before a pass compares offsets.
-            placement.Offset = LayoutContent.FromStartEnd(cell.Span, Extents.ComputedMargins[cell.Span.n2476] - cell.Extents[cell.Span.n2476], Extents.ComputedMargins[cell.Span.n249C] + cell.Extents[cell.Span.n2476], Extents.ComputedMargins[cell.Span.Start], Extents.ComputedMargins[cell.Span.End]);
+            placement.Offset = EdgeValues.FromStartEnd(cell.Span, Extents.ComputedMargins[cell.Span.n2476] - cell.Extents[cell.Span.n2476], Extents.ComputedMargins[cell.Span.n249C] + cell.Extents[cell.Span.n2476], Extents.ComputedMargins[cell.Span.Start], Extents.ComputedMargins[cell.Span.End]);
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace Dalronia.Formatting.Layout
             {
                 height = width = Math.Min(height, width);
             }
-            layout.Offsets = LayoutContent.FromLeftTop(Span, 0d, 0d, width * layout.Extents[Span.Left].Minimum, height * layout.Extents[Span.Top].Minimum);
+            layout.Offsets = EdgeValues.FromLeftTop(Span, 0d, 0d, width * layout.Extents[Span.Left].Minimum, height * layout.Extents[Span.Top].Minimum);
         }
 
         public virtual LayoutResult ArrangeImage([FieldMarker] LayoutState state, [FieldMarker] LeafPosition start, [Children] LeafPosition end)

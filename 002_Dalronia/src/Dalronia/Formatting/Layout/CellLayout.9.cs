@@ -304,8 +304,8 @@ namespace Dalronia.Formatting.Layout {
       var parentSpan = this.Parent == null ? Span.Default : this.Parent.Span;
       // update the position area
       if (this.Definition.n6124) {
-        // For n6124 definitions, n8FB6 sets the origin instead of ComputeOrigin.
-        n8FB6(null);
+        // For n6124 definitions, MeasureLayout sets the origin instead of ComputeOrigin.
+        MeasureLayout(null);
       } else {
         // The origin must be set before the rotation, background and border below, because they
         // all use Origin.

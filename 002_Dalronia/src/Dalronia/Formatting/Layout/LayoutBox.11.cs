@@ -93,6 +93,16 @@ namespace Dalronia.Formatting.Layout
                 "Override this method in format specific area class.");
         }
 
+        /// <summary>
+        /// The layout state of an image or other sized content; each format's box class builds
+        /// it from its own source node and caches it (DataKeys.LayoutState).
+        /// </summary>
+        protected virtual LayoutState CreateLayoutState(IMutableSideValues<Interval> segments)
+        {
+            throw new InvalidOperationException(
+                "Override this method in format specific area class.");
+        }
+
         protected void MarkFlagged(LayoutBox box)
         {
             box.SetData(DataKeys.Flagged, true);
