@@ -130,7 +130,7 @@ namespace Dalronia.Formatting.Layout
                         section.SetData(CellProperty.LineOffsets, layout.Slots[index].Offsets);
                     }
 
-                    section.SetData(CellProperty.ContentSlots, position.SlotMap);
+                    section.SetData(CellProperty.ContentSlots, position.lines);
                     
                     section.Extents.ContentValues = r;
 

@@ -37,8 +37,8 @@ namespace Dalronia.Formatting.Layout
 				return;
 
 			data4Preparation.IsPrepared = true;
-			int rowsCount = data4Preparation.PreHeaderRows +
-				data4Preparation.HeaderRows + data4Preparation.PostHeaderRows;
+			int rowsCount = data4Preparation.HeaderRows +
+				data4Preparation.BodyRows + data4Preparation.FooterRows;
 
 			for (int row = 0; row < rowsCount; row++)
 			{
@@ -164,8 +164,8 @@ namespace Dalronia.Formatting.Layout
 			{
 				content.TableLayoutContentData = new RouteData
 				{
-					SelectedIndex = content.PreHeaderRows + content.HeaderRows +
-						content.PostHeaderRows
+					SelectedIndex = content.HeaderRows + content.BodyRows +
+						content.FooterRows
 				};
 				content.PrepareColumnsCount();
 				LayoutContent(execArgs.currentRun.Clone());

@@ -22,6 +22,7 @@ namespace Dalronia.Formatting.Layout
 	using ArrangeContext = Dalronia.Formatting.ContextState;
 	using WidthMode = Dalronia.Formatting.FormatOption;
 	using RangeItem = Dalronia.Interval;
+	using SplitPoint = Dalronia.Formatting.Layout.SplitRequest;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         private const TextOptions LabelResetMask = (TextOptions)0x78;

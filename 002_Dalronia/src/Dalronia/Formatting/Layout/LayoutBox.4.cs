@@ -7,6 +7,7 @@ namespace Dalronia.Formatting.Layout {
 	using ArrangeContext = Dalronia.Formatting.ContextState;
 	using WidthMode = Dalronia.Formatting.FormatOption;
 	using RangeItem = Dalronia.Interval;
+	using SplitPoint = Dalronia.Formatting.Layout.SplitRequest;
     internal partial class LayoutBox : FormatNode.AreaBase {
 
         #region Tree 

@@ -19,6 +19,7 @@ namespace Dalronia.Formatting.Layout
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	using WidthMode = Dalronia.Formatting.FormatOption;
 	using RangeItem = Dalronia.Interval;
+	using SplitPoint = Dalronia.Formatting.Layout.SplitRequest;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         public const Side NoPosition = (Side)(-1);

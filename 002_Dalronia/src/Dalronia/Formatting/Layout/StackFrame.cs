@@ -566,9 +566,9 @@ namespace Dalronia.Formatting.Layout
                 info = position as PositionInfo;
                 if (info != null)
                 {
-                  if (!info.Slots.TryGetValue(container.Content2.Key, out slots))
+                  if (!info.lines.TryGetValue(container.Content2.ElementId, out slots))
                   {
-                    info.Slots.Add(container.Content2.Key, slots = new List<CellLayout.ContentSlot>());
+                    info.lines.Add(container.Content2.ElementId, slots = new List<CellLayout.ContentSlot>());
                   }
                   slots.Add(new CellLayout.ContentSlot() { Position = childPosition, Content3 = container.Content2 });
                 }
