@@ -64,8 +64,8 @@ namespace Dalronia.Formatting.Layout
 					operators.rightRun = operators.leftRun = new ExpandableRange(
 					  null, Span.Start, null, 0, null, double.PositiveInfinity);
 					operators.currentRun = new ExpandableRange(
-						operators.leftRun, Span.Start, operators.leftRun, 0,
-						operators.leftRun, 0);
+						(ExpandableRange)operators.leftRun, Span.Start, (ExpandableRange)operators.leftRun, 0,
+						(ExpandableRange)operators.leftRun, 0);
 					operators.Kind =
 					  new StageStack(double.PositiveInfinity, false);
 					operators.mode = LayoutAction.Measure;
@@ -93,8 +93,8 @@ namespace Dalronia.Formatting.Layout
 					operators.rightRun = operators.leftRun = new ExpandableRange(
 						null, Span.Start, null, 0, null, double.PositiveInfinity);
 					operators.currentRun = new ExpandableRange(
-						operators.leftRun, Span.Start, operators.leftRun, 0,
-						operators.leftRun, 0);
+						(ExpandableRange)operators.leftRun, Span.Start, (ExpandableRange)operators.leftRun, 0,
+						(ExpandableRange)operators.leftRun, 0);
 					operators.Kind = new StageStack(
 						double.PositiveInfinity, false);
 					operators.mode = LayoutAction.Arrange;

@@ -18,6 +18,7 @@ namespace Dalronia.Formatting.Layout
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	using CellProperty = Dalronia.Formatting.Layout.DataKey;
+	using ExpandableRange = Dalronia.FlowNode;
     public partial class CellLayout : Track.ITrackOwner
     {
         #region Properties and methods
@@ -677,7 +678,7 @@ namespace Dalronia.Formatting.Layout
                 }
                 else
                 {
-                    state.currentRun.Expand(extent - state.currentRun.n2466(side), side);
+                    ((ExpandableRange)state.currentRun).Expand(extent - state.currentRun.n2466(side), side);
                 }
             }
         }
@@ -853,7 +854,7 @@ namespace Dalronia.Formatting.Layout
                 // Outside mode 0 a negative end run is expanded back to zero.
                 if (state.currentRun.n2466(Span.End) < 0)
                 {
-                    state.currentRun.Expand(-state.currentRun.n2466(Span.End), Span.End);
+                    ((ExpandableRange)state.currentRun).Expand(-state.currentRun.n2466(Span.End), Span.End);
                 }
             }
 

@@ -15,6 +15,7 @@ namespace Dalronia.Formatting.Layout
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	using WidthMode = Dalronia.Formatting.FormatOption;
 	using Geometry = Dalronia.TextData;
+	using Boundary = Dalronia.FlowNode;
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{
 		protected virtual void ArrangeImage()

@@ -7,6 +7,7 @@ namespace Dalronia.Formatting.Layout
 {
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using Boundary = Dalronia.FlowNode;
   internal partial class LayoutBox : FormatNode.AreaBase
   {
     #region Methods

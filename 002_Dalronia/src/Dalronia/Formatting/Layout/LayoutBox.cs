@@ -20,6 +20,7 @@ namespace Dalronia.Formatting.Layout
 	using WidthMode = Dalronia.Formatting.FormatOption;
 	using RangeItem = Dalronia.Interval;
 	using SplitPoint = Dalronia.Formatting.Layout.SplitRequest;
+	using Boundary = Dalronia.FlowNode;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         public const Side NoPosition = (Side)(-1);
