@@ -21,6 +21,7 @@ namespace Dalronia.Formatting.Layout
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	using ExpandableRange = Dalronia.FlowNode;
+	using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
     public partial class CellLayout : Track.ITrackOwner
     {
         [FieldMarker]
@@ -587,13 +588,13 @@ namespace Dalronia.Formatting.Layout
                 bufferProcess = new Highlight2(IsOverlayVisible());
                 n5FA6(DataKey.n9051, bufferProcess);
 
-                style.Host.n22B5.n3BAD = false;
+                style.Host.Source.n3BAD = false;
             }
             foreach (CellLayout component in childGrid)
                 component.Process(Origin, Span.Create(0, Span.n23D4));
             if (!style.IsFirstPass)
             {
-                bufferProcess.Paint(Canvas.n22B5, Origin + Axes.n2B11(Span.Start, Extents[Span.Start]), Span);
+                bufferProcess.Paint(Canvas.Source, Origin + Axes.n2B11(Span.Start, Extents[Span.Start]), Span);
             }
         }
 
@@ -601,8 +602,8 @@ namespace Dalronia.Formatting.Layout
         {
             TextBuilder builder = new TextBuilder();
             builder.Append(name);
-            TreeSource source = Canvas.n22B5.n1F73.n2D93.Add(name, (object)name);
-            Canvas.n22B5.n1F73.n2D93.Default.n161F.Add(source);
+            TreeSource source = Canvas.Source.n1F73.n2D93.Add(name, (object)name);
+            Canvas.Source.n1F73.n2D93.Default.n161F.Add(source);
             return source;
         }
 

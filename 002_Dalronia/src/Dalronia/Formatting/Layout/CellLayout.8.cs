@@ -323,7 +323,7 @@ namespace Dalronia.Formatting.Layout
                 return;
             }
             PageBounds bounds = transform.Transform((IRectangleGeometry)layout.Font.n1EDD).n1EDD;
-            Canvas.n22B5.n3115(layout.Font.n22B5, bounds);
+            Canvas.Source.DrawSubContext(layout.Font.n22B5, bounds);
         }
 
         [Children]

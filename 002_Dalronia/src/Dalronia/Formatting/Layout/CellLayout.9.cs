@@ -21,6 +21,7 @@ namespace Dalronia.Formatting.Layout {
 	using Edge = Dalronia.Side;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using IResourceSet = Dalronia.Publisher.Rendering.LayerKey;
   /// <summary>
   /// Represents an universal printing stage.
   /// </summary>
@@ -35,11 +36,11 @@ namespace Dalronia.Formatting.Layout {
       if (decoration != null) {
         // A colour whose n23BA is zero is not painted at all, so nothing is filled.
         if (decoration.Color != null && decoration.Color.n23BA != 0d) {
-          Canvas.n22B5.n1F69(decoration.Color);
+          Canvas.Source.SetFillColor(decoration.Color);
           // The colour fill uses the box grown by the n2FF2 extents. The images below use the
           // EmptyValues box instead.
-          Canvas.n22B5.n0C86(Extents.GetValues(decoration.n2FF2).GetBoundingBox(Origin, Span));
-          Canvas.n22B5.FillPath();
+          Canvas.Source.AddRectangle(Extents.GetValues(decoration.n2FF2).GetBoundingBox(Origin, Span));
+          Canvas.Source.FillPath();
         }
         // draw backgrounds
         if (decoration.n2FF3 > 0) {
@@ -81,15 +82,15 @@ namespace Dalronia.Formatting.Layout {
                   switch (item.Clip) {
                     // intersect with the content
                     case ClipMode.n2FEC:
-                      clipBegin = Canvas.n22B5.n1F68();
-                      Canvas.n22B5.n0C86(Extents.BaseValues.GetBoundingBox(location, Span));
-                      Canvas.n22B5.IntersectClip();
+                      clipBegin = Canvas.Source.SaveState();
+                      Canvas.Source.AddRectangle(Extents.BaseValues.GetBoundingBox(location, Span));
+                      Canvas.Source.IntersectClip();
                       break;
                     // intersect with the padding
                     case ClipMode.Padding:
-                      clipBegin = Canvas.n22B5.n1F68();
-                      Canvas.n22B5.n0C86(Extents.EmptyValues.GetBoundingBox(location, Span));
-                      Canvas.n22B5.IntersectClip();
+                      clipBegin = Canvas.Source.SaveState();
+                      Canvas.Source.AddRectangle(Extents.EmptyValues.GetBoundingBox(location, Span));
+                      Canvas.Source.IntersectClip();
                       break;
                   }
                   // build the initial region
@@ -162,7 +163,7 @@ namespace Dalronia.Formatting.Layout {
                   if ((item.n2FD3 == FillMode2.n2FE6 && item.n2FD6 == FillMode2.n2FE6)
                     || (item.n2FD3 == 0 && item.n2FD6 == 0)) {
                     // draw the image itself
-                    Canvas.n22B5.n3115(bmpFormat.Source, sourceArea.GetBoundingBox(location, Span));
+                    Canvas.Source.DrawSubContext(bmpFormat.Source, sourceArea.GetBoundingBox(location, Span));
                   }
                   // otherwise requires the fill
                   else {
@@ -177,15 +178,15 @@ namespace Dalronia.Formatting.Layout {
                     // create the brush
                     var tileBrush = new TileBrushColor(bmpFormat.Source, sourceArea.GetBoundingBox(location, Span), TileBrushColor.TileMode.Tile, brush);
                     // fill
-                    Canvas.n22B5.n1F69(new ColorValue(tileBrush, new double[0]));
+                    Canvas.Source.SetFillColor(new ColorValue(tileBrush, new double[0]));
                     // The tiled brush fills the whole background region. The source area only
                     // anchors the tile grid.
-                    Canvas.n22B5.n0C86(initialRegion.GetBoundingBox(location, Span));
-                    Canvas.n22B5.FillPath();
+                    Canvas.Source.AddRectangle(initialRegion.GetBoundingBox(location, Span));
+                    Canvas.Source.FillPath();
                   }
                   // restore the clip path if it was changed
                   if (clipBegin != -1)
-                    Canvas.n22B5.n1F79(clipBegin);
+                    Canvas.Source.RestoreTo(clipBegin);
                 }
               }
             }
@@ -292,11 +293,11 @@ namespace Dalronia.Formatting.Layout {
       var oldClip = CreateTransform();
       // Clip and transform changes apply only to the painting pass. The first pass only measures.
       if (!style.IsFirstPass && oldClip != null) {
-        // n233D swaps the clip in and returns the previous one. The same call at the end swaps it
+        // SwapCurrent swaps the layer in and returns the previous one. The same call at the end swaps it
         // back.
-        oldClip = style.Host.n22B5.n233D(oldClip);
-        style.Host.n22B5.n22C6.n3BC8();
-        style.Host.n22B5.n22C6.n3BC6.n223E = null;
+        oldClip = style.Host.Source.SwapCurrent(oldClip);
+        style.Host.Source.n22C6.n3BC8();
+        style.Host.Source.n22C6.n3BC6.n223E = null;
       }
       // check whether the element is visible
       var visible = IsVisible;
@@ -321,11 +322,11 @@ namespace Dalronia.Formatting.Layout {
         // if the rotation is OK
         if (rotation.Orientation != 0) {
           // save data
-          if (transform == -1) transform = style.Host.n22B5.n1F68();
+          if (transform == -1) transform = style.Host.Source.SaveState();
           // calculate the matrix
           var matrix = Matrix2.n32F3(-rotation.Orientation * System.Math.PI / 180d, Origin.X, Origin.Y);
           // set the transform
-          style.Host.n22B5.n2D8A(matrix);
+          style.Host.Source.ConcatMatrix(matrix);
         }
       }
       // process empty areas
@@ -346,9 +347,9 @@ namespace Dalronia.Formatting.Layout {
         var clip = CreateOutline(Origin);
         if (clip != null) {
           // The state is saved once, however many clip items are intersected.
-          if (clipState == -1) clipState = style.Host.n22B5.n1F68();
+          if (clipState == -1) clipState = style.Host.Source.SaveState();
           foreach (var k in clip.Items)
-            style.Host.n22B5.IntersectClip(k);
+            style.Host.Source.IntersectClip(k);
         }
       }
       // process the stage
@@ -417,13 +418,13 @@ namespace Dalronia.Formatting.Layout {
         PaintBorders(Origin, visible, cursor, parentSpan);
       // restore the clip
       if (clipState != -1)
-        style.Host.n22B5.n1F79(clipState);
+        style.Host.Source.RestoreTo(clipState);
       // restore transformation
       if (transform != -1)
-        style.Host.n22B5.n1F79(transform);
+        style.Host.Source.RestoreTo(transform);
       // restore the old clip
       if (oldClip != null && !style.IsFirstPass)
-        oldClip = style.Host.n22B5.n233D(oldClip);
+        oldClip = style.Host.Source.SwapCurrent(oldClip);
     }
 
     /// <summary>
@@ -497,7 +498,7 @@ namespace Dalronia.Formatting.Layout {
         else throw new InvalidOperationException();
       }
       // paint the table
-      BorderCell.Paint(cells, Span, Canvas.n22B5);
+      BorderCell.Paint(cells, Span, Canvas.Source);
     }
 
     /// <summary>
@@ -719,13 +720,13 @@ namespace Dalronia.Formatting.Layout {
               // Reformat document
               one4.Layout(0, false, this.Canvas.Factory.Resources.n1F74);
               // Process chars immediately
-              style.Host.n22B5.n3BAD = true;
+              style.Host.Source.n3BAD = true;
               ChildSegments[0].ResetColor();
               var one7 = one6.n1F76 * one6.n2328.n142D.Width(Span.Default) * one6.n2272;
               // Shift text to remainder
               TextCursor.n3D06(one-one7, one5, one6);
               // Draw text with proper position
-              var one8 = style.Host.n22B5.DrawText(new TextRange(one5, one6), one2.X, one2.Y, Span.n23D4);
+              var one8 = style.Host.Source.DrawText(new TextRange(one5, one6), one2.X, one2.Y, Span.n23D4);
               // The drawn width is forced to a whole number of pitches, so the measured glyph
               // width does not change it.
               one8.Width = one * one3.Length;
@@ -756,7 +757,7 @@ namespace Dalronia.Formatting.Layout {
           cells[0, 0] = new BorderCell(start, SideMap<BorderDrawing.BorderEdge>.FromStartEnd(Span, null, null, null, edge));
           var end = this.Origin + Axes.n2B11(Span.End, Extents[Span.End]);
           cells[0, 1] = new BorderCell(end, SideMap<BorderDrawing.BorderEdge>.FromStartEnd(Span, null, null, edge, null));
-          BorderCell.Paint(cells, Span, Canvas.n22B5);
+          BorderCell.Paint(cells, Span, Canvas.Source);
           break;
       }
     }

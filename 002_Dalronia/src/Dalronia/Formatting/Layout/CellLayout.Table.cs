@@ -703,7 +703,7 @@ namespace Dalronia.Formatting.Layout {
                 borderCells[rowCount, i] = new BorderCell(new Position(topLeft.X + table.n9009.Samples[i], y), mergeBorders(borderCells[rowCount, i - 1].RightBorder, borderCells[rowCount - 1, i].BottomBorder, null, table.n9009.Backward[nextRow, i], 0));
             }
             borderCells[rowCount, columnCount] = new BorderCell(new Position(topLeft.X + table.n9009.Samples[columnCount] + dxmax, y), mergeBorders(borderCells[rowCount, columnCount - 1].RightBorder, borderCells[rowCount - 1, columnCount].BottomBorder, null, null, 0));
-            BorderCell.Paint(borderCells, Span, Canvas.n22B5);
+            BorderCell.Paint(borderCells, Span, Canvas.Source);
             PlaceCellHandler placeCell;
             if (table.n60DE == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
                 placeCell = PaintMergedCellBorders;
