@@ -588,7 +588,7 @@ namespace Dalronia.Formatting.Layout
                 bufferProcess = new Highlight2(IsOverlayVisible());
                 n5FA6(DataKey.n9051, bufferProcess);
 
-                style.Host.Source.n3BAD = false;
+                style.Host.Source.enabled = false;
             }
             foreach (CellLayout component in childGrid)
                 component.Process(Origin, Span.Create(0, Span.n23D4));

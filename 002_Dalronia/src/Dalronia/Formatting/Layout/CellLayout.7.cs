@@ -12,6 +12,7 @@ namespace Dalronia.Formatting.Layout
 	using SideFlags = Dalronia.Alignment2;
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using Axes = Dalronia.SideHelper;
+	using Position = Dalronia.Vector;
 	public partial class CellLayout : Track.ITrackOwner
 	{
 		/// <summary>
@@ -177,7 +178,7 @@ namespace Dalronia.Formatting.Layout
 
 		protected internal virtual void ResetColor()
 		{
-			this.Canvas.Graphics.SetColor(Dalronia.Drawing.Colors.Colors.Black);
+			this.Canvas.Source.SetColor(Dalronia.Drawing.Colors.Colors.Black);
 		}
 
 		protected internal void ProcessChar([Dalronia.n35D0.Tracked] CellRenderContext context)
@@ -613,7 +614,7 @@ namespace Dalronia.Formatting.Layout
 			FilteredCursor leadingWhitespaces = new FilteredCursor(content.End3.Clone());
 			Position point = this.Origin + Axes.ToPoint(this.Span.Start, this.Extents[this.Span.Start]);
 			double width = this.Extents.baseValues.GetSize(this.Span.End);
-			if (this.style.Host.Graphics.TextDrawn)
+			if (this.style.Host.Source.enabled)
 			{
 				point += Axes.ToPoint(this.Span.Start, (content.Extent[false, false].OppositeInner ?? RangeUtil.EmptyData).GetLength(this.offset));
 				width += (content.Extent[false, false].OppositeInner ?? RangeUtil.EmptyData).GetLength(this.offset);
@@ -680,7 +681,7 @@ namespace Dalronia.Formatting.Layout
 			{
 				return;
 			}
-			this.style.Host.Graphics.TextDrawn = true;
+			this.style.Host.Source.enabled = true;
 			this.ResetColor();
 			if (this.HyphenSpacing != null)
 				TextCursor.SetCharSpacing(2d * this.HyphenSpacing.GetLength(false, false, this.offset), position, leadingWhitespaces);
@@ -691,7 +692,7 @@ namespace Dalronia.Formatting.Layout
 			else
 				TextCursor.ResetWordSpacing(position, leadingWhitespaces);
 			TextCursor.SetHorizontalScale(this.GetData<double>(DataKey.HorizontalScale, 1d), position, leadingWhitespaces);
-			var graphic = this.style.Host.Graphics.DrawText(new TextRange(position, leadingWhitespaces), point.X, point.Y, this.Span.Orientation);
+			var graphic = this.style.Host.Source.DrawText(new TextRange(position, leadingWhitespaces), point.X, point.Y, this.Span.Orientation);
 			graphic.Width = Math.Max(width, 0d);
 			this.PaintDecoration();
 		}

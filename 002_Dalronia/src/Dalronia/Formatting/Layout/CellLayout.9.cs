@@ -720,7 +720,7 @@ namespace Dalronia.Formatting.Layout {
               // Reformat document
               one4.Layout(0, false, this.Canvas.Factory.Resources.n1F74);
               // Process chars immediately
-              style.Host.Source.n3BAD = true;
+              style.Host.Source.enabled = true;
               ChildSegments[0].ResetColor();
               var one7 = one6.n1F76 * one6.n2328.n142D.Width(Span.Default) * one6.n2272;
               // Shift text to remainder

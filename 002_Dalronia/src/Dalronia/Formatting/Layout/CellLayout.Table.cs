@@ -78,10 +78,10 @@ namespace Dalronia.Formatting.Layout {
             // The sort order decides which spanning cell claims column space first in both passes
             // below, so changing a comparer changes the resulting widths.
             if (table.n60DE == TableContent.LayoutMode.Fixed) {
-                cells.Sort(this.n9108);
+                cells.Sort(this.endComparer);
             }
             else {
-                cells.Sort(this.n910A);
+                cells.Sort(this.spanComparer);
             }
             // This fills minimumWidths and maximumWidths from each cell's measured widths, in the
             // sorted order.

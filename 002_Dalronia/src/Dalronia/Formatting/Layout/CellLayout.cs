@@ -62,7 +62,7 @@ namespace Dalronia.Formatting.Layout
         {
             if (processContext.mode != 0)
             {
-                if (Axes.n2B0E(Span.n249C, Parent.Span.n249C))
+                if (Axes.IsSameAxis(Span.n249C, Parent.Span.n249C))
                 {
                     double[] headWidths = new double[context.Table.Columns];
                     for (int column = 0; column < headWidths.Length; column++)
