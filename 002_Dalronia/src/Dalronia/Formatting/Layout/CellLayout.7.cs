@@ -232,7 +232,7 @@ namespace Dalronia.Formatting.Layout
 					context.Right.Append(context.Fill2, false);
 					double size;
 					Font font = this.Canvas.Factory.Resources.Fonts.FindFont(this.Content2.Run.FontFamily, '-', out size);
-					GlyphLayout glyph = font.GetGlyphCell(font.Encoding.GetCode('-'));
+					GlyphLayout glyph = font.GetGlyphCell(font.Encoding.GetCodeByUnicode('-'));
 					context.Right.Append(context.Position.FontSize * context.Zoom * glyph.Width(context.SpanInfo), false);
 					context.Right.Append(context.Fill2, false);
 					context.Right.Seal();
@@ -428,7 +428,7 @@ namespace Dalronia.Formatting.Layout
 						TextBuffer.TextElement element = new TextBuffer.TextElement(character);
 						double size;
 						Font font = this.style.Host.Factory.Resources.Fonts.FindFont(this.Content2.Run.FontFamily, character, out size);
-						element.Style = font.GetGlyphCell(font.Encoding.GetCode(character));
+						element.Style = font.GetGlyphCell(font.Encoding.GetCodeByUnicode(character));
 						element.Flags |= TextFlags.NoBreak;
 						// Each character is inserted at the same index. For the text "ab", 'a'
 						// goes in first and 'b' is then placed in front of it, so the inserted run
@@ -597,9 +597,9 @@ namespace Dalronia.Formatting.Layout
 			{
 				if (!this.style.IsFirstPass) this.Content2.Flag = true;
 				if (this.style.IsReflowing)
-					this.Canvas.Log.Progress(0.5 / this.Content2.Tree.pageNumber);
+					this.Canvas.Log.AdvanceProgress(0.5 / this.Content2.Tree.pageNumber);
 				else
-					this.Canvas.Log.Progress(1d / this.Content2.Tree.pageNumber);
+					this.Canvas.Log.AdvanceProgress(1d / this.Content2.Tree.pageNumber);
 			}
 			if (this.style.IsFirstPass) return;
 			CellLayout.TextSpan content = this.CurrentLine;
@@ -749,7 +749,7 @@ namespace Dalronia.Formatting.Layout
 
 					if ((characterType.Flags & TextFlags.HyphenShown) != 0)
 					{
-						var hyphen = characterType.Style.Font.GetGlyphCell(characterType.Style.Font.Encoding.GetCode('-'));
+						var hyphen = characterType.Style.Font.GetGlyphCell(characterType.Style.Font.Encoding.GetCodeByUnicode('-'));
 						line.Append(spacing1, false);
 						line.Append(hyphen.Width(characterPositions.GlyphOptions) * characterPositions.FontSize * characterPositions.Scale, false);
 						line.Append(spacing1, false);

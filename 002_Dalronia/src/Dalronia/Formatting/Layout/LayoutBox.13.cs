@@ -136,7 +136,7 @@ namespace Dalronia.Formatting.Layout
                         // The font is chosen per character, so a label may mix fonts when the
                         // descriptor's font lacks a glyph.
                         Font font = Options.Renderer.Target.Resources.Fonts.FindFont(Content2.Layout.FontDescriptor, ch, out size);
-                        run.Glyph = font.GetGlyph(font.Encoding.ToCode((int)ch));
+                        run.Glyph = font.GetGlyph(font.Encoding.GetCodeByUnicode((int)ch));
                         run.Flags |= TextOptions.NoBreak;
                         enumerator.Line.Runs.Insert(from.end.Index, run);
                     }
@@ -365,11 +365,11 @@ namespace Dalronia.Formatting.Layout
                 }
                 if (Options.IsResolving)
                 {
-                    Publisher.Log.AddProgress(0.5 / Content2.Context.resolveDepth);
+                    Publisher.Log.AdvanceProgress(0.5 / Content2.Context.resolveDepth);
                 }
                 else
                 {
-                    Publisher.Log.AddProgress(1d / Content2.Context.resolveDepth);
+                    Publisher.Log.AdvanceProgress(1d / Content2.Context.resolveDepth);
                 }
             }
             if (Options.IsPreliminary)
@@ -571,7 +571,7 @@ namespace Dalronia.Formatting.Layout
                     metrics.Add(spacing, false);
                     if ((run.Flags & TextOptions.ShowHyphen) != 0)
                     {
-                        GlyphMetrics hyphen = run.Glyph.Font.GetGlyph(run.Glyph.Font.Encoding.ToCode(45));
+                        GlyphMetrics hyphen = run.Glyph.Font.GetGlyph(run.Glyph.Font.Encoding.GetCodeByUnicode(45));
                         metrics.Add(spacing, false);
                         metrics.Add(hyphen.Width(cursor.FontSize) * cursor.HorizontalScale * cursor.Scale, false);
                         metrics.Add(spacing, false);
