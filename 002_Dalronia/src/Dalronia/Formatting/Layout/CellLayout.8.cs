@@ -127,11 +127,11 @@ namespace Dalronia.Formatting.Layout
                     Extents[Span.n249C] = state.Kind.RootStage.Content[false, false].GetLength(-1) - Extents[Span.n2476];
                 }
 
-                n8FBB(Offset, Extents[Span.n2476], Extents[Span.n249C], Span.n249C, -1);
+                ApplyPlacement(Offset, Extents[Span.n2476], Extents[Span.n249C], Span.n249C, -1);
                 if (!isDirty)
                 {
                     Dirty[Span.n2476] = true;
-                    n8FCA();
+                    PrepareBorders();
                 }
 
                 double leading;
@@ -858,7 +858,7 @@ namespace Dalronia.Formatting.Layout
                 }
             }
 
-            n8F92(state);
+            OnBeforeArrange(state);
             LayoutResult result = ArrangeDispatch(state, start, end);
             hasTrailingSpace = start.IsComplete;
 

@@ -360,7 +360,7 @@ namespace Dalronia.Formatting.Layout {
           break;
           // it is a text editor
         case ElementKind.Wrapper:
-          n9026();
+          FinishArrange();
           break;
           // it is a grouping element
         case ElementKind.Field:
@@ -446,8 +446,8 @@ namespace Dalronia.Formatting.Layout {
         }
         // if this is a contentholder paragraph and it doesn't have a column parent
         if (Definition.n015D == ElementKind.Fixed) {
-          // For a Fixed stage, n902B draws the table borders.
-          n902B(location, cursor, parentSpan);
+          // For a Fixed stage, PaintBorders draws the table borders.
+          PaintBorders(location, cursor, parentSpan);
         }
       }
     }

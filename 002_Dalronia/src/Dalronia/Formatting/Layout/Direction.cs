@@ -135,6 +135,23 @@ namespace Dalronia.Formatting.Layout
 			get { return start == Side.Left || start == Side.Right; }
 		}
 
+		/// <summary>
+		/// The side that meets the given one at the corner next to it going round the content's
+		/// sides Before, Start, After, End (Before meets Start, Start After, After End, End
+		/// Before), so each of the four sides names one corner: a box's border corners are painted
+		/// from these pairs.
+		/// </summary>
+		public Side Orthogonal(Side side)
+		{
+			if (side == before) return start;
+			if (side == start) return after;
+			if (side == after) return end;
+			if (side == end) return before;
+			throw new ArgumentException("Invalid side", "side");
+		}
+
+		internal Side n24A4(Side side) { return Orthogonal(side); }
+
 		public Side Start
 		{
 			get { return start; }
