@@ -78,7 +78,7 @@ namespace Dalronia.Formatting.Layout {
      double needStart=0;
      double needEnd=0;
      bool reversed=false;
-     if(Edges.Direction==Justification.Centered) {
+     if(Edges.Mode==Justification.Centered) {
       reversed=true;
      }
      switch(Options.GetTextAlign(entry.Cell.Content)) {

@@ -62,7 +62,7 @@ namespace Dalronia.Formatting.Layout
             if (item.Item != null)
             {
                 double minHeight =
-                    item.Item.Constraints[item.Item.Edges.BlockSide].min;
+                    item.Item.Constraints[item.Item.Edges.Block].min;
                 double rest = limit - item.Offset -
                                solver.MeasureBetween(0, solver.Points.Count - 1);
                 if (!Double.IsNaN(minHeight))

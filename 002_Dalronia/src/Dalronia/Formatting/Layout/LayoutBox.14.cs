@@ -45,7 +45,7 @@ namespace Dalronia.Formatting.Layout
 				// contexts reuse it.
 				if (cn == null) box.TrailingBorder = cn = box.CreateSpacing();
 				Parent = cn;
-                Marker = Layout.Direction.Create(0, box.Edges.n3544);
+                Marker = Layout.Direction.Create(0, box.Edges.Mode);
 				Scale = box.GetData<double>(DataKeys.n9CBE, 1);
 			}
 
