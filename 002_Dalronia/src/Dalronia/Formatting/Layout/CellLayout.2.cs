@@ -69,15 +69,15 @@ namespace Dalronia.Formatting.Layout
                             width -= frame.Length;
                         }
                     }
-                    if (position.Table.Cells[row, placement.Cell.Column] != null)
+                    if (position.Table.CellBorders[row, placement.Cell.Column] != null)
                     {
-                        Border border = position.Table.Cells[row, placement.Cell.Column].Borders[Edge.Left];
+                        Border border = position.Table.CellBorders[row, placement.Cell.Column].Sides[Edge.Left];
                         left += border.Length;
                         width -= border.Length;
                     }
-                    if (position.Table.Cells[row, (placement.Cell.Column + placement.Cell.ColumnSpan) - 1] != null)
+                    if (position.Table.CellBorders[row, (placement.Cell.Column + placement.Cell.ColumnSpan) - 1] != null)
                     {
-                        Border border = position.Table.Cells[row, (placement.Cell.Column + placement.Cell.ColumnSpan) - 1].Borders[Edge.Right];
+                        Border border = position.Table.CellBorders[row, (placement.Cell.Column + placement.Cell.ColumnSpan) - 1].Sides[Edge.Right];
                         width -= border.Length;
                     }
                 }
@@ -126,7 +126,7 @@ namespace Dalronia.Formatting.Layout
                 double after;
                 // Fixed tables read the top gap from precomputed Geometry.Stops. Only divider rows
                 // add a bottom gap, which is taken from the cell's last spanned row.
-                if (position.Table.Mode == TableContent.LayoutMode.Fixed)
+                if (position.Table.WidthMode == TableContent.LayoutMode.Fixed)
                 {
                     before = position.Table.Geometry.Stops[row].First;
                     if (position.Table.Rows[row].IsDividerRow)
@@ -146,10 +146,10 @@ namespace Dalronia.Formatting.Layout
                 {
                     double divider = position.Table.Rows[row].DividerHeight;
                     before = divider / 2.0;
-                    TableContent.CellBorder cellBorder = position.Table.Cells[row, placement.Cell.Column];
-                    before += cellBorder.Borders[Edge.Top].Length;
+                    TableContent.CellBorder cellBorder = position.Table.CellBorders[row, placement.Cell.Column];
+                    before += cellBorder.Sides[Edge.Top].Length;
                     after = divider / 2.0;
-                    after += cellBorder.Borders[Edge.Bottom].Length;
+                    after += cellBorder.Sides[Edge.Bottom].Length;
                 }
                 else
                 {

@@ -116,13 +116,13 @@ namespace Dalronia.Formatting.Layout
 							// Outer columns also carry half of the row border width, plus half of
 							// the table edge when borders are separate.
 							spacing += data4Preparation.BorderWidths[row].Width / 2;
-							if (data4Preparation.BorderStyle == BorderStyle.Separate)
+							if (data4Preparation.n60DE == TableContent.LayoutMode.Default)
 								spacing += data4Preparation.TableBorders[Edge.Left].Length / 2;
 						}
 						if (column == data4Preparation.Columns - 1)
 						{
 							spacing += data4Preparation.BorderWidths[row].Width / 2;
-							if (data4Preparation.BorderStyle == BorderStyle.Separate)
+							if (data4Preparation.n60DE == TableContent.LayoutMode.Default)
 								spacing += data4Preparation.TableBorders[Edge.Right].Length / 2;
 						}
 						cell.ContentMinimumWidth += spacing;
@@ -181,7 +181,7 @@ namespace Dalronia.Formatting.Layout
 					content, execArgs.mode);
 
 				double table2ContentWidthDifference = 0;
-				if (content.BorderStyle == BorderStyle.Separate)
+				if (content.n60DE == TableContent.LayoutMode.Default)
 				{
 					if (content.BorderWidths[0].DrawBorder)
 					{
@@ -254,7 +254,7 @@ namespace Dalronia.Formatting.Layout
 
 			// Border allowances are removed before columns are sized, so the columns fill only the
 			// space between the table borders.
-			if (content.BorderStyle == BorderStyle.Separate)
+			if (content.n60DE == TableContent.LayoutMode.Default)
 			{
 				if (content.BorderWidths[0].DrawBorder)
 				{
@@ -286,7 +286,7 @@ namespace Dalronia.Formatting.Layout
 			{
 				for (int column = 0; column < content.Columns; column++)
 				{
-					TableContent.Column wd = content.Columns4Access[column];
+					TableContent.Column wd = content.ColumnDefs[column];
 					if (wd != null)
 					{
 						double absoluteWidth, percentWidth;
@@ -332,11 +332,11 @@ namespace Dalronia.Formatting.Layout
 				double widthRemain = width;
 				for (int i = 0; i < content.Columns; i++)
 				{
-					if (content.Columns4Access[i] != null)
+					if (content.ColumnDefs[i] != null)
 					{
 						double absoluteWidth, relativWidth, contentWidth;
 						if (TryParseWidth(
-							content.Columns4Access[i].Width, out absoluteWidth,
+							content.ColumnDefs[i].Width, out absoluteWidth,
 							out relativWidth, out contentWidth))
 						{
 							if (!double.IsNaN(contentWidth))
@@ -357,7 +357,7 @@ namespace Dalronia.Formatting.Layout
 
 				for (int column = 0; column < content.Columns; column++)
 				{
-					TableContent.Column wd = content.Columns4Access[column];
+					TableContent.Column wd = content.ColumnDefs[column];
 					if (wd != null)
 					{
 						double absolutWidth;
@@ -486,7 +486,7 @@ namespace Dalronia.Formatting.Layout
 			// x starts at the left inner edge of the table. Samples then holds cumulative column
 			// edges, starting at 0, with one more entry than there are columns.
 			double x;
-			if (content.BorderStyle == BorderStyle.Separate)
+			if (content.n60DE == TableContent.LayoutMode.Default)
 			{
 				if (content.BorderWidths[0].DrawBorder)
 				{

@@ -13,14 +13,14 @@ namespace Dalronia.Formatting.Layout {
 		/// <param name="yf">Calculateur de position pour les lignes.</param>
 		/// <param name="p">Abscisse et ordonnée calculée de la position d'origine du tableau.</param>
 		private void PaintSpanBorders(TableContent.Cell Elem, int k, CellGrid yf, Position p) {
-			// Every access below reads row Elem.Row + k, so Elem.Row + k must lie inside RowDefs,
-			// Cells and Metrics.Stops, and Elem.Column + Elem.ColSpan must lie inside
+			// Every access below reads row Elem.Row + k, so Elem.Row + k must lie inside Rows,
+			// CellBorders and Metrics.Stops, and Elem.Column + Elem.ColSpan must lie inside
 			// Metrics.Samples.
 			TableContent grid = (TableContent)Content2.Children2;
 			if (Elem.Height == 1) {
-				// A row whose Stamp flag is false gets no border lines at all; the method returns
+				// A row whose IsDividerRow flag is false gets no border lines at all; the method returns
 				// before allocating anything.
-				if (!grid.RowDefs[Elem.Row + k].Stamp) return; // Ligne sans estampille
+				if (!grid.Rows[Elem.Row + k].IsDividerRow) return; // Ligne sans estampille
 				// Une seule ligne dans la hauteur
 				BorderCell[,] cells = new BorderCell[2, 2]; // Cellules de stockage
 				double h;	// Ordonnées des lignes
@@ -30,35 +30,35 @@ namespace Dalronia.Formatting.Layout {
 				// width and the row's first stop, then back by half the border's own length, so a
 				// 2-wide border sits centred on its edge.
 				h = p.Y;
-				Border b = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Top];
+				Border b = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Top];
 				if (!object.ReferenceEquals(b, Border.Empty)) {
-					h -= grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
+					h -= grid.Rows[Elem.Row + k].DividerHeight / 2;
 					h -= grid.Metrics.Stops[Elem.Row + k].First;
 					h += b.Length / 2;
 					pr = new BorderDrawing.BorderEdge(b, 0, Edge.Top, Span, Edge.Top);
 				} else if (Elem.Row + k == 0) {
-					h += grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
+					h += grid.Rows[Elem.Row + k].DividerHeight / 2;
 					if (grid.FrameBorders[Edge.Top] != null)
 						h += grid.FrameBorders[Edge.Top].Length / 2;
 				}
 				// Only the height of Elem.Row is subtracted here, which suffices because this
 				// branch is reached only when Elem.Height is 1.
 				double pos2 = p.Y - yf.GetHeight(Elem.Row); // Ordonnée suivante
-				b0 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Bottom];
+				b0 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Bottom];
 				BorderDrawing.BorderEdge pr2 = null;
 				if (!object.ReferenceEquals(b0, Border.Empty)) {
 					// The row just before SelectedIndex adds the full stamp border width instead
 					// of half, since no neighbour row shares that border.
 					if (Elem.Row + k == grid.Metrics.SelectedIndex - 1) {
-						pos2 += grid.RowDefs[Elem.Row + k].StampBorderWidth;
+						pos2 += grid.Rows[Elem.Row + k].DividerHeight;
 					} else {
-						pos2 += grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
+						pos2 += grid.Rows[Elem.Row + k].DividerHeight / 2;
 					}
 					pos2 += grid.Metrics.Stops[Elem.Row + k].Second;
 					pos2 -= b0.Length / 2;
 					pr2 = new BorderDrawing.BorderEdge(b0, 0, Edge.Bottom, Span, Edge.Bottom);
 				} else if (Elem.Row + k + Elem.Height == grid.Metrics.SelectedIndex) {
-					pos2 -= grid.RowDefs[Elem.Row + k + Elem.Height - 1].StampBorderWidth / 2;
+					pos2 -= grid.Rows[Elem.Row + k + Elem.Height - 1].DividerHeight / 2;
 					if (grid.FrameBorders[Edge.Bottom] != null)
 						pos2 -= grid.FrameBorders[Edge.Bottom].Length / 2;
 				}
@@ -66,12 +66,12 @@ namespace Dalronia.Formatting.Layout {
 				// The first column takes the full stamp column width and inner columns take half,
 				// because an inner column shares its separating width with its neighbour.
 				if (Elem.Column == 0) {
-					w += grid.RowDefs[Elem.Row + k].StampColumnWidth;
+					w += grid.Rows[Elem.Row + k].DividerWidth;
 				} else {
-					w += grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
+					w += grid.Rows[Elem.Row + k].DividerWidth / 2;
 				}
 				BorderDrawing.BorderEdge pl = null;
-				Border b1 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Left];
+				Border b1 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Left];
 				if (!object.ReferenceEquals(b1, Border.Empty)) {
 					w += b1.Length / 2;
 					pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
@@ -82,11 +82,11 @@ namespace Dalronia.Formatting.Layout {
 				// This test looks at the span's last column, while the matching tests in the
 				// multi-row branches look only at Elem.Column == grid.Columns - 1.
 				if (Elem.Column + Elem.ColSpan == grid.Columns) {
-					wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth;
+					wf -= grid.Rows[Elem.Row + k].DividerWidth;
 				} else {
-					wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
+					wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
 				}
-				Border b2 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Right];
+				Border b2 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Right];
 				BorderDrawing.BorderEdge pr3 = null;
 				if (!object.ReferenceEquals(b2, Border.Empty)) {
 					wf -= b2.Length / 2;
@@ -100,7 +100,7 @@ namespace Dalronia.Formatting.Layout {
 				cells[1, 0] = new BorderCell (new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, pr2, pl));
 				cells[1, 1] = new BorderCell (new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
 				// Estampille
-				BorderCell.Paint(cells, Span, Canvas.EmptyDrawingStyle);
+				BorderCell.Paint(cells, Span, Canvas.Source);
 				// The return keeps the single-row case from also running the multi-row code below.
 				return;
 			}
@@ -109,19 +109,19 @@ namespace Dalronia.Formatting.Layout {
 			BorderCell[,] rectsLast = new BorderCell[2, 2];
 			BorderCell[,] rectsMiddle = new BorderCell[2, 1];
 			// Remplissage première ligne
-			if (grid.RowDefs[Elem.Row + k].Stamp) {
+			if (grid.Rows[Elem.Row + k].IsDividerRow) {
 				// Ligne avec estampille
 				double h;	// Ordonnée des lignes
 				h = p.Y;
-				Border b = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Top];
+				Border b = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Top];
 				BorderDrawing.BorderEdge pr = null;
 				if (!object.ReferenceEquals(b, Border.Empty)) {
-					h -= grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
+					h -= grid.Rows[Elem.Row + k].DividerHeight / 2;
 					h -= grid.Metrics.Stops[Elem.Row + k].First;
 					h += b.Length / 2;
 					pr = new BorderDrawing.BorderEdge (b, 0, Edge.Top, Span, Edge.Top);
 				} else if (Elem.Row + k == 0) {
-					h += grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
+					h += grid.Rows[Elem.Row + k].DividerHeight / 2;
 					if (grid.FrameBorders[Edge.Top] != null)
 						h += grid.FrameBorders[Edge.Top].Length / 2;
 				}
@@ -131,23 +131,23 @@ namespace Dalronia.Formatting.Layout {
 				pos2 += yf.GetHeight(Elem.Row);
 				double w = p.X;			// Abscisses des colonnes
 				if (Elem.Column == 0) {
-					w += grid.RowDefs[Elem.Row + k].StampColumnWidth;
+					w += grid.Rows[Elem.Row + k].DividerWidth;
 				} else {
-					w += grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
+					w += grid.Rows[Elem.Row + k].DividerWidth / 2;
 				}
 				BorderDrawing.BorderEdge pl = null;
-				Border b1 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Left];
+				Border b1 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Left];
 				if (!object.ReferenceEquals(b1, Border.Empty)) {
 					w += b1.Length / 2;
 					pl = new BorderDrawing.BorderEdge (b1, 0, Edge.Left, Span, Edge.Left);
 				}
 				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
 				if (Elem.Column == grid.Columns - 1) {
-					wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth;
+					wf -= grid.Rows[Elem.Row + k].DividerWidth;
 				} else {
-					wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
+					wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
 				}
-				Border b2 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Right];
+				Border b2 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Right];
 				BorderDrawing.BorderEdge pr3 = null;
 				if (!object.ReferenceEquals(b2, Border.Empty)) {
 					wf -= b2.Length / 2;
@@ -159,11 +159,11 @@ namespace Dalronia.Formatting.Layout {
 				// the bottom so the line runs on into the next row.
 				rectsFirst[1, 0] = new BorderCell (new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pl));
 				rectsFirst[1, 1] = new BorderCell (new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pr3));
-				BorderCell.Paint(rectsFirst, Span, Canvas.EmptyDrawingStyle);
+				BorderCell.Paint(rectsFirst, Span, Canvas.Source);
 			}
 			// The last row's flag is read at Elem.Row + k + Elem.Height - 1, but the borders below
 			// are still read from row Elem.Row + k.
-			if (grid.RowDefs[Elem.Row + k + Elem.Height - 1].Stamp) {
+			if (grid.Rows[Elem.Row + k + Elem.Height - 1].IsDividerRow) {
 				// Remplissage dernière ligne
 				double pos2 = p.Y;				// Ordonnée de la position de fin
 				// Heights are summed from Elem.Row up to the row before the last; for Height 3
@@ -172,29 +172,29 @@ namespace Dalronia.Formatting.Layout {
 					pos2 -= yf.GetHeight(i);
 				}
 				double h = p.Y - yf.GetHeight(Elem.Row); // Ordonnée des lignes
-				Border b0 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Bottom];
+				Border b0 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Bottom];
 				BorderDrawing.BorderEdge pr2 = null;
 				if (!object.ReferenceEquals(b0, Border.Empty)) {
 					if (Elem.Row + k == grid.Metrics.SelectedIndex - 1) {
-						h += grid.RowDefs[Elem.Row + k].StampBorderWidth;
+						h += grid.Rows[Elem.Row + k].DividerHeight;
 					} else {
-						h += grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
+						h += grid.Rows[Elem.Row + k].DividerHeight / 2;
 					}
 					h += grid.Metrics.Stops[Elem.Row + k].Second;
 					h -= b0.Length / 2;
 					pr2 = new BorderDrawing.BorderEdge (b0, 0, Edge.Bottom, Span, Edge.Bottom);
 				} else if (Elem.Row + k + Elem.Height == grid.Metrics.SelectedIndex) {
-					h -= grid.RowDefs[Elem.Row + k + Elem.Height - 1].StampBorderWidth / 2;
+					h -= grid.Rows[Elem.Row + k + Elem.Height - 1].DividerHeight / 2;
 					if (grid.FrameBorders[Edge.Bottom] != null)
 						h -= grid.FrameBorders[Edge.Bottom].Length / 2;
 				}
 				double w = p.X;			// Abscisses des colonnes
 				if (Elem.Column == 0) {
-					w += grid.RowDefs[Elem.Row + k].StampColumnWidth;
+					w += grid.Rows[Elem.Row + k].DividerWidth;
 				} else {
-					w += grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
+					w += grid.Rows[Elem.Row + k].DividerWidth / 2;
 				}
-				Border b1 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Left];
+				Border b1 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Left];
 				BorderDrawing.BorderEdge pl = null;
 				if (!object.ReferenceEquals(b1, Border.Empty)) {
 					w += b1.Length / 2;
@@ -202,11 +202,11 @@ namespace Dalronia.Formatting.Layout {
 				}
 				double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
 				if (Elem.Column == grid.Columns - 1) {
-					wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth;
+					wf -= grid.Rows[Elem.Row + k].DividerWidth;
 				} else {
-					wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
+					wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
 				}
-				Border b2 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Right];
+				Border b2 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Right];
 				BorderDrawing.BorderEdge pr3 = null;
 				if (!object.ReferenceEquals(b2, Border.Empty)) {
 					wf -= b2.Length / 2;
@@ -218,7 +218,7 @@ namespace Dalronia.Formatting.Layout {
 				rectsLast[0, 1] = new BorderCell(new Position(wf, h), new SideMap<BorderDrawing.BorderEdge>(null, pr3, null, null));
 				rectsLast[1, 0] = new BorderCell(new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, pr2, pl));
 				rectsLast[1, 1] = new BorderCell(new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
-				BorderCell.Paint(rectsLast, Span, Canvas.EmptyDrawingStyle);
+				BorderCell.Paint(rectsLast, Span, Canvas.Source);
 			}
 			// Remplissage lignes intermédiaires
 			double hf = p.Y;	// Ordonnée des lignes
@@ -228,16 +228,16 @@ namespace Dalronia.Formatting.Layout {
 			for (int i = Elem.Row + 1; i < Elem.Row + Elem.Height - 1; i++) {
 				double posh = hf;	// Valeur haute de la hauteur traitée
 				double pos2 = hf + yf.GetHeight(i);  // Valeur basse de la hauteur traitée
-				// Each middle row is tested for its own Stamp flag, so a run of rows can show gaps
+				// Each middle row is tested for its own IsDividerRow flag, so a run of rows can show gaps
 				// in its vertical lines.
-				if (grid.RowDefs[i + k].Stamp) {
+				if (grid.Rows[i + k].IsDividerRow) {
 					double w = p.X;			// Abscisses des colonnes
 					if (Elem.Column == 0) {
-						w += grid.RowDefs[i + k].StampColumnWidth;
+						w += grid.Rows[i + k].DividerWidth;
 					} else {
-						w += grid.RowDefs[i + k].StampColumnWidth / 2;
+						w += grid.Rows[i + k].DividerWidth / 2;
 					}
-					Border b1 = grid.Cells[i + k, Elem.Column].Borders[Edge.Left];
+					Border b1 = grid.CellBorders[i + k, Elem.Column].Sides[Edge.Left];
 					BorderDrawing.BorderEdge pl = null;
 					if (!object.ReferenceEquals(b1, Border.Empty)) {
 						w += b1.Length / 2;
@@ -245,11 +245,11 @@ namespace Dalronia.Formatting.Layout {
 					}
 					double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
 					if (Elem.Column == grid.Columns - 1) {
-						wf -= grid.RowDefs[i + k].StampColumnWidth;
+						wf -= grid.Rows[i + k].DividerWidth;
 					} else {
-						wf -= grid.RowDefs[i + k].StampColumnWidth / 2;
+						wf -= grid.Rows[i + k].DividerWidth / 2;
 					}
-					Border b2 = grid.Cells[i + k, Elem.Column].Borders[Edge.Right];
+					Border b2 = grid.CellBorders[i + k, Elem.Column].Sides[Edge.Right];
 					BorderDrawing.BorderEdge pr3 = null;
 					if (!object.ReferenceEquals(b2, Border.Empty)) {
 						wf -= b2.Length / 2;
@@ -260,10 +260,10 @@ namespace Dalronia.Formatting.Layout {
 					// rectsMiddle is a 2×1 grid that is filled and painted once for the left line
 					// and then overwritten for the right line, so each Paint call must come before
 					// the array is refilled.
-					BorderCell.Paint(rectsMiddle, Span, Canvas.EmptyDrawingStyle);
+					BorderCell.Paint(rectsMiddle, Span, Canvas.Source);
 					rectsMiddle[0, 0] = new BorderCell(new Position(wf, posh), new SideMap<BorderDrawing.BorderEdge>(null, pr3, null, null));
 					rectsMiddle[1, 0] = new BorderCell(new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, null, pr3));
-					BorderCell.Paint(rectsMiddle, Span, Canvas.EmptyDrawingStyle);
+					BorderCell.Paint(rectsMiddle, Span, Canvas.Source);
 				}
 				hf = pos2;
 			}
@@ -280,8 +280,8 @@ namespace Dalronia.Formatting.Layout {
 			TableContent grid = (TableContent)Content2.Children2;
 			// A null cell at that position is skipped as well, because every later line reads its
 			// Borders.
-			if (!grid.RowDefs[Elem.Row + k].Stamp
-			 || grid.Cells[Elem.Row + k, Elem.Column] == null) {
+			if (!grid.Rows[Elem.Row + k].IsDividerRow
+			 || grid.CellBorders[Elem.Row + k, Elem.Column] == null) {
 				return;	// Ligne sans estampille
 			}
 			// Remplissage cellule
@@ -290,8 +290,8 @@ namespace Dalronia.Formatting.Layout {
 			h = p.Y;
 			// Unlike the spanned case, the half stamp width is always taken off here, whether or
 			// not a top border is present.
-			h -= grid.RowDefs[Elem.Row + k].StampBorderWidth / 2;
-			Border b = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Top];
+			h -= grid.Rows[Elem.Row + k].DividerHeight / 2;
+			Border b = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Top];
 			BorderDrawing.BorderEdge pr = null;
 			if (!object.ReferenceEquals(b, Border.Empty)) {
 				h -= b.Length / 2;
@@ -303,8 +303,8 @@ namespace Dalronia.Formatting.Layout {
 			for (int i = Elem.Row; i < Elem.Row + Elem.Height; i++) {
 				pos2 -= yf.GetHeight(i);
 			}
-			pos2 += grid.RowDefs[Elem.Row + k + Elem.Height - 1].StampBorderWidth / 2;
-			b = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Bottom];
+			pos2 += grid.Rows[Elem.Row + k + Elem.Height - 1].DividerHeight / 2;
+			b = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Bottom];
 			BorderDrawing.BorderEdge pr2 = null;
 			if (!object.ReferenceEquals(b, Border.Empty)) {
 				pos2 += b.Length / 2;
@@ -314,23 +314,23 @@ namespace Dalronia.Formatting.Layout {
 			// the spanned case.
 			double w = p.X + grid.Metrics.Samples[Elem.Column];			// Abscisses des colonnes
 			if (Elem.Column == 0) {
-				w += grid.RowDefs[Elem.Row + k].StampColumnWidth;
+				w += grid.Rows[Elem.Row + k].DividerWidth;
 				// The first column also clears the whole width of the frame's left border, not
 				// just half of it.
 				if (grid.FrameBorders[Edge.Left] != null)
 					w += grid.FrameBorders[Edge.Left].Length;
 			} else {
-				w += grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
+				w += grid.Rows[Elem.Row + k].DividerWidth / 2;
 			}
 			BorderDrawing.BorderEdge pl = null;
-			Border b1 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Left];
+			Border b1 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Left];
 			if (!object.ReferenceEquals(b1, Border.Empty)) {
 				w += b1.Length / 2;
 				pl = new BorderDrawing.BorderEdge(b1, 0, Edge.Left, Span, Edge.Left);
 			}
 			double wf = p.X + grid.Metrics.Samples[Elem.Column + Elem.ColSpan]; // 2e abscisse
-			wf -= grid.RowDefs[Elem.Row + k].StampColumnWidth / 2;
-			Border b2 = grid.Cells[Elem.Row + k, Elem.Column].Borders[Edge.Right];
+			wf -= grid.Rows[Elem.Row + k].DividerWidth / 2;
+			Border b2 = grid.CellBorders[Elem.Row + k, Elem.Column].Sides[Edge.Right];
 			BorderDrawing.BorderEdge pr3 = null;
 			if (!object.ReferenceEquals(b2, Border.Empty)) {
 				wf -= b2.Length / 2;
@@ -341,7 +341,7 @@ namespace Dalronia.Formatting.Layout {
 			cells[1, 0] = new BorderCell(new Position(w, pos2), new SideMap<BorderDrawing.BorderEdge>(null, null, pr2, pl));
 			cells[1, 1] = new BorderCell(new Position(wf, pos2), new SideMap<BorderDrawing.BorderEdge>(pr2, null, null, pr3));
 			// Estampille
-			BorderCell.Paint(cells, Span, Canvas.EmptyDrawingStyle);
+			BorderCell.Paint(cells, Span, Canvas.Source);
 		}
 
 		/// <summary>
