@@ -143,6 +143,7 @@ namespace Dalronia.Formatting.Layout {
         internal static readonly Key<CellLayout.Behavior2> n907F = Clip;
         public static readonly Key<Dalronia.Text.TextBuffer> n2327 = TextStyle;
         public static readonly Key<Highlight2> n9051 = Spacing;
+        public static readonly Key<Highlight2> BorderLinePainter = Spacing;
         internal static readonly Key<CellLayout> n9056 = Owner;
         public static readonly Key<Dictionary<int, LayoutContent>> LineOffsets = Overrides;
         public static readonly Key<ChainedDictionary<int, List<CellLayout.ContentSlot>>> PendingSlots = LinesByRow;

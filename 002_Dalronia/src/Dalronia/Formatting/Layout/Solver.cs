@@ -518,7 +518,7 @@ namespace Dalronia.Formatting.Layout
 						if (el.Style.Repeats && el.Style.TailContent && !el.Style.IsFixed)
 						{
 							ContentPosition pos;
-							pos = el.GetPosition(null);
+							pos = el.CreatePosition(null);
 
 							LayoutBox.BoxConstraint constraint = el.Constraint;
 							// The 0.01 margin keeps a repeating tail box from being laid out again
@@ -532,7 +532,7 @@ namespace Dalronia.Formatting.Layout
 									LayoutBox xsSplit;
 									if ((xsSplit = constraint.ActivePipeline.SelectNextLane()) != null)
 									{
-										pos = xsSplit.GetPosition(null);
+										pos = xsSplit.CreatePosition(null);
 										el.Flags[el.Edges.Center] = true;
 										el.ResolveSpans();
 										// Uses the end of the nested solver's root extent,
