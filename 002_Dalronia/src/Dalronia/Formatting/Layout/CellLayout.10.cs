@@ -166,13 +166,13 @@ namespace Dalronia.Formatting.Layout
                             // The next layout call resumes from the first child of the chosen
                             // segment. If that child is dirty the resume is cleared again below,
                             // and only the child index is kept.
-                            position.Resume = finish.ChildSegments.items[0].GetPosition(state);
+                            position.childPosition = finish.ChildSegments.items[0].GetPosition(state);
                             
-                            position.ChildIndex = position.Children.IndexOf(position.Resume.Element);
+                            position.index = position.items.IndexOf(position.childPosition.Element);
                             
                             if (finish.ChildSegments.items[0].isDirty)
                             {
-                                position.Resume = null;
+                                position.childPosition = null;
                             }
                         }
 
