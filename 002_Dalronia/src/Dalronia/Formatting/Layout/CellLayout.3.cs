@@ -400,7 +400,7 @@ namespace Dalronia.Formatting.Layout
 
 			if (useMinimumWidthEvaluation)
 			{
-				CalculateTableColumnWidthsMinimum(content, tableColumnWidths,
+				ComputeColumnWidths(content, tableColumnWidths,
 					contentBoxWidth, columnWidths, width,
 					useRelativeWidthEvaluation, executionMode);
 			}

@@ -720,7 +720,7 @@ namespace Dalronia.Formatting.Layout {
                 for (i = 0; i < table.n8B2D; i++) {
                      position = new Position(topLeft.X, y);
                     for (int col = 0; col < table.Columns; col++) {
-                        Dalronia.Formatting.Contents.TableContent.Cell cell = table.n9145(i, col);
+                        Dalronia.Formatting.Contents.TableContent.Cell cell = table.GetHeadCell(i, col);
                         if (cell != null && cell.n4C81 == i && cell.Column == col) {
                             placeCell(cell, rowBase, table.n9009.StartAnchor, position);
                         }
@@ -744,7 +744,7 @@ namespace Dalronia.Formatting.Layout {
                 for (i = 0; i < table.n8B2F; i++) {
                      position = new Position(topLeft.X, y);
                     for (int col = 0; col < table.Columns; col++) {
-                        Dalronia.Formatting.Contents.TableContent.Cell cell = table.n9146(i, col);
+                        Dalronia.Formatting.Contents.TableContent.Cell cell = table.GetFootCell(i, col);
                         if (cell != null && cell.n4C81 == i && cell.Column == col) {
                             placeCell(cell, rowBase, table.n9009.EndAnchor, position);
                         }
