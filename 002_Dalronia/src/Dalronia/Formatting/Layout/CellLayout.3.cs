@@ -12,6 +12,7 @@ namespace Dalronia.Formatting.Layout
 	using Dalronia.Formatting.Contents;
 	using Dalronia.Formatting.Contents.Positions;
 	using Dalronia.Xml.Attributes;
+	using IntericNestedAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 
 	public partial class CellLayout : Track.ITrackOwner
 	{
@@ -532,13 +533,13 @@ namespace Dalronia.Formatting.Layout
 			}
 			else
 			{
-				absoluteWidth = value.GetNumericParam(
+				absoluteWidth = value.GetUnitLength(
 					AttributeKind.Absolute2);
 				// A percentage is turned into a fraction, so 25 becomes 0.25.
-				percentWidth = value.GetNumericParam(
+				percentWidth = value.GetUnitLength(
 					AttributeKind.Relative2) / 100;
-				contentWidth = value.GetNumericParam(
-					AttributeKind.ContentWidth);
+				contentWidth = value.GetUnitLength(
+					AttributeKind.Proportional);
 
 				return !double.IsNaN(absoluteWidth) ||
 					!double.IsNaN(percentWidth) ||
