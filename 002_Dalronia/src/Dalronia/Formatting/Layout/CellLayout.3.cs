@@ -547,7 +547,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		private static bool TryParseWidth(IntericNestedAttribute value,
+		private bool TryParseWidth(IntericNestedAttribute value,
 			out double absoluteWidth, out double percentWidth)
 		{
 			if (TryParseWidth(value, out absoluteWidth,
