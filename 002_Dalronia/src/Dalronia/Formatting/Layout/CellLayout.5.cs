@@ -996,7 +996,7 @@ namespace Dalronia.Formatting.Layout
                                 // box then extends without limit in that direction.
                                 foreach (Edge side in new[] {owner.Span.n2476, owner.Span.Start, owner.Span.End})
                                 {
-                                    if ((placement.Lines & side) == 0)
+                                    if (((int)placement.Lines & (int)side) == 0)
                                     {
                                         cur[side] = Double.PositiveInfinity;
                                     }
@@ -1004,7 +1004,7 @@ namespace Dalronia.Formatting.Layout
 
                                 // A placement must include the n249C side of the owner span;
                                 // otherwise the layout is rejected.
-                                if ((placement.Lines & owner.Span.n249C) == 0)
+                                if (((int)placement.Lines & (int)owner.Span.n249C) == 0)
                                 {
                                     throw new InvalidOperationException();
                                 }
