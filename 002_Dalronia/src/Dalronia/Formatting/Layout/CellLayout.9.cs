@@ -67,17 +67,17 @@ namespace Dalronia.Formatting.Layout {
                 PageBuilder resource = null;
                 // case-by-case select source
                 if (source != null)
-                  resource = Canvas.Factory.Resources.n3161(source, Canvas.Log, null);
+                  resource = Canvas.Factory.Resources.GetOrAppend(source, Canvas.Log, null);
                 else
-                  resource = Canvas.Factory.Resources.n3161(item.n3003, item.n3003.Content.n30B7, Canvas.Log, null, style);
+                  resource = Canvas.Factory.Resources.GetOrAppend(item.n3003, item.n3003.Content.n30B7, Canvas.Log, null, style);
                 // if the resource is OK
                 if (!resource.IsCompact) {
                   // retrieve the format
                   var bmpFormat = resource.Blocks[0];
                   // check whether the clip path is necessary
                   var clipBegin = -1;
-                  // n1F68 saves the canvas state and returns a token. The clip stays in force
-                  // until n1F79 restores that token after the image is drawn. The value -1 means
+                  // SaveState saves the canvas state and returns a token. The clip stays in force
+                  // until RestoreTo restores that token after the image is drawn. The value -1 means
                   // no clip was pushed, so nothing is restored.
                   switch (item.Clip) {
                     // intersect with the content
