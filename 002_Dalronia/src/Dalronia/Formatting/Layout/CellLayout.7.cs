@@ -760,7 +760,7 @@ namespace Dalronia.Formatting.Layout
 			{
 				if (spacing.Value)
 				{
-					if (!this.Extents.marginValues[this.Span.End].Spacing.IsEmpty)
+					if (!this.Extents.marginValues[this.Span.End].Content.IsEmpty)
 					{
 						Range.Data data = line[skip, skip1];
 						var position = data.GetLength(this.offset);
