@@ -43,11 +43,11 @@ namespace Dalronia.Formatting.Layout {
           Canvas.Source.FillPath();
         }
         // draw backgrounds
-        if (decoration.n2FF3 > 0) {
+        if (decoration.LayerCount > 0) {
           // construct the context
           var files = style.Document3.n21FA;
           // case-by-case draw
-          for (var i = 0; i < decoration.n2FF3; i++) {
+          for (var i = 0; i < decoration.LayerCount; i++) {
             // determine the area
             var area = Extents.EmptyValues.GetBoundingBox(location, Span);
             // retrieve the background information
