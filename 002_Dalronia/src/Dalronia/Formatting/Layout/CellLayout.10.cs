@@ -665,6 +665,9 @@ public class PendingEntry
             public TextCursor Start4;
             [Dalronia.n35D0.Tracked]
             public TextCursor End3;
+            /// <summary>The line's first and last cursor under the names the block formatters read.</summary>
+            public TextCursor Start { get { return Start4; } }
+            public TextCursor End { get { return End3; } }
 
 
             public Range Extent;
