@@ -130,6 +130,33 @@ namespace Dalronia.Formatting.Layout
             get { return Kind; }
         }
 
+        /// <summary>
+        /// The two flags the constructor leaves clear: a float (its box is placed through the
+        /// cell's float placement, CellSpec: n608C) and an absolutely positioned box (n6124). The
+        /// block formatters set them when they build a formatter for such an element.
+        /// </summary>
+        public bool IsFloated
+        {
+            get { return withMargins; }
+            set { withMargins = value; }
+        }
+
+        public bool IsFloat
+        {
+            get { return withMargins; }
+        }
+
+        public bool IsPositioned
+        {
+            get { return clipped; }
+            set { clipped = value; }
+        }
+
+        public bool IsAbsolute
+        {
+            get { return clipped; }
+        }
+
         /// <summary>The kind under the name the block formatters read it by.</summary>
         public ElementKind Category
         {
