@@ -178,7 +178,7 @@ namespace Dalronia.Formatting.Layout
 
 		protected internal virtual void ResetColor()
 		{
-			this.Canvas.Source.SetColor(Dalronia.Drawing.Colors.Colors.Black);
+			this.Canvas.Source.SetFillColor(Dalronia.Drawing.Colors.Colors.Black);
 		}
 
 		protected internal void ProcessChar([Dalronia.n35D0.Tracked] CellRenderContext context)
@@ -692,7 +692,7 @@ namespace Dalronia.Formatting.Layout
 			else
 				TextCursor.ResetWordSpacing(position, leadingWhitespaces);
 			TextCursor.SetHorizontalScale(this.GetData<double>(DataKey.HorizontalScale, 1d), position, leadingWhitespaces);
-			var graphic = this.style.Host.Source.DrawText(new TextRange(position, leadingWhitespaces), point.X, point.Y, this.Span.Orientation);
+			var graphic = this.style.Host.Source.DrawText(new TextRange(position, leadingWhitespaces), point.X, point.Y, this.Span.Progression);
 			graphic.Width = Math.Max(width, 0d);
 			this.PaintDecoration();
 		}

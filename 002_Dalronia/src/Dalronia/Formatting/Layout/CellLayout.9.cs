@@ -726,7 +726,7 @@ namespace Dalronia.Formatting.Layout {
               // Shift text to remainder
               TextCursor.n3D06(one-one7, one5, one6);
               // Draw text with proper position
-              var one8 = style.Host.Source.DrawText(new TextRange(one5, one6), one2.X, one2.Y, Span.n23D4);
+              var one8 = style.Host.Source.DrawText(new TextRange(one5, one6), one2.X, one2.Y, Span.Progression);
               // The drawn width is forced to a whole number of pitches, so the measured glyph
               // width does not change it.
               one8.Width = one * one3.Length;
