@@ -130,14 +130,14 @@ namespace Dalronia.Formatting.Layout
                         section.SetData(CellProperty.LineOffsets, layout.Slots[index].Offsets);
                     }
 
-                    section.SetData(CellProperty.ContentSlots, position.SlotMap);
+                    section.SetData(CellProperty.ContentSlots, position.lines);
                     
                     section.Extents.ContentValues = r;
 
                     this.ChildSegments.Add(section);
                     
                     state.Kind.Begin(section, this.Span.Block);
-                    section.BeginLayout(state);
+                    section.ProcessPendingSlots(state);
                     
                     var cut2 = section.ProcessSegments(state, position, limit, false);
                     
@@ -166,13 +166,13 @@ namespace Dalronia.Formatting.Layout
                             // The next layout call resumes from the first child of the chosen
                             // segment. If that child is dirty the resume is cleared again below,
                             // and only the child index is kept.
-                            position.Resume = finish.ChildSegments.items[0].GetResumePosition(state);
+                            position.childPosition = finish.ChildSegments.items[0].GetPosition(state);
                             
-                            position.ChildIndex = position.Children.IndexOf(position.Resume.Element);
+                            position.index = position.items.IndexOf(position.childPosition.Element);
                             
                             if (finish.ChildSegments.items[0].isDirty)
                             {
-                                position.Resume = null;
+                                position.childPosition = null;
                             }
                         }
 
@@ -665,6 +665,9 @@ public class PendingEntry
             public TextCursor Start4;
             [Dalronia.n35D0.Tracked]
             public TextCursor End3;
+            /// <summary>The line's first and last cursor under the names the block formatters read.</summary>
+            public TextCursor Start { get { return Start4; } }
+            public TextCursor End { get { return End3; } }
 
 
             public Range Extent;
@@ -1119,7 +1122,7 @@ public class PendingEntry
 
 	                if (double.IsNaN(tmp))
 	                {
-	                    tmp = Limits.Lower;
+	                    tmp = Limits.Minimum;
 	                }
 
 	                return tmp;

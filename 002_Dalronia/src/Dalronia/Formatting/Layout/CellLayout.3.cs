@@ -12,10 +12,20 @@ namespace Dalronia.Formatting.Layout
 	using Dalronia.Formatting.Contents;
 	using Dalronia.Formatting.Contents.Positions;
 	using Dalronia.Xml.Attributes;
+	using IntericNestedAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 
 	public partial class CellLayout : Track.ITrackOwner
 	{
 		protected virtual void LayoutContent(LayoutContent buffer)
+		{
+			throw new InvalidOperationException("Override this method in format specific area class.");
+		}
+
+		/// <summary>
+		/// The axis layout of an image or other sized content (its natural extents and how they
+		/// stretch); each format's area class builds it from its own source node and caches it.
+		/// </summary>
+		protected virtual AxisLayout CreateAxisLayout(IMutableSideValues<Interval> lengths)
 		{
 			throw new InvalidOperationException("Override this method in format specific area class.");
 		}
@@ -28,8 +38,8 @@ namespace Dalronia.Formatting.Layout
 				return;
 
 			data4Preparation.IsPrepared = true;
-			int rowsCount = data4Preparation.PreHeaderRows +
-				data4Preparation.HeaderRows + data4Preparation.PostHeaderRows;
+			int rowsCount = data4Preparation.HeaderRows +
+				data4Preparation.BodyRows + data4Preparation.FooterRows;
 
 			for (int row = 0; row < rowsCount; row++)
 			{
@@ -55,8 +65,8 @@ namespace Dalronia.Formatting.Layout
 					operators.rightRun = operators.leftRun = new ExpandableRange(
 					  null, Span.Start, null, 0, null, double.PositiveInfinity);
 					operators.currentRun = new ExpandableRange(
-						operators.leftRun, Span.Start, operators.leftRun, 0,
-						operators.leftRun, 0);
+						(ExpandableRange)operators.leftRun, Span.Start, (ExpandableRange)operators.leftRun, 0,
+						(ExpandableRange)operators.leftRun, 0);
 					operators.Kind =
 					  new StageStack(double.PositiveInfinity, false);
 					operators.mode = LayoutAction.Measure;
@@ -84,8 +94,8 @@ namespace Dalronia.Formatting.Layout
 					operators.rightRun = operators.leftRun = new ExpandableRange(
 						null, Span.Start, null, 0, null, double.PositiveInfinity);
 					operators.currentRun = new ExpandableRange(
-						operators.leftRun, Span.Start, operators.leftRun, 0,
-						operators.leftRun, 0);
+						(ExpandableRange)operators.leftRun, Span.Start, (ExpandableRange)operators.leftRun, 0,
+						(ExpandableRange)operators.leftRun, 0);
 					operators.Kind = new StageStack(
 						double.PositiveInfinity, false);
 					operators.mode = LayoutAction.Arrange;
@@ -107,13 +117,13 @@ namespace Dalronia.Formatting.Layout
 							// Outer columns also carry half of the row border width, plus half of
 							// the table edge when borders are separate.
 							spacing += data4Preparation.BorderWidths[row].Width / 2;
-							if (data4Preparation.BorderStyle == BorderStyle.Separate)
+							if (data4Preparation.n60DE == TableContent.LayoutMode.Default)
 								spacing += data4Preparation.TableBorders[Edge.Left].Length / 2;
 						}
 						if (column == data4Preparation.Columns - 1)
 						{
 							spacing += data4Preparation.BorderWidths[row].Width / 2;
-							if (data4Preparation.BorderStyle == BorderStyle.Separate)
+							if (data4Preparation.n60DE == TableContent.LayoutMode.Default)
 								spacing += data4Preparation.TableBorders[Edge.Right].Length / 2;
 						}
 						cell.ContentMinimumWidth += spacing;
@@ -155,8 +165,8 @@ namespace Dalronia.Formatting.Layout
 			{
 				content.TableLayoutContentData = new RouteData
 				{
-					SelectedIndex = content.PreHeaderRows + content.HeaderRows +
-						content.PostHeaderRows
+					SelectedIndex = content.HeaderRows + content.BodyRows +
+						content.FooterRows
 				};
 				content.PrepareColumnsCount();
 				LayoutContent(execArgs.currentRun.Clone());
@@ -172,7 +182,7 @@ namespace Dalronia.Formatting.Layout
 					content, execArgs.mode);
 
 				double table2ContentWidthDifference = 0;
-				if (content.BorderStyle == BorderStyle.Separate)
+				if (content.n60DE == TableContent.LayoutMode.Default)
 				{
 					if (content.BorderWidths[0].DrawBorder)
 					{
@@ -245,7 +255,7 @@ namespace Dalronia.Formatting.Layout
 
 			// Border allowances are removed before columns are sized, so the columns fill only the
 			// space between the table borders.
-			if (content.BorderStyle == BorderStyle.Separate)
+			if (content.n60DE == TableContent.LayoutMode.Default)
 			{
 				if (content.BorderWidths[0].DrawBorder)
 				{
@@ -277,7 +287,7 @@ namespace Dalronia.Formatting.Layout
 			{
 				for (int column = 0; column < content.Columns; column++)
 				{
-					TableContent.Column wd = content.Columns4Access[column];
+					TableContent.Column wd = content.ColumnDefs[column];
 					if (wd != null)
 					{
 						double absoluteWidth, percentWidth;
@@ -323,11 +333,11 @@ namespace Dalronia.Formatting.Layout
 				double widthRemain = width;
 				for (int i = 0; i < content.Columns; i++)
 				{
-					if (content.Columns4Access[i] != null)
+					if (content.ColumnDefs[i] != null)
 					{
 						double absoluteWidth, relativWidth, contentWidth;
 						if (TryParseWidth(
-							content.Columns4Access[i].Width, out absoluteWidth,
+							content.ColumnDefs[i].Width, out absoluteWidth,
 							out relativWidth, out contentWidth))
 						{
 							if (!double.IsNaN(contentWidth))
@@ -348,7 +358,7 @@ namespace Dalronia.Formatting.Layout
 
 				for (int column = 0; column < content.Columns; column++)
 				{
-					TableContent.Column wd = content.Columns4Access[column];
+					TableContent.Column wd = content.ColumnDefs[column];
 					if (wd != null)
 					{
 						double absolutWidth;
@@ -391,7 +401,7 @@ namespace Dalronia.Formatting.Layout
 
 			if (useMinimumWidthEvaluation)
 			{
-				CalculateTableColumnWidthsMinimum(content, tableColumnWidths,
+				ComputeColumnWidths(content, tableColumnWidths,
 					contentBoxWidth, columnWidths, width,
 					useRelativeWidthEvaluation, executionMode);
 			}
@@ -477,7 +487,7 @@ namespace Dalronia.Formatting.Layout
 			// x starts at the left inner edge of the table. Samples then holds cumulative column
 			// edges, starting at 0, with one more entry than there are columns.
 			double x;
-			if (content.BorderStyle == BorderStyle.Separate)
+			if (content.n60DE == TableContent.LayoutMode.Default)
 			{
 				if (content.BorderWidths[0].DrawBorder)
 				{
@@ -523,13 +533,13 @@ namespace Dalronia.Formatting.Layout
 			}
 			else
 			{
-				absoluteWidth = value.GetNumericParam(
+				absoluteWidth = value.GetUnitLength(
 					AttributeKind.Absolute2);
 				// A percentage is turned into a fraction, so 25 becomes 0.25.
-				percentWidth = value.GetNumericParam(
+				percentWidth = value.GetUnitLength(
 					AttributeKind.Relative2) / 100;
-				contentWidth = value.GetNumericParam(
-					AttributeKind.ContentWidth);
+				contentWidth = value.GetUnitLength(
+					AttributeKind.Proportional);
 
 				return !double.IsNaN(absoluteWidth) ||
 					!double.IsNaN(percentWidth) ||
@@ -537,7 +547,7 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
-		private static bool TryParseWidth(IntericNestedAttribute value,
+		private bool TryParseWidth(IntericNestedAttribute value,
 			out double absoluteWidth, out double percentWidth)
 		{
 			if (TryParseWidth(value, out absoluteWidth,

@@ -12,6 +12,7 @@ namespace Dalronia.Formatting.Layout
 	using SideFlags = Dalronia.Alignment2;
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using Axes = Dalronia.SideHelper;
+	using Position = Dalronia.Vector;
 	public partial class CellLayout : Track.ITrackOwner
 	{
 		/// <summary>
@@ -52,11 +53,11 @@ namespace Dalronia.Formatting.Layout
 		{
 			get
 			{
-				return this.GetValue<PageNumber>(DataKey.PageNumber);
+				return this.GetNullableData<PageNumber>(DataKey.PageNumber);
 			}
 			set
 			{
-				this.SetValue<PageNumber>(DataKey.PageNumber, value);
+				this.SetNullableData<PageNumber>(DataKey.PageNumber, value);
 			}
 		}
 
@@ -177,7 +178,7 @@ namespace Dalronia.Formatting.Layout
 
 		protected internal virtual void ResetColor()
 		{
-			this.Canvas.Graphics.SetColor(Dalronia.Drawing.Colors.Colors.Black);
+			this.Canvas.Source.SetFillColor(Dalronia.Drawing.Colors.Colors.Black);
 		}
 
 		protected internal void ProcessChar([Dalronia.n35D0.Tracked] CellRenderContext context)
@@ -231,7 +232,7 @@ namespace Dalronia.Formatting.Layout
 					context.Right.Append(context.Fill2, false);
 					double size;
 					Font font = this.Canvas.Factory.Resources.Fonts.FindFont(this.Content2.Run.FontFamily, '-', out size);
-					GlyphLayout glyph = font.GetGlyphCell(font.Encoding.GetCode('-'));
+					GlyphLayout glyph = font.GetGlyphCell(font.Encoding.GetCodeByUnicode('-'));
 					context.Right.Append(context.Position.FontSize * context.Zoom * glyph.Width(context.SpanInfo), false);
 					context.Right.Append(context.Fill2, false);
 					context.Right.Seal();
@@ -427,7 +428,7 @@ namespace Dalronia.Formatting.Layout
 						TextBuffer.TextElement element = new TextBuffer.TextElement(character);
 						double size;
 						Font font = this.style.Host.Factory.Resources.Fonts.FindFont(this.Content2.Run.FontFamily, character, out size);
-						element.Style = font.GetGlyphCell(font.Encoding.GetCode(character));
+						element.Style = font.GetGlyphCell(font.Encoding.GetCodeByUnicode(character));
 						element.Flags |= TextFlags.NoBreak;
 						// Each character is inserted at the same index. For the text "ab", 'a'
 						// goes in first and 'b' is then placed in front of it, so the inserted run
@@ -596,9 +597,9 @@ namespace Dalronia.Formatting.Layout
 			{
 				if (!this.style.IsFirstPass) this.Content2.Flag = true;
 				if (this.style.IsReflowing)
-					this.Canvas.Log.Progress(0.5 / this.Content2.Tree.pageNumber);
+					this.Canvas.Log.AdvanceProgress(0.5 / this.Content2.Tree.pageNumber);
 				else
-					this.Canvas.Log.Progress(1d / this.Content2.Tree.pageNumber);
+					this.Canvas.Log.AdvanceProgress(1d / this.Content2.Tree.pageNumber);
 			}
 			if (this.style.IsFirstPass) return;
 			CellLayout.TextSpan content = this.CurrentLine;
@@ -613,7 +614,7 @@ namespace Dalronia.Formatting.Layout
 			FilteredCursor leadingWhitespaces = new FilteredCursor(content.End3.Clone());
 			Position point = this.Origin + Axes.ToPoint(this.Span.Start, this.Extents[this.Span.Start]);
 			double width = this.Extents.baseValues.GetSize(this.Span.End);
-			if (this.style.Host.Graphics.TextDrawn)
+			if (this.style.Host.Source.enabled)
 			{
 				point += Axes.ToPoint(this.Span.Start, (content.Extent[false, false].OppositeInner ?? RangeUtil.EmptyData).GetLength(this.offset));
 				width += (content.Extent[false, false].OppositeInner ?? RangeUtil.EmptyData).GetLength(this.offset);
@@ -680,7 +681,7 @@ namespace Dalronia.Formatting.Layout
 			{
 				return;
 			}
-			this.style.Host.Graphics.TextDrawn = true;
+			this.style.Host.Source.enabled = true;
 			this.ResetColor();
 			if (this.HyphenSpacing != null)
 				TextCursor.SetCharSpacing(2d * this.HyphenSpacing.GetLength(false, false, this.offset), position, leadingWhitespaces);
@@ -691,7 +692,7 @@ namespace Dalronia.Formatting.Layout
 			else
 				TextCursor.ResetWordSpacing(position, leadingWhitespaces);
 			TextCursor.SetHorizontalScale(this.GetData<double>(DataKey.HorizontalScale, 1d), position, leadingWhitespaces);
-			var graphic = this.style.Host.Graphics.DrawText(new TextRange(position, leadingWhitespaces), point.X, point.Y, this.Span.Orientation);
+			var graphic = this.style.Host.Source.DrawText(new TextRange(position, leadingWhitespaces), point.X, point.Y, this.Span.Progression);
 			graphic.Width = Math.Max(width, 0d);
 			this.PaintDecoration();
 		}
@@ -748,7 +749,7 @@ namespace Dalronia.Formatting.Layout
 
 					if ((characterType.Flags & TextFlags.HyphenShown) != 0)
 					{
-						var hyphen = characterType.Style.Font.GetGlyphCell(characterType.Style.Font.Encoding.GetCode('-'));
+						var hyphen = characterType.Style.Font.GetGlyphCell(characterType.Style.Font.Encoding.GetCodeByUnicode('-'));
 						line.Append(spacing1, false);
 						line.Append(hyphen.Width(characterPositions.GlyphOptions) * characterPositions.FontSize * characterPositions.Scale, false);
 						line.Append(spacing1, false);
@@ -759,7 +760,7 @@ namespace Dalronia.Formatting.Layout
 			{
 				if (spacing.Value)
 				{
-					if (!this.Extents.marginValues[this.Span.End].Spacing.IsEmpty)
+					if (!this.Extents.marginValues[this.Span.End].Content.IsEmpty)
 					{
 						Range.Data data = line[skip, skip1];
 						var position = data.GetLength(this.offset);

@@ -18,6 +18,7 @@ namespace Dalronia.Formatting.Layout
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	using CellProperty = Dalronia.Formatting.Layout.DataKey;
+	using ExpandableRange = Dalronia.FlowNode;
     public partial class CellLayout : Track.ITrackOwner
     {
         #region Properties and methods
@@ -44,7 +45,7 @@ namespace Dalronia.Formatting.Layout
             // later pass can tell whether placement moved.
             if (Definition.n6124)
             {
-                n8FB6(state);
+                MeasureLayout(state);
                 ResetPassState(placement);
 
                 Dictionary<int, LayoutContent> offsets;
@@ -106,7 +107,7 @@ namespace Dalronia.Formatting.Layout
                 // computed margin. A value that is already set is left alone.
                 if (double.IsNaN(AxisValues[Span.End].n1D19))
                 {
-                    AxisValues[Span.End].n1D19 = n8FAC(LayoutAction.Arrange, false, state.leftRun.n2466(Span.End)) + Extents.baseValues.n2466(Span.End) - Extents.ComputedMargins.n2466(Span.End);
+                    AxisValues[Span.End].n1D19 = MeasureExtent(LayoutAction.Arrange, false, state.leftRun.n2466(Span.End)) + Extents.baseValues.n2466(Span.End) - Extents.ComputedMargins.n2466(Span.End);
                 }
 
                 // Works on a cloned state with a stack of unlimited length, so measuring this
@@ -126,11 +127,11 @@ namespace Dalronia.Formatting.Layout
                     Extents[Span.n249C] = state.Kind.RootStage.Content[false, false].GetLength(-1) - Extents[Span.n2476];
                 }
 
-                n8FBB(Offset, Extents[Span.n2476], Extents[Span.n249C], Span.n249C, -1);
+                ApplyPlacement(Offset, Extents[Span.n2476], Extents[Span.n249C], Span.n249C, -1);
                 if (!isDirty)
                 {
                     Dirty[Span.n2476] = true;
-                    n8FCA();
+                    PrepareBorders();
                 }
 
                 double leading;
@@ -148,7 +149,7 @@ namespace Dalronia.Formatting.Layout
                 placement.Weight += stack.MeasureLength(0d) + leading;
 
                 double extent = placement.Weight + Extents.ContentValues[placement.Cell.Span.n2476] + Extents.ComputedMargins[placement.Cell.Span.n249C];
-                placement.Offset = LayoutContent.FromStartEnd(placement.Cell.Span, -placement.Weight + leading, extent, Extents.ComputedMargins[placement.Cell.Span.Start], Extents.ComputedMargins[placement.Cell.Span.End]);
+                placement.Offset = EdgeValues.FromStartEnd(placement.Cell.Span, -placement.Weight + leading, extent, Extents.ComputedMargins[placement.Cell.Span.Start], Extents.ComputedMargins[placement.Cell.Span.End]);
 
                 // Climbs past ancestors with the n6122 flag or the n8FCE option, so MaxExtent is
                 // recorded on the first ancestor that has neither.
@@ -173,7 +174,7 @@ namespace Dalronia.Formatting.Layout
             CellLayout cell = placement.Cell;
             // Resets the placement offset from this cell's margins and the owning cell's leading
             // extent before a pass compares offsets.
-            placement.Offset = LayoutContent.FromStartEnd(cell.Span, Extents.ComputedMargins[cell.Span.n2476] - cell.Extents[cell.Span.n2476], Extents.ComputedMargins[cell.Span.n249C] + cell.Extents[cell.Span.n2476], Extents.ComputedMargins[cell.Span.Start], Extents.ComputedMargins[cell.Span.End]);
+            placement.Offset = EdgeValues.FromStartEnd(cell.Span, Extents.ComputedMargins[cell.Span.n2476] - cell.Extents[cell.Span.n2476], Extents.ComputedMargins[cell.Span.n249C] + cell.Extents[cell.Span.n2476], Extents.ComputedMargins[cell.Span.Start], Extents.ComputedMargins[cell.Span.End]);
         }
 
         /// <summary>
@@ -198,7 +199,7 @@ namespace Dalronia.Formatting.Layout
             {
                 height = width = Math.Min(height, width);
             }
-            layout.Offsets = LayoutContent.FromLeftTop(Span, 0d, 0d, width * layout.Extents[Span.Left].Minimum, height * layout.Extents[Span.Top].Minimum);
+            layout.Offsets = EdgeValues.FromLeftTop(Span, 0d, 0d, width * layout.Extents[Span.Left].Minimum, height * layout.Extents[Span.Top].Minimum);
         }
 
         public virtual LayoutResult ArrangeImage([FieldMarker] LayoutState state, [FieldMarker] LeafPosition start, [Children] LeafPosition end)
@@ -322,7 +323,7 @@ namespace Dalronia.Formatting.Layout
                 return;
             }
             PageBounds bounds = transform.Transform((IRectangleGeometry)layout.Font.n1EDD).n1EDD;
-            Canvas.n22B5.n3115(layout.Font.n22B5, bounds);
+            Canvas.Source.DrawSubContext(layout.Font.n22B5, bounds);
         }
 
         [Children]
@@ -561,7 +562,7 @@ namespace Dalronia.Formatting.Layout
 
         /// <summary>
         /// Collects depth first, children before their parent, for Page and Row kinds. Only cells
-        /// with the n60D1 option set are added.
+        /// with a linked target (Options.Target) are added.
         /// </summary>
         protected void CollectRenderable(List<CellLayout> result)
         {
@@ -573,7 +574,7 @@ namespace Dalronia.Formatting.Layout
                     child.CollectRenderable(result);
                 }
             }
-            if (Content2 != null && Content2.Options.n60D1 != null)
+            if (Content2 != null && Content2.Options.Target != null)
             {
                 result.Add(this);
             }
@@ -677,7 +678,7 @@ namespace Dalronia.Formatting.Layout
                 }
                 else
                 {
-                    state.currentRun.Expand(extent - state.currentRun.n2466(side), side);
+                    ((ExpandableRange)state.currentRun).Expand(extent - state.currentRun.n2466(side), side);
                 }
             }
         }
@@ -853,11 +854,11 @@ namespace Dalronia.Formatting.Layout
                 // Outside mode 0 a negative end run is expanded back to zero.
                 if (state.currentRun.n2466(Span.End) < 0)
                 {
-                    state.currentRun.Expand(-state.currentRun.n2466(Span.End), Span.End);
+                    ((ExpandableRange)state.currentRun).Expand(-state.currentRun.n2466(Span.End), Span.End);
                 }
             }
 
-            n8F92(state);
+            OnBeforeArrange(state);
             LayoutResult result = ArrangeDispatch(state, start, end);
             hasTrailingSpace = start.IsComplete;
 
@@ -966,13 +967,13 @@ namespace Dalronia.Formatting.Layout
                     }
                     foreach (CellLayout item in renderables)
                     {
-                        item.n8F9D(state);
+                        item.ArrangeLinkedContent(state);
                     }
                 }
 
-                if (Content2 != null && Content2.Options.n60D1 != null)
+                if (Content2 != null && Content2.Options.Target != null)
                 {
-                    n8F9D(state);
+                    ArrangeLinkedContent(state);
                 }
             }
 

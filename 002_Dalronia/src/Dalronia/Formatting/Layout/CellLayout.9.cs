@@ -21,6 +21,7 @@ namespace Dalronia.Formatting.Layout {
 	using Edge = Dalronia.Side;
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using IResourceSet = Dalronia.Publisher.Rendering.LayerKey;
   /// <summary>
   /// Represents an universal printing stage.
   /// </summary>
@@ -35,18 +36,18 @@ namespace Dalronia.Formatting.Layout {
       if (decoration != null) {
         // A colour whose n23BA is zero is not painted at all, so nothing is filled.
         if (decoration.Color != null && decoration.Color.n23BA != 0d) {
-          Canvas.n22B5.n1F69(decoration.Color);
+          Canvas.Source.SetFillColor(decoration.Color);
           // The colour fill uses the box grown by the n2FF2 extents. The images below use the
           // EmptyValues box instead.
-          Canvas.n22B5.n0C86(Extents.GetValues(decoration.n2FF2).GetBoundingBox(Origin, Span));
-          Canvas.n22B5.FillPath();
+          Canvas.Source.AddRectangle(Extents.GetValues(decoration.n2FF2).GetBoundingBox(Origin, Span));
+          Canvas.Source.FillPath();
         }
         // draw backgrounds
-        if (decoration.n2FF3 > 0) {
+        if (decoration.LayerCount > 0) {
           // construct the context
           var files = style.Document3.n21FA;
           // case-by-case draw
-          for (var i = 0; i < decoration.n2FF3; i++) {
+          for (var i = 0; i < decoration.LayerCount; i++) {
             // determine the area
             var area = Extents.EmptyValues.GetBoundingBox(location, Span);
             // retrieve the background information
@@ -66,30 +67,30 @@ namespace Dalronia.Formatting.Layout {
                 PageBuilder resource = null;
                 // case-by-case select source
                 if (source != null)
-                  resource = Canvas.Factory.Resources.n3161(source, Canvas.Log, null);
+                  resource = Canvas.Factory.Resources.GetOrAppend(source, Canvas.Log, null);
                 else
-                  resource = Canvas.Factory.Resources.n3161(item.n3003, item.n3003.Content.n30B7, Canvas.Log, null, style);
+                  resource = Canvas.Factory.Resources.GetOrAppend(item.n3003, item.n3003.Content.n30B7, Canvas.Log, null, style);
                 // if the resource is OK
                 if (!resource.IsCompact) {
                   // retrieve the format
                   var bmpFormat = resource.Blocks[0];
                   // check whether the clip path is necessary
                   var clipBegin = -1;
-                  // n1F68 saves the canvas state and returns a token. The clip stays in force
-                  // until n1F79 restores that token after the image is drawn. The value -1 means
+                  // SaveState saves the canvas state and returns a token. The clip stays in force
+                  // until RestoreTo restores that token after the image is drawn. The value -1 means
                   // no clip was pushed, so nothing is restored.
                   switch (item.Clip) {
                     // intersect with the content
                     case ClipMode.n2FEC:
-                      clipBegin = Canvas.n22B5.n1F68();
-                      Canvas.n22B5.n0C86(Extents.BaseValues.GetBoundingBox(location, Span));
-                      Canvas.n22B5.IntersectClip();
+                      clipBegin = Canvas.Source.SaveState();
+                      Canvas.Source.AddRectangle(Extents.BaseValues.GetBoundingBox(location, Span));
+                      Canvas.Source.IntersectClip();
                       break;
                     // intersect with the padding
                     case ClipMode.Padding:
-                      clipBegin = Canvas.n22B5.n1F68();
-                      Canvas.n22B5.n0C86(Extents.EmptyValues.GetBoundingBox(location, Span));
-                      Canvas.n22B5.IntersectClip();
+                      clipBegin = Canvas.Source.SaveState();
+                      Canvas.Source.AddRectangle(Extents.EmptyValues.GetBoundingBox(location, Span));
+                      Canvas.Source.IntersectClip();
                       break;
                   }
                   // build the initial region
@@ -162,7 +163,7 @@ namespace Dalronia.Formatting.Layout {
                   if ((item.n2FD3 == FillMode2.n2FE6 && item.n2FD6 == FillMode2.n2FE6)
                     || (item.n2FD3 == 0 && item.n2FD6 == 0)) {
                     // draw the image itself
-                    Canvas.n22B5.n3115(bmpFormat.Source, sourceArea.GetBoundingBox(location, Span));
+                    Canvas.Source.DrawSubContext(bmpFormat.Source, sourceArea.GetBoundingBox(location, Span));
                   }
                   // otherwise requires the fill
                   else {
@@ -177,15 +178,15 @@ namespace Dalronia.Formatting.Layout {
                     // create the brush
                     var tileBrush = new TileBrushColor(bmpFormat.Source, sourceArea.GetBoundingBox(location, Span), TileBrushColor.TileMode.Tile, brush);
                     // fill
-                    Canvas.n22B5.n1F69(new ColorValue(tileBrush, new double[0]));
+                    Canvas.Source.SetFillColor(new ColorValue(tileBrush, new double[0]));
                     // The tiled brush fills the whole background region. The source area only
                     // anchors the tile grid.
-                    Canvas.n22B5.n0C86(initialRegion.GetBoundingBox(location, Span));
-                    Canvas.n22B5.FillPath();
+                    Canvas.Source.AddRectangle(initialRegion.GetBoundingBox(location, Span));
+                    Canvas.Source.FillPath();
                   }
                   // restore the clip path if it was changed
                   if (clipBegin != -1)
-                    Canvas.n22B5.n1F79(clipBegin);
+                    Canvas.Source.RestoreTo(clipBegin);
                 }
               }
             }
@@ -292,11 +293,11 @@ namespace Dalronia.Formatting.Layout {
       var oldClip = CreateTransform();
       // Clip and transform changes apply only to the painting pass. The first pass only measures.
       if (!style.IsFirstPass && oldClip != null) {
-        // n233D swaps the clip in and returns the previous one. The same call at the end swaps it
+        // SwapCurrent swaps the layer in and returns the previous one. The same call at the end swaps it
         // back.
-        oldClip = style.Host.n22B5.n233D(oldClip);
-        style.Host.n22B5.n22C6.n3BC8();
-        style.Host.n22B5.n22C6.n3BC6.n223E = null;
+        oldClip = style.Host.Source.SwapCurrent(oldClip);
+        style.Host.Source.n22C6.n3BC8();
+        style.Host.Source.n22C6.n3BC6.n223E = null;
       }
       // check whether the element is visible
       var visible = IsVisible;
@@ -304,8 +305,8 @@ namespace Dalronia.Formatting.Layout {
       var parentSpan = this.Parent == null ? Span.Default : this.Parent.Span;
       // update the position area
       if (this.Definition.n6124) {
-        // For n6124 definitions, n8FB6 sets the origin instead of ComputeOrigin.
-        n8FB6(null);
+        // For n6124 definitions, MeasureLayout sets the origin instead of ComputeOrigin.
+        MeasureLayout(null);
       } else {
         // The origin must be set before the rotation, background and border below, because they
         // all use Origin.
@@ -321,11 +322,11 @@ namespace Dalronia.Formatting.Layout {
         // if the rotation is OK
         if (rotation.Orientation != 0) {
           // save data
-          if (transform == -1) transform = style.Host.n22B5.n1F68();
+          if (transform == -1) transform = style.Host.Source.SaveState();
           // calculate the matrix
           var matrix = Matrix2.n32F3(-rotation.Orientation * System.Math.PI / 180d, Origin.X, Origin.Y);
           // set the transform
-          style.Host.n22B5.n2D8A(matrix);
+          style.Host.Source.ConcatMatrix(matrix);
         }
       }
       // process empty areas
@@ -346,9 +347,9 @@ namespace Dalronia.Formatting.Layout {
         var clip = CreateOutline(Origin);
         if (clip != null) {
           // The state is saved once, however many clip items are intersected.
-          if (clipState == -1) clipState = style.Host.n22B5.n1F68();
+          if (clipState == -1) clipState = style.Host.Source.SaveState();
           foreach (var k in clip.Items)
-            style.Host.n22B5.IntersectClip(k);
+            style.Host.Source.IntersectClip(k);
         }
       }
       // process the stage
@@ -359,7 +360,7 @@ namespace Dalronia.Formatting.Layout {
           break;
           // it is a text editor
         case ElementKind.Wrapper:
-          n9026();
+          FinishArrange();
           break;
           // it is a grouping element
         case ElementKind.Field:
@@ -417,13 +418,13 @@ namespace Dalronia.Formatting.Layout {
         PaintBorders(Origin, visible, cursor, parentSpan);
       // restore the clip
       if (clipState != -1)
-        style.Host.n22B5.n1F79(clipState);
+        style.Host.Source.RestoreTo(clipState);
       // restore transformation
       if (transform != -1)
-        style.Host.n22B5.n1F79(transform);
+        style.Host.Source.RestoreTo(transform);
       // restore the old clip
       if (oldClip != null && !style.IsFirstPass)
-        oldClip = style.Host.n22B5.n233D(oldClip);
+        oldClip = style.Host.Source.SwapCurrent(oldClip);
     }
 
     /// <summary>
@@ -445,8 +446,8 @@ namespace Dalronia.Formatting.Layout {
         }
         // if this is a contentholder paragraph and it doesn't have a column parent
         if (Definition.n015D == ElementKind.Fixed) {
-          // For a Fixed stage, n902B draws the table borders.
-          n902B(location, cursor, parentSpan);
+          // For a Fixed stage, PaintBorders draws the table borders.
+          PaintBorders(location, cursor, parentSpan);
         }
       }
     }
@@ -497,7 +498,7 @@ namespace Dalronia.Formatting.Layout {
         else throw new InvalidOperationException();
       }
       // paint the table
-      BorderCell.Paint(cells, Span, Canvas.n22B5);
+      BorderCell.Paint(cells, Span, Canvas.Source);
     }
 
     /// <summary>
@@ -719,13 +720,13 @@ namespace Dalronia.Formatting.Layout {
               // Reformat document
               one4.Layout(0, false, this.Canvas.Factory.Resources.n1F74);
               // Process chars immediately
-              style.Host.n22B5.n3BAD = true;
+              style.Host.Source.enabled = true;
               ChildSegments[0].ResetColor();
               var one7 = one6.n1F76 * one6.n2328.n142D.Width(Span.Default) * one6.n2272;
               // Shift text to remainder
               TextCursor.n3D06(one-one7, one5, one6);
               // Draw text with proper position
-              var one8 = style.Host.n22B5.DrawText(new TextRange(one5, one6), one2.X, one2.Y, Span.n23D4);
+              var one8 = style.Host.Source.DrawText(new TextRange(one5, one6), one2.X, one2.Y, Span.Progression);
               // The drawn width is forced to a whole number of pitches, so the measured glyph
               // width does not change it.
               one8.Width = one * one3.Length;
@@ -756,7 +757,7 @@ namespace Dalronia.Formatting.Layout {
           cells[0, 0] = new BorderCell(start, SideMap<BorderDrawing.BorderEdge>.FromStartEnd(Span, null, null, null, edge));
           var end = this.Origin + Axes.n2B11(Span.End, Extents[Span.End]);
           cells[0, 1] = new BorderCell(end, SideMap<BorderDrawing.BorderEdge>.FromStartEnd(Span, null, null, edge, null));
-          BorderCell.Paint(cells, Span, Canvas.n22B5);
+          BorderCell.Paint(cells, Span, Canvas.Source);
           break;
       }
     }

@@ -78,10 +78,10 @@ namespace Dalronia.Formatting.Layout {
             // The sort order decides which spanning cell claims column space first in both passes
             // below, so changing a comparer changes the resulting widths.
             if (table.n60DE == TableContent.LayoutMode.Fixed) {
-                cells.Sort(this.n9108);
+                cells.Sort(this.endComparer);
             }
             else {
-                cells.Sort(this.n910A);
+                cells.Sort(this.spanComparer);
             }
             // This fills minimumWidths and maximumWidths from each cell's measured widths, in the
             // sorted order.
@@ -703,7 +703,7 @@ namespace Dalronia.Formatting.Layout {
                 borderCells[rowCount, i] = new BorderCell(new Position(topLeft.X + table.n9009.Samples[i], y), mergeBorders(borderCells[rowCount, i - 1].RightBorder, borderCells[rowCount - 1, i].BottomBorder, null, table.n9009.Backward[nextRow, i], 0));
             }
             borderCells[rowCount, columnCount] = new BorderCell(new Position(topLeft.X + table.n9009.Samples[columnCount] + dxmax, y), mergeBorders(borderCells[rowCount, columnCount - 1].RightBorder, borderCells[rowCount - 1, columnCount].BottomBorder, null, null, 0));
-            BorderCell.Paint(borderCells, Span, Canvas.n22B5);
+            BorderCell.Paint(borderCells, Span, Canvas.Source);
             PlaceCellHandler placeCell;
             if (table.n60DE == Dalronia.Formatting.Contents.TableContent.LayoutMode.Fixed) {
                 placeCell = PaintMergedCellBorders;
@@ -720,7 +720,7 @@ namespace Dalronia.Formatting.Layout {
                 for (i = 0; i < table.n8B2D; i++) {
                      position = new Position(topLeft.X, y);
                     for (int col = 0; col < table.Columns; col++) {
-                        Dalronia.Formatting.Contents.TableContent.Cell cell = table.n9145(i, col);
+                        Dalronia.Formatting.Contents.TableContent.Cell cell = table.GetHeadCell(i, col);
                         if (cell != null && cell.n4C81 == i && cell.Column == col) {
                             placeCell(cell, rowBase, table.n9009.StartAnchor, position);
                         }
@@ -744,7 +744,7 @@ namespace Dalronia.Formatting.Layout {
                 for (i = 0; i < table.n8B2F; i++) {
                      position = new Position(topLeft.X, y);
                     for (int col = 0; col < table.Columns; col++) {
-                        Dalronia.Formatting.Contents.TableContent.Cell cell = table.n9146(i, col);
+                        Dalronia.Formatting.Contents.TableContent.Cell cell = table.GetFootCell(i, col);
                         if (cell != null && cell.n4C81 == i && cell.Column == col) {
                             placeCell(cell, rowBase, table.n9009.EndAnchor, position);
                         }

@@ -62,7 +62,7 @@ namespace Dalronia.Formatting.Layout
             if (item.Item != null)
             {
                 double minHeight =
-                    item.Item.Constraints[item.Item.Edges.BlockSide].min;
+                    item.Item.Constraints[item.Item.Edges.Block].min;
                 double rest = limit - item.Offset -
                                solver.MeasureBetween(0, solver.Points.Count - 1);
                 if (!Double.IsNaN(minHeight))
@@ -88,6 +88,16 @@ namespace Dalronia.Formatting.Layout
         }
         
         protected virtual void OnArrangeContent(NodeBase element)
+        {
+            throw new InvalidOperationException(
+                "Override this method in format specific area class.");
+        }
+
+        /// <summary>
+        /// The layout state of an image or other sized content; each format's box class builds
+        /// it from its own source node and caches it (DataKeys.LayoutState).
+        /// </summary>
+        protected virtual LayoutState CreateLayoutState(IMutableSideValues<Interval> segments)
         {
             throw new InvalidOperationException(
                 "Override this method in format specific area class.");

@@ -13,6 +13,9 @@ namespace Dalronia.Formatting.Layout
 	using Measure = Dalronia.SideHelper;
 	using ArrangeRequest = Dalronia.Formatting.EdgeValues;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using WidthMode = Dalronia.Formatting.FormatOption;
+	using Geometry = Dalronia.TextData;
+	using Boundary = Dalronia.FlowNode;
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{
 		protected virtual void ArrangeImage()
