@@ -131,21 +131,21 @@ namespace Dalronia.Formatting
                     // both use the same bucket. The builder itself is the probe, which works
                     // because BorderBuilder is a Border and uses the same Equals and GetHashCode.
                     int hashCode = set.GetHashCode(this);
-                    int index = set.IndexOf(this, hashCode);
+                    int index = set.FindEntry(this, hashCode);
 
                     if (index == -1)
                     {
                         result = new Border(this.length, this.color, this.style, this.orientation);
 
-                        set.Set(hashCode, result, 1);
+                        set.AddEntry(hashCode, result, 1);
                     }
                     else
                     {
                         // The pooled instance is returned, not a copy. Callers share it, so its
                         // mutable Color must not be changed through it.
-                        result = set.Items[index].key;
+                        result = set.Entries[index].Key;
 
-                        set.Items[index].value++;
+                        set.Entries[index].value++;
                     }
                 }
                 else
@@ -377,7 +377,7 @@ namespace Dalronia.Formatting
 		    /// </summary>
 		    private void SetWidth(KeyValuePair<AttributeName, ValueAttribute> attr, Side side, int priority)
 		    {
-		        ValueAttribute attribute = attr.Key.Resolve(elementAttributes, attr.Value);
+		        ValueAttribute attribute = attr.Key.GetValue(elementAttributes, attr.Value);
 		        if (attribute != null)
 		        {
 		            switch (attribute.Type)
@@ -417,7 +417,7 @@ namespace Dalronia.Formatting
 		    /// </summary>
 		    private void SetTransparency(KeyValuePair<AttributeName, ValueAttribute> attr, Side side, int priority)
 		    {
-		        ValueAttribute attribute = attr.Key.Resolve(elementAttributes, attr.Value);
+		        ValueAttribute attribute = attr.Key.GetValue(elementAttributes, attr.Value);
 		        if (attribute != null)
 		        {
 		            switch (attribute.Type)
@@ -439,7 +439,7 @@ namespace Dalronia.Formatting
 		    /// </summary>
 		    private void SetColor(KeyValuePair<AttributeName, ValueAttribute> attr, Side side, int priority)
 		    {
-		        ValueAttribute attribute = attr.Key.Resolve(elementAttributes, attr.Value);
+		        ValueAttribute attribute = attr.Key.GetValue(elementAttributes, attr.Value);
 		        if (attribute != null)
 		        {
 		            if (attribute.Type == -4)
@@ -453,7 +453,7 @@ namespace Dalronia.Formatting
 
 		    private void SetStyle(KeyValuePair<AttributeName, ValueAttribute> attr, Side side, int priority)
 		    {
-		        ValueAttribute attribute = attr.Key.Resolve(elementAttributes, attr.Value);
+		        ValueAttribute attribute = attr.Key.GetValue(elementAttributes, attr.Value);
 		        if (attribute != null)
 		        {
 		            // Types 4, 5 and 6 return without setting a style and without reporting
@@ -505,7 +505,7 @@ namespace Dalronia.Formatting
             /// </summary>
             private void SetWidthStyleColor(KeyValuePair<AttributeName, ValueAttribute> attr, Side side, int priority)
             {
-                ValueAttribute attribute = attr.Key.Resolve(elementAttributes, attr.Value);
+                ValueAttribute attribute = attr.Key.GetValue(elementAttributes, attr.Value);
                 if (attribute != null)
                 {
                     if (attribute.Type == -6)
@@ -529,7 +529,7 @@ namespace Dalronia.Formatting
             /// </summary>
             private void SetWidthAll(KeyValuePair<AttributeName, ValueAttribute> attr, int priority)
             {
-                ValueAttribute attribute = attr.Key.Resolve(elementAttributes, attr.Value);
+                ValueAttribute attribute = attr.Key.GetValue(elementAttributes, attr.Value);
                 if (attribute != null)
                 {
                     if (attribute.Type == -6)
@@ -558,7 +558,7 @@ namespace Dalronia.Formatting
 			/// </summary>
 			private void SetColorAll(KeyValuePair<AttributeName, ValueAttribute> attr, int priority)
             {
-                ValueAttribute attribute = attr.Key.Resolve(elementAttributes, attr.Value);
+                ValueAttribute attribute = attr.Key.GetValue(elementAttributes, attr.Value);
                 if (attribute != null)
                 {
                     if (attribute.Type == -6)
@@ -585,7 +585,7 @@ namespace Dalronia.Formatting
             /// </summary>
             private void SetStyleAll(KeyValuePair<AttributeName, ValueAttribute> attr, int priority)
             {
-                ValueAttribute attribute = attr.Key.Resolve(elementAttributes, attr.Value);
+                ValueAttribute attribute = attr.Key.GetValue(elementAttributes, attr.Value);
                 if (attribute != null)
                 {
                     if (attribute.Type == -6)
@@ -613,7 +613,7 @@ namespace Dalronia.Formatting
             /// </summary>
             private void SetAll(KeyValuePair<AttributeName, ValueAttribute> attr, int priority)
             {
-                ValueAttribute attribute = attr.Key.Resolve(elementAttributes, attr.Value);
+                ValueAttribute attribute = attr.Key.GetValue(elementAttributes, attr.Value);
                 if (attribute != null)
                 {
                     if (attribute.Type == -6)

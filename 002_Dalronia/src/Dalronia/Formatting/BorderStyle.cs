@@ -8,6 +8,7 @@ using Dalronia.Publisher.Rendering;
 namespace Dalronia.Formatting
 {
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
+	using DashArray = Dalronia.Drawing.DashPattern;
     /// <summary>
     /// Catalogue of border styles. Each style is a shared singleton, compared by exact runtime type
     /// and hashed by its ID constant.
@@ -168,16 +169,18 @@ namespace Dalronia.Formatting
 		/// </summary>
 		public ColorValue[] SplitColorShades(ColorValue color)
 		{
+			double[] hsb = new double[3];
+			((SRgbColorSpace)color.ColorSpace).ToHsl(color, out hsb[0], out hsb[1], out hsb[2]);
 			// Exact equality tests, so only a component of exactly 1.0 takes this branch.
-			if (color.HSB[0] == 1.0 || color.HSB[1] == 1.0 || color.HSB[2] == 1.0)
+			if (hsb[0] == 1.0 || hsb[1] == 1.0 || hsb[2] == 1.0)
 			{
-				return new ColorValue[] { color, color.Darker, color.Darker.Darker };
+				return new ColorValue[] { color, color.Reverse, color.Reverse.Reverse };
 			}
-			if (color.HSB[0] >= 0.5 || color.HSB[1] <= 0.5 || color.HSB[2] >= 0.5)
+			if (hsb[0] >= 0.5 || hsb[1] <= 0.5 || hsb[2] >= 0.5)
 			{
-				return new ColorValue[] { color.Lighter, color, color.Darker };
+				return new ColorValue[] { color.Forward, color, color.Reverse };
 			}
-			return new ColorValue[] { color.Lighter.Lighter, color.Lighter, color };
+			return new ColorValue[] { color.Forward.Forward, color.Forward, color };
 		}
 
 		private class NoneStyle : BorderStyle
@@ -482,13 +485,13 @@ namespace Dalronia.Formatting
 				if (side == fl.Top || side == fl.Left)
 				{
                     return new BorderLines.SegmentJoint[] {
-						new BorderLines.SegmentJoint(border.Color.Lighter, border.Length / 2d, new BorderOffset(x - 1 * border.Length / 4d, pos)),
-						new BorderLines.SegmentJoint(border.Color.Darker, border.Length / 2d, new BorderOffset(x + 1 * border.Length / 4d, pos)),
+						new BorderLines.SegmentJoint(border.Color.Forward, border.Length / 2d, new BorderOffset(x - 1 * border.Length / 4d, pos)),
+						new BorderLines.SegmentJoint(border.Color.Reverse, border.Length / 2d, new BorderOffset(x + 1 * border.Length / 4d, pos)),
 					};
 				}
                 return new BorderLines.SegmentJoint[] {
-					new BorderLines.SegmentJoint(border.Color.Darker, border.Length / 2d, new BorderOffset(x - 1 * border.Length / 4d, pos)),
-					new BorderLines.SegmentJoint(border.Color.Lighter, border.Length / 2d, new BorderOffset(x + 1 * border.Length / 4d, pos)),
+					new BorderLines.SegmentJoint(border.Color.Reverse, border.Length / 2d, new BorderOffset(x - 1 * border.Length / 4d, pos)),
+					new BorderLines.SegmentJoint(border.Color.Forward, border.Length / 2d, new BorderOffset(x + 1 * border.Length / 4d, pos)),
 				};
 			}
 
@@ -513,13 +516,13 @@ namespace Dalronia.Formatting
 				if (side == fl.Top || side == fl.Left)
 				{
                     return new BorderLines.SegmentJoint[] {
-						new BorderLines.SegmentJoint(border.Color.Darker, border.Length / 2d, new BorderOffset(x - 1 * border.Length / 4d, pos)),
-						new BorderLines.SegmentJoint(border.Color.Lighter, border.Length / 2d, new BorderOffset(x + 1 * border.Length / 4d, pos)),
+						new BorderLines.SegmentJoint(border.Color.Reverse, border.Length / 2d, new BorderOffset(x - 1 * border.Length / 4d, pos)),
+						new BorderLines.SegmentJoint(border.Color.Forward, border.Length / 2d, new BorderOffset(x + 1 * border.Length / 4d, pos)),
 					};
 				}
                 return new BorderLines.SegmentJoint[] {
-					new BorderLines.SegmentJoint(border.Color.Lighter, border.Length / 2d, new BorderOffset(x - 1 * border.Length / 4d, pos)),
-					new BorderLines.SegmentJoint(border.Color.Darker, border.Length / 2d, new BorderOffset(x + 1 * border.Length / 4d, pos)),
+					new BorderLines.SegmentJoint(border.Color.Forward, border.Length / 2d, new BorderOffset(x - 1 * border.Length / 4d, pos)),
+					new BorderLines.SegmentJoint(border.Color.Reverse, border.Length / 2d, new BorderOffset(x + 1 * border.Length / 4d, pos)),
 				};
 			}
 
@@ -574,9 +577,9 @@ namespace Dalronia.Formatting
 				// reverse.
 				if (side == fl.Top || side == fl.Left)
 				{
-                    return new BorderLines.SegmentJoint[] { new BorderLines.SegmentJoint(border.Color.Darker, border.Length, new BorderOffset(x, pos)) };
+                    return new BorderLines.SegmentJoint[] { new BorderLines.SegmentJoint(border.Color.Reverse, border.Length, new BorderOffset(x, pos)) };
 				}
-				return new BorderLines.SegmentJoint[] { new BorderLines.SegmentJoint(border.Color.Lighter, border.Length, new BorderOffset(x, pos)) };
+				return new BorderLines.SegmentJoint[] { new BorderLines.SegmentJoint(border.Color.Forward, border.Length, new BorderOffset(x, pos)) };
 			}
 
 			public override int GetLineCount()
@@ -598,9 +601,9 @@ namespace Dalronia.Formatting
 			{
 				if (side == fl.Top || side == fl.Left)
 				{
-                    return new BorderLines.SegmentJoint[] { new BorderLines.SegmentJoint(border.Color.Lighter, border.Length, new BorderOffset(x, pos)) };
+                    return new BorderLines.SegmentJoint[] { new BorderLines.SegmentJoint(border.Color.Forward, border.Length, new BorderOffset(x, pos)) };
 				}
-                return new BorderLines.SegmentJoint[] { new BorderLines.SegmentJoint(border.Color.Darker, border.Length, new BorderOffset(x, pos)) };
+                return new BorderLines.SegmentJoint[] { new BorderLines.SegmentJoint(border.Color.Reverse, border.Length, new BorderOffset(x, pos)) };
 			}
 
 			public override int GetLineCount()

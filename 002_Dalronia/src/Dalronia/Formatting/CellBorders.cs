@@ -12,6 +12,7 @@ namespace Dalronia.Formatting
 	using SideFlags = Dalronia.Alignment2;
 	using Measure = Dalronia.SideHelper;
 	using CellRange = Dalronia.Formatting.Layout.Direction;
+	using DashArray = Dalronia.Drawing.DashPattern;
 	/// <summary>
 	/// Holds the borders meeting at one grid point: borders keeps all four sides as given, resolved
 	/// keeps only the ones that win the join.
@@ -49,7 +50,7 @@ namespace Dalronia.Formatting
 				winners.Add(Side.Left);
 				var current = Side.Left;
 				var flags = SideFlags.None;
-				for (int i = 0; i < 4; i++, current = Measure.Next(current))
+				for (int i = 0; i < 4; i++, current = Measure.NextClockwise(current))
 				{
 					if (winners[0] == current || resolved[current] == null) 
 						continue;
@@ -65,7 +66,7 @@ namespace Dalronia.Formatting
 								// A stronger side replaces all current winners, unless two already
 								// tie and it does not tie with its next side, in which case it is
 								// dropped instead.
-								if (winners.Count < 2 || resolved[current].CompareTo(resolved[Measure.Next(current)]) == 0)
+								if (winners.Count < 2 || resolved[current].CompareTo(resolved[Measure.NextClockwise(current)]) == 0)
 								{
 									for (int j = 0; j < winners.Count; j++)
 										resolved[winners[j]] = null;
@@ -116,7 +117,7 @@ namespace Dalronia.Formatting
 					foreach (Side side in Measure.All)
 					{
 						var opposite = Measure.Opposite(side);
-						var next = Measure.Next(side);
+						var next = Measure.NextClockwise(side);
 						var nextOpposite = Measure.Opposite(next);
 						var border = borders[side];
 						if (border != null && resolved[side] == null && border.style.SortOrder != 0)
@@ -151,7 +152,7 @@ namespace Dalronia.Formatting
 		private void JoinSingle(Side side)
 		{
 			var opposite = Measure.Opposite(side);
-			var next = Measure.Next(side);
+			var next = Measure.NextClockwise(side);
 			var nextOpposite = Measure.Opposite(next);
 			// A lone border with an empty opposite side may take in a perpendicular side of the
 			// same line count, turning the end into a corner.
@@ -190,7 +191,7 @@ namespace Dalronia.Formatting
 
 		private void JoinOpposite(Side side)
 		{
-			var next = Measure.Next(side);
+			var next = Measure.NextClockwise(side);
 			var opposite = Measure.Opposite(side);
 			// Straight runs link joint i to joint i, so both sides must have the same number of
 			// joints.
@@ -200,14 +201,14 @@ namespace Dalronia.Formatting
 
 		private void JoinCorner(Side side)
 		{
-			var next = Measure.Next(side);
+			var next = Measure.NextClockwise(side);
 			for (int i = 0; i < resolved[side].joints.Count; i++)
 				Link(resolved[side].joints[i, next], resolved[next].joints[i, side], side, next);
 		}
 
 		private void JoinThree(Side side)
 		{
-			var next = Measure.Next(side);
+			var next = Measure.NextClockwise(side);
 			var opposite = Measure.Opposite(side);
 			var nextOpposite = Measure.Opposite(next);
 			var axis = next;
@@ -232,7 +233,7 @@ namespace Dalronia.Formatting
 
 		private void JoinAll(Side side)
 		{
-			var next = Measure.Next(side);
+			var next = Measure.NextClockwise(side);
 			var opposite = Measure.Opposite(side);
 			var nextOpposite = Measure.Opposite(next);
 			var axis = next;
@@ -249,7 +250,7 @@ namespace Dalronia.Formatting
 			if (count > 1)
 				for (int i = 0; i < 4; i++)
 				{
-					axis = Measure.Next(current);
+					axis = Measure.NextClockwise(current);
 					Link(resolved[current].joints.Last(axis), resolved[axis].joints.Last(current), current, axis);
 					current = axis;
 				}
@@ -268,7 +269,7 @@ namespace Dalronia.Formatting
 
 		public static void Paint(CellBorders[,] cells, CellRange range, StateTrackingCanvas canvas)
 		{
-			var sides = CellRange.Create(0, range.Orientation);
+			var sides = CellRange.Create(0, range.WritingMode);
 			// All corners are resolved before painting, because painting reads the links each
 			// corner sets.
 			for (int row = 0; row < cells.GetLength(0); row++)
