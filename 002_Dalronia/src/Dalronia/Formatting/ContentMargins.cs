@@ -9,6 +9,7 @@ namespace Dalronia.Formatting
 	using SideNames = Dalronia.Formatting.Layout.Direction;
 	using Vector = Dalronia.Formatting.EdgeValues;
 	using Extent = Dalronia.Formatting.Layout.Range;
+	using BoxArea = Dalronia.Xml.Css.Region2;
 	/// <summary>
 	/// Base edge values of a cell together with the per-side margins used to compute margin-area
 	/// coordinates.
@@ -65,6 +66,20 @@ namespace Dalronia.Formatting
 			}
 		}
 
+		/// <summary>
+		/// The border box (BaseValues) and the content box (ContentValues) under the names the line
+		/// metrics and the content formatter read them by.
+		/// </summary>
+		public IColorSource Layout
+		{
+			get { return BaseValues; }
+		}
+
+		public Vector Bounds
+		{
+			get { return ContentValues; }
+		}
+
 		public virtual IColorSource EmptyValues
 		{
 			get
@@ -96,15 +111,15 @@ namespace Dalronia.Formatting
 		/// Border gives the base values, Content the same vector, Margin the base plus margins; any
 		/// other area falls back to EmptyValues.
 		/// </summary>
-		public IColorSource GetValues(Xml.Styles.BoxArea area)
+		internal IColorSource GetValues(BoxArea area)
 		{
 			switch (area)
 			{
-				case Xml.Styles.BoxArea.Border:
+				case BoxArea.Border:
 					return BaseValues;
-				case Xml.Styles.BoxArea.Content:
+				case BoxArea.Content:
 					return ContentValues;
-				case Xml.Styles.BoxArea.Margin:
+				case BoxArea.Margin:
 					return ComputedMargins;
 				default: 
 					return EmptyValues;

@@ -43,7 +43,7 @@ namespace Dalronia.Formatting
 			this.currentElement = source.currentElement.Clone();
 			// In Default mode the reference is cloned; in other modes it is shared with the
 			// source.
-			this.Reference = source.Reference == null ? null : source.mode == FormatOption.Default ? source.Reference.Clone() : source.Reference;
+			this.Reference = source.Reference == null ? null : source.mode == FormatOption.Format ? source.Reference.Clone() : source.Reference;
 			this.nextElement = source.nextElement;
 			this.text = source.text;
 		}

@@ -3,6 +3,7 @@ using System;
 namespace Dalronia.Formatting
 {
 	using GridContext = Dalronia.Formatting.Layout.Direction;
+	using TextLayout = Dalronia.Formatting.IColorSource;
     /// <summary>
     /// Line metrics for one font, edge and grid context. The base indexer scales the font hints by
     /// scale.
@@ -48,7 +49,7 @@ namespace Dalronia.Formatting
             {
                 // The result is the hint for the context orientation times scale. For example, a
                 // hint of 0.8 at scale 12 gives 9.6.
-                return hints[property, context.Orientation] * scale;
+                return hints[property, context.IsHorizontal] * scale;
             }
         }
 

@@ -219,7 +219,7 @@ namespace Dalronia.Formatting
             /// </summary>
             private void ReadLength(KeyValuePair<AttributeName, Dalronia.Xml.IAttribute> attribute, Side side, int priority)
             {
-                var value = attribute.Key.Resolve(currentNode, attribute.Value);
+                var value = attribute.Key.GetValue(currentNode, attribute.Value);
                 if (value != null)
                 {
                     double l;
@@ -250,7 +250,7 @@ namespace Dalronia.Formatting
             /// </summary>
             private void ReadConditionality(KeyValuePair<AttributeName, Dalronia.Xml.IAttribute> attribute, Side side, int priority)
             {
-                var value = attribute.Key.Resolve(currentNode, attribute.Value);
+                var value = attribute.Key.GetValue(currentNode, attribute.Value);
                 if (value != null)
                 {
                     switch (value.Type)
@@ -270,7 +270,7 @@ namespace Dalronia.Formatting
             /// </summary>
             void ReadShorthand(KeyValuePair<AttributeName, Dalronia.Xml.IAttribute> attribute, int priority)
             {
-                var value = attribute.Key.Resolve(currentNode, attribute.Value);
+                var value = attribute.Key.GetValue(currentNode, attribute.Value);
                 if (value != null)
                 {
                     switch (value.Type)

@@ -2,6 +2,7 @@ using Dalronia.Formatting.Contents;
 
 namespace Dalronia.Formatting
 {
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	internal class TableBorderFactory
 	{
 		/// <summary>
@@ -18,7 +19,7 @@ namespace Dalronia.Formatting
 		/// <summary>
 		/// Returns null for a null element or when nothing was stored under the key.
 		/// </summary>
-		public static TableBorderInfo GetFirst (ContentElement element)
+		public static TableBorderInfo GetTopBorder (ContentElement element)
 		{
 			if (element == null)
 				return null;
@@ -34,9 +35,9 @@ namespace Dalronia.Formatting
 			element.Properties.Set (SecondKey, info);
 		}
 		/// <summary>
-		/// Same as GetFirst, but reads the second slot.
+		/// Same as GetTopBorder, but reads the second slot.
 		/// </summary>
-		public static TableBorderInfo GetSecond (ContentElement element)
+		public static TableBorderInfo GetBottomBorder (ContentElement element)
 		{
 			if (element == null)
 				return null;

@@ -14,6 +14,7 @@ namespace Dalronia.Formatting.Presets
 	using PageBounds = Dalronia.BoundingBox;
 	using DocumentSettings = Dalronia.Components.ComponentGroup;
 	using PackageModel = Dalronia.Packaging.OpcPackage;
+	using ProcessingException = global::Office.Binary.Parts.ProcessingException;
     public class Word2003DocHandler : IDataStep, INamed
     {
         private readonly DocumentSettings generator;
@@ -72,7 +73,7 @@ namespace Dalronia.Formatting.Presets
             }
             catch (ProcessingException ex)
             {
-                log.WriteLog(ex, 0);
+                log.FailTask(ex, 0);
                 return null;
             }
         }
@@ -87,7 +88,7 @@ namespace Dalronia.Formatting.Presets
             {
                 ContentType type=((PackagePart)entry.Value).Type;
 
-                if(type!=ContentType.WordprocessingMLDocument)
+                if(type!=ContentType.WordprocessingContentTypes.DocumentMain)
                 {
                     continue;
                 }

@@ -13,6 +13,8 @@ namespace Dalronia.Formatting.Presets
 {
 	using DocumentSettings = Dalronia.Components.ComponentGroup;
 	using PageBounds = Dalronia.BoundingBox;
+	using ProcessingState = global::DocumentExport.DocxTransformer;
+	using XmlReaderSource = Dalronia.Components.ElementNode;
 	/// <summary>
 	/// Transform step for Word 2003 XML input. It applies styles, routes embedded-image references,
 	/// and builds the laid-out pages.
@@ -43,7 +45,7 @@ namespace Dalronia.Formatting.Presets
 			_rootPatterns = new Collections.ChainedDictionary<Tag, Tag>();
             // Maps the "w" prefix to the WordprocessingML 2003 namespace, so source elements are
             // recognised under either form.
-            _rootPatterns.Add(publisher.NodeCache.GetTag("w"), publisher.NodeCache.GetTag("http://schemas.microsoft.com/office/word/2003/wordml"));
+            _rootPatterns.Add(publisher.NodeCache.Intern("w"), publisher.NodeCache.Intern("http://schemas.microsoft.com/office/word/2003/wordml"));
 		}
 
 		#endregion
@@ -74,7 +76,7 @@ namespace Dalronia.Formatting.Presets
 		public PageBuilder Process(Dalronia.Xml.IXmlNode sourceDocument, StyleSheet styleSheet, IProcessingContext publisherOption, Log log, PageBounds bounds)
 		{
             // Processing state built from the source content; ImageResolver reads its Images map.
-            ProcessingContext.ProcessingState userData = new ProcessingContext.ProcessingState(sourceDocument.Content, _processingInstructions);
+            ProcessingState userData = new ProcessingState(sourceDocument.Content, _processingInstructions);
 
             PropertyRegistry registry = _publisher.DocumentReader;
             CssParser parser = new CssParser(_publisher.DocumentReader.Names, _publisher.NodeCache, registry.Entries);
@@ -117,9 +119,9 @@ namespace Dalronia.Formatting.Presets
 
         private class ImageResolver
         {
-            private ProcessingContext.ProcessingState _userData;
+            private ProcessingState _userData;
 
-            public ImageResolver(ProcessingContext.ProcessingState userData)
+            public ImageResolver(ProcessingState userData)
             {
                 _userData = userData;
             }
