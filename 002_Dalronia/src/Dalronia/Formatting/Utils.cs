@@ -300,7 +300,7 @@ namespace Dalronia.Formatting
         /// </summary>
         public class MarginAccumulator
         {
-            private readonly Geometry.BoxFrame.BoxFrameBuilder builder;
+            private readonly Geometry.SimpleFuzzy.SimpleBuilder builder;
             private double explicitValue;
             private int explicitPriority;
             private int maxPriority;
@@ -309,7 +309,7 @@ namespace Dalronia.Formatting
             /// <summary>
             /// Constructor.
             /// </summary>
-            public MarginAccumulator(Geometry.BoxFrame.BoxFrameBuilder builder)
+            public MarginAccumulator(Geometry.SimpleFuzzy.SimpleBuilder builder)
             {
                 this.builder = builder;
             }
@@ -329,52 +329,52 @@ namespace Dalronia.Formatting
                 // An explicit value clears the auto flag at this priority unless IsExplicit is
                 // set.
                 if (!IsExplicit)
-                    builder.SetFlag(false, scList);
+                    builder.UpdateNegated(false, scList);
                 builder.Data.Set(value, true, true, true, scList);
-                builder.Data.AbsoluteSizeMode(1, scList);
+                builder.Data.UpdateRank(1, scList);
             }
             public void AddAuto(int scList)
             {
                 // Every Add method raises maxPriority, which Create weighs against the fixed-value
                 // priority.
                 maxPriority = Math.Max(maxPriority, scList);
-                builder.SetFlag(true, scList);
+                builder.UpdateNegated(true, scList);
                 builder.Data.Set(0d, true, true, true, scList);
-                builder.Data.AbsoluteSizeMode(Sentinels.Modes.Auto, scList);
+                builder.Data.UpdateRank(Sentinels.Modes.Auto, scList);
             }
             public void AddLength(double value, int scList)
             {
                 maxPriority = Math.Max(maxPriority, scList);
                 builder.Data.Set(value, true, true, true, scList);
-                builder.Data.AbsoluteSizeMode(0, scList);
+                builder.Data.UpdateRank(0, scList);
             }
             public void AddMinimum(double value, int scList)
             {
                 maxPriority = Math.Max(maxPriority, scList);
-                builder.Data.PropertyLength(value, scList);
-                builder.Data.AbsoluteSizeMode(0, scList);
+                builder.Data.UpdateLow(value, scList);
+                builder.Data.UpdateRank(0, scList);
             }
             public void AddMaximum(double value, int scList)
             {
                 maxPriority = Math.Max(maxPriority, scList);
-                builder.Data.Column(value, scList);
-                builder.Data.AbsoluteSizeMode(0, scList);
+                builder.Data.UpdateHigh(value, scList);
+                builder.Data.UpdateRank(0, scList);
             }
             public void AddStretch(double value, int scList)
             {
                 maxPriority = Math.Max(maxPriority, scList);
-                builder.Data.Page(value, scList);
-                builder.Data.AbsoluteSizeMode(0, scList);
+                builder.Data.UpdateMode(value, scList);
+                builder.Data.UpdateRank(0, scList);
             }
             public void AddCount(int value, int scList)
             {
                 maxPriority = Math.Max(maxPriority, scList);
-                builder.Data.AbsoluteSizeMode(value, scList);
+                builder.Data.UpdateRank(value, scList);
             }
             public void AddFlag(bool value, int scList)
             {
                 maxPriority = Math.Max(maxPriority, scList);
-                builder.SetFlag(value, scList);
+                builder.UpdateNegated(value, scList);
             }
             public Margin Create(bool stackable)
             {
@@ -444,9 +444,9 @@ namespace Dalronia.Formatting
                 // Each attribute routes by its number to one side and one priority; the last
                 // argument is the priority passed to the accumulator, so a shorthand (2) loses to
                 // a single edge (6) and fixed lengths (3) lose to spacing parts (4).
-                foreach (KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> kv in o.Attributes)
+                foreach (KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> kv in o.Attributes)
                 {
-                    switch (kv.Key.Number)
+                    switch (kv.Key.Id)
                     {
                         case 1425:
                             ApplyEdge(kv, which.Bottom, which, 0);
@@ -555,7 +555,7 @@ namespace Dalronia.Formatting
                 // while Before and After use stackable, so the two axes can differ in kind.
                 return SideMap<Margin>.FromStartEnd(which, sides[which.Before].Create(stackable), sides[which.After].Create(stackable), sides[which.Start].Create(vertical), sides[which.End].Create(vertical));
             }
-            private void ApplyIndent(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool vertical, int scLi)
+            private void ApplyIndent(KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attr, Side side, bool vertical, int scLi)
             {
                 Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
@@ -591,7 +591,7 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyShorthand(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, CellRange which, int scLi)
+            private void ApplyShorthand(KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attr, CellRange which, int scLi)
             {
                 Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
@@ -605,18 +605,18 @@ namespace Dalronia.Formatting
                         // give top, right/left and bottom, four give each side in turn.
                         while (count < 4 && list.Items[count] != null)
                             count++;
-                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute>(attr.Key, list.Items[0]), which.Top, which, scLi);
-                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute>(attr.Key, list.Items[count > 1 ? 1 : 0]), which.Right, which, scLi);
-                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute>(attr.Key, list.Items[count > 2 ? 2 : 0]), which.Bottom, which, scLi);
+                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute>(attr.Key, list.Items[0]), which.Top, which, scLi);
+                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute>(attr.Key, list.Items[count > 1 ? 1 : 0]), which.Right, which, scLi);
+                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute>(attr.Key, list.Items[count > 2 ? 2 : 0]), which.Bottom, which, scLi);
                         // Left reuses the right value unless a fourth item is given; with a single
                         // item it falls back to the first.
-                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute>(attr.Key, list.Items[count > 3 ? 3 : count > 1 ? 1 : 0]), which.Left, which, scLi);
+                        ApplyEdge(new KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute>(attr.Key, list.Items[count > 3 ? 3 : count > 1 ? 1 : 0]), which.Left, which, scLi);
                         return;
                     }
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            public void ApplyEdge(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, CellRange which, int scLi)
+            public void ApplyEdge(KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attr, Side side, CellRange which, int scLi)
             {
                 Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
@@ -644,7 +644,7 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyLength(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
+            private void ApplyLength(KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
             {
                 Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
@@ -671,7 +671,7 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyMinimum(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
+            private void ApplyMinimum(KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
             {
                 Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
@@ -696,7 +696,7 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyMaximum(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
+            private void ApplyMaximum(KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
             {
                 Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
@@ -721,7 +721,7 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyStretch(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
+            private void ApplyStretch(KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
             {
                 Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
@@ -746,7 +746,7 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyCount(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
+            private void ApplyCount(KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
             {
                 Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
@@ -770,7 +770,7 @@ namespace Dalronia.Formatting
                     m_evaluator.HandleAttributeBegin(v, attr.Key, m_o);
                 }
             }
-            private void ApplyFlag(KeyValuePair<Dalronia.Xml.AttributeName, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
+            private void ApplyFlag(KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attr, Side side, bool passThrough, int scLi)
             {
                 Dalronia.Xml.IAttribute v = attr.Key.GetValue(m_o, attr.Value);
                 if (v != null)
@@ -916,9 +916,9 @@ namespace Dalronia.Formatting
                 return "auto";
             else
                 if (proportional)
-                    return Utils.FormatNumber(length, 2) + "pt*";
+                    return Dalronia.Utils.FormatDouble(length, 2) + "pt*";
                 else
-                    return Utils.FormatNumber(length, 2) + "pt";
+                    return Dalronia.Utils.FormatDouble(length, 2) + "pt";
         }
         public override Margin Clone()
         {

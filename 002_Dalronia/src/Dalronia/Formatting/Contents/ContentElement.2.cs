@@ -180,11 +180,11 @@ namespace Dalronia.Formatting.Contents
             {
                 var line0 = GetStartPosition(buffer);
                 var line1 = GetEndPosition(buffer);
-                if (line0 != null && line1 != null && line0.Offset != line1.Offset)
+                if (line0 != null && line1 != null && line0.Status != line1.Status)
                 {
-                    for (int index0 = line0.Offset; index0 != line1.Offset; )
+                    for (int index0 = line0.Status; index0 != line1.Status; )
                     {
-                        index0 = line0.Buffer.Elements.Next(index0);
+                        index0 = line0.Buffer.Elements.NextIndex(index0);
                         if (line0.Buffer.Elements[index0].Style != null)
                             return line0.Buffer.Elements[index0].Style.Font;
                     }
@@ -200,7 +200,7 @@ namespace Dalronia.Formatting.Contents
             }
             {
                 double size;
-                return Tree.Host.Context.Resources.FontProvider.GetFont(Run.Font, 97, out size);
+                return Tree.Host.Factory.Resources.Resolver.ChooseFont(Run.Font, 97, out size);
             }
         }
 
@@ -373,7 +373,7 @@ namespace Dalronia.Formatting.Contents
 
             // Layout starts at base level 1 when IsRtl is set and 0 otherwise. The same value is
             // used below as the outermost level that every run is compared against.
-            var buffer = writer.Layout(IsRtl ? 1 : 0, true, Tree.Host.Context.Resources.FontProvider);
+            var buffer = writer.Layout(IsRtl ? 1 : 0, true, Tree.Host.Factory.Resources.Resolver);
             if (buffer == null)
                 return buffer;
             // The split pass runs only once per element. Later calls still rebuild and lay out the
@@ -472,7 +472,7 @@ namespace Dalronia.Formatting.Contents
                 {
                     // find
                     for (var index0 = 0; index0 < parent0.Count; ++index0)
-                        if (parent0[index0].GetStartPosition(buffer).Offset <= first.Offset && parent0[index0].GetEndPosition(buffer).Offset >= last.Offset)
+                        if (parent0[index0].GetStartPosition(buffer).Status <= first.Status && parent0[index0].GetEndPosition(buffer).Status >= last.Status)
                         {
                             current = parent0[index0];
                             cycle = true;
@@ -484,7 +484,7 @@ namespace Dalronia.Formatting.Contents
             // Odd levels are right-to-left and even levels are left-to-right. For example, level 1
             // gives RightToLeft and level 2 gives LeftToRight.
             var level = bidiLevel % 2 == 1 ? PathCommandKind.RightToLeft : PathCommandKind.LeftToRight;
-            if (current.GetStartPosition(buffer).Offset < first.Offset || current.GetEndPosition(buffer).Offset > last.Offset)
+            if (current.GetStartPosition(buffer).Status < first.Status || current.GetEndPosition(buffer).Status > last.Status)
             {
                 PathCommandKind oldLevel;
                 // An element with no direction recorded yet counts as None, so it is always split
@@ -524,13 +524,13 @@ namespace Dalronia.Formatting.Contents
                             // Cutting at first leaves the head in place. The inserted tail becomes
                             // current, and the index advances so the next cut is inserted right
                             // after it.
-                            if (current.GetStartPosition(buffer).Offset < first.Offset)
+                            if (current.GetStartPosition(buffer).Status < first.Status)
                             {
                                 // cut-out first element
                                 coll.Insert(++index0, current = current.Split(first));
                             }
 
-                            if (current.GetEndPosition(buffer).Offset > last.Offset)
+                            if (current.GetEndPosition(buffer).Status > last.Status)
                             {
                                 // cut-out last element
                                 coll.Insert(++index0, current.Split(last));
@@ -564,12 +564,12 @@ namespace Dalronia.Formatting.Contents
                 // Ranges are relative to the element's existing slice start. For example, with
                 // offset 5, a start cursor at 10 and the split cursor at 14, the tail gets [9,
                 // end-10+5) and this element keeps [5, 9).
-                int from = GetStartPosition(cursor.Buffer).Offset;
+                int from = GetStartPosition(cursor.Buffer).Status;
                 // A start offset of -2 is treated as -1 in this arithmetic.
                 if (from == -2)
                     from = -1;
-                Tree.Ranges[result.ElementId] = new KeyValuePair<int, int>(cursor.Offset - from + offset, GetEndPosition(cursor.Buffer).Offset - from + offset);
-                Tree.Ranges[ElementId] = new KeyValuePair<int, int>(offset, cursor.Offset - from + offset);
+                Tree.Ranges[result.ElementId] = new KeyValuePair<int, int>(cursor.Status - from + offset, GetEndPosition(cursor.Buffer).Status - from + offset);
+                Tree.Ranges[ElementId] = new KeyValuePair<int, int>(offset, cursor.Status - from + offset);
             }
 
             // The tail takes [cursor, old end) in the buffer, and this element's end moves back to
@@ -604,10 +604,10 @@ namespace Dalronia.Formatting.Contents
             {
                 // remove from sourceList elements staying after cursor
                 for (int index = 0; index < sourceList.Count; ++index)
-                    if (sourceList[index].GetEndPosition(cursor.Buffer).Offset > cursor.Offset)
+                    if (sourceList[index].GetEndPosition(cursor.Buffer).Status > cursor.Status)
                     {
                         // cut-in first element
-                        if (sourceList[index].GetStartPosition(cursor.Buffer).Offset < cursor.Offset)
+                        if (sourceList[index].GetStartPosition(cursor.Buffer).Status < cursor.Status)
                         {
                             var tail = sourceList[index].Split(cursor);
                             tail.ParentElement = destination;
@@ -688,7 +688,7 @@ namespace Dalronia.Formatting.Contents
                             // This keeps the element's start and end cursors distinct and gives it
                             // a position in the layout.
                             ref var v = ref layout.Buffer.Elements.Items[layout.Buffer.Elements.LastIndex()];
-                            v.Flags |= TextFlags.Placeholder;
+                            v.Flags |= TextFlags.Hidden;
                         }
                         else if (Tree.Ranges.TryGetValue(ElementId, out var offsets))
                         {
