@@ -153,8 +153,8 @@ namespace Dalronia.Formatting
             // star-margin case.
             if (!horizontal)
             {
-                ShiftValue(size, -((LengthMargin)marginValues[range.RowStart]).Length - _Borders[range.RowStart].Length - _Paddings[range.RowStart].Length, range.RowStart);
-                ShiftValue(size, -((LengthMargin)marginValues[range.RowEnd]).Length - _Borders[range.RowEnd].Length - _Paddings[range.RowEnd].Length, range.RowEnd);
+                ShiftValue(size, -((LengthMargin)marginValues[range.Before]).Length - _Borders[range.Before].Length - _Paddings[range.Before].Length, range.Before);
+                ShiftValue(size, -((LengthMargin)marginValues[range.After]).Length - _Borders[range.After].Length - _Paddings[range.After].Length, range.After);
             }
         }
 
@@ -189,7 +189,7 @@ namespace Dalronia.Formatting
             {
                 var padding = _Paddings[side];
                 if (!Padding.IsNullOrEmpty(padding))
-                    info.Add(padding.Length, padding.IsEffective(split, true));
+                    info.Add(padding.Length, padding.ShouldApply(split, true));
             }
 
             if (!split && _AlternateBorders != null && _AlternateBorders[side] != null)
@@ -205,7 +205,7 @@ namespace Dalronia.Formatting
             {
                 var border = _Borders[side];
                 if (!Border.IsNullOrEmpty(border))
-                    info.Add(border.Length, border.IsEffective(split, true));
+                    info.Add(border.Length, border.ResolveFlag(split, true));
             }
 
             // Only stacked margins add to the extent, and their stack never counts as effective.
@@ -243,13 +243,13 @@ namespace Dalronia.Formatting
                     // Otherwise, an effective border is dropped to Empty. Padding is only
                     // considered after its border is dropped, so a kept border also keeps its
                     // padding.
-                    if (border.IsEffective(split, dirty[side]))
+                    if (border.ResolveFlag(split, dirty[side]))
                     {
                         if (border.Length > 0d)
                             ((OffsetCoordinates)_BorderedValues).offsets[side] -= border.Length;
                         _Borders[side] = Border.Empty;
                         var padding = _Paddings[side];
-                        if (padding.IsEffective(split, dirty[side]))
+                        if (padding.ShouldApply(split, dirty[side]))
                         {
                             if (padding.Length > 0d)
                                 ((OffsetCoordinates)_PaddedValues).offsets[side] -= padding.Length;

@@ -48,6 +48,7 @@ namespace Dalronia.Formatting.Presets {
 	using FontStyleFlags = Dalronia.Formatting.Uris.FontStyleKind;
 	using FontFace = Dalronia.Formatting.Uris.FontAttribute;
 	using Vector = Dalronia.Formatting.EdgeValues;
+	using IImageDataSource = Dalronia.Formatting.CustomXml.CustomXmlReader;
     public class ReportFormatter : ContentFormatter {
         private readonly ComponentGroup formatNames;
         internal DecorationNode.LayoutBuilder styleSheet;
@@ -1005,7 +1006,7 @@ namespace Dalronia.Formatting.Presets {
 
             // Image data is loaded before styles and numbering, since Flags and LayoutNestedTable
             // extract images through styleRegistry.
-            styleRegistry.Load(sourceContent);
+            styleRegistry.LoadParts(sourceContent);
 
             foreach (KeyValuePair<string, PackageRelationship> i in sourceContent.Relationships) {
                 ContentType type = (i.Value.GetTargetPart() == null)

@@ -11,6 +11,8 @@ namespace Dalronia.Formatting.XmlImages
     using ElementNode = Dalronia.Components.ElementNode;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using NameTable = System.Xml.NameTable;
+    using IImageDataSource = Dalronia.Formatting.CustomXml.CustomXmlReader;
+    using XmlNames = Dalronia.Components.ComponentGroup;
     
     /// <summary>
     /// Fills data-bound content controls. Their bound value replaces the control's text, or is
@@ -142,7 +144,7 @@ namespace Dalronia.Formatting.XmlImages
         {
             if(hasBinding)
             {
-                var str = dataSource.GetData(storeItemId, xpath, namespaceManager);
+                var str = dataSource.GetData(xpath, storeItemId, namespaceManager);
                 switch (state)
                 {
                 case State.Default:
