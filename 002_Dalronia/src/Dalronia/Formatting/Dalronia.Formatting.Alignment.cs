@@ -145,7 +145,7 @@ namespace Dalronia.Formatting
 		public AlignMode Placement;
 
 		public BorderMode Sizing;
-	    public Geometry.BoxFrame Source;
+	    public Dalronia.TextData.SimpleFuzzy Source;
 
 		/// <summary>
 		/// The fields under the names the cell layout's twin of LayoutBox.5's line placement reads
@@ -157,7 +157,7 @@ namespace Dalronia.Formatting
 		public double n5FFA { get { return EndExtent; } set { EndExtent = value; } }
 		public double n6001 { get { return AboveMax; } set { AboveMax = value; } }
 		public double n6002 { get { return BelowMax; } set { BelowMax = value; } }
-		public Geometry.BoxFrame n3C8D { get { return Source; } set { Source = value; } }
+		public Dalronia.TextData.SimpleFuzzy n3C8D { get { return Source; } set { Source = value; } }
 
 		/// <summary>
 		/// Both factories build from CreateFromContent and then replace Metrics with a box-based
