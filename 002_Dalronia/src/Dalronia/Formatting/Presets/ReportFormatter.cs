@@ -1865,15 +1865,15 @@ namespace Dalronia.Formatting.Presets {
             if (mirrored.GetValueOrDefault()) {
                 margins = new Vector(
                     pageMargins.GetLength(names.RightAttribute) / 20d,
-                    pageMargins.GetLength(names.TopAttribute) / 20d,
+                    pageMargins.GetLength(names.BottomAttribute) / 20d,
                     pageMargins.GetLength(names.LeftAttribute) / 20d,
-                    pageMargins.GetLength(names.BottomAttribute) / 20d);
+                    pageMargins.GetLength(names.TopAttribute) / 20d);
             } else {
                 margins = new Vector(
                     pageMargins.GetLength(names.LeftAttribute) / 20d,
-                    pageMargins.GetLength(names.TopAttribute) / 20d,
+                    pageMargins.GetLength(names.BottomAttribute) / 20d,
                     pageMargins.GetLength(names.RightAttribute) / 20d,
-                    pageMargins.GetLength(names.BottomAttribute) / 20d);
+                    pageMargins.GetLength(names.TopAttribute) / 20d);
             }
             ChainedDictionary<Tag, FormatContent> regions = new ChainedDictionary<Tag, FormatContent>();
 
