@@ -347,7 +347,7 @@ namespace Dalronia.Formatting.Contents {
 			Dalronia.Xml.Collections.AttributeCollection2 attrs = element.Attributes;
 			if (attrs != null && element.Kind != Dalronia.Formatting.Layout.ElementKind.Text) {
 				foreach (KeyValuePair<Dalronia.Xml.AttributeFactory, Dalronia.Xml.IAttribute> attr in attrs) {
-					Dalronia.Xml.IAttribute value = attr.Key.ResolveAttribute(element, attr.Value);
+					Dalronia.Xml.IAttribute value = attr.Key.GetValue(element, attr.Value);
 					TextBuilder sw = new TextBuilder();
 					// Attributes that resolve to null are left out.
 					if (value != null) {
@@ -690,7 +690,7 @@ namespace Dalronia.Formatting.Contents {
 				LayoutState = CreateLayoutBox(root, region);
 				LayoutContent content = region.Transform(root.Extents.Bounds);
 				foreach (BorderSide side in BorderSides.All) {
-					LayoutState.Extents[side] = content[side] - ((LengthMargin)LayoutState.Extents.Margins[side]).Length - LayoutState.Extents.Border(side).Length - LayoutState.Extents.Padding(side).Length;
+					LayoutState.Extents[side] = content[side] - ((LengthMargin)LayoutState.Extents.MarginItems[side]).Length - LayoutState.Extents.GetInsets(side).Length - LayoutState.Extents.GetPadding(side).Length;
 				}
 				root.PageElement.Add(region.Name, LayoutState);
 			} else if (LayoutState.RenderState.IsComplete || LayoutState.RenderState.IsSuspended) {
@@ -713,7 +713,7 @@ namespace Dalronia.Formatting.Contents {
 		public virtual List<Dalronia.Formatting.Layout.CellLayout.SlotInfo> GetSpans(Dalronia.Formatting.Layout.CellLayout layout, Positions.PositionInfo position) {
 			// The default gives one slot from zero to the distance between the parent bounds and
 			// the end of the span.
-			return new List<Dalronia.Formatting.Layout.CellLayout.SlotInfo>() { new Dalronia.Formatting.Layout.CellLayout.SlotInfo(0d, layout.Parent.Extents.Bounds.DistanceTo(layout.Span.End)) };
+			return new List<Dalronia.Formatting.Layout.CellLayout.SlotInfo>() { new Dalronia.Formatting.Layout.CellLayout.SlotInfo(0d, layout.Parent.Extents.Bounds.GetExtent(layout.Span.End)) };
 		}
 		/// <exclude/>
 		public virtual Dalronia.Text.TextLayout CreateTextBuffer() {

@@ -54,5 +54,6 @@ namespace Dalronia.Formatting.Contents
         internal IXmlNode Label { get { return Node; } set { Node = value; } }
         internal IXmlNode FloatSource { get { return Node; } }
         internal IXmlNode Anchor { get { return Node; } }
+        internal IXmlNode Target { get { return Node; } }
     }
 }
