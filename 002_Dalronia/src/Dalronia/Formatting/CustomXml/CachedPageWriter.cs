@@ -3,6 +3,7 @@ namespace Dalronia.Formatting.CustomXml
 	using n1CC6Attribute = Dalronia.Xml.IAttribute;
 	using NameTable = System.Xml.NameTable;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
+	using DocumentFormat = Dalronia.Components.ComponentGroup;
     using Dalronia.Charting;
     using Dalronia.Layout.Formatting;
     using Dalronia.Xml;
@@ -51,7 +52,7 @@ namespace Dalronia.Formatting.CustomXml
             // the mode and XPath to be known when content is filled.
             foreach (IXmlNode child in root.Children)
             {
-                switch (child.Name.LocalName.n342A)
+                switch (child.Name.LocalName.Id)
                 {
                     case 4638:
                         this.ReadProperties(child);
@@ -67,7 +68,7 @@ namespace Dalronia.Formatting.CustomXml
         {
             foreach (IXmlNode child in node.Children)
             {
-                switch (child.Name.LocalName.n342A)
+                switch (child.Name.LocalName.Id)
                 {
                     case 5454:
                         this.mode = 1;
@@ -256,7 +257,7 @@ namespace Dalronia.Formatting.CustomXml
         /// </summary>
         private bool IsEmpty(IXmlNode node)
         {
-            switch (node.Name.n41FC)
+            switch (node.Name.FullId)
             {
                 case 486541380:
                 case 486543359:
@@ -279,7 +280,7 @@ namespace Dalronia.Formatting.CustomXml
         {
             foreach (IXmlNode child in node.Children)
             {
-                switch (child.Name.LocalName.n342A)
+                switch (child.Name.LocalName.Id)
                 {
                     case 3874:
                     case 4254:
@@ -299,7 +300,7 @@ namespace Dalronia.Formatting.CustomXml
             // returned even when that result is null.
             foreach (IXmlNode child in node.Children)
             {
-                if (child.Name.LocalName.n342A == 5302)
+                if (child.Name.LocalName.Id == 5302)
                 {
                     return child;
                 }
