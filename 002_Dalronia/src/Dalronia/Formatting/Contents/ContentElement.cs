@@ -15,6 +15,8 @@ namespace Dalronia.Formatting.Contents.Fo
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
+	using AttributeCollection = Dalronia.Xml.Collections.AttributeCollection2;
     /// <summary>
     /// A node of the content tree that wraps a source XML node and exposes it as an IXmlNode. Every
     /// node takes a fresh Id from Context.pendingCount, and per-node data lives in Context maps
@@ -104,7 +106,7 @@ namespace Dalronia.Formatting.Contents.Fo
                 case ContentKind.Block2:
                     // A Centered range justification marks the line as right-to-left before it is
                     // built, so BuildLine takes base level 1.
-                    if (state != null && state.range != null && state.range.Justification == Justification.Centered)
+                    if (state != null && state.range != null && state.range.WritingMode == Justification.Centered)
                     {
                         RightToLeft = true;
                     }
@@ -203,7 +205,7 @@ namespace Dalronia.Formatting.Contents.Fo
             {
                 if (SourceNode != null)
                 {
-                    return SourceNode.BaseURI;
+                    return SourceNode.Content.Source.Location;
                 }
                 return null;
             }
@@ -256,7 +258,7 @@ namespace Dalronia.Formatting.Contents.Fo
             get { throw new InvalidOperationException("Can not browse xml children in ContentElement."); }
         }
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        IXmlNode IXmlNode.Parent
+        public IXmlNode Parent
         {
             get
             {
@@ -268,7 +270,7 @@ namespace Dalronia.Formatting.Contents.Fo
             }
         }
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        IXmlNode IXmlNode.Document
+        IXmlNode IXmlNode.NextSibling
         {
             get
             {
@@ -296,11 +298,11 @@ namespace Dalronia.Formatting.Contents.Fo
             }
         }
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        XmlTree IXmlNode.Tree
+        XmlTree IXmlNode.Content
         {
             get
             {
-                return SourceRoot.Tree;
+                return SourceRoot.Content;
             }
         }
         void IXmlNode.WriteTo(System.Xml.XmlWriter writer, System.Collections.Generic.IDictionary<string, string> namespaces)
@@ -308,18 +310,18 @@ namespace Dalronia.Formatting.Contents.Fo
             throw new InvalidOperationException("Can not save content tree.");
         }
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        LogLevel IXmlNode.LogLevel
+        LogLevel IXmlNode.EventKind
         {
             get
             {
-                return SourceRoot.LogLevel;
+                return SourceRoot.EventKind;
             }
         }
         public AttributeValue this[AttributeName name]
         {
             get
             {
-                return name.GetValue(this);
+                return name.GetEffectiveValue(this);
             }
         }
         public int LineNumber
