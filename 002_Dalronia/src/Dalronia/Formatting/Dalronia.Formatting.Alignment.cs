@@ -14,6 +14,7 @@ namespace Dalronia.Formatting
 	using CellRange = Dalronia.Formatting.Layout.Direction;
 	using KeywordAttribute = Dalronia.Xml.IAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	/// <summary>
 	/// Holds one inline box's vertical alignment: its baseline anchor, its shift from the parent's
 	/// baseline, and the extents gathered from its children. The extents begin at negative
@@ -33,8 +34,8 @@ namespace Dalronia.Formatting
 			// Font units become scaled units by size / UnitsPerEm. With UnitsPerEm 1000, size 12
 			// and Descent -200, this gives 2.4. The sign flip makes the descent a positive
 			// distance below the baseline.
-			ScaledDescent = -font.Descent * size / font.UnitsPerEm;
-			ScaledAscent = font.Ascent * size / font.UnitsPerEm;
+			ScaledDescent = -font.Descent2 * size / font.UnitsPerEm;
+			ScaledAscent = font.Ascent2 * size / font.UnitsPerEm;
 		}
 
         public double AboveMax = double.NegativeInfinity;
@@ -263,7 +264,7 @@ namespace Dalronia.Formatting
 		public static Alignment CreateFromContent(LayoutBox box, Alignment parent, AttributeNameTable names, TextLine line)
 		{
 			ContentElement tag = box.Content2;
-            CellRange area = CellRange.Create(0, box.Edges.Orientation);
+            CellRange area = CellRange.Create(0, box.Edges.WritingMode);
 			Alignment alignment = new Alignment();
 			alignment.Source = parent.Source;
 			// The first shift is scaled by the element's own length. Case 3 below recomputes it
@@ -453,7 +454,7 @@ namespace Dalronia.Formatting
 				return 0;
 			}
 
-			KeywordAttribute attribute = names.BaselineShift.GetValue(tag);
+			KeywordAttribute attribute = names.BaselineShift.GetEffectiveValue(tag);
 			switch (attribute.Type)
 			{
                 case 1:
