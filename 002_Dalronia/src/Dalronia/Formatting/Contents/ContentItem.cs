@@ -76,6 +76,8 @@ namespace Dalronia.Formatting.Contents
         internal ContentFit State { get { return options; } set { options = value; } }
         /// <summary>An open page stays current and takes more content; closing it lets it be numbered and printed.</summary>
         internal bool IsOpen;
+        /// <summary>The number the host gave the page (its render item; FlowDirection2.ItemId in the layout base).</summary>
+        internal object Number { get { return tag; } set { tag = value; } }
         internal void Release() { ClearStyleSheet(); }
     }
 }

@@ -777,19 +777,19 @@ namespace Dalronia.Formatting.Contents
 
 					switch (page.State)
 					{
-						case PageState.Ready:
+						case ContentFit.Resolved:
 							Renderer.EndItem((int) page.ItemId, page);
 							printed = true;
 							PrintPage(page);
 							break;
-						case PageState.Pending:
+						case ContentFit.Unresolved:
 							if (final)
 							{
 								throw new InvalidOperationException("Page must be resolved");
 							}
 							remaining.Add(page);
 							break;
-						case PageState.Printed:
+						case ContentFit.Printed:
 						default:
 							throw new InvalidOperationException("Invalid state of page after resolve.");
 					}
@@ -979,19 +979,19 @@ namespace Dalronia.Formatting.Contents
 			// so that output keeps page order.
 			if (isStarted)
 			{
-				page.State = PageState.Deferred;
+				page.State = ContentFit.Deferred;
 			}
 
 			switch (page.State)
 			{
-				case PageState.Ready:
+				case ContentFit.Resolved:
 					PrintPage(page);
 					break;
-				case PageState.Pending:
-				case PageState.Deferred:
+				case ContentFit.Unresolved:
+				case ContentFit.Deferred:
 					// Pending pages are buffered only while nothing has started and there is no
 					// destination. Otherwise they are released and sent to resolving.
-					if (page.State == PageState.Pending && !hasDestination && !isStarted)
+					if (page.State == ContentFit.Unresolved && !hasDestination && !isStarted)
 					{
 						deferredPages.Add(page);
 						break;
@@ -1014,7 +1014,7 @@ namespace Dalronia.Formatting.Contents
 			if (IsPreliminary)
 			{
 				page.Box.Process(new CellOffset(0, 0), Dimension.Default);
-				page.State = PageState.Printed;
+				page.State = ContentFit.Printed;
 				page.Release();
 			}
 			else
@@ -1024,7 +1024,7 @@ namespace Dalronia.Formatting.Contents
 				if (Renderer.Dest != null)
 				{
 					page.Box.Process(new CellOffset(0, 0), Dimension.Default);
-					page.State = PageState.Printed;
+					page.State = ContentFit.Printed;
 				}
 
 				Renderer.SkipItem((int) page.ItemId);
@@ -1113,7 +1113,7 @@ namespace Dalronia.Formatting.Contents
 				{
 					forced = true;
 					position.ForcePageBreak = false;
-					page.State = PageState.Ready;
+					page.State = ContentFit.Resolved;
 					CurrentPage = null;
 					return true;
 				}
@@ -1155,7 +1155,7 @@ namespace Dalronia.Formatting.Contents
 				throw new InvalidOperationException("Invalid file: no flow associations.");
 			}
 
-			page.State = PageState.Ready;
+			page.State = ContentFit.Resolved;
 			CurrentPage = null;
 
 			return hasMore;

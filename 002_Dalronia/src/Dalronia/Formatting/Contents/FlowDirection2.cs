@@ -10,7 +10,7 @@ namespace Dalronia.Formatting.Contents
     internal class FlowDirection2 : PageContext
     {
         private Number number;
-        internal PageState state;
+        internal ContentFit state;
         internal bool flag;
         internal Object tag;
         private ContentPage page;
@@ -79,6 +79,16 @@ namespace Dalronia.Formatting.Contents
         public void Reset()
         {
         }
+
+        // The names the layout base reads the page by (ContentLayoutBase; its twin ContentItem is
+        // the Word formatter's page): the fit state, whether it is held back, the render item it
+        // was opened as, its template and its box.
+        internal ContentFit State { get { return state; } set { state = value; } }
+        internal bool IsDeferred { get { return flag; } set { flag = value; } }
+        internal object ItemId { get { return tag; } set { tag = value; } }
+        internal ContentPage Template { get { return page; } }
+        internal Dalronia.Formatting.Layout.LayoutBox Box { get { return layoutBox; } set { layoutBox = value; } }
+        internal void Release() { ClearLayoutBox(); }
 
     }
 }
