@@ -20,6 +20,7 @@ namespace Dalronia.Formatting.Contents
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	using HyphenationWork = Dalronia.Text.Unicode.HyphenationWork;
+	using Resource = Dalronia.IO.Resource;
 	/// <summary>
 	/// The source of areas for formatting contents.
 	/// </summary>
@@ -62,7 +63,7 @@ namespace Dalronia.Formatting.Contents
 
 		protected internal TextStyle textSource;
 
-		public Geometry.BoxFrame.BoxFrameBuilder Style;
+		public Dalronia.TextData.SimpleFuzzy.SimpleBuilder Style;
 
 		int pageIndex;
 
