@@ -206,6 +206,32 @@ namespace Dalronia.Formatting
 			                       origin.X + this[edges.Right], origin.Y + this[edges.Top]);
 		}
 
+		/// <summary>GetSize under the name the layout areas read a box's height by (LayoutArea.2).</summary>
+		public double SizeAlong(Side side)
+		{
+			return GetSize(side);
+		}
+
+		/// <summary>ToRectangle under the names the layout areas paint a box by (LayoutArea.2, LayoutBox.5).</summary>
+		public BoundingBox ToRect(Vector origin, Dalronia.Formatting.Layout.Direction edges)
+		{
+			return ToRectangle(origin, edges);
+		}
+
+		public BoundingBox GetRect(Vector origin, Dalronia.Formatting.Layout.Direction edges)
+		{
+			return ToRectangle(origin, edges);
+		}
+
+		/// <summary>
+		/// Widens the box across a side by moving that side (the cell layout sets a run's size to an
+		/// extent with Expand(extent - size, side)).
+		/// </summary>
+		public void Expand(double amount, Side side)
+		{
+			this[side] += amount;
+		}
+
 		IMutableSideValues<double> IMutableSideValues<double>.Clone(bool deep)
 		{
 			return Clone();

@@ -20,5 +20,16 @@ namespace Dalronia.Formatting
 			this.width = width;
 			this.style = style;
 		}
+
+		/// <summary>The width and style under the names the table layout (LayoutBox.6) reads them by.</summary>
+		public double Width
+		{
+			get { return width; }
+		}
+
+		public BorderStyle Style
+		{
+			get { return style; }
+		}
 	}
 }
