@@ -168,7 +168,7 @@ BorderSide opposite = BorderSides.Opposite(edgeSide);
 BorderSide next = BorderSides.NextClockwise(edgeSide);
 BorderSide nextOpposite = BorderSides.Opposite(next);
 BorderDrawing.BorderEdge border = borders[edgeSide];
-if (border != null && resolvedBorders[edgeSide] == null && border.style.Weight != 0.0)
+if (border != null && resolvedBorders[edgeSide] == null && border.style.SortOrder != 0.0)
 {
 BorderSide direction = edgeSide;
 double limit = double.NegativeInfinity;
@@ -211,8 +211,8 @@ BorderSide previous = BorderSides.Opposite(next);
 if (borders[opposite] == null
 && borders[previous] == null
 && borders[next] != null
-&& borders[next].style.GetStrokeCount() != 0.0
-&& borders[next].style.GetStrokeCount() == borders[side].style.GetStrokeCount()
+&& borders[next].style.GetLineCount() != 0.0
+&& borders[next].style.GetLineCount() == borders[side].style.GetLineCount()
 )
 {
 resolvedBorders[next] = borders[next];
@@ -222,8 +222,8 @@ else
 if (borders[opposite] == null
 && borders[previous] != null
 && borders[next] == null
-&& borders[previous].style.GetStrokeCount() != 0.0
-&& borders[previous].style.GetStrokeCount() == borders[side].style.GetStrokeCount()
+&& borders[previous].style.GetLineCount() != 0.0
+&& borders[previous].style.GetLineCount() == borders[side].style.GetLineCount()
 )
 {
 resolvedBorders[previous] = borders[previous];
@@ -388,7 +388,7 @@ else endRow++;
 while (node.links[side] != null && node.links[side].target != null
 && node.links[side].targetSide == side);
 
-int weight = cells[row, column].borders[side].style.Weight;
+int weight = cells[row, column].borders[side].style.SortOrder;
 // Weight 0 and 100 are never drawn.
 if (weight == 0 || weight == 100) return;
 BorderDrawing.BorderNode firstNode = cells[row, column].borders[side].nodes[index, direction];
@@ -404,7 +404,7 @@ bool endJoined = lastNode.links[side].target != null && !(lastNode.links[side].t
 if (startJoined || endJoined)
 {
 graphics.SetFillColor(node.color); graphics.SetLineWidth(0.0); graphics.SetStrokeColor(node.color);
-graphics.SetLineJoin(Dalronia.Drawing.LineCap2.Miter);
+graphics.SetLineJoin(Dalronia.Drawing.LineCap2.Butt);
 if (startJoined)
 {
 graphics.MoveTo(firstNode.links[opposite].GetOffset(firstNode, 0.5, 0.5, direction, crossSide, true) + startOrigin);
@@ -428,9 +428,9 @@ graphics.LineTo(lastNode.links[side].GetOffset(lastNode, 0.5, isEnd ? 0.5 : -0.5
 graphics.ResetToOrigin(); graphics.FillEvenOdd();
 }
 else
-if (cells[row, column].borders[side].style.GetStrokeCount() > 0)
+if (cells[row, column].borders[side].style.GetLineCount() > 0)
 {
-graphics.SetLineWidth(node.width); graphics.SetLineJoin(Dalronia.Drawing.LineCap2.Miter); graphics.SetStrokeColor(node.color);
+graphics.SetLineWidth(node.width); graphics.SetLineJoin(Dalronia.Drawing.LineCap2.Butt); graphics.SetStrokeColor(node.color);
 graphics.SetDash(new Dalronia.Drawing.DashPattern(null));
 graphics.MoveTo(firstNode.links[opposite].GetOffset(firstNode, 0, isEnd ? -0.5 : 0.5, direction, crossSide, false) + startOrigin);
 graphics.LineTo(lastNode.links[side].GetOffset(lastNode, 0, isEnd ? 0.5 : -0.5, direction, crossSide, false) + endOrigin);
@@ -500,21 +500,21 @@ return 1;
 if (style == BorderStyle.None || style == BorderStyle.Hidden)
 return -1;
 int result;
-double weightedWidth = style.GetWeightedWidth(width) * style.Weight;
-result = weightedWidth.CompareTo(other.style.GetWeightedWidth(other.width) * other.style.Weight);
+double weightedWidth = style.DeflateWidth(width) * style.SortOrder;
+result = weightedWidth.CompareTo(other.style.DeflateWidth(other.width) * other.style.SortOrder);
 if (result != 0) return result;
-result = style.Weight.CompareTo(other.style.Weight);
+result = style.SortOrder.CompareTo(other.style.SortOrder);
 if (result != 0) return result;
-double full = Border.BlendChannel(color, 1, 1);
+double full = Border.BlendedChannel(color, 1, 1);
 result = full.CompareTo(
-Border.BlendChannel(other.color, 1, 1));
+Border.BlendedChannel(other.color, 1, 1));
 if (result != 0) return result;
-double partial = Border.BlendChannel(color, 0, 1);
-result = partial.CompareTo(Border.BlendChannel(other.color, 0, 1));
+double partial = Border.BlendedChannel(color, 0, 1);
+result = partial.CompareTo(Border.BlendedChannel(other.color, 0, 1));
 if (result != 0) return result;
-result = Border.BlendChannel(color, 0, 0).CompareTo(Border.BlendChannel(other.color, 0, 0));
+result = Border.BlendedChannel(color, 0, 0).CompareTo(Border.BlendedChannel(other.color, 0, 0));
 if (result != 0) return result;
-if (style.GetStrokeCount() == 0.0) return 1;
+if (style.GetLineCount() == 0.0) return 1;
 return 0;
 }
 }
