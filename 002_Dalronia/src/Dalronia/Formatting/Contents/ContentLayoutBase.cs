@@ -80,7 +80,7 @@ namespace Dalronia.Formatting.Contents
 		[Include]
 		PositionCursor resumeCursor;
 
-		public readonly Publisher.PublisherContext Options;
+		public readonly Publisher.DocumentPublisher Options;
 
 #endregion
 
@@ -146,7 +146,7 @@ namespace Dalronia.Formatting.Contents
 		/// <summary>
 		/// hasDestination is fixed at construction from whether the render target has an owner.
 		/// </summary>
-		protected ContentLayoutBase(Resource source, Publisher.Rendering.IRenderContext Renderer, BoundingBox Context, Publisher.PublisherContext Options) : base(source)
+		protected ContentLayoutBase(Resource source, Publisher.Rendering.IRenderContext Renderer, BoundingBox Context, Publisher.DocumentPublisher Options) : base(source)
 		{
 			this.Renderer = Renderer;
 			this.Context = Context;
