@@ -20,6 +20,7 @@ namespace Dalronia.Numbering
     using SuffixKind = Dalronia.Document.Styling.TabKind;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using LevelCounter = Dalronia.Components.LevelCounter;
+    using SpacedContent = Dalronia.Charting.XmlText;
     // Style dictionary holder
     internal class StyleReader
     {
@@ -151,9 +152,9 @@ namespace Dalronia.Numbering
         // Package the node belongs to
         private OpcPackage GetPackage(IXmlNode node)
         {
-            if (node != null && node.Tree != null)
+            if (node != null && node.Content != null)
             {
-                PackagePart res = node.Tree.Owner as PackagePart;
+                PackagePart res = node.Content.Owner as PackagePart;
                 if (res != null) return res.Package;
                 return defaultPackage;
             }
@@ -1314,8 +1315,8 @@ namespace Dalronia.Numbering
             // The number is built as a synthetic group run that holds the number text, a tab and a
             // suffix. All of them are created in the paragraph's tree, so package lookups treat
             // them like real content.
-            IXmlNode group = new StyledElement(context.RunName, paragraph, paragraph.Tree);
-            StyledElement tab = new StyledElement(context.TabName, group, paragraph.Tree);
+            IXmlNode group = new StyledElement(context.RunName, paragraph, paragraph.Content);
+            StyledElement tab = new StyledElement(context.TabName, group, paragraph.Content);
             // The first tab gets a fixed width attribute of 1.0.
             tab.Attributes[context.TabWidthAttribute] = new NumberAttribute(1.0);
 
@@ -1327,19 +1328,19 @@ namespace Dalronia.Numbering
             switch (suffixKind)
             {
                 case SuffixKind.Space:
-                    suffix = new SpacedContent(context.TextName, group, paragraph.Tree, " ", ContentOptions.Whitespace.Preserve);
+                    suffix = new SpacedContent(context.TextName, group, paragraph.Content, " ", FormatDefaults.ScriptKind.Ascii);
                     break;
                 case SuffixKind.Nothing:
-                    suffix = new SpacedContent(context.TextName, group, paragraph.Tree, "", ContentOptions.Whitespace.Preserve);
+                    suffix = new SpacedContent(context.TextName, group, paragraph.Content, "", FormatDefaults.ScriptKind.Ascii);
                     break;
                 case SuffixKind.Tab:
                 default:
-                    suffix = new StyledElement(context.TabName, group, paragraph.Tree);
+                    suffix = new StyledElement(context.TabName, group, paragraph.Content);
                     break;
 
             }
 
-            ParagraphContent number = new ParagraphContent(level, definitions[numberingId], counters[counterId], context.NumberName, group, paragraph.Tree, "", ContentOptions.Whitespace.Preserve);
+            ParagraphContent number = new ParagraphContent(level, definitions[numberingId], counters[counterId], context.NumberName, group, paragraph.Content, "", FormatDefaults.ScriptKind.Ascii);
             group.Children.Add(number);
 
             // When the level has its own style, that style becomes the base of the paragraph

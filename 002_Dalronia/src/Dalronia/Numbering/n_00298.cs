@@ -125,7 +125,21 @@ namespace Dalronia.Numbering
 		Ridge = 14,
 		Thick = 15,
 		Triple = 16,
-		Wave = 17
+		Wave = 17,
+		/// <summary>
+		/// The underline styles of a run (w:u) beyond the line styles above, and Clear, the
+		/// value read when a shading element names no pattern.
+		/// </summary>
+		Words = 19,
+		DottedHeavy = 20,
+		DashedHeavy = 21,
+		DashLong = 22,
+		DashLongHeavy = 23,
+		DotDash = 24,
+		DashDotHeavy = 25,
+		DashDotDotHeavy = 26,
+		Accounting = 27,
+		Clear = 28
 	}
 
 	/// <summary>

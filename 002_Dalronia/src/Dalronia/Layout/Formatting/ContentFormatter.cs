@@ -41,6 +41,9 @@ namespace Dalronia.Layout.Formatting
     using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using StyledElement = Dalronia.Numbering.StyledElement;
+	using ConverterContext = Dalronia.Components.ComponentGroup;
+	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
+	using TextNode = Dalronia.Charting.XmlText;
 	internal abstract class ContentFormatter : ContentLayoutBase
 	{
         protected readonly ConverterContext Context3;
@@ -95,7 +98,7 @@ namespace Dalronia.Layout.Formatting
             if (PageConfig.UseDocumentMetadata)
                 foreach (StyledElement value in properties.Children)
                 {
-                    switch (value.Name.FullId)
+                    switch (value.Name.HashKey)
                     {
                         case 452990424:
                             PageConfig.TitleMetadata = GetText(value);

@@ -31,6 +31,7 @@ namespace Dalronia.Layout.Formatting
 {
     using Geometry = Dalronia.TextData;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using XmlText = Dalronia.Charting.XmlText;
     using Border2 = Dalronia.Xml.Styles.Style;
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     using NodeAttribute = Dalronia.Xml.IAttribute;
@@ -2053,7 +2054,7 @@ namespace Dalronia.Layout.Formatting
                 {
                     // Documents already in the node map are reused. Otherwise the node is loaded,
                     // and only page 0 is used.
-                    state.Outline = Publisher.Context.Resources.LoadDocument(node, node.Tree.BaseUri, Publisher.Log, (BoundingBox)null, Options).Pages[0];
+                    state.Outline = Publisher.Context.Resources.LoadDocument(node, node.Content.BaseUri, Publisher.Log, (BoundingBox)null, Options).Pages[0];
                 }
                 else
                 {

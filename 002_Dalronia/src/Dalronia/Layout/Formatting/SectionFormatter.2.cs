@@ -80,7 +80,7 @@ namespace Dalronia.Layout.Formatting
 							notBranching = true;
 							notSkippable = false;
 
-							ElementNode group = new ElementNode( Settings.GroupName, null, element.Tree );
+							ElementNode group = new ElementNode( Settings.GroupName, null, element.Content );
 
 							group.Children.Add( element );
 							keepwtTogetherMode = new ContentState( group, true, false, false );
@@ -109,12 +109,12 @@ namespace Dalronia.Layout.Formatting
 
 					// The chain of IsLastChild calls walks up four levels, so this assumes four
 					// ancestors exist; the fifth, b, is checked for null, but b.Parent is not.
-					if ( element.Parent.Name.FullId == 486543900 && HasOnlyChildNamed( element ) && IsLastChild( element ) && IsLastChild( element.Parent ) && IsLastChild( element.Parent.Parent ) && IsLastChild( element.Parent.Parent.Parent ) )
+					if ( element.Parent.Name.HashKey == 486543900 && HasOnlyChildNamed( element ) && IsLastChild( element ) && IsLastChild( element.Parent ) && IsLastChild( element.Parent.Parent ) && IsLastChild( element.Parent.Parent.Parent ) )
 					{
 						IXmlNode b = element.Parent.Parent.Parent.Parent;
 						// The element must sit inside the second-to-last child whose last sibling
 						// has full id 486543918; only then is it kept and made non-branching.
-						if ( b != null && b.Parent.Children.IndexOf( b ) == b.Parent.Children.Count - 2 && b.Parent.Children[b.Parent.Children.Count - 1].Name.FullId == 486543918 )
+						if ( b != null && b.Parent.Children.IndexOf( b ) == b.Parent.Children.Count - 2 && b.Parent.Children[b.Parent.Children.Count - 1].Name.HashKey == 486543918 )
 						{
 							notSkippable = true;
 							notBranching = true;
@@ -169,9 +169,9 @@ namespace Dalronia.Layout.Formatting
 					element.Children.Add( new XmlText(
 						Settings.TextName ,
 						element ,
-						element.Tree ,
+						element.Content ,
 						new string( '·' , 1 ) ,
-						FormatDefaults.TextStyle.Plain
+						FormatDefaults.ScriptKind.Ascii
 						) );
 
 					break;
@@ -307,7 +307,7 @@ namespace Dalronia.Layout.Formatting
 					// replaced by the built content.
 					if ( !hidden && !NodeMap.ContainsKey( element ) )
 					{
-						PageSet pages = Renderer.Document.Resources.LayoutPages( element , element.Tree.BaseUri , Renderer.Log , (BoundingBox)null , this );
+						PageSet pages = Renderer.Document.Resources.LayoutPages( element , element.Content.BaseUri , Renderer.Log , (BoundingBox)null , this );
 						NodeMap.Add( element , pages );
 
 						foreach ( TextBox box in pages.Pages[0].Boxes )
@@ -471,7 +471,7 @@ namespace Dalronia.Layout.Formatting
 						break;
 
 					XmlText anchor = new XmlText(
-						Settings.TextName , element.Parent , element.Tree , "" , FormatDefaults.TextStyle.Plain );
+						Settings.TextName , element.Parent , element.Content , "" , FormatDefaults.ScriptKind.Ascii );
 					anchor.Attributes[Context3.SkipName] = new NumberAttribute( 1d );
 					element.Parent.Children.Add( anchor );
 

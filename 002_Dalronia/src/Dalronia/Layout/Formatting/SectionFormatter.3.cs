@@ -109,7 +109,7 @@ namespace Dalronia.Layout.Formatting
             {
                 // UserState is cast to PackagePart, so the tree must come from a package part, and
                 // the relationship id must exist in its relationships.
-                PackagePart part = ((PackagePart) node.Tree.UserState).Relationships[attribute.ToString()].GetTargetPart();
+                PackagePart part = ((PackagePart) node.Content.UserState).Relationships[attribute.ToString()].GetTargetPart();
                 switch (part.Type)
                 {
                     case RelationshipType.HtmlChunk:
@@ -250,7 +250,7 @@ namespace Dalronia.Layout.Formatting
         /// </summary>
         private ElementNode BuildRenderedNode(IXmlNode source, IXmlNode parent)
         {
-            XmlTree document = parent.Tree;
+            XmlTree document = parent.Content;
             ElementNode container = new ElementNode(AttributeNames.FieldContent, parent, document);
             IXmlNode body = null;
             foreach (IXmlNode child in source.Children)
@@ -347,7 +347,7 @@ namespace Dalronia.Layout.Formatting
                     {
                         // The cast assumes that any non-whitespace text node here is an HTML
                         // element node.
-                        XmlText text = new XmlText(AttributeNames.TextContent, parent, document, ((HtmlElementNode) source).Text, FormatDefaults.Styles.Default);
+                        XmlText text = new XmlText(AttributeNames.TextContent, parent, document, ((HtmlElementNode) source).Text, FormatDefaults.ScriptKind.Ascii);
                         result = text;
                         container = text;
                     }
@@ -874,9 +874,9 @@ namespace Dalronia.Layout.Formatting
         {
             bool hasBegin = false;
             bool hasEnd = false;
-            if (node.Parent.Name.FullId == 738202153)
+            if (node.Parent.Name.HashKey == 738202153)
             {
-                if (((node.Parent.Parent != null) && (node.Parent.Parent.Name.FullId == 486539776)) && (node.Parent.Children.IndexOf(node) == (node.Parent.Children.Count - 1)))
+                if (((node.Parent.Parent != null) && (node.Parent.Parent.Name.HashKey == 486539776)) && (node.Parent.Children.IndexOf(node) == (node.Parent.Children.Count - 1)))
                 {
                     return true;
                 }

@@ -103,7 +103,7 @@ namespace Dalronia.Layout.Formatting
         /// </summary>
         private bool NodesDiffer(IXmlNode left, IXmlNode right)
         {
-            if (left.Name.FullId != right.Name.FullId)
+            if (left.Name.HashKey != right.Name.HashKey)
             {
                 return true;
             }
@@ -879,7 +879,7 @@ namespace Dalronia.Layout.Formatting
                     foreach (IXmlNode reference in nextSection.Children)
                     {
                         bool found = false;
-                        if (reference.Name.FullId == 486541738 || reference.Name.FullId == 486541738)
+                        if (reference.Name.HashKey == 486541738 || reference.Name.HashKey == 486541738)
                         {
                             StringAttribute attribute = reference.Attributes[486544959] as StringAttribute;
                             // A reference with no type attribute counts as "default". It is only

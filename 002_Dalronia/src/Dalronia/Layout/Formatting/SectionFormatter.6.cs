@@ -3,6 +3,7 @@ namespace Dalronia.Layout.Formatting
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using AttributeType = Dalronia.Xml.Attributes.AttributeType;
     using ElementNode = Dalronia.Numbering.StyledElement;
+    using TextNode = Dalronia.Charting.XmlText;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
@@ -110,7 +111,7 @@ namespace Dalronia.Layout.Formatting
                 if (!hasContent && (visible && !singleBreak))
                 {
                     ContentElement row = element;
-                    ContentElement filler = new ContentElement(new ElementNode(StructureNames.Inline, item, item.Tree), this, row, new List<ContentElement>(), ContentKind.Group, ContentState.Closed);
+                    ContentElement filler = new ContentElement(new ElementNode(StructureNames.Inline, item, item.Content), this, row, new List<ContentElement>(), ContentKind.Group, ContentState.Closed);
                     // The filler copies properties from the row's 486543359/486543774 child, when
                     // it exists, so the space takes that styling.
                     if ((((ElementNode)row.SourceNode).FindChild(486543359) != null)
@@ -121,7 +122,7 @@ namespace Dalronia.Layout.Formatting
                     // The filler attribute marks this group as synthetic content.
                     filler.SourceNode.Attributes[AttributeNames.Filler] = new NumberAttribute(1.0);
 
-                    ContentElement text = new ContentElement(new TextNode(StructureNames.Text, filler.SourceNode, item.Tree, " ", FormatDefaults.Text.Plain), this, filler, new List<ContentElement>(), ContentKind.Text, ContentState.Closed);
+                    ContentElement text = new ContentElement(new TextNode(StructureNames.Text, filler.SourceNode, item.Content, " ", FormatDefaults.ScriptKind.Ascii), this, filler, new List<ContentElement>(), ContentKind.Text, ContentState.Closed);
                     filler.Children3.Add(text);
                     row.Children3.Add(filler);
                 }

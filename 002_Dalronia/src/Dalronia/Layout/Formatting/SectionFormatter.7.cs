@@ -328,7 +328,7 @@ namespace Dalronia.Layout.Formatting
             {
                 updater.SetMode(Alignment2.Replace);
                 ElementNode row = new ElementNode(DocumentSchema.RowName, content.SourceNode,
-                    content.SourceNode.Tree);
+                    content.SourceNode.Content);
                 updater.BeginRow(row);
 
                 row.Style.Set<double>(Keys.Ratio, 0);
@@ -765,10 +765,10 @@ namespace Dalronia.Layout.Formatting
         {
             // A synthetic cell always spans one column and holds one empty content container. The
             // span passed to AddCell is what widens it.
-            IXmlNode caption = new ElementNode(StructureNames.CellName, rowNode, parent.SourceNode.Tree);
+            IXmlNode caption = new ElementNode(StructureNames.CellName, rowNode, parent.SourceNode.Content);
             caption.Attributes[StructureNames.SpanAttribute] = new NumberAttribute(1);
            
-            IXmlNode captionContent = new ElementNode(StructureNames.ContentName, caption, caption.Tree);  
+            IXmlNode captionContent = new ElementNode(StructureNames.ContentName, caption, caption.Content);  
 
 			ContentElement cell = new ContentElement(caption, this, parent, new List<ContentElement>(), ContentKind.Container, ContentState.Open);
             ContentElement captionTextContainer = new ContentElement(captionContent, this, cell, new List<ContentElement>(), ContentKind.Block2, ContentState.Open);

@@ -533,7 +533,7 @@ namespace Dalronia.Layout.Formatting
 
             // The parent's name id is read here without a null check, so a source node at the root
             // would fail.
-            if (HasOnlyChildNamed(element.SourceNode) && element.SourceNode.Parent.Name.FullId == 486544700)
+            if (HasOnlyChildNamed(element.SourceNode) && element.SourceNode.Parent.Name.HashKey == 486544700)
             {
                 isOnlyChild = true;
             }

@@ -67,6 +67,7 @@ namespace Dalronia.Layout.Formatting
         #region Eo
         private System.Collections.Generic.Dictionary<int, string> labelsById = new System.Collections.Generic.Dictionary<int, string>();
         private System.Collections.Generic.Dictionary<int, string> pageNamesById = new System.Collections.Generic.Dictionary<int, string>();
+        public System.Collections.Generic.Dictionary<int, Dalronia.Components.LevelCounter> Counters = new System.Collections.Generic.Dictionary<int, Dalronia.Components.LevelCounter>();
         private System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Dalronia.Formatting.Contents.Fo.ContentElement>> contentsByPageName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Dalronia.Formatting.Contents.Fo.ContentElement>>();
         private System.Collections.Generic.List<int> openPageIds = new System.Collections.Generic.List<int>();
         private System.Collections.Generic.List<Dalronia.Formatting.Contents.Fo.ContentElement> contentList = new System.Collections.Generic.List<Dalronia.Formatting.Contents.Fo.ContentElement>();

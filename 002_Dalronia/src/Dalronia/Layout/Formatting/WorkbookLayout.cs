@@ -92,7 +92,7 @@ namespace Dalronia.Layout.Formatting
 
 			foreach (IXmlNode node in workbookPart.XmlContent.Children)
 			{
-				switch (node.Name.FullId)
+				switch (node.Name.HashKey)
 				{
 					case 184550820: //definedNames
 						if (node.Children != null && node.Children.Count > 0)
@@ -119,7 +119,7 @@ namespace Dalronia.Layout.Formatting
 			{
 				foreach (IXmlNode node in nodeDefinedNames.Children)
 				{
-					if (node.Name.FullId == 184550819 && node.Attributes.Get(3537).ToString() == "_xlnm.Print_Area" && node.Children.Count == 1)
+					if (node.Name.HashKey == 184550819 && node.Attributes.Get(3537).ToString() == "_xlnm.Print_Area" && node.Children.Count == 1)
 					{
 						var ex = node.Children[0] as FlaggedElement;
 						if (ex != null && ex.SingleCell == false)
@@ -160,7 +160,7 @@ namespace Dalronia.Layout.Formatting
 
 			foreach (IXmlNode node in nodeSheets.Children)
 			{
-				if (node.Name.FullId == 184554130)
+				if (node.Name.HashKey == 184554130)
 				{
 					var attr = node.Attributes.Get(5119);
 					// Only sheets whose attribute 5119 is missing or has type 2 are laid out; all

@@ -36,6 +36,13 @@ namespace Dalronia.PageLayout.Formatting
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
+    using Resource = Dalronia.IO.Resource;
+    using PublisherContext = Dalronia.Publisher.DocumentPublisher;
+    using DocumentFormat = Dalronia.Components.ComponentGroup;
+    using NumberGenerator = Dalronia.Publisher.PageNumber.NumberStyle;
+    using DecimalGenerator = Dalronia.Publisher.PageNumber.DecimalStyle;
+    using RomanGenerator = Dalronia.Publisher.PageNumber.RomanStyle;
+    using LetterGenerator = Dalronia.Publisher.PageNumber.RepeatedLetterStyle;
 	internal class PageFormatter : ContentFormatter
 	{
 		#region Fields
@@ -46,7 +53,7 @@ namespace Dalronia.PageLayout.Formatting
 		private Dictionary<int, Style> orderedStyles;
 		private TableBuilder tableBuilder;
 		private PresentationDocument presentation;
-		private readonly TagTable tags = new TagTable(1, true) { n35B9 = true };
+		private readonly TagTable tags = new TagTable(1, true) { AssignCodes = true };
 		private Dictionary<int, Dictionary<string, LayoutBox>> namedContainers = new Dictionary<int, Dictionary<string, LayoutBox>>();
 
 		#endregion Fields
@@ -55,7 +62,7 @@ namespace Dalronia.PageLayout.Formatting
 			Resource resource,
 			IRenderContext renderer,
 			BoundingBox context,
-			Dalronia.Publisher.PublisherContext options)
+			PublisherContext options)
 			: base(resource, renderer, context, options)
 		{
 			RuleConfig = (WordInputSettings)renderer.Target.n0241[PageSetting.Columns];
@@ -64,7 +71,7 @@ namespace Dalronia.PageLayout.Formatting
 
 		public PageFormatter(
 			Resource resource,
-			Dalronia.Publisher.PublisherContext options,
+			PublisherContext options,
 			IRenderContext renderer,
 			PackagePart part,
 			BoundingBox context)
@@ -74,7 +81,7 @@ namespace Dalronia.PageLayout.Formatting
 
 		public PageFormatter(
 			Resource resource,
-			Dalronia.Publisher.PublisherContext options,
+			PublisherContext options,
 			IRenderContext renderer,
 			BoundingBox context,
 			DocumentFormat format,
@@ -120,11 +127,11 @@ namespace Dalronia.PageLayout.Formatting
 			int rowCount = 0;
 			foreach (var child in element.SourceNode.Children)
 			{
-				if (child.Name.LocalName.n342A == 5633)
+				if (child.Name.LocalName.Id == 5633)
 				{
 					rowCount++;
 				}
-				if (child.Name.LocalName.n342A == 5412)
+				if (child.Name.LocalName.Id == 5412)
 				{
 					foreach (var column in child.Children)
 					{
@@ -143,7 +150,7 @@ namespace Dalronia.PageLayout.Formatting
 			// widths must be known before any cell is flagged or measured.
 			foreach (var child in element.SourceNode.Children)
 			{
-				if (child.Name.LocalName.n342A == 5633)
+				if (child.Name.LocalName.Id == 5633)
 				{
 					AddRow(child, element, table, columnWidths, rowCount);
 				}
@@ -159,7 +166,7 @@ namespace Dalronia.PageLayout.Formatting
 
 			foreach (var cellNode in row.Children)
 			{
-				if (cellNode.Name.LocalName.n342A == 5436)
+				if (cellNode.Name.LocalName.Id == 5436)
 				{
 					AddCell(element, cellNode, table, columnWidths, rowCount);
 				}
@@ -275,7 +282,7 @@ namespace Dalronia.PageLayout.Formatting
 		{
 			if (node != null && node.Name != null)
 			{
-				switch (node.Name.n52FE)
+				switch (node.Name.Key)
 				{
 					case 3874:
 						return BuildPositionedBox((ContentElement)node, formatElement, isFirst, isLast, keepStart, keepEnd, isBreak, state);
@@ -391,7 +398,7 @@ namespace Dalronia.PageLayout.Formatting
 			if (node != null)
 			{
 				isBreak = false;
-				switch (node.Name.n52FE)
+				switch (node.Name.Key)
 				{
 					case 5680:
 						isLeaf = false; state = ContentState.Open;
@@ -428,7 +435,7 @@ namespace Dalronia.PageLayout.Formatting
 
 		private IXmlNode FindAncestor(IXmlNode node, int nameId)
 		{
-			while ((node != null) && (node.Name.n41FC != nameId))
+			while ((node != null) && (node.Name.HashKey != nameId))
 			{
 				node = node.Parent;
 			}
@@ -440,7 +447,7 @@ namespace Dalronia.PageLayout.Formatting
 		{
 			if (element.SourceNode != null)
 			{
-				int nameId = element.SourceNode.Name.n52FE;
+				int nameId = element.SourceNode.Name.Key;
 
 				if (nameId == 5302 || nameId == 627)
 				{
@@ -515,7 +522,7 @@ namespace Dalronia.PageLayout.Formatting
 			{
 				return "";
 			}
-			int nameId = element.SourceNode.Name.n52FE;
+			int nameId = element.SourceNode.Name.Key;
 
 			if (nameId == 627)
 			{
@@ -578,7 +585,7 @@ namespace Dalronia.PageLayout.Formatting
 				var color = ((XmlElement)element.SourceNode).Style.Get<ColorValue>(Keys.OutlineColor);
 				if (color != null)
 				{
-					Layout.n413F(color, 1);
+					Layout.SetColor(color, 1);
 
 					return Layout.Create();
 				}
@@ -592,14 +599,14 @@ namespace Dalronia.PageLayout.Formatting
 			var extents = new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
 
 			var source = (XmlElement)element.SourceNode;
-			if (source != null && source.n41FC == 5436)
+			if (source != null && source.TokenId == 5436)
 			{
 				if (source.Style.ContainsKey<n4087Attribute>(Keys.ImageAttribute))
 				{
 					extents[Side.Left].Value = (source.Style.Get<n4087Attribute>(Keys.ImageAttribute) as NumberAttribute).Number;
 				}
 
-				while (source != null && source.Name.LocalName.n342A != 5633)
+				while (source != null && source.Name.LocalName.Id != 5633)
 				{
 					source = (XmlElement)source.Parent;
 				}
@@ -663,7 +670,7 @@ namespace Dalronia.PageLayout.Formatting
 		private XmlElement FindElementAncestor(XmlElement element, int nameId)
 		{
 			var current = element;
-			while ((current != null) && (current.Name.n41FC != nameId))
+			while ((current != null) && (current.Name.HashKey != nameId))
 			{
 				current = (XmlElement)current.Parent;
 			}
@@ -716,8 +723,8 @@ namespace Dalronia.PageLayout.Formatting
 
 		private void AddEmptyLabel(ContentElement paragraph)
 		{
-			var group = new XmlElement(Context3.n6703, paragraph.SourceNode, paragraph.SourceNode.Tree);
-			XmlElement text = new XmlText(Context3.n7ABC, group, group.Tree, "", FormatDefaults.n2062.n7ABD);
+			var group = new XmlElement(Context3.n6703, paragraph.SourceNode, paragraph.SourceNode.Content);
+			XmlElement text = new XmlText(Context3.n7ABC, group, group.Tree, "", FormatDefaults.ScriptKind.Ascii);
 			var groupElement = new ContentElement(group, this, paragraph, new List<ContentElement>(), ContentKind.Group, ContentState.Closed);
 			var textElement = new ContentElement(text, this, groupElement, new List<ContentElement>(), ContentKind.Text, ContentState.Closed);
 
@@ -767,7 +774,7 @@ namespace Dalronia.PageLayout.Formatting
 			var children = (List<ContentElement>)paragraph.Children3;
 			var firstStyle = GetFirstStyle(children) ?? style;
 
-			var group = new XmlElement(Context3.n6703, paragraph.SourceNode, paragraph.SourceNode.Tree);
+			var group = new XmlElement(Context3.n6703, paragraph.SourceNode, paragraph.SourceNode.Content);
 			string label = style.Get<string>(CustomKeys.Label);
 			// A label of "none" returns before the child list is replaced, so the paragraph keeps
 			// its original children.
@@ -788,7 +795,7 @@ namespace Dalronia.PageLayout.Formatting
 				label = this.GetNumberLabel(numbering, shape, style.Get<int>(Keys.Index));
 			}
 
-			XmlElement text = new XmlText(Context3.n7ABC, group, group.Tree, label, FormatDefaults.n2062.n7ABD);
+			XmlElement text = new XmlText(Context3.n7ABC, group, group.Tree, label, FormatDefaults.ScriptKind.Ascii);
 			var tab = new XmlElement(Context3.n7ACA, group, group.Tree);
 
 			// Size priority: a relative minimum width scales the first run's spacing, otherwise an
@@ -998,17 +1005,17 @@ namespace Dalronia.PageLayout.Formatting
 			var sources = new TagMap<Tag, ContentSource>();
 			var page = new ContentPage(new NodeBase(area.Left, area.Bottom, area.Right, area.Top), new NodeBase(0, 0, 0, 0), sources, markers) { n7844 = pageRoot };
 			var bodies = new TagMap<Tag, ContentElement>(7);
-			var bodySource = new ContentSource(tags.n3384("body"), new NodeBase(0, 0, 0, 0), Edges.Fill);
+			var bodySource = new ContentSource(tags.Intern("body"), new NodeBase(0, 0, 0, 0), Edges.Fill);
 
-			bodies.Add(tags.n3384("body"), bodyElement);
-			markers.Add(new FlowMarker(tags.n3384("body"), bodySource));
+			bodies.Add(tags.Intern("body"), bodyElement);
+			markers.Add(new FlowMarker(tags.Intern("body"), bodySource));
 			// A single reference covering every page index points at one page layout, and that
 			// layout has a single body flow area.
 			reference.Add(default(bool?), default(bool?), default(bool?), default(bool?), default(bool?), default(bool?), page);
 			references.AddRange(int.MaxValue, reference);
 
 			var groups = new ContentGroups(this, pageRoot, references);
-			groups.n7822.Add(tags.n3384("body"), bodyElement);
+			groups.Flows.Add(tags.Intern("body"), bodyElement);
 
 			Sections.Add(groups);
 		}
@@ -1069,7 +1076,7 @@ namespace Dalronia.PageLayout.Formatting
 			LayoutBox body = null;
 			// The page is expected to contain a body box, and the code dereferences it without
 			// checking. Boxes are indexed only three levels down (body, section, column).
-			page.n0451.PageView.TryGetValue(tags.n3384("body"), out body);
+			page.n0451.PageView.TryGetValue(tags.Intern("body"), out body);
 			body.ApplyAlignment(body.RenderContextOwner);
 			foreach (var section in body.Children)
 			{
