@@ -4,6 +4,8 @@ using Dalronia.Components;
 
 namespace Dalronia.Core.Formatting.Fields
 {
+    using FieldFactory = Dalronia.Core.Formatting.Fields.FieldTable;
+    using PackageItem = Dalronia.Office.Formatting.Fields.FieldKinds.PackageItem;
     /// <summary>
     /// Turns one field statement into a FieldExpression by splitting it into tokens and handing
     /// each field name, instruction and switch list to the factory.
@@ -82,8 +84,8 @@ namespace Dalronia.Core.Formatting.Fields
             {
                 string instruction = string.Empty;
                 string fieldName = tokens[i];
-                List<FieldOptions.OptionsExpression> optionsExpressions =
-                        new List<FieldOptions.OptionsExpression>();
+                List<PackageItem> optionsExpressions =
+                        new List<PackageItem>();
                 // A token right after the name counts as the instruction only if it is not a
                 // switch. For example, "PAGEREF _Ref1 \h x" gives the name PAGEREF and the
                 // instruction _Ref1.
@@ -96,14 +98,14 @@ namespace Dalronia.Core.Formatting.Fields
                 // loop, which treats it as a field name.
                 while (i + 2 < tokens.Count && tokens[i + 1].StartsWith(@"\"))
                 {
-                    FieldOptions.OptionsExpression optionExpression =
-                            new FieldOptions.OptionsExpression(tokens[i + 1], tokens[i + 2]);
+                    PackageItem optionExpression =
+                            new PackageItem(tokens[i + 1], tokens[i + 2]);
                     optionsExpressions.Add(optionExpression);
                     i = i + 2;
                 }
                 // destination is passed by reference, so a value written by an earlier rejected
                 // field stays in it for later attempts.
-                if (factory.ParseFieldStatement(fieldName, instruction, optionsExpressions.ToArray(), ref destination))
+                if (factory.TryEvaluate(fieldName, instruction, optionsExpressions.ToArray(), ref destination))
                 {
                     FieldExpression expression = new FieldExpression();
                     expression.type = destination;
@@ -130,6 +132,24 @@ namespace Dalronia.Core.Formatting.Fields
                 }
             }
             return new FieldExpression();
+        }
+    }
+
+    /// <summary>
+    /// The result of a field statement (FieldCodeParser.ParseField): the value the field gives
+    /// (type; the Value the layout shows), whether it is a page number field (PAGE, NUMPAGES,
+    /// PAGEREF) and the text flags that tell these apart on the result's text node.
+    /// </summary>
+    internal class FieldExpression : Dalronia.Formatting.Fields.FieldResult
+    {
+        public uint options;
+        public bool isCurrentPageNumberField;
+        public TextNode.TextFlags fieldFlags;
+
+        public string type
+        {
+            get { return Value; }
+            set { Value = value; }
         }
     }
 }

@@ -8,6 +8,10 @@ using Dalronia.Xml;
 
 namespace Dalronia.Core.Formatting.Fields
 {
+    using ParseResult = Dalronia.Core.Formatting.Fields.FieldExpression;
+    using ParserOptions = Dalronia.Components.ComponentGroup;
+    using ElementNode = Dalronia.Components.ElementNode;
+    using n1CE3Attribute = Dalronia.Xml.IAttribute;
     /// <summary>
     /// Rebuilds field codes from begin, separator and end markers spread over the sibling
     /// containers of one row, then writes each parsed result into the field's display text.
@@ -87,8 +91,8 @@ namespace Dalronia.Core.Formatting.Fields
             else if (node.Attributes[options.n5F63].Type == 1)
             {
                 ParseResult result = ParseFieldCode(node);
-                ApplyResultAfterBegin(node, result.n01A9, result.n5F57);
-                return result.n5F56;
+                ApplyResultAfterBegin(node, result.type, result.fieldFlags);
+                return result.isCurrentPageNumberField;
             }
             return false;
         }
@@ -98,11 +102,11 @@ namespace Dalronia.Core.Formatting.Fields
             if (node.Attributes[options.n5F67] == null)
                 return false;
             ParseResult result = ParseSimpleFieldCode(node);
-            if (result.n01A9 != null)
+            if (result.type != null)
             {
-                ApplyToSimpleField(node, result.n01A9, result.n5F57);
+                ApplyToSimpleField(node, result.type, result.fieldFlags);
             }
-            return result.n5F56;
+            return result.isCurrentPageNumberField;
         }
 
         private bool ApplyToSimpleField(IXmlNode node, string text, TextNode.TextFlags flags)
@@ -113,7 +117,7 @@ namespace Dalronia.Core.Formatting.Fields
             // is emptied, and rejected ones before it stay as they are.
             for (int i2 = 0; i2 < node.Children.Count; i2++)
             {
-                if (node.Children[i2].Name.LocalName.n22AB == 628)
+                if (node.Children[i2].Name.LocalName.Id == 628)
                 {
                     if (applied)
                     {
@@ -197,7 +201,7 @@ namespace Dalronia.Core.Formatting.Fields
                         // A nested field's code is parsed recursively, which also adds its own
                         // entry to headings.
                         ParseResult nested = ParseFieldCode(sibling);
-                        builder.Append(nested.n01A9 + " ");
+                        builder.Append(nested.type + " ");
                         // Skips ahead to the nested field's end marker, and the loop's own
                         // increment then moves past it.
                         i1++;
@@ -276,7 +280,7 @@ namespace Dalronia.Core.Formatting.Fields
                 // text. After the first accepted one, the rest are emptied.
                 for (int index = parent.Children.IndexOf(separator) + 1; index < parent.Children.IndexOf(end); index++)
                 {
-                    if (parent.Children[index].Name.LocalName.n22AB == 628)
+                    if (parent.Children[index].Name.LocalName.Id == 628)
                     {
                         if (applied)
                         {
@@ -326,7 +330,7 @@ namespace Dalronia.Core.Formatting.Fields
             // a text node is appended to target.
             foreach (IXmlNode child in target.Children)
             {
-                if (child.Name.LocalName.n22AB == 1378)
+                if (child.Name.LocalName.Id == 1378)
                 {
                     TextNode textNode = child.Children[0] as TextNode;
                     if (textNode != null)
@@ -376,7 +380,7 @@ namespace Dalronia.Core.Formatting.Fields
             // falls through to the next child.
             foreach (IXmlNode child in node.Children)
             {
-                switch (child.Name.LocalName.n22AB)
+                switch (child.Name.LocalName.Id)
                 {
                     case 3642:
                         n1CE3Attribute atr = child.Attributes[options.n5F63];

@@ -7,6 +7,9 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Core.Formatting.Merging
 {
+    using MarkupSchema = Dalronia.Components.ComponentGroup;
+    using XmlElementWrapper = Dalronia.Components.ElementNode;
+    using ContentKind = Dalronia.Formatting.Contents.ContentKind;
     /// <summary>
     /// Replaces placeholder rows in grouped content, such as table-of-contents lines, with row
     /// copies built from a named group of prepared elements.
@@ -98,7 +101,7 @@ namespace Dalronia.Core.Formatting.Merging
                 bool frstWord = (tocLines[j].Children2.Count == 3);
                 foreach (ContentElement contTocLine in tocLines[j].Children2)
                 {
-                    if (contTocLine.SourceNode.Name.QualifiedId == 1381 && frstWord == true)
+                    if (contTocLine.SourceNode.Name.HashKey == 1381 && frstWord == true)
                     {
                         frstWord = false;
                         continue;
