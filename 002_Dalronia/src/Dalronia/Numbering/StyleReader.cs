@@ -6,7 +6,7 @@ using Dalronia.Packaging;
 using Dalronia.Layout.Formatting;
 using Dalronia.Formatting.Contents;
 using Dalronia.Drawing.Colors;
-using OpcPackage = Dalronia.Packaging.Flat.Package;
+using OpcPackage = Dalronia.Packaging.OpcPackage;
 using LayoutKind = Dalronia.Formatting.Layout.ContentKind;
 using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
@@ -154,7 +154,7 @@ namespace Dalronia.Numbering
         {
             if (node != null && node.Content != null)
             {
-                PackagePart res = node.Content.Owner as PackagePart;
+                PackagePart res = node.Content.UserData as PackagePart;
                 if (res != null) return res.Package;
                 return defaultPackage;
             }

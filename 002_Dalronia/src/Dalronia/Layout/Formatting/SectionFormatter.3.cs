@@ -109,7 +109,7 @@ namespace Dalronia.Layout.Formatting
             {
                 // UserState is cast to PackagePart, so the tree must come from a package part, and
                 // the relationship id must exist in its relationships.
-                PackagePart part = ((PackagePart) node.Content.UserState).Relationships[attribute.ToString()].GetTargetPart();
+                PackagePart part = ((PackagePart) node.Content.UserData).Relationships[attribute.ToString()].GetTargetPart();
                 switch (part.Type)
                 {
                     case RelationshipType.HtmlChunk:
