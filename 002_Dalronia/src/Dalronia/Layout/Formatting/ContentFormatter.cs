@@ -316,20 +316,20 @@ namespace Dalronia.Layout.Formatting
             {
                 return;
             }
-            var frames = new Set<Geometry.BoxFrame>();
-            frames.Add((Geometry.BoxFrame)Geometry.Empty);
+            var frames = new Set<Geometry.SimpleFuzzy>();
+            frames.Add((Geometry.SimpleFuzzy)Geometry.Empty);
             var boxData = new Set<Geometry.Data>();
             boxData.Add(Geometry.DefaultBoxData);
             var families = new Set<FontFamilyList>();
             var descriptors = new Set<FontDescriptor>();
             var styles = new Set<TextStyle>();
             // Base geometry uses a zero value with int.MaxValue as the limit.
-            Style = new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(boxData, new Geometry.Data(0d, int.MaxValue)), frames, (Geometry.BoxFrame)Geometry.Create(0d, int.MaxValue, false));
+            Style = new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(boxData, new Geometry.Data(0d, int.MaxValue)), frames, (Geometry.SimpleFuzzy)Geometry.Create(0d, int.MaxValue, false));
             Layout = new Border2.ElementStyleBuilder(null, new Set<Border2>(), null, new Set<BorderRule>());
             var fontBuilder = new FontDescriptor.FontDescriptorBuilder(descriptors, new FontFamilyList.Builder(families));
             // NaN in the data builder leaves that value unset until a style supplies it.
-            var dataBuilder = new Geometry.Data.BoxDataBuilder(boxData, new Geometry.Data(double.NaN, int.MaxValue));
-            var frameBuilder = new Geometry.BoxFrame.BoxFrameBuilder(dataBuilder, frames, new Geometry.BoxFrame(dataBuilder.BaseStyle, false));
+            var dataBuilder = new Geometry.Data.TriangularBuilder(boxData, new Geometry.Data(double.NaN, int.MaxValue));
+            var frameBuilder = new Geometry.SimpleFuzzy.SimpleBuilder(dataBuilder, frames, new Geometry.SimpleFuzzy(dataBuilder.Initial, false));
             textBuilder = new TextStyle.StyleBuilder(styles, null, frameBuilder, fontBuilder, (PublisherFontSettings)Renderer.Target.Values[PageSetting.Margins], 0.7443);
             textBuilder.LineHeightFactor = 1.147;
             textBuilder.FontDescriptor.Families.Add("Calibri");

@@ -809,12 +809,12 @@ namespace Dalronia.Layout.Formatting
             if (ShouldCollapseLine((FormatElement)Parent))
             {
                 alignment.Sizing = BorderMode.Fixed;
-                alignment.Source = (Geometry.BoxFrame)Geometry.Create(0d, int.MaxValue, false);
+                alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(0d, int.MaxValue, false);
             }
             else
             {
                 alignment.Sizing = BorderMode.Fixed;
-                alignment.Source = (Geometry.BoxFrame)Geometry.Create(parentContent.Length, int.MaxValue, false);
+                alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(parentContent.Length, int.MaxValue, false);
                 if (ParentMarkupNode != null && ParentMarkupNode.Style != null)
                 {
                     var style = ParentMarkupNode.Style;
@@ -825,11 +825,11 @@ namespace Dalronia.Layout.Formatting
                             // Exact mode and at-least mode compute the same height, reduced by the
                             // style's fraction. They differ only in sizing: Proportional versus
                             // Fixed.
-                            alignment.Source = (Geometry.BoxFrame)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)), int.MaxValue, false);
+                            alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)), int.MaxValue, false);
                             break;
                         case PositionMode.AtLeast:
                             alignment.Sizing = BorderMode.Fixed;
-                            alignment.Source = (Geometry.BoxFrame)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)), int.MaxValue, false);
+                            alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)), int.MaxValue, false);
                             break;
                     }
                 }
@@ -899,18 +899,18 @@ namespace Dalronia.Layout.Formatting
                 switch (style.Get<PositionMode>(Keys.Direction))
                 {
                     case PositionMode.Auto:
-                        alignment.Source = (Geometry.BoxFrame)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)) * height / 12d, int.MaxValue, false);
+                        alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)) * height / 12d, int.MaxValue, false);
                         break;
                     case PositionMode.Single:
                         // Tolerances below 0.05 (or missing) use the raw content height. Above
                         // that, the spacing formula is used.
                         if (double.IsNaN(style.Get<double>(Keys.Tolerance)) || style.Get<double>(Keys.Tolerance) < 0.05)
                         {
-                            alignment.Source = (Geometry.BoxFrame)Geometry.Create(height * factor, int.MaxValue, false);
+                            alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(height * factor, int.MaxValue, false);
                         }
                         else
                         {
-                            alignment.Source = (Geometry.BoxFrame)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)) * height / 12d * factor, int.MaxValue, false);
+                            alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)) * height / 12d * factor, int.MaxValue, false);
                         }
                         break;
                 }

@@ -1221,8 +1221,8 @@ namespace Dalronia.Layout.Formatting
 				return;
 			}
 
-			Set<Geometry.BoxFrame> frames = new Set<Geometry.BoxFrame>();
-			frames.Add((Geometry.BoxFrame)Geometry.Empty);
+			Set<Geometry.SimpleFuzzy> frames = new Set<Geometry.SimpleFuzzy>();
+			frames.Add((Geometry.SimpleFuzzy)Geometry.Empty);
 
 			Set<Geometry.Data> setData = new Set<Geometry.Data>();
 			setData.Add(Geometry.DefaultBoxData);
@@ -1231,12 +1231,12 @@ namespace Dalronia.Layout.Formatting
 			Set<FontDescriptor> descriptorBlock = new Set<FontDescriptor>();
 			Set<TextStyle> styleBlock = new Set<TextStyle>();
 
-			Style = new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(setData, new Geometry.Data(0d, int.MaxValue)), frames, (Geometry.BoxFrame)Geometry.Create(0d, int.MaxValue, false));
+			Style = new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(setData, new Geometry.Data(0d, int.MaxValue)), frames, (Geometry.SimpleFuzzy)Geometry.Create(0d, int.MaxValue, false));
 			Layout = new Border2.ElementStyleBuilder(null, new Set<Border2>(), null, new Set<BorderRule>());
 
 			FontDescriptor.FontDescriptorBuilder descriptorBuilder = new FontDescriptor.FontDescriptorBuilder(descriptorBlock, new FontFamilyList.Builder(familyBlock));
-			Geometry.Data.BoxDataBuilder dataBuilder = new Geometry.Data.BoxDataBuilder(setData, new Geometry.Data(double.NaN, int.MaxValue));
-			Geometry.BoxFrame.BoxFrameBuilder frameBuilder = new Geometry.BoxFrame.BoxFrameBuilder(dataBuilder, frames, new Geometry.BoxFrame(dataBuilder.BaseStyle, false));
+			Geometry.Data.TriangularBuilder dataBuilder = new Geometry.Data.TriangularBuilder(setData, new Geometry.Data(double.NaN, int.MaxValue));
+			Geometry.SimpleFuzzy.SimpleBuilder frameBuilder = new Geometry.SimpleFuzzy.SimpleBuilder(dataBuilder, frames, new Geometry.SimpleFuzzy(dataBuilder.Initial, false));
 
 			textBuilder = new TextStyle.StyleBuilder(styleBlock, null, frameBuilder, descriptorBuilder, (PublisherFontSettings)Renderer.Target.Settings[PageSetting.Margins], 0.7443);
 			textBuilder.FontDescriptor.Families.Add("Calibri");
