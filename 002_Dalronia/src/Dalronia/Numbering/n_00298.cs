@@ -61,7 +61,9 @@ namespace Dalronia.Numbering
 		RightLeading = 0x6, // right leading
 		PredefinedDecimal = 0x7, // predefined .decimal
 		Right = 0x8, // right
-		Distributed = 0x9
+		Distributed = 0x9,
+		// the name the Word layout reads the distributed alignment by
+		Distribute = Distributed
 	}
 
 	/// <summary>
@@ -76,7 +78,15 @@ namespace Dalronia.Numbering
 		Initial = 5,
 		Hidden = 6,
 		// The value of a style that sets no mode.
-		Default = 0
+		Default = 0,
+		// The text direction of a table cell, which the Word layout keeps under the same key
+		// (Keys.ListStyle): horizontal, or turned a quarter turn down (clockwise, as w:tbRl) or up
+		// (counterclockwise, as w:btLr).
+		Horizontal = 7,
+		DownRotated = 8,
+		UpRotated = 9,
+		Clockwise = DownRotated,
+		CounterClockwise = UpRotated
 	}
 
 	/// <summary>
