@@ -85,6 +85,22 @@ namespace Dalronia.Numbering
 			return null;
 		}
 
+		/// <summary>
+		/// The first child whose local name has the given id (the element constants of the
+		/// layout, e.g. 4636), or null.
+		/// </summary>
+		public StyledElement FindChildElement(int localNameId)
+		{
+			foreach (IXmlNode child in Children)
+			{
+				if (child.Name.LocalName.Id == localNameId)
+				{
+					return child as StyledElement;
+				}
+			}
+			return null;
+		}
+
 		public StyledElement GetChild(int nameKey)
 		{
 			return FindChild(nameKey);

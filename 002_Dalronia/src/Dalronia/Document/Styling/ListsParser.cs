@@ -291,6 +291,16 @@ namespace Dalronia.Document.Styling {
 			get { return order; }
 			set { order = value; }
 		}
+
+		/// <summary>
+		/// The picture bullet of the level (a key of ListStyleReader.ListElements); -1 for none.
+		/// </summary>
+		public int TemplateIndex {
+			get { return templateIndex; }
+			set { templateIndex = value; }
+		}
+
+		private int templateIndex = -1;
 		#endregion
 		#endregion
 

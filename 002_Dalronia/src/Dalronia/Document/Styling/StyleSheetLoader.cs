@@ -18,6 +18,7 @@ using ContentKind = Dalronia.Formatting.Contents.ContentKind;
 namespace Dalronia.Document.Styling
 {
 	using NameIds = Dalronia.Components.ComponentGroup;
+	using ListInstance = Dalronia.Components.LevelCounter;
 	/// <summary>
 	/// Turns a style-sheet node tree into Style objects, keyed by style id, and links each style to
 	/// its parent, its override and the defaults. InsertSectionContent uses the result afterwards
@@ -465,16 +466,16 @@ namespace Dalronia.Document.Styling
 				switch (child.Name.LocalName.Id)
 				{
 					case 820:
-						style.Set<double>(Keys.InsetTop, ReadMeasure(child).Points);
+						style.Set<double>(Keys.InsetTop, ReadMeasure(child).BaseValue);
 						break;
 					case 127:
-						style.Set<double>(Keys.InsetBottom, ReadMeasure(child).Points);
+						style.Set<double>(Keys.InsetBottom, ReadMeasure(child).BaseValue);
 						break;
 					case 429:
-						style.Set<double>(Keys.InsetLeft, ReadMeasure(child).Points);
+						style.Set<double>(Keys.InsetLeft, ReadMeasure(child).BaseValue);
 						break;
 					case 669:
-						style.Set<double>(Keys.InsetRight, ReadMeasure(child).Points);
+						style.Set<double>(Keys.InsetRight, ReadMeasure(child).BaseValue);
 						break;
 				}
 			}
@@ -487,16 +488,16 @@ namespace Dalronia.Document.Styling
 				switch (child.Name.LocalName.Id)
 				{
 					case 820:
-						style.Set<double>(Keys.ClipLeft, ReadMeasure(child).Points);
+						style.Set<double>(Keys.ClipLeft, ReadMeasure(child).BaseValue);
 						break;
 					case 127:
-						style.Set<double>(Keys.ClipRight, ReadMeasure(child).Points);
+						style.Set<double>(Keys.ClipRight, ReadMeasure(child).BaseValue);
 						break;
 					case 429:
-						style.Set<double>(Keys.ClipTop, ReadMeasure(child).Points);
+						style.Set<double>(Keys.ClipTop, ReadMeasure(child).BaseValue);
 						break;
 					case 669:
-						style.Set<double>(Keys.ClipBottom, ReadMeasure(child).Points);
+						style.Set<double>(Keys.ClipBottom, ReadMeasure(child).BaseValue);
 						break;
 				}
 			}
@@ -1172,7 +1173,7 @@ namespace Dalronia.Document.Styling
 			Dictionary<int, ListInstance> lists = m_Formatter.SectionsById;
 			if (lists.ContainsKey(listId))
 			{
-				lists[listId].Advance(level);
+				lists[listId].Increment(level);
 			}
 			else
 			{
@@ -1181,17 +1182,17 @@ namespace Dalronia.Document.Styling
 
 			// Counters are updated before this check, so numbering stays in step even for lists
 			// that have no definition.
-			if (!m_Formatter.listBuilder.Definitions.ContainsKey(listId))
+			if (!m_Formatter.listBuilder.ListStyles.ContainsKey(listId))
 				return;
 
 			ElementNode paragraph = new ElementNode(m_Names.Paragraph, node, node.Content);
 			ElementNode tab = new ElementNode(m_Names.Tab, paragraph, node.Content);
 			tab.Attributes[m_Names.TabWidth] = new LengthValue(1d);
 
-			var definition = m_Formatter.listBuilder.Definitions[listId][level];
+			var definition = m_Formatter.listBuilder.ListStyles[listId][level];
 
 			ElementNode suffix;
-			switch (definition.Suffix)
+			switch (definition.TabStop)
 			{
 				case TabKind.Space:
 					suffix = new TextNode(m_Names.Text, paragraph, node.Content, " ", TextRunContainer.CharClass.Ascii);
@@ -1205,7 +1206,7 @@ namespace Dalronia.Document.Styling
 					break;
 			}
 
-			GeneratedElement label = new GeneratedElement(lists[listId][level], level, m_Formatter.listBuilder.Definitions[listId], lists[listId],
+			GeneratedElement label = new GeneratedElement(lists[listId][level], level, m_Formatter.listBuilder.ListStyles[listId], lists[listId],
 				(QualifiedName)m_Names.ListLabel, paragraph, node.Content, "", TextRunContainer.CharClass.Ascii);
 			paragraph.Children.Add(label);
 
@@ -1229,7 +1230,7 @@ namespace Dalronia.Document.Styling
 				string text = m_Formatter.GetSourceText(row.SourceNode);
 				for (int i = 0; i < text.Length; i++)
 				{
-					IXmlNode template = m_Formatter.listBuilder.Templates[definition.TemplateIndex];
+					IXmlNode template = m_Formatter.listBuilder.ListElements[definition.TemplateIndex];
 					m_Formatter.BuildNodes(template, row, (List<ContentElement>)row.Children2, true);
 				}
 			}
@@ -1241,9 +1242,9 @@ namespace Dalronia.Document.Styling
 
 			// The label's style comes from the definition's element style when that is non-empty.
 			// Otherwise it is the source paragraph's run properties.
-			if (definition != null && definition.ElementStyle != null && definition.ElementStyle.Values.Count > 0)
+			if (definition != null && definition.RunStyle != null && definition.RunStyle.Values.Count > 0)
 			{
-				paragraph.style = definition.ElementStyle.Clone();
+				paragraph.style = definition.RunStyle.Clone();
 				paragraph.style.Element = paragraph;
 			}
 			else if (((ElementNode)node).SelectSingleNode(new QualifiedName[] { Names.Properties, Names.RunProperties }) != null)
@@ -1251,9 +1252,9 @@ namespace Dalronia.Document.Styling
 				paragraph.style = ((ElementNode)node).SelectSingleNode(new QualifiedName[] { Names.Properties, Names.RunProperties }).style;
 			}
 
-			if (definition != null && definition.StyleId != null)
+			if (definition != null && definition.Prefix != null)
 			{
-				paragraph.style.ParentStyle = m_StyleIds[definition.StyleId];
+				paragraph.style.ParentStyle = m_StyleIds[definition.Prefix];
 			}
 
 			// The style is resolved after the parent link, so inherited values are present before
@@ -1296,7 +1297,7 @@ namespace Dalronia.Document.Styling
 					position = definition.Style.Get<double>(Keys.Opacity) * 20d;
 					// Only definition-supplied indents use the definition's tab alignment. Direct
 					// indents always use Left.
-					tabKind = definition.TabAlignment;
+					tabKind = definition.Alignment;
 					hanging = definition.Style.Get<double>(Keys.Spacing) * 20d;
 				}
 

@@ -94,7 +94,7 @@ namespace Dalronia.Core.Formatting.Merging
                 lineNode.CurrentStyle.Set<Dalronia.Document.Styling.TabStopList>(Dalronia.Document.Styling.Keys.Anchor, null);
                 // Recalculate runs after the anchor tab stops are cleared, so derived values no
                 // longer include them.
-                lineNode.CurrentStyle.Recalculate();
+                lineNode.CurrentStyle.Resolve();
                 // Only in a line with exactly three items is the first item with qualified id 1381
                 // dropped. Later items with that id, and all items in lines of any other size, are
                 // copied.
@@ -135,7 +135,7 @@ namespace Dalronia.Core.Formatting.Merging
                     // bound to the new node.
                     tocLineContent.CurrentStyle = ((XmlElementWrapper)contTocLine.SourceNode).CurrentStyle.Clone();
                     tocLineContent.CurrentStyle.Element = tocLineContent;
-                    tocLineContent.CurrentStyle.Recalculate();
+                    tocLineContent.CurrentStyle.Resolve();
                     // The node tree and the content tree are extended together so that they stay
                     // in step.
                     lineNode.Children.Add(tocLineContent);
