@@ -19,6 +19,7 @@ namespace Dalronia.Document.Styling
 {
 	using NameIds = Dalronia.Components.ComponentGroup;
 	using ListInstance = Dalronia.Components.LevelCounter;
+	using UnderlineStyle = Dalronia.Numbering.LeaderKind;
 	/// <summary>
 	/// Turns a style-sheet node tree into Style objects, keyed by style id, and links each style to
 	/// its parent, its override and the defaults. InsertSectionContent uses the result afterwards
@@ -53,12 +54,12 @@ namespace Dalronia.Document.Styling
 		{
 			if (m_Formatter.sourceContent != null)
 			{
-				foreach (KeyValuePair<string, PackagePart> part in m_Formatter.sourceContent.Parts)
+				foreach (KeyValuePair<string, PackageRelationship> part in m_Formatter.sourceContent.Relationships)
 				{
-					if (part.Value.GetContent() != null && part.Value.GetContent().Type == ContentType.Theme)
+					if (part.Value.GetTargetPart() != null && part.Value.GetTargetPart().Type == ContentType.Theme)
 					{
 						ThemeReader reader = new ThemeReader();
-						theme = reader.ReadTheme((ElementNode)part.Value.GetContent().Root, m_Formatter.FormatNames);
+						theme = reader.ReadTheme((ElementNode)part.Value.GetTargetPart().XmlContent, m_Formatter.FormatNames);
 						break;
 					}
 				}
@@ -1315,7 +1316,7 @@ namespace Dalronia.Document.Styling
 			bool atStart = true;
 			foreach (ContentElement child in target.Children2)
 			{
-				if (atStart && child.SourceNode != null && child.SourceNode.Name.Index == 3472)
+				if (atStart && child.SourceNode != null && child.SourceNode.Name.Id == 3472)
 				{
 					leading.Add(child);
 				}
