@@ -21,6 +21,8 @@ using Dalronia.Xml;
 namespace Dalronia.Layout.Formatting
 {
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using PublisherContext = Dalronia.Publisher.DocumentPublisher;
+    using DocumentFormat = Dalronia.Components.ComponentGroup;
     [SuppressMessage("Microsoft.Maintainability", "CA1506")]
     internal partial class SectionFormatter : ContentFormatter
     {
@@ -85,7 +87,7 @@ namespace Dalronia.Layout.Formatting
 
         #region costructors
         public SectionFormatter(Resource source,
-            Dalronia.Publisher.PublisherContext context,
+            PublisherContext context,
             IRenderContext renderContext,
             Dalronia.Packaging.PackagePart package,
             BoundingBox bounds)
@@ -94,7 +96,7 @@ namespace Dalronia.Layout.Formatting
         }
 
         public SectionFormatter(Resource source,
-            Dalronia.Publisher.PublisherContext context,
+            PublisherContext context,
             IRenderContext renderContext,
             BoundingBox bounds,
             DocumentFormat format)
