@@ -42,6 +42,7 @@ namespace Dalronia.Layout.Formatting
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using StyledElement = Dalronia.Numbering.StyledElement;
 	using ConverterContext = Dalronia.Components.ComponentGroup;
+	using Resource = Dalronia.IO.Resource;
 	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
 	using TextNode = Dalronia.Charting.XmlText;
 	internal abstract class ContentFormatter : ContentLayoutBase

@@ -23,6 +23,7 @@ namespace Dalronia.Layout.Formatting
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using PublisherContext = Dalronia.Publisher.DocumentPublisher;
     using DocumentFormat = Dalronia.Components.ComponentGroup;
+    using Resource = Dalronia.IO.Resource;
     [SuppressMessage("Microsoft.Maintainability", "CA1506")]
     internal partial class SectionFormatter : ContentFormatter
     {

@@ -46,6 +46,9 @@ namespace Dalronia.Layout.Formatting
     using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using Resource = Dalronia.IO.Resource;
+    using PublisherContext = Dalronia.Publisher.DocumentPublisher;
+    using DocumentFormat = Dalronia.Components.ComponentGroup;
 	using Cell = Dalronia.Formatting.Contents.Cell;
 	/// <summary>
 	/// Lays out an Xlsx workbook.
