@@ -32,6 +32,7 @@ namespace Dalronia.Layout.Formatting
     using Geometry = Dalronia.TextData;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using XmlText = Dalronia.Charting.XmlText;
+    using DocumentFormat = Dalronia.Components.ComponentGroup;
     using Border2 = Dalronia.Xml.Styles.Style;
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     using NodeAttribute = Dalronia.Xml.IAttribute;
