@@ -18,6 +18,8 @@ namespace Dalronia.Layout.Formatting
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using n1CC6Attribute = Dalronia.Xml.IAttribute;
+    using ElementDefinition = Dalronia.Xml.QualifiedName;
     internal partial class SectionFormatter : ContentFormatter
     {
         private bool CanJoinRuns(ElementNode first, ElementNode second)
