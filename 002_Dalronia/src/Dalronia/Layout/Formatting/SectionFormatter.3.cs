@@ -169,7 +169,7 @@ namespace Dalronia.Layout.Formatting
                         {
                             return;
                         }
-                        OpcPackage package = OpcPackage.Open(stream, false, this.Settings, this.Options.Fonts, this.Options.Resolver, this.Options, this.Context3.Diagnostics);
+                        OpcPackage package = OpcPackage.Open(stream, false, this.Settings, this.Options.Fonts, this.Options.Resolver, this.Options, this.Context3.ElementDefinitions);
                         if (package == null)
                         {
                             return;
