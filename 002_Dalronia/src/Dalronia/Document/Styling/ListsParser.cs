@@ -307,31 +307,32 @@ namespace Dalronia.Document.Styling {
 		#region Methods
 		#region Public
 		/// <summary>
-		/// Generators are offset by -Start + 1, so Start 1 gives offset 0 and Start 5 gives offset
-		/// -4. Unnumbered, None and unknown formats get no generator, so Generator can be null.
+		/// Generators are offset by Start - 1, so Start 1 gives offset 0 and Start 5 gives offset
+		/// 4: GetString(n) is the n-th number of the list (n from 1), as NumberingLevel seeds its
+		/// twin. Unnumbered, None and unknown formats get no generator, so Generator can be null.
 		/// </summary>
 		public void CreateGenerator() {
 			switch(format) {
 				case SortKind.Decimal:
-					generator = new Dalronia.Publisher.PageNumber.DecimalStyle(-Start + 1, "", "");
+					generator = new Dalronia.Publisher.PageNumber.DecimalStyle(Start - 1, "", "");
 					break;
 				case SortKind.Unnumbered:
 					generator = null;
 					break;
 				case SortKind.Cardinal:
-					generator = new Dalronia.Publisher.PageNumber.DecimalStyle(-Start + 1, "", "");
+					generator = new Dalronia.Publisher.PageNumber.DecimalStyle(Start - 1, "", "");
 					break;
 				case SortKind.UpperRoman:
-					generator = new Dalronia.Publisher.PageNumber.RomanStyle(-Start + 1, "", "", true);
+					generator = new Dalronia.Publisher.PageNumber.RomanStyle(Start - 1, "", "", true);
 					break;
 				case SortKind.LowerRoman:
-					generator = new Dalronia.Publisher.PageNumber.RomanStyle(-Start + 1, "", "", false);
+					generator = new Dalronia.Publisher.PageNumber.RomanStyle(Start - 1, "", "", false);
 					break;
 				case SortKind.LowerLetter:
-					generator = new Dalronia.Publisher.PageNumber.RepeatedLetterStyle(-Start + 1, "", "", "abcdefghijklmnopqrstuvwxyz");
+					generator = new Dalronia.Publisher.PageNumber.RepeatedLetterStyle(Start - 1, "", "", "abcdefghijklmnopqrstuvwxyz");
 					break;
 				case SortKind.UpperLetter:
-					generator = new Dalronia.Publisher.PageNumber.RepeatedLetterStyle(-Start + 1, "", "", "ABCDEFGHIJKLMNOPQRSTUVWXYZ");
+					generator = new Dalronia.Publisher.PageNumber.RepeatedLetterStyle(Start - 1, "", "", "ABCDEFGHIJKLMNOPQRSTUVWXYZ");
 					break;
 				case SortKind.None:
 					generator = null;
@@ -412,5 +413,50 @@ namespace Dalronia.Document.Styling {
 		}
 		#endregion
 		#endregion
+	}
+
+	/// <summary>
+	/// The label of a numbered paragraph (the text StyleSheetLoader puts in front of it): the
+	/// level's text (e.g. "%1.%2.") with each %n replaced by the running number of level n in
+	/// that level's format. The counter holds the count of items before this one at each level
+	/// (0 for the first), so the item's number is count + 1 (GetString counts from 1). A level
+	/// without a generator (bullet, none) adds nothing for its %n, so a bullet level gives its
+	/// text as it is. The label is taken when the node is made.
+	/// </summary>
+	internal class GeneratedElement : TextNode {
+		private readonly int level;
+		private readonly ListStyle definition;
+
+		public GeneratedElement(int count, int level, ListStyle definition, LevelCounter counter, QualifiedName name, IXmlNode parent, XmlTree tree, string text, TextRunContainer.CharClass kind)
+			: base(name, parent, tree, text, kind) {
+			this.level = level;
+			this.definition = definition;
+			ListLevel current = definition[level];
+			if(current != null && current.Text != null) {
+				System.Text.StringBuilder label = new System.Text.StringBuilder(text);
+				string levelText = current.Text;
+				for(int i = 0; i < levelText.Length; i++) {
+					if(levelText[i] == '%' && i + 1 < levelText.Length && levelText[i + 1] >= '1' && levelText[i + 1] <= '9') {
+						int referenced = levelText[i + 1] - '1';
+						ListLevel numbered = definition[referenced];
+						if(numbered != null && numbered.Generator != null) {
+							label.Append(numbered.Generator.GetString((referenced == level ? count : counter[referenced]) + 1));
+						}
+						i++;
+					} else {
+						label.Append(levelText[i]);
+					}
+				}
+				Text = label.ToString();
+			}
+		}
+
+		public int Level {
+			get { return level; }
+		}
+
+		public ListStyle Definition {
+			get { return definition; }
+		}
 	}
 }
