@@ -31,6 +31,8 @@ namespace Dalronia.Layout.Formatting
 {
     using Geometry = Dalronia.TextData;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using XmlText = Dalronia.Charting.XmlText;
+    using DocumentFormat = Dalronia.Components.ComponentGroup;
     using Border2 = Dalronia.Xml.Styles.Style;
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     using NodeAttribute = Dalronia.Xml.IAttribute;
@@ -808,12 +810,12 @@ namespace Dalronia.Layout.Formatting
             if (ShouldCollapseLine((FormatElement)Parent))
             {
                 alignment.Sizing = BorderMode.Fixed;
-                alignment.Source = (Geometry.BoxFrame)Geometry.Create(0d, int.MaxValue, false);
+                alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(0d, int.MaxValue, false);
             }
             else
             {
                 alignment.Sizing = BorderMode.Fixed;
-                alignment.Source = (Geometry.BoxFrame)Geometry.Create(parentContent.Length, int.MaxValue, false);
+                alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(parentContent.Length, int.MaxValue, false);
                 if (ParentMarkupNode != null && ParentMarkupNode.Style != null)
                 {
                     var style = ParentMarkupNode.Style;
@@ -824,11 +826,11 @@ namespace Dalronia.Layout.Formatting
                             // Exact mode and at-least mode compute the same height, reduced by the
                             // style's fraction. They differ only in sizing: Proportional versus
                             // Fixed.
-                            alignment.Source = (Geometry.BoxFrame)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)), int.MaxValue, false);
+                            alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)), int.MaxValue, false);
                             break;
                         case PositionMode.AtLeast:
                             alignment.Sizing = BorderMode.Fixed;
-                            alignment.Source = (Geometry.BoxFrame)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)), int.MaxValue, false);
+                            alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)), int.MaxValue, false);
                             break;
                     }
                 }
@@ -898,18 +900,18 @@ namespace Dalronia.Layout.Formatting
                 switch (style.Get<PositionMode>(Keys.Direction))
                 {
                     case PositionMode.Auto:
-                        alignment.Source = (Geometry.BoxFrame)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)) * height / 12d, int.MaxValue, false);
+                        alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)) * height / 12d, int.MaxValue, false);
                         break;
                     case PositionMode.Single:
                         // Tolerances below 0.05 (or missing) use the raw content height. Above
                         // that, the spacing formula is used.
                         if (double.IsNaN(style.Get<double>(Keys.Tolerance)) || style.Get<double>(Keys.Tolerance) < 0.05)
                         {
-                            alignment.Source = (Geometry.BoxFrame)Geometry.Create(height * factor, int.MaxValue, false);
+                            alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(height * factor, int.MaxValue, false);
                         }
                         else
                         {
-                            alignment.Source = (Geometry.BoxFrame)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)) * height / 12d * factor, int.MaxValue, false);
+                            alignment.Source = (Geometry.SimpleFuzzy)Geometry.Create(Context.GetLineSpacing(Parent.Content2, ChildNodes) * (1d - style.Get<double>(CustomKeys.Rotation)) * height / 12d * factor, int.MaxValue, false);
                         }
                         break;
                 }
@@ -2053,7 +2055,7 @@ namespace Dalronia.Layout.Formatting
                 {
                     // Documents already in the node map are reused. Otherwise the node is loaded,
                     // and only page 0 is used.
-                    state.Outline = Publisher.Context.Resources.LoadDocument(node, node.Tree.BaseUri, Publisher.Log, (BoundingBox)null, Options).Pages[0];
+                    state.Outline = Publisher.Context.Resources.LoadDocument(node, node.Content.BaseUri, Publisher.Log, (BoundingBox)null, Options).Pages[0];
                 }
                 else
                 {

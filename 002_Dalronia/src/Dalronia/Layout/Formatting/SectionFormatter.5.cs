@@ -18,6 +18,8 @@ namespace Dalronia.Layout.Formatting
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using n1CC6Attribute = Dalronia.Xml.IAttribute;
+    using ElementDefinition = Dalronia.Xml.QualifiedName;
     internal partial class SectionFormatter : ContentFormatter
     {
         private bool CanJoinRuns(ElementNode first, ElementNode second)
@@ -103,7 +105,7 @@ namespace Dalronia.Layout.Formatting
         /// </summary>
         private bool NodesDiffer(IXmlNode left, IXmlNode right)
         {
-            if (left.Name.FullId != right.Name.FullId)
+            if (left.Name.HashKey != right.Name.HashKey)
             {
                 return true;
             }
@@ -879,7 +881,7 @@ namespace Dalronia.Layout.Formatting
                     foreach (IXmlNode reference in nextSection.Children)
                     {
                         bool found = false;
-                        if (reference.Name.FullId == 486541738 || reference.Name.FullId == 486541738)
+                        if (reference.Name.HashKey == 486541738 || reference.Name.HashKey == 486541738)
                         {
                             StringAttribute attribute = reference.Attributes[486544959] as StringAttribute;
                             // A reference with no type attribute counts as "default". It is only

@@ -21,6 +21,9 @@ using Dalronia.Xml;
 namespace Dalronia.Layout.Formatting
 {
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using PublisherContext = Dalronia.Publisher.DocumentPublisher;
+    using DocumentFormat = Dalronia.Components.ComponentGroup;
+    using Resource = Dalronia.IO.Resource;
     [SuppressMessage("Microsoft.Maintainability", "CA1506")]
     internal partial class SectionFormatter : ContentFormatter
     {
@@ -67,6 +70,7 @@ namespace Dalronia.Layout.Formatting
         #region Eo
         private System.Collections.Generic.Dictionary<int, string> labelsById = new System.Collections.Generic.Dictionary<int, string>();
         private System.Collections.Generic.Dictionary<int, string> pageNamesById = new System.Collections.Generic.Dictionary<int, string>();
+        public System.Collections.Generic.Dictionary<int, Dalronia.Components.LevelCounter> Counters = new System.Collections.Generic.Dictionary<int, Dalronia.Components.LevelCounter>();
         private System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Dalronia.Formatting.Contents.Fo.ContentElement>> contentsByPageName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Dalronia.Formatting.Contents.Fo.ContentElement>>();
         private System.Collections.Generic.List<int> openPageIds = new System.Collections.Generic.List<int>();
         private System.Collections.Generic.List<Dalronia.Formatting.Contents.Fo.ContentElement> contentList = new System.Collections.Generic.List<Dalronia.Formatting.Contents.Fo.ContentElement>();
@@ -84,7 +88,7 @@ namespace Dalronia.Layout.Formatting
 
         #region costructors
         public SectionFormatter(Resource source,
-            Dalronia.Publisher.PublisherContext context,
+            PublisherContext context,
             IRenderContext renderContext,
             Dalronia.Packaging.PackagePart package,
             BoundingBox bounds)
@@ -93,7 +97,7 @@ namespace Dalronia.Layout.Formatting
         }
 
         public SectionFormatter(Resource source,
-            Dalronia.Publisher.PublisherContext context,
+            PublisherContext context,
             IRenderContext renderContext,
             BoundingBox bounds,
             DocumentFormat format)

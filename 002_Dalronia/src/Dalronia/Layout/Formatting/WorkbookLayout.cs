@@ -46,6 +46,9 @@ namespace Dalronia.Layout.Formatting
     using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using Resource = Dalronia.IO.Resource;
+    using PublisherContext = Dalronia.Publisher.DocumentPublisher;
+    using DocumentFormat = Dalronia.Components.ComponentGroup;
 	using Cell = Dalronia.Formatting.Contents.Cell;
 	/// <summary>
 	/// Lays out an Xlsx workbook.
@@ -92,7 +95,7 @@ namespace Dalronia.Layout.Formatting
 
 			foreach (IXmlNode node in workbookPart.XmlContent.Children)
 			{
-				switch (node.Name.FullId)
+				switch (node.Name.HashKey)
 				{
 					case 184550820: //definedNames
 						if (node.Children != null && node.Children.Count > 0)
@@ -119,7 +122,7 @@ namespace Dalronia.Layout.Formatting
 			{
 				foreach (IXmlNode node in nodeDefinedNames.Children)
 				{
-					if (node.Name.FullId == 184550819 && node.Attributes.Get(3537).ToString() == "_xlnm.Print_Area" && node.Children.Count == 1)
+					if (node.Name.HashKey == 184550819 && node.Attributes.Get(3537).ToString() == "_xlnm.Print_Area" && node.Children.Count == 1)
 					{
 						var ex = node.Children[0] as FlaggedElement;
 						if (ex != null && ex.SingleCell == false)
@@ -160,7 +163,7 @@ namespace Dalronia.Layout.Formatting
 
 			foreach (IXmlNode node in nodeSheets.Children)
 			{
-				if (node.Name.FullId == 184554130)
+				if (node.Name.HashKey == 184554130)
 				{
 					var attr = node.Attributes.Get(5119);
 					// Only sheets whose attribute 5119 is missing or has type 2 are laid out; all
@@ -1221,8 +1224,8 @@ namespace Dalronia.Layout.Formatting
 				return;
 			}
 
-			Set<Geometry.BoxFrame> frames = new Set<Geometry.BoxFrame>();
-			frames.Add((Geometry.BoxFrame)Geometry.Empty);
+			Set<Geometry.SimpleFuzzy> frames = new Set<Geometry.SimpleFuzzy>();
+			frames.Add((Geometry.SimpleFuzzy)Geometry.Empty);
 
 			Set<Geometry.Data> setData = new Set<Geometry.Data>();
 			setData.Add(Geometry.DefaultBoxData);
@@ -1231,12 +1234,12 @@ namespace Dalronia.Layout.Formatting
 			Set<FontDescriptor> descriptorBlock = new Set<FontDescriptor>();
 			Set<TextStyle> styleBlock = new Set<TextStyle>();
 
-			Style = new Geometry.BoxFrame.BoxFrameBuilder(new Geometry.Data.BoxDataBuilder(setData, new Geometry.Data(0d, int.MaxValue)), frames, (Geometry.BoxFrame)Geometry.Create(0d, int.MaxValue, false));
+			Style = new Geometry.SimpleFuzzy.SimpleBuilder(new Geometry.Data.TriangularBuilder(setData, new Geometry.Data(0d, int.MaxValue)), frames, (Geometry.SimpleFuzzy)Geometry.Create(0d, int.MaxValue, false));
 			Layout = new Border2.ElementStyleBuilder(null, new Set<Border2>(), null, new Set<BorderRule>());
 
 			FontDescriptor.FontDescriptorBuilder descriptorBuilder = new FontDescriptor.FontDescriptorBuilder(descriptorBlock, new FontFamilyList.Builder(familyBlock));
-			Geometry.Data.BoxDataBuilder dataBuilder = new Geometry.Data.BoxDataBuilder(setData, new Geometry.Data(double.NaN, int.MaxValue));
-			Geometry.BoxFrame.BoxFrameBuilder frameBuilder = new Geometry.BoxFrame.BoxFrameBuilder(dataBuilder, frames, new Geometry.BoxFrame(dataBuilder.BaseStyle, false));
+			Geometry.Data.TriangularBuilder dataBuilder = new Geometry.Data.TriangularBuilder(setData, new Geometry.Data(double.NaN, int.MaxValue));
+			Geometry.SimpleFuzzy.SimpleBuilder frameBuilder = new Geometry.SimpleFuzzy.SimpleBuilder(dataBuilder, frames, new Geometry.SimpleFuzzy(dataBuilder.Initial, false));
 
 			textBuilder = new TextStyle.StyleBuilder(styleBlock, null, frameBuilder, descriptorBuilder, (PublisherFontSettings)Renderer.Target.Settings[PageSetting.Margins], 0.7443);
 			textBuilder.FontDescriptor.Families.Add("Calibri");

@@ -7,6 +7,9 @@ using Dalronia.Formatting.Layout;
 
 namespace Dalronia.Core.Formatting.Merging
 {
+    using MarkupSchema = Dalronia.Components.ComponentGroup;
+    using XmlElementWrapper = Dalronia.Components.ElementNode;
+    using ContentKind = Dalronia.Formatting.Contents.ContentKind;
     /// <summary>
     /// Replaces placeholder rows in grouped content, such as table-of-contents lines, with row
     /// copies built from a named group of prepared elements.
@@ -91,14 +94,14 @@ namespace Dalronia.Core.Formatting.Merging
                 lineNode.CurrentStyle.Set<Dalronia.Document.Styling.TabStopList>(Dalronia.Document.Styling.Keys.Anchor, null);
                 // Recalculate runs after the anchor tab stops are cleared, so derived values no
                 // longer include them.
-                lineNode.CurrentStyle.Recalculate();
+                lineNode.CurrentStyle.Resolve();
                 // Only in a line with exactly three items is the first item with qualified id 1381
                 // dropped. Later items with that id, and all items in lines of any other size, are
                 // copied.
                 bool frstWord = (tocLines[j].Children2.Count == 3);
                 foreach (ContentElement contTocLine in tocLines[j].Children2)
                 {
-                    if (contTocLine.SourceNode.Name.QualifiedId == 1381 && frstWord == true)
+                    if (contTocLine.SourceNode.Name.HashKey == 1381 && frstWord == true)
                     {
                         frstWord = false;
                         continue;
@@ -132,7 +135,7 @@ namespace Dalronia.Core.Formatting.Merging
                     // bound to the new node.
                     tocLineContent.CurrentStyle = ((XmlElementWrapper)contTocLine.SourceNode).CurrentStyle.Clone();
                     tocLineContent.CurrentStyle.Element = tocLineContent;
-                    tocLineContent.CurrentStyle.Recalculate();
+                    tocLineContent.CurrentStyle.Resolve();
                     // The node tree and the content tree are extended together so that they stay
                     // in step.
                     lineNode.Children.Add(tocLineContent);
