@@ -173,21 +173,21 @@ namespace NonClient.Forms
             NativeMethods.GetWindowRect(Handle, ref rect);
             // Origin is 0,0 because painting goes through a window DC, whose origin is the
             // window's top-left corner.
-            return new Rectangle(0, 0, rect.right - rect.left, rect.bottom - rect.top);
+            return new Rectangle(0, 0, rect.Right - rect.Left, rect.Bottom - rect.Top);
         }
 
         protected internal Padding GetNonClientInsets()
         {
             NativeRect rect = new NativeRect();
-            rect.left = 0;
-            rect.right = 0;
-            rect.top = 0;
-            rect.bottom = 0;
+            rect.Left = 0;
+            rect.Right = 0;
+            rect.Top = 0;
+            rect.Bottom = 0;
             // AdjustWindowRectEx grows a zero rectangle outwards by the frame size for this style,
             // so left and top come back negative and are negated. Example: left -8, top -31 gives
             // Padding(8, 31, ...).
             NativeMethods.AdjustWindowRectEx(ref rect, CreateParams.Style, false, CreateParams.ExStyle);
-            return new Padding(-rect.left, -rect.top, rect.right, rect.bottom);
+            return new Padding(-rect.Left, -rect.Top, rect.Right, rect.Bottom);
         }
 
         protected override void WndProc(ref Message m)
@@ -317,19 +317,19 @@ namespace NonClient.Forms
                 NativeRect nc = (NativeRect)m.GetLParam(typeof(NativeRect));
                 // Example: window 0,0-800,600 with insets 8,31,8,8 gives client 8,31-792,592, that
                 // is 784 by 561.
-                nc.left = nc.left + p.Left;
-                nc.top = nc.top + p.Top;
-                nc.right = nc.right - p.Right;
-                nc.bottom = nc.bottom - p.Bottom;
+                nc.Left = nc.Left + p.Left;
+                nc.Top = nc.Top + p.Top;
+                nc.Right = nc.Right - p.Right;
+                nc.Bottom = nc.Bottom - p.Bottom;
                 Marshal.StructureToPtr(nc, m.LParam, false);
             }
             else
             {
                 NcCalcSizeParams ncsp = (NcCalcSizeParams)m.GetLParam(typeof(NcCalcSizeParams));
-                ncsp.rgrc0.left = ncsp.rgrc0.left + p.Left;
-                ncsp.rgrc0.top = ncsp.rgrc0.top + p.Top;
-                ncsp.rgrc0.right = ncsp.rgrc0.right - p.Right;
-                ncsp.rgrc0.bottom = ncsp.rgrc0.bottom - p.Bottom;
+                ncsp.rgrc0.Left = ncsp.rgrc0.Left + p.Left;
+                ncsp.rgrc0.Top = ncsp.rgrc0.Top + p.Top;
+                ncsp.rgrc0.Right = ncsp.rgrc0.Right - p.Right;
+                ncsp.rgrc0.Bottom = ncsp.rgrc0.Bottom - p.Bottom;
                 Marshal.StructureToPtr(ncsp, m.LParam, false);
             }
             return true;
