@@ -8,6 +8,7 @@ using Dalronia.Diagrams.Shapes.Attributes;
 namespace Dalronia.Diagrams.Shapes
 {
 	using DocNode = Dalronia.Numbering.StyledElement;
+	using AffineMatrix = Dalronia.Drawing.Matrix2;
     /// <summary>
     /// Draws an arrow head between two points by filling derived values for the inner geometry and
     /// then rendering it under a matrix that maps shape space onto the segment.
@@ -96,8 +97,8 @@ namespace Dalronia.Diagrams.Shapes
 
             // The saved state must be restored after the children are processed, so that the arrow
             // transform does not leak into later drawing.
-            int state = convertor.Destination.SaveState();
-            convertor.Destination.Concatenate(
+            int state = convertor.Destination.Save();
+            convertor.Destination.ConcatTransform(
                 new AffineMatrix(
                     1, 0, 0, 1,
                     (ox + (yAxisOffset / 2) * (fry - oy)) * DrawingMlConverter.AngleScale,
@@ -115,7 +116,7 @@ namespace Dalronia.Diagrams.Shapes
             convertor.ApplyStrokeColor(wrapElement, anchor, Number, ShapeRenderer.ScalePhase.Inner);
             convertor.ApplyStrokeWidth(wrapElement, anchor, Number, ShapeRenderer.ScalePhase.Inner);
             convertor.ProcessChildren(sourceRelation, ShapeRenderer.ScalePhase.Inner);
-            convertor.Destination.RestoreState(state);
+            convertor.Destination.RestoreTo(state);
         }
     }
 }

@@ -7,6 +7,7 @@ using Dalronia.Diagrams.Shapes.Attributes;
 
 namespace Dalronia.Diagrams.Shapes {
 	using StyledElement = Dalronia.Numbering.StyledElement;
+	using AffineMatrix = Dalronia.Drawing.Matrix2;
 	/// <summary>
 	/// One guide of a shape, drawn with its own preset geometry scaled to the given layout box.
 	/// </summary>
@@ -74,20 +75,20 @@ namespace Dalronia.Diagrams.Shapes {
 			}
 
 			//draw shape and move to the center
-			var oldMatrix = drawingML.Destination.n1F64();
+			var oldMatrix = drawingML.Destination.Save();
 			{
 				// Translates to the box's lower-left corner, then flips the y axis and shifts by
 				// the height so that shape coordinates grow downward, e.g. centre 100 with width
 				// 40 starts the shape at 80.
 				var xMatrix = new AffineMatrix(1, 0, 0, 1, (centerX - layoutW / 2) * DrawingMlConverter.AngleScale, (centerY - layoutH / 2) * DrawingMlConverter.AngleScale);
 
-				drawingML.Destination.n3EC1(xMatrix.Multiply(new AffineMatrix(1, 0, 0, -1, 0, layoutH * DrawingMlConverter.AngleScale)));
+				drawingML.Destination.ConcatTransform(xMatrix.Multiply(new AffineMatrix(1, 0, 0, -1, 0, layoutH * DrawingMlConverter.AngleScale)));
 				drawingML.ApplyStrokeColor(dataElement, element, Number, ShapeRenderer.ScalePhase.Outer);
 				drawingML.ApplyStrokeWidth(dataElement, element, Number, ShapeRenderer.ScalePhase.Outer);
 				drawingML.ProcessChildren(shapeType, ShapeRenderer.ScalePhase.Outer);
 
 				// Restores the saved matrix so later shapes are not drawn with this transform.
-				drawingML.Destination.n1F74(oldMatrix);
+				drawingML.Destination.RestoreTo(oldMatrix);
 			}
 		}
 	}
