@@ -8,6 +8,9 @@ using Dalronia.Drawing.Imaging.HueModels;
 
 namespace Dalronia.Diagrams.Shapes {
 	using DocNode = Dalronia.Numbering.StyledElement;
+	using NodeAttribute = Dalronia.Xml.IAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using ColorSpace2 = Dalronia.Drawing.Colors.ColorSpace;
 	internal class ColorTransforms {
 		public static ColorValue ApplyColorEffects(DocNode node, ColorValue baseColor) {
 			// A null base colour yields null, whatever effects the node lists.
@@ -16,10 +19,10 @@ namespace Dalronia.Diagrams.Shapes {
 			}
 			// Work on a copy so the caller's colour is never changed; effects apply in child
 			// order, each seeing the previous result.
-			ColorValue result = baseColor.Clone();
+			ColorValue result = new ColorValue(baseColor.Alpha, baseColor.ColorSpace, (double[])baseColor.Components.Clone());
 			foreach (DocNode n in node.Children) {
 				NodeAttribute attr;
-				switch (n.TagId) {
+				switch (n.TokenId) {
 					case 123: {
 							attr = n.Attributes[5856];
 							if (attr != null && attr.Type == -1) {
