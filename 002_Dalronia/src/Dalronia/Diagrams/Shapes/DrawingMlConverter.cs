@@ -19,6 +19,12 @@ using Dalronia.Drawing.Colors;
 
 namespace Dalronia.Diagrams.Shapes {
 	using StyledElement = Dalronia.Numbering.StyledElement;
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
+	using ConverterContext = Dalronia.Components.ComponentGroup;
+	using StyleSheet = Dalronia.Xml.Styles.StyleSheet;
+	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
+	using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	/// <summary>
 	/// Turns a drawing or picture element into a one-page PageSet, looking up shape geometry in the
 	/// bundled preset definitions.
@@ -30,29 +36,29 @@ namespace Dalronia.Diagrams.Shapes {
 		/// Angle and size values in the source are scaled by this factor; the divisor 360000 is
 		/// applied on top of the unit conversion factor.
 		/// </summary>
-		public static readonly double AngleScale = UnitMath.GetFactor(AttributeKind.n36DA,AttributeKind.Scale) / 360000d;
+		public static readonly double AngleScale = UnitMath.GetFactor(AttributeKind.Centimeter,AttributeKind.Scale) / 360000d;
 		public static readonly double ArcScale = 2.9088820866572157e-07;
 
 		private readonly ConverterContext context;
-		private readonly Publisher.PublisherContext publisherContext;
-		private readonly Dalronia.IO.ResourceResolver resolver;
+		private readonly Publisher.DocumentPublisher publisherContext;
+		private readonly Dalronia.IO.FileProvider resolver;
 
 		private readonly ElementDefinition[] attachments;
 
 		private readonly Dictionary<string, StyledElement> presetShapeNodes = new Dictionary<string, StyledElement>();
 		private readonly TagMap<Tag, Tag> mappings = new TagMap<Tag, Tag>();
 
-		public DrawingMlConverter(ConverterContext context, Publisher.PublisherContext publisherContext) {
+		public DrawingMlConverter(ConverterContext context, Publisher.DocumentPublisher publisherContext) {
 			this.context = context;
 			this.publisherContext = publisherContext;
 
 			attachments = context.n7F04;
 
-			resolver = publisherContext.n2263;
+			resolver = publisherContext.InputOptions;
 
-			var parser = new XmlTreeParser(context.n7B2F, publisherContext.n3369, publisherContext, new TagMap<Tag, Tag>());
-			var presetShapes = parser.Parse(Dalronia.IO.Resource.Create(Assembly.GetExecutingAssembly().GetManifestResourceStream(PresetShapesResource), PresetShapesResource, null, null, null, false, resolver),new Log());
-			foreach (IXmlNode element in presetShapes.RootNode.Children) {
+			var parser = new XmlTreeParser(context.n7B2F, publisherContext.NodeCache, new TagMap<Tag, Tag>());
+			var presetShapes = parser.Parse(Dalronia.IO.DataSource.Create(Assembly.GetExecutingAssembly().GetManifestResourceStream(PresetShapesResource), PresetShapesResource, null, null, null, false, resolver),new Log());
+			foreach (IXmlNode element in presetShapes.Element.Children) {
 			
 				// Each preset is keyed by its name attribute; a duplicate name makes Add throw, so
 				// the resource must hold unique names.
@@ -84,7 +90,7 @@ namespace Dalronia.Diagrams.Shapes {
 		}
 
 		public PageSet Process(IXmlNode node, StyleSheet styleSheet, IRenderContext renderContext, Log log, BoundingBox bounds) {
-			var dest = new PageSet(node.Tree.Source);
+			var dest = new PageSet(node.Content.Source);
 
 			var page = new PageContext(dest, bounds);
 			dest.Pages.Add(page);
@@ -122,7 +128,7 @@ namespace Dalronia.Diagrams.Shapes {
 
 						if (shapeEl != null) {
 
-							var drawingML = new ShapeRenderer(renderContext, log, resolver, node.Tree.Source, context)
+							var drawingML = new ShapeRenderer(renderContext, log, resolver, node.Content.Source, context)
 								{NodeMap = presetShapeNodes};
 
 							drawingML.Process(shapeEl);
@@ -132,7 +138,7 @@ namespace Dalronia.Diagrams.Shapes {
 
 					// The picture branch uses the element's own width and height attributes
 					// instead of an anchor; the casts throw if those attributes are absent.
-					var pictEl = sourceXML.Name.LocalName.n342A == 4023 ? sourceXML : null;
+					var pictEl = sourceXML.Name.LocalName.Code == 4023 ? sourceXML : null;
 
 					var vmlEl = sourceXML.SelectSingleNode(new int[] {620759355,620759356});
 
@@ -144,7 +150,7 @@ namespace Dalronia.Diagrams.Shapes {
 						var bbox = new BoundingBox(0,0,width,height);
 						renderContext.Dest.BBox = bbox;
 
-						var drawingML = new ShapeRenderer(renderContext, log, resolver, node.Tree.Source, context) {NodeMap = presetShapeNodes };
+						var drawingML = new ShapeRenderer(renderContext, log, resolver, node.Content.Source, context) {NodeMap = presetShapeNodes };
 						drawingML.CurrentNode = sourceXML;
 						drawingML.Process(vmlEl ?? pictEl);
 					}
@@ -187,7 +193,7 @@ namespace Dalronia.Diagrams.Shapes {
 				this.formatter = formatter;
 
 				foreach (StyledElement effect in effectList.Children) {
-					switch (effect.n41FC) {
+					switch (effect.TokenId) {
 						case 0x1D2:
 						case 0x375:
 						case 0x6BB:
@@ -214,13 +220,13 @@ namespace Dalronia.Diagrams.Shapes {
 
 				foreach (StyledElement effect in effectList.Children) {
 
-					switch (effect.n41FC) {
+					switch (effect.TokenId) {
 						case 0x6BB: {
 								var gray = effect as StyledElement;
 								var colors = new List<ColorValue>();
 								foreach (StyledElement colorEl in gray.Children) {
 
-									ColorValue color = formatter.n3501(colorEl);
+									ColorValue color = formatter.GetColor(colorEl);
 
 									if (color != null) {
 										colors.Add(color);
@@ -232,8 +238,8 @@ namespace Dalronia.Diagrams.Shapes {
 								// to 0..255, e.g. 0.5 gives 127.
 								if (colors.Count == 2) {
 
-									var color1 = Color.FromArgb((int)(colors[0].n227A[0] * 255d), (int)(colors[0].n227A[1] * 255d), (int)(colors[0].n227A[2] * 255d));
-									var color2 = Color.FromArgb((int)(colors[1].n227A[0] * 255d), (int)(colors[1].n227A[1] * 255d), (int)(colors[1].n227A[2] * 255d));
+									var color1 = Color.FromArgb((int)(colors[0].Components[0] * 255d), (int)(colors[0].Components[1] * 255d), (int)(colors[0].Components[2] * 255d));
+									var color2 = Color.FromArgb((int)(colors[1].Components[0] * 255d), (int)(colors[1].Components[1] * 255d), (int)(colors[1].Components[2] * 255d));
 
 									new BitmapConverter().Process((Bitmap)image, (Bitmap)image, new ColorRangeBlend(color2, color1));
 								}
@@ -298,7 +304,7 @@ namespace Dalronia.Diagrams.Shapes {
 
 								foreach (StyledElement colorElement in effect.Children) {
 
-									var index = colorElement.Name.n52FE;
+									var index = colorElement.Name.Code;
 
 									switch (index) {
 										case 0x37B:
@@ -307,7 +313,7 @@ namespace Dalronia.Diagrams.Shapes {
 
 												// Only the first child that resolves to a colour is
 												// used for each slot.
-												if ((color1 = formatter.n3501(childElement)) != null) break;
+												if ((color1 = formatter.GetColor(childElement)) != null) break;
 											}
 
 											break;
@@ -316,7 +322,7 @@ namespace Dalronia.Diagrams.Shapes {
 
 											foreach (StyledElement childElement in colorElement.Children) {
 
-												if ((color2 = formatter.n3501(childElement)) != null) break;
+												if ((color2 = formatter.GetColor(childElement)) != null) break;
 											}
 
 											break;
@@ -327,8 +333,8 @@ namespace Dalronia.Diagrams.Shapes {
 
 								if (color1 != null && color2 != null) {
 
-									var c1 = Color.FromArgb((int)(color1.Alpha * 255d), (int)(color1.n227A[0] * 255d), (int)(color1.n227A[1] * 255d), (int)(color1.n227A[2] * 255d));
-									var c2 = Color.FromArgb((int)(color2.Alpha * 255d), (int)(color2.n227A[0] * 255d), (int)(color2.n227A[1] * 255d), (int)(color2.n227A[2] * 255d));
+									var c1 = Color.FromArgb((int)(color1.Alpha * 255d), (int)(color1.Components[0] * 255d), (int)(color1.Components[1] * 255d), (int)(color1.Components[2] * 255d));
+									var c2 = Color.FromArgb((int)(color2.Alpha * 255d), (int)(color2.Components[0] * 255d), (int)(color2.Components[1] * 255d), (int)(color2.Components[2] * 255d));
 
 
 									// The two-colour blend writes alpha, so a source that is not

@@ -9,6 +9,10 @@ using Dalronia.Publisher.Rendering;
 namespace Dalronia.Diagrams.Shapes
 {
 	using DocNode = Dalronia.Numbering.StyledElement;
+	using ConversionContext = Dalronia.Components.ComponentGroup;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using CollectionAction = Dalronia.Xml.Attributes.FillRule;
     /// <summary>
     /// This class performes processing special DrawingML tags.
     /// </summary>
@@ -16,8 +20,8 @@ namespace Dalronia.Diagrams.Shapes
     {
         private readonly ConversionContext mp_shared;
         private Log m_log;
-        private Dalronia.IO.ResourceResolver mp_readerHolder;
-        private Dalronia.IO.Resource mp_currentReader;
+        private Dalronia.IO.FileProvider mp_readerHolder;
+        private Dalronia.IO.DataSource mp_currentReader;
         private Dalronia.Publisher.Rendering.IRenderContext m_drawingTemplate;
         private Dalronia.Publisher.Rendering.StateTrackingCanvas mp_container;
         internal DocNode CurrentNode;
@@ -37,8 +41,8 @@ namespace Dalronia.Diagrams.Shapes
         /// <param name="theCurrentReader"></param>
         /// <param name="theVariables"></param>
         public ShapeRenderer(Dalronia.Publisher.Rendering.IRenderContext theDrawingTemplate, 
-            Log theLog, Dalronia.IO.ResourceResolver theReaderHolder, 
-            Dalronia.IO.Resource theCurrentReader,ConversionContext theVariables)
+            Log theLog, Dalronia.IO.FileProvider theReaderHolder, 
+            Dalronia.IO.DataSource theCurrentReader,ConversionContext theVariables)
         {
             m_drawingTemplate = theDrawingTemplate;
             mp_container = theDrawingTemplate.Dest;
@@ -81,7 +85,7 @@ namespace Dalronia.Diagrams.Shapes
         /// <summary>
         /// Gets a matrix transforming the coordinate system into coordinate system of parent element.
         /// </summary>
-        public Dalronia.Drawing.AffineMatrix ComputeTransform(DocNode transformNode)
+        public Dalronia.Drawing.Matrix2 ComputeTransform(DocNode transformNode)
         {
             double cx = 0;
             double cy = 0;
@@ -89,17 +93,17 @@ namespace Dalronia.Diagrams.Shapes
             double y = 0;
             double angle = 0;
             BoundingBox extViewBounds = new BoundingBox(0, 0, 0, 0);
-            Dalronia.Drawing.AffineMatrix firstTransform = new Dalronia.Drawing.AffineMatrix(1, 0, 0, 1, 0, 0);
+            Dalronia.Drawing.Matrix2 firstTransform = new Dalronia.Drawing.Matrix2(1, 0, 0, 1, 0, 0);
 
             if (transformNode != null)
             {
                 DocNode offNode = transformNode.FindChild(620758907);
-                cx = ((NumberAttribute)offNode.Attributes[1278]).Number / Dalronia.PresentationExport.PresentationDocument.EmuPerUnit;
-                cy = ((NumberAttribute)offNode.Attributes[1284]).Number / Dalronia.PresentationExport.PresentationDocument.EmuPerUnit;
+                cx = ((NumberAttribute)offNode.Attributes[1278]).Number / Dalronia.PresentationExport.PresentationDocument.EmuPerPoint;
+                cy = ((NumberAttribute)offNode.Attributes[1284]).Number / Dalronia.PresentationExport.PresentationDocument.EmuPerPoint;
 
                 DocNode extNode = transformNode.FindChild(620760726);
-                x = ((NumberAttribute)extNode.Attributes[6057]).Number / Dalronia.PresentationExport.PresentationDocument.EmuPerUnit;
-                y = ((NumberAttribute)extNode.Attributes[6091]).Number / Dalronia.PresentationExport.PresentationDocument.EmuPerUnit;
+                x = ((NumberAttribute)extNode.Attributes[6057]).Number / Dalronia.PresentationExport.PresentationDocument.EmuPerPoint;
+                y = ((NumberAttribute)extNode.Attributes[6091]).Number / Dalronia.PresentationExport.PresentationDocument.EmuPerPoint;
 
                 // The box spans (x, y) to (x + cx, y + cy). Rotation and the flips below all pivot
                 // on this box.
@@ -118,20 +122,20 @@ namespace Dalronia.Diagrams.Shapes
                 // Rotation is about the centre of the box, so the box turns in place rather than
                 // around the origin.
                 firstTransform = firstTransform.Multiply(
-                    Dalronia.Drawing.AffineMatrix.Rotate(angle, extViewBounds.Width / 2 + extViewBounds.Left, extViewBounds.Height / 2 + extViewBounds.Bottom));
+                    Dalronia.Drawing.Matrix2.CreateRotation(angle, extViewBounds.Width / 2 + extViewBounds.Left, extViewBounds.Height / 2 + extViewBounds.Bottom));
 
                 if (transformNode.Attributes[2118] != null)
                 {
                     // Maps x to Left + Right - x, which mirrors the box about its own vertical
                     // centre line. A point at Left lands on Right.
-                    firstTransform = firstTransform.Multiply(new Dalronia.Drawing.AffineMatrix(-1, 0, 0, 1, extViewBounds.Left + extViewBounds.Right, 0));
+                    firstTransform = firstTransform.Multiply(new Dalronia.Drawing.Matrix2(-1, 0, 0, 1, extViewBounds.Left + extViewBounds.Right, 0));
                 }
 
                 if (transformNode.Attributes[2119] != null)
                 {
                     // Maps y to Top + Bottom - y, which mirrors the box about its own horizontal
                     // centre line.
-                    firstTransform = firstTransform.Multiply(new Dalronia.Drawing.AffineMatrix(1, 0, 0, -1, 0, extViewBounds.Top + extViewBounds.Bottom));
+                    firstTransform = firstTransform.Multiply(new Dalronia.Drawing.Matrix2(1, 0, 0, -1, 0, extViewBounds.Top + extViewBounds.Bottom));
                 }
             }
             return firstTransform;
@@ -188,7 +192,7 @@ namespace Dalronia.Diagrams.Shapes
             {
                 if ((inlineTag = inlineTag.FindChild(620757485)) != null)
                 {
-                    Dalronia.Drawing.AffineMatrix m = null;
+                    Dalronia.Drawing.Matrix2 m = null;
                     // A transform is applied only when a matching xfrm-like child exists.
                     // Otherwise the picture is placed without one.
                     if (transformTag != null)
@@ -216,11 +220,11 @@ namespace Dalronia.Diagrams.Shapes
         /// <param name="inlineTag">inline tag</param>
         private void processHyperlinkInInline(DocNode inlineTag)
         {
-            Dalronia.Xml.XmlTree reader = CurrentNode.Tree;
+            Dalronia.Xml.XmlTree reader = CurrentNode.Content;
             string id = ((object)inlineTag.Attributes.Get(285215287)).ToString();
             if (id != null)
             {
-                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserState).Relationships[id].GetPart().XmlContent);
+                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[id].GetTargetPart().XmlContent);
                 if (node != null)
                 {
                     Dalronia.Charting.Radial.LayoutBuilder.Process(node, m_drawingTemplate.Parent as Dalronia.Layout.Formatting.ContentFormatter, Destination);
@@ -233,11 +237,11 @@ namespace Dalronia.Diagrams.Shapes
         /// <param name="anchorTag">anchor tag</param>
         private void processHyperlinkInAnchor(DocNode anchorTag)
         {
-            Dalronia.Xml.XmlTree reader = CurrentNode.Tree;
+            Dalronia.Xml.XmlTree reader = CurrentNode.Content;
             string id = ((object)anchorTag.Attributes.Get(285214280)).ToString();
             if (id != null)
             {
-                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserState).Relationships[id].GetPart().XmlContent);
+                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[id].GetTargetPart().XmlContent);
                 DocNode hlinkClickTag = null;
                 if (node != null)
                 {
@@ -260,11 +264,11 @@ namespace Dalronia.Diagrams.Shapes
         /// <param name="anchorTag">anchor tag</param>
         private void hyperlinkFromDocumentsRelationship(DocNode anchorTag)
         {
-            Dalronia.Xml.XmlTree reader = CurrentNode.Tree;
+            Dalronia.Xml.XmlTree reader = CurrentNode.Content;
             string id = ((object)anchorTag.Attributes.Get(285214280)).ToString();
             if (id != null)
             {
-                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserState).Relationships[id].GetPart().XmlContent);
+                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[id].GetTargetPart().XmlContent);
                 DocNode hlinkClickTag = null;
                 if (node != null)
                 {
@@ -273,7 +277,7 @@ namespace Dalronia.Diagrams.Shapes
                 string r = PresentationHelpers.ReadFontFace(hlinkClickTag);
                 if (r != null)
                 {
-                    DocNode slideNode = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserState).Relationships[r].GetPart().XmlContent);
+                    DocNode slideNode = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[r].GetTargetPart().XmlContent);
                     DocNode aTag = null;
                     if (slideNode != null)
                     {
@@ -306,12 +310,12 @@ namespace Dalronia.Diagrams.Shapes
                                     m_drawingTemplate.Dest.BBox.Right, m_drawingTemplate.Dest.BBox.Top);
                                 Dalronia.PresentationExport.ThemeProcessor data = new Dalronia.PresentationExport.ThemeProcessor
                                 {
-                                    Colors = context.Template.Colors
+                                    Colors = context.Template.colors
                                 };
                                 layout2.RootSlide = data;
                                 layout2.Formatter.SetBounds(new BoundingBox(m_drawingTemplate.Dest.BBox.Left, m_drawingTemplate.Dest.BBox.Bottom,
                                     m_drawingTemplate.Dest.BBox.Right, m_drawingTemplate.Dest.BBox.Top));
-                                Dalronia.PresentationExport.Document2 slide = new Dalronia.PresentationExport.Document2(((Dalronia.Packaging.PackagePart)reader.UserState).Relationships[r].GetPart(), layout2);
+                                Dalronia.PresentationExport.Document2 slide = new Dalronia.PresentationExport.Document2(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[r].GetTargetPart(), layout2);
 
                                 Dalronia.PresentationExport.PageItem gt = new Dalronia.PresentationExport.PageItem(layout2,
                                     new BoundingBox(m_drawingTemplate.Dest.BBox.Left, m_drawingTemplate.Dest.BBox.Bottom,
@@ -339,21 +343,21 @@ namespace Dalronia.Diagrams.Shapes
         /// <param name="anchorTag">anchor tag</param>
         private void hyperlinkInAnchor(DocNode anchorTag)
         {
-            Dalronia.Xml.XmlTree reader = CurrentNode.Tree;            
+            Dalronia.Xml.XmlTree reader = CurrentNode.Content;            
             string id = ((object)anchorTag.Attributes.Get(285214280)).ToString();
             string layoutId = ((object)anchorTag.Attributes.Get(285215817)).ToString();
             string styleId = ((object)anchorTag.Attributes.Get(285213850)).ToString();
 
             if (id != null)
             {
-                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserState).Relationships[id].GetPart().XmlContent);
+                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[id].GetTargetPart().XmlContent);
                 Dictionary<string, Dalronia.Xml.IXmlNode> stopsDictionary = new Dictionary<string, Dalronia.Xml.IXmlNode>();
                 Dictionary<string, Dalronia.Xml.IXmlNode> cxnDictionary = new Dictionary<string, Dalronia.Xml.IXmlNode>();
                 Dictionary<string, Dalronia.Xml.IXmlNode> shapeDictionary = new Dictionary<string, Dalronia.Xml.IXmlNode>();
                 Dictionary<string, Dalronia.Xml.IXmlNode> lineDictionary = new Dictionary<string, Dalronia.Xml.IXmlNode>();
                 string textBoxIdentification = null;
                 DocNode allTags = node.FindChild(436211831);
-                Dalronia.Xml.AttributeValue attribute;
+                Dalronia.Xml.IAttribute attribute;
 
                 foreach (Dalronia.Xml.IXmlNode tag in allTags.Children)
                 {
@@ -414,7 +418,7 @@ namespace Dalronia.Diagrams.Shapes
                 if (layoutId != null)
                 {
                     Rotation hlinkForChoose = null;
-                    DocNode nodeB = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserState).Relationships[layoutId].GetPart().XmlContent);
+                    DocNode nodeB = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[layoutId].GetTargetPart().XmlContent);
                     DocNode spTag = nodeB.FindChild(436210580);
                     DocNode conditionTag = spTag.FindChild(436208459);
 
@@ -428,7 +432,7 @@ namespace Dalronia.Diagrams.Shapes
                         }
                         else
                         {
-                            Dalronia.Xml.AttributeValue condition = conditionTag.Attributes[2302];
+                            Dalronia.Xml.IAttribute condition = conditionTag.Attributes[2302];
                             if (condition == null)
                             {
                                 break;
@@ -552,7 +556,7 @@ namespace Dalronia.Diagrams.Shapes
                     DocNode mkrTag = spTag.FindChild(436209864).FindChild(436210580).FindChild(436212353);
                     if (mkrTag != null)
                     {
-                        Dalronia.Xml.AttributeValue apt;
+                        Dalronia.Xml.IAttribute apt;
                         if ((apt = mkrTag.Attributes[5695]) != null)
                         {
                             linearGradientInfo.NodeType = ((object)apt).ToString();
@@ -573,7 +577,7 @@ namespace Dalronia.Diagrams.Shapes
                     m_shared = linearGradientInfo;
                     if (styleId != null)
                     {
-                        DocNode styleNode = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserState).Relationships[styleId].GetPart().XmlContent);
+                        DocNode styleNode = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[styleId].GetTargetPart().XmlContent);
                         var gradientLst = new Dictionary<string, DocNode>();
                         foreach (Dalronia.Xml.IXmlNode entry in styleNode.Children)
                         {
@@ -589,11 +593,11 @@ namespace Dalronia.Diagrams.Shapes
                         clrTag = clrTag.FindChild(436208354);
 
                         Dalronia.Drawing.Colors.ColorValue color2 = null;
-                        Dalronia.Xml.AttributeValue att;
+                        Dalronia.Xml.IAttribute att;
                         if ((att = clrTag.Attributes[5695]) != null)
                         {
                             (m_drawingTemplate.Parent as Dalronia.Layout.Formatting.SectionFormatter).
-                                Template.Colors.TryGetValue(((object)att).ToString(), out color2);
+                                Template.colors.TryGetValue(((object)att).ToString(), out color2);
                         }
                         linearGradientInfo.FillColor = color2;
                     }
@@ -622,7 +626,7 @@ namespace Dalronia.Diagrams.Shapes
                     totalFamilyColor = GetStopColor(fillTag, 0, singleFill);
                 }
             }
-            Dalronia.Xml.AttributeValue attribute = 
+            Dalronia.Xml.IAttribute attribute = 
                 firstCurrentElement.FindChild(436211818).Attributes[4137];
             if (attribute != null)
             {
@@ -638,7 +642,7 @@ namespace Dalronia.Diagrams.Shapes
             // colour, then black.
             totalFamilyColor = totalFamilyColor ?? m_shared.FillColor;
             totalFamilyColor = totalFamilyColor ?? 
-                Dalronia.Xml.Css.ColorNames.ByName["black"];
+                Dalronia.Xml.Styles.CssColorTable.Colors["black"];
             Destination.SetFillColor(totalFamilyColor);
         }
 
@@ -666,7 +670,7 @@ namespace Dalronia.Diagrams.Shapes
                     }
                 }                
             }
-            Dalronia.Xml.AttributeValue attribute = 
+            Dalronia.Xml.IAttribute attribute = 
                 firstCurrentElement.FindChild(436211818).Attributes[4137];
             if (attribute != null)
             {
@@ -690,7 +694,7 @@ namespace Dalronia.Diagrams.Shapes
             // The width is scaled by its own transformed length so it keeps the intended width
             // after the canvas transform. Example: weight 2 mapped to length 4 gives 2 / 4 * 2 =
             // 1, which is drawn as 2.
-            Destination.SetLineWidth(weight/mp_container.State.Matrix.TransformLength(weight)*weight);
+            Destination.SetLineWidth(weight/mp_container.State.Matrix.TransformDistance(weight)*weight);
         }
 
         /// <summary>
@@ -711,7 +715,7 @@ namespace Dalronia.Diagrams.Shapes
             // needed.
             if (familyNum == 0)
             {
-                return sectionFormatter.CreatePaint
+                return sectionFormatter.GetColor
                     (gradStop.Children[0] as DocNode);
             }
             family--;
@@ -724,12 +728,12 @@ namespace Dalronia.Diagrams.Shapes
             // not read.
             if (alfa == q)
             {
-                return sectionFormatter.CreatePaint
+                return sectionFormatter.GetColor
                     (gradStop.Children[q] as DocNode);
             }
             double w = alfa - q;
-            Dalronia.Drawing.Colors.ColorValue mainFamily = sectionFormatter.CreatePaint(gradStop.Children[q] as DocNode);
-            Dalronia.Drawing.Colors.ColorValue familyFamily = sectionFormatter.CreatePaint(gradStop.Children[q + 1] as DocNode);
+            Dalronia.Drawing.Colors.ColorValue mainFamily = sectionFormatter.GetColor(gradStop.Children[q] as DocNode);
+            Dalronia.Drawing.Colors.ColorValue familyFamily = sectionFormatter.GetColor(gradStop.Children[q + 1] as DocNode);
             // Only the first three components are blended, and the result keeps the first stop's
             // colour space. Both stops are expected to share that space and to have at least three
             // components.
@@ -744,22 +748,22 @@ namespace Dalronia.Diagrams.Shapes
         /// </summary>
         /// <param name="spPrTag">spPr tag</param>
         /// <param name="thePosition">position</param>
-        public void DrawImage(DocNode spPrTag, Dalronia.Drawing.AffineMatrix thePosition)
+        public void DrawImage(DocNode spPrTag, Dalronia.Drawing.Matrix2 thePosition)
         {
-            Dalronia.Xml.XmlTree reader = CurrentNode.Tree;
+            Dalronia.Xml.XmlTree reader = CurrentNode.Content;
             // Either of two relationship attributes can name the image. The first one is
             // preferred.
-            Dalronia.Xml.AttributeValue embAttributePresent = spPrTag.Attributes.Get(285214448);
+            Dalronia.Xml.IAttribute embAttributePresent = spPrTag.Attributes.Get(285214448);
             embAttributePresent = embAttributePresent ?? spPrTag.Attributes.Get(285215751);
             if (embAttributePresent != null)
             {
                 string filePath = ((object)embAttributePresent).ToString();
 
-                Dalronia.IO.Resource hisReader = null;
+                Dalronia.IO.DataSource hisReader = null;
 
                 try
                 {
-                    hisReader = reader.ResolveStream(filePath, "", mp_readerHolder, spPrTag);
+                    hisReader = reader.OpenSource(filePath, "", mp_readerHolder, spPrTag);
                 }
                 catch (System.IO.FileNotFoundException)
                 {
@@ -772,7 +776,7 @@ namespace Dalronia.Diagrams.Shapes
                         DrawingMlConverter.ImageEffects(spPrTag, mp_shared, m_drawingTemplate.Parent as Dalronia.Layout.Formatting.ContentFormatter);
                     // The effects handler is attached before loading so the image loader can apply
                     // crop and colour effects while decoding.
-                    hisReader.Tag = new Dalronia.Drawing.Graphics.LazyImage.ImageTransformHandler(picturesRel.Process);
+                    hisReader.Tag = new Dalronia.IO.DataSource.DataSourceCallback(picturesRel.Process);
                     hisReader.ValidationResult = new bool?(picturesRel.IsPassThrough);
 
                     Dalronia.Publisher.Paging.PageSet doc = mp_container.Context.
@@ -780,7 +784,7 @@ namespace Dalronia.Diagrams.Shapes
                     BoundingBox firstBBox = new BoundingBox(mp_container.BBox.Left, mp_container.BBox.Bottom,
                         mp_container.BBox.Right, mp_container.BBox.Top);
                     BoundingBox secondBBox = doc.Pages[0].BBox;
-                    Dalronia.Drawing.AffineMatrix mmatrix;
+                    Dalronia.Drawing.Matrix2 mmatrix;
 
                     // Paths with this prefix are fitted with FitMatrix; all others use FitRect
                     // from the image box to the container.
@@ -790,7 +794,7 @@ namespace Dalronia.Diagrams.Shapes
                     }
                     else
                     {
-                        mmatrix = Dalronia.Drawing.AffineMatrix.FitRect(secondBBox, firstBBox);
+                        mmatrix = Dalronia.Drawing.Matrix2.FromRectangles(secondBBox, firstBBox);
                     }
 
                     // Save and RestoreTo bracket the transform and clip so they do not leak into
@@ -806,10 +810,10 @@ namespace Dalronia.Diagrams.Shapes
 
                     // The four container corners are recorded after the position transform, so the
                     // bounds follow a rotated or flipped placement.
-                    mp_container.IncludePoint(firstBBox.Left, firstBBox.Top, 0);
-                    mp_container.IncludePoint(firstBBox.Right, firstBBox.Bottom, 0);
-                    mp_container.IncludePoint(firstBBox.Left, firstBBox.Bottom, 0);
-                    mp_container.IncludePoint(firstBBox.Right, firstBBox.Top, 0);
+                    mp_container.Extend(firstBBox.Left, firstBBox.Top, 0);
+                    mp_container.Extend(firstBBox.Right, firstBBox.Bottom, 0);
+                    mp_container.Extend(firstBBox.Left, firstBBox.Bottom, 0);
+                    mp_container.Extend(firstBBox.Right, firstBBox.Top, 0);
                     // The clip is set before the image transform, so cropping happens to the
                     // container box rather than the image's own box.
                     mp_container.IntersectClip(maskPath);
@@ -822,9 +826,9 @@ namespace Dalronia.Diagrams.Shapes
         /// <summary>
         /// Gets a matrix transforming the rectangle into another reactangle.
         /// </summary>
-        private Dalronia.Drawing.AffineMatrix FitMatrix(BoundingBox r1, BoundingBox r2)
+        private Dalronia.Drawing.Matrix2 FitMatrix(BoundingBox r1, BoundingBox r2)
         {
-            Dalronia.Drawing.AffineMatrix pmatrix = null;
+            Dalronia.Drawing.Matrix2 pmatrix = null;
             double left = r2.Left;
             double bottom = r2.Bottom;
             double width = r2.Width;
@@ -839,12 +843,12 @@ namespace Dalronia.Diagrams.Shapes
             // horizontal centres are matched and bottom edges are aligned.
             if (first)
             {
-                pmatrix = new Dalronia.Drawing.AffineMatrix(scale, 0, 0, scale, 
+                pmatrix = new Dalronia.Drawing.Matrix2(scale, 0, 0, scale, 
                     r1.Left - scale * left, r1.Bottom + r1.Height / 2 - scale * (bottom + height / 2));
             }
             else
             {
-                pmatrix = new Dalronia.Drawing.AffineMatrix(scale, 0, 0, scale, 
+                pmatrix = new Dalronia.Drawing.Matrix2(scale, 0, 0, scale, 
                     r1.Left + r1.Width / 2 - scale * (left + width / 2), r1.Bottom - scale * bottom);    
             }
             return pmatrix;
@@ -901,10 +905,10 @@ namespace Dalronia.Diagrams.Shapes
             // Every transform and width change made here is undone by RestoreTo at the end, so one
             // path never affects the next.
             int mode = mp_container.Save();
-            mp_container.ConcatTransform(new Dalronia.Drawing.AffineMatrix(px, 0, 0, py, 0, 0));
+            mp_container.ConcatTransform(new Dalronia.Drawing.Matrix2(px, 0, 0, py, 0, 0));
             // The stroke width is divided by the combined scale so the stretch applied above does
             // not thicken outlines. With px = py = 3 the width is divided by about 4.24.
-            mp_container.SetLineWidth(mp_container.State.LineWidth / System.Math.Sqrt(px * px + py * py));
+            mp_container.SetLineWidth(mp_container.State.StrokeWidth / System.Math.Sqrt(px * px + py * py));
             // From here px and py hold the current pen point in path units, starting at the
             // origin. The arc step needs this point to find its centre.
             px = 0;
@@ -1018,7 +1022,7 @@ namespace Dalronia.Diagrams.Shapes
         {
             return UnitMath.Convert(fromKind, toKind, action, out resultKind, null, context);
         }
-        public Dalronia.Xml.AttributeValue SelectAttribute(Dalronia.Xml.AttributeValue[] candidates, Tag tag, object context)
+        public Dalronia.Xml.IAttribute SelectAttribute(Dalronia.Xml.IAttribute[] candidates, Tag tag, object context)
         {
             // Choosing between candidate attributes is not supported by this evaluator.
             throw new NotSupportedException();
