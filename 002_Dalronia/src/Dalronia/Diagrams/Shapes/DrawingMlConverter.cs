@@ -52,11 +52,11 @@ namespace Dalronia.Diagrams.Shapes {
 			this.context = context;
 			this.publisherContext = publisherContext;
 
-			attachments = context.n7F04;
+			attachments = context.DrawingSchemas;
 
 			resolver = publisherContext.InputOptions;
 
-			var parser = new XmlTreeParser(context.n7B2F, publisherContext.NodeCache, new TagMap<Tag, Tag>());
+			var parser = new XmlTreeParser(context.PresetSchemas, publisherContext.NodeCache, new TagMap<Tag, Tag>());
 			var presetShapes = parser.Parse(Dalronia.IO.DataSource.Create(Assembly.GetExecutingAssembly().GetManifestResourceStream(PresetShapesResource), PresetShapesResource, null, null, null, false, resolver),new Log());
 			foreach (IXmlNode element in presetShapes.Element.Children) {
 			
