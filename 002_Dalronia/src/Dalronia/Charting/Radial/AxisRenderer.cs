@@ -540,7 +540,7 @@ namespace Dalronia.Charting.Radial {
             // centred under the tick, just above the bottom edge.
             double xpos = direction ? offsetx + (prepend ? -(size.Width + 5) : 5) : offsetx + i * positionStep - size.Width / 2;
             double ypos = direction ? offsety + i * positionStep - size.Height / 2 : Owner.Bounds.Bottom - size.Height - 2;
-            output.DrawText(new TextRange(header_cursor, footer_cursor), xpos, ypos, Justification.Unspecified);
+            output.DrawText(new TextRange(header_cursor, footer_cursor), xpos, ypos, (Dalronia.PathCommandKind)Justification.Unspecified);
 
             metrics.Build(0, false, output.Resources.Fonts);
 

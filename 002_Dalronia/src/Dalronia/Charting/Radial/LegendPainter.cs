@@ -586,7 +586,7 @@ namespace Dalronia.Charting.Radial {
                     end = builder.Cursor;
                     System.Drawing.SizeF lineSize;
                     lineSize = NodeHelper.MeasureText(line, style.FontFamily, style.FontSize);
-                    canvas.DrawText(new TextRange(start, end), (x + (SymbolWidth + SymbolSize)), y, Dalronia.Justification.Unspecified);
+                    canvas.DrawText(new TextRange(start, end), (x + (SymbolWidth + SymbolSize)), y, (Dalronia.PathCommandKind)Dalronia.Justification.Unspecified);
                     builder.Build(0, false, this.canvas.Resources.Fonts);
                     y = (y - lineSize.Height);
                 }
