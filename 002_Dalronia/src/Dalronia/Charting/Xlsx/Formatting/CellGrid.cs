@@ -9,6 +9,8 @@ using Dalronia.Layout.Formatting;
 
 namespace Dalronia.Charting.Xlsx.Formatting
 {
+	using XmlElement = Dalronia.Numbering.StyledElement;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
 	/// <summary>
 	/// Represents a worksheet
 	/// </summary>
@@ -787,7 +789,7 @@ namespace Dalronia.Charting.Xlsx.Formatting
 
 			if (drawing != null)
 			{
-				Xml.NodeAttribute relationId = drawing.Attributes[285215287];
+				Xml.IAttribute relationId = drawing.Attributes[285215287];
 
 				if (relationId != null)
 					LoadDrawing(relationId.ToString());
@@ -810,7 +812,7 @@ namespace Dalronia.Charting.Xlsx.Formatting
 
 			foreach (XmlElement anchor in drawingPart.XmlContent.Children)
 			{
-				switch (anchor.Name.LocalId)
+				switch (anchor.Name.LocalNameId)
 				{
 					case 3785:
 						{
@@ -1155,7 +1157,7 @@ namespace Dalronia.Charting.Xlsx.Formatting
 		{
 			if (content[position.Row, position.Column] == null)
 			{
-				var element = new XmlElement(workbook.Settings.CellName, null, part.XmlContent.Tree);
+				var element = new XmlElement(workbook.Settings.CellName, null, part.XmlContent.Content);
 
 				element.Attributes[workbook.Settings.StyleKey] = new NumberAttribute(1.0d);
 				content[position.Row, position.Column] = new Cell(position, element);
