@@ -46,6 +46,15 @@ namespace Dalronia.Components
             }
         }
 
+        public void Reset(int level)
+        {
+            // A new list starts at this level: this level and the deeper ones start again, so the next Increment gives 0.
+            for (int i = level; i < counters.Count; i++)
+            {
+                counters[i] = -1;
+            }
+        }
+
         public int this[int level]
         {
             get

@@ -15,6 +15,8 @@ namespace Dalronia.PresentationExport
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using AffineMatrix = Dalronia.Drawing.Matrix2;
     using ColorTriple = Dalronia.Drawing.Colors.GradientPoint;
+    using StitchingFunction = Dalronia.Drawing.Colors.GradientBrush;
+    using ColorValue2 = Dalronia.Drawing.Colors.ColorGradient;
     using Resource = Dalronia.IO.Resource;
     using Dalronia.Charting;
     using Dalronia.Drawing.Colors;
@@ -218,9 +220,9 @@ namespace Dalronia.PresentationExport
                 ColorValue stopColor = CreatePaint(stop);
                 stopList.Add(new ColorStop(posit, stopColor, stopColor));
             }
-            StitchingFunction function = new StitchingFunction(start, end, ColorValue2.ShadingKind.Axial, (IEnumerable<ColorStop>)stopList, transform);
+            StitchingFunction function = new StitchingFunction(start, end, ColorValue2.WrapMode2.Clamp, (IEnumerable<ColorStop>)stopList, transform);
             ColorValue2 shading = new ColorValue2(function, 1);
-            color = shading.ToColor(bounds, KeepColor);
+            color = shading.Apply(bounds, KeepColor);
         }
 
         private static ColorValue KeepColor(ColorValue color)
