@@ -191,7 +191,7 @@ namespace Dalronia.Components
 
 		public AttributeValue this[AttributeParserBase key]
 		{
-			get { return key.GetValue(this); }
+			get { return (AttributeValue)key.GetEffectiveValue(this); }
 		}
 		
 		public override string ToString()

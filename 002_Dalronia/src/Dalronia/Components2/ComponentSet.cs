@@ -1146,5 +1146,7 @@ namespace Dalronia.Components2 {
         private Tag tag8;
 
         private Tag tag9;
+
+        private Tag marker;
 	}
 }
