@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing.Design;
 using System.IO;
-using n34E0.n34E1.n38FF;
+using Zip.Archive;
 
 using Dalronia.Collections;
 using Dalronia.Xml;
@@ -15,6 +15,10 @@ using System.Xml;
 namespace Dalronia.Packaging
 {
 	using DocumentFormat = Dalronia.Components.ComponentGroup;
+	using PackagePartName = global::Zip.Archive.ZipEntry;
+	using ElementDefinition = Dalronia.Xml.QualifiedName;
+	using PackageWriter = Dalronia.Filters.Zip.ZipOutputStream;
+	using CompressionMethod = Dalronia.Filters.Zip.CompressionMethod;
 	internal class OpcPackage:IEnumerable
 	{
 		private Dalronia.Xml.IXmlNode rootXml;
@@ -26,7 +30,7 @@ namespace Dalronia.Packaging
 		private Uri baseUri;
 		private ContentTypesPart contentTypes; // '[Content_Types].xml' - Content types wrapper
 		private Hashtable parts = new Hashtable();
-		private Dalronia.Publisher.PublisherContext publisher;
+		private Dalronia.Publisher.DocumentPublisher publisher;
 		internal RelationshipCollection rootRelationships = RelationshipCollection.Empty;
 		private Dalronia.IO.ResourceResolver resolver;
 
@@ -44,12 +48,12 @@ namespace Dalronia.Packaging
 			return package;
 		}
 
-		public static OpcPackage Open(Stream stream, bool ownsStream, DocumentFormat format, Dalronia.Collections.TagTable tagTable, Dalronia.IO.ResourceResolver resolver, Dalronia.Publisher.PublisherContext publisher, ElementDefinition[] definitions)
+		public static OpcPackage Open(Stream stream, bool ownsStream, DocumentFormat format, Dalronia.Collections.TagTable tagTable, Dalronia.IO.ResourceResolver resolver, Dalronia.Publisher.DocumentPublisher publisher, ElementDefinition[] definitions)
 		{
 			return Open(stream, ownsStream, format, tagTable, resolver, publisher, definitions , SourceKind.Default);
 		}
 
-		public static OpcPackage Open(Stream stream, bool ownsStream, DocumentFormat format, Dalronia.Collections.TagTable tagTable, Dalronia.IO.ResourceResolver resolver, Dalronia.Publisher.PublisherContext publisher, ElementDefinition[] definitions,SourceKind kind)
+		public static OpcPackage Open(Stream stream, bool ownsStream, DocumentFormat format, Dalronia.Collections.TagTable tagTable, Dalronia.IO.ResourceResolver resolver, Dalronia.Publisher.DocumentPublisher publisher, ElementDefinition[] definitions,SourceKind kind)
 		{
 			OpcPackage package = new OpcPackage();
 			package.sourceKind = kind;
@@ -61,11 +65,11 @@ namespace Dalronia.Packaging
 			{
 				package.baseUri = new Uri(System.IO.Path.GetTempPath());
 			}
-			package.archive = new ZipArchive(stream, ownsStream);
+			package.archive = new ZipArchive(stream);
 			package.docFormat = format;
 			package.Options = resolver;
 			package.publisher = publisher;
-			package.xmlParser = new XmlTreeParser(definitions , tagTable, publisher, new TagMap<Tag, Tag>(), publisher.AttributeNames.NamesById);
+			package.xmlParser = new XmlTreeParser(definitions , tagTable, new ChainedDictionary<Tag, Tag>(), publisher.DocumentReader.Names, publisher.DocumentReader.Entries);
 			package.LoadFromArchive();
 			return package;
 		}
@@ -86,7 +90,7 @@ namespace Dalronia.Packaging
 			return package;
 		}
 
-		public static OpcPackage Load(Dalronia.Xml.IXmlNode root, DocumentFormat format, Dalronia.Publisher.PublisherContext publisher)
+		public static OpcPackage Load(Dalronia.Xml.IXmlNode root, DocumentFormat format, Dalronia.Publisher.DocumentPublisher publisher)
 		{
 			OpcPackage package = new OpcPackage();
 			package.baseUri = new Uri(System.IO.Path.GetTempPath());
@@ -97,7 +101,7 @@ namespace Dalronia.Packaging
 			return package;
 		}
 
-		public static OpcPackage FromStreams(List<KeyValuePair<string, Stream>> streams, DocumentFormat format, Dalronia.Collections.TagTable tagTable, Dalronia.IO.ResourceResolver resolver, Dalronia.Publisher.PublisherContext publisher)
+		public static OpcPackage FromStreams(List<KeyValuePair<string, Stream>> streams, DocumentFormat format, Dalronia.Collections.TagTable tagTable, Dalronia.IO.ResourceResolver resolver, Dalronia.Publisher.DocumentPublisher publisher)
 		{
 			OpcPackage package = new OpcPackage();
 			package.baseUri = new Uri(System.IO.Path.GetTempPath());
@@ -105,7 +109,7 @@ namespace Dalronia.Packaging
 			
 			package.docFormat = format;
 			package.Options = resolver;
-			package.xmlParser = new XmlTreeParser(format.ElementDefinitions, tagTable, publisher, null, publisher.AttributeNames.NamesById);
+			package.xmlParser = new XmlTreeParser(format.ElementDefinitions, tagTable, null, publisher.DocumentReader.Names, publisher.DocumentReader.Entries);
 
 			package.streams = new Dictionary<string, Stream>(streams.Count);
 			foreach (KeyValuePair<string, Stream> entry in streams)
@@ -178,10 +182,10 @@ namespace Dalronia.Packaging
 		{
 			if (this.rootXml != null)
 			{
-				Dalronia.Xml.Css.AttributeNameTable attributeNames = Publisher.AttributeNames;
-				Dalronia.Xml.Css.ContentParser parser = new Dalronia.Xml.Css.ContentParser(Publisher.ParserSettings, attributeNames.NamesById);
-				Dalronia.Xml.Css.ContentWriter writer = new Dalronia.Xml.Css.ContentWriter(this.rootXml.Tree.Store, this.docFormat.ContentRules, parser);
-				writer.Process(this.rootXml, Dalronia.Xml.Css.ParseScope.All, true);
+				Dalronia.Xml.Styles.PropertyRegistry attributeNames = Publisher.DocumentReader;
+				Dalronia.Xml.Styles.CssParser parser = new Dalronia.Xml.Styles.CssParser(attributeNames.Names, Publisher.NodeCache, attributeNames.Entries);
+				Dalronia.Xml.Styles.StyleResolver writer = new Dalronia.Xml.Styles.StyleResolver(this.rootXml.Content.Owner, this.docFormat.CssData, parser);
+				writer.ApplyStyles(this.rootXml, Dalronia.Xml.Styles.PrintFlags.All);
 
 				foreach (Dalronia.Xml.IXmlNode node in this.rootXml.Children)
 				{
@@ -348,7 +352,7 @@ namespace Dalronia.Packaging
 			}
 		}
 
-        public Dalronia.Publisher.PublisherContext Publisher
+        public Dalronia.Publisher.DocumentPublisher Publisher
         {
             get
             {
@@ -436,7 +440,7 @@ namespace Dalronia.Packaging
 			prefixes.Add("http://schemas.openxmlformats.org/officeDocument/2006/relationships", "r");
 
 			string name;
-			PackagePartName partName;
+			Dalronia.Filters.Zip.ZipEntry partName;
 			MemoryStream buffer;
 			foreach (DictionaryEntry entry in parts)
 			{
@@ -445,7 +449,7 @@ namespace Dalronia.Packaging
 				{
 					name = name.Substring("/".Length);
 				}
-				partName = new PackagePartName(name);
+				partName = new Dalronia.Filters.Zip.ZipEntry(name);
 				partName.CompressionMethod = CompressionMethod.Deflated;
 				writer.PutNextEntry(partName);
 

@@ -227,8 +227,8 @@ namespace Dalronia.Packaging
 			{
 				if (xmlContent != null)
 				{
-					xmlContent.Tree.Resolving += ResolveReference;
-					xmlContent.Tree.UserData = this;
+					xmlContent.Content.Resolving += ResolveReference;
+					xmlContent.Content.UserData = this;
 					return this.xmlContent;
 				}
 
@@ -239,7 +239,7 @@ namespace Dalronia.Packaging
 
 				if (this.Package.Archive != null || this.contentStream != null)
 				{
-					n34E0.n34E1.n38FF.PackagePartName entry;
+					global::Zip.Archive.ZipEntry entry;
 					Stream stream;
 					if (this.ContentStream == null)
 					{
@@ -263,17 +263,17 @@ namespace Dalronia.Packaging
 					Dalronia.IO.Resource resource = Dalronia.IO.Resource.Create(stream, this.Package.BaseUri.AbsolutePath, this.Type.Name, null, this.Name, false, new Dalronia.IO.ResourceResolver(true));
 					Log log = new Log();
 					Dalronia.Xml.XmlTree tree = this.Package.XmlParser.Parse(resource, log);
-					Dalronia.Xml.Css.AttributeNameTable attributeNames = this.Package.Publisher.AttributeNames;
+					Dalronia.Xml.Styles.PropertyRegistry attributeNames = this.Package.Publisher.DocumentReader;
 					
-					Dalronia.Xml.Css.ContentParser parser = new Dalronia.Xml.Css.ContentParser(this.Package.Publisher.ParserSettings, attributeNames.NamesById);
-					Dalronia.Xml.Css.ContentWriter writer = new Dalronia.Xml.Css.ContentWriter(tree.Store, this.Package.docFormat.ContentRules, parser);
-					writer.Process(tree.RootNode, Dalronia.Xml.Css.ParseScope.All, true);
+					Dalronia.Xml.Styles.CssParser parser = new Dalronia.Xml.Styles.CssParser(attributeNames.Names, this.Package.Publisher.NodeCache, attributeNames.Entries);
+					Dalronia.Xml.Styles.StyleResolver writer = new Dalronia.Xml.Styles.StyleResolver(tree.Owner, this.Package.docFormat.CssData, parser);
+					writer.ApplyStyles(tree.Element, Dalronia.Xml.Styles.PrintFlags.All);
 					
 					tree.Resolving += this.ResolveReference;
 					tree.UserData = this;
 					tree.UserState = this;
 
-					return this.xmlContent = tree.RootNode;
+					return this.xmlContent = tree.Element;
 				}
 
 				return null;
@@ -304,7 +304,7 @@ namespace Dalronia.Packaging
 				}
 				if (this.Package.Archive != null || this.contentStream != null)
 				{
-					n34E0.n34E1.n38FF.PackagePartName entry = this.Package.Archive.GetEntry(this.Name);
+					global::Zip.Archive.ZipEntry entry = this.Package.Archive.GetEntry(this.Name);
 					if (entry == null)
 					{
 						this.Name = Name.Replace("/", "\\");

@@ -3,7 +3,7 @@ using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.IO;
 
-using n34E0.n34E1.n38FF;
+using Zip.Archive;
 
 
 namespace Dalronia.Packaging

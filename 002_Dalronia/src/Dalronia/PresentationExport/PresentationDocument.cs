@@ -380,7 +380,7 @@ namespace Dalronia.PresentationExport{
             var definitions = p.Parse(Resource.Create(stream, "presetShapeDefinitions.xml", null, null, null, false, Source.Owner), new Log());
 
             //Move PresetShapeDefinition into Memory
-            foreach (Xml.IXmlNode definition in definitions.RootNode.Children) {
+            foreach (Xml.IXmlNode definition in definitions.Element.Children) {
                 presetShapes.Add((definition.Attributes[5695]).ToString(), definition as XmlElement);
             }
 
