@@ -287,7 +287,7 @@ namespace Dalronia.PresentationExport{
         private void ProcessGroup(ContentGroup group) {
             // The formatter's source tree is switched before the children are handled, so content
             // resolves against this group's document.
-            formatter.document = group.document.ResourceContainer.XmlContent.Tree;
+            formatter.document = group.document.ResourceContainer.XmlContent.Content;
             foreach (ShapeElement item in group.Children) {
                 if (item is ContentGroup) {
                     ProcessGroup((ContentGroup)item);
@@ -375,7 +375,7 @@ namespace Dalronia.PresentationExport{
         public void Process() {
             // Preset shape definitions are loaded from an embedded resource before layout.
             // Duplicate preset names would make Add throw.
-            var p = new Dalronia.Xml.XmlTreeParser(docFormat.ElementDefinitions, publisher.NameTable, publisher, new TagMap<Tag, Tag>());
+            var p = new Dalronia.Xml.XmlTreeParser(docFormat.ElementDefinitions, publisher.NodeCache, new ChainedDictionary<Tag, Tag>(), publisher.DocumentReader.Names, publisher.DocumentReader.Entries);
             var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("presetShapeDefinitions.xml");
             var definitions = p.Parse(Resource.Create(stream, "presetShapeDefinitions.xml", null, null, null, false, Source.Owner), new Log());
 

@@ -52,6 +52,15 @@ namespace Dalronia.Drawing.Colors
             return new ColorValue(scale, colorSpace, components);
         }
 
+        /// <summary>
+        /// A copy with its own components array, so changing the copy (its alpha or components)
+        /// leaves this colour as it is.
+        /// </summary>
+        public ColorValue Clone()
+        {
+            return new ColorValue(scale, colorSpace, components == null ? null : (double[])components.Clone());
+        }
+
         public ColorSpace ColorSpace { get { return colorSpace; } }
 
         public double[] Components { get { return components; } }
