@@ -6,6 +6,7 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Components
 {
     using PackageModel = Dalronia.Packaging.OpcPackage;
+    using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
     /// <summary>
     /// Page settings of a section.
     /// </summary>
