@@ -213,7 +213,7 @@ namespace Dalronia.Packaging
 							{
 								if (child.Name.LocalName.Id == 0x1d4 /* base64*/)
 								{
-									part.CompressedStream = new System.IO.MemoryStream(Convert.FromBase64String(((Dalronia.Charting.XmlText)(child.Children[0])).Text));
+									part.CompressedStream = new System.IO.MemoryStream(Convert.FromBase64String(((Dalronia.Components.TextNode)(child.Children[0])).Text));
 									
 									break;
 								}

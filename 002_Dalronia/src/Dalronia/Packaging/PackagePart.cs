@@ -22,7 +22,7 @@ namespace Dalronia.Packaging
 		private Uri uri;
 		private ContentType type;
 		internal RelationshipCollection relationshipsPart;
-		private Dalronia.IO.ResourceResolver resolver;
+		private Dalronia.IO.FileProvider resolver;
 
 		public PackagePart(string name, string entryName, OpcPackage package, ContentType type)
 		{
@@ -154,16 +154,16 @@ namespace Dalronia.Packaging
 			}
 		}
 
-		internal Dalronia.IO.Resource ResolveReference(string reference, string contentType, Dalronia.IO.ResourceResolver resolver, Dalronia.Xml.XmlTree tree, Dalronia.Xml.IXmlNode node)
+		internal Dalronia.IO.DataSource ResolveReference(string reference, string contentType, Dalronia.IO.FileProvider resolver, Dalronia.Xml.XmlTree tree, Dalronia.Xml.IXmlNode node)
 		{
 			this.resolver = resolver;
 			if (reference.StartsWith("wordml:") || reference.StartsWith("xPath:"))
 			{
-				return Dalronia.IO.Resource.OpenDataUri(((Dalronia.Charting.XmlText)tree.NodesByName[reference].Children[0]).Text, contentType, string.Format("{0}#{1}", Package.BaseUri.AbsolutePath, reference.Substring(9)), tree.Source, resolver);
+				return Dalronia.IO.DataSource.LoadDataUri(((Dalronia.Components.TextNode)tree.Attributes[reference].Children[0]).Text, contentType, string.Format("{0}#{1}", Package.BaseUri.AbsolutePath, reference.Substring(9)), tree.Source, resolver);
 			}
 			if (reference.StartsWith("/") && this.Package["" + reference].CompressedStream != null)
 			{
-				return Dalronia.IO.Resource.Create(this.Package["" + reference].CompressedStream, this.Package.BaseUri.AbsolutePath, contentType, null, string.Format("{0}#{1}", Package.BaseUri.AbsolutePath, reference.Substring("/".Length)), false, resolver);
+				return Dalronia.IO.DataSource.Create(this.Package["" + reference].CompressedStream, this.Package.BaseUri.AbsolutePath, contentType, null, string.Format("{0}#{1}", Package.BaseUri.AbsolutePath, reference.Substring("/".Length)), false, resolver);
 			}
 			RelationshipCollection relationships = this.Relationships;
 			
@@ -178,7 +178,7 @@ namespace Dalronia.Packaging
 						string relativePath;
 						PackagePart linkedPart = relationships[reference].GetTargetPart(out relativePath);
 						if(relationships[reference] != null)
-							return Dalronia.IO.Resource.Create(linkedPart.ContentStream, this.Package.BaseUri.AbsolutePath, linkedPart.Type.Name, null , string.Format("{0}#{1}", Package.BaseUri.AbsolutePath, reference.Substring("/".Length)), false, resolver);
+							return Dalronia.IO.DataSource.Create(linkedPart.ContentStream, this.Package.BaseUri.AbsolutePath, linkedPart.Type.Name, null , string.Format("{0}#{1}", Package.BaseUri.AbsolutePath, reference.Substring("/".Length)), false, resolver);
 
 						return null;
 					}
@@ -193,14 +193,14 @@ namespace Dalronia.Packaging
 				targetPath = relationships[reference].TargetPath;
 
 				Uri targetUri = new Uri(this.Package.BaseUri, targetPath);
-				return Dalronia.IO.Resource.TryCreate(targetUri.AbsolutePath, string.Empty, null, reference, tree.Source.Owner, tree.Log);
+				return Dalronia.IO.DataSource.TryCreate(targetUri.AbsolutePath, string.Empty, null, reference, tree.Source.Cache, tree.Log);
 			}
 
 			PackagePart target = relationships[reference].GetTargetPart(out targetPath);
 			if (target == null)
 			{
 				if (!string.IsNullOrEmpty(targetPath))
-					return Dalronia.IO.Resource.TryCreate(targetPath, string.Empty, null, targetPath, tree.Source.Owner, tree.Log);
+					return Dalronia.IO.DataSource.TryCreate(targetPath, string.Empty, null, targetPath, tree.Source.Cache, tree.Log);
 
 				return null;
 			}
@@ -214,7 +214,7 @@ namespace Dalronia.Packaging
 				else
 					location = string.Format("{0}#{1}#{2}", target.Uri.AbsolutePath, reference.Substring("/".Length), Id);
 
-				return Dalronia.IO.Resource.Create(target.CompressedStream, this.Package.BaseUri.AbsolutePath, target.Type.Name, null, location, false, resolver);
+				return Dalronia.IO.DataSource.Create(target.CompressedStream, this.Package.BaseUri.AbsolutePath, target.Type.Name, null, location, false, resolver);
 			}
 
 
@@ -227,7 +227,7 @@ namespace Dalronia.Packaging
 			{
 				if (xmlContent != null)
 				{
-					xmlContent.Content.Resolving += ResolveReference;
+					xmlContent.Content.SourceResolving += ResolveReference;
 					xmlContent.Content.UserData = this;
 					return this.xmlContent;
 				}
@@ -260,7 +260,7 @@ namespace Dalronia.Packaging
 					}
 
 
-					Dalronia.IO.Resource resource = Dalronia.IO.Resource.Create(stream, this.Package.BaseUri.AbsolutePath, this.Type.Name, null, this.Name, false, new Dalronia.IO.ResourceResolver(true));
+					Dalronia.IO.DataSource resource = Dalronia.IO.DataSource.Create(stream, this.Package.BaseUri.AbsolutePath, this.Type.Name, null, this.Name, false, new Dalronia.IO.FileProvider(true));
 					Log log = new Log();
 					Dalronia.Xml.XmlTree tree = this.Package.XmlParser.Parse(resource, log);
 					Dalronia.Xml.Styles.PropertyRegistry attributeNames = this.Package.Publisher.DocumentReader;
@@ -269,9 +269,9 @@ namespace Dalronia.Packaging
 					Dalronia.Xml.Styles.StyleResolver writer = new Dalronia.Xml.Styles.StyleResolver(tree.Owner, this.Package.docFormat.CssData, parser);
 					writer.ApplyStyles(tree.Element, Dalronia.Xml.Styles.PrintFlags.All);
 					
-					tree.Resolving += this.ResolveReference;
+					tree.SourceResolving += this.ResolveReference;
 					tree.UserData = this;
-					tree.UserState = this;
+					tree.Context = this;
 
 					return this.xmlContent = tree.Element;
 				}

@@ -16,6 +16,10 @@ namespace Dalronia.Packaging
 		/// <summary>
 		/// Numeric type graph (may be logarithmic).
 		/// </summary>
-		Numeric
+		Numeric,
+		/// <summary>
+		/// A package opened without a kind (OpcPackage.Open without one).
+		/// </summary>
+		Default
 	}
 }

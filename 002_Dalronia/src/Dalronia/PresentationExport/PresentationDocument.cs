@@ -13,8 +13,6 @@ using Dalronia.Xml.Attributes;
 using Dalronia.Drawing.Colors;
 using Dalronia.PageLayout.Formatting;
 using Dalronia.Packaging;
-using Dalronia.Diagnostics;
-using Dalronia.Text.Fonts;
 using Dalronia.Publisher.Rendering;
 using Dalronia.Drawing;
 using System.Reflection;
