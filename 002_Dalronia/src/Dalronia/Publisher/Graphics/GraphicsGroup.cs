@@ -117,8 +117,8 @@ namespace Dalronia.Publisher.Graphics
 					Dalronia.Drawing.Graphics.ClipRegion.IsNullOrEmpty( this.region ) &&
 					Dalronia.Drawing.Graphics.ClipRegion.IsNullOrEmpty( inner.region ) )
 				{
-					// Keep the argument order, outer then inner: matrix products do not commute.
-					inner.transform = Matrix2.Multiply( this.transform, inner.transform );
+					// The inner transform applies first, then the outer one: matrix products do not commute.
+					inner.transform = this.transform.Multiply( inner.transform );
 					inner.clip = publishingContext.Selections.Combine( this.clip, inner.clip );
 					inner.region = ClipRegion.Intersect( this.region, inner.region );
 					// The outer group gives up the inner group, which is returned in its place.
@@ -179,7 +179,7 @@ namespace Dalronia.Publisher.Graphics
 					Dalronia.Drawing.Graphics.ClipRegion.IsNullOrEmpty( this.region ) &&
 					Dalronia.Drawing.Graphics.ClipRegion.IsNullOrEmpty( inner.region ) )
 				{
-					inner.transform = Matrix2.Multiply( this.transform, inner.transform );
+					inner.transform = this.transform.Multiply( inner.transform );
 					inner.clip = publishingContext.Selections.Combine( this.clip, inner.clip );
 					inner.region = ClipRegion.Intersect( this.region, inner.region );
 					target.Add( inner );

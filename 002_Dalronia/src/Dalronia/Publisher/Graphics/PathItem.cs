@@ -20,15 +20,15 @@ namespace Dalronia.Publisher.Graphics
 			this.path = path;
 			// Taking a reference makes later changes of the state clone its fill and stroke, so
 			// this item keeps the colors it was drawn with.
-			Utils.ReleaseReference<FillOptions>( fill = FillOptions.Create( style, state ) );
-			Utils.ReleaseReference<StrokeOptions>( stroke = StrokeOptions.Create( style, state ) );
+			Utils.AddRef<FillOptions>( fill = FillOptions.Create( style, state ) );
+			Utils.AddRef<StrokeOptions>( stroke = StrokeOptions.Create( style, state ) );
 		}
 
 		public PathItem( ClipPath<double> path, FillOptions fill, StrokeOptions stroke )
 		{
 			this.path = path;
-			Utils.ReleaseReference<FillOptions>( this.fill = fill );
-			Utils.ReleaseReference<StrokeOptions>( this.stroke = stroke );
+			Utils.AddRef<FillOptions>( this.fill = fill );
+			Utils.AddRef<StrokeOptions>( this.stroke = stroke );
 		}
 
 		public ClipPath<double> Path
@@ -73,8 +73,8 @@ namespace Dalronia.Publisher.Graphics
 		{
 			if ( dispose && !disposed )
 			{
-				Utils.ReleaseAndClear<FillOptions>( ref fill );
-				Utils.ReleaseAndClear<StrokeOptions>( ref stroke );
+				Utils.Release<FillOptions>( ref fill );
+				Utils.Release<StrokeOptions>( ref stroke );
 				path = null;
 			}
 
