@@ -329,6 +329,13 @@ namespace Dalronia.IO
             get { return this.hasExtension; }
         }
 
+        /// <summary>Whether the extension is taken as given (the flag the Extension setter sets).</summary>
+        internal bool HasExplicitExtension
+        {
+            get { return this.hasExtension; }
+            set { this.hasExtension = value; }
+        }
+
         public string Extension
         {
             get

@@ -24,5 +24,19 @@ namespace Dalronia.Drawing.Imaging.HueModels
 		{
 			return RedBits;
 		}
+
+		/// <summary>
+		/// HSL pixels are not packed (BitsPerPixel is -1): they live only as Pixel components, so
+		/// there are no pixel words to read or write.
+		/// </summary>
+		public override void ReadPixel(uint[] source, ref int start, Pixel target)
+		{
+			throw new NotSupportedException("HSL pixels are not packed (BitsPerPixel = -1).");
+		}
+
+		public override void WritePixel(uint[] target, ref int start, Pixel source)
+		{
+			throw new NotSupportedException("HSL pixels are not packed (BitsPerPixel = -1).");
+		}
 	}
 }
