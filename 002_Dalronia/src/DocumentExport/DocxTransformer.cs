@@ -7,6 +7,8 @@ using Dalronia.Components;
 
 namespace DocumentExport
 {
+    using ElementNode = Dalronia.Components.ElementNode;
+    using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
     /// <summary>
     /// Walks the tree once from the constructor, pulling pictures into Images, adding a default
     /// font paragraph and lifting the first section's content to the top of the tree.

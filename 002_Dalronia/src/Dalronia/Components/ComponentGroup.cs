@@ -27,6 +27,8 @@ namespace Dalronia.Components
         /// </summary>
         internal readonly Dalronia.Xml.QualifiedName[] ElementDefinitions;
         internal readonly Dalronia.Xml.AttributeFactory CssData;
+        internal readonly Dalronia.Xml.QualifiedName[] DrawingSchemas;
+        internal readonly Dalronia.Xml.QualifiedName[] PresetSchemas;
 
         internal readonly Dalronia.Xml.QualifiedName CellName;
         internal readonly Dalronia.Xml.QualifiedName ColorScheme;
@@ -76,6 +78,30 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.QualifiedName n60B1;
         internal readonly Dalronia.Xml.QualifiedName n60BA;
         internal readonly Dalronia.Xml.QualifiedName n6116;
+        internal readonly Dalronia.Xml.QualifiedName Div;
+        internal readonly Dalronia.Xml.QualifiedName P;
+        internal readonly Dalronia.Xml.QualifiedName R;
+        internal readonly Dalronia.Xml.QualifiedName T;
+        internal readonly Dalronia.Xml.QualifiedName RPr;
+        internal readonly Dalronia.Xml.QualifiedName RFonts;
+        internal readonly Dalronia.Xml.QualifiedName Run;
+        internal readonly Dalronia.Xml.QualifiedName Drawing;
+        internal readonly Dalronia.Xml.QualifiedName Inline;
+        internal readonly Dalronia.Xml.QualifiedName Graphic;
+        internal readonly Dalronia.Xml.QualifiedName GraphicData;
+        internal readonly Dalronia.Xml.QualifiedName Picture;
+        internal readonly Dalronia.Xml.QualifiedName BlipFill;
+        internal readonly Dalronia.Xml.QualifiedName Blip;
+        internal readonly Dalronia.Xml.QualifiedName Break;
+        internal readonly Dalronia.Xml.QualifiedName Symbol;
+        internal readonly Dalronia.Xml.QualifiedName Object;
+        internal readonly Dalronia.Xml.QualifiedName GroupName;
+        internal readonly Dalronia.Xml.QualifiedName n5F6E;
+        internal readonly Dalronia.Xml.QualifiedName n5F7B;
+        internal readonly Dalronia.Xml.QualifiedName n6703;
+        internal readonly Dalronia.Xml.QualifiedName n7ABC;
+        internal readonly Dalronia.Xml.QualifiedName n7ACA;
+        internal readonly Dalronia.Xml.QualifiedName n7AE0;
 
         internal readonly Dalronia.Xml.AttributeFactory AbstractListId;
         internal readonly Dalronia.Xml.AttributeFactory AltNameAttribute;
@@ -219,6 +245,20 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory n60C5;
         internal readonly Dalronia.Xml.AttributeFactory n60E6;
         internal readonly Dalronia.Xml.AttributeFactory n6117;
+        internal readonly Dalronia.Xml.AttributeFactory Id;
+        internal readonly Dalronia.Xml.AttributeFactory Ascii;
+        internal readonly Dalronia.Xml.AttributeFactory HAnsi;
+        internal readonly Dalronia.Xml.AttributeFactory EastAsia;
+        internal readonly Dalronia.Xml.AttributeFactory Cs;
+        internal readonly Dalronia.Xml.AttributeFactory StoreItemId;
+        internal readonly Dalronia.Xml.AttributeFactory XPath;
+        internal readonly Dalronia.Xml.AttributeFactory PrefixMappings;
+        internal readonly Dalronia.Xml.AttributeFactory Embed;
+        internal readonly Dalronia.Xml.AttributeFactory SkipName;
+        internal readonly Dalronia.Xml.AttributeFactory GroupAttribute;
+        internal readonly Dalronia.Xml.AttributeFactory n5F63;
+        internal readonly Dalronia.Xml.AttributeFactory n5F67;
+        internal readonly Dalronia.Xml.AttributeFactory n7F2D;
 
         public TextRunContainer[] Components
         {
