@@ -313,13 +313,15 @@ namespace Dalronia.Text {
                 int index = values.IndexOf(';');
                 int code = ParseHex(values, index);
                 int sepIndex = 0;
+                int separators = 0;
                 for (int i = 0; i < values.Length; i++) {
                     if (values[i] == ';') {
-                        sepIndex++;
+                        separators++;
                     }
                     // Stops on the 12th ';'. The increment below then moves past it to the start
                     // of the uppercase field.
-                    if (sepIndex == 12) {
+                    if (separators == 12) {
+                        sepIndex = i;
                         break;
                     }
                 }
