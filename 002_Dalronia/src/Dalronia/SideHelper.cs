@@ -84,5 +84,12 @@ namespace Dalronia
         public static Vector FromSide(Side side, double length) { return ToPoint(side, length); }
         public static Vector Vector(Side side, double length) { return ToPoint(side, length); }
         public static Vector n2B60(Side side, double length) { return ToPoint(side, length); }
+
+        /// <summary>
+        /// The side an edge names: an edge holds every side bit but its opposite's (Edges.Left = 15 ^ Side.Right).
+        /// Edges.Fill names no side; Opposite throws for it.
+        /// </summary>
+        public static Side FromEdge(Edges edge) { return Opposite((Side)(15 ^ (int)edge)); }
+        public static Edges ToEdge(Side side) { return (Edges)(15 ^ (int)Opposite(side)); }
     }
 }

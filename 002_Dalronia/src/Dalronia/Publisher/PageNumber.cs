@@ -25,7 +25,7 @@ namespace Dalronia.Publisher {
 			/// value 0 as the first number.
 			/// </summary>
 			private readonly string prefix;
-			private readonly int start;
+			private int start;
 			private readonly string postfix;
 
 			/// <summary>
@@ -60,7 +60,7 @@ namespace Dalronia.Publisher {
 
       public string Prefix => prefix;
 
-      public int Offset => start;
+      public int Offset { get { return start; } set { start = value; } }
 
       public bool IsPlain => plainFlag;
 
