@@ -375,7 +375,7 @@ namespace Dalronia.PresentationExport{
             // Duplicate preset names would make Add throw.
             var p = new Dalronia.Xml.XmlTreeParser(docFormat.ElementDefinitions, publisher.NodeCache, new ChainedDictionary<Tag, Tag>(), publisher.DocumentReader.Names, publisher.DocumentReader.Entries);
             var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("presetShapeDefinitions.xml");
-            var definitions = p.Parse(Resource.Create(stream, "presetShapeDefinitions.xml", null, null, null, false, Source.Owner), new Log());
+            var definitions = p.Parse(Dalronia.IO.DataSource.Create(stream, "presetShapeDefinitions.xml", null, null, null, false, new Dalronia.IO.FileProvider(true)), new Log());
 
             //Move PresetShapeDefinition into Memory
             foreach (Xml.IXmlNode definition in definitions.Element.Children) {
