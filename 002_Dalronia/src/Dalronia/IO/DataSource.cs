@@ -329,6 +329,17 @@ namespace Dalronia.IO
             get { return this.hasExtension; }
         }
 
+        /// <summary>
+        /// A loader's verdict on the source (Resource, its twin, keeps the same), e.g. that an image needs no effects.
+        /// </summary>
+        public bool? ValidationResult
+        {
+            get { return validationResult; }
+            set { validationResult = value; }
+        }
+
+        private bool? validationResult;
+
         /// <summary>Whether the extension is taken as given (the flag the Extension setter sets).</summary>
         internal bool HasExplicitExtension
         {
