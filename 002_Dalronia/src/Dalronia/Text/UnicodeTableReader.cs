@@ -313,21 +313,17 @@ namespace Dalronia.Text {
                 int index = values.IndexOf(';');
                 int code = ParseHex(values, index);
                 int sepIndex = 0;
-                int separators = 0;
-                for (int i = 0; i < values.Length; i++) {
+                int i;
+                for (i = 0; i < values.Length; i++) {
                     if (values[i] == ';') {
-                        separators++;
+                        sepIndex++;
                     }
-                    // Stops on the 12th ';'. The increment below then moves past it to the start
-                    // of the uppercase field.
-                    if (separators == 12) {
-                        sepIndex = i;
+                    // Stops on the 12th ';'; the uppercase field starts just after it.
+                    if (sepIndex == 12) {
                         break;
                     }
                 }
-                sepIndex++;
-
-                string nextValues = values.Substring(sepIndex);
+                string nextValues = values.Substring(i + 1);
                 int index2 = nextValues.IndexOf(';');
 
                 string upperCase = nextValues.Substring(0, index2);
