@@ -259,6 +259,7 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory n5F63;
         internal readonly Dalronia.Xml.AttributeFactory n5F67;
         internal readonly Dalronia.Xml.AttributeFactory n7F2D;
+        internal readonly Dalronia.Xml.AttributeFactory StyleKey;
 
         public TextRunContainer[] Components
         {
