@@ -276,9 +276,9 @@ namespace Dalronia.Packaging.Flat {
                         new MemoryStream(System.Text.Encoding.UTF8.GetBytes(inlineContent));
             }
             if (package.Archive != null) {
-                ZipEntry entry = package.Archive.n4D2B(entryName);
+                ZipEntry entry = package.Archive.GetEntry(entryName);
                 if (entry != null) {
-                    return package.Archive.n4D2C(entry);
+                    return package.Archive.GetInputStream(entry);
                 }
                 return null;
             }

@@ -90,9 +90,9 @@ namespace Dalronia.WordML
                 contentType = _Xml;
 		
 		
-            global::Zip.Archive.ZipEntry entry = part.Package.Archive.n4D2B(target);
+            global::Zip.Archive.ZipEntry entry = part.Package.Archive.GetEntry(target);
 			
-			Stream entryStream = part.Package.Archive.n4D2C(entry);
+			Stream entryStream = part.Package.Archive.GetInputStream(entry);
 			MemoryStream buffer = new MemoryStream();
 			CopyStream(entryStream,buffer);
 			// Rewound so callers read from the start of the copied data.

@@ -5,7 +5,7 @@ namespace Dalronia {
 	/// A layout length with a minimum, a preferred Value and a maximum; NaN in a field means that
 	/// bound is not set.
 	/// </summary>
-	internal class Interval {
+	public class Interval {
 		public double
 			min,
 			Value,
@@ -19,6 +19,10 @@ namespace Dalronia {
 		public double Minimum { get { return min; } set { min = value; } }
 		public double Optimum { get { return Value; } set { Value = value; } }
 		public double Maximum { get { return max; } set { max = value; } }
+
+		public bool Contains(double length) {
+			return (double.IsNaN(min) || length >= min) && (double.IsNaN(max) || length <= max);
+		}
 
 		public Interval(double value) {
 			min = Value = max = value;

@@ -150,7 +150,7 @@ namespace Dalronia.Filters.Zip
 
 			current.DataStart = written;
 			if (current.Method == CompressionMethod.Deflated)
-				currentData = new DeflateStream(new CountingStream(this), CompressionMode.Compress, true);
+				currentData = new DeflateStream(new CountingStream(this), level, true);
 			else
 				currentData = new CountingStream(this);
 		}
@@ -186,7 +186,11 @@ namespace Dalronia.Filters.Zip
 		/// <summary>
 		/// Writes the central directory; the package stream stays open.
 		/// </summary>
-		private void Finish()
+		private CompressionLevel level = CompressionLevel.Optimal;
+
+		public void SetLevel(int level) { this.level = level == 0 ? CompressionLevel.NoCompression : level < 6 ? CompressionLevel.Fastest : CompressionLevel.Optimal; }
+
+		public void Finish()
 		{
 			if (finished)
 				return;

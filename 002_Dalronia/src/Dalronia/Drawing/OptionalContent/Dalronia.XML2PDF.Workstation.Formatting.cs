@@ -7,6 +7,12 @@ namespace Dalronia.Formatting
 		Flags,
 
 		MaxWidth,
+
+		None = Format,
+		Default = Format,
+		Normal = Format,
+		Render = Format,
+		MinWidth = Flags,
 	}
 
 	internal enum BorderMode
