@@ -26,14 +26,14 @@ namespace Dalronia.Tests
 
             package.Position = 0;
             ZipArchive archive = new ZipArchive(package);
-            ReadEntry page = archive.n4D2B("Documents/1/Pages/1.fpage");
+            ReadEntry page = archive.GetEntry("Documents/1/Pages/1.fpage");
             Assert.Equal(8, page.Method);
             Assert.True(page.CompressedSize < page.Size);
             Assert.Equal(body, Read(archive, page));
-            ReadEntry types = archive.n4D2B("[Content_Types].xml");
+            ReadEntry types = archive.GetEntry("[Content_Types].xml");
             Assert.Equal(0, types.Method);
             Assert.Equal("<Types/>", Read(archive, types));
-            Assert.Null(archive.n4D2B("missing.xml"));
+            Assert.Null(archive.GetEntry("missing.xml"));
         }
 
         private static void Put(ZipOutputStream zip, WriteEntry entry, string text)
@@ -45,7 +45,7 @@ namespace Dalronia.Tests
 
         private static string Read(ZipArchive archive, ReadEntry entry)
         {
-            using (StreamReader reader = new StreamReader(archive.n4D2C(entry), Encoding.UTF8))
+            using (StreamReader reader = new StreamReader(archive.GetInputStream(entry), Encoding.UTF8))
                 return reader.ReadToEnd();
         }
     }
