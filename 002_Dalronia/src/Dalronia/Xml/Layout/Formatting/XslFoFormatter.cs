@@ -48,6 +48,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using Bounds = Dalronia.Text.CharacterGroup;
 	using FontFamilyList = Dalronia.Fonts.FontStack;
 	using BreakOverride = Dalronia.Text.Unicode.BreakOverride;
+	using Alignment2 = Dalronia.Formatting.Contents.ContentLayout;
     internal partial class XslFoFormatter : ContentLayoutBase
     {
         private const int LengthType = -1;
@@ -1713,7 +1714,7 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 // Lists are laid out as a one-section, two-column table, with the label and body
                 // as cells.
-                table.BeginSection(Alignment2.Body);
+                table.SwitchPart(Alignment2.Body);
                 foreach (var child in element.SourceNode.Children)
                 {
                     if (child.Name.LocalName.Code == 3099)
@@ -1730,9 +1731,9 @@ namespace Dalronia.Xml.Layout.Formatting
             var omitHeader = element.SourceNode.Attributes[Names2.TableOmitHeaderAtBreak];
             var omitFooter = element.SourceNode.Attributes[Names2.TableOmitFooterAtBreak];
 
-            var headerAlignment = Alignment2.Header;
+            var headerAlignment = Alignment2.Head;
 
-            var footerAlignment = Alignment2.Footer;
+            var footerAlignment = Alignment2.Foot;
 
             // When omit-at-break is set, the header or footer is laid out as body, so it is not
             // repeated on continuation pages.
@@ -1831,7 +1832,7 @@ namespace Dalronia.Xml.Layout.Formatting
         {
             var sectionElement = new ContentElement(section, this, parent, null, (ContentKind)(-1), ContentState.Open);
 
-            table.BeginSection(alignment);
+            table.SwitchPart(alignment);
             var newRow = true;
             foreach (var child in section.Children)
             {
