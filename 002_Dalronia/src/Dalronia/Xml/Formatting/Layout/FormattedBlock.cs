@@ -701,7 +701,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			table.Width = node.Attributes[ Schema.Width ] as LengthAttribute;
 			if( table.Width != null )
 			{
-				table.Width = table.Width.ToLinearForm( this, null, false );
+				table.Width = table.Width.DistributeLength( this, null, false );
 			}
 
 			AttributeValue layout = node.Attributes[ Schema.TableLayout ];
@@ -892,7 +892,7 @@ namespace Dalronia.Xml.Formatting.Layout
 								LengthAttribute cellWidth = cellContent.SourceNode.Attributes.Get( 868 ) as LengthAttribute;
 								if( ( cellWidth != null ) )
 								{
-									data.Width = cellWidth.ToLinearForm( this, null, false );
+									data.Width = cellWidth.DistributeLength( this, null, false );
 								}
 
 								// Свойства выравнивания по вертикали
@@ -975,7 +975,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			LengthAttribute columnWidth = column.Attributes.Get( 868 ) as LengthAttribute;
 			if( columnWidth != null )
 			{
-				width = columnWidth.ToLinearForm( this, null, true );
+				width = columnWidth.DistributeLength( this, null, true );
 			}
 
 			if( columnIndex + i > table.Columns )
@@ -1017,7 +1017,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			LengthAttribute groupWidth = group.Attributes.Get( 868 ) as LengthAttribute;
 			if( groupWidth != null )
 			{
-				groupWidth = groupWidth.ToLinearForm( this, null, true );
+				groupWidth = groupWidth.DistributeLength( this, null, true );
 			}
 
 			int first = columnIndex;
