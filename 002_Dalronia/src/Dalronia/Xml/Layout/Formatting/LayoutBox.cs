@@ -671,30 +671,30 @@ namespace Dalronia.Xml.Layout.Formatting
 			switch (this.Style.Type)
 			{
 				case Dalronia.Formatting.Layout.ContentKind.Container:
-					this.Align = alignment = Dalronia.Formatting.Alignment.CreateStacked(this, parentAlignment, formatter.Options.Properties, line);
+					this.Align = alignment = Dalronia.Formatting.Alignment.CreateStacked(this, parentAlignment, formatter.Options.DocumentReader, line);
 					double height = this.Offsets.BorderBox[this.Parent.Edges.Before] - this.MeasureSide(this.Parent.Edges.Before);
 
 					alignment.AboveMax = alignment.StartExtent = this.Offsets.BorderBox[this.Parent.Edges.Before];
 					alignment.BelowMax = alignment.EndExtent = this.Offsets.BorderBox[this.Parent.Edges.After];
-					Dalronia.Formatting.Alignment.ApplyAttributeOffset(this, this.Content2, alignment, parentAlignment, alignment.AboveMax, alignment.BelowMax, height, true, formatter.Options.Properties);
+					Dalronia.Formatting.Alignment.ApplyAttributeOffset(this, this.Content2, alignment, parentAlignment, alignment.AboveMax, alignment.BelowMax, height, true, formatter.Options.DocumentReader);
 
 					parentAlignment.ExtendFromAnchor(alignment, alignment.AboveMax, alignment.BelowMax);
 
 					break;
 				case Dalronia.Formatting.Layout.ContentKind.Image:
-					this.Align = alignment = Dalronia.Formatting.Alignment.CreateAligned(this, parentAlignment, formatter.Options.Properties, line);
+					this.Align = alignment = Dalronia.Formatting.Alignment.CreateAligned(this, parentAlignment, formatter.Options.DocumentReader, line);
 					double gap = formatter.GetLineGapRatio(this.Content2.FindFont(line)) * this.Content2.Length;
 
 					alignment.AboveMax = alignment.StartExtent = (this.Offsets.BorderBox[this.Parent.Edges.Before]) + (gap * formatter.AltitudeFactor);
 					alignment.BelowMax = alignment.EndExtent = (this.Offsets.BorderBox[this.Parent.Edges.After]) + (gap * formatter.DepthFactor);
 
-					Dalronia.Formatting.Alignment.ApplyAttributeOffset(this, this.Content2, alignment, parentAlignment, alignment.AboveMax, alignment.BelowMax, System.Double.NaN, true, formatter.Options.Properties);
+					Dalronia.Formatting.Alignment.ApplyAttributeOffset(this, this.Content2, alignment, parentAlignment, alignment.AboveMax, alignment.BelowMax, System.Double.NaN, true, formatter.Options.DocumentReader);
 					parentAlignment.ExtendFromAnchor(alignment, alignment.AboveMax, alignment.BelowMax);
 
 					break;
 				case Dalronia.Formatting.Layout.ContentKind.Group:
 				case Dalronia.Formatting.Layout.ContentKind.Tab:
-					this.Align = alignment = Dalronia.Formatting.Alignment.CreateFromContent(this, parentAlignment, formatter.Options.Properties, line);
+					this.Align = alignment = Dalronia.Formatting.Alignment.CreateFromContent(this, parentAlignment, formatter.Options.DocumentReader, line);
 
 					if (this.Content2.SourceNode != null)
 					{
@@ -739,7 +739,7 @@ namespace Dalronia.Xml.Layout.Formatting
 						child.OnBeginRender(alignment, line);
 					}
 
-					Dalronia.Formatting.Alignment.ApplyAttributeOffset(this, this.Content2, alignment, parentAlignment, alignment.AboveMax, alignment.BelowMax, System.Double.NaN, false, formatter.Options.Properties);
+					Dalronia.Formatting.Alignment.ApplyAttributeOffset(this, this.Content2, alignment, parentAlignment, alignment.AboveMax, alignment.BelowMax, System.Double.NaN, false, formatter.Options.DocumentReader);
 
 					parentAlignment.ExtendFromAnchor(alignment, alignment.AboveMax, alignment.BelowMax);
 
@@ -1126,7 +1126,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				AttributeNames2 names = this.Vocabulary;
 				KeepTogetherAttribute.ApplyKeepRules(this.Content2, null, null, names.KeepTogetherWithinLine, names.KeepTogetherWithinColumn, names.KeepTogetherWithinPage, names.KeepTogether, ref spec);
 
-				AttributeValue attribute = this.Options.Options.Properties.PageBreakInside.GetEffectiveValue(this.Content2);
+				AttributeValue attribute = this.Options.Options.DocumentReader.PageBreakInside.GetEffectiveValue(this.Content2);
 
 				if (attribute != null)
 				{
