@@ -9,6 +9,7 @@ using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 
 namespace Dalronia.Document.Styling {
 	using NameIds = Dalronia.Components.ComponentGroup;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
 	internal class ListStyleReader {
 		#region Fields
 		#region Private
@@ -172,7 +173,7 @@ namespace Dalronia.Document.Styling {
 				return (SortKind)element.Attributes[settings.NumberFormat].Type;
 			}
 
-			int type = element.Attributes[settings.NumberFormat] == null ? 0 : (int)((LengthValue)element.Attributes[settings.NumberFormat]).Kind;
+			int type = element.Attributes[settings.NumberFormat] == null ? 0 : (int)((LengthValue)element.Attributes[settings.NumberFormat]).Number;
 			switch(type) {
 				case 1: return SortKind.UpperRoman;
 				case 2: return SortKind.LowerRoman;

@@ -30,12 +30,12 @@ namespace Dalronia.Document.Styling
             // If the font path is missing, that font is left as it is.
             if (node != null)
             {
-                d.MajorFont.FontFamily = node.Attributes[names.Typeface].ToString();
+                d.MajorFont.Typeface = node.Attributes[names.Typeface].ToString();
             }
             node = theme.SelectSingleNode(new QualifiedName[] { names.ThemeElements, names.FontScheme, names.MinorFont, names.Latin });
             if (node != null)
             {
-                d.MinorFont.FontFamily = node.Attributes[names.Typeface].ToString();
+                d.MinorFont.Typeface = node.Attributes[names.Typeface].ToString();
             }
             // fill color table
             node = theme.SelectSingleNode(new QualifiedName[] { names.ThemeElements, names.ColorScheme });
@@ -78,7 +78,7 @@ namespace Dalronia.Document.Styling
                         switch (t.NameId)
                         {
                             case 3944:
-                                attr = names.SrgbColor.GetAttribute(t);
+                                attr = names.SrgbColor.GetEffectiveValue(t);
                                 // Only an attribute of type -4 is cast to ColorAttribute; any
                                 // other type leaves color null and the search goes on.
                                 if (attr.Type == -4)
@@ -87,7 +87,7 @@ namespace Dalronia.Document.Styling
                                 }
                                 break;
                             case 3975:
-                                attr = names.SystemColor.GetAttribute(t);
+                                attr = names.SystemColor.GetEffectiveValue(t);
                                 if (attr.Type == -4)
                                 {
                                     color = ((ColorAttribute)attr).Color;
