@@ -1228,7 +1228,7 @@ namespace Dalronia.Document.Styling
 			// source text, instead of attaching the label element.
 			if (definition.TemplateIndex != -1)
 			{
-				string text = m_Formatter.GetSourceText(row.SourceNode);
+				string text = m_Formatter.GetElementText(row.SourceNode);
 				for (int i = 0; i < text.Length; i++)
 				{
 					IXmlNode template = m_Formatter.listBuilder.ListElements[definition.TemplateIndex];
