@@ -224,7 +224,7 @@ namespace Dalronia.Diagrams.Shapes
             string id = ((object)inlineTag.Attributes.Get(285215287)).ToString();
             if (id != null)
             {
-                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[id].GetTargetPart().XmlContent);
+                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.Context).Relationships[id].GetTargetPart().XmlContent);
                 if (node != null)
                 {
                     Dalronia.Charting.Radial.LayoutBuilder.Process(node, m_drawingTemplate.Parent as Dalronia.Layout.Formatting.ContentFormatter, Destination);
@@ -241,7 +241,7 @@ namespace Dalronia.Diagrams.Shapes
             string id = ((object)anchorTag.Attributes.Get(285214280)).ToString();
             if (id != null)
             {
-                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[id].GetTargetPart().XmlContent);
+                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.Context).Relationships[id].GetTargetPart().XmlContent);
                 DocNode hlinkClickTag = null;
                 if (node != null)
                 {
@@ -268,7 +268,7 @@ namespace Dalronia.Diagrams.Shapes
             string id = ((object)anchorTag.Attributes.Get(285214280)).ToString();
             if (id != null)
             {
-                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[id].GetTargetPart().XmlContent);
+                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.Context).Relationships[id].GetTargetPart().XmlContent);
                 DocNode hlinkClickTag = null;
                 if (node != null)
                 {
@@ -277,7 +277,7 @@ namespace Dalronia.Diagrams.Shapes
                 string r = PresentationHelpers.ReadFontFace(hlinkClickTag);
                 if (r != null)
                 {
-                    DocNode slideNode = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[r].GetTargetPart().XmlContent);
+                    DocNode slideNode = (DocNode)(((Dalronia.Packaging.PackagePart)reader.Context).Relationships[r].GetTargetPart().XmlContent);
                     DocNode aTag = null;
                     if (slideNode != null)
                     {
@@ -315,7 +315,7 @@ namespace Dalronia.Diagrams.Shapes
                                 layout2.RootSlide = data;
                                 layout2.Formatter.SetBounds(new BoundingBox(m_drawingTemplate.Dest.BBox.Left, m_drawingTemplate.Dest.BBox.Bottom,
                                     m_drawingTemplate.Dest.BBox.Right, m_drawingTemplate.Dest.BBox.Top));
-                                Dalronia.PresentationExport.Document2 slide = new Dalronia.PresentationExport.Document2(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[r].GetTargetPart(), layout2);
+                                Dalronia.PresentationExport.Document2 slide = new Dalronia.PresentationExport.Document2(((Dalronia.Packaging.PackagePart)reader.Context).Relationships[r].GetTargetPart(), layout2);
 
                                 Dalronia.PresentationExport.PageItem gt = new Dalronia.PresentationExport.PageItem(layout2,
                                     new BoundingBox(m_drawingTemplate.Dest.BBox.Left, m_drawingTemplate.Dest.BBox.Bottom,
@@ -350,7 +350,7 @@ namespace Dalronia.Diagrams.Shapes
 
             if (id != null)
             {
-                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[id].GetTargetPart().XmlContent);
+                DocNode node = (DocNode)(((Dalronia.Packaging.PackagePart)reader.Context).Relationships[id].GetTargetPart().XmlContent);
                 Dictionary<string, Dalronia.Xml.IXmlNode> stopsDictionary = new Dictionary<string, Dalronia.Xml.IXmlNode>();
                 Dictionary<string, Dalronia.Xml.IXmlNode> cxnDictionary = new Dictionary<string, Dalronia.Xml.IXmlNode>();
                 Dictionary<string, Dalronia.Xml.IXmlNode> shapeDictionary = new Dictionary<string, Dalronia.Xml.IXmlNode>();
@@ -418,7 +418,7 @@ namespace Dalronia.Diagrams.Shapes
                 if (layoutId != null)
                 {
                     Rotation hlinkForChoose = null;
-                    DocNode nodeB = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[layoutId].GetTargetPart().XmlContent);
+                    DocNode nodeB = (DocNode)(((Dalronia.Packaging.PackagePart)reader.Context).Relationships[layoutId].GetTargetPart().XmlContent);
                     DocNode spTag = nodeB.FindChild(436210580);
                     DocNode conditionTag = spTag.FindChild(436208459);
 
@@ -577,7 +577,7 @@ namespace Dalronia.Diagrams.Shapes
                     m_shared = linearGradientInfo;
                     if (styleId != null)
                     {
-                        DocNode styleNode = (DocNode)(((Dalronia.Packaging.PackagePart)reader.UserData).Relationships[styleId].GetTargetPart().XmlContent);
+                        DocNode styleNode = (DocNode)(((Dalronia.Packaging.PackagePart)reader.Context).Relationships[styleId].GetTargetPart().XmlContent);
                         var gradientLst = new Dictionary<string, DocNode>();
                         foreach (Dalronia.Xml.IXmlNode entry in styleNode.Children)
                         {
