@@ -62,6 +62,12 @@ namespace Dalronia.Formatting
         public static readonly BorderStyle HeavyDashDotDot = new HeavyDashDotDotStyle();
         public static readonly BorderStyle ScaledDouble = new ScaledDoubleStyle();
         public static readonly BorderStyle Thick = new ThickStyle();
+        // The Word border reader's names for styles that stand above under their own names.
+        public static readonly BorderStyle Dot = Dotted;
+        public static readonly BorderStyle DashDot = DotDash;
+        public static readonly BorderStyle DashDotDot = DotDotDash;
+        public static readonly BorderStyle Emboss = ThreeDEmboss;
+        public static readonly BorderStyle Engrave = ThreeDEngrave;
 
 		/// <summary>
 		/// Numeric codes kept separate from SortOrder. The two sets of values do not match.

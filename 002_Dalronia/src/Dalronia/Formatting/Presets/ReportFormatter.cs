@@ -49,6 +49,7 @@ namespace Dalronia.Formatting.Presets {
 	using FontFace = Dalronia.Formatting.Uris.FontAttribute;
 	using Vector = Dalronia.Formatting.EdgeValues;
 	using IImageDataSource = Dalronia.Formatting.CustomXml.CustomXmlReader;
+	using ColorValueAttribute = Dalronia.Xml.Attributes.ColorAttribute;
     public class ReportFormatter : ContentFormatter {
         private readonly ComponentGroup formatNames;
         internal DecorationNode.LayoutBuilder styleSheet;
