@@ -50,6 +50,7 @@ namespace Dalronia.Formatting.Presets {
 	using Vector = Dalronia.Formatting.EdgeValues;
 	using IImageDataSource = Dalronia.Formatting.CustomXml.CustomXmlReader;
 	using ColorValueAttribute = Dalronia.Xml.Attributes.ColorAttribute;
+	using FieldResult = Dalronia.Formatting.Fields.FieldResult;
     public class ReportFormatter : ContentFormatter {
         private readonly ComponentGroup formatNames;
         internal DecorationNode.LayoutBuilder styleSheet;
