@@ -3107,7 +3107,7 @@ namespace Dalronia.Formatting.Presets {
 
             foreach
                 (KeyValuePair<AttributeFactory, NodeAttribute> attribute in node.Attributes) {
-                switch (attribute.Key.Code) {
+                switch (attribute.Key.Id) {
                     case 4318:
                         top.Color = ((ColorValueAttribute)attribute.Value).Color;
                         break;
@@ -3594,12 +3594,12 @@ namespace Dalronia.Formatting.Presets {
                 // The cache is sized to the combined length of both lists. A character that
                 // appears twice still occupies one entry.
                 breakRules
-                    = new Cache<Boolean>(settings.NoBreakBefore.Length + settings.NoBreakAfter.Length);
+                    = new Cache<Boolean>(settings.CanNotStartLine.Length + settings.CanNotEndLine.Length);
 
-                foreach (Char c in settings.NoBreakBefore) {
+                foreach (Char c in settings.CanNotStartLine) {
                     breakRules.Set(c, false);
                 }
-                foreach (Char c in settings.NoBreakAfter) {
+                foreach (Char c in settings.CanNotEndLine) {
                     breakRules.Set(c, true);
                 }
             }
