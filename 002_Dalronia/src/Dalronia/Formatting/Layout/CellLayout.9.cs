@@ -22,6 +22,7 @@ namespace Dalronia.Formatting.Layout {
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	using IResourceSet = Dalronia.Publisher.Rendering.LayerKey;
+	using FillMode2 = Dalronia.Xml.Styles.BackgroundRepeatMode;
   /// <summary>
   /// Represents an universal printing stage.
   /// </summary>
@@ -121,7 +122,7 @@ namespace Dalronia.Formatting.Layout {
                     heightOpt = coef * bmpFormat.DefaultValue.Height;
                   }
                   // adjust image size if stretched in width
-                  if (item.n2FEF && item.n2FD3 == FillMode2.n25DD) {
+                  if (item.n2FEF && item.n2FD3 == FillMode2.Round) {
                     // The tile shrinks so a whole number of tiles covers the area. For an area of
                     // 100 and a width of 30, count is 3, 90 < 100, so count becomes 4 and the
                     // width becomes 25. An exact fit is left unchanged.
@@ -132,7 +133,7 @@ namespace Dalronia.Formatting.Layout {
                     }
                   }
                   // adjust image size if stretched in height
-                  if (item.n2FEF && item.n2FD6 == FillMode2.n25DD) {
+                  if (item.n2FEF && item.n2FD6 == FillMode2.Round) {
                     // This is the same whole-tile rounding as the width, applied to the height.
                     var count = (int)(area.Height / heightOpt);
                     if (count * heightOpt < area.Height) {
@@ -160,7 +161,7 @@ namespace Dalronia.Formatting.Layout {
                   sourceArea[Span.Top] = sourceArea[Span.Top] - shiftY;
                   sourceArea[Span.Bottom] = heightOpt - sourceArea[Span.Top];
                   // if the target image filled as is, simply draw it
-                  if ((item.n2FD3 == FillMode2.n2FE6 && item.n2FD6 == FillMode2.n2FE6)
+                  if ((item.n2FD3 == FillMode2.NoRepeat && item.n2FD6 == FillMode2.NoRepeat)
                     || (item.n2FD3 == 0 && item.n2FD6 == 0)) {
                     // draw the image itself
                     Canvas.Source.DrawSubContext(bmpFormat.Source, sourceArea.GetBoundingBox(location, Span));
@@ -205,13 +206,13 @@ namespace Dalronia.Formatting.Layout {
         // leave as is
         default: return;
         // realign by padding
-        case FillMode2.n2FE6:
+        case FillMode2.NoRepeat:
           // Both edges are capped by the source, so the fill never extends past the image bounds.
           target[side] = Math.Min(source[side], target[side]);
           target[opposite] = Math.Min(source[opposite], target[opposite]);
           break;
         // approach the center by whole image count
-        case FillMode2.n0B59:
+        case FillMode2.Space:
           // The ratio tells how many source lengths fit into the target on this axis.
           var ratio = target.GetValue(side) / source.GetValue(side);
           if (ratio >= 1d) {
@@ -231,7 +232,7 @@ namespace Dalronia.Formatting.Layout {
           }
           break;
         // stretch
-        case FillMode2.n25DD:
+        case FillMode2.Round:
           // Stretch was already handled by the tile-count rounding in PaintBackground.
           break;
       }

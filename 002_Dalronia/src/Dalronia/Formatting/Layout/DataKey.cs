@@ -2,6 +2,7 @@ namespace Dalronia.Formatting.Layout {
 	using LayoutContent = Dalronia.Formatting.EdgeValues;
 	using Coordinate = Dalronia.Formatting.LengthConstraint;
 	using RangeUtil = Dalronia.TextData;
+	using FillMode2 = Dalronia.Xml.Styles.BackgroundRepeatMode;
     using System;
     using System.Collections.Generic;
     using Dalronia.Publisher;
@@ -60,7 +61,7 @@ namespace Dalronia.Formatting.Layout {
         /// </summary>
         internal static readonly Key<SideMap<Interval>> ChildNodes = new Key<SideMap<Interval>>(ElementProperty.
             TextAlignment, true, false);
-        public static readonly Key<FillMode2> Mode = new Key<FillMode2>(ElementProperty.Mode,
+        internal static readonly Key<FillMode2> Mode = new Key<FillMode2>(ElementProperty.Mode,
             false, false);
         public static readonly Key<Dalronia.Text.TextBuffer> TextStyle = new Key<Dalronia.Text.TextBuffer>(ElementProperty.TextStyle,
             true, false);
