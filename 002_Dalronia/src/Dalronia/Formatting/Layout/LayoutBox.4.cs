@@ -103,7 +103,7 @@ namespace Dalronia.Formatting.Layout {
                 }
 
                 // Подгоняем размер так, чтобы уложилось целое число повторов.
-                if (layer.AllowRescale && layer.RepeatX == Dalronia.Xml.Css.BackgroundRepeat.Round) {
+                if (layer.AllowRescale && layer.RepeatX == Dalronia.Xml.Styles.BackgroundRepeatMode.Round) {
                     // Round repeat: if the padding box is not an exact multiple of the tile, add
                     // one more tile and shrink the width so a whole number fits. Example: a 100
                     // wide padding box with 30 wide tiles gives count 3, 90 < 100, so count
@@ -115,7 +115,7 @@ namespace Dalronia.Formatting.Layout {
                         width = paddingRect.Width / count;
                     }
                 }
-                if (layer.AllowRescale && layer.RepeatY == Dalronia.Xml.Css.BackgroundRepeat.Round) {
+                if (layer.AllowRescale && layer.RepeatY == Dalronia.Xml.Styles.BackgroundRepeatMode.Round) {
                     // Same rounding as the horizontal case, applied to the height against the
                     // padding box height.
                     int count = (int)(paddingRect.Height / height);
@@ -152,8 +152,8 @@ namespace Dalronia.Formatting.Layout {
 
                 // A single draw is used when both axes are NoRepeat or both repeat values are 0.
                 // Every other combination is filled with a tiling pattern over the area.
-                if (layer.RepeatX == Dalronia.Xml.Css.BackgroundRepeat.NoRepeat &&
-                    layer.RepeatY == Dalronia.Xml.Css.BackgroundRepeat.NoRepeat ||
+                if (layer.RepeatX == Dalronia.Xml.Styles.BackgroundRepeatMode.NoRepeat &&
+                    layer.RepeatY == Dalronia.Xml.Styles.BackgroundRepeatMode.NoRepeat ||
                     layer.RepeatX == 0 && layer.RepeatY == 0) {
                     Publisher.Dest.DrawCanvasLayers(page.Dest, imageSides.ToRectangle(location, Edges));
                 } else {
@@ -183,17 +183,17 @@ namespace Dalronia.Formatting.Layout {
         }
 
         private void ApplyRepeatMode(
-            Dalronia.Xml.Css.BackgroundRepeat mode, ArrangeRequest area, ArrangeRequest image, Side side) {
+            Dalronia.Xml.Styles.BackgroundRepeatMode mode, ArrangeRequest area, ArrangeRequest image, Side side) {
             Side opposite = Measure.Opposite(side);
             switch (mode) {
                 // NoRepeat limits the area along this axis to the image's own sides, so the
                 // pattern fills a single tile.
-                case Dalronia.Xml.Css.BackgroundRepeat.NoRepeat: {
+                case Dalronia.Xml.Styles.BackgroundRepeatMode.NoRepeat: {
                     area[side] = Math.Min(image[side], area[side]);
                     area[opposite] = Math.Min(image[opposite], area[opposite]);
                     return;
                 }
-                case Dalronia.Xml.Css.BackgroundRepeat.Space: {
+                case Dalronia.Xml.Styles.BackgroundRepeatMode.Space: {
                     // Space mode: when at least one tile fits, the spacing is spread evenly. The
                     // extent is stretched by ratio over its whole part. Example: area 100, tile 30
                     // gives ratio 3.33 and an extent of 30*3.33/3 = 33.3.
