@@ -23,6 +23,7 @@ namespace Dalronia.Formatting.Layout {
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	using IResourceSet = Dalronia.Publisher.Rendering.LayerKey;
 	using FillMode2 = Dalronia.Xml.Styles.BackgroundRepeatMode;
+	using ClipMode = Dalronia.Xml.Css.Region2;
   /// <summary>
   /// Represents an universal printing stage.
   /// </summary>
@@ -82,7 +83,7 @@ namespace Dalronia.Formatting.Layout {
                   // no clip was pushed, so nothing is restored.
                   switch (item.Clip) {
                     // intersect with the content
-                    case ClipMode.n2FEC:
+                    case ClipMode.Border:
                       clipBegin = Canvas.Source.SaveState();
                       Canvas.Source.AddRectangle(Extents.BaseValues.GetBoundingBox(location, Span));
                       Canvas.Source.IntersectClip();
