@@ -914,7 +914,7 @@ public class PendingEntry
 					// back to the font's underline thickness scaled to the font size.
 					if (!(topWidth > 0))
 					{
-						topWidth = topStyle.GetWidth(fontSize * font.UnderlineThickness / font.UnitsPerEm);
+						topWidth = topStyle.InflateWidth(fontSize * font.UnderlineThickness / font.UnitsPerEm);
 					}
 
 					// Font units are scaled to the font size. For example, a size of 12, a
@@ -946,7 +946,7 @@ public class PendingEntry
 
 					if (!(leftWidth > 0))
 					{
-						leftWidth = leftStyle.GetWidth(fontSize * font.UnderlineThickness / font.UnitsPerEm);
+						leftWidth = leftStyle.InflateWidth(fontSize * font.UnderlineThickness / font.UnitsPerEm);
 					}
 
 					// Half the x-height. For example, a size of 10, an x-height of 500 and 1000
@@ -976,7 +976,7 @@ public class PendingEntry
 
 				    if (!(bottomWidth > 0))
 					{
-					    bottomWidth = bottomStyle.GetWidth(fontSize * font.UnderlineThickness / font.UnitsPerEm);
+					    bottomWidth = bottomStyle.InflateWidth(fontSize * font.UnderlineThickness / font.UnitsPerEm);
 					}
 					bottomOffset = fontSize * font.CapHeight / font.UnitsPerEm;
 
