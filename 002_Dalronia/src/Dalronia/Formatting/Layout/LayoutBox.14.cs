@@ -45,7 +45,7 @@ namespace Dalronia.Formatting.Layout
 				// contexts reuse it.
 				if (cn == null) box.TrailingBorder = cn = box.CreateSpacing();
 				Parent = cn;
-                Marker = Layout.Direction.Create(0, box.Edges.Mode);
+                Marker = Dalronia.Formatting.Layout.Direction.Create(0, box.Edges.Mode);
 				Scale = box.GetData<double>(DataKeys.n9CBE, 1);
 			}
 
@@ -245,15 +245,15 @@ namespace Dalronia.Formatting.Layout
 						// A width of zero, negative or NaN falls back to a width derived from the
 						// font size scaled by the ratio n20C0/n20C7. The same rule applies to the
 						// right and bottom rules.
-						topWidth=topStyle.InflateWidth(fontSize*font.n20C0/font.n20C7);
+						topWidth=topStyle.InflateWidth(fontSize*font.UnderlineThickness/font.UnitsPerEm);
 					}
 					// Weight 700 is bold in the usual font-weight scale. Here the top rule is made
 					// thinner: a width of 3.5 becomes 2.
-					if(font.n20D0==700)
+					if(font.Weight==700)
 					{
 						topWidth=topWidth/1.75;
 					}
-					topOffset=(fontSize*font.n20BF/font.n20C7);
+					topOffset=(fontSize*font.UnderlinePosition/font.UnitsPerEm);
 					topColor=style.TopColor??layout.Publisher.Dest.n4D69.n47BA;
 					if(style.TopFlexible)
 					{
@@ -268,9 +268,9 @@ namespace Dalronia.Formatting.Layout
 					rightWidth=style.RightWidth;
 					if(!(rightWidth>0))
 					{
-						rightWidth=rightStyle.InflateWidth(fontSize*font.n20C0/font.n20C7);
+						rightWidth=rightStyle.InflateWidth(fontSize*font.UnderlineThickness/font.UnitsPerEm);
 					}
-					rightOffset=(fontSize*(font.XHeight)/(2.0*font.n20C7));
+					rightOffset=(fontSize*(font.XHeight)/(2.0*font.UnitsPerEm));
 					rightColor=style.RightColor??layout.Publisher.Dest.n4D69.n47BA;
 					if(style.RightFlexible)
 					{
@@ -283,9 +283,9 @@ namespace Dalronia.Formatting.Layout
 					bottomWidth=style.BottomWidth;
 					if(!(bottomWidth>0))
 					{
-						bottomWidth=bottomStyle.InflateWidth(fontSize*font.n20C0/font.n20C7);
+						bottomWidth=bottomStyle.InflateWidth(fontSize*font.UnderlineThickness/font.UnitsPerEm);
 					}
-					bottomOffset=(fontSize*(font.CapHeight)/(font.n20C7));
+					bottomOffset=(fontSize*(font.CapHeight)/(font.UnitsPerEm));
 					bottomColor=style.BottomColor??layout.Publisher.Dest.n4D69.n47BA;
 					// When BottomHidden is true, the whole bottom line is drawn here; otherwise
 					// PaintSegment draws it in pieces.
