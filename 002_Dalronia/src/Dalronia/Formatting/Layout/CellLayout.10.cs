@@ -922,7 +922,7 @@ public class PendingEntry
 					topOffset = fontSize * font.UnderlinePosition / font.UnitsPerEm;
 
 					topColor = style.TopColor
-					    ?? layout.Canvas.Source.Properties.Color;
+					    ?? layout.Canvas.Source.State.FillColor;
 
 					if (style.TopJoins)
 					{
@@ -953,7 +953,7 @@ public class PendingEntry
 					// units per em give 2.5.
 					leftOffset = fontSize * font.XHeight / (2 * font.UnitsPerEm);
 
-					leftColor = style.LeftColor ?? layout.Canvas.Source.Properties.Color;
+					leftColor = style.LeftColor ?? layout.Canvas.Source.State.FillColor;
 
 					if (style.LeftJoins)
 					{
@@ -981,7 +981,7 @@ public class PendingEntry
 					bottomOffset = fontSize * font.CapHeight / font.UnitsPerEm;
 
 					bottomColor = style.BottomColor
-					    ?? layout.Canvas.Source.Properties.Color;
+					    ?? layout.Canvas.Source.State.FillColor;
 
 					if (style.SuppressBottom)
 					{

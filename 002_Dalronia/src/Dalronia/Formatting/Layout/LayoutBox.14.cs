@@ -243,7 +243,7 @@ namespace Dalronia.Formatting.Layout
 					if(!(topWidth>0))
 					{
 						// A width of zero, negative or NaN falls back to a width derived from the
-						// font size scaled by the ratio n20C0/n20C7. The same rule applies to the
+						// font size scaled by the ratio UnderlineThickness/UnitsPerEm. The same rule applies to the
 						// right and bottom rules.
 						topWidth=topStyle.InflateWidth(fontSize*font.UnderlineThickness/font.UnitsPerEm);
 					}
