@@ -23,6 +23,7 @@ namespace Dalronia.Formatting.Layout
 	using WidthMode = Dalronia.Formatting.FormatOption;
 	using RangeItem = Dalronia.Interval;
 	using SplitPoint = Dalronia.Formatting.Layout.SplitRequest;
+	using Unicode = Dalronia.Text.Unicode;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         private const TextOptions LabelResetMask = (TextOptions)0x78;
