@@ -914,7 +914,7 @@ public class PendingEntry
 					// back to the font's underline thickness scaled to the font size.
 					if (!(topWidth > 0))
 					{
-						topWidth = topStyle.GetWidth(fontSize * font.UnderlineThickness / font.UnitsPerEm);
+						topWidth = topStyle.InflateWidth(fontSize * font.UnderlineThickness / font.UnitsPerEm);
 					}
 
 					// Font units are scaled to the font size. For example, a size of 12, a
@@ -922,7 +922,7 @@ public class PendingEntry
 					topOffset = fontSize * font.UnderlinePosition / font.UnitsPerEm;
 
 					topColor = style.TopColor
-					    ?? layout.Canvas.Source.Properties.Color;
+					    ?? layout.Canvas.Source.State.FillColor;
 
 					if (style.TopJoins)
 					{
@@ -946,14 +946,14 @@ public class PendingEntry
 
 					if (!(leftWidth > 0))
 					{
-						leftWidth = leftStyle.GetWidth(fontSize * font.UnderlineThickness / font.UnitsPerEm);
+						leftWidth = leftStyle.InflateWidth(fontSize * font.UnderlineThickness / font.UnitsPerEm);
 					}
 
 					// Half the x-height. For example, a size of 10, an x-height of 500 and 1000
 					// units per em give 2.5.
 					leftOffset = fontSize * font.XHeight / (2 * font.UnitsPerEm);
 
-					leftColor = style.LeftColor ?? layout.Canvas.Source.Properties.Color;
+					leftColor = style.LeftColor ?? layout.Canvas.Source.State.FillColor;
 
 					if (style.LeftJoins)
 					{
@@ -976,12 +976,12 @@ public class PendingEntry
 
 				    if (!(bottomWidth > 0))
 					{
-					    bottomWidth = bottomStyle.GetWidth(fontSize * font.UnderlineThickness / font.UnitsPerEm);
+					    bottomWidth = bottomStyle.InflateWidth(fontSize * font.UnderlineThickness / font.UnitsPerEm);
 					}
 					bottomOffset = fontSize * font.CapHeight / font.UnitsPerEm;
 
 					bottomColor = style.BottomColor
-					    ?? layout.Canvas.Source.Properties.Color;
+					    ?? layout.Canvas.Source.State.FillColor;
 
 					if (style.SuppressBottom)
 					{
