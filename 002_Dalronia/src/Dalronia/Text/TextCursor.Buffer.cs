@@ -156,6 +156,94 @@ namespace Dalronia.Text
             }
         }
 
+        /// <summary>
+        /// The buffer twin of TextLine.SetValues: value over the elements after start up to and
+        /// including end in the run list with the GrowFlags bit (16 word spacing, 32 letter spacing,
+        /// 128 horizontal scale). The list is built anew, an entry where the value changes, the
+        /// elements' bits with it; start and end then count their index into it anew.
+        /// </summary>
+        internal static void SetBufferValues(int bit, double value, TextCursor start, TextCursor end, double initial)
+        {
+            TextBuffer buffer = start.buffer;
+            int count = buffer.Elements.Count;
+            if (count == 0)
+            {
+                return;
+            }
+            GrowableList<double> list = bit == 16 ? buffer.Descents : bit == 32 ? buffer.Leadings : buffer.Spacings;
+            double[] values = new double[count];
+            double current = initial;
+            int entry = -1;
+            for (int i = 0; i < count; i++)
+            {
+                if (list != null && (buffer.Elements.Items[i].GrowFlags & bit) != 0 && entry + 1 < list.Count)
+                {
+                    current = list.Items[++entry];
+                }
+                values[i] = current;
+            }
+            int index = start.index;
+            while (index != end.index && (index = buffer.Elements.NextIndex(index)) != -1)
+            {
+                values[index] = value;
+            }
+            GrowableList<double> rebuilt = new GrowableList<double>();
+            for (int i = 0; i < count; i++)
+            {
+                if (i == 0 || values[i] != values[i - 1])
+                {
+                    rebuilt.Add(values[i]);
+                    buffer.Elements.Items[i].GrowFlags |= bit;
+                }
+                else
+                {
+                    buffer.Elements.Items[i].GrowFlags &= ~bit;
+                }
+            }
+            if (bit == 16)
+            {
+                buffer.Descents = rebuilt;
+            }
+            else if (bit == 32)
+            {
+                buffer.Leadings = rebuilt;
+            }
+            else
+            {
+                buffer.Spacings = rebuilt;
+            }
+            start.RecountBufferIndex(bit);
+            end.RecountBufferIndex(bit);
+        }
+
+        /// <summary>
+        /// The index of the entry in force at the cursor in the list with the GrowFlags bit: one
+        /// less than the elements up to the cursor that carry the bit (-2 before the first).
+        /// </summary>
+        private void RecountBufferIndex(int bit)
+        {
+            int at = -2;
+            for (int i = 0; i <= index && i < buffer.Elements.Count; i++)
+            {
+                if ((buffer.Elements.Items[i].GrowFlags & bit) != 0)
+                {
+                    at = at < 0 ? 0 : at + 1;
+                }
+            }
+            if (bit == 16)
+            {
+                descentIndex = at;
+            }
+            else if (bit == 32)
+            {
+                leadingIndex = at;
+            }
+            else
+            {
+                spacingIndex = at;
+            }
+        }
+
         private static void Read(GrowableList<double> list, int at, ref double value)
         {
             if (list != null && at >= 0)

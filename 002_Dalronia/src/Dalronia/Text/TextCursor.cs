@@ -133,10 +133,16 @@ namespace Dalronia.Text
         }
 
         /// <summary>
-        /// The word spacing of the runs after start up to and including end.
+        /// The word spacing of the runs after start up to and including end (of a TextBuffer's
+        /// elements for a buffer cursor, TextCursor.Buffer.cs).
         /// </summary>
         public static void SetWordSpacing(double value, TextCursor start, TextCursor end)
         {
+            if (start.line == null)
+            {
+                SetBufferValues(16, value, start, end, 0d);
+                return;
+            }
             start.line.SetValues(ref start.line.WordSpacings, TextLine.WordSpacingChanged, value, start.index, end.index, 0d);
         }
 
@@ -152,6 +158,11 @@ namespace Dalronia.Text
 
         public static void SetCharSpacing(double value, TextCursor start, TextCursor end)
         {
+            if (start.line == null)
+            {
+                SetBufferValues(32, value, start, end, 0d);
+                return;
+            }
             start.line.SetValues(ref start.line.CharSpacings, TextLine.CharSpacingChanged, value, start.index, end.index, 0d);
         }
 
@@ -177,6 +188,11 @@ namespace Dalronia.Text
 
         public static void SetHorizontalScale(double value, TextCursor start, TextCursor end)
         {
+            if (start.line == null)
+            {
+                SetBufferValues(128, value, start, end, 1d);
+                return;
+            }
             start.line.SetValues(ref start.line.HorizontalScales, TextLine.HorizontalScaleChanged, value, start.index, end.index, 1d);
         }
     }
