@@ -650,7 +650,7 @@ namespace Dalronia.Text {
 								// font is first reset from the template, so parts left unset fall
 								// back to the default and not to the parent.
 								CopyFont(templ);
-								Dalronia.Xml.Attributes.ListValue list = (Dalronia.Xml.Attributes.ListValue)value;
+								Dalronia.Xml.Attributes.ListValue list = AsList(value);
 								ApplyFontStyle(list.Items[0]);
 								ApplyFontVariant(list.Items[1]);
 								ApplyFontWeight(list.Items[2]);
@@ -669,7 +669,7 @@ namespace Dalronia.Text {
 				if (value != null) {
 					switch (value.Type) {
 						case -5: {
-								Dalronia.Xml.Attributes.ListValue list = (Dalronia.Xml.Attributes.ListValue)value;
+								Dalronia.Xml.Attributes.ListValue list = AsList(value);
 								foreach (Dalronia.Xml.IAttribute item in list.Items) {
 									switch (item.Type) {
 										case 1:
@@ -826,6 +826,14 @@ namespace Dalronia.Text {
 					}
 				}
 			}
+			/// <summary>
+			/// A list value (type -5) as the parsers give it: a ListValue, or a ListAttribute (font-family,
+			/// text-decoration and the value lists), whose items are read alike.
+			/// </summary>
+			private static Dalronia.Xml.Attributes.ListValue AsList(Dalronia.Xml.IAttribute value) {
+				Dalronia.Xml.Attributes.ListAttribute other = value as Dalronia.Xml.Attributes.ListAttribute;
+				return other != null ? new Dalronia.Xml.Attributes.ListValue(other.Items.ToArray()) : (Dalronia.Xml.Attributes.ListValue)value;
+			}
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			private void ApplyFontFamily(Dalronia.Xml.IAttribute value) {
 				if (value != null) {
@@ -834,7 +842,7 @@ namespace Dalronia.Text {
 								// The family list is cleared before adding, so a new list replaces
 								// the current families and does not extend them.
 								Font.Families.Reset();
-								foreach (var text in ((Dalronia.Xml.Attributes.ListValue)value).Items) {
+								foreach (var text in (AsList(value)).Items) {
 									switch (text.Type) {
 										case 3:
 											Font.Families.Add(Dalronia.Fonts.FontCharset.Italic2);
