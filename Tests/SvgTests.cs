@@ -1,6 +1,7 @@
 using System.IO;
 using System.Text;
 using Dalronia.Core;
+using Dalronia.Fonts.Callbacks;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Xml.Alt;
 using Dalronia.Xml.Svg;
@@ -34,6 +35,33 @@ namespace Dalronia.Tests
                 string page = Encoding.UTF8.GetString(alt.ToArray());
                 Assert.Contains("<path path-data=\"M 7.5,67.5 L 67.5,67.5 L 67.5,37.5 L 7.5,37.5 Z\" fill=\"(1,0,0)\" />", page);
                 Assert.Contains("<path path-data=\"R 112.5,37.5 22.5\" stroke=\"(0,0,1)\"", page);
+            }
+        }
+
+        [Fact]
+        public void SvgTextIsLaidOutInAFontOfThePublishersFontFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "svg-fonts");
+            Directory.CreateDirectory(folder);
+            File.Copy("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", Path.Combine(folder, "DejaVuSans.ttf"), true);
+            string path = Path.Combine(Path.GetTempPath(), "svg-text-test.svg");
+            File.WriteAllText(path, "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"200\" height=\"100\">"
+                + "<text x=\"10\" y=\"50\" font-family=\"DejaVu Sans\" font-size=\"20\">Hello</text></svg>");
+            Security.Load(null);
+            APEngine engine = new APEngine(false);
+            engine.Processor.RegisterXmlFormat(new SvgProcessor(engine.Processor));
+            // The standard fonts may not be embedded, and the default font filter takes only fonts that may.
+            engine.Processor.Pipeline.AddFolder(FontFolder.Create(folder, engine.Processor.InputOptions, engine.Processor.Pipeline));
+            using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
+            {
+                document.Append(engine.Load(path, TransformSourceKind.Xml));
+                MemoryStream alt = new MemoryStream();
+                new AltWriter(document.Document).Save(alt, new Log(), 72);
+                string page = Encoding.UTF8.GetString(alt.ToArray());
+                // At x 10, y 50 (the baseline) of 100 pixels: 7.5 and 37.5 points; 20 pixels are 15 points.
+                Assert.Contains("<text transform=\"1 0 0 1 7.5 37.5\" unicodes=\"Hello\"", page);
+                Assert.Contains("em=\"15\" fill=\"(0,0,0)\"", page);
+                Assert.Contains("<font id=\"Font1\">", page);
             }
         }
     }
