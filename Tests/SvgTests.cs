@@ -59,7 +59,8 @@ namespace Dalronia.Tests
                 new AltWriter(document.Document).Save(alt, new Log(), 72);
                 string page = Encoding.UTF8.GetString(alt.ToArray());
                 // At x 10, y 50 (the baseline) of 100 pixels: 7.5 and 37.5 points; 20 pixels are 15 points.
-                Assert.Contains("<text transform=\"1 0 0 1 7.5 37.5\" unicodes=\"Hello\"", page);
+                // The glyphs are the font's (DejaVu Sans: H 43, e 72, l 79, o 82), not the characters.
+                Assert.Contains("<text transform=\"1 0 0 1 7.5 37.5\" unicodes=\"Hello\" glyphs=\"43;72;79:2;82\"", page);
                 Assert.Contains("em=\"15\" fill=\"(0,0,0)\"", page);
                 Assert.Contains("<font id=\"Font1\">", page);
             }

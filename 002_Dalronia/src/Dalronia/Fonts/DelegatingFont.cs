@@ -75,9 +75,8 @@ namespace Dalronia.Fonts
             {
                 if (encoding == null)
                 {
-                    // The encoding is created on first use from the post table. Flags is passed
-                    // where the constructor expects the glyph count.
-                    encoding = new PassthroughEncoding((PostTable)fontFile.GetTable(GlyphOperator.Post), Flags);
+                    // The file's encoding: its cmap maps a character to its glyph index (as FontProxy's).
+                    encoding = fontFile.Encoding;
                 }
                 return encoding;
             }
