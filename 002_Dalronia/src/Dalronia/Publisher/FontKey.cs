@@ -163,16 +163,7 @@ namespace Dalronia.Fonts.Callbacks
 			loaded = true;
 			if (source == null)
 				return;
-			Stream stream = source.OpenRead();
-			try
-			{
-				font = Font.Load(stream);
-			}
-			finally
-			{
-				if (source.IsExternal)
-					stream.Close();
-			}
+			font = sourceKind == 1 ? FontLoader.GetFont(source, faceIndex) : Font.Create(source);
 			if (font != null && faceName == null)
 				faceName = font.FontName;
 		}
