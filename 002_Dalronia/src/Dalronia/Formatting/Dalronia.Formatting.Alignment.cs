@@ -22,12 +22,12 @@ namespace Dalronia.Formatting
 	/// </summary>
 	public class Alignment
 	{
-		public StyleMetrics Metrics;
-		public Fonts.MetricKind Anchor;
+		internal StyleMetrics Metrics;
+		internal Fonts.MetricKind Anchor;
 		public double ScaledDescent;
 		public double ScaledAscent;
 
-		public void Fill(Fonts.Font font, CellRange area, CharacterCode code, double size)
+		internal void Fill(Fonts.Font font, CellRange area, CharacterCode code, double size)
 		{
             Metrics = new StyleMetrics(font.Baselines.GetBaseline(code, area.Orientation), size, area, font);
             Anchor = Metrics.Metric;
@@ -142,10 +142,10 @@ namespace Dalronia.Formatting
 		public double Offset;
 		public double TrailingOffset;
 
-		public AlignmentMode Mode;
-		public AlignMode Placement;
+		internal AlignmentMode Mode;
+		internal AlignMode Placement;
 
-		public BorderMode Sizing;
+		internal BorderMode Sizing;
 	    public Dalronia.TextData.SimpleFuzzy Source;
 
 		/// <summary>
@@ -164,14 +164,14 @@ namespace Dalronia.Formatting
 		/// Both factories build from CreateFromContent and then replace Metrics with a box-based
 		/// variant. The anchor metric chosen for the content is kept.
 		/// </summary>
-		public static Alignment CreateAligned(LayoutBox box, Alignment parent, AttributeNameTable names, TextLine line)
+		internal static Alignment CreateAligned(LayoutBox box, Alignment parent, AttributeNameTable names, TextLine line)
 		{
             Alignment alignment = CreateFromContent(box, parent, names, line);
             alignment.Metrics = new StyleMetrics.BlockMetrics(box, alignment.Metrics.Metric);
 		    return alignment;
 		}
 
-		public static Alignment CreateStacked(LayoutBox box, Alignment parent, AttributeNameTable names, TextLine line)
+		internal static Alignment CreateStacked(LayoutBox box, Alignment parent, AttributeNameTable names, TextLine line)
 		{
 			Alignment alignment = CreateFromContent(box, parent, names, line);
             alignment.Metrics = new StyleMetrics.LineMetrics(box, alignment.Metrics.Metric);
@@ -183,7 +183,7 @@ namespace Dalronia.Formatting
 		/// CreateFromContent has set the base offset. A NaN baselineOffset makes type 2 fall back
 		/// to the anchor rule. A length that resolves to NaN leaves Offset unchanged.
 		/// </summary>
-		public static void ApplyAttributeOffset(AttributeNode node, ContentElement content, Alignment alignment, Alignment parent, double startExtent, double endExtent, double baselineOffset, bool isFinal, AttributeNameTable names)
+		internal static void ApplyAttributeOffset(AttributeNode node, ContentElement content, Alignment alignment, Alignment parent, double startExtent, double endExtent, double baselineOffset, bool isFinal, AttributeNameTable names)
 		{
 			KeywordAttribute attribute = content[names.VerticalAlign];
 
@@ -261,7 +261,7 @@ namespace Dalronia.Formatting
 		/// here decide what parent.Metrics[...] returns in the alignment-baseline switch below. The
 		/// parent and its Source must not be null.
 		/// </summary>
-		public static Alignment CreateFromContent(LayoutBox box, Alignment parent, AttributeNameTable names, TextLine line)
+		internal static Alignment CreateFromContent(LayoutBox box, Alignment parent, AttributeNameTable names, TextLine line)
 		{
 			ContentElement tag = box.Content2;
             CellRange area = CellRange.Create(0, box.Edges.WritingMode);

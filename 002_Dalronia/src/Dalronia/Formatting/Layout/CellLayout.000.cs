@@ -849,7 +849,7 @@ namespace Dalronia.Formatting.Layout {
             return null;
         }
 
-        protected virtual Dalronia.Xml.Styles.Style BuildStyleBox() {
+        internal virtual Dalronia.Xml.Styles.Style BuildStyleBox() {
             return null;
         }
     }

@@ -22,6 +22,7 @@ namespace Dalronia.Formatting.Layout
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	using ExpandableRange = Dalronia.FlowNode;
 	using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
+	using Highlight2 = Dalronia.Formatting.BorderLinePainter;
     public partial class CellLayout : Track.ITrackOwner
     {
         [FieldMarker]

@@ -3,6 +3,7 @@ namespace Dalronia.Formatting.Layout {
 	using Coordinate = Dalronia.Formatting.LengthConstraint;
 	using RangeUtil = Dalronia.TextData;
 	using FillMode2 = Dalronia.Xml.Styles.BackgroundRepeatMode;
+	using Highlight2 = Dalronia.Formatting.BorderLinePainter;
     using System;
     using System.Collections.Generic;
     using Dalronia.Publisher;

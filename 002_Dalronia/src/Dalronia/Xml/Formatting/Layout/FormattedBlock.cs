@@ -86,7 +86,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			}
 		}
 
-		protected override DecorationNode BuildStyleBox()
+		internal override DecorationNode BuildStyleBox()
 		{
 			TableFormatter formatter = (TableFormatter) this.style;
 			if( formatter.decorationBuilder.Apply( xmlSource ) )
@@ -103,7 +103,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			ColorAttribute colorAttribute = node.Attributes[ Schema.Color ] as ColorAttribute;
 			if( colorAttribute != null )
 			{
-				Canvas.Graphics.SetFillColor( colorAttribute.Color );
+				Canvas.Source.SetFillColor( colorAttribute.Color );
 				return;
 			}
 
@@ -142,7 +142,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				// records page positions.
 				if( !string.IsNullOrEmpty( id ) && !style.IsFirstPass )
 				{
-					page = style.Host.Graphics as Dalronia.Publisher.Rendering.Page;
+					page = style.Host.Source as Dalronia.Publisher.Rendering.Page;
 					if( page != null )
 					{
 						style.Host.Document.Anchors[ id, style ].Place( page, page.State.Matrix.Transform( (IRectangleGeometry) Extents.BaseValues.ToBounds( Origin, sides ) ).Bounds );
@@ -174,7 +174,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				}
 				if( !string.IsNullOrEmpty( link ) && !style.IsFirstPass )
 				{
-					Dalronia.Publisher.Rendering.Page page = style.Host.Graphics as Dalronia.Publisher.Rendering.Page;
+					Dalronia.Publisher.Rendering.Page page = style.Host.Source as Dalronia.Publisher.Rendering.Page;
 					if( page != null )
 					{
 						Dalronia.Drawing.Layout.IStyled target = null;
@@ -186,7 +186,7 @@ namespace Dalronia.Xml.Formatting.Layout
 						// The link area is the block's bounds in page space, queued as a pending
 						// op on the current graphics.
 						Dalronia.Drawing.Layout.PlacedElement placed = new Dalronia.Drawing.Layout.PlacedElement( page.State.Matrix.Transform( (IRectangleGeometry) Extents.BaseValues.ToBounds( Origin, sides ) ), null, target, null );
-						style.Host.Graphics.PendingOps.Add( placed );
+						style.Host.Source.PendingOps.Add( placed );
 					}
 				}
 			}
