@@ -55,5 +55,10 @@ namespace Dalronia.Formatting.Contents
         internal IXmlNode FloatSource { get { return Node; } }
         internal IXmlNode Anchor { get { return Node; } }
         internal IXmlNode Target { get { return Node; } }
+        // ContentFormatter's names, the twins of gen A's ContentState (ContentLayoutBase): Default = Closed (a leaf),
+        // Anonymous = Open (the wrapping paragraph), KeepChildren = IsSkipped (children attached as they are).
+        public static readonly ContentKind Default = Leaf;
+        public static readonly ContentKind Anonymous = Root;
+        internal bool KeepChildren { get { return IsPlaceholder; } }
     }
 }

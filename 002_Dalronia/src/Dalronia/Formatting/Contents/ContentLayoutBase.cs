@@ -161,7 +161,11 @@ namespace Dalronia.Formatting.Contents
 #region .Content Members...................................................................................................
 
 		[Buffer]
-		public abstract Dalronia.Formatting.Layout.LayoutBox LayoutBox(Fo.ContentElement node, Dalronia.Formatting.Layout.LayoutBox parentBox, LayoutState state, ContentPosition position, Dalronia.Formatting.Layout.ContentKind kind);
+		public abstract Dalronia.Formatting.Layout.LayoutBox LayoutBox(Fo.ContentElement node, Dalronia.Formatting.Layout.LayoutBox parentBox, ContextState state, ContentPosition position, Dalronia.Formatting.Layout.ContentKind kind);
+
+		protected abstract Dalronia.Formatting.Layout.LayoutBox CreateBox(ContentGroups groups, ContentPage page);
+		protected abstract Dalronia.Formatting.Layout.LayoutBox CreateBoxFor(Dalronia.Formatting.Layout.LayoutBox parent, ContentSource source);
+		protected abstract void BuildTable(Fo.ContentElement element, TableContent table);
 
 		/// <summary>
 		/// PrepareText must set textBuilder before it is used.

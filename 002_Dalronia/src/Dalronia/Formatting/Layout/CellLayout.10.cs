@@ -1169,7 +1169,13 @@ public class PendingEntry
 		    public Dalronia.Formatting.Contents.FormatContent Theme;
 		    public Dalronia.Formatting.Contents.ContentBuilder Lines;
 
-		    public Dalronia.Formatting.Contents.FormatSettings Format;
+		    public Dalronia.Formatting.Contents.ContentItem Page;
+		    // The names ContentFormatter and ReportFormatter read (gen A's ParagraphState: IsFinished/IsBusy/Section): the
+		    // region is done once ArrangePositions asked for the relayout, suspended once it overflowed; Lines is its builder.
+		    public bool IsComplete { get { return NeedsRelayout; } }
+		    public bool IsSuspended { get { return HasOverflow; } }
+		    public Dalronia.Formatting.Contents.ContentBuilder Builder { get { return Lines; } set { Lines = value; } }
+		    public Dalronia.Formatting.Contents.ContentBuilder Section { get { return Lines; } }
 		}
 
 	    public class Behavior2
