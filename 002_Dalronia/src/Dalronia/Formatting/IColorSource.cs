@@ -26,5 +26,7 @@ namespace Dalronia.Formatting
 
         /// <summary>The rectangle of the edge around the origin, its sides named through the direction.</summary>
         BoundingBox GetBoundingBox(PointD origin, SideNames direction);
+
+        BoundingBox ToBounds(Dalronia.Vector origin, SideNames edges);
     }
 }

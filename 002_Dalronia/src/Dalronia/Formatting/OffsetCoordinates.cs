@@ -76,6 +76,11 @@ namespace Dalronia.Formatting
 			return baseCoordinates.GetValue(side) + offsets.GetValue(side);
 		}
 
+		public PageBounds ToBounds(Dalronia.Vector origin, SideNames edges)
+		{
+			return GetBoundingBox(new PointD(origin.X, origin.Y), edges);
+		}
+
 		public PageBounds GetBoundingBox(PointD origin, SideNames direction)
 		{
 			// Left and bottom are subtracted from the origin and right and top added, so the box

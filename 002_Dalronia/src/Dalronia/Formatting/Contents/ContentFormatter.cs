@@ -670,7 +670,7 @@ namespace Dalronia.Formatting.Contents {
 				// pageIndex was already incremented above, so the root position takes the entry
 				// after the one given to the page.
 				page.Root.Position = position.builder.publisherInfo[pageIndex];
-				page.Root.Extents.Origin = regions.SubtractOrigin(regions.StartOffsets);
+				page.Root.Extents.ContentValues = regions.SubtractOrigin(regions.StartOffsets);
 			} else {
 				page = currentPage;
 			}

@@ -246,7 +246,7 @@ namespace Dalronia.Formatting.Layout
                         double weight = formatted.Weight;
                         // The difference between the outer and inner block-start extents adds the
                         // cell's own leading edge to its measured height.
-                        double height = placed.Item.Height + formatted.Item.Extents.Outer.GetValue(Span.BlockStart) - formatted.Item.Extents.Inner.GetValue(Span.BlockStart);
+                        double height = placed.Item.Height + formatted.Item.Extents.BaseValues.GetValue(Span.BlockStart) - formatted.Item.Extents.EmptyValues.GetValue(Span.BlockStart);
                         if (weight > 0.0)
                         {
                             height += weight;
@@ -281,7 +281,7 @@ namespace Dalronia.Formatting.Layout
                             {
                                 space += FormatState.GetRowHeight(spanned);
                             }
-                            double shift = space - cell.Item.Extents.Outer.GetValue(Span.BlockStart);
+                            double shift = space - cell.Item.Extents.BaseValues.GetValue(Span.BlockStart);
                             if (cell.Weight > 0.0)
                             {
                                 shift -= cell.Weight;

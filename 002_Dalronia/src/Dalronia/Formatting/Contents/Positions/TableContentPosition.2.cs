@@ -119,7 +119,7 @@ namespace Dalronia.Formatting.Contents.Positions
 					cell.RowSpan = gridCell.RowSpan;
 					cellPositions[column] = new CellPosition(
 						new TableContent.Cell(gridCell.Row, gridCell.Column, gridCell.RowSpan, gridCell.ColumnSpan, gridCell.Item.Content2),
-						gridCell.Item.CreatePosition(null));
+						gridCell.Item.GetPosition(null));
 				}
 				else
 				{
