@@ -212,6 +212,8 @@ namespace Dalronia.Formatting.Contents
       }
       internal int n8C28 { get { return index; } }
       internal int n5803 { get { return span; } }
+      internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
+      internal int Count { get { return span; } }
       internal IMutableSideValues<Border> n2FEC { get { return style; } }
       internal IMutableSideValues<Border> Border { get { return style; } }
     }
@@ -249,6 +251,8 @@ namespace Dalronia.Formatting.Contents
       }
       internal int n8C28 { get { return index; } }
       internal int n5803 { get { return span; } }
+      internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
+      internal int Count { get { return span; } }
       internal IMutableSideValues<Border> n2FEC { get { return style; } }
       internal IMutableSideValues<Border> Border { get { return style; } }
     }
@@ -357,6 +361,8 @@ namespace Dalronia.Formatting.Contents
       public IMutableSideValues<Border> Style { get { return style; } }
       internal int n8C2B { get { return index; } }
       internal int n5803 { get { return span; } }
+      internal int Start { get { return index; } }  // FormattedBlock's names: first slot and count
+      internal int Count { get { return span; } }
       internal IMutableSideValues<Border> n2FEC { get { return style; } }
     }
     #endregion
@@ -823,6 +829,8 @@ namespace Dalronia.Formatting.Contents
     internal CellBorder[,] n60E5 { get { return cellStyles; } }
     internal CellBorder[,] CellBorders { get { return cellStyles; } }
     internal RowInfo[] ColumnGroups { get { return rowDefs; } }
+    internal SpanInfo[] RowBands { get { return spanDefs; } }
+    internal List<int> GroupRowCounts { get { return rowStarts; } }
     internal Column[] ColumnSlots { get { return columnDefs; } }
     internal Column[] ColumnArray { get { return columnDefs; } }
 

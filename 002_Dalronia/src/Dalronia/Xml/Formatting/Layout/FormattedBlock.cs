@@ -848,7 +848,7 @@ namespace Dalronia.Xml.Formatting.Layout
 					#region for #3
 					for( int i = 0; i < table.Columns; i++ )
 					{
-						TableContent.ColumnGroup data = table.ColumnGroups[ i ];
+						TableContent.RowInfo data = table.ColumnGroups[ i ];
 						if( data != null )
 						{
 							KeyValuePair<AttributeName, AttributeValue>[] defaults = CollectCellDefaults( data.Element );
@@ -948,7 +948,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				}
 				IMutableSideValues<Border> borders = GetBorders( group, BorderTarget.RowGroup, side );
 				int rowCount = table.GroupRowCounts[ groupIndex ];
-				TableContent.RowBand data = new TableContent.RowBand( firstRow, rowCount, borders );
+				TableContent.SpanInfo data = new TableContent.SpanInfo( firstRow, rowCount, borders );
 				int i;
 				for( i = 0; i < rowCount; i++ )
 				{
@@ -1042,7 +1042,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				side = Side.Right;
 			}
 			IMutableSideValues<Border> borders = GetBorders( group, BorderTarget.ColumnGroup, side );
-			TableContent.ColumnGroup data = new TableContent.ColumnGroup( groupColumnIndex, count, borders, group );
+			TableContent.RowInfo data = new TableContent.RowInfo( groupColumnIndex, count, borders, group );
 			int index = groupColumnIndex;
 			groupColumnIndex = groupColumnIndex + count;
 			for( ; index < groupColumnIndex; index++ )
