@@ -967,7 +967,9 @@ namespace Dalronia.Formatting.Contents
     {
       Default,
       Fixed2,
-      Fixed = Fixed2
+      Fixed = Fixed2,
+      // FormattedBlock's name for the mode that is not Fixed (gen A: BorderCollapse.Separate beside Collapse = Fixed).
+      Separate = Default
     }
     #endregion
 

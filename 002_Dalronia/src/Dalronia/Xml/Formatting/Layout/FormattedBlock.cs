@@ -724,22 +724,22 @@ namespace Dalronia.Xml.Formatting.Layout
 			#region for #1
 			// Only the first row group is marked Top. The last is marked Bottom only when there
 			// are two or more groups, so a single group gets Top.
-			for( int i = 0; i < table.RowGroups.Count; i++ )
+			for( int i = 0; i < table.RowElements.Count; i++ )
 			{
 				side = (Side)(-1);
 				if( i == 0 )
 				{
 					side = Side.Top;
 				}
-				else if( i == table.RowGroups.Count - 1 )
+				else if( i == table.RowElements.Count - 1 )
 				{
 					side = Side.Bottom;
 				}
-				IMutableSideValues<Border> borders = GetBorders( table.RowGroups[ i ], BorderTarget.Row, side );
-				table.Rows[ i ] = new TableContent.RowInfo( borders, gap, width );
+				IMutableSideValues<Border> borders = GetBorders( table.RowElements[ i ], BorderTarget.Row, side );
+				table.Rows[ i ] = new TableContent.RowLayout( borders, gap, width );
 
 				{
-					KeyValuePair<AttributeName, AttributeValue>[] data = CollectCellDefaults( table.RowGroups[ i ] );
+					KeyValuePair<AttributeName, AttributeValue>[] data = CollectCellDefaults( table.RowElements[ i ] );
 					if( data != null )
 					{
 						ApplyCellDefaults( table, data, i, 1, 0, table.Columns );
