@@ -448,7 +448,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			if( data.Children != null )
 			{
 				Extent extent = state.Kind.ComputeFootprint();
-				extent.Include( ProvideRange( data.Span.BlockStart, false ), true );
+				extent.Add( ProvideRange( data.Span.BlockStart, false ), true );
 
 				int clear = Schema.Clear.GetEffectiveValue( (TreeNode2) Content2 ).Type;
 
@@ -1493,8 +1493,8 @@ namespace Dalronia.Xml.Formatting.Layout
 				data.IsStretched = true;
 			}
 
-			horizontal.Normalize();
-			vertical.Normalize();
+			horizontal.ClampValue();
+			vertical.ClampValue();
 
 			data.Extents[ Span.Left ].Limits = horizontal;
 			data.Extents[ Span.Top ].Limits = vertical;
