@@ -77,7 +77,7 @@ namespace Dalronia.Formatting.Contents {
 		[Dalronia.n35D0.Tracked]
 		protected List<ContentBuilder> sectionList = new List<ContentBuilder>();
 		private readonly List<LayoutPage> pendingPages = new List<LayoutPage>();
-		internal Dalronia.Text.Unicode.UnicodeCharacterDatabase Normalizer = new Dalronia.Text.Unicode.UnicodeCharacterDatabase();
+		internal Dalronia.Text.Unicode.HyphenationWork Normalizer = new Dalronia.Text.Unicode.HyphenationWork();
 		private readonly List<LayoutPage> deferredPages = new List<LayoutPage>();
 
 		/// <exclude/>
