@@ -86,7 +86,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			}
 		}
 
-		protected override DecorationNode BuildStyleBox()
+		internal override DecorationNode BuildStyleBox()
 		{
 			TableFormatter formatter = (TableFormatter) this.style;
 			if( formatter.decorationBuilder.Apply( xmlSource ) )
@@ -103,7 +103,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			ColorAttribute colorAttribute = node.Attributes[ Schema.Color ] as ColorAttribute;
 			if( colorAttribute != null )
 			{
-				Canvas.Graphics.SetFillColor( colorAttribute.Color );
+				Canvas.Source.SetFillColor( colorAttribute.Color );
 				return;
 			}
 
@@ -142,7 +142,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				// records page positions.
 				if( !string.IsNullOrEmpty( id ) && !style.IsFirstPass )
 				{
-					page = style.Host.Graphics as Dalronia.Publisher.Rendering.Page;
+					page = style.Host.Source as Dalronia.Publisher.Rendering.Page;
 					if( page != null )
 					{
 						style.Host.Document.Anchors[ id, style ].Place( page, page.State.Matrix.Transform( (IRectangleGeometry) Extents.BaseValues.ToBounds( Origin, sides ) ).Bounds );
@@ -174,7 +174,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				}
 				if( !string.IsNullOrEmpty( link ) && !style.IsFirstPass )
 				{
-					Dalronia.Publisher.Rendering.Page page = style.Host.Graphics as Dalronia.Publisher.Rendering.Page;
+					Dalronia.Publisher.Rendering.Page page = style.Host.Source as Dalronia.Publisher.Rendering.Page;
 					if( page != null )
 					{
 						Dalronia.Drawing.Layout.IStyled target = null;
@@ -186,7 +186,7 @@ namespace Dalronia.Xml.Formatting.Layout
 						// The link area is the block's bounds in page space, queued as a pending
 						// op on the current graphics.
 						Dalronia.Drawing.Layout.PlacedElement placed = new Dalronia.Drawing.Layout.PlacedElement( page.State.Matrix.Transform( (IRectangleGeometry) Extents.BaseValues.ToBounds( Origin, sides ) ), null, target, null );
-						style.Host.Graphics.PendingOps.Add( placed );
+						style.Host.Source.PendingOps.Add( placed );
 					}
 				}
 			}
@@ -448,7 +448,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			if( data.Children != null )
 			{
 				Extent extent = state.Kind.ComputeFootprint();
-				extent.Include( ProvideRange( data.Span.BlockStart, false ), true );
+				extent.Add( ProvideRange( data.Span.BlockStart, false ), true );
 
 				int clear = Schema.Clear.GetEffectiveValue( (TreeNode2) Content2 ).Type;
 
@@ -724,22 +724,22 @@ namespace Dalronia.Xml.Formatting.Layout
 			#region for #1
 			// Only the first row group is marked Top. The last is marked Bottom only when there
 			// are two or more groups, so a single group gets Top.
-			for( int i = 0; i < table.RowGroups.Count; i++ )
+			for( int i = 0; i < table.RowElements.Count; i++ )
 			{
 				side = (Side)(-1);
 				if( i == 0 )
 				{
 					side = Side.Top;
 				}
-				else if( i == table.RowGroups.Count - 1 )
+				else if( i == table.RowElements.Count - 1 )
 				{
 					side = Side.Bottom;
 				}
-				IMutableSideValues<Border> borders = GetBorders( table.RowGroups[ i ], BorderTarget.Row, side );
-				table.Rows[ i ] = new TableContent.RowInfo( borders, gap, width );
+				IMutableSideValues<Border> borders = GetBorders( table.RowElements[ i ], BorderTarget.Row, side );
+				table.Rows[ i ] = new TableContent.RowLayout( borders, gap, width );
 
 				{
-					KeyValuePair<AttributeName, AttributeValue>[] data = CollectCellDefaults( table.RowGroups[ i ] );
+					KeyValuePair<AttributeName, AttributeValue>[] data = CollectCellDefaults( table.RowElements[ i ] );
 					if( data != null )
 					{
 						ApplyCellDefaults( table, data, i, 1, 0, table.Columns );
@@ -848,7 +848,7 @@ namespace Dalronia.Xml.Formatting.Layout
 					#region for #3
 					for( int i = 0; i < table.Columns; i++ )
 					{
-						TableContent.ColumnGroup data = table.ColumnGroups[ i ];
+						TableContent.RowInfo data = table.ColumnGroups[ i ];
 						if( data != null )
 						{
 							KeyValuePair<AttributeName, AttributeValue>[] defaults = CollectCellDefaults( data.Element );
@@ -948,7 +948,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				}
 				IMutableSideValues<Border> borders = GetBorders( group, BorderTarget.RowGroup, side );
 				int rowCount = table.GroupRowCounts[ groupIndex ];
-				TableContent.RowBand data = new TableContent.RowBand( firstRow, rowCount, borders );
+				TableContent.SpanInfo data = new TableContent.SpanInfo( firstRow, rowCount, borders );
 				int i;
 				for( i = 0; i < rowCount; i++ )
 				{
@@ -1042,7 +1042,7 @@ namespace Dalronia.Xml.Formatting.Layout
 				side = Side.Right;
 			}
 			IMutableSideValues<Border> borders = GetBorders( group, BorderTarget.ColumnGroup, side );
-			TableContent.ColumnGroup data = new TableContent.ColumnGroup( groupColumnIndex, count, borders, group );
+			TableContent.RowInfo data = new TableContent.RowInfo( groupColumnIndex, count, borders, group );
 			int index = groupColumnIndex;
 			groupColumnIndex = groupColumnIndex + count;
 			for( ; index < groupColumnIndex; index++ )
@@ -1493,8 +1493,8 @@ namespace Dalronia.Xml.Formatting.Layout
 				data.IsStretched = true;
 			}
 
-			horizontal.Normalize();
-			vertical.Normalize();
+			horizontal.ClampValue();
+			vertical.ClampValue();
 
 			data.Extents[ Span.Left ].Limits = horizontal;
 			data.Extents[ Span.Top ].Limits = vertical;
