@@ -10,6 +10,7 @@ namespace Dalronia.Drawing.Colors
             NamedColor spaceType = color.ColorSpace.Type;
             switch (spaceType)
             {
+                case NamedColor.Srgb:
                 case NamedColor.Rgb:
                     return color;
                 case NamedColor.Gray:

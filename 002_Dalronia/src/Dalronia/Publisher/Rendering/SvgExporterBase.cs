@@ -321,6 +321,7 @@ namespace Dalronia.Publisher.Rendering
 					case NamedColor.Lab:
 					case NamedColor.IccBased:
 					case NamedColor.Indexed:
+					case NamedColor.Gradient:
 					case NamedColor.TilingPattern:
 					case NamedColor.Separation:
 					case NamedColor.DeviceN:
@@ -341,6 +342,7 @@ namespace Dalronia.Publisher.Rendering
 					case NamedColor.Gray:
 					case NamedColor.Rgb:
 					case NamedColor.Cmyk:
+					case NamedColor.Srgb:
 					case NamedColor.Named:
 						return ColorSpaceName(space.Type);
 					default:

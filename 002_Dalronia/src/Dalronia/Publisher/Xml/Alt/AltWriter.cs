@@ -140,6 +140,7 @@ namespace Dalronia.Publisher.Xml.Alt
                 case NamedColor.Gray:
                 case NamedColor.Rgb:
                 case NamedColor.Cmyk:
+                case NamedColor.Srgb:
                 case NamedColor.Named:
                     builder.Append(this[color.ColorSpace]);
                     builder.Append('(');
@@ -396,7 +397,7 @@ namespace Dalronia.Publisher.Xml.Alt
                         {
                             if (!first)
                                 stops += ";";
-                            stops += Utils.FormatDouble(stop.Offset, Precision) + " " + this[stop.StartColor] + " " + this[stop.EndColor];
+                            stops += Utils.FormatDouble(stop.Offset, Precision) + " " + this[stop.StartColor ?? stop.EndColor] + " " + this[stop.EndColor ?? stop.StartColor];
                             first = false;
                         }
                         writer.WriteAttributeString("stops", stops);
