@@ -57,9 +57,9 @@ namespace Dalronia.Drawing.Gradients
             // one, after a hard edge was already emitted, only replaces the last colour instead of
             // adding a position.
             if (Math.Abs(last.Offset - item.Offset) < 0.001d && lposition.Count > 1 && System.Math.Abs((float)lposition[lposition.Count - 1] - (float)lposition[lposition.Count - 2]) < 0.001) {
-              // Alpha is 255 minus the scaled opacity, so an opacity of 0.2 gives alpha 255 - 51 =
-              // 204.
-              lcolor[lcolor.Count - 1] = Color.FromArgb (255 - (int)(255 * _opacity), colorResolver.GetColor(item.StartColor));
+              // Alpha is the scaled opacity (as ColorMapper.ToColor scales a colour's alpha), so an
+              // opacity of 0.2 gives alpha 51.
+              lcolor[lcolor.Count - 1] = Color.FromArgb ((int)(255 * _opacity), colorResolver.GetColor(item.StartColor));
             } else {
               // Positions are mirrored because the path brush runs from the outline (0) to the
               // centre (1); an offset of 0.3 becomes 0.7.
@@ -67,17 +67,17 @@ namespace Dalronia.Drawing.Gradients
               // A stop with two different colours becomes a hard edge: two colours 0.0005 apart.
               // The last stop in the walk is excluded so no position is pushed past the end.
               if (item.StartColor != null && item.EndColor != null && item.StartColor.Equals (item.EndColor) == false && i > 0) {
-                lcolor.Add (System.Drawing.Color.FromArgb (255 - (int)(255 * _opacity), colorResolver.GetColor (item.EndColor)));
-                lcolor.Add (System.Drawing.Color.FromArgb (255 - (int)(255 * _opacity), colorResolver.GetColor (item.StartColor)));
+                lcolor.Add (System.Drawing.Color.FromArgb ((int)(255 * _opacity), colorResolver.GetColor (item.EndColor)));
+                lcolor.Add (System.Drawing.Color.FromArgb ((int)(255 * _opacity), colorResolver.GetColor (item.StartColor)));
                 lposition.Add ((float)(1.0d - item.Offset + 0.0005d));
               } else if (item.StartColor == null) {
-                lcolor.Add (System.Drawing.Color.FromArgb (255 - (int)(255 * _opacity), colorResolver.GetColor (item.EndColor)));
+                lcolor.Add (System.Drawing.Color.FromArgb ((int)(255 * _opacity), colorResolver.GetColor (item.EndColor)));
               } else {
-                lcolor.Add (System.Drawing.Color.FromArgb (255 - (int)(255 * _opacity), colorResolver.GetColor (item.StartColor)));
+                lcolor.Add (System.Drawing.Color.FromArgb ((int)(255 * _opacity), colorResolver.GetColor (item.StartColor)));
               }
             }
           } else {
-            lcolor.Add (Color.FromArgb (255 - (int)(255 * _opacity), colorResolver.GetColor (item.StartColor)));
+            lcolor.Add (Color.FromArgb ((int)(255 * _opacity), colorResolver.GetColor (item.StartColor)));
             lposition.Add ((float)(1.0d - item.Offset));
           }
           last = item;
@@ -91,22 +91,22 @@ namespace Dalronia.Drawing.Gradients
             // Forward walk for the linear brush, with the same duplicate-offset rule as the
             // reversed walk.
             if (Math.Abs(last.Offset - item.Offset) < 0.001d && lposition.Count > 1 && System.Math.Abs((float)lposition[lposition.Count - 1] - (float)lposition[lposition.Count - 2]) < 0.001) {
-              lcolor[lcolor.Count - 1] = Color.FromArgb (255 - (int)(255 * _opacity), colorResolver.GetColor (item.EndColor));
+              lcolor[lcolor.Count - 1] = Color.FromArgb ((int)(255 * _opacity), colorResolver.GetColor (item.EndColor));
             } else {
               lposition.Add ((float)item.Offset);
               if (item.StartColor != null && item.EndColor != null && item.StartColor.Equals (item.EndColor) == false && i < list.Count - 1) {
-                lcolor.Add (System.Drawing.Color.FromArgb (255 - (int)(255 * _opacity), colorResolver.GetColor (item.StartColor)));
-                lcolor.Add (System.Drawing.Color.FromArgb (255 - (int)(255 * _opacity), colorResolver.GetColor (item.EndColor)));
+                lcolor.Add (System.Drawing.Color.FromArgb ((int)(255 * _opacity), colorResolver.GetColor (item.StartColor)));
+                lcolor.Add (System.Drawing.Color.FromArgb ((int)(255 * _opacity), colorResolver.GetColor (item.EndColor)));
                 // Offset 0.4 gives the pair 0.4 and 0.4005.
                 lposition.Add ((float)item.Offset + 0.0005f);
               } else if (item.EndColor == null) {
-                lcolor.Add (System.Drawing.Color.FromArgb (255 - (int)(255 * _opacity), colorResolver.GetColor (item.StartColor)));
+                lcolor.Add (System.Drawing.Color.FromArgb ((int)(255 * _opacity), colorResolver.GetColor (item.StartColor)));
               } else {
-                lcolor.Add (System.Drawing.Color.FromArgb (255 - (int)(255 * _opacity), colorResolver.GetColor (item.EndColor)));
+                lcolor.Add (System.Drawing.Color.FromArgb ((int)(255 * _opacity), colorResolver.GetColor (item.EndColor)));
               }
             }
           } else {
-            lcolor.Add (Color.FromArgb (255 - (int)(255 * _opacity), colorResolver.GetColor (item.EndColor)));
+            lcolor.Add (Color.FromArgb ((int)(255 * _opacity), colorResolver.GetColor (item.EndColor)));
             lposition.Add ((float)item.Offset);
           }
           last = item;
