@@ -62,5 +62,16 @@ namespace Dalronia.Tests
             Color cross = bitmap.GetPixel(29, 30);
             Assert.True(cross.R > 200 && cross.G < 100, cross.ToString());
         }
+
+        [Fact]
+        public void PatternFillIsRecordedAsATilingPattern()
+        {
+            Bitmap bitmap;
+            string page = Alt("<defs><pattern id=\"p\" width=\"10\" height=\"10\" patternUnits=\"userSpaceOnUse\"><rect width=\"5\" height=\"5\" fill=\"green\"/>"
+                + "</pattern></defs><rect x=\"10\" y=\"10\" width=\"80\" height=\"40\" fill=\"url(#p)\"/>", out bitmap);
+            Assert.Contains("fill=\"{CS1}\"", page);
+            Assert.Contains("<pattern id=\"CS1\" ", page);
+            Assert.Contains("<path path-data=\"M 0,75 L 3.75,75 L 3.75,71.25 L 0,71.25 Z\" fill=\"(0,0.50196,0)\" />", page);
+        }
     }
 }

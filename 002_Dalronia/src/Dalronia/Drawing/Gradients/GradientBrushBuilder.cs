@@ -166,9 +166,9 @@ namespace Dalronia.Drawing.Gradients
         PathData cpath = gp.PathData;
         for (int i = 0; i < gp.PathPoints.Length; i++) {
           Point2D trpoint = new Point2D (cpath.Points[i].X, cpath.Points[i].Y);
-          // The transformed result is discarded here, so each point is copied back from trpoint as
-          // it stands.
-          norm.Transform(trpoint);
+          // Each point of the ellipse is mapped through the combined matrix (Transform returns the
+          // mapped point; the vector itself is a value).
+          trpoint = norm.Transform(trpoint);
           cpath.Points[i] = new PointF ((float)trpoint.X, (float)trpoint.Y);
         }
         

@@ -121,6 +121,7 @@ namespace Dalronia.Publisher.Xml.Alt
                 case NamedColor.Lab:
                 case NamedColor.IccBased:
                 case NamedColor.Shading:
+                case NamedColor.Pattern:
                 case NamedColor.Tiling:
                 case NamedColor.Separation:
                 case NamedColor.DeviceN:
@@ -367,6 +368,7 @@ namespace Dalronia.Publisher.Xml.Alt
                         writer.WriteEndElement();
                         break;
 
+                    case NamedColor.Pattern:
                     case NamedColor.Tiling:
                         writer.WriteStartElement("pattern");
                         writer.WriteAttributeString("id", pair.Value);
