@@ -73,5 +73,28 @@ namespace Dalronia.Tests
             Assert.Contains("<pattern id=\"CS1\" ", page);
             Assert.Contains("<path path-data=\"M 0,75 L 3.75,75 L 3.75,71.25 L 0,71.25 Z\" fill=\"(0,0.50196,0)\" />", page);
         }
+
+        [Fact]
+        public void PdfWriterPaintsAGradientFillWithAShadingPattern()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "render-test-" + Guid.NewGuid() + ".svg");
+            File.WriteAllText(path, Svg + "<defs><linearGradient id=\"g\"><stop offset=\"0\" stop-color=\"red\"/><stop offset=\"1\" stop-color=\"blue\"/>"
+                + "</linearGradient></defs><rect x=\"10\" y=\"10\" width=\"80\" height=\"40\" fill=\"url(#g)\"/></svg>");
+            Security.Load(null);
+            APEngine engine = new APEngine(false);
+            engine.Processor.RegisterXmlFormat(new SvgProcessor(engine.Processor));
+            using (PublishDocument document = engine.CreateDocument(new PublisherSection()))
+            {
+                document.Append(engine.Load(path, TransformSourceKind.Xml));
+                MemoryStream pdf = new MemoryStream();
+                new Dalronia.Pdf.PdfDocumentWriter(document.Document).Save(pdf, new Log(), 72);
+                string text = Encoding.GetEncoding("iso-8859-1").GetString(pdf.ToArray());
+                Assert.Matches("/Pattern\\s*<<\\s*/C0 ", text);
+                Assert.Matches("/PatternType 2\\s*/Matrix \\[80 0 0 40 7.5 27.5\\]", text);
+                Assert.Contains("/ShadingType 2", text);
+                // The stops' colour space is written too (an object left empty breaks the file).
+                Assert.DoesNotMatch("\\d+ 0 obj\\s*(\\d+ 0 obj|xref)", text);
+            }
+        }
     }
 }

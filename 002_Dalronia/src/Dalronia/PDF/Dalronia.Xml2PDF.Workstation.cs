@@ -170,6 +170,8 @@ namespace Dalronia.Pdf
 
                 case NamedColor.Pattern:
                 case NamedColor.Shading:
+                case NamedColor.Tiling:
+                case NamedColor.Gradient:
                     writer.Content.SetFillColorSpace("/Pattern");
                     writer.Content.SetFillColor(resources.GetName(color.ColorSpace));
                     break;
@@ -205,6 +207,8 @@ namespace Dalronia.Pdf
                 {
                     case NamedColor.Pattern:
                     case NamedColor.Shading:
+                    case NamedColor.Tiling:
+                    case NamedColor.Gradient:
                         writer.Content.SetStrokeColorSpace("/Pattern");
                         writer.Content.SetStrokeColor(resources.GetName(color.ColorSpace));
                         break;

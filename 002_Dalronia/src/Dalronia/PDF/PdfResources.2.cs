@@ -800,6 +800,8 @@ namespace Dalronia.Pdf
 			ColorSpace cs = (ColorSpace)item;
 			switch (cs.Type)
 			{
+			case NamedColor.Rgb:
+			case NamedColor.Srgb:
 			case NamedColor.DefaultRgb:
 				WriteDefaultRgbColorSpace(writer, null);
 				break;

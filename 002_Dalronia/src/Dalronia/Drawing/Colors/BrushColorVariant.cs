@@ -104,7 +104,7 @@ namespace Dalronia.Drawing.Colors
 
         public override NamedColor Type
         {
-            get { return NamedColor.Pattern; }
+            get { return NamedColor.Tiling; }
         }
 
         public override bool IsAdditive

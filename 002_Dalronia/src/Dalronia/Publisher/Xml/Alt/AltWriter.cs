@@ -121,7 +121,6 @@ namespace Dalronia.Publisher.Xml.Alt
                 case NamedColor.Lab:
                 case NamedColor.IccBased:
                 case NamedColor.Shading:
-                case NamedColor.Pattern:
                 case NamedColor.Tiling:
                 case NamedColor.Separation:
                 case NamedColor.DeviceN:
@@ -368,7 +367,6 @@ namespace Dalronia.Publisher.Xml.Alt
                         writer.WriteEndElement();
                         break;
 
-                    case NamedColor.Pattern:
                     case NamedColor.Tiling:
                         writer.WriteStartElement("pattern");
                         writer.WriteAttributeString("id", pair.Value);
