@@ -159,6 +159,29 @@ namespace Dalronia.Formatting
 		public double n6001 { get { return AboveMax; } set { AboveMax = value; } }
 		public double n6002 { get { return BelowMax; } set { BelowMax = value; } }
 		public Dalronia.TextData.SimpleFuzzy n3C8D { get { return Source; } set { Source = value; } }
+		public double n5FFF { get { return Offset; } set { Offset = value; } }
+		public double n6000 { get { return TrailingOffset; } set { TrailingOffset = value; } }
+		public void n6003() { MergeExtents(); }
+		public void n6004(Alignment child, double above, double below) { ExtendFromAnchor(child, above, below); }
+
+		/// <summary>
+		/// The same fields and steps under the names the XHTML block (FormattedBlock) calls them by;
+		/// TableCellBox's OnEndRender/OnBeginRender is its twin step for step.
+		/// </summary>
+		public double Ascent { get { return StartExtent; } set { StartExtent = value; } }
+		public double Descent { get { return EndExtent; } set { EndExtent = value; } }
+		public double MaxAscent { get { return AboveMax; } set { AboveMax = value; } }
+		public double MaxDescent { get { return BelowMax; } set { BelowMax = value; } }
+		public double TextAscent { get { return ScaledAscent; } set { ScaledAscent = value; } }
+		public double TextDescent { get { return ScaledDescent; } set { ScaledDescent = value; } }
+		public double Shift { get { return Offset; } set { Offset = value; } }
+		public double BaselineOffset { get { return TrailingOffset; } set { TrailingOffset = value; } }
+		public Dalronia.TextData.SimpleFuzzy LineSpacing { get { return Source; } set { Source = value; } }
+		public void Include(Alignment child, double above, double below) { ExtendFromAnchor(child, above, below); }
+		public void Include(double above, double below) { Extend(above, below); }
+		public void Resolve() { MergeExtents(); }
+		public void Attach(Alignment parent) { ApplyAnchorShift(parent); }
+		public void Place(Alignment child, double above, double below) { ExtendStart(child, above, below); }
 
 		/// <summary>
 		/// Both factories build from CreateFromContent and then replace Metrics with a box-based

@@ -229,6 +229,16 @@ namespace Dalronia.Formatting.Layout
 
         }
 
+        /// <summary>
+        /// The line alignment FinalizeLayout starts from (the blocks override it with their font's
+        /// metrics); a plain alignment has every extent at negative infinity, which FinalizeLayout
+        /// reads as "nothing measured".
+        /// </summary>
+        protected internal virtual Alignment CreateAlignment(TextBuffer buffer)
+        {
+            return new Alignment();
+        }
+
         public Highlight2 Highlight
         {
             get
