@@ -613,6 +613,13 @@ namespace Dalronia.Layout.Formatting
 			}
 		}
 
+		// Flags never gives a node ContentKind.Placeholder: the sheet tables are built in Prepare
+		// (BeginRow/AddCell, then SetupTable and ApplyBorders), not from a table element.
+		protected override void BuildTable(ContentElement element, TableContent table)
+		{
+			throw new NotSupportedException();
+		}
+
 		private void SetupTable(TableContent table, CellGrid.CellRangeEnumerator range, CellGrid sheet)
 		{
 			table.ColumnState = new LayoutBox.ColumnLayoutState { ColumnIndex = table.RowCount };
