@@ -200,30 +200,6 @@ namespace Dalronia.Layout.Formatting
             }
         }
 
-        /// <summary>
-        /// Non-seekable streams are copied to memory in 2 KB reads; the copy's position is left at
-        /// its end, and a seekable input is returned as is.
-        /// </summary>
-        public static Stream EnsureSeekableStream(Stream source)
-        {
-            if (source == null)
-            {
-                return null;
-            }
-            if (source.CanSeek)
-            {
-                return source;
-            }
-            MemoryStream buffered = new MemoryStream();
-            byte[] buffer = new byte[0x800];
-            int count = 0;
-            while ((count = source.Read(buffer, 0, buffer.Length)) != 0)
-            {
-                buffered.Write(buffer, 0, count);
-            }
-            return buffered;
-        }
-
         private List<IXmlNode> CollectFieldChildren(IXmlNode root)
         {
             List<IXmlNode> list = new List<IXmlNode>();
