@@ -45,6 +45,7 @@ namespace Dalronia.Layout.Formatting
 	using Resource = Dalronia.IO.Resource;
 	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
 	using TextNode = Dalronia.Charting.XmlText;
+	using Sides = Dalronia.SideHelper;
 	internal abstract class ContentFormatter : ContentLayoutBase
 	{
         protected readonly ConverterContext Context3;
@@ -283,10 +284,10 @@ namespace Dalronia.Layout.Formatting
         }
         public virtual BoxModel BuildFormatResult(IXmlNode element, FormatElement box, bool stackBefore, bool stackAfter, bool keepTogether, bool first, bool last, ContextState state)
         {
-            EdgeValues2<Margin> margins = BuildMargins((ContentElement)element, box, stackBefore, stackAfter, keepTogether);
+            SideMap<Margin> margins = BuildMargins((ContentElement)element, box, stackBefore, stackAfter, keepTogether);
             return new BoxModel(box, new EdgeValues(), margins);
         }
-        internal EdgeValues2<Margin> BuildMargins(ContentElement element, FormatElement box, bool stackBefore, bool stackAfter, bool keepTogether)
+        internal SideMap<Margin> BuildMargins(ContentElement element, FormatElement box, bool stackBefore, bool stackAfter, bool keepTogether)
         {
             // A box with no parent takes its edges from itself.
             LayoutContext edges = (box.Parent ?? box).Edges;
@@ -294,21 +295,21 @@ namespace Dalronia.Layout.Formatting
             // considered.
             if (box.Style.IsDeferred)
             {
-                return EdgeValues2<Margin>.Create(edges, new LengthMargin(0d, false, true), new LengthMargin(0d, false, true), new LengthMargin(0d, false, true), new LengthMargin(0d, false, true));
+                return SideMap<Margin>.FromStartEnd(edges, new LengthMargin(0d, false, true), new LengthMargin(0d, false, true), new LengthMargin(0d, false, true), new LengthMargin(0d, false, true));
             }
             // stackBefore is checked before stackAfter, so when both are set only the first two
             // sides become stacked.
             if (stackBefore)
             {
-                return EdgeValues2<Margin>.Create(edges, new StackedMargin(Geometry.Empty), new StackedMargin(Geometry.Empty), new LengthMargin(0d, false, true), new LengthMargin(0d, false, true));
+                return SideMap<Margin>.FromStartEnd(edges, new StackedMargin(Geometry.Empty), new StackedMargin(Geometry.Empty), new LengthMargin(0d, false, true), new LengthMargin(0d, false, true));
             }
             if (stackAfter)
             {
-                return EdgeValues2<Margin>.Create(edges, new LengthMargin(0d, false, true), new LengthMargin(0d, false, true), new StackedMargin(Geometry.Empty), new StackedMargin(Geometry.Empty));
+                return SideMap<Margin>.FromStartEnd(edges, new LengthMargin(0d, false, true), new LengthMargin(0d, false, true), new StackedMargin(Geometry.Empty), new StackedMargin(Geometry.Empty));
             }
             // Neither flag set: all four sides are plain zero margins. keepTogether and element
             // are not used here.
-            return EdgeValues2<Margin>.Create(edges, new LengthMargin(0d, false, true), new LengthMargin(0d, false, true), new LengthMargin(0d, false, true), new LengthMargin(0d, false, true));
+            return SideMap<Margin>.FromStartEnd(edges, new LengthMargin(0d, false, true), new LengthMargin(0d, false, true), new LengthMargin(0d, false, true), new LengthMargin(0d, false, true));
         }
         protected internal override void PrepareText()
         {
@@ -524,7 +525,7 @@ namespace Dalronia.Layout.Formatting
         {
             // The page box takes its margins straight from the page, one LengthMargin per side.
             var box = new FormatElement(this, WmlElementDescriptor.Page, null, groups.Area, page.Size, page.Bounds, null);
-            box.Offsets.margins = new EdgeValues2<Margin>();
+            box.Offsets.margins = new SideMap<Margin>();
             foreach (Side side in Sides.All)
             {
                 box.Offsets.Margins[side] = new LengthMargin(page.Margins[side], false, false);
@@ -616,7 +617,7 @@ namespace Dalronia.Layout.Formatting
         {
             // Both bounds start as NaN, meaning no margin range is set; subclasses override to
             // supply one.
-            var range = new EdgeValues2<Interval>(new Interval(double.NaN), new Interval(double.NaN));
+            var range = new SideMap<Interval>(new Interval(double.NaN), new Interval(double.NaN));
             return range;
         }
         public virtual void GetDrawingSurface(out Brush2 brush, Vector origin, LayoutBox box)
