@@ -65,7 +65,7 @@ namespace Dalronia.Layout.Formatting
                         textBuilder.Decoration = TextDecoration.Underline;
 
                     if (style.Get<bool>(Keys.Enabled))
-                        textBuilder.FontDescriptor.Smoothing = FontSmoothing.AntiAlias;
+                        textBuilder.FontDescriptor.Smoothing = FontSmoothing.Antialiased;
                     
                     if (Tracker.HighlightEnabled && !style.Get<bool>(Keys.IsReadOnly))
                     {
@@ -622,7 +622,7 @@ namespace Dalronia.Layout.Formatting
             {
                 cellContent = CreateCellContent(node, content);
                 ((ElementNode)cellContent.SourceNode).Style.Resolve();
-                ((ElementNode)cellContent.SourceNode).Style.Set<AttributeValue>(Keys.ImageAttribute, ((ElementNode)node).Style.Get<NumberAttribute>(Keys.StartCap));
+                ((ElementNode)cellContent.SourceNode).Style.Set<Dalronia.Xml.Attributes.LengthAttribute>(Keys.ImageAttribute, ((ElementNode)node).Style.Get<NumberAttribute>(Keys.StartCap));
                 updater.AddCell(cellContent, 1, (int)((ElementNode)node).Style.Get<double>(Keys.SpacingTop));
             }
 
@@ -635,7 +635,7 @@ namespace Dalronia.Layout.Formatting
             {
                 cellContent = CreateCellContent(node, content);
                 ((ElementNode)cellContent.SourceNode).Style.Resolve();
-                ((ElementNode)cellContent.SourceNode).Style.Set<AttributeValue>(Keys.ImageAttribute, ((ElementNode)node).Style.Get<NumberAttribute>(Keys.EndCap));
+                ((ElementNode)cellContent.SourceNode).Style.Set<Dalronia.Xml.Attributes.LengthAttribute>(Keys.ImageAttribute, ((ElementNode)node).Style.Get<NumberAttribute>(Keys.EndCap));
                 updater.AddCell(cellContent, 1, (int)((ElementNode)node).Style.Get<double>(Keys.SpacingBottom));
             }
 

@@ -40,6 +40,7 @@ namespace Dalronia.PageLayout.Formatting
     using PublisherContext = Dalronia.Publisher.DocumentPublisher;
     using DocumentFormat = Dalronia.Components.ComponentGroup;
     using NumberGenerator = Dalronia.Publisher.PageNumber.NumberStyle;
+    using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
     using DecimalGenerator = Dalronia.Publisher.PageNumber.DecimalStyle;
     using RomanGenerator = Dalronia.Publisher.PageNumber.RomanStyle;
     using LetterGenerator = Dalronia.Publisher.PageNumber.RepeatedLetterStyle;
