@@ -154,12 +154,12 @@ namespace Dalronia.Layout.Formatting
                             }
                         }
                         reader.Parse();
-                        if (document.RootNode == null)
+                        if (document.Element == null)
                         {
                             return;
                         }
                         // Only HTML chunks are cached; package chunks are re-read on each call.
-                        this.fieldCache.Add(attribute.ToString(), (IXmlNode) this.BuildRenderedNode(document.RootNode, node));
+                        this.fieldCache.Add(attribute.ToString(), (IXmlNode) this.BuildRenderedNode(document.Element, node));
                         return;
                     }
                     case RelationshipType.PackageChunk:

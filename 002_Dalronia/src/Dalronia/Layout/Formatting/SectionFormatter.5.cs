@@ -588,7 +588,7 @@ namespace Dalronia.Layout.Formatting
             // and a closed state.
             XmlTree tree = new XmlTree(null, new Log(), null);
             ElementNode element = new ElementNode(definition, null, tree);
-            tree.RootNode = element;
+            tree.Element = element;
 
             ContentElement wrapper = new ContentElement(element, this, null, new List<ContentElement>(), (ContentKind)(-1), ContentState.Closed);
             return wrapper;
