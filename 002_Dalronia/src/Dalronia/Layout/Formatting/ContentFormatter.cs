@@ -46,6 +46,7 @@ namespace Dalronia.Layout.Formatting
 	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
 	using TextNode = Dalronia.Charting.XmlText;
 	using Sides = Dalronia.SideHelper;
+	using BorderRule = Dalronia.Xml.Styles.StyleLayer;
 	internal abstract class ContentFormatter : ContentLayoutBase
 	{
         protected readonly ConverterContext Context3;

@@ -50,6 +50,7 @@ namespace Dalronia.Layout.Formatting
     using PublisherContext = Dalronia.Publisher.DocumentPublisher;
     using DocumentFormat = Dalronia.Components.ComponentGroup;
 	using Cell = Dalronia.Formatting.Contents.Cell;
+	using BorderRule = Dalronia.Xml.Styles.StyleLayer;
 	/// <summary>
 	/// Lays out an Xlsx workbook.
 	/// </summary>
