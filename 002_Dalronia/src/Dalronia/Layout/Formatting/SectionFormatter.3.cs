@@ -154,12 +154,12 @@ namespace Dalronia.Layout.Formatting
                             }
                         }
                         reader.Parse();
-                        if (document.RootNode == null)
+                        if (document.Element == null)
                         {
                             return;
                         }
                         // Only HTML chunks are cached; package chunks are re-read on each call.
-                        this.fieldCache.Add(attribute.ToString(), (IXmlNode) this.BuildRenderedNode(document.RootNode, node));
+                        this.fieldCache.Add(attribute.ToString(), (IXmlNode) this.BuildRenderedNode(document.Element, node));
                         return;
                     }
                     case RelationshipType.PackageChunk:
@@ -198,30 +198,6 @@ namespace Dalronia.Layout.Formatting
                     }
                 }
             }
-        }
-
-        /// <summary>
-        /// Non-seekable streams are copied to memory in 2 KB reads; the copy's position is left at
-        /// its end, and a seekable input is returned as is.
-        /// </summary>
-        public static Stream EnsureSeekableStream(Stream source)
-        {
-            if (source == null)
-            {
-                return null;
-            }
-            if (source.CanSeek)
-            {
-                return source;
-            }
-            MemoryStream buffered = new MemoryStream();
-            byte[] buffer = new byte[0x800];
-            int count = 0;
-            while ((count = source.Read(buffer, 0, buffer.Length)) != 0)
-            {
-                buffered.Write(buffer, 0, count);
-            }
-            return buffered;
         }
 
         private List<IXmlNode> CollectFieldChildren(IXmlNode root)

@@ -50,6 +50,7 @@ namespace Dalronia.Layout.Formatting
     using PublisherContext = Dalronia.Publisher.DocumentPublisher;
     using DocumentFormat = Dalronia.Components.ComponentGroup;
 	using Cell = Dalronia.Formatting.Contents.Cell;
+	using BorderRule = Dalronia.Xml.Styles.StyleLayer;
 	/// <summary>
 	/// Lays out an Xlsx workbook.
 	/// </summary>
@@ -611,6 +612,13 @@ namespace Dalronia.Layout.Formatting
 					}
 				}
 			}
+		}
+
+		// Flags never gives a node ContentKind.Placeholder: the sheet tables are built in Prepare
+		// (BeginRow/AddCell, then SetupTable and ApplyBorders), not from a table element.
+		protected override void BuildTable(ContentElement element, TableContent table)
+		{
+			throw new NotSupportedException();
 		}
 
 		private void SetupTable(TableContent table, CellGrid.CellRangeEnumerator range, CellGrid sheet)
