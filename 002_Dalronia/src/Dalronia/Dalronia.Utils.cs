@@ -499,6 +499,14 @@ namespace Dalronia
         /// <summary>
         /// Accepts either a URI-like string or a file path.
         /// </summary>
+        /// <summary>Whether the text is an XML name (XslFoFormatter keeps a named value from fo:declarations only then).</summary>
+        internal static bool IsValidName(string text)
+        {
+            try { System.Xml.XmlConvert.VerifyName(text); return true; }
+            catch (System.Xml.XmlException) { return false; }
+            catch (System.ArgumentNullException) { return false; }
+        }
+
         public static bool IsValidUri(string uri)
         {
             return (UriRegex.IsMatch(uri) || FilePathRegex.IsMatch(uri));

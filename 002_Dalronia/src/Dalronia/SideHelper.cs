@@ -58,6 +58,19 @@ namespace Dalronia
             }
         }
 
+        /// <summary>The next side going counter-clockwise round the box (y up): Right, Top, Left, Bottom; with a side it names the corner they share.</summary>
+        public static Side n2B0F(Side side)
+        {
+            switch (side)
+            {
+                case Side.Right: return Side.Top;
+                case Side.Top: return Side.Left;
+                case Side.Left: return Side.Bottom;
+                case Side.Bottom: return Side.Right;
+                default: throw new System.ArgumentException("Invalid side", "side");
+            }
+        }
+
         // The names the layout files call these by (Measure, Axes, EdgeHelper and Sides are this
         // class under other names there).
         public static readonly Side[] AllSides = All;

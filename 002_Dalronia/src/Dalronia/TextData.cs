@@ -2,6 +2,12 @@ namespace Dalronia {
 	public abstract class TextData {
 		public const int ForcedPriority = int.MaxValue;
 		/// <summary>
+		/// The ranks a margin accumulator gives its value: Auto, the rank of an "auto" margin (a negated zero at rank 0 reads as empty).
+		/// </summary>
+		public static class Modes {
+			public const int Auto = 0;
+		}
+		/// <summary>
 		/// Rank int.MinValue makes this lose to any other value in Merge.
 		/// </summary>
 		public static readonly Data EmptyData = new Data(0, 0, 0, int.MinValue);

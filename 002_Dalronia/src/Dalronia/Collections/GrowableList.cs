@@ -59,6 +59,29 @@ namespace Dalronia.Collections
 			return count++;
 		}
 
+		/// <summary>
+		/// Inserts the item before the element at index (later elements move up by one); -1, the position
+		/// past the end as NextIndex gives it, appends.
+		/// </summary>
+		public void Insert(int index, T item)
+		{
+			if (index == -1)
+			{
+				index = count;
+			}
+			if (index < 0 || index > count)
+			{
+				throw new ArgumentOutOfRangeException("index");
+			}
+			if (count == Items.Length)
+			{
+				Array.Resize(ref Items, Items.Length * 2);
+			}
+			Array.Copy(Items, index, Items, index + 1, count - index);
+			Items[index] = item;
+			count++;
+		}
+
 		public void Clear()
 		{
 			Array.Clear(Items, 0, count);

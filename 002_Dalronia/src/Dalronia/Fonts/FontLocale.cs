@@ -17,11 +17,11 @@ namespace Dalronia.Fonts
 		Middle = 5,
 		TextBeforeEdge = 6,
 		TextAfterEdge = 7,
-		Baseline = 8,
+		Baseline = Alphabetic,
 		Forward = 9,
 		Backward = 10,
-		TextBefore = 11,
-		TextAfter = 12,
+		TextBefore = TextBeforeEdge,
+		TextAfter = TextAfterEdge,
 		n2F7F = 13,
 		n2F83 = 14
 	}

@@ -80,6 +80,12 @@ namespace Dalronia.Formatting
 			return new EdgeValues(left, bottom, right, top);
 		}
 
+		/// <summary>A snapshot of the lengths (IColorSource.ToValues): a copy.</summary>
+		public EdgeValues ToValues()
+		{
+			return Clone();
+		}
+
 		/// <summary>
 		/// The lengths of a box laid out along a direction: before and after along the flow, start
 		/// and end across it (e.g. an area that starts pathLength into the flow is before
@@ -124,10 +130,20 @@ namespace Dalronia.Formatting
 			return Create(edges, before, after, start, end);
 		}
 
-		/// <summary>The length of one side (the layout code's name for the indexer).</summary>
+		public static EdgeValues n35E0(Dalronia.Formatting.Layout.Direction edges, double before, double after, double start, double end)
+		{
+			return Create(edges, before, after, start, end);
+		}
+
+		public double n35D3(Side side)
+		{
+			return GetSize(side);
+		}
+
+		/// <summary>The extent across the axis of a side (GetSize; the gen-A boxes' name, twin of n2466).</summary>
 		public double GetSide(Side side)
 		{
-			return this[side];
+			return GetSize(side);
 		}
 
 		public double Get(Side side)

@@ -14,6 +14,9 @@ namespace Dalronia.Formatting
 
         double GetValue(Side side);
 
+        /// <summary>A snapshot of the edge as lengths (later changes to its sources are not seen).</summary>
+        EdgeValues ToValues();
+
         /// <summary>
         /// The extent across the axis of a side: the side's length plus its opposite's (EdgeValues'
         /// GetSize; the cell layout calls it by all three names).

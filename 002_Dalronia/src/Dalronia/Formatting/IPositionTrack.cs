@@ -13,6 +13,11 @@ namespace Dalronia.Formatting
         /// <summary>The extent across the axis of a side: the side's length plus its opposite's.</summary>
         double GetExtent(Side side);
 
+        /// <summary>The length of one side (the indexer, under the names the box layout reads it by).</summary>
+        double Get(Side side);
+        double GetValue(Side side);
+        double GetSide(Side side);
+
         /// <summary>The rectangle of the edge around the origin, its sides named through the direction.</summary>
         BoundingBox ToRectangle(CellOffset origin, CellRange edges);
 

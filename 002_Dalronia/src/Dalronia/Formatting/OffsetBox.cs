@@ -63,6 +63,10 @@ namespace Dalronia.Formatting
 			return baseBox.GetExtent (side) + offset.GetExtent (side);
 		}
 
+		public double Get (Side side) { return this[side]; }
+		public double GetValue (Side side) { return this[side]; }
+		public double GetSide (Side side) { return GetExtent(side); }
+
 		#endregion
 
 		public BoundingBox ToRectangle (CellOffset origin, CellRange edges)

@@ -35,6 +35,8 @@ namespace Dalronia.Text
 
         /// <summary>Content elements waiting for the line to be built (created on first use).</summary>
         internal List<object> PendingElements;
+        /// <summary>The page a field's line was built for (gen A; TextBuffer.UserData is its twin).</summary>
+        internal object Page;
 
         /// <summary>
         /// The holders of the line (text elements of a page keep it); -1 once released by the last.

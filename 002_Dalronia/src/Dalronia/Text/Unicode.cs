@@ -987,9 +987,19 @@ namespace Dalronia.Text
     }
 
     /// <summary>
+    /// HyphenateRun with the engine's arguments, as the cell layout passes them (its publishing context and text
+    /// format stand where the box layout passes its document and text style; neither is read).
+    /// </summary>
+    public static void Prepare(TextRange range, TextSpan span, HyphenationWork work, PublishingContext document,
+      TextFormat style)
+    {
+      HyphenateRun(range, span, work, null, null);
+    }
+
+    /// <summary>
     /// Widens the range outward to word boundaries, then hyphenates each word in it.
     /// </summary>
-    public static void HyphenateRun(TextRange range, TextSpan span, HyphenationWork work, Document2 document, 
+    public static void HyphenateRun(TextRange range, TextSpan span, HyphenationWork work, PublishingContext document, 
       TextStyle style)
     {
       ItemList<TextLine.TextRun> runs = range.StartCursor.Line.Runs;

@@ -9,10 +9,10 @@ namespace Dalronia.Drawing.Colors
     /// </summary>
     internal class ICCBased : RangeColorSpace
     {
-        private readonly IO.Resource profile;
+        private readonly IO.DataSource profile;
         private readonly int componentCount;
 
-        public ICCBased(IO.Resource profile, int componentCount)
+        public ICCBased(IO.DataSource profile, int componentCount)
             : base(new double[0])
         {
             this.profile = profile;
@@ -29,7 +29,7 @@ namespace Dalronia.Drawing.Colors
             get { return componentCount; }
         }
 
-        public IO.Resource Profile
+        public IO.DataSource Profile
         {
             get { return profile; }
         }

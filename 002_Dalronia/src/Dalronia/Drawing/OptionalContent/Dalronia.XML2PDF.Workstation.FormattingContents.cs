@@ -30,6 +30,8 @@ namespace Dalronia.Formatting.Contents
 		Middle,
 
 		Bottom,
+
+		Baseline,
 	}
 
 	internal enum PageState
@@ -65,5 +67,7 @@ namespace Dalronia.Formatting.Contents
 		Auto,
 
 		Fixed,
+
+		Default = Auto,
 	}
 }

@@ -384,6 +384,11 @@ namespace Dalronia.Text
 		Option2 = 1 << 16,
 		Option3 = 1 << 17,
 		Option4 = 1 << 18,
+		// The decoration bits under the names the box layout reads them by (AttributeNode.CreateRenderer): underline, line-through, overline.
+		BorderTop = Option1,
+		BorderRight = Option2,
+		BorderBottom = Option3,
+		Border = Option1 | Option2 | Option3,
 	}
 
 	/// <summary>

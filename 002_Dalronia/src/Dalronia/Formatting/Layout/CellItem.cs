@@ -68,6 +68,17 @@ namespace Dalronia.Formatting.Layout
 			set { height = value; }
 		}
 
+		public double BaselineOffset
+		{
+			get { return height; }
+			set { height = value; }
+		}
+
+		public double FixedOffset
+		{
+			get { return height; }
+		}
+
 		public double Offset
 		{
 			get { return offset; }

@@ -74,6 +74,27 @@ namespace Dalronia.Formatting.Layout
 			AppendLength(length, conditional);
 		}
 
+		public void Extend(double length, bool conditional)
+		{
+			AppendLength(length, conditional);
+		}
+
+		/// <summary>Joins a length at the start (Range.n2483).</summary>
+		public void Adjust(double length, bool conditional)
+		{
+			PrependLength(length, conditional);
+		}
+
+		public void n35F2(double length)
+		{
+			AppendLength(length, false);
+		}
+
+		public void n35F4(double length)
+		{
+			PrependLength(length, false);
+		}
+
 		/// <summary>Moves the end by a length (Range.MoveEnd).</summary>
 		public void Advance(double length, bool conditional)
 		{
@@ -99,6 +120,12 @@ namespace Dalronia.Formatting.Layout
 		public void Close()
 		{
 			MakeReadOnly();
+		}
+
+		/// <summary>Fixes the node at a stretch position (Range.Scale; FormatNode.SetScale's edge flags are resolved later by Data).</summary>
+		public void n35F7(double position, bool atStart, bool atEnd)
+		{
+			Fix(position);
 		}
 
 		public void Set(MetricNode source, bool reversed)

@@ -60,6 +60,20 @@ namespace Dalronia.Formatting.Layout
 			AppendLength(length, conditional);
 		}
 
+		/// <summary>The length of the fragment not continued at this side: it drops out where the range meets an area edge (SpacingBox's primary border or padding).</summary>
+		public void AddFirst(double length)
+		{
+			AppendLength(length, true);
+		}
+
+		/// <summary>The length the continued fragment takes instead (the alternate border or padding): it counts only where the range meets an area edge.</summary>
+		public void AddRest(double length)
+		{
+			RangeUtil.CompositeFuzzy space = new RangeUtil.CompositeFuzzy(new RangeUtil.Data(length, RangeUtil.ForcedPriority));
+			space.FalseFalse = RangeUtil.EmptyData;
+			AppendSpace(space);
+		}
+
 		public void n2487(Range range, bool reversed)
 		{
 			AppendSequence(range, reversed);

@@ -225,7 +225,13 @@ namespace Dalronia.Xml.Css
 		Top = 0xb00,
 		Left = 0xC00,
 		Right = 0xF00,
-		Bottom = 0x1000
+		Bottom = 0x1000,
+		// Kinds only the box layout's evaluators test (AttributeNode.ResolveLengthValue); Unknown is what a state that is no packed int decodes to.
+		Unknown = -1,
+		FontSize = 0x1100,
+		LineHeight = 0x1200,
+		ParentSize = 0x1300,
+		Default = None
 	}
 
 	/// <summary>
