@@ -71,6 +71,20 @@ namespace Dalronia.Formatting {
       set { suppressed = value; }
     }
 
+    /// <summary>
+    /// IsSuppressed under the names the paragraph split (MarkOverflow: a keep-together row,
+    /// widows/orphans, gets a break point that never applies) and the line breaker (an owner whose
+    /// mode is suppressed, e.g. an atomic run that cannot be split, is not broken) read it by.
+    /// </summary>
+    public bool n907C {
+      get { return suppressed; }
+      set { suppressed = value; }
+    }
+
+    public bool IsLocked {
+      get { return suppressed; }
+    }
+
     public bool IsFill {
       get { return this.mode == LengthConstraint.Fill; }
       set {

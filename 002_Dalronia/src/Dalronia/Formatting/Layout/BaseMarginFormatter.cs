@@ -172,5 +172,31 @@ namespace Dalronia.Formatting.Layout
             get { return Kind == ElementKind.Undefined; }
         }
 
+        /// <summary>
+        /// The flags under the names the float re-measuring (StackFrame) and the row balancing
+        /// (CellLayout.2) read them by: a float (its CellSpec carries the float's own stage stack),
+        /// splittable as the first constructor flag says (gen A's descriptor names that parameter
+        /// getPossiblySplitted; its row balancing tests the same flag), and not absolutely placed.
+        /// </summary>
+        public bool IsFlow
+        {
+            get { return withMargins; }
+        }
+
+        public bool IsSplittable
+        {
+            get { return AllowsText; }
+        }
+
+        public bool IsFixed
+        {
+            get { return clipped; }
+        }
+
+        public bool BalanceRows
+        {
+            get { return AllowsText; }
+        }
+
     }
 }

@@ -548,7 +548,7 @@ namespace Dalronia.Formatting.Layout
                     c.PrepareBorders();
                     // The new length along the span is the root extent's end value, less the
                     // across extent, adjusted by the leading and trailing across edges.
-                    c.Extents[c.Span.Along] = placement.Measure.RootStage.Extent[false, true].Value - c.Extents[c.Span.Across] + c.Extents.Leading.Get(c.Span.Across) - c.Extents.Trailing.Get(c.Span.Across);
+                    c.Extents[c.Span.Along] = placement.Measure.RootStage.Extent[false, true].Value - c.Extents[c.Span.Across] + c.Extents.BaseValues.GetValue(c.Span.Across) - c.Extents.EmptyValues.GetValue(c.Span.Across);
                     placement.Measure.Trim(0d);
                   }
                 }
@@ -827,10 +827,13 @@ namespace Dalronia.Formatting.Layout
     internal Coordinate sizing;
     public List<StageRecord> Children;
 
-    /// <summary>The sizing under the name the cell layout reads it by (the solver's twin reads Spec there).</summary>
-    internal Coordinate n601A
+    /// <summary>
+    /// The sizing under the name the cell layout reads it by (the solver's twin reads Spec there);
+    /// by reference, as the cell layout flags and merges the record's own sizing through it.
+    /// </summary>
+    internal ref Coordinate n601A
     {
-      get { return sizing; }
+      get { return ref sizing; }
     }
 
     public StageRecord(Track.ITrackOwner key, Track fromStage, Track toStage, Coordinate sizing)
