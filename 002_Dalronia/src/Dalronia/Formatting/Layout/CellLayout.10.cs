@@ -697,7 +697,7 @@ public class PendingEntry
                 // one at the end index is included.
                 while (i != End3.Index)
                 {
-                    i = Start4.Buffer.Elements.Next(i);
+                    i = Start4.Buffer.Elements.NextIndex(i);
                     text.Append((char)Start4.Buffer.Elements[i].Character);
                 }
 

@@ -168,7 +168,7 @@ namespace Dalronia.Formatting.Layout
 					SelectedIndex = content.HeaderRows + content.BodyRows +
 						content.FooterRows
 				};
-				content.PrepareColumnsCount();
+				content.InitFormatting();
 				LayoutContent(execArgs.currentRun.Clone());
 				BuildGrid();
 			}

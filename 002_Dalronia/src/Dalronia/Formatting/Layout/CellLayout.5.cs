@@ -487,8 +487,8 @@ namespace Dalronia.Formatting.Layout
                     }
                     else
                     {
-                        // Otherwise, an n90BD row takes the largest sizes over its cells. n9162
-                        // and n9163 may be null and are then ignored.
+                        // Otherwise, an n90BD row takes the largest sizes over its cells. Top
+                        // and Bottom may be null and are then ignored.
                         for (int column = 0; column < columnsCount; column++)
                         {
                             if (table.n60E5[row, column] == null)
@@ -500,13 +500,13 @@ namespace Dalronia.Formatting.Layout
                             tableFrameTopSize = Math.Max(tableFrameTopSize, frameSize[Edge.Top].Length);
                             tableFrameBottomSize = Math.Max(tableFrameBottomSize, frameSize[Edge.Bottom].Length);
 
-                            var sideBorder = table.n60E5[row, column].n9162;
+                            var sideBorder = table.n60E5[row, column].Top;
                             if (sideBorder != null)
                             {
                                 tableFrameLeftSize = Math.Max(tableFrameLeftSize, sideBorder.Length);
                             }
 
-                            sideBorder = table.n60E5[row, column].n9163;
+                            sideBorder = table.n60E5[row, column].Bottom;
                             if (sideBorder != null)
                             {
                                 tableFrameRightSize = Math.Max(tableFrameRightSize, sideBorder.Length);

@@ -23,6 +23,8 @@ namespace Dalronia.Formatting.Layout
 	using ExpandableRange = Dalronia.FlowNode;
 	using IVisibilityRule = Dalronia.Drawing.OptionalContent.IVisibilityFilter;
 	using Highlight2 = Dalronia.Formatting.BorderLinePainter;
+	using TreeSource = Dalronia.Drawing.OptionalContent.OptionalContentGroup;
+	using PlacementMode = Dalronia.Formatting.ContentAlignment2;
     public partial class CellLayout : Track.ITrackOwner
     {
         [FieldMarker]
@@ -613,8 +615,8 @@ namespace Dalronia.Formatting.Layout
         {
             TextBuilder builder = new TextBuilder();
             builder.Append(name);
-            TreeSource source = Canvas.Source.n1F73.n2D93.Add(name, (object)name);
-            Canvas.Source.n1F73.n2D93.Default.n161F.Add(source);
+            TreeSource source = Canvas.Source.Host.Selections.Add(name, (object)name);
+            Canvas.Source.Host.Selections.Default.Order.Add(source);
             return source;
         }
 

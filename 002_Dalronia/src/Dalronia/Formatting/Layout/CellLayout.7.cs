@@ -13,6 +13,7 @@ namespace Dalronia.Formatting.Layout
 	using LayoutAction = Dalronia.Formatting.ContentFormatMode;
 	using Axes = Dalronia.SideHelper;
 	using Position = Dalronia.Vector;
+	using Unicode = Dalronia.Text.Unicode;
 	public partial class CellLayout : Track.ITrackOwner
 	{
 		/// <summary>
@@ -170,7 +171,7 @@ namespace Dalronia.Formatting.Layout
 			var hyphenator = this.HyphenCache;
 			if (hyphenator == null)
 			{
-				var group = this.Content2.Run.CharacterGroup;
+				var group = this.Content2.Run.Paint;
 				this.HyphenCache = hyphenator = new Dalronia.Text.TextSpan(2, 2, group);
 			}
 			return hyphenator;
@@ -231,7 +232,7 @@ namespace Dalronia.Formatting.Layout
 					context.Right = new Range();
 					context.Right.Append(context.Fill2, false);
 					double size;
-					Font font = this.Canvas.Factory.Resources.Fonts.FindFont(this.Content2.Run.FontFamily, '-', out size);
+					Font font = this.Canvas.Factory.Resources.Resolver.ChooseFont(this.Content2.Run.Font, '-', out size);
 					GlyphLayout glyph = font.GetGlyphCell(font.Encoding.GetCodeByUnicode('-'));
 					context.Right.Append(context.Position.FontSize * context.Zoom * glyph.Width(context.SpanInfo), false);
 					context.Right.Append(context.Fill2, false);
@@ -274,7 +275,7 @@ namespace Dalronia.Formatting.Layout
 			// nothing has been committed, up to the current position. The position then rewinds so
 			// those characters are measured again with hyphens.
 			Unicode.Prepare(new TextRange(context.Text ?? context.Origin, context.Position), this.GetHyphenator(), this.Content2.Tree.Normalizer, this.Canvas.Factory, this.Content2.Run);
-			context.Position.Apply(context.Text ?? context.Origin);
+			context.Position.SetTo(context.Text ?? context.Origin);
 			context.Left = null;
 			context.ShowBottom = true;
 			return true;
@@ -289,7 +290,7 @@ namespace Dalronia.Formatting.Layout
 			if (context.Top != null && context.Left != null) return false;
 			if (context.Top == null)
 			{
-				context.Position.Apply(context.Text ?? context.Origin);
+				context.Position.SetTo(context.Text ?? context.Origin);
 				context.Left = null;
 			}
 			else
@@ -301,7 +302,7 @@ namespace Dalronia.Formatting.Layout
 				{
 					TextCursor.Set(ref context.Text, context.Label ?? context.Origin.Clone());
 					context.Top = context.Bottom;
-					context.Position.Apply(context.Text);
+					context.Position.SetTo(context.Text);
 					context.Bottom = null;
 					context.Label = null;
 					while (context.Position.MoveNext(context.Limit, 65535))
@@ -311,7 +312,7 @@ namespace Dalronia.Formatting.Layout
 					}
 					return false;
 				}
-				context.Position.Apply(context.Text = context.Origin.Clone());
+				context.Position.SetTo(context.Text = context.Origin.Clone());
 				context.Top = null;
 			}
 			context.ShowTop = true;
@@ -427,7 +428,7 @@ namespace Dalronia.Formatting.Layout
 					{
 						TextBuffer.TextElement element = new TextBuffer.TextElement(character);
 						double size;
-						Font font = this.style.Host.Factory.Resources.Fonts.FindFont(this.Content2.Run.FontFamily, character, out size);
+						Font font = this.style.Host.Factory.Resources.Resolver.ChooseFont(this.Content2.Run.Font, character, out size);
 						element.Style = font.GetGlyphCell(font.Encoding.GetCodeByUnicode(character));
 						element.Flags |= TextFlags.NoBreak;
 						// Each character is inserted at the same index. For the text "ab", 'a'
@@ -674,7 +675,7 @@ namespace Dalronia.Formatting.Layout
 			// cursors is hidden.
 			while (index != leadingWhitespaces.Index)
 			{
-				index = position.Buffer.Elements.Next(index);
+				index = position.Buffer.Elements.NextIndex(index);
 				if (!position.Buffer.Elements[index].IsHidden) { allHidden = false; break; }
 			}
 			if (allHidden)
@@ -744,14 +745,14 @@ namespace Dalronia.Formatting.Layout
 					}
 					spacing = false;
 					line.Append(spacing1, false);
-					line.Append((characterType.Style.Width(characterPositions.GlyphOptions) + characterPositions.CharSpacing) * characterPositions.FontSize * characterPositions.Scale, false);
+					line.Append((characterType.Style.Width(characterPositions.Offset) + characterPositions.CharSpacing) * characterPositions.FontSize * characterPositions.Scale, false);
 					line.Append(spacing1, false);
 
 					if ((characterType.Flags & TextFlags.HyphenShown) != 0)
 					{
 						var hyphen = characterType.Style.Font.GetGlyphCell(characterType.Style.Font.Encoding.GetCodeByUnicode('-'));
 						line.Append(spacing1, false);
-						line.Append(hyphen.Width(characterPositions.GlyphOptions) * characterPositions.FontSize * characterPositions.Scale, false);
+						line.Append(hyphen.Width(characterPositions.Offset) * characterPositions.FontSize * characterPositions.Scale, false);
 						line.Append(spacing1, false);
 					}
 				}

@@ -18,6 +18,8 @@ namespace Dalronia.Formatting.Layout
 	using FieldMarker = Dalronia.n35D0.TrackedAttribute;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
 	using CellProperty = Dalronia.Formatting.Layout.DataKey;
+	using ElementEventKind = Dalronia.Publisher.Events.LogLevel;
+	using IRectangleGeometry = Dalronia.IBoxGeometry;
 	using ExpandableRange = Dalronia.FlowNode;
     public partial class CellLayout : Track.ITrackOwner
     {
@@ -314,16 +316,16 @@ namespace Dalronia.Formatting.Layout
             Position origin = Origin;
             origin.X += layout.Extents[Span.Left].ComputeExtent(offsets, Extents.baseValues, Span.Left);
             origin.Y -= layout.Extents[Span.Top].ComputeExtent(offsets, Extents.baseValues, Span.Top);
-            Matrix2 transform = Matrix2.n2DB1(layout.Font.n311D, offsets.n2468(origin, Span));
+            Matrix2 transform = Matrix2.FromRectangles(layout.Font.Value, offsets.GetRect(origin, Span));
             // A zero width or height gives a NaN transform. The image is skipped with a warning
             // rather than drawn.
             if (Matrix2.IsNaN(transform))
             {
-                Canvas.Log.Warning(ElementEventKind.n2678, "Image has zero width or height and will be ignored.", Content2);
+                Canvas.Log.Warning(ElementEventKind.ImageZeroSize, "Image has zero width or height and will be ignored.", Content2);
                 return;
             }
-            PageBounds bounds = transform.Transform((IRectangleGeometry)layout.Font.n1EDD).n1EDD;
-            Canvas.Source.DrawSubContext(layout.Font.n22B5, bounds);
+            PageBounds bounds = transform.Transform((IRectangleGeometry)layout.Font.DefaultValue).BBox;
+            Canvas.Source.DrawSubContext(layout.Font.Source, bounds);
         }
 
         [Children]

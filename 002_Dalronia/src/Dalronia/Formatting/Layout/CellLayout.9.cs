@@ -36,18 +36,18 @@ namespace Dalronia.Formatting.Layout {
       var decoration = BuildStyleBox();
       // draw background color
       if (decoration != null) {
-        // A colour whose n23BA is zero is not painted at all, so nothing is filled.
-        if (decoration.Color != null && decoration.Color.n23BA != 0d) {
+        // A colour whose Alpha is zero is not painted at all, so nothing is filled.
+        if (decoration.Color != null && decoration.Color.Alpha != 0d) {
           Canvas.Source.SetFillColor(decoration.Color);
-          // The colour fill uses the box grown by the n2FF2 extents. The images below use the
+          // The colour fill uses the box grown by the Origin extents. The images below use the
           // EmptyValues box instead.
-          Canvas.Source.AddRectangle(Extents.GetValues(decoration.n2FF2).GetBoundingBox(Origin, Span));
+          Canvas.Source.AddRectangle(Extents.GetValues(decoration.Origin).GetBoundingBox(Origin, Span));
           Canvas.Source.FillPath();
         }
         // draw backgrounds
         if (decoration.LayerCount > 0) {
           // construct the context
-          var files = style.Document3.n21FA;
+          var files = style.Document3.InputOptions;
           // case-by-case draw
           for (var i = 0; i < decoration.LayerCount; i++) {
             // determine the area
@@ -61,7 +61,7 @@ namespace Dalronia.Formatting.Layout {
               // An image path takes priority. n3003 is used only when no path is given or the file
               // lookup returns null.
               if (!string.IsNullOrEmpty(item.Image))
-                source = DataSource.n3B7F(item.Image, string.Empty, style.n03CD, string.Empty, 
+                source = DataSource.TryCreate(item.Image, string.Empty, style.Stream, string.Empty, 
                 files, style.Host.Log);
               // if the image was found or it was drawn as XML graphics
               if (source != null || item.n3003 != null) {
@@ -96,12 +96,12 @@ namespace Dalronia.Formatting.Layout {
                       break;
                   }
                   // build the initial region
-                  var initialRegion = Extents.GetValues(item.n22C8).ToValues();
+                  var initialRegion = Extents.GetValues(item.Origin).ToValues();
                   // calculate our size
                   var size = initialRegion.GetBoundingBox(Origin, Span);
                   // calculate the optimized size and constriant size
-                  var widthOpt = item.n2FCD == null ? double.NaN : item.n2FCD.GetLength(AttributeKind.Absolute2, null, size.Width);
-                  var heightOpt = item.n2FD0 == null ? double.NaN : item.n2FD0.GetLength(AttributeKind.Absolute2, null, size.Height);
+                  var widthOpt = item.Width == null ? double.NaN : item.Width.GetLength(AttributeKind.Absolute2, null, size.Width);
+                  var heightOpt = item.Height == null ? double.NaN : item.Height.GetLength(AttributeKind.Absolute2, null, size.Height);
                   // adjust the allowed size using the real image size
                   if (double.IsNaN(widthOpt) && double.IsNaN(heightOpt)) {
                     // Neither dimension was requested, so the image keeps its natural size.
@@ -149,8 +149,8 @@ namespace Dalronia.Formatting.Layout {
                   sourceArea[Span.Right] = widthOpt - sourceArea[Span.Left];
                   sourceArea[Span.Bottom] = heightOpt - sourceArea[Span.Top];
                   // build the shift
-                  var shiftX = item.n2FD9 == null ? double.NaN : item.n2FD9.GetLength(AttributeKind.Absolute2, null, initialRegion.GetValue(Span.Left) - widthOpt);
-                  var shiftY = item.n2FDC == null ? double.NaN : item.n2FDC.GetLength(AttributeKind.Absolute2, null, initialRegion.GetValue(Span.Top) - heightOpt);
+                  var shiftX = item.PositionX == null ? double.NaN : item.PositionX.GetLength(AttributeKind.Absolute2, null, initialRegion.GetValue(Span.Left) - widthOpt);
+                  var shiftY = item.PositionY == null ? double.NaN : item.PositionY.GetLength(AttributeKind.Absolute2, null, initialRegion.GetValue(Span.Top) - heightOpt);
                   // A missing shift means no offset.
                   if (double.IsNaN(shiftX)) shiftX = 0d;
                   if (double.IsNaN(shiftY)) shiftY = 0d;
@@ -174,9 +174,9 @@ namespace Dalronia.Formatting.Layout {
                     // align the source vertically
                     FitEdge(item.n2FD6, initialRegion, sourceArea, Span.Top);
                     // build the image
-                    var bitmap = new PageBounds(bmpFormat.Source.DefaultValue.Left, bmpFormat.Source.DefaultValue.Top, bmpFormat.Source.DefaultValue.Right, bmpFormat.Source.DefaultValue.Bottom);
+                    var bitmap = new PageBounds(bmpFormat.Source.Bounds.Left, bmpFormat.Source.Bounds.Top, bmpFormat.Source.Bounds.Right, bmpFormat.Source.Bounds.Bottom);
                     // create the pattern
-                    var brush = Matrix2.n2DB1(bitmap, sourceArea.GetBoundingBox(location, Span));
+                    var brush = Matrix2.FromRectangles(bitmap, sourceArea.GetBoundingBox(location, Span));
                     // create the brush
                     var tileBrush = new TileBrushColor(bmpFormat.Source, sourceArea.GetBoundingBox(location, Span), TileBrushColor.TileMode.Tile, brush);
                     // fill
@@ -298,8 +298,8 @@ namespace Dalronia.Formatting.Layout {
         // SwapCurrent swaps the layer in and returns the previous one. The same call at the end swaps it
         // back.
         oldClip = style.Host.Source.SwapCurrent(oldClip);
-        style.Host.Source.n22C6.n3BC8();
-        style.Host.Source.n22C6.n3BC6.n223E = null;
+        style.Host.Source.Current.n3BC8();
+        style.Host.Source.Current.n3BC6.n223E = null;
       }
       // check whether the element is visible
       var visible = IsVisible;
@@ -326,7 +326,7 @@ namespace Dalronia.Formatting.Layout {
           // save data
           if (transform == -1) transform = style.Host.Source.SaveState();
           // calculate the matrix
-          var matrix = Matrix2.n32F3(-rotation.Orientation * System.Math.PI / 180d, Origin.X, Origin.Y);
+          var matrix = Matrix2.CreateRotation(-rotation.Orientation * System.Math.PI / 180d, Origin.X, Origin.Y);
           // set the transform
           style.Host.Source.ConcatMatrix(matrix);
         }
@@ -605,7 +605,7 @@ namespace Dalronia.Formatting.Layout {
         if (behavior.HeightMode == HeightMode.Content && (state.mode == 0)) {
           // Content-height tabs are measured in a separate, unbounded stack. The real layout is
           // not disturbed, and the result is kept in Measure.
-          ContentPosition segments = new ContentPosition(this.Content2, this.Content2.Children2);
+          ContentPosition segments = new ContentPosition(this.Content2, (System.Collections.Generic.List<ContentElement>)this.Content2.Children2);
           var splitData = state.Clone(false);
           splitData.Kind = new StageStack(double.PositiveInfinity, true);
           splitData.Kind.Begin(this, this.Span.End);
@@ -720,7 +720,7 @@ namespace Dalronia.Formatting.Layout {
               one4.AppendText(one3.ToString(), ChildSegments[0].Content2.Run);
               var one6 = one4.Cursor;
               // Reformat document
-              one4.Layout(0, false, this.Canvas.Factory.Resources.n1F74);
+              one4.Layout(0, false, this.Canvas.Factory.Resources.Resolver);
               // Process chars immediately
               style.Host.Source.enabled = true;
               ChildSegments[0].ResetColor();
