@@ -15,7 +15,10 @@ namespace Dalronia.Formatting.Layout
 	using Span = Dalronia.Formatting.Layout.Direction;
 	using ExpandableRange = Dalronia.FlowNode;
 	using CellProperty = Dalronia.Formatting.Layout.DataKey;
-    public partial class CellLayout : Track.ITrackOwner
+	using SideFlags = Dalronia.Alignment2;
+	using CssAttributeKind = Dalronia.Xml.Css.AttributeKind;
+	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
+    public partial class CellLayout : Track.ITrackOwner, Dalronia.Xml.Attributes.IAttributeEvaluator
     {
         public const Edge Unset = (Edge)(-1);
 
@@ -639,5 +642,138 @@ namespace Dalronia.Formatting.Layout
         protected virtual void SetBounds(double bLeft, double rRight, double tTop, double bBottom)
         {
         }
+
+        /// <summary>
+        /// Hooks the border, padding and margin collections report a value they cannot use to (the
+        /// box layout's AttributeNode has the same empty pair).
+        /// </summary>
+        public void HandleAttributeBegin(Dalronia.Xml.IAttribute attribute, Dalronia.Xml.AttributeFactory name, Dalronia.Xml.IXmlNode node)
+        {
+        }
+
+        public void HandleAttributeEnd(Dalronia.Xml.IAttribute attribute, Dalronia.Xml.AttributeFactory name, Dalronia.Xml.IXmlNode node)
+        {
+        }
+
+        /// <summary>
+        /// The nearest ancestor a relative margin, padding, border, indent or position is taken
+        /// of: block-level, not a page-level inline area and with a source node, or else the first
+        /// wrapper or page group (the twin of AttributeNode.FindNearestBlock).
+        /// </summary>
+        protected CellLayout FindNearestBlock()
+        {
+            CellLayout i = this.Parent;
+            while (i != null && ((!i.Definition.IsBlock || i.Definition.Type == ElementKind.Page || i.Content2.SourceNode == null) && (i.Definition.Kind != ElementKind.Wrapper && i.Definition.Kind != ElementKind.PageGroup)))
+            {
+                i = i.Parent;
+            }
+            return i;
+        }
+
+        private CssAttributeKind DecodeKind(object state, out SideFlags sides)
+        {
+            sides = SideFlags.None;
+            // Anything other than a boxed int decodes as Unknown with no sides, which makes
+            // ResolveLengthValue return NaN.
+            if (state == null || !(state is int))
+            {
+                return CssAttributeKind.Unknown;
+            }
+
+            // The low byte of the packed int carries the side flags, bits 8 to 27 the attribute
+            // kind.
+            sides = (SideFlags)((int)state & 0xff);
+            return (CssAttributeKind)((int)state & 0x0FFFFF00);
+        }
+
+        #region IAttributeEvaluator Members
+
+        /// <summary>
+        /// The factor from one unit to another for the lengths read on this cell: pixels by the
+        /// configured resolution, em by the content's font size, a percentage of the base the
+        /// packed state names (the twin of AttributeNode.GetScaledValue).
+        /// </summary>
+        public double GetScaledValue(AttributeKind from, AttributeKind to, object state)
+        {
+            if (to == AttributeKind.Absolute2)
+            {
+                switch (from)
+                {
+                    case AttributeKind.Absolute3:
+                        // Device pixels to points: at 96 pixels per inch the factor is 0.75.
+                        return 72d / this.style.Configuration.PixelsPerInch;
+
+                    case AttributeKind.Em:
+                        return this.OwningContent.Width;
+
+                    case AttributeKind.Relative2:
+                        // A plain double is a percentage that needs no base, so 50 becomes 0.5.
+                        if (state is double)
+                        {
+                            return ((double)state) / 100;
+                        }
+                        SideFlags sides;
+                        CssAttributeKind kind = this.DecodeKind(state, out sides);
+                        // Otherwise the percentage is taken of a length of the containing box;
+                        // NaN when no base can be found.
+                        return this.ResolveLengthValue(kind, sides) / 100;
+                }
+            }
+            return Dalronia.Xml.UnitMath.GetFactor(from, to);
+        }
+
+        internal virtual double ResolveLengthValue(CssAttributeKind kind, SideFlags sides)
+        {
+            switch (kind)
+            {
+                case CssAttributeKind.FontSize:
+                case CssAttributeKind.LineHeight:
+                    Alignment alignment = this.Align;
+                    if (alignment != null)
+                    {
+                        return alignment.Source.Data.Optimum;
+                    }
+                    break;
+
+                case CssAttributeKind.ParentSize:
+                    return this.Parent.Extents.ContentValues.GetSize(this.Span.End);
+
+                case CssAttributeKind.Margin:
+                case CssAttributeKind.Padding:
+                case CssAttributeKind.Border:
+                    CellLayout block = this.FindNearestBlock();
+                    if (block != null)
+                    {
+                        return block.Extents.ContentValues.GetSize(block.Span.End);
+                    }
+                    break;
+
+                case CssAttributeKind.Indent:
+                case CssAttributeKind.Offset:
+                case CssAttributeKind.Extent:
+                case CssAttributeKind.Position:
+                    CellLayout container = this.FindNearestBlock();
+                    if (container != null)
+                    {
+                        // Indents and positions measure the block along the side the packed
+                        // state names, not along its end edge.
+                        return container.Extents.ContentValues.GetSize((Side)sides);
+                    }
+                    break;
+            }
+            return double.NaN;
+        }
+
+        public double GetOperandValue(AttributeKind from, AttributeKind to, Dalronia.Xml.Attributes.FillRule mode, out AttributeKind result, object state)
+        {
+            // Ignores the state and converts units only.
+            return Dalronia.Xml.UnitMath.Convert(from, to, mode, out result, null, null);
+        }
+
+        public virtual Dalronia.Xml.IAttribute SelectAttribute(Dalronia.Xml.IAttribute[] attributes, Dalronia.Tag tag, object state)
+        {
+            return null;
+        }
+        #endregion
     }
 }
