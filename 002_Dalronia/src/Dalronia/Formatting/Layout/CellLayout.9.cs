@@ -724,7 +724,7 @@ namespace Dalronia.Formatting.Layout {
               // Process chars immediately
               style.Host.Source.enabled = true;
               ChildSegments[0].ResetColor();
-              var one7 = one6.n1F76 * one6.n2328.n142D.Width(Span.Default) * one6.n2272;
+              var one7 = one6.n1F76 * one6.n2328.n142D.Width(Span.Default) * one6.Scale;
               // Shift text to remainder
               TextCursor.n3D06(one-one7, one5, one6);
               // Draw text with proper position
