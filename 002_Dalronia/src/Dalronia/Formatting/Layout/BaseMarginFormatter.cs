@@ -100,6 +100,15 @@ namespace Dalronia.Formatting.Layout
             get { return AllowsChildren; }
         }
 
+        /// <summary>
+        /// The second flag as the Word block's row alignment reads it (its twin FormatElement
+        /// tests the descriptor's IsPositioned there).
+        /// </summary>
+        public bool n6006
+        {
+            get { return AllowsChildren; }
+        }
+
         public bool n608C
         {
             get { return withMargins; }

@@ -142,6 +142,11 @@ namespace Dalronia.Formatting.Layout {
             get { return childGrid; }
         }
 
+        /// <summary>The child grid under the name the report formatter reads it by.</summary>
+        public EmptyEnumerable Elements {
+            get { return childGrid; }
+        }
+
         [Dalronia.n35D0.Tracked]
         public CellLayout Owner {
             get { return GetParent(ElementKind.Region); }

@@ -154,6 +154,14 @@ namespace Dalronia.Formatting.Layout {
         internal static readonly Key<Alignment> AlignmentKey = TextAlignment;
         public static readonly Key<Dalronia.Text.TextBuffer> Buffer = TextStyle;
         internal static readonly Key<Dalronia.Publisher.PageNumber> PageNumber = Scale;
+        /// <summary>
+        /// The region a Word block stands in (its content's kind: before, after or fill), as the
+        /// report formatter sets it on the block it builds and the block sets and reads it again
+        /// (ContentBlock.Placement reads it under the code n5F9F). It shares the Position token;
+        /// the differing T keeps it apart from the Position key.
+        /// </summary>
+        internal static readonly Key<Dalronia.Edges> Alignment = new Key<Dalronia.Edges>(ElementProperty.Position, false, false);
+        internal static readonly Key<Dalronia.Edges> n5F9F = Alignment;
 
         /// <summary>
         /// T gives the value type, and the closed generic type is part of the key's identity.
