@@ -122,8 +122,11 @@ namespace Dalronia.Formatting.Layout {
                     var coef = widthOpt / bmpFormat.DefaultValue.Width;
                     heightOpt = coef * bmpFormat.DefaultValue.Height;
                   }
+                  // The layer's repeat per axis is its horizontal and vertical keyword (the style
+                  // parser's background-repeat pairs: 1 no-repeat, 2 repeat, 3 space), read as the
+                  // repeat mode; Proportional is the size's round flag.
                   // adjust image size if stretched in width
-                  if (item.n2FEF && item.n2FD3 == FillMode2.Round) {
+                  if (item.Proportional && ((FillMode2)item.HorizontalAlignment) == FillMode2.Round) {
                     // The tile shrinks so a whole number of tiles covers the area. For an area of
                     // 100 and a width of 30, count is 3, 90 < 100, so count becomes 4 and the
                     // width becomes 25. An exact fit is left unchanged.
@@ -134,7 +137,7 @@ namespace Dalronia.Formatting.Layout {
                     }
                   }
                   // adjust image size if stretched in height
-                  if (item.n2FEF && item.n2FD6 == FillMode2.Round) {
+                  if (item.Proportional && ((FillMode2)item.VerticalAlignment) == FillMode2.Round) {
                     // This is the same whole-tile rounding as the width, applied to the height.
                     var count = (int)(area.Height / heightOpt);
                     if (count * heightOpt < area.Height) {
@@ -162,17 +165,17 @@ namespace Dalronia.Formatting.Layout {
                   sourceArea[Span.Top] = sourceArea[Span.Top] - shiftY;
                   sourceArea[Span.Bottom] = heightOpt - sourceArea[Span.Top];
                   // if the target image filled as is, simply draw it
-                  if ((item.n2FD3 == FillMode2.NoRepeat && item.n2FD6 == FillMode2.NoRepeat)
-                    || (item.n2FD3 == 0 && item.n2FD6 == 0)) {
+                  if ((((FillMode2)item.HorizontalAlignment) == FillMode2.NoRepeat && ((FillMode2)item.VerticalAlignment) == FillMode2.NoRepeat)
+                    || (((FillMode2)item.HorizontalAlignment) == 0 && ((FillMode2)item.VerticalAlignment) == 0)) {
                     // draw the image itself
                     Canvas.Source.DrawSubContext(bmpFormat.Source, sourceArea.GetBoundingBox(location, Span));
                   }
                   // otherwise requires the fill
                   else {
                     // align the source horizontally
-                    FitEdge(item.n2FD3, initialRegion, sourceArea, Span.Left);
+                    FitEdge(((FillMode2)item.HorizontalAlignment), initialRegion, sourceArea, Span.Left);
                     // align the source vertically
-                    FitEdge(item.n2FD6, initialRegion, sourceArea, Span.Top);
+                    FitEdge(((FillMode2)item.VerticalAlignment), initialRegion, sourceArea, Span.Top);
                     // build the image
                     var bitmap = new PageBounds(bmpFormat.Source.Bounds.Left, bmpFormat.Source.Bounds.Top, bmpFormat.Source.Bounds.Right, bmpFormat.Source.Bounds.Bottom);
                     // create the pattern
