@@ -727,9 +727,9 @@ namespace Dalronia.Formatting.Layout {
               // Process chars immediately
               style.Host.Source.enabled = true;
               ChildSegments[0].ResetColor();
-              var one7 = one6.n1F76 * one6.n2328.n142D.Width(Span.Default) * one6.Scale;
+              var one7 = one6.FontSize * one6.Element.Style.Width(Span.Default) * one6.Scale;
               // Shift text to remainder
-              TextCursor.n3D06(one-one7, one5, one6);
+              TextCursor.SetCharSpacing(one-one7, one5, one6);
               // Draw text with proper position
               var one8 = style.Host.Source.DrawText(new TextRange(one5, one6), one2.X, one2.Y, Span.Progression);
               // The drawn width is forced to a whole number of pitches, so the measured glyph
