@@ -309,10 +309,8 @@ namespace Dalronia.Formatting.Layout
 				flags[Axes.Opposite(this.Parent.OwnSide)] &= preceding.IsFixed;
 				if (this.Parent != null && cellLayout != null)
 				{
-					// A stacked margin set to auto (its length negated: MarginAccumulator.AddAuto)
-					// stretches, so the cell is laid out again on that side.
-					cellLayout.Dirty[this.OwnSide] = (flags[this.OwnSide] & cellLayout.Extents.MarginItems[this.OwnSide].Content.IsNegated);
-					cellLayout.Dirty[Axes.Opposite(this.OwnSide)] = (flags[Axes.Opposite(this.OwnSide)] & cellLayout.Extents.MarginItems[Axes.Opposite(this.OwnSide)].Content.IsNegated);
+					cellLayout.Dirty[this.OwnSide] = (flags[this.OwnSide] & cellLayout.Extents.Items[this.OwnSide].Bounds.IsStretchable);
+					cellLayout.Dirty[Axes.Opposite(this.OwnSide)] = (flags[Axes.Opposite(this.OwnSide)] & cellLayout.Extents.Items[Axes.Opposite(this.OwnSide)].Bounds.IsStretchable);
 					cellLayout.PrepareBorders();
 				}
 				flags[Axes.Opposite(this.Parent.OwnSide)] &= leftMargin.IsFixed;
