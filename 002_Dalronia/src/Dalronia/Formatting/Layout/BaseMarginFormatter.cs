@@ -100,6 +100,15 @@ namespace Dalronia.Formatting.Layout
             get { return AllowsChildren; }
         }
 
+        /// <summary>
+        /// The second flag as the Word block's row alignment reads it (its twin FormatElement
+        /// tests the descriptor's IsPositioned there).
+        /// </summary>
+        public bool n6006
+        {
+            get { return AllowsChildren; }
+        }
+
         public bool n608C
         {
             get { return withMargins; }
@@ -170,6 +179,32 @@ namespace Dalronia.Formatting.Layout
         public bool IsTransparent
         {
             get { return Kind == ElementKind.Undefined; }
+        }
+
+        /// <summary>
+        /// The flags under the names the float re-measuring (StackFrame) and the row balancing
+        /// (CellLayout.2) read them by: a float (its CellSpec carries the float's own stage stack),
+        /// splittable as the first constructor flag says (gen A's descriptor names that parameter
+        /// getPossiblySplitted; its row balancing tests the same flag), and not absolutely placed.
+        /// </summary>
+        public bool IsFlow
+        {
+            get { return withMargins; }
+        }
+
+        public bool IsSplittable
+        {
+            get { return AllowsText; }
+        }
+
+        public bool IsFixed
+        {
+            get { return clipped; }
+        }
+
+        public bool BalanceRows
+        {
+            get { return AllowsText; }
         }
 
     }
