@@ -20,17 +20,17 @@ namespace Dalronia.Formatting
 	/// baseline, and the extents gathered from its children. The extents begin at negative
 	/// infinity, so the first Math.Max with any real value replaces them.
 	/// </summary>
-	public class Alignment
+	public partial class Alignment
 	{
-		internal StyleMetrics Metrics;
-		internal Fonts.MetricKind Anchor;
+		internal LineMetrics Metrics;
+		internal Fonts.FontLocale Anchor;
 		public double ScaledDescent;
 		public double ScaledAscent;
 
-		internal void Fill(Fonts.Font font, CellRange area, CharacterCode code, double size)
+		internal void Fill(Fonts.Font font, CellRange area, GlyphCode code, double size)
 		{
-            Metrics = new StyleMetrics(font.Baselines.GetBaseline(code, area.Orientation), size, area, font);
-            Anchor = Metrics.Metric;
+            Metrics = new LineMetrics(font.Hints.MetricKindFor(code, area.IsHorizontal), size, area, font);
+            Anchor = Metrics.Edge;
 			// Font units become scaled units by size / UnitsPerEm. With UnitsPerEm 1000, size 12
 			// and Descent -200, this gives 2.4. The sign flip makes the descent a positive
 			// distance below the baseline.
@@ -77,7 +77,7 @@ namespace Dalronia.Formatting
 				offset = child.TrailingOffset;
 			}
 
-			if (Mode == AlignmentMode.Absolute)
+			if (Mode == ContentDirection.Disregard)
 			{
 				offset = 0;
 			}
@@ -94,17 +94,17 @@ namespace Dalronia.Formatting
 		{
 			double offset = child.Offset;
 
-			if (Mode == AlignmentMode.Absolute)
+			if (Mode == ContentDirection.Disregard)
 			{
 				offset = 0;
 			}
 
 			switch (child.Anchor)
 			{
-                case Fonts.MetricKind.AfterEdge:
+                case Fonts.FontLocale.Backward:
                     RightMax = Math.Max(RightMax, below - offset);
 					break;
-                case Fonts.MetricKind.Width2:
+                case Fonts.FontLocale.Forward:
                     LeftMax = Math.Max(LeftMax, above + offset);
 					break;
 				default:
@@ -128,11 +128,11 @@ namespace Dalronia.Formatting
 		{
 			switch (Anchor)
 			{
-                case Fonts.MetricKind.AfterEdge:
+                case Fonts.FontLocale.Backward:
 					Offset -= parent.BelowMax;
 					TrailingOffset -= parent.BelowMax;
 					break;
-                case Fonts.MetricKind.Width2:
+                case Fonts.FontLocale.Forward:
 					Offset += parent.AboveMax;
 					TrailingOffset += parent.AboveMax;
 					break;
@@ -142,10 +142,10 @@ namespace Dalronia.Formatting
 		public double Offset;
 		public double TrailingOffset;
 
-		internal AlignmentMode Mode;
-		internal AlignMode Placement;
+		internal ContentDirection Mode;
+		internal ContentAlignment2 Placement;
 
-		internal BorderMode Sizing;
+		internal ScaleMode Sizing;
 	    public Dalronia.TextData.SimpleFuzzy Source;
 
 		/// <summary>
@@ -182,334 +182,22 @@ namespace Dalronia.Formatting
 		public void Resolve() { MergeExtents(); }
 		public void Attach(Alignment parent) { ApplyAnchorShift(parent); }
 		public void Place(Alignment child, double above, double below) { ExtendStart(child, above, below); }
+		internal Fonts.FontLocale ScaledSize { get { return Anchor; } set { Anchor = value; } }
+		internal ContentAlignment2 BaselineMode { get { return Placement; } set { Placement = value; } }
+		internal ScaleMode Kind { get { return Sizing; } set { Sizing = value; } }
+		internal ContentDirection Direction { get { return Mode; } set { Mode = value; } }
 
 		/// <summary>
-		/// Both factories build from CreateFromContent and then replace Metrics with a box-based
-		/// variant. The anchor metric chosen for the content is kept.
+		/// The same fields and steps under the names the Word block (ContentBlock) and the cell
+		/// layout (CellLayout.FinalizeLayout) read them by; the XHTML block's lines are their twins.
 		/// </summary>
-		internal static Alignment CreateAligned(LayoutBox box, Alignment parent, AttributeNameTable names, TextLine line)
-		{
-            Alignment alignment = CreateFromContent(box, parent, names, line);
-            alignment.Metrics = new StyleMetrics.BlockMetrics(box, alignment.Metrics.Metric);
-		    return alignment;
-		}
-
-		internal static Alignment CreateStacked(LayoutBox box, Alignment parent, AttributeNameTable names, TextLine line)
-		{
-			Alignment alignment = CreateFromContent(box, parent, names, line);
-            alignment.Metrics = new StyleMetrics.LineMetrics(box, alignment.Metrics.Metric);
-			return alignment;
-		}
-
-		/// <summary>
-		/// Adds the vertical-align keyword's shift to alignment.Offset, so it runs after
-		/// CreateFromContent has set the base offset. A NaN baselineOffset makes type 2 fall back
-		/// to the anchor rule. A length that resolves to NaN leaves Offset unchanged.
-		/// </summary>
-		internal static void ApplyAttributeOffset(AttributeNode node, ContentElement content, Alignment alignment, Alignment parent, double startExtent, double endExtent, double baselineOffset, bool isFinal, AttributeNameTable names)
-		{
-			KeywordAttribute attribute = content[names.VerticalAlign];
-
-			switch (attribute.Type)
-			{
-                case 1:
-                case 2:
-					if (attribute.Type == 2 && !double.IsNaN(baselineOffset))
-					{
-						alignment.Offset -= baselineOffset;
-						break;
-					}
-
-					switch (alignment.Anchor)
-					{
-                        case Fonts.MetricKind.Width2:
-							alignment.Offset -= startExtent;
-							break;
-                        case Fonts.MetricKind.AfterEdge:
-							alignment.Offset += endExtent;
-							break;
-						default:
-							alignment.Offset -= alignment.Metrics[alignment.Anchor];
-							break;
-					}
-					break;
-                case 3:
-                case 13:
-					alignment.Offset -= startExtent;
-					break;
-                case 4:
-                case 15:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.TextBeforeEdge];
-					break;
-                case 5:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.Central];
-					break;
-                case 6:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.Middle];
-					break;
-                case 7:
-                case 14:
-					alignment.Offset += endExtent;
-					break;
-                case 8:
-                case 16:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.TextAfterEdge];
-					break;
-                case 9:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.Alphabetic];
-					break;
-                case 10:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.Ideographic];
-					break;
-                case 11:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.Hanging];
-					break;
-                case 12:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.Mathematical];
-					break;
-                case -1:
-					// Type -1 means the attribute holds a length rather than a keyword, so it is
-					// reinterpreted as a LengthAttribute.
-					double value = ((LengthAttribute)(object)attribute).GetLength(Dalronia.Xml.Attributes.AttributeKind.Scale, node, Dalronia.Xml.Css.AttributeKind.Default);
-					if (!double.IsNaN(value))
-					{
-						alignment.Offset += value;
-					}
-					break;
-			}
-		}
-
-		/// <summary>
-		/// Works out the box's shift, its metrics and its anchor in that order. The metrics chosen
-		/// here decide what parent.Metrics[...] returns in the alignment-baseline switch below. The
-		/// parent and its Source must not be null.
-		/// </summary>
-		internal static Alignment CreateFromContent(LayoutBox box, Alignment parent, AttributeNameTable names, TextLine line)
-		{
-			ContentElement tag = box.Content2;
-            CellRange area = CellRange.Create(0, box.Edges.WritingMode);
-			Alignment alignment = new Alignment();
-			alignment.Source = parent.Source;
-			// The first shift is scaled by the element's own length. Case 3 below recomputes it
-			// against the parent's scale.
-			alignment.Offset = ComputeShift(tag, area, parent.Source.Data.FontSize, tag.Length, names, line);
-            Fonts.MetricKind anchor = parent.Metrics.Metric;
-			int baseline = tag[names.DominantBaseline].Type;
-			switch (baseline)
-			{
-                case 1:
-					// The parent's metrics are reused unless there is a shift and the sizes
-					// differ, so unchanged runs share one metrics object.
-					if (alignment.Offset != 0)
-					{
-						if (tag.Length != parent.Metrics.Scale)
-						{
-							alignment.Metrics = new StyleMetrics(parent.Metrics, tag.Length);
-						}
-						else
-						{
-							alignment.Metrics = parent.Metrics;
-						}
-					}
-					else
-					{
-						alignment.Metrics = parent.Metrics;
-					}
-					break;
-                case 3:
-					alignment.Metrics = parent.Metrics;
-					alignment.Offset = ComputeShift(tag, area, parent.Source.Data.FontSize, parent.Metrics.Scale, names, line);
-					break;
-                case 4:
-					if (tag.Length != parent.Metrics.Scale)
-					{
-						alignment.Metrics = new StyleMetrics(parent.Metrics, tag.Length);
-					}
-					else
-					{
-						alignment.Metrics = parent.Metrics;
-					}
-					break;
-                case 2:
-                case 5:
-                case 6:
-                case 7:
-                case 8:
-                case 9:
-                case 10:
-                case 11:
-                case 12:
-                case 13:
-					Fonts.Font font = tag.FindFont(line);
-					switch (baseline)
-					{
-						case 2:
-							CharacterCode code = tag.Extents.Code;
-							if (font != null && code != CharacterCode.None)
-							{
-								anchor = font.Baselines.GetBaseline(code, area.Orientation);
-							}
-							break;
-						case 5:
-							anchor = Fonts.MetricKind.Alphabetic;
-							break;
-						case 6:
-							anchor = Fonts.MetricKind.Ideographic;
-							break;
-						case 7:
-							anchor = Fonts.MetricKind.Hanging;
-							break;
-						case 8:
-							anchor = Fonts.MetricKind.Mathematical;
-							break;
-						case 9:
-							anchor = Fonts.MetricKind.Central;
-							break;
-						case 10:
-							anchor = Fonts.MetricKind.Middle;
-							break;
-						case 11:
-							anchor = Fonts.MetricKind.TextAfterEdge;
-							break;
-						case 12:
-							anchor = Fonts.MetricKind.TextBeforeEdge;
-							break;
-					}
-
-					// The parent's metrics are reused only when anchor, font, scale and
-					// orientation all match. A null font counts as a match, because the parent's
-					// font is used in its place.
-					if (anchor == parent.Metrics.Metric
-						&& (font == null || ReferenceEquals(font, parent.Metrics.SourceFont))
-						&& tag.Length == parent.Metrics.Scale && area.Orientation == parent.Metrics.Area.Orientation)
-					{
-						alignment.Metrics = parent.Metrics;
-					}
-					else
-					{
-						alignment.Metrics = new StyleMetrics(anchor, tag.Length, area, font ?? parent.Metrics.SourceFont);
-					}
-					break;
-				default:
-					alignment.Metrics = parent.Metrics;
-					break;
-			}
-
-            alignment.Anchor = anchor;
-			// Each baseline keyword moves the box by the parent's position for that baseline. Edge
-			// anchors (Width2, AfterEdge) add nothing here; ApplyAnchorShift handles them later.
-			switch (tag[names.AlignmentBaseline].Type)
-			{
-                case 1:
-					Fonts.Font ffont = tag.FindFont(line);
-                    if (tag.Extents.Code != CharacterCode.None && ffont != null)
-                    {
-                        alignment.Anchor = ffont.Baselines.GetBaseline(tag.Extents.Code, area.Orientation);
-                        alignment.Offset += parent.Metrics[alignment.Anchor];
-                    }
-					else
-					{
-						alignment.Anchor = parent.Metrics.Metric;
-					}
-					break;
-                case 2:
-					alignment.Anchor = parent.Metrics.Metric;
-					break;
-                case 3:
-				case 13:
-                    alignment.Anchor = Fonts.MetricKind.Width2;
-					break;
-                case 4:
-				case 15:
-                    alignment.Anchor = Fonts.MetricKind.TextBeforeEdge;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.TextBeforeEdge];
-					break;
-                case 5:
-                    alignment.Anchor = Fonts.MetricKind.Central;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.Central];
-					break;
-                case 6:
-                    alignment.Anchor = Fonts.MetricKind.Middle;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.Middle];
-					break;
-                case 7:
-				case 14:
-                    alignment.Anchor = Fonts.MetricKind.AfterEdge;
-					break;
-                case 8:
-				case 16:
-                    alignment.Anchor = Fonts.MetricKind.TextAfterEdge;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.TextAfterEdge];
-					break;
-                case 9:
-                    alignment.Anchor = Fonts.MetricKind.Alphabetic;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.Alphabetic];
-					break;
-                case 10:
-                    alignment.Anchor = Fonts.MetricKind.Ideographic;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.Ideographic];
-					break;
-                case 11:
-                    alignment.Anchor = Fonts.MetricKind.Hanging;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.Hanging];
-					break;
-                case 12:
-                    alignment.Anchor = Fonts.MetricKind.Mathematical;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.Mathematical];
-					break;
-                default:
-					alignment.Anchor = parent.Metrics.Metric;
-					break;
-			}
-
-			return alignment;
-		}
-
-		/// <summary>
-		/// A null tag gives no shift. The sub- and superscript keywords use the font's script
-		/// offsets scaled by size / UnitsPerEm. Without a font they fall back to 0.3 and 0.7 of
-		/// fontSize. An unresolvable length gives 0.
-		/// </summary>
-		private static double ComputeShift(ContentElement tag, CellRange area, double fontSize, double size, AttributeNameTable names, TextLine line)
-		{
-			if (tag == null)
-			{
-				return 0;
-			}
-
-			KeywordAttribute attribute = names.BaselineShift.GetEffectiveValue(tag);
-			switch (attribute.Type)
-			{
-                case 1:
-					return 0;
-                case 2:
-					Fonts.Font ffont = tag.FindFont(line);
-					if (ffont != null)
-					{
-						return -size / ffont.UnitsPerEm * ffont.ScriptOffsets.Subscript;
-					}
-					else
-					{
-						return -fontSize * 0.3;
-					}
-                case 3:
-					Fonts.Font font = tag.FindFont(line);
-					if (font != null)
-					{
-						return size / font.UnitsPerEm * font.ScriptOffsets.Superscript;
-					}
-					else
-					{
-						return fontSize * 0.7;
-					}
-				default:
-					double shift = ((LengthAttribute)(object)attribute).GetLength(Dalronia.Xml.Attributes.AttributeKind.Scale, null, fontSize);
-					if (!double.IsNaN(shift))
-					{
-						return shift;
-					}
-					return 0;
-			}
-		}
+		internal Fonts.FontLocale n5FD1 { get { return Anchor; } set { Anchor = value; } }
+		internal LineMetrics n5FD2 { get { return Metrics; } set { Metrics = value; } }
+		internal ContentAlignment2 n5FDD { get { return Placement; } set { Placement = value; } }
+		internal ScaleMode n5FD6 { get { return Sizing; } set { Sizing = value; } }
+		internal ContentDirection n5FE0 { get { return Mode; } set { Mode = value; } }
+		public void n6004(double above, double below) { Extend(above, below); }
+		public void n600B(Alignment parent) { ApplyAnchorShift(parent); }
+		public void n600C(Alignment child, double above, double below) { ExtendStart(child, above, below); }
 	}
 }
