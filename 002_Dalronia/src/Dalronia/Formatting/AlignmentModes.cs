@@ -5,7 +5,9 @@ namespace Dalronia.Formatting
 	/// every child's extents as they stand (the max-height rule, and a plain alignment's), Auto
 	/// takes the font's own ascent and descent and counts no child, Central adds each child's half
 	/// leading (the line-height rule). CellLayout.FinalizeLayout names Auto and Central Before and
-	/// After.
+	/// After, the gen-A box layout (LayoutBox.5, TableCellBox) Proportional and Centered, Normal and
+	/// Bordered, the XSL-FO blocks by their line-stacking-strategy keywords LineHeight, FontHeight and
+	/// MaxHeight.
 	/// </summary>
 	internal enum ContentAlignment2
 	{
@@ -14,14 +16,22 @@ namespace Dalronia.Formatting
 		Central,
 		Before = Auto,
 		After = Central,
-		n5FDF = Baseline
+		n5FDF = Baseline,
+		Normal = Baseline,
+		Proportional = Auto,
+		Centered = Central,
+		Bordered = Central,
+		LineHeight = Central,
+		FontHeight = Auto,
+		MaxHeight = Baseline
 	}
 
 	/// <summary>
 	/// How the line's leading (Alignment.Source) is put into its before and after margins
 	/// (Alignment.Sizing, read by CellLayout.FinalizeLayout): none, half each side, all before,
 	/// all after, split by the margins' shares, or after and clamped at zero. Block leaves the
-	/// margins as the block laid them out.
+	/// margins as the block laid them out. The gen-A box layout (LayoutBox.5, TableCellBox) names them
+	/// None, Center, Before, After, Distribute, AfterClamped and Outer.
 	/// </summary>
 	internal enum ScaleMode
 	{
@@ -31,17 +41,28 @@ namespace Dalronia.Formatting
 		EndLabels,
 		ClipLabels,
 		ClampLabels,
-		Block
+		Block,
+		None = NoLabels,
+		Center = CenteredLabels,
+		Before = StartLabels,
+		After = EndLabels,
+		Distribute = ClipLabels,
+		AfterClamped = ClampLabels,
+		Outer = Block
 	}
 
 	/// <summary>
 	/// Whether a child's baseline shift counts when the parent's extents grow (Alignment.Mode):
-	/// Disregard places the child as if it sat on the baseline.
+	/// Disregard places the child as if it sat on the baseline (gen A: Default and Absolute;
+	/// the XSL-FO blocks by their line-height-shift-adjustment keywords Consider and Disregard).
 	/// </summary>
 	internal enum ContentDirection
 	{
 		LeftToRight,
 		Disregard,
-		n5FE2 = LeftToRight
+		n5FE2 = LeftToRight,
+		Default = LeftToRight,
+		Absolute = Disregard,
+		Consider = LeftToRight
 	}
 }

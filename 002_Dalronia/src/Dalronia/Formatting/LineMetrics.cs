@@ -73,6 +73,25 @@ namespace Dalronia.Formatting
             get { return context; }
         }
 
+        /// <summary>
+        /// Edge, Font and Context under the names the XSL-FO box layout (Alignment.Fo.cs, the FO
+        /// LayoutBox) reads them by.
+        /// </summary>
+        public Dalronia.Fonts.FontLocale Metric
+        {
+            get { return edge; }
+        }
+
+        public Dalronia.Fonts.Font SourceFont
+        {
+            get { return font; }
+        }
+
+        public GridContext Area
+        {
+            get { return context; }
+        }
+
         #region Equality
 
         public bool Equals(LineMetrics rhs)

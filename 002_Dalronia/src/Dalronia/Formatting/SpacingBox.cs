@@ -173,7 +173,7 @@ namespace Dalronia.Formatting
             var info = new Extent();
             // A side counts as split when the caller reports a continuation or the owner splits on
             // that side.
-            bool split = continued || owner.IsSplit(side);
+            bool split = continued || owner.IsContinuedAt(side);
             // On an unsplit side with an alternate, the primary length counts for the first
             // fragment and the alternate for the rest.
             if (!split && _AlternatePaddings != null && _AlternatePaddings[side] != null)
@@ -224,7 +224,7 @@ namespace Dalronia.Formatting
         {
             foreach (BorderSide side in BorderSides.All)
             {
-                bool split = owner.IsSplit(side);
+                bool split = owner.IsContinuedAt(side);
                 // A clean, unsplit side with an alternate swaps to it. The offset changes by the
                 // difference, for example border 3 replaced by alternate 1 lowers the offset by 2.
                 if (!split && _AlternateBorders != null && _AlternateBorders[side] != null && !dirty[side])

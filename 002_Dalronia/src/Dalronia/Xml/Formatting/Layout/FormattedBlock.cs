@@ -38,6 +38,10 @@ namespace Dalronia.Xml.Formatting.Layout
 	using Extent = Dalronia.Formatting.Layout.Range;
 	using ElementNode = Dalronia.Xml.Dom.ElementNode;
 	using LengthListAttribute = Dalronia.Xml.Attributes.ListAttribute;
+	using AlignmentFlags = Dalronia.Alignment2;
+	using IRectangleGeometry = Dalronia.IBoxGeometry;
+	using static Dalronia.Drawing.Matrix2Geometry;
+	using BorderCollection = Dalronia.Formatting.Border.BorderCollection;
 
 	internal class FormattedBlock : Dalronia.Formatting.Layout.CellLayout
 	{
@@ -145,7 +149,7 @@ namespace Dalronia.Xml.Formatting.Layout
 					page = style.Host.Source as Dalronia.Publisher.Rendering.Page;
 					if( page != null )
 					{
-						style.Host.Document.Anchors[ id, style ].Place( page, page.State.Matrix.Transform( (IRectangleGeometry) Extents.BaseValues.ToBounds( Origin, sides ) ).Bounds );
+						style.Host.Factory.Styles[ id, style ].AddPosition( page, page.State.EndArrow2.Transform( (IRectangleGeometry) Extents.BaseValues.ToBounds( Origin, sides ) ).BBox );
 					}
 				}
 			}
@@ -179,13 +183,13 @@ namespace Dalronia.Xml.Formatting.Layout
 					{
 						Dalronia.Drawing.Layout.IStyled target = null;
 						if (isInternal) {
-							target = style.Host.Document.Links.CreateInternalLink( link, (Dalronia.Publisher.Layout.PageBuilder) style );
+							target = style.Host.Factory.Fonts.CreateImage( link, (Dalronia.Publisher.Layout.PageBuilder) style );
 						} else {
-							target = style.Host.Document.Links.CreateExternalLink( link, null, true, style );
+							target = style.Host.Factory.Fonts.CreateFont( link, null, true, style );
 						}
 						// The link area is the block's bounds in page space, queued as a pending
 						// op on the current graphics.
-						Dalronia.Drawing.Layout.PlacedElement placed = new Dalronia.Drawing.Layout.PlacedElement( page.State.Matrix.Transform( (IRectangleGeometry) Extents.BaseValues.ToBounds( Origin, sides ) ), null, target, null );
+						Dalronia.Drawing.Layout.PlacedElement placed = new Dalronia.Drawing.Layout.PlacedElement( page.State.EndArrow2.Transform( (IRectangleGeometry) Extents.BaseValues.ToBounds( Origin, sides ) ).BBox, null, target, null );
 						style.Host.Source.PendingOps.Add( placed );
 					}
 				}
@@ -223,20 +227,20 @@ namespace Dalronia.Xml.Formatting.Layout
 
 			ContentElement content  = OwningContent;
 			Font           font     = content.FindFont( buffer );
-			double         fontSize = content.Style.FontSize;
+			GlyphCode      script   = content.Style.Kind;
 			SideNames sides = SideNames.Create( 0, Span.WritingMode );
 
 			// Свойства блока
-			alignment.ScaledSize = font.Hints.Scale( fontSize, sides.IsVertical );
+			alignment.ScaledSize = font.Hints.MetricKindFor( script, sides.IsHorizontal );
 			alignment.Metrics = new LineMetrics( alignment.ScaledSize, content.Width, sides, font );
 
 			// Стандартные атрибуты
 			alignment.Descent = alignment.MaxDescent = alignment.TextDescent = -font.Descent2 * content.Width / font.UnitsPerEm;
 			alignment.Ascent = alignment.MaxAscent = alignment.TextAscent = font.Ascent2 * content.Width / font.UnitsPerEm;
-			alignment.LineSpacing  = content.Run.LineHeight;
+			alignment.LineSpacing  = content.Run.Element;
 
 			alignment.BaselineMode = ContentAlignment2.Baseline;
-			alignment.Kind = ContentKind.Block;
+			alignment.Kind = ScaleMode.Block;
 			alignment.Direction = ContentDirection.LeftToRight;
 			alignment.BaselineOffset = alignment.Shift = -alignment.Metrics[ FontLocale.Baseline ];
 
@@ -327,8 +331,8 @@ namespace Dalronia.Xml.Formatting.Layout
 						TextBuffer.TextElement element = cursor.Buffer.Elements[ cursor.Index ];
 						if( !element.IsHidden && !element.IsSkipped && element.Style != null )
 						{
-							descent = System.Math.Max( descent, element.Style.GetDescent( cursor.Context ) * cursor.Scale );
-							ascent = System.Math.Max( ascent, element.Style.GetAscent( cursor.Context ) * cursor.Scale );
+							descent = System.Math.Max( descent, element.Style.GetEndValue( cursor.Offset ) * cursor.Scale );
+							ascent = System.Math.Max( ascent, element.Style.GetStartValue( cursor.Offset ) * cursor.Scale );
 						}
 					}
 
@@ -1220,7 +1224,7 @@ namespace Dalronia.Xml.Formatting.Layout
 			}
 			else
 			{
-				rule = new Border( unit, color.Complement, BorderStyle.Solid, false );
+				rule = new Border( unit, color.Forward, BorderStyle.Solid, false );
 			}
 
 			// rulesMode -1 removes all cell borders, 0 and 3 rule both rows and columns, 1 columns
