@@ -31,7 +31,8 @@ namespace Dalronia.Formatting
 	/// (Alignment.Sizing, read by CellLayout.FinalizeLayout): none, half each side, all before,
 	/// all after, split by the margins' shares, or after and clamped at zero. Block leaves the
 	/// margins as the block laid them out. The gen-A box layout (LayoutBox.5, TableCellBox) names them
-	/// None, Center, Before, After, Distribute, AfterClamped and Outer.
+	/// None, Center, Before, After, Distribute, AfterClamped and Outer; the Word blocks' at-least and exact line
+	/// spacing (FormatElement Fixed and Proportional, ContentBlock n5FD8 and n5FDB) are ClampLabels and ClipLabels.
 	/// </summary>
 	internal enum ScaleMode
 	{
@@ -48,7 +49,11 @@ namespace Dalronia.Formatting
 		After = EndLabels,
 		Distribute = ClipLabels,
 		AfterClamped = ClampLabels,
-		Outer = Block
+		Outer = Block,
+		Fixed = ClampLabels,
+		Proportional = ClipLabels,
+		n5FD8 = ClampLabels,
+		n5FDB = ClipLabels
 	}
 
 	/// <summary>
