@@ -60,10 +60,10 @@ namespace Dalronia.Formatting
 
 					switch (alignment.Anchor)
 					{
-                        case Fonts.MetricKind.Width2:
+                        case Fonts.FontLocale.Forward:
 							alignment.Offset -= startExtent;
 							break;
-                        case Fonts.MetricKind.AfterEdge:
+                        case Fonts.FontLocale.Backward:
 							alignment.Offset += endExtent;
 							break;
 						default:
@@ -77,13 +77,13 @@ namespace Dalronia.Formatting
 					break;
                 case 4:
                 case 15:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.TextBeforeEdge];
+                    alignment.Offset -= alignment.Metrics[Fonts.FontLocale.TextBeforeEdge];
 					break;
                 case 5:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.Central];
+                    alignment.Offset -= alignment.Metrics[Fonts.FontLocale.Central];
 					break;
                 case 6:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.Middle];
+                    alignment.Offset -= alignment.Metrics[Fonts.FontLocale.Middle];
 					break;
                 case 7:
                 case 14:
@@ -91,19 +91,19 @@ namespace Dalronia.Formatting
 					break;
                 case 8:
                 case 16:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.TextAfterEdge];
+                    alignment.Offset -= alignment.Metrics[Fonts.FontLocale.TextAfterEdge];
 					break;
                 case 9:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.Alphabetic];
+                    alignment.Offset -= alignment.Metrics[Fonts.FontLocale.Alphabetic];
 					break;
                 case 10:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.Ideographic];
+                    alignment.Offset -= alignment.Metrics[Fonts.FontLocale.Ideographic];
 					break;
                 case 11:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.Hanging];
+                    alignment.Offset -= alignment.Metrics[Fonts.FontLocale.Hanging];
 					break;
                 case 12:
-                    alignment.Offset -= alignment.Metrics[Fonts.MetricKind.Mathematical];
+                    alignment.Offset -= alignment.Metrics[Fonts.FontLocale.Mathematical];
 					break;
                 case -1:
 					// Type -1 means the attribute holds a length rather than a keyword, so it is
@@ -130,8 +130,8 @@ namespace Dalronia.Formatting
 			alignment.Source = parent.Source;
 			// The first shift is scaled by the element's own length. Case 3 below recomputes it
 			// against the parent's scale.
-			alignment.Offset = ComputeShift(tag, area, parent.Source.Data.FontSize, tag.Length, names, line);
-            Fonts.MetricKind anchor = parent.Metrics.Metric;
+			alignment.Offset = ComputeShift(tag, area, parent.Source.Data.Optimum, tag.Length, names, line);
+            Fonts.FontLocale anchor = parent.Metrics.Metric;
 			int baseline = tag[names.DominantBaseline].Type;
 			switch (baseline)
 			{
@@ -142,7 +142,7 @@ namespace Dalronia.Formatting
 					{
 						if (tag.Length != parent.Metrics.Scale)
 						{
-							alignment.Metrics = new StyleMetrics(parent.Metrics, tag.Length);
+							alignment.Metrics = new LineMetrics(parent.Metrics, tag.Length);
 						}
 						else
 						{
@@ -156,12 +156,12 @@ namespace Dalronia.Formatting
 					break;
                 case 3:
 					alignment.Metrics = parent.Metrics;
-					alignment.Offset = ComputeShift(tag, area, parent.Source.Data.FontSize, parent.Metrics.Scale, names, line);
+					alignment.Offset = ComputeShift(tag, area, parent.Source.Data.Optimum, parent.Metrics.Scale, names, line);
 					break;
                 case 4:
 					if (tag.Length != parent.Metrics.Scale)
 					{
-						alignment.Metrics = new StyleMetrics(parent.Metrics, tag.Length);
+						alignment.Metrics = new LineMetrics(parent.Metrics, tag.Length);
 					}
 					else
 					{
@@ -182,35 +182,35 @@ namespace Dalronia.Formatting
 					switch (baseline)
 					{
 						case 2:
-							CharacterCode code = tag.Extents.Code;
-							if (font != null && code != CharacterCode.None)
+							GlyphCode code = tag.Extents.Kind;
+							if (font != null && code != GlyphCode.Default2)
 							{
-								anchor = font.Baselines.GetBaseline(code, area.Orientation);
+								anchor = font.Hints.MetricKindFor(code, area.IsHorizontal);
 							}
 							break;
 						case 5:
-							anchor = Fonts.MetricKind.Alphabetic;
+							anchor = Fonts.FontLocale.Alphabetic;
 							break;
 						case 6:
-							anchor = Fonts.MetricKind.Ideographic;
+							anchor = Fonts.FontLocale.Ideographic;
 							break;
 						case 7:
-							anchor = Fonts.MetricKind.Hanging;
+							anchor = Fonts.FontLocale.Hanging;
 							break;
 						case 8:
-							anchor = Fonts.MetricKind.Mathematical;
+							anchor = Fonts.FontLocale.Mathematical;
 							break;
 						case 9:
-							anchor = Fonts.MetricKind.Central;
+							anchor = Fonts.FontLocale.Central;
 							break;
 						case 10:
-							anchor = Fonts.MetricKind.Middle;
+							anchor = Fonts.FontLocale.Middle;
 							break;
 						case 11:
-							anchor = Fonts.MetricKind.TextAfterEdge;
+							anchor = Fonts.FontLocale.TextAfterEdge;
 							break;
 						case 12:
-							anchor = Fonts.MetricKind.TextBeforeEdge;
+							anchor = Fonts.FontLocale.TextBeforeEdge;
 							break;
 					}
 
@@ -240,9 +240,9 @@ namespace Dalronia.Formatting
 			{
                 case 1:
 					Fonts.Font ffont = tag.FindFont(line);
-                    if (tag.Extents.Code != CharacterCode.None && ffont != null)
+                    if (tag.Extents.Kind != GlyphCode.Default2 && ffont != null)
                     {
-                        alignment.Anchor = ffont.Baselines.GetBaseline(tag.Extents.Code, area.Orientation);
+                        alignment.Anchor = ffont.Hints.MetricKindFor(tag.Extents.Kind, area.IsHorizontal);
                         alignment.Offset += parent.Metrics[alignment.Anchor];
                     }
 					else
@@ -255,45 +255,45 @@ namespace Dalronia.Formatting
 					break;
                 case 3:
 				case 13:
-                    alignment.Anchor = Fonts.MetricKind.Width2;
+                    alignment.Anchor = Fonts.FontLocale.Forward;
 					break;
                 case 4:
 				case 15:
-                    alignment.Anchor = Fonts.MetricKind.TextBeforeEdge;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.TextBeforeEdge];
+                    alignment.Anchor = Fonts.FontLocale.TextBeforeEdge;
+                    alignment.Offset += parent.Metrics[Fonts.FontLocale.TextBeforeEdge];
 					break;
                 case 5:
-                    alignment.Anchor = Fonts.MetricKind.Central;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.Central];
+                    alignment.Anchor = Fonts.FontLocale.Central;
+                    alignment.Offset += parent.Metrics[Fonts.FontLocale.Central];
 					break;
                 case 6:
-                    alignment.Anchor = Fonts.MetricKind.Middle;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.Middle];
+                    alignment.Anchor = Fonts.FontLocale.Middle;
+                    alignment.Offset += parent.Metrics[Fonts.FontLocale.Middle];
 					break;
                 case 7:
 				case 14:
-                    alignment.Anchor = Fonts.MetricKind.AfterEdge;
+                    alignment.Anchor = Fonts.FontLocale.Backward;
 					break;
                 case 8:
 				case 16:
-                    alignment.Anchor = Fonts.MetricKind.TextAfterEdge;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.TextAfterEdge];
+                    alignment.Anchor = Fonts.FontLocale.TextAfterEdge;
+                    alignment.Offset += parent.Metrics[Fonts.FontLocale.TextAfterEdge];
 					break;
                 case 9:
-                    alignment.Anchor = Fonts.MetricKind.Alphabetic;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.Alphabetic];
+                    alignment.Anchor = Fonts.FontLocale.Alphabetic;
+                    alignment.Offset += parent.Metrics[Fonts.FontLocale.Alphabetic];
 					break;
                 case 10:
-                    alignment.Anchor = Fonts.MetricKind.Ideographic;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.Ideographic];
+                    alignment.Anchor = Fonts.FontLocale.Ideographic;
+                    alignment.Offset += parent.Metrics[Fonts.FontLocale.Ideographic];
 					break;
                 case 11:
-                    alignment.Anchor = Fonts.MetricKind.Hanging;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.Hanging];
+                    alignment.Anchor = Fonts.FontLocale.Hanging;
+                    alignment.Offset += parent.Metrics[Fonts.FontLocale.Hanging];
 					break;
                 case 12:
-                    alignment.Anchor = Fonts.MetricKind.Mathematical;
-                    alignment.Offset += parent.Metrics[Fonts.MetricKind.Mathematical];
+                    alignment.Anchor = Fonts.FontLocale.Mathematical;
+                    alignment.Offset += parent.Metrics[Fonts.FontLocale.Mathematical];
 					break;
                 default:
 					alignment.Anchor = parent.Metrics.Metric;
@@ -324,7 +324,7 @@ namespace Dalronia.Formatting
 					Fonts.Font ffont = tag.FindFont(line);
 					if (ffont != null)
 					{
-						return -size / ffont.UnitsPerEm * ffont.ScriptOffsets.Subscript;
+						return -size / ffont.UnitsPerEm * ffont.ScriptMetrics.SubscriptYOffset;
 					}
 					else
 					{
@@ -334,7 +334,7 @@ namespace Dalronia.Formatting
 					Fonts.Font font = tag.FindFont(line);
 					if (font != null)
 					{
-						return size / font.UnitsPerEm * font.ScriptOffsets.Superscript;
+						return size / font.UnitsPerEm * font.ScriptMetrics.SuperscriptYOffset;
 					}
 					else
 					{

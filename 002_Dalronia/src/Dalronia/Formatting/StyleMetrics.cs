@@ -4,16 +4,18 @@ using Dalronia.Formatting.Layout;
 namespace Dalronia.Formatting
 {
 	using CellRange = Dalronia.Formatting.Layout.Direction;
+	using MetricKind = Dalronia.Fonts.FontLocale;
     /// <summary>
     /// Font metrics scaled for one font, writing mode and metric kind; equality covers every field,
-    /// including the scale.
+    /// including the scale. The box layout's (gen A's) name of LineMetrics, which it extends so that
+    /// Alignment.Metrics takes it; its metric kinds are FontLocale's baselines and edges.
     /// </summary>
-    internal class StyleMetrics : IEquatable<StyleMetrics>
+    internal class StyleMetrics : Dalronia.Formatting.LineMetrics, IEquatable<StyleMetrics>
     {
         /// <summary>
         /// Copies everything from the source except the scale.
         /// </summary>
-        public StyleMetrics(StyleMetrics source, Double newScale)
+        public StyleMetrics(StyleMetrics source, Double newScale) : base(source, newScale)
         {
             font = source.font;
             area = source.area;
@@ -22,7 +24,7 @@ namespace Dalronia.Formatting
             scale = newScale;
         }
 
-        public StyleMetrics(Dalronia.Fonts.MetricKind metric, Double scale, CellRange area, Dalronia.Fonts.Font font)
+        public StyleMetrics(MetricKind metric, Double scale, CellRange area, Dalronia.Fonts.Font font) : base(metric, scale, area, font)
         {
             this.metric = metric;
             this.scale = scale;
@@ -30,7 +32,7 @@ namespace Dalronia.Formatting
             this.font = font;
             if (font != null)
             {
-                fontMetrics = font.Metrics;
+                fontMetrics = font.Hints;
             }
         }
 
@@ -38,15 +40,15 @@ namespace Dalronia.Formatting
         /// Multiplies the raw font metric for the area's writing mode by the scale. The base
         /// version needs a non-null font, since fontMetrics is set only when a font is given.
         /// </summary>
-        public virtual Double this[Dalronia.Fonts.MetricKind kind]
+        public override Double this[MetricKind kind]
         {
             get
             {
-                return (fontMetrics[kind, area.WritingMode] * scale);
+                return (fontMetrics[kind, area.IsHorizontal] * scale);
             }
         }
 
-        public Dalronia.Fonts.MetricKind Metric
+        public MetricKind Metric
         {
             get { return metric; }
         }
@@ -120,8 +122,8 @@ namespace Dalronia.Formatting
         #endregion
 
         private readonly Double scale;
-        private readonly Dalronia.Fonts.FontMetrics fontMetrics;
-        private readonly Dalronia.Fonts.MetricKind metric;
+        private readonly Dalronia.Fonts.FontMetrics2 fontMetrics;
+        private readonly MetricKind metric;
         private readonly CellRange area;
         private readonly Font font;
 
@@ -154,10 +156,10 @@ namespace Dalronia.Formatting
 
                     switch (kind)
                     {
-                        case MetricKind.Width2: return borderBox[edges.Before];
+                        case MetricKind.Forward: return borderBox[edges.Before];
                         case MetricKind.TextBeforeEdge: return box.Offsets.ContentBox[edges.Before];
                         case MetricKind.Central: return 0.5 * borderBox[edges.Before] - 0.5 * borderBox[edges.After];
-                        case MetricKind.AfterEdge: return -borderBox[edges.After];
+                        case MetricKind.Backward: return -borderBox[edges.After];
                         case MetricKind.TextAfterEdge:
                             return -box.Offsets.ContentBox[edges.After];
                         case MetricKind.Alphabetic: return 0.3 * borderBox[edges.Before] - 0.7 * borderBox[edges.After];
@@ -193,10 +195,10 @@ namespace Dalronia.Formatting
                     CellRange edges = box.Parent.Edges;
                     switch (kind)
                     {
-                        case MetricKind.Width2: return borderBox[edges.Before];
+                        case MetricKind.Forward: return borderBox[edges.Before];
                         case MetricKind.TextBeforeEdge: return box.Offsets.ContentBox[edges.Before];
                         case MetricKind.Central: return 0.5 * borderBox[edges.Before] - 0.5 * borderBox[edges.After];
-                        case MetricKind.AfterEdge: return -borderBox[edges.After];
+                        case MetricKind.Backward: return -borderBox[edges.After];
                         case MetricKind.TextAfterEdge:
                             return -box.Offsets.ContentBox[edges.After];
                         case MetricKind.Alphabetic:
