@@ -1,7 +1,6 @@
 using System;
 using Dalronia.Formatting.Contents;
 using Dalronia.Formatting.Layout;
-using Dalronia.Formatting.Layout.Nodes;
 using Dalronia.Text;
 using Dalronia.Xml;
 using Dalronia.Xml.Attributes;
@@ -14,7 +13,6 @@ namespace Dalronia.Formatting
 	using CellRange = Dalronia.Formatting.Layout.Direction;
 	using KeywordAttribute = Dalronia.Xml.IAttribute;
 	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
-	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
 	/// <summary>
 	/// Holds one inline box's vertical alignment: its baseline anchor, its shift from the parent's
 	/// baseline, and the extents gathered from its children. The extents begin at negative

@@ -102,7 +102,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 		protected internal override void ResetColor()
 		{
-			TreeNode2 node = xmlSource;
+			TreeNode2 node = SourceNode;
 
 			ColorAttribute colorAttribute = node.Attributes[ Schema.Color ] as ColorAttribute;
 			if( colorAttribute != null )
@@ -117,7 +117,7 @@ namespace Dalronia.Xml.Formatting.Layout
 		{
 			if( Content2 != null )
 			{
-				AttributeValue zIndex = Schema.ZIndex.GetEffectiveValue( xmlSource );
+				AttributeValue zIndex = Schema.ZIndex.GetEffectiveValue( SourceNode );
 				switch( zIndex.Type )
 				{
 					case -3:
@@ -1635,7 +1635,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 		protected override double GetLeadingSpace()
 		{
-			AttributeValue indent = Schema.TextIndent.GetEffectiveValue( xmlSource );
+			AttributeValue indent = Schema.TextIndent.GetEffectiveValue( SourceNode );
 			if( indent != null )
 			{
 				double length = ( (LengthAttribute) indent ).GetLength( AttributeKind.Absolute2, this, 2048 );
@@ -1649,7 +1649,7 @@ namespace Dalronia.Xml.Formatting.Layout
 
 		protected override int GetSpanOffset( bool isFirst, bool isMiddle, bool isLast )
 		{
-			TreeNode2 node = xmlSource;
+			TreeNode2 node = SourceNode;
 
 			AttributeValue alignValue = Schema.TextAlign.GetEffectiveValue( node );
 
