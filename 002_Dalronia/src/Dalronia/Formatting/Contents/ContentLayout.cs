@@ -10,5 +10,10 @@ namespace Dalronia.Formatting.Contents
 		Body,
 
 		Foot,
+
+		// The gen A (XSL-FO) names of the head and foot parts.
+		Header = Head,
+
+		Footer = Foot,
 	}
 }

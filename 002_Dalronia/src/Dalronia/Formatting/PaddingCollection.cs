@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using Dalronia.Collections;
+using Dalronia.Formatting.Contents;
+using Dalronia.Xml;
+using Dalronia.Xml.Attributes;
+namespace Dalronia.Formatting
+{
+	using AttributeName = Dalronia.Xml.AttributeFactory;
+	using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
+	using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+	using CellLayout = Dalronia.Formatting.Layout.CellLayout;
+	// Gen B (XHTML path) twin of Padding.PaddingReader (Padding.Fo.cs): the same parse of the padding attributes over a
+	// CellLayout owner (its Span maps the relative edges, and it resolves lengths as the IAttributeEvaluator).
+    public partial class Padding
+    {
+        /// <summary>
+        /// The gen B (XHTML path) name of PaddingBuilder.
+        /// </summary>
+        public class PaddingFactory : PaddingBuilder
+        {
+            public PaddingFactory(Set<Padding> set)
+                : base(set)
+            {
+            }
+        }
+        internal class PaddingCollection
+        {
+            IXmlNode currentNode;
+            CellLayout currentOwner;
+            readonly SideMap<PaddingFactory> builders;
+            public PaddingCollection(SideMap<PaddingFactory> builders)
+            {
+                this.builders = builders;
+            }
+            public SideMap<PaddingFactory> Sides
+            {
+                get { return builders; }
+            }
+            /// <summary>
+            /// Reads padding attributes into the four per-side builders and returns paddings in the
+            /// order left, bottom, right, top. Without attributes, or when bit 16 of Depth is
+            /// clear, it returns the shared empty paddings unless force is set; with force it
+            /// builds from whatever the builders hold.
+            /// </summary>
+            public IMutableSideValues<Padding> Build(IXmlNode source, CellLayout owner, bool force)
+            {
+                if (source == null || source.Attributes == null || (source.Depth & 16) == 0)
+                {
+                    if (force)
+                        return new SideMap<Padding>(builders[Side.Left].Create(), builders[Side.Bottom].Create(), builders[Side.Right].Create(), builders[Side.Top].Create());
+                    return ContentMargins.EmptyPaddings;
+                }
+                // Kept in fields so the helpers can resolve values and report unhandled ones; they
+                // are cleared again before returning.
+                currentNode = source;
+                currentOwner = owner;
+                // Priorities layer the forms: the shorthand is 1, the physical sides 5, the
+                // relative-edge lengths 4 and 6, and conditionality 6. A more specific setting
+                // beats a less specific one whatever the attribute order.
+                foreach (var attribute in source.Attributes)
+                {
+
+                    switch (attribute.Key.Id)
+                    {
+                        case 3887:
+                            ReadLength(attribute, owner.Span.Left, 5);
+                            break;
+                        case 3883:
+                            ReadLength(attribute, owner.Span.Bottom, 5);
+                            break;
+                        case 3888:
+                            ReadLength(attribute, currentOwner.Span.Right, 5);
+                            break;
+                        case 3892:
+                            ReadLength(attribute, currentOwner.Span.Top, 5);
+                            break;
+                        case 3880:
+                            ReadLength(attribute, currentOwner.Span.Before, 4);
+                            break;
+                        case 3882:
+                            ReadLength(attribute, currentOwner.Span.Before, 6);
+                            break;
+                        case 3881:
+                            ReadConditionality(attribute, currentOwner.Span.Before, 6);
+                            break;
+                        case 3877:
+                            ReadLength(attribute, currentOwner.Span.After, 4);
+                            break;
+                        case 3879:
+                            ReadLength(attribute, currentOwner.Span.After, 6);
+                            break;
+                        case 3878:
+                            ReadConditionality(attribute, currentOwner.Span.After, 6);
+                            break;
+                        case 3889:
+                            ReadLength(attribute, currentOwner.Span.Start, 4);
+                            break;
+                        case 3891:
+                            ReadLength(attribute, currentOwner.Span.Start, 6);
+                            break;
+                        case 3890:
+                            ReadConditionality(attribute, currentOwner.Span.Start, 6);
+                            break;
+                        case 3884:
+                            ReadLength(attribute, currentOwner.Span.End, 4);
+                            break;
+                        case 3886:
+                            ReadLength(attribute, currentOwner.Span.End, 6);
+                            break;
+                        case 3885:
+                            ReadConditionality(attribute, currentOwner.Span.End, 6);
+                            break;
+                        case 3876:
+                            ReadShorthand(attribute, 1);
+                            break;
+                    }
+                }
+                currentNode = null;
+                currentOwner = null;
+                // Create also resets each builder, so the builders are ready for the next element.
+                return new SideMap<Padding>(builders[Side.Left].Create(), builders[Side.Bottom].Create(), builders[Side.Right].Create(), builders[Side.Top].Create());
+            }
+            /// <summary>
+            /// Writes a resolved length into the side's builder. A value of type -1 that gives NaN
+            /// as a length is still accepted when it is the plain number 0. Any other type goes to
+            /// the owner's HandleAttributeBegin.
+            /// </summary>
+            private void ReadLength(KeyValuePair<AttributeName, Dalronia.Xml.IAttribute> attribute, Side side, int priority)
+            {
+                var value = attribute.Key.GetValue(currentNode, attribute.Value);
+                if (value != null)
+                {
+                    double l;
+                    switch (value.Type)
+                    {
+                        case -1:
+                            // The flag passes the side along with bit 512, so the length is
+                            // resolved against that side of the owner.
+                            l = ((LengthAttribute)value).GetLength(AttributeKind.Scale, currentOwner, 512 | (int)side);
+                            if (!Double.IsNaN(l))
+                            {
+                                builders[side].SetLength(l, priority);
+                            }
+                            else if (value is NumberAttribute && ((NumberAttribute)value).Number == 0)
+                            {
+                                builders[side].SetLength(0, priority);
+                            }
+                            break;
+                        default:
+                            currentOwner.HandleAttributeBegin(value, attribute.Key, currentNode);
+                            break;
+                    }
+                }
+            }
+            /// <summary>
+            /// Type 1 turns the side's padding on and type 2 turns it off; any other type goes to
+            /// the owner.
+            /// </summary>
+            private void ReadConditionality(KeyValuePair<AttributeName, Dalronia.Xml.IAttribute> attribute, Side side, int priority)
+            {
+                var value = attribute.Key.GetValue(currentNode, attribute.Value);
+                if (value != null)
+                {
+                    switch (value.Type)
+                    {
+                        case 1: builders[side].SetEnabled(true, priority); break;
+                        case 2: builders[side].SetEnabled(false, priority); break;
+                        default: currentOwner.HandleAttributeBegin(value, attribute.Key, currentNode); break;
+                    }
+                }
+            }
+
+            /// <summary>
+            /// Shorthand with one to four values, in the order top, right, bottom, left. i counts
+            /// the leading non-null items (at most 4). Missing sides fall back as follows: right
+            /// and bottom take item 0, and left takes right. For example, two values a and b give
+            /// top=a, right=b, bottom=a, left=b.
+            /// </summary>
+            void ReadShorthand(KeyValuePair<AttributeName, Dalronia.Xml.IAttribute> attribute, int priority)
+            {
+                var value = attribute.Key.GetValue(currentNode, attribute.Value);
+                if (value != null)
+                {
+                    switch (value.Type)
+                    {
+                        case -6:
+                            var items = (ArrayAttribute)value;
+                            int i;
+                            // The loop has an empty body; it only counts items until the first
+                            // null.
+                            for (i = 0; i < 4 && items.Items[i] != null; i++) ;
+                            ReadLength(new KeyValuePair<AttributeName, Dalronia.Xml.IAttribute>(attribute.Key, items.Items[0]), currentOwner.Span.Top, priority);
+                            ReadLength(new KeyValuePair<AttributeName, Dalronia.Xml.IAttribute>(attribute.Key, items.Items[i > 1 ? 1 : 0]), currentOwner.Span.Right, priority);
+                            ReadLength(new KeyValuePair<AttributeName, Dalronia.Xml.IAttribute>(attribute.Key, items.Items[i > 2 ? 2 : 0]), currentOwner.Span.Bottom, priority);
+                            ReadLength(new KeyValuePair<AttributeName, Dalronia.Xml.IAttribute>(attribute.Key, items.Items[i > 3 ? 3 : i > 1 ? 1 : 0]), currentOwner.Span.Left, priority);
+                            break;
+                        default:
+                            currentOwner.HandleAttributeBegin(value, attribute.Key, currentNode);
+                            break;
+                    }
+                }
+            }
+        }
+    }
+}
