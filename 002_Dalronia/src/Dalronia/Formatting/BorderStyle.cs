@@ -169,6 +169,30 @@ namespace Dalronia.Formatting
 		}
 
 		/// <summary>
+		/// The table border painter's (BorderDrawing, ContinuousPageSet.cs) form of GetSegments: the
+		/// same parallel lines as nodes of its grid.
+		/// </summary>
+		internal System.Collections.Generic.List<BorderDrawing.BorderNode> CreateNodes(Border border, double x, Side pos, LayoutContext fl, Side side)
+		{
+			BorderLines.SegmentJoint[] segments = GetSegments(border, x, pos, fl, side);
+			System.Collections.Generic.List<BorderDrawing.BorderNode> nodes = new System.Collections.Generic.List<BorderDrawing.BorderNode>(segments.Length);
+			for (int i = 0; i < segments.Length; i++)
+			{
+				nodes.Add(new BorderDrawing.BorderNode(segments[i].color, segments[i].width, new SideOffset(segments[i].offset[segments[i].offset.side], segments[i].offset.side)));
+			}
+			return nodes;
+		}
+
+		/// <summary>
+		/// The table border painter's form of Paint, drawing on a GraphicsContext. Only pattern
+		/// styles override this. Any other style that reaches Paint throws.
+		/// </summary>
+		internal virtual void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderDrawing.BorderEdge brd, GraphicsContext gen)
+		{
+			throw new InvalidOperationException();
+		}
+
+		/// <summary>
 		/// Returns three shades ordered from light to dark. If any HSB component is exactly 1.0,
 		/// the input colour is the lightest of the three. Otherwise the input becomes the middle or
 		/// the darkest shade, depending on the thresholds.
@@ -326,6 +350,7 @@ namespace Dalronia.Formatting
             /// multiplied by the fitting scale from Paint.
             /// </summary>
             protected abstract void SetStyle(double size, bool firstRow, StateTrackingCanvas gen);
+            protected abstract void SetStyle(double size, bool firstRow, GraphicsContext gen);
 
 			protected PatternBorderStyle(double norm)
 			{
@@ -380,6 +405,45 @@ namespace Dalronia.Formatting
                 gen.LineTo(end);
                 gen.StrokePath();
 			}
+
+            // The same drawing on a GraphicsContext, for the table border painter (BorderDrawing).
+            internal override void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderDrawing.BorderEdge brd, GraphicsContext gen)
+			{
+                double length = (end - start).Length();
+                double size = brd.width;
+
+                double period = GapLength.GetValueOrDefault(DashLength.GetValueOrDefault(1d) * brd.width);
+                // The repeat length of the pattern. A fixed GapLength wins and is in absolute
+                // units, while DashLength is a multiple of the border width. For example, Dashed
+                // at width 1.5 gives a period of 4 * 1.5 = 6.
+                double periodCount = (length - size + (firstRow ? 0 : size) + (lastRow ? 0 : size)) / period;
+                double scale = 1;
+                // Rounds the period count down unless its fraction is at least 0.8. For example,
+                // 7.25 becomes 7 and 7.9 becomes 8, so the pattern is stretched or shrunk by less
+                // than one period.
+                int periodCountInt = (int)((periodCount + 1) - 0.8);
+                // Below one whole period the pattern keeps its natural size (scale 1), so short
+                // edges are not stretched.
+                if (periodCountInt >= 1)
+                {
+                    // Scales the pattern so a whole number of periods fills the edge. For example,
+                    // with length 30, width 1 and period 4 on the first and last row: periodCount
+                    // = 29 / 4 = 7.25, periodCountInt = 7, scale = 30 / (30 - 1) ≈ 1.034.
+                    scale = length / (length + period * (periodCountInt - periodCount));
+                }
+
+                // Butt caps are set before SetStyle on purpose. This lets a style such as
+                // RoundDotted switch the cap inside SetStyle without the change being undone.
+                gen.SetLineJoin(LineCap2.Butt);
+                // Only the dash pattern is scaled. The stroke width set on the next line stays at
+                // the true border width.
+                SetStyle(brd.width * scale, firstRow, gen);
+                gen.SetLineWidth(brd.width);
+                gen.SetStrokeColor(brd.color);
+                gen.MoveTo(start);
+                gen.LineTo(end);
+                gen.StrokePath();
+			}
 		}
 
 		private class DashedStyle : PatternBorderStyle
@@ -394,6 +458,11 @@ namespace Dalronia.Formatting
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
                 gen.SetDashArray(new double[] { 2 * size, 2 * size, 0.5 * size + (firstRow ? 0 : size) });
+			}
+
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[] { 2 * size, 2 * size, 0.5 * size + (firstRow ? 0 : size) });
 			}
 
 			public override int SortOrder
@@ -437,6 +506,19 @@ namespace Dalronia.Formatting
                 // across.
                 gen.SetLineJoin(LineCap2.Round);
                 gen.SetDashArray(
+                    new DashArray(new double[]{ 
+                        0.001 * size,
+                        1.999 * size,
+                        1.5 * size + (firstRow ? 0 : size)
+                    }));
+			}
+
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                // A near-zero dash with round caps draws each dash as a dot about one border width
+                // across.
+                gen.SetLineJoin(LineCap2.Round);
+                gen.SetDash(
                     new DashArray(new double[]{ 
                         0.001 * size,
                         1.999 * size,
@@ -685,6 +767,11 @@ namespace Dalronia.Formatting
                 gen.SetDashArray(new double[] { size, size, 0 + (firstRow ? 0 : size) });
 			}
 
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[] { size, size, 0 + (firstRow ? 0 : size) });
+			}
+
 			public override string ToString()
 			{
 				return "dotted";
@@ -713,6 +800,15 @@ namespace Dalronia.Formatting
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
                 gen.SetDashArray(new double[]{ 
+                    4 * size,
+                    1 * size,
+                    1.5 * size + (firstRow ? 0 : size)
+                });
+			}
+
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
                     4 * size,
                     1 * size,
                     1.5 * size + (firstRow ? 0 : size)
@@ -752,6 +848,15 @@ namespace Dalronia.Formatting
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
                 gen.SetDashArray(new double[]{ 
+                    size * 4,
+                    size * 4,
+                    size * 1.5 + (firstRow ? 0 : size)
+                });
+			}
+
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
                     size * 4,
                     size * 4,
                     size * 1.5 + (firstRow ? 0 : size)
@@ -799,6 +904,17 @@ namespace Dalronia.Formatting
                 });
 			}
 
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
+                    3 * size,
+                    1 * size,
+                    1 * size,
+                    1 * size,
+                    1 * size + (firstRow ? 0 : 3 * size)
+                });
+			}
+
 			public override int SortOrder
 			{
 				get { return 6; }
@@ -832,6 +948,19 @@ namespace Dalronia.Formatting
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
                 gen.SetDashArray(new double[]{ 
+                    6 * size,
+                    2 * size,
+                    2 * size,
+                    2 * size,
+                    2 * size,
+                    2 * size,
+                    2.5 * size + (firstRow ? 0 : size)
+                });
+			}
+
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
                     6 * size,
                     2 * size,
                     2 * size,
@@ -1734,6 +1863,15 @@ namespace Dalronia.Formatting
                 });
 			}
 
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
+                    size * 3,
+                    size * 2,
+                    size * 1.5 + (firstRow ? 0 : size)
+                });
+			}
+
 			public override int SortOrder
 			{
 				get { return ID; }
@@ -1773,6 +1911,15 @@ namespace Dalronia.Formatting
                 });
 			}
 
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
+                    size,
+                    size * 2,
+                    0 + (firstRow ? 0 : size)
+                });
+			}
+
 			public override int SortOrder
 			{
 				get { return 30; }
@@ -1806,6 +1953,15 @@ namespace Dalronia.Formatting
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
                 gen.SetDashArray(new double[]{ 
+                    size,
+                    size * 2,
+                    size * 1.5 + (firstRow ? 0 : size)
+                });
+			}
+
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
                     size,
                     size * 2,
                     size * 1.5 + (firstRow ? 0 : size)
@@ -1908,6 +2064,17 @@ namespace Dalronia.Formatting
                 });
 			}
 
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                // The dash lengths here are absolute and are not multiplied by size. Only the last
+                // entry depends on the width.
+                gen.SetDash(new double[]{ 
+                    1.5,
+                    1.5,
+                    0 + (firstRow ? 0 : size)
+                });
+			}
+
 			public override string ToString()
 			{
 				return "dotted";
@@ -1960,6 +2127,15 @@ namespace Dalronia.Formatting
                 });
 			}
 
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
+                    1.5,
+                    1.5,
+                    0 + (firstRow ? 0 : size)
+                });
+			}
+
 			public override string ToString()
 			{
 				return "dottedHeavy";
@@ -1988,6 +2164,15 @@ namespace Dalronia.Formatting
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
                 gen.SetDashArray(new double[]{ 
+                    8,
+                    4,
+                    1.5 * size + (firstRow ? 0 : size)
+                });
+			}
+
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
                     8,
                     4,
                     1.5 * size + (firstRow ? 0 : size)
@@ -2027,6 +2212,15 @@ namespace Dalronia.Formatting
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
                 gen.SetDashArray(new double[]{ 
+                    8,
+                    4,
+                    1.5 * size + (firstRow ? 0 : size)
+                });
+			}
+
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
                     8,
                     4,
                     1.5 * size + (firstRow ? 0 : size)
@@ -2082,6 +2276,15 @@ namespace Dalronia.Formatting
                 });
 			}
 
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
+                    4,
+                    2,
+                    size * 1.5 + (firstRow ? 0 : size)
+                });
+			}
+
 			public override int SortOrder
 			{
 				get { return 30; }
@@ -2115,6 +2318,15 @@ namespace Dalronia.Formatting
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
                 gen.SetDashArray(new double[]{ 
+                    4,
+                    2,
+                    size * 1.5 + (firstRow ? 0 : size)
+                });
+			}
+
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
                     4,
                     2,
                     size * 1.5 + (firstRow ? 0 : size)
@@ -2174,6 +2386,19 @@ namespace Dalronia.Formatting
                 });
 			}
 
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                // Absolute dot and dash lengths. Their sum, 0.96 + 0.96 + 3 + 0.96 = 5.88, matches
+                // the GapLength passed to the base.
+                gen.SetDash(new double[]{ 
+                    0.96,
+                    0.96,
+                    3,
+                    0.96,
+                    3 * size + (firstRow ? 0 : size)
+                });
+			}
+
 			public override int SortOrder
 			{
 				get { return 30; }
@@ -2207,6 +2432,17 @@ namespace Dalronia.Formatting
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
                 gen.SetDashArray(new double[]{ 
+                    0.96,
+                    0.96,
+                    3,
+                    0.96,
+                    3 * size + (firstRow ? 0 : size)
+                });
+			}
+
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
                     0.96,
                     0.96,
                     3,
@@ -2270,6 +2506,21 @@ namespace Dalronia.Formatting
                 });
 			}
 
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                // Absolute lengths summing to 0.72 × 5 + 2.2 = 5.8, which matches the GapLength
+                // passed to the base.
+                gen.SetDash(new double[]{ 
+                    0.72,
+                    0.72,
+                    0.72,
+                    0.72,
+                    2.2,
+                    0.72,
+                    2.5 * size + (firstRow ? 0 : size)
+                });
+			}
+
 			public override int SortOrder
 			{
 				get { return 30; }
@@ -2303,6 +2554,19 @@ namespace Dalronia.Formatting
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
                 gen.SetDashArray(new double[]{ 
+                    0.72,
+                    0.72,
+                    0.72,
+                    0.72,
+                    2.2,
+                    0.72,
+                    2.5 * size + (firstRow ? 0 : size)
+                });
+			}
+
+			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
+			{
+                gen.SetDash(new double[]{ 
                     0.72,
                     0.72,
                     0.72,

@@ -86,9 +86,10 @@ namespace Dalronia.Formatting.Contents {
 			Host = host;
 			Context = context;
 			Document3 = document;
-			// Whether a resolver exists is fixed at construction and decides whether unresolved
-			// pages are queued or deferred.
-			hasResolver = host.Factory.Resolver != null;
+			// Whether the publishing context has its document writer (the destination the pages are
+			// written to) is fixed at construction and decides whether unresolved pages are queued or
+			// deferred.
+			hasResolver = host.Factory.CurrentPage != null;
 			Configuration = host.Factory.Settings[Dalronia.Configuration.PageSetting.DocumentConfiguration] as Dalronia.Publisher.Configuration.DocumentConfiguration;
 		}
 
@@ -494,10 +495,10 @@ namespace Dalronia.Formatting.Contents {
 				foreach (LayoutPage page in pendingPages) {
 					// Resolved pages are registered with the host by number and printed; with
 					// final false unresolved pages stay pending, and with final true they throw.
-					page.Resolve(final);
+					page.Validate(final);
 					switch (page.State) {
 					case ContentFit.Resolved:
-						Host.RegisterPage((int)page.Number, page);
+						Host.Restore((int)page.Number, page);
 						printed = true;
 						PrintPage(page);
 						break;
@@ -554,7 +555,7 @@ namespace Dalronia.Formatting.Contents {
 			currentPage = null;
 			// Page numbers are assigned only after the first pass.
 			if (!IsFirstPass) {
-				page.Number = Host.AssignNumber(page.DefaultValue, page);
+				page.Number = Host.Open(page.DefaultValue, page);
 			}
 			// Once deferring has started every closed page is deferred, so page order is kept
 			// behind the first deferred one.
@@ -596,8 +597,8 @@ namespace Dalronia.Formatting.Contents {
 					page.Root.Process(new Offset(0d, 0d), GridContext.Default);
 					page.State = ContentFit.Printed;
 				}
-				Host.BeginPage((int)page.Number);
-				page.Render();
+				Host.Close((int)page.Number);
+				page.Reset();
 				page.Release();
 			}
 			CurrentPage = null;

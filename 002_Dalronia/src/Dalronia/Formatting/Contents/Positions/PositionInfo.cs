@@ -23,6 +23,7 @@ namespace Dalronia.Formatting.Contents.Positions
     {
       wrap = other.wrap;
       reversed = other.reversed;
+      IsDeferred = other.IsDeferred;
       foreach (KeyValuePair<int, List<CellLayout.ContentSlot>> pair in other.lines)
       {
         lines.Add(pair.Key, new List<CellLayout.ContentSlot>(pair.Value));
@@ -57,5 +58,27 @@ namespace Dalronia.Formatting.Contents.Positions
     }
 
     public bool Wrap { get { return wrap; } }
+
+    /// <summary>
+    /// All the content has been laid out (the layout's name for IsComplete).
+    /// </summary>
+    public bool AtEnd { get { return IsComplete; } }
+
+    /// <summary>
+    /// A static flow (Wrap: laid out anew on every page) is laid out against a locked stage stack,
+    /// which measures it without a break target (gen A: Solver.Suspended = the position's flag).
+    /// </summary>
+    public bool IsLocked { get { return wrap; } }
+
+    /// <summary>
+    /// A forced break is pending on this flow; copies keep it, as the gen A flow position keeps
+    /// its forced page break.
+    /// </summary>
+    public bool ForceBreak { get { return reversed; } set { reversed = value; } }
+
+    /// <summary>
+    /// The layout of this flow waits one pass: the next arrange only clears it.
+    /// </summary>
+    public bool IsDeferred;
   }
 }
