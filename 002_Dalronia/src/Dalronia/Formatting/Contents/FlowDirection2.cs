@@ -89,6 +89,10 @@ namespace Dalronia.Formatting.Contents
         internal ContentPage Template { get { return page; } }
         internal Dalronia.Formatting.Layout.LayoutBox Box { get { return layoutBox; } set { layoutBox = value; } }
         internal void Release() { ClearLayoutBox(); }
+        // The layout base's names for the two page hooks: Resolve(final) is IsReady(force), Complete
+        // is Reset (ContentFormatter calls its page's twins Validate/Reset).
+        internal void Resolve(bool final) { IsReady(final); }
+        internal void Complete() { Reset(); }
 
     }
 }
