@@ -8,6 +8,7 @@ namespace Dalronia.Formatting
 	using CellOffset = Dalronia.Vector;
 	using CellRange = Dalronia.Formatting.Layout.Direction;
 	using Measure = Dalronia.SideHelper;
+	using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     /// <summary>
     /// Collects border segments along a box edge and merges neighbouring ones before drawing. Start
     /// and end run along the End direction, and the offset runs along Before.

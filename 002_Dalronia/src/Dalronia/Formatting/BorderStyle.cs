@@ -9,6 +9,8 @@ namespace Dalronia.Formatting
 {
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using DashArray = Dalronia.Drawing.DashPattern;
+	// The drawing canvas of the layout's painters (DECISION 1: the engine's GraphicsContext; StateTrackingCanvas is its older name).
+	using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     /// <summary>
     /// Catalogue of border styles. Each style is a shared singleton, compared by exact runtime type
     /// and hashed by its ID constant.
@@ -184,10 +186,10 @@ namespace Dalronia.Formatting
 		}
 
 		/// <summary>
-		/// The table border painter's form of Paint, drawing on a GraphicsContext. Only pattern
-		/// styles override this. Any other style that reaches Paint throws.
+		/// The table border painter's form of Paint, for its edge. Only pattern styles override this.
+		/// Any other style that reaches Paint throws.
 		/// </summary>
-		internal virtual void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderDrawing.BorderEdge brd, GraphicsContext gen)
+		internal virtual void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderDrawing.BorderEdge brd, StateTrackingCanvas gen)
 		{
 			throw new InvalidOperationException();
 		}
@@ -350,7 +352,6 @@ namespace Dalronia.Formatting
             /// multiplied by the fitting scale from Paint.
             /// </summary>
             protected abstract void SetStyle(double size, bool firstRow, StateTrackingCanvas gen);
-            protected abstract void SetStyle(double size, bool firstRow, GraphicsContext gen);
 
 			protected PatternBorderStyle(double norm)
 			{
@@ -406,8 +407,8 @@ namespace Dalronia.Formatting
                 gen.StrokePath();
 			}
 
-            // The same drawing on a GraphicsContext, for the table border painter (BorderDrawing).
-            internal override void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderDrawing.BorderEdge brd, GraphicsContext gen)
+            // The same drawing for the table border painter's edge (BorderDrawing).
+            internal override void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderDrawing.BorderEdge brd, StateTrackingCanvas gen)
 			{
                 double length = (end - start).Length();
                 double size = brd.width;
@@ -457,11 +458,6 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[] { 2 * size, 2 * size, 0.5 * size + (firstRow ? 0 : size) });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
-			{
                 gen.SetDash(new double[] { 2 * size, 2 * size, 0.5 * size + (firstRow ? 0 : size) });
 			}
 
@@ -501,19 +497,6 @@ namespace Dalronia.Formatting
 			}
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
-			{
-                // A near-zero dash with round caps draws each dash as a dot about one border width
-                // across.
-                gen.SetLineJoin(LineCap2.Round);
-                gen.SetDashArray(
-                    new DashArray(new double[]{ 
-                        0.001 * size,
-                        1.999 * size,
-                        1.5 * size + (firstRow ? 0 : size)
-                    }));
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
 			{
                 // A near-zero dash with round caps draws each dash as a dot about one border width
                 // across.
@@ -764,11 +747,6 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[] { size, size, 0 + (firstRow ? 0 : size) });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
-			{
                 gen.SetDash(new double[] { size, size, 0 + (firstRow ? 0 : size) });
 			}
 
@@ -798,15 +776,6 @@ namespace Dalronia.Formatting
 			}
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
-			{
-                gen.SetDashArray(new double[]{ 
-                    4 * size,
-                    1 * size,
-                    1.5 * size + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
 			{
                 gen.SetDash(new double[]{ 
                     4 * size,
@@ -847,15 +816,6 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
-                    size * 4,
-                    size * 4,
-                    size * 1.5 + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
-			{
                 gen.SetDash(new double[]{ 
                     size * 4,
                     size * 4,
@@ -894,17 +854,6 @@ namespace Dalronia.Formatting
 			}
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
-			{
-                gen.SetDashArray(new double[]{ 
-                    3 * size,
-                    1 * size,
-                    1 * size,
-                    1 * size,
-                    1 * size + (firstRow ? 0 : 3 * size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
 			{
                 gen.SetDash(new double[]{ 
                     3 * size,
@@ -946,19 +895,6 @@ namespace Dalronia.Formatting
 			}
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
-			{
-                gen.SetDashArray(new double[]{ 
-                    6 * size,
-                    2 * size,
-                    2 * size,
-                    2 * size,
-                    2 * size,
-                    2 * size,
-                    2.5 * size + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
 			{
                 gen.SetDash(new double[]{ 
                     6 * size,
@@ -1856,15 +1792,6 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
-                    size * 3,
-                    size * 2,
-                    size * 1.5 + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
-			{
                 gen.SetDash(new double[]{ 
                     size * 3,
                     size * 2,
@@ -1904,15 +1831,6 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
-                    size,
-                    size * 2,
-                    0 + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
-			{
                 gen.SetDash(new double[]{ 
                     size,
                     size * 2,
@@ -1951,15 +1869,6 @@ namespace Dalronia.Formatting
 			}
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
-			{
-                gen.SetDashArray(new double[]{ 
-                    size,
-                    size * 2,
-                    size * 1.5 + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
 			{
                 gen.SetDash(new double[]{ 
                     size,
@@ -2057,17 +1966,6 @@ namespace Dalronia.Formatting
 			{
                 // The dash lengths here are absolute and are not multiplied by size. Only the last
                 // entry depends on the width.
-                gen.SetDashArray(new double[]{ 
-                    1.5,
-                    1.5,
-                    0 + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
-			{
-                // The dash lengths here are absolute and are not multiplied by size. Only the last
-                // entry depends on the width.
                 gen.SetDash(new double[]{ 
                     1.5,
                     1.5,
@@ -2120,15 +2018,6 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
-                    1.5,
-                    1.5,
-                    0 + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
-			{
                 gen.SetDash(new double[]{ 
                     1.5,
                     1.5,
@@ -2162,15 +2051,6 @@ namespace Dalronia.Formatting
 			}
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
-			{
-                gen.SetDashArray(new double[]{ 
-                    8,
-                    4,
-                    1.5 * size + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
 			{
                 gen.SetDash(new double[]{ 
                     8,
@@ -2210,15 +2090,6 @@ namespace Dalronia.Formatting
 			}
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
-			{
-                gen.SetDashArray(new double[]{ 
-                    8,
-                    4,
-                    1.5 * size + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
 			{
                 gen.SetDash(new double[]{ 
                     8,
@@ -2269,15 +2140,6 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
-                    4,
-                    2,
-                    size * 1.5 + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
-			{
                 gen.SetDash(new double[]{ 
                     4,
                     2,
@@ -2316,15 +2178,6 @@ namespace Dalronia.Formatting
 			}
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
-			{
-                gen.SetDashArray(new double[]{ 
-                    4,
-                    2,
-                    size * 1.5 + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
 			{
                 gen.SetDash(new double[]{ 
                     4,
@@ -2377,19 +2230,6 @@ namespace Dalronia.Formatting
 			{
                 // Absolute dot and dash lengths. Their sum, 0.96 + 0.96 + 3 + 0.96 = 5.88, matches
                 // the GapLength passed to the base.
-                gen.SetDashArray(new double[]{ 
-                    0.96,
-                    0.96,
-                    3,
-                    0.96,
-                    3 * size + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
-			{
-                // Absolute dot and dash lengths. Their sum, 0.96 + 0.96 + 3 + 0.96 = 5.88, matches
-                // the GapLength passed to the base.
                 gen.SetDash(new double[]{ 
                     0.96,
                     0.96,
@@ -2430,17 +2270,6 @@ namespace Dalronia.Formatting
 			}
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
-			{
-                gen.SetDashArray(new double[]{ 
-                    0.96,
-                    0.96,
-                    3,
-                    0.96,
-                    3 * size + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
 			{
                 gen.SetDash(new double[]{ 
                     0.96,
@@ -2495,21 +2324,6 @@ namespace Dalronia.Formatting
 			{
                 // Absolute lengths summing to 0.72 × 5 + 2.2 = 5.8, which matches the GapLength
                 // passed to the base.
-                gen.SetDashArray(new double[]{ 
-                    0.72,
-                    0.72,
-                    0.72,
-                    0.72,
-                    2.2,
-                    0.72,
-                    2.5 * size + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
-			{
-                // Absolute lengths summing to 0.72 × 5 + 2.2 = 5.8, which matches the GapLength
-                // passed to the base.
                 gen.SetDash(new double[]{ 
                     0.72,
                     0.72,
@@ -2552,19 +2366,6 @@ namespace Dalronia.Formatting
 			}
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
-			{
-                gen.SetDashArray(new double[]{ 
-                    0.72,
-                    0.72,
-                    0.72,
-                    0.72,
-                    2.2,
-                    0.72,
-                    2.5 * size + (firstRow ? 0 : size)
-                });
-			}
-
-			protected override void SetStyle(double size, bool firstRow, GraphicsContext gen)
 			{
                 gen.SetDash(new double[]{ 
                     0.72,

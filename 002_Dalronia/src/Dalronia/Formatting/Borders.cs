@@ -11,6 +11,7 @@ namespace Dalronia.Formatting
 	using CellOffset = Dalronia.Vector;
 	using Measure = Dalronia.SideHelper;
 	using CellRange = Dalronia.Formatting.Layout.Direction;
+	using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
 	/// <summary>
 	/// A distance measured along one side; reading it along the opposite side gives the negated
 	/// amount, so a value keeps one sign convention per axis.

@@ -13,6 +13,7 @@ namespace Dalronia.Formatting
 	using Measure = Dalronia.SideHelper;
 	using CellRange = Dalronia.Formatting.Layout.Direction;
 	using DashArray = Dalronia.Drawing.DashPattern;
+	using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
 	/// <summary>
 	/// Holds the borders meeting at one grid point: borders keeps all four sides as given, resolved
 	/// keeps only the ones that win the join.
@@ -356,14 +357,14 @@ namespace Dalronia.Formatting
 					canvas.LineTo(endLink.ComputePoint(endJoint, 0.5, forward ? 0.5 : -0.5, direction, side, side, false) + endOrigin);
 				}
 				canvas.ClosePath();
-				canvas.FillAndStrokePath();
+				canvas.FillEvenOdd();
 			}
 			else if (cells[startRow, startColumn].borders[side].style.GetLineCount() > 0)
 			{
 				canvas.SetLineWidth(lastJoint.width);
 				canvas.SetLineJoin(LineCap2.Butt);
 				canvas.SetStrokeColor(lastJoint.color);
-				canvas.SetDashArray(new DashArray((double[])null));
+				canvas.SetDash(new DashArray((double[])null));
 				canvas.MoveTo(startLink.ComputePoint(startJoint, 0, forward ? -0.5 : 0.5, direction, axis, opposite, false) + startOrigin);
 				canvas.LineTo(endLink.ComputePoint(endJoint, 0, forward ? 0.5 : -0.5, direction, axis, opposite, false) + endOrigin);
 				canvas.StrokePath();
