@@ -79,5 +79,7 @@ namespace Dalronia.Formatting.Contents
         /// <summary>The number the host gave the page (its render item; FlowDirection2.ItemId in the layout base).</summary>
         internal object Number { get { return tag; } set { tag = value; } }
         internal void Release() { ClearStyleSheet(); }
+        /// <summary>The page's number (Source3) as the Word formatter reads it (gen A: FlowDirection2.PageNumber).</summary>
+        internal Dalronia.Publisher.PageNumber PageIndex { get { return source; } }
     }
 }
