@@ -37,5 +37,11 @@ namespace Dalronia.Formatting.Contents
         public static readonly ContentState Closed = new ContentState(null, false, true, false);
         public static readonly ContentState Open = new ContentState(null, true, false, false);
         public static readonly ContentState Skipped = new ContentState(null, false, false, true);
+
+        // The names the Word layout reads the state by, as its gen B twin ContentKind(node, isRoot, isLeaf,
+        // isPlaceholder) is read: the anchor is the node (ContentKind.Anchor), a positioned (floating)
+        // element is the skipped one (ContentKind.IsFloating = IsPlaceholder).
+        internal IXmlNode Anchor { get { return Node; } }
+        internal bool Positioned { get { return IsSkipped; } }
     }
 }
