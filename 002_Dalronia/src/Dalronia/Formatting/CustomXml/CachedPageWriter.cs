@@ -64,6 +64,10 @@ namespace Dalronia.Formatting.CustomXml
                 }
             }
         }
+        // The Word layout's names for Process: a content control (SectionFormatter.2) and a cell group
+        // (SectionFormatter.7) are filled alike (the twin XmlImageExtractor.ProcessImageNodes is called at both).
+        public void Write(IXmlNode root) { Process(root); }
+        public void Apply(IXmlNode root) { Process(root); }
         private void ReadProperties(IXmlNode node)
         {
             foreach (IXmlNode child in node.Children)
