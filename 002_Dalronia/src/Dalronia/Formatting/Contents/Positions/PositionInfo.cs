@@ -80,12 +80,5 @@ namespace Dalronia.Formatting.Contents.Positions
     /// The layout of this flow waits one pass: the next arrange only clears it.
     /// </summary>
     public bool IsDeferred;
-
-    /// <summary>
-    /// Some of the flow was laid out already: the area being filled continues it (column spans and
-    /// the first-part adjustments apply only where it starts).
-    /// </summary>
-    public bool IsContinuation { get { return HasContent; } }
-    internal bool n5FA7 { get { return IsContinuation; } }
   }
 }
