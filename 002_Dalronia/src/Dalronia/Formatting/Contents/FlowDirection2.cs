@@ -7,6 +7,9 @@ using Dalronia.Publisher.Paging;
 namespace Dalronia.Formatting.Contents
 {
     using Number = Dalronia.Publisher.PageNumber;
+    // The engine's page and page list (DECISION 1: Paging.PageContext = Layout.PropertyBinding, Paging.PageSet = Layout.PageBuilder).
+    using PageContext = Dalronia.Publisher.Layout.PropertyBinding;
+    using PageSet = Dalronia.Publisher.Layout.PageBuilder;
     internal class FlowDirection2 : PageContext
     {
         private Number number;
