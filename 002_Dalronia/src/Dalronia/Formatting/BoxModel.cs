@@ -66,6 +66,13 @@ namespace Dalronia.Formatting
 
 		public virtual IPositionTrack PaddingBox { get { return content; } }
 
+		/// <summary>
+		/// The border edge (Outer) and the padding edge (Inner) under the names the box layout reads
+		/// them by (the gen B twins read ContentMargins.BaseValues/EmptyValues at the same steps).
+		/// </summary>
+		public IPositionTrack Outer { get { return BorderBox; } }
+		public IPositionTrack Inner { get { return PaddingBox; } }
+
 		public virtual void ApplyMask (SideMap<bool> mask) { }
 
 		public virtual bool CanSplit { get { return true; } }
