@@ -70,6 +70,26 @@ namespace Dalronia.Formatting
         public static readonly BorderStyle DashDotDot = DotDotDash;
         public static readonly BorderStyle Emboss = ThreeDEmboss;
         public static readonly BorderStyle Engrave = ThreeDEngrave;
+        // The Word block's coded names (ContentBlock), joined by its twin FormatElement, which names the
+        // same styles at the same steps (the text decoration line, the selectable/editable edges, the
+        // hidden and the empty cell border).
+        internal static readonly BorderStyle n6033 = Single;
+        internal static readonly BorderStyle n6034 = ScaledDouble;
+        internal static readonly BorderStyle n6035 = Thick;
+        internal static readonly BorderStyle n6037 = BoldDotted;
+        internal static readonly BorderStyle n6038 = HeavyDotted;
+        internal static readonly BorderStyle n6039 = Dash;
+        internal static readonly BorderStyle n603A = HeavyDash;
+        internal static readonly BorderStyle n603B = LongDash;
+        internal static readonly BorderStyle n603C = HeavyLongDash;
+        internal static readonly BorderStyle n603D = SpacedDotDash;
+        internal static readonly BorderStyle n603E = HeavyDashDot;
+        internal static readonly BorderStyle n603F = SpacedDotDotDash;
+        internal static readonly BorderStyle n6040 = HeavyDashDotDot;
+        internal static readonly BorderStyle n6041 = WideDashed;
+        internal static readonly BorderStyle n6048 = ParallelDouble;
+        internal static readonly BorderStyle n60E8 = Nil;
+        internal static readonly BorderStyle n60F2 = Empty;
 
 		/// <summary>
 		/// Numeric codes kept separate from SortOrder. The two sets of values do not match.
