@@ -15,5 +15,10 @@ namespace Dalronia.Formatting.Contents
 		Header = Head,
 
 		Footer = Foot,
+
+		// The Word table driver's part for a whole table (ReportFormatter.LayoutTable opens it once):
+		// its rows go to the body, as the gen A Word driver puts every row that is no header row
+		// (SectionFormatter.7 SetMode(Replace)).
+		Table = Body,
 	}
 }

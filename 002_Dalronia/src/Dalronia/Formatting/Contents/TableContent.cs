@@ -579,6 +579,7 @@ namespace Dalronia.Formatting.Contents
     // (CloseNode), a row group enters its part (SwitchPart).
     internal void BeginRow(IXmlNode node) { CloseNode(node); }
     internal void BeginGroup(ContentLayout part) { SwitchPart(part); }
+    internal void Begin(ContentLayout part) { SwitchPart(part); }
 
     /// <summary>
     /// Complete driving. No any table commands must be executed.
