@@ -191,12 +191,12 @@ namespace Dalronia.Formatting.CustomXml
                                 if (flag)
                                 {
                                     target.Attributes[this.format.n7F2D] = new StringAttribute(key);
-                                    ElementNode inlineNode = new ElementNode(this.format.n7AE0, null, node.Tree);
-                                    inlineNode.Children.Add(new XmlText(this.format.n7ABC, inlineNode, inlineNode.Tree, data, FormatDefaults.n2062.n7ABD));
+                                    ElementNode inlineNode = new ElementNode(this.format.n7AE0, null, node.Content);
+                                    inlineNode.Children.Add(new XmlText(this.format.n7ABC, inlineNode, inlineNode.Content, data, FormatDefaults.n2062.n7ABD));
                                     // Any failure here, including a duplicate key in Add, is
                                     // swallowed by the catch below and the placeholder keeps its
                                     // original picture.
-                                    node.Tree.n67A7.Add(key, inlineNode);
+                                    node.Content.n67A7.Add(key, inlineNode);
                                 }
                             }
                         }
