@@ -9,6 +9,8 @@ namespace Dalronia.Formatting
 {
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using DashArray = Dalronia.Drawing.DashPattern;
+	// The drawing canvas of the layout's painters (DECISION 1: the engine's GraphicsContext; StateTrackingCanvas is its older name).
+	using StateTrackingCanvas = Dalronia.Publisher.Rendering.GraphicsContext;
     /// <summary>
     /// Catalogue of border styles. Each style is a shared singleton, compared by exact runtime type
     /// and hashed by its ID constant.
@@ -68,6 +70,26 @@ namespace Dalronia.Formatting
         public static readonly BorderStyle DashDotDot = DotDotDash;
         public static readonly BorderStyle Emboss = ThreeDEmboss;
         public static readonly BorderStyle Engrave = ThreeDEngrave;
+        // The Word block's coded names (ContentBlock), joined by its twin FormatElement, which names the
+        // same styles at the same steps (the text decoration line, the selectable/editable edges, the
+        // hidden and the empty cell border).
+        internal static readonly BorderStyle n6033 = Single;
+        internal static readonly BorderStyle n6034 = ScaledDouble;
+        internal static readonly BorderStyle n6035 = Thick;
+        internal static readonly BorderStyle n6037 = BoldDotted;
+        internal static readonly BorderStyle n6038 = HeavyDotted;
+        internal static readonly BorderStyle n6039 = Dash;
+        internal static readonly BorderStyle n603A = HeavyDash;
+        internal static readonly BorderStyle n603B = LongDash;
+        internal static readonly BorderStyle n603C = HeavyLongDash;
+        internal static readonly BorderStyle n603D = SpacedDotDash;
+        internal static readonly BorderStyle n603E = HeavyDashDot;
+        internal static readonly BorderStyle n603F = SpacedDotDotDash;
+        internal static readonly BorderStyle n6040 = HeavyDashDotDot;
+        internal static readonly BorderStyle n6041 = WideDashed;
+        internal static readonly BorderStyle n6048 = ParallelDouble;
+        internal static readonly BorderStyle n60E8 = Nil;
+        internal static readonly BorderStyle n60F2 = Empty;
 
 		/// <summary>
 		/// Numeric codes kept separate from SortOrder. The two sets of values do not match.
@@ -164,6 +186,30 @@ namespace Dalronia.Formatting
         /// Only pattern styles override this. Any other style that reaches Paint throws.
         /// </summary>
         internal virtual void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderLines.BorderSegment brd, StateTrackingCanvas gen)
+		{
+			throw new InvalidOperationException();
+		}
+
+		/// <summary>
+		/// The table border painter's (BorderDrawing, ContinuousPageSet.cs) form of GetSegments: the
+		/// same parallel lines as nodes of its grid.
+		/// </summary>
+		internal System.Collections.Generic.List<BorderDrawing.BorderNode> CreateNodes(Border border, double x, Side pos, LayoutContext fl, Side side)
+		{
+			BorderLines.SegmentJoint[] segments = GetSegments(border, x, pos, fl, side);
+			System.Collections.Generic.List<BorderDrawing.BorderNode> nodes = new System.Collections.Generic.List<BorderDrawing.BorderNode>(segments.Length);
+			for (int i = 0; i < segments.Length; i++)
+			{
+				nodes.Add(new BorderDrawing.BorderNode(segments[i].color, segments[i].width, new SideOffset(segments[i].offset[segments[i].offset.side], segments[i].offset.side)));
+			}
+			return nodes;
+		}
+
+		/// <summary>
+		/// The table border painter's form of Paint, for its edge. Only pattern styles override this.
+		/// Any other style that reaches Paint throws.
+		/// </summary>
+		internal virtual void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderDrawing.BorderEdge brd, StateTrackingCanvas gen)
 		{
 			throw new InvalidOperationException();
 		}
@@ -380,6 +426,45 @@ namespace Dalronia.Formatting
                 gen.LineTo(end);
                 gen.StrokePath();
 			}
+
+            // The same drawing for the table border painter's edge (BorderDrawing).
+            internal override void Paint(Vector start, bool firstRow, Vector end, bool lastRow, BorderDrawing.BorderEdge brd, StateTrackingCanvas gen)
+			{
+                double length = (end - start).Length();
+                double size = brd.width;
+
+                double period = GapLength.GetValueOrDefault(DashLength.GetValueOrDefault(1d) * brd.width);
+                // The repeat length of the pattern. A fixed GapLength wins and is in absolute
+                // units, while DashLength is a multiple of the border width. For example, Dashed
+                // at width 1.5 gives a period of 4 * 1.5 = 6.
+                double periodCount = (length - size + (firstRow ? 0 : size) + (lastRow ? 0 : size)) / period;
+                double scale = 1;
+                // Rounds the period count down unless its fraction is at least 0.8. For example,
+                // 7.25 becomes 7 and 7.9 becomes 8, so the pattern is stretched or shrunk by less
+                // than one period.
+                int periodCountInt = (int)((periodCount + 1) - 0.8);
+                // Below one whole period the pattern keeps its natural size (scale 1), so short
+                // edges are not stretched.
+                if (periodCountInt >= 1)
+                {
+                    // Scales the pattern so a whole number of periods fills the edge. For example,
+                    // with length 30, width 1 and period 4 on the first and last row: periodCount
+                    // = 29 / 4 = 7.25, periodCountInt = 7, scale = 30 / (30 - 1) ≈ 1.034.
+                    scale = length / (length + period * (periodCountInt - periodCount));
+                }
+
+                // Butt caps are set before SetStyle on purpose. This lets a style such as
+                // RoundDotted switch the cap inside SetStyle without the change being undone.
+                gen.SetLineJoin(LineCap2.Butt);
+                // Only the dash pattern is scaled. The stroke width set on the next line stays at
+                // the true border width.
+                SetStyle(brd.width * scale, firstRow, gen);
+                gen.SetLineWidth(brd.width);
+                gen.SetStrokeColor(brd.color);
+                gen.MoveTo(start);
+                gen.LineTo(end);
+                gen.StrokePath();
+			}
 		}
 
 		private class DashedStyle : PatternBorderStyle
@@ -393,7 +478,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[] { 2 * size, 2 * size, 0.5 * size + (firstRow ? 0 : size) });
+                gen.SetDash(new double[] { 2 * size, 2 * size, 0.5 * size + (firstRow ? 0 : size) });
 			}
 
 			public override int SortOrder
@@ -436,7 +521,7 @@ namespace Dalronia.Formatting
                 // A near-zero dash with round caps draws each dash as a dot about one border width
                 // across.
                 gen.SetLineJoin(LineCap2.Round);
-                gen.SetDashArray(
+                gen.SetDash(
                     new DashArray(new double[]{ 
                         0.001 * size,
                         1.999 * size,
@@ -682,7 +767,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[] { size, size, 0 + (firstRow ? 0 : size) });
+                gen.SetDash(new double[] { size, size, 0 + (firstRow ? 0 : size) });
 			}
 
 			public override string ToString()
@@ -712,7 +797,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     4 * size,
                     1 * size,
                     1.5 * size + (firstRow ? 0 : size)
@@ -751,7 +836,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     size * 4,
                     size * 4,
                     size * 1.5 + (firstRow ? 0 : size)
@@ -790,7 +875,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     3 * size,
                     1 * size,
                     1 * size,
@@ -831,7 +916,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     6 * size,
                     2 * size,
                     2 * size,
@@ -1727,7 +1812,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     size * 3,
                     size * 2,
                     size * 1.5 + (firstRow ? 0 : size)
@@ -1766,7 +1851,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     size,
                     size * 2,
                     0 + (firstRow ? 0 : size)
@@ -1805,7 +1890,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     size,
                     size * 2,
                     size * 1.5 + (firstRow ? 0 : size)
@@ -1901,7 +1986,7 @@ namespace Dalronia.Formatting
 			{
                 // The dash lengths here are absolute and are not multiplied by size. Only the last
                 // entry depends on the width.
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     1.5,
                     1.5,
                     0 + (firstRow ? 0 : size)
@@ -1953,7 +2038,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     1.5,
                     1.5,
                     0 + (firstRow ? 0 : size)
@@ -1987,7 +2072,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     8,
                     4,
                     1.5 * size + (firstRow ? 0 : size)
@@ -2026,7 +2111,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     8,
                     4,
                     1.5 * size + (firstRow ? 0 : size)
@@ -2075,7 +2160,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     4,
                     2,
                     size * 1.5 + (firstRow ? 0 : size)
@@ -2114,7 +2199,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     4,
                     2,
                     size * 1.5 + (firstRow ? 0 : size)
@@ -2165,7 +2250,7 @@ namespace Dalronia.Formatting
 			{
                 // Absolute dot and dash lengths. Their sum, 0.96 + 0.96 + 3 + 0.96 = 5.88, matches
                 // the GapLength passed to the base.
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     0.96,
                     0.96,
                     3,
@@ -2206,7 +2291,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     0.96,
                     0.96,
                     3,
@@ -2259,7 +2344,7 @@ namespace Dalronia.Formatting
 			{
                 // Absolute lengths summing to 0.72 × 5 + 2.2 = 5.8, which matches the GapLength
                 // passed to the base.
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     0.72,
                     0.72,
                     0.72,
@@ -2302,7 +2387,7 @@ namespace Dalronia.Formatting
 
 			protected override void SetStyle(double size, bool firstRow, StateTrackingCanvas gen)
 			{
-                gen.SetDashArray(new double[]{ 
+                gen.SetDash(new double[]{ 
                     0.72,
                     0.72,
                     0.72,

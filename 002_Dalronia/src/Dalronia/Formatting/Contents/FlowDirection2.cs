@@ -7,6 +7,9 @@ using Dalronia.Publisher.Paging;
 namespace Dalronia.Formatting.Contents
 {
     using Number = Dalronia.Publisher.PageNumber;
+    // The engine's page and page list (DECISION 1: Paging.PageContext = Layout.PropertyBinding, Paging.PageSet = Layout.PageBuilder).
+    using PageContext = Dalronia.Publisher.Layout.PropertyBinding;
+    using PageSet = Dalronia.Publisher.Layout.PageBuilder;
     internal class FlowDirection2 : PageContext
     {
         private Number number;
@@ -89,6 +92,10 @@ namespace Dalronia.Formatting.Contents
         internal ContentPage Template { get { return page; } }
         internal Dalronia.Formatting.Layout.LayoutBox Box { get { return layoutBox; } set { layoutBox = value; } }
         internal void Release() { ClearLayoutBox(); }
+        // The layout base's names for the two page hooks: Resolve(final) is IsReady(force), Complete
+        // is Reset (ContentFormatter calls its page's twins Validate/Reset).
+        internal void Resolve(bool final) { IsReady(final); }
+        internal void Complete() { Reset(); }
 
     }
 }
