@@ -13,6 +13,8 @@ namespace Dalronia.Formatting.Layout
 
 
 	using WidthMode = Dalronia.Formatting.FormatOption;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
 	internal partial class LayoutBox: FormatNode.AreaBase
 	{
 		public ArrangeResult Arrange2(ContextState context, ContentPosition start, ContentPosition end) {
@@ -238,7 +240,7 @@ namespace Dalronia.Formatting.Layout
 				if(!double.IsNaN(tableMin[axisRef].Value-BaseOffset)) goal=tableMin[axisRef].Value-BaseOffset;
 
 				// max-width constraint
-				if(actual>goal) for(int i=b; i<context.document.Points.Count; i++) context.document.Points[i].n7FBB.n7FCF=true;
+				if(actual>goal) for(int i=b; i<context.document.Points.Count; i++) context.document.Points[i].Extent.Disabled=true;
 
 				// The gap is filled by spacer nodes: align 0 puts all of it after the content, 1
 				// splits it evenly, and 2 puts it before. Example: goal 120, actual 100 with align
@@ -347,7 +349,7 @@ namespace Dalronia.Formatting.Layout
 				break;
 			}
 
-			if(Content2!=null && Content2.Style.n7C73!=null) {
+			if(Content2!=null && Content2.Style.Node!=null) {
 				boxes.Add(this);
 			}
 		}
@@ -361,7 +363,7 @@ namespace Dalronia.Formatting.Layout
 		}
 
 		private void AddPendingContent(ContextState context) {
-			Contents.Fo.ContentElement header = (Contents.Fo.ContentElement)Content2.Style.n7C73;
+			Contents.Fo.ContentElement header = (Contents.Fo.ContentElement)Content2.Style.Node;
 			if(header==null) return;
 
 			ContentPosition areas = GetData<ContentPosition>(DataKeys.n9A94, null);
@@ -450,7 +452,7 @@ namespace Dalronia.Formatting.Layout
 					LayoutBox childBox = Options.LayoutBox(Content2, this, columnContext, start, Dalronia.Formatting.Layout.ContentKind.Ancestor);
 					if(l>0 && data.Columns[j].Extents!=null) childBox.SetData(DataKeys.n9AB1, data.Columns[j].Extents);
 					if(l>0 && data.Columns[j].Cells!=null) childBox.SetData(DataKeys.n8031, data.Columns[j].Cells);
-					childBox.SetData(DataKeys.n9A8E, start.n9A8F);
+					childBox.SetData(DataKeys.DeferredContent, start.n9A8F);
 					if(l>0 && data.Columns[j].ExtentRows!=null) childBox.SetData(DataKeys.n9AD6, data.Columns[j].ExtentRows);
 
 					// From the second column on, footer spans left open by the column before are
@@ -517,10 +519,10 @@ namespace Dalronia.Formatting.Layout
 					if((pageBreakInTable&(ArrangeResult.Overflow|ArrangeResult.Retry))!=0 || (columnContext.document.Complete)) {
 						LayoutBox spanningBlock = columnContext.document.SelectNextLane();
 						if(spanningBlock!=null) {
-							start.n062C = spanningBlock.Children.n0206[0].n9ADD(columnContext);
-							start.n01B9 = start.n1594.IndexOf(start.n062C.Element);
+							start.ChildPosition = spanningBlock.Children.n0206[0].CreatePosition(columnContext);
+							start.Index = start.Children.IndexOf(start.ChildPosition.Element);
 							if(spanningBlock.Children.n0206[0].IsDeferred) {
-								start.n062C=null;
+								start.ChildPosition=null;
 							}
 						}
 						// Walking from the end lets children be removed without shifting the

@@ -21,6 +21,12 @@ namespace Dalronia.Formatting.Layout
 	using Sides = Dalronia.SideHelper;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	using Geometry = Dalronia.TextData;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using TableContentPosition = Dalronia.Formatting.Contents.Positions.Fo.TableContentPosition;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
+	using Extents = Dalronia.Formatting.Layout.MetricNode;
+	using AffineMatrix = Dalronia.Drawing.Matrix2;
+	using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{
 		[Buffer]
@@ -54,10 +60,10 @@ namespace Dalronia.Formatting.Layout
 			{
 				if (Style.Positioned)
 				{
-					if (context.document.RootStage != null && ((LayoutBox)context.document.RootStage.owner).Style.Kind == Dalronia.Formatting.Layout.ContentKind.Inline)
+					if (context.document.RootStage != null && ((LayoutBox)context.document.RootStage.Owner).Style.Kind == Dalronia.Formatting.Layout.ContentKind.Inline)
 					{
 						if (!double.IsNaN(Constraints[context.document.RootStage.Side].Value))
-							context.document.currentStage.Offset.Advance(Constraints[context.document.RootStage.Side].Value, false);
+							context.document.currentStage.Content.Advance(Constraints[context.document.RootStage.Side].Value, false);
 						// Moving the cursor to the limit marks all remaining content as consumed,
 						// so the caller does not lay it out again.
 						cursor.MoveTo(limit);
@@ -179,7 +185,7 @@ namespace Dalronia.Formatting.Layout
 				{
 					// In mode 0 the outer stage advances by this box's extent. A solver that then
 					// reports a stop turns the result into an overflow.
-					context.document.currentStage.Offset.Advance(Offsets.content.GetSide(context.document.RootStage.Side), false);
+					context.document.currentStage.Content.Advance(Offsets.content.GetSide(context.document.RootStage.Side), false);
 					if (context.document.Stop)
 						return ArrangeResult.Overflow | ArrangeResult.Handled;
 				}
@@ -370,7 +376,7 @@ namespace Dalronia.Formatting.Layout
 					}
 					else
 					{
-						return new TableContentPosition(Content2, (CellGrid)children);
+						return new TableContentPosition(Content2, (TableLayoutState)children);
 					}	
 				default: throw new InvalidOperationException("Invalid AreaContentType.");
 			}
@@ -529,8 +535,8 @@ namespace Dalronia.Formatting.Layout
 			{
 				case Dalronia.Formatting.Layout.ContentKind.Block2:
 					result = Offsets.GetSpacing(side, inner, true);
-					// Block2 clears the first component of its spacing extent.
-					result.Set(0, true);
+					// Block2 adds a conditional zero length to its spacing extent.
+					result.ExtendEnd(0, true);
 					break;
 				case Dalronia.Formatting.Layout.ContentKind.Placeholder:
 					result = Offsets.GetSpacing(side, inner, true);
@@ -597,12 +603,12 @@ namespace Dalronia.Formatting.Layout
 					// giving each row's running position across header, body and footer.
 					double delta = -(Cells.LeadingOffset);
 
-					CellGrid[] inn = new CellGrid[3] { Cells.Header, Cells, Cells.Footer };
+					TableLayoutState[] inn = new TableLayoutState[3] { Cells.Header, Cells, Cells.Footer };
 					for (int areaType = 0; areaType < inn.Length; ++areaType)
 					{
 						if (inn[areaType] == null)
 							continue;
-						CellGrid area = inn[areaType];
+						TableLayoutState area = inn[areaType];
 						for (int i = area.FirstRow; i < area.FirstRow + area.RowCount; ++i)
 						{
 							for (int j = 0; j < area.Columns; ++j)
@@ -636,7 +642,7 @@ namespace Dalronia.Formatting.Layout
 								}
 								else
 								{
-									cell.Item.Offsets[Edges.After] = height + cell.Item.Offsets[Edges.After] - cell.Item.Offsets.BorderBox.GetSide(Edges.After);
+									cell.Item.Offsets[Edges.After] = height + cell.Item.Offsets[Edges.After] - cell.Item.Offsets.BorderBox[Edges.After];
 									cell.Item.ExtraSpacing = delta + cell.Item.Offsets.BorderBox[Edges.Before];
 								}
 							}
@@ -684,9 +690,9 @@ namespace Dalronia.Formatting.Layout
 		{
 			if (!cell.Item.IsDeferred)
 				return 0;
-			if (cell.FixedOffset > 0)
-				return cell.FixedOffset;
-			if (cell.VerticalAlign == CellVerticalAlign.Center)
+			if (cell.Offset > 0)
+				return cell.Offset;
+			if (cell.VerticalAlign == CellVerticalAlign.Middle)
 				return space / 2;
 			else if (cell.VerticalAlign == CellVerticalAlign.Bottom)
 				return space;
@@ -721,7 +727,7 @@ namespace Dalronia.Formatting.Layout
 		private void ApplyGridPositions(Vector origin, Direction offset)
 		{
 			TableContent a = (TableContent)Content2.Children3;
-			CellGrid[] aas = new CellGrid[3] { Cells.Header, Cells, Cells.Footer };
+			TableLayoutState[] aas = new TableLayoutState[3] { Cells.Header, Cells, Cells.Footer };
 			// These are the first table-wide row numbers of header, body and footer. Adding one to
 			// the area's row index gives the row used in the row arrays.
 			int[] sta = new int[3] { 0, a.HeaderRowCount, a.HeaderRowCount + a.BodyRowCount };
@@ -746,11 +752,11 @@ namespace Dalronia.Formatting.Layout
 						Direction rotate = Direction.Create(cell.Item.Edges.Orientation - Edges.Orientation, cell.Item.Edges.Mode);
 						if (rotate.Orientation != 0)
 						{
-							runRotate = Options.Renderer.Dest.SaveState();
+							runRotate = Options.Renderer.Source.SaveState();
 							// The angle difference in degrees becomes negated radians, turning
 							// about the cell's origin.
 							AffineMatrix m = AffineMatrix.CreateRotation(-rotate.Orientation * Math.PI / 180, cell.Item.Origin.X, cell.Item.Origin.Y);
-							Options.Renderer.Dest.Transform(m);
+							Options.Renderer.Source.ConcatMatrix(m);
 						}
 
 						// Background precedence is the cell's own, then the row's column entry,
@@ -761,7 +767,7 @@ namespace Dalronia.Formatting.Layout
 						{
 							cell.Item.PaintBackground(rec, b);
 							if (runRotate > -1)
-								Options.Renderer.Dest.RestoreState(runRotate);
+								Options.Renderer.Source.RestoreTo(runRotate);
 						}
 						else
 						{
@@ -773,7 +779,7 @@ namespace Dalronia.Formatting.Layout
 								{
 									cell.Item.PaintBackground(rec, b);
 									if (runRotate > -1)
-										Options.Renderer.Dest.RestoreState(runRotate);
+										Options.Renderer.Source.RestoreTo(runRotate);
 									continue;
 								}
 							}
@@ -786,7 +792,7 @@ namespace Dalronia.Formatting.Layout
 								{
 									cell.Item.PaintBackground(rec, b);
 									if (runRotate > -1)
-										Options.Renderer.Dest.RestoreState(runRotate);
+										Options.Renderer.Source.RestoreTo(runRotate);
 									continue;
 								}
 							}
@@ -799,7 +805,7 @@ namespace Dalronia.Formatting.Layout
 								{
 									cell.Item.PaintBackground(rec, b);
 									if (runRotate > -1)
-										Options.Renderer.Dest.RestoreState(runRotate);
+										Options.Renderer.Source.RestoreTo(runRotate);
 									continue;
 								}
 							}
@@ -812,12 +818,12 @@ namespace Dalronia.Formatting.Layout
 								{
 									cell.Item.PaintBackground(rec, b);
 									if (runRotate > -1)
-										Options.Renderer.Dest.RestoreState(runRotate);
+										Options.Renderer.Source.RestoreTo(runRotate);
 									continue;
 								}
 							}
 							if (runRotate > -1)
-								Options.Renderer.Dest.RestoreState(runRotate);
+								Options.Renderer.Source.RestoreTo(runRotate);
 						}
 					}
 				}

@@ -8,6 +8,9 @@ namespace Dalronia.Formatting.Layout {
 	using WidthMode = Dalronia.Formatting.FormatOption;
 	using RangeItem = Dalronia.Interval;
 	using SplitPoint = Dalronia.Formatting.Layout.SplitRequest;
+	using Border2 = Dalronia.Xml.Styles.Style;
+	using Measurement = Dalronia.Publisher.Rendering.LayerKey;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
     internal partial class LayoutBox : FormatNode.AreaBase {
 
         #region Tree 
@@ -23,13 +26,13 @@ namespace Dalronia.Formatting.Layout {
             return null;
         }
 
-        protected void PaintBackground(CellOffset location, Dalronia.Xml.Css.Border2 background) {
+        protected void PaintBackground(CellOffset location, Border2 background) {
             // A fully transparent color (alpha 0) is not painted. The color is filled before the
             // image layers, so images always lie on top of it.
             if (background.Color != null && background.Color.Alpha != 0) {
-                Publisher.Dest.SetFillColor(background.Color);
-                Publisher.Dest.Rect(Offsets.GetBox(background.ClipBox).ToRectangle(Origin, Edges));
-                Publisher.Dest.FillPath();
+                Publisher.Source.SetFillColor(background.Color);
+                Publisher.Source.AddRectangle(Offsets.GetBox(background.ClipBox).ToRectangle(Origin, Edges));
+                Publisher.Source.FillPath();
             }
             if (background.LayerCount == 0)
                 return;
@@ -37,46 +40,46 @@ namespace Dalronia.Formatting.Layout {
             Dalronia.IO.ResourceResolver resolver = Options.Options.Resolver;
             for (int i = 0; i < background.LayerCount; i++) {
                 BoundingBox paddingRect = Offsets.PaddingBox.ToRectangle(location, Edges);
-                Dalronia.Xml.Css.BackgroundLayer layer = background[i];
+                Dalronia.Xml.Styles.StyleLayer layer = background[i];
                 if (string.IsNullOrEmpty(layer.Image) && layer.InlineImage == null)
                     continue;
 
-                Dalronia.IO.Resource resource = null;
+                Dalronia.IO.DataSource resource = null;
                 if (!string.IsNullOrEmpty(layer.Image)) {
-                    resource = Dalronia.IO.Resource.TryCreate(
-                        layer.Image, string.Empty, Options.Source, string.Empty, resolver, Options.Renderer.Log);
+                    resource = Dalronia.IO.DataSource.TryCreate(
+                        layer.Image, string.Empty, Options.Stream, string.Empty, resolver, Options.Renderer.Log);
                 }
                 if (resource == null && layer.InlineImage == null)
                     continue;
 
-                Dalronia.Publisher.Paging.PageSet pages;
+                Dalronia.Publisher.Layout.PageBuilder pages;
                 if (resource != null) {
-                    pages = Publisher.Target.Resources.Load(resource, Publisher.Log, (BoundingBox)null);
+                    pages = Publisher.Factory.Resources.GetOrAppend(resource, Publisher.Log, (BoundingBox)null);
                 } else {
-                    pages = Publisher.Target.Resources.Load(
+                    pages = Publisher.Factory.Resources.GetOrAppend(
                         layer.InlineImage, layer.InlineImage.Tree.BaseUri, Publisher.Log, (BoundingBox)null,
-                        (Dalronia.Publisher.Paging.PageSet)Options);
+                        (Dalronia.Publisher.Layout.PageBuilder)Options);
                 }
                 // A locked page set is skipped, and so is a resource that could not be created. In
                 // both cases the layer draws nothing and the other layers still draw.
-                if (pages.IsLocked)
+                if (pages.IsCompact)
                     continue;
 
                 // Only the first page of the loaded image is used as the background tile.
-                Dalronia.Publisher.Paging.PageContext page = pages.Pages[0];
+                Dalronia.Publisher.Layout.PropertyBinding page = pages.Blocks[0];
                 int clipState = -1;
                 // Save happens only for Border and Padding clips. Any other clip mode leaves
                 // clipState at -1, and nothing is restored after the layer is drawn.
                 switch (layer.Clip) {
                     case Dalronia.Xml.Css.ClipMode.Border:
-                        clipState = Publisher.Dest.Save();
-                        Publisher.Dest.Rect(Offsets.BorderBox.ToRectangle(location, Edges));
-                        Publisher.Dest.IntersectClip();
+                        clipState = Publisher.Source.SaveState();
+                        Publisher.Source.AddRectangle(Offsets.BorderBox.ToRectangle(location, Edges));
+                        Publisher.Source.IntersectClip();
                         break;
                     case Dalronia.Xml.Css.ClipMode.Padding:
-                        clipState = Publisher.Dest.Save();
-                        Publisher.Dest.Rect(Offsets.PaddingBox.ToRectangle(location, Edges));
-                        Publisher.Dest.IntersectClip();
+                        clipState = Publisher.Source.SaveState();
+                        Publisher.Source.AddRectangle(Offsets.PaddingBox.ToRectangle(location, Edges));
+                        Publisher.Source.IntersectClip();
                         break;
                 }
 
@@ -92,14 +95,14 @@ namespace Dalronia.Formatting.Layout {
                 // the other is scaled to keep the aspect ratio. Example: page 200x100 with height
                 // 50 gives a scale of 0.5 and a width of 100.
                 if (double.IsNaN(width) && double.IsNaN(height)) {
-                    width = page.BBox.Width;
-                    height = page.BBox.Height;
+                    width = page.DefaultValue.Width;
+                    height = page.DefaultValue.Height;
                 } else if (double.IsNaN(width)) {
-                    double scale = height / page.BBox.Height;
-                    width = scale * page.BBox.Width;
+                    double scale = height / page.DefaultValue.Height;
+                    width = scale * page.DefaultValue.Width;
                 } else if (double.IsNaN(height)) {
-                    double scale = width / page.BBox.Width;
-                    height = scale * page.BBox.Height;
+                    double scale = width / page.DefaultValue.Width;
+                    height = scale * page.DefaultValue.Height;
                 }
 
                 // Подгоняем размер так, чтобы уложилось целое число повторов.
@@ -155,7 +158,7 @@ namespace Dalronia.Formatting.Layout {
                 if (layer.RepeatX == Dalronia.Xml.Styles.BackgroundRepeatMode.NoRepeat &&
                     layer.RepeatY == Dalronia.Xml.Styles.BackgroundRepeatMode.NoRepeat ||
                     layer.RepeatX == 0 && layer.RepeatY == 0) {
-                    Publisher.Dest.DrawCanvasLayers(page.Dest, imageSides.ToRectangle(location, Edges));
+                    Publisher.Source.DrawSubContext(page.Source, imageSides.ToRectangle(location, Edges));
                 } else {
                     // ApplyRepeatMode narrows the area for NoRepeat and Space axes, so the pattern
                     // fill below only covers those cells. This call must come before the area is
@@ -163,22 +166,22 @@ namespace Dalronia.Formatting.Layout {
                     ApplyRepeatMode(layer.RepeatX, area, imageSides, Edges.Left);
                     ApplyRepeatMode(layer.RepeatY, area, imageSides, Edges.Top);
                     BoundingBox bounds = new BoundingBox(
-                        page.Dest.BBox.Left, page.Dest.BBox.Top, page.Dest.BBox.Right, page.Dest.BBox.Bottom);
+                        page.Source.DefaultValue.Left, page.Source.DefaultValue.Top, page.Source.DefaultValue.Right, page.Source.DefaultValue.Bottom);
                     // The matrix maps the image page's own bounding box onto the tile rectangle,
                     // so each pattern cell shows the whole image at the computed size.
-                    Dalronia.Drawing.AffineMatrix matrix = Dalronia.Drawing.AffineMatrix.CreateMapping(
+                    Dalronia.Drawing.Matrix2 matrix = Dalronia.Drawing.Matrix2.CreateMapping(
                         bounds, imageSides.ToRectangle(location, Edges));
-                    var pattern = new Dalronia.Drawing.Colors.PatternColorSpace(
-                        page.Dest, imageSides.ToRectangle(location, Edges),
-                        Dalronia.Drawing.Colors.PatternColorSpace.PatternTiling.Tile, matrix);
-                    Publisher.Dest.SetFillColor(new Dalronia.Drawing.Colors.ColorValue(pattern, new double[0]));
-                    Publisher.Dest.Rect(area.ToRectangle(location, Edges));
-                    Publisher.Dest.FillPath();
+                    var pattern = new Dalronia.Drawing.Colors.TileBrushColor(
+                        page.Source, imageSides.ToRectangle(location, Edges),
+                        Dalronia.Drawing.Colors.TileBrushColor.TileMode.Tile, matrix);
+                    Publisher.Source.SetFillColor(new Dalronia.Drawing.Colors.ColorValue(pattern, new double[0]));
+                    Publisher.Source.AddRectangle(area.ToRectangle(location, Edges));
+                    Publisher.Source.FillPath();
                 }
                 // This restores the graphics state for each layer, so one layer's clip never leaks
                 // into the next layer or into later drawing.
                 if (clipState != -1)
-                    Publisher.Dest.RestoreTo(clipState);
+                    Publisher.Source.RestoreTo(clipState);
             }
         }
 
@@ -260,7 +263,7 @@ namespace Dalronia.Formatting.Layout {
         public virtual void Process(CellOffset offset, Direction direction) {
             Measurement layer = CreateBackground();
             if (Options.IsPreliminary == false && layer != null) {
-                layer = Options.Renderer.Dest.SwapLayer(layer);
+                layer = Options.Renderer.Source.SwapCurrent(layer);
                 Options.Renderer.Dest.CurrentLayer.Reset();
                 Options.Renderer.Dest.CurrentLayer.State.Mask = null;
             }
@@ -289,10 +292,10 @@ namespace Dalronia.Formatting.Layout {
                 // surface's angle direction.
                 if (relative.Orientation != 0) {
                     if (transformState == -1)
-                        transformState = Options.Renderer.Dest.Save();
-                    Dalronia.Drawing.AffineMatrix rotation = Dalronia.Drawing.AffineMatrix.CreateRotation(
+                        transformState = Options.Renderer.Source.SaveState();
+                    Dalronia.Drawing.Matrix2 rotation = Dalronia.Drawing.Matrix2.CreateRotation(
                         -relative.Orientation * Math.PI / 180, Origin.X, Origin.Y);
-                    Options.Renderer.Dest.ConcatTransform(rotation);
+                    Options.Renderer.Source.ConcatMatrix(rotation);
                 }
             }
 
@@ -312,9 +315,9 @@ namespace Dalronia.Formatting.Layout {
                 Dalronia.Drawing.Graphics.ClipRegion clip = CreateGraphic(Origin);
                 if (clip != null) {
                     if (clipState == -1)
-                        clipState = Options.Renderer.Dest.Save();
+                        clipState = Options.Renderer.Source.SaveState();
                     foreach (Dalronia.Drawing.Graphics.ClipPath<double> path in clip.Items) {
-                        Options.Renderer.Dest.IntersectClip(path);
+                        Options.Renderer.Source.IntersectClip(path);
                     }
                 }
             }
@@ -332,12 +335,12 @@ namespace Dalronia.Formatting.Layout {
                         double scale = (double)Content2.Data;
                         double left = Offsets.content[Edges.Left];
                         double top = Offsets.content[Edges.Top];
-                        scaleState = Options.Renderer.Dest.Save();
+                        scaleState = Options.Renderer.Source.SaveState();
                         // Scales around the content box's left/top corner. Example: scale 2 with
                         // left 10 gives a translation of 10*2-10 = 10, so that corner stays where
                         // it was.
-                        Options.Renderer.Dest.ConcatTransform(
-                            new Dalronia.Drawing.AffineMatrix(scale, 0, 0, scale, left * scale - left, top - top * scale));
+                        Options.Renderer.Source.ConcatMatrix(
+                            new Dalronia.Drawing.Matrix2(scale, 0, 0, scale, left * scale - left, top - top * scale));
                     }
                     FlushPending();
                     break;
@@ -355,11 +358,11 @@ namespace Dalronia.Formatting.Layout {
                 }
 
                 case Dalronia.Formatting.Layout.ContentKind.Placeholder: {
-                    Dalronia.Formatting.Contents.TableContent table = (Dalronia.Formatting.Contents.TableContent)Content2.Children3;
+                    TableContent table = (TableContent)Content2.Children3;
 
-                    Dalronia.Formatting.Contents.Positions.TableContentPosition position = null;
+                    Dalronia.Formatting.Contents.Positions.Fo.TableContentPosition position = null;
                     if (table.HeaderCount > 0 || table.FooterCount > 0)
-                        position = new Dalronia.Formatting.Contents.Positions.TableContentPosition(Content2);
+                        position = new Dalronia.Formatting.Contents.Positions.Fo.TableContentPosition(Content2);
                     if (table.HeaderCount > 0) {
                         // When this box is flagged, the header rows are laid out again for this
                         // page. The Before/After content offsets and spacing are copied from the
@@ -371,7 +374,7 @@ namespace Dalronia.Formatting.Layout {
                             double headerHeight;
 
                             Cells.Header = LayoutPart(
-                                Dalronia.Formatting.Contents.Alignment2.Header, position, Cells.Context, out headerHeight);
+                                Dalronia.Formatting.Contents.ContentLayout.Header, position, Cells.Context, out headerHeight);
                             var value0 = previous.GetEnumerator();
                             var value1 = Cells.Header.GetEnumerator();
                             value0.MoveNext();
@@ -400,7 +403,7 @@ namespace Dalronia.Formatting.Layout {
                             double footerHeight;
 
                             Cells.Footer = LayoutPart(
-                                Dalronia.Formatting.Contents.Alignment2.Footer, position, Cells.Context, out footerHeight);
+                                Dalronia.Formatting.Contents.ContentLayout.Footer, position, Cells.Context, out footerHeight);
                             var value0 = previous.GetEnumerator();
                             var value1 = Cells.Footer.GetEnumerator();
                             value0.MoveNext();
@@ -472,16 +475,16 @@ namespace Dalronia.Formatting.Layout {
             }
             // Восстанавливаем ранее сохраненное состояние.
             if (scaleState != -1)
-                Options.Renderer.Dest.RestoreTo(scaleState);
+                Options.Renderer.Source.RestoreTo(scaleState);
             if (clipState != -1)
-                Options.Renderer.Dest.RestoreTo(clipState);
+                Options.Renderer.Source.RestoreTo(clipState);
             {
                 if (transformState != -1)
-                    Options.Renderer.Dest.RestoreTo(transformState);
+                    Options.Renderer.Source.RestoreTo(transformState);
             }
 
             if (layer != null && Options.IsPreliminary == false) {
-                layer = Options.Renderer.Dest.SwapLayer(layer);
+                layer = Options.Renderer.Source.SwapCurrent(layer);
             }
         }
 
@@ -549,7 +552,7 @@ namespace Dalronia.Formatting.Layout {
                     throw new System.InvalidOperationException();
             }
 
-            CellBorders.Paint(positions, Edges, Publisher.Dest);
+            CellBorders.Paint(positions, Edges, Publisher.Source);
         }
 
         #region Dimensions computation
@@ -660,8 +663,8 @@ namespace Dalronia.Formatting.Layout {
             // the result as handled.
             while (position.IsBefore(limit)) {
                 context.range = Edges;
-                Dalronia.Formatting.Contents.Positions.ContentPosition end;
-                Dalronia.Formatting.Contents.Positions.ContentPosition next;
+                Dalronia.Formatting.Contents.Positions.Fo.ContentPosition end;
+                Dalronia.Formatting.Contents.Positions.Fo.ContentPosition next;
                 next = position.Next(limit, out end, context);
                 if (next == null) break;
                 var hasNewScope = false;
@@ -734,13 +737,13 @@ namespace Dalronia.Formatting.Layout {
             clone.IsDeferred = false;
             IsReversed = false;
             ChildCollection list = Children;
-            int index = list.Items.IndexOf(split.First.owner);
+            int index = list.Items.IndexOf((LayoutBox)split.Before.Owner);
             if (index == -1) {
                 throw new System.InvalidOperationException();
             }
-            if (index == list.Items.Count - 1 || list.Items[index + 1] != split.Second.owner) {
-                if (split.Second.owner is LayoutBox)
-                    ((LayoutBox)split.Second.owner).SetParent(clone);
+            if (index == list.Items.Count - 1 || list.Items[index + 1] != split.After.Owner) {
+                if (split.After.Owner is LayoutBox)
+                    ((LayoutBox)split.After.Owner).SetParent(clone);
             }
             for (int i = index + 1; i < list.Items.Count; i++) {
                 list[i].SetParent(clone);
@@ -807,7 +810,7 @@ namespace Dalronia.Formatting.Layout {
                 }
 
                 if (context.mode == WidthMode.Normal || Style.Positioned) {
-                    context.document.Current.Advance(state.Reference.GetExtent(context.document.Direction.Progression), false);
+                    context.document.Current.Advance(state.Reference.GetExtent(context.document.currentStage.Side), false);
                 }
                 position.AssignFrom(limit);
 

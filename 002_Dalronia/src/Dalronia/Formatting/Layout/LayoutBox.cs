@@ -21,6 +21,10 @@ namespace Dalronia.Formatting.Layout
 	using RangeItem = Dalronia.Interval;
 	using SplitPoint = Dalronia.Formatting.Layout.SplitRequest;
 	using Boundary = Dalronia.FlowNode;
+	using TableStyle = Dalronia.Formatting.BoxModel;
+	using LayoutScope = Dalronia.Formatting.Layout.ChildCollection2;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using TableContentPosition = Dalronia.Formatting.Contents.Positions.Fo.TableContentPosition;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         public const Side NoPosition = (Side)(-1);
@@ -306,10 +310,10 @@ namespace Dalronia.Formatting.Layout
                     // Edges and the solver are held while alignment space is worked out. The saved
                     // wasSuspended value is restored after the spacers are inserted.
                     context.document.Suspended = true;
-                    stage.GetEdge(side, true).Adjust(0d, false);
-                    stage.GetEdge(side, false).Adjust(0d, false);
-                    stage.GetEdge(Measure.Opposite(side), true).Adjust(0d, false);
-                    stage.GetEdge(Measure.Opposite(side), false).Adjust(0d, false);
+                    stage.GetWritable(side, true).Adjust(0d, false);
+                    stage.GetWritable(side, false).Adjust(0d, false);
+                    stage.GetWritable(Measure.Opposite(side), true).Adjust(0d, false);
+                    stage.GetWritable(Measure.Opposite(side), false).Adjust(0d, false);
                 }
             }
             else if (context.currentElement.GetSize(Edges.End) < 0d)
@@ -362,7 +366,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         for (int i = firstPoint; i < context.document.Points.Count; i++)
                         {
-                            context.document.Points[i].Target.Overflowed = true;
+                            context.document.Points[i].Extent.Disabled = true;
                         }
                     }
                     double free = target - used;
@@ -375,8 +379,8 @@ namespace Dalronia.Formatting.Layout
                         free = 0d;
                     }
                     // Mode 0 puts all free space after the content. Mode 1 splits it evenly, so
-                    // target 100 and used 70 gives 15 before and 15 after. Mode 2 adds nothing,
-                    // because a spacer is only added when after is above zero.
+                    // target 100 and used 70 gives 15 before and 15 after. Mode 2 puts it all
+                    // before the content.
                     switch (displayAlign)
                     {
                         case 0:
@@ -386,7 +390,7 @@ namespace Dalronia.Formatting.Layout
                             before = after = free / 2d;
                             break;
                         case 2:
-                            after = 0d;
+                            before = free;
                             break;
                         default:
                             throw new InvalidOperationException("Invalid display align");
@@ -400,7 +404,7 @@ namespace Dalronia.Formatting.Layout
                         spacer.Extent.Extend(before, false);
                         if (stage.Nodes == null)
                         {
-                            stage.Nodes = new List<FormatNode>();
+                            stage.Children = new List<FormatNode>();
                         }
                         stage.Nodes.Insert(0, spacer);
                         stage.Size.Adjust(before, false);
@@ -414,9 +418,9 @@ namespace Dalronia.Formatting.Layout
                         FormatNode spacer = new FormatNode(null, stage, Edges.After);
                         // If the stage can be split, the trailing spacer is registered as a split
                         // point so a page break can fall before it.
-                        if (stage.SplitSource != null)
+                        if (stage.Wrapper != null)
                         {
-                            SplitPoint point = new SplitPoint(null, stage.SplitSource, spacer, stage.Area);
+                            SplitPoint point = new SplitPoint(stage.Area, stage.Wrapper, spacer, stage.Intermediates);
                             context.document.Points.Add(point);
                         }
                         spacer.Size.Extend(after, false);
