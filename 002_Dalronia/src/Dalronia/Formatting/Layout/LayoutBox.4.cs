@@ -37,7 +37,7 @@ namespace Dalronia.Formatting.Layout {
             if (background.LayerCount == 0)
                 return;
 
-            Dalronia.IO.ResourceResolver resolver = Options.Options.Resolver;
+            Dalronia.IO.FileProvider resolver = Options.Options.InputOptions;
             for (int i = 0; i < background.LayerCount; i++) {
                 BoundingBox paddingRect = Offsets.PaddingBox.ToRectangle(location, Edges);
                 Dalronia.Xml.Styles.StyleLayer layer = background[i];
@@ -71,12 +71,12 @@ namespace Dalronia.Formatting.Layout {
                 // Save happens only for Border and Padding clips. Any other clip mode leaves
                 // clipState at -1, and nothing is restored after the layer is drawn.
                 switch (layer.Clip) {
-                    case Dalronia.Xml.Css.ClipMode.Border:
+                    case Dalronia.Xml.Css.Region2.Border:
                         clipState = Publisher.Source.SaveState();
                         Publisher.Source.AddRectangle(Offsets.BorderBox.ToRectangle(location, Edges));
                         Publisher.Source.IntersectClip();
                         break;
-                    case Dalronia.Xml.Css.ClipMode.Padding:
+                    case Dalronia.Xml.Css.Region2.Padding:
                         clipState = Publisher.Source.SaveState();
                         Publisher.Source.AddRectangle(Offsets.PaddingBox.ToRectangle(location, Edges));
                         Publisher.Source.IntersectClip();
@@ -166,10 +166,10 @@ namespace Dalronia.Formatting.Layout {
                     ApplyRepeatMode(layer.RepeatX, area, imageSides, Edges.Left);
                     ApplyRepeatMode(layer.RepeatY, area, imageSides, Edges.Top);
                     BoundingBox bounds = new BoundingBox(
-                        page.Source.DefaultValue.Left, page.Source.DefaultValue.Top, page.Source.DefaultValue.Right, page.Source.DefaultValue.Bottom);
+                        page.Source.Bounds.Left, page.Source.Bounds.Top, page.Source.Bounds.Right, page.Source.Bounds.Bottom);
                     // The matrix maps the image page's own bounding box onto the tile rectangle,
                     // so each pattern cell shows the whole image at the computed size.
-                    Dalronia.Drawing.Matrix2 matrix = Dalronia.Drawing.Matrix2.CreateMapping(
+                    Dalronia.Drawing.Matrix2 matrix = Dalronia.Drawing.Matrix2.FromRectangles(
                         bounds, imageSides.ToRectangle(location, Edges));
                     var pattern = new Dalronia.Drawing.Colors.TileBrushColor(
                         page.Source, imageSides.ToRectangle(location, Edges),
@@ -264,8 +264,8 @@ namespace Dalronia.Formatting.Layout {
             Measurement layer = CreateBackground();
             if (Options.IsPreliminary == false && layer != null) {
                 layer = Options.Renderer.Source.SwapCurrent(layer);
-                Options.Renderer.Dest.CurrentLayer.Reset();
-                Options.Renderer.Dest.CurrentLayer.State.Mask = null;
+                Options.Renderer.Source.Current.Reset();
+                Options.Renderer.Source.Current.State.Mask = null;
             }
 
             bool isVisible = IsVisible;
