@@ -642,7 +642,7 @@ namespace Dalronia.Formatting.Layout
 								}
 								else
 								{
-									cell.Item.Offsets[Edges.After] = height + cell.Item.Offsets[Edges.After] - cell.Item.Offsets.BorderBox[Edges.After];
+									cell.Item.Offsets[Edges.After] = height + cell.Item.Offsets[Edges.After] - cell.Item.Offsets.BorderBox.GetExtent(Edges.After);
 									cell.Item.ExtraSpacing = delta + cell.Item.Offsets.BorderBox[Edges.Before];
 								}
 							}
