@@ -773,7 +773,7 @@ namespace Dalronia.Formatting.Layout {
                 if (state.IsLocked)
                     height = width = Math.Min(height, width);
 
-                state.Reference = ArrangeRequest.Create(
+                state.Reference = ArrangeRequest.FromLeftTop(
                     Edges, 0, 0, width * state.Segments[Edges.Left].MinHeight, height * state.Segments[Edges.Top].MinHeight);
             }
         }
