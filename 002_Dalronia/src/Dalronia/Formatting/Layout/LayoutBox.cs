@@ -729,10 +729,19 @@ namespace Dalronia.Formatting.Layout
             foreach (Side side in new Side[] { Edges.End, Edges.After })
             {
                 // When a side has no explicit value but both of its insets are set, the space
-                // between them becomes its value.
+                // between them, clamped to min and then max, becomes its value.
                 if (double.IsNaN(constraints[side].Value) && !double.IsNaN(insets.GetSize(side)))
                 {
-                    constraints[side].Value = Offsets.content.GetSize(side);
+                    double size = Offsets.content.GetSize(side);
+                    if (size < constraints[side].min)
+                    {
+                        size = constraints[side].min;
+                    }
+                    if (size > constraints[side].max)
+                    {
+                        size = constraints[side].max;
+                    }
+                    constraints[side].Value = size;
                 }
             }
             // An explicit End value wins over the limits. Otherwise the size is clamped to max,
