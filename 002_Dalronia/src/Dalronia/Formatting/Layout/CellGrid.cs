@@ -8,11 +8,12 @@ using Dalronia.Formatting.Contents.Positions;
 
 namespace Dalronia.Formatting.Layout
 {
+	using ArrangeContext = Dalronia.Formatting.ContextState;
 	/// <summary>
 	/// Grid view of table cells from FirstRow on. Row arguments are absolute table rows and are
 	/// shifted by firstRow internally.
 	/// </summary>
-	internal class CellGrid : ChildCollection2
+	internal class TableLayoutState : ChildCollection2
 	{
 		private readonly CellGrid<CellItem<LayoutBox>> cells;
 		private readonly int firstRow;
@@ -21,15 +22,15 @@ namespace Dalronia.Formatting.Layout
 		
 		private bool isSplit;
 		private bool[] columnFlags;
-		private CellGrid headerGrid;
-		private CellGrid footerGrid;
+		private TableLayoutState headerGrid;
+		private TableLayoutState footerGrid;
 		private double headerHeight;
 		private double footerHeight;
 		private ArrangeContext context;
 		private CellGrid<CellItem<LayoutBox.CellItem>> headerCells;
 		private CellGrid<CellItem<LayoutBox.CellItem>> footerCells;
 
-		public CellGrid (TableContentPosition position)
+		public TableLayoutState (TableContentPosition position)
 		{
 			// Only covers rows from the position's row to the end of the table, so a table resumed
 			// after a page break starts at that row.
@@ -48,7 +49,7 @@ namespace Dalronia.Formatting.Layout
 		/// with its source so repeated parts carry across the break. For example, a source with
 		/// firstRow 0 and rowCount 10 split at row 6 gives 4 rows.
 		/// </summary>
-		public CellGrid (CellGrid source, int firstRow)
+		public TableLayoutState (TableLayoutState source, int firstRow)
 		{
 			cells = new CellGrid<CellItem<LayoutBox>> (source.firstRow + source.rowCount - firstRow, source.Columns, false);
 
@@ -71,7 +72,7 @@ namespace Dalronia.Formatting.Layout
 		/// Grid that starts at row 0 and has no header, footer or column flags; ColumnFlags stays
 		/// null.
 		/// </summary>
-		public CellGrid (int rows, int columns)
+		public TableLayoutState (int rows, int columns)
 		{
 			cells = new CellGrid<CellItem<LayoutBox>> (rows, columns, false);
 			rowCount = cells.Rows;
@@ -217,13 +218,13 @@ namespace Dalronia.Formatting.Layout
 			get { return columnFlags; }
 		}
 
-		internal CellGrid HeaderGrid
+		internal TableLayoutState HeaderGrid
 		{
 			get { return headerGrid; }
 			set { headerGrid = value; }
 		}
 
-		internal CellGrid FooterGrid
+		internal TableLayoutState FooterGrid
 		{
 			get { return footerGrid; }
 			set { footerGrid = value; }
@@ -287,6 +288,106 @@ namespace Dalronia.Formatting.Layout
 		public int MeasuredRowCount
 		{
 			get { return rowHeights.Count; }
+		}
+
+		#endregion
+
+		#region The names the box layout reads them by
+
+		/// <summary>HeaderGrid under the names LayoutBox.3/.4/.6 (Header) and .8 (HeaderArea) read it by.</summary>
+		internal TableLayoutState Header
+		{
+			get { return headerGrid; }
+			set { headerGrid = value; }
+		}
+
+		internal TableLayoutState HeaderArea
+		{
+			get { return headerGrid; }
+			set { headerGrid = value; }
+		}
+
+		/// <summary>FooterGrid under the names LayoutBox.3/.4/.6 (Footer) and .8 (FooterArea) read it by.</summary>
+		internal TableLayoutState Footer
+		{
+			get { return footerGrid; }
+			set { footerGrid = value; }
+		}
+
+		internal TableLayoutState FooterArea
+		{
+			get { return footerGrid; }
+			set { footerGrid = value; }
+		}
+
+		/// <summary>Context under the name LayoutBox.8 stores it by.</summary>
+		internal ArrangeContext SavedContext
+		{
+			get { return context; }
+			set { context = value; }
+		}
+
+		/// <summary>
+		/// Where the body rows start: the header rows are laid out before 0, so the running row
+		/// offset starts at minus the header height (LayoutBox.3's LeadingOffset, LayoutBox.6's
+		/// TopOffset; the cell layout's twin reads it as the table route's Extent).
+		/// </summary>
+		internal double LeadingOffset
+		{
+			get { return headerHeight; }
+		}
+
+		internal double TopOffset
+		{
+			get { return headerHeight; }
+		}
+
+		/// <summary>RowCount under the names the border painter (VisibleRowCount) and the row split (RowOffset) use.</summary>
+		public int VisibleRowCount
+		{
+			get { return rowCount; }
+		}
+
+		internal int RowOffset
+		{
+			get { return rowCount; }
+			set { rowCount = value; }
+		}
+
+		/// <summary>ClearRow under the name the row split calls it by.</summary>
+		internal void RemoveRow (int row)
+		{
+			ClearRow (row);
+		}
+
+		/// <summary>SetRowHeight under the name the row split calls it by (the split row takes the plan's height).</summary>
+		internal void SplitRow (int row, double height)
+		{
+			SetRowHeight (row, height);
+		}
+
+		/// <summary>GetRowHeight under the name the part layout and the border painter read it by.</summary>
+		public double RowHeight (int row)
+		{
+			return GetRowHeight (row);
+		}
+
+		/// <summary>AddRowHeight under the name the part layout calls it by (rows in order).</summary>
+		public void AddRow (double height)
+		{
+			AddRowHeight (height);
+		}
+
+		/// <summary>IsSplit and ColumnFlags under the names the row split sets them by.</summary>
+		internal bool IsContinuation
+		{
+			get { return isSplit; }
+			set { isSplit = value; }
+		}
+
+		internal bool[] Skipped
+		{
+			get { return columnFlags; }
 		}
 
 		#endregion
