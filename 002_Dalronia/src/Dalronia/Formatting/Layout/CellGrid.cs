@@ -9,6 +9,7 @@ using Dalronia.Formatting.Contents.Positions;
 namespace Dalronia.Formatting.Layout
 {
 	using ArrangeContext = Dalronia.Formatting.ContextState;
+	using TableContentPosition = Dalronia.Formatting.Contents.Positions.Fo.TableContentPosition;
 	/// <summary>
 	/// Grid view of table cells from FirstRow on. Row arguments are absolute table rows and are
 	/// shifted by firstRow internally.
@@ -386,6 +387,26 @@ namespace Dalronia.Formatting.Layout
 		}
 
 		internal bool[] Skipped
+		{
+			get { return columnFlags; }
+		}
+
+		/// <summary>
+		/// The same under the names the table position reads them by when it resumes from this
+		/// grid: the first row, the split flag (the split row's cells left out of the grid are
+		/// finished) and the per-column flags.
+		/// </summary>
+		internal int StartRow
+		{
+			get { return firstRow; }
+		}
+
+		internal bool IsFinished
+		{
+			get { return isSplit; }
+		}
+
+		internal bool[] FinishedColumns
 		{
 			get { return columnFlags; }
 		}

@@ -10,7 +10,8 @@ namespace Dalronia.Formatting.Layout
     using Dalronia.Formatting.Contents.Positions;
     using Dalronia.Text;
     using NodeKind = Dalronia.Formatting.Layout.ContentKind;
-    using CellSection = Dalronia.Formatting.Contents.Alignment2;
+    using CellSection = Dalronia.Formatting.Contents.ContentLayout;
+    using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
 
 	using WidthMode = Dalronia.Formatting.FormatOption;
     internal partial class LayoutBox : FormatNode.AreaBase

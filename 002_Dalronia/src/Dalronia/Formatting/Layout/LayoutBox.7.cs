@@ -5,6 +5,7 @@ using Dalronia.Formatting.Contents;
 namespace Dalronia.Formatting.Layout
 {
 	using CellOffset = Dalronia.Vector;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         #region Private Methods
@@ -16,7 +17,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         /// <param name="rowOffset">With this offset begins paint. 
         /// Painting may continue after page limits.</param>
-        private void PaintCellBorders(TableContent.TableCell cell, int rowOffset, CellGrid grid, CellOffset origin)
+        private void PaintCellBorders(TableContent.TableCell cell, int rowOffset, TableLayoutState grid, CellOffset origin)
         {
             // The table is reached through the content's child; every row and cell index below is
             // the grid row plus rowOffset, so rowOffset must keep cell.Row + rowOffset inside
@@ -328,7 +329,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         /// <param name="rowOffset">With this offset begins paint. 
         /// Painting may continue after page limits.</param>
-        private void PaintMergedRowBorders(TableContent.TableCell cell, int rowOffset, CellGrid grid, CellOffset origin)
+        private void PaintMergedRowBorders(TableContent.TableCell cell, int rowOffset, TableLayoutState grid, CellOffset origin)
         {
             // Besides an unpainted row, a null cell at the span's first row also stops painting;
             // this is the only method here that checks for it.

@@ -8,6 +8,8 @@ namespace Dalronia.Formatting.Layout
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	using Boundary = Dalronia.FlowNode;
+	using Sides = Dalronia.SideHelper;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
   internal partial class LayoutBox : FormatNode.AreaBase
   {
     #region Methods
@@ -74,7 +76,7 @@ namespace Dalronia.Formatting.Layout
             else
             {
               borders[1] = table.ColumnGroups[column] != null ? table.ColumnGroups[column].Border[Edges.Before] : null;
-              borders[2] = table.ColumnElements[column] != null ? table.ColumnElements[column].Border[Edges.Before] : null;
+              borders[2] = table.ColumnSlots[column] != null ? table.ColumnSlots[column].Border[Edges.Before] : null;
               borders[5] = table.Cells[0, column] != null ? table.Cells[0, column].Border[Edges.Before] : null;
               table.GridState.PaddingGrid[0, column] = ResolveDominantBorder(borders, Edges.Before);
               topBorders[column] = table.GridState.PaddingGrid[0, column].InnerBorder;
@@ -115,7 +117,7 @@ namespace Dalronia.Formatting.Layout
             else
             {
               borders[1] = (table.ColumnGroups[column] != null ? table.ColumnGroups[column].Border[Edges.After] : null);
-              borders[2] = (table.ColumnElements[column] != null ? table.ColumnElements[column].Border[Edges.After] : null);
+              borders[2] = (table.ColumnSlots[column] != null ? table.ColumnSlots[column].Border[Edges.After] : null);
               borders[5] = (table.Cells[table.GridState.ColumnIndex - 1, column] != null ? table.Cells[table.GridState.ColumnIndex - 1, column].Border[Edges.After] : null);
 
               table.GridState.PaddingGrid[table.GridState.ColumnIndex, column] = ResolveDominantBorder(borders, Edges.After);
@@ -129,7 +131,7 @@ namespace Dalronia.Formatting.Layout
       {
         borders[0] = table.TableBorders != null ? table.TableBorders[Edges.Start] : null;
         borders[1] = table.ColumnGroups[0] != null ? table.ColumnGroups[0].Border[Edges.Start] : null;
-        borders[2] = table.ColumnElements[0] != null ? table.ColumnElements[0].Border[Edges.Start] : null;
+        borders[2] = table.ColumnSlots[0] != null ? table.ColumnSlots[0].Border[Edges.Start] : null;
 
         for (int row = 0; row < table.GridState.ColumnIndex; row++)
         {
@@ -167,7 +169,7 @@ namespace Dalronia.Formatting.Layout
 
         borders[0] = table.TableBorders != null ? table.TableBorders[Edges.End] : null;
         borders[1] = table.ColumnGroups[columns - 1] != null ? table.ColumnGroups[columns - 1].Border[Edges.End] : null;
-        borders[2] = table.ColumnElements[columns - 1] != null ? table.ColumnElements[columns - 1].Border[Edges.End] : null;
+        borders[2] = table.ColumnSlots[columns - 1] != null ? table.ColumnSlots[columns - 1].Border[Edges.End] : null;
 
         for (int row = 0; row < table.GridState.ColumnIndex; row++)
         {
@@ -332,9 +334,9 @@ namespace Dalronia.Formatting.Layout
         {
           borders[0] = null;
         }
-        if (table.ColumnElements[column] != null && table.ColumnElements[column].StartColumn + table.ColumnElements[column].Span - 1 == column)
+        if (table.ColumnSlots[column] != null && table.ColumnSlots[column].StartColumn + table.ColumnSlots[column].Span - 1 == column)
         {
-          borders[1] = table.ColumnElements[column].Border[Edges.End];
+          borders[1] = table.ColumnSlots[column].Border[Edges.End];
         }
         else
         {
@@ -349,9 +351,9 @@ namespace Dalronia.Formatting.Layout
         {
           borders[3] = null;
         }
-        if (table.ColumnElements[column + 1] != null && table.ColumnElements[column + 1].StartColumn == column + 1)
+        if (table.ColumnSlots[column + 1] != null && table.ColumnSlots[column + 1].StartColumn == column + 1)
         {
-          borders[4] = table.ColumnElements[column + 1].Border[Edges.Start];
+          borders[4] = table.ColumnSlots[column + 1].Border[Edges.Start];
         }
         else
         {
@@ -492,7 +494,7 @@ namespace Dalronia.Formatting.Layout
       {
         // With no border in slots 0..4, the result is empty and has Side.None, even when slot 5
         // holds a cell border.
-        return new BorderCell(null, null, null, Side.None);
+        return new BorderCell(null, null, null, (Side)(-1));
       }
 
       i++;
@@ -694,12 +696,12 @@ namespace Dalronia.Formatting.Layout
 	  /// areas are reserved, the space they and the outer borders take is taken off the stage, and
 	  /// rows are laid out group by group.
 	  /// </summary>
-	  public ArrangeResult Arrange([Buffer] ContextState context, [Buffer] Dalronia.Formatting.Contents.Positions.TableContentPosition position, [Include] Dalronia.Formatting.Contents.Positions.TableContentPosition limit)
+	  public ArrangeResult Arrange([Buffer] ContextState context, [Buffer] Dalronia.Formatting.Contents.Positions.Fo.TableContentPosition position, [Include] Dalronia.Formatting.Contents.Positions.Fo.TableContentPosition limit)
     {
       if (context.mode != FormatOption.None)
       {
         #region Измерение по ширине
-        if (Sides.SameAxis(Edges.After, Parent.Edges.After))
+        if (Sides.IsSameAxis(Edges.After, Parent.Edges.After))
         {
           double[] widths = new double[position.Table.Columns];
           for (int i = 0; i < widths.Length; i++)
@@ -878,7 +880,7 @@ namespace Dalronia.Formatting.Layout
         // that height on the stage.
         if (Cells.HeaderArea == null)
         {
-          Cells.HeaderArea = LayoutPart(Dalronia.Formatting.Contents.Alignment2.Header, position, context, out double height);
+          Cells.HeaderArea = LayoutPart(Dalronia.Formatting.Contents.ContentLayout.Header, position, context, out double height);
           Cells.HeaderHeight = height;
         }
 
@@ -891,7 +893,7 @@ namespace Dalronia.Formatting.Layout
       {
         if (Cells.FooterArea == null)
         {
-          Cells.FooterArea = LayoutPart(Dalronia.Formatting.Contents.Alignment2.Footer, position, context, out double height);
+          Cells.FooterArea = LayoutPart(Dalronia.Formatting.Contents.ContentLayout.Footer, position, context, out double height);
           Cells.FooterHeight = height;
         }
 
@@ -967,7 +969,7 @@ namespace Dalronia.Formatting.Layout
           }
         }
 
-        result = ArrangeRowGroup(context, position, limit);
+        result = ArrangeRows(context, position, limit);
 
         // Only a top-level table gives up the page on NoRoom. A nested table keeps going and lets
         // the enclosing cell handle the overflow.

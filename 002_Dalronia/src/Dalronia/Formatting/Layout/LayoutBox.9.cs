@@ -5,6 +5,10 @@ namespace Dalronia.Formatting.Layout
 {
 	using ArrangeContext = Dalronia.Formatting.ContextState;
 	using Math = System.Math;
+	using Measure = Dalronia.SideHelper;
+	using TableContentPosition = Dalronia.Formatting.Contents.Positions.Fo.TableContentPosition;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{
 		/// <summary>
@@ -12,7 +16,7 @@ namespace Dalronia.Formatting.Layout
 		/// height receives the part's total height. Only Header and Footer are accepted, anything
 		/// else throws.
 		/// </summary>
-		private TableLayoutState LayoutPart(Dalronia.Formatting.Contents.Alignment2 partType, TableContentPosition position, ArrangeContext context, out double height)
+		private TableLayoutState LayoutPart(Dalronia.Formatting.Contents.ContentLayout partType, TableContentPosition position, ArrangeContext context, out double height)
 		{
 			int Y;
 			Dalronia.Collections.CellGrid<CellItem<LayoutBox.CellItem>> cellArray;
@@ -20,7 +24,7 @@ namespace Dalronia.Formatting.Layout
 			LayoutBox cellBox;
 			switch (partType)
 			{
-				case Dalronia.Formatting.Contents.Alignment2.Header:
+				case Dalronia.Formatting.Contents.ContentLayout.Header:
                     {
                         Y = 0;
                         Cells.HeaderCells =
@@ -29,7 +33,7 @@ namespace Dalronia.Formatting.Layout
                         layout = new TableLayoutState(position.Table.HeaderRows, position.Table.Columns);
                         break;
                     }
-				case Dalronia.Formatting.Contents.Alignment2.Footer:
+				case Dalronia.Formatting.Contents.ContentLayout.Footer:
                     {
                         // Footer cell rows are part-relative, so Y shifts them past the header and
                         // body rows to index table-wide row data.
@@ -163,7 +167,7 @@ namespace Dalronia.Formatting.Layout
 				}
 				cellContext.ContentArea[Edges.EndSide] = cellContext.ContentArea[Edges.EndSide] - after;
 				cellContext.ContentArea[Edges.BeginSide] = cellContext.ContentArea[Edges.BeginSide] - before;
-				cellBox = rowContent.CreateLayoutBox(this, cellContext);
+				cellBox = rowContent.CreateBox(this, cellContext);
 				cellBox.SetData<Solver>(DataKeys.HeaderFooter, cellContext.Solver);
 				// Offsets are handed over while ContentArea is reduced by before and after; the
 				// next two lines restore the area, so the box is created against the inset area
@@ -235,7 +239,7 @@ namespace Dalronia.Formatting.Layout
 			double totalHeight = 0;
 			switch (partType)
 			{
-				case Dalronia.Formatting.Contents.Alignment2.Header:
+				case Dalronia.Formatting.Contents.ContentLayout.Header:
 					// The header begins with half the first row's spacing, plus half the table's
 					// begin border when that border exists.
 					if (position.Table.Rows[0].HFRow)
@@ -247,7 +251,7 @@ namespace Dalronia.Formatting.Layout
 						}
 					}
 					break;
-				case Dalronia.Formatting.Contents.Alignment2.Footer:
+				case Dalronia.Formatting.Contents.ContentLayout.Footer:
 					if (position.Table.Rows[position.Table.ColumnLayout.ColumnIndex - 1].HFRow)
 					{
 						totalHeight += position.Table.Rows[position.Table.ColumnLayout.ColumnIndex - 1].VerticalSpacing / 2;
@@ -296,7 +300,7 @@ namespace Dalronia.Formatting.Layout
 				for (int col = 0; col < cellArray.Columns; col++)
 				{
 					CellItem<LayoutBox> layoutCell = layout[row, col];
-					if (layoutCell != null && Measure.IsSame(Edges.EndSide, layoutCell.Item.Edges.EndSide))
+					if (layoutCell != null && Measure.AreParallel(Edges.EndSide, layoutCell.Item.Edges.EndSide))
 					{
 						layoutCell.VerticalAlign = position.Table.GetPartCell(row, col, partType).VerticalAlign;
 					}

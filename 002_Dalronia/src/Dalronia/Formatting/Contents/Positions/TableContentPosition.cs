@@ -3,8 +3,13 @@ using System.Collections.Generic;
 using Dalronia.Collections;
 using Dalronia.Formatting.Layout;
 
-namespace Dalronia.Formatting.Contents.Positions
+namespace Dalronia.Formatting.Contents.Positions.Fo
 {
+    using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using TableElement = Dalronia.Formatting.Contents.Fo.TableContent;
+    using CellGrid = Dalronia.Formatting.Layout.TableLayoutState;
+    using RowGroup = Dalronia.Formatting.Contents.TextSpan;
+    using PartType = Dalronia.Formatting.Contents.ContentLayout;
     internal class TableContentPosition: ContentPosition
     {
         private readonly CellPosition[] cells;
@@ -31,7 +36,7 @@ namespace Dalronia.Formatting.Contents.Positions
                     // Only cells whose own column is i get a slot. Columns covered by a wide cell
                     // stay null so each cell is laid out once.
                     if ((table[rowNumber, i] != null) && (table[rowNumber, i].Column == i))
-                        cells[i] = new CellPosition(table[rowNumber, i], table[rowNumber, i].Element.GetPosition());
+                        cells[i] = new CellPosition(table[rowNumber, i], table[rowNumber, i].Element.GetPosition(null, null));
                     else
                         cells[i] = null;
                 }
@@ -63,7 +68,7 @@ namespace Dalronia.Formatting.Contents.Positions
                 // The first row group whose end (Offset + Length) lies past the start row holds
                 // that row. This assumes groups are in row order. With groups at offsets 0 and 3
                 // of length 3, start row 4 gives group index 1.
-                if (rowNumber < table.RowGroups[i].Offset + table.RowGroups[i].Length)
+                if (rowNumber < table.RowRanges[i].Offset + table.RowRanges[i].Length)
                 {
                     rowGroupIndex = i;
                     break;
@@ -87,7 +92,7 @@ namespace Dalronia.Formatting.Contents.Positions
                     td.Row = x.Row;
                     td.RowSpan = x.RowSpan;
                     cells[i] = new CellPosition(
-                        new TableElement.TableCell(x.Row, x.Column, x.RowSpan, x.ColumnSpan, x.Item.Content2, PartType.Header), x.Item.CreatePosition());
+                        new TableElement.TableCell(x.Row, x.Column, x.RowSpan, x.ColumnSpan, x.Item.Content2, PartType.Header), x.Item.CreatePosition(null));
                 }
                 else
                 {
@@ -96,7 +101,7 @@ namespace Dalronia.Formatting.Contents.Positions
                     // down from an earlier row is left null here.
                     if ((td != null) && (td.Row == rowNumber))
                     {
-                        cells[i] = new CellPosition(td, td.Element.GetPosition());
+                        cells[i] = new CellPosition(td, td.Element.GetPosition(null, null));
                         // When the whole grid is finished, a cell not in the grid is moved to its
                         // end, so it is not laid out again.
                         if (grid.IsFinished)
@@ -187,7 +192,7 @@ namespace Dalronia.Formatting.Contents.Positions
                             cells[i] = null;
                             continue;
                         }
-                        ContentPosition y = td.Element.GetPosition();
+                        ContentPosition y = td.Element.GetPosition(null, null);
                         y.MoveTo();
                         cells[i] = new CellPosition(td, y);
                     }
@@ -240,7 +245,7 @@ namespace Dalronia.Formatting.Contents.Positions
             return false;
         }
 
-        public override ContentPosition Next(ContentPosition other, out ContentPosition next, LayoutState context)
+        public override ContentPosition Next(ContentPosition other, out ContentPosition next, ContextState context)
         {
             throw new InvalidOperationException("Unsupported operation in table context.");
         }
@@ -258,7 +263,7 @@ namespace Dalronia.Formatting.Contents.Positions
         public bool AdvanceRowGroup(TableContentPosition other)
         {
             // At the last group the table is marked finished, so IsAtEnd is true from then on.
-            if (rowGroupIndex == table.RowGroups.Count - 1)
+            if (rowGroupIndex == table.RowRanges.Count - 1)
             {
                 finished = true;
                 return false;
@@ -267,16 +272,16 @@ namespace Dalronia.Formatting.Contents.Positions
             rowGroupIndex++;
             // The next group starts beyond the other position's row, so the move stops there. The
             // index has already advanced while the row and cells stay as they were.
-            if ((other != null) && (table.RowGroups[rowGroupIndex].Offset > other.rowNumber))
+            if ((other != null) && (table.RowRanges[rowGroupIndex].Offset > other.rowNumber))
                 return false;
 
-            rowNumber = table.RowGroups[rowGroupIndex].Offset;
+            rowNumber = table.RowRanges[rowGroupIndex].Offset;
             for (int i = 0; i < table.Columns; i++)
             {
                 // A slot gets a position only when the cell's own column is this one. The other
                 // columns of a wide cell hold null.
                 if ((table[rowNumber, i] != null) && (table[rowNumber, i].Column == i))
-                    cells[i] = new CellPosition(table[rowNumber, i], table[rowNumber, i].Element.GetPosition());
+                    cells[i] = new CellPosition(table[rowNumber, i], table[rowNumber, i].Element.GetPosition(null, null));
                 else
                     cells[i] = null;
             }
@@ -285,7 +290,7 @@ namespace Dalronia.Formatting.Contents.Positions
 
         public IEnumerable<CellEntry> ReadRowGroup(TableContentPosition other)
         {
-            RowGroup x = table.RowGroups[rowGroupIndex];
+            RowGroup x = table.RowRanges[rowGroupIndex];
             // The list and RowsRead are shared by every read, so each call clears them. Results
             // from an earlier call change once another read runs.
             entries.Clear();
@@ -327,7 +332,7 @@ namespace Dalronia.Formatting.Contents.Positions
                     {
                         TableElement.TableCell td = table[rowNumber, i];
                         if ((td.Row == rowNumber) && (td.Column == i))
-                            cells[i] = new CellPosition(td, td.Element.GetPosition());
+                            cells[i] = new CellPosition(td, td.Element.GetPosition(null, null));
                         else
                             cells[i] = new CellPosition(td, FindPosition(i, cells));
                     }
@@ -345,7 +350,7 @@ namespace Dalronia.Formatting.Contents.Positions
                 {
                     TableElement.TableCell td = table[rowNumber, i];
                     if ((td != null) && (td.Row == rowNumber) && (td.Column == i))
-                        cells[i] = new CellPosition(td, td.Element.GetPosition());
+                        cells[i] = new CellPosition(td, td.Element.GetPosition(null, null));
                 }
             }
             return entries;
@@ -383,7 +388,7 @@ namespace Dalronia.Formatting.Contents.Positions
                     // Positions are gathered for the whole row before the entries are built, so
                     // FindPosition sees every column of the current row.
                     if ((td != null) && (td.Row == i) && (td.Column == j))
-                        y[j] = new CellPosition(td, td.Element.GetPosition());
+                        y[j] = new CellPosition(td, td.Element.GetPosition(null, null));
                 }
                 for (int j = 0; j < table.Columns; j++)
                 {
@@ -405,8 +410,8 @@ namespace Dalronia.Formatting.Contents.Positions
             get {
                 // Outside 0..Count-1 there is no group, including the -1 left before a group is
                 // found.
-                if ((rowGroupIndex > -1) && (rowGroupIndex < table.RowGroups.Count))
-                    return table.RowGroups[rowGroupIndex];
+                if ((rowGroupIndex > -1) && (rowGroupIndex < table.RowRanges.Count))
+                    return table.RowRanges[rowGroupIndex];
                 
                 throw new InvalidOperationException("There is no current row group. " +
                     "Call NextRowGroup() firstly.");
