@@ -5,6 +5,7 @@ namespace Dalronia.Formatting.Layout
     using Dalronia.Formatting.Contents.Positions;
     using Sentinels = Dalronia.TextData;
     using ArrangeRequest = Dalronia.Formatting.EdgeValues;
+    using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
 
     /// <summary>
     /// The keys of the data a layout box (LayoutBox) keeps beside its fields (GetData/SetData).

@@ -16,6 +16,9 @@ namespace Dalronia.Formatting.Layout
 	using WidthMode = Dalronia.Formatting.FormatOption;
 	using Geometry = Dalronia.TextData;
 	using Boundary = Dalronia.FlowNode;
+	using AlignMode = Dalronia.Formatting.ContentAlignment2;
+	using BorderMode = Dalronia.Formatting.ScaleMode;
+	using AffineMatrix = Dalronia.Drawing.Matrix2;
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{
 		protected virtual void ArrangeImage()
@@ -33,7 +36,7 @@ namespace Dalronia.Formatting.Layout
 			var pt = Origin;
 			pt.X += data.Segments[Edges.Left].ComputeOffset(rect, Offsets.content, Edges.Left);
 			pt.Y -= data.Segments[Edges.Top].ComputeOffset(rect, Offsets.content, Edges.Top);
-			var bounds = AffineMatrix.FromRect(data.Outline.Size, rect.GetRect(pt, Edges));
+			var bounds = AffineMatrix.FromRectangles(data.Outline.Size, rect.GetRect(pt, Edges));
 
 			// A degenerate outline gives a NaN matrix. It is logged and skipped rather than
 			// producing an invalid destination.
@@ -498,32 +501,41 @@ namespace Dalronia.Formatting.Layout
 			return width;
 		}
 
-		protected virtual Geometry.BoxFrame OffsetBorder(Geometry.BoxFrame frame, double used)
+		protected virtual Geometry.SimpleFuzzy OffsetBorder(Geometry.SimpleFuzzy frame, double used)
 		{
 			var builder = Options.Style;
 			// Each margin gets half of what remains after the used extent. For example, nominal 20
 			// with 12 used gives 4 on each side.
-			builder.Data.SetMin((frame.Data.Min - used)/2.0, 1);
-			builder.Data.SetNominal((frame.Data.Nominal - used)/2.0, 1);
-			builder.Data.SetMax((frame.Data.Max - used)/2.0, 1);
-			builder.Data.SetLimit(frame.Data.Limit, 1);
-			builder.SetResolution(frame.Resolution, 1);
+			builder.Data.UpdateLow((frame.Data.Min - used)/2.0, 1);
+			builder.Data.UpdateMode((frame.Data.Mode - used)/2.0, 1);
+			builder.Data.UpdateHigh((frame.Data.Max - used)/2.0, 1);
+			builder.Data.UpdateRank(frame.Data.Rank, 1);
+			builder.UpdateNegated(frame.IsNegated, 1);
 			return builder.Create();
 		}
 
-		protected virtual Geometry.BoxFrame OffsetBorderFull(Geometry.BoxFrame frame, double used)
+		protected virtual Geometry.SimpleFuzzy OffsetBorderFull(Geometry.SimpleFuzzy frame, double used)
 		{
 			var builder = Options.Style;
-			builder.Data.SetMin(frame.Data.Min - used, 1);
-			builder.Data.SetNominal(frame.Data.Nominal - used, 1);
-			builder.Data.SetMax(frame.Data.Max - used, 1);
-			builder.Data.SetLimit(frame.Data.Limit, 1);
-			builder.SetResolution(frame.Resolution, 1);
+			builder.Data.UpdateLow(frame.Data.Min - used, 1);
+			builder.Data.UpdateMode(frame.Data.Mode - used, 1);
+			builder.Data.UpdateHigh(frame.Data.Max - used, 1);
+			builder.Data.UpdateRank(frame.Data.Rank, 1);
+			builder.UpdateNegated(frame.IsNegated, 1);
 			return builder.Create();
 		}
 
 		protected virtual void ApplyAlignment(Alignment alignment)
 		{
+		}
+
+		/// <summary>
+		/// The line's alignment, which LayoutLines fills from the children; boxes with their own
+		/// font metrics (table cells, FO blocks) start it from them.
+		/// </summary>
+		protected internal virtual Alignment CreateAlignment(TextLine line)
+		{
+			return new Alignment();
 		}
 
 		public BorderLines2 Line
@@ -557,7 +569,7 @@ namespace Dalronia.Formatting.Layout
 				// The ascent and descent are scaled to fill the nominal line height in their own
 				// proportion. For example, nominal 12 with ascent 8 and descent 4 gives 8 and 4,
 				// while ascent 6 and descent 2 gives 9 and 3.
-				var ratio = alignment.Source.Data.Nominal/(alignment.ScaledAscent + alignment.ScaledDescent);
+				var ratio = alignment.Source.Data.Mode/(alignment.ScaledAscent + alignment.ScaledDescent);
 				num += Offsets[Edges.Before] = alignment.ScaledAscent*ratio;
 				num += Offsets[Edges.After] = alignment.ScaledDescent*ratio;
 				break;
@@ -565,8 +577,8 @@ namespace Dalronia.Formatting.Layout
 			case AlignMode.Centered:
 			{
 				var frame = OffsetBorder(alignment.Source, alignment.StartExtent + alignment.EndExtent);
-				num += Offsets[Edges.Before] = alignment.StartExtent + frame.Data.Nominal;
-				num += Offsets[Edges.After] = alignment.EndExtent + frame.Data.Nominal;
+				num += Offsets[Edges.Before] = alignment.StartExtent + frame.Data.Mode;
+				num += Offsets[Edges.After] = alignment.EndExtent + frame.Data.Mode;
 				break;
 			}
 			default:
@@ -625,19 +637,19 @@ namespace Dalronia.Formatting.Layout
 				var builder = Options.Style;
 				// When the line height has room to spare, all of it goes after the line. Otherwise
 				// any overflow is split before and after in proportion to the offsets.
-				if (alignment.Source.Data.Nominal > num)
+				if (alignment.Source.Data.Mode > num)
 				{
-					builder.Shift(alignment.Source, 1, -num, 1.0);
+					builder.UpdateFrom(alignment.Source, 1, -num, 1.0);
 					Offsets.margins[Edges.Before].Frame = Geometry.Empty;
 					Offsets.margins[Edges.After].Frame = builder.Create();
 				}
 				else if (num > 0.0)
 				{
 					var share = Offsets[Edges.Before]/num;
-					builder.Shift(alignment.Source, 1, -num*share, share);
+					builder.UpdateFrom(alignment.Source, 1, -num*share, share);
 					Offsets.margins[Edges.Before].Frame = builder.Create();
 					share = Offsets[Edges.After]/num;
-					builder.Shift(alignment.Source, 1, -num*share, share);
+					builder.UpdateFrom(alignment.Source, 1, -num*share, share);
 					Offsets.margins[Edges.After].Frame = builder.Create();
 				}
 				break;
@@ -645,11 +657,11 @@ namespace Dalronia.Formatting.Layout
 			case BorderMode.AfterClamped:
 			{
 				var builder = Options.Style;
-				builder.Data.SetMin(Math.Max(0.0, alignment.Source.Data.Min - num), 1);
-				builder.Data.SetNominal(Math.Max(0.0, alignment.Source.Data.Nominal - num), 1);
-				builder.Data.SetMax(Math.Max(0.0, alignment.Source.Data.Max - num), 1);
-				builder.Data.SetLimit(alignment.Source.Data.Limit, 1);
-				builder.SetResolution(alignment.Source.Resolution, 1);
+				builder.Data.UpdateLow(Math.Max(0.0, alignment.Source.Data.Min - num), 1);
+				builder.Data.UpdateMode(Math.Max(0.0, alignment.Source.Data.Mode - num), 1);
+				builder.Data.UpdateHigh(Math.Max(0.0, alignment.Source.Data.Max - num), 1);
+				builder.Data.UpdateRank(alignment.Source.Data.Rank, 1);
+				builder.UpdateNegated(alignment.Source.IsNegated, 1);
 				Offsets.margins[Edges.Before].Frame = Geometry.Empty;
 				Offsets.margins[Edges.After].Frame = builder.Create();
 				break;
@@ -716,7 +728,7 @@ namespace Dalronia.Formatting.Layout
 			for (i = 1; i < state.document.Points.Count; i++)
 			{
 				var isLast = i == state.document.Points.Count - 1;
-				if (isLast || (state.mode == WidthMode.MinWidth && state.document.Points[i].Spec.ComputedLength < float.MaxValue || state.mode == WidthMode.MaxWidth && state.document.Points[i].Spec.NeedsLayout(true, state.document, i == 0)))
+				if (isLast || (state.mode == WidthMode.MinWidth && state.document.Points[i].Extent.ComputedLength < float.MaxValue || state.mode == WidthMode.MaxWidth && state.document.Points[i].Extent.NeedsLayout(true, state.document, i == 0)))
 				{
 					if (num == 0.0 && isLast || (state.document.MeasureBetween(0, i) > -LeadingOffset()*num3 || state.mode != WidthMode.MinWidth))
 					{
@@ -884,7 +896,7 @@ namespace Dalronia.Formatting.Layout
 			ArrangeSteps(steps, position.IsFinished, retry);
 			if (startSpec.HasValue)
 			{
-				context.document.Points[context.document.Points.Count - 1].Spec.Merge(startSpec.Value);
+				context.document.Points[context.document.Points.Count - 1].Extent.Merge(startSpec.Value);
 			}
 
 			var stage = context.document.currentStage;

@@ -315,11 +315,11 @@ namespace Dalronia.Formatting.Layout
                 // = 5 and i = 9 are kept together, and rows 6 to 8 may break.
                 if (i < startRow + keep.WidowLines || i > rowCount - keep.OrphanLines)
                 {
-                    context.document.Points[i].Info.KeepTogether = true;
+                    context.document.Points[i].Extent.Disabled = true;
                 }
                 else
                 {
-                    context.document.Points[i].Info.KeepTogether = false;
+                    context.document.Points[i].Extent.Disabled = false;
                 }
             }
             // True only when the paragraph has more rows past the anchor than the kept head and
