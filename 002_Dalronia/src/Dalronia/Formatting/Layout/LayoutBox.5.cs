@@ -49,7 +49,7 @@ namespace Dalronia.Formatting.Layout
 			var imageBound = bounds.Transform((IBoxGeometry)data.Outline.BBox).BBox;
 			if (!BoundingBox.IsEmpty(imageBound))
 			{
-				Publisher.Dest.AddDestination(data.Outline.Dest, imageBound);
+				Publisher.Source.AddDestination(data.Outline.Dest, imageBound);
 			}
 		}
 
@@ -289,7 +289,7 @@ namespace Dalronia.Formatting.Layout
 					node.SetScale(growth, true, true);
 					while (node != null)
 					{
-						node.UpdateExtent();
+						node.Recalculate();
 						node = node.Parent;
 					}
 				}
@@ -397,7 +397,7 @@ namespace Dalronia.Formatting.Layout
 					// extent, plus each parent's End edge.
 					for (; node.Parent != null; node = node.Parent)
 					{
-						if (node.Parent.Anchor == Edges.End && node.Parent.Nodes != null)
+						if (node.Parent.Side == Edges.End && node.Parent.Nodes != null)
 						{
 							for (var j = node.Parent.Nodes.IndexOf(node) + 1; j < node.Parent.Nodes.Count; j++)
 							{
@@ -406,7 +406,7 @@ namespace Dalronia.Formatting.Layout
 						}
 						else
 						{
-							trailing.Add(node.OwnExtent, true);
+							trailing.Add(node.Offset, true);
 						}
 						trailing.Add(node.Parent.Get(Edges.End, false), false);
 					}
@@ -422,7 +422,7 @@ namespace Dalronia.Formatting.Layout
 							// For End anchoring, the first following sibling with children scales
 							// only at its leading side and later ones scale fully. For other
 							// anchoring, this is mirrored on the preceding siblings.
-							if (node.Parent.Anchor == Edges.End)
+							if (node.Parent.Side == Edges.End)
 							{
 								index++;
 								while (index < node.Parent.Nodes.Count && node.Parent.Nodes[index].Nodes == null)
@@ -455,7 +455,7 @@ namespace Dalronia.Formatting.Layout
 								}
 							}
 						}
-						node.Parent.UpdateExtent();
+						node.Parent.Recalculate();
 					}
 					step.Stream.Settle(-1.0);
 				}
@@ -791,7 +791,7 @@ namespace Dalronia.Formatting.Layout
 			Offsets[Edges.Start] = context.currentElement[Edges.Start];
 			Offsets[Edges.End] = context.currentElement[Edges.End];
 
-			if (!position.IsContinuation)
+			if (position.IsAtStart)
 			{
 				Offsets[Edges.Start] -= LeadingOffset();
 			}
@@ -822,7 +822,7 @@ namespace Dalronia.Formatting.Layout
 				{
 					startSpec = null;
 					endSpec = null;
-					position.Assign(initialPosition);
+					position.AssignFrom(initialPosition);
 					steps.Clear();
 					Children.Items.Clear();
 				}
@@ -860,7 +860,7 @@ namespace Dalronia.Formatting.Layout
 						var lane = state.document.SelectNextLane();
 						if (lane != null)
 						{
-							position.Assign(lane.GetResumePosition(context));
+							position.AssignFrom(lane.CreatePosition(context));
 						}
 					}
 					if (first && state.document.RootStage.Nodes != null && state.document.RootStage.Nodes.Count > 0)
@@ -900,14 +900,14 @@ namespace Dalronia.Formatting.Layout
 			}
 
 			var stage = context.document.currentStage;
-			stage.Leading = stage.Initial = new MetricNode();
-			stage.Leading.Add(Offsets.margins[Edges.Before].Frame, true);
-			stage.Extent = new MetricNode(stage.Leading, false);
+			stage.crossInner = stage.crossOuter = new MetricNode();
+			stage.crossInner.Add(Offsets.margins[Edges.Before].Frame, true);
+			stage.Extent = new MetricNode(stage.crossInner, false);
 			stage.Current.Add(Offsets.content.GetSize(Edges.After), false);
 
 			if (position.Items.Count == 0)
 			{
-				position.Assign(limit);
+				position.AssignFrom(limit);
 			}
 
 			// An overflow is reported only when the document has stopped and either overflow
@@ -958,7 +958,7 @@ namespace Dalronia.Formatting.Layout
 
 				SetData(DataKeys.BorderLines, lines);
 
-				Options.Renderer.Dest.LinksEnabled = false;
+				Options.Renderer.Source.enabled = false;
 			}
 
 			foreach (LayoutBox box in children)
@@ -968,7 +968,7 @@ namespace Dalronia.Formatting.Layout
 
 			if (!Options.IsPreliminary)
 			{
-				lines.Paint(Publisher.Dest, Origin + Measure.FromSide(Edges.Start, Offsets[Edges.Start]), Edges);
+				lines.Paint(Publisher.Source, Origin + Measure.FromSide(Edges.Start, Offsets[Edges.Start]), Edges);
 			}
 		}
 

@@ -12,6 +12,7 @@ namespace Dalronia.Formatting.Layout
     using NodeKind = Dalronia.Formatting.Layout.ContentKind;
     using CellSection = Dalronia.Formatting.Contents.ContentLayout;
     using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
+    using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
 
 	using WidthMode = Dalronia.Formatting.FormatOption;
     internal partial class LayoutBox : FormatNode.AreaBase
@@ -411,7 +412,7 @@ namespace Dalronia.Formatting.Layout
                     measureContext.document.Settle(0);
                     info.Stream = measureContext.document;
                 }
-                if (start.Element.SourceRoot.Name.Id != 83889054 || start.Element.SourceRoot.Attributes.Get(2978) == null)
+                if (start.Element.SourceNode.Name.Id != 83889054 || start.Element.SourceNode.Attributes.Get(2978) == null)
                 {
                     // Registering this box as pending makes the next aligned box in the same block
                     // apply this box's shift before its own.
@@ -537,8 +538,8 @@ namespace Dalronia.Formatting.Layout
                                 TextCursor firstCursor = builder.Cursor;
                                 builder.AppendText(csFill.ToString(), this.Children[0].Content2.Layout);
                                 TextCursor lastCursor = builder.Cursor;
-                                builder.Build(0, false, this.Publisher.Target.Resources.Fonts);
-                                this.Options.Renderer.Dest.HasText = true;
+                                builder.Build(0, false, this.Publisher.Factory.Resources.Fonts);
+                                this.Options.Renderer.Source.enabled = true;
                                 this.Children[0].ApplyColorStyle();
                                 // Each character is spread by the gap between the cell size and
                                 // its natural advance, so the glyphs land on the cell grid instead
@@ -546,8 +547,8 @@ namespace Dalronia.Formatting.Layout
                                 double charRight = lastCursor.CharCount * lastCursor.Run.Font.Width(Direction.Default) *
                                                    lastCursor.Scale;
                                 TextCursor.Spread(cellSize - charRight, firstCursor, lastCursor);
-                                Dalronia.Publisher.Rendering.Graphics.TextElement g = this.Options.Renderer.Dest.DrawText(
-                                    new TextRange(firstCursor, lastCursor), p.X, p.Y, this.Edges.Mode);
+                                Dalronia.Publisher.Graphics.TextGraphic g = this.Options.Renderer.Source.DrawText(
+                                    new TextRange(firstCursor, lastCursor), p.X, p.Y, this.Edges.Progression);
                                 // The width is set to the number of cells times the cell size, not
                                 // the measured text width.
                                 g.Width = cellSize * csFill.Length;
@@ -589,7 +590,7 @@ namespace Dalronia.Formatting.Layout
                         CellOffset tp1 = this.Origin + Measure.Along(this.Edges.End, this.Offsets[this.Edges.End]);
                         fld[0, 1] = new CellBorders(tp1, SideMap<BorderLines.BorderSegment>.FromStartEnd(
                                                              this.Edges, null, null, segment, null));
-                        CellBorders.Paint(fld, this.Edges, this.Publisher.Dest);
+                        CellBorders.Paint(fld, this.Edges, this.Publisher.Source);
                         break;
                     }
             }
@@ -618,12 +619,12 @@ namespace Dalronia.Formatting.Layout
                         if (ien.MoveNext())
                         {
                             sizeH = ien.Current.Length;
-                            fntFile = this.Options.Renderer.Target.Resources.Fonts.FindFont(ien.Current.Layout.FontDescriptor, 9, out fontScale);
+                            fntFile = this.Options.Renderer.Factory.Resources.Fonts.FindFont(ien.Current.Layout.FontDescriptor, 9, out fontScale);
                         }
                     }
                     if (fntFile == null)
                     {
-                        fntFile = this.Options.Renderer.Target.Resources.Fonts.FindFont(this.Content2.Layout.FontDescriptor, 9, out fontScale);
+                        fntFile = this.Options.Renderer.Factory.Resources.Fonts.FindFont(this.Content2.Layout.FontDescriptor, 9, out fontScale);
                     }
                     // Underline position and thickness come from font units scaled to the text
                     // size. With 2048 units per em, position -200 and size 10, the offset is about
@@ -631,7 +632,7 @@ namespace Dalronia.Formatting.Layout
                     double w = ((double)fntFile.UnderlinePosition / (double)fntFile.UnitsPerEm * sizeH);
                     double h = ((double)fntFile.UnderlineThickness / (double)fntFile.UnitsPerEm * sizeH);
                     // Without a set colour, the current drawing colour is used.
-                    Dalronia.Drawing.Colors.ColorValue color = borders.TopColor ?? this.Publisher.Dest.State.Color;
+                    Dalronia.Drawing.Colors.ColorValue color = borders.TopColor ?? this.Publisher.Source.State.FillColor;
                     doc.AddLine(begX, endX, w, borders.TopStyle, h, color, true, 0);
                 }
             }
@@ -899,7 +900,7 @@ namespace Dalronia.Formatting.Layout
                                                                   null,
                                                                   0));
             // draw
-            CellBorders.Paint(border1, this.Edges, this.Publisher.Dest);
+            CellBorders.Paint(border1, this.Edges, this.Publisher.Source);
 
             // draw cells content
             CellRenderer cldDraw;

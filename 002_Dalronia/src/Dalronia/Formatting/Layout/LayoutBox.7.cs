@@ -158,7 +158,7 @@ namespace Dalronia.Formatting.Layout
                     SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, null, null, afterSegment));
                 areas[1, 1] = new CellBorders(endCorner,
                     SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, endSegment, null, afterSegment, null));
-                CellBorders.Paint(areas, this.Edges, this.Publisher.Dest);
+                CellBorders.Paint(areas, this.Edges, this.Publisher.Source);
             }
             else
             {
@@ -233,7 +233,7 @@ namespace Dalronia.Formatting.Layout
                         SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, null, null, null));
                     areas[1, 1] = new CellBorders(endCorner,
                         SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, endSegment, null, null, null));
-                    CellBorders.Paint(areas, this.Edges, this.Publisher.Dest);
+                    CellBorders.Paint(areas, this.Edges, this.Publisher.Source);
                 }
                 // The last row is found as cell.Row + rowOffset + RowSpan - 1, so that index must
                 // lie inside table.Rows.
@@ -318,7 +318,7 @@ namespace Dalronia.Formatting.Layout
                         SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, null, null, afterSegment));
                     areas[1, 1] = new CellBorders(endCorner,
                         SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, endSegment, null, afterSegment, null));
-                    CellBorders.Paint(areas, this.Edges, this.Publisher.Dest);
+                    CellBorders.Paint(areas, this.Edges, this.Publisher.Source);
                 }
             }
         }
@@ -410,7 +410,7 @@ namespace Dalronia.Formatting.Layout
                 SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, null, null, afterSegment));
             areas[1, 1] = new CellBorders(endCorner,
                 SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, endSegment, null, afterSegment, null));
-            CellBorders.Paint(areas, this.Edges, this.Publisher.Dest);
+            CellBorders.Paint(areas, this.Edges, this.Publisher.Source);
         }
 
         /// <summary>
