@@ -166,6 +166,31 @@ namespace Dalronia.Formatting.Contents.Fo
     }
 
     /// <summary>
+    /// A column group: its first column, the columns it spans, its borders and its element;
+    /// every column of the group points at it.
+    /// </summary>
+    public class GridSpanRow
+    {
+      readonly int column;
+      readonly int span;
+      readonly IMutableSideValues<Border> border;
+      readonly IXmlNode element;
+
+      public GridSpanRow(int column, int span, IMutableSideValues<Border> border, IXmlNode element)
+      {
+        this.column = column;
+        this.span = span;
+        this.border = border;
+        this.element = element;
+      }
+
+      public int StartColumn { get { return column; } }
+      public int Span { get { return span; } }
+      public IMutableSideValues<Border> Border { get { return border; } }
+      public IXmlNode Element { get { return element; } }
+    }
+
+    /// <summary>
     /// A row group (table-header, table-body, table-footer): its first row, its row count and
     /// its borders; every row of the group points at it.
     /// </summary>
@@ -527,8 +552,15 @@ namespace Dalronia.Formatting.Contents.Fo
     public int FooterRowCount { get { return footRows; } }
     public int FooterCount { get { return footRows; } }
 
+    /// <summary>
+    /// The table row of a body row's first slot: body rows follow the header rows (the cell
+    /// layout's twin adds HeaderRows to a cell's body row).
+    /// </summary>
+    public int RowOffset { get { return headRows; } }
+
     /// <summary>The row count of each part, in part order (see SwitchPart).</summary>
     public List<int> GroupRowCounts { get { return groupRowCounts; } }
+    public List<int> GroupSizes { get { return groupRowCounts; } }
 
     /// <summary>The body's row ranges that must stay together (rows joined by row spans).</summary>
     public List<TextSpan> RowRanges { get { return rowRanges; } }
@@ -550,14 +582,14 @@ namespace Dalronia.Formatting.Contents.Fo
 
       int rows = headRows + bodyRows + footRows;
       columnSlots = new CellSlot[columnCount];
-      columnGroups = new CellSlot[columnCount];
+      columnGroups = new GridSpanRow[columnCount];
       rowGroups = new RowSpan[rows];
       rowEntries = new ColumnEntry[rows];
       cellBorders = new CellBorder[rows, columnCount];
     }
 
     private CellSlot[] columnSlots;
-    private CellSlot[] columnGroups;
+    private GridSpanRow[] columnGroups;
     private RowSpan[] rowGroups;
     private ColumnEntry[] rowEntries;
     private CellBorder[,] cellBorders;
@@ -568,7 +600,8 @@ namespace Dalronia.Formatting.Contents.Fo
     public CellSlot[] CellParametersArray { get { return columnSlots; } }
 
     /// <summary>The column group of each column.</summary>
-    public CellSlot[] ColumnGroups { get { return columnGroups; } }
+    public GridSpanRow[] ColumnGroups { get { return columnGroups; } }
+    public GridSpanRow[] SpanRows { get { return columnGroups; } }
 
     /// <summary>The row group of each table row.</summary>
     public RowSpan[] RowGroups { get { return rowGroups; } }
