@@ -36,7 +36,7 @@ namespace Dalronia.Formatting.Layout
 			var pt = Origin;
 			pt.X += data.Segments[Edges.Left].ComputeOffset(rect, Offsets.content, Edges.Left);
 			pt.Y -= data.Segments[Edges.Top].ComputeOffset(rect, Offsets.content, Edges.Top);
-			var bounds = AffineMatrix.FromRectangles(data.Outline.Size, rect.GetRect(pt, Edges));
+			var bounds = AffineMatrix.FromRectangles(data.Outline.Target, rect.GetRect(pt, Edges));
 
 			// A degenerate outline gives a NaN matrix. It is logged and skipped rather than
 			// producing an invalid destination.
@@ -46,10 +46,10 @@ namespace Dalronia.Formatting.Layout
 				return;
 			}
 
-			var imageBound = bounds.Transform((IBoxGeometry)data.Outline.BBox).BBox;
-			if (!BoundingBox.IsEmpty(imageBound))
+			var imageBound = bounds.Transform((IBoxGeometry)data.Outline.DefaultValue).BBox;
+			if (!BoundingBox.HasInfinity(imageBound))
 			{
-				Publisher.Source.AddDestination(data.Outline.Dest, imageBound);
+				Publisher.Source.DrawSubContext(data.Outline.Source, imageBound);
 			}
 		}
 
@@ -608,28 +608,28 @@ namespace Dalronia.Formatting.Layout
 			switch (alignment.Sizing)
 			{
 			case BorderMode.None:
-				Offsets.margins[Edges.Before].Frame = Geometry.Empty;
-				Offsets.margins[Edges.After].Frame = Geometry.Empty;
+				Offsets.margins[Edges.Before].Content = Geometry.Empty;
+				Offsets.margins[Edges.After].Content = Geometry.Empty;
 				break;
 			case BorderMode.Center:
 			{
 				var frame = OffsetBorder(alignment.Source, num);
-				Offsets.margins[Edges.Before].Frame = frame;
-				Offsets.margins[Edges.After].Frame = frame;
+				Offsets.margins[Edges.Before].Content = frame;
+				Offsets.margins[Edges.After].Content = frame;
 				break;
 			}
 			case BorderMode.Before:
 			{
 				var frame = OffsetBorderFull(alignment.Source, num);
-				Offsets.margins[Edges.Before].Frame = frame;
-				Offsets.margins[Edges.After].Frame = Geometry.Empty;
+				Offsets.margins[Edges.Before].Content = frame;
+				Offsets.margins[Edges.After].Content = Geometry.Empty;
 				break;
 			}
 			case BorderMode.After:
 			{
 				var frame = OffsetBorderFull(alignment.Source, num);
-				Offsets.margins[Edges.Before].Frame = Geometry.Empty;
-				Offsets.margins[Edges.After].Frame = frame;
+				Offsets.margins[Edges.Before].Content = Geometry.Empty;
+				Offsets.margins[Edges.After].Content = frame;
 				break;
 			}
 			case BorderMode.Distribute:
@@ -640,17 +640,17 @@ namespace Dalronia.Formatting.Layout
 				if (alignment.Source.Data.Mode > num)
 				{
 					builder.UpdateFrom(alignment.Source, 1, -num, 1.0);
-					Offsets.margins[Edges.Before].Frame = Geometry.Empty;
-					Offsets.margins[Edges.After].Frame = builder.Create();
+					Offsets.margins[Edges.Before].Content = Geometry.Empty;
+					Offsets.margins[Edges.After].Content = builder.Create();
 				}
 				else if (num > 0.0)
 				{
 					var share = Offsets[Edges.Before]/num;
 					builder.UpdateFrom(alignment.Source, 1, -num*share, share);
-					Offsets.margins[Edges.Before].Frame = builder.Create();
+					Offsets.margins[Edges.Before].Content = builder.Create();
 					share = Offsets[Edges.After]/num;
 					builder.UpdateFrom(alignment.Source, 1, -num*share, share);
-					Offsets.margins[Edges.After].Frame = builder.Create();
+					Offsets.margins[Edges.After].Content = builder.Create();
 				}
 				break;
 			}
@@ -662,8 +662,8 @@ namespace Dalronia.Formatting.Layout
 				builder.Data.UpdateHigh(Math.Max(0.0, alignment.Source.Data.Max - num), 1);
 				builder.Data.UpdateRank(alignment.Source.Data.Rank, 1);
 				builder.UpdateNegated(alignment.Source.IsNegated, 1);
-				Offsets.margins[Edges.Before].Frame = Geometry.Empty;
-				Offsets.margins[Edges.After].Frame = builder.Create();
+				Offsets.margins[Edges.Before].Content = Geometry.Empty;
+				Offsets.margins[Edges.After].Content = builder.Create();
 				break;
 			}
 			}
@@ -901,7 +901,7 @@ namespace Dalronia.Formatting.Layout
 
 			var stage = context.document.currentStage;
 			stage.crossInner = stage.crossOuter = new MetricNode();
-			stage.crossInner.Add(Offsets.margins[Edges.Before].Frame, true);
+			stage.crossInner.Add(Offsets.margins[Edges.Before].Content, true);
 			stage.Extent = new MetricNode(stage.crossInner, false);
 			stage.Current.Add(Offsets.content.GetSize(Edges.After), false);
 

@@ -544,9 +544,9 @@ namespace Dalronia.Formatting.Layout
                                 // Each character is spread by the gap between the cell size and
                                 // its natural advance, so the glyphs land on the cell grid instead
                                 // of their own widths.
-                                double charRight = lastCursor.CharCount * lastCursor.Run.Font.Width(Direction.Default) *
+                                double charRight = lastCursor.FontSize * lastCursor.Style.Width(Direction.Default) *
                                                    lastCursor.Scale;
-                                TextCursor.Spread(cellSize - charRight, firstCursor, lastCursor);
+                                TextCursor.SetCharSpacing(cellSize - charRight, firstCursor, lastCursor);
                                 Dalronia.Publisher.Graphics.TextGraphic g = this.Options.Renderer.Source.DrawText(
                                     new TextRange(firstCursor, lastCursor), p.X, p.Y, this.Edges.Progression);
                                 // The width is set to the number of cells times the cell size, not

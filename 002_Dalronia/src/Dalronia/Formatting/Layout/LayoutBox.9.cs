@@ -276,8 +276,8 @@ namespace Dalronia.Formatting.Layout
 					CellItem<LayoutBox> layoutCell = layout[partCell.Row, partCell.Column];
 					double shift = layoutCell.BaselineOffset;
 					double cellHeight = partCell.Item.Height
-						+ layoutCell.Item.Offsets.BorderBox.Get(Edges.BeginSide)
-						- layoutCell.Item.Offsets.PaddingBox.Get(Edges.BeginSide);
+						+ layoutCell.Item.Offsets.BorderBox[Edges.BeginSide]
+						- layoutCell.Item.Offsets.PaddingBox[Edges.BeginSide];
 					// A positive baseline shift pushes the content down and adds to the cell's
 					// height.
 					if (shift > 0)
