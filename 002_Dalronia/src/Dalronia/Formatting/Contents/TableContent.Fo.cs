@@ -64,6 +64,7 @@ namespace Dalronia.Formatting.Contents.Fo
         set { columnSpan = value; }
       }
       private int columnSpan;
+      public int ColSpan { get { return columnSpan; } set { columnSpan = value; } }
 
       public int RowSpan
       {
@@ -106,6 +107,7 @@ namespace Dalronia.Formatting.Contents.Fo
         set { verticalAlign = value; }
       }
       private CellVerticalAlign verticalAlign;
+      public CellVerticalAlign VerticalAlignment { get { return verticalAlign; } set { verticalAlign = value; } }
 
       public override string ToString()
       {
@@ -160,9 +162,16 @@ namespace Dalronia.Formatting.Contents.Fo
 
       public int StartColumn { get { return column; } }
       public int Span { get { return span; } }
+      public int ColSpan { get { return span; } }
       public LengthAttribute Width { get { return width; } }
       public IMutableSideValues<Border> Border { get { return border; } }
       public IXmlNode Element { get { return element; } }
+
+      /// <summary>The background style of the element, built by the formatter's style builder (null: none).</summary>
+      public Dalronia.Xml.Styles.Style CreateXmlContent(ContentLayoutBase options)
+      {
+        return CreateStyle(options, element);
+      }
     }
 
     /// <summary>
@@ -188,6 +197,12 @@ namespace Dalronia.Formatting.Contents.Fo
       public int Span { get { return span; } }
       public IMutableSideValues<Border> Border { get { return border; } }
       public IXmlNode Element { get { return element; } }
+
+      /// <summary>The background style of the element, built by the formatter's style builder (null: none).</summary>
+      public Dalronia.Xml.Styles.Style CreateXmlContent(ContentLayoutBase options)
+      {
+        return CreateStyle(options, element);
+      }
     }
 
     /// <summary>
@@ -213,6 +228,12 @@ namespace Dalronia.Formatting.Contents.Fo
       public int Span { get { return span; } }
       public IMutableSideValues<Border> Border { get { return border; } }
       public IXmlNode Element { get { return element; } }
+
+      /// <summary>The background style of the element, built by the formatter's style builder (null: none).</summary>
+      public Dalronia.Xml.Styles.Style CreateXmlContent(ContentLayoutBase options)
+      {
+        return CreateStyle(options, element);
+      }
     }
 
     /// <summary>
@@ -236,6 +257,12 @@ namespace Dalronia.Formatting.Contents.Fo
 
       public IMutableSideValues<Border> Border { get { return border; } }
       public IXmlNode Element { get { return element; } }
+
+      /// <summary>The background style of the element, built by the formatter's style builder (null: none).</summary>
+      public Dalronia.Xml.Styles.Style CreateXmlContent(ContentLayoutBase options)
+      {
+        return CreateStyle(options, element);
+      }
 
       public double HorizontalSpacing { get { return horizontalSpacing; } }
       public double InlineSpacing { get { return horizontalSpacing; } }
@@ -284,6 +311,21 @@ namespace Dalronia.Formatting.Contents.Fo
     {
       Default,
       Centered,
+    }
+
+    /// <summary>
+    /// The style an element of the table (row, row group, column, column group) gives its
+    /// background: the formatter's style builder applied to the element, as a box does for its
+    /// own element (LayoutBox.CreateXmlContent).
+    /// </summary>
+    internal static Dalronia.Xml.Styles.Style CreateStyle(ContentLayoutBase options, IXmlNode element)
+    {
+      Dalronia.Xml.Styles.Style.ElementStyleBuilder builder = options.CreateSchema();
+      if (builder != null && element != null && builder.Apply(element))
+      {
+        return builder.Create();
+      }
+      return null;
     }
 
     // Each part keeps its own grid; a cell spanning several slots stands in every slot it covers.
@@ -483,6 +525,12 @@ namespace Dalronia.Formatting.Contents.Fo
       set { currentColumn = value; }
     }
 
+    /// <summary>The row of the current part that cells are added to.</summary>
+    public int CurrentRow
+    {
+      get { return currentRow; }
+    }
+
     /// <summary>The cell of the body at a body-relative row.</summary>
     public TableCell this[int row, int column]
     {
@@ -494,6 +542,11 @@ namespace Dalronia.Formatting.Contents.Fo
     /// The cell at a table row (header rows first, then body, then footer rows); offset gets
     /// the first table row of the cell's part, so cell.Row + offset is the cell's table row.
     /// </summary>
+    public TableCell FindCell(int row, int column, out int offset)
+    {
+      return GetCell(row, column, out offset);
+    }
+
     public TableCell GetCell(int row, int column, out int offset)
     {
       offset = 0;
@@ -586,6 +639,39 @@ namespace Dalronia.Formatting.Contents.Fo
       rowGroups = new RowSpan[rows];
       rowEntries = new ColumnEntry[rows];
       cellBorders = new CellBorder[rows, columnCount];
+      // Fixed row heights and column widths are NaN (not fixed) until a formatter sets them.
+      rowHeights = new double[rows];
+      for (int i = 0; i < rows; i++) rowHeights[i] = double.NaN;
+      columnWidths = new double[columnCount];
+      for (int i = 0; i < columnCount; i++) columnWidths[i] = double.NaN;
+    }
+
+    public void InitializeColumns()
+    {
+      BuildGrid();
+    }
+
+    private double[] rowHeights;
+    private double[] columnWidths;
+
+    /// <summary>The fixed height of each table row; NaN where the row is sized by its cells.</summary>
+    public double[] RowHeights { get { return rowHeights; } }
+
+    /// <summary>The fixed width of each column; NaN where the column is sized by its cells.</summary>
+    public double[] ColumnWidths { get { return columnWidths; } }
+
+    /// <summary>True when every column has a fixed width, so the widths need no measuring.</summary>
+    public bool HasFixedColumns
+    {
+      get
+      {
+        if (columnWidths == null || columnWidths.Length == 0) return false;
+        foreach (double width in columnWidths)
+        {
+          if (double.IsNaN(width)) return false;
+        }
+        return true;
+      }
     }
 
     private CellSlot[] columnSlots;
@@ -598,13 +684,16 @@ namespace Dalronia.Formatting.Contents.Fo
     public CellSlot[] ColumnSlots { get { return columnSlots; } }
     public CellSlot[] ColumnSpecs { get { return columnSlots; } }
     public CellSlot[] CellParametersArray { get { return columnSlots; } }
+    public CellSlot[] CellSlots { get { return columnSlots; } }
 
     /// <summary>The column group of each column.</summary>
     public GridSpanRow[] ColumnGroups { get { return columnGroups; } }
     public GridSpanRow[] SpanRows { get { return columnGroups; } }
+    public GridSpanRow[] GridSpanRows { get { return columnGroups; } }
 
     /// <summary>The row group of each table row.</summary>
     public RowSpan[] RowGroups { get { return rowGroups; } }
+    public RowSpan[] RowSpans { get { return rowGroups; } }
 
     /// <summary>The row entry of each table row.</summary>
     public ColumnEntry[] ColumnEntries { get { return rowEntries; } }
@@ -625,6 +714,7 @@ namespace Dalronia.Formatting.Contents.Fo
     private IMutableSideValues<Border> borders;
     public IMutableSideValues<Border> TableBorders { get { return borders; } set { borders = value; } }
     public IMutableSideValues<Border> EdgeBorders { get { return borders; } set { borders = value; } }
+    public IMutableSideValues<Border> DefaultBorders { get { return borders; } set { borders = value; } }
 
     /// <summary>table-layout: auto or fixed.</summary>
     public TableLayoutMode LayoutMode
@@ -641,6 +731,7 @@ namespace Dalronia.Formatting.Contents.Fo
       set { tableWidth = value; }
     }
     private LengthAttribute tableWidth;
+    public LengthAttribute Width { get { return tableWidth; } set { tableWidth = value; } }
 
     public LengthAttribute Spacing
     {
@@ -680,6 +771,7 @@ namespace Dalronia.Formatting.Contents.Fo
     }
     private ColumnWidthMode verticalMode;
     public ColumnWidthMode BlockWidthMode { get { return verticalMode; } set { verticalMode = value; } }
+    public ColumnWidthMode HeightMode { get { return verticalMode; } set { verticalMode = value; } }
     public LinePlacementMode LinePlacement
     {
       get { return (LinePlacementMode)verticalMode; }
@@ -695,6 +787,10 @@ namespace Dalronia.Formatting.Contents.Fo
     /// </summary>
     public ColumnLayoutState ColumnLayout;
     public ColumnLayoutState GridState { get { return ColumnLayout; } set { ColumnLayout = value; } }
+    public ColumnLayoutState ColumnState { get { return ColumnLayout; } set { ColumnLayout = value; } }
+
+    /// <summary>Where the table's first cell stands on its sheet (a worksheet range placed as a table).</summary>
+    public Dalronia.Formatting.Layout.LayoutBox.CellPosition Position;
 
     /// <summary>Set once the cells' widths have been measured, so a table is measured once.</summary>
     public bool Measured;
