@@ -791,7 +791,7 @@ namespace Dalronia.Formatting.Layout
 			Offsets[Edges.Start] = context.currentElement[Edges.Start];
 			Offsets[Edges.End] = context.currentElement[Edges.End];
 
-			if (position.IsAtStart)
+			if (!position.IsAtStart)
 			{
 				Offsets[Edges.Start] -= LeadingOffset();
 			}
