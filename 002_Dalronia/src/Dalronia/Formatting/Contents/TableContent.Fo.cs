@@ -531,6 +531,20 @@ namespace Dalronia.Formatting.Contents.Fo
       get { return currentRow; }
     }
 
+    /// <summary>
+    /// Leaves the current slot of the row empty (a sheet cell without content) and moves on.
+    /// </summary>
+    public void AddEmptyCell()
+    {
+      currentColumn++;
+    }
+
+    /// <summary>Puts a cell into a body slot (a cell spanning down is set into each row it covers).</summary>
+    public void SetCell(int row, int column, TableCell cell)
+    {
+      this[row, column] = cell;
+    }
+
     /// <summary>The cell of the body at a body-relative row.</summary>
     public TableCell this[int row, int column]
     {
@@ -794,6 +808,16 @@ namespace Dalronia.Formatting.Contents.Fo
 
     /// <summary>Set once the cells' widths have been measured, so a table is measured once.</summary>
     public bool Measured;
+
+    /// <summary>
+    /// A table whose column widths and row heights are given (a worksheet range): its content
+    /// is not measured to size the columns.
+    /// </summary>
+    public bool FixedLayout;
+    public bool IsFixed { get { return FixedLayout; } }
+
+    /// <summary>The sheet's double-sized flag, carried with the table that shows it.</summary>
+    public bool IsDoubleSized;
 
     #endregion
 
