@@ -619,12 +619,12 @@ namespace Dalronia.Formatting.Layout
                         if (ien.MoveNext())
                         {
                             sizeH = ien.Current.Length;
-                            fntFile = this.Options.Renderer.Factory.Resources.Fonts.FindFont(ien.Current.Layout.FontDescriptor, 9, out fontScale);
+                            fntFile = this.Options.Renderer.Factory.Resources.Resolver.ChooseFont(new Dalronia.Fonts.FontSpec(ien.Current.Layout.FontDescriptor.Families, ien.Current.Layout.FontDescriptor.Weight, ien.Current.Layout.FontDescriptor.Style, ien.Current.Layout.FontDescriptor.Size, Dalronia.Fonts.FontWidth.Normal, Dalronia.Fonts.FontQuality.Normal, false), 9, out fontScale);
                         }
                     }
                     if (fntFile == null)
                     {
-                        fntFile = this.Options.Renderer.Factory.Resources.Fonts.FindFont(this.Content2.Layout.FontDescriptor, 9, out fontScale);
+                        fntFile = this.Options.Renderer.Factory.Resources.Resolver.ChooseFont(new Dalronia.Fonts.FontSpec(this.Content2.Layout.FontDescriptor.Families, this.Content2.Layout.FontDescriptor.Weight, this.Content2.Layout.FontDescriptor.Style, this.Content2.Layout.FontDescriptor.Size, Dalronia.Fonts.FontWidth.Normal, Dalronia.Fonts.FontQuality.Normal, false), 9, out fontScale);
                     }
                     // Underline position and thickness come from font units scaled to the text
                     // size. With 2048 units per em, position -200 and size 10, the offset is about
