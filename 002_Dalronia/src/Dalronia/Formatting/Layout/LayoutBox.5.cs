@@ -16,6 +16,9 @@ namespace Dalronia.Formatting.Layout
 	using WidthMode = Dalronia.Formatting.FormatOption;
 	using Geometry = Dalronia.TextData;
 	using Boundary = Dalronia.FlowNode;
+	using AlignMode = Dalronia.Formatting.ContentAlignment2;
+	using BorderMode = Dalronia.Formatting.ScaleMode;
+	using AffineMatrix = Dalronia.Drawing.Matrix2;
 	internal partial class LayoutBox : FormatNode.AreaBase
 	{
 		protected virtual void ArrangeImage()
@@ -33,7 +36,7 @@ namespace Dalronia.Formatting.Layout
 			var pt = Origin;
 			pt.X += data.Segments[Edges.Left].ComputeOffset(rect, Offsets.content, Edges.Left);
 			pt.Y -= data.Segments[Edges.Top].ComputeOffset(rect, Offsets.content, Edges.Top);
-			var bounds = AffineMatrix.FromRect(data.Outline.Size, rect.GetRect(pt, Edges));
+			var bounds = AffineMatrix.FromRectangles(data.Outline.Target, rect.GetRect(pt, Edges));
 
 			// A degenerate outline gives a NaN matrix. It is logged and skipped rather than
 			// producing an invalid destination.
@@ -43,10 +46,10 @@ namespace Dalronia.Formatting.Layout
 				return;
 			}
 
-			var imageBound = bounds.Transform((IBoxGeometry)data.Outline.BBox).BBox;
-			if (!BoundingBox.IsEmpty(imageBound))
+			var imageBound = bounds.Transform((IBoxGeometry)data.Outline.DefaultValue).BBox;
+			if (!BoundingBox.HasInfinity(imageBound))
 			{
-				Publisher.Dest.AddDestination(data.Outline.Dest, imageBound);
+				Publisher.Source.DrawSubContext(data.Outline.Source, imageBound);
 			}
 		}
 
@@ -286,7 +289,7 @@ namespace Dalronia.Formatting.Layout
 					node.SetScale(growth, true, true);
 					while (node != null)
 					{
-						node.UpdateExtent();
+						node.Recalculate();
 						node = node.Parent;
 					}
 				}
@@ -394,7 +397,7 @@ namespace Dalronia.Formatting.Layout
 					// extent, plus each parent's End edge.
 					for (; node.Parent != null; node = node.Parent)
 					{
-						if (node.Parent.Anchor == Edges.End && node.Parent.Nodes != null)
+						if (node.Parent.Side == Edges.End && node.Parent.Nodes != null)
 						{
 							for (var j = node.Parent.Nodes.IndexOf(node) + 1; j < node.Parent.Nodes.Count; j++)
 							{
@@ -403,7 +406,7 @@ namespace Dalronia.Formatting.Layout
 						}
 						else
 						{
-							trailing.Add(node.OwnExtent, true);
+							trailing.Add(node.Offset, true);
 						}
 						trailing.Add(node.Parent.Get(Edges.End, false), false);
 					}
@@ -419,7 +422,7 @@ namespace Dalronia.Formatting.Layout
 							// For End anchoring, the first following sibling with children scales
 							// only at its leading side and later ones scale fully. For other
 							// anchoring, this is mirrored on the preceding siblings.
-							if (node.Parent.Anchor == Edges.End)
+							if (node.Parent.Side == Edges.End)
 							{
 								index++;
 								while (index < node.Parent.Nodes.Count && node.Parent.Nodes[index].Nodes == null)
@@ -452,7 +455,7 @@ namespace Dalronia.Formatting.Layout
 								}
 							}
 						}
-						node.Parent.UpdateExtent();
+						node.Parent.Recalculate();
 					}
 					step.Stream.Settle(-1.0);
 				}
@@ -498,32 +501,41 @@ namespace Dalronia.Formatting.Layout
 			return width;
 		}
 
-		protected virtual Geometry.BoxFrame OffsetBorder(Geometry.BoxFrame frame, double used)
+		protected virtual Geometry.SimpleFuzzy OffsetBorder(Geometry.SimpleFuzzy frame, double used)
 		{
 			var builder = Options.Style;
 			// Each margin gets half of what remains after the used extent. For example, nominal 20
 			// with 12 used gives 4 on each side.
-			builder.Data.SetMin((frame.Data.Min - used)/2.0, 1);
-			builder.Data.SetNominal((frame.Data.Nominal - used)/2.0, 1);
-			builder.Data.SetMax((frame.Data.Max - used)/2.0, 1);
-			builder.Data.SetLimit(frame.Data.Limit, 1);
-			builder.SetResolution(frame.Resolution, 1);
+			builder.Data.UpdateLow((frame.Data.Min - used)/2.0, 1);
+			builder.Data.UpdateMode((frame.Data.Mode - used)/2.0, 1);
+			builder.Data.UpdateHigh((frame.Data.Max - used)/2.0, 1);
+			builder.Data.UpdateRank(frame.Data.Rank, 1);
+			builder.UpdateNegated(frame.IsNegated, 1);
 			return builder.Create();
 		}
 
-		protected virtual Geometry.BoxFrame OffsetBorderFull(Geometry.BoxFrame frame, double used)
+		protected virtual Geometry.SimpleFuzzy OffsetBorderFull(Geometry.SimpleFuzzy frame, double used)
 		{
 			var builder = Options.Style;
-			builder.Data.SetMin(frame.Data.Min - used, 1);
-			builder.Data.SetNominal(frame.Data.Nominal - used, 1);
-			builder.Data.SetMax(frame.Data.Max - used, 1);
-			builder.Data.SetLimit(frame.Data.Limit, 1);
-			builder.SetResolution(frame.Resolution, 1);
+			builder.Data.UpdateLow(frame.Data.Min - used, 1);
+			builder.Data.UpdateMode(frame.Data.Mode - used, 1);
+			builder.Data.UpdateHigh(frame.Data.Max - used, 1);
+			builder.Data.UpdateRank(frame.Data.Rank, 1);
+			builder.UpdateNegated(frame.IsNegated, 1);
 			return builder.Create();
 		}
 
 		protected virtual void ApplyAlignment(Alignment alignment)
 		{
+		}
+
+		/// <summary>
+		/// The line's alignment, which LayoutLines fills from the children; boxes with their own
+		/// font metrics (table cells, FO blocks) start it from them.
+		/// </summary>
+		protected internal virtual Alignment CreateAlignment(TextLine line)
+		{
+			return new Alignment();
 		}
 
 		public BorderLines2 Line
@@ -557,7 +569,7 @@ namespace Dalronia.Formatting.Layout
 				// The ascent and descent are scaled to fill the nominal line height in their own
 				// proportion. For example, nominal 12 with ascent 8 and descent 4 gives 8 and 4,
 				// while ascent 6 and descent 2 gives 9 and 3.
-				var ratio = alignment.Source.Data.Nominal/(alignment.ScaledAscent + alignment.ScaledDescent);
+				var ratio = alignment.Source.Data.Mode/(alignment.ScaledAscent + alignment.ScaledDescent);
 				num += Offsets[Edges.Before] = alignment.ScaledAscent*ratio;
 				num += Offsets[Edges.After] = alignment.ScaledDescent*ratio;
 				break;
@@ -565,8 +577,8 @@ namespace Dalronia.Formatting.Layout
 			case AlignMode.Centered:
 			{
 				var frame = OffsetBorder(alignment.Source, alignment.StartExtent + alignment.EndExtent);
-				num += Offsets[Edges.Before] = alignment.StartExtent + frame.Data.Nominal;
-				num += Offsets[Edges.After] = alignment.EndExtent + frame.Data.Nominal;
+				num += Offsets[Edges.Before] = alignment.StartExtent + frame.Data.Mode;
+				num += Offsets[Edges.After] = alignment.EndExtent + frame.Data.Mode;
 				break;
 			}
 			default:
@@ -596,28 +608,28 @@ namespace Dalronia.Formatting.Layout
 			switch (alignment.Sizing)
 			{
 			case BorderMode.None:
-				Offsets.margins[Edges.Before].Frame = Geometry.Empty;
-				Offsets.margins[Edges.After].Frame = Geometry.Empty;
+				Offsets.margins[Edges.Before].Content = Geometry.Empty;
+				Offsets.margins[Edges.After].Content = Geometry.Empty;
 				break;
 			case BorderMode.Center:
 			{
 				var frame = OffsetBorder(alignment.Source, num);
-				Offsets.margins[Edges.Before].Frame = frame;
-				Offsets.margins[Edges.After].Frame = frame;
+				Offsets.margins[Edges.Before].Content = frame;
+				Offsets.margins[Edges.After].Content = frame;
 				break;
 			}
 			case BorderMode.Before:
 			{
 				var frame = OffsetBorderFull(alignment.Source, num);
-				Offsets.margins[Edges.Before].Frame = frame;
-				Offsets.margins[Edges.After].Frame = Geometry.Empty;
+				Offsets.margins[Edges.Before].Content = frame;
+				Offsets.margins[Edges.After].Content = Geometry.Empty;
 				break;
 			}
 			case BorderMode.After:
 			{
 				var frame = OffsetBorderFull(alignment.Source, num);
-				Offsets.margins[Edges.Before].Frame = Geometry.Empty;
-				Offsets.margins[Edges.After].Frame = frame;
+				Offsets.margins[Edges.Before].Content = Geometry.Empty;
+				Offsets.margins[Edges.After].Content = frame;
 				break;
 			}
 			case BorderMode.Distribute:
@@ -625,33 +637,33 @@ namespace Dalronia.Formatting.Layout
 				var builder = Options.Style;
 				// When the line height has room to spare, all of it goes after the line. Otherwise
 				// any overflow is split before and after in proportion to the offsets.
-				if (alignment.Source.Data.Nominal > num)
+				if (alignment.Source.Data.Mode > num)
 				{
-					builder.Shift(alignment.Source, 1, -num, 1.0);
-					Offsets.margins[Edges.Before].Frame = Geometry.Empty;
-					Offsets.margins[Edges.After].Frame = builder.Create();
+					builder.UpdateFrom(alignment.Source, 1, -num, 1.0);
+					Offsets.margins[Edges.Before].Content = Geometry.Empty;
+					Offsets.margins[Edges.After].Content = builder.Create();
 				}
 				else if (num > 0.0)
 				{
 					var share = Offsets[Edges.Before]/num;
-					builder.Shift(alignment.Source, 1, -num*share, share);
-					Offsets.margins[Edges.Before].Frame = builder.Create();
+					builder.UpdateFrom(alignment.Source, 1, -num*share, share);
+					Offsets.margins[Edges.Before].Content = builder.Create();
 					share = Offsets[Edges.After]/num;
-					builder.Shift(alignment.Source, 1, -num*share, share);
-					Offsets.margins[Edges.After].Frame = builder.Create();
+					builder.UpdateFrom(alignment.Source, 1, -num*share, share);
+					Offsets.margins[Edges.After].Content = builder.Create();
 				}
 				break;
 			}
 			case BorderMode.AfterClamped:
 			{
 				var builder = Options.Style;
-				builder.Data.SetMin(Math.Max(0.0, alignment.Source.Data.Min - num), 1);
-				builder.Data.SetNominal(Math.Max(0.0, alignment.Source.Data.Nominal - num), 1);
-				builder.Data.SetMax(Math.Max(0.0, alignment.Source.Data.Max - num), 1);
-				builder.Data.SetLimit(alignment.Source.Data.Limit, 1);
-				builder.SetResolution(alignment.Source.Resolution, 1);
-				Offsets.margins[Edges.Before].Frame = Geometry.Empty;
-				Offsets.margins[Edges.After].Frame = builder.Create();
+				builder.Data.UpdateLow(Math.Max(0.0, alignment.Source.Data.Min - num), 1);
+				builder.Data.UpdateMode(Math.Max(0.0, alignment.Source.Data.Mode - num), 1);
+				builder.Data.UpdateHigh(Math.Max(0.0, alignment.Source.Data.Max - num), 1);
+				builder.Data.UpdateRank(alignment.Source.Data.Rank, 1);
+				builder.UpdateNegated(alignment.Source.IsNegated, 1);
+				Offsets.margins[Edges.Before].Content = Geometry.Empty;
+				Offsets.margins[Edges.After].Content = builder.Create();
 				break;
 			}
 			}
@@ -716,7 +728,7 @@ namespace Dalronia.Formatting.Layout
 			for (i = 1; i < state.document.Points.Count; i++)
 			{
 				var isLast = i == state.document.Points.Count - 1;
-				if (isLast || (state.mode == WidthMode.MinWidth && state.document.Points[i].Spec.ComputedLength < float.MaxValue || state.mode == WidthMode.MaxWidth && state.document.Points[i].Spec.NeedsLayout(true, state.document, i == 0)))
+				if (isLast || (state.mode == WidthMode.MinWidth && state.document.Points[i].Extent.ComputedLength < float.MaxValue || state.mode == WidthMode.MaxWidth && state.document.Points[i].Extent.NeedsLayout(true, state.document, i == 0)))
 				{
 					if (num == 0.0 && isLast || (state.document.MeasureBetween(0, i) > -LeadingOffset()*num3 || state.mode != WidthMode.MinWidth))
 					{
@@ -779,7 +791,7 @@ namespace Dalronia.Formatting.Layout
 			Offsets[Edges.Start] = context.currentElement[Edges.Start];
 			Offsets[Edges.End] = context.currentElement[Edges.End];
 
-			if (!position.IsContinuation)
+			if (!position.IsAtStart)
 			{
 				Offsets[Edges.Start] -= LeadingOffset();
 			}
@@ -810,7 +822,7 @@ namespace Dalronia.Formatting.Layout
 				{
 					startSpec = null;
 					endSpec = null;
-					position.Assign(initialPosition);
+					position.AssignFrom(initialPosition);
 					steps.Clear();
 					Children.Items.Clear();
 				}
@@ -848,7 +860,7 @@ namespace Dalronia.Formatting.Layout
 						var lane = state.document.SelectNextLane();
 						if (lane != null)
 						{
-							position.Assign(lane.GetResumePosition(context));
+							position.AssignFrom(lane.CreatePosition(context));
 						}
 					}
 					if (first && state.document.RootStage.Nodes != null && state.document.RootStage.Nodes.Count > 0)
@@ -884,18 +896,18 @@ namespace Dalronia.Formatting.Layout
 			ArrangeSteps(steps, position.IsFinished, retry);
 			if (startSpec.HasValue)
 			{
-				context.document.Points[context.document.Points.Count - 1].Spec.Merge(startSpec.Value);
+				context.document.Points[context.document.Points.Count - 1].Extent.Merge(startSpec.Value);
 			}
 
 			var stage = context.document.currentStage;
-			stage.Leading = stage.Initial = new MetricNode();
-			stage.Leading.Add(Offsets.margins[Edges.Before].Frame, true);
-			stage.Extent = new MetricNode(stage.Leading, false);
+			stage.crossInner = stage.crossOuter = new MetricNode();
+			stage.crossInner.Add(Offsets.margins[Edges.Before].Content, true);
+			stage.Extent = new MetricNode(stage.crossInner, false);
 			stage.Current.Add(Offsets.content.GetSize(Edges.After), false);
 
 			if (position.Items.Count == 0)
 			{
-				position.Assign(limit);
+				position.AssignFrom(limit);
 			}
 
 			// An overflow is reported only when the document has stopped and either overflow
@@ -946,7 +958,7 @@ namespace Dalronia.Formatting.Layout
 
 				SetData(DataKeys.BorderLines, lines);
 
-				Options.Renderer.Dest.LinksEnabled = false;
+				Options.Renderer.Source.enabled = false;
 			}
 
 			foreach (LayoutBox box in children)
@@ -956,7 +968,7 @@ namespace Dalronia.Formatting.Layout
 
 			if (!Options.IsPreliminary)
 			{
-				lines.Paint(Publisher.Dest, Origin + Measure.FromSide(Edges.Start, Offsets[Edges.Start]), Edges);
+				lines.Paint(Publisher.Source, Origin + Measure.FromSide(Edges.Start, Offsets[Edges.Start]), Edges);
 			}
 		}
 

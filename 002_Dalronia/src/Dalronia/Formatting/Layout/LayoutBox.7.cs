@@ -5,6 +5,7 @@ using Dalronia.Formatting.Contents;
 namespace Dalronia.Formatting.Layout
 {
 	using CellOffset = Dalronia.Vector;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         #region Private Methods
@@ -16,7 +17,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         /// <param name="rowOffset">With this offset begins paint. 
         /// Painting may continue after page limits.</param>
-        private void PaintCellBorders(TableContent.TableCell cell, int rowOffset, CellGrid grid, CellOffset origin)
+        private void PaintCellBorders(TableContent.TableCell cell, int rowOffset, TableLayoutState grid, CellOffset origin)
         {
             // The table is reached through the content's child; every row and cell index below is
             // the grid row plus rowOffset, so rowOffset must keep cell.Row + rowOffset inside
@@ -157,7 +158,7 @@ namespace Dalronia.Formatting.Layout
                     SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, null, null, afterSegment));
                 areas[1, 1] = new CellBorders(endCorner,
                     SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, endSegment, null, afterSegment, null));
-                CellBorders.Paint(areas, this.Edges, this.Publisher.Dest);
+                CellBorders.Paint(areas, this.Edges, this.Publisher.Source);
             }
             else
             {
@@ -232,7 +233,7 @@ namespace Dalronia.Formatting.Layout
                         SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, null, null, null));
                     areas[1, 1] = new CellBorders(endCorner,
                         SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, endSegment, null, null, null));
-                    CellBorders.Paint(areas, this.Edges, this.Publisher.Dest);
+                    CellBorders.Paint(areas, this.Edges, this.Publisher.Source);
                 }
                 // The last row is found as cell.Row + rowOffset + RowSpan - 1, so that index must
                 // lie inside table.Rows.
@@ -317,7 +318,7 @@ namespace Dalronia.Formatting.Layout
                         SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, null, null, afterSegment));
                     areas[1, 1] = new CellBorders(endCorner,
                         SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, endSegment, null, afterSegment, null));
-                    CellBorders.Paint(areas, this.Edges, this.Publisher.Dest);
+                    CellBorders.Paint(areas, this.Edges, this.Publisher.Source);
                 }
             }
         }
@@ -328,7 +329,7 @@ namespace Dalronia.Formatting.Layout
         /// </summary>
         /// <param name="rowOffset">With this offset begins paint. 
         /// Painting may continue after page limits.</param>
-        private void PaintMergedRowBorders(TableContent.TableCell cell, int rowOffset, CellGrid grid, CellOffset origin)
+        private void PaintMergedRowBorders(TableContent.TableCell cell, int rowOffset, TableLayoutState grid, CellOffset origin)
         {
             // Besides an unpainted row, a null cell at the span's first row also stops painting;
             // this is the only method here that checks for it.
@@ -409,7 +410,7 @@ namespace Dalronia.Formatting.Layout
                 SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, startSegment, null, null, afterSegment));
             areas[1, 1] = new CellBorders(endCorner,
                 SideMap<BorderLines.BorderSegment>.FromStartEnd(this.Edges, endSegment, null, afterSegment, null));
-            CellBorders.Paint(areas, this.Edges, this.Publisher.Dest);
+            CellBorders.Paint(areas, this.Edges, this.Publisher.Source);
         }
 
         /// <summary>
