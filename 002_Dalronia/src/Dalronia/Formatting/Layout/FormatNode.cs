@@ -410,7 +410,8 @@ namespace Dalronia.Formatting.Layout
         /// <summary>
         /// The members under the names the solver and the box layout call them by; their twins in
         /// the cell layout's Track/StageStack show the pairs (Total = Extent, Content, Preceding =
-        /// Offset, Closed = IsResolved).
+        /// Offset, Closed = IsResolved). Size and Metrics are Content: their twins (CellLayout.8 Arrange, CellLayout.7
+        /// FinishSegment) write the track's Content there.
         /// </summary>
         internal Side Dir { get { return this.FlowSide; } }
         internal Side Side { get { return this.FlowSide; } }
@@ -418,17 +419,25 @@ namespace Dalronia.Formatting.Layout
         internal List<FormatNode> Keys { get { return this.Children; } }
         internal List<FormatNode> Nodes { get { return this.Children; } }
         internal MetricNode EndPoint { get { return this.Total; } set { this.Total = value; } }
-        internal MetricNode Size { get { return this.Total; } set { this.Total = value; } }
+        internal MetricNode Size { get { return this.Content; } set { this.Content = value; } }
         internal MetricNode Extent { get { return this.Total; } set { this.Total = value; } }
         internal MetricNode Current { get { return this.Content; } set { this.Content = value; } }
         internal MetricNode Bounds { get { return this.Content; } set { this.Content = value; } }
         internal MetricNode Tail { get { return this.Preceding; } set { this.Preceding = value; } }
         internal MetricNode Position { get { return this.Preceding; } set { this.Preceding = value; } }
         internal MetricNode Offset { get { return this.Preceding; } set { this.Preceding = value; } }
+        internal MetricNode Metrics { get { return this.Content; } set { this.Content = value; } }
         internal AreaBase Stage { get { return this.Area; } }
         internal AreaBase Owner { get { return this.Area; } }
         internal int Level { get { return this.Depth; } }
         internal bool IsFlexible { get { return this.Closed; } }
+        /// <summary>The same members under the codes LayoutBox.2 reads them by (its twin CellLayout.8 Arrange reads Track's names there).</summary>
+        internal Side n94AF { get { return this.FlowSide; } }
+        internal MetricNode n03B0 { get { return this.Content; } set { this.Content = value; } }
+        internal MetricNode n3602 { get { return this.Total; } set { this.Total = value; } }
+        internal List<FormatNode> n68EC { get { return this.Children; } set { this.Children = value; } }
+        internal MetricNode n9A7F { get { return this.Preceding; } set { this.Preceding = value; } }
+        internal MetricNode n9A79(Side side, bool inner) { return this.GetWritable(side, inner); }
         /// <summary>
         /// StageStack.Begin/End/ExpandSegment pair these with Track's LastChild, EffectiveMode,
         /// OwnInner/OwnOuter and ResolvedMode in the same places.

@@ -5,6 +5,9 @@ using Dalronia.Collections;
 using Dalronia.Formatting.Contents;
 namespace Dalronia.Formatting.Layout {
 	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
+	using TableContentPosition = Dalronia.Formatting.Contents.Positions.Fo.TableContentPosition;
+	using Measure = Dalronia.SideHelper;
  internal partial class LayoutBox:FormatNode.AreaBase {
   /// <summary>
   /// Lays out the row group from start to end: sizes every cell box, aligns baselines per row,
@@ -218,7 +221,7 @@ namespace Dalronia.Formatting.Layout {
     // A box whose after edge is still open takes its length from the extent its own solver
     // reached.
     if(box.Edges.After==box.Parent.Edges.After && double.IsNaN(box.Offsets[box.Edges.After])) { 
-     box.Offsets[box.Edges.After]=cellContext.document.RootStage.Extent[false,false].GetLength()-box.Offsets[box.Edges.Before];
+     box.Offsets[box.Edges.After]=cellContext.document.RootStage.Content[false,false].GetLength()-box.Offsets[box.Edges.Before];
     }
     double baseline;
     // Only baseline-aligned cells contribute a baseline; an unmeasurable baseline counts as zero.
@@ -297,7 +300,7 @@ namespace Dalronia.Formatting.Layout {
    for(int i=0;i<grid.Rows;++i) {
     for(int j=0;j<grid.Columns;++j) {
      var item=Cells[i+top,j];
-     if(item!=null && Measure.Matches(Edges.After,item.Item.Edges.After)) {
+     if(item!=null && Measure.AreParallel(Edges.After,item.Item.Edges.After)) {
       item.VerticalAlign=start.Table[i+top,j].VerticalAlign;
      }
     }
@@ -478,7 +481,7 @@ namespace Dalronia.Formatting.Layout {
       context.document.Begin(rowPlan,Edges.After);
       // Each plan covers the height consumed since the previous plan; emitted tracks that
       // position.
-      context.document.currentStage.Extent.Extend(consumed-emitted,false);
+      context.document.currentStage.Content.Extend(consumed-emitted,false);
       context.document.End(rowPlan);
       emitted=consumed;
      } else {
@@ -556,7 +559,7 @@ namespace Dalronia.Formatting.Layout {
          partPlan.CellBoxes[j]=pending[j].Cell;
         }
         context.document.Begin(partPlan,Edges.After);
-        context.document.currentStage.Extent.Extend(breakPosition-emitted,false);
+        context.document.currentStage.Content.Extend(breakPosition-emitted,false);
         context.document.End(partPlan);
         emitted=breakPosition;
        }
@@ -583,7 +586,7 @@ namespace Dalronia.Formatting.Layout {
        endPlan.CellBoxes[j]=pending[j].Cell;
       }
       context.document.Begin(endPlan,Edges.After);
-      context.document.currentStage.Extent.Extend(consumed-emitted,false);
+      context.document.currentStage.Content.Extend(consumed-emitted,false);
       context.document.End(endPlan);
       emitted=consumed;
      }

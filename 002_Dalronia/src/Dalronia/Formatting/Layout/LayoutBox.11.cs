@@ -6,8 +6,9 @@ namespace Dalronia.Formatting.Layout
     using Dalronia.Formatting;
     using Dalronia.Formatting.Contents;
     using Dalronia.Xml.Attributes;
-    using StorageInfo = Dalronia.Formatting.Contents.Positions.ContentPosition;
+    using StorageInfo = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
     using NodeBase = Dalronia.Formatting.EdgeValues;
+    using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
 
     internal partial class LayoutBox : FormatNode.AreaBase
     {
@@ -125,8 +126,8 @@ namespace Dalronia.Formatting.Layout
             LayoutBox copy = Clone();
             copy.IsDeferred = false;
             IsReversed = false;
-            SplitPlan plan = (SplitPlan) request.Stage.Owner;
-            CellGrid grid = (CellGrid) children;
+            SplitPlan plan = (SplitPlan) request.Before.Owner;
+            TableLayoutState grid = (TableLayoutState) children;
             LayoutBox[] boxes = new LayoutBox[plan.Streams.Length];
 
             for (int i = 0; i < plan.Streams.Length; i++)
@@ -149,7 +150,7 @@ namespace Dalronia.Formatting.Layout
             if (plan.IsFloating)
             {
                 col = plan.RowCount + 1;
-                CellGrid newGrid = new CellGrid(grid, col);
+                TableLayoutState newGrid = new TableLayoutState(grid, col);
 
                 copy.children = newGrid;
 
@@ -186,7 +187,7 @@ namespace Dalronia.Formatting.Layout
             else
             {
                 col = plan.RowCount;
-                CellGrid newGrid = new CellGrid(grid, col) {IsContinuation = true};
+                TableLayoutState newGrid = new TableLayoutState(grid, col) {IsContinuation = true};
                 copy.children = newGrid;
 
                 for (int i = 0; i < plan.CellBoxes.Length; i++)

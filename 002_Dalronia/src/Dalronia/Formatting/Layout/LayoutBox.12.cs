@@ -12,6 +12,8 @@ namespace Dalronia.Formatting.Layout
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	using TextSpan = Dalronia.Text.TextSpan;
 	using WidthMode = Dalronia.Formatting.FormatOption;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
+	using GlyphMetrics = Dalronia.Fonts.GlyphLayout;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         protected void DistributeWidth(TableContent table, List<TableContent.TableCell> cellParameterList,
@@ -710,7 +712,7 @@ namespace Dalronia.Formatting.Layout
 
         protected internal virtual void ApplyColorStyle()
         {
-            Publisher.Dest.SetColor(Dalronia.Drawing.Colors.Colors.Black);
+            Publisher.Source.SetFillColor(Dalronia.Drawing.Colors.Colors.Black);
         }
 
         protected internal virtual double[] HeightByEffectiveRow()
@@ -783,8 +785,8 @@ namespace Dalronia.Formatting.Layout
                 {
                     element.Padding = new MetricNode();
                     element.Padding.Add(element.Parent, false);
-                    f = Publisher.Target.Resources.ResourceConverter.TryGetFontByIndex(Content2.Layout.FontDescriptor, 45, out y);
-                    m = f.GetMetrics(f.Encoding.Encode(45));
+                    f = Publisher.Factory.Resources.Fonts.FindFont(Content2.Layout.FontDescriptor, 45, out y);
+                    m = f.GetGlyphCell(f.Encoding.GetCodeByUnicode(45));
                     element.Padding.Add(element.Anchor.Size * element.Scale * m.Width(element.Marker), false);
                     element.Padding.Add(element.Parent, false);
                     element.Padding.Close();
@@ -805,13 +807,13 @@ namespace Dalronia.Formatting.Layout
             if (element.Container.Status.IsComplete)
                 return false;
 
-            element.Container.Offset = new MetricNode();
+            element.Container.Content = new MetricNode();
 
             if (element.Extent != null)
-                element.Container.Offset.Add(element.Extent, false);
+                element.Container.Content.Add(element.Extent, false);
 
             if (element.Offset != null)
-                element.Container.Offset.Add(element.Offset, false);
+                element.Container.Content.Add(element.Offset, false);
 
             // The offset is set even when the stream is not ready, so a later pass still sees it.
             if (!element.Style.Stream.IsReady)
@@ -839,7 +841,7 @@ namespace Dalronia.Formatting.Layout
                 return false;
 
             Unicode.HyphenateRun(new TextRange(element.Label ?? element.Origin, element.Anchor), GetTextLayout(), Content2.Context.lineBreaker,
-                                 Publisher.Target, Content2.Layout);
+                                 Publisher.Factory, Content2.Layout);
 
             element.Anchor.SetPosition(element.Label ?? element.Origin);
             element.Offset = null;

@@ -24,6 +24,10 @@ namespace Dalronia.Formatting.Layout
 	using RangeItem = Dalronia.Interval;
 	using SplitPoint = Dalronia.Formatting.Layout.SplitRequest;
 	using Unicode = Dalronia.Text.Unicode;
+	using GlyphMetrics = Dalronia.Fonts.GlyphLayout;
+	using ContentFlow = Dalronia.Formatting.Contents.ContentItem;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         private const TextOptions LabelResetMask = (TextOptions)0x78;
@@ -113,7 +117,7 @@ namespace Dalronia.Formatting.Layout
             bool isEmpty;
             // Label text is generated only for a field that belongs to a page other than the
             // current one, and only when the content can report whether it is empty.
-            if (from.start.Line.Field != null && !object.ReferenceEquals(Options.CurrentPage, from.start.Line.FieldPage)
+            if (from.start.Line.PendingElements != null && !object.ReferenceEquals(Options.CurrentPage, from.start.Line.Page)
                 && Options.TryIsEmpty(Content2, out isEmpty))
             {
                 if (isEmpty)
@@ -136,8 +140,8 @@ namespace Dalronia.Formatting.Layout
                         double size;
                         // The font is chosen per character, so a label may mix fonts when the
                         // descriptor's font lacks a glyph.
-                        Font font = Options.Renderer.Target.Resources.Fonts.FindFont(Content2.Layout.FontDescriptor, ch, out size);
-                        run.Glyph = font.GetGlyph(font.Encoding.GetCodeByUnicode((int)ch));
+                        Font font = Options.Renderer.Factory.Resources.Fonts.FindFont(Content2.Layout.FontDescriptor, ch, out size);
+                        run.Glyph = font.GetGlyphCell(font.Encoding.GetCodeByUnicode((int)ch));
                         run.Flags |= TextOptions.NoBreak;
                         enumerator.Line.Runs.Insert(from.end.Index, run);
                     }
@@ -152,12 +156,12 @@ namespace Dalronia.Formatting.Layout
             while (state.Enabled && state.Anchor.MoveNext(state.Limit, 65535))
             {
                 state.Direction = state.Anchor.Run;
-                MeasureRun(state);
+                PrintUnitData(state);
                 // On reaching the limit, the code tries overflow handling, shrinking and
                 // hyphenation in that order; the line is finished only when all three refuse.
                 if (state.Anchor.Index == state.Limit.Index)
                 {
-                    if (!CheckOverflow(state) && !TryShrink(state) && !TryHyphenate(state))
+                    if (!PrintFirst(state) && !PrintTempOperator(state) && !TryPrintTextResult(state))
                     {
                         return FinishBreak(state);
                     }
@@ -167,29 +171,29 @@ namespace Dalronia.Formatting.Layout
                     switch (state.Direction.Flags & TextOptions.LineBreakMask)
                     {
                         case TextOptions.BreakOpportunity:
-                            if (!CheckOverflow(state))
+                            if (!PrintFirst(state))
                             {
-                                MarkBreakOpportunity(state);
+                                PrintSecond(state);
                             }
                             break;
                         case TextOptions.NoBreak:
                             // A no-break run offers a break only when the state allows it, which
                             // the constructor above leaves to the context.
-                            if (state.HasBottom && !CheckOverflow(state))
+                            if (state.HasBottom && !PrintFirst(state))
                             {
-                                MarkBreakOpportunity(state);
+                                PrintSecond(state);
                             }
                             break;
                         case TextOptions.MandatoryBreak:
-                            if (!CheckOverflow(state))
+                            if (!PrintFirst(state))
                             {
                                 return FinishBreak(state);
                             }
                             break;
                         case TextOptions.HyphenBreak:
-                            if (ShouldBreakAfter(state) && !CheckOverflow(state))
+                            if (ShouldBreakAfter(state) && !PrintFirst(state))
                             {
-                                MarkBreakOpportunity(state);
+                                PrintSecond(state);
                             }
                             break;
                         default:
@@ -215,12 +219,12 @@ namespace Dalronia.Formatting.Layout
             // what allow the narrower cells.
             if (from.start.Index != from.end.Index)
             {
-                Unicode.HyphenateRun(new TextRange(from.start, from.end), GetTextLayout(), Content2.Context.lineBreaker, Publisher.Target, Content2.Layout);
+                Unicode.HyphenateRun(new TextRange(from.start, from.end), GetTextLayout(), Content2.Context.lineBreaker, Publisher.Factory, Content2.Layout);
             }
             while (state.Enabled && state.Anchor.MoveNext(state.Limit, 65535))
             {
                 state.Direction = state.Anchor.Run;
-                MeasureRun(state);
+                PrintUnitData(state);
                 if (state.Anchor.Index == state.Limit.Index)
                 {
                     FlushPending(state);
@@ -258,7 +262,7 @@ namespace Dalronia.Formatting.Layout
             // value get that floor.
             if (ScratchValueD < DefaultScratch)
             {
-                context.Offset = DefaultScratch;
+                context.offset = DefaultScratch;
                 ScratchValueD = DefaultScratch;
             }
             return ArrangeResult.Stop;
@@ -274,7 +278,7 @@ namespace Dalronia.Formatting.Layout
             while (state.Enabled && state.Anchor.MoveNext(state.Limit, 65535))
             {
                 state.Direction = state.Anchor.Run;
-                MeasureRun(state);
+                PrintUnitData(state);
                 if (state.Anchor.Index == state.Limit.Index)
                 {
                     FlushPending(state);
@@ -298,7 +302,7 @@ namespace Dalronia.Formatting.Layout
 
         public virtual ArrangeResult Dispatch(ArrangeContext context, TextContentPosition from, TextContentPosition to)
         {
-            switch (context.Mode)
+            switch (context.mode)
             {
                 case WidthMode.Format:
                     return FormatText(context, from, to);
@@ -390,7 +394,7 @@ namespace Dalronia.Formatting.Layout
             TextEnumerator first = new TextEnumerator(segment.Start3.Clone());
             TextEnumerator last = new TextEnumerator(segment.End2.Clone());
             Side side;
-            switch (Edges.Orientation)
+            switch (Edges.Mode)
             {
                 case Justification.Unspecified:
                 case Justification.Justified:
@@ -417,7 +421,7 @@ namespace Dalronia.Formatting.Layout
             // Once the destination already holds text, the leading extent is added to the position
             // and width; before that, leading spaces are skipped instead, unless a space border is
             // set.
-            if (Options.Renderer.Dest.HasText)
+            if (Options.Renderer.Source.enabled)
             {
                 position += Measure.FromSide(side, (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale));
                 width += (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale);
@@ -437,7 +441,7 @@ namespace Dalronia.Formatting.Layout
                     if (spaceBorder != null && !object.ReferenceEquals(spaceBorder[true, false], Sentinels.EmptyData))
                     {
                         first.MovePrevious(null, 65535);
-                        position += Measure.FromSide(Direction.Create(0, Edges.Orientation).Start, (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale));
+                        position += Measure.FromSide(Direction.Create(0, Edges.Mode).Start, (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale));
                         width += (segment.Extent[false, false].Leading ?? Sentinels.EmptyData).GetLength(Scale);
                         break;
                     }
@@ -482,7 +486,7 @@ namespace Dalronia.Formatting.Layout
             }
             if (!blank)
             {
-                Options.Renderer.Dest.HasText = true;
+                Options.Renderer.Source.enabled = true;
                 ApplyColorStyle();
                 if (TrailingBorder != null)
                 {
@@ -505,7 +509,7 @@ namespace Dalronia.Formatting.Layout
                     TextCursor.ClearCharSpacing(first, last);
                 }
                 TextCursor.SetHorizontalScale(this.GetData<double>(DataKeys.HorizontalScale, 1d), first, last);
-                TextElement text = Options.Renderer.Dest.DrawText(new TextRange(first, last), position.X, position.Y, Edges.Orientation);
+                Dalronia.Publisher.Graphics.TextGraphic text = Options.Renderer.Source.DrawText(new TextRange(first, last), position.X, position.Y, Edges.Progression);
                 // A negative width can arise from the adjustments above, so it is clamped to zero.
                 text.Width = Math.Max(width, 0d);
                 Notify();
@@ -568,13 +572,13 @@ namespace Dalronia.Formatting.Layout
                     // Each glyph gets spacing on both sides; for example, a glyph of width 5 with
                     // spacing 1 adds 7 in total.
                     metrics.Add(spacing, false);
-                    metrics.Add((run.Glyph.Width(cursor.FontSize) + cursor.CharSpacing) * cursor.HorizontalScale * cursor.Scale, false);
+                    metrics.Add((run.Glyph.Width(Direction.Create(0, Edges.Mode)) + cursor.CharSpacing) * cursor.FontSize * cursor.Scale, false);
                     metrics.Add(spacing, false);
                     if ((run.Flags & TextOptions.ShowHyphen) != 0)
                     {
-                        GlyphMetrics hyphen = run.Glyph.Font.GetGlyph(run.Glyph.Font.Encoding.GetCodeByUnicode(45));
+                        GlyphMetrics hyphen = run.Glyph.Font.GetGlyphCell(run.Glyph.Font.Encoding.GetCodeByUnicode(45));
                         metrics.Add(spacing, false);
-                        metrics.Add(hyphen.Width(cursor.FontSize) * cursor.HorizontalScale * cursor.Scale, false);
+                        metrics.Add(hyphen.Width(Direction.Create(0, Edges.Mode)) * cursor.FontSize * cursor.Scale, false);
                         metrics.Add(spacing, false);
                     }
                 }
@@ -614,12 +618,12 @@ namespace Dalronia.Formatting.Layout
         {
             public bool Constrained;
 
-            public MetricNode CreateMeasure(Side side, bool inner)
+            public MetricNode GetExtent(Side side, bool inner)
             {
                 return new MetricNode();
             }
 
-            public void AddTrailing(ref LengthSpec spec)
+            public void Prepare(ref LengthSpec spec)
             {
             }
 
@@ -627,7 +631,7 @@ namespace Dalronia.Formatting.Layout
             /// An unconstrained pass lets the leading length grow without limit in column and page;
             /// a constrained pass removes the limit from the closing length instead.
             /// </summary>
-            public void AddLeading(ref LengthSpec spec)
+            public void ApplyFixedSize(ref LengthSpec spec)
             {
                 if (!Constrained)
                 {
@@ -636,7 +640,7 @@ namespace Dalronia.Formatting.Layout
                 }
             }
 
-            public void AddClosing(ref LengthSpec spec)
+            public void Finish(ref LengthSpec spec)
             {
                 if (Constrained)
                 {
@@ -645,7 +649,7 @@ namespace Dalronia.Formatting.Layout
                 }
             }
 
-            public void SetScale(double scale)
+            public void SetScaleHint(double scale)
             {
             }
         }
@@ -999,12 +1003,12 @@ namespace Dalronia.Formatting.Layout
                 this.keepTogether = keepTogether;
             }
 
-            public MetricNode CreateMeasure(Side side, bool inner)
+            public MetricNode GetExtent(Side side, bool inner)
             {
                 return new MetricNode();
             }
 
-            public void AddTrailing(ref LengthSpec spec)
+            public void Prepare(ref LengthSpec spec)
             {
                 spec.Merge(trailingBound);
             }
@@ -1013,7 +1017,7 @@ namespace Dalronia.Formatting.Layout
             /// The leading spec merges the start bound with the spec of every cell that has a split
             /// point and is not skipped.
             /// </summary>
-            public void AddLeading(ref LengthSpec spec)
+            public void ApplyFixedSize(ref LengthSpec spec)
             {
                 spec.Merge(startBound);
                 for (int i = 0; i < cellBoxes.Length; i++)
@@ -1025,13 +1029,13 @@ namespace Dalronia.Formatting.Layout
                 }
             }
 
-            public void AddClosing(ref LengthSpec spec)
+            public void Finish(ref LengthSpec spec)
             {
                 spec.Merge(endBound);
                 spec.IsRelative = keepTogether;
             }
 
-            public void SetScale(double scale)
+            public void SetScaleHint(double scale)
             {
             }
 
@@ -1091,13 +1095,3 @@ namespace Dalronia.Formatting.Layout
     }
 }
 
-namespace Dalronia.Formatting.Contents
-{
-    public partial class TableContent
-    {
-        // The box layout's own grid state of a table, under both names it reads it by; it stands
-        // here so the table content does not wait on the box layout.
-        internal Dalronia.Formatting.Layout.LayoutBox.ColumnLayoutState ColumnLayout;
-        internal Dalronia.Formatting.Layout.LayoutBox.ColumnLayoutState GridState { get { return ColumnLayout; } set { ColumnLayout = value; } }
-    }
-}

@@ -15,6 +15,7 @@ namespace Dalronia.Formatting.Layout
 	using ArrangeContext = Dalronia.Formatting.ContextState;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
 	internal partial class LayoutBox: FormatNode.AreaBase
 	{
 		public enum Alignment2: int 
@@ -113,13 +114,13 @@ namespace Dalronia.Formatting.Layout
 			public override string ToString()
 			{
 				StringBuilder builder=new StringBuilder();
-				int pos=Start3.n3DD8;
+				int pos=Start3.Index;
 				// Walks from Start3 to End2 through n35A4. If End2 is not reachable from Start3,
 				// this loop never ends.
-				while(pos!=End2.n3DD8)
+				while(pos!=End2.Index)
 				{
-					pos=Start3.n354D.n34A3.n35A4(pos);
-					builder.Append((char)Start3.n354D.n34A3[pos].n2108);
+					pos=Start3.Buffer.Elements.Next(pos);
+					builder.Append((char)Start3.Buffer.Elements[pos].Character);
 				}
 				// Text longer than 20 characters is shortened to its first 8 and last 8 characters
 				// around "...".
@@ -129,25 +130,25 @@ namespace Dalronia.Formatting.Layout
 					return builder.ToString();
 			}
 			
-			public MetricNode Measure(Side side, bool isStart)
+			public MetricNode GetExtent(Side side, bool isStart)
 			{
 				return MetricNode.Empty;
             }
 
-			public void ResolveLeft(ref LengthSpec lengthSpec)
+			public void Prepare(ref LengthSpec lengthSpec)
 			{
 				
 			}
-			public void ApplyLeftFlags(ref LengthSpec lengthSpec)
+			public void ApplyFixedSize(ref LengthSpec lengthSpec)
 			{
-				if(Start3.n3DD8!=End2.n3DD8)
+				if(Start3.Index!=End2.Index)
 				{
-					switch(End2.n34A2.n0AD5&TextOptions.n4E52)
+					switch(End2.Element.Flags&TextFlags.TypeMask)
 					{
-						case TextOptions.n4E4F:
+						case TextFlags.Space:
 							lengthSpec.Flags=3;
 							break;
-						case TextOptions.n4E51:
+						case TextFlags.Choice:
 							// float.MaxValue lets the length take any available space.
 							lengthSpec.ComputedLength=float.MaxValue;
 							break;
@@ -156,17 +157,17 @@ namespace Dalronia.Formatting.Layout
 					}
 				}
 			}
-			public void ApplyRightFlags(ref LengthSpec lengthSpec)
+			public void Finish(ref LengthSpec lengthSpec)
 			{
 				// A position of -2 is never used to index the character list.
-				if(Start3.n3DD8!=End2.n3DD8 && Start3.n3DD8!=-2)
+				if(Start3.Index!=End2.Index && Start3.Index!=-2)
 				{
-					switch(Start3.n354D.n34A3[Start3.n3DD8].n0AD5&TextOptions.n4E52)
+					switch(Start3.Buffer.Elements[Start3.Index].Flags&TextFlags.TypeMask)
 					{
-						case TextOptions.n4E4F:
+						case TextFlags.Space:
 							lengthSpec.Flags=3;
 							break;
-						case TextOptions.n4E51:
+						case TextFlags.Choice:
 							lengthSpec.ComputedLength=float.MaxValue;
 							break;
 						default:
@@ -175,7 +176,7 @@ namespace Dalronia.Formatting.Layout
 				}
 			}
 
-			public void SetWidth(double scale) {}
+			public void SetScaleHint(double scale) {}
 		}
 
 		/// <summary>
@@ -254,7 +255,7 @@ namespace Dalronia.Formatting.Layout
 						topWidth=topWidth/1.75;
 					}
 					topOffset=(fontSize*font.UnderlinePosition/font.UnitsPerEm);
-					topColor=style.TopColor??layout.Publisher.Dest.n4D69.n47BA;
+					topColor=style.TopColor??layout.Publisher.Source.State.FillColor;
 					if(style.TopFlexible)
 					{
 						// For a flexible top rule, one line spans the whole run here, and
@@ -271,7 +272,7 @@ namespace Dalronia.Formatting.Layout
 						rightWidth=rightStyle.InflateWidth(fontSize*font.UnderlineThickness/font.UnitsPerEm);
 					}
 					rightOffset=(fontSize*(font.XHeight)/(2.0*font.UnitsPerEm));
-					rightColor=style.RightColor??layout.Publisher.Dest.n4D69.n47BA;
+					rightColor=style.RightColor??layout.Publisher.Source.State.FillColor;
 					if(style.RightFlexible)
 					{
 						target.AddEndLine(left,left+(layout.Offsets.n8029.n35D3(layout.Edges.End)),baseline+rightOffset,rightStyle,rightWidth,rightColor,true);
@@ -286,7 +287,7 @@ namespace Dalronia.Formatting.Layout
 						bottomWidth=bottomStyle.InflateWidth(fontSize*font.UnderlineThickness/font.UnitsPerEm);
 					}
 					bottomOffset=(fontSize*(font.CapHeight)/(font.UnitsPerEm));
-					bottomColor=style.BottomColor??layout.Publisher.Dest.n4D69.n47BA;
+					bottomColor=style.BottomColor??layout.Publisher.Source.State.FillColor;
 					// When BottomHidden is true, the whole bottom line is drawn here; otherwise
 					// PaintSegment draws it in pieces.
 					if(style.BottomHidden)

@@ -5,6 +5,8 @@ using Dalronia.Formatting.Contents.Positions;
 namespace Dalronia.Formatting.Layout
 {
 	using Axes = Dalronia.SideHelper;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
 	/// <summary>
 	/// Стек-фрейм, содержит внутри себя несколько линий (FormatNode) - стек-трасс.
 	/// </summary>
@@ -795,6 +797,11 @@ namespace Dalronia.Formatting.Layout
 			this.After = after;
 			this.Extent = extent;
 		}
+
+		/// <summary>The nodes and the size under the names the box layout reads them by (Fork's twin reads the stage record's FromStage/ToStage there).</summary>
+		internal FormatNode First { get { return this.Before; } }
+		internal FormatNode Second { get { return this.After; } }
+		internal LengthSpec Spec { get { return this.Extent; } }
 
 		public override string ToString()
 		{

@@ -9,6 +9,8 @@ namespace Dalronia.Formatting.Layout.Nodes
 	using SideFlags = Dalronia.Alignment2;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+	using CollectionAction = Dalronia.Xml.Attributes.FillRule;
     internal class AttributeNode : LayoutBox, IAttributeEvaluator
     {
         public AttributeNode(LayoutBox other)
@@ -70,7 +72,7 @@ namespace Dalronia.Formatting.Layout.Nodes
             // Skips inline ancestors, non-container ancestors and ancestors whose content has no
             // source node, but always stops at a frame or a page. The cast assumes every ancestor
             // is an AttributeNode.
-            while (i != null && ((!i.Style.IsContainer || i.Style.Type == ContentKind.Inline || i.Content2.SourceNode == null) && (i.Style.Kind != ContentKind.Frame && i.Style.Kind != ContentKind.Page)))
+            while (i != null && ((!i.Style.IsContainer || i.Style.Type == Dalronia.Formatting.Layout.ContentKind.Inline || i.Content2.SourceNode == null) && (i.Style.Kind != Dalronia.Formatting.Layout.ContentKind.Frame && i.Style.Kind != Dalronia.Formatting.Layout.ContentKind.Page)))
             {
                 i = (AttributeNode)i.Parent;
             }
@@ -105,9 +107,9 @@ namespace Dalronia.Formatting.Layout.Nodes
                     case AttributeKind.Factor:
                         // Converts device pixels to points, so at a resolution of 96 the factor is
                         // 72 / 96 = 0.75.
-                        return 72d / this.Options.Configuration.Resolution;
+                        return 72d / this.Options.Configuration.PixelsPerInch;
 
-                    case AttributeKind.Length:
+                    case AttributeKind.Em:
                         return this.OwningContent.Length;
 
                     case AttributeKind.Percent:
@@ -137,7 +139,7 @@ namespace Dalronia.Formatting.Layout.Nodes
                     Alignment dx = this.Align;
                     if (dx != null)
                     {
-                        return dx.Source.Data.Value;
+                        return dx.Source.Data.Optimum;
                     }
                     break;
 
