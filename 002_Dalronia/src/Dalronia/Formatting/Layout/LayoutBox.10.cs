@@ -8,6 +8,7 @@ namespace Dalronia.Formatting.Layout {
 	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
 	using TableContentPosition = Dalronia.Formatting.Contents.Positions.Fo.TableContentPosition;
 	using Measure = Dalronia.SideHelper;
+	using RelativeAlign = Dalronia.Formatting.Contents.CellVerticalAlign;
  internal partial class LayoutBox:FormatNode.AreaBase {
   /// <summary>
   /// Lays out the row group from start to end: sizes every cell box, aligns baselines per row,
@@ -325,7 +326,7 @@ namespace Dalronia.Formatting.Layout {
       if(cell!=null) {
        // A row holding a cell whose after edge differs from the table's or is fixed cannot break
        // inside; its cells are only closed or carried over.
-       if(Edges.After!=cell.Item.Edges.After || !double.IsNaN(cell.Item.Constraints[Edges.After].Fixed)) {
+       if(Edges.After!=cell.Item.Edges.After || !double.IsNaN(cell.Item.Constraints[Edges.After].Value)) {
         fixedRow=true;
         break;
        }
@@ -351,7 +352,7 @@ namespace Dalronia.Formatting.Layout {
          pending[j].Width=pending[j].Offset+pending[j].Stream.MeasureBetween(0,1);
          pending[j].ColumnNumber=consumed;
         }
-        if(Edges.After!=pending[j].Stages.Item.Edges.After || !double.IsNaN(pending[j].Stages.Item.Constraints[Edges.After].Fixed)) {
+        if(Edges.After!=pending[j].Stages.Item.Edges.After || !double.IsNaN(pending[j].Stages.Item.Constraints[Edges.After].Value)) {
          if(pending[j].Stages.Row+pending[j].Stages.RowSpan-1 != i+top) {
           repeat=true;
           continue;

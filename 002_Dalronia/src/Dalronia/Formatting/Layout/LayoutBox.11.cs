@@ -838,7 +838,7 @@ namespace Dalronia.Formatting.Layout
                 else if (autoLayout ||
                          table.ColumnMode == TableContent.ColumnWidthMode.Shrinkable)
                 {
-                    DistributeColumnWidths(table, cells, values,
+                    DistributeWidth(table, cells, values,
                                                     width, definedValues,
                                                     fixedWidth,
                                                     noWidth, absolute,

@@ -14,6 +14,7 @@ namespace Dalronia.Formatting.Layout
 	using WidthMode = Dalronia.Formatting.FormatOption;
 	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
 	using GlyphMetrics = Dalronia.Fonts.GlyphLayout;
+	using Unicode = Dalronia.Text.Unicode;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         protected void DistributeWidth(TableContent table, List<TableContent.TableCell> cellParameterList,
@@ -48,7 +49,7 @@ namespace Dalronia.Formatting.Layout
                 // Cells with a width hint set column maxima. A hint can carry an absolute part
                 // (rowWidth), a percent part (rowExpWidth), or both; NaN marks the part that is
                 // absent.
-                if (IsExpenseWidth(item.Width, out rowWidth, out rowExpWidth))
+                if (TryGetLength(item.Width, out rowWidth, out rowExpWidth))
                 {
                     if (!double.IsNaN(rowWidth) && !double.IsNaN(rowExpWidth))
                     {
@@ -240,7 +241,7 @@ namespace Dalronia.Formatting.Layout
             {
                 TableContent.CellSlot slot = table.CellParametersArray[column];
                 double slotWidth, slotExpWidth;
-                if (slot != null && slot.ColSpan == 1 && IsExpenseWidth(slot.Width, out slotWidth, out slotExpWidth))
+                if (slot != null && slot.ColSpan == 1 && TryGetLength(slot.Width, out slotWidth, out slotExpWidth))
                 {
                     if (!double.IsNaN(slotWidth) && !double.IsNaN(slotExpWidth))
                     {
@@ -667,7 +668,7 @@ namespace Dalronia.Formatting.Layout
             bool leading, trailing;
             // Start and center alignment put the stretchable space after the run, end alignment
             // puts it before, and other alignments such as justify put it on both sides.
-            switch (Content2.Layout.Alignment)
+            switch (Content2.Layout.Variant)
             {
                 case TextAlignment2.Start2:
                 case TextAlignment2.Center2:
@@ -702,7 +703,7 @@ namespace Dalronia.Formatting.Layout
             TextSpan layout = TextLayout;
             if (layout == null)
             {
-                Bounds bounds = Content2.Layout.Bounds;
+                CharacterGroup bounds = Content2.Layout.Paint;
                 // The text layout is created once on demand and stored in TextLayout, so later
                 // calls reuse it.
                 TextLayout = layout = new TextSpan(2, 2, bounds);
@@ -745,7 +746,7 @@ namespace Dalronia.Formatting.Layout
                         // in LeadingBorder, and reused for every later space in this box.
                         if (element.Target == null)
                         {
-                            LeadingBorder = element.Target = CreateAlignedSpacing(ScratchValueC = element.Anchor.Size * element.Scale * element.Direction.Glyph.Width(element.Marker));
+                            LeadingBorder = element.Target = CreateAlignedSpacing(ScratchValueC = element.Anchor.FontSize * element.Scale * element.Direction.Glyph.Width(element.Marker));
                         }
                         element.Source = Sentinels.Combine(element.Parent, Sentinels.Combine(element.Target, element.Parent));
                     }
@@ -756,7 +757,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         element.Offset.Add(element.Parent, false);
                         element.Offset.Add(element.Target, false);
-                        element.Offset.Add(element.Anchor.Size * element.Anchor.LetterSpacing, element.Target.RightSide);
+                        element.Offset.Add(element.Anchor.FontSize * element.Anchor.LetterSpacing, element.Target.IsNegated);
                         element.Offset.Add(element.Parent, false);
                     }
                     else element.Offset.Add(element.Source, false);
@@ -766,7 +767,7 @@ namespace Dalronia.Formatting.Layout
                     // Non-space glyphs add a fixed advance, scaled font size times glyph width
                     // plus letter spacing, and accumulate into DefaultScratch as the current word
                     // width.
-                    double r = element.Anchor.Size * element.Scale * (element.Direction.Glyph.Width(element.Marker) + element.Anchor.LetterSpacing);
+                    double r = element.Anchor.FontSize * element.Scale * (element.Direction.Glyph.Width(element.Marker) + element.Anchor.LetterSpacing);
                     element.Offset.Add(element.Parent, false);
                     element.Offset.Add(r, false);
                     element.Offset.Add(element.Parent, false);
@@ -787,7 +788,7 @@ namespace Dalronia.Formatting.Layout
                     element.Padding.Add(element.Parent, false);
                     f = Publisher.Factory.Resources.Fonts.FindFont(Content2.Layout.FontDescriptor, 45, out y);
                     m = f.GetGlyphCell(f.Encoding.GetCodeByUnicode(45));
-                    element.Padding.Add(element.Anchor.Size * element.Scale * m.Width(element.Marker), false);
+                    element.Padding.Add(element.Anchor.FontSize * element.Scale * m.Width(element.Marker), false);
                     element.Padding.Add(element.Parent, false);
                     element.Padding.Close();
                 }
@@ -804,7 +805,7 @@ namespace Dalronia.Formatting.Layout
         {
             // A completed container stops printing. Its offset is rebuilt from Extent and Offset
             // before any other step.
-            if (element.Container.Status.IsComplete)
+            if (element.Container.Spec.Disabled)
                 return false;
 
             element.Container.Content = new MetricNode();
@@ -816,7 +817,7 @@ namespace Dalronia.Formatting.Layout
                 element.Container.Content.Add(element.Offset, false);
 
             // The offset is set even when the stream is not ready, so a later pass still sees it.
-            if (!element.Style.Stream.IsReady)
+            if (!element.Style.Solver.Locked)
                 return false;
 
             if (PrintTempOperator(element))

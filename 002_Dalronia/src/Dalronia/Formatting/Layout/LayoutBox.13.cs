@@ -417,7 +417,7 @@ namespace Dalronia.Formatting.Layout
                     break;
             }
             CellOffset position = Origin + Measure.FromSide(side, Offsets[Edges.Start]);
-            double width = Offsets.Content.GetSide(Edges.End);
+            double width = Offsets.content.GetSide(Edges.End);
             // Once the destination already holds text, the leading extent is added to the position
             // and width; before that, leading spaces are skipped instead, unless a space border is
             // set.
@@ -589,7 +589,7 @@ namespace Dalronia.Formatting.Layout
                 {
                     // Trailing spaces are reported only when the end margin is not empty;
                     // otherwise they are left out.
-                    if (!Offsets.Margins[Edges.End].Value.IsEmpty)
+                    if (!Offsets.Margins[Edges.End].Content.IsEmpty)
                     {
                         MetricNode.Data data = metrics[leading, false];
                         double length = data.GetLength(Scale);

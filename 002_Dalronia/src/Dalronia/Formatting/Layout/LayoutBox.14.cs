@@ -115,12 +115,12 @@ namespace Dalronia.Formatting.Layout
 			{
 				StringBuilder builder=new StringBuilder();
 				int pos=Start3.Index;
-				// Walks from Start3 to End2 through n35A4. If End2 is not reachable from Start3,
+				// Walks from Start3 to End2 through the line's runs. If End2 is not reachable from Start3,
 				// this loop never ends.
 				while(pos!=End2.Index)
 				{
-					pos=Start3.Buffer.Elements.Next(pos);
-					builder.Append((char)Start3.Buffer.Elements[pos].Character);
+					pos=Start3.Line.Runs.NextIndex(pos);
+					builder.Append((char)Start3.Line.Runs[pos].CharCode);
 				}
 				// Text longer than 20 characters is shortened to its first 8 and last 8 characters
 				// around "...".
@@ -143,12 +143,12 @@ namespace Dalronia.Formatting.Layout
 			{
 				if(Start3.Index!=End2.Index)
 				{
-					switch(End2.Element.Flags&TextFlags.TypeMask)
+					switch(End2.Line.Runs.Items[End2.Index].Flags&TextOptions.n4E52)
 					{
-						case TextFlags.Space:
+						case TextOptions.Space:
 							lengthSpec.Flags=3;
 							break;
-						case TextFlags.Choice:
+						case TextOptions.n4E51:
 							// float.MaxValue lets the length take any available space.
 							lengthSpec.ComputedLength=float.MaxValue;
 							break;
@@ -162,12 +162,12 @@ namespace Dalronia.Formatting.Layout
 				// A position of -2 is never used to index the character list.
 				if(Start3.Index!=End2.Index && Start3.Index!=-2)
 				{
-					switch(Start3.Buffer.Elements[Start3.Index].Flags&TextFlags.TypeMask)
+					switch(Start3.Line.Runs.Items[Start3.Index].Flags&TextOptions.n4E52)
 					{
-						case TextFlags.Space:
+						case TextOptions.Space:
 							lengthSpec.Flags=3;
 							break;
-						case TextFlags.Choice:
+						case TextOptions.n4E51:
 							lengthSpec.ComputedLength=float.MaxValue;
 							break;
 						default:
@@ -180,37 +180,37 @@ namespace Dalronia.Formatting.Layout
 		}
 
 		/// <summary>
-		/// Orders cells so that cells whose n778E is 1 come first (when n778E values are
-		/// non-negative), then by n61E8, then by Column+n778E. Example: x.n778E=1 and y.n778E=3
+		/// Orders cells so that cells whose ColumnSpan is 1 come first (when ColumnSpan values are
+		/// non-negative), then by Row, then by Column+ColumnSpan. Example: x.ColumnSpan=1 and y.ColumnSpan=3
 		/// returns -2, so x sorts first.
 		/// </summary>
 		private class SpanOrderComparer: IComparer<TableContent.TableCell>
 		{
 			public int Compare(TableContent.TableCell x, TableContent.TableCell y)
 			{
-				// The XOR is true only when exactly one of the two has n778E equal to 1; in that
+				// The XOR is true only when exactly one of the two has ColumnSpan equal to 1; in that
 				// case the plain difference decides the order.
-				if((x.n778E==1)^(y.n778E==1))
-					return x.n778E-y.n778E;
-				if(x.n61E8==y.n61E8)
-					return x.Column+x.n778E-y.Column-y.n778E;
+				if((x.ColumnSpan==1)^(y.ColumnSpan==1))
+					return x.ColumnSpan-y.ColumnSpan;
+				if(x.Row==y.Row)
+					return x.Column+x.ColumnSpan-y.Column-y.ColumnSpan;
 				else
-					return x.n61E8-y.n61E8;
+					return x.Row-y.Row;
 			}
 		}
 
 		/// <summary>
-		/// Orders cells by Column+n778E, the column just past the cell when n778E is its span, and
-		/// breaks ties by n61E8. Example: Column 2 with n778E 3 sorts at key 5.
+		/// Orders cells by Column+ColumnSpan, the column just past the cell when ColumnSpan is its span, and
+		/// breaks ties by Row. Example: Column 2 with ColumnSpan 3 sorts at key 5.
 		/// </summary>
 		private class EndPositionComparer: IComparer<TableContent.TableCell>
 		{
 			public int Compare(TableContent.TableCell x, TableContent.TableCell y)
 			{
-				if(x.Column+x.n778E==y.Column+y.n778E)
-					return x.n61E8-y.n61E8;
+				if(x.Column+x.ColumnSpan==y.Column+y.ColumnSpan)
+					return x.Row-y.Row;
 				else
-					return x.Column+x.n778E-y.Column-y.n778E;
+					return x.Column+x.ColumnSpan-y.Column-y.ColumnSpan;
 			}
 		}
 
@@ -226,14 +226,14 @@ namespace Dalronia.Formatting.Layout
 			}
 			public void Paint(TextLine line)
 			{
-				baseline=layout.Parent.Align.n7F99;
-				Dalronia.Fonts.Font font=layout.Content2.n7F75(line);
-				double fontSize=layout.Content2.n40F5;
+				baseline=layout.Parent.Align.Baseline;
+				Dalronia.Fonts.Font font=layout.Content2.FindFont(line);
+				double fontSize=layout.Content2.Length;
 				var block=layout.FindBlockParent();
 				target=block.GetData<BorderLines2>(DataKeys.n9B61,null);
 				// left is the distance along the start edge from this box to its block parent, so
 				// the x values passed to target are relative to the block.
-				left=block.Offsets[block.Edges.Start]+block.Origin[block.Edges.Start]-layout.Offsets.n8029[block.Edges.Start]-layout.Origin[block.Edges.Start];
+				left=block.Offsets[block.Edges.Start]+block.Origin[block.Edges.Start]-layout.Offsets.MarginBox[block.Edges.Start]-layout.Origin[block.Edges.Start];
 				// Each side's style, width, offset and colour are kept in fields because
 				// PaintSegment reads them later in the DistributeSpace callbacks. Paint must
 				// therefore set them before it calls DistributeSpace.
@@ -260,7 +260,7 @@ namespace Dalronia.Formatting.Layout
 					{
 						// For a flexible top rule, one line spans the whole run here, and
 						// PaintSegment skips the top side.
-						target.AddLine(left,left+(layout.Offsets.n8029.n35D3(layout.Edges.Start)),baseline+topOffset,topStyle,topWidth,topColor,true,baseline);
+						target.AddLine(left,left+(layout.Offsets.MarginBox.GetSize(layout.Edges.Start)),baseline+topOffset,topStyle,topWidth,topColor,true,baseline);
 					}
 				}
 				if(style.HasRight)
@@ -275,7 +275,7 @@ namespace Dalronia.Formatting.Layout
 					rightColor=style.RightColor??layout.Publisher.Source.State.FillColor;
 					if(style.RightFlexible)
 					{
-						target.AddEndLine(left,left+(layout.Offsets.n8029.n35D3(layout.Edges.End)),baseline+rightOffset,rightStyle,rightWidth,rightColor,true);
+						target.AddEndLine(left,left+(layout.Offsets.MarginBox.GetSize(layout.Edges.End)),baseline+rightOffset,rightStyle,rightWidth,rightColor,true);
 					}
 				}
 				if(style.HasBottom)
@@ -292,7 +292,7 @@ namespace Dalronia.Formatting.Layout
 					// PaintSegment draws it in pieces.
 					if(style.BottomHidden)
 					{
-						target.AddStartLine(left,left+(layout.Offsets.n8029.n35D3(layout.Edges.End)),baseline+bottomOffset,bottomStyle,bottomWidth,bottomColor,true);
+						target.AddStartLine(left,left+(layout.Offsets.MarginBox.GetSize(layout.Edges.End)),baseline+bottomOffset,bottomStyle,bottomWidth,bottomColor,true);
 					}
 				}
 				if(style.HasSharedEdge())

@@ -557,8 +557,8 @@ namespace Dalronia.Formatting.Layout
 								if ((ps = position as PositionInfo) != null)
 								{
 									List<LayoutBox.CursorSnapshot> sp;
-									if (!ps.Snapshots.TryGetValue(owner.Content2.Key, out sp))
-										ps.Snapshots.Add(owner.Content2.Key, sp = new List<LayoutBox.CursorSnapshot>());
+									if (!ps.Snapshots.TryGetValue(owner.Content2.Id, out sp))
+										ps.Snapshots.Add(owner.Content2.Id, sp = new List<LayoutBox.CursorSnapshot>());
 									sp.Add(new LayoutBox.CursorSnapshot() { Cursor = pos, Item = owner.Content2 });
 								}
 							}

@@ -146,7 +146,7 @@ namespace Dalronia.Formatting.Layout.Nodes
                 case CssAttributeKind.ParentSize:
                     // Relies on a parent always existing for ParentSize; its size is measured
                     // along this node's end edge.
-                    return this.Parent.Offsets.Box.GetSize(this.Edges.End);
+                    return this.Parent.Offsets.ContentBox.GetSize(this.Edges.End);
                 
                 case CssAttributeKind.Margin:
                 case CssAttributeKind.Padding:
@@ -154,7 +154,7 @@ namespace Dalronia.Formatting.Layout.Nodes
                     AttributeNode of = this.FindNearestBlock();
                     if (of != null)
                     {
-                        return of.Offsets.Box.GetSize(of.Edges.End);
+                        return of.Offsets.ContentBox.GetSize(of.Edges.End);
                     }
                     break;
 
@@ -167,7 +167,7 @@ namespace Dalronia.Formatting.Layout.Nodes
                     {
                         // Indents and positions measure the block along the side taken from the
                         // packed state, not along its end edge.
-                        return dm.Offsets.Box.GetSize((Side)sides);
+                        return dm.Offsets.ContentBox.GetSize((Side)sides);
                     }
                     break;
 
