@@ -154,10 +154,10 @@ namespace Dalronia.Formatting.Layout
 
                 copy.children = newGrid;
 
-                // Drops the rows that moved into the copy. RowOffset goes down with each removal
-                // so the loop bound, RowCount plus the offset captured at the start, still covers
-                // the original row range.
-                for (int removed = Cells.RowOffset, i = col; i < Cells.RowCount + removed; i++)
+                // Drops the rows that moved into the copy. RowOffset (the row count) goes down with
+                // each removal, so the loop bound is FirstRow plus the count captured at the start
+                // (the twin CellLayout.5 SplitRows loops to FirstRow + the captured RowCount).
+                for (int removed = Cells.RowOffset, i = col; i < Cells.FirstRow + removed; i++)
                 {
                     Cells.RemoveRow(i);
                     Cells.RowOffset--;
@@ -209,7 +209,7 @@ namespace Dalronia.Formatting.Layout
                 Cells.SplitRow(plan.RowCount, plan.Width);
                 int removed = Cells.RowOffset;
 
-                for (int i = col + 1; i < Cells.RowCount + removed; i++)
+                for (int i = col + 1; i < Cells.FirstRow + removed; i++)
                 {
                     Cells.RemoveRow(i);
                     Cells.RowOffset--;
