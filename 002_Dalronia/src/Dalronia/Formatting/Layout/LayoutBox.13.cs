@@ -25,7 +25,7 @@ namespace Dalronia.Formatting.Layout
 	using SplitPoint = Dalronia.Formatting.Layout.SplitRequest;
 	using Unicode = Dalronia.Text.Unicode;
 	using GlyphMetrics = Dalronia.Fonts.GlyphLayout;
-	using ContentFlow = Dalronia.Formatting.Contents.ContentItem;
+	using ContentFlow = Dalronia.Formatting.Contents.FlowDirection2;
 	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
 	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
     internal partial class LayoutBox : FormatNode.AreaBase
@@ -777,6 +777,19 @@ namespace Dalronia.Formatting.Layout
             public ContentFlow FlowKind;
             public List<LayoutBox> Stages;
             public double Limit = double.NaN;
+            // The floats FormatElement records on a frame's state (it creates the list and adds them) and the
+            // shift it records for them.
+            public List<LayoutBox> Floats;
+            public double FloatOffset;
+
+            // The members under the names the page layout reads them by (ContentLayoutBase.LayoutFlow and
+            // FormatElement, XslFoFormatter); their twin CellLayout.TableContext reads IsComplete/IsSuspended/Section/Page/Theme there.
+            public bool IsFinished { get { return IsOpen; } }
+            public bool IsBusy { get { return IsDirty; } }
+            public ContentGroups Section { get { return Alignment; } set { Alignment = value; } }
+            public ContentFlow Page { get { return FlowKind; } set { FlowKind = value; } }
+            public ArrangeContext ContextState { get { return Context; } }
+            public ContentSource Source { get { return Padding; } }
         }
 
         public class KeepOptions

@@ -100,6 +100,9 @@ namespace Dalronia.Formatting.Layout
 
 	
 			public MetricNode Extent;
+			/// <summary>The first and last cursor under the names the Word layout reads them by (CellLayout.TextSpan's Start/End).</summary>
+			public TextCursor Start { get { return Start3; } }
+			public TextCursor End { get { return End2; } }
 			
 			public object Clone() {
 				return new LayoutBox.CellStyle(Start3.Clone(),End2.Clone());
