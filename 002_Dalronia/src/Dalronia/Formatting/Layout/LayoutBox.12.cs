@@ -716,7 +716,7 @@ namespace Dalronia.Formatting.Layout
             Publisher.Source.SetFillColor(Dalronia.Drawing.Colors.Colors.Black);
         }
 
-        protected internal virtual double[] HeightByEffectiveRow()
+        protected internal virtual double[] GetColorComponents()
         {
             double[] array = new double[3];
             for (int i = 0; i < 3; i++) array[i] = 0;
