@@ -26,6 +26,7 @@ namespace Dalronia.Formatting.Layout
 	using Unicode = Dalronia.Text.Unicode;
 	using GlyphMetrics = Dalronia.Fonts.GlyphLayout;
 	using ContentFlow = Dalronia.Formatting.Contents.FlowDirection2;
+	using PageContext = Dalronia.Publisher.Layout.PropertyBinding;
 	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
 	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
     internal partial class LayoutBox : FormatNode.AreaBase
