@@ -786,7 +786,7 @@ namespace Dalronia.Formatting.Layout
                 {
                     element.Padding = new MetricNode();
                     element.Padding.Add(element.Parent, false);
-                    f = Publisher.Factory.Resources.Fonts.FindFont(Content2.Layout.FontDescriptor, 45, out y);
+                    f = Publisher.Factory.Resources.Resolver.ChooseFont(new FontSpec(Content2.Layout.FontDescriptor.Families, Content2.Layout.FontDescriptor.Weight, Content2.Layout.FontDescriptor.Style, Content2.Layout.FontDescriptor.Size, FontWidth.Normal, FontQuality.Normal, false), 45, out y);
                     m = f.GetGlyphCell(f.Encoding.GetCodeByUnicode(45));
                     element.Padding.Add(element.Anchor.FontSize * element.Scale * m.Width(element.Marker), false);
                     element.Padding.Add(element.Parent, false);

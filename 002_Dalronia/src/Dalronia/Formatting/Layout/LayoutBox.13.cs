@@ -141,7 +141,7 @@ namespace Dalronia.Formatting.Layout
                         double size;
                         // The font is chosen per character, so a label may mix fonts when the
                         // descriptor's font lacks a glyph.
-                        Font font = Options.Renderer.Factory.Resources.Fonts.FindFont(Content2.Layout.FontDescriptor, ch, out size);
+                        Font font = Options.Renderer.Factory.Resources.Resolver.ChooseFont(new FontSpec(Content2.Layout.FontDescriptor.Families, Content2.Layout.FontDescriptor.Weight, Content2.Layout.FontDescriptor.Style, Content2.Layout.FontDescriptor.Size, FontWidth.Normal, FontQuality.Normal, false), ch, out size);
                         run.Glyph = font.GetGlyphCell(font.Encoding.GetCodeByUnicode((int)ch));
                         run.Flags |= TextOptions.NoBreak;
                         enumerator.Line.Runs.Insert(from.end.Index, run);
