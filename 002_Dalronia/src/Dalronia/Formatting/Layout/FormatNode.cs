@@ -222,8 +222,8 @@ namespace Dalronia.Formatting.Layout
                 edges[Measure.n37AB(this.Parent.FlowSide)] &= before.n35FF;
                 if ((this.Parent != null) && (box != null))
                 {
-                    box.Flags[this.FlowSide] = edges[this.FlowSide] & box.Offsets.Margins[this.FlowSide].Content.IsNegated;
-                    box.Flags[Measure.n37AB(this.FlowSide)] = edges[Measure.n37AB(this.FlowSide)] & box.Offsets.Margins[Measure.n37AB(this.FlowSide)].Content.IsNegated;
+                    box.Flags[this.FlowSide] = edges[this.FlowSide] & box.Offsets.n77E3[this.FlowSide].n0B46.n3604;
+                    box.Flags[Measure.n37AB(this.FlowSide)] = edges[Measure.n37AB(this.FlowSide)] & box.Offsets.n77E3[Measure.n37AB(this.FlowSide)].n0B46.n3604;
                     box.ResolveSpans();
                 }
                 edges[Measure.n37AB(this.Parent.FlowSide)] &= n.n35FF;
