@@ -6,8 +6,9 @@ namespace Dalronia.Formatting.Layout
     using Dalronia.Formatting;
     using Dalronia.Formatting.Contents;
     using Dalronia.Xml.Attributes;
-    using StorageInfo = Dalronia.Formatting.Contents.Positions.ContentPosition;
+    using StorageInfo = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
     using NodeBase = Dalronia.Formatting.EdgeValues;
+    using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
 
     internal partial class LayoutBox : FormatNode.AreaBase
     {
@@ -125,8 +126,8 @@ namespace Dalronia.Formatting.Layout
             LayoutBox copy = Clone();
             copy.IsDeferred = false;
             IsReversed = false;
-            SplitPlan plan = (SplitPlan) request.Stage.Owner;
-            CellGrid grid = (CellGrid) children;
+            SplitPlan plan = (SplitPlan) request.Before.Owner;
+            TableLayoutState grid = (TableLayoutState) children;
             LayoutBox[] boxes = new LayoutBox[plan.Streams.Length];
 
             for (int i = 0; i < plan.Streams.Length; i++)
@@ -149,14 +150,14 @@ namespace Dalronia.Formatting.Layout
             if (plan.IsFloating)
             {
                 col = plan.RowCount + 1;
-                CellGrid newGrid = new CellGrid(grid, col);
+                TableLayoutState newGrid = new TableLayoutState(grid, col);
 
                 copy.children = newGrid;
 
-                // Drops the rows that moved into the copy. RowOffset goes down with each removal
-                // so the loop bound, RowCount plus the offset captured at the start, still covers
-                // the original row range.
-                for (int removed = Cells.RowOffset, i = col; i < Cells.RowCount + removed; i++)
+                // Drops the rows that moved into the copy. RowOffset (the row count) goes down with
+                // each removal, so the loop bound is FirstRow plus the count captured at the start
+                // (the twin CellLayout.5 SplitRows loops to FirstRow + the captured RowCount).
+                for (int removed = Cells.RowOffset, i = col; i < Cells.FirstRow + removed; i++)
                 {
                     Cells.RemoveRow(i);
                     Cells.RowOffset--;
@@ -186,7 +187,7 @@ namespace Dalronia.Formatting.Layout
             else
             {
                 col = plan.RowCount;
-                CellGrid newGrid = new CellGrid(grid, col) {IsContinuation = true};
+                TableLayoutState newGrid = new TableLayoutState(grid, col) {IsContinuation = true};
                 copy.children = newGrid;
 
                 for (int i = 0; i < plan.CellBoxes.Length; i++)
@@ -208,7 +209,7 @@ namespace Dalronia.Formatting.Layout
                 Cells.SplitRow(plan.RowCount, plan.Width);
                 int removed = Cells.RowOffset;
 
-                for (int i = col + 1; i < Cells.RowCount + removed; i++)
+                for (int i = col + 1; i < Cells.FirstRow + removed; i++)
                 {
                     Cells.RemoveRow(i);
                     Cells.RowOffset--;
@@ -837,7 +838,7 @@ namespace Dalronia.Formatting.Layout
                 else if (autoLayout ||
                          table.ColumnMode == TableContent.ColumnWidthMode.Shrinkable)
                 {
-                    DistributeColumnWidths(table, cells, values,
+                    DistributeWidth(table, cells, values,
                                                     width, definedValues,
                                                     fixedWidth,
                                                     noWidth, absolute,

@@ -12,6 +12,9 @@ namespace Dalronia.Formatting.Layout
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	using TextSpan = Dalronia.Text.TextSpan;
 	using WidthMode = Dalronia.Formatting.FormatOption;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
+	using GlyphMetrics = Dalronia.Fonts.GlyphLayout;
+	using Unicode = Dalronia.Text.Unicode;
     internal partial class LayoutBox : FormatNode.AreaBase
     {
         protected void DistributeWidth(TableContent table, List<TableContent.TableCell> cellParameterList,
@@ -46,7 +49,7 @@ namespace Dalronia.Formatting.Layout
                 // Cells with a width hint set column maxima. A hint can carry an absolute part
                 // (rowWidth), a percent part (rowExpWidth), or both; NaN marks the part that is
                 // absent.
-                if (IsExpenseWidth(item.Width, out rowWidth, out rowExpWidth))
+                if (TryGetLength(item.Width, out rowWidth, out rowExpWidth))
                 {
                     if (!double.IsNaN(rowWidth) && !double.IsNaN(rowExpWidth))
                     {
@@ -238,7 +241,7 @@ namespace Dalronia.Formatting.Layout
             {
                 TableContent.CellSlot slot = table.CellParametersArray[column];
                 double slotWidth, slotExpWidth;
-                if (slot != null && slot.ColSpan == 1 && IsExpenseWidth(slot.Width, out slotWidth, out slotExpWidth))
+                if (slot != null && slot.ColSpan == 1 && TryGetLength(slot.Width, out slotWidth, out slotExpWidth))
                 {
                     if (!double.IsNaN(slotWidth) && !double.IsNaN(slotExpWidth))
                     {
@@ -665,7 +668,7 @@ namespace Dalronia.Formatting.Layout
             bool leading, trailing;
             // Start and center alignment put the stretchable space after the run, end alignment
             // puts it before, and other alignments such as justify put it on both sides.
-            switch (Content2.Layout.Alignment)
+            switch (Content2.Layout.Variant)
             {
                 case TextAlignment2.Start2:
                 case TextAlignment2.Center2:
@@ -700,7 +703,7 @@ namespace Dalronia.Formatting.Layout
             TextSpan layout = TextLayout;
             if (layout == null)
             {
-                Bounds bounds = Content2.Layout.Bounds;
+                CharacterGroup bounds = Content2.Layout.Paint;
                 // The text layout is created once on demand and stored in TextLayout, so later
                 // calls reuse it.
                 TextLayout = layout = new TextSpan(2, 2, bounds);
@@ -710,10 +713,10 @@ namespace Dalronia.Formatting.Layout
 
         protected internal virtual void ApplyColorStyle()
         {
-            Publisher.Dest.SetColor(Dalronia.Drawing.Colors.Colors.Black);
+            Publisher.Source.SetFillColor(Dalronia.Drawing.Colors.Colors.Black);
         }
 
-        protected internal virtual double[] HeightByEffectiveRow()
+        protected internal virtual double[] GetColorComponents()
         {
             double[] array = new double[3];
             for (int i = 0; i < 3; i++) array[i] = 0;
@@ -743,7 +746,7 @@ namespace Dalronia.Formatting.Layout
                         // in LeadingBorder, and reused for every later space in this box.
                         if (element.Target == null)
                         {
-                            LeadingBorder = element.Target = CreateAlignedSpacing(ScratchValueC = element.Anchor.Size * element.Scale * element.Direction.Glyph.Width(element.Marker));
+                            LeadingBorder = element.Target = CreateAlignedSpacing(ScratchValueC = element.Anchor.FontSize * element.Scale * element.Direction.Glyph.Width(element.Marker));
                         }
                         element.Source = Sentinels.Combine(element.Parent, Sentinels.Combine(element.Target, element.Parent));
                     }
@@ -754,7 +757,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         element.Offset.Add(element.Parent, false);
                         element.Offset.Add(element.Target, false);
-                        element.Offset.Add(element.Anchor.Size * element.Anchor.LetterSpacing, element.Target.RightSide);
+                        element.Offset.Add(element.Anchor.FontSize * element.Anchor.LetterSpacing, element.Target.IsNegated);
                         element.Offset.Add(element.Parent, false);
                     }
                     else element.Offset.Add(element.Source, false);
@@ -764,7 +767,7 @@ namespace Dalronia.Formatting.Layout
                     // Non-space glyphs add a fixed advance, scaled font size times glyph width
                     // plus letter spacing, and accumulate into DefaultScratch as the current word
                     // width.
-                    double r = element.Anchor.Size * element.Scale * (element.Direction.Glyph.Width(element.Marker) + element.Anchor.LetterSpacing);
+                    double r = element.Anchor.FontSize * element.Scale * (element.Direction.Glyph.Width(element.Marker) + element.Anchor.LetterSpacing);
                     element.Offset.Add(element.Parent, false);
                     element.Offset.Add(r, false);
                     element.Offset.Add(element.Parent, false);
@@ -783,9 +786,9 @@ namespace Dalronia.Formatting.Layout
                 {
                     element.Padding = new MetricNode();
                     element.Padding.Add(element.Parent, false);
-                    f = Publisher.Target.Resources.ResourceConverter.TryGetFontByIndex(Content2.Layout.FontDescriptor, 45, out y);
-                    m = f.GetMetrics(f.Encoding.Encode(45));
-                    element.Padding.Add(element.Anchor.Size * element.Scale * m.Width(element.Marker), false);
+                    f = Publisher.Factory.Resources.Resolver.ChooseFont(new FontSpec(Content2.Layout.FontDescriptor.Families, Content2.Layout.FontDescriptor.Weight, Content2.Layout.FontDescriptor.Style, Content2.Layout.FontDescriptor.Size, FontWidth.Normal, FontQuality.Normal, false), 45, out y);
+                    m = f.GetGlyphCell(f.Encoding.GetCodeByUnicode(45));
+                    element.Padding.Add(element.Anchor.FontSize * element.Scale * m.Width(element.Marker), false);
                     element.Padding.Add(element.Parent, false);
                     element.Padding.Close();
                 }
@@ -802,19 +805,19 @@ namespace Dalronia.Formatting.Layout
         {
             // A completed container stops printing. Its offset is rebuilt from Extent and Offset
             // before any other step.
-            if (element.Container.Status.IsComplete)
+            if (element.Container.Spec.Disabled)
                 return false;
 
-            element.Container.Offset = new MetricNode();
+            element.Container.Content = new MetricNode();
 
             if (element.Extent != null)
-                element.Container.Offset.Add(element.Extent, false);
+                element.Container.Content.Add(element.Extent, false);
 
             if (element.Offset != null)
-                element.Container.Offset.Add(element.Offset, false);
+                element.Container.Content.Add(element.Offset, false);
 
             // The offset is set even when the stream is not ready, so a later pass still sees it.
-            if (!element.Style.Stream.IsReady)
+            if (!element.Style.Solver.Locked)
                 return false;
 
             if (PrintTempOperator(element))
@@ -839,7 +842,7 @@ namespace Dalronia.Formatting.Layout
                 return false;
 
             Unicode.HyphenateRun(new TextRange(element.Label ?? element.Origin, element.Anchor), GetTextLayout(), Content2.Context.lineBreaker,
-                                 Publisher.Target, Content2.Layout);
+                                 Publisher.Factory, Content2.Layout);
 
             element.Anchor.SetPosition(element.Label ?? element.Origin);
             element.Offset = null;

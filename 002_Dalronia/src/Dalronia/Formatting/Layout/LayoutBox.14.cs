@@ -15,6 +15,7 @@ namespace Dalronia.Formatting.Layout
 	using ArrangeContext = Dalronia.Formatting.ContextState;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
 	internal partial class LayoutBox: FormatNode.AreaBase
 	{
 		public enum Alignment2: int 
@@ -99,6 +100,9 @@ namespace Dalronia.Formatting.Layout
 
 	
 			public MetricNode Extent;
+			/// <summary>The first and last cursor under the names the Word layout reads them by (CellLayout.TextSpan's Start/End).</summary>
+			public TextCursor Start { get { return Start3; } }
+			public TextCursor End { get { return End2; } }
 			
 			public object Clone() {
 				return new LayoutBox.CellStyle(Start3.Clone(),End2.Clone());
@@ -113,13 +117,13 @@ namespace Dalronia.Formatting.Layout
 			public override string ToString()
 			{
 				StringBuilder builder=new StringBuilder();
-				int pos=Start3.n3DD8;
-				// Walks from Start3 to End2 through n35A4. If End2 is not reachable from Start3,
+				int pos=Start3.Index;
+				// Walks from Start3 to End2 through the line's runs. If End2 is not reachable from Start3,
 				// this loop never ends.
-				while(pos!=End2.n3DD8)
+				while(pos!=End2.Index)
 				{
-					pos=Start3.n354D.n34A3.n35A4(pos);
-					builder.Append((char)Start3.n354D.n34A3[pos].n2108);
+					pos=Start3.Line.Runs.NextIndex(pos);
+					builder.Append((char)Start3.Line.Runs[pos].CharCode);
 				}
 				// Text longer than 20 characters is shortened to its first 8 and last 8 characters
 				// around "...".
@@ -129,22 +133,22 @@ namespace Dalronia.Formatting.Layout
 					return builder.ToString();
 			}
 			
-			public MetricNode Measure(Side side, bool isStart)
+			public MetricNode GetExtent(Side side, bool isStart)
 			{
 				return MetricNode.Empty;
             }
 
-			public void ResolveLeft(ref LengthSpec lengthSpec)
+			public void Prepare(ref LengthSpec lengthSpec)
 			{
 				
 			}
-			public void ApplyLeftFlags(ref LengthSpec lengthSpec)
+			public void ApplyFixedSize(ref LengthSpec lengthSpec)
 			{
-				if(Start3.n3DD8!=End2.n3DD8)
+				if(Start3.Index!=End2.Index)
 				{
-					switch(End2.n34A2.n0AD5&TextOptions.n4E52)
+					switch(End2.Line.Runs.Items[End2.Index].Flags&TextOptions.n4E52)
 					{
-						case TextOptions.n4E4F:
+						case TextOptions.Space:
 							lengthSpec.Flags=3;
 							break;
 						case TextOptions.n4E51:
@@ -156,14 +160,14 @@ namespace Dalronia.Formatting.Layout
 					}
 				}
 			}
-			public void ApplyRightFlags(ref LengthSpec lengthSpec)
+			public void Finish(ref LengthSpec lengthSpec)
 			{
 				// A position of -2 is never used to index the character list.
-				if(Start3.n3DD8!=End2.n3DD8 && Start3.n3DD8!=-2)
+				if(Start3.Index!=End2.Index && Start3.Index!=-2)
 				{
-					switch(Start3.n354D.n34A3[Start3.n3DD8].n0AD5&TextOptions.n4E52)
+					switch(Start3.Line.Runs.Items[Start3.Index].Flags&TextOptions.n4E52)
 					{
-						case TextOptions.n4E4F:
+						case TextOptions.Space:
 							lengthSpec.Flags=3;
 							break;
 						case TextOptions.n4E51:
@@ -175,41 +179,41 @@ namespace Dalronia.Formatting.Layout
 				}
 			}
 
-			public void SetWidth(double scale) {}
+			public void SetScaleHint(double scale) {}
 		}
 
 		/// <summary>
-		/// Orders cells so that cells whose n778E is 1 come first (when n778E values are
-		/// non-negative), then by n61E8, then by Column+n778E. Example: x.n778E=1 and y.n778E=3
+		/// Orders cells so that cells whose ColumnSpan is 1 come first (when ColumnSpan values are
+		/// non-negative), then by Row, then by Column+ColumnSpan. Example: x.ColumnSpan=1 and y.ColumnSpan=3
 		/// returns -2, so x sorts first.
 		/// </summary>
 		private class SpanOrderComparer: IComparer<TableContent.TableCell>
 		{
 			public int Compare(TableContent.TableCell x, TableContent.TableCell y)
 			{
-				// The XOR is true only when exactly one of the two has n778E equal to 1; in that
+				// The XOR is true only when exactly one of the two has ColumnSpan equal to 1; in that
 				// case the plain difference decides the order.
-				if((x.n778E==1)^(y.n778E==1))
-					return x.n778E-y.n778E;
-				if(x.n61E8==y.n61E8)
-					return x.Column+x.n778E-y.Column-y.n778E;
+				if((x.ColumnSpan==1)^(y.ColumnSpan==1))
+					return x.ColumnSpan-y.ColumnSpan;
+				if(x.Row==y.Row)
+					return x.Column+x.ColumnSpan-y.Column-y.ColumnSpan;
 				else
-					return x.n61E8-y.n61E8;
+					return x.Row-y.Row;
 			}
 		}
 
 		/// <summary>
-		/// Orders cells by Column+n778E, the column just past the cell when n778E is its span, and
-		/// breaks ties by n61E8. Example: Column 2 with n778E 3 sorts at key 5.
+		/// Orders cells by Column+ColumnSpan, the column just past the cell when ColumnSpan is its span, and
+		/// breaks ties by Row. Example: Column 2 with ColumnSpan 3 sorts at key 5.
 		/// </summary>
 		private class EndPositionComparer: IComparer<TableContent.TableCell>
 		{
 			public int Compare(TableContent.TableCell x, TableContent.TableCell y)
 			{
-				if(x.Column+x.n778E==y.Column+y.n778E)
-					return x.n61E8-y.n61E8;
+				if(x.Column+x.ColumnSpan==y.Column+y.ColumnSpan)
+					return x.Row-y.Row;
 				else
-					return x.Column+x.n778E-y.Column-y.n778E;
+					return x.Column+x.ColumnSpan-y.Column-y.ColumnSpan;
 			}
 		}
 
@@ -225,14 +229,14 @@ namespace Dalronia.Formatting.Layout
 			}
 			public void Paint(TextLine line)
 			{
-				baseline=layout.Parent.Align.n7F99;
-				Dalronia.Fonts.Font font=layout.Content2.n7F75(line);
-				double fontSize=layout.Content2.n40F5;
+				baseline=layout.Parent.Align.Baseline;
+				Dalronia.Fonts.Font font=layout.Content2.FindFont(line);
+				double fontSize=layout.Content2.Length;
 				var block=layout.FindBlockParent();
 				target=block.GetData<BorderLines2>(DataKeys.n9B61,null);
 				// left is the distance along the start edge from this box to its block parent, so
 				// the x values passed to target are relative to the block.
-				left=block.Offsets[block.Edges.Start]+block.Origin[block.Edges.Start]-layout.Offsets.n8029[block.Edges.Start]-layout.Origin[block.Edges.Start];
+				left=block.Offsets[block.Edges.Start]+block.Origin[block.Edges.Start]-layout.Offsets.MarginBox[block.Edges.Start]-layout.Origin[block.Edges.Start];
 				// Each side's style, width, offset and colour are kept in fields because
 				// PaintSegment reads them later in the DistributeSpace callbacks. Paint must
 				// therefore set them before it calls DistributeSpace.
@@ -254,12 +258,12 @@ namespace Dalronia.Formatting.Layout
 						topWidth=topWidth/1.75;
 					}
 					topOffset=(fontSize*font.UnderlinePosition/font.UnitsPerEm);
-					topColor=style.TopColor??layout.Publisher.Dest.n4D69.n47BA;
+					topColor=style.TopColor??layout.Publisher.Source.State.FillColor;
 					if(style.TopFlexible)
 					{
 						// For a flexible top rule, one line spans the whole run here, and
 						// PaintSegment skips the top side.
-						target.AddLine(left,left+(layout.Offsets.n8029.n35D3(layout.Edges.Start)),baseline+topOffset,topStyle,topWidth,topColor,true,baseline);
+						target.AddLine(left,left+(layout.Offsets.MarginBox.GetSize(layout.Edges.Start)),baseline+topOffset,topStyle,topWidth,topColor,true,baseline);
 					}
 				}
 				if(style.HasRight)
@@ -271,10 +275,10 @@ namespace Dalronia.Formatting.Layout
 						rightWidth=rightStyle.InflateWidth(fontSize*font.UnderlineThickness/font.UnitsPerEm);
 					}
 					rightOffset=(fontSize*(font.XHeight)/(2.0*font.UnitsPerEm));
-					rightColor=style.RightColor??layout.Publisher.Dest.n4D69.n47BA;
+					rightColor=style.RightColor??layout.Publisher.Source.State.FillColor;
 					if(style.RightFlexible)
 					{
-						target.AddEndLine(left,left+(layout.Offsets.n8029.n35D3(layout.Edges.End)),baseline+rightOffset,rightStyle,rightWidth,rightColor,true);
+						target.AddEndLine(left,left+(layout.Offsets.MarginBox.GetSize(layout.Edges.End)),baseline+rightOffset,rightStyle,rightWidth,rightColor,true);
 					}
 				}
 				if(style.HasBottom)
@@ -286,12 +290,12 @@ namespace Dalronia.Formatting.Layout
 						bottomWidth=bottomStyle.InflateWidth(fontSize*font.UnderlineThickness/font.UnitsPerEm);
 					}
 					bottomOffset=(fontSize*(font.CapHeight)/(font.UnitsPerEm));
-					bottomColor=style.BottomColor??layout.Publisher.Dest.n4D69.n47BA;
+					bottomColor=style.BottomColor??layout.Publisher.Source.State.FillColor;
 					// When BottomHidden is true, the whole bottom line is drawn here; otherwise
 					// PaintSegment draws it in pieces.
 					if(style.BottomHidden)
 					{
-						target.AddStartLine(left,left+(layout.Offsets.n8029.n35D3(layout.Edges.End)),baseline+bottomOffset,bottomStyle,bottomWidth,bottomColor,true);
+						target.AddStartLine(left,left+(layout.Offsets.MarginBox.GetSize(layout.Edges.End)),baseline+bottomOffset,bottomStyle,bottomWidth,bottomColor,true);
 					}
 				}
 				if(style.HasSharedEdge())

@@ -5,6 +5,8 @@ using Dalronia.Formatting.Contents.Positions;
 namespace Dalronia.Formatting.Layout
 {
 	using Axes = Dalronia.SideHelper;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
 	/// <summary>
 	/// Стек-фрейм, содержит внутри себя несколько линий (FormatNode) - стек-трасс.
 	/// </summary>
@@ -555,8 +557,8 @@ namespace Dalronia.Formatting.Layout
 								if ((ps = position as PositionInfo) != null)
 								{
 									List<LayoutBox.CursorSnapshot> sp;
-									if (!ps.Snapshots.TryGetValue(owner.Content2.Key, out sp))
-										ps.Snapshots.Add(owner.Content2.Key, sp = new List<LayoutBox.CursorSnapshot>());
+									if (!ps.Snapshots.TryGetValue(owner.Content2.Id, out sp))
+										ps.Snapshots.Add(owner.Content2.Id, sp = new List<LayoutBox.CursorSnapshot>());
 									sp.Add(new LayoutBox.CursorSnapshot() { Cursor = pos, Item = owner.Content2 });
 								}
 							}
@@ -795,6 +797,11 @@ namespace Dalronia.Formatting.Layout
 			this.After = after;
 			this.Extent = extent;
 		}
+
+		/// <summary>The nodes and the size under the names the box layout reads them by (Fork's twin reads the stage record's FromStage/ToStage there).</summary>
+		internal FormatNode First { get { return this.Before; } }
+		internal FormatNode Second { get { return this.After; } }
+		internal LengthSpec Spec { get { return this.Extent; } }
 
 		public override string ToString()
 		{

@@ -9,6 +9,8 @@ namespace Dalronia.Formatting.Layout.Nodes
 	using SideFlags = Dalronia.Alignment2;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
+	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+	using CollectionAction = Dalronia.Xml.Attributes.FillRule;
     internal class AttributeNode : LayoutBox, IAttributeEvaluator
     {
         public AttributeNode(LayoutBox other)
@@ -70,7 +72,7 @@ namespace Dalronia.Formatting.Layout.Nodes
             // Skips inline ancestors, non-container ancestors and ancestors whose content has no
             // source node, but always stops at a frame or a page. The cast assumes every ancestor
             // is an AttributeNode.
-            while (i != null && ((!i.Style.IsContainer || i.Style.Type == ContentKind.Inline || i.Content2.SourceNode == null) && (i.Style.Kind != ContentKind.Frame && i.Style.Kind != ContentKind.Page)))
+            while (i != null && ((!i.Style.IsContainer || i.Style.Type == Dalronia.Formatting.Layout.ContentKind.Inline || i.Content2.SourceNode == null) && (i.Style.Kind != Dalronia.Formatting.Layout.ContentKind.Frame && i.Style.Kind != Dalronia.Formatting.Layout.ContentKind.Page)))
             {
                 i = (AttributeNode)i.Parent;
             }
@@ -105,9 +107,9 @@ namespace Dalronia.Formatting.Layout.Nodes
                     case AttributeKind.Factor:
                         // Converts device pixels to points, so at a resolution of 96 the factor is
                         // 72 / 96 = 0.75.
-                        return 72d / this.Options.Configuration.Resolution;
+                        return 72d / this.Options.Configuration.PixelsPerInch;
 
-                    case AttributeKind.Length:
+                    case AttributeKind.Em:
                         return this.OwningContent.Length;
 
                     case AttributeKind.Percent:
@@ -137,14 +139,14 @@ namespace Dalronia.Formatting.Layout.Nodes
                     Alignment dx = this.Align;
                     if (dx != null)
                     {
-                        return dx.Source.Data.Value;
+                        return dx.Source.Data.Optimum;
                     }
                     break;
 
                 case CssAttributeKind.ParentSize:
                     // Relies on a parent always existing for ParentSize; its size is measured
                     // along this node's end edge.
-                    return this.Parent.Offsets.Box.GetSize(this.Edges.End);
+                    return this.Parent.Offsets.ContentBox.GetSize(this.Edges.End);
                 
                 case CssAttributeKind.Margin:
                 case CssAttributeKind.Padding:
@@ -152,7 +154,7 @@ namespace Dalronia.Formatting.Layout.Nodes
                     AttributeNode of = this.FindNearestBlock();
                     if (of != null)
                     {
-                        return of.Offsets.Box.GetSize(of.Edges.End);
+                        return of.Offsets.ContentBox.GetSize(of.Edges.End);
                     }
                     break;
 
@@ -165,7 +167,7 @@ namespace Dalronia.Formatting.Layout.Nodes
                     {
                         // Indents and positions measure the block along the side taken from the
                         // packed state, not along its end edge.
-                        return dm.Offsets.Box.GetSize((Side)sides);
+                        return dm.Offsets.ContentBox.GetSize((Side)sides);
                     }
                     break;
 
