@@ -11,6 +11,7 @@ using System.Xml;
 namespace Dalronia.Formatting.Contents.Fo
 {
 	using ContentKind = Dalronia.Formatting.Layout.ContentKind;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;

@@ -21,6 +21,8 @@ namespace Dalronia.Formatting.Contents
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	using HyphenationWork = Dalronia.Text.Unicode.HyphenationWork;
 	using Resource = Dalronia.IO.Resource;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
 	/// <summary>
 	/// The source of areas for formatting contents.
 	/// </summary>

@@ -11,7 +11,7 @@ namespace Dalronia.Formatting.Contents.Positions
     /// <summary>
     /// Position inside a node without children. It has just two states, before and after the node.
     /// </summary>
-    internal class LeafContentPosition : ContentPosition
+    internal class LeafContentPosition : Fo.ContentPosition
     {
         private bool atEnd;
         public LeafContentPosition(ContentElement element)
@@ -22,7 +22,7 @@ namespace Dalronia.Formatting.Contents.Positions
         /// True only when this position is before the other one, where a null or non-leaf other
         /// counts as "end". Comparing leaves of different elements throws.
         /// </summary>
-        public override bool IsBefore(ContentPosition other)
+        public override bool HasContentAhead(Fo.ContentPosition other)
         {
             var leaf = other as LeafContentPosition;
             if (leaf != null && !object.ReferenceEquals(leaf.Element, Element))
@@ -31,21 +31,21 @@ namespace Dalronia.Formatting.Contents.Positions
             }
             return !atEnd && (leaf == null || leaf.atEnd);
         }
-        public override bool IsComplete
+        public override bool IsAtEnd
         {
             get
             {
                 return atEnd;
             }
         }
-        public override bool IsFinished
+        public override bool IsAtStart
         {
             get
             {
                 return atEnd;
             }
         }
-        public override void AssignFrom(ContentPosition position)
+        public override void MoveTo(Fo.ContentPosition position)
         {
             // A null position means "at end".
             if (position == null)
@@ -62,18 +62,18 @@ namespace Dalronia.Formatting.Contents.Positions
                 atEnd = leaf.atEnd;
             }
         }
-        public override ContentPosition Next(ContentPosition other, out ContentPosition child, ContextState state)
+        public override Fo.ContentPosition Next(Fo.ContentPosition other, out Fo.ContentPosition child, ContextState state)
         {
             throw new InvalidOperationException("Leaf elements can not iterate children.");
         }
-        public override ContentPosition Clone()
+        public override Fo.ContentPosition Clone()
         {
             return new LeafContentPosition(Element)
             {
                 atEnd = atEnd,
             };
         }
-        public override void SkipChildren(ContentPosition other)
+        public override void InsertBefore(Fo.ContentPosition other)
         {
             throw new InvalidOperationException("Leaf elements can not skip chilren.");
         }
@@ -115,7 +115,7 @@ namespace Dalronia.Formatting.Contents.Positions
                 this.Children = EmptyChildren;
             }
         }
-        public override ContentPosition Clone()
+        public override Fo.ContentPosition Clone()
         {
             return new LineContentPosition(this);
         }

@@ -6,10 +6,11 @@ using Dalronia.Text;
 namespace Dalronia.Formatting.Contents.Positions
 {
 	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+	using LayoutState = Dalronia.Formatting.ContextState;
 	using BufferAttribute = Dalronia.n35D0.TrackedAttribute;
 	using IncludeAttribute = Dalronia.n35D0.UntrackedAttribute;
     [SuppressMessage("ReSharper", "MemberCanBePrivate.Global")]
-    internal class TextContentPosition: ContentPosition
+    internal class TextContentPosition: Fo.ContentPosition
     {
         [BufferAttribute]
         internal readonly TextCursor start;
@@ -45,12 +46,12 @@ namespace Dalronia.Formatting.Contents.Positions
             }
         }
 
-        public override void InsertBefore(ContentPosition other)
+        public override void InsertBefore(Fo.ContentPosition other)
         {
             throw new InvalidOperationException();
         }
 
-        public override void MoveTo(ContentPosition target = null)
+        public override void MoveTo(Fo.ContentPosition target = null)
         {
             // A target must be another text position. Its cursor is copied, not shared.
             if (target != null)
@@ -59,19 +60,19 @@ namespace Dalronia.Formatting.Contents.Positions
                 cursor.MoveTo(end);
         }
 
-        public override ContentPosition Clone()
+        public override Fo.ContentPosition Clone()
         {
             // Passing the live cursor as current gives the clone the same progress.
             return new TextContentPosition(Element, start, end, cursor);
         }
 
-        public override bool HasContentAhead(ContentPosition other)
+        public override bool HasContentAhead(Fo.ContentPosition other)
         {
             // Ignores other: any text left before the end counts as content ahead.
             return !IsAtEnd;
         }
 
-        public override ContentPosition Next(ContentPosition other, out ContentPosition next, LayoutState context)
+        public override Fo.ContentPosition Next(Fo.ContentPosition other, out Fo.ContentPosition next, LayoutState context)
         {
             throw new InvalidOperationException();
         }

@@ -10,6 +10,7 @@ namespace Dalronia.Formatting.Contents
 	/// </summary>
 	internal class ContentGroups
 	{
+		private readonly ContentLayoutBase owner;
 		private readonly Fo.ContentElement element;
 		private readonly ReferenceList<ContentPage.Reference> pageMasters;
 		private readonly TagMap<Tag, Fo.ContentElement> flows = new TagMap<Tag, Fo.ContentElement>();
@@ -23,6 +24,7 @@ namespace Dalronia.Formatting.Contents
 
 		public ContentGroups(ContentLayoutBase owner, Fo.ContentElement element, ReferenceList<ContentPage.Reference> pageMasters)
 		{
+			this.owner = owner;
 			this.element = element;
 			this.pageMasters = pageMasters;
 		}
@@ -77,6 +79,14 @@ namespace Dalronia.Formatting.Contents
 		public TagMap<Tag, Fo.ContentElement> Groups
 		{
 			get { return flows; }
+		}
+
+		/// <summary>
+		/// A cursor at the start of each of the sequence's flows.
+		/// </summary>
+		public Positions.PositionCursor GetCursor()
+		{
+			return new Positions.PositionCursor(this, owner);
 		}
 
 		public void AddFlow(Fo.ContentElement flow, Tag flowName)

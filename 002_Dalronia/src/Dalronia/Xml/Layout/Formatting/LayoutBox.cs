@@ -19,6 +19,8 @@ namespace Dalronia.Xml.Layout.Formatting
 	using TextSpan = Dalronia.Text.TextSpan;
 	using Measurement = Dalronia.Publisher.Rendering.LayerKey;
 	using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
 	using System.Collections.Generic;
 	using Dalronia;
 	using Dalronia.Collections;

@@ -49,6 +49,8 @@ namespace Dalronia.Xml.Layout.Formatting
 	using FontFamilyList = Dalronia.Fonts.FontStack;
 	using BreakOverride = Dalronia.Text.Unicode.BreakOverride;
 	using Alignment2 = Dalronia.Formatting.Contents.ContentLayout;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
     internal partial class XslFoFormatter : ContentLayoutBase
     {
         private const int LengthType = -1;
