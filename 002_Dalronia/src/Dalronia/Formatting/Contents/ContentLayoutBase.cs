@@ -20,13 +20,13 @@ namespace Dalronia.Formatting.Contents
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	using HyphenationWork = Dalronia.Text.Unicode.HyphenationWork;
-	using Resource = Dalronia.IO.Resource;
+	using Resource = Dalronia.IO.DataSource;
 	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
 	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
 	/// <summary>
 	/// The source of areas for formatting contents.
 	/// </summary>
-	internal abstract partial class ContentLayoutBase : Publisher.Paging.PageSet
+	internal abstract partial class ContentLayoutBase : Publisher.Layout.PageBuilder
 	{
 #region .Internal Classes.................................................................................................
 
@@ -57,7 +57,7 @@ namespace Dalronia.Formatting.Contents
 #region .Fields...........................................................................................................
 
 		[Buffer] 
-		protected internal readonly Publisher.Rendering.IRenderContext Renderer;
+		protected internal readonly Publisher.Rendering.IProcessingContext Renderer;
 
 		protected BoundingBox Context;
 
@@ -116,6 +116,14 @@ namespace Dalronia.Formatting.Contents
 
 		protected Dalronia.Formatting.Layout.LayoutBox resolvedBox;
 
+		/// <summary>
+		/// The laid-out pages (the builder's Blocks) under the name the page loop gives them.
+		/// </summary>
+		public System.Collections.Generic.List<Publisher.Layout.PropertyBinding> Pages
+		{
+			get { return Blocks; }
+		}
+
 #endregion
 
 #region .Abstract Members..................................................................................................
@@ -148,14 +156,14 @@ namespace Dalronia.Formatting.Contents
 		/// <summary>
 		/// hasDestination is fixed at construction from whether the render target has an owner.
 		/// </summary>
-		protected ContentLayoutBase(Resource source, Publisher.Rendering.IRenderContext Renderer, BoundingBox Context, Publisher.DocumentPublisher Options) : base(source)
+		protected ContentLayoutBase(Resource source, Publisher.Rendering.IProcessingContext Renderer, BoundingBox Context, Publisher.DocumentPublisher Options) : base(source)
 		{
 			this.Renderer = Renderer;
 			this.Context = Context;
 			this.Options = Options;
 
-			hasDestination = (Renderer.Target.Owner != null);
-			Configuration = Renderer.Target.Configuration[Dalronia.Configuration.PageSetting.Spacing] as Dalronia.Publisher.Configuration.GeneralInputOptions;
+			hasDestination = (Renderer.Factory.Resolver != null);
+			Configuration = Renderer.Factory.Configuration[Dalronia.Configuration.PageSetting.Spacing] as Dalronia.Publisher.Configuration.GeneralInputOptions;
 		}
 
 #endregion
@@ -209,12 +217,12 @@ namespace Dalronia.Formatting.Contents
 		    return new PositionInfo(element, section, (System.Collections.Generic.List<Fo.ContentElement>) element.Children3, IsStaticContent(element));
 		}
 
-		public virtual void BeginRender(Publisher.Rendering.Document2 document, Publisher.Rendering.Collections.StyleCollection styles)
+		public virtual void BeginRender(Publisher.Rendering.PublishingContext document, Publisher.Rendering.Collections.StyleCollection styles)
 		{
 			OnBeginRender(document, styles);
 		}
 
-		protected virtual void OnBeginRender(Publisher.Rendering.Document2 document, Publisher.Rendering.Collections.StyleCollection styles)
+		protected virtual void OnBeginRender(Publisher.Rendering.PublishingContext document, Publisher.Rendering.Collections.StyleCollection styles)
 		{
 		}
 
@@ -785,7 +793,7 @@ namespace Dalronia.Formatting.Contents
 					switch (page.State)
 					{
 						case ContentFit.Resolved:
-							Renderer.EndItem((int) page.ItemId, page);
+							Renderer.Restore((int) page.ItemId, page);
 							printed = true;
 							PrintPage(page);
 							break;
@@ -979,7 +987,7 @@ namespace Dalronia.Formatting.Contents
 
 			if (!IsPreliminary)
 			{
-				page.ItemId = Renderer.BeginItem(page.BBox, page);
+				page.ItemId = Renderer.Open(page.BBox, page);
 			}
 
 			// After the first page has gone to resolving, every later page is treated as Deferred,
@@ -1028,13 +1036,13 @@ namespace Dalronia.Formatting.Contents
 			{
 				// The box is processed only when there is a destination. The render item is always
 				// skipped and the page is completed.
-				if (Renderer.Dest != null)
+				if (Renderer.Source != null)
 				{
 					page.Box.Process(new CellOffset(0, 0), Dimension.Default);
 					page.State = ContentFit.Printed;
 				}
 
-				Renderer.SkipItem((int) page.ItemId);
+				Renderer.Close((int) page.ItemId);
 				page.Complete();
 				page.Release();
 			}

@@ -39,7 +39,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using Border2 = Dalronia.Xml.Styles.Style;
 	using Geometry = Dalronia.TextData;
-	using Document2 = Dalronia.Publisher.Rendering.Document2;
+	using Document2 = Dalronia.Publisher.Rendering.PublishingContext;
 	using ContentKind = Dalronia.Formatting.Layout.ContentKind;
 	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
 	using PageInstance = Dalronia.Formatting.Contents.FlowDirection2;
@@ -80,8 +80,8 @@ namespace Dalronia.Xml.Layout.Formatting
         internal Dictionary<int, bool> PageSequenceFlags = new Dictionary<int, bool>();
         internal CrossReferenceIndex Resolver = new CrossReferenceIndex();
 
-        public XslFoFormatter(FoElement rootElement, AttributeNames2 names, FoInputElement configuration, PublisherContext context, IRenderContext renderer, BoundingBox bounds)
-            : base(rootElement.Content.Document, renderer, bounds, context)
+        public XslFoFormatter(FoElement rootElement, AttributeNames2 names, FoInputElement configuration, PublisherContext context, IProcessingContext renderer, BoundingBox bounds)
+            : base(rootElement.Content.Source, renderer, bounds, context)
         {
             this.rootElement = rootElement;
             this.Names2 = names;
@@ -1622,11 +1622,11 @@ namespace Dalronia.Xml.Layout.Formatting
                             var value = child.Attributes[5866];
                             if (value != null && value.Type == StringType)
                             {
-                                if (Renderer.Target.Metadata == null)
+                                if (Renderer.Factory.Metadata == null)
                                 {
-                                    Renderer.Target.Metadata = new DocumentInfo();
+                                    Renderer.Factory.Metadata = new DocumentInfo();
                                 }
-                                Renderer.Target.Metadata.Title = ((StringAttribute)value).Value;
+                                Renderer.Factory.Metadata.Title = ((StringAttribute)value).Value;
                             }
                             break;
                         }
@@ -1636,11 +1636,11 @@ namespace Dalronia.Xml.Layout.Formatting
                             var value = child.Attributes[5866];
                             if (value != null && value.Type == StringType)
                             {
-                                if (Renderer.Target.Metadata == null)
+                                if (Renderer.Factory.Metadata == null)
                                 {
-                                    Renderer.Target.Metadata = new DocumentInfo();
+                                    Renderer.Factory.Metadata = new DocumentInfo();
                                 }
-                                Renderer.Target.Metadata.Author = ((StringAttribute)value).Value;
+                                Renderer.Factory.Metadata.Author = ((StringAttribute)value).Value;
                             }
                             break;
                         }
@@ -1650,11 +1650,11 @@ namespace Dalronia.Xml.Layout.Formatting
                             var value = child.Attributes[5866];
                             if (value != null && value.Type == StringType)
                             {
-                                if (Renderer.Target.Metadata == null)
+                                if (Renderer.Factory.Metadata == null)
                                 {
-                                    Renderer.Target.Metadata = new DocumentInfo();
+                                    Renderer.Factory.Metadata = new DocumentInfo();
                                 }
-                                Renderer.Target.Metadata.Subject = ((StringAttribute)value).Value;
+                                Renderer.Factory.Metadata.Subject = ((StringAttribute)value).Value;
                             }
                             break;
                         }
@@ -1664,11 +1664,11 @@ namespace Dalronia.Xml.Layout.Formatting
                             var value = child.Attributes[5866];
                             if (value != null && value.Type == StringType)
                             {
-                                if (Renderer.Target.Metadata == null)
+                                if (Renderer.Factory.Metadata == null)
                                 {
-                                    Renderer.Target.Metadata = new DocumentInfo();
+                                    Renderer.Factory.Metadata = new DocumentInfo();
                                 }
-                                Renderer.Target.Metadata.Keywords = ((StringAttribute)value).Value;
+                                Renderer.Factory.Metadata.Keywords = ((StringAttribute)value).Value;
                             }
                             break;
                         }
@@ -1681,17 +1681,17 @@ namespace Dalronia.Xml.Layout.Formatting
                                 && value != null
                                 && value.Type == StringType)
                             {
-                                if (Renderer.Target.Metadata == null)
+                                if (Renderer.Factory.Metadata == null)
                                 {
-                                    Renderer.Target.Metadata = new DocumentInfo();
+                                    Renderer.Factory.Metadata = new DocumentInfo();
                                 }
-                                if (Renderer.Target.Metadata.Custom == null)
+                                if (Renderer.Factory.Metadata.Custom == null)
                                 {
-                                    Renderer.Target.Metadata.Custom = new Dictionary<string, string>();
+                                    Renderer.Factory.Metadata.Custom = new Dictionary<string, string>();
                                 }
                                 // Dictionary.Add throws on a repeated custom key, so duplicate
                                 // custom metadata names stop processing.
-                                Renderer.Target.Metadata.Custom.Add(((StringAttribute)key).Value, ((StringAttribute)value).Value);
+                                Renderer.Factory.Metadata.Custom.Add(((StringAttribute)key).Value, ((StringAttribute)value).Value);
                             }
                             break;
                         }
