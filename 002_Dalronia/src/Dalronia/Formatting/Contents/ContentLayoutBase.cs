@@ -987,7 +987,7 @@ namespace Dalronia.Formatting.Contents
 
 			if (!IsPreliminary)
 			{
-				page.ItemId = Renderer.Open(page.BBox, page);
+				page.ItemId = Renderer.Open(page.Value, page);
 			}
 
 			// After the first page has gone to resolving, every later page is treated as Deferred,

@@ -21,6 +21,8 @@ namespace Dalronia.Xml.Layout.Formatting
 	using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
 	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
 	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
+	using PageSet = Dalronia.Publisher.Layout.PageBuilder;
+	using PublishedPage = Dalronia.Publisher.Rendering.Page;
 	using System.Collections.Generic;
 	using Dalronia;
 	using Dalronia.Collections;
@@ -1183,30 +1185,30 @@ namespace Dalronia.Xml.Layout.Formatting
 				string groupName = ((XslFoFormatter)this.Options).PageSequenceNames[index];
 				bool visible = ((XslFoFormatter)this.Options).PageSequenceFlags[index];
 
-				OptionalContentGroup group = this.Options.Renderer.Context.OC.Add(groupName, groupName);
-				this.Options.Renderer.Context.OC.Default.IsOn = visible;
-				this.Options.Renderer.Context.OC.Default.Order.Add(group, groupName);
+				OptionalContentGroup group = this.Options.Renderer.Factory.OC.Add(groupName, groupName);
+				this.Options.Renderer.Factory.OC.Default.IsOn = visible;
+				this.Options.Renderer.Factory.OC.Default.Order.Add(group, groupName);
 
 				// The optional-content depth is saved so it can be restored after this box and its
 				// children have been rendered.
-				depth = this.Options.Renderer.Dest.BeginOptionalContent(group);
+				depth = this.Options.Renderer.Source.BeginOptionalContent(group);
 			}
 
 			base.Process(origin, context);
 
 			if (!string.IsNullOrEmpty(name) && !this.Options.IsPreliminary)
 			{
-				PublishedPage page = this.Options.Renderer.Dest as PublishedPage;
+				PublishedPage page = this.Options.Renderer.Source as PublishedPage;
 
 				if (page != null)
 				{
-					this.Options.Renderer.Context.Destinations[name, this.Options].SetTarget(page, page.State.Matrix.Transform(this.Offsets.BorderBox.ToBounds(this.Origin, context)).BBox);
+					this.Options.Renderer.Factory.Destinations[name, this.Options].SetTarget(page, page.State.Matrix.Transform(this.Offsets.BorderBox.ToBounds(this.Origin, context)).BBox);
 				}
 			}
 
 			if (!this.Options.IsPreliminary && this.Content2 != null && this.Content2.SourceNode != null && this.Content2.SourceNode.Name.Code == 416)
 			{
-				PublishedPage page = this.Options.Renderer.Dest as PublishedPage;
+				PublishedPage page = this.Options.Renderer.Source as PublishedPage;
 				if (page != null)
 				{
 					DrawingFactory target = null;
@@ -1215,21 +1217,21 @@ namespace Dalronia.Xml.Layout.Formatting
 					{
 						// Braces around an external destination are removed before the link is
 						// created.
-						target = this.Options.Renderer.Context.Links.CreateExternal(this.StripBraces(destination.ToString()), null, true, this.Options);
+						target = this.Options.Renderer.Factory.Links.CreateExternal(this.StripBraces(destination.ToString()), null, true, this.Options);
 					}
 					else if ((destination = this.Vocabulary.InternalDestination.GetEffectiveValue(this.Content2)) != null)
 					{
-						target = this.Options.Renderer.Context.Links.CreateInternal(destination.ToString(), (PageSet)this.Options);
+						target = this.Options.Renderer.Factory.Links.CreateInternal(destination.ToString(), (PageSet)this.Options);
 					}
 
 					Link link = new Link(page.State.Matrix.Transform(this.Offsets.BorderBox.ToBounds(this.Origin, context)), null, target, null);
-					this.Options.Renderer.Dest.PathElements.Add(link);
+					this.Options.Renderer.Source.PathElements.Add(link);
 				}
 			}
 
 			if (depth != -1)
 			{
-				this.Options.Renderer.Dest.RestoreDepth(depth);
+				this.Options.Renderer.Source.RestoreDepth(depth);
 			}
 		}
 
@@ -1891,7 +1893,7 @@ namespace Dalronia.Xml.Layout.Formatting
 							{
 								try
 								{
-									profile = new ICCBased(Dalronia.IO.Resource.Create(profileUrl, null, this.Options.Source, profileUrl, this.Vocabulary.Settings.UriResolver), named.Components.Count);
+									profile = new ICCBased(Dalronia.IO.DataSource.Create(profileUrl, null, this.Options.Stream, profileUrl, this.Vocabulary.Publisher.InputOptions), named.Components.Count);
 									if (this.iccProfiles == null)
 									{
 										this.iccProfiles = new Dictionary<string, ICCBased>();
@@ -2028,12 +2030,12 @@ namespace Dalronia.Xml.Layout.Formatting
 				if (source != null)
 				{
 					AttributeValue contentType = element.Attributes[this.Vocabulary.ContentType];
-					Dalronia.IO.Resource resource = Dalronia.IO.Resource.TryCreate(source.ToString(), contentType.Type == 1 ? null : contentType.ToString(), this.Options.Source, System.String.Format("{0},{1}", element.LineNumber, element.LinePosition), this.Options.Options.UriResolver, this.Publisher.Log);
+					Dalronia.IO.DataSource resource = Dalronia.IO.DataSource.TryCreate(source.ToString(), contentType.Type == 1 ? null : contentType.ToString(), this.Options.Stream, System.String.Format("{0},{1}", element.LineNumber, element.LinePosition), this.Options.Options.InputOptions, this.Publisher.Log);
 
 					if (resource != null)
 					{
-						PageSet pages = this.Publisher.Context.Resources.Load(resource, this.Publisher.Log, null);
-						state.Outline = pages.Pages[0];
+						PageSet pages = this.Publisher.Factory.Resources.GetOrAppend(resource, this.Publisher.Log, null);
+						state.Outline = pages.Blocks[0];
 					}
 				}
 			}
@@ -2041,11 +2043,11 @@ namespace Dalronia.Xml.Layout.Formatting
 			{
 				if (element.Children.Count == 1)
 				{
-					PageSet pages = this.Publisher.Context.Resources.Load(element.Children[0], element.Content.BaseUri, this.Publisher.Log, null, (PageSet)this.Options);
+					PageSet pages = this.Publisher.Factory.Resources.GetOrAppend(element.Children[0], element.Content.Owner, this.Publisher.Log, null, (PageSet)this.Options);
 
-					if (pages != null && pages.Pages.Count > 0)
+					if (pages != null && pages.Blocks.Count > 0)
 					{
-						state.Outline = pages.Pages[0];
+						state.Outline = pages.Blocks[0];
 					}
 				}
 			}
@@ -2054,7 +2056,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			// loaded, so Outline is never null past this point.
 			if (state.Outline == null)
 			{
-				state.Outline = this.Publisher.Context.Resources.Load((Dalronia.IO.Resource)null, this.Publisher.Log, (BoundingBox)null).Pages[0];
+				state.Outline = this.Publisher.Factory.Resources.GetOrAppend((Dalronia.IO.DataSource)null, this.Publisher.Log, (BoundingBox)null).Blocks[0];
 			}
 
 			// The minimum extents start as the intrinsic size of the loaded outline; ComputeScale
