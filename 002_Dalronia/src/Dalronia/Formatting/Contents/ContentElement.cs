@@ -152,7 +152,7 @@ namespace Dalronia.Formatting.Contents.Fo
                 return Attributes.Get(2615) + "";
             }
         }
-        public Dalronia.Text.Bounds Extents
+        public Dalronia.Text.CharacterGroup Extents
         {
             get
             {

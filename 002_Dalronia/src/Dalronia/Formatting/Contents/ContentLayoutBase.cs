@@ -23,6 +23,7 @@ namespace Dalronia.Formatting.Contents
 	using Resource = Dalronia.IO.DataSource;
 	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
 	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
+	using AttributeSet = Dalronia.Xml.Collections.AttributeCollection2;
 	/// <summary>
 	/// The source of areas for formatting contents.
 	/// </summary>
@@ -572,7 +573,7 @@ namespace Dalronia.Formatting.Contents
 			{
 				foreach (System.Collections.Generic.KeyValuePair<AttributeName, AttributeValue> attribute in attributes)
 				{
-					AttributeValue value = attribute.Key.Evaluate(node, attribute.Value);
+					AttributeValue value = attribute.Key.GetValue(node, attribute.Value);
 					TextBuilder text = new TextBuilder();
 
 					if (value != null)
@@ -1236,7 +1237,7 @@ namespace Dalronia.Formatting.Contents
 						}
 					}
 
-					page = new FlowDirection2(this, template.Region.GetBounds(new CellOffset(0, 0), Dimension.Default),
+					page = new FlowDirection2(this, template.Region.ToBounds(new CellOffset(0, 0), Dimension.Default),
 						cursor.Section.PageNumbers[pageIndex++], template, cursor.Section.PageCounter++);
 				}
 
@@ -1276,7 +1277,7 @@ namespace Dalronia.Formatting.Contents
 			{
 				resolvedBox = CreateBoxFor(page, region);
 
-				ContentBuilder edges = region.GetEdges(page.Offsets.Area);
+				EdgeValues edges = region.GetEdges(page.Offsets.Area);
 
 				foreach (Side side in Measure.All)
 				{

@@ -464,6 +464,23 @@ namespace Dalronia.Formatting.Contents.Positions
 			get { return section; }
 		}
 
+		/// <summary>
+		/// The page sequence's element.
+		/// </summary>
+		public ContentElement Element
+		{
+			get { return section.Element; }
+		}
+
+		/// <summary>
+		/// Always false: a cursor is built from the sequence's flows and never stands for a blank
+		/// page of its own.
+		/// </summary>
+		public bool IsBlank
+		{
+			get { return false; }
+		}
+
 		public ChainedDictionary<Tag, Fo.PositionInfo> Positions
 		{
 			get { return positions; }

@@ -47,6 +47,28 @@ namespace Dalronia.Formatting.Contents
 		}
 
 		/// <summary>
+		/// The page's box (its size) under the name the page layout loop gives it.
+		/// </summary>
+		public EdgeValues Region
+		{
+			get { return size; }
+		}
+
+		/// <summary>
+		/// A copy of the value with the page margins taken off every side; the value passed in is
+		/// left unchanged.
+		/// </summary>
+		public EdgeValues GetOffsets(EdgeValues value)
+		{
+			EdgeValues result = value.Clone();
+			foreach (Side side in SideHelper.All)
+			{
+				result[side] = result[side] - margins[side];
+			}
+			return result;
+		}
+
+		/// <summary>
 		/// The flows in the order their regions are laid out.
 		/// </summary>
 		public List<FlowMarker> Flows

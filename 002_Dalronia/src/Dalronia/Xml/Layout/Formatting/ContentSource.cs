@@ -79,6 +79,28 @@ namespace Dalronia.Formatting.Contents
 			set { element = value; }
 		}
 
+		/// <summary>
+		/// The region's edges within the available area, as a copy: the side opposite the docked
+		/// edge is measured from the area's other side (extent 20 and opposite side 10 give -30),
+		/// every other side just loses its offset.
+		/// </summary>
+		public EdgeValues GetEdges(EdgeValues available)
+		{
+			EdgeValues result = available.Clone();
+			foreach (Side side in SideHelper.All)
+			{
+				if (((int)side ^ 15) == (int)edge)
+				{
+					result[side] = -extents[side] - available[SideHelper.Opposite(side)];
+				}
+				else
+				{
+					result[side] = result[side] - extents[side];
+				}
+			}
+			return result;
+		}
+
 		public override string ToString()
 		{
 			return string.Format("Region:'{0}'; {1}", name, edge);

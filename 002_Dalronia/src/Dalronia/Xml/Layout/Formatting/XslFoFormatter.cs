@@ -417,7 +417,7 @@ namespace Dalronia.Xml.Layout.Formatting
             // alter the configuration.
             var margins = new EdgeValues(Configuration2.Page.LeftMargin, Configuration2.Page.BottomMargin, Configuration2.Page.RightMargin, Configuration2.Page.TopMargin);
 
-            if (element.HasAttributes)
+            if (((Dalronia.Xml.Document.Elements.FoElement)element).HasAttributes)
             {
                 PrepareText();
                 var parent = new LayoutBox(this, ElementFormatter.Page, null, null, null, LayoutContext.Default, null);
@@ -700,6 +700,24 @@ namespace Dalronia.Xml.Layout.Formatting
             }
             // Same fallback for altitude. For example, an ascent ratio of 0.8 at size 10 gives 8.
             return GetAscentRatio(font) * fontSize;
+        }
+
+        /// <summary>
+        /// The font's descent below the baseline as a part of the font size (positive), from its
+        /// font-dictionary metrics: a Descent2 of -200 in 1000 units per em gives 0.2.
+        /// </summary>
+        internal double GetDescentRatio(Font font)
+        {
+            return -font.Descent2 / (double)font.UnitsPerEm;
+        }
+
+        /// <summary>
+        /// The font's ascent above the baseline as a part of the font size: an Ascent2 of 800 in
+        /// 1000 units per em gives 0.8.
+        /// </summary>
+        internal double GetAscentRatio(Font font)
+        {
+            return font.Ascent2 / (double)font.UnitsPerEm;
         }
 
         internal BoxModel CreateBlockBox(ContentElement element, LayoutBox box, bool isFirst, bool isLast)
