@@ -118,6 +118,15 @@ namespace Dalronia.Xml.Fo
 		internal readonly CssValueParser TextIndent;
 		internal readonly CssValueParser WhiteSpaceCollapse;
 		internal readonly CssValueParser WrapOption;
+
+		// The white-space properties under the names of the text-style fields XslFoFormatter's handlers set
+		// from them (TextStyle.StyleBuilder.ApplyTextMode sets the same four fields from white-space):
+		// IsFlagged = white-space-collapse, Variant = white-space-treatment, Width = linefeed-treatment,
+		// HasOutline = wrap-option.
+		internal CssValueParser FlaggedMode { get { return WhiteSpaceCollapse; } }
+		internal CssValueParser AlignmentVariant { get { return WhiteSpaceTreatment; } }
+		internal CssValueParser DirectionMode { get { return LinefeedTreatment; } }
+		internal CssValueParser OutlineMode { get { return WrapOption; } }
 		internal readonly CssValueParser Character;
 		internal readonly CssValueParser LetterSpacing;
 		internal readonly CssValueParser LetterSpacingMinimum;

@@ -109,7 +109,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				XslFoFormatter formatter = (XslFoFormatter)this.Options;
 				foreach (FoElement linked in ((FoElement)this.Content2.SourceNode).LinkedElements)
 				{
-					formatter.Resolver.Resolve(linked, formatter, this.Vocabulary, (LayoutBox)this.Parent, this.CanExpand(this.Edges.Before), this.CanExpand(this.Edges.After));
+					formatter.Resolver.RegisterReference(linked, formatter, this.Vocabulary, (LayoutBox)this.Parent, this.CanExpand(this.Edges.Before), this.CanExpand(this.Edges.After));
 				}
 
 				Dalronia.Formatting.Layout.LayoutBox placeholder = this.GetParent(Dalronia.Formatting.Layout.ContentKind.Placeholder);
