@@ -48,6 +48,11 @@ namespace Dalronia.Xml.Layout.Formatting
 	{
 		private Dictionary<string, ICCBased> iccProfiles;
 
+		/// <summary>
+		/// The box's hyphenation settings, made on first use by GetTextLayout.
+		/// </summary>
+		private TextSpan hyphenation;
+
 		protected internal LayoutBox(LayoutBox source)
 			: base(source)
 		{

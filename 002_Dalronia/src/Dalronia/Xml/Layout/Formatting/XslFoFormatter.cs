@@ -2984,11 +2984,11 @@ namespace Dalronia.Xml.Layout.Formatting
             textBuilder.LineHeightFactor = Configuration2.LineHeight;
             textBuilder.SetAttributeActivation(Names2.LineHeightConditionality.Id, ApplyLayoutConditionality);
             textBuilder.SetAttributeActivation(Names2.LineHeightPrecedence.Id, ApplyLayoutPrecedence);
-            textBuilder.SetAttributeActivation(Names2.FlaggedMode.Code, ApplyFlagged);
-            textBuilder.SetAttributeActivation(Names2.AlignmentVariant.Code, ApplyVariant);
+            textBuilder.SetAttributeActivation(Names2.FlaggedMode.Id, ApplyFlagged);
+            textBuilder.SetAttributeActivation(Names2.AlignmentVariant.Id, ApplyVariant);
             textBuilder.SetAttributeActivation(Names2.Hyphenate.Id, ApplyHyphenation);
-            textBuilder.SetAttributeActivation(Names2.DirectionMode.Code, ApplyDirection);
-            textBuilder.SetAttributeActivation(Names2.OutlineMode.Code, ApplyOutline);
+            textBuilder.SetAttributeActivation(Names2.DirectionMode.Id, ApplyDirection);
+            textBuilder.SetAttributeActivation(Names2.OutlineMode.Id, ApplyOutline);
 
             if (string.IsNullOrEmpty(Configuration2.OwnerInput.DefaultFont))
             {
