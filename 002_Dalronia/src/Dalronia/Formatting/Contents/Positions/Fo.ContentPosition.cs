@@ -110,6 +110,16 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			InsertBefore(limit);
 		}
 
+		public double Offset
+		{
+			get { return length; }
+		}
+
+		public LayoutBox CreateLayoutBox(LayoutBox parent, ContextState context)
+		{
+			return CreateBox(parent, context);
+		}
+
 		internal void n1F80(ContentPosition target)
 		{
 			MoveTo(target);
