@@ -155,7 +155,7 @@ namespace Dalronia.Formatting.Contents
 		protected readonly System.Collections.Generic.List<FlowDirection2> resolvingPages = new System.Collections.Generic.List<FlowDirection2>();
 
 		/// <summary>
-		/// hasDestination is fixed at construction from whether the render target has an owner.
+		/// hasDestination is fixed at construction from whether the document has a resolver of forward references.
 		/// </summary>
 		protected ContentLayoutBase(Resource source, Publisher.Rendering.IProcessingContext Renderer, BoundingBox Context, Publisher.DocumentPublisher Options) : base(source)
 		{
