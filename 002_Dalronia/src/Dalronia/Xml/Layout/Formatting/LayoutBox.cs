@@ -76,7 +76,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				// start or before edge, and only when the configuration turns it on.
 				if (this.Edges.After == this.Parent.Edges.Start || this.Edges.After == this.Parent.Edges.Before)
 				{
-					return ((XslFoFormatter)this.Options).Configuration2.CollapseSpacing;
+					return ((XslFoFormatter)this.Options).Configuration2.AlignRlContainers;
 				}
 			}
 
@@ -1850,7 +1850,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				return;
 			}
 
-			this.Publisher.Dest.SetFillColor(color);
+			this.Publisher.Source.SetFillColor(color);
 		}
 
 		protected internal override double[] GetColorComponents()
