@@ -127,6 +127,13 @@ namespace Dalronia.Xml.Fo
 		internal CssValueParser AlignmentVariant { get { return WhiteSpaceTreatment; } }
 		internal CssValueParser DirectionMode { get { return LinefeedTreatment; } }
 		internal CssValueParser OutlineMode { get { return WrapOption; } }
+
+		// The graphic properties under the names the FO block's image state reads them by (its gen-B twin,
+		// Xml/Formatting/LayoutBox.cs, reads scaling-method for IsCollapsed, scaling for the locked aspect and
+		// z-index for the drawing layer).
+		internal CssValueParser Collapse { get { return ScalingMethod; } }
+		internal CssValueParser Lock { get { return Scaling; } }
+		internal CssValueParser ContentLayer { get { return ZIndex; } }
 		internal readonly CssValueParser Character;
 		internal readonly CssValueParser LetterSpacing;
 		internal readonly CssValueParser LetterSpacingMinimum;
