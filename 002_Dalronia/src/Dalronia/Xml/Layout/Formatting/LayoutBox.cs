@@ -595,7 +595,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			alignment.EndExtent = alignment.BelowMax = alignment.ScaledDescent = formatter.ComputeDescentLength(content, font, content.Length);
 			alignment.StartExtent = alignment.AboveMax = alignment.ScaledAscent = formatter.ComputeAscentLength(content, font, content.Length);
 
-			alignment.Source = content.Layout.Frame;
+			alignment.Source = content.Layout.LayoutData;
 			// Any stacking type other than 1 or 3 uses font-height placement; the leading side
 			// comes from the configured placement text, and any other text puts it on both sides.
 			switch (content[formatter.Names2.LineStackingStrategy].Type)
@@ -710,9 +710,9 @@ namespace Dalronia.Xml.Layout.Formatting
 						// A fresh frame length is computed only when the group's frame differs
 						// from the line's, or when the source node carries flag 4096, so that
 						// children align against this group's own line height.
-						if (!this.Content2.Layout.Frame.Equals(parentAlignment.Source) || (this.Content2.SourceNode.Depth & 4096) != 0)
+						if (!this.Content2.Layout.LayoutData.Equals(parentAlignment.Source) || (this.Content2.SourceNode.Depth & 4096) != 0)
 						{
-							double length = this.Content2.Layout.Frame.Data.GetLength(0);
+							double length = this.Content2.Layout.LayoutData.Data.GetLength(0);
 
 							// An explicit constraint value replaces the frame length, and the
 							// result is then clamped into the [min, max] constraint range.
@@ -2158,7 +2158,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 						if (side == this.Edges.Top || side == this.Edges.Bottom)
 						{
-							if (this.Content2 != null && this.Content2.Attributes.Contains(this.Vocabulary.Height))
+							if (this.Content2 != null && this.Content2.Attributes.Get(this.Vocabulary.Height) != null)
 							{
 								NumberAttribute height = this.Content2.Attributes[this.Vocabulary.Height] as NumberAttribute;
 								if (height != null && height.Unit == AttributeKind.Percent)
@@ -2333,7 +2333,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				// only when hyphenation is on. The result is cached per box.
 				if (this.Vocabulary.Hyphenate.GetEffectiveValue(this.Content2).Type == 2)
 				{
-					owner = this.Content2.Layout.Extents;
+					owner = this.Content2.Layout.Paint;
 					remainCount = ((IntegerAttribute)this.Vocabulary.HyphenationRemainCharacterCount.GetEffectiveValue(this.Content2)).Value;
 					pushCount = ((IntegerAttribute)this.Vocabulary.HyphenationPushCharacterCount.GetEffectiveValue(this.Content2)).Value;
 					AttributeValue character = this.Vocabulary.HyphenationCharacter.GetEffectiveValue(this.Content2);
