@@ -155,7 +155,7 @@ namespace Dalronia.Formatting.Contents
 		protected readonly System.Collections.Generic.List<FlowDirection2> resolvingPages = new System.Collections.Generic.List<FlowDirection2>();
 
 		/// <summary>
-		/// hasDestination is fixed at construction from whether the document has a resolver of forward references.
+		/// hasDestination is fixed at construction from whether the document has a writer (its current page).
 		/// </summary>
 		protected ContentLayoutBase(Resource source, Publisher.Rendering.IProcessingContext Renderer, BoundingBox Context, Publisher.DocumentPublisher Options) : base(source)
 		{
@@ -163,7 +163,7 @@ namespace Dalronia.Formatting.Contents
 			this.Context = Context;
 			this.Options = Options;
 
-			hasDestination = (Renderer.Factory.Resolver != null);
+			hasDestination = (Renderer.Factory.CurrentPage != null);
 			Configuration = Renderer.Factory.Configuration[Dalronia.Configuration.PageSetting.Spacing] as Dalronia.Publisher.Configuration.GeneralInputOptions;
 		}
 
@@ -176,7 +176,7 @@ namespace Dalronia.Formatting.Contents
 
 		protected abstract Dalronia.Formatting.Layout.LayoutBox CreateBox(ContentGroups groups, ContentPage page);
 		protected abstract Dalronia.Formatting.Layout.LayoutBox CreateBoxFor(Dalronia.Formatting.Layout.LayoutBox parent, ContentSource source);
-		protected abstract void BuildTable(Fo.ContentElement element, TableContent table);
+		protected abstract void BuildTable(Fo.ContentElement element, Fo.TableContent table);
 
 		/// <summary>
 		/// PrepareText must set textBuilder before it is used.
@@ -263,12 +263,12 @@ namespace Dalronia.Formatting.Contents
 				return;
 			}
 
-			TableContent table;
+			Fo.TableContent table;
 			Fo.ContentElement tableElement;
 
 			if (kind == Dalronia.Formatting.Layout.ContentKind.Placeholder)
 			{
-				table = new TableContent();
+				table = new Fo.TableContent();
 				tableElement = new Fo.ContentElement(source, this, parent, table, kind, state);
 				BuildTable(tableElement, table);
 				if (table.Count > 0)
@@ -633,7 +633,7 @@ namespace Dalronia.Formatting.Contents
 
 			if (node.Kind == Dalronia.Formatting.Layout.ContentKind.Placeholder)
 			{
-				TableContent table = node.Children3 as TableContent;
+				Fo.TableContent table = node.Children3 as Fo.TableContent;
 				if (table == null)
 				{
 					return;
@@ -648,7 +648,7 @@ namespace Dalronia.Formatting.Contents
 
 					for (int column = 0; column < table.Columns; column++)
 					{
-						TableContent.TableCell cell = table.GetCell(row, column, Alignment2.Header);
+						Fo.TableContent.TableCell cell = table.GetCell(row, column, ContentLayout.Header);
 
 						if (cell.StartColumn == column && cell.Column == row)
 						{
@@ -682,7 +682,7 @@ namespace Dalronia.Formatting.Contents
 
 					for (int column = 0; column < table.Columns; column++)
 					{
-						TableContent.TableCell cell = table.GetCell(row, column, Alignment2.Footer);
+						Fo.TableContent.TableCell cell = table.GetCell(row, column, ContentLayout.Footer);
 
 						if (cell.StartColumn == column && cell.Column == row)
 						{

@@ -113,6 +113,7 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 		public double Offset
 		{
 			get { return length; }
+			set { length = value; }
 		}
 
 		public LayoutBox CreateLayoutBox(LayoutBox parent, ContextState context)
@@ -165,7 +166,7 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 	{
 		private readonly ContentGroups groups;
 		private readonly bool isStatic;
-		private readonly ChainedDictionary<int, List<LayoutBox.CursorSnapshot>> snapshots = new ChainedDictionary<int, List<LayoutBox.CursorSnapshot>>();
+		private readonly TagMap<int, List<LayoutBox.CursorSnapshot>> snapshots = new TagMap<int, List<LayoutBox.CursorSnapshot>>();
 
 		/// <summary>
 		/// A forced page break is pending on this flow.
@@ -219,9 +220,43 @@ namespace Dalronia.Formatting.Contents.Positions.Fo
 			get { return isStatic; }
 		}
 
-		public ChainedDictionary<int, List<LayoutBox.CursorSnapshot>> Snapshots
+		public TagMap<int, List<LayoutBox.CursorSnapshot>> Snapshots
 		{
 			get { return snapshots; }
+		}
+
+		internal TagMap<int, List<LayoutBox.CursorSnapshot>> n9A8F
+		{
+			get { return snapshots; }
+		}
+
+		/// <summary>
+		/// Always false: a flow position is never locked against a page break (gen B's twin,
+		/// CompositePosition.IsLocked, is false as well).
+		/// </summary>
+		internal bool n7DBA
+		{
+			get { return false; }
+		}
+
+		internal bool n9AE5
+		{
+			get { return ForcePageBreak; }
+			set { ForcePageBreak = value; }
+		}
+
+		/// <summary>
+		/// ForcePageBreak under the name the box layout gives it: the flow waits for the next page.
+		/// </summary>
+		public bool Deferred
+		{
+			get { return ForcePageBreak; }
+			set { ForcePageBreak = value; }
+		}
+
+		public bool AtEnd
+		{
+			get { return IsAtEnd; }
 		}
 
 		public bool HasMore(ContentPosition limit)
@@ -309,6 +344,12 @@ namespace Dalronia.Formatting.Contents.Positions
 		/// The position inside the current child.
 		/// </summary>
 		public Fo.ContentPosition Cursor
+		{
+			get { return child; }
+			set { child = value; }
+		}
+
+		public Fo.ContentPosition ChildPosition
 		{
 			get { return child; }
 			set { child = value; }

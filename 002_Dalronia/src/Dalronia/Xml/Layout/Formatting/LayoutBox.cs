@@ -23,6 +23,11 @@ namespace Dalronia.Xml.Layout.Formatting
 	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
 	using PageSet = Dalronia.Publisher.Layout.PageBuilder;
 	using PublishedPage = Dalronia.Publisher.Rendering.Page;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
+	using AlignMode = Dalronia.Formatting.ContentAlignment2;
+	using BorderMode = Dalronia.Formatting.ScaleMode;
+	using AlignmentMode = Dalronia.Formatting.ContentDirection;
+	using MetricKind = Dalronia.Fonts.FontLocale;
 	using System.Collections.Generic;
 	using Dalronia;
 	using Dalronia.Collections;
@@ -47,11 +52,6 @@ namespace Dalronia.Xml.Layout.Formatting
 	internal class LayoutBox : AttributeNode
 	{
 		private Dictionary<string, ICCBased> iccProfiles;
-
-		/// <summary>
-		/// The box's hyphenation settings, made on first use by GetTextLayout.
-		/// </summary>
-		private TextSpan hyphenation;
 
 		protected internal LayoutBox(LayoutBox source)
 			: base(source)
@@ -1036,7 +1036,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 						if (clear)
 						{
-							max = System.Math.Max(max, child.Constraint.Bounds[box.Edges.After] - state.document.GetPosition(0));
+							max = System.Math.Max(max, child.Constraint.Bounds[box.Edges.After] - state.document.GetPathLength(0));
 						}
 					}
 				}
@@ -2067,10 +2067,10 @@ namespace Dalronia.Xml.Layout.Formatting
 			// The minimum extents start as the intrinsic size of the loaded outline; ComputeScale
 			// divides the requested lengths by them to get scale factors.
 			state.Segments = new SideMap<LayoutState.RowPlan>(new LayoutState.RowPlan(), new LayoutState.RowPlan());
-			state.Segments[this.Edges.Left].MinHeight = state.Outline.BBox.Width;
+			state.Segments[this.Edges.Left].MinHeight = state.Outline.DefaultValue.Width;
 			this.ComputeScale(state, element, extents, this.Vocabulary.ContentWidth, this.Edges.Left);
 			this.CollectScaleSteps(state, element, this.Vocabulary.AllowedWidthScale, this.Edges.Left);
-			state.Segments[this.Edges.Top].MinHeight = state.Outline.BBox.Height;
+			state.Segments[this.Edges.Top].MinHeight = state.Outline.DefaultValue.Height;
 			this.ComputeScale(state, element, extents, this.Vocabulary.ContentHeight, this.Edges.Top);
 			this.CollectScaleSteps(state, element, this.Vocabulary.AllowedHeightScale, this.Edges.Top);
 			// The self-comparison tests for NaN, because NaN is never equal to itself.
@@ -2322,7 +2322,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 		protected internal override TextSpan GetTextLayout()
 		{
-			TextSpan span = this.hyphenation;
+			TextSpan span = this.TextLayout;
 			if (span == null)
 			{
 				Bounds owner = null;
@@ -2343,8 +2343,8 @@ namespace Dalronia.Xml.Layout.Formatting
 					}
 				}
 
-				this.hyphenation = span = new TextSpan(remainCount, pushCount, owner);
-				span.separator = separator;
+				this.TextLayout = span = new TextSpan(remainCount, pushCount, owner);
+				span.Filler = separator;
 			}
 
 			return span;

@@ -51,6 +51,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using Alignment2 = Dalronia.Formatting.Contents.ContentLayout;
 	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
 	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
     internal partial class XslFoFormatter : ContentLayoutBase
     {
         private const int LengthType = -1;
