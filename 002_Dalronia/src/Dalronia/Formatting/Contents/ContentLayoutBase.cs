@@ -1245,7 +1245,7 @@ namespace Dalronia.Formatting.Contents
 				// pageIndex has already been incremented, so the box takes the number of the
 				// following slot in PageNumbers.
 				page.Box.ItemNumber = cursor.Section.PageNumbers[pageIndex];
-				page.Box.Offsets.PageOffsets = template.GetOffsets(template.Region);
+				page.Box.Offsets.ContentBox = template.GetOffsets(template.Region);
 			}
 			else page = pendingPage;
 
@@ -1277,11 +1277,11 @@ namespace Dalronia.Formatting.Contents
 			{
 				resolvedBox = CreateBoxFor(page, region);
 
-				EdgeValues edges = region.GetEdges(page.Offsets.Area);
+				EdgeValues edges = region.GetEdges(page.Offsets.ContentBox);
 
 				foreach (Side side in Measure.All)
 				{
-					resolvedBox.Offsets[side] = edges[side] - resolvedBox.Offsets.Margins[side].Length - resolvedBox.Offsets.GetBorder(side).Length -
+					resolvedBox.Offsets[side] = edges[side] - ((LengthMargin)resolvedBox.Offsets.Margins[side]).Length - resolvedBox.Offsets.GetBorder(side).Length -
 					                 resolvedBox.Offsets.GetPadding(side).Length;
 				}
 
@@ -1308,7 +1308,7 @@ namespace Dalronia.Formatting.Contents
 
 		public virtual System.Collections.Generic.List<LayoutBox.Column> GetLineBreaks(LayoutBox box, PositionInfo position)
 		{
-			return new System.Collections.Generic.List<LayoutBox.Column> { new LayoutBox.Column(0, box.Parent.Offsets.Area.MeasureTo(box.Edges.End)) };
+			return new System.Collections.Generic.List<LayoutBox.Column> { new LayoutBox.Column(0, box.Parent.Offsets.ContentBox.MeasureTo(box.Edges.End)) };
 		}
 
 #endregion

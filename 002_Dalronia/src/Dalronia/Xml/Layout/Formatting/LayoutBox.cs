@@ -323,7 +323,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					ClipPath<double> overflowPath = new ClipPath<double>();
 					// Both overflow types clip to the content box; a clip rectangle from the clip
 					// attribute is added as a further path in the same brush.
-					BoundingBox bounds = this.Offsets.ContentBox.ToBounds(origin, LayoutContext.Create(0, this.Edges.Orientation));
+					BoundingBox bounds = this.Offsets.ContentBox.ToBounds(origin, LayoutContext.Create(0, this.Edges.Mode));
 					overflowPath.Rect(bounds.Left, bounds.Bottom, bounds.Right, bounds.Top);
 					clip = new Brush2();
 					clip.Items.Add(overflowPath);
@@ -359,7 +359,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					}
 
 					ClipPath<double> clipPath = new ClipPath<double>();
-					BoundingBox clipBounds = box.ToBounds(origin, LayoutContext.Create(0, this.Edges.Orientation));
+					BoundingBox clipBounds = box.ToBounds(origin, LayoutContext.Create(0, this.Edges.Mode));
 					clipPath.Rect(clipBounds.Left, clipBounds.Bottom, clipBounds.Right, clipBounds.Top);
 					if (clip == null)
 					{
@@ -587,7 +587,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			ContentElement content = this.OwningContent;
 			XslFoFormatter formatter = (XslFoFormatter)content.Context;
 			Font font = content.FindFont(line);
-			LayoutContext context = LayoutContext.Create(0, this.Edges.Orientation);
+			LayoutContext context = LayoutContext.Create(0, this.Edges.Mode);
 
 			alignment.Anchor = font.Metrics.GetBaseline(content.Extents.Script, context.Axis);
 			alignment.Metrics = new StyleMetrics(alignment.Anchor, content.Length, context, font);
@@ -615,7 +615,7 @@ namespace Dalronia.Xml.Layout.Formatting
 							alignment.Sizing = BorderMode.After;
 							break;
 						default:
-							alignment.Sizing = BorderMode.Both;
+							alignment.Sizing = BorderMode.Center;
 							break;
 					}
 
@@ -631,7 +631,7 @@ namespace Dalronia.Xml.Layout.Formatting
 							alignment.Sizing = BorderMode.After;
 							break;
 						default:
-							alignment.Sizing = BorderMode.Both;
+							alignment.Sizing = BorderMode.Center;
 							break;
 					}
 
@@ -1608,9 +1608,9 @@ namespace Dalronia.Xml.Layout.Formatting
 
 								TableContent.CellBorder cellBorder = new TableContent.CellBorder(borders.Parse(cellContent.SourceNode, this, false));
 								// Every grid position the cell spans shares one border object.
-								for (int r = cell.Row + offset; r < cell.Row + offset + cell.RowsSpanned; r++)
+								for (int r = cell.Row + offset; r < cell.Row + offset + cell.RowSpan; r++)
 								{
-									for (int c = cell.Column; c < cell.Column + cell.ColumnsSpanned; c++)
+									for (int c = cell.Column; c < cell.Column + cell.ColSpan; c++)
 									{
 										table.CellBorders[r, c] = cellBorder;
 									}
