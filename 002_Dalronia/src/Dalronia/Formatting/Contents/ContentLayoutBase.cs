@@ -1308,7 +1308,7 @@ namespace Dalronia.Formatting.Contents
 
 		public virtual System.Collections.Generic.List<LayoutBox.Column> GetLineBreaks(LayoutBox box, PositionInfo position)
 		{
-			return new System.Collections.Generic.List<LayoutBox.Column> { new LayoutBox.Column(0, box.Parent.Offsets.ContentBox.MeasureTo(box.Edges.End)) };
+			return new System.Collections.Generic.List<LayoutBox.Column> { new LayoutBox.Column(0, box.Parent.Offsets.ContentBox.GetExtent(box.Edges.End)) };
 		}
 
 #endregion
