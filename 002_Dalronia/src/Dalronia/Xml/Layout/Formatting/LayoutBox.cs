@@ -589,7 +589,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			Font font = content.FindFont(line);
 			LayoutContext context = LayoutContext.Create(0, this.Edges.Mode);
 
-			alignment.Anchor = font.Metrics.GetBaseline(content.Extents.Script, context.Axis);
+			alignment.Anchor = font.Hints.MetricKindFor(content.Extents.Kind, context.IsHorizontal);
 			alignment.Metrics = new StyleMetrics(alignment.Anchor, content.Length, context, font);
 
 			alignment.EndExtent = alignment.BelowMax = alignment.ScaledDescent = formatter.ComputeDescentLength(content, font, content.Length);
