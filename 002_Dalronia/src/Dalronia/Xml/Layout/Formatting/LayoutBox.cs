@@ -1969,9 +1969,9 @@ namespace Dalronia.Xml.Layout.Formatting
 						return double.NaN;
 					}
 
-				case Dalronia.Xml.Css.AttributeKind.ContainerLength:
+				case Dalronia.Xml.Css.AttributeKind.ParentSize:
 					Dalronia.Formatting.Layout.LayoutBox box = this.Parent;
-					// ContainerLength climbs to the first ancestor whose inline size is known, and
+					// ParentSize climbs to the first ancestor whose inline size is known, and
 					// throws if none has one.
 					while (box != null && double.IsNaN(box.Offsets.content.GetSize(this.Edges.End)))
 					{
