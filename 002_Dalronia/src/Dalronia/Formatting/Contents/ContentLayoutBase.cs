@@ -20,11 +20,14 @@ namespace Dalronia.Formatting.Contents
 	using Buffer = Dalronia.n35D0.TrackedAttribute;
 	using Include = Dalronia.n35D0.UntrackedAttribute;
 	using HyphenationWork = Dalronia.Text.Unicode.HyphenationWork;
-	using Resource = Dalronia.IO.Resource;
+	using Resource = Dalronia.IO.DataSource;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
+	using AttributeSet = Dalronia.Xml.Collections.AttributeCollection2;
 	/// <summary>
 	/// The source of areas for formatting contents.
 	/// </summary>
-	internal abstract partial class ContentLayoutBase : Publisher.Paging.PageSet
+	internal abstract partial class ContentLayoutBase : Publisher.Layout.PageBuilder
 	{
 #region .Internal Classes.................................................................................................
 
@@ -55,7 +58,7 @@ namespace Dalronia.Formatting.Contents
 #region .Fields...........................................................................................................
 
 		[Buffer] 
-		protected internal readonly Publisher.Rendering.IRenderContext Renderer;
+		protected internal readonly Publisher.Rendering.IProcessingContext Renderer;
 
 		protected BoundingBox Context;
 
@@ -114,6 +117,14 @@ namespace Dalronia.Formatting.Contents
 
 		protected Dalronia.Formatting.Layout.LayoutBox resolvedBox;
 
+		/// <summary>
+		/// The laid-out pages (the builder's Blocks) under the name the page loop gives them.
+		/// </summary>
+		public System.Collections.Generic.List<Publisher.Layout.PropertyBinding> Pages
+		{
+			get { return Blocks; }
+		}
+
 #endregion
 
 #region .Abstract Members..................................................................................................
@@ -144,16 +155,16 @@ namespace Dalronia.Formatting.Contents
 		protected readonly System.Collections.Generic.List<FlowDirection2> resolvingPages = new System.Collections.Generic.List<FlowDirection2>();
 
 		/// <summary>
-		/// hasDestination is fixed at construction from whether the render target has an owner.
+		/// hasDestination is fixed at construction from whether the document has a writer (its current page).
 		/// </summary>
-		protected ContentLayoutBase(Resource source, Publisher.Rendering.IRenderContext Renderer, BoundingBox Context, Publisher.DocumentPublisher Options) : base(source)
+		protected ContentLayoutBase(Resource source, Publisher.Rendering.IProcessingContext Renderer, BoundingBox Context, Publisher.DocumentPublisher Options) : base(source)
 		{
 			this.Renderer = Renderer;
 			this.Context = Context;
 			this.Options = Options;
 
-			hasDestination = (Renderer.Target.Owner != null);
-			Configuration = Renderer.Target.Configuration[Dalronia.Configuration.PageSetting.Spacing] as Dalronia.Publisher.Configuration.GeneralInputOptions;
+			hasDestination = (Renderer.Factory.CurrentPage != null);
+			Configuration = Renderer.Factory.Configuration[Dalronia.Configuration.PageSetting.Spacing] as Dalronia.Publisher.Configuration.GeneralInputOptions;
 		}
 
 #endregion
@@ -165,7 +176,7 @@ namespace Dalronia.Formatting.Contents
 
 		protected abstract Dalronia.Formatting.Layout.LayoutBox CreateBox(ContentGroups groups, ContentPage page);
 		protected abstract Dalronia.Formatting.Layout.LayoutBox CreateBoxFor(Dalronia.Formatting.Layout.LayoutBox parent, ContentSource source);
-		protected abstract void BuildTable(Fo.ContentElement element, TableContent table);
+		protected abstract void BuildTable(Fo.ContentElement element, Fo.TableContent table);
 
 		/// <summary>
 		/// PrepareText must set textBuilder before it is used.
@@ -207,12 +218,12 @@ namespace Dalronia.Formatting.Contents
 		    return new PositionInfo(element, section, (System.Collections.Generic.List<Fo.ContentElement>) element.Children3, IsStaticContent(element));
 		}
 
-		public virtual void BeginRender(Publisher.Rendering.Document2 document, Publisher.Rendering.Collections.StyleCollection styles)
+		public virtual void BeginRender(Publisher.Rendering.PublishingContext document, Publisher.Rendering.Collections.StyleCollection styles)
 		{
 			OnBeginRender(document, styles);
 		}
 
-		protected virtual void OnBeginRender(Publisher.Rendering.Document2 document, Publisher.Rendering.Collections.StyleCollection styles)
+		protected virtual void OnBeginRender(Publisher.Rendering.PublishingContext document, Publisher.Rendering.Collections.StyleCollection styles)
 		{
 		}
 
@@ -252,12 +263,12 @@ namespace Dalronia.Formatting.Contents
 				return;
 			}
 
-			TableContent table;
+			Fo.TableContent table;
 			Fo.ContentElement tableElement;
 
 			if (kind == Dalronia.Formatting.Layout.ContentKind.Placeholder)
 			{
-				table = new TableContent();
+				table = new Fo.TableContent();
 				tableElement = new Fo.ContentElement(source, this, parent, table, kind, state);
 				BuildTable(tableElement, table);
 				if (table.Count > 0)
@@ -562,7 +573,7 @@ namespace Dalronia.Formatting.Contents
 			{
 				foreach (System.Collections.Generic.KeyValuePair<AttributeName, AttributeValue> attribute in attributes)
 				{
-					AttributeValue value = attribute.Key.Evaluate(node, attribute.Value);
+					AttributeValue value = attribute.Key.GetValue(node, attribute.Value);
 					TextBuilder text = new TextBuilder();
 
 					if (value != null)
@@ -622,7 +633,7 @@ namespace Dalronia.Formatting.Contents
 
 			if (node.Kind == Dalronia.Formatting.Layout.ContentKind.Placeholder)
 			{
-				TableContent table = node.Children3 as TableContent;
+				Fo.TableContent table = node.Children3 as Fo.TableContent;
 				if (table == null)
 				{
 					return;
@@ -637,7 +648,7 @@ namespace Dalronia.Formatting.Contents
 
 					for (int column = 0; column < table.Columns; column++)
 					{
-						TableContent.TableCell cell = table.GetCell(row, column, Alignment2.Header);
+						Fo.TableContent.TableCell cell = table.GetCell(row, column, ContentLayout.Header);
 
 						if (cell.StartColumn == column && cell.Column == row)
 						{
@@ -671,7 +682,7 @@ namespace Dalronia.Formatting.Contents
 
 					for (int column = 0; column < table.Columns; column++)
 					{
-						TableContent.TableCell cell = table.GetCell(row, column, Alignment2.Footer);
+						Fo.TableContent.TableCell cell = table.GetCell(row, column, ContentLayout.Footer);
 
 						if (cell.StartColumn == column && cell.Column == row)
 						{
@@ -783,7 +794,7 @@ namespace Dalronia.Formatting.Contents
 					switch (page.State)
 					{
 						case ContentFit.Resolved:
-							Renderer.EndItem((int) page.ItemId, page);
+							Renderer.Restore((int) page.ItemId, page);
 							printed = true;
 							PrintPage(page);
 							break;
@@ -977,7 +988,7 @@ namespace Dalronia.Formatting.Contents
 
 			if (!IsPreliminary)
 			{
-				page.ItemId = Renderer.BeginItem(page.BBox, page);
+				page.ItemId = Renderer.Open(page.Value, page);
 			}
 
 			// After the first page has gone to resolving, every later page is treated as Deferred,
@@ -1026,13 +1037,13 @@ namespace Dalronia.Formatting.Contents
 			{
 				// The box is processed only when there is a destination. The render item is always
 				// skipped and the page is completed.
-				if (Renderer.Dest != null)
+				if (Renderer.Source != null)
 				{
 					page.Box.Process(new CellOffset(0, 0), Dimension.Default);
 					page.State = ContentFit.Printed;
 				}
 
-				Renderer.SkipItem((int) page.ItemId);
+				Renderer.Close((int) page.ItemId);
 				page.Complete();
 				page.Release();
 			}
@@ -1226,7 +1237,7 @@ namespace Dalronia.Formatting.Contents
 						}
 					}
 
-					page = new FlowDirection2(this, template.Region.GetBounds(new CellOffset(0, 0), Dimension.Default),
+					page = new FlowDirection2(this, template.Region.ToBounds(new CellOffset(0, 0), Dimension.Default),
 						cursor.Section.PageNumbers[pageIndex++], template, cursor.Section.PageCounter++);
 				}
 
@@ -1234,7 +1245,7 @@ namespace Dalronia.Formatting.Contents
 				// pageIndex has already been incremented, so the box takes the number of the
 				// following slot in PageNumbers.
 				page.Box.ItemNumber = cursor.Section.PageNumbers[pageIndex];
-				page.Box.Offsets.PageOffsets = template.GetOffsets(template.Region);
+				page.Box.Offsets.ContentBox = template.GetOffsets(template.Region);
 			}
 			else page = pendingPage;
 
@@ -1266,11 +1277,11 @@ namespace Dalronia.Formatting.Contents
 			{
 				resolvedBox = CreateBoxFor(page, region);
 
-				ContentBuilder edges = region.GetEdges(page.Offsets.Area);
+				EdgeValues edges = region.GetEdges(page.Offsets.ContentBox);
 
 				foreach (Side side in Measure.All)
 				{
-					resolvedBox.Offsets[side] = edges[side] - resolvedBox.Offsets.Margins[side].Length - resolvedBox.Offsets.GetBorder(side).Length -
+					resolvedBox.Offsets[side] = edges[side] - ((LengthMargin)resolvedBox.Offsets.Margins[side]).Length - resolvedBox.Offsets.GetBorder(side).Length -
 					                 resolvedBox.Offsets.GetPadding(side).Length;
 				}
 
@@ -1297,7 +1308,7 @@ namespace Dalronia.Formatting.Contents
 
 		public virtual System.Collections.Generic.List<LayoutBox.Column> GetLineBreaks(LayoutBox box, PositionInfo position)
 		{
-			return new System.Collections.Generic.List<LayoutBox.Column> { new LayoutBox.Column(0, box.Parent.Offsets.Area.MeasureTo(box.Edges.End)) };
+			return new System.Collections.Generic.List<LayoutBox.Column> { new LayoutBox.Column(0, box.Parent.Offsets.ContentBox.GetExtent(box.Edges.End)) };
 		}
 
 #endregion

@@ -118,6 +118,22 @@ namespace Dalronia.Xml.Fo
 		internal readonly CssValueParser TextIndent;
 		internal readonly CssValueParser WhiteSpaceCollapse;
 		internal readonly CssValueParser WrapOption;
+
+		// The white-space properties under the names of the text-style fields XslFoFormatter's handlers set
+		// from them (TextStyle.StyleBuilder.ApplyTextMode sets the same four fields from white-space):
+		// IsFlagged = white-space-collapse, Variant = white-space-treatment, Width = linefeed-treatment,
+		// HasOutline = wrap-option.
+		internal CssValueParser FlaggedMode { get { return WhiteSpaceCollapse; } }
+		internal CssValueParser AlignmentVariant { get { return WhiteSpaceTreatment; } }
+		internal CssValueParser DirectionMode { get { return LinefeedTreatment; } }
+		internal CssValueParser OutlineMode { get { return WrapOption; } }
+
+		// The graphic properties under the names the FO block's image state reads them by (its gen-B twin,
+		// Xml/Formatting/LayoutBox.cs, reads scaling-method for IsCollapsed, scaling for the locked aspect and
+		// z-index for the drawing layer).
+		internal CssValueParser Collapse { get { return ScalingMethod; } }
+		internal CssValueParser Lock { get { return Scaling; } }
+		internal CssValueParser ContentLayer { get { return ZIndex; } }
 		internal readonly CssValueParser Character;
 		internal readonly CssValueParser LetterSpacing;
 		internal readonly CssValueParser LetterSpacingMinimum;

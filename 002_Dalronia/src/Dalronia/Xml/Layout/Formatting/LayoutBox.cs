@@ -19,6 +19,15 @@ namespace Dalronia.Xml.Layout.Formatting
 	using TextSpan = Dalronia.Text.TextSpan;
 	using Measurement = Dalronia.Publisher.Rendering.LayerKey;
 	using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
+	using PageSet = Dalronia.Publisher.Layout.PageBuilder;
+	using PublishedPage = Dalronia.Publisher.Rendering.Page;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
+	using AlignMode = Dalronia.Formatting.ContentAlignment2;
+	using BorderMode = Dalronia.Formatting.ScaleMode;
+	using AlignmentMode = Dalronia.Formatting.ContentDirection;
+	using MetricKind = Dalronia.Fonts.FontLocale;
 	using System.Collections.Generic;
 	using Dalronia;
 	using Dalronia.Collections;
@@ -67,7 +76,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				// start or before edge, and only when the configuration turns it on.
 				if (this.Edges.After == this.Parent.Edges.Start || this.Edges.After == this.Parent.Edges.Before)
 				{
-					return ((XslFoFormatter)this.Options).Configuration2.CollapseSpacing;
+					return ((XslFoFormatter)this.Options).Configuration2.AlignRlContainers;
 				}
 			}
 
@@ -105,7 +114,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				XslFoFormatter formatter = (XslFoFormatter)this.Options;
 				foreach (FoElement linked in ((FoElement)this.Content2.SourceNode).LinkedElements)
 				{
-					formatter.Resolver.Resolve(linked, formatter, this.Vocabulary, (LayoutBox)this.Parent, this.CanExpand(this.Edges.Before), this.CanExpand(this.Edges.After));
+					formatter.Resolver.RegisterReference(linked, formatter, this.Vocabulary, (LayoutBox)this.Parent, this.CanExpand(this.Edges.Before), this.CanExpand(this.Edges.After));
 				}
 
 				Dalronia.Formatting.Layout.LayoutBox placeholder = this.GetParent(Dalronia.Formatting.Layout.ContentKind.Placeholder);
@@ -314,7 +323,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					ClipPath<double> overflowPath = new ClipPath<double>();
 					// Both overflow types clip to the content box; a clip rectangle from the clip
 					// attribute is added as a further path in the same brush.
-					BoundingBox bounds = this.Offsets.ContentBox.ToBounds(origin, LayoutContext.Create(0, this.Edges.Orientation));
+					BoundingBox bounds = this.Offsets.ContentBox.ToBounds(origin, LayoutContext.Create(0, this.Edges.Mode));
 					overflowPath.Rect(bounds.Left, bounds.Bottom, bounds.Right, bounds.Top);
 					clip = new Brush2();
 					clip.Items.Add(overflowPath);
@@ -350,7 +359,7 @@ namespace Dalronia.Xml.Layout.Formatting
 					}
 
 					ClipPath<double> clipPath = new ClipPath<double>();
-					BoundingBox clipBounds = box.ToBounds(origin, LayoutContext.Create(0, this.Edges.Orientation));
+					BoundingBox clipBounds = box.ToBounds(origin, LayoutContext.Create(0, this.Edges.Mode));
 					clipPath.Rect(clipBounds.Left, clipBounds.Bottom, clipBounds.Right, clipBounds.Top);
 					if (clip == null)
 					{
@@ -578,15 +587,15 @@ namespace Dalronia.Xml.Layout.Formatting
 			ContentElement content = this.OwningContent;
 			XslFoFormatter formatter = (XslFoFormatter)content.Context;
 			Font font = content.FindFont(line);
-			LayoutContext context = LayoutContext.Create(0, this.Edges.Orientation);
+			LayoutContext context = LayoutContext.Create(0, this.Edges.Mode);
 
-			alignment.Anchor = font.Metrics.GetBaseline(content.Extents.Script, context.Axis);
+			alignment.Anchor = font.Hints.MetricKindFor(content.Extents.Kind, context.IsHorizontal);
 			alignment.Metrics = new StyleMetrics(alignment.Anchor, content.Length, context, font);
 
 			alignment.EndExtent = alignment.BelowMax = alignment.ScaledDescent = formatter.ComputeDescentLength(content, font, content.Length);
 			alignment.StartExtent = alignment.AboveMax = alignment.ScaledAscent = formatter.ComputeAscentLength(content, font, content.Length);
 
-			alignment.Source = content.Layout.Frame;
+			alignment.Source = content.Layout.LayoutData;
 			// Any stacking type other than 1 or 3 uses font-height placement; the leading side
 			// comes from the configured placement text, and any other text puts it on both sides.
 			switch (content[formatter.Names2.LineStackingStrategy].Type)
@@ -606,7 +615,7 @@ namespace Dalronia.Xml.Layout.Formatting
 							alignment.Sizing = BorderMode.After;
 							break;
 						default:
-							alignment.Sizing = BorderMode.Both;
+							alignment.Sizing = BorderMode.Center;
 							break;
 					}
 
@@ -622,7 +631,7 @@ namespace Dalronia.Xml.Layout.Formatting
 							alignment.Sizing = BorderMode.After;
 							break;
 						default:
-							alignment.Sizing = BorderMode.Both;
+							alignment.Sizing = BorderMode.Center;
 							break;
 					}
 
@@ -701,9 +710,9 @@ namespace Dalronia.Xml.Layout.Formatting
 						// A fresh frame length is computed only when the group's frame differs
 						// from the line's, or when the source node carries flag 4096, so that
 						// children align against this group's own line height.
-						if (!this.Content2.Layout.Frame.Equals(parentAlignment.Source) || (this.Content2.SourceNode.Depth & 4096) != 0)
+						if (!this.Content2.Layout.LayoutData.Equals(parentAlignment.Source) || (this.Content2.SourceNode.Depth & 4096) != 0)
 						{
-							double length = this.Content2.Layout.Frame.Data.GetLength(0);
+							double length = this.Content2.Layout.LayoutData.Data.GetLength(0);
 
 							// An explicit constraint value replaces the frame length, and the
 							// result is then clamped into the [min, max] constraint range.
@@ -1027,7 +1036,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 						if (clear)
 						{
-							max = System.Math.Max(max, child.Constraint.Bounds[box.Edges.After] - state.document.GetPosition(0));
+							max = System.Math.Max(max, child.Constraint.Bounds[box.Edges.After] - state.document.GetPathLength(0));
 						}
 					}
 				}
@@ -1181,30 +1190,30 @@ namespace Dalronia.Xml.Layout.Formatting
 				string groupName = ((XslFoFormatter)this.Options).PageSequenceNames[index];
 				bool visible = ((XslFoFormatter)this.Options).PageSequenceFlags[index];
 
-				OptionalContentGroup group = this.Options.Renderer.Context.OC.Add(groupName, groupName);
-				this.Options.Renderer.Context.OC.Default.IsOn = visible;
-				this.Options.Renderer.Context.OC.Default.Order.Add(group, groupName);
+				OptionalContentGroup group = this.Options.Renderer.Factory.OC.Add(groupName, groupName);
+				this.Options.Renderer.Factory.OC.Default.IsOn = visible;
+				this.Options.Renderer.Factory.OC.Default.Order.Add(group, groupName);
 
 				// The optional-content depth is saved so it can be restored after this box and its
 				// children have been rendered.
-				depth = this.Options.Renderer.Dest.BeginOptionalContent(group);
+				depth = this.Options.Renderer.Source.BeginOptionalContent(group);
 			}
 
 			base.Process(origin, context);
 
 			if (!string.IsNullOrEmpty(name) && !this.Options.IsPreliminary)
 			{
-				PublishedPage page = this.Options.Renderer.Dest as PublishedPage;
+				PublishedPage page = this.Options.Renderer.Source as PublishedPage;
 
 				if (page != null)
 				{
-					this.Options.Renderer.Context.Destinations[name, this.Options].SetTarget(page, page.State.Matrix.Transform(this.Offsets.BorderBox.ToBounds(this.Origin, context)).BBox);
+					this.Options.Renderer.Factory.Destinations[name, this.Options].SetTarget(page, page.State.Matrix.Transform(this.Offsets.BorderBox.ToBounds(this.Origin, context)).BBox);
 				}
 			}
 
 			if (!this.Options.IsPreliminary && this.Content2 != null && this.Content2.SourceNode != null && this.Content2.SourceNode.Name.Code == 416)
 			{
-				PublishedPage page = this.Options.Renderer.Dest as PublishedPage;
+				PublishedPage page = this.Options.Renderer.Source as PublishedPage;
 				if (page != null)
 				{
 					DrawingFactory target = null;
@@ -1213,21 +1222,21 @@ namespace Dalronia.Xml.Layout.Formatting
 					{
 						// Braces around an external destination are removed before the link is
 						// created.
-						target = this.Options.Renderer.Context.Links.CreateExternal(this.StripBraces(destination.ToString()), null, true, this.Options);
+						target = this.Options.Renderer.Factory.Links.CreateExternal(this.StripBraces(destination.ToString()), null, true, this.Options);
 					}
 					else if ((destination = this.Vocabulary.InternalDestination.GetEffectiveValue(this.Content2)) != null)
 					{
-						target = this.Options.Renderer.Context.Links.CreateInternal(destination.ToString(), (PageSet)this.Options);
+						target = this.Options.Renderer.Factory.Links.CreateInternal(destination.ToString(), (PageSet)this.Options);
 					}
 
 					Link link = new Link(page.State.Matrix.Transform(this.Offsets.BorderBox.ToBounds(this.Origin, context)), null, target, null);
-					this.Options.Renderer.Dest.PathElements.Add(link);
+					this.Options.Renderer.Source.PathElements.Add(link);
 				}
 			}
 
 			if (depth != -1)
 			{
-				this.Options.Renderer.Dest.RestoreDepth(depth);
+				this.Options.Renderer.Source.RestoreDepth(depth);
 			}
 		}
 
@@ -1599,9 +1608,9 @@ namespace Dalronia.Xml.Layout.Formatting
 
 								TableContent.CellBorder cellBorder = new TableContent.CellBorder(borders.Parse(cellContent.SourceNode, this, false));
 								// Every grid position the cell spans shares one border object.
-								for (int r = cell.Row + offset; r < cell.Row + offset + cell.RowsSpanned; r++)
+								for (int r = cell.Row + offset; r < cell.Row + offset + cell.RowSpan; r++)
 								{
-									for (int c = cell.Column; c < cell.Column + cell.ColumnsSpanned; c++)
+									for (int c = cell.Column; c < cell.Column + cell.ColSpan; c++)
 									{
 										table.CellBorders[r, c] = cellBorder;
 									}
@@ -1841,7 +1850,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				return;
 			}
 
-			this.Publisher.Dest.SetFillColor(color);
+			this.Publisher.Source.SetFillColor(color);
 		}
 
 		protected internal override double[] GetColorComponents()
@@ -1889,7 +1898,7 @@ namespace Dalronia.Xml.Layout.Formatting
 							{
 								try
 								{
-									profile = new ICCBased(Dalronia.IO.Resource.Create(profileUrl, null, this.Options.Source, profileUrl, this.Vocabulary.Settings.UriResolver), named.Components.Count);
+									profile = new ICCBased(Dalronia.IO.DataSource.Create(profileUrl, null, this.Options.Stream, profileUrl, this.Vocabulary.Publisher.InputOptions), named.Components.Count);
 									if (this.iccProfiles == null)
 									{
 										this.iccProfiles = new Dictionary<string, ICCBased>();
@@ -1960,9 +1969,9 @@ namespace Dalronia.Xml.Layout.Formatting
 						return double.NaN;
 					}
 
-				case Dalronia.Xml.Css.AttributeKind.ContainerLength:
+				case Dalronia.Xml.Css.AttributeKind.ParentSize:
 					Dalronia.Formatting.Layout.LayoutBox box = this.Parent;
-					// ContainerLength climbs to the first ancestor whose inline size is known, and
+					// ParentSize climbs to the first ancestor whose inline size is known, and
 					// throws if none has one.
 					while (box != null && double.IsNaN(box.Offsets.content.GetSize(this.Edges.End)))
 					{
@@ -2026,12 +2035,12 @@ namespace Dalronia.Xml.Layout.Formatting
 				if (source != null)
 				{
 					AttributeValue contentType = element.Attributes[this.Vocabulary.ContentType];
-					Dalronia.IO.Resource resource = Dalronia.IO.Resource.TryCreate(source.ToString(), contentType.Type == 1 ? null : contentType.ToString(), this.Options.Source, System.String.Format("{0},{1}", element.LineNumber, element.LinePosition), this.Options.Options.UriResolver, this.Publisher.Log);
+					Dalronia.IO.DataSource resource = Dalronia.IO.DataSource.TryCreate(source.ToString(), contentType.Type == 1 ? null : contentType.ToString(), this.Options.Stream, System.String.Format("{0},{1}", element.LineNumber, element.LinePosition), this.Options.Options.InputOptions, this.Publisher.Log);
 
 					if (resource != null)
 					{
-						PageSet pages = this.Publisher.Context.Resources.Load(resource, this.Publisher.Log, null);
-						state.Outline = pages.Pages[0];
+						PageSet pages = this.Publisher.Factory.Resources.GetOrAppend(resource, this.Publisher.Log, null);
+						state.Outline = pages.Blocks[0];
 					}
 				}
 			}
@@ -2039,11 +2048,11 @@ namespace Dalronia.Xml.Layout.Formatting
 			{
 				if (element.Children.Count == 1)
 				{
-					PageSet pages = this.Publisher.Context.Resources.Load(element.Children[0], element.Content.BaseUri, this.Publisher.Log, null, (PageSet)this.Options);
+					PageSet pages = this.Publisher.Factory.Resources.GetOrAppend(element.Children[0], element.Content.Owner, this.Publisher.Log, null, (PageSet)this.Options);
 
-					if (pages != null && pages.Pages.Count > 0)
+					if (pages != null && pages.Blocks.Count > 0)
 					{
-						state.Outline = pages.Pages[0];
+						state.Outline = pages.Blocks[0];
 					}
 				}
 			}
@@ -2052,16 +2061,16 @@ namespace Dalronia.Xml.Layout.Formatting
 			// loaded, so Outline is never null past this point.
 			if (state.Outline == null)
 			{
-				state.Outline = this.Publisher.Context.Resources.Load((Dalronia.IO.Resource)null, this.Publisher.Log, (BoundingBox)null).Pages[0];
+				state.Outline = this.Publisher.Factory.Resources.GetOrAppend((Dalronia.IO.DataSource)null, this.Publisher.Log, (BoundingBox)null).Blocks[0];
 			}
 
 			// The minimum extents start as the intrinsic size of the loaded outline; ComputeScale
 			// divides the requested lengths by them to get scale factors.
 			state.Segments = new SideMap<LayoutState.RowPlan>(new LayoutState.RowPlan(), new LayoutState.RowPlan());
-			state.Segments[this.Edges.Left].MinHeight = state.Outline.BBox.Width;
+			state.Segments[this.Edges.Left].MinHeight = state.Outline.DefaultValue.Width;
 			this.ComputeScale(state, element, extents, this.Vocabulary.ContentWidth, this.Edges.Left);
 			this.CollectScaleSteps(state, element, this.Vocabulary.AllowedWidthScale, this.Edges.Left);
-			state.Segments[this.Edges.Top].MinHeight = state.Outline.BBox.Height;
+			state.Segments[this.Edges.Top].MinHeight = state.Outline.DefaultValue.Height;
 			this.ComputeScale(state, element, extents, this.Vocabulary.ContentHeight, this.Edges.Top);
 			this.CollectScaleSteps(state, element, this.Vocabulary.AllowedHeightScale, this.Edges.Top);
 			// The self-comparison tests for NaN, because NaN is never equal to itself.
@@ -2149,7 +2158,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 						if (side == this.Edges.Top || side == this.Edges.Bottom)
 						{
-							if (this.Content2 != null && this.Content2.Attributes.Contains(this.Vocabulary.Height))
+							if (this.Content2 != null && this.Content2.Attributes.Get(this.Vocabulary.Height) != null)
 							{
 								NumberAttribute height = this.Content2.Attributes[this.Vocabulary.Height] as NumberAttribute;
 								if (height != null && height.Unit == AttributeKind.Percent)
@@ -2313,7 +2322,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 		protected internal override TextSpan GetTextLayout()
 		{
-			TextSpan span = this.hyphenation;
+			TextSpan span = this.TextLayout;
 			if (span == null)
 			{
 				Bounds owner = null;
@@ -2324,7 +2333,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				// only when hyphenation is on. The result is cached per box.
 				if (this.Vocabulary.Hyphenate.GetEffectiveValue(this.Content2).Type == 2)
 				{
-					owner = this.Content2.Layout.Extents;
+					owner = this.Content2.Layout.Paint;
 					remainCount = ((IntegerAttribute)this.Vocabulary.HyphenationRemainCharacterCount.GetEffectiveValue(this.Content2)).Value;
 					pushCount = ((IntegerAttribute)this.Vocabulary.HyphenationPushCharacterCount.GetEffectiveValue(this.Content2)).Value;
 					AttributeValue character = this.Vocabulary.HyphenationCharacter.GetEffectiveValue(this.Content2);
@@ -2334,8 +2343,8 @@ namespace Dalronia.Xml.Layout.Formatting
 					}
 				}
 
-				this.hyphenation = span = new TextSpan(remainCount, pushCount, owner);
-				span.separator = separator;
+				this.TextLayout = span = new TextSpan(remainCount, pushCount, owner);
+				span.Filler = separator;
 			}
 
 			return span;

@@ -39,7 +39,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using Border2 = Dalronia.Xml.Styles.Style;
 	using Geometry = Dalronia.TextData;
-	using Document2 = Dalronia.Publisher.Rendering.Document2;
+	using Document2 = Dalronia.Publisher.Rendering.PublishingContext;
 	using ContentKind = Dalronia.Formatting.Layout.ContentKind;
 	using AttributeNames2 = Dalronia.Xml.Fo.XslFoSchema;
 	using PageInstance = Dalronia.Formatting.Contents.FlowDirection2;
@@ -49,6 +49,9 @@ namespace Dalronia.Xml.Layout.Formatting
 	using FontFamilyList = Dalronia.Fonts.FontStack;
 	using BreakOverride = Dalronia.Text.Unicode.BreakOverride;
 	using Alignment2 = Dalronia.Formatting.Contents.ContentLayout;
+	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
+	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
     internal partial class XslFoFormatter : ContentLayoutBase
     {
         private const int LengthType = -1;
@@ -78,8 +81,8 @@ namespace Dalronia.Xml.Layout.Formatting
         internal Dictionary<int, bool> PageSequenceFlags = new Dictionary<int, bool>();
         internal CrossReferenceIndex Resolver = new CrossReferenceIndex();
 
-        public XslFoFormatter(FoElement rootElement, AttributeNames2 names, FoInputElement configuration, PublisherContext context, IRenderContext renderer, BoundingBox bounds)
-            : base(rootElement.Content.Document, renderer, bounds, context)
+        public XslFoFormatter(FoElement rootElement, AttributeNames2 names, FoInputElement configuration, PublisherContext context, IProcessingContext renderer, BoundingBox bounds)
+            : base(rootElement.Content.Source, renderer, bounds, context)
         {
             this.rootElement = rootElement;
             this.Names2 = names;
@@ -415,7 +418,7 @@ namespace Dalronia.Xml.Layout.Formatting
             // alter the configuration.
             var margins = new EdgeValues(Configuration2.Page.LeftMargin, Configuration2.Page.BottomMargin, Configuration2.Page.RightMargin, Configuration2.Page.TopMargin);
 
-            if (element.HasAttributes)
+            if (((Dalronia.Xml.Document.Elements.FoElement)element).HasAttributes)
             {
                 PrepareText();
                 var parent = new LayoutBox(this, ElementFormatter.Page, null, null, null, LayoutContext.Default, null);
@@ -698,6 +701,24 @@ namespace Dalronia.Xml.Layout.Formatting
             }
             // Same fallback for altitude. For example, an ascent ratio of 0.8 at size 10 gives 8.
             return GetAscentRatio(font) * fontSize;
+        }
+
+        /// <summary>
+        /// The font's descent below the baseline as a part of the font size (positive), from its
+        /// font-dictionary metrics: a Descent2 of -200 in 1000 units per em gives 0.2.
+        /// </summary>
+        internal double GetDescentRatio(Font font)
+        {
+            return -font.Descent2 / (double)font.UnitsPerEm;
+        }
+
+        /// <summary>
+        /// The font's ascent above the baseline as a part of the font size: an Ascent2 of 800 in
+        /// 1000 units per em gives 0.8.
+        /// </summary>
+        internal double GetAscentRatio(Font font)
+        {
+            return font.Ascent2 / (double)font.UnitsPerEm;
         }
 
         internal BoxModel CreateBlockBox(ContentElement element, LayoutBox box, bool isFirst, bool isLast)
@@ -1620,11 +1641,11 @@ namespace Dalronia.Xml.Layout.Formatting
                             var value = child.Attributes[5866];
                             if (value != null && value.Type == StringType)
                             {
-                                if (Renderer.Target.Metadata == null)
+                                if (Renderer.Factory.Metadata == null)
                                 {
-                                    Renderer.Target.Metadata = new DocumentInfo();
+                                    Renderer.Factory.Metadata = new DocumentInfo();
                                 }
-                                Renderer.Target.Metadata.Title = ((StringAttribute)value).Value;
+                                Renderer.Factory.Metadata.Title = ((StringAttribute)value).Value;
                             }
                             break;
                         }
@@ -1634,11 +1655,11 @@ namespace Dalronia.Xml.Layout.Formatting
                             var value = child.Attributes[5866];
                             if (value != null && value.Type == StringType)
                             {
-                                if (Renderer.Target.Metadata == null)
+                                if (Renderer.Factory.Metadata == null)
                                 {
-                                    Renderer.Target.Metadata = new DocumentInfo();
+                                    Renderer.Factory.Metadata = new DocumentInfo();
                                 }
-                                Renderer.Target.Metadata.Author = ((StringAttribute)value).Value;
+                                Renderer.Factory.Metadata.Author = ((StringAttribute)value).Value;
                             }
                             break;
                         }
@@ -1648,11 +1669,11 @@ namespace Dalronia.Xml.Layout.Formatting
                             var value = child.Attributes[5866];
                             if (value != null && value.Type == StringType)
                             {
-                                if (Renderer.Target.Metadata == null)
+                                if (Renderer.Factory.Metadata == null)
                                 {
-                                    Renderer.Target.Metadata = new DocumentInfo();
+                                    Renderer.Factory.Metadata = new DocumentInfo();
                                 }
-                                Renderer.Target.Metadata.Subject = ((StringAttribute)value).Value;
+                                Renderer.Factory.Metadata.Subject = ((StringAttribute)value).Value;
                             }
                             break;
                         }
@@ -1662,11 +1683,11 @@ namespace Dalronia.Xml.Layout.Formatting
                             var value = child.Attributes[5866];
                             if (value != null && value.Type == StringType)
                             {
-                                if (Renderer.Target.Metadata == null)
+                                if (Renderer.Factory.Metadata == null)
                                 {
-                                    Renderer.Target.Metadata = new DocumentInfo();
+                                    Renderer.Factory.Metadata = new DocumentInfo();
                                 }
-                                Renderer.Target.Metadata.Keywords = ((StringAttribute)value).Value;
+                                Renderer.Factory.Metadata.Keywords = ((StringAttribute)value).Value;
                             }
                             break;
                         }
@@ -1679,17 +1700,17 @@ namespace Dalronia.Xml.Layout.Formatting
                                 && value != null
                                 && value.Type == StringType)
                             {
-                                if (Renderer.Target.Metadata == null)
+                                if (Renderer.Factory.Metadata == null)
                                 {
-                                    Renderer.Target.Metadata = new DocumentInfo();
+                                    Renderer.Factory.Metadata = new DocumentInfo();
                                 }
-                                if (Renderer.Target.Metadata.Custom == null)
+                                if (Renderer.Factory.Metadata.Custom == null)
                                 {
-                                    Renderer.Target.Metadata.Custom = new Dictionary<string, string>();
+                                    Renderer.Factory.Metadata.Custom = new Dictionary<string, string>();
                                 }
                                 // Dictionary.Add throws on a repeated custom key, so duplicate
                                 // custom metadata names stop processing.
-                                Renderer.Target.Metadata.Custom.Add(((StringAttribute)key).Value, ((StringAttribute)value).Value);
+                                Renderer.Factory.Metadata.Custom.Add(((StringAttribute)key).Value, ((StringAttribute)value).Value);
                             }
                             break;
                         }
@@ -2964,11 +2985,11 @@ namespace Dalronia.Xml.Layout.Formatting
             textBuilder.LineHeightFactor = Configuration2.LineHeight;
             textBuilder.SetAttributeActivation(Names2.LineHeightConditionality.Id, ApplyLayoutConditionality);
             textBuilder.SetAttributeActivation(Names2.LineHeightPrecedence.Id, ApplyLayoutPrecedence);
-            textBuilder.SetAttributeActivation(Names2.FlaggedMode.Code, ApplyFlagged);
-            textBuilder.SetAttributeActivation(Names2.AlignmentVariant.Code, ApplyVariant);
+            textBuilder.SetAttributeActivation(Names2.FlaggedMode.Id, ApplyFlagged);
+            textBuilder.SetAttributeActivation(Names2.AlignmentVariant.Id, ApplyVariant);
             textBuilder.SetAttributeActivation(Names2.Hyphenate.Id, ApplyHyphenation);
-            textBuilder.SetAttributeActivation(Names2.DirectionMode.Code, ApplyDirection);
-            textBuilder.SetAttributeActivation(Names2.OutlineMode.Code, ApplyOutline);
+            textBuilder.SetAttributeActivation(Names2.DirectionMode.Id, ApplyDirection);
+            textBuilder.SetAttributeActivation(Names2.OutlineMode.Id, ApplyOutline);
 
             if (string.IsNullOrEmpty(Configuration2.OwnerInput.DefaultFont))
             {
