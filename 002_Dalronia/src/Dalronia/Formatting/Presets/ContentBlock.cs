@@ -8,6 +8,9 @@ namespace Dalronia.Formatting.Presets
 	using Vector = Dalronia.Formatting.EdgeValues;
 	using BorderSide = Dalronia.Edges;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
+	using AxisLength = Dalronia.Interval;
+	using IResourceSet = Dalronia.Publisher.Rendering.LayerKey;
+	using IRectangleGeometry = Dalronia.IBoxGeometry;
     public class ContentBlock : Dalronia.Formatting.Layout.CellLayout
     {
         protected internal ContentBlock([Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.CellLayout source) : base(source)
@@ -179,13 +182,13 @@ namespace Dalronia.Formatting.Presets
                     }
                 }
             }
-            else if (kind == Dalronia.Formatting.Layout.ElementKind.Row && Content2.SourceNode != null && (Content2.SourceNode.Parent.Name.LocalName.n22AB == 1172 || Content2.SourceNode.Parent.Name.LocalName.n22AB == 3067) && !style.IsFirstPass)
+            else if (kind == Dalronia.Formatting.Layout.ElementKind.Row && Content2.SourceNode != null && (Content2.SourceNode.Parent.Name.LocalName.Code == 1172 || Content2.SourceNode.Parent.Name.LocalName.Code == 3067) && !style.IsFirstPass)
             {
                 // Link rows are processed before their link areas are recorded, so that the bounds
                 // reflect the final extents.
                 base.Process(origin, span);
 
-                switch (Content2.SourceNode.Parent.Name.LocalName.n22AB)
+                switch (Content2.SourceNode.Parent.Name.LocalName.Code)
                 {
                     case 1172:
                         var relation = Content2.SourceNode.Parent.Attributes[formatter.FormatNames.n5FB7];
@@ -208,7 +211,7 @@ namespace Dalronia.Formatting.Presets
 
                             // The link area is attached to the render state of the nearest
                             // Wrapper, not of this block.
-                            Canvas.n22B5.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(bounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n02C1, Canvas.n22B5.Host.n237F.n2EE7(target, null, true, Content2.Tree), null));
+                            Canvas.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(bounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n02C1, Canvas.Source.Host.Fonts.CreateFont(target, null, true, Content2.Tree), null));
                         }
 
                         var anchor = Content2.SourceNode.Parent.Attributes[formatter.FormatNames.n5EF6];
@@ -224,7 +227,7 @@ namespace Dalronia.Formatting.Presets
 
                             var anchorBounds = Extents.BaseValues.GetBoundingBox(Origin, span);
 
-                            Canvas.n22B5.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(anchorBounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n02C1, Canvas.n22B5.Host.n237F.n2EE9(anchorName, (Dalronia.Publisher.Layout.PageBuilder)Content2.Tree), null));
+                            Canvas.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(anchorBounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n02C1, Canvas.Source.Host.Fonts.CreateImage(anchorName, (Dalronia.Publisher.Layout.PageBuilder)Content2.Tree), null));
                         }
 
                         // Link rows return here, so the general processing below never runs for
@@ -245,7 +248,7 @@ namespace Dalronia.Formatting.Presets
 
                             var linkBounds = Extents.BaseValues.GetBoundingBox(Origin, span);
 
-                            Canvas.n22B5.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(linkBounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n02C1, Canvas.n22B5.Host.n237F.n2EE7(linkTarget, null, true, Content2.Tree), null));
+                            Canvas.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(linkBounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n02C1, Canvas.Source.Host.Fonts.CreateFont(linkTarget, null, true, Content2.Tree), null));
                         }
 
                         return;
@@ -265,11 +268,11 @@ namespace Dalronia.Formatting.Presets
                         // None of these link or target steps run in the first pass.
                         if (attribute != null && !style.IsFirstPass)
                         {
-                            // The n3354 step runs only when the host target is a Page. Its bounds
+                            // The AddPosition step runs only when the host target is a Page. Its bounds
                             // are transformed by the page's current EndArrow transform before use.
-                            if (style.Host.n22B5 is Dalronia.Publisher.Rendering.Page page)
+                            if (style.Host.Source is Dalronia.Publisher.Rendering.Page page)
                             {
-                                style.Host.n1F73.n2ED8[attribute.ToString(), style].n3354(page, page.State.EndArrow.Transform((IRectangleGeometry)Extents.BaseValues.GetBoundingBox(Origin, span)).n1EDD);
+                                style.Host.Factory.Styles[attribute.ToString(), style].AddPosition(page, page.State.EndArrow.Transform((IRectangleGeometry)Extents.BaseValues.GetBoundingBox(Origin, span)).n1EDD);
                             }
                         }
                     }
@@ -277,7 +280,7 @@ namespace Dalronia.Formatting.Presets
             }
         }
 
-        protected override Dalronia.Xml.Styles.DecorationNode BuildStyleBox()
+        internal override Dalronia.Xml.Styles.Style BuildStyleBox()
         {
             switch (Definition.Type)
             {
@@ -299,7 +302,7 @@ namespace Dalronia.Formatting.Presets
 
                     if (content != null && content.SourceNode != null)
                     {
-                        switch (((Dalronia.Xml.IXmlNode)content).Name.LocalName.n22AB)
+                        switch (((Dalronia.Xml.IXmlNode)content).Name.LocalName.Code)
                         {
                             case 564:
                                 return CreateHighlightBox(content);
@@ -326,7 +329,7 @@ namespace Dalronia.Formatting.Presets
             return current?.SourceNode == null ? null : ((ElementNode)current.SourceNode).style;
         }
 
-        private Dalronia.Xml.Styles.DecorationNode CreateSectionShading(Dalronia.Formatting.Contents.ContentElement element)
+        private Dalronia.Xml.Styles.Style CreateSectionShading(Dalronia.Formatting.Contents.ContentElement element)
         {
             var sectionStyle = FindSectionStyle(element);
 
@@ -349,7 +352,7 @@ namespace Dalronia.Formatting.Presets
             return builder.Create();
         }
 
-        private Dalronia.Xml.Styles.DecorationNode CreateFrameBox()
+        private Dalronia.Xml.Styles.Style CreateFrameBox()
         {
             var nodeStyle = ((ElementNode)Content2.SourceNode).style;
 
@@ -367,7 +370,7 @@ namespace Dalronia.Formatting.Presets
             return null;
         }
 
-        private Dalronia.Xml.Styles.DecorationNode CreatePageBackground()
+        private Dalronia.Xml.Styles.Style CreatePageBackground()
         {
             Dalronia.Xml.IXmlNode background = null;
 
@@ -377,7 +380,7 @@ namespace Dalronia.Formatting.Presets
 
             foreach (Dalronia.Xml.IXmlNode child in ((ReportFormatter)style).DocumentElement.Children)
             {
-                if (child.Name.LocalName.n22AB == 44)
+                if (child.Name.LocalName.Code == 44)
                 {
                     background = child;
 
@@ -395,7 +398,7 @@ namespace Dalronia.Formatting.Presets
             foreach (Dalronia.Xml.IXmlNode child in background.Children)
             {
                 // The last matching child wins, because the loop does not break.
-                if (child.Name.LocalName.n22AB == 44)
+                if (child.Name.LocalName.Code == 44)
                 {
                     fill = child;
                 }
@@ -419,7 +422,7 @@ namespace Dalronia.Formatting.Presets
             return builder.Create();
         }
 
-        private Dalronia.Xml.Styles.DecorationNode CreateHighlightBox(Dalronia.Xml.IXmlNode node)
+        private Dalronia.Xml.Styles.Style CreateHighlightBox(Dalronia.Xml.IXmlNode node)
         {
             var builder = ((ReportFormatter)style).styleSheet;
 
@@ -485,11 +488,11 @@ namespace Dalronia.Formatting.Presets
 
             if (!style.IsFirstPass)
             {
-                while (Canvas.n22B5.State.EndArrowShape2 != null)
+                while (Canvas.Source.State.EndArrowShape2 != null)
                 {
-                    saved.Push(Canvas.n22B5.State);
+                    saved.Push(Canvas.Source.State);
 
-                    Canvas.n22B5.PopState();
+                    Canvas.Source.PopState();
                 }
             }
 
@@ -557,24 +560,24 @@ namespace Dalronia.Formatting.Presets
             {
                 var graphicsState = saved.Pop();
 
-                Canvas.n22B5.SaveState();
+                Canvas.Source.SaveState();
 
                 if (graphicsState.StartArrow2 != null)
                 {
-                    Canvas.n22B5.ConcatMatrix(graphicsState.StartArrow2);
+                    Canvas.Source.ConcatMatrix(graphicsState.StartArrow2);
                 }
 
                 if (graphicsState.StartArrowShape2 != null)
                 {
                     foreach (Dalronia.Drawing.Graphics.ClipPath<double> clip in graphicsState.StartArrowShape2.Items)
                     {
-                        Canvas.n22B5.IntersectClip(clip);
+                        Canvas.Source.IntersectClip(clip);
                     }
                 }
 
                 if (graphicsState.StartDecoration2 != null)
                 {
-                    Canvas.n22B5.AddClip(graphicsState.StartDecoration2);
+                    Canvas.Source.AddClip(graphicsState.StartDecoration2);
                 }
             }
         }
@@ -800,7 +803,7 @@ namespace Dalronia.Formatting.Presets
 
                         if (font == null)
                         {
-                            font = Canvas.n1F73.Resources.n1F74.n2C1C(Content2.Run.n2000, 46, out double fallbackScale);
+                            font = Canvas.Factory.Resources.n1F74.n2C1C(Content2.Run.n2000, 46, out double fallbackScale);
                             size = Content2.Width;
                         }
 
@@ -1029,7 +1032,7 @@ namespace Dalronia.Formatting.Presets
                     }
                 }
 
-                if (Content2.SourceNode.Name.LocalName.n22AB == 4025)
+                if (Content2.SourceNode.Name.LocalName.Code == 4025)
                 {
                     var wrapperNode = (ElementNode)GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n6025.n6026;
                     var names = ((ReportFormatter)style).FormatNames;
@@ -1109,92 +1112,92 @@ namespace Dalronia.Formatting.Presets
 
                     case Dalronia.Document.Styling.BorderLineStyle.n1006:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6033;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.Single;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.Double:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6034;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.ScaledDouble;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n3DD8:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6035;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.Thick;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n503D:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6033;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.Single;
                         result.TopJoins = false;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.Dotted:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6037;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.BoldDotted;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n5DD4:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6038;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyDotted;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.Dash:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6039;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.Dash;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n5E59:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n603A;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyDash;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n5DD0:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n603B;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.LongDash;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n5DD1:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n603C;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyLongDash;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n3DD1:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n603D;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.SpacedDotDash;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n5E58:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n603E;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyDashDot;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n3DD2:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n603F;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.SpacedDotDotDash;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n5E57:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6040;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyDashDotDot;
 
                         break;
 
                     default:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6041;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.WideDashed;
 
                         break;
                 }
@@ -1205,14 +1208,14 @@ namespace Dalronia.Formatting.Presets
             if (nodeStyle.Get<bool>(Dalronia.Document.Styling.Keys.Selectable))
             {
                 result.LeftEnabled = true;
-                result.LeftStyle = Dalronia.Formatting.BorderStyle.n6033;
+                result.LeftStyle = Dalronia.Formatting.BorderStyle.Single;
             }
 
             // If both Selectable and Editable are set, Editable wins, because it is applied last.
             if (nodeStyle.Get<bool>(Dalronia.Document.Styling.Keys.Editable))
             {
                 result.LeftEnabled = true;
-                result.LeftStyle = Dalronia.Formatting.BorderStyle.n6048;
+                result.LeftStyle = Dalronia.Formatting.BorderStyle.ParallelDouble;
             }
 
             return result;
@@ -1286,7 +1289,7 @@ namespace Dalronia.Formatting.Presets
             {
                 if (Content2.SourceNode.Children.Count <= 0 || !(Content2.SourceNode.Children[0] is TextNode) || (((TextNode)Content2.SourceNode.Children[0]).Flags & TextNode.TextFlags.Option4) == 0)
                 {
-                    Canvas.n22B5.SetFillColor(((ElementNode)Content2.ParentElement.SourceNode).CurrentStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.BorderColor));
+                    Canvas.Source.SetFillColor(((ElementNode)Content2.ParentElement.SourceNode).CurrentStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.BorderColor));
                 }
             }
         }
@@ -1358,7 +1361,7 @@ namespace Dalronia.Formatting.Presets
                     // relative to the block indent, and is not a Clear stop. The 0.0001 slack
                     // means a stop that sits exactly on the extent is treated as passed, not
                     // reused.
-                    if (stops[index].Position - indent - 0.0001 >= tab.Extent && stops[index].n606D != Dalronia.Document.Styling.TabStopKind.Clear)
+                    if (stops[index].Position - indent - 0.0001 >= tab.Extent && stops[index].Alignment != Dalronia.Document.Styling.TabStopKind.Clear)
                     {
                         tab.Start2 = stops[index].Position - indent;
 
@@ -1367,34 +1370,34 @@ namespace Dalronia.Formatting.Presets
                             tab.IsVisible2 = true;
                         }
 
-                        tab.Alignment = stops[index].n606E;
+                        tab.Alignment = stops[index].TextAnchor;
 
                         char leader;
 
-                        switch (stops[index].n6070)
+                        switch (stops[index].Leader)
                         {
-                            case Dalronia.Document.Styling.UnderlineStyle.Dot:
+                            case Dalronia.Numbering.LeaderKind.Dot:
                                 leader = '.';
                                 break;
 
-                            case Dalronia.Document.Styling.UnderlineStyle.n3E4C:
+                            case Dalronia.Numbering.LeaderKind.Hyphen:
                                 leader = '-';
                                 break;
 
-                            case Dalronia.Document.Styling.UnderlineStyle.n5C44:
+                            case Dalronia.Numbering.LeaderKind.Underscore:
                                 leader = '_';
                                 break;
 
-                            case Dalronia.Document.Styling.UnderlineStyle.n5C43:
+                            case Dalronia.Numbering.LeaderKind.MiddleDot:
                                 leader = '·';
                                 break;
 
-                            case Dalronia.Document.Styling.UnderlineStyle.n3ACB:
+                            case Dalronia.Numbering.LeaderKind.Heavy:
 
                                 leader = '\0';
 
                                 tab.HeightMode = Dalronia.Formatting.Layout.CellLayout.HeightMode.Fixed;
-                                tab.BorderStyle = Dalronia.Formatting.BorderStyle.n6033;
+                                tab.BorderStyle = Dalronia.Formatting.BorderStyle.Single;
                                 tab.BorderColor = new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[3]);
 
                                 break;
@@ -1438,7 +1441,7 @@ namespace Dalronia.Formatting.Presets
                     if (isListItem && stops[index].Position >= 0)
                     {
                         tab.Start2 = 0;
-                        tab.Alignment = (Dalronia.Formatting.Layout.CellLayout.Alignment2)(stops != null && stops.Count > 0 ? (int)stops[0].n606E : 0);
+                        tab.Alignment = (Dalronia.Formatting.Layout.CellLayout.Alignment2)(stops != null && stops.Count > 0 ? (int)stops[0].TextAnchor : 0);
                         break;
                     }
                 }
@@ -1515,9 +1518,9 @@ namespace Dalronia.Formatting.Presets
             layout.Extents = new SideMap<Dalronia.Formatting.Layout.CellLayout.AxisLayout.TrackExtent>(new Dalronia.Formatting.Layout.CellLayout.AxisLayout.TrackExtent(),
                                                                                                      new Dalronia.Formatting.Layout.CellLayout.AxisLayout.TrackExtent());
 
-            if (node != null && node.Name.LocalName.n22AB != 4656)
+            if (node != null && node.Name.LocalName.Code != 4656)
             {
-                if (node.Name.LocalName.n22AB == 631)
+                if (node.Name.LocalName.Code == 631)
                 {
                     var sizeMode = node.Attributes[((ReportFormatter)style).FormatNames.n607F];
 
@@ -1527,7 +1530,7 @@ namespace Dalronia.Formatting.Presets
 
                         // A zero width is replaced by the page's end extent in absolute units. The
                         // shape is then laid out at full page width.
-                        if (((Dalronia.Xml.Attributes.n2EEEAttribute)width).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) == 0)
+                        if (((Dalronia.Xml.Attributes.LengthAttribute)width).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) == 0)
                         {
                             node.Attributes[style.Document3.n3148.WidthReal] = new Dalronia.Xml.Attributes.NumberAttribute(GetParent(Dalronia.Formatting.Layout.ElementKind.Page).Extents.baseValues.GetValue(Span.End), Dalronia.Xml.Attributes.AttributeKind.Absolute2);
                         }
@@ -1537,7 +1540,7 @@ namespace Dalronia.Formatting.Presets
                 // A resource already built for this node is reused rather than created again.
                 if (!((ReportFormatter)style).resourceByElement.ContainsKey(node))
                 {
-                    layout.Font = Canvas.n1F73.Resources.n3161(node,
+                    layout.Font = Canvas.Factory.Resources.n3161(node,
                                                                node.Content.n30B7,
                                                                Canvas.Log,
                                                                (PageBounds)null,
@@ -1554,10 +1557,10 @@ namespace Dalronia.Formatting.Presets
             {
                 // With no node, or no resource, a default resource is used, so Font is never null
                 // after this point.
-                layout.Font = Canvas.n1F73.Resources.n3161((Dalronia.IO.DataSource)null, Canvas.Log, (PageBounds)null).n1EB1[0];
+                layout.Font = Canvas.Factory.Resources.n3161((Dalronia.IO.DataSource)null, Canvas.Log, (PageBounds)null).n1EB1[0];
             }
 
-            if (node != null && node.Name.LocalName.n22AB == 4656)
+            if (node != null && node.Name.LocalName.Code == 4656)
             {
                 // These nodes get a fixed 70 by 70 minimum instead of the resource size.
                 layout.Extents[Span.Left].Minimum = 70;
@@ -1591,7 +1594,7 @@ namespace Dalronia.Formatting.Presets
 
             Dalronia.Formatting.Layout.CellLayout vertical;
 
-            switch (node.Name.LocalName.n22AB)
+            switch (node.Name.LocalName.Code)
             {
                 case 360:
                 case 442:
@@ -1605,22 +1608,22 @@ namespace Dalronia.Formatting.Presets
                     {
                         if (properties.MarginLeft.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            offsets[Side.Left] = ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MarginLeft.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
+                            offsets[Side.Left] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginLeft.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                         }
 
                         if (properties.MarginRight.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            offsets[Side.Right] = ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MarginRight.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
+                            offsets[Side.Right] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginRight.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                         }
 
                         if (properties.MarginTop.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            offsets[Side.Top] = ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MarginTop.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
+                            offsets[Side.Top] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginTop.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                         }
 
                         if (properties.MarginBottom.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            offsets[Side.Bottom] = ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MarginBottom.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
+                            offsets[Side.Bottom] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginBottom.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                         }
 
                         // Both axes default to the n221B ancestor until the relative-position
@@ -1751,11 +1754,11 @@ namespace Dalronia.Formatting.Presets
                             }
                         }
 
-                        if (properties.MsoLeftPercent.n2F4E((Dalronia.Xml.IXmlNode)node) != null && ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MsoLeftPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) > 0)
+                        if (properties.MsoLeftPercent.n2F4E((Dalronia.Xml.IXmlNode)node) != null && ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoLeftPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) > 0)
                         {
                             // The percentage value is read in thousandths of the reference span. A
                             // value of 250 on a 400 span gives an offset of 100.
-                            offsets[Side.Left] = result.GetValue(Side.Left) / 1000 * ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MsoLeftPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
+                            offsets[Side.Left] = result.GetValue(Side.Left) / 1000 * ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoLeftPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
                         }
 
                         if (properties.MsoPositionVerticalRelative.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
@@ -1859,12 +1862,12 @@ namespace Dalronia.Formatting.Presets
                             }
                         }
 
-                        if (properties.MsoTopPercent.n2F4E((Dalronia.Xml.IXmlNode)node) != null && ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MsoTopPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) > 0)
+                        if (properties.MsoTopPercent.n2F4E((Dalronia.Xml.IXmlNode)node) != null && ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoTopPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) > 0)
                         {
-                            offsets[Side.Top] = result.GetValue(Side.Top) / 1000 * ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MsoTopPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
+                            offsets[Side.Top] = result.GetValue(Side.Top) / 1000 * ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoTopPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
                         }
 
-                        if (node.Name.LocalName.n22AB == 442)
+                        if (node.Name.LocalName.Code == 442)
                         {
                             var from = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.n608F) as Dalronia.Layout.Attributes.n608E;
 
@@ -2336,7 +2339,7 @@ namespace Dalronia.Formatting.Presets
 
             if (Definition.Type == Dalronia.Formatting.Layout.ElementKind.Image)
             {
-                switch (content.SourceNode.Name.LocalName.n22AB)
+                switch (content.SourceNode.Name.LocalName.Code)
                 {
                     case 1901:
                         {
@@ -2390,10 +2393,10 @@ namespace Dalronia.Formatting.Presets
                     case 2396:
                     case 2592:
                         {
-                            var leftDistance = (Dalronia.Xml.Attributes.n2EEEAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceLeft];
-                            var rightDistance = (Dalronia.Xml.Attributes.n2EEEAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceRight];
-                            var topDistance = (Dalronia.Xml.Attributes.n2EEEAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceTop];
-                            var bottomDistance = (Dalronia.Xml.Attributes.n2EEEAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceBottom];
+                            var leftDistance = (Dalronia.Xml.Attributes.LengthAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceLeft];
+                            var rightDistance = (Dalronia.Xml.Attributes.LengthAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceRight];
+                            var topDistance = (Dalronia.Xml.Attributes.LengthAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceTop];
+                            var bottomDistance = (Dalronia.Xml.Attributes.LengthAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceBottom];
 
                             left = leftDistance == null ? double.NaN : leftDistance.GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                             right = rightDistance == null ? double.NaN : rightDistance.GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
@@ -2440,7 +2443,7 @@ namespace Dalronia.Formatting.Presets
 
             if (node != null)
             {
-                switch (node.Name.LocalName.n22AB)
+                switch (node.Name.LocalName.Code)
                 {
                     case 360:
                     case 442:
@@ -2465,7 +2468,7 @@ namespace Dalronia.Formatting.Presets
                         {
                             // The z-index is scaled by int.MaxValue into about ±1, then shifted. A
                             // z-index of 2147483647 gives 1, or -1 after a shift of -2.
-                            return IResourceSet.Create(((Dalronia.Xml.Attributes.IntegerValue)zIndex).Value / 2147483647.0 + shift);
+                            return IResourceSet.Create(((Dalronia.Xml.Attributes.IntegerAttribute)zIndex).Value / 2147483647.0 + shift);
                         }
 
                         break;
@@ -2490,7 +2493,7 @@ namespace Dalronia.Formatting.Presets
                             {
                                 // The relative height is scaled the same way. The n60C0 type 4
                                 // flag places the shape below the others.
-                                return IResourceSet.Create(((Dalronia.Xml.Attributes.n2EEEAttribute)relativeHeight).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) / 2147483647.0 + shift);
+                                return IResourceSet.Create(((Dalronia.Xml.Attributes.LengthAttribute)relativeHeight).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) / 2147483647.0 + shift);
                             }
                         }
 
@@ -2525,7 +2528,7 @@ namespace Dalronia.Formatting.Presets
 
             ElementNode node;
 
-            switch (Content2.SourceNode.Name.LocalName.n22AB)
+            switch (Content2.SourceNode.Name.LocalName.Code)
             {
                 case 1901:
 
@@ -2703,7 +2706,7 @@ namespace Dalronia.Formatting.Presets
                     cells[row, 1] = new Dalronia.Formatting.BorderCell(corners[row, 1], edges[row, 1]);
                 }
 
-                Dalronia.Formatting.BorderCell.Paint(cells, Span, Canvas.n22B5);
+                Dalronia.Formatting.BorderCell.Paint(cells, Span, Canvas.Source);
 
                 return;
             }
@@ -2726,7 +2729,7 @@ namespace Dalronia.Formatting.Presets
 
             if (node != null && node.NameId == 2880)
             {
-                while (node != null && node.Name.LocalName.n22AB != 821)
+                while (node != null && node.Name.LocalName.Code != 821)
                 {
                     node = (ElementNode)node.Parent;
                 }
@@ -2764,9 +2767,9 @@ namespace Dalronia.Formatting.Presets
             return offsets;
         }
 
-        private bool IsBorderMissing(Dalronia.Document.Styling.Style nodeStyle, out Dalronia.Formatting.Border border, Dalronia.Document.Styling.Key<Dalronia.Document.Styling.Border> key)
+        private bool IsBorderMissing(Dalronia.Document.Styling.Style nodeStyle, out Dalronia.Formatting.Border border, Dalronia.Document.Styling.Key<Dalronia.Numbering.BorderLine> key)
         {
-            return (border = (Dalronia.Formatting.Border)nodeStyle.Get<Dalronia.Document.Styling.Border>(key)) == null;
+            return (border = (Dalronia.Formatting.Border)nodeStyle.Get<Dalronia.Numbering.BorderLine>(key)) == null;
         }
 
         protected override void LayoutContent(Vector bounds)
@@ -2810,11 +2813,11 @@ namespace Dalronia.Formatting.Presets
                         var cellStyle = ((ElementNode)cell.n5EF2.SourceNode).style;
 
                         // Cells with this attribute get a zero-width border on every side in the
-                        // n60E8 style, with white as the color. The width then comes from a
+                        // Nil style, with white as the color. The width then comes from a
                         // separate key, and the border lookup chain below is skipped.
                         if (((ElementNode)cell.n5EF2.SourceNode).Attributes[((ReportFormatter)style).FormatNames.n60E6] != null)
                         {
-                            var hidden = new Dalronia.Formatting.Border(0, new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 1, 1, 1 }), Dalronia.Formatting.BorderStyle.n60E8, false);
+                            var hidden = new Dalronia.Formatting.Border(0, new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 1, 1, 1 }), Dalronia.Formatting.BorderStyle.Nil, false);
 
                             table.n60E5[row, column] = new Dalronia.Formatting.Contents.TableContent.CellBorder(new SideMap<Dalronia.Formatting.Border>(hidden, hidden));
                             table[row, column].Width = cellStyle.Get<Dalronia.Xml.Attributes.NumberAttribute>(Dalronia.Document.Styling.Keys.ClassRef);
@@ -2844,10 +2847,10 @@ namespace Dalronia.Formatting.Presets
                                     IsBorderMissing(cellStyle, out leftBorder, Dalronia.Document.Styling.Keys.TopOffset);
                                 }
                             }
-                            // A border that is still missing, or that carries the n60F2 style,
+                            // A border that is still missing, or that carries the Empty style,
                             // falls back once more: to the table-edge key on the outer column, or
                             // to the inner key otherwise.
-                            if (leftBorder == null || ReferenceEquals(leftBorder.Style, Dalronia.Formatting.BorderStyle.n60F2))
+                            if (leftBorder == null || ReferenceEquals(leftBorder.Style, Dalronia.Formatting.BorderStyle.Empty))
                             {
                                 IsBorderMissing(cellStyle, out leftBorder, column == 0 ? Dalronia.Document.Styling.Keys.TopBorderWidth : Dalronia.Document.Styling.Keys.LeftPadding);
                             }
@@ -2872,7 +2875,7 @@ namespace Dalronia.Formatting.Presets
                                     IsBorderMissing(cellStyle, out rightBorder, Dalronia.Document.Styling.Keys.RightOffset);
                                 }
                             }
-                            if (rightBorder == null || ReferenceEquals(rightBorder.Style, Dalronia.Formatting.BorderStyle.n60F2))
+                            if (rightBorder == null || ReferenceEquals(rightBorder.Style, Dalronia.Formatting.BorderStyle.Empty))
                             {
                                 IsBorderMissing(cellStyle, out rightBorder, column == table.n60E5.GetLength(1) - 1 ? Dalronia.Document.Styling.Keys.RightBorderWidth : Dalronia.Document.Styling.Keys.LeftPadding);
                             }
@@ -2897,7 +2900,7 @@ namespace Dalronia.Formatting.Presets
                                     IsBorderMissing(cellStyle, out topBorder, Dalronia.Document.Styling.Keys.RightRadius);
                                 }
                             }
-                            if (topBorder == null || ReferenceEquals(topBorder.Style, Dalronia.Formatting.BorderStyle.n60F2))
+                            if (topBorder == null || ReferenceEquals(topBorder.Style, Dalronia.Formatting.BorderStyle.Empty))
                             {
                                 IsBorderMissing(cellStyle, out topBorder, row == 0 ? Dalronia.Document.Styling.Keys.LeftBorderWidth : Dalronia.Document.Styling.Keys.RightPadding);
                             }
@@ -2922,7 +2925,7 @@ namespace Dalronia.Formatting.Presets
                                     IsBorderMissing(cellStyle, out bottomBorder, Dalronia.Document.Styling.Keys.RightRadius);
                                 }
                             }
-                            if (bottomBorder == null || ReferenceEquals(bottomBorder.Style, Dalronia.Formatting.BorderStyle.n60F2))
+                            if (bottomBorder == null || ReferenceEquals(bottomBorder.Style, Dalronia.Formatting.BorderStyle.Empty))
                             {
                                 IsBorderMissing(cellStyle, out bottomBorder, row == table.n60E5.GetLength(0) - 1 ? Dalronia.Document.Styling.Keys.BottomBorderWidth : Dalronia.Document.Styling.Keys.RightPadding);
                             }
@@ -2933,7 +2936,7 @@ namespace Dalronia.Formatting.Presets
                             var cellBorders = new SideMap<Dalronia.Formatting.Border>(leftBorder ?? Dalronia.Formatting.Border.Empty, bottomBorder ?? Dalronia.Formatting.Border.Empty,
                                                                                      rightBorder ?? Dalronia.Formatting.Border.Empty, topBorder ?? Dalronia.Formatting.Border.Empty);
 
-                            table[row, column].Width = cellStyle.Get<Dalronia.Xml.Attributes.n2EEEAttribute>(Dalronia.Document.Styling.Keys.ValueSource) as Dalronia.Xml.Attributes.NumberAttribute;
+                            table[row, column].Width = cellStyle.Get<Dalronia.Xml.Attributes.LengthAttribute>(Dalronia.Document.Styling.Keys.ValueSource) as Dalronia.Xml.Attributes.NumberAttribute;
 
                             table.n60E5[row, column] = new Dalronia.Formatting.Contents.TableContent.CellBorder(cellBorders);
                             table[row, column].n610B = ((ReportFormatter)style).MapVerticalAlignment(cellStyle.Get<Dalronia.Document.Styling.VerticalAlign>(Dalronia.Document.Styling.Keys.VerticalAlign));
@@ -2964,10 +2967,10 @@ namespace Dalronia.Formatting.Presets
                 }
             }
 
-            var top = tableStyle.Get<Dalronia.Document.Styling.Border>(Dalronia.Document.Styling.Keys.TopBorderWidth);
-            var bottom = tableStyle.Get<Dalronia.Document.Styling.Border>(Dalronia.Document.Styling.Keys.BottomBorderWidth);
-            var right = tableStyle.Get<Dalronia.Document.Styling.Border>(Dalronia.Document.Styling.Keys.RightBorderWidth);
-            var left = tableStyle.Get<Dalronia.Document.Styling.Border>(Dalronia.Document.Styling.Keys.LeftBorderWidth);
+            var top = tableStyle.Get<Dalronia.Numbering.BorderLine>(Dalronia.Document.Styling.Keys.TopBorderWidth);
+            var bottom = tableStyle.Get<Dalronia.Numbering.BorderLine>(Dalronia.Document.Styling.Keys.BottomBorderWidth);
+            var right = tableStyle.Get<Dalronia.Numbering.BorderLine>(Dalronia.Document.Styling.Keys.RightBorderWidth);
+            var left = tableStyle.Get<Dalronia.Numbering.BorderLine>(Dalronia.Document.Styling.Keys.LeftBorderWidth);
 
             // The table's outer borders default to Border.Empty, never null. The constructor order
             // here is top, bottom, right, left, which differs from the per-cell order above.
@@ -2976,7 +2979,7 @@ namespace Dalronia.Formatting.Presets
                                                                  right == null ? Dalronia.Formatting.Border.Empty : (Dalronia.Formatting.Border)right,
                                                                  left == null ? Dalronia.Formatting.Border.Empty : (Dalronia.Formatting.Border)left);
 
-            table.n6112 = tableStyle.Get<Dalronia.Xml.Attributes.n2EEEAttribute>(Dalronia.Document.Styling.Keys.SourceAttribute);
+            table.n6112 = tableStyle.Get<Dalronia.Xml.Attributes.LengthAttribute>(Dalronia.Document.Styling.Keys.SourceAttribute);
 
             // The auto mode is set last, after the borders and widths have all been filled in.
             table.n6114 = Dalronia.Formatting.Contents.AutoMode.Auto;
