@@ -340,14 +340,14 @@ namespace Dalronia.Formatting.Presets
             if (sectionStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.BackgroundColor) != null)
             {
                 // No background color means no shading box is created at all.
-                builder.n2F9F(sectionStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.BackgroundColor), 1);
+                builder.SetColor(sectionStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.BackgroundColor), 1);
             }
             else
             {
                 return null;
             }
 
-            builder.n2FA5(Dalronia.Xml.Styles.n2FA6.Margin, 0);
+            builder.SetOrigin(Dalronia.Xml.Css.Region2.Margin, 0);
 
             return builder.Create();
         }
@@ -362,7 +362,7 @@ namespace Dalronia.Formatting.Presets
 
                 var builder = ((ReportFormatter)style).styleSheet;
 
-                builder.n2F9F(color, 1);
+                builder.SetColor(color, 1);
 
                 return builder.Create();
             }
@@ -411,13 +411,13 @@ namespace Dalronia.Formatting.Presets
 
             if (background.Attributes[names.n5FCA] != null)
             {
-                builder.n2F9F(((Dalronia.Xml.Attributes.n2F4BAttribute)background.Attributes[names.n5FCA]).Color, 1);
+                builder.SetColor(((Dalronia.Xml.Attributes.n2F4BAttribute)background.Attributes[names.n5FCA]).Color, 1);
             }
 
-            builder.n2FA5(Dalronia.Xml.Styles.n2FA6.Margin, 0);
+            builder.SetOrigin(Dalronia.Xml.Css.Region2.Margin, 0);
 
             // Page backgrounds are not clipped.
-            builder[0].SetClip(Dalronia.Xml.Styles.ClipMode.None, 0);
+            builder[0].SetClip(Dalronia.Xml.Css.Region2.None, 0);
 
             return builder.Create();
         }
@@ -426,7 +426,7 @@ namespace Dalronia.Formatting.Presets
         {
             var builder = ((ReportFormatter)style).styleSheet;
 
-            builder.n2F9F(((ElementNode)Content2.SourceNode).CurrentStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.Foreground), 1);
+            builder.SetColor(((ElementNode)Content2.SourceNode).CurrentStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.Foreground), 1);
 
             return builder.Create();
         }
@@ -1540,16 +1540,16 @@ namespace Dalronia.Formatting.Presets
                 // A resource already built for this node is reused rather than created again.
                 if (!((ReportFormatter)style).resourceByElement.ContainsKey(node))
                 {
-                    layout.Font = Canvas.Factory.Resources.n3161(node,
-                                                               node.Content.n30B7,
+                    layout.Font = Canvas.Factory.Resources.GetOrAppend(node,
+                                                               node.Content.Owner,
                                                                Canvas.Log,
                                                                (PageBounds)null,
                                                                (Dalronia.Publisher.Layout.PageBuilder)style
-                                                              ).n1EB1[0];
+                                                              ).Blocks[0];
                 }
                 else
                 {
-                    layout.Font = ((ReportFormatter)style).resourceByElement[node].n1EB1[0];
+                    layout.Font = ((ReportFormatter)style).resourceByElement[node].Blocks[0];
                 }
             }
 
@@ -1557,7 +1557,7 @@ namespace Dalronia.Formatting.Presets
             {
                 // With no node, or no resource, a default resource is used, so Font is never null
                 // after this point.
-                layout.Font = Canvas.Factory.Resources.n3161((Dalronia.IO.DataSource)null, Canvas.Log, (PageBounds)null).n1EB1[0];
+                layout.Font = Canvas.Factory.Resources.GetOrAppend((Dalronia.IO.DataSource)null, Canvas.Log, (PageBounds)null).Blocks[0];
             }
 
             if (node != null && node.Name.LocalName.Code == 4656)

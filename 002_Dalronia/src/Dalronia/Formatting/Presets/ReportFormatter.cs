@@ -20,7 +20,6 @@ using Dalronia.Formatting.Contents.Positions;
 using Dalronia.Formatting.Layout;
 using Dalronia.Formatting.XmlImages;
 using Dalronia.IO;
-using Dalronia.Layout.Formatting.Fonts;
 using Dalronia.Packaging;
 using Dalronia.Publisher;
 using Dalronia.Publisher.Configuration;
@@ -51,9 +50,17 @@ namespace Dalronia.Formatting.Presets {
 	using IImageDataSource = Dalronia.Formatting.CustomXml.CustomXmlReader;
 	using ColorValueAttribute = Dalronia.Xml.Attributes.ColorAttribute;
 	using FieldResult = Dalronia.Formatting.Fields.FieldResult;
+	using Pixel = Dalronia.Drawing.Pixels.Pixel;
+	using DecorationNode = Dalronia.Xml.Styles.Style;
+	using SectionInfo = Dalronia.Components.LevelCounter;
+	using DocumentMetadata = Dalronia.Core.Formatting.Fields.TocFieldParser;
+	using DecorationItem = Dalronia.Xml.Styles.StyleLayer;
+	using HslConverter = Dalronia.Drawing.Imaging.HueModels.HslConverter;
+	using HslFormat = Dalronia.Drawing.Imaging.HueModels.HslFormat;
+	using Format32bppArgb = Dalronia.Drawing.n1DBA.n1DBC.Format32bppArgb;
     public class ReportFormatter : ContentFormatter {
         private readonly ComponentGroup formatNames;
-        internal DecorationNode.LayoutBuilder styleSheet;
+        internal DecorationNode.ElementStyleBuilder styleSheet;
         private IXmlNode documentElement;
         internal PackagePart sourceContent;
         internal ListStyleReader listBuilder;
@@ -70,13 +77,13 @@ namespace Dalronia.Formatting.Presets {
 
                     DateTime result;
                     // An empty or unparsable date setting falls back to the current local time.
-                    string dateTimeString = ((FormattingContext)Host.Factory.Settings[PageSetting.RenderSettingKey]).DateText;
+                    string dateTimeString = ((FormattingContext)Host.Factory.Settings[PageSetting.RenderSettingKey]).CreationTime;
                     if (string.IsNullOrEmpty(dateTimeString) || !DateTime.TryParse(dateTimeString, out result)) {
                         result = DateTime.Now;
                     }
                     // This goes through the property while documentInfo is already set, so it does
                     // not recurse.
-                    DocumentInfo.CreatedOn = result;
+                    DocumentInfo.LastUpdated = result;
                 }
                 return documentInfo;
             }
@@ -254,7 +261,7 @@ namespace Dalronia.Formatting.Presets {
                 case 1378:
                     // With dynamic fields present, every text child is flagged with Option4 so
                     // that IsCollapsible later collapses it.
-                    if (DocumentInfo.HasDynamicFields)
+                    if (DocumentInfo.ContainsToc)
                         foreach (TextNode item in node.Children) {
                             item.Flags |= TextNode.TextFlags.Option4;
                         }
@@ -395,7 +402,7 @@ namespace Dalronia.Formatting.Presets {
                     kind = ElementKind.Row;
                     break;
                 case 3168:
-                    DocumentInfo.Fields.Add("AUTHOR", GetElementText(node));
+                    DocumentInfo.Result.Add("AUTHOR", GetElementText(node));
                     isTransparent = true;
                     isLeaf = true;
                     isFlow = false;
@@ -405,7 +412,7 @@ namespace Dalronia.Formatting.Presets {
                 case 3642:
                     // Registering a field can force another pass. IsFirstPass stays true once any
                     // registration asks for it.
-                    IsFirstPass |= DocumentInfo.RegisterField(node);
+                    IsFirstPass |= DocumentInfo.ProcessFieldChar(node);
                     isTransparent = true;
                     isLeaf = false;
                     isFlow = true;
@@ -413,7 +420,7 @@ namespace Dalronia.Formatting.Presets {
                     kind = ElementKind.Unsupported;
                     break;
                 case 3646:
-                    IsFirstPass |= DocumentInfo.RegisterPageField(node);
+                    IsFirstPass |= DocumentInfo.ProcessSimpleField(node);
                     isTransparent = true;
                     isLeaf = false;
                     isFlow = true;
@@ -545,9 +552,9 @@ namespace Dalronia.Formatting.Presets {
                     // Each node gets at most one builder. Text boxes in the first block are
                     // replaced with content elements built and normalised here.
                     if (!isHiddenImage && !resourceByElement.ContainsKey(node)) {
-                        Dalronia.Publisher.Layout.PageBuilder builder = Host.Factory.Resources.CreateBuilder(node, node.Content.BaseUri, Host.Log, null, this);
+                        Dalronia.Publisher.Layout.PageBuilder builder = Host.Factory.Resources.GetOrAppend(node, node.Content.Owner, Host.Log, null, this);
                         resourceByElement.Add(node, builder);
-                        foreach (Dalronia.Publisher.Layout.TextBox item in builder.Blocks[0].Boxes) {
+                        foreach (Dalronia.Publisher.Layout.TextBox item in builder.Blocks[0].textBoxes) {
                             ElementNode boxNode = item.Options as ElementNode;
                             if (boxNode != null) {
                                 ContentElement boxElement = new ContentElement(boxNode, this, parent, new List<ContentElement>(), ElementKind.Container, ContentKind.Block);
@@ -690,7 +697,7 @@ namespace Dalronia.Formatting.Presets {
                         else
                             value = pageNumber + value.Substring(space);
 
-                        FieldCodeParser parser = new FieldCodeParser(value, DocumentInfo.Fields);
+                        FieldCodeParser parser = new FieldCodeParser(value, DocumentInfo.Result);
                         FieldResult result = parser.ParseField();
 
                         return result.Value;
@@ -705,7 +712,7 @@ namespace Dalronia.Formatting.Presets {
                         else
                             value = pageNumber + value.Substring(space);
 
-                        FieldCodeParser parser = new FieldCodeParser(value, DocumentInfo.Fields);
+                        FieldCodeParser parser = new FieldCodeParser(value, DocumentInfo.Result);
                         FieldResult result = parser.ParseField();
 
                         return result.Value;
@@ -1934,7 +1941,7 @@ namespace Dalronia.Formatting.Presets {
                 new Layout2.Data.TriangularBuilder(data, new Layout2.Data(0d, int.MaxValue)), elements,
                 (Layout2.SimpleFuzzy)Layout2.Create(0d, int.MaxValue, false));
 
-            styleSheet = new DecorationNode.LayoutBuilder(null, new Set<DecorationNode>(), null, new Set<DecorationItem>());
+            styleSheet = new DecorationNode.ElementStyleBuilder(null, new Set<DecorationNode>(), null, new Set<DecorationItem>());
 
             FontSpec.FontBuilder fontBuilder = new FontSpec.FontBuilder(fonts, new FontStack.Builder(stacks));
             Layout2.Data.TriangularBuilder metrics = new Layout2.Data.TriangularBuilder(data, new Layout2.Data(Double.NaN, int.MaxValue));
@@ -3448,31 +3455,31 @@ namespace Dalronia.Formatting.Presets {
                                 // Components are in 0..1 and are scaled to 0..255 bytes for the
                                 // HSL round trip, then scaled back below. This loses precision
                                 // finer than 1/255.
-                                rgb.Red = (uint)(255d * color.Components[0]);
-                                rgb.Green = (uint)(255d * color.Components[1]);
-                                rgb.Blue = (uint)(255d * color.Components[2]);
+                                rgb.Component1 = (uint)(255d * color.Components[0]);
+                                rgb.Component2 = (uint)(255d * color.Components[1]);
+                                rgb.Component3 = (uint)(255d * color.Components[2]);
 
-                                ColorModels.Converter.Instance.FromArgb(
+                                HslConverter.Instance.FromArgb(
                                     new Pixel[] { rgb }, 0,
-                                    PixelFormats.Format32bppArgb.Instance,
+                                    Format32bppArgb.Instance,
                                     new Pixel[] { hsl }, 0,
-                                    ColorModels.Hsl.Instance, 1);
+                                    HslFormat.Instance, 1);
 
                                 // Saturation is scaled by the factor and lightness by (2 -
                                 // factor). Both are clamped to the HSL model's maximum. With a
                                 // factor of 0.75, lightness grows by a quarter.
-                                hsl.Green = System.Math.Min((uint)(hsl.Green * factor), ColorModels.Hsl.Instance.MaxSaturation);
-                                hsl.Blue = System.Math.Min((uint)(hsl.Blue * (2d - factor)), ColorModels.Hsl.Instance.MaxLightness);
+                                hsl.Component2 = System.Math.Min((uint)(hsl.Component2 * factor), HslFormat.Instance.GreenBits);
+                                hsl.Component3 = System.Math.Min((uint)(hsl.Component3 * (2d - factor)), HslFormat.Instance.BlueBits);
 
-                                ColorModels.Converter.Instance.ToArgb(
+                                HslConverter.Instance.DecodeToArgb(
                                     new Pixel[] { hsl }, 0,
-                                    ColorModels.Hsl.Instance,
+                                    HslFormat.Instance,
                                     new Pixel[] { rgb }, 0,
-                                    PixelFormats.Format32bppArgb.Instance, 1);
+                                    Format32bppArgb.Instance, 1);
 
-                                color.Components[0] = rgb.Red / 255d;
-                                color.Components[1] = rgb.Green / 255d;
-                                color.Components[2] = rgb.Blue / 255d;
+                                color.Components[0] = rgb.Component1 / 255d;
+                                color.Components[1] = rgb.Component2 / 255d;
+                                color.Components[2] = rgb.Component3 / 255d;
                             }
                         }
                         break;
@@ -3484,30 +3491,30 @@ namespace Dalronia.Formatting.Presets {
                                 Pixel rgb = new Pixel();
                                 Pixel hsl = new Pixel();
 
-                                rgb.Red = (uint)(255d * color.Components[0]);
-                                rgb.Green = (uint)(255d * color.Components[1]);
-                                rgb.Blue = (uint)(255d * color.Components[2]);
+                                rgb.Component1 = (uint)(255d * color.Components[0]);
+                                rgb.Component2 = (uint)(255d * color.Components[1]);
+                                rgb.Component3 = (uint)(255d * color.Components[2]);
 
-                                ColorModels.Converter.Instance.FromArgb(
+                                HslConverter.Instance.FromArgb(
                                     new Pixel[] { rgb }, 0,
-                                    PixelFormats.Format32bppArgb.Instance,
+                                    Format32bppArgb.Instance,
                                     new Pixel[] { hsl }, 0,
-                                    ColorModels.Hsl.Instance, 1);
+                                    HslFormat.Instance, 1);
 
                                 // Here saturation and lightness are both scaled down by the same
                                 // factor, for example halved at 50000.
-                                hsl.Green = System.Math.Min((uint)(hsl.Green * factor), ColorModels.Hsl.Instance.MaxSaturation);
-                                hsl.Blue = System.Math.Min((uint)(hsl.Blue * factor), ColorModels.Hsl.Instance.MaxLightness);
+                                hsl.Component2 = System.Math.Min((uint)(hsl.Component2 * factor), HslFormat.Instance.GreenBits);
+                                hsl.Component3 = System.Math.Min((uint)(hsl.Component3 * factor), HslFormat.Instance.BlueBits);
 
-                                ColorModels.Converter.Instance.ToArgb(
+                                HslConverter.Instance.DecodeToArgb(
                                     new Pixel[] { hsl }, 0,
-                                    ColorModels.Hsl.Instance,
+                                    HslFormat.Instance,
                                     new Pixel[] { rgb }, 0,
-                                    PixelFormats.Format32bppArgb.Instance, 1);
+                                    Format32bppArgb.Instance, 1);
 
-                                color.Components[0] = rgb.Red / 255d;
-                                color.Components[1] = rgb.Green / 255d;
-                                color.Components[2] = rgb.Blue / 255d;
+                                color.Components[0] = rgb.Component1 / 255d;
+                                color.Components[1] = rgb.Component2 / 255d;
+                                color.Components[2] = rgb.Component3 / 255d;
                             }
                         }
                         break;
@@ -3523,28 +3530,28 @@ namespace Dalronia.Formatting.Presets {
                                 Pixel rgb = new Pixel();
                                 Pixel hsl = new Pixel();
 
-                                rgb.Red = (uint)(255d * color.Components[0]);
-                                rgb.Green = (uint)(255d * color.Components[1]);
-                                rgb.Blue = (uint)(255d * color.Components[2]);
+                                rgb.Component1 = (uint)(255d * color.Components[0]);
+                                rgb.Component2 = (uint)(255d * color.Components[1]);
+                                rgb.Component3 = (uint)(255d * color.Components[2]);
 
-                                ColorModels.Converter.Instance.FromArgb(
+                                HslConverter.Instance.FromArgb(
                                     new Pixel[] { rgb }, 0,
-                                    PixelFormats.Format32bppArgb.Instance,
+                                    Format32bppArgb.Instance,
                                     new Pixel[] { hsl }, 0,
-                                    ColorModels.Hsl.Instance, 1);
+                                    HslFormat.Instance, 1);
 
-                                hsl.Green = System.Math.Max(0u, System.Math.Min((uint)(hsl.Green * (1d + factor)),
-                                    ColorModels.Hsl.Instance.MaxSaturation));
+                                hsl.Component2 = System.Math.Max(0u, System.Math.Min((uint)(hsl.Component2 * (1d + factor)),
+                                    HslFormat.Instance.GreenBits));
 
-                                ColorModels.Converter.Instance.ToArgb(
+                                HslConverter.Instance.DecodeToArgb(
                                     new Pixel[] { hsl }, 0,
-                                    ColorModels.Hsl.Instance,
+                                    HslFormat.Instance,
                                     new Pixel[] { rgb }, 0,
-                                    PixelFormats.Format32bppArgb.Instance, 1);
+                                    Format32bppArgb.Instance, 1);
 
-                                color.Components[0] = rgb.Red / 255d;
-                                color.Components[1] = rgb.Green / 255d;
-                                color.Components[2] = rgb.Blue / 255d;
+                                color.Components[0] = rgb.Component1 / 255d;
+                                color.Components[1] = rgb.Component2 / 255d;
+                                color.Components[2] = rgb.Component3 / 255d;
                             }
                         }
                         break;

@@ -495,8 +495,8 @@ namespace Dalronia.Layout.Formatting
                 Layout.SetColor(((n40E7Attribute)(object)(background.Attributes[486540204])).Color, 1);
             }
 
-            Layout.n4145(Region2.Margin, 0);
-            Layout[0].SetClip(ClipMode.None, 0);
+            Layout.SetOrigin(Region2.Margin, 0);
+            Layout[0].SetClip(Region2.None, 0);
 
             return Layout.Create();
         }
@@ -559,7 +559,7 @@ namespace Dalronia.Layout.Formatting
                 return null;
             }
 
-            Layout.n4145(Region2.Margin, 0);
+            Layout.SetOrigin(Region2.Margin, 0);
             return Layout.Create();
         }
 
