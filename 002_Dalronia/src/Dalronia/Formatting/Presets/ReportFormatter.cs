@@ -691,7 +691,7 @@ namespace Dalronia.Formatting.Presets {
                         Int32 space = value.IndexOf(' ');
                         // The first word of the field code is replaced. "PAGE \* ARABIC" on page
                         // index 2 becomes "DYNAMICPAGE 3 \* ARABIC".
-                        String pageNumber = "DYNAMICPAGE " + (CurrentPage.PageIndex.Value + 1).ToString();
+                        String pageNumber = "DYNAMICPAGE " + (CurrentPage.Source3.Value + 1).ToString();
                         if (space == -1)
                             value = pageNumber;
                         else
@@ -706,7 +706,7 @@ namespace Dalronia.Formatting.Presets {
                         Int32 space = value.IndexOf(' ');
                         // During the first pass the page count is unknown and 0 is used. Later
                         // passes use the number of pages laid out.
-                        String pageNumber = "DYNAMICPAGENUM " + ((IsFirstPass) ? "0" : this.Pages.Count.ToString());
+                        String pageNumber = "DYNAMICPAGENUM " + ((IsFirstPass) ? "0" : this.Blocks.Count.ToString());
                         if (space == -1)
                             value = pageNumber;
                         else
@@ -2011,12 +2011,12 @@ namespace Dalronia.Formatting.Presets {
                                         = ((TextNode)element.SourceNode.Children[(int)(element.CustomData ?? 0)]).kind;
 
                                     if (charClass != TextRunContainer.CharClass.Ascii && charClass == TextRunContainer.CharClass.Other) {
-                                        Builder.Paint = Document3.Locales.GetCulture(style.Get<String>(Keys.Description));
+                                        Builder.Paint = Document3.Locales.Find(style.Get<String>(Keys.Description));
                                     } else {
-                                        Builder.Paint = Document3.Locales.GetCulture(style.Get<String>(Keys.Tooltip));
+                                        Builder.Paint = Document3.Locales.Find(style.Get<String>(Keys.Tooltip));
                                     }
                                 } else {
-                                    Builder.Paint = Document3.Locales.GetCulture(style.Get<String>(Keys.Tooltip));
+                                    Builder.Paint = Document3.Locales.Find(style.Get<String>(Keys.Tooltip));
                                 }
                             }
                             // Mixed-class text, or a style with Keys.Bordered set, uses the
@@ -2954,7 +2954,7 @@ namespace Dalronia.Formatting.Presets {
                         bottom = margins.GetLength(this.FormatNames.BottomAttribute) / 20d;
 
                         foreach (IXmlNode side in borders.Children) {
-                            Dalronia.Document.Styling.Border border;
+                            Dalronia.Numbering.BorderLine border;
                             switch (side.Name.LocalName.Id) {
                                 case 820:
                                     border = styleResolver.ReadBorder(side);
