@@ -11,6 +11,7 @@ namespace Dalronia.Formatting.Presets
 	using AxisLength = Dalronia.Interval;
 	using IResourceSet = Dalronia.Publisher.Rendering.LayerKey;
 	using IRectangleGeometry = Dalronia.IBoxGeometry;
+	using Dalronia.Drawing;
     public class ContentBlock : Dalronia.Formatting.Layout.CellLayout
     {
         protected internal ContentBlock([Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.CellLayout source) : base(source)
@@ -83,7 +84,7 @@ namespace Dalronia.Formatting.Presets
             return result;
         }
 
-        public BorderSide Placement => GetData(Dalronia.Formatting.Layout.DataKey.n5F9F, BorderSide.Fill);
+        internal BorderSide Placement => GetData(Dalronia.Formatting.Layout.DataKey.n5F9F, BorderSide.Fill);
 
         protected internal override void ArrangePositions(Dalronia.Formatting.Contents.FormatContent content,
                                                           Dalronia.Formatting.Contents.Positions.PositionInfo start,
@@ -173,7 +174,7 @@ namespace Dalronia.Formatting.Presets
                 // a next top of 8, the next block adds 0. With a next top of 20, it adds 8.
                 if (Parent.Definition.Type == Dalronia.Formatting.Layout.ElementKind.Row && Parent.Content2.SourceNode == null && Extents is Dalronia.Formatting.SpacingBox)
                 {
-                    var next = (ContentBlock)ChildSegments.n5FB5(this);
+                    var next = (ContentBlock)ChildSegments.GetNext(this);
 
                     if (next != null)
                     {
@@ -272,7 +273,7 @@ namespace Dalronia.Formatting.Presets
                             // are transformed by the page's current EndArrow transform before use.
                             if (style.Host.Source is Dalronia.Publisher.Rendering.Page page)
                             {
-                                style.Host.Factory.Styles[attribute.ToString(), style].AddPosition(page, page.State.EndArrow.Transform((IRectangleGeometry)Extents.BaseValues.GetBoundingBox(Origin, span)).n1EDD);
+                                style.Host.Factory.Styles[attribute.ToString(), style].AddPosition(page, page.State.EndArrow.Transform((IRectangleGeometry)Extents.BaseValues.GetBoundingBox(Origin, span)).BBox);
                             }
                         }
                     }
@@ -320,7 +321,7 @@ namespace Dalronia.Formatting.Presets
         {
             var current = element;
 
-            for (; current != null && (current.SourceNode == null || current.SourceNode.Name.n40FD != 628); current = current.ParentElement)
+            for (; current != null && (current.SourceNode == null || current.SourceNode.Name.LocalNameId != 628); current = current.ParentElement)
             {
             }
 
@@ -500,7 +501,7 @@ namespace Dalronia.Formatting.Presets
 
             var layout = GetData(Dalronia.Formatting.Layout.DataKey.n5FE6, (Dalronia.Formatting.Layout.CellLayout.AxisLayout)null);
 
-            foreach (Dalronia.Publisher.Layout.TextBox box in layout.Font.n311C)
+            foreach (Dalronia.Publisher.Layout.TextBox box in layout.Font.textBoxes)
             {
                 if (box.Options is Dalronia.Formatting.Contents.ContentElement element)
                 {
@@ -514,14 +515,14 @@ namespace Dalronia.Formatting.Presets
                     // The scale factors map the font box to the placement offsets. Each text box
                     // is then expanded by how far it reaches outside the font box, scaled to
                     // match. With a font box 100 wide and an offset of 200, scaleX is 2.
-                    double scaleX = offsets.GetValue(Span.Left) / layout.Font.n1EDD.Width;
-                    double scaleY = offsets.GetValue(Span.Top) / layout.Font.n1EDD.Height;
+                    double scaleX = offsets.GetValue(Span.Left) / layout.Font.DefaultValue.Width;
+                    double scaleY = offsets.GetValue(Span.Top) / layout.Font.DefaultValue.Height;
 
                     var bounds = new Vector(
-                        offsets[Side.Left] - scaleX * box.Font.Left + scaleX * layout.Font.n1EDD.Left,
-                        offsets[Side.Bottom] - scaleY * box.Font.Bottom + scaleY * layout.Font.n1EDD.Bottom,
-                        offsets[Side.Right] + scaleX * box.Font.Right - scaleX * layout.Font.n1EDD.Right,
-                        offsets[Side.Top] + scaleY * box.Font.Top - scaleY * layout.Font.n1EDD.Top
+                        offsets[Side.Left] - scaleX * box.Font.Left + scaleX * layout.Font.DefaultValue.Left,
+                        offsets[Side.Bottom] - scaleY * box.Font.Bottom + scaleY * layout.Font.DefaultValue.Bottom,
+                        offsets[Side.Right] + scaleX * box.Font.Right - scaleX * layout.Font.DefaultValue.Right,
+                        offsets[Side.Top] + scaleY * box.Font.Top - scaleY * layout.Font.DefaultValue.Top
                     );
 
                     var state = new Dalronia.Formatting.LayoutState();
@@ -1347,7 +1348,7 @@ namespace Dalronia.Formatting.Presets
 
             double position;
 
-            double defaultStep = ((ReportFormatter)Content2.Tree).headerFooterOptions.n606C;
+            double defaultStep = ((ReportFormatter)Content2.Tree).headerFooterOptions.WidthPoints;
 
             if (stops != null)
             {
@@ -1428,8 +1429,8 @@ namespace Dalronia.Formatting.Presets
                         // font. It only works because this element's first child owns that glyph
                         // position. Both the character and the glyph cell must be replaced, or the
                         // drawn glyph and the measured text disagree.
-                        textBuffer.Elements.n0230[glyphIndex].n20B0 = leader;
-                        textBuffer.Elements.n0230[glyphIndex].n142D = textBuffer.Elements.n0230[glyphIndex].n142D.Font.GetGlyphCell(textBuffer.Elements.n0230[glyphIndex].n142D.Font.Encoding.n209C(leader));
+                        textBuffer.Elements.Items[glyphIndex].Character = leader;
+                        textBuffer.Elements.Items[glyphIndex].n142D = textBuffer.Elements.Items[glyphIndex].n142D.Font.GetGlyphCell(textBuffer.Elements.Items[glyphIndex].n142D.Font.Encoding.n209C(leader));
                         tab.HeightMode = Dalronia.Formatting.Layout.CellLayout.HeightMode.Content;
 
                         break;
@@ -1526,13 +1527,13 @@ namespace Dalronia.Formatting.Presets
 
                     if (sizeMode != null && sizeMode.Type == 2)
                     {
-                        var width = style.Document3.n3148.Width.n2F4E(node);
+                        var width = style.Document3.DocumentReader.Width.GetEffectiveValue(node);
 
                         // A zero width is replaced by the page's end extent in absolute units. The
                         // shape is then laid out at full page width.
                         if (((Dalronia.Xml.Attributes.LengthAttribute)width).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) == 0)
                         {
-                            node.Attributes[style.Document3.n3148.WidthReal] = new Dalronia.Xml.Attributes.NumberAttribute(GetParent(Dalronia.Formatting.Layout.ElementKind.Page).Extents.baseValues.GetValue(Span.End), Dalronia.Xml.Attributes.AttributeKind.Absolute2);
+                            node.Attributes[style.Document3.DocumentReader.WidthReal] = new Dalronia.Xml.Attributes.NumberAttribute(GetParent(Dalronia.Formatting.Layout.ElementKind.Page).Extents.baseValues.GetValue(Span.End), Dalronia.Xml.Attributes.AttributeKind.Absolute2);
                         }
                     }
                 }
@@ -1586,7 +1587,7 @@ namespace Dalronia.Formatting.Presets
 
             var node = (ElementNode)Content2.SourceNode;
 
-            var properties = style.Document3.n3148;
+            var properties = style.Document3.DocumentReader;
 
             var names = ((ReportFormatter)style).FormatNames;
 
@@ -1606,24 +1607,24 @@ namespace Dalronia.Formatting.Presets
                 case 2396:
                 case 2592:
                     {
-                        if (properties.MarginLeft.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MarginLeft.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            offsets[Side.Left] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginLeft.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
+                            offsets[Side.Left] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginLeft.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                         }
 
-                        if (properties.MarginRight.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MarginRight.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            offsets[Side.Right] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginRight.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
+                            offsets[Side.Right] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginRight.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                         }
 
-                        if (properties.MarginTop.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MarginTop.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            offsets[Side.Top] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginTop.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
+                            offsets[Side.Top] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginTop.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                         }
 
-                        if (properties.MarginBottom.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MarginBottom.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            offsets[Side.Bottom] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginBottom.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
+                            offsets[Side.Bottom] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginBottom.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                         }
 
                         // Both axes default to the n221B ancestor until the relative-position
@@ -1632,9 +1633,9 @@ namespace Dalronia.Formatting.Presets
 
                         vertical = GetParent(Dalronia.Formatting.Layout.ElementKind.n221B);
 
-                        if (properties.MsoPositionHorizontalRelative.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MsoPositionHorizontalRelative.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            switch (properties.MsoPositionHorizontalRelative.n2F4E((Dalronia.Xml.IXmlNode)node).Type)
+                            switch (properties.MsoPositionHorizontalRelative.GetEffectiveValue((Dalronia.Xml.IXmlNode)node).Type)
                             {
                                 case 5:
                                 case 9:
@@ -1725,9 +1726,9 @@ namespace Dalronia.Formatting.Presets
                             origin[Side.Left] = horizontal.Origin[Side.Left];
                         }
 
-                        if (properties.MsoPositionHorizontal.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MsoPositionHorizontal.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            switch (properties.MsoPositionHorizontal.n2F4E((Dalronia.Xml.IXmlNode)node).Type)
+                            switch (properties.MsoPositionHorizontal.GetEffectiveValue((Dalronia.Xml.IXmlNode)node).Type)
                             {
                                 case 5:
 
@@ -1754,16 +1755,16 @@ namespace Dalronia.Formatting.Presets
                             }
                         }
 
-                        if (properties.MsoLeftPercent.n2F4E((Dalronia.Xml.IXmlNode)node) != null && ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoLeftPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) > 0)
+                        if (properties.MsoLeftPercent.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null && ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoLeftPercent.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) > 0)
                         {
                             // The percentage value is read in thousandths of the reference span. A
                             // value of 250 on a 400 span gives an offset of 100.
-                            offsets[Side.Left] = result.GetValue(Side.Left) / 1000 * ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoLeftPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
+                            offsets[Side.Left] = result.GetValue(Side.Left) / 1000 * ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoLeftPercent.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
                         }
 
-                        if (properties.MsoPositionVerticalRelative.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MsoPositionVerticalRelative.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            switch (properties.MsoPositionVerticalRelative.n2F4E((Dalronia.Xml.IXmlNode)node).Type)
+                            switch (properties.MsoPositionVerticalRelative.GetEffectiveValue((Dalronia.Xml.IXmlNode)node).Type)
                             {
                                 case 8:
                                 case 10:
@@ -1838,9 +1839,9 @@ namespace Dalronia.Formatting.Presets
                             origin[Side.Top] = vertical.Origin[Side.Top];
                         }
 
-                        if (properties.MsoPositionVertical.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MsoPositionVertical.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            switch (properties.MsoPositionVertical.n2F4E((Dalronia.Xml.IXmlNode)node).Type)
+                            switch (properties.MsoPositionVertical.GetEffectiveValue((Dalronia.Xml.IXmlNode)node).Type)
                             {
                                 case 12:
 
@@ -1862,9 +1863,9 @@ namespace Dalronia.Formatting.Presets
                             }
                         }
 
-                        if (properties.MsoTopPercent.n2F4E((Dalronia.Xml.IXmlNode)node) != null && ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoTopPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) > 0)
+                        if (properties.MsoTopPercent.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null && ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoTopPercent.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) > 0)
                         {
-                            offsets[Side.Top] = result.GetValue(Side.Top) / 1000 * ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoTopPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
+                            offsets[Side.Top] = result.GetValue(Side.Top) / 1000 * ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoTopPercent.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
                         }
 
                         if (node.Name.LocalName.Code == 442)
@@ -2103,7 +2104,7 @@ namespace Dalronia.Formatting.Presets
 
                             // Under a parent of this kind, a frame may not start above its
                             // reference.
-                            if (Content2.SourceNode.Parent.Name.n40FD == 2880 && offsets[Side.Top] < 0)
+                            if (Content2.SourceNode.Parent.Name.LocalNameId == 2880 && offsets[Side.Top] < 0)
                             {
                                 offsets[Side.Top] = 0;
                             }
@@ -2302,7 +2303,7 @@ namespace Dalronia.Formatting.Presets
 
             var names = ((ReportFormatter)style).FormatNames;
 
-            var properties = style.Document3.n3148;
+            var properties = style.Document3.DocumentReader;
 
             if (Definition.Type == Dalronia.Formatting.Layout.ElementKind.Fixed)
             {
@@ -2437,7 +2438,7 @@ namespace Dalronia.Formatting.Presets
 
             var node = (ElementNode)Content2.SourceNode;
 
-            var properties = style.Document3.n3148;
+            var properties = style.Document3.DocumentReader;
 
             double shift = 0;
 
@@ -2455,7 +2456,7 @@ namespace Dalronia.Formatting.Presets
                     case 2396:
                     case 2592:
 
-                        var zIndex = properties.ZIndex.n2F4E((Dalronia.Xml.IXmlNode)node);
+                        var zIndex = properties.ZIndex.GetEffectiveValue((Dalronia.Xml.IXmlNode)node);
 
                         // Shapes under a Wrapper with a non-Fill placement shift down by 2. They
                         // then sort beneath the others.
@@ -2536,7 +2537,7 @@ namespace Dalronia.Formatting.Presets
 
                     foreach (ElementNode child in node.Children)
                     {
-                        switch (child.Name.n40FD)
+                        switch (child.Name.LocalNameId)
                         {
                             case 4028:
                             case 4029:
@@ -2792,7 +2793,7 @@ namespace Dalronia.Formatting.Presets
                 var columnStyle = ((ElementNode)table.n60E1[column]).style;
 
                 table.n60E0[column] =
-                    new Dalronia.Formatting.Contents.TableContent.n60E2(noBorders, columnStyle.Get<double>(Dalronia.Document.Styling.Keys.Ascent), columnStyle.Get<double>(Dalronia.Document.Styling.Keys.Ascent));
+                    new Dalronia.Formatting.Contents.TableContent.RowLayout(noBorders, columnStyle.Get<double>(Dalronia.Document.Styling.Keys.Ascent), columnStyle.Get<double>(Dalronia.Document.Styling.Keys.Ascent));
             }
 
             // The per-row entries are cleared so that no values from an earlier layout pass carry
@@ -2810,12 +2811,12 @@ namespace Dalronia.Formatting.Presets
 
                     if (cell != null)
                     {
-                        var cellStyle = ((ElementNode)cell.n5EF2.SourceNode).style;
+                        var cellStyle = ((ElementNode)cell.ContentElement.SourceNode).style;
 
                         // Cells with this attribute get a zero-width border on every side in the
                         // Nil style, with white as the color. The width then comes from a
                         // separate key, and the border lookup chain below is skipped.
-                        if (((ElementNode)cell.n5EF2.SourceNode).Attributes[((ReportFormatter)style).FormatNames.n60E6] != null)
+                        if (((ElementNode)cell.ContentElement.SourceNode).Attributes[((ReportFormatter)style).FormatNames.n60E6] != null)
                         {
                             var hidden = new Dalronia.Formatting.Border(0, new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 1, 1, 1 }), Dalronia.Formatting.BorderStyle.Nil, false);
 
@@ -2939,9 +2940,9 @@ namespace Dalronia.Formatting.Presets
                             table[row, column].Width = cellStyle.Get<Dalronia.Xml.Attributes.LengthAttribute>(Dalronia.Document.Styling.Keys.ValueSource) as Dalronia.Xml.Attributes.NumberAttribute;
 
                             table.n60E5[row, column] = new Dalronia.Formatting.Contents.TableContent.CellBorder(cellBorders);
-                            table[row, column].n610B = ((ReportFormatter)style).MapVerticalAlignment(cellStyle.Get<Dalronia.Document.Styling.VerticalAlign>(Dalronia.Document.Styling.Keys.VerticalAlign));
+                            table[row, column].VerticalAlignment = ((ReportFormatter)style).MapVerticalAlignment(cellStyle.Get<Dalronia.Document.Styling.VerticalAlign>(Dalronia.Document.Styling.Keys.VerticalAlign));
 
-                            var merge = new n5EBB(cell.n5EF2.SourceNode, ((ReportFormatter)style).FormatNames);
+                            var merge = new n5EBB(cell.ContentElement.SourceNode, ((ReportFormatter)style).FormatNames);
 
                             // This covers a cell that continues a vertical merge. The cell above
                             // grows by one row, and every column it spans in this row is pointed
@@ -2979,17 +2980,17 @@ namespace Dalronia.Formatting.Presets
                                                                  right == null ? Dalronia.Formatting.Border.Empty : (Dalronia.Formatting.Border)right,
                                                                  left == null ? Dalronia.Formatting.Border.Empty : (Dalronia.Formatting.Border)left);
 
-            table.n6112 = tableStyle.Get<Dalronia.Xml.Attributes.LengthAttribute>(Dalronia.Document.Styling.Keys.SourceAttribute);
+            table.TableWidth = tableStyle.Get<Dalronia.Xml.Attributes.LengthAttribute>(Dalronia.Document.Styling.Keys.SourceAttribute);
 
             // The auto mode is set last, after the borders and widths have all been filled in.
-            table.n6114 = Dalronia.Formatting.Contents.AutoMode.Auto;
+            table.TableLayout = Dalronia.Formatting.Contents.AutoMode.Auto;
         }
 
         protected override int GetAlignKind()
         {
             var node = Content2?.SourceNode as ElementNode;
 
-            var properties = style.Document3.n3148;
+            var properties = style.Document3.DocumentReader;
 
             if (Definition.n015D == Dalronia.Formatting.Layout.ElementKind.Wrapper)
             {
@@ -3033,9 +3034,9 @@ namespace Dalronia.Formatting.Presets
                 {
                     case 1431:
 
-                        if (properties.VTextAnchor.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.VTextAnchor.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            switch (properties.VTextAnchor.n2F4E((Dalronia.Xml.IXmlNode)node).Type)
+                            switch (properties.VTextAnchor.GetEffectiveValue((Dalronia.Xml.IXmlNode)node).Type)
                             {
                                 case 1:
 
