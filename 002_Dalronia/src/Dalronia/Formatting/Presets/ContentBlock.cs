@@ -200,7 +200,7 @@ namespace Dalronia.Formatting.Presets
 
                             var relationships = ((ElementNode)Content2.SourceNode).ResolveStylesheet(formatter.sourceContent.Package).Relationships;
 
-                            var target = relationships[relationId].n0C2A;
+                            var target = relationships[relationId].TargetPath;
 
                             // A single leading slash is removed from link targets before lookup.
                             if (target.StartsWith("/"))
@@ -440,11 +440,11 @@ namespace Dalronia.Formatting.Presets
 
             var font = parentContent.FindFont(textBuffer);
 
-            result.Fill(font, SideNames.Default, Dalronia.Text.GlyphCode.n31F4, parentContent.Width);
+            result.Fill(font, SideNames.Default, Dalronia.Text.GlyphCode.Default2, parentContent.Width);
 
             var direction = SideNames.Create(0, Span.n23D4);
 
-            result.n5FD1 = font.Hints.n335C(Dalronia.Text.GlyphCode.n31F4, direction.n24A5);
+            result.n5FD1 = font.Hints.MetricKindFor(Dalronia.Text.GlyphCode.Default2, direction.IsHorizontal);
             result.n5FD2 = new Dalronia.Formatting.LineMetrics(result.n5FD1, parentContent.Width, direction, font);
 
             result.n5FD4 = -font.Descent2 * parentContent.Width / font.UnitsPerEm;
@@ -687,7 +687,7 @@ namespace Dalronia.Formatting.Presets
                     }
                     else
                     {
-                        var textAlign = ((ElementNode)Content2.SourceNode.Parent).style.Get<Dalronia.Document.Styling.TextAlign>(Dalronia.Document.Styling.Keys.n6005);
+                        var textAlign = ((ElementNode)Content2.SourceNode.Parent).style.Get<Dalronia.Document.Styling.TextAlign>(Dalronia.Document.Styling.Keys.TextAlignment);
 
                         switch (textAlign)
                         {
@@ -723,9 +723,9 @@ namespace Dalronia.Formatting.Presets
 
                         foreach (Dalronia.Formatting.Layout.CellLayout child in ChildSegments)
                         {
-                            // Only children whose definition has the n6006 flag take part in row
+                            // Only children whose definition has the IsPositioned flag take part in row
                             // alignment.
-                            if (child.Definition.n6006)
+                            if (child.Definition.IsPositioned)
                             {
                                 child.OnAlignmentApplied(state, textBuffer);
                             }
@@ -794,17 +794,17 @@ namespace Dalronia.Formatting.Presets
                         // the text has none, the lookup falls back to the content run's font.
                         while (cursor.MoveNext(null, 65535))
                         {
-                            if (cursor.n2328.n142D != null)
+                            if (cursor.Element.Style != null)
                             {
-                                font = cursor.n2328.n142D.n04F0;
-                                size = cursor.n1F76;
+                                font = cursor.Element.Style.Font;
+                                size = cursor.FontSize;
                                 break;
                             }
                         }
 
                         if (font == null)
                         {
-                            font = Canvas.Factory.Resources.n1F74.n2C1C(Content2.Run.n2000, 46, out double fallbackScale);
+                            font = Canvas.Factory.Resources.Resolver.ChooseFont(Content2.Run.Font, 46, out double fallbackScale);
                             size = Content2.Width;
                         }
 
@@ -889,7 +889,7 @@ namespace Dalronia.Formatting.Presets
                     {
                         foreach (ContentBlock child in ChildSegments)
                         {
-                            if (child.Definition.n6006)
+                            if (child.Definition.IsPositioned)
                             {
                                 child.OnAlignmentSet(state, textBuffer);
                             }
@@ -1420,7 +1420,7 @@ namespace Dalronia.Formatting.Presets
 
                         var first = ((System.Collections.Generic.List<Dalronia.Formatting.Contents.ContentElement>)Content2.Children2)[0];
 
-                        var glyphIndex = first.GetEndPosition(state.textStyle).n2CC4;
+                        var glyphIndex = first.GetEndPosition(state.textStyle).Index;
 
                         var textBuffer = state.textStyle;
 
@@ -1430,7 +1430,7 @@ namespace Dalronia.Formatting.Presets
                         // position. Both the character and the glyph cell must be replaced, or the
                         // drawn glyph and the measured text disagree.
                         textBuffer.Elements.Items[glyphIndex].Character = leader;
-                        textBuffer.Elements.Items[glyphIndex].n142D = textBuffer.Elements.Items[glyphIndex].n142D.Font.GetGlyphCell(textBuffer.Elements.Items[glyphIndex].n142D.Font.Encoding.n209C(leader));
+                        textBuffer.Elements.Items[glyphIndex].Style = textBuffer.Elements.Items[glyphIndex].Style.Font.GetGlyphCell(textBuffer.Elements.Items[glyphIndex].Style.Font.Encoding.GetCodeByUnicode(leader));
                         tab.HeightMode = Dalronia.Formatting.Layout.CellLayout.HeightMode.Content;
 
                         break;
