@@ -53,6 +53,8 @@ namespace Dalronia.Formatting.Presets {
 	using Pixel = Dalronia.Drawing.Pixels.Pixel;
 	using DecorationNode = Dalronia.Xml.Styles.Style;
 	using SectionInfo = Dalronia.Components.LevelCounter;
+	using LengthValue = Dalronia.Xml.Attributes.NumberAttribute;
+	using ElementCollection = Dalronia.Formatting.Layout.ElementCollection;
 	using DocumentMetadata = Dalronia.Core.Formatting.Fields.TocFieldParser;
 	using DecorationItem = Dalronia.Xml.Styles.StyleLayer;
 	using HslConverter = Dalronia.Drawing.Imaging.HueModels.HslConverter;
@@ -3574,7 +3576,7 @@ namespace Dalronia.Formatting.Presets {
                     if (attribute != null) {
                         // A scheme colour name missing from the theme leaves color null, so null
                         // is returned.
-                        styleResolver.theme.Colors.TryGetValue(attribute.ToString(), out color);
+                        styleResolver.theme.ColorsByName.TryGetValue(attribute.ToString(), out color);
                     }
                     break;
                 case 3944:
@@ -3618,7 +3620,7 @@ namespace Dalronia.Formatting.Presets {
                     // Elements already marked BreakFixed keep their category-derived flags. Only
                     // the character rules below may still change them.
                     if ((elements.Items[i].Flags & TextFlags.BreakFixed) == 0) {
-                        switch (elements.Items[i].Category.Code) {
+                        switch (elements.Items[i].Category.GeneralCategory) {
                             case 1:
                             case 2:
                             case 9:
@@ -3634,7 +3636,7 @@ namespace Dalronia.Formatting.Presets {
                             // i past the run, so the outer loop resumes after it.
                             case 7:
                                 while ((i < elements.Count - 1) &&
-                                    (elements.Items[i + 1].Category.Code == 7)) {
+                                    (elements.Items[i + 1].Category.GeneralCategory == 7)) {
                                     elements.Items[i++].Flags |= TextFlags.NoBreakAfter;
                                 }
                                 elements.Items[i].Flags |= TextFlags.BreakAfter;
