@@ -51,6 +51,8 @@ namespace Dalronia.Layout.Formatting
     using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
+    using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
     internal class FormatElement : LayoutBox
     {
         private ElementNode markupNode;
@@ -803,8 +805,8 @@ namespace Dalronia.Layout.Formatting
             alignment.Metrics = new StyleMetrics(alignment.Anchor, parentContent.Length, context, font);
             // Font units are converted to the run's size. Example: descent -200 in a 1000-unit em
             // at size 12 gives 2.4.
-            alignment.ScaledDescent = -font.Descent * parentContent.Length / font.UnitsPerEm;
-            alignment.ScaledAscent = font.Ascent * parentContent.Length / font.UnitsPerEm;
+            alignment.ScaledDescent = -font.Descent2 * parentContent.Length / font.UnitsPerEm;
+            alignment.ScaledAscent = font.Ascent2 * parentContent.Length / font.UnitsPerEm;
             // Collapsed lines get a fixed line height of zero, but only when no child is a field
             // paragraph.
             if (ShouldCollapseLine((FormatElement)Parent))
@@ -1011,8 +1013,8 @@ namespace Dalronia.Layout.Formatting
                     // border colour is present. Otherwise the text adds no line height.
                     if (!IsBlankSegment(text) || FindBlockParent().GetData<bool>(DataKeys.UseFontMetrics, true) || HasBorderColor())
                     {
-                        alignment.MaxAscent = size * (font.Ascent + font.LineGap) / font.UnitsPerEm;
-                        alignment.MaxDescent = -size * font.Descent / font.UnitsPerEm;
+                        alignment.MaxAscent = size * (font.Ascent2 + font.CollectionIndex) / font.UnitsPerEm;
+                        alignment.MaxDescent = -size * font.Descent2 / font.UnitsPerEm;
                         bool? superscript = ElementStyle.Get<bool?>(Keys.Flag);
                         if (superscript.HasValue)
                         {
@@ -1077,8 +1079,8 @@ namespace Dalronia.Layout.Formatting
                         {
                             break;
                         }
-                        alignment.MaxAscent = Offsets[Edges.Before] = size * (font.Ascent + font.LineGap) / font.UnitsPerEm;
-                        alignment.MaxDescent = Offsets[Edges.After] = -size * font.Descent / font.UnitsPerEm;
+                        alignment.MaxAscent = Offsets[Edges.Before] = size * (font.Ascent2 + font.CollectionIndex) / font.UnitsPerEm;
+                        alignment.MaxDescent = Offsets[Edges.After] = -size * font.Descent2 / font.UnitsPerEm;
                         alignment.Anchor = parentAlignment.Anchor;
                         alignment.Metrics = parentAlignment.Metrics;
                         alignment.Offset = 0d;
@@ -1746,7 +1748,7 @@ namespace Dalronia.Layout.Formatting
                                 case LeaderKind.MiddleDot:
                                     leader = '·';
                                     break;
-                                case LeaderKind.Line:
+                                case LeaderKind.Heavy:
                                     leader = '\0';
                                     info.Decoration = ContentKind.Nested;
                                     info.EdgeStyle = BorderStyle.Single;
@@ -1766,7 +1768,7 @@ namespace Dalronia.Layout.Formatting
                             int index = first.GetEnd(state.text).Index;
                             TextLine line = state.text;
                             line.Runs.Items[index].Char = leader;
-                            line.Runs.Items[index].Glyph = line.Runs.Items[index].Glyph.Font.CreateGlyph(line.Runs.Items[index].Glyph.Font.Encoding.GetGlyph((int)leader));
+                            line.Runs.Items[index].Glyph = line.Runs.Items[index].Glyph.Font.GetGlyphCell(line.Runs.Items[index].Glyph.Font.Encoding.GetCodeByUnicode((int)leader));
                             info.Decoration = ContentKind.Content;
                             break;
                         }
@@ -1901,7 +1903,7 @@ namespace Dalronia.Layout.Formatting
                 int index = first.GetEnd(state.text).Index;
                 TextLine line = state.text;
                 line.Runs.Items[index].Char = leader;
-                line.Runs.Items[index].Glyph = line.Runs.Items[index].Glyph.Font.CreateGlyph(line.Runs.Items[index].Glyph.Font.Encoding.GetGlyph((int)leader));
+                line.Runs.Items[index].Glyph = line.Runs.Items[index].Glyph.Font.GetGlyphCell(line.Runs.Items[index].Glyph.Font.Encoding.GetCodeByUnicode((int)leader));
                 info.Decoration = ContentKind.Content;
             }
             return info;
@@ -2103,7 +2105,7 @@ namespace Dalronia.Layout.Formatting
             offset = new EdgeValues(double.NaN);
             var area = new EdgeValues(double.NaN);
             origin = default(Vector);
-            AttributeNameTable names = Options.Options.Attributes;
+            AttributeNameTable names = Options.Options.DocumentReader;
             LayoutBox horizontal, vertical;
             switch (MarkupNode.Name.LocalName.Code)
             {
@@ -2933,7 +2935,7 @@ namespace Dalronia.Layout.Formatting
         {
             base.ComputeBounds(constraint);
             double left, right, top, bottom;
-            AttributeNameTable names = Options.Options.Attributes;
+            AttributeNameTable names = Options.Options.DocumentReader;
             if (Style.Type == ElementKind.Placeholder)
             {
                 ElementNode frame = MarkupNode.SelectSingleNode(new int[] { 486544684, 486544683 });
@@ -3064,7 +3066,7 @@ namespace Dalronia.Layout.Formatting
             {
                 return null;
             }
-            AttributeNameTable names = Options.Options.Attributes;
+            AttributeNameTable names = Options.Options.DocumentReader;
             double shift = 0d;
             if (Style.IsTerminal)
             {
@@ -3430,7 +3432,7 @@ namespace Dalronia.Layout.Formatting
 
         protected internal override int GetDisplayAlign()
         {
-            AttributeNameTable names = Options.Options.Attributes;
+            AttributeNameTable names = Options.Options.DocumentReader;
             if (Style.Kind == ElementKind.Frame)
             {
                 DockEdge dock = RenderContextOwner.Region.Dock;

@@ -7,6 +7,7 @@ namespace Dalronia.Layout.Formatting
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
     using Dalronia.Charting;
     using Dalronia.Formatting;
     using Dalronia.Formatting.Contents;
@@ -169,7 +170,7 @@ namespace Dalronia.Layout.Formatting
                         {
                             return;
                         }
-                        OpcPackage package = OpcPackage.Open(stream, false, this.Settings, this.Options.Fonts, this.Options.Resolver, this.Options, this.Context3.ElementDefinitions);
+                        OpcPackage package = OpcPackage.Open(stream, false, this.Settings, this.Options.NodeCache, this.Options.Resolver, this.Options, this.Context3.ElementDefinitions);
                         if (package == null)
                         {
                             return;
@@ -643,7 +644,7 @@ namespace Dalronia.Layout.Formatting
                 case 4482:
                 case 4737:
                 {
-                    AttributeNameTable table = this.Options.NameTable;
+                    AttributeNameTable table = this.Options.DocumentReader;
                     if ((table.Display.GetValue(element.SourceNode) != null) && (table.Display.GetValue(element.SourceNode).Type == 3))
                     {
                         return false;
@@ -798,7 +799,7 @@ namespace Dalronia.Layout.Formatting
                     case 5683:
                     {
                         ElementNode node = (ElementNode) element.SourceNode.Parent;
-                        AttributeNameTable table = this.Options.NameTable;
+                        AttributeNameTable table = this.Options.DocumentReader;
                         // Vertical writing mode rotates one way, or the other when text direction
                         // type is 2.
                         if (((node.Name.LocalName.Id == 5468) && (table.WritingMode.GetValue(node) != null)) && (table.WritingMode.GetValue(node).Type == 1))

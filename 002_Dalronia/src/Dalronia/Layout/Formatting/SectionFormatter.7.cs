@@ -81,13 +81,13 @@ namespace Dalronia.Layout.Formatting
                             if (type != FormatDefaults.ScriptKind.Ascii &&
                                 type == FormatDefaults.ScriptKind.EastAsia)
                             {
-                                textBuilder.Paint = Options.Colors.Parse(style.Get<string>(Keys.CssClass));
+                                textBuilder.Paint = Options.Locales.Find(style.Get<string>(Keys.CssClass));
                             }
                             else
-                                textBuilder.Paint = Options.Colors.Parse(style.Get<string>(Keys.ClassName));
+                                textBuilder.Paint = Options.Locales.Find(style.Get<string>(Keys.ClassName));
                         }
                         else
-                            textBuilder.Paint = Options.Colors.Parse(style.Get<string>(Keys.ClassName));
+                            textBuilder.Paint = Options.Locales.Find(style.Get<string>(Keys.ClassName));
                     }
 
                     ElementNode ancestor = FindAncestor(content.SourceNode, 0x100000A2) as ElementNode;
