@@ -42,7 +42,9 @@ namespace Dalronia.Layout.Formatting
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using StyledElement = Dalronia.Numbering.StyledElement;
 	using ConverterContext = Dalronia.Components.ComponentGroup;
-	using Resource = Dalronia.IO.Resource;
+	using Resource = Dalronia.IO.DataSource;
+	using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
+	using PageSet = Dalronia.Publisher.Layout.PageBuilder;
 	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
 	using TextNode = Dalronia.Charting.XmlText;
 	using Sides = Dalronia.SideHelper;
@@ -77,8 +79,8 @@ namespace Dalronia.Layout.Formatting
         public ContentFormatter(Resource source, PublisherContext options, IRenderContext renderer, PackagePart document, BoundingBox context) : base(source, renderer, context, options)
         {
             this.Document2 = document;
-            RuleConfig = (WordInputSettings)renderer.Target.Values[PageSetting.Columns];
-            PageConfig = (WordMetadataOptions)renderer.Target.Values[PageSetting.Font];
+            RuleConfig = (WordInputSettings)renderer.Factory.Settings[PageSetting.Columns];
+            PageConfig = (WordMetadataOptions)renderer.Factory.Settings[PageSetting.Font];
             Context3 = document.Package.Converter;
 
             // Fills FontAttributes and NamedAnchors from the package font table; the other
@@ -89,8 +91,8 @@ namespace Dalronia.Layout.Formatting
         }
         public ContentFormatter(Resource source, PublisherContext options, IRenderContext renderer, BoundingBox context, ConverterContext converter) : base(source, renderer, context, options)
         {
-            RuleConfig = (WordInputSettings)renderer.Target.Values[PageSetting.Columns];
-            PageConfig = (WordMetadataOptions)renderer.Target.Values[PageSetting.Font];
+            RuleConfig = (WordInputSettings)renderer.Factory.Settings[PageSetting.Columns];
+            PageConfig = (WordMetadataOptions)renderer.Factory.Settings[PageSetting.Font];
             CharRules = new CharacterRules(RuleConfig);
             Context3 = converter;
         }
@@ -333,7 +335,7 @@ namespace Dalronia.Layout.Formatting
             // NaN in the data builder leaves that value unset until a style supplies it.
             var dataBuilder = new Geometry.Data.TriangularBuilder(boxData, new Geometry.Data(double.NaN, int.MaxValue));
             var frameBuilder = new Geometry.SimpleFuzzy.SimpleBuilder(dataBuilder, frames, new Geometry.SimpleFuzzy(dataBuilder.Initial, false));
-            textBuilder = new TextStyle.StyleBuilder(styles, null, frameBuilder, fontBuilder, (PublisherFontSettings)Renderer.Target.Values[PageSetting.Margins], 0.7443);
+            textBuilder = new TextStyle.StyleBuilder(styles, null, frameBuilder, fontBuilder, (PublisherFontSettings)Renderer.Factory.Settings[PageSetting.Margins], 0.7443);
             textBuilder.LineHeightFactor = 1.147;
             textBuilder.FontDescriptor.Families.Add("Calibri");
             textBuilder.FontSize = 9.96;

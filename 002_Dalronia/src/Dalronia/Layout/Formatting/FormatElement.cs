@@ -53,6 +53,7 @@ namespace Dalronia.Layout.Formatting
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
     using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
+    using Dalronia.Drawing;
     internal class FormatElement : LayoutBox
     {
         private ElementNode markupNode;
@@ -302,19 +303,19 @@ namespace Dalronia.Layout.Formatting
                                 anchorsWasMade = true;
                             }
 
-                            var page = Options.Renderer.Dest as PublishedPage;
+                            var page = Options.Renderer.Source as Publisher.Rendering.Page;
                             if (page != null)
                             {
                                 // Context.Level++ appends a running counter to the destination
                                 // name, so two elements with the same name attribute still get
                                 // distinct named destinations.
-                                Options.Renderer.Context.NamedDestinations[attr + (Context.Level++).ToString(), Options].Bind(page, page.State.inverseMatrix.Transform((IBoxGeometry)Offsets.BorderBox.ToRectangle(Origin, context)).BBox);
+                                Options.Renderer.Factory.Styles[attr + (Context.Level++).ToString(), Options].AddPosition(page, page.State.EndArrow.Transform((IBoxGeometry)Offsets.BorderBox.ToRectangle(Origin, context)).BBox);
                                 if (Context.RuleConfig.BookmarkSource == "Bookmarks")
                                 {
                                     // This has to rebuild exactly the name bound just above. Level
                                     // has already been incremented, so Level - 1 is the counter
                                     // that was used.
-                                    var destination = Options.Renderer.Context.NamedDestinations[attr.ToString() + (Context.Level - 1).ToString(), Options];
+                                    var destination = Options.Renderer.Factory.Styles[attr.ToString() + (Context.Level - 1).ToString(), Options];
                                     Options.Renderer.Context.Outlines.Add(attr.ToString(), Options, new GoToAction(destination, Options));
                                 }
                             }
@@ -388,14 +389,14 @@ namespace Dalronia.Layout.Formatting
                                     base.Process(origin, context);
                                     anchorsWasMade = true;
                                 }
-                                var page = Options.Renderer.Dest as PublishedPage;
+                                var page = Options.Renderer.Source as Publisher.Rendering.Page;
                                 if (page != null)
                                 {
                                     // Heading destinations use the same running Level counter as
                                     // the first loop, so a heading title that repeats still gets a
                                     // unique destination name.
-                                    var destination = Options.Renderer.Context.NamedDestinations[title + (Context.Level++), Options];
-                                    destination.Bind(page, page.State.inverseMatrix.Transform((IBoxGeometry)Offsets.BorderBox.ToRectangle(Origin, context)).BBox);
+                                    var destination = Options.Renderer.Factory.Styles[title + (Context.Level++), Options];
+                                    destination.AddPosition(page, page.State.EndArrow.Transform((IBoxGeometry)Offsets.BorderBox.ToRectangle(Origin, context)).BBox);
                                     var action = new GoToAction(destination, Options);
 
                                     // The outline is built with two parallel stacks:
@@ -592,10 +593,10 @@ namespace Dalronia.Layout.Formatting
                         var attr = child.Attributes[486542801];
                         if (attr != null && !Options.IsPreliminary)
                         {
-                            var page = Options.Renderer.Dest as PublishedPage;
+                            var page = Options.Renderer.Source as Publisher.Rendering.Page;
                             if (page != null)
                             {
-                                Options.Renderer.Context.NamedDestinations[attr.ToString(), Options].Bind(page, page.State.inverseMatrix.Transform((IBoxGeometry)Offsets.BorderBox.ToRectangle(Origin, context)).BBox);
+                                Options.Renderer.Factory.Styles[attr.ToString(), Options].AddPosition(page, page.State.EndArrow.Transform((IBoxGeometry)Offsets.BorderBox.ToRectangle(Origin, context)).BBox);
                             }
                         }
                     }

@@ -16,6 +16,8 @@ namespace Dalronia.Layout.Formatting
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
+    using PageSet = Dalronia.Publisher.Layout.PageBuilder;
+    using TextBox = Dalronia.Publisher.Layout.TextBox;
 	internal partial class SectionFormatter : ContentFormatter
 	{
 		/// <summary>
@@ -307,12 +309,12 @@ namespace Dalronia.Layout.Formatting
 					// replaced by the built content.
 					if ( !hidden && !NodeMap.ContainsKey( element ) )
 					{
-						PageSet pages = Renderer.Document.Resources.LayoutPages( element , element.Content.BaseUri , Renderer.Log , (BoundingBox)null , this );
+						PageSet pages = Renderer.Factory.Resources.GetOrAppend( element , element.Content.Owner , Renderer.Log , (BoundingBox)null , this );
 						NodeMap.Add( element , pages );
 
-						foreach ( TextBox box in pages.Pages[0].Boxes )
+						foreach ( TextBox box in pages.Blocks[0].textBoxes )
 						{
-							ElementNode node = box.Node as ElementNode;
+							ElementNode node = box.Options as ElementNode;
 							if ( node == null )
 								continue;
 
@@ -329,7 +331,7 @@ namespace Dalronia.Layout.Formatting
 							}
 
 							ApplyNodeStyle( content );
-							box.Node = content;
+							box.Options = content;
 						}
 					}
 

@@ -23,7 +23,8 @@ namespace Dalronia.Layout.Formatting
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using PublisherContext = Dalronia.Publisher.DocumentPublisher;
     using DocumentFormat = Dalronia.Components.ComponentGroup;
-    using Resource = Dalronia.IO.Resource;
+    using Resource = Dalronia.IO.DataSource;
+    using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
     [SuppressMessage("Microsoft.Maintainability", "CA1506")]
     internal partial class SectionFormatter : ContentFormatter
     {
@@ -125,7 +126,7 @@ namespace Dalronia.Layout.Formatting
 
                     System.DateTime creationTime;
                     //Установка текущего времени формирования документа.
-                    string creationTimeText = ((Dalronia.Publisher.Configuration.GeneralOutputOptions)(object)Renderer.Target.n0241[Dalronia.Configuration.PageSetting.Resolution]).CreationTime;
+                    string creationTimeText = ((Dalronia.Publisher.Configuration.GeneralOutputOptions)(object)Renderer.Factory.Settings[Dalronia.Configuration.PageSetting.Resolution]).CreationTime;
 
                     // An empty or unparsable creation time falls back to the local time of the
                     // first access. TryParse uses the current culture, so the same text can parse

@@ -46,7 +46,8 @@ namespace Dalronia.Layout.Formatting
     using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
-    using Resource = Dalronia.IO.Resource;
+    using Resource = Dalronia.IO.DataSource;
+    using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
     using PublisherContext = Dalronia.Publisher.DocumentPublisher;
     using DocumentFormat = Dalronia.Components.ComponentGroup;
 	using Cell = Dalronia.Formatting.Contents.Cell;
@@ -1249,7 +1250,7 @@ namespace Dalronia.Layout.Formatting
 			Geometry.Data.TriangularBuilder dataBuilder = new Geometry.Data.TriangularBuilder(setData, new Geometry.Data(double.NaN, int.MaxValue));
 			Geometry.SimpleFuzzy.SimpleBuilder frameBuilder = new Geometry.SimpleFuzzy.SimpleBuilder(dataBuilder, frames, new Geometry.SimpleFuzzy(dataBuilder.Initial, false));
 
-			textBuilder = new TextStyle.StyleBuilder(styleBlock, null, frameBuilder, descriptorBuilder, (PublisherFontSettings)Renderer.Target.Settings[PageSetting.Margins], 0.7443);
+			textBuilder = new TextStyle.StyleBuilder(styleBlock, null, frameBuilder, descriptorBuilder, (PublisherFontSettings)Renderer.Factory.Settings[PageSetting.Margins], 0.7443);
 			textBuilder.FontDescriptor.Families.Add("Calibri");
 			textBuilder.FontSize = 11.04;
 			textBuilder.ExplicitLength = double.NaN;

@@ -36,7 +36,8 @@ namespace Dalronia.PageLayout.Formatting
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
-    using Resource = Dalronia.IO.Resource;
+    using Resource = Dalronia.IO.DataSource;
+    using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
     using PublisherContext = Dalronia.Publisher.DocumentPublisher;
     using DocumentFormat = Dalronia.Components.ComponentGroup;
     using NumberGenerator = Dalronia.Publisher.PageNumber.NumberStyle;
@@ -66,8 +67,8 @@ namespace Dalronia.PageLayout.Formatting
 			PublisherContext options)
 			: base(resource, renderer, context, options)
 		{
-			RuleConfig = (WordInputSettings)renderer.Target.n0241[PageSetting.Columns];
-			PageConfig = (WordMetadataOptions)renderer.Target.n0241[PageSetting.Font];
+			RuleConfig = (WordInputSettings)renderer.Factory.Settings[PageSetting.Columns];
+			PageConfig = (WordMetadataOptions)renderer.Factory.Settings[PageSetting.Font];
 		}
 
 		public PageFormatter(
