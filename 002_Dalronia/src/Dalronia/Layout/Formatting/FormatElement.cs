@@ -31,6 +31,7 @@ namespace Dalronia.Layout.Formatting
 {
     using Geometry = Dalronia.TextData;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
     using XmlText = Dalronia.Charting.XmlText;
     using DocumentFormat = Dalronia.Components.ComponentGroup;
     using Border2 = Dalronia.Xml.Styles.Style;

@@ -20,6 +20,7 @@ using FontFamily = Dalronia.Fonts.FontFamily;
 namespace Dalronia.Layout.Formatting
 {
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;

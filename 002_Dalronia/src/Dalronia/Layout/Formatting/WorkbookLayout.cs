@@ -39,6 +39,7 @@ namespace Dalronia.Layout.Formatting
     using Geometry = Dalronia.TextData;
     using Alignment2 = Dalronia.Numbering.Alignment2;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
     using Border2 = Dalronia.Xml.Styles.Style;
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     using ElementNode = Dalronia.Numbering.StyledElement;

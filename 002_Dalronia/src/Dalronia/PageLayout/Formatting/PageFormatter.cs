@@ -30,6 +30,7 @@ namespace Dalronia.PageLayout.Formatting
     using n4087Attribute = Dalronia.Xml.Attributes.LengthAttribute;
     using ContentFormatter = Dalronia.Layout.Formatting.ContentFormatter;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
     using Sentinels = Dalronia.TextData;
     using XmlElement = Dalronia.Numbering.StyledElement;
     using NodeBase = Dalronia.Formatting.EdgeValues;
