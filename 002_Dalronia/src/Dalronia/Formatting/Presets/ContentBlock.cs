@@ -11,7 +11,7 @@ namespace Dalronia.Formatting.Presets
 	using AxisLength = Dalronia.Interval;
 	using IResourceSet = Dalronia.Publisher.Rendering.LayerKey;
 	using IRectangleGeometry = Dalronia.IBoxGeometry;
-	using Dalronia.Drawing;
+	using static Dalronia.Drawing.Matrix2Geometry;
     public class ContentBlock : Dalronia.Formatting.Layout.CellLayout
     {
         protected internal ContentBlock([Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.CellLayout source) : base(source)

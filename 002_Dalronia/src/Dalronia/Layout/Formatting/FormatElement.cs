@@ -54,7 +54,7 @@ namespace Dalronia.Layout.Formatting
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
     using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
-    using Dalronia.Drawing;
+    using static Dalronia.Drawing.Matrix2Geometry;
     internal class FormatElement : LayoutBox
     {
         private ElementNode markupNode;
