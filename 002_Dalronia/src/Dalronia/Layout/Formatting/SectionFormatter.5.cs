@@ -12,6 +12,7 @@ using Dalronia.Xml.Css;
 namespace Dalronia.Layout.Formatting
 {
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using SkippedName = Dalronia.Components.ForwardingElement;
     using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
     using Border2 = Dalronia.Xml.Styles.Style;
     using AttributeName = Dalronia.Xml.AttributeFactory;

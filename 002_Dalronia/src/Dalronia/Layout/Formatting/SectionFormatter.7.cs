@@ -20,6 +20,7 @@ using FontFamily = Dalronia.Fonts.FontFamily;
 namespace Dalronia.Layout.Formatting
 {
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using SkippedName = Dalronia.Components.ForwardingElement;
     using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;

@@ -1,6 +1,7 @@
 namespace Dalronia.Layout.Formatting
 {
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using SkippedName = Dalronia.Components.ForwardingElement;
     using Alignment2 = Dalronia.Numbering.Alignment2;
     using NodeBase = Dalronia.Formatting.EdgeValues;
     using FlowEmpty = Dalronia.TextData;
