@@ -94,11 +94,11 @@ namespace Dalronia.Formatting.Presets
             // siblings reads this value during the loop below.
             n5FA6(Dalronia.Formatting.Layout.DataKey.n5F9F, content.Kind);
 
-            // This adjustment applies only at a starting position without the n5FA7 flag. It keeps
+            // This adjustment applies only at a starting position without the Wrap flag. It keeps
             // this block from overlapping siblings placed at the top or bottom. The block's n2476
             // extent is capped by a top sibling's n249C extent, and its n249C extent is adjusted
             // against a bottom sibling's n2476 extent.
-            if (start != null && !start.n5FA7)
+            if (start != null && !start.Wrap)
             {
                 // The cast assumes every element of the parent's page list is a ContentBlock. Any
                 // other type throws here.
@@ -120,18 +120,18 @@ namespace Dalronia.Formatting.Presets
 
             base.ArrangePositions(content, start, end);
 
-            if (start != null && !start.n5FA7)
+            if (start != null && !start.Wrap)
             {
                 // This is set after the base arrange, because it reads state that the arrange
                 // updates.
                 RenderState.n02C1.n532D = !RenderState.n23F3 && !RenderState.n5FAC;
             }
 
-            // For starting positions with the n5FA7 flag, the extent is grown to at least the
+            // For starting positions with the Wrap flag, the extent is grown to at least the
             // summed n5FB0 line values of the children. The growth goes to the side opposite the
             // content kind: a Top block grows its n249C side so that n2476 plus n249C equals the
             // sum. With a sum of 30 and n2476 at 10, n249C becomes 20.
-            if (start != null && start.n5FA7)
+            if (start != null && start.Wrap)
             {
                 var state = RenderState.n3D81;
 

@@ -2576,7 +2576,7 @@ namespace Dalronia.Formatting.Presets {
         public override List<CellLayout.SlotInfo> GetSpans(CellLayout cell, PositionInfo position) {
             // Column spans are computed only for the first part of a cell. Continuations use the
             // base behaviour.
-            if (!position.IsContinuation) {
+            if (!position.Wrap) {
                 ElementNode settings = (ElementNode)cell.Parent.RenderState.Section.XmlSettings;
                 if (settings != null) {
                     ElementNode columns = settings.FindChild(this.FormatNames.ColumnsName);
