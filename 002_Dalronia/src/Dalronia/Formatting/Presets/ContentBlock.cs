@@ -133,7 +133,7 @@ namespace Dalronia.Formatting.Presets
             // sum. With a sum of 30 and n2476 at 10, n249C becomes 20.
             if (start != null && start.Wrap)
             {
-                var state = RenderState.n3D81;
+                var state = RenderState.Placement;
 
                 if (state != null)
                 {
@@ -1035,7 +1035,7 @@ namespace Dalronia.Formatting.Presets
 
                 if (Content2.SourceNode.Name.LocalName.Code == 4025)
                 {
-                    var wrapperNode = (ElementNode)GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n6025.n6026;
+                    var wrapperNode = (ElementNode)GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.Section.XmlSettings;
                     var names = ((ReportFormatter)style).FormatNames;
                     var setting = wrapperNode.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.n6027 });
                     if (setting != null && setting.Attributes[names.n6028] != null)
@@ -2994,7 +2994,7 @@ namespace Dalronia.Formatting.Presets
 
             if (Definition.n015D == Dalronia.Formatting.Layout.ElementKind.Wrapper)
             {
-                switch (RenderState.n22A4.n2B07)
+                switch (RenderState.Theme.Kind)
                 {
                     case BorderSide.Bottom:
 
