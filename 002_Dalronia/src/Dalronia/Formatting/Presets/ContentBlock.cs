@@ -128,7 +128,7 @@ namespace Dalronia.Formatting.Presets
             }
 
             // For starting positions with the Wrap flag, the extent is grown to at least the
-            // summed n5FB0 line values of the children. The growth goes to the side opposite the
+            // summed line extents of the children. The growth goes to the side opposite the
             // content kind: a Top block grows its n249C side so that n2476 plus n249C equals the
             // sum. With a sum of 30 and n2476 at 10, n249C becomes 20.
             if (start != null && start.Wrap)
@@ -141,7 +141,7 @@ namespace Dalronia.Formatting.Presets
 
                     foreach (Dalronia.Formatting.Layout.CellLayout child in ChildSegments)
                     {
-                        height += child.LineState.n5FB0;
+                        height += child.LineState.Extent;
                     }
 
                     if (Extents.baseValues.GetValue(Span.n249C) < height)
@@ -2609,7 +2609,7 @@ namespace Dalronia.Formatting.Presets
         {
             var content = Content2;
 
-            if (content != null && content.SourceNode == null && Definition.Type == Dalronia.Formatting.Layout.ElementKind.Row && content.Options.n609D)
+            if (content != null && content.SourceNode == null && Definition.Type == Dalronia.Formatting.Layout.ElementKind.Row && content.Options.IsFloating)
             {
                 // A border grid is built with count + 1 rows and 2 columns of corner points. Row i
                 // holds the top corners of child i, and row i+1 holds its bottom corners. With 3
@@ -2714,7 +2714,7 @@ namespace Dalronia.Formatting.Presets
 
             // Children of such a row paint nothing themselves when the row has no n60D1 value.
             // This avoids drawing the borders that the grid above owns a second time.
-            if (content != null && content.ParentElement != null && content.ParentElement.SourceNode == null && Parent.Definition.Type == Dalronia.Formatting.Layout.ElementKind.Row && content.ParentElement.Options.n609D && content.ParentElement.Options.n60D1 == null)
+            if (content != null && content.ParentElement != null && content.ParentElement.SourceNode == null && Parent.Definition.Type == Dalronia.Formatting.Layout.ElementKind.Row && content.ParentElement.Options.IsFloating && content.ParentElement.Options.n60D1 == null)
             {
                 return;
             }
