@@ -527,7 +527,7 @@ namespace Dalronia.Layout.Formatting
         protected override LayoutBox CreateBox(ContentGroups groups, ContentPage page)
         {
             // The page box takes its margins straight from the page, one LengthMargin per side.
-            var box = new FormatElement(this, WmlElementDescriptor.Page, null, groups.Area, page.Size, page.Bounds, null);
+            var box = new FormatElement(this, WmlElementDescriptor.Page, null, groups.Root, page.Root, page.LayoutContext, null);
             box.Offsets.margins = new SideMap<Margin>();
             foreach (Side side in Sides.All)
             {
@@ -537,9 +537,9 @@ namespace Dalronia.Layout.Formatting
         }
         protected override LayoutBox CreateBoxFor(LayoutBox parent, ContentSource source)
         {
-            var box = new FormatElement(this, WmlElementDescriptor.SectionBreak, parent, parent.Content2, source.Anchor, null);
+            var box = new FormatElement(this, WmlElementDescriptor.SectionBreak, parent, parent.Content2, source.LayoutContext, null);
             // The section box stores the source edges under DockProperty for later docking.
-            box.SetData(DataKeys.DockProperty, source.Edges);
+            box.SetData(DataKeys.DockProperty, source.Edge);
             return box;
         }
         /// <summary>

@@ -154,7 +154,7 @@ namespace Dalronia.Layout.Formatting
 
         protected internal override void Layout(ContentSource source, PositionInfo start, PositionInfo end)
         {
-            this.SetData<DockEdge>(DataKeys.DockProperty, source.Dock);
+            this.SetData<DockEdge>(DataKeys.DockProperty, source.Edge);
 
             // Пытаемся смошенничать с размером секции так,
             // чтобы в ней освободилось для размещения плавающих кусков текста
@@ -250,7 +250,7 @@ namespace Dalronia.Layout.Formatting
                     // extend after, the others extend before.
                     if (Offsets.content.GetExtent(Edges.After) < height)
                     {
-                        if (source.Dock == DockEdge.Top)
+                        if (source.Edge == DockEdge.Top)
                         {
                             Offsets[Edges.After] = height - Offsets[Edges.Before];
                         }
