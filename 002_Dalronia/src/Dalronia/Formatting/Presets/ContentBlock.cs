@@ -124,7 +124,7 @@ namespace Dalronia.Formatting.Presets
             {
                 // This is set after the base arrange, because it reads state that the arrange
                 // updates.
-                RenderState.n02C1.n532D = !RenderState.n23F3 && !RenderState.n5FAC;
+                RenderState.Page.n532D = !RenderState.n23F3 && !RenderState.n5FAC;
             }
 
             // For starting positions with the Wrap flag, the extent is grown to at least the
@@ -212,7 +212,7 @@ namespace Dalronia.Formatting.Presets
 
                             // The link area is attached to the render state of the nearest
                             // Wrapper, not of this block.
-                            Canvas.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(bounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n02C1, Canvas.Source.Host.Fonts.CreateFont(target, null, true, Content2.Tree), null));
+                            Canvas.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(bounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.Page, Canvas.Source.Host.Fonts.CreateFont(target, null, true, Content2.Tree), null));
                         }
 
                         var anchor = Content2.SourceNode.Parent.Attributes[formatter.FormatNames.n5EF6];
@@ -228,7 +228,7 @@ namespace Dalronia.Formatting.Presets
 
                             var anchorBounds = Extents.BaseValues.GetBoundingBox(Origin, span);
 
-                            Canvas.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(anchorBounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n02C1, Canvas.Source.Host.Fonts.CreateImage(anchorName, (Dalronia.Publisher.Layout.PageBuilder)Content2.Tree), null));
+                            Canvas.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(anchorBounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.Page, Canvas.Source.Host.Fonts.CreateImage(anchorName, (Dalronia.Publisher.Layout.PageBuilder)Content2.Tree), null));
                         }
 
                         // Link rows return here, so the general processing below never runs for
@@ -249,7 +249,7 @@ namespace Dalronia.Formatting.Presets
 
                             var linkBounds = Extents.BaseValues.GetBoundingBox(Origin, span);
 
-                            Canvas.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(linkBounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n02C1, Canvas.Source.Host.Fonts.CreateFont(linkTarget, null, true, Content2.Tree), null));
+                            Canvas.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(linkBounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.Page, Canvas.Source.Host.Fonts.CreateFont(linkTarget, null, true, Content2.Tree), null));
                         }
 
                         return;
