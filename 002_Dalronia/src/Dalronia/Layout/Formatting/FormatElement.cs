@@ -801,10 +801,10 @@ namespace Dalronia.Layout.Formatting
             var parentContent = Parent.Content2;
             Alignment alignment = new ExtendedAlignment();
             Font font = parentContent.FindFont(text);
-            alignment.Fill(font, LayoutContext.Default, CharacterCode.Default, parentContent.Length);
+            alignment.Fill(font, LayoutContext.Default, GlyphCode.Default2, parentContent.Length);
             LayoutContext context = LayoutContext.Create(0, Edges.Axis);
-            alignment.Anchor = font.Metrics.GetBaseline(CharacterCode.Default, context.Orientation);
-            alignment.Metrics = new StyleMetrics(alignment.Anchor, parentContent.Length, context, font);
+            alignment.Anchor = font.Hints.MetricKindFor(GlyphCode.Default2, context.IsHorizontal);
+            alignment.Metrics = new LineMetrics(alignment.Anchor, parentContent.Length, context, font);
             // Font units are converted to the run's size. Example: descent -200 in a 1000-unit em
             // at size 12 gives 2.4.
             alignment.ScaledDescent = -font.Descent2 * parentContent.Length / font.UnitsPerEm;
@@ -839,8 +839,8 @@ namespace Dalronia.Layout.Formatting
                     }
                 }
             }
-            alignment.Placement = AlignMode.Baseline;
-            alignment.Mode = AlignmentMode.Default;
+            alignment.Placement = ContentAlignment2.Baseline;
+            alignment.Mode = ContentDirection.Default;
             return alignment;
         }
 
@@ -963,19 +963,19 @@ namespace Dalronia.Layout.Formatting
                         switch (ElementStyle.Get<TextAlign>(Keys.Justification))
                         {
                             case TextAlign.Baseline:
-                                alignment.Anchor = MetricKind.Baseline;
+                                alignment.Anchor = FontLocale.n2F83;
                                 break;
                             case TextAlign.Bottom:
-                                alignment.Anchor = MetricKind.Descender;
+                                alignment.Anchor = FontLocale.Backward;
                                 break;
                             case TextAlign.Top:
-                                alignment.Anchor = MetricKind.Width2;
+                                alignment.Anchor = FontLocale.Forward;
                                 break;
                             case TextAlign.Center:
-                                alignment.Anchor = MetricKind.Central;
+                                alignment.Anchor = FontLocale.n2F7F;
                                 break;
                             case TextAlign.Auto:
-                                alignment.Anchor = MetricKind.Baseline;
+                                alignment.Anchor = FontLocale.n2F83;
                                 break;
                         }
                         alignment.Metrics = parentAlignment.Metrics;
@@ -1188,7 +1188,7 @@ namespace Dalronia.Layout.Formatting
                 case ElementKind.Tab:
                     switch (alignment.Anchor)
                     {
-                        case MetricKind.Width2:
+                        case FontLocale.Forward:
                             // Top anchoring moves the box down by its full ascent. Bottom
                             // anchoring below moves it up by its descent, and the anchor shift is
                             // then applied relative to the parent.
@@ -1196,12 +1196,12 @@ namespace Dalronia.Layout.Formatting
                             alignment.TrailingOffset -= alignment.AboveMax;
                             alignment.ApplyAnchorShift(parentAlignment);
                             break;
-                        case MetricKind.Descender:
+                        case FontLocale.Backward:
                             alignment.Offset += alignment.BelowMax;
                             alignment.TrailingOffset += alignment.BelowMax;
                             alignment.ApplyAnchorShift(parentAlignment);
                             break;
-                        case MetricKind.Central:
+                        case FontLocale.n2F7F:
                             // Central anchoring lines up the centres of the child and parent
                             // extents. Example: a child with above 10 and below 2 in a parent with
                             // above 8 and below 4 shifts by (8/2) - (2/2) = 3.
@@ -1222,7 +1222,7 @@ namespace Dalronia.Layout.Formatting
                     Offsets[Edges.Before] = alignment.StartExtent;
                     Offsets[Edges.After] = alignment.EndExtent;
                     // Only baseline-placed parents take this box's border-box extent into account.
-                    if (parentAlignment.Placement != AlignMode.Baseline)
+                    if (parentAlignment.Placement != ContentAlignment2.Baseline)
                     {
                         return;
                     }
@@ -1231,17 +1231,17 @@ namespace Dalronia.Layout.Formatting
                 case ElementKind.Text:
                     switch (alignment.Anchor)
                     {
-                        case MetricKind.Width2:
+                        case FontLocale.Forward:
                             alignment.Offset -= alignment.AboveMax;
                             alignment.TrailingOffset -= alignment.AboveMax;
                             alignment.ApplyAnchorShift(parentAlignment);
                             break;
-                        case MetricKind.Descender:
+                        case FontLocale.Backward:
                             alignment.Offset += alignment.BelowMax;
                             alignment.TrailingOffset += alignment.BelowMax;
                             alignment.ApplyAnchorShift(parentAlignment);
                             break;
-                        case MetricKind.Central:
+                        case FontLocale.n2F7F:
                             alignment.Offset -= (alignment.AboveMax - alignment.BelowMax) / 2d - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2d;
                             alignment.TrailingOffset -= (alignment.AboveMax - alignment.BelowMax) / 2d - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2d;
                             break;
