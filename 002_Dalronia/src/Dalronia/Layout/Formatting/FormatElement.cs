@@ -32,6 +32,8 @@ namespace Dalronia.Layout.Formatting
     using Geometry = Dalronia.TextData;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
+    using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+    using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
     using XmlText = Dalronia.Charting.XmlText;
     using DocumentFormat = Dalronia.Components.ComponentGroup;
     using Border2 = Dalronia.Xml.Styles.Style;
@@ -159,7 +161,7 @@ namespace Dalronia.Layout.Formatting
             // Пытаемся смошенничать с размером секции так,
             // чтобы в ней освободилось для размещения плавающих кусков текста
 
-            if (start != null && !start.IsContinuation)
+            if (start != null && !start.IsStatic)
             {
                 double r;
 
@@ -206,7 +208,7 @@ namespace Dalronia.Layout.Formatting
             }
             base.Layout(source, start, end);
 
-            if (start != null && !start.IsContinuation)
+            if (start != null && !start.IsStatic)
             {
                 bool continued = false;
 
@@ -219,7 +221,7 @@ namespace Dalronia.Layout.Formatting
                 RenderContextOwner.Layer.IsContinued = continued;
             }
 
-            if (start != null && start.IsContinuation)
+            if (start != null && start.IsStatic)
             {
                 ContextState state = RenderContextOwner.ContextState;
                 if (state != null)

@@ -2,6 +2,7 @@ namespace Dalronia.Layout.Formatting
 {
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
+    using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
     using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;

@@ -300,11 +300,11 @@ namespace Dalronia.Layout.Formatting
             }
         }
 
-        public override List<Dalronia.Formatting.Layout.LayoutBox.Column> GetLineBreaks(Dalronia.Formatting.Layout.LayoutBox box, Dalronia.Formatting.Contents.Positions.PositionInfo position)
+        public override List<Dalronia.Formatting.Layout.LayoutBox.Column> GetLineBreaks(Dalronia.Formatting.Layout.LayoutBox box, Dalronia.Formatting.Contents.Positions.Fo.PositionInfo position)
         {
-            // Continued positions always get the base breaks, so custom columns apply only where a
-            // section's layout starts.
-            if (!position.IsContinued)
+            // Static flows (headers, footers) always get the base breaks, so custom columns apply
+            // only to a section's body flow.
+            if (!position.IsStatic)
             {
                 ElementNode source = (ElementNode)position.Owner.Source;
                 if (source != null)

@@ -40,6 +40,7 @@ namespace Dalronia.Layout.Formatting
     using Alignment2 = Dalronia.Numbering.Alignment2;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
+    using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
     using Border2 = Dalronia.Xml.Styles.Style;
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     using ElementNode = Dalronia.Numbering.StyledElement;

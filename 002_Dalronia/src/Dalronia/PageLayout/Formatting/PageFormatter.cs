@@ -31,6 +31,7 @@ namespace Dalronia.PageLayout.Formatting
     using ContentFormatter = Dalronia.Layout.Formatting.ContentFormatter;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
     using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
+    using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
     using Sentinels = Dalronia.TextData;
     using XmlElement = Dalronia.Numbering.StyledElement;
     using NodeBase = Dalronia.Formatting.EdgeValues;
