@@ -506,7 +506,7 @@ namespace Dalronia.Layout.Formatting
 				{
 					// Writes the cached page for this node as a side effect before returning
 					// container flags.
-					new CachedPageWriter( Lookup , Settings ) { Streams = streamCache }.Write( element );
+					new CachedPageWriter( Lookup , Settings ) { Streams = streamCache }.Process( element );
 					notSkippable = true;
 					notBranching = false;
 					canAddContent = false;

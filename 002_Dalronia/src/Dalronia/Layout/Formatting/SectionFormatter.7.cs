@@ -650,7 +650,7 @@ namespace Dalronia.Layout.Formatting
 
         private void ProcessCellGroup(ContentElement content, IXmlNode group, TableContent updater)
         {
-            new CachedPageWriter(Lookup, Settings){Streams = streamCache}.Apply(group);
+            new CachedPageWriter(Lookup, Settings){Streams = streamCache}.Process(group);
 
             bool lastWasMergeSibling = false;
             foreach (IXmlNode node in group.Children)
