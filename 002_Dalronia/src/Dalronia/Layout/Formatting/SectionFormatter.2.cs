@@ -296,7 +296,7 @@ namespace Dalronia.Layout.Formatting
 						NodeAttribute sizeAttribute = element.Attributes[520096256];
 						if ( sizeAttribute != null && sizeAttribute.Type == 2 )
 						{
-							NodeAttribute lengthAttribute = XmlUtilities.GetLengthAttribute( element );
+							NodeAttribute lengthAttribute = Options.DocumentReader.Width.GetEffectiveValue( element );
 							if ( ( (LengthAttribute)lengthAttribute ).GetLength( AttributeKind.None , null , null ) == 0d )
 								hidden = true;
 
