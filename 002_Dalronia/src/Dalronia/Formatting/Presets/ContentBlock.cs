@@ -2712,7 +2712,7 @@ namespace Dalronia.Formatting.Presets
                 return;
             }
 
-            // Children of such a row paint nothing themselves when the row has no n60D1 value.
+            // Children of such a row paint nothing themselves when the row has no anchor.
             // This avoids drawing the borders that the grid above owns a second time.
             if (content != null && content.ParentElement != null && content.ParentElement.SourceNode == null && Parent.Definition.Type == Dalronia.Formatting.Layout.ElementKind.Row && content.ParentElement.Options.IsFloating && content.ParentElement.Options.Anchor == null)
             {
