@@ -412,7 +412,7 @@ namespace Dalronia.Formatting.Presets
 
             if (background.Attributes[names.n5FCA] != null)
             {
-                builder.SetColor(((Dalronia.Xml.Attributes.n2F4BAttribute)background.Attributes[names.n5FCA]).Color, 1);
+                builder.SetColor(((Dalronia.Xml.Attributes.ColorAttribute)background.Attributes[names.n5FCA]).Color, 1);
             }
 
             builder.SetOrigin(Dalronia.Xml.Css.Region2.Margin, 0);
@@ -1279,7 +1279,7 @@ namespace Dalronia.Formatting.Presets
         protected internal override Dalronia.Text.TextSpan GetHyphenator()
         {
             // The hyphenator is built lazily and reused after that.
-            return HyphenCache ?? (HyphenCache = new Dalronia.Text.TextSpan(2, 2, Content2.Run.n3168));
+            return HyphenCache ?? (HyphenCache = new Dalronia.Text.TextSpan(2, 2, Content2.Run.CharacterGroup));
         }
 
         protected internal override void ResetColor()

@@ -494,7 +494,7 @@ namespace Dalronia.Layout.Formatting
             // and clip are reset.
             if (background.Attributes[486540204] != null)
             {
-                Layout.SetColor(((n40E7Attribute)(object)(background.Attributes[486540204])).Color, 1);
+                Layout.SetColor(((Dalronia.Xml.Attributes.ColorAttribute)(object)(background.Attributes[486540204])).Color, 1);
             }
 
             Layout.SetOrigin(Region2.Margin, 0);
