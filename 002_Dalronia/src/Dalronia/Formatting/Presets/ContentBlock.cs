@@ -1870,9 +1870,9 @@ namespace Dalronia.Formatting.Presets
 
                         if (node.Name.LocalName.Code == 442)
                         {
-                            var from = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.n608F) as Dalronia.Layout.Attributes.n608E;
+                            var from = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.n608F) as Dalronia.Layout.Attributes.LengthPair;
 
-                            var to = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.n6090) as Dalronia.Layout.Attributes.n608E;
+                            var to = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.n6090) as Dalronia.Layout.Attributes.LengthPair;
 
                             if (from != null && to != null)
                             {
