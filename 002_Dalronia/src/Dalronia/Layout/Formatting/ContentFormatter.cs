@@ -564,7 +564,7 @@ namespace Dalronia.Layout.Formatting
                     NodeAttribute attribute = node.Attributes[5856];
                     if (attribute != null)
                     {
-                        color = HighlightColors.GetColor(attribute.Type);
+                        color = Dalronia.Formatting.Attributes.ColorAttribute.FromIndex(attribute.Type);
                     }
                     break;
                 case 4608:
