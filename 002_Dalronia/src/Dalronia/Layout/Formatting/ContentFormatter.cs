@@ -396,7 +396,7 @@ namespace Dalronia.Layout.Formatting
                     // character rules that follow still apply to them.
                     if ((runs[j].Options & TextOptions.Preset) == 0)
                     {
-                        switch (runs[j].Category.BreakClass)
+                        switch (runs[j].Category.bidiClass)
                         {
                             case 1:
                             case 2:
@@ -413,7 +413,7 @@ namespace Dalronia.Layout.Formatting
                                 // last is prohibited and the index jumps to the last, which gets
                                 // BreakAllowed. For three such runs, the first two are prohibited
                                 // and the third allows a break.
-                                while (j < runs.Count - 1 && runs[j + 1].Category.BreakClass == 7)
+                                while (j < runs.Count - 1 && runs[j + 1].Category.bidiClass == 7)
                                 {
                                     runs.Items[j++].Options |= TextOptions.BreakProhibited;
                                 }
