@@ -8,6 +8,10 @@ namespace Dalronia.Formatting.Presets
 	using Vector = Dalronia.Formatting.EdgeValues;
 	using BorderSide = Dalronia.Edges;
 	using IntegerValue = Dalronia.Xml.Attributes.IntegerAttribute;
+	using AxisLength = Dalronia.Interval;
+	using IResourceSet = Dalronia.Publisher.Rendering.LayerKey;
+	using IRectangleGeometry = Dalronia.IBoxGeometry;
+	using static Dalronia.Drawing.Matrix2Geometry;
     public class ContentBlock : Dalronia.Formatting.Layout.CellLayout
     {
         protected internal ContentBlock([Dalronia.n35D0.Tracked] Dalronia.Formatting.Layout.CellLayout source) : base(source)
@@ -80,7 +84,7 @@ namespace Dalronia.Formatting.Presets
             return result;
         }
 
-        public BorderSide Placement => GetData(Dalronia.Formatting.Layout.DataKey.n5F9F, BorderSide.Fill);
+        internal BorderSide Placement => GetData(Dalronia.Formatting.Layout.DataKey.n5F9F, BorderSide.Fill);
 
         protected internal override void ArrangePositions(Dalronia.Formatting.Contents.FormatContent content,
                                                           Dalronia.Formatting.Contents.Positions.PositionInfo start,
@@ -90,11 +94,11 @@ namespace Dalronia.Formatting.Presets
             // siblings reads this value during the loop below.
             n5FA6(Dalronia.Formatting.Layout.DataKey.n5F9F, content.Kind);
 
-            // This adjustment applies only at a starting position without the n5FA7 flag. It keeps
+            // This adjustment applies only at a starting position without the Wrap flag. It keeps
             // this block from overlapping siblings placed at the top or bottom. The block's n2476
             // extent is capped by a top sibling's n249C extent, and its n249C extent is adjusted
             // against a bottom sibling's n2476 extent.
-            if (start != null && !start.n5FA7)
+            if (start != null && !start.Wrap)
             {
                 // The cast assumes every element of the parent's page list is a ContentBlock. Any
                 // other type throws here.
@@ -116,20 +120,20 @@ namespace Dalronia.Formatting.Presets
 
             base.ArrangePositions(content, start, end);
 
-            if (start != null && !start.n5FA7)
+            if (start != null && !start.Wrap)
             {
                 // This is set after the base arrange, because it reads state that the arrange
                 // updates.
-                RenderState.n02C1.n532D = !RenderState.n23F3 && !RenderState.n5FAC;
+                RenderState.Page.n532D = !RenderState.n23F3 && !RenderState.n5FAC;
             }
 
-            // For starting positions with the n5FA7 flag, the extent is grown to at least the
-            // summed n5FB0 line values of the children. The growth goes to the side opposite the
+            // For starting positions with the Wrap flag, the extent is grown to at least the
+            // summed line extents of the children. The growth goes to the side opposite the
             // content kind: a Top block grows its n249C side so that n2476 plus n249C equals the
             // sum. With a sum of 30 and n2476 at 10, n249C becomes 20.
-            if (start != null && start.n5FA7)
+            if (start != null && start.Wrap)
             {
-                var state = RenderState.n3D81;
+                var state = RenderState.Placement;
 
                 if (state != null)
                 {
@@ -137,7 +141,7 @@ namespace Dalronia.Formatting.Presets
 
                     foreach (Dalronia.Formatting.Layout.CellLayout child in ChildSegments)
                     {
-                        height += child.LineState.n5FB0;
+                        height += child.LineState.Extent;
                     }
 
                     if (Extents.baseValues.GetValue(Span.n249C) < height)
@@ -170,7 +174,7 @@ namespace Dalronia.Formatting.Presets
                 // a next top of 8, the next block adds 0. With a next top of 20, it adds 8.
                 if (Parent.Definition.Type == Dalronia.Formatting.Layout.ElementKind.Row && Parent.Content2.SourceNode == null && Extents is Dalronia.Formatting.SpacingBox)
                 {
-                    var next = (ContentBlock)ChildSegments.n5FB5(this);
+                    var next = (ContentBlock)ChildSegments.GetNext(this);
 
                     if (next != null)
                     {
@@ -179,13 +183,13 @@ namespace Dalronia.Formatting.Presets
                     }
                 }
             }
-            else if (kind == Dalronia.Formatting.Layout.ElementKind.Row && Content2.SourceNode != null && (Content2.SourceNode.Parent.Name.LocalName.n22AB == 1172 || Content2.SourceNode.Parent.Name.LocalName.n22AB == 3067) && !style.IsFirstPass)
+            else if (kind == Dalronia.Formatting.Layout.ElementKind.Row && Content2.SourceNode != null && (Content2.SourceNode.Parent.Name.LocalName.Code == 1172 || Content2.SourceNode.Parent.Name.LocalName.Code == 3067) && !style.IsFirstPass)
             {
                 // Link rows are processed before their link areas are recorded, so that the bounds
                 // reflect the final extents.
                 base.Process(origin, span);
 
-                switch (Content2.SourceNode.Parent.Name.LocalName.n22AB)
+                switch (Content2.SourceNode.Parent.Name.LocalName.Code)
                 {
                     case 1172:
                         var relation = Content2.SourceNode.Parent.Attributes[formatter.FormatNames.n5FB7];
@@ -196,7 +200,7 @@ namespace Dalronia.Formatting.Presets
 
                             var relationships = ((ElementNode)Content2.SourceNode).ResolveStylesheet(formatter.sourceContent.Package).Relationships;
 
-                            var target = relationships[relationId].n0C2A;
+                            var target = relationships[relationId].TargetPath;
 
                             // A single leading slash is removed from link targets before lookup.
                             if (target.StartsWith("/"))
@@ -208,7 +212,7 @@ namespace Dalronia.Formatting.Presets
 
                             // The link area is attached to the render state of the nearest
                             // Wrapper, not of this block.
-                            Canvas.n22B5.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(bounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n02C1, Canvas.n22B5.Host.n237F.n2EE7(target, null, true, Content2.Tree), null));
+                            Canvas.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(bounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.Page, Canvas.Source.Host.Fonts.CreateFont(target, null, true, Content2.Tree), null));
                         }
 
                         var anchor = Content2.SourceNode.Parent.Attributes[formatter.FormatNames.n5EF6];
@@ -224,7 +228,7 @@ namespace Dalronia.Formatting.Presets
 
                             var anchorBounds = Extents.BaseValues.GetBoundingBox(Origin, span);
 
-                            Canvas.n22B5.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(anchorBounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n02C1, Canvas.n22B5.Host.n237F.n2EE9(anchorName, (Dalronia.Publisher.Layout.PageBuilder)Content2.Tree), null));
+                            Canvas.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(anchorBounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.Page, Canvas.Source.Host.Fonts.CreateImage(anchorName, (Dalronia.Publisher.Layout.PageBuilder)Content2.Tree), null));
                         }
 
                         // Link rows return here, so the general processing below never runs for
@@ -245,7 +249,7 @@ namespace Dalronia.Formatting.Presets
 
                             var linkBounds = Extents.BaseValues.GetBoundingBox(Origin, span);
 
-                            Canvas.n22B5.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(linkBounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n02C1, Canvas.n22B5.Host.n237F.n2EE7(linkTarget, null, true, Content2.Tree), null));
+                            Canvas.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(linkBounds, GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.Page, Canvas.Source.Host.Fonts.CreateFont(linkTarget, null, true, Content2.Tree), null));
                         }
 
                         return;
@@ -265,11 +269,11 @@ namespace Dalronia.Formatting.Presets
                         // None of these link or target steps run in the first pass.
                         if (attribute != null && !style.IsFirstPass)
                         {
-                            // The n3354 step runs only when the host target is a Page. Its bounds
+                            // The AddPosition step runs only when the host target is a Page. Its bounds
                             // are transformed by the page's current EndArrow transform before use.
-                            if (style.Host.n22B5 is Dalronia.Publisher.Rendering.Page page)
+                            if (style.Host.Source is Dalronia.Publisher.Rendering.Page page)
                             {
-                                style.Host.n1F73.n2ED8[attribute.ToString(), style].n3354(page, page.State.EndArrow.Transform((IRectangleGeometry)Extents.BaseValues.GetBoundingBox(Origin, span)).n1EDD);
+                                style.Host.Factory.Styles[attribute.ToString(), style].AddPosition(page, page.State.EndArrow.Transform((IRectangleGeometry)Extents.BaseValues.GetBoundingBox(Origin, span)).BBox);
                             }
                         }
                     }
@@ -277,7 +281,7 @@ namespace Dalronia.Formatting.Presets
             }
         }
 
-        protected override Dalronia.Xml.Styles.DecorationNode BuildStyleBox()
+        internal override Dalronia.Xml.Styles.Style BuildStyleBox()
         {
             switch (Definition.Type)
             {
@@ -299,7 +303,7 @@ namespace Dalronia.Formatting.Presets
 
                     if (content != null && content.SourceNode != null)
                     {
-                        switch (((Dalronia.Xml.IXmlNode)content).Name.LocalName.n22AB)
+                        switch (((Dalronia.Xml.IXmlNode)content).Name.LocalName.Code)
                         {
                             case 564:
                                 return CreateHighlightBox(content);
@@ -317,7 +321,7 @@ namespace Dalronia.Formatting.Presets
         {
             var current = element;
 
-            for (; current != null && (current.SourceNode == null || current.SourceNode.Name.n40FD != 628); current = current.ParentElement)
+            for (; current != null && (current.SourceNode == null || current.SourceNode.Name.LocalNameId != 628); current = current.ParentElement)
             {
             }
 
@@ -326,7 +330,7 @@ namespace Dalronia.Formatting.Presets
             return current?.SourceNode == null ? null : ((ElementNode)current.SourceNode).style;
         }
 
-        private Dalronia.Xml.Styles.DecorationNode CreateSectionShading(Dalronia.Formatting.Contents.ContentElement element)
+        private Dalronia.Xml.Styles.Style CreateSectionShading(Dalronia.Formatting.Contents.ContentElement element)
         {
             var sectionStyle = FindSectionStyle(element);
 
@@ -337,19 +341,19 @@ namespace Dalronia.Formatting.Presets
             if (sectionStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.BackgroundColor) != null)
             {
                 // No background color means no shading box is created at all.
-                builder.n2F9F(sectionStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.BackgroundColor), 1);
+                builder.SetColor(sectionStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.BackgroundColor), 1);
             }
             else
             {
                 return null;
             }
 
-            builder.n2FA5(Dalronia.Xml.Styles.n2FA6.Margin, 0);
+            builder.SetOrigin(Dalronia.Xml.Css.Region2.Margin, 0);
 
             return builder.Create();
         }
 
-        private Dalronia.Xml.Styles.DecorationNode CreateFrameBox()
+        private Dalronia.Xml.Styles.Style CreateFrameBox()
         {
             var nodeStyle = ((ElementNode)Content2.SourceNode).style;
 
@@ -359,7 +363,7 @@ namespace Dalronia.Formatting.Presets
 
                 var builder = ((ReportFormatter)style).styleSheet;
 
-                builder.n2F9F(color, 1);
+                builder.SetColor(color, 1);
 
                 return builder.Create();
             }
@@ -367,7 +371,7 @@ namespace Dalronia.Formatting.Presets
             return null;
         }
 
-        private Dalronia.Xml.Styles.DecorationNode CreatePageBackground()
+        private Dalronia.Xml.Styles.Style CreatePageBackground()
         {
             Dalronia.Xml.IXmlNode background = null;
 
@@ -377,7 +381,7 @@ namespace Dalronia.Formatting.Presets
 
             foreach (Dalronia.Xml.IXmlNode child in ((ReportFormatter)style).DocumentElement.Children)
             {
-                if (child.Name.LocalName.n22AB == 44)
+                if (child.Name.LocalName.Code == 44)
                 {
                     background = child;
 
@@ -395,7 +399,7 @@ namespace Dalronia.Formatting.Presets
             foreach (Dalronia.Xml.IXmlNode child in background.Children)
             {
                 // The last matching child wins, because the loop does not break.
-                if (child.Name.LocalName.n22AB == 44)
+                if (child.Name.LocalName.Code == 44)
                 {
                     fill = child;
                 }
@@ -408,22 +412,22 @@ namespace Dalronia.Formatting.Presets
 
             if (background.Attributes[names.n5FCA] != null)
             {
-                builder.n2F9F(((Dalronia.Xml.Attributes.n2F4BAttribute)background.Attributes[names.n5FCA]).Color, 1);
+                builder.SetColor(((Dalronia.Xml.Attributes.ColorAttribute)background.Attributes[names.n5FCA]).Color, 1);
             }
 
-            builder.n2FA5(Dalronia.Xml.Styles.n2FA6.Margin, 0);
+            builder.SetOrigin(Dalronia.Xml.Css.Region2.Margin, 0);
 
             // Page backgrounds are not clipped.
-            builder[0].SetClip(Dalronia.Xml.Styles.ClipMode.None, 0);
+            builder[0].SetClip(Dalronia.Xml.Css.Region2.None, 0);
 
             return builder.Create();
         }
 
-        private Dalronia.Xml.Styles.DecorationNode CreateHighlightBox(Dalronia.Xml.IXmlNode node)
+        private Dalronia.Xml.Styles.Style CreateHighlightBox(Dalronia.Xml.IXmlNode node)
         {
             var builder = ((ReportFormatter)style).styleSheet;
 
-            builder.n2F9F(((ElementNode)Content2.SourceNode).CurrentStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.Foreground), 1);
+            builder.SetColor(((ElementNode)Content2.SourceNode).CurrentStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.Foreground), 1);
 
             return builder.Create();
         }
@@ -436,11 +440,11 @@ namespace Dalronia.Formatting.Presets
 
             var font = parentContent.FindFont(textBuffer);
 
-            result.Fill(font, SideNames.Default, Dalronia.Text.GlyphCode.n31F4, parentContent.Width);
+            result.Fill(font, SideNames.Default, Dalronia.Text.GlyphCode.Default2, parentContent.Width);
 
             var direction = SideNames.Create(0, Span.n23D4);
 
-            result.n5FD1 = font.Hints.n335C(Dalronia.Text.GlyphCode.n31F4, direction.n24A5);
+            result.n5FD1 = font.Hints.MetricKindFor(Dalronia.Text.GlyphCode.Default2, direction.IsHorizontal);
             result.n5FD2 = new Dalronia.Formatting.LineMetrics(result.n5FD1, parentContent.Width, direction, font);
 
             result.n5FD4 = -font.Descent2 * parentContent.Width / font.UnitsPerEm;
@@ -485,11 +489,11 @@ namespace Dalronia.Formatting.Presets
 
             if (!style.IsFirstPass)
             {
-                while (Canvas.n22B5.State.EndArrowShape2 != null)
+                while (Canvas.Source.State.EndArrowShape2 != null)
                 {
-                    saved.Push(Canvas.n22B5.State);
+                    saved.Push(Canvas.Source.State);
 
-                    Canvas.n22B5.PopState();
+                    Canvas.Source.PopState();
                 }
             }
 
@@ -497,7 +501,7 @@ namespace Dalronia.Formatting.Presets
 
             var layout = GetData(Dalronia.Formatting.Layout.DataKey.n5FE6, (Dalronia.Formatting.Layout.CellLayout.AxisLayout)null);
 
-            foreach (Dalronia.Publisher.Layout.TextBox box in layout.Font.n311C)
+            foreach (Dalronia.Publisher.Layout.TextBox box in layout.Font.textBoxes)
             {
                 if (box.Options is Dalronia.Formatting.Contents.ContentElement element)
                 {
@@ -511,14 +515,14 @@ namespace Dalronia.Formatting.Presets
                     // The scale factors map the font box to the placement offsets. Each text box
                     // is then expanded by how far it reaches outside the font box, scaled to
                     // match. With a font box 100 wide and an offset of 200, scaleX is 2.
-                    double scaleX = offsets.GetValue(Span.Left) / layout.Font.n1EDD.Width;
-                    double scaleY = offsets.GetValue(Span.Top) / layout.Font.n1EDD.Height;
+                    double scaleX = offsets.GetValue(Span.Left) / layout.Font.DefaultValue.Width;
+                    double scaleY = offsets.GetValue(Span.Top) / layout.Font.DefaultValue.Height;
 
                     var bounds = new Vector(
-                        offsets[Side.Left] - scaleX * box.Font.Left + scaleX * layout.Font.n1EDD.Left,
-                        offsets[Side.Bottom] - scaleY * box.Font.Bottom + scaleY * layout.Font.n1EDD.Bottom,
-                        offsets[Side.Right] + scaleX * box.Font.Right - scaleX * layout.Font.n1EDD.Right,
-                        offsets[Side.Top] + scaleY * box.Font.Top - scaleY * layout.Font.n1EDD.Top
+                        offsets[Side.Left] - scaleX * box.Font.Left + scaleX * layout.Font.DefaultValue.Left,
+                        offsets[Side.Bottom] - scaleY * box.Font.Bottom + scaleY * layout.Font.DefaultValue.Bottom,
+                        offsets[Side.Right] + scaleX * box.Font.Right - scaleX * layout.Font.DefaultValue.Right,
+                        offsets[Side.Top] + scaleY * box.Font.Top - scaleY * layout.Font.DefaultValue.Top
                     );
 
                     var state = new Dalronia.Formatting.LayoutState();
@@ -557,24 +561,24 @@ namespace Dalronia.Formatting.Presets
             {
                 var graphicsState = saved.Pop();
 
-                Canvas.n22B5.SaveState();
+                Canvas.Source.SaveState();
 
                 if (graphicsState.StartArrow2 != null)
                 {
-                    Canvas.n22B5.ConcatMatrix(graphicsState.StartArrow2);
+                    Canvas.Source.ConcatMatrix(graphicsState.StartArrow2);
                 }
 
                 if (graphicsState.StartArrowShape2 != null)
                 {
                     foreach (Dalronia.Drawing.Graphics.ClipPath<double> clip in graphicsState.StartArrowShape2.Items)
                     {
-                        Canvas.n22B5.IntersectClip(clip);
+                        Canvas.Source.IntersectClip(clip);
                     }
                 }
 
                 if (graphicsState.StartDecoration2 != null)
                 {
-                    Canvas.n22B5.AddClip(graphicsState.StartDecoration2);
+                    Canvas.Source.AddClip(graphicsState.StartDecoration2);
                 }
             }
         }
@@ -683,7 +687,7 @@ namespace Dalronia.Formatting.Presets
                     }
                     else
                     {
-                        var textAlign = ((ElementNode)Content2.SourceNode.Parent).style.Get<Dalronia.Document.Styling.TextAlign>(Dalronia.Document.Styling.Keys.n6005);
+                        var textAlign = ((ElementNode)Content2.SourceNode.Parent).style.Get<Dalronia.Document.Styling.TextAlign>(Dalronia.Document.Styling.Keys.TextAlignment);
 
                         switch (textAlign)
                         {
@@ -719,9 +723,9 @@ namespace Dalronia.Formatting.Presets
 
                         foreach (Dalronia.Formatting.Layout.CellLayout child in ChildSegments)
                         {
-                            // Only children whose definition has the n6006 flag take part in row
+                            // Only children whose definition has the IsPositioned flag take part in row
                             // alignment.
-                            if (child.Definition.n6006)
+                            if (child.Definition.IsPositioned)
                             {
                                 child.OnAlignmentApplied(state, textBuffer);
                             }
@@ -790,17 +794,17 @@ namespace Dalronia.Formatting.Presets
                         // the text has none, the lookup falls back to the content run's font.
                         while (cursor.MoveNext(null, 65535))
                         {
-                            if (cursor.n2328.n142D != null)
+                            if (cursor.Element.Style != null)
                             {
-                                font = cursor.n2328.n142D.n04F0;
-                                size = cursor.n1F76;
+                                font = cursor.Element.Style.Font;
+                                size = cursor.FontSize;
                                 break;
                             }
                         }
 
                         if (font == null)
                         {
-                            font = Canvas.n1F73.Resources.n1F74.n2C1C(Content2.Run.n2000, 46, out double fallbackScale);
+                            font = Canvas.Factory.Resources.Resolver.ChooseFont(Content2.Run.Font, 46, out double fallbackScale);
                             size = Content2.Width;
                         }
 
@@ -885,7 +889,7 @@ namespace Dalronia.Formatting.Presets
                     {
                         foreach (ContentBlock child in ChildSegments)
                         {
-                            if (child.Definition.n6006)
+                            if (child.Definition.IsPositioned)
                             {
                                 child.OnAlignmentSet(state, textBuffer);
                             }
@@ -1029,9 +1033,9 @@ namespace Dalronia.Formatting.Presets
                     }
                 }
 
-                if (Content2.SourceNode.Name.LocalName.n22AB == 4025)
+                if (Content2.SourceNode.Name.LocalName.Code == 4025)
                 {
-                    var wrapperNode = (ElementNode)GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.n6025.n6026;
+                    var wrapperNode = (ElementNode)GetParent(Dalronia.Formatting.Layout.ElementKind.Wrapper).RenderState.Section.XmlSettings;
                     var names = ((ReportFormatter)style).FormatNames;
                     var setting = wrapperNode.SelectSingleNode(new Dalronia.Xml.QualifiedName[] { names.n6027 });
                     if (setting != null && setting.Attributes[names.n6028] != null)
@@ -1109,92 +1113,92 @@ namespace Dalronia.Formatting.Presets
 
                     case Dalronia.Document.Styling.BorderLineStyle.n1006:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6033;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.Single;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.Double:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6034;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.ScaledDouble;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n3DD8:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6035;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.Thick;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n503D:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6033;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.Single;
                         result.TopJoins = false;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.Dotted:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6037;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.BoldDotted;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n5DD4:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6038;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyDotted;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.Dash:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6039;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.Dash;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n5E59:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n603A;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyDash;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n5DD0:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n603B;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.LongDash;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n5DD1:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n603C;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyLongDash;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n3DD1:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n603D;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.SpacedDotDash;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n5E58:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n603E;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyDashDot;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n3DD2:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n603F;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.SpacedDotDotDash;
 
                         break;
 
                     case Dalronia.Document.Styling.BorderLineStyle.n5E57:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6040;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.HeavyDashDotDot;
 
                         break;
 
                     default:
 
-                        result.TopStyle = Dalronia.Formatting.BorderStyle.n6041;
+                        result.TopStyle = Dalronia.Formatting.BorderStyle.WideDashed;
 
                         break;
                 }
@@ -1205,14 +1209,14 @@ namespace Dalronia.Formatting.Presets
             if (nodeStyle.Get<bool>(Dalronia.Document.Styling.Keys.Selectable))
             {
                 result.LeftEnabled = true;
-                result.LeftStyle = Dalronia.Formatting.BorderStyle.n6033;
+                result.LeftStyle = Dalronia.Formatting.BorderStyle.Single;
             }
 
             // If both Selectable and Editable are set, Editable wins, because it is applied last.
             if (nodeStyle.Get<bool>(Dalronia.Document.Styling.Keys.Editable))
             {
                 result.LeftEnabled = true;
-                result.LeftStyle = Dalronia.Formatting.BorderStyle.n6048;
+                result.LeftStyle = Dalronia.Formatting.BorderStyle.ParallelDouble;
             }
 
             return result;
@@ -1275,7 +1279,7 @@ namespace Dalronia.Formatting.Presets
         protected internal override Dalronia.Text.TextSpan GetHyphenator()
         {
             // The hyphenator is built lazily and reused after that.
-            return HyphenCache ?? (HyphenCache = new Dalronia.Text.TextSpan(2, 2, Content2.Run.n3168));
+            return HyphenCache ?? (HyphenCache = new Dalronia.Text.TextSpan(2, 2, Content2.Run.CharacterGroup));
         }
 
         protected internal override void ResetColor()
@@ -1286,7 +1290,7 @@ namespace Dalronia.Formatting.Presets
             {
                 if (Content2.SourceNode.Children.Count <= 0 || !(Content2.SourceNode.Children[0] is TextNode) || (((TextNode)Content2.SourceNode.Children[0]).Flags & TextNode.TextFlags.Option4) == 0)
                 {
-                    Canvas.n22B5.SetFillColor(((ElementNode)Content2.ParentElement.SourceNode).CurrentStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.BorderColor));
+                    Canvas.Source.SetFillColor(((ElementNode)Content2.ParentElement.SourceNode).CurrentStyle.Get<Dalronia.Drawing.Colors.ColorValue>(Dalronia.Document.Styling.Keys.BorderColor));
                 }
             }
         }
@@ -1344,7 +1348,7 @@ namespace Dalronia.Formatting.Presets
 
             double position;
 
-            double defaultStep = ((ReportFormatter)Content2.Tree).headerFooterOptions.n606C;
+            double defaultStep = ((ReportFormatter)Content2.Tree).headerFooterOptions.WidthPoints;
 
             if (stops != null)
             {
@@ -1358,7 +1362,7 @@ namespace Dalronia.Formatting.Presets
                     // relative to the block indent, and is not a Clear stop. The 0.0001 slack
                     // means a stop that sits exactly on the extent is treated as passed, not
                     // reused.
-                    if (stops[index].Position - indent - 0.0001 >= tab.Extent && stops[index].n606D != Dalronia.Document.Styling.TabStopKind.Clear)
+                    if (stops[index].Position - indent - 0.0001 >= tab.Extent && stops[index].Alignment != Dalronia.Document.Styling.TabStopKind.Clear)
                     {
                         tab.Start2 = stops[index].Position - indent;
 
@@ -1367,34 +1371,34 @@ namespace Dalronia.Formatting.Presets
                             tab.IsVisible2 = true;
                         }
 
-                        tab.Alignment = stops[index].n606E;
+                        tab.Alignment = stops[index].TextAnchor;
 
                         char leader;
 
-                        switch (stops[index].n6070)
+                        switch (stops[index].Leader)
                         {
-                            case Dalronia.Document.Styling.UnderlineStyle.Dot:
+                            case Dalronia.Numbering.LeaderKind.Dot:
                                 leader = '.';
                                 break;
 
-                            case Dalronia.Document.Styling.UnderlineStyle.n3E4C:
+                            case Dalronia.Numbering.LeaderKind.Hyphen:
                                 leader = '-';
                                 break;
 
-                            case Dalronia.Document.Styling.UnderlineStyle.n5C44:
+                            case Dalronia.Numbering.LeaderKind.Underscore:
                                 leader = '_';
                                 break;
 
-                            case Dalronia.Document.Styling.UnderlineStyle.n5C43:
+                            case Dalronia.Numbering.LeaderKind.MiddleDot:
                                 leader = '·';
                                 break;
 
-                            case Dalronia.Document.Styling.UnderlineStyle.n3ACB:
+                            case Dalronia.Numbering.LeaderKind.Heavy:
 
                                 leader = '\0';
 
                                 tab.HeightMode = Dalronia.Formatting.Layout.CellLayout.HeightMode.Fixed;
-                                tab.BorderStyle = Dalronia.Formatting.BorderStyle.n6033;
+                                tab.BorderStyle = Dalronia.Formatting.BorderStyle.Single;
                                 tab.BorderColor = new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[3]);
 
                                 break;
@@ -1416,7 +1420,7 @@ namespace Dalronia.Formatting.Presets
 
                         var first = ((System.Collections.Generic.List<Dalronia.Formatting.Contents.ContentElement>)Content2.Children2)[0];
 
-                        var glyphIndex = first.GetEndPosition(state.textStyle).n2CC4;
+                        var glyphIndex = first.GetEndPosition(state.textStyle).Index;
 
                         var textBuffer = state.textStyle;
 
@@ -1425,8 +1429,8 @@ namespace Dalronia.Formatting.Presets
                         // font. It only works because this element's first child owns that glyph
                         // position. Both the character and the glyph cell must be replaced, or the
                         // drawn glyph and the measured text disagree.
-                        textBuffer.Elements.n0230[glyphIndex].n20B0 = leader;
-                        textBuffer.Elements.n0230[glyphIndex].n142D = textBuffer.Elements.n0230[glyphIndex].n142D.Font.GetGlyphCell(textBuffer.Elements.n0230[glyphIndex].n142D.Font.Encoding.n209C(leader));
+                        textBuffer.Elements.Items[glyphIndex].Character = leader;
+                        textBuffer.Elements.Items[glyphIndex].Style = textBuffer.Elements.Items[glyphIndex].Style.Font.GetGlyphCell(textBuffer.Elements.Items[glyphIndex].Style.Font.Encoding.GetCodeByUnicode(leader));
                         tab.HeightMode = Dalronia.Formatting.Layout.CellLayout.HeightMode.Content;
 
                         break;
@@ -1438,7 +1442,7 @@ namespace Dalronia.Formatting.Presets
                     if (isListItem && stops[index].Position >= 0)
                     {
                         tab.Start2 = 0;
-                        tab.Alignment = (Dalronia.Formatting.Layout.CellLayout.Alignment2)(stops != null && stops.Count > 0 ? (int)stops[0].n606E : 0);
+                        tab.Alignment = (Dalronia.Formatting.Layout.CellLayout.Alignment2)(stops != null && stops.Count > 0 ? (int)stops[0].TextAnchor : 0);
                         break;
                     }
                 }
@@ -1515,21 +1519,21 @@ namespace Dalronia.Formatting.Presets
             layout.Extents = new SideMap<Dalronia.Formatting.Layout.CellLayout.AxisLayout.TrackExtent>(new Dalronia.Formatting.Layout.CellLayout.AxisLayout.TrackExtent(),
                                                                                                      new Dalronia.Formatting.Layout.CellLayout.AxisLayout.TrackExtent());
 
-            if (node != null && node.Name.LocalName.n22AB != 4656)
+            if (node != null && node.Name.LocalName.Code != 4656)
             {
-                if (node.Name.LocalName.n22AB == 631)
+                if (node.Name.LocalName.Code == 631)
                 {
                     var sizeMode = node.Attributes[((ReportFormatter)style).FormatNames.n607F];
 
                     if (sizeMode != null && sizeMode.Type == 2)
                     {
-                        var width = style.Document3.n3148.Width.n2F4E(node);
+                        var width = style.Document3.DocumentReader.Width.GetEffectiveValue(node);
 
                         // A zero width is replaced by the page's end extent in absolute units. The
                         // shape is then laid out at full page width.
-                        if (((Dalronia.Xml.Attributes.n2EEEAttribute)width).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) == 0)
+                        if (((Dalronia.Xml.Attributes.LengthAttribute)width).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) == 0)
                         {
-                            node.Attributes[style.Document3.n3148.WidthReal] = new Dalronia.Xml.Attributes.NumberAttribute(GetParent(Dalronia.Formatting.Layout.ElementKind.Page).Extents.baseValues.GetValue(Span.End), Dalronia.Xml.Attributes.AttributeKind.Absolute2);
+                            node.Attributes[style.Document3.DocumentReader.WidthReal] = new Dalronia.Xml.Attributes.NumberAttribute(GetParent(Dalronia.Formatting.Layout.ElementKind.Page).Extents.baseValues.GetValue(Span.End), Dalronia.Xml.Attributes.AttributeKind.Absolute2);
                         }
                     }
                 }
@@ -1537,16 +1541,16 @@ namespace Dalronia.Formatting.Presets
                 // A resource already built for this node is reused rather than created again.
                 if (!((ReportFormatter)style).resourceByElement.ContainsKey(node))
                 {
-                    layout.Font = Canvas.n1F73.Resources.n3161(node,
-                                                               node.Content.n30B7,
+                    layout.Font = Canvas.Factory.Resources.GetOrAppend(node,
+                                                               node.Content.Owner,
                                                                Canvas.Log,
                                                                (PageBounds)null,
                                                                (Dalronia.Publisher.Layout.PageBuilder)style
-                                                              ).n1EB1[0];
+                                                              ).Blocks[0];
                 }
                 else
                 {
-                    layout.Font = ((ReportFormatter)style).resourceByElement[node].n1EB1[0];
+                    layout.Font = ((ReportFormatter)style).resourceByElement[node].Blocks[0];
                 }
             }
 
@@ -1554,10 +1558,10 @@ namespace Dalronia.Formatting.Presets
             {
                 // With no node, or no resource, a default resource is used, so Font is never null
                 // after this point.
-                layout.Font = Canvas.n1F73.Resources.n3161((Dalronia.IO.DataSource)null, Canvas.Log, (PageBounds)null).n1EB1[0];
+                layout.Font = Canvas.Factory.Resources.GetOrAppend((Dalronia.IO.DataSource)null, Canvas.Log, (PageBounds)null).Blocks[0];
             }
 
-            if (node != null && node.Name.LocalName.n22AB == 4656)
+            if (node != null && node.Name.LocalName.Code == 4656)
             {
                 // These nodes get a fixed 70 by 70 minimum instead of the resource size.
                 layout.Extents[Span.Left].Minimum = 70;
@@ -1583,7 +1587,7 @@ namespace Dalronia.Formatting.Presets
 
             var node = (ElementNode)Content2.SourceNode;
 
-            var properties = style.Document3.n3148;
+            var properties = style.Document3.DocumentReader;
 
             var names = ((ReportFormatter)style).FormatNames;
 
@@ -1591,7 +1595,7 @@ namespace Dalronia.Formatting.Presets
 
             Dalronia.Formatting.Layout.CellLayout vertical;
 
-            switch (node.Name.LocalName.n22AB)
+            switch (node.Name.LocalName.Code)
             {
                 case 360:
                 case 442:
@@ -1603,24 +1607,24 @@ namespace Dalronia.Formatting.Presets
                 case 2396:
                 case 2592:
                     {
-                        if (properties.MarginLeft.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MarginLeft.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            offsets[Side.Left] = ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MarginLeft.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
+                            offsets[Side.Left] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginLeft.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                         }
 
-                        if (properties.MarginRight.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MarginRight.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            offsets[Side.Right] = ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MarginRight.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
+                            offsets[Side.Right] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginRight.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                         }
 
-                        if (properties.MarginTop.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MarginTop.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            offsets[Side.Top] = ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MarginTop.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
+                            offsets[Side.Top] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginTop.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                         }
 
-                        if (properties.MarginBottom.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MarginBottom.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            offsets[Side.Bottom] = ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MarginBottom.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
+                            offsets[Side.Bottom] = ((Dalronia.Xml.Attributes.LengthAttribute)properties.MarginBottom.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                         }
 
                         // Both axes default to the n221B ancestor until the relative-position
@@ -1629,9 +1633,9 @@ namespace Dalronia.Formatting.Presets
 
                         vertical = GetParent(Dalronia.Formatting.Layout.ElementKind.n221B);
 
-                        if (properties.MsoPositionHorizontalRelative.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MsoPositionHorizontalRelative.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            switch (properties.MsoPositionHorizontalRelative.n2F4E((Dalronia.Xml.IXmlNode)node).Type)
+                            switch (properties.MsoPositionHorizontalRelative.GetEffectiveValue((Dalronia.Xml.IXmlNode)node).Type)
                             {
                                 case 5:
                                 case 9:
@@ -1722,9 +1726,9 @@ namespace Dalronia.Formatting.Presets
                             origin[Side.Left] = horizontal.Origin[Side.Left];
                         }
 
-                        if (properties.MsoPositionHorizontal.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MsoPositionHorizontal.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            switch (properties.MsoPositionHorizontal.n2F4E((Dalronia.Xml.IXmlNode)node).Type)
+                            switch (properties.MsoPositionHorizontal.GetEffectiveValue((Dalronia.Xml.IXmlNode)node).Type)
                             {
                                 case 5:
 
@@ -1751,16 +1755,16 @@ namespace Dalronia.Formatting.Presets
                             }
                         }
 
-                        if (properties.MsoLeftPercent.n2F4E((Dalronia.Xml.IXmlNode)node) != null && ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MsoLeftPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) > 0)
+                        if (properties.MsoLeftPercent.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null && ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoLeftPercent.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) > 0)
                         {
                             // The percentage value is read in thousandths of the reference span. A
                             // value of 250 on a 400 span gives an offset of 100.
-                            offsets[Side.Left] = result.GetValue(Side.Left) / 1000 * ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MsoLeftPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
+                            offsets[Side.Left] = result.GetValue(Side.Left) / 1000 * ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoLeftPercent.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
                         }
 
-                        if (properties.MsoPositionVerticalRelative.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MsoPositionVerticalRelative.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            switch (properties.MsoPositionVerticalRelative.n2F4E((Dalronia.Xml.IXmlNode)node).Type)
+                            switch (properties.MsoPositionVerticalRelative.GetEffectiveValue((Dalronia.Xml.IXmlNode)node).Type)
                             {
                                 case 8:
                                 case 10:
@@ -1835,9 +1839,9 @@ namespace Dalronia.Formatting.Presets
                             origin[Side.Top] = vertical.Origin[Side.Top];
                         }
 
-                        if (properties.MsoPositionVertical.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.MsoPositionVertical.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            switch (properties.MsoPositionVertical.n2F4E((Dalronia.Xml.IXmlNode)node).Type)
+                            switch (properties.MsoPositionVertical.GetEffectiveValue((Dalronia.Xml.IXmlNode)node).Type)
                             {
                                 case 12:
 
@@ -1859,16 +1863,16 @@ namespace Dalronia.Formatting.Presets
                             }
                         }
 
-                        if (properties.MsoTopPercent.n2F4E((Dalronia.Xml.IXmlNode)node) != null && ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MsoTopPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) > 0)
+                        if (properties.MsoTopPercent.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null && ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoTopPercent.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) > 0)
                         {
-                            offsets[Side.Top] = result.GetValue(Side.Top) / 1000 * ((Dalronia.Xml.Attributes.n2EEEAttribute)properties.MsoTopPercent.n2F4E((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
+                            offsets[Side.Top] = result.GetValue(Side.Top) / 1000 * ((Dalronia.Xml.Attributes.LengthAttribute)properties.MsoTopPercent.GetEffectiveValue((Dalronia.Xml.IXmlNode)node)).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null);
                         }
 
-                        if (node.Name.LocalName.n22AB == 442)
+                        if (node.Name.LocalName.Code == 442)
                         {
-                            var from = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.n608F) as Dalronia.Layout.Attributes.n608E;
+                            var from = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.n608F) as Dalronia.Layout.Attributes.LengthPair;
 
-                            var to = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.n6090) as Dalronia.Layout.Attributes.n608E;
+                            var to = node.Attributes.Get((Dalronia.Xml.AttributeFactory)names.n6090) as Dalronia.Layout.Attributes.LengthPair;
 
                             if (from != null && to != null)
                             {
@@ -2100,7 +2104,7 @@ namespace Dalronia.Formatting.Presets
 
                             // Under a parent of this kind, a frame may not start above its
                             // reference.
-                            if (Content2.SourceNode.Parent.Name.n40FD == 2880 && offsets[Side.Top] < 0)
+                            if (Content2.SourceNode.Parent.Name.LocalNameId == 2880 && offsets[Side.Top] < 0)
                             {
                                 offsets[Side.Top] = 0;
                             }
@@ -2299,7 +2303,7 @@ namespace Dalronia.Formatting.Presets
 
             var names = ((ReportFormatter)style).FormatNames;
 
-            var properties = style.Document3.n3148;
+            var properties = style.Document3.DocumentReader;
 
             if (Definition.Type == Dalronia.Formatting.Layout.ElementKind.Fixed)
             {
@@ -2336,7 +2340,7 @@ namespace Dalronia.Formatting.Presets
 
             if (Definition.Type == Dalronia.Formatting.Layout.ElementKind.Image)
             {
-                switch (content.SourceNode.Name.LocalName.n22AB)
+                switch (content.SourceNode.Name.LocalName.Code)
                 {
                     case 1901:
                         {
@@ -2390,10 +2394,10 @@ namespace Dalronia.Formatting.Presets
                     case 2396:
                     case 2592:
                         {
-                            var leftDistance = (Dalronia.Xml.Attributes.n2EEEAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceLeft];
-                            var rightDistance = (Dalronia.Xml.Attributes.n2EEEAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceRight];
-                            var topDistance = (Dalronia.Xml.Attributes.n2EEEAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceTop];
-                            var bottomDistance = (Dalronia.Xml.Attributes.n2EEEAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceBottom];
+                            var leftDistance = (Dalronia.Xml.Attributes.LengthAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceLeft];
+                            var rightDistance = (Dalronia.Xml.Attributes.LengthAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceRight];
+                            var topDistance = (Dalronia.Xml.Attributes.LengthAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceTop];
+                            var bottomDistance = (Dalronia.Xml.Attributes.LengthAttribute)((ElementNode)content.SourceNode).Attributes[properties.MsoWrapDistanceBottom];
 
                             left = leftDistance == null ? double.NaN : leftDistance.GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
                             right = rightDistance == null ? double.NaN : rightDistance.GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, null, null);
@@ -2434,13 +2438,13 @@ namespace Dalronia.Formatting.Presets
 
             var node = (ElementNode)Content2.SourceNode;
 
-            var properties = style.Document3.n3148;
+            var properties = style.Document3.DocumentReader;
 
             double shift = 0;
 
             if (node != null)
             {
-                switch (node.Name.LocalName.n22AB)
+                switch (node.Name.LocalName.Code)
                 {
                     case 360:
                     case 442:
@@ -2452,7 +2456,7 @@ namespace Dalronia.Formatting.Presets
                     case 2396:
                     case 2592:
 
-                        var zIndex = properties.ZIndex.n2F4E((Dalronia.Xml.IXmlNode)node);
+                        var zIndex = properties.ZIndex.GetEffectiveValue((Dalronia.Xml.IXmlNode)node);
 
                         // Shapes under a Wrapper with a non-Fill placement shift down by 2. They
                         // then sort beneath the others.
@@ -2465,7 +2469,7 @@ namespace Dalronia.Formatting.Presets
                         {
                             // The z-index is scaled by int.MaxValue into about ±1, then shifted. A
                             // z-index of 2147483647 gives 1, or -1 after a shift of -2.
-                            return IResourceSet.Create(((Dalronia.Xml.Attributes.IntegerValue)zIndex).Value / 2147483647.0 + shift);
+                            return IResourceSet.Create(((Dalronia.Xml.Attributes.IntegerAttribute)zIndex).Value / 2147483647.0 + shift);
                         }
 
                         break;
@@ -2490,7 +2494,7 @@ namespace Dalronia.Formatting.Presets
                             {
                                 // The relative height is scaled the same way. The n60C0 type 4
                                 // flag places the shape below the others.
-                                return IResourceSet.Create(((Dalronia.Xml.Attributes.n2EEEAttribute)relativeHeight).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) / 2147483647.0 + shift);
+                                return IResourceSet.Create(((Dalronia.Xml.Attributes.LengthAttribute)relativeHeight).GetLength(Dalronia.Xml.Attributes.AttributeKind.None, null, null) / 2147483647.0 + shift);
                             }
                         }
 
@@ -2525,7 +2529,7 @@ namespace Dalronia.Formatting.Presets
 
             ElementNode node;
 
-            switch (Content2.SourceNode.Name.LocalName.n22AB)
+            switch (Content2.SourceNode.Name.LocalName.Code)
             {
                 case 1901:
 
@@ -2533,7 +2537,7 @@ namespace Dalronia.Formatting.Presets
 
                     foreach (ElementNode child in node.Children)
                     {
-                        switch (child.Name.n40FD)
+                        switch (child.Name.LocalNameId)
                         {
                             case 4028:
                             case 4029:
@@ -2605,7 +2609,7 @@ namespace Dalronia.Formatting.Presets
         {
             var content = Content2;
 
-            if (content != null && content.SourceNode == null && Definition.Type == Dalronia.Formatting.Layout.ElementKind.Row && content.Options.n609D)
+            if (content != null && content.SourceNode == null && Definition.Type == Dalronia.Formatting.Layout.ElementKind.Row && content.Options.IsFloating)
             {
                 // A border grid is built with count + 1 rows and 2 columns of corner points. Row i
                 // holds the top corners of child i, and row i+1 holds its bottom corners. With 3
@@ -2703,14 +2707,14 @@ namespace Dalronia.Formatting.Presets
                     cells[row, 1] = new Dalronia.Formatting.BorderCell(corners[row, 1], edges[row, 1]);
                 }
 
-                Dalronia.Formatting.BorderCell.Paint(cells, Span, Canvas.n22B5);
+                Dalronia.Formatting.BorderCell.Paint(cells, Span, Canvas.Source);
 
                 return;
             }
 
-            // Children of such a row paint nothing themselves when the row has no n60D1 value.
+            // Children of such a row paint nothing themselves when the row has no anchor.
             // This avoids drawing the borders that the grid above owns a second time.
-            if (content != null && content.ParentElement != null && content.ParentElement.SourceNode == null && Parent.Definition.Type == Dalronia.Formatting.Layout.ElementKind.Row && content.ParentElement.Options.n609D && content.ParentElement.Options.n60D1 == null)
+            if (content != null && content.ParentElement != null && content.ParentElement.SourceNode == null && Parent.Definition.Type == Dalronia.Formatting.Layout.ElementKind.Row && content.ParentElement.Options.IsFloating && content.ParentElement.Options.Anchor == null)
             {
                 return;
             }
@@ -2726,7 +2730,7 @@ namespace Dalronia.Formatting.Presets
 
             if (node != null && node.NameId == 2880)
             {
-                while (node != null && node.Name.LocalName.n22AB != 821)
+                while (node != null && node.Name.LocalName.Code != 821)
                 {
                     node = (ElementNode)node.Parent;
                 }
@@ -2764,9 +2768,9 @@ namespace Dalronia.Formatting.Presets
             return offsets;
         }
 
-        private bool IsBorderMissing(Dalronia.Document.Styling.Style nodeStyle, out Dalronia.Formatting.Border border, Dalronia.Document.Styling.Key<Dalronia.Document.Styling.Border> key)
+        private bool IsBorderMissing(Dalronia.Document.Styling.Style nodeStyle, out Dalronia.Formatting.Border border, Dalronia.Document.Styling.Key<Dalronia.Numbering.BorderLine> key)
         {
-            return (border = (Dalronia.Formatting.Border)nodeStyle.Get<Dalronia.Document.Styling.Border>(key)) == null;
+            return (border = (Dalronia.Formatting.Border)nodeStyle.Get<Dalronia.Numbering.BorderLine>(key)) == null;
         }
 
         protected override void LayoutContent(Vector bounds)
@@ -2789,7 +2793,7 @@ namespace Dalronia.Formatting.Presets
                 var columnStyle = ((ElementNode)table.n60E1[column]).style;
 
                 table.n60E0[column] =
-                    new Dalronia.Formatting.Contents.TableContent.n60E2(noBorders, columnStyle.Get<double>(Dalronia.Document.Styling.Keys.Ascent), columnStyle.Get<double>(Dalronia.Document.Styling.Keys.Ascent));
+                    new Dalronia.Formatting.Contents.TableContent.RowLayout(noBorders, columnStyle.Get<double>(Dalronia.Document.Styling.Keys.Ascent), columnStyle.Get<double>(Dalronia.Document.Styling.Keys.Ascent));
             }
 
             // The per-row entries are cleared so that no values from an earlier layout pass carry
@@ -2807,14 +2811,14 @@ namespace Dalronia.Formatting.Presets
 
                     if (cell != null)
                     {
-                        var cellStyle = ((ElementNode)cell.n5EF2.SourceNode).style;
+                        var cellStyle = ((ElementNode)cell.ContentElement.SourceNode).style;
 
                         // Cells with this attribute get a zero-width border on every side in the
-                        // n60E8 style, with white as the color. The width then comes from a
+                        // Nil style, with white as the color. The width then comes from a
                         // separate key, and the border lookup chain below is skipped.
-                        if (((ElementNode)cell.n5EF2.SourceNode).Attributes[((ReportFormatter)style).FormatNames.n60E6] != null)
+                        if (((ElementNode)cell.ContentElement.SourceNode).Attributes[((ReportFormatter)style).FormatNames.n60E6] != null)
                         {
-                            var hidden = new Dalronia.Formatting.Border(0, new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 1, 1, 1 }), Dalronia.Formatting.BorderStyle.n60E8, false);
+                            var hidden = new Dalronia.Formatting.Border(0, new Dalronia.Drawing.Colors.ColorValue(Dalronia.Drawing.Colors.SRgbColorSpace.Instance, new double[] { 1, 1, 1 }), Dalronia.Formatting.BorderStyle.Nil, false);
 
                             table.n60E5[row, column] = new Dalronia.Formatting.Contents.TableContent.CellBorder(new SideMap<Dalronia.Formatting.Border>(hidden, hidden));
                             table[row, column].Width = cellStyle.Get<Dalronia.Xml.Attributes.NumberAttribute>(Dalronia.Document.Styling.Keys.ClassRef);
@@ -2844,10 +2848,10 @@ namespace Dalronia.Formatting.Presets
                                     IsBorderMissing(cellStyle, out leftBorder, Dalronia.Document.Styling.Keys.TopOffset);
                                 }
                             }
-                            // A border that is still missing, or that carries the n60F2 style,
+                            // A border that is still missing, or that carries the Empty style,
                             // falls back once more: to the table-edge key on the outer column, or
                             // to the inner key otherwise.
-                            if (leftBorder == null || ReferenceEquals(leftBorder.Style, Dalronia.Formatting.BorderStyle.n60F2))
+                            if (leftBorder == null || ReferenceEquals(leftBorder.Style, Dalronia.Formatting.BorderStyle.Empty))
                             {
                                 IsBorderMissing(cellStyle, out leftBorder, column == 0 ? Dalronia.Document.Styling.Keys.TopBorderWidth : Dalronia.Document.Styling.Keys.LeftPadding);
                             }
@@ -2872,7 +2876,7 @@ namespace Dalronia.Formatting.Presets
                                     IsBorderMissing(cellStyle, out rightBorder, Dalronia.Document.Styling.Keys.RightOffset);
                                 }
                             }
-                            if (rightBorder == null || ReferenceEquals(rightBorder.Style, Dalronia.Formatting.BorderStyle.n60F2))
+                            if (rightBorder == null || ReferenceEquals(rightBorder.Style, Dalronia.Formatting.BorderStyle.Empty))
                             {
                                 IsBorderMissing(cellStyle, out rightBorder, column == table.n60E5.GetLength(1) - 1 ? Dalronia.Document.Styling.Keys.RightBorderWidth : Dalronia.Document.Styling.Keys.LeftPadding);
                             }
@@ -2897,7 +2901,7 @@ namespace Dalronia.Formatting.Presets
                                     IsBorderMissing(cellStyle, out topBorder, Dalronia.Document.Styling.Keys.RightRadius);
                                 }
                             }
-                            if (topBorder == null || ReferenceEquals(topBorder.Style, Dalronia.Formatting.BorderStyle.n60F2))
+                            if (topBorder == null || ReferenceEquals(topBorder.Style, Dalronia.Formatting.BorderStyle.Empty))
                             {
                                 IsBorderMissing(cellStyle, out topBorder, row == 0 ? Dalronia.Document.Styling.Keys.LeftBorderWidth : Dalronia.Document.Styling.Keys.RightPadding);
                             }
@@ -2922,7 +2926,7 @@ namespace Dalronia.Formatting.Presets
                                     IsBorderMissing(cellStyle, out bottomBorder, Dalronia.Document.Styling.Keys.RightRadius);
                                 }
                             }
-                            if (bottomBorder == null || ReferenceEquals(bottomBorder.Style, Dalronia.Formatting.BorderStyle.n60F2))
+                            if (bottomBorder == null || ReferenceEquals(bottomBorder.Style, Dalronia.Formatting.BorderStyle.Empty))
                             {
                                 IsBorderMissing(cellStyle, out bottomBorder, row == table.n60E5.GetLength(0) - 1 ? Dalronia.Document.Styling.Keys.BottomBorderWidth : Dalronia.Document.Styling.Keys.RightPadding);
                             }
@@ -2933,12 +2937,12 @@ namespace Dalronia.Formatting.Presets
                             var cellBorders = new SideMap<Dalronia.Formatting.Border>(leftBorder ?? Dalronia.Formatting.Border.Empty, bottomBorder ?? Dalronia.Formatting.Border.Empty,
                                                                                      rightBorder ?? Dalronia.Formatting.Border.Empty, topBorder ?? Dalronia.Formatting.Border.Empty);
 
-                            table[row, column].Width = cellStyle.Get<Dalronia.Xml.Attributes.n2EEEAttribute>(Dalronia.Document.Styling.Keys.ValueSource) as Dalronia.Xml.Attributes.NumberAttribute;
+                            table[row, column].Width = cellStyle.Get<Dalronia.Xml.Attributes.LengthAttribute>(Dalronia.Document.Styling.Keys.ValueSource) as Dalronia.Xml.Attributes.NumberAttribute;
 
                             table.n60E5[row, column] = new Dalronia.Formatting.Contents.TableContent.CellBorder(cellBorders);
-                            table[row, column].n610B = ((ReportFormatter)style).MapVerticalAlignment(cellStyle.Get<Dalronia.Document.Styling.VerticalAlign>(Dalronia.Document.Styling.Keys.VerticalAlign));
+                            table[row, column].VerticalAlignment = ((ReportFormatter)style).MapVerticalAlignment(cellStyle.Get<Dalronia.Document.Styling.VerticalAlign>(Dalronia.Document.Styling.Keys.VerticalAlign));
 
-                            var merge = new n5EBB(cell.n5EF2.SourceNode, ((ReportFormatter)style).FormatNames);
+                            var merge = new n5EBB(cell.ContentElement.SourceNode, ((ReportFormatter)style).FormatNames);
 
                             // This covers a cell that continues a vertical merge. The cell above
                             // grows by one row, and every column it spans in this row is pointed
@@ -2964,10 +2968,10 @@ namespace Dalronia.Formatting.Presets
                 }
             }
 
-            var top = tableStyle.Get<Dalronia.Document.Styling.Border>(Dalronia.Document.Styling.Keys.TopBorderWidth);
-            var bottom = tableStyle.Get<Dalronia.Document.Styling.Border>(Dalronia.Document.Styling.Keys.BottomBorderWidth);
-            var right = tableStyle.Get<Dalronia.Document.Styling.Border>(Dalronia.Document.Styling.Keys.RightBorderWidth);
-            var left = tableStyle.Get<Dalronia.Document.Styling.Border>(Dalronia.Document.Styling.Keys.LeftBorderWidth);
+            var top = tableStyle.Get<Dalronia.Numbering.BorderLine>(Dalronia.Document.Styling.Keys.TopBorderWidth);
+            var bottom = tableStyle.Get<Dalronia.Numbering.BorderLine>(Dalronia.Document.Styling.Keys.BottomBorderWidth);
+            var right = tableStyle.Get<Dalronia.Numbering.BorderLine>(Dalronia.Document.Styling.Keys.RightBorderWidth);
+            var left = tableStyle.Get<Dalronia.Numbering.BorderLine>(Dalronia.Document.Styling.Keys.LeftBorderWidth);
 
             // The table's outer borders default to Border.Empty, never null. The constructor order
             // here is top, bottom, right, left, which differs from the per-cell order above.
@@ -2976,21 +2980,21 @@ namespace Dalronia.Formatting.Presets
                                                                  right == null ? Dalronia.Formatting.Border.Empty : (Dalronia.Formatting.Border)right,
                                                                  left == null ? Dalronia.Formatting.Border.Empty : (Dalronia.Formatting.Border)left);
 
-            table.n6112 = tableStyle.Get<Dalronia.Xml.Attributes.n2EEEAttribute>(Dalronia.Document.Styling.Keys.SourceAttribute);
+            table.TableWidth = tableStyle.Get<Dalronia.Xml.Attributes.LengthAttribute>(Dalronia.Document.Styling.Keys.SourceAttribute);
 
             // The auto mode is set last, after the borders and widths have all been filled in.
-            table.n6114 = Dalronia.Formatting.Contents.AutoMode.Auto;
+            table.TableLayout = Dalronia.Formatting.Contents.AutoMode.Auto;
         }
 
         protected override int GetAlignKind()
         {
             var node = Content2?.SourceNode as ElementNode;
 
-            var properties = style.Document3.n3148;
+            var properties = style.Document3.DocumentReader;
 
             if (Definition.n015D == Dalronia.Formatting.Layout.ElementKind.Wrapper)
             {
-                switch (RenderState.n22A4.n2B07)
+                switch (RenderState.Theme.Kind)
                 {
                     case BorderSide.Bottom:
 
@@ -3030,9 +3034,9 @@ namespace Dalronia.Formatting.Presets
                 {
                     case 1431:
 
-                        if (properties.VTextAnchor.n2F4E((Dalronia.Xml.IXmlNode)node) != null)
+                        if (properties.VTextAnchor.GetEffectiveValue((Dalronia.Xml.IXmlNode)node) != null)
                         {
-                            switch (properties.VTextAnchor.n2F4E((Dalronia.Xml.IXmlNode)node).Type)
+                            switch (properties.VTextAnchor.GetEffectiveValue((Dalronia.Xml.IXmlNode)node).Type)
                             {
                                 case 1:
 

@@ -42,7 +42,9 @@ namespace Dalronia.Layout.Formatting
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
 	using StyledElement = Dalronia.Numbering.StyledElement;
 	using ConverterContext = Dalronia.Components.ComponentGroup;
-	using Resource = Dalronia.IO.Resource;
+	using Resource = Dalronia.IO.DataSource;
+	using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
+	using PageSet = Dalronia.Publisher.Layout.PageBuilder;
 	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
 	using TextNode = Dalronia.Charting.XmlText;
 	using Sides = Dalronia.SideHelper;
@@ -77,8 +79,8 @@ namespace Dalronia.Layout.Formatting
         public ContentFormatter(Resource source, PublisherContext options, IRenderContext renderer, PackagePart document, BoundingBox context) : base(source, renderer, context, options)
         {
             this.Document2 = document;
-            RuleConfig = (WordInputSettings)renderer.Target.Values[PageSetting.Columns];
-            PageConfig = (WordMetadataOptions)renderer.Target.Values[PageSetting.Font];
+            RuleConfig = (WordInputSettings)renderer.Factory.Settings[PageSetting.Columns];
+            PageConfig = (WordMetadataOptions)renderer.Factory.Settings[PageSetting.Font];
             Context3 = document.Package.Converter;
 
             // Fills FontAttributes and NamedAnchors from the package font table; the other
@@ -89,8 +91,8 @@ namespace Dalronia.Layout.Formatting
         }
         public ContentFormatter(Resource source, PublisherContext options, IRenderContext renderer, BoundingBox context, ConverterContext converter) : base(source, renderer, context, options)
         {
-            RuleConfig = (WordInputSettings)renderer.Target.Values[PageSetting.Columns];
-            PageConfig = (WordMetadataOptions)renderer.Target.Values[PageSetting.Font];
+            RuleConfig = (WordInputSettings)renderer.Factory.Settings[PageSetting.Columns];
+            PageConfig = (WordMetadataOptions)renderer.Factory.Settings[PageSetting.Font];
             CharRules = new CharacterRules(RuleConfig);
             Context3 = converter;
         }
@@ -333,7 +335,7 @@ namespace Dalronia.Layout.Formatting
             // NaN in the data builder leaves that value unset until a style supplies it.
             var dataBuilder = new Geometry.Data.TriangularBuilder(boxData, new Geometry.Data(double.NaN, int.MaxValue));
             var frameBuilder = new Geometry.SimpleFuzzy.SimpleBuilder(dataBuilder, frames, new Geometry.SimpleFuzzy(dataBuilder.Initial, false));
-            textBuilder = new TextStyle.StyleBuilder(styles, null, frameBuilder, fontBuilder, (PublisherFontSettings)Renderer.Target.Values[PageSetting.Margins], 0.7443);
+            textBuilder = new TextStyle.StyleBuilder(styles, null, frameBuilder, fontBuilder, (PublisherFontSettings)Renderer.Factory.Settings[PageSetting.Margins], 0.7443);
             textBuilder.LineHeightFactor = 1.147;
             textBuilder.FontDescriptor.Families.Add("Calibri");
             textBuilder.FontSize = 9.96;
@@ -394,7 +396,7 @@ namespace Dalronia.Layout.Formatting
                     // character rules that follow still apply to them.
                     if ((runs[j].Options & TextOptions.Preset) == 0)
                     {
-                        switch (runs[j].Category.BreakClass)
+                        switch (runs[j].Category.bidiClass)
                         {
                             case 1:
                             case 2:
@@ -411,7 +413,7 @@ namespace Dalronia.Layout.Formatting
                                 // last is prohibited and the index jumps to the last, which gets
                                 // BreakAllowed. For three such runs, the first two are prohibited
                                 // and the third allows a break.
-                                while (j < runs.Count - 1 && runs[j + 1].Category.BreakClass == 7)
+                                while (j < runs.Count - 1 && runs[j + 1].Category.bidiClass == 7)
                                 {
                                     runs.Items[j++].Options |= TextOptions.BreakProhibited;
                                 }
@@ -525,7 +527,7 @@ namespace Dalronia.Layout.Formatting
         protected override LayoutBox CreateBox(ContentGroups groups, ContentPage page)
         {
             // The page box takes its margins straight from the page, one LengthMargin per side.
-            var box = new FormatElement(this, WmlElementDescriptor.Page, null, groups.Area, page.Size, page.Bounds, null);
+            var box = new FormatElement(this, WmlElementDescriptor.Page, null, groups.Root, page.Root, page.LayoutContext, null);
             box.Offsets.margins = new SideMap<Margin>();
             foreach (Side side in Sides.All)
             {
@@ -535,9 +537,9 @@ namespace Dalronia.Layout.Formatting
         }
         protected override LayoutBox CreateBoxFor(LayoutBox parent, ContentSource source)
         {
-            var box = new FormatElement(this, WmlElementDescriptor.SectionBreak, parent, parent.Content2, source.Anchor, null);
+            var box = new FormatElement(this, WmlElementDescriptor.SectionBreak, parent, parent.Content2, source.LayoutContext, null);
             // The section box stores the source edges under DockProperty for later docking.
-            box.SetData(DataKeys.DockProperty, source.Edges);
+            box.SetData(DataKeys.DockProperty, source.Edge);
             return box;
         }
         /// <summary>
@@ -562,7 +564,7 @@ namespace Dalronia.Layout.Formatting
                     NodeAttribute attribute = node.Attributes[5856];
                     if (attribute != null)
                     {
-                        color = HighlightColors.GetColor(attribute.Type);
+                        color = Dalronia.Formatting.Attributes.ColorAttribute.FromIndex(attribute.Type);
                     }
                     break;
                 case 4608:

@@ -31,6 +31,9 @@ namespace Dalronia.Layout.Formatting
 {
     using Geometry = Dalronia.TextData;
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
+    using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+    using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
     using XmlText = Dalronia.Charting.XmlText;
     using DocumentFormat = Dalronia.Components.ComponentGroup;
     using Border2 = Dalronia.Xml.Styles.Style;
@@ -51,6 +54,9 @@ namespace Dalronia.Layout.Formatting
     using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
+    using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
+    using static Dalronia.Drawing.Matrix2Geometry;
     internal class FormatElement : LayoutBox
     {
         private ElementNode markupNode;
@@ -150,12 +156,12 @@ namespace Dalronia.Layout.Formatting
 
         protected internal override void Layout(ContentSource source, PositionInfo start, PositionInfo end)
         {
-            this.SetData<DockEdge>(DataKeys.DockProperty, source.Dock);
+            this.SetData<DockEdge>(DataKeys.DockProperty, source.Edge);
 
             // Пытаемся смошенничать с размером секции так,
             // чтобы в ней освободилось для размещения плавающих кусков текста
 
-            if (start != null && !start.IsContinuation)
+            if (start != null && !start.IsStatic)
             {
                 double r;
 
@@ -202,7 +208,7 @@ namespace Dalronia.Layout.Formatting
             }
             base.Layout(source, start, end);
 
-            if (start != null && !start.IsContinuation)
+            if (start != null && !start.IsStatic)
             {
                 bool continued = false;
 
@@ -215,7 +221,7 @@ namespace Dalronia.Layout.Formatting
                 RenderContextOwner.Layer.IsContinued = continued;
             }
 
-            if (start != null && start.IsContinuation)
+            if (start != null && start.IsStatic)
             {
                 ContextState state = RenderContextOwner.ContextState;
                 if (state != null)
@@ -246,7 +252,7 @@ namespace Dalronia.Layout.Formatting
                     // extend after, the others extend before.
                     if (Offsets.content.GetExtent(Edges.After) < height)
                     {
-                        if (source.Dock == DockEdge.Top)
+                        if (source.Edge == DockEdge.Top)
                         {
                             Offsets[Edges.After] = height - Offsets[Edges.Before];
                         }
@@ -300,19 +306,19 @@ namespace Dalronia.Layout.Formatting
                                 anchorsWasMade = true;
                             }
 
-                            var page = Options.Renderer.Dest as PublishedPage;
+                            var page = Options.Renderer.Source as Publisher.Rendering.Page;
                             if (page != null)
                             {
                                 // Context.Level++ appends a running counter to the destination
                                 // name, so two elements with the same name attribute still get
                                 // distinct named destinations.
-                                Options.Renderer.Context.NamedDestinations[attr + (Context.Level++).ToString(), Options].Bind(page, page.State.inverseMatrix.Transform((IBoxGeometry)Offsets.BorderBox.ToRectangle(Origin, context)).BBox);
+                                Options.Renderer.Factory.Styles[attr + (Context.Level++).ToString(), Options].AddPosition(page, page.State.EndArrow.Transform((IBoxGeometry)Offsets.BorderBox.ToRectangle(Origin, context)).BBox);
                                 if (Context.RuleConfig.BookmarkSource == "Bookmarks")
                                 {
                                     // This has to rebuild exactly the name bound just above. Level
                                     // has already been incremented, so Level - 1 is the counter
                                     // that was used.
-                                    var destination = Options.Renderer.Context.NamedDestinations[attr.ToString() + (Context.Level - 1).ToString(), Options];
+                                    var destination = Options.Renderer.Factory.Styles[attr.ToString() + (Context.Level - 1).ToString(), Options];
                                     Options.Renderer.Context.Outlines.Add(attr.ToString(), Options, new GoToAction(destination, Options));
                                 }
                             }
@@ -386,14 +392,14 @@ namespace Dalronia.Layout.Formatting
                                     base.Process(origin, context);
                                     anchorsWasMade = true;
                                 }
-                                var page = Options.Renderer.Dest as PublishedPage;
+                                var page = Options.Renderer.Source as Publisher.Rendering.Page;
                                 if (page != null)
                                 {
                                     // Heading destinations use the same running Level counter as
                                     // the first loop, so a heading title that repeats still gets a
                                     // unique destination name.
-                                    var destination = Options.Renderer.Context.NamedDestinations[title + (Context.Level++), Options];
-                                    destination.Bind(page, page.State.inverseMatrix.Transform((IBoxGeometry)Offsets.BorderBox.ToRectangle(Origin, context)).BBox);
+                                    var destination = Options.Renderer.Factory.Styles[title + (Context.Level++), Options];
+                                    destination.AddPosition(page, page.State.EndArrow.Transform((IBoxGeometry)Offsets.BorderBox.ToRectangle(Origin, context)).BBox);
                                     var action = new GoToAction(destination, Options);
 
                                     // The outline is built with two parallel stacks:
@@ -590,10 +596,10 @@ namespace Dalronia.Layout.Formatting
                         var attr = child.Attributes[486542801];
                         if (attr != null && !Options.IsPreliminary)
                         {
-                            var page = Options.Renderer.Dest as PublishedPage;
+                            var page = Options.Renderer.Source as Publisher.Rendering.Page;
                             if (page != null)
                             {
-                                Options.Renderer.Context.NamedDestinations[attr.ToString(), Options].Bind(page, page.State.inverseMatrix.Transform((IBoxGeometry)Offsets.BorderBox.ToRectangle(Origin, context)).BBox);
+                                Options.Renderer.Factory.Styles[attr.ToString(), Options].AddPosition(page, page.State.EndArrow.Transform((IBoxGeometry)Offsets.BorderBox.ToRectangle(Origin, context)).BBox);
                             }
                         }
                     }
@@ -797,14 +803,14 @@ namespace Dalronia.Layout.Formatting
             var parentContent = Parent.Content2;
             Alignment alignment = new ExtendedAlignment();
             Font font = parentContent.FindFont(text);
-            alignment.Fill(font, LayoutContext.Default, CharacterCode.Default, parentContent.Length);
+            alignment.Fill(font, LayoutContext.Default, GlyphCode.Default2, parentContent.Length);
             LayoutContext context = LayoutContext.Create(0, Edges.Axis);
-            alignment.Anchor = font.Metrics.GetBaseline(CharacterCode.Default, context.Orientation);
-            alignment.Metrics = new StyleMetrics(alignment.Anchor, parentContent.Length, context, font);
+            alignment.Anchor = font.Hints.MetricKindFor(GlyphCode.Default2, context.IsHorizontal);
+            alignment.Metrics = new LineMetrics(alignment.Anchor, parentContent.Length, context, font);
             // Font units are converted to the run's size. Example: descent -200 in a 1000-unit em
             // at size 12 gives 2.4.
-            alignment.ScaledDescent = -font.Descent * parentContent.Length / font.UnitsPerEm;
-            alignment.ScaledAscent = font.Ascent * parentContent.Length / font.UnitsPerEm;
+            alignment.ScaledDescent = -font.Descent2 * parentContent.Length / font.UnitsPerEm;
+            alignment.ScaledAscent = font.Ascent2 * parentContent.Length / font.UnitsPerEm;
             // Collapsed lines get a fixed line height of zero, but only when no child is a field
             // paragraph.
             if (ShouldCollapseLine((FormatElement)Parent))
@@ -835,8 +841,8 @@ namespace Dalronia.Layout.Formatting
                     }
                 }
             }
-            alignment.Placement = AlignMode.Baseline;
-            alignment.Mode = AlignmentMode.Default;
+            alignment.Placement = ContentAlignment2.Baseline;
+            alignment.Mode = ContentDirection.Default;
             return alignment;
         }
 
@@ -959,19 +965,19 @@ namespace Dalronia.Layout.Formatting
                         switch (ElementStyle.Get<TextAlign>(Keys.Justification))
                         {
                             case TextAlign.Baseline:
-                                alignment.Anchor = MetricKind.Baseline;
+                                alignment.Anchor = FontLocale.n2F83;
                                 break;
                             case TextAlign.Bottom:
-                                alignment.Anchor = MetricKind.Descender;
+                                alignment.Anchor = FontLocale.Backward;
                                 break;
                             case TextAlign.Top:
-                                alignment.Anchor = MetricKind.Width2;
+                                alignment.Anchor = FontLocale.Forward;
                                 break;
                             case TextAlign.Center:
-                                alignment.Anchor = MetricKind.Central;
+                                alignment.Anchor = FontLocale.n2F7F;
                                 break;
                             case TextAlign.Auto:
-                                alignment.Anchor = MetricKind.Baseline;
+                                alignment.Anchor = FontLocale.n2F83;
                                 break;
                         }
                         alignment.Metrics = parentAlignment.Metrics;
@@ -1011,8 +1017,8 @@ namespace Dalronia.Layout.Formatting
                     // border colour is present. Otherwise the text adds no line height.
                     if (!IsBlankSegment(text) || FindBlockParent().GetData<bool>(DataKeys.UseFontMetrics, true) || HasBorderColor())
                     {
-                        alignment.MaxAscent = size * (font.Ascent + font.LineGap) / font.UnitsPerEm;
-                        alignment.MaxDescent = -size * font.Descent / font.UnitsPerEm;
+                        alignment.MaxAscent = size * (font.Ascent2 + font.CollectionIndex) / font.UnitsPerEm;
+                        alignment.MaxDescent = -size * font.Descent2 / font.UnitsPerEm;
                         bool? superscript = ElementStyle.Get<bool?>(Keys.Flag);
                         if (superscript.HasValue)
                         {
@@ -1077,8 +1083,8 @@ namespace Dalronia.Layout.Formatting
                         {
                             break;
                         }
-                        alignment.MaxAscent = Offsets[Edges.Before] = size * (font.Ascent + font.LineGap) / font.UnitsPerEm;
-                        alignment.MaxDescent = Offsets[Edges.After] = -size * font.Descent / font.UnitsPerEm;
+                        alignment.MaxAscent = Offsets[Edges.Before] = size * (font.Ascent2 + font.CollectionIndex) / font.UnitsPerEm;
+                        alignment.MaxDescent = Offsets[Edges.After] = -size * font.Descent2 / font.UnitsPerEm;
                         alignment.Anchor = parentAlignment.Anchor;
                         alignment.Metrics = parentAlignment.Metrics;
                         alignment.Offset = 0d;
@@ -1184,7 +1190,7 @@ namespace Dalronia.Layout.Formatting
                 case ElementKind.Tab:
                     switch (alignment.Anchor)
                     {
-                        case MetricKind.Width2:
+                        case FontLocale.Forward:
                             // Top anchoring moves the box down by its full ascent. Bottom
                             // anchoring below moves it up by its descent, and the anchor shift is
                             // then applied relative to the parent.
@@ -1192,12 +1198,12 @@ namespace Dalronia.Layout.Formatting
                             alignment.TrailingOffset -= alignment.AboveMax;
                             alignment.ApplyAnchorShift(parentAlignment);
                             break;
-                        case MetricKind.Descender:
+                        case FontLocale.Backward:
                             alignment.Offset += alignment.BelowMax;
                             alignment.TrailingOffset += alignment.BelowMax;
                             alignment.ApplyAnchorShift(parentAlignment);
                             break;
-                        case MetricKind.Central:
+                        case FontLocale.n2F7F:
                             // Central anchoring lines up the centres of the child and parent
                             // extents. Example: a child with above 10 and below 2 in a parent with
                             // above 8 and below 4 shifts by (8/2) - (2/2) = 3.
@@ -1218,7 +1224,7 @@ namespace Dalronia.Layout.Formatting
                     Offsets[Edges.Before] = alignment.StartExtent;
                     Offsets[Edges.After] = alignment.EndExtent;
                     // Only baseline-placed parents take this box's border-box extent into account.
-                    if (parentAlignment.Placement != AlignMode.Baseline)
+                    if (parentAlignment.Placement != ContentAlignment2.Baseline)
                     {
                         return;
                     }
@@ -1227,17 +1233,17 @@ namespace Dalronia.Layout.Formatting
                 case ElementKind.Text:
                     switch (alignment.Anchor)
                     {
-                        case MetricKind.Width2:
+                        case FontLocale.Forward:
                             alignment.Offset -= alignment.AboveMax;
                             alignment.TrailingOffset -= alignment.AboveMax;
                             alignment.ApplyAnchorShift(parentAlignment);
                             break;
-                        case MetricKind.Descender:
+                        case FontLocale.Backward:
                             alignment.Offset += alignment.BelowMax;
                             alignment.TrailingOffset += alignment.BelowMax;
                             alignment.ApplyAnchorShift(parentAlignment);
                             break;
-                        case MetricKind.Central:
+                        case FontLocale.n2F7F:
                             alignment.Offset -= (alignment.AboveMax - alignment.BelowMax) / 2d - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2d;
                             alignment.TrailingOffset -= (alignment.AboveMax - alignment.BelowMax) / 2d - (parentAlignment.AboveMax - parentAlignment.BelowMax) / 2d;
                             break;
@@ -1746,7 +1752,7 @@ namespace Dalronia.Layout.Formatting
                                 case LeaderKind.MiddleDot:
                                     leader = '·';
                                     break;
-                                case LeaderKind.Line:
+                                case LeaderKind.Heavy:
                                     leader = '\0';
                                     info.Decoration = ContentKind.Nested;
                                     info.EdgeStyle = BorderStyle.Single;
@@ -1766,7 +1772,7 @@ namespace Dalronia.Layout.Formatting
                             int index = first.GetEnd(state.text).Index;
                             TextLine line = state.text;
                             line.Runs.Items[index].Char = leader;
-                            line.Runs.Items[index].Glyph = line.Runs.Items[index].Glyph.Font.CreateGlyph(line.Runs.Items[index].Glyph.Font.Encoding.GetGlyph((int)leader));
+                            line.Runs.Items[index].Glyph = line.Runs.Items[index].Glyph.Font.GetGlyphCell(line.Runs.Items[index].Glyph.Font.Encoding.GetCodeByUnicode((int)leader));
                             info.Decoration = ContentKind.Content;
                             break;
                         }
@@ -1901,7 +1907,7 @@ namespace Dalronia.Layout.Formatting
                 int index = first.GetEnd(state.text).Index;
                 TextLine line = state.text;
                 line.Runs.Items[index].Char = leader;
-                line.Runs.Items[index].Glyph = line.Runs.Items[index].Glyph.Font.CreateGlyph(line.Runs.Items[index].Glyph.Font.Encoding.GetGlyph((int)leader));
+                line.Runs.Items[index].Glyph = line.Runs.Items[index].Glyph.Font.GetGlyphCell(line.Runs.Items[index].Glyph.Font.Encoding.GetCodeByUnicode((int)leader));
                 info.Decoration = ContentKind.Content;
             }
             return info;
@@ -2103,7 +2109,7 @@ namespace Dalronia.Layout.Formatting
             offset = new EdgeValues(double.NaN);
             var area = new EdgeValues(double.NaN);
             origin = default(Vector);
-            AttributeNameTable names = Options.Options.Attributes;
+            AttributeNameTable names = Options.Options.DocumentReader;
             LayoutBox horizontal, vertical;
             switch (MarkupNode.Name.LocalName.Code)
             {
@@ -2933,7 +2939,7 @@ namespace Dalronia.Layout.Formatting
         {
             base.ComputeBounds(constraint);
             double left, right, top, bottom;
-            AttributeNameTable names = Options.Options.Attributes;
+            AttributeNameTable names = Options.Options.DocumentReader;
             if (Style.Type == ElementKind.Placeholder)
             {
                 ElementNode frame = MarkupNode.SelectSingleNode(new int[] { 486544684, 486544683 });
@@ -3064,7 +3070,7 @@ namespace Dalronia.Layout.Formatting
             {
                 return null;
             }
-            AttributeNameTable names = Options.Options.Attributes;
+            AttributeNameTable names = Options.Options.DocumentReader;
             double shift = 0d;
             if (Style.IsTerminal)
             {
@@ -3430,7 +3436,7 @@ namespace Dalronia.Layout.Formatting
 
         protected internal override int GetDisplayAlign()
         {
-            AttributeNameTable names = Options.Options.Attributes;
+            AttributeNameTable names = Options.Options.DocumentReader;
             if (Style.Kind == ElementKind.Frame)
             {
                 DockEdge dock = RenderContextOwner.Region.Dock;

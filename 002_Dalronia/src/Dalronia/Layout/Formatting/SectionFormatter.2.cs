@@ -11,11 +11,14 @@ using Dalronia.Xml.Attributes;
 namespace Dalronia.Layout.Formatting
 {
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using SkippedName = Dalronia.Components.ForwardingElement;
     using NodeAttribute = Dalronia.Xml.IAttribute;
     using LengthAttribute = Dalronia.Xml.Attributes.LengthAttribute;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
+    using PageSet = Dalronia.Publisher.Layout.PageBuilder;
+    using TextBox = Dalronia.Publisher.Layout.TextBox;
 	internal partial class SectionFormatter : ContentFormatter
 	{
 		/// <summary>
@@ -293,7 +296,7 @@ namespace Dalronia.Layout.Formatting
 						NodeAttribute sizeAttribute = element.Attributes[520096256];
 						if ( sizeAttribute != null && sizeAttribute.Type == 2 )
 						{
-							NodeAttribute lengthAttribute = XmlUtilities.GetLengthAttribute( element );
+							NodeAttribute lengthAttribute = Options.DocumentReader.Width.GetEffectiveValue( element );
 							if ( ( (LengthAttribute)lengthAttribute ).GetLength( AttributeKind.None , null , null ) == 0d )
 								hidden = true;
 
@@ -307,12 +310,12 @@ namespace Dalronia.Layout.Formatting
 					// replaced by the built content.
 					if ( !hidden && !NodeMap.ContainsKey( element ) )
 					{
-						PageSet pages = Renderer.Document.Resources.LayoutPages( element , element.Content.BaseUri , Renderer.Log , (BoundingBox)null , this );
+						PageSet pages = Renderer.Factory.Resources.GetOrAppend( element , element.Content.Owner , Renderer.Log , (BoundingBox)null , this );
 						NodeMap.Add( element , pages );
 
-						foreach ( TextBox box in pages.Pages[0].Boxes )
+						foreach ( TextBox box in pages.Blocks[0].textBoxes )
 						{
-							ElementNode node = box.Node as ElementNode;
+							ElementNode node = box.Options as ElementNode;
 							if ( node == null )
 								continue;
 
@@ -329,7 +332,7 @@ namespace Dalronia.Layout.Formatting
 							}
 
 							ApplyNodeStyle( content );
-							box.Node = content;
+							box.Options = content;
 						}
 					}
 
@@ -503,7 +506,7 @@ namespace Dalronia.Layout.Formatting
 				{
 					// Writes the cached page for this node as a side effect before returning
 					// container flags.
-					new CachedPageWriter( Lookup , Settings ) { Streams = streamCache }.Write( element );
+					new CachedPageWriter( Lookup , Settings ) { Streams = streamCache }.Process( element );
 					notSkippable = true;
 					notBranching = false;
 					canAddContent = false;

@@ -12,6 +12,8 @@ using Dalronia.Xml.Css;
 namespace Dalronia.Layout.Formatting
 {
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using SkippedName = Dalronia.Components.ForwardingElement;
+    using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
     using Border2 = Dalronia.Xml.Styles.Style;
     using AttributeName = Dalronia.Xml.AttributeFactory;
     using ElementNode = Dalronia.Numbering.StyledElement;
@@ -492,11 +494,11 @@ namespace Dalronia.Layout.Formatting
             // and clip are reset.
             if (background.Attributes[486540204] != null)
             {
-                Layout.SetColor(((n40E7Attribute)(object)(background.Attributes[486540204])).Color, 1);
+                Layout.SetColor(((Dalronia.Xml.Attributes.ColorAttribute)(object)(background.Attributes[486540204])).Color, 1);
             }
 
-            Layout.n4145(Region2.Margin, 0);
-            Layout[0].SetClip(ClipMode.None, 0);
+            Layout.SetOrigin(Region2.Margin, 0);
+            Layout[0].SetClip(Region2.None, 0);
 
             return Layout.Create();
         }
@@ -559,7 +561,7 @@ namespace Dalronia.Layout.Formatting
                 return null;
             }
 
-            Layout.n4145(Region2.Margin, 0);
+            Layout.SetOrigin(Region2.Margin, 0);
             return Layout.Create();
         }
 

@@ -20,6 +20,8 @@ using FontFamily = Dalronia.Fonts.FontFamily;
 namespace Dalronia.Layout.Formatting
 {
     using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
+    using SkippedName = Dalronia.Components.ForwardingElement;
+    using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
@@ -81,13 +83,13 @@ namespace Dalronia.Layout.Formatting
                             if (type != FormatDefaults.ScriptKind.Ascii &&
                                 type == FormatDefaults.ScriptKind.EastAsia)
                             {
-                                textBuilder.Paint = Options.Colors.Parse(style.Get<string>(Keys.CssClass));
+                                textBuilder.Paint = Options.Locales.Find(style.Get<string>(Keys.CssClass));
                             }
                             else
-                                textBuilder.Paint = Options.Colors.Parse(style.Get<string>(Keys.ClassName));
+                                textBuilder.Paint = Options.Locales.Find(style.Get<string>(Keys.ClassName));
                         }
                         else
-                            textBuilder.Paint = Options.Colors.Parse(style.Get<string>(Keys.ClassName));
+                            textBuilder.Paint = Options.Locales.Find(style.Get<string>(Keys.ClassName));
                     }
 
                     ElementNode ancestor = FindAncestor(content.SourceNode, 0x100000A2) as ElementNode;
@@ -648,7 +650,7 @@ namespace Dalronia.Layout.Formatting
 
         private void ProcessCellGroup(ContentElement content, IXmlNode group, TableContent updater)
         {
-            new CachedPageWriter(Lookup, Settings){Streams = streamCache}.Apply(group);
+            new CachedPageWriter(Lookup, Settings){Streams = streamCache}.Process(group);
 
             bool lastWasMergeSibling = false;
             foreach (IXmlNode node in group.Children)
