@@ -45,7 +45,7 @@ namespace Dalronia.Formatting.Layout
 		{
 			get
 			{
-				if (this.Definition.Kind != ElementKind.Root) throw new InvalidOperationException("Current area is not page.");
+				if (this.Definition.Kind != ElementKind.PageGroup) throw new InvalidOperationException("Current area is not page.");
 				return (PageElement) this.childGrid;
 			}
 		}

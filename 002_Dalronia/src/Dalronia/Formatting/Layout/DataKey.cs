@@ -111,7 +111,12 @@ namespace Dalronia.Formatting.Layout {
         internal static readonly Key<Alignment> LineAlignment = new Key<Alignment>(ElementProperty.LineAlignment, false, false);
         internal static readonly Key<RangeUtil> Tabs = new Key<RangeUtil>(ElementProperty.Tabs, false, false);
         internal static readonly Key<int> Columns = new Key<int>(ElementProperty.Columns, false, false);
-        internal static readonly Key<Dalronia.Publisher.PageNumber> Scale = new Key<Dalronia.Publisher.PageNumber>(ElementProperty.Scale, true, false);
+        /// <summary>
+        /// The text block's horizontal scale (w:w / 100): the report formatter writes it as a double
+        /// and the line formatter reads it under HorizontalScale (CellLayout.7), so it is one double
+        /// key; the page number of a page cell is the PageNumber key below.
+        /// </summary>
+        internal static readonly Key<double> Scale = new Key<double>(ElementProperty.Scale, true, false);
         internal static readonly Key<CellLayout.Behavior2> Clip = new Key<CellLayout.Behavior2>(ElementProperty.Clip, false, false);
         internal static readonly Key<CellLayout> Owner = new Key<CellLayout>(ElementProperty.Owner, false, false);
         public static readonly Key<double> Height =
@@ -127,7 +132,7 @@ namespace Dalronia.Formatting.Layout {
         internal static readonly Key<RangeUtil> n3C9C = new Key<RangeUtil>(ElementProperty.LineSpacing, false, false);
         internal static readonly Key<RangeUtil> SpaceSpacing = new Key<RangeUtil>(ElementProperty.SpaceSpacing, true, false);
         internal static readonly Key<RangeUtil> HyphenSpacing = new Key<RangeUtil>(ElementProperty.HyphenSpacing, true, false);
-        internal static readonly Key<double> HorizontalScale = new Key<double>(ElementProperty.HorizontalScale, true, false);
+        internal static readonly Key<double> HorizontalScale = Scale;
 
         /// <summary>
         /// The names the layout reads some keys by (CellProperty is this table under another name):
@@ -153,14 +158,15 @@ namespace Dalronia.Formatting.Layout {
         internal static readonly Key<Coordinate> n9037 = Extent;
         internal static readonly Key<Alignment> AlignmentKey = TextAlignment;
         public static readonly Key<Dalronia.Text.TextBuffer> Buffer = TextStyle;
-        internal static readonly Key<Dalronia.Publisher.PageNumber> PageNumber = Scale;
+        internal static readonly Key<Dalronia.Publisher.PageNumber> PageNumber = new Key<Dalronia.Publisher.PageNumber>(ElementProperty.Scale, true, false);
         /// <summary>
         /// The region a Word block stands in (its content's kind: before, after or fill), as the
         /// report formatter sets it on the block it builds and the block sets and reads it again
-        /// (ContentBlock.Placement reads it under the code n5F9F). It shares the Position token;
-        /// the differing T keeps it apart from the Position key.
+        /// (ContentBlock.Placement reads it under the code n5F9F); copies keep it, as gen A's twin
+        /// DataKeys.DockProperty. It shares the Position token; the differing T keeps it apart from
+        /// the Position key.
         /// </summary>
-        internal static readonly Key<Dalronia.Edges> Alignment = new Key<Dalronia.Edges>(ElementProperty.Position, false, false);
+        internal static readonly Key<Dalronia.Edges> Alignment = new Key<Dalronia.Edges>(ElementProperty.Position, true, false);
         internal static readonly Key<Dalronia.Edges> n5F9F = Alignment;
 
         /// <summary>
