@@ -13,7 +13,6 @@ namespace Dalronia.Formatting.Layout
         Root,
         Page,
         PageGroup,
-        Region,
         Margin,
         Container,
         Wrapper,
@@ -40,9 +39,10 @@ namespace Dalronia.Formatting.Layout
         Placeholder,
         Comment,
         n0B59,
-        n221B,
         n5803,
         /// <summary>A word run (the Word layout reads its text and direction: WorkbookLayout).</summary>
-        Word
+        Word,
+        n221B = PageGroup,
+        Region = PageGroup
     }
 }
