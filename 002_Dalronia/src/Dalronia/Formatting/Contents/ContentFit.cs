@@ -13,5 +13,10 @@ namespace Dalronia.Formatting.Contents
 		Deferred,
 
 		Printed,
+
+		// PageFormatter.QueuePage's coded states, by ContentLayoutBase.QueuePage's twin lines: the state
+		// every page after the first resolving one is forced to, and the one held back without a destination.
+		n7AEB = Deferred,
+		n7AEC = Unresolved,
 	}
 }
