@@ -20,5 +20,10 @@ namespace Dalronia.Formatting.Contents
 		// its rows go to the body, as the gen A Word driver puts every row that is no header row
 		// (SectionFormatter.7 SetMode(Replace)).
 		Table = Body,
+
+		// The gen A Word driver's modes (SectionFormatter.7): a header row (w:tblHeader) goes to the head, every other row to the body.
+		Merged = Head,
+
+		Replace = Body,
 	}
 }
