@@ -79,6 +79,20 @@ namespace Dalronia.Formatting.Layout
 			AppendLength(length, conditional);
 		}
 
+		/// <summary>The length of the fragment not continued at this side (Range.AddFirst, FramedCellLayout's current border or padding).</summary>
+		public void AddCurrent(double length)
+		{
+			AppendLength(length, true);
+		}
+
+		/// <summary>The length the continued fragment takes instead (Range.AddRest): it counts only where the node meets an area edge.</summary>
+		public void AddNext(double length)
+		{
+			Sentinels.CompositeFuzzy space = new Sentinels.CompositeFuzzy(new Sentinels.Data(length, Sentinels.ForcedPriority));
+			space.FalseFalse = Sentinels.EmptyData;
+			AppendSpace(space);
+		}
+
 		/// <summary>Joins a length at the start (Range.n2483).</summary>
 		public void Adjust(double length, bool conditional)
 		{
