@@ -31,7 +31,7 @@ namespace Dalronia.Formatting.Layout {
             // image layers, so images always lie on top of it.
             if (background.Color != null && background.Color.Alpha != 0) {
                 Publisher.Source.SetFillColor(background.Color);
-                Publisher.Source.AddRectangle(Offsets.GetBox(background.ClipBox).ToRectangle(Origin, Edges));
+                Publisher.Source.AddRectangle(Offsets.GetBox(background.Origin).ToRectangle(Origin, Edges));
                 Publisher.Source.FillPath();
             }
             if (background.LayerCount == 0)
@@ -83,7 +83,7 @@ namespace Dalronia.Formatting.Layout {
                         break;
                 }
 
-                ArrangeRequest area = Offsets.GetBox(layer.OriginBox).ToSides();
+                ArrangeRequest area = Offsets.GetBox(layer.Origin).ToSides();
                 BoundingBox originRect = area.ToRectangle(Origin, Edges);
                 double width = layer.Width == null
                     ? double.NaN
@@ -106,7 +106,9 @@ namespace Dalronia.Formatting.Layout {
                 }
 
                 // Подгоняем размер так, чтобы уложилось целое число повторов.
-                if (layer.AllowRescale && layer.RepeatX == Dalronia.Xml.Styles.BackgroundRepeatMode.Round) {
+                // The layer's repeat per axis is its horizontal and vertical keyword (the style
+                // parser's background-repeat pairs), Proportional the size's round flag.
+                if (layer.Proportional && ((Dalronia.Xml.Styles.BackgroundRepeatMode)layer.HorizontalAlignment) == Dalronia.Xml.Styles.BackgroundRepeatMode.Round) {
                     // Round repeat: if the padding box is not an exact multiple of the tile, add
                     // one more tile and shrink the width so a whole number fits. Example: a 100
                     // wide padding box with 30 wide tiles gives count 3, 90 < 100, so count
@@ -118,7 +120,7 @@ namespace Dalronia.Formatting.Layout {
                         width = paddingRect.Width / count;
                     }
                 }
-                if (layer.AllowRescale && layer.RepeatY == Dalronia.Xml.Styles.BackgroundRepeatMode.Round) {
+                if (layer.Proportional && ((Dalronia.Xml.Styles.BackgroundRepeatMode)layer.VerticalAlignment) == Dalronia.Xml.Styles.BackgroundRepeatMode.Round) {
                     // Same rounding as the horizontal case, applied to the height against the
                     // padding box height.
                     int count = (int)(paddingRect.Height / height);
@@ -155,16 +157,16 @@ namespace Dalronia.Formatting.Layout {
 
                 // A single draw is used when both axes are NoRepeat or both repeat values are 0.
                 // Every other combination is filled with a tiling pattern over the area.
-                if (layer.RepeatX == Dalronia.Xml.Styles.BackgroundRepeatMode.NoRepeat &&
-                    layer.RepeatY == Dalronia.Xml.Styles.BackgroundRepeatMode.NoRepeat ||
-                    layer.RepeatX == 0 && layer.RepeatY == 0) {
+                if (((Dalronia.Xml.Styles.BackgroundRepeatMode)layer.HorizontalAlignment) == Dalronia.Xml.Styles.BackgroundRepeatMode.NoRepeat &&
+                    ((Dalronia.Xml.Styles.BackgroundRepeatMode)layer.VerticalAlignment) == Dalronia.Xml.Styles.BackgroundRepeatMode.NoRepeat ||
+                    ((Dalronia.Xml.Styles.BackgroundRepeatMode)layer.HorizontalAlignment) == 0 && ((Dalronia.Xml.Styles.BackgroundRepeatMode)layer.VerticalAlignment) == 0) {
                     Publisher.Source.DrawSubContext(page.Source, imageSides.ToRectangle(location, Edges));
                 } else {
                     // ApplyRepeatMode narrows the area for NoRepeat and Space axes, so the pattern
                     // fill below only covers those cells. This call must come before the area is
                     // turned into the fill rectangle.
-                    ApplyRepeatMode(layer.RepeatX, area, imageSides, Edges.Left);
-                    ApplyRepeatMode(layer.RepeatY, area, imageSides, Edges.Top);
+                    ApplyRepeatMode(((Dalronia.Xml.Styles.BackgroundRepeatMode)layer.HorizontalAlignment), area, imageSides, Edges.Left);
+                    ApplyRepeatMode(((Dalronia.Xml.Styles.BackgroundRepeatMode)layer.VerticalAlignment), area, imageSides, Edges.Top);
                     BoundingBox bounds = new BoundingBox(
                         page.Source.Bounds.Left, page.Source.Bounds.Top, page.Source.Bounds.Right, page.Source.Bounds.Bottom);
                     // The matrix maps the image page's own bounding box onto the tile rectangle,
