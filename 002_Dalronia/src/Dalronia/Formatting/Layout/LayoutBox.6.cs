@@ -391,7 +391,7 @@ namespace Dalronia.Formatting.Layout
                         context.document.currentStage.Bounds.Extend(0, false);
                         break;
                     case Alignment2.Fill:
-                        context.document.currentStage.Bounds.Extend(info.Rounding, false);
+                        context.document.currentStage.Bounds.AppendLength(info.Rounding.min, info.Rounding.Value, info.Rounding.max);
                         break;
                 }
                 // The tab takes the whole range at once, so the start is moved to the end before
