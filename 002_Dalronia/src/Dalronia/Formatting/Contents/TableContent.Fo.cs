@@ -468,6 +468,27 @@ namespace Dalronia.Formatting.Contents.Fo
     }
 
     /// <summary>
+    /// SwitchPart under the Word table driver's name (SectionFormatter.7): a header row switches
+    /// to the head part before any row is added, the other rows to the body.
+    /// </summary>
+    public void SetMode(ContentLayout part)
+    {
+      SwitchPart(part);
+    }
+
+    /// <summary>The part rows are being added to.</summary>
+    public ContentLayout Mode
+    {
+      get { return currentPart; }
+    }
+
+    /// <summary>The rows of the head part, which the body's enumeration does not reach (read after Flush).</summary>
+    public int PendingRows
+    {
+      get { return headRows; }
+    }
+
+    /// <summary>
     /// Completes the table: records the last part's rows and cells.
     /// </summary>
     public void Flush()
