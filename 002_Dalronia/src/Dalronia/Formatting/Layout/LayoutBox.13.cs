@@ -680,6 +680,9 @@ namespace Dalronia.Formatting.Layout
             public double? ExplicitHeight;
             public bool IsFixed;
             public PositionInfo Start2;
+            // The extent under the name FormatElement sums it by (its twin ContentBlock reads LayoutPass.Extent there, as
+            // LayoutBox.6 appends Width where CellLayout.000 appends LayoutPass.Extent).
+            public double Height { get { return Width; } }
         }
 
         public class Column
@@ -791,6 +794,8 @@ namespace Dalronia.Formatting.Layout
             public ContentFlow Page { get { return FlowKind; } set { FlowKind = value; } }
             public ArrangeContext ContextState { get { return Context; } }
             public ContentSource Source { get { return Padding; } }
+            // The page as the owner of the links FormatElement places (k1: ContentBlock's twin passes TableContext.Page there).
+            public ContentFlow Layer { get { return FlowKind; } }
         }
 
         public class KeepOptions
