@@ -12,6 +12,7 @@ namespace Dalronia.Formatting.Contents.Fo
 {
 	using ContentKind = Dalronia.Formatting.Layout.ContentKind;
 	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
+	using TableContentPosition = Dalronia.Formatting.Contents.Positions.Fo.TableContentPosition;
 	using AttributeName = Dalronia.Xml.AttributeFactory;
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using Buffer = Dalronia.n35D0.TrackedAttribute;

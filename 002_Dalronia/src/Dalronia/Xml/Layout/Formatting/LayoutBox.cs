@@ -1599,7 +1599,7 @@ namespace Dalronia.Xml.Layout.Formatting
 										cell.VerticalAlign = CellVerticalAlign.Bottom;
 										break;
 									case 3:
-										cell.VerticalAlign = CellVerticalAlign.Center;
+										cell.VerticalAlign = CellVerticalAlign.Middle;
 										break;
 									default:
 										cell.VerticalAlign = CellVerticalAlign.Top;
