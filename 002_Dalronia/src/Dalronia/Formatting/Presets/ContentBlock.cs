@@ -11,6 +11,7 @@ namespace Dalronia.Formatting.Presets
 	using AxisLength = Dalronia.Interval;
 	using IResourceSet = Dalronia.Publisher.Rendering.LayerKey;
 	using IRectangleGeometry = Dalronia.IBoxGeometry;
+	using AlignmentFlags = Dalronia.Alignment2;
 	using static Dalronia.Drawing.Matrix2Geometry;
     public class ContentBlock : Dalronia.Formatting.Layout.CellLayout
     {
@@ -1279,7 +1280,7 @@ namespace Dalronia.Formatting.Presets
         protected internal override Dalronia.Text.TextSpan GetHyphenator()
         {
             // The hyphenator is built lazily and reused after that.
-            return HyphenCache ?? (HyphenCache = new Dalronia.Text.TextSpan(2, 2, Content2.Run.CharacterGroup));
+            return HyphenCache ?? (HyphenCache = new Dalronia.Text.TextSpan(2, 2, Content2.Run.Paint));
         }
 
         protected internal override void ResetColor()
