@@ -45,6 +45,7 @@ namespace Dalronia.Layout.Formatting
 	using Resource = Dalronia.IO.DataSource;
 	using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
 	using PageSet = Dalronia.Publisher.Layout.PageBuilder;
+	using ContentNode = Dalronia.Drawing.Layout.BookmarkItem;
 	using PublisherContext = Dalronia.Publisher.DocumentPublisher;
 	using TextNode = Dalronia.Charting.XmlText;
 	using Sides = Dalronia.SideHelper;

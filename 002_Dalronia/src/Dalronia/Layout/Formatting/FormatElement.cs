@@ -40,7 +40,9 @@ namespace Dalronia.Layout.Formatting
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     using NodeAttribute = Dalronia.Xml.IAttribute;
     using TextSpan = Dalronia.Text.TextSpan;
-    using GraphicsState = Dalronia.Publisher.Rendering.Graphics.GraphicsState;
+    using GraphicsState = Dalronia.Publisher.Graphics.GraphicsState;
+    using GoToAction = Dalronia.Drawing.Markup.Fragments.ImageResource;
+    using ContentNode = Dalronia.Drawing.Layout.BookmarkItem;
     using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
     using AttributeName = Dalronia.Xml.AttributeFactory;
     using Buffer = Dalronia.n35D0.TrackedAttribute;
@@ -319,7 +321,7 @@ namespace Dalronia.Layout.Formatting
                                     // has already been incremented, so Level - 1 is the counter
                                     // that was used.
                                     var destination = Options.Renderer.Factory.Styles[attr.ToString() + (Context.Level - 1).ToString(), Options];
-                                    Options.Renderer.Context.Outlines.Add(attr.ToString(), Options, new GoToAction(destination, Options));
+                                    Options.Renderer.Factory.Sections.Add(attr.ToString(), Options, new GoToAction(destination, Options));
                                 }
                             }
                         }
@@ -410,7 +412,7 @@ namespace Dalronia.Layout.Formatting
                                     if (Context.IndexStack.Count == 0)
                                     {
                                         // создаем корень
-                                        var root = Options.Renderer.Context.Outlines.Add(title, Options, action);
+                                        var root = Options.Renderer.Factory.Sections.Add(title, Options, action);
 
                                         Context.IndexStack.Push(level);
                                         Context.StyleStack.Push(root);
@@ -446,7 +448,7 @@ namespace Dalronia.Layout.Formatting
                                         else
                                         {
                                             // создаем корень
-                                            item = Options.Renderer.Context.Outlines.Add(title, Options, action);
+                                            item = Options.Renderer.Factory.Sections.Add(title, Options, action);
                                         }
 
                                         // The new heading always ends on top of the stack, so the
@@ -504,9 +506,9 @@ namespace Dalronia.Layout.Formatting
 
                                                     var rect = Offsets.BorderBox.ToRectangle(Origin, context);
 
-                                                    Publisher.Dest.PathElements.Add(new Link(rect,
+                                                    Publisher.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(rect,
                                                         GetParent(ElementKind.Frame).RenderContextOwner.Layer,
-                                                        Publisher.Dest.Context.ActionFactory.CreateUriAction(uri, null, true, Content2.Context),
+                                                        Publisher.Source.Host.Fonts.CreateFont(uri, null, true, Content2.Context),
                                                         null));
                                                 }
                                             }
@@ -522,9 +524,9 @@ namespace Dalronia.Layout.Formatting
 
                                                 var rect = Offsets.BorderBox.ToRectangle(Origin, context);
 
-                                                Publisher.Dest.PathElements.Add(new Link(rect,
+                                                Publisher.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(rect,
                                                         GetParent(ElementKind.Frame).RenderContextOwner.Layer,
-                                                        Publisher.Dest.Context.ActionFactory.CreateGoToAction(anchor, Options),
+                                                        Publisher.Source.Host.Fonts.CreateImage(anchor, Options),
                                                         null));
                                             }
 
@@ -546,9 +548,9 @@ namespace Dalronia.Layout.Formatting
 
                                                 var rect = Offsets.BorderBox.ToRectangle(Origin, context);
 
-                                                Publisher.Dest.PathElements.Add(new Link(rect,
+                                                Publisher.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(rect,
                                                         GetParent(ElementKind.Frame).RenderContextOwner.Layer,
-                                                        Publisher.Dest.Context.ActionFactory.CreateUriAction(link, null, true, Options),
+                                                        Publisher.Source.Host.Fonts.CreateFont(link, null, true, Options),
                                                         null));
                                             }
 
@@ -622,9 +624,9 @@ namespace Dalronia.Layout.Formatting
 
                 var rect = Offsets.BorderBox.ToRectangle(Origin, context);
 
-                Publisher.Dest.PathElements.Add(new Link(rect,
+                Publisher.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(rect,
                         GetParent(ElementKind.Frame).RenderContextOwner.Layer,
-                        Publisher.Dest.Context.ActionFactory.CreateUriAction(target, null, true, Options),
+                        Publisher.Source.Host.Fonts.CreateFont(target, null, true, Options),
                         null));
 
             }
@@ -727,7 +729,7 @@ namespace Dalronia.Layout.Formatting
                     cells[i, 0] = new CellBorders(corners[i, 0], borders[i, 0]);
                     cells[i, 1] = new CellBorders(corners[i, 1], borders[i, 1]);
                 }
-                CellBorders.Paint(cells, Edges, Publisher.Dest);
+                CellBorders.Paint(cells, Edges, Publisher.Source);
                 return;
             }
             // Children of such a border-painting group return here without finishing. The parent's
@@ -1653,7 +1655,7 @@ namespace Dalronia.Layout.Formatting
                 {
                     defaultColor = defaultColor.Resolve(MarkupNode.Style);
                 }
-                Publisher.Dest.SetFillColor(defaultColor ?? color);
+                Publisher.Source.SetFillColor(defaultColor ?? color);
             }
         }
 
@@ -1921,10 +1923,10 @@ namespace Dalronia.Layout.Formatting
             var states = new Stack<GraphicsState>();
             if (!Options.IsPreliminary && Parent.Style.Type != ElementKind.Ancestor)
             {
-                while (Publisher.Dest.State.StrokePattern != null)
+                while (Publisher.Source.State.EndArrowShape2 != null)
                 {
-                    states.Push(Publisher.Dest.State);
-                    Publisher.Dest.PopState();
+                    states.Push(Publisher.Source.State);
+                    Publisher.Source.PopState();
                 }
             }
             base.ArrangeImage();
@@ -2000,21 +2002,21 @@ namespace Dalronia.Layout.Formatting
             while (states.Count > 0)
             {
                 GraphicsState saved = states.Pop();
-                Publisher.Dest.Save();
-                if (saved.Matrix != null)
+                Publisher.Source.SaveState();
+                if (saved.StartArrow2 != null)
                 {
-                    Publisher.Dest.ConcatTransform(saved.Matrix);
+                    Publisher.Source.ConcatMatrix(saved.StartArrow2);
                 }
-                if (saved.FillPattern != null)
+                if (saved.StartArrowShape2 != null)
                 {
-                    foreach (ClipPath<double> clip in saved.FillPattern.Items)
+                    foreach (ClipPath<double> clip in saved.StartArrowShape2.Items)
                     {
-                        Publisher.Dest.IntersectClip(clip);
+                        Publisher.Source.IntersectClip(clip);
                     }
                 }
-                if (saved.FillContent != null)
+                if (saved.StartDecoration2 != null)
                 {
-                    Publisher.Dest.BeginOptionalContent(saved.FillContent);
+                    Publisher.Source.AddClip(saved.StartDecoration2);
                 }
             }
         }
