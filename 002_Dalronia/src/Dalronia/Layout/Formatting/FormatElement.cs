@@ -1075,7 +1075,7 @@ namespace Dalronia.Layout.Formatting
                             double matchQuality;
                             // When the line has no glyph, a font is looked up from the content's
                             // descriptor and the content length is used as the size.
-                            font = Publisher.Context.Resources.FontCache.FindFont(Content2.Layout.FontDescriptor, 46, out matchQuality);
+                            font = Publisher.Factory.Resources.Resolver.ChooseFont(Content2.Layout.FontDescriptor, 46, out matchQuality);
                             size = Content2.Length;
                         }
                         alignment = new ExtendedAlignment();
@@ -1933,11 +1933,11 @@ namespace Dalronia.Layout.Formatting
             var layout = this.GetData<LayoutState>(DataKeys.LayoutStateKey, null);
             // Text boxes are only placed when the outline has a positive width and height. That
             // also keeps the scale divisions below from dividing by zero.
-            if (layout.Outline.BBox.Width > 0d && layout.Outline.BBox.Height > 0d)
+            if (layout.Outline.DefaultValue.Width > 0d && layout.Outline.DefaultValue.Height > 0d)
             {
-                foreach (TextBox box in layout.Outline.TextBoxes)
+                foreach (Publisher.Layout.TextBox box in layout.Outline.textBoxes)
                 {
-                    var content = box.Node as ContentElement;
+                    var content = box.Options as ContentElement;
                     if (content != null)
                     {
                         EdgeValues reference = layout.Reference;
@@ -1947,9 +1947,9 @@ namespace Dalronia.Layout.Formatting
                         // The outline's coordinates are scaled to the reference box. Example: a
                         // reference 200 wide and an outline bbox 100 wide give scaleX = 2, so a
                         // box inset 10 from the outline's left edge ends up inset 20.
-                        double scaleX = reference.GetExtent(Edges.Left) / layout.Outline.BBox.Width;
-                        double scaleY = reference.GetExtent(Edges.Top) / layout.Outline.BBox.Height;
-                        var bounds = new EdgeValues(reference[Side.Left] - scaleX * box.BBox.Left + scaleX * layout.Outline.BBox.Left, reference[Side.Bottom] - scaleY * box.BBox.Bottom + scaleY * layout.Outline.BBox.Bottom, reference[Side.Right] + scaleX * box.BBox.Right - scaleX * layout.Outline.BBox.Right, reference[Side.Top] + scaleY * box.BBox.Top - scaleY * layout.Outline.BBox.Top);
+                        double scaleX = reference.GetExtent(Edges.Left) / layout.Outline.DefaultValue.Width;
+                        double scaleY = reference.GetExtent(Edges.Top) / layout.Outline.DefaultValue.Height;
+                        var bounds = new EdgeValues(reference[Side.Left] - scaleX * box.Font.Left + scaleX * layout.Outline.DefaultValue.Left, reference[Side.Bottom] - scaleY * box.Font.Bottom + scaleY * layout.Outline.DefaultValue.Bottom, reference[Side.Right] + scaleX * box.Font.Right - scaleX * layout.Outline.DefaultValue.Right, reference[Side.Top] + scaleY * box.Font.Top - scaleY * layout.Outline.DefaultValue.Top);
                         var state = new ContextState();
                         var position = (ContainerPosition)content.GetPosition(null, state);
                         LayoutBox child = position.CreateBox(this, state);
@@ -2045,17 +2045,17 @@ namespace Dalronia.Layout.Formatting
                     NodeAttribute relative = node.Attributes[520096256];
                     if (relative != null && relative.Type == 2)
                     {
-                        NodeAttribute width = Options.Options.Attributes.Width.Get(node);
+                        NodeAttribute width = Options.Options.DocumentReader.Width.GetEffectiveValue(node);
                         var percent = (LengthAttribute)node.Attributes[520096264];
                         if (percent != null)
                         {
                             // A percent width is a fraction of the inline parent's width, in
                             // thousandths. Example: 500 of a 400-wide parent gives 200.
-                            node.Attributes[(AttributeName)Options.Options.Attributes.ComputedWidth] = new NumberAttribute(GetParent(ElementKind.Inline).Offsets.content.GetExtent(Edges.End) * percent.GetLength(AttributeKind.None, null, null) / 1000d, AttributeKind.Scale);
+                            node.Attributes[(AttributeName)Options.Options.DocumentReader.WidthReal] = new NumberAttribute(GetParent(ElementKind.Inline).Offsets.content.GetExtent(Edges.End) * percent.GetLength(AttributeKind.None, null, null) / 1000d, AttributeKind.Scale);
                         }
                         else if (((LengthAttribute)width).GetLength(AttributeKind.None, null, null) == 0d)
                         {
-                            node.Attributes[(AttributeName)Options.Options.Attributes.ComputedWidth] = new NumberAttribute(GetParent(ElementKind.Inline).Offsets.content.GetExtent(Edges.End), AttributeKind.Scale);
+                            node.Attributes[(AttributeName)Options.Options.DocumentReader.WidthReal] = new NumberAttribute(GetParent(ElementKind.Inline).Offsets.content.GetExtent(Edges.End), AttributeKind.Scale);
                         }
                     }
                 }
@@ -2063,7 +2063,7 @@ namespace Dalronia.Layout.Formatting
                 {
                     // Documents already in the node map are reused. Otherwise the node is loaded,
                     // and only page 0 is used.
-                    state.Outline = Publisher.Context.Resources.LoadDocument(node, node.Content.BaseUri, Publisher.Log, (BoundingBox)null, Options).Pages[0];
+                    state.Outline = Publisher.Factory.Resources.GetOrAppend(node, node.Content.Owner, Publisher.Log, (BoundingBox)null, Options).Blocks[0];
                 }
                 else
                 {
@@ -2074,7 +2074,7 @@ namespace Dalronia.Layout.Formatting
             {
                 // Without any outline an empty document supplies page 0, so later code can always
                 // read Outline.
-                state.Outline = Publisher.Context.Resources.LoadDocument((Resource)null, Publisher.Log, (BoundingBox)null).Pages[0];
+                state.Outline = Publisher.Factory.Resources.GetOrAppend((DataSource)null, Publisher.Log, (BoundingBox)null).Blocks[0];
             }
             if (node != null && node.Name.LocalName.Code == 3724)
             {
