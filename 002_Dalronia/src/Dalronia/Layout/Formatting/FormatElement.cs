@@ -49,8 +49,8 @@ namespace Dalronia.Layout.Formatting
     using Include = Dalronia.n35D0.UntrackedAttribute;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
-    using AlignmentInfo = Dalronia.Formatting.Layout.AlignmentInfo;
-    using BoxConstraint = Dalronia.Formatting.Layout.BoxConstraint;
+    using AlignmentInfo = Dalronia.Formatting.Layout.LayoutBox.AlignmentInfo;
+    using BoxConstraint = Dalronia.Formatting.Layout.LayoutBox.BoxConstraint;
     using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
@@ -2067,7 +2067,7 @@ namespace Dalronia.Layout.Formatting
                 }
                 else
                 {
-                    state.Outline = Context.NodeMap[node].Pages[0];
+                    state.Outline = Context.NodeMap[node].Blocks[0];
                 }
             }
             if (state.Outline == null)
@@ -2125,25 +2125,25 @@ namespace Dalronia.Layout.Formatting
                 case 4482:
                 case 4737:
                     {
-                        if (names.LeftOffset.Get(MarkupNode) != null)
+                        if (names.MarginLeft.Get(MarkupNode) != null)
                         {
-                            offset[Side.Left] = GetOffsetLength((LengthAttribute)names.LeftOffset.Get(MarkupNode));
+                            offset[Side.Left] = GetOffsetLength((LengthAttribute)names.MarginLeft.Get(MarkupNode));
                         }
-                        if (names.RightOffset.Get(MarkupNode) != null)
+                        if (names.MarginRight.Get(MarkupNode) != null)
                         {
-                            offset[Side.Right] = GetOffsetLength((LengthAttribute)names.RightOffset.Get(MarkupNode));
+                            offset[Side.Right] = GetOffsetLength((LengthAttribute)names.MarginRight.Get(MarkupNode));
                         }
-                        if (names.TopOffset.Get(MarkupNode) != null)
+                        if (names.MarginTop.Get(MarkupNode) != null)
                         {
-                            offset[Side.Top] = GetOffsetLength((LengthAttribute)names.TopOffset.Get(MarkupNode));
+                            offset[Side.Top] = GetOffsetLength((LengthAttribute)names.MarginTop.Get(MarkupNode));
                         }
-                        if (names.BottomOffset.Get(MarkupNode) != null)
+                        if (names.MarginBottom.Get(MarkupNode) != null)
                         {
-                            offset[Side.Bottom] = GetOffsetLength((LengthAttribute)names.BottomOffset.Get(MarkupNode));
+                            offset[Side.Bottom] = GetOffsetLength((LengthAttribute)names.MarginBottom.Get(MarkupNode));
                         }
                         horizontal = GetParent(ElementKind.Page);
                         vertical = GetParent(ElementKind.Page);
-                        NodeAttribute horizontalRelative = names.HorizontalRelative.Get(MarkupNode);
+                        NodeAttribute horizontalRelative = names.MsoPositionHorizontalRelative.Get(MarkupNode);
                         if (horizontalRelative != null)
                         {
                             switch (horizontalRelative.Type)
@@ -2215,9 +2215,9 @@ namespace Dalronia.Layout.Formatting
                                 origin[Side.Left] = horizontal.Parent.Origin[Side.Left];
                             }
                         }
-                        if (names.HorizontalAlign.Get(MarkupNode) != null)
+                        if (names.MsoPositionHorizontal.Get(MarkupNode) != null)
                         {
-                            switch (names.HorizontalAlign.Get(MarkupNode).Type)
+                            switch (names.MsoPositionHorizontal.Get(MarkupNode).Type)
                             {
                                 case 5:
                                     offset[Side.Left] = 0d;
@@ -2232,15 +2232,15 @@ namespace Dalronia.Layout.Formatting
                                     break;
                             }
                         }
-                        if (names.HorizontalPercent.Get(MarkupNode) != null && ((LengthAttribute)names.HorizontalPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null) > 0d)
+                        if (names.MsoLeftPercent.Get(MarkupNode) != null && ((LengthAttribute)names.MsoLeftPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null) > 0d)
                         {
                             // Percent positions are in thousandths of the area extent and override
                             // every other offset.
-                            offset[Side.Left] = area.GetExtent(Side.Left) / 1000d * ((LengthAttribute)names.HorizontalPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null);
+                            offset[Side.Left] = area.GetExtent(Side.Left) / 1000d * ((LengthAttribute)names.MsoLeftPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null);
                         }
-                        if (names.VerticalRelative.Get(MarkupNode) != null)
+                        if (names.MsoPositionVerticalRelative.Get(MarkupNode) != null)
                         {
-                            switch (names.VerticalRelative.Get(MarkupNode).Type)
+                            switch (names.MsoPositionVerticalRelative.Get(MarkupNode).Type)
                             {
                                 case 8:
                                 case 10:
@@ -2273,7 +2273,7 @@ namespace Dalronia.Layout.Formatting
                                     vertical = GetParent(ElementKind.Page);
                                     area[Side.Top] = vertical.Offsets.ContentBox[Side.Top];
                                     area[Side.Bottom] = vertical.Offsets.ContentBox[Side.Bottom];
-                                    if (names.VerticalAlign.Get(MarkupNode) == null)
+                                    if (names.MsoPositionVertical.Get(MarkupNode) == null)
                                     {
                                         vertical = GetParent(ElementKind.Frame);
                                         // Top-docked frames re-base the vertical area onto the
@@ -2336,9 +2336,9 @@ namespace Dalronia.Layout.Formatting
                             area[Side.Bottom] = vertical.Offsets.MarginBox[Side.Bottom];
                             origin[Side.Top] = vertical.Origin[Side.Top];
                         }
-                        if (names.VerticalAlign.Get(MarkupNode) != null)
+                        if (names.MsoPositionVertical.Get(MarkupNode) != null)
                         {
-                            switch (names.VerticalAlign.Get(MarkupNode).Type)
+                            switch (names.MsoPositionVertical.Get(MarkupNode).Type)
                             {
                                 case 12:
                                     offset[Side.Top] = 0d;
@@ -2351,9 +2351,9 @@ namespace Dalronia.Layout.Formatting
                                     break;
                             }
                         }
-                        if (names.VerticalPercent.Get(MarkupNode) != null && ((LengthAttribute)names.VerticalPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null) > 0d)
+                        if (names.MsoTopPercent.Get(MarkupNode) != null && ((LengthAttribute)names.MsoTopPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null) > 0d)
                         {
-                            offset[Side.Top] = area.GetExtent(Side.Top) / 1000d * ((LengthAttribute)names.VerticalPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null);
+                            offset[Side.Top] = area.GetExtent(Side.Top) / 1000d * ((LengthAttribute)names.MsoTopPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null);
                         }
                         if (MarkupNode.Name.LocalName.Code == 3046)
                         {
@@ -3018,10 +3018,10 @@ namespace Dalronia.Layout.Formatting
                     case 4305:
                     case 4482:
                     case 4737:
-                        var leftDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.DistanceLeft];
-                        var rightDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.DistanceRight];
-                        var topDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.DistanceTop];
-                        var bottomDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.DistanceBottom];
+                        var leftDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.MsoWrapDistanceLeft];
+                        var rightDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.MsoWrapDistanceRight];
+                        var topDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.MsoWrapDistanceTop];
+                        var bottomDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.MsoWrapDistanceBottom];
                         left = leftDistance == null ? double.NaN : leftDistance.GetLength(AttributeKind.Scale, null, null);
                         right = rightDistance == null ? double.NaN : rightDistance.GetLength(AttributeKind.Scale, null, null);
                         bottom = bottomDistance == null ? double.NaN : bottomDistance.GetLength(AttributeKind.Scale, null, null);
@@ -3097,7 +3097,7 @@ namespace Dalronia.Layout.Formatting
                     case 4305:
                     case 4482:
                     case 4737:
-                        order = names.ZOrder.Get(MarkupNode);
+                        order = names.ZIndex.Get(MarkupNode);
                         if (order != null && order.Type == -3)
                         {
                             // The z-order is divided by int.MaxValue, which puts it roughly within
@@ -3483,9 +3483,9 @@ namespace Dalronia.Layout.Formatting
                         }
                         break;
                     case 5683:
-                        if (names.VerticalAnchor.Get(MarkupNode) != null)
+                        if (names.VTextAnchor.Get(MarkupNode) != null)
                         {
-                            switch (names.VerticalAnchor.Get(MarkupNode).Type)
+                            switch (names.VTextAnchor.Get(MarkupNode).Type)
                             {
                                 case 1:
                                     return 0;
