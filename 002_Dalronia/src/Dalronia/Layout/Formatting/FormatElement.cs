@@ -3281,7 +3281,7 @@ namespace Dalronia.Layout.Formatting
             {
                 for (int column = 0; column < table.Cells.Columns; column++)
                 {
-                    TableContent.Cell cell = table.GetCell(row, column, out span);
+                    TableContent.TableCell cell = table.GetCell(row, column, out span);
                     if (cell != null)
                     {
                         var cellStyle = ((ElementNode)cell.Element.SourceNode).Style;
@@ -3380,7 +3380,7 @@ namespace Dalronia.Layout.Formatting
                             // above, growing its row span and covering every column it spans.
                             if (!visible.GetValueOrDefault() && visible.HasValue && row != table.HeaderRows)
                             {
-                                TableContent.Cell above = table.GetCell(row - 1, column, out span);
+                                TableContent.TableCell above = table.GetCell(row - 1, column, out span);
                                 if (above != null)
                                 {
                                     above.RowSpan += 1;

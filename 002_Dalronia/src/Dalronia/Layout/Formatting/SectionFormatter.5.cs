@@ -403,8 +403,8 @@ namespace Dalronia.Layout.Formatting
         }
         private List<ElementNode> GetSectionNodes(ContentElement node)
         {
-            TableContent.Cell cell;
-            cell = (TableContent.Cell)node.Data;
+            TableContent.TableCell cell;
+            cell = (TableContent.TableCell)node.Data;
 
             TableContent table;
             table = (TableContent)node.Parent3.Children3;

@@ -351,7 +351,7 @@ namespace Dalronia.Layout.Formatting
             {
                 for (int i = 0; i < updater.PendingRows; i++)
                 {
-                    TableContent.Cell mark = updater.GetCell(i, j, Alignment2.Merged);
+                    TableContent.TableCell mark = updater.GetCell(i, j, Alignment2.Merged);
                     if (mark != null && mark.Content != null)
                         ApplyNodeStyle(mark.Content);
                 }
@@ -361,7 +361,7 @@ namespace Dalronia.Layout.Formatting
         private void ApplyCellBorders(ContentElement content)
         {
             TableContent updater = content.Children3 as TableContent;
-            List<TableContent.Cell> handledMarks = new List<TableContent.Cell>();
+            List<TableContent.TableCell> handledMarks = new List<TableContent.TableCell>();
             if (updater == null)
                 return;
             // Rows already closed and rows still pending are both counted, so that the last-row
@@ -384,7 +384,7 @@ namespace Dalronia.Layout.Formatting
             {
                 for (int j = 0; j < columns; j++)
                 {
-                    TableContent.Cell map = updater.FindCell(i, j, out offset);
+                    TableContent.TableCell map = updater.FindCell(i, j, out offset);
 
                     if (map != null)
                     {
@@ -686,7 +686,7 @@ namespace Dalronia.Layout.Formatting
                 int currRow = updater.CurrentRow;
                 int currColumn = updater.CurrentColumn;
 
-                TableContent.Cell info = updater[currRow, currColumn - 1];
+                TableContent.TableCell info = updater[currRow, currColumn - 1];
                 int count = Math.Min(handler.ColumnSpan, updater.Columns - currColumn);
                 info.Span += count;
                 for (int i = 0; i < count; i++)
