@@ -82,7 +82,7 @@ namespace Dalronia.Layout.Formatting
             this.Document2 = document;
             RuleConfig = (WordInputSettings)renderer.Factory.Settings[PageSetting.Columns];
             PageConfig = (WordMetadataOptions)renderer.Factory.Settings[PageSetting.Font];
-            Context3 = document.Package.Converter;
+            Context3 = document.Package.Names;
 
             // Fills FontAttributes and NamedAnchors from the package font table; the other
             // constructors never call it, so those maps stay empty there.
