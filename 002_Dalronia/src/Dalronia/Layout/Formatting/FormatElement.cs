@@ -2125,25 +2125,25 @@ namespace Dalronia.Layout.Formatting
                 case 4482:
                 case 4737:
                     {
-                        if (names.MarginLeft.Get(MarkupNode) != null)
+                        if (names.MarginLeft.GetEffectiveValue(MarkupNode) != null)
                         {
-                            offset[Side.Left] = GetOffsetLength((LengthAttribute)names.MarginLeft.Get(MarkupNode));
+                            offset[Side.Left] = GetOffsetLength((LengthAttribute)names.MarginLeft.GetEffectiveValue(MarkupNode));
                         }
-                        if (names.MarginRight.Get(MarkupNode) != null)
+                        if (names.MarginRight.GetEffectiveValue(MarkupNode) != null)
                         {
-                            offset[Side.Right] = GetOffsetLength((LengthAttribute)names.MarginRight.Get(MarkupNode));
+                            offset[Side.Right] = GetOffsetLength((LengthAttribute)names.MarginRight.GetEffectiveValue(MarkupNode));
                         }
-                        if (names.MarginTop.Get(MarkupNode) != null)
+                        if (names.MarginTop.GetEffectiveValue(MarkupNode) != null)
                         {
-                            offset[Side.Top] = GetOffsetLength((LengthAttribute)names.MarginTop.Get(MarkupNode));
+                            offset[Side.Top] = GetOffsetLength((LengthAttribute)names.MarginTop.GetEffectiveValue(MarkupNode));
                         }
-                        if (names.MarginBottom.Get(MarkupNode) != null)
+                        if (names.MarginBottom.GetEffectiveValue(MarkupNode) != null)
                         {
-                            offset[Side.Bottom] = GetOffsetLength((LengthAttribute)names.MarginBottom.Get(MarkupNode));
+                            offset[Side.Bottom] = GetOffsetLength((LengthAttribute)names.MarginBottom.GetEffectiveValue(MarkupNode));
                         }
                         horizontal = GetParent(ElementKind.Page);
                         vertical = GetParent(ElementKind.Page);
-                        NodeAttribute horizontalRelative = names.MsoPositionHorizontalRelative.Get(MarkupNode);
+                        NodeAttribute horizontalRelative = names.MsoPositionHorizontalRelative.GetEffectiveValue(MarkupNode);
                         if (horizontalRelative != null)
                         {
                             switch (horizontalRelative.Type)
@@ -2215,9 +2215,9 @@ namespace Dalronia.Layout.Formatting
                                 origin[Side.Left] = horizontal.Parent.Origin[Side.Left];
                             }
                         }
-                        if (names.MsoPositionHorizontal.Get(MarkupNode) != null)
+                        if (names.MsoPositionHorizontal.GetEffectiveValue(MarkupNode) != null)
                         {
-                            switch (names.MsoPositionHorizontal.Get(MarkupNode).Type)
+                            switch (names.MsoPositionHorizontal.GetEffectiveValue(MarkupNode).Type)
                             {
                                 case 5:
                                     offset[Side.Left] = 0d;
@@ -2232,15 +2232,15 @@ namespace Dalronia.Layout.Formatting
                                     break;
                             }
                         }
-                        if (names.MsoLeftPercent.Get(MarkupNode) != null && ((LengthAttribute)names.MsoLeftPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null) > 0d)
+                        if (names.MsoLeftPercent.GetEffectiveValue(MarkupNode) != null && ((LengthAttribute)names.MsoLeftPercent.GetEffectiveValue(MarkupNode)).GetLength(AttributeKind.None, null, null) > 0d)
                         {
                             // Percent positions are in thousandths of the area extent and override
                             // every other offset.
-                            offset[Side.Left] = area.GetExtent(Side.Left) / 1000d * ((LengthAttribute)names.MsoLeftPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null);
+                            offset[Side.Left] = area.GetExtent(Side.Left) / 1000d * ((LengthAttribute)names.MsoLeftPercent.GetEffectiveValue(MarkupNode)).GetLength(AttributeKind.None, null, null);
                         }
-                        if (names.MsoPositionVerticalRelative.Get(MarkupNode) != null)
+                        if (names.MsoPositionVerticalRelative.GetEffectiveValue(MarkupNode) != null)
                         {
-                            switch (names.MsoPositionVerticalRelative.Get(MarkupNode).Type)
+                            switch (names.MsoPositionVerticalRelative.GetEffectiveValue(MarkupNode).Type)
                             {
                                 case 8:
                                 case 10:
@@ -2273,7 +2273,7 @@ namespace Dalronia.Layout.Formatting
                                     vertical = GetParent(ElementKind.Page);
                                     area[Side.Top] = vertical.Offsets.ContentBox[Side.Top];
                                     area[Side.Bottom] = vertical.Offsets.ContentBox[Side.Bottom];
-                                    if (names.MsoPositionVertical.Get(MarkupNode) == null)
+                                    if (names.MsoPositionVertical.GetEffectiveValue(MarkupNode) == null)
                                     {
                                         vertical = GetParent(ElementKind.Frame);
                                         // Top-docked frames re-base the vertical area onto the
@@ -2336,9 +2336,9 @@ namespace Dalronia.Layout.Formatting
                             area[Side.Bottom] = vertical.Offsets.MarginBox[Side.Bottom];
                             origin[Side.Top] = vertical.Origin[Side.Top];
                         }
-                        if (names.MsoPositionVertical.Get(MarkupNode) != null)
+                        if (names.MsoPositionVertical.GetEffectiveValue(MarkupNode) != null)
                         {
-                            switch (names.MsoPositionVertical.Get(MarkupNode).Type)
+                            switch (names.MsoPositionVertical.GetEffectiveValue(MarkupNode).Type)
                             {
                                 case 12:
                                     offset[Side.Top] = 0d;
@@ -2351,9 +2351,9 @@ namespace Dalronia.Layout.Formatting
                                     break;
                             }
                         }
-                        if (names.MsoTopPercent.Get(MarkupNode) != null && ((LengthAttribute)names.MsoTopPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null) > 0d)
+                        if (names.MsoTopPercent.GetEffectiveValue(MarkupNode) != null && ((LengthAttribute)names.MsoTopPercent.GetEffectiveValue(MarkupNode)).GetLength(AttributeKind.None, null, null) > 0d)
                         {
-                            offset[Side.Top] = area.GetExtent(Side.Top) / 1000d * ((LengthAttribute)names.MsoTopPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null);
+                            offset[Side.Top] = area.GetExtent(Side.Top) / 1000d * ((LengthAttribute)names.MsoTopPercent.GetEffectiveValue(MarkupNode)).GetLength(AttributeKind.None, null, null);
                         }
                         if (MarkupNode.Name.LocalName.Code == 3046)
                         {
@@ -3097,7 +3097,7 @@ namespace Dalronia.Layout.Formatting
                     case 4305:
                     case 4482:
                     case 4737:
-                        order = names.ZIndex.Get(MarkupNode);
+                        order = names.ZIndex.GetEffectiveValue(MarkupNode);
                         if (order != null && order.Type == -3)
                         {
                             // The z-order is divided by int.MaxValue, which puts it roughly within
@@ -3483,9 +3483,9 @@ namespace Dalronia.Layout.Formatting
                         }
                         break;
                     case 5683:
-                        if (names.VTextAnchor.Get(MarkupNode) != null)
+                        if (names.VTextAnchor.GetEffectiveValue(MarkupNode) != null)
                         {
-                            switch (names.VTextAnchor.Get(MarkupNode).Type)
+                            switch (names.VTextAnchor.GetEffectiveValue(MarkupNode).Type)
                             {
                                 case 1:
                                     return 0;
