@@ -1031,12 +1031,12 @@ namespace Dalronia.Layout.Formatting
                                 // by the em. Superscripts move up (negative) and subscripts move
                                 // down.
                                 scale = font.ScriptMetrics.SuperscriptSize * 1d / font.UnitsPerEm;
-                                alignment.Offset = -size * font.ScriptMetrics.SuperscriptOffset * scale / font.UnitsPerEm;
+                                alignment.Offset = -size * font.ScriptMetrics.SuperscriptYOffset * scale / font.UnitsPerEm;
                             }
                             else
                             {
                                 scale = font.ScriptMetrics.SubscriptSize * 1d / font.UnitsPerEm;
-                                alignment.Offset = size * font.ScriptMetrics.SubscriptOffset * scale / font.UnitsPerEm;
+                                alignment.Offset = size * font.ScriptMetrics.SubscriptYOffset * scale / font.UnitsPerEm;
                             }
                         }
                         if (MarkupNode.Name.LocalName.Code != 1829 && MarkupNode.Name.LocalName.Code != 1830)
