@@ -1065,7 +1065,7 @@ namespace Dalronia.Layout.Formatting
                         {
                             if (runs.Run.Glyph != null)
                             {
-                                font = runs.Run.Glyph.Face;
+                                font = runs.Run.Glyph.Font;
                                 size = runs.FontSize;
                                 break;
                             }
