@@ -234,7 +234,7 @@ namespace Dalronia.Layout.Formatting
                     // bottoms.
                     foreach (LayoutBox child in Children)
                     {
-                        height += child.ExtraColumnData.Height;
+                        height += child.ExtraColumnData.Width;
                     }
 
                     List<LayoutBox> floats = RenderContextOwner.Floats;
