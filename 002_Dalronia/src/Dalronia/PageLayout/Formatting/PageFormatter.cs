@@ -460,7 +460,7 @@ namespace Dalronia.PageLayout.Formatting
 
 					if (style.ContainsKey<double>(Keys.Spacing))
 					{
-						textBuilder.n1F71 = style.Get<double>(Keys.Spacing) * style.Get<double>(CustomKeys.Scale);
+						textBuilder.FontSize = style.Get<double>(Keys.Spacing) * style.Get<double>(CustomKeys.Scale);
 					}
 
 					var container = FindAncestor(source, 536876592) as XmlElement;
@@ -477,22 +477,22 @@ namespace Dalronia.PageLayout.Formatting
 					}
 					if (outlineAttribute != null && outlineAttribute.ToString() == "none")
 					{
-						textBuilder.n4E6C = false;
+						textBuilder.HasOutline = false;
 					}
 
 					if (style.Get<bool>(Keys.Pinned))
 					{
-						textBuilder.n4E68 = TextDecoration.n42E4;
+						textBuilder.Decoration = TextDecoration.Underline;
 					}
 
 					if (style.Get<bool>(Keys.Enabled))
 					{
-						textBuilder.FontDescriptor.n45FD = FontSmoothing.n4600;
+						textBuilder.FontDescriptor.Smoothing = FontSmoothing.Antialiased;
 					}
 
 					if (style.Get<bool>(Keys.Bold))
 					{
-						textBuilder.FontDescriptor.n20D0 = 700;
+						textBuilder.FontDescriptor.Weight = 700;
 					}
 
 					if (style.Get<bool>(Keys.Italic))
@@ -517,7 +517,7 @@ namespace Dalronia.PageLayout.Formatting
 				}
 
 			}
-			return inherited ?? textBuilder.n4E74;
+			return inherited ?? textBuilder.BaseStyle;
 		}
 
 		protected internal override string GetSourceText(ContentElement element)
