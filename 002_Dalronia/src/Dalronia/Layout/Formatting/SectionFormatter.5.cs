@@ -318,14 +318,14 @@ namespace Dalronia.Layout.Formatting
                                     // branch also sets the exact value.
                                     switch (style.Get<PositionMode>(Keys.Orientation))
                                     {
-                                        case PositionMode.n7005:
+                                        case PositionMode.AtLeast:
                                             margins[Side.Top].min = double.IsNaN(ratio) ? 0 : ratio;
                                             if (((ElementNode)node.SourceNode).Style.Get<CollapseMode>(Keys.ListStyle) == CollapseMode.n509D && !double.IsNaN(ratio))
                                             {
                                                 margins[Side.Top].Value = ratio;
                                             }
                                             break;
-                                        case PositionMode.n5243:
+                                        case PositionMode.Exact:
                                             if (!double.IsNaN(ratio))
                                             {
                                                 margins[Side.Top].Value = ratio;
@@ -446,10 +446,10 @@ namespace Dalronia.Layout.Formatting
             {
                 switch (style.Get<PositionMode>(Keys.Orientation))
                 {
-                    case PositionMode.n7005:
+                    case PositionMode.AtLeast:
                         span.min = ratio;
                         break;
-                    case PositionMode.n5243:
+                    case PositionMode.Exact:
                         span.Value = ratio;
                         break;
                 }
