@@ -151,7 +151,7 @@ namespace Dalronia.Layout.Formatting
                             }
                         }
 
-                        textBuilder.FontDescriptor.Scale = style.Get<double>(Keys.ZoomPercent);
+                        textBuilder.FontDescriptor.Size = style.Get<double>(Keys.ZoomPercent);
                         bool? type = style.Get<Nullable<bool>>(Keys.Flag);
                         if (type.HasValue)
                             textBuilder.FontDescriptor.Type = type.Value ? FontFamilyKind.Primary : FontFamilyKind.Secondary;
