@@ -616,7 +616,7 @@ namespace Dalronia.Layout.Formatting
                     return "#tab";
 
                 case 5283:
-                    return new string((char) ((int) ((LengthAttribute) element.SourceNode.Attributes[486540073]).GetLength(AttributeKind.None, null, null)), 1);
+                    return new string((char) ((int) ((Dalronia.Xml.Attributes.LengthAttribute) element.SourceNode.Attributes[486540073]).GetLength(AttributeKind.None, null, null)), 1);
             }
             throw new Exception("unknown text elemnt");
         }
