@@ -892,7 +892,7 @@ namespace Dalronia.Formatting.Presets {
 
                         // The text block scale is Keys.Percent divided by 100, so 150 gives 1.5.
                         textBlock.SetData<double>(
-                            DataKey.Scale,
+                            DataKey.HorizontalScale,
                             ((ElementNode)element.SourceNode).CurrentStyle.Get<double>(Keys.Percent) / 100d);
 
                         return textBlock;
