@@ -555,7 +555,7 @@ namespace Dalronia.Layout.Formatting
 
             // Only elements that are not first among their parent's children and are not locked
             // mark their before-space with this flag.
-            bool notFirst = element.Parent3.Children3.IndexOf(element) != 0 && !style.Get<bool>(Dalronia.Numbering.Keys.IsLocked);
+            bool notFirst = ((List<ContentElement>)element.Parent3.Children3).IndexOf(element) != 0 && !style.Get<bool>(Dalronia.Numbering.Keys.IsLocked);
 
             Dalronia.Formatting.Margin startMargin, endMargin;
             bool isRelative = true;

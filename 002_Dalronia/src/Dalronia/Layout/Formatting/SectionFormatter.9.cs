@@ -513,7 +513,7 @@ namespace Dalronia.Layout.Formatting {
 
 				// Without an Inside border, the first child keeps a null first edge and the last
 				// child a null second edge. Every other position is forced to Border.Empty.
-				int tableChildIndex = context.Parent3.Children3.IndexOf(context);
+				int tableChildIndex = ((List<ContentElement>)context.Parent3.Children3).IndexOf(context);
 				return SideMap<Border>.
 						FromStartEnd(box.Edges, tableChildIndex == 0 ? null : Border.Empty,
 									   tableChildIndex == context.Parent3.Children3.Count - 1 ?
