@@ -40,15 +40,17 @@ namespace Dalronia.Layout.Formatting
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     using NodeAttribute = Dalronia.Xml.IAttribute;
     using TextSpan = Dalronia.Text.TextSpan;
-    using GraphicsState = Dalronia.Publisher.Rendering.Graphics.GraphicsState;
+    using GraphicsState = Dalronia.Publisher.Graphics.GraphicsState;
+    using GoToAction = Dalronia.Drawing.Markup.Fragments.ImageResource;
+    using ContentNode = Dalronia.Drawing.Layout.BookmarkItem;
     using IntegerAttribute = Dalronia.Xml.Attributes.IntegerAttribute;
     using AttributeName = Dalronia.Xml.AttributeFactory;
     using Buffer = Dalronia.n35D0.TrackedAttribute;
     using Include = Dalronia.n35D0.UntrackedAttribute;
     using ElementNode = Dalronia.Numbering.StyledElement;
     using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
-    using AlignmentInfo = Dalronia.Formatting.Layout.AlignmentInfo;
-    using BoxConstraint = Dalronia.Formatting.Layout.BoxConstraint;
+    using AlignmentInfo = Dalronia.Formatting.Layout.LayoutBox.AlignmentInfo;
+    using BoxConstraint = Dalronia.Formatting.Layout.LayoutBox.BoxConstraint;
     using LayoutBox = Dalronia.Formatting.Layout.LayoutBox;
     using LayoutContext = Dalronia.Formatting.Layout.Direction;
     using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
@@ -232,7 +234,7 @@ namespace Dalronia.Layout.Formatting
                     // bottoms.
                     foreach (LayoutBox child in Children)
                     {
-                        height += child.ExtraColumnData.Height;
+                        height += child.ExtraColumnData.Width;
                     }
 
                     List<LayoutBox> floats = RenderContextOwner.Floats;
@@ -319,7 +321,7 @@ namespace Dalronia.Layout.Formatting
                                     // has already been incremented, so Level - 1 is the counter
                                     // that was used.
                                     var destination = Options.Renderer.Factory.Styles[attr.ToString() + (Context.Level - 1).ToString(), Options];
-                                    Options.Renderer.Context.Outlines.Add(attr.ToString(), Options, new GoToAction(destination, Options));
+                                    Options.Renderer.Factory.Sections.Add(attr.ToString(), Options, new GoToAction(destination, Options));
                                 }
                             }
                         }
@@ -410,7 +412,7 @@ namespace Dalronia.Layout.Formatting
                                     if (Context.IndexStack.Count == 0)
                                     {
                                         // создаем корень
-                                        var root = Options.Renderer.Context.Outlines.Add(title, Options, action);
+                                        var root = Options.Renderer.Factory.Sections.Add(title, Options, action);
 
                                         Context.IndexStack.Push(level);
                                         Context.StyleStack.Push(root);
@@ -446,7 +448,7 @@ namespace Dalronia.Layout.Formatting
                                         else
                                         {
                                             // создаем корень
-                                            item = Options.Renderer.Context.Outlines.Add(title, Options, action);
+                                            item = Options.Renderer.Factory.Sections.Add(title, Options, action);
                                         }
 
                                         // The new heading always ends on top of the stack, so the
@@ -504,9 +506,9 @@ namespace Dalronia.Layout.Formatting
 
                                                     var rect = Offsets.BorderBox.ToRectangle(Origin, context);
 
-                                                    Publisher.Dest.PathElements.Add(new Link(rect,
+                                                    Publisher.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(rect,
                                                         GetParent(ElementKind.Frame).RenderContextOwner.Layer,
-                                                        Publisher.Dest.Context.ActionFactory.CreateUriAction(uri, null, true, Content2.Context),
+                                                        Publisher.Source.Host.Fonts.CreateFont(uri, null, true, Content2.Context),
                                                         null));
                                                 }
                                             }
@@ -522,9 +524,9 @@ namespace Dalronia.Layout.Formatting
 
                                                 var rect = Offsets.BorderBox.ToRectangle(Origin, context);
 
-                                                Publisher.Dest.PathElements.Add(new Link(rect,
+                                                Publisher.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(rect,
                                                         GetParent(ElementKind.Frame).RenderContextOwner.Layer,
-                                                        Publisher.Dest.Context.ActionFactory.CreateGoToAction(anchor, Options),
+                                                        Publisher.Source.Host.Fonts.CreateImage(anchor, Options),
                                                         null));
                                             }
 
@@ -546,9 +548,9 @@ namespace Dalronia.Layout.Formatting
 
                                                 var rect = Offsets.BorderBox.ToRectangle(Origin, context);
 
-                                                Publisher.Dest.PathElements.Add(new Link(rect,
+                                                Publisher.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(rect,
                                                         GetParent(ElementKind.Frame).RenderContextOwner.Layer,
-                                                        Publisher.Dest.Context.ActionFactory.CreateUriAction(link, null, true, Options),
+                                                        Publisher.Source.Host.Fonts.CreateFont(link, null, true, Options),
                                                         null));
                                             }
 
@@ -622,9 +624,9 @@ namespace Dalronia.Layout.Formatting
 
                 var rect = Offsets.BorderBox.ToRectangle(Origin, context);
 
-                Publisher.Dest.PathElements.Add(new Link(rect,
+                Publisher.Source.PendingOps.Add(new Dalronia.Drawing.Layout.PlacedElement(rect,
                         GetParent(ElementKind.Frame).RenderContextOwner.Layer,
-                        Publisher.Dest.Context.ActionFactory.CreateUriAction(target, null, true, Options),
+                        Publisher.Source.Host.Fonts.CreateFont(target, null, true, Options),
                         null));
 
             }
@@ -727,7 +729,7 @@ namespace Dalronia.Layout.Formatting
                     cells[i, 0] = new CellBorders(corners[i, 0], borders[i, 0]);
                     cells[i, 1] = new CellBorders(corners[i, 1], borders[i, 1]);
                 }
-                CellBorders.Paint(cells, Edges, Publisher.Dest);
+                CellBorders.Paint(cells, Edges, Publisher.Source);
                 return;
             }
             // Children of such a border-painting group return here without finishing. The parent's
@@ -1029,12 +1031,12 @@ namespace Dalronia.Layout.Formatting
                                 // by the em. Superscripts move up (negative) and subscripts move
                                 // down.
                                 scale = font.ScriptMetrics.SuperscriptSize * 1d / font.UnitsPerEm;
-                                alignment.Offset = -size * font.ScriptMetrics.SuperscriptOffset * scale / font.UnitsPerEm;
+                                alignment.Offset = -size * font.ScriptMetrics.SuperscriptYOffset * scale / font.UnitsPerEm;
                             }
                             else
                             {
                                 scale = font.ScriptMetrics.SubscriptSize * 1d / font.UnitsPerEm;
-                                alignment.Offset = size * font.ScriptMetrics.SubscriptOffset * scale / font.UnitsPerEm;
+                                alignment.Offset = size * font.ScriptMetrics.SubscriptYOffset * scale / font.UnitsPerEm;
                             }
                         }
                         if (MarkupNode.Name.LocalName.Code != 1829 && MarkupNode.Name.LocalName.Code != 1830)
@@ -1063,7 +1065,7 @@ namespace Dalronia.Layout.Formatting
                         {
                             if (runs.Run.Glyph != null)
                             {
-                                font = runs.Run.Glyph.Face;
+                                font = runs.Run.Glyph.Font;
                                 size = runs.FontSize;
                                 break;
                             }
@@ -1073,7 +1075,7 @@ namespace Dalronia.Layout.Formatting
                             double matchQuality;
                             // When the line has no glyph, a font is looked up from the content's
                             // descriptor and the content length is used as the size.
-                            font = Publisher.Context.Resources.FontCache.FindFont(Content2.Layout.FontDescriptor, 46, out matchQuality);
+                            font = Publisher.Factory.Resources.Resolver.ChooseFont(Content2.Layout.FontDescriptor, 46, out matchQuality);
                             size = Content2.Length;
                         }
                         alignment = new ExtendedAlignment();
@@ -1653,7 +1655,7 @@ namespace Dalronia.Layout.Formatting
                 {
                     defaultColor = defaultColor.Resolve(MarkupNode.Style);
                 }
-                Publisher.Dest.SetFillColor(defaultColor ?? color);
+                Publisher.Source.SetFillColor(defaultColor ?? color);
             }
         }
 
@@ -1921,21 +1923,21 @@ namespace Dalronia.Layout.Formatting
             var states = new Stack<GraphicsState>();
             if (!Options.IsPreliminary && Parent.Style.Type != ElementKind.Ancestor)
             {
-                while (Publisher.Dest.State.StrokePattern != null)
+                while (Publisher.Source.State.EndArrowShape2 != null)
                 {
-                    states.Push(Publisher.Dest.State);
-                    Publisher.Dest.PopState();
+                    states.Push(Publisher.Source.State);
+                    Publisher.Source.PopState();
                 }
             }
             base.ArrangeImage();
             var layout = this.GetData<LayoutState>(DataKeys.LayoutStateKey, null);
             // Text boxes are only placed when the outline has a positive width and height. That
             // also keeps the scale divisions below from dividing by zero.
-            if (layout.Outline.BBox.Width > 0d && layout.Outline.BBox.Height > 0d)
+            if (layout.Outline.DefaultValue.Width > 0d && layout.Outline.DefaultValue.Height > 0d)
             {
-                foreach (TextBox box in layout.Outline.TextBoxes)
+                foreach (Publisher.Layout.TextBox box in layout.Outline.textBoxes)
                 {
-                    var content = box.Node as ContentElement;
+                    var content = box.Options as ContentElement;
                     if (content != null)
                     {
                         EdgeValues reference = layout.Reference;
@@ -1945,9 +1947,9 @@ namespace Dalronia.Layout.Formatting
                         // The outline's coordinates are scaled to the reference box. Example: a
                         // reference 200 wide and an outline bbox 100 wide give scaleX = 2, so a
                         // box inset 10 from the outline's left edge ends up inset 20.
-                        double scaleX = reference.GetExtent(Edges.Left) / layout.Outline.BBox.Width;
-                        double scaleY = reference.GetExtent(Edges.Top) / layout.Outline.BBox.Height;
-                        var bounds = new EdgeValues(reference[Side.Left] - scaleX * box.BBox.Left + scaleX * layout.Outline.BBox.Left, reference[Side.Bottom] - scaleY * box.BBox.Bottom + scaleY * layout.Outline.BBox.Bottom, reference[Side.Right] + scaleX * box.BBox.Right - scaleX * layout.Outline.BBox.Right, reference[Side.Top] + scaleY * box.BBox.Top - scaleY * layout.Outline.BBox.Top);
+                        double scaleX = reference.GetExtent(Edges.Left) / layout.Outline.DefaultValue.Width;
+                        double scaleY = reference.GetExtent(Edges.Top) / layout.Outline.DefaultValue.Height;
+                        var bounds = new EdgeValues(reference[Side.Left] - scaleX * box.Font.Left + scaleX * layout.Outline.DefaultValue.Left, reference[Side.Bottom] - scaleY * box.Font.Bottom + scaleY * layout.Outline.DefaultValue.Bottom, reference[Side.Right] + scaleX * box.Font.Right - scaleX * layout.Outline.DefaultValue.Right, reference[Side.Top] + scaleY * box.Font.Top - scaleY * layout.Outline.DefaultValue.Top);
                         var state = new ContextState();
                         var position = (ContainerPosition)content.GetPosition(null, state);
                         LayoutBox child = position.CreateBox(this, state);
@@ -2000,21 +2002,21 @@ namespace Dalronia.Layout.Formatting
             while (states.Count > 0)
             {
                 GraphicsState saved = states.Pop();
-                Publisher.Dest.Save();
-                if (saved.Matrix != null)
+                Publisher.Source.SaveState();
+                if (saved.StartArrow2 != null)
                 {
-                    Publisher.Dest.ConcatTransform(saved.Matrix);
+                    Publisher.Source.ConcatMatrix(saved.StartArrow2);
                 }
-                if (saved.FillPattern != null)
+                if (saved.StartArrowShape2 != null)
                 {
-                    foreach (ClipPath<double> clip in saved.FillPattern.Items)
+                    foreach (ClipPath<double> clip in saved.StartArrowShape2.Items)
                     {
-                        Publisher.Dest.IntersectClip(clip);
+                        Publisher.Source.IntersectClip(clip);
                     }
                 }
-                if (saved.FillContent != null)
+                if (saved.StartDecoration2 != null)
                 {
-                    Publisher.Dest.BeginOptionalContent(saved.FillContent);
+                    Publisher.Source.AddClip(saved.StartDecoration2);
                 }
             }
         }
@@ -2043,17 +2045,17 @@ namespace Dalronia.Layout.Formatting
                     NodeAttribute relative = node.Attributes[520096256];
                     if (relative != null && relative.Type == 2)
                     {
-                        NodeAttribute width = Options.Options.Attributes.Width.Get(node);
+                        NodeAttribute width = Options.Options.DocumentReader.Width.GetEffectiveValue(node);
                         var percent = (LengthAttribute)node.Attributes[520096264];
                         if (percent != null)
                         {
                             // A percent width is a fraction of the inline parent's width, in
                             // thousandths. Example: 500 of a 400-wide parent gives 200.
-                            node.Attributes[(AttributeName)Options.Options.Attributes.ComputedWidth] = new NumberAttribute(GetParent(ElementKind.Inline).Offsets.content.GetExtent(Edges.End) * percent.GetLength(AttributeKind.None, null, null) / 1000d, AttributeKind.Scale);
+                            node.Attributes[(AttributeName)Options.Options.DocumentReader.WidthReal] = new NumberAttribute(GetParent(ElementKind.Inline).Offsets.content.GetExtent(Edges.End) * percent.GetLength(AttributeKind.None, null, null) / 1000d, AttributeKind.Scale);
                         }
                         else if (((LengthAttribute)width).GetLength(AttributeKind.None, null, null) == 0d)
                         {
-                            node.Attributes[(AttributeName)Options.Options.Attributes.ComputedWidth] = new NumberAttribute(GetParent(ElementKind.Inline).Offsets.content.GetExtent(Edges.End), AttributeKind.Scale);
+                            node.Attributes[(AttributeName)Options.Options.DocumentReader.WidthReal] = new NumberAttribute(GetParent(ElementKind.Inline).Offsets.content.GetExtent(Edges.End), AttributeKind.Scale);
                         }
                     }
                 }
@@ -2061,18 +2063,18 @@ namespace Dalronia.Layout.Formatting
                 {
                     // Documents already in the node map are reused. Otherwise the node is loaded,
                     // and only page 0 is used.
-                    state.Outline = Publisher.Context.Resources.LoadDocument(node, node.Content.BaseUri, Publisher.Log, (BoundingBox)null, Options).Pages[0];
+                    state.Outline = Publisher.Factory.Resources.GetOrAppend(node, node.Content.Owner, Publisher.Log, (BoundingBox)null, Options).Blocks[0];
                 }
                 else
                 {
-                    state.Outline = Context.NodeMap[node].Pages[0];
+                    state.Outline = Context.NodeMap[node].Blocks[0];
                 }
             }
             if (state.Outline == null)
             {
                 // Without any outline an empty document supplies page 0, so later code can always
                 // read Outline.
-                state.Outline = Publisher.Context.Resources.LoadDocument((Resource)null, Publisher.Log, (BoundingBox)null).Pages[0];
+                state.Outline = Publisher.Factory.Resources.GetOrAppend((DataSource)null, Publisher.Log, (BoundingBox)null).Blocks[0];
             }
             if (node != null && node.Name.LocalName.Code == 3724)
             {
@@ -2123,25 +2125,25 @@ namespace Dalronia.Layout.Formatting
                 case 4482:
                 case 4737:
                     {
-                        if (names.LeftOffset.Get(MarkupNode) != null)
+                        if (names.MarginLeft.GetEffectiveValue(MarkupNode) != null)
                         {
-                            offset[Side.Left] = GetOffsetLength((LengthAttribute)names.LeftOffset.Get(MarkupNode));
+                            offset[Side.Left] = GetOffsetLength((LengthAttribute)names.MarginLeft.GetEffectiveValue(MarkupNode));
                         }
-                        if (names.RightOffset.Get(MarkupNode) != null)
+                        if (names.MarginRight.GetEffectiveValue(MarkupNode) != null)
                         {
-                            offset[Side.Right] = GetOffsetLength((LengthAttribute)names.RightOffset.Get(MarkupNode));
+                            offset[Side.Right] = GetOffsetLength((LengthAttribute)names.MarginRight.GetEffectiveValue(MarkupNode));
                         }
-                        if (names.TopOffset.Get(MarkupNode) != null)
+                        if (names.MarginTop.GetEffectiveValue(MarkupNode) != null)
                         {
-                            offset[Side.Top] = GetOffsetLength((LengthAttribute)names.TopOffset.Get(MarkupNode));
+                            offset[Side.Top] = GetOffsetLength((LengthAttribute)names.MarginTop.GetEffectiveValue(MarkupNode));
                         }
-                        if (names.BottomOffset.Get(MarkupNode) != null)
+                        if (names.MarginBottom.GetEffectiveValue(MarkupNode) != null)
                         {
-                            offset[Side.Bottom] = GetOffsetLength((LengthAttribute)names.BottomOffset.Get(MarkupNode));
+                            offset[Side.Bottom] = GetOffsetLength((LengthAttribute)names.MarginBottom.GetEffectiveValue(MarkupNode));
                         }
                         horizontal = GetParent(ElementKind.Page);
                         vertical = GetParent(ElementKind.Page);
-                        NodeAttribute horizontalRelative = names.HorizontalRelative.Get(MarkupNode);
+                        NodeAttribute horizontalRelative = names.MsoPositionHorizontalRelative.GetEffectiveValue(MarkupNode);
                         if (horizontalRelative != null)
                         {
                             switch (horizontalRelative.Type)
@@ -2213,9 +2215,9 @@ namespace Dalronia.Layout.Formatting
                                 origin[Side.Left] = horizontal.Parent.Origin[Side.Left];
                             }
                         }
-                        if (names.HorizontalAlign.Get(MarkupNode) != null)
+                        if (names.MsoPositionHorizontal.GetEffectiveValue(MarkupNode) != null)
                         {
-                            switch (names.HorizontalAlign.Get(MarkupNode).Type)
+                            switch (names.MsoPositionHorizontal.GetEffectiveValue(MarkupNode).Type)
                             {
                                 case 5:
                                     offset[Side.Left] = 0d;
@@ -2230,15 +2232,15 @@ namespace Dalronia.Layout.Formatting
                                     break;
                             }
                         }
-                        if (names.HorizontalPercent.Get(MarkupNode) != null && ((LengthAttribute)names.HorizontalPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null) > 0d)
+                        if (names.MsoLeftPercent.GetEffectiveValue(MarkupNode) != null && ((LengthAttribute)names.MsoLeftPercent.GetEffectiveValue(MarkupNode)).GetLength(AttributeKind.None, null, null) > 0d)
                         {
                             // Percent positions are in thousandths of the area extent and override
                             // every other offset.
-                            offset[Side.Left] = area.GetExtent(Side.Left) / 1000d * ((LengthAttribute)names.HorizontalPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null);
+                            offset[Side.Left] = area.GetExtent(Side.Left) / 1000d * ((LengthAttribute)names.MsoLeftPercent.GetEffectiveValue(MarkupNode)).GetLength(AttributeKind.None, null, null);
                         }
-                        if (names.VerticalRelative.Get(MarkupNode) != null)
+                        if (names.MsoPositionVerticalRelative.GetEffectiveValue(MarkupNode) != null)
                         {
-                            switch (names.VerticalRelative.Get(MarkupNode).Type)
+                            switch (names.MsoPositionVerticalRelative.GetEffectiveValue(MarkupNode).Type)
                             {
                                 case 8:
                                 case 10:
@@ -2271,7 +2273,7 @@ namespace Dalronia.Layout.Formatting
                                     vertical = GetParent(ElementKind.Page);
                                     area[Side.Top] = vertical.Offsets.ContentBox[Side.Top];
                                     area[Side.Bottom] = vertical.Offsets.ContentBox[Side.Bottom];
-                                    if (names.VerticalAlign.Get(MarkupNode) == null)
+                                    if (names.MsoPositionVertical.GetEffectiveValue(MarkupNode) == null)
                                     {
                                         vertical = GetParent(ElementKind.Frame);
                                         // Top-docked frames re-base the vertical area onto the
@@ -2334,9 +2336,9 @@ namespace Dalronia.Layout.Formatting
                             area[Side.Bottom] = vertical.Offsets.MarginBox[Side.Bottom];
                             origin[Side.Top] = vertical.Origin[Side.Top];
                         }
-                        if (names.VerticalAlign.Get(MarkupNode) != null)
+                        if (names.MsoPositionVertical.GetEffectiveValue(MarkupNode) != null)
                         {
-                            switch (names.VerticalAlign.Get(MarkupNode).Type)
+                            switch (names.MsoPositionVertical.GetEffectiveValue(MarkupNode).Type)
                             {
                                 case 12:
                                     offset[Side.Top] = 0d;
@@ -2349,9 +2351,9 @@ namespace Dalronia.Layout.Formatting
                                     break;
                             }
                         }
-                        if (names.VerticalPercent.Get(MarkupNode) != null && ((LengthAttribute)names.VerticalPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null) > 0d)
+                        if (names.MsoTopPercent.GetEffectiveValue(MarkupNode) != null && ((LengthAttribute)names.MsoTopPercent.GetEffectiveValue(MarkupNode)).GetLength(AttributeKind.None, null, null) > 0d)
                         {
-                            offset[Side.Top] = area.GetExtent(Side.Top) / 1000d * ((LengthAttribute)names.VerticalPercent.Get(MarkupNode)).GetLength(AttributeKind.None, null, null);
+                            offset[Side.Top] = area.GetExtent(Side.Top) / 1000d * ((LengthAttribute)names.MsoTopPercent.GetEffectiveValue(MarkupNode)).GetLength(AttributeKind.None, null, null);
                         }
                         if (MarkupNode.Name.LocalName.Code == 3046)
                         {
@@ -3016,10 +3018,10 @@ namespace Dalronia.Layout.Formatting
                     case 4305:
                     case 4482:
                     case 4737:
-                        var leftDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.DistanceLeft];
-                        var rightDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.DistanceRight];
-                        var topDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.DistanceTop];
-                        var bottomDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.DistanceBottom];
+                        var leftDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.MsoWrapDistanceLeft];
+                        var rightDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.MsoWrapDistanceRight];
+                        var topDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.MsoWrapDistanceTop];
+                        var bottomDistance = (LengthAttribute)MarkupNode.Attributes[(AttributeName)names.MsoWrapDistanceBottom];
                         left = leftDistance == null ? double.NaN : leftDistance.GetLength(AttributeKind.Scale, null, null);
                         right = rightDistance == null ? double.NaN : rightDistance.GetLength(AttributeKind.Scale, null, null);
                         bottom = bottomDistance == null ? double.NaN : bottomDistance.GetLength(AttributeKind.Scale, null, null);
@@ -3095,7 +3097,7 @@ namespace Dalronia.Layout.Formatting
                     case 4305:
                     case 4482:
                     case 4737:
-                        order = names.ZOrder.Get(MarkupNode);
+                        order = names.ZIndex.GetEffectiveValue(MarkupNode);
                         if (order != null && order.Type == -3)
                         {
                             // The z-order is divided by int.MaxValue, which puts it roughly within
@@ -3279,7 +3281,7 @@ namespace Dalronia.Layout.Formatting
             {
                 for (int column = 0; column < table.Cells.Columns; column++)
                 {
-                    TableContent.Cell cell = table.GetCell(row, column, out span);
+                    TableContent.TableCell cell = table.GetCell(row, column, out span);
                     if (cell != null)
                     {
                         var cellStyle = ((ElementNode)cell.Element.SourceNode).Style;
@@ -3378,7 +3380,7 @@ namespace Dalronia.Layout.Formatting
                             // above, growing its row span and covering every column it spans.
                             if (!visible.GetValueOrDefault() && visible.HasValue && row != table.HeaderRows)
                             {
-                                TableContent.Cell above = table.GetCell(row - 1, column, out span);
+                                TableContent.TableCell above = table.GetCell(row - 1, column, out span);
                                 if (above != null)
                                 {
                                     above.RowSpan += 1;
@@ -3481,9 +3483,9 @@ namespace Dalronia.Layout.Formatting
                         }
                         break;
                     case 5683:
-                        if (names.VerticalAnchor.Get(MarkupNode) != null)
+                        if (names.VTextAnchor.GetEffectiveValue(MarkupNode) != null)
                         {
-                            switch (names.VerticalAnchor.Get(MarkupNode).Type)
+                            switch (names.VTextAnchor.GetEffectiveValue(MarkupNode).Type)
                             {
                                 case 1:
                                     return 0;
