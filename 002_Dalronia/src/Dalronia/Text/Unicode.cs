@@ -977,23 +977,37 @@ namespace Dalronia.Text
     }
 
     /// <summary>
-    /// Returns false, without moving, once index has reached end. Otherwise it steps with GetStart.
+    /// Returns false, without moving, once index has reached end. Otherwise it steps with GetStart, and returns false
+    /// when that steps past the last run (-1: a range that ends with the line, whose end is -1).
     /// </summary>
     private static bool MoveNext(ref int index, int end, IIndexedCollection runs)
     {
       if (index == end) return false;
       index = runs.GetStart(index);
-      return true;
+      return index != -1;
     }
 
     /// <summary>
-    /// HyphenateRun with the engine's arguments, as the cell layout passes them (its publishing context and text
-    /// format stand where the box layout passes its document and text style; neither is read).
+    /// HyphenateRun over the cell layout's text, whose cursors stand in a TextBuffer (its publishing context and text
+    /// format stand where the box layout passes its document and text style; neither is read). As the buffer's other
+    /// Unicode steps (Unicode.Buffer.cs) do, it runs over a line made of the buffer's characters: the elements' break
+    /// states are the line's (same bits), the word boundaries are marked (MarkRuleBreaks; Classify marked the word
+    /// starts), and each element the pass gives a hyphen break gets the buffer's SoftHyphen state.
     /// </summary>
     public static void Prepare(TextRange range, TextSpan span, HyphenationWork work, PublishingContext document,
       TextFormat style)
     {
-      HyphenateRun(range, span, work, null, null);
+      GrowableList<TextBuffer.TextElement> elements = range.StartCursor.Buffer.Elements;
+      if (elements.Count == 0) return;
+      TextLine line = CreateLine(elements);
+      for (int i = 0; i < elements.Count; i++)
+        line.Runs.Items[i].BreakFlags |= (TextOptions) (int) (elements.Items[i].Flags & TextFlags.BreakMask);
+      MarkRuleBreaks(line.Runs);
+      HyphenateRun(new TextRange(new TextCursor(range.StartCursor.Index, line), new TextCursor(range.EndCursor.Index, line)),
+        span, work, null, null);
+      for (int i = 0; i < elements.Count; i++)
+        if ((line.Runs.Items[i].BreakFlags & TextOptions.LineBreakMask) == TextOptions.HyphenBreak)
+          elements.Items[i].Flags = (elements.Items[i].Flags & ~TextFlags.BreakMask) | TextFlags.SoftHyphen;
     }
 
     /// <summary>
