@@ -80,6 +80,22 @@ namespace Dalronia.Formatting
 			return new EdgeValues(left, bottom, right, top);
 		}
 
+		/// <summary>
+		/// Two boxes are equal when their four lengths are (NaN, an open side, equals NaN): the cell layouts repeat their
+		/// formatting until the resolved segments come out the same on two passes in a row (CellLayout.FormatBlock's
+		/// SameSegments, LayoutBox's SameIntervals), and each pass builds new boxes.
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			EdgeValues other = obj as EdgeValues;
+			return other != null && left.Equals(other.left) && bottom.Equals(other.bottom) && right.Equals(other.right) && top.Equals(other.top);
+		}
+
+		public override int GetHashCode()
+		{
+			return left.GetHashCode() ^ (bottom.GetHashCode() << 1) ^ (right.GetHashCode() << 2) ^ (top.GetHashCode() << 3);
+		}
+
 		/// <summary>A snapshot of the lengths (IColorSource.ToValues): a copy.</summary>
 		public EdgeValues ToValues()
 		{
