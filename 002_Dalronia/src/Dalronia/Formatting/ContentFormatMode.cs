@@ -9,7 +9,9 @@ namespace Dalronia.Formatting
     public enum ContentFormatMode
     {
         Default,
-        Format,
+        // Gen A's twin (FormatOption: Format = None = 0) and the cell layout's `mode == 0` tests (ArrangeBlock opens its
+        // track only then) make the output pass the initial one.
+        Format = Default,
         Measure,
         Arrange
     }
