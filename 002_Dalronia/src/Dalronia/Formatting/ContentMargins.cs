@@ -144,6 +144,17 @@ namespace Dalronia.Formatting
 			}
 		}
 
+		/// <summary>
+		/// Whether the margin on the side is conditional: a stacked margin whose space is negated
+		/// (it drops out at an edge, written "?"). A plain length margin (start and end) has no
+		/// such space and is never conditional; its Content throws, so it is not read.
+		/// </summary>
+		public bool IsConditional(Side side)
+		{
+			StackedMargin margin = marginValues[side] as StackedMargin;
+			return margin != null && margin.Content.IsNegated;
+		}
+
 		public static readonly IMutableSideValues<Padding> EmptyPaddings = 
 			new SingleValue<Padding>(Padding.Empty);
 

@@ -55,23 +55,23 @@ namespace Dalronia.Formatting.Layout {
             // retrieve the background information
             var item = decoration[i];
             // if this is a supported image
-            if (!string.IsNullOrEmpty(item.Image) || item.n3003 != null) {
+            if (!string.IsNullOrEmpty(item.Image) || item.InlineImage != null) {
               // retrieve the image
               DataSource source = null;
-              // An image path takes priority. n3003 is used only when no path is given or the file
+              // An image path takes priority. InlineImage is used only when no path is given or the file
               // lookup returns null.
               if (!string.IsNullOrEmpty(item.Image))
                 source = DataSource.TryCreate(item.Image, string.Empty, style.Stream, string.Empty, 
                 files, style.Host.Log);
               // if the image was found or it was drawn as XML graphics
-              if (source != null || item.n3003 != null) {
+              if (source != null || item.InlineImage != null) {
                 // declare the resource
                 PageBuilder resource = null;
                 // case-by-case select source
                 if (source != null)
                   resource = Canvas.Factory.Resources.GetOrAppend(source, Canvas.Log, null);
                 else
-                  resource = Canvas.Factory.Resources.GetOrAppend(item.n3003, item.n3003.Content.n30B7, Canvas.Log, null, style);
+                  resource = Canvas.Factory.Resources.GetOrAppend(item.InlineImage, item.InlineImage.Content.Owner, Canvas.Log, null, style);
                 // if the resource is OK
                 if (!resource.IsCompact) {
                   // retrieve the format
@@ -301,8 +301,8 @@ namespace Dalronia.Formatting.Layout {
         // SwapCurrent swaps the layer in and returns the previous one. The same call at the end swaps it
         // back.
         oldClip = style.Host.Source.SwapCurrent(oldClip);
-        style.Host.Source.Current.n3BC8();
-        style.Host.Source.Current.n3BC6.n223E = null;
+        style.Host.Source.Current.Reset();
+        style.Host.Source.Current.State.Context = null;
       }
       // check whether the element is visible
       var visible = IsVisible;
@@ -601,7 +601,7 @@ namespace Dalronia.Formatting.Layout {
             state.Kind.TopStage.Content.n2487(0d, false);
             break;
           case Alignment2.Fill:
-            state.Kind.TopStage.Content.n2487(behavior.Rect, false);
+            state.Kind.TopStage.Content.AppendLength(behavior.Rect.min, behavior.Rect.Value, behavior.Rect.max);
             break;
         }
         position.Apply(limit);

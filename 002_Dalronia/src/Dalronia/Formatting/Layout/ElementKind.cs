@@ -42,6 +42,12 @@ namespace Dalronia.Formatting.Layout
         n5803,
         /// <summary>A word run (the Word layout reads its text and direction: WorkbookLayout).</summary>
         Word,
+        /// <summary>
+        /// The kind Track.Propagate tests (as CellSplitMode.Split) to put a cell's trailing content
+        /// space before it; its gen-A twin (FormatNode) tests a coded kind too. No formatter builds
+        /// an element of this kind yet.
+        /// </summary>
+        Split,
         n221B = PageGroup,
         Region = PageGroup
     }

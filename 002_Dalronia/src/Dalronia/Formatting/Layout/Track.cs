@@ -10,6 +10,7 @@ namespace Dalronia.Formatting.Layout
 	using Axes = Dalronia.SideHelper;
 	using RangeUtil = Dalronia.TextData;
 	using Children = Dalronia.n35D0.UntrackedAttribute;
+	using CellSplitMode = Dalronia.Formatting.Layout.ElementKind;
 	/// <summary>
 	/// Node in a tree of layout tracks; each track measures its owner's content plus the margins on
 	/// its own side and the opposite side, and folds the result into its parent when committed.
@@ -309,8 +310,8 @@ namespace Dalronia.Formatting.Layout
 				flags[Axes.Opposite(this.Parent.OwnSide)] &= preceding.IsFixed;
 				if (this.Parent != null && cellLayout != null)
 				{
-					cellLayout.Dirty[this.OwnSide] = (flags[this.OwnSide] & cellLayout.Extents.Items[this.OwnSide].Bounds.IsStretchable);
-					cellLayout.Dirty[Axes.Opposite(this.OwnSide)] = (flags[Axes.Opposite(this.OwnSide)] & cellLayout.Extents.Items[Axes.Opposite(this.OwnSide)].Bounds.IsStretchable);
+					cellLayout.Dirty[this.OwnSide] = (flags[this.OwnSide] & cellLayout.Extents.IsConditional(this.OwnSide));
+					cellLayout.Dirty[Axes.Opposite(this.OwnSide)] = (flags[Axes.Opposite(this.OwnSide)] & cellLayout.Extents.IsConditional(Axes.Opposite(this.OwnSide)));
 					cellLayout.PrepareBorders();
 				}
 				flags[Axes.Opposite(this.Parent.OwnSide)] &= leftMargin.IsFixed;

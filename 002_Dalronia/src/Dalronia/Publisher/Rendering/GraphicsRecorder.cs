@@ -62,6 +62,28 @@ namespace Dalronia.Publisher.Rendering
 			}
 		}
 
+		/// <summary>
+		/// The group this layer records into (the field the constructor sets); the painting code
+		/// clears its canvas after swapping the layer in.
+		/// </summary>
+		public GraphicsGroup State
+		{
+			get
+			{
+				return current;
+			}
+		}
+
+		/// <summary>
+		/// Drops a path that was begun but not emitted, so drawing on a layer that was just swapped
+		/// in starts with an empty path, as EmitPath leaves it.
+		/// </summary>
+		public void Reset()
+		{
+			path = new Drawing.Graphics.ClipPath<double> ();
+			lastX = lastY = originX = originY = Double.NaN;
+		}
+
 		internal GraphicsGroup activePage;
 		internal Drawing.Graphics.ClipPath<double> path = new Drawing.Graphics.ClipPath<double> ();
 		private readonly Stack<GraphicsGroup> pageStack = new Stack<GraphicsGroup> ();

@@ -60,6 +60,7 @@ namespace Dalronia.Xml.Styles
 		protected BackgroundAttachment attachment = BackgroundAttachment.Scroll;
 		protected BackgroundClip clip = BackgroundClip.Border;
 		protected BackgroundOrigin origin = BackgroundOrigin.Border;
+		protected Dalronia.Xml.IXmlNode inlineImage = null;
 
 		/// <summary>
 		/// A null layer gives the defaults: no image, scroll, border clip and origin, centered.
@@ -86,6 +87,7 @@ namespace Dalronia.Xml.Styles
 			attachment = layer.attachment;
 			clip = layer.clip;
 			origin = layer.origin;
+			inlineImage = layer.inlineImage;
 		}
 
 		public string Image { get { return image; } }
@@ -99,6 +101,11 @@ namespace Dalronia.Xml.Styles
 		public BackgroundAttachment Attachment { get { return attachment; } }
 		public BackgroundClip Clip { get { return clip; } }
 		public BackgroundOrigin Origin { get { return origin; } }
+		/// <summary>
+		/// An XML graphic given inline as the layer's image (drawn when Image is empty or not found);
+		/// null when the layer has none. The style parser takes only an image URI, so it stays null.
+		/// </summary>
+		public Dalronia.Xml.IXmlNode InlineImage { get { return inlineImage; } }
 
 		public override bool Equals(object obj)
 		{
