@@ -142,16 +142,16 @@ namespace Dalronia.Formatting.Layout
 		[Dalronia.n35D0.Tracked]
 		protected internal virtual RangeUtil CreateSpacing(double size)
 		{
-			// Left and Start breaks allow stretch only on the low side and Right breaks only on
-			// the high side; any other kind allows both. The flags are swapped when this area does
+			// Start and center alignment allow stretch only on the low side and end alignment only on
+			// the high side; any other alignment allows both. The flags are swapped when this area does
 			// not end on the page's end edge.
 			bool highDepth, lowDepth;
-			switch (this.Content2.Run.LineBreakKind)
+			switch (this.Content2.Run.Variant)
 			{
-				case (LineBreakKind.Left):
-				case (LineBreakKind.Start): highDepth = false; lowDepth = true; break;
+				case (TextAlignment2.Start2):
+				case (TextAlignment2.Center2): highDepth = false; lowDepth = true; break;
 
-				case (LineBreakKind.Right): highDepth = true; lowDepth = false; break;
+				case (TextAlignment2.End2): highDepth = true; lowDepth = false; break;
 				default: highDepth = lowDepth = true; break;
 			}
 			if (this.Span.End != this.GetPage().Span.End)
