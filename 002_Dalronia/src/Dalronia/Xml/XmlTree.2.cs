@@ -60,6 +60,20 @@ namespace Dalronia.Xml
             get { return currentElement; }
         }
 
+        /// <summary>
+        /// Gets the last node of the tree in document order (the last descendant of the root element).
+        /// </summary>
+        public IXmlNode LastNode
+        {
+            get
+            {
+                IXmlNode node = currentElement;
+                while (node != null && node.Children != null && node.Children.Count > 0)
+                    node = node.Children[node.Children.Count - 1];
+                return node;
+            }
+        }
+
         public Log Log
         {
             get { return _log; }

@@ -41,6 +41,8 @@ namespace Dalronia.Publisher.Rendering {
 		bool disposed;
 		readonly ElementCollection images = new ElementCollection();
 		Dictionary<FontKey, Font> fontCache = new Dictionary<FontKey, Font>();
+		private Dalronia.Publisher.Rendering.Metadata.DocumentInfo metadata;
+		internal Dalronia.Publisher.Rendering.Metadata.DocumentInfo Metadata { get { return metadata; } set { metadata = value; } }
 
 		public PublishingContext(DocumentPublisher publisher, SettingsCollection configuration) {
 			this.configuration = configuration;
