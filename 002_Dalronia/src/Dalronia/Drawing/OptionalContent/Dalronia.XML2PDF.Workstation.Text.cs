@@ -389,6 +389,8 @@ namespace Dalronia.Text
 		BorderRight = Option2,
 		BorderBottom = Option3,
 		Border = Option1 | Option2 | Option3,
+		// The hyphenate property of TextStyle.Flags (XslFoFormatter.ApplyHyphenation sets, clears or inherits it).
+		Hyphenation = 1 << 19,
 	}
 
 	/// <summary>

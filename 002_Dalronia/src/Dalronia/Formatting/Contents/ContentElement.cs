@@ -198,7 +198,7 @@ namespace Dalronia.Formatting.Contents.Fo
                 }
             }
             double size;
-            return Context.Renderer.Engine.Resources.Fonts.GetFont(Layout.FontDescriptor, 97, out size);
+            return Context.Renderer.Factory.Resources.Resolver.ChooseFont(new FontSpec(Layout.FontDescriptor.Families, Layout.FontDescriptor.Weight, Layout.FontDescriptor.Style, Layout.FontDescriptor.Size, FontWidth.Normal, FontQuality.Normal, false), 97, out size);
         }
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         public string BaseURI
@@ -380,7 +380,7 @@ namespace Dalronia.Formatting.Contents.Fo
                 builder.AppendText("\u202EA\u202C", Layout);
             }
             AppendTo(builder);
-            var line = builder.Build(RightToLeft ? 1 : 0, true, Context.Renderer.Engine.Resources.Fonts);
+            var line = builder.Build(RightToLeft ? 1 : 0, true, Context.Renderer.Factory.Resources.Resolver);
             // A null line means nothing was laid out, so no bidi preparation is done and
             // linePrepared stays false.
             if (line == null)

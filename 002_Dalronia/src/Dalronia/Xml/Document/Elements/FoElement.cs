@@ -87,6 +87,27 @@ namespace Dalronia.Xml.Document.Elements
             return string.Format("fo:{0}", elementName.LocalName);
         }
 
+        private static int lastId;
+        private readonly int id = System.Threading.Interlocked.Increment(ref lastId);
+
+        /// <summary>
+        /// A number that tells this element from every other (the key of the cross-reference maps).
+        /// </summary>
+        public int Id
+        {
+            get { return id; }
+        }
+
+        /// <summary>
+        /// The footnotes collected under this element (the nearest open ancestor of a footnote).
+        /// </summary>
+        public List<IXmlNode> Footnotes { get; set; }
+
+        /// <summary>
+        /// Elements whose references are registered when this element's box is placed.
+        /// </summary>
+        public List<IXmlNode> LinkedElements { get; set; }
+
         internal bool HasAttributes
         {
             // True only when the map exists and bit value 8 of depth is set.

@@ -48,7 +48,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 // The skip flags are inverted, so a reference is primary unless skipPrimary is set
                 // and fallback unless skipFallback is set.
                 CrossReference reference = new CrossReference(id.ToString(), !skipPrimary, !skipFallback, element);
-                pageReferences[element.Id] = reference;
+                pageReferences[((Dalronia.Xml.Document.Elements.FoElement)element).Id] = reference;
 
                 if (box != null)
                 {
@@ -64,7 +64,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             {
                                 referencesByContent.Add(contentId, contentPages = new Dalronia.Collections.BoundsMap<CrossReference>());
                             }
-                            contentPages[element.Id] = reference;
+                            contentPages[((Dalronia.Xml.Document.Elements.FoElement)element).Id] = reference;
                         }
                         box = (LayoutBox)box.Parent;
                     }

@@ -109,10 +109,10 @@ namespace Dalronia.Xml.Layout.Formatting
 		{
 			// Linked elements are resolved before placement, and any placeholder ancestor is
 			// flagged so it can be laid out again.
-			if (this.Content2 != null && this.Content2.SourceNode != null && ((FoElement)this.Content2.SourceNode).LinkedElements != null)
+			if (this.Content2 != null && this.Content2.SourceNode != null && ((Dalronia.Xml.Document.Elements.FoElement)this.Content2.SourceNode).LinkedElements != null)
 			{
 				XslFoFormatter formatter = (XslFoFormatter)this.Options;
-				foreach (FoElement linked in ((FoElement)this.Content2.SourceNode).LinkedElements)
+				foreach (FoElement linked in ((Dalronia.Xml.Document.Elements.FoElement)this.Content2.SourceNode).LinkedElements)
 				{
 					formatter.Resolver.RegisterReference(linked, formatter, this.Vocabulary, (LayoutBox)this.Parent, this.CanExpand(this.Edges.Before), this.CanExpand(this.Edges.After));
 				}

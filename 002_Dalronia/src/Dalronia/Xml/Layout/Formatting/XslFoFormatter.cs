@@ -2610,7 +2610,7 @@ namespace Dalronia.Xml.Layout.Formatting
                                 isFirstOpen = false;
                                 if (ancestor.SourceNode != null)
                                 {
-                                    var owner = (FoElement)ancestor.SourceNode;
+                                    var owner = (Dalronia.Xml.Document.Elements.FoElement)ancestor.SourceNode;
                                     if (owner.Footnotes == null)
                                     {
                                         owner.Footnotes = new List<FoElement>();
@@ -2981,7 +2981,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
             // The scale converts device resolution units to points. For example, 72/96 = 0.75 at
             // 96 dpi.
-            textBuilder = new TextStyle.StyleBuilder(styles, null, layoutBuilder, fontBuilder, Configuration2.OwnerInput, 72d / Configuration.PixelsPerInch);
+            textBuilder = new TextStyle.StyleBuilder(styles, null, layoutBuilder, fontBuilder, new PublisherFontSettings { DefaultFont = Configuration2.OwnerInput.DefaultFont, DefaultFontSize = Configuration2.OwnerInput.DefaultFontSize, FontSizeScale = Configuration2.OwnerInput.DefaultFontSizeScale }, 72d / Configuration.PixelsPerInch);
             textBuilder.LineHeightFactor = Configuration2.LineHeight;
             textBuilder.SetAttributeActivation(Names2.LineHeightConditionality.Id, ApplyLayoutConditionality);
             textBuilder.SetAttributeActivation(Names2.LineHeightPrecedence.Id, ApplyLayoutPrecedence);
