@@ -23,6 +23,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
 	using PageSet = Dalronia.Publisher.Layout.PageBuilder;
 	using PublishedPage = Dalronia.Publisher.Rendering.Page;
+	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
 	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
 	using AlignMode = Dalronia.Formatting.ContentAlignment2;
 	using BorderMode = Dalronia.Formatting.ScaleMode;
@@ -768,11 +769,11 @@ namespace Dalronia.Xml.Layout.Formatting
 					Font font = null;
 					double scale = 0;
 
-					while (enumerator.MoveNext(end, TextEnumerator.StateChange.RunChange | TextEnumerator.StateChange.IncludeCharacter))
+					while (enumerator.MoveNext(end, 66))
 					{
 						TextLine.TextRun run = enumerator.CurrentRun;
 
-						if (run.IsGlyphRun)
+						if (!run.IsBreak && !run.IsRemoved)
 						{
 							// Font ratios are looked up again only when the font changes, while
 							// the extents are updated whenever the font or the scale changes.
@@ -1190,13 +1191,13 @@ namespace Dalronia.Xml.Layout.Formatting
 				string groupName = ((XslFoFormatter)this.Options).PageSequenceNames[index];
 				bool visible = ((XslFoFormatter)this.Options).PageSequenceFlags[index];
 
-				OptionalContentGroup group = this.Options.Renderer.Factory.OC.Add(groupName, groupName);
-				this.Options.Renderer.Factory.OC.Default.IsOn = visible;
-				this.Options.Renderer.Factory.OC.Default.Order.Add(group, groupName);
+				OptionalContentGroup group = this.Options.Renderer.Factory.Selections.Add(groupName, groupName);
+				this.Options.Renderer.Factory.Selections.Default.BaseState = visible;
+				this.Options.Renderer.Factory.Selections.Default.Order.Add(group, groupName);
 
 				// The optional-content depth is saved so it can be restored after this box and its
 				// children have been rendered.
-				depth = this.Options.Renderer.Source.BeginOptionalContent(group);
+				depth = this.Options.Renderer.Source.AddClip(group);
 			}
 
 			base.Process(origin, context);
@@ -1207,7 +1208,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 				if (page != null)
 				{
-					this.Options.Renderer.Factory.Destinations[name, this.Options].SetTarget(page, page.State.Matrix.Transform(this.Offsets.BorderBox.ToBounds(this.Origin, context)).BBox);
+					this.Options.Renderer.Factory.Styles[name, this.Options].AddPosition(page, Dalronia.Drawing.Matrix2Geometry.Transform(page.State.EndArrow, (IBoxGeometry)this.Offsets.BorderBox.ToRectangle(this.Origin, context)).BBox);
 				}
 			}
 
@@ -1216,21 +1217,21 @@ namespace Dalronia.Xml.Layout.Formatting
 				PublishedPage page = this.Options.Renderer.Source as PublishedPage;
 				if (page != null)
 				{
-					DrawingFactory target = null;
+					Dalronia.Drawing.Layout.IStyled target = null;
 					AttributeValue destination = this.Vocabulary.ExternalDestination.GetEffectiveValue(this.Content2);
 					if (destination != null)
 					{
 						// Braces around an external destination are removed before the link is
 						// created.
-						target = this.Options.Renderer.Factory.Links.CreateExternal(this.StripBraces(destination.ToString()), null, true, this.Options);
+						target = this.Options.Renderer.Source.Host.Fonts.CreateFont(this.StripBraces(destination.ToString()), null, true, this.Options);
 					}
 					else if ((destination = this.Vocabulary.InternalDestination.GetEffectiveValue(this.Content2)) != null)
 					{
-						target = this.Options.Renderer.Factory.Links.CreateInternal(destination.ToString(), (PageSet)this.Options);
+						target = this.Options.Renderer.Source.Host.Fonts.CreateImage(destination.ToString(), (PageSet)this.Options);
 					}
 
-					Link link = new Link(page.State.Matrix.Transform(this.Offsets.BorderBox.ToBounds(this.Origin, context)), null, target, null);
-					this.Options.Renderer.Source.PathElements.Add(link);
+					var link = new Dalronia.Drawing.Layout.PlacedElement(Dalronia.Drawing.Matrix2Geometry.Transform(page.State.EndArrow, (IBoxGeometry)this.Offsets.BorderBox.ToRectangle(this.Origin, context)).BBox, null, target, null);
+					this.Options.Renderer.Source.PendingOps.Add(link);
 				}
 			}
 
