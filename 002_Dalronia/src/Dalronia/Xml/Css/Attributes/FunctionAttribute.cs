@@ -34,6 +34,14 @@ namespace Dalronia.Xml.Css.Attributes
         }
 
         /// <summary>
+        /// The arguments under the name the FO block reads a named colour's components by (rgb-icc).
+        /// </summary>
+        public System.Collections.Generic.List<double> Components
+        {
+            get { return arguments; }
+        }
+
+        /// <summary>
         /// Every function value reports the same fixed type code, -5.
         /// </summary>
         public int Type

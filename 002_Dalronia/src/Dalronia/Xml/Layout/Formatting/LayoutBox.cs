@@ -24,6 +24,7 @@ namespace Dalronia.Xml.Layout.Formatting
 	using PageSet = Dalronia.Publisher.Layout.PageBuilder;
 	using PublishedPage = Dalronia.Publisher.Rendering.Page;
 	using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
+	using NamedColorAttribute = Dalronia.Xml.Css.Attributes.FunctionAttribute;
 	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
 	using AlignMode = Dalronia.Formatting.ContentAlignment2;
 	using BorderMode = Dalronia.Formatting.ScaleMode;
