@@ -65,6 +65,7 @@ namespace Dalronia.Formatting.Contents.Fo
       }
       private int columnSpan;
       public int ColSpan { get { return columnSpan; } set { columnSpan = value; } }
+      public int Span { get { return columnSpan; } set { columnSpan = value; } }
 
       public int RowSpan
       {
@@ -489,6 +490,19 @@ namespace Dalronia.Formatting.Contents.Fo
     }
 
     /// <summary>
+    /// Extends the current row range by one row (the Word table driver closes a row that holds a
+    /// hidden cell so; gen B's twin is Contents.TableContent.BeginGroup). It needs a body part with
+    /// a range already recorded; rangeClosed keeps the next BeginRow from adding the range again.
+    /// </summary>
+    public void CloseRow()
+    {
+      pendingRows = 1;
+      currentRanges[currentRanges.Count - 1].Length++;
+      rangeStart++;
+      rangeClosed = true;
+    }
+
+    /// <summary>
     /// Completes the table: records the last part's rows and cells.
     /// </summary>
     public void Flush()
@@ -564,6 +578,19 @@ namespace Dalronia.Formatting.Contents.Fo
     public void SetCell(int row, int column, TableCell cell)
     {
       this[row, column] = cell;
+    }
+
+    /// <summary>
+    /// Writes a cell into the current part at the current row (a merged Word cell widened over
+    /// the slots after it); the column advances only when the write lands exactly on it.
+    /// </summary>
+    public TableCell this[int column]
+    {
+      set
+      {
+        if (column == currentColumn) currentColumn++;
+        currentCells[currentRow, column] = value;
+      }
     }
 
     /// <summary>The cell of the body at a body-relative row.</summary>

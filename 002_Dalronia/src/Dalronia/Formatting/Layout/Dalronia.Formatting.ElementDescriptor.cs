@@ -82,6 +82,37 @@ namespace Dalronia.Formatting.Layout
 			}
 		}
 
+		/// <summary>
+		/// The flags under the names the placement (Solver.ApplyPlacements) and the row layout
+		/// (LayoutBox.10) read them by; the twins in BaseMarginFormatter are IsFlow (withMargins),
+		/// IsSplittable/BalanceRows (the first constructor flag), IsFixed (clipped) and IsTransparent
+		/// (the anonymous kind, made around loose content).
+		/// </summary>
+		public bool Repeats
+		{
+			get { return IsTerminal; }
+		}
+
+		public bool TailContent
+		{
+			get { return AcceptsChildren; }
+		}
+
+		public bool IsBreakable
+		{
+			get { return AcceptsChildren; }
+		}
+
+		public bool IsFixed
+		{
+			get { return IsDeferred; }
+		}
+
+		public bool IsAnonymous
+		{
+			get { return Kind == ContentKind.Unknown; }
+		}
+
 		protected internal bool AcceptsChildren;
 		protected internal bool Positioned;
 		protected internal bool IsDeferred;
