@@ -113,6 +113,16 @@ namespace Dalronia.Formatting.Layout
 			get { return Kind == ContentKind.Unknown; }
 		}
 
+		/// <summary>
+		/// The first constructor flag under the name the Word margins read it by (SectionFormatter.8:
+		/// the flow-axis sides stack); its twin is BaseMarginFormatter.IsBlock, which ReportFormatter's
+		/// GetZeroMargin/GetDrawingMargin pass where SectionFormatter.8 passes IsVertical.
+		/// </summary>
+		public bool IsVertical
+		{
+			get { return AcceptsChildren; }
+		}
+
 		protected internal bool AcceptsChildren;
 		protected internal bool Positioned;
 		protected internal bool IsDeferred;
