@@ -538,7 +538,7 @@ namespace Dalronia.Formatting.Layout
                                 TextCursor firstCursor = builder.Cursor;
                                 builder.AppendText(csFill.ToString(), this.Children[0].Content2.Layout);
                                 TextCursor lastCursor = builder.Cursor;
-                                builder.Build(0, false, this.Publisher.Factory.Resources.Fonts);
+                                builder.Build(0, false, this.Publisher.Factory.Resources.Resolver);
                                 this.Options.Renderer.Source.enabled = true;
                                 this.Children[0].ApplyColorStyle();
                                 // Each character is spread by the gap between the cell size and
