@@ -34,7 +34,7 @@ namespace Dalronia.Components
             foreach (DictionaryEntry entry in package)
             {
                 type = ((PackagePart)entry.Value).Type;
-                if (type == ContentType.SectionProperties)
+                if (type == ContentType.WordprocessingContentTypes.Settings)
                 {
                     root = ((PackagePart)entry.Value).XmlDocument;
                     break;

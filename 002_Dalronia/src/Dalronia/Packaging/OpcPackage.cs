@@ -32,7 +32,7 @@ namespace Dalronia.Packaging
 		private Hashtable parts = new Hashtable();
 		private Dalronia.Publisher.DocumentPublisher publisher;
 		internal RelationshipCollection rootRelationships = RelationshipCollection.Empty;
-		private Dalronia.IO.ResourceResolver resolver;
+		private Dalronia.IO.FileProvider resolver;
 
 		#region Constructors
 
@@ -48,12 +48,12 @@ namespace Dalronia.Packaging
 			return package;
 		}
 
-		public static OpcPackage Open(Stream stream, bool ownsStream, DocumentFormat format, Dalronia.Collections.TagTable tagTable, Dalronia.IO.ResourceResolver resolver, Dalronia.Publisher.DocumentPublisher publisher, ElementDefinition[] definitions)
+		public static OpcPackage Open(Stream stream, bool ownsStream, DocumentFormat format, Dalronia.Collections.TagTable tagTable, Dalronia.IO.FileProvider resolver, Dalronia.Publisher.DocumentPublisher publisher, ElementDefinition[] definitions)
 		{
 			return Open(stream, ownsStream, format, tagTable, resolver, publisher, definitions , SourceKind.Default);
 		}
 
-		public static OpcPackage Open(Stream stream, bool ownsStream, DocumentFormat format, Dalronia.Collections.TagTable tagTable, Dalronia.IO.ResourceResolver resolver, Dalronia.Publisher.DocumentPublisher publisher, ElementDefinition[] definitions,SourceKind kind)
+		public static OpcPackage Open(Stream stream, bool ownsStream, DocumentFormat format, Dalronia.Collections.TagTable tagTable, Dalronia.IO.FileProvider resolver, Dalronia.Publisher.DocumentPublisher publisher, ElementDefinition[] definitions,SourceKind kind)
 		{
 			OpcPackage package = new OpcPackage();
 			package.sourceKind = kind;
@@ -101,7 +101,7 @@ namespace Dalronia.Packaging
 			return package;
 		}
 
-		public static OpcPackage FromStreams(List<KeyValuePair<string, Stream>> streams, DocumentFormat format, Dalronia.Collections.TagTable tagTable, Dalronia.IO.ResourceResolver resolver, Dalronia.Publisher.DocumentPublisher publisher)
+		public static OpcPackage FromStreams(List<KeyValuePair<string, Stream>> streams, DocumentFormat format, Dalronia.Collections.TagTable tagTable, Dalronia.IO.FileProvider resolver, Dalronia.Publisher.DocumentPublisher publisher)
 		{
 			OpcPackage package = new OpcPackage();
 			package.baseUri = new Uri(System.IO.Path.GetTempPath());
@@ -384,7 +384,7 @@ namespace Dalronia.Packaging
 			}
 		}
 
-		public Dalronia.IO.ResourceResolver Options
+		public Dalronia.IO.FileProvider Options
 		{
 			get { return resolver; }
 			set { resolver = value; }

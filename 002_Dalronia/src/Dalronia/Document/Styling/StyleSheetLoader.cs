@@ -1217,11 +1217,11 @@ namespace Dalronia.Document.Styling
 				nodeStyle.Resolve();
 			}
 
-			ContentElement row = new ContentElement(paragraph, m_Formatter, target, new List<ContentElement>(), ElementKind.Row, ContentKind.Generated);
-			ContentElement labelElement = new ContentElement(label, m_Formatter, row, new List<ContentElement>(), ElementKind.Text, ContentKind.Generated);
-			ContentElement tabElement = new ContentElement(tab, m_Formatter, row, new List<ContentElement>(), ElementKind.Tab, ContentKind.Generated);
+			ContentElement row = new ContentElement(paragraph, m_Formatter, target, new List<ContentElement>(), ElementKind.Row, ContentKind.Block);
+			ContentElement labelElement = new ContentElement(label, m_Formatter, row, new List<ContentElement>(), ElementKind.Text, ContentKind.Block);
+			ContentElement tabElement = new ContentElement(tab, m_Formatter, row, new List<ContentElement>(), ElementKind.Tab, ContentKind.Block);
 			ContentElement suffixElement = new ContentElement(suffix, m_Formatter, row, new List<ContentElement>(),
-				suffix.Name.LocalName.Id == 1381 ? ElementKind.TabStop : ElementKind.None, ContentKind.Generated);
+				suffix.Name.LocalName.Id == 1381 ? ElementKind.TabStop : ElementKind.None, ContentKind.Block);
 			tabElement.AttachTo(row);
 
 			// When a template is used, the template is built once for each character of the row's

@@ -35,7 +35,7 @@ namespace Dalronia.Formatting.Presets
             // into null. Callers must treat null as "could not read".
             try
             {
-                return this.Process(Dalronia.Packaging.OpcPackage.Open(source.GetStream(), false, settings, publisher.NodeCache, source.BaseUri, publisher, settings.ElementDefinitions), source, context, log, bounds);
+                return this.Process(Dalronia.Packaging.OpcPackage.Open(source.GetStream(), false, settings, publisher.NodeCache, source.Cache, publisher, settings.ElementDefinitions), source, context, log, bounds);
             }
             catch
             {

@@ -86,7 +86,7 @@ namespace Dalronia.Core.Formatting.Merging
                 XmlElementWrapper lineNode = new XmlElementWrapper(tocLines[j].SourceNode.Name, content.SourceNode, content.SourceNode.Content);
                 ContentElement lineElement = new ContentElement(lineNode, 
                                                 content.Tree, content, new List<ContentElement>(),
-                                                ElementKind.Row, ContentKind.Panes);
+                                                ElementKind.Row, ContentKind.Block);
                 // The style is cloned so that setting Element, clearing the anchor tab stops and
                 // recalculating do not change the style of the group's source node.
                 lineNode.CurrentStyle = ((XmlElementWrapper)tocLines[j].SourceNode).CurrentStyle.Clone();
