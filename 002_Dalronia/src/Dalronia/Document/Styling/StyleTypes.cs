@@ -172,6 +172,9 @@ namespace Dalronia.Document.Styling
 		public Dalronia.Numbering.BorderLine Right;
 		public Dalronia.Numbering.BorderLine InsideHorizontal;
 		public Dalronia.Numbering.BorderLine InsideVertical;
+		/// <summary>The line between paragraphs that share these borders (w:pBdr/w:between), which ReportFormatter draws and pads
+		/// between two bordered paragraphs; ReadThickness does not read it yet (its element code is not among the ones it names).</summary>
+		public Dalronia.Numbering.BorderLine Between;
 
 		public EdgeInsets()
 		{

@@ -450,7 +450,7 @@ namespace Dalronia.Formatting.Presets
 
             result.n5FD4 = -font.Descent2 * parentContent.Width / font.UnitsPerEm;
             result.n5FD5 = font.Ascent2 * parentContent.Width / font.UnitsPerEm;
-            result.n5FD6 = Dalronia.Formatting.ContentKind.n5FD8;
+            result.n5FD6 = Dalronia.Formatting.ScaleMode.n5FD8;
             result.n3C8D = (TextData.SimpleFuzzy)TextData.Create(parentContent.Width, int.MaxValue, false);
 
             if (Parent.Content2 != null && ((ElementNode)Parent.Content2.SourceNode).CurrentStyle != null)
@@ -461,14 +461,14 @@ namespace Dalronia.Formatting.Presets
                 {
                     case Dalronia.Document.Styling.LineSpacingKind.n592D:
 
-                        result.n5FD6 = Dalronia.Formatting.ContentKind.n5FDB;
+                        result.n5FD6 = Dalronia.Formatting.ScaleMode.n5FDB;
                         result.n3C8D = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
 
                         break;
 
                     case Dalronia.Document.Styling.LineSpacingKind.n4074:
 
-                        result.n5FD6 = Dalronia.Formatting.ContentKind.n5FD8;
+                        result.n5FD6 = Dalronia.Formatting.ScaleMode.n5FD8;
                         result.n3C8D = (TextData.SimpleFuzzy)TextData.Create(lineStyle.Get<double>(Dalronia.Document.Styling.Keys.LineHeight) / 20, int.MaxValue, false);
 
                         break;
@@ -601,7 +601,7 @@ namespace Dalronia.Formatting.Presets
                 double height = System.Math.Max(0, ((AlignmentState)alignment).WidthLimit + ((AlignmentState)alignment).HeightLimit);
                 if (height < (alignment.n5FF9 + alignment.n5FFA))
                 {
-                    alignment.n5FD6 = Dalronia.Formatting.ContentKind.n5FDB;
+                    alignment.n5FD6 = Dalronia.Formatting.ScaleMode.n5FDB;
                 }
                 switch (lineStyle.Get<Dalronia.Document.Styling.LineSpacingKind>(Dalronia.Document.Styling.Keys.Unit))
                 {

@@ -37,6 +37,9 @@ namespace Dalronia.Formatting.Presets {
 	using AttributeValue = Dalronia.Xml.IAttribute;
 	using NodeAttribute = Dalronia.Xml.IAttribute;
 	using Padding2 = Dalronia.Document.Styling.EdgeInsets;
+	// The text node that carries its own text (GetSourceText reads it before the element switch): the list label
+	// StyleSheetLoader puts in front of a numbered paragraph (an ElementKind.Text element named ListLabel).
+	using LiteralNode = Dalronia.Document.Styling.GeneratedElement;
 	using ElementNode = Dalronia.Components.ElementNode;
 	using ContentKind = Dalronia.Formatting.Contents.ContentKind;
 	using Style = Dalronia.Document.Styling.Style;

@@ -40,6 +40,7 @@ namespace Dalronia.Layout.Formatting
     using Brush2 = Dalronia.Drawing.Graphics.ClipRegion;
     using NodeAttribute = Dalronia.Xml.IAttribute;
     using TextSpan = Dalronia.Text.TextSpan;
+    using BorderMode = Dalronia.Formatting.ScaleMode;
     using GraphicsState = Dalronia.Publisher.Graphics.GraphicsState;
     using GoToAction = Dalronia.Drawing.Markup.Fragments.ImageResource;
     using ContentNode = Dalronia.Drawing.Layout.BookmarkItem;
@@ -3277,9 +3278,9 @@ namespace Dalronia.Layout.Formatting
                 table.RowHeights[i] = null;
             }
             int span;
-            for (int row = 0; row < table.Cells.RowCount; row++)
+            for (int row = 0; row < table.Cells.GetLength(0); row++)
             {
-                for (int column = 0; column < table.Cells.Columns; column++)
+                for (int column = 0; column < table.Cells.GetLength(1); column++)
                 {
                     TableContent.TableCell cell = table.GetCell(row, column, out span);
                     if (cell != null)
@@ -3318,7 +3319,7 @@ namespace Dalronia.Layout.Formatting
                             }
                             if (IsBorderMissing(cellStyle, out endBorder, Keys.BorderRightStyle))
                             {
-                                if (column == table.Cells.Columns - 1)
+                                if (column == table.Cells.GetLength(1) - 1)
                                 {
                                     if (IsBorderMissing(cellStyle, out endBorder, Keys.CornerRadius) && IsBorderMissing(cellStyle, out endBorder, Keys.EdgeRight) && IsBorderMissing(cellStyle, out endBorder, Keys.FrameRight))
                                     {
@@ -3332,7 +3333,7 @@ namespace Dalronia.Layout.Formatting
                             }
                             if (endBorder == null || endBorder.Style == BorderStyle.Empty)
                             {
-                                IsBorderMissing(cellStyle, out endBorder, column == table.Cells.Columns - 1 ? Keys.BorderRight : Keys.BorderStart);
+                                IsBorderMissing(cellStyle, out endBorder, column == table.Cells.GetLength(1) - 1 ? Keys.BorderRight : Keys.BorderStart);
                             }
                             if (IsBorderMissing(cellStyle, out beforeBorder, Keys.BorderLeftStyle))
                             {
@@ -3354,7 +3355,7 @@ namespace Dalronia.Layout.Formatting
                             }
                             if (IsBorderMissing(cellStyle, out afterBorder, Keys.BorderBottomStyle))
                             {
-                                if (row == table.Cells.RowCount - 1)
+                                if (row == table.Cells.GetLength(0) - 1)
                                 {
                                     if (IsBorderMissing(cellStyle, out afterBorder, Keys.Frame) && IsBorderMissing(cellStyle, out afterBorder, Keys.EdgeLeft) && IsBorderMissing(cellStyle, out afterBorder, Keys.FrameLeft))
                                     {
@@ -3368,7 +3369,7 @@ namespace Dalronia.Layout.Formatting
                             }
                             if (afterBorder == null || afterBorder.Style == BorderStyle.Empty)
                             {
-                                IsBorderMissing(cellStyle, out afterBorder, row == table.Cells.RowCount - 1 ? Keys.BorderLeft : Keys.BorderEnd);
+                                IsBorderMissing(cellStyle, out afterBorder, row == table.Cells.GetLength(0) - 1 ? Keys.BorderLeft : Keys.BorderEnd);
                             }
                             SideMap<Border> borders = SideMap<Border>.FromStartEnd(Edges, beforeBorder ?? Border.Empty, afterBorder ?? Border.Empty, startBorder ?? Border.Empty, endBorder ?? Border.Empty);
                             table.Cells[row, column] = new TableContent.CellBorder(borders);

@@ -172,7 +172,7 @@ namespace Dalronia.Layout.Formatting
                         {
                             return;
                         }
-                        OpcPackage package = OpcPackage.Open(stream, false, this.Settings, this.Options.NodeCache, this.Options.Resolver, this.Options, this.Context3.ElementDefinitions);
+                        OpcPackage package = OpcPackage.Open(stream, false, this.Settings, this.Options.NodeCache, this.Options.InputOptions, this.Options, this.Context3.ElementDefinitions);
                         if (package == null)
                         {
                             return;

@@ -184,7 +184,7 @@ namespace Dalronia.Layout.Formatting {
 
             // The attachment is opened with the host document's settings, options and namespaces,
             // so it resolves names the same way as the host package.
-            OpcPackage package = OpcPackage.Open(stream, false, Settings, Options.NodeCache, Options.Resolver, Options, Context3.ElementDefinitions);
+            OpcPackage package = OpcPackage.Open(stream, false, Settings, Options.NodeCache, Options.InputOptions, Options, Context3.ElementDefinitions);
 
             if (package != null)
             {

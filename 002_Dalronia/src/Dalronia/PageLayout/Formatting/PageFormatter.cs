@@ -47,6 +47,7 @@ namespace Dalronia.PageLayout.Formatting
     using DecimalGenerator = Dalronia.Publisher.PageNumber.DecimalStyle;
     using RomanGenerator = Dalronia.Publisher.PageNumber.RomanStyle;
     using LetterGenerator = Dalronia.Publisher.PageNumber.RepeatedLetterStyle;
+    using PageState = Dalronia.Formatting.Contents.ContentFit;
 	internal class PageFormatter : ContentFormatter
 	{
 		#region Fields
