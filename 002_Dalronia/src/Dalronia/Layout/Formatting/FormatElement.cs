@@ -41,6 +41,7 @@ namespace Dalronia.Layout.Formatting
     using NodeAttribute = Dalronia.Xml.IAttribute;
     using TextSpan = Dalronia.Text.TextSpan;
     using BorderMode = Dalronia.Formatting.ScaleMode;
+    using Measurement = Dalronia.Publisher.Rendering.LayerKey;
     using GraphicsState = Dalronia.Publisher.Graphics.GraphicsState;
     using GoToAction = Dalronia.Drawing.Markup.Fragments.ImageResource;
     using ContentNode = Dalronia.Drawing.Layout.BookmarkItem;
