@@ -10,6 +10,9 @@ using ElementNode = Dalronia.Components.ElementNode;
 namespace Dalronia.Layout
 {
     using PageBounds = Dalronia.BoundingBox;
+    using PairAttribute = Dalronia.Layout.Attributes.LengthPair;
+    using TransformElement = TextPathElement;
+    using ViewBoxStyle = ShadowEffect;
     /// <summary>
     /// Корневой узел декларации.
     /// </summary>
@@ -113,7 +116,7 @@ namespace Dalronia.Layout
         /// <param name="attribute">Значение атрибута.</param>
         /// <param name="context">Контекст загрузки/обработки.</param>
         /// <returns>Значения указанного атрибута.</returns>
-        protected double GetAbsoluteLength(Dalronia.Xml.Attributes.ScalarAttribute attribute, SvgRenderer context)
+        protected double GetAbsoluteLength(Dalronia.Xml.Attributes.LengthAttribute attribute, SvgRenderer context)
         {
             return attribute.GetLength(Dalronia.Xml.Attributes.AttributeKind.Absolute2, context, UnitResolverBase.LengthProperty.Radius);
         }
@@ -131,20 +134,20 @@ namespace Dalronia.Layout
                 return;
             }
 
-            var size = this.Attributes.Get(context.AttributeNames.Size) as Dalronia.Layout.Attributes.PairAttribute;
-            var position = this.Attributes.Get(context.AttributeNames.Position) as Dalronia.Layout.Attributes.PairAttribute;
+            var size = this.Attributes.Get(context.AttributeNames.Size) as PairAttribute;
+            var position = this.Attributes.Get(context.AttributeNames.Position) as PairAttribute;
             if (position != null)
             {
                 if (size != null)
                 {
-                    var x = position.GetX(context);
-                    var y = position.GetY(context);
+                    var x = position.GetXLength(context);
+                    var y = position.GetYLength(context);
                     this.bounds = new PageBounds(x, y, x + size.GetWidth(context), y + size.GetHeight(context));
                 }
                 else
                 {
-                    var x = position.GetX(context);
-                    var y = position.GetY(context);
+                    var x = position.GetXLength(context);
+                    var y = position.GetYLength(context);
                     // A position without a size gets a 1000 by 1000 extent. For example, a
                     // position of (10, 20) gives bounds running from (10, 20) to (1010, 1020).
                     this.bounds = new PageBounds(x, y,
@@ -204,6 +207,13 @@ namespace Dalronia.Layout
         public virtual void Complete(SvgRenderer context)
         {}
 
+        /// <summary>
+        /// Draws the box; each shape gives its own order of steps (the base draws nothing).
+        /// </summary>
+        public virtual void Render(SvgRenderer renderer)
+        {
+        }
+
         public Dalronia.Xml.Attributes.ListAttribute AspectRatios
         {
           get { return this.aspectRatios; }
@@ -232,20 +242,20 @@ namespace Dalronia.Layout
         /// <param name="evaluator">Контекст загрузки/обработки.</param>
         /// <param name="state">Контекст элемента.</param>
         /// <returns>Значение заранее вычисленного атрибута.</returns>
-        public double Evaluate(Dalronia.Layout.Attributes.ComputedAttribute computed, Dalronia.Xml.Attributes.AttributeKind kind, Dalronia.Xml.Attributes.IAttributeEvaluator evaluator, object state)
+        public double EvaluateGuide(Dalronia.Layout.Attributes.GuideValueAttribute computed, Dalronia.Xml.Attributes.AttributeKind kind, Dalronia.Xml.Attributes.IAttributeEvaluator evaluator, object state)
         {
             // Both scales are computed up front for every kind, even the kinds that do not use
             // them.
-            double scale = evaluator.GetLength3(Xml.Attributes.AttributeKind.Absolute2, kind, Dalronia.Drawing.UnitResolverBase.LengthProperty.X);
-            double viewportScale = evaluator.GetLength3(Xml.Attributes.AttributeKind.Absolute2, Xml.Attributes.AttributeKind.Viewport, Dalronia.Drawing.UnitResolverBase.LengthProperty.X);
+            double scale = evaluator.GetScaledValue(Xml.Attributes.AttributeKind.Absolute2, kind, Dalronia.Drawing.UnitResolverBase.LengthProperty.X);
+            double viewportScale = evaluator.GetScaledValue(Xml.Attributes.AttributeKind.Absolute2, Xml.Attributes.AttributeKind.Original, Dalronia.Drawing.UnitResolverBase.LengthProperty.X);
 
             switch (computed.Kind)
             {
                 case SNIType.HeightRatio:
                     // A null height ratio is treated as 0, so the result is 0.
-                    return this.heightRatios[computed.Index].GetValueOrDefault() * evaluator.GetLength3(Dalronia.Xml.Attributes.AttributeKind.None, kind, state);
+                    return this.heightRatios[computed.Value].GetValueOrDefault() * evaluator.GetScaledValue(Dalronia.Xml.Attributes.AttributeKind.None, kind, state);
                 case SNIType.AspectRatio:
-                    return this.AspectRatios[computed.Index].GetLength(Dalronia.Xml.Attributes.AttributeKind.None, evaluator, state) * evaluator.GetLength3(Xml.Attributes.AttributeKind.None, kind, state);
+                    return this.AspectRatios[computed.Value].GetLength(Dalronia.Xml.Attributes.AttributeKind.None, evaluator, state) * evaluator.GetScaledValue(Xml.Attributes.AttributeKind.None, kind, state);
                 case SNIType.VerticalScaleHeight:
                     return this.bounds.Width * scale;
                 case SNIType.HorizonatalScaleHeight:
@@ -267,11 +277,11 @@ namespace Dalronia.Layout
                 case SNIType.IsOverflowHidden:
                     return this.fillStyle != null && this.fillStyle.IsVisible ? 1 : 0;
                 case SNIType.FontSize:
-                    return this.strokeStyle.LineWidth*evaluator.GetLength3(Dalronia.Xml.Attributes.AttributeKind.Absolute2, Dalronia.Xml.Attributes.AttributeKind.Absolute3, state);
+                    return this.strokeStyle.LineWidth*evaluator.GetScaledValue(Dalronia.Xml.Attributes.AttributeKind.Absolute2, Dalronia.Xml.Attributes.AttributeKind.Absolute3, state);
                 case SNIType.SVGSize:
-                    return this.LineWidthFactor*evaluator.GetLength3(Dalronia.Xml.Attributes.AttributeKind.Absolute2, Dalronia.Xml.Attributes.AttributeKind.Absolute3, state);
+                    return this.LineWidthFactor*evaluator.GetScaledValue(Dalronia.Xml.Attributes.AttributeKind.Absolute2, Dalronia.Xml.Attributes.AttributeKind.Absolute3, state);
                 case SNIType.SVGFontSize:
-                    return this.FontSizeFactor*evaluator.GetLength3(Dalronia.Xml.Attributes.AttributeKind.Absolute2, Dalronia.Xml.Attributes.AttributeKind.Absolute3, state);
+                    return this.FontSizeFactor*evaluator.GetScaledValue(Dalronia.Xml.Attributes.AttributeKind.Absolute2, Dalronia.Xml.Attributes.AttributeKind.Absolute3, state);
                 case SNIType.ViewportWidth:
                     return this.bounds.Width*viewportScale;
                 case SNIType.ViewportHeight:
@@ -283,35 +293,35 @@ namespace Dalronia.Layout
                     return this.bounds.Height*viewportScale/2.0;
 
                 case SNIType.ViewportLeftRight:
-                    if (computed.Index == 0)
+                    if (computed.Value == 0)
                     {
                         return this.bounds.Left * scale;
                     }
-                    else if (computed.Index == 1)
+                    else if (computed.Value == 1)
                     {
                         return this.bounds.Right * scale;
                     }
                     break;
 
                 case SNIType.ViewportLeftOrRightPlusWidth:
-                    if (computed.Index == 0)
+                    if (computed.Value == 0)
                     {
                         return (this.bounds.Left + this.bounds.Width) * scale;
                     }
-                    else if (computed.Index == 1)
+                    else if (computed.Value == 1)
                     {
                         return (this.bounds.Right + this.bounds.Height) * scale;
                     }
                     break;
 
                 case SNIType.ViewportCented:
-                    if (computed.Index == 0)
+                    if (computed.Value == 0)
                     {
                         return (this.bounds.Left + 0.5 * this.bounds.Width) * scale;
                     }
-                    else if (computed.Index == 1)
+                    else if (computed.Value == 1)
                     {
-                        return (this.bounds.Right + 0.5 * this.bounds.Height) * scale / 2.0;
+                        return (this.bounds.Right + 0.5 * this.bounds.Height) * scale;
                     }
                     break;
             }
@@ -319,5 +329,34 @@ namespace Dalronia.Layout
             // give NaN.
             return double.NaN;
         }
+    }
+    /// <summary>
+    /// The guide value kinds EvaluateGuide tells apart, under the names its cases give them
+    /// (GuideValueAttribute's codes: "#n", "@n", width, height, xcenter, ycenter, xlimo, ylimo,
+    /// hasstroke, hasfill, pixellinewidth, pixelwidth, pixelheight, emuwidth, emuheight,
+    /// emuwidth2, emuheight2, topleft, bottomright, center).
+    /// </summary>
+    internal static class SNIType
+    {
+        public const int HeightRatio = Dalronia.Layout.Attributes.GuideValueAttribute.Adjust;
+        public const int AspectRatio = Dalronia.Layout.Attributes.GuideValueAttribute.Reference;
+        public const int VerticalScaleHeight = Dalronia.Layout.Attributes.GuideValueAttribute.Width;
+        public const int HorizonatalScaleHeight = Dalronia.Layout.Attributes.GuideValueAttribute.Height;
+        public const int HorizontalScaleCenter = Dalronia.Layout.Attributes.GuideValueAttribute.XCenter;
+        public const int VerticalScaleCenter = Dalronia.Layout.Attributes.GuideValueAttribute.YCenter;
+        public const int Viewport = Dalronia.Layout.Attributes.GuideValueAttribute.XLimo;
+        public const int IsViewportXAssigned = Dalronia.Layout.Attributes.GuideValueAttribute.YLimo;
+        public const int IsPreserveAspectRatioFit = Dalronia.Layout.Attributes.GuideValueAttribute.HasStroke;
+        public const int IsOverflowHidden = Dalronia.Layout.Attributes.GuideValueAttribute.HasFill;
+        public const int FontSize = Dalronia.Layout.Attributes.GuideValueAttribute.PixelLineWidth;
+        public const int SVGSize = Dalronia.Layout.Attributes.GuideValueAttribute.PixelWidth;
+        public const int SVGFontSize = Dalronia.Layout.Attributes.GuideValueAttribute.PixelHeight;
+        public const int ViewportWidth = Dalronia.Layout.Attributes.GuideValueAttribute.EmuWidth;
+        public const int ViewportHeight = Dalronia.Layout.Attributes.GuideValueAttribute.EmuHeight;
+        public const int ViewportHalfWidth = Dalronia.Layout.Attributes.GuideValueAttribute.EmuWidth2;
+        public const int ViewportHalfHeight = Dalronia.Layout.Attributes.GuideValueAttribute.EmuHeight2;
+        public const int ViewportLeftRight = Dalronia.Layout.Attributes.GuideValueAttribute.TopCenter;
+        public const int ViewportLeftOrRightPlusWidth = Dalronia.Layout.Attributes.GuideValueAttribute.BottomRight;
+        public const int ViewportCented = Dalronia.Layout.Attributes.GuideValueAttribute.Center;
     }
 }

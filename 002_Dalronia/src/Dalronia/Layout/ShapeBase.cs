@@ -7,6 +7,7 @@ using Dalronia.Layout.Attributes;
 
 namespace Dalronia.Layout
 {
+	using LayoutRect = Dalronia.BoundingBox;
 	/// <summary>
 	/// Base for shapes that draw only in Render and measure nothing; subclasses supply the
 	/// geometry.
@@ -18,7 +19,7 @@ namespace Dalronia.Layout
 			;
 		}
 
-		protected override void Measure(SvgRenderer renderer)
+		protected override void LoadView(SvgRenderer renderer)
 		{
 		}
 
@@ -41,7 +42,7 @@ namespace Dalronia.Layout
             renderer.DrawTextElement();
             renderer.RunPostProcessing();
 			renderer.End(this);
-			n899A(renderer);
+			WarnPixelScale(renderer);
 		}
 
 		/// <summary>
@@ -56,7 +57,7 @@ namespace Dalronia.Layout
 		/// Repeats Render's load and geometry steps without drawing, so the bounds match the
 		/// viewport used for drawing.
 		/// </summary>
-		public override LayoutRect GetBounds(SvgRenderer renderer)
+		public virtual LayoutRect GetBounds(SvgRenderer renderer)
 		{
 			renderer.Begin(this);
 			Load(renderer);

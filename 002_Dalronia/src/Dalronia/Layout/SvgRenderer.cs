@@ -18,7 +18,8 @@ using Dalronia.Layout.Attributes;
 
 namespace Dalronia.Layout
 {
-	using PathBuilder = Dalronia.Drawing.PathBuilder;
+	using PathBuilder = Dalronia.CurvePath;
+	using Extent2 = Dalronia.Formatting.Layout.Direction;
 	using ElementNode = Dalronia.Components.ElementNode;
 	using StringAttribute = Dalronia.Xml.Attributes.StringAttribute;
 	using Layout2 = Dalronia.TextData;
@@ -26,6 +27,7 @@ namespace Dalronia.Layout
 	using n2EEEAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using n2EEFAttribute = Dalronia.Xml.Attributes.ListAttribute;
 	using n1CE3Attribute = Dalronia.Xml.IAttribute;
+	using MatrixMapping = Dalronia.Xml.Svg.MatrixMapping;
 	internal class SvgRenderer : UnitResolverBase
 	{
 		private class RenderState
@@ -35,7 +37,7 @@ namespace Dalronia.Layout
 			internal Matrix2 Matrix;
 			internal Matrix2 Transform;
 			internal Int32 savedPaintIndex = -1;
-			internal PenStyle Flags = PenStyle.n2D8C;
+			internal PenStyle Flags = PenStyle.FillStroke;
 
 			public RenderState(IXmlNode element, BoundingBox viewport, Matrix2 matrix)
 			{
@@ -85,14 +87,14 @@ namespace Dalronia.Layout
 
 		public SvgRenderer(XmlTree tree, BoundingBox viewport, VmlSettings attributeNames, FileProvider fileResolver, SettingsCollection settings, Log log)
 		{
-			unitFactors.Add(AttributeKind.n3DB8, 7.874015748031496e-05);
+			unitFactors.Add(AttributeKind.Original, 7.874015748031496e-05);
 			unitFactors[AttributeKind.None] = 0.7443;
 			customFactors = new Dictionary<AttributeKind, Double>();
 
-			customFactors.Add(AttributeKind.n2F0E, 1.0);
+			customFactors.Add(AttributeKind.Degree, 1.0);
 			customFactors.Add(AttributeKind.None, 1.0);
-			customFactors.Add(AttributeKind.n2F10, 180/Math.PI);
-			customFactors.Add(AttributeKind.n2F0F, 0.9);
+			customFactors.Add(AttributeKind.Radian, 180/Math.PI);
+			customFactors.Add(AttributeKind.Grad, 0.9);
 			customFactors.Add(AttributeKind.n2F11, Math.Pow(2, -16));
 
 			Definitions = tree.Attributes;
@@ -292,9 +294,9 @@ namespace Dalronia.Layout
 		{
 			if (mode != RenderMode2.Paint && mode != RenderMode2.Skip)
 				return;
-			if (!currentElement.n2244.Set(this, canvas))
+			if (!currentElement.fillStyle.Set(this, canvas))
 			{
-				state.Flags &= PenStyle.n2249;
+				state.Flags &= PenStyle.Stroke;
 			}
 		}
 
@@ -302,7 +304,7 @@ namespace Dalronia.Layout
 		{
 			if (mode != RenderMode2.Paint && mode != RenderMode2.Skip)
 				return;
-			if (!currentElement.n2248.Set(this, canvas))
+			if (!currentElement.strokeStyle.Set(this, canvas))
 			{
 				state.Flags &= PenStyle.Fill;
 			}
@@ -351,7 +353,7 @@ namespace Dalronia.Layout
 
 			BoundingBox targetBox = Transform.TransformPoint(bounds);
 
-			var matrix = Matrix2.n2DB1(downBox, targetBox);
+			var matrix = Matrix2.FromRectangles(downBox, targetBox);
 
 			if (state.savedPaintIndex == -1)
 			{
@@ -391,19 +393,19 @@ namespace Dalronia.Layout
 			// On first visit this records the viewport as the reference box. Later visits scale
 			// the reference box onto the current viewport; equal sizes give scale 1, which avoids
 			// a 0/0 division.
-			if (currentElement.n71E1 == null)
+			if (currentElement.bounds == null)
 			{
-				currentElement.n71E1 = state.Viewport;
+				currentElement.bounds = state.Viewport;
 				return;
 			}
-			var scale_x = Viewport.Width == currentElement.n71E1.Width ? 1.0 : Viewport.Width / currentElement.n71E1.Width;
-			var scale_y = Viewport.Height == currentElement.n71E1.Height ? 1.0 : Viewport.Height / currentElement.n71E1.Height;
+			var scale_x = Viewport.Width == currentElement.bounds.Width ? 1.0 : Viewport.Width / currentElement.bounds.Width;
+			var scale_y = Viewport.Height == currentElement.bounds.Height ? 1.0 : Viewport.Height / currentElement.bounds.Height;
 			// Example: a reference box at Left = 0 with Width = 100, mapped to Left = 10 with
 			// Width = 200, gives scale 2 and offset 10 - 0*2 = 10.
-			var scaling = new Matrix2(scale_x, 0, 0, scale_y, Viewport.Left - currentElement.n71E1.Left * scale_x, Viewport.Top - currentElement.n71E1.Top * scale_y);
+			var scaling = new Matrix2(scale_x, 0, 0, scale_y, Viewport.Left - currentElement.bounds.Left * scale_x, Viewport.Top - currentElement.bounds.Top * scale_y);
 			((MatrixMapping)converter).Concatenate(scaling);
 			state.Transform = ((MatrixMapping)converter).GetTransform();
-			state.Viewport = currentElement.n71E1;
+			state.Viewport = currentElement.bounds;
 		}
 
 		public void ApplyTransformAttributes()
@@ -414,15 +416,15 @@ namespace Dalronia.Layout
 			af = af == null ? state.Element.Attributes.Get(ViewBox.Rotation) as n2EEEAttribute : af;
 			if (af != null)
 			{
-				var angle = af.GetLength(AttributeKind.n2F10, this, LengthProperty.Auto);
+				var angle = af.GetLength(AttributeKind.Radian, this, LengthProperty.Auto);
 				if (CurrentElement is n85A2)
 					angle = -angle;
 				var leftRight = (Viewport.Left + Viewport.Right) / 2.0;
 				var topBottom = (Viewport.Top + Viewport.Bottom) / 2.0;
 				// Rotation about the viewport centre (cx, cy): the translation terms are
 				// cx(1-cos)+cy·sin and -cx·sin+cy(1-cos), so the centre maps to itself. The angle
-				// is read through GetLength3 with Auto, so it is in the n2F0E units those factors
-				// define.
+				// is read through GetLength3 with Auto in Radian, the unit Math.Cos and Math.Sin take
+				// (the factors convert through Degree).
 				var mat1 = new Matrix2(Math.Cos(angle), Math.Sin(angle), -Math.Sin(angle), Math.Cos(angle), leftRight * (1 - Math.Cos(angle)) + topBottom * Math.Sin(angle), -leftRight * Math.Sin(angle) + topBottom * (1 - Math.Cos(angle)));
 				ApplyTransform(mat1);
 				// Only the outermost element being painted (one saved state on the stack) updates
@@ -452,15 +454,15 @@ namespace Dalronia.Layout
 			{
 				var box = node as LayoutBox;
 				if (box != null)
-					box.n2DAD(this);
+					box.Render(this);
 			}
 		}
 
 		public void DrawPath()
 		{
-			if (currentElement.n01FD == null || currentElement.n01FD.Items.Count == 0)
+			if (currentElement.overflow == null || currentElement.overflow.Items.Count == 0)
 				return;
-			foreach (PathDataAttribute attr in currentElement.n01FD.Items)
+			foreach (PathDataAttribute attr in currentElement.overflow.Items)
 			{
 				// Stroke width only counts when both the path item and the current flags allow
 				// stroking; otherwise the outline points are marked with width 0.
@@ -525,13 +527,13 @@ namespace Dalronia.Layout
 		{
 			if (mode == RenderMode2.Paint)
 			{
-				if (currentElement.n2248.n897F || currentElement.n2244.n897F)
+				if (currentElement.strokeStyle.n897F || currentElement.fillStyle.n897F)
 				{
 					// Skip mode lets effect handlers set up stroke and fill without drawing or
 					// changing the viewport. The mode is reset to Paint afterwards, not to a saved
 					// value.
 					mode = RenderMode2.Skip;
-					currentElement.n0EFD.Set(this, canvas, currentElement);
+					currentElement.viewBox.Set(this, canvas, currentElement);
 					mode = RenderMode2.Paint;
 				}
 			}
@@ -555,9 +557,9 @@ namespace Dalronia.Layout
 			if (this.mode == RenderMode2.Skip)
 				return;
 			BoundingBox textBounds;
-			if (this.CurrentElement.n89A3 != null)
+			if (this.CurrentElement.auxiliaryValues != null)
 			{
-				textBounds = new BoundingBox(this.CurrentElement.n89A3[0].GetLength(AttributeKind.Absolute2, this, LengthProperty.X), this.CurrentElement.n89A3[1].GetLength(AttributeKind.Absolute2, this, LengthProperty.Y), this.CurrentElement.n89A3[2].GetLength(AttributeKind.Absolute2, this, LengthProperty.X), this.CurrentElement.n89A3[3].GetLength(AttributeKind.Absolute2, this, LengthProperty.Y));
+				textBounds = new BoundingBox(this.CurrentElement.auxiliaryValues[0].GetLength(AttributeKind.Absolute2, this, LengthProperty.X), this.CurrentElement.auxiliaryValues[1].GetLength(AttributeKind.Absolute2, this, LengthProperty.Y), this.CurrentElement.auxiliaryValues[2].GetLength(AttributeKind.Absolute2, this, LengthProperty.X), this.CurrentElement.auxiliaryValues[3].GetLength(AttributeKind.Absolute2, this, LengthProperty.Y));
 			}
 			else
 			{
@@ -589,11 +591,11 @@ namespace Dalronia.Layout
 		{
 			if (mode == RenderMode2.Skip)
 				return;
-			if (CurrentElement.n2D9B != null)
+			if (CurrentElement.transform != null)
 			{
-				if (CurrentElement.n2D9B.n89C7)
+				if (CurrentElement.transform.IsEnabled)
 				{
-					CurrentElement.n2D9B.n2DAD(this, CurrentElement, Extent2.Default);
+					CurrentElement.transform.RenderOnPath(this, CurrentElement, Extent2.Default);
 				}
 			}
 		}
@@ -601,7 +603,15 @@ namespace Dalronia.Layout
 		#region Units
 
 		/// <summary>
-		/// Two-stage conversion: Auto (angle-like) lengths go through n2F0E as the common base,
+		/// The length an Em refers to: the font size of the renderer's text style.
+		/// </summary>
+		protected override double GetParentLength()
+		{
+			return TextBuilder.Size;
+		}
+
+		/// <summary>
+		/// Two-stage conversion: Auto (angle-like) lengths go through Degree as the common base,
 		/// every other length through Absolute2. A direct pair is only looked up when the target is
 		/// the base; otherwise the result is factor(from→base) / factor(to→base). An unknown kind
 		/// yields NaN, which then propagates through the division.
@@ -612,7 +622,7 @@ namespace Dalronia.Layout
 			var lengthProperty = (LengthProperty)context;
 			if (lengthProperty == LengthProperty.Auto)
 			{
-				if (toKind == AttributeKind.n2F0E)
+				if (toKind == AttributeKind.Degree)
 				{
 					if (fromKind == toKind)
 						return returnValue;
@@ -622,9 +632,9 @@ namespace Dalronia.Layout
 					}
 					return Double.NaN;
 				}
-				// Example: n2F10 has factor 180/π and n2F0E has 1.0, so converting n2F10 to n2F0E
+				// Example: Radian has factor 180/π and Degree has 1.0, so converting Radian to Degree
 				// multiplies by about 57.2958, and the reverse divides by it.
-				return GetLength3(fromKind, AttributeKind.n2F0E, context) / GetLength3(toKind, AttributeKind.n2F0E, context);
+				return GetLength3(fromKind, AttributeKind.Degree, context) / GetLength3(toKind, AttributeKind.Degree, context);
 			}
 			if (toKind == AttributeKind.Absolute2)
 			{
@@ -737,7 +747,7 @@ namespace Dalronia.Layout
 					state.Matrix.Transform(ref x2, ref y2);
 					state.Matrix.Transform(ref x3, ref y3);
 					var point = state.Matrix.Transform(lastX, lastY);
-					currentPath.n1D32(point.X, point.Y, x1, y1, x2, y2, x3, y3);
+					currentPath.AddCurve(point.X, point.Y, x1, y1, x2, y2, x3, y3);
 					break;
 			}
 			base.SetLastPoint(x1, y1, x2, y2, x3, y3);
@@ -773,7 +783,7 @@ namespace Dalronia.Layout
 
 		public override Double MapNegate(n2EEEAttribute value)
 		{
-			var returnValue = converter.MapNegate(value.GetLength(AttributeKind.n2F10, this, LengthProperty.Auto));
+			var returnValue = converter.MapNegate(value.GetLength(AttributeKind.Radian, this, LengthProperty.Auto));
 			// Values beyond 65536 are treated as 16.16 fixed point and divided back; 131072
 			// becomes 2.0.
 			if (Math.Abs(returnValue) > 65536)

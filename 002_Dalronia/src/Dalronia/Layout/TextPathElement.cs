@@ -7,6 +7,8 @@ using Dalronia.Xml;
 
 namespace Dalronia.Layout {
     using SegmentPath = Dalronia.CurvePath;
+    using LayoutElement = Dalronia.Components.ElementNode;
+    using SideNames = Dalronia.Formatting.Layout.Direction;
 	/// <summary>
 	/// Lays text along a vector path, scaling it to the path's length or to the gap between two
 	/// paths.
@@ -45,7 +47,7 @@ namespace Dalronia.Layout {
 			parentEnabled= ShapeStyle.ReadBoolAttribute(Parent as LayoutElement, renderer.AttributeNames.n79B6);
 			fitToPath= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n7600);
 			fitBetweenPaths= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n7601);
-			Dalronia.Xml.Attributes.StringAttribute stringAttribute = Attributes.Get(renderer.AttributeNames.n7977) as Dalronia.Xml.Attributes.StringAttribute;
+			Dalronia.Xml.Attributes.StringAttribute stringAttribute = this.Attributes.Get(renderer.AttributeNames.n7977) as Dalronia.Xml.Attributes.StringAttribute;
 			// Text stays null when the attribute is absent or is not a string attribute.
 			text= stringAttribute == null ? null : stringAttribute.ToString();
 		}
