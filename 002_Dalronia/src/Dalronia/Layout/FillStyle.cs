@@ -140,7 +140,7 @@ namespace Dalronia.Layout
 			this.colorStops.Items.Add(new ColorValueAttribute(this.SecondaryColor, null));
 			this.AddStops(brush, fFocus, reversed, this.colorStops);
 			ColorGradient gradient = new ColorGradient(brush, 1.0);
-			return gradient.Apply(renderer.Canvas.State.Matrix.Transform((IRectangleGeometry)bounds), KeepColor);
+			return gradient.Apply(renderer.Canvas.State.StartArrow2.Transform((IRectangleGeometry)bounds), KeepColor);
 
 		}
 		private void AddStops(GradientBrush brush, double focus, bool reversed, Dalronia.Xml.Attributes.ListAttribute stops)

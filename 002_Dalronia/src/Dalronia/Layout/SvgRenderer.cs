@@ -327,7 +327,7 @@ namespace Dalronia.Layout
 				imageUri = state.Element.Content.OpenSource(href, String.Empty, fileResolver, state.Element);
 				if (imageUri == null)
 					return;
-				image = canvas.Host.Resources.n3161(imageUri, log, null);
+				image = canvas.Host.Resources.GetOrAppend(imageUri, log, null);
 			}
 
 			var block = image.Blocks[0];
@@ -431,7 +431,7 @@ namespace Dalronia.Layout
 				// the page bounds with the rotated box.
 				if (mode == RenderMode2.Paint && states.Count == 1)
 				{
-					page.Value = mat1.Transform((IRectangleGeometry)page.Value).n1EDD;
+					page.Value = mat1.Transform((IRectangleGeometry)page.Value).BBox;
 				}
 			}
 			var af2 = state.Element.Attributes.Get(AttributeNames.n7607) as n1CE3Attribute;
@@ -566,7 +566,7 @@ namespace Dalronia.Layout
 				textBounds = Viewport;
 			}
 			textBounds = Transform.TransformPoint(textBounds);
-			textBounds = canvas.State.n3BA5.Transform(textBounds).n1EDD;
+			textBounds = canvas.State.n3BA5.Transform(textBounds).BBox;
 
 			var textAreaNode = CurrentElement.FindChild(AttributeNames.n82A9);
 			if (textAreaNode != null)

@@ -111,8 +111,8 @@ namespace Dalronia.Layout
 		{
 			PageBuilder result = new PageBuilder(node.Content.Source);
 			CssParser parser = new CssParser(
-					this.publisher.DocumentReader.NodeCache,
-			this.publisher.NodeCache, this.publisher.DocumentReader.Options);
+					this.publisher.DocumentReader.Names,
+			this.publisher.NodeCache, this.publisher.DocumentReader.Entries);
 			StyleResolver resolver = new StyleResolver(node.Content.Owner,
 			this.settings.DefaultStyles, parser);
 			// Styles are resolved on the node before the renderer is built, so the renderer sees
@@ -122,10 +122,10 @@ namespace Dalronia.Layout
 			// it gets the document reader.
 			node.Content.UserData = this.publisher.DocumentReader;
 			SvgRenderer renderer =new SvgRenderer(node.Content, bounds, settings, 
-					this.fileProvider, context.Factory.Resources, context.Log);
+					this.fileProvider, context.Factory.Configuration, context.Log);
 			// The bounds argument is used only by the renderer; the area and binding are built on
-			// fresh bounds from PageBounds.Create.
-			bounds = PageBounds.Create();
+			// fresh bounds from PageBounds.Empty.
+			bounds = PageBounds.Empty();
 			PropertyBinding binding = new PropertyBinding(result, bounds);
 			int areaId = context.Open(bounds, binding);
 			// Without a source canvas nothing is drawn, but the area is still opened and closed
