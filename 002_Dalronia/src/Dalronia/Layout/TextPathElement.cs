@@ -84,7 +84,7 @@ namespace Dalronia.Layout {
 			double offset = 0.0;
 			double textWidth, angle;
 			Matrix2 transform = Matrix2.Identity;
-			PointD firstStart, firstEnd, secondStart;
+			Vector firstStart, firstEnd, secondStart;
 			double scaleX, scaleY, scale;
 			PointD point;
 			double tangent, advance, x, y;
@@ -103,7 +103,7 @@ namespace Dalronia.Layout {
 				scaleX = path.Length / textWidth;
 				// Distance between the two path starts times the sine of the angle gives the gap
 				// across the first path, which sets the vertical stretch.
-				scaleY = (secondStart - firstStart).n268C() * System.Math.Sin(angle) / runStart.FontSize;
+				scaleY = (secondStart - firstStart).Length() * System.Math.Sin(angle) / runStart.FontSize;
 				transform = new Matrix2(scaleX, 0, 0, scaleY, 0, 0);
 				// Text is then drawn along the second path.
 				path= paths[1];
@@ -144,16 +144,16 @@ namespace Dalronia.Layout {
 						y = point.Y + (System.Math.Sin(tangent) * transform.M22 * advance / 2);
 						tangent = -tangent;
 						if(fitBetweenPaths.GetValueOrDefault() && fitBetweenPaths!=null) {
-							x += System.Math.Sin(tangent) * transform.M11 * (-cursor.Element.Style.Font.n2060 / 2 + System.Math.Abs(cursor.Element.Style.Font.n206E.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
-							y += System.Math.Cos(tangent) * transform.M22 * (-cursor.Element.Style.Font.n2060 / 2 + System.Math.Abs(cursor.Element.Style.Font.n206E.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
+							x += System.Math.Sin(tangent) * transform.M11 * (-cursor.Element.Style.Font.n2060 / 2 + System.Math.Abs(cursor.Element.Style.Font.BoundingBox.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
+							y += System.Math.Cos(tangent) * transform.M22 * (-cursor.Element.Style.Font.n2060 / 2 + System.Math.Abs(cursor.Element.Style.Font.BoundingBox.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
 						} else {
-							x += System.Math.Sin(tangent) * transform.M11 * cursor.Element.Style.Font.n20BC * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
-							y += -System.Math.Cos(tangent) * transform.M22 * cursor.Element.Style.Font.n20BC * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
+							x += System.Math.Sin(tangent) * transform.M11 * cursor.Element.Style.Font.XHeight * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
+							y += -System.Math.Cos(tangent) * transform.M22 * cursor.Element.Style.Font.XHeight * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
 						}
-						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Sin(tangent) * cursor.FontSize * cursor.Element.Style.GetStartValue(direction), -System.Math.Cos(tangent) * cursor.FontSize * cursor.Element.Style.GetStartValue(direction)) + new PointD(x, y));
-						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Cos(tangent) * advance - cursor.FontSize * System.Math.Sin(tangent) * cursor.Element.Style.GetEndValue(direction), System.Math.Sin(tangent) * advance + cursor.FontSize * System.Math.Cos(tangent) * cursor.Element.Style.GetEndValue(direction)) + new PointD(x, y));
-						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Sin(-tangent) * cursor.FontSize * cursor.Element.Style.GetEndValue(direction), System.Math.Cos(tangent) * cursor.FontSize * cursor.Element.Style.GetEndValue(direction)) + new PointD(x, y));
-						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Cos(tangent) * advance + cursor.FontSize * System.Math.Sin(tangent) * cursor.Element.Style.GetStartValue(direction), System.Math.Sin(tangent) * advance - cursor.FontSize * System.Math.Cos(tangent) * cursor.Element.Style.GetStartValue(direction)) + new PointD(x, y));
+						renderer.Canvas.Bounds.Include(transform.Transform(System.Math.Sin(tangent) * cursor.FontSize * cursor.Element.Style.GetStartValue(direction), -System.Math.Cos(tangent) * cursor.FontSize * cursor.Element.Style.GetStartValue(direction)) + new Vector(x, y));
+						renderer.Canvas.Bounds.Include(transform.Transform(System.Math.Cos(tangent) * advance - cursor.FontSize * System.Math.Sin(tangent) * cursor.Element.Style.GetEndValue(direction), System.Math.Sin(tangent) * advance + cursor.FontSize * System.Math.Cos(tangent) * cursor.Element.Style.GetEndValue(direction)) + new Vector(x, y));
+						renderer.Canvas.Bounds.Include(transform.Transform(System.Math.Sin(-tangent) * cursor.FontSize * cursor.Element.Style.GetEndValue(direction), System.Math.Cos(tangent) * cursor.FontSize * cursor.Element.Style.GetEndValue(direction)) + new Vector(x, y));
+						renderer.Canvas.Bounds.Include(transform.Transform(System.Math.Cos(tangent) * advance + cursor.FontSize * System.Math.Sin(tangent) * cursor.Element.Style.GetStartValue(direction), System.Math.Sin(tangent) * advance - cursor.FontSize * System.Math.Cos(tangent) * cursor.Element.Style.GetStartValue(direction)) + new Vector(x, y));
 						runStart.SetTo(cursor);
 						// Moves back one element so the drawn range covers only the current glyph.
 						runStart.MovePrevious(start, 65535);
