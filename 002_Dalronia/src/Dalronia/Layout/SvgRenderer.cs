@@ -466,26 +466,26 @@ namespace Dalronia.Layout
 			{
 				// Stroke width only counts when both the path item and the current flags allow
 				// stroking; otherwise the outline points are marked with width 0.
-				strokeWidth = (attr.n264E & state.Flags & PenStyle.Stroke) != 0 ? canvas.State.n0F22 : 0;
+				strokeWidth = (attr.PaintMode & state.Flags & PenStyle.Stroke) != 0 ? canvas.State.StrokeWidth : 0;
 
 				switch (mode)
 				{
 					case RenderMode2.Paint:
 					case RenderMode2.Skip:
 						var graph = new ClipPath<Double>();
-						attr.Path.n2DAD<Double>(graph, this);
-						canvas.Current.DrawPath(graph, attr.n264E & state.Flags);
+						attr.Path.Accept<Double>(graph, this);
+						canvas.Current.DrawPath(graph, attr.PaintMode & state.Flags);
 						// After painting, the same geometry is replayed in Outline mode so that
 						// each vertex is reported to the canvas. The mode is restored afterwards,
 						// because path callbacks branch on it.
 						var savedMode = mode;
 						mode = RenderMode2.Outline;
-						graph.n2DAD(this);
+						graph.Accept(this);
 						mode = savedMode;
 						break;
 
 					case RenderMode2.Collect:
-						attr.Path.n2DAD<Double>(this, this);
+						attr.Path.Accept<Double>(this, this);
 						break;
 
 					default:
@@ -493,7 +493,7 @@ namespace Dalronia.Layout
 						// Hidden and Outline replays bypass the matrix mapping and pass raw
 						// coordinates through.
 						converter = Passthrough;
-						attr.Path.n2DAD<Double>(this, this);
+						attr.Path.Accept<Double>(this, this);
 						converter = savedConverter;
 						break;
 				}
