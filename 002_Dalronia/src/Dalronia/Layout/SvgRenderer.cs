@@ -566,7 +566,7 @@ namespace Dalronia.Layout
 				textBounds = Viewport;
 			}
 			textBounds = Transform.TransformPoint(textBounds);
-			textBounds = canvas.State.n3BA5.Transform(textBounds).BBox;
+			textBounds = canvas.State.EndArrow2.Transform(textBounds).BBox;
 
 			var textAreaNode = CurrentElement.FindChild(AttributeNames.n82A9);
 			if (textAreaNode != null)
