@@ -65,15 +65,15 @@ namespace Dalronia.Layout {
 		}
 
 		public void RenderOnPath(SvgRenderer renderer, LayoutBox box, SideNames direction) {
-			renderer.TextBuilder.n3CA2(this);
-			renderer.TextBuilder.n3CA5(box);
-			renderer.TextBuilder.n3CA5(this);
+			renderer.TextBuilder.ApplyFormat(this);
+			renderer.TextBuilder.ApplyAttributes(box);
+			renderer.TextBuilder.ApplyAttributes(this);
 			Dalronia.Text.TextFormat format = renderer.TextBuilder.Create();
 			Dalronia.Text.TextLayout layout = new Dalronia.Text.TextLayout();
 			Dalronia.Text.TextCursor start = layout.Cursor;
 			layout.AppendText(text, format);
 			Dalronia.Text.TextCursor end = layout.Cursor;
-			layout.Layout(0, false, renderer.Canvas.n1F73.Resources.n1F74);
+			layout.Layout(0, false, renderer.Canvas.Host.Resources.Resolver);
 			PathCommandKind kind = PathCommandKind.Horizontal;
 			Dalronia.Drawing.PenStyle paintFlags = renderer.PaintFlags;
 			Dalronia.Text.FilteredCursor cursor = new Dalronia.Text.FilteredCursor(start);
