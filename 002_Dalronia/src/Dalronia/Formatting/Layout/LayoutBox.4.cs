@@ -267,7 +267,7 @@ namespace Dalronia.Formatting.Layout {
             if (Options.IsPreliminary == false && layer != null) {
                 layer = Options.Renderer.Source.SwapCurrent(layer);
                 Options.Renderer.Source.Current.Reset();
-                Options.Renderer.Source.Current.State.Mask = null;
+                Options.Renderer.Source.Current.State.Context = null;
             }
 
             bool isVisible = IsVisible;
