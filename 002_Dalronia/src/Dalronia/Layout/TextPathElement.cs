@@ -7,6 +7,8 @@ using Dalronia.Xml;
 
 namespace Dalronia.Layout {
     using SegmentPath = Dalronia.CurvePath;
+    using LayoutElement = Dalronia.Components.ElementNode;
+    using SideNames = Dalronia.Formatting.Layout.Direction;
 	/// <summary>
 	/// Lays text along a vector path, scaling it to the path's length or to the gap between two
 	/// paths.
@@ -45,7 +47,7 @@ namespace Dalronia.Layout {
 			parentEnabled= ShapeStyle.ReadBoolAttribute(Parent as LayoutElement, renderer.AttributeNames.n79B6);
 			fitToPath= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n7600);
 			fitBetweenPaths= ShapeStyle.ReadBoolAttribute(this, renderer.AttributeNames.n7601);
-			Dalronia.Xml.Attributes.StringAttribute stringAttribute = Attributes.Get(renderer.AttributeNames.n7977) as Dalronia.Xml.Attributes.StringAttribute;
+			Dalronia.Xml.Attributes.StringAttribute stringAttribute = this.Attributes.Get(renderer.AttributeNames.n7977) as Dalronia.Xml.Attributes.StringAttribute;
 			// Text stays null when the attribute is absent or is not a string attribute.
 			text= stringAttribute == null ? null : stringAttribute.ToString();
 		}
@@ -63,15 +65,15 @@ namespace Dalronia.Layout {
 		}
 
 		public void RenderOnPath(SvgRenderer renderer, LayoutBox box, SideNames direction) {
-			renderer.TextBuilder.n3CA2(this);
-			renderer.TextBuilder.n3CA5(box);
-			renderer.TextBuilder.n3CA5(this);
+			renderer.TextBuilder.ApplyFormat(this);
+			renderer.TextBuilder.ApplyAttributes(box);
+			renderer.TextBuilder.ApplyAttributes(this);
 			Dalronia.Text.TextFormat format = renderer.TextBuilder.Create();
 			Dalronia.Text.TextLayout layout = new Dalronia.Text.TextLayout();
 			Dalronia.Text.TextCursor start = layout.Cursor;
 			layout.AppendText(text, format);
 			Dalronia.Text.TextCursor end = layout.Cursor;
-			layout.Layout(0, false, renderer.Canvas.n1F73.Resources.n1F74);
+			layout.Layout(0, false, renderer.Canvas.Host.Resources.Resolver);
 			PathCommandKind kind = PathCommandKind.Horizontal;
 			Dalronia.Drawing.PenStyle paintFlags = renderer.PaintFlags;
 			Dalronia.Text.FilteredCursor cursor = new Dalronia.Text.FilteredCursor(start);
@@ -82,7 +84,7 @@ namespace Dalronia.Layout {
 			double offset = 0.0;
 			double textWidth, angle;
 			Matrix2 transform = Matrix2.Identity;
-			PointD firstStart, firstEnd, secondStart;
+			Vector firstStart, firstEnd, secondStart;
 			double scaleX, scaleY, scale;
 			PointD point;
 			double tangent, advance, x, y;
@@ -101,7 +103,7 @@ namespace Dalronia.Layout {
 				scaleX = path.Length / textWidth;
 				// Distance between the two path starts times the sine of the angle gives the gap
 				// across the first path, which sets the vertical stretch.
-				scaleY = (secondStart - firstStart).n268C() * System.Math.Sin(angle) / runStart.FontSize;
+				scaleY = (secondStart - firstStart).Length() * System.Math.Sin(angle) / runStart.FontSize;
 				transform = new Matrix2(scaleX, 0, 0, scaleY, 0, 0);
 				// Text is then drawn along the second path.
 				path= paths[1];
@@ -142,16 +144,16 @@ namespace Dalronia.Layout {
 						y = point.Y + (System.Math.Sin(tangent) * transform.M22 * advance / 2);
 						tangent = -tangent;
 						if(fitBetweenPaths.GetValueOrDefault() && fitBetweenPaths!=null) {
-							x += System.Math.Sin(tangent) * transform.M11 * (-cursor.Element.Style.Font.n2060 / 2 + System.Math.Abs(cursor.Element.Style.Font.n206E.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
-							y += System.Math.Cos(tangent) * transform.M22 * (-cursor.Element.Style.Font.n2060 / 2 + System.Math.Abs(cursor.Element.Style.Font.n206E.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
+							x += System.Math.Sin(tangent) * transform.M11 * (-cursor.Element.Style.Font.n2060 / 2 + System.Math.Abs(cursor.Element.Style.Font.BoundingBox.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
+							y += System.Math.Cos(tangent) * transform.M22 * (-cursor.Element.Style.Font.n2060 / 2 + System.Math.Abs(cursor.Element.Style.Font.BoundingBox.Top)) * cursor.FontSize / cursor.Element.Style.Font.n2069;
 						} else {
-							x += System.Math.Sin(tangent) * transform.M11 * cursor.Element.Style.Font.n20BC * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
-							y += -System.Math.Cos(tangent) * transform.M22 * cursor.Element.Style.Font.n20BC * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
+							x += System.Math.Sin(tangent) * transform.M11 * cursor.Element.Style.Font.XHeight * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
+							y += -System.Math.Cos(tangent) * transform.M22 * cursor.Element.Style.Font.XHeight * cursor.FontSize / cursor.Element.Style.Font.n2069 / 2;
 						}
-						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Sin(tangent) * cursor.FontSize * cursor.Element.Style.GetStartValue(direction), -System.Math.Cos(tangent) * cursor.FontSize * cursor.Element.Style.GetStartValue(direction)) + new PointD(x, y));
-						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Cos(tangent) * advance - cursor.FontSize * System.Math.Sin(tangent) * cursor.Element.Style.GetEndValue(direction), System.Math.Sin(tangent) * advance + cursor.FontSize * System.Math.Cos(tangent) * cursor.Element.Style.GetEndValue(direction)) + new PointD(x, y));
-						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Sin(-tangent) * cursor.FontSize * cursor.Element.Style.GetEndValue(direction), System.Math.Cos(tangent) * cursor.FontSize * cursor.Element.Style.GetEndValue(direction)) + new PointD(x, y));
-						renderer.Canvas.n1EDD.n2696(transform.Transform(System.Math.Cos(tangent) * advance + cursor.FontSize * System.Math.Sin(tangent) * cursor.Element.Style.GetStartValue(direction), System.Math.Sin(tangent) * advance - cursor.FontSize * System.Math.Cos(tangent) * cursor.Element.Style.GetStartValue(direction)) + new PointD(x, y));
+						renderer.Canvas.Bounds.Include(transform.Transform(System.Math.Sin(tangent) * cursor.FontSize * cursor.Element.Style.GetStartValue(direction), -System.Math.Cos(tangent) * cursor.FontSize * cursor.Element.Style.GetStartValue(direction)) + new Vector(x, y));
+						renderer.Canvas.Bounds.Include(transform.Transform(System.Math.Cos(tangent) * advance - cursor.FontSize * System.Math.Sin(tangent) * cursor.Element.Style.GetEndValue(direction), System.Math.Sin(tangent) * advance + cursor.FontSize * System.Math.Cos(tangent) * cursor.Element.Style.GetEndValue(direction)) + new Vector(x, y));
+						renderer.Canvas.Bounds.Include(transform.Transform(System.Math.Sin(-tangent) * cursor.FontSize * cursor.Element.Style.GetEndValue(direction), System.Math.Cos(tangent) * cursor.FontSize * cursor.Element.Style.GetEndValue(direction)) + new Vector(x, y));
+						renderer.Canvas.Bounds.Include(transform.Transform(System.Math.Cos(tangent) * advance + cursor.FontSize * System.Math.Sin(tangent) * cursor.Element.Style.GetStartValue(direction), System.Math.Sin(tangent) * advance - cursor.FontSize * System.Math.Cos(tangent) * cursor.Element.Style.GetStartValue(direction)) + new Vector(x, y));
 						runStart.SetTo(cursor);
 						// Moves back one element so the drawn range covers only the current glyph.
 						runStart.MovePrevious(start, 65535);
