@@ -539,6 +539,139 @@ namespace Dalronia.Text
 			}
 		}
 
+		/// <summary>
+		/// Build with the engine's resolver (Factory.Resources.Resolver, DECISION 3): the same steps, fonts chosen by
+		/// ChooseFont(FontSpec, ...) as TextLayout.ResolveFonts does.
+		/// </summary>
+		public TextLine Build(int baseLevel, bool markTrailing, Dalronia.Fonts.Callbacks.FontResolver resolver)
+		{
+			// Empty input still yields one space in the last style, so later steps that index the
+			// first run never see an empty list; with no text ever appended there is no style and
+			// null is returned.
+			if (Infos.Count == 0)
+			{
+				if (lastStyle == null) return null;
+				AddCharacter(' ', lastStyle);
+			}
+			
+			// Order matters: white space is settled before case mapping, case and small caps
+			// change code points before fonts are chosen, and font sizes and kerning need the
+			// glyph fonts set by the fallback step.
+			NormalizeCharacters();
+			ApplyCategoryOffsets();
+			ApplyFallbackFonts(resolver);
+			ApplyBidiLayout(baseLevel, markTrailing);
+
+			ComputeFontSizes();
+			ApplyAdjustments();
+			ComputeKerning();
+			InitBaselineShifts();
+			InitWordSpacings();
+			InitHorizontalScales();
+			InitCharSpacings();
+			InitJustifyModes();
+			
+            var cursor = new TextEnumerator(Glyphs.GetStart());
+			// Assumes the root cursor was already created through Cursor or GetCursor; only
+			// cursors that were requested get repositioned.
+			rootCursor.Set(cursor);
+			while (cursor.MoveNext(null, 0xFFFF))
+			{
+				if (cursors[cursor.Index] != null)
+					cursors[cursor.Index].Set(cursor);
+			}
+
+			return Glyphs;
+		}
+
+		internal void ApplyFallbackFonts(Dalronia.Fonts.Callbacks.FontResolver options)
+		{
+			ApplySmallCaps();
+			Font font;
+			FontDescriptor descriptor;
+			int value;
+			System.Collections.Generic.SortedList<double, Font> fallbacks;
+			for (int i = 0; i < Infos.Count; i++)
+			{
+				if ((Infos.Items[i].Flags &
+					(TextOptions.Break | TextOptions.Hidden)) == 0
+				)
+				{
+					descriptor = Styles[i].FontDescriptor;
+					value = Infos.Items[i].CodePoint;
+
+					if (descriptor.Families[0].IsUriBased)
+					{
+						font = ((UriFontFamily)(descriptor.Families[0])).Font.Derive(
+							new FontSpec(descriptor.Families, descriptor.Weight, descriptor.Style,
+							descriptor.Size, FontWidth.Normal, FontQuality.Normal, false),
+							new Dalronia.Publisher.Configuration.FontSettings()
+						);
+					}
+					else
+					{
+						// Lookup order: fonts cached per code point, then cached fallbacks for the
+						// character set, then the resolver; results are cached for later
+						// characters.
+						if (!descriptor.cachedFonts.TryGetValue(value, out font))
+						{
+							if (descriptor.sizedFonts.TryGetValue((int)Infos.Items[i].Category.CharSet, out fallbacks))
+							{
+								foreach (var fallback in fallbacks.Values)
+								{
+									if (fallback.HasGlyph(value))
+									{
+										font = fallback;
+										descriptor.cachedFonts.Set(value, font);
+										break;
+									}
+								}
+							}
+							if (font == null)
+							{
+								double afterpx;
+								font = options.ChooseFont(new FontSpec(descriptor.Families, descriptor.Weight, descriptor.Style, descriptor.Size, FontWidth.Normal, FontQuality.Normal, false), value, out afterpx);
+								if (font != null)
+								{
+									descriptor.cachedFonts.Set(value, font);
+									descriptor.CacheFont(Infos.Items[i].Category.CharSet, font, afterpx);
+								}
+							}
+						}
+					}
+
+					// When no font is found, glyph 0 of the default font is used, so every visible
+					// run always gets a glyph.
+					if (font == null)
+					{
+						double metricresolution;
+						Infos.Items[i].Glyph = options.ChooseFont(
+							new FontSpec(options.Config.DefaultFont),
+							0,
+							out metricresolution
+						).GetGlyphCell(0);
+					}
+					else
+					{
+						// Joining bits: 1 when joined to the previous character, 2 when joined to
+						// the next; spaces, the middle dot and text edges break the join.
+						int joining = 3;
+						if (i == 0 || Infos.Items[i - 1].CodePoint == ' ' || Infos.Items[i - 1].CodePoint == '·' || ArabicShaping.GetJoiningType(Infos.Items[i - 1].CodePoint) < 1) joining--;
+						if (i == Infos.Count - 1 || Infos.Items[i + 1].CodePoint == ' ' || Infos.Items[i + 1].CodePoint == '·') joining -= 2;
+						int icpGlyph = ArabicShaping.GetPresentationForm(value, joining);
+						// Keeps the plain code point when there is no presentation form or when
+						// neither this nor the previous character joins.
+						if (icpGlyph == 0 || i > 0 && ArabicShaping.GetJoiningType(Infos.Items[i].CodePoint) < 1 && ArabicShaping.GetJoiningType(Infos.Items[i - 1].CodePoint) < 1) icpGlyph = value;
+						Infos.Items[i].Glyph = font.GetGlyphCell(font.Encoding.GetCodeByUnicode(icpGlyph));
+						if (font.Encoding.HasSymbolTable())
+						{
+							Infos.Items[i].Flags |= TextOptions.SymbolEncoding;
+						}
+					}
+				}
+			}
+		}
+
 		public void AppendText(string text, TextStyle descriptor)
 		{
 			lastStyle = descriptor;
