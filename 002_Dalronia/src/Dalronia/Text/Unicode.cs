@@ -998,7 +998,8 @@ namespace Dalronia.Text
       TextFormat style)
     {
       GrowableList<TextBuffer.TextElement> elements = range.StartCursor.Buffer.Elements;
-      if (elements.Count == 0) return;
+      // An empty range (a flush at the line's end) has nothing to prepare, as FormatBlock's call site skips it.
+      if (elements.Count == 0 || range.IsEmpty) return;
       TextLine line = CreateLine(elements);
       for (int i = 0; i < elements.Count; i++)
         line.Runs.Items[i].BreakFlags |= (TextOptions) (int) (elements.Items[i].Flags & TextFlags.BreakMask);
