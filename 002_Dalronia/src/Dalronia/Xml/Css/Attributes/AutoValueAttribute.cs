@@ -13,7 +13,7 @@ using Dalronia.Collections;
 		private readonly Collections.KeywordValueCollection keywords = new Dalronia.Xml.Collections.KeywordValueCollection();
 		
 		public AutoValueAttribute(Tag tag, Tag ownerTag): base(tag, ownerTag, false, 
-			KeywordMode.KeywordOrLength
+			KeywordMode.KeywordOrLength | KeywordMode.Margins
 		){
 			fallback = keywords.Add("auto", Auto);
 		}

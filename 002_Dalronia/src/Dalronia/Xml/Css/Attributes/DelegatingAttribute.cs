@@ -11,7 +11,7 @@ namespace Dalronia.Xml.Css.Attributes
     {
         private readonly ValueListProperty target;
 
-        public DelegatingAttribute(Tag name, Tag parentName, PropertyRegistry registry) : base(name, parentName, false, KeywordMode.Shorthand)
+        public DelegatingAttribute(Tag name, Tag parentName, PropertyRegistry registry) : base(name, parentName, false, KeywordMode.Shorthand | KeywordMode.Margins)
         {
             target = (ValueListProperty)registry.MarginLeft;
         }

@@ -12,7 +12,7 @@ namespace Dalronia.Xml.Css.Attributes {
 		/// Empty value not allowed; parsing always goes through the length reader.
 		/// </summary>
 		public FixedValueAttribute(Tag name, Tag alias)
-			: base(name, alias, false, KeywordMode.Length) {
+			: base(name, alias, false, KeywordMode.Length | KeywordMode.Margins) {
 		}
 
 		protected internal override Boolean Read(ParseContext context, ref Int32 position, ref Int32 end, Boolean strict, ElementNode element, out n1CE3Attribute value) {

@@ -400,13 +400,15 @@ namespace Dalronia.Xml.Css.Attributes
     }
     /// <summary>
     /// The kind of value a list property reads. Parse ORs it into the node's Depth flags when a
-    /// value (or inherit) is read. The bits stand above the ones the layout tests on Depth (up to
-    /// 0x10000), so they mark the reader kind without setting any of those.
+    /// value (or inherit) is read. The margin and padding readers also set the Depth bit that the
+    /// layout's margin (8) and padding (16) collections test before they read the attributes.
     /// </summary>
     [Flags]
     public enum KeywordMode
     {
         Default = 0,
+        Margins = 8,
+        Paddings = 16,
         Keywords = 0x20000,
         Length = 0x40000,
         KeywordOrLength = Keywords | Length,

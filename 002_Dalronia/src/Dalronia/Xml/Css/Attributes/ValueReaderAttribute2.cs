@@ -7,7 +7,7 @@ namespace Dalronia.Xml.Css.Attributes
 		/// <summary>
 		/// The attribute takes a length value, passing false and KeywordMode.Length to the base.
 		/// </summary>
-		public ValueReaderAttribute2(Tag ownerTag, Tag attributeTag): base(ownerTag, attributeTag, false, KeywordMode.Length)
+		public ValueReaderAttribute2(Tag ownerTag, Tag attributeTag): base(ownerTag, attributeTag, false, KeywordMode.Length | KeywordMode.Paddings)
 		{}
 
 		protected internal override bool Read(ParseContext context, ref int position, ref int end, bool strict, ElementNode node, out ValueAttribute value)
