@@ -115,6 +115,16 @@ namespace Dalronia.Formatting
 
 		public IMutableSideValues<Margin> Margins { get { return margins; } }
 
+		/// <summary>
+		/// Whether the margin on the side is conditional: a stacked margin whose space is negated (it
+		/// drops out at an edge). A plain length margin is never conditional. Twin: ContentMargins.IsConditional.
+		/// </summary>
+		public bool IsConditional (Side side)
+		{
+			StackedMargin margin = margins[side] as StackedMargin;
+			return margin != null && margin.Content.IsNegated;
+		}
+
 		public virtual BoxModel Clone (LayoutBox newOwner)
 		{
 			return new BoxModel (newOwner, content.Clone (), margins.Clone (true)); 

@@ -8,6 +8,12 @@ namespace Dalronia.Formatting
 
 		MaxWidth,
 
+		/// <summary>
+		/// The width-estimating pass gen A's LayoutChildren tests (a new scope outside any Container keeps the
+		/// current element). No twin in gen B's ProcessSegments; a distinct value.
+		/// </summary>
+		Estimate,
+
 		None = Format,
 		Default = Format,
 		Normal = Format,

@@ -41,6 +41,12 @@ namespace Dalronia.Formatting.Layout
 		Run,
 
 		Root,
+
+		/// <summary>
+		/// The kind FormatNode tests to put a box's trailing content space before it (gen B's twin
+		/// Track.Propagate tests ElementKind.Split). No descriptor builds it yet.
+		/// </summary>
+		Single,
 	}
 
 	internal enum TextAlignmentKind

@@ -867,6 +867,18 @@ namespace Dalronia.Formatting.Contents.Fo
     /// <summary>The sheet's double-sized flag, carried with the table that shows it.</summary>
     public bool IsDoubleSized;
 
+    /// <summary>
+    /// Whether a cell's content wider than the cell may spill into empty neighbouring columns
+    /// (LayoutBox.ArrangeRows); off unless a table turns it on (no reader sets it yet).
+    /// </summary>
+    public bool AllowSpill { get; set; }
+
+    /// <summary>Whether every cell keeps its content within its bounds: spill widens no cell extent (LayoutBox.ArrangeRows).</summary>
+    public bool ContainCells { get; set; }
+
+    /// <summary>Whether the table asks for one more layout pass after its rows are arranged (ArrangeResult.Retry).</summary>
+    public bool NeedsRelayout { get; set; }
+
     #endregion
 
     #region Enumerator

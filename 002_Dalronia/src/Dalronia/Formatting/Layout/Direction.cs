@@ -152,6 +152,16 @@ namespace Dalronia.Formatting.Layout
 
 		internal Side n24A4(Side side) { return Orthogonal(side); }
 
+		/// <summary>
+		/// True when the writing mode, at the given reference orientation, runs its inline progression
+		/// from the content's right (rl-tb, rl-bt): text-align left then means end and right means start.
+		/// </summary>
+		public bool IsReversed(int orientation)
+		{
+			Direction turned = Create(orientation, mode);
+			return turned.Start == turned.Right;
+		}
+
 		public Side Start
 		{
 			get { return start; }

@@ -211,7 +211,7 @@ namespace Dalronia.Formatting.Layout
                 data.n35F2(data2, true);
                 if (box != null)
                 {
-                    if (box.Style.n011B == LayoutBox.n011B.Single)
+                    if (box.Style.Kind == ContentKind.Single)
                     {
                         data.n35F2(data3.n13CC);
                         data3.n13CC = Sentinels.EmptyData;
@@ -222,8 +222,8 @@ namespace Dalronia.Formatting.Layout
                 edges[Measure.n37AB(this.Parent.FlowSide)] &= before.n35FF;
                 if ((this.Parent != null) && (box != null))
                 {
-                    box.Flags[this.FlowSide] = edges[this.FlowSide] & box.Offsets.n77E3[this.FlowSide].n0B46.n3604;
-                    box.Flags[Measure.n37AB(this.FlowSide)] = edges[Measure.n37AB(this.FlowSide)] & box.Offsets.n77E3[Measure.n37AB(this.FlowSide)].n0B46.n3604;
+                    box.Flags[this.FlowSide] = edges[this.FlowSide] & box.Offsets.IsConditional(this.FlowSide);
+                    box.Flags[Measure.n37AB(this.FlowSide)] = edges[Measure.n37AB(this.FlowSide)] & box.Offsets.IsConditional(Measure.n37AB(this.FlowSide));
                     box.ResolveSpans();
                 }
                 edges[Measure.n37AB(this.Parent.FlowSide)] &= n.n35FF;

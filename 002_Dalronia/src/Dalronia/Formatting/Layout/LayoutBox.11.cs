@@ -71,7 +71,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         if (solver.MeasureBetween(0, i) + item.Offset <
                             minHeight)
-                            solver.Points[i].Break.Penalty =
+                            solver.Points[i].Extent.ComputedLength =
                                 Single.PositiveInfinity;
 
                         if (!Double.IsNaN(limit))
@@ -80,7 +80,7 @@ namespace Dalronia.Formatting.Layout
                                 solver.MeasureBetween(i,
                                             solver.Points.Count -
                                             1) + rest < minHeight)
-                                solver.Points[i].Break.Penalty =
+                                solver.Points[i].Extent.ComputedLength =
                                     Single.PositiveInfinity;
                         }
                     }

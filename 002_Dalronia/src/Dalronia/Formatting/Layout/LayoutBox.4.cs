@@ -22,6 +22,14 @@ namespace Dalronia.Formatting.Layout {
 
         public BlockBuilder LayoutCallback { get; set; }
 
+        /// <summary>
+        /// The box's writing mode as text alignment reads it: text-align left and right become start
+        /// or end by Writing.IsReversed(Edges.Orientation).
+        /// </summary>
+        internal Direction Writing {
+            get { return Edges; }
+        }
+
         protected virtual Measurement CreateBackground() {
             return null;
         }
@@ -57,7 +65,7 @@ namespace Dalronia.Formatting.Layout {
                     pages = Publisher.Factory.Resources.GetOrAppend(resource, Publisher.Log, (BoundingBox)null);
                 } else {
                     pages = Publisher.Factory.Resources.GetOrAppend(
-                        layer.InlineImage, layer.InlineImage.Tree.BaseUri, Publisher.Log, (BoundingBox)null,
+                        layer.InlineImage, layer.InlineImage.Content.Owner, Publisher.Log, (BoundingBox)null,
                         (Dalronia.Publisher.Layout.PageBuilder)Options);
                 }
                 // A locked page set is skipped, and so is a resource that could not be created. In
@@ -447,7 +455,7 @@ namespace Dalronia.Formatting.Layout {
                     Dalronia.Drawing.ContentKind fieldType = GetFormFieldType();
                     switch (fieldType) {
                         case Dalronia.Drawing.ContentKind.Graphic: {
-                            ((Dalronia.Publisher.Rendering.PublishedPage)Options.Renderer.Dest).Annotations.Add(
+                            ((Dalronia.Publisher.Rendering.Page)Options.Renderer.Source).Annotations.Add(
                                 new Dalronia.Drawing.Shape(GetFieldName(),
                                     Parent.Offsets.ContentBox.ToRectangle(Origin, Edges),
                                     new Dalronia.Drawing.AffineMatrix(), null, null,
@@ -463,7 +471,7 @@ namespace Dalronia.Formatting.Layout {
                                 ApplyFieldContent(nestedArea, ref textField);
                             }
 
-                            ((Dalronia.Publisher.Rendering.PublishedPage)Options.Renderer.Dest).Annotations.Add(textField);
+                            ((Dalronia.Publisher.Rendering.Page)Options.Renderer.Source).Annotations.Add(textField);
 
                             break;
                         }
@@ -626,7 +634,7 @@ namespace Dalronia.Formatting.Layout {
                     field.Content = child.Content2.ToString();
                     field.Content = field.Content.TrimStart();
                     field.Content = field.Content.TrimEnd();
-                    field.Font = new Dalronia.Drawing.Shape.FontSpec(child.Content2.Layout.Font, child.GetFontSize());
+                    field.Font = new Dalronia.Drawing.Shape.FontSpec(child.Content2.Layout.FontSize, child.GetColorComponents());
                 } else {
                     ApplyFieldContent(child, ref field);
                 }

@@ -66,6 +66,17 @@ namespace Dalronia.Publisher.Rendering
 			}
 		}
 
+		private readonly System.Collections.Generic.List<Dalronia.Drawing.Shape> annotations = new System.Collections.Generic.List<Dalronia.Drawing.Shape>();
+
+		/// <summary>The form fields laid on the page (gen A's form-field boxes add them; twin PublishedPage.Annotations).</summary>
+		internal System.Collections.Generic.List<Dalronia.Drawing.Shape> Annotations
+		{
+			get
+			{
+				return annotations;
+			}
+		}
+
 		public void Traverse(IPageVisitor visitor)
 		{
 			foreach (GraphicsRecorder recorder in Elements)
