@@ -123,6 +123,12 @@ namespace Dalronia.Text
 			get { return flags; }
 		}
 
+		/// <summary>
+		/// True when the text of a positioned box is laid out at a fixed place, so the box may still
+		/// break (the FO box's Prepare); nothing sets it yet, so positioned boxes do not break.
+		/// </summary>
+		public bool IsFixed { get; set; }
+
 		public bool Equals(TextStyle other)
 		{
 			if (ReferenceEquals(null, other))

@@ -218,12 +218,12 @@ namespace Dalronia.Formatting.Contents
 		    return new PositionInfo(element, section, (System.Collections.Generic.List<Fo.ContentElement>) element.Children3, IsStaticContent(element));
 		}
 
-		public virtual void BeginRender(Publisher.Rendering.PublishingContext document, Publisher.Rendering.Collections.StyleCollection styles)
+		public virtual void BeginRender(Publisher.Rendering.PublishingContext document, Publisher.Collections.ShapeCollection styles)
 		{
 			OnBeginRender(document, styles);
 		}
 
-		protected virtual void OnBeginRender(Publisher.Rendering.PublishingContext document, Publisher.Rendering.Collections.StyleCollection styles)
+		protected virtual void OnBeginRender(Publisher.Rendering.PublishingContext document, Publisher.Collections.ShapeCollection styles)
 		{
 		}
 
@@ -1110,6 +1110,32 @@ namespace Dalronia.Formatting.Contents
 			return false;
 		}
 
+		/// <summary>
+		/// The side a cell's text is aligned to when it spills into its empty neighbours
+		/// (LayoutBox's cell spill): 0 start, 1 centre, 2 end. A formatter whose tables let
+		/// text spill tells it; the base aligns to the start.
+		/// </summary>
+		public virtual int GetTextAlign(Fo.ContentElement element)
+		{
+			return 0;
+		}
+
+		/// <summary>
+		/// True when a cell's content is clipped at the cell: it neither needs nor takes spill room.
+		/// </summary>
+		public virtual bool IsClipped(Fo.ContentElement element)
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// True when a cell's content stays in the cell: it widens by its need but draws no spill extent.
+		/// </summary>
+		public virtual bool IsContained(Fo.ContentElement element)
+		{
+			return false;
+		}
+
 		public bool ResolveFlows([Buffer] PositionCursor cursor, [Include] PositionCursor previous, [Buffer] FlowDirection2 page, out bool forced)
 		{
 			CurrentPage = page;
@@ -1298,11 +1324,11 @@ namespace Dalronia.Formatting.Contents
 			resolvedBox = null;
 		}
 
-		public Dalronia.Text.TextResources TextResources
+		public Dalronia.Text.HyphenationDictionary TextResources
 		{
 			get
 			{
-				return Options.TextResources;
+				return Options.Locales;
 			}
 		}
 

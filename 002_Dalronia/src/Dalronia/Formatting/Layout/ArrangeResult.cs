@@ -30,6 +30,9 @@ namespace Dalronia.Formatting.Layout
 		Done = Stop,
 		Continue = Completed,
 		BreakLoop = Retry,
-		Propagate = Break
+		Propagate = Break,
+		// The names the FO box's CreateLayoutInfo reads: the content fits (Stop), and the box takes part though it overflows (Handled).
+		Fits = Stop,
+		Split = Handled
 	}
 }

@@ -231,6 +231,10 @@ namespace Dalronia.Xml.Css
 		FontSize = 0x1100,
 		LineHeight = 0x1200,
 		ParentSize = 0x1300,
+		// The FO box's percentage bases (Xml/Layout/Formatting/LayoutBox.ResolveLengthValue): the nearest block's width, and its size along a side.
+		BlockWidth = 0x1400,
+		BlockInlineSize = 0x1500,
+		BlockSize = 0x1600,
 		Default = None
 	}
 

@@ -66,6 +66,9 @@ namespace Dalronia.Xml.Fo
                 bounds
                 );
             pageSequenceImporter.Prepare();
+            // The bookmark tree goes into the document's outline before the pages are laid out, as
+            // the older publisher of this step did (BeginRender between formatting and LayoutPages).
+            pageSequenceImporter.BeginRender(context.Factory, context.Factory.Sections);
             pageSequenceImporter.LayoutPages();
             return pageSequenceImporter;
         }

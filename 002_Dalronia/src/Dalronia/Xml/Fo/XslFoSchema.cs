@@ -134,6 +134,9 @@ namespace Dalronia.Xml.Fo
 		internal CssValueParser Collapse { get { return ScalingMethod; } }
 		internal CssValueParser Lock { get { return Scaling; } }
 		internal CssValueParser ContentLayer { get { return ZIndex; } }
+		// score-spaces under the name the FO block's text decoration reads it by (its gen-B twin, Xml/Formatting/LayoutBox.cs
+		// GetBorder, clears the same three flags on score-spaces="true").
+		internal CssValueParser BorderConditionality { get { return ScoreSpaces; } }
 		internal readonly CssValueParser Character;
 		internal readonly CssValueParser LetterSpacing;
 		internal readonly CssValueParser LetterSpacingMinimum;

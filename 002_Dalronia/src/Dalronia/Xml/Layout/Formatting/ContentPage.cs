@@ -17,6 +17,7 @@ namespace Dalronia.Formatting.Contents
 		private readonly List<FlowMarker> flows;
 		private LayoutContext layoutContext = LayoutContext.Default;
 		private ContentElement root;
+		private bool isOrdered;
 
 		public ContentPage(EdgeValues size, EdgeValues margins)
 			: this(size, margins, new TagMap<Tag, ContentSource>(), new List<FlowMarker>())
@@ -115,6 +116,41 @@ namespace Dalronia.Formatting.Contents
 		{
 			get { return root; }
 			set { root = value; }
+		}
+
+		/// <summary>
+		/// Puts the flows in the order the page layout loop lays them out, once per page master (the
+		/// twin of ContentRegions.Normalize): the flows going to one region stand together, at the
+		/// place of the region's first flow, each region's flows in their own order. A flow map can
+		/// send flows to a region after another region's (XslFoFormatter.FormatPageSequence).
+		/// </summary>
+		public void Reset()
+		{
+			if (isOrdered)
+			{
+				return;
+			}
+			isOrdered = true;
+
+			List<FlowMarker> ordered = new List<FlowMarker>(flows.Count);
+			List<ContentSource> seen = new List<ContentSource>();
+			foreach (FlowMarker flow in flows)
+			{
+				if (seen.Contains(flow.Region))
+				{
+					continue;
+				}
+				seen.Add(flow.Region);
+				foreach (FlowMarker other in flows)
+				{
+					if (ReferenceEquals(other.Region, flow.Region))
+					{
+						ordered.Add(other);
+					}
+				}
+			}
+			flows.Clear();
+			flows.AddRange(ordered);
 		}
 
 		/// <summary>

@@ -975,7 +975,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			}
 
 			double max = 0;
-			Dalronia.Formatting.Layout.LayoutBox box = state.document.Current.owner as Dalronia.Formatting.Layout.LayoutBox;
+			Dalronia.Formatting.Layout.LayoutBox box = state.document.currentStage.Owner as Dalronia.Formatting.Layout.LayoutBox;
 			if (box != null && box.Boxes != null)
 			{
 				int type = this.Vocabulary.Clear.GetEffectiveValue(this.Content2).Type;
@@ -2730,5 +2730,38 @@ namespace Dalronia.Xml.Layout.Formatting
 		}
 
 		private static readonly TableContent.CellBorder EmptyCellBorder = new TableContent.CellBorder(new SingleValue<Dalronia.Formatting.Border>(Dalronia.Formatting.Border.Empty));
+	}
+
+	/// <summary>
+	/// text-align reduced to the side an external graphic is anchored to (the FO block's
+	/// ApplyHorizontalAnchor): its gen-B twin is ParagraphAlignAttribute.GetEffectiveAlignment, on the
+	/// box layout's names (inside and outside follow whether the container breaks, as CountRows reads them).
+	/// </summary>
+	internal static class TextAlignConverter
+	{
+		public static int Resolve(AttributeValue attribute, Dalronia.Formatting.Layout.LayoutBox box)
+		{
+			switch (attribute.Type)
+			{
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Start:
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Left:
+					return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Start;
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.End:
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Right:
+					return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.End;
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Center:
+					return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Center;
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Inside:
+					if (!box.Container.CanBreak)
+						return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.End;
+					return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Start;
+				case Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Outside:
+					if (!box.Container.CanBreak)
+						return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.Start;
+					return Dalronia.Xml.Layout.Attributes.ParagraphAlignAttribute.End;
+			}
+			// Inherit, Justify and any other value give -1.
+			return -1;
+		}
 	}
 }

@@ -78,6 +78,42 @@ namespace Dalronia.Formatting.Contents
 			}
 		}
 
+		/// <summary>
+		/// The number of pages of the range that holds the page with the given 0-based number; past
+		/// the last range the last range's count when repeatLast is set, else 0.
+		/// </summary>
+		public int GetCount(int pageNumber, bool repeatLast)
+		{
+			int remaining = pageNumber;
+			foreach (Range range in ranges)
+			{
+				if (remaining < range.Count)
+				{
+					return range.Count;
+				}
+				remaining -= range.Count;
+			}
+			return repeatLast && ranges.Count > 0 ? ranges[ranges.Count - 1].Count : 0;
+		}
+
+		/// <summary>
+		/// True while the ranges cover fewer pages than the maximum, so a page past them has no item
+		/// of its own (the twin SegmentList's room below its limit): a simple page master, one range
+		/// up to the maximum, has none.
+		/// </summary>
+		public bool HasMore
+		{
+			get
+			{
+				long covered = minimum;
+				foreach (Range range in ranges)
+				{
+					covered += range.Count;
+				}
+				return covered < maximum;
+			}
+		}
+
 		public void AddRange(int count, T item)
 		{
 			ranges.Add(new Range(count, item));

@@ -52,6 +52,9 @@ namespace Dalronia.Xml.Layout.Formatting
 	using ContentPosition = Dalronia.Formatting.Contents.Positions.Fo.ContentPosition;
 	using PositionInfo = Dalronia.Formatting.Contents.Positions.Fo.PositionInfo;
 	using TableContent = Dalronia.Formatting.Contents.Fo.TableContent;
+	using ContentNode = Dalronia.Drawing.Layout.BookmarkItem;
+	using StyleCollection = Dalronia.Publisher.Collections.ShapeCollection;
+	using DrawingFactory = Dalronia.Drawing.Layout.IStyled;
     internal partial class XslFoFormatter : ContentLayoutBase
     {
         private const int LengthType = -1;
@@ -721,6 +724,16 @@ namespace Dalronia.Xml.Layout.Formatting
             return font.Ascent2 / (double)font.UnitsPerEm;
         }
 
+        /// <summary>
+        /// The gap the FO block adds above and below an inline by the altitude and depth factors, as a
+        /// part of the font size: the font's x-height, as the gen-B twin (Xml/Formatting/LayoutBox.cs
+        /// OnAlignmentChanged, GetXHeightRatio) takes it: an XHeight of 500 in 1000 units per em gives 0.5.
+        /// </summary>
+        internal double GetLineGapRatio(Font font)
+        {
+            return font.XHeight / (double)font.UnitsPerEm;
+        }
+
         internal BoxModel CreateBlockBox(ContentElement element, LayoutBox box, bool isFirst, bool isLast)
         {
             PrepareText();
@@ -1240,7 +1253,7 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 return null;
             }
-            DrawingFactory destination = document.ContentCache.GetDestination(destinationAttribute.ToString(), this);
+            DrawingFactory destination = new Dalronia.Drawing.Markup.Fragments.ImageResource(document.Styles[destinationAttribute.ToString(), this], this);
 
             // The bookmark starts expanded only when this attribute has type 2.
             bool isOpen = bookmark.Attributes[5102] != null && bookmark.Attributes[5102].Type == 2;
