@@ -113,7 +113,7 @@ namespace Dalronia.Formatting.Contents
 
 		internal Collections.TagMap<string, FlowDirection2> namedPages = new Collections.TagMap<string, FlowDirection2>();
 
-		public Dalronia.Publisher.Configuration.GeneralInputOptions Configuration;
+		public Dalronia.Publisher.Configuration.DocumentConfiguration Configuration;
 
 		protected Dalronia.Formatting.Layout.LayoutBox resolvedBox;
 
@@ -164,7 +164,7 @@ namespace Dalronia.Formatting.Contents
 			this.Options = Options;
 
 			hasDestination = (Renderer.Factory.CurrentPage != null);
-			Configuration = Renderer.Factory.Configuration[Dalronia.Configuration.PageSetting.Spacing] as Dalronia.Publisher.Configuration.GeneralInputOptions;
+			Configuration = Renderer.Factory.Configuration[Dalronia.Configuration.PageSetting.Spacing] as Dalronia.Publisher.Configuration.DocumentConfiguration;
 		}
 
 #endregion

@@ -1212,7 +1212,7 @@ namespace Dalronia.Xml.Layout.Formatting
             foreach (IXmlNode child in rootElement.Children)
             {
                 // Only the first bookmark tree is used.
-                if (child.Name.Id == 530)
+                if (child.Name.Id == 77) // bookmark-tree
                 {
                     bookmarkTree = child;
                     break;
@@ -1230,7 +1230,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
         protected ContentNode CreateLayoutNode(Document2 document, IXmlNode bookmark, StyleCollection items)
         {
-            if (bookmark.Name.Id != 522)
+            if (bookmark.Name.Id != 75) // bookmark
             {
                 return null;
             }
@@ -1240,7 +1240,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 foreach (IXmlNode child in bookmark.Children)
                 {
                     // The last matching title child wins, and only its first text child is used.
-                    if (child.Name.LocalName.Code == 529 && child.Children.Count >= 1 && child.Children[0] is FoText)
+                    if (child.Name.LocalName.Code == 76 && child.Children.Count >= 1 && child.Children[0] is FoText) // bookmark-title
                     {
                         title = ((FoText)child.Children[0]).Text;
                     }
@@ -1267,7 +1267,7 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 foreach (IXmlNode child in bookmark.Children)
                 {
-                    if (child.Name.LocalName.Code == 522)
+                    if (child.Name.LocalName.Code == 75) // bookmark
                     {
                         CreateLayoutNode(document, child, node.Items);
                     }
@@ -1291,7 +1291,7 @@ namespace Dalronia.Xml.Layout.Formatting
             FoElement masterSet = null;
             foreach (FoElement element in rootElement.Children)
             {
-                if (element.Name.Id == 2962)
+                if (element.Name.Id == 420) // layout-master-set
                 {
                     // Only the first layout-master-set is used; later ones are reported and
                     // skipped.
@@ -1305,7 +1305,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     }
                 }
 
-                if (element.Name.Id == 1412)
+                if (element.Name.Id == 203) // declarations
                 {
                     ProcessDeclarations(element);
                 }
@@ -1325,7 +1325,7 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 switch (master.Name.Id)
                 {
-                    case 2130:
+                    case 279: // flow-map
                         {
                             var flowMapName = Names2.FlowMapName.GetEffectiveValue(master);
                             if (flowMapName == null)
@@ -1339,7 +1339,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             flowMaps[flowMapTag] = entries;
                             foreach (FoElement entry in master.Children)
                             {
-                                if (entry.Name.Id != 2129)
+                                if (entry.Name.Id != 278) // flow-assignment
                                 {
                                     continue;
                                 }
@@ -1350,10 +1350,10 @@ namespace Dalronia.Xml.Layout.Formatting
                                 {
                                     switch (part.Name.Id)
                                     {
-                                        case 2136:
+                                        case 285: // flow-source-list
                                             foreach (FoElement item in part.Children)
                                             {
-                                                if (item.Name.Id == 2135)
+                                                if (item.Name.Id == 284) // flow-name-specifier
                                                 {
                                                     var flowName = Names2.FlowNameReference.GetEffectiveValue(item);
                                                     if (flowName != null)
@@ -1364,10 +1364,10 @@ namespace Dalronia.Xml.Layout.Formatting
                                             }
                                             break;
 
-                                        case 2137:
+                                        case 286: // flow-target-list
                                             foreach (FoElement item in part.Children)
                                             {
-                                                if (item.Name.Id == 4349)
+                                                if (item.Name.Id == 646) // region-name-specifier
                                                 {
                                                     var regionName = Names2.RegionNameReference.GetEffectiveValue(item);
                                                     if (regionName != null)
@@ -1384,7 +1384,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             break;
                         }
 
-                    case 4888:
+                    case 700: // simple-page-master
                         {
                             Tag masterName;
                             if (!TryGetMasterName(master, masters, out masterName))
@@ -1404,19 +1404,19 @@ namespace Dalronia.Xml.Layout.Formatting
                             {
                                 switch (region.Name.Id)
                                 {
-                                    case 4343:
+                                    case 642: // region-body
                                         AddRegion(page, region, Edges.Fill, "xsl-region-body");
                                         break;
-                                    case 4342:
+                                    case 641: // region-before
                                         AddRegion(page, region, Sides.ToEdge(layoutContext.Before), "xsl-region-before");
                                         break;
-                                    case 4341:
+                                    case 640: // region-after
                                         AddRegion(page, region, Sides.ToEdge(layoutContext.After), "xsl-region-after");
                                         break;
-                                    case 4351:
+                                    case 647: // region-start
                                         AddRegion(page, region, Sides.ToEdge(layoutContext.Start), "xsl-region-start");
                                         break;
-                                    case 4345:
+                                    case 643: // region-end
                                         AddRegion(page, region, Sides.ToEdge(layoutContext.End), "xsl-region-end");
                                         break;
                                 }
@@ -1445,7 +1445,7 @@ namespace Dalronia.Xml.Layout.Formatting
                 Tag sequenceName;
                 // Sequence masters are read in a second pass, after all simple page masters are
                 // known. This lets them refer to masters declared later in the set.
-                if (master.Name.Id != 3922 || !TryGetMasterName(master, masters, out sequenceName))
+                if (master.Name.Id != 593 || !TryGetMasterName(master, masters, out sequenceName)) // page-sequence-master
                 {
                     continue;
                 }
@@ -1457,26 +1457,26 @@ namespace Dalronia.Xml.Layout.Formatting
                     ContentPage page;
                     switch (reference.Name.Id)
                     {
-                        case 4892:
+                        case 701: // single-page-master-reference
                             if (TryGetMasterReference(reference, pageMasters, out page))
                             {
                                 sequence.AddRange(1, new ContentPage.Reference(page));
                             }
                             break;
 
-                        case 4400:
+                        case 653: // repeatable-page-master-reference
                             if (TryGetMasterReference(reference, pageMasters, out page))
                             {
                                 sequence.AddRange(GetMaximumRepeats(reference), new ContentPage.Reference(page));
                             }
                             break;
 
-                        case 4399:
+                        case 652: // repeatable-page-master-alternatives
                             var alternatives = new ContentPage.Reference();
                             var count = 0;
                             foreach (FoElement alternative in reference.Children)
                             {
-                                if (alternative.Name.Id == 1035 && TryGetMasterReference(alternative, pageMasters, out page))
+                                if (alternative.Name.Id == 183 && TryGetMasterReference(alternative, pageMasters, out page)) // conditional-page-master-reference
                                 {
                                     bool? isBlank, isOdd, isEven, isFirst;
                                     GetPageConditions(alternative, out isBlank, out isOdd, out isEven, out isFirst);
@@ -1508,18 +1508,18 @@ namespace Dalronia.Xml.Layout.Formatting
                 {
                     // A wrapper element's page sequences share one wrapper content element. Other
                     // children of the wrapper are ignored.
-                    case 3923:
+                    case 594: // page-sequence-wrapper
                         var wrapper = new ContentElement(element, this, root, new List<ContentElement>(), (ContentKind)(-1), ContentState.Open);
                         foreach (FoElement sequence in element.Children)
                         {
-                            if (sequence.Name.Id == 3921)
+                            if (sequence.Name.Id == 592) // page-sequence
                             {
                                 FormatPageSequence(sequence, wrapper, masters, flowMaps);
                             }
                         }
                         break;
 
-                    case 3921:
+                    case 592: // page-sequence
                         FormatPageSequence(element, root, masters, flowMaps);
                         break;
                 }
@@ -2254,7 +2254,7 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 switch (child.Name.Id)
                 {
-                    case 2128:
+                    case 277: // flow
                         BuildTree(child, sequenceElement, children, false);
 
                         var flow = children[children.Count - 1];
@@ -2308,7 +2308,7 @@ namespace Dalronia.Xml.Layout.Formatting
                         }
                         break;
 
-                    case 5121:
+                    case 748: // static-content
                         BuildTree(child, sequenceElement, children, false);
                         break;
                 }
@@ -2417,12 +2417,12 @@ namespace Dalronia.Xml.Layout.Formatting
                     isLeaf = false;
                     state = ContentState.Closed;
                     return;
-                case 497:
+                case 67: // block
                     kind = ContentKind.Group;
                     isLeaf = false;
                     state = ContentState.Open;
                     return;
-                case 498:
+                case 68: // block-container
                     kind = ContentKind.Container;
                     isLeaf = false;
                     state = ContentState.Open;
@@ -2433,7 +2433,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     isLeaf = false;
                     state = ContentState.Skipped;
                     return;
-                case 810:
+                case 151: // character
                     {
                         var character = Names2.Character.GetEffectiveValue(node);
                         if (character != null)
@@ -2454,7 +2454,7 @@ namespace Dalronia.Xml.Layout.Formatting
                         ReportIgnoredAttribute(node, Names2.Character, "Ignore fo:character");
                         break;
                     }
-                case 2974:
+                case 421: // leader
                     kind = ContentKind.Tab;
                     isLeaf = true;
                     state = ContentState.Closed;
@@ -2485,8 +2485,8 @@ namespace Dalronia.Xml.Layout.Formatting
                             break;
                     }
                     return;
-                case 1924:
-                case 2755:
+                case 241: // external-graphic
+                case 385: // instream-foreign-object
                     kind = ContentKind.Image;
                     switch (GetAxisOrientation(node))
                     {
@@ -2500,14 +2500,14 @@ namespace Dalronia.Xml.Layout.Formatting
                             state = ContentState.Closed;
                             return;
                     }
-                case 3912:
+                case 587: // page-number
                     kind = ContentKind.Group;
                     isLeaf = true;
                     state = ContentState.Closed;
                     FillPageNumber(node, node);
                     return;
-                case 3913:
-                case 3914:
+                case 588: // page-number-citation
+                case 589: // page-number-citation-last
                     // Citations seen during a marker rebuild, when isDirty is set, do not set
                     // IsPreliminary again.
                     if (!isDirty)
@@ -2673,8 +2673,8 @@ namespace Dalronia.Xml.Layout.Formatting
                         state = ContentState.Skipped;
                         return;
                     }
-                case 2128:
-                case 5121:
+                case 277: // flow
+                case 748: // static-content
                     kind = (ContentKind)(-1);
                     state = ContentState.Open;
                     isLeaf = false;
@@ -2701,15 +2701,15 @@ namespace Dalronia.Xml.Layout.Formatting
                                 break;
                             case 416:
                             case 462:
-                            case 810:
-                            case 1924:
+                            case 151: // character
+                            case 241: // external-graphic
                             case 2725:
                             case 2726:
-                            case 2755:
-                            case 2974:
-                            case 3912:
-                            case 3913:
-                            case 3914:
+                            case 385: // instream-foreign-object
+                            case 421: // leader
+                            case 587: // page-number
+                            case 588: // page-number-citation
+                            case 589: // page-number-citation-last
                             case 4589:
                                 state = ContentState.Closed;
                                 isLeaf = true;
@@ -2783,7 +2783,7 @@ namespace Dalronia.Xml.Layout.Formatting
             IXmlNode sequence = target;
             // The walk climbs to the enclosing page-sequence so that its prefix and suffix can
             // wrap the placeholder. Only the first of each is used.
-            while (sequence != null && sequence.Name.Id != 3921)
+            while (sequence != null && sequence.Name.Id != 592) // page-sequence
             {
                 sequence = sequence.Parent;
             }
@@ -2839,9 +2839,9 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 switch (element.Parent3.SourceNode.Name.Id)
                 {
-                    case 3912:
+                    case 587: // page-number
                         return CurrentPage.PageNumber.ToString();
-                    case 3913:
+                    case 588: // page-number-citation
                         {
                             if (!IsPreliminary)
                             {
@@ -2859,7 +2859,7 @@ namespace Dalronia.Xml.Layout.Formatting
                             // has no page yet.
                             return "x";
                         }
-                    case 3914:
+                    case 589: // page-number-citation-last
                         {
                             if (!IsPreliminary)
                             {
@@ -2903,11 +2903,11 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 switch (element.Parent3.SourceNode.Name.Id)
                 {
-                    case 3912:
+                    case 587: // page-number
                         isPageNumber = true;
                         return true;
-                    case 3913:
-                    case 3914:
+                    case 588: // page-number-citation
+                    case 589: // page-number-citation-last
                         return true;
                 }
             }
