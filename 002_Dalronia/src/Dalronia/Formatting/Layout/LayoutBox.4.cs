@@ -669,8 +669,8 @@ namespace Dalronia.Formatting.Layout {
             [Dalronia.n35D0.Untracked] Dalronia.Formatting.Contents.Positions.ContainerPosition limit, bool aligned) {
             // Each step creates one child box and arranges it with the method that fits its style.
             // The largest offset reached is copied back into the parent context. Children are kept
-            // only in a Normal-mode pass. An Interrupt result stops the loop right away and marks
-            // the result as handled.
+            // only in a Normal-mode pass. A result with a Break bit (overflow, retry, ...) stops the loop
+            // right away and marks the result as handled.
             while (position.IsBefore(limit)) {
                 context.range = Edges;
                 Dalronia.Formatting.Contents.Positions.Fo.ContentPosition end;
@@ -720,7 +720,7 @@ namespace Dalronia.Formatting.Layout {
                 if ((result & ArrangeResult.Handled) != 0 && context.mode == WidthMode.Normal)
                     Children.Add(child);
 
-                if ((result & ArrangeResult.Interrupt) != 0)
+                if ((result & ArrangeResult.Break) != 0)
                     return result | ArrangeResult.Handled;
 
             }

@@ -971,9 +971,9 @@ namespace Dalronia.Formatting.Layout
 
         result = ArrangeRows(context, position, limit);
 
-        // Only a top-level table gives up the page on NoRoom. A nested table keeps going and lets
-        // the enclosing cell handle the overflow.
-        if (nested == false && (result & ArrangeResult.NoRoom) != 0)
+        // Only a top-level table gives up the page when a row group breaks (overflow, retry). A nested
+        // table keeps going and lets the enclosing cell handle the overflow.
+        if (nested == false && (result & ArrangeResult.Break) != 0)
           return ArrangeResult.Overflow | ArrangeResult.Handled;
       }
       while (position.AdvanceRowGroup(limit));
