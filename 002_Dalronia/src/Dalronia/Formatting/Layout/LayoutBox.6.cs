@@ -255,7 +255,7 @@ namespace Dalronia.Formatting.Layout
                     {
                         var stage = this.Content2.Context.LayoutBox(null, this, context, start, NodeKind.Inline);
                         var childContext = context.Clone(false);
-                        var result = stage.Arrange(childContext, start, end);
+                        var result = stage.Arrange(childContext, (Dalronia.Formatting.Contents.Positions.Fo.ContentPosition)start, end);
                         // The parent keeps the widest offset any row reached, because each row
                         // works on its own clone of the context.
                         if (context.offset < childContext.offset)
