@@ -510,7 +510,7 @@ namespace Dalronia.Formatting.Layout
                     TextCursor.ClearCharSpacing(first, last);
                 }
                 TextCursor.SetHorizontalScale(this.GetData<double>(DataKeys.HorizontalScale, 1d), first, last);
-                Dalronia.Publisher.Graphics.TextGraphic text = Options.Renderer.Source.DrawText(new TextRange(first, last), position.X, position.Y, Edges.Progression);
+                Dalronia.Publisher.Graphics.TextGraphic text = Options.Renderer.Source.DrawText(Dalronia.Text.TextLine.ToBufferRange(first, last), position.X, position.Y, Edges.Progression);
                 // A negative width can arise from the adjustments above, so it is clamped to zero.
                 text.Width = Math.Max(width, 0d);
                 Notify();

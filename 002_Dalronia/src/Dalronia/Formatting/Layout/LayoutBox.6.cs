@@ -548,7 +548,7 @@ namespace Dalronia.Formatting.Layout
                                                    lastCursor.Scale;
                                 TextCursor.SetCharSpacing(cellSize - charRight, firstCursor, lastCursor);
                                 Dalronia.Publisher.Graphics.TextGraphic g = this.Options.Renderer.Source.DrawText(
-                                    new TextRange(firstCursor, lastCursor), p.X, p.Y, this.Edges.Progression);
+                                    Dalronia.Text.TextLine.ToBufferRange(firstCursor, lastCursor), p.X, p.Y, this.Edges.Progression);
                                 // The width is set to the number of cells times the cell size, not
                                 // the measured text width.
                                 g.Width = cellSize * csFill.Length;

@@ -32,6 +32,18 @@ namespace Dalronia.Xml.Document.Elements
     #endregion
     internal readonly string content;
     internal readonly bool isWhitespace;
+
+    /// <summary>The text (content) under the name the FO formatter reads it by.</summary>
+    public string Text
+    {
+      get { return content; }
+    }
+
+    /// <summary>Whether the node holds white space only (isWhitespace), as the FO formatter reads it.</summary>
+    public bool IsWhiteSpace
+    {
+      get { return isWhitespace; }
+    }
   }
 
 }

@@ -25,7 +25,7 @@ using Dalronia.Xml.PageLayout.Elements;
 namespace Dalronia.Xml.Layout.Formatting
 {
 	using ContentElement = Dalronia.Formatting.Contents.Fo.ContentElement;
-	using FoText = Dalronia.Xml.Dom.TextNode;
+	using FoText = Dalronia.Xml.Document.Elements.TextNode;
 	using Sides = Dalronia.SideHelper;
 	using AttributeKind = Dalronia.Xml.Attributes.AttributeKind;
 	using LayoutContext = Dalronia.Formatting.Layout.Direction;
