@@ -132,7 +132,7 @@ namespace Dalronia.Xml.Layout.Formatting
 		protected override AlignmentInfo CreateAlignmentInfo(ContextState state)
 		{
 			FoElement element = this.ContentElement;
-			if (element != null && element.Name.Id == 2974)
+			if (element != null && element.Name.Id == 421) // leader
 			{
 				XslFoFormatter formatter = (XslFoFormatter)this.Options;
 				AlignmentInfo info = new AlignmentInfo()
@@ -1122,9 +1122,9 @@ namespace Dalronia.Xml.Layout.Formatting
 				switch (this.Content2.SourceNode.Name.Code)
 				{
 					// These element codes never break across a column or page.
-					case 3912:
-					case 3913:
-					case 3914:
+					case 587: // page-number
+					case 588: // page-number-citation
+					case 589: // page-number-citation-last
 					case 4589:
 						spec.ComputedColumn = float.PositiveInfinity;
 						spec.ComputedPage = float.PositiveInfinity;
@@ -2291,8 +2291,8 @@ namespace Dalronia.Xml.Layout.Formatting
 				{
 					switch (element.Name.Id)
 					{
-						case 497:
-						case 498:
+						case 67: // block
+						case 68: // block-container
 						case 2726:
 						case 5316:
 							break;
@@ -2370,7 +2370,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			{
 				case 416:
 				case 462:
-				case 810:
+				case 151: // character
 				case 2725:
 				case 6038:
 					break;
@@ -2460,14 +2460,14 @@ namespace Dalronia.Xml.Layout.Formatting
 				int typeCode = element.Name.Id;
 				switch (typeCode)
 				{
-					case 497:
+					case 67:
 						sized = ((XslFoFormatter)this.Options).StrictMode;
 						break;
-					case 498:
-					case 1924:
+					case 68:
+					case 241:
 					case 2725:
 					case 2726:
-					case 2755:
+					case 385:
 					case 5310:
 					case 5315:
 					case 5316:
