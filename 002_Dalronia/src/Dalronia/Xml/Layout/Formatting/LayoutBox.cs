@@ -969,7 +969,7 @@ namespace Dalronia.Xml.Layout.Formatting
 		{
 			// Floats are cleared only for non-inline boxes that have content, while a document
 			// position exists.
-			if (this.Content2 == null || state.document.Current == null || this.Style.Kind == Dalronia.Formatting.Layout.ContentKind.Inline)
+			if (this.Content2 == null || state.document.currentStage == null || this.Style.Kind == Dalronia.Formatting.Layout.ContentKind.Inline)
 			{
 				return 0;
 			}
@@ -1308,7 +1308,7 @@ namespace Dalronia.Xml.Layout.Formatting
 
 		protected override void OnArrangeContent(EdgeValues bounds)
 		{
-			if (this.Content2.SourceNode.Name.LocalName.Code == 3091)
+			if (this.Content2.SourceNode.Name.LocalName.Code == 454) // list-block
 			{
 				this.ArrangeListItem();
 				return;
@@ -1404,7 +1404,7 @@ namespace Dalronia.Xml.Layout.Formatting
 			{
 				switch (child.Name.LocalName.Code)
 				{
-					case 5319:
+					case 785: // table-column
 						IMutableSideValues<Dalronia.Formatting.Border> columnBorders = borders.Parse(child, this, false);
 						AttributeValue value;
 						int span, repeat;
@@ -1480,17 +1480,17 @@ namespace Dalronia.Xml.Layout.Formatting
 							}
 						}
 						break;
-					case 5334:
+					case 787: // table-header
 						this.AssignRowGroup(borders, child, table, group, row);
 						row += table.GroupRowCounts[group];
 						group++;
 						break;
-					case 5313:
+					case 782: // table-body
 						this.AssignRowGroup(borders, child, table, group, row);
 						row += table.GroupRowCounts[group];
 						group++;
 						break;
-					case 5332:
+					case 786: // table-footer
 						trailingGroup = child;
 						break;
 					case 5333:
@@ -1716,8 +1716,8 @@ namespace Dalronia.Xml.Layout.Formatting
 			IXmlNode node = this.Source;
 			switch (this.Content2.SourceNode.Name.Code)
 			{
-				case 3103:
-				case 3102:
+				case 457: // list-item-label
+				case 456: // list-item-body
 					// These element codes take their style from the source's parent node.
 					node = this.Source.Parent;
 					break;
@@ -2294,7 +2294,7 @@ namespace Dalronia.Xml.Layout.Formatting
 						case 67: // block
 						case 68: // block-container
 						case 2726:
-						case 5316:
+						case 784: // table-cell
 							break;
 						default:
 							element = null;
@@ -2393,10 +2393,10 @@ namespace Dalronia.Xml.Layout.Formatting
 
 			bool changed = false;
 
-			if (element != null && element.Name.Id == 5316)
+			if (element != null && element.Name.Id == 784) // table-cell
 			{
 				FoElement parent = (FoElement)element.Parent;
-				if (parent.Name.Id == 5356)
+				if (parent.Name.Id == 791) // table-row
 				{
 					// Flag 4096 on the parent row decides whether its height attributes size this
 					// cell.
@@ -2440,7 +2440,7 @@ namespace Dalronia.Xml.Layout.Formatting
 				}
 			}
 
-			if (element != null && element.Name.Id == 3103)
+			if (element != null && element.Name.Id == 457) // list-item-label
 			{
 				foreach (KeyValuePair<AttributeKey, AttributeValue> entry in element.Attributes)
 				{
@@ -2468,9 +2468,9 @@ namespace Dalronia.Xml.Layout.Formatting
 					case 2725:
 					case 2726:
 					case 385:
-					case 5310:
+					case 780:
 					case 5315:
-					case 5316:
+					case 784:
 						sized = true;
 						break;
 				}

@@ -827,12 +827,12 @@ namespace Dalronia.Xml.Layout.Formatting
             if (node != null
                 && node.Name != null
                 && node.Parent.Name != null
-                && node.Parent.Name.Id == 3099)
+                && node.Parent.Name.Id == 455) // list-item
             {
                 paddings = Paddings.Read(node, box, true);
                 var parentPaddings = Paddings.Read(node.Parent.Parent, (AttributeNode)box.Parent.Parent, false);
 
-                if (node.Name.Id == 3103)
+                if (node.Name.Id == 457) // list-item-label
                 {
                     // The extra flag combined with the end edge selects how this length is
                     // resolved, so changing the edge value also changes the result.
@@ -840,7 +840,7 @@ namespace Dalronia.Xml.Layout.Formatting
                     paddings[box.Edges.End] = new Dalronia.Formatting.Padding(separation, false);
                     paddings[box.Edges.Start] = parentPaddings[box.Edges.Start];
                 }
-                else if (node.Name.Id == 3102)
+                else if (node.Name.Id == 456) // list-item-body
                 {
                     paddings[box.Edges.End] = parentPaddings[box.Edges.End];
                 }
@@ -871,7 +871,7 @@ namespace Dalronia.Xml.Layout.Formatting
             }
 
             if (box.Style.Kind == ContentKind.Placeholder
-                && box.Content2.SourceNode.Name.Id == 3091
+                && box.Content2.SourceNode.Name.Id == 454 // list-block
                 && box.Parent != null
                 && (((LengthMargin)margins[box.Parent.Edges.Start]).IsStar || ((LengthMargin)margins[box.Parent.Edges.End]).IsStar))
             {
@@ -1744,14 +1744,14 @@ namespace Dalronia.Xml.Layout.Formatting
 
         protected override void BuildTable(ContentElement element, TableContent table)
         {
-            if (element.SourceNode.Name.LocalName.Code == 3091)
+            if (element.SourceNode.Name.LocalName.Code == 454) // list-block
             {
                 // Lists are laid out as a one-section, two-column table, with the label and body
                 // as cells.
                 table.SwitchPart(Alignment2.Body);
                 foreach (var child in element.SourceNode.Children)
                 {
-                    if (child.Name.LocalName.Code == 3099)
+                    if (child.Name.LocalName.Code == 455) // list-item
                     {
                         BuildListItem(child, element, table);
                     }
@@ -1788,16 +1788,16 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 switch (child.Name.LocalName.Code)
                 {
-                    case 5313:
+                    case 782: // table-body
                         BuildTableSection(child, element, table, Alignment2.Body);
                         break;
-                    case 5332:
+                    case 786: // table-footer
                         footer = child;
                         break;
-                    case 5334:
+                    case 787: // table-header
                         BuildTableSection(child, element, table, headerAlignment);
                         break;
-                    case 5319:
+                    case 785: // table-column
                         if (child.Attributes[5935] != null)
                         {
                             columnModes.Add(columnIndex, child.Attributes[5935].Type);
@@ -1831,10 +1831,10 @@ namespace Dalronia.Xml.Layout.Formatting
             {
                 switch (child.Name.LocalName.Code)
                 {
-                    case 3103:
+                    case 457: // list-item-label
                         label = child;
                         break;
-                    case 3102:
+                    case 456: // list-item-body
                         body = child;
                         break;
                 }
@@ -2009,12 +2009,12 @@ namespace Dalronia.Xml.Layout.Formatting
 
         private static bool IsTableRow(IXmlNode node)
         {
-            return node.Name.LocalName.Code == 5356;
+            return node.Name.LocalName.Code == 791; // table-row
         }
 
         private static bool IsTableCell(IXmlNode node)
         {
-            return node.Name.LocalName.Code == 5316;
+            return node.Name.LocalName.Code == 784; // table-cell
         }
 
         protected override void OnBeginSection(ContentGroups groups)
@@ -2427,8 +2427,8 @@ namespace Dalronia.Xml.Layout.Formatting
                     isLeaf = false;
                     state = ContentState.Open;
                     return;
-                case 786:
-                case 789:
+                case 142: // change-bar-begin
+                case 145: // change-bar-end
                     kind = ContentKind.Group;
                     isLeaf = false;
                     state = ContentState.Skipped;
@@ -2533,21 +2533,21 @@ namespace Dalronia.Xml.Layout.Formatting
                     isLeaf = true;
                     state = ContentState.Closed;
                     return;
-                case 3091:
-                case 5310:
+                case 454: // list-block
+                case 780: // table
                     kind = ContentKind.Placeholder;
                     isLeaf = false;
                     state = ContentState.Open;
                     return;
-                case 3102:
-                case 3103:
-                case 5316:
+                case 456: // list-item-body
+                case 457: // list-item-label
+                case 784: // table-cell
                     kind = ContentKind.Container;
                     isLeaf = false;
                     state = ContentState.Open;
                     return;
-                case 3099:
-                case 5356:
+                case 455: // list-item
+                case 791: // table-row
                     kind = ContentKind.Group;
                     isLeaf = false;
                     state = ContentState.Open;
