@@ -255,7 +255,9 @@ namespace Dalronia.Formatting.Layout
                     {
                         var stage = this.Content2.Context.LayoutBox(null, this, context, start, NodeKind.Inline);
                         var childContext = context.Clone(false);
-                        var result = stage.Arrange(childContext, start, end);
+                        // The row is arranged as a block (the ContentPosition overload, which dispatches an
+                        // Inline row to Layout), as the twin CellLayout.9 arranges its row with ArrangeBlock.
+                        var result = stage.Arrange(childContext, (Dalronia.Formatting.Contents.Positions.Fo.ContentPosition)start, end);
                         // The parent keeps the widest offset any row reached, because each row
                         // works on its own clone of the context.
                         if (context.offset < childContext.offset)
