@@ -817,7 +817,7 @@ namespace Dalronia.Formatting.Layout
                 element.Container.Content.Add(element.Offset, false);
 
             // The offset is set even when the stream is not ready, so a later pass still sees it.
-            if (!element.Style.Solver.Locked)
+            if (!element.Style.Solver.IsOverfull)
                 return false;
 
             if (PrintTempOperator(element))
