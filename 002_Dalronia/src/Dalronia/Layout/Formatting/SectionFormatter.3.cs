@@ -30,6 +30,9 @@ namespace Dalronia.Layout.Formatting
     using System.Reflection;
     using System.Text;
     using HtmlElementNode = Dalronia.Xml.Html.Elements.ElementNode;
+    using ValueAttribute = Dalronia.Xml.IAttribute;
+    // The list label node that carries its own text (ReportFormatter's twin GetSourceText reads its LiteralNode first).
+    using TextElement = Dalronia.Numbering.ParagraphContent;
 
     internal partial class SectionFormatter : ContentFormatter
     {
@@ -115,7 +118,7 @@ namespace Dalronia.Layout.Formatting
                 PackagePart part = ((PackagePart) node.Content.UserData).Relationships[attribute.ToString()].GetTargetPart();
                 switch (part.Type)
                 {
-                    case RelationshipType.HtmlChunk:
+                    case Dalronia.Packaging.ContentType.Html:
                     {
                         Resource resource = Resource.Create(part.CompressedStream, part.Name, (string) null, this.Source, attribute.ToString(), false, new ResourceResolver(false));
                         HtmlReader reader = new HtmlReader(this.Settings.Styles.Context.DefaultFont, this.Options.Fonts, this.Settings.Styles.Context.DefaultFontSize, this.Options.NameTable.Table);
@@ -165,7 +168,7 @@ namespace Dalronia.Layout.Formatting
                         this.fieldCache.Add(attribute.ToString(), (IXmlNode) this.BuildRenderedNode(document.Element, node));
                         return;
                     }
-                    case RelationshipType.PackageChunk:
+                    case Dalronia.Packaging.ContentType.Package:
                     {
                         Stream stream = EnsureSeekableStream(part.CompressedStream);
                         if (stream == null)
@@ -400,7 +403,7 @@ namespace Dalronia.Layout.Formatting
                 if (field != null)
                 {
                     string page;
-                    int offset = this.ReadPageOffset(((ContentElement) this.CurrentPage.Region.FirstElement).SourceNode);
+                    int offset = this.ReadPageOffset(((ContentElement) this.CurrentPage.Page.PageElement).SourceNode);
                     // Leaving preliminary layout for the final pass clears the remembered restart,
                     // so numbering from the preliminary pass does not carry over.
                     if (this.lastPreviewState && !this.IsPreliminary)

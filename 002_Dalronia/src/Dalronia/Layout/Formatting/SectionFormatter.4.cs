@@ -9,6 +9,8 @@ using Dalronia.Packaging;
 
 namespace Dalronia.Layout.Formatting {
 	using ElementNode = Dalronia.Numbering.StyledElement;
+	// The settings part reader (k1 note 7; ContentFormatter.Tracker is one).
+	using ParseTracker = Dalronia.Components.SectionProperties;
 	internal partial class SectionFormatter: ContentFormatter {
 
         public override void Prepare() {
@@ -73,22 +75,22 @@ namespace Dalronia.Layout.Formatting {
                         numberingPart = partRelationship.Value.GetTargetPart();
                     }
 
-                    if (partContentType == Dalronia.Packaging.ContentType.Layout)
+                    if (partContentType == Dalronia.Packaging.ContentType.WordprocessingContentTypes.Endnotes)
                     {
                         layoutPart = partRelationship.Value.GetTargetPart();
                     }
-                    if (partContentType == Dalronia.Packaging.ContentType.ListDefinitions)
+                    if (partContentType == Dalronia.Packaging.ContentType.WordprocessingContentTypes.Footnotes)
                     {
                         listPart = partRelationship.Value.GetTargetPart();
                     }
-                    if (partContentType == Dalronia.Packaging.ContentType.Tracking)
+                    if (partContentType == Dalronia.Packaging.ContentType.WordprocessingContentTypes.Settings)
                     {
                         trackingPart = partRelationship.Value.GetTargetPart();
                     }
 
                     // Attachments are gathered by relationship type rather than content type, and
                     // only when their target part resolves.
-                    if (partRelationship.Value.Type == Dalronia.Packaging.RelationshipType.Attachment && partRelationship.Value.GetTargetPart() != null)
+                    if (partRelationship.Value.Type == Dalronia.Packaging.RelationshipType.WordTypes.AttachedTemplate && partRelationship.Value.GetTargetPart() != null)
                     {
                         attachments.Add(partRelationship.Value.GetTargetPart());
                     }
@@ -101,7 +103,7 @@ namespace Dalronia.Layout.Formatting {
 
                 if (settingsPart != null)
                 {
-                    ApplyPageSettings(settingsPart.XmlContent);
+                    ApplyPageSettings((ElementNode)settingsPart.XmlContent);
                 }
 
                 if (extendedPropertiesPart != null)
@@ -141,22 +143,22 @@ namespace Dalronia.Layout.Formatting {
                 }
 
                 if (numberingPart != null) Blocks.ReadNumbering(numberingPart.XmlContent);
-                if (layoutPart != null) Layout2.Parse(layoutPart.XmlContent);
-                if (listPart != null) Columns.Parse(listPart.XmlContent);
+                if (layoutPart != null) Layout2.Parse((ElementNode)layoutPart.XmlContent);
+                if (listPart != null) Columns.Parse((ElementNode)listPart.XmlContent);
                 if (trackingPart != null)
                 {
-                    Tracker = new ParseTracker(trackingPart.XmlContent);
+                    Tracker = new ParseTracker(trackingPart.XmlContent, Context3);
                 }
 
                 //4. set tree to render
 
-                ElementNode root = Document2.XmlContent;
+                ElementNode root = (ElementNode)Document2.XmlContent;
                 // A parsed tree wraps the body in an extra root; when the root carries this token,
                 // descend two levels to its first grandchild, which assumes both levels have at
                 // least one child.
                 if (root.TokenId == 3957)//skip root of parsed tree
                 {
-                    root = root.Children[0].Children[0];
+                    root = (ElementNode)root.Children[0].Children[0];
                 }
                 // Flags are read after the root is chosen but before formatting, so formatting
                 // sees them.

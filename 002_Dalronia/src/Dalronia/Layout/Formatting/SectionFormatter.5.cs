@@ -416,14 +416,14 @@ namespace Dalronia.Layout.Formatting
                 return null;
             }
 
-            // With the n7235 alignment, row indices are offset by table.n7CEF before indexing
-            // n7CF0.
-            int offset = (cell.n7CEE == Alignment2.n7235) ? table.n7CEF : 0;
+            // A body cell counts its rows from the body's first row, so its row indices are offset
+            // by the head rows before indexing the table's row nodes.
+            int offset = (cell.Part == ContentLayout.Body) ? table.RowOffset : 0;
 
             List<ElementNode> nodes = new List<ElementNode>(cell.RowSpan);
             for (int i = cell.Row; i < cell.Row + cell.RowSpan; i++)
             {
-                nodes.Add((ElementNode)table.n7CF0[i + offset]);
+                nodes.Add((ElementNode)table.RowElements[i + offset]);
             }
             return nodes;
         }

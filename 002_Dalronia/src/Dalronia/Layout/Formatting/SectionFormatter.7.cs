@@ -25,6 +25,8 @@ namespace Dalronia.Layout.Formatting
     using ElementNode = Dalronia.Numbering.StyledElement;
     using ContentKind = Dalronia.Formatting.Layout.ContentKind;
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
+    using TextElement = Dalronia.Numbering.ParagraphContent;
+    using Alignment2 = Dalronia.Formatting.Contents.ContentLayout;
     internal partial class SectionFormatter : ContentFormatter
     {
         private const int RowElement = 5633;
@@ -154,7 +156,7 @@ namespace Dalronia.Layout.Formatting
                         textBuilder.FontDescriptor.Size = style.Get<double>(Keys.ZoomPercent);
                         bool? type = style.Get<Nullable<bool>>(Keys.Flag);
                         if (type.HasValue)
-                            textBuilder.FontDescriptor.Type = type.Value ? FontFamilyKind.Primary : FontFamilyKind.Secondary;
+                            textBuilder.FontDescriptor.Type = type.Value ? FontFamilyKind.Symbolic : FontFamilyKind.Normal;
 
                         textBuilder.FontDescriptor.Style = style.Get<bool>(Keys.Italic) ? FontStyle.Italic : FontStyle.Normal;
                         if (textBuilder.FontDescriptor.Style == FontStyle.Italic)

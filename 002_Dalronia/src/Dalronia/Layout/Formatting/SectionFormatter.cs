@@ -147,6 +147,27 @@ namespace Dalronia.Layout.Formatting
         }
 
         /// <summary>
+        /// The format's element and attribute names (its ComponentGroup), under the names the
+        /// default section, field and caption builders read them by.
+        /// </summary>
+        internal DocumentFormat StructureNames
+        {
+            get { return Context3; }
+        }
+
+        /// <summary>The format's names, as StructureNames.</summary>
+        internal DocumentFormat AttributeNames
+        {
+            get { return Context3; }
+        }
+
+        /// <summary>The format's names, as StructureNames.</summary>
+        internal DocumentFormat DocumentSchema
+        {
+            get { return Context3; }
+        }
+
+        /// <summary>
         /// This returns the live cache, not a copy, so changes made by callers are visible to this
         /// formatter.
         /// </summary>
