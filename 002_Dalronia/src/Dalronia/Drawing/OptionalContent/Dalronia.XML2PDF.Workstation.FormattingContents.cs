@@ -59,6 +59,10 @@ namespace Dalronia.Formatting.Contents
 		/// May distort appearance of glyphs in unpredictable manner.
 		/// </remarks>
 		Anisotropic,
+
+		// A content element whose run is clipped (the Word section formatter marks a run with the
+		// clip toggle so, SectionFormatter.6); nothing reads it yet (DECISION 6: a distinct value).
+		Clipped,
 	}
 
 	internal enum TableLayoutMode

@@ -102,6 +102,10 @@ namespace Dalronia.Formatting.Contents
         internal ContentFit n2F66 { get { return State; } set { State = value; } }
         internal void n7AEF() { Release(); }
         internal Dalronia.Formatting.Layout.LayoutBox n0451 { get { return Box; } }
+        // The number the page's section starts its page numbers from (the Word section formatter's page
+        // field adds a section's restart offset to it; the older twin reads CurrentPage.FirstPageNumber).
+        // Nothing sets it, so it stays 0 (DECISION 6).
+        public int StartNumber { get; set; }
 
     }
 }

@@ -650,7 +650,7 @@ namespace Dalronia.Layout.Formatting
                 case 4737:
                 {
                     AttributeNameTable table = this.Options.DocumentReader;
-                    if ((table.Display.GetValue(element.SourceNode) != null) && (table.Display.GetValue(element.SourceNode).Type == 3))
+                    if ((table.Display.GetEffectiveValue(element.SourceNode) != null) && (table.Display.GetEffectiveValue(element.SourceNode).Type == 3))
                     {
                         return false;
                     }
@@ -805,11 +805,11 @@ namespace Dalronia.Layout.Formatting
                     {
                         ElementNode node = (ElementNode) element.SourceNode.Parent;
                         AttributeNameTable table = this.Options.DocumentReader;
-                        // Vertical writing mode rotates one way, or the other when text direction
-                        // type is 2.
-                        if (((node.Name.LocalName.Id == 5468) && (table.WritingMode.GetValue(node) != null)) && (table.WritingMode.GetValue(node).Type == 1))
+                        // A vertical layout flow rotates one way, or the other when the alternate
+                        // flow type is 2.
+                        if (((node.Name.LocalName.Id == 5468) && (table.LayoutFlow.GetEffectiveValue(node) != null)) && (table.LayoutFlow.GetEffectiveValue(node).Type == 1))
                         {
-                            if ((table.TextDirection.GetValue(node) != null) && (table.TextDirection.GetValue(node).Type == 2))
+                            if ((table.MsoLayoutFlowAlt.GetEffectiveValue(node) != null) && (table.MsoLayoutFlowAlt.GetEffectiveValue(node).Type == 2))
                             {
                                 return LayoutContext.Create(context.Orientation + 90, alignment);
                             }

@@ -132,7 +132,7 @@ namespace Dalronia.Layout.Formatting
 
             foreach (KeyValuePair<AttributeName, n1CC6Attribute> attribute in left.Attributes)
             {
-                if (!right.Attributes.Contains(attribute.Key))
+                if (right.Attributes[attribute.Key] == null)
                 {
                     return true;
                 }

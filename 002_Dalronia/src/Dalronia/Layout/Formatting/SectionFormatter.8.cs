@@ -306,7 +306,7 @@ namespace Dalronia.Layout.Formatting
             // only to a section's body flow.
             if (!position.IsStatic)
             {
-                ElementNode source = (ElementNode)position.Owner.Source;
+                ElementNode source = (ElementNode)position.Groups.Owner.SourceNode;
                 if (source != null)
                 {
                     ElementNode columns = source.FindChild(486540226);

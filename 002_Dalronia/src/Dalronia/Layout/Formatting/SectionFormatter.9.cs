@@ -526,7 +526,7 @@ namespace Dalronia.Layout.Formatting {
 			// slot is emptied once the parent already has kids.
 			return SideMap<Border>.
 					CreateForEdges(box.Edges, null, border, null,
-						 box.Parent.Kids.Count == 0 ? null : Border.Empty);
+						 ((ChildCollection)box.Parent.Kids).Count == 0 ? null : Border.Empty);
 		}
 
 		internal IMutableSideValues<Border> GetCellBorders(ContentElement context, FormatElement box) {

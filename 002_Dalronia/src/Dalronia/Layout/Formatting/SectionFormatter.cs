@@ -25,6 +25,7 @@ namespace Dalronia.Layout.Formatting
     using DocumentFormat = Dalronia.Components.ComponentGroup;
     using Resource = Dalronia.IO.DataSource;
     using IRenderContext = Dalronia.Publisher.Rendering.IProcessingContext;
+    using ElementNode = Dalronia.Numbering.StyledElement;
     [SuppressMessage("Microsoft.Maintainability", "CA1506")]
     internal partial class SectionFormatter : ContentFormatter
     {

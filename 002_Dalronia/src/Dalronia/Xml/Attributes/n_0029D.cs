@@ -62,7 +62,10 @@ namespace Dalronia.Xml.Attributes
 		Relative2 = Percent,
 		Turn = 18,
 		Number = 19,
-		Proportional = 20
+		Proportional = 20,
+		// An automatic measure (the Word layout skips it with None when it adds a measured
+		// offset, SectionFormatter.8); nothing gives it yet (DECISION 6: a distinct value).
+		Auto = 21
 	}
 
 	public interface IAttributeEvaluator
