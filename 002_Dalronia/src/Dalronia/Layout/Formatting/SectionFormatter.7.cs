@@ -27,6 +27,10 @@ namespace Dalronia.Layout.Formatting
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using TextElement = Dalronia.Numbering.ParagraphContent;
     using Alignment2 = Dalronia.Formatting.Contents.ContentLayout;
+    // The table's default top and bottom borders kept on its content element (LayoutBox.6 LayoutTable reads them with
+    // TableBorderFactory.GetTopBorder/GetBottomBorder; gen A keeps the bottom line under Keys.BorderLeft, as FormatElement reads it).
+    using LineStyle = Dalronia.Formatting.TableBorderInfo;
+    using TableBorders = Dalronia.Formatting.TableBorderFactory;
     internal partial class SectionFormatter : ContentFormatter
     {
         private const int RowElement = 5633;
@@ -278,13 +282,13 @@ namespace Dalronia.Layout.Formatting
                                 if(keyValue.Key == Keys.BorderTop.Id)
                                 {
                                     LineStyle vert = new LineStyle(((BorderLine)keyValue.Value).Color, ((BorderLine)keyValue.Value).Width, ((BorderLine)keyValue.Value).Style);
-                                    TableBorders.SetTopBorder(content, vert);
+                                    TableBorders.SetFirst(content, vert);
                                 }
 
                                 if(keyValue.Key == Keys.BorderLeft.Id)
                                 {
                                     LineStyle horiz = new LineStyle(((BorderLine)keyValue.Value).Color, ((BorderLine)keyValue.Value).Width, ((BorderLine)keyValue.Value).Style);
-                                    TableBorders.SetLeftBorder(content, horiz);
+                                    TableBorders.SetSecond(content, horiz);
                                 }
                             }
                             break;
