@@ -31,6 +31,10 @@ namespace Dalronia.Layout.Formatting
     using System.Text;
     using HtmlElementNode = Dalronia.Xml.Html.Elements.ElementNode;
     using ValueAttribute = Dalronia.Xml.IAttribute;
+    // DECISION 4: gen A's resolver is the engine's FileProvider.
+    using ResourceResolver = Dalronia.IO.FileProvider;
+    // DECISION 1: gen A's resource is the engine's DataSource.
+    using Resource = Dalronia.IO.DataSource;
     // The list label node that carries its own text (ReportFormatter's twin GetSourceText reads its LiteralNode first).
     using TextElement = Dalronia.Numbering.ParagraphContent;
 
@@ -120,7 +124,7 @@ namespace Dalronia.Layout.Formatting
                 {
                     case Dalronia.Packaging.ContentType.Html:
                     {
-                        Resource resource = Resource.Create(part.CompressedStream, part.Name, (string) null, this.Source, attribute.ToString(), false, new ResourceResolver(false));
+                        Resource resource = Resource.Create(part.CompressedStream, part.Name, (string) null, this.Stream, attribute.ToString(), false, new ResourceResolver(false));
                         HtmlReader reader = new HtmlReader(this.Settings.Styles.Context.DefaultFont, this.Options.Fonts, this.Settings.Styles.Context.DefaultFontSize, this.Options.NameTable.Table);
                         if (resource.GetContentStream() == null)
                         {
