@@ -13,6 +13,9 @@ namespace Dalronia.Formatting
 		Normal = Format,
 		Render = Format,
 		MinWidth = Flags,
+		// The pass the Word layout (FormatElement) names at the twin lines where ContentBlock tests `state.mode == 0`
+		// (a pinned tab stop, a text box matched to its width): the formatting pass, 0.
+		Measure = Format,
 	}
 
 	internal enum BorderMode

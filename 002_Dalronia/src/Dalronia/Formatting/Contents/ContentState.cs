@@ -47,5 +47,9 @@ namespace Dalronia.Formatting.Contents
         // ancestors so marked): the one flag set after construction, by ContentLayoutBase on the regrouped
         // wrappers (`{ IsHandled = true }`); gen B reads the same slot as ContentKind.n8FCE (IsResolved).
         internal bool n9ABB { get { return IsHandled; } }
+        // The gen A Word layout's names (FormatElement.FinishProcessing/Prepare), twins of gen B ContentKind.IsFloating/Anchor that
+        // ContentBlock reads at the same steps: a group that takes its children as they are (the skipped state) and its node.
+        internal bool AcceptsChildren { get { return IsSkipped; } }
+        internal IXmlNode Template { get { return Node; } }
     }
 }

@@ -50,6 +50,7 @@ namespace Dalronia.Layout.Formatting
 	using TextNode = Dalronia.Charting.XmlText;
 	using Sides = Dalronia.SideHelper;
 	using BorderRule = Dalronia.Xml.Styles.StyleLayer;
+	using ParseTracker = Dalronia.Components.SectionProperties;
 	internal abstract class ContentFormatter : ContentLayoutBase
 	{
         protected readonly ConverterContext Context3;
@@ -345,7 +346,7 @@ namespace Dalronia.Layout.Formatting
             textBuilder.FontDescriptor.Style = FontStyle.Normal;
             textBuilder.FontDescriptor.Smoothing = FontSmoothing.Normal;
             textBuilder.FontDescriptor.Weight = 400;
-            textBuilder.Width = TextDirection.Start2;
+            textBuilder.Width = TextDirection.Start;
             textBuilder.Decoration = TextDecoration.None;
             textBuilder.HasOutline = true;
             textBuilder.IsFlagged = false;

@@ -60,6 +60,7 @@ namespace Dalronia.Layout.Formatting
     using NumberAttribute = Dalronia.Xml.Attributes.NumberAttribute;
     using AttributeNameTable = Dalronia.Xml.Styles.PropertyRegistry;
     using LayoutResult = Dalronia.Formatting.Layout.ArrangeResult;
+    using LayoutReader = Dalronia.Charting.LayoutReader;
     using static Dalronia.Drawing.Matrix2Geometry;
     internal class FormatElement : LayoutBox
     {
@@ -317,7 +318,7 @@ namespace Dalronia.Layout.Formatting
                                 // name, so two elements with the same name attribute still get
                                 // distinct named destinations.
                                 Options.Renderer.Factory.Styles[attr + (Context.Level++).ToString(), Options].AddPosition(page, page.State.EndArrow.Transform((IBoxGeometry)Offsets.BorderBox.ToRectangle(Origin, context)).BBox);
-                                if (Context.RuleConfig.BookmarkSource == "Bookmarks")
+                                if (Context.RuleConfig.BookmarksSource == "Bookmarks")
                                 {
                                     // This has to rebuild exactly the name bound just above. Level
                                     // has already been incremented, so Level - 1 is the counter
@@ -380,7 +381,7 @@ namespace Dalronia.Layout.Formatting
                             }
                         }
 
-                        if (ElementStyle != null && Context.RuleConfig.BookmarkSource == "Headings")
+                        if (ElementStyle != null && Context.RuleConfig.BookmarksSource == "Headings")
                         {
                             // Обработка заголовков
                             var level = ElementStyle.Get<int>(Keys.ZIndex);
@@ -1077,7 +1078,7 @@ namespace Dalronia.Layout.Formatting
                             double matchQuality;
                             // When the line has no glyph, a font is looked up from the content's
                             // descriptor and the content length is used as the size.
-                            font = Publisher.Factory.Resources.Resolver.ChooseFont(Content2.Layout.FontDescriptor, 46, out matchQuality);
+                            font = Publisher.Factory.Resources.Resolver.ChooseFont(new FontSpec(Content2.Layout.FontDescriptor.Families, Content2.Layout.FontDescriptor.Weight, Content2.Layout.FontDescriptor.Style, Content2.Layout.FontDescriptor.Size, FontWidth.Normal, FontQuality.Normal, false), 46, out matchQuality);
                             size = Content2.Length;
                         }
                         alignment = new ExtendedAlignment();
@@ -1275,7 +1276,7 @@ namespace Dalronia.Layout.Formatting
                 bool numbered = style.Get<int>(Keys.Level) != -1;
                 if (Context is SectionFormatter)
                 {
-                    numbered = ((SectionFormatter)Context).Blocks.Lists.ContainsKey(style.Get<int>(Keys.Level));
+                    numbered = ((SectionFormatter)Context).Blocks.NumberingDefinitions.ContainsKey(style.Get<int>(Keys.Level));
                 }
                 // Rotation is used negated and takes precedence over Weight. Both are only read
                 // when present.
@@ -1408,7 +1409,7 @@ namespace Dalronia.Layout.Formatting
                             // Vertical anchoring of these nodes comes from the frame's master
                             // node. Without a matching attribute, it falls back to relative except
                             // under one parent code.
-                            var anchor = (ElementNode)GetParent(ElementKind.Frame).RenderContextOwner.Master.Node;
+                            var anchor = (ElementNode)GetParent(ElementKind.Frame).RenderContextOwner.Section.XmlSettings;
                             var relative = anchor.SelectSingleNode(new int[] { 486544959 });
                             if (relative != null && relative.Attributes[486545120] != null)
                             {
@@ -1504,7 +1505,7 @@ namespace Dalronia.Layout.Formatting
             if (Style.IsPositioned)
             {
                 // Positioned boxes are turned off while their content is invisible.
-                spec.Disabled = !Content2.Layout.Visible;
+                spec.Disabled = !Content2.Layout.IsFixed;
             }
         }
 
@@ -1632,11 +1633,11 @@ namespace Dalronia.Layout.Formatting
 
         protected internal override TextSpan GetTextLayout()
         {
-            TextSpan span = TextLayoutCache;
+            TextSpan span = TextLayout;
             if (span == null)
             {
-                var bounds = Content2.Layout.TextBounds;
-                TextLayoutCache = span = new TextSpan(2, 2, bounds);
+                var bounds = Content2.Layout.Paint;
+                TextLayout = span = new TextSpan(2, 2, bounds);
             }
             return span;
         }
@@ -1694,7 +1695,7 @@ namespace Dalronia.Layout.Formatting
             info.Height2 = state.document.Measure()[true, false].GetLength(-1d);
             double position;
             Tab offsetTab = null;
-            double defaultTab = Context.Tracker.DefaultTabStop;
+            double defaultTab = Context.Tracker.WidthPoints;
             if (MarkupNode.Style.Get<double>(Keys.OffsetX) != 0d && !Context.IsWrapped)
             {
                 if (tabs == null)
@@ -1775,7 +1776,7 @@ namespace Dalronia.Layout.Formatting
                             ContentElement first = ((List<ContentElement>)Content2.Children3)[0];
                             int index = first.GetEnd(state.text).Index;
                             TextLine line = state.text;
-                            line.Runs.Items[index].Char = leader;
+                            line.Runs.Items[index].CharCode = leader;
                             line.Runs.Items[index].Glyph = line.Runs.Items[index].Glyph.Font.GetGlyphCell(line.Runs.Items[index].Glyph.Font.Encoding.GetCodeByUnicode((int)leader));
                             info.Decoration = ContentKind.Content;
                             break;
@@ -1834,7 +1835,7 @@ namespace Dalronia.Layout.Formatting
             {
                 foreach (SplitRequest request in state.document.Points)
                 {
-                    request.Spec.ComputedLength = float.PositiveInfinity;
+                    request.Extent.ComputedLength = float.PositiveInfinity;
                 }
                 state.document.Target = double.PositiveInfinity;
             }
@@ -1910,7 +1911,7 @@ namespace Dalronia.Layout.Formatting
                 ContentElement first = ((List<ContentElement>)Content2.Children3)[0];
                 int index = first.GetEnd(state.text).Index;
                 TextLine line = state.text;
-                line.Runs.Items[index].Char = leader;
+                line.Runs.Items[index].CharCode = leader;
                 line.Runs.Items[index].Glyph = line.Runs.Items[index].Glyph.Font.GetGlyphCell(line.Runs.Items[index].Glyph.Font.Encoding.GetCodeByUnicode((int)leader));
                 info.Decoration = ContentKind.Content;
             }
@@ -2087,8 +2088,8 @@ namespace Dalronia.Layout.Formatting
             }
             else
             {
-                state.Segments[Edges.Left].MinHeight = state.Outline.Size.Width;
-                state.Segments[Edges.Top].MinHeight = state.Outline.Size.Height;
+                state.Segments[Edges.Left].MinHeight = state.Outline.DefaultValue.Width;
+                state.Segments[Edges.Top].MinHeight = state.Outline.DefaultValue.Height;
             }
             state.Segments[Edges.Left].Rounding = new Interval(1d);
             state.Segments[Edges.Top].Rounding = new Interval(1d);
@@ -2257,7 +2258,7 @@ namespace Dalronia.Layout.Formatting
                                     vertical = GetParent(ElementKind.Page);
                                     if (IsInsideTextBox() && AllowsCellLayout())
                                     {
-                                        var part = (PackagePart)markupNode.Tree.Part;
+                                        var part = (PackagePart)markupNode.Tree.Context;
                                         if (part == null || (part.Type.Id != 108 && part.Type.Id != 105) || markupNode.Name.LocalName.Code != 4737 || markupNode.FindChild(117443164) == null)
                                         {
                                             vertical = GetParent(ElementKind.Container);
@@ -2281,7 +2282,7 @@ namespace Dalronia.Layout.Formatting
                                         // Top-docked frames re-base the vertical area onto the
                                         // frame itself and add the frame height to an explicit
                                         // offset.
-                                        if (vertical.RenderContextOwner.Region.Dock == DockEdge.Top && !double.IsNaN(offset[Side.Top]))
+                                        if (vertical.RenderContextOwner.Source.Edge == DockEdge.Top && !double.IsNaN(offset[Side.Top]))
                                         {
                                             vertical = GetParent(ElementKind.Frame);
                                             area[Side.Top] = vertical.Offsets.ContentBox[Side.Top];
@@ -3443,7 +3444,7 @@ namespace Dalronia.Layout.Formatting
             AttributeNameTable names = Options.Options.DocumentReader;
             if (Style.Kind == ElementKind.Frame)
             {
-                DockEdge dock = RenderContextOwner.Region.Dock;
+                DockEdge dock = RenderContextOwner.Source.Edge;
                 if (dock == DockEdge.Bottom)
                 {
                     return 2;
