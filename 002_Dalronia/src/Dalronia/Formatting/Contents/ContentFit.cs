@@ -18,5 +18,10 @@ namespace Dalronia.Formatting.Contents
 		// every page after the first resolving one is forced to, and the one held back without a destination.
 		n7AEB = Deferred,
 		n7AEC = Unresolved,
+
+		// PageFormatter.QueuePage's two states that do nothing (one `break` case group). The twin switch (ContentLayoutBase.QueuePage)
+		// leaves Resolved/Printed pages to other cases, so the lines do not say which is which: distinct values (DECISION 6).
+		n37FC = 4,
+		n9E0F = 5,
 	}
 }

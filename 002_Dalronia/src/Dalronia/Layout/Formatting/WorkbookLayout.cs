@@ -389,7 +389,7 @@ namespace Dalronia.Layout.Formatting
 					AddImages(zeroContent, sheet.GetShapesInRange(range), table);
 					StyleProperties.SetAttribute(page, new AttributeValue(1, "page"));
 					StyleProperties.SetVisible(page, sheet.RightToLeft);
-					table.SetAlignment(Dalronia.Formatting.Contents.Alignment2.Start);
+					table.SetMode(Dalronia.Formatting.Contents.ContentLayout.Body);
 					// The first row is opened before any cell so that AddCell always has a row to
 					// add to.
 					table.BeginRow(null);

@@ -48,6 +48,8 @@ namespace Dalronia.PageLayout.Formatting
     using RomanGenerator = Dalronia.Publisher.PageNumber.RomanStyle;
     using LetterGenerator = Dalronia.Publisher.PageNumber.RepeatedLetterStyle;
     using PageState = Dalronia.Formatting.Contents.ContentFit;
+    using ParseTracker = Dalronia.Components.SectionProperties;
+    using Alignment2 = Dalronia.Formatting.Contents.ContentLayout;
 	internal class PageFormatter : ContentFormatter
 	{
 		#region Fields
