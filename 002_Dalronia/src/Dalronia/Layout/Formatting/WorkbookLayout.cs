@@ -81,7 +81,7 @@ namespace Dalronia.Layout.Formatting
 			: base(source, options, renderer, document, context)
 		{
 			PackagePart workbookPart = null;
-			foreach (KeyValuePair<string, PackageRelationship> pair in document.Package.Relationships)
+			foreach (KeyValuePair<string, PackageRelationship> pair in document.Package.RootRelationships)
 			{
 				if (pair.Value.Type == RelationshipType.OfficeDocument)
 				{
@@ -153,7 +153,7 @@ namespace Dalronia.Layout.Formatting
 			ElementNode sharedStrings = null;
 			foreach (KeyValuePair<string, PackageRelationship> pair in document.Relationships)
 			{
-				if (pair.Value.Type == RelationshipType.SharedStrings)
+				if (pair.Value.Type == RelationshipType.SpreadsheetTypes.SharedStrings)
 				{
 					sharedStrings = (ElementNode)pair.Value.GetTargetPart().XmlContent;
 				}
@@ -179,7 +179,7 @@ namespace Dalronia.Layout.Formatting
 						PackagePart sheetPart = null;
 						foreach (KeyValuePair<string, PackageRelationship> pair in workbookPart.Relationships)
 						{
-							if (pair.Key == relationId && pair.Value.Type == RelationshipType.Worksheet)
+							if (pair.Key == relationId && pair.Value.Type == RelationshipType.SpreadsheetTypes.Worksheet)
 							{
 								sheetPart = pair.Value.GetTargetPart();
 							}
@@ -804,7 +804,7 @@ namespace Dalronia.Layout.Formatting
 								case 'O':
 									continue;
 								case 'P':
-									result.Append(CurrentPage.Index.Value + 1);
+									result.Append(CurrentPage.Index + 1);
 									i++;
 									continue;
 								case 'N':
@@ -909,7 +909,7 @@ namespace Dalronia.Layout.Formatting
 				clip = new Brush2();
 			}
 			ClipPath<double> path = new ClipPath<double>();
-			BoundingBox bounds = box.Offsets.content.Clone().Translate(offset, box.Edges);
+			BoundingBox bounds = box.Offsets.content.Clone().ToRectangle(offset, box.Edges);
 			path.Rect(bounds.Left, bounds.Bottom, bounds.Right, bounds.Top);
 			clip.Items.Add(path);
 		}
@@ -945,7 +945,7 @@ namespace Dalronia.Layout.Formatting
 			style.Set<Underline2>(Keys.VerticalDock, format.Alignment.Vertical);
 
 			CollapseMode textRotation = CollapseMode.Horizontal;
-			switch (format.Alignment.Rotation)
+			switch (format.Alignment.TextRotation)
 			{
 				case 0:
 					textRotation = CollapseMode.Horizontal;
@@ -1260,7 +1260,7 @@ namespace Dalronia.Layout.Formatting
 			textBuilder.FontDescriptor.Style = FontStyle.Normal;
 			textBuilder.FontDescriptor.Smoothing = FontSmoothing.Normal;
 			textBuilder.FontDescriptor.Weight = 400;
-			textBuilder.Width = TextDirection.LeftToRight;
+			textBuilder.Width = TextDirection.Start;
 			textBuilder.Decoration = TextDecoration.None;
 			textBuilder.HasOutline = true;
 			textBuilder.IsFlagged = false;
