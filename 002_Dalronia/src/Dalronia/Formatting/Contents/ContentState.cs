@@ -43,13 +43,13 @@ namespace Dalronia.Formatting.Contents
         // element is the skipped one (ContentKind.IsFloating = IsPlaceholder).
         internal IXmlNode Anchor { get { return Node; } }
         internal bool Positioned { get { return IsSkipped; } }
-        // The wrapper flag the box layout reads when it raises a frame's extent (LayoutBox.2: it climbs past the
-        // ancestors so marked): the one flag set after construction, by ContentLayoutBase on the regrouped
-        // wrappers (`{ IsHandled = true }`); gen B reads the same slot as ContentKind.n8FCE (IsResolved).
-        internal bool n9ABB { get { return IsHandled; } }
         // The gen A Word layout's names (FormatElement.FinishProcessing/Prepare), twins of gen B ContentKind.IsFloating/Anchor that
         // ContentBlock reads at the same steps: a group that takes its children as they are (the skipped state) and its node.
         internal bool AcceptsChildren { get { return IsSkipped; } }
         internal IXmlNode Template { get { return Node; } }
+        // The wrapper flag the box layout reads when it raises a frame's extent (LayoutBox.2: it climbs past the
+        // ancestors so marked): the one flag set after construction, by ContentLayoutBase on the regrouped
+        // wrappers (`{ IsHandled = true }`); gen B reads the same slot as ContentKind.n8FCE (IsResolved).
+        internal bool n9ABB { get { return IsHandled; } }
     }
 }

@@ -88,6 +88,9 @@ namespace Dalronia.Formatting.Contents
         // was opened as, its template and its box.
         internal ContentFit State { get { return state; } set { state = value; } }
         internal bool IsDeferred { get { return flag; } set { flag = value; } }
+        // Set by the Word layout (FormatElement.Layout) on a body page whose frame has neither a previous nor a next part;
+        // gen B sets the same flag on its page (ContentBlock, ContentItem.n532D). Nothing reads it yet.
+        internal bool IsContinued;
         internal object ItemId { get { return tag; } set { tag = value; } }
         internal ContentPage Template { get { return page; } }
         internal Dalronia.Formatting.Layout.LayoutBox Box { get { return layoutBox; } set { layoutBox = value; } }
@@ -102,9 +105,6 @@ namespace Dalronia.Formatting.Contents
         internal ContentFit n2F66 { get { return State; } set { State = value; } }
         internal void n7AEF() { Release(); }
         internal Dalronia.Formatting.Layout.LayoutBox n0451 { get { return Box; } }
-        // Set by the Word layout (FormatElement.Layout) on a body page whose frame has neither a previous nor a next part;
-        // gen B sets the same flag on its page (ContentBlock, ContentItem.n532D). Nothing reads it yet.
-        internal bool IsContinued;
 
     }
 }

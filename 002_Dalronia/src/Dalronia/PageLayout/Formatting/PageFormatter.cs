@@ -388,6 +388,15 @@ namespace Dalronia.PageLayout.Formatting
 
 		public TableBuilder Tables { get { return tableBuilder; } }
 
+		/// <summary>
+		/// Sets the area the formatter lays out into (the bounds the constructor took): a linked slide drawn onto a
+		/// canvas takes the canvas box, as its slide and page do (ShapeRenderer).
+		/// </summary>
+		public void SetBounds(BoundingBox bounds)
+		{
+			Context = bounds;
+		}
+
 		public PresentationDocument Settings2
 		{
 			get { return presentation; }
