@@ -48,6 +48,8 @@ namespace Dalronia.PageLayout.Formatting
     using RomanGenerator = Dalronia.Publisher.PageNumber.RomanStyle;
     using LetterGenerator = Dalronia.Publisher.PageNumber.RepeatedLetterStyle;
     using PageState = Dalronia.Formatting.Contents.ContentFit;
+    using ParseTracker = Dalronia.Components.SectionProperties;
+    using Alignment2 = Dalronia.Formatting.Contents.ContentLayout;
 	internal class PageFormatter : ContentFormatter
 	{
 		#region Fields
@@ -385,6 +387,15 @@ namespace Dalronia.PageLayout.Formatting
 		}
 
 		public TableBuilder Tables { get { return tableBuilder; } }
+
+		/// <summary>
+		/// Sets the area the formatter lays out into (the bounds the constructor took): a linked slide drawn onto a
+		/// canvas takes the canvas box, as its slide and page do (ShapeRenderer).
+		/// </summary>
+		public void SetBounds(BoundingBox bounds)
+		{
+			Context = bounds;
+		}
 
 		public PresentationDocument Settings2
 		{
