@@ -70,6 +70,16 @@ namespace Dalronia.Formatting
         public static readonly BorderStyle DashDotDot = DotDotDash;
         public static readonly BorderStyle Emboss = ThreeDEmboss;
         public static readonly BorderStyle Engrave = ThreeDEngrave;
+        // The Word picture-border reader's (ReportFormatter) names for the type codes 6, 7, 8, 153, 154, 175
+        // and 107, joined by its twin SectionFormatter.ReadBorder (and BorderLine.Style), which gives the same
+        // codes these styles.
+        public static readonly BorderStyle ThickThin = BasicBlackDashes;
+        public static readonly BorderStyle ThinThick = BasicBlackDots;
+        public static readonly BorderStyle ThickBetweenThin = BasicBlackSquares;
+        public static readonly BorderStyle Wave = ThickThinLargeGap;
+        public static readonly BorderStyle DoubleWave = ThickThinMediumGap;
+        public static readonly BorderStyle Hairline = Triple;
+        public static readonly BorderStyle Outline = Empty;
         // The Word block's coded names (ContentBlock), joined by its twin FormatElement, which names the
         // same styles at the same steps (the text decoration line, the selectable/editable edges, the
         // hidden and the empty cell border).

@@ -146,6 +146,21 @@ namespace Dalronia.Packaging
         public const int XHtml = 27; // application/xhtml+xml
 
         /// <summary>
+        /// JPEG Image part id as the package readers test it (the registered image/jpeg id)
+        /// </summary>
+        public const int Jpg = Jpeg;
+
+        /// <summary>
+        /// Further JPEG image part ids the package readers take as binary parts (no MIME type is registered for them)
+        /// </summary>
+        public const int Jpg1 = 28;
+        public const int Jpg2 = 29;
+        public const int Jpg3 = 30;
+        public const int Jpg4 = 31;
+        public const int Jpg5 = 32;
+        public const int Jpg6 = 33;
+
+        /// <summary>
         /// Wordprocessingml content types
         /// </summary>
         public sealed class WordprocessingContentTypes

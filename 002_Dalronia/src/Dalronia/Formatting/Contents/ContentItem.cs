@@ -12,6 +12,9 @@ namespace Dalronia.Formatting.Contents
         internal object tag;
         private ContentRegions layout;
         internal CellLayout styleSheet;
+        // Set by the Word block (ContentBlock.ArrangePositions) on a page whose body region has neither a
+        // previous nor a next part (gen A Layer.IsContinued, as FlowDirection2.IsContinued). Nothing reads it yet.
+        internal bool n532D;
         /// <summary>
         /// The owner is cast to PageBuilder, so a formatter that is not one throws here. Only this
         /// constructor sets the page-number source and regions; the public one leaves both null.

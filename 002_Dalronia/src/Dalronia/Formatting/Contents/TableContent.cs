@@ -741,6 +741,8 @@ namespace Dalronia.Formatting.Contents
     internal List<IXmlNode> RowNodes { get { return elements; } }
     internal List<IXmlNode> RowElements { get { return elements; } }
     internal List<IXmlNode> ColumnElements { get { return elements; } }
+    // The Word block's coded name (ContentBlock.LayoutContent reads row i's node beside n60E0[i]).
+    internal List<IXmlNode> n60E1 { get { return elements; } }
     /// <summary>
     /// For internal use only.
     /// </summary>

@@ -14,6 +14,7 @@ namespace Dalronia.Formatting.CustomXml
     using System.Text.RegularExpressions;
     using System.Xml;
     using XmlText = Dalronia.Charting.XmlText;
+    using ElementNode = Dalronia.Numbering.StyledElement;
     /// <summary>
     /// Fills one bound content placeholder from custom XML data, driven by the properties and
     /// content children of the placeholder node.
@@ -192,11 +193,11 @@ namespace Dalronia.Formatting.CustomXml
                                 {
                                     target.Attributes[this.format.n7F2D] = new StringAttribute(key);
                                     ElementNode inlineNode = new ElementNode(this.format.n7AE0, null, node.Content);
-                                    inlineNode.Children.Add(new XmlText(this.format.n7ABC, inlineNode, inlineNode.Content, data, FormatDefaults.n2062.n7ABD));
+                                    inlineNode.Children.Add(new XmlText(this.format.n7ABC, inlineNode, inlineNode.Content, data, FormatDefaults.ScriptKind.Ascii));
                                     // Any failure here, including a duplicate key in Add, is
                                     // swallowed by the catch below and the placeholder keeps its
                                     // original picture.
-                                    node.Content.n67A7.Add(key, inlineNode);
+                                    node.Content.Attributes.Add(key, inlineNode);
                                 }
                             }
                         }
@@ -261,7 +262,7 @@ namespace Dalronia.Formatting.CustomXml
         /// </summary>
         private bool IsEmpty(IXmlNode node)
         {
-            switch (node.Name.FullId)
+            switch (node.Name.HashKey)
             {
                 case 486541380:
                 case 486543359:

@@ -109,6 +109,15 @@ namespace Dalronia.Formatting.Layout
             get { return AllowsChildren; }
         }
 
+        /// <summary>
+        /// The first flag as the Word block's row alignment reads it (its twin FormatElement tests
+        /// the descriptor's IsContainer there, gen A's first constructor flag).
+        /// </summary>
+        public bool n6021
+        {
+            get { return AllowsText; }
+        }
+
         public bool n608C
         {
             get { return withMargins; }

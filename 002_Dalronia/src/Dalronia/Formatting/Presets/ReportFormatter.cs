@@ -2312,7 +2312,7 @@ namespace Dalronia.Formatting.Presets {
             }
 
             if (completeRow) {
-                table.CompleteRow();
+                table.BeginGroup();
             }
         }
 
@@ -2342,7 +2342,7 @@ namespace Dalronia.Formatting.Presets {
             }
 
             if (completeRow) {
-                table.CompleteRow();
+                table.BeginGroup();
             }
         }
 

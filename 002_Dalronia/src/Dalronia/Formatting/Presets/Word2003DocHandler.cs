@@ -53,8 +53,8 @@ namespace Dalronia.Formatting.Presets
                 // PackageModel.Create then assembles into a package.
                 ConvertHelper.Convert(source.GetStream(),ref content);
 
-                generatedDocument=PackageModel.Create(content, 
-                    generator, parameters.NodeCache, source.BaseUri, this.parameters);
+                generatedDocument=PackageModel.FromStreams(content, 
+                    generator, parameters.NodeCache, source.Cache, this.parameters);
             }
             catch (WordDocWriteException)
             {

@@ -31,7 +31,7 @@ namespace Dalronia.Formatting.Uris
         {
             Stream stream = new MemoryStream();
             FontFileEncoder.EncryptFull(this.part.Relationships[this.partId].GetTargetPart().CompressedStream, stream, new Guid(this.fontKey));
-            return new URI(this.part.Package.Options, null, false, stream);
+            return new Dalronia.IO.ResourceResolver(this.part.Package.Options.Synchronized).Create(stream);
         }
     }
 }

@@ -45,6 +45,14 @@ namespace Dalronia.Publisher.Layout {
 			set { defaultValue = value; }
 		}
 
+		/// <summary>
+		/// The page box under the Word block's coded name (ContentBlock: the minimum extents of an
+		/// embedded drawing; its twin FormatElement reads the page context's Size there).
+		/// </summary>
+		internal Box n311D {
+			get { return defaultValue; }
+		}
+
 		private Dalronia.Publisher.Rendering.GraphicsContext source;
 		private PageBuilder builder;
 		private Box defaultValue;

@@ -253,6 +253,17 @@ namespace Dalronia.Xml.Styles
 			}
 
 			/// <summary>
+			/// Sets the inline graphic of the layer (the Word page background's fill, ContentBlock);
+			/// it stands for the layer's image, so it shares the image's priority.
+			/// </summary>
+			internal void n2FF7(Dalronia.Xml.IXmlNode value, int priority)
+			{
+				if (priority < imageCount) return;
+				inlineImage = value;
+				imageCount = priority;
+			}
+
+			/// <summary>
 			/// Puts the default layer's values back and every priority to 0.
 			/// </summary>
 			public void Reset()
