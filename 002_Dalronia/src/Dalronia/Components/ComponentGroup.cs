@@ -260,6 +260,35 @@ namespace Dalronia.Components
         internal readonly Dalronia.Xml.AttributeFactory n5F67;
         internal readonly Dalronia.Xml.AttributeFactory n7F2D;
         internal readonly Dalronia.Xml.AttributeFactory StyleKey;
+        // The default section properties SectionFormatter.EnsureSpacingRun builds (older twin BorderResolver.cs:720-750 names them:
+        // SectionProperties, PageSize, Width, Height, PageMargins, MarginTop/Right/Bottom/Left, HeaderDistance, FooterDistance, Gutter,
+        // Columns, ColumnSpace, DocumentGrid, LinePitch); where a named field holds the same name (ReportFormatter reads pgSz/pgMar/cols by
+        // WidthAttribute/HeightAttribute, Top/Right/Bottom/LeftAttribute, HeaderAttribute, ColumnsName/SpaceAttribute) the code is joined to it.
+        internal Dalronia.Xml.QualifiedName n7D0B { get { return SectionPropertiesName; } }
+        internal readonly Dalronia.Xml.QualifiedName n7D0C;
+        internal Dalronia.Xml.AttributeFactory n785A { get { return WidthAttribute; } }
+        internal Dalronia.Xml.AttributeFactory n785B { get { return HeightAttribute; } }
+        internal readonly Dalronia.Xml.QualifiedName n7D0D;
+        internal Dalronia.Xml.AttributeFactory n7D0E { get { return TopAttribute; } }
+        internal Dalronia.Xml.AttributeFactory n7D0F { get { return RightAttribute; } }
+        internal Dalronia.Xml.AttributeFactory n7D10 { get { return BottomAttribute; } }
+        internal Dalronia.Xml.AttributeFactory n7D11 { get { return LeftAttribute; } }
+        internal Dalronia.Xml.AttributeFactory n7D12 { get { return HeaderAttribute; } }
+        internal Dalronia.Xml.AttributeFactory n7D13 { get { return FooterAttribute; } }
+        internal readonly Dalronia.Xml.AttributeFactory n7D14;
+        internal Dalronia.Xml.QualifiedName n7D15 { get { return ColumnsName; } }
+        internal Dalronia.Xml.AttributeFactory n7D16 { get { return SpaceAttribute; } }
+        internal readonly Dalronia.Xml.QualifiedName n7D17;
+        internal readonly Dalronia.Xml.AttributeFactory n7D18;
+        // The names SectionFormatter.3/.6/.7 build generated nodes with (field/checkbox content, the empty-row filler, the synthetic table row and cell).
+        internal readonly Dalronia.Xml.AttributeFactory CheckboxValue;
+        internal readonly Dalronia.Xml.QualifiedName FieldContent;
+        internal readonly Dalronia.Xml.QualifiedName TextContent;
+        internal readonly Dalronia.Xml.AttributeFactory Filler;
+        internal readonly Dalronia.Xml.AttributeFactory SpanAttribute;
+        internal readonly Dalronia.Xml.QualifiedName ContentName;
+        internal readonly Dalronia.Xml.QualifiedName RowName;
+        internal readonly Dalronia.Xml.AttributeFactory OrderAttribute;
 
         public TextRunContainer[] Components
         {

@@ -116,6 +116,24 @@ namespace Dalronia.Numbering
 			return FindChild(nameKey);
 		}
 
+		/// <summary>
+		/// The first descendant (depth first, the element itself not counted) whose local name has the given code, or null
+		/// (older twin FormatElement.FindDescendant, BorderResolver.cs:121 -- the run's text at the seam of two runs).
+		/// </summary>
+		public StyledElement n7C44(int localNameId)
+		{
+			foreach (IXmlNode child in Children)
+			{
+				if (child.Name.LocalName.Id == localNameId && child is StyledElement)
+					return (StyledElement)child;
+				StyledElement element = child as StyledElement;
+				StyledElement found = element == null ? null : element.n7C44(localNameId);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
 		public StyledElement GetElement(int nameKey)
 		{
 			return FindChild(nameKey);

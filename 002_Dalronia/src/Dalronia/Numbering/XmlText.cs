@@ -53,6 +53,22 @@ namespace Dalronia.Charting
 			return Text.StartsWith(value, System.StringComparison.Ordinal);
 		}
 
+		/// <summary>
+		/// True when the text is a field code of the given field: its first word (leading blanks skipped; a formula
+		/// field's "=" counts as a word of its own), compared without case. The empty name matches a blank code.
+		/// </summary>
+		public bool IsFieldCode(string name)
+		{
+			string code = (Text ?? string.Empty).TrimStart();
+			int end = 0;
+			if (code.StartsWith("=", System.StringComparison.Ordinal))
+				end = 1;
+			else
+				while (end < code.Length && !char.IsWhiteSpace(code[end]) && code[end] != '\\')
+					end++;
+			return string.Equals(code.Substring(0, end), name, System.StringComparison.OrdinalIgnoreCase);
+		}
+
 		public override string ToString()
 		{
 			return Text;

@@ -240,6 +240,8 @@ namespace Dalronia.Numbering
 		Auto = 0x2,
 		Absolute = 0x1,
 		Relative = 0x3,
+		// The line rule FormatElement's switch names beside Auto (twin ContentBlock switches on 0 at the same step).
+		Single = 0x0,
 		// The keyword codes of a height or line rule: atLeast 1, auto 2, exact 3; a style that
 		// sets no rule has auto.
 		AtLeast = Absolute,
