@@ -274,6 +274,16 @@ namespace Dalronia
 
         }
 
+        /// <summary>
+        /// The warning a VML drawing gives once per box (LayoutBox.WarnPixelScale), with the scale
+        /// its pixel values are drawn at.
+        /// </summary>
+        public void PixelScaleWarning(double scale)
+        {
+            Warning(LogLevel.Warning, string.Format(System.Globalization.CultureInfo.InvariantCulture,
+                "Pixel values are drawn at a scale of {0}.", scale), null);
+        }
+
         private bool IsWarningEnabled(LogLevel level)
         {
 

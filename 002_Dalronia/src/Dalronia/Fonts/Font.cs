@@ -427,6 +427,25 @@ namespace Dalronia.Fonts {
 		}
 
 		/// <summary>
+		/// The height of the bounding box in font units (TextPathElement centres a glyph between two
+		/// paths by half of it).
+		/// </summary>
+		public int n2060 {
+			get {
+				return boundingBox.Height;
+			}
+		}
+
+		/// <summary>
+		/// The font units per em that TextPathElement divides the font-unit metrics by (UnitsPerEm).
+		/// </summary>
+		public int n2069 {
+			get {
+				return unitsPerEm;
+			}
+		}
+
+		/// <summary>
 		/// Retrieves a max number of bytes required for one character
 		/// </summary>
 		[FontMetadata(FontEncodingKind.Family, 22)]

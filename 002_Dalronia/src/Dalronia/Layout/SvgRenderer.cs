@@ -95,7 +95,7 @@ namespace Dalronia.Layout
 			customFactors.Add(AttributeKind.None, 1.0);
 			customFactors.Add(AttributeKind.Radian, 180/Math.PI);
 			customFactors.Add(AttributeKind.Grad, 0.9);
-			customFactors.Add(AttributeKind.n2F11, Math.Pow(2, -16));
+			customFactors.Add(AttributeKind.F, Math.Pow(2, -16));
 
 			Definitions = tree.Attributes;
 
@@ -263,7 +263,7 @@ namespace Dalronia.Layout
 			if (mode == RenderMode2.Skip)
 				return;
 			state.Viewport = new BoundingBox(x, y, x + width, y + height);
-			if (Transform.GetTransform().n23B8 > 0.0)
+			if (Transform.GetTransform().M22 > 0.0)
 			{
 				// The page height is y*2+height so that the Y flip below maps the viewport onto
 				// itself: with y = 10 and height = 80, y' = 100 - y sends 10 to 90 and 90 to 10.
@@ -527,7 +527,7 @@ namespace Dalronia.Layout
 		{
 			if (mode == RenderMode2.Paint)
 			{
-				if (currentElement.strokeStyle.n897F || currentElement.fillStyle.n897F)
+				if (currentElement.strokeStyle.IsVisible || currentElement.fillStyle.IsVisible)
 				{
 					// Skip mode lets effect handlers set up stroke and fill without drawing or
 					// changing the viewport. The mode is reset to Paint afterwards, not to a saved

@@ -1,13 +1,13 @@
 using System;
 using System.Text;
-using Tag = Dalronia.Xml.Tag;
+using Tag = Dalronia.Tag;
 using Dalronia.Xml;
 using Dalronia.Collections;
 using Dalronia.Xml.Attributes;
 
 namespace Dalronia.Layout.Attributes
 {
-	using NumericAttribute = Dalronia.Xml.Css.Attributes.NumericAttribute;
+	using NumericAttribute = Dalronia.Xml.Attributes.LengthAttribute;
 	using FormatTemplate = Dalronia.Xml.ParseContext;
 	public class GuideValueAttribute : NumericAttribute
 	{
@@ -83,14 +83,14 @@ namespace Dalronia.Layout.Attributes
 			return element.EvaluateGuide(this, kind, evaluator, data);
 		}
 
-		public override double GetValue(out AttributeKind kind, IAttributeEvaluator evaluator, object data)
+		public override double GetLengthWithUnit(out AttributeKind kind, IAttributeEvaluator evaluator, object data)
 		{
 			// Always reports AttributeKind.None as the kind.
 			kind = AttributeKind.None;
 			return GetLength(kind, evaluator, data);
 		}
 		
-		public override void ToString(FormatBuilder builder)
+		public override void ToString(TextBuilder builder)
 		{
 			// Writes the text form the parsers accept, for example "#3" for Adjust 3. An unknown
 			// Kind throws.
@@ -113,11 +113,20 @@ namespace Dalronia.Layout.Attributes
 				case EmuHeight: builder.Append("emuheight"); break;
 				case EmuWidth2: builder.Append("emuwidth2"); break;
 				case EmuHeight2: builder.Append("emuheight2"); break;
-				case TopCenter: builder.Append("topcenter"); break;
+				case TopCenter: builder.Append("topleft"); break;
 				case BottomRight: builder.Append("bottomright"); break;
 				case Center: builder.Append("center"); break;
 				default: throw new InvalidOperationException();
 			}
+		}
+
+		/// <summary>
+		/// Two guide values are equal when they name the same quantity with the same index.
+		/// </summary>
+		public override bool Equals(NumericAttribute other)
+		{
+			var guide = other as GuideValueAttribute;
+			return guide != null && guide.Kind == Kind && guide.Value == Value;
 		}
 		
 		private static NumericAttribute ParseAdjust(FormatTemplate text, ref int position)
@@ -157,7 +166,7 @@ namespace Dalronia.Layout.Attributes
 		private static NumericAttribute ParseName(FormatTemplate text, ref int position, TagTable table, int value)
 		{
 			int length;
-			var name = new StringBuilder(text.ToString(position, length = text.GetTokenLength(position)));
+			var name = new StringBuilder(text.ToString(position, length = text.GetIdentifierLength(position)));
 			if (name != null)
 			{
 				position += length;
@@ -172,10 +181,10 @@ namespace Dalronia.Layout.Attributes
 		{
 			// The order matters: a number is tried first, then '#', then '@', then a named
 			// quantity.
-			text.SkipWhiteSpace(ref position);
+			text.SkipWhitespace(ref position);
 			double number;
-			if (text.TryReadNumber(ref position, out number))
-			return new Dalronia.Xml.Attributes.LengthValue(number);
+			if (text.TryReadDouble(ref position, out number))
+			return new Dalronia.Xml.Attributes.NumberAttribute(number);
 			NumericAttribute result;
 			if ((result = ParseAdjust(text, ref position)) != null)
 			return result;
@@ -188,10 +197,10 @@ namespace Dalronia.Layout.Attributes
 		
 		internal static NumericAttribute ParseOperandNoName(FormatTemplate text, ref int position)
 		{
-			text.SkipWhiteSpace(ref position);
+			text.SkipWhitespace(ref position);
 			double number;
-			if (text.TryReadNumber(ref position, out number))
-			return new Dalronia.Xml.Attributes.LengthValue(number);
+			if (text.TryReadDouble(ref position, out number))
+			return new Dalronia.Xml.Attributes.NumberAttribute(number);
 			NumericAttribute result;
 			if ((result = ParseReference(text, ref position)) != null)
 			return result;
@@ -203,10 +212,10 @@ namespace Dalronia.Layout.Attributes
 		/// </summary>
 		private static NumericAttribute ParseCoordinate(FormatTemplate text, ref int position, int value)
 		{
-			text.SkipWhiteSpace(ref position);
+			text.SkipWhitespace(ref position);
 			double number;
-			if (text.TryReadNumber(ref position, out number))
-			return new Dalronia.Xml.Attributes.LengthValue(number);
+			if (text.TryReadDouble(ref position, out number))
+			return new Dalronia.Xml.Attributes.NumberAttribute(number);
 			NumericAttribute result;
 			if ((result = ParseAdjust(text, ref position)) != null)
 			return result;
@@ -228,7 +237,7 @@ namespace Dalronia.Layout.Attributes
 			first = ParseCoordinate(text, ref position, 0);
 			if (first != null)
 			{
-				if (text.TryConsume(',', ref position))
+				if (text.SkipOptionalSeparator(',', ref position))
 				second = ParseCoordinate(text, ref position, 1);
 				if (second == null)
 				{

@@ -76,6 +76,39 @@ namespace Dalronia.Xml.Svg
 			Matrix2 flip = new Matrix2(1d, 0d, 0d, -1d, 0d, PageHeight);
 			return Matrix2.Multiply(Matrix2.Multiply(unflip, matrix), flip);
 		}
+
+		/// <summary>
+		/// The matrix the VML renderer (Layout.SvgRenderer) keeps on its mapping: its flip and the
+		/// viewport scalings of the shapes it is inside, saved in each shape's state and put back
+		/// when the shape ends. The SVG renderer never sets it.
+		/// </summary>
+		private Matrix2 transform;
+
+		/// <summary>
+		/// Puts back a matrix that GetTransform gave (null: none carried).
+		/// </summary>
+		public void SetTransform(Matrix2 matrix)
+		{
+			transform = matrix;
+		}
+
+		/// <summary>
+		/// The matrix carried; the identity while none is (its M22 is then positive: the VML
+		/// renderer's outermost viewport sets the flip).
+		/// </summary>
+		public Matrix2 GetTransform()
+		{
+			return transform ?? Matrix2.Identity;
+		}
+
+		/// <summary>
+		/// Applies the matrix before the mapping as it stands: with no matrix carried yet, the
+		/// mapping is the flip about y = PageHeight / 2.
+		/// </summary>
+		public void Concatenate(Matrix2 matrix)
+		{
+			transform = Matrix2.Multiply(matrix, transform ?? new Matrix2(1d, 0d, 0d, -1d, 0d, PageHeight));
+		}
 	}
 
 	/// <summary>

@@ -1,0 +1,16 @@
+using Dalronia.Xml;
+
+namespace Dalronia.Layout
+{
+    /// <summary>
+    /// The VML shape kind whose rotation SvgRenderer.ApplyTransformAttributes turns the other way
+    /// (twin: the Charting2 renderer's MirroredElement, which stands nowhere either); no caller
+    /// names more of it than the type.
+    /// </summary>
+    internal class n85A2 : LayoutBox
+    {
+        public n85A2(QualifiedName name, IXmlNode parent, XmlTree content) : base(name, parent, content)
+        {
+        }
+    }
+}
