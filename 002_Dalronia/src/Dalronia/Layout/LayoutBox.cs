@@ -264,7 +264,7 @@ namespace Dalronia.Layout
                 case SNIType.HorizontalScaleCenter:
                     return (this.bounds.Left + 0.5 * this.bounds.Width) * scale;
                 case SNIType.VerticalScaleCenter:
-                    return (this.bounds.Right + 0.5 * this.bounds.Height)* scale;
+                    return (this.bounds.Bottom + 0.5 * this.bounds.Height)* scale;
                 
                 case SNIType.Viewport:
                     return this.viewport.X.GetLength(kind, evaluator, state);
@@ -299,7 +299,7 @@ namespace Dalronia.Layout
                     }
                     else if (computed.Value == 1)
                     {
-                        return this.bounds.Right * scale;
+                        return this.bounds.Bottom * scale;
                     }
                     break;
 
@@ -310,7 +310,7 @@ namespace Dalronia.Layout
                     }
                     else if (computed.Value == 1)
                     {
-                        return (this.bounds.Right + this.bounds.Height) * scale;
+                        return (this.bounds.Bottom + this.bounds.Height) * scale;
                     }
                     break;
 
@@ -321,7 +321,7 @@ namespace Dalronia.Layout
                     }
                     else if (computed.Value == 1)
                     {
-                        return (this.bounds.Right + 0.5 * this.bounds.Height) * scale;
+                        return (this.bounds.Bottom + 0.5 * this.bounds.Height) * scale;
                     }
                     break;
             }
