@@ -78,7 +78,7 @@ namespace Dalronia.Charting.Radial {
         private void GetRange(List<Series> list, out double minValue, out double maxValue) {
             minValue = double.MaxValue;
             maxValue = double.MinValue;
-            ElementStyle settings = list.Count > 0 ? list[0].Style : ElementStyle.Default;
+            ElementStyle settings = list.Count > 0 ? list[0].Appearance : ElementStyle.Default;
 
             // This is the largest vertex count of any series. The loops below visit indices 0
             // through this value inclusive.
@@ -231,7 +231,7 @@ namespace Dalronia.Charting.Radial {
         /// explicit step, min and max settings over them.
         /// </summary>
         private void CalcStep(double minValue, double maxValue) {
-            ElementStyle settings = mutPoints.Count > 0 ? mutPoints[0].Style : ElementStyle.Default;
+            ElementStyle settings = mutPoints.Count > 0 ? mutPoints[0].Appearance : ElementStyle.Default;
 
 
             // Positive data spanning more than a sixth of its maximum is measured from zero, so

@@ -68,6 +68,20 @@ namespace Dalronia.Charting.Radial
             return null;
         }
 
+        /// <summary>
+        /// Default colour of series (or point) index among count: the theme's accent colours in
+        /// turn (accent1..accent6); grey when the map names none.
+        /// </summary>
+        public ColorValue GetColor( int index, int count )
+        {
+            return FromTheme( "accent" + ( ( index % 6 + 6 ) % 6 + 1 ).ToString( System.Globalization.CultureInfo.InvariantCulture ), 0.5 );
+        }
+
+        public ColorValue GetSeriesColor( int index, int count )
+        {
+            return GetColor( index, count );
+        }
+
         public ColorValue ParseColor( ConfigNode fill )
         {
             return ResolveColor( fill );

@@ -127,7 +127,7 @@ namespace Dalronia.Charting.Radial
                     // draw the decorations of each series
                     foreach ( Series item in renderer.Data )
                         if ( item.Decorator != null )
-                            item.Decorator.Render( renderer, renderer.Form );
+                            item.Decorator.Draw( renderer, renderer.Form );
 
                     // Stretches each layer's box to the whole target, offset by the area origin,
                     // before it is drawn into the target.

@@ -4,6 +4,9 @@ using Dalronia.PresentationExport;
 using Dalronia.Publisher.Rendering;
 
 namespace Dalronia.Charting.Radial {
+	using ConfigNode = Dalronia.Numbering.StyledElement;
+	using NodeHelper = Dalronia.Diagrams.Shapes.PresentationHelpers;
+	using TextElement = Dalronia.Charting.XmlText;
 	/// <summary>
 	/// Тренды на графиках.
 	/// </summary>
