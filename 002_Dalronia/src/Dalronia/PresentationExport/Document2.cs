@@ -9,6 +9,7 @@ using Dalronia.Publisher.Rendering;
 namespace Dalronia.PresentationExport
 {
     using AffineMatrix = Dalronia.Drawing.Matrix2;
+    using ResourceTable = System.Collections.Generic.Dictionary<string, Dalronia.IO.Resource>;
     /// <summary>
     /// Slide document that builds one page processor per slide layout relationship, then
     /// initialises its own shapes against the shapes those layouts collected.

@@ -56,6 +56,14 @@ namespace Dalronia.Diagrams.Shapes {
 			return guides[index];
 		}
 
+		public bool HasGuide(int index) {
+			return guides.ContainsKey(index);
+		}
+
+		public bool HasPath(int index) {
+			return paths.ContainsKey(index);
+		}
+
 		public ArrowShape GetPath(int index) {
 			return paths[index];
 		}
